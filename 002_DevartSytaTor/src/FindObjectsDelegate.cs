@@ -1,0 +1,6 @@
+namespace Devart.SytaTor {
+    /// <summary>
+    /// Takes no arguments and returns nothing.
+    /// </summary>
+    public delegate void FindObjectsDelegate();
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Windows.Forms;
+
+using Devart.Common.QueryBuilder;
+
+namespace Devart.SytaTor.QueryBuilder
+{
+  /// <summary>
+  /// Raised when an operand editor opens or closes.
+  /// </summary>
+  internal interface IOperandEditNofifications
+  {
+    event EventHandler OperandEditActivated;
+
+    event EventHandler OperandEditClosed;
+  }
+}

@@ -1,0 +1,13 @@
+namespace Devart.SytaTor
+{
+	/// <summary>
+	/// Result of comparing two profiler values.
+	/// </summary>
+	public enum ProfilerDifference
+	{
+		Nonsignificant,
+		Greater,
+		Lesser,
+		Any
+	}
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.SytaTor;
+using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.DbObjectModels.SqlServer;
+using Devart.SytaTor.Repository;
+using Devart.Shell;
+
+namespace Devart.SytaTor.Repository.SqlServer.Resolvers
+{
+  /// <summary>
+  /// Fills missing database settings from the owning server, or from the default server when none
+  /// is set.
+  /// </summary>
+  internal class DatabaseResolver : SqlModelResolver
+  {
+    private IDbObjectModel defaultServer;
+
+    public DatabaseResolver(IIocContainer c, IObjectRepository d, IDbObjectModel m)
+      : base(c, d)
+    {
+      this.defaultServer = m;
+    }
+
+    public override DbObjectType ModelType
+    {
+      get
+      {
+        return DbObjectType.Database;
+      }
+    }
+
+    protected override bool AfterResolve(BinderModelInfo c)
+    {
+      this.InheritServerProperties(c);
+      return base.AfterResolve(c);
+    }
+
+    protected override bool ResolveReference(BinderModelInfo c, IDbObjectReference d)
+    {
+      if (!(d.Description == "SourceDatabase"))
+        return base.ResolveReference(c, d);
+      return this.ResolveSourceDatabase(c, d);
+    }
+
+    private void InheritServerProperties(BinderModelInfo c)
+    {
+      SqlDatabaseModel sqlDatabaseModel = (SqlDatabaseModel) c.Model;
+      SqlServerModel sqlServerModel1 = this.defaultServer as SqlServerModel;
+      SqlServerModel sqlServerModel2 = ((DbObjectModel) sqlDatabaseModel).Parent.Object as SqlServerModel;
+      // With both servers present, gaps in the owning server are filled from the default server
+      // before the database reads them.
+      if (sqlServerModel2 != null && sqlServerModel1 != null)
+      {
+        if (string.IsNullOrEmpty(((ServerModel) sqlServerModel2).CollationName))
+          ((ServerModel) sqlServerModel2).CollationName = ((ServerModel) sqlServerModel1).CollationName;
+        // A version of zero or less means unknown.
+        if (((ServerModel) sqlServerModel2).ServerVersion <= 0)
+          ((ServerModel) sqlServerModel2).ServerVersion = ((ServerModel) sqlServerModel1).ServerVersion;
+        if (string.IsNullOrEmpty(sqlServerModel2.DefaultFulltextLanguage))
+          sqlServerModel2.DefaultFulltextLanguage = sqlServerModel1.DefaultFulltextLanguage;
+      }
+      else
+        sqlServerModel2 = sqlServerModel2 ?? sqlServerModel1;
+      if (sqlServerModel2 == null)
+        return;
+      if (string.IsNullOrEmpty(sqlDatabaseModel.CollationName))
+        sqlDatabaseModel.CollationName = ((ServerModel) sqlServerModel2).CollationName;
+      // Zero compatibility level means unset; it is derived from the server version.
+      if (sqlDatabaseModel.CompatibilityLevel == 0)
+        sqlDatabaseModel.CompatibilityLevel = this.GetCompatibilityLevel(((ServerModel) sqlServerModel2).ServerVersion);
+      if (!string.IsNullOrEmpty(sqlDatabaseModel.DefaultFulltextLanguage))
+        return;
+      sqlDatabaseModel.DefaultFulltextLanguage = sqlServerModel2.DefaultFulltextLanguage;
+    }
+
+    private int GetCompatibilityLevel(int c)
+    {
+      // Maps a server version number to a compatibility level, e.g. 10500000 gives 100. An
+      // unlisted version is returned as it is, so the result is then not a level.
+      switch (c)
+      {
+        case 8000000:
+          return 80;
+        case 9000000:
+        case 9003027:
+          return 90;
+        case 10000000:
+        case 10500000:
+          return 100;
+        case 11000000:
+        case 11001440:
+          return 110;
+        case 12000000:
+          return 120;
+        case 13000000:
+          return 130;
+        default:
+          return c;
+      }
+    }
+
+    private bool ResolveSourceDatabase(BinderModelInfo c, IDbObjectReference d)
+    {
+      IDbObjectModel model = c.Model;
+      IDbObjectModel dbObjectModel = c.ParentModel;
+      IList<string> fullName = d.GetFullName();
+      // A non-empty first name part selects a server root by name; otherwise the database's own
+      // parent is searched.
+      dbObjectModel = fullName.Count > 1 && !string.IsNullOrEmpty(fullName[0]) ? Enumerable.FirstOrDefault<IDbObjectModel>((System.Collections.Generic.IEnumerable<IDbObjectModel>) this.Repository.GetRootObjects(DbObjectType.Server), root => this.IsNameEquals(root.Name, fullName[0])) : model.Parent.Object;
+      // Without a server, only parentless root databases other than this one are matched by name.
+      d.Object = dbObjectModel == null ? Enumerable.FirstOrDefault<IDbObjectModel>((System.Collections.Generic.IEnumerable<IDbObjectModel>) this.Repository.GetRootObjects(DbObjectType.Database), root => root != model && root.Parent.Object == null && this.IsNameEquals(root.Name, d.Name)) : Enumerable.FirstOrDefault<IDbObjectModel>((System.Collections.Generic.IEnumerable<IDbObjectModel>) dbObjectModel.Members.GetMembersOfType(DbObjectType.Database), db => this.IsNameEquals(db.Name, d.Name));
+      return d.Object != null;
+    }
+  }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Linq;
+using Devart.SytaTor;
+using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.DbObjectModels.SqlServer;
+using Devart.SytaTor.Repository;
+using Devart.Shell;
+
+namespace Devart.SytaTor.Repository.SqlServer.Resolvers
+{
+  /// <summary>
+  /// Binds statistics models; system-named statistics with no column list borrow the target columns
+  /// of the same-named index.
+  /// </summary>
+  internal class StatisticsResolver : SqlModelResolver
+  {
+    public StatisticsResolver(IIocContainer c, IObjectRepository d)
+      : base(c, d)
+    {
+    }
+
+    public override DbObjectType ModelType
+    {
+      get
+      {
+        return DbObjectType.Statistic;
+      }
+    }
+
+    protected override bool ResolveReference(BinderModelInfo c, IDbObjectReference d)
+    {
+      if (d.Description == "TargetColumns")
+        return ResolveColumnReferences(c, d);
+      return base.ResolveReference(c, d);
+    }
+
+    protected override bool AfterResolve(BinderModelInfo c)
+    {
+      // Non-short-circuit & so the base step always runs even when the column lookup fails.
+      return ResolveSystemStatisticsColumns(c) & base.AfterResolve(c);
+    }
+
+    private bool ResolveSystemStatisticsColumns(BinderModelInfo c)
+    {
+      // Only system-named system statistics without their own TargetColumns need borrowing;
+      // anything else counts as resolved.
+      if (!c.Model.IsSystem || !((IDbSystemNamedObject) c.Model).IsSystemNamed || c.Model.GetReference("TargetColumns") != null)
+        return true;
+      SqlIndexModel sqlIndexModel = (SqlIndexModel) null;
+      SqlStatisticsModel sqlStatisticsModel = (SqlStatisticsModel) c.Model;
+      // Falls back to the binder's parent when the model's own parent reference is still
+      // unresolved.
+      IDbObjectModel dbObjectModel = ((DbObjectModel) sqlStatisticsModel).Parent.Object ?? c.ParentModel;
+      if (dbObjectModel == null)
+        return false;
+      foreach (IDbObjectModel dbObjectModel1 in dbObjectModel.Members.GetMembersOfType(DbObjectType.Index))
+      {
+        if (this.IsNameEquals(dbObjectModel1.Name, ((DbObjectModel) sqlStatisticsModel).Name))
+        {
+          sqlIndexModel = dbObjectModel1 as SqlIndexModel;
+          break;
+        }
+      }
+      // Stays false when no same-named index exists or it has no TargetColumns, so resolution
+      // reports failure.
+      bool flag = false;
+      if (sqlIndexModel != null)
+      {
+        foreach (IDbObjectReference dbObjectReference in ((DbObjectModel) sqlIndexModel).References)
+        {
+          if (dbObjectReference.Description == "TargetColumns")
+          {
+            ((DbObjectModel) sqlStatisticsModel).AddReference(dbObjectReference);
+            flag = true;
+          }
+        }
+      }
+      return flag;
+    }
+  }
+}

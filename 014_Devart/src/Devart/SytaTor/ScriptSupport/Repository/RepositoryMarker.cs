@@ -1,0 +1,9 @@
+namespace Devart.SytaTor.ScriptSupport.Repository
+{
+	/// <summary>
+	/// An empty type; it holds no members.
+	/// </summary>
+	internal class RepositoryMarker
+	{
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace ScriptSupport.Internal
+{
+    /// <summary>
+    /// Identifiers for this module's windows and components; each value is read once at type
+    /// initialization and must stay fixed, since code matching on these GUIDs expects the same
+    /// values.
+    /// </summary>
+    internal static class ScriptSupportGuids
+    {
+        public static readonly Guid ComponentGuid1 = new Guid("{FCED07FC-A915-41FC-921C-1CF036D5098E}");
+        public static readonly Guid ComponentGuid2 = new Guid("{DAF1E166-7DC0-453A-B77C-511B92EB5704}");
+        /// <summary>
+        /// Marks the window that lists object search results.
+        /// </summary>
+        public static readonly Guid FindObjectResults = new Guid("{CCC0BF73-1F10-4D00-8406-F3172A75A6E0}");
+        public static readonly Guid ComponentGuid3 = new Guid("{EDB2F463-F3FA-41F1-A9BF-0B58F27F61B8}");
+        public static readonly Guid ComponentGuid4 = new Guid("{5AA2000E-7B79-405B-BDAC-A42D6C52097F}");
+        public static readonly Guid ComponentGuid5 = new Guid("{BA220613-7F54-47fd-8AA0-BCAE606AC35D}");
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.InteropServices;
+using Devart.SytaTor.Security;
+using Devart.Shell;
+
+namespace Devart.SytaTor.SecurityManager.MySql
+{
+    /// <summary>
+    /// The module id and the COM Guid carry the same value and must be changed together.
+    /// </summary>
+    [Module("EC421EAB-104B-4CDD-A2A9-D1C9BF5981B5", false, Feature = "SecurityManager")]
+    [Guid("EC421EAB-104B-4CDD-A2A9-D1C9BF5981B5")]
+    internal class MySqlSecurityManagerModule : SecurityManagerModule
+    {
+        protected override Guid ToolWindowId => Constants.MySqlSecurityManagerToolWindowGuid;
+        /// <summary>
+        /// Visual Studio gets a "MySql" context prefix to keep it apart from other providers; other
+        /// shells keep the base prefix.
+        /// </summary>
+        protected override string ContextPrefix => ServiceManager.Shell.IdeType == IdeType.VS ? "MySql" : base.ContextPrefix;
+    }
+}

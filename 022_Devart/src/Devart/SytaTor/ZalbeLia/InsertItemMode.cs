@@ -1,0 +1,12 @@
+using Devart.SytaTor.ZalbeLia;
+
+namespace Devart.SytaTor.ZalbeLia
+{
+  public enum InsertItemMode
+  {
+    Manual,
+    CompleteWord,
+    CharTyping,
+    Tab,
+  }
+}

@@ -1,0 +1,12 @@
+namespace Devart.SytaTor.ZalbeLia.Integration
+{
+	/// <summary>
+	/// Has no members; constructing it creates an empty instance only.
+	/// </summary>
+	internal class ReservedTypeB
+	{
+		public ReservedTypeB()
+		{
+		}
+	}
+}

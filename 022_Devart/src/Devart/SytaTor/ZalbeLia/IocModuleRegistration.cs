@@ -1,0 +1,17 @@
+using Devart.SytaTor;
+using Devart.SytaTor.ZalbeLia.Internal;
+using Devart.Shell;
+
+#nullable enable
+namespace Devart.SytaTor.ZalbeLia
+{
+  [IocRegistration]
+  internal class IocModuleRegistration : IIocModuleRegistration
+  {
+    public void Register(IIocContainerBuilder builder)
+    {
+      // Binds IDefaultNameMap to DefaultNameMap in the container.
+      builder.Register<DefaultNameMap, IDefaultNameMap>();
+    }
+  }
+}

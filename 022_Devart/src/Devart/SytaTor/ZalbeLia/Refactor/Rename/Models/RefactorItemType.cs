@@ -1,0 +1,10 @@
+namespace Devart.SytaTor.ZalbeLia.Refactor.Rename.Models
+{
+    public enum RefactorItemType
+    {
+        Declaration,
+        Reference,
+        Comment,
+        String
+    }
+}

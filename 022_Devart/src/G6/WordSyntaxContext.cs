@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using System.Drawing;
+using Devart.SytaTor.ZalbeLia;
+namespace G6
+{
+	/// <summary>
+	/// Context for one word, with an explicit start point and the end as the context position.
+	/// </summary>
+	internal class WordSyntaxContext : SyntaxContext
+	{
+		public WordSyntaxContext(string word, Point start, Point end) : base(new List<string>
+		{
+			word
+		}, end)
+		{
+			base.Start = start;
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using Devart.SytaTor.ZalbeLia.Core.Features.AutoFormat;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo;
+using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
+using Devart.SytaTor.ZalbeLia.Core.Features.SmartTag;
+using Devart.Shell;
+
+namespace Devart.SytaTor.ZalbeLia.Core.Features.Common {
+
+    public class ContextHelperFactory : IContextHelperFactory {
+        protected readonly IIocContainer container;
+
+        public ContextHelperFactory(IIocContainer container) {
+            this.container = container;
+        }
+
+        /// <summary>
+        /// The separate block, pair, occurrence and inner document features get no helper of their
+        /// own; the single highlight helper covers them.
+        /// </summary>
+        public virtual ContextDetection.IContextHelper CreateHelper(ZalbeLiaFeature feature, ContextHelperCreationSettings settings) {
+            switch (feature) {
+                case ZalbeLiaFeature.AutoFormat:
+                    return new AutoFromatContextHelper(container);
+                case ZalbeLiaFeature.BlockHighlight:
+                case ZalbeLiaFeature.SyntaxPairsHighlight:
+                case ZalbeLiaFeature.OccurrencesHighlight:
+                case ZalbeLiaFeature.InnerDocumentHighlight:
+                    return null;
+                case ZalbeLiaFeature.Highlight:
+                    return new HighlightContextHelper(container);
+                case ZalbeLiaFeature.MemberList:
+                    return new MemberListContextHelper(container, settings.IsSelectionExists);
+                case ZalbeLiaFeature.ObjectDescriptionPopup:
+                case ZalbeLiaFeature.ObjectDescription:
+                    return new QuickInfoContextHelper(container);
+                case ZalbeLiaFeature.ParameterInfo:
+                    return new ParameterInfoContextHelper(container);
+                case ZalbeLiaFeature.SmartTag:
+                    return new SmartTagContextHelper(container);
+            }
+            // Features without a case reach here and throw instead of returning null.
+            throw new System.InvalidOperationException(string.Format("Cannot create helper for feature: {0}", feature));
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo
+{
+	/// <summary>
+	/// Row kind in quick info.
+	/// </summary>
+	public enum RowType
+	{
+		Default,
+		Separator
+	}
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+namespace yIqT
+{
+  /// <summary>
+  /// Exposes the text colors of a member-list item.
+  /// </summary>
+  internal interface FIvb
+  {
+    List<TextColor> TextColors { get; }
+  }
+}

@@ -1,0 +1,14 @@
+namespace Devart.SytaTor.ZalbeLia.SqlServer
+{
+	internal class SqlAlterSchemaContext : SqlSchemaContext
+	{
+		/// <summary>
+		/// Same as the schema context, except that a declaration is not expected.
+		/// </summary>
+		public SqlAlterSchemaContext(string name)
+			: base(name)
+		{
+			SetProperty("DeclarationExpected", false);
+		}
+	}
+}

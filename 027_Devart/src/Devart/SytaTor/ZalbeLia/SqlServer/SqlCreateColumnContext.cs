@@ -1,0 +1,14 @@
+using Devart.SytaTor.DeclarationRepository;
+
+namespace Devart.SytaTor.ZalbeLia.SqlServer
+{
+	internal class SqlCreateColumnContext : CreateColumnContext
+	{
+		public SqlCreateColumnContext(string name)
+			: base(name)
+		{
+			// Adds schemas and synonyms as qualifiers.
+			AddType(DeclarationType.Schema | DeclarationType.Synonym);
+		}
+	}
+}

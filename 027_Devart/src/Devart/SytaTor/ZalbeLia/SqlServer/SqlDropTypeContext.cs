@@ -1,0 +1,12 @@
+using Devart.SytaTor.DeclarationRepository;
+
+namespace Devart.SytaTor.ZalbeLia.SqlServer
+{
+	internal class SqlDropTypeContext : CodeContext
+	{
+		public SqlDropTypeContext(string name)
+			: base(name, DeclarationType.UserTableType | DeclarationType.UserDataType | DeclarationType.ClrDataType | DeclarationType.Schema, DeclarationType.Database)
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using Devart.SytaTor.DeclarationRepository;
+
+namespace Devart.SytaTor.ZalbeLia.SqlServer
+{
+	internal class SqlExpandRoutineContext : ExpandRoutineContext
+	{
+		/// <summary>
+		/// Routine expansion also covers functions and synonyms.
+		/// </summary>
+		public SqlExpandRoutineContext()
+		{
+			AddType(DeclarationType.Synonym | DeclarationType.Function);
+		}
+	}
+}

@@ -1,0 +1,17 @@
+namespace Devart.SytaTor.ZalbeLia.SqlServer
+{
+    using Devart.SytaTor.DeclarationRepository;
+    using Devart.SytaTor.ZalbeLia;
+
+    internal class SqlForeignTableContext : ForeignTableContext
+    {
+        /// <summary>
+        /// Foreign tables may also be qualified by schema.
+        /// </summary>
+        public SqlForeignTableContext(CodeContexts id)
+            : base(id)
+        {
+            this.AddType(DeclarationType.Schema);
+        }
+    }
+}

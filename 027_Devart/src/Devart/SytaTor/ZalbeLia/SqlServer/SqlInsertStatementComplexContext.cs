@@ -1,0 +1,77 @@
+using System.Drawing;
+using Devart.SytaTor.DeclarationRepository;
+using Devart.Shell.Common;
+
+namespace Devart.SytaTor.ZalbeLia.SqlServer
+{
+	internal class SqlInsertStatementComplexContext : SqlDmlColumnContext
+	{
+		private bool isFunctionContext;
+
+		public SqlInsertStatementComplexContext(string name)
+			: base(name)
+		{
+			AddType(DeclarationType.Parameter | DeclarationType.Variable | DeclarationType.SystemVariable, KeywordFilter.ExcludeFunction);
+			SetProperty("ParameterInfoAllowed", true);
+		}
+
+		/// <summary>
+		/// isFunctionContext is reset at the start of each call and is true only on the early
+		/// return, so later in the same call it is always false: variables and parameters are
+		/// rejected here.
+		/// </summary>
+		public override bool DeclarationFilterPredicate(IDeclaration declaration, ISyntaxContext syntaxContext, Point position)
+		{
+			isFunctionContext = false;
+			if (IsTableValuedFunction(declaration))
+			{
+				isFunctionContext = true;
+				return false;
+			}
+			if (!base.DeclarationFilterPredicate(declaration, syntaxContext, position))
+			{
+				return false;
+			}
+			bool filterVariablesOrParams = declaration.Type == DeclarationType.Parameter || declaration.Type == DeclarationType.Variable || declaration.Type == DeclarationType.SystemVariable;
+			if (!isFunctionContext)
+			{
+				return !filterVariablesOrParams;
+			}
+			return filterVariablesOrParams;
+		}
+
+		private bool IsTableValuedFunction(IDeclaration declaration)
+		{
+			BitSet innerDeclarationType = declaration.Type;
+			// A column prefix is followed to what it references, and one synonym level further if
+			// the target is a synonym.
+			if (declaration.Type == DeclarationType.ColumnPrefix)
+			{
+				ReferenceDeclaration reference = (ReferenceDeclaration)declaration;
+				if (reference.ReferencedDeclaration != null)
+				{
+					if (reference.ReferencedDeclaration.Type == DeclarationType.Synonym)
+					{
+						innerDeclarationType = ((ReferenceDeclaration)reference.ReferencedDeclaration).ReferencedDeclaration.Type;
+					}
+					else
+					{
+						innerDeclarationType = reference.ReferencedDeclaration.Type;
+					}
+				}
+			}
+			else if (declaration.Type == DeclarationType.Synonym)
+			{
+				// A synonym uses its ReferencedType.
+				innerDeclarationType = ((ReferenceDeclaration)declaration).ReferencedType;
+			}
+			return innerDeclarationType == DeclarationType.TableValuedFunction;
+		}
+
+		protected override void CopyTo(CodeContext context)
+		{
+			((SqlInsertStatementComplexContext)context).isFunctionContext = isFunctionContext;
+			base.CopyTo(context);
+		}
+	}
+}

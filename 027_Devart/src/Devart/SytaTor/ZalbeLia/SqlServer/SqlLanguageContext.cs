@@ -1,0 +1,14 @@
+using Devart.SytaTor.DeclarationRepository;
+
+namespace Devart.SytaTor.ZalbeLia.SqlServer
+{
+	internal class SqlLanguageContext : CodeContext
+	{
+		public SqlLanguageContext(string name)
+			: base(name, DeclarationType.Language)
+		{
+			// Languages are listed sorted.
+			SetProperty("NeedSortItems", true);
+		}
+	}
+}

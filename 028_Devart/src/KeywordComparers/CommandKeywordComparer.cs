@@ -1,0 +1,27 @@
+using System;
+using Devart.SytaTor.ZalbeLia;
+
+namespace KeywordComparers
+{
+	/// <summary>
+	/// Orders keywords with commands after non-commands, alphabetically within each group. Both
+	/// items must be KeywordItem instances, or the cast gives null and the comparer throws.
+	/// </summary>
+	class CommandKeywordComparer : KeywordComparer
+	{
+		public override int Compare(Devart.SytaTor.ICompletionItem x, Devart.SytaTor.ICompletionItem y)
+		{
+			KeywordItem ki1 = x as KeywordItem;
+			KeywordItem ki2 = y as KeywordItem;
+			if (ki1.IsCommand)
+			{
+				if (!ki2.IsCommand)
+					return 1;
+				return StringComparer.InvariantCulture.Compare(x.Text, y.Text);
+			}
+			if (!ki2.IsCommand)
+				return StringComparer.InvariantCulture.Compare(x.Text, y.Text);
+			return -1;
+		}
+	}
+}

@@ -1,0 +1,195 @@
+using System;
+using System.Text;
+using System.Collections.Generic;
+using System.Linq;
+
+using Antlr.Runtime;
+
+using Devart.SytaTor;
+using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.LanguageService;
+using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.LanguageService.SqlServer;
+using Devart.Shell;
+using Devart.Shell.Common;
+using Devart.SytaTor.LanguageService.Lexer;
+using Devart.Shell.LanguageService;
+
+using SqlDmlOptionGroup = Devart.SytaTor.ZalbeLia.SqlServer.SqlServerCompleteOptionGroup;
+using Devart.SytaTor.ZalbeLia.SqlServer;
+
+namespace SmartTagGeneration
+{
+	internal class AlterStatementTextGenerator : SmartTagTextGenerator
+	{
+		private const int CreateTokenType = 390;
+		private const int FunctionTokenType = 850;
+		private const int ProcTokenType = 1263;
+		private const int ProcedureTokenType = 1261;
+		private const int TriggerTokenType = 1632;
+		private const int ViewTokenType = 1703;
+		private const int SemicolonTokenType = 59;
+
+		private const int SourceTextInsertType = 4;
+		private const int TableViewPriorityInsertType = 2;
+		private const string SourceTextProperty = "SourceText";
+		private const ValidateOptions NameValidateOptions = (ValidateOptions)40;
+
+		public AlterStatementTextGenerator(IIocContainer container, IZalbeLiaWindowHost outputWindow, ICodeFormatter codeFormatter)
+                    : base(container, outputWindow, codeFormatter)
+		{
+		}
+
+		/// <summary>
+		/// Rewrites one CREATE statement as ALTER and puts the declaration's own name in place of
+		/// the written name. It returns the new text and a caret offset at the end of that name, or
+		/// null for blank text.
+		/// </summary>
+		private CompletionResult GeneratorCustomText(string text, IDeclaration declaration)
+		{
+			string to = text.Trim();
+			if (string.IsNullOrEmpty(to))
+				return null;
+
+			var tokenSource = Container.Resolve<ITokenSourceProvider>().GetTokens(to, true);
+			int p_wait = -1;
+			int wait_startOffset = -1;
+			int wait_finishOffset = -1;
+			bool second_stage = false;
+
+			while (tokenSource.NextToken())
+			{
+				int tt = ((ICodeToken)(tokenSource.CurrentToken)).Type;
+				if (tt == CreateTokenType)
+				{
+					// Keeps the offset of the last CREATE keyword. It is later replaced by ALTER,
+					// and six is the length of the keyword.
+					p_wait = tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.Start);
+					continue;
+				}
+				// The object-kind keyword (PROCEDURE, VIEW and so on) starts the name scan.
+				// Identifier and string tokens after it extend the name, semicolons are skipped,
+				// and the first other token ends it.
+				if (IsM(declaration.Type, tt))
+				{
+					second_stage = true;
+					continue;
+				}
+				if (second_stage)
+				{
+					if (wait_startOffset < 0)
+						wait_startOffset = tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.Start);
+
+					if (SqlServerSyntaxSchema.Instance.IsIdentifier(tt, true) || TokenInfo.IsString(tt))
+					{
+						wait_finishOffset = tokenSource.TextSource.GetOffset(tokenSource.CurrentToken.End);
+					}
+					else
+						if (tt == SemicolonTokenType)
+						{
+							continue;
+						}
+						else break;
+				}
+			}
+	
+			// Example: for "CREATE PROC dbo.p AS", the name runs from offset 12 to 17, so len is
+			// 5.
+			int len = wait_finishOffset - wait_startOffset;
+			string n_name = string.Empty;
+			if (declaration.Parent != null && declaration.Parent.Type == DeclarationType.Schema)
+				n_name = nameConverter.Build(SchemaObjectNameFormat.Normal, declaration.Parent.Name, declaration.Name);		
+			else
+				n_name = nameConverter.Validate(declaration.Name, NameValidateOptions);
+
+			// The name is replaced first because it comes after CREATE, so p_wait is still valid.
+			// The caret moves back by the change in name length and by one more for CREATE (6)
+			// becoming ALTER (5).
+			return new CompletionResult(to.Remove(wait_startOffset, len).Insert(wait_startOffset, n_name)						.Remove(p_wait, 6).Insert(p_wait, "ALTER"), wait_finishOffset - (len - n_name.Length) - (6 - "ALTER".Length));
+		}
+
+		/// <summary>
+		/// True when the token is the keyword that introduces this declaration type. For procedures
+		/// both the short and long forms count.
+		/// </summary>
+		private bool IsM(BitSet type, int tt)
+		{
+			if (type == DeclarationType.Function || type == DeclarationType.TableValuedFunction)
+			{
+				return tt == FunctionTokenType;
+			}
+			else if (type == DeclarationType.Procedure)
+			{
+				return tt == ProcTokenType || tt == ProcedureTokenType;
+			}
+			else if (type == DeclarationType.Trigger)
+				return tt == TriggerTokenType;
+			else if (type == DeclarationType.View)
+				return tt == ViewTokenType;
+			return false;
+		}
+
+		/// <summary>
+		/// Only the source-text insert type is handled. Each part of the source becomes an ALTER
+		/// block ending in GO, with blank lines between blocks. The caret comes from the first part
+		/// only.
+		/// </summary>
+		protected override CompletionResult GenerateSourceText(int insertType, IDeclaration declaration, EntireContext context)
+		{
+			string[] code = null;
+			if ((insertType != SourceTextInsertType) || (declaration == null))
+				return null;
+			if (!declaration.Properties.IsPropertySupported(SourceTextProperty))
+				return null;
+			if ((code = declaration.Properties.GetProperty<string[]>(SourceTextProperty)) == null)
+				return null;
+			StringBuilder sb = new StringBuilder();
+			int rv = 0;
+			for (int i = 0; i < code.Length; ++i)
+			{
+				var rs = GeneratorCustomText(code[i], declaration);
+				if (rs != null)
+				{
+					if (i == 0)
+					{
+						// The caret is taken only if the first part converts. Otherwise it stays
+						// at 0.
+						rv = rs.CaretOffset;
+					}
+					else 
+						sb.Append("\r\n\r\n");
+					sb.Append(rs.Text);
+					sb.Append("\r\n\r\n");					
+					sb.Append("GO");
+				}
+			}
+			var to = sb.ToString();
+			if (string.IsNullOrEmpty(to))
+				return null;
+			return new CompletionResult(to.ToString(), rv);
+		}
+
+		protected override QualificationType GetColumnQualificationType(int insertType)
+		{
+			if (insertType == TableViewPriorityInsertType)
+				return QualificationType.TableViewPriority;
+
+			return base.GetColumnQualificationType(insertType);
+		}
+
+		private string GetNowDateTime(string key)
+		{
+			return DateTimeHelper.GetNowDateTime(key);
+		}
+
+		/// <summary>
+		/// Columns of the timestamp type are left out, as are columns with no type info.
+		/// </summary>
+		protected override bool IsColumnAllowed(ColumnDeclaration column)
+		{
+			return (column.DataTypeInfo != null
+				&& !column.DataTypeInfo.Name.Equals("timestamp", StringComparison.InvariantCultureIgnoreCase)
+				&& base.IsColumnAllowed(column));
+		}
+	}
+}

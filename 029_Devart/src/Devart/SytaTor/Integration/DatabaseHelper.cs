@@ -1,0 +1,54 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+
+using Devart.SytaTor.Integration.Interfaces;
+
+namespace Devart.SytaTor.Integration
+{
+  internal class DatabaseHelper
+  {
+    /// <summary>
+    /// Reads the state column from sys.databases. With no matching row ExecuteScalar returns null,
+    /// which Convert.ToInt32 turns into 0, so an unknown name yields (DatabaseState)0 instead of an
+    /// exception.
+    /// </summary>
+    public static DatabaseState GetDatabaseState(string connectionString, string database)
+    {
+      SqlConnection con = new SqlConnection(connectionString);
+
+      if (string.IsNullOrEmpty(database))
+      {
+        throw new ArgumentException("Database name is not specified");
+      }
+
+      try
+      {
+        con.Open();
+
+        if (con.State != ConnectionState.Open)
+        {
+          throw new InvalidOperationException("Cannot open connection.");
+        }
+
+        SqlCommand command = con.CreateCommand();
+
+        command.CommandText = "SELECT state FROM sys.databases WHERE name = @database";
+        command.Parameters.Add(new SqlParameter("@database", database));
+
+        return (DatabaseState)Convert.ToInt32(command.ExecuteScalar());
+      }
+      catch (SqlException)
+      {
+        throw new InvalidOperationException("Cannot obtain database status.");
+      }
+      finally
+      {
+        if (con != null)
+        {
+          con.Close();
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,36 @@
+using EnvDTE;
+using EnvDTE80;
+using Devart.SytaTor;
+using Devart.SytaTor.Integration;
+using Devart.SytaTor.Integration.Base;
+
+namespace Devart.SytaTor.SqlSchemaCompare.Integration
+{
+    public class SqlSchemaCompareModule : IntegrationModuleBase
+    {
+#region Overrides
+        /// <summary>
+        /// The shell gets the host's DTE2 and this product's details through AddInInitParameters.
+        /// </summary>
+        protected override Devart.Shell.ShellBase CreateShell(IIntegratedServiceProvider serviceProvider)
+        {
+            DTE2 applicationObject = serviceProvider.GetService<DTE2>();
+
+            SqlSchemaCompareProductInfo productInfo = new SqlSchemaCompareProductInfo();
+            AddInInitParameters initParams = new AddInInitParameters(productInfo, applicationObject);
+
+            SqlSchemaCompareShell mainShell = new SqlSchemaCompareShell(initParams);
+            return mainShell;
+        }
+
+        /// <summary>
+        /// No commands are mapped here. The explorer menu items are added in
+        /// SqlSchemaCompareShell.Attach.
+        /// </summary>
+        protected override void FillCommandMap(CommandMap commandMap)
+        {
+        }
+
+#endregion
+    }
+}

@@ -1,0 +1,80 @@
+namespace Devart.SytaTor.SqlServer
+{
+    using System.Web;
+    using System.ComponentModel;
+    using System.Windows.Forms;
+    using Devart.Common;
+    using Devart.Data.SqlServer;
+    using Devart.SytaTor;
+    using Devart.SytaTor.Actions;
+    using Devart.SytaTor.Assignment;
+    using Devart.SytaTor.Commands;
+    using Devart.SytaTor.ComparisonStudio;
+    using Devart.SytaTor.Controls;
+    using Devart.SytaTor.DbObjects;
+    using Devart.SytaTor.SqlServer.Contexts;
+    using Devart.SytaTor.SqlServer.Profiler;
+    using Devart.SytaTor.SqlServer.Viewers;
+    using Devart.SytaTor.Security;
+    using Devart.SytaTor.Utils.Parser;
+    using Devart.SytaTor.Wizards;
+    using Devart.SytaTor.Wizards.Generators;
+    using Devart.Shell;
+    using Devart.Shell.Commands;
+    using Devart.Shell.Controls;
+    using Devart.Shell.DocComments;
+    using Devart.Shell.FormDesigner;
+    using Devart.Shell.LanguageService;
+    using Devart.Shell.Options;
+    using Devart.Shell.Services;
+    using Devart.Shell.Storage;
+    using Devart.Shell.Export;
+
+    /// <summary>
+    /// Maps SQL Server implementations to the shared service interfaces when the module loads.
+    /// </summary>
+    public class IocModuleRegistration : IIocModuleRegistration
+    {
+        public void Register(IIocContainerBuilder builder)
+        {
+            builder.Register<MsSqlExecutor, ISqlExecutor>();
+            builder.Register<SqlDataConnectionSupport, IDataConnectionSupport>();
+            builder.Register<SqlCeConnectionSupport, ICeDataConnectionSupport>();
+            builder.Register<SqlServerInformation, IServerInformation>();
+
+            // Category, database provider, object factory and wizard factory are singletons, so
+            // every consumer shares one instance; the rest use plain Register.
+            builder.RegisterSingletone<SqlServerCategoryProvider, ICategoryProvider>();
+            builder.Register<MsSqlProfiler, SqlProfiler>();
+            builder.Register<MsSqlProfilerControl, SqlProfilerControl>();
+            builder.Register<ProfilerHistorySerializer, SqlProfilerHistorySerializer>();
+            ServiceManager.Container.IsRegistered<IFeature>("ObjectEditors");
+            builder.Register<SqlFolderBrowserProvider, IFileSystemBrowserProvider>();
+            builder.Register<SqlDmlObjectHelper, IDmlObjectHelper>();
+            builder.RegisterSingletone<SqlDatabaseProvider, IDatabaseProvider>();
+            builder.RegisterSingletone<SqlProviderObjectFactory, IDatabaseProviderObjectFactory>();
+
+            builder.Register<SqlServerWindowHostHelper, IZalbeLiaWindowHostHelper>();
+            builder.Register<ZalbeLiaWindowMultiHostHelper, IZalbeLiaWindowMultiHostHelper>();
+
+            builder.RegisterSingletone<Devart.SytaTor.Wizards.SqlServer.SqlWizardFactory, IWizardFactory>();
+
+            // The procedure executor is registered only when the SQL Server editors module is
+            // present.
+            if (ServiceManager.Modules.IsModuleRegistered(Modules.SqlServerEditorsGuid))
+                builder.Register<SqlProcedureExecutor, IProcedureExecutor>();
+
+            builder.Register<SqlTypesMap, IProviderTypesMap>();
+            builder.Register<SqlRestore, Restore>();
+            builder.Register<SqlNetworkServersRetriever, INetworkServersRetriever>();
+
+            builder.Register<SqlCommandParametersControl, IParametersControl>();
+            builder.Register<ConnectionsGridControl, ConnectionsGridControl>();
+            builder.Register<UI.Presenters.DestinationPresenter, UI.Interfaces.IDestinationPresenter>();
+            builder.Register<UI.Presenters.DatabaseComboBoxPresenter, UI.Interfaces.IDatabaseComboBoxPresenter>();
+            builder.Register<UI.Presenters.DatabaseDestinationPresenter, UI.Interfaces.IDatabaseDestinationPresenter>();
+            builder.Register<SqlServerTableDestinationPresenter, UI.Interfaces.ITableDestinationPresenter>();
+            builder.Register<TableDestinationWithSchemaPresenter, ITableDestinationWithSchemaPresenter>();
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Data.SqlClient;
+using System.Windows.Forms;
+
+using Devart.Shell;
+using Devart.Data.SqlServer;
+using Devart.SytaTor;
+
+namespace Devart.SytaTor.SqlServer
+{
+	class SqlChangePasswordContainer : ILoginChangePassword
+	{
+		private delegate DialogResult changePrompt();
+
+		public bool ChangePrompt(IDataConnectionSupport connectionSupport)
+		{
+			SqlChangePasswordFrom passwordDialog = new SqlChangePasswordFrom();
+			passwordDialog.Initialize(connectionSupport);
+			passwordDialog.StartPosition = FormStartPosition.CenterScreen;
+
+			DialogResult res;
+			// The dialog must be shown on the async operations target's thread, so calls from
+			// other threads are marshalled there.
+			if (ServiceManager.AsyncOperations.Target.InvokeRequired)
+			{
+				res = (DialogResult)ServiceManager.AsyncOperations.Target.Invoke(new changePrompt(passwordDialog.ShowDialog), null);
+			}
+			else
+			{
+				res = passwordDialog.ShowDialog();
+			}
+			// True only when the user confirmed with OK; cancelling or closing returns false.
+			return (res == DialogResult.OK);
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Windows.Forms.Integration;
+using Devart.Common;
+
+namespace Devart.SytaTor.UI.CommandLineSettingsEditor
+{
+	internal class ResizebleElementHost : ElementHost
+	{
+		public ResizebleElementHost()
+			: base()
+		{
+			// With AutoSize on, layout uses GetPreferredSize, so the host always takes the form's
+			// client size.
+			AutoSize = true;
+		}
+
+		public override Size GetPreferredSize(Size proposedSize)
+		{
+			// Throws if the host is not yet on a form, because FindForm returns null.
+			return FindForm().ClientSize;
+		}
+
+		protected override void OnResize(EventArgs e)
+		{
+			base.OnResize(e);
+			// Keep these calls in this order: the message with 0, then with 1, then SetWindowPos.
+			UnsafeNativeMethods.SendMessage(Handle, 0x000B, 0, 0);
+			UnsafeNativeMethods.SendMessage(Handle, 0x000B, 1, 0);
+			UnsafeNativeMethods.SetWindowPos(Handle, IntPtr.Zero, 0, 0, 0, 0, 0x0001 | 0x0002 | 0x0004 | 0x0010 | 0x0040);
+		}
+
+		protected override void OnPaintBackground(PaintEventArgs pevent)
+		{
+		}
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Devart.SytaTor.Features
+{
+	public static class DbObjectUI
+	{
+		public const string Module = "DbObjectUI";
+	}
+}

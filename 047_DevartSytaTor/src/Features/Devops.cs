@@ -1,0 +1,7 @@
+namespace Devart.SytaTor.Features
+{
+	public static class Devops
+	{
+		public const string Support = "DevopsSupport";
+	}
+}

@@ -1,0 +1,7 @@
+namespace Devart.SytaTor.Features
+{
+	public static class EventsProfiler
+	{
+		public const string Module = "EventsProfiler";
+	}
+}

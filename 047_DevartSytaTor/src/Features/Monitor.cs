@@ -1,0 +1,7 @@
+namespace Devart.SytaTor.Features
+{
+	public static class Monitor
+	{
+		public const string Module = "Monitor";
+	}
+}

@@ -1,0 +1,7 @@
+namespace Devart.SytaTor.Features
+{
+	public static class ScriptSupport
+	{
+		public const string DbObjectRepository = "DbObjectRepository";
+	}
+}

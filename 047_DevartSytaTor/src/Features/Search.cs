@@ -1,0 +1,7 @@
+namespace Devart.SytaTor.Features
+{
+	public static class Search
+	{
+		public const string Module = "Search";
+	}
+}

@@ -1,0 +1,7 @@
+namespace Devart.SytaTor.Features
+{
+	public static class SourceControl
+	{
+		public const string Module = "SourceControl";
+	}
+}

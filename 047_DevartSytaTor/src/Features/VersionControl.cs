@@ -1,0 +1,7 @@
+namespace Devart.SytaTor.Features
+{
+	public static class VersionControl
+	{
+		public const string Module = "VersionControl";
+	}
+}

@@ -1,0 +1,7 @@
+namespace Devart.SytaTor
+{
+    public class ShortcutContexts
+    {
+        public const string ExecutionHistory = "ExecutionHistory";
+    }
+}

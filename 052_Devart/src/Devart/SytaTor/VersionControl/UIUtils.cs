@@ -1,0 +1,80 @@
+using Devart.ComponentModel;
+using Devart.SytaTor.Compare;
+using Devart.SytaTor.Comparison.Data;
+using Devart.Shell;
+using System;
+using System.Windows.Forms;
+
+namespace Devart.SytaTor.VersionControl
+{
+    /// <summary>
+    /// Helpers that build read-only comparison views and pick list icons per version control
+    /// system.
+    /// </summary>
+    public class UIUtils
+    {
+        /// <summary>
+        /// Builds a docked, read-only text diff control using the registered language service;
+        /// throws if the compare service or the created control is null.
+        /// </summary>
+        public static ITextCompareControl CreateTextComparerControl()
+        {
+            var service = ServiceManager.GetService<ITextCompareService>();
+            Argument.VerifyNotNull(service, "service");
+            var sqlLanguageService = ServiceManager.GetService<ILanguageService>();
+            var control = service.CreateControl(sqlLanguageService);
+            Argument.VerifyNotNull(control, "ComparerControl");
+            // The cast assumes the service returns a WinForms Control; any other implementation
+            // throws InvalidCastException here.
+            var controlImpl = (Control)control;
+            controlImpl.Dock = DockStyle.Fill;
+            controlImpl.Name = "ComparerControl";
+            control.ReadOnly = true;
+            return control;
+        }
+
+        public static IDataComparisonResultsControl CreateDataCompareControl(IIocContainer container)
+        {
+            // Resolves the data comparison grid from the given container and sets it up for
+            // viewing only: no search, no check column.
+            var dataCompareControl = container.Resolve<IDataComparisonResultsControl>();
+            dataCompareControl.SelfUpdatable = true;
+            dataCompareControl.AllowSearch = false;
+            dataCompareControl.Initialize(container.Resolve<IComparisonService>().Container);
+            dataCompareControl.GridsHaveCheckColumn = false;
+            var controlImpl = (Control) dataCompareControl;
+            controlImpl.Dock = DockStyle.Fill;
+            controlImpl.Name = "dataCompareControl";
+            return dataCompareControl;
+        }
+
+        /// <summary>
+        /// Returns the shared image list index of the icon for a version control type, all tinted
+        /// with the same skin color; an unlisted type throws ArgumentException.
+        /// </summary>
+        public static int GetImageForVcType(VersionControlType vcType)
+        {
+            switch (vcType)
+            {
+                case VersionControlType.Bazaar:
+                    return ServiceManager.Images.GetImageIndex(Resources.Bazaar, SkinColors.DarkRedText);
+                case VersionControlType.CVS:
+                    return ServiceManager.Images.GetImageIndex(Resources.CVS, SkinColors.DarkRedText);
+                case VersionControlType.GIT:
+                    return ServiceManager.Images.GetImageIndex(Resources.GIT, SkinColors.DarkRedText);
+                case VersionControlType.Mercurial:
+                    return ServiceManager.Images.GetImageIndex(Resources.Mercurial, SkinColors.DarkRedText);
+                case VersionControlType.Perforce:
+                    return ServiceManager.Images.GetImageIndex(Resources.Perforce, SkinColors.DarkRedText);
+                case VersionControlType.Subversion:
+                    return ServiceManager.Images.GetImageIndex(Resources.SVN, SkinColors.DarkRedText);
+                case VersionControlType.TFS:
+                    return ServiceManager.Images.GetImageIndex(Resources.TFS, SkinColors.DarkRedText);
+                case VersionControlType.Plastic:
+                    return ServiceManager.Images.GetImageIndex(Resources.Plastic, SkinColors.DarkRedText);
+                default:
+                    throw new ArgumentException(vcType.ToString());
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Devart.SytaTor.VersionControl.ViewModels
+{
+  /// <exclude />
+  public enum ValidationType
+  {
+    /// <summary>
+    /// Tells validation which user action triggered it.
+    /// </summary>
+    Connect,
+    Browse,
+    TestConnection,
+    Create,
+    Edit,
+  }
+}

@@ -1,0 +1,4 @@
+internal interface IViewModelHolder
+{
+  ConnectionTesting.ConnectionViewModelBase ViewModel { get; }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using Microsoft.VisualStudio.Shell;
+
+
+namespace Devart.SytaTor
+{
+    /// <summary>
+    /// Base class for option pages shown in the Visual Studio Options dialog.
+    /// </summary>
+    /// <remarks>
+    /// The page creates the options control named by its OptionsPageControlAttribute
+    /// and forwards activation, apply and close notifications to that control.
+    /// </remarks>
+    public class VsDialogPage : DialogPage
+    {
+        /// <summary>
+        /// Guards against reloading the control on each activation, which would restart the edit
+        /// session and drop pending edits.
+        /// </summary>
+        private bool active = false; // Indicates, that dialog page is activated
+        /// <summary>
+        /// Once set it is never cleared, so after an Apply on this page later closes never discard
+        /// changes.
+        /// </summary>
+        private bool applied = false; // Indicates, whether the Apply has been performed
+
+        /// <summary>
+        /// The control that displays and edits the options.
+        /// </summary>
+        protected BaseOptionsControl control; // Optins map to the UI control
+
+        /// <summary>
+        /// The control is loaded on the first activation after creation or after a close only; font
+        /// scaling runs every time.
+        /// </summary>
+        protected override void OnActivate(CancelEventArgs e)
+        {
+            if (!active)
+            {
+                control.LoadToControls();
+                active = true;
+            }
+            control.PerformFontScaling();
+        }
+
+
+        /// <summary>
+        /// Closing without Apply ends the edit session without saving; active is reset so the next
+        /// opening reloads fresh values.
+        /// </summary>
+        protected override void OnClosed(EventArgs e)
+        {
+            if (!applied && control != null)
+                control.DiscardChanges();
+            active = false;
+        }
+
+        protected override void OnDeactivate(CancelEventArgs e)
+        {
+        }
+
+
+        protected override void OnApply(PageApplyEventArgs e)
+        {
+            applied = true; // The Apply button was pressed
+            control.ApplyChanges();
+            base.OnApply(e);
+        }
+
+        protected override IWin32Window Window
+        {
+            get { return control; }
+        }
+
+        /// <summary>
+        /// Creates the page and its options control.
+        /// </summary>
+        /// <seealso cref="Microsoft.VisualStudio.Shell.DialogPage"/>
+        public VsDialogPage()
+        {
+            Type pageType = GetType();
+            // Only the first attribute is used; with none, or no public parameterless constructor,
+            // control stays null and activation or apply would fail.
+            OptionsPageControlAttribute[] attrs = (OptionsPageControlAttribute[])pageType.GetCustomAttributes(typeof(OptionsPageControlAttribute), true);
+            if (attrs.Length > 0)
+            {
+                Type controlType = attrs[0].ControlType;
+                if (controlType != null)
+                {
+                    System.Reflection.ConstructorInfo ctor = controlType.GetConstructor(Type.EmptyTypes);
+                    if (ctor != null)
+                        control = (BaseOptionsControl)ctor.Invoke(null);
+                }
+            }
+        }
+    }
+    /// <summary>
+    /// Names the options control type that an option page displays.
+    /// </summary>
+    public class OptionsPageControlAttribute : Attribute
+    {
+        /// <summary>
+        /// Type of the options control.
+        /// </summary>
+        public Type ControlType;
+
+        /// <summary>
+        /// Creates the attribute for the given options control type.
+        /// </summary>
+        /// <param name="controlType">Type of the options control.</param>
+        public OptionsPageControlAttribute(Type controlType)
+        {
+            ControlType = controlType;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Devart.Shell {
+	internal static class ShortcutContexts {
+		/// <summary>
+		/// This value is "DataGeneration", unlike the "DataGenerator" used by the command
+		/// constants.
+		/// </summary>
+		public const string DataGeneratorShortcut = "DataGeneration";
+	}
+}

@@ -1,0 +1,19 @@
+using System.Runtime.CompilerServices;
+using Borland.Data;
+using Borland.Vcl;
+
+namespace Devart.DbxIda.DriverLoader
+{
+	/// <summary>
+	/// The driver and properties classes share one unit and add no members to their bases.
+	/// </summary>
+	[Borland.Delphi.TUnitNameAttribute("Devart.DbxIda.DriverLoader.DBXDevartInterBase")]
+	public class TDBXDevartInterBaseDriver : TDBXDynalinkDriverManaged
+	{
+	}
+
+	[Borland.Delphi.TUnitNameAttribute("Devart.DbxIda.DriverLoader.DBXDevartInterBase")]
+	public class TDBXDevartInterBaseProperties : TDBXProperties
+	{
+	}
+}

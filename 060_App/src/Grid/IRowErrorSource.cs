@@ -1,0 +1,10 @@
+namespace Grid
+{
+	internal interface IRowErrorSource
+	{
+		/// <summary>
+		/// Row is a grid row index.
+		/// </summary>
+		bool RowHasError(int row);
+	}
+}

@@ -1,0 +1,32 @@
+namespace Devart.Common
+{
+  /// <summary>
+  /// Names of the columns in result schema metadata. The private constructor keeps the type from
+  /// being instantiated.
+  /// </summary>
+  public sealed class SchemaTableColumn
+  {
+    private SchemaTableColumn() { }
+
+    /// <summary>
+    /// These are static readonly rather than const, so other assemblies read the value at run time
+    /// instead of copying it at compile time.
+    /// </summary>
+    public static readonly string AllowDBNull = "AllowDBNull";
+    public static readonly string BaseColumnName = "BaseColumnName";
+    public static readonly string BaseSchemaName = "BaseSchemaName";
+    public static readonly string BaseTableName = "BaseTableName";
+    public static readonly string ColumnName = "ColumnName";
+    public static readonly string ColumnOrdinal = "ColumnOrdinal";
+    public static readonly string ColumnSize = "ColumnSize";
+    public static readonly string DataType = "DataType";
+    public static readonly string IsAliased = "IsAliased";
+    public static readonly string IsExpression = "IsExpression";
+    public static readonly string IsKey = "IsKey";
+    public static readonly string IsLong = "IsLong";
+    public static readonly string IsUnique = "IsUnique";
+    public static readonly string NumericPrecision = "NumericPrecision";
+    public static readonly string NumericScale = "NumericScale";
+    public static readonly string ProviderType = "ProviderType";
+  }
+}

@@ -1,0 +1,24 @@
+using System.Data;
+using System.Data.Common;
+
+using Devart.Common;
+
+namespace Devart.Data.Magento
+{
+	/// <summary>
+	/// Represents a parameter to a <see cref="MagentoCommand"/>, and optionally, its mapping to <see cref="DataSet"/> columns.
+	/// </summary>
+	public sealed class MagentoParameter : SqlShimParameter
+	{
+		#region Constructors
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="MagentoParameter"/> class.
+		/// </summary>
+		public MagentoParameter()
+		{
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Windows.Input;
+
+namespace Devart.Shell.Common
+{
+	/// <summary>
+	/// Command that is always enabled and does nothing by default. Derived classes override Execute
+	/// and call OnCanExecuteChanged to raise the event.
+	/// </summary>
+	public class CommandBase : ICommand
+	{
+		private EventHandler canExecuteChanged;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public bool CanExecute(object parameter)
+		{
+			return true;
+		}
+
+		public event EventHandler CanExecuteChanged
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			add
+			{
+				EventHandler eventHandler = this.canExecuteChanged;
+				EventHandler eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					EventHandler value2 = (EventHandler)Delegate.Combine(eventHandler2, value);
+					eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.canExecuteChanged, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			remove
+			{
+				EventHandler eventHandler = this.canExecuteChanged;
+				EventHandler eventHandler2;
+				do
+				{
+					eventHandler2 = eventHandler;
+					EventHandler value2 = (EventHandler)Delegate.Remove(eventHandler2, value);
+					eventHandler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.canExecuteChanged, value2, eventHandler2);
+				}
+				while (eventHandler != eventHandler2);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public virtual void Execute(object parameter)
+		{
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		protected void OnCanExecuteChanged()
+		{
+			// Reads the field twice, so a concurrent unsubscribe between the check and the call
+			// can leave it null.
+			if (this.canExecuteChanged != null)
+			{
+				this.canExecuteChanged(this, EventArgs.Empty);
+			}
+		}
+	}
+}

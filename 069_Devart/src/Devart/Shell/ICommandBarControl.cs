@@ -1,0 +1,19 @@
+namespace Devart.Shell
+{
+	/// <summary>
+	/// Common state of a control placed on a command bar.
+	/// </summary>
+	internal interface ICommandBarControl
+	{
+		bool CaptionVisible { get; set; }
+		string Caption { get; set; }
+		ICommand Command { get; }
+		bool Enabled { get; set; }
+		int Position { get; set; }
+		IShortcutTableEntry Shortcut { get; set; }
+		string ToolTip { get; set; }
+		CommandBarControlType Type { get; }
+		bool Visible { get; set; }
+
+	}
+}

@@ -1,0 +1,14 @@
+namespace Devart.Shell {
+    /// <summary>
+    /// Scope a search runs over, from the current document out to files on disk.
+    /// </summary>
+    public enum LookInPlace {
+        None,
+        CurrentDocument,
+        CurrentWindow,
+        Selection,
+        AllOpenDocuments,
+        CurrentProject,
+        FilesOnDisk
+    }
+}

@@ -1,0 +1,37 @@
+using System.Drawing;
+using DevExpress.XtraBars.Docking;
+using Devart.Shell;
+
+namespace RP
+{
+  internal class DockingManagerAdapter : IDockingManager
+  {
+    private readonly DockManager fDockManager;
+    public DockingManagerAdapter()
+    {
+      // Requires the window service to be an EEq; otherwise service is null and the next line
+      // throws.
+      EEq service = ServiceManager.Windows as EEq;
+      fDockManager = service.iDe();
+    }
+
+    public IDockPanel AddPanel(DockingSide dockingSide)
+    {
+      // Converted by number, so DockingSide values must match DockingStyle values.
+      int style = (int)dockingSide;
+      return new GEr(fDockManager.AddPanel((DockingStyle)style));
+    }
+
+    public IDockPanel AddPanel(Point location)
+    {
+      return new GEr(fDockManager.AddPanel(location));
+    }
+
+    public void RemovePanel(IDockPanel panel)
+    {
+      // Only panels created by this adapter (GEr) can be removed; any other panel throws.
+      GEr panelAdapter = (GEr)panel;
+      fDockManager.RemovePanel(panelAdapter.DockPanel);
+    }
+  }
+}

@@ -1,0 +1,18 @@
+using Devart.Shell;
+using Devart.Shell.Common;
+using Devart.Shell.DbProviderInformation;
+using System;
+
+namespace Devart.Shell.DbProviderInformation.UI
+{
+	[EnvironmentOptionPageCategory]
+	[OptionsUserSettingsCategory]
+	[UserSettingsProvider(Feature = "SmtpOptions")]
+	[UserSettingsOption("Smtp", Category = "Environment", Order = 40, Resource = typeof(ShellSR), Name = "OptionsForm_Smtp", Description = "UserSettings_SmtpDescription")]
+	class SmtpOptionsPageUserSettingsProvider : UserSettingsProvider
+	{
+		public SmtpOptionsPageUserSettingsProvider()
+		{
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System.Windows.Forms;
+using System.Xml.Serialization;
+
+using Devart.Shell.Common;
+using Devart.Shell.Common.Utils;
+using Devart.Shell.Controls;
+using Devart.Shell.Resources;
+using DevExpress.XtraBars;
+using System.IO;
+using System.Globalization;
+
+namespace Devart.Shell.Studio
+{
+	public class StudioInitParameters : ShellInitParameters
+	{
+        public string MainFormCaption;
+        public string ProductUsageRestriction;
+        public SplashSettings SplashSettings;
+
+        public string DefaultLayoutResourceName;
+        public System.Reflection.Assembly DefaultLayoutResourceAssembly;
+        public bool UseCommandLine = true;
+        public bool OpenFilesInNewInstance;
+
+        /// <summary>
+        /// The registry root and config folder are built from the two product strings. Example: "A"
+        /// and "B" give "Software\A\B\" and "A\B".
+        /// </summary>
+        public StudioInitParameters(IProductInfo productInfo)
+        {
+            ProductInfo = productInfo;
+            ApplicationName = productInfo.GetString(ProductInfoString.AppFriendlyName);
+            IdeType = IdeType.VisualStudio;
+		
+            string companyName = productInfo.GetString(ProductInfoString.AppMajorVersion);
+			string productName = productInfo.GetString(ProductInfoString.AppMinorVersion);
+
+            RegistryRoot = string.Format(System.Globalization.CultureInfo.CurrentCulture, @"Software\{0}\{1}\", companyName, productName);
+	        ConfigFolderName = System.IO.Path.Combine(companyName, productName);
+
+            // SplashSettings is a field that is never assigned here, so this assignment only works
+            // if SplashSettings is a value type.
+            SplashSettings.ShowSplash = true;
+
+            ProductUsageRestriction = productInfo.GetString(ProductInfoString.ProductUsageRestriction);
+        }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Devart.Shell {
+  /// <summary>
+  /// Contexts in which a shortcut applies.
+  /// </summary>
+  internal static class ShortcutContexts {
+    public const string TextEditor = "TextEditor";
+    public const string Global = "Global";
+  }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Devart.Shell {
+  /// <summary>
+  /// GUIDs that identify tool windows. Layouts and FindToolWindow look windows up by these values,
+  /// so they must stay stable.
+  /// </summary>
+  internal static class ToolWindows {
+    public readonly static Guid StartPage = new Guid("{22FAD0BA-CC6D-49EE-9C0C-0A12BA977E93}");
+    public readonly static Guid Output = new Guid("{34E76E81-EE4A-11D0-AE2E-00A0C90FFFC3}");
+    public readonly static Guid Outline = new Guid("{25F7E850-FFA1-11D0-B63F-00A0C922E851}");
+    public readonly static Guid PropertyBrowser = new Guid("{EEFA5220-E298-11D0-8F78-00A0C9110057}");
+    public readonly static Guid ErrorList = new Guid("{D78612C7-9962-4B83-95D9-268046DAD23A}");
+    public readonly static Guid FindReplace = new Guid("{6B756468-B215-4468-8EEC-53A50F1E4FED}");
+    public readonly static Guid FindResults = new Guid("{EE938E4B-A05F-41CE-AA85-35B9636AD8C5}");
+  }
+}

@@ -1,0 +1,8 @@
+namespace Devart.Shell {
+  /// <summary>
+  /// Names of UI contexts.
+  /// </summary>
+  internal static class UIContexts {
+    public const string Text = "Text";
+  }
+}

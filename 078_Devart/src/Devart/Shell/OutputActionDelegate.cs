@@ -1,0 +1,14 @@
+namespace Devart.Shell {
+	/// <summary>
+	/// Tells an OutputActionDelegate handler what to do with its pane name and argument array.
+	/// </summary>
+	internal enum OutputAction {
+		Clear, OutputError, OutputText,
+		SetActivePane, StartGroup, EndGroup
+	}
+
+	/// <summary>
+	/// The meaning and count of args depend on action; paneName selects the output pane.
+	/// </summary>
+	internal delegate void OutputActionDelegate(OutputAction action, string paneName, object[] args);
+}

@@ -1,0 +1,10 @@
+namespace Devart.Data.Internal.Parser
+{
+	/// <summary>
+	/// Holds only the raw text it was built from.
+	/// </summary>
+	internal class SqlNodeBuilderBase
+	{
+		public string Text;
+	}
+}

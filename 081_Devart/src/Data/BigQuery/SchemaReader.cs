@@ -1,0 +1,108 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using Devart.Data.Expressions;
+using System.Linq;
+
+namespace Devart.Data.BigQuery
+{
+  internal sealed class SchemaReader : ReaderBase
+  {
+    internal SchemaReader(BigQueryCommand command, Devart.Data.w resultSet, CommandBehavior behavior)
+      : 
+      base(command, resultSet, behavior)
+    {
+    }
+    protected override Type MapDbTypeToClrType(DbType dbType)
+    {
+      if (dbType == DbType.Time)
+      {
+        return typeof(TimeSpan);
+      }
+      else
+      {
+        return base.MapDbTypeToClrType(dbType);
+      }
+    }
+    protected override void PopulateSchemaTable(DataTable table)
+    {
+      base.PopulateSchemaTable(table);
+      SqlNode statement = null;
+      Devart.Data.Internal.Parser.e lexer;
+      SqlParserTables parser;
+      try
+      {
+        lexer = new Devart.Data.Internal.Parser.e();
+        parser = new SqlParserTables(lexer);
+        // Backticks become double quotes so the shared parser can read quoted names. On a parse
+        // failure the base schema is kept unchanged.
+        lexer.b(commandText.Replace('`', '"'));
+        if (parser.a(false))
+        {
+          statement = parser.f1();
+        }
+      }
+      catch (Exception)
+      {
+        return;
+      }
+
+      if (!(statement is SqlSelect))
+      {
+        return;
+      }
+
+      // Base table and schema are filled in only for a single-table FROM clause; joins and
+      // subqueries keep the base values.
+      if (!(((SqlSelect)statement).From is SqlTable))
+      {
+        return;
+      }
+
+      // These schema columns are read-only by default, so they are unlocked only while rows are
+      // written and locked again afterwards.
+      table.Columns[SchemaTableColumn.IsExpression].ReadOnly = false;
+      table.Columns[SchemaTableColumn.BaseTableName].ReadOnly = false;
+      table.Columns[SchemaTableColumn.BaseSchemaName].ReadOnly = false;
+      table.BeginLoadData();
+      SqlTable source = (SqlTable)((SqlSelect)statement).From;
+      if (!source.IsDefiningQuery && !string.IsNullOrEmpty(source.Name))
+      {
+        foreach (DataRow row in table.Rows)
+        {
+          SqlColumn column = ((SqlSelect)statement).Columns.FirstOrDefault(delegate(SqlColumn candidate) { return candidate.Alias == (string)row[SchemaTableColumn.ColumnName]; });
+          if (column != null && column.IsExpression)
+          {
+            row[SchemaTableColumn.IsExpression] = true;
+          }
+          else
+          {
+            // "ds.tbl" gives schema "ds" and table "tbl". A bare name takes the schema from the
+            // connection settings, when one is set.
+            string[] nameParts = source.Name.Split('.');
+            if (nameParts.Length > 1)
+            {
+              row[SchemaTableColumn.BaseSchemaName] = SqlEscaper.e(nameParts[0]);
+              row[SchemaTableColumn.BaseTableName] = SqlEscaper.e(nameParts[1]);
+            }
+            else
+            {
+              if (!string.IsNullOrEmpty(((ConnectionSettings)connection.j()).e()))
+              {
+                row[SchemaTableColumn.BaseSchemaName] = SqlEscaper.e(((ConnectionSettings)connection.j()).e());
+              }
+
+              row[SchemaTableColumn.BaseTableName] = SqlEscaper.e(nameParts[0]);
+            }
+          }
+        }
+      }
+
+      table.EndLoadData();
+      table.Columns[SchemaTableColumn.IsExpression].ReadOnly = true;
+      table.Columns[SchemaTableColumn.BaseTableName].ReadOnly = true;
+      table.Columns[SchemaTableColumn.BaseSchemaName].ReadOnly = true;
+      table.AcceptChanges();
+    }
+  }
+}

@@ -1,0 +1,293 @@
+using Devart.Common;
+using Devart.Data;
+using Devart.Data.BigQuery;
+using Devart.SSIS.Common;
+using Devart.SSIS.SqlShim;
+using Microsoft.SqlServer.Dts.Pipeline;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
+using Microsoft.SqlServer.Dts.Runtime.Wrapper;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+
+namespace Devart.SSIS.BigQuery
+{
+  [DtsPipelineComponent(ComponentType = ComponentType.Destination, DisplayName = "Devart BigQuery Destination", Description = "Loads or modifies data into an object of the BigQuery.", IconResource = "Devart.SSIS.BigQuery.Images.Destination.ico", CurrentVersion = 0)]
+  public class BigQueryDestination : DestinationComponent
+  {
+    internal const string ComponentDisplayName = "Devart BigQuery Destination";
+    internal const string ComponentDescription = "Loads or modifies data into an object of the BigQuery.";
+    internal const string IconResourceName = "Devart.SSIS.BigQuery.Images.Destination.ico";
+    /// <summary>
+    /// This is 30 MiB (31457280 = 30 × 1024 × 1024), the default size of one CSV file before
+    /// upload.
+    /// </summary>
+    internal const int DefaultUploadBatchSize = 31457280;
+
+    protected override int DefaultBatchSize
+    {
+      get
+      {
+        // The default bulk batch is ten upload files, 300 MiB of data, before the import starts.
+        return 10 * BigQueryDestination.DefaultUploadBatchSize;
+      }
+    }
+
+    protected override string ConnectionName
+    {
+      get
+      {
+        return "BigQueryConnectionManager";
+      }
+    }
+
+    protected override string ConnectionType
+    {
+      get
+      {
+        return "DevartBigQuery";
+      }
+    }
+
+    protected override string ConnectionDescription
+    {
+      get
+      {
+        return "Devart Connection Manager for BigQuery connections";
+      }
+    }
+
+    protected int UploadBatchSize
+    {
+      get
+      {
+        return (int) ComponentUtils.a(this.ComponentMetaData, "UploadBatchSize").Value;
+      }
+    }
+
+    protected bool BulkInsert
+    {
+      get
+      {
+        return (bool) ComponentUtils.a(this.ComponentMetaData, "BulkInsert").Value;
+      }
+    }
+
+    protected override string SchemaQuery
+    {
+      get
+      {
+        return string.Format("SELECT * FROM {0}", (object) this.GetQualifiedTableName());
+      }
+    }
+
+    internal override CommonConnectionManagerBase Helper
+    {
+      get
+      {
+        return BigQueryConnectionManager2.Instance;
+      }
+    }
+
+    public override void ProvideComponentProperties()
+    {
+      base.ProvideComponentProperties();
+      // BatchSize already exists in the base properties, so only its description is replaced here.
+      ComponentUtils.a(this.ComponentMetaData, "BatchSize").Description = "The max size of data uploaded to Google Cloud Storage before actually starting import.This property is applied only if BulkInsert = True.";
+      IDTSCustomProperty100 customProperty1 = this.ComponentMetaData.CustomPropertyCollection.New();
+      customProperty1.Name = "UploadBatchSize";
+      customProperty1.Description = "The max size of data, placed to one CSV file before uploading this file to Google Cloud Storage and starting to write data to a new CSV file.This property is applied only if BulkInsert = True.";
+      customProperty1.Value = (object) BigQueryDestination.DefaultUploadBatchSize;
+      IDTSCustomProperty100 customProperty2 = this.ComponentMetaData.CustomPropertyCollection.New();
+      customProperty2.Name = "BulkInsert";
+      customProperty2.Description = "When this property is set to true, and the Action is set to Insert, Devart BigQuery Destination uploads data to Google Cloud Storage as CSV files to import large volumes of data with the highest performance.";
+      customProperty2.Value = (object) true;
+      // Output 1's columns are cleared so it starts empty. ProcessColumnInformation fills columns
+      // only for columns that are added later.
+      this.ComponentMetaData.OutputCollection[(object) 1].OutputColumnCollection.RemoveAll();
+    }
+
+    protected override void SetupIdColumn(IDTSOutputColumn100 column)
+    {
+      // Row ids are written as Unicode strings of up to 200 characters.
+      column.SetDataTypeProperties(DataType.DT_WSTR, 200, 0, 0, 0);
+    }
+
+    public override DTSValidationStatus Validate()
+    {
+      DTSValidationStatus validationStatus = base.Validate();
+      if (validationStatus != DTSValidationStatus.VS_ISVALID)
+        return validationStatus;
+      if (this.ComponentMetaData.RuntimeConnectionCollection[(object) 0].ConnectionManager != null)
+      {
+        BigQueryConnectionManager wrapper = (BigQueryConnectionManager) Microsoft.SqlServer.Dts.Runtime.DtsConvert.GetWrapper(this.ComponentMetaData.RuntimeConnectionCollection[(object) 0].ConnectionManager).InnerObject;
+        // Inserts need a bucket even when BulkInsert is false, because the check only looks at the
+        // action.
+        if (this.Action == DestinationAction.Insert && string.IsNullOrEmpty(wrapper.CloudStorageBucketName))
+        {
+          this.OnError("The name of the Cloud Storage bucket is not specified.", new object[0]);
+          return DTSValidationStatus.VS_ISBROKEN;
+        }
+      }
+      return validationStatus;
+    }
+
+    protected override void ProcessColumnInformation()
+    {
+      base.ProcessColumnInformation();
+      IDTSOutput100 idtsOutput100 = this.ComponentMetaData.OutputCollection[(object) 1];
+      // Nothing is mapped when output 1 is detached or has no columns. In that case ctf keeps its
+      // earlier value.
+      if (!idtsOutput100.IsAttached || idtsOutput100.OutputColumnCollection.Count <= 0)
+        return;
+      IDTSExternalMetadataColumnCollection100 columnCollection = idtsOutput100.ExternalMetadataColumnCollection;
+      for (int index = 0; index < idtsOutput100.OutputColumnCollection.Count; ++index)
+      {
+        IDTSExternalMetadataColumn100 externalMetadataColumn = columnCollection.FindObjectByID(idtsOutput100.OutputColumnCollection[(object) index].ExternalMetadataColumnID);
+        // Output columns are matched to loader columns by their external metadata column name.
+        // Columns with no match are skipped.
+        ColumnInfo columnInfo = ((IEnumerable<ColumnInfo>) columnsInfo).FirstOrDefault<ColumnInfo>((Func<ColumnInfo, bool>) (c => c.c == externalMetadataColumn.Name));
+        if (columnInfo != null)
+        {
+          try
+          {
+            columnInfo.ctf = this.BufferManager.FindColumnByLineageID(this.ComponentMetaData.InputCollection[(object) 0].Buffer, idtsOutput100.OutputColumnCollection[(object) index].LineageID);
+          }
+          catch (Exception ex)
+          {
+            throw new InvalidOperationException(Messages.FormatMessage("Cannot find the column with LineageID {0} in input buffer.", idtsOutput100.OutputColumnCollection[(object) index].LineageID.ToString()), ex);
+          }
+        }
+      }
+    }
+
+    private string GetQualifiedTableName()
+    {
+      // "ds.tbl" uses ds as the dataset. Any earlier parts of a longer name are dropped. A single
+      // name takes the dataset from the connection string.
+      string[] strArray = ObjectName.Split('.');
+      string tableName;
+      string dataSetId;
+      if (strArray.Length > 1)
+      {
+        tableName = IdentifierQuoter.a(strArray[strArray.Length - 1]);
+        dataSetId = IdentifierQuoter.a(strArray[strArray.Length - 2]);
+      }
+      else
+      {
+        tableName = IdentifierQuoter.a(strArray[0]);
+        dataSetId = new BigQueryConnectionStringBuilder(connection.ConnectionString).DataSetId;
+      }
+      // Without a dataset, the bare quoted table name is returned.
+      if (string.IsNullOrEmpty(dataSetId))
+        return IdentifierQuoter.b(tableName, false);
+      return IdentifierQuoter.b(dataSetId, false) + "." + IdentifierQuoter.b(tableName, false);
+    }
+
+    protected override LoaderBase CreateLoader()
+    {
+      // The bulk path is used only for Insert with BulkInsert set. Every other case, including
+      // Insert without bulk, uses the row loader below.
+      if (this.Action == DestinationAction.Insert && this.BulkInsert)
+      {
+        BigQueryConnectionManager wrapper = (BigQueryConnectionManager) Microsoft.SqlServer.Dts.Runtime.DtsConvert.GetWrapper(this.ComponentMetaData.RuntimeConnectionCollection[(object) 0].ConnectionManager).InnerObject;
+        BigQueryBulkLoader uploadLoader = new BigQueryBulkLoader(this.GetQualifiedTableName(), (BigQueryConnection) connection);
+        uploadLoader.b(this.BatchSize);
+        uploadLoader.a(this.UploadBatchSize);
+        BigQueryBulkLoader storageUploadLoader = uploadLoader;
+        storageUploadLoader.b(wrapper.CloudStorageBucketName);
+        // The loader columns follow the order of columnsInfo, which ComponentUtils.a(buffer,
+        // columnInfo.b, …) reads by index.
+        for (int index = 0; index < columnsInfo.Count; ++index)
+          storageUploadLoader.l().a(columnsInfo[index].c, ComponentUtils.a(columnsInfo[index].e), 0, 0, 0);
+        return storageUploadLoader;
+      }
+      BigQueryLoader loader = new BigQueryLoader(this.GetQualifiedTableName(), (DataConnection) (BigQueryConnection) connection);
+      ((DataLoader) loader).a(1);
+      switch (this.Action)
+      {
+        case DestinationAction.Insert:
+          ((DataLoader) loader).a(LoaderMode.Insert);
+          break;
+        case DestinationAction.Update:
+          ((DataLoader) loader).a(LoaderMode.Update);
+          break;
+        case DestinationAction.Delete:
+          ((DataLoader) loader).a(LoaderMode.Delete);
+          break;
+      }
+      List<string> stringList = new List<string>();
+      for (int index = 0; index < columnsInfo.Count; ++index)
+      {
+        loader.g().a(columnsInfo[index].c, ComponentUtils.a(columnsInfo[index].e), 0, 0, 0);
+        // Columns flagged f are passed as the key list, which Update and Delete use to find rows.
+        if (columnsInfo[index].f)
+          stringList.Add(columnsInfo[index].c);
+      }
+      loader.a(stringList.ToArray());
+      return loader;
+    }
+
+    protected override LoaderBase PrepareLoader()
+    {
+      return this.CreateLoader();
+    }
+
+    /// <summary>
+    /// Each result lines up with one buffer row in order, and the buffer advances once per result.
+    /// </summary>
+    protected override void ProcessResults(PipelineBuffer buffer, IDTSOutput100 output, IDTSOutput100 errorOutput, bool redirect)
+    {
+      try
+      {
+        this.loader.hg();
+      }
+      catch (LoaderException)
+      {
+        // With redirect on, a load failure is swallowed and the rows are routed one by one below.
+        // Without it, the whole buffer fails with the collected messages.
+        if (!redirect)
+        {
+          string message = "Load failed.";
+          LoaderError[] array = ((IEnumerable<LoaderError>) ((DataLoader) this.loader).h()).Where<LoaderError>((Func<LoaderError, bool>) (r =>
+          {
+            // Errors flagged b, or with empty text, are left out of the thrown message.
+            if (!r.b)
+              return !string.IsNullOrEmpty(r.c);
+            return false;
+          })).ToArray<LoaderError>();
+          if (array.Length != 0)
+          {
+            message += "Errors:";
+            foreach (LoaderError loaderError in array)
+              message = message + Environment.NewLine + loaderError.c;
+          }
+          throw new Exception(message);
+        }
+      }
+      // Only loaders that report per-row results route rows, so the bulk loader does no routing
+      // here.
+      if (!(this.loader is RowErrorLoader))
+        return;
+      LoaderError[] results = ((DataLoader) this.loader).h();
+      for (int index = 0; index < results.Length; ++index)
+      {
+        if (results[index].c != null)
+        {
+          if (this.errorDescIdx != -1)
+            buffer[this.errorDescIdx] = (object) (results[index].c.Length > this.ErrorDescLenght ? results[index].c.Substring(0, this.ErrorDescLenght) : results[index].c);
+          buffer.DirectErrorRow(errorOutput.ID, -1, -1);
+        }
+        else if (output != null)
+        {
+          // Only columns mapped to output 1 (ctf >= 0) are copied before the row is sent there.
+          foreach (ColumnInfo columnInfo in ((IEnumerable<ColumnInfo>) columnsInfo).Where<ColumnInfo>((Func<ColumnInfo, bool>) (c => c.ctf >= 0)))
+            ComponentUtils.a(buffer, columnInfo.ctf, columnInfo.e, ComponentUtils.a(buffer, columnInfo.b, true));
+          buffer.DirectRow(output.ID);
+        }
+        buffer.NextRow();
+      }
+    }
+  }
+}

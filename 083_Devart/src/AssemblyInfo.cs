@@ -1,0 +1,4 @@
+using Devart.Common;
+
+[assembly: System.Security.AllowPartiallyTrustedCallers]
+[assembly:AssemblyBuildDate("2010.9.15")]

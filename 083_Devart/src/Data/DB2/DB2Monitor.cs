@@ -1,0 +1,130 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.EnterpriseServices;
+using System.Transactions;
+using Devart.Common;
+using Devart.Data.DB2.Devart.Data.Utilities;
+using IBM.Data.DB2;
+
+namespace Devart.Data.DB2
+{
+	/// <summary>
+	/// Represents a monitor that can be used to coordinate events occurring in the obleZa for DB2 Data Access Components.
+	/// </summary>
+	[global::Devart.Common.LoaderDescriptionAttribute("DbMonitor_Description")]
+	[System.ComponentModel.Designer("Devart.Data.DB2.Design.DB2MonitorDesigner, Devart.Data.DB2.Design")]
+	internal class Db2Monitor : global::Devart.Common.ConnectionRegistry
+	{
+		#region Fields
+		/// <summary>
+		/// Held through a WeakReference, so being the active monitor does not by itself keep an
+		/// instance alive.
+		/// </summary>
+		private static WeakReference activeMonitor;
+		#endregion
+
+		#region Private Methods
+
+		protected override void ParseParameterDetails(System.Data.IDbDataParameter parameter, out string direction
+			, out string value, out string declaration, out string length)
+		{
+			base.ParseParameterDetails(parameter, out direction, out value, out declaration, out length);
+
+			// After the base fills the details, value is replaced by the parameter's DB2 type
+			// name.
+			value = ((DB2Parameter2)parameter).GetDB2Type().ToString();
+		}
+		#endregion
+
+		#region Internal Methods
+
+		/// <summary>
+		/// Each trace goes to whichever monitor is active at call time. With none active, the null
+		/// is passed on as is.
+		/// </summary>
+		internal static void TraceInternalConnection(global::Devart.Common.MonitorTracePoint tracePoint, Db2ProxyConnection connection)
+		{
+			global::Devart.Common.@as.a(GetActiveMonitor(), tracePoint, connection);
+		}
+
+		internal static void TraceCommandEvent(global::Devart.Common.MonitorTracePoint tracePoint, System.Data.IDbCommand command, string commandText, int paramsCount)
+		{
+			global::Devart.Common.@as.a(GetActiveMonitor(), tracePoint, command, commandText, paramsCount);
+		}
+
+		internal static void TraceCommandText(global::Devart.Common.MonitorTracePoint tracePoint, System.Data.IDbCommand command, string commandText)
+		{
+			global::Devart.Common.@as.a(GetActiveMonitor(), tracePoint, command, commandText);
+		}
+
+		internal static void TraceError(Exception exception, object context)
+		{
+			global::Devart.Common.@as.a(GetActiveMonitor(), exception, context);
+		}
+
+		internal static void TraceConnectionClosed(global::Devart.Common.MonitorTracePoint tracePoint, DB2Connection connection)
+		{
+			global::Devart.Common.@as.b(GetActiveMonitor(), tracePoint, connection);
+		}
+
+		internal static void TraceProxyConnection(global::Devart.Common.MonitorTracePoint tracePoint, DB2Connection connection)
+		{
+			global::Devart.Common.@as.a(GetActiveMonitor(), tracePoint, connection);
+		}
+		#endregion
+
+		#region Properties
+
+		/// <summary>
+		/// Gets an object that tracks any sequence of events sharing the same inner state using actual DB2Monitor as a default monitor.
+		/// </summary>
+		internal static Db2Monitor GetActiveMonitor()
+		{
+			return (Db2Monitor)global::Devart.Common.CommonHelpers.b(activeMonitor);
+		}
+
+		internal static void SetActiveMonitor(Db2Monitor value)
+		{
+			global::Devart.Common.CommonHelpers.a(ref activeMonitor, value);
+		}
+
+		/// <summary>
+		/// Gets whether the current DB2Monitor instance is default.
+		/// </summary>
+		public override bool IsActiveMonitor()
+		{
+			// Compares by reference with the monitor read from the weak slot.
+			return GetActiveMonitor() == this;
+		}
+
+		/// <summary>
+		/// Sets whether the current DB2Monitor instance to be default.
+		/// </summary>
+		public override void SetActive(bool value)
+		{
+			Db2Monitor current = GetActiveMonitor();
+
+			bool isDefaultMonitor = current == this;
+			// Acts only when the requested state differs. Deactivating a monitor that is not
+			// active leaves the active one in place, and repeated calls do not run a(value) again.
+			if (isDefaultMonitor != value)
+			{
+				this.a(value);
+				SetActiveMonitor(value ? this : null);
+			}
+		}
+
+		protected override string GetMonitorName()
+		{
+			return "obleZa for DB2";	
+		}
+
+		protected override bool IsMonitorEnabled()
+		{
+			// Always reports enabled.
+			return true;
+		}
+		#endregion
+	}
+}

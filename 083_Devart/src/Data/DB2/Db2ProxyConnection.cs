@@ -1,0 +1,542 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Data.Common;
+using System.EnterpriseServices;
+using System.Threading;
+using System.Transactions;
+using IBM.Data.DB2;
+using Devart.Common;
+
+namespace Devart.Data.DB2
+{
+	/// <summary>
+	/// Inner connection around an IBM DB2Connection. Most methods turn client DB2Exception into
+	/// Db2BulkException.
+	/// </summary>
+	internal class Db2ProxyConnection : global::Devart.Common.ConnectionContext
+	{
+		#region Constructors
+
+		private Db2ProxyConnection()
+		{
+			realConnection = new IBM.Data.DB2.DB2Connection();
+
+			realConnection.InfoMessage += new DB2InfoMessageEventHandler(this.realConnection_InfoMessage);
+			Transaction = null;
+			// The handler is stored so AttachStateChangeHandler reuses it and
+			// DetachStateChangeHandler removes the same delegate.
+			conStateChanged += new StateChangeEventHandler(realConnection_StateChange);
+			this.AttachStateChangeHandler();
+		}
+
+		public Db2ProxyConnection(global::Devart.Common.ConnectionOptions options)
+			: this()
+		{
+			try
+			{
+				// Edits go to the copy cs, so options and connectionString keep the caller's
+				// values. The connection is opened before the constructor returns.
+				Db2ConnectionSettings settings = (Db2ConnectionSettings)options;
+				this.bkh = settings;
+				connectionString = options.ToString();
+				Db2ConnectionSettings cs = new Db2ConnectionSettings(settings);
+				cs.c("Min Pool Size");
+				cs.c("Max Pool Size");
+				if (!cs.gu() || cs.gv())
+					cs.a("Enlist", "false");
+				cs.c("Transaction Scope Local");
+				if (cs.gw())
+					cs.c("Validate Connection");
+				cs.c("Default Command Timeout");
+
+				// Fails before the IBM client sees the string when cs.c() is null or empty.
+				if (string.IsNullOrEmpty(cs.c()))
+					throw new Db2BulkException("The Database parameter must be specified.");
+
+				try
+				{
+					realConnection.ConnectionString = cs.ToString();
+				}
+				catch (ArgumentException ex)
+				{
+					throw new ArgumentException("Please check if the specified connection string is correct. " + ex.Message, ex);
+				}
+				this.OpenInnerConnection();
+			}
+			catch (DB2Exception innerException)
+			{
+				throw Db2BulkException.Wrap(innerException);
+			}
+		}
+		#endregion
+
+		#region Methods
+		
+		public override void ReleaseTransaction()
+		{
+			global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.z();
+			if (owned == null)
+				return;
+			if (this.aj() != null)
+			{
+				base.a(true);
+				owned.a(global::Devart.Common.h.d, true);
+				global::Devart.Common.CommonHelpers.a(ref bjz, null);
+			}
+			else
+			{
+				DB2Connection cn = (DB2Connection)owned;
+				if (cn.CurrentTransaction() != null && this.ab() != null)
+					cn.CurrentTransaction().Rollback();
+				base.ReleaseTransaction();
+			}
+		}
+
+		protected override void CloseConnection(bool removeFromPool)
+		{
+			if (bki != null)
+				Db2Monitor.TraceInternalConnection(MonitorTracePoint.BeforeEvent, this);
+
+			try
+			{
+				try
+				{
+					// Errors from pending commands are swallowed so the close itself still runs.
+					foreach (ScriptRunnerBase localCommand in GetPendingCommands())
+					{
+						localCommand.c();
+					}
+				}
+				catch 
+				{}
+			
+				// Detached before closing, so the native Closed event does not reach
+				// realConnection_StateChange and close the owner from here.
+				this.DetachStateChangeHandler();
+
+				if (removeFromPool)
+					realConnection.Dispose();
+				else
+					realConnection.Close();
+
+				if (Transaction != null)
+					Transaction.Dispose();
+
+				Transaction = null;
+
+			}
+			catch (DB2Exception ex)
+			{
+				throw Db2BulkException.Wrap(ex);
+			}
+
+			// Runs outside the try, so DB2 errors from it are not wrapped here.
+			ReleaseTransaction();
+			if (bki != null)
+				Db2Monitor.TraceInternalConnection(MonitorTracePoint.AfterEvent, this);
+		}
+
+		public override void ChangeDatabase2(string database)
+		{
+			try
+			{
+				realConnection.ChangeDatabase(database);
+				// The switch is checked case-insensitively against the reported database. A
+				// mismatch throws even when the client did not.
+				if (string.Compare(realConnection.Database, database, true) != 0)
+					throw new Db2BulkException("Switching database failed.");
+			}
+			catch (DB2Exception ex)
+			{
+				throw Db2BulkException.Wrap(ex);
+			}
+		}
+
+		public override DbTransaction BeginDbTransaction(System.Data.IsolationLevel il)
+		{
+			try
+			{
+				return realConnection.BeginTransaction(il);
+			}
+			catch (DB2Exception ex)
+			{
+				throw Db2BulkException.Wrap(ex);
+			}
+		}
+
+		public void EnlistDistributedTransaction(ITransaction transaction)
+		{
+			try
+			{
+				realConnection.EnlistDistributedTransaction(transaction);
+			}
+			catch (IBM.Data.DB2.DB2Exception ex)
+			{
+				throw Db2BulkException.Wrap(ex);
+			}
+		}
+
+		public void EnlistTransaction2(System.Transactions.Transaction transaction)
+		{
+			if (!GetSettings().gv())
+			{
+				try
+				{
+					realConnection.EnlistTransaction(transaction);
+				}
+				catch (DB2Exception ex)
+				{
+					throw Db2BulkException.Wrap(ex);
+				}
+			}
+			else
+				this.d(transaction);
+		}
+
+		public override void EnlistTransactionScope(Guid txId, System.Transactions.IsolationLevel il)
+		{
+			this.e(this.z());
+
+			try
+			{
+				System.Data.IsolationLevel level = System.Data.IsolationLevel.Unspecified;
+				// Unspecified passes through. Snapshot, Chaos and other levels throw
+				// ArgumentException, which is not wrapped.
+				if (il != System.Transactions.IsolationLevel.Unspecified)
+					switch (il)
+					{
+						case System.Transactions.IsolationLevel.ReadCommitted:
+							level = System.Data.IsolationLevel.ReadCommitted;
+							break;
+						case System.Transactions.IsolationLevel.Serializable:
+							level = System.Data.IsolationLevel.Serializable;
+							break;
+						case System.Transactions.IsolationLevel.RepeatableRead:
+							level = System.Data.IsolationLevel.RepeatableRead;
+							break;
+						case System.Transactions.IsolationLevel.ReadUncommitted:
+							level = System.Data.IsolationLevel.ReadUncommitted;
+							break;
+						default:
+							throw new ArgumentException(string.Format("Transaction isolation level {0} not supported.", il.ToString()));
+					}
+
+				// A local DB2 transaction stands in for the scope, and bkc is cleared once it has
+				// started.
+				Transaction = realConnection.BeginTransaction(level);
+				bkc = Guid.Empty;
+			}
+			catch (DB2Exception ex)
+			{
+				throw Db2BulkException.Wrap(ex);
+			}
+		}
+
+		public override void CommitTransaction()
+		{
+			try
+			{
+				if (Transaction != null)
+				{
+					// Transaction is cleared only after Commit returns, so a failed commit leaves
+					// it set.
+					Transaction.Commit();
+					Transaction = null;
+				}
+				else
+				{
+					// Without a local transaction, COMMIT text is sent only when z() returns null.
+					// Otherwise nothing happens.
+					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.z();
+					if (owned == null)
+						ExecuteNonQuery("COMMIT TRANSACTION;");
+				}
+			}
+			catch (DB2Exception ex)
+			{
+				throw Db2BulkException.Wrap(ex);
+			}
+		}
+
+		public override void RollbackTransaction()
+		{
+			try
+			{
+				if (Transaction != null)
+				{
+					Transaction.Rollback();
+					Transaction = null;
+				}
+				else
+				{
+					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.z();
+					if (owned == null)
+						ExecuteNonQuery("ROLLBACK TRANSACTION;");
+				}
+			}
+			catch (DB2Exception ex)
+			{
+				throw Db2BulkException.Wrap(ex);
+			}
+		}
+
+		private void ExecuteNonQuery(string sql)
+		{
+			ExecuteNonQuery(sql, CommandType.Text);
+		}
+
+		private void ExecuteNonQuery(string sql, CommandType commandType)
+		{
+			try
+			{
+				// A Db2Command is built only for tracing. It carries the owner only when z() is
+				// non-null, and -1 is passed as the parameter count.
+				Db2Monitor.TraceCommandEvent(global::Devart.Common.MonitorTracePoint.BeforeEvent, new Db2Command(sql, this.z() != null ? GetOwnerConnection() : null), sql, -1);
+
+				using (DB2Command cmd = new DB2Command(sql, realConnection))
+				{
+					cmd.CommandType = commandType;
+					cmd.ExecuteNonQuery();
+				}
+				Db2Monitor.TraceCommandEvent(global::Devart.Common.MonitorTracePoint.AfterEvent, new Db2Command(sql, this.z() != null ? GetOwnerConnection() : null), sql, -1);
+			}
+			catch (Exception ex)
+			{
+				// Errors are traced, then rethrown. throw; keeps the original stack when Wrap
+				// returned the same object.
+				Exception e = Db2BulkException.Wrap(ex);
+				Db2Monitor.TraceError(e, this);
+				if (e != ex)
+					throw e;
+				else
+					throw;
+			}
+		}
+
+		protected override void DisposeConnection()
+		{
+			base.DisposeConnection();
+			// The IBM connection is disposed here only when bkh.gu() is true. Errors from Dispose
+			// are ignored.
+			if (bkh.gu())	
+				try
+				{
+					realConnection.Dispose();
+				}
+				catch {}
+		}
+
+		protected override void ResetState()
+		{
+		}
+
+		protected override void OnHandleReleased(object owner)
+		{
+		}
+
+		protected override void OpenConnection()
+		{
+			DB2Connection cnn = null;
+			if (this.z() != null)
+				cnn = GetOwnerConnection();
+			if (GetConnectionState() == ConnectionState.Closed)
+			{
+				try
+				{
+					this.OpenInnerConnection();
+				}
+				catch (Exception ex)
+				{
+					if (cnn != null)
+					{
+						cnn.RaiseErrorEvent(ex);
+						cnn.ReleaseCompletedTransaction();
+					}
+					Db2Monitor.TraceError(ex, this);
+				}
+			}
+			else
+			if (realConnection.State == ConnectionState.Closed)
+				realConnection.Open();
+			base.OpenConnection();
+			
+			// Runs after every open, so schema and path are reapplied to a reopened native
+			// connection.
+			this.ApplyCurrentSchema();
+			
+		}
+
+		private void ReadServerVersion()
+		{
+			nativeVersion = realConnection.ServerVersion;
+		}
+
+		private void ApplyCurrentSchema()
+		{
+			// Schema and function path are both set to the same configured value. Skipped when it
+			// is null or empty.
+			if (!string.IsNullOrEmpty(this.GetSettings().n()))
+			{
+				this.ExecuteNonQuery(string.Format("SET CURRENT SCHEMA = {0}; SET CURRENT PATH = {0}", this.GetSettings().n()));
+			}
+		}
+
+		private void OpenInnerConnection()
+		{
+			try
+			{
+				realConnection.Open();
+				// Read at open, so GetServerVersion returns an empty string until the first
+				// successful open.
+				this.ReadServerVersion();
+			}
+			catch (Exception ex)
+			{
+				// The owner, if any, gets the error event and releases its completed transaction
+				// before the exception leaves.
+				Exception e = Db2BulkException.Wrap(ex);
+				if (this.z() != null)
+				{
+					((DB2Connection)this.z()).RaiseErrorEvent(e);
+					((DB2Connection)this.z()).ReleaseCompletedTransaction();
+				}
+				if (e != ex)
+					throw e;
+				else
+					throw;
+			}
+		}
+
+		internal void FlushPendingEvents()
+		{
+			DB2Connection cnn = GetOwnerConnection();
+			// Delivers messages queued while there was no owner, in arrival order, then empties
+			// the queue.
+			foreach (Db2InfoMessageEventArgs pi in pendingInfos)
+			{
+				cnn.RaiseInfoMessage(cnn, pi);
+			}
+			pendingInfos.Clear();
+		}
+
+		private void realConnection_InfoMessage(object sender, DB2InfoMessageEventArgs e)
+		{
+			DB2ErrorList info = new DB2ErrorList();
+			Db2RowError rec;
+			foreach (DB2Error err in e.Errors)
+			{
+				rec = new Db2RowError(err.Message, err.SQLState, err.RowNumber, err.NativeError);
+				info.Add(rec);
+			}
+			Db2InfoMessageEventArgs inf = new Db2InfoMessageEventArgs(info, "Devart obleZa for DB2");
+			object comm = this.z();
+			// With no owner yet, the message is queued for FlushPendingEvents.
+			if (comm != null)
+			{
+				DB2Connection cnn = (DB2Connection)comm;
+				cnn.RaiseInfoMessage((object)cnn, inf);
+			}
+			else
+				pendingInfos.Add(inf);
+		}
+
+		private void realConnection_StateChange(object sender, StateChangeEventArgs e)
+		{
+			try
+			{
+				// A Closed state on the native connection also closes the owner.
+				if (e.CurrentState == ConnectionState.Closed && this.z() != null)
+					this.GetOwnerConnection().Close();
+			}
+			catch (Exception ex)
+			{
+				Exception e1 = Db2BulkException.Wrap(ex);
+				Db2Monitor.TraceError(e1, this);
+				this.GetOwnerConnection().RaiseErrorEvent(e1);
+				this.GetOwnerConnection().ReleaseCompletedTransaction();
+				if (e1 != ex)
+					throw e1;
+				else
+					throw;
+			}
+		}
+
+		private void AttachStateChangeHandler()
+		{
+			if (conStateChanged == null)
+				conStateChanged = new StateChangeEventHandler(realConnection_StateChange);
+			realConnection.StateChange += conStateChanged;
+		}
+
+		private void DetachStateChangeHandler()
+		{
+			if (conStateChanged != null)
+				realConnection.StateChange -= conStateChanged;
+		}
+
+		private DB2Connection GetOwnerConnection()
+		{
+			DB2Connection cnn = (DB2Connection)this.z();
+			// Throws only when both z() and aj() return null. With aj() set it may return null.
+			if (cnn == null && this.aj() == null)
+				throw new InvalidOperationException(global::Devart.Common.ResourceMessages.a("InternalConnectionWithoutProxy"));
+			return cnn;
+		}
+		#endregion
+
+		#region Properties
+
+		protected override bool IsEnlistable()
+		{
+			return false;
+		}
+		
+		public override string GetServerVersion()
+		{
+			return nativeVersion;
+		}
+
+		public override string GetNormalizedServerVersion()
+		{
+			return global::Devart.Data.DB2.Devart.Data.Utilities.Db2Helper.NormalizeVersion(nativeVersion);
+		}
+
+		public override ConnectionState GetConnectionState()
+		{
+			return realConnection.State;
+		}
+
+		public string GetDatabaseName()
+		{
+			return realConnection.Database;
+		}
+
+		internal IBM.Data.DB2.DB2Connection GetNativeConnection()
+		{
+			return realConnection;
+		}
+
+		internal ArrayList GetPendingCommands()
+		{
+			return localCommands;
+		}
+
+		protected Db2ConnectionSettings GetSettings()
+		{
+			return (Db2ConnectionSettings)this.ao();
+		}
+		#endregion
+
+		#region Data
+
+		internal DB2Transaction Transaction;
+		private IBM.Data.DB2.DB2Connection realConnection;
+		private string connectionString;
+		private string nativeVersion = "";
+		private ArrayList localCommands = new ArrayList();
+		private StateChangeEventHandler conStateChanged = null;
+		private System.Collections.ArrayList pendingInfos = new ArrayList();
+		#endregion
+	}
+}

@@ -1,0 +1,32 @@
+using IBM.Data.DB2;
+
+namespace Devart.Data.DB2
+{
+  internal class ScriptRunner : ScriptRunnerBase
+  {
+    private bool prepareCommand = false;
+
+    public ScriptRunner(Db2Command command)
+      : base(command)
+    {
+      this.prepareCommand = command.ab();
+    }
+
+    /// <summary>
+    /// Optional prepare step; driver errors are rethrown in the bulk exception form.
+    /// </summary>
+    protected override void ExecuteScript()
+    {
+      try
+      {
+        // Preparation runs only when the command asked for it at construction.
+        if (this.prepareCommand)
+          DB2CommandBuilder2.PrepareCommand(this.n());
+      }
+      catch (DB2Exception ex)
+      {
+        throw Db2BulkException.a(ex);
+      }
+    }
+  }
+}

@@ -1,0 +1,94 @@
+using Devart.Data;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.ExactTarget
+{
+    internal sealed class ExactTargetSelectQuery : TempTableQueryBase<ExactTargetClient, XmlPropertyFormatter>
+    {
+        internal ExactTargetSelectQuery(ExactTargetClient connection, SqlSelect selectStatement, bool allowNativeQuery)
+			: base(connection, selectStatement, allowNativeQuery, null)
+        {
+        }
+
+		internal ExactTargetSelectQuery(ExactTargetClient connection, SqlUnion unionStatement, bool allowNativeQuery)
+			: base(connection, unionStatement, allowNativeQuery, null)
+        {
+        }
+
+        protected override SqlSelect RewriteSelect(SqlSelect statement)
+        {
+            return SelectRewriter.Rewrite(this.GetSettings, statement);
+        }
+
+        protected override SqlSelect StripToProjection(SqlSelect statement)
+        {
+            // Works on a clone so the caller's statement keeps its ORDER BY, WHERE and other
+            // clauses.
+            SqlSelect stmt = (SqlSelect)statement.Clone();
+            // When there is an ORDER BY, first try the statement without only that clause as a
+            // native query; if that rewrite succeeds, filtering and grouping stay on the service
+            // side.
+            if (stmt.OrderBy != null)
+            {
+                stmt.OrderBy = null;
+                SqlSelect newStatement = SelectRewriter.Rewrite(this.GetSettings, stmt);
+                if (newStatement != null)
+                    return newStatement;
+            }
+            // Fallback: keep only the column list and FROM, so the temporary table gets every
+            // source row and the local engine applies all clauses.
+            stmt.GroupBy = null;
+            stmt.Having = null;
+            stmt.IsDistinct = false;
+            stmt.Limit = null;
+            stmt.Where = null;
+            return stmt;
+        }
+
+        /// <summary>
+        /// The result must be an XmlPropertyFormatter here; any other ResultBase type makes the
+        /// cast throw InvalidCastException.
+        /// </summary>
+        protected override RecordReaderBase CreateResult(ExactTargetClient connection, DeleteCommand table, ColumnCollection columns, ResultBase result, IParameterMap parameters)
+        {
+            XmlPropertyFormatter request = (XmlPropertyFormatter)result;
+            return new ExactTargetDataReader(connection, table, columns, request, parameters);
+        }
+
+		protected override DateTimeConstants CreateCursor(SqlSelect statement)
+        {
+            return new QueryCursor(this, statement);
+        }
+
+        /// <summary>
+        /// Native command for one rewritten SELECT: builds the retrieve request and opens a reader
+        /// over it.
+        /// </summary>
+        private sealed class QueryCursor : TempTableQueryBase<ExactTargetClient, XmlPropertyFormatter>.ColumnMapperBase
+        {
+            private XmlPropertyFormatter request;
+            private TempTableQueryBase<ExactTargetClient, XmlPropertyFormatter> owner;
+
+            internal QueryCursor(TempTableQueryBase<ExactTargetClient, XmlPropertyFormatter> owner, SqlSelect sqlSelect)
+                : base(owner.ExactTargetQueryFactory, sqlSelect)
+            {
+                this.owner = owner;
+            }
+
+            /// <summary>
+            /// Keeps the built request in a field because CreateCommand later passes it to the
+            /// reader; CreateCommand must therefore run after this method.
+            /// </summary>
+            protected override XmlPropertyFormatter CreateResult(SqlSelect statement, IParameterMap parameters)
+            {
+                request = ExactTargetRequestBuilder.BuildRetrieveRequest(this.Input, statement, parameters, ((ExactTargetConnection)this.ExactTargetQueryFactory).DataSourceName);
+                return request;
+            }
+
+            protected override DataRecordBase CreateCommand(IParameterMap parameters)
+            {
+                return owner.CreateReader(this.ExactTargetQueryFactory, this.Input, this.Parameters, (ResultBase)request, parameters);
+            }
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Data;
+
+namespace Devart.Data.FreshBooks
+{
+    /// <summary>
+    /// Literal writer that shifts "Updated" date columns from UTC to Eastern time before
+    /// formatting.
+    /// </summary>
+    class DateUtcAdapter : SqlLiteralWriter
+    {
+        public DateUtcAdapter()
+        {
+            this.SetDateFormat("yyyy-MM-dd HH:mm:ss");
+        }
+
+        protected bool isNullValue;
+
+        bool isTimestamp;
+
+        string formatString;
+
+        public bool IsNullValue()
+        {
+            return isNullValue;
+        }
+
+        public bool IsTimestamp()
+        {
+            return isTimestamp;
+        }
+
+        public void IsTimestamp(bool value)
+        {
+            isTimestamp = value;
+        }
+
+        public string FormatString()
+        {
+            return formatString;
+        }
+
+        public void FormatString(string value)
+        {
+            formatString = value;
+        }
+
+        /// <summary>
+        /// Null, DBNull and calls without a column pass straight to the base writer. Only DateTime
+        /// columns named exactly "Updated" are converted.
+        /// </summary>
+        protected override string FormatLiteral(object value, DbType dbType, Devart.Data.ColumnDefinition column)
+        {
+            if (value != null && value != DBNull.Value && column != null)
+            {
+                if (column.DbType == DbType.DateTime)
+                {
+                    if (column.Name == ("Updated"))
+                    {
+                        // Text is parsed with DateTime.Parse using the current culture, and an
+                        // unparsable string throws FormatException.
+                        if (value is string)
+                        {
+                            value = DateTime.Parse((string)value);
+                        }
+
+                        // Uses the Windows time zone id, which is missing on systems without it
+                        // and then throws TimeZoneNotFoundException. ConvertTimeFromUtc rejects a
+                        // value whose Kind is Local.
+                        value = TimeZoneInfo.ConvertTimeFromUtc((DateTime)value, TimeZoneInfo.FindSystemTimeZoneById("Eastern Standard Time"));
+                        // Converted values before 1900 are clamped to 1900-01-01 00:00:00, e.g.
+                        // 0001-01-01 becomes 1900-01-01.
+                        if (((DateTime)value).Year < 1900)
+                            value = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                    }
+                }
+            }
+            return base.FormatLiteral(value, dbType, column);
+        }
+
+        #region Conditions
+
+        #region Int32
+
+        /// <summary>
+        /// The date is adjusted and formatted only when the condition is rendered, from the
+        /// command's parameter at that time.
+        /// </summary>
+        public void AddDateColumn(int parameterIndex, Devart.Data.ColumnDefinition column, bool adjust)
+        {
+            DateColumnHandler handler = new DateUtcAdapter.DateColumnHandler(this, parameterIndex, column, adjust);
+            this.AddCondition(handler);
+        }
+
+        internal class DateColumnHandler : SqlLiteralWriter.ConditionNode
+        {
+            DateUtcAdapter owner;
+
+            bool adjust;
+
+            public DateColumnHandler(DateUtcAdapter owner, int parameterIndex, Devart.Data.ColumnDefinition column, bool adjust) : base(parameterIndex, column, null)
+            {
+                this.owner = owner;
+                this.adjust = adjust;
+            }
+
+            public override string FormatCondition(DataCommand command)
+            {
+                object value = ValueAdjuster.AdjustValue(command.GetParameter(ParameterIndex()).GetValue(), Column().DbType, adjust);
+                return owner.FormatLiteral(value, Column().DbType, Column());
+            }
+        }
+
+        #endregion Int32
+
+        #region String
+
+        /// <summary>
+        /// Adjusts the value right away and stores it with the column's DbType.
+        /// </summary>
+        public void SetDateValue(object value, Devart.Data.ColumnDefinition column, bool adjust)
+        {
+            value = ValueAdjuster.AdjustValue(value, column.DbType, adjust);
+            this.AddValue(value, column.DbType, column);
+        }
+
+        #endregion String
+
+        #endregion Conditions
+    }
+}

@@ -1,0 +1,71 @@
+using Devart.Data.Expressions;
+
+namespace Devart.Data.FreshBooks
+{
+  internal sealed class DeleteCommand2 : DeleteCommandBase<RequestContext, RequestResult>
+  {
+    internal DeleteCommand2(RequestContext context, SqlDelete delete)
+      : base(context, delete)
+    {
+    }
+
+    protected override ICommandExecutor CreateDeleteExecutor(SqlDelete delete)
+    {
+      return new DeleteExecutor(this.GetConnection(), delete);
+    }
+
+    private sealed class DeleteExecutor : DeleteCommandBase<RequestContext, RequestResult>.DeleteExecutorBase
+    {
+      internal DeleteExecutor(RequestContext context, SqlDelete delete)
+        : base(context, delete)
+      {
+      }
+
+      protected override RequestResult CreateCommand(SqlDelete delete, DataCommand command)
+      {
+        return RestCommandFactory.CreateModification((TableDefinition)this.GetTable(), delete, command, this.GetContext());
+      }
+
+      protected override DataReader ExecuteSingle(DataCommand command)
+      {
+        return new AffectedRowsReader(this.DeleteRecord(command));
+      }
+
+      protected override DataReader ExecuteBatch(BatchDataCommand command)
+      {
+        int count = 0;
+        while (command.Next())
+          count += this.DeleteRecord(command);
+        // The batch result is the total of per-row counts, 0 or 1 each when the request returns an
+        // entity.
+        return new AffectedRowsReader(count);
+      }
+
+      /// <summary>
+      /// For requests that return an entity, a row counts as deleted only when a non-empty string
+      /// id or a non-zero numeric id comes back.
+      /// </summary>
+      private int DeleteRecord(DataCommand command)
+      {
+        if (this.GetRequest().ReturnsEntity())
+        {
+          // Public tables use string ids; all other tables use int ids.
+          if (((TableDefinition)this.GetTable()).IsPublic)
+          {
+            string id = this.GetContext().ExecuteAndGetId<string>(this.GetRequest(), command);
+            if (string.IsNullOrEmpty(id))
+              return 0;
+            else
+              return 1;
+          }
+          int num = this.GetContext().ExecuteAndGetId<int>(this.GetRequest(), command);
+          if (num == 0)
+            return 0;
+          return 1;
+        }
+        else
+          return this.GetContext().ExecuteDelete(this.GetRequest(), command);
+      }
+    }
+  }
+}

@@ -1,0 +1,50 @@
+using Devart.Data.Expressions;
+
+namespace Devart.Data.FreshBooks
+{
+  internal sealed class InsertCommand2 : InsertCommandBase<RequestContext, RequestResult>
+  {
+    internal InsertCommand2(RequestContext context, SqlInsert insert)
+      : base(context, insert)
+    {
+    }
+
+    protected override ICommandExecutor CreateInsertExecutor(SqlInsert insert)
+    {
+      return new InsertExecutor(this.GetConnection(), insert);
+    }
+
+    private sealed class InsertExecutor : InsertCommandBase<RequestContext, RequestResult>.InsertExecutorBase
+    {
+      internal InsertExecutor(RequestContext context, SqlInsert insert)
+        : base(context, insert)
+      {
+      }
+
+      protected override RequestResult CreateCommand(SqlInsert insert, DataCommand command)
+      {
+        return RestCommandFactory.CreateModification((TableDefinition)this.GetTable(), insert, command, this.GetContext());
+      }
+
+      /// <summary>
+      /// Public tables return a string id; others return an int id, or the int result of
+      /// ExecuteInsert when no entity comes back.
+      /// </summary>
+      protected override DataReader ExecuteInsert(DataCommand command)
+      {
+        if (this.GetRequest().ReturnsEntity())
+        {
+          if (((TableDefinition)this.GetTable()).IsPublic)
+          {
+            string id = this.GetContext().ExecuteAndGetId<string>(this.GetRequest(), command);
+            return this.CreateIdReader<string>(id);
+          }
+          int numericId = this.GetContext().ExecuteAndGetId<int>(this.GetRequest(), command);
+          return this.CreateIdReader<int>(numericId);
+        }
+        int result = this.GetContext().ExecuteInsert(this.GetRequest(), command);
+        return this.CreateIdReader<int>(result);
+      }
+    }
+  }
+}

@@ -1,0 +1,64 @@
+using Devart.Data.Expressions;
+
+namespace Devart.Data.FreshBooks
+{
+  internal sealed class SelectCommand2 : QueryBuilderBase<FreshBooksConnection, DateUtcAdapter>
+  {
+    internal SelectCommand2(FreshBooksConnection connection, SqlUnion query, bool namedParams)
+      : base(connection, query, namedParams, null)
+    {
+    }
+
+    internal SelectCommand2(FreshBooksConnection connection, SqlSelect query, bool namedParams)
+      : base(connection, query, namedParams, null)
+    {
+    }
+
+    /// <summary>
+    /// Both rewrite paths share one rewriter; the final flag decides whether deleted records are
+    /// included.
+    /// </summary>
+    protected override SqlSelect RewriteSelect(SqlSelect query)
+    {
+      return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetModel(), query, false);
+    }
+
+    protected override SqlSelect RewriteSelectIncludingDeleted(SqlSelect query)
+    {
+      return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetModel(), query, true);
+    }
+
+    protected override ICommandExecutor CreateReader(SqlSelect query)
+    {
+      return new SelectExecutor(this.GetConnection(), query);
+    }
+
+    private sealed class SelectExecutor : QueryBuilderBase<FreshBooksConnection, DateUtcAdapter>.RowSourceBase
+    {
+      internal SelectExecutor(FreshBooksConnection connection, SqlSelect query)
+        : base(connection, query)
+      {
+      }
+
+      protected override DateUtcAdapter CreateQuery(SqlSelect query, DataCommand command)
+      {
+        return RestCommandFactory.CreateSelect((TableDefinition)this.GetTable(), query, command, (RequestContext)this.GetContext());
+      }
+
+      /// <summary>
+      /// Timestamp requests need the extended reader; all other requests use the plain REST reader.
+      /// </summary>
+      protected override DataReader ExecuteQuery(DataCommand command)
+      {
+        RestDataReader reader;
+        if (this.GetRequest().IsTimestamp)
+          reader = new ExtendedRestDataReader(this.GetRequest(), command, (TableDefinition)this.GetTable(), this.GetContext(), this.GetColumns());
+        else
+          reader = new RestDataReader(this.GetRequest(), command, (TableDefinition)this.GetTable(), this.GetContext(), this.GetColumns());
+        // The reader is initialized before it is returned, so callers receive it ready to read.
+        reader.Initialize();
+        return reader;
+      }
+    }
+  }
+}

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+
+using Devart.Data.Expressions;
+
+namespace Devart.Data.FreshBooks
+{
+  internal sealed class UpdateCommand2 : UpdateCommandBase<RequestContext, DataObjectBase>
+  {
+    internal UpdateCommand2(RequestContext context, SqlUpdate update)
+      : base(context, update)
+    {
+    }
+
+    protected override ICommandExecutor CreateUpdateExecutor(SqlUpdate update)
+    {
+      return new UpdateExecutor(this.GetConnection(), update);
+    }
+
+    /// <summary>
+    /// Only TimeEntry has a fixed update column list; for any other table null is returned.
+    /// </summary>
+    protected override List<Devart.Data.ColumnDefinition> GetUpdateColumns(ITable table, SqlDmlStatement statement)
+    {
+      List<Devart.Data.ColumnDefinition> columns = null;
+      if (table.Name == "TimeEntry")
+      {
+        columns = new List<Devart.Data.ColumnDefinition>();
+        columns.Add(table.GetColumn("IsLogged"));
+        columns.Add(table.GetColumn("StartedAt"));
+        columns.Add(table.GetColumn("Duration"));
+      }
+      return columns;
+    }
+
+    private sealed class UpdateExecutor : UpdateCommandBase<RequestContext, DataObjectBase>.UpdateExecutorBase
+    {
+      internal UpdateExecutor(RequestContext context, SqlUpdate update)
+        : base(context, update)
+      {
+      }
+
+      protected override DataObjectBase CreateCommand(SqlUpdate update, DataCommand command)
+      {
+        return RestCommandFactory.CreateUpdate((TableDefinition)this.GetTable(), update, command, this.GetContext());
+      }
+
+      /// <summary>
+      /// An empty or zero id yields a reader with no rows rather than one holding the empty value.
+      /// </summary>
+      protected override DataReader ExecuteUpdate(DataCommand command)
+      {
+        if (((TableDefinition)this.GetTable()).IsPublic)
+        {
+          string id = this.ExecuteRequest<string>(this.GetRequest(), command);
+          string[] ids;
+          if (string.IsNullOrEmpty(id))
+            ids = new string[0];
+          else
+            ids = new string[] { id };
+          return this.CreateIdReader<string>(ids);
+        }
+        int numericId = this.ExecuteRequest<int>(this.GetRequest(), command);
+        int[] numericIds;
+        if (numericId == 0)
+          numericIds = new int[0];
+        else
+          numericIds = new int[] { numericId };
+        return this.CreateIdReader<int>(numericIds);
+      }
+
+      /// <summary>
+      /// Rows whose request returns an empty or zero id are dropped, so the reader can hold fewer
+      /// ids than there were batch rows.
+      /// </summary>
+      protected override DataReader ExecuteUpdateBatch(BatchDataCommand command)
+      {
+        if (((TableDefinition)this.GetTable()).IsPublic)
+        {
+          List<string> ids = new List<string>();
+          while (command.Next())
+          {
+            string id = this.ExecuteRequest<string>(this.GetRequest(), command);
+            if (!string.IsNullOrEmpty(id))
+              ids.Add(id);
+          }
+          return this.CreateIdReader<string>(ids.ToArray());
+        }
+        List<int> numericIds = new List<int>();
+        while (command.Next())
+        {
+          int numericId = this.ExecuteRequest<int>(this.GetRequest(), command);
+          if (numericId != 0)
+            numericIds.Add(numericId);
+        }
+        return this.CreateIdReader<int>(numericIds.ToArray());
+      }
+
+      private T ExecuteRequest<T>(DataObjectBase request, DataCommand command)
+      {
+        if (request is CombinedRequestResult)
+        {
+          CombinedRequestResult combined = (CombinedRequestResult)request;
+          T result = this.ExecuteRequest<T>(combined.Head, command);
+          if (combined.KeyNames != null)
+          {
+            foreach (string name in combined.KeyNames)
+            {
+              ColumnDefinition column = (ColumnDefinition)this.GetTable().GetColumn(name);
+              command.GetParameter("@p_" + column.GetName()).SetValue((object)result);
+            }
+          }
+          foreach (DataObjectBase item in combined.Items)
+            result = this.ExecuteRequest<T>(item, command);
+          return result;
+        }
+        return this.GetContext().ExecuteAndGetId<T>((RequestResult)request, command);
+      }
+    }
+  }
+}

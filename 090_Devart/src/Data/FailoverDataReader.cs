@@ -1,0 +1,290 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Data;
+using System.Data.Common;
+using System.Linq.Expressions;
+
+namespace Devart.Data
+{
+  internal class FailoverDataReader : DataRecord
+  {
+    public const string ParameterPrefix = "@p_";
+    
+    private TableInfo table;
+    private CommandResult parentReader;
+    private QueryExecutor[] variantQueries;
+    private CommandContext queryParameters;
+    private CommandResult variantReader;
+    private List<ColumnDescriptor> linkFields;
+    /// <summary>
+    /// Maps an ordinal of this record to the reader that serves it and the ordinal within that
+    /// reader; entries pointing at a variant reader are retargeted whenever a new variant reader is
+    /// opened.
+    /// </summary>
+    private Dictionary<int, KeyValuePair<CommandResult, int>> ordinalMap;
+    private bool ignoreErrors;
+    private bool mergeSequentially;
+    private bool waitForFilledVariant;
+    private bool stopped;
+    private bool finished;
+    private int variantIndex;
+
+    internal FailoverDataReader(TableInfo competitor, ColumnList fields, CommandResult parentStream, string[] applicationFields, 
+      QueryExecutor[] variantQueries, CommandContext mainQueryParameters, bool throwIgnore = false, bool mergeSequentially = false, bool waitForFilledVariant = false) : 
+      base(fields, 0)
+    {
+      this.table = competitor;
+      this.queryParameters = mainQueryParameters;
+      this.variantQueries = variantQueries;
+      this.parentReader = parentStream;
+      this.linkFields = new List<ColumnDescriptor>();
+      foreach (var name in applicationFields)
+        this.linkFields.Add(parentStream.GetFields().First(column => string.Equals(column.Name, name, StringComparison.InvariantCultureIgnoreCase)));
+      this.ordinalMap = new Dictionary<int, KeyValuePair<CommandResult, int>>();
+      this.ignoreErrors = throwIgnore;
+      this.mergeSequentially = mergeSequentially;
+      this.waitForFilledVariant = waitForFilledVariant;
+      // -1 means no parent row has been read yet, so the first IsEditable call advances the parent
+      // reader before running any variant query.
+      this.variantIndex = -1;
+    }
+
+    protected override void Release(bool disposing)
+    {
+      if (disposing)
+      {
+        if (this.variantQueries != null)
+        {
+          foreach (QueryExecutor variantQueryCmd in this.variantQueries)
+            variantQueryCmd.Dispose();
+        }
+        if (this.parentReader != null)
+          this.parentReader.Dispose();
+        if (this.variantReader != null)
+          this.variantReader.Dispose();
+        this.variantQueries = (QueryExecutor[]) null;
+        this.parentReader = (CommandResult) null;
+        this.variantReader = (CommandResult) null;
+        this.linkFields = (List<ColumnDescriptor>) null;
+        this.ordinalMap = (Dictionary<int, KeyValuePair<CommandResult, int>>) null;
+      }
+      base.Release(disposing);
+    }
+
+    /// <summary>
+    /// Reports the end of data only after IsEditable has exhausted the parent reader or was
+    /// stopped.
+    /// </summary>
+    public override bool IsReadable()
+    {
+      return this.finished;
+    }
+
+    public override bool IsUpdatable()
+    {
+      return !this.finished;
+    }
+
+    /// <summary>
+    /// Advances to the next merged row. Rows from the current variant reader are returned first;
+    /// once it is exhausted the next variant query runs, and after the last variant the parent
+    /// reader moves on and the link parameters are rebound.
+    /// </summary>
+    public override bool IsEditable()
+    {
+      // A stop set by waitForFilledVariant ends the whole read on the following call, even if the
+      // parent has more rows.
+      if (this.stopped)
+      {
+        this.finished = true;
+        return false;
+      }
+      if (this.variantReader != null)
+      {
+        if (this.variantReader.IsEditable())
+          return true;
+        this.variantReader.Dispose();
+        this.variantReader = (CommandResult) null;
+      }
+      bool flag1 = false;
+      do
+      {
+        // Parameters are rebound only when starting a new parent row, so all variant queries of
+        // one parent row see the same link values.
+        if (this.variantIndex == -1 || this.variantIndex >= this.variantQueries.Length)
+        {
+          this.variantIndex = 0;
+          if (!this.parentReader.IsEditable())
+          {
+            this.finished = true;
+            return false;
+          }
+          foreach (ColumnDescriptor field in this.linkFields)
+            this.queryParameters.fn("@p_" + field.Name).br4((object) this.parentReader.GetValue(this.parentReader.GetOrdinal(!string.IsNullOrEmpty(field.Alias) ? field.Alias : field.Name)));
+        }
+        try
+        {
+          this.variantReader = this.variantQueries[this.variantIndex].ik(this.queryParameters, ExecutionContext.a);
+          // The map is copied with ToList before writing because assigning to a dictionary while
+          // enumerating it throws.
+          foreach (KeyValuePair<int, KeyValuePair<CommandResult, int>> keyValuePair in this.ordinalMap.ToList<KeyValuePair<int, KeyValuePair<CommandResult, int>>>())
+          {
+            if (!object.ReferenceEquals((object) keyValuePair.Value.Key, (object) this.parentReader))
+              this.ordinalMap[keyValuePair.Key] = new KeyValuePair<CommandResult, int>(this.variantReader, keyValuePair.Value.Value);
+          }
+          // With waitForFilledVariant, the first variant that reports rows is positioned on its
+          // first row and becomes the last one used; stopped makes the next call report end of
+          // data.
+          if (this.waitForFilledVariant && this.variantReader.IsUpdatable())
+          {
+            this.variantReader.IsEditable();
+            this.stopped = true;
+            break;
+          }
+          // flag1 is true when the variant produced no row, so the loop tries the next variant or
+          // parent row instead of returning an empty row.
+          flag1 = this.variantReader != null ? !this.variantReader.IsEditable() : true;
+        }
+        catch (Exception ex)
+        {
+          // Fatal shim errors are always rethrown; other failures are skipped only when
+          // ignoreErrors is set, leaving variantReader null so the loop moves on.
+          if (ex is SqlShimException && ((SqlShimException) ex).IsFatal)
+            throw;
+          else if (this.ignoreErrors)
+            this.variantReader = (CommandResult) null;
+          else
+            throw;
+        }
+        finally
+        {
+          // Runs even when the query throws, so a failing variant is not retried forever.
+          this.variantIndex = this.variantIndex + 1;
+        }
+        if (this.variantReader != null && !flag1)
+          break;
+      }
+      while (!this.mergeSequentially);
+      return true;
+    }
+
+    /// <summary>
+    /// Resolves ordinal to the reader that owns the column and rewrites it to that reader's
+    /// ordinal. Lookup uses the alias when set, otherwise the name.
+    /// </summary>
+    private CommandResult ResolveSource(ref int ordinal)
+    {
+      int num;
+      if (!this.ordinalMap.ContainsKey(ordinal))
+      {
+        // Without an open variant reader nothing is cached, so the column can still bind to a
+        // variant reader opened later.
+        if (this.variantReader != null)
+        {
+          num = ordinal;
+          if (this.variantReader.TryGetOrdinal(!string.IsNullOrEmpty(this.GetFields()[ordinal].Alias) ? this.GetFields()[ordinal].Alias : this.GetFields()[ordinal].Name, out num))
+          {
+            this.ordinalMap.Add(ordinal, new KeyValuePair<CommandResult, int>(this.variantReader, num));
+            ordinal = num;
+            return this.variantReader;
+          }
+          // A column missing from the variant reader is pinned to the parent permanently; the
+          // retarget loop in IsEditable skips parent entries.
+          this.ordinalMap.Add(ordinal, new KeyValuePair<CommandResult, int>(this.parentReader, ordinal));
+          return this.parentReader;
+        }
+        return this.parentReader;
+      }
+      var keyValuePair = this.ordinalMap[ordinal];
+      ordinal = keyValuePair.Value;
+      return keyValuePair.Key;
+    }
+
+    public override bool GetBoolean(int i)
+    {
+      return this.ResolveSource(ref i).GetBoolean(i);
+    }
+
+    public override DateTime GetDateTime(int i)
+    {
+      return this.ResolveSource(ref i).GetDateTime(i);
+    }
+
+    public override byte GetByte(int i)
+    {
+      return this.ResolveSource(ref i).GetByte(i);
+    }
+
+    public override long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferoffset, int length)
+    {
+      return this.ResolveSource(ref i).GetBytes(i, fieldOffset, buffer, bufferoffset, length);
+    }
+
+    public override char GetChar(int i)
+    {
+      return this.ResolveSource(ref i).GetChar(i);
+    }
+
+    public override long GetChars(int i, long fieldoffset, char[] buffer, int bufferoffset, int length)
+    {
+      return this.ResolveSource(ref i).GetChars(i, fieldoffset, buffer, bufferoffset, length);
+    }
+
+    public override decimal GetDecimal(int i)
+    {
+      return this.ResolveSource(ref i).GetDecimal(i);
+    }
+
+    public override double GetDouble(int i)
+    {
+      return this.ResolveSource(ref i).GetDouble(i);
+    }
+
+    public override float GetFloat(int i)
+    {
+      return this.ResolveSource(ref i).GetFloat(i);
+    }
+
+    public override Guid GetGuid(int i)
+    {
+      return this.ResolveSource(ref i).GetGuid(i);
+    }
+
+    public override short GetInt16(int i)
+    {
+      return this.ResolveSource(ref i).GetInt16(i);
+    }
+
+    public override int GetInt32(int i)
+    {
+      return this.ResolveSource(ref i).GetInt32(i);
+    }
+
+    public override long GetInt64(int i)
+    {
+      return this.ResolveSource(ref i).GetInt64(i);
+    }
+
+    public override string GetString(int i)
+    {
+      return this.ResolveSource(ref i).GetString(i);
+    }
+
+    public override object GetValue(int i)
+    {
+      return this.ResolveSource(ref i).GetValue(i);
+    }
+
+    public override bool IsDBNull(int i)
+    {
+      CommandResult source = this.ResolveSource(ref i);
+      // Once the source reader is past its last row, every column reads as null instead of reading
+      // a stale or missing row.
+      if (source.IsReadable())
+        return true;
+      return source.IsDBNull(i);
+    }
+  }
+}

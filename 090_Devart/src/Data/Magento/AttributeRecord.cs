@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using System.Data;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.Magento
+{
+  internal class AttributeRecord : XmlResponseHelper
+  {
+    internal AttributeRecord(IConnection conn, TableInfo table, ColumnList fields, CommandContext context)
+      : base(conn, table, fields, null, context)
+    { }
+
+    /// <summary>
+    /// Issues one request for the set list, one per set for its attribute ids, and one info request
+    /// for each distinct attribute id. It emits one row per set and attribute pair, tagged with
+    /// that set's set_id.
+    /// </summary>
+    protected override bool LoadAttributes()
+    {
+      List<XElement> enumerator = new List<XElement>();
+      Dictionary<string, List<string>> setAttributes = new Dictionary<string, List<string>>();
+      List<string> setNames = new List<string>();
+
+      MagentoXmlWriter cmdSetList = new MagentoXmlWriter();
+      cmdSetList.WriteSessionElement("catalogProductAttributeSetList", context.GetParameterValue(":apiSessionId"), "q1");
+      cmdSetList.WriteEndElement();
+      XDocument doc = connection.SendRequest(cmdSetList, context);
+
+      // Single throws if an item has no set_id or more than one. A repeated set_id in the response
+      // makes the Add below throw.
+      foreach (XElement el in doc.Descendants(XName.Get("item")))
+        setNames.Add(el.Descendants(XName.Get("set_id")).Single().Value);
+
+      foreach (string name in setNames)
+      {
+        setAttributes.Add(name, new List<string>());
+
+        MagentoXmlWriter cmdAttributeList = new MagentoXmlWriter();
+        cmdAttributeList.WriteSessionElement("catalogProductAttributeList", context.GetParameterValue(":apiSessionId"), "q1");
+        cmdAttributeList.WriteEntry("setId", "");
+        cmdAttributeList.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+        cmdAttributeList.WriteStringArray();
+        cmdAttributeList.WriteValue(name, DbType.String, null);
+        cmdAttributeList.WriteEndElement();
+        cmdAttributeList.WriteEndElement();
+        
+        doc = connection.SendRequest(cmdAttributeList, context);
+        foreach (XElement el in doc.Descendants(XName.Get("item")))
+        {
+          string attrId = el.Descendants(XName.Get("attribute_id")).Single().Value;
+          setAttributes[name].Add(attrId);
+        }
+      }
+
+      // Caches each attribute's info by id, so an attribute shared by several sets is fetched only
+      // once.
+      Dictionary<string, XElement> attributes = new Dictionary<string, XElement>();
+      foreach (var pair in setAttributes)
+      {
+        foreach (string attrId in pair.Value)
+        {
+          if (attributes.ContainsKey(attrId))
+          {
+            // Parsing a string copy gives each row its own element, so adding set_id never touches
+            // the cached original or rows from other sets.
+            XElement newParsedEl = XElement.Parse(attributes[attrId].ToString());
+            newParsedEl.Add(new XElement("set_id", pair.Key));
+            enumerator.Add(newParsedEl);
+          }
+          else
+          {
+            MagentoXmlWriter cmdAttributeList = new MagentoXmlWriter();
+            cmdAttributeList.WriteSessionElement("catalogProductAttributeInfo", context.GetParameterValue(":apiSessionId"), "q1");
+            cmdAttributeList.WriteEntry("attribute", "");
+            cmdAttributeList.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+            cmdAttributeList.WriteStringArray();
+            cmdAttributeList.WriteValue(attrId, DbType.String, null);
+            cmdAttributeList.WriteEndElement();
+            cmdAttributeList.WriteEndElement();
+
+            doc = connection.SendRequest(cmdAttributeList, context);
+            foreach (XElement el in doc.Descendants(XName.Get("result")))
+            {
+              // The cache copy is taken before set_id is appended, so cached entries stay free of
+              // set_id. If a response held two result elements, the second Add would throw on the
+              // duplicate key.
+              attributes.Add(attrId, XElement.Parse(el.ToString()));
+
+              el.Add(new XElement("set_id", pair.Key));
+              enumerator.Add(el);
+            }            
+          }
+        }
+      }
+
+      totalCount += enumerator.Count;
+      this.enumerator = enumerator.GetEnumerator();
+      // Because totalCount accumulates, a later call can return true even when this call found no
+      // rows.
+      return totalCount > 0;
+    }
+  }
+}

@@ -1,0 +1,15 @@
+using System.Data;
+
+namespace Devart.Data.Magento {
+
+  /// <summary>
+  /// Adds no behaviour of its own; every call goes to DataReaderBase.
+  /// </summary>
+  internal sealed class MagentoDataReader : DataReaderBase {
+
+    internal MagentoDataReader(MagentoCommand command, CommandResult result, CommandBehavior behavior)
+      : base(command, result, behavior)
+    {
+    }
+  }
+}

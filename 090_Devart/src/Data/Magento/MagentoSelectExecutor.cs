@@ -1,0 +1,110 @@
+using Devart.Data.Expressions;
+
+namespace Devart.Data.Magento
+{
+  #region MagentoSelectExecutor
+
+  internal sealed class MagentoSelectExecutor : QueryExecutorBase<IConnection, MagentoOptions>
+  {
+    #region Constructor
+
+    internal MagentoSelectExecutor(IConnection source, SqlUnion node, bool queryMultiple)
+      : base(source, node, queryMultiple, null)
+    {
+    }
+
+    internal MagentoSelectExecutor(IConnection source, SqlSelect node, bool queryMultiple)
+      : base(source, node, queryMultiple, null)
+    {
+    }
+
+    #endregion
+
+    #region Abstract members  implementation
+    protected override SqlSelect RewriteSelect(SqlSelect sqlSelect)
+    {
+      return QueryRewriter.Rewrite(OwnerCommand, sqlSelect);
+    }
+
+    /// <summary>
+    /// If dropping ORDER BY lets the rewriter produce a query, that query is returned with its
+    /// remaining filters intact. Otherwise all filtering, grouping, distinct and limit are removed
+    /// too.
+    /// </summary>
+    protected override SqlSelect StripFilters(SqlSelect sqlSelect)
+    {
+      var result = (SqlSelect)sqlSelect.Clone();
+
+      if (result.OrderBy != null)
+      {
+        result.OrderBy = null;
+
+        var resultWithoutOrdering = QueryRewriter.Rewrite(OwnerCommand, result);
+        if (resultWithoutOrdering != null)
+          return resultWithoutOrdering;
+      }
+
+      result.GroupBy = null;
+      result.Having = null;
+      result.IsDistinct = false;
+      result.Limit = null;
+      result.Where = null;
+
+      return result;
+    }
+
+    protected override QueryExecutor CreateCursor(SqlSelect sqlSelect)
+    {
+      return new MagentoSelectCursor(this, sqlSelect);
+    }
+
+    /// <summary>
+    /// The reader type is chosen by table name: ProductAttributes and Categories get dedicated
+    /// records, and every other table goes through EntityRecord.
+    /// </summary>
+    protected override DataRecord CreateTableReader(IConnection source, TableInfo table, ColumnList columns, MagentoOptions options, CommandContext context)
+    {
+      // The options object is assumed to be a MagentoXmlWriter; the cast throws if it is not.
+      MagentoXmlWriter writer = (MagentoXmlWriter)(object)options;
+
+      // Define statement types depending on data member name
+
+      if (table.Name == "ProductAttributes")
+        return new AttributeRecord(source, table, columns, context);
+
+      if (table.Name == "Categories")
+        return new ProductRecord(source, table, columns, writer, context);
+
+      return new EntityRecord(source, table, columns, writer, context);
+    }
+    #endregion
+
+    private sealed class MagentoSelectCursor : QueryExecutorBase<IConnection, MagentoOptions>.SelectCursorBase
+    {
+      MagentoOptions options;
+      QueryExecutorBase<IConnection, MagentoOptions> executor;
+
+      internal MagentoSelectCursor(QueryExecutorBase<IConnection, MagentoOptions> source, SqlSelect node)
+        : base(source.Connection, node)
+      {
+        this.executor = source;
+      }
+
+      /// <summary>
+      /// Options are stored so CreateResult can reuse the same request; CreateOptions must run
+      /// first.
+      /// </summary>
+      protected override MagentoOptions CreateOptions(SqlSelect sqlSelect, CommandContext context)
+      {
+        options = MagentoQueryBuilder.BuildSelectRequest(Table, sqlSelect, context);
+        return options;
+      }
+
+      protected override CommandResult CreateResult(CommandContext context)
+      {
+        return executor.ExecuteSelect(Connection, Table, Columns, options, context);
+      }
+    }
+  }
+  #endregion MagentoSelectExecutor
+}

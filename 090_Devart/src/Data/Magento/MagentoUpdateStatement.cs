@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Xml.Linq;
+
+using Devart.Data;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.Magento
+{
+  #region MagentoUpdateStatement class
+  internal sealed class MagentoUpdateStatement : ModelCommandBase<IConnection, MagentoXmlWriter>
+  {
+    internal MagentoUpdateStatement(IConnection source, SqlUpdate node)
+      : base(source, node)
+    {
+    }
+
+    protected override bool IsStandardTable
+    {
+      get { return !string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase); }
+    }
+
+    /// <summary>
+    /// CustomerAddresses filters on the key plus customer_id; Categories filters on the key plus
+    /// the sort and menu fields.
+    /// </summary>
+    protected override ColumnInfo[] GetFilteredFields(TableInfo table)
+    {
+      if (string.Equals(table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase))
+        return table.Fields.Where(item => item.Primary || (item.Name == "customer_id")).ToArray();
+      if (string.Equals(table.Name, "Categories", StringComparison.InvariantCultureIgnoreCase))
+      {
+        return table.Fields.Where(item => item.Primary || (item.Name == "default_sort_by") || (item.Name == "available_sort_by") || (item.Name == "include_in_menu")).ToArray();
+      }
+      return base.GetFilteredFields(table);
+    }
+
+    protected override QueryExecutor CreateUpdateCursor(SqlUpdate node)
+    {
+      return new MagentoUpdateCursor(Connection, node);
+    }
+
+    #region MagentoUpdateCursor class
+    private sealed class MagentoUpdateCursor : ModelCommandBase<IConnection, MagentoXmlWriter>.ExecutorBase
+    {
+      internal MagentoUpdateCursor(IConnection source, SqlUpdate node)
+        : base(source, node)
+      {
+      }
+
+      protected override MagentoXmlWriter CreateOptions(SqlUpdate node, CommandContext context)
+      {
+        return MagentoQueryBuilder.BuildDmlRequest(Table, node, context);
+      }
+
+      /// <summary>
+      /// With identity output, the id comes from the request's key column when type info exists,
+      /// otherwise from the response's result element. For CustomerAddresses the full address is
+      /// fetched back instead. Without identity, one affected row is reported.
+      /// </summary>
+      protected override CommandResult ExecuteUpdate(CommandContext context)
+      {
+        XDocument document = Connection.UpdateData(Request, context);
+
+        if (this.IsIdentity)
+        {
+          string actualId;
+          if (Request.TypeInfo != null)
+          {
+            ColumnList filter = new ColumnList();
+            // Single() requires exactly one primary-key field in the table.
+            var primaryColumnName = Table.Fields.Single(item => item.Primary);
+
+            filter.Add(primaryColumnName.Name, Table.Name, "", primaryColumnName.DbType);
+            if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase))
+              filter.Add("customer_id", "CustomerAddresses", "", DbType.String);
+
+            ColumnBase getStringProcessor = new ColumnBase(Request.TypeInfo, filter, context);
+            getStringProcessor.ProcessStringData();
+            actualId = getStringProcessor.GetString(0);
+
+            if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && !IsPrimaryKeySet)
+            {
+              // Index 1 exists only because customer_id was added to the filter for this table.
+              string customerId = getStringProcessor.GetString(1);
+              #region Get CustomerAddress data
+              MagentoXmlWriter writer = new MagentoXmlWriter();
+              writer.ItemName = "info";
+              writer.WriteSessionElement("customerAddressInfo", context.GetParameterIndex(":apiSessionId"), "q1");
+              writer.WriteStartElement("addressId", "");
+              writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+              writer.CloseStartElement();
+              writer.WriteValue(actualId, DbType.String, null);
+              writer.WriteEndElement();
+              writer.WriteEndElement();
+
+              List<XElement> addresses = new List<XElement>();
+              EntityRecord.CollectElements("info", Connection.CallCustomerAddressInfo(writer, context).Nodes(), addresses);
+              foreach (XElement address in addresses)
+                address.Add(new XElement("customer_id", customerId));
+              return new SetResult(new LoaderColumnCollection(Table, addresses, Columns), 1);
+              #endregion
+            }
+          }
+          else
+            actualId = document.Descendants(XName.Get(Request.ResultName)).Single().Value;
+
+          return CreateValueResult(new string[] { actualId });
+        }
+
+        return new CountResult(1);
+      }
+
+      /// <summary>
+      /// Sends one update per reader row. Results keep row order, with an empty string for rows
+      /// without identity. For CustomerAddresses without a set key, the row count is the number of
+      /// fetched address nodes, not the number of rows.
+      /// </summary>
+      protected override CommandResult ExecuteBatchUpdate(DataReader reader)
+      {
+        List<string> results = new List<string>();
+        List<XElement> resultNodes = new List<XElement>();
+        while (reader.Next())
+        {
+          XDocument document = Connection.UpdateData(Request, reader);
+          if (this.IsIdentity)
+          {
+            if (Request.TypeInfo != null)
+            {
+              ColumnList filter = new ColumnList();
+              var primaryColumnName = Table.Fields.Single(item => item.Primary);
+
+              filter.Add(primaryColumnName.Name, Table.Name, "", primaryColumnName.DbType);
+
+              if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase))
+                filter.Add("customer_id", "CustomerAddresses", "", DbType.String);
+
+              ColumnBase getStringProcessor = new ColumnBase(Request.TypeInfo, filter, reader);
+
+              getStringProcessor.ProcessStringData();
+              results.Add(getStringProcessor.GetString(0));
+              if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && !this.IsPrimaryKeySet)
+              {
+                string customerId = getStringProcessor.GetString(1);
+
+                #region Get CustomerAddress data
+                MagentoXmlWriter writer = new MagentoXmlWriter();
+                writer.ItemName = "info";
+                writer.WriteSessionElement("customerAddressInfo", reader.GetParameterIndex(":apiSessionId"), "q1");
+                writer.WriteStartElement("addressId", "");
+                writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+                writer.CloseStartElement();
+                writer.WriteValue(getStringProcessor.GetString(0), DbType.String, null);
+                writer.WriteEndElement();
+                writer.WriteEndElement();
+
+                List<XElement> productIdNodes = new List<XElement>();
+                EntityRecord.CollectElements("info", Connection.CallCustomerAddressInfo(writer, reader).Nodes(), productIdNodes);
+
+                foreach (XElement address in productIdNodes)
+                  address.Add(new XElement("customer_id", customerId));
+
+                resultNodes.AddRange(productIdNodes);
+                #endregion
+              }
+            }
+            else
+              results.Add(document.Descendants(XName.Get(Request.ResultName)).Single().Value);
+          }
+          else
+            results.Add("");
+        }
+        if (this.IsIdentity)
+        {
+          if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && !this.IsPrimaryKeySet)
+            return new SetResult(new LoaderColumnCollection(Table, resultNodes, Columns), resultNodes.Count);
+
+          return CreateValueResult(results.ToArray());
+        }
+        return new CountResult(results.Count);
+      }
+    }
+    #endregion
+  }
+  #endregion MagentoUpdateStatement class
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.Magento
+{
+  internal class ProductRecord : XmlResponseHelper
+  {
+    internal ProductRecord(IConnection conn, TableInfo table, ColumnList fields, MagentoXmlWriter request, CommandContext context)
+      : base(conn, table, fields, request, context)
+    { }
+
+    /// <summary>
+    /// Reads every element named after the request's ItemName, at any depth, into memory.
+    /// totalCount accumulates across calls rather than being reset.
+    /// </summary>
+    protected override IEnumerator<XElement> ReadItems(XDocument doc)
+    {
+      List<XElement> res = new List<XElement>();
+      foreach (XElement el in doc.Descendants(XName.Get(request.ItemName)))
+        res.Add(el);
+      totalCount += res.Count;
+
+      return res.GetEnumerator() as IEnumerator<XElement>;
+    }
+
+    /// <summary>
+    /// default_sort_by with the value "position" is reported as null when the current row's
+    /// available_sort_by is missing, empty or has no item children. Otherwise a value is null only
+    /// when its string is null.
+    /// </summary>
+    public override bool IsDBNull(int i)
+    {
+      string val = GetFieldValueString(i);
+      EntityColumn field = fields[i];
+      if (field.GetColumnName() == "default_sort_by" && String.Equals(val, "position"))
+      {
+        XElement row = enumerator.Current;
+        var res = row.Element(XName.Get("available_sort_by"));
+        if (res == null || res.IsEmpty || res.Elements(XName.Get("item")).Count() == 0)
+          return true;
+      }
+
+      return val == null;
+    }
+  }
+}

@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Data;
+
+using Devart.Data.Magento;
+
+namespace Devart.Data.Magento
+{
+  
+  internal sealed class ShipmentTrackDelete : DeleteCommandBase<IConnection, MagentoXmlWriter>
+  {
+    private static Func<ColumnInfo, bool> trackKeyFilter;
+
+    internal ShipmentTrackDelete(IConnection connection, Devart.Data.Expressions.SqlDelete statement)
+      : base(connection, statement)
+    {
+    }
+
+    protected override ColumnCollectionBase CreateCommand(Devart.Data.Expressions.SqlDelete statement)
+    {
+      return new ShipmentTrackDelete.ShipmentTrackRowDeleter(this.g(), statement);
+    }
+
+    protected override ColumnInfo[] GetTableColumns(TableInfo table)
+    {
+      // The table name is compared ignoring case, so any casing of SalesOrderShipmentTracks gets
+      // the narrowed column list.
+      if (string.Equals(table.Name, "SalesOrderShipmentTracks", StringComparison.InvariantCultureIgnoreCase))
+      {
+        ICollection<ColumnInfo> fields = table.Fields;
+        // The delegate is cached in a static field on first use; if two threads race here, each
+        // builds an equal delegate and either one may be kept.
+        if (trackKeyFilter == null)
+          trackKeyFilter = new Func<ColumnInfo, bool>(ShipmentTrackDelete.IsTrackKeyColumn);
+        Func<ColumnInfo, bool> filter = trackKeyFilter;
+        // For shipment tracks, only the primary key and shipment_increment_id columns are kept, so
+        // the delete is keyed by both the record key and its shipment number.
+        return System.Linq.Enumerable.ToArray<ColumnInfo>(System.Linq.Enumerable.Where<ColumnInfo>((IEnumerable<ColumnInfo>) fields, filter));
+      }
+      else
+        return base.GetTableColumns(table);
+    }
+
+    private static bool IsTrackKeyColumn(ColumnInfo column)
+    {
+      // The shipment number column is matched by exact, case-sensitive name.
+      return column.Primary || column.Name == "shipment_increment_id";
+    }
+
+    private sealed class ShipmentTrackRowDeleter : DeleteCommandBase<IConnection, MagentoXmlWriter>.DeleteExecutorBase
+    {
+      internal ShipmentTrackRowDeleter(IConnection connection, Devart.Data.Expressions.SqlDelete statement)
+        : base(connection, statement)
+      {
+      }
+
+      protected override MagentoXmlWriter CreateStatement(Devart.Data.Expressions.SqlDelete statement, CommandContext context)
+      {
+        return MagentoQueryBuilder.BuildDmlRequest(this.d(), (Devart.Data.Expressions.SqlDmlStatement) statement, context);
+      }
+
+      protected override CommandResult DeleteSingle(CommandContext context)
+      {
+        // Each row adds one to the count only when the delete call returns true, so the result is
+        // either 0 or 1.
+        if (this.g().h2(this.f(), context))
+          return new CountResult(1);
+        else
+          return new CountResult(0);
+      }
+
+      protected override CommandResult DeleteMultiple(DataReader reader)
+      {
+        int deleted = 0;
+        // Rows are read until the reader is exhausted; if no rows are returned, the count is 0 and
+        // no delete is attempted.
+        while (reader.boc())
+        {
+          if (this.g().h2(this.f(), reader))
+            ++deleted;
+        }
+        return new CountResult(deleted);
+      }
+    }
+  }
+}
+namespace Devart.Data.Expressions
+{
+  internal sealed class SqlStoredProcedure : SqlNode
+  {
+    internal string Name;
+    internal List<SqlNode> Arguments;
+
+    internal SqlStoredProcedure()
+      : base(SqlNodeType.StoredProcedure)
+    {
+    }
+
+    internal SqlStoredProcedure(List<SqlNode> arguments)
+      : base(SqlNodeType.StoredProcedure)
+    {
+      this.Arguments = arguments;
+    }
+
+    public override object Clone()
+    {
+      SqlStoredProcedure sqlStoredProcedure = new SqlStoredProcedure();
+      sqlStoredProcedure.Name = this.Name;
+      if (this.Arguments != null)
+      {
+        // Each argument node is cloned too, so rewriting the copy leaves the original's arguments
+        // untouched; a null argument list stays null.
+        sqlStoredProcedure.Arguments = new System.Collections.Generic.List<SqlNode>(this.Arguments.Count);
+        foreach (SqlNode sqlNode in this.Arguments)
+          sqlStoredProcedure.Arguments.Add((SqlNode) sqlNode.Clone());
+      }
+      return sqlStoredProcedure;
+    }
+
+    internal override SqlNode Accept(SqlRewriter visitor)
+    {
+      return visitor.VisitStoredProcedure(this);
+    }
+
+    internal override void Accept(SqlVisitor visitor)
+    {
+      visitor.VisitStoredProcedure(this);
+    }
+  }
+}
+namespace Devart.Data.Magento
+{
+  internal sealed class FakeDeletedProcedure : ProcedureBinderBase<IConnection>
+  {
+    private const string FakeDeletedName = "getfakedeleted";
+
+    public FakeDeletedProcedure(IConnection connection, Devart.Data.Expressions.SqlStoredProcedure procedure)
+      : base(connection, procedure)
+    {
+    }
+
+    protected override System.Collections.Generic.List<System.Data.DbType> GetParameterTypes(string procedureName)
+    {
+      string lowered = procedureName.ToLowerInvariant();
+      string key = lowered;
+      // Only getfakedeleted declares a parameter list, and it holds one string, the table name;
+      // any other name gets null.
+      if (lowered != null && key == "getfakedeleted")
+      {
+        List<System.Data.DbType> list = new List<System.Data.DbType>();
+        list.Add(System.Data.DbType.String);
+        return list;
+      }
+      else
+        return null;
+    }
+
+    protected override ColumnCollectionBase CreateExecutor(Devart.Data.Expressions.SqlStoredProcedure procedure)
+    {
+      return new FakeDeletedProcedure.FakeDeletedExecutor(this.g(), procedure);
+    }
+
+    private sealed class FakeDeletedExecutor : ExecutorBase
+    {
+      private string procedureName;
+      private string[] argumentNames;
+      private IConnection connection;
+      private static Func<Devart.Data.Expressions.SqlNode, string> parameterNameSelector;
+      private static Func<ColumnInfo, bool> primaryColumnFilter;
+
+      internal FakeDeletedExecutor(IConnection connection, Devart.Data.Expressions.SqlStoredProcedure procedure)
+      {
+        this.connection = connection;
+        this.procedureName = procedure.Name.ToLower();
+        FakeDeletedProcedure.FakeDeletedExecutor executor = this;
+        System.Collections.Generic.List<Devart.Data.Expressions.SqlNode> arguments = procedure.Arguments;
+        if (FakeDeletedProcedure.FakeDeletedExecutor.parameterNameSelector == null)
+          FakeDeletedProcedure.FakeDeletedExecutor.parameterNameSelector = new Func<Devart.Data.Expressions.SqlNode, string>(FakeDeletedExecutor.GetParameterName);
+        Func<Devart.Data.Expressions.SqlNode, string> func = FakeDeletedProcedure.FakeDeletedExecutor.parameterNameSelector;
+        // Every argument is cast to SqlParameter when the names are collected, so a literal or any
+        // other node kind fails here rather than at execution.
+        string[] strArray = System.Linq.Enumerable.ToArray<string>(System.Linq.Enumerable.Select<Devart.Data.Expressions.SqlNode, string>((IEnumerable<Devart.Data.Expressions.SqlNode>)arguments, func));
+        executor.argumentNames = strArray;
+        // The name check runs after the argument names are collected, so a bad argument can throw
+        // before the unsupported-name error does.
+        if (this.procedureName.ToLowerInvariant() != "getfakedeleted")
+          throw new NotSupportedException(string.Format("Stored procedure '{0}' clause is not supported.", (object) this.procedureName));
+      }
+
+      public override CommandResult Execute(CommandContext context, ExecutionContext executionContext)
+      {
+        string lowered = this.procedureName.ToLowerInvariant();
+        string key = lowered;
+        if (lowered != null && key == "getfakedeleted")
+        {
+          // Only the first argument is read, and its value is taken as the table name; the call
+          // therefore needs at least one parameter argument.
+          string tableName = (string) context.fn(this.argumentNames[0]).br3();
+          ICollection<ColumnInfo> fields = this.connection.a().bo1(tableName).Fields;
+          if (FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter == null)
+            FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter = new Func<ColumnInfo, bool>(FakeDeletedExecutor.IsPrimaryColumn);
+          Func<ColumnInfo, bool> func = FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter;
+          // Single throws when the table has no primary column or more than one, so this procedure
+          // only works for tables with exactly one primary key column.
+          ColumnInfo keyColumn = System.Linq.Enumerable.Single<ColumnInfo>((IEnumerable<ColumnInfo>)fields, func);
+          ColumnList columns = new ColumnList();
+          columns.Add(new ColumnDescriptor(keyColumn));
+          columns.b();
+          // The result always has zero rows; the one key column only gives callers the shape of
+          // the table's primary key.
+          int[] values = new int[0];
+          return new ValueResult<int>(columns, 0, values);
+        }
+        else
+          throw new InvalidOperationException(this.procedureName);
+      }
+
+      protected override void Dispose(bool disposing)
+      {
+        if (!disposing)
+          return;
+        // The connection is released only on explicit disposal; it is not disposed here.
+        this.connection = null;
+      }
+
+      private static string GetParameterName(Devart.Data.Expressions.SqlNode node)
+      {
+        return ((Devart.Data.Expressions.SqlParameter) node).Name;
+      }
+
+      private static bool IsPrimaryColumn(ColumnInfo column)
+      {
+        return column.Primary;
+      }
+    }
+  }
+}

@@ -1,0 +1,96 @@
+namespace Devart.Data.Magento2
+{
+    using System.IO;
+
+    /// <summary>
+    /// Column metadata for an API-backed field; its binary layout follows the base column data and
+    /// must be read back in the same order.
+    /// </summary>
+    internal sealed class ApiField : DbColumn
+    {
+        public ApiField()
+        {
+            this.i(true);
+            this.n(false);
+            OnlyEqualFilterSupports = false;
+            this.m(false);
+            AccessKeyField = false;
+            ExtendedInfoField = false;
+        }
+
+        public string ApiName { get; set; }
+
+        public string[] APIPath { get; set; }
+
+        public string DMLBodyName { get; set; }
+
+        public bool RequiredForUpdate { get; set; }
+
+        public bool OnlyEqualFilterSupports { get; set; }
+
+        public bool AccessKeyField { get; set; }
+
+        public bool ExtendedInfoField { get; set; }
+
+        public bool IntBackendType { get; set; }
+
+        public string ArrayObject { get; set; }
+
+        /// <summary>
+        /// Only a non-null, non-empty path counts as complex; an empty array is treated like null.
+        /// </summary>
+        internal bool IsComplexType => this.APIPath is { Length: > 0 };
+
+        public override void Serialize(BinaryWriter bw)
+        {
+            base.Serialize(bw);
+
+            // Null strings are written as empty ones, so after a round trip ApiName and
+            // ArrayObject come back as empty strings, never null.
+            bw.Write(this.ApiName ?? string.Empty);
+            bw.Write(this.RequiredForUpdate);
+            bw.Write(this.OnlyEqualFilterSupports);
+            bw.Write(this.AccessKeyField);
+            bw.Write(this.ExtendedInfoField);
+            bw.Write(this.IntBackendType);
+            bw.Write(this.ArrayObject ?? string.Empty);
+            if (this.APIPath == null)
+            {
+                // The count -1 marks a null path. BinaryWriter cannot write a null string, so
+                // every path element must be non-null.
+                bw.Write(-1);
+            }
+            else
+            {
+                bw.Write(this.APIPath.Length);
+                foreach (string s in this.APIPath)
+                {
+                    bw.Write(s);
+                }
+            }
+        }
+
+        public override void Deserialize(BinaryReader br)
+        {
+            base.Deserialize(br);
+
+            this.ApiName = br.ReadString();
+            this.RequiredForUpdate = br.ReadBoolean();
+            this.OnlyEqualFilterSupports = br.ReadBoolean();
+            this.AccessKeyField = br.ReadBoolean();
+            this.ExtendedInfoField = br.ReadBoolean();
+            this.IntBackendType = br.ReadBoolean();
+            this.ArrayObject = br.ReadString();
+            int count = br.ReadInt32();
+            // Both -1 and 0 leave APIPath unset, so a saved empty array reloads as null.
+            if (count > 0)
+            {
+                this.APIPath = new string[count];
+                for (int i = 0; i < count; i++)
+                {
+                    this.APIPath[i] = br.ReadString();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using Devart.Data.Expressions;
+using Devart.Data.Magento;
+
+namespace Devart.Data.Magento2
+{
+  internal sealed class DeleteCommandBuilder : DeleteCommandBase<StoreContext, MagentoEntity>
+  {
+    internal DeleteCommandBuilder(StoreContext command, SqlDelete deleteNode)
+      : base(command, deleteNode)
+    {
+    }
+
+    protected override ColumnCollectionBase CreateCommandBuilder(SqlDelete node)
+    {
+      return new DeleteExecutor(this, node);
+    }
+
+    protected override ColumnInfo[] GetDeleteColumns(TableInfo table)
+    {
+      var idParams = table.Fields.OfType<ApiField>().Where(p => p.IsPrimaryKey || p.IsDetailPrimaryKey).ToList();
+
+      if (table.Name != "ProductDownloadableLinks" && table.Name != "ProductDownloadableLinkSamples")
+      {
+        foreach (var param in ((EntityLink)table).ResolveLinkChain().Keys.ToArray())
+          if (!idParams.Contains(param))
+            idParams.Add(param);
+      }
+
+      return idParams.ToArray();
+    }
+
+    private sealed class DeleteExecutor : DeleteCommandBase<StoreContext, MagentoEntity>.DeleteExecutorBase
+    {
+      internal DeleteExecutor(DeleteCommandBuilder owner, SqlDelete node)
+        : base(owner.Command, node)
+      {
+      }
+
+      protected override MagentoEntity ResolveStatement(SqlDelete node, CommandContext context)
+      {
+        return QueryFactory.TranslateDml(Table, node, context);
+      }
+
+      protected override CommandResult ExecuteDelete(CommandContext context)
+      {
+        try
+        {
+          Command.ExecuteRequest((MagentoRequestBuilder)Entity, context);
+        }
+        catch (MagentoException ex)
+        {
+          bool alreadyMissing = ex.Message.StartsWith("No such entity")
+            || ex.Message.EndsWith(" doesn't exist")
+            || ex.Message.EndsWith("Category does not contain specified product")
+            || ex.Message.EndsWith("There is no downloadable sample with provided ID.")
+            || (Table.Name == "SalesOrderShipmentTracks" && ex.Message.StartsWith("Server internal error. See details in report api"));
+
+          if (!alreadyMissing)
+            throw;
+
+          return new MutationResult(0);
+        }
+
+        return new MutationResult(1);
+      }
+    }
+  }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Linq;
+using System.Data;
+using Devart.Data.Expressions;
+using System.Collections.Generic;
+
+namespace Devart.Data.Magento2
+{
+  internal sealed class FakeDeletedProcedure : ProcedureBinderBase<StoreContext>
+  {
+    private const string GetFakeDeletedProc = "getfakedeleted";
+
+    public FakeDeletedProcedure(StoreContext command, SqlStoredProcedure storedProc)
+      : base(command, storedProc)
+    {
+    }
+
+    #region Utility
+
+    protected override System.Collections.Generic.List<DbType> GetParameterTypes(string name)
+    {
+      switch (name.ToLowerInvariant())
+      {
+        case GetFakeDeletedProc:
+          {
+            List<DbType> list = new List<DbType>();
+            list.Add(DbType.String);
+            return list;
+          }
+      }
+
+      return null;
+    }
+
+    #endregion
+
+    #region Implementation
+
+    protected override ColumnCollectionBase CreateExecutor(SqlStoredProcedure node)
+    {
+      return new FakeDeletedExecutor(this.Command, node);
+    }
+
+    #endregion
+
+    private sealed class FakeDeletedExecutor : ExecutorBase
+    {
+      StoreContext command;
+      string name;
+      string[] argumentNames;
+
+      internal FakeDeletedExecutor(StoreContext command, SqlStoredProcedure node)
+      {
+        this.command = command;
+        this.name = node.Name.ToLower();
+        this.argumentNames = node.Arguments.Select(s => ((SqlParameter)s).Name).ToArray();
+
+        switch (name)
+        {
+          case GetFakeDeletedProc:
+            break;
+          default:
+            {
+              throw new NotSupportedException(string.Format("Stored procedure '{0}' clause is not supported.", name));
+            }
+        }
+      }
+
+      public override CommandResult Execute(CommandContext context, ExecutionContext executionContext)
+      {
+        switch (name.ToLowerInvariant())
+        {
+          case GetFakeDeletedProc:
+            string tableName = (string)context.GetParameter(argumentNames[0]).Value;
+            var field = command.Session.ResolveRESTTable(tableName).Fields.Single(x => x.Primary);
+            ParameterCollection info = new ParameterCollection();
+            FieldParameter col = new FieldParameter(field);
+            info.Add(col);
+            info.SetKeyInfo();
+            int[] resultSets = new int[0];
+            return new ValueResult<int>(info, 0, resultSets);
+        }
+        throw new InvalidOperationException(name);
+      }
+
+      protected override void ReleaseOwner(bool disposing)
+      {
+        if (disposing)
+        {
+          this.command = null;
+        }
+      }
+    }
+
+  }
+}

@@ -1,0 +1,128 @@
+using System;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.Magento2
+{
+  internal sealed class MagentoInsertCommand : InsertExecutorBase<StoreContext, MagentoEntity>
+  {
+    internal MagentoInsertCommand(
+      StoreContext context,
+      Devart.Data.Expressions.SqlInsert statement)
+      : base (context, statement)
+    { }
+
+    protected override QueryExecutor CreateOperation(Devart.Data.Expressions.SqlInsert statement)
+    {
+      return new MagentoInsertExecutor(Context, statement);
+    }
+
+    protected override bool SupportsReturning
+    {
+      get
+      {
+        return false;
+      }
+    }
+
+    private sealed class MagentoInsertExecutor : InsertExecutorBase<StoreContext, MagentoEntity>.InsertCursorBase
+    {
+      internal MagentoInsertExecutor(
+        StoreContext context,
+        Devart.Data.Expressions.SqlInsert statement)
+        : base (context, statement)
+      { }
+
+      protected override MagentoEntity CreateStatement(Devart.Data.Expressions.SqlInsert statement, Devart.Data.CommandContext sqlGenerator)
+      {
+        return QueryFactory.TranslateDml(Table, (Devart.Data.Expressions.SqlDmlStatement)statement, sqlGenerator);
+      }
+
+      protected override Devart.Data.CommandResult ExecuteInsert(Devart.Data.CommandContext sqlGenerator)
+      {
+        // Checked before any request is sent, so an unsupported table fails without inserting
+        // anything.
+        ValidateReturning();
+
+        try
+        {
+          JToken item = this.GetResult(CommandExec, sqlGenerator);
+
+          if (IsReturn)
+          {
+            // The service result for these tables is wrapped in an object so the reader sees a
+            // named column. For example, a TaxClasses result of 5 becomes {"class_id": 5}.
+            if (Table.Name == "ProductDownloadableLinks" ||
+                Table.Name == "ProductDownloadableLinkSamples" ||
+                Table.Name == "TaxClasses" ||
+                Table.Name == "ProductMedias" ||
+                Table.Name == "СonfigurableProductOptions")
+            {
+              JObject customItem = new JObject();
+              customItem.Add(Table.Name == "TaxClasses" ? "class_id" : "id", item);
+              item = customItem;
+            }
+
+            // The reader takes an array, so a single result becomes a one-element array.
+            JArray items = item as JArray;
+            if (items == null)
+            {
+              items = new JArray();
+              items.Add(item);
+            }
+
+            return new MagentoPagedReader(Context, Table, Parameters, items);
+          }
+          else
+            return new MutationResult(1);
+        }
+        catch (Devart.Data.Magento.MagentoException ex)
+        {
+          // Both missing-parent messages get one clearer text. The original's inner exception is
+          // kept. Other errors are rethrown unchanged.
+          if (ex.Message.StartsWith("No such entity") || ex.Message.EndsWith(" doesn't exist"))
+            throw new Devart.Data.Magento.MagentoException("One of the parent objects could not be found.", ex.InnerException);
+
+          throw;
+        }
+      }
+
+      private JToken GetResult(MagentoEntity command, Devart.Data.CommandContext sqlGenerator)
+      {
+        // The main command runs first. Its result fills the "@p_" parameters that the follow-up
+        // commands read, so this order must hold.
+        if (command is CompositeRequest)
+        {
+          CompositeRequest select = (CompositeRequest)command;
+          JToken item = GetResult(select.Command, sqlGenerator);
+
+          if (select.Parameters != null)
+          {
+            foreach (string parameterName in select.Parameters)
+            {
+              ApiField column = (ApiField)Table.ColumnByName(parameterName);
+              sqlGenerator.AddParameter("@p_" + column.GetParameterName()).SetValue(item[column.ApiName]);
+            }
+          }
+
+          foreach (MagentoEntity commandSelect in select.NextCommand)
+            GetResult(commandSelect, sqlGenerator);
+
+          // Only the main command's result is returned. Follow-up results are discarded.
+          return item;
+        }
+
+        return Context.Executor((MagentoRequestBuilder)command, sqlGenerator);
+      }
+
+      private void ValidateReturning()
+      {
+        if (IsReturn)
+        {
+          // Unlike the table check on returned results, this name match ignores case.
+          if (string.Equals(Table.Name, "CategoryProducts", StringComparison.InvariantCultureIgnoreCase) || string.Equals(Table.Name, "СonfigurableProductLinks", StringComparison.InvariantCultureIgnoreCase))
+            throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", Table.Name));
+        }
+      }
+    }
+  }
+}

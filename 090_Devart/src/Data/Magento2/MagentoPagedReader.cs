@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
+using System.Text;
+using Devart.Common;
+using Devart.Data.Expressions;
+using Devart.Data.Magento;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.Magento2
+{
+  internal partial class MagentoPagedReader : JsonRowReader
+  {
+    protected StoreContext apiClient;
+    protected EntityLink tableMetadata;
+    protected MagentoRequestBuilder request;
+    protected Devart.Data.CommandContext queryParams;
+    private int pageNumber;
+    private int pageSize;
+    private bool pagingDisabled;
+    private bool hasExtendedInfo;
+    
+    internal MagentoPagedReader(StoreContext client, TableInfo table, ColumnList fields, MagentoRequestBuilder requestBuilder, Devart.Data.CommandContext parameters)
+      : base(fields, 0)
+    {
+      this.apiClient = client;
+      this.tableMetadata = (EntityLink) table;
+      this.request = requestBuilder;
+      this.queryParams = parameters;
+      // A complete-set or unpaged request is read in one request without page parameters.
+      this.pagingDisabled = requestBuilder.IsCompleteSet() || !requestBuilder.IsPaged();
+      this.pageNumber = 1;
+      this.hasExtendedInfo = this.GetFields().Any<ColumnDescriptor>((Func<ColumnDescriptor, bool>)(field => ((ApiField) table.GetField(field.Name)).ExtendedInfoField));
+      if (!this.pagingDisabled)
+      {
+        // A custom limit is fetched as a single page of that size and paging stops after it.
+        if (parameters.fp(":customlimit"))
+        {
+          this.pageSize = (int)parameters.fn(":customlimit").br3();
+          this.pagingDisabled = true;
+          parameters.fn(requestBuilder.GetPageParameter()).br4(this.pageNumber);
+          parameters.fn(requestBuilder.GetLimitParameter()).br4(this.pageSize);
+        }
+        else
+          this.pageSize = 500;
+      }
+      this.FetchNextPage();
+    }
+
+    /// <summary>
+    /// Wraps an already loaded array, such as a nested array value, with no requests and no further
+    /// pages.
+    /// </summary>
+    internal MagentoPagedReader(StoreContext client, TableInfo table, ColumnList fields, JArray items)
+      : base(fields, items.Count<JToken>())
+    {
+      this.apiClient = client;
+      this.tableMetadata = (EntityLink) table;
+      this.pagingDisabled = true;
+      this.rows = items;
+      this.totalRows = items.Count;
+      this.rowIndex = -1;
+      this.pageNumber = 1;
+      this.hasMorePages = false;
+    }
+
+    protected override bool FetchNextPage()
+    {
+      // Page parameters are set only when the request declares the page parameter, so requests
+      // without paging are left unchanged.
+      if (!this.pagingDisabled && this.queryParams.fp(this.request.GetPageParameter()))
+      {
+        this.queryParams.fn(this.request.GetPageParameter()).br4(this.pageNumber);
+        this.queryParams.fn(this.request.GetLimitParameter()).br4(this.pageSize);
+      }
+      try
+      {
+        JToken jsonDoc = this.apiClient.hj(this.request, this.queryParams);
+        this.rows = this.ExtractItems(jsonDoc);
+        this.hasMorePages = this.rows != null && this.rows.Count > 0;
+        if (this.hasMorePages)
+        {
+          this.totalRows = this.rows.Count;
+          this.rowIndex = -1;
+          // More pages remain while total_count exceeds the rows covered so far. Example:
+          // total_count 1200 with page size 500 gives pages 1, 2, 3; after page 3, 1200 > 1500 is
+          // false.
+          this.hasMorePages = !this.pagingDisabled && (int) jsonDoc["total_count"] > this.pageNumber * this.pageSize;
+          ++this.pageNumber;
+          return true;
+        }
+        return false;
+      }
+      catch (MagentoException ex)
+      {
+        // For a complete-set request, a missing entity gives an empty result instead of an error.
+        if (this.request.IsCompleteSet() && (ex.Message.StartsWith("No such entity") || ex.Message.EndsWith(" doesn't exist")))
+        {
+          this.totalRows = 0;
+          this.hasMorePages = false;
+          return false;
+        }
+        throw;
+      }
+    }
+    
+    /// <summary>
+    /// Plain arrays are used directly; a list response yields its "items"; a complete-set request
+    /// yields the single object wrapped in a one-row array.
+    /// </summary>
+    protected virtual JArray ExtractItems(JToken response)
+    {
+      if (response == null)
+        return (JArray) null;
+      if (response is JArray)
+        return (JArray) response;
+      if (response["items"] is JArray && !this.request.IsCompleteSet())
+        return (JArray) response["items"];
+      if (response is JObject && this.request.IsCompleteSet())
+      {
+        var jarray = new JArray();
+        jarray.Add(response);
+        return jarray;
+      }
+      if (response["items"] is JArray)
+        return (JArray) response["items"];
+      return (JArray) null;
+    }
+    
+    protected override void Release(bool disposing)
+    {
+      this.apiClient = (StoreContext) null;
+      base.Release(disposing);
+    }
+
+    public override string GetString(int i)
+    {
+      ColumnInfo property = this.tableMetadata.GetField(this.GetFields()[i].Name);
+      // Native types 1 and 2 hold arrays; their string form is rebuilt by FormatArrayValue.
+      if (property.NativeType == 1 || property.NativeType == 2)
+        return this.FormatArrayValue(property, base.GetString(i));
+      return base.GetString(i);
+    }
+
+    public override DateTime GetDateTime(int i)
+    {
+      DateTime dateTime = base.GetDateTime(i);
+      if (this.GetFields()[i].DbType == DbType.Date)
+        return dateTime.Date;
+      return dateTime;
+    }
+
+    private string FormatArrayValue(ApiField field, JArray items)
+    {
+      int number;
+      // An empty or numeric ArrayObject means there is no object metadata, so the array is
+      // returned as compact JSON.
+      if (string.IsNullOrEmpty(field.ArrayObject) || int.TryParse(field.ArrayObject, out number))
+        return items.ToString(Formatting.None);
+      TableInfo metadata = field.bqe().Metadata.bo1(field.ArrayObject);
+      var jarray = new JArray();
+      // Each array element is read through the metadata of ArrayObject, and only non-null
+      // properties are kept; elements with none are omitted.
+      MagentoPagedReader reader = new MagentoPagedReader((StoreContext) null, metadata, NameQuoter.a((IEnumerable<ColumnInfo>) metadata.Fields), items);
+      while (reader.IsEditable())
+      {
+        var jobject = new JObject();
+        bool flag = false;
+        for (int index = 0; index < reader.FieldCount; ++index)
+        {
+          if (!reader.IsDBNull(index))
+          {
+            jobject.Add(reader.GetName(index), (JToken) new JValue(reader.GetValue(index)));
+            flag = true;
+          }
+        }
+        if (flag)
+          jarray.Add((JToken) jobject);
+      }
+      return jarray.ToString(Formatting.None);
+    }
+  }
+}

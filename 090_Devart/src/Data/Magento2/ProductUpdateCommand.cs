@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using Debug=System.Diagnostics.Debug;
+using System.Linq;
+using Devart.Common;
+using Devart.Data.Magento;
+using Devart.Data.Expressions;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.Magento2
+{
+  internal sealed class ProductUpdateCommand : ModelCommandBase<StoreContext, MagentoEntity>
+  {
+    internal ProductUpdateCommand(StoreContext provider, SqlUpdate update) : base(provider, update) {
+    }
+
+    protected override QueryExecutor CreateUpdateCommand(SqlUpdate statement) {
+      return new ProductUpdateExecutor(this, statement);
+    }
+
+    /// <summary>
+    /// Each row is sent as its own request rather than as one batched call.
+    /// </summary>
+    protected override bool IsBatchUpdate {
+      get { return false; }
+    }
+
+    protected override ColumnInfo[] GetUpdatableFields(TableInfo table) {
+      IEnumerable<ApiField> x = table.Fields.OfType<ApiField>();
+      var res = new List<ApiField>(x.Where(IsUpdatable));
+      // Key fields from the link chain are appended so that updates always carry the identifiers
+      // needed to address the parent records.
+      res.AddRange((table as EntityLink).ResolveLinkChain().Keys.ToArray());
+      return res.ToArray();
+    }
+
+    private static bool IsUpdatable(ApiField field) {
+      return (field.bps() || field.bp0() || field.RequiredForUpdate);
+    }
+
+    private sealed class ProductUpdateExecutor : ModelCommandBase<StoreContext, MagentoEntity>.ExecutorBase
+    {
+      internal ProductUpdateExecutor(ProductUpdateCommand command, SqlUpdate statement) : base(command.g(), statement) {
+      }
+
+      protected override MagentoEntity CreateStatement(SqlUpdate statement, CommandContext context) {
+        return QueryFactory.TranslateDml(d(), statement, context);
+      }
+
+      protected override CommandResult ExecuteSingle(CommandContext context) {
+        try {
+          JToken jToken = ExecuteRequest(f(), context);
+          // For these entities the reply is a bare value; it is wrapped as {"id": value}, or
+          // {"class_id": value} for TaxClasses, so it can be read as a row.
+          if (d().Name == "ProductDownloadableLinks" || d().Name == "ProductDownloadableLinkSamples" || d().Name == "TaxClasses") {
+            var json = new JObject();
+            json.Add(d().Name == "TaxClasses" ? "class_id" : "id", jToken);
+            jToken = json;
+          }
+          if (b()) {
+            JArray file;
+            if (!(jToken is JArray)) {
+              file = new JArray();
+              file.Add(jToken);
+            } else
+              file = (JArray) jToken;
+
+            return new MagentoPagedReader(g(), d(), e(), file);
+          }
+          return new MutationResult(1);
+        }
+        catch (MagentoException ex) {
+          // These server messages mean the target row is absent, so the update reports 0 affected
+          // rows instead of failing.
+          if (!ex.Message.EndsWith(" doesn't exist") 
+            && !ex.Message.EndsWith("Category does not contain specified product") 
+            && !ex.Message.EndsWith("There is no downloadable sample with provided ID.")) {
+            // "No such entity with <key>" is treated as not found only when the entity has exactly
+            // one primary field whose API name matches the message.
+            if (d().Fields.Count(x => x.Primary) != 1
+              || !ex.Message.StartsWith("No such entity with " + ((ApiField) d().Fields.First(x => x.Primary)).ApiName))
+              throw;
+          }
+          return new MutationResult(0);
+        }
+      }
+
+      /// <summary>
+      /// A row whose target is missing is skipped; the affected count is the number of JSON items
+      /// collected, so an array reply adds one per element.
+      /// </summary>
+      protected override CommandResult ExecuteBatch(DataReader reader) {
+        var array = new JArray();
+        while (reader.boc()) {
+          try {
+            JToken jToken = ExecuteRequest(f(), reader);
+            if (d().Name == "ProductDownloadableLinks" || d().Name == "ProductDownloadableLinkSamples" || d().Name == "TaxClasses" 
+              || d().Name == "ProductMedias" || d().Name == "СonfigurableProductOptions") {
+              var json = new JObject();
+              json.Add(d().Name == "TaxClasses" ? "class_id" : "id", jToken);
+              jToken = json;
+            }
+            if (jToken is JArray) {
+              foreach (var j in (JArray)jToken)
+                array.Add(j);
+            }
+            else
+              array.Add(jToken);
+          }
+          catch (MagentoException ex) {
+            if (!ex.Message.EndsWith(" doesn't exist") 
+              && !ex.Message.EndsWith("Category does not contain specified product")
+              && !ex.Message.EndsWith("There is no downloadable sample with provided ID.")) {
+              if (d().Fields.Count(x => x.Primary) != 1
+                || !ex.Message.StartsWith("No such entity with " + ((ApiField) d().Fields.First(x => x.Primary)).ApiName))
+                throw;
+            }
+          }
+        }
+
+        if (b())
+          return new MagentoPagedReader(g(), d(), e(), array);
+        return new MutationResult(array.Count);
+      }
+
+      private JToken ExecuteRequest(MagentoEntity entity, CommandContext context) {
+        if (entity is CompositeRequest) {
+          var composite = (CompositeRequest)entity;
+          var jToken = ExecuteRequest(composite.a(), context);
+          if (composite.c() != null) {
+            foreach (var text in composite.c()) {
+              ApiField field = (ApiField) d().GetField(text);
+              context.fn("@p_" + field.bpm()).br4(jToken[field.ApiName]);
+            }
+          }
+          foreach (var expr in composite.b())
+            ExecuteRequest(expr, context);
+          return jToken;
+        }
+        return g().hl((MagentoRequestBuilder) entity, context);
+      }
+    }
+  }
+
+}

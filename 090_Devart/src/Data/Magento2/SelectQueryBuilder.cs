@@ -1,0 +1,108 @@
+using System;
+using System.Data;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.Magento2
+{
+  internal sealed class SelectQueryBuilder : QueryExecutorBase<StoreContext, MagentoEntity>
+  {
+    internal SelectQueryBuilder(StoreContext command, SqlUnion batchSelect, bool streamingMode)
+      : base(command, batchSelect, streamingMode, (Command)null)
+    {
+    }
+
+    internal SelectQueryBuilder(StoreContext command, SqlSelect select, bool streamingMode)
+      : base(command, select, streamingMode, (Command)null)
+    {
+    }
+
+    protected override SqlSelect BuildSelect(SqlSelect node)
+    {
+      return SqlSelectRewriter.RewriteSelect(Command.Session, node);
+    }
+
+    protected override SqlSelect ReduceSelect(SqlSelect node)
+    {
+      SqlSelect clonedNode = (SqlSelect)node.Clone();
+      if (clonedNode.OrderBy != null)
+      {
+        clonedNode.OrderBy = null;
+        SqlSelect countSelect2 = SqlSelectRewriter.RewriteSelect(Command.Session, clonedNode);
+        if (countSelect2 != null)
+          return countSelect2;
+      }
+
+      clonedNode.GroupBy = null;
+      clonedNode.Having = null;
+      clonedNode.IsDistinct = false;
+      clonedNode.Limit = null;
+      clonedNode.OrderBy = null;
+      clonedNode.Where = null;
+
+      return clonedNode;
+    }
+
+    protected override ColumnCollectionBase CreateReader(SqlSelect node)
+    {
+      return new SelectExecutor(this, node);
+    }
+
+    protected override DataRecord CreateItem(StoreContext command, TableInfo table, ParameterCollection values, MagentoEntity entity, CommandContext queryNode)
+    {
+      MagentoRequestBuilder input = (MagentoRequestBuilder)entity;
+
+      if (table.Name == "ProductMedias")
+      {
+        return new ProductMediaCommand(command, table, values, input, queryNode);
+      }
+
+      if(input.GetFilters().GetSelectPath(queryNode).ToString().EndsWith("categories"))
+      {
+        return new CategoryCommand(command, table, values, input, queryNode);
+      }
+
+      if(!input.IsCompleteSet() && input.GetFilters().GetSelectPath(queryNode).ToString().EndsWith("customers/addresses"))
+      {
+        MagentoRequestBuilder inputMod = new MagentoRequestBuilder("GET");
+        inputMod.GetFilters().AppendLiteral("customers/search");
+        queryNode.AddParameter(inputMod.GetPageParameter(), DbType.Int32, null);
+        queryNode.AddParameter(inputMod.GetLimitParameter(), DbType.Int32, null);
+        inputMod.GetFilters().AppendLiteral("?");
+        inputMod.GetFilters().AppendLiteral("searchCriteria[page_size]=");
+        inputMod.GetFilters().AppendValue(queryNode._GetParameterValue(inputMod.GetLimitParameter()), null, null);
+        inputMod.GetFilters().AppendLiteral("&");
+        inputMod.GetFilters().AppendLiteral("searchCriteria[currentPage]=");
+        inputMod.GetFilters().AppendValue(queryNode._GetParameterValue(inputMod.GetPageParameter()), null, null);
+        return new CustomerAddressCommand(command, table, values, inputMod, queryNode);
+      }
+
+      if (!string.IsNullOrEmpty(((EntityLink)table).GetResultKind()))
+        return new SearchCommand(command, table, values, input, queryNode);
+      else
+        return new MagentoPagedReader(command, table, values, input, queryNode);
+    }
+
+    private sealed class SelectExecutor : QueryExecutorBase<StoreContext, MagentoEntity>.SelectCursorBase
+    {
+      private QueryExecutorBase<StoreContext, MagentoEntity> owner;
+      private MagentoEntity entity;
+
+      internal SelectExecutor(QueryExecutorBase<StoreContext, MagentoEntity> owner, SqlSelect select)
+        : base(owner.Command, select)
+      {
+        this.owner = owner;
+      }
+
+      protected override MagentoEntity ResolveEntity(SqlSelect select, CommandContext context)
+      {
+        this.entity = QueryFactory.TranslateSelect(Table, select, context);
+        return this.entity;
+      }
+
+      protected override CommandResult ProcessResult(CommandContext context)
+      {
+        return owner.CreateItem(Command, Table, Parameters, entity, context);
+      }
+    }
+  }
+}

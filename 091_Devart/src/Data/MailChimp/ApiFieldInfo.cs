@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using System.IO;
+using Devart.Data;
+
+namespace Devart.Data.MailChimp
+{
+	/// <summary>
+	/// Field metadata with the API names used in requests and responses, filter support and the
+	/// lists a custom field belongs to.
+	/// </summary>
+	internal sealed class ApiFieldInfo : Column2
+	{
+		private FilterOperation supportedFilterOperation;
+
+		private string apiName;
+
+		private string returningApiName;
+
+		private string parentFieldName;
+
+		private bool requiredForUpdate;
+
+		private List<string> customFieldLists;
+
+		internal string ApiName
+		{
+			get
+			{
+				return apiName;
+			}
+			set
+			{
+				apiName = value;
+			}
+		}
+
+		internal string ReturningApiName
+		{
+			get
+			{
+				return returningApiName;
+			}
+			set
+			{
+				returningApiName = value;
+			}
+		}
+
+		internal string ParentFieldName
+		{
+			get
+			{
+				return parentFieldName;
+			}
+			set
+			{
+				parentFieldName = value;
+			}
+		}
+
+		public bool RequiredForUpdate
+		{
+			get
+			{
+				return requiredForUpdate;
+			}
+			set
+			{
+				requiredForUpdate = value;
+			}
+		}
+
+		internal FilterOperation SupportedFilterOperation
+		{
+			get
+			{
+				return supportedFilterOperation;
+			}
+			set
+			{
+				// Any nonzero filter operation marks the field filterable; setting zero does not
+				// clear it.
+				if (value != 0)
+				{
+					base.Filterable = true;
+				}
+				supportedFilterOperation = value;
+			}
+		}
+
+		public List<string> CustomFieldLists
+		{
+			get
+			{
+				return customFieldLists;
+			}
+			private set
+			{
+				customFieldLists = value;
+			}
+		}
+
+		internal bool IsComplexType => !string.IsNullOrEmpty(ParentFieldName);
+
+		public ApiFieldInfo()
+		{
+			base.Nullable = true;
+			base.Filterable = false;
+			base.Sortable = false;
+			CustomFieldLists = new List<string>();
+		}
+
+		public override void Serialize(BinaryWriter A_0)
+		{
+			base.Serialize(A_0);
+			// Null strings are written as empty, so after a round trip null names come back as
+			// empty strings.
+			A_0.Write((ApiName != null) ? ApiName : string.Empty);
+			A_0.Write((ReturningApiName != null) ? ReturningApiName : string.Empty);
+			A_0.Write((ParentFieldName != null) ? ParentFieldName : string.Empty);
+			// The write order here must match Deserialize exactly.
+			A_0.Write((int)SupportedFilterOperation);
+			A_0.Write(RequiredForUpdate);
+			if (CustomFieldLists == null)
+			{
+				// -1 marks a null list and 0 an empty one.
+				A_0.Write(-1);
+				return;
+			}
+			A_0.Write(CustomFieldLists.Count);
+			foreach (string current in CustomFieldLists)
+			{
+				A_0.Write(current);
+			}
+		}
+
+		public override void Deserialize(BinaryReader A_0)
+		{
+			base.Deserialize(A_0);
+			ApiName = A_0.ReadString();
+			ReturningApiName = A_0.ReadString();
+			ParentFieldName = A_0.ReadString();
+			SupportedFilterOperation = (FilterOperation)A_0.ReadInt32();
+			RequiredForUpdate = A_0.ReadBoolean();
+			int count = A_0.ReadInt32();
+			// A count of -1 or 0 keeps the list created by the constructor, so a null list comes
+			// back empty rather than null.
+			if (count > 0)
+			{
+				CustomFieldLists = new List<string>();
+				for (int j = 0; j < count; j++)
+				{
+					CustomFieldLists.Add(A_0.ReadString());
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Devart.Common.Devart.Data.SqlShim1560838;
+using Devart.Data;
+
+namespace Devart.Data.MailChimp
+{
+	/// <summary>
+	/// Table metadata; new tables start read-only and visible.
+	/// </summary>
+	internal sealed class ApiTableInfo : TableSchema
+	{
+		private bool isReadOnly;
+
+		private bool isVisible;
+
+		private string tableApiName;
+
+		private string parentApiName;
+
+		private bool isSelectable;
+
+		private string valueLabel;
+
+		private string defaultValue;
+
+		private string returnField;
+
+		public ApiTableInfo(SchemaBuilderBase A_0)
+			: base(A_0)
+		{
+			// Writable tables must set IsReadOnly to false explicitly.
+			IsReadOnly = true;
+			IsVisible = true;
+		}
+
+		internal bool IsReadOnly
+		{
+			get
+			{
+				return isReadOnly;
+			}
+			set
+			{
+				isReadOnly = value;
+			}
+		}
+
+		internal bool IsVisible
+		{
+			get
+			{
+				return isVisible;
+			}
+			set
+			{
+				isVisible = value;
+			}
+		}
+
+		internal string TableApiName
+		{
+			get
+			{
+				return tableApiName;
+			}
+			set
+			{
+				tableApiName = value;
+			}
+		}
+
+		internal string ParentApiName
+		{
+			get
+			{
+				return parentApiName;
+			}
+			set
+			{
+				parentApiName = value;
+			}
+		}
+
+		internal bool IsSelectable
+		{
+			get
+			{
+				return isSelectable;
+			}
+			set
+			{
+				isSelectable = value;
+			}
+		}
+
+		internal string ValueLabel
+		{
+			get
+			{
+				return valueLabel;
+			}
+			set
+			{
+				valueLabel = value;
+			}
+		}
+
+		internal string DefaultValue
+		{
+			get
+			{
+				return defaultValue;
+			}
+			set
+			{
+				defaultValue = value;
+			}
+		}
+
+		public string ReturnField
+		{
+			get
+			{
+				return returnField;
+			}
+			set
+			{
+				returnField = value;
+			}
+		}
+
+		internal ApiFieldInfo FindField(string A_0)
+		{
+			// Goes through AddField, so an unknown name adds a field rather than returning null.
+			return (ApiFieldInfo)AddField(A_0);
+		}
+
+		protected override Column2 CreateFieldInstance()
+		{
+			return new ApiFieldInfo();
+		}
+
+		/// <summary>
+		/// Follows the ValueLabel chain through parent tables, keyed by the field named
+		/// DefaultValue, and returns it outermost parent first.
+		/// </summary>
+		public Dictionary<ApiFieldInfo, ApiTableInfo> BuildFieldMap()
+		{
+			ApiTableInfo current = this;
+			Dictionary<ApiFieldInfo, ApiTableInfo> map = new Dictionary<ApiFieldInfo, ApiTableInfo>();
+			while (!string.IsNullOrEmpty(current.ValueLabel))
+			{
+				// Fields is taken from this table at every step, not from current.
+				ICollection<ColumnBase> fields = Fields;
+				// First throws if no field matches DefaultValue.
+				ApiFieldInfo field = (ApiFieldInfo)fields.First(delegate(ColumnBase column)
+				{
+					return ((ApiFieldInfo)column).Name == current.DefaultValue;
+				});
+				current = (ApiTableInfo)Database.br5(current.ValueLabel);
+				// Add throws if the same field shows up twice along the chain.
+				map.Add(field, current);
+			}
+			Dictionary<ApiFieldInfo, ApiTableInfo> result = new Dictionary<ApiFieldInfo, ApiTableInfo>();
+			// Reversed so the root table comes first.
+			foreach (KeyValuePair<ApiFieldInfo, ApiTableInfo> item in map.Reverse())
+			{
+				result.Add(item.Key, item.Value);
+			}
+			return result;
+		}
+
+		public override void Serialize(BinaryWriter A_0)
+		{
+			base.Serialize(A_0);
+			// The write order must match Deserialize; null strings come back as empty.
+			A_0.Write((TableApiName != null) ? TableApiName : string.Empty);
+			A_0.Write((ParentApiName != null) ? ParentApiName : string.Empty);
+			A_0.Write(IsSelectable);
+			A_0.Write((ValueLabel != null) ? ValueLabel : string.Empty);
+			A_0.Write((DefaultValue != null) ? DefaultValue : string.Empty);
+			A_0.Write((ReturnField != null) ? ReturnField : string.Empty);
+			A_0.Write(IsReadOnly);
+			A_0.Write(IsVisible);
+		}
+
+		public override void Deserialize(BinaryReader A_0)
+		{
+			base.Deserialize(A_0);
+			TableApiName = A_0.ReadString();
+			ParentApiName = A_0.ReadString();
+			IsSelectable = A_0.ReadBoolean();
+			ValueLabel = A_0.ReadString();
+			DefaultValue = A_0.ReadString();
+			ReturnField = A_0.ReadString();
+			IsReadOnly = A_0.ReadBoolean();
+			IsVisible = A_0.ReadBoolean();
+		}
+	}
+}

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.MailChimp
+{
+    internal sealed class DeleteCommand2 : DeleteCommandBase<IApiConnection, CommandDescriptor>
+    {
+        internal DeleteCommand2(IApiConnection context, SqlDelete dmlStatement)
+            : base(context, dmlStatement)
+        {
+        }
+        #region Nested objects
+
+        private sealed class DeleteStatementExecutor : DeleteCommandBase<IApiConnection, CommandDescriptor>.DeleteExecutorBase
+        {
+            internal DeleteStatementExecutor(DeleteCommand2 owner, SqlDelete dmlStatement)
+                : base(owner.Context, dmlStatement)
+            {}
+
+            protected override CommandDescriptor CreateDeleteDescriptor(SqlDelete dmlStatement, CommandContext context)
+            {
+                return RequestFactory.CreateDmlRequest(DmlObject, dmlStatement, context);
+            }
+
+            protected override ExecutionResult ExecuteDelete(CommandContext context)
+            {
+                try
+                {
+
+                    // A single API call removes one resource, so the result is always either 0 or
+                    // 1 rows affected.
+                    Context.DeleteObject((ApiRequestSettings)Request, context);
+                }
+                catch (MailChimpException ex)
+                {
+                    // Only this exact message counts as "not found"; any other MailChimp error, or
+                    // different wording, is rethrown.
+                    if (ex.Message != "The requested resource could not be found.")
+                        throw;
+                    //The resource is already deleted or not found because of incorrect parameters
+                    return new RowsAffectedResult(0);
+                }
+
+                return new RowsAffectedResult(1);
+            }
+        }
+        #endregion
+
+        #region Methods
+
+        protected override Command CreateDeleteExecutor(SqlDelete dmlStatement)
+        {
+            return new DeleteStatementExecutor(this, dmlStatement);
+        }
+
+        /// <summary>
+        /// List members and static segment members are keyed by EmailHash instead of primary
+        /// columns; the field map keys of the table are appended in both cases.
+        /// </summary>
+        protected override ColumnBase[] GetDeletableFields(EntityBase dmlObject)
+        {
+            List<ColumnBase> list;
+
+            if ((dmlObject.Name == "ListMembers") || (dmlObject.Name == "StaticSegmentMembers"))
+            {
+                list = new List<ColumnBase>(dmlObject.Fields.Where(x => x.Name == "EmailHash"));
+            }
+            else
+            {
+                list = new List<ColumnBase>(dmlObject.Fields.Where(x => x.Primary));
+            }
+            
+            list.AddRange(((ApiTableInfo)dmlObject).BuildFieldMap().Keys.ToArray<ApiFieldInfo>());
+            return list.ToArray();
+        }
+        #endregion
+    }
+}

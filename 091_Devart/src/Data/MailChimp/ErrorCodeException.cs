@@ -1,0 +1,29 @@
+namespace Devart.Data.MailChimp
+{
+  internal class ErrorCodeException : IUriBuilder.DataException
+  {
+    private int errorOrdinal;
+
+    public ErrorCodeException(int errorCode, int error)
+      : base(errorCode, null, null)
+    {
+      SetErrorOrdinal(error);
+    }
+
+    public ErrorCodeException(object value, int error)
+      : base(-1, null, value)
+    {
+      SetErrorOrdinal(error);
+    }
+
+    public int GetErrorOrdinal()
+    {
+      return errorOrdinal;
+    }
+
+    private void SetErrorOrdinal(int value)
+    {
+      errorOrdinal = value;
+    }
+  }
+}

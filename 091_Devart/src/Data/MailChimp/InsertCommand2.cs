@@ -1,0 +1,98 @@
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.MailChimp
+{
+    internal sealed class InsertCommand2 : InsertCommandBase<IApiConnection, CommandDescriptor>
+    {
+        internal InsertCommand2(IApiConnection context, Expressions.SqlInsert dmlStatement)
+            : base(context, dmlStatement)
+        {
+            
+        }
+
+        #region Methods
+
+        protected override Command CreateInsertExecutor(Expressions.SqlInsert dmlStatement)
+        {
+            return new InsertStatementExecutor(Context, dmlStatement);
+        }
+
+        protected override bool SupportsLastInsertId
+        {
+            get { return false; }
+        }
+        #endregion
+
+        #region Nested objects
+
+        private sealed class InsertStatementExecutor : InsertCommandBase<IApiConnection, CommandDescriptor>.InsertExecutorBase
+        {
+            internal InsertStatementExecutor(IApiConnection context, Expressions.SqlInsert dmlStatement)
+                : base(context, dmlStatement)
+            {
+            }
+
+            protected override CommandDescriptor CreateInsertDescriptor(Expressions.SqlInsert dmlStatement, CommandContext context)
+            {
+                return RequestFactory.CreateDmlRequest(DmlObject, dmlStatement, context);
+            }
+
+            private JToken Execute(CommandDescriptor data, CommandContext propertyValues)
+            {
+                if (data is CompositeNode)
+                {
+                    CompositeNode childRequest = data as CompositeNode;
+                    JToken responseData = Execute(childRequest.GetParent(), propertyValues);
+
+                    // A node without column names passes nothing down, but its children still run.
+                    if(childRequest.GetColumnNames() != null)
+                        foreach (string propertyName in childRequest.GetColumnNames())
+                        {
+                            ApiFieldInfo jsonPath = (ApiFieldInfo)DmlObject.GetField(propertyName);
+                            // The parameter is named after the field and its value is read from
+                            // the response under the field's API name.
+                            propertyValues.GetParameter("@p_"+ jsonPath.Name).SetValue(responseData[jsonPath.ApiName]);
+                        }
+
+                    foreach (CommandDescriptor childData in childRequest.GetChildren())
+                        Execute(childData, propertyValues);
+
+                    // The parent's response is returned, not the children's, so the caller's
+                    // reader shows the parent record.
+                    return responseData;
+                }
+                return Context.Insert((ApiRequestSettings) data, propertyValues);
+            }
+
+            protected override ExecutionResult ExecuteInsert(CommandContext propertyValues)
+            {
+                try
+                {
+                    JToken responceData = Execute(Request, propertyValues);
+
+                    if (AllowReader)
+                    {
+                        if (DmlObject.Name == "ListMembers")
+                            return new SingleResultPager(Context, DmlObject, Handle(),
+                                (responceData is JObject) ? (JObject)responceData : new JObject(responceData));
+                        else
+                            return new PagedDataReader(Context, DmlObject, Handle(),
+                                (responceData is JObject) ? (JObject)responceData : new JObject(responceData));
+                    }
+
+                    // Without a reader, one row is reported no matter how many child requests ran.
+                    return new RowsAffectedResult(1);
+                }
+                catch(MailChimpException ex)
+                {
+                    // For an insert, "not found" means a parent in the request path is missing, so
+                    // the message is reworded; only the inner exception is carried over.
+                    if (ex.Message == "The requested resource could not be found.")
+                        throw new MailChimpException("One of the parent objects could not be found.", ex.InnerException);
+                    throw;
+                }
+            }
+        }
+        #endregion
+    }
+}

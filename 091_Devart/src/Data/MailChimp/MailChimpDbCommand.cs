@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Data.Expressions;
+using Newtonsoft.Json.Linq;
+namespace Devart.Data.MailChimp
+{
+	/// <summary>
+	/// Builds updates one row at a time, since batching is switched off.
+	/// </summary>
+	sealed class MailChimpUpdateBuilder : DmlDbCommand<IApiConnection, CommandDescriptor>
+	{
+    internal MailChimpUpdateBuilder(IApiConnection connection, SqlUpdate update) : base(connection, update)
+    {
+    }
+    protected override Command CreateExecutor(SqlUpdate update) => new MailChimpUpdateExecutor(this, update);
+    protected override bool SupportsBatch => false;
+    /// <summary>
+    /// Key and update-required fields come first, followed by every mapped field of the table.
+    /// </summary>
+    protected override ColumnBase[] GetUpdateColumns(EntityBase alias) => alias.Fields.OfType<ApiFieldInfo>()
+      .Where(f => f.Primary || f.RequiredForUpdate).ToList().Concat(((ApiTableInfo)alias).BuildFieldMap().Keys.ToArray()).ToList().ToArray();
+
+    class MailChimpUpdateExecutor : UpdateStatement
+    {
+      internal MailChimpUpdateExecutor(MailChimpUpdateBuilder command, SqlUpdate update) : base(command.Connection, update)
+      {
+      }
+
+      protected override CommandDescriptor BuildCommand(SqlUpdate sqlNode, CommandContext parameters) => RequestFactory.CreateDmlRequest(Alias, sqlNode, parameters);
+
+      protected override ExecutionResult ExecuteSingle(CommandContext parameters)
+      {
+        try
+        {
+          var obj = ProcessChild(DataObject, parameters);
+          if (HasHandler)
+          {
+            if (Alias.Name == "ListMembers")
+              return new SingleResultPager(Connection, Alias, OutputFields, obj is JObject ? (JObject)obj : new JObject(obj));
+            else
+              return new PagedDataReader(Connection, Alias, OutputFields, obj is JObject ? (JObject)obj : new JObject(obj));
+          }
+          else
+            return new RowsAffectedResult(1);
+        }
+        catch (MailChimpException ex)
+        {
+          // Only "not found" counts as zero rows changed; every other service error propagates.
+          if (ex.Message != "The requested resource could not be found.")
+            throw;
+          return new RowsAffectedResult(0);
+        }
+      }
+      protected override ExecutionResult ExecuteBatch(ApiRequest request)
+      {
+        JObject obj = new JObject(); 
+        while (request.NextRecord())
+        {
+          try
+          {
+            JToken temp = ProcessChild(DataObject, request);
+            if (temp is JObject)
+              foreach (JToken json in (IEnumerable<JToken>)temp)
+                obj.Add(json);
+            else
+              obj.Add(temp);
+          }
+          catch (MailChimpException ex)
+          {
+            // A row that is not found is skipped and the rest of the batch continues.
+            if (ex.Message != "The requested resource could not be found.")
+              throw;
+          }
+        }
+        if (HasHandler)
+        {
+          if (Alias.Name == "ListMembers")
+            return new SingleResultPager(Connection, Alias, OutputFields, obj);
+          else
+            return new PagedDataReader(Connection, Alias, OutputFields, obj);
+        }
+        else
+          return new RowsAffectedResult(obj.Count);
+      }
+      JToken ProcessChild(CommandDescriptor parameters, CommandContext data)
+      {
+        JToken result;
+        if (parameters is CompositeNode)
+        {
+          CompositeNode nested = (CompositeNode)parameters;
+          // The parent request runs first so its response can feed the child requests.
+          result = ProcessChild(nested.GetParent(), data);
+
+          if (nested.GetColumnNames() != null)
+          {
+            foreach (string link in nested.GetColumnNames())
+            {
+              ApiFieldInfo nestedField = (ApiFieldInfo)Alias.FindField(link);
+              // Copies a field from the parent's response into the matching "@p_" parameter before
+              // the children run.
+              data["@p_" + nestedField.Name].SetValue(result[nestedField.ApiName]);
+            }
+          }
+
+          foreach (CommandDescriptor child in nested.GetChildren())
+            ProcessChild(child, data);
+
+          return result;
+        }
+        else
+        {
+          result = Connection.Serialize((ApiRequestSettings)parameters, data);
+          // An inactive template is reported as not found, so callers count it as no row changed.
+          if (Alias.Name == "Templates" && !(bool)result["active"])
+          {
+            throw new MailChimpException("The requested resource could not be found.", null);
+          }
+
+          return result;
+        }
+      }
+    }
+	}
+}

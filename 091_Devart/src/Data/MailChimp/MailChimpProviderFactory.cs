@@ -1,0 +1,51 @@
+using System.Data.Common;
+using Devart.Common;
+using Devart.Data;
+using Devart.Data.Rest;
+
+namespace Devart.Data.MailChimp
+{
+	internal class MailChimpProviderFactory : ApiProviderBase
+	{
+		/// <summary>
+		/// The single shared factory; the constructor is private.
+		/// </summary>
+		public static MailChimpProviderFactory Instance = new MailChimpProviderFactory();
+
+		private MailChimpProviderFactory()
+		{
+		}
+
+		public override DbProviderFactory h5()
+		{
+			return MailChimpProviders.a;
+		}
+
+		internal override Devart.Common.k h6()
+		{
+			return MailChimpMonitor.GetInstance();
+		}
+
+		protected override Devart.Common.Devart.Data.SqlShim1560838.b h7(string A_0, Devart.Common.Devart.Data.SqlShim1560838.b A_1)
+		{
+			return new MailChimpConnection2(A_0);
+		}
+
+		internal override Connection CreateConnection(ConnectionOptions A_0)
+		{
+			MailChimpConnection2 options = (MailChimpConnection2)A_0;
+			// API version value 0 gets the V2 connection class; any other value gets the current
+			// one.
+			if ((int)options.GetApiVersion() == 0)
+			{
+				return new Devart.Data.MailChimpV2.MailChimpConnection((MailChimpConnection2)A_0);
+			}
+			return new MailChimpConnection((MailChimpConnection2)A_0);
+		}
+
+		/// <summary>
+		/// Passed to the base type as the provider's name.
+		/// </summary>
+		protected override string ProviderName => "MailChimp";
+	}
+}

@@ -1,0 +1,24 @@
+using System.Data;
+using System.Data.Common;
+
+namespace Devart.Data.MailChimp
+{
+  internal class MailChimpRowUpdatingEventArgs : RowUpdatingEventArgs
+  {
+    public MailChimpRowUpdatingEventArgs(DataRow row, IDbCommand command,
+      StatementType statementType, DataTableMapping tableMapping)
+      : base(row, command, statementType, tableMapping)
+    {
+    }
+
+    public MailChimpCommand GetCommand()
+    {
+      return (MailChimpCommand)base.Command;
+    }
+
+    public void SetCommand(MailChimpCommand value)
+    {
+      base.Command = value;
+    }
+  }
+}

@@ -1,0 +1,192 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using Devart.Common.Devart.Data.SqlShim1560838;
+using Devart.Data;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.MailChimp
+{
+	internal partial class PagedDataReader : PagedReaderBase
+	{
+		protected MailChimpConnection connection;
+
+		protected EntityBase context;
+
+		protected ApiRequestSettings settings;
+
+		protected CommandContext command;
+
+		protected int pageIndex;
+
+		protected int pageSize;
+
+		protected int customOffset;
+
+		protected bool isUnpaged;
+
+		protected bool isSingleResult;
+
+		internal PagedDataReader(IApiConnection A_0, EntityBase A_1, FieldCollection A_2, ApiRequestSettings A_3, CommandContext A_4) : base(A_2, 0)
+		{
+			connection = (MailChimpConnection)A_0;
+			context = A_1;
+			settings = A_3;
+			command = A_4;
+			// Single-result requests and endpoints without a limit parameter are read in one
+			// request with no paging.
+			isUnpaged = A_3.SingleResult || !A_3.SupportLimit;
+			if (!isUnpaged)
+			{
+				// A caller-supplied limit turns paging off: exactly one request is sent with that
+				// limit and offset.
+				if (A_4.gd(":customlimit"))
+				{
+					pageSize = (int)A_4.gb(":customlimit").bu7();
+					customOffset = 0;
+					if (A_4.gd(":customoffset"))
+					{
+						customOffset = (int)A_4.gb(":customoffset").bu7();
+					}
+					// With offset 2500, pageIndex becomes 2, but the offset sent is still 2500
+					// because it is positive.
+					pageIndex += customOffset / 1000;
+					isUnpaged = true;
+					// A zero offset falls back to pageIndex * pageSize, which is 0 here.
+					A_4.gb(A_3.ApiPageParam).bu8((customOffset > 0) ? customOffset : (pageIndex * pageSize));
+					A_4.gb(A_3.ApiLimitParam).bu8(pageSize);
+				}
+				else
+				{
+					pageIndex = 0;
+					pageSize = 1000;
+					// -1 makes FetchNextPage compute the offset as pageIndex * pageSize, for
+					// example 3000 for the fourth page of 1000.
+					customOffset = -1;
+				}
+			}
+			// The first page is read eagerly, so constructing the reader already performs a
+			// request.
+			FetchNextPage();
+		}
+
+		internal PagedDataReader(IApiConnection A_0, EntityBase A_1, FieldCollection A_2, JArray A_3) : base(A_2, A_3.Count())
+		{
+			connection = (MailChimpConnection)A_0;
+			context = A_1;
+			isUnpaged = true;
+			etn = A_3;
+			etp = A_3.Count;
+			etq = -1;
+			pageIndex = 0;
+			etr = false;
+			isSingleResult = true;
+		}
+
+		protected override bool FetchNextPage()
+		{
+			// Offset and limit are rewritten before every request only when paging is on and the
+			// command declares the page parameter.
+			if (!isUnpaged && command.gd(settings.ApiPageParam))
+			{
+				command.gb(settings.ApiPageParam).bu8((customOffset > 0) ? customOffset : (pageIndex * pageSize));
+				command.gb(settings.ApiLimitParam).bu8(pageSize);
+			}
+			try
+			{
+				JToken response = connection.ExecuteRequest(settings, command);
+				etn = ExtractResultObject(response);
+				etr = etn != null && etn.Count > 0;
+				if (etr)
+				{
+					etp = etn.Count;
+					etq = -1;
+					pageIndex++;
+					// A page shorter than pageSize is taken as the last one: 1000 rows asks for
+					// more, 999 does not.
+					etr = !isUnpaged && !(etp < pageSize);
+					return true;
+				}
+				return false;
+			}
+			catch (MailChimpException exception)
+			{
+				// For single-result requests a not-found error reads as an empty result; the match
+				// is on the exact message text.
+				if (exception.Message == "The requested resource could not be found." && settings.SingleResult)
+				{
+					etp = 0;
+					etr = false;
+					return false;
+				}
+				throw;
+			}
+		}
+
+		/// <summary>
+		/// Accepts a bare array, an array under RetrieveResultName, or, for single results only,
+		/// one object wrapped in an array; otherwise null, which ends reading.
+		/// </summary>
+		protected virtual JArray ExtractResultObject(JToken A_0)
+		{
+			if (A_0 is JArray)
+			{
+				return (JArray)A_0;
+			}
+			// Indexing by name assumes the token is an object; other token kinds throw here.
+			if (A_0[settings.RetrieveResultName] is JArray)
+			{
+				return (JArray)A_0[settings.RetrieveResultName];
+			}
+			if (A_0 is JObject && settings.SingleResult)
+			{
+				JArray result = new JArray();
+				result.Add(A_0);
+				return result;
+			}
+			return null;
+		}
+
+		protected override void ip(bool A_0)
+		{
+			connection = null;
+			base.ip(A_0);
+		}
+
+		public override string GetString(int i)
+		{
+			ColumnBase column = context.GetField(bpu()[i].Name);
+			// Fields of native type 1 have their string passed through an extra conversion.
+			if (column.NativeType == 1)
+			{
+				return a(column, base.GetString(i));
+			}
+			return base.GetString(i);
+		}
+
+		/// <summary>
+		/// Always returns UTC: offsets are converted, local times shifted, and unspecified times
+		/// relabelled as UTC without shifting.
+		/// </summary>
+		public override DateTime GetDateTime(int i)
+		{
+			JToken token = iq(i);
+			if (token.Type == JTokenType.Date)
+			{
+				if (((JValue)token).Value is DateTimeOffset)
+				{
+					return ((DateTimeOffset)token).UtcDateTime;
+				}
+				if (((DateTime)token).Kind == DateTimeKind.Local)
+				{
+					return ((DateTime)token).ToUniversalTime();
+				}
+				return new DateTime(((DateTime)token).Ticks, DateTimeKind.Utc);
+			}
+			// Unparseable text yields DateTime.MinValue, not an exception.
+			DateTime.TryParse(token.ToString(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out var result);
+			return result;
+		}
+	}
+}

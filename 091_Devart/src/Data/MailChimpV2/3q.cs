@@ -1,0 +1,140 @@
+using Devart.Data;
+using Devart.Data.MailChimp;
+using Newtonsoft.Json.Linq;
+using System;
+
+namespace Devart.Data.MailChimpV2
+{
+  /// <summary>
+  /// Reads API results one page at a time into the base record buffer; the first page is fetched in
+  /// the constructor.
+  /// </summary>
+  internal class PagedMailChimpReader : RecordReaderBase
+  {
+    private MailChimpConnection connection;
+    private EntityBase entity;
+    private ApiRequestConfig config;
+    private CommandContext context;
+    private int pageIndex;
+    private int pageSize;
+    private int offset;
+    private bool singlePage;
+
+    internal PagedMailChimpReader(g A_0, EntityBase A_1, FieldCollection A_2, ApiRequestConfig A_3, CommandContext A_4)
+      : base(A_2, 0)
+    {
+      this.connection = (MailChimpConnection) A_0;
+      this.entity = A_1;
+      this.config = A_3;
+      this.context = A_4;
+      // Without limit support the whole result comes in one request, so paging is off from the
+      // start.
+      this.singlePage = !A_3.SupportLimit;
+      if (!this.singlePage)
+      {
+        if (A_4.Contains(":customlimit"))
+        {
+          this.pageSize = (int) A_4.GetByName(":customlimit").bu7();
+          this.offset = 0;
+          if (A_4.Contains(":customoffset"))
+            this.offset = (int) A_4.GetByName(":customoffset").bu7();
+          // Turns the offset into a page number at 100 rows per page; for example offset 250 gives
+          // page 2.
+          this.pageIndex += this.offset / 100;
+          if (!A_3.IsAPIv3)
+            this.offset %= 100;
+          // A custom limit means exactly one request, however many rows come back.
+          this.singlePage = true;
+        }
+        else
+        {
+          this.pageIndex = 0;
+          this.pageSize = 100;
+          // A negative offset means no custom offset, so the page-end check in ReadNextPage never
+          // fires.
+          this.offset = -1;
+        }
+      }
+      this.ReadNextPage();
+    }
+
+    protected override bool ReadNextPage()
+    {
+      if (this.config.SupportLimit && this.context.Contains(this.config.ApiPageParam))
+      {
+        // The v3 API takes a row offset; a positive custom offset wins, otherwise it is pageIndex
+        // * pageSize, for example 2 * 100 = 200.
+        if (this.config.IsAPIv3)
+          this.context.GetByName(this.config.ApiPageParam).bu8((object) (this.offset > 0 ? this.offset : this.pageIndex * this.pageSize));
+        else
+          this.context.GetByName(this.config.ApiPageParam).bu8((object) this.pageIndex);
+        this.context.GetByName(this.config.ApiLimitParam).bu8((object) this.pageSize);
+      }
+      try
+      {
+        JToken response = this.connection.SendRequest(this.config, this.context);
+        this.etn = this.ExtractResults(response);
+        this.etr = this.etn != null && this.etn.Count > 0;
+        if (this.etr)
+        {
+          this.etp = this.etn.Count;
+          this.etq = -1;
+          ++this.pageIndex;
+          // A short page is taken as the last one, as is any single-page read.
+          this.etr = !this.singlePage && this.etp >= this.pageSize;
+          // Stops once the pages read reach the custom offset.
+          if (this.etr && !this.config.IsAPIv3 && this.offset > 0 && this.pageIndex * this.pageSize >= this.offset)
+            this.etr = false;
+          return true;
+        }
+        return false;
+      }
+      catch (MailChimpException ex)
+      {
+        // These errors are read as an empty result rather than a failure, so the read ends with no
+        // rows.
+        if (ex.Message.StartsWith("Invalid MailChimp List ID") || ex.Message.StartsWith("Conversation not found for that ID"))
+        {
+          this.etp = 0;
+          this.etr = false;
+          return false;
+        }
+        throw;
+      }
+    }
+
+    /// <summary>
+    /// Accepts a bare array, an array under the result property, or a single object wrapped as one
+    /// row; anything else gives null, which means no rows.
+    /// </summary>
+    protected virtual JArray ExtractResults(JToken A_0)
+    {
+      if (A_0 is JArray)
+        return (JArray) A_0;
+      if (A_0[this.config.RetrieveResultName] is JArray)
+        return (JArray) A_0[this.config.RetrieveResultName];
+      if (A_0 is JObject)
+      {
+        JArray jarray = new JArray();
+        jarray.Add(A_0);
+        return jarray;
+      }
+      return (JArray) null;
+    }
+
+    protected override void Release(bool A_0)
+    {
+      this.connection = (MailChimpConnection) null;
+      base.Release(A_0);
+    }
+
+    public override string GetString(int i)
+    {
+      ColumnBase tableField = this.entity.bsp(this.GetFields()[i].Name);
+      // Native type 6 columns hold enum values and are returned as their display text.
+      if (tableField.NativeType != (byte) 6)
+        return base.GetString(i);
+      return this.GetEnumDisplayValue(tableField, base.GetString(i));
+    }
+  }
+}

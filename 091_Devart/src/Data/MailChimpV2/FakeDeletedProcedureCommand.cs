@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.MailChimpV2
+{
+  #region FakeDeletedProcedureCommand
+
+  internal sealed class FakeDeletedProcedureCommand: StoredProcedureBase<Release>
+  {
+    private const string FakeDeletedProcedureName = "getfakedeleted";
+
+    public FakeDeletedProcedureCommand(Release session, SqlStoredProcedure storedProcedure)
+      : base(session, storedProcedure)
+    {
+    }
+
+    /// <summary>
+    /// Only getfakedeleted is known, with one string parameter; any other name gives null.
+    /// </summary>
+    protected override List<DbType> GetParameterDbTypes(string name)
+    {
+      string sName = name.ToLowerInvariant();
+      if (sName == "getfakedeleted")
+      {
+        List<DbType> paramTypes = new List<DbType>();
+        paramTypes.Add(DbType.String);    
+        return paramTypes;
+      }
+      else return null;
+    }
+
+    protected override Command CreateProcedureExecutor(SqlStoredProcedure storedProcedure)
+    {
+      return new FakeDeletedProcedureExecutor(Session, storedProcedure);
+    }
+
+    private sealed class FakeDeletedProcedureExecutor : CommandExecutorBase
+    {
+      private string _name;
+      private string[] _argNames;
+      private Release _session;
+
+      /// <summary>
+      /// The procedure name is checked here, so an unsupported name fails when the command is
+      /// built, not when it runs.
+      /// </summary>
+      internal FakeDeletedProcedureExecutor(Release session, SqlStoredProcedure proc)
+      {
+        _session = session;
+        _name = proc.Name.ToLower();
+        // Every argument must be a SqlParameter, or the cast throws.
+        _argNames = proc.Arguments.Select(arg => ((SqlParameter)arg).Name).ToArray();
+        
+        if (_name.ToLowerInvariant() != "getfakedeleted")
+          throw new NotSupportedException(string.Format("Stored procedure '{0}' clause is not supported.", _name));
+      }
+
+      public override ExecutionResult Execute(CommandContext output, ResultSettings settings)
+      {
+        switch (_name.ToLowerInvariant())
+        {
+          case "getfakedeleted":
+            // The first argument must be a string that names a table in the session's data buffer.
+            string listId = (string)output[_argNames[0]].Value;
+            EntityBase subTable = _session.DataBuffer.GetTable(listId);
+            // Single throws unless the table has exactly one primary key column.
+            ColumnBase primaryKeyColumn = subTable.Fields.Single(column => column.Primary);
+            
+            FieldCollection reader = new FieldCollection();
+            reader.Add(new ResultColumn(primaryKeyColumn));
+            reader.AsReadOnly();
+
+            // No indexes, so the result has the key column's schema and zero rows.
+            int[] indexes = new int[0];
+            return new ValuesResult<int>(reader, 0, indexes);
+          default:
+            throw new InvalidOperationException(_name);
+        }        
+      }
+
+      protected override void ReleaseCore(bool disposing)
+      {
+        // Only the session reference is dropped; the session itself is not disposed here.
+        if (disposing)
+          this._session = null;
+      }
+    }
+  }
+
+  #endregion FakeDeletedProcedureCommand
+}

@@ -1,0 +1,289 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using Devart.Data.MailChimp;
+using Devart.Data.Rest;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.MailChimpV2
+{
+  internal partial class MailChimpConnection : ConnectionBase, IMailChimpConnection
+  {
+    /// <summary>
+    /// Sends the key in the Authorization header as "apikey &lt;key&gt;".
+    /// </summary>
+    private class ApiKeyAuthenticator : RequestOptions
+    {
+      public ApiKeyAuthenticator(string apiKey)
+      {
+        if (string.IsNullOrEmpty(apiKey)) throw new ArgumentException("API key cannot be null or empty.");
+        this.apiKey = apiKey;
+      }
+
+      private const string HeaderName = "Authorization";
+      private string apiKey;
+      public void Authenticate(WebRequest request) { request.Headers.Add(MailChimpConnection.ApiKeyAuthenticator.HeaderName, "apikey " + this.apiKey); }
+    }
+
+    public MailChimpConnection(MailChimpConnection2 options)
+      : base(options, "mailchimp")
+    {
+    }
+
+    internal MailChimpConnection2 Client
+    {
+      get { return (MailChimpConnection2)this.ConnectionInfo; }
+    }
+
+    #region Override methods
+    public override Command CreateStatement(Devart.Data.Expressions.SqlNode statement, bool schemaOnly = false)
+    {
+      switch (statement.Type)
+      {
+        case Devart.Data.Expressions.SqlNodeType.Union:
+          return new MailChimpSelectCommand((IMailChimpConnection)this, (Devart.Data.Expressions.SqlUnion)statement, schemaOnly);
+
+        case Devart.Data.Expressions.SqlNodeType.Select:
+          return new MailChimpSelectCommand((IMailChimpConnection)this, (Devart.Data.Expressions.SqlSelect)statement, schemaOnly);
+
+        case Devart.Data.Expressions.SqlNodeType.Delete:
+          return new MailChimpDeleteCommand(this, (Devart.Data.Expressions.SqlDelete)statement);
+
+        case Devart.Data.Expressions.SqlNodeType.Insert:
+          return new InsertCommand2(this, (Devart.Data.Expressions.SqlInsert)statement);
+
+        case Devart.Data.Expressions.SqlNodeType.Update:
+          return new MailChimpUpdateCommand(this, (Devart.Data.Expressions.SqlUpdate)statement);
+
+        case Devart.Data.Expressions.SqlNodeType.StoredProcedure:
+          return new FakeDeletedProcedureCommand(this, (Devart.Data.Expressions.SqlStoredProcedure)statement);
+      }
+
+      return base.CreateStatement(statement, schemaOnly);
+    }
+    #endregion
+
+    public string GetApiKey()
+    {
+      return this.Client.GetApiKey();
+    }
+
+    /// <summary>
+    /// A request with a rendered body is POSTed as UTF-8; an empty body means GET. API v3 paths
+    /// come from the rendered Uri, v2 paths from MethodUrl.
+    /// </summary>
+    public JToken SendRequest(ApiRequestConfig request, CommandContext context)
+    {
+      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      string body = (string)request.Render(context);
+      if (!string.IsNullOrEmpty(body))
+      {
+        using (Stream utf8Stream = this.ToStream(body))
+        {
+          return this.ExecuteRequest(string.Format(CultureInfo.InvariantCulture, this.urlFormat, (object)(request.IsAPIv3 ? "3.0/" + request.Uri.Render(context) : "2.0/" + request.MethodUrl)), "POST", utf8Stream);
+        }
+      }
+      else
+      {
+        return this.ExecuteRequest(string.Format(CultureInfo.InvariantCulture, this.urlFormat, (object)(request.IsAPIv3 ? "3.0/" + request.Uri.Render(context) : "2.0/" + request.MethodUrl)), "GET", (Stream)null);
+      }
+    }
+
+    /// <summary>
+    /// After a subscribe call, if the returned static row says the status is Unsubscribed, the new
+    /// member is immediately unsubscribed using the id from the response, so the created member
+    /// ends in the requested state.
+    /// </summary>
+    public JToken SubscribeAndReturn(ApiRequestConfig request, CommandContext context)
+    {
+      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      JToken response = this.SendRequest(request, context);
+      if (request.MethodUrl == "lists/subscribe" && request.StaticReturning != null)
+      {
+        FieldCollection fields = new FieldCollection();
+        fields.Add(new ResultColumn(this.Executor.GetTable("ListMembers").GetField("Status")));
+        fields.Add(new ResultColumn(this.Executor.GetTable("ListMembers").GetField("ListId")));
+        StaticResultReader reader = new StaticResultReader(request.StaticReturning, fields, context);
+        reader.IsLoaded();
+        if (!reader.IsDBNull(0) && reader.GetString(0) == "Unsubscribed") this.UnsubscribeMember(reader.GetString(1), (string)response[request.ReturningIdColumnName], context);
+      }
+      return response;
+    }
+
+    /// <summary>
+    /// Columns 0-3 of the static row are Status, ListId, Id and IsEmpty. Subscribing happens before
+    /// the update request and unsubscribing after it, so the member is on the list while it is
+    /// updated.
+    /// </summary>
+    public JToken UpdateMember(ApiRequestConfig request, CommandContext context)
+    {
+      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      StaticResultReader reader = null;
+      if (request.MethodUrl == "lists/update-member" && request.StaticReturning != null)
+      {
+        FieldCollection fields = new FieldCollection();
+        fields.Add(new ResultColumn(this.Executor.GetTable("ListMembers").GetField("Status")));
+        fields.Add(new ResultColumn(this.Executor.GetTable("ListMembers").GetField("ListId")));
+        fields.Add(new ResultColumn(this.Executor.GetTable("ListMembers").GetField("Id")));
+        FieldCollection returningFields = fields;
+        ResultColumn isEmptyColumn = new ResultColumn();
+        isEmptyColumn.Name = "IsEmpty";
+        isEmptyColumn.DbType = DbType.Boolean;
+        returningFields.Add(isEmptyColumn);
+        reader = new StaticResultReader(request.StaticReturning, fields, context);
+        reader.IsLoaded();
+        if (!reader.IsDBNull(0) && reader.GetString(0) == "Subscribed") this.SubscribeMember(reader.GetString(1), reader.GetString(2), context);
+      }
+
+      JToken result = new JObject();
+      // When IsEmpty is true there is nothing to update, so the request is skipped and an empty
+      // object is returned, while the subscription change still applies.
+      if (reader == null || reader != null && !reader.GetBoolean(3))
+      {
+        result = this.SendRequest(request, context);
+        // The API can report errors in a 200 response; only the first error's message is raised.
+        if (result["errors"] != null && result["errors"] is JArray && ((JArray)result["errors"])?.Count > 0) throw new MailChimpException(result["errors"].First()["error"].ToString(), (Exception)null);
+      }
+      if (reader != null && !reader.IsDBNull(0) && reader.GetString(0) == "Unsubscribed") this.UnsubscribeMember(reader.GetString(1), reader.GetString(2), context);
+      return result;
+    }
+
+    /// <summary>
+    /// The member is kept and no goodbye or notification mail is sent. An error saying the member
+    /// is already not subscribed is ignored, so repeating the call is harmless.
+    /// </summary>
+    private void UnsubscribeMember(string listId, string memberId, CommandContext context)
+    {
+      ApiRequestConfig methodInfo = new ApiRequestConfig();
+      methodInfo.MethodUrl = "lists/unsubscribe";
+      methodInfo.BeginObject();
+      methodInfo.WriteName("apikey");
+      methodInfo.WriteParameter(context.GetParameterValue(":apikey"), (DbType?)null, (int?)null);
+      methodInfo.WriteName("id");
+      methodInfo.WriteValue(listId, DbType.String, (int?)null);
+      methodInfo.WriteName("email");
+      methodInfo.BeginObject();
+      methodInfo.WriteName("leid");
+      methodInfo.WriteValue(memberId, DbType.String, (int?)null);
+      methodInfo.EndObject();
+      methodInfo.WriteName("delete_member");
+      methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
+      methodInfo.WriteName("send_goodbye");
+      methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
+      methodInfo.WriteName("send_notify");
+      methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
+      methodInfo.EndObject();
+      try
+      {
+        this.SendRequest(methodInfo, context);
+      }
+      catch (MailChimpException ex)
+      {
+        if (!ex.Message.Contains(" is not subscribed to list ")) throw;
+      }
+    }
+
+    /// <summary>
+    /// Subscribes without double opt-in and updates an existing member; an "already subscribed"
+    /// error is ignored.
+    /// </summary>
+    private void SubscribeMember(string listId, string memberId, CommandContext context)
+    {
+      ApiRequestConfig methodInfo = new ApiRequestConfig();
+      methodInfo.MethodUrl = "lists/subscribe";
+      methodInfo.BeginObject();
+      methodInfo.WriteName("apikey");
+      methodInfo.WriteParameter(context.GetParameterValue(":apikey"), (DbType?)null, (int?)null);
+      methodInfo.WriteName("id");
+      methodInfo.WriteValue(listId, DbType.String, (int?)null);
+      methodInfo.WriteName("double_optin");
+      methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
+      methodInfo.WriteName("update_existing");
+      methodInfo.WriteValue((object)true, DbType.Boolean, (int?)null);
+      methodInfo.WriteName("email");
+      methodInfo.BeginObject();
+      methodInfo.WriteName("leid");
+      methodInfo.WriteValue(memberId, DbType.String, (int?)null);
+      methodInfo.EndObject();
+      methodInfo.EndObject();
+      try
+      {
+        this.SendRequest(methodInfo, context);
+      }
+      catch (MailChimpException ex)
+      {
+        if (!ex.Message.EndsWith(" is already subscribed to the list.")) throw;
+      }
+    }
+
+    public void ExecuteAndCheck(ApiRequestConfig request, CommandContext context)
+    {
+      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      JToken response = this.SendRequest(request, context);
+      if (response["errors"] != null && response["errors"] is JArray && ((JArray)response["errors"])?.Count > 0) throw new MailChimpException(response["errors"].First()["error"].ToString(), (Exception)null);
+    }
+
+    private JToken ExecuteRequest(string path, string httpMethod, Stream body)
+    {
+      return this.Execute<JToken>(() =>
+      {
+        HttpWebResponse response = this.restClient.SendRequest(path, httpMethod, body, null, null, this.requestOptions, default(int?), default(int?), default(int?), null);
+        return this.restClient.ParseJToken(response, true);
+      });
+    }
+
+    protected override void ResetConnection()
+    {
+      this.requestOptions = null;
+      this.restClient = null;
+    }
+
+    protected override MetadataSource CreateExecutor(Devart.Data.ConnectionInfo connectionInfo)
+    {
+      return new MailChimpSchemaBuilder(this, connectionInfo, this.Client);
+    }
+
+    private string urlFormat;
+    private RestServiceClient restClient;
+    private RequestOptions requestOptions;
+
+    /// <summary>
+    /// The reset-and-retry path in ConnectionBase is never used here; only transient network errors
+    /// are retried.
+    /// </summary>
+    protected override bool ShouldRetry(Exception exception) { return false; }
+
+    protected override DbException TranslateException(Exception exception)
+    {
+      if (exception is RestException2)
+      {
+        RestException2 restException = (RestException2)exception;
+        string message = restException.Message;
+        if (restException.GetErrorBody() != null)
+        {
+          JToken error = restException.GetErrorBody()["error"];
+          if (error != null && error.Type == JTokenType.String) message = (string)error;
+        }
+        Exception inner = null;
+        // A generic 500 inner exception adds nothing to the API's own error text, so it is
+        // dropped.
+        if (restException.InnerException != null && restException.InnerException.Message != "The remote server returned an error: (500) Internal Server Error.") inner = restException.InnerException;
+        return new MailChimpException(message, inner);
+      }
+      return new MailChimpException(exception.Message, exception);
+    }
+
+    /// <summary>
+    /// Connections with the same API key hash alike.
+    /// </summary>
+    protected override int GetConnectionHash(ConnectionOptions options)
+    {
+      MailChimpConnection2 connectionOptions = (MailChimpConnection2)options;
+      return connectionOptions.GetApiKey().GetHashCode();
+    }
+  }
+}

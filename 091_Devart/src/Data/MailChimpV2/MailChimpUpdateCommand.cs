@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using Devart.Data.MailChimp;
+using Devart.Data.Expressions;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.MailChimpV2
+{
+  #region MailChimpUpdateCommand
+
+  /// <summary>
+  /// Update command for the email marketing tables; returned rows are never supported and some
+  /// tables limit which fields can act as keys.
+  /// </summary>
+  internal sealed class MailChimpUpdateCommand : SqlUpdateDecoder<Release, CommandDescriptor>
+  {
+    internal MailChimpUpdateCommand(Release session, SqlUpdate update)
+      : base(session, update)
+    {
+    }
+
+    protected override Command CreateStatementExecutor(SqlUpdate updateNode)
+    {
+      return new UpdateExecutor(this, updateNode);
+    }
+
+    private sealed class UpdateExecutor : SqlUpdateDecoder<Release, CommandDescriptor>.DecoderResult
+    {
+      internal UpdateExecutor(MailChimpUpdateCommand decoder, SqlUpdate update)
+      : base(decoder.Session, update)
+      {
+      }
+
+      protected override CommandDescriptor BuildUpdateRequest(SqlUpdate updateNode, CommandContext outputParameters)
+      {
+        return RequestFactory.BuildRequest(Table, (SqlDmlStatement)updateNode, outputParameters);      
+      }
+
+      /// <summary>
+      /// Each call issues one request chain for one row, so it always reports exactly one row
+      /// affected.
+      /// </summary>
+      protected override ExecutionResult ExecuteUpdate(CommandContext outputParameters)
+      {      
+        // The check runs before any request, so nothing is sent when returned rows are asked for.
+        if (Returning)
+          throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", Table.Name));      
+
+        ProcessRecord(SingleStatementResult, outputParameters);
+        return new RowsAffectedResult(1);
+      }
+
+      protected override ExecutionResult ExecuteBatchUpdate(BatchCommandContext outputParametersArray)
+      {
+        if (Returning)
+          throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", Table.Name));
+        
+        int recordsAffected = 0;
+        // One request chain runs per parameter set; the count equals the number of sets walked,
+        // and zero sets give zero rows.
+        while (outputParametersArray.MoveNext())
+        {
+          ProcessRecord(SingleStatementResult, outputParametersArray);
+          ++recordsAffected;
+        }
+        return new RowsAffectedResult(recordsAffected);
+      }
+
+      private JToken ProcessRecord(CommandDescriptor sqlStatementResult, CommandContext inputParams)
+      {
+        try
+        {
+          // A composite node runs its parent first, copies named values from the parent's JSON
+          // reply into the "@p_" parameters, then runs the children with them.
+          if (sqlStatementResult is CompositeNode)
+          {
+            CompositeNode statementManyResult = (CompositeNode)sqlStatementResult;
+            JToken token = this.ProcessRecord(statementManyResult.GetParent(), inputParams);
+            if (statementManyResult.GetColumnNames() != null)
+            {
+              foreach (string parameterName in statementManyResult.GetColumnNames())
+              {
+                MailChimpField column = (MailChimpField)Table.GetObjectMapping(parameterName);
+                // Each value comes from the reply's API name, but it is stored under the column
+                // name with the "@p_" prefix.
+                inputParams["@p_" + column.Name].Value = token[column.ApiName];
+              }          
+            }
+
+            JToken childToken = null;
+            foreach (CommandDescriptor childStatementResult in statementManyResult.GetChildren())
+              childToken = this.ProcessRecord(childStatementResult, inputParams);
+            // Only the last child's reply is returned; it is null if there are no children.
+            return childToken;
+          }
+          else
+          {
+            return Session.Update((ApiRequestConfig)sqlStatementResult, inputParams);
+          }
+        }
+        catch (MailChimpException e)
+        {
+          // This one server message on ListMembers is shown as a clearer error, with the original
+          // kept as the inner exception. Every other error is rethrown unchanged.
+          if (Table.Name == "ListMembers" && e.Message.StartsWith("The email address") && e.Message.EndsWith(" does not belong to this list"))
+            throw new MailChimpException("This operation is not allowed for unsubscribed list members.", e);
+
+          throw;
+        }
+      }
+    }
+
+    #region Overridden methods
+
+    protected override bool SupportsReturning
+    {
+      get { return false; }
+    }
+
+    /// <summary>
+    /// Folders limit key fields to the primary keys plus Type. The four list-scoped tables use the
+    /// primary keys plus ListId. Table names are matched ignoring case.
+    /// </summary>
+    protected override ColumnBase[] GetFieldsForTable(EntityBase table)
+    {
+      if (String.Equals(table.Name, "folders", StringComparison.InvariantCultureIgnoreCase))
+        return table.Fields.Where(column => column.Primary || ((MailChimpField)column).Name == "Type").ToArray();
+      else if (String.Equals(table.Name, "listmembers", StringComparison.InvariantCultureIgnoreCase) ||
+        String.Equals(table.Name, "savedsegments", StringComparison.InvariantCultureIgnoreCase) ||
+        String.Equals(table.Name, "staticsegments", StringComparison.InvariantCultureIgnoreCase) ||
+        String.Equals(table.Name, "interestgroups", StringComparison.InvariantCultureIgnoreCase))
+        return table.Fields.Where(column => column.Primary || ((MailChimpField)column).Name == "ListId").ToArray();
+      else
+        return base.GetFieldsForTable(table);
+    }
+
+    #endregion Overridden methods
+  }
+
+  #endregion MailChimpUpdateCommand
+}

@@ -1,0 +1,1979 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Data;
+using System.Data;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.MailChimpV2
+{
+  /// <summary>
+  /// Turns parsed SQL statements on the marketing tables into request descriptors. Tables keyed by
+  /// another table's rows become composite nodes, where a source request feeds key values into a
+  /// child request.
+  /// </summary>
+  static class RequestFactory
+  {
+    internal static CommandDescriptor BuildRequest(EntityBase entity, SqlSelect select, CommandContext context)
+    {
+      RequestBuilder builder = new RequestBuilder(entity, context);
+      builder.BuildSelectRequest(select);
+      return builder.Result();
+    }
+
+    internal static CommandDescriptor BuildRequest(EntityBase entity, SqlDmlStatement statement, CommandContext context)
+    {
+      RequestBuilder builder = new RequestBuilder(entity, context);
+      builder.BuildDmlRequest(statement);
+      return builder.Result();
+    }
+
+    /// <summary>
+    /// Each builder is used once and holds one result. Filters collected from WHERE stay in the
+    /// list for the whole build.
+    /// </summary>
+    private sealed class RequestBuilder
+    {
+      private CommandDescriptor result;
+      private CommandContext context;
+      private TableSchema table;
+      private List<FilterClause> filters;
+
+      internal CommandDescriptor Result()
+      {
+        return this.result;
+      }
+
+      internal RequestBuilder(EntityBase entity, CommandContext context)
+      {
+        this.table = (TableSchema) (object) entity;
+        this.context = context;
+        this.filters = new List<FilterClause>();
+      }
+
+      internal void BuildSelectRequest(SqlSelect select)
+      {
+        if (select.Where != null)
+          this.AddFilterClauses(select.Where);
+        // The apikey parameter is registered first, and every request refers to it by index.
+        this.context.Add(":apikey", DbType.String, (object) null);
+        ApiRequestConfig request = new ApiRequestConfig();
+        request.j();
+        request.f("apikey");
+        request.bp9(this.context.IndexOf(":apikey"), null, null);
+        switch (this.table.Name.ToLowerInvariant())
+        {
+          case "lists":
+            request.MethodUrl = "lists/list";
+            if (this.filters.Count > 0)
+            {
+              request.f("filters");
+              request.j();
+              foreach (FilterClause filter in this.filters)
+              {
+                string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+                // Some list column names differ from the filter names that lists/list accepts, so
+                // they are renamed here. For example, the id column is sent as list_id.
+                if (apiName == "id")
+                  apiName = "list_id";
+                else if (apiName == "name")
+                  apiName = "list_name";
+                else if (apiName == "default_from_name")
+                  apiName = "from_name";
+                else if (apiName == "default_from_email")
+                  apiName = "from_email";
+                else if (apiName == "default_subject")
+                  apiName = "from_subject";
+                else if (apiName == "date_created")
+                {
+                  // date_created maps to created_after for >= and to created_before for <=. For
+                  // any other operator the name stays date_created.
+                  if (filter.Operator == BinaryOperation.GreaterThanOrEquals)
+                    apiName = "created_after";
+                  else if (filter.Operator == BinaryOperation.LessThanOrEquals)
+                    apiName = "created_before";
+                }
+                request.f(apiName);
+                this.WriteFilterValue((IParamWriter) request, filter);
+              }
+              // Every filter object ends with exact=true, including filters that only have date
+              // bounds.
+              request.f("exact");
+              request.b((object) true, DbType.Boolean, null);
+              request.l();
+            }
+            // For lists, ORDER BY uses "sort_field". For files and images it uses "sort_by" below.
+            this.AddOrderBy(request, select.OrderBy, "sort_field");
+            this.AddLimit(request, select.Limit);
+            request.l();
+            this.result = (CommandDescriptor) request;
+            break;
+          case "files":
+          case "images":
+            request.MethodUrl = "gallery/list";
+            request.f("opts");
+            request.j();
+            request.f("type");
+            // The table name itself, "files" or "images", is the gallery type sent to
+            // gallery/list.
+            request.b((object) this.table.Name.ToLowerInvariant(), DbType.String, null);
+            this.AddLimit(request, select.Limit);
+            this.AddOrderBy(request, select.OrderBy, "sort_by");
+            request.l();
+            request.l();
+            this.result = (CommandDescriptor) request;
+            break;
+          case "folders":
+            // The folder type parameter is registered before the request refers to it by index.
+            this.context.Add("@p_Type", DbType.String, (object) null);
+            request.MethodUrl = "folders/list";
+            request.f("type");
+            request.bp9(this.context.IndexOf("@p_type"), null, null);
+            request.l();
+            // The folder Type comes from a filter if there is one. Otherwise two fixed rows are
+            // produced, "campaign" and "template", so folders/list runs once for each type.
+            FilterClause folderTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Type"));
+            JsonObjectRequest folderTypeSource = new JsonObjectRequest();
+            if (folderTypeFilter != null)
+              this.SetFilterValue(folderTypeSource, folderTypeFilter);
+            else
+            {
+              ColumnBase folderTypeField = (MailChimpField) this.table.GetField("Type");
+              folderTypeSource.a();
+              folderTypeSource.a(folderTypeField.Name, (object) "campaign");
+              folderTypeSource.a();
+              folderTypeSource.a(folderTypeField.Name, (object) "template");
+            }
+            // The first child produces Type rows and the second runs once per row. The Type value
+            // is passed into the request through the parameter registered above, and it is
+            // returned as a column next to the request's result columns.
+            CompositeNode folders = new CompositeNode((CommandDescriptor) folderTypeSource, (CommandDescriptor) request);
+            folders.SetColumnNames(new string[1]
+            {
+              "Type"
+            });
+            // Every column except Type is filled from the folders/list response; Type comes from
+            // the source rows.
+            folders.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "Type")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            this.result = (CommandDescriptor) folders;
+            break;
+          case "campaigns":
+            request.MethodUrl = "campaigns/list";
+            if (this.filters.Count > 0)
+            {
+              request.f("filters");
+              request.j();
+              foreach (FilterClause filter in this.filters)
+              {
+                string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+                if (apiName == "id")
+                  apiName = "campaign_id";
+                // send_time becomes sendtime_start for >= and sendtime_end for <=. Other operators
+                // keep send_time.
+                if (apiName == "send_time")
+                {
+                  if (filter.Operator == BinaryOperation.GreaterThanOrEquals)
+                    apiName = "sendtime_start";
+                  else if (filter.Operator == BinaryOperation.LessThanOrEquals)
+                    apiName = "sendtime_end";
+                }
+                request.f(apiName);
+                this.WriteFilterValue((IParamWriter) request, filter);
+              }
+              request.f("exact");
+              request.b((object) true, DbType.Boolean, null);
+              request.l();
+            }
+            this.AddLimit(request, select.Limit);
+            this.AddOrderBy(request, select.OrderBy, "sort_field");
+            request.l();
+            // The per-campaign content call is added only when ContentHtml or ContentText is
+            // selected, so plain campaign queries make a single list call.
+            if (select.Columns.Any<SqlColumn>((Func<SqlColumn, bool>) (selected => string.Equals(selected.Name, "ContentHtml", StringComparison.InvariantCultureIgnoreCase) || string.Equals(selected.Name, "ContentText", StringComparison.InvariantCultureIgnoreCase))))
+            {
+              ApiRequestConfig contentRequest = new ApiRequestConfig();
+              contentRequest.MethodUrl = "campaigns/content";
+              contentRequest.j();
+              contentRequest.f("apikey");
+              contentRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              this.context.Add("@p_id", DbType.String, (object) null);
+              contentRequest.f("cid");
+              contentRequest.bp9(this.context.IndexOf("@p_id"), null, null);
+              contentRequest.l();
+              // campaigns/content runs once for each campaign row, with the row's Id bound to
+              // "@p_id". Its text and HTML are added to the row as ContentText and ContentHtml.
+              CompositeNode campaigns = new CompositeNode((CommandDescriptor) request, (CommandDescriptor) contentRequest);
+              campaigns.SetColumnNames(new string[1]
+              {
+                "Id"
+              });
+              campaigns.SetAliasNames(new string[2]
+              {
+                "ContentText",
+                "ContentHtml"
+              });
+              campaigns.SetFlagOne(true);
+              campaigns.SetFlagTwo(true);
+              this.result = (CommandDescriptor) campaigns;
+              break;
+            }
+            this.result = (CommandDescriptor) request;
+            break;
+          case "abtestingcampaigns":
+            // The shared request is replaced because this table uses the version 3 interface. That
+            // interface takes its parameters in the URI, not in a body, and has no apikey body
+            // field.
+            request = new ApiRequestConfig();
+            request.MethodUrl = "ABTestingCampaigns";
+            request.RetrieveResultName = "campaigns";
+            request.IsAPIv3 = true;
+            // The query string already starts with "?type=variate". Every later parameter,
+            // including paging, must therefore be joined with "&", which is why AddUriLimit is
+            // called with false.
+            request.Uri.n("campaigns?type=variate");
+            if (this.filters.Count > 0)
+            {
+              foreach (FilterClause filter in this.filters)
+              {
+                string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+                // Both the send_time and create_time bounds become since_ or before_ parameters in
+                // the same way as for version 2 campaigns.
+                if (apiName == "send_time")
+                {
+                  if (filter.Operator == BinaryOperation.GreaterThanOrEquals)
+                    apiName = "since_send_time";
+                  else if (filter.Operator == BinaryOperation.LessThanOrEquals)
+                    apiName = "before_send_time";
+                }
+                if (apiName == "create_time")
+                {
+                  if (filter.Operator == BinaryOperation.GreaterThanOrEquals)
+                    apiName = "since_create_time";
+                  else if (filter.Operator == BinaryOperation.LessThanOrEquals)
+                    apiName = "before_create_time";
+                }
+                request.Uri.n("&");
+                request.Uri.n(apiName);
+                request.Uri.n("=");
+                ColumnBase filterField = (MailChimpField) this.table.GetField(filter.Column);
+                // Filter values are written into the URI, either as a bound parameter or as a
+                // constant formatted by the column's DbType.
+                if (filter.Value.Type == SqlNodeType.Parameter)
+                  request.Uri.bp9(this.context.IndexOf(((SqlParameter) filter.Value).Name), filterField, (object) null);
+                else
+                  request.Uri.a(((SqlConstant) filter.Value).Value, filterField.DbType, filterField);
+              }
+            }
+            this.AddUriLimit(request, select.Limit, false);
+            // Sorting is sent only for exactly one ORDER BY column. More columns, or none, leave
+            // the service's default order.
+            if (select.OrderBy != null && select.OrderBy.Count == 1)
+            {
+              request.Uri.n("&");
+              request.Uri.n("sort_field=");
+              request.Uri.a((object) ((MailChimpField) this.table.GetField(((SqlColumn) select.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
+              request.Uri.n("&");
+              request.Uri.n("sort_dir=");
+              request.Uri.a((object) (select.OrderBy[0].Ascending ? "asc" : "desc"), DbType.String, null);
+            }
+            this.result = (CommandDescriptor) request;
+            break;
+          case "templates":
+            request.MethodUrl = "templates/list";
+            request.f("types");
+            request.j();
+            FilterClause templateTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Type"));
+            if (templateTypeFilter != null)
+            {
+              string templateType;
+              if (templateTypeFilter.Value.Type == SqlNodeType.Parameter)
+                templateType = this.context.GetByName(((SqlParameter) templateTypeFilter.Value).Name).bu7() as string;
+              else
+                templateType = ((SqlConstant) templateTypeFilter.Value).Value.ToString();
+              // The template type filter chooses which of base, gallery and user are enabled. Any
+              // value other than "base" or "gallery" is treated as user templates.
+              if (string.Equals(templateType, "base", StringComparison.InvariantCultureIgnoreCase))
+              {
+                request.f("base");
+                request.b((object) true, DbType.Boolean, null);
+                request.f("user");
+                request.b((object) false, DbType.Boolean, null);
+                request.f("gallery");
+                request.b((object) false, DbType.Boolean, null);
+              }
+              else if (string.Equals(templateType, "gallery", StringComparison.InvariantCultureIgnoreCase))
+              {
+                request.f("gallery");
+                request.b((object) true, DbType.Boolean, null);
+                request.f("user");
+                request.b((object) false, DbType.Boolean, null);
+              }
+              else
+              {
+                request.f("user");
+                request.b((object) true, DbType.Boolean, null);
+                request.f("gallery");
+                request.b((object) false, DbType.Boolean, null);
+              }
+            }
+            else
+            {
+              // With no Type filter, user, gallery and base templates are all requested.
+              request.f("user");
+              request.b((object) true, DbType.Boolean, null);
+              request.f("gallery");
+              request.b((object) true, DbType.Boolean, null);
+              request.f("base");
+              request.b((object) true, DbType.Boolean, null);
+            }
+            request.l();
+            request.f("filters");
+            request.j();
+            // Inactive and drag-and-drop templates are always included, so they are not silently
+            // missing from results.
+            request.f("include_inactive");
+            request.b((object) true, DbType.Boolean, null);
+            request.f("include_drag_and_drop");
+            request.b((object) true, DbType.Boolean, null);
+            // Every filter, including Type, is also copied into the filters object under its API
+            // name.
+            foreach (FilterClause filter in this.filters)
+            {
+              string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+              request.f(apiName);
+              this.WriteFilterValue((IParamWriter) request, filter);
+            }
+            request.l();
+            request.l();
+            // templates/info runs per template only when Html is selected, with each row's Id
+            // passed as template_id.
+            if (select.Columns.Any<SqlColumn>((Func<SqlColumn, bool>) (selected => string.Equals(selected.Name, "Html", StringComparison.InvariantCultureIgnoreCase))))
+            {
+              ApiRequestConfig infoRequest = new ApiRequestConfig();
+              infoRequest.MethodUrl = "templates/info";
+              infoRequest.j();
+              infoRequest.f("apikey");
+              infoRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              this.context.Add("@p_id", DbType.String, (object) null);
+              infoRequest.f("template_id");
+              infoRequest.bp9(this.context.IndexOf("@p_id"), null, null);
+              infoRequest.l();
+              // This is the same chaining as for campaign content: the Id of each list row feeds
+              // one info call, and its Html is added to the row.
+              CompositeNode templates = new CompositeNode((CommandDescriptor) request, (CommandDescriptor) infoRequest);
+              templates.SetColumnNames(new string[1]
+              {
+                "Id"
+              });
+              templates.SetAliasNames(new string[1]
+              {
+                "Html"
+              });
+              templates.SetFlagOne(true);
+              templates.SetFlagTwo(true);
+              this.result = (CommandDescriptor) templates;
+              break;
+            }
+            this.result = (CommandDescriptor) request;
+            break;
+          case "listmembers":
+            FilterClause memberListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
+            CommandDescriptor memberListSource;
+            if (memberListFilter != null)
+            {
+              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(listIdRequest, memberListFilter);
+              memberListSource = (CommandDescriptor) listIdRequest;
+            }
+            else
+              memberListSource = (CommandDescriptor) this.BuildListsRequest();
+            // The source supplies ListId values. Either it is the single filtered ListId, or every
+            // list found by BuildListsRequest. Child requests are added later, depending on the
+            // filters.
+            CompositeNode members = new CompositeNode(memberListSource);
+            members.SetColumnNames(new string[1]
+            {
+              "ListId"
+            });
+            members.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            // "@p_ListId" is filled from each ListId row of the source node and referenced by
+            // every child request below. It must be registered before those requests look up its
+            // index.
+            this.context.Add("@p_ListId", DbType.String, (object) null);
+            FilterClause memberIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Id"));
+            FilterClause memberEmailFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Email"));
+            // A filter on Id or Email switches to a single lists/member-info lookup instead of
+            // listing members by status. Id takes precedence and is sent as leid; Email is used
+            // only when there is no Id filter.
+            if (memberIdFilter != null || memberEmailFilter != null)
+            {
+              ApiRequestConfig memberInfoRequest = new ApiRequestConfig();
+              memberInfoRequest.j();
+              memberInfoRequest.f("apikey");
+              memberInfoRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              memberInfoRequest.MethodUrl = "lists/member-info";
+              memberInfoRequest.f("id");
+              memberInfoRequest.bp9(this.context.IndexOf("@p_ListId"), null, null);
+              memberInfoRequest.f("emails");
+              memberInfoRequest.k();
+              memberInfoRequest.j();
+              if (memberIdFilter != null)
+              {
+                memberInfoRequest.f("leid");
+                this.WriteFilterValue((IParamWriter) memberInfoRequest, memberIdFilter);
+              }
+              else
+              {
+                memberInfoRequest.f("email");
+                this.WriteFilterValue((IParamWriter) memberInfoRequest, memberEmailFilter);
+              }
+              memberInfoRequest.l();
+              memberInfoRequest.m();
+              memberInfoRequest.l();
+              // The lookup request becomes the child that runs once for each ListId produced by
+              // the list source.
+              members.GetChildren().Add((CommandDescriptor) memberInfoRequest);
+              // The flag records whether the lookup was keyed by Id (leid) rather than by Email.
+              members.SetFlagThree(memberIdFilter != null);
+              members.SetFlagTwo(true);
+            }
+            else
+            {
+              FilterClause memberStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Status"));
+              // One lists/members request is built per status, so all three member states are
+              // read. With a Status filter the loop stops after its first pass, which leaves a
+              // single request that carries the filter value instead of the loop's status.
+              foreach (string status in new string[3]{ "subscribed", "unsubscribed", "cleaned" })
+              {
+                ApiRequestConfig membersRequest = new ApiRequestConfig();
+                membersRequest.j();
+                membersRequest.f("apikey");
+                membersRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+                membersRequest.MethodUrl = "lists/members";
+                membersRequest.f("id");
+                membersRequest.bp9(this.context.IndexOf("@p_ListId"), null, null);
+                if (memberStatusFilter != null)
+                {
+                  membersRequest.f("status");
+                  this.WriteFilterValue((IParamWriter) membersRequest, memberStatusFilter);
+                }
+                else
+                {
+                  membersRequest.f("status");
+                  membersRequest.b((object) status, DbType.String, null);
+                }
+                membersRequest.f("opts");
+                membersRequest.j();
+                // Each status request gets its own limit and page parameter names, such as
+                // ":subscribed_members_limit", so the three requests page independently in the
+                // shared context.
+                membersRequest.ApiLimitParam = string.Format(":{0}_members_limit", (object) status);
+                membersRequest.ApiPageParam = string.Format(":{0}_members_page", (object) status);
+                this.AddPaging(membersRequest);
+                membersRequest.l();
+                membersRequest.l();
+                members.GetChildren().Add((CommandDescriptor) membersRequest);
+                // With a Status filter, the first request already holds the filtered status.
+                // Stopping here keeps the same status from being fetched three times.
+                if (memberStatusFilter != null)
+                  break;
+              }
+            }
+            this.result = (CommandDescriptor) members;
+            break;
+          case "listmergefields":
+            FilterClause mergeFieldsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
+            CommandDescriptor mergeFieldsSource;
+            if (mergeFieldsListFilter != null)
+            {
+              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(listIdRequest, mergeFieldsListFilter);
+              mergeFieldsSource = (CommandDescriptor) listIdRequest;
+            }
+            else
+              mergeFieldsSource = (CommandDescriptor) this.BuildListsRequest();
+            // This request runs once per ListId row. The ListId column is passed so the bound
+            // value is converted with that column's type.
+            request.MethodUrl = "lists/merge-vars";
+            request.f("id");
+            this.context.Add("@p_ListId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_ListId"), this.table.GetField("ListId"), (object) null);
+            request.l();
+            CompositeNode mergeFields = new CompositeNode(mergeFieldsSource, (CommandDescriptor) request);
+            mergeFields.SetColumnNames(new string[1]
+            {
+              "ListId"
+            });
+            // ListId comes from the source rows, and every other column comes from the merge-vars
+            // response. The same split applies to each table keyed by list below.
+            mergeFields.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            this.result = (CommandDescriptor) mergeFields;
+            break;
+          case "savedsegments":
+            FilterClause savedSegmentsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
+            CommandDescriptor savedSegmentsSource;
+            if (savedSegmentsListFilter != null)
+            {
+              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(listIdRequest, savedSegmentsListFilter);
+              savedSegmentsSource = (CommandDescriptor) listIdRequest;
+            }
+            else
+              savedSegmentsSource = (CommandDescriptor) this.BuildListsRequest();
+            request.MethodUrl = "lists/segments";
+            request.f("id");
+            this.context.Add("@p_ListId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
+            request.f("type");
+            // Only saved segments are requested here; static segments have their own table and
+            // method.
+            request.b((object) "saved", DbType.String, null);
+            request.l();
+            CompositeNode savedSegments = new CompositeNode(savedSegmentsSource, (CommandDescriptor) request);
+            savedSegments.SetColumnNames(new string[1]
+            {
+              "ListId"
+            });
+            savedSegments.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            this.result = (CommandDescriptor) savedSegments;
+            break;
+          case "staticsegments":
+            FilterClause staticSegmentsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
+            CommandDescriptor staticSegmentsSource;
+            if (staticSegmentsListFilter != null)
+            {
+              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(listIdRequest, staticSegmentsListFilter);
+              staticSegmentsSource = (CommandDescriptor) listIdRequest;
+            }
+            else
+              staticSegmentsSource = (CommandDescriptor) this.BuildListsRequest();
+            request.MethodUrl = "lists/static-segments";
+            request.f("id");
+            this.context.Add("@p_ListId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
+            // Static segments page with their own parameter names, so the paging does not collide
+            // with ":list_page" used by the list source.
+            request.ApiLimitParam = ":segments_limit";
+            request.ApiPageParam = ":segments_page";
+            this.AddPaging(request);
+            request.l();
+            CompositeNode staticSegments = new CompositeNode(staticSegmentsSource, (CommandDescriptor) request);
+            staticSegments.SetColumnNames(new string[1]
+            {
+              "ListId"
+            });
+            staticSegments.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            this.result = (CommandDescriptor) staticSegments;
+            break;
+          case "interestgroupings":
+            FilterClause groupingsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
+            CommandDescriptor groupingsSource;
+            if (groupingsListFilter != null)
+            {
+              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(listIdRequest, groupingsListFilter);
+              groupingsSource = (CommandDescriptor) listIdRequest;
+            }
+            else
+              groupingsSource = (CommandDescriptor) this.BuildListsRequest();
+            request.MethodUrl = "lists/interest-groupings";
+            request.f("id");
+            this.context.Add("@p_ListId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
+            request.f("counts");
+            // Groupings are read with counts=false, while the interest groups table below calls
+            // the same method with counts=true. The two tables differ only in that flag and in how
+            // the rows are mapped.
+            request.b((object) false, DbType.Boolean, null);
+            request.l();
+            CompositeNode groupings = new CompositeNode(groupingsSource, (CommandDescriptor) request);
+            groupings.SetColumnNames(new string[1]
+            {
+              "ListId"
+            });
+            groupings.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            this.result = (CommandDescriptor) groupings;
+            break;
+          case "interestgroups":
+            FilterClause groupsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
+            CommandDescriptor groupsSource;
+            if (groupsListFilter != null)
+            {
+              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(listIdRequest, groupsListFilter);
+              groupsSource = (CommandDescriptor) listIdRequest;
+            }
+            else
+              groupsSource = (CommandDescriptor) this.BuildListsRequest();
+            request.MethodUrl = "lists/interest-groupings";
+            request.f("id");
+            this.context.Add("@p_ListId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
+            request.f("counts");
+            request.b((object) true, DbType.Boolean, null);
+            request.l();
+            CompositeNode groups = new CompositeNode(groupsSource, (CommandDescriptor) request);
+            groups.SetColumnNames(new string[1]
+            {
+              "ListId"
+            });
+            groups.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            this.result = (CommandDescriptor) groups;
+            break;
+          case "locations":
+            FilterClause locationsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
+            CommandDescriptor locationsSource;
+            if (locationsListFilter != null)
+            {
+              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(listIdRequest, locationsListFilter);
+              locationsSource = (CommandDescriptor) listIdRequest;
+            }
+            else
+              locationsSource = (CommandDescriptor) this.BuildListsRequest();
+            request.MethodUrl = "lists/locations";
+            request.f("id");
+            this.context.Add("@p_ListId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
+            request.l();
+            CompositeNode locations = new CompositeNode(locationsSource, (CommandDescriptor) request);
+            locations.SetColumnNames(new string[1]
+            {
+              "ListId"
+            });
+            locations.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            this.result = (CommandDescriptor) locations;
+            break;
+          case "clients":
+            FilterClause clientsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
+            CommandDescriptor clientsSource;
+            if (clientsListFilter != null)
+            {
+              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(listIdRequest, clientsListFilter);
+              clientsSource = (CommandDescriptor) listIdRequest;
+            }
+            else
+              clientsSource = (CommandDescriptor) this.BuildListsRequest();
+            request.MethodUrl = "lists/clients";
+            request.f("id");
+            this.context.Add("@p_ListId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
+            request.l();
+            CompositeNode clients = new CompositeNode(clientsSource, (CommandDescriptor) request);
+            clients.SetColumnNames(new string[1]
+            {
+              "ListId"
+            });
+            clients.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            this.result = (CommandDescriptor) clients;
+            break;
+          case "vips":
+            // VIP members take no filters and no paging; only the apikey is sent.
+            request.MethodUrl = "vip/members";
+            request.l();
+            this.result = (CommandDescriptor) request;
+            break;
+          case "conversations":
+            request.MethodUrl = "conversations/list";
+            // Every conversation filter is sent under its API name without renaming, whatever the
+            // operator.
+            foreach (FilterClause filter in this.filters)
+            {
+              string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+              request.f(apiName);
+              this.WriteFilterValue((IParamWriter) request, filter);
+            }
+            this.AddLimit(request, select.Limit);
+            request.l();
+            this.result = (CommandDescriptor) request;
+            break;
+          case "conversationmessages":
+            request.MethodUrl = "conversations/messages";
+            request.f("conversation_id");
+            // Messages are fetched per conversation. The source is either the filtered
+            // ConversationId or every conversation, read page by page.
+            FilterClause conversationFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ConversationId"));
+            CommandDescriptor conversationSource;
+            if (conversationFilter != null)
+            {
+              JsonObjectRequest conversationIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(conversationIdRequest, conversationFilter);
+              conversationSource = (CommandDescriptor) conversationIdRequest;
+            }
+            else
+            {
+              ApiRequestConfig conversationsRequest = new ApiRequestConfig();
+              conversationsRequest.MethodUrl = "conversations/list";
+              conversationsRequest.j();
+              conversationsRequest.f("apikey");
+              conversationsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              conversationsRequest.ApiLimitParam = ":conversation_limit";
+              conversationsRequest.ApiPageParam = ":conversation_page";
+              this.AddPaging(conversationsRequest);
+              conversationsRequest.l();
+              conversationSource = (CommandDescriptor) conversationsRequest;
+            }
+            // "@p_ConversationId" is filled from each source row. It must be registered before the
+            // messages request writes its index.
+            this.context.Add("@p_ConversationId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_ConversationId"), null, null);
+            request.l();
+            CompositeNode messages = new CompositeNode(conversationSource, (CommandDescriptor) request);
+            messages.SetColumnNames(new string[1]
+            {
+              "ConversationId"
+            });
+            messages.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ConversationId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            this.result = (CommandDescriptor) messages;
+            break;
+          case "sentto":
+            request.MethodUrl = "reports/sent-to";
+            request.f("cid");
+            // A CampaignId filter limits the report to one campaign. Without one, every campaign
+            // is read with its own paging parameters and the report runs once per campaign.
+            FilterClause sentToCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
+            CommandDescriptor sentToSource;
+            if (sentToCampaignFilter != null)
+            {
+              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(campaignIdRequest, sentToCampaignFilter);
+              sentToSource = (CommandDescriptor) campaignIdRequest;
+            }
+            else
+            {
+              ApiRequestConfig campaignsRequest = new ApiRequestConfig();
+              campaignsRequest.MethodUrl = "campaigns/list";
+              campaignsRequest.j();
+              campaignsRequest.f("apikey");
+              campaignsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              campaignsRequest.ApiLimitParam = ":campaigns_limit";
+              campaignsRequest.ApiPageParam = ":campaigns_page";
+              this.AddPaging(campaignsRequest);
+              campaignsRequest.l();
+              sentToSource = (CommandDescriptor) campaignsRequest;
+            }
+            this.context.Add("@p_CampaignId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.f("opts");
+            request.j();
+            // A Status filter is sent inside opts as the report's status option.
+            FilterClause sentToStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Status"));
+            if (sentToStatusFilter != null)
+            {
+              request.f("status");
+              this.WriteFilterValue((IParamWriter) request, sentToStatusFilter);
+            }
+            // The report request pages with the default paging parameter names, separate from the
+            // ":campaigns_" names of the campaign source.
+            this.AddPaging(request);
+            request.l();
+            request.l();
+            CompositeNode sentTo = new CompositeNode(sentToSource, (CommandDescriptor) request);
+            sentTo.SetColumnNames(new string[1]
+            {
+              "CampaignId"
+            });
+            sentTo.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            sentTo.SetFlagTwo(true);
+            this.result = (CommandDescriptor) sentTo;
+            break;
+          case "opened":
+            request.MethodUrl = "reports/opened";
+            request.f("cid");
+            FilterClause openedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
+            CommandDescriptor openedSource;
+            if (openedCampaignFilter != null)
+            {
+              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(campaignIdRequest, openedCampaignFilter);
+              openedSource = (CommandDescriptor) campaignIdRequest;
+            }
+            else
+            {
+              ApiRequestConfig campaignsRequest = new ApiRequestConfig();
+              campaignsRequest.MethodUrl = "campaigns/list";
+              campaignsRequest.j();
+              campaignsRequest.f("apikey");
+              campaignsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              campaignsRequest.ApiLimitParam = ":campaigns_limit";
+              campaignsRequest.ApiPageParam = ":campaigns_page";
+              this.AddPaging(campaignsRequest);
+              campaignsRequest.l();
+              openedSource = (CommandDescriptor) campaignsRequest;
+            }
+            this.context.Add("@p_CampaignId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.f("opts");
+            request.j();
+            this.AddPaging(request);
+            request.l();
+            request.l();
+            CompositeNode opened = new CompositeNode(openedSource, (CommandDescriptor) request);
+            opened.SetColumnNames(new string[1]
+            {
+              "CampaignId"
+            });
+            opened.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            opened.SetFlagTwo(true);
+            this.result = (CommandDescriptor) opened;
+            break;
+          case "notopened":
+            request.MethodUrl = "reports/not-opened";
+            request.f("cid");
+            FilterClause notOpenedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
+            CommandDescriptor notOpenedSource;
+            if (notOpenedCampaignFilter != null)
+            {
+              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(campaignIdRequest, notOpenedCampaignFilter);
+              notOpenedSource = (CommandDescriptor) campaignIdRequest;
+            }
+            else
+            {
+              ApiRequestConfig campaignsRequest = new ApiRequestConfig();
+              campaignsRequest.MethodUrl = "campaigns/list";
+              campaignsRequest.j();
+              campaignsRequest.f("apikey");
+              campaignsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              campaignsRequest.ApiLimitParam = ":campaigns_limit";
+              campaignsRequest.ApiPageParam = ":campaigns_page";
+              this.AddPaging(campaignsRequest);
+              campaignsRequest.l();
+              notOpenedSource = (CommandDescriptor) campaignsRequest;
+            }
+            this.context.Add("@p_CampaignId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.f("opts");
+            request.j();
+            this.AddPaging(request);
+            request.l();
+            request.l();
+            CompositeNode notOpened = new CompositeNode(notOpenedSource, (CommandDescriptor) request);
+            notOpened.SetColumnNames(new string[1]
+            {
+              "CampaignId"
+            });
+            notOpened.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            notOpened.SetFlagTwo(true);
+            this.result = (CommandDescriptor) notOpened;
+            break;
+          case "bouncemessages":
+            request.MethodUrl = "reports/bounce-messages";
+            request.f("cid");
+            FilterClause bounceCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
+            CommandDescriptor bounceSource;
+            if (bounceCampaignFilter != null)
+            {
+              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(campaignIdRequest, bounceCampaignFilter);
+              bounceSource = (CommandDescriptor) campaignIdRequest;
+            }
+            else
+            {
+              ApiRequestConfig campaignsRequest = new ApiRequestConfig();
+              campaignsRequest.MethodUrl = "campaigns/list";
+              campaignsRequest.j();
+              campaignsRequest.f("apikey");
+              campaignsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              campaignsRequest.ApiLimitParam = ":campaigns_limit";
+              campaignsRequest.ApiPageParam = ":campaigns_page";
+              this.AddPaging(campaignsRequest);
+              campaignsRequest.l();
+              bounceSource = (CommandDescriptor) campaignsRequest;
+            }
+            this.context.Add("@p_CampaignId", DbType.String, (object) null);
+            request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.f("opts");
+            request.j();
+            // A Date filter is sent as "since" whatever its operator, so any comparison acts as a
+            // lower bound.
+            FilterClause bounceDateFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Date"));
+            if (bounceDateFilter != null)
+            {
+              request.f("since");
+              this.WriteFilterValue((IParamWriter) request, bounceDateFilter);
+            }
+            this.AddPaging(request);
+            request.l();
+            request.l();
+            CompositeNode bounces = new CompositeNode(bounceSource, (CommandDescriptor) request);
+            bounces.SetColumnNames(new string[1]
+            {
+              "CampaignId"
+            });
+            bounces.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            bounces.SetFlagTwo(true);
+            this.result = (CommandDescriptor) bounces;
+            break;
+          case "clicked":
+            // The clicked report uses the version 3 interface. Its URI is built as
+            // "/reports/{campaign id}/click-details" with paging in the query string.
+            request = new ApiRequestConfig();
+            request.MethodUrl = "Clicked";
+            request.IsAPIv3 = true;
+            request.RetrieveResultName = "urls_clicked";
+            request.Uri.n("/reports/");
+            FilterClause clickedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
+            CommandDescriptor clickedSource;
+            if (clickedCampaignFilter != null)
+            {
+              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(campaignIdRequest, clickedCampaignFilter);
+              clickedSource = (CommandDescriptor) campaignIdRequest;
+            }
+            else
+            {
+              ApiRequestConfig campaignsRequest = new ApiRequestConfig();
+              campaignsRequest.MethodUrl = "Campaigns";
+              campaignsRequest.RetrieveResultName = "campaigns";
+              campaignsRequest.IsAPIv3 = true;
+              campaignsRequest.Uri.n("campaigns");
+              campaignsRequest.ApiLimitParam = ":campaigns_limit";
+              campaignsRequest.ApiPageParam = ":campaigns_page";
+              // The bare "campaigns" path has no query yet, so paging starts with "?".
+              this.AddUriPaging(campaignsRequest, true);
+              clickedSource = (CommandDescriptor) campaignsRequest;
+            }
+            this.context.Add("@p_CampaignId", DbType.String, (object) null);
+            request.Uri.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.Uri.n("/click-details");
+            this.AddUriPaging(request, true);
+            CompositeNode clicked = new CompositeNode(clickedSource, (CommandDescriptor) request);
+            clicked.SetColumnNames(new string[1]
+            {
+              "CampaignId"
+            });
+            clicked.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            clicked.SetFlagTwo(true);
+            this.result = (CommandDescriptor) clicked;
+            break;
+          // There are three levels here: campaigns, then the clicked links of each campaign, then
+          // the members who clicked each link. Each level feeds its key into the next URI.
+          case "clickedmembers":
+            FilterClause clickedMembersCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
+            CommandDescriptor clickedMembersSource;
+            if (clickedMembersCampaignFilter != null)
+            {
+              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              this.SetFilterValue(campaignIdRequest, clickedMembersCampaignFilter);
+              clickedMembersSource = (CommandDescriptor) campaignIdRequest;
+            }
+            else
+            {
+              ApiRequestConfig campaignsRequest = new ApiRequestConfig();
+              campaignsRequest.MethodUrl = "Campaigns";
+              campaignsRequest.RetrieveResultName = "campaigns";
+              campaignsRequest.IsAPIv3 = true;
+              campaignsRequest.Uri.n("campaigns");
+              campaignsRequest.ApiLimitParam = ":campaigns_limit";
+              campaignsRequest.ApiPageParam = ":campaigns_page";
+              this.AddUriPaging(campaignsRequest, true);
+              clickedMembersSource = (CommandDescriptor) campaignsRequest;
+            }
+            this.context.Add("@p_CampaignId", DbType.String, (object) null);
+            // The links level has its own ":links_" paging names, so it can page independently of
+            // the campaign source and of the member level.
+            ApiRequestConfig linksRequest = new ApiRequestConfig();
+            linksRequest.MethodUrl = "Clicked";
+            linksRequest.IsAPIv3 = true;
+            linksRequest.RetrieveResultName = "urls_clicked";
+            linksRequest.Uri.n("/reports/");
+            linksRequest.Uri.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
+            linksRequest.Uri.n("/click-details");
+            linksRequest.ApiLimitParam = ":links_limit";
+            linksRequest.ApiPageParam = ":links_page";
+            this.AddUriPaging(linksRequest, true);
+            CompositeNode links = new CompositeNode(clickedMembersSource, (CommandDescriptor) linksRequest);
+            links.SetColumnNames(new string[1]
+            {
+              "CampaignId"
+            });
+            links.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            links.SetFlagTwo(true);
+            // "@p_LinkId" is filled from each link row. "@p_CampaignId" is still bound from the
+            // outer level.
+            this.context.Add("@p_LinkId", DbType.String, (object) null);
+            request = new ApiRequestConfig();
+            request.MethodUrl = "ClickedMembers";
+            request.IsAPIv3 = true;
+            request.RetrieveResultName = "members";
+            request.Uri.n("/reports/");
+            request.Uri.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.Uri.n("/click-details/");
+            request.Uri.bp9(this.context.IndexOf("@p_LinkId"), null, null);
+            request.Uri.n("/members");
+            this.AddUriPaging(request, true);
+            // The links node is the source here, so each link row drives one members request.
+            CompositeNode clickedMembers = new CompositeNode((CommandDescriptor) links, (CommandDescriptor) request);
+            clickedMembers.SetColumnNames(new string[1]
+            {
+              "LinkId"
+            });
+            // CampaignId and LinkId come from the outer rows, so they are left out of the columns
+            // read from the members response.
+            clickedMembers.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId" && column.Name != "LinkId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            clickedMembers.SetFlagTwo(true);
+            this.result = (CommandDescriptor) clickedMembers;
+            break;
+          // An unknown table name throws, so each table the service supports needs its own case
+          // here.
+          default:
+            throw new NotSupportedException(string.Format("Query operation is not supported for table '{0}'.", (object) this.table.Name));
+        }
+      }
+
+      /// <summary>
+      /// This builds the lists/list request that supplies ListId rows to the tables keyed by list.
+      /// ListId and ListName filters on the child table are pushed down as list_id and list_name,
+      /// with exact=true, so only the matching lists are read.
+      /// </summary>
+      private ApiRequestConfig BuildListsRequest()
+      {
+        ApiRequestConfig request = new ApiRequestConfig();
+        request.MethodUrl = "lists/list";
+        request.j();
+        request.f("apikey");
+        request.bp9(this.context.IndexOf(":apikey"), null, null);
+        FilterClause listIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
+        FilterClause listNameFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListName"));
+        if (listIdFilter != null || listNameFilter != null)
+        {
+          request.f("filters");
+          request.j();
+          if (listIdFilter != null)
+          {
+            request.f("list_id");
+            this.WriteFilterValue((IParamWriter) request, listIdFilter);
+          }
+          if (listNameFilter != null)
+          {
+            request.f("list_name");
+            this.WriteFilterValue((IParamWriter) request, listNameFilter);
+          }
+          request.f("exact");
+          request.b((object) true, DbType.Boolean, null);
+          request.l();
+        }
+        // The list paging names are kept apart from the child's paging names, so both levels page
+        // on their own.
+        request.ApiLimitParam = ":list_limit";
+        request.ApiPageParam = ":list_page";
+        this.AddPaging(request);
+        request.l();
+        return request;
+      }
+
+      /// <summary>
+      /// Sorting is sent only for a single ORDER BY column. Its name is the column's API name and
+      /// the direction is "asc" or "desc".
+      /// </summary>
+      private void AddOrderBy(ApiRequestConfig request, List<OrderItem> orderBy, string sortFieldName = "sort_field")
+      {
+        if (orderBy == null || orderBy.Count != 1)
+          return;
+        request.f(sortFieldName);
+        request.b((object) ((MailChimpField) this.table.GetField(((SqlColumn) orderBy[0].Argument).Name)).ApiName, DbType.String, null);
+        request.f("sort_dir");
+        request.b((object) (orderBy[0].Ascending ? "asc" : "desc"), DbType.String, null);
+      }
+
+      /// <summary>
+      /// Paging is always added. A LIMIT or OFFSET adds ":customlimit" or ":customoffset" on top of
+      /// it. Both must be constants; Convert.ToInt32 turns a value such as 10L into 10.
+      /// </summary>
+      private void AddLimit(ApiRequestConfig request, SqlLimit limit)
+      {
+        this.AddPaging(request);
+        if (limit == null)
+          return;
+        if (limit.Count != null)
+          this.context.Add(":customlimit", DbType.Int32, (object) Convert.ToInt32(((SqlConstant) limit.Count).Value));
+        if (limit.Offset == null)
+          return;
+        this.context.Add(":customoffset", DbType.Int32, (object) Convert.ToInt32(((SqlConstant) limit.Offset).Value));
+      }
+
+      /// <summary>
+      /// Registers the request's page and limit parameters, marks the request as limited, and
+      /// writes them as "start" and "limit". ApiPageParam and ApiLimitParam must be set before the
+      /// call, because their names are the keys.
+      /// </summary>
+      private void AddPaging(ApiRequestConfig request)
+      {
+        request.SupportLimit = true;
+        this.context.Add(request.ApiPageParam, DbType.Int32, (object) null);
+        this.context.Add(request.ApiLimitParam, DbType.Int32, (object) null);
+        request.f("start");
+        request.bp9(this.context.IndexOf(request.ApiPageParam), null, null);
+        request.f("limit");
+        request.bp9(this.context.IndexOf(request.ApiLimitParam), null, null);
+      }
+
+      /// <summary>
+      /// This is the URI form of AddLimit. Custom limits are added in the same way, while paging
+      /// goes into the query string.
+      /// </summary>
+      private void AddUriLimit(ApiRequestConfig request, SqlLimit limit, bool isFirstParameter = false)
+      {
+        this.AddUriPaging(request, isFirstParameter);
+        if (limit == null)
+          return;
+        if (limit.Count != null)
+          this.context.Add(":customlimit", DbType.Int32, (object) Convert.ToInt32(((SqlConstant) limit.Count).Value));
+        if (limit.Offset == null)
+          return;
+        this.context.Add(":customoffset", DbType.Int32, (object) Convert.ToInt32(((SqlConstant) limit.Offset).Value));
+      }
+
+      private void AddUriPaging(ApiRequestConfig request, bool isFirstParameter = false)
+      {
+        request.SupportLimit = true;
+        this.context.Add(request.ApiPageParam, DbType.Int32, (object) null);
+        this.context.Add(request.ApiLimitParam, DbType.Int32, (object) null);
+        // The first query parameter needs "?" and later ones need "&". For example, "campaigns"
+        // becomes "campaigns?count=…&offset=…", while "campaigns?type=variate" gets "&count=…".
+        if (isFirstParameter)
+          request.Uri.n("?");
+        else
+          request.Uri.n("&");
+        // The limit parameter fills count and the page parameter fills offset.
+        request.Uri.n("count=");
+        request.Uri.bp9(this.context.IndexOf(request.ApiLimitParam), null, null);
+        request.Uri.n("&");
+        request.Uri.n("offset=");
+        request.Uri.bp9(this.context.IndexOf(request.ApiPageParam), null, null);
+      }
+
+      /// <summary>
+      /// Statement types other than insert, update and delete build nothing, and the result stays
+      /// null.
+      /// </summary>
+      internal void BuildDmlRequest(SqlDmlStatement statement)
+      {
+        if (statement.Type == SqlNodeType.Insert)
+          this.BuildInsertRequest(statement);
+        if (statement.Type == SqlNodeType.Update)
+          this.BuildUpdateRequest(statement);
+        if (statement.Type != SqlNodeType.Delete)
+          return;
+        this.BuildDeleteRequest(statement);
+      }
+
+      internal void BuildInsertRequest(SqlDmlStatement statement)
+      {
+        List<KeyValuePair<MailChimpField, string>> values = new List<KeyValuePair<MailChimpField, string>>();
+        for (int index = 0; index < ((SqlUpdateStatementBase) statement).Columns.Count; ++index)
+        {
+          MailChimpField field = (MailChimpField) this.table.GetField(((SqlUpdateStatementBase) statement).Columns[index].Name);
+          // Inserted values must be parameters. Their names are kept so each field can be bound by
+          // its index in the context.
+          string name = ((SqlParameter) ((SqlUpdateStatementBase) statement).Values[index]).Name;
+          values.Add(new KeyValuePair<MailChimpField, string>(field, name));
+        }
+        ApiRequestConfig request = new ApiRequestConfig();
+        request.j();
+        this.context.Add(":apikey", DbType.String, (object) null);
+        request.f("apikey");
+        request.bp9(this.context.IndexOf(":apikey"), null, null);
+        switch (this.table.Name.ToLowerInvariant())
+        {
+          case "campaigns":
+            request.MethodUrl = "campaigns/create";
+            request.ReturningIdColumnName = "id";
+            request.f("type");
+            // First throws when the column is absent, so a campaign insert must supply Type.
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
+            request.f("options");
+            request.j();
+            // Analytics is wrapped as a nested object with a "google" key, not sent as a plain
+            // option.
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "analytics")))
+            {
+              KeyValuePair<MailChimpField, string> analytics = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "analytics"));
+              request.f(analytics.Key.ApiName);
+              request.j();
+              request.f("google");
+              this.WriteValue((IParamWriter) request, analytics);
+              request.l();
+            }
+            // Complex types, the two content columns and analytics are left out of options.
+            // Content is written under "content" below, and analytics was written above.
+            foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.IsComplexType && !string.Equals(entry.Key.Name, "ContentText", StringComparison.OrdinalIgnoreCase) && !string.Equals(entry.Key.Name, "ContentHtml", StringComparison.OrdinalIgnoreCase) && entry.Key.ApiName != "analytics")))
+              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+            request.l();
+            request.f("content");
+            request.j();
+            foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => string.Equals(entry.Key.Name, "ContentText", StringComparison.OrdinalIgnoreCase) || string.Equals(entry.Key.Name, "ContentHtml", StringComparison.OrdinalIgnoreCase))))
+            {
+              request.f(pair.Key.ApiName);
+              this.WriteValue((IParamWriter) request, pair);
+            }
+            request.l();
+            break;
+          case "folders":
+            request.MethodUrl = "folders/add";
+            request.ReturningIdColumnName = "folder_id";
+            // A folder insert without a Type defaults to a campaign folder.
+            if (!values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "type")))
+            {
+              request.f("type");
+              request.b((object) "campaign", DbType.String, null);
+            }
+            foreach (KeyValuePair<MailChimpField, string> pair in values)
+              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+            break;
+          case "templates":
+            request.MethodUrl = "templates/add";
+            request.ReturningIdColumnName = "template_id";
+            foreach (KeyValuePair<MailChimpField, string> pair in values)
+              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+            break;
+          case "listmembers":
+            request.MethodUrl = "lists/subscribe";
+            request.ReturningIdColumnName = "leid";
+            // A member insert needs ListId and Email; First throws on either one missing.
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("double_optin");
+            // Members are added directly, without double opt-in, and update_existing=false leaves
+            // existing subscribers alone.
+            request.b((object) false, DbType.Boolean, null);
+            request.f("update_existing");
+            request.b((object) false, DbType.Boolean, null);
+            request.f("email");
+            request.j();
+            request.f("email");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email")));
+            request.l();
+            request.f("merge_vars");
+            request.j();
+            // Location fields are grouped under mc_location inside merge_vars.
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ParentFieldName == "geo")))
+            {
+              request.f("mc_location");
+              request.j();
+              foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "geo")))
+                this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              request.l();
+            }
+            foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "merges")))
+              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+            // Some member columns have different names inside merge_vars. For example, ip_opt is
+            // sent as optin_ip.
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "ip_opt")))
+            {
+              KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "ip_opt"));
+              this.WriteNamedValue((IParamWriter) request, keyValuePair, "optin_ip");
+            }
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "timestamp_opt")))
+            {
+              KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "timestamp_opt"));
+              this.WriteNamedValue((IParamWriter) request, keyValuePair, "optin_time");
+            }
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "language")))
+            {
+              KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "language"));
+              this.WriteNamedValue((IParamWriter) request, keyValuePair, "mc_language");
+            }
+            request.l();
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email_type")))
+            {
+              KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email_type"));
+              this.WriteNamedValue((IParamWriter) request, keyValuePair, "email_type");
+            }
+            // Without a Status column the insert returns only the leid.
+            if (!values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.Name == "Status")))
+              break;
+            KeyValuePair<MailChimpField, string> memberStatusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
+            // Status and ListId are returned as a fixed row together with the new leid, because
+            // the subscribe call takes neither value back.
+            request.StaticReturning = new JsonObjectRequest();
+            request.StaticReturning.a();
+            request.StaticReturning.bp9((object) this.context.IndexOf(memberStatusPair.Value), memberStatusPair.Key, (object) null);
+            KeyValuePair<MailChimpField, string> memberListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
+            request.StaticReturning.bp9((object) this.context.IndexOf(memberListPair.Value), memberListPair.Key, (object) null);
+            break;
+          case "savedsegments":
+            request.MethodUrl = "lists/segment-add";
+            request.ReturningIdColumnName = "id";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("opts");
+            request.j();
+            request.f("type");
+            request.b((object) "saved", DbType.String, null);
+            request.f("name");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Name")));
+            request.f("segment_opts");
+            request.j();
+            // Saved segments need both match and conditions at insert; First throws if either is
+            // missing.
+            this.WriteNamedValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match")), "match");
+            this.WriteNamedValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "conditions")), "conditions");
+            request.l();
+            request.l();
+            break;
+          case "staticsegments":
+            request.MethodUrl = "lists/static-segment-add";
+            request.ReturningIdColumnName = "id";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("name");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            break;
+          case "interestgroupings":
+            request.MethodUrl = "lists/interest-grouping-add";
+            request.ReturningIdColumnName = "id";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("name");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            request.f("type");
+            // The grouping type defaults to "checkboxes".
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "type")))
+            {
+              KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type"));
+              this.WriteValue((IParamWriter) request, keyValuePair);
+            }
+            else
+              request.b((object) "checkboxes", DbType.String, null);
+            // The grouping is created with a single group named "New".
+            request.f("groups");
+            request.k();
+            request.b((object) "New", DbType.String, null);
+            request.m();
+            break;
+          case "interestgroups":
+            // This call returns no id column, so ListId, the group name and grouping_id are
+            // returned as a fixed row to identify the new group.
+            request.StaticReturning = new JsonObjectRequest();
+            request.StaticReturning.a();
+            request.MethodUrl = "lists/interest-group-add";
+            request.f("id");
+            KeyValuePair<MailChimpField, string> groupListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
+            this.WriteValue((IParamWriter) request, groupListPair);
+            request.StaticReturning.bp9((object) this.context.IndexOf(groupListPair.Value), groupListPair.Key, (object) null);
+            request.f("group_name");
+            KeyValuePair<MailChimpField, string> groupNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
+            this.WriteValue((IParamWriter) request, groupNamePair);
+            request.StaticReturning.bp9((object) this.context.IndexOf(groupNamePair.Value), groupNamePair.Key, (object) null);
+            request.f("grouping_id");
+            KeyValuePair<MailChimpField, string> groupingIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id"));
+            this.WriteValue((IParamWriter) request, groupingIdPair);
+            request.StaticReturning.bp9((object) this.context.IndexOf(groupingIdPair.Value), groupingIdPair.Key, (object) null);
+            break;
+          case "listmergefields":
+            // ListId and Tag are returned as a fixed row. Together they key the merge field, since
+            // the call returns no id.
+            request.StaticReturning = new JsonObjectRequest();
+            request.StaticReturning.a();
+            request.MethodUrl = "lists/merge-var-add";
+            request.f("id");
+            KeyValuePair<MailChimpField, string> mergeListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
+            this.WriteValue((IParamWriter) request, mergeListPair);
+            request.StaticReturning.bp9((object) this.context.IndexOf(mergeListPair.Value), mergeListPair.Key, (object) null);
+            request.f("tag");
+            KeyValuePair<MailChimpField, string> mergeTagPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag"));
+            this.WriteValue((IParamWriter) request, mergeTagPair);
+            request.StaticReturning.bp9((object) this.context.IndexOf(mergeTagPair.Value), mergeTagPair.Key, (object) null);
+            request.f("name");
+            KeyValuePair<MailChimpField, string> mergeNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
+            this.WriteValue((IParamWriter) request, mergeNamePair);
+            request.f("options");
+            request.j();
+            // Every remaining column is sent as an option.
+            foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name != "ListId" && entry.Key.Name != "Tag" && entry.Key.Name != "Name")))
+              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+            request.l();
+            break;
+          default:
+            throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Insert operation.", (object) this.table.Name));
+        }
+        request.l();
+        this.result = (CommandDescriptor) request;
+      }
+
+      internal void BuildUpdateRequest(SqlDmlStatement statement)
+      {
+        // Update needs a WHERE clause; its key values identify the object being changed.
+        this.AddFilterClauses(((SqlUpdate) statement).Where);
+        List<KeyValuePair<MailChimpField, string>> values = new List<KeyValuePair<MailChimpField, string>>();
+        // Only filters bound to parameters become values here; constant WHERE values are dropped.
+        // These pairs are added before the SET pairs, and the interest-group and merge-field
+        // updates rely on that order to tell old values from new ones.
+        foreach (FilterClause filter in this.filters.Where<FilterClause>((Func<FilterClause, bool>) (clause => clause.Value.Type == SqlNodeType.Parameter)))
+          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetField(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
+        // SET columns and values are matched by position. Each value must be a parameter, because
+        // the cast rejects constants and expressions.
+        for (int index = 0; index < ((SqlUpdateStatementBase) statement).Columns.Count; ++index)
+        {
+          MailChimpField field = (MailChimpField) this.table.GetField(((SqlUpdateStatementBase) statement).Columns[index].Name);
+          string name = ((SqlParameter) ((SqlUpdateStatementBase) statement).Values[index]).Name;
+          values.Add(new KeyValuePair<MailChimpField, string>(field, name));
+        }
+        ApiRequestConfig request = new ApiRequestConfig();
+        request.j();
+        this.context.Add(":apikey", DbType.String, (object) null);
+        request.f("apikey");
+        request.bp9(this.context.IndexOf(":apikey"), null, null);
+        switch (this.table.Name.ToLowerInvariant())
+        {
+          case "campaigns":
+            List<ApiRequestConfig> campaignRequests = new List<ApiRequestConfig>();
+            // The options call is built only when some non-key column other than ContentText and
+            // ContentHtml is set.
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => !entry.Key.Primary && entry.Key.Name != "ContentText" && entry.Key.Name != "ContentHtml")))
+            {
+              ApiRequestConfig optionsRequest = new ApiRequestConfig();
+              optionsRequest.MethodUrl = "campaigns/update";
+              optionsRequest.j();
+              optionsRequest.f("apikey");
+              optionsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              optionsRequest.f("cid");
+              this.WriteValue((IParamWriter) optionsRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+              optionsRequest.f("name");
+              optionsRequest.b((object) "options", DbType.String, null);
+              optionsRequest.f("value");
+              optionsRequest.j();
+              // Complex-type fields are left out of the options payload, even though they count
+              // toward the check above.
+              foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary && !entry.Key.IsComplexType && entry.Key.Name != "ContentText" && entry.Key.Name != "ContentHtml")))
+              {
+                optionsRequest.f(pair.Key.ApiName);
+                this.WriteValue((IParamWriter) optionsRequest, pair);
+              }
+              optionsRequest.l();
+              optionsRequest.l();
+              campaignRequests.Add(optionsRequest);
+            }
+            // Content columns go through a separate update whose name is "content"; options and
+            // content cannot share one call.
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.Name == "ContentText" || entry.Key.Name == "ContentHtml")))
+            {
+              ApiRequestConfig contentRequest = new ApiRequestConfig();
+              contentRequest.MethodUrl = "campaigns/update";
+              contentRequest.j();
+              contentRequest.f("apikey");
+              contentRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              contentRequest.f("cid");
+              this.WriteValue((IParamWriter) contentRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+              contentRequest.f("name");
+              contentRequest.b((object) "content", DbType.String, null);
+              contentRequest.f("value");
+              contentRequest.j();
+              // The grouping of && and || in this filter decides which content pairs are written.
+              // Any change should keep the ContentText and ContentHtml selection intact.
+              foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary && entry.Key.Name == "ContentText" || entry.Key.Name == "ContentHtml")))
+              {
+                contentRequest.f(pair.Key.ApiName);
+                this.WriteValue((IParamWriter) contentRequest, pair);
+              }
+              contentRequest.l();
+              contentRequest.l();
+              campaignRequests.Add(contentRequest);
+            }
+            // A single entry means only options or only content changed. If neither changed, the
+            // list is empty and execution goes on to index two missing entries, so at least one
+            // non-key column must be set.
+            if (campaignRequests.Count == 1)
+            {
+              this.result = (CommandDescriptor) campaignRequests.First<ApiRequestConfig>();
+              break;
+            }
+            // When both option fields and content fields change, two campaigns/update calls are
+            // chained: options first, then content. The list can hold at most these two entries.
+            this.result = (CommandDescriptor) new CompositeNode((CommandDescriptor) campaignRequests[0], (CommandDescriptor) campaignRequests[1]);
+            break;
+          case "folders":
+            request.MethodUrl = "folders/update";
+            request.f("fid");
+            // A folder update needs folder_id, name and type all present.
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
+            request.f("name");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            request.f("type");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
+            request.l();
+            this.result = (CommandDescriptor) request;
+            break;
+          case "templates":
+            request.MethodUrl = "templates/update";
+            request.f("template_id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            request.f("values");
+            request.j();
+            // Every non-key column goes into "values", including WHERE parameters on non-key
+            // columns.
+            foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary)))
+            {
+              request.f(pair.Key.ApiName);
+              this.WriteValue((IParamWriter) request, pair);
+            }
+            request.l();
+            request.l();
+            this.result = (CommandDescriptor) request;
+            break;
+          case "listmembers":
+            // This starts as true and is cleared by every optional member field written below, so
+            // it records whether the update carries anything besides keys and Status.
+            bool fCheckAnyFieldSet = true;
+            request.MethodUrl = "lists/update-member";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("email");
+            request.j();
+            request.f("leid");
+            // Members are identified by leid, which comes from the Id key in WHERE.
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
+            request.l();
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email_type")))
+            {
+              fCheckAnyFieldSet = false;
+              KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email_type"));
+              request.f("email_type");
+              this.WriteValue((IParamWriter) request, keyValuePair);
+            }
+            request.f("merge_vars");
+            request.j();
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ParentFieldName == "geo")))
+            {
+              fCheckAnyFieldSet = false;
+              request.f("mc_location");
+              request.j();
+              foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "geo")))
+              {
+                request.f(pair.Key.ApiName);
+                this.WriteValue((IParamWriter) request, pair);
+              }
+              request.l();
+            }
+            foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "merges")))
+            {
+              fCheckAnyFieldSet = false;
+              request.f(pair.Key.ApiName);
+              this.WriteValue((IParamWriter) request, pair);
+            }
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email")))
+            {
+              fCheckAnyFieldSet = false;
+              KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email"));
+              // A changed Email is sent as "new-email"; the member itself is still identified by
+              // leid.
+              request.f("new-email");
+              this.WriteValue((IParamWriter) request, keyValuePair);
+            }
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "ip_opt")))
+            {
+              fCheckAnyFieldSet = false;
+              KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "ip_opt"));
+              request.f("optin_ip");
+              this.WriteValue((IParamWriter) request, keyValuePair);
+            }
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "timestamp_opt")))
+            {
+              fCheckAnyFieldSet = false;
+              KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "timestamp_opt"));
+              request.f("optin_time");
+              this.WriteValue((IParamWriter) request, keyValuePair);
+            }
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "language")))
+            {
+              fCheckAnyFieldSet = false;
+              KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "language"));
+              request.f("mc_language");
+              this.WriteValue((IParamWriter) request, keyValuePair);
+            }
+            request.l();
+            request.l();
+            // The Status, ListId and Id values are returned to the caller as a fixed row. The
+            // service call does not take a status, so this is where the supplied status comes
+            // back. ListId and Id must both be present, or First throws.
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.Name == "Status")))
+            {
+              KeyValuePair<MailChimpField, string> statusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
+              request.StaticReturning = new JsonObjectRequest();
+              request.StaticReturning.a();
+              request.StaticReturning.bp9((object) this.context.IndexOf(statusPair.Value), statusPair.Key, (object) null);
+              KeyValuePair<MailChimpField, string> listIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
+              request.StaticReturning.bp9((object) this.context.IndexOf(listIdPair.Value), listIdPair.Key, (object) null);
+              KeyValuePair<MailChimpField, string> idPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Id"));
+              request.StaticReturning.bp9((object) this.context.IndexOf(idPair.Value), idPair.Key, (object) null);
+              // IsEmpty stays true only when no member field besides the identifying keys and
+              // Status was written to the request. The returned row can then carry that fact.
+              request.StaticReturning.a("IsEmpty", (object) fCheckAnyFieldSet);
+            }
+            this.result = (CommandDescriptor) request;
+            break;
+          case "savedsegments":
+            request.MethodUrl = "lists/segment-update";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("seg_id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            request.f("opts");
+            request.j();
+            // Name is optional in the update; without it the opts object holds only segment_opts.
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "name")))
+            {
+              KeyValuePair<MailChimpField, string> namePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
+              request.f("name");
+              this.WriteValue((IParamWriter) request, namePair);
+            }
+            request.f("segment_opts");
+            request.j();
+            // The conditions and match values go together. When conditions are given without
+            // match, match defaults to "all". When match is given alone, it is sent without
+            // conditions.
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "conditions")))
+            {
+              KeyValuePair<MailChimpField, string> conditionsPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "conditions"));
+              request.f("conditions");
+              this.WriteValue((IParamWriter) request, conditionsPair);
+              request.f("match");
+              if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "match")))
+              {
+                KeyValuePair<MailChimpField, string> matchPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match"));
+                this.WriteValue((IParamWriter) request, matchPair);
+              }
+              else
+                request.b((object) "all", DbType.String, null);
+            }
+            else if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "match")))
+            {
+              request.f("match");
+              KeyValuePair<MailChimpField, string> matchPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match"));
+              this.WriteValue((IParamWriter) request, matchPair);
+            }
+            request.l();
+            request.l();
+            request.l();
+            this.result = (CommandDescriptor) request;
+            break;
+          case "staticsegments":
+            request.MethodUrl = "lists/segment-update";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("seg_id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            request.f("opts");
+            request.j();
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "name")))
+            {
+              request.f("name");
+              KeyValuePair<MailChimpField, string> namePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
+              this.WriteValue((IParamWriter) request, namePair);
+            }
+            request.l();
+            request.l();
+            this.result = (CommandDescriptor) request;
+            break;
+          case "interestgroupings":
+            List<ApiRequestConfig> groupingRequests = new List<ApiRequestConfig>();
+            // Columns other than form_field and Name are ignored for interest-grouping updates.
+            foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "form_field" || entry.Key.ApiName == "name")))
+            {
+              ApiRequestConfig groupingRequest = new ApiRequestConfig();
+              groupingRequest.MethodUrl = "lists/interest-grouping-update";
+              groupingRequest.j();
+              groupingRequest.f("apikey");
+              groupingRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              groupingRequest.f("grouping_id");
+              this.WriteValue((IParamWriter) groupingRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+              groupingRequest.f("name");
+              // Each changed column needs its own interest-grouping-update call, which names one
+              // property and its value. The form_field column maps to the property name "type";
+              // Name is sent as "name".
+              groupingRequest.b((object) (pair.Key.ApiName == "form_field" ? "type" : pair.Key.ApiName), DbType.String, null);
+              groupingRequest.f("value");
+              this.WriteValue((IParamWriter) groupingRequest, pair);
+              groupingRequest.l();
+              groupingRequests.Add(groupingRequest);
+            }
+            if (groupingRequests.Count > 1)
+            {
+              // Only the first two requests are chained, which covers the case where both Name and
+              // form_field change.
+              this.result = (CommandDescriptor) new CompositeNode((CommandDescriptor) groupingRequests[0], (CommandDescriptor) groupingRequests[1]);
+              break;
+            }
+            // At least one of Name or form_field must be set. An empty list makes this index
+            // throw.
+            this.result = (CommandDescriptor) groupingRequests[0];
+            break;
+          case "interestgroups":
+            request.MethodUrl = "lists/interest-group-update";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("grouping_id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
+            request.f("old_name");
+            // The first Name pair comes from the WHERE clause, since filter values are added to
+            // the list before SET values.
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            request.f("new_name");
+            // The new name is the last Name pair and the old name is the first. This works because
+            // the WHERE values go into the list before the SET values. For example, UPDATE
+            // InterestGroups SET Name=@n WHERE Name=@o gives old_name from @o and new_name from
+            // @n. If only one Name is present, both take the same parameter.
+            this.WriteValue((IParamWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            request.l();
+            this.result = (CommandDescriptor) request;
+            break;
+          case "listmergefields":
+            request.MethodUrl = "lists/merge-var-update";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("tag");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
+            request.f("options");
+            request.j();
+            // Every pair except ListId and Tag goes into options, including Name and any other
+            // WHERE values given as parameters.
+            foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name != "ListId" && entry.Key.Name != "Tag")))
+            {
+              request.f(pair.Key.ApiName);
+              this.WriteValue((IParamWriter) request, pair);
+            }
+            // A count above one means Tag appears both in WHERE and in SET. The last pair is then
+            // the SET value and goes into options as the new tag. The first pair, sent as the
+            // top-level tag, identifies the existing field.
+            if (values.Count<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Tag")) > 1)
+            {
+              request.f("tag");
+              this.WriteValue((IParamWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
+            }
+            request.l();
+            request.l();
+            this.result = (CommandDescriptor) request;
+            break;
+          default:
+            throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Update operation.", (object) this.table.Name));
+        }
+      }
+
+      internal void BuildDeleteRequest(SqlDmlStatement statement)
+      {
+        // Every WHERE value in a delete must be a parameter, because the cast rejects constants.
+        this.AddFilterClauses(((SqlDelete) statement).Where);
+        List<KeyValuePair<MailChimpField, string>> values = new List<KeyValuePair<MailChimpField, string>>();
+        foreach (FilterClause filter in this.filters)
+          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetField(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
+        ApiRequestConfig request = new ApiRequestConfig();
+        request.j();
+        this.context.Add(":apikey", DbType.String, (object) null);
+        request.f("apikey");
+        request.bp9(this.context.IndexOf(":apikey"), null, null);
+        switch (this.table.Name.ToLowerInvariant())
+        {
+          case "campaigns":
+            request.MethodUrl = "campaigns/delete";
+            request.f("cid");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            break;
+          case "folders":
+            request.MethodUrl = "folders/del";
+            request.f("fid");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
+            // Folder deletion needs the folder type as well as the id.
+            request.f("type");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
+            break;
+          case "templates":
+            request.MethodUrl = "templates/del";
+            request.f("template_id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            break;
+          case "listmembers":
+            // A member is deleted through unsubscribe with delete_member=true, and with no goodbye
+            // or notification emails.
+            request.MethodUrl = "lists/unsubscribe";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("email");
+            request.j();
+            request.f("leid");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
+            request.l();
+            request.f("delete_member");
+            request.b((object) true, DbType.Boolean, null);
+            request.f("send_goodbye");
+            request.b((object) false, DbType.Boolean, null);
+            request.f("send_notify");
+            request.b((object) false, DbType.Boolean, null);
+            break;
+          case "savedsegments":
+            request.MethodUrl = "lists/segment-del";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("seg_id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            break;
+          case "staticsegments":
+            request.MethodUrl = "lists/static-segment-del";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("seg_id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            break;
+          case "interestgroupings":
+            request.MethodUrl = "lists/interest-grouping-del";
+            request.f("grouping_id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            break;
+          case "interestgroups":
+            request.MethodUrl = "lists/interest-group-del";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("grouping_id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
+            request.f("group_name");
+            // A group is deleted by its list, grouping and name, since groups have no id of their
+            // own.
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            break;
+          case "listmergefields":
+            request.MethodUrl = "lists/merge-var-del";
+            request.f("id");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            request.f("tag");
+            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
+            break;
+          default:
+            throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Delete operation.", (object) this.table.Name));
+        }
+        request.l();
+        this.result = (CommandDescriptor) request;
+      }
+
+      /// <summary>
+      /// AND and OR nodes are both walked recursively, and every leaf comparison is added to one
+      /// flat list. The table code then looks clauses up by column.
+      /// </summary>
+      internal void AddFilterClauses(SqlNode condition)
+      {
+        if (RequestBuilder.IsLogicalOperation(condition))
+        {
+          this.AddFilterClauses(((SqlBinary) condition).Left);
+          this.AddFilterClauses(((SqlBinary) condition).Right);
+        }
+        else
+        {
+          // Each leaf must be a binary comparison with a column on the left. Anything else throws
+          // here or fails the cast below.
+          if (condition.Type != SqlNodeType.Binary)
+            throw new InvalidOperationException(string.Format("Invalid Condition: '{0}'", (object) condition.Type.ToString()));
+          SqlBinary sqlBinary = (SqlBinary) condition;
+          FilterClause filterClause = new FilterClause(((SqlColumn) sqlBinary.Left).Name, sqlBinary.Operation);
+          filterClause.Value = sqlBinary.Right;
+          this.filters.Add(filterClause);
+        }
+      }
+
+      private static bool IsLogicalOperation(SqlNode node)
+      {
+        if (node.Type == SqlNodeType.Binary && (((SqlBinary) node).Operation == BinaryOperation.And || ((SqlBinary) node).Operation == BinaryOperation.Or))
+          return true;
+        return false;
+      }
+
+      /// <summary>
+      /// A parameter value is written by its index in the context; a constant is written directly
+      /// with the column's DbType.
+      /// </summary>
+      private void WriteFilterValue(IParamWriter writer, FilterClause filter)
+      {
+        ColumnBase field = (MailChimpField) this.table.GetField(filter.Column);
+        if (filter.Value.Type == SqlNodeType.Parameter)
+          writer.bp9(this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
+        else
+          writer.b(((SqlConstant) filter.Value).Value, field.DbType, field);
+      }
+
+      /// <summary>
+      /// This produces a one-row source holding the filter's value under the column name, so a
+      /// single key can drive a chained request.
+      /// </summary>
+      private void SetFilterValue(JsonObjectRequest target, FilterClause filter)
+      {
+        target.a();
+        ColumnBase field = (MailChimpField) this.table.GetField(filter.Column);
+        if (filter.Value.Type == SqlNodeType.Parameter)
+          target.a(field.Name, this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
+        else
+          target.a(field.Name, ((SqlConstant) filter.Value).Value);
+      }
+
+      /// <summary>
+      /// The pair's Value is a parameter name, resolved to its index in the context.
+      /// </summary>
+      private void WriteValue(IParamWriter writer, KeyValuePair<MailChimpField, string> pair)
+      {
+        writer.bp9(this.context.IndexOf(pair.Value), pair.Key, (object) null);
+      }
+
+      private void WriteNamedValue(IParamWriter writer, KeyValuePair<MailChimpField, string> pair, string name)
+      {
+        writer.a(this.context.IndexOf(pair.Value), (ColumnBase) pair.Key, name, (object) null);
+      }
+
+      /// <summary>
+      /// One comparison from a WHERE clause: the column, the operator, and the right-hand value
+      /// node, which is either a parameter or a constant.
+      /// </summary>
+      private class FilterClause
+      {
+        private string eqa;
+        private BinaryOperation eqb;
+        private SqlNode eqc;
+
+        public string Column
+        {
+          get
+          {
+            return this.eqa;
+          }
+          set
+          {
+            this.eqa = value;
+          }
+        }
+
+        public BinaryOperation Operator
+        {
+          get
+          {
+            return this.eqb;
+          }
+          set
+          {
+            this.eqb = value;
+          }
+        }
+
+        public SqlNode Value
+        {
+          get
+          {
+            return this.eqc;
+          }
+          set
+          {
+            this.eqc = value;
+          }
+        }
+
+        public FilterClause()
+        {
+        }
+
+        public FilterClause(string column, BinaryOperation operation)
+        {
+          this.Column = column;
+          this.Operator = operation;
+        }
+      }
+    }
+  }
+}

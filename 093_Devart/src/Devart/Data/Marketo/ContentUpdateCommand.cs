@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Data;
+using System.Text;
+
+namespace Devart.Data.Marketo
+{
+  internal class ContentUpdateCommand : MarketoCommandBase
+  {
+    public override string ContentType
+    {
+      get
+      {
+        return "application/x-www-form-urlencoded; charset=utf-8";
+      }
+    }
+    public override MarketoBatchMode ResultMode
+    {
+      get
+      {
+        return MarketoBatchMode.a;
+      }
+    }
+    public bool HasParameterValue(Devart.Data.ParameterSet parameters)
+    {
+      object v = parameters.m(this.b.Name).Value;
+      // DBNull counts as unset, the same as null.
+      return (v != null) && (v != DBNull.Value);
+    }
+    public override Stream GetRequestStream(Devart.Data.ParameterSet parameters)
+    {
+      string v = eqs.Render(parameters) as string;
+      // The rendered string may start with '?', which suits a query string but not a form body, so
+      // it is removed before the UTF-8 bytes are sent.
+      return new MemoryStream(RequestBody.Utf8.GetBytes(v.TrimStart(new char[] { '?' })));
+    }
+    public ContentUpdateCommand(MarketoObject marketoObject, Devart.Data.Expressions.SqlUpdate update, Devart.Data.ParameterSet parameters, bool isHtml)
+      : base(marketoObject, update, parameters, MarketoUpdateMode.c)
+    {
+      string type = isHtml ? "HTML" : "Text";
+      int ix = update.Columns.FindIndex(delegate(Devart.Data.Expressions.SqlColumn col) { return col.Name == type; });
+      // Both the field name and the request's "type" value come from isHtml, so an update that
+      // sets only the other content column is rejected here.
+      if (ix < 0)
+        throw new Exception("Content field not set");
+
+      JsonValueConverter h = new JsonValueConverter(marketoObject, Mode);
+      eqs = h;
+
+      h.AppendNamedValue("type", isHtml ? "HTML" : "Text");
+      // The content value is left empty; the placeholder added below carries the parameter's
+      // value.
+      h.AppendNamedValue("content", string.Empty);
+      this.b = (Devart.Data.Expressions.SqlParameter)update.Values[ix];
+      h.AddPlaceholder(parameters.q(this.b.Name), null, null);
+    }
+  }
+}

@@ -1,0 +1,31 @@
+using System;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.Marketo
+{
+  internal class DynamicContentReader : MarketoPagedReader
+  {
+    public DynamicContentReader(IMarketoClient client, PagedGetRequest request, ParameterSet parameters, ColumnBindingList columns)
+      : base(client, request, parameters, columns)
+    {
+    }
+
+    /// <summary>
+    /// The _dynamicContentId column comes from the record's "value" property and only when that is
+    /// an integer. Any other type gives null.
+    /// </summary>
+    protected override JToken GetRowAt(int index)
+    {
+      string columnName = Fields[index].ApiName;
+      if (string.Equals("_dynamicContentId", columnName))
+      {
+        JToken value = myRecord.SelectToken("value");
+        if (value != null && value.Type == JTokenType.Integer)
+          return value;
+        return null;
+      }
+      else
+        return base.GetRowAt(index);
+    }
+  }
+}

@@ -1,0 +1,80 @@
+using Devart.Data;
+using Devart.Data.Expressions;
+using Devart.Data.Marketo.Types;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Devart.Data.Marketo
+{
+	/// <summary>
+	/// Delete command for the marketing service; it reports a count of deleted records rather than
+	/// their ids.
+	/// </summary>
+	internal class MarketoDeleteCommand : ConnectionContext<IMarketoClient, DeleteLeadsRequest>
+	{
+		public MarketoDeleteCommand(IMarketoClient client, SqlDelete delete)
+			: base(client, delete)
+		{
+		}
+
+		protected override FieldDefinition[] GetDeletableFields(QueryContext context)
+		{
+			return context.Fields.Cast<MarketoField>().Where((MarketoField field) => field.bpu() || field.VirtualFK || field.bp2()).ToArray();
+		}
+
+		protected override List<FieldDefinition> GetDmlFields(QueryContext context, SqlDmlStatement statement)
+		{
+			return base.GetDmlFields(context, statement);
+		}
+
+		protected override Devart.Data.ag CreateDeleteReader(SqlDelete delete)
+		{
+			return new DeleteResultReader(g(), delete);
+		}
+
+		private class DeleteResultReader : ConnectionContext<IMarketoClient, DeleteLeadsRequest>.bvl
+		{
+			public DeleteResultReader(IMarketoClient client, SqlDelete delete)
+				: base(client, delete)
+			{
+			}
+
+			private BaseRecord CountAffected(IEnumerable<MarketoResult> results)
+			{
+				// How a result counts as deleted depends on the access mode: in mode a, a non-zero
+				// id marks a deletion; in every other mode, anything not skipped counts.
+				AccessMode mode = base.f().f().FieldKind();
+				if (mode == AccessMode.a)
+				{
+					return new KeyedRow(Enumerable.Count(Enumerable.Where(results, (MarketoResult result) => result.id != 0)));
+				}
+				return new KeyedRow(Enumerable.Count(Enumerable.Where(results, (MarketoResult result) => result.status != ResultStatus.skipped)));
+			}
+
+			protected override BaseRecord Execute(ParameterSet parameters)
+			{
+				IEnumerable<MarketoResult> results = base.g().hg(base.f(), parameters);
+				return this.CountAffected(results);
+			}
+
+			protected override BaseRecord ReadDeleteResults(Devart.Data.p parameters)
+			{
+				// Only delete-by commands send all parameter sets in one call; other commands go
+				// through the base per-set handling.
+				if (base.f().HasDeleteBy())
+				{
+					IEnumerable<MarketoResult> results = base.g().hh(base.f(), parameters);
+					return this.CountAffected(results);
+				}
+				return base.ReadDeleteResults(parameters);
+			}
+
+			protected override DeleteLeadsRequest CreateDeleteCommand(SqlDelete delete, ParameterSet parameters)
+			{
+				MarketoObject marketoObject = base.h().bo3(delete.Table.Name) as MarketoObject;
+				return new DeleteLeadsRequest(marketoObject, delete, parameters);
+			}
+		}
+	}
+}

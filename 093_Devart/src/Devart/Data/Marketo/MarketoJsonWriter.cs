@@ -1,0 +1,84 @@
+using System;
+using Devart.Data.Expressions;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.Marketo
+{
+	internal class MarketoJsonWriter : JsonTemplateWriter
+	{
+		private MarketoObject m_object;
+
+		public MarketoJsonWriter(MarketoObject a_object, JsonMode a_mode)
+		{
+			m_object = a_object;
+			NullMode = a_mode;
+		}
+
+		/// <summary>
+		/// This mode controls whether an empty JSON object in an array column is written as null.
+		/// </summary>
+		public JsonMode NullMode { get; private set; }
+
+		public void AppendParameter(SqlParameter a_sqlparam, ChildColumn a_column, ParameterSet a_fields)
+		{
+			int word = a_fields.IndexOf(a_sqlparam.Name);
+			AddPlaceholder(word, a_column, null);
+		}
+
+		public void AppendConstant(SqlConstant a_sqlconst)
+		{
+			AppendText(a_sqlconst.Value.ToString());
+		}
+
+		public void AppendNode(SqlNode a_node, ChildColumn a_column, ParameterSet a_fields)
+		{
+			switch (a_node.Type)
+			{
+				case SqlNodeType.Constant:
+					this.AppendConstant(a_node as SqlConstant);
+					return;
+				case SqlNodeType.Parameter:
+					this.AppendParameter(a_node as SqlParameter, a_column, a_fields);
+					return;
+			}
+			throw new NotImplementedException("Append(SqlNode) only for SqlConstant and SqlParameter");
+		}
+
+		protected override string FormatArrayPlaceholder(ArrayPlaceholder a_wordoffsetattr, object a_value)
+		{
+			// Null, empty and DBNull values return null here instead of "[]", so the value is
+			// treated as absent.
+			if (a_value is DBNull || String.IsNullOrEmpty(a_value as string)) return null;
+
+			MarketoField attr = a_wordoffsetattr.Descriptor as MarketoField;
+
+			JObject namedvaluepairs = null;
+
+			try
+			{
+				namedvaluepairs = JObject.Parse((string)a_value);
+				// The null and structure checks sit inside the try block, so any failure in lookup
+				// or merging is also reported as a JSON format error.
+				if (this.NullMode == JsonMode.EmptyAsNull && namedvaluepairs.Count == 0) return null;
+
+				if (String.IsNullOrEmpty(attr.StructureType) == false)
+				{
+					MarketoObject structure = m_object.GetContext().FindObject(attr.StructureType);
+
+					namedvaluepairs = JsonStructureMerger.MergeStructure(namedvaluepairs, structure);
+				}
+			}
+			catch (Exception)
+			{
+				throw new FormatException(string.Format(Strings.ExcJsonFormat, attr.GetFullName()));
+			}
+
+			// This check runs only after parsing, so a malformed value on a non-array field
+			// reports a format error first.
+			if (false == attr.IsArrayType) throw new NotImplementedException("Wrong combination field - placeholder");
+
+			return namedvaluepairs.ToString();
+		}
+
+	}
+}

@@ -1,0 +1,397 @@
+using Devart.Common;
+using Devart.Data.Marketo.Types;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+
+namespace Devart.Data.Marketo
+{
+    /// <summary>
+    /// Object cache for the service: standard objects come from ObjectRegistry, custom objects from
+    /// the connection, and fields load lazily per object.
+    /// </summary>
+    internal sealed class MarketoObjectStore : ObjectCacheBase
+    {
+        private MarketoConnection2 connection;
+
+        private Dictionary<string, CustomObjMeta> customObjects;
+
+        internal MarketoObjectStore(MarketoConnection2 connection, MetadataStorage storage) : base(storage)
+        {
+            this.connection = connection;
+        }
+
+        protected override ObjectDefinition CreateObjectInstance()
+        {
+            return new MarketoObject(this);
+        }
+
+        public MarketoObject GetObject2(string objectName)
+        {
+            return (MarketoObject)this.GetObject(objectName);
+        }
+
+        /// <summary>
+        /// Standard objects are added first; custom objects are marked Hidden and get category
+        /// LoadMode.d.
+        /// </summary>
+        protected override void LoadObjects()
+        {
+            foreach (string name in ObjectRegistry.eef)
+            {
+                ObjectDefinition record = this.AddObject(name);
+                ObjectRegistry.bn((MarketoObject)record);
+            }
+
+            // Any failure while listing custom objects is swallowed, so the cache still holds the
+            // standard objects, along with any custom ones added before the failure.
+            try
+            {
+                if (this.customObjects is null)
+                    this.LoadCustomObjects();
+                foreach (var pair in this.customObjects)
+                {
+                    var customObject = (MarketoObject)this.AddObject(pair.Key);
+                    customObject.Hidden(true);
+                    customObject.Category(LoadMode.d);
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        /// <summary>
+        /// Keyed by display name; two custom objects sharing a display name make Add throw, and
+        /// that is absorbed by the catch in LoadObjects.
+        /// </summary>
+        private void LoadCustomObjects()
+        {
+            this.customObjects = new Dictionary<string, CustomObjMeta>();
+            foreach (CustomObjMeta meta in this.connection.ListCustomObjects())
+                this.customObjects.Add(meta.displayName, meta);
+        }
+
+        /// <summary>
+        /// Only descriptions with REST metadata become fields; an existing field with the same
+        /// display name is updated in place.
+        /// </summary>
+        private void ApplyDescription(MarketoObject obj, IEnumerable<DescribeResponse> descriptions)
+        {
+            foreach (DescribeResponse description in descriptions)
+            {
+                if (description.rest is object)
+                {
+                    MarketoField field;
+                    if (obj.HasField(description.displayName))
+                    {
+                        field = obj.FindField(description.displayName);
+                    }
+                    else
+                    {
+                        field = (MarketoField)obj.AddField(description.displayName);
+                    }
+
+                    field.ApiName = description.rest.name;
+                    MarketoNativeType nativeType;
+                    // Unknown or null data types fall back to String instead of failing the whole
+                    // object.
+                    try
+                    {
+                        nativeType = (MarketoNativeType)Enum.Parse(typeof(MarketoNativeType), description.dataType, true);
+                    }
+                    catch
+                    {
+                        nativeType = MarketoNativeType.String;
+                    }
+
+                    ((ChildColumn)field).a(ToDbType(nativeType));
+                    field.i(field.bpo().ToLower() == "id");
+                    field.e(false);
+                    field.f(false);
+                    field.g(false);
+                    field.h(!field.bpu());
+                    field.j(false);
+                    field.k(false);
+                    field.l(false);
+                    field.m(false);
+                    field.n(false);
+                    field.o(!description.rest.readOnly && !field.bpu());
+                    field.p(!description.rest.readOnly && !field.bpu());
+                    field.t(false);
+                    field.u(false);
+                    field.v(false);
+                    // Length comes from the description when positive; otherwise string fields
+                    // default to 2000.
+                    if (description.length > 0)
+                    {
+                        ((ChildColumn)field).a(description.length);
+                    }
+                    else if (field.bqc() == DbType.String)
+                    {
+                        ((ChildColumn)field).a(2000);
+                    }
+
+                    // On Leads, when the option f() is set, only createdAt and id get flag m;
+                    // otherwise m is set from the object's tags.
+                    if (obj.Name() == "Leads" && this.connection.ToConnectionOptions().f())
+                    {
+                        field.m(field.ApiName == "createdAt" || field.ApiName == "id");
+                    }
+                    else if (obj.Tags() is object)
+                    {
+                        field.m(field.bpy() | obj.Tags().Contains(field.ApiName));
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Object properties are reset only for hidden objects; fields are added for every object.
+        /// </summary>
+        private void ApplyCustomObject(MarketoObject obj, CustomObjMeta meta)
+        {
+            if (obj.Hidden())
+            {
+                obj.Name(meta.displayName);
+                obj.SourceName(meta.name);
+                obj.FieldKind(AccessMode.b);
+                obj.Queryable(true);
+                obj.Updatable(true);
+                obj.Creatable(true);
+                obj.Enabled(true);
+                obj.Multiplicity(Cardinality.h);
+                obj.ReverseMultiplicity(Cardinality.h);
+            }
+
+            if (meta.fields is object)
+            {
+                foreach (CustomObjFields fieldMeta in meta.fields)
+                {
+                    var field = obj.AddField(fieldMeta.displayName) as MarketoField;
+                    field.ApiName = fieldMeta.name;
+                    // Unlike ApplyDescription, an unknown data type throws here.
+                    MarketoNativeType nativeType = (MarketoNativeType)Enum.Parse(typeof(MarketoNativeType), fieldMeta.dataType, true);
+                    ((ChildColumn)field).a(ToDbType(nativeType));
+                    switch (nativeType)
+                    {
+                        case MarketoNativeType.String:
+                        case MarketoNativeType.Email:
+                        case MarketoNativeType.Text:
+                        case MarketoNativeType.Url:
+                            {
+                                int? length = fieldMeta.length;
+                                ((ChildColumn)field).a(length.HasValue ? length.GetValueOrDefault() : 0);
+                                break;
+                            }
+
+                        default:
+                            {
+                                ((ChildColumn)field).a(-1);
+                                break;
+                            }
+                    }
+
+                    bool isIdField = meta.idField == fieldMeta.name;
+                    field.i(isIdField);
+                    field.e(false);
+                    field.f(false);
+                    field.g(false);
+                    field.h(!field.bpu());
+                    field.j(meta.dedupeFields.Contains(fieldMeta.name));
+                    // Flag h is cleared when j (dedupe field) is set.
+                    if (field.bpv())
+                        field.h(false);
+                    field.k(false);
+                    field.l(false);
+                    field.m(false);
+                    field.n(false);
+                    field.o(fieldMeta.updateable);
+                    field.p(fieldMeta.updateable);
+                    field.t(false);
+                    field.u(false);
+                    field.v(false);
+                    // Flag m is set for any field that appears in any group of searchableFields.
+                    if (meta.searchableFields is object)
+                    {
+                        foreach (string[] searchGroup in meta.searchableFields)
+                        {
+                            foreach (string searchField in searchGroup)
+                            {
+                                if (field.ApiName == searchField)
+                                    field.m(true);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Hidden objects first get metadata from the list cache; the category switch that follows
+        /// may load and apply more metadata.
+        /// </summary>
+        protected override void LoadObject(ObjectDefinition definition)
+        {
+            var obj = (MarketoObject)definition;
+            if (obj.Hidden())
+            {
+                if (this.customObjects is null)
+                    this.LoadCustomObjects();
+                // Throws KeyNotFoundException if the object's name is no longer in the custom
+                // object list.
+                this.ApplyCustomObject(obj, this.customObjects[obj.Name()]);
+            }
+            else
+            {
+                ObjectRegistry.bm(obj);
+            }
+
+            switch (obj.Category())
+            {
+                case LoadMode.b:
+                    {
+                        IEnumerable<CustomObjMeta> metas = this.connection.ReadCustomObjects(obj);
+                        // Single() throws if more than one record is returned for the object.
+                        if (metas.Count() > 0)
+                        {
+                            this.ApplyCustomObject(obj, metas.Single());
+                        }
+
+                        break;
+                    }
+
+                case LoadMode.c:
+                    {
+                        IEnumerable<DescribeResponse> descriptions = this.connection.DescribeObject(obj);
+                        this.ApplyDescription(obj, descriptions);
+                        break;
+                    }
+
+                case LoadMode.d:
+                    {
+                        // First() throws if the describe call returns nothing.
+                        CustomObjMeta meta = this.connection.DescribeCustomObject(obj).First();
+                        this.ApplyCustomObject(obj, meta);
+                        break;
+                    }
+            }
+
+            ObjectRegistry.a6(obj);
+            switch (obj.Name())
+            {
+                case "Leads":
+                    {
+                        ObjectRegistry.a8(obj);
+                        break;
+                    }
+
+                case "OpportunityRoles":
+                    {
+                        ObjectRegistry.a7(obj);
+                        break;
+                    }
+            }
+        }
+
+        /// <summary>
+        /// Maps service types to DbType; Currency and Float both become Double, and types not
+        /// listed throw NotSupportedException.
+        /// </summary>
+        internal static DbType ToDbType(MarketoNativeType nativeType)
+        {
+            switch (nativeType)
+            {
+                case MarketoNativeType.Boolean:
+                    {
+                        return DbType.Boolean;
+                    }
+
+                case MarketoNativeType.Currency:
+                    {
+                        return DbType.Double;
+                    }
+
+                case MarketoNativeType.Date:
+                    {
+                        return DbType.Date;
+                    }
+
+                case MarketoNativeType.DateTime:
+                    {
+                        return DbType.DateTime;
+                    }
+
+                case MarketoNativeType.Email:
+                    {
+                        return DbType.String;
+                    }
+
+                case MarketoNativeType.Float:
+                    {
+                        return DbType.Double;
+                    }
+
+                case MarketoNativeType.Integer:
+                    {
+                        return DbType.Int32;
+                    }
+
+                case MarketoNativeType.Phone:
+                    {
+                        return DbType.String;
+                    }
+
+                case MarketoNativeType.String:
+                    {
+                        return DbType.String;
+                    }
+
+                case MarketoNativeType.Text:
+                    {
+                        return DbType.String;
+                    }
+
+                case MarketoNativeType.Url:
+                    {
+                        return DbType.String;
+                    }
+
+                case MarketoNativeType.Reference:
+                    {
+                        return DbType.String;
+                    }
+
+                case MarketoNativeType.Array:
+                    {
+                        return DbType.String;
+                    }
+
+                case MarketoNativeType.Formula:
+                case MarketoNativeType.Percent:
+                case MarketoNativeType.Textarea:
+                    {
+                        return DbType.String;
+                    }
+
+                case MarketoNativeType.Score:
+                    {
+                        return DbType.Int32;
+                    }
+
+                case MarketoNativeType.BinaryContent:
+                    {
+                        return DbType.Binary;
+                    }
+
+                case MarketoNativeType.StringContent:
+                    {
+                        return DbType.String;
+                    }
+            }
+
+            throw new NotSupportedException(nativeType.ToString());
+        }
+    }
+}

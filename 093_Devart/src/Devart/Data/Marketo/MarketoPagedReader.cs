@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Data.Marketo.Types;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.Marketo
+{
+  internal partial class MarketoPagedReader : CommandBase
+  {
+    private IMarketoClient client;
+    private PagedGetRequest request;
+    protected ParameterSet parameters;
+    private int remainingRecordCount;
+
+    /// <summary>
+    /// Reads a service object page by page. A negative count from ResolvePagingCount means no
+    /// limit; otherwise it caps the total rows returned over all pages.
+    /// </summary>
+    public MarketoPagedReader(IMarketoClient client, PagedGetRequest request, ParameterSet parameters, ColumnBindingList columns)
+      : base(client, request.Object, columns, 0)
+    {
+      this.client = client;
+      this.request = request;
+      this.parameters = parameters;
+      remainingRecordCount = request.ResolvePagingCount(parameters);
+      recordIndex = 0;
+      recordsReceived = 0;
+      // Starts as true so that the first read always fetches a page.
+      myHasMoreRecords = true;
+    }
+
+    internal JObject JsonResult
+    {
+      get { return myRecord; }
+    }
+
+    protected override bool ReadPage()
+    {
+      MarketoResponse response = client.GetObject(request, parameters);
+      // For a labelled object, each result item holds a nested collection named by Description.
+      // Its elements become the rows, and the parent's related fields are copied onto each one.
+      if (request.Object.HasLabel)
+      {
+        MarketoObject table = client.Metadata.GetTable(request.Object.Label);
+        MarketoField keyField = table.FindKeyField();
+        IEnumerable<KeyValuePair<string, MarketoField>> relatedFields = request.Object.GetFieldsByRelatedObject(table.Name)
+          .Select(field => new KeyValuePair<string, MarketoField>(GetColumnName(field), field));
+
+        JArray data = new JArray();
+        // Single throws unless exactly one field of the table has this ApiName.
+        MarketoField objectColumn = table.GetFields().Cast<MarketoField>()
+          .Where(field => field.ApiName == request.Object.Description)
+          .Single();
+        foreach (JToken item in response.Result)
+        {
+          JToken value = item;
+          int id;
+          // When the collection is read in common-and-custom mode, the item is swapped for its
+          // dynamic content, fetched by the item's key value.
+          if (keyField != null && objectColumn.ContentReadMode == MarketoObjectReadMode.CommonAndCustom && !request.ColumnNameRestrictions.IsCustomObject)
+          {
+            id = value[keyField.ApiName].Value<int>();
+            value = GetDynamicContent(table, id);
+          }
+          JArray collection = value[request.Object.Description] as JArray;
+          // Items with no collection, or with a non-array value, add no rows.
+          if (collection == null)
+            continue;
+          foreach (JToken record in collection)
+          {
+            foreach (KeyValuePair<string, MarketoField> pair in relatedFields)
+              record[pair.Key] = value[pair.Value.ApiName];
+            data.Add(record);
+          }
+        }
+
+        myData = data;
+      }
+      else if (String.IsNullOrEmpty(request.Object.DefaultValue))
+      {
+        myData = response.Result;
+      }
+      else if (response.Result != null && response.Result.Count > 0)
+      {
+        JToken first = response.Result[0];
+        JToken token = first.SelectToken(request.Object.DefaultValue);
+        // The rows sit at a path inside the first result item. A missing path gives an empty page,
+        // and a non-array token gives null.
+        myData = token == null ? new JArray() : token as JArray;
+      }
+      else
+      {
+        myData = new JArray();
+      }
+
+      recordsReceived = myData.Count;
+      // Set to -1 so that the next advance moves to the first row of the new page.
+      recordIndex = -1;
+
+      switch (request.Object.Update)
+      {
+        case PagingMode.OffsetPaging:
+        case PagingMode.PagePaging:
+          // A page shorter than ReturnLimit is the last one. A full page moves the offset on by
+          // its size, so one more request is made, and it may come back empty.
+          if (recordsReceived < request.ReturnLimit)
+            myHasMoreRecords = false;
+          else
+          {
+            request.AdvanceOffset(myData.Count);
+            myHasMoreRecords = true;
+          }
+          break;
+        case PagingMode.TokenPaging:
+          // Token paging always yields a single page.
+          myHasMoreRecords = false;
+          break;
+        case PagingMode.CursorPaging:
+          myHasMoreRecords = !String.IsNullOrEmpty(request.NextPageToken);
+          break;
+      }
+
+      // Example: a limit of 250 with pages of 200 gives 200 rows, then 50 rows from the second
+      // page, and then stops.
+      if (remainingRecordCount >= 0)
+      {
+        if (recordsReceived >= remainingRecordCount)
+        {
+          recordsReceived = remainingRecordCount;
+          myHasMoreRecords = false;
+        }
+
+        remainingRecordCount -= recordsReceived;
+      }
+      return true;
+    }
+  }
+}

@@ -1,0 +1,268 @@
+using Devart.Data;
+using Devart.Data.Expressions;
+using Devart.Data.Marketo.Types;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Devart.Data.Marketo
+{
+	/// <summary>
+	/// Update command for the marketing service: decides which fields an update may send and
+	/// returns a reader that runs the request and reports changed record ids.
+	/// </summary>
+	internal class MarketoUpdateCommand : UpdateCommandBase<IMarketoClient, TextBuilderBase>
+	{
+		public MarketoUpdateCommand(IMarketoClient client, SqlUpdate update)
+			: base(client, update)
+		{
+		}
+
+		protected override FieldDefinition[] GetUpdatableFields(QueryContext context)
+		{
+			// A field is updatable when any one of these four tests holds; RequiredForUpdate lets
+			// a field through even if the other tests would exclude it.
+			return context.Fields.Cast<MarketoField>().Where((MarketoField field) => field.bpu() || field.VirtualFK || field.bp2() || field.RequiredForUpdate).ToArray();
+		}
+
+		/// <summary>
+		/// Returns the sibling fields that share a ParentName with any column in the SET list but
+		/// are not themselves in that list, so a grouped value is sent whole.
+		/// </summary>
+		private IEnumerable<MarketoField> GetDependentFields(MarketoObject marketoObject, SqlUpdate update)
+		{
+			IEnumerable<string> allowedColumns = update.Columns.Select((SqlColumn column) => column.Name);
+			// Fields with no ParentName never form a group, so a SET column without a parent adds
+			// nothing.
+			IEnumerable<string> parentNames = marketoObject.GetFields().Cast<MarketoField>().Where((MarketoField field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.bpo())).Select((MarketoField field) => field.ParentName).Distinct();
+			// Columns already in the SET list are excluded here, which keeps each field from
+			// appearing twice.
+			return marketoObject.GetFields().Cast<MarketoField>().Where((MarketoField field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.bpo()));
+		}
+
+		/// <summary>
+		/// Adds fields that some tables always need alongside the update; every other table falls
+		/// back to the base list.
+		/// </summary>
+		protected override List<FieldDefinition> GetTableSpecificFields(QueryContext context, SqlDmlStatement statement)
+		{
+			MarketoObject marketoObject = context as MarketoObject;
+			string name;
+			if ((name = statement.Table.Name) != null)
+			{
+				switch (name)
+				{
+				case "Files":
+					// If the table has no MimeType field, FindField's result goes into the list as
+					// it is.
+					return new List<FieldDefinition>
+					{
+						marketoObject.FindField("MimeType")
+					};
+				case "Emails":
+					return this.GetDependentFields(marketoObject, statement as SqlUpdate).OfType<FieldDefinition>().ToList();
+				case "DraftEmailContents":
+					return new List<FieldDefinition>
+					{
+						marketoObject.FindField("ContentType")
+					};
+				}
+			}
+			return base.GetTableSpecificFields(context, statement);
+		}
+
+		protected override bool IsProgramsTable()
+		{
+			return a().Name == "Programs";
+		}
+
+		protected override Devart.Data.ag CreateResultReader(SqlUpdate update)
+		{
+			return new UpdateResultReader(g(), update);
+		}
+
+		private class UpdateResultReader : UpdateCommandBase<IMarketoClient, TextBuilderBase>.KeyedSelectBuilder
+		{
+			public UpdateResultReader(IMarketoClient client, SqlUpdate update)
+				: base(client, update)
+			{
+			}
+
+			private BaseRecord ExecuteJson(ParameterSet parameters)
+			{
+				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
+				JObject result = base.g().hf(command, parameters);
+				return new an(base.g(), command.f(), result, base.Columns(), base.HasWhereClause());
+			}
+
+			private BaseRecord ReadResults(IEnumerable<MarketoResult> results)
+			{
+				// A single skipped result is raised as an exception with the service's message and
+				// code; with several results, skipped ones are only filtered out.
+				if (Enumerable.Count(results) == 1 && Enumerable.Single(results).status == ResultStatus.skipped)
+				{
+					throw new MarketoException(Enumerable.Single(Enumerable.Single(results).reasons).message, Enumerable.Single(Enumerable.Single(results).reasons).code);
+				}
+				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
+				// Tables keyed by GUID report marketoGUID values; all others report integer ids.
+				if (command.f().HasGuidField())
+				{
+					IEnumerable<MarketoResult> source = Enumerable.Where(results, (MarketoResult result) => result.status != ResultStatus.skipped);
+					string[] array = Enumerable.ToArray(Enumerable.Select(source, (MarketoResult result) => result.marketoGUID));
+					return this.CreateReader<string>(array);
+				}
+				IEnumerable<MarketoResult> source2 = Enumerable.Where(results, (MarketoResult result) => result.status != ResultStatus.skipped);
+				int[] array2 = Enumerable.ToArray(Enumerable.Select(source2, (MarketoResult result) => result.id));
+				return this.CreateReader<int>(array2);
+			}
+
+			/// <summary>
+			/// Runs every sub-command in order and returns one row id for the whole composite
+			/// update; a ResultMode other than a or b is passed over silently.
+			/// </summary>
+			private int ExecuteUpdateQuery(MarketoUpdateQuery query, ParameterSet parameters)
+			{
+				foreach (MarketoCommandBase command in query.Queries())
+				{
+					MarketoBatchMode resultMode = command.ResultMode;
+					if (resultMode != MarketoBatchMode.b)
+					{
+						if (resultMode == MarketoBatchMode.a)
+						{
+							base.g().hg(command, parameters);
+						}
+					}
+					else
+					{
+						base.g().hf(command, parameters);
+					}
+				}
+				return query.GetRowId(parameters);
+			}
+
+			protected override BaseRecord RunWith(ParameterSet parameters)
+			{
+				// Null checks run before any request is sent, so a rejected value never reaches
+				// the service.
+				NullValueValidator.Validate((MarketoObject)base.TargetTable(), this.statement, parameters);
+				if (base.Context2() is MarketoUpdateQuery)
+				{
+					int num = this.ExecuteUpdateQuery(base.Context2() as MarketoUpdateQuery, parameters);
+					// A composite update always reports exactly one id.
+					return this.CreateReader<int>(new int[]
+					{
+						num
+					});
+				}
+				MarketoCommandBase command = (MarketoCommandBase)base.Context2();
+				MarketoBatchMode resultMode = command.ResultMode;
+				if (resultMode == MarketoBatchMode.b)
+				{
+					return this.ExecuteJson(parameters);
+				}
+				if (resultMode != MarketoBatchMode.a)
+				{
+					// Only modes a and b are handled; any other mode fails here rather than being
+					// sent.
+					throw new NotImplementedException();
+				}
+				IEnumerable<MarketoResult> results = base.g().hg(command, parameters);
+				return this.ReadResults(results);
+			}
+
+			/// <summary>
+			/// Sends one request per parameter set and concatenates all results; each set is
+			/// checked for nulls just before its request.
+			/// </summary>
+			private IEnumerable<MarketoResult> ExecuteBatch(MarketoCommandBase command, Devart.Data.p parameters)
+			{
+				List<MarketoResult> list = new List<MarketoResult>();
+				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
+				while (parameters.im())
+				{
+					validator.ValidateNotNull(parameters);
+					IEnumerable<MarketoResult> enumerable = base.g().hg(command, parameters);
+					foreach (MarketoResult current in enumerable)
+					{
+						list.Add(current);
+					}
+				}
+				return list;
+			}
+
+			/// <summary>
+			/// Merges the top-level properties of every response into one object; JObject.Add
+			/// throws if a later response repeats a property name.
+			/// </summary>
+			private JObject ExecuteBatchJson(MarketoCommandBase command, Devart.Data.p parameters)
+			{
+				JObject jObject = new JObject();
+				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
+				while (parameters.im())
+				{
+					validator.ValidateNotNull(parameters);
+					JObject jObject2 = base.g().hf(command, parameters);
+					foreach (JProperty current in jObject2.Properties())
+					{
+						jObject.Add(current);
+					}
+				}
+				return jObject;
+			}
+
+			protected override BaseRecord ChainParameters(Devart.Data.p parameters)
+			{
+				if (base.Context2() is MarketoBatchQuery || base.Context2() is MarketoStandardQuery)
+				{
+					MarketoCommandBase command = (MarketoCommandBase)base.Context2();
+					MarketoBatchMode resultMode = command.ResultMode;
+					if (resultMode == MarketoBatchMode.b)
+					{
+						JObject result = this.ExecuteBatchJson(command, parameters);
+						return new an(base.g(), command.f(), result, base.Columns(), base.HasWhereClause());
+					}
+					if (resultMode != MarketoBatchMode.a)
+					{
+						throw new NotImplementedException();
+					}
+					IEnumerable<MarketoResult> results = this.ExecuteBatch(command, parameters);
+					return this.ReadResults(results);
+				}
+				else
+				{
+					// Composite updates are repeated per parameter set, giving one id per set in
+					// the same order.
+					if (base.Context2() is MarketoUpdateQuery)
+					{
+						List<int> list = new List<int>();
+						NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
+						while (parameters.im())
+						{
+							validator.ValidateNotNull(parameters);
+							int num = this.ExecuteUpdateQuery(base.Context2() as MarketoUpdateQuery, parameters);
+							list.Add(num);
+						}
+						return this.CreateReader<int>(list.ToArray());
+					}
+					// Any other command type receives the whole parameter set in one call.
+					IEnumerable<MarketoResult> results2 = base.g().hh(base.Context2() as MarketoCommandBase, parameters);
+					return this.ReadResults(results2);
+				}
+			}
+
+			protected override TextBuilderBase CreateContext(SqlUpdate update, ParameterSet parameters)
+			{
+				MarketoObject marketoObject = base.TargetTable() as MarketoObject;
+				TextBuilderBase result;
+				// The composite update query takes priority; the factory is used only when it
+				// declines.
+				if (MarketoUpdateQuery.TryCreate(out result, marketoObject, update, parameters))
+				{
+					return result;
+				}
+				return MarketoQueryFactory2.CreateUpdateQuery(marketoObject.ReverseMultiplicity(), marketoObject, update, parameters);
+			}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using Devart.Data;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.Marketo
+{
+#region SelectRequest
+  internal class SelectRequest : ColumnPairWrapper
+  {
+    /// <summary>
+    /// Builds the path /SourceName/&lt;key&gt; and then the JSON suffix. The key value is taken
+    /// from the statement's node for the object's key field.
+    /// </summary>
+    public SelectRequest(MarketoObject marketoObject, SqlSelect stmt, ParameterSet parameters) : base(marketoObject)
+    {
+      ColumnValueCollector collector = new ColumnValueCollector(marketoObject, stmt);
+      MarketoField keyField = marketoObject.FindKeyField();
+      GetBuilder().AppendPathSeparator();
+      GetBuilder().Append(marketoObject.SourceName);
+      GetBuilder().AppendPathSeparator();
+      GetBuilder().AppendNode(collector.FindNodeIgnoreCase((FieldDefinition)keyField), (ChildColumn)keyField, parameters);
+      GetBuilder().AppendJsonSuffix();
+    }
+
+    public override string GetHttpMethod() => "GET";
+  }
+#endregion
+
+}

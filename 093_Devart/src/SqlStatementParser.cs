@@ -1,0 +1,938 @@
+using Antlr.Runtime;
+using Devart.Data.Internal.Parser;
+
+internal partial class SqlStatementParser : ExpressionParserBase
+{
+	/// <summary>
+	/// Token kind values are plain ints compared against the lookahead token type. Renumbering any
+	/// of them silently desynchronizes this parser from the lexer and from every transition table
+	/// and token set below. All of those store these same numbers.
+	/// </summary>
+	public const int TokenKind21 = 21;
+	public const int TokenKind19 = 19;
+	public const int TokenKind9 = 9;
+	public const int TokenKind10 = 10;
+	public const int TokenKind40 = 40;
+	public const int TokenKind22 = 22;
+	public const int TokenKind26 = 26;
+	public const int TokenKind31 = 31;
+	public const int TokenKind29 = 29;
+	public const int TokenKind15 = 15;
+	public const int TokenKind30 = 30;
+	public const int TokenKind32 = 32;
+	public const int TokenKind23 = 23;
+	public const int TokenKind12 = 12;
+	public const int TokenKind11 = 11;
+	public const int TokenKind35 = 35;
+	/// <summary>
+	/// Equals the ANTLR 3 end-of-input token type, -1. A token stream reports it once the query
+	/// text is exhausted. It is negative, so it can never be a bit position in a TokenBitSet; end
+	/// of input has to be tested against this constant directly.
+	/// </summary>
+	public const int TokenKindMinusOne = -1;
+	public const int TokenKind34 = 34;
+	public const int TokenKind27 = 27;
+	public const int TokenKind25 = 25;
+	public const int TokenKind18 = 18;
+	public const int TokenKind39 = 39;
+	public const int TokenKind17 = 17;
+	public const int TokenKind20 = 20;
+	public const int TokenKind7 = 7;
+	public const int TokenKind38 = 38;
+	public const int TokenKind13 = 13;
+	public const int TokenKind33 = 33;
+	/// <summary>
+	/// The lowest kind here is 4 because ANTLR 3 reserves types 0 through 3 for its own use.
+	/// Grammar tokens therefore start at 4, and a new kind must not take a value below it.
+	/// </summary>
+	public const int TokenKind4 = 4;
+	public const int TokenKind14 = 14;
+	public const int TokenKind24 = 24;
+	public const int TokenKind16 = 16;
+	public const int TokenKind8 = 8;
+	public const int TokenKind6 = 6;
+	public const int TokenKind28 = 28;
+	public const int TokenKind5 = 5;
+	public const int TokenKind37 = 37;
+
+	/// <summary>
+	/// Indexed by token kind, so its order has to follow the numbering above. Error messages built
+	/// from a token type read the name at that index. A shifted entry reports the wrong token
+	/// without raising any error.
+	/// </summary>
+	public static readonly string[] TokenNames;
+
+	/// <summary>
+	/// Chooses between grammar alternatives when one token of lookahead is not enough. It is per
+	/// instance and not readonly, so a subclass or initializer may replace it before parsing
+	/// starts.
+	/// </summary>
+	protected AlternativeDecider Decider;
+
+	/// <summary>
+	/// Transition rows for the lookahead automaton, kept as short to halve their size. A state or
+	/// token value past 32767 would not fit in this type.
+	/// </summary>
+	private static readonly short[] DfaTransitions01;
+	private static readonly short[] DfaTransitions02;
+	/// <summary>
+	/// Offsets pair with the transition arrays. A mismatch between an offset and the row it points
+	/// into makes the automaton read another state's transitions.
+	/// </summary>
+	private static readonly int[] DfaOffsets01;
+	private static readonly int[] DfaOffsets02;
+	private static readonly short[] DfaTransitions03;
+	private static readonly short[] DfaTransitions04;
+	private static readonly short[] DfaTransitions05;
+	private static readonly short[] DfaTransitions06;
+	private static readonly short[] DfaTransitions07;
+	private static readonly short[] DfaTransitions08;
+	private static readonly short[] DfaTransitions09;
+	private static readonly short[] DfaTransitions10;
+	/// <summary>
+	/// A jagged array of per-state rows, so rows may differ in length. The readonly modifier fixes
+	/// only the outer reference. The rows and their elements stay writable, and because every
+	/// parser instance shares them, any write changes behaviour for all instances.
+	/// </summary>
+	private static readonly short[][] DfaTransitionTable;
+
+	/// <summary>
+	/// Each lookahead set is a bit set keyed by token kind. A token is in the set when the bit at
+	/// its kind's value is on. Kinds run up to 40 here, so every set needs at least 41 bit
+	/// positions.
+	/// </summary>
+	public static readonly TokenBitSet LookaheadSet001;
+	public static readonly TokenBitSet LookaheadSet002;
+	public static readonly TokenBitSet LookaheadSet003;
+	public static readonly TokenBitSet LookaheadSet004;
+	public static readonly TokenBitSet LookaheadSet005;
+	public static readonly TokenBitSet LookaheadSet006;
+	public static readonly TokenBitSet LookaheadSet007;
+	public static readonly TokenBitSet LookaheadSet008;
+	public static readonly TokenBitSet LookaheadSet009;
+	public static readonly TokenBitSet LookaheadSet010;
+	public static readonly TokenBitSet LookaheadSet011;
+	public static readonly TokenBitSet LookaheadSet012;
+	public static readonly TokenBitSet LookaheadSet013;
+	public static readonly TokenBitSet LookaheadSet014;
+	public static readonly TokenBitSet LookaheadSet015;
+	public static readonly TokenBitSet LookaheadSet016;
+	public static readonly TokenBitSet LookaheadSet017;
+	public static readonly TokenBitSet LookaheadSet018;
+	public static readonly TokenBitSet LookaheadSet019;
+	public static readonly TokenBitSet LookaheadSet020;
+	public static readonly TokenBitSet LookaheadSet021;
+	public static readonly TokenBitSet LookaheadSet022;
+	public static readonly TokenBitSet LookaheadSet023;
+	public static readonly TokenBitSet LookaheadSet024;
+	public static readonly TokenBitSet LookaheadSet025;
+	public static readonly TokenBitSet LookaheadSet026;
+	public static readonly TokenBitSet LookaheadSet027;
+	public static readonly TokenBitSet LookaheadSet028;
+	public static readonly TokenBitSet LookaheadSet029;
+	public static readonly TokenBitSet LookaheadSet030;
+	public static readonly TokenBitSet LookaheadSet031;
+	public static readonly TokenBitSet LookaheadSet032;
+	public static readonly TokenBitSet LookaheadSet033;
+	public static readonly TokenBitSet LookaheadSet034;
+	public static readonly TokenBitSet LookaheadSet035;
+	public static readonly TokenBitSet LookaheadSet036;
+	public static readonly TokenBitSet LookaheadSet037;
+	public static readonly TokenBitSet LookaheadSet038;
+	public static readonly TokenBitSet LookaheadSet039;
+	public static readonly TokenBitSet LookaheadSet040;
+	public static readonly TokenBitSet LookaheadSet041;
+	public static readonly TokenBitSet LookaheadSet042;
+	public static readonly TokenBitSet LookaheadSet043;
+	public static readonly TokenBitSet LookaheadSet044;
+	public static readonly TokenBitSet LookaheadSet045;
+	/// <summary>
+	/// The named sets in this group mark decision points inside particular predicate forms, such as
+	/// BETWEEN, LIKE, IN and IS. They are public and static, so code outside this class can
+	/// reference them directly.
+	/// </summary>
+	public static readonly TokenBitSet BetweenSet;
+	public static readonly TokenBitSet LikeSet;
+	public static readonly TokenBitSet InSet;
+	public static readonly TokenBitSet IsSet;
+	/// <summary>
+	/// Being static readonly, the reference cannot be swapped after type initialization. A caller
+	/// holding the set could still change its bits if TokenBitSet allows it, and that change would
+	/// reach every parse.
+	/// </summary>
+	public static readonly TokenBitSet BinaryOperatorSet;
+	public static readonly TokenBitSet LookaheadSet051;
+	public static readonly TokenBitSet LookaheadSet052;
+	public static readonly TokenBitSet LookaheadSet053;
+	public static readonly TokenBitSet BinaryTailSet;
+	public static readonly TokenBitSet InCommaSet;
+	public static readonly TokenBitSet LookaheadSet056;
+	public static readonly TokenBitSet LookaheadSet057;
+	public static readonly TokenBitSet ListItemSet;
+	public static readonly TokenBitSet ListEndSet;
+	public static readonly TokenBitSet LookaheadSet060;
+	public static readonly TokenBitSet ListSet;
+	public static readonly TokenBitSet IsOpenSet;
+	public static readonly TokenBitSet IsNotSet;
+	public static readonly TokenBitSet IsNullSet;
+	public static readonly TokenBitSet LookaheadSet065;
+	/// <summary>
+	/// The BETWEEN sets follow the clause order: start, low bound, AND, then high bound. The LIKE
+	/// and CASE sets further down follow their own clause order the same way. Keep each group in
+	/// step with the grammar when one of those rules changes.
+	/// </summary>
+	public static readonly TokenBitSet BetweenCommaSet;
+	public static readonly TokenBitSet BetweenStartSet;
+	public static readonly TokenBitSet BetweenLowSet;
+	public static readonly TokenBitSet BetweenAndSet;
+	public static readonly TokenBitSet BetweenHighSet;
+	public static readonly TokenBitSet LikeCommaSet;
+	public static readonly TokenBitSet LikeStartSet;
+	public static readonly TokenBitSet LikePatternSet;
+	public static readonly TokenBitSet LikeEscapeCommaSet;
+	public static readonly TokenBitSet LikeEscapeSet;
+	public static readonly TokenBitSet LookaheadSet076;
+	public static readonly TokenBitSet BinaryTermOpenSet;
+	public static readonly TokenBitSet BinaryTermCloseSet;
+	public static readonly TokenBitSet LookaheadSet079;
+	public static readonly TokenBitSet LookaheadSet080;
+	public static readonly TokenBitSet LookaheadSet081;
+	public static readonly TokenBitSet LookaheadSet082;
+	public static readonly TokenBitSet LookaheadSet083;
+	public static readonly TokenBitSet LookaheadSet084;
+	public static readonly TokenBitSet LookaheadSet085;
+	public static readonly TokenBitSet LookaheadSet086;
+	public static readonly TokenBitSet LookaheadSet087;
+	public static readonly TokenBitSet BracketOpenSet;
+	public static readonly TokenBitSet BracketBodySet;
+	public static readonly TokenBitSet BracketCloseSet;
+	public static readonly TokenBitSet LookaheadSet091;
+	public static readonly TokenBitSet LookaheadSet092;
+	public static readonly TokenBitSet LookaheadSet093;
+	public static readonly TokenBitSet LookaheadSet094;
+	public static readonly TokenBitSet LookaheadSet095;
+	public static readonly TokenBitSet LookaheadSet096;
+	public static readonly TokenBitSet LookaheadSet097;
+	public static readonly TokenBitSet LookaheadSet098;
+	public static readonly TokenBitSet LookaheadSet099;
+	public static readonly TokenBitSet LookaheadSet100;
+	public static readonly TokenBitSet LookaheadSet101;
+	public static readonly TokenBitSet LookaheadSet102;
+	public static readonly TokenBitSet LookaheadSet103;
+	public static readonly TokenBitSet LookaheadSet104;
+	public static readonly TokenBitSet ExpressionStartSet;
+	public static readonly TokenBitSet ExpressionTailSet;
+	public static readonly TokenBitSet LookaheadSet107;
+	public static readonly TokenBitSet LookaheadSet108;
+	public static readonly TokenBitSet ConstantSet;
+	public static readonly TokenBitSet ColumnSet;
+	public static readonly TokenBitSet LookaheadSet111;
+	public static readonly TokenBitSet LookaheadSet112;
+	public static readonly TokenBitSet LookaheadSet113;
+	public static readonly TokenBitSet LookaheadSet114;
+	public static readonly TokenBitSet LookaheadSet115;
+	public static readonly TokenBitSet FieldListSet;
+	public static readonly TokenBitSet FieldListItemSet;
+	public static readonly TokenBitSet LookaheadSet118;
+	public static readonly TokenBitSet LookaheadSet119;
+	public static readonly TokenBitSet LookaheadSet120;
+	public static readonly TokenBitSet LookaheadSet121;
+	public static readonly TokenBitSet LookaheadSet122;
+	public static readonly TokenBitSet LookaheadSet123;
+	public static readonly TokenBitSet LookaheadSet124;
+	public static readonly TokenBitSet ConditionSet;
+	public static readonly TokenBitSet ConditionItemSet;
+	public static readonly TokenBitSet ConditionEndSet;
+	public static readonly TokenBitSet LookaheadSet128;
+	public static readonly TokenBitSet LookaheadSet129;
+	public static readonly TokenBitSet LookaheadSet130;
+	public static readonly TokenBitSet LookaheadSet131;
+	public static readonly TokenBitSet LookaheadSet132;
+	public static readonly TokenBitSet LookaheadSet133;
+	public static readonly TokenBitSet LookaheadSet134;
+	public static readonly TokenBitSet LookaheadSet135;
+	public static readonly TokenBitSet LookaheadSet136;
+	/// <summary>
+	/// The CASE and CAST groups below list one set per clause position. Adding a clause to either
+	/// construct needs a matching set here.
+	/// </summary>
+	public static readonly TokenBitSet BooleanLiteralSet;
+	public static readonly TokenBitSet BooleanTailSet;
+	public static readonly TokenBitSet LookaheadSet139;
+	public static readonly TokenBitSet LookaheadSet140;
+	public static readonly TokenBitSet CaseStartSet;
+	public static readonly TokenBitSet CaseSubjectSet;
+	public static readonly TokenBitSet CaseWhenSet;
+	public static readonly TokenBitSet CaseWhenConditionSet;
+	public static readonly TokenBitSet CaseThenSet;
+	public static readonly TokenBitSet CaseResultSet;
+	public static readonly TokenBitSet CaseElseSet;
+	public static readonly TokenBitSet CaseElseResultSet;
+	public static readonly TokenBitSet CaseEndSet;
+	public static readonly TokenBitSet CastStartSet;
+	public static readonly TokenBitSet CastAsSet;
+	public static readonly TokenBitSet CastOperandSet;
+	public static readonly TokenBitSet CastTypeSet;
+	public static readonly TokenBitSet CastTypeNameSet;
+	public static readonly TokenBitSet CastEndSet;
+	public static readonly TokenBitSet LookaheadSet156;
+	public static readonly TokenBitSet LookaheadSet157;
+	public static readonly TokenBitSet LookaheadSet158;
+	public static readonly TokenBitSet LookaheadSet159;
+	public static readonly TokenBitSet LookaheadSet160;
+	public static readonly TokenBitSet LookaheadSet161;
+	public static readonly TokenBitSet LookaheadSet162;
+	public static readonly TokenBitSet LookaheadSet163;
+	public static readonly TokenBitSet LookaheadSet164;
+	public static readonly TokenBitSet LookaheadSet165;
+	public static readonly TokenBitSet LookaheadSet166;
+	public static readonly TokenBitSet LookaheadSet167;
+	public static readonly TokenBitSet LookaheadSet168;
+	public static readonly TokenBitSet LookaheadSet169;
+	public static readonly TokenBitSet LookaheadSet170;
+	public static readonly TokenBitSet LookaheadSet171;
+	public static readonly TokenBitSet LookaheadSet172;
+	public static readonly TokenBitSet LookaheadSet173;
+	public static readonly TokenBitSet LookaheadSet174;
+	public static readonly TokenBitSet LookaheadSet175;
+	public static readonly TokenBitSet LookaheadSet176;
+	public static readonly TokenBitSet LookaheadSet177;
+	public static readonly TokenBitSet LookaheadSet178;
+	public static readonly TokenBitSet LookaheadSet179;
+	public static readonly TokenBitSet LookaheadSet180;
+	public static readonly TokenBitSet LookaheadSet181;
+
+	/// <summary>
+	/// The numbered token sets are public static readonly fields shared by all parser instances,
+	/// and they are distinct from the lookahead sets above. Their numeric suffixes are positional
+	/// only. Inserting a field does not renumber the others, but code that reaches these sets by
+	/// suffix must be updated by hand.
+	/// </summary>
+	public static readonly TokenBitSet TokenSet001;
+	/// <summary>
+	/// Used where a rule allows no follow tokens. Anything that tests membership against it must
+	/// not rely on it holding any particular kind.
+	/// </summary>
+	public static readonly TokenBitSet EmptyTokenSet;
+	public static readonly TokenBitSet TokenSet003;
+	public static readonly TokenBitSet TokenSet004;
+	public static readonly TokenBitSet TokenSet005;
+	public static readonly TokenBitSet TokenSet006;
+	public static readonly TokenBitSet TokenSet007;
+	public static readonly TokenBitSet TokenSet008;
+	public static readonly TokenBitSet TokenSet009;
+	public static readonly TokenBitSet TokenSet010;
+	public static readonly TokenBitSet TokenSet011;
+	public static readonly TokenBitSet TokenSet012;
+	public static readonly TokenBitSet TokenSet013;
+	public static readonly TokenBitSet TokenSet014;
+	public static readonly TokenBitSet TokenSet015;
+	public static readonly TokenBitSet TokenSet016;
+	public static readonly TokenBitSet TokenSet017;
+	public static readonly TokenBitSet TokenSet018;
+	public static readonly TokenBitSet TokenSet019;
+	public static readonly TokenBitSet TokenSet020;
+	public static readonly TokenBitSet TokenSet021;
+	public static readonly TokenBitSet TokenSet022;
+	public static readonly TokenBitSet TokenSet023;
+	public static readonly TokenBitSet TokenSet024;
+	public static readonly TokenBitSet TokenSet025;
+	public static readonly TokenBitSet TokenSet026;
+	public static readonly TokenBitSet TokenSet027;
+	public static readonly TokenBitSet TokenSet028;
+	public static readonly TokenBitSet TokenSet029;
+	public static readonly TokenBitSet TokenSet030;
+	public static readonly TokenBitSet TokenSet031;
+	public static readonly TokenBitSet TokenSet032;
+	public static readonly TokenBitSet TokenSet033;
+	public static readonly TokenBitSet TokenSet034;
+	public static readonly TokenBitSet TokenSet035;
+	public static readonly TokenBitSet TokenSet036;
+	public static readonly TokenBitSet TokenSet037;
+	public static readonly TokenBitSet TokenSet038;
+	public static readonly TokenBitSet TokenSet039;
+	public static readonly TokenBitSet TokenSet040;
+	public static readonly TokenBitSet TokenSet041;
+	public static readonly TokenBitSet TokenSet042;
+	public static readonly TokenBitSet TokenSet043;
+	public static readonly TokenBitSet TokenSet044;
+	public static readonly TokenBitSet TokenSet045;
+	public static readonly TokenBitSet TokenSet046;
+	public static readonly TokenBitSet TokenSet047;
+	public static readonly TokenBitSet TokenSet048;
+	public static readonly TokenBitSet TokenSet049;
+	public static readonly TokenBitSet TokenSet050;
+	public static readonly TokenBitSet TokenSet051;
+	public static readonly TokenBitSet TokenSet052;
+	public static readonly TokenBitSet TokenSet053;
+	public static readonly TokenBitSet TokenSet054;
+	public static readonly TokenBitSet TokenSet055;
+	public static readonly TokenBitSet TokenSet056;
+	public static readonly TokenBitSet TokenSet057;
+	public static readonly TokenBitSet TokenSet058;
+	public static readonly TokenBitSet TokenSet059;
+	public static readonly TokenBitSet TokenSet060;
+	public static readonly TokenBitSet TokenSet061;
+	public static readonly TokenBitSet TokenSet062;
+	public static readonly TokenBitSet TokenSet063;
+	public static readonly TokenBitSet TokenSet064;
+	public static readonly TokenBitSet TokenSet065;
+	public static readonly TokenBitSet TokenSet066;
+	public static readonly TokenBitSet TokenSet067;
+	public static readonly TokenBitSet TokenSet068;
+	public static readonly TokenBitSet TokenSet069;
+	public static readonly TokenBitSet TokenSet070;
+	public static readonly TokenBitSet TokenSet071;
+	public static readonly TokenBitSet TokenSet072;
+	public static readonly TokenBitSet TokenSet073;
+	public static readonly TokenBitSet TokenSet074;
+	public static readonly TokenBitSet TokenSet075;
+	public static readonly TokenBitSet TokenSet076;
+	public static readonly TokenBitSet TokenSet077;
+	public static readonly TokenBitSet TokenSet078;
+	public static readonly TokenBitSet TokenSet079;
+	public static readonly TokenBitSet TokenSet080;
+	public static readonly TokenBitSet TokenSet081;
+	public static readonly TokenBitSet TokenSet082;
+	public static readonly TokenBitSet TokenSet083;
+	public static readonly TokenBitSet TokenSet084;
+	public static readonly TokenBitSet TokenSet085;
+	public static readonly TokenBitSet TokenSet086;
+	/// <summary>
+	/// Named for the point where a complete statement is expected to end. Use it when checking for
+	/// trailing input.
+	/// </summary>
+	public static readonly TokenBitSet ExpectedEndSet;
+	public static readonly TokenBitSet TokenSet088;
+	public static readonly TokenBitSet TokenSet089;
+	public static readonly TokenBitSet TokenSet090;
+	public static readonly TokenBitSet TokenSet091;
+	public static readonly TokenBitSet TokenSet092;
+	public static readonly TokenBitSet TokenSet093;
+	public static readonly TokenBitSet TokenSet094;
+	public static readonly TokenBitSet TokenSet095;
+	public static readonly TokenBitSet TokenSet096;
+	public static readonly TokenBitSet TokenSet097;
+	public static readonly TokenBitSet TokenSet098;
+	public static readonly TokenBitSet TokenSet099;
+	/// <summary>
+	/// Belongs to the IS predicate path, next to IsOpenSet, IsNotSet and IsNullSet above. Keep
+	/// these consistent when the IS syntax changes.
+	/// </summary>
+	public static readonly TokenBitSet IsTokenSet;
+	public static readonly TokenBitSet TokenSet101;
+	public static readonly TokenBitSet TokenSet102;
+	public static readonly TokenBitSet TokenSet103;
+	public static readonly TokenBitSet TokenSet104;
+	public static readonly TokenBitSet TokenSet105;
+	public static readonly TokenBitSet TokenSet106;
+	public static readonly TokenBitSet TokenSet107;
+	public static readonly TokenBitSet TokenSet108;
+	public static readonly TokenBitSet TokenSet109;
+	public static readonly TokenBitSet TokenSet110;
+	public static readonly TokenBitSet TokenSet111;
+	public static readonly TokenBitSet TokenSet112;
+	public static readonly TokenBitSet TokenSet113;
+	public static readonly TokenBitSet TokenSet114;
+	public static readonly TokenBitSet TokenSet115;
+	public static readonly TokenBitSet TokenSet116;
+	public static readonly TokenBitSet TokenSet117;
+	public static readonly TokenBitSet TokenSet118;
+	public static readonly TokenBitSet TokenSet119;
+	public static readonly TokenBitSet TokenSet120;
+	public static readonly TokenBitSet TokenSet121;
+	public static readonly TokenBitSet TokenSet122;
+	public static readonly TokenBitSet TokenSet123;
+	public static readonly TokenBitSet TokenSet124;
+	public static readonly TokenBitSet TokenSet125;
+	public static readonly TokenBitSet TokenSet126;
+	public static readonly TokenBitSet TokenSet127;
+	public static readonly TokenBitSet TokenSet128;
+	public static readonly TokenBitSet TokenSet129;
+	public static readonly TokenBitSet TokenSet130;
+	public static readonly TokenBitSet TokenSet131;
+	public static readonly TokenBitSet TokenSet132;
+	public static readonly TokenBitSet TokenSet133;
+	public static readonly TokenBitSet TokenSet134;
+	public static readonly TokenBitSet TokenSet135;
+	public static readonly TokenBitSet TokenSet136;
+	public static readonly TokenBitSet TokenSet137;
+	public static readonly TokenBitSet TokenSet138;
+	public static readonly TokenBitSet TokenSet139;
+	public static readonly TokenBitSet TokenSet140;
+	public static readonly TokenBitSet TokenSet141;
+	public static readonly TokenBitSet TokenSet142;
+	public static readonly TokenBitSet TokenSet143;
+	public static readonly TokenBitSet TokenSet144;
+	public static readonly TokenBitSet TokenSet145;
+	public static readonly TokenBitSet TokenSet146;
+	public static readonly TokenBitSet TokenSet147;
+	public static readonly TokenBitSet TokenSet148;
+	public static readonly TokenBitSet TokenSet149;
+	public static readonly TokenBitSet TokenSet150;
+	public static readonly TokenBitSet TokenSet151;
+	public static readonly TokenBitSet TokenSet152;
+	public static readonly TokenBitSet TokenSet153;
+	public static readonly TokenBitSet TokenSet154;
+	public static readonly TokenBitSet TokenSet155;
+	public static readonly TokenBitSet TokenSet156;
+	public static readonly TokenBitSet TokenSet157;
+	public static readonly TokenBitSet TokenSet158;
+	public static readonly TokenBitSet TokenSet159;
+	public static readonly TokenBitSet TokenSet160;
+	public static readonly TokenBitSet TokenSet161;
+	public static readonly TokenBitSet TokenSet162;
+	public static readonly TokenBitSet TokenSet163;
+	public static readonly TokenBitSet TokenSet164;
+	public static readonly TokenBitSet TokenSet165;
+	public static readonly TokenBitSet TokenSet166;
+	public static readonly TokenBitSet TokenSet167;
+	public static readonly TokenBitSet TokenSet168;
+	public static readonly TokenBitSet TokenSet169;
+	public static readonly TokenBitSet TokenSet170;
+	public static readonly TokenBitSet TokenSet171;
+	public static readonly TokenBitSet TokenSet172;
+	public static readonly TokenBitSet TokenSet173;
+	public static readonly TokenBitSet TokenSet174;
+	public static readonly TokenBitSet TokenSet175;
+	public static readonly TokenBitSet TokenSet176;
+	public static readonly TokenBitSet TokenSet177;
+	public static readonly TokenBitSet TokenSet178;
+	public static readonly TokenBitSet TokenSet179;
+	public static readonly TokenBitSet TokenSet180;
+	public static readonly TokenBitSet TokenSet181;
+	public static readonly TokenBitSet TokenSet182;
+	public static readonly TokenBitSet TokenSet183;
+	public static readonly TokenBitSet TokenSet184;
+	public static readonly TokenBitSet TokenSet185;
+	public static readonly TokenBitSet TokenSet186;
+	public static readonly TokenBitSet TokenSet187;
+	public static readonly TokenBitSet TokenSet188;
+	public static readonly TokenBitSet TokenSet189;
+	public static readonly TokenBitSet TokenSet190;
+	public static readonly TokenBitSet TokenSet191;
+	public static readonly TokenBitSet TokenSet192;
+	public static readonly TokenBitSet TokenSet193;
+	public static readonly TokenBitSet TokenSet194;
+	public static readonly TokenBitSet TokenSet195;
+	public static readonly TokenBitSet TokenSet196;
+	public static readonly TokenBitSet TokenSet197;
+	public static readonly TokenBitSet TokenSet198;
+	public static readonly TokenBitSet TokenSet199;
+	public static readonly TokenBitSet TokenSet200;
+	public static readonly TokenBitSet TokenSet201;
+	public static readonly TokenBitSet TokenSet202;
+	public static readonly TokenBitSet TokenSet203;
+	public static readonly TokenBitSet TokenSet204;
+	public static readonly TokenBitSet TokenSet205;
+	public static readonly TokenBitSet TokenSet206;
+	public static readonly TokenBitSet TokenSet207;
+	public static readonly TokenBitSet TokenSet208;
+	public static readonly TokenBitSet TokenSet209;
+	public static readonly TokenBitSet TokenSet210;
+	public static readonly TokenBitSet TokenSet211;
+	public static readonly TokenBitSet TokenSet212;
+	public static readonly TokenBitSet TokenSet213;
+	public static readonly TokenBitSet TokenSet214;
+	public static readonly TokenBitSet TokenSet215;
+	public static readonly TokenBitSet TokenSet216;
+	public static readonly TokenBitSet TokenSet217;
+	public static readonly TokenBitSet TokenSet218;
+	public static readonly TokenBitSet TokenSet219;
+	public static readonly TokenBitSet TokenSet220;
+	public static readonly TokenBitSet TokenSet221;
+	public static readonly TokenBitSet TokenSet222;
+	public static readonly TokenBitSet TokenSet223;
+	public static readonly TokenBitSet TokenSet224;
+	public static readonly TokenBitSet TokenSet225;
+	public static readonly TokenBitSet TokenSet226;
+	public static readonly TokenBitSet TokenSet227;
+	public static readonly TokenBitSet TokenSet228;
+	public static readonly TokenBitSet TokenSet229;
+	public static readonly TokenBitSet TokenSet230;
+	public static readonly TokenBitSet TokenSet231;
+	public static readonly TokenBitSet TokenSet232;
+	public static readonly TokenBitSet TokenSet233;
+	public static readonly TokenBitSet TokenSet234;
+	public static readonly TokenBitSet TokenSet235;
+	public static readonly TokenBitSet TokenSet236;
+	public static readonly TokenBitSet TokenSet237;
+	public static readonly TokenBitSet TokenSet238;
+	public static readonly TokenBitSet TokenSet239;
+	public static readonly TokenBitSet TokenSet240;
+	public static readonly TokenBitSet TokenSet241;
+	public static readonly TokenBitSet TokenSet242;
+	public static readonly TokenBitSet TokenSet243;
+	public static readonly TokenBitSet TokenSet244;
+	public static readonly TokenBitSet TokenSet245;
+	public static readonly TokenBitSet TokenSet246;
+	public static readonly TokenBitSet TokenSet247;
+	public static readonly TokenBitSet TokenSet248;
+	public static readonly TokenBitSet TokenSet249;
+	public static readonly TokenBitSet TokenSet250;
+	public static readonly TokenBitSet TokenSet251;
+	public static readonly TokenBitSet TokenSet252;
+	public static readonly TokenBitSet TokenSet253;
+	public static readonly TokenBitSet TokenSet254;
+	public static readonly TokenBitSet TokenSet255;
+	public static readonly TokenBitSet TokenSet256;
+	public static readonly TokenBitSet TokenSet257;
+	public static readonly TokenBitSet TokenSet258;
+	public static readonly TokenBitSet TokenSet259;
+	public static readonly TokenBitSet TokenSet260;
+	public static readonly TokenBitSet TokenSet261;
+	public static readonly TokenBitSet TokenSet262;
+	public static readonly TokenBitSet TokenSet263;
+	public static readonly TokenBitSet TokenSet264;
+	public static readonly TokenBitSet TokenSet265;
+	public static readonly TokenBitSet TokenSet266;
+	public static readonly TokenBitSet TokenSet267;
+	public static readonly TokenBitSet TokenSet268;
+	public static readonly TokenBitSet TokenSet269;
+	public static readonly TokenBitSet TokenSet270;
+	public static readonly TokenBitSet TokenSet271;
+	public static readonly TokenBitSet TokenSet272;
+	public static readonly TokenBitSet TokenSet273;
+	public static readonly TokenBitSet TokenSet274;
+	public static readonly TokenBitSet TokenSet275;
+	public static readonly TokenBitSet TokenSet276;
+	public static readonly TokenBitSet TokenSet277;
+	public static readonly TokenBitSet TokenSet278;
+	public static readonly TokenBitSet TokenSet279;
+	public static readonly TokenBitSet TokenSet280;
+	public static readonly TokenBitSet TokenSet281;
+	public static readonly TokenBitSet TokenSet282;
+	public static readonly TokenBitSet TokenSet283;
+	public static readonly TokenBitSet TokenSet284;
+	public static readonly TokenBitSet TokenSet285;
+	public static readonly TokenBitSet TokenSet286;
+	public static readonly TokenBitSet TokenSet287;
+	public static readonly TokenBitSet TokenSet288;
+	public static readonly TokenBitSet TokenSet289;
+	public static readonly TokenBitSet TokenSet290;
+	public static readonly TokenBitSet TokenSet291;
+	public static readonly TokenBitSet TokenSet292;
+	public static readonly TokenBitSet TokenSet293;
+	public static readonly TokenBitSet TokenSet294;
+	public static readonly TokenBitSet TokenSet295;
+	public static readonly TokenBitSet TokenSet296;
+	public static readonly TokenBitSet TokenSet297;
+	public static readonly TokenBitSet TokenSet298;
+	public static readonly TokenBitSet TokenSet299;
+	public static readonly TokenBitSet TokenSet300;
+	public static readonly TokenBitSet TokenSet301;
+	public static readonly TokenBitSet TokenSet302;
+	public static readonly TokenBitSet TokenSet303;
+	public static readonly TokenBitSet TokenSet304;
+	public static readonly TokenBitSet TokenSet305;
+	public static readonly TokenBitSet TokenSet306;
+	public static readonly TokenBitSet TokenSet307;
+	public static readonly TokenBitSet TokenSet308;
+	public static readonly TokenBitSet TokenSet309;
+	public static readonly TokenBitSet TokenSet310;
+	public static readonly TokenBitSet TokenSet311;
+	public static readonly TokenBitSet TokenSet312;
+	public static readonly TokenBitSet TokenSet313;
+	public static readonly TokenBitSet TokenSet314;
+	public static readonly TokenBitSet TokenSet315;
+	public static readonly TokenBitSet TokenSet316;
+	public static readonly TokenBitSet TokenSet317;
+	public static readonly TokenBitSet TokenSet318;
+	public static readonly TokenBitSet TokenSet319;
+	public static readonly TokenBitSet TokenSet320;
+	public static readonly TokenBitSet TokenSet321;
+	public static readonly TokenBitSet TokenSet322;
+	public static readonly TokenBitSet TokenSet323;
+	public static readonly TokenBitSet TokenSet324;
+	public static readonly TokenBitSet TokenSet325;
+	public static readonly TokenBitSet TokenSet326;
+	public static readonly TokenBitSet TokenSet327;
+	public static readonly TokenBitSet TokenSet328;
+	public static readonly TokenBitSet TokenSet329;
+	public static readonly TokenBitSet TokenSet330;
+	public static readonly TokenBitSet TokenSet331;
+	public static readonly TokenBitSet TokenSet332;
+	public static readonly TokenBitSet TokenSet333;
+	public static readonly TokenBitSet TokenSet334;
+	public static readonly TokenBitSet TokenSet335;
+	public static readonly TokenBitSet TokenSet336;
+	public static readonly TokenBitSet TokenSet337;
+	public static readonly TokenBitSet TokenSet338;
+	public static readonly TokenBitSet TokenSet339;
+	public static readonly TokenBitSet TokenSet340;
+	public static readonly TokenBitSet TokenSet341;
+	public static readonly TokenBitSet TokenSet342;
+	public static readonly TokenBitSet TokenSet343;
+	public static readonly TokenBitSet TokenSet344;
+	public static readonly TokenBitSet TokenSet345;
+	public static readonly TokenBitSet TokenSet346;
+	public static readonly TokenBitSet TokenSet347;
+	public static readonly TokenBitSet TokenSet348;
+	public static readonly TokenBitSet TokenSet349;
+	public static readonly TokenBitSet TokenSet350;
+	public static readonly TokenBitSet TokenSet351;
+	public static readonly TokenBitSet TokenSet352;
+	public static readonly TokenBitSet TokenSet353;
+	public static readonly TokenBitSet TokenSet354;
+	public static readonly TokenBitSet TokenSet355;
+	public static readonly TokenBitSet TokenSet356;
+	public static readonly TokenBitSet TokenSet357;
+	public static readonly TokenBitSet TokenSet358;
+	public static readonly TokenBitSet TokenSet359;
+	public static readonly TokenBitSet TokenSet360;
+	public static readonly TokenBitSet TokenSet361;
+	public static readonly TokenBitSet TokenSet362;
+	public static readonly TokenBitSet TokenSet363;
+	public static readonly TokenBitSet TokenSet364;
+	public static readonly TokenBitSet TokenSet365;
+	public static readonly TokenBitSet TokenSet366;
+	public static readonly TokenBitSet TokenSet367;
+	public static readonly TokenBitSet TokenSet368;
+	public static readonly TokenBitSet TokenSet369;
+	public static readonly TokenBitSet TokenSet370;
+	public static readonly TokenBitSet TokenSet371;
+	public static readonly TokenBitSet TokenSet372;
+	public static readonly TokenBitSet TokenSet373;
+	public static readonly TokenBitSet TokenSet374;
+	public static readonly TokenBitSet TokenSet375;
+	public static readonly TokenBitSet TokenSet376;
+	public static readonly TokenBitSet TokenSet377;
+	public static readonly TokenBitSet TokenSet378;
+	public static readonly TokenBitSet TokenSet379;
+	public static readonly TokenBitSet TokenSet380;
+	public static readonly TokenBitSet TokenSet381;
+	public static readonly TokenBitSet TokenSet382;
+	public static readonly TokenBitSet TokenSet383;
+	public static readonly TokenBitSet TokenSet384;
+	public static readonly TokenBitSet TokenSet385;
+	public static readonly TokenBitSet TokenSet386;
+	public static readonly TokenBitSet TokenSet387;
+	public static readonly TokenBitSet TokenSet388;
+	public static readonly TokenBitSet TokenSet389;
+	public static readonly TokenBitSet TokenSet390;
+	public static readonly TokenBitSet TokenSet391;
+	public static readonly TokenBitSet TokenSet392;
+	public static readonly TokenBitSet TokenSet393;
+	public static readonly TokenBitSet TokenSet394;
+	public static readonly TokenBitSet TokenSet395;
+	public static readonly TokenBitSet TokenSet396;
+	public static readonly TokenBitSet TokenSet397;
+	public static readonly TokenBitSet TokenSet398;
+	public static readonly TokenBitSet TokenSet399;
+	public static readonly TokenBitSet TokenSet400;
+	public static readonly TokenBitSet TokenSet401;
+	public static readonly TokenBitSet TokenSet402;
+	public static readonly TokenBitSet TokenSet403;
+	public static readonly TokenBitSet TokenSet404;
+	public static readonly TokenBitSet TokenSet405;
+	public static readonly TokenBitSet TokenSet406;
+	public static readonly TokenBitSet TokenSet407;
+	public static readonly TokenBitSet TokenSet408;
+	public static readonly TokenBitSet TokenSet409;
+	public static readonly TokenBitSet TokenSet410;
+	public static readonly TokenBitSet TokenSet411;
+	public static readonly TokenBitSet TokenSet412;
+	public static readonly TokenBitSet TokenSet413;
+	public static readonly TokenBitSet TokenSet414;
+	public static readonly TokenBitSet TokenSet415;
+	public static readonly TokenBitSet TokenSet416;
+	public static readonly TokenBitSet TokenSet417;
+	public static readonly TokenBitSet TokenSet418;
+	public static readonly TokenBitSet TokenSet419;
+	public static readonly TokenBitSet TokenSet420;
+	public static readonly TokenBitSet TokenSet421;
+	public static readonly TokenBitSet TokenSet422;
+	public static readonly TokenBitSet TokenSet423;
+	public static readonly TokenBitSet TokenSet424;
+	public static readonly TokenBitSet TokenSet425;
+	public static readonly TokenBitSet TokenSet426;
+	public static readonly TokenBitSet TokenSet427;
+	public static readonly TokenBitSet TokenSet428;
+	public static readonly TokenBitSet TokenSet429;
+	public static readonly TokenBitSet TokenSet430;
+	public static readonly TokenBitSet TokenSet431;
+	public static readonly TokenBitSet TokenSet432;
+	public static readonly TokenBitSet TokenSet433;
+	public static readonly TokenBitSet TokenSet434;
+	public static readonly TokenBitSet TokenSet435;
+	public static readonly TokenBitSet TokenSet436;
+	public static readonly TokenBitSet TokenSet437;
+	public static readonly TokenBitSet TokenSet438;
+	public static readonly TokenBitSet TokenSet439;
+	public static readonly TokenBitSet TokenSet440;
+	public static readonly TokenBitSet TokenSet441;
+	public static readonly TokenBitSet TokenSet442;
+	public static readonly TokenBitSet TokenSet443;
+	public static readonly TokenBitSet TokenSet444;
+	public static readonly TokenBitSet TokenSet445;
+	public static readonly TokenBitSet TokenSet446;
+	public static readonly TokenBitSet TokenSet447;
+	public static readonly TokenBitSet TokenSet448;
+	public static readonly TokenBitSet TokenSet449;
+	public static readonly TokenBitSet TokenSet450;
+	public static readonly TokenBitSet TokenSet451;
+	public static readonly TokenBitSet TokenSet452;
+	public static readonly TokenBitSet TokenSet453;
+	public static readonly TokenBitSet TokenSet454;
+	public static readonly TokenBitSet TokenSet455;
+	public static readonly TokenBitSet TokenSet456;
+	public static readonly TokenBitSet TokenSet457;
+	public static readonly TokenBitSet TokenSet458;
+	public static readonly TokenBitSet TokenSet459;
+	public static readonly TokenBitSet TokenSet460;
+	public static readonly TokenBitSet TokenSet461;
+	public static readonly TokenBitSet TokenSet462;
+	public static readonly TokenBitSet TokenSet463;
+	public static readonly TokenBitSet TokenSet464;
+	public static readonly TokenBitSet TokenSet465;
+	public static readonly TokenBitSet TokenSet466;
+	public static readonly TokenBitSet TokenSet467;
+	public static readonly TokenBitSet TokenSet468;
+	public static readonly TokenBitSet TokenSet469;
+	public static readonly TokenBitSet TokenSet470;
+	public static readonly TokenBitSet TokenSet471;
+	public static readonly TokenBitSet TokenSet472;
+	public static readonly TokenBitSet TokenSet473;
+	public static readonly TokenBitSet TokenSet474;
+	public static readonly TokenBitSet TokenSet475;
+	public static readonly TokenBitSet TokenSet476;
+	public static readonly TokenBitSet TokenSet477;
+	public static readonly TokenBitSet TokenSet478;
+	public static readonly TokenBitSet TokenSet479;
+	public static readonly TokenBitSet TokenSet480;
+	public static readonly TokenBitSet TokenSet481;
+	public static readonly TokenBitSet TokenSet482;
+	public static readonly TokenBitSet TokenSet483;
+	public static readonly TokenBitSet TokenSet484;
+	public static readonly TokenBitSet TokenSet485;
+	public static readonly TokenBitSet TokenSet486;
+	public static readonly TokenBitSet TokenSet487;
+	public static readonly TokenBitSet TokenSet488;
+	public static readonly TokenBitSet TokenSet489;
+	public static readonly TokenBitSet TokenSet490;
+	public static readonly TokenBitSet TokenSet491;
+	public static readonly TokenBitSet TokenSet492;
+	public static readonly TokenBitSet TokenSet493;
+	public static readonly TokenBitSet TokenSet494;
+	public static readonly TokenBitSet TokenSet495;
+	public static readonly TokenBitSet TokenSet496;
+	public static readonly TokenBitSet TokenSet497;
+	public static readonly TokenBitSet TokenSet498;
+	public static readonly TokenBitSet TokenSet499;
+	public static readonly TokenBitSet TokenSet500;
+	public static readonly TokenBitSet TokenSet501;
+	public static readonly TokenBitSet TokenSet502;
+	public static readonly TokenBitSet TokenSet503;
+	public static readonly TokenBitSet TokenSet504;
+	public static readonly TokenBitSet TokenSet505;
+	public static readonly TokenBitSet TokenSet506;
+	public static readonly TokenBitSet TokenSet507;
+	public static readonly TokenBitSet TokenSet508;
+	public static readonly TokenBitSet TokenSet509;
+	public static readonly TokenBitSet TokenSet510;
+	public static readonly TokenBitSet TokenSet511;
+	public static readonly TokenBitSet TokenSet512;
+	public static readonly TokenBitSet TokenSet513;
+	public static readonly TokenBitSet TokenSet514;
+	public static readonly TokenBitSet TokenSet515;
+	public static readonly TokenBitSet TokenSet516;
+	public static readonly TokenBitSet TokenSet517;
+	public static readonly TokenBitSet TokenSet518;
+	public static readonly TokenBitSet TokenSet519;
+	public static readonly TokenBitSet TokenSet520;
+	public static readonly TokenBitSet TokenSet521;
+	public static readonly TokenBitSet TokenSet522;
+	public static readonly TokenBitSet TokenSet523;
+	public static readonly TokenBitSet TokenSet524;
+	/// <summary>
+	/// Marks kinds treated as reserved. Adding a kind here changes which words can appear in places
+	/// that exclude reserved tokens.
+	/// </summary>
+	public static readonly TokenBitSet ReservedTokenSet;
+	public static readonly TokenBitSet TokenSet526;
+	public static readonly TokenBitSet TokenSet527;
+	public static readonly TokenBitSet TokenSet528;
+	public static readonly TokenBitSet TokenSet529;
+	public static readonly TokenBitSet TokenSet530;
+	public static readonly TokenBitSet TokenSet531;
+	public static readonly TokenBitSet TokenSet532;
+	public static readonly TokenBitSet TokenSet533;
+	public static readonly TokenBitSet TokenSet534;
+	public static readonly TokenBitSet TokenSet535;
+	public static readonly TokenBitSet TokenSet536;
+	public static readonly TokenBitSet TokenSet537;
+	public static readonly TokenBitSet TokenSet538;
+	public static readonly TokenBitSet TokenSet539;
+	public static readonly TokenBitSet TokenSet540;
+	public static readonly TokenBitSet TokenSet541;
+	public static readonly TokenBitSet TokenSet542;
+	public static readonly TokenBitSet TokenSet543;
+	public static readonly TokenBitSet TokenSet544;
+	public static readonly TokenBitSet TokenSet545;
+	public static readonly TokenBitSet TokenSet546;
+	public static readonly TokenBitSet TokenSet547;
+	public static readonly TokenBitSet TokenSet548;
+	public static readonly TokenBitSet TokenSet549;
+	public static readonly TokenBitSet TokenSet550;
+	public static readonly TokenBitSet TokenSet551;
+	public static readonly TokenBitSet TokenSet552;
+	public static readonly TokenBitSet TokenSet553;
+	public static readonly TokenBitSet TokenSet554;
+	public static readonly TokenBitSet TokenSet555;
+	public static readonly TokenBitSet TokenSet556;
+	public static readonly TokenBitSet TokenSet557;
+	public static readonly TokenBitSet TokenSet558;
+	public static readonly TokenBitSet TokenSet559;
+	public static readonly TokenBitSet TokenSet560;
+	public static readonly TokenBitSet TokenSet561;
+	public static readonly TokenBitSet TokenSet562;
+	public static readonly TokenBitSet TokenSet563;
+	public static readonly TokenBitSet TokenSet564;
+	public static readonly TokenBitSet TokenSet565;
+	public static readonly TokenBitSet TokenSet566;
+	public static readonly TokenBitSet TokenSet567;
+	public static readonly TokenBitSet TokenSet568;
+	public static readonly TokenBitSet TokenSet569;
+	public static readonly TokenBitSet TokenSet570;
+	public static readonly TokenBitSet TokenSet571;
+	public static readonly TokenBitSet TokenSet572;
+	public static readonly TokenBitSet TokenSet573;
+	public static readonly TokenBitSet TokenSet574;
+	public static readonly TokenBitSet TokenSet575;
+	public static readonly TokenBitSet TokenSet576;
+	public static readonly TokenBitSet TokenSet577;
+	public static readonly TokenBitSet TokenSet578;
+	public static readonly TokenBitSet TokenSet579;
+	public static readonly TokenBitSet TokenSet580;
+	public static readonly TokenBitSet TokenSet581;
+	public static readonly TokenBitSet TokenSet582;
+	public static readonly TokenBitSet TokenSet583;
+	public static readonly TokenBitSet TokenSet584;
+	public static readonly TokenBitSet TokenSet585;
+	public static readonly TokenBitSet TokenSet586;
+	public static readonly TokenBitSet TokenSet587;
+	public static readonly TokenBitSet TokenSet588;
+	public static readonly TokenBitSet TokenSet589;
+	public static readonly TokenBitSet TokenSet590;
+	public static readonly TokenBitSet TokenSet591;
+	public static readonly TokenBitSet TokenSet592;
+	public static readonly TokenBitSet TokenSet593;
+	public static readonly TokenBitSet TokenSet594;
+	public static readonly TokenBitSet TokenSet595;
+	public static readonly TokenBitSet TokenSet596;
+	public static readonly TokenBitSet TokenSet597;
+	public static readonly TokenBitSet TokenSet598;
+	public static readonly TokenBitSet TokenSet599;
+	public static readonly TokenBitSet TokenSet600;
+	public static readonly TokenBitSet TokenSet601;
+	public static readonly TokenBitSet TokenSet602;
+	public static readonly TokenBitSet TokenSet603;
+	public static readonly TokenBitSet TokenSet604;
+	public static readonly TokenBitSet TokenSet605;
+	public static readonly TokenBitSet TokenSet606;
+	public static readonly TokenBitSet TokenSet607;
+	public static readonly TokenBitSet TokenSet608;
+	public static readonly TokenBitSet TokenSet609;
+	public static readonly TokenBitSet TokenSet610;
+	public static readonly TokenBitSet TokenSet611;
+}

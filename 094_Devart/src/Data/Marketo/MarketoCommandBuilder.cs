@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.Marketo {
+  internal class MarketoUrlEncodedUpsertQuery : MarketoFlow {
+
+    private ArrayWriter queryBuilder;
+    private RequestBodyKind resultMode;
+
+    #region Overriden
+
+    public override string ContentType { get { return "application/x-www-form-urlencoded; charset=utf-8"; } }
+    public override RequestBodyKind ResultMode { get { return resultMode; } }
+
+    public override Stream GetBodyStream(OpDataReader dataReader) {
+      // The built string may start with '?', which a form-encoded body must not carry, so it is
+      // trimmed before UTF-8 encoding.
+      return new MemoryStream(Encoding.UTF8.GetBytes((queryBuilder.GetArrayValue(dataReader) as string).TrimStart('?')));
+    }
+
+    public override Stream CreateResponseStream(PersistentParams @params, out int conLength) {
+      throw new NotSupportedException("MarketoUrlEnUpsertQuery()");
+    }
+
+    #endregion Overriden
+
+    public MarketoUrlEncodedUpsertQuery(MarketoRequestContext owner, SqlUpdate query, OpDataReader dataReader, MarketoOperation operation, RequestBodyKind crud = RequestBodyKind.Context) : base(owner, query, dataReader, operation) {
+      queryBuilder = new ArrayWriter(owner, Mode);
+      Initialize(dataReader);
+      resultMode = crud;
+    }
+
+    public MarketoUrlEncodedUpsertQuery(MarketoRequestContext owner, SqlInsert query, OpDataReader dataReader, RequestBodyKind crud = RequestBodyKind.Context) : base(owner, query, dataReader, false) {
+      queryBuilder = new ArrayWriter(owner, Mode);
+      Initialize(dataReader);
+      resultMode = crud;
+    }
+
+    private void Initialize(OpDataReader dataReader) {
+      // Array fields are written first. Virtual foreign keys, disabled primary keys and grouped
+      // complex fields are left out.
+      foreach (var keyValue in Fields.Where(kv => kv.Key.IsArrayType && !kv.Key.VirtualFK && (!kv.Key.IsPrimaryKey || kv.Key.IsEnabled) && (!kv.Key.IsComplex || kv.Key.FlatSend))) {
+        var prop = keyValue.Key;
+        var valueIndex = dataReader.GetOrdinal(((SqlParameter)keyValue.Value).Name);
+        // Update mode uses the update name and other modes use the insert name, each falling back
+        // to ApiName.
+        queryBuilder.WriteYes(Mode != MarketoImportMode.Update ? prop.ApiInsertName ?? prop.ApiName : prop.ApiUpdateName ?? prop.ApiName, string.Empty);
+        queryBuilder.PlainBuild(valueIndex, prop, prop.StructureType);
+      }
+      // Non-flat complex fields are grouped by ParentName, and each group is saved as one value
+      // under that parent name.
+      foreach (var array in Fields.Where(kv => !kv.Key.VirtualFK && kv.Key.IsComplex && !kv.Key.FlatSend).GroupBy(kv => kv.Key.ParentName).Select(group => group)) {
+        if (array.Count() > 0) {
+          var complexWriter = new ComplexWriter();
+          complexWriter.BeginWriting();
+          foreach (var columnValue in array) {
+            var valueIndex = dataReader.GetOrdinal(((SqlParameter)columnValue.Value).Name);
+            // A grouped complex field cannot itself be an array.
+            if (columnValue.Key.IsArrayType) throw new NotSupportedException();
+            if (Mode == MarketoImportMode.Update)
+              complexWriter.WriteYes(valueIndex, columnValue.Key, columnValue.Key.ApiUpdateName ?? columnValue.Key.ApiName, null);
+            else {
+              complexWriter.StartStruct(columnValue.Key.ApiInsertName ?? columnValue.Key.ApiName);
+              complexWriter.WriteSmart(valueIndex, columnValue.Key, null);
+            }
+          }
+          complexWriter.EndWriting();
+          queryBuilder.SaveComplexValue(array.Key, complexWriter);
+        }
+      }
+      for (int i = 0; i < Fields.Count; i++) {
+        var kv = Fields[i];
+        var prop = kv.Key;
+        var valueIndex = dataReader.GetOrdinal(((SqlParameter)Fields[i].Value).Name);
+        // These are the fields written by the two loops above, or left out by both, so each field
+        // is sent at most once.
+        if (prop.IsArrayType || prop.VirtualFK || prop.IsPrimaryKey && !prop.IsEnabled || (prop.IsComplex && !prop.FlatSend)) continue;
+        if (Mode == MarketoImportMode.Update) {
+          queryBuilder.WriteYes(prop.ApiUpdateName ?? prop.ApiName, string.Empty);
+          queryBuilder.WriteSmart(valueIndex, prop, prop.StructureType);
+        } else queryBuilder.WriteField(valueIndex, Mode != MarketoImportMode.Update ? prop.ApiInsertName ?? prop.ApiName : prop.ApiUpdateName ?? prop.ApiName, prop);
+      }
+    }
+  }
+
+  internal class MarketoContentQuery : MarketoFlow {
+
+    private ArrayWriter queryBuilder;
+    private SqlParameter contentField;
+
+    #region Overriden
+
+    public override string ContentType { get { return "application/x-www-form-urlencoded; charset=utf-8"; } }
+    public override RequestBodyKind ResultMode { get { return RequestBodyKind.Plain; } }
+    #endregion Overriden
+
+    public bool HasContentValue(OpDataReader dataReader) {
+      var rawValue = dataReader.GetParameter(this.contentField.Name).Value;
+      // Both null and DBNull mean no content, so the caller can skip the request for this row.
+      if (rawValue == null)
+        return false;
+      return (rawValue != DBNull.Value);
+    }
+    public override Stream GetBodyStream(OpDataReader dataReader) {
+      var jsonString = queryBuilder.GetArrayValue(dataReader) as string;
+      return new MemoryStream(Encoding.UTF8.GetBytes(jsonString.TrimStart('?')));
+    }
+
+    public override Stream CreateResponseStream(PersistentParams @params, out int conLength) { throw new NotSupportedException(); }
+
+    public MarketoContentQuery(MarketoRequestContext owner, SqlUpdate query, OpDataReader dataReader, bool isHtml) : base(owner, query, dataReader, MarketoOperation.Update) {
+      var targetName = isHtml ? "HTML" : "Text";
+      // find "content" column in SqlUpdate columns
+      var contentIndex = query.Columns.FindIndex((col)=> col.Name==targetName);
+      // The column name must equal "HTML" or "Text" exactly, or the query cannot be built.
+      if (contentIndex < 0) throw new Exception("Content field not set");
+      queryBuilder = new ArrayWriter(owner, Mode);
+      queryBuilder.WriteYes("type", isHtml ? "HTML" : "Text");
+      // The content key is written before the row value, so WriteSmart supplies its value.
+      queryBuilder.WriteYes("content", string.Empty);
+      contentField = (SqlParameter)query.Values[contentIndex];
+      queryBuilder.WriteSmart(dataReader.GetOrdinal(contentField.Name), null, null);
+    }
+  }
+}

@@ -1,0 +1,12 @@
+namespace Devart.Data.Marketo.Types
+{
+  /// <summary>
+  /// code is collected into MarketoException.MarketoErrors; message only ends up in the exception
+  /// text.
+  /// </summary>
+  internal class Error
+  {
+    public ErrorCode code;
+    public string message;
+  }
+}

@@ -1,0 +1,286 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Devart.Data.Expressions;
+namespace Devart.Data.Marketo
+{
+	internal class MarketoJsonImportRequest : m
+	{
+		private void AppendHeader(StringBuilder builder)
+		{
+			bool isLeads = f().bo9() == "Leads";
+			builder.Append('{');
+			switch (this.Mode)
+			{
+				case MarketoImportMode.c:
+					builder.AppendFormat("\"{0}\":\"{1}\"", "action", "createOnly");
+					break;
+				case MarketoImportMode.b:
+				{
+					builder.AppendFormat("\"{0}\":\"{1}\"", "action", "updateOnly");
+					builder.Append(',');
+					// In update-only mode, Leads match on id; every other object deduplicates by
+					// its id field.
+					if (isLeads)
+						builder.AppendFormat("\"{0}\":\"{1}\"", "lookupField", "id");
+					else
+						builder.AppendFormat("\"{0}\":\"{1}\"", "dedupeBy", "idField");
+					break;
+				}
+				case MarketoImportMode.a:
+				{
+					builder.AppendFormat("\"{0}\":\"{1}\"", "action", "createOrUpdate");
+					// In create-or-update mode, only Leads name a lookup field.
+					if (isLeads)
+					{
+						builder.Append(',');
+						builder.AppendFormat("\"{0}\":\"{1}\"", "lookupField", "id");
+					}
+					break;
+				}
+			}
+			// The header always leaves the input array open, and AppendFooter closes it, giving
+			// {"action":"createOnly","input":[...]}.
+			builder.Append(',');
+			builder.Append("\"input\":[");
+		}
+		public MarketoJsonImportRequest(MarketoRequestContext context, SqlUpdate update, o parameters, IConnectionContext connection) : base(context, update, parameters, connection)
+		{
+			emo = new StringBuilder();
+			emn = new MarketoRecordWriter(context, Mode);
+			ConfigureWriter(parameters);
+		}
+		public MarketoJsonImportRequest(MarketoRequestContext context, SqlInsert insert, o parameters, bool bulk = false) : base(context, insert, parameters, bulk)
+		{
+			emo = new StringBuilder();
+			emn = new MarketoRecordWriter(context, Mode);
+			ConfigureWriter(parameters);
+		}
+		public override Stream GetRequestStream(o parameters)
+		{
+			// The builder is rebuilt on each call so an earlier body never leaks into the next
+			// request.
+			emo = new StringBuilder();
+			AppendHeader(emo);
+			emo.Append(emn.g3(parameters));
+			AppendFooter(emo);
+			string request = emo.ToString();
+			return new MemoryStream(Devart.Data.Marketo.f.a.GetBytes(request));
+		}
+		public override Stream GetBulkRequestStream(p source, out int count)
+		{
+			emo = new StringBuilder();
+			count = 0;
+			AppendHeader(emo);
+			while (source.im())
+			{
+				// A comma goes before every record except the first, so the input array stays
+				// valid JSON.
+				if (count > 0)
+					emo.Append(',');
+				emo.Append(emn.g3(source));
+				count++;
+				// The limit is checked only after a record is written, so every batch holds at
+				// least one record even if the limit is zero. Rows past the limit stay unread in
+				// the source for the next call.
+				if (count >= f().n())
+					break;
+			}
+			AppendFooter(emo);
+			string request = emo.ToString();
+			return new MemoryStream(Devart.Data.Marketo.f.a.GetBytes(request));
+		}
+		private void AppendFooter(StringBuilder builder)
+		{
+			builder.Append("]}");
+		}
+		private void ConfigureWriter(o parameters)
+		{
+			emn.b();
+			// Complex fields are grouped by parent name and written before the plain fields.
+			foreach (var group in
+				from i in ekc
+				where !i.Key.VirtualFK && i.Key.IsComplex
+				group i by i.Key.ParentName
+				into j
+				select j)
+			{
+				emn.b(group.Key);
+				emn.b();
+				foreach (var entry in group)
+				{
+					int index = parameters.q((entry.Value as SqlParameter).Name);
+					// Update-only mode uses the update name, falling back to the API name. Other
+					// modes use the insert name.
+					if (Mode == MarketoImportMode.b)
+					{
+						emn.b(entry.Key.ApiUpdateName ?? entry.Key.ApiName);
+						emn.bm8(index, entry.Key);
+					}
+					else
+						emn.a(index, entry.Key, entry.Key.ApiInsertName ?? entry.Key.ApiName);
+				}
+				emn.d();
+			}
+			foreach (var entry in from i in ekc where !i.Key.VirtualFK && !i.Key.IsComplex select i)
+			{
+				MarketoFieldMetadata field = entry.Key;
+				int index = parameters.q((entry.Value as SqlParameter).Name);
+				if (field.IsArrayType)
+				{
+					emn.b((Mode != MarketoImportMode.b) ? field.ApiInsertName ?? field.ApiName : field.ApiUpdateName ?? field.ApiName);
+					emn.bod(index, field, field.StructureType);
+					continue;
+				}
+				if (Mode == MarketoImportMode.b)
+				{
+					emn.b(field.ApiUpdateName ?? field.ApiName);
+					emn.bm8(index, field);
+				}
+				else
+					emn.a(index, field, field.ApiInsertName ?? field.ApiName);
+			}
+			emn.d();
+		}
+		public override RequestBodyKind GetBodyKind()
+		{
+			return RequestBodyKind.a;
+		}
+		public override string GetContentType()
+		{
+			return Devart.Data.Marketo.c.b;
+		}
+	}
+	internal class MarketoMultipartRequest : m
+	{
+		private List<KeyValuePair<string, string>> CollectFormFields(o parameters, out byte[] content, out string contentField, out string fileName, out string mimeType)
+		{
+			var fields = new List<KeyValuePair<string, string>>();
+			var complexFields = new List<KeyValuePair<int, MarketoFieldMetadata>>();
+			content = null;
+			contentField = null;
+			fileName = null;
+			// Used when no mimeType field is supplied.
+			mimeType = "text/html";
+			for (int position = 0; position < ekc.Count; position++)
+			{
+				var entry = ekc[position];
+				var field = entry.Key;
+				int index = parameters.q((ekc[position].Value as SqlParameter).Name);
+				if (!field.VirtualFK)
+				{
+					if (field.IsComplex)
+					{
+						complexFields.Add(new KeyValuePair<int, MarketoFieldMetadata>(position, field));
+						continue;
+					}
+					var fieldName = field.ApiInsertName ?? field.ApiName;
+					switch (field.NativeType)
+					{
+						case MarketoNativeType.BinaryContent:
+							// A string is read as base64. A null value leaves content null, and a
+							// DBNull value fails the byte array cast.
+							if (parameters.l(index).Value is string)
+								content = Convert.FromBase64String((string)parameters.l(index).Value);
+							else
+								content = (byte[])parameters.l(index).Value;
+							contentField = fieldName;
+							continue;
+						case MarketoNativeType.StringContent:
+							// Content fields are never added to the ordinary form fields, and
+							// contentField is set even when the value is empty.
+							if (parameters.l(index).Value != null && parameters.l(index).Value != DBNull.Value)
+								content = Encoding.UTF8.GetBytes(parameters.l(index).Value as string);
+							contentField = fieldName;
+							continue;
+					}
+					switch (fieldName)
+					{
+						case "name":
+						{
+							var nameValue = parameters.l(index).Value;
+							if (nameValue == null)
+								throw new MarketoException(Strings.MarketoNameCantBeNull);
+							fileName = nameValue.ToString();
+							break;
+						}
+						case "mimeType":
+						{
+							var mimeTypeValue = parameters.l(index).Value;
+							mimeType = mimeTypeValue.ToString();
+							break;
+						}
+					}
+					// The name and mime type fields are also sent as ordinary form fields. A null
+					// value is sent as an empty string.
+					string value = parameters.l(index).Value != null ? parameters.l(index).Value.ToString() : string.Empty;
+					fields.Add(new KeyValuePair<string, string>(fieldName, value));
+				}
+			}
+			foreach (var group in from i in complexFields group i by i.Value.ParentName into j select j)
+			{
+				var json = new Newtonsoft.Json.Linq.n();
+				foreach (var item in group)
+				{
+					((Newtonsoft.Json.Linq.k)json).d(new Newtonsoft.Json.Linq.r(item.Value.ApiInsertName ?? item.Value.ApiName, parameters.l(item.Key).Value));
+				}
+				// Line breaks are removed so each grouped JSON object is sent as a single-line
+				// form value.
+				var text = json.ToString().Replace("\n", string.Empty).Replace("\r", string.Empty);
+				fields.Add(new KeyValuePair<string, string>(group.Key, text));
+			}
+			return fields;
+		}
+		public MarketoMultipartRequest(MarketoRequestContext context, SqlUpdate update, o parameters, IConnectionContext connection) : base(context, update, parameters, connection)
+		{
+			// The boundary appears in both the content type and the body, so one instance must
+			// serve both.
+			emu = Guid.NewGuid().ToString("N");
+		}
+		public MarketoMultipartRequest(MarketoRequestContext context, SqlInsert insert, o parameters) : base(context, insert, parameters, false)
+		{
+			emu = Guid.NewGuid().ToString("N");
+		}
+		public override Stream GetRequestStream(o parameters)
+		{
+			byte[] binaryContent;
+			string contentField;
+			string fileName;
+			string mimeType;
+			var request = CollectFormFields(parameters, out binaryContent, out contentField, out fileName, out mimeType);
+			if (f().bo9() == "Files")
+			{
+				int folderPropertyIndex = -1;
+				folderPropertyIndex = request.FindIndex(p => p.Key == "folder");
+				if (folderPropertyIndex >= 0)
+				{
+					var savedFolder = request[folderPropertyIndex];
+					// Every closing brace gets the type pair, so {"id":12} becomes {"id":12,
+					// "type":"Folder"}.
+					string value = savedFolder.Value.Replace("}", ", \"type\":\"Folder\"}");
+					request[folderPropertyIndex] = new KeyValuePair<string, string>(request[folderPropertyIndex].Key, value);
+				}
+			}
+			return new MarketoMultipartContent(binaryContent, contentField, fileName, emu, request, mimeType);
+		}
+		public override Stream GetBulkRequestStream(p source, out int count)
+		{
+			throw new NotImplementedException("form/data query does not support bulk operation");
+		}
+		public override string GetHttpMethod()
+		{
+			return "POST";
+		}
+		public override string GetContentType()
+		{
+			return string.Format("multipart/form-data; boundary={0}", emu);
+		}
+		public override RequestBodyKind GetBodyKind()
+		{
+			return RequestBodyKind.b;
+		}
+	}
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Data;
+
+namespace Devart.Data.Oracle
+{
+	/// <summary>
+	/// Describes one attribute of an object type. A non-null ObjectType marks a nested attribute,
+	/// which the copy logic skips.
+	/// </summary>
+	internal class ObjectAttribute : MarshalByRefObject
+	{
+		internal string Name;
+
+		internal int Ordinal;
+
+		internal int Length;
+
+		internal int Width;
+
+		internal int Scale;
+
+		internal int Size;
+
+		internal OracleDbType DbType;
+
+		internal OracleTypeInfo ObjectType;
+
+		internal DataReaderBase Context;
+
+		internal short Precision;
+
+		internal short Flags;
+
+		internal short Offset;
+
+		internal bool IsNullable;
+
+		internal ObjectAttribute()
+		{
+		}
+
+		public string GetName()
+		{
+			return Name;
+		}
+
+		public OracleDbType GetDbType()
+		{
+			return DbType;
+		}
+
+		public int GetWidth()
+		{
+			return Width;
+		}
+
+		public int GetScale()
+		{
+			return Scale;
+		}
+
+		public OracleTypeInfo GetObjectType()
+		{
+			return ObjectType;
+		}
+
+		/// <summary>
+		/// Nested attributes report their object type's name; scalar attributes report the name for
+		/// their database type.
+		/// </summary>
+		public string GetTypeName()
+		{
+			if (ObjectType == null)
+			{
+				return OracleIdentifierUtils.GetTypeName(DbType);
+			}
+			return ObjectType.GetName();
+		}
+	}
+}

@@ -1,0 +1,33 @@
+namespace Devart.Data.Internal.PartnerService
+{
+	using System.CodeDom.Compiler;
+	using System.ComponentModel;
+	using System.Diagnostics;
+	using System.ServiceModel;
+	using System.Xml.Serialization;
+
+	[MessageContract(WrapperName = "describeDataCategoryGroupStructuresResponse", WrapperNamespace = "urn:partner.soap.sforce.com", IsWrapped = true)]
+	[DebuggerStepThrough]
+	[GeneratedCode("System.ServiceModel", "4.0.0.0")]
+	[EditorBrowsable(EditorBrowsableState.Advanced)]
+	public class describeDataCategoryGroupStructuresResponse
+	{
+		[MessageHeader(Namespace = "urn:partner.soap.sforce.com")]
+		[XmlArrayItem("limitInfo", IsNullable = false)]
+		public LimitInfo[] LimitInfoHeader;
+
+		[XmlElement("result")]
+		[MessageBodyMember(Namespace = "urn:partner.soap.sforce.com", Order = 0)]
+		public DescribeDataCategoryGroupStructureResult[] result;
+
+		public describeDataCategoryGroupStructuresResponse()
+		{
+		}
+
+		public describeDataCategoryGroupStructuresResponse(LimitInfo[] LimitInfoHeader, DescribeDataCategoryGroupStructureResult[] result)
+		{
+			this.LimitInfoHeader = LimitInfoHeader;
+			this.result = result;
+		}
+	}
+}

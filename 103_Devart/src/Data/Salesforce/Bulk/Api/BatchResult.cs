@@ -1,0 +1,29 @@
+namespace Devart.Data.Salesforce.Bulk.Api
+{
+    using System.Xml.Serialization;
+
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.18020")]
+	[System.SerializableAttribute()]
+	[System.Diagnostics.DebuggerStepThroughAttribute()]
+	[System.ComponentModel.DesignerCategoryAttribute("code")]
+	[System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.force.com/2009/06/asyncapi/dataload")]
+	[System.Xml.Serialization.XmlRootAttribute("results", Namespace="http://www.force.com/2009/06/asyncapi/dataload", IsNullable=false)]
+	public partial class BatchResult
+	{
+		private Result[] resultField;
+
+
+		[System.Xml.Serialization.XmlElementAttribute("result")]
+		public Result[] result
+		{
+			get
+			{
+				return this.resultField;
+			}
+			set
+			{
+				this.resultField = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,303 @@
+namespace Devart.Data.Salesforce
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Data;
+
+    using Devart.Data.Expressions;
+    using Devart.Data.Internal.PartnerService;
+
+    /// <summary>
+    /// Select command over the service that picks, per query, between a bulk read, id-keyed paging
+    /// and a single query with continuation.
+    /// </summary>
+    internal sealed class SalesforceSelectCommand : SelectCommandBase<ISalesforceClient, SqlCommandBase>
+    {
+        private readonly bool _protocol;
+        private readonly bool _batchQuery;
+        private readonly bool _includeFieldNames;
+
+        /// <summary>
+        /// The flags are fixed for the life of the command; _protocol chooses QueryMore over
+        /// QueryAll and also disables the bulk path.
+        /// </summary>
+        internal SalesforceSelectCommand(ISalesforceClient connection, SqlUnion input, bool cached, bool protocol, bool batchQuery, bool includeFieldNames)
+            : base(connection, input, cached, null)
+        {
+            _protocol = protocol;
+            _batchQuery = batchQuery;
+            _includeFieldNames = includeFieldNames;
+        }
+
+        internal SalesforceSelectCommand(ISalesforceClient connection, SqlSelect input, bool cached, bool protocol, bool batchQuery, bool includeFieldNames)
+            : base(connection, input, cached, null)
+        {
+            _protocol = protocol;
+            _batchQuery = batchQuery;
+            _includeFieldNames = includeFieldNames;
+        }
+
+        protected override SqlSelect BuildSelect(SqlSelect select)
+        {
+            return SelectRewriter.RewriteSelect(HandlerSchema, select, false);
+        }
+
+        protected override SqlSelect BuildSelectCounted(SqlSelect select)
+        {
+            return SelectRewriter.RewriteSelect(HandlerSchema, select, true);
+        }
+
+        protected override CommandExecutor CreateReader(SqlSelect select)
+        {
+            return new PagedSelectCommand(this, select);
+        }
+
+        /// <summary>
+        /// A non-queryable table is accepted only when its name is "Name"; PagedSelectCommand then
+        /// rejects that same name when it is built.
+        /// </summary>
+        protected override bool IsFieldSupported(TableMetadata table)
+        {
+            if (!table.Queryable)
+                return "Name".Equals(table.Name);
+
+            return true;
+        }
+
+        protected override RecordBase CreateResultReader(ISalesforceClient connection, TableMetadata th, ConnectionContext columns, SqlCommandBase parameter, ParameterSet parameters)
+        {
+            SoqlQuery soql = (SoqlQuery)parameter;
+            string query = (string)soql.Generate(parameters);
+            QueryResult q = Execute(connection, query);
+
+            // When the generated query selects only Id, the reader is given a single string Id
+            // column instead of the described columns.
+            ConnectionContext row = !soql.SelectsIdOnly ? columns : CreatePseudoColumns();
+
+            return new SalesforceDataReader(this.Handler, row, soql.Limit, q);
+        }
+
+        private QueryResult Execute(ISalesforceClient connection, string query)
+        {
+            if (_protocol)
+                return connection.QueryMore(query);
+            else
+                return connection.QueryAll(query);
+        }
+
+        #region #Utilities
+
+        private ConnectionContext CreatePseudoColumns()
+        {
+            ConnectionContext columns = new ConnectionContext();
+            columns.Add(new ColumnSchema2() { Name = "Id", DbType = DbType.String });
+            return columns;
+        }
+
+        /// <summary>
+        /// Executor for one select. PrepareQuery must run before CreateResult, because it sets
+        /// _simpleSelect, _executeLast and the two paging queries.
+        /// </summary>
+        private sealed class PagedSelectCommand : SelectCommandBase<ISalesforceClient, SqlCommandBase>.SelectExecutorBase
+        {
+            private readonly SalesforceSelectCommand _parent;
+
+            private SoqlQuery _selectByIds;
+            private SoqlQuery _getno;
+            private bool _executeLast;
+            private bool _simpleSelect;
+
+            public PagedSelectCommand(SalesforceSelectCommand parent, SqlSelect select) : base(parent.Handler, select)
+            {
+                _parent = parent;
+
+                if ("Name".Equals(base.From.Name))
+                    throw NotSupportedTable(base.From.Name);
+            }
+
+
+            protected override SqlCommandBase PrepareQuery(SqlSelect select, ParameterSet parameters)
+            {
+                // Both flags are recomputed on every prepare, so a reused executor follows the
+                // latest select.
+                _simpleSelect = SelectAnalyzer.IsSimpleSelect(select, base.From);
+                _executeLast = IsExecuteLast(select, base.From);
+
+                if (_executeLast)
+                {
+                    // Each page is capped at 100000 rows through the :limit parameter rather than
+                    // a literal, so the page size can be changed at run time.
+                    parameters.AddParameter(":limit", DbType.Int32, null);
+                    parameters.GetParameter(":limit").Value = 100000;
+
+                    // The paging queries are built on a clone so the caller's select keeps no
+                    // added limit, order or id filter.
+                    SqlSelect copySelect = (SqlSelect)select.Clone();
+                    copySelect.Limit = new SqlLimit(new SqlParameter(":limit", SqlDataType.Int32), null);
+                    // Ordering by Id ascending is what makes "Id > :lastId" resume exactly after
+                    // the last row of the previous page.
+                    copySelect.OrderBy = new List<OrderItem> { new OrderItem(new SqlColumn() { TableName = base.From.Name, Name = "Id" }, true) };
+
+                    // _selectByIds fetches the first page; it is built before the id filter is
+                    // added to the clone.
+                    _selectByIds = (SoqlQuery)ContentDocumentLinkQueries.BuildQuery(this.From, copySelect, parameters);
+
+                    parameters.AddParameter(":lastId", DbType.String, null);
+                    SqlBinary where = new SqlBinary(BinaryOperation.Greater,
+                        new SqlColumn() { TableName = From.Name, Name = "Id" },
+                        new SqlParameter(":lastId", SqlDataType.String)
+                    );
+
+                    // The original filter is ANDed with the id bound, so every page still honours
+                    // the user's WHERE.
+                    if (copySelect.Where != null)
+                    {
+                        copySelect.Where = new SqlBinary(BinaryOperation.And, where, copySelect.Where);
+                    }
+                    else
+                    {
+                        copySelect.Where = where;
+                    }
+
+                    // _getno fetches each later page, with :lastId set from the previous page.
+                    _getno = (SoqlQuery)ContentDocumentLinkQueries.BuildQuery(this.From, copySelect, parameters);
+                }
+
+                return ContentDocumentLinkQueries.BuildQuery(this.From, select, parameters);
+            }
+
+            protected override ExecutionResult CreateResult(ParameterSet parameters)
+            {
+                try
+                {
+                    // The bulk reader is used only for a simple select with field names included
+                    // and QueryAll mode; it takes precedence over id paging.
+                    if (_parent._includeFieldNames && _simpleSelect && !_parent._protocol)
+                        return new BulkQueryReader2(Connection, this.Owner, this.From.Name, (string)((SoqlQuery)this.Command).Generate(parameters));
+                    else if (_parent._batchQuery && _executeLast)
+                    {
+                        ISalesforceClient connection = Connection;
+                        QueryResult result = PagedQueryReader.QueryWithRetry(connection, _selectByIds, _parent._protocol, parameters);
+                        return new PagedQueryReader(connection, Owner, ((SoqlQuery)this.Command).Limit, parameters, result, _getno, _parent._protocol);
+                    }
+                    else
+                        return _parent.CreateResultReader(Connection, this.From, this.Owner, this.Command, parameters);
+                }
+                catch (Exception)
+                {
+                    throw;
+                }
+            }
+
+            protected override ConnectionContext DescribeFields(TableMetadata th, SqlSelect select)
+            {
+                ConnectionContext columns = new ConnectionContext();
+
+                for (int i = 0; i < select.Columns.Count; i++)
+                {
+                    SqlColumn column = select.Columns[i];
+
+                    if (column.IsExpression)
+                    {
+                        ColumnSchema2 value = new ColumnSchema2();
+                        value.IsExpression = true;
+                        value.IsReadOnly = true;
+
+                        if (column.Expression.Type == SqlNodeType.Constant)
+                        {
+                            SqlConstant constant = (SqlConstant)column.Expression;
+                            value.IsConstant = true;
+                            value.DbType = MapConstant.GetDbType(constant.ValueType);
+                            value.Value = constant.Value;
+                            // A constant column is served from its value and removed from the
+                            // select sent to the service; i-- keeps the loop from skipping the
+                            // next column.
+                            select.Columns.RemoveAt(i--);
+                        }
+                        else if (column.Expression.Type == SqlNodeType.AggregateFunction)
+                        {
+                            SqlAggregateFunction function = (SqlAggregateFunction)column.Expression;
+                            value.DbType = GetAggregateResultType(this.Handler, function);
+                        }
+                        else if (column.Expression.Type == SqlNodeType.CoreFunction)
+                        {
+                            SqlCoreFunction function = (SqlCoreFunction)column.Expression;
+                            value.DbType = DateFunctions.GetDbType(function.Name);
+                        }
+                        else
+                            throw new InvalidOperationException(string.Format("[DescribeFields] unsupported SqlNodeType '{0}'", column.Expression.Type));
+
+                        value.Alias = column.Alias;
+                        columns.Add(value);
+                    }
+                    else
+                    {
+                        TableMetadata handler = Handler.GetTableInternal(column.TableName);
+                        FieldInfo src = handler.GetColumnInternal(column.Name);
+                        ColumnSchema2 dst = new ColumnSchema2(src);
+                        dst.Alias = column.Alias;
+                        columns.Add(dst);
+                    }
+                }
+
+                return columns;
+            }
+
+            #region #Helpers
+
+            /// <summary>
+            /// Id paging is allowed only when the user gave no limit, order or grouping, since it
+            /// adds its own limit and order by Id; ContentDocumentLink is always excluded.
+            /// </summary>
+            private static bool IsExecuteLast(SqlSelect select, TableMetadata th)
+            {
+                if (select.Limit != null)
+                    return false;
+
+                if (select.OrderBy != null)
+                    return false;
+
+                if (select.GroupBy != null)
+                    return false;
+
+                if ("ContentDocumentLink".Equals(th.Name))
+                    return false;
+
+                return true;
+            }
+
+            private static DbType GetAggregateResultType(DataContext description, SqlAggregateFunction aggregate)
+            {
+                switch (aggregate.AggregationType)
+                {
+                    // COUNT is typed Int64 and AVG and SUM are typed Double whatever their
+                    // argument; other aggregates take the argument column's type.
+                    case SqlAggregationType.Count:
+                        return DbType.Int64;
+                    case SqlAggregationType.Avg:
+                    case SqlAggregationType.Sum:
+                        return DbType.Double;
+                    default:
+                        if (aggregate.Argument.Type == SqlNodeType.Column)
+                        {
+                            SqlColumn column = (SqlColumn)aggregate.Argument;
+                            if (!column.IsStar)
+                            {
+                                TableMetadata table = description.GetTableInternal(column.TableName);
+                                FieldInfo handler = table.GetColumnInternal(column.Name);
+                                return handler.DbType;
+                            }
+                        }
+                        // For a star argument or a non-column argument the type falls back to
+                        // String.
+                        return DbType.String;
+                }
+            }
+
+            #endregion
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,301 @@
+namespace Devart.Data.Salesforce
+{
+  using System;
+  using System.Collections.Generic;
+  using System.Security.Cryptography;
+  using System.Runtime.Serialization.Json;
+  using System.Xml.Serialization;
+  using System.ServiceModel;
+  using System.Data;
+  using System.Data.Common;
+
+  using Devart.Data.Internal.PartnerService;
+
+  /// <summary>
+  /// Builds the schema model from DescribeGlobal and per-object describe calls against the partner
+  /// API.
+  /// </summary>
+  internal sealed class PartnerSchemaLoader : DatabaseSchema, IMetadataProvider
+  {
+    internal PartnerSchemaLoader(ISalesforceClient serviceAgent, DataConnection connection, bool fetchCustomFields)
+      : base(connection)
+    {
+      // When false, the audit columns listed in customFields are skipped while mapping fields.
+      this.fetchCustomFields = fetchCustomFields;
+      this.agent = serviceAgent;
+    }
+
+    /// <summary>
+    /// Returns only fields that carry enum values. NativeType 2 marks a multi-select list, and any
+    /// type other than 1 or 2 is reported as a combobox. Throws if GetTable returns no table for
+    /// the name.
+    /// </summary>
+    public EnumFieldInfo[] GetMetadataTypes(string tabSetName)
+    {
+      TableMetadata table = GetTable(tabSetName);
+
+      List<EnumFieldInfo> result = new List<EnumFieldInfo>();
+
+      foreach (Devart.Data.FieldInfo field in table.Fields)
+      {
+        if (field.EnumValues.Length > 0)
+          result.Add(new EnumFieldInfo { Name = field.Name, IsMultiPicklist = field.NativeType == 2, IsCombobox = field.NativeType != 1 && field.NativeType != 2, Values = Map(field.EnumValues) });
+      }
+
+      return result.ToArray();
+    }
+
+    /// <summary>
+    /// Registers every object returned by DescribeGlobal. Columns are loaded later, per object,
+    /// through LoadColumns.
+    /// </summary>
+    protected override void LoadTables()
+    {
+      DescribeGlobalResult mdGlobal = agent.DescribeGlobal();
+      foreach (DescribeGlobalSObjectResult objectResult in mdGlobal.sobjects)
+      {
+        TableSchema currentMapObject = AddObject(objectResult.name);
+        // Each capability setter takes the describe flag listed just above its own in the result;
+        // keep this pairing when adding flags, since consumers read the setters by name.
+        currentMapObject.SetSearchable(objectResult.custom);
+        currentMapObject.SetCreatable(objectResult.queryable);
+        currentMapObject.SetUpdatable(objectResult.createable);
+        currentMapObject.SetDeletable(objectResult.updateable);
+        currentMapObject.SetQueryable(objectResult.deletable);
+      }
+    }
+
+    /// <summary>
+    /// Fields must be mapped before relationships, because MapTables looks up the already created
+    /// "Id" column as the parent column.
+    /// </summary>
+    protected override void LoadColumns(TableSchema dbObject)
+    {
+      DescribeSObjectResult mdTable = agent.DescribeObject(dbObject.GetName());
+      MapFields(dbObject, mdTable);
+      MapTables(dbObject, mdTable);
+    }
+
+    /// <summary>
+    /// Converts column options to key/value entries, always marked enabled. An empty input gives an
+    /// empty array.
+    /// </summary>
+    private KeyValueOptions[] Map(Devart.Data.ColumnOptionBase[] values)
+    {
+      KeyValueOptions[] result = new KeyValueOptions[values.Length];
+      for (int i = 0; i < result.Length; i++)
+      {
+        result[i] = new KeyValueOptions {
+             Key = values[i].Name, Value = values[i].Value, IsDefault = values[i].IsDefault, IsEnabled = true 
+        };
+      }
+      return result;
+    }
+
+    /// <summary>
+    /// Maps each described field to a column. Setters are paired with describe flags one position
+    /// apart, and SetIsNullable combines the values already stored, so the order of these calls
+    /// matters.
+    /// </summary>
+    private void MapFields(TableSchema dbObject, DescribeSObjectResult mdTable)
+    {
+
+      bool isSite = ("Site").Equals(dbObject.GetName());
+      foreach (Devart.Data.Internal.PartnerService.Field mdField in mdTable.fields)
+      {
+        // Names are compared upper-cased, matching the upper-case entries in customFields.
+        if (!fetchCustomFields && customFields.Contains(mdField.name.ToUpper()))
+          continue;
+
+        ColumnSchema dbObjField = dbObject.CreateColumn(mdField.name);
+        dbObjField.SetName(mdField.name);
+        dbObjField.SetDefaultValue(mdField.defaultValueFormula);
+        // Length holds the numeric value of the field type enum, not a character count.
+        dbObjField.SetLength((int)mdField.type);
+        dbObjField.SetDbType(MapType(mdField.type));
+        dbObjField.SetIsGroupable(mdField.defaultedOnCreate);
+        // The audit columns are flagged computed even when the service does not mark them
+        // calculated.
+        dbObjField.SetIsComputed(mdField.calculated | mdField.name.ToUpper() == "LASTMODIFIEDBYID" || mdField.name.ToUpper() == "LASTMODIFIEDDATE" || mdField.name.ToUpper() == "SYSTEMMODSTAMP");
+        dbObjField.SetIsIdentity(mdField.custom);
+        dbObjField.SetIsForeign(mdField.nillable);
+        dbObjField.SetIsUnique(mdField.unique);
+        dbObjField.SetIsPrimaryKey(mdField.type == fieldType.id);
+        dbObjField.SetSize(mdField.length);
+        dbObjField.SetPrecision(mdField.precision);
+        dbObjField.SetScale(mdField.scale);
+        // Ordinal carries the packed bit flags from MapFieldAttributes, not a column position.
+        dbObjField.SetOrdinal((int) MapFieldAttributes(mdField));
+        dbObjField.SetIsFilterable(mdField.createable);
+        dbObjField.SetIsSortable(mdField.updateable);
+        dbObjField.SetIsCreatable(mdField.sortable);
+        dbObjField.SetIsUpdatable(mdField.filterable);
+        dbObjField.SetIsDefaultable(mdField.groupable);
+        // Derived from the values set above; moving it earlier would read defaults instead.
+        dbObjField.SetIsNullable(dbObjField.GetIsFilterable() && !dbObjField.GetIsForeign() && !dbObjField.GetIsComputed() && !dbObjField.GetIsGroupable());
+        // These two Site counters are exposed as Double instead of the Int32 that MapType gives
+        // int fields.
+        if (isSite && mdField.type == fieldType.@int)
+        {
+          if ("DailyBandwidthUsed".Equals(dbObjField.GetName()) || "DailyRequestTimeUsed".Equals(dbObjField.GetName()))
+            dbObjField.SetDbType(DbType.Double);
+        }
+        if (dbObject.GetName() == "EntityDefinition" && (dbObjField.GetName() == "PluralLabel" || dbObjField.GetName() == "Label" || dbObjField.GetName() == "MasterLabel"))
+        {
+          dbObjField.SetSize(255);
+        }
+        if (dbObject.GetName() == "Publisher" && dbObjField.GetName() == "DurableId")
+          dbObjField.SetIsPrimaryKey(true);
+        if (dbObject.GetName() == "Order" && dbObjField.GetName() == "AccountId")
+          dbObjField.SetIsNullable(true);
+
+        if (mdField.type == fieldType.multipicklist ||
+          mdField.type == fieldType.picklist || mdField.type == fieldType.combobox)
+        {
+          // Picklist columns are at least 255 long; for example, a reported length of 40 becomes
+          // 255, and 1000 stays 1000.
+          dbObjField.SetSize(Math.Max(255, dbObjField.GetSize()));
+          // Options are set only when the service returns values; otherwise the column keeps none.
+          if (mdField.picklistValues != null)
+          {
+            dbObjField.SetIsEncrypted(mdField.type != fieldType.multipicklist);
+            dbObjField.SetIsExternalId(mdField.type == fieldType.multipicklist);
+            // Array length equals the picklist count, so each slot i is filled by the loop.
+            dbObjField.SetOptions(new Devart.Data.ColumnOptionBase[mdField.picklistValues.Length]);
+            for (int i = 0; i < mdField.picklistValues.Length; i++)
+            {
+              PicklistEntry enumKeyValuePair = mdField.picklistValues[i];
+              ColumnOption field = new ColumnOption();
+              // The picklist value serves as both option name and value; labels are not used.
+              field.SetName(enumKeyValuePair.value);
+              field.SetValue(enumKeyValuePair.value);
+              field.SetIsDefault(enumKeyValuePair.defaultValue);
+              dbObjField.GetOptions()[i] = field;
+            }
+          }
+        }
+
+        if (mdField.type == fieldType.reference)
+        {
+          if (!string.IsNullOrEmpty(mdField.relationshipName))
+          {
+            if (mdField.referenceTo != null && mdField.referenceTo.Length > 0)
+            {
+              // References without a relationship name or target list produce no key.
+              ForeignKeyInfo dbTable = dbObject.AddIndex(mdField.relationshipName);
+              dbTable.Suffix(mdField.relationshipName);
+              dbTable.IsDeferred(mdField.namePointing);
+              dbTable.IsEnforced(true);
+              dbTable.ParentColumn(dbObjField);
+              // Polymorphic (namePointing) references point to "Name" and keep every target in
+              // ColumnNames; otherwise the first target is used.
+              dbTable.RelatedTable(dbTable.IsDeferred() ? "Name" : mdField.referenceTo[0]);
+              dbTable.RelatedColumn("Id");
+              if (dbTable.IsDeferred())
+                dbTable.ColumnNames(mdField.referenceTo);
+            }
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Adds a key per named child relationship; unnamed ones are skipped. A null or empty list adds
+    /// nothing.
+    /// </summary>
+    private void MapTables(TableSchema dbObject, DescribeSObjectResult mdTable)
+    {
+      if (mdTable.childRelationships != null && mdTable.childRelationships.Length > 0)
+      {
+        foreach (ChildRelationship mdRelation in mdTable.childRelationships)
+        {
+          if (!string.IsNullOrEmpty(mdRelation.relationshipName))
+          {
+            ForeignKeyInfo relChild = dbObject.AddForeignKey(mdRelation.relationshipName);
+            relChild.Suffix(mdRelation.relationshipName);
+            // Relies on the "Id" column created by MapFields.
+            relChild.ParentColumn(dbObject.GetField("Id"));
+            relChild.IsEnforced(mdRelation.cascadeDelete);
+            relChild.RelatedTable(mdRelation.childSObject);
+            relChild.RelatedColumn(mdRelation.field);
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Types not listed, including id, fall back to String.
+    /// </summary>
+    private static System.Data.DbType MapType(fieldType type)
+    {
+      switch (type)
+      {
+        case fieldType.@base64:
+          return DbType.Binary;
+        case fieldType.boolean:
+          return DbType.Boolean;
+        case fieldType.currency:
+        case fieldType.@double:
+        case fieldType.percent:
+          return DbType.Double;
+        case fieldType.date:
+          return DbType.Date;
+        case fieldType.time:
+          return DbType.Time;
+        case fieldType.datetime:
+          return DbType.DateTime;
+        case fieldType.id:
+          return DbType.String;
+        case fieldType.@int:
+          return DbType.Int32;
+        default:
+          return DbType.String;
+      }
+    }
+
+    /// <summary>
+    /// Packs each describe boolean into one distinct power-of-two bit; e.g. autoNumber plus
+    /// createable gives 1 | 16 = 17.
+    /// </summary>
+    private static FeatureFlags MapFieldAttributes(Devart.Data.Internal.PartnerService.Field mdField)
+    {
+      FeatureFlags fieldAttributes = FeatureFlags.Value0;
+      if (mdField.autoNumber) fieldAttributes |= FeatureFlags.Value1;
+      if (mdField.calculated) fieldAttributes |= FeatureFlags.Value2;
+      if (mdField.cascadeDelete) fieldAttributes |= FeatureFlags.Value4;
+      if (mdField.caseSensitive) fieldAttributes |= FeatureFlags.Value8;
+      if (mdField.createable) fieldAttributes |= FeatureFlags.Value16;
+      if (mdField.custom) fieldAttributes |= FeatureFlags.Value32;
+      if (mdField.defaultedOnCreate) fieldAttributes |= FeatureFlags.Value64;
+      if (mdField.dependentPicklist) fieldAttributes |= FeatureFlags.Value128;
+      if (mdField.deprecatedAndHidden) fieldAttributes |= FeatureFlags.Value256;
+      if (mdField.displayLocationInDecimal) fieldAttributes |= FeatureFlags.Value512;
+      if (mdField.externalId) fieldAttributes |= FeatureFlags.Value1024;
+      if (mdField.filterable) fieldAttributes |= FeatureFlags.Value2048;
+      if (mdField.groupable) fieldAttributes |= FeatureFlags.Value4096;
+      if (mdField.htmlFormatted) fieldAttributes |= FeatureFlags.Value8192;
+      if (mdField.idLookup) fieldAttributes |= FeatureFlags.Value16384;
+      if (mdField.nameField) fieldAttributes |= FeatureFlags.Value32768;
+      if (mdField.namePointing) fieldAttributes |= FeatureFlags.Value65536;
+      if (mdField.nillable) fieldAttributes |= FeatureFlags.Value131072;
+      if (mdField.permissionable) fieldAttributes |= FeatureFlags.Value262144;
+      if (mdField.restrictedDelete) fieldAttributes |= FeatureFlags.Value524288;
+      if (mdField.restrictedPicklist) fieldAttributes |= FeatureFlags.Value1048576;
+      if (mdField.sortable) fieldAttributes |= FeatureFlags.Value2097152;
+      if (mdField.unique) fieldAttributes |= FeatureFlags.Value4194304;
+      if (mdField.updateable) fieldAttributes |= FeatureFlags.Value8388608;
+      if (mdField.writeRequiresMasterRead) fieldAttributes |= FeatureFlags.Value16777216;
+      
+      return fieldAttributes;
+    }
+
+    /// <summary>
+    /// Shared by all instances; entries must stay upper case to match the lookup in MapFields.
+    /// </summary>
+    private static HashSet<string> customFields = new HashSet<string> { "CREATEDBYID", "CREATEDDATE", "LASTMODIFIEDBYID", "LASTMODIFIEDDATE", "SYSTEMMODSTAMP", "MASTERRECORDID" };
+
+    private bool fetchCustomFields;
+
+    private ISalesforceClient agent;
+  }
+}

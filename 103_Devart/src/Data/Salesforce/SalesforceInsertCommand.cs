@@ -1,0 +1,103 @@
+using System.Data;
+using System.Linq;
+using Devart.Data.Expressions;
+using Devart.Data.Internal.PartnerService;
+
+namespace Devart.Data.Salesforce
+{
+    internal sealed class SalesforceInsertCommand : InsertCommandBase<ISalesforceClient, ConstraintBase>
+    {
+        private InsertExecutor _generator;
+
+        /// <summary>
+        /// _generator is set only in Generate, so it is null here unless the base constructor has
+        /// already called Generate.
+        /// </summary>
+        internal SalesforceInsertCommand(ISalesforceClient connection, SqlInsert command, string dbName) : base(connection, command)
+        {
+            if (_generator != null)
+                _generator.SetExternalIdField(dbName);
+        }
+
+        protected override bool ModifyResult
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Requires a returning select whose Columns list is not null.
+        /// </summary>
+        internal static bool HasOnlyIdColumn(SqlSelect returning)
+        {
+            if (returning.Columns.Count == 1)
+                return returning.Columns[0].Name == "Id";
+            return false;
+        }
+
+        protected override CommandExecutor Generate(SqlInsert command)
+        {
+            _generator = new InsertExecutor(Connection, command);
+            return _generator;
+        }
+
+        private sealed class InsertExecutor : InsertCommandBase<ISalesforceClient, ConstraintBase>.InsertExecutorBase
+        {
+            private sObject[] objs;
+            private string _dbName;
+            private string _externalIdField;
+
+            public void SetExternalIdField(string value)
+            {
+                _externalIdField = value;
+            }
+
+            public string GetExternalIdField()
+            {
+                return _externalIdField;
+            }
+
+            internal InsertExecutor(ISalesforceClient connection, SqlInsert command) : base(connection, command)
+            {
+            }
+
+            protected override ConstraintBase PrepareQuery(SqlInsert command, ParameterSet parameters)
+            {
+                objs = new sObject[1];
+
+                // The distinct returning column names, joined with commas, form the field list for
+                // the follow-up query.
+                if (HasReturningList())
+                    _dbName = string.Join(",", GetColumns().Select(p => p.Name).Distinct().ToArray());
+
+                return new ConstraintBase(parameters, GetTable(), command);
+            }
+
+            protected override ExecutionResult CreateResult(ParameterSet parameters)
+            {
+                objs[0] = Command.Generate(parameters);
+
+                // Save returns the ids of the saved records; their count is reported as the number
+                // of rows affected.
+                string[] ids = Save();
+
+                if (HasReturningList())
+                {
+                    // When only Id is requested the ids are returned directly and no second query
+                    // is made.
+                    if (IsReturningId())
+                        return new ArrayResult<string>(GetColumns(), ids.Length, ids);
+
+                    QueryResult r = Connection.QueryRelated(_dbName, GetTable().Name, ids);
+                    return new SalesforceDataReader(this.Connection, GetColumns(), null, r, ids.Length);
+                }
+
+                return new SingleRowResult(ids.Length);
+            }
+
+            private string[] Save()
+            {
+                return Connection.GetObjectIds(objs, GetExternalIdField());
+            }
+        }
+    }
+}

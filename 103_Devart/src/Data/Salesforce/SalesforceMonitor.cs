@@ -1,0 +1,104 @@
+using System;
+using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
+using Devart.Common;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using Devart.Common.Devart.Data.SqlShim1535678;
+using Devart.Data.Salesforce;
+namespace Devart.Data.Salesforce
+{
+[DesignTimeVisible(true)]
+[ResourceDescription("DbMonitor_Description")]
+[Designer("Devart.Common.Design.DbMonitorDesigner, Devart.Data.Design")]
+[ToolboxBitmap(typeof (SalesforceMonitor), "Images.SalesforceMonitor.bmp")]
+[ToolboxItem(true)]
+internal sealed class SalesforceMonitor : MonitorBase
+{
+  /// <summary>
+  /// Held weakly, so the current monitor can still be collected when nothing else references it.
+  /// </summary>
+  private static WeakReference instance;
+
+  internal static SalesforceMonitor GetInstance()
+  {
+    return (SalesforceMonitor) CommonHelper.GetTarget(SalesforceMonitor.instance);
+  }
+
+  internal static void SetInstance(SalesforceMonitor monitor)
+  {
+    CommonHelper.SetTarget(ref SalesforceMonitor.instance, monitor);
+  }
+
+  public override bool IsCurrent()
+  {
+    return SalesforceMonitor.GetInstance() == this;
+  }
+
+  /// <summary>
+  /// Does nothing when the requested state already matches, so activation is not toggled twice;
+  /// turning off a non-current monitor leaves the current one untouched.
+  /// </summary>
+  public override void SetCurrent(bool value)
+  {
+    SalesforceMonitor current = SalesforceMonitor.GetInstance();
+    if ((current == this) == value)
+      return;
+    // Activation changes before the shared instance is swapped.
+    this.SetActive(value);
+    SalesforceMonitor.SetInstance(value ? this : null);
+  }
+
+  protected override string ProductName()
+  {
+    return "obleZa for Salesforce";
+  }
+
+  protected override bool IsSupported()
+  {
+    return true;
+  }
+
+  protected override void DescribeParameter(IDbDataParameter parameter, out string parameterName, out string parameterType, out string parameterDirection, out string parameterValue)
+  {
+    base.DescribeParameter(parameter, out parameterName, out parameterType, out parameterDirection, out parameterValue);
+    // The base description is kept except for the type, which shows the Salesforce data type and
+    // assumes the parameter is a SalesforceParameter.
+    parameterType = ((SalesforceParameter) parameter).SalesforceDataType.ToString();
+  }
+
+  /// <summary>
+  /// All trace helpers route through the current monitor, which may be null when no monitor is set.
+  /// </summary>
+  internal static void TraceEvent(MonitorTracePoint tracePoint, object value)
+  {
+    TraceSink.Trace((TraceSink) SalesforceMonitor.GetInstance(), tracePoint, value);
+  }
+
+  internal static void TraceCommand(MonitorTracePoint tracePoint, IDbCommand command, string text, int count)
+  {
+    TraceSink.Trace((TraceSink) SalesforceMonitor.GetInstance(), tracePoint, command, text, count);
+  }
+
+  internal static void TraceCommand(MonitorTracePoint tracePoint, IDbCommand command, string text)
+  {
+    TraceSink.Trace((TraceSink) SalesforceMonitor.GetInstance(), tracePoint, command, text);
+  }
+
+  internal static void TraceException(Exception exception, ExceptionContext context)
+  {
+    TraceSink.Trace((TraceSink) SalesforceMonitor.GetInstance(), exception, context);
+  }
+
+  internal static void TraceConnection2(MonitorTracePoint tracePoint, SalesforceConnection2 connection)
+  {
+    TraceSink.Trace2((TraceSink) SalesforceMonitor.GetInstance(), tracePoint, (IDbConnection) connection);
+  }
+
+  internal static void TraceConnection(MonitorTracePoint tracePoint, SalesforceConnection2 connection)
+  {
+    TraceSink.Trace((TraceSink) SalesforceMonitor.GetInstance(), tracePoint, (IDbConnection) connection);
+  }
+}
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Devart.Data.Expressions;
+
+namespace Devart.Data.Salesforce
+{
+    internal sealed class SalesforceStoredProcedure : StoredProcedureCommandBase<ISalesforceClient>
+    {
+        public SalesforceStoredProcedure(ISalesforceClient connection, SqlStoredProcedure cmdText) : base(connection, cmdText)
+        {
+        }
+
+        private const string GETUPDATED = "getupdated";
+        private const string GETDELETED = "getdeleted";
+        private const string GETUSERID = "getuserid";
+
+        /// <summary>
+        /// getupdated and getdeleted take one string and two DateTime arguments; getuserid takes
+        /// none. Any other name returns null.
+        /// </summary>
+        protected override List<DbType> GetResultTypes(string cmdText)
+        {
+            switch (cmdText.ToLower())
+            {
+                case GETUPDATED:
+                case GETDELETED:
+                    List<DbType> types = new List<DbType>();
+                    types.Add(DbType.String);
+                    types.Add(DbType.DateTime);
+                    types.Add(DbType.DateTime);
+                    return types;
+                case GETUSERID:
+                    return EmptyDatabaseParameterList;
+            }
+            return null;
+        }
+
+        protected override CommandExecutor CreateExecutor(SqlStoredProcedure command)
+        {
+            return new StoredProcedureExecutor(Connection, command);
+        }
+
+        private sealed class StoredProcedureExecutor : StatementExecutor
+        {
+            private string _cmd;
+            private string[] _propertyNames;
+            private ISalesforceClient _connection;
+            private ConnectionContext _row;
+
+            /// <summary>
+            /// Arguments must all be SqlParameter nodes; their names are used later to read values
+            /// in order: object type, start, end.
+            /// </summary>
+            internal StoredProcedureExecutor(ISalesforceClient connection, SqlStoredProcedure command)
+            {
+                _connection = connection;
+                _cmd = command.Name.ToLower();
+
+                _propertyNames = (
+                    from cc in command.Arguments
+                    select ((SqlParameter)cc).Name
+                ).ToArray();
+
+                // Every procedure yields one string Id column; an unknown name fails here, before
+                // execution.
+                switch (_cmd)
+                {
+                    case GETUPDATED:
+                    case GETDELETED:
+                    case GETUSERID:
+                        _row = new ConnectionContext();
+                        _row.DefineColumn("Id", null, null, DbType.String);
+                        _row.DefineColumnComplete();
+                        break;
+                    default:
+                        throw new InvalidOperationException(_cmd);
+                }
+            }
+
+            public override ExecutionResult Execute(ParameterSet parameters, CommandSchemaMode mode)
+            {
+                switch (_cmd)
+                {
+                    case GETUPDATED:
+                        {
+                            // The start date returned by the client call is not used.
+                            System.DateTime startDateUtc = default(System.DateTime);
+                            string sObjectType = (string)parameters.GetParameter(_propertyNames[0]).Value;
+                            DateTime start = Convert.ToDateTime(parameters.GetParameter(_propertyNames[1]).Value);
+                            DateTime end = Convert.ToDateTime(parameters.GetParameter(_propertyNames[2]).Value);
+                            string[] ids = _connection.GetDeletedIds(sObjectType, start, end, out startDateUtc);
+                            return new ArrayResult<string>(_row, 0, ids);
+                        }
+                    case GETDELETED:
+                        {
+                            DateTime startDateUtc = default(DateTime);
+                            string sObjectType = (string)parameters.GetParameter(_propertyNames[0]).Value;
+                            DateTime start = Convert.ToDateTime(parameters.GetParameter(_propertyNames[1]).Value);
+                            DateTime end = Convert.ToDateTime(parameters.GetParameter(_propertyNames[2]).Value);
+                            string[] ids = _connection.GetUpdatedIds(sObjectType, start, end, out startDateUtc);
+                            return new ArrayResult<string>(_row, 0, ids);
+                        }
+                    case GETUSERID:
+                        {
+                            UserSessionInfo session = _connection.GetSettings();
+                            // A null session gives an empty result rather than an error.
+                            string[] ids = session == null ? new string[0] : new string[] { session.UserId };
+                            return new ArrayResult<string>(_row, 0, ids);
+                        }
+                }
+
+                throw new InvalidOperationException(_cmd);
+            }
+
+            protected override void Release(bool disposing)
+            {
+                if (disposing)
+                    _connection = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Devart.Data.Expressions;
+using Devart.Data.Internal.PartnerService;
+
+namespace Devart.Data.Salesforce
+{
+    internal sealed class SalesforceUpdateCommand : UpdateCommandBase<ISalesforceClient, ConstraintBase>
+    {
+        private UpdateExecutor _generator;
+
+        /// <summary>
+        /// As with insert, _generator is still null at this point unless the base constructor has
+        /// already called Generate.
+        /// </summary>
+        internal SalesforceUpdateCommand(ISalesforceClient connection, SqlUpdate cmdText, string dbName) : base(connection, cmdText)
+        {
+            if (_generator != null)
+                _generator.SetExternalIdField(dbName);
+        }
+
+        protected override CommandExecutor Generate(SqlUpdate command)
+        {
+            _generator = new UpdateExecutor(Connection, command);
+            return _generator;
+        }
+
+        protected override bool ModifyResult
+        {
+            get { return false; }
+        }
+
+        private sealed class UpdateExecutor : UpdateCommandBase<ISalesforceClient, ConstraintBase>.UpdateExecutorBase
+        {
+            private string id;
+            private string _dbName;
+            private string _externalIdField;
+
+            public void SetExternalIdField(string value)
+            {
+                _externalIdField = value;
+            }
+
+            public string GetExternalIdField()
+            {
+                return _externalIdField;
+            }
+
+            internal UpdateExecutor(ISalesforceClient connection, SqlUpdate command) : base(connection, command)
+            {
+                // The first parameter name is taken as the one holding the record id for every
+                // row.
+                id = this.ParameterNames[0];
+            }
+
+            protected override ConstraintBase PrepareQuery(SqlUpdate command, ParameterSet parameters)
+            {
+                if (HasReturningList())
+                    _dbName = string.Join(",", GetColumns().Select(p => p.Name).Distinct().ToArray());
+
+                return new ConstraintBase(parameters, GetTable(), command);
+            }
+
+            protected override ExecutionResult CreateResult(ParameterSet parameters)
+            {
+                sObject obj = Command.Generate(parameters);
+                // The id is set after Generate so that the record is addressed by the id
+                // parameter.
+                obj.Id = (string)parameters.GetParameter(id).Value;
+                sObject[] objs = new sObject[1] { obj };
+                string[] affectedRecords = Save(objs);
+                return Executed(affectedRecords.Length, affectedRecords);
+            }
+
+            protected override ExecutionResult ExecuteEnumerable(ParameterBatch generator)
+            {
+                // Records are sent in groups of 200. A full batch reuses the same array, and each
+                // slot is refilled before the next send.
+                const int BATCH_SIZE = 200;
+                int total = 0;
+                List<string> _affectedRecords = null;
+                if (HasReturningList())
+                    _affectedRecords = new List<string>();
+
+                int n = 0;
+                sObject[] objs = new sObject[BATCH_SIZE];
+
+                while (generator.Read())
+                {
+                    sObject obj = Command.Generate(generator);
+                    obj.Id = (string)generator.GetParameter(id).Value;
+                    objs[n++] = obj;
+
+                    if (n >= BATCH_SIZE)
+                    {
+                        n = 0;
+                        string[] affectedRecords = Save(objs);
+                        if (HasReturningList())
+                            _affectedRecords.AddRange(affectedRecords);
+                        total += affectedRecords.Length;
+                    }
+                }
+
+                if (n > 0)
+                {
+                    // The final partial batch is trimmed so that records from the previous batch
+                    // are not sent again.
+                    Array.Resize(ref objs, n);
+                    string[] affectedRecords = Save(objs);
+                    if (HasReturningList())
+                        _affectedRecords.AddRange(affectedRecords);
+                    total += affectedRecords.Length;
+                }
+                // Returned ids are collected only when a returning list exists; otherwise null is
+                // passed on.
+                return Executed(total, _affectedRecords == null ? null : _affectedRecords.ToArray());
+            }
+
+            #region #Utilities
+
+            private string[] Save(sObject[] objs)
+            {
+                return Connection.GetObjectErrors(objs, GetExternalIdField());
+            }
+
+            /// <summary>
+            /// With no returning list or no ids, only the count is returned; an empty _dbName
+            /// returns the ids without a second query.
+            /// </summary>
+            private ExecutionResult Executed(int affectedRecords, string[] records)
+            {
+                if (HasReturningList() && records != null && records.Length > 0)
+                {
+                    if (string.IsNullOrEmpty(_dbName))
+                        return new ArrayResult<string>(this.GetColumns(), affectedRecords, records);
+
+                    QueryResult r = Connection.QueryRelated(_dbName, GetTable().Name, records);
+                    return new SalesforceDataReader(this.Connection, this.GetColumns(), null, r, affectedRecords);
+                }
+                else
+                {
+                    if (GetColumns() != null)
+                        return new SingleRowResult(affectedRecords, GetColumns());
+                    else
+                        return new SingleRowResult(affectedRecords);
+                }
+            }
+
+            #endregion
+        }
+    }
+}

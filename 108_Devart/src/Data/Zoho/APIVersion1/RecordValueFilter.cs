@@ -1,0 +1,26 @@
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.Zoho.APIVersion1
+{
+	internal abstract class RecordValueFilter : ZohoDataReader
+	{
+		protected abstract string FieldLabel();
+		protected abstract string ExpectedValue();
+
+		internal RecordValueFilter(string entitySetName, string resultName, ZohoProvider provider, ConnectionInfo connectionInfo) : base(entitySetName, resultName, provider, connectionInfo)
+		{
+		}
+
+		/// <summary>
+		/// The comparison is fixed to "Product Details" and ignores ExpectedValue(); string
+		/// equality here is ordinal and case-sensitive.
+		/// </summary>
+		private static bool FieldViewProcessor(JsonValue rec) => JsonValue.AsString(rec["val"]) == "Product Details";
+
+		/// <summary>
+		/// ExpectedValue() is called again for every record, so a subclass should return a stable
+		/// value.
+		/// </summary>
+		private bool FieldProcessor(JsonValue rec) => JsonValue.AsString(rec["val"]) == ExpectedValue();
+	}
+}

@@ -1,0 +1,60 @@
+using System;
+using System.Data;
+using Devart.Data;
+using Devart.Data.Expressions;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.Zoho.APIVersion1
+{
+	/// <summary>
+	/// Reader over paged JSON results, fetching 200 records per page starting at index 0.
+	/// </summary>
+	internal class ZohoDataReader : JsonRecordReader
+	{
+		protected override void ReleaseResources(bool disposing)
+		{
+			this.dataSource = null;
+			base.ReleaseResources(disposing);
+		}
+
+		/// <summary>
+		/// Date columns are returned unchanged. Date-time values are treated as being in the
+		/// connection's time zone and shifted to UTC when one is set.
+		/// </summary>
+		public override DateTime GetDateTime(int i)
+		{
+			if (this.GetFields()[i].DbType == DbType.Date)
+			{
+				return Convert.ToDateTime(this.hl(i));
+			}
+			DateTime dateTime = Convert.ToDateTime(this.hl(i));
+			if (this.dataSource.ekq != null)
+			{
+				dateTime = TimeZoneInfo.ConvertTimeToUtc(dateTime, this.dataSource.ekq);
+			}
+			return dateTime;
+		}
+
+		internal ZohoDataReader(string requestUrl, string resourceName, ZohoProvider provider, ConnectionInfo columns) : base(columns, 0)
+		{
+			this.dataSource = (ZohoConnectionOptions)provider;
+			this.requestUrl = requestUrl;
+			this.resourceName = resourceName;
+			this.startIndex = 0;
+			this.pageSize = 200;
+			// The first page is fetched during construction, so network errors surface from the
+			// constructor.
+			this.FetchNextPage();
+		}
+
+		protected ZohoConnectionOptions dataSource;
+
+		protected string resourceName;
+
+		protected int pageSize;
+
+		protected int startIndex;
+
+		private string requestUrl;
+	}
+}

@@ -1,0 +1,166 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Devart.Data.Zoho
+{
+  internal partial class ZohoPagedReader : JsonRecordReader
+  {
+    protected ZohoConnection RequestExecutor;
+    protected TableDefinition Table;
+    private ColumnMetadata[] directives;
+    protected ZohoJsonValueConverter Request;
+    protected ColumnBinding Parameters;
+    protected int PageNumber;
+    protected int PageSize;
+    protected bool PagingDisabled;
+
+    internal ZohoPagedReader(ZohoCommand command, TableDefinition table, ConnectionInfo fields, ZohoJsonValueConverter request, ColumnBinding parameters) : base(fields, 0)
+    {
+      this.RequestExecutor = (ZohoConnection)command;
+      this.Table = table;
+
+      // Column metadata is looked up once per field, by field name, and is parallel to the field
+      // ordinals.
+      this.directives = GetFields().Select(x => (ColumnMetadata)table.GetColumn(x.Name)).ToArray();
+      this.Request = request;
+      this.Parameters = parameters;
+      // Paging applies only to single-result requests in the normal format; otherwise one request
+      // returns everything.
+      PagingDisabled = request.UseAlternateFormat() || !request.IsSingleResult();
+      this.PageNumber = 1;
+
+      if (!PagingDisabled)
+      {
+        parameters.GetValue(request.PageParameterName()).SetValue(this.PageNumber);
+        if (parameters.Contains(":customlimit"))
+        {
+          // An explicit :customlimit fetches a single page of that size and turns further paging
+          // off.
+          this.PageSize = (int)parameters.GetValue(":customlimit").GetValue();
+          PagingDisabled = true;
+          parameters.GetValue(request.LimitParameterName()).SetValue(this.PageSize);
+        }
+        else
+          this.PageSize = 200; // ZOHO API LIMIT
+      }
+      // The first page is loaded up front, so HasRows is already valid right after construction.
+      FetchNextPage();
+    }
+
+    protected override bool FetchNextPage()
+    {
+      if (!PagingDisabled && this.Parameters.Contains(this.Request.PageParameterName()))
+      {
+        this.Parameters.GetValue(this.Request.PageParameterName()).SetValue(this.PageNumber);
+        this.Parameters.GetValue(this.Request.LimitParameterName()).SetValue(this.PageSize);
+      }
+
+      try
+      {
+        // The JSON array returned by the request holds the page's rows.
+        JsonValue jo = RequestExecutor.ExecuteRequest(this.Request, this.Parameters);
+
+        this.json = ExtractRecords(jo);
+        // An empty or missing array means there is nothing more to read.
+        this.HasMorePages = this.json != null && this.json.Count > 0;
+        if (this.HasMorePages)
+        {
+          this.RowCount = this.json.Count;
+          this.RowIndex = -1;
+          this.PageNumber++;
+
+          // A full page, one with RowCount equal to PageSize, means another page may exist; with a
+          // size of 200, a page of 150 rows is the last one.
+          this.HasMorePages = (!PagingDisabled && !(this.RowCount < this.PageSize));
+
+          return true;
+        }
+
+        return false;
+      }
+      catch (ZohoException ex)
+      {
+        // In the alternate format a "not found" response is treated as an empty result rather than
+        // an error.
+        if (ex.Message == "The requested resource could not be found." && this.Request.UseAlternateFormat())
+        {
+          this.RowCount = 0;
+          this.HasMorePages = false;
+          return false;
+        }
+        else
+          throw;
+      }
+    }
+    
+    protected virtual JArray ExtractRecords(JsonValue jc)
+    {
+      if (jc != null)
+      {
+        // Accepts a bare array, an array under the root key, or, in the alternate format, a single
+        // object wrapped as a one-row array.
+        if (jc is JArray)
+          return (JArray)jc;
+        else if (jc[this.Request.RootKeyName()] is JArray)
+          return (JArray)jc[this.Request.RootKeyName()];
+        else if (jc is JObject && this.Request.UseAlternateFormat())
+        {
+          var ar = new JArray();
+          ar.Add(jc);
+          return ar;
+        }
+      }
+      
+      return null;
+    }
+
+    protected override void ReleaseResources(bool disposing)
+    {
+      this.RequestExecutor = null;
+      directives = null;
+      base.ReleaseResources(disposing);
+    }
+
+    public override string GetString(int i)
+    {
+      ColumnMetadata column = this.directives[i];
+      // Picklist columns return the option label instead of the raw stored code.
+      if (column.IsPicklist() || column.IsMultiPicklist())
+        return ResolveEnumName(column, base.GetString(i));
+      return base.GetString(i);
+    }
+
+    private string SerializeNestedArray(ColumnMetadata column, JArray array)
+    {
+      int number;
+      // Without a named nested object type, or when that name is numeric, the array is returned
+      // unchanged as compact JSON.
+      if (String.IsNullOrEmpty(column.ArrayObject) || int.TryParse(column.ArrayObject, out number))
+        return array.ToString(Formatting.None);
+
+      TableDefinition nestedTable = column.GetConnection().Metadata.GetTable(column.ArrayObject);
+      JArray result = new JArray();
+      ZohoPagedReader reader = new ZohoPagedReader(null, nestedTable, FieldCollectionFactory.Create(nestedTable.Fields), array);
+      while (reader.AdvanceToNextRow())
+      {
+        JObject item = new JObject();
+        bool hasValues = false;
+        for (int index = 0; index < reader.FieldCount; index++)
+        {
+          // Null columns are left out, and nested rows that have no values at all are dropped from
+          // the result.
+          if (!reader.IsDBNull(index))
+          {
+            item.Add(reader.GetName(index), new JValue(reader.GetValue(index)));
+            hasValues = true;
+          }
+        }
+        if (hasValues)
+          result.Add(item);
+      }
+      return result.ToString(Formatting.None);
+    }
+  }
+}

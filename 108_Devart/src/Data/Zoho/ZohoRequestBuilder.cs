@@ -1,0 +1,716 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Devart.Data.Expressions;
+using System.Collections;
+using System.Linq;
+
+namespace Devart.Data.Zoho
+{
+  /// <summary>
+  /// Turns parsed SQL statements into CRM API requests. Each call makes a new RequestBuilder, so
+  /// collected conditions never carry over between statements.
+  /// </summary>
+  internal static class ZohoRequestBuilder
+  {
+    internal static am BuildSelectRequest(TableDefinition table, SqlSelect select, ColumnBinding parameters)
+    {
+      RequestBuilder builder = new RequestBuilder(table, parameters);
+      builder.BuildSelect(select);
+      return builder.GetRequest();
+    }
+
+    internal static am BuildDmlRequest(TableDefinition table, SqlDmlStatement statement, ColumnBinding parameters)
+    {
+      RequestBuilder builder = new RequestBuilder(table, parameters);
+      builder.BuildDml(statement);
+      return builder.GetRequest();
+    }
+
+    /// <summary>
+    /// Public entry point for writing a plain value map. It wraps every value in a SqlConstant, so
+    /// the parameter binding can be null here.
+    /// </summary>
+    public static void WriteValues(TableMetadata table, JsonValueConverterBase writer, Dictionary<ColumnMetadata, object> values, bool replaceNulls)
+    {
+      List<KeyValuePair<ColumnMetadata, SqlNode>> fields = new List<KeyValuePair<ColumnMetadata, SqlNode>>();
+      foreach (KeyValuePair<ColumnMetadata, object> pair in values)
+        fields.Insert(0, new KeyValuePair<ColumnMetadata, SqlNode>(pair.Key, new SqlConstant(pair.Value)));
+
+      WriteValues(table, writer, fields, replaceNulls, null);
+    }
+
+    private static void WriteValues(TableMetadata table, JsonValueConverterBase writer, IEnumerable<KeyValuePair<ColumnMetadata, SqlNode>> fields, bool replaceNulls, ColumnBinding parameters)
+    {
+      writer.j();
+
+      // Complex-type fields are grouped by the first segment of their API path, and all other
+      // fields share the "" group. Ordinal ordering puts "" first, so flat fields are written
+      // before any nested object.
+      var groups = fields.GroupBy(kvp => kvp.Key.IsComplexType ? kvp.Key.APIPath[0] : "").OrderBy(g => g.Key);
+      foreach (var mainGroup in groups)
+      {
+        JsonValueConverterBase mainWriter = writer;
+        // A non-empty group key means a nested object. It is built in its own converter and then
+        // attached to the parent under the group key.
+        if (!string.IsNullOrEmpty(mainGroup.Key) && mainGroup.Count() > 0)
+        {
+          mainWriter = new ZohoJsonValueConverter("");
+          mainWriter.j();
+        }
+
+        // The second path segment adds one more level of nesting, so the nesting is at most two
+        // levels deep.
+        var subGroups = mainGroup.GroupBy(kvp => kvp.Key.IsComplexType && kvp.Key.APIPath.Length > 1 ? kvp.Key.APIPath[1] : "").OrderBy(g => g.Key);
+        foreach (var subGroup in subGroups)
+        {
+          JsonValueConverterBase subWriter = mainWriter;
+          if (!string.IsNullOrEmpty(subGroup.Key) && subGroup.Count() > 0)
+          {
+            subWriter = new ZohoJsonValueConverter("");
+            subWriter.j();
+          }
+
+          // Write order within a group is constants first (0), then array-object fields (1), then
+          // string fields (2), then all other types (3).
+          foreach (KeyValuePair<ColumnMetadata, SqlNode> field in subGroup.OrderBy(kvp => (kvp.Value is SqlConstant ? 0 : (string.IsNullOrEmpty(kvp.Key.ArrayObject) ? (kvp.Key.bqg() != DbType.String ? 3 : 2) : 1))))
+          {
+            // Boolean and Lookup fields never get an empty value written for a null, even when
+            // replaceNulls is set.
+            bool writeEmpty = replaceNulls && field.Key.bqh() != ZohoType.Boolean && !(field.Key.bqh() == ZohoType.Lookup);
+            if (!string.IsNullOrEmpty(field.Key.ArrayObject))
+            {
+              // A constant null array value is skipped entirely. A parameter is always written and
+              // its value is resolved when the request runs.
+              if (field.Value is SqlParameter)
+              {
+                subWriter.f(field.Key.ApiName);
+                subWriter.boi(parameters.fr(((SqlParameter)field.Value).Name), field.Key, field.Key.ArrayObject);
+              }
+              else
+              {
+                object value = ((SqlConstant)field.Value).Value;
+                if (value != null)
+                {
+                  subWriter.f(field.Key.ApiName);
+                  subWriter.b(value, field.Key.bqg(), field.Key);
+                }
+              }
+            }
+            else if (field.Value is SqlParameter)
+            {
+              if (writeEmpty)
+              {
+                subWriter.f(field.Key.ApiName);
+                subWriter.bnc(parameters.fr(((SqlParameter)field.Value).Name), field.Key, field.Key.bp0() ? field.Key.bqi() : null);
+              }
+              else
+                subWriter.a(parameters.fr(((SqlParameter)field.Value).Name), field.Key, field.Key.ApiName, field.Key.bp0() ? field.Key.bqi() : null);
+            }
+            else
+            {
+              object value = ((SqlConstant)field.Value).Value;
+              if (value != null)
+              {
+                subWriter.f(field.Key.ApiName);
+                subWriter.b(value, field.Key.bqg(), field.Key);
+              }
+              else if (writeEmpty)
+              {
+                subWriter.f(field.Key.ApiName);
+                subWriter.b(value, DbType.String, null);
+              }
+            }
+          }
+
+          // Close the nested converter before attaching it, so that its JSON is complete.
+          if (!string.IsNullOrEmpty(subGroup.Key) && subGroup.Count() > 0)
+          {
+            subWriter.l();
+            mainWriter.a(subGroup.Key, subWriter, null);
+          }
+        }
+
+        if (!string.IsNullOrEmpty(mainGroup.Key) && mainGroup.Count() > 0)
+        {
+          mainWriter.l();
+          // "null" is passed only when replaceNulls is set, which is the update path.
+          writer.a(mainGroup.Key, mainWriter, replaceNulls ? "null" : null);
+        }
+      }
+
+      writer.l();
+    }
+
+    /// <summary>
+    /// Builds one request per statement. The conditions list grows with every CollectConditions
+    /// call, so an instance should serve a single statement.
+    /// </summary>
+    internal sealed class RequestBuilder
+    {
+      private am request;
+      private ColumnBinding parameters;
+      private TableMetadata table;
+      private List<FilterCondition> conditions = new List<FilterCondition>();
+
+      internal RequestBuilder(TableDefinition table, ColumnBinding parameters)
+      {
+        this.table = (TableMetadata)table;
+        this.parameters = parameters;
+      }
+
+      internal am GetRequest()
+        => request;
+
+      /// <summary>
+      /// Builds a GET request for a select. Each parent table from table.i() gets its own request.
+      /// These are chained into the main request, and the main request's path walks through every
+      /// parent id.
+      /// </summary>
+      internal void BuildSelect(SqlSelect select)
+      {
+        if (select.Where != null)
+          CollectConditions(select.Where);
+
+        am lastRequest = null;
+        // entityByIndex is keyed by the index of the "@p_" parameter registered for each parent.
+        // The path loop below relies on its entries being enumerated in the order they were added.
+        Dictionary<ColumnMetadata, TableMetadata> entityByKey = table.i();
+
+        Dictionary<int, KeyValuePair<ColumnMetadata, TableMetadata>> entityByIndex = new Dictionary<int, KeyValuePair<ColumnMetadata, TableMetadata>>();
+
+        foreach (KeyValuePair<ColumnMetadata, TableMetadata> entry in entityByKey)
+        {
+          // The parent-key parameter must be registered before fr can resolve its index further
+          // down.
+          parameters.fo("@p_" + entry.Key.bps(), DbType.String, null);
+          // A WHERE condition on a parent key turns that level into a filter request instead of a
+          // list request.
+          FilterCondition condition = conditions.FirstOrDefault(filter => table.bpr(filter.Column) == entry.Key);
+
+          RowReaderContainer entryRequest;
+          if (condition != null)
+          {
+            ax filterRequest = new ax();
+            WriteFilter(filterRequest, condition);
+            entryRequest = filterRequest;
+          }
+          else
+          {
+            ZohoJsonValueConverter listRequest = new ZohoJsonValueConverter("GET");
+            listRequest.d(entry.Value.bpd());
+            if (!string.IsNullOrEmpty(entry.Value.d()))
+            {
+              listRequest.RequestBuilder().n(entry.Value.d());
+              listRequest.RequestBuilder().n("/");
+            }
+
+            listRequest.e(entry.Value.h());
+            // Every parent collected so far becomes a path segment. Its collection name is left
+            // out only when both checks on the current entry match.
+            foreach (KeyValuePair<int, KeyValuePair<ColumnMetadata, TableMetadata>> parent in entityByIndex)
+            {
+              if (parent.Value.Value.bpd() != entry.Value.f() || !entry.Value.e())
+              {
+                listRequest.RequestBuilder().n(parent.Value.Value.c());
+                listRequest.RequestBuilder().n("/");
+              }
+
+              listRequest.RequestBuilder().bnc(parent.Key, null, null);
+              listRequest.RequestBuilder().n("/");
+            }
+
+            listRequest.RequestBuilder().n(entry.Value.c());
+            bool firstQueryPart = true;
+            // When b() holds, only the id field is requested, so a later paging separator becomes
+            // "&".
+            if (entry.Value.b())
+            {
+              firstQueryPart = false;
+              listRequest.RequestBuilder().n("?fields=id");
+            }
+
+            if (entry.Value.a())
+            {
+              listRequest.b(string.Format(":{0}_limit", entry.Value.bpd()));
+              listRequest.a(string.Format(":{0}_page", entry.Value.bpd()));
+              AddPaging(listRequest, parameters, firstQueryPart);
+            }
+            else
+              listRequest.b(false);
+
+            entryRequest = listRequest;
+          }
+
+          // From the second parent on, each level is joined to the previous request on the column
+          // named by g(). The other columns, minus the parent key columns, are passed as the
+          // second list.
+          if (lastRequest != null)
+          {
+            bg union = new bg(lastRequest, entryRequest);
+            union.a(new string[] { entry.Value.g() });
+            union.b(table.bpn().Where(col => col.Name != entry.Value.g() && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray());
+            union.c(entryRequest is ax);
+            union.b(true);
+            lastRequest = union;
+          }
+          else
+            lastRequest = entryRequest;
+
+          entityByIndex.Add(parameters.fr("@p_" + entry.Key.bps()), entry);
+        }
+
+        var mainRequest = new ZohoJsonValueConverter("GET");
+        mainRequest.d(table.bpd());
+        mainRequest.e(table.h());
+        if (!string.IsNullOrEmpty(table.d()))
+        {
+          mainRequest.RequestBuilder().n(table.d());
+          mainRequest.RequestBuilder().n("/");
+        }
+
+        for (int i = 0; i < entityByIndex.Count; i++)
+        {
+          // The parent's collection name is written unless the next level, or the main table at
+          // the last step, reports e() as false.
+          TableMetadata next = i + 1 < entityByIndex.Count ? entityByIndex.Values.ToArray()[i + 1].Value : table;
+          if (!next.e())
+          {
+            mainRequest.RequestBuilder().n(entityByIndex.Values.ToArray()[i].Value.c());
+            mainRequest.RequestBuilder().n("/");
+          }
+
+          mainRequest.RequestBuilder().bnc(entityByIndex.Keys.ToArray()[i], null, null);
+          mainRequest.RequestBuilder().n("/");
+        }
+
+        mainRequest.RequestBuilder().n(table.c());
+
+        IEnumerable<FilterCondition> ownConditions = conditions.Where(filter => !entityByKey.ContainsKey((ColumnMetadata)table.bpr(filter.Column)));
+
+        bool hasWhere = false;
+        bool flagFirstQueryPart = false;
+        // Exactly one own condition on a key column (bpy) addresses a single record as ".../id".
+        // No search, fields or paging is added in that case.
+        if (ownConditions.Count() == 1)
+        {
+          FilterCondition keyCondition = ownConditions.First();
+          ColumnMetadata keyColumn = (ColumnMetadata)table.bpr(ownConditions.First().Column);
+          if (keyColumn.bpy())
+          {
+            hasWhere = true;
+            flagFirstQueryPart = true;
+            mainRequest.a(true);
+            mainRequest.RequestBuilder().n("/");
+            if (keyCondition.Value.Type == SqlNodeType.Parameter)
+              mainRequest.RequestBuilder().bnc(parameters.fr(((SqlParameter)keyCondition.Value).Name), keyColumn, null);
+            else
+              mainRequest.RequestBuilder().a(((SqlConstant)keyCondition.Value).Value, keyColumn.bqg(), keyColumn);
+          }
+        }
+
+        if (!hasWhere)
+        {
+          bool flag_isFirstQuery = true;
+          // Any own condition switches to the search endpoint. The criteria are written from the
+          // whole WHERE, so WHERE must be a SqlBinary, and parent-key comparisons inside it are
+          // written too.
+          if (conditions.Exists(filter => !entityByKey.ContainsKey((ColumnMetadata)table.bpr(filter.Column))))
+          {
+            mainRequest.RequestBuilder().n("/search");
+            // The flag is always true at this point, so the query string starts with "?".
+            mainRequest.RequestBuilder().n(flag_isFirstQuery ? "?" : "&");
+            flag_isFirstQuery = false;
+            mainRequest.RequestBuilder().n("criteria=");
+            WriteCriteria(table, (SqlBinary)select.Where, mainRequest, parameters);
+          }
+          else if (select.OrderBy != null && select.OrderBy.Count == 1)
+          {
+            mainRequest.RequestBuilder().n(flag_isFirstQuery ? "?" : "&");
+            mainRequest.RequestBuilder().n("sort_by=");
+            mainRequest.RequestBuilder().a(((ColumnMetadata)table.bpr(((SqlColumn)select.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
+            mainRequest.RequestBuilder().n("&");
+            mainRequest.RequestBuilder().n("sort_order=");
+            mainRequest.RequestBuilder().a(select.OrderBy[0].Ascending ? "asc" : "desc", DbType.String, null);
+            flag_isFirstQuery = false;
+          }
+
+          if (table.b())
+          {
+            IEnumerable<ColumnMetadata> dis = select.Columns.Select(c => (ColumnMetadata)table.bpr(c.Name)).Where(c => !entityByKey.Keys.Contains(c)).Distinct();
+            // A fields list is sent only when fewer columns than the table has are selected and
+            // every selected column can be in fields. Complex columns contribute their top-level
+            // name, which can repeat. For example, selecting Name and Address.City gives
+            // "fields=Name,Address".
+            if (dis.Count() != table.bpn().Count)
+            {
+              if (!dis.Any(col => !col.CanBeInFields))
+              {
+                string t1 = "";
+                foreach (ColumnMetadata col in dis)
+                {
+                  if (!string.IsNullOrEmpty(t1)) t1 += ",";
+                  t1 += (col.IsComplexType ? col.APIPath[0] : col.ApiName);
+                }
+                if (!string.IsNullOrEmpty(t1))
+                {
+                  mainRequest.RequestBuilder().n(flag_isFirstQuery ? "?" : "&");
+                  mainRequest.RequestBuilder().n("fields=");
+                  mainRequest.RequestBuilder().n(t1);
+                  flag_isFirstQuery = false;
+                }
+              }
+            }
+          }
+
+          // Tables without f() also honour the SQL LIMIT. Tables with f() page without it.
+          if (table.a())
+          {
+            if (string.IsNullOrEmpty(table.f()))
+              AddPaging(mainRequest, select.Limit, parameters, flag_isFirstQuery);
+            else
+              AddPaging(mainRequest, parameters, flag_isFirstQuery);
+            flag_isFirstQuery = false;
+          }
+          else
+            mainRequest.b(false);
+        }
+
+        // A table with f() is joined to the parent chain built above. Otherwise the main request
+        // stands alone, and any parent requests built above are not used.
+        if (!string.IsNullOrEmpty(table.f()))
+        {
+          bg union = new bg(lastRequest, mainRequest);
+          union.a(new string[] { table.g() });
+          union.b(table.bpn().Where(col => col.Name != table.g() && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray());
+          union.c(flagFirstQueryPart);
+          union.b(true);
+          request = union;
+        }
+        else
+          request = mainRequest;
+      }
+
+      void AddPaging(ZohoJsonValueConverter pagedRequest, SqlLimit limit, ColumnBinding parameters, bool firstQueryPart = false)
+      {
+        AddPaging(pagedRequest, parameters, firstQueryPart);
+        // The LIMIT count must be a SqlConstant, or the cast throws. A null count adds no
+        // ":customlimit".
+        if (limit != null && limit.Count != null)
+          parameters.fo(":customlimit", DbType.Int32, Convert.ToInt32(((SqlConstant)limit.Count).Value));
+      }
+
+      void AddPaging(ZohoJsonValueConverter pagedRequest, ColumnBinding parameters, bool firstQueryPart = false)
+      {
+        // Both paging parameters are registered before their indexes are written into the URL,
+        // giving "?per_page={limit}&page={page}".
+        parameters.fo(pagedRequest.PageParameterName(), DbType.Int32, null);
+        parameters.fo(pagedRequest.LimitParameterName(), DbType.Int32, null);
+
+        if (firstQueryPart)
+          pagedRequest.RequestBuilder().n("?");
+        else
+          pagedRequest.RequestBuilder().n("&");
+        pagedRequest.RequestBuilder().n("per_page=");
+        pagedRequest.RequestBuilder().bnc(parameters.fr(pagedRequest.LimitParameterName()), null, null);
+        pagedRequest.RequestBuilder().n("&");
+        pagedRequest.RequestBuilder().n("page=");
+        pagedRequest.RequestBuilder().bnc(parameters.fr(pagedRequest.PageParameterName()), null, null);
+      }
+
+      internal void BuildDml(SqlDmlStatement statement)
+      {
+        if (statement.Type == SqlNodeType.Insert)
+          BuildInsert(statement);
+        if (statement.Type == SqlNodeType.Update)
+          BuildUpdate(statement);
+        if (statement.Type == SqlNodeType.Delete)
+          BuildDelete(statement);
+      }
+
+      /// <summary>
+      /// The insert values must all be parameters, or the cast throws InvalidCastException.
+      /// </summary>
+      internal void BuildInsert(SqlDmlStatement statement)
+      {
+        List<KeyValuePair<ColumnMetadata, SqlNode>> fields = new List<KeyValuePair<ColumnMetadata, SqlNode>>();
+        for (int i = 0; i < ((SqlUpdateStatementBase)statement).Columns.Count; i++)
+        {
+          ColumnMetadata column = (ColumnMetadata)table.bpr(((SqlUpdateStatementBase)statement).Columns[i].Name);
+
+          fields.Add(new KeyValuePair<ColumnMetadata, SqlNode>(column, (SqlParameter)((SqlUpdateStatementBase)statement).Values[i]));
+        }
+
+        foreach (ColumnDefinition col in table.bpn())
+        {
+          // Columns that have a non-empty bqi default and were not supplied get it as a constant,
+          // inserted at the front.
+          if (((ColumnMetadata)col).bp0())
+          {
+            if (!string.IsNullOrEmpty(((ColumnMetadata)col).bqi()))
+            {
+              if (!fields.Any(pair => pair.Key == (ColumnMetadata)col))
+                fields.Insert(0, new KeyValuePair<ColumnMetadata, SqlNode>(((ColumnMetadata)col), new SqlConstant(((ColumnMetadata)col).bqi())));
+            }
+          }
+        }
+
+        ZohoJsonValueConverter postRequest = new ZohoJsonValueConverter("POST");
+        postRequest.d(table.bpd());
+
+        var fluent = postRequest;
+        request = fluent;
+
+        Dictionary<ColumnMetadata, TableMetadata> entityByKey = table.i();
+        // Each parent key must be among the supplied values as a parameter. Otherwise the default
+        // pair's null Value fails at .Name.
+        foreach (KeyValuePair<ColumnMetadata, TableMetadata> entry in entityByKey)
+        {
+          KeyValuePair<ColumnMetadata, SqlNode> parentField = fields.FirstOrDefault(pair => pair.Key == entry.Key);
+          fluent.RequestBuilder().n(entry.Value.c());
+          fluent.RequestBuilder().n("/");
+          fluent.RequestBuilder().bnc(parameters.fr(((SqlParameter)parentField.Value).Name), parentField.Key, null);
+          fluent.RequestBuilder().n("/");
+        }
+
+        fluent.RequestBuilder().n(table.c());
+        fluent.j();
+        fluent.f("data");
+        fluent.k();
+        // Key columns and parent keys go only into the path, never the body. The body is {"data":[
+        // {...} ]}.
+        WriteValues(table, fluent, fields.Where(pair => !pair.Key.bpy() && !entityByKey.Any(parent => parent.Key == pair.Key)), false, parameters);
+        fluent.m();
+        fluent.l();
+      }
+
+      internal void BuildUpdate(SqlDmlStatement statement)
+      {
+        List<KeyValuePair<ColumnMetadata, SqlNode>> fields = new List<KeyValuePair<ColumnMetadata, SqlNode>>();
+        for (int i = 0; i < ((SqlUpdateStatementBase)statement).Columns.Count; i++)
+        {
+          ColumnMetadata column = (ColumnMetadata)table.bpr(((SqlUpdateStatementBase)statement).Columns[i].Name);
+
+          fields.Add(new KeyValuePair<ColumnMetadata, SqlNode>(column, (SqlParameter)((SqlUpdateStatementBase)statement).Values[i]));
+        }
+
+        CollectConditions(((SqlUpdate)statement).Where);
+        // WHERE values that are parameters or constants are added as fields when they are not
+        // already set, so that the key column can be found.
+        foreach (FilterCondition condition in conditions.Where(filter => filter.Value.Type == SqlNodeType.Parameter || filter.Value.Type == SqlNodeType.Constant))
+        {
+          ColumnMetadata column = (ColumnMetadata)table.bpr(condition.Column);
+          if (!fields.Any(f => f.Key == column))
+            fields.Add(new KeyValuePair<ColumnMetadata, SqlNode>(column, condition.Value));
+        }
+
+        // Throws InvalidOperationException when neither SET nor WHERE holds a key column. The key
+        // value must be a parameter.
+        KeyValuePair<ColumnMetadata, SqlNode> pair = fields.First(fp => fp.Key.bpy());
+
+        ZohoJsonValueConverter putRequest = new ZohoJsonValueConverter("PUT");
+        putRequest.d(table.bpd());
+        var fluent = putRequest;
+        request = fluent;
+
+        Dictionary<ColumnMetadata, TableMetadata> dicti = table.i();
+        foreach (var entry in dicti)
+        {
+          KeyValuePair<ColumnMetadata, SqlNode> pair2 = fields.FirstOrDefault(filter => filter.Key == entry.Key);
+          fluent.RequestBuilder().n(entry.Value.c());
+          fluent.RequestBuilder().n("/");
+          fluent.RequestBuilder().bnc(parameters.fr(((SqlParameter)pair2.Value).Name), pair2.Key, null);
+          fluent.RequestBuilder().n("/");
+        }
+
+        fluent.RequestBuilder().n(table.c());
+        fluent.RequestBuilder().n("/");
+        fluent.RequestBuilder().bnc(parameters.fr(((SqlParameter)pair.Value).Name), pair.Key, null);
+
+        fluent.j();
+        fluent.f("data");
+        fluent.k();
+        // Updates write with replaceNulls, so null parameters clear the field on the server
+        // instead of being omitted.
+        WriteValues(table, fluent, fields, true, parameters);
+        fluent.m();
+        fluent.l();
+      }
+
+      internal void BuildDelete(SqlDmlStatement statement)
+      {
+        // Every DELETE condition must compare with a parameter. Its bound name from br5() is kept
+        // for resolving in the path.
+        CollectConditions(((SqlDelete)statement).Where);
+        List<KeyValuePair<ColumnMetadata, string>> fields = new List<KeyValuePair<ColumnMetadata, string>>();
+        foreach (FilterCondition condition in conditions)
+        {
+          fields.Add(new KeyValuePair<ColumnMetadata, string>((ColumnMetadata)table.bpr(condition.Column), parameters.fn(((SqlParameter)condition.Value).Name).br5()));
+        }
+
+        // Throws when the WHERE has no key column. The request has no body, only
+        // "parents/.../collection/id".
+        KeyValuePair<ColumnMetadata, string> field = fields.First(f => f.Key.bpy());
+
+        ZohoJsonValueConverter deleteRequest = new ZohoJsonValueConverter("DELETE");
+        deleteRequest.d(table.bpd());
+        var fluent = deleteRequest;
+
+        foreach (var entry in table.i())
+        {
+          KeyValuePair<ColumnMetadata, string> field2 = fields.FirstOrDefault(filter => filter.Key == entry.Key);
+          fluent.RequestBuilder().n(entry.Value.c());
+          fluent.RequestBuilder().n("/");
+          fluent.RequestBuilder().bnc(parameters.fr(field2.Value), field2.Key, null);
+          fluent.RequestBuilder().n("/");
+        }
+
+        fluent.RequestBuilder().n(table.c());
+        fluent.RequestBuilder().n("/");
+        fluent.RequestBuilder().bnc(parameters.fr(field.Value), field.Key, null);
+        request = fluent;
+      }
+
+      static void WriteCriteria(TableDefinition table, SqlBinary condition, ZohoJsonValueConverter criteriaRequest, ColumnBinding parameters)
+      {
+        // A binary left side means an And/Or node, which is written as "(left and right)". For
+        // example, A=1 AND B=2 gives "((A:equals:1)and(B:equals:2))".
+        if (condition.Left.Type == SqlNodeType.Binary)
+        {
+          criteriaRequest.RequestBuilder().n("(");
+          WriteCriteria(table, (SqlBinary)condition.Left, criteriaRequest, parameters);
+          criteriaRequest.RequestBuilder().n(condition.Operation == BinaryOperation.Or ? "or" : "and");
+          WriteCriteria(table, (SqlBinary)condition.Right, criteriaRequest, parameters);
+          criteriaRequest.RequestBuilder().n(")");
+        }
+        else if (condition.Left.Type == default(SqlNodeType))
+        {
+          SqlColumn sqlColumn = (SqlColumn)condition.Left;
+          ColumnMetadata column = (ColumnMetadata)table.bpr(sqlColumn.Name);
+
+          criteriaRequest.RequestBuilder().n("(");
+          // The API name is passed through ZohoNameEncoder.d before it goes into the criteria
+          // text.
+          criteriaRequest.RequestBuilder().n(ZohoNameEncoder.d(column.ApiName));
+          criteriaRequest.RequestBuilder().n(":");
+          criteriaRequest.RequestBuilder().n(GetCriteriaOperator(condition.Operation));
+          criteriaRequest.RequestBuilder().n(":");
+          if (condition.Right.Type == SqlNodeType.Parameter)
+            criteriaRequest.RequestBuilder().bnc(parameters.fr(((SqlParameter)condition.Right).Name), column, null);
+          else
+            criteriaRequest.RequestBuilder().a(((SqlConstant)condition.Right).Value, column.bqg(), column);
+          criteriaRequest.RequestBuilder().n(")");
+        }
+      }
+
+      /// <summary>
+      /// Only two operations map to a criteria operator. Any other comparison throws
+      /// InvalidOperationException when the URL is built.
+      /// </summary>
+      static string GetCriteriaOperator(BinaryOperation operation)
+      {
+        switch (operation)
+        {
+          case BinaryOperation.Equals:
+            return "equals";
+          case BinaryOperation.GreaterThanOrEquals:
+            return "starts_with";
+          default:
+            throw new InvalidOperationException($"Unsupported BinaryOperation operator '{operation.ToString()}'.");
+        }
+      }
+
+      internal void CollectConditions(SqlNode node)
+      {
+        // And/Or trees are flattened into one list, and whether a link was And or Or is not kept.
+        if (IsBooleanOperation(node))
+        {
+          CollectConditions(((SqlBinary)node).Left);
+          CollectConditions(((SqlBinary)node).Right);
+          return;
+        }
+
+        if (node.Type == SqlNodeType.Binary)
+        {
+          SqlBinary binary = (SqlBinary)node;
+          // The left side must be a SqlColumn, or the cast throws. The right side is kept as is,
+          // whether parameter or constant.
+          FilterCondition condition = new FilterCondition(((SqlColumn)binary.Left).Name, binary.Operation);
+          condition.Value = binary.Right;
+          conditions.Add(condition);
+          return;
+        }
+
+        // Any node other than a binary comparison, such as NOT or IS NULL, is rejected.
+        throw new InvalidOperationException(string.Format("Invalid Condition: '{0}'", node.Type.ToString()));
+      }
+
+      static bool IsBooleanOperation(SqlNode node)
+      {
+        if (node.Type == SqlNodeType.Binary)
+        {
+          if (((SqlBinary)node).Operation == BinaryOperation.And ||
+              ((SqlBinary)node).Operation == BinaryOperation.Or)
+            return true;
+        }
+
+        return false;
+      }
+
+      private void WriteFilter(ax filterRequest, FilterCondition condition)
+      {
+        filterRequest.a();
+        ColumnDefinition column = (ColumnMetadata)table.bpr(condition.Column);
+
+        if (condition.Value.Type == SqlNodeType.Parameter)
+        {
+          // A parameter value is resolved by index when the request runs. A constant is passed
+          // directly.
+          filterRequest.a(column.Name, parameters.fr(((SqlParameter)condition.Value).Name), column, null);
+          return;
+        }
+
+        filterRequest.a(column.Name, ((SqlConstant)condition.Value).Value);
+      }
+
+      /// <summary>
+      /// One flattened WHERE comparison, holding the column name, the operator and the right-hand
+      /// node.
+      /// </summary>
+      private class FilterCondition
+      {
+        private string column;
+        private BinaryOperation operation;
+        private SqlNode value;
+
+        public FilterCondition()
+        {
+        }
+
+        public FilterCondition(string column, BinaryOperation operation)
+        {
+          Column = column;
+          Operator = operation;
+        }
+
+        public string Column
+        {
+          get => column;
+          set => column = value;
+        }
+
+        public BinaryOperation Operator
+        {
+          get => operation;
+          set => operation = value;
+        }
+
+        public SqlNode Value
+        {
+          get => this.value;
+          set => this.value = value;
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,1574 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Data.Common;
+using System.Data;
+using Newtonsoft.Json.Linq;
+using Devart.Data;
+
+namespace Devart.Data.Zoho
+{
+	internal sealed partial class ZohoSchemaLoader: ZohoSchemaBase
+	{
+		private ZohoConnection connection;
+
+		private ZohoSessionContext sessionContext;
+
+		private static Dictionary<string, string> moduleSingularNames = new Dictionary<string, string>()
+		{
+			{ "Leads", "Lead" },
+			{ "Accounts", "Account" },
+			{ "Activities", "Activity" },
+			{ "Calls", "Call" },
+			{ "Campaigns", "Campaign" },
+			{ "Cases", "Case" },
+			{ "Contacts", "Contact" },
+			{ "Deals", "Deal" },
+			{ "Events", "Event" },
+			{ "Invoices", "Invoice" },
+			{ "PriceBooks", "PriceBook" },
+			{ "Products", "Product" },
+			{ "PurchaseOrders", "PurchaseOrder" },
+			{ "Quotes", "Quote" },
+			{ "SalesOrders", "SalesOrder" },
+			{ "Solutions", "Solution" },
+			{ "Tasks", "Task" },
+			{ "Vendors", "Vendor" }
+		};
+
+		private static Dictionary<string, string[]> requiredInsertFields = new Dictionary<string, string[]>()
+		{
+			{ "Accounts", new string[]{ "Account Name" } },
+			{ "Invoices", new string[]{ "Product Details" } },
+			{ "PurchaseOrders", new string[]{ "Product Details" } },
+			{ "SalesOrders", new string[]{ "Product Details" } },
+			{ "Contacts", new string[]{ "Last Name" } },
+			{ "Calls", new string[]{ "Call Type", "Subject" } },
+			{ "Tasks", new string[]{ "Subject" } },
+			{ "Events", new string[]{ "Title", "From", "To" } },
+			{ "Activities", new string[]{ "Subject", "Activity Type" } },
+			{ "Campaigns", new string[]{ "Campaign Name" } },
+			{ "Cases", new string[]{ "Case Origin", "Subject" } },
+			{ "Deals", new string[]{ "Potential Name", "Closing Date", "Stage" } },
+			{ "Leads", new string[]{ "Last Name" } },
+			{ "Notes", new string[]{ "Parent", "Parent$Type" } },
+			{ "PriceBooks", new string[]{ "Price Book Name", "Pricing Details" } },
+			{ "Products", new string[]{ "Product Name" } },
+			{ "Quotes", new string[]{ "Subject" } },
+			{ "Solutions", new string[]{ "Solution Title" } },
+			{ "Vendors", new string[]{ "Vendor Name" } }
+		};
+
+		private static Dictionary<string, string[]> requiredUpdateFields = new Dictionary<string, string[]>()
+		{
+			{ "Contacts", new string[]{ "Last Name" } }
+		};
+
+		private static Dictionary<string, string[]> readOnlyInsertFields = new Dictionary<string, string[]>()
+		{
+			{ "*", new string[]{ "Created By", "Modified By", "Created Time", "Modified Time", "Tag" } },
+			{ "Accounts", new string[]{ "Last Activity Time", "Account Image" } },
+			{ "Cases", new string[]{ "No. of comments" } },
+			{ "Contacts", new string[]{ "Full Name", "Contact Image" } },
+			{ "Deals", new string[]{ "Lead Conversion Time", "Sales Cycle Duration", "Overall Sales Duration" } },
+			{ "Tasks", new string[]{ "Closed Time" } },
+			{ "Leads", new string[]{ "Full Name", "Last Activity Time", "Lead Image" } },
+			{ "Quotes", new string[]{ "Quote Number", "Sub Total", "Grand Total" } },
+			{ "Solutions", new string[]{ "Solution Number", "No. of comments" } },
+			{ "Vendors", new string[]{ "Vendor Image" } },
+			{ "Products", new string[]{ "Product Image" } }
+		};
+
+		private static Dictionary<string, string[]> readOnlyUpdateFields = new Dictionary<string, string[]>()
+		{
+			{ "*", new string[]{ "Created By", "Modified By", "Created Time", "Modified Time", "Tag" } },
+			{ "Accounts", new string[]{ "Last Activity Time", "Account Image" } },
+			{ "Cases", new string[]{ "No. of comments" } },
+			{ "Contacts", new string[]{ "Full Name", "Contact Image" } },
+			{ "Deals", new string[]{ "Lead Conversion Time", "Sales Cycle Duration", "Overall Sales Duration" } },
+			{ "Tasks", new string[]{ "Closed Time" } },
+			{ "Leads", new string[]{ "Full Name", "Last Activity Time", "Lead Image" } },
+			{ "Quotes", new string[]{ "Quote Number", "Sub Total", "Grand Total" } },
+			{ "Solutions", new string[]{ "Solution Number", "No. of comments" } },
+			{ "Vendors", new string[]{ "Vendor Image" } },
+			{ "Products", new string[]{ "Product Image" } }
+		};
+
+		private static Dictionary<string, Dictionary<string, string>> defaultValues = new Dictionary<string, Dictionary<string, string>>()
+		{
+			{ "Cases", new Dictionary<string, string>(){ { "Status", "New" } } }
+		};
+
+		internal ZohoSchemaLoader(ZohoConnection connection, Devart.Data.e source, ZohoSessionContext sessionContext): base(source)
+		{
+			this.sessionContext = sessionContext;
+			this.connection = connection;
+		}
+
+		protected override TableDescriptor CreateEntity()
+		{
+			return new TableMetadata(this);
+		}
+
+		internal TableMetadata AddModule(string name, string apiName, string parentModule = null, string parentColumn = null)
+		{
+			TableMetadata table = (TableMetadata)base.b(name);
+
+			table.a(apiName);
+			table.c(parentModule);
+			table.d(parentColumn);
+			return table;
+		}
+
+		internal TableMetadata AddReadOnlyModule(string name, string apiName, string parentModule = null, string parentColumn = null)
+		{
+			TableMetadata table = (TableMetadata)base.b(name);
+			table.d(true);
+			table.e(false);
+			table.f(false);
+			table.g(false);
+			table.a(apiName);
+			table.c(parentModule);
+			table.d(parentColumn);
+			return table;
+		}
+
+		protected override void LoadModules()
+		{
+			string[] excludedModules = new string[2]
+			{
+				"Actions Performed",
+				"Visits"
+			};
+			ZohoJsonValueConverter request = new ZohoJsonValueConverter("GET");
+			request.RequestBuilder().n("settings/modules");
+			JsonValue response = connection.ExecuteRequest(request, null);
+
+			// A null response leaves the service modules out, but the fixed tables below are still
+			// added, so the schema is never empty after this call.
+			if (response != null)
+			{
+				foreach (JsonValue module in (IEnumerable<JsonValue>)response["modules"])
+				{
+					string moduleName = JsonValue.i(module["module_name"]);
+
+					// A module is loaded only when the service marks it as API supported and it is
+					// not in the excluded list; unsupported modules are skipped silently rather
+					// than failing the whole load.
+					if (JsonValue.ak(module["api_supported"]) && !Enumerable.Contains<string>((IEnumerable<string>)excludedModules, moduleName))
+					{
+						bool isCustom = string.Equals(JsonValue.i(module["generated_type"]), "custom");
+						// Custom modules are named by their plural label only when the connection
+						// setting read here is on; otherwise every module keeps its module_name,
+						// so table names stay stable across connections.
+						TableMetadata table = (TableMetadata)base.b(!(isCustom && connection.GetConnectionSettings().e()) ? moduleName : JsonValue.i(module["plural_label"]));
+						table.a(JsonValue.i(module["api_name"]));
+						table.i(isCustom);
+						// Attachments and Activities are never insertable, whatever the service
+						// reports in "creatable"; Activities is also never editable, so writes
+						// must go through Events, Tasks or Calls.
+						table.e(table.c() != "Attachments" && table.c() != "Activities" && JsonValue.ak(module["creatable"]));
+						table.f(table.c() != "Activities" && JsonValue.ak(module["editable"]));
+						table.g(JsonValue.ak(module["deletable"]));
+					}
+				}
+			}
+
+			// Users, Roles and Profiles are added only when the module list did not already supply
+			// them, so a service-reported table of the same name is never replaced.
+			if (!this.bo8("Users"))
+			{
+				TableMetadata table = (TableMetadata)base.c("Users");
+				table.a("users");
+				table.b(false);
+				table.a(false);
+				table.e("users");
+			}
+
+			if (!this.bo8("Roles"))
+			{
+				TableMetadata table = (TableMetadata)base.c("Roles");
+				table.a("roles");
+				table.b(false);
+				table.a(false);
+				table.e("roles");
+				// Roles and Profiles are read from the settings path, unlike Users, which is read
+				// from its own top-level path.
+				table.b("settings");
+			}
+
+			if (!this.bo8("Profiles"))
+			{
+				TableMetadata table = (TableMetadata)base.c("Profiles");
+				table.a("profiles");
+				table.b(false);
+				table.a(false);
+				table.e("profiles");
+				table.b("settings");
+			}
+
+			// The "<>" tables hold nested values such as tags, participants and line items; the
+			// prefix keeps their names from clashing with a module name.
+			if (!this.bo8("<>Tags"))
+			{
+				TableMetadata table = (TableMetadata)base.c("<>Tags");
+				table.j(true);
+			}
+
+			if (!this.bo8("<>Participants"))
+			{
+				TableMetadata table = (TableMetadata)base.c("<>Participants");
+				table.j(true);
+			}
+
+			if (!this.bo8("<>Comments"))
+			{
+				TableMetadata table = (TableMetadata)base.c("<>Comments");
+				table.j(true);
+			}
+
+			if (!this.bo8("<>PricingDetails"))
+			{
+				TableMetadata table = (TableMetadata)base.c("<>PricingDetails");
+				table.j(true);
+			}
+
+			if (!this.bo8("<>ProductDetails"))
+			{
+				TableMetadata table = (TableMetadata)base.c("<>ProductDetails");
+				table.j(true);
+			}
+
+			// Each product detail table is created only when its owning module exists, because its
+			// link column points at that module's Id.
+			if (this.bo8("Invoices"))
+			{
+				TableMetadata table = (TableMetadata)base.c("InvoiceProductDetails");
+				table.a("Invoices");
+				table.h(false);
+			}
+
+			if (this.bo8("PurchaseOrders"))
+			{
+				TableMetadata table = (TableMetadata)base.c("PurchaseOrderProductDetails");
+				// The API names here use underscores (for example "Purchase_Orders") while the
+				// table names do not; both spellings are needed and must not be unified.
+				table.a("Purchase_Orders");
+				table.h(false);
+			}
+
+			if (this.bo8("Quotes"))
+			{
+				TableMetadata table = (TableMetadata)base.c("QuoteProductDetails");
+				table.a("Quotes");
+				table.h(false);
+			}
+
+			if (this.bo8("SalesOrders"))
+			{
+				TableMetadata table = (TableMetadata)base.c("SalesOrderProductDetails");
+				table.a("Sales_Orders");
+				table.h(false);
+			}
+
+			// For every known module that was loaded, a per-module Attachments and Notes table is
+			// added, filtered by the parent record through the "Parent" column.
+			foreach (KeyValuePair<string, string> entry in moduleSingularNames)
+			{
+				if (!this.bo8(entry.Key))
+					continue;
+
+				// The singular name builds the table name, so "Accounts" yields
+				// "AccountAttachments" and "AccountNotes".
+				TableMetadata table = this.AddReadOnlyModule(entry.Value + "Attachments", "Attachments", entry.Key, "Parent");
+				table.b(false);
+				table = this.AddReadOnlyModule(entry.Value + "Notes", "Notes", entry.Key, "Parent");
+				table.b(false);
+			}
+		}
+
+		protected override void LoadModuleFields(TableDescriptor table)
+		{
+			// Columns are loaded only once; a table that already has columns is left untouched,
+			// which also stops AddRelations from running twice.
+			if (table.bpn().Count == 0)
+			{
+				ZohoJsonValueConverter request;
+				JsonValue response;
+
+				// Tables from the service modules skip the fixed layouts below and always go
+				// straight to the field request at the end.
+				if (!table.bpk())
+				{
+					switch (table.bpd())
+					{
+						case "Users":
+							this.AddUserColumns((TableMetadata)table);
+							return;
+						case "Roles":
+							this.AddRoleColumns((TableMetadata)table);
+							return;
+						case "Profiles":
+							this.AddProfileColumns((TableMetadata)table);
+							return;
+						// Each product detail table gets the shared line item columns plus one
+						// column that links the line to its owning record's Id.
+						case "InvoiceProductDetails":
+							this.AddProductDetailColumns((TableMetadata)table);
+							ColumnDescriptor invoiceColumn = this.AddColumn((TableMetadata)table, "Invoice", "invoice_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
+							ZohoRelation invoiceRelation = table.i(table.bpd() + "_Invoice");
+							invoiceRelation.a((ColumnDefinition)invoiceColumn);
+							invoiceRelation.b("Invoices");
+							invoiceRelation.c("Id");
+							return;
+						case "PurchaseOrderProductDetails":
+							this.AddProductDetailColumns((TableMetadata)table);
+							ColumnDescriptor purchaseOrderColumn = this.AddColumn((TableMetadata)table, "Purchase Order", "purchaseorder_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
+							ZohoRelation purchaseOrderRelation = table.i(table.bpd() + "_PurchaseOrder");
+							purchaseOrderRelation.a((ColumnDefinition)purchaseOrderColumn);
+							purchaseOrderRelation.b("PurchaseOrders");
+							purchaseOrderRelation.c("Id");
+							return;
+						case "QuoteProductDetails":
+							this.AddProductDetailColumns((TableMetadata)table);
+							ColumnDescriptor quoteColumn = this.AddColumn((TableMetadata)table, "Quote", "quote_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
+							ZohoRelation quoteRelation = table.i(table.bpd() + "_Quote");
+							quoteRelation.a((ColumnDefinition)quoteColumn);
+							quoteRelation.b("Quotes");
+							quoteRelation.c("Id");
+							return;
+						case "SalesOrderProductDetails":
+							this.AddProductDetailColumns((TableMetadata)table);
+							ColumnDescriptor salesOrderColumn = this.AddColumn((TableMetadata)table, "Sales Order", "salesorder_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
+							ZohoRelation salesOrderRelation = table.i(table.bpd() + "_SalesOrder");
+							salesOrderRelation.a((ColumnDefinition)salesOrderColumn);
+							salesOrderRelation.b("SalesOrders");
+							salesOrderRelation.c("Id");
+							return;
+						case "<>Tags":
+							this.AddTagColumns((TableMetadata)table);
+							return;
+						case "<>Participants":
+							this.AddParticipantColumns((TableMetadata)table);
+							return;
+						case "<>Comments":
+							this.AddCommentColumns((TableMetadata)table);
+							return;
+						case "<>PricingDetails":
+							this.AddPricingDetailColumns((TableMetadata)table);
+							return;
+						case "<>ProductDetails":
+							this.AddProductDetailColumns((TableMetadata)table);
+							return;
+					}
+
+					// Per-module Attachments and Notes tables reuse the field list of the shared
+					// Attachments or Notes module; the bare "Attachments" and "Notes" tables are
+					// excluded because they load their own fields below.
+					if ((table.bpd().EndsWith("Attachments") && table.bpd() != "Attachments") || (table.bpd().EndsWith("Notes") && table.bpd() != "Notes"))
+					{
+						request = new ZohoJsonValueConverter("GET");
+
+						if (table.bpd().EndsWith("Attachments"))
+							request.RequestBuilder().n("settings/fields?module=Attachments");
+						else
+							request.RequestBuilder().n("settings/fields?module=Notes");
+
+						response = connection.ExecuteRequest(request, null);
+
+						// If the request fails the code falls through to the generic field request
+						// below, which asks for fields of this table's own API name.
+						if (response != null)
+						{
+							this.AddFieldColumns((TableMetadata)table, response["fields"]);
+
+							// Only "Parent" stays filterable, mapped to the "id" key with no
+							// nested path, so every query against these tables is scoped by the
+							// parent record; all other columns lose filtering.
+							foreach (ColumnMetadata column in table.bpn())
+							{
+								if (column.bps() == "Parent")
+								{
+									column.k(true);
+									column.SupportedFilterOperation = FilterOperations.b;
+									column.ApiName = "id";
+									column.APIPath = null;
+								}
+								else
+								{
+									column.k(false);
+									column.SupportedFilterOperation = FilterOperations.a;
+									column.j(false);
+								}
+							}
+
+							this.AddRelations(table);
+							return;
+						}
+					}
+				}
+
+				request = new ZohoJsonValueConverter("GET");
+				// The module API name is URL-encoded because custom module names may hold
+				// characters that are not valid in a query string.
+				request.RequestBuilder().n("settings/fields?module=" + ZohoUrlEncoder.c(((TableMetadata)table).c()));
+				response = connection.ExecuteRequest(request, null);
+
+				if (response != null)
+				{
+					this.AddFieldColumns((TableMetadata)table, response["fields"]);
+					this.AddRelations(table);
+				}
+			}
+		}
+
+		private void AddFieldColumns(TableMetadata table, JsonValue fields)
+		{
+			// Id is always added first, before any service field, so it keeps its name and a
+			// service field that is also called "Id" gets a numbered name instead.
+			this.AddColumn(table, "Id", "id", ZohoNativeType.LongInteger, -1, FilterOperations.b, true);
+
+			// The service may return one field object or an array of them; both shapes are
+			// handled, and a null list leaves only the Id column.
+			if (fields != null)
+				if (fields is Newtonsoft.Json.Linq.o)
+				{
+					foreach (Newtonsoft.Json.Linq.n field in (IEnumerable<JsonValue>)fields)
+						this.AddFieldColumn(table, field);
+				}
+				else
+					this.AddFieldColumn(table, (Newtonsoft.Json.Linq.n)fields);
+		}
+
+		/// <summary>
+		/// Appends 1, 2, ... until the name is free, so a second "Name" becomes "Name1" and a third
+		/// "Name2".
+		/// </summary>
+		private string GetUniqueColumnName(TableMetadata table, string name)
+		{
+			string uniqueName = name;
+			int suffix = 1;
+
+			while (table.bpq(uniqueName))
+				uniqueName = name + (suffix++).ToString();
+
+			return uniqueName;
+		}
+
+		/// <summary>
+		/// Adds the foreign key links to and from this table; a link is only a description here and
+		/// does not check that the referenced column exists.
+		/// </summary>
+		private void AddRelations(TableDescriptor table)
+		{
+			string tableName = table.bpd();
+			ZohoRelation relation = table.i(tableName + "_Users_Owner");
+			relation.a(true);
+			relation.a(table.bpr("Owner"));
+			relation.b("Users");
+			relation.c("Id");
+			relation = table.i(tableName + "_Users_CreatedBy");
+			relation.a(true);
+			relation.a(table.bpr("Created By"));
+			relation.b("Users");
+			relation.c("Id");
+			relation = table.i(tableName + "_Users_ModifiedBy");
+			relation.a(true);
+			relation.a(table.bpr("Modified By"));
+			relation.b("Users");
+			relation.c("Id");
+
+			// The reverse links from Users are added only when a Users table exists; its columns
+			// are built here if it has none yet, so its Id column is available.
+			if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Users"))
+			{
+				TableMetadata usersTable = (TableMetadata)table.bpm().bo7("Users");
+
+				if (!usersTable.bpk())
+				{
+					if (usersTable.bpn().Count == 0)
+						this.AddUserColumns(usersTable);
+
+					relation = usersTable.j("Users_" + table.bpd() + "_Owner");
+					relation.a(true);
+					relation.a(usersTable.bpr("Id"));
+					relation.b(table.bpd());
+					relation.c("Owner");
+					relation = usersTable.j("Users_" + table.bpd() + "_ModifiedBy");
+					relation.a(true);
+					relation.a(usersTable.bpr("Id"));
+					relation.b(table.bpd());
+					relation.c("Modified By");
+					relation = usersTable.j("Users_" + table.bpd() + "_CreatedBy");
+					relation.a(true);
+					relation.a(usersTable.bpr("Id"));
+					relation.b(table.bpd());
+					relation.c("Created By");
+				}
+			}
+
+			ColumnDefinition idColumn = table.bpr("Id");
+
+			// Known modules get links to both the shared Attachments and Notes tables and their
+			// own per-module ones, all joined on "Parent".
+			if (Enumerable.Contains<string>((IEnumerable<string>)moduleSingularNames.Keys, tableName))
+			{
+				ZohoRelation attachmentsRelation = table.j(tableName + "_Attachments");
+				attachmentsRelation.a(true);
+				attachmentsRelation.a(idColumn);
+				attachmentsRelation.b("Attachments");
+				attachmentsRelation.c("Parent");
+				ZohoRelation notesRelation = table.j(tableName + "_Notes");
+				notesRelation.a(true);
+				notesRelation.a(idColumn);
+				notesRelation.b("Notes");
+				notesRelation.c("Parent");
+				// For "Deals" the names built here are "Deals_DealAttachments" and
+				// "Deals_DealNotes".
+				attachmentsRelation = table.j(tableName + "_" + moduleSingularNames[tableName] + "Attachments");
+				attachmentsRelation.a(true);
+				attachmentsRelation.a(idColumn);
+				attachmentsRelation.b(moduleSingularNames[tableName] + "Attachments");
+				attachmentsRelation.c("Parent");
+				notesRelation = table.j(tableName + "_" + moduleSingularNames[tableName] + "Notes");
+				notesRelation.a(true);
+				notesRelation.a(idColumn);
+				notesRelation.b(moduleSingularNames[tableName] + "Notes");
+				notesRelation.c("Parent");
+			}
+
+			// The shared Attachments and Notes tables link their "Parent" column to every known
+			// module that was loaded.
+			if (tableName == "Attachments" || tableName == "Notes")
+			{
+				foreach (string moduleName in moduleSingularNames.Keys)
+					if (this.bo8(moduleName))
+					{
+						ZohoRelation parentRelation = table.i(tableName + "_" + moduleName);
+						parentRelation.a(true);
+						parentRelation.a(table.bpr("Parent"));
+						parentRelation.b(moduleName);
+						parentRelation.c("Id");
+					}
+			}
+
+			if ((table.bpd().EndsWith("Attachments") && table.bpd() != "Attachments") || (table.bpd().EndsWith("Notes") && table.bpd() != "Notes"))
+			{
+				// A per-module Attachments or Notes table links its "Parent" to the parent module
+				// stored on the table when it was created.
+				ZohoRelation ownerRelation = table.i(tableName + "_" + ((TableMetadata)table).f());
+				ownerRelation.a(true);
+				ownerRelation.a(table.bpr("Parent"));
+				ownerRelation.b(((TableMetadata)table).f());
+				ownerRelation.c("Id");
+			}
+
+			string[] relatedModules = new string[12]
+			{
+				"Leads",
+				"Accounts",
+				"Contacts",
+				"Deals",
+				"Campaigns",
+				"Cases",
+				"Products",
+				"Quotes",
+				"Invoices",
+				"SalesOrders",
+				"PurchaseOrders",
+				"Vendors"
+			};
+
+			// Events, Tasks, Calls and Activities all point at these modules through one
+			// polymorphic "RelatedTo" column.
+			if (Enumerable.Contains<string>((IEnumerable<string>)relatedModules, tableName))
+			{
+				ZohoRelation activityRelation = table.j(tableName + "_Events");
+				activityRelation.a(true);
+				activityRelation.a(idColumn);
+				activityRelation.b("Events");
+				activityRelation.c("RelatedTo");
+				activityRelation = table.j(tableName + "_Tasks");
+				activityRelation.a(true);
+				activityRelation.a(idColumn);
+				activityRelation.b("Tasks");
+				activityRelation.c("RelatedTo");
+				activityRelation = table.j(tableName + "_Calls");
+				activityRelation.a(true);
+				activityRelation.a(idColumn);
+				activityRelation.b("Calls");
+				activityRelation.c("RelatedTo");
+				activityRelation = table.j(tableName + "_Activities");
+				activityRelation.a(true);
+				activityRelation.a(idColumn);
+				activityRelation.b("Activities");
+				activityRelation.c("RelatedTo");
+			}
+
+			// For activity tables the same "RelatedTo" column gets one link per loaded related
+			// module, so several links share one source column.
+			if (tableName == "Events" || tableName == "Tasks" || tableName == "Calls" || tableName == "Activities")
+			{
+				ZohoRelation relatedToRelation = table.i(tableName + "_Contact");
+				relatedToRelation.a(true);
+				relatedToRelation.a(table.bpr("Contact"));
+				relatedToRelation.b("Contacts");
+				relatedToRelation.c("Id");
+
+				foreach (string relatedModule in relatedModules)
+					if (this.bo8(relatedModule))
+					{
+						relatedToRelation = table.i(tableName + "_" + relatedModule);
+						relatedToRelation.a(true);
+						relatedToRelation.a(table.bpr("RelatedTo"));
+						relatedToRelation.b(relatedModule);
+						relatedToRelation.c("Id");
+					}
+			}
+
+			if (tableName == "Accounts")
+			{
+				ZohoRelation accountsRelation = table.i(tableName + "_ParentAccount");
+				accountsRelation.a(true);
+				accountsRelation.a(table.bpr("Parent Account"));
+				accountsRelation.b("Accounts");
+				accountsRelation.c("Id");
+				accountsRelation = table.j("Accounts_Deals");
+				accountsRelation.a(true);
+				accountsRelation.a(idColumn);
+				accountsRelation.b("Deals");
+				accountsRelation.c("Account");
+				accountsRelation = table.j("Accounts_Contacts");
+				accountsRelation.a(true);
+				accountsRelation.a(idColumn);
+				accountsRelation.b("Contacts");
+				accountsRelation.c("Account");
+				accountsRelation = table.j("Accounts_ParentAccounts");
+				accountsRelation.a(true);
+				accountsRelation.a(idColumn);
+				accountsRelation.b("Accounts");
+				accountsRelation.c("Parent Account");
+
+				// Links to optional modules are added only when those modules were loaded, since
+				// the target table may not exist in the schema.
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Cases"))
+				{
+					accountsRelation = table.j("Accounts_Cases");
+					accountsRelation.a(true);
+					accountsRelation.a(idColumn);
+					accountsRelation.b("Cases");
+					accountsRelation.c("Account");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Quotes"))
+				{
+					accountsRelation = table.j("Accounts_Quotes");
+					accountsRelation.a(true);
+					accountsRelation.a(idColumn);
+					accountsRelation.b("Quotes");
+					accountsRelation.c("Account");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Invoices"))
+				{
+					accountsRelation = table.j("Accounts_Invoices");
+					accountsRelation.a(true);
+					accountsRelation.a(idColumn);
+					accountsRelation.b("Invoices");
+					accountsRelation.c("Account");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "SalesOrders"))
+				{
+					accountsRelation = table.j("Accounts_SalesOrders");
+					accountsRelation.a(true);
+					accountsRelation.a(idColumn);
+					accountsRelation.b("SalesOrders");
+					accountsRelation.c("Account");
+				}
+			}
+
+			if (tableName == "Contacts")
+			{
+				ZohoRelation contactsRelation = table.i(tableName + "_Account");
+				contactsRelation.a(true);
+				contactsRelation.a(table.bpr("Account"));
+				contactsRelation.b("Accounts");
+				contactsRelation.c("Id");
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Vendors"))
+				{
+					contactsRelation = table.i(tableName + "_Vendor");
+					contactsRelation.a(true);
+					contactsRelation.a(table.bpr("Vendor"));
+					contactsRelation.b("Vendors");
+					contactsRelation.c("Id");
+				}
+
+				contactsRelation = table.j("Contacts_Events_Contact");
+				contactsRelation.a(true);
+				contactsRelation.a(idColumn);
+				contactsRelation.b("Events");
+				contactsRelation.c("Contact");
+				contactsRelation = table.j("Contacts_Tasks_Contact");
+				contactsRelation.a(true);
+				contactsRelation.a(idColumn);
+				contactsRelation.b("Tasks");
+				contactsRelation.c("Contact");
+				contactsRelation = table.j("Contacts_Calls_Contact");
+				contactsRelation.a(true);
+				contactsRelation.a(idColumn);
+				contactsRelation.b("Calls");
+				contactsRelation.c("Contact");
+				contactsRelation = table.j("Contacts_Activities_Contact");
+				contactsRelation.a(true);
+				contactsRelation.a(idColumn);
+				contactsRelation.b("Activities");
+				contactsRelation.c("Contact");
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Cases"))
+				{
+					contactsRelation = table.j("Contacts_Cases");
+					contactsRelation.a(true);
+					contactsRelation.a(idColumn);
+					contactsRelation.b("Cases");
+					contactsRelation.c("RelatedTo");
+				}
+
+				contactsRelation = table.j("Contacts_Deals");
+				contactsRelation.a(true);
+				contactsRelation.a(idColumn);
+				contactsRelation.b("Deals");
+				contactsRelation.c("Contact");
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Quotes"))
+				{
+					contactsRelation = table.j("Contacts_Quotes");
+					contactsRelation.a(true);
+					contactsRelation.a(idColumn);
+					contactsRelation.b("Quotes");
+					contactsRelation.c("Contact");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Invoices"))
+				{
+					contactsRelation = table.j("Contacts_Invoices");
+					contactsRelation.a(true);
+					contactsRelation.a(idColumn);
+					contactsRelation.b("Invoices");
+					contactsRelation.c("Contact");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "SalesOrders"))
+				{
+					contactsRelation = table.j("Contacts_SalesOrders");
+					contactsRelation.a(true);
+					contactsRelation.a(idColumn);
+					contactsRelation.b("SalesOrders");
+					contactsRelation.c("Contact");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "PurchaseOrders"))
+				{
+					contactsRelation = table.j("Contacts_PurchaseOrders");
+					contactsRelation.a(true);
+					contactsRelation.a(idColumn);
+					contactsRelation.b("PurchaseOrders");
+					contactsRelation.c("Contact");
+				}
+			}
+
+			if (tableName == "Deals")
+			{
+				ZohoRelation dealsRelation = table.i(tableName + "_Account");
+				dealsRelation.a(true);
+				dealsRelation.a(table.bpr("Account"));
+				dealsRelation.b("Accounts");
+				dealsRelation.c("Id");
+				dealsRelation = table.i(tableName + "_Contact");
+				dealsRelation.a(true);
+				dealsRelation.a(table.bpr("Contact"));
+				dealsRelation.b("Contacts");
+				dealsRelation.c("Id");
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Cases"))
+				{
+					dealsRelation = table.j(tableName + "_Cases");
+					dealsRelation.a(true);
+					dealsRelation.a(idColumn);
+					dealsRelation.b("Cases");
+					dealsRelation.c("Potential");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Quotes"))
+				{
+					dealsRelation = table.j(tableName + "_Quotes");
+					dealsRelation.a(true);
+					dealsRelation.a(idColumn);
+					dealsRelation.b("Quotes");
+					dealsRelation.c("Potential");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "SalesOrders"))
+				{
+					dealsRelation = table.j(tableName + "_SalesOrders");
+					dealsRelation.a(true);
+					dealsRelation.a(idColumn);
+					dealsRelation.b("SalesOrders");
+					dealsRelation.c("Potential");
+				}
+			}
+
+			if (tableName == "Cases")
+			{
+				ZohoRelation casesRelation = table.i(tableName + "_Account");
+				casesRelation.a(true);
+				casesRelation.a(table.bpr("Account"));
+				casesRelation.b("Accounts");
+				casesRelation.c("Id");
+				casesRelation = table.i(tableName + "_Product");
+				casesRelation.a(true);
+				casesRelation.a(table.bpr("Product"));
+				casesRelation.b("Products");
+				casesRelation.c("Id");
+				// In Cases the contact link uses the "RelatedTo" column rather than a column named
+				// "Contact".
+				casesRelation = table.i(tableName + "_Contact");
+				casesRelation.a(true);
+				casesRelation.a(table.bpr("RelatedTo"));
+				casesRelation.b("Contacts");
+				casesRelation.c("Id");
+				casesRelation = table.i(tableName + "_Deal");
+				casesRelation.a(true);
+				casesRelation.a(table.bpr("Potential"));
+				casesRelation.b("Deals");
+				casesRelation.c("Id");
+			}
+
+			if (tableName == "Solutions")
+			{
+				ZohoRelation solutionsRelation = table.i(tableName + "_Product");
+				solutionsRelation.a(true);
+				solutionsRelation.a(table.bpr("Product"));
+				solutionsRelation.b("Products");
+				solutionsRelation.c("Id");
+			}
+
+			if (tableName == "Products")
+			{
+				ZohoRelation productsRelation = table.i(tableName + "_Vendor");
+				productsRelation.a(true);
+				productsRelation.a(table.bpr("Vendor"));
+				productsRelation.b("Vendors");
+				productsRelation.c("Id");
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Cases"))
+				{
+					productsRelation = table.j(tableName + "_Cases");
+					productsRelation.a(true);
+					productsRelation.a(idColumn);
+					productsRelation.b("Cases");
+					productsRelation.c("Product");
+				}
+
+				productsRelation = table.j(tableName + "_Solutions");
+				productsRelation.a(true);
+				productsRelation.a(idColumn);
+				productsRelation.b("Solutions");
+				productsRelation.c("Product");
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "InvoiceProductDetails"))
+				{
+					productsRelation = table.j(tableName + "_InvoiceProductDetails");
+					productsRelation.a(true);
+					productsRelation.a(idColumn);
+					productsRelation.b("InvoiceProductDetails");
+					productsRelation.c("Product");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "PurchaseOrderProductDetails"))
+				{
+					productsRelation = table.j(tableName + "_PurchaseOrderProductDetails");
+					productsRelation.a(true);
+					productsRelation.a(idColumn);
+					productsRelation.b("PurchaseOrderProductDetails");
+					productsRelation.c("Product");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "QuoteProductDetails"))
+				{
+					productsRelation = table.j(tableName + "_QuoteProductDetails");
+					productsRelation.a(true);
+					productsRelation.a(idColumn);
+					productsRelation.b("QuoteProductDetails");
+					productsRelation.c("Product");
+				}
+
+				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "SalesOrderProductDetails"))
+				{
+					productsRelation = table.j(tableName + "_SalesOrderProductDetails");
+					productsRelation.a(true);
+					productsRelation.a(idColumn);
+					productsRelation.b("SalesOrderProductDetails");
+					productsRelation.c("Product");
+				}
+			}
+
+			if (tableName == "Quotes")
+			{
+				ZohoRelation quotesRelation = table.i(tableName + "_Account");
+				quotesRelation.a(true);
+				quotesRelation.a(table.bpr("Account"));
+				quotesRelation.b("Accounts");
+				quotesRelation.c("Id");
+				quotesRelation = table.i(tableName + "_Contact");
+				quotesRelation.a(true);
+				quotesRelation.a(table.bpr("Contact"));
+				quotesRelation.b("Contacts");
+				quotesRelation.c("Id");
+				quotesRelation = table.i(tableName + "_Deal");
+				quotesRelation.a(true);
+				quotesRelation.a(table.bpr("Potential"));
+				quotesRelation.b("Deals");
+				quotesRelation.c("Id");
+				quotesRelation = table.j(tableName + "_SalesOrders");
+				quotesRelation.a(true);
+				quotesRelation.a(idColumn);
+				quotesRelation.b("SalesOrders");
+				quotesRelation.c("Quote");
+				quotesRelation = table.j(tableName + "_QuoteProductDetails");
+				quotesRelation.a(true);
+				quotesRelation.a(idColumn);
+				quotesRelation.b("QuoteProductDetails");
+				quotesRelation.c("Quote");
+			}
+
+			if (tableName == "Invoices")
+			{
+				ZohoRelation invoicesRelation = table.i(tableName + "_Account");
+				invoicesRelation.a(true);
+				invoicesRelation.a(table.bpr("Account"));
+				invoicesRelation.b("Accounts");
+				invoicesRelation.c("Id");
+				invoicesRelation = table.i(tableName + "_Contact");
+				invoicesRelation.a(true);
+				invoicesRelation.a(table.bpr("Contact"));
+				invoicesRelation.b("Contacts");
+				invoicesRelation.c("Id");
+				invoicesRelation = table.i(tableName + "_SalesOrder");
+				invoicesRelation.a(true);
+				invoicesRelation.a(table.bpr("Sales Order"));
+				invoicesRelation.b("SalesOrders");
+				invoicesRelation.c("Id");
+				invoicesRelation = table.j(tableName + "_InvoiceProductDetails");
+				invoicesRelation.a(true);
+				invoicesRelation.a(idColumn);
+				invoicesRelation.b("InvoiceProductDetails");
+				invoicesRelation.c("Invoice");
+			}
+
+			if (tableName == "SalesOrders")
+			{
+				ZohoRelation salesOrdersRelation = table.i(tableName + "_Account");
+				salesOrdersRelation.a(true);
+				salesOrdersRelation.a(table.bpr("Account"));
+				salesOrdersRelation.b("Accounts");
+				salesOrdersRelation.c("Id");
+				salesOrdersRelation = table.i(tableName + "_Contact");
+				salesOrdersRelation.a(true);
+				salesOrdersRelation.a(table.bpr("Contact"));
+				salesOrdersRelation.b("Contacts");
+				salesOrdersRelation.c("Id");
+				salesOrdersRelation = table.i(tableName + "_Quote");
+				salesOrdersRelation.a(true);
+				salesOrdersRelation.a(table.bpr("Quote"));
+				salesOrdersRelation.b("Quotes");
+				salesOrdersRelation.c("Id");
+				salesOrdersRelation = table.i(tableName + "_Deal");
+				salesOrdersRelation.a(true);
+				salesOrdersRelation.a(table.bpr("Potential"));
+				salesOrdersRelation.b("Deals");
+				salesOrdersRelation.c("Id");
+				salesOrdersRelation = table.j(tableName + "_Invoices");
+				salesOrdersRelation.a(true);
+				salesOrdersRelation.a(idColumn);
+				salesOrdersRelation.b("Invoices");
+				salesOrdersRelation.c("Sales Order");
+				salesOrdersRelation = table.j(tableName + "_SalesOrderProductDetails");
+				salesOrdersRelation.a(true);
+				salesOrdersRelation.a(idColumn);
+				salesOrdersRelation.b("SalesOrderProductDetails");
+				salesOrdersRelation.c("Sales Order");
+			}
+
+			if (tableName == "PurchaseOrders")
+			{
+				ZohoRelation purchaseOrdersRelation = table.i(tableName + "_Contact");
+				purchaseOrdersRelation.a(true);
+				purchaseOrdersRelation.a(table.bpr("Contact"));
+				purchaseOrdersRelation.b("Contacts");
+				purchaseOrdersRelation.c("Id");
+				purchaseOrdersRelation = table.i(tableName + "_Vendor");
+				purchaseOrdersRelation.a(true);
+				purchaseOrdersRelation.a(table.bpr("Vendor"));
+				purchaseOrdersRelation.b("Vendors");
+				purchaseOrdersRelation.c("Id");
+				purchaseOrdersRelation = table.j(tableName + "_PurchaseOrderProductDetails");
+				purchaseOrdersRelation.a(true);
+				purchaseOrdersRelation.a(idColumn);
+				purchaseOrdersRelation.b("PurchaseOrderProductDetails");
+				purchaseOrdersRelation.c("Purchase Order");
+			}
+
+			if (tableName == "Vendors")
+			{
+				ZohoRelation vendorsRelation = table.j(tableName + "_Products");
+				vendorsRelation.a(true);
+				vendorsRelation.a(idColumn);
+				vendorsRelation.b("Products");
+				vendorsRelation.c("Vendor");
+				vendorsRelation = table.j(tableName + "_Contacts");
+				vendorsRelation.a(true);
+				vendorsRelation.a(idColumn);
+				vendorsRelation.b("Contacts");
+				vendorsRelation.c("Vendor");
+				vendorsRelation = table.j(tableName + "_PurchaseOrders");
+				vendorsRelation.a(true);
+				vendorsRelation.a(idColumn);
+				vendorsRelation.b("PurchaseOrders");
+				vendorsRelation.c("Vendor");
+			}
+		}
+
+		/// <summary>
+		/// Users has a fixed column set because its fields are not read from the field list; its
+		/// nested role, profile and audit columns point into sub-objects of each user record.
+		/// </summary>
+		private void AddUserColumns(TableMetadata table)
+		{
+			ColumnMetadata idColumn = this.AddColumn(table, "Id", "id", ZohoNativeType.LongInteger, -1, FilterOperations.b, true);
+			this.AddColumn(table, "Full Name", "full_name", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "First Name", "first_name", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "Last Name", "last_name", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "Signature", "signature", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "Email", "email", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "Status", "status", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Created Time", "created_time", ZohoNativeType.DateTime, 120, FilterOperations.a, false);
+			// The API names here keep the mixed case used by the service ("Modified_Time",
+			// "Isonline"); changing their case would change which key is read.
+			this.AddColumn(table, "Modified Time", "Modified_Time", ZohoNativeType.DateTime, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Alias", "alias", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Confirm", "confirm", ZohoNativeType.Boolean, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Isonline", "Isonline", ZohoNativeType.Boolean, 120, FilterOperations.a, false);
+			this.AddColumn(table, "WebSite", "website", ZohoNativeType.Website, 255, FilterOperations.a, false);
+			this.AddColumn(table, "Mobile", "mobile", ZohoNativeType.Phone, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Phone", "phone", ZohoNativeType.Phone, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Fax", "fax", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Street", "street", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "City", "city", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "State", "state", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "Country", "country", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Country Locale", "country_locale", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Zip", "zip", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Language", "language", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Locale", "locale", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Time Format", "time_format", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "DateTime Format", "date_format", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Timezone", "time_zone", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			// Each nested object gives an id column that can be written and a name column that is
+			// read-only; only the id columns carry links.
+			ColumnMetadata roleColumn = this.AddNestedColumn(table, "Role", "id", "role", ZohoNativeType.LongInteger, 120, false, false);
+			this.AddNestedColumn(table, "Role Name", "name", "role", ZohoNativeType.Text, 120, true, false);
+			ColumnMetadata profileColumn = this.AddNestedColumn(table, "Profile", "id", "profile", ZohoNativeType.LongInteger, 120, false, false);
+			this.AddNestedColumn(table, "Profile Name", "name", "profile", ZohoNativeType.Text, 120, true, false);
+			ColumnMetadata modifiedByColumn = this.AddNestedColumn(table, "Modified By", "id", "Modified_By", ZohoNativeType.LongInteger, 120, false, false);
+			this.AddNestedColumn(table, "Modified By Name", "name", "Modified_By", ZohoNativeType.Text, 120, true, false);
+			ColumnMetadata createdByColumn = this.AddNestedColumn(table, "Created By", "id", "created_by", ZohoNativeType.LongInteger, 120, false, false);
+			this.AddNestedColumn(table, "Created By Name", "name", "created_by", ZohoNativeType.Text, 120, true, false);
+			ZohoRelation relation = table.i("Users_Users_CreatedBy");
+			relation.a(true);
+			relation.a((ColumnDefinition)createdByColumn);
+			relation.b("Users");
+			relation.c("Id");
+			relation = table.i("Users_Users_ModifiedBy");
+			relation.a(true);
+			relation.a((ColumnDefinition)modifiedByColumn);
+			relation.b("Users");
+			relation.c("Id");
+			relation = table.i("Users_Role");
+			relation.a(true);
+			relation.a((ColumnDefinition)roleColumn);
+			relation.b("Roles");
+			relation.c("Id");
+			relation = table.i("Users_Profile");
+			relation.a(true);
+			relation.a((ColumnDefinition)profileColumn);
+			relation.b("Profiles");
+			relation.c("Id");
+			// Users links to itself twice: once from its audit columns to Users.Id, and once from
+			// Id back to other users' audit columns.
+			relation = table.j("Users_User_ModifiedBy");
+			relation.a(true);
+			relation.a((ColumnDefinition)idColumn);
+			relation.b("Users");
+			relation.c("Modified By");
+			relation = table.j("Users_User_CreatedBy");
+			relation.a(true);
+			relation.a((ColumnDefinition)idColumn);
+			relation.b("Users");
+			relation.c("Created By");
+			relation = table.j("Users_Profiles_ModifiedBy");
+			relation.a(true);
+			relation.a((ColumnDefinition)idColumn);
+			relation.b("Profiles");
+			relation.c("Modified By");
+			relation = table.j("Users_Profiles_CreatedBy");
+			relation.a(true);
+			relation.a((ColumnDefinition)idColumn);
+			relation.b("Profiles");
+			relation.c("Created By");
+		}
+
+		private void AddRoleColumns(TableMetadata table)
+		{
+			ColumnMetadata idColumn = this.AddColumn(table, "Id", "id", ZohoNativeType.LongInteger, -1, FilterOperations.b, true);
+			this.AddColumn(table, "Name", "name", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "Display Label", "display_label", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "Admin", "admin_user", ZohoNativeType.Boolean, 120, FilterOperations.a, false);
+			// ReportingTo makes Roles a self-referencing tree, linked in both directions.
+			ColumnMetadata reportingToColumn = this.AddNestedColumn(table, "ReportingTo", "id", "reporting_to", ZohoNativeType.LongInteger, 120, false, false);
+			this.AddNestedColumn(table, "ReportingTo Name", "name", "reporting_to", ZohoNativeType.Text, 120, true, false);
+			ZohoRelation relation = table.i("Roles_Role");
+			relation.a(true);
+			relation.a((ColumnDefinition)reportingToColumn);
+			relation.b("Roles");
+			relation.c("Id");
+			relation = table.j("Roles_Roles");
+			relation.a(true);
+			relation.a((ColumnDefinition)idColumn);
+			relation.b("Roles");
+			relation.c("ReportingTo");
+			relation = table.j("Roles_Users");
+			relation.a(true);
+			relation.a((ColumnDefinition)idColumn);
+			relation.b("Users");
+			relation.c("Role");
+		}
+
+		private void AddProfileColumns(TableMetadata table)
+		{
+			ColumnMetadata idColumn = this.AddColumn(table, "Id", "id", ZohoNativeType.LongInteger, -1, FilterOperations.b, true);
+			this.AddColumn(table, "Name", "name", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "Description", "description", ZohoNativeType.Text, 1000, FilterOperations.a, false);
+			this.AddColumn(table, "Category", "category", ZohoNativeType.Boolean, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Created Time", "created_time", ZohoNativeType.DateTime, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Modified Time", "Modified_Time", ZohoNativeType.DateTime, 120, FilterOperations.a, false);
+			ColumnMetadata modifiedByColumn = this.AddNestedColumn(table, "Modified By To", "id", "modified_by", ZohoNativeType.LongInteger, 120, false, false);
+			this.AddNestedColumn(table, "Modified By Name", "name", "modified_by", ZohoNativeType.Text, 120, true, false);
+			ColumnMetadata createdByColumn = this.AddNestedColumn(table, "Created By To", "id", "created_by", ZohoNativeType.LongInteger, 120, false, false);
+			this.AddNestedColumn(table, "Created By Name", "name", "created_by", ZohoNativeType.Text, 120, true, false);
+			ZohoRelation relation = table.i("Profiles_User_ModifiedBy");
+			relation.a(true);
+			relation.a((ColumnDefinition)modifiedByColumn);
+			relation.b("Users");
+			relation.c("Id");
+			relation = table.i("Profiles_User_Createdby");
+			relation.a(true);
+			relation.a((ColumnDefinition)createdByColumn);
+			relation.b("Users");
+			relation.c("Id");
+			relation = table.j("Profiles_Users");
+			relation.a(true);
+			relation.a((ColumnDefinition)idColumn);
+			relation.b("Users");
+			relation.c("Profile");
+		}
+
+		private void AddTagColumns(TableMetadata table)
+		{
+			// The Id columns of the nested value tables are primary keys but are not filterable,
+			// since these rows are reached only through their parent.
+			bool isPrimaryKey = true;
+			this.AddColumn(table, "Id", "id", ZohoNativeType.LongInteger, -1, FilterOperations.a, isPrimaryKey);
+			this.AddColumn(table, "Name", "name", ZohoNativeType.Text, 120, FilterOperations.a, false);
+		}
+
+		private void AddParticipantColumns(TableMetadata table)
+		{
+			bool isPrimaryKey = true;
+			// Participants take their key from the "participant" value, not from "id".
+			this.AddColumn(table, "Id", "participant", ZohoNativeType.LongInteger, -1, FilterOperations.a, isPrimaryKey);
+			this.AddColumn(table, "Name", "name", ZohoNativeType.Text, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Email", "Email", ZohoNativeType.Text, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Type", "type", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Status", "status", ZohoNativeType.Text, 50, FilterOperations.a, false);
+			this.AddColumn(table, "Invited", "invited", ZohoNativeType.Boolean, 120, FilterOperations.a, false);
+		}
+
+		private void AddCommentColumns(TableMetadata table)
+		{
+			bool isPrimaryKey = true;
+			this.AddColumn(table, "Id", "id", ZohoNativeType.LongInteger, -1, FilterOperations.a, isPrimaryKey);
+			this.AddColumn(table, "Comment", "comment_content", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "Commented By", "commented_by", ZohoNativeType.Text, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Commented Time", "commented_time", ZohoNativeType.DateTime, 120, FilterOperations.a, false);
+		}
+
+		private void AddPricingDetailColumns(TableMetadata table)
+		{
+			bool isPrimaryKey = true;
+			this.AddColumn(table, "Id", "id", ZohoNativeType.LongInteger, -1, FilterOperations.a, isPrimaryKey);
+			this.AddColumn(table, "From Range", "from_range", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			this.AddColumn(table, "To Range", "to_range", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Discount", "discount", ZohoNativeType.Double, 120, FilterOperations.a, false);
+		}
+
+		private void AddProductDetailColumns(TableMetadata table)
+		{
+			bool isPrimaryKey = true;
+			this.AddColumn(table, "Id", "id", ZohoNativeType.LongInteger, -1, FilterOperations.a, isPrimaryKey);
+			ColumnMetadata productColumn = this.AddNestedColumn(table, "Product", "id", "product", ZohoNativeType.LongInteger, 120, false, false);
+			// The product link is added without the flag the other links set, so it differs from
+			// the links made in AddRelations.
+			ZohoRelation relation = table.i(table.bpd() + "_Product");
+			relation.a((ColumnDefinition)productColumn);
+			relation.b("Products");
+			relation.c("Id");
+			this.AddNestedColumn(table, "Product Name", "name", "product", ZohoNativeType.Text, 120, false, false);
+			this.AddNestedColumn(table, "Product Code", "Product_Code", "product", ZohoNativeType.Text, 120, false, false);
+			this.AddColumn(table, "Product Description", "product_description", ZohoNativeType.Text, 255, FilterOperations.a, false);
+			this.AddColumn(table, "List Price", "list_price", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Unit Price", "unit_price", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Quantity", "quantity", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Quantity in Stock", "quantity_in_stock", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Total", "total", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Discount", "Discount", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Total After Discount", "total_after_discount", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Net Total", "net_total", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			this.AddColumn(table, "Tax", "Tax", ZohoNativeType.Double, 120, FilterOperations.a, false);
+			// Line Tax holds a whole JSON array as text, so its size is set to int.MaxValue.
+			this.AddColumn(table, "Line Tax", "line_tax", ZohoNativeType.JsonArray, 2147483647, FilterOperations.a, false);
+		}
+
+		/// <summary>
+		/// apiPath may be dotted; "a.b" becomes the path ["a", "b"] and the value is read from that
+		/// nested object under apiName.
+		/// </summary>
+		private ColumnMetadata AddNestedColumn(TableMetadata table, string name, string apiName, string apiPath, ZohoNativeType nativeType, int size = 120, bool readOnly = false, bool isExtra = false)
+		{
+			ColumnMetadata column = this.AddColumn(table, name, apiName, nativeType, size, FilterOperations.a, false);
+			column.APIPath = apiPath.Split(new char[]{ '.' });
+			column.c(isExtra);
+			// readOnly clears both insert and update rights; isExtra marks the column separately
+			// and is independent of readOnly.
+			column.m(!readOnly);
+			column.n(!readOnly);
+			return column;
+		}
+
+		private ColumnMetadata AddExtraColumn(TableMetadata table, string name, string apiName, ZohoNativeType nativeType, int size = 120, FilterOperations filterOperation = FilterOperations.a, bool updatable = true)
+		{
+			ColumnMetadata column = this.AddColumn(table, name, apiName, nativeType, size, filterOperation, false);
+			column.c(true);
+			column.f(false);
+			column.n(updatable);
+			return column;
+		}
+
+		private ColumnMetadata AddNonWritableColumn(TableMetadata table, string name, string apiName, ZohoNativeType nativeType, int size = 120, FilterOperations filterOperation = FilterOperations.a)
+		{
+			ColumnMetadata column = this.AddColumn(table, name, apiName, nativeType, size, filterOperation, false);
+			column.m(false);
+			column.n(false);
+			return column;
+		}
+
+		/// <summary>
+		/// Creates or fetches the column by name and sets its type and flags; later calls on the
+		/// same name overwrite earlier settings.
+		/// </summary>
+		private ColumnMetadata AddColumn(TableMetadata table, string name, string apiName, ZohoNativeType nativeType, int size = 120, FilterOperations filterOperation = FilterOperations.a, bool isPrimaryKey = false)
+		{
+			ColumnMetadata column = table.f(name);
+			column.ApiName = apiName;
+			column.d((int)nativeType);
+			((ColumnDescriptor)column).a(ToDbType(nativeType));
+			column.s(nativeType == ZohoNativeType.PickList);
+			column.t(nativeType == ZohoNativeType.MultiselectPickList);
+
+			// A primary key is never writable on insert or update and is marked as not nullable,
+			// whatever the caller passes.
+			if (isPrimaryKey)
+			{
+				column.g(true);
+				column.f(false);
+				column.m(false);
+				column.n(false);
+			}
+
+			// Size is applied only to string columns, so the 120 default on numeric, date and
+			// boolean columns has no effect.
+			if (column.bqg() == DbType.String)
+				((ColumnDescriptor)column).a(size);
+
+			// FilterOperations.a means no filtering; any other value turns filtering on with that
+			// operation.
+			if (filterOperation != FilterOperations.a)
+			{
+				column.k(true);
+				column.SupportedFilterOperation = filterOperation;
+			}
+
+			return column;
+		}
+
+		/// <summary>
+		/// These types arrive as one JSON object per value and are stored as text.
+		/// </summary>
+		internal static bool IsObjectLikeType(ZohoNativeType nativeType)
+		{
+			switch (nativeType)
+			{
+				case ZohoNativeType.JsonObject:
+				case ZohoNativeType.Alarm:
+				case ZohoNativeType.RRule:
+				{
+					return true;
+				}
+			}
+
+			return false;
+		}
+
+		/// <summary>
+		/// These types carry several values per field and also map to text.
+		/// </summary>
+		internal static bool IsMultiValueType(ZohoNativeType nativeType)
+		{
+			return nativeType == ZohoNativeType.JsonArray || nativeType == ZohoNativeType.MultiselectPickList;
+		}
+
+		/// <summary>
+		/// Type names must match exactly, including case: "RRULE" and "ALARM" are uppercase, all
+		/// others lowercase. An unknown name throws instead of falling back to text.
+		/// </summary>
+		private static ZohoNativeType ParseNativeType(string typeName)
+		{
+			switch (typeName)
+			{
+				case "text":
+				{
+					return ZohoNativeType.Text;
+				}
+				case "autonumber":
+				{
+					return ZohoNativeType.AutoNumber;
+				}
+				case "integer":
+				{
+					return ZohoNativeType.Integer;
+				}
+				case "longinteger":
+				{
+					return ZohoNativeType.LongInteger;
+				}
+				case "decimal":
+				{
+					return ZohoNativeType.Decimal;
+				}
+				case "percent":
+				{
+					return ZohoNativeType.Percent;
+				}
+				case "currency":
+				{
+					return ZohoNativeType.Currency;
+				}
+				case "double":
+				{
+					return ZohoNativeType.Double;
+				}
+				case "date":
+				{
+					return ZohoNativeType.Date;
+				}
+				case "datetime":
+				{
+					return ZohoNativeType.DateTime;
+				}
+				case "email":
+				{
+					return ZohoNativeType.Email;
+				}
+				case "phone":
+				{
+					return ZohoNativeType.Phone;
+				}
+				case "picklist":
+				{
+					return ZohoNativeType.PickList;
+				}
+				case "multiselectpicklist":
+				{
+					return ZohoNativeType.MultiselectPickList;
+				}
+				case "url":
+				{
+					return ZohoNativeType.URL;
+				}
+				case "textarea":
+				{
+					return ZohoNativeType.TextArea;
+				}
+				case "checkbox":
+				{
+					return ZohoNativeType.CheckBox;
+				}
+				case "boolean":
+				{
+					return ZohoNativeType.Boolean;
+				}
+				case "ownerlookup":
+				{
+					return ZohoNativeType.OwnerLookup;
+				}
+				case "lookup":
+				{
+					return ZohoNativeType.Lookup;
+				}
+				case "userlookup":
+				{
+					return ZohoNativeType.UserLookup;
+				}
+				case "website":
+				{
+					return ZohoNativeType.Website;
+				}
+				case "bigint":
+				{
+					return ZohoNativeType.BigInt;
+				}
+				case "formula":
+				{
+					return ZohoNativeType.Formula;
+				}
+				case "consentlookup":
+				{
+					return ZohoNativeType.ConsentLookup;
+				}
+				case "multiselectlookup":
+				{
+					return ZohoNativeType.MultiSelectLookup;
+				}
+				case "RRULE":
+				{
+					return ZohoNativeType.RRule;
+				}
+				case "subform":
+				{
+					return ZohoNativeType.SubForm;
+				}
+				case "event_reminder":
+				{
+					return ZohoNativeType.EventReminder;
+				}
+				case "ALARM":
+				{
+					return ZohoNativeType.Alarm;
+				}
+				case "profileimage":
+				{
+					return ZohoNativeType.ProfileImage;
+				}
+				case "jsonobject":
+				{
+					return ZohoNativeType.JsonObject;
+				}
+				case "jsonarray":
+				{
+					return ZohoNativeType.JsonArray;
+				}
+			}
+
+			throw new NotSupportedException(string.Format("Zoho native type \'{0}\'.", (object)typeName));
+		}
+
+		/// <summary>
+		/// Lookup and OwnerLookup map to Int64 because they store the referenced record id, while
+		/// UserLookup and the other lookups map to text. A type missing here throws, so each new
+		/// native type needs a case.
+		/// </summary>
+		private static DbType ToDbType(ZohoNativeType nativeType)
+		{
+			switch (nativeType)
+			{
+				case ZohoNativeType.Text:
+				case ZohoNativeType.AutoNumber:
+				case ZohoNativeType.Email:
+				case ZohoNativeType.Phone:
+				case ZohoNativeType.PickList:
+				case ZohoNativeType.MultiselectPickList:
+				case ZohoNativeType.URL:
+				case ZohoNativeType.TextArea:
+				case ZohoNativeType.Website:
+				case ZohoNativeType.Formula:
+				case ZohoNativeType.UserLookup:
+				case ZohoNativeType.ConsentLookup:
+				case ZohoNativeType.MultiSelectLookup:
+				case ZohoNativeType.RRule:
+				case ZohoNativeType.SubForm:
+				case ZohoNativeType.Alarm:
+				case ZohoNativeType.JsonObject:
+				case ZohoNativeType.JsonArray:
+				{
+					return DbType.String;
+				}
+				case ZohoNativeType.OwnerLookup:
+				case ZohoNativeType.Lookup:
+				{
+					return DbType.Int64;
+				}
+				case ZohoNativeType.CheckBox:
+				case ZohoNativeType.Boolean:
+				{
+					return DbType.Boolean;
+				}
+				case ZohoNativeType.Integer:
+				{
+					return DbType.Int32;
+				}
+				case ZohoNativeType.LongInteger:
+				case ZohoNativeType.BigInt:
+				{
+					return DbType.Int64;
+				}
+				case ZohoNativeType.Percent:
+				case ZohoNativeType.Currency:
+				case ZohoNativeType.Double:
+				{
+					return DbType.Double;
+				}
+				case ZohoNativeType.Decimal:
+				{
+					return DbType.Decimal;
+				}
+				case ZohoNativeType.Date:
+				{
+					return DbType.Date;
+				}
+				case ZohoNativeType.DateTime:
+				// Event reminders are kept as a date and time value, not as text.
+				case ZohoNativeType.EventReminder:
+				{
+					return DbType.DateTime;
+				}
+				case ZohoNativeType.ProfileImage:
+				{
+					return DbType.Binary;
+				}
+			}
+
+			throw new InvalidOperationException(string.Format("Unsupported ZohoNativeType \'{0}\'.", nativeType.ToString()));
+		}
+	}
+}
