@@ -1,0 +1,17 @@
+#!/usr/bin/env bash
+# Builds the solution and runs the xunit tests under Mono inside Xvfb; prints 'N passed, N failed'.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+dotnet build Studio.slnx -c Debug -nologo -v q
+runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)
+export MONO_IOMAP=all
+set +e
+xvfb-run -a mono "$runner/xunit.console.exe" tests/bin/Debug/net48/Tests.dll -noshadow -xml tests/bin/results.xml
+rc=$?
+set -e
+python3 - <<'PY'
+import xml.etree.ElementTree as ET
+a = ET.parse('tests/bin/results.xml').getroot().find('assembly')
+print(f"Tests: {a.get('passed')} passed, {a.get('failed')} failed, {a.get('skipped')} skipped")
+PY
+exit $rc
