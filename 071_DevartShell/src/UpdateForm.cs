@@ -423,10 +423,10 @@ namespace Devart.Shell
 		public bool BuyVisible { get; private set; }
 
 		#region Commands
-		public ICommand VersionChangesCommand { get; private set; }
-		public ICommand UpdateCommand { get; private set; }
-		public ICommand BuyCommand { get; private set; }
-		public ICommand ViewClosingCommand { get; private set; }
+		public System.Windows.Input.ICommand VersionChangesCommand { get; private set; }
+		public System.Windows.Input.ICommand UpdateCommand { get; private set; }
+		public System.Windows.Input.ICommand BuyCommand { get; private set; }
+		public System.Windows.Input.ICommand ViewClosingCommand { get; private set; }
 		private void Update()
 		{
 			string url = this.productInfo.GetString(ProductInfoString.ProductPage) + "/download.html";

@@ -3,7 +3,7 @@ namespace Devart.Shell {
   /// Names of menus, popups and toolbars. They serve as keys for bar items and saved toolbar
   /// customization, so keep the values stable.
   /// </summary>
-  internal static class CommandBars {
+  internal static partial class CommandBars {
     /// <summary>
     /// Main menu names carry a "CR" prefix, while popup and toolbar names do not.
     /// </summary>

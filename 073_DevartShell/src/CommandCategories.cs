@@ -2,7 +2,7 @@ namespace Devart.Shell {
   /// <summary>
   /// Category names used to group commands.
   /// </summary>
-  internal static class CommandCategories {
+  internal static partial class CommandCategories {
     public const string File = "File";
     public const string Edit = "Edit";
     public const string View = "View";

@@ -6,7 +6,7 @@ namespace Devart.Shell {
   /// underscores is suppressed.
   /// </summary>
   [SuppressMessage("Microsoft.Naming", "CA1707:IdentifiersShouldNotContainUnderscores", Justification = "These names will be used in the documentation and should be aligned with Visual Studio command names.")]
-  internal static class Commands {
+  internal static partial class Commands {
     public const string HelpShowContents = "ShowContents";
     public const string HelpShowIndex = "ShowIndex";
     public const string HelpShowSearch = "ShowSearch";

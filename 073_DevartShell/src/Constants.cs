@@ -6,7 +6,7 @@ namespace Devart.Shell {
   /// clipboard formats and hierarchy or wizard properties, so changing a value breaks whatever was
   /// stored or registered under the old text, while renaming a member only touches source.
   /// </summary>
-  internal static class Constants {
+  internal static partial class Constants {
 
     /// <summary>
     /// Upper bound on the length of one text line, in characters.

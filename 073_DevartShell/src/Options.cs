@@ -2,7 +2,7 @@ namespace Devart.Shell {
   /// <summary>
   /// Keys of stored option values. Changing a string makes previously saved settings unreachable.
   /// </summary>
-  internal static class Options {
+  internal static partial class Options {
     public const string ShowLineNumbers = "ShowLineNumbers";
     public const string ShowWhiteSpaces = "ShowWhiteSpaces";
     public const string WordWrap = "WordWrap";

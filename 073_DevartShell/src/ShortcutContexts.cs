@@ -2,7 +2,7 @@ namespace Devart.Shell {
   /// <summary>
   /// Contexts in which a shortcut applies.
   /// </summary>
-  internal static class ShortcutContexts {
+  internal static partial class ShortcutContexts {
     public const string TextEditor = "TextEditor";
     public const string Global = "Global";
   }

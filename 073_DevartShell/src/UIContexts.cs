@@ -2,7 +2,7 @@ namespace Devart.Shell {
   /// <summary>
   /// Names of UI contexts.
   /// </summary>
-  internal static class UIContexts {
+  internal static partial class UIContexts {
     public const string Text = "Text";
   }
 }

@@ -1358,7 +1358,7 @@ namespace gp
 			return hierarchyControl.InvokeCommand(command, context);
 		}
 
-		public void Ebs(string commandName, string groupName, Devart.Shell.Core.Interfaces.Services.Command.CommandHandler invokeHandler, Devart.Shell.Core.Interfaces.Services.Command.CommandHandler updateHandler)
+		public void Ebs(string commandName, string groupName, Devart.Shell.CommandHandler invokeHandler, Devart.Shell.CommandHandler updateHandler)
 		{
 			hierarchyControl.RegisterCommandHandlers(commandName, groupName, invokeHandler, updateHandler);
 		}

@@ -3,11 +3,11 @@ namespace Devart.Shell {
 	/// Toolbar, category, context, group and command all use the same text "DataGenerator". They
 	/// stay distinct only through the class that holds them.
 	/// </summary>
-	internal static class CommandBars {
+	internal static partial class CommandBars {
 		public const string ToolbarDataGenerator = "DataGenerator";
 	}
 
-	internal static class CommandCategories {
+	internal static partial class CommandCategories {
 		public const string DataGenerator = "DataGenerator";
 	}
 
@@ -15,11 +15,11 @@ namespace Devart.Shell {
 		public const string DataGenerator = "DataGenerator";
 	}
 
-	internal static class CommandGroups {
+	internal static partial class CommandGroups {
 		public const string DataGenerator = "DataGenerator";
 	}
 
-	internal static class Commands {
+	internal static partial class Commands {
 		public const string DataGenerator = "DataGenerator";
 		public const string DataGeneratorTool = "DataGeneratorTool";
 		/// <summary>

@@ -2,7 +2,7 @@ using System;
 
 namespace Devart.Shell {
 
-	internal static class UIContexts {
+	internal static partial class UIContexts {
 		public const string DataGenerator = "DataGenerator";
 		public static readonly Guid DataGeneratorID = new Guid("{48705354-308C-4AF3-A666-49ECCDB2551C}");
 	}
@@ -11,7 +11,7 @@ namespace Devart.Shell {
 	/// Values here are compared as strings or parsed as GUIDs, so each literal is the identifier
 	/// itself and editing one changes what it matches.
 	/// </summary>
-	internal static class Constants {
+	internal static partial class Constants {
 
 		#region Consctants
 

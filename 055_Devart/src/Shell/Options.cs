@@ -4,7 +4,7 @@ namespace Devart.Shell {
 	/// The group value often differs from the constant name, for example SqlServerProfiler maps to
 	/// "SqlProfiler". The value is what matters.
 	/// </summary>
-	internal static class OptionGroups {
+	internal static partial class OptionGroups {
 		public const string SqlSchemaComparison = "SqlServerSchemaComparison";
 		public const string SqlDataComparison = "SqlServerDataComparison";
 		public const string SqlDataSynchronization = "SqlServerDataSynchronization";
@@ -21,7 +21,7 @@ namespace Devart.Shell {
 	/// <summary>
 	/// Option keys; each value is the stored key, so changing one changes which setting is read.
 	/// </summary>
-	internal static class Options {
+	internal static partial class Options {
 
 		#region SchemaOptions
 

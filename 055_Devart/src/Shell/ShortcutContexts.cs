@@ -1,5 +1,5 @@
 namespace Devart.Shell {
-	internal static class ShortcutContexts {
+	internal static partial class ShortcutContexts {
 		/// <summary>
 		/// This value is "DataGeneration", unlike the "DataGenerator" used by the command
 		/// constants.

@@ -7,7 +7,7 @@ namespace Devart.Shell.Common
 	/// Typed variant; the class constraint allows a null parameter to pass through the cast. Any
 	/// other type throws InvalidCastException on Execute.
 	/// </summary>
-	public class RelayCommand<T> : ICommand where T : class
+	public class RelayCommand<T> : System.Windows.Input.ICommand where T : class
 	{
 		private Action<T> methodToExecute;
 

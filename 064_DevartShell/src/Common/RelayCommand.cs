@@ -7,7 +7,7 @@ namespace Devart.Shell.Common
 	/// ICommand that forwards to delegates. CanExecuteChanged is routed to
 	/// CommandManager.RequerySuggested, so WPF re-queries the state on its own.
 	/// </summary>
-	public class RelayCommand : ICommand
+	public class RelayCommand : System.Windows.Input.ICommand
 	{
 		private Action methodToExecute;
 

@@ -381,7 +381,7 @@ namespace RP
             return ServiceManager.Commands.InvokeCommand("CloseAllButThis", "Standard", null) == Devart.Shell.CommandStatus.Success;
         }
 
-        public ShellTabbedViewController(MEa view)
+        public ShellTabbedViewController(ShellTabbedView view)
             : base(view)
         {
         }

@@ -19,18 +19,18 @@ namespace RP
     {
       // Converted by number, so DockingSide values must match DockingStyle values.
       int style = (int)dockingSide;
-      return new GEr(fDockManager.AddPanel((DockingStyle)style));
+      return new ControlDockPanel(fDockManager.AddPanel((DockingStyle)style));
     }
 
     public IDockPanel AddPanel(Point location)
     {
-      return new GEr(fDockManager.AddPanel(location));
+      return new ControlDockPanel(fDockManager.AddPanel(location));
     }
 
     public void RemovePanel(IDockPanel panel)
     {
       // Only panels created by this adapter (GEr) can be removed; any other panel throws.
-      GEr panelAdapter = (GEr)panel;
+      ControlDockPanel panelAdapter = (ControlDockPanel)panel;
       fDockManager.RemovePanel(panelAdapter.DockPanel);
     }
   }

@@ -12,7 +12,7 @@ namespace RP {
         }
 
         protected override IBaseViewController CreateController() {
-            return new HEZ(this);
+            return new ShellTabbedViewController(this);
         }
 
         /// <summary>

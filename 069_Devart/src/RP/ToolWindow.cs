@@ -127,7 +127,7 @@ namespace RP
 					// A panel shown as an MDI document counts as visible only while its document
 					// is the selected one.
 					if (DockPanel.IsMdiDocument)
-						return ((DockPanel.Parent as DevExpress.XtraBars.Docking2010.DocumentContainer)?.Document as HEl)?.IsSelected ?? false;
+						return ((DockPanel.Parent as DevExpress.XtraBars.Docking2010.DocumentContainer)?.Document as ShellDocument)?.IsSelected ?? false;
 					return true;
 				}
 				return false;

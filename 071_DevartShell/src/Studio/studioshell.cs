@@ -411,9 +411,9 @@ namespace Devart.Shell.Studio
 					}
 					else
 					{
-						props.Image = ProductSplashScreen.CreateSplashImage(parameters);
+						props.Image = fE2I.SplashForm.CreateSplashImage(parameters);
 						splashScreenManager =
-							new DevExpress.XtraSplashScreen.SplashScreenManager(typeof (ProductSplashScreen), props);
+							new DevExpress.XtraSplashScreen.SplashScreenManager(typeof (fE2I.SplashForm), props);
 					}
 				}
 
@@ -442,7 +442,7 @@ namespace Devart.Shell.Studio
 				RegisterCommandHandlers();
 
 				localMainForm.Load += new EventHandler(MainForm_Load);
-				localMainForm.WindowProcedure += new WndProcDelegate(mainForm_WindowProcedure);
+				localMainForm.PreviewWndProc += new WndProcDelegate(mainForm_WindowProcedure);
 				localMainForm.DragEnter += new DragEventHandler(form_DragOver);
 				localMainForm.DragOver += new DragEventHandler(form_DragOver);
 				localMainForm.DragDrop += new DragEventHandler(form_DragDrop);

@@ -6,7 +6,7 @@ namespace Devart.Shell
     /// <summary>
     /// A toolbar, menu or popup holding command bar controls.
     /// </summary>
-    internal interface ICommandBar
+    public interface ICommandBar
     {
         string Name { get; }
         string DisplayName { get; }
@@ -15,6 +15,7 @@ namespace Devart.Shell
         CommandBarType Type { get; }
         Visibility Visibility { get; set; }
         bool Visible { get; set; }
+        ICommandBarControlCollection Controls { get; }
         /// <summary>
         /// The control is created for the command at the given position.
         /// </summary>

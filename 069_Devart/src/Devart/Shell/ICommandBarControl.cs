@@ -3,7 +3,7 @@ namespace Devart.Shell
 	/// <summary>
 	/// Common state of a control placed on a command bar.
 	/// </summary>
-	internal interface ICommandBarControl
+	public interface ICommandBarControl
 	{
 		bool CaptionVisible { get; set; }
 		string Caption { get; set; }
@@ -14,6 +14,7 @@ namespace Devart.Shell
 		string ToolTip { get; set; }
 		CommandBarControlType Type { get; }
 		bool Visible { get; set; }
+		ICommandBar ParentBar { get; }
 
 	}
 }

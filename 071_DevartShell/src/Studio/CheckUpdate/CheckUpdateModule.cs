@@ -11,7 +11,7 @@ using Devart.Shell.UI.Core.Helpers;
 using DevExpress.Utils;
 using Devart.Shell.UI.XtraEditors;
 using C8g0;
-using CommandHandler = Devart.Shell.Core.Interfaces.Services.Command.CommandHandler;
+using CommandHandler = Devart.Shell.CommandHandler;
 using ModuleBase = Devart.Shell.Common.ModuleBase;
 
 namespace Devart.Shell.Studio.CheckUpdate

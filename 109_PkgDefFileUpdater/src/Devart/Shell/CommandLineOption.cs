@@ -17,7 +17,7 @@ namespace Devart.Shell
 	/// </remarks>
 	/// <version>1.0.1, 10.03.2006</version>
     [global::System.Serializable]
-    public class CommandLineUsageException : Exception
+    public partial class CommandLineUsageException : Exception
     {
 		/// <summary>
 		///    Public constructor.

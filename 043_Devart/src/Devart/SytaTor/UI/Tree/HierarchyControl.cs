@@ -576,7 +576,7 @@ namespace Devart.SytaTor.UI.Tree
 			this.updatingCommands = false;
 		}
 
-		public void RegisterCommandHandlers(string commandName, string commandGroup, Devart.Shell.Core.Interfaces.Services.Command.CommandHandler invoke, Devart.Shell.Core.Interfaces.Services.Command.CommandHandler update)
+		public void RegisterCommandHandlers(string commandName, string commandGroup, Devart.Shell.CommandHandler invoke, Devart.Shell.CommandHandler update)
 		{
 			throw new InvalidOperationException();
 		}

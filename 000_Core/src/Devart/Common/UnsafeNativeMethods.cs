@@ -1,0 +1,262 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace Devart.Common
+{
+  /// <summary>
+  /// The Windows API calls of the shell: windows, focus, messages, hooks, keyboard, console and
+  /// process. Where callers hand a handle in as a number (0) as well as an IntPtr, both forms are
+  /// declared.
+  /// </summary>
+  public static class UnsafeNativeMethods
+  {
+    public const int HC_ACTION = 0;
+    public const int WH_KEYBOARD = 2;
+    public const int WH_CALLWNDPROC = 4;
+    public const int WM_CREATE = 0x0001;
+    public const int WM_DESTROY = 0x0002;
+
+    /// <summary>
+    /// A hook procedure of SetWindowsHookEx.
+    /// </summary>
+    public delegate int Hook(int code, IntPtr wParam, IntPtr lParam);
+
+    /// <summary>
+    /// A callback of EnumThreadWindows; the data is the object handed to the call.
+    /// </summary>
+    public delegate bool EnumWindowsCallback2(IntPtr hwnd, ref object data);
+
+    /// <summary>
+    /// A hook handle that removes its hook when released. It converts to and from the IntPtr that
+    /// SetWindowsHookEx answers.
+    /// </summary>
+    public sealed class SafeHookHandle : SafeHandle
+    {
+      public SafeHookHandle()
+        : base(IntPtr.Zero, true)
+      {
+      }
+
+      public SafeHookHandle(IntPtr handle)
+        : base(IntPtr.Zero, true)
+      {
+        SetHandle(handle);
+      }
+
+      /// <summary>
+      /// A handle of no hook, which CallNextHookEx accepts.
+      /// </summary>
+      public static SafeHookHandle Zero
+      {
+        get { return new SafeHookHandle(); }
+      }
+
+      public override bool IsInvalid
+      {
+        get { return handle == IntPtr.Zero; }
+      }
+
+      public static implicit operator SafeHookHandle(IntPtr handle)
+      {
+        return new SafeHookHandle(handle);
+      }
+
+      public static implicit operator IntPtr(SafeHookHandle handle)
+      {
+        return handle == null ? IntPtr.Zero : handle.DangerousGetHandle();
+      }
+
+      protected override bool ReleaseHandle()
+      {
+        return UnhookWindowsHookEx(handle);
+      }
+    }
+
+    [DllImport("user32.dll", SetLastError = true)]
+    public static extern IntPtr SetWindowsHookEx(int idHook, Hook lpfn, IntPtr hMod, int dwThreadId);
+
+    [DllImport("user32.dll", SetLastError = true)]
+    public static extern IntPtr SetWindowsHookEx(int idHook, Hook lpfn, int hMod, int dwThreadId);
+
+    [DllImport("user32.dll")]
+    public static extern bool UnhookWindowsHookEx(IntPtr hhk);
+
+    [DllImport("user32.dll")]
+    public static extern int CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
+
+    [DllImport("user32.dll")]
+    public static extern int CallNextHookEx(SafeHookHandle hhk, int nCode, IntPtr wParam, IntPtr lParam);
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto)]
+    public static extern int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam);
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto)]
+    public static extern int SendMessage(IntPtr hWnd, int msg, int wParam, ref NativeMethods.COPYDATASTRUCT lParam);
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto)]
+    public static extern bool PostMessage(IntPtr hWnd, int msg, int wParam, int lParam);
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto)]
+    public static extern bool PeekMessage(ref NativeMethods.Message msg, IntPtr hWnd, uint messageFilterMin, uint messageFilterMax, uint flags);
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto)]
+    public static extern bool PeekMessage(ref NativeMethods.Message msg, int hWnd, uint messageFilterMin, uint messageFilterMax, uint flags);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr GetFocus();
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr SetFocus(IntPtr hWnd);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr GetActiveWindow();
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr GetForegroundWindow();
+
+    [DllImport("user32.dll")]
+    public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr GetDesktopWindow();
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr GetParent(IntPtr hWnd);
+
+    [DllImport("user32.dll", SetLastError = true)]
+    public static extern IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr GetAncestor(IntPtr hWnd, int flags);
+
+    [DllImport("user32.dll")]
+    public static extern bool IsWindow(IntPtr hWnd);
+
+    [DllImport("user32.dll")]
+    public static extern bool IsWindowEnabled(IntPtr hWnd);
+
+    [DllImport("user32.dll")]
+    public static extern int IsWindowVisible(IntPtr hWnd);
+
+    [DllImport("user32.dll")]
+    public static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
+
+    [DllImport("user32.dll")]
+    public static extern bool ShowScrollBar(IntPtr hWnd, int wBar, bool bShow);
+
+    [DllImport("user32.dll", SetLastError = true)]
+    public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags);
+
+    [DllImport("user32.dll")]
+    public static extern bool GetWindowRect(IntPtr hWnd, ref NativeMethods.RECT rect);
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto)]
+    public static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
+    [DllImport("user32.dll")]
+    public static extern bool RedrawWindow(IntPtr hWnd, IntPtr lprcUpdate, IntPtr hrgnUpdate, uint flags);
+
+    [DllImport("user32.dll")]
+    public static extern bool DestroyWindow(IntPtr hWnd);
+
+    [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+    public static extern IntPtr FindWindowW(string lpClassName, string lpWindowName);
+
+    [DllImport("user32.dll")]
+    public static extern int GetWindowThreadProcessId(IntPtr hWnd, ref int processId);
+
+    [DllImport("user32.dll")]
+    public static extern bool EnumThreadWindows(int threadId, EnumWindowsCallback2 callback, ref object data);
+
+    [DllImport("user32.dll")]
+    public static extern int GetSystemMetrics(int index);
+
+    [DllImport("user32.dll")]
+    public static extern bool MessageBeep(uint type);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr GetSystemMenu(IntPtr hWnd, bool revert);
+
+    [DllImport("user32.dll")]
+    public static extern int EnableMenuItem(IntPtr hMenu, uint itemId, uint enable);
+
+    [DllImport("user32.dll")]
+    public static extern bool SetProcessDPIAware();
+
+    [DllImport("user32.dll")]
+    public static extern bool DestroyIcon(IntPtr hIcon);
+
+    [DllImport("user32.dll")]
+    public static extern short GetAsyncKeyState(int virtualKey);
+
+    [DllImport("user32.dll")]
+    public static extern int GetKeyboardState(byte[] keyState);
+
+    [DllImport("user32.dll")]
+    public static extern uint GetKeyboardLayout(uint threadId);
+
+    [DllImport("user32.dll")]
+    public static extern int ToUnicodeEx(uint virtualKey, uint scanCode, byte[] keyState, [Out, MarshalAs(UnmanagedType.LPArray)] char[] buffer, int bufferSize, uint flags, uint layout);
+
+    [DllImport("gdi32.dll", CharSet = CharSet.Unicode)]
+    public static extern IntPtr CreateDC(string lpszDriver, string lpszDevice, string lpszOutput, IntPtr lpInitData);
+
+    [DllImport("gdi32.dll")]
+    public static extern int GetDeviceCaps(IntPtr hdc, int index);
+
+    [DllImport("user32.dll")]
+    public static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
+
+    [DllImport("shell32.dll")]
+    public static extern int DragQueryFileW(IntPtr hDrop, int file, byte[] buffer, int size);
+
+    [DllImport("shell32.dll")]
+    public static extern void DragFinish(IntPtr hDrop);
+
+    [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+    public static extern IntPtr SHGetFileInfo(string path, uint fileAttributes, ref NativeMethods.SHFILEINFO info, uint size, uint flags);
+
+    [DllImport("kernel32.dll")]
+    public static extern int GetCurrentThreadId();
+
+    [DllImport("kernel32.dll")]
+    public static extern IntPtr GetCurrentProcess();
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool TerminateProcess(IntPtr process, uint exitCode);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool IsWow64Process(IntPtr process, ref bool wow64Process);
+
+    [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+    public static extern IntPtr LoadLibraryW(string fileName);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern IntPtr LoadLibraryW(IntPtr fileName);
+
+    [DllImport("kernel32.dll")]
+    public static extern uint GetLastError();
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool AttachConsole(uint processId);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool AllocConsole();
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool FreeConsole();
+
+    [DllImport("kernel32.dll")]
+    public static extern void GetSystemInfo(ref NativeMethods.SYSTEMINFO info);
+
+    [DllImport("kernel32.dll")]
+    public static extern void GetNativeSystemInfo(ref NativeMethods.SYSTEMINFO info);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool GlobalMemoryStatusEx(ref NativeMethods.MEMORYSTATUSEX buffer);
+
+    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
+    public static extern void _fpreset();
+  }
+}

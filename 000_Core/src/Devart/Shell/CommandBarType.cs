@@ -1,0 +1,47 @@
+namespace Devart.Shell
+{
+  /// <summary>
+  /// The kind of a command bar. The values are distinct, since the command bar services create the
+  /// bar to show by switching on them; 1, 2 and 3 are the values that callers also write as numbers
+  /// (a submenu, a popup menu, a toolbar).
+  /// </summary>
+  public enum CommandBarType
+  {
+    /// <summary>The main menu bar.</summary>
+    MenuBar = 0,
+    /// <summary>A submenu of another bar.</summary>
+    Menu = 1,
+    /// <summary>A popup menu opened from another bar or a window.</summary>
+    PopupMenu = 2,
+    /// <summary>A toolbar docked in the main window or a tool window.</summary>
+    ToolBar = 3,
+    /// <summary>A context menu shown by a window.</summary>
+    ContextMenu = 4,
+    /// <summary>The status bar.</summary>
+    StatusBar = 5,
+    PopupListBar = 6,
+    MainMenu = 7,
+    Popup = 8,
+    SubPopup = 9,
+    Bar = 10,
+    Docked = 11,
+    Dropdown = 12,
+    DropDownList = 13,
+    Float = 14,
+    ListContainer = 15,
+    MenuContainer = 16,
+    MenuPopup = 17,
+    PopupBar = 18,
+    PopupList = 19,
+    Separator = 20,
+    Shortcut = 21,
+    ShortcutMenu = 22,
+    StandardBar = 23,
+    SubMenu = 24,
+    Toolbox = 25,
+    ToolWindow = 26,
+    ToolWindowToolbar = 27,
+    VisualStudioToolBar = 28,
+    Toolbar = ToolBar
+  }
+}

@@ -1,0 +1,15 @@
+namespace Devart.Shell
+{
+  /// <summary>
+  /// An operation that runs in the background and that the async operation service keeps by name
+  /// until it is done, so that it can be cancelled when the shell closes.
+  /// </summary>
+  public interface IAsyncOperation
+  {
+    string Name { get; }
+
+    bool IsDone { get; }
+
+    void Cancel();
+  }
+}

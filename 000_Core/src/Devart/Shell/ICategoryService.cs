@@ -1,0 +1,24 @@
+using System;
+
+namespace Devart.Shell
+{
+  /// <summary>The category providers of the containers, and the changes of any of their categories.</summary>
+  public interface ICategoryService
+  {
+    event EventHandler<EventArgs<ICategory>> CategoryAdded;
+
+    event EventHandler<EventArgs<ICategory>> CategoryRemoved;
+
+    event EventHandler<EventArgs<ICategory>> CategoryChanged;
+
+    ICategoryProvider GetCategoryProvider(Guid containerId);
+
+    ICategoryProvider GetCategoryProviderByCategory(Guid categoryId);
+
+    ICategoryImageProvider GetCategoryImageProvider(Guid containerId);
+
+    ICategoryImageProvider GetCategoryImageProviderByCategory(Guid categoryId);
+
+    ICategory GetCategory(Guid categoryId);
+  }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+
+namespace Devart.Shell
+{
+  /// <summary>
+  /// Knows the commands of the console mode and the providers that carry them out. The map of
+  /// commands to providers is built from the exported providers and kept in the UI cache.
+  /// </summary>
+  public interface ICommandLineService : IService, ICacheable, IDisposable
+  {
+    /// <summary>
+    /// The commands that a provider is registered for.
+    /// </summary>
+    IEnumerable<string> Arguments { get; }
+
+    void Load();
+
+    /// <summary>
+    /// Creates the provider of the command; null for an empty command. An unknown command throws
+    /// CommandLineUsageException.
+    /// </summary>
+    ICommandLineProvider GetCommandLineProvider(string argument);
+  }
+}

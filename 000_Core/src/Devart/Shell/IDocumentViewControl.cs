@@ -1,0 +1,24 @@
+using System;
+using System.Xml;
+
+namespace Devart.Shell
+{
+  /// <summary>
+  /// The control that shows a document view. It knows its document, reports its own changes and
+  /// can write its state to XML and read it back.
+  /// </summary>
+  public interface IDocumentViewControl : IDisposable
+  {
+    IDocument Document { get; set; }
+
+    bool HasDataToSerialize { get; }
+
+    bool Modified { get; set; }
+
+    event EventHandler Changed;
+
+    void LoadFromXml(XmlReader reader);
+
+    void SaveToXml(XmlWriter writer, bool isUndo = false);
+  }
+}

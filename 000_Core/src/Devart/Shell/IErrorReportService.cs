@@ -1,0 +1,15 @@
+using System;
+
+namespace Devart.Shell
+{
+  /// <summary>The shell's handling of unhandled exceptions, which the parts' error handlers join.</summary>
+  public interface IErrorReportService
+  {
+    void AddErrorHandler(IErrorHandler handler);
+
+    void RemoveErrorHandler(IErrorHandler handler);
+
+    /// <summary>True when some error handler takes the exception for an expected failure to show as a message.</summary>
+    bool IsMessageException(object sender, Exception ex);
+  }
+}

@@ -1,0 +1,61 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Devart.Shell
+{
+  /// <summary>
+  /// A node of a hierarchy (database explorer, project, snippets...): the object it stands for,
+  /// how it is shown, and what the user may do with it.
+  /// </summary>
+  public interface INode
+  {
+    /// <summary>The object the node stands for.</summary>
+    object NodeObject { get; }
+
+    INode ParentNode { get; set; }
+
+    IHierarchy ParentHierarchy { get; }
+
+    /// <summary>A hierarchy shown below this node, or null.</summary>
+    IHierarchy NestedHierarchy { get; }
+
+    bool HasNestedHierarchy { get; }
+
+    string Text { get; }
+
+    string DisplayText { get; }
+
+    string EditText { get; set; }
+
+    string ToolTip { get; }
+
+    int IconIndex { get; }
+
+    Image Image { get; }
+
+    int OverlayIndex { get; }
+
+    Font Font { get; }
+
+    bool CanDeleteNode { get; }
+
+    bool CanEditText { get; }
+
+    bool HasDataObject { get; }
+
+    bool HasReferences { get; }
+
+    bool IsAlwaysLeaf { get; set; }
+
+    bool IsExpanded { get; set; }
+
+    bool ConfirmDeleteNode();
+
+    IDataObject CreateDataObject();
+
+    void OnDelete(bool deleteNodeObject);
+
+    /// <summary>Handles a double click; true when handled.</summary>
+    bool OnDoubleClick();
+  }
+}

@@ -1,0 +1,31 @@
+using System;
+
+namespace Devart.Shell
+{
+  /// <summary>
+  /// A project open in the shell: a hierarchy of items kept in a project file.
+  /// </summary>
+  public interface IProject : IHierarchy
+  {
+    string Name { get; }
+
+    /// <summary>The path of the project file.</summary>
+    string ProjectPath { get; }
+
+    /// <summary>The project factory that created the project.</summary>
+    Guid FactoryId { get; }
+
+    bool IsNew { get; }
+
+    bool Modified { get; }
+
+    /// <summary>Saves the project to <paramref name="projectPath"/>.</summary>
+    void Save(string projectPath);
+
+    /// <summary>Called when the project is about to close; it may change how it is saved.</summary>
+    void OnClosing(ref SaveOptions saveOptions);
+
+    /// <summary>The item of a file or object moniker; with <paramref name="recursive"/>, in all folders.</summary>
+    INode GetItemByMoniker(string moniker, bool recursive);
+  }
+}

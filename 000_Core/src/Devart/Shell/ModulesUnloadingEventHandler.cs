@@ -1,0 +1,7 @@
+namespace Devart.Shell
+{
+  /// <summary>
+  /// Handles the moment before the shell unloads its modules.
+  /// </summary>
+  public delegate void ModulesUnloadingEventHandler();
+}

@@ -1,0 +1,7 @@
+namespace Devart.Shell
+{
+  /// <summary>
+  /// Handles a project event of the project service (added, removed, saved, made current).
+  /// </summary>
+  public delegate void ProjectEventHandler(IProject project);
+}

@@ -1,0 +1,13 @@
+namespace RP
+{
+  /// <summary>
+  /// What an output pane action does.
+  /// </summary>
+  internal enum DPH
+  {
+    PaneOut,
+    PaneErrorOut,
+    PaneActivate,
+    PaneClear
+  }
+}

@@ -1,0 +1,9 @@
+namespace RP
+{
+  /// <summary>
+  /// The kind of a deferred shell action handed to an ActionHandler.
+  /// </summary>
+  internal enum gEx
+  {
+  }
+}

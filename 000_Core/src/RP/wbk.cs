@@ -1,0 +1,13 @@
+using DevExpress.Utils;
+
+namespace RP
+{
+  /// <summary>
+  /// Supplies the tooltip of an object when a tooltip controller is about to show one; false
+  /// leaves the default tooltip.
+  /// </summary>
+  internal interface wbk
+  {
+    bool fmek(ToolTipControllerShowEventArgs toolTipShowEventArgs);
+  }
+}

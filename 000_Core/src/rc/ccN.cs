@@ -1,0 +1,13 @@
+namespace rc
+{
+  /// <summary>
+  /// The display data of a command that bar controls copy: its image and which parts of its
+  /// state follow later changes.
+  /// </summary>
+  internal interface ccN
+  {
+    int ImageIndex { get; }
+
+    DeC Behaviour { get; }
+  }
+}

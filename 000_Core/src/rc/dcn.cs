@@ -1,0 +1,16 @@
+namespace rc
+{
+  /// <summary>
+  /// A control entry of a command bar description; entries are ordered by Position beside
+  /// nested bar descriptions (CommandBarInfo).
+  /// </summary>
+  internal sealed class dcn
+  {
+    public int Position;
+
+    public dcn(int position)
+    {
+      this.Position = position;
+    }
+  }
+}

@@ -1,0 +1,165 @@
+// Stand-in for the DevExpress.Skins skin registry: named skins whose colours come from the system colours, and the form skin switch.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using DevExpress.LookAndFeel;
+
+namespace DevExpress.Skins
+{
+  public interface ISkinProvider
+  {
+    string SkinName { get; }
+  }
+
+  public static class CommonColors
+  {
+    public const string Control = "Control";
+    public const string ControlText = "ControlText";
+    public const string Window = "Window";
+    public const string WindowText = "WindowText";
+    public const string Highlight = "Highlight";
+    public const string HighlightText = "HighlightText";
+    public const string DisabledText = "DisabledText";
+    public const string DisabledControl = "DisabledControl";
+    public const string InfoText = "Info";
+    public const string HotTrackedColor = "HotTrackedColor";
+    public const string Critical = "Critical";
+    public const string Warning = "Warning";
+    public const string Information = "Information";
+    public const string Question = "Question";
+  }
+
+  public class SkinColorCollection
+  {
+    private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>(StringComparer.OrdinalIgnoreCase);
+
+    public Color this[string name]
+    {
+      get
+      {
+        Color color;
+        if (colors.TryGetValue(name, out color))
+          return color;
+        Color system = Color.FromName(name);
+        return system.IsKnownColor ? system : Color.Empty;
+      }
+      set { colors[name] = value; }
+    }
+
+    public Color GetColor(string name)
+    {
+      return this[name];
+    }
+
+    public Color GetColor(string name, Color defaultColor)
+    {
+      Color color = this[name];
+      return color.IsEmpty ? defaultColor : color;
+    }
+  }
+
+  public class SkinElement
+  {
+    public SkinElement(string name)
+    {
+      Name = name;
+    }
+
+    public string Name { get; private set; }
+
+    public SkinColorCollection Properties { get; } = new SkinColorCollection();
+
+    public Color Color { get; set; }
+  }
+
+  public class Skin
+  {
+    private readonly Dictionary<string, SkinElement> elements = new Dictionary<string, SkinElement>();
+    private readonly SkinColorCollection colors = new SkinColorCollection();
+
+    public Skin(string name)
+    {
+      Name = name;
+    }
+
+    public string Name { get; private set; }
+
+    public SkinColorCollection Colors
+    {
+      get { return colors; }
+    }
+
+    public SkinColorCollection Properties { get; } = new SkinColorCollection();
+
+    public SkinElement this[string name]
+    {
+      get
+      {
+        SkinElement element;
+        if (!elements.TryGetValue(name, out element))
+          elements[name] = element = new SkinElement(name);
+        return element;
+      }
+    }
+
+    public Color GetSystemColor(Color color)
+    {
+      return color;
+    }
+  }
+
+  public static class CommonSkins
+  {
+    public const string SkinForm = "Form";
+    public const string SkinButton = "Button";
+    public const string SkinLabelLine = "LabelLine";
+
+    public static Skin GetSkin(UserLookAndFeel lookAndFeel)
+    {
+      return SkinManager.GetSkin(lookAndFeel == null ? UserLookAndFeel.Default.ActiveSkinName : lookAndFeel.ActiveSkinName);
+    }
+
+    public static Skin GetSkin(ISkinProvider provider)
+    {
+      return SkinManager.GetSkin(provider == null ? UserLookAndFeel.Default.ActiveSkinName : provider.SkinName);
+    }
+  }
+
+  public static class SkinManager
+  {
+    private static readonly Dictionary<string, Skin> skins = new Dictionary<string, Skin>();
+    private static bool allowFormSkins;
+
+    public static bool AllowFormSkins
+    {
+      get { return allowFormSkins; }
+    }
+
+    public static void EnableFormSkins()
+    {
+      allowFormSkins = true;
+    }
+
+    public static void DisableFormSkins()
+    {
+      allowFormSkins = false;
+    }
+
+    public static void EnableMdiFormSkins()
+    {
+    }
+
+    public static Skin GetSkin(string name)
+    {
+      name = name ?? string.Empty;
+      Skin skin;
+      if (!skins.TryGetValue(name, out skin))
+        skins[name] = skin = new Skin(name);
+      return skin;
+    }
+
+    public static void RegisterAssembly(System.Reflection.Assembly assembly)
+    {
+    }
+  }
+}

@@ -1,0 +1,414 @@
+// Stand-in for the DevExpress.Utils tool tips (ToolTipController, SuperToolTip and their items and event data), shown through a WinForms ToolTip.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Text;
+using System.Windows.Forms;
+
+namespace DevExpress.Utils
+{
+  public class ToolTipItemImageOptions
+  {
+    public Image Image { get; set; }
+
+    public int ImageIndex { get; set; } = -1;
+
+    /// <summary>The image list ImageIndex points into.</summary>
+    public object Images { get; set; }
+  }
+
+  public class BaseToolTipItem
+  {
+    public virtual string GetText()
+    {
+      return string.Empty;
+    }
+  }
+
+  public class ToolTipItem : BaseToolTipItem
+  {
+    private readonly ToolTipItemImageOptions imageOptions = new ToolTipItemImageOptions();
+
+    public ToolTipItem()
+    {
+    }
+
+    public ToolTipItem(string text)
+    {
+      Text = text;
+    }
+
+    public string Text { get; set; }
+
+    public Image Image
+    {
+      get { return imageOptions.Image; }
+      set { imageOptions.Image = value; }
+    }
+
+    public ToolTipItemImageOptions ImageOptions
+    {
+      get { return imageOptions; }
+    }
+
+    public bool AllowHtmlText { get; set; }
+
+    public int LeftIndent { get; set; }
+
+    public AppearanceObject Appearance { get; } = new AppearanceObject();
+
+    public override string GetText()
+    {
+      return Text ?? string.Empty;
+    }
+  }
+
+  public class ToolTipTitleItem : ToolTipItem
+  {
+    public ToolTipTitleItem()
+    {
+    }
+
+    public ToolTipTitleItem(string text) : base(text)
+    {
+    }
+  }
+
+  public class ToolTipSeparatorItem : BaseToolTipItem
+  {
+  }
+
+  public class ToolTipItemCollection : List<BaseToolTipItem>
+  {
+    public ToolTipItem Add(string text)
+    {
+      ToolTipItem item = new ToolTipItem(text);
+      Add(item);
+      return item;
+    }
+
+    public ToolTipTitleItem AddTitle(string text)
+    {
+      ToolTipTitleItem item = new ToolTipTitleItem(text);
+      Add(item);
+      return item;
+    }
+
+    public void AddSeparator()
+    {
+      Add(new ToolTipSeparatorItem());
+    }
+  }
+
+  public class SuperToolTip
+  {
+    private readonly ToolTipItemCollection items = new ToolTipItemCollection();
+
+    public ToolTipItemCollection Items
+    {
+      get { return items; }
+    }
+
+    public int MaxWidth { get; set; }
+
+    public bool AllowHtmlText { get; set; }
+
+    public bool IsEmpty
+    {
+      get { return items.Count == 0; }
+    }
+
+    public static SuperToolTip FromText(string text)
+    {
+      SuperToolTip tip = new SuperToolTip();
+      tip.Items.Add(text);
+      return tip;
+    }
+
+    /// <summary>The items' texts, one a line, as a plain tool tip shows them.</summary>
+    public string GetText()
+    {
+      StringBuilder text = new StringBuilder();
+      foreach (BaseToolTipItem item in items)
+      {
+        string line = item.GetText();
+        if (line.Length == 0)
+          continue;
+        if (text.Length > 0)
+          text.AppendLine();
+        text.Append(line);
+      }
+      return text.ToString();
+    }
+  }
+
+  public class ToolTipControllerShowEventArgs : EventArgs
+  {
+    public ToolTipControllerShowEventArgs()
+    {
+      Show = true;
+    }
+
+    public ToolTipControllerShowEventArgs(Control control, object selectedObject, string toolTip) : this()
+    {
+      SelectedControl = control;
+      SelectedObject = selectedObject;
+      ToolTip = toolTip;
+    }
+
+    public Control SelectedControl { get; set; }
+
+    public object SelectedObject { get; set; }
+
+    public string ToolTip { get; set; }
+
+    public string Title { get; set; }
+
+    public SuperToolTip SuperTip { get; set; }
+
+    public bool Show { get; set; }
+
+    public bool ShowBeak { get; set; }
+
+    public ToolTipLocation ToolTipLocation { get; set; }
+
+    public ToolTipType ToolTipType { get; set; }
+
+    public ToolTipIconType IconType { get; set; }
+
+    public bool AllowHtmlText { get; set; }
+
+    public int AutoHide { get; set; }
+  }
+
+  public delegate void ToolTipControllerBeforeShowEventHandler(object sender, ToolTipControllerShowEventArgs e);
+
+  public class ToolTipControlInfo
+  {
+    public ToolTipControlInfo()
+    {
+    }
+
+    public ToolTipControlInfo(object obj, string text)
+    {
+      Object = obj;
+      Text = text;
+    }
+
+    public object Object { get; set; }
+
+    public string Text { get; set; }
+
+    public string Title { get; set; }
+
+    public SuperToolTip SuperTip { get; set; }
+
+    public ToolTipType ToolTipType { get; set; }
+
+    public ToolTipLocation ToolTipLocation { get; set; }
+  }
+
+  public class ToolTipControllerGetActiveObjectInfoEventArgs : EventArgs
+  {
+    public ToolTipControllerGetActiveObjectInfoEventArgs(Control control, object selectedObject, Point controlMousePosition)
+    {
+      SelectedControl = control;
+      SelectedObject = selectedObject;
+      ControlMousePosition = controlMousePosition;
+    }
+
+    public Control SelectedControl { get; private set; }
+
+    public object SelectedObject { get; private set; }
+
+    public Point ControlMousePosition { get; private set; }
+
+    public ToolTipControlInfo Info { get; set; }
+  }
+
+  public delegate void ToolTipControllerGetActiveObjectInfoEventHandler(object sender, ToolTipControllerGetActiveObjectInfoEventArgs e);
+
+  public class ToolTipController : Component
+  {
+    private static ToolTipController defaultController;
+    private readonly ToolTip toolTip = new ToolTip();
+    private readonly Dictionary<Control, string> texts = new Dictionary<Control, string>();
+
+    public event ToolTipControllerBeforeShowEventHandler BeforeShow;
+
+    public event ToolTipControllerGetActiveObjectInfoEventHandler GetActiveObjectInfo;
+
+    public event EventHandler Hide;
+
+    public ToolTipController()
+    {
+      toolTip.Popup += OnPopup;
+    }
+
+    public ToolTipController(IContainer container) : this()
+    {
+      if (container != null)
+        container.Add(this);
+    }
+
+    public static ToolTipController DefaultController
+    {
+      get { return defaultController ?? (defaultController = new ToolTipController()); }
+    }
+
+    public ToolTipType ToolTipType { get; set; }
+
+    public ToolTipLocation ToolTipLocation { get; set; }
+
+    public int SuperTipMaxWidth { get; set; }
+
+    public bool AllowHtmlText { get; set; }
+
+    public bool Active
+    {
+      get { return toolTip.Active; }
+      set { toolTip.Active = value; }
+    }
+
+    public int InitialDelay
+    {
+      get { return toolTip.InitialDelay; }
+      set { toolTip.InitialDelay = value; }
+    }
+
+    public int AutoPopDelay
+    {
+      get { return toolTip.AutoPopDelay; }
+      set { toolTip.AutoPopDelay = value; }
+    }
+
+    public int ReshowDelay
+    {
+      get { return toolTip.ReshowDelay; }
+      set { toolTip.ReshowDelay = value; }
+    }
+
+    public bool Rounded { get; set; }
+
+    public bool ShowBeak { get; set; }
+
+    public void SetToolTip(Control control, string text)
+    {
+      texts[control] = text;
+      toolTip.SetToolTip(control, text);
+    }
+
+    public string GetToolTip(Control control)
+    {
+      string text;
+      return texts.TryGetValue(control, out text) ? text : string.Empty;
+    }
+
+    public void SetSuperTip(Control control, SuperToolTip tip)
+    {
+      SetToolTip(control, tip == null ? string.Empty : tip.GetText());
+    }
+
+    public void SetTitle(Control control, string title)
+    {
+      toolTip.ToolTipTitle = title;
+    }
+
+    /// <summary>Shows a tool tip at the cursor after the BeforeShow handlers had their say.</summary>
+    public void ShowHint(ToolTipControllerShowEventArgs e)
+    {
+      if (BeforeShow != null)
+        BeforeShow(this, e);
+      if (!e.Show)
+        return;
+      string text = e.SuperTip != null && !e.SuperTip.IsEmpty ? e.SuperTip.GetText() : e.ToolTip;
+      if (string.IsNullOrEmpty(text))
+        return;
+      Control control = e.SelectedControl ?? Form.ActiveForm;
+      if (control == null)
+        return;
+      Point point = control.PointToClient(Cursor.Position);
+      toolTip.Show(text, control, point.X, point.Y + Cursor.Current.Size.Height, toolTip.AutoPopDelay);
+    }
+
+    public void ShowHint(string text)
+    {
+      ShowHint(new ToolTipControllerShowEventArgs(null, null, text));
+    }
+
+    public void ShowHint(string text, Point screenPoint)
+    {
+      Control control = Form.ActiveForm;
+      if (control == null || string.IsNullOrEmpty(text))
+        return;
+      Point point = control.PointToClient(screenPoint);
+      toolTip.Show(text, control, point, toolTip.AutoPopDelay);
+    }
+
+    public ToolTipControllerShowEventArgs CreateShowArgs()
+    {
+      return new ToolTipControllerShowEventArgs();
+    }
+
+    public void HideHint()
+    {
+      foreach (Control control in texts.Keys)
+        toolTip.Hide(control);
+      if (Form.ActiveForm != null)
+        toolTip.Hide(Form.ActiveForm);
+      if (Hide != null)
+        Hide(this, EventArgs.Empty);
+    }
+
+    internal ToolTipControlInfo RaiseGetActiveObjectInfo(Control control, Point point)
+    {
+      ToolTipControllerGetActiveObjectInfoEventArgs e = new ToolTipControllerGetActiveObjectInfoEventArgs(control, null, point);
+      if (GetActiveObjectInfo != null)
+        GetActiveObjectInfo(this, e);
+      return e.Info;
+    }
+
+    private void OnPopup(object sender, PopupEventArgs e)
+    {
+      if (BeforeShow == null || e.AssociatedControl == null)
+        return;
+      ToolTipControllerShowEventArgs args = new ToolTipControllerShowEventArgs(e.AssociatedControl, null, GetToolTip(e.AssociatedControl));
+      BeforeShow(this, args);
+      if (!args.Show)
+        e.Cancel = true;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing)
+        toolTip.Dispose();
+      base.Dispose(disposing);
+    }
+  }
+
+  public class HyperlinkClickEventArgs : EventArgs
+  {
+    public string Link { get; set; }
+
+    public string Text { get; set; }
+
+    public MouseEventArgs MouseArgs { get; set; }
+  }
+
+  public delegate void HyperlinkClickEventHandler(object sender, HyperlinkClickEventArgs e);
+
+  public class DXMouseEventArgs : MouseEventArgs
+  {
+    public DXMouseEventArgs(MouseButtons button, int clicks, int x, int y, int delta) : base(button, clicks, x, y, delta)
+    {
+    }
+
+    public bool Handled { get; set; }
+
+    public static DXMouseEventArgs GetMouseArgs(MouseEventArgs e)
+    {
+      return e as DXMouseEventArgs ?? new DXMouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta);
+    }
+  }
+}

@@ -1,0 +1,154 @@
+// Stand-in for the DevExpress XtraBars BarEditItem: an editor (combo box, text box...) on a bar, hosted in a ToolStripControlHost.
+using System;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Repository;
+
+namespace DevExpress.XtraBars
+{
+  public class BarEditItem : BarItem
+  {
+    private RepositoryItem edit;
+    private object editValue;
+    private int width = 100;
+
+    public event EventHandler EditValueChanged;
+
+    public event EventHandler ShownEditor;
+
+    public BarEditItem()
+    {
+    }
+
+    public BarEditItem(BarManager manager, RepositoryItem edit) : base(manager, string.Empty)
+    {
+      this.edit = edit;
+    }
+
+    public RepositoryItem Edit
+    {
+      get { return edit; }
+      set
+      {
+        edit = value;
+        UpdateLinks();
+      }
+    }
+
+    public object EditValue
+    {
+      get { return editValue; }
+      set
+      {
+        if (Equals(editValue, value))
+          return;
+        editValue = value;
+        foreach (BarItemLink link in Links)
+        {
+          BarEditItemLink editLink = link as BarEditItemLink;
+          BaseEdit editor = editLink == null ? null : editLink.Editor;
+          if (editor != null && !Equals(editor.EditValue, value))
+            editor.EditValue = value;
+        }
+        if (EditValueChanged != null)
+          EditValueChanged(this, EventArgs.Empty);
+      }
+    }
+
+    public int Width
+    {
+      get { return width; }
+      set
+      {
+        width = value;
+        UpdateLinks();
+      }
+    }
+
+    public int EditHeight { get; set; }
+
+    public bool AutoFillWidth { get; set; }
+
+    public BarItemBorderStyle Border { get; set; }
+
+    public CaptionAlignment CaptionAlignment { get; set; }
+
+    protected internal override ToolStripItem CreateToolItem(BarItemLink link, bool inMenu)
+    {
+      if (edit == null)
+        return base.CreateToolItem(link, inMenu);
+      BaseEdit editor = edit.CreateEditor();
+      editor.UseProperties(edit);
+      editor.EditValue = editValue;
+      editor.EditValueChanged += delegate { EditValue = editor.EditValue; };
+      editor.Enter += delegate
+      {
+        if (Manager != null)
+          Manager.ActiveEditItemLink = link as BarEditItemLink;
+        if (ShownEditor != null)
+          ShownEditor(this, EventArgs.Empty);
+      };
+      editor.Leave += delegate
+      {
+        if (Manager != null && Manager.ActiveEditItemLink == link)
+          Manager.ActiveEditItemLink = null;
+      };
+      BarEditItemLink editLink = link as BarEditItemLink;
+      if (editLink != null)
+        editLink.Editor = editor;
+      ToolStripControlHost host = new ToolStripControlHost(editor);
+      host.AutoSize = false;
+      return host;
+    }
+
+    protected internal override void UpdateToolItem(BarItemLink link, ToolStripItem item, bool inMenu)
+    {
+      base.UpdateToolItem(link, item, inMenu);
+      ToolStripControlHost host = item as ToolStripControlHost;
+      if (host == null)
+        return;
+      host.Text = string.Empty;
+      host.Width = width;
+      if (EditHeight > 0)
+        host.Height = EditHeight;
+    }
+
+    internal override BarItemLink CreateLink(BarItemLinkCollection links)
+    {
+      return new BarEditItemLink(links, this);
+    }
+  }
+
+  public class BarEditItemLink : BarItemLink
+  {
+    public BarEditItemLink(BarItemLinkCollection links, BarEditItem item) : base(links, item)
+    {
+    }
+
+    public BaseEdit Editor { get; internal set; }
+
+    public BarEditItem EditItem
+    {
+      get { return (BarEditItem)Item; }
+    }
+
+    public void ShowEditor()
+    {
+      if (Editor != null)
+        Editor.Focus();
+    }
+
+    public void CloseEditor()
+    {
+      if (Editor != null && Editor.ContainsFocus && Editor.Parent != null)
+        Editor.Parent.Focus();
+    }
+  }
+
+  public enum CaptionAlignment
+  {
+    Default,
+    Left,
+    Right
+  }
+}

@@ -1,0 +1,725 @@
+// Stand-in for the DevExpress XtraBars BarManager: holds the bars and items of a form and shows the bars as tool strips in its dock controls.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using DevExpress.Utils;
+
+namespace DevExpress.XtraBars
+{
+  public class BarManager : Component, ISupportInitialize
+  {
+    private readonly Bars bars;
+    private readonly BarItems items;
+    private readonly BarDockControls dockControls;
+    private readonly BarManagerCategoryCollection categories = new BarManagerCategoryCollection();
+    private readonly BarSelectionInfo selectionInfo = new BarSelectionInfo();
+    private readonly Dictionary<Control, PopupMenu> popupMenus = new Dictionary<Control, PopupMenu>();
+    private Control form;
+    private Bar mainMenu;
+    private Bar statusBar;
+    private int updateCount;
+    private bool initializing;
+    private int maxItemId;
+    private BarAndDockingController controller;
+
+    public event ItemClickEventHandler ItemClick;
+
+    public event CreateToolbarEventHandler CreateToolbar;
+
+    public event CreateCustomizationFormEventHandler CreateCustomizationForm;
+
+    public event EventHandler StartCustomizationEvent;
+
+    public event EventHandler EndCustomizationEvent;
+
+    public BarManager()
+    {
+      bars = new Bars(this);
+      items = new BarItems(this);
+      dockControls = new BarDockControls(this);
+      AllowCustomization = true;
+      AllowQuickCustomization = true;
+      AllowShowToolbarsPopup = true;
+      ShowScreenTipsInToolbars = true;
+    }
+
+    public BarManager(IContainer container) : this()
+    {
+      if (container != null)
+        container.Add(this);
+    }
+
+    public Bars Bars
+    {
+      get { return bars; }
+    }
+
+    public BarItems Items
+    {
+      get { return items; }
+    }
+
+    public BarDockControls DockControls
+    {
+      get { return dockControls; }
+    }
+
+    public BarManagerCategoryCollection Categories
+    {
+      get { return categories; }
+    }
+
+    public BarSelectionInfo SelectionInfo
+    {
+      get { return selectionInfo; }
+    }
+
+    public BarAndDockingController Controller
+    {
+      get { return controller ?? (controller = new BarAndDockingController()); }
+      set { controller = value; }
+    }
+
+    public BarAndDockingController GetController()
+    {
+      return Controller;
+    }
+
+    public ToolTipController ToolTipController { get; set; }
+
+    public ToolTipController GetToolTipController()
+    {
+      return ToolTipController ?? ToolTipController.DefaultController;
+    }
+
+    /// <summary>An ImageList or ImageCollection whose images the items show through ImageIndex.</summary>
+    public object Images { get; set; }
+
+    public object LargeImages { get; set; }
+
+    internal ImageList ImageList
+    {
+      get { return Images as ImageList ?? (Images is ImageCollection ? ((ImageCollection)Images).ImageList : null); }
+    }
+
+    public object DockManager { get; set; }
+
+    public AnimationType MenuAnimationType { get; set; }
+
+    public bool AllowCustomization { get; set; }
+
+    public bool AllowQuickCustomization { get; set; }
+
+    public bool AllowShowToolbarsPopup { get; set; }
+
+    public bool AllowMoveBarOnToolbar { get; set; }
+
+    public bool ShowFullMenus { get; set; }
+
+    public bool ShowFullMenusAfterDelay { get; set; }
+
+    public bool LargeIcons { get; set; }
+
+    public bool ShowScreenTipsInToolbars { get; set; }
+
+    public bool ShowShortcutInScreenTips { get; set; }
+
+    public bool UseF10KeyForMenu { get; set; }
+
+    public bool IsCustomizing { get; private set; }
+
+    public BarEditItemLink ActiveEditItemLink { get; internal set; }
+
+    public DevExpress.XtraEditors.BaseEdit ActiveEditor
+    {
+      get { return ActiveEditItemLink == null ? null : ActiveEditItemLink.Editor; }
+    }
+
+    public Control ContainerControl
+    {
+      get { return form; }
+    }
+
+    /// <summary>The form or control whose dock controls show the bars.</summary>
+    public Control Form
+    {
+      get { return form; }
+      set
+      {
+        if (form == value)
+          return;
+        if (form != null)
+        {
+          form.HandleCreated -= OnFormHandleCreated;
+          form.KeyDown -= OnFormKeyDown;
+        }
+        form = value;
+        if (form != null)
+        {
+          form.HandleCreated += OnFormHandleCreated;
+          form.KeyDown += OnFormKeyDown;
+          if (form is Form)
+            ((Form)form).KeyPreview = true;
+          if (!initializing)
+            LayoutBars();
+        }
+      }
+    }
+
+    public Bar MainMenu
+    {
+      get { return mainMenu; }
+      set
+      {
+        mainMenu = value;
+        if (value != null && !bars.Contains(value))
+          bars.Add(value);
+      }
+    }
+
+    public Bar StatusBar
+    {
+      get { return statusBar; }
+      set
+      {
+        statusBar = value;
+        if (value != null && !bars.Contains(value))
+          bars.Add(value);
+      }
+    }
+
+    public int MaxItemId
+    {
+      get { return maxItemId; }
+      set { maxItemId = value; }
+    }
+
+    public int GetNewItemId()
+    {
+      return maxItemId++;
+    }
+
+    public bool IsLoading
+    {
+      get { return initializing || updateCount > 0; }
+    }
+
+    public void BeginInit()
+    {
+      initializing = true;
+    }
+
+    public void EndInit()
+    {
+      initializing = false;
+      LayoutBars();
+    }
+
+    public void BeginUpdate()
+    {
+      updateCount++;
+    }
+
+    public void EndUpdate()
+    {
+      if (updateCount > 0)
+        updateCount--;
+      if (updateCount == 0)
+        LayoutBars();
+    }
+
+    public void ForceInitialize()
+    {
+      LayoutBars();
+    }
+
+    public void StartCustomization()
+    {
+      IsCustomizing = true;
+      if (StartCustomizationEvent != null)
+        StartCustomizationEvent(this, EventArgs.Empty);
+    }
+
+    public void EndCustomization()
+    {
+      IsCustomizing = false;
+      if (EndCustomizationEvent != null)
+        EndCustomizationEvent(this, EventArgs.Empty);
+    }
+
+    public void SetPopupContextMenu(Control control, PopupMenu menu)
+    {
+      if (control == null)
+        return;
+      PopupMenu old;
+      if (popupMenus.TryGetValue(control, out old))
+        control.MouseUp -= OnPopupControlMouseUp;
+      if (menu == null)
+      {
+        popupMenus.Remove(control);
+        return;
+      }
+      popupMenus[control] = menu;
+      if (menu.Manager == null)
+        menu.Manager = this;
+      control.MouseUp += OnPopupControlMouseUp;
+    }
+
+    public PopupMenu GetPopupContextMenu(Control control)
+    {
+      PopupMenu menu;
+      return control != null && popupMenus.TryGetValue(control, out menu) ? menu : null;
+    }
+
+    private void OnPopupControlMouseUp(object sender, MouseEventArgs e)
+    {
+      Control control = (Control)sender;
+      PopupMenu menu;
+      if (e.Button == MouseButtons.Right && popupMenus.TryGetValue(control, out menu))
+        menu.ShowPopup(this, control.PointToScreen(e.Location));
+    }
+
+    /// <summary>Writes the bars' docking and visibility to a stream, one line a bar.</summary>
+    public void SaveLayoutToStream(Stream stream)
+    {
+      StreamWriter writer = new StreamWriter(stream);
+      foreach (Bar bar in bars)
+        writer.WriteLine(string.Join("\t", bar.BarName ?? string.Empty, ((int)bar.DockStyle).ToString(), bar.DockRow.ToString(), bar.DockCol.ToString(), bar.Visible ? "1" : "0"));
+      writer.Flush();
+    }
+
+    public void RestoreLayoutFromStream(Stream stream)
+    {
+      StreamReader reader = new StreamReader(stream);
+      string line;
+      while ((line = reader.ReadLine()) != null)
+      {
+        string[] parts = line.Split('\t');
+        if (parts.Length < 5)
+          continue;
+        Bar bar = bars[parts[0]];
+        if (bar == null)
+          continue;
+        bar.DockRow = int.Parse(parts[2]);
+        bar.DockCol = int.Parse(parts[3]);
+        bar.Visible = parts[4] == "1";
+        bar.DockStyle = (BarDockStyle)int.Parse(parts[1]);
+      }
+    }
+
+    internal void RaiseItemClick(ItemClickEventArgs e)
+    {
+      if (ItemClick != null)
+        ItemClick(this, e);
+    }
+
+    internal Bar RaiseCreateToolbar(string name)
+    {
+      CreateToolbarEventArgs e = new CreateToolbarEventArgs(new Bar(this, name));
+      if (CreateToolbar != null)
+        CreateToolbar(this, e);
+      return e.Bar;
+    }
+
+    internal void RaiseCreateCustomizationForm(CreateCustomizationFormEventArgs e)
+    {
+      if (CreateCustomizationForm != null)
+        CreateCustomizationForm(this, e);
+    }
+
+    private void OnFormKeyDown(object sender, KeyEventArgs e)
+    {
+      if (!e.Handled && e.KeyData != Keys.None && ProcessLinkAccelerator(e.KeyData))
+      {
+        e.Handled = true;
+        e.SuppressKeyPress = true;
+      }
+    }
+
+    /// <summary>Clicks the enabled, visible item whose shortcut is the key; true when one was found.</summary>
+    protected virtual bool ProcessLinkAccelerator(Keys key)
+    {
+      foreach (BarItem item in items)
+        if (item.ItemShortcut.IsExist && item.ItemShortcut.SecondKey == Keys.None && item.ItemShortcut.Key == key
+          && item.Enabled && item.Visibility != BarItemVisibility.Never)
+        {
+          item.PerformClick();
+          return true;
+        }
+      return false;
+    }
+
+    private void OnFormHandleCreated(object sender, EventArgs e)
+    {
+      LayoutBars();
+    }
+
+    private void LayoutBars()
+    {
+      if (IsLoading || form == null)
+        return;
+      List<Bar> ordered = new List<Bar>(bars);
+      ordered.Sort((a, b) => a.DockRow != b.DockRow ? a.DockRow.CompareTo(b.DockRow) : a.DockCol.CompareTo(b.DockCol));
+      foreach (Bar bar in ordered)
+        PlaceBar(bar);
+    }
+
+    /// <summary>Puts the bar's tool strip into the dock control of its side, or on the form when there is none.</summary>
+    internal void PlaceBar(Bar bar)
+    {
+      if (IsLoading || form == null)
+        return;
+      ToolStrip strip = bar.EnsureToolStrip();
+      BarDockControl dock = dockControls[bar.DockStyle];
+      if (dock != null)
+      {
+        if (strip.Parent != dock)
+          dock.Join(strip, Math.Max(0, bar.DockRow));
+        return;
+      }
+      if (bar.DockStyle == BarDockStyle.Standalone || bar.DockStyle == BarDockStyle.None)
+        return;
+      strip.Dock = bar.DockStyle == BarDockStyle.Bottom ? System.Windows.Forms.DockStyle.Bottom
+        : bar.DockStyle == BarDockStyle.Left ? System.Windows.Forms.DockStyle.Left
+        : bar.DockStyle == BarDockStyle.Right ? System.Windows.Forms.DockStyle.Right : System.Windows.Forms.DockStyle.Top;
+      if (strip.Parent != form)
+        form.Controls.Add(strip);
+    }
+
+    internal void OnBarRemoved(Bar bar)
+    {
+      if (bar.ToolStrip != null && bar.ToolStrip.Parent != null)
+        bar.ToolStrip.Parent.Controls.Remove(bar.ToolStrip);
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing)
+      {
+        Form = null;
+        foreach (Bar bar in new List<Bar>(bars))
+          bar.Dispose();
+        foreach (BarItem item in new List<BarItem>(items))
+          item.SetManager(null);
+      }
+      base.Dispose(disposing);
+    }
+  }
+
+  public class Bars : Collection<Bar>
+  {
+    private readonly BarManager manager;
+
+    public Bars(BarManager manager)
+    {
+      this.manager = manager;
+    }
+
+    public Bar this[string name]
+    {
+      get
+      {
+        foreach (Bar bar in this)
+          if (bar.BarName == name)
+            return bar;
+        return null;
+      }
+    }
+
+    public void AddRange(Bar[] bars)
+    {
+      foreach (Bar bar in bars)
+        Add(bar);
+    }
+
+    public void Sort(Comparison<Bar> comparison)
+    {
+      List<Bar> list = new List<Bar>(this);
+      list.Sort(comparison);
+      Items.Clear();
+      foreach (Bar bar in list)
+        Items.Add(bar);
+    }
+
+    protected override void InsertItem(int index, Bar item)
+    {
+      base.InsertItem(index, item);
+      item.SetManager(manager);
+      manager.PlaceBar(item);
+    }
+
+    protected override void RemoveItem(int index)
+    {
+      Bar bar = this[index];
+      base.RemoveItem(index);
+      manager.OnBarRemoved(bar);
+      bar.SetManager(null);
+    }
+  }
+
+  public class BarItems : Collection<BarItem>
+  {
+    private readonly BarManager manager;
+
+    public event CollectionChangeEventHandler CollectionChanged;
+
+    public BarItems(BarManager manager)
+    {
+      this.manager = manager;
+    }
+
+    public BarItem this[string name]
+    {
+      get
+      {
+        foreach (BarItem item in this)
+          if (item.Name == name)
+            return item;
+        return null;
+      }
+    }
+
+    public BarItem FindById(int id)
+    {
+      foreach (BarItem item in this)
+        if (item.Id == id)
+          return item;
+      return null;
+    }
+
+    public void AddRange(BarItem[] items)
+    {
+      foreach (BarItem item in items)
+        Add(item);
+    }
+
+    public void BeginUpdate()
+    {
+      manager.BeginUpdate();
+    }
+
+    public void EndUpdate()
+    {
+      manager.EndUpdate();
+    }
+
+    protected override void InsertItem(int index, BarItem item)
+    {
+      if (Contains(item))
+        return;
+      base.InsertItem(index, item);
+      item.SetManager(manager);
+      if (item.Id >= manager.MaxItemId)
+        manager.MaxItemId = item.Id + 1;
+      if (CollectionChanged != null)
+        CollectionChanged(this, new CollectionChangeEventArgs(CollectionChangeAction.Add, item));
+    }
+
+    protected override void RemoveItem(int index)
+    {
+      BarItem item = this[index];
+      base.RemoveItem(index);
+      item.SetManager(null);
+      if (CollectionChanged != null)
+        CollectionChanged(this, new CollectionChangeEventArgs(CollectionChangeAction.Remove, item));
+    }
+  }
+
+  public class BarDockControls : Collection<BarDockControl>
+  {
+    private readonly BarManager manager;
+
+    public BarDockControls(BarManager manager)
+    {
+      this.manager = manager;
+    }
+
+    public BarDockControl this[BarDockStyle style]
+    {
+      get
+      {
+        foreach (BarDockControl control in this)
+          if (control.DockStyle == style)
+            return control;
+        return null;
+      }
+    }
+
+    public void AddRange(BarDockControl[] controls)
+    {
+      foreach (BarDockControl control in controls)
+        Add(control);
+    }
+
+    protected override void InsertItem(int index, BarDockControl item)
+    {
+      if (Contains(item))
+        return;
+      base.InsertItem(index, item);
+      if (item.Manager != manager)
+        item.Manager = manager;
+    }
+  }
+
+  public class BarManagerCategory
+  {
+    public BarManagerCategory()
+    {
+      Guid = Guid.NewGuid();
+      Visible = true;
+    }
+
+    public BarManagerCategory(string name) : this()
+    {
+      Name = name;
+    }
+
+    public BarManagerCategory(string name, Guid guid) : this(name)
+    {
+      Guid = guid;
+    }
+
+    public string Name { get; set; }
+
+    public string Caption
+    {
+      get { return Name; }
+      set { Name = value; }
+    }
+
+    public Guid Guid { get; set; }
+
+    public bool Visible { get; set; }
+
+    public override string ToString()
+    {
+      return Name;
+    }
+  }
+
+  public class BarManagerCategoryCollection : Collection<BarManagerCategory>
+  {
+    public BarManagerCategory this[string name]
+    {
+      get
+      {
+        foreach (BarManagerCategory category in this)
+          if (category.Name == name)
+            return category;
+        return null;
+      }
+    }
+
+    public BarManagerCategory this[Guid guid]
+    {
+      get
+      {
+        foreach (BarManagerCategory category in this)
+          if (category.Guid == guid)
+            return category;
+        return null;
+      }
+    }
+
+    public void AddRange(BarManagerCategory[] categories)
+    {
+      foreach (BarManagerCategory category in categories)
+        Add(category);
+    }
+
+    public void Sort(Comparison<BarManagerCategory> comparison)
+    {
+      List<BarManagerCategory> list = new List<BarManagerCategory>(this);
+      list.Sort(comparison);
+      Items.Clear();
+      foreach (BarManagerCategory category in list)
+        Items.Add(category);
+    }
+  }
+
+  public class BarSelectionInfo
+  {
+    private readonly List<object> openedPopups = new List<object>();
+
+    public BarItemLink HighlightedLink { get; set; }
+
+    public BarItemLink PressedLink { get; set; }
+
+    public object ActiveBarControl { get; set; }
+
+    public bool ModalDialogActive { get; set; }
+
+    public IList<object> OpenedPopups
+    {
+      get { return openedPopups; }
+    }
+
+    public void UnLockNullPressedChanging()
+    {
+    }
+  }
+
+  public class CreateToolbarEventArgs : EventArgs
+  {
+    public CreateToolbarEventArgs(Bar bar)
+    {
+      Bar = bar;
+    }
+
+    public Bar Bar { get; set; }
+  }
+
+  public delegate void CreateToolbarEventHandler(object sender, CreateToolbarEventArgs e);
+
+  public class CreateCustomizationFormEventArgs : EventArgs
+  {
+    public Form CustomizationForm { get; set; }
+  }
+
+  public delegate void CreateCustomizationFormEventHandler(object sender, CreateCustomizationFormEventArgs e);
+
+  public class BarAndDockingController : Component
+  {
+    private readonly BarManagerProperties propertiesBar = new BarManagerProperties();
+    private readonly DevExpress.LookAndFeel.UserLookAndFeel lookAndFeel = new DevExpress.LookAndFeel.UserLookAndFeel(null);
+
+    public BarAndDockingController()
+    {
+    }
+
+    public BarAndDockingController(IContainer container) : this()
+    {
+      if (container != null)
+        container.Add(this);
+    }
+
+    public BarManagerProperties PropertiesBar
+    {
+      get { return propertiesBar; }
+    }
+
+    public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel
+    {
+      get { return lookAndFeel; }
+    }
+
+    public string PaintStyleName { get; set; }
+  }
+
+  public class BarManagerProperties
+  {
+    public bool AllowLinkLighting { get; set; } = true;
+
+    public Size DefaultGlyphSize { get; set; } = new Size(16, 16);
+
+    public Size DefaultLargeGlyphSize { get; set; } = new Size(32, 32);
+
+    public bool ScaleIcons { get; set; } = true;
+
+    public AnimationType MenuAnimationType { get; set; }
+  }
+}

@@ -1,0 +1,87 @@
+// Stand-in for the DevExpress XtraBars enumerations and small value types: the values the studio sets on bars and items.
+using System;
+
+namespace DevExpress.XtraBars
+{
+  public enum BarDockStyle
+  {
+    None,
+    Left,
+    Top,
+    Right,
+    Bottom,
+    Standalone
+  }
+
+  [Flags]
+  public enum BarCanDockStyle
+  {
+    None = 0,
+    Floating = 1,
+    Left = 2,
+    Top = 4,
+    Right = 8,
+    Bottom = 16,
+    Standalone = 32,
+    All = 63
+  }
+
+  public enum BarItemVisibility
+  {
+    Always,
+    Never,
+    OnlyInCustomizing,
+    OnlyInRuntime
+  }
+
+  public enum BarItemPaintStyle
+  {
+    Standard,
+    Caption,
+    CaptionInMenu,
+    CaptionGlyph
+  }
+
+  public enum BarButtonStyle
+  {
+    Default,
+    DropDown,
+    Check,
+    CheckDropDown
+  }
+
+  public enum AnimationType
+  {
+    Default,
+    System,
+    None,
+    Random,
+    Unfold,
+    Slide,
+    Fade
+  }
+
+  public enum BarItemLinkAlignment
+  {
+    Default,
+    Left,
+    Right
+  }
+
+  public enum BarItemBorderStyle
+  {
+    Default,
+    None,
+    Single,
+    Lowered,
+    Raised
+  }
+
+  public enum BarItemCaptionAlignment
+  {
+    Left,
+    Right,
+    Top,
+    Bottom
+  }
+}

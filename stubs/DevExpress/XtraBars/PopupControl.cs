@@ -1,0 +1,80 @@
+// Stand-in for the DevExpress XtraBars PopupControl: the base of popup menus and popup containers.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace DevExpress.XtraBars
+{
+  [ToolboxItem(false)]
+  public abstract class PopupControl : Control
+  {
+    public event EventHandler Popup;
+
+    public event EventHandler CloseUp;
+
+    public event CancelEventHandler BeforePopup;
+
+    protected PopupControl()
+    {
+      base.Visible = false;
+    }
+
+    protected PopupControl(IContainer container) : this()
+    {
+      if (container != null)
+        container.Add(this);
+    }
+
+    public BarManager Manager { get; set; }
+
+    public bool Opened
+    {
+      get { return DropDown != null && DropDown.Visible; }
+    }
+
+    public new bool Visible
+    {
+      get { return Opened; }
+    }
+
+    protected abstract ToolStripDropDown DropDown { get; }
+
+    public void ShowPopup(Point screenPoint)
+    {
+      ShowPopup(Manager, screenPoint);
+    }
+
+    public virtual void ShowPopup(BarManager manager, Point screenPoint)
+    {
+      if (manager != null)
+        Manager = manager;
+      CancelEventArgs e = new CancelEventArgs();
+      if (BeforePopup != null)
+        BeforePopup(this, e);
+      if (e.Cancel)
+        return;
+      PrepareDropDown();
+      if (Popup != null)
+        Popup(this, EventArgs.Empty);
+      ToolStripDropDown dropDown = DropDown;
+      dropDown.Closed -= OnDropDownClosed;
+      dropDown.Closed += OnDropDownClosed;
+      dropDown.Show(screenPoint);
+    }
+
+    public void HidePopup()
+    {
+      if (DropDown != null)
+        DropDown.Close();
+    }
+
+    protected abstract void PrepareDropDown();
+
+    private void OnDropDownClosed(object sender, ToolStripDropDownClosedEventArgs e)
+    {
+      if (CloseUp != null)
+        CloseUp(this, EventArgs.Empty);
+    }
+  }
+}

@@ -1,0 +1,150 @@
+// Stand-in for the DevExpress XtraBars PopupMenu: a context menu built from bar item links, shown as a ContextMenuStrip.
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace DevExpress.XtraBars
+{
+  public class PopupMenu : PopupControl
+  {
+    private readonly BarItemLinkCollection itemLinks;
+    private readonly LinksInfo linksPersistInfo = new LinksInfo();
+    private bool linksLoaded;
+    private ContextMenuStrip menu;
+
+    public PopupMenu()
+    {
+      itemLinks = new BarItemLinkCollection(this);
+    }
+
+    public PopupMenu(IContainer container) : this()
+    {
+      if (container != null)
+        container.Add(this);
+    }
+
+    public PopupMenu(BarManager manager) : this()
+    {
+      Manager = manager;
+    }
+
+    public string MenuCaption { get; set; }
+
+    public bool ShowCaption { get; set; }
+
+    public BarItemLinkCollection ItemLinks
+    {
+      get
+      {
+        if (!linksLoaded)
+        {
+          linksLoaded = true;
+          linksPersistInfo.CreateLinks(itemLinks);
+        }
+        return itemLinks;
+      }
+    }
+
+    public LinksInfo LinksPersistInfo
+    {
+      get { return linksPersistInfo; }
+    }
+
+    public BarItemLink AddItem(BarItem item)
+    {
+      return ItemLinks.Add(item);
+    }
+
+    public void AddItems(BarItem[] items)
+    {
+      foreach (BarItem item in items)
+        AddItem(item);
+    }
+
+    public void ClearLinks()
+    {
+      ItemLinks.Clear();
+    }
+
+    protected override ToolStripDropDown DropDown
+    {
+      get { return menu; }
+    }
+
+    protected override void PrepareDropDown()
+    {
+      if (menu == null)
+        menu = new ContextMenuStrip();
+      menu.Items.Clear();
+      bool first = true;
+      foreach (BarItemLink link in ItemLinks)
+      {
+        link.Render(menu.Items, true, first);
+        if (link.ToolItem.Available)
+          first = false;
+      }
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && menu != null)
+      {
+        menu.Dispose();
+        menu = null;
+      }
+      base.Dispose(disposing);
+    }
+  }
+
+  public class PopupControlContainer : PopupControl
+  {
+    private ToolStripDropDown dropDown;
+    private ToolStripControlHost host;
+
+    public PopupControlContainer()
+    {
+    }
+
+    public PopupControlContainer(IContainer container) : base(container)
+    {
+    }
+
+    public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
+
+    public bool ShowCloseButton { get; set; }
+
+    public bool ShowSizeGrip { get; set; }
+
+    public bool CloseOnOuterMouseClick { get; set; } = true;
+
+    protected override ToolStripDropDown DropDown
+    {
+      get { return dropDown; }
+    }
+
+    protected override void PrepareDropDown()
+    {
+      if (dropDown == null)
+      {
+        dropDown = new ToolStripDropDown();
+        dropDown.AutoClose = CloseOnOuterMouseClick;
+        ((Control)this).Visible = true;
+        host = new ToolStripControlHost(this);
+        host.Margin = Padding.Empty;
+        host.Padding = Padding.Empty;
+        dropDown.Padding = Padding.Empty;
+        dropDown.Items.Add(host);
+      }
+      host.Size = Size;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing && dropDown != null)
+      {
+        dropDown.Dispose();
+        dropDown = null;
+      }
+      base.Dispose(disposing);
+    }
+  }
+}

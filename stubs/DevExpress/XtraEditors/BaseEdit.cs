@@ -1,0 +1,232 @@
+// Stand-in for the DevExpress.XtraEditors BaseEdit: an editor control with an edit value and its settings (Properties), hosting a WinForms control.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Repository;
+
+namespace DevExpress.XtraEditors
+{
+  [ToolboxItem(false)]
+  public class BaseEdit : BaseControl, ISupportInitialize
+  {
+    private RepositoryItem properties;
+    private object editValue;
+    private object oldEditValue;
+    private bool isModified;
+    private int initCount;
+
+    public event EventHandler EditValueChanged;
+
+    public event ChangingEventHandler EditValueChanging;
+
+    public event EventHandler Modified;
+
+    public BaseEdit()
+    {
+      SetStyle(ControlStyles.Selectable, true);
+    }
+
+    /// <summary>The editor's settings, made on first use by CreateRepositoryItem.</summary>
+    public RepositoryItem Properties
+    {
+      get
+      {
+        if (properties == null)
+        {
+          properties = CreateRepositoryItem();
+          properties.OwnerEdit = this;
+          properties.PropertiesChanged += delegate { OnPropertiesChanged(); };
+        }
+        return properties;
+      }
+    }
+
+    protected virtual RepositoryItem CreateRepositoryItem()
+    {
+      return new RepositoryItem();
+    }
+
+    /// <summary>Makes the editor work with settings it shares with others (an in-place editor of a bar or grid).</summary>
+    internal void UseProperties(RepositoryItem item)
+    {
+      properties = item;
+      properties.PropertiesChanged += delegate { OnPropertiesChanged(); };
+      OnPropertiesChanged();
+    }
+
+    protected override DevExpress.XtraEditors.Drawing.BaseControlPainter Painter
+    {
+      get { return Properties.CreatePainter(); }
+    }
+
+    internal override object CreatePaintViewInfo()
+    {
+      DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo viewInfo = Properties.CreateViewInfo();
+      viewInfo.CalcViewInfo(null);
+      return viewInfo;
+    }
+
+    public virtual string EditorTypeName
+    {
+      get { return GetType().Name; }
+    }
+
+    public object MenuManager { get; set; }
+
+    public object OldEditValue
+    {
+      get { return oldEditValue; }
+    }
+
+    public bool IsModified
+    {
+      get { return isModified; }
+      set { isModified = value; }
+    }
+
+    public bool IsEditorActive
+    {
+      get { return ContainsFocus; }
+    }
+
+    public override bool IsLoading
+    {
+      get { return initCount > 0; }
+    }
+
+    public bool ReadOnly
+    {
+      get { return Properties.ReadOnly; }
+      set { Properties.ReadOnly = value; }
+    }
+
+    /// <summary>The edited value; setting it raises EditValueChanging (which may cancel) and EditValueChanged.</summary>
+    public virtual object EditValue
+    {
+      get { return editValue; }
+      set
+      {
+        if (Equals(editValue, value))
+          return;
+        ChangingEventArgs e = new ChangingEventArgs(editValue, value);
+        OnEditValueChanging(e);
+        if (e.Cancel)
+        {
+          OnEditValueRejected();
+          return;
+        }
+        oldEditValue = editValue;
+        editValue = e.NewValue;
+        OnEditValueChanged();
+      }
+    }
+
+    /// <summary>Sets the value without raising the changing events, for the hosted control's own updates.</summary>
+    protected void SetEditValueCore(object value)
+    {
+      editValue = value;
+    }
+
+    protected virtual void OnEditValueRejected()
+    {
+    }
+
+    protected virtual void OnEditValueChanging(ChangingEventArgs e)
+    {
+      Properties.RaiseEditValueChanging(this, e);
+      if (EditValueChanging != null)
+        EditValueChanging(this, e);
+    }
+
+    protected virtual void OnEditValueChanged()
+    {
+      isModified = true;
+      Properties.RaiseEditValueChanged(this, EventArgs.Empty);
+      if (EditValueChanged != null)
+        EditValueChanged(this, EventArgs.Empty);
+      if (Modified != null)
+        Modified(this, EventArgs.Empty);
+    }
+
+    public virtual void Reset()
+    {
+      EditValue = null;
+    }
+
+    public virtual bool DoValidate()
+    {
+      CancelEventArgs e = new CancelEventArgs();
+      OnValidating(e);
+      return !e.Cancel;
+    }
+
+    public virtual void SelectAll()
+    {
+    }
+
+    /// <summary>Applies the settings to the hosted control.</summary>
+    protected virtual void OnPropertiesChanged()
+    {
+      Properties.Appearance.ApplyTo(this);
+      Invalidate();
+    }
+
+    protected override void OnValidating(CancelEventArgs e)
+    {
+      base.OnValidating(e);
+      Properties.RaiseValidating(this, e);
+    }
+
+    protected override void OnClick(EventArgs e)
+    {
+      base.OnClick(e);
+      Properties.RaiseClick(this, e);
+    }
+
+    protected override void OnDoubleClick(EventArgs e)
+    {
+      base.OnDoubleClick(e);
+      Properties.RaiseDoubleClick(this, e);
+    }
+
+    protected override void OnKeyDown(KeyEventArgs e)
+    {
+      base.OnKeyDown(e);
+      Properties.RaiseKeyDown(this, e);
+    }
+
+    public void BeginInit()
+    {
+      initCount++;
+    }
+
+    public void EndInit()
+    {
+      if (initCount > 0 && --initCount == 0)
+        OnPropertiesChanged();
+    }
+
+    /// <summary>Hooks the hosted control so that its input events are raised by the editor.</summary>
+    protected void HookInner(Control inner)
+    {
+      inner.KeyDown += delegate(object sender, KeyEventArgs e) { OnKeyDown(e); };
+      inner.KeyUp += delegate(object sender, KeyEventArgs e) { OnKeyUp(e); };
+      inner.KeyPress += delegate(object sender, KeyPressEventArgs e) { OnKeyPress(e); };
+      inner.PreviewKeyDown += delegate(object sender, PreviewKeyDownEventArgs e) { OnPreviewKeyDown(e); };
+      inner.MouseDown += delegate(object sender, MouseEventArgs e) { OnMouseDown(e); };
+      inner.MouseUp += delegate(object sender, MouseEventArgs e) { OnMouseUp(e); };
+      inner.MouseMove += delegate(object sender, MouseEventArgs e) { OnMouseMove(e); };
+      inner.MouseWheel += delegate(object sender, MouseEventArgs e) { OnMouseWheel(e); };
+      inner.MouseEnter += delegate { OnMouseEnter(EventArgs.Empty); };
+      inner.MouseLeave += delegate { OnMouseLeave(EventArgs.Empty); };
+      inner.Click += delegate { OnClick(EventArgs.Empty); };
+      inner.DoubleClick += delegate { OnDoubleClick(EventArgs.Empty); };
+      inner.GotFocus += delegate { OnGotFocus(EventArgs.Empty); };
+      inner.LostFocus += delegate { OnLostFocus(EventArgs.Empty); };
+      inner.Enter += delegate { OnEnter(EventArgs.Empty); };
+      inner.Leave += delegate { OnLeave(EventArgs.Empty); };
+    }
+  }
+}

@@ -1,0 +1,397 @@
+// Stand-in for the DevExpress.XtraEditors PopupBaseEdit, ComboBoxEdit, ImageComboBoxEdit and MRUEdit: editors hosting a ComboBox.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.Utils.Drawing;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Repository;
+
+namespace DevExpress.XtraEditors
+{
+  public class PopupBaseEdit : ButtonEdit
+  {
+    public event CloseUpEventHandler CloseUp
+    {
+      add { Properties.CloseUp += value; }
+      remove { Properties.CloseUp -= value; }
+    }
+
+    public event CancelEventHandler QueryPopUp
+    {
+      add { Properties.QueryPopUp += value; }
+      remove { Properties.QueryPopUp -= value; }
+    }
+
+    public event EventHandler Popup
+    {
+      add { Properties.Popup += value; }
+      remove { Properties.Popup -= value; }
+    }
+
+    public new RepositoryItemPopupBase Properties
+    {
+      get { return (RepositoryItemPopupBase)base.Properties; }
+    }
+
+    protected override RepositoryItem CreateRepositoryItem()
+    {
+      return new RepositoryItemPopupBase();
+    }
+
+    public virtual bool IsPopupOpen
+    {
+      get { return false; }
+    }
+
+    public virtual void ShowPopup()
+    {
+    }
+
+    public virtual void ClosePopup()
+    {
+    }
+
+    public void CancelPopup()
+    {
+      ClosePopup();
+    }
+  }
+
+  public class ComboBoxEdit : PopupBaseEdit
+  {
+    private bool syncing;
+
+    public event EventHandler SelectedIndexChanged
+    {
+      add { Properties.SelectedIndexChanged += value; }
+      remove { Properties.SelectedIndexChanged -= value; }
+    }
+
+    public event EventHandler SelectedValueChanged
+    {
+      add { Properties.SelectedValueChanged += value; }
+      remove { Properties.SelectedValueChanged -= value; }
+    }
+
+    public ComboBoxEdit()
+    {
+      ComboBox box = Box;
+      box.SelectedIndexChanged += OnBoxSelectedIndexChanged;
+      box.DropDown += OnBoxDropDown;
+      box.DropDownClosed += OnBoxDropDownClosed;
+      box.DrawItem += OnBoxDrawItem;
+    }
+
+    public new RepositoryItemComboBox Properties
+    {
+      get { return (RepositoryItemComboBox)base.Properties; }
+    }
+
+    protected override RepositoryItem CreateRepositoryItem()
+    {
+      return new RepositoryItemComboBox();
+    }
+
+    protected override Control CreateInnerControl()
+    {
+      ComboBox box = new ComboBox();
+      box.FlatStyle = FlatStyle.Flat;
+      box.IntegralHeight = false;
+      return box;
+    }
+
+    protected ComboBox Box
+    {
+      get { return (ComboBox)InnerControl; }
+    }
+
+    public override bool IsPopupOpen
+    {
+      get { return Box.DroppedDown; }
+    }
+
+    public override void ShowPopup()
+    {
+      Box.DroppedDown = true;
+    }
+
+    public override void ClosePopup()
+    {
+      Box.DroppedDown = false;
+    }
+
+    public int SelectedIndex
+    {
+      get { return Box.SelectedIndex; }
+      set { Box.SelectedIndex = value < Box.Items.Count ? value : -1; }
+    }
+
+    public object SelectedItem
+    {
+      get { return Box.SelectedItem; }
+      set
+      {
+        int index = value == null ? -1 : Properties.Items.IndexOf(value);
+        if (index >= 0)
+          Box.SelectedIndex = index;
+        else
+          EditValue = value;
+      }
+    }
+
+    public override void SelectAll()
+    {
+      if (Box.DropDownStyle != ComboBoxStyle.DropDownList)
+        Box.SelectAll();
+    }
+
+    protected override bool ShowsButton(EditorButton button)
+    {
+      return button.Visible && button.Kind != ButtonPredefines.Combo && button.Kind != ButtonPredefines.DropDown;
+    }
+
+    protected override void SyncInnerFromValue()
+    {
+      ComboBox box = Box;
+      if (box == null)
+        return;
+      int index = EditValue == null ? -1 : Properties.Items.IndexOf(EditValue);
+      UpdatingInner = true;
+      try
+      {
+        if (index >= 0)
+          box.SelectedIndex = index;
+        else
+        {
+          if (box.DropDownStyle == ComboBoxStyle.DropDownList)
+            box.SelectedIndex = -1;
+          else
+            box.Text = Properties.GetDisplayText(EditValue);
+        }
+      }
+      finally
+      {
+        UpdatingInner = false;
+      }
+    }
+
+    protected override void OnPropertiesChanged()
+    {
+      base.OnPropertiesChanged();
+      ComboBox box = InnerControl as ComboBox;
+      if (box == null || syncing)
+        return;
+      syncing = true;
+      try
+      {
+        RepositoryItemComboBox p = Properties;
+        object selected = EditValue;
+        box.BeginUpdate();
+        box.Items.Clear();
+        foreach (object item in p.Items)
+          box.Items.Add(item);
+        box.EndUpdate();
+        box.Sorted = p.Sorted;
+        box.MaxDropDownItems = Math.Max(1, p.DropDownRows);
+        box.DropDownStyle = p.TextEditStyle == TextEditStyles.Standard && !p.ReadOnly ? ComboBoxStyle.DropDown : ComboBoxStyle.DropDownList;
+        box.Enabled = !p.ReadOnly || !Enabled;
+        box.DrawMode = p.HasDrawItem || this is ImageComboBoxEdit ? DrawMode.OwnerDrawFixed : DrawMode.Normal;
+        if (p.DropDownItemHeight > 0)
+          box.ItemHeight = p.DropDownItemHeight;
+        if (p.AppearanceDropDown.IsFontSet)
+          box.Font = p.AppearanceDropDown.Font;
+        if (selected != null)
+          SyncInnerFromValue();
+      }
+      finally
+      {
+        syncing = false;
+      }
+    }
+
+    protected override void OnInnerTextChanged()
+    {
+      if (!UpdatingInner && Box.SelectedIndex < 0)
+        base.OnInnerTextChanged();
+      else
+        OnTextChanged(EventArgs.Empty);
+    }
+
+    private void OnBoxSelectedIndexChanged(object sender, EventArgs e)
+    {
+      if (!UpdatingInner && Box.SelectedIndex >= 0)
+        SetEditValueFromList(Box.SelectedItem);
+      Properties.RaiseSelectedIndexChanged(this, EventArgs.Empty);
+      Properties.RaiseSelectedValueChanged(this, EventArgs.Empty);
+    }
+
+    private void SetEditValueFromList(object item)
+    {
+      UpdatingInner = true;
+      try
+      {
+        EditValue = item;
+      }
+      finally
+      {
+        UpdatingInner = false;
+      }
+    }
+
+    private void OnBoxDropDown(object sender, EventArgs e)
+    {
+      CancelEventArgs args = new CancelEventArgs();
+      Properties.RaiseQueryPopUp(this, args);
+      if (args.Cancel)
+      {
+        BeginInvoke(new MethodInvoker(ClosePopup));
+        return;
+      }
+      Properties.RaisePopup(this, EventArgs.Empty);
+    }
+
+    private void OnBoxDropDownClosed(object sender, EventArgs e)
+    {
+      Properties.RaiseCloseUp(this, new CloseUpEventArgs(Box.SelectedItem ?? EditValue));
+    }
+
+    protected virtual void DrawListItem(DrawItemEventArgs e, object item)
+    {
+      e.DrawBackground();
+      TextRenderer.DrawText(e.Graphics, Properties.GetDisplayText(item), e.Font, e.Bounds, e.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+      e.DrawFocusRectangle();
+    }
+
+    private void OnBoxDrawItem(object sender, DrawItemEventArgs e)
+    {
+      if (e.Index < 0 || e.Index >= Box.Items.Count)
+      {
+        e.DrawBackground();
+        return;
+      }
+      object item = Box.Items[e.Index];
+      if (Properties.HasDrawItem)
+      {
+        using (GraphicsCache cache = new GraphicsCache(e.Graphics))
+        {
+          ListBoxDrawItemEventArgs args = new ListBoxDrawItemEventArgs(cache, Properties.Appearance, e.Bounds, item, e.Index, e.State);
+          Properties.RaiseDrawItem(this, args);
+          if (args.Handled)
+            return;
+        }
+      }
+      DrawListItem(e, item);
+    }
+  }
+
+  public class ImageComboBoxEdit : ComboBoxEdit
+  {
+    public new RepositoryItemImageComboBox Properties
+    {
+      get { return (RepositoryItemImageComboBox)base.Properties; }
+    }
+
+    protected override RepositoryItem CreateRepositoryItem()
+    {
+      return new RepositoryItemImageComboBox();
+    }
+
+    public override object EditValue
+    {
+      get
+      {
+        ImageComboBoxItem item = base.EditValue as ImageComboBoxItem;
+        return item != null ? item.Value : base.EditValue;
+      }
+      set
+      {
+        ImageComboBoxItem item = value == null ? null : Properties.Items.GetItem(value);
+        base.EditValue = (object)item ?? value;
+      }
+    }
+
+    protected override void DrawListItem(DrawItemEventArgs e, object item)
+    {
+      e.DrawBackground();
+      Rectangle text = e.Bounds;
+      ImageComboBoxItem imageItem = item as ImageComboBoxItem;
+      if (imageItem != null)
+      {
+        Image image = ImageCollection.GetImageListImage(Properties.SmallImages, imageItem.ImageIndex);
+        if (image != null)
+        {
+          e.Graphics.DrawImage(image, text.Left + 1, text.Top + (text.Height - image.Height) / 2, image.Width, image.Height);
+          text = Rectangle.FromLTRB(text.Left + image.Width + 4, text.Top, text.Right, text.Bottom);
+        }
+      }
+      TextRenderer.DrawText(e.Graphics, item == null ? string.Empty : item.ToString(), e.Font, text, e.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+      e.DrawFocusRectangle();
+    }
+  }
+
+  public class MRUEdit : ComboBoxEdit
+  {
+    public new RepositoryItemMRUEdit Properties
+    {
+      get { return (RepositoryItemMRUEdit)base.Properties; }
+    }
+
+    protected override RepositoryItem CreateRepositoryItem()
+    {
+      return new RepositoryItemMRUEdit();
+    }
+
+    public string AutoSearchText
+    {
+      get { return Text; }
+    }
+
+    /// <summary>The text the user leaves the editor with goes first into the list.</summary>
+    protected override void OnValidated(EventArgs e)
+    {
+      base.OnValidated(e);
+      Properties.AddMRUItem(EditValue);
+    }
+  }
+
+  public class ListBoxDrawItemEventArgs : EventArgs
+  {
+    public ListBoxDrawItemEventArgs(GraphicsCache cache, AppearanceObject appearance, Rectangle bounds, object item, int index, DrawItemState state)
+    {
+      Cache = cache;
+      Appearance = (AppearanceObject)appearance.Clone();
+      Bounds = bounds;
+      Item = item;
+      Index = index;
+      State = state;
+    }
+
+    public GraphicsCache Cache { get; private set; }
+
+    public Graphics Graphics
+    {
+      get { return Cache.Graphics; }
+    }
+
+    public AppearanceObject Appearance { get; private set; }
+
+    public Rectangle Bounds { get; private set; }
+
+    public object Item { get; private set; }
+
+    public int Index { get; private set; }
+
+    public DrawItemState State { get; private set; }
+
+    public bool Handled { get; set; }
+
+    public int ItemWidth
+    {
+      get { return Bounds.Width; }
+    }
+  }
+
+  public delegate void ListBoxDrawItemEventHandler(object sender, ListBoxDrawItemEventArgs e);
+}

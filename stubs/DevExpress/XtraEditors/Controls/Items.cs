@@ -1,0 +1,314 @@
+// Stand-in for the DevExpress.XtraEditors.Controls item lists of combo boxes and list boxes (ComboBoxItemCollection, ImageComboBoxItem, ListBoxItemCollection...).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace DevExpress.XtraEditors.Controls
+{
+  public class ComboBoxItem
+  {
+    public ComboBoxItem()
+    {
+    }
+
+    public ComboBoxItem(object value)
+    {
+      Value = value;
+    }
+
+    public object Value { get; set; }
+
+    public override string ToString()
+    {
+      return Value == null ? string.Empty : Value.ToString();
+    }
+  }
+
+  public class ImageComboBoxItem : ComboBoxItem
+  {
+    public ImageComboBoxItem()
+    {
+      ImageIndex = -1;
+    }
+
+    public ImageComboBoxItem(string description) : this(description, description, -1)
+    {
+    }
+
+    public ImageComboBoxItem(string description, object value) : this(description, value, -1)
+    {
+    }
+
+    public ImageComboBoxItem(string description, int imageIndex) : this(description, description, imageIndex)
+    {
+    }
+
+    public ImageComboBoxItem(object value, int imageIndex) : this(value == null ? string.Empty : value.ToString(), value, imageIndex)
+    {
+    }
+
+    public ImageComboBoxItem(string description, object value, int imageIndex) : base(value)
+    {
+      Description = description;
+      ImageIndex = imageIndex;
+    }
+
+    public string Description { get; set; }
+
+    public int ImageIndex { get; set; }
+
+    public override string ToString()
+    {
+      return Description ?? base.ToString();
+    }
+  }
+
+  public class ImageListBoxItem : ImageComboBoxItem
+  {
+    public ImageListBoxItem()
+    {
+    }
+
+    public ImageListBoxItem(object value, int imageIndex) : base(value, imageIndex)
+    {
+    }
+  }
+
+  public class CheckedListBoxItem : ComboBoxItem
+  {
+    public CheckedListBoxItem()
+    {
+    }
+
+    public CheckedListBoxItem(object value) : base(value)
+    {
+    }
+
+    public CheckedListBoxItem(object value, bool isChecked) : base(value)
+    {
+      CheckState = isChecked ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked;
+    }
+
+    public CheckedListBoxItem(object value, string description) : base(value)
+    {
+      Description = description;
+    }
+
+    public string Description { get; set; }
+
+    public System.Windows.Forms.CheckState CheckState { get; set; }
+
+    public override string ToString()
+    {
+      return Description ?? base.ToString();
+    }
+  }
+
+  /// <summary>An item list that tells its owner when it changes, with BeginUpdate/EndUpdate to group changes.</summary>
+  public class ItemCollectionBase : IList
+  {
+    private readonly List<object> items = new List<object>();
+    private int updateCount;
+    private bool changedInUpdate;
+
+    public event EventHandler CollectionChanged;
+
+    public int Count
+    {
+      get { return items.Count; }
+    }
+
+    public object this[int index]
+    {
+      get { return items[index]; }
+      set
+      {
+        items[index] = value;
+        OnChanged();
+      }
+    }
+
+    public virtual int Add(object item)
+    {
+      items.Add(item);
+      OnChanged();
+      return items.Count - 1;
+    }
+
+    public void AddRange(ICollection values)
+    {
+      foreach (object item in values)
+        items.Add(item);
+      OnChanged();
+    }
+
+    public void AddRange(object[] values)
+    {
+      AddRange((ICollection)values);
+    }
+
+    public void Insert(int index, object item)
+    {
+      items.Insert(index, item);
+      OnChanged();
+    }
+
+    public void Remove(object item)
+    {
+      if (items.Remove(item))
+        OnChanged();
+    }
+
+    public void RemoveAt(int index)
+    {
+      items.RemoveAt(index);
+      OnChanged();
+    }
+
+    public void Clear()
+    {
+      items.Clear();
+      OnChanged();
+    }
+
+    public bool Contains(object item)
+    {
+      return items.Contains(item);
+    }
+
+    public virtual int IndexOf(object item)
+    {
+      return items.IndexOf(item);
+    }
+
+    public void Sort(IComparer comparer)
+    {
+      items.Sort((a, b) => comparer.Compare(a, b));
+      OnChanged();
+    }
+
+    public void BeginUpdate()
+    {
+      updateCount++;
+    }
+
+    public void EndUpdate()
+    {
+      if (updateCount > 0 && --updateCount == 0 && changedInUpdate)
+      {
+        changedInUpdate = false;
+        OnChanged();
+      }
+    }
+
+    protected void OnChanged()
+    {
+      if (updateCount > 0)
+      {
+        changedInUpdate = true;
+        return;
+      }
+      if (CollectionChanged != null)
+        CollectionChanged(this, EventArgs.Empty);
+    }
+
+    public object[] ToArray()
+    {
+      return items.ToArray();
+    }
+
+    bool IList.IsFixedSize
+    {
+      get { return false; }
+    }
+
+    bool IList.IsReadOnly
+    {
+      get { return false; }
+    }
+
+    bool ICollection.IsSynchronized
+    {
+      get { return false; }
+    }
+
+    object ICollection.SyncRoot
+    {
+      get { return this; }
+    }
+
+    void ICollection.CopyTo(Array array, int index)
+    {
+      ((ICollection)items).CopyTo(array, index);
+    }
+
+    public IEnumerator GetEnumerator()
+    {
+      return items.GetEnumerator();
+    }
+  }
+
+  public class ComboBoxItemCollection : ItemCollectionBase
+  {
+    public ComboBoxItemCollection()
+    {
+    }
+
+    public ComboBoxItemCollection(object owner)
+    {
+    }
+  }
+
+  public class ImageComboBoxItemCollection : ComboBoxItemCollection
+  {
+    public ImageComboBoxItem Add(ImageComboBoxItem item)
+    {
+      base.Add(item);
+      return item;
+    }
+
+    public void AddRange(ImageComboBoxItem[] values)
+    {
+      base.AddRange(values);
+    }
+
+    public ImageComboBoxItem GetItem(object value)
+    {
+      foreach (object item in this)
+      {
+        ImageComboBoxItem imageItem = item as ImageComboBoxItem;
+        if (imageItem != null && Equals(imageItem.Value, value))
+          return imageItem;
+      }
+      return null;
+    }
+
+    public new ImageComboBoxItem this[int index]
+    {
+      get { return (ImageComboBoxItem)base[index]; }
+    }
+  }
+
+  public class ListBoxItemCollection : ItemCollectionBase
+  {
+  }
+
+  public class ImageListBoxItemCollection : ListBoxItemCollection
+  {
+  }
+
+  public class CheckedListBoxItemCollection : ListBoxItemCollection
+  {
+    public CheckedListBoxItem Add(object value, bool isChecked)
+    {
+      CheckedListBoxItem item = new CheckedListBoxItem(value, isChecked);
+      base.Add(item);
+      return item;
+    }
+
+    public new CheckedListBoxItem this[int index]
+    {
+      get { return (CheckedListBoxItem)base[index]; }
+    }
+  }
+}

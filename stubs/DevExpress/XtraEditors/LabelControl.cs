@@ -1,0 +1,234 @@
+// Stand-in for the DevExpress.XtraEditors LabelControl: a Label with appearance, auto-size modes, a line and simple HTML text with links.
+using System;
+using System.Drawing;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using DevExpress.Utils;
+
+namespace DevExpress.XtraEditors
+{
+  public enum LabelAutoSizeMode
+  {
+    Default,
+    None,
+    Horizontal,
+    Vertical
+  }
+
+  public enum LabelLineOrientation
+  {
+    Default,
+    Horizontal,
+    Vertical
+  }
+
+  public enum LineLocation
+  {
+    Default,
+    Top,
+    Bottom,
+    Center,
+    Left,
+    Right
+  }
+
+  public enum ImageAlignToText
+  {
+    None,
+    LeftTop,
+    LeftCenter,
+    LeftBottom,
+    RightTop,
+    RightCenter,
+    RightBottom,
+    TopLeft,
+    TopCenter,
+    TopRight,
+    BottomLeft,
+    BottomCenter,
+    BottomRight
+  }
+
+  public class LabelControl : Label
+  {
+    private static readonly Regex HtmlTag = new Regex("<[^>]*>");
+    private static readonly Regex HrefTag = new Regex("<href\\s*=\\s*\"?([^\">]*)\"?\\s*>(.*?)</href>", RegexOptions.IgnoreCase);
+    private readonly AppearanceObject appearance = new AppearanceObject();
+    private readonly AppearanceObject appearanceDisabled = new AppearanceObject();
+    private readonly AppearanceObject appearanceHovered = new AppearanceObject();
+    private LabelAutoSizeMode autoSizeMode = LabelAutoSizeMode.Default;
+    private bool allowHtmlString;
+    private bool lineVisible;
+
+    public event HyperlinkClickEventHandler HyperlinkClick;
+
+    public LabelControl()
+    {
+      AutoSize = true;
+      appearance.Changed += delegate { ApplyAppearance(); };
+    }
+
+    public AppearanceObject Appearance
+    {
+      get { return appearance; }
+    }
+
+    public AppearanceObject AppearanceDisabled
+    {
+      get { return appearanceDisabled; }
+    }
+
+    public AppearanceObject AppearanceHovered
+    {
+      get { return appearanceHovered; }
+    }
+
+    public LabelAutoSizeMode AutoSizeMode
+    {
+      get { return autoSizeMode; }
+      set
+      {
+        autoSizeMode = value;
+        AutoSize = value == LabelAutoSizeMode.Default || value == LabelAutoSizeMode.Horizontal;
+        FitHeight();
+      }
+    }
+
+    public bool AllowHtmlString
+    {
+      get { return allowHtmlString; }
+      set
+      {
+        allowHtmlString = value;
+        Invalidate();
+        FitHeight();
+      }
+    }
+
+    public bool LineVisible
+    {
+      get { return lineVisible; }
+      set
+      {
+        lineVisible = value;
+        Invalidate();
+      }
+    }
+
+    public LabelLineOrientation LineOrientation { get; set; }
+
+    public LineLocation LineLocation { get; set; }
+
+    public ImageAlignToText ImageAlignToText { get; set; }
+
+    public bool ShowLineShadow { get; set; }
+
+    /// <summary>The text as shown: without its HTML tags where HTML is allowed.</summary>
+    public string DisplayText
+    {
+      get { return allowHtmlString ? HtmlTag.Replace(Text ?? string.Empty, string.Empty) : Text; }
+    }
+
+    private void ApplyAppearance()
+    {
+      if (appearance.IsFontSet)
+        Font = appearance.Font;
+      if (!appearance.ForeColor.IsEmpty)
+        ForeColor = appearance.ForeColor;
+      if (!appearance.BackColor.IsEmpty)
+        BackColor = appearance.BackColor;
+      if (appearance.Options.UseTextOptions)
+        TextAlign = ToContentAlignment(appearance.TextOptions.HAlignment, appearance.TextOptions.VAlignment);
+      Invalidate();
+      FitHeight();
+    }
+
+    private static ContentAlignment ToContentAlignment(HorzAlignment h, VertAlignment v)
+    {
+      int column = h == HorzAlignment.Center ? 1 : h == HorzAlignment.Far ? 2 : 0;
+      int row = v == VertAlignment.Center ? 1 : v == VertAlignment.Bottom ? 2 : 0;
+      return (ContentAlignment)(1 << (row * 4 + column));
+    }
+
+    /// <summary>In the vertical mode the width is kept and the height follows the wrapped text.</summary>
+    private void FitHeight()
+    {
+      if (autoSizeMode != LabelAutoSizeMode.Vertical || Width <= 0)
+        return;
+      Size size = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font, new Size(Width - Padding.Horizontal, int.MaxValue), TextFormatFlags.WordBreak);
+      int height = size.Height + Padding.Vertical;
+      if (height != Height)
+        Height = height;
+    }
+
+    public override Size GetPreferredSize(Size proposedSize)
+    {
+      if (!allowHtmlString)
+        return base.GetPreferredSize(proposedSize);
+      Size size = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font);
+      return new Size(size.Width + Padding.Horizontal, size.Height + Padding.Vertical);
+    }
+
+    protected override void OnTextChanged(EventArgs e)
+    {
+      base.OnTextChanged(e);
+      FitHeight();
+    }
+
+    protected override void OnSizeChanged(EventArgs e)
+    {
+      base.OnSizeChanged(e);
+      FitHeight();
+    }
+
+    protected override void OnPaint(PaintEventArgs e)
+    {
+      if (!allowHtmlString)
+        base.OnPaint(e);
+      else
+      {
+        TextFormatFlags flags = TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix;
+        Color color = Enabled ? ForeColor : SystemColors.GrayText;
+        TextRenderer.DrawText(e.Graphics, DisplayText, Font, ClientRectangle, color, flags);
+      }
+      if (lineVisible)
+      {
+        Size text = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font);
+        int y = LineLocation == LineLocation.Bottom ? Height - 1 : LineLocation == LineLocation.Top ? 0 : Height / 2;
+        int x = LineLocation == LineLocation.Bottom || LineLocation == LineLocation.Top ? 0 : Math.Min(Width, text.Width + 4);
+        e.Graphics.DrawLine(SystemPens.ControlDark, x, y, Width, y);
+      }
+    }
+
+    protected override void OnMouseClick(MouseEventArgs e)
+    {
+      base.OnMouseClick(e);
+      if (!allowHtmlString || HyperlinkClick == null)
+        return;
+      Match match = HrefTag.Match(Text ?? string.Empty);
+      if (!match.Success)
+        return;
+      HyperlinkClickEventArgs args = new HyperlinkClickEventArgs();
+      args.Link = match.Groups[1].Value;
+      args.Text = match.Groups[2].Value;
+      args.MouseArgs = e;
+      HyperlinkClick(this, args);
+    }
+
+    protected override void OnMouseMove(MouseEventArgs e)
+    {
+      base.OnMouseMove(e);
+      if (allowHtmlString && HrefTag.IsMatch(Text ?? string.Empty))
+        Cursor = Cursors.Hand;
+    }
+  }
+
+  public class HyperlinkLabelControl : LabelControl
+  {
+    public HyperlinkLabelControl()
+    {
+      AllowHtmlString = true;
+      Cursor = Cursors.Hand;
+    }
+  }
+}

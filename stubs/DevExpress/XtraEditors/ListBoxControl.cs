@@ -1,0 +1,193 @@
+// Stand-in for the DevExpress.XtraEditors ListBoxControl, ImageListBoxControl and CheckedListBoxControl: WinForms list boxes with appearance and owner drawing.
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.Utils.Drawing;
+using DevExpress.XtraEditors.Controls;
+
+namespace DevExpress.XtraEditors
+{
+  /// <summary>Scroll notifications of a list box: its top index changes raised as vertical scroll events.</summary>
+  public class ListBoxScrollInfo
+  {
+    public event ScrollEventHandler VScroll_Scroll;
+
+    public event EventHandler VScroll_ValueChanged;
+
+    internal void OnTopIndexChanged(int oldValue, int newValue)
+    {
+      if (VScroll_Scroll != null)
+        VScroll_Scroll(this, new ScrollEventArgs(ScrollEventType.ThumbPosition, oldValue, newValue, ScrollOrientation.VerticalScroll));
+      if (VScroll_ValueChanged != null)
+        VScroll_ValueChanged(this, EventArgs.Empty);
+    }
+  }
+
+  public class ListBoxControl : ListBox
+  {
+    private const int WM_VSCROLL = 0x115;
+    private const int WM_MOUSEWHEEL = 0x20A;
+    private readonly AppearanceObject appearance = new AppearanceObject();
+    private readonly ListBoxScrollInfo scrollInfo = new ListBoxScrollInfo();
+    private ListBoxDrawItemEventHandler drawItem;
+
+    public new event ListBoxDrawItemEventHandler DrawItem
+    {
+      add
+      {
+        drawItem += value;
+        DrawMode = DrawMode.OwnerDrawFixed;
+      }
+      remove { drawItem -= value; }
+    }
+
+    public ListBoxControl()
+    {
+      IntegralHeight = false;
+      appearance.Changed += delegate { appearance.ApplyTo(this); Invalidate(); };
+    }
+
+    public AppearanceObject Appearance
+    {
+      get { return appearance; }
+    }
+
+    public ListBoxScrollInfo ScrollInfo
+    {
+      get { return scrollInfo; }
+    }
+
+    public new BorderStyles BorderStyle
+    {
+      get { return base.BorderStyle == System.Windows.Forms.BorderStyle.None ? BorderStyles.NoBorder : BorderStyles.Default; }
+      set { base.BorderStyle = value == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; }
+    }
+
+    public int ItemCount
+    {
+      get { return Items.Count; }
+    }
+
+    public bool ShowToolTips { get; set; }
+
+    public bool HotTrackItems { get; set; }
+
+    public int IndexFromPoint(Point point)
+    {
+      int index = base.IndexFromPoint(point);
+      return index == NoMatches ? -1 : index;
+    }
+
+    public Rectangle GetItemRectangle(int index, bool visibleOnly)
+    {
+      return GetItemRectangle(index);
+    }
+
+    public int VisibleHeight
+    {
+      get { return ItemHeight * Math.Max(1, Items.Count) + 4; }
+    }
+
+    public int GetItemsHeight()
+    {
+      return VisibleHeight;
+    }
+
+    public string GetItemText(int index)
+    {
+      return index >= 0 && index < Items.Count ? GetItemText(Items[index]) : string.Empty;
+    }
+
+    protected override void WndProc(ref Message m)
+    {
+      int top = TopIndex;
+      base.WndProc(ref m);
+      if ((m.Msg == WM_VSCROLL || m.Msg == WM_MOUSEWHEEL) && TopIndex != top)
+        scrollInfo.OnTopIndexChanged(top, TopIndex);
+    }
+
+    protected override void OnDrawItem(DrawItemEventArgs e)
+    {
+      if (e.Index < 0 || e.Index >= Items.Count)
+        return;
+      if (drawItem != null)
+      {
+        using (GraphicsCache cache = new GraphicsCache(e.Graphics))
+        {
+          ListBoxDrawItemEventArgs args = new ListBoxDrawItemEventArgs(cache, appearance, e.Bounds, Items[e.Index], e.Index, e.State);
+          drawItem(this, args);
+          if (args.Handled)
+            return;
+        }
+      }
+      DrawDefaultItem(e);
+      base.OnDrawItem(e);
+    }
+
+    protected virtual void DrawDefaultItem(DrawItemEventArgs e)
+    {
+      e.DrawBackground();
+      TextRenderer.DrawText(e.Graphics, GetItemText(Items[e.Index]), e.Font, e.Bounds, e.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+      e.DrawFocusRectangle();
+    }
+  }
+
+  public class ImageListBoxControl : ListBoxControl
+  {
+    public ImageListBoxControl()
+    {
+      DrawMode = DrawMode.OwnerDrawFixed;
+    }
+
+    public object ImageList { get; set; }
+
+    protected override void DrawDefaultItem(DrawItemEventArgs e)
+    {
+      e.DrawBackground();
+      Rectangle text = e.Bounds;
+      ImageComboBoxItem item = Items[e.Index] as ImageComboBoxItem;
+      Image image = item == null ? null : ImageCollection.GetImageListImage(ImageList, item.ImageIndex);
+      if (image != null)
+      {
+        e.Graphics.DrawImage(image, text.Left + 1, text.Top + (text.Height - image.Height) / 2, image.Width, image.Height);
+        text = Rectangle.FromLTRB(text.Left + image.Width + 4, text.Top, text.Right, text.Bottom);
+      }
+      TextRenderer.DrawText(e.Graphics, GetItemText(Items[e.Index]), e.Font, text, e.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+      e.DrawFocusRectangle();
+    }
+  }
+
+  public class CheckedListBoxControl : CheckedListBox
+  {
+    private readonly AppearanceObject appearance = new AppearanceObject();
+
+    public CheckedListBoxControl()
+    {
+      IntegralHeight = false;
+      appearance.Changed += delegate { appearance.ApplyTo(this); };
+    }
+
+    public AppearanceObject Appearance
+    {
+      get { return appearance; }
+    }
+
+    public int CheckedItemsCount
+    {
+      get { return CheckedItems.Count; }
+    }
+
+    public void CheckAll()
+    {
+      for (int i = 0; i < Items.Count; i++)
+        SetItemChecked(i, true);
+    }
+
+    public void UnCheckAll()
+    {
+      for (int i = 0; i < Items.Count; i++)
+        SetItemChecked(i, false);
+    }
+  }
+}

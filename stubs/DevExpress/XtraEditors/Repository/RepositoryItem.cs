@@ -1,0 +1,789 @@
+// Stand-in for the DevExpress.XtraEditors.Repository items: the settings ("Properties") of each editor; the editor applies them when they change.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Mask;
+
+namespace DevExpress.XtraEditors.Repository
+{
+  public class RepositoryItem : Component
+  {
+    private readonly AppearanceObject appearance = new AppearanceObject();
+    private readonly AppearanceObject appearanceDisabled = new AppearanceObject();
+    private readonly AppearanceObject appearanceFocused = new AppearanceObject();
+    private readonly AppearanceObject appearanceReadOnly = new AppearanceObject();
+    private bool readOnly;
+    private BorderStyles borderStyle = BorderStyles.Default;
+    private int updateCount;
+
+    public event EventHandler EditValueChanged;
+
+    public event ChangingEventHandler EditValueChanging;
+
+    public event CancelEventHandler Validating;
+
+    public event EventHandler Click;
+
+    public event EventHandler DoubleClick;
+
+    public event KeyEventHandler KeyDown;
+
+    /// <summary>Raised to the owning editor when a setting that changes its look or behaviour is set.</summary>
+    internal event EventHandler PropertiesChanged;
+
+    public RepositoryItem()
+    {
+      AllowFocused = true;
+      AutoHeight = true;
+      appearance.Changed += delegate { OnPropertiesChanged(); };
+    }
+
+    public string Name { get; set; }
+
+    public object Tag { get; set; }
+
+    public BaseEdit OwnerEdit { get; internal set; }
+
+    public AppearanceObject Appearance
+    {
+      get { return appearance; }
+    }
+
+    public AppearanceObject AppearanceDisabled
+    {
+      get { return appearanceDisabled; }
+    }
+
+    public AppearanceObject AppearanceFocused
+    {
+      get { return appearanceFocused; }
+    }
+
+    public AppearanceObject AppearanceReadOnly
+    {
+      get { return appearanceReadOnly; }
+    }
+
+    public bool AllowFocused { get; set; }
+
+    public bool AutoHeight { get; set; }
+
+    public DefaultBoolean AllowHtmlDraw { get; set; }
+
+    public EditValueChangedFiringMode EditValueChangedFiringMode { get; set; }
+
+    public int EditValueChangedDelay { get; set; }
+
+    public string NullText { get; set; }
+
+    public bool ReadOnly
+    {
+      get { return readOnly; }
+      set
+      {
+        readOnly = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public BorderStyles BorderStyle
+    {
+      get { return borderStyle; }
+      set
+      {
+        borderStyle = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public virtual string EditorTypeName
+    {
+      get { return GetType().Name.Replace("RepositoryItem", string.Empty); }
+    }
+
+    public bool IsLoading
+    {
+      get { return updateCount > 0; }
+    }
+
+    public void BeginUpdate()
+    {
+      updateCount++;
+    }
+
+    public void EndUpdate()
+    {
+      if (updateCount > 0 && --updateCount == 0)
+        OnPropertiesChanged();
+    }
+
+    public void BeginInit()
+    {
+      BeginUpdate();
+    }
+
+    public void EndInit()
+    {
+      EndUpdate();
+    }
+
+    public void CancelUpdate()
+    {
+      if (updateCount > 0)
+        updateCount--;
+    }
+
+    /// <summary>Makes a new editor of this item's kind with these settings.</summary>
+    public virtual BaseEdit CreateEditor()
+    {
+      return new TextEdit();
+    }
+
+    /// <summary>Makes the painter that draws editors of this kind.</summary>
+    public virtual DevExpress.XtraEditors.Drawing.BaseEditPainter CreatePainter()
+    {
+      return new DevExpress.XtraEditors.Drawing.BaseEditPainter();
+    }
+
+    /// <summary>Makes the description of what an editor of this kind shows, for its painter.</summary>
+    public virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo()
+    {
+      return new DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo(this);
+    }
+
+    public virtual string GetDisplayText(object editValue)
+    {
+      return editValue == null ? NullText ?? string.Empty : editValue.ToString();
+    }
+
+    public virtual void Assign(RepositoryItem item)
+    {
+      if (item == null)
+        return;
+      appearance.Assign(item.appearance);
+      readOnly = item.readOnly;
+      borderStyle = item.borderStyle;
+      AllowFocused = item.AllowFocused;
+      AutoHeight = item.AutoHeight;
+      AllowHtmlDraw = item.AllowHtmlDraw;
+      NullText = item.NullText;
+      OnPropertiesChanged();
+    }
+
+    protected internal void OnPropertiesChanged()
+    {
+      if (updateCount == 0 && PropertiesChanged != null)
+        PropertiesChanged(this, EventArgs.Empty);
+    }
+
+    protected internal virtual void RaiseEditValueChanged(object sender, EventArgs e)
+    {
+      if (EditValueChanged != null)
+        EditValueChanged(sender, e);
+    }
+
+    protected internal virtual void RaiseEditValueChanging(object sender, ChangingEventArgs e)
+    {
+      if (EditValueChanging != null)
+        EditValueChanging(sender, e);
+    }
+
+    protected internal virtual void RaiseValidating(object sender, CancelEventArgs e)
+    {
+      if (Validating != null)
+        Validating(sender, e);
+    }
+
+    protected internal virtual void RaiseClick(object sender, EventArgs e)
+    {
+      if (Click != null)
+        Click(sender, e);
+    }
+
+    protected internal virtual void RaiseDoubleClick(object sender, EventArgs e)
+    {
+      if (DoubleClick != null)
+        DoubleClick(sender, e);
+    }
+
+    protected internal virtual void RaiseKeyDown(object sender, KeyEventArgs e)
+    {
+      if (KeyDown != null)
+        KeyDown(sender, e);
+    }
+  }
+
+  public class RepositoryItemTextEdit : RepositoryItem
+  {
+    private readonly MaskProperties mask = new MaskProperties();
+    private int maxLength;
+    private char passwordChar;
+    private CharacterCasing characterCasing;
+    private HorzAlignment textAlignment;
+
+    public RepositoryItemTextEdit()
+    {
+      ValidateOnEnterKey = false;
+      mask.Changed += delegate { OnPropertiesChanged(); };
+    }
+
+    public MaskProperties Mask
+    {
+      get { return mask; }
+    }
+
+    public bool ValidateOnEnterKey { get; set; }
+
+    public bool HideSelection { get; set; } = true;
+
+    public bool UseSystemPasswordChar { get; set; }
+
+    public int MaxLength
+    {
+      get { return maxLength; }
+      set
+      {
+        maxLength = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public char PasswordChar
+    {
+      get { return passwordChar; }
+      set
+      {
+        passwordChar = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public CharacterCasing CharacterCasing
+    {
+      get { return characterCasing; }
+      set
+      {
+        characterCasing = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public HorzAlignment TextAlignment
+    {
+      get { return textAlignment; }
+      set
+      {
+        textAlignment = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new TextEdit();
+    }
+
+    public override DevExpress.XtraEditors.Drawing.BaseEditPainter CreatePainter()
+    {
+      return new DevExpress.XtraEditors.Drawing.TextEditPainter();
+    }
+
+    public override DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo()
+    {
+      return new DevExpress.XtraEditors.ViewInfo.TextEditViewInfo(this);
+    }
+  }
+
+  public class RepositoryItemButtonEdit : RepositoryItemTextEdit
+  {
+    private readonly EditorButtonCollection buttons = new EditorButtonCollection();
+    private TextEditStyles textEditStyle;
+
+    public event ButtonPressedEventHandler ButtonClick;
+
+    public event ButtonPressedEventHandler ButtonPressed;
+
+    public RepositoryItemButtonEdit()
+    {
+      buttons.CollectionChanged += delegate { OnPropertiesChanged(); };
+    }
+
+    public EditorButtonCollection Buttons
+    {
+      get { return buttons; }
+    }
+
+    public TextEditStyles TextEditStyle
+    {
+      get { return textEditStyle; }
+      set
+      {
+        textEditStyle = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public bool ButtonsStyle { get; set; }
+
+    protected internal virtual void RaiseButtonClick(ButtonPressedEventArgs e)
+    {
+      if (ButtonClick != null)
+        ButtonClick((object)OwnerEdit ?? this, e);
+    }
+
+    protected internal virtual void RaiseButtonPressed(ButtonPressedEventArgs e)
+    {
+      if (ButtonPressed != null)
+        ButtonPressed((object)OwnerEdit ?? this, e);
+    }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new ButtonEdit();
+    }
+  }
+
+  public class RepositoryItemPopupBase : RepositoryItemButtonEdit
+  {
+    private readonly AppearanceObject appearanceDropDown = new AppearanceObject();
+
+    public event CloseUpEventHandler CloseUp;
+
+    public event CancelEventHandler QueryPopUp;
+
+    public event CancelEventHandler QueryCloseUp;
+
+    public event EventHandler Popup;
+
+    public RepositoryItemPopupBase()
+    {
+      ShowDropDown = ShowDropDown.SingleClick;
+    }
+
+    public AppearanceObject AppearanceDropDown
+    {
+      get { return appearanceDropDown; }
+    }
+
+    public Size PopupFormSize { get; set; }
+
+    public Size PopupFormMinSize { get; set; }
+
+    public bool PopupSizeable { get; set; }
+
+    public bool ImmediatePopup { get; set; }
+
+    public ShowDropDown ShowDropDown { get; set; }
+
+    public bool ShowPopupShadow { get; set; }
+
+    public ResizeMode PopupResizeMode { get; set; }
+
+    protected internal virtual void RaiseCloseUp(object sender, CloseUpEventArgs e)
+    {
+      if (CloseUp != null)
+        CloseUp(sender, e);
+    }
+
+    protected internal virtual void RaiseQueryPopUp(object sender, CancelEventArgs e)
+    {
+      if (QueryPopUp != null)
+        QueryPopUp(sender, e);
+    }
+
+    protected internal virtual void RaiseQueryCloseUp(object sender, CancelEventArgs e)
+    {
+      if (QueryCloseUp != null)
+        QueryCloseUp(sender, e);
+    }
+
+    protected internal virtual void RaisePopup(object sender, EventArgs e)
+    {
+      if (Popup != null)
+        Popup(sender, e);
+    }
+  }
+
+  public class RepositoryItemComboBox : RepositoryItemPopupBase
+  {
+    private readonly ComboBoxItemCollection items;
+    private bool sorted;
+    private int dropDownRows = 7;
+
+    public event EventHandler SelectedIndexChanged;
+
+    public event EventHandler SelectedValueChanged;
+
+    public event ListBoxDrawItemEventHandler DrawItem;
+
+    public RepositoryItemComboBox()
+    {
+      items = CreateItemCollection();
+      items.CollectionChanged += delegate { OnPropertiesChanged(); };
+      AutoComplete = true;
+    }
+
+    protected virtual ComboBoxItemCollection CreateItemCollection()
+    {
+      return new ComboBoxItemCollection(this);
+    }
+
+    public ComboBoxItemCollection Items
+    {
+      get { return items; }
+    }
+
+    public bool AutoComplete { get; set; }
+
+    public bool CaseSensitiveSearch { get; set; }
+
+    public bool UseCtrlScroll { get; set; }
+
+    public bool CycleOnDblClick { get; set; }
+
+    public bool Sorted
+    {
+      get { return sorted; }
+      set
+      {
+        sorted = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public int DropDownRows
+    {
+      get { return dropDownRows; }
+      set
+      {
+        dropDownRows = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public int DropDownItemHeight { get; set; }
+
+    internal bool HasDrawItem
+    {
+      get { return DrawItem != null; }
+    }
+
+    protected internal virtual void RaiseSelectedIndexChanged(object sender, EventArgs e)
+    {
+      if (SelectedIndexChanged != null)
+        SelectedIndexChanged(sender, e);
+    }
+
+    protected internal virtual void RaiseSelectedValueChanged(object sender, EventArgs e)
+    {
+      if (SelectedValueChanged != null)
+        SelectedValueChanged(sender, e);
+    }
+
+    protected internal virtual void RaiseDrawItem(object sender, ListBoxDrawItemEventArgs e)
+    {
+      if (DrawItem != null)
+        DrawItem(sender, e);
+    }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new ComboBoxEdit();
+    }
+  }
+
+  public class RepositoryItemImageComboBox : RepositoryItemComboBox
+  {
+    public new ImageComboBoxItemCollection Items
+    {
+      get { return (ImageComboBoxItemCollection)base.Items; }
+    }
+
+    protected override ComboBoxItemCollection CreateItemCollection()
+    {
+      return new ImageComboBoxItemCollection();
+    }
+
+    public object SmallImages { get; set; }
+
+    public object LargeImages { get; set; }
+
+    public HorzAlignment GlyphAlignment { get; set; }
+
+    public override string GetDisplayText(object editValue)
+    {
+      ImageComboBoxItem item = Items.GetItem(editValue);
+      return item != null ? item.Description : base.GetDisplayText(editValue);
+    }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new ImageComboBoxEdit();
+    }
+  }
+
+  public class RepositoryItemMRUEdit : RepositoryItemComboBox
+  {
+    public event AddingMRUItemEventHandler AddingMRUItem;
+
+    public RepositoryItemMRUEdit()
+    {
+      MaxItemCount = 10;
+      AllowRemoveMRUItems = true;
+    }
+
+    public int MaxItemCount { get; set; }
+
+    public bool AllowRemoveMRUItems { get; set; }
+
+    /// <summary>Puts the value first in the list, after the AddingMRUItem handlers allowed it, keeping at most MaxItemCount items.</summary>
+    internal void AddMRUItem(object value)
+    {
+      if (value == null || (value is string && ((string)value).Length == 0))
+        return;
+      AddingMRUItemEventArgs e = new AddingMRUItemEventArgs(value);
+      if (AddingMRUItem != null)
+        AddingMRUItem(this, e);
+      if (e.Cancel)
+        return;
+      Items.BeginUpdate();
+      int index = Items.IndexOf(value);
+      if (index >= 0)
+        Items.RemoveAt(index);
+      Items.Insert(0, value);
+      while (MaxItemCount > 0 && Items.Count > MaxItemCount)
+        Items.RemoveAt(Items.Count - 1);
+      Items.EndUpdate();
+    }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new MRUEdit();
+    }
+  }
+
+  public class AddingMRUItemEventArgs : CancelEventArgs
+  {
+    public AddingMRUItemEventArgs(object item)
+    {
+      Item = item;
+    }
+
+    public object Item { get; private set; }
+  }
+
+  public delegate void AddingMRUItemEventHandler(object sender, AddingMRUItemEventArgs e);
+
+  public class RepositoryItemMemoEdit : RepositoryItemTextEdit
+  {
+    private ScrollBars scrollBars = ScrollBars.Vertical;
+    private bool wordWrap = true;
+
+    public ScrollBars ScrollBars
+    {
+      get { return scrollBars; }
+      set
+      {
+        scrollBars = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public bool WordWrap
+    {
+      get { return wordWrap; }
+      set
+      {
+        wordWrap = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public bool AcceptsTab { get; set; }
+
+    public bool AcceptsReturn { get; set; } = true;
+
+    public int LinesCount { get; set; }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new MemoEdit();
+    }
+
+    public override DevExpress.XtraEditors.Drawing.BaseEditPainter CreatePainter()
+    {
+      return new DevExpress.XtraEditors.Drawing.MemoEditPainter();
+    }
+
+    public override DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo()
+    {
+      return new DevExpress.XtraEditors.ViewInfo.MemoEditViewInfo(this);
+    }
+  }
+
+  public class RepositoryItemCheckEdit : RepositoryItem
+  {
+    private string caption = string.Empty;
+    private CheckStyles checkStyle;
+    private int radioGroupIndex = -1;
+
+    public event EventHandler CheckedChanged;
+
+    public string Caption
+    {
+      get { return caption; }
+      set
+      {
+        caption = value ?? string.Empty;
+        OnPropertiesChanged();
+      }
+    }
+
+    public CheckStyles CheckStyle
+    {
+      get { return checkStyle; }
+      set
+      {
+        checkStyle = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public int RadioGroupIndex
+    {
+      get { return radioGroupIndex; }
+      set
+      {
+        radioGroupIndex = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public bool AllowGrayed { get; set; }
+
+    public bool AutoWidth { get; set; }
+
+    public HorzAlignment GlyphAlignment { get; set; }
+
+    public object ValueChecked { get; set; } = true;
+
+    public object ValueUnchecked { get; set; } = false;
+
+    protected internal virtual void RaiseCheckedChanged(object sender, EventArgs e)
+    {
+      if (CheckedChanged != null)
+        CheckedChanged(sender, e);
+    }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new CheckEdit();
+    }
+  }
+
+  public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
+  {
+    private decimal minValue;
+    private decimal maxValue = 100;
+    private bool isFloatValue = true;
+    private decimal increment = 1;
+
+    public decimal MinValue
+    {
+      get { return minValue; }
+      set
+      {
+        minValue = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public decimal MaxValue
+    {
+      get { return maxValue; }
+      set
+      {
+        maxValue = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public bool IsFloatValue
+    {
+      get { return isFloatValue; }
+      set
+      {
+        isFloatValue = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public decimal Increment
+    {
+      get { return increment; }
+      set
+      {
+        increment = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new SpinEdit();
+    }
+  }
+
+  public class RepositoryItemColorEdit : RepositoryItemPopupBase
+  {
+    public bool StoreColorAsInteger { get; set; }
+
+    public bool ShowSystemColors { get; set; } = true;
+
+    public bool ShowWebColors { get; set; } = true;
+  }
+
+  public class RepositoryItemProgressBar : RepositoryItem
+  {
+    private int minimum;
+    private int maximum = 100;
+
+    public int Minimum
+    {
+      get { return minimum; }
+      set
+      {
+        minimum = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public int Maximum
+    {
+      get { return maximum; }
+      set
+      {
+        maximum = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public int Step { get; set; } = 10;
+
+    public bool ShowTitle { get; set; }
+
+    public bool PercentView { get; set; } = true;
+
+    public bool FlowAnimationEnabled { get; set; }
+
+    public bool AllowAnimationOnValueChanged { get; set; }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new ProgressBarControl();
+    }
+  }
+}

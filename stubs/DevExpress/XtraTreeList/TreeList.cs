@@ -1,0 +1,1082 @@
+// Stand-in for the DevExpress.XtraTreeList TreeList: a self-drawn tree with columns. It keeps nodes with a value per
+// column, draws the visible rows (indent, expand glyph, check box, cell texts) through its painter, scrolls,
+// focuses and selects nodes with mouse and keys, expands and collapses, and filters nodes by FindFilterText and
+// the CustomRowFilter event.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.Utils.Drawing;
+using DevExpress.XtraTreeList.Columns;
+using DevExpress.XtraTreeList.Nodes;
+using DevExpress.XtraTreeList.Nodes.Operations;
+using DevExpress.XtraTreeList.Painter;
+using DevExpress.XtraTreeList.ViewInfo;
+
+namespace DevExpress.XtraTreeList
+{
+  public enum LineStyle
+  {
+    None,
+    Percent50,
+    Dark,
+    Solid,
+    Light,
+    Wide,
+    Large
+  }
+
+  public class NodeEventArgs : EventArgs
+  {
+    public NodeEventArgs(TreeListNode node)
+    {
+      Node = node;
+    }
+
+    public TreeListNode Node { get; private set; }
+  }
+
+  public delegate void NodeEventHandler(object sender, NodeEventArgs e);
+
+  public class BeforeFocusNodeEventArgs : NodeEventArgs
+  {
+    public BeforeFocusNodeEventArgs(TreeListNode node, TreeListNode oldNode)
+      : base(node)
+    {
+      OldNode = oldNode;
+      CanFocus = true;
+    }
+
+    public TreeListNode OldNode { get; private set; }
+
+    public bool CanFocus { get; set; }
+  }
+
+  public delegate void BeforeFocusNodeEventHandler(object sender, BeforeFocusNodeEventArgs e);
+
+  public class FocusedNodeChangedEventArgs : NodeEventArgs
+  {
+    public FocusedNodeChangedEventArgs(TreeListNode oldNode, TreeListNode node)
+      : base(node)
+    {
+      OldNode = oldNode;
+    }
+
+    public TreeListNode OldNode { get; private set; }
+  }
+
+  public delegate void FocusedNodeChangedEventHandler(object sender, FocusedNodeChangedEventArgs e);
+
+  public class BeforeExpandEventArgs : NodeEventArgs
+  {
+    public BeforeExpandEventArgs(TreeListNode node)
+      : base(node)
+    {
+      CanExpand = true;
+    }
+
+    public bool CanExpand { get; set; }
+  }
+
+  public delegate void BeforeExpandEventHandler(object sender, BeforeExpandEventArgs e);
+
+  /// <summary>Lets a handler decide whether a node shows while the tree list is filtered.</summary>
+  public class CustomRowFilterEventArgs : NodeEventArgs
+  {
+    public CustomRowFilterEventArgs(TreeListNode node, bool visible)
+      : base(node)
+    {
+      Visible = visible;
+    }
+
+    public bool Visible { get; set; }
+
+    public bool Handled { get; set; }
+  }
+
+  public delegate void CustomRowFilterEventHandler(object sender, CustomRowFilterEventArgs e);
+
+  public class GetCustomNodeCellStyleEventArgs : NodeEventArgs
+  {
+    public GetCustomNodeCellStyleEventArgs(TreeListNode node, TreeListColumn column, AppearanceObject appearance)
+      : base(node)
+    {
+      Column = column;
+      Appearance = appearance;
+    }
+
+    public TreeListColumn Column { get; private set; }
+
+    public AppearanceObject Appearance { get; private set; }
+  }
+
+  public delegate void GetCustomNodeCellStyleEventHandler(object sender, GetCustomNodeCellStyleEventArgs e);
+
+  public class TreeListOptionsView
+  {
+    public bool ShowColumns { get; set; } = true;
+
+    public bool ShowIndicator { get; set; } = true;
+
+    public bool ShowHorzLines { get; set; } = true;
+
+    public bool ShowVertLines { get; set; } = true;
+
+    public bool ShowRoot { get; set; } = true;
+
+    public bool ShowButtons { get; set; } = true;
+
+    public bool ShowCheckBoxes { get; set; }
+
+    public bool ShowAutoFilterRow { get; set; }
+
+    public bool ShowFocusedFrame { get; set; } = true;
+
+    public bool ShowHierarchyIndentationLines { get; set; } = true;
+
+    public bool EnableAppearanceEvenRow { get; set; }
+
+    public bool EnableAppearanceOddRow { get; set; }
+
+    public bool AutoWidth { get; set; } = true;
+  }
+
+  public class TreeListOptionsBehavior
+  {
+    public bool Editable { get; set; } = true;
+
+    public bool AllowExpandOnDblClick { get; set; } = true;
+
+    public bool EnableFiltering { get; set; }
+
+    public bool AllowIncrementalSearch { get; set; }
+
+    public bool ReadOnly { get; set; }
+
+    public bool AutoChangeParent { get; set; } = true;
+  }
+
+  public class TreeListOptionsSelection
+  {
+    public bool MultiSelect { get; set; }
+
+    public bool EnableAppearanceFocusedCell { get; set; } = true;
+
+    public bool EnableAppearanceFocusedRow { get; set; } = true;
+
+    public bool InvertSelection { get; set; }
+  }
+
+  public class TreeListOptionsFind
+  {
+    public bool AlwaysVisible { get; set; }
+
+    public bool AllowFindPanel { get; set; }
+
+    public bool HighlightFindResults { get; set; } = true;
+
+    public int FindDelay { get; set; } = 1000;
+  }
+
+  public enum FilterMode
+  {
+    Default,
+    Standard,
+    Smart,
+    Extended,
+    ParentBranch,
+    EntireBranch,
+    Matches
+  }
+
+  public class TreeListOptionsFilter
+  {
+    public FilterMode FilterMode { get; set; }
+
+    public bool AllowFilterEditor { get; set; } = true;
+  }
+
+  public class TreeListAppearanceCollection
+  {
+    public AppearanceObject Row { get; } = new AppearanceObject();
+
+    public AppearanceObject FocusedRow { get; } = new AppearanceObject();
+
+    public AppearanceObject SelectedRow { get; } = new AppearanceObject();
+
+    public AppearanceObject HeaderPanel { get; } = new AppearanceObject();
+
+    public AppearanceObject Empty { get; } = new AppearanceObject();
+
+    public AppearanceObject TreeLine { get; } = new AppearanceObject();
+
+    public AppearanceObject FocusedCell { get; } = new AppearanceObject();
+
+    public AppearanceObject HideSelectionRow { get; } = new AppearanceObject();
+  }
+
+  public class TreeListMultiSelection : List<TreeListNode>
+  {
+    public new void Add(TreeListNode node)
+    {
+      if (node != null && !Contains(node))
+        base.Add(node);
+    }
+
+    public void Set(TreeListNode node)
+    {
+      Clear();
+      Add(node);
+    }
+  }
+
+  [ToolboxItem(true)]
+  public class TreeList : Control, ISupportInitialize
+  {
+    private const int Indent = 18;
+    private const int CheckSize = 13;
+    private readonly TreeListColumnCollection columns;
+    private readonly TreeListNodes nodes;
+    private readonly TreeListMultiSelection selection = new TreeListMultiSelection();
+    private readonly TreeListNodesIterator nodesIterator;
+    private readonly VScrollBar scrollBar = new VScrollBar();
+    private readonly TreeListAppearanceCollection appearance = new TreeListAppearanceCollection();
+    private List<TreeListNode> visibleRows = new List<TreeListNode>();
+    private TreeListNode focusedNode;
+    private TreeListViewInfo viewInfo;
+    private TreeListPainter painter;
+    private int nextId;
+    private int updateCount;
+    private int topIndex;
+    private string findFilterText = string.Empty;
+
+    public event BeforeFocusNodeEventHandler BeforeFocusNode;
+
+    public event NodeEventHandler AfterFocusNode;
+
+    public event FocusedNodeChangedEventHandler FocusedNodeChanged;
+
+    public event BeforeExpandEventHandler BeforeExpand;
+
+    public event NodeEventHandler AfterExpand;
+
+    public event NodeEventHandler AfterCollapse;
+
+    public event NodeEventHandler AfterCheckNode;
+
+    public event CustomRowFilterEventHandler CustomRowFilter;
+
+    public event GetCustomNodeCellStyleEventHandler NodeCellStyle;
+
+    public event EventHandler SelectionChanged;
+
+    public TreeList()
+    {
+      columns = new TreeListColumnCollection(this);
+      nodes = new TreeListNodes(this, null);
+      nodesIterator = new TreeListNodesIterator(this);
+      SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.Selectable | ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint, true);
+      BackColor = SystemColors.Window;
+      scrollBar.Dock = DockStyle.Right;
+      scrollBar.Visible = false;
+      scrollBar.ValueChanged += delegate
+      {
+        topIndex = scrollBar.Value;
+        Invalidate();
+      };
+      Controls.Add(scrollBar);
+      TreeLineStyle = LineStyle.Percent50;
+    }
+
+    public TreeListColumnCollection Columns
+    {
+      get { return columns; }
+    }
+
+    public TreeListNodes Nodes
+    {
+      get { return nodes; }
+    }
+
+    public TreeListMultiSelection Selection
+    {
+      get { return selection; }
+    }
+
+    public TreeListNodesIterator NodesIterator
+    {
+      get { return nodesIterator; }
+    }
+
+    public TreeListOptionsView OptionsView { get; } = new TreeListOptionsView();
+
+    public TreeListOptionsBehavior OptionsBehavior { get; } = new TreeListOptionsBehavior();
+
+    public TreeListOptionsSelection OptionsSelection { get; } = new TreeListOptionsSelection();
+
+    public TreeListOptionsFind OptionsFind { get; } = new TreeListOptionsFind();
+
+    public TreeListOptionsFilter OptionsFilter { get; } = new TreeListOptionsFilter();
+
+    public TreeListAppearanceCollection Appearance
+    {
+      get { return appearance; }
+    }
+
+    public LineStyle TreeLineStyle { get; set; }
+
+    public object StateImageList { get; set; }
+
+    public object SelectImageList { get; set; }
+
+    public BorderStyle BorderStyle { get; set; }
+
+    public string KeyFieldName { get; set; }
+
+    public string ParentFieldName { get; set; }
+
+    public TreeListViewInfo ViewInfo
+    {
+      get { return viewInfo ?? (viewInfo = new TreeListViewInfo(this)); }
+    }
+
+    internal TreeListPainter Painter
+    {
+      get { return painter ?? (painter = CreatePainter()); }
+    }
+
+    protected virtual TreeListPainter CreatePainter()
+    {
+      return new TreeListPainter();
+    }
+
+    public int VisibleNodesCount
+    {
+      get { return visibleRows.Count; }
+    }
+
+    internal IList<TreeListNode> VisibleRows
+    {
+      get { return visibleRows; }
+    }
+
+    public int TopVisibleNodeIndex
+    {
+      get { return topIndex; }
+      set
+      {
+        topIndex = Math.Max(0, Math.Min(value, Math.Max(0, visibleRows.Count - VisibleRowCount)));
+        if (scrollBar.Visible && topIndex <= scrollBar.Maximum)
+          scrollBar.Value = topIndex;
+        Invalidate();
+      }
+    }
+
+    internal int VisibleRowCount
+    {
+      get { return Math.Max(1, (ClientSize.Height - ViewInfo.ColumnPanelHeight) / ViewInfo.RowHeight); }
+    }
+
+    public TreeListNode FocusedNode
+    {
+      get { return focusedNode; }
+      set { SetFocusedNode(value); }
+    }
+
+    public TreeListColumn FocusedColumn { get; set; }
+
+    /// <summary>Shows only the nodes whose text contains the text (with their parents).</summary>
+    public string FindFilterText
+    {
+      get { return findFilterText; }
+      set
+      {
+        findFilterText = value ?? string.Empty;
+        FilterNodes();
+      }
+    }
+
+    public bool IsLockUpdate
+    {
+      get { return updateCount > 0; }
+    }
+
+    public void BeginUpdate()
+    {
+      updateCount++;
+    }
+
+    public void EndUpdate()
+    {
+      if (updateCount > 0 && --updateCount == 0)
+        OnNodesChanged();
+    }
+
+    public void BeginUnboundLoad()
+    {
+      BeginUpdate();
+    }
+
+    public void EndUnboundLoad()
+    {
+      EndUpdate();
+    }
+
+    public void BeginInit()
+    {
+      BeginUpdate();
+    }
+
+    public void EndInit()
+    {
+      EndUpdate();
+    }
+
+    public TreeListNode AppendNode(object nodeData, int parentNodeId)
+    {
+      return AppendNode(nodeData, parentNodeId < 0 ? null : FindNodeByID(parentNodeId));
+    }
+
+    public TreeListNode AppendNode(object nodeData, int parentNodeId, object tag)
+    {
+      TreeListNode node = AppendNode(nodeData, parentNodeId);
+      node.Tag = tag;
+      return node;
+    }
+
+    public TreeListNode AppendNode(object nodeData, TreeListNode parentNode)
+    {
+      TreeListNodes owner = parentNode == null ? nodes : parentNode.Nodes;
+      TreeListNode node = CreateNode(nextId++, owner, nodeData);
+      node.Id = nextId - 1;
+      node.Owner = owner;
+      node.SetData(nodeData);
+      owner.AddCore(node);
+      OnNodesChanged();
+      return node;
+    }
+
+    public TreeListNode AppendNode(object nodeData, TreeListNode parentNode, object tag)
+    {
+      TreeListNode node = AppendNode(nodeData, parentNode);
+      node.Tag = tag;
+      return node;
+    }
+
+    protected virtual TreeListNode CreateNode(int nodeId, TreeListNodes owner, object tag)
+    {
+      return new TreeListNode(nodeId, owner);
+    }
+
+    public void DeleteNode(TreeListNode node)
+    {
+      if (node == null || node.Owner == null)
+        return;
+      node.Owner.RemoveCore(node);
+      selection.Remove(node);
+      if (focusedNode != null && (focusedNode == node || IsAncestor(node, focusedNode)))
+        SetFocusedNode(null);
+      OnNodesChanged();
+    }
+
+    public void ClearNodes()
+    {
+      BeginUpdate();
+      try
+      {
+        nodes.Clear();
+      }
+      finally
+      {
+        EndUpdate();
+      }
+    }
+
+    public TreeListNode FindNodeByID(int id)
+    {
+      TreeListNode found = null;
+      nodesIterator.DoOperation(n =>
+      {
+        if (found == null && n.Id == id)
+          found = n;
+      });
+      return found;
+    }
+
+    public TreeListNode FindNodeByFieldValue(string fieldName, object value)
+    {
+      TreeListNode found = null;
+      nodesIterator.DoOperation(n =>
+      {
+        if (found == null && Equals(n.GetValue(fieldName), value))
+          found = n;
+      });
+      return found;
+    }
+
+    public void ExpandAll()
+    {
+      BeginUpdate();
+      try
+      {
+        nodesIterator.DoOperation(n => n.Expanded = true);
+      }
+      finally
+      {
+        EndUpdate();
+      }
+    }
+
+    public void CollapseAll()
+    {
+      BeginUpdate();
+      try
+      {
+        nodesIterator.DoOperation(n => n.Expanded = false);
+      }
+      finally
+      {
+        EndUpdate();
+      }
+    }
+
+    public void MakeNodeVisible(TreeListNode node)
+    {
+      if (node == null)
+        return;
+      for (TreeListNode parent = node.ParentNode; parent != null; parent = parent.ParentNode)
+        parent.Expanded = true;
+      int index = visibleRows.IndexOf(node);
+      if (index < 0)
+        return;
+      if (index < topIndex)
+        TopVisibleNodeIndex = index;
+      else if (index >= topIndex + VisibleRowCount)
+        TopVisibleNodeIndex = index - VisibleRowCount + 1;
+    }
+
+    public int GetVisibleIndexByNode(TreeListNode node)
+    {
+      return visibleRows.IndexOf(node);
+    }
+
+    public TreeListNode GetNodeByVisibleIndex(int index)
+    {
+      return index >= 0 && index < visibleRows.Count ? visibleRows[index] : null;
+    }
+
+    public TreeListNode GetNodeAt(int x, int y)
+    {
+      return GetNodeAt(new Point(x, y));
+    }
+
+    public TreeListNode GetNodeAt(Point point)
+    {
+      int row = (point.Y - ViewInfo.ColumnPanelHeight) / ViewInfo.RowHeight;
+      if (point.Y < ViewInfo.ColumnPanelHeight)
+        return null;
+      return GetNodeByVisibleIndex(topIndex + row);
+    }
+
+    public object GetDataRecordByNode(TreeListNode node)
+    {
+      return node == null ? null : node.Tag;
+    }
+
+    /// <summary>Re-applies the find text and CustomRowFilter to every node.</summary>
+    public virtual void FilterNodes()
+    {
+      BeginUpdate();
+      try
+      {
+        foreach (TreeListNode node in nodes)
+          FilterNode(node);
+      }
+      finally
+      {
+        EndUpdate();
+      }
+    }
+
+    private bool FilterNode(TreeListNode node)
+    {
+      bool childVisible = false;
+      if (node.HasChildren)
+        foreach (TreeListNode child in node.Nodes)
+          childVisible |= FilterNode(child);
+      bool matches = findFilterText.Length == 0 || columns.VisibleColumns.Any(c => node.GetDisplayText(c).IndexOf(findFilterText, StringComparison.CurrentCultureIgnoreCase) >= 0);
+      CustomRowFilterEventArgs e = new CustomRowFilterEventArgs(node, matches || childVisible);
+      if (CustomRowFilter != null)
+        CustomRowFilter(this, e);
+      node.Visible = e.Visible;
+      if (childVisible && findFilterText.Length > 0)
+        node.Expanded = true;
+      return e.Visible;
+    }
+
+    protected virtual DevExpress.Accessibility.IAccessibleGridRow CreateAccessibleDataRow(int rowHandle)
+    {
+      return new DevExpress.XtraTreeList.Accessibility.TreeListAccessibleDataRow(this, rowHandle);
+    }
+
+    internal void OnColumnsChanged()
+    {
+      Invalidate();
+    }
+
+    internal void OnNodeExpandedChanged(TreeListNode node)
+    {
+      if (node.Expanded)
+      {
+        if (AfterExpand != null)
+          AfterExpand(this, new NodeEventArgs(node));
+      }
+      else if (AfterCollapse != null)
+        AfterCollapse(this, new NodeEventArgs(node));
+      OnNodesChanged();
+    }
+
+    internal void OnNodesChanged()
+    {
+      if (updateCount > 0)
+        return;
+      List<TreeListNode> rows = new List<TreeListNode>();
+      CollectRows(nodes, rows);
+      visibleRows = rows;
+      int max = Math.Max(0, rows.Count - VisibleRowCount);
+      scrollBar.Visible = max > 0;
+      scrollBar.Minimum = 0;
+      scrollBar.LargeChange = VisibleRowCount;
+      scrollBar.Maximum = max + scrollBar.LargeChange - 1;
+      if (topIndex > max)
+        topIndex = max;
+      if (focusedNode != null && !rows.Contains(focusedNode) && !IsInTree(focusedNode))
+        SetFocusedNode(null);
+      Invalidate();
+    }
+
+    private bool IsInTree(TreeListNode node)
+    {
+      return node.Owner != null && node.Owner.IndexOf(node) >= 0 && (node.ParentNode == null || IsInTree(node.ParentNode));
+    }
+
+    private static bool IsAncestor(TreeListNode ancestor, TreeListNode node)
+    {
+      for (TreeListNode parent = node.ParentNode; parent != null; parent = parent.ParentNode)
+        if (parent == ancestor)
+          return true;
+      return false;
+    }
+
+    private static void CollectRows(TreeListNodes owner, List<TreeListNode> rows)
+    {
+      foreach (TreeListNode node in owner)
+      {
+        if (!node.Visible)
+          continue;
+        rows.Add(node);
+        if (node.Expanded && node.HasChildren)
+          CollectRows(node.Nodes, rows);
+      }
+    }
+
+    private void SetFocusedNode(TreeListNode node)
+    {
+      if (node == focusedNode)
+        return;
+      BeforeFocusNodeEventArgs before = new BeforeFocusNodeEventArgs(node, focusedNode);
+      if (BeforeFocusNode != null)
+        BeforeFocusNode(this, before);
+      if (!before.CanFocus)
+        return;
+      TreeListNode old = focusedNode;
+      focusedNode = node;
+      selection.Clear();
+      if (node != null)
+        selection.Add(node);
+      MakeNodeVisible(node);
+      Invalidate();
+      if (FocusedNodeChanged != null)
+        FocusedNodeChanged(this, new FocusedNodeChangedEventArgs(old, node));
+      if (AfterFocusNode != null)
+        AfterFocusNode(this, new NodeEventArgs(node));
+      if (SelectionChanged != null)
+        SelectionChanged(this, EventArgs.Empty);
+    }
+
+    internal int IndentOf(TreeListNode node)
+    {
+      return (node.Level + (OptionsView.ShowRoot ? 1 : 0)) * Indent + (OptionsView.ShowIndicator ? 4 : 0);
+    }
+
+    internal Rectangle GetRowBounds(int visibleIndex)
+    {
+      int width = ClientSize.Width - (scrollBar.Visible ? scrollBar.Width : 0);
+      return new Rectangle(0, ViewInfo.ColumnPanelHeight + (visibleIndex - topIndex) * ViewInfo.RowHeight, width, ViewInfo.RowHeight);
+    }
+
+    internal Rectangle GetExpandButtonBounds(TreeListNode node, Rectangle row)
+    {
+      int x = IndentOf(node) - Indent;
+      return new Rectangle(x + (Indent - 9) / 2, row.Y + (row.Height - 9) / 2, 9, 9);
+    }
+
+    internal Rectangle GetCheckBounds(TreeListNode node, Rectangle row)
+    {
+      return new Rectangle(IndentOf(node) + 1, row.Y + (row.Height - CheckSize) / 2, CheckSize, CheckSize);
+    }
+
+    internal int GetTextLeft(TreeListNode node)
+    {
+      return IndentOf(node) + (OptionsView.ShowCheckBoxes ? CheckSize + 4 : 2);
+    }
+
+    internal AppearanceObject GetCellAppearance(TreeListNode node, TreeListColumn column)
+    {
+      AppearanceObject result = new AppearanceObject();
+      result.Assign(appearance.Row);
+      if (NodeCellStyle != null)
+        NodeCellStyle(this, new GetCustomNodeCellStyleEventArgs(node, column, result));
+      return result;
+    }
+
+    protected override void OnPaint(PaintEventArgs e)
+    {
+      base.OnPaint(e);
+      ViewInfo.CalcViewInfo();
+      Painter.Draw(ViewInfo, new GraphicsCache(e));
+    }
+
+    protected override void OnResize(EventArgs e)
+    {
+      base.OnResize(e);
+      OnNodesChanged();
+    }
+
+    protected override void OnMouseDown(MouseEventArgs e)
+    {
+      base.OnMouseDown(e);
+      Focus();
+      TreeListNode node = GetNodeAt(e.Location);
+      if (node == null)
+        return;
+      Rectangle row = GetRowBounds(visibleRows.IndexOf(node));
+      if (node.HasChildren && GetExpandButtonBounds(node, row).Contains(e.Location))
+      {
+        ToggleExpanded(node);
+        return;
+      }
+      if (OptionsView.ShowCheckBoxes && GetCheckBounds(node, row).Contains(e.Location))
+      {
+        node.Checked = !node.Checked;
+        if (AfterCheckNode != null)
+          AfterCheckNode(this, new NodeEventArgs(node));
+      }
+      SetFocusedNode(node);
+    }
+
+    protected override void OnMouseDoubleClick(MouseEventArgs e)
+    {
+      base.OnMouseDoubleClick(e);
+      TreeListNode node = GetNodeAt(e.Location);
+      if (node != null && node.HasChildren && OptionsBehavior.AllowExpandOnDblClick)
+        ToggleExpanded(node);
+    }
+
+    protected override void OnMouseWheel(MouseEventArgs e)
+    {
+      base.OnMouseWheel(e);
+      TopVisibleNodeIndex = topIndex - Math.Sign(e.Delta) * 3;
+    }
+
+    private void ToggleExpanded(TreeListNode node)
+    {
+      if (!node.Expanded)
+      {
+        BeforeExpandEventArgs before = new BeforeExpandEventArgs(node);
+        if (BeforeExpand != null)
+          BeforeExpand(this, before);
+        if (!before.CanExpand)
+          return;
+      }
+      node.Expanded = !node.Expanded;
+    }
+
+    protected override bool IsInputKey(Keys keyData)
+    {
+      switch (keyData & Keys.KeyCode)
+      {
+        case Keys.Up:
+        case Keys.Down:
+        case Keys.Left:
+        case Keys.Right:
+        case Keys.Home:
+        case Keys.End:
+        case Keys.PageUp:
+        case Keys.PageDown:
+          return true;
+      }
+      return base.IsInputKey(keyData);
+    }
+
+    protected override void OnKeyDown(KeyEventArgs e)
+    {
+      base.OnKeyDown(e);
+      if (e.Handled || visibleRows.Count == 0)
+        return;
+      int index = focusedNode == null ? -1 : visibleRows.IndexOf(focusedNode);
+      switch (e.KeyCode)
+      {
+        case Keys.Up:
+          index = Math.Max(0, index - 1);
+          break;
+        case Keys.Down:
+          index = Math.Min(visibleRows.Count - 1, index + 1);
+          break;
+        case Keys.Home:
+          index = 0;
+          break;
+        case Keys.End:
+          index = visibleRows.Count - 1;
+          break;
+        case Keys.PageUp:
+          index = Math.Max(0, index - VisibleRowCount);
+          break;
+        case Keys.PageDown:
+          index = Math.Min(visibleRows.Count - 1, index + VisibleRowCount);
+          break;
+        case Keys.Right:
+        case Keys.Add:
+          if (focusedNode != null && focusedNode.HasChildren && !focusedNode.Expanded)
+            ToggleExpanded(focusedNode);
+          return;
+        case Keys.Left:
+        case Keys.Subtract:
+          if (focusedNode != null && focusedNode.Expanded)
+            ToggleExpanded(focusedNode);
+          else if (focusedNode != null && focusedNode.ParentNode != null)
+            SetFocusedNode(focusedNode.ParentNode);
+          return;
+        case Keys.Space:
+          if (focusedNode != null && OptionsView.ShowCheckBoxes)
+          {
+            focusedNode.Checked = !focusedNode.Checked;
+            if (AfterCheckNode != null)
+              AfterCheckNode(this, new NodeEventArgs(focusedNode));
+          }
+          return;
+        default:
+          return;
+      }
+      SetFocusedNode(visibleRows[index]);
+      e.Handled = true;
+    }
+
+    protected override void OnGotFocus(EventArgs e)
+    {
+      base.OnGotFocus(e);
+      Invalidate();
+    }
+
+    protected override void OnLostFocus(EventArgs e)
+    {
+      base.OnLostFocus(e);
+      Invalidate();
+    }
+  }
+}
+
+namespace DevExpress.XtraTreeList.ViewInfo
+{
+  /// <summary>The computed layout of a tree list: row height, header height and client bounds.</summary>
+  public class TreeListViewInfo
+  {
+    private readonly TreeList treeList;
+
+    public TreeListViewInfo(TreeList treeList)
+    {
+      this.treeList = treeList;
+      ViewRects = new TreeListViewRects();
+      AutoFilterRowInfo = new RowInfo();
+      PaintAppearance = new TreeListAppearanceCollection();
+    }
+
+    public TreeList TreeList
+    {
+      get { return treeList; }
+    }
+
+    public int RowHeight { get; private set; } = 18;
+
+    public int ColumnPanelHeight { get; private set; }
+
+    public TreeListViewRects ViewRects { get; private set; }
+
+    public RowInfo AutoFilterRowInfo { get; private set; }
+
+    public TreeListAppearanceCollection PaintAppearance { get; private set; }
+
+    public void CalcViewInfo()
+    {
+      Font font = treeList.Appearance.Row.Font ?? treeList.Font;
+      RowHeight = Math.Max(18, font.Height + 4);
+      ColumnPanelHeight = treeList.OptionsView.ShowColumns ? RowHeight + 2 : 0;
+      ViewRects.Client = treeList.ClientRectangle;
+      AutoFilterRowInfo.Bounds = treeList.OptionsView.ShowAutoFilterRow ? new Rectangle(0, ColumnPanelHeight, treeList.ClientSize.Width, RowHeight) : Rectangle.Empty;
+      PaintAppearance.Row.Assign(treeList.Appearance.Row);
+      if (PaintAppearance.Row.Font == null)
+        PaintAppearance.Row.Font = treeList.Font;
+      if (PaintAppearance.Row.ForeColor.IsEmpty)
+        PaintAppearance.Row.ForeColor = treeList.ForeColor;
+    }
+  }
+
+  public class TreeListViewRects
+  {
+    public Rectangle Client { get; set; }
+  }
+
+  public class RowInfo
+  {
+    public Rectangle Bounds { get; set; }
+  }
+}
+
+namespace DevExpress.XtraTreeList.Painter
+{
+  using DevExpress.XtraTreeList.ViewInfo;
+
+  /// <summary>Draws a tree list: header, rows with tree lines, expand glyphs, check boxes and cell texts.</summary>
+  public class TreeListPainter
+  {
+    internal void Draw(TreeListViewInfo viewInfo, GraphicsCache cache)
+    {
+      DoDraw(viewInfo, cache);
+    }
+
+    protected virtual void DoDraw(TreeListViewInfo viewInfo, GraphicsCache e)
+    {
+      TreeList treeList = viewInfo.TreeList;
+      Graphics g = e.Graphics;
+      TreeListColumn[] columns = treeList.Columns.VisibleColumns;
+      if (viewInfo.ColumnPanelHeight > 0)
+      {
+        Rectangle header = new Rectangle(0, 0, treeList.ClientSize.Width, viewInfo.ColumnPanelHeight);
+        g.FillRectangle(SystemBrushes.Control, header);
+        int x = 0;
+        foreach (TreeListColumn column in columns)
+        {
+          int width = ColumnWidth(treeList, columns, column);
+          Rectangle cell = new Rectangle(x, 0, width, header.Height);
+          ControlPaint.DrawBorder3D(g, cell, Border3DStyle.RaisedInner);
+          TextRenderer.DrawText(g, column.Caption ?? column.FieldName ?? string.Empty, treeList.Font, cell, SystemColors.ControlText, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left);
+          x += width;
+        }
+      }
+      Font font = viewInfo.PaintAppearance.Row.Font ?? treeList.Font;
+      IList<TreeListNode> rows = treeList.VisibleRows;
+      for (int i = treeList.TopVisibleNodeIndex; i < rows.Count; i++)
+      {
+        Rectangle row = treeList.GetRowBounds(i);
+        if (row.Top > treeList.ClientSize.Height)
+          break;
+        TreeListNode node = rows[i];
+        bool focused = node == treeList.FocusedNode;
+        if (focused)
+          g.FillRectangle(treeList.Focused ? SystemBrushes.Highlight : SystemBrushes.Control, row);
+        if (node.HasChildren && treeList.OptionsView.ShowButtons)
+        {
+          Rectangle glyph = treeList.GetExpandButtonBounds(node, row);
+          if (glyph.Left >= 0)
+          {
+            g.FillRectangle(SystemBrushes.Window, glyph);
+            g.DrawRectangle(SystemPens.ControlDark, glyph);
+            g.DrawLine(SystemPens.ControlText, glyph.Left + 2, glyph.Top + 4, glyph.Right - 2, glyph.Top + 4);
+            if (!node.Expanded)
+              g.DrawLine(SystemPens.ControlText, glyph.Left + 4, glyph.Top + 2, glyph.Left + 4, glyph.Bottom - 2);
+          }
+        }
+        if (treeList.OptionsView.ShowCheckBoxes)
+        {
+          Rectangle check = treeList.GetCheckBounds(node, row);
+          ButtonState state = node.CheckState == CheckState.Checked ? ButtonState.Checked : (node.CheckState == CheckState.Indeterminate ? ButtonState.Checked | ButtonState.Inactive : ButtonState.Normal);
+          ControlPaint.DrawCheckBox(g, check, state | ButtonState.Flat);
+        }
+        int left = treeList.GetTextLeft(node);
+        int cellX = 0;
+        for (int c = 0; c < columns.Length; c++)
+        {
+          int width = ColumnWidth(treeList, columns, columns[c]);
+          int textLeft = c == 0 ? left : cellX;
+          Rectangle textBounds = new Rectangle(textLeft, row.Top, Math.Max(0, cellX + width - textLeft), row.Height);
+          AppearanceObject cellAppearance = treeList.GetCellAppearance(node, columns[c]);
+          Color color = focused && treeList.Focused ? SystemColors.HighlightText : (cellAppearance.ForeColor.IsEmpty ? treeList.ForeColor : cellAppearance.ForeColor);
+          TextRenderer.DrawText(g, node.GetDisplayText(columns[c]), cellAppearance.Font ?? font, textBounds, color, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left | TextFormatFlags.NoPrefix);
+          cellX += width;
+        }
+      }
+    }
+
+    private static int ColumnWidth(TreeList treeList, TreeListColumn[] columns, TreeListColumn column)
+    {
+      if (columns.Length == 1 || treeList.OptionsView.AutoWidth && column == columns[columns.Length - 1])
+        return Math.Max(column.MinWidth, treeList.ClientSize.Width - columns.Where(c => c != column).Sum(c => c.Width));
+      return column.Width;
+    }
+  }
+}
+
+namespace DevExpress.XtraTreeList.Accessibility
+{
+  /// <summary>The accessible object of one row of a tree list.</summary>
+  public class TreeListAccessibleDataRow : DevExpress.Accessibility.IAccessibleGridRow
+  {
+    private readonly TreeList treeList;
+    private readonly int rowHandle;
+
+    public TreeListAccessibleDataRow(TreeList treeList, int rowHandle)
+    {
+      this.treeList = treeList;
+      this.rowHandle = rowHandle;
+    }
+
+    public TreeList TreeList
+    {
+      get { return treeList; }
+    }
+
+    public int RowHandle
+    {
+      get { return rowHandle; }
+    }
+
+    public Rectangle Bounds
+    {
+      get { return treeList.GetRowBounds(treeList.GetVisibleIndexByNode(treeList.GetNodeByVisibleIndex(rowHandle))); }
+    }
+
+    public string Name
+    {
+      get { return GetAccessibleRowName(); }
+    }
+
+    protected virtual string GetAccessibleRowName()
+    {
+      TreeListNode node = treeList.GetNodeByVisibleIndex(rowHandle);
+      return node == null ? string.Empty : node.GetDisplayText(0);
+    }
+  }
+}
+
+namespace DevExpress.Accessibility
+{
+  public interface IAccessibleGridRow
+  {
+    int RowHandle { get; }
+
+    string Name { get; }
+  }
+}
