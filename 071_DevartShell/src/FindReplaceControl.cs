@@ -19,7 +19,7 @@ using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
 using Wintellect.PowerCollections;
 
-using Devart.Shell.Commands;
+using static Devart.Shell.Commands;
 using Devart.Shell.Common;
 using Devart.Shell.Controls;
 

@@ -25,7 +25,7 @@ namespace Devart.Shell
 		private Button btClose;
 		private Button btSend;
 		private CheckBox chkAddition;
-		private LinkLabel lbDetails;
+		private System.Windows.Forms.LinkLabel lbDetails;
 		private Control errorInfoControl;
 		private LineControl lbSeparator;
 		private Icon icon;

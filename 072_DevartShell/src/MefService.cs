@@ -17,7 +17,7 @@ using System.Runtime.CompilerServices;
 namespace Devart.Shell
 {
     [Serializable]
-    internal class MefService: IMefService
+    internal class MefService: IMefService, ICacheable
     {
         [Serializable]
         [DebuggerDisplay("{Type}")]

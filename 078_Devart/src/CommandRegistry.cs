@@ -6,6 +6,9 @@ using System.Windows.Forms;
 using Devart.Common;
 using Devart.Shell;
 using Devart.Shell.Utils;
+using CommandGroup = Devart.Shell.Vs.CommandGroup;
+using CommandInfo2 = Devart.Shell.Vs.CommandInfo2;
+using ListCommand = Devart.Shell.Vs.ListCommand;
 
 /// <summary>
 /// Provides functionality for managing <c>ICommands</c>.

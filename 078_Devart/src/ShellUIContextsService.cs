@@ -59,13 +59,13 @@ internal class UIContextCache : UIContextsService, ICacheable
 	{
 		// Command bar names the manager no longer knows are pruned before writing, so the cache
 		// holds only existing bars.
-		CommandBarCollection manager = ServiceManager.CommandBars as CommandBarCollection;
+		CommandBarService manager = ServiceManager.CommandBars as CommandBarService;
 		if (manager != null)
 			foreach (string key in pendingRegistrations.Keys)
 			{
 				ContextRegistration data = pendingRegistrations[key] as ContextRegistration;
 				for (int i = data.commandBarNames.Count - 1; i >= 0; i--)
-					if (!manager.HasCommandBar((string)data.commandBarNames[i]))
+					if (!manager.ExistsInCommandBarTable((string)data.commandBarNames[i]))
 						data.commandBarNames.RemoveAt(i);
 			}
 		// Writes pending registrations, not current contexts; after initialization

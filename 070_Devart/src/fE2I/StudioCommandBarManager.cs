@@ -290,7 +290,7 @@ namespace fE2I
 
 			foreach (Devart.Shell.IWindow window in Devart.Shell.ServiceManager.Windows)
 			{
-				if (window is uQUk toolWindow)
+				if (window is Devart.Shell.Studio.StudioToolWindow toolWindow)
 				{
 					// Add throws if two windows share one dock panel.
 					result.Add(toolWindow.DockPanel, (Devart.Shell.IToolWindow)toolWindow);

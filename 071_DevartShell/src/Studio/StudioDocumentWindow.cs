@@ -11,6 +11,7 @@ using Devart.Shell.Wizard;
 using DevExpress.XtraBars.Docking2010.Base;
 using DevExpress.XtraBars.Docking2010.Views;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
+using fE2I;
 
 namespace Devart.Shell.Studio {
 	/// <summary>

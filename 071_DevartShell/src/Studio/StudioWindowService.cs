@@ -10,6 +10,7 @@ using DevExpress.XtraBars.Docking2010.Views;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
 using Devart.Common;
 using Devart.Shell;
+using fE2I;
 using D = System.Drawing;
 
 namespace Devart.Shell.Studio

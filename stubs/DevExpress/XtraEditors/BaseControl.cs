@@ -103,7 +103,7 @@ namespace DevExpress.XtraEditors
       return GetPreferredSize(Size.Empty);
     }
 
-    internal virtual object CreatePaintViewInfo()
+    internal virtual DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreatePaintViewInfo()
     {
       return null;
     }

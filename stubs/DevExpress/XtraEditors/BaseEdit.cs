@@ -61,7 +61,7 @@ namespace DevExpress.XtraEditors
       get { return Properties.CreatePainter(); }
     }
 
-    internal override object CreatePaintViewInfo()
+    internal override DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreatePaintViewInfo()
     {
       DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo viewInfo = Properties.CreateViewInfo();
       viewInfo.CalcViewInfo(null);

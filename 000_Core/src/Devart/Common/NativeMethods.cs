@@ -13,6 +13,7 @@ namespace Devart.Common
     public static readonly IntPtr HWND_TOP = IntPtr.Zero;
     public static readonly IntPtr HWND_NOTOPMOST = new IntPtr(-2);
 
+    public const int WM_SETFOCUS = 0x0007;
     public const int WM_GETMINMAXINFO = 0x0024;
     public const int WM_KEYDOWN = 0x0100;
 

@@ -16,6 +16,16 @@ namespace Devart.Common
     public const int WH_CALLWNDPROC = 4;
     public const int WM_CREATE = 0x0001;
     public const int WM_DESTROY = 0x0002;
+    public const int WM_CLOSE = 0x0010;
+    public const int WM_LBUTTONDOWN = 0x0201;
+    public const int WM_LBUTTONUP = 0x0202;
+    public const int WM_RBUTTONDOWN = 0x0204;
+    public const int WM_RBUTTONUP = 0x0205;
+
+    /// <summary>
+    /// A window procedure, set on a window with SetWindowLong(Ptr) to subclass it.
+    /// </summary>
+    public delegate int WndProc(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
     /// <summary>
     /// A hook procedure of SetWindowsHookEx.
@@ -258,5 +268,50 @@ namespace Devart.Common
 
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
     public static extern void _fpreset();
+
+    [DllImport("user32.dll")]
+    public static extern bool GetCursorPos(ref System.Drawing.Point point);
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto)]
+    public static extern int GetClassName(int hWnd, StringBuilder className, int maxCount);
+
+    [DllImport("user32.dll")]
+    public static extern bool IsWindowUnicode(IntPtr hWnd);
+
+    [DllImport("user32.dll", EntryPoint = "SetWindowLongPtrW")]
+    public static extern IntPtr SetWindowLongPtrW(IntPtr hWnd, int index, WndProc newProc);
+
+    [DllImport("user32.dll", EntryPoint = "SetWindowLongPtrW")]
+    public static extern IntPtr SetWindowLongPtrW(IntPtr hWnd, int index, IntPtr newLong);
+
+    [DllImport("user32.dll", EntryPoint = "SetWindowLongPtrA")]
+    public static extern IntPtr SetWindowLongPtrA(IntPtr hWnd, int index, WndProc newProc);
+
+    [DllImport("user32.dll", EntryPoint = "SetWindowLongPtrA")]
+    public static extern IntPtr SetWindowLongPtrA(IntPtr hWnd, int index, IntPtr newLong);
+
+    [DllImport("user32.dll", EntryPoint = "SetWindowLongW")]
+    public static extern IntPtr SetWindowLongW(IntPtr hWnd, int index, WndProc newProc);
+
+    [DllImport("user32.dll", EntryPoint = "SetWindowLongW")]
+    public static extern IntPtr SetWindowLongW(IntPtr hWnd, int index, int newLong);
+
+    [DllImport("user32.dll", EntryPoint = "SetWindowLongA")]
+    public static extern IntPtr SetWindowLongA(IntPtr hWnd, int index, WndProc newProc);
+
+    [DllImport("user32.dll", EntryPoint = "SetWindowLongA")]
+    public static extern IntPtr SetWindowLongA(IntPtr hWnd, int index, int newLong);
+
+    [DllImport("user32.dll", EntryPoint = "DefWindowProcW")]
+    public static extern int DefWindowProcW(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+    [DllImport("user32.dll", EntryPoint = "DefWindowProcA")]
+    public static extern int DefWindowProcA(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+    [DllImport("user32.dll", EntryPoint = "CallWindowProcW")]
+    public static extern int CallWindowProcW(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+    [DllImport("user32.dll", EntryPoint = "CallWindowProcA")]
+    public static extern int CallWindowProcA(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
   }
 }

@@ -14,7 +14,7 @@ namespace Devart.Shell
       this.operation = operation;
     }
 
-    public IAsyncOperation Operation
+    public IAsyncOperation AsyncOperation
     {
       get { return this.operation; }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Devart.Shell
 {
@@ -6,6 +7,7 @@ namespace Devart.Shell
   /// Keeps the running async operations by name, so that they can be found, waited for and
   /// cancelled when the shell closes, and gives them the UI thread to report on.
   /// </summary>
+  [Guid("2DC1F7D3-E420-4388-9CAB-E9BD341DBA6F")]
   public interface IAsyncOperationService
   {
     /// <summary>The registered operation of the given name, or null.</summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace Devart.Shell
 {
@@ -7,6 +8,7 @@ namespace Devart.Shell
   /// Knows the commands of the console mode and the providers that carry them out. The map of
   /// commands to providers is built from the exported providers and kept in the UI cache.
   /// </summary>
+  [Guid("E60775AC-D0DB-4BB9-B224-4EC30B5C7523")]
   public interface ICommandLineService : IService, ICacheable, IDisposable
   {
     /// <summary>

@@ -14,6 +14,9 @@ namespace Devart.Shell
 
     string Moniker { get; }
 
+    /// <summary>The file the document is kept in; empty for a document that has no file.</summary>
+    string FileName { get; }
+
     int ImageId { get; }
 
     Guid CategoryId { get; }

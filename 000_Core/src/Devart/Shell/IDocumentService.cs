@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace Devart.Shell
@@ -9,6 +10,7 @@ namespace Devart.Shell
   /// Keeps the open documents and the document factories: creates, finds, saves and closes
   /// documents and tells about each step.
   /// </summary>
+  [Guid("FA5CE1CB-D78C-4E79-B2FC-6C9CD807A221")]
   public interface IDocumentService : IEnumerable
   {
     int Count { get; }
@@ -34,7 +36,8 @@ namespace Devart.Shell
 
     bool CloseDocument(IDocument document, SaveOptions saveOptions);
 
-    bool CloseDocuments(IEnumerable<IDocument> documents, SaveOptions saveOptions);
+    /// <summary>Closes the documents (all of them for null); false when the user cancelled.</summary>
+    bool CloseDocuments(IEnumerable<IDocument> documents, SaveOptions saveOptions = SaveOptions.Default);
 
     bool SaveDocument(IDocument document, SaveOptions saveOptions, string newFileName);
 

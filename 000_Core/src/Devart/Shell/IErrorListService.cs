@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace Devart.Shell
 {
   /// <summary>
   /// The error list: the errors of all documents and operations, and the tool window that shows them.
   /// </summary>
+  [Guid("BB69920E-CD47-460F-86DC-2EB36BE624E9")]
   public interface IErrorListService
   {
     event EventHandler<ErrorListEventArgs> ErrorsAdded;

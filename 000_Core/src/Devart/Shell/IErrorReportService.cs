@@ -1,8 +1,10 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Devart.Shell
 {
   /// <summary>The shell's handling of unhandled exceptions, which the parts' error handlers join.</summary>
+  [Guid("F5215222-E9C8-4AAF-B189-CAE3DCE50E6C")]
   public interface IErrorReportService
   {
     void AddErrorHandler(IErrorHandler handler);

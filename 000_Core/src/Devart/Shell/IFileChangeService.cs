@@ -1,4 +1,5 @@
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace Devart.Shell
 {
@@ -6,6 +7,7 @@ namespace Devart.Shell
   /// Watches the files of the open documents and tells when one is changed, deleted or renamed
   /// outside the program.
   /// </summary>
+  [Guid("7F8D4649-88F5-46E5-9394-E312617D99C3")]
   public interface IFileChangeService
   {
     bool EnableRaisingEvents { get; set; }

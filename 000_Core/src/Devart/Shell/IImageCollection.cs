@@ -9,6 +9,12 @@ namespace Devart.Shell
   {
     Size ImageSize { get; set; }
 
+    /// <summary>
+    /// The images as the control collection that image combo boxes and editors take as their
+    /// SmallImages.
+    /// </summary>
+    DevExpress.Utils.ImageCollection Images { get; }
+
     /// <summary>The index of the image of the given key, or -1.</summary>
     int IndexOfKey(string key);
   }

@@ -1,4 +1,6 @@
 using System;
+using System.Runtime.InteropServices;
+using System.Collections.Generic;
 
 namespace Devart.Shell
 {
@@ -7,6 +9,7 @@ namespace Devart.Shell
   /// resolved by service type (and optional name). Containers form a tree: each module or
   /// provider has its own child container, found by its id.
   /// </summary>
+  [Guid("566A50B6-942C-4A22-8B01-CE9732A194CD")]
   public interface IIocContainer
   {
     Guid Id { get; }
@@ -40,5 +43,8 @@ namespace Devart.Shell
     void RegisterSingletone(Type component, Type service);
 
     void RegisterSingletone(Type component, Type service, string serviceName);
+
+    /// <summary>The containers created below this one (see CreateContainer).</summary>
+    ICollection<IIocContainer> GetChilden();
   }
 }

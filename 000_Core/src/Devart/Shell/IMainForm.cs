@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace Devart.Shell
@@ -7,6 +8,7 @@ namespace Devart.Shell
   /// The main window of the shell, as the services see it: its state, its dock, document and bar
   /// managers, and its caption.
   /// </summary>
+  [Guid("CC970D74-6CC6-4F33-B9AA-A69DFDAFCA9F")]
   public interface IMainForm
   {
     IntPtr Handle { get; }

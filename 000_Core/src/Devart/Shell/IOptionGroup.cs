@@ -1,3 +1,4 @@
+using System;
 using System.Xml;
 using Microsoft.Win32;
 
@@ -5,9 +6,10 @@ namespace Devart.Shell
 {
   /// <summary>
   /// A group of named options that can be read and set by name, reset to their defaults, copied
-  /// to another group of the same kind, and stored in the registry or in XML.
+  /// to another group of the same kind, and stored in the registry or in XML. A group is cloned
+  /// to be edited apart from the live one (the options dialog).
   /// </summary>
-  public interface IOptionGroup
+  public interface IOptionGroup : ICloneable
   {
     object GetValue(string optionName);
 

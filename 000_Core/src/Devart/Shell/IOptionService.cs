@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Devart.Shell
 {
@@ -6,6 +7,7 @@ namespace Devart.Shell
   /// The option groups of the program by id: their values, the editable copies the options
   /// pages work on, and the options dialog.
   /// </summary>
+  [Guid("44EA86C7-3B25-4F8F-9A6B-185B6BE13BDC")]
   public interface IOptionService
   {
     event EventHandler<OptionsChangedEventArgs> OptionsChanged;

@@ -1,8 +1,11 @@
+using System.Runtime.InteropServices;
+
 namespace Devart.Shell
 {
   /// <summary>
   /// Writes text to the panes of the Output window.
   /// </summary>
+  [Guid("FCF048FD-E874-47E9-8551-FA1D36F04C49")]
   public interface IOutputService
   {
     /// <summary>The name of the pane shown now.</summary>

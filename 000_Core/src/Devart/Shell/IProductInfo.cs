@@ -14,6 +14,9 @@ namespace Devart.Shell
 
     Version Version { get; }
 
+    /// <summary>Whether the product is the 32-bit build (its cache and update files differ).</summary>
+    bool IsX86 { get; }
+
     Image GetImage(ProductImage imageType);
 
     string GetString(ProductInfoString type);

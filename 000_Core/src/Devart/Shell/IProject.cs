@@ -27,5 +27,11 @@ namespace Devart.Shell
 
     /// <summary>The item of a file or object moniker; with <paramref name="recursive"/>, in all folders.</summary>
     INode GetItemByMoniker(string moniker, bool recursive);
+
+    /// <summary>
+    /// Adds the file of the moniker to the project under the folder node (the project's root for
+    /// null) and answers the node of the new item.
+    /// </summary>
+    INode AddFileItem(INode folder, string moniker, bool openDocument, bool isNew, int imageId);
   }
 }

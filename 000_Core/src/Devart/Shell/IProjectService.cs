@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Devart.Shell
 {
@@ -6,6 +7,7 @@ namespace Devart.Shell
   /// Keeps the open projects and the current one, creates projects and tells about projects
   /// added, removed, saved and closing.
   /// </summary>
+  [Guid("1A04E325-3F66-4E78-BF07-B390485CE05C")]
   public interface IProjectService
   {
     IProject CurrentProject { get; }

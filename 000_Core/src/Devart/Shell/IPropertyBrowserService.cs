@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Runtime.InteropServices;
 
 namespace Devart.Shell
 {
@@ -7,6 +8,7 @@ namespace Devart.Shell
   /// The property browser: the objects it shows, which follow the selection of the active window,
   /// and the filter of the components it lists.
   /// </summary>
+  [Guid("35E35955-274C-4D11-B439-64B0B77871A3")]
   public interface IPropertyBrowserService
   {
     bool AllowShowDescription { get; set; }

@@ -1,10 +1,12 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Devart.Shell
 {
   /// <summary>
   /// The list of recently opened files, shown in the File menu and on the start page.
   /// </summary>
+  [Guid("9E0B9EC3-58D1-4CF9-BA25-7DF6655E853B")]
   public interface IRecentFilesService
   {
     /// <summary>The files, most recent first.</summary>

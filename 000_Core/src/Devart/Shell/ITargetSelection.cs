@@ -10,5 +10,8 @@ namespace Devart.Shell
 
     /// <summary>The selected area in text coordinates (columns and lines).</summary>
     Rectangle ContentRect { get; }
+
+    /// <summary>The selected area in screen coordinates, to keep the find dialog off it.</summary>
+    Rectangle ScreenRect { get; }
   }
 }

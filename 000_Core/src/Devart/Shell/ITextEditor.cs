@@ -74,6 +74,9 @@ namespace Devart.Shell
 
     event EventHandler<TextChangedEventArgs> TextChanged;
 
+    /// <summary>Raised for the mouse actions (down, up, move) in the text area.</summary>
+    event EventHandler<TextMouseEventArgs> MouseAction;
+
     event KeyEventHandler KeyDown;
 
     event KeyEventHandler KeyUp;

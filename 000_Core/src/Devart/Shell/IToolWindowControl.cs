@@ -16,6 +16,12 @@ namespace Devart.Shell
 
     event EventHandler FloatingSizeChanged;
 
+    /// <summary>Raised when the user activates the control, so that its window becomes active.</summary>
+    event EventHandler Activated;
+
+    /// <summary>Called when the window of the control becomes active.</summary>
+    void OnToolWindowActivated();
+
     /// <summary>Asked before the window closes; false keeps it open.</summary>
     bool OnToolWindowClosing();
 

@@ -1,11 +1,13 @@
 using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 
 namespace Devart.Shell
 {
   /// <summary>
   /// The shell's visual style: the skin in use, whether it is dark, and its colors.
   /// </summary>
+  [Guid("26EE3C38-E4A2-4084-B83B-C89C283679D8")]
   public interface IVisualStyleService
   {
     VisualStyle Style { get; }

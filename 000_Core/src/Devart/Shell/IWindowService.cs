@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace Devart.Shell
@@ -8,6 +9,7 @@ namespace Devart.Shell
   /// Keeps the shell's windows: creates document and tool windows, tracks the active one and
   /// tells about windows created, activated and closed.
   /// </summary>
+  [Guid("01511AEC-425E-467D-A84E-8638E77D2DA1")]
   public interface IWindowService : IEnumerable<IWindow>
   {
     int Count { get; }
@@ -25,6 +27,15 @@ namespace Devart.Shell
     IToolWindow FindToolWindow(Guid id);
 
     IDocumentWindow CreateDocumentWindow(IDocument document);
+
+    /// <summary>
+    /// Tells the service that a modal dialog is about to be shown over the shell; calls nest and
+    /// each one is paired with one LeaveModalMode.
+    /// </summary>
+    void EnterModalMode(IntPtr owner);
+
+    /// <summary>Tells the service that the modal dialog of the last EnterModalMode is closed.</summary>
+    void LeaveModalMode();
 
     event WindowEventHandler WindowCreated;
 

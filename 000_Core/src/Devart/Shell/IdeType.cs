@@ -80,6 +80,7 @@ namespace Devart.Shell
     MicrosoftSsms = MicrosoftSqlServerManagementStudio,
     SqlServerManagementStudio = MicrosoftSqlServerManagementStudio,
     SqlManagementStudio = MicrosoftSqlServerManagementStudio,
-    CommandLine = Console
+    CommandLine = Console,
+    StudioCommandLine = Console
   }
 }

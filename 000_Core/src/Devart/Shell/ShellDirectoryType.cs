@@ -1,7 +1,7 @@
 namespace Devart.Shell
 {
   /// <summary>
-  /// The folders the shell knows (see <see cref="IShell.GetDirectory"/>).
+  /// The folders the shell knows (see <see cref="IShell"/>).
   /// </summary>
   public enum ShellDirectoryType
   {

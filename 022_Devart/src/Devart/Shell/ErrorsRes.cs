@@ -6,7 +6,7 @@ namespace Devart.Shell { using System;
 	/// resource key makes that property return null.
 	/// </summary>
 	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0"), global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-	public class ErrorsRes {
+	public partial class ErrorsRes {
 		
 		private static global::System.Resources.ResourceManager resourceMan;
 		private static global::System.Globalization.CultureInfo resourceCulture;

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Threading;
-using Devart.Shell.Command;
+using static Devart.Shell.Command;
 
 namespace Devart.Shell
 {

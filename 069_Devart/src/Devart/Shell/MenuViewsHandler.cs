@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Devart.Shell.Command;
+using static Devart.Shell.Command;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Document;
 using Devart.Shell.Document;

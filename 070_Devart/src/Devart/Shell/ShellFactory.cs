@@ -14,12 +14,12 @@ namespace Devart.Shell
 
     public static IIocContainer CreateContainerSerice()
     {
-      return new fE2I.uEMB();
+      return new IocContainerService();
     }
 
     public static IOptionService CreateOptionService()
     {
-      return new fE2I.dQuv();
+      return new OptionService();
     }
   }
 }

@@ -61,7 +61,7 @@ namespace Devart.Shell
             {
                 Tracer.WriteException(ex);
                 this.Discard();
-                throw new EE2Z(ErrorsRes.AppStartupFailed, ex);
+                throw new CacheFileLoadException(ErrorsRes.AppStartupFailed, ex);
             }
         }
 
@@ -117,7 +117,7 @@ namespace Devart.Shell
                 modules.InitializeModules();
                 IServiceHolder serviceHolder2 = service1.Services.FirstOrDefault<IServiceHolder>((Func<IServiceHolder, bool>)(s => s.Instance is IIocContainer));
                 if (serviceHolder2 == null)
-                    throw new InvalidOperationException(string.Format("The core {0} service is not registered.", (object)typeof(uEMB).Name));
+                    throw new InvalidOperationException(string.Format("The core {0} service is not registered.", (object)typeof(IocContainerService).Name));
                 this.WriteServiceCache(serviceHolder2.Instance as ICacheable, serviceHolder2.Identifier, (Stream)memoryStream);
                 modules.Setup();
                 if (ServiceManager.Shell.IdeType != IdeType.Console)

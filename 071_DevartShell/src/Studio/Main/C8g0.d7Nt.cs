@@ -20,6 +20,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Drawing;
 using Microsoft.WindowsAPICodePack.Taskbar;
+using fE2I;
 
 namespace Devart.Shell.Studio.Main
 {
@@ -349,7 +350,7 @@ namespace Devart.Shell.Studio.Main
 			updateInfoItem = item;
 			updateInfoItem.ItemClick += delegate
 			{
-				ServiceManager.Commands.InvokeCommand("CheckUpdates", "CheckUpdate", null);
+				ServiceManager.Commands.InvokeCommand("CheckUpdates", "Standard", null);
 			};
 			BarManager.Items.Add(updateInfoItem);
 			BarItemLinkCollection barItemLinkCollection = getBarLinkCollection();

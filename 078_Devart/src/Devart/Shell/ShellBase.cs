@@ -10,6 +10,7 @@ using Microsoft.Win32;
 using Devart.Shell.ErrorReport;
 using Devart.Shell.LanguageService;
 using Devart.Shell.Utils;
+using ModuleLoaderBase = Devart.Shell.ModuleManager;
 
 namespace Devart.Shell
 {
@@ -132,6 +133,9 @@ namespace Devart.Shell
     protected virtual void RegisterCoreServices()
     {
       ServiceManager.AddService(typeof(IGlobalsService).GUID, new GlobalsService());
+      ServiceManager.RegisterService<IFeaturesService, FeaturesService>();
+      ServiceManager.AddService(typeof(IMefService).GUID, new MefService());
+      ServiceManager.RegisterService<ICommandLineService, CommandLineService>();
       ServiceManager.RegisterService(new ServiceInfo(typeof(IIocContainer).GUID, CreateIocContainerService(), true));
       ServiceManager.AddService(typeof(IModuleManager).GUID, CreateModuleManager());
 
@@ -272,7 +276,7 @@ namespace Devart.Shell
       // Services are unloaded before the module manager is reset and registered again; this shell
       // is re-added because unloading drops it.
       ServiceManager.UnloadAllServices(false);
-      moduleManager.Reset();
+      moduleManager.UnloadAllModules();
 
       // Register self
       ServiceManager.AddService(typeof(IShell).GUID, this);
@@ -316,7 +320,7 @@ namespace Devart.Shell
 
     protected virtual object CreateIocContainerService()
     {
-      return new IocContainerService(RootConfigurationFile == null ? null : new string[] { RootConfigurationFile });
+      return new IocContainerService();
     }
 
     private object ObtainNavigationService()
@@ -574,7 +578,7 @@ namespace Devart.Shell
           DeleteCache();
 
         // Save Core services and ShellBase
-        ((ModuleLoaderBase) ServiceManager.Modules).Save();
+        ((ModuleLoaderBase) ServiceManager.Modules).SetupUI();
 
         // Save loaded services
         ServiceInfo[] si = ServiceManager.ListServices();
@@ -885,7 +889,7 @@ namespace Devart.Shell
       ServiceManager.UnloadAllServices(true);
 
       if (moduleManager != null)
-        moduleManager.Reset();
+        moduleManager.UnloadAllModules();
 
       Tracer.Close();
       // errorReportService is read before unloading, since UnloadAllServices may make it

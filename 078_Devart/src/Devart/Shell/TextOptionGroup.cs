@@ -1,3 +1,4 @@
+using Devart.Shell.Common;
 using Devart.Shell.Utils;
 using System;
 using System.Collections;

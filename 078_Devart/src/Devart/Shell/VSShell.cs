@@ -14,7 +14,7 @@ namespace Devart.Shell
   /// <summary>
   /// Command bars are reached by position, and IndexOf searches them by name.
   /// </summary>
-  internal interface ICommandBarCollection : ICollection
+  public interface ICommandBarCollection : ICollection
   {
     ICommandBar this[int index] { get;}
     void Add(ICommandBar commandBar);
@@ -29,7 +29,7 @@ namespace Devart.Shell
 
   #region UIContext
 
-  internal interface IUIContext
+  public interface IUIContext
   {
     string Name { get;}
     /// <summary>
@@ -42,7 +42,7 @@ namespace Devart.Shell
 
   #region Collections
 
-  internal interface IUIContextCollection : ICollection
+  public interface IUIContextCollection : ICollection
   {
     IUIContext this[int index] { get;}
     /// <summary>

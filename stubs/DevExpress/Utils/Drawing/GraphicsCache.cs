@@ -35,6 +35,12 @@ namespace DevExpress.Utils.Drawing
 
     public Graphics Graphics { get; private set; }
 
+    /// <summary>The shared text painter.</summary>
+    public DevExpress.Utils.Paint.XPaint Paint
+    {
+      get { return DevExpress.Utils.Paint.XPaint.Graphics; }
+    }
+
     public PaintEventArgs PaintArgs { get; private set; }
 
     public TextRenderingHint TextRenderingHint

@@ -20,7 +20,7 @@ namespace DevExpress.XtraEditors.Drawing
 
     public AppearanceObject Appearance { get; private set; }
 
-    public object ViewInfo { get; set; }
+    public DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo ViewInfo { get; set; }
   }
 
   public class BaseControlPainter
@@ -57,6 +57,28 @@ namespace DevExpress.XtraEditors.Drawing
 
   public class TextEditPainter : BaseEditPainter
   {
+    /// <summary>Whether the colours of a laid out HTML string follow the editor's appearance before it is drawn.</summary>
+    protected virtual bool ShouldUpdateStringInfoAppearanceColors
+    {
+      get { return true; }
+    }
+
+    /// <summary>Draws the display text in the text box bounds; HTML text goes through the string painter.</summary>
+    protected override void DrawText(ControlGraphicsInfoArgs info)
+    {
+      DevExpress.XtraEditors.ViewInfo.TextEditViewInfo viewInfo = info.ViewInfo as DevExpress.XtraEditors.ViewInfo.TextEditViewInfo;
+      if (viewInfo == null || !viewInfo.AllowDrawText || viewInfo.AllowMaskBox)
+        return;
+      if (viewInfo.AllowHtmlString)
+      {
+        DevExpress.Utils.Text.StringInfo stringInfo = DevExpress.Utils.Text.StringPainter.Default.Calculate(info.Graphics, viewInfo.PaintAppearance, viewInfo.PaintAppearance.GetTextOptions(), viewInfo.DisplayText, viewInfo.MaskBoxRect, null, viewInfo.GetHtmlContext());
+        DevExpress.Utils.Text.StringPainter.Default.DrawString(info.Cache, stringInfo);
+      }
+      else
+      {
+        viewInfo.PaintAppearance.DrawString(info.Cache, viewInfo.DisplayText, viewInfo.MaskBoxRect);
+      }
+    }
   }
 
   public class ButtonEditPainter : TextEditPainter

@@ -1,12 +1,16 @@
 // Stand-in for the DevExpress.XtraEditors.ViewInfo classes: what an editor's painter draws (bounds, value, text, appearance).
 using System.Drawing;
 using DevExpress.Utils;
+using DevExpress.Utils.Drawing;
+using DevExpress.Utils.Text;
 using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors.ViewInfo
 {
   public class BaseEditViewInfo
   {
+    private readonly GraphicsInfo gInfo = new GraphicsInfo();
+
     public BaseEditViewInfo(RepositoryItem item)
     {
       Item = item;
@@ -21,10 +25,19 @@ namespace DevExpress.XtraEditors.ViewInfo
 
     public Rectangle Bounds { get; set; }
 
+    /// <summary>The owner editor's value, or the value set here when the view info draws a cell of a grid.</summary>
     public object EditValue
     {
-      get { return OwnerEdit == null ? null : OwnerEdit.EditValue; }
+      get { return hasEditValue ? editValue : (OwnerEdit == null ? null : OwnerEdit.EditValue); }
+      set
+      {
+        editValue = value;
+        hasEditValue = true;
+      }
     }
+
+    private object editValue;
+    private bool hasEditValue;
 
     public virtual string DisplayText
     {
@@ -34,6 +47,38 @@ namespace DevExpress.XtraEditors.ViewInfo
     public AppearanceObject PaintAppearance
     {
       get { return Item == null ? new AppearanceObject() : Item.Appearance; }
+    }
+
+    public AppearanceObject Appearance
+    {
+      get { return PaintAppearance; }
+    }
+
+    /// <summary>Holds the Graphics that measuring uses while no paint is going on.</summary>
+    public GraphicsInfo GInfo
+    {
+      get { return gInfo; }
+    }
+
+    public virtual bool AllowDrawText
+    {
+      get { return true; }
+    }
+
+    public virtual bool AllowHtmlString
+    {
+      get { return Item != null && Item.AllowHtmlDraw == DefaultBoolean.True; }
+    }
+
+    /// <summary>The context the HTML string painter takes its images from: the owner editor.</summary>
+    public virtual object GetHtmlContext()
+    {
+      return OwnerEdit;
+    }
+
+    protected virtual Size CalcHtmlTextSize(GraphicsCache cache, string text, int maxWidth)
+    {
+      return StringPainter.Default.Calculate(cache.Graphics, PaintAppearance, PaintAppearance.GetTextOptions(), text, new Rectangle(0, 0, maxWidth, 0), null, GetHtmlContext()).Bounds.Size;
     }
 
     public virtual void CalcViewInfo(Graphics graphics)
@@ -52,6 +97,15 @@ namespace DevExpress.XtraEditors.ViewInfo
     public Rectangle MaskBoxRect
     {
       get { return Bounds; }
+    }
+
+    /// <summary>The last HTML layout of the display text, kept by view infos that draw HTML.</summary>
+    public StringInfo StringInfo { get; set; }
+
+    /// <summary>An editor whose text is drawn by the painter (not by a hosted text box) answers false.</summary>
+    public virtual bool AllowMaskBox
+    {
+      get { return !AllowHtmlString; }
     }
   }
 

@@ -86,5 +86,10 @@ namespace Devart.Shell.Utils
     {
       get { return Devart.Shell.Common.Utils.WinUtils.FontTahoma; }
     }
+
+    public static bool SystemHasLargeFonts
+    {
+      get { return Devart.Shell.Common.Utils.WinUtils.SystemHasLargeFonts; }
+    }
   }
 }

@@ -24,6 +24,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Drawing;
 
 using Devart.Common;
+using fE2I;
 
 namespace Devart.Shell.Studio
 {

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using DevExpress.XtraBars;
 using Devart.Shell.Studio.XtraBars.Docking2010;
 using Devart.Shell.UI.XtraBars;
+using fE2I;
 
 namespace Devart.Shell.Studio.Package.Controls {
   partial class MainForm {

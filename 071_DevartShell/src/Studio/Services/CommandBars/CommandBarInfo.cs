@@ -53,10 +53,10 @@ namespace Devart.Shell.Studio.Services.CommandBars
                 object current = Items[index];
                 int itemPosition = item is CommandBarInfo
                                        ? ((CommandBarInfo)item).Position
-                                       : ((CommandBarControlInfo)item).Position;
+                                       : ((CommandControlInfo)item).Position;
                 int currentPosition = current is CommandBarInfo
                                           ? ((CommandBarInfo)current).Position
-                                          : ((CommandBarControlInfo)current).Position;
+                                          : ((CommandControlInfo)current).Position;
                 if (itemPosition >= currentPosition)
                 {
                     break;

@@ -265,5 +265,11 @@ namespace Devart.Shell.Common.Utils
         return new Icon(iconStream);
       }
     }
+
+    /// <summary>Whether the screen uses large fonts (more than the standard 96 dpi).</summary>
+    public static bool SystemHasLargeFonts
+    {
+      get { return ScaleFactor > 1f; }
+    }
   }
 }

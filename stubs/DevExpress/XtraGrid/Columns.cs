@@ -1,0 +1,229 @@
+// Stand-in for the DevExpress.XtraGrid.Columns classes: a grid column bound to a field of the data source,
+// with its caption, width, order, options, cell appearance and in-place editor.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid.Views.Base;
+
+namespace DevExpress.XtraGrid.Columns
+{
+  public enum FixedStyle
+  {
+    None,
+    Left,
+    Right
+  }
+
+  public class OptionsColumn
+  {
+    public bool AllowFocus { get; set; } = true;
+
+    public bool AllowEdit { get; set; } = true;
+
+    public bool ReadOnly { get; set; }
+
+    public bool AllowMove { get; set; } = true;
+
+    public bool AllowSize { get; set; } = true;
+
+    public bool AllowSort { get; set; } = true;
+
+    public bool FixedWidth { get; set; }
+
+    public bool ShowCaption { get; set; } = true;
+  }
+
+  public class GridColumn
+  {
+    private readonly OptionsColumn optionsColumn = new OptionsColumn();
+    private readonly AppearanceObjectEx appearanceCell = new AppearanceObjectEx();
+    private readonly AppearanceObjectEx appearanceHeader = new AppearanceObjectEx();
+    private string caption;
+    private int width = 75;
+    private bool visible = true;
+    private int visibleIndex = -1;
+
+    public ColumnView View { get; internal set; }
+
+    public string Name { get; set; }
+
+    public string FieldName { get; set; }
+
+    public int AbsoluteIndex
+    {
+      get { return View == null ? -1 : View.Columns.IndexOf(this); }
+    }
+
+    public string Caption
+    {
+      get { return caption ?? FieldName ?? string.Empty; }
+      set
+      {
+        caption = value;
+        Changed();
+      }
+    }
+
+    public string GetCaption()
+    {
+      return Caption;
+    }
+
+    public Type ColumnType { get; internal set; } = typeof(object);
+
+    public int Width
+    {
+      get { return width; }
+      set
+      {
+        width = Math.Max(1, value);
+        Changed();
+      }
+    }
+
+    public bool Visible
+    {
+      get { return visible; }
+      set
+      {
+        if (visible == value)
+          return;
+        visible = value;
+        if (value && visibleIndex < 0 && View != null)
+          visibleIndex = View.VisibleColumns.Count;
+        else if (!value)
+          visibleIndex = -1;
+        Changed();
+      }
+    }
+
+    /// <summary>The place among the shown columns; -1 hides the column.</summary>
+    public int VisibleIndex
+    {
+      get { return visible ? visibleIndex : -1; }
+      set
+      {
+        visibleIndex = value;
+        visible = value >= 0;
+        Changed();
+      }
+    }
+
+    public FixedStyle Fixed { get; set; }
+
+    public OptionsColumn OptionsColumn
+    {
+      get { return optionsColumn; }
+    }
+
+    public AppearanceObjectEx AppearanceCell
+    {
+      get { return appearanceCell; }
+    }
+
+    public AppearanceObjectEx AppearanceHeader
+    {
+      get { return appearanceHeader; }
+    }
+
+    public RepositoryItem ColumnEdit { get; set; }
+
+    public RepositoryItem RealColumnEdit
+    {
+      get { return ColumnEdit; }
+    }
+
+    public DevExpress.Data.ColumnSortOrder SortOrder { get; set; }
+
+    public object Tag { get; set; }
+
+    private void Changed()
+    {
+      if (View != null)
+        View.LayoutChanged();
+    }
+
+    public override string ToString()
+    {
+      return Caption;
+    }
+  }
+
+  public class GridColumnCollection : Collection<GridColumn>
+  {
+    private readonly ColumnView view;
+
+    public GridColumnCollection(ColumnView view)
+    {
+      this.view = view;
+    }
+
+    public GridColumn this[string fieldName]
+    {
+      get
+      {
+        foreach (GridColumn column in this)
+        {
+          if (string.Equals(column.FieldName, fieldName, StringComparison.OrdinalIgnoreCase))
+            return column;
+        }
+        return null;
+      }
+    }
+
+    public GridColumn ColumnByName(string name)
+    {
+      foreach (GridColumn column in this)
+      {
+        if (column.Name == name)
+          return column;
+      }
+      return null;
+    }
+
+    public GridColumn ColumnByFieldName(string fieldName)
+    {
+      return this[fieldName];
+    }
+
+    public GridColumn AddField(string fieldName)
+    {
+      GridColumn column = new GridColumn { FieldName = fieldName, Name = "col" + fieldName };
+      Add(column);
+      column.Visible = true;
+      return column;
+    }
+
+    public void AddRange(GridColumn[] columns)
+    {
+      foreach (GridColumn column in columns)
+        Add(column);
+    }
+
+    protected override void InsertItem(int index, GridColumn item)
+    {
+      base.InsertItem(index, item);
+      item.View = view;
+      if (item.Visible && item.VisibleIndex < 0)
+        item.VisibleIndex = Count - 1;
+      view.LayoutChanged();
+    }
+
+    protected override void RemoveItem(int index)
+    {
+      this[index].View = null;
+      base.RemoveItem(index);
+      view.LayoutChanged();
+    }
+
+    protected override void ClearItems()
+    {
+      foreach (GridColumn column in this)
+        column.View = null;
+      base.ClearItems();
+      view.LayoutChanged();
+    }
+  }
+}

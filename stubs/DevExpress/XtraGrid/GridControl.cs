@@ -1,0 +1,283 @@
+// Stand-in for DevExpress.XtraGrid.GridControl: a control that binds a data source and hands painting,
+// mouse and keys to its main view, with a repository of in-place editors.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Utils.Drawing;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid.Views.Base;
+
+namespace DevExpress.XtraGrid
+{
+  public class ViewRepositoryCollection : List<BaseView>
+  {
+    private readonly GridControl grid;
+
+    public ViewRepositoryCollection(GridControl grid)
+    {
+      this.grid = grid;
+    }
+
+    public new void Add(BaseView view)
+    {
+      base.Add(view);
+      view.GridControl = grid;
+    }
+
+    public new void AddRange(IEnumerable<BaseView> views)
+    {
+      foreach (BaseView view in views)
+        Add(view);
+    }
+  }
+
+  public class RepositoryItemCollection : List<RepositoryItem>
+  {
+  }
+
+  public class EditorContainerRepository
+  {
+    private readonly RepositoryItemCollection items = new RepositoryItemCollection();
+
+    public RepositoryItemCollection Items
+    {
+      get { return items; }
+    }
+  }
+
+  public class GridControl : Control, ISupportInitialize
+  {
+    public const int InvalidRowHandle = int.MinValue;
+    public const int NewItemRowHandle = int.MinValue + 1;
+    public const int AutoFilterRowHandle = int.MinValue + 2;
+
+    private readonly ViewRepositoryCollection viewCollection;
+    private readonly RepositoryItemCollection repositoryItems = new RepositoryItemCollection();
+    private readonly EditorContainerRepository externalRepository = new EditorContainerRepository();
+    private BaseView mainView;
+    private object dataSource;
+    private string dataMember;
+    private bool gridDisposing;
+
+    public GridControl()
+    {
+      viewCollection = new ViewRepositoryCollection(this);
+      SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
+      TabStop = true;
+    }
+
+    protected override Size DefaultSize
+    {
+      get { return new Size(400, 200); }
+    }
+
+    public BaseView MainView
+    {
+      get { return mainView; }
+      set
+      {
+        mainView = value;
+        if (value != null)
+        {
+          if (!viewCollection.Contains(value))
+            viewCollection.Add(value);
+          value.GridControl = this;
+        }
+        Invalidate();
+      }
+    }
+
+    public BaseView DefaultView
+    {
+      get { return mainView; }
+    }
+
+    public BaseView FocusedView
+    {
+      get { return mainView; }
+      set { MainView = value; }
+    }
+
+    public ViewRepositoryCollection ViewCollection
+    {
+      get { return viewCollection; }
+    }
+
+    public RepositoryItemCollection RepositoryItems
+    {
+      get { return repositoryItems; }
+    }
+
+    public EditorContainerRepository ExternalRepository
+    {
+      get { return externalRepository; }
+    }
+
+    public object MenuManager { get; set; }
+
+    public bool UseEmbeddedNavigator { get; set; }
+
+    public object DataSource
+    {
+      get { return dataSource; }
+      set
+      {
+        dataSource = value;
+        OnDataSourceChanged();
+      }
+    }
+
+    public string DataMember
+    {
+      get { return dataMember; }
+      set
+      {
+        dataMember = value;
+        OnDataSourceChanged();
+      }
+    }
+
+    /// <summary>True while the control is being disposed.</summary>
+    public bool GridDisposing
+    {
+      get { return gridDisposing; }
+    }
+
+    private void OnDataSourceChanged()
+    {
+      foreach (BaseView view in viewCollection)
+        view.OnDataSourceChanged();
+    }
+
+    public void RefreshDataSource()
+    {
+      OnDataSourceChanged();
+    }
+
+    public void BeginInit()
+    {
+    }
+
+    public void EndInit()
+    {
+      if (mainView != null)
+        mainView.LayoutChanged();
+    }
+
+    public void BeginUpdate()
+    {
+      if (mainView != null)
+        mainView.BeginUpdate();
+    }
+
+    public void EndUpdate()
+    {
+      if (mainView != null)
+        mainView.EndUpdate();
+    }
+
+    protected override void OnPaint(PaintEventArgs e)
+    {
+      base.OnPaint(e);
+      if (mainView == null)
+      {
+        e.Graphics.Clear(SystemColors.Window);
+        return;
+      }
+      using (GraphicsCache cache = new GraphicsCache(e))
+        mainView.Draw(cache, ClientRectangle);
+    }
+
+    protected override void OnMouseDown(MouseEventArgs e)
+    {
+      if (CanFocus && !ContainsFocus)
+        Focus();
+      if (mainView != null)
+        mainView.OnMouseDown(e);
+      base.OnMouseDown(e);
+    }
+
+    protected override void OnMouseUp(MouseEventArgs e)
+    {
+      if (mainView != null)
+        mainView.OnMouseUp(e);
+      base.OnMouseUp(e);
+    }
+
+    protected override void OnMouseWheel(MouseEventArgs e)
+    {
+      if (mainView != null)
+        mainView.OnMouseWheel(e);
+      base.OnMouseWheel(e);
+    }
+
+    protected override void OnKeyDown(KeyEventArgs e)
+    {
+      if (mainView != null)
+        mainView.OnKeyDown(e);
+      base.OnKeyDown(e);
+    }
+
+    protected override void OnKeyUp(KeyEventArgs e)
+    {
+      if (mainView != null)
+        mainView.OnKeyUp(e);
+      base.OnKeyUp(e);
+    }
+
+    protected override void OnClick(EventArgs e)
+    {
+      if (mainView != null)
+        mainView.OnClick(e);
+      base.OnClick(e);
+    }
+
+    protected override void OnDoubleClick(EventArgs e)
+    {
+      if (mainView != null)
+        mainView.OnDoubleClick(e);
+      base.OnDoubleClick(e);
+    }
+
+    protected override bool IsInputKey(Keys keyData)
+    {
+      switch (keyData & Keys.KeyCode)
+      {
+        case Keys.Up:
+        case Keys.Down:
+        case Keys.PageUp:
+        case Keys.PageDown:
+        case Keys.Home:
+        case Keys.End:
+          return true;
+      }
+      return base.IsInputKey(keyData);
+    }
+
+    protected override void OnGotFocus(EventArgs e)
+    {
+      base.OnGotFocus(e);
+      Invalidate();
+    }
+
+    protected override void OnLostFocus(EventArgs e)
+    {
+      base.OnLostFocus(e);
+      Invalidate();
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      gridDisposing = true;
+      if (disposing)
+      {
+        foreach (BaseView view in viewCollection)
+          view.Dispose();
+        viewCollection.Clear();
+      }
+      base.Dispose(disposing);
+    }
+  }
+}

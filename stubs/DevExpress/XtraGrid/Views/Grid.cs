@@ -1,0 +1,774 @@
+// Stand-in for the DevExpress.XtraGrid.Views.Grid classes: a table view that draws column headers and rows,
+// scrolls, focuses and selects rows with the mouse and keys, hit-tests points, shows a context menu event
+// and edits a cell in place with the column's editor.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.Utils.Drawing;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid.ViewInfo;
+
+namespace DevExpress.XtraGrid.Views.Grid
+{
+  public enum DrawFocusRectStyle
+  {
+    None,
+    CellFocus,
+    RowFocus,
+    RowFullFocus
+  }
+
+  public enum GroupFooterShowMode
+  {
+    Hidden,
+    VisibleIfExpanded,
+    VisibleAlways
+  }
+
+  public enum GridMenuType
+  {
+    User,
+    Column,
+    Group,
+    Summary,
+    Row
+  }
+
+  public class GridOptionsView
+  {
+    public bool ShowGroupPanel { get; set; } = true;
+
+    public bool ShowIndicator { get; set; } = true;
+
+    public bool ShowColumnHeaders { get; set; } = true;
+
+    public bool ShowDetailButtons { get; set; } = true;
+
+    public bool ShowGroupExpandCollapseButtons { get; set; } = true;
+
+    public DefaultBoolean ShowHorizontalLines { get; set; } = DefaultBoolean.Default;
+
+    public DefaultBoolean ShowVerticalLines { get; set; } = DefaultBoolean.Default;
+
+    public ShowFilterPanelMode ShowFilterPanelMode { get; set; }
+
+    public GroupFooterShowMode GroupFooterShowMode { get; set; }
+
+    public bool RowAutoHeight { get; set; }
+
+    public bool ColumnAutoWidth { get; set; } = true;
+
+    public bool EnableAppearanceEvenRow { get; set; }
+  }
+
+  public class GridOptionsBehavior
+  {
+    public bool Editable { get; set; } = true;
+
+    public bool ReadOnly { get; set; }
+
+    public bool AllowIncrementalSearch { get; set; }
+
+    public DefaultBoolean AllowAddRows { get; set; } = DefaultBoolean.Default;
+
+    public DefaultBoolean AllowDeleteRows { get; set; } = DefaultBoolean.Default;
+
+    public bool AllowFixedGroups { get; set; }
+
+    public bool AutoSelectAllInEditor { get; set; } = true;
+  }
+
+  public class GridOptionsCustomization
+  {
+    public bool AllowFilter { get; set; } = true;
+
+    public bool AllowGroup { get; set; } = true;
+
+    public bool AllowColumnMoving { get; set; } = true;
+
+    public bool AllowColumnResizing { get; set; } = true;
+
+    public bool AllowSort { get; set; } = true;
+
+    public bool AllowQuickHideColumns { get; set; } = true;
+  }
+
+  public class GridOptionsMenu
+  {
+    public bool EnableColumnMenu { get; set; } = true;
+
+    public bool EnableFooterMenu { get; set; } = true;
+
+    public bool EnableGroupPanelMenu { get; set; } = true;
+
+    public bool ShowAutoFilterRowItem { get; set; } = true;
+
+    public bool ShowGroupSortSummaryItems { get; set; } = true;
+  }
+
+  public class GridOptionsSelection
+  {
+    public bool EnableAppearanceFocusedCell { get; set; } = true;
+
+    public bool EnableAppearanceFocusedRow { get; set; } = true;
+
+    public bool EnableAppearanceHideSelection { get; set; } = true;
+
+    public bool MultiSelect { get; set; }
+  }
+
+  public class GridOptionsNavigation
+  {
+    public bool AutoFocusNewRow { get; set; }
+
+    public bool EnterMoveNextColumn { get; set; }
+  }
+
+  public class PopupMenuShowingEventArgs : EventArgs
+  {
+    public PopupMenuShowingEventArgs(GridMenuType menuType, GridHitInfo hitInfo, Point point)
+    {
+      MenuType = menuType;
+      HitInfo = hitInfo;
+      Point = point;
+      Allow = true;
+    }
+
+    public GridMenuType MenuType { get; private set; }
+
+    public GridHitInfo HitInfo { get; private set; }
+
+    public Point Point { get; private set; }
+
+    public bool Allow { get; set; }
+  }
+
+  public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
+
+  public class GridView : ColumnView
+  {
+    private readonly GridOptionsView optionsView = new GridOptionsView();
+    private readonly GridOptionsBehavior optionsBehavior = new GridOptionsBehavior();
+    private readonly GridOptionsCustomization optionsCustomization = new GridOptionsCustomization();
+    private readonly GridOptionsMenu optionsMenu = new GridOptionsMenu();
+    private readonly GridOptionsSelection optionsSelection = new GridOptionsSelection();
+    private readonly GridOptionsNavigation optionsNavigation = new GridOptionsNavigation();
+    private readonly GridViewInfo viewInfo;
+    private int topRowIndex;
+    private BaseEdit activeEditor;
+    private int editingRowHandle = GridControl.InvalidRowHandle;
+    private GridColumn editingColumn;
+
+    public event PopupMenuShowingEventHandler PopupMenuShowing;
+
+    public event BaseContainerValidateEditorEventHandler ValidatingEditor;
+
+    public event EventHandler ShownEditor;
+
+    public event EventHandler HiddenEditor;
+
+    public event RowCellCustomDrawEventHandler CustomDrawCell;
+
+    public GridView()
+    {
+      viewInfo = new GridViewInfo(this);
+    }
+
+    public GridView(GridControl gridControl)
+      : this()
+    {
+      GridControl = gridControl;
+    }
+
+    public GridOptionsView OptionsView
+    {
+      get { return optionsView; }
+    }
+
+    public GridOptionsBehavior OptionsBehavior
+    {
+      get { return optionsBehavior; }
+    }
+
+    public GridOptionsCustomization OptionsCustomization
+    {
+      get { return optionsCustomization; }
+    }
+
+    public GridOptionsMenu OptionsMenu
+    {
+      get { return optionsMenu; }
+    }
+
+    public GridOptionsSelection OptionsSelection
+    {
+      get { return optionsSelection; }
+    }
+
+    public GridOptionsNavigation OptionsNavigation
+    {
+      get { return optionsNavigation; }
+    }
+
+    public DrawFocusRectStyle FocusRectStyle { get; set; } = DrawFocusRectStyle.CellFocus;
+
+    public ShowButtonModeEnum ShowButtonMode { get; set; }
+
+    public GridViewInfo ViewInfo
+    {
+      get { return viewInfo; }
+    }
+
+    public BaseEdit ActiveEditor
+    {
+      get { return activeEditor; }
+    }
+
+    public bool IsEditing
+    {
+      get { return activeEditor != null; }
+    }
+
+    public int RowHeight { get; set; } = -1;
+
+    internal int CalcRowHeight()
+    {
+      if (RowHeight > 0)
+        return RowHeight;
+      Font font = GridControl == null ? Control.DefaultFont : GridControl.Font;
+      return font.Height + 6;
+    }
+
+    public int TopRowIndex
+    {
+      get { return topRowIndex; }
+      set
+      {
+        int max = Math.Max(0, RowCount - viewInfo.VisibleRowCapacity);
+        int index = Math.Max(0, Math.Min(max, value));
+        if (index == topRowIndex)
+          return;
+        topRowIndex = index;
+        Invalidate();
+      }
+    }
+
+    public void ExpandAllGroups()
+    {
+      // Rows are not grouped in this view, so every row is already shown.
+    }
+
+    public void MakeRowVisible(int rowHandle)
+    {
+      if (!IsValidRowHandle(rowHandle))
+        return;
+      if (rowHandle < topRowIndex)
+        TopRowIndex = rowHandle;
+      else if (rowHandle >= topRowIndex + viewInfo.VisibleRowCapacity)
+        TopRowIndex = rowHandle - viewInfo.VisibleRowCapacity + 1;
+    }
+
+    protected override void OnFocusedRowChanged(int previous, int current)
+    {
+      CloseEditor();
+      MakeRowVisible(current);
+      base.OnFocusedRowChanged(previous, current);
+    }
+
+    public GridHitInfo CalcHitInfo(Point pt)
+    {
+      return viewInfo.CalcHitInfo(pt);
+    }
+
+    public GridHitInfo CalcHitInfo(int x, int y)
+    {
+      return CalcHitInfo(new Point(x, y));
+    }
+
+    /// <summary>Opens the focused column's editor over the focused cell.</summary>
+    public void ShowEditor()
+    {
+      CloseEditor();
+      GridColumn column = FocusedColumn;
+      int rowHandle = FocusedRowHandle;
+      if (GridControl == null || column == null || !optionsBehavior.Editable || optionsBehavior.ReadOnly || !column.OptionsColumn.AllowEdit || column.OptionsColumn.ReadOnly)
+        return;
+      if (rowHandle == GridControl.NewItemRowHandle)
+      {
+        AddNewRow();
+        rowHandle = FocusedRowHandle;
+      }
+      if (!IsValidRowHandle(rowHandle))
+        return;
+      Rectangle bounds = viewInfo.GetCellBounds(rowHandle, column);
+      if (bounds.IsEmpty)
+        return;
+      RepositoryItem item = column.ColumnEdit;
+      BaseEdit editor = item == null ? new TextEdit() : item.CreateEditor();
+      if (item != null && editor.Properties.GetType().IsInstanceOfType(item))
+        editor.Properties.Assign(item);
+      editor.Bounds = bounds;
+      editor.EditValue = GetRowCellValue(rowHandle, column);
+      editor.IsModified = false;
+      editor.KeyDown += EditorKeyDown;
+      activeEditor = editor;
+      editingRowHandle = rowHandle;
+      editingColumn = column;
+      GridControl.Controls.Add(editor);
+      editor.Focus();
+      if (ShownEditor != null)
+        ShownEditor(this, EventArgs.Empty);
+    }
+
+    private void EditorKeyDown(object sender, KeyEventArgs e)
+    {
+      if (e.KeyCode == Keys.Enter)
+      {
+        CloseEditor();
+        e.Handled = true;
+      }
+      else if (e.KeyCode == Keys.Escape)
+      {
+        HideEditor();
+        e.Handled = true;
+      }
+    }
+
+    /// <summary>Asks ValidatingEditor about the editor's value; an invalid value keeps the editor open.</summary>
+    public bool ValidateEditor()
+    {
+      if (activeEditor == null || !activeEditor.IsModified)
+        return true;
+      BaseContainerValidateEditorEventArgs e = new BaseContainerValidateEditorEventArgs(activeEditor.EditValue);
+      if (ValidatingEditor != null)
+        ValidatingEditor(this, e);
+      if (!e.Valid)
+      {
+        if (!string.IsNullOrEmpty(e.ErrorText))
+          MessageBox.Show(GridControl == null ? null : GridControl.FindForm(), e.ErrorText, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        activeEditor.Focus();
+        return false;
+      }
+      activeEditor.EditValue = e.Value;
+      return true;
+    }
+
+    /// <summary>Writes the edited value to the cell and closes the editor; false when the value is not valid.</summary>
+    public bool CloseEditor()
+    {
+      if (activeEditor == null)
+        return true;
+      if (!ValidateEditor())
+        return false;
+      BaseEdit editor = activeEditor;
+      if (editor.IsModified)
+        SetRowCellValue(editingRowHandle, editingColumn, editor.EditValue);
+      HideEditor();
+      return true;
+    }
+
+    /// <summary>Closes the editor and drops what was typed in it.</summary>
+    public void HideEditor()
+    {
+      BaseEdit editor = activeEditor;
+      if (editor == null)
+        return;
+      activeEditor = null;
+      editingRowHandle = GridControl.InvalidRowHandle;
+      editingColumn = null;
+      editor.KeyDown -= EditorKeyDown;
+      if (editor.Parent != null)
+        editor.Parent.Controls.Remove(editor);
+      editor.Dispose();
+      if (GridControl != null && GridControl.CanFocus)
+        GridControl.Focus();
+      if (HiddenEditor != null)
+        HiddenEditor(this, EventArgs.Empty);
+    }
+
+    public override void LayoutChanged()
+    {
+      base.LayoutChanged();
+      if (!IsUpdateLocked)
+        TopRowIndex = topRowIndex;
+    }
+
+    protected internal override void Draw(GraphicsCache cache, Rectangle bounds)
+    {
+      viewInfo.Calc(bounds);
+      Graphics g = cache.Graphics;
+      Color back = SystemColors.Window;
+      g.FillRectangle(cache.GetSolidBrush(back), bounds);
+      Font font = GridControl.Font;
+      List<GridColumn> visibleColumns = VisibleColumns;
+      if (optionsView.ShowColumnHeaders)
+      {
+        foreach (GridColumn column in visibleColumns)
+        {
+          Rectangle header = viewInfo.GetHeaderBounds(column);
+          g.FillRectangle(cache.GetSolidBrush(SystemColors.Control), header);
+          g.DrawRectangle(cache.GetPen(SystemColors.ControlDark), new Rectangle(header.X, header.Y, header.Width - 1, header.Height - 1));
+          if (column.OptionsColumn.ShowCaption)
+            TextRenderer.DrawText(g, column.Caption, font, Rectangle.Inflate(header, -3, 0), SystemColors.ControlText, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
+        }
+      }
+      bool hideSelection = optionsSelection.EnableAppearanceHideSelection && !GridControl.ContainsFocus;
+      bool horizontalLines = optionsView.ShowHorizontalLines != DefaultBoolean.False;
+      bool verticalLines = optionsView.ShowVerticalLines != DefaultBoolean.False;
+      for (int handle = topRowIndex; handle < RowCount && handle < topRowIndex + viewInfo.VisibleRowCapacity + 1; handle++)
+      {
+        Rectangle rowBounds = viewInfo.GetRowBounds(handle);
+        if (rowBounds.IsEmpty)
+          break;
+        bool focused = handle == FocusedRowHandle && optionsSelection.EnableAppearanceFocusedRow;
+        bool selected = IsRowSelected(handle) || focused;
+        Color rowBack = selected ? (hideSelection ? SystemColors.ControlLight : SystemColors.Highlight) : back;
+        Color rowFore = selected && !hideSelection ? SystemColors.HighlightText : SystemColors.WindowText;
+        if (selected)
+          g.FillRectangle(cache.GetSolidBrush(rowBack), rowBounds);
+        foreach (GridColumn column in visibleColumns)
+        {
+          Rectangle cell = viewInfo.GetCellBounds(handle, column);
+          if (column == editingColumn && handle == editingRowHandle)
+            continue;
+          object value = GetRowCellValue(handle, column);
+          string text = GetDisplayText(value, column);
+          AppearanceObject appearance = (AppearanceObject)column.AppearanceCell.Clone();
+          appearance.ForeColor = rowFore;
+          if (CustomDrawCell != null)
+          {
+            RowCellCustomDrawEventArgs e = new RowCellCustomDrawEventArgs(cache, cell, appearance, handle, column, value, text);
+            CustomDrawCell(this, e);
+            if (e.Handled)
+              continue;
+            text = e.DisplayText;
+          }
+          DrawCell(cache, cell, column, value, text, appearance, font, rowFore);
+          if (verticalLines)
+            g.DrawLine(cache.GetPen(SystemColors.ControlLight), cell.Right - 1, cell.Top, cell.Right - 1, cell.Bottom - 1);
+        }
+        if (horizontalLines)
+          g.DrawLine(cache.GetPen(SystemColors.ControlLight), rowBounds.Left, rowBounds.Bottom - 1, rowBounds.Right, rowBounds.Bottom - 1);
+        if (handle == FocusedRowHandle && GridControl.Focused && FocusRectStyle != DrawFocusRectStyle.None)
+        {
+          Rectangle focus = FocusRectStyle == DrawFocusRectStyle.CellFocus && FocusedColumn != null ? viewInfo.GetCellBounds(handle, FocusedColumn) : rowBounds;
+          if (!focus.IsEmpty)
+            ControlPaint.DrawFocusRectangle(g, focus);
+        }
+      }
+    }
+
+    private static void DrawCell(GraphicsCache cache, Rectangle cell, GridColumn column, object value, string text, AppearanceObject appearance, Font font, Color fore)
+    {
+      Image image = value as Image;
+      if (image != null)
+      {
+        Rectangle target = new Rectangle(cell.X + 1, cell.Y + Math.Max(0, (cell.Height - image.Height) / 2), Math.Min(image.Width, cell.Width - 2), Math.Min(image.Height, cell.Height));
+        cache.Graphics.DrawImage(image, target, new Rectangle(0, 0, target.Width, target.Height), GraphicsUnit.Pixel);
+        return;
+      }
+      if (value is Color)
+      {
+        Color color = (Color)value;
+        Rectangle swatch = new Rectangle(cell.X + 3, cell.Y + 3, Math.Min(cell.Height - 6, cell.Width - 6), cell.Height - 6);
+        cache.Graphics.FillRectangle(cache.GetSolidBrush(color), swatch);
+        cache.Graphics.DrawRectangle(cache.GetPen(SystemColors.ControlDark), swatch);
+        cell = new Rectangle(swatch.Right + 3, cell.Y, Math.Max(0, cell.Right - swatch.Right - 3), cell.Height);
+        text = color.IsNamedColor ? color.Name : text;
+      }
+      TextFormatFlags flags = TextFormatFlags.VerticalCenter | TextFormatFlags.NoPrefix;
+      flags |= appearance.TextOptions.WordWrap == WordWrap.Wrap ? TextFormatFlags.WordBreak : TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine;
+      TextRenderer.DrawText(cache.Graphics, text, appearance.Font ?? font, Rectangle.Inflate(cell, -3, 0), fore, flags);
+    }
+
+    protected internal override void OnMouseDown(MouseEventArgs e)
+    {
+      GridHitInfo hit = CalcHitInfo(e.Location);
+      if (!hit.InRow)
+        return;
+      if (!CloseEditor())
+        return;
+      bool extend = optionsSelection.MultiSelect && (Control.ModifierKeys & Keys.Control) != 0;
+      if (!extend)
+        ClearSelection();
+      FocusedRowHandle = hit.RowHandle;
+      if (hit.Column != null && hit.Column.OptionsColumn.AllowFocus)
+        FocusedColumn = hit.Column;
+      if (extend && IsRowSelected(hit.RowHandle))
+        UnselectRow(hit.RowHandle);
+      else
+        SelectRow(hit.RowHandle);
+      if (e.Button == MouseButtons.Left && e.Clicks == 2 && hit.InRowCell)
+        ShowEditor();
+    }
+
+    protected internal override void OnMouseUp(MouseEventArgs e)
+    {
+      if (e.Button != MouseButtons.Right)
+        return;
+      GridHitInfo hit = CalcHitInfo(e.Location);
+      PopupMenuShowingEventArgs args = new PopupMenuShowingEventArgs(hit.InColumn ? GridMenuType.Column : (hit.InRow ? GridMenuType.Row : GridMenuType.User), hit, e.Location);
+      if (hit.InColumn && !optionsMenu.EnableColumnMenu)
+        return;
+      if (PopupMenuShowing != null)
+        PopupMenuShowing(this, args);
+    }
+
+    protected internal override void OnMouseWheel(MouseEventArgs e)
+    {
+      TopRowIndex -= Math.Sign(e.Delta) * Math.Max(1, SystemInformation.MouseWheelScrollLines);
+    }
+
+    protected internal override void OnKeyDown(KeyEventArgs e)
+    {
+      base.OnKeyDown(e);
+      if (e.Handled || RowCount == 0)
+        return;
+      int handle = FocusedRowHandle;
+      switch (e.KeyCode)
+      {
+        case Keys.Up: handle--; break;
+        case Keys.Down: handle++; break;
+        case Keys.PageUp: handle -= Math.Max(1, viewInfo.VisibleRowCapacity - 1); break;
+        case Keys.PageDown: handle += Math.Max(1, viewInfo.VisibleRowCapacity - 1); break;
+        case Keys.Home: handle = 0; break;
+        case Keys.End: handle = RowCount - 1; break;
+        case Keys.F2:
+          ShowEditor();
+          e.Handled = true;
+          return;
+        default:
+          return;
+      }
+      handle = Math.Max(0, Math.Min(RowCount - 1, handle));
+      if (!(optionsSelection.MultiSelect && e.Shift))
+        ClearSelection();
+      FocusedRowHandle = handle;
+      SelectRow(handle);
+      e.Handled = true;
+    }
+  }
+}
+
+namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
+{
+  public enum GridHitTest
+  {
+    None,
+    Column,
+    RowCell,
+    Row,
+    EmptyRow
+  }
+
+  public class GridHitInfo
+  {
+    public GridHitInfo(GridHitTest hitTest, int rowHandle, GridColumn column, Point hitPoint)
+    {
+      HitTest = hitTest;
+      RowHandle = rowHandle;
+      Column = column;
+      HitPoint = hitPoint;
+    }
+
+    public GridHitTest HitTest { get; private set; }
+
+    public int RowHandle { get; private set; }
+
+    public GridColumn Column { get; private set; }
+
+    public Point HitPoint { get; private set; }
+
+    public bool InRow
+    {
+      get { return HitTest == GridHitTest.Row || HitTest == GridHitTest.RowCell; }
+    }
+
+    public bool InRowCell
+    {
+      get { return HitTest == GridHitTest.RowCell; }
+    }
+
+    public bool InColumn
+    {
+      get { return HitTest == GridHitTest.Column; }
+    }
+
+    public bool IsValid
+    {
+      get { return HitTest != GridHitTest.None; }
+    }
+  }
+
+  /// <summary>A cell on the screen: its bounds, its row and column, and the view info of its editor.</summary>
+  public class GridCellInfo
+  {
+    public GridCellInfo(int rowHandle, GridColumn column, Rectangle bounds, DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo viewInfo)
+    {
+      RowHandle = rowHandle;
+      Column = column;
+      Bounds = bounds;
+      ViewInfo = viewInfo;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public GridColumn Column { get; private set; }
+
+    public Rectangle Bounds { get; private set; }
+
+    public DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo ViewInfo { get; private set; }
+  }
+
+  /// <summary>Where the headers, rows and cells of a grid view lie.</summary>
+  public class GridViewInfo
+  {
+    private readonly GridView view;
+    private Rectangle bounds;
+
+    public GridViewInfo(GridView view)
+    {
+      this.view = view;
+    }
+
+    public GridView View
+    {
+      get { return view; }
+    }
+
+    public Rectangle Bounds
+    {
+      get { return bounds; }
+    }
+
+    internal void Calc(Rectangle bounds)
+    {
+      this.bounds = bounds;
+    }
+
+    private void EnsureBounds()
+    {
+      if (view.GridControl != null)
+        bounds = view.GridControl.ClientRectangle;
+    }
+
+    private int HeaderHeight
+    {
+      get { return view.OptionsView.ShowColumnHeaders ? view.CalcRowHeight() : 0; }
+    }
+
+    public Rectangle RowsBounds
+    {
+      get
+      {
+        EnsureBounds();
+        return new Rectangle(bounds.X, bounds.Y + HeaderHeight, bounds.Width, Math.Max(0, bounds.Height - HeaderHeight));
+      }
+    }
+
+    public int VisibleRowCapacity
+    {
+      get { return Math.Max(1, RowsBounds.Height / Math.Max(1, view.CalcRowHeight())); }
+    }
+
+    /// <summary>Column widths; with ColumnAutoWidth the columns that are not of fixed width share the spare room.</summary>
+    private Dictionary<GridColumn, Rectangle> ColumnBands()
+    {
+      EnsureBounds();
+      Dictionary<GridColumn, Rectangle> result = new Dictionary<GridColumn, Rectangle>();
+      List<GridColumn> columns = view.VisibleColumns;
+      int total = 0;
+      int flexible = 0;
+      foreach (GridColumn column in columns)
+      {
+        total += column.Width;
+        if (!column.OptionsColumn.FixedWidth)
+          flexible += column.Width;
+      }
+      int spare = view.OptionsView.ColumnAutoWidth ? bounds.Width - total : 0;
+      int x = bounds.X;
+      for (int i = 0; i < columns.Count; i++)
+      {
+        GridColumn column = columns[i];
+        int width = column.Width;
+        if (spare != 0 && flexible > 0 && !column.OptionsColumn.FixedWidth)
+        {
+          int extra = (int)((long)spare * column.Width / flexible);
+          width = Math.Max(4, width + extra);
+        }
+        result[column] = new Rectangle(x, bounds.Y, width, bounds.Height);
+        x += width;
+      }
+      return result;
+    }
+
+    public Rectangle GetHeaderBounds(GridColumn column)
+    {
+      Rectangle band;
+      if (!ColumnBands().TryGetValue(column, out band))
+        return Rectangle.Empty;
+      return new Rectangle(band.X, bounds.Y, band.Width, HeaderHeight);
+    }
+
+    public Rectangle GetRowBounds(int rowHandle)
+    {
+      Rectangle rows = RowsBounds;
+      int index = rowHandle - view.TopRowIndex;
+      if (!view.IsValidRowHandle(rowHandle) || index < 0)
+        return Rectangle.Empty;
+      int height = view.CalcRowHeight();
+      Rectangle row = new Rectangle(rows.X, rows.Y + index * height, rows.Width, height);
+      return row.Top >= rows.Bottom ? Rectangle.Empty : row;
+    }
+
+    public Rectangle GetCellBounds(int rowHandle, GridColumn column)
+    {
+      Rectangle row = GetRowBounds(rowHandle);
+      Rectangle band;
+      if (row.IsEmpty || column == null || !ColumnBands().TryGetValue(column, out band))
+        return Rectangle.Empty;
+      return new Rectangle(band.X, row.Y, band.Width, row.Height);
+    }
+
+    public GridHitInfo CalcHitInfo(Point pt)
+    {
+      EnsureBounds();
+      if (!bounds.Contains(pt))
+        return new GridHitInfo(GridHitTest.None, GridControl.InvalidRowHandle, null, pt);
+      GridColumn column = null;
+      foreach (KeyValuePair<GridColumn, Rectangle> band in ColumnBands())
+      {
+        if (pt.X >= band.Value.Left && pt.X < band.Value.Right)
+          column = band.Key;
+      }
+      if (pt.Y < bounds.Y + HeaderHeight)
+        return new GridHitInfo(GridHitTest.Column, GridControl.InvalidRowHandle, column, pt);
+      int handle = view.TopRowIndex + (pt.Y - RowsBounds.Y) / Math.Max(1, view.CalcRowHeight());
+      if (!view.IsValidRowHandle(handle))
+        return new GridHitInfo(GridHitTest.EmptyRow, GridControl.InvalidRowHandle, column, pt);
+      return new GridHitInfo(column == null ? GridHitTest.Row : GridHitTest.RowCell, handle, column, pt);
+    }
+
+    /// <summary>The cell under the hit, with a view info of its column's editor laid out at the cell's size; null off the cells.</summary>
+    public GridCellInfo GetGridCellInfo(GridHitInfo hitInfo)
+    {
+      if (hitInfo == null || !hitInfo.InRowCell)
+        return null;
+      Rectangle cell = GetCellBounds(hitInfo.RowHandle, hitInfo.Column);
+      if (cell.IsEmpty)
+        return null;
+      RepositoryItem item = hitInfo.Column.ColumnEdit ?? new RepositoryItemTextEdit();
+      DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo editViewInfo = item.CreateViewInfo();
+      editViewInfo.EditValue = view.GetRowCellValue(hitInfo.RowHandle, hitInfo.Column);
+      editViewInfo.Bounds = new Rectangle(Point.Empty, cell.Size);
+      return new GridCellInfo(hitInfo.RowHandle, hitInfo.Column, cell, editViewInfo);
+    }
+  }
+}
