@@ -20,7 +20,7 @@ namespace Devart.Shell
     /// Factories are keyed by ID and indexed by file extension. The registry is filled from the
     /// cache through LoadFromCache, or from RegisterDocumentFactory.
     /// </summary>
-    abstract class AbstractDocumentService : CollectionBase, IDocumentService, ICacheable
+    abstract partial class AbstractDocumentService : CollectionBase, IDocumentService, ICacheable
     {
         #region Const
 
@@ -269,7 +269,7 @@ namespace Devart.Shell
         /// ProjectFilter set, the result starts with a combined generic entry whose patterns are
         /// joined by ';'.
         /// </summary>
-        internal string GetOpenDialogFilter(FilterUsages usageMask)
+        public string GetOpenDialogFilter(FilterUsages usageMask)
         {
             StringBuilder stringBuilder = new StringBuilder();
             // Counts the filters added, so that separators go only between entries.

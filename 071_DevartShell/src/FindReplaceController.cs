@@ -908,7 +908,7 @@ namespace Devart.Shell
             this.state.Reset(true);
         }
 
-        private class FindReplaceAsyncOperation : AsyncOperation
+        private class FindReplaceAsyncOperation : Devart.Shell.Common.AsyncOperation.AsyncOperation
         {
             private FindReplaceParameters parameters;
             private FindReplaceController.FindAction findAction;

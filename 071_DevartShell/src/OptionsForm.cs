@@ -669,7 +669,7 @@ namespace Devart.Shell
         e.CanFocus = false;
     }
 
-    private void treeView_AfterFocusNode(object sender, NodeEventArgs e)
+    private void treeView_AfterFocusNode(object sender, DevExpress.XtraTreeList.NodeEventArgs e)
     {
       ShowPage(e.Node.Tag as OptionNodeHolder);
     }

@@ -8,7 +8,7 @@ namespace Devart.Shell.Common
 	/// Command that is always enabled and does nothing by default. Derived classes override Execute
 	/// and call OnCanExecuteChanged to raise the event.
 	/// </summary>
-	public class CommandBase : ICommand
+	public class CommandBase : System.Windows.Input.ICommand
 	{
 		private EventHandler canExecuteChanged;
 

@@ -174,7 +174,7 @@ namespace ErrorReporting
 				}
 
 				//culture
-				report.Append("Product Locale: ").AppendLine(shell.Culture.EnglishName.Split('(')[0]);
+				report.Append("Product Locale: ").AppendLine(shell.LocaleInfo.EnglishName.Split('(')[0]);
 
 				//trial
 				ILicenseInfo licInfo = productInfo as ILicenseInfo;

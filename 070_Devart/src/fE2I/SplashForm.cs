@@ -57,7 +57,7 @@ namespace fE2I
             if (string.IsNullOrEmpty(productName))
             {
                 productName = initializationParameters.ProductInfo.GetString(ProductInfoString.FormText);
-                if (!string.IsNullOrEmpty(productName) && !Devart.Shell.ServiceManager.Shell.Culture.TwoLetterISOLanguageName.Equals("ru", StringComparison.InvariantCultureIgnoreCase))
+                if (!string.IsNullOrEmpty(productName) && !Devart.Shell.ServiceManager.Shell.LocaleInfo.TwoLetterISOLanguageName.Equals("ru", StringComparison.InvariantCultureIgnoreCase))
                     productName += " Edition";
             }
 

@@ -22,7 +22,7 @@ namespace Devart.Shell.Studio
       dockManager = windowService.DockingManager;
     }
 
-    public IDockPanel AddPanel(Controls.Docking.DockingSide dockStyle)
+    public IDockPanel AddPanel(DockingSide dockStyle)
     {
       // Casts through int, so DockingSide values must match DockingStyle numerically.
       var result = (int)dockStyle;
@@ -37,7 +37,7 @@ namespace Devart.Shell.Studio
     /// <summary>
     /// Accepts only panels created here; any other IDockPanel fails the cast.
     /// </summary>
-    public void RemovePanel(Controls.Docking.IDockPanel dockPanel)
+    public void RemovePanel(IDockPanel dockPanel)
     {
       var panel = (StudioDockPanel)dockPanel;
       dockManager.RemovePanel(panel.DockPanel);

@@ -15,7 +15,7 @@ namespace Devart.Shell.Studio {
 	/// Base for document and tool windows: keeps the selection for the property browser and shows
 	/// or activates the window.
 	/// </summary>
-	internal abstract class StudioWindow : IWindow, IDisposable, ISelectedObjectsContainer {
+	internal abstract partial class StudioWindow : IWindow, IDisposable, ISelectedObjectsContainer {
 		protected DocumentManager documentManager;
 		protected StudioWindowService windows;
 		private ArrayList selectedObjects;

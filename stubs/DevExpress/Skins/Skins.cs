@@ -21,7 +21,11 @@ namespace DevExpress.Skins
     public const string HighlightText = "HighlightText";
     public const string DisabledText = "DisabledText";
     public const string DisabledControl = "DisabledControl";
-    public const string InfoText = "Info";
+    public const string InfoText = "InfoText";
+    public const string Info = "Info";
+    public const string HighligthText = "HighlightText";
+    public const string Menu = "Menu";
+    public const string MenuText = "MenuText";
     public const string HotTrackedColor = "HotTrackedColor";
     public const string Critical = "Critical";
     public const string Warning = "Warning";

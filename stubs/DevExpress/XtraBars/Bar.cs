@@ -31,7 +31,7 @@ namespace DevExpress.XtraBars
     public bool UseWholeRow { get; set; }
   }
 
-  public class Bar : IDisposable
+  public class Bar : IDisposable, DevExpress.XtraBars.Utils.IDockableObject
   {
     private readonly BarItemLinkCollection itemLinks;
     private readonly LinksInfo linksPersistInfo = new LinksInfo();
@@ -219,6 +219,17 @@ namespace DevExpress.XtraBars
     public void ClearLinks()
     {
       ItemLinks.Clear();
+    }
+
+    Control DevExpress.XtraBars.Utils.IDockableObject.BarControl
+    {
+      get { return toolStrip; }
+      set
+      {
+        // Only releasing is possible: the tool strip leaves its dock place and is put back by the next placement.
+        if (value == null && toolStrip != null && toolStrip.Parent != null)
+          toolStrip.Parent.Controls.Remove(toolStrip);
+      }
     }
 
     public void ApplyDockRowCol()

@@ -27,6 +27,14 @@ namespace DevExpress.XtraBars
       ImageIndex = imageIndex;
     }
 
+    public BarButtonItem(BarManager manager, string caption, int imageIndex, BarShortcut shortcut) : this(manager, caption, imageIndex)
+    {
+      ItemShortcut = shortcut;
+    }
+
+    /// <summary>Raised before the drop-down control opens.</summary>
+    public event EventHandler BeforePopup;
+
     public BarButtonStyle ButtonStyle
     {
       get { return buttonStyle; }
@@ -94,10 +102,12 @@ namespace DevExpress.XtraBars
       base.PerformClick(link);
     }
 
-    private void ShowDropDown(BarItemLink link)
+    internal void ShowDropDown(BarItemLink link)
     {
       if (DropDownControl == null || !DropDownEnabled)
         return;
+      if (BeforePopup != null)
+        BeforePopup(this, EventArgs.Empty);
       System.Drawing.Rectangle bounds = link == null ? System.Drawing.Rectangle.Empty : link.ScreenBounds;
       bool showDown = CanDown && !Down;
       if (showDown)
@@ -112,6 +122,11 @@ namespace DevExpress.XtraBars
         DropDownControl.CloseUp += closeUp;
       }
       DropDownControl.ShowPopup(Manager, new System.Drawing.Point(bounds.Left, bounds.Bottom));
+    }
+
+    internal override BarItemLink CreateLink(BarItemLinkCollection links)
+    {
+      return new BarButtonItemLink(links, this);
     }
 
     protected internal override ToolStripItem CreateToolItem(BarItemLink link, bool inMenu)
@@ -163,6 +178,12 @@ namespace DevExpress.XtraBars
     public int GroupIndex { get; set; }
 
     public bool AllowAllUp { get; set; }
+
+    /// <summary>The font the item is drawn with: its appearance's font, else the menu font.</summary>
+    public System.Drawing.Font Font
+    {
+      get { return Appearance.Font ?? SystemInformation.MenuFont; }
+    }
 
     public bool Checked
     {
@@ -222,6 +243,11 @@ namespace DevExpress.XtraBars
     }
 
     public BarStaticItemSize AutoSize { get; set; }
+
+    internal override BarItemLink CreateLink(BarItemLinkCollection links)
+    {
+      return new BarStaticItemLink(links, this);
+    }
 
     public int Width { get; set; }
 

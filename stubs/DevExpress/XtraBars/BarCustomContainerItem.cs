@@ -26,6 +26,11 @@ namespace DevExpress.XtraBars
       itemLinks = new BarItemLinkCollection(this);
     }
 
+    internal override BarItemLink CreateLink(BarItemLinkCollection links)
+    {
+      return new BarCustomContainerItemLink(links, this);
+    }
+
     public BarItemLinkCollection ItemLinks
     {
       get

@@ -237,6 +237,33 @@ namespace DevExpress.XtraBars
       LayoutBars();
     }
 
+    private readonly DevExpress.XtraGrid.RepositoryItemCollection repositoryItems = new DevExpress.XtraGrid.RepositoryItemCollection();
+
+    /// <summary>The editors (repository items) the bar manager's edit items use.</summary>
+    public DevExpress.XtraGrid.RepositoryItemCollection RepositoryItems
+    {
+      get { return repositoryItems; }
+    }
+
+    /// <summary>Opens the customization form (the one CreateCustomizationForm hands in) and customizes until it closes.</summary>
+    public void Customize()
+    {
+      if (IsCustomizing)
+        return;
+      CreateCustomizationFormEventArgs e = new CreateCustomizationFormEventArgs();
+      if (CreateCustomizationForm != null)
+        CreateCustomizationForm(this, e);
+      Form customizationForm = e.CustomizationForm;
+      StartCustomization();
+      if (customizationForm == null)
+      {
+        EndCustomization();
+        return;
+      }
+      customizationForm.FormClosed += delegate { EndCustomization(); };
+      customizationForm.Show(form == null ? null : form.FindForm());
+    }
+
     public void StartCustomization()
     {
       IsCustomizing = true;
@@ -643,7 +670,7 @@ namespace DevExpress.XtraBars
 
   public class BarSelectionInfo
   {
-    private readonly List<object> openedPopups = new List<object>();
+    private readonly DevExpress.XtraBars.ViewInfo.BarPopupCollection openedPopups = new DevExpress.XtraBars.ViewInfo.BarPopupCollection();
 
     public BarItemLink HighlightedLink { get; set; }
 
@@ -653,7 +680,7 @@ namespace DevExpress.XtraBars
 
     public bool ModalDialogActive { get; set; }
 
-    public IList<object> OpenedPopups
+    public DevExpress.XtraBars.ViewInfo.BarPopupCollection OpenedPopups
     {
       get { return openedPopups; }
     }

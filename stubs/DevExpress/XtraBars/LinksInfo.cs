@@ -19,6 +19,9 @@ namespace DevExpress.XtraBars
 
     public bool BeginGroup { get; set; }
 
+    /// <summary>Whether the link is shown; applied to the link when it is created.</summary>
+    public bool Visible { get; set; } = true;
+
     public BarItemLink Link { get; internal set; }
   }
 
@@ -39,6 +42,7 @@ namespace DevExpress.XtraBars
           continue;
         info.Link = links.Add(info.Item);
         info.Link.BeginGroup = info.BeginGroup;
+        info.Link.Visible = info.Visible;
       }
     }
   }

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 namespace DevExpress.XtraBars
 {
   [ToolboxItem(false)]
-  public abstract class PopupControl : Control
+  public abstract class PopupControl : Control, DevExpress.XtraBars.ViewInfo.IPopup
   {
     public event EventHandler Popup;
 
@@ -61,6 +61,13 @@ namespace DevExpress.XtraBars
       dropDown.Closed -= OnDropDownClosed;
       dropDown.Closed += OnDropDownClosed;
       dropDown.Show(screenPoint);
+      if (Manager != null && !Manager.SelectionInfo.OpenedPopups.Contains(this))
+        Manager.SelectionInfo.OpenedPopups.Add(this);
+    }
+
+    Rectangle DevExpress.XtraBars.ViewInfo.IPopup.Bounds
+    {
+      get { return DropDown == null ? Rectangle.Empty : DropDown.Bounds; }
     }
 
     public void HidePopup()
@@ -73,6 +80,8 @@ namespace DevExpress.XtraBars
 
     private void OnDropDownClosed(object sender, ToolStripDropDownClosedEventArgs e)
     {
+      if (Manager != null)
+        Manager.SelectionInfo.OpenedPopups.Remove(this);
       if (CloseUp != null)
         CloseUp(this, EventArgs.Empty);
     }

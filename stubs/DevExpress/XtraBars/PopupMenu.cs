@@ -1,5 +1,7 @@
 // Stand-in for the DevExpress XtraBars PopupMenu: a context menu built from bar item links, shown as a ContextMenuStrip.
+using System;
 using System.ComponentModel;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace DevExpress.XtraBars
@@ -11,9 +13,18 @@ namespace DevExpress.XtraBars
     private bool linksLoaded;
     private ContextMenuStrip menu;
 
+    /// <summary>Raised whenever any popup menu is shown; the sender is the menu.</summary>
+    public static event EventHandler MenuShow;
+
     public PopupMenu()
     {
       itemLinks = new BarItemLinkCollection(this);
+      Popup += delegate(object sender, EventArgs e)
+      {
+        EventHandler handler = MenuShow;
+        if (handler != null)
+          handler(this, e);
+      };
     }
 
     public PopupMenu(IContainer container) : this()
@@ -116,6 +127,9 @@ namespace DevExpress.XtraBars
 
     public bool CloseOnOuterMouseClick { get; set; } = true;
 
+    /// <summary>How the container sizes itself to its controls when AutoSize is on.</summary>
+    public new AutoSizeMode AutoSizeMode { get; set; } = AutoSizeMode.GrowOnly;
+
     protected override ToolStripDropDown DropDown
     {
       get { return dropDown; }
@@ -133,6 +147,18 @@ namespace DevExpress.XtraBars
         host.Padding = Padding.Empty;
         dropDown.Padding = Padding.Empty;
         dropDown.Items.Add(host);
+      }
+      if (AutoSize)
+      {
+        Size preferred = Size.Empty;
+        foreach (Control child in Controls)
+        {
+          Size childSize = child.AutoSize ? child.GetPreferredSize(Size.Empty) : child.Size;
+          preferred = new Size(Math.Max(preferred.Width, child.Left + childSize.Width + child.Margin.Right + Padding.Right),
+            Math.Max(preferred.Height, child.Top + childSize.Height + child.Margin.Bottom + Padding.Bottom));
+        }
+        Size = AutoSizeMode == AutoSizeMode.GrowAndShrink ? preferred
+          : new Size(Math.Max(Width, preferred.Width), Math.Max(Height, preferred.Height));
       }
       host.Size = Size;
     }

@@ -77,11 +77,12 @@ namespace DevExpress.XtraEditors
 
     public ComboBoxEdit()
     {
-      ComboBox box = Box;
+      System.Windows.Forms.ComboBox box = Box;
       box.SelectedIndexChanged += OnBoxSelectedIndexChanged;
       box.DropDown += OnBoxDropDown;
       box.DropDownClosed += OnBoxDropDownClosed;
       box.DrawItem += OnBoxDrawItem;
+      box.MeasureItem += delegate(object sender, MeasureItemEventArgs e) { Properties.RaiseMeasureItem(this, e); };
     }
 
     public new RepositoryItemComboBox Properties
@@ -96,15 +97,15 @@ namespace DevExpress.XtraEditors
 
     protected override Control CreateInnerControl()
     {
-      ComboBox box = new ComboBox();
+      System.Windows.Forms.ComboBox box = new System.Windows.Forms.ComboBox();
       box.FlatStyle = FlatStyle.Flat;
       box.IntegralHeight = false;
       return box;
     }
 
-    protected ComboBox Box
+    protected System.Windows.Forms.ComboBox Box
     {
-      get { return (ComboBox)InnerControl; }
+      get { return (System.Windows.Forms.ComboBox)InnerControl; }
     }
 
     public override bool IsPopupOpen
@@ -154,7 +155,7 @@ namespace DevExpress.XtraEditors
 
     protected override void SyncInnerFromValue()
     {
-      ComboBox box = Box;
+      System.Windows.Forms.ComboBox box = Box;
       if (box == null)
         return;
       int index = EditValue == null ? -1 : Properties.Items.IndexOf(EditValue);
@@ -180,7 +181,7 @@ namespace DevExpress.XtraEditors
     protected override void OnPropertiesChanged()
     {
       base.OnPropertiesChanged();
-      ComboBox box = InnerControl as ComboBox;
+      System.Windows.Forms.ComboBox box = InnerControl as System.Windows.Forms.ComboBox;
       if (box == null || syncing)
         return;
       syncing = true;
@@ -197,7 +198,7 @@ namespace DevExpress.XtraEditors
         box.MaxDropDownItems = Math.Max(1, p.DropDownRows);
         box.DropDownStyle = p.TextEditStyle == TextEditStyles.Standard && !p.ReadOnly ? ComboBoxStyle.DropDown : ComboBoxStyle.DropDownList;
         box.Enabled = !p.ReadOnly || !Enabled;
-        box.DrawMode = p.HasDrawItem || this is ImageComboBoxEdit ? DrawMode.OwnerDrawFixed : DrawMode.Normal;
+        box.DrawMode = p.HasMeasureItem ? DrawMode.OwnerDrawVariable : p.HasDrawItem || this is ImageComboBoxEdit ? DrawMode.OwnerDrawFixed : DrawMode.Normal;
         if (p.DropDownItemHeight > 0)
           box.ItemHeight = p.DropDownItemHeight;
         if (p.AppearanceDropDown.IsFontSet)

@@ -32,7 +32,12 @@ namespace DevExpress.XtraEditors
     public ImageLocation Location { get; set; }
   }
 
-  public class SimpleButton : BaseStyleControl, IButtonControl
+  /// <summary>The base of the push buttons.</summary>
+  public class BaseButton : BaseStyleControl
+  {
+  }
+
+  public class SimpleButton : BaseButton, IButtonControl
   {
     private readonly SimpleButtonImageOptions imageOptions = new SimpleButtonImageOptions();
     private DialogResult dialogResult;

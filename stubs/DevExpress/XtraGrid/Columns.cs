@@ -73,12 +73,15 @@ namespace DevExpress.XtraGrid.Columns
 
     public Type ColumnType { get; internal set; } = typeof(object);
 
+    /// <summary>The narrowest the column may be made.</summary>
+    public int MinWidth { get; set; } = 20;
+
     public int Width
     {
       get { return width; }
       set
       {
-        width = Math.Max(1, value);
+        width = Math.Max(Math.Max(1, MinWidth), value);
         Changed();
       }
     }

@@ -495,6 +495,15 @@ namespace DevExpress.XtraTreeList
       }
     }
 
+    /// <summary>Sets the node's check state without raising the check events.</summary>
+    public void SetNodeCheckState(TreeListNode node, CheckState state)
+    {
+      if (node == null)
+        return;
+      node.CheckState = state;
+      Invalidate();
+    }
+
     public TreeListNode FindNodeByID(int id)
     {
       TreeListNode found = null;

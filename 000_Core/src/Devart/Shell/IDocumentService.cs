@@ -23,6 +23,8 @@ namespace Devart.Shell
 
     int Remove(IDocument document);
 
+    bool Contains(IDocument document);
+
     IDocument CreateDocument(string moniker, string view, Guid factoryId, bool createNew, Encoding encoding, IHierarchy hierarchy, INode item);
 
     IDocument CreateDocument(string moniker, string view, Guid factoryId, bool createNew, Encoding encoding, IHierarchy hierarchy, INode item, bool isModal);
@@ -54,6 +56,9 @@ namespace Devart.Shell
     Guid[] GetFactoryList(string moniker, bool excludeUniversalFactories);
 
     string GetFactoryName(Guid factoryId);
+
+    /// <summary>The file dialog filter ("Name|pattern|...") of the factories' filters that have all the usage bits.</summary>
+    string GetOpenDialogFilter(FilterUsages usageMask);
 
     Guid GetFactoryModuleId(Guid factoryId);
 

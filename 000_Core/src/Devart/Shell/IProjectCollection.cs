@@ -7,5 +7,7 @@ namespace Devart.Shell
   /// </summary>
   public interface IProjectCollection : IList<IProject>
   {
+    /// <summary>The project of the moniker (its file path); null when none is open.</summary>
+    IProject this[string moniker] { get; }
   }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -10,10 +11,8 @@ namespace Devart.Shell
   /// tells about windows created, activated and closed.
   /// </summary>
   [Guid("01511AEC-425E-467D-A84E-8638E77D2DA1")]
-  public interface IWindowService : IEnumerable<IWindow>
+  public interface IWindowService : ICollection, IEnumerable<IWindow>
   {
-    int Count { get; }
-
     IWindow ActiveWindow { get; }
 
     /// <summary>The last active document window, even while a tool window is active.</summary>

@@ -34,7 +34,7 @@ namespace Devart.Shell
 			RegistryKey services = null;
 			try
 			{
-				services = Registry.LocalMachine.OpenSubKey(ServiceManager.Shell.RegistryRoot + "Languages\\Services", false);
+				services = Registry.LocalMachine.OpenSubKey(ServiceManager.Shell.GetRegistryRoot(RegistryHive.LocalMachine) + "Languages\\Services", false);
 			}
 			catch (Exception exc)
 			{ 

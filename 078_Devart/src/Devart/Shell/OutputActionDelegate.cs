@@ -2,7 +2,7 @@ namespace Devart.Shell {
 	/// <summary>
 	/// Tells an OutputActionDelegate handler what to do with its pane name and argument array.
 	/// </summary>
-	internal enum OutputAction {
+	public enum OutputAction {
 		Clear, OutputError, OutputText,
 		SetActivePane, StartGroup, EndGroup
 	}
@@ -10,5 +10,5 @@ namespace Devart.Shell {
 	/// <summary>
 	/// The meaning and count of args depend on action; paneName selects the output pane.
 	/// </summary>
-	internal delegate void OutputActionDelegate(OutputAction action, string paneName, object[] args);
+	public delegate void OutputActionDelegate(OutputAction action, string paneName, object[] args);
 }

@@ -17,7 +17,7 @@ namespace Devart.Shell
 
 #pragma warning disable 0649
   [Guid("011FC400-086D-48E2-A9C1-C015EA7FD660")]
-  public abstract class ShellBase : IShell, IModule, ICommandTarget, IFilterCommands, IOptionProvider, IDisposable
+  public abstract partial class ShellBase : IShell, IModule, ICommandTarget, IFilterCommands, IOptionProvider, IDisposable
   {
     string ConfigFolder_;
     string CommonConfigFolder_;

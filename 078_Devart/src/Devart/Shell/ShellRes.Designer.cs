@@ -8,7 +8,7 @@ namespace Devart.Shell {
     // с параметром /str, или перестройте свой проект VS.
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    internal class ShellRes {
+    internal partial class ShellRes {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

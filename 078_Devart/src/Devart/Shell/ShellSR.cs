@@ -16,7 +16,7 @@ namespace Devart.Shell {
 	// To add or remove a member, edit your .ResX file then rerun ResGen
 	// with the /str option, or rebuild your VS project.
 	[GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0"), DebuggerNonUserCode()]
-	internal class ShellSR {
+	internal partial class ShellSR {
 		
 		private static ResourceManager resourceMan;
 		

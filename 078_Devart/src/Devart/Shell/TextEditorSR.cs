@@ -11,7 +11,7 @@ namespace Devart.Shell
     ///   Represents a strongly typed resource class for looking up localized strings, etc.
     /// </summary>
     [DebuggerNonUserCode, GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
-	internal class TextEditorSR
+	internal partial class TextEditorSR
 	{
 		/// <summary>
 		/// Created on first read of ResourceManager and then reused for every lookup; stays null

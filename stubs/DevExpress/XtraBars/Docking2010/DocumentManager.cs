@@ -109,10 +109,13 @@ namespace DevExpress.XtraBars.Docking2010
 
     public event ViewEventHandler ViewChanged;
 
+    private static readonly List<WeakReference> instances = new List<WeakReference>();
+
     public DocumentManager()
     {
       ShowToolTips = DefaultBoolean.Default;
       RegisterViews();
+      Track();
     }
 
     public DocumentManager(IContainer container)
@@ -120,6 +123,33 @@ namespace DevExpress.XtraBars.Docking2010
     {
       ShowToolTips = DefaultBoolean.Default;
       RegisterViews();
+      Track();
+    }
+
+    private void Track()
+    {
+      lock (instances)
+      {
+        instances.RemoveAll(r => !r.IsAlive);
+        instances.Add(new WeakReference(this));
+      }
+    }
+
+    /// <summary>The live document managers whose documents are hosted on the given form.</summary>
+    internal static List<DocumentManager> FromForm(Control form)
+    {
+      List<DocumentManager> result = new List<DocumentManager>();
+      lock (instances)
+        foreach (WeakReference r in instances)
+        {
+          DocumentManager manager = r.Target as DocumentManager;
+          if (manager == null || manager.View == null)
+            continue;
+          Control container = manager.MdiParent ?? manager.ContainerControl;
+          if (form == null || (container != null && (container == form || container.FindForm() == form)))
+            result.Add(manager);
+        }
+      return result;
     }
 
     public BaseView View

@@ -105,9 +105,23 @@ namespace DevExpress.XtraBars.Docking2010
     }
   }
 
+  /// <summary>The base of the forms floating documents are shown in; raises MdiActivate when the form is activated.</summary>
+  [ToolboxItem(false)]
+  public class BaseFloatDocumentForm : Form
+  {
+    public event EventHandler MdiActivate;
+
+    protected override void OnActivated(EventArgs e)
+    {
+      base.OnActivated(e);
+      if (MdiActivate != null)
+        MdiActivate(this, e);
+    }
+  }
+
   /// <summary>The form a floating document is shown in.</summary>
   [ToolboxItem(false)]
-  public class FloatDocumentForm : Form
+  public class FloatDocumentForm : BaseFloatDocumentForm
   {
     private readonly BaseDocument document;
 

@@ -84,6 +84,12 @@ namespace DevExpress.XtraEditors.Controls
     {
     }
 
+    public CheckedListBoxItem(object value, string description, System.Windows.Forms.CheckState checkState) : base(value)
+    {
+      Description = description;
+      CheckState = checkState;
+    }
+
     public CheckedListBoxItem(object value, bool isChecked) : base(value)
     {
       CheckState = isChecked ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked;

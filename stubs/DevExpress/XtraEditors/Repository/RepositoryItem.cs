@@ -179,8 +179,33 @@ namespace DevExpress.XtraEditors.Repository
         PropertiesChanged(this, EventArgs.Empty);
     }
 
+    /// <summary>The pause, in milliseconds, after which buffered editors of every repository item report a change.</summary>
+    public static int EditValueChangedFiringDelay { get; set; } = 500;
+
+    private System.Windows.Forms.Timer bufferTimer;
+    private object bufferedSender;
+
     protected internal virtual void RaiseEditValueChanged(object sender, EventArgs e)
     {
+      if (EditValueChangedFiringMode == EditValueChangedFiringMode.Buffered)
+      {
+        // Each change restarts the pause; the event fires once the value stays unchanged for the delay.
+        bufferedSender = sender;
+        if (bufferTimer == null)
+        {
+          bufferTimer = new System.Windows.Forms.Timer();
+          bufferTimer.Tick += delegate
+          {
+            bufferTimer.Stop();
+            if (EditValueChanged != null)
+              EditValueChanged(bufferedSender, EventArgs.Empty);
+          };
+        }
+        bufferTimer.Stop();
+        bufferTimer.Interval = Math.Max(1, EditValueChangedDelay > 0 ? EditValueChangedDelay : EditValueChangedFiringDelay);
+        bufferTimer.Start();
+        return;
+      }
       if (EditValueChanged != null)
         EditValueChanged(sender, e);
     }
@@ -418,6 +443,20 @@ namespace DevExpress.XtraEditors.Repository
     public event EventHandler SelectedValueChanged;
 
     public event ListBoxDrawItemEventHandler DrawItem;
+
+    /// <summary>Asks the height of each drop-down item; with a handler the items may differ in height.</summary>
+    public event System.Windows.Forms.MeasureItemEventHandler MeasureItem;
+
+    internal bool HasMeasureItem
+    {
+      get { return MeasureItem != null; }
+    }
+
+    protected internal virtual void RaiseMeasureItem(object sender, System.Windows.Forms.MeasureItemEventArgs e)
+    {
+      if (MeasureItem != null)
+        MeasureItem(sender, e);
+    }
 
     public RepositoryItemComboBox()
     {

@@ -14,6 +14,7 @@ using Devart.Shell.Common;
 using Devart.Shell.Common.Comparer;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Controls;
+using Devart.Shell.Studio.Main;
 
 using DevExpress.Utils;
 using DevExpress.Utils.Menu;
@@ -65,7 +66,7 @@ namespace Devart.Shell.Studio
 		{
 			InitializeComponent();
 			xtraFormDecorator = new XtraFormDecorator(this);
-			formHelper = new MainFormHelper(this);
+			formHelper = new MainFormHelper(this, components, barManager, () => barManager.MainMenu?.ItemLinks);
 			this.Font = VisualStyleConstants.FontUI;
 			this.AllowDrop = true;
 			this.FormBorderEffect = FormBorderEffect.Shadow;

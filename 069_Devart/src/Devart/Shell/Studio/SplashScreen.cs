@@ -123,7 +123,7 @@ namespace Devart.Shell.Studio
         		titleText = studioInitParameters.ProductInfo.GetString(ProductInfoString.ProductEdition);
 
         		if (!string.IsNullOrEmpty(titleText)
-					&& !ServiceManager.Shell.Culture.TwoLetterISOLanguageName.Equals("ru", StringComparison.InvariantCultureIgnoreCase))
+					&& !ServiceManager.Shell.LocaleInfo.TwoLetterISOLanguageName.Equals("ru", StringComparison.InvariantCultureIgnoreCase))
         		{
         			titleText += " Edition";
         		}

@@ -14,7 +14,7 @@ namespace Devart.Shell.Analytics {
       IShell shell = ServiceManager.Shell;
       IProductInfo product = shell.ProductInfo;
       return new {
-        Language = shell.Culture.TwoLetterISOLanguageName,
+        Language = shell.LocaleInfo.TwoLetterISOLanguageName,
         Product = product.GetString(ProductInfoString.Name),
         BuildType = product.BuildType.ToString(),
         ProductVersion = product.Version.ToString(),

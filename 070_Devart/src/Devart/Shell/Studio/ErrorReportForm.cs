@@ -43,7 +43,7 @@ namespace Devart.Shell.Studio
 
       // Russian texts are longer, so the fixed-border form is made taller than the designer's
       // 271-pixel client height.
-      if (string.Compare(ServiceManager.Shell.Culture.TwoLetterISOLanguageName, "ru", StringComparison.OrdinalIgnoreCase) == 0) {
+      if (string.Compare(ServiceManager.Shell.LocaleInfo.TwoLetterISOLanguageName, "ru", StringComparison.OrdinalIgnoreCase) == 0) {
         Height = 305;
       }
 

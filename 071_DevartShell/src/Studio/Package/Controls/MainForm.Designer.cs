@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
-using Devart.Shell.Studio.XtraBars.Docking2010;
+using Devart.Shell.Studio;
 using Devart.Shell.UI.XtraBars;
 using fE2I;
 
@@ -27,7 +27,7 @@ namespace Devart.Shell.Studio.Package.Controls {
       this._barManager = new StudioBarManager(this.components);
       this._statusBar = new Devart.Shell.UI.XtraBars.DBar();
       this._dockManager = new StudioDockManager(this.components);
-      this._documentManager = new Devart.Shell.Studio.XtraBars.Docking2010.StudioDocumentManager(this.components);
+      this._documentManager = new Devart.Shell.Studio.StudioDocumentManager(this.components);
       this._tabbedView = new StudioTabbedView(this.components);
       ((System.ComponentModel.ISupportInitialize)(this._barManager)).BeginInit();
       ((System.ComponentModel.ISupportInitialize)(this._dockManager)).BeginInit();

@@ -74,6 +74,14 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
     bool ShowTabHeader { get; set; }
   }
 
+  /// <summary>The options of the document selector (the Ctrl+Tab window list).</summary>
+  public class DocumentSelectorProperties
+  {
+    public DefaultBoolean AllowHtmlDraw { get; set; }
+
+    public bool ShowPreview { get; set; } = true;
+  }
+
   public class DocumentGroupProperties : IDocumentGroupProperties
   {
     public event EventHandler Changed;

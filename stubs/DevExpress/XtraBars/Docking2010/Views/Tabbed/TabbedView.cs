@@ -30,8 +30,29 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
   {
   }
 
-  public class TabbedView : BaseView
+  public class TabbedView : BaseView, ISupportInitialize
   {
+    private readonly DocumentSelectorProperties documentSelectorProperties = new DocumentSelectorProperties();
+
+    /// <summary>Whether Ctrl+Tab opens the document selector.</summary>
+    public DefaultBoolean UseDocumentSelector { get; set; }
+
+    public DocumentSelectorProperties DocumentSelectorProperties
+    {
+      get { return documentSelectorProperties; }
+    }
+
+    /// <summary>Initialization from designer code holds the view's updates until EndInit.</summary>
+    public void BeginInit()
+    {
+      BeginUpdate();
+    }
+
+    public void EndInit()
+    {
+      EndUpdate();
+    }
+
     private readonly DocumentGroupCollection documentGroups = new DocumentGroupCollection();
     private readonly DocumentGroupProperties documentGroupProperties = new DocumentGroupProperties();
     private readonly PageAppearance appearancePage = new PageAppearance();

@@ -1,0 +1,46 @@
+using System;
+
+namespace Devart.Shell.Common.Utils
+{
+  /// <summary>
+  /// What of a window's layout is kept and how a dialog lays itself out. The first flags choose
+  /// the values that RegUtils.LoadRegistryWindowInfo/SaveRegistryWindowInfo read and write
+  /// (position, width, height, window state); the others are the layout styles that the shell's
+  /// dialogs set for themselves.
+  /// </summary>
+  [Flags]
+  public enum LayoutInfo
+  {
+    None = 0,
+    Location = 0x1,
+    Position = Location,
+    Width = 0x2,
+    Height = 0x4,
+    Size = Width | Height,
+    State = 0x8,
+    PositionAndSize = Location | Size,
+    SizeLocationState = Location | Size | State,
+    WindowPosition = SizeLocationState,
+    MainWindowState = SizeLocationState,
+    AllWindow = SizeLocationState,
+    All = SizeLocationState,
+
+    /// <summary>The dialog paints its own client area.</summary>
+    CustomPaint = 0x100,
+    /// <summary>The dialog paints its own frame.</summary>
+    NCPaint = 0x200,
+    /// <summary>The common dialog layout: the buttons in a row at the bottom right.</summary>
+    Common = 0x400,
+    /// <summary>A line is drawn above the buttons at the bottom.</summary>
+    BottomLine = 0x800,
+    AnchorToTop = 0x1000,
+    AnchorToBottom = 0x2000,
+    AnchorToRight = 0x4000,
+    /// <summary>The dialog's text is shown on several lines.</summary>
+    Multiline = 0x8000,
+    /// <summary>The dialog is made wider than its default to fit its text.</summary>
+    Wider = 0x10000,
+    /// <summary>The dialog is made wide enough for its caption.</summary>
+    WiderWithCaption = 0x20000
+  }
+}

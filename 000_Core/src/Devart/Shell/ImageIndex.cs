@@ -1,0 +1,22 @@
+namespace Devart.Shell
+{
+  /// <summary>
+  /// Ids of the shell's own images in the image repository that callers pass as int (see
+  /// Devart.Shell.Resources.ShellImages for the first ones of the shell's strip 1): the images of
+  /// the document categories page and of the text and XML documents.
+  /// </summary>
+  public static class ImageIndex
+  {
+    public const int NewCategory = 105;
+
+    public const int Drop = 106;
+
+    public const int Preview = 107;
+
+    public const int TextFile = 108;
+
+    public const int TextFormatFile = 109;
+
+    public const int XmlFile = 110;
+  }
+}

@@ -1,0 +1,32 @@
+using System;
+
+namespace Devart.Shell
+{
+  /// <summary>
+  /// The buttons of a wizard's window, as flags: pages and wizards enable or disable several at
+  /// once (IWizard.SetButtonsState), and the window applies each flag set to its own button.
+  /// </summary>
+  [Flags]
+  public enum WizardButtons
+  {
+    None = 0,
+    Next = 1,
+    Prev = 2,
+    Finish = 4,
+    Cancel = 8,
+    SaveTemplate = 16,
+    SaveCommandLine = 32,
+    All = Next | Prev | Finish | Cancel | SaveTemplate | SaveCommandLine,
+
+    /// <summary>The page-level names of the same buttons.</summary>
+    NextButton = Next,
+    BackButton = Prev,
+    FinishButton = Finish,
+
+    /// <summary>
+    /// The button that runs the wizard once the page's file has been browsed and its content
+    /// chosen (the import settings page ends the sequence with it): the Finish button.
+    /// </summary>
+    Browse = Finish
+  }
+}
