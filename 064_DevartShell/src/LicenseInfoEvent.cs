@@ -8,7 +8,7 @@ namespace Devart.Shell
     /// Carries licence and subscription details to subscribers. Every setter is private, so the
     /// values are fixed once the object is constructed.
     /// </summary>
-    public class LicenseInfoEventArgs
+    public partial class LicenseInfoEventArgs
     {
         private string user;
         private string email;

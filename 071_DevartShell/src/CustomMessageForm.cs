@@ -122,7 +122,7 @@ namespace Devart.Shell
       if (buttonTexts.Length > 1)
       {
         if (cancelButton == -1 || cancelButton > buttonTexts.Length - 1)
-          Shell.Common.Utils.WinUtils.EnableMenuItem(messageBox.Handle, NativeMethods.SC_CLOSE, false);
+          Common.Utils.WinUtils.EnableMenuItem(messageBox.Handle, NativeMethods.SC_CLOSE, false);
       }
 
       // The initial value is what Show returns when the dialog is closed without a button click: 0
@@ -227,8 +227,8 @@ namespace Devart.Shell
           text += lineSeparator + caption;
 
           // The text is put in both ANSI and Unicode formats.
-          Shell.Common.Utils.MiscUtils.SetDataToClipboard(text, DataFormats.Text);
-          Shell.Common.Utils.MiscUtils.SetDataToClipboard(text, DataFormats.UnicodeText);
+          Common.Utils.MiscUtils.SetDataToClipboard(text, DataFormats.Text);
+          Common.Utils.MiscUtils.SetDataToClipboard(text, DataFormats.UnicodeText);
           return true;
         }
       }
@@ -238,7 +238,7 @@ namespace Devart.Shell
 
     protected override void OnHelpRequested(HelpEventArgs hevent)
     {
-      hevent.Handled = Shell.Common.Utils.MiscUtils.ShowHelpFromF1Keyword(helpKeyword);
+      hevent.Handled = Common.Utils.MiscUtils.ShowHelpFromF1Keyword(helpKeyword);
     }
 
     int[] GetStringWidthes(string[] texts)
@@ -262,7 +262,7 @@ namespace Devart.Shell
       pressedButtonNumber = (int)button.Tag;
       if (button == buttonHelp)
       {
-        Shell.Common.Utils.MiscUtils.ShowHelpFromF1Keyword(helpKeyword);
+        Common.Utils.MiscUtils.ShowHelpFromF1Keyword(helpKeyword);
         return;
       }
       
@@ -277,16 +277,16 @@ namespace Devart.Shell
           this.icon = null;
           break;
         case MessageBoxIcon.Question:
-          this.icon = Shell.Common.XamlImage.Load(ShellImages.Help_32x, 32, 32, true);
+          this.icon = Common.XamlImage.Load(ShellImages.Help_32x, 32, 32, true);
           break;
         case MessageBoxIcon.Exclamation:
-          this.icon = Shell.Common.XamlImage.Load(ShellImages.Warning_32x, 32, 32, true);
+          this.icon = Common.XamlImage.Load(ShellImages.Warning_32x, 32, 32, true);
           break;
         case MessageBoxIcon.Asterisk:
-          this.icon = Shell.Common.XamlImage.Load(ShellImages.Information_32, 32, 32, true);
+          this.icon = Common.XamlImage.Load(ShellImages.Information_32, 32, 32, true);
           break;
         case MessageBoxIcon.Hand:
-          this.icon = Shell.Common.XamlImage.Load(ShellImages.Error_32x, 32, 32, true);
+          this.icon = Common.XamlImage.Load(ShellImages.Error_32x, 32, 32, true);
           break;
       }
       // Without an icon the icon margins become zero so no empty column is reserved.

@@ -13,7 +13,7 @@ namespace Devart.Shell
   {
     public event EventHandler SplitterChanged;
     
-    public event DocumentEventHandler DocumentActivating;
+    public event DevExpress.XtraBars.Docking2010.Views.DocumentEventHandler DocumentActivating;
 
     protected override bool IsSkinPaintStyle
     {

@@ -102,7 +102,7 @@ namespace Devart.Shell {
           throw new MessageException(ShellSR.CacheFileNotExists);
         }
         try {
-          StudioDocumentWindow window = (StudioDocumentWindow)Window;
+          var window = (Studio.StudioDocumentWindow)Window;
           // An encoding stored in the cache takes priority. Otherwise the encoding is worked out
           // from the file on disk.
           nativeDocument = (Document)ServiceManager.Documents.CreateDocument(Moniker, string.Empty, editorFactory, true, Encoding ?? FileUtils.GetFileEncoding(Moniker), null, null);

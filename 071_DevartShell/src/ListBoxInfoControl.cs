@@ -145,7 +145,7 @@ namespace Devart.Shell
 			// 
 			// lbItemsInfo
 			// 
-			this.lbItemsInfo.BorderStyle = BorderStyle.None;
+			this.lbItemsInfo.BorderStyle = System.Windows.Forms.BorderStyle.None;
 			this.lbItemsInfo.BackColor = SystemColors.ControlLight;
 			this.lbItemsInfo.Dock = DockStyle.Bottom;
 			this.lbItemsInfo.Name = "lbItemsInfo";

@@ -12,7 +12,7 @@ namespace Devart.Shell
 	/// from localized resources; most methods show nothing when the shell is embedded in Visual
 	/// Studio.
 	/// </summary>
-	public class MessageService : IMessageService
+	public partial class MessageService : IMessageService
 	{
 		public MessageService()
 		{

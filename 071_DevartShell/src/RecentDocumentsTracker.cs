@@ -46,5 +46,7 @@ namespace Devart.Shell
             if (file != null && Path.IsPathRooted(file.FileName) && File.Exists(file.FileName))
                 RecentFiles.AddFile(file.FileName);
         }
+
+        private void OnDocumentChanged(IDocument document, string oldMoniker) => OnDocumentChanged(document);
     }
 }

@@ -23,6 +23,12 @@ namespace Devart.Shell
             Item = project ?? throw new ArgumentNullException("Project cannot be null!");
         }
 
+        public SaveItem(object item, SaveOptions options, string fileName)
+            : this(options, fileName)
+        {
+            Item = item;
+        }
+
         private SaveItem(SaveOptions options, string fileName)
         {
             Options = options;

@@ -795,10 +795,10 @@ namespace Devart.Shell
     {
       ICommandTarget target = (ICommandTarget)this;
       ShellInitParameters initParams = (ShellInitParameters)InitParameters;
-      target.RegisterCommandHandlers(UICommands.Open, UICommandGroups.Standard, new CommandHandler(this.Open_Invoke), null);
-      target.RegisterCommandHandlers(UICommands.NewFile, UICommandGroups.Standard, new CommandHandler(this.NewFile_Invoke), null);
-      target.RegisterCommandHandlers(UICommands.SaveAs, UICommandGroups.Standard, new CommandHandler(this.SaveAs_Invoke), new CommandHandler(this.SaveAs_Update));
-      target.RegisterCommandHandlers(UICommands.SaveAll, UICommandGroups.Standard, new CommandHandler(this.SaveAll_Invoke), new CommandHandler(this.SaveAll_Update));
+      target.RegisterCommandHandlers(UICommands.Open, UICommandGroups.Standard, new CommandHandler(Open_Invoke), null);
+      target.RegisterCommandHandlers(UICommands.NewFile, UICommandGroups.Standard, new CommandHandler(NewFile_Invoke), null);
+      target.RegisterCommandHandlers(UICommands.SaveAs, UICommandGroups.Standard, new CommandHandler(SaveAs_Invoke), new CommandHandler(SaveAs_Update));
+      target.RegisterCommandHandlers(UICommands.SaveAll, UICommandGroups.Standard, new CommandHandler(SaveAll_Invoke), new CommandHandler(SaveAll_Update));
 
 
       if (initParams.Features.FindReplace)
@@ -806,38 +806,38 @@ namespace Devart.Shell
         FindReplaceController.RegisterCommandHandlers();
       }
 
-      target.RegisterCommandHandlers(UICommands.ShowStartPage, UICommandGroups.Standard, new CommandHandler(this.ShowStartPage_Invoke), null);
+      target.RegisterCommandHandlers(UICommands.ShowStartPage, UICommandGroups.Standard, new CommandHandler(ShowStartPage_Invoke), null);
 
       if (initParams.Features.PropertyBrowser)
       {
-        target.RegisterCommandHandlers(UICommands.ShowProperties, UICommandGroups.Standard, new CommandHandler(this.ShowProperties_Invoke), null);
+        target.RegisterCommandHandlers(UICommands.ShowProperties, UICommandGroups.Standard, new CommandHandler(ShowProperties_Invoke), null);
       }
       if (initParams.Features.OutputWindow)
       {
-        target.RegisterCommandHandlers(UICommands.ShowOutput, UICommandGroups.Standard, new CommandHandler(this.ShowOutput_Invoke), null);
+        target.RegisterCommandHandlers(UICommands.ShowOutput, UICommandGroups.Standard, new CommandHandler(ShowOutput_Invoke), null);
       }
       if (initParams.Features.ErrorList)
       {
-        target.RegisterCommandHandlers(UICommands.ShowErrorList, UICommandGroups.Standard, new CommandHandler(this.ShowErrorList_Invoke), null);
+        target.RegisterCommandHandlers(UICommands.ShowErrorList, UICommandGroups.Standard, new CommandHandler(ShowErrorList_Invoke), null);
       }
 
 
       if (initParams.Features.DocumentOutline)
       {
-        target.RegisterCommandHandlers(UICommands.ShowDocOutline, UICommandGroups.Standard, new CommandHandler(this.ShowDocOutline_Invoke), null);
+        target.RegisterCommandHandlers(UICommands.ShowDocOutline, UICommandGroups.Standard, new CommandHandler(ShowDocOutline_Invoke), null);
       }
       if (initParams.Features.SettingsManagment)
       {
-        target.RegisterCommandHandlers(UICommands.SettingsWizard, UICommandGroups.Standard, new CommandHandler(this.SettingsWizard_Invoke), null);
+        target.RegisterCommandHandlers(UICommands.SettingsWizard, UICommandGroups.Standard, new CommandHandler(SettingsWizard_Invoke), null);
       }
 
       if (initParams.Features.OptionsWindow)
       {
-        target.RegisterCommandHandlers(UICommands.Options, UICommandGroups.Standard, new CommandHandler(this.ToolsOptions_Invoke), null);
+        target.RegisterCommandHandlers(UICommands.Options, UICommandGroups.Standard, new CommandHandler(ToolsOptions_Invoke), null);
       }
 
-      target.RegisterCommandHandlers(UICommands.UndoListPopup, UICommandGroups.Standard, new CommandHandler(this.UndoList_Invoke), new CommandHandler(this.UndoList_Update));
-      target.RegisterCommandHandlers(UICommands.RedoListPopup, UICommandGroups.Standard, new CommandHandler(this.UndoList_Invoke), new CommandHandler(this.UndoList_Update));
+      target.RegisterCommandHandlers(UICommands.UndoListPopup, UICommandGroups.Standard, new CommandHandler(UndoList_Invoke), new CommandHandler(UndoList_Update));
+      target.RegisterCommandHandlers(UICommands.RedoListPopup, UICommandGroups.Standard, new CommandHandler(UndoList_Invoke), new CommandHandler(UndoList_Update));
 
       RegisterDocumentCommandHandlers(target);
     }

@@ -334,7 +334,7 @@ namespace Devart.Shell
         }
       }
 
-      IDocumentWindow docWnd = winMgr.ActiveDocumentWindow;
+      IDocumentWindow docWnd = winMgr.ActiveDocumentWindow as IDocumentWindow;
       if (docWnd != null && docWnd.HelpContext != null)
       {
         docWnd.HelpContext.Priority = (HelpContextPriority)500;

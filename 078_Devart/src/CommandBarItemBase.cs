@@ -201,7 +201,7 @@ internal abstract class CommandBarItemBase : CommandBarElementBase
     if (byDefault)
     {
       if (BarItem != null)
-        BarItem.Glyph = command.Icon;
+        BarItem.Glyph = command.Image;
       string s = command.Text;
       if ((this.captionVisible) && (this.parentBar.Type == CommandBarType.Menu))
         s = s.Replace("&", "");

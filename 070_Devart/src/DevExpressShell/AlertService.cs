@@ -6,6 +6,8 @@ using Devart.Shell.Common;
 
 using DevExpress.Utils.Svg;
 using DevExpress.XtraBars.Alerter;
+using AlertControl = Devart.Shell.AlertControl;
+using AlertInfo = Devart.Shell.AlertInfo;
 
 namespace DevExpressShell
 {

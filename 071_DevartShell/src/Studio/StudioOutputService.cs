@@ -84,7 +84,7 @@ namespace Devart.Shell.Studio
         // Setting from a worker thread is queued, so the getter may still return the old pane
         // right after a set.
         if (this.SynchronizingObject != null && this.SynchronizingObject.InvokeRequired)
-          this.SynchronizingObject.BeginInvoke(this.outputActionHandler, OutputAction.SetActivePane, value, null);
+          this.SynchronizingObject.BeginInvoke(this.outputActionHandler, new object[] {OutputAction.SetActivePane, value, null});
         else
           this.OnOutputAction(OutputAction.SetActivePane, value, null);
       }
@@ -120,8 +120,8 @@ namespace Devart.Shell.Studio
         if (text.Length > maxOutputSize)
           maxOutputSize = text.Length;
         while (currentTotalOutputSize > maxOutputSize) ;
-        this.SynchronizingObject.BeginInvoke(this.outputActionHandler, OutputAction.OutputText, paneName,
-          new object[] {text, activatePane});
+        this.SynchronizingObject.BeginInvoke(this.outputActionHandler, new object[] {OutputAction.OutputText, paneName,
+          new object[] {text, activatePane}});
       }
       else
         this.OnOutputAction(OutputAction.OutputText, paneName, new object[] {text, activatePane});
@@ -130,8 +130,8 @@ namespace Devart.Shell.Studio
     public override void OutputErrorString(string paneName, string text, IError error)
     {
       if (this.SynchronizingObject != null && this.SynchronizingObject.InvokeRequired)
-        this.SynchronizingObject.BeginInvoke(this.outputActionHandler, OutputAction.OutputError, paneName,
-          new object[] {text, error});
+        this.SynchronizingObject.BeginInvoke(this.outputActionHandler, new object[] {OutputAction.OutputError, paneName,
+          new object[] {text, error}});
       else
         this.OnOutputAction(OutputAction.OutputError, paneName, new object[] {text, error});
     }
@@ -139,7 +139,7 @@ namespace Devart.Shell.Studio
     public override void Clear(string paneName)
     {
       if (this.SynchronizingObject != null && this.SynchronizingObject.InvokeRequired)
-        this.SynchronizingObject.BeginInvoke(this.outputActionHandler, OutputAction.Clear, paneName, null);
+        this.SynchronizingObject.BeginInvoke(this.outputActionHandler, new object[] {OutputAction.Clear, paneName, null});
       else
         this.OnOutputAction(OutputAction.Clear, paneName, null);
     }
@@ -455,7 +455,7 @@ namespace Devart.Shell.Studio
       {
         if (pane.ToScroll)
         {
-          this.CheckTextCapacity(pane);
+          CheckTextCapacity(pane);
           pane.CarriagePosition = new Point(-1, -1);
         }
 

@@ -686,7 +686,7 @@ namespace Devart.Shell.Studio
                 StudioToolWindow toolWindow = panel.Tag as StudioToolWindow;
 
                 if (toolWindow != null && toolWindow.IsControlCreated)
-                    toolWindow.HostedControl.OnToolWindowClosed();
+                    ((IToolWindowControl)toolWindow.HostedControl).OnToolWindowClosed();
             }
         }
 
@@ -700,7 +700,7 @@ namespace Devart.Shell.Studio
                 {
                     // Any hosted control that refuses to close cancels closing of the whole panel
                     // group.
-                    if (!toolWindow.HostedControl.OnToolWindowClosing())
+                    if (!((IToolWindowControl)toolWindow.HostedControl).OnToolWindowClosing())
                     {
                         e.Cancel = true;
                         return;
@@ -916,7 +916,7 @@ namespace Devart.Shell.Studio
 			{
 				IToolWindow toolWindow = window as IToolWindow;
 				if (toolWindow != null && toolWindow.Visible && toolWindow.IsControlCreated)
-					toolWindow.HostedControl.OnToolWindowActivated();
+					((IToolWindowControl)toolWindow.HostedControl).OnToolWindowActivated();
 			}
 		}
 

@@ -377,12 +377,12 @@ namespace Devart.Shell.Wizards
 			base.OnResize(e);
 		}
 
-		private void tcSettings_AfterSelect(object sender, NodeEventArgs e)
+		private void tcSettings_AfterSelect(object sender, DevExpress.XtraTreeList.NodeEventArgs e)
 		{
 			lbSettingsDescription.Text = ((NodeState)e.Node.Tag).Description;
 		}
 
-		private void tcSettings_AfterCheck(object sender, NodeEventArgs e)
+		private void tcSettings_AfterCheck(object sender, DevExpress.XtraTreeList.NodeEventArgs e)
 		{
 			OnNodeChecked(e.Node);
 		}

@@ -142,9 +142,9 @@ namespace Devart.Shell.Studio
 			disposableEventsService = ServiceManager.DoWhenServiceCreated<IEventsService>(action: service => {
 				// The handler is unsubscribed in the inverse action, so the view stops getting
 				// license updates once the presenter is disposed.
-				service.GetEvent<LicenseInfoEvent>().Subscribe(View.UpdateLicenseInfo, true);
+				service.GetEvent<LicenseInfoEvent>().Subscribe(View.UpdateUserInfo, true);
 			}, inverseAction: service => {
-				service.GetEvent<LicenseInfoEvent>().Unsubscribe(View.UpdateLicenseInfo);
+				service.GetEvent<LicenseInfoEvent>().Unsubscribe(View.UpdateUserInfo);
 			});
 
 			disposableImageRepository = ServiceManager.DoWhenServiceCreated<IImageRepository>(service => {

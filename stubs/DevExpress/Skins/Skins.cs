@@ -62,6 +62,26 @@ namespace DevExpress.Skins
     }
   }
 
+  /// <summary>The colours of a skin element's face: back and fore colour, from the system colours unless set.</summary>
+  public class SkinColor
+  {
+    public Color BackColor { get; set; } = SystemColors.Control;
+
+    public Color ForeColor { get; set; } = SystemColors.ControlText;
+  }
+
+  /// <summary>The border colours of a skin element's sides.</summary>
+  public class SkinBorder
+  {
+    public Color Top { get; set; } = SystemColors.ControlDark;
+
+    public Color Left { get; set; } = SystemColors.ControlDark;
+
+    public Color Right { get; set; } = SystemColors.ControlDark;
+
+    public Color Bottom { get; set; } = SystemColors.ControlDark;
+  }
+
   public class SkinElement
   {
     public SkinElement(string name)
@@ -73,7 +93,31 @@ namespace DevExpress.Skins
 
     public SkinColorCollection Properties { get; } = new SkinColorCollection();
 
-    public Color Color { get; set; }
+    public SkinColor Color { get; } = new SkinColor();
+
+    public SkinBorder Border { get; } = new SkinBorder();
+
+    /// <summary>The element's default appearance: its colours.</summary>
+    public DevExpress.Utils.AppearanceDefault GetAppearanceDefault()
+    {
+      return new DevExpress.Utils.AppearanceDefault(Color.ForeColor, Color.BackColor);
+    }
+  }
+
+  /// <summary>A skin's named settings (booleans, numbers): null for a name the skin does not define.</summary>
+  public class SkinPropertyCollection
+  {
+    private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+
+    public object this[string name]
+    {
+      get
+      {
+        object value;
+        return values.TryGetValue(name, out value) ? value : null;
+      }
+      set { values[name] = value; }
+    }
   }
 
   public class Skin
@@ -93,7 +137,7 @@ namespace DevExpress.Skins
       get { return colors; }
     }
 
-    public SkinColorCollection Properties { get; } = new SkinColorCollection();
+    public SkinPropertyCollection Properties { get; } = new SkinPropertyCollection();
 
     public SkinElement this[string name]
     {
@@ -126,6 +170,59 @@ namespace DevExpress.Skins
     public static Skin GetSkin(ISkinProvider provider)
     {
       return SkinManager.GetSkin(provider == null ? UserLookAndFeel.Default.ActiveSkinName : provider.SkinName);
+    }
+  }
+
+  /// <summary>The grid controls' skin and the names of its elements and settings.</summary>
+  public static class GridSkins
+  {
+    public const string SkinBorder = "Border";
+    public const string SkinGridGroupRow = "GridGroupRow";
+    public const string SkinGridLine = "GridLine";
+    public const string SkinPlusMinus = "PlusMinus";
+    public const string OptShowTreeLine = "ShowTreeLine";
+    public const string OptShowHorizontalLines = "ShowHorizontalLines";
+
+    public static Skin GetSkin(UserLookAndFeel lookAndFeel)
+    {
+      return SkinManager.GetSkin((lookAndFeel ?? UserLookAndFeel.Default).ActiveSkinName + "/Grid");
+    }
+  }
+
+  /// <summary>The docking panels' skin and the names of its elements.</summary>
+  public static class DockingSkins
+  {
+    public const string SkinDockWindowBorder = "DockWindowBorder";
+
+    public static Skin GetSkin(UserLookAndFeel lookAndFeel)
+    {
+      return SkinManager.GetSkin((lookAndFeel ?? UserLookAndFeel.Default).ActiveSkinName + "/Docking");
+    }
+  }
+
+  /// <summary>The editors' skin and the names of its elements and colours.</summary>
+  public static class EditorsSkins
+  {
+    public const string SkinCheckBox = "CheckBox";
+    public const string SkinHyperlinkTextColor = "HyperLinkTextColor";
+
+    public static Skin GetSkin(UserLookAndFeel lookAndFeel)
+    {
+      Skin skin = SkinManager.GetSkin((lookAndFeel ?? UserLookAndFeel.Default).ActiveSkinName + "/Editors");
+      if (skin.Colors[SkinHyperlinkTextColor].IsEmpty)
+        skin.Colors[SkinHyperlinkTextColor] = SystemColors.HotTrack;
+      return skin;
+    }
+  }
+
+  /// <summary>The bars' skin and the names of its elements.</summary>
+  public static class BarSkins
+  {
+    public const string SkinStatusBar = "StatusBar";
+
+    public static Skin GetSkin(UserLookAndFeel lookAndFeel)
+    {
+      return SkinManager.GetSkin((lookAndFeel ?? UserLookAndFeel.Default).ActiveSkinName + "/Bars");
     }
   }
 

@@ -52,7 +52,8 @@ namespace DevExpress.Utils
       get { return imageOptions; }
     }
 
-    public bool AllowHtmlText { get; set; }
+    /// <summary>Whether the item's text is read as HTML; Default follows the tool tip controller.</summary>
+    public DefaultBoolean AllowHtmlText { get; set; }
 
     public int LeftIndent { get; set; }
 

@@ -238,6 +238,42 @@ namespace DevExpress.XtraBars
         manager.PlaceBar(this);
     }
 
+    private DevExpress.XtraBars.Controls.CustomBarControl barControl;
+
+    /// <summary>The bar's control: a DockedBarControl measures the bar's links for its tool strip.</summary>
+    protected internal DevExpress.XtraBars.Controls.CustomBarControl BarControl
+    {
+      get { return barControl; }
+      set
+      {
+        if (barControl == value)
+          return;
+        DevExpress.XtraBars.Controls.DockedBarControl old = barControl as DevExpress.XtraBars.Controls.DockedBarControl;
+        if (old != null)
+          old.Dispose();
+        barControl = value;
+      }
+    }
+
+    /// <summary>Docks the bar as the info says: its tool strip goes to the dock control of that side, and the bar control follows the strip.</summary>
+    protected virtual void ApplyDocking(BarDockInfo dockInfo)
+    {
+      dockStyle = dockInfo.DockStyle;
+      DockRow = dockInfo.DockRow;
+      DockCol = dockInfo.DockCol;
+      Offset = dockInfo.Offset;
+      if (manager != null)
+        manager.PlaceStrip(this);
+      DevExpress.XtraBars.Controls.DockedBarControl docked = barControl as DevExpress.XtraBars.Controls.DockedBarControl;
+      if (docked != null && toolStrip != null)
+        docked.Attach(toolStrip);
+    }
+
+    internal void ApplyDocking()
+    {
+      ApplyDocking(new BarDockInfo(dockStyle, DockRow, DockCol, Offset));
+    }
+
     public void Reset()
     {
       RebuildItems();
@@ -292,6 +328,7 @@ namespace DevExpress.XtraBars
         toolStrip.Dispose();
         toolStrip = null;
       }
+      BarControl = null;
     }
 
     public override string ToString()

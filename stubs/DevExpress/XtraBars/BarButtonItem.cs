@@ -168,6 +168,10 @@ namespace DevExpress.XtraBars
     {
     }
 
+    public BarCheckItem(BarManager manager) : this(manager, false)
+    {
+    }
+
     public BarCheckItem(BarManager manager, bool isChecked) : base(manager, string.Empty)
     {
       this.isChecked = isChecked;
@@ -255,7 +259,7 @@ namespace DevExpress.XtraBars
 
     public int RightIndent { get; set; }
 
-    public BarItemBorderStyle Border { get; set; }
+    public DevExpress.XtraEditors.Controls.BorderStyles Border { get; set; }
 
     public System.Drawing.StringAlignment TextAlignment { get; set; }
 
@@ -281,7 +285,7 @@ namespace DevExpress.XtraBars
         label.Width = Width;
       label.TextAlign = TextAlignment == System.Drawing.StringAlignment.Far ? System.Drawing.ContentAlignment.MiddleRight
         : TextAlignment == System.Drawing.StringAlignment.Center ? System.Drawing.ContentAlignment.MiddleCenter : System.Drawing.ContentAlignment.MiddleLeft;
-      label.BorderSides = Border == BarItemBorderStyle.None ? ToolStripStatusLabelBorderSides.None : label.BorderSides;
+      label.BorderSides = Border == DevExpress.XtraEditors.Controls.BorderStyles.NoBorder ? ToolStripStatusLabelBorderSides.None : label.BorderSides;
     }
   }
 

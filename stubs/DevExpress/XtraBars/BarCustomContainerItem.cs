@@ -5,7 +5,8 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraBars
 {
-  public delegate void CanOpenMenuEventHandler(object sender, CancelEventArgs e);
+  /// <summary>Asks whether the item's menu may open; a handler clears canOpen to keep it shut.</summary>
+  public delegate void CanOpenMenuEventHandler(BarCustomContainerItem item, ref bool canOpen);
 
   public class BarCustomContainerItem : BarItem
   {
@@ -17,7 +18,7 @@ namespace DevExpress.XtraBars
 
     public event EventHandler CloseUp;
 
-    public event CancelEventHandler BeforePopup;
+    public event EventHandler BeforePopup;
 
     public event CanOpenMenuEventHandler CanOpenMenuEvent;
 
@@ -49,10 +50,10 @@ namespace DevExpress.XtraBars
     {
       get
       {
-        CancelEventArgs e = new CancelEventArgs();
+        bool canOpen = true;
         if (CanOpenMenuEvent != null)
-          CanOpenMenuEvent(this, e);
-        return !e.Cancel;
+          CanOpenMenuEvent(this, ref canOpen);
+        return canOpen;
       }
     }
 
@@ -97,15 +98,13 @@ namespace DevExpress.XtraBars
     /// <summary>Fills the drop-down with the links, after the handlers of BeforePopup and Popup had their say.</summary>
     internal void OpenDropDown(ToolStripItemCollection target)
     {
-      CancelEventArgs e = new CancelEventArgs();
-      if (CanOpenMenuEvent != null)
-        CanOpenMenuEvent(this, e);
+      bool canOpen = CanOpenMenu;
       if (BeforePopup != null)
-        BeforePopup(this, e);
-      if (!e.Cancel && Popup != null)
+        BeforePopup(this, EventArgs.Empty);
+      if (canOpen && Popup != null)
         Popup(this, EventArgs.Empty);
       target.Clear();
-      if (e.Cancel)
+      if (!canOpen)
         return;
       bool first = true;
       foreach (BarItemLink child in ItemLinks)

@@ -25,6 +25,12 @@ namespace DevExpress.XtraBars
       }
     }
 
+    /// <summary>The rows of bars docked here, top to bottom.</summary>
+    public new DevExpress.XtraBars.Helpers.Docking.DockRowCollection Rows
+    {
+      get { return DevExpress.XtraBars.Helpers.Docking.DockRowCollection.FromPanel(this); }
+    }
+
     public BarDockStyle DockStyle
     {
       get

@@ -69,7 +69,7 @@ namespace DevExpress.XtraBars
 
     public bool AutoFillWidth { get; set; }
 
-    public BarItemBorderStyle Border { get; set; }
+    public DevExpress.XtraEditors.Controls.BorderStyles Border { get; set; }
 
     public CaptionAlignment CaptionAlignment { get; set; }
 
@@ -127,9 +127,14 @@ namespace DevExpress.XtraBars
 
     public BaseEdit Editor { get; internal set; }
 
+    public new BarEditItem Item
+    {
+      get { return (BarEditItem)base.Item; }
+    }
+
     public BarEditItem EditItem
     {
-      get { return (BarEditItem)Item; }
+      get { return Item; }
     }
 
     public void ShowEditor()

@@ -1,4 +1,4 @@
-// Stand-in for the DevExpress XtraBars BarItemLink: one appearance of a bar item on a bar or menu.
+// Stand-in for the DevExpress XtraBars BarItemLink: one appearance of a bar item on a bar or menu (a set width fixes its tool item's width).
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -21,11 +21,44 @@ namespace DevExpress.XtraBars
 
     public BarItem Item { get; private set; }
 
+    /// <summary>The paint style's registration this link was made from, or null for an item's own kind of link.</summary>
+    internal DevExpress.XtraBars.Styles.BarItemInfo ItemInfo { get; set; }
+
+    private DevExpress.XtraBars.ViewInfo.BarLinkViewInfo viewInfo;
+
+    /// <summary>Measures the link on its bar: of the registered view info type, else the plain one.</summary>
+    internal DevExpress.XtraBars.ViewInfo.BarLinkViewInfo ViewInfo
+    {
+      get
+      {
+        if (viewInfo == null)
+        {
+          DevExpress.XtraBars.ViewInfo.BarDrawParameters parameters = Manager == null ? new DevExpress.XtraBars.ViewInfo.BarDrawParameters() : Manager.GetController().PaintStyle.DrawParameters;
+          if (ItemInfo != null && ItemInfo.ViewInfoType != null && typeof(DevExpress.XtraBars.ViewInfo.BarLinkViewInfo).IsAssignableFrom(ItemInfo.ViewInfoType))
+            viewInfo = (DevExpress.XtraBars.ViewInfo.BarLinkViewInfo)System.Activator.CreateInstance(ItemInfo.ViewInfoType, parameters, this);
+          else
+            viewInfo = new DevExpress.XtraBars.ViewInfo.BarLinkViewInfo(parameters, this);
+        }
+        return viewInfo;
+      }
+    }
+
     public BarItemLinkCollection Links { get; internal set; }
 
     public object Data { get; set; }
 
     public int UserWidth { get; set; }
+
+    /// <summary>The link's width on its bar: the one set, else the width its tool item takes.</summary>
+    public int Width
+    {
+      get { return UserWidth > 0 ? UserWidth : Bounds.Width; }
+      set
+      {
+        UserWidth = value;
+        UpdateToolItem();
+      }
+    }
 
     public BarItemPaintStyle UserPaintStyle { get; set; }
 
@@ -166,8 +199,48 @@ namespace DevExpress.XtraBars
       if (toolItem == null)
         return;
       Item.UpdateToolItem(this, toolItem, inMenu);
+      if (!inMenu && UserWidth > 0)
+      {
+        toolItem.AutoSize = false;
+        toolItem.Width = UserWidth;
+        TrimText();
+      }
       if (separator != null)
         separator.Available = toolItem.Available;
+    }
+
+    /// <summary>
+    /// Shortens a caption wider than the link's set width to what fits, ending in an ellipsis, when the bars'
+    /// appearance asks for character or word ellipsis trimming.
+    /// </summary>
+    private void TrimText()
+    {
+      BarManager manager = Bar != null && Bar.Manager != null ? Bar.Manager : Manager;
+      if (manager == null || string.IsNullOrEmpty(toolItem.Text) || toolItem is ToolStripControlHost)
+        return;
+      DevExpress.Utils.Trimming trimming = manager.GetController().AppearancesBar.Bar.TextOptions.Trimming;
+      if (trimming != DevExpress.Utils.Trimming.EllipsisCharacter && trimming != DevExpress.Utils.Trimming.EllipsisWord)
+        return;
+      int available = UserWidth - toolItem.Padding.Horizontal - 4;
+      if (toolItem.Image != null && toolItem.DisplayStyle != ToolStripItemDisplayStyle.Text)
+        available -= toolItem.Image.Width + 4;
+      Font font = toolItem.Font;
+      string text = toolItem.Text;
+      if (TextRenderer.MeasureText(text, font).Width <= available)
+        return;
+      const string ellipsis = "...";
+      int length = text.Length;
+      while (length > 0 && TextRenderer.MeasureText(text.Substring(0, length) + ellipsis, font).Width > available)
+      {
+        length--;
+        if (trimming == DevExpress.Utils.Trimming.EllipsisWord)
+        {
+          int space = text.LastIndexOf(' ', System.Math.Max(0, length - 1));
+          if (space > 0)
+            length = space;
+        }
+      }
+      toolItem.Text = text.Substring(0, length).TrimEnd() + ellipsis;
     }
   }
 }

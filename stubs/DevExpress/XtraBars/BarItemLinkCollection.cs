@@ -5,9 +5,8 @@ using System.Collections.Generic;
 
 namespace DevExpress.XtraBars
 {
-  public class BarItemLinkCollection : IEnumerable<BarItemLink>, IEnumerable
+  public class BarItemLinkCollection : BarItemLinkReadOnlyCollection
   {
-    private readonly List<BarItemLink> links = new List<BarItemLink>();
 
     public event EventHandler CollectionChanged;
 
@@ -17,16 +16,6 @@ namespace DevExpress.XtraBars
     }
 
     public object Owner { get; private set; }
-
-    public int Count
-    {
-      get { return links.Count; }
-    }
-
-    public BarItemLink this[int index]
-    {
-      get { return links[index]; }
-    }
 
     public BarItemLink Add(BarItem item)
     {
@@ -42,7 +31,7 @@ namespace DevExpress.XtraBars
 
     public BarItemLink Insert(int index, BarItem item)
     {
-      BarItemLink link = item.CreateLink(this);
+      BarItemLink link = CreateLink(item);
       item.AddLink(link);
       links.Insert(Math.Max(0, Math.Min(index, links.Count)), link);
       OnChanged();
@@ -82,14 +71,27 @@ namespace DevExpress.XtraBars
       OnChanged();
     }
 
-    public int IndexOf(BarItemLink link)
-    {
-      return links.IndexOf(link);
-    }
-
     public bool Contains(BarItemLink link)
     {
       return links.Contains(link);
+    }
+
+    /// <summary>
+    /// Makes the link of an item: of the link type that the bar manager's paint style registered for the item's type
+    /// (Styles.BarItemInfo), else the item's own kind of link.
+    /// </summary>
+    private BarItemLink CreateLink(BarItem item)
+    {
+      Bar bar = Owner as Bar;
+      BarManager manager = item.Manager ?? (bar == null ? null : bar.Manager);
+      DevExpress.XtraBars.Styles.BarItemInfo info = manager == null ? null : manager.GetController().PaintStyle.ItemInfoCollection.FindRegistered(item.GetType());
+      BarItemLink link = null;
+      if (info != null && info.LinkType != null && typeof(BarItemLink).IsAssignableFrom(info.LinkType))
+        link = (BarItemLink)Activator.CreateInstance(info.LinkType, this, item, Owner);
+      if (link == null)
+        link = item.CreateLink(this);
+      link.ItemInfo = info;
+      return link;
     }
 
     internal void OnChanged()
@@ -97,21 +99,16 @@ namespace DevExpress.XtraBars
       if (CollectionChanged != null)
         CollectionChanged(this, EventArgs.Empty);
     }
-
-    public IEnumerator<BarItemLink> GetEnumerator()
-    {
-      return links.GetEnumerator();
-    }
-
-    IEnumerator IEnumerable.GetEnumerator()
-    {
-      return links.GetEnumerator();
-    }
   }
 
   public class BarItemLinkReadOnlyCollection : IEnumerable<BarItemLink>, IEnumerable
   {
-    private readonly List<BarItemLink> links;
+    protected readonly List<BarItemLink> links;
+
+    protected BarItemLinkReadOnlyCollection()
+    {
+      links = new List<BarItemLink>();
+    }
 
     public BarItemLinkReadOnlyCollection(IEnumerable<BarItemLink> links)
     {

@@ -10,7 +10,7 @@ using DevExpress.Utils;
 
 namespace DevExpress.XtraBars
 {
-  public class BarManager : Component, ISupportInitialize
+  public class BarManager : DevExpress.XtraEditors.Container.ComponentEditorContainer, ISupportInitialize
   {
     private readonly Bars bars;
     private readonly BarItems items;
@@ -32,9 +32,9 @@ namespace DevExpress.XtraBars
 
     public event CreateCustomizationFormEventHandler CreateCustomizationForm;
 
-    public event EventHandler StartCustomizationEvent;
+    public event EventHandler StartCustomization;
 
-    public event EventHandler EndCustomizationEvent;
+    public event EventHandler EndCustomization;
 
     public BarManager()
     {
@@ -89,12 +89,6 @@ namespace DevExpress.XtraBars
       return Controller;
     }
 
-    public ToolTipController ToolTipController { get; set; }
-
-    public ToolTipController GetToolTipController()
-    {
-      return ToolTipController ?? ToolTipController.DefaultController;
-    }
 
     /// <summary>An ImageList or ImageCollection whose images the items show through ImageIndex.</summary>
     public object Images { get; set; }
@@ -170,6 +164,16 @@ namespace DevExpress.XtraBars
       }
     }
 
+    /// <summary>True when the manager's form is an MDI container (its children's mnemonics may compete with the bars' shortcuts).</summary>
+    protected bool IsMdiContainerManager
+    {
+      get
+      {
+        Form mdiForm = form as Form;
+        return mdiForm != null && mdiForm.IsMdiContainer;
+      }
+    }
+
     public Bar MainMenu
     {
       get { return mainMenu; }
@@ -237,13 +241,6 @@ namespace DevExpress.XtraBars
       LayoutBars();
     }
 
-    private readonly DevExpress.XtraGrid.RepositoryItemCollection repositoryItems = new DevExpress.XtraGrid.RepositoryItemCollection();
-
-    /// <summary>The editors (repository items) the bar manager's edit items use.</summary>
-    public DevExpress.XtraGrid.RepositoryItemCollection RepositoryItems
-    {
-      get { return repositoryItems; }
-    }
 
     /// <summary>Opens the customization form (the one CreateCustomizationForm hands in) and customizes until it closes.</summary>
     public void Customize()
@@ -254,28 +251,34 @@ namespace DevExpress.XtraBars
       if (CreateCustomizationForm != null)
         CreateCustomizationForm(this, e);
       Form customizationForm = e.CustomizationForm;
-      StartCustomization();
       if (customizationForm == null)
       {
-        EndCustomization();
+        DevExpress.XtraBars.Customization.CustomizationForm standard = new DevExpress.XtraBars.Customization.CustomizationForm();
+        standard.Init(this);
+        customizationForm = standard;
+      }
+      OnStartCustomization();
+      if (customizationForm == null)
+      {
+        OnEndCustomization();
         return;
       }
-      customizationForm.FormClosed += delegate { EndCustomization(); };
+      customizationForm.FormClosed += delegate { OnEndCustomization(); };
       customizationForm.Show(form == null ? null : form.FindForm());
     }
 
-    public void StartCustomization()
+    protected internal virtual void OnStartCustomization()
     {
       IsCustomizing = true;
-      if (StartCustomizationEvent != null)
-        StartCustomizationEvent(this, EventArgs.Empty);
+      if (StartCustomization != null)
+        StartCustomization(this, EventArgs.Empty);
     }
 
-    public void EndCustomization()
+    protected internal virtual void OnEndCustomization()
     {
       IsCustomizing = false;
-      if (EndCustomizationEvent != null)
-        EndCustomizationEvent(this, EventArgs.Empty);
+      if (EndCustomization != null)
+        EndCustomization(this, EventArgs.Empty);
     }
 
     public void SetPopupContextMenu(Control control, PopupMenu menu)
@@ -395,8 +398,16 @@ namespace DevExpress.XtraBars
         PlaceBar(bar);
     }
 
-    /// <summary>Puts the bar's tool strip into the dock control of its side, or on the form when there is none.</summary>
+    /// <summary>Docks the bar where its dock style, row and column say (through Bar.ApplyDocking).</summary>
     internal void PlaceBar(Bar bar)
+    {
+      if (IsLoading || form == null)
+        return;
+      bar.ApplyDocking();
+    }
+
+    /// <summary>Puts the bar's tool strip into the dock control of its side, or on the form when there is none.</summary>
+    internal void PlaceStrip(Bar bar)
     {
       if (IsLoading || form == null)
         return;
@@ -463,6 +474,11 @@ namespace DevExpress.XtraBars
         Add(bar);
     }
 
+    public void Sort(System.Collections.IComparer comparer)
+    {
+      Sort((a, b) => comparer.Compare(a, b));
+    }
+
     public void Sort(Comparison<Bar> comparison)
     {
       List<Bar> list = new List<Bar>(this);
@@ -522,6 +538,13 @@ namespace DevExpress.XtraBars
     {
       foreach (BarItem item in items)
         Add(item);
+    }
+
+    /// <summary>Adds the item (once) and answers its position in the collection.</summary>
+    public new int Add(BarItem item)
+    {
+      base.Add(item);
+      return IndexOf(item);
     }
 
     public void BeginUpdate()
@@ -658,6 +681,28 @@ namespace DevExpress.XtraBars
         Add(category);
     }
 
+    public void Sort(System.Collections.IComparer comparer)
+    {
+      Sort((a, b) => comparer.Compare(a, b));
+    }
+
+    /// <summary>Adds a category of this name and answers it.</summary>
+    public BarManagerCategory Add(string name)
+    {
+      BarManagerCategory category = new BarManagerCategory(name);
+      Add(category);
+      return category;
+    }
+
+    /// <summary>The index of the category of this name, or -1.</summary>
+    public int IndexOf(string name)
+    {
+      for (int i = 0; i < Count; i++)
+        if (this[i].Name == name)
+          return i;
+      return -1;
+    }
+
     public void Sort(Comparison<BarManagerCategory> comparison)
     {
       List<BarManagerCategory> list = new List<BarManagerCategory>(this);
@@ -712,6 +757,7 @@ namespace DevExpress.XtraBars
   public class BarAndDockingController : Component
   {
     private readonly BarManagerProperties propertiesBar = new BarManagerProperties();
+    private readonly BarManagerAppearances appearancesBar = new BarManagerAppearances();
     private readonly DevExpress.LookAndFeel.UserLookAndFeel lookAndFeel = new DevExpress.LookAndFeel.UserLookAndFeel(null);
 
     public BarAndDockingController()
@@ -729,12 +775,37 @@ namespace DevExpress.XtraBars
       get { return propertiesBar; }
     }
 
+    /// <summary>The appearances of the bars of the managers that use this controller.</summary>
+    public BarManagerAppearances AppearancesBar
+    {
+      get { return appearancesBar; }
+    }
+
     public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel
     {
       get { return lookAndFeel; }
     }
 
     public string PaintStyleName { get; set; }
+
+    private DevExpress.XtraBars.Styles.BarManagerPaintStyle paintStyle;
+
+    /// <summary>The paint style of the bars: its item registrations and draw parameters.</summary>
+    public DevExpress.XtraBars.Styles.BarManagerPaintStyle PaintStyle
+    {
+      get { return paintStyle ?? (paintStyle = new DevExpress.XtraBars.Styles.BarManagerPaintStyle(PaintStyleName)); }
+    }
+  }
+
+  /// <summary>Appearances of bar parts; Bar is that of the docked bars' links (its text options trim captions wider than a link's set width).</summary>
+  public class BarManagerAppearances
+  {
+    private readonly AppearanceObject bar = new AppearanceObject("Bar");
+
+    public AppearanceObject Bar
+    {
+      get { return bar; }
+    }
   }
 
   public class BarManagerProperties

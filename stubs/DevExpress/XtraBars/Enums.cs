@@ -68,6 +68,17 @@ namespace DevExpress.XtraBars
     Right
   }
 
+  /// <summary>The sides of a bar whose room is taken from its links (see ViewInfo.CustomBarControlViewInfo.CalcIndent).</summary>
+  public enum BarIndent
+  {
+    Left,
+    Right,
+    Top,
+    Bottom,
+    BeforeLinks,
+    AfterLinks
+  }
+
   public enum BarItemBorderStyle
   {
     Default,

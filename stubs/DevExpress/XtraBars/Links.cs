@@ -67,7 +67,7 @@ namespace DevExpress.XtraBars
     }
 
     /// <summary>The form the bar paint style's registered link types are created with (see Styles.BarItemInfo).</summary>
-    public BarStaticItemLink(BarItemLinkReadOnlyCollection links, BarItem item, object linkedObject, bool fake) : base(linkedObject as BarItemLinkCollection, item)
+    public BarStaticItemLink(BarItemLinkReadOnlyCollection links, BarItem item, object linkedObject, bool fake) : base(links as BarItemLinkCollection, item)
     {
     }
   }

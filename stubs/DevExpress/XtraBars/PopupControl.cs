@@ -33,9 +33,19 @@ namespace DevExpress.XtraBars
       get { return DropDown != null && DropDown.Visible; }
     }
 
+    /// <summary>Whether the popup is open; setting false closes it, setting true opens it where the control stands.</summary>
     public new bool Visible
     {
       get { return Opened; }
+      set
+      {
+        if (value == Opened)
+          return;
+        if (!value)
+          HidePopup();
+        else
+          ShowPopup(Manager, Parent == null ? Location : Parent.PointToScreen(Location));
+      }
     }
 
     protected abstract ToolStripDropDown DropDown { get; }

@@ -10,8 +10,26 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors
 {
-  public class PopupBaseEdit : ButtonEdit
+  public class PopupBaseEdit : ButtonEdit, DevExpress.Utils.Win.IPopupControl
   {
+    private DevExpress.XtraEditors.Popup.PopupBaseForm popupForm;
+
+    /// <summary>The editor's popup form, made on first use.</summary>
+    protected internal DevExpress.XtraEditors.Popup.PopupBaseForm PopupForm
+    {
+      get { return popupForm ?? (popupForm = CreatePopupForm()); }
+    }
+
+    protected virtual DevExpress.XtraEditors.Popup.PopupBaseForm CreatePopupForm()
+    {
+      return new DevExpress.XtraEditors.Popup.PopupBaseForm(this);
+    }
+
+    Control DevExpress.Utils.Win.IPopupControl.PopupWindow
+    {
+      get { return PopupForm; }
+    }
+
     public event CloseUpEventHandler CloseUp
     {
       add { Properties.CloseUp += value; }
@@ -73,6 +91,21 @@ namespace DevExpress.XtraEditors
     {
       add { Properties.SelectedValueChanged += value; }
       remove { Properties.SelectedValueChanged -= value; }
+    }
+
+    /// <summary>Draws the items of the drop-down list (the properties' DrawItem: the list becomes owner-drawn).</summary>
+    public event ListBoxDrawItemEventHandler DrawItem
+    {
+      add
+      {
+        Properties.DrawItem += value;
+        Properties.OnPropertiesChanged();
+      }
+      remove
+      {
+        Properties.DrawItem -= value;
+        Properties.OnPropertiesChanged();
+      }
     }
 
     public ComboBoxEdit()
@@ -158,7 +191,7 @@ namespace DevExpress.XtraEditors
       System.Windows.Forms.ComboBox box = Box;
       if (box == null)
         return;
-      int index = EditValue == null ? -1 : Properties.Items.IndexOf(EditValue);
+      int index = EditValue == null ? -1 : box.Items.IndexOf(EditValue);
       UpdatingInner = true;
       try
       {
@@ -250,7 +283,41 @@ namespace DevExpress.XtraEditors
         BeginInvoke(new MethodInvoker(ClosePopup));
         return;
       }
+      OnPopupShowing();
       Properties.RaisePopup(this, EventArgs.Empty);
+    }
+
+    /// <summary>Sizes the list as the popup form says, before it drops down.</summary>
+    protected virtual void OnPopupShowing()
+    {
+      int width = PopupForm.Width;
+      Box.DropDownWidth = Math.Max(Width, width);
+      if (PopupForm.Height > 0 && Box.ItemHeight > 0)
+        Box.MaxDropDownItems = Math.Max(1, Math.Min(100, PopupForm.Height / Box.ItemHeight));
+      else
+        Box.MaxDropDownItems = Math.Max(1, Properties.DropDownRows);
+    }
+
+    /// <summary>Shows these items in the list (a subset of the properties' items), keeping the text.</summary>
+    internal void ShowListItems(System.Collections.IEnumerable items)
+    {
+      System.Windows.Forms.ComboBox box = Box;
+      string text = box.Text;
+      UpdatingInner = true;
+      try
+      {
+        box.BeginUpdate();
+        box.Items.Clear();
+        foreach (object item in items)
+          box.Items.Add(item);
+        box.EndUpdate();
+        if (box.DropDownStyle != ComboBoxStyle.DropDownList)
+          box.Text = text;
+      }
+      finally
+      {
+        UpdatingInner = false;
+      }
     }
 
     private void OnBoxDropDownClosed(object sender, EventArgs e)
@@ -344,9 +411,33 @@ namespace DevExpress.XtraEditors
       return new RepositoryItemMRUEdit();
     }
 
+    private string autoSearchText = string.Empty;
+
+    /// <summary>The text typed since the list was last filled: the list shows the entries that start with it.</summary>
     public string AutoSearchText
     {
-      get { return Text; }
+      get { return autoSearchText; }
+      set { autoSearchText = value ?? string.Empty; }
+    }
+
+    protected override DevExpress.XtraEditors.Popup.PopupBaseForm CreatePopupForm()
+    {
+      return new DevExpress.XtraEditors.Popup.PopupMRUForm(this);
+    }
+
+    protected override void OnPopupShowing()
+    {
+      base.OnPopupShowing();
+      DevExpress.XtraEditors.Popup.PopupMRUForm form = PopupForm as DevExpress.XtraEditors.Popup.PopupMRUForm;
+      if (form != null)
+        form.SetMruFilter(autoSearchText);
+    }
+
+    protected override void OnInnerTextChanged()
+    {
+      if (!UpdatingInner)
+        autoSearchText = Text;
+      base.OnInnerTextChanged();
     }
 
     /// <summary>The text the user leaves the editor with goes first into the list.</summary>

@@ -241,11 +241,6 @@ namespace DevExpress.XtraEditors
       get { return appearance; }
     }
 
-    public new BorderStyles BorderStyle
-    {
-      get { return base.BorderStyle == System.Windows.Forms.BorderStyle.None ? BorderStyles.NoBorder : BorderStyles.Simple; }
-      set { base.BorderStyle = value == BorderStyles.NoBorder || value == BorderStyles.Default ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; }
-    }
   }
 
   public class XtraScrollableControl : ScrollableControl
@@ -409,6 +404,11 @@ namespace DevExpress.XtraEditors
     public static DialogResult Show(string text, string caption)
     {
       return MessageBox.Show(text, caption);
+    }
+
+    public static DialogResult Show(string text, string caption, MessageBoxButtons buttons)
+    {
+      return Show(null, text, caption, buttons);
     }
 
     public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)

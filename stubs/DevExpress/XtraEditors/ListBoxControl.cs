@@ -1,5 +1,7 @@
-// Stand-in for the DevExpress.XtraEditors ListBoxControl, ImageListBoxControl and CheckedListBoxControl: WinForms list boxes with appearance and owner drawing.
+// Stand-in for the DevExpress.XtraEditors ListBoxControl, ImageListBoxControl and CheckedListBoxControl: WinForms list boxes with appearance and owner drawing; their items are a ListBoxItemCollection (CheckedListBoxItemCollection) that the list box follows.
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.Utils;
@@ -30,6 +32,7 @@ namespace DevExpress.XtraEditors
     private const int WM_MOUSEWHEEL = 0x20A;
     private readonly AppearanceObject appearance = new AppearanceObject();
     private readonly ListBoxScrollInfo scrollInfo = new ListBoxScrollInfo();
+    private readonly ListBoxItemCollection items = new ListBoxItemCollection();
     private ListBoxDrawItemEventHandler drawItem;
 
     public new event ListBoxDrawItemEventHandler DrawItem
@@ -46,6 +49,50 @@ namespace DevExpress.XtraEditors
     {
       IntegralHeight = false;
       appearance.Changed += delegate { appearance.ApplyTo(this); Invalidate(); };
+      items.CollectionChanged += OnItemsChanged;
+    }
+
+    /// <summary>The items shown; the list box's own item list follows every change of it.</summary>
+    public new ListBoxItemCollection Items
+    {
+      get { return items; }
+    }
+
+    /// <summary>
+    /// Brings the list box's own items in step with <see cref="Items"/>: an item added at the end is appended,
+    /// any other change reloads the list, keeping the selected items that are still in it selected.
+    /// </summary>
+    private void OnItemsChanged(object sender, CollectionChangeEventArgs e)
+    {
+      ObjectCollection list = base.Items;
+      if (e.Action == CollectionChangeAction.Add && list.Count == items.Count - 1 && ReferenceEquals(items[items.Count - 1], e.Element))
+      {
+        list.Add(e.Element);
+        return;
+      }
+      List<object> selected = new List<object>();
+      foreach (object item in SelectedItems)
+        selected.Add(item);
+      BeginUpdate();
+      try
+      {
+        list.Clear();
+        list.AddRange(items.ToArray());
+        foreach (object item in selected)
+        {
+          int index = items.IndexOf(item);
+          if (index < 0)
+            continue;
+          if (SelectionMode == SelectionMode.One)
+            SelectedIndex = index;
+          else if (SelectionMode != SelectionMode.None)
+            SetSelected(index, true);
+        }
+      }
+      finally
+      {
+        EndUpdate();
+      }
     }
 
     public AppearanceObject Appearance
@@ -161,11 +208,55 @@ namespace DevExpress.XtraEditors
   public class CheckedListBoxControl : CheckedListBox
   {
     private readonly AppearanceObject appearance = new AppearanceObject();
+    private readonly CheckedListBoxItemCollection items = new CheckedListBoxItemCollection();
+
+    /// <summary>Raised when a click or SetItemChecked changes an item's check state, with the new state.</summary>
+    public new event DevExpress.XtraEditors.Controls.ItemCheckEventHandler ItemCheck;
 
     public CheckedListBoxControl()
     {
       IntegralHeight = false;
       appearance.Changed += delegate { appearance.ApplyTo(this); };
+      items.CollectionChanged += OnItemsChanged;
+    }
+
+    /// <summary>The items shown, each with its check state; the list box's own items and checks follow every change of it.</summary>
+    public new CheckedListBoxItemCollection Items
+    {
+      get { return items; }
+    }
+
+    /// <summary>Reloads the list box's own items from <see cref="Items"/>, checked as their items say.</summary>
+    private void OnItemsChanged(object sender, CollectionChangeEventArgs e)
+    {
+      ObjectCollection list = base.Items;
+      BeginUpdate();
+      try
+      {
+        list.Clear();
+        foreach (object item in items)
+        {
+          CheckedListBoxItem checkedItem = item as CheckedListBoxItem;
+          list.Add(item, checkedItem == null ? CheckState.Unchecked : checkedItem.CheckState);
+        }
+      }
+      finally
+      {
+        EndUpdate();
+      }
+    }
+
+    /// <summary>Keeps the item's own check state in step with the list's and tells the ItemCheck handlers.</summary>
+    protected override void OnItemCheck(System.Windows.Forms.ItemCheckEventArgs ice)
+    {
+      base.OnItemCheck(ice);
+      if (ice.Index < 0 || ice.Index >= items.Count)
+        return;
+      CheckedListBoxItem item = ((ItemCollectionBase)items)[ice.Index] as CheckedListBoxItem;
+      if (item != null)
+        item.CheckState = ice.NewValue;
+      if (ItemCheck != null)
+        ItemCheck(this, new DevExpress.XtraEditors.Controls.ItemCheckEventArgs(ice.Index, ice.NewValue));
     }
 
     public AppearanceObject Appearance

@@ -283,7 +283,53 @@ namespace DevExpress.XtraEditors
   {
     public event EventHandler ArrowButtonClick;
 
-    public DevExpress.XtraBars.PopupControl DropDownControl { get; set; }
+    private DevExpress.XtraBars.PopupControl dropDownControl;
+    private DropDownArrowStyle dropDownArrowStyle;
+
+    public DevExpress.XtraBars.PopupControl DropDownControl
+    {
+      get { return dropDownControl; }
+      set
+      {
+        dropDownControl = value;
+        Invalidate();
+      }
+    }
+
+    /// <summary>How the drop-down arrow shows; it is drawn only while there is a drop-down control to open.</summary>
+    public DropDownArrowStyle DropDownArrowStyle
+    {
+      get { return dropDownArrowStyle; }
+      set
+      {
+        dropDownArrowStyle = value;
+        Invalidate();
+      }
+    }
+
+    private bool ShowsArrow
+    {
+      get { return dropDownControl != null && dropDownArrowStyle != DropDownArrowStyle.Hide; }
+    }
+
+    public override Size CalcBestSize()
+    {
+      Size size = base.CalcBestSize();
+      return ShowsArrow ? new Size(size.Width + 14, size.Height) : size;
+    }
+
+    protected override void OnPaint(PaintEventArgs e)
+    {
+      base.OnPaint(e);
+      if (!ShowsArrow)
+        return;
+      int x = ClientRectangle.Right - 12;
+      int y = ClientRectangle.Top + ClientRectangle.Height / 2 - 1;
+      if (dropDownArrowStyle == DropDownArrowStyle.SplitButton)
+        e.Graphics.DrawLine(SystemPens.ControlDark, x - 4, ClientRectangle.Top + 4, x - 4, ClientRectangle.Bottom - 5);
+      Point[] arrow = { new Point(x, y), new Point(x + 7, y), new Point(x + 3, y + 4) };
+      e.Graphics.FillPolygon(Enabled ? SystemBrushes.ControlText : SystemBrushes.GrayText, arrow);
+    }
 
     public bool ActAsDropDown { get; set; }
 
@@ -316,5 +362,13 @@ namespace DevExpress.XtraEditors
       }
       base.OnClick(e);
     }
+  }
+
+  public enum DropDownArrowStyle
+  {
+    Default,
+    SplitButton,
+    Show,
+    Hide
   }
 }

@@ -57,7 +57,7 @@ namespace DevExpress.XtraEditors
       return box;
     }
 
-    protected TextBox MaskBox
+    public TextBox MaskBox
     {
       get { return inner as TextBox; }
     }
@@ -346,6 +346,20 @@ namespace DevExpress.XtraEditors
     public void PerformClick(EditorButton button)
     {
       OnButtonClick(button);
+    }
+
+    /// <summary>A key that is a button's shortcut clicks that button.</summary>
+    protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+    {
+      foreach (EditorButton button in Properties.Buttons)
+      {
+        if (button.Visible && button.Enabled && button.Shortcut != null && button.Shortcut.IsExist && button.Shortcut.Key == keyData)
+        {
+          OnButtonClick(button);
+          return true;
+        }
+      }
+      return base.ProcessCmdKey(ref msg, keyData);
     }
   }
 

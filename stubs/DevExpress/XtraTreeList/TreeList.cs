@@ -692,7 +692,7 @@ namespace DevExpress.XtraTreeList
       }
     }
 
-    private void SetFocusedNode(TreeListNode node)
+    public void SetFocusedNode(TreeListNode node)
     {
       if (node == focusedNode)
         return;

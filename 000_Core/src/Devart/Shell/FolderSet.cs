@@ -9,7 +9,7 @@ namespace Devart.Shell
   public class FolderSet
   {
     private readonly string name;
-    private readonly string folders;
+    private string folders;
 
     public FolderSet(string name, string folders)
     {
@@ -27,6 +27,7 @@ namespace Devart.Shell
     public string Folders
     {
       get { return folders; }
+      set { folders = value ?? string.Empty; }
     }
 
     public bool IsNamed

@@ -13,10 +13,10 @@ namespace Devart.Shell
 
     string Description { get; }
 
-    string Moniker { get; }
+    string Moniker { get; set; }
 
     /// <summary>The place shown in the error list's location column.</summary>
-    string Location { get; }
+    string Location { get; set; }
 
     /// <summary>1-based line; 0 when the error has no position.</summary>
     int Line { get; }
@@ -26,7 +26,7 @@ namespace Devart.Shell
 
     TextSpan Span { get; }
 
-    IErrorProvider ErrorProvider { get; }
+    IErrorProvider ErrorProvider { get; set; }
 
     Guid EditorFactoryId { get; set; }
 

@@ -30,6 +30,13 @@ namespace Devart.Shell
 
     int ShowCustomMessage(IWin32Window owner, string message, string caption, string helpKeyword, string[] buttonTexts, int defaultButton, int cancelButton, MessageBoxIcon icon, string checkBoxText, ref bool checkBoxChecked);
 
+    /// <summary>Shows a box with the given buttons and picture; the index of the button pressed.</summary>
+    int ShowMessage(IWin32Window owner, string message, string caption, string[] buttonTexts, int defaultButton, int cancelButton, MessageIcon icon);
+
+    int ShowMessage(IWin32Window owner, string message, string caption, string helpKeyword, string[] buttonTexts, int defaultButton, int cancelButton, MessageIcon icon);
+
+    int ShowMessage(IWin32Window owner, string message, string caption, string helpKeyword, string[] buttonTexts, int defaultButton, int cancelButton, MessageIcon icon, string checkBoxText, ref bool checkBoxChecked);
+
     void ShowError(IWin32Window owner, Exception ex);
 
     void ShowError(IWin32Window owner, string message);

@@ -9,7 +9,7 @@ namespace Devart.Shell
   public interface IOutputService
   {
     /// <summary>The name of the pane shown now.</summary>
-    string ActivePane { get; }
+    string ActivePane { get; set; }
 
     /// <summary>The Output tool window.</summary>
     IWindow Window { get; }

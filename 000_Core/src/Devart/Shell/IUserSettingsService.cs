@@ -1,3 +1,5 @@
+using System.Runtime.InteropServices;
+
 namespace Devart.Shell
 {
   /// <summary>
@@ -5,6 +7,7 @@ namespace Devart.Shell
   /// export/import/reset wizard shows them; the tree is built from the providers and kept in the
   /// UI cache.
   /// </summary>
+  [Guid("D460D1E9-F005-41A3-8F76-1ED763A6A67B")]
   public interface IUserSettingsService : IService, ICacheable
   {
     void Load();

@@ -13,7 +13,7 @@ namespace Devart.Shell
   [Guid("01511AEC-425E-467D-A84E-8638E77D2DA1")]
   public interface IWindowService : ICollection, IEnumerable<IWindow>
   {
-    IWindow ActiveWindow { get; }
+    IWindow ActiveWindow { get; set; }
 
     /// <summary>The last active document window, even while a tool window is active.</summary>
     IWindow ActiveDocumentWindow { get; }

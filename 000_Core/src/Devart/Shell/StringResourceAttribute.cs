@@ -31,6 +31,17 @@ namespace Devart.Shell
     }
 
     /// <summary>
+    /// The string called name in the resource class of the given assembly-qualified name (export
+    /// metadata keeps a resource class so), as GetValue(Type, string) finds it; the name itself
+    /// when the class can't be loaded.
+    /// </summary>
+    public static string GetValue(string resourceTypeName, string name)
+    {
+      Type resource = string.IsNullOrEmpty(resourceTypeName) ? null : Type.GetType(resourceTypeName, false);
+      return GetValue(resource, name);
+    }
+
+    /// <summary>
     /// The string called name in the resource class: its static string property or field of that
     /// name, else what its ResourceManager holds under the name; the name itself when neither has it.
     /// </summary>

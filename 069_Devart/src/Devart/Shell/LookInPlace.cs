@@ -9,6 +9,7 @@ namespace Devart.Shell {
         Selection,
         AllOpenDocuments,
         CurrentProject,
-        FilesOnDisk
+        FilesOnDisk,
+        FoldersSet = FilesOnDisk, Folders = FilesOnDisk, CurrentFolder = FilesOnDisk, AllDocuments = AllOpenDocuments, SelectedText = Selection, OpenDocument = CurrentDocument
     }
 }

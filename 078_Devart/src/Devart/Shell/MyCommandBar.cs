@@ -47,7 +47,7 @@ namespace Devart.Shell
     public void Delete()
     {
       // Removes this bar from the shared command bar list.
-      ServiceManager.CommandBars.Remove(this);
+      ((System.Collections.IList)ServiceManager.CommandBars).Remove(this);
     }
 
     #endregion

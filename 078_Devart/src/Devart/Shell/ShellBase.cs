@@ -37,7 +37,7 @@ namespace Devart.Shell
       ServiceManager.OriginalCulture = CultureInfo.CurrentCulture;
       localeInfo_ = CultureInfo.GetCultureInfo("en-us");
 
-      commandTargetHelper_ = new CommandTargetHelper();
+      commandTargetHelper_ = new Common.CommandTargetHelper();
 
       RegistryKey UserRegistryKey = null;
       try
@@ -145,7 +145,7 @@ namespace Devart.Shell
       UnhandledExceptionBaseHelper errorReportService = ServiceManager.GetService<IErrorReportService>() as UnhandledExceptionBaseHelper;
       // Only the test host runs without full error reporting.
       errorReportService.Initialize(IdeType != IdeType.HostOnlyForTests);
-      errorReportService.AddErrorHandler(new UnhandledErrorHandler(this));
+      errorReportService.AddErrorHandler(new ShellErrorHandler(this));
 
       // A visual style service that is registered but cannot be created stops startup.
       if (ServiceManager.IsServiceRegistered<IVisualStyleService>())
@@ -350,7 +350,7 @@ namespace Devart.Shell
 
     protected virtual object CreateUIContextsService()
     {
-      return new UIContextCache();
+      return new UIContextsServiceCacheable();
     }
 
     #endregion
@@ -720,7 +720,7 @@ namespace Devart.Shell
     private ShellInitParameters initParameters_;
     private CultureInfo localeInfo_; // локаль поддерживаемая куксом. С этой локалью будут работать сервисы.
     Hashtable objectsGuid_ = null;
-    CommandTargetHelper commandTargetHelper_;
+    Common.CommandTargetHelper commandTargetHelper_;
     string tempDir_ = null;
     private Mutex productLocker_;
     IdeClosingEventHandler ideClosing_;

@@ -18,7 +18,7 @@ namespace DevExpress.Skins.XtraForm
       LookAndFeel = lookAndFeel;
     }
 
-    public Control Owner { get; private set; }
+    public Control Owner { get; protected set; }
 
     public ISkinProvider Provider { get; private set; }
 

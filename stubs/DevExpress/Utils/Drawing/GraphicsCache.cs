@@ -178,6 +178,12 @@ namespace DevExpress.Utils.Drawing
       TextRenderer.DrawText(graphics, text, font, bounds, color, flags);
     }
 
+    public static void DrawTextOnGlass(Graphics graphics, Font font, string text, Rectangle bounds, StringFormat format, Color color)
+    {
+      using (SolidBrush brush = new SolidBrush(color))
+        graphics.DrawString(text, font, brush, bounds, format);
+    }
+
     public static void DrawTextOnGlass(Graphics graphics, AppearanceObject appearance, string text, Rectangle bounds, StringFormat format)
     {
       using (SolidBrush brush = new SolidBrush(appearance.GetForeColor()))

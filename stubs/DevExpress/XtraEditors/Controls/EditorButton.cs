@@ -41,7 +41,7 @@ namespace DevExpress.XtraEditors.Controls
 
     public bool IsLeft { get; set; }
 
-    public Keys Shortcut { get; set; }
+    public DevExpress.Utils.KeyShortcut Shortcut { get; set; } = DevExpress.Utils.KeyShortcut.Empty;
 
     public bool IsDefaultButton { get; set; }
 

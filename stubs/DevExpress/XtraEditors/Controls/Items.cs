@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 
 namespace DevExpress.XtraEditors.Controls
 {
@@ -110,14 +111,17 @@ namespace DevExpress.XtraEditors.Controls
     }
   }
 
-  /// <summary>An item list that tells its owner when it changes, with BeginUpdate/EndUpdate to group changes.</summary>
+  /// <summary>
+  /// An item list that tells its owner when it changes (an added or removed item, or Refresh for a change of
+  /// several), with BeginUpdate/EndUpdate grouping the changes into one Refresh.
+  /// </summary>
   public class ItemCollectionBase : IList
   {
     private readonly List<object> items = new List<object>();
     private int updateCount;
     private bool changedInUpdate;
 
-    public event EventHandler CollectionChanged;
+    public event CollectionChangeEventHandler CollectionChanged;
 
     public int Count
     {
@@ -130,14 +134,14 @@ namespace DevExpress.XtraEditors.Controls
       set
       {
         items[index] = value;
-        OnChanged();
+        OnChanged(CollectionChangeAction.Refresh, null);
       }
     }
 
     public virtual int Add(object item)
     {
       items.Add(item);
-      OnChanged();
+      OnChanged(CollectionChangeAction.Add, item);
       return items.Count - 1;
     }
 
@@ -145,7 +149,7 @@ namespace DevExpress.XtraEditors.Controls
     {
       foreach (object item in values)
         items.Add(item);
-      OnChanged();
+      OnChanged(CollectionChangeAction.Refresh, null);
     }
 
     public void AddRange(object[] values)
@@ -156,25 +160,26 @@ namespace DevExpress.XtraEditors.Controls
     public void Insert(int index, object item)
     {
       items.Insert(index, item);
-      OnChanged();
+      OnChanged(CollectionChangeAction.Add, item);
     }
 
     public void Remove(object item)
     {
       if (items.Remove(item))
-        OnChanged();
+        OnChanged(CollectionChangeAction.Remove, item);
     }
 
     public void RemoveAt(int index)
     {
+      object item = items[index];
       items.RemoveAt(index);
-      OnChanged();
+      OnChanged(CollectionChangeAction.Remove, item);
     }
 
     public void Clear()
     {
       items.Clear();
-      OnChanged();
+      OnChanged(CollectionChangeAction.Refresh, null);
     }
 
     public bool Contains(object item)
@@ -190,7 +195,7 @@ namespace DevExpress.XtraEditors.Controls
     public void Sort(IComparer comparer)
     {
       items.Sort((a, b) => comparer.Compare(a, b));
-      OnChanged();
+      OnChanged(CollectionChangeAction.Refresh, null);
     }
 
     public void BeginUpdate()
@@ -203,11 +208,11 @@ namespace DevExpress.XtraEditors.Controls
       if (updateCount > 0 && --updateCount == 0 && changedInUpdate)
       {
         changedInUpdate = false;
-        OnChanged();
+        OnChanged(CollectionChangeAction.Refresh, null);
       }
     }
 
-    protected void OnChanged()
+    protected void OnChanged(CollectionChangeAction action, object element)
     {
       if (updateCount > 0)
       {
@@ -215,7 +220,7 @@ namespace DevExpress.XtraEditors.Controls
         return;
       }
       if (CollectionChanged != null)
-        CollectionChanged(this, EventArgs.Empty);
+        CollectionChanged(this, new CollectionChangeEventArgs(action, element));
     }
 
     public object[] ToArray()
@@ -267,10 +272,9 @@ namespace DevExpress.XtraEditors.Controls
 
   public class ImageComboBoxItemCollection : ComboBoxItemCollection
   {
-    public ImageComboBoxItem Add(ImageComboBoxItem item)
+    public int Add(ImageComboBoxItem item)
     {
-      base.Add(item);
-      return item;
+      return base.Add(item);
     }
 
     public void AddRange(ImageComboBoxItem[] values)
@@ -302,6 +306,22 @@ namespace DevExpress.XtraEditors.Controls
   public class ImageListBoxItemCollection : ListBoxItemCollection
   {
   }
+
+  /// <summary>An item of a checked list box changed its check state to State.</summary>
+  public class ItemCheckEventArgs : EventArgs
+  {
+    public ItemCheckEventArgs(int index, System.Windows.Forms.CheckState state)
+    {
+      Index = index;
+      State = state;
+    }
+
+    public int Index { get; private set; }
+
+    public System.Windows.Forms.CheckState State { get; private set; }
+  }
+
+  public delegate void ItemCheckEventHandler(object sender, ItemCheckEventArgs e);
 
   public class CheckedListBoxItemCollection : ListBoxItemCollection
   {

@@ -21,6 +21,9 @@ namespace DevExpress.XtraEditors.Drawing
     public AppearanceObject Appearance { get; private set; }
 
     public DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo ViewInfo { get; set; }
+
+    /// <summary>Whether the control is drawn on a glass (composited) frame, where text needs the glass text painter.</summary>
+    public bool IsDrawOnGlass { get; set; }
   }
 
   public class BaseControlPainter

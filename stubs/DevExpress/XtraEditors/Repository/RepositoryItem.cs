@@ -266,6 +266,12 @@ namespace DevExpress.XtraEditors.Repository
 
     public bool UseSystemPasswordChar { get; set; }
 
+    /// <summary>The grey prompt an empty editor shows.</summary>
+    public string NullValuePrompt { get; set; }
+
+    /// <summary>Whether the prompt shows for an empty string too, not only for a null value.</summary>
+    public bool NullValuePromptShowForEmptyValue { get; set; }
+
     public int MaxLength
     {
       get { return maxLength; }
@@ -823,6 +829,39 @@ namespace DevExpress.XtraEditors.Repository
     public override BaseEdit CreateEditor()
     {
       return new ProgressBarControl();
+    }
+  }
+
+  /// <summary>Settings of a picture editor: how a cell or editor fits its image. A picture has no text.</summary>
+  public class RepositoryItemPictureEdit : RepositoryItem
+  {
+    private PictureSizeMode sizeMode;
+    private int customHeight;
+
+    public PictureSizeMode SizeMode
+    {
+      get { return sizeMode; }
+      set
+      {
+        sizeMode = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    /// <summary>The row height the picture asks for; 0 keeps the row's own.</summary>
+    public int CustomHeight
+    {
+      get { return customHeight; }
+      set
+      {
+        customHeight = value;
+        OnPropertiesChanged();
+      }
+    }
+
+    public override string GetDisplayText(object editValue)
+    {
+      return editValue is System.Drawing.Image ? string.Empty : base.GetDisplayText(editValue);
     }
   }
 }

@@ -11,6 +11,19 @@ namespace DevExpress.XtraEditors.ViewInfo
   {
     private readonly GraphicsInfo gInfo = new GraphicsInfo();
 
+    /// <summary>When set, editors bound to data show their binding (see GetDataBindingText) in place of their value.</summary>
+    public static bool ShowFieldBindings { get; set; }
+
+    /// <summary>The data member the owner editor's value is bound to, in brackets; empty when it is not bound.</summary>
+    public virtual string GetDataBindingText()
+    {
+      if (OwnerEdit == null)
+        return string.Empty;
+      foreach (System.Windows.Forms.Binding binding in OwnerEdit.DataBindings)
+        return "[" + binding.BindingMemberInfo.BindingMember + "]";
+      return string.Empty;
+    }
+
     public BaseEditViewInfo(RepositoryItem item)
     {
       Item = item;
@@ -112,6 +125,13 @@ namespace DevExpress.XtraEditors.ViewInfo
   public class ButtonEditViewInfo : TextEditViewInfo
   {
     public ButtonEditViewInfo(RepositoryItem item) : base(item)
+    {
+    }
+  }
+
+  public class ComboBoxViewInfo : ButtonEditViewInfo
+  {
+    public ComboBoxViewInfo(RepositoryItem item) : base(item)
     {
     }
   }

@@ -10,10 +10,11 @@ namespace Devart.Shell.Common
   /// </summary>
   public class Error : IError
   {
-    private readonly IErrorProvider errorProvider;
+    private IErrorProvider errorProvider;
     private readonly ErrorCategory category;
     private readonly string description;
-    private readonly string moniker;
+    private string moniker;
+    private string location;
     private readonly TextSpan span;
     private readonly List<ITextMarker> markers = new List<ITextMarker>();
 
@@ -39,13 +40,20 @@ namespace Devart.Shell.Common
     public string Moniker
     {
       get { return moniker; }
+      set { moniker = value; }
     }
 
-    /// <summary>The file name of the moniker, or the moniker itself where it is no path.</summary>
+    /// <summary>
+    /// The location set, else the file name of the moniker, or the moniker itself where it is no
+    /// path.
+    /// </summary>
     public string Location
     {
+      set { location = value; }
       get
       {
+        if (location != null)
+          return location;
         if (string.IsNullOrEmpty(moniker))
           return string.Empty;
         try
@@ -77,6 +85,7 @@ namespace Devart.Shell.Common
     public IErrorProvider ErrorProvider
     {
       get { return errorProvider; }
+      set { errorProvider = value; }
     }
 
     public Guid EditorFactoryId { get; set; }

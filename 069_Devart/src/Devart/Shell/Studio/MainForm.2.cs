@@ -100,7 +100,7 @@ namespace Devart.Shell.Studio
 			Tracer.WriteInfoLine("Form state loaded");
 		}
 
-		internal void UpdateCaption()
+		public void UpdateCaption()
 		{
 			// The caption is not updated after closing or before a handle exists; OnLoad calls
 			// this method again once the handle is there.
@@ -151,7 +151,7 @@ namespace Devart.Shell.Studio
 				return;
 			// The helper is initialized and bars and categories are sorted by display text before
 			// base.OnLoad raises the Load event, so Load handlers see the sorted lists.
-			formHelper.Initialize();
+			formHelper.OnFormLoad();
 			IComparer comparer = new ObjectToStringComparer();
 			barManager.Bars.Sort(comparer);
 			barManager.Categories.Sort(comparer);
@@ -245,13 +245,13 @@ namespace Devart.Shell.Studio
 
 		protected override void OnDragEnter(DragEventArgs e)
 		{
-			formHelper.DragEnter(e);
+			formHelper.OnDragEnter(e);
 			base.OnDragEnter(e);
 		}
 
 		protected override void OnDragOver(DragEventArgs e)
 		{
-			formHelper.DragOver(e);
+			formHelper.OnDragOver(e);
 			base.OnDragOver(e);
 		}
 
@@ -260,14 +260,14 @@ namespace Devart.Shell.Studio
 		/// </summary>
 		protected override void OnDragDrop(DragEventArgs e)
 		{
-			if (formHelper.DragDrop(e))
+			if (formHelper.OnDragDrop(e))
 				return;
 			base.OnDragDrop(e);
 		}
 
 		protected override void OnDragLeave(EventArgs e)
 		{
-			formHelper.DragLeave(e);
+			formHelper.OnDragLeave();
 			base.OnDragLeave(e);
 		}
 

@@ -9,7 +9,7 @@ namespace Devart.Shell.Analytics
 	/// Sends usage events through a Segment proxy. The proxy is real when analytics is enabled and
 	/// a no-op otherwise, and every event carries this session's id.
 	/// </summary>
-	internal sealed class AnalyticsService : IAnalyticsService, IService
+	internal sealed partial class AnalyticsService : IAnalyticsService, IService
 	{
 		private readonly string userId;
 		private readonly string sessionId;

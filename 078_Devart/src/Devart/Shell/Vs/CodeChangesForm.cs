@@ -28,7 +28,7 @@ namespace Devart.Shell.Vs
 			// so this must run after it.
 			this.InitializeStrings();
 
-			this.LayoutInfo = LayoutInfo.Multiline | LayoutInfo.Wider | LayoutInfo.WiderWithCaption;
+			this.LayoutInfo = Common.Utils.LayoutInfo.Multiline | Common.Utils.LayoutInfo.Wider | Common.Utils.LayoutInfo.WiderWithCaption;
 
 			// Cancel has no click handler; assigning CancelButton makes both the button and Escape
 			// close the dialog with DialogResult.Cancel and without saving options.

@@ -331,7 +331,7 @@ namespace Devart.Shell.Vs
         private string highlightItem;
         private bool fillItems;       
         private List<IListCommandItem> items;
-        private System.Windows.Forms.ImageList ImageList_;
+        private IImageCollection ImageList_;
 
         public ListCommand(string name, string group, string category, string caption, string toolTip, int icon, CommandBehaviour behaviour)
             : base(name, group, category, caption, toolTip, icon, behaviour)
@@ -379,7 +379,7 @@ namespace Devart.Shell.Vs
             }
         }
 
-        public System.Windows.Forms.ImageList ImageList
+        public IImageCollection ImageList
         {
             get { return this.ImageList_; }
             set { this.ImageList_ = value; }

@@ -107,7 +107,7 @@ namespace Devart.Shell.Vs
 
         // Index 1 is the second button, the send-report button.
         if (dlgres == 1)
-          new UnexpectedError(ex, sender, isTerminating, true).SendErrorReport();
+          new UnexpectedError(ex, sender, isTerminating, true, 1).SendErrorReport();
 
         return true;
       }

@@ -100,7 +100,7 @@ namespace Devart.Shell.Vs
 
 				// Index 1 is the Send button in the button array above.
 				if (res == 1)
-					new UnexpectedError(exception, sender, terminating, true).SendErrorReport();
+					new UnexpectedError(exception, sender, terminating, true, 1).SendErrorReport();
 				return true;
 			}
 			return false;

@@ -41,6 +41,8 @@ namespace Devart.Shell.Common.Utils
     /// <summary>The dialog is made wider than its default to fit its text.</summary>
     Wider = 0x10000,
     /// <summary>The dialog is made wide enough for its caption.</summary>
-    WiderWithCaption = 0x20000
+    WiderWithCaption = 0x20000,
+    /// <summary>The dialog's minimum size is scaled with the dialog when it is scaled to its font/DPI.</summary>
+    ScalableMinSize = 0x40000
   }
 }

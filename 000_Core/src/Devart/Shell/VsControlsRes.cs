@@ -1,0 +1,30 @@
+namespace Devart.Shell
+{
+  /// <summary>
+  /// Texts of the shell's dialogs from the Visual Studio package build (the choose-file-encoding
+  /// dialog's caption, label and buttons).
+  /// No resource file holds these texts, so each property answers its own key, the same each time.
+  /// </summary>
+  public static class VsControlsRes
+  {
+    public static string ChooseFileEncodingDialog_btCancel_Text
+    {
+      get { return "ChooseFileEncodingDialog_btCancel_Text"; }
+    }
+
+    public static string ChooseFileEncodingDialog_btOK_Text
+    {
+      get { return "ChooseFileEncodingDialog_btOK_Text"; }
+    }
+
+    public static string ChooseFileEncodingDialog_lbEncoding_Text
+    {
+      get { return "ChooseFileEncodingDialog_lbEncoding_Text"; }
+    }
+
+    public static string ChooseFileEncodingDialog_this_Text
+    {
+      get { return "ChooseFileEncodingDialog_this_Text"; }
+    }
+  }
+}
