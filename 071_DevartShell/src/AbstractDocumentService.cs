@@ -217,7 +217,7 @@ namespace Devart.Shell
                     string fileName = Path.GetFileName(moniker);
                     // A file name with invalid characters keeps an empty extension. It is still
                     // treated as a file, so only universal factories can match.
-                    if (fileName.IndexOfAny(ShellConstants.InvalidCharacters) < 0)
+                    if (fileName.IndexOfAny(Constants.InvalidCharacters) < 0)
                         extension = Path.GetExtension(fileName).TrimStart(new char[] { '.' });
                     isFileDocument = true;
                 }
@@ -336,7 +336,7 @@ namespace Devart.Shell
                 // With ProjectFilter, project extensions are asked for by project usage and then
                 // merged into the combined entry with ';'. Otherwise each one is added as its own
                 // '|' segment.
-                IList<string> projectExtensions = projects.GetProjectExtensions(Guid.Empty, flag ? FilterUsages.ProjectFilter : usageMask);
+                IList<string> projectExtensions = projects.GetProjectExtensions(Guid.Empty);
                 if (projectExtensions != null)
                 {
                     foreach (string str2 in projectExtensions)

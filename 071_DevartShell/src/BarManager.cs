@@ -94,7 +94,7 @@ namespace Devart.Shell
     #endregion
   }
 
-	internal class UIContext: IUIContext
+	internal partial class UIContext: IUIContext
   {
     private string name;
     private Guid id;

@@ -677,7 +677,7 @@ namespace Devart.Shell
 		{
 			// Sub-menu entries build their own bars, which add themselves to commandBar; other
 			// entries become plain controls.
-			CommandInfo[] availableCommands = ((CommandBarService)ServiceManager.CommandBars).GetAvailableCommands(command, objects, primaryCommandTarget);
+			var availableCommands = ((CommandBarService)ServiceManager.CommandBars).GetAvailableCommands(command, objects, primaryCommandTarget);
 			foreach (CommandInfo commandInfo in availableCommands)
 			{
 				if (commandInfo.ControlType == CommandBarControlType.SubMenu)

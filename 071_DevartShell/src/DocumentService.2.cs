@@ -15,7 +15,7 @@ using Microsoft.Win32;
 
 namespace Devart.Shell
 {
-	internal class DocumentService : AbstractDocumentService, ITextSearchProviderEx, ITextSearchProvider, ICacheable,
+	internal partial class DocumentService : AbstractDocumentService, ITextSearchProviderEx, ITextSearchProvider, ICacheable,
 		ICommandTarget, IRecentFileProvider
 	{
 		private int saveItemsCallDepth;

@@ -13,8 +13,8 @@ using Devart.Shell.Common.Controls;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Controls;
 using Devart.Shell.Resources;
-using MessageBoxButtons = Devart.Shell.Common.MessageBoxButtons;
-using MessageBoxIcon = Devart.Shell.Common.MessageBoxIcon;
+using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
+using MessageBoxIcon = System.Windows.Forms.MessageBoxIcon;
 
 namespace Devart.Shell
 {

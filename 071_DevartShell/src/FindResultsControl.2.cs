@@ -174,7 +174,7 @@ namespace Devart.Shell {
 			UpdateText(this.results.AsEnumerable(), true);
 			// Puts the caret on line 1, the first match, below the header.
 			edResults.CaretPosition = new Point(0, 1);
-			if ((parameters.Options & FindOptions.FindInOpenDocuments) != 0) {
+			if ((parameters.Options & FindReplaceOptions.FindInOpenDocuments) != 0) {
 				OpenModifiedFiles();
 			}
 		}

@@ -756,7 +756,7 @@ namespace Devart.Shell
 		{
 			// Invalid characters are checked before the clash check, so a bad name never reaches
 			// the document lookup.
-			if (edName.Text.IndexOfAny(ShellConstants.InvalidCharacters) >= 0)
+			if (edName.Text.IndexOfAny(Constants.InvalidCharacters) >= 0)
 			{
 				ServiceManager.Messages.ShowWarning(this, string.Format(CultureInfo.CurrentCulture,
 					ErrorsRes.FileNameHasInvalidCharacters, FileUtils.GetInvalidCharsString(false)));

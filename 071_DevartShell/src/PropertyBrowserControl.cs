@@ -7,6 +7,7 @@ using DevExpress.XtraEditors.Controls;
 using Devart.Shell.Controls;
 using Devart.Shell.UI.XtraBars;
 using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraVerticalGrid;
 using DevExpress.XtraVerticalGrid.Rows;
 
 namespace Devart.Shell

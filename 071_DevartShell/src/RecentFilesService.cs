@@ -44,8 +44,7 @@ namespace Devart.Shell
                 return false;
             }
 
-            var data = new DocumentData { View = view };
-            return ServiceManager.UIShell.OpenEditor(fileName, Guid.Empty, data, true) != null;
+            return ServiceManager.UIShell.OpenEditor(fileName, view, Guid.Empty, null, null, null, true) != null;
         }
 
         public void Load()

@@ -754,7 +754,7 @@ namespace Devart.Shell
 
 		private IShortcutContext GetCurrentContext(out ICommandTarget commandTarget) {
 			commandTarget = null;
-            Devart.Shell.Studio.IMainForm mainForm = ServiceManager.GetService<Devart.Shell.Studio.IMainForm>();
+            Devart.Shell.IMainForm mainForm = ServiceManager.GetService<Devart.Shell.IMainForm>();
 			if (mainForm == null) {
 				return null;
 			}

@@ -3,6 +3,7 @@ namespace RP {
     using System.Windows.Forms;
     using DevExpress.XtraBars.Docking;
     using Devart.Shell;
+    using Devart.Shell.Controls.Docking;
 
     /// <summary>
     /// Represents a wrapper for an <see cref="DevExpress.XtraBars.Docking.DockPanel"/>.

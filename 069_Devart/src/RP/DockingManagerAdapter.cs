@@ -1,6 +1,7 @@
 using System.Drawing;
 using DevExpress.XtraBars.Docking;
 using Devart.Shell;
+using Devart.Shell.Controls.Docking;
 
 namespace RP
 {

@@ -151,7 +151,7 @@ public sealed class UnexpectedError
       string mailMessage = autoReportText.ToString();
       string filePath = compressedLog;
 
-      Devart.Shell.Common.SendMail.Send(emailAddress, sendToName, sendFromName, mailSubject, mailMessage, filePath, 
+      SendMail.Send(emailAddress, sendToName, sendFromName, mailSubject, mailMessage, filePath, 
         UnsafeNativeMethods.GetActiveWindow());
     }
   }
@@ -198,7 +198,7 @@ public sealed class UnexpectedError
   private void ShowErrorReportForm(ErrorReportContentsForm contentsForm)
   {
     ErrorReportForm reportForm = new ErrorReportForm(string.Empty, productInfo.GetString(ProductInfoString.Title), 
-      contentsForm, terminating, fatalError, productInfo.GetImage(ProductImage.Logo));
+      contentsForm, terminating, fatalError, productInfo.GetImage(ProductImage.Logo), exception, Guid.NewGuid());
     reportForm.Icon = ServiceManager.Shell.ProductInfo.Icon;
 
     bool owner = (ServiceManager.MainWindow != null) && (ServiceManager.MainWindow.Handle != IntPtr.Zero);

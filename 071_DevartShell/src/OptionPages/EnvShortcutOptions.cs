@@ -378,7 +378,7 @@ namespace Devart.Shell.OptionPages
 
             // After F1 is pressed in the key editor, messages in the 0x4D range are drained with
             // PeekMessage so the help request is dropped while a shortcut is being typed.
-            if (m.Msg == (int)Win32WindowMessages.WM_KEYDOWN)
+            if (m.Msg == (int)NativeMethods.WM_KEYDOWN)
                 if (m.WParam.ToInt32() == (int)Keys.F1 && edKeys.Focused)
                 {
                     NativeMethods.Message msg = new NativeMethods.Message();

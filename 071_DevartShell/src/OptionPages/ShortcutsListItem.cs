@@ -21,11 +21,11 @@ namespace Devart.Shell.OptionPages
         if( shortcut == null )
           return null;
 
-        string str = ShortcutTableEntry.KeyToString(shortcut.FirstKey, true);
+        string str = ShortcutTableEntry.KeyToString((Keys)shortcut.FirstKey, true);
 
         // A chord shortcut is shown as "first, second"; a single key shows the first key alone.
-        if( shortcut.SecondKey != Keys.None )
-          str = str + ", " + ShortcutTableEntry.KeyToString(shortcut.SecondKey, true);
+        if( shortcut.SecondKey != 0 )
+          str = str + ", " + ShortcutTableEntry.KeyToString((Keys)shortcut.SecondKey, true);
 
         return str;
       }

@@ -11,7 +11,7 @@ using System.Globalization;
 
 namespace Devart.Shell.Studio
 {
-	public class StudioInitParameters : ShellInitParameters
+	public partial class StudioInitParameters : ShellInitParameters
 	{
         public string MainFormCaption;
         public string ProductUsageRestriction;

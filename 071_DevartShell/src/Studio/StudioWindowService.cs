@@ -12,6 +12,7 @@ using Devart.Common;
 using Devart.Shell;
 using fE2I;
 using D = System.Drawing;
+using Devart.Shell.Controls.Docking;
 
 namespace Devart.Shell.Studio
 {

@@ -23,6 +23,7 @@ using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.ErrorReport;
 using Devart.Shell.Interfaces;
+using Devart.Shell.Controls.Docking;
 namespace Devart.Shell.Studio
 {
 	/// <summary>
@@ -1117,7 +1118,7 @@ namespace Devart.Shell.Studio
 			else if (id.Equals("EnvDocumentCategories", StringComparison.InvariantCultureIgnoreCase))
 				return new Devart.Shell.OptionPages.DocumentCategoriesOptionsPage();
 			else if (id.Equals("EnvRestoreDocument", StringComparison.InvariantCultureIgnoreCase))
-				return new Devart.Shell.OptionPages.RestoreDocumentsOptionsPage();
+				return new Devart.Shell.RestoreDocumentsOptionsPage();
 			else 
 				return base.CreateOptionPage(id);
 		}

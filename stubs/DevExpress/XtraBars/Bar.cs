@@ -73,7 +73,7 @@ namespace DevExpress.XtraBars
 
     public int DockRow { get; set; }
 
-    public Point Offset { get; set; }
+    public int Offset { get; set; }
 
     public Point FloatLocation { get; set; }
 

@@ -5,7 +5,7 @@ namespace DevExpress.XtraBars
 {
   public class BarDockInfo
   {
-    public BarDockInfo(BarDockStyle dockStyle, int dockRow, int dockCol, Point offset)
+    public BarDockInfo(BarDockStyle dockStyle, int dockRow, int dockCol, int offset)
     {
       DockStyle = dockStyle;
       DockRow = dockRow;
@@ -19,6 +19,6 @@ namespace DevExpress.XtraBars
 
     public int DockCol { get; private set; }
 
-    public Point Offset { get; private set; }
+    public int Offset { get; private set; }
   }
 }

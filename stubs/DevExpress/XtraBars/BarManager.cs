@@ -257,6 +257,13 @@ namespace DevExpress.XtraBars
         standard.Init(this);
         customizationForm = standard;
       }
+      else
+      {
+        // A handed-in form that its handler did not bind yet is bound to this manager.
+        DevExpress.XtraBars.Customization.CustomizationForm handedIn = customizationForm as DevExpress.XtraBars.Customization.CustomizationForm;
+        if (handedIn != null && handedIn.Manager == null)
+          handedIn.Init(this);
+      }
       OnStartCustomization();
       if (customizationForm == null)
       {
@@ -472,6 +479,13 @@ namespace DevExpress.XtraBars
     {
       foreach (Bar bar in bars)
         Add(bar);
+    }
+
+    /// <summary>Adds the bar and answers its position in the collection.</summary>
+    public new int Add(Bar bar)
+    {
+      base.Add(bar);
+      return IndexOf(bar);
     }
 
     public void Sort(System.Collections.IComparer comparer)
@@ -721,7 +735,8 @@ namespace DevExpress.XtraBars
 
     public BarItemLink PressedLink { get; set; }
 
-    public object ActiveBarControl { get; set; }
+    /// <summary>The bar control that has the keyboard: the control of the popup menu open last, while it is open.</summary>
+    public DevExpress.XtraBars.Controls.CustomControl ActiveBarControl { get; set; }
 
     public bool ModalDialogActive { get; set; }
 

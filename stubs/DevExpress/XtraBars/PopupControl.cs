@@ -73,7 +73,14 @@ namespace DevExpress.XtraBars
       dropDown.Show(screenPoint);
       if (Manager != null && !Manager.SelectionInfo.OpenedPopups.Contains(this))
         Manager.SelectionInfo.OpenedPopups.Add(this);
+      if (Manager != null)
+      {
+        barControl = new DevExpress.XtraBars.Controls.PopupMenuBarControl(dropDown);
+        Manager.SelectionInfo.ActiveBarControl = barControl;
+      }
     }
+
+    private DevExpress.XtraBars.Controls.PopupMenuBarControl barControl;
 
     Rectangle DevExpress.XtraBars.ViewInfo.IPopup.Bounds
     {
@@ -92,6 +99,13 @@ namespace DevExpress.XtraBars
     {
       if (Manager != null)
         Manager.SelectionInfo.OpenedPopups.Remove(this);
+      if (Manager != null && barControl != null && Manager.SelectionInfo.ActiveBarControl == barControl)
+        Manager.SelectionInfo.ActiveBarControl = null;
+      if (barControl != null)
+      {
+        barControl.Dispose();
+        barControl = null;
+      }
       if (CloseUp != null)
         CloseUp(this, EventArgs.Empty);
     }

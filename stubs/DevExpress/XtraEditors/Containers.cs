@@ -313,12 +313,18 @@ namespace DevExpress.XtraEditors
       split.Panel2.Controls.Add(panel2);
       split.SplitterMoved += delegate
       {
-        if (SplitterPositionChanged != null)
-          SplitterPositionChanged(this, EventArgs.Empty);
+        OnSplitterPositionChanged();
         if (SplitterMoved != null)
           SplitterMoved(this, EventArgs.Empty);
       };
       Controls.Add(split);
+    }
+
+    /// <summary>Raises SplitterPositionChanged; the splitter was moved by the user or by code.</summary>
+    protected virtual void OnSplitterPositionChanged()
+    {
+      if (SplitterPositionChanged != null)
+        SplitterPositionChanged(this, EventArgs.Empty);
     }
 
     public SplitGroupPanel Panel1

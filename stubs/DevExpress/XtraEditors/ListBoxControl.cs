@@ -1,4 +1,4 @@
-// Stand-in for the DevExpress.XtraEditors ListBoxControl, ImageListBoxControl and CheckedListBoxControl: WinForms list boxes with appearance and owner drawing; their items are a ListBoxItemCollection (CheckedListBoxItemCollection) that the list box follows.
+// Stand-in for the DevExpress.XtraEditors ListBoxControl, ImageListBoxControl and CheckedListBoxControl: WinForms list boxes with appearance and owner drawing; their items are a ListBoxItemCollection (ImageListBoxItemCollection, CheckedListBoxItemCollection) that the list box follows.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.Utils.Drawing;
 using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.ViewInfo;
 
 namespace DevExpress.XtraEditors
 {
@@ -32,7 +33,8 @@ namespace DevExpress.XtraEditors
     private const int WM_MOUSEWHEEL = 0x20A;
     private readonly AppearanceObject appearance = new AppearanceObject();
     private readonly ListBoxScrollInfo scrollInfo = new ListBoxScrollInfo();
-    private readonly ListBoxItemCollection items = new ListBoxItemCollection();
+    private readonly ListBoxItemCollection items;
+    private readonly BaseListBoxViewInfo viewInfo;
     private ListBoxDrawItemEventHandler drawItem;
 
     public new event ListBoxDrawItemEventHandler DrawItem
@@ -45,8 +47,15 @@ namespace DevExpress.XtraEditors
       remove { drawItem -= value; }
     }
 
-    public ListBoxControl()
+    public ListBoxControl() : this(new ListBoxItemCollection())
     {
+    }
+
+    /// <summary>A list box showing the given item list (a derived list box's own kind of items).</summary>
+    protected ListBoxControl(ListBoxItemCollection items)
+    {
+      this.items = items;
+      viewInfo = new BaseListBoxViewInfo(this);
       IntegralHeight = false;
       appearance.Changed += delegate { appearance.ApplyTo(this); Invalidate(); };
       items.CollectionChanged += OnItemsChanged;
@@ -98,6 +107,12 @@ namespace DevExpress.XtraEditors
     public AppearanceObject Appearance
     {
       get { return appearance; }
+    }
+
+    /// <summary>The list box's layout as drawn: its item height.</summary>
+    public BaseListBoxViewInfo ViewInfo
+    {
+      get { return viewInfo; }
     }
 
     public ListBoxScrollInfo ScrollInfo
@@ -182,9 +197,15 @@ namespace DevExpress.XtraEditors
 
   public class ImageListBoxControl : ListBoxControl
   {
-    public ImageListBoxControl()
+    public ImageListBoxControl() : base(new ImageListBoxItemCollection())
     {
       DrawMode = DrawMode.OwnerDrawFixed;
+    }
+
+    /// <summary>The items shown, each with its image; the list box's own item list follows every change of it.</summary>
+    public new ImageListBoxItemCollection Items
+    {
+      get { return (ImageListBoxItemCollection)base.Items; }
     }
 
     public object ImageList { get; set; }

@@ -252,6 +252,11 @@ namespace DevExpress.XtraGrid
         case Keys.Home:
         case Keys.End:
           return true;
+        case Keys.Tab:
+          Views.Grid.GridView gridView = mainView as Views.Grid.GridView;
+          if (gridView != null && gridView.OptionsNavigation.UseTabKey && (keyData & (Keys.Control | Keys.Alt)) == 0)
+            return true;
+          break;
       }
       return base.IsInputKey(keyData);
     }

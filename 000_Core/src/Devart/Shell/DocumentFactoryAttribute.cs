@@ -1,23 +1,27 @@
 using System;
+using System.ComponentModel.Composition;
 
 namespace Devart.Shell
 {
   /// <summary>
-  /// Marks a class as a document factory registered under the given factory id.
+  /// Exports a document factory (IDocumentFactory) to the MEF service under its factory id (a GUID
+  /// string); Feature names the product feature it belongs to, so that the MEF service lists it
+  /// only where the feature is available. Its extensions, filters and new-file items are read from
+  /// the class's DocumentFactoryExtension, DocumentFactoryFilter and NewFileDialog* attributes.
   /// </summary>
+  [MetadataAttribute]
   [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-  public sealed class DocumentFactoryAttribute : Attribute
+  public sealed class DocumentFactoryAttribute : ExportAttribute
   {
-    private readonly Guid id;
-
     public DocumentFactoryAttribute(string id)
+      : base(typeof(IDocumentFactory))
     {
-      this.id = new Guid(id);
+      this.Id = id;
     }
 
-    public Guid Id
-    {
-      get { return this.id; }
-    }
+    /// <summary>The factory id, as a GUID string.</summary>
+    public string Id { get; private set; }
+
+    public string Feature { get; set; }
   }
 }

@@ -40,6 +40,7 @@ namespace Devart.Shell
     FileNamesOnly = 0x1000,
     KeepFilesOpen = 0x2000,
     KeepModifiedOpen = 0x4000,
+    FindInOpenDocuments = KeepModifiedOpen,
     NoMessages = 0x8000,
     NoMessageBox = NoMessages,
     Silent = NoMessages

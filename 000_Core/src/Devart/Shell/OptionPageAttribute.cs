@@ -1,15 +1,23 @@
 using System;
+using System.ComponentModel.Composition;
 
 namespace Devart.Shell
 {
   /// <summary>
-  /// Declares an options page class: its id, the id of the category it stands in, its caption
-  /// (Name, read from Resource), its position among its siblings, and the feature that must be on
-  /// for the page to be shown.
+  /// Exports an options page (IOptionPage) to the MEF service with its id, the id of the category
+  /// it stands in, its caption (the key Name in the Resource class), its position among its
+  /// siblings, and the feature that must be on for the page to be listed. The categories it needs
+  /// are read from the class's OptionPageCategory attributes.
   /// </summary>
+  [MetadataAttribute]
   [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-  public class OptionPageAttribute : Attribute
+  public class OptionPageAttribute : ExportAttribute
   {
+    public OptionPageAttribute()
+      : base(typeof(IOptionPage))
+    {
+    }
+
     public string Id { get; set; }
 
     public string Category { get; set; }
@@ -21,6 +29,5 @@ namespace Devart.Shell
     public int Order { get; set; }
 
     public string Feature { get; set; }
-
   }
 }

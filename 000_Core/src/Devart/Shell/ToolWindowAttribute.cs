@@ -1,32 +1,25 @@
 using System;
+using System.ComponentModel.Composition;
 
 namespace Devart.Shell
 {
   /// <summary>
-  /// Registers a tool window control: its window id, its caption (the key Name in the Resource
-  /// class), its image, the feature that enables it and its first placement.
+  /// Exports a tool window control (IToolWindowControl) to the MEF service with its window id
+  /// (a GUID string), its caption (the key Name in the Resource class), its image and the feature
+  /// that enables it; ToolWindowInfo reads these under the same names.
   /// </summary>
+  [MetadataAttribute]
   [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-  public sealed class ToolWindowAttribute : Attribute
+  public sealed class ToolWindowAttribute : ExportAttribute
   {
-    private Guid id;
-
     public ToolWindowAttribute()
+      : base(typeof(IToolWindowControl))
     {
       this.ImageId = -1;
     }
 
     /// <summary>The window id, as a GUID string.</summary>
-    public string Id
-    {
-      get { return this.id.ToString(); }
-      set { this.id = new Guid(value); }
-    }
-
-    public Guid WindowId
-    {
-      get { return this.id; }
-    }
+    public string Id { get; set; }
 
     public string Name { get; set; }
 
@@ -36,22 +29,10 @@ namespace Devart.Shell
 
     public string Feature { get; set; }
 
-    public ToolWindowStyle Style { get; set; }
-
-    /// <summary>The caption: the Resource class's static property Name, or Name itself.</summary>
-    public string Caption
-    {
-      get
-      {
-        if (this.Resource != null && !string.IsNullOrEmpty(this.Name))
-        {
-          System.Reflection.PropertyInfo property = this.Resource.GetProperty(this.Name,
-            System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-          if (property != null)
-            return property.GetValue(null, null) as string;
-        }
-        return this.Name;
-      }
-    }
+    /// <summary>
+    /// How the window is shown. A field, not a property, so that it is not part of the export's
+    /// metadata: the MEF service's cache keeps only int, bool and string values.
+    /// </summary>
+    public ToolWindowStyle Style;
   }
 }

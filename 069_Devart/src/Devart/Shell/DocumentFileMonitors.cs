@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Document;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.Document;
 using Devart.Shell.Studio.Glossary;
 
 namespace Devart.Shell {
@@ -58,7 +57,7 @@ namespace Devart.Shell {
 			// Only rooted paths that exist on disk are recorded, so new, unsaved or relative-named
 			// documents never enter the list.
 			if (fileDocument != null && Path.IsPathRooted(fileDocument.FileName) && File.Exists(fileDocument.FileName))
-				recentFilesService.AddRecentFile(fileDocument.FileName);
+				recentFilesService.AddFile(fileDocument.FileName);
 		}
 	}
 

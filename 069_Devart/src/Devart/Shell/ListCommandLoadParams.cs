@@ -34,6 +34,6 @@ namespace Devart.Shell
         /// <summary>
         /// Item that should be highlited.
         /// </summary>
-        public object HighlightItem { get; set; }
+        public object SelectedItem { get; set; }
     }
 }

@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.IO;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.Document;
 
 namespace Devart.Shell {
     [DocumentFileVerifier(Extension = "xml", Priority = 0)]

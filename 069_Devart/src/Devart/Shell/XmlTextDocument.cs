@@ -15,7 +15,7 @@ namespace Devart.Shell
     public class XmlTextDocument : TextDocument
     {
         public XmlTextDocument(string moniker, IHierarchy hierarchy, INode item, bool isNew)
-            :base(moniker,  hierarchy, item)
+            :base(moniker, null, hierarchy, item)
         {
             // A new document gets the XML declaration so it starts as well-formed XML.
             if (isNew) {

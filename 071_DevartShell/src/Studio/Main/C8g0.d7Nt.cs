@@ -269,7 +269,7 @@ namespace Devart.Shell.Studio.Main
 			// it through UnsubscribeEvents on Dispose.
 			eventsSubscription = ServiceManager.DoWhenServiceCreated<IEventsService>(SubscribeEvents, UnsubscribeEvents);
 			ServiceManager.StatusBar?.ResetText();
-			ServiceManager.Output?.OutputString("General", string.Format(CultureInfo.CurrentCulture, ShellSR.ApplicationStarted, DateTime.Now), addNewLine: false);
+			ServiceManager.Output?.OutputString("General", string.Format(CultureInfo.CurrentCulture, ShellSR.ApplicationStarted, DateTime.Now), false);
 			if (ServiceManager.Windows != null && ServiceManager.Windows.ActiveWindow != null)
 			{
 				ServiceManager.Windows.ActiveWindow.Show();
@@ -483,14 +483,14 @@ namespace Devart.Shell.Studio.Main
 				// The image index is cleared before the glyph is set, and the glyph cleared before
 				// the index, so only one image source is active.
 				userInfoItem.ImageIndex = -1;
-				userInfoItem.Glyph = args.AvatarSmall.Value;
+				userInfoItem.Glyph = args.AvatarSmall;
 			}
 			userInfoItem.Tag = args.OpenUrl;
 			if (userInfoItem.DropDownControl != null)
 			{
 				lbUser.Text = args.User;
 				lbEmail.Text = args.Email;
-				pbAvatar.Image = args.AvatarLarge.Value;
+				pbAvatar.Image = args.AvatarLarge;
 				if (string.IsNullOrEmpty(args.SubscriptionText))
 				{
 					border.Visible = false;
@@ -518,7 +518,7 @@ namespace Devart.Shell.Studio.Main
 
 		private void OnCreateCustomizationForm(object sender, CreateCustomizationFormEventArgs e)
 		{
-			e.CustomizationForm = new StudioCustomizationForm();
+			e.CustomizationForm = new BarCustomizationForm();
 		}
 
 		private void OnCreateToolbar(object sender, CreateToolbarEventArgs e)

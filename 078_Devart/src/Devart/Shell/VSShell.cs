@@ -37,6 +37,7 @@ namespace Devart.Shell
     /// </summary>
     bool IsActive { get; set;}
     ICommandBarCollection CommandBars { get;}
+    ICommandBarCollection ToolsBarsLayout { get;}
     IToolWindowCollection ToolWindows { get;}
   }
 

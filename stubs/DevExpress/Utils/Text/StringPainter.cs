@@ -192,6 +192,23 @@ namespace DevExpress.Utils.Text
       info.Offset(bounds.X - info.OriginalBounds.X, bounds.Y - info.OriginalBounds.Y);
     }
 
+    /// <summary>
+    /// Moves the layout to the new bounds and keeps its first maxLineCount lines; the blocks of
+    /// later lines get empty bounds, so they are neither drawn nor hit. A negative count keeps all
+    /// lines (MemoEditViewInfoEx passes -1).
+    /// </summary>
+    public void UpdateLocation(StringInfo info, Rectangle bounds, int maxLineCount)
+    {
+      UpdateLocation(info, bounds);
+      if (maxLineCount < 0)
+        return;
+      for (int i = 0; i < info.Blocks.Count && i < info.BlocksBounds.Count; i++)
+      {
+        if (info.Blocks[i].LineNumber >= maxLineCount)
+          info.BlocksBounds[i] = new Rectangle(info.BlocksBounds[i].Location, Size.Empty);
+      }
+    }
+
     public void DrawString(GraphicsCache cache, StringInfo info)
     {
       if (info == null)

@@ -40,6 +40,11 @@ namespace DevExpress.XtraEditors.Controls
     {
     }
 
+    /// <summary>An item shown by its image alone, whose value is its image index.</summary>
+    public ImageComboBoxItem(int imageIndex) : this(string.Empty, imageIndex, imageIndex)
+    {
+    }
+
     public ImageComboBoxItem(string description, int imageIndex) : this(description, description, imageIndex)
     {
     }
@@ -71,6 +76,11 @@ namespace DevExpress.XtraEditors.Controls
     }
 
     public ImageListBoxItem(object value, int imageIndex) : base(value, imageIndex)
+    {
+    }
+
+    /// <summary>An item shown as the description, with the image at imageIndex, standing for value.</summary>
+    public ImageListBoxItem(string description, int imageIndex, object value) : base(description, value, imageIndex)
     {
     }
   }
@@ -305,6 +315,20 @@ namespace DevExpress.XtraEditors.Controls
 
   public class ImageListBoxItemCollection : ListBoxItemCollection
   {
+    public int Add(ImageListBoxItem item)
+    {
+      return base.Add(item);
+    }
+
+    public void Insert(int index, ImageListBoxItem item)
+    {
+      base.Insert(index, item);
+    }
+
+    public new ImageListBoxItem this[int index]
+    {
+      get { return (ImageListBoxItem)base[index]; }
+    }
   }
 
   /// <summary>An item of a checked list box changed its check state to State.</summary>

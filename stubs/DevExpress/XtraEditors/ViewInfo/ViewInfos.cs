@@ -1,4 +1,4 @@
-// Stand-in for the DevExpress.XtraEditors.ViewInfo classes: what an editor's painter draws (bounds, value, text, appearance).
+// Stand-in for the DevExpress.XtraEditors.ViewInfo classes: what an editor's painter draws (bounds, value, text, appearance) and a list box's row height.
 using System.Drawing;
 using DevExpress.Utils;
 using DevExpress.Utils.Drawing;
@@ -140,6 +140,22 @@ namespace DevExpress.XtraEditors.ViewInfo
   {
     public MemoEditViewInfo(RepositoryItem item) : base(item)
     {
+    }
+  }
+
+  /// <summary>The layout of a list box as it is drawn: the height of its rows, read from the list box.</summary>
+  public class BaseListBoxViewInfo
+  {
+    private readonly System.Windows.Forms.ListBox owner;
+
+    public BaseListBoxViewInfo(System.Windows.Forms.ListBox owner)
+    {
+      this.owner = owner;
+    }
+
+    public int ItemHeight
+    {
+      get { return owner.ItemHeight; }
     }
   }
 }

@@ -83,6 +83,9 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool AllowFixedGroups { get; set; }
 
     public bool AutoSelectAllInEditor { get; set; } = true;
+
+    /// <summary>What opens a cell's editor besides a double click or F2: a press (MouseDown, or MouseDownFocused on the focused cell), or a click (Click, MouseUp).</summary>
+    public EditorShowMode EditorShowMode { get; set; }
   }
 
   public class GridOptionsCustomization
@@ -111,6 +114,8 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool ShowAutoFilterRowItem { get; set; } = true;
 
     public bool ShowGroupSortSummaryItems { get; set; } = true;
+
+    public bool ShowDateTimeGroupIntervalItems { get; set; } = true;
   }
 
   public class GridOptionsSelection
@@ -129,6 +134,9 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool AutoFocusNewRow { get; set; }
 
     public bool EnterMoveNextColumn { get; set; }
+
+    /// <summary>Tab and Shift+Tab move the focus from cell to cell (row by row) instead of to the next control.</summary>
+    public bool UseTabKey { get; set; } = true;
   }
 
   public class PopupMenuShowingEventArgs : EventArgs
@@ -393,6 +401,37 @@ namespace DevExpress.XtraGrid.Views.Grid
         HiddenEditor(this, EventArgs.Empty);
     }
 
+    /// <summary>Focuses the next (or previous) visible column's cell, going on to the next (or previous) row; past the last (or first) cell the focus goes on to the next control.</summary>
+    private void MoveFocusedCell(bool forward)
+    {
+      List<GridColumn> columns = VisibleColumns;
+      int row = FocusedRowHandle;
+      int index = columns.IndexOf(FocusedColumn) + (forward ? 1 : -1);
+      if (index >= columns.Count)
+      {
+        index = 0;
+        row++;
+      }
+      else if (index < 0)
+      {
+        index = columns.Count - 1;
+        row--;
+      }
+      if (columns.Count == 0 || row < 0 || row >= RowCount)
+      {
+        if (GridControl != null && GridControl.Parent != null)
+          GridControl.Parent.SelectNextControl(GridControl, forward, true, true, true);
+        return;
+      }
+      if (row != FocusedRowHandle)
+      {
+        ClearSelection();
+        FocusedRowHandle = row;
+        SelectRow(row);
+      }
+      FocusedColumn = columns[index];
+    }
+
     public override void LayoutChanged()
     {
       base.LayoutChanged();
@@ -496,6 +535,7 @@ namespace DevExpress.XtraGrid.Views.Grid
       if (!CloseEditor())
         return;
       bool extend = optionsSelection.MultiSelect && (Control.ModifierKeys & Keys.Control) != 0;
+      bool wasFocused = hit.RowHandle == FocusedRowHandle && hit.Column != null && hit.Column == FocusedColumn;
       if (!extend)
         ClearSelection();
       FocusedRowHandle = hit.RowHandle;
@@ -505,12 +545,21 @@ namespace DevExpress.XtraGrid.Views.Grid
         UnselectRow(hit.RowHandle);
       else
         SelectRow(hit.RowHandle);
-      if (e.Button == MouseButtons.Left && e.Clicks == 2 && hit.InRowCell)
+      EditorShowMode mode = optionsBehavior.EditorShowMode;
+      if (e.Button == MouseButtons.Left && hit.InRowCell && !extend && (e.Clicks == 2 || mode == EditorShowMode.MouseDown || (mode == EditorShowMode.MouseDownFocused && wasFocused)))
         ShowEditor();
     }
 
     protected internal override void OnMouseUp(MouseEventArgs e)
     {
+      EditorShowMode mode = optionsBehavior.EditorShowMode;
+      if (e.Button == MouseButtons.Left && (mode == EditorShowMode.Click || mode == EditorShowMode.MouseUp) && activeEditor == null && (Control.ModifierKeys & Keys.Control) == 0)
+      {
+        GridHitInfo cell = CalcHitInfo(e.Location);
+        if (cell.InRowCell && cell.RowHandle == FocusedRowHandle && cell.Column == FocusedColumn)
+          ShowEditor();
+        return;
+      }
       if (e.Button != MouseButtons.Right)
         return;
       GridHitInfo hit = CalcHitInfo(e.Location);
@@ -543,6 +592,13 @@ namespace DevExpress.XtraGrid.Views.Grid
         case Keys.F2:
           ShowEditor();
           e.Handled = true;
+          return;
+        case Keys.Tab:
+          if (optionsNavigation.UseTabKey)
+          {
+            MoveFocusedCell(!e.Shift);
+            e.Handled = true;
+          }
           return;
         default:
           return;

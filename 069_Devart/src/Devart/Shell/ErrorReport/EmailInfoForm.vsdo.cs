@@ -15,7 +15,7 @@ namespace Devart.Shell.ErrorReport {
     public EmailInfoForm() {
       InitializeComponent();
       InitializeStrings();
-      lbUserEmail.Text = Devart.Shell.Studio.ShellSR.EmailSuggestion_Text;
+      lbUserEmail.Text = Devart.Shell.ShellSR.EmailSuggestion_Text;
     }
   }
 }

@@ -126,7 +126,7 @@ namespace DevExpress.XtraBars.Docking2010.Views
     private Size floatSize = new Size(400, 300);
     private Point? floatLocation;
 
-    public event EventHandler ParentChanged;
+    public event DocumentEventHandler ParentChanged;
 
     public event EventHandler CaptionChanged;
 
@@ -371,7 +371,7 @@ namespace DevExpress.XtraBars.Docking2010.Views
     internal void RaiseParentChanged()
     {
       if (ParentChanged != null)
-        ParentChanged(this, EventArgs.Empty);
+        ParentChanged(this, new DocumentEventArgs(this));
     }
 
     internal virtual void OnAppearanceChanged()

@@ -305,6 +305,16 @@ namespace Devart.Shell.Common.Document
       this.IsNew = false;
     }
 
+    /// <summary>
+    /// Whether the text read for the document (071 TextDocument's file text, a SQL document's
+    /// script) may be taken into it; the loaders cancel the load with an OperationCanceledException
+    /// when it may not. The base takes any text; a document that can't hold some text refuses it.
+    /// </summary>
+    protected virtual bool CanOpenText(string text)
+    {
+      return true;
+    }
+
     /// <summary>Loads the document again, dropping its changes.</summary>
     public virtual void Reload(string moniker)
     {

@@ -95,6 +95,33 @@ namespace Devart.Shell.Common.OptionGroup
       return TypeDescriptor.GetConverter(underlying).ConvertFrom(null, CultureInfo.InvariantCulture, value);
     }
 
+    /// <summary>The converter that the member's [TypeConverter] names (how the option is stored), or null.</summary>
+    private static TypeConverter GetMemberConverter(MemberInfo member)
+    {
+      TypeConverterAttribute attribute = (TypeConverterAttribute)Attribute.GetCustomAttribute(member, typeof(TypeConverterAttribute), true);
+      Type converterType = attribute != null ? Type.GetType(attribute.ConverterTypeName, false) : null;
+      if (converterType == null || !typeof(TypeConverter).IsAssignableFrom(converterType))
+        return null;
+      return (TypeConverter)Activator.CreateInstance(converterType);
+    }
+
+    /// <summary>The member's value as it is stored: through the member's own converter, else as an invariant string.</summary>
+    private string ToStoredString(MemberInfo member)
+    {
+      object value = GetMemberValue(member);
+      TypeConverter converter = GetMemberConverter(member);
+      if (converter == null || value == null)
+        return ToInvariantString(value);
+      return converter.ConvertToInvariantString(value);
+    }
+
+    /// <summary>Sets the member from its stored string: through the member's own converter, else as SetMemberValue converts it.</summary>
+    private void SetStoredValue(MemberInfo member, string text)
+    {
+      TypeConverter converter = GetMemberConverter(member);
+      SetMemberValue(member, converter != null ? converter.ConvertFromInvariantString(text) : text);
+    }
+
     private static bool TryGetDefault(MemberInfo member, out object value)
     {
       DefaultValueAttribute attribute = (DefaultValueAttribute)Attribute.GetCustomAttribute(member, typeof(DefaultValueAttribute), true);
@@ -224,7 +251,7 @@ namespace Devart.Shell.Common.OptionGroup
           continue;
         try
         {
-          SetMemberValue(member, stored is string ? stored : ToInvariantString(stored));
+          SetStoredValue(member, stored is string ? (string)stored : ToInvariantString(stored));
         }
         catch (Exception e) when (e is FormatException || e is ArgumentException || e is NotSupportedException || e is InvalidCastException || e is OverflowException)
         {
@@ -241,7 +268,7 @@ namespace Devart.Shell.Common.OptionGroup
       {
         if (!CanStoreAsString(GetMemberType(member)))
           continue;
-        string text = ToInvariantString(GetMemberValue(member));
+        string text = ToStoredString(member);
         if (text == null)
           key.DeleteValue(member.Name, false);
         else
@@ -276,7 +303,7 @@ namespace Devart.Shell.Common.OptionGroup
         {
           try
           {
-            SetMemberValue(member, text);
+            SetStoredValue(member, text);
           }
           catch (Exception e) when (e is FormatException || e is ArgumentException || e is NotSupportedException || e is InvalidCastException || e is OverflowException)
           {
@@ -298,7 +325,7 @@ namespace Devart.Shell.Common.OptionGroup
       {
         if (!CanStoreAsString(GetMemberType(member)))
           continue;
-        string text = ToInvariantString(GetMemberValue(member));
+        string text = ToStoredString(member);
         if (text != null)
           xmlOut.WriteElementString(member.Name, text);
       }

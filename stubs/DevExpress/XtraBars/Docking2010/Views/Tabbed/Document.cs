@@ -128,8 +128,8 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
       }
     }
 
-    /// <summary>The share of the view the group takes, relative to the other groups.</summary>
-    public double GroupLength { get; set; } = 1;
+    /// <summary>The length the group takes (in pixels, as callers set it), relative to the other groups' lengths.</summary>
+    public int GroupLength { get; set; } = 100;
 
     public bool IsFilledUp
     {

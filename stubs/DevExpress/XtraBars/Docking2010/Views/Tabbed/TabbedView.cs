@@ -275,7 +275,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
       {
         int length = split.Orientation == Orientation.Vertical ? split.Width : split.Height;
         if (length > 0)
-          groups[index].GroupLength = total * split.SplitterDistance / length;
+          groups[index].GroupLength = Math.Max(1, (int)Math.Round(total * split.SplitterDistance / length));
         RaiseGroupLengthChanged();
         IDragServiceListener listener = UIView == null ? null : UIView.GetDragListener(OperationType.Resizing);
         if (listener != null)

@@ -1,0 +1,12 @@
+namespace Devart.Shell
+{
+  /// <summary>
+  /// Resource class of the shell controls' strings, which 071 ShellErrorHandler names through
+  /// StringResourceAttribute(typeof(ControlsRes), name). No resource file holds these strings, so
+  /// the class holds none and a string looked up in it answers its own name, as
+  /// StringResourceAttribute.GetValue does for a name its class lacks.
+  /// </summary>
+  public static class ControlsRes
+  {
+  }
+}

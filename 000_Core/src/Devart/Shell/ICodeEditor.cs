@@ -1,0 +1,10 @@
+namespace Devart.Shell
+{
+  /// <summary>
+  /// The text editor of program code (the editor service's code editor kinds): a text editor that
+  /// the code dialogs and documents ask for by this type.
+  /// </summary>
+  public interface ICodeEditor : ITextEditor
+  {
+  }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Drawing;
+
+namespace Devart.Shell
+{
+  /// <summary>
+  /// A text editor with more than ITextEditor offers: its properties by name, the markers drawn
+  /// over its text, redrawing, and the caret's moves.
+  /// </summary>
+  public interface ITextEditorEx : ITextEditor, IPropertyProvider
+  {
+    /// <summary>The markers drawn over the text (active row, highlights).</summary>
+    ITextMarkerCollection Markers { get; }
+
+    /// <summary>Repaints the text, at once or on the next paint.</summary>
+    void Redraw(bool immediately);
+
+    /// <summary>The text position (column, line) of a position as displayed (with word wrap and outlining).</summary>
+    Point DisplayPointToRealPoint(Point p);
+
+    event EventHandler<CaretPositionChangedEventArgs> CaretPositionChanged;
+  }
+}

@@ -1,0 +1,13 @@
+namespace RP
+{
+  /// <summary>
+  /// A command bar control that refreshes itself before its command state is queried.
+  /// </summary>
+  internal interface zb7 : kbb
+  {
+    /// <summary>
+    /// Prepares the control for a command state update.
+    /// </summary>
+    void MmxQ();
+  }
+}

@@ -1,0 +1,16 @@
+using Devart.Shell;
+
+namespace rc
+{
+  /// <summary>
+  /// A popup control inside a popup bar: a sub item whose own submenu stays open when it is
+  /// clicked.
+  /// </summary>
+  internal sealed class oc8 : CommandBarSubItem
+  {
+    public oc8(nH parent, CommandBarControlType type, ICommand command, int position)
+      : base(parent, type, command, position)
+    {
+    }
+  }
+}
