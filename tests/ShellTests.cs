@@ -1,0 +1,69 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Xml;
+using Devart.Shell;
+using Xunit;
+
+namespace Tests
+{
+  // The shell's own classes as the program joins them (options, services), without a window.
+  public class ShellTests
+  {
+    static object Create(string typeName)
+    {
+      return Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType(typeName, true), true);
+    }
+
+    static void Set(object o, string property, object value)
+    {
+      o.GetType().GetProperty(property).SetValue(o, value);
+    }
+
+    static object Get(object o, string property)
+    {
+      return o.GetType().GetProperty(property).GetValue(o);
+    }
+
+    [Fact]
+    public void AChangedOptionIsKeptAcrossSaveAndLoadAndThePasswordIsNotStoredAsItIs()
+    {
+      // The option service resets a group to its defaults before it reads stored values (OptionsService.LoadGroup).
+      var mail = (IOptionGroup)Create("Devart.Shell.MailOptionGroup");
+      mail.SetDefaults();
+      Set(mail, "SmtpServer", "smtp.example.test");
+      Set(mail, "SmtpPort", 587);
+      Set(mail, "SmtpAuthenticationPassword", "secret word");
+
+      var text = new StringBuilder();
+      using (XmlWriter writer = XmlWriter.Create(text))
+        mail.Save(writer);
+
+      var restored = (IOptionGroup)Create("Devart.Shell.MailOptionGroup");
+      restored.SetDefaults();
+      Assert.Equal(25, Get(restored, "SmtpPort"));
+      using (XmlReader reader = XmlReader.Create(new StringReader(text.ToString())))
+      {
+        reader.MoveToContent();
+        restored.Load(reader);
+      }
+
+      Assert.Equal("smtp.example.test", Get(restored, "SmtpServer"));
+      Assert.Equal(587, Get(restored, "SmtpPort"));
+      Assert.Equal("secret word", Get(restored, "SmtpAuthenticationPassword"));
+      Assert.DoesNotContain("secret word", text.ToString());
+    }
+
+    [Fact]
+    public void AServiceRegisteredAsTheShellDoesIsCreatedOnceAndFoundByItsInterface()
+    {
+      // ShellBase.RegisterCoreServices: ServiceManager.RegisterService<IFeaturesService, FeaturesService>().
+      Type features = typeof(IOptionGroup).Assembly.GetType("Devart.Shell.FeaturesService", true);
+      typeof(ServiceManager).GetMethod("RegisterService", Type.EmptyTypes).MakeGenericMethod(typeof(IFeaturesService), features).Invoke(null, null);
+
+      IFeaturesService first = ServiceManager.GetService<IFeaturesService>();
+      Assert.IsType(features, first);
+      Assert.Same(first, ServiceManager.GetService<IFeaturesService>());
+    }
+  }
+}
