@@ -127,7 +127,7 @@ namespace Devart.Shell
     protected override RepositoryItemComboBox CreateRepositoryItem(CommandBarControlType controlType)
     {
       // Keeps a typed reference so item and image operations need no casts later.
-      imageComboBox = new RepositoryItemImageComboBox();
+      imageComboBox = new RepositoryItemImageComboBoxEx();
       return imageComboBox;
     }
 

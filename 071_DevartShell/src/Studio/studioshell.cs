@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using TraceLevel = System.Diagnostics.TraceLevel;
 using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;

@@ -7,7 +7,7 @@ namespace CodeEditorUi
 	/// Gives a description one back colour read from the font and colour settings and applies it to
 	/// every visible annotation.
 	/// </summary>
-	internal abstract class AnnotationColorBase : ScrollAnnotationDescription
+	internal abstract class AnnotationColorBase : ScrollAnnotationVisual
 	{
 		private System.Drawing.Color BackColor { get; set; }
 

@@ -12,7 +12,7 @@ namespace CodeEditorUi
     /// Keeps one scroll-bar annotation per changed or conflicting line, with the line's
     /// RetryCounter as the annotation's data and the line index as its position.
     /// </summary>
-    internal class LineChangeAnnotationProvider : RecyclingScrollAnnotationHighlighter
+    internal class LineChangeAnnotationProvider : ScrollAnnotationVisual
     {
         private readonly AnnotationCategory annotationId = AnnotationCategory.ShowChanges;
         private readonly string regionKeyText = "ShowChanges";

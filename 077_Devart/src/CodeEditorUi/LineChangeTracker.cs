@@ -213,7 +213,7 @@ namespace CodeEditorUi
         {
 		    if( _changes.Count - index < lines)
 		    {
-		        ServiceManager.Analytics?.Track(new LineChangeException(key, index, lines, _changes), new BoolGuidPair<bool, Guid>(false, default(Guid)));
+		        ServiceManager.Analytics?.Track(new LineChangeException(key, index, lines, _changes), new Devart.Shell.Studio.Pair<bool, Guid>(false, default(Guid)));
 		    }
 			var restoreData = _changes.GetRange(index, lines);
 			_changes.RemoveRange(index, lines);

@@ -12,16 +12,16 @@ namespace CodeEditorUi
     internal static class AnnotationExtensions
     {
         /// <exception cref="ArgumentNullException"/>
-        public static RecyclingScrollAnnotationHighlighter GetDescription(this ScrollAnnotation annotation)
+        public static ScrollAnnotationVisual GetDescription(this ScrollAnnotation annotation)
         {
             Argument.VerifyNotNull(annotation, nameof(annotation));
 
             // Yields null when the tag is empty or holds some other type, rather than throwing.
-            return annotation.Tag as RecyclingScrollAnnotationHighlighter;
+            return annotation.Tag as ScrollAnnotationVisual;
         }
 
         /// <exception cref="ArgumentNullException"/>
-        public static bool IsDescriptionOf(this ScrollAnnotation annotation, RecyclingScrollAnnotationHighlighter description)
+        public static bool IsDescriptionOf(this ScrollAnnotation annotation, ScrollAnnotationVisual description)
         {
             Argument.VerifyNotNull(annotation, nameof(annotation));
             Argument.VerifyNotNull(description, nameof(description));
@@ -32,7 +32,7 @@ namespace CodeEditorUi
         }
 
         /// <exception cref="ArgumentNullException"/>
-        public static bool HasSameKind(this ScrollAnnotation annotation, RecyclingScrollAnnotationHighlighter description)
+        public static bool HasSameKind(this ScrollAnnotation annotation, ScrollAnnotationVisual description)
         {
             Argument.VerifyNotNull(description, nameof(description));
 
@@ -43,7 +43,7 @@ namespace CodeEditorUi
 
         /// <exception cref="ArgumentNullException"/>
         /// <exception cref="InvalidOperationException">The description is assigned to the annotation.</exception>
-        public static void SetDescription(this ScrollAnnotation annotation, RecyclingScrollAnnotationHighlighter description)
+        public static void SetDescription(this ScrollAnnotation annotation, ScrollAnnotationVisual description)
         {
             Argument.VerifyNotNull(annotation, nameof(annotation));
             Argument.VerifyNotNull(description, nameof(description));

@@ -106,7 +106,7 @@ namespace CodeEditorUi {
 			SetEnabled(scrollBarOptions.GetValue<bool>("ShowAnnotationOverVerticalScrollBar") &&	scrollBarOptions.GetValue<bool>(GetOptionKey()));
 		}
 
-		public virtual void RegisterTextOptions(ScrollAnnotationData data, IOptionGroup optionGroup) {
+		public virtual void ApplyTextOptions(ScrollAnnotationData data, IOptionGroup optionGroup) {
 			Argument.VerifyNotNull(data, "data");
 			Argument.VerifyNotNull(optionGroup, "textOptions");
 		}

@@ -97,6 +97,12 @@ namespace DevExpress.Skins
 
     public SkinBorder Border { get; } = new SkinBorder();
 
+    /// <summary>The element's picture (none by default: the element is drawn with its colours and border).</summary>
+    public SkinImage Image { get; } = new SkinImage();
+
+    /// <summary>How far the element's content keeps from its edges.</summary>
+    public SkinPaddingEdges ContentMargins { get; set; } = new SkinPaddingEdges(1);
+
     /// <summary>The element's default appearance: its colours.</summary>
     public DevExpress.Utils.AppearanceDefault GetAppearanceDefault()
     {

@@ -71,7 +71,7 @@ namespace DevExpress.XtraEditors
     {
     }
 
-    public void CancelPopup()
+    public virtual void CancelPopup()
     {
       ClosePopup();
     }

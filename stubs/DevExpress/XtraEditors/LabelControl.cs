@@ -1,4 +1,6 @@
-// Stand-in for the DevExpress.XtraEditors LabelControl: a Label with appearance, auto-size modes, a line and simple HTML text with links.
+// Stand-in for the DevExpress.XtraEditors LabelControl: a Label with appearance, auto-size modes, a line and simple HTML text with links,
+// an image beside the text (Appearance.Image, AppearanceHovered.Image under the pointer, placed by ImageAlignToText; its bounds in
+// ViewInfo) and a tool tip that GetToolTipInfo answers for the pointer's position.
 using System;
 using System.Drawing;
 using System.Text.RegularExpressions;
@@ -62,10 +64,102 @@ namespace DevExpress.XtraEditors
 
     public event HyperlinkClickEventHandler HyperlinkClick;
 
+    private readonly LabelControlViewInfo viewInfo = new LabelControlViewInfo();
+    private ToolTip toolTipWindow;
+    private string shownToolTip;
+    private bool hovered;
+
     public LabelControl()
     {
       AutoSize = true;
       appearance.Changed += delegate { ApplyAppearance(); };
+      DevExpress.LookAndFeel.UserLookAndFeel.Default.StyleChanged += OnDefaultStyleChanged;
+    }
+
+    public LabelControlViewInfo ViewInfo
+    {
+      get { return viewInfo; }
+    }
+
+    public string ToolTip { get; set; }
+
+    private void OnDefaultStyleChanged(object sender, EventArgs e)
+    {
+      OnLookAndFeelChanged(sender, e);
+    }
+
+    protected virtual void OnLookAndFeelChanged(object sender, EventArgs e)
+    {
+      Invalidate();
+    }
+
+    /// <summary>The tool tip for a point of the control: the ToolTip text, none without one.</summary>
+    protected virtual ToolTipControlInfo GetToolTipInfo(Point point)
+    {
+      return string.IsNullOrEmpty(ToolTip) ? null : new ToolTipControlInfo(this, ToolTip);
+    }
+
+    private Image CurrentImage
+    {
+      get { return hovered && appearanceHovered.Image != null ? appearanceHovered.Image : appearance.Image; }
+    }
+
+    /// <summary>Places the image beside the text as ImageAlignToText says (none: at the left, centred).</summary>
+    private void CalcImageBounds()
+    {
+      Image image = CurrentImage;
+      if (image == null)
+      {
+        viewInfo.ImageBounds = Rectangle.Empty;
+        return;
+      }
+      Size text = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font);
+      Size size = image.Size;
+      Rectangle client = ClientRectangle;
+      int x;
+      int y;
+      string align = ImageAlignToText.ToString();
+      if (align.StartsWith("Right"))
+        x = Math.Min(client.Right - size.Width, client.Left + text.Width + 2);
+      else if (align.StartsWith("Top") || align.StartsWith("Bottom"))
+        x = align.EndsWith("Left") ? client.Left : align.EndsWith("Right") ? client.Right - size.Width : client.Left + (client.Width - size.Width) / 2;
+      else
+        x = client.Left;
+      if (align.StartsWith("Top"))
+        y = client.Top;
+      else if (align.StartsWith("Bottom"))
+        y = client.Bottom - size.Height;
+      else
+        y = align.EndsWith("Top") ? client.Top : align.EndsWith("Bottom") ? client.Bottom - size.Height : client.Top + (client.Height - size.Height) / 2;
+      viewInfo.ImageBounds = new Rectangle(new Point(x, y), size);
+    }
+
+    protected override void OnMouseEnter(EventArgs e)
+    {
+      base.OnMouseEnter(e);
+      hovered = true;
+      Invalidate();
+    }
+
+    protected override void OnMouseLeave(EventArgs e)
+    {
+      base.OnMouseLeave(e);
+      hovered = false;
+      shownToolTip = null;
+      if (toolTipWindow != null)
+        toolTipWindow.Hide(this);
+      Invalidate();
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing)
+      {
+        DevExpress.LookAndFeel.UserLookAndFeel.Default.StyleChanged -= OnDefaultStyleChanged;
+        if (toolTipWindow != null)
+          toolTipWindow.Dispose();
+      }
+      base.Dispose(disposing);
     }
 
     public AppearanceObject Appearance
@@ -191,6 +285,9 @@ namespace DevExpress.XtraEditors
         Color color = Enabled ? ForeColor : SystemColors.GrayText;
         TextRenderer.DrawText(e.Graphics, DisplayText, Font, ClientRectangle, color, flags);
       }
+      CalcImageBounds();
+      if (CurrentImage != null)
+        e.Graphics.DrawImage(CurrentImage, viewInfo.ImageBounds);
       if (lineVisible)
       {
         Size text = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font);
@@ -218,9 +315,27 @@ namespace DevExpress.XtraEditors
     protected override void OnMouseMove(MouseEventArgs e)
     {
       base.OnMouseMove(e);
+      CalcImageBounds();
+      ToolTipControlInfo info = GetToolTipInfo(e.Location);
+      string text = info == null ? null : info.Text;
+      if (text != shownToolTip)
+      {
+        shownToolTip = text;
+        if (toolTipWindow == null)
+          toolTipWindow = new ToolTip();
+        if (string.IsNullOrEmpty(text))
+          toolTipWindow.Hide(this);
+        else
+          toolTipWindow.Show(text, this, e.X, e.Y + SystemInformation.CursorSize.Height / 2);
+      }
       if (allowHtmlString && HrefTag.IsMatch(Text ?? string.Empty))
         Cursor = Cursors.Hand;
     }
+  }
+
+  public class LabelControlViewInfo
+  {
+    public Rectangle ImageBounds { get; set; }
   }
 
   public class HyperlinkLabelControl : LabelControl

@@ -144,6 +144,194 @@ namespace Devart.Common
       public string szTypeName;
     }
 
+    /// <summary>
+    /// The SHAutoComplete options of an edit control: what it suggests, and whether suggestions
+    /// are forced on or off.
+    /// </summary>
+    [Flags]
+    public enum AutoCompleteListFlags : uint
+    {
+      SHACF_FILESYSTEM = 0x00000001,
+      SHACF_FILESYS_DIRS = 0x00000020,
+      SHACF_AUTOSUGGEST_FORCE_ON = 0x10000000,
+      SHACF_AUTOSUGGEST_FORCE_OFF = 0x20000000
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct POINT
+    {
+      public int x;
+      public int y;
+    }
+
+    /// <summary>
+    /// The parts of a combo box (its edit, button and list windows and rectangles).
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct COMBOBOXINFO
+    {
+      public int cbSize;
+      public RECT rcItem;
+      public RECT rcButton;
+      public int stateButton;
+      public IntPtr hwndCombo;
+      public IntPtr hwndEdit;
+      public IntPtr hwndList;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct PAINTSTRUCT
+    {
+      public IntPtr hdc;
+      public bool fErase;
+      public RECT rcPaint;
+      public bool fRestore;
+      public bool fIncUpdate;
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 32)]
+      public byte[] rgbReserved;
+    }
+
+    /// <summary>
+    /// A menu item's type, state, id, submenu and bitmaps (GetMenuItemInfo); fMask names the
+    /// fields asked for.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct MENUITEMINFO
+    {
+      public int cbSize;
+      public int fMask;
+      public int fType;
+      public int fState;
+      public int wID;
+      public IntPtr hSubMenu;
+      public IntPtr hbmpChecked;
+      public IntPtr hbmpUnchecked;
+      public IntPtr dwItemData;
+      public IntPtr dwTypeData;
+      public int cch;
+      public IntPtr hbmpItem;
+    }
+
+    /// <summary>
+    /// A bitmap's size, format and bits (GetObject).
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct BITMAP
+    {
+      public int bmType;
+      public int bmWidth;
+      public int bmHeight;
+      public int bmWidthBytes;
+      public short bmPlanes;
+      public short bmBitsPixel;
+      public IntPtr bmBits;
+    }
+
+    /// <summary>
+    /// The command of a shell context menu to run, with its folder and the keys held down; the
+    /// ANSI and Unicode fields are both filled.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct CMINVOKECOMMANDINFOEX
+    {
+      public int cbSize;
+      public int fMask;
+      public IntPtr hwnd;
+      public IntPtr lpVerb;
+      [MarshalAs(UnmanagedType.LPStr)]
+      public string lpParameters;
+      [MarshalAs(UnmanagedType.LPStr)]
+      public string lpDirectory;
+      public int nShow;
+      public int dwHotKey;
+      public IntPtr hIcon;
+      [MarshalAs(UnmanagedType.LPStr)]
+      public string lpTitle;
+      public IntPtr lpVerbW;
+      [MarshalAs(UnmanagedType.LPWStr)]
+      public string lpParametersW;
+      [MarshalAs(UnmanagedType.LPWStr)]
+      public string lpDirectoryW;
+      [MarshalAs(UnmanagedType.LPWStr)]
+      public string lpTitleW;
+      public POINT ptInvoke;
+    }
+
+    /// <summary>
+    /// What GetFileInformationByHandle tells of an open file or folder.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct BY_HANDLE_FILE_INFORMATION
+    {
+      public uint FileAttributes;
+      public System.Runtime.InteropServices.ComTypes.FILETIME CreationTime;
+      public System.Runtime.InteropServices.ComTypes.FILETIME LastAccessTime;
+      public System.Runtime.InteropServices.ComTypes.FILETIME LastWriteTime;
+      public uint VolumeSerialNumber;
+      public uint FileSizeHigh;
+      public uint FileSizeLow;
+      public uint NumberOfLinks;
+      public uint FileIndexHigh;
+      public uint FileIndexLow;
+    }
+
+    /// <summary>
+    /// One directory entry as FindFirstFile fills it in, passed by reference as a structure
+    /// (Devart.Common.WIN32_FIND_DATA is the class form).
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct WIN32_FIND_DATA
+    {
+      public uint dwFileAttributes;
+      public System.Runtime.InteropServices.ComTypes.FILETIME ftCreationTime;
+      public System.Runtime.InteropServices.ComTypes.FILETIME ftLastAccessTime;
+      public System.Runtime.InteropServices.ComTypes.FILETIME ftLastWriteTime;
+      public uint nFileSizeHigh;
+      public uint nFileSizeLow;
+      public uint dwReserved0;
+      public uint dwReserved1;
+      [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
+      public string cFileName;
+      [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 14)]
+      public string cAlternateFileName;
+    }
+
+    /// <summary>
+    /// A logical font (LOGFONT): what EnumFontFamiliesEx is asked for (charset, pitch, face).
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct LogFont
+    {
+      public int lfHeight;
+      public int lfWidth;
+      public int lfEscapement;
+      public int lfOrientation;
+      public int lfWeight;
+      public byte lfItalic;
+      public byte lfUnderline;
+      public byte lfStrikeOut;
+      public byte lfCharSet;
+      public byte lfOutPrecision;
+      public byte lfClipPrecision;
+      public byte lfQuality;
+      public byte lfPitchAndFamily;
+      [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+      public string lfFaceName;
+    }
+
+    /// <summary>
+    /// A font that EnumFontFamiliesEx found: its logical font, full name and style.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public struct ENUMLOGFONT
+    {
+      public LogFont elfLogFont;
+      [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]
+      public string elfFullName;
+      [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+      public string elfStyle;
+    }
+
     [DllImport("gdi32.dll", CharSet = CharSet.Unicode)]
     public static extern IntPtr CreateDC(string lpszDriver, string lpszDevice, string lpszOutput, IntPtr lpInitData);
 

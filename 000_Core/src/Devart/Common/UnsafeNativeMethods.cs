@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
+using Microsoft.Win32.SafeHandles;
 
 namespace Devart.Common
 {
@@ -313,5 +314,167 @@ namespace Devart.Common
 
     [DllImport("user32.dll", EntryPoint = "CallWindowProcA")]
     public static extern int CallWindowProcA(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+    /// <summary>
+    /// The desktop's and a folder's shell namespace (IShellFolder), in the order of its vtable.
+    /// </summary>
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [Guid("000214E6-0000-0000-C000-000000000046")]
+    public interface IShellFolder
+    {
+      [PreserveSig]
+      int ParseDisplayName(IntPtr hwnd, IntPtr pbc, [MarshalAs(UnmanagedType.LPWStr)] string pszDisplayName, ref uint pchEaten, ref IntPtr ppidl, ref int pdwAttributes);
+
+      [PreserveSig]
+      int EnumObjects(IntPtr hwnd, int grfFlags, ref IntPtr ppenumIDList);
+
+      [PreserveSig]
+      int BindToObject(IntPtr pidl, IntPtr pbc, ref Guid riid, ref IntPtr ppv);
+
+      [PreserveSig]
+      int BindToStorage(IntPtr pidl, IntPtr pbc, ref Guid riid, ref IntPtr ppv);
+
+      [PreserveSig]
+      int CompareIDs(IntPtr lParam, IntPtr pidl1, IntPtr pidl2);
+
+      [PreserveSig]
+      int CreateViewObject(IntPtr hwndOwner, ref Guid riid, ref IntPtr ppv);
+
+      [PreserveSig]
+      int GetAttributesOf(uint cidl, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)] IntPtr[] apidl, ref uint rgfInOut);
+
+      [PreserveSig]
+      int GetUIObjectOf(IntPtr hwndOwner, uint cidl, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] IntPtr[] apidl, ref Guid riid, IntPtr rgfReserved, ref IntPtr ppv);
+
+      [PreserveSig]
+      int GetDisplayNameOf(IntPtr pidl, uint uFlags, IntPtr pName);
+
+      [PreserveSig]
+      int SetNameOf(IntPtr hwnd, IntPtr pidl, [MarshalAs(UnmanagedType.LPWStr)] string pszName, uint uFlags, ref IntPtr ppidlOut);
+    }
+
+    /// <summary>
+    /// A shell context menu (IContextMenu): fills a menu with its commands and runs one.
+    /// </summary>
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [Guid("000214E4-0000-0000-C000-000000000046")]
+    public interface IContextMenu
+    {
+      [PreserveSig]
+      int QueryContextMenu(IntPtr hmenu, uint iMenu, uint idCmdFirst, uint idCmdLast, uint uFlags);
+
+      [PreserveSig]
+      int InvokeCommand(ref NativeMethods.CMINVOKECOMMANDINFOEX info);
+
+      [PreserveSig]
+      int GetCommandString(UIntPtr idcmd, uint uflags, IntPtr reserved, [MarshalAs(UnmanagedType.LPStr)] StringBuilder commandstring, int cch);
+    }
+
+    /// <summary>
+    /// IContextMenu2: IContextMenu's methods (redeclared, as COM interop needs) and the handling
+    /// of the menu messages for owner-drawn and on-demand submenus.
+    /// </summary>
+    [ComImport]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    [Guid("000214F4-0000-0000-C000-000000000046")]
+    public interface IContextMenu2
+    {
+      [PreserveSig]
+      int QueryContextMenu(IntPtr hmenu, uint iMenu, uint idCmdFirst, uint idCmdLast, uint uFlags);
+
+      [PreserveSig]
+      int InvokeCommand(ref NativeMethods.CMINVOKECOMMANDINFOEX info);
+
+      [PreserveSig]
+      int GetCommandString(UIntPtr idcmd, uint uflags, IntPtr reserved, [MarshalAs(UnmanagedType.LPStr)] StringBuilder commandstring, int cch);
+
+      [PreserveSig]
+      int HandleMenuMsg(uint uMsg, IntPtr wParam, IntPtr lParam);
+    }
+
+    [DllImport("user32.dll", CharSet = CharSet.Auto)]
+    public static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+    [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+    public static extern IntPtr FindWindowEx(IntPtr hwndParent, IntPtr hwndChildAfter, string lpszClass, string lpszWindow);
+
+    [DllImport("user32.dll")]
+    public static extern bool EnumWindows(EnumWindowsCallback2 callback, ref object data);
+
+    [DllImport("user32.dll")]
+    public static extern uint GetWindowThreadProcessId(IntPtr hWnd, out uint processId);
+
+    [DllImport("kernel32.dll")]
+    public static extern uint GetCurrentProcessId();
+
+    [DllImport("user32.dll")]
+    public static extern bool GetComboBoxInfo(IntPtr hWnd, ref NativeMethods.COMBOBOXINFO info);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr BeginPaint(IntPtr hWnd, ref NativeMethods.PAINTSTRUCT paintStruct);
+
+    [DllImport("user32.dll")]
+    public static extern bool EndPaint(IntPtr hWnd, ref NativeMethods.PAINTSTRUCT paintStruct);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr CreatePopupMenu();
+
+    [DllImport("user32.dll")]
+    public static extern bool DestroyMenu(IntPtr hMenu);
+
+    [DllImport("user32.dll")]
+    public static extern int GetMenuItemCount(IntPtr hMenu);
+
+    [DllImport("user32.dll")]
+    public static extern int GetMenuItemID(IntPtr hMenu, int position);
+
+    [DllImport("user32.dll", CharSet = CharSet.Unicode, EntryPoint = "GetMenuStringW")]
+    public static extern int GetMenuString(IntPtr hMenu, int item, StringBuilder text, int maxCount, uint flags);
+
+    [DllImport("user32.dll")]
+    public static extern uint GetMenuState(IntPtr hMenu, int item, uint flags);
+
+    [DllImport("user32.dll")]
+    public static extern IntPtr GetSubMenu(IntPtr hMenu, int position);
+
+    [DllImport("user32.dll", CharSet = CharSet.Unicode, EntryPoint = "GetMenuItemInfoW")]
+    public static extern bool GetMenuItemInfo(IntPtr hMenu, int item, bool byPosition, ref NativeMethods.MENUITEMINFO info);
+
+    [DllImport("gdi32.dll", EntryPoint = "GetObjectW")]
+    public static extern int GetObject(IntPtr hObject, int size, ref NativeMethods.BITMAP bitmap);
+
+    [DllImport("shell32.dll")]
+    public static extern int SHGetDesktopFolder(ref IntPtr ppshf);
+
+    [DllImport("shlwapi.dll", CharSet = CharSet.Unicode, EntryPoint = "StrRetToBufW")]
+    public static extern int StrRetToBuf(IntPtr pstr, IntPtr pidl, StringBuilder buffer, int size);
+
+    [DllImport("shlwapi.dll")]
+    public static extern int SHAutoComplete(IntPtr hwndEdit, uint flags);
+
+    [DllImport("hhctrl.ocx", CharSet = CharSet.Unicode, EntryPoint = "HtmlHelpW")]
+    public static extern IntPtr HtmlHelp(HandleRef hwndCaller, string file, int command, int data);
+
+    [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "CreateFileW")]
+    public static extern SafeFileHandle CreateFile(string fileName, uint desiredAccess, uint shareMode, IntPtr securityAttributes, uint creationDisposition, uint flagsAndAttributes, IntPtr templateFile);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool GetFileInformationByHandle(SafeFileHandle file, ref NativeMethods.BY_HANDLE_FILE_INFORMATION info);
+
+    [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true, EntryPoint = "FindFirstFileW")]
+    public static extern IntPtr FindFirstFile(string fileName, ref NativeMethods.WIN32_FIND_DATA findData);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern bool FindClose(IntPtr findFile);
+
+    /// <summary>
+    /// The callback of EnumFontFamiliesEx, called once a font; answering 0 stops the enumeration.
+    /// </summary>
+    public delegate int FONTENUMPROC(ref NativeMethods.ENUMLOGFONT lpelf, IntPtr lpntm, int fontType, IntPtr lParam);
+
+    [DllImport("gdi32.dll", CharSet = CharSet.Unicode, EntryPoint = "EnumFontFamiliesExW")]
+    public static extern int EnumFontFamiliesEx(IntPtr hdc, ref NativeMethods.LogFont logFont, FONTENUMPROC callback, int lParam, int flags);
   }
 }

@@ -26,7 +26,7 @@ namespace Devart.Shell.Compare
         {
             this.executedThreads = executedThreads;
             msgBox = new CustomMessageBox();
-            msgBox.Initialize(message, title, Resources.Loader, CustomMessageBoxButtons.Cancel,
+            msgBox.Initialize(message, title, global::Resources.Loader, CustomMessageBoxButtons.Cancel,
                 CustomMessageBoxButtons.Cancel, false, 350);
         }
 

@@ -11,6 +11,7 @@ namespace App.Hosting
 	using Devart.Common;
 	using Devart.ComponentModel.Extensions;
 	using Devart.Shell;
+	using TextSpan = Devart.Shell.TextSpan;
 	using Devart.Shell.Common;
 	using Devart.Shell.Common.FindReplace.Engines;
 	using Devart.Shell.Common.FindReplace.Providers;

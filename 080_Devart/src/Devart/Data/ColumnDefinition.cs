@@ -6,7 +6,7 @@ using System.IO;
 namespace Devart.Data
 {
 	[DebuggerDisplay("{Name} ({DbType})")]
-	internal class ColumnDefinition : ColumnMetadata, ISerializable
+	internal partial class ColumnDefinition : ColumnMetadata, ISerializable
 	{
 		/// <summary>
 		/// One zero-length array is shared by all instances, so Columns is never null after

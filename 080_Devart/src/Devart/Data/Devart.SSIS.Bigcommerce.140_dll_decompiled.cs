@@ -102,7 +102,7 @@ namespace Devart.Data
         void Write(BinaryWriter binaryWriter);
     }
 
-    internal interface ISchemaProvider : ISerializable
+    internal partial interface ISchemaProvider : ISerializable
     {
         bool HasTable(string name);
 
@@ -260,7 +260,7 @@ namespace Devart.Data.Bigcommerce
         /// throwOnError defaults to true, so failures are raised unless the caller asks for
         /// otherwise.
         /// </summary>
-        Newtonsoft.Json.Linq.k GetJson(string resource, bool throwOnError = true);
+        Newtonsoft.Json.Linq.JToken GetJson(string resource, bool throwOnError = true);
 
         object GetValue(string resource, string name);
 

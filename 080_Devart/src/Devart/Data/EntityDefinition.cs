@@ -13,7 +13,7 @@ namespace Devart.Data
   /// because keys are stored upper-cased.
   /// </summary>
   [DebuggerDisplay("{Name} ({fields.Count} fields)")]
-  internal class EntityDefinition : ISchemaProvider, ISerializable
+  internal partial class EntityDefinition : ISchemaProvider, ISerializable
   {
     internal EntityDefinition(SchemaObjectCache dataContext)
     {

@@ -4,7 +4,7 @@ using System.IO;
 namespace Devart.Data
 {
   [DebuggerDisplay("{Name}: {Object.Name}.{Field.Name} - {RelatedObject}.{RelatedField}")]
-  internal sealed class ForeignKeyInfo : IKey, ISerializable
+  internal sealed partial class ForeignKeyInfo : IKey, ISerializable
   {
     private string suffix;
     private ISchemaProvider parentTable;

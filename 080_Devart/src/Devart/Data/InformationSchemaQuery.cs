@@ -112,7 +112,7 @@ namespace Devart.Data
 							db = from dr in g().Parameters.GetNames()
 								 where !dr.Hidden
 								 select dr;
-						return new b3(BuildTableRows(db.ToArray()), ResultMapping(), 0);
+						return new JsonTokenArrayCursor(BuildTableRows(db.ToArray()), ResultMapping(), 0);
 					case "SYS_COLUMNS":
 						IEnumerable<ColumnMetadata> df;
 						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
@@ -133,7 +133,7 @@ namespace Devart.Data
 							df = (from dg in df
 								  where dg.Name == cw
 								  select dg);
-						return new b3(BuildColumnRows(df.ToArray()), ResultMapping(), 0);
+						return new JsonTokenArrayCursor(BuildColumnRows(df.ToArray()), ResultMapping(), 0);
 					case "SYS_TABLE_CONSTRAINTS":
 						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
 							db = new ISchemaProvider[1] { g().Parameters.GetColumn(cw) };
@@ -156,7 +156,7 @@ namespace Devart.Data
 								dm = 2;
 							else if ( cw == "FOREIGN KEY" )
 								dm = 3;
-						return new b3(BuildTableConstraintRows(db.ToArray(), dl, dm), ResultMapping(), 0);
+						return new JsonTokenArrayCursor(BuildTableConstraintRows(db.ToArray(), dl, dm), ResultMapping(), 0);
 					case "SYS_REFERENTIAL_CONSTRAINTS":
 						if ( A_0.TryGetValue("OBJECT", out cw) )
 							db = new ISchemaProvider[1] { g().Parameters.GetColumn(cw) };
@@ -171,7 +171,7 @@ namespace Devart.Data
 							ds = cw;
 						if ( A_0.TryGetValue("RELATED_OBJECT", out cw) )
 							dt = cw;
-						return new b3(BuildReferentialConstraintRows(db.ToArray(), dr1, ds, dt), ResultMapping(), 0);
+						return new JsonTokenArrayCursor(BuildReferentialConstraintRows(db.ToArray(), dr1, ds, dt), ResultMapping(), 0);
 					case "SYS_KEY_COLUMN_USAGE":
 						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
 						{
@@ -186,7 +186,7 @@ namespace Devart.Data
 						string dy = "";
 						if ( A_0.TryGetValue("CONSTRAINT_NAME", out cw) )
 							dy = cw;
-						return new b3(BuildKeyColumnUsageRows(db.ToArray(), dy), ResultMapping(), 0);
+						return new JsonTokenArrayCursor(BuildKeyColumnUsageRows(db.ToArray(), dy), ResultMapping(), 0);
 					}
 				}
 				throw new InvalidOperationException(string.Format("Unsupported information schema object '{0}'.", TargetTable().Name));

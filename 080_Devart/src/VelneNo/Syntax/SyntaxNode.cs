@@ -9,7 +9,7 @@ namespace VelneNo.Syntax
 	/// Node of the editor's syntax tree with child elements, tokens and marks. Each list is created
 	/// on first add; a null list and an empty list both mean none.
 	/// </summary>
-	internal class SyntaxNode : HighlightRun
+	internal partial class SyntaxNode : HighlightRun
 	{
 		private HighlightRun parent;
 		private int index;

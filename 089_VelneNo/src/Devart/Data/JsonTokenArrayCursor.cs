@@ -1,23 +1,23 @@
 namespace Devart.Data
 {
-        internal class JsonTokenArrayCursor : CursorBase
+        internal class JsonTokenArrayCursor : JsonDataReader
         {
-            internal JsonTokenArrayCursor(Newtonsoft.Json.Linq.n[] tokens, CursorContext context, int level = 0)
+            internal JsonTokenArrayCursor(Newtonsoft.Json.Linq.n[] tokens, ColumnInfoCollection context, int level = 0)
                 : base(context, level)
             {
-                epq = new Newtonsoft.Json.Linq.o((object[])tokens);
-                eps = tokens.Length;
+                _rows = new Newtonsoft.Json.Linq.o((object[])tokens);
+                rowCount = tokens.Length;
                 // -1 places the cursor before the first element.
-                ept = -1;
-                epu = false;
+                position = -1;
+                hasMorePages = false;
             }
     
             /// <summary>
             /// An empty token array reports no elements.
             /// </summary>
-            protected override bool HasElements()
+            protected override bool LoadNextPage()
             {
-                return (eps > 0);
+                return (rowCount > 0);
             }
         }
 }

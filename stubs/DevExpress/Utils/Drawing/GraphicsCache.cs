@@ -201,5 +201,26 @@ namespace DevExpress.Utils.Drawing
     public virtual void DrawObject(ObjectInfoArgs e)
     {
     }
+
+    /// <summary>The part of the object's bounds left for its content, measured with the graphics given.</summary>
+    public static Rectangle GetObjectClientRectangle(Graphics graphics, ObjectPainter painter, ObjectInfoArgs e)
+    {
+      GraphicsCache saved = e.Cache;
+      if (graphics != null && saved == null)
+        e.Cache = new GraphicsCache(graphics);
+      try
+      {
+        return painter == null ? e.Bounds : painter.GetObjectClientRectangle(e);
+      }
+      finally
+      {
+        e.Cache = saved;
+      }
+    }
+
+    public virtual Rectangle GetObjectClientRectangle(ObjectInfoArgs e)
+    {
+      return e.Bounds;
+    }
   }
 }

@@ -12,9 +12,9 @@ namespace Devart.Data.Rest
 	/// </summary>
 	internal class RestClient : RestClientBase
 	{
-		private static Func<string, Newtonsoft.Json.Linq.k> responseTokenParser;
+		private static Func<string, Newtonsoft.Json.Linq.JToken> responseTokenParser;
 
-		private static Func<string, Newtonsoft.Json.Linq.k> tokenParser;
+		private static Func<string, Newtonsoft.Json.Linq.JToken> tokenParser;
 
 		internal RestClient(IWebProxy proxy, bool firstFlag = false, bool secondFlag = false)
 			: base(proxy, firstFlag, secondFlag)
@@ -35,7 +35,7 @@ namespace Devart.Data.Rest
 			return this.ParseJsonObject(response, response.StatusCode != HttpStatusCode.OK);
 		}
 
-		public Newtonsoft.Json.Linq.k RequestJsonToken(string url, string method, string contentType, IRestRequestFilter filter = null)
+		public Newtonsoft.Json.Linq.JToken RequestJsonToken(string url, string method, string contentType, IRestRequestFilter filter = null)
 		{
 			using (HttpWebResponse httpWebResponse = this.SendRequest(url, method, null, contentType, null, filter))
 			{
@@ -127,7 +127,7 @@ namespace Devart.Data.Rest
 					if (result.ContentType != null && (result.ContentType.Contains("json") || result.ContentType.Contains("x-javascript")))
 					{
 						string s = this.ReadResponseText(result);
-						Newtonsoft.Json.Linq.k token = this.ParseJsonToken(s, false);
+						Newtonsoft.Json.Linq.JToken token = this.ParseJsonToken(s, false);
 						// A JSON-labelled body that fails to parse becomes the message text
 						// itself.
 						if (token == null && !string.IsNullOrEmpty(s))
@@ -179,27 +179,27 @@ namespace Devart.Data.Rest
 
 		public Newtonsoft.Json.Linq.o ParseJsonArray(HttpWebResponse response, bool throwOnError = true) => this.ParseResponse<Newtonsoft.Json.Linq.o>(response, throwOnError, Newtonsoft.Json.Linq.o.a);
 
-		public Newtonsoft.Json.Linq.k ParseResponseToken(HttpWebResponse response, bool throwOnError = true)
+		public Newtonsoft.Json.Linq.JToken ParseResponseToken(HttpWebResponse response, bool throwOnError = true)
 		{
 			// Lazily cached delegate; if two threads race, each assigns an equivalent delegate, so
 			// no harm follows.
 			if (responseTokenParser == null)
 			{
-				responseTokenParser = new Func<string, Newtonsoft.Json.Linq.k>(RestClient.ReadTokenFromResponse);
+				responseTokenParser = new Func<string, Newtonsoft.Json.Linq.JToken>(RestClient.ReadTokenFromResponse);
 			}
-			return this.ParseResponse<Newtonsoft.Json.Linq.k>(response, throwOnError, responseTokenParser);
+			return this.ParseResponse<Newtonsoft.Json.Linq.JToken>(response, throwOnError, responseTokenParser);
 		}
 
-		public Newtonsoft.Json.Linq.k ParseJsonToken(string text, bool throwOnError = true)
+		public Newtonsoft.Json.Linq.JToken ParseJsonToken(string text, bool throwOnError = true)
 		{
 			if (tokenParser == null)
 			{
-				tokenParser = new Func<string, Newtonsoft.Json.Linq.k>(RestClient.ReadToken);
+				tokenParser = new Func<string, Newtonsoft.Json.Linq.JToken>(RestClient.ReadToken);
 			}
-			return this.ParseResponse<Newtonsoft.Json.Linq.k>(text, throwOnError, tokenParser);
+			return this.ParseResponse<Newtonsoft.Json.Linq.JToken>(text, throwOnError, tokenParser);
 		}
 
-		private T ParseResponse<T>(HttpWebResponse response, bool throwOnError, Func<string, T> parser) where T : Newtonsoft.Json.Linq.k
+		private T ParseResponse<T>(HttpWebResponse response, bool throwOnError, Func<string, T> parser) where T : Newtonsoft.Json.Linq.JToken
 		{
 			string text = this.ReadResponseText(response);
 			return ParseResponse<T>(text, throwOnError, parser);
@@ -209,7 +209,7 @@ namespace Devart.Data.Rest
 		/// Returns the parsed token, or default when the text is empty or does not parse. Format
 		/// errors are swallowed and throw only when throwOnError is set and the text is not empty.
 		/// </summary>
-		protected T ParseResponse<T>(string text, bool throwOnError, Func<string, T> parser) where T : Newtonsoft.Json.Linq.k
+		protected T ParseResponse<T>(string text, bool throwOnError, Func<string, T> parser) where T : Newtonsoft.Json.Linq.JToken
 		{
 			if (!string.IsNullOrEmpty(text))
 			{
@@ -236,7 +236,7 @@ namespace Devart.Data.Rest
 		/// Only an object or array at the top level yields a token; scalars and empty input give
 		/// null.
 		/// </summary>
-		private static Newtonsoft.Json.Linq.k ReadTokenFromResponse(string text)
+		private static Newtonsoft.Json.Linq.JToken ReadTokenFromResponse(string text)
 		{
 			using (Newtonsoft.Json.af reader = new Newtonsoft.Json.af(new StringReader(text)))
 			{
@@ -255,7 +255,7 @@ namespace Devart.Data.Rest
 			}
 		}
 
-		private static Newtonsoft.Json.Linq.k ReadToken(string text)
+		private static Newtonsoft.Json.Linq.JToken ReadToken(string text)
 		{
 			using (Newtonsoft.Json.af reader = new Newtonsoft.Json.af(new StringReader(text)))
 			{

@@ -218,7 +218,7 @@ namespace Devart.Shell.UI.Scrolling
 		/// Built anew on each enumeration over the same instances; the order is the order in which
 		/// options, styles and copies are applied.
 		/// </summary>
-		private IEnumerable<ScrollAnnotationDescription> Descriptions
+		private IEnumerable<ScrollAnnotationVisual> Descriptions
 		{
 			get
 			{
@@ -257,7 +257,7 @@ namespace Devart.Shell.UI.Scrolling
 			Current.Data.Clear();
 			ScrollAnnotationKind changes = ScrollAnnotationKind.None;
 
-			foreach (ScrollAnnotationDescription description in Descriptions)
+			foreach (ScrollAnnotationVisual description in Descriptions)
 			{
 				if (description.IsEnabled() && description.CopyAnnotations(other.Current, Current))
 				{

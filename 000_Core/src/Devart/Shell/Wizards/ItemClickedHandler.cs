@@ -1,0 +1,4 @@
+namespace Devart.Shell.Wizards
+{
+  internal delegate void ItemClickedHandler(object sender, int itemIndex);
+}

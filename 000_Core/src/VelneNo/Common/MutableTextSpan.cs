@@ -1,0 +1,111 @@
+using System.Drawing;
+
+namespace VelneNo.Common
+{
+  /// <summary>
+  /// A text range whose ends can be moved: the base of markers, tagged spans and the bounds of
+  /// syntax nodes and tokens.
+  /// </summary>
+  public class MutableTextSpan : CellRange
+  {
+    private Point start;
+    private Point end;
+
+    public MutableTextSpan()
+    {
+    }
+
+    public MutableTextSpan(Point start, Point end)
+    {
+      this.start = start;
+      this.end = end;
+    }
+
+    public MutableTextSpan(int startX, int startY, int endX, int endY)
+      : this(new Point(startX, startY), new Point(endX, endY))
+    {
+    }
+
+    public Point Start
+    {
+      get
+      {
+        return this.start;
+      }
+    }
+
+    public Point End
+    {
+      get
+      {
+        return this.end;
+      }
+    }
+
+    public Point LeftTop
+    {
+      get
+      {
+        return this.start;
+      }
+    }
+
+    public Point RightBottom
+    {
+      get
+      {
+        return this.end;
+      }
+    }
+
+    public Point bt()
+    {
+      return this.start;
+    }
+
+    public void bu(Point value)
+    {
+      this.start = value;
+    }
+
+    public Point bv()
+    {
+      return this.end;
+    }
+
+    public void bw(Point value)
+    {
+      this.end = value;
+    }
+
+    public bool bz()
+    {
+      return this.start == this.end;
+    }
+
+    public Point GetStart()
+    {
+      return this.start;
+    }
+
+    public Point GetEnd()
+    {
+      return this.end;
+    }
+
+    public void SetLocation(Point value)
+    {
+      this.start = value;
+    }
+
+    public void SetRightBottom(Point value)
+    {
+      this.end = value;
+    }
+
+    public override string ToString()
+    {
+      return "(" + this.start.X + ", " + this.start.Y + ") - (" + this.end.X + ", " + this.end.Y + ")";
+    }
+  }
+}

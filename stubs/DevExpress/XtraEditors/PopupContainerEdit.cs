@@ -1,0 +1,216 @@
+// Stand-in for the DevExpress.XtraEditors PopupContainerEdit, its settings (RepositoryItemPopupContainerEdit) and the
+// PopupContainerControl it drops down: an editor whose popup shows a panel of the caller's, with OK and Close buttons
+// under it, in a WinForms drop-down below the editor. OK (ClosePopup) takes the popup form's ResultValue as the edit
+// value; Close (CancelPopup) keeps the old one.
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Popup;
+using DevExpress.XtraEditors.Repository;
+
+namespace DevExpress.XtraEditors
+{
+  [ToolboxItem(false)]
+  public class PopupContainerControl : PanelControl
+  {
+    /// <summary>The editor whose popup shows this panel now (null while no popup is open).</summary>
+    [Browsable(false)]
+    public PopupContainerEdit OwnerEdit { get; internal set; }
+  }
+
+  public class PopupContainerEdit : PopupBaseEdit
+  {
+    private bool popupOpen;
+
+    public PopupContainerEdit()
+    {
+      ButtonClick += delegate
+      {
+        if (popupOpen)
+          CancelPopup();
+        else
+          ShowPopup();
+      };
+    }
+
+    public new RepositoryItemPopupContainerEdit Properties
+    {
+      get { return (RepositoryItemPopupContainerEdit)base.Properties; }
+    }
+
+    protected override RepositoryItem CreateRepositoryItem()
+    {
+      return new RepositoryItemPopupContainerEdit();
+    }
+
+    protected override PopupBaseForm CreatePopupForm()
+    {
+      return new PopupContainerForm(this);
+    }
+
+    public override bool IsPopupOpen
+    {
+      get { return popupOpen; }
+    }
+
+    public override void ShowPopup()
+    {
+      if (popupOpen || Properties.PopupControl == null)
+        return;
+      CancelEventArgs query = new CancelEventArgs();
+      Properties.RaiseQueryPopUp(this, query);
+      if (query.Cancel)
+        return;
+      popupOpen = true;
+      Properties.PopupControl.OwnerEdit = this;
+      ((PopupContainerForm)PopupForm).ShowPopupForm();
+      Properties.RaisePopup(this, EventArgs.Empty);
+    }
+
+    public override void ClosePopup()
+    {
+      ClosePopup(true);
+    }
+
+    public override void CancelPopup()
+    {
+      ClosePopup(false);
+    }
+
+    private void ClosePopup(bool accept)
+    {
+      if (!popupOpen)
+        return;
+      PopupContainerForm form = (PopupContainerForm)PopupForm;
+      CloseUpEventArgs args = new CloseUpEventArgs(accept ? form.ResultValue : EditValue, accept);
+      popupOpen = false;
+      form.HidePopupForm();
+      if (Properties.PopupControl != null)
+        Properties.PopupControl.OwnerEdit = null;
+      Properties.RaiseCloseUp(this, args);
+      if (args.AcceptValue)
+        EditValue = args.Value;
+    }
+  }
+}
+
+namespace DevExpress.XtraEditors.Repository
+{
+  public class RepositoryItemPopupContainerEdit : RepositoryItemPopupBase
+  {
+    public PopupContainerControl PopupControl { get; set; }
+  }
+}
+
+namespace DevExpress.XtraEditors.Popup
+{
+  public enum BlobCloseButtonStyle
+  {
+    None,
+    Glyph,
+    Caption
+  }
+
+  /// <summary>
+  /// The popup of a PopupContainerEdit: the editor's PopupControl filling it and a row of buttons under it (OK when
+  /// fShowOkButton, Close unless fCloseButtonStyle is None), shown in a ToolStripDropDown under the editor.
+  /// </summary>
+  public class PopupContainerForm : PopupBaseForm
+  {
+    protected bool fShowOkButton;
+    protected BlobCloseButtonStyle fCloseButtonStyle = BlobCloseButtonStyle.Glyph;
+    private readonly Panel buttonPanel;
+    private ToolStripDropDown dropDown;
+
+    public PopupContainerForm(PopupContainerEdit ownerEdit) : base(ownerEdit)
+    {
+      OkButton = new SimpleButton();
+      OkButton.Text = "OK";
+      OkButton.Click += delegate { OwnerEdit.ClosePopup(); };
+      CloseButton = new SimpleButton();
+      CloseButton.Text = "Close";
+      CloseButton.Click += delegate { OwnerEdit.CancelPopup(); };
+      buttonPanel = new Panel();
+      buttonPanel.Dock = DockStyle.Bottom;
+      buttonPanel.Height = OkButton.Height + 6;
+      buttonPanel.Controls.Add(OkButton);
+      buttonPanel.Controls.Add(CloseButton);
+      Controls.Add(buttonPanel);
+    }
+
+    public new PopupContainerEdit OwnerEdit
+    {
+      get { return (PopupContainerEdit)base.OwnerEdit; }
+    }
+
+    public PopupContainerControl PopupControl
+    {
+      get { return OwnerEdit.Properties.PopupControl; }
+    }
+
+    public SimpleButton OkButton { get; private set; }
+
+    public SimpleButton CloseButton { get; private set; }
+
+    /// <summary>The value the editor takes when the popup is closed with OK.</summary>
+    public virtual object ResultValue
+    {
+      get { return OwnerEdit.EditValue; }
+    }
+
+    /// <summary>Shows or hides the buttons as the fields say and lines them up at the right of the button row.</summary>
+    protected virtual void SetupButtons()
+    {
+      OkButton.Visible = fShowOkButton;
+      CloseButton.Visible = fCloseButtonStyle != BlobCloseButtonStyle.None;
+      buttonPanel.Visible = OkButton.Visible || CloseButton.Visible;
+      int right = buttonPanel.ClientSize.Width - 3;
+      foreach (SimpleButton button in new[] { CloseButton, OkButton })
+      {
+        if (!button.Visible)
+          continue;
+        button.Top = 3;
+        button.Left = right - button.Width;
+        button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+        right = button.Left - 3;
+      }
+    }
+
+    public virtual void ShowPopupForm()
+    {
+      PopupContainerControl popupControl = PopupControl;
+      if (popupControl.Parent != this)
+      {
+        popupControl.Dock = DockStyle.Fill;
+        Controls.Add(popupControl);
+        popupControl.BringToFront();
+      }
+      popupControl.Visible = true;
+      int width = Math.Max(Math.Max(popupControl.Width, OwnerEdit.Width), MinimumSize.Width);
+      int height = popupControl.Height + (fShowOkButton || fCloseButtonStyle != BlobCloseButtonStyle.None ? buttonPanel.Height : 0);
+      Size = new System.Drawing.Size(width, Math.Max(height, MinimumSize.Height));
+      SetupButtons();
+      Visible = true;
+      if (dropDown == null)
+      {
+        ToolStripControlHost host = new ToolStripControlHost(this);
+        host.Margin = Padding.Empty;
+        host.Padding = Padding.Empty;
+        host.AutoSize = false;
+        dropDown = new ToolStripDropDown();
+        dropDown.Padding = Padding.Empty;
+        dropDown.Items.Add(host);
+        dropDown.Closed += delegate { if (OwnerEdit.IsPopupOpen) OwnerEdit.CancelPopup(); };
+      }
+      ((ToolStripControlHost)dropDown.Items[0]).Size = Size;
+      dropDown.Show(OwnerEdit, new System.Drawing.Point(0, OwnerEdit.Height));
+    }
+
+    public virtual void HidePopupForm()
+    {
+      if (dropDown != null && dropDown.Visible)
+        dropDown.Close();
+    }
+  }
+}
