@@ -815,8 +815,8 @@ namespace VelneNo.Editor {
       set { this.Height = value; }
     }
 
-    void PaintSurface.set_Bounds(Rectangle pos) {
-      this.Bounds = pos;
+    Rectangle PaintSurface.Bounds {
+      set { this.Bounds = value; }
     }
 
     Rectangle PaintSurface.ClientRectangle {
@@ -836,12 +836,9 @@ namespace VelneNo.Editor {
       get { return IsHandleCreated; }
     }
 
-    void PaintSurface.add_Click(EventHandler value) {
-      this.Click += value;
-    }
-
-    void PaintSurface.remove_Click(EventHandler value) {
-      this.Click -= value;
+    event EventHandler PaintSurface.Click {
+      add { this.Click += value; }
+      remove { this.Click -= value; }
     }
   }
 }

@@ -127,7 +127,7 @@ namespace Devart.Data.Internal.Parser
 			if (token == null)
 				res = new TokenSpan(0, 0, 0, 0);
 			else if (token.TokenIndex == -1)
-				res = new TokenSpan(TokenStream.CurrentPosition(), TokenStream.CurrentPosition());
+				res = new TokenSpan(TokenStream.CurrentPosition, TokenStream.CurrentPosition);
 			else
 				res = ((SqlToken)token).GetTokenRange();
 			return res;
@@ -151,14 +151,14 @@ namespace Devart.Data.Internal.Parser
 		protected TextPosition GetStartPosition(Antlr.Runtime.IToken token)
 		{
 			if (token.TokenIndex == -1)
-				return TokenStream.CurrentPosition();
+				return TokenStream.CurrentPosition;
 			return ((SqlToken)token).GetTokenRange().GetStart();
 		}
 
 		protected TextPosition GetEndPosition(Antlr.Runtime.IToken token)
 		{
 			if (token.TokenIndex == -1)
-				return TokenStream.CurrentPosition();
+				return TokenStream.CurrentPosition;
 			return ((SqlToken)token).GetTokenRange().GetStop();
 		}
 
@@ -250,7 +250,7 @@ namespace Devart.Data.Internal.Parser
 		/// </summary>
 		public bool Parse(bool incompleteStatement) {
 			Reset(incompleteStatement);
-			while (!TokenStream.IsExhausted())
+			while (!TokenStream.IsExhausted)
 				ParseScript();
 			return true;
 		}
@@ -351,7 +351,7 @@ namespace Devart.Data.Internal.Parser
 				// At end of input the end is always pulled back one position, and at mark 0 it
 				// cannot go negative. Example: opened at 5, marked at 9, excluding the delimiter
 				// gives End 8 and tokens 5 through 8.
-				if (TokenStream.IsExhausted() && increment >= 0)
+				if (TokenStream.IsExhausted && increment >= 0)
 					increment = -1;
 				if (wt.End == 0 && increment < 0)
 					increment = 0;
