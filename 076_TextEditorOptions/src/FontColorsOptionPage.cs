@@ -238,9 +238,9 @@ namespace TextEditorOptions {
     }
 
     private void EnableControls(TextElement current) {
-      cbForeColor.Enabled = (current.EnabledControls & TextEditorOptionElementBase.ControlKinds.ForeColor) != 0;
-      cbBackColor.Enabled = (current.EnabledControls & TextEditorOptionElementBase.ControlKinds.BackColor) != 0;
-      chkBold.Enabled = chkItalic.Enabled = (current.EnabledControls & TextEditorOptionElementBase.ControlKinds.FontStyle) != 0;
+      cbForeColor.Enabled = (current.EnabledControls & TextElementControls.ForeColorArray) != 0;
+      cbBackColor.Enabled = (current.EnabledControls & TextElementControls.BackColorArray) != 0;
+      chkBold.Enabled = chkItalic.Enabled = (current.EnabledControls & TextElementControls.FontStyleArray) != 0;
     }
 
     private void FontListBoxDrawItem(object sender, ListBoxDrawItemEventArgs e) {
@@ -274,7 +274,7 @@ namespace TextEditorOptions {
       // The text is measured against the client width less 4 pixels and centered; a 200x40 client
       // holding a 120x16 sample gives a rectangle at (40,12).
       SizeF sampleSize = e.Graphics.MeasureString(lbFontSample.Text, lbFontSample.Font, lbFontSample.ClientSize.Width - 4);
-      PointF _rectPoint = ((SizeF)lbFontSample.ClientSize - sampleSize);
+      PointF _rectPoint = (PointF)((SizeF)lbFontSample.ClientSize - sampleSize);
       _rectPoint.X /= 2; 
       _rectPoint.Y /= 2;
       System.Drawing.Rectangle r = new System.Drawing.Rectangle((int)_rectPoint.X, (int)_rectPoint.Y, (int)sampleSize.Width, (int)sampleSize.Height);

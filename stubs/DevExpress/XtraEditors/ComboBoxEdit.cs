@@ -348,6 +348,9 @@ namespace DevExpress.XtraEditors
           Properties.RaiseDrawItem(this, args);
           if (args.Handled)
             return;
+          // A font the handler set on the item's appearance draws the item.
+          if (args.Appearance.IsFontSet && !ReferenceEquals(args.Appearance.Font, e.Font))
+            e = new DrawItemEventArgs(e.Graphics, args.Appearance.Font, e.Bounds, e.Index, e.State, e.ForeColor, e.BackColor);
         }
       }
       DrawListItem(e, item);

@@ -789,6 +789,34 @@ namespace DevExpress.XtraEditors.Repository
     public bool ShowSystemColors { get; set; } = true;
 
     public bool ShowWebColors { get; set; } = true;
+
+    /// <summary>The colour an edit value stands for: a Color, an ARGB integer, or Empty for anything else.</summary>
+    public static System.Drawing.Color ToColor(object editValue)
+    {
+      if (editValue is System.Drawing.Color)
+        return (System.Drawing.Color)editValue;
+      if (editValue is int)
+        return System.Drawing.Color.FromArgb((int)editValue);
+      return System.Drawing.Color.Empty;
+    }
+
+    /// <summary>A known colour by its name, another by its ARGB parts; the NullText for Empty.</summary>
+    public override string GetDisplayText(object editValue)
+    {
+      System.Drawing.Color color = ToColor(editValue);
+      if (color.IsEmpty)
+        return NullText ?? string.Empty;
+      if (color.IsNamedColor)
+        return color.Name;
+      return color.A == 255
+        ? string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}, {1}, {2}", color.R, color.G, color.B)
+        : string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}, {1}, {2}, {3}", color.A, color.R, color.G, color.B);
+    }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new ColorEdit();
+    }
   }
 
   public class RepositoryItemProgressBar : RepositoryItem
