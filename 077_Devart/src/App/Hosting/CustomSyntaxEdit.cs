@@ -1,4 +1,4 @@
-namespace App.Hosting
+namespace Devart.Shell
 {
 	using System;
 	using System.Collections.Generic;
@@ -11,7 +11,6 @@ namespace App.Hosting
 	using Devart.Common;
 	using Devart.ComponentModel.Extensions;
 	using Devart.Shell;
-	using TextSpan = Devart.Shell.TextSpan;
 	using Devart.Shell.Common;
 	using Devart.Shell.Common.FindReplace.Engines;
 	using Devart.Shell.Common.FindReplace.Providers;
@@ -1067,7 +1066,7 @@ namespace App.Hosting
 		}
 		protected override global::VelneNo.Editor.IPrinting CreatePrinting()
 		{
-			return new nbwfbLUyPX5aqfPiI4OA(this);
+			return new CustomPrinting(this);
 		}
 		internal bool ShowLineNumbers
 		{

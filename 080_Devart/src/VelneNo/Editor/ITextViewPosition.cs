@@ -53,7 +53,7 @@ namespace VelneNo.Editor
 		}
 	}
 
-	internal class CaretPosition : AnnotationBase
+	internal partial class CaretPosition : AnnotationBase
 	{
 		private int FLine;
 		private int FColumn;

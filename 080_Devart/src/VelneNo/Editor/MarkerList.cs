@@ -488,7 +488,7 @@ namespace VelneNo.Editor
 		public int NextFreeId()
 		{
 			int num = -1;
-			foreach (CaretPosition current in this)
+			foreach (AnnotationBase current in this)
 			{
 				if (current.Offset() > num)
 				{

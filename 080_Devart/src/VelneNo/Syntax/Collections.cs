@@ -1593,7 +1593,7 @@ namespace VelneNo.Syntax
 	}
 
 	[System.Reflection.DefaultMember("Item")]
-	internal class EntryCollection : ArrayList, IEntryCollection, IList, ICollection, IEnumerable
+	internal partial class EntryCollection : ArrayList, IEntryCollection, IList, ICollection, IEnumerable
 	{
 		private IScheme scheme;
 

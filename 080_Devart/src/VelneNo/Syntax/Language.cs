@@ -5,7 +5,7 @@ namespace VelneNo.Syntax
 	/// <summary>
 	/// A language definition: comment markers, string delimiter, keyword prefix, tokens and rules.
 	/// </summary>
-	internal class Language: IScheme
+	internal partial class Language: IScheme
 	{
 		private IGroupCollection rules;
 		
@@ -44,7 +44,7 @@ namespace VelneNo.Syntax
 		private void UpdateTokenOwners()
 		{
 			var enumerator1 = tokens.GetEnumerator();
-			while (enumerator1.MoveNext()) ((SyntaxStyle)enumerator1.Current).Owner(this);
+			while (enumerator1.MoveNext()) ((SyntaxStyle)enumerator1.Current).Owner = this;
 		}
 		
 		private void UpdateRuleOwners()

@@ -6,7 +6,7 @@ using VelneNo.Common;
 /// <summary>
 /// Contains the description of a separate syntax highlighting style.
 /// </summary>
-internal class SyntaxStyle : IEntry
+internal partial class SyntaxStyle : IEntry
 {
   // Fields
   private string name;

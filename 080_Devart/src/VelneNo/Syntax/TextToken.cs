@@ -7,7 +7,7 @@ namespace VelneNo.Syntax
 	/// The end of a token is always derived from its start plus the text length and stays on the
 	/// same line, so changing the text later does not move the end.
 	/// </summary>
-	internal class TextToken : LineEntry
+	internal partial class TextToken : LineEntry
 	{
 		private string text = string.Empty;
 		

@@ -7,7 +7,7 @@ namespace VelneNo.Syntax
 	/// <summary>
 	/// Named XML node item with a value and a location.
 	/// </summary>
-	internal class XmlNodeEntry : XmlNode
+	internal partial class XmlNodeEntry : XmlNode
 	{
 		/// <summary>
 		/// A node item stores its location, a name shown by ToString, and an optional value.

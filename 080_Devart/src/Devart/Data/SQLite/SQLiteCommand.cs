@@ -484,7 +484,7 @@ namespace Devart.Data.SQLite
                 sqliteExecutor.Invalidate();
                 // The last-insert row id is read right after the reader is initialized, so it
                 // reflects the statement that was just run.
-                lastInsertedRowId = sqliteExecutor.CurrentStatement().GetHandle().GetLastInsertRowId();
+                lastInsertedRowId = sqliteExecutor.CurrentStatement.GetHandle().GetLastInsertRowId();
                 SQLiteMonitor.TraceTimedCommand(MonitorTracePoint.AfterEvent, this, sqliteExecutor.ScriptText, -1);
                 return dr;
             }

@@ -335,25 +335,25 @@ namespace Devart.Data.SQLite
 
     internal static void FinalizeStatement(NativeHandle stmt)
     {
-      int result=SQLiteNative.sqlite3_finalize(stmt.GetHandle());
+      int result=SQLiteNative.sqlite3_finalize(stmt.GetHandle);
       if(result>0)
-        throw new ColumnDefinition(result,ReadUtf16Terminated(stmt.GetHandle()));
+        throw new ColumnDefinition(result,ReadUtf16Terminated(stmt.GetHandle));
     }
 
     internal int GetParameterCount(SqlStatement stmt)
     {
-      return SQLiteNative.sqlite3_bind_parameter_count(stmt.Handle().GetHandle());
+      return SQLiteNative.sqlite3_bind_parameter_count(stmt.Handle.GetHandle());
     }
 
     internal string GetParameterName(SqlStatement stmt,int index)
     {
-      return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_bind_parameter_name(stmt.Handle().GetHandle(),index));
+      return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_bind_parameter_name(stmt.Handle.GetHandle(),index));
     }
 
     internal void BindNull(SqlStatement stmt,int index)
     {
-      NativeHandle stmtHandle=stmt.Handle();
-      int result=SQLiteNative.sqlite3_bind_null(stmtHandle.GetHandle(),index);
+      NativeHandle stmtHandle=stmt.Handle;
+      int result=SQLiteNative.sqlite3_bind_null(stmtHandle.GetHandle,index);
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
     }
@@ -367,8 +367,8 @@ namespace Devart.Data.SQLite
       if(!UsesUtf16())
       {
         byte[] bytes=base.DateToBytes(value);
-        NativeHandle stmtHandle=stmt.Handle();
-        int result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle(),index,bytes,bytes.Length-1,Transient);
+        NativeHandle stmtHandle=stmt.Handle;
+        int result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle,index,bytes,bytes.Length-1,Transient);
         if(result>0)
           throw new ColumnDefinition(result,LastErrorMessage());
       }
@@ -385,8 +385,8 @@ namespace Devart.Data.SQLite
       if(!UsesUtf16())
       {
         byte[] bytes=base.TimeSpanToBytes(value);
-        NativeHandle stmtHandle=stmt.Handle();
-        int result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle(),index,bytes,bytes.Length-1,Transient);
+        NativeHandle stmtHandle=stmt.Handle;
+        int result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle,index,bytes,bytes.Length-1,Transient);
         if(result>0)
           throw new ColumnDefinition(result,LastErrorMessage());
       }
@@ -400,14 +400,14 @@ namespace Devart.Data.SQLite
       if(!UsesUtf16())
       {
         byte[] bytes=SQLiteConverter.ToUtf8Bytes(value);
-        NativeHandle stmtHandle=stmt.Handle();
-        result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle(),index,bytes,bytes.Length-1,Transient);
+        NativeHandle stmtHandle=stmt.Handle;
+        result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle,index,bytes,bytes.Length-1,Transient);
       }
       else
       {
-        NativeHandle stmtHandle=stmt.Handle();
+        NativeHandle stmtHandle=stmt.Handle;
         // The UTF-16 byte length is two bytes per char. For example, "abc" is passed as 6.
-        result=SQLiteNative.sqlite3_bind_text16(stmtHandle.GetHandle(),index,value,value.Length*2,-1);
+        result=SQLiteNative.sqlite3_bind_text16(stmtHandle.GetHandle,index,value,value.Length*2,-1);
       }
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
@@ -415,34 +415,34 @@ namespace Devart.Data.SQLite
 
     internal void BindInt64(SqlStatement stmt,int index,long value)
     {
-      NativeHandle stmtHandle=stmt.Handle();
-      int result=SQLiteNative.sqlite3_bind_int64(stmtHandle.GetHandle(),index,value);
+      NativeHandle stmtHandle=stmt.Handle;
+      int result=SQLiteNative.sqlite3_bind_int64(stmtHandle.GetHandle,index,value);
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
     }
 
     internal void BindInt32(SqlStatement stmt,int index,int value)
     {
-      NativeHandle stmtHandle=stmt.Handle();
-      int result=SQLiteNative.sqlite3_bind_int(stmtHandle.GetHandle(),index,value);
+      NativeHandle stmtHandle=stmt.Handle;
+      int result=SQLiteNative.sqlite3_bind_int(stmtHandle.GetHandle,index,value);
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
     }
 
     internal void BindDouble(SqlStatement stmt,int index,double value)
     {
-      NativeHandle stmtHandle=stmt.Handle();
-      int result=SQLiteNative.sqlite3_bind_double(stmtHandle.GetHandle(),index,value);
+      NativeHandle stmtHandle=stmt.Handle;
+      int result=SQLiteNative.sqlite3_bind_double(stmtHandle.GetHandle,index,value);
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
     }
 
     internal void BindBlob(SqlStatement stmt,int index,byte[] value)
     {
-      NativeHandle stmtHandle=stmt.Handle();
+      NativeHandle stmtHandle=stmt.Handle;
       // Transient makes SQLite take its own copy, so the managed array does not need to stay
       // pinned after the call.
-      int result=SQLiteNative.sqlite3_bind_blob(stmtHandle.GetHandle(),index,value,value.Length,Transient);
+      int result=SQLiteNative.sqlite3_bind_blob(stmtHandle.GetHandle,index,value,value.Length,Transient);
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
     }
@@ -455,19 +455,19 @@ namespace Devart.Data.SQLite
     {
       if(stmt==null)
         throw new ArgumentNullException("stmt");
-      if(!stmt.Handle().HasHandle())
+      if(!stmt.Handle.HasHandle())
         throw new ArgumentNullException("stmt.StmtHandle");
       uint start=(uint)Environment.TickCount;
       while(true)
       {
-        int result=SQLiteNative.sqlite3_step(stmt.Handle().GetHandle());
+        int result=SQLiteNative.sqlite3_step(stmt.Handle.GetHandle());
         if(result==ResultRow)
           return true;
         if(result==ResultDone)
           return false;
         if(result==ResultLocked||result==ResultBusy)
         {
-          if((uint)(Environment.TickCount-(int)start)>(stmt.ParameterOffset()*1000))
+          if((uint)(Environment.TickCount-(int)start)>(stmt.ParameterOffset*1000))
           {
             // The statement is reset before throwing so it can be run again.
             Reset(stmt);
@@ -491,17 +491,17 @@ namespace Devart.Data.SQLite
     {
       if(stmt==null)
         throw new ArgumentNullException("stmt");
-      if(!stmt.Handle().HasHandle())
+      if(!stmt.Handle.HasHandle())
         throw new ArgumentNullException("stmt.StmtHandle");
-      int result=SQLiteNative.sqlite3_reset(stmt.Handle().GetHandle());
+      int result=SQLiteNative.sqlite3_reset(stmt.Handle.GetHandle());
       if(result==ResultSchema)
       {
         string tail=string.Empty;
         // The new handle is prepared before the old one is finalized. If preparing fails, the
         // statement keeps its original handle.
-        NativeHandle newHandle=PrepareStatement(stmt.Sql(),(uint)stmt.ParameterOffset(),out tail);
-        FinalizeStatement(stmt.Handle());
-        stmt.Handle(newHandle);
+        NativeHandle newHandle=PrepareStatement(stmt.Sql,(uint)stmt.ParameterOffset,out tail);
+        FinalizeStatement(stmt.Handle);
+        stmt.Handle = newHandle;
         // Bindings belong to the native statement, so after the swap they are applied again.
         stmt.BindParameters();
         return-1;
@@ -521,31 +521,31 @@ namespace Devart.Data.SQLite
 
     internal int GetColumnCount(SqlStatement stmt)
     {
-      return SQLiteNative.sqlite3_column_count(stmt.Handle().GetHandle());
+      return SQLiteNative.sqlite3_column_count(stmt.Handle.GetHandle());
     }
 
     internal string GetColumnOriginName(SqlStatement stmt,int index)
     {
       if(UsesUtf16())
-        return SQLiteConverter.ReadUtf16Terminated(SQLiteNative.sqlite3_column_origin_name16(stmt.Handle().GetHandle(),index));
+        return SQLiteConverter.ReadUtf16Terminated(SQLiteNative.sqlite3_column_origin_name16(stmt.Handle.GetHandle(),index));
       else
-        return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_column_origin_name(stmt.Handle().GetHandle(),index));
+        return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_column_origin_name(stmt.Handle.GetHandle(),index));
     }
 
     internal string GetColumnTableName(SqlStatement stmt,int index)
     {
       if(UsesUtf16())
-        return SQLiteConverter.ReadUtf16Terminated(SQLiteNative.sqlite3_column_table_name16(stmt.Handle().GetHandle(),index));
+        return SQLiteConverter.ReadUtf16Terminated(SQLiteNative.sqlite3_column_table_name16(stmt.Handle.GetHandle(),index));
       else
-        return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_column_table_name(stmt.Handle().GetHandle(),index));
+        return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_column_table_name(stmt.Handle.GetHandle(),index));
     }
 
     internal string GetColumnDatabaseName(SqlStatement stmt,int index)
     {
       if(UsesUtf16())
-        return SQLiteConverter.ReadUtf16Terminated(SQLiteNative.sqlite3_column_database_name16(stmt.Handle().GetHandle(),index));
+        return SQLiteConverter.ReadUtf16Terminated(SQLiteNative.sqlite3_column_database_name16(stmt.Handle.GetHandle(),index));
       else
-        return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_column_database_name(stmt.Handle().GetHandle(),index));
+        return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_column_database_name(stmt.Handle.GetHandle(),index));
     }
 
     /// <summary>
@@ -555,8 +555,8 @@ namespace Devart.Data.SQLite
     /// </summary>
     internal string GetColumnDeclType(SqlStatement stmt,int index,out SQLiteType type)
     {
-      NativeHandle stmtHandle=stmt.Handle();
-      string declType=Marshal.PtrToStringAnsi(SQLiteNative.sqlite3_column_decltype(stmtHandle.GetHandle(),index));
+      NativeHandle stmtHandle=stmt.Handle;
+      string declType=Marshal.PtrToStringAnsi(SQLiteNative.sqlite3_column_decltype(stmtHandle.GetHandle,index));
       type=GetColumnType(stmt,index);
       if(declType!=null)
         return declType;
@@ -578,15 +578,15 @@ namespace Devart.Data.SQLite
 
     internal SQLiteType GetColumnType(SqlStatement stmt,int index)
     {
-      return SQLiteNative.sqlite3_column_type(stmt.Handle().GetHandle(),index);
+      return SQLiteNative.sqlite3_column_type(stmt.Handle.GetHandle(),index);
     }
 
     internal string GetColumnName(SqlStatement stmt,int index)
     {
       if(useUtf16)
-        return SQLiteConverter.ReadUtf16Terminated(SQLiteNative.sqlite3_column_name16(stmt.Handle().GetHandle(),index));
+        return SQLiteConverter.ReadUtf16Terminated(SQLiteNative.sqlite3_column_name16(stmt.Handle.GetHandle(),index));
       else
-        return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_column_name(stmt.Handle().GetHandle(),index));
+        return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_column_name(stmt.Handle.GetHandle(),index));
     }
 
     /// <summary>
@@ -619,11 +619,11 @@ namespace Devart.Data.SQLite
       databaseName=string.Empty;
       tableName=string.Empty;
       originName=string.Empty;
-      int columnCount=stmt.ColumnCount();
+      int columnCount=stmt.ColumnCount;
       if(columnCount<=0)
         return;
-      NativeHandle stmtHandle=stmt.Handle();
-      SqliteNativeState state=(SqliteNativeState)Marshal.PtrToStructure(stmtHandle.GetHandle(),typeof(SqliteNativeState));
+      NativeHandle stmtHandle=stmt.Handle;
+      SqliteNativeState state=(SqliteNativeState)Marshal.PtrToStructure(stmtHandle.GetHandle,typeof(SqliteNativeState));
       int offset=144*columnCount+36;
       databaseName=Marshal.PtrToStringAnsi(new IntPtr(((IntPtr)state.Tag).ToInt64()+offset+(index*72)));
       tableName=Marshal.PtrToStringAnsi(new IntPtr(((IntPtr)state.Tag).ToInt64()+offset+(72*columnCount)+(index*72)));
@@ -683,10 +683,10 @@ namespace Devart.Data.SQLite
     internal long ReadBlob(SqlStatement stmt,int index,int fieldOffset,byte[] buffer,int bufferOffset,int length)
     {
       int count=length;
-      NativeHandle stmtHandle=stmt.Handle();
-      int total=SQLiteNative.sqlite3_column_bytes(stmtHandle.GetHandle(),index);
-      stmtHandle=stmt.Handle();
-      IntPtr data=SQLiteNative.sqlite3_column_blob(stmtHandle.GetHandle(),index);
+      NativeHandle stmtHandle=stmt.Handle;
+      int total=SQLiteNative.sqlite3_column_bytes(stmtHandle.GetHandle,index);
+      stmtHandle=stmt.Handle;
+      IntPtr data=SQLiteNative.sqlite3_column_blob(stmtHandle.GetHandle,index);
       if(buffer==null)
         return total;
       if(count+bufferOffset>buffer.Length)
@@ -710,9 +710,9 @@ namespace Devart.Data.SQLite
       // In UTF-16 mode the byte count is taken from sqlite3_column_bytes16, so text with embedded
       // zeros is kept whole.
       if(UsesUtf16())
-        return SQLiteConverter.ReadUtf16String(SQLiteNative.sqlite3_column_text16(stmt.Handle().GetHandle(),index),SQLiteNative.sqlite3_column_bytes16(stmt.Handle().GetHandle(),index));
+        return SQLiteConverter.ReadUtf16String(SQLiteNative.sqlite3_column_text16(stmt.Handle.GetHandle(),index),SQLiteNative.sqlite3_column_bytes16(stmt.Handle.GetHandle(),index));
       else
-        return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_column_text(stmt.Handle().GetHandle(),index));
+        return SQLiteConverter.ReadUtf8Terminated(SQLiteNative.sqlite3_column_text(stmt.Handle.GetHandle(),index));
     }
 
     internal DateTime GetDateTime(SqlStatement stmt,int index)
@@ -724,7 +724,7 @@ namespace Devart.Data.SQLite
     {
       // One setting on the owning connection chooses whether GUIDs are read as 16-byte blobs or as
       // text.
-      if(stmt.Connection().h())
+      if(stmt.Connection.h())
       {
         int length=(int)ReadBlob(stmt,index,0,null,0,0);
         byte[] buffer=new byte[length];
@@ -778,17 +778,17 @@ namespace Devart.Data.SQLite
 
     internal double GetDouble(SqlStatement stmt,int index)
     {
-      return SQLiteNative.sqlite3_column_double(stmt.Handle().GetHandle(),index);
+      return SQLiteNative.sqlite3_column_double(stmt.Handle.GetHandle(),index);
     }
 
     internal long GetInt64(SqlStatement stmt,int index)
     {
-      return SQLiteNative.sqlite3_column_int64(stmt.Handle().GetHandle(),index);
+      return SQLiteNative.sqlite3_column_int64(stmt.Handle.GetHandle(),index);
     }
 
     internal int GetInt32(SqlStatement stmt,int index)
     {
-      return SQLiteNative.sqlite3_column_int(stmt.Handle().GetHandle(),index);
+      return SQLiteNative.sqlite3_column_int(stmt.Handle.GetHandle(),index);
     }
 
     /// <summary>
@@ -808,7 +808,7 @@ namespace Devart.Data.SQLite
 
     internal int GetFieldCount(SqlStatement stmt)
     {
-      return SQLiteNative.sqlite3_column_count(stmt.Handle().GetHandle());
+      return SQLiteNative.sqlite3_column_count(stmt.Handle.GetHandle());
     }
 
     internal void ResultBlob(IntPtr ctx,byte[] value)

@@ -76,18 +76,18 @@ namespace Devart.Data.SQLite
       {
         // Runs outside autocommit, or without parameters, take a different preparation path from
         // parameterised ones. In every case RowsAffected is read only after this step.
-        if (!queryResult.AutoCommit())
+        if (!queryResult.AutoCommit)
           queryResult.Execute();
-        else if ((queryResult.Parameters() == null) || (queryResult.Parameters().Count == 0))
+        else if ((queryResult.Parameters == null) || (queryResult.Parameters.Count == 0))
           queryResult.PrepareBytes();
         else
           queryResult.Prepare();
-        this.recordsAffected = queryResult.RowsAffected();
+        this.recordsAffected = queryResult.RowsAffected;
         // A statement with no data but with columns is an empty result, so the reader starts
         // exhausted. A statement with no columns, such as DML, is skipped by moving to the next
         // result set. If there is no next result set, the reader is also exhausted.
-        if (!queryResult.CurrentStatement().HasData())
-          if ((queryResult.CurrentStatement().FieldCount() != 0) || (!this.NextResult()))
+        if (!queryResult.CurrentStatement.HasData())
+          if ((queryResult.CurrentStatement.FieldCount() != 0) || (!this.NextResult()))
             rows = 1;
       }
       // Closed is cleared last, so field access during initialisation still counts as closed.
@@ -167,7 +167,7 @@ namespace Devart.Data.SQLite
         }
         if (rows == 0)
         {
-          if (queryResult.CurrentStatement().FetchRow())
+          if (queryResult.CurrentStatement.FetchRow())
             return true;
           rows = 1;
         }
@@ -202,7 +202,7 @@ namespace Devart.Data.SQLite
       {
         rows = -1;
         this.sqliteTypes = null;
-        if (!queryResult.CurrentStatement().HasData())
+        if (!queryResult.CurrentStatement.HasData())
           rows = 1;
         return true;
       }
@@ -306,9 +306,9 @@ namespace Devart.Data.SQLite
         // declared-type metadata. Because this is a text comparison, the version string must keep
         // its zero-padded form.
         if (string.Compare(this.sqlite.LibraryVersion(), "03.06") >= 0)
-          queryResult.CurrentStatement().GetOriginValues(i, out schemaName, out tableName, out matchedColumnName);
+          queryResult.CurrentStatement.GetOriginValues(i, out schemaName, out tableName, out matchedColumnName);
         else
-          queryResult.CurrentStatement().GetDeclValues(i, out schemaName, out tableName, out matchedColumnName);
+          queryResult.CurrentStatement.GetDeclValues(i, out schemaName, out tableName, out matchedColumnName);
         if (SQLiteUtils.StringIsNullOrEmpty(schemaName))
           schemaName = "main";
 
@@ -484,7 +484,7 @@ namespace Devart.Data.SQLite
         if (SQLiteUtils.StringIsNullOrEmpty(strType))
         {
           SQLiteType dtp;
-          strType = this.queryResult.CurrentStatement().GetDeclType(i, out dtp);
+          strType = this.queryResult.CurrentStatement.GetDeclType(i, out dtp);
         }
         if (!SQLiteUtils.StringIsNullOrEmpty(strType))
           r["DataTypeName"] = strType;
@@ -551,7 +551,7 @@ namespace Devart.Data.SQLite
     public override string GetName(int i)
     {
       CheckFieldIndex(i);
-      return queryResult.CurrentStatement().GetName(i);
+      return queryResult.CurrentStatement.GetName(i);
     }
 
     /// <summary>
@@ -563,7 +563,7 @@ namespace Devart.Data.SQLite
     {
       // Returns whatever GetFieldIndex reports. No name check is done here.
       CheckDisposed("GetValues");
-      return queryResult.CurrentStatement().GetFieldIndex(name);
+      return queryResult.CurrentStatement.GetFieldIndex(name);
     }
 
     /// <summary>
@@ -573,8 +573,8 @@ namespace Devart.Data.SQLite
     private DbType GetCachedDbType(int index)
     {
       if ((sqliteTypes != null) && (sqliteTypes.Length > index) &&
-        (sqliteTypes[index].Second() != null))
-        return (DbType)sqliteTypes[index].Second();
+        (sqliteTypes[index].Second != null))
+        return (DbType)sqliteTypes[index].Second;
       return DbType.Object;
     }
 
@@ -587,7 +587,7 @@ namespace Devart.Data.SQLite
       SQLiteType type;
       // A declared column type takes precedence. The storage class of the current value is used
       // only for untyped columns, such as expressions.
-      string strFieldType = queryResult.CurrentStatement().GetDeclType(i, out type);
+      string strFieldType = queryResult.CurrentStatement.GetDeclType(i, out type);
       if (!SQLiteUtils.StringIsNullOrEmpty(strFieldType))
         dt = SQLiteUtils.TypeNameToDbType(strFieldType);
       else
@@ -600,8 +600,8 @@ namespace Devart.Data.SQLite
       if (Closed)
         throw new InvalidOperationException(
           String.Format(ErrorMessages.GetString("DataReaderClosed"), "access column"));
-      if ((queryResult == null) || (queryResult.CurrentStatement() == null) ||
-        (i >= queryResult.CurrentStatement().FieldCount()) || (i < 0))
+      if ((queryResult == null) || (queryResult.CurrentStatement == null) ||
+        (i >= queryResult.CurrentStatement.FieldCount()) || (i < 0))
         throw new IndexOutOfRangeException();
     }
 
@@ -614,7 +614,7 @@ namespace Devart.Data.SQLite
       if (Closed)
         throw new InvalidOperationException(
           String.Format(ErrorMessages.GetString("DataReaderClosed"), strMethod));
-      if ((queryResult == null) || (i >= queryResult.CurrentStatement().FieldCount()) || (i < 0))
+      if ((queryResult == null) || (i >= queryResult.CurrentStatement.FieldCount()) || (i < 0))
         throw new IndexOutOfRangeException();
       if ((queryResult == null) || (!IsResultReady()))
         throw new InvalidOperationException(ErrorMessages.GetString("DataReaderNoData"));
@@ -658,7 +658,7 @@ namespace Devart.Data.SQLite
     public override byte GetByte(int i)
     {
       CheckFieldIndex(i, "GetByte");
-      return Convert.ToByte(queryResult.CurrentStatement().GetInt(i));
+      return Convert.ToByte(queryResult.CurrentStatement.GetInt(i));
     }
 
     /// <summary>
@@ -679,7 +679,7 @@ namespace Devart.Data.SQLite
     public override bool IsDBNull(int i)
     {
       CheckFieldIndex(i);
-      return queryResult.CurrentStatement().IsNull(i);
+      return queryResult.CurrentStatement.IsNull(i);
     }
 
     /// <summary>
@@ -716,8 +716,8 @@ namespace Devart.Data.SQLite
       get
       {
         CheckDisposed("FieldCount");
-        if (queryResult.CurrentStatement() != null)
-          return queryResult.CurrentStatement().FieldCount();
+        if (queryResult.CurrentStatement != null)
+          return queryResult.CurrentStatement.FieldCount();
         return 0;
       }
     }
@@ -728,7 +728,7 @@ namespace Devart.Data.SQLite
     public override long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferOffset, int length)
     {
       CheckFieldIndex(i, "GetBytes");
-      return queryResult.CurrentStatement().GetBytes(i, (int)fieldOffset, buffer, bufferOffset, length);
+      return queryResult.CurrentStatement.GetBytes(i, (int)fieldOffset, buffer, bufferOffset, length);
     }
     /// <summary>
     /// Gets a single character.
@@ -736,7 +736,7 @@ namespace Devart.Data.SQLite
     public override char GetChar(int i)
     {
       CheckFieldIndex(i, "GetChar");
-      return Convert.ToChar(queryResult.CurrentStatement().GetObject(i, GetSqliteType(i)));
+      return Convert.ToChar(queryResult.CurrentStatement.GetObject(i, GetSqliteType(i)));
     }
 
     /// <summary>
@@ -745,7 +745,7 @@ namespace Devart.Data.SQLite
     public override long GetChars(int i, long fieldOffset, char[] buffer, int bufferOffset, int length)
     {
       CheckFieldIndex(i, "GetChars");
-      return queryResult.CurrentStatement().GetChars(i, (int)fieldOffset, buffer, bufferOffset, length);
+      return queryResult.CurrentStatement.GetChars(i, (int)fieldOffset, buffer, bufferOffset, length);
     }
 
     /// <summary>
@@ -757,7 +757,7 @@ namespace Devart.Data.SQLite
       SQLiteType type = GetSqliteType(i);
       // The type found by GetSqliteType is overwritten by GetDeclType. The name returned is the
       // declared type, which can be null or empty for expressions.
-      return queryResult.CurrentStatement().GetDeclType(i, out type);
+      return queryResult.CurrentStatement.GetDeclType(i, out type);
     }
     /// <summary>
     /// Gets a DateTime value.
@@ -765,7 +765,7 @@ namespace Devart.Data.SQLite
     public override DateTime GetDateTime(int i)
     {
       CheckFieldIndex(i, "GetDateTime");
-      return queryResult.CurrentStatement().GetDateTime(i);
+      return queryResult.CurrentStatement.GetDateTime(i);
     }
     /// <summary>
     /// Gets the value of the specified column as a Decimal.
@@ -773,7 +773,7 @@ namespace Devart.Data.SQLite
     public override decimal GetDecimal(int i)
     {
       CheckFieldIndex(i, "GetDecimal");
-      return Convert.ToDecimal(queryResult.CurrentStatement().GetDouble(i));
+      return Convert.ToDecimal(queryResult.CurrentStatement.GetDouble(i));
     }
     /// <summary>
     /// Gets the value of the specified column as a Double.
@@ -781,7 +781,7 @@ namespace Devart.Data.SQLite
     public override double GetDouble(int i)
     {
       CheckFieldIndex(i, "GetDouble");
-      return queryResult.CurrentStatement().GetDouble(i);
+      return queryResult.CurrentStatement.GetDouble(i);
     }
     /// <summary>
     /// Returns an <see cref="System.Collections.IEnumerator">IEnumerator</see> that iterates through the <see cref="IDataReader"/>.
@@ -806,7 +806,7 @@ namespace Devart.Data.SQLite
     public override float GetFloat(int i)
     {
       CheckFieldIndex(i, "GetFloat");
-      return Convert.ToSingle(queryResult.CurrentStatement().GetDouble(i));
+      return Convert.ToSingle(queryResult.CurrentStatement.GetDouble(i));
     }
 
     /// <summary>
@@ -816,14 +816,14 @@ namespace Devart.Data.SQLite
     {
       CheckFieldIndex(i, "GetGuid");
       // A NULL value reads as Guid.Empty instead of throwing.
-      if (this.queryResult.CurrentStatement().IsNull(i))
+      if (this.queryResult.CurrentStatement.IsNull(i))
         return Guid.Empty;
       SQLiteType type = GetSqliteType(i);
       if ((type == SQLiteType.Blob) || (type == SQLiteType.Text))
       {
         if (type == SQLiteType.Text)
-          return new Guid((string)(queryResult.CurrentStatement().GetObject(i, type)));
-        return new Guid((byte[])(queryResult.CurrentStatement().GetObject(i, type)));
+          return new Guid((string)(queryResult.CurrentStatement.GetObject(i, type)));
+        return new Guid((byte[])(queryResult.CurrentStatement.GetObject(i, type)));
       }
       // Text and Blob columns are parsed directly. For other storage types the order of attempts
       // depends on AutoDetectGuid: text first when it is off, blob first when it is on. If both
@@ -832,13 +832,13 @@ namespace Devart.Data.SQLite
       {
         try
         {
-          return new Guid((string)(queryResult.CurrentStatement().GetObject(i, SQLiteType.Text)));
+          return new Guid((string)(queryResult.CurrentStatement.GetObject(i, SQLiteType.Text)));
         }
         catch
         {
           try
           {
-            return new Guid((byte[])(queryResult.CurrentStatement().GetObject(i, SQLiteType.Blob)));
+            return new Guid((byte[])(queryResult.CurrentStatement.GetObject(i, SQLiteType.Blob)));
           }
           catch
           {
@@ -849,20 +849,20 @@ namespace Devart.Data.SQLite
       {
         try
         {
-          return new Guid((byte[])(queryResult.CurrentStatement().GetObject(i, SQLiteType.Blob)));
+          return new Guid((byte[])(queryResult.CurrentStatement.GetObject(i, SQLiteType.Blob)));
         }
         catch
         {
           try
           {
-            return new Guid((string)(queryResult.CurrentStatement().GetObject(i, SQLiteType.Text)));
+            return new Guid((string)(queryResult.CurrentStatement.GetObject(i, SQLiteType.Text)));
           }
           catch
           {
           }
         }
       }
-      return (Guid)(queryResult.CurrentStatement().GetObject(i, type));
+      return (Guid)(queryResult.CurrentStatement.GetObject(i, type));
     }
 
     /// <summary>
@@ -871,7 +871,7 @@ namespace Devart.Data.SQLite
     public override Int16 GetInt16(int i)
     {
       CheckFieldIndex(i, "GetInt16");
-      return Convert.ToInt16(queryResult.CurrentStatement().GetInt(i));
+      return Convert.ToInt16(queryResult.CurrentStatement.GetInt(i));
     }
 
     /// <summary>
@@ -880,7 +880,7 @@ namespace Devart.Data.SQLite
     public override Int32 GetInt32(int i)
     {
       CheckFieldIndex(i, "GetInt32");
-      return queryResult.CurrentStatement().GetInt(i);
+      return queryResult.CurrentStatement.GetInt(i);
     }
 
     /// <summary>
@@ -889,7 +889,7 @@ namespace Devart.Data.SQLite
     public override Int64 GetInt64(int i)
     {
       CheckFieldIndex(i, "GetInt64");
-      return queryResult.CurrentStatement().GetInt64(i);
+      return queryResult.CurrentStatement.GetInt64(i);
     }
 
     /// <summary>
@@ -898,7 +898,7 @@ namespace Devart.Data.SQLite
     public override string GetString(int i)
     {
       CheckFieldIndex(i, "GetString");
-      return queryResult.CurrentStatement().GetText(i);
+      return queryResult.CurrentStatement.GetText(i);
     }
 
     /// <summary>
@@ -907,7 +907,7 @@ namespace Devart.Data.SQLite
     public TimeSpan GetTimeSpan(int i)
     {
       CheckFieldIndex(i, "GetTimeSpan");
-      return queryResult.CurrentStatement().GetTimeSpan(i);
+      return queryResult.CurrentStatement.GetTimeSpan(i);
     }
 
     /// <summary>
@@ -941,19 +941,19 @@ namespace Devart.Data.SQLite
     public override object GetValue(int i)
     {
       CheckFieldIndex(i, "GetValue");
-      if (queryResult.CurrentStatement().IsNull(i))
+      if (queryResult.CurrentStatement.IsNull(i))
         return DBNull.Value;
       SQLiteType type = GetSqliteType(i);
       switch (GetDbType(i))
       {
         case DbType.Boolean:
-          return Convert.ToBoolean(queryResult.CurrentStatement().GetObject(i, type), CultureInfo.CurrentCulture);
+          return Convert.ToBoolean(queryResult.CurrentStatement.GetObject(i, type), CultureInfo.CurrentCulture);
         case DbType.Double:
           // Double columns are always read through the Double storage class, whatever the stored
           // value, and then converted with the current culture.
-          return Convert.ToDouble(queryResult.CurrentStatement().GetObject(i, SQLiteType.Double), CultureInfo.CurrentCulture);
+          return Convert.ToDouble(queryResult.CurrentStatement.GetObject(i, SQLiteType.Double), CultureInfo.CurrentCulture);
       }
-      return queryResult.CurrentStatement().GetObject(i, type);
+      return queryResult.CurrentStatement.GetObject(i, type);
     }
 
     /// <summary>
@@ -967,19 +967,19 @@ namespace Devart.Data.SQLite
       switch (GetDbType(i))
       {
         case DbType.Binary:
-          return queryResult.CurrentStatement().GetSQLiteBlob(i);
+          return queryResult.CurrentStatement.GetSQLiteBlob(i);
         case DbType.String: 
         case DbType.AnsiString:
         case DbType.AnsiStringFixedLength:
         case DbType.StringFixedLength:
-          return queryResult.CurrentStatement().GetSQLiteText(i);
+          return queryResult.CurrentStatement.GetSQLiteText(i);
         case DbType.Date:
         case DbType.DateTime:
         case DbType.DateTime2:
         case DbType.DateTimeOffset:
-          return queryResult.CurrentStatement().GetSQLiteDateTime(i);
+          return queryResult.CurrentStatement.GetSQLiteDateTime(i);
         case DbType.Time:
-          return queryResult.CurrentStatement().GetSQLiteDateTime(i).TimeOfDay;
+          return queryResult.CurrentStatement.GetSQLiteDateTime(i).TimeOfDay;
         case DbType.Byte:
         case DbType.Boolean:
         case DbType.Currency:
@@ -1016,13 +1016,13 @@ namespace Devart.Data.SQLite
       if (sqliteTypes == null)
         sqliteTypes = new ValuePair<SQLiteType, object>[VisibleFieldCount];
 
-      if (sqliteTypes[index].First() == SQLiteType.Uninitialized)
+      if (sqliteTypes[index].First == SQLiteType.Uninitialized)
       {
         // The type is sampled from the value in the row current at the first call, and is kept for
         // every later row. The declared type then refines it. For example, an Int64 value in an
         // INT column becomes Int32, and a Text value in a DATETIME column becomes DateTime.
-        SQLiteType rowType = queryResult.CurrentStatement().GetRowType(index);
-        sqliteTypes[index].First(rowType);
+        SQLiteType rowType = queryResult.CurrentStatement.GetRowType(index);
+        sqliteTypes[index].First = rowType;
 
         DbType dbType;
         switch (rowType)
@@ -1031,53 +1031,53 @@ namespace Devart.Data.SQLite
           // from the declared type.
           case SQLiteType.Null:
             dbType = GetDbType(index);
-            sqliteTypes[index].First(SQLiteUtils.DbTypeToSQLiteType(dbType));
-            sqliteTypes[index].Second(dbType);
+            sqliteTypes[index].First = SQLiteUtils.DbTypeToSQLiteType(dbType);
+            sqliteTypes[index].Second = dbType;
             break;
           case SQLiteType.Int64:
             dbType = GetDbType(index);
             if ((dbType == DbType.Int32) || (dbType == DbType.UInt32))
-              sqliteTypes[index].First(SQLiteType.Int32);
+              sqliteTypes[index].First = SQLiteType.Int32;
             else if ((dbType == DbType.Int16) || (dbType == DbType.UInt16) || (dbType == DbType.Boolean))
-              sqliteTypes[index].First(SQLiteType.Int16);
+              sqliteTypes[index].First = SQLiteType.Int16;
             else if ((dbType == DbType.Double) || (dbType == DbType.Decimal))
               dbType = DbType.Double;//different libs can give different types
             else if (dbType == DbType.Binary)
-              sqliteTypes[index].First(SQLiteType.Blob);
+              sqliteTypes[index].First = SQLiteType.Blob;
             else if ((dbType == DbType.DateTime) || (dbType == DbType.Date))
-              sqliteTypes[index].First(SQLiteType.DateTime);
+              sqliteTypes[index].First = SQLiteType.DateTime;
             else if (dbType == DbType.Time)
-              sqliteTypes[index].First(SQLiteType.Time);
-            sqliteTypes[index].Second(dbType);
+              sqliteTypes[index].First = SQLiteType.Time;
+            sqliteTypes[index].Second = dbType;
             break;
           case SQLiteType.Text:
             dbType = GetDbType(index);
             if ((dbType == DbType.DateTime) || (dbType == DbType.Date))
-              sqliteTypes[index].First(SQLiteType.DateTime);
+              sqliteTypes[index].First = SQLiteType.DateTime;
             else if (dbType == DbType.Time)
-              sqliteTypes[index].First(SQLiteType.Time);
+              sqliteTypes[index].First = SQLiteType.Time;
             else if (dbType == DbType.Binary)
-              sqliteTypes[index].First(SQLiteType.Blob);
+              sqliteTypes[index].First = SQLiteType.Blob;
             else if ((dbType == DbType.Double) || (dbType == DbType.Decimal))
               dbType = DbType.Double;//different libs can give different types
             else if (dbType == DbType.Guid)
-              sqliteTypes[index].First(SQLiteType.Guid);
-            sqliteTypes[index].Second(dbType);
+              sqliteTypes[index].First = SQLiteType.Guid;
+            sqliteTypes[index].Second = dbType;
             break;
           case SQLiteType.Blob:
             dbType = GetDbType(index);
             if (dbType == DbType.Guid)
-              sqliteTypes[index].First(SQLiteType.Guid);
-            sqliteTypes[index].Second(dbType);
+              sqliteTypes[index].First = SQLiteType.Guid;
+            sqliteTypes[index].Second = dbType;
             break;
           // Other storage classes, such as Double, keep the row type but cache no DbType.
           // GetDbType then recomputes that type on every call.
           default:
-            sqliteTypes[index].Second((object)null);
+            sqliteTypes[index].Second = (object)null;
             break;
         }
       }
-      return sqliteTypes[index].First();
+      return sqliteTypes[index].First;
     }
 
     /// <summary>
@@ -1094,7 +1094,7 @@ namespace Devart.Data.SQLite
     public SQLiteBlob GetSQLiteBlob(int i)
     {
       CheckFieldIndex(i, "GetSQLiteBlob");
-      return queryResult.CurrentStatement().GetSQLiteBlob(i);
+      return queryResult.CurrentStatement.GetSQLiteBlob(i);
     }
 
     /// <summary>
@@ -1111,7 +1111,7 @@ namespace Devart.Data.SQLite
     public SQLiteString GetSQLiteText(int i)
     {
       CheckFieldIndex(i, "GetSQLiteText");
-      return queryResult.CurrentStatement().GetSQLiteText(i);
+      return queryResult.CurrentStatement.GetSQLiteText(i);
     }
 
     /// <summary>
@@ -1128,7 +1128,7 @@ namespace Devart.Data.SQLite
     public SQLiteDateTime GetSQLiteDateTime(int i)
     {
       CheckFieldIndex(i, "GetSQLiteDateTime");
-      return queryResult.CurrentStatement().GetSQLiteDateTime(i);
+      return queryResult.CurrentStatement.GetSQLiteDateTime(i);
     }
 
     /// <summary>

@@ -1268,13 +1268,13 @@ namespace Devart.Data.SQLite
 			foreach (SQLiteCallbackContext function in sqliteConnection.registeredFunctions.Values)
 			{
 				DataRow row = userDefinedFunctions.NewRow();
-				row["FinctionName"] = function.Target().GetName();
-				row["ArgumentCount"] = function.Target().GetArgumentCount();
+				row["FinctionName"] = function.Target.GetName();
+				row["ArgumentCount"] = function.Target.GetArgumentCount();
 				// The SQLiteFunctionBase check comes first, so a target that matches both types is
 				// reported as AGGREGATE.
-				row["Type"] = (function.Target() is SQLiteFunctionBase) ? "AGGREGATE" :
-					(function.Target() is CollationFunction) ? "COLLATION" : "SCALAR";
-				row["IsPredefined"] = function.IsDeterministic();
+				row["Type"] = (function.Target is SQLiteFunctionBase) ? "AGGREGATE" :
+					(function.Target is CollationFunction) ? "COLLATION" : "SCALAR";
+				row["IsPredefined"] = function.IsDeterministic;
 				userDefinedFunctions.Rows.Add(row);
 			}
 

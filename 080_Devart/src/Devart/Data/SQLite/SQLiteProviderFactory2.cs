@@ -64,7 +64,7 @@ namespace Devart.Data.SQLite
 
 		internal override MonitorBase GetMetaData()
 		{
-			return SQLiteMonitor.Instance();
+			return SQLiteMonitor.Instance;
 		}
 
 		/// <summary>

@@ -52,7 +52,7 @@ namespace Devart.Data.SQLite
 		/// </summary>
 		public void Dispose3(bool disposing)
 		{
-			if (handle.HasHandle())
+			if (handle.HasHandle)
 			{
 				try
 				{
@@ -520,7 +520,7 @@ namespace Devart.Data.SQLite
 
 		public bool HasHandle
 		{
-			get { return handle.HasHandle(); }
+			get { return handle.HasHandle; }
 		} // of Property HasHandle
 
 		public NativeHandle Handle

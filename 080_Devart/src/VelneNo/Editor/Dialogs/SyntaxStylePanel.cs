@@ -82,7 +82,7 @@ namespace VelneNo.Editor.Dialogs
 			styles = new SyntaxStyle[StyleDefinitions.DefaultStyles.Length];
 			for (int index = 0; index < styles.Length; index++)
 			{
-				SyntaxStyle style = new SyntaxStyle();
+				IEntry style = new SyntaxStyle();
 				DefaultStyle definition = StyleDefinitions.DefaultStyles[index];
 				// Name is filled from the definition's Description and Description from its Name;
 				// lookups by name in CopyStyles and by CommonResources keys depend on this exact
@@ -99,7 +99,7 @@ namespace VelneNo.Editor.Dialogs
 				// Likewise, a later style is visible only when its definition has a foreground
 				// colour.
 				style.Visible(index < 18 || definition.ForeColor != Color.Empty);
-				styles[index] = style;
+				styles[index] = (SyntaxStyle)style;
 			}
 		}
 

@@ -11,6 +11,7 @@ using VelneNo.Syntax;
 
 namespace VelneNo.Syntax.Parsers
 {
+	using XmlNode = System.Xml.XmlNode;
 	internal class ReflectionTypeParser : CompletionResolver, ParserSchema, ILanguageOptions
 	{
 		private IList assemblies;
