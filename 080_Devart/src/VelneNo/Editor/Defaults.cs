@@ -13,8 +13,8 @@ namespace VelneNo.Editor
 		/// </summary>
 		public static VelneNo.Editor.LineStyle2 DefaultSyntaxFlags = VelneNo.Editor.LineStyle2.c | VelneNo.Editor.LineStyle2.d | VelneNo.Editor.LineStyle2.e;
 		public static VelneNo.Editor.ci DefaultMarkFlags = VelneNo.Editor.ci.e | VelneNo.Editor.ci.f;
-		public static VelneNo.Editor.ck DefaultTokenKinds = VelneNo.Editor.ck.b | VelneNo.Editor.ck.c | VelneNo.Editor.ck.d | VelneNo.Editor.ck.e | VelneNo.Editor.ck.g | VelneNo.Editor.ck.h | VelneNo.Editor.ck.j | VelneNo.Editor.ck.k;
-		public static VelneNo.Editor.co DefaultViewFlags = VelneNo.Editor.co.b | VelneNo.Editor.co.c | VelneNo.Editor.co.d | VelneNo.Editor.co.f | VelneNo.Editor.co.g | VelneNo.Editor.co.h | VelneNo.Editor.co.i | VelneNo.Editor.co.j;
+		public static VelneNo.Editor.PopupOptions DefaultTokenKinds = VelneNo.Editor.PopupOptions.b | VelneNo.Editor.PopupOptions.c | VelneNo.Editor.PopupOptions.d | VelneNo.Editor.PopupOptions.e | VelneNo.Editor.PopupOptions.g | VelneNo.Editor.PopupOptions.h | VelneNo.Editor.PopupOptions.j | VelneNo.Editor.PopupOptions.k;
+		public static VelneNo.Editor.PrintOptions DefaultViewFlags = VelneNo.Editor.PrintOptions.b | VelneNo.Editor.PrintOptions.c | VelneNo.Editor.PrintOptions.d | VelneNo.Editor.PrintOptions.f | VelneNo.Editor.PrintOptions.g | VelneNo.Editor.PrintOptions.h | VelneNo.Editor.PrintOptions.i | VelneNo.Editor.PrintOptions.j;
 		public static VelneNo.Editor.DisplayKind DefaultPrintFlags = VelneNo.Editor.DisplayKind.j | VelneNo.Editor.DisplayKind.k | VelneNo.Editor.DisplayKind.s;
 		public static VelneNo.Editor.TextAppearance DefaultWrapFlags = VelneNo.Editor.TextAppearance.d | VelneNo.Editor.TextAppearance.e;
 		public static VelneNo.Editor.TextAlignment DefaultBorderFlags = VelneNo.Editor.TextAlignment.b | VelneNo.Editor.TextAlignment.c;

@@ -7,8 +7,8 @@ namespace VelneNo.Editor
   internal class ErrorSettings
   {
     private EditorPrintManager manager;
-    private co leftStyle;
-    private co rightStyle;
+    private PrintOptions leftStyle;
+    private PrintOptions rightStyle;
     private FontSettingsBinder primarySnapshot;
     private FontSettingsBinder secondarySnapshot;
 
@@ -94,7 +94,7 @@ namespace VelneNo.Editor
       }
     }
 
-    public co LeftStyle
+    public PrintOptions LeftStyle
     {
       get
       {
@@ -112,7 +112,7 @@ namespace VelneNo.Editor
       }
     }
 
-    public co RightStyle
+    public PrintOptions RightStyle
     {
       get
       {

@@ -11,7 +11,7 @@ namespace VelneNo.Editor
 	/// <summary>
 	/// Implements an editor gutter, for the SyntaxEdit control.
 	/// </summary>
-	internal class Gutter : CaretMarkerStyle
+	internal partial class Gutter : CaretMarkerStyle
 	{
 		public Gutter()
 		{

@@ -19,7 +19,7 @@ namespace VelneNo.Syntax
 	/// current state. An update count holds back change notifications.
 	/// </summary>
 	[ToolboxItem(false)]
-	internal class HighlighterBase : Component, SyntaxDefinition, ISerializable
+	internal partial class HighlighterBase : Component, SyntaxDefinition, ISerializable
 	{
 		#region [ Constructor ]
 

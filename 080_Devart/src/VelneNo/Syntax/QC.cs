@@ -846,7 +846,7 @@ namespace VelneNo.Syntax
     }
   }
 
-  internal class NodeTracker : INodeTracker
+  internal partial class NodeTracker : INodeTracker
   {
     private HighlightRun root;
     private ArrayList stack;

@@ -11,6 +11,7 @@ namespace VelneNo.Syntax
 	using System;
 	using System.Collections;
 	using VelneNo.Common;
+	using cr = VelneNo.Syntax.INodeTracker;
 
 	#endregion
 
@@ -19,7 +20,7 @@ namespace VelneNo.Syntax
 	/// suspended, it scans with these maps instead of the inherited scanner.
 	/// </summary>
 	[ToolboxItem(false)]
-	internal class RegexLexerBase : TextScanner, ISyntaxHighlighter, m, SyntaxDefinition, ICaretTracker
+	internal partial class RegexLexerBase : TextScanner, ISyntaxHighlighter, m, SyntaxDefinition, ICaretTracker
 	{
 		private Hashtable ruleMaps;
 		private CharRuleMap currentRuleMap;
@@ -208,7 +209,7 @@ namespace VelneNo.Syntax
 		protected override void OnModeChanged()
 		{
 			// Caches the current mode's map so each character lookup skips the mode hashtable.
-			this.currentRuleMap = this.GetCharRuleMap(this.Mode());
+			this.currentRuleMap = this.GetCharRuleMap(this.Mode);
 		}
 
 		/// <summary>
@@ -267,7 +268,7 @@ namespace VelneNo.Syntax
 
 			// Rules read mode, lineIndex, currentLine, position and tokenStart, so all of them are
 			// set before any rule runs.
-			this.Mode(state);
+			this.Mode = state;
 			this.lineIndex = line;
 			this.currentLine = text;
 			int textLength = text.Length;
@@ -291,7 +292,7 @@ namespace VelneNo.Syntax
 				length = this.position - start;
 			}
 
-			return this.Mode();
+			return this.Mode;
 		}
 
 		/// <summary>
@@ -304,7 +305,7 @@ namespace VelneNo.Syntax
 			if(this.suspended)
 				return base.ScanStyles(state, line, text, ref styles);
 
-			this.Mode(state);
+			this.Mode = state;
 			this.lineIndex = line;
 			this.currentLine = text;
 			int textLength = text.Length;
@@ -335,7 +336,7 @@ namespace VelneNo.Syntax
 			// array.
 			this.OnStyleRequested(text, ref styles);
 
-			return this.Mode();
+			return this.Mode;
 		}
 
 		/// <summary>
@@ -343,8 +344,8 @@ namespace VelneNo.Syntax
 		/// </summary>
 		protected virtual void EnsureEngine()
 		{
-			if (this.Lines() == null)
-				this.Lines(new LineList());
+			if (this.Lines == null)
+				this.Lines = new LineList();
 		}
 
 		protected virtual void ReleaseEngine()
@@ -364,7 +365,7 @@ namespace VelneNo.Syntax
 			// loading throws.
 			try
 			{
-				return this.Lines().LoadFileWithEncoding(fileName, encoding);
+				return this.Lines.LoadFileWithEncoding(fileName, encoding);
 			}
 			finally
 			{
@@ -377,7 +378,7 @@ namespace VelneNo.Syntax
 			this.EnsureEngine();
 			try
 			{
-				return this.Lines().ReadFrom(reader);
+				return this.Lines.ReadFrom(reader);
 			}
 			finally
 			{
@@ -395,7 +396,7 @@ namespace VelneNo.Syntax
 			this.EnsureEngine();
 			try
 			{
-				return this.Lines().LoadStreamWithEncoding(stream, encoding);
+				return this.Lines.LoadStreamWithEncoding(stream, encoding);
 			}
 			finally
 			{

@@ -6,7 +6,7 @@ namespace Devart.Data.SQLite
 	/// <summary>
 	/// Creates SQLite connection options, connections, metadata providers and pooling information.
 	/// </summary>
-	internal class SQLiteProviderFactory2 : ProviderFactoryBase
+	internal class SQLiteProviderFactory2 : Devart.Common.ProviderFactoryBase
 	{
 		private const int DEFAULT_PORT = 30;
 

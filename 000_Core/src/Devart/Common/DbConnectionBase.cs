@@ -1,0 +1,17 @@
+namespace Devart.Common
+{
+  /// <summary>
+  /// Connection base that the metadata providers read schema-naming settings from.
+  /// </summary>
+  internal abstract class DbConnectionBase : ConnectionContext
+  {
+    /// <summary>
+    /// Whether schema collections use the standard ADO.NET column names (the connection string's
+    /// "Use Standard Schema Names" option when the options define it).
+    /// </summary>
+    public virtual bool UseStandardSchemaNames()
+    {
+      return true;
+    }
+  }
+}

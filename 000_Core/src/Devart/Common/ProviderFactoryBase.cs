@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using System.Data.Common;
+
+namespace Devart.Common
+{
+  /// <summary>
+  /// A provider's factory of the connection layer (the SQLite provider's SQLiteProviderFactory2
+  /// derives from it): parses and caches connection options, creates internal connections for an
+  /// owning connection, and holds the shared-cache setting and the shared connections.
+  /// </summary>
+  internal abstract class ProviderFactoryBase
+  {
+    private readonly Dictionary<string, ConnectionStringOptions> optionsCache = new Dictionary<string, ConnectionStringOptions>();
+    private readonly Dictionary<ConnectionStringOptions, SchemaRequest> shared = new Dictionary<ConnectionStringOptions, SchemaRequest>();
+    private bool sharedCache;
+
+    protected abstract ConnectionStringOptions CreateOptions(string connectionString, ConnectionStringOptions options);
+
+    protected abstract ConnectionPoolInfo CreateConnectionInfo(ConnectionStringOptions options);
+
+    public abstract DbProviderFactory GetProviderFactory();
+
+    protected abstract SchemaProviderBase CreateCommand(SchemaRequest request);
+
+    protected abstract SchemaRequest CreateConnection(ConnectionStringOptions options, object owner, ConnectionContext context);
+
+    internal abstract MonitorBase GetMetaData();
+
+    /// <summary>The parsed options of a connection string, parsed once per distinct string.</summary>
+    public ConnectionStringOptions GetOptions(string connectionString)
+    {
+      string key = connectionString ?? string.Empty;
+      lock (optionsCache)
+      {
+        ConnectionStringOptions options;
+        if (!optionsCache.TryGetValue(key, out options))
+        {
+          options = CreateOptions(key, null);
+          optionsCache[key] = options;
+        }
+        return options;
+      }
+    }
+
+    public ConnectionPoolInfo GetPoolInfo(ConnectionStringOptions options)
+    {
+      return CreateConnectionInfo(options);
+    }
+
+    public SchemaProviderBase GetSchemaProvider(SchemaRequest request)
+    {
+      return CreateCommand(request);
+    }
+
+    /// <summary>
+    /// Opens an internal connection for the owning connection: a connection shared through
+    /// ShareConnection for the same options, else a new one.
+    /// </summary>
+    public SchemaRequest Open(ConnectionContext context)
+    {
+      ConnectionStringOptions options = context.GetOptions();
+      lock (shared)
+      {
+        SchemaRequest connection;
+        if (options != null && shared.TryGetValue(options, out connection) && connection.State == System.Data.ConnectionState.Open)
+          return connection;
+      }
+      SchemaRequest result = CreateConnection(options, context, context);
+      result.SetOwner(context);
+      return result;
+    }
+
+    /// <summary>Gives an internal connection back: a shared one stays open, others are closed.</summary>
+    public void Release(SchemaRequest connection)
+    {
+      if (connection == null)
+        return;
+      lock (shared)
+      {
+        if (shared.ContainsValue(connection))
+          return;
+      }
+      connection.Close();
+    }
+
+    public bool GetSharedCache()
+    {
+      return sharedCache;
+    }
+
+    public virtual void SetSharedCache(bool enabled)
+    {
+      sharedCache = enabled;
+    }
+
+    /// <summary>
+    /// Makes the open internal connection of the given connection the one that later connections
+    /// with the same options use.
+    /// </summary>
+    public void ShareConnection(ConnectionContext connection)
+    {
+      SchemaRequest internalConnection = connection.GetInternalConnection();
+      if (internalConnection == null || connection.GetOptions() == null)
+        throw new System.InvalidOperationException("Connection must be opened.");
+      lock (shared)
+      {
+        shared[connection.GetOptions()] = internalConnection;
+      }
+    }
+  }
+}

@@ -1,0 +1,18 @@
+using System.Collections;
+
+namespace VelneNo.Syntax
+{
+  /// <summary>
+  /// The reserved-word lines of a scheme section (LineCollection implements it): each line is a word set (IFolder).
+  /// </summary>
+  internal interface ILineCollection : IList, ICollection, IEnumerable
+  {
+    IFolder AddLine();
+
+    IFolder InsertLine(int index);
+
+    int IndexOfLine(string value);
+
+    IFolder LineAt(int index);
+  }
+}
