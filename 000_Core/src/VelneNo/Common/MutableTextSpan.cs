@@ -6,7 +6,7 @@ namespace VelneNo.Common
   /// A text range whose ends can be moved: the base of markers, tagged spans and the bounds of
   /// syntax nodes and tokens.
   /// </summary>
-  public class MutableTextSpan : CellRange
+  public class MutableTextSpan : CellRange, VelneNo.Editor.IRange
   {
     private Point start;
     private Point end;
@@ -35,6 +35,24 @@ namespace VelneNo.Common
     }
 
     public Point End
+    {
+      get
+      {
+        return this.end;
+      }
+    }
+
+    /// <summary>The start under the name 077's outlining reads (IRange).</summary>
+    public Point StartPoint
+    {
+      get
+      {
+        return this.start;
+      }
+    }
+
+    /// <summary>The end under the name 077's outlining reads (IRange).</summary>
+    public Point EndPoint
     {
       get
       {

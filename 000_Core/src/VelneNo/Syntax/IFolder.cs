@@ -2,7 +2,7 @@ namespace VelneNo.Syntax
 {
   /// <summary>
   /// One line of reserved words in a scheme section (ReswordSet implements it): its words, case
-  /// sensitivity, the style (block) they are shown in, its name and its place in the section.
+  /// sensitivity, the style (block) they are shown in, its name and its place in the section; a2h() reads Block.
   /// </summary>
   internal interface IFolder
   {
@@ -15,6 +15,8 @@ namespace VelneNo.Syntax
     bool CaseSensitive { get; set; }
 
     IEntry Block { get; set; }
+
+    IEntry a2h();
 
     string Name { get; set; }
 

@@ -3,7 +3,7 @@ using System.Collections;
 namespace VelneNo.Syntax
 {
   /// <summary>
-  /// The reserved-word lines of a scheme section (LineCollection implements it): each line is a word set (IFolder).
+  /// The reserved-word lines of a scheme section (LineCollection implements it): each line is a word set (IFolder); a3u() is LineAt().
   /// </summary>
   internal interface ILineCollection : IList, ICollection, IEnumerable
   {
@@ -14,5 +14,7 @@ namespace VelneNo.Syntax
     int IndexOfLine(string value);
 
     IFolder LineAt(int index);
+
+    IFolder a3u(int index);
   }
 }

@@ -6,7 +6,7 @@ namespace VelneNo.Syntax
   /// An outline marker: a text range that can be collapsed (Enabled false) to its display text.
   /// Column is the marker's nesting level. SyntaxSegment (and RangeMarker, the editor's) implements it.
   /// </summary>
-  public interface IMarker : CellRange
+  public interface IMarker : CellRange, VelneNo.Editor.IOutlineRange
   {
     bool Enabled { get; set; }
 

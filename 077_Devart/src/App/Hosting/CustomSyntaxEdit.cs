@@ -210,7 +210,7 @@ namespace Devart.Shell
 		{
 			this.DoubleBuffered = true;
 			this.parentEditor = textEditor;
-			this.Outlining = new h1wRrNUvwLrWU7sMbg1I(this);
+			this.Outlining = new CustomOutlining(this);
 			IVisualStyleService iVisualStyleService = ServiceManager.TryGetService<IVisualStyleService>();
 			if (iVisualStyleService != null)
 			{

@@ -19,7 +19,7 @@ namespace Devart.Shell
   /// <summary>
   ///    A customized <see cref="Selection"/>.
   /// </summary>
-  public class CustomSelection : Selection
+  internal class CustomSelection : Selection
   {
       #region Private fields
       /// <summary>

@@ -5,16 +5,16 @@ namespace VelneNo.Editor
   /// <summary>
   /// Context for one cell operation; the kind starts as the same edit action the grids use.
   /// </summary>
-  internal class CellContext
+  internal partial class CellContext
   {
-    public b6 Host;
+    public TextSource.UndoOperation Host;
     public VelneNo.Syntax.EditAction Kind;
     public int Index;
-    public b5 Layout;
+    public UndoItemFlags Layout;
     public object Data;
     public Point Location;
 
-    public CellContext(b6 host, object data)
+    public CellContext(TextSource.UndoOperation host, object data)
     {
       this.Host = host;
       this.Data = data;

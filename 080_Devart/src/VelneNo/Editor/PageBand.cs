@@ -9,7 +9,7 @@ namespace VelneNo.Editor
   /// Header or footer band for printed pages. Property changes notify the owning page item unless
   /// an update is open.
   /// </summary>
-  internal class PageBand : HeaderFooterInfo
+  internal partial class PageBand : HeaderFooterInfo
   {
     private string leftText = string.Empty;
     private string rightText = string.Empty;
@@ -129,7 +129,7 @@ namespace VelneNo.Editor
         ParseState state = new ParseState();
         state.Reset();
         state.ColumnIndex = this.pageItem != null ? this.pageItem.PageIndex : -1;
-        SyntaxEditor editor = pageList != null && pageList.Host != null ? (SyntaxEditor) pageList.Host : (SyntaxEditor) null;
+        SyntaxEditor editor = pageList != null && pageList.Host() != null ? (SyntaxEditor) pageList.Host() : (SyntaxEditor) null;
         // If the editor's Begin2 pass returns true, the default text drawing is skipped. The End2
         // pass still runs whenever an editor exists.
         if (editor == null || !editor.PaintDecorations(canvas, rect, DrawPhase.Begin2, DrawFlags.w, state))

@@ -34,11 +34,11 @@ namespace VelneNo.Editor
             this.headerBand = new PageBand(this);
             this.footerBand = new PageBand(this);
             this.origin = new Point(0, 0);
-            this.paperSize = owner.PageSize;
-            this.margins = new Margins(owner.PageMargins.Left, owner.PageMargins.Right, owner.PageMargins.Top, owner.PageMargins.Bottom);
-            this.paperKind = owner.PaperKindSetting;
-            this.landscape = owner.Landscape;
-            this.resolution = this.Document.DefaultSize;
+            this.paperSize = owner.PageSize();
+            this.margins = new Margins(owner.PageMargins().Left, owner.PageMargins().Right, owner.PageMargins().Top, owner.PageMargins().Bottom);
+            this.paperKind = owner.PaperKindSetting();
+            this.landscape = owner.Landscape();
+            this.resolution = this.Document.DefaultSize();
             this.UpdateMarginPixels();
         }
 
@@ -115,8 +115,8 @@ namespace VelneNo.Editor
         {
             if (this.document != null)
             {
-                EditorHost2 host = this.document.Host;
-                if (this.document.LayoutMode == LayoutMode.c)
+                EditorHost2 host = this.document.Host();
+                if (this.document.LayoutMode() == LayoutMode.c)
                     bounds.Offset(-host.apx().a0g(), -host.apx().a0e());
                 else
                     bounds.Offset(-host.apx().a0g() * host.apd().aj(), -host.apx().a0e() * host.apd().ak());
@@ -181,14 +181,14 @@ namespace VelneNo.Editor
 
         public void Paint(Canvas canvas)
         {
-            if (this.document != null && this.document.LayoutMode != LayoutMode.a)
+            if (this.document != null && this.document.LayoutMode() != LayoutMode.a)
             {
-                SyntaxEditor editor = (SyntaxEditor)this.document.Host;
+                SyntaxEditor editor = (SyntaxEditor)this.document.Host();
                 Rectangle rectangle = this.ContentArea;
                 ParseState state = default(ParseState);
                 // In this mode there is no page frame. A dotted line marks each page break, except
                 // after the last page.
-                if (this.document.LayoutMode == LayoutMode.b)
+                if (this.document.LayoutMode() == LayoutMode.b)
                 {
                     Rectangle textBounds = editor.GetTextBounds();
                     rectangle.X = textBounds.Left + ((Gutter)editor.ao9()).GetTotalWidth();
@@ -199,7 +199,7 @@ namespace VelneNo.Editor
                         state.ColumnIndex = this.PageIndex;
                         if (!editor.PaintDecorations(canvas, rectangle, DrawPhase.Begin2, DrawFlags.x, state))
                         {
-                            canvas.o8(rectangle.Left, rectangle.Bottom - 1, rectangle.Right - 1, rectangle.Bottom - 1, this.document.BorderColor, 1, System.Drawing.Drawing2D.DashStyle.Dot);
+                            canvas.o8(rectangle.Left, rectangle.Bottom - 1, rectangle.Right - 1, rectangle.Bottom - 1, this.document.BorderColor(), 1, System.Drawing.Drawing2D.DashStyle.Dot);
                             editor.PaintDecorations(canvas, rectangle, DrawPhase.End2, DrawFlags.x, state);
                         }
                     }
@@ -211,7 +211,7 @@ namespace VelneNo.Editor
                     state.ColumnIndex = this.PageIndex;
                     if (!editor.PaintDecorations(canvas, rectangle2, DrawPhase.Begin2, DrawFlags.x, state))
                     {
-                        bool flag = this.document.ShowGaps;
+                        bool flag = this.document.ShowGaps();
                         int num = editor.apd().ak();
                         // Row-snapping is done here too, so the content height matches the height
                         // computed in ComputeBounds.
@@ -222,15 +222,15 @@ namespace VelneNo.Editor
                         // grows the rectangle by the lines it painted before the frame below uses
                         // it.
                         rectangle2.Inflate(1, 1);
-                        this.DrawPageBorder(canvas, ref rectangle2, this.document.BorderColor, this.document.PaperColor, flag);
+                        this.DrawPageBorder(canvas, ref rectangle2, this.document.BorderColor(), this.document.PaperColor(), flag);
                         if (!this.document.CanDraw(true))
-                            this.DrawFrame(canvas, rectangle3, rectangle2, this.document.PaperColor, false);
+                            this.DrawFrame(canvas, rectangle3, rectangle2, this.document.PaperColor(), false);
                         // The client area is read again because DrawPageBorder changed rectangle2
                         // through its ref parameter.
                         rectangle2 = this.ClientArea;
                         this.DrawFrame(canvas, rectangle2, rectangle, editor.BackColor, this.document.CanDraw(false));
-                        this.DrawCorners(canvas, rectangle2, rectangle, this.document.PaperColor);
-                        if (this.document == null || this.document.ShowGaps)
+                        this.DrawCorners(canvas, rectangle2, rectangle, this.document.PaperColor());
+                        if (this.document == null || this.document.ShowGaps())
                         {
                             int left = rectangle.Left;
                             Point point = this.headerBand.av9();
@@ -241,13 +241,13 @@ namespace VelneNo.Editor
                             // The header band is centered on the content, widened by the band
                             // offset on each side, and clamped so it stays inside the client area.
                             Rectangle rectangle4 = new Rectangle(num2, Math.Max(rectangle.Top - (this.headerBand.av9().Y + this.headerBand.av7().Height), this.ClientArea.Top), num3 - num2, this.headerBand.av7().Height);
-                            this.headerBand.avt(canvas, rectangle4, this.PageIndex, this.document.PageCount, false);
+                            this.headerBand.avt(canvas, rectangle4, this.PageIndex, this.document.PageCount(), false);
                             num2 = Math.Max(rectangle.Left - this.footerBand.av9().X, rectangle2.Left);
                             num3 = Math.Min(rectangle.Left + rectangle.Width + this.footerBand.av9().X, rectangle2.Right);
                             // The footer sits below the content by the band offset, but no lower
                             // than the band height above the client area's bottom.
                             rectangle4 = new Rectangle(num2, Math.Min(rectangle.Bottom + this.footerBand.av9().Y, rectangle2.Bottom - this.footerBand.av7().Height), num3 - num2, this.footerBand.av7().Height);
-                            this.footerBand.avt(canvas, rectangle4, this.PageIndex, this.document.PageCount, this.showHeader);
+                            this.footerBand.avt(canvas, rectangle4, this.PageIndex, this.document.PageCount(), this.showHeader);
                         }
                         editor.PaintDecorations(canvas, rectangle2, DrawPhase.End2, DrawFlags.x, state);
                     }
@@ -319,11 +319,11 @@ namespace VelneNo.Editor
             Rectangle result = (!this.landscape) ? new Rectangle(this.origin.X, this.origin.Y, this.paperSize.Width, this.paperSize.Height) : new Rectangle(this.origin.X, this.origin.Y, this.paperSize.Height, this.paperSize.Width);
             if (this.document != null)
             {
-                EditorHost2 host = this.document.Host;
+                EditorHost2 host = this.document.Host();
                 int num = host.apd().ak();
-                if (this.document.LayoutMode == LayoutMode.c)
+                if (this.document.LayoutMode() == LayoutMode.c)
                 {
-                    if (!this.document.ShowGaps)
+                    if (!this.document.ShowGaps())
                     {
                         // Without gaps, pages sit edge to edge, so the top and bottom margins are
                         // removed before the height is snapped. The 8 added afterwards is the room
@@ -354,24 +354,24 @@ namespace VelneNo.Editor
 
         public bool LandscapeChanged()
         {
-            return this.document == null || this.landscape != this.document.Landscape;
+            return this.document == null || this.landscape != this.document.Landscape();
         }
 
         public bool MarginsChanged()
         {
-            return this.document == null || this.margins.Left != this.document.PageMargins.Left || this.margins.Right != this.document.PageMargins.Right || this.margins.Top != this.document.PageMargins.Top || this.margins.Bottom != this.document.PageMargins.Bottom;
+            return this.document == null || this.margins.Left != this.document.PageMargins().Left || this.margins.Right != this.document.PageMargins().Right || this.margins.Top != this.document.PageMargins().Top || this.margins.Bottom != this.document.PageMargins().Bottom;
         }
 
         public bool PaperKindChanged()
         {
-            return this.document == null || this.paperKind != this.document.PaperKindSetting;
+            return this.document == null || this.paperKind != this.document.PaperKindSetting();
         }
 
         public bool PaperSizeChanged()
         {
             // When the page is not synced with the document, its paper size always counts as
             // changed.
-            return this.document == null || (!this.syncWithDocument || (this.paperSize.Width != this.document.PageSize.Width || this.paperSize.Height != this.document.PageSize.Height));
+            return this.document == null || (!this.syncWithDocument || (this.paperSize.Width != this.document.PageSize().Width || this.paperSize.Height != this.document.PageSize().Height));
         }
 
         public bool HeaderHeightChanged()
@@ -474,10 +474,10 @@ namespace VelneNo.Editor
                 int result = rectangle.Width;
                 if (this.document != null)
                 {
-                    if (this.document.LayoutMode != LayoutMode.a)
+                    if (this.document.LayoutMode() != LayoutMode.a)
                         result = this.paperSize.Width - (this.leftMargin + this.rightMargin);
                     // The gutter width is subtracted in every layout mode.
-                    result -= ((Gutter)this.document.Host.ao9()).GetTotalWidth();
+                    result -= ((Gutter)this.document.Host().ao9()).GetTotalWidth();
                 }
                 return result;
             }
@@ -638,7 +638,7 @@ namespace VelneNo.Editor
         {
             get
             {
-                return this.document != null && this.pageIndex == this.document.PageCount - 1;
+                return this.document != null && this.pageIndex == this.document.PageCount() - 1;
             }
         }
 
@@ -656,7 +656,7 @@ namespace VelneNo.Editor
         {
             get
             {
-                if (this.document != null && this.pageIndex < this.document.PageCount - 1)
+                if (this.document != null && this.pageIndex < this.document.PageCount() - 1)
                     return this.document.GetPage(this.pageIndex + 1);
                 return null;
             }
@@ -689,9 +689,9 @@ namespace VelneNo.Editor
             get
             {
                 Rectangle result = this.ClientArea;
-                if (this.document != null && this.document.LayoutMode == LayoutMode.c)
+                if (this.document != null && this.document.LayoutMode() == LayoutMode.c)
                 {
-                    bool flag = this.document.ShowGaps;
+                    bool flag = this.document.ShowGaps();
                     // These offsets must match ComputeBounds. Without gaps, the 4 above and 8 in
                     // total use up the 8 pixels that were added there. With gaps, the real top and
                     // bottom margins apply.
@@ -721,7 +721,7 @@ namespace VelneNo.Editor
                     rectangle.X = 0;
                     // The header area spans the editor's full width, starting at x = 0, not just
                     // the page.
-                    rectangle.Width = ((SyntaxEditor)this.document.Host).l(true).Width;
+                    rectangle.Width = ((SyntaxEditor)this.document.Host()).l(true).Width;
                 }
                 return rectangle;
             }
@@ -734,9 +734,9 @@ namespace VelneNo.Editor
                 Rectangle result = this.ClientArea;
                 if (this.document != null)
                 {
-                    if (this.document.LayoutMode == LayoutMode.c)
+                    if (this.document.LayoutMode() == LayoutMode.c)
                     {
-                        bool showGaps = this.document.ShowGaps;
+                        bool showGaps = this.document.ShowGaps();
                         // This area lies above the client area. Without gaps it is half the footer
                         // height, since pages are packed closer together.
                         result = new Rectangle(result.Left, result.Top - ((!showGaps) ? (this.footerHeight / 2) : this.footerHeight), result.Width, (!showGaps) ? (this.footerHeight / 2) : this.footerHeight);
@@ -755,9 +755,9 @@ namespace VelneNo.Editor
                 Rectangle result = this.ClientArea;
                 if (this.document != null)
                 {
-                    if (this.document.LayoutMode == LayoutMode.c)
+                    if (this.document.LayoutMode() == LayoutMode.c)
                     {
-                        bool showGaps = this.document.ShowGaps;
+                        bool showGaps = this.document.ShowGaps();
                         result = new Rectangle(result.Left, result.Bottom, result.Width, (!showGaps) ? (this.footerHeight / 2) : this.footerHeight);
                     }
                     else
@@ -825,10 +825,10 @@ namespace VelneNo.Editor
                         // On re-enabling sync, the document's settings are copied. Margins go
                         // first so that the pixel margins are correct before the paper changes
                         // trigger relayout.
-                        this.Margins = this.document.PageMargins;
-                        this.PaperKind = this.document.PaperKindSetting;
-                        this.PaperSize = this.document.PageSize;
-                        this.Landscape = this.document.Landscape;
+                        this.Margins = this.document.PageMargins();
+                        this.PaperKind = this.document.PaperKindSetting();
+                        this.PaperSize = this.document.PageSize();
+                        this.Landscape = this.document.Landscape();
                     }
                 }
             }

@@ -8,7 +8,7 @@ namespace VelneNo.Editor
 	/// Event data for a change over a column range; the parameterless constructor leaves every
 	/// field at its default.
 	/// </summary>
-	internal class PositionChangedEventArgs : EventArgs
+	internal partial class PositionChangedEventArgs : EventArgs
 	{
 		public EditEventKind line;
 

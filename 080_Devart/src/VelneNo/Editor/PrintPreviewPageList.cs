@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using VelneNo.Common;
+using RulerUnits = VelneNo.Editor.ValueSplit;
 
 namespace VelneNo.Editor
 {

@@ -14,7 +14,7 @@ namespace VelneNo.Editor
 /// A derived <see cref="PrintDocument"/> class that prints the editor content.
 /// </summary>
 [ToolboxItem(false), DesignTimeVisible(false)]
-internal class EditorPrintDocument : PrintDocument
+internal partial class EditorPrintDocument : PrintDocument
 {
 	private IGdPrinter _printer;
 	private EditorHost2 _printRenderer;
@@ -246,7 +246,7 @@ internal class EditorPrintDocument : PrintDocument
 /// Provides controls for printing and printer settings.
 /// </summary>
 [ToolboxItem(false)]
-internal class EditorPrintManager : IGdPrinter
+internal partial class EditorPrintManager : IGdPrinter
 {
 	private const int WM_INITDIALOG = 0x0110;
 
@@ -274,7 +274,7 @@ internal class EditorPrintManager : IGdPrinter
 		this._header = new PageBand(host.GetStyles().GetStyle(0));
 		this._footer = new PageBand(host.GetStyles().GetStyle(0));
 		_printerSettings = new PrinterSettings();
-		_printDocument = new EditorPrintDocument(this, _printerSettings);
+		_printDocument = CreatePrintDocument(_printerSettings);
 		// The settings are set again after the constructor; both assignments use the same
 		// instance.
 		_printDocument.PrinterSettings = _printerSettings;

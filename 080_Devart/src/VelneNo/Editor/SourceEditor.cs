@@ -8,6 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using VelneNo.Common;
 using VelneNo.Syntax;
+using VelneNo.Editor.TextSource;
 
 namespace VelneNo.Editor
 {
@@ -15,7 +16,7 @@ namespace VelneNo.Editor
 	/// Holds the text of an editor together with its undo history, syntax colouring and bracket state.
 	/// </summary>
 	[ToolboxBitmap(typeof(SourceEditor), "Images.TextSource.bmp")]
-	internal class SourceEditor : Component, ITextSource, IEditOperations, IUndoOperations, INavigation, ILineStorage, IFileStorage, ISyntaxOwner, IDocumentNotifier, IDocumentListener, ICaretTracker, IBracketMatcher, IEditorDocument, ILink, ILineStyle, ITextStyle, ISnapshotProvider
+	internal partial class SourceEditor : Component, ITextSource, IEditOperations, IUndoOperations, INavigation, ILineStorage, IFileStorage, ISyntaxOwner, IDocumentNotifier, IDocumentListener, ICaretTracker, IBracketMatcher, IEditorDocument, ILink, ILineStyle, ITextStyle, ISnapshotProvider
 	{
 		#region Fields
 

@@ -6,7 +6,7 @@ using VelneNo.Syntax;
 namespace VelneNo.Editor
 {
 	[ System.Reflection.DefaultMember( "Item" ) ]
-	internal class TextEditor : DocumentLines, System.Collections.IEnumerator, VelneNo.Syntax.ISearchTarget, System.Collections.ICollection, System.Collections.IEnumerable, IEditorView2, IScrollable, HighlightedPair, ISelectionHost, IEditorView, IClipboardTarget, VelneNo.Syntax.IEditorDocument, IKeyboardHandler, VelneNo.Syntax.ICaretTracker
+	internal partial class TextEditor : DocumentLines, System.Collections.IEnumerator, VelneNo.Syntax.ISearchTarget, System.Collections.ICollection, System.Collections.IEnumerable, IEditorView2, IScrollable, HighlightedPair, ISelectionHost, IEditorView, IClipboardTarget, VelneNo.Syntax.IEditorDocument, IKeyboardHandler, VelneNo.Syntax.ICaretTracker
 	{
 		/// <summary>
 		/// Orders span points by stored line (Y), then by column (X), so the span list stays sorted

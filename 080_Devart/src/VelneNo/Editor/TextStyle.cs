@@ -5,7 +5,7 @@ namespace VelneNo.Editor
 	/// <summary>
 	/// A style that starts active, with the default palette color and regular font style.
 	/// </summary>
-	internal class TextStyle: IStyle
+	internal partial class TextStyle: IStyle
 	{
 		private System.Drawing.Color color = VelneNo.Common.Palette.i;
 		

@@ -1501,7 +1501,7 @@ namespace VelneNo.Syntax
 	/// AddLine and InsertLine both create a ReswordSet but return it as IFolder.
 	/// </summary>
 	[System.Reflection.DefaultMember("Item")]
-	internal class LineCollection : ArrayList, ILineCollection, IList, ICollection, IEnumerable
+	internal partial class LineCollection : ArrayList, ILineCollection, IList, ICollection, IEnumerable
 	{
 
 		public IFolder AddLine()
@@ -1639,7 +1639,7 @@ namespace VelneNo.Syntax
 	}
 
 	[System.Reflection.DefaultMember("Item")]
-	internal class GroupCollection : ArrayList, IGroupCollection, IList, ICollection, IEnumerable
+	internal partial class GroupCollection : ArrayList, IGroupCollection, IList, ICollection, IEnumerable
 	{
 		private IScheme scheme;
 		public GroupCollection(IScheme owner)

@@ -104,7 +104,7 @@ namespace VelneNo.Syntax
     }
   }
 
-  internal class ListMember : IListMember, IComparable
+  internal partial class ListMember : IListMember, IComparable
   {
     private IListMembers owner;
     private string label;
@@ -389,7 +389,7 @@ namespace VelneNo.Syntax
   }
 
   [DefaultMember("Item")]
-  internal class ListMembersCollection : ItemCollection, IListMembers, IItemCollection, IList, ICollection, IEnumerable
+  internal partial class ListMembersCollection : ItemCollection, IListMembers, IItemCollection, IList, ICollection, IEnumerable
   {
     private bool showDescriptions;
     private bool showFields;
@@ -1194,7 +1194,7 @@ namespace VelneNo.Syntax
       return this.ResolveValue(text, run, position, 0);
     }
 
-    public virtual int FillSingle(HighlightRun run, HighlightRunList list)
+    public virtual int FillSingle(HighlightRun run, ElementList list)
     {
       list.Clear();
       list.Add((object) run);

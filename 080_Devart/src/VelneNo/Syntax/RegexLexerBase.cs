@@ -12,6 +12,11 @@ namespace VelneNo.Syntax
 	using System.Collections;
 	using VelneNo.Common;
 	using cr = VelneNo.Syntax.INodeTracker;
+	using bq = VelneNo.Syntax.IListMember;
+	using bs = VelneNo.Syntax.IListMembers;
+	using bu = VelneNo.Syntax.IRootListMembers;
+	using cj = VelneNo.Syntax.IListProvider;
+	using ca = VelneNo.Syntax.RequestKind;
 
 	#endregion
 

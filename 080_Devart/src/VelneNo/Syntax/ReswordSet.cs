@@ -6,7 +6,7 @@ namespace VelneNo.Syntax
     /// <summary>
     /// A named set of reserved words, kept as an ordered list plus a hash set used for lookup.
     /// </summary>
-    internal class ReswordSet : IFolder
+    internal partial class ReswordSet : IFolder
     {
         #region Fields
 

@@ -3,7 +3,7 @@ using VelneNo.Common;
 
 namespace VelneNo.Syntax
 {
-  internal class SyntaxSegment : MutableTextSpan, IMarker, CellRange
+  internal partial class SyntaxSegment : MutableTextSpan, IMarker, CellRange
   {
     private string label;
     private bool enabled;

@@ -16,6 +16,7 @@ namespace Devart.Shell.Controls
     public enum StylePresets
     {
       MacOSX,
+      IE7,
       Custom
     }
 
@@ -27,6 +28,7 @@ namespace Devart.Shell.Controls
     private int spokeThickness = 4;
     private int progress;
     private StylePresets stylePreset = StylePresets.Custom;
+    private Bitmap parentBitmap;
 
     public LoadingCircle()
     {
@@ -124,6 +126,14 @@ namespace Devart.Shell.Controls
           this.spokeThickness = 2;
           this.progress %= this.numberSpoke;
         }
+        else if (value == StylePresets.IE7)
+        {
+          this.innerCircleRadius = 7;
+          this.outerCircleRadius = 9;
+          this.numberSpoke = 24;
+          this.spokeThickness = 4;
+          this.progress %= this.numberSpoke;
+        }
         Invalidate();
       }
     }
@@ -132,6 +142,60 @@ namespace Devart.Shell.Controls
     {
       this.progress = (this.progress + 1) % this.numberSpoke;
       Invalidate();
+    }
+
+    /// <summary>
+    /// Takes a picture of what the parent shows under this control (DrawParentBitmap paints it),
+    /// which is then drawn as the control's background.
+    /// </summary>
+    protected void UpdateParentBitmap()
+    {
+      if (this.parentBitmap != null)
+      {
+        this.parentBitmap.Dispose();
+        this.parentBitmap = null;
+      }
+      if (Width <= 0 || Height <= 0)
+        return;
+      this.parentBitmap = new Bitmap(Width, Height);
+      DrawParentBitmap(this.parentBitmap);
+      Invalidate();
+    }
+
+    /// <summary>Paints the part of the parent that lies under this control into bitmap.</summary>
+    protected virtual void DrawParentBitmap(Bitmap bitmap)
+    {
+      Control parent = Parent;
+      if (parent == null || parent.Width <= 0 || parent.Height <= 0)
+        return;
+      bool visible = Visible;
+      using (Bitmap whole = new Bitmap(parent.Width, parent.Height))
+      {
+        // The control hides itself while the parent draws, so the picture shows what lies under it.
+        Visible = false;
+        try
+        {
+          parent.DrawToBitmap(whole, new Rectangle(0, 0, parent.Width, parent.Height));
+        }
+        finally
+        {
+          Visible = visible;
+        }
+        Point origin = parent.PointToScreen(Point.Empty);
+        Point client = parent.RectangleToScreen(parent.ClientRectangle).Location;
+        int x = client.X - origin.X + Left;
+        int y = client.Y - origin.Y + Top;
+        using (Graphics g = Graphics.FromImage(bitmap))
+          g.DrawImage(whole, new Rectangle(0, 0, bitmap.Width, bitmap.Height), new Rectangle(x, y, bitmap.Width, bitmap.Height), GraphicsUnit.Pixel);
+      }
+    }
+
+    protected override void OnPaintBackground(PaintEventArgs e)
+    {
+      if (this.parentBitmap != null)
+        e.Graphics.DrawImage(this.parentBitmap, 0, 0);
+      else
+        base.OnPaintBackground(e);
     }
 
     protected override void OnPaint(PaintEventArgs e)
@@ -161,7 +225,11 @@ namespace Devart.Shell.Controls
     protected override void Dispose(bool disposing)
     {
       if (disposing)
+      {
         this.timer.Dispose();
+        if (this.parentBitmap != null)
+          this.parentBitmap.Dispose();
+      }
       base.Dispose(disposing);
     }
   }

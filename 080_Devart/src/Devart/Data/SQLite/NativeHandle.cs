@@ -10,14 +10,14 @@ namespace Devart.Data.SQLite
   {
     private IntPtr handle;
 
-    public bool HasHandle
+    public bool HasHandle()
     {
-      get { return handle != IntPtr.Zero; }
+      return handle != IntPtr.Zero;
     }
 
-    public IntPtr GetHandle
+    public IntPtr GetHandle()
     {
-      get { return handle; }
+      return handle;
     }
 
     internal NativeHandle(IntPtr value)

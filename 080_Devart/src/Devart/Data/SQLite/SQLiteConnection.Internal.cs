@@ -11,7 +11,7 @@ namespace Devart.Data.SQLite
   /// Wraps one native SQLite connection handle. A zero handle means closed, and every native call
   /// here uses the current handle.
   /// </summary>
-  internal class SqliteConnectionHandle:SQLiteConverter
+  internal partial class SqliteConnectionHandle:SQLiteConverter
   {
     private const int OpenReadOnly=0x01;
     private const int OpenReadWriteCreateUri=0x46;
@@ -335,9 +335,9 @@ namespace Devart.Data.SQLite
 
     internal static void FinalizeStatement(NativeHandle stmt)
     {
-      int result=SQLiteNative.sqlite3_finalize(stmt.GetHandle);
+      int result=SQLiteNative.sqlite3_finalize(stmt.GetHandle());
       if(result>0)
-        throw new ColumnDefinition(result,ReadUtf16Terminated(stmt.GetHandle));
+        throw new ColumnDefinition(result,ReadUtf16Terminated(stmt.GetHandle()));
     }
 
     internal int GetParameterCount(SqlStatement stmt)
@@ -353,7 +353,7 @@ namespace Devart.Data.SQLite
     internal void BindNull(SqlStatement stmt,int index)
     {
       NativeHandle stmtHandle=stmt.Handle;
-      int result=SQLiteNative.sqlite3_bind_null(stmtHandle.GetHandle,index);
+      int result=SQLiteNative.sqlite3_bind_null(stmtHandle.GetHandle(),index);
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
     }
@@ -368,7 +368,7 @@ namespace Devart.Data.SQLite
       {
         byte[] bytes=base.DateToBytes(value);
         NativeHandle stmtHandle=stmt.Handle;
-        int result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle,index,bytes,bytes.Length-1,Transient);
+        int result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle(),index,bytes,bytes.Length-1,Transient);
         if(result>0)
           throw new ColumnDefinition(result,LastErrorMessage());
       }
@@ -386,7 +386,7 @@ namespace Devart.Data.SQLite
       {
         byte[] bytes=base.TimeSpanToBytes(value);
         NativeHandle stmtHandle=stmt.Handle;
-        int result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle,index,bytes,bytes.Length-1,Transient);
+        int result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle(),index,bytes,bytes.Length-1,Transient);
         if(result>0)
           throw new ColumnDefinition(result,LastErrorMessage());
       }
@@ -401,13 +401,13 @@ namespace Devart.Data.SQLite
       {
         byte[] bytes=SQLiteConverter.ToUtf8Bytes(value);
         NativeHandle stmtHandle=stmt.Handle;
-        result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle,index,bytes,bytes.Length-1,Transient);
+        result=SQLiteNative.sqlite3_bind_text(stmtHandle.GetHandle(),index,bytes,bytes.Length-1,Transient);
       }
       else
       {
         NativeHandle stmtHandle=stmt.Handle;
         // The UTF-16 byte length is two bytes per char. For example, "abc" is passed as 6.
-        result=SQLiteNative.sqlite3_bind_text16(stmtHandle.GetHandle,index,value,value.Length*2,-1);
+        result=SQLiteNative.sqlite3_bind_text16(stmtHandle.GetHandle(),index,value,value.Length*2,-1);
       }
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
@@ -416,7 +416,7 @@ namespace Devart.Data.SQLite
     internal void BindInt64(SqlStatement stmt,int index,long value)
     {
       NativeHandle stmtHandle=stmt.Handle;
-      int result=SQLiteNative.sqlite3_bind_int64(stmtHandle.GetHandle,index,value);
+      int result=SQLiteNative.sqlite3_bind_int64(stmtHandle.GetHandle(),index,value);
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
     }
@@ -424,7 +424,7 @@ namespace Devart.Data.SQLite
     internal void BindInt32(SqlStatement stmt,int index,int value)
     {
       NativeHandle stmtHandle=stmt.Handle;
-      int result=SQLiteNative.sqlite3_bind_int(stmtHandle.GetHandle,index,value);
+      int result=SQLiteNative.sqlite3_bind_int(stmtHandle.GetHandle(),index,value);
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
     }
@@ -432,7 +432,7 @@ namespace Devart.Data.SQLite
     internal void BindDouble(SqlStatement stmt,int index,double value)
     {
       NativeHandle stmtHandle=stmt.Handle;
-      int result=SQLiteNative.sqlite3_bind_double(stmtHandle.GetHandle,index,value);
+      int result=SQLiteNative.sqlite3_bind_double(stmtHandle.GetHandle(),index,value);
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
     }
@@ -442,7 +442,7 @@ namespace Devart.Data.SQLite
       NativeHandle stmtHandle=stmt.Handle;
       // Transient makes SQLite take its own copy, so the managed array does not need to stay
       // pinned after the call.
-      int result=SQLiteNative.sqlite3_bind_blob(stmtHandle.GetHandle,index,value,value.Length,Transient);
+      int result=SQLiteNative.sqlite3_bind_blob(stmtHandle.GetHandle(),index,value,value.Length,Transient);
       if(result>0)
         throw new ColumnDefinition(result,LastErrorMessage());
     }
@@ -556,7 +556,7 @@ namespace Devart.Data.SQLite
     internal string GetColumnDeclType(SqlStatement stmt,int index,out SQLiteType type)
     {
       NativeHandle stmtHandle=stmt.Handle;
-      string declType=Marshal.PtrToStringAnsi(SQLiteNative.sqlite3_column_decltype(stmtHandle.GetHandle,index));
+      string declType=Marshal.PtrToStringAnsi(SQLiteNative.sqlite3_column_decltype(stmtHandle.GetHandle(),index));
       type=GetColumnType(stmt,index);
       if(declType!=null)
         return declType;
@@ -623,7 +623,7 @@ namespace Devart.Data.SQLite
       if(columnCount<=0)
         return;
       NativeHandle stmtHandle=stmt.Handle;
-      SqliteNativeState state=(SqliteNativeState)Marshal.PtrToStructure(stmtHandle.GetHandle,typeof(SqliteNativeState));
+      SqliteNativeState state=(SqliteNativeState)Marshal.PtrToStructure(stmtHandle.GetHandle(),typeof(SqliteNativeState));
       int offset=144*columnCount+36;
       databaseName=Marshal.PtrToStringAnsi(new IntPtr(((IntPtr)state.Tag).ToInt64()+offset+(index*72)));
       tableName=Marshal.PtrToStringAnsi(new IntPtr(((IntPtr)state.Tag).ToInt64()+offset+(72*columnCount)+(index*72)));
@@ -684,9 +684,9 @@ namespace Devart.Data.SQLite
     {
       int count=length;
       NativeHandle stmtHandle=stmt.Handle;
-      int total=SQLiteNative.sqlite3_column_bytes(stmtHandle.GetHandle,index);
+      int total=SQLiteNative.sqlite3_column_bytes(stmtHandle.GetHandle(),index);
       stmtHandle=stmt.Handle;
-      IntPtr data=SQLiteNative.sqlite3_column_blob(stmtHandle.GetHandle,index);
+      IntPtr data=SQLiteNative.sqlite3_column_blob(stmtHandle.GetHandle(),index);
       if(buffer==null)
         return total;
       if(count+bufferOffset>buffer.Length)

@@ -12,7 +12,7 @@ namespace Devart.Data.SQLite
 	/// One prepared native statement: binding, stepping and typed column reads all go through the
 	/// connection's native API.
 	/// </summary>
-	internal class SqlStatement : IDisposable
+	internal partial class SqlStatement : IDisposable
 	{
 		private NativeHandle handle;
 		private int columnCount;
@@ -52,7 +52,7 @@ namespace Devart.Data.SQLite
 		/// </summary>
 		public void Dispose3(bool disposing)
 		{
-			if (handle.HasHandle)
+			if (handle.HasHandle())
 			{
 				try
 				{
@@ -520,7 +520,7 @@ namespace Devart.Data.SQLite
 
 		public bool HasHandle
 		{
-			get { return handle.HasHandle; }
+			get { return handle.HasHandle(); }
 		} // of Property HasHandle
 
 		public NativeHandle Handle

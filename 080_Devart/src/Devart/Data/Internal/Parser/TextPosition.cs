@@ -3,7 +3,7 @@ namespace Devart.Data.Internal.Parser {
 	/// Mutable value type. Copies returned from getters or passed as arguments are independent, so
 	/// a setter changes only the variable it is called on.
 	/// </summary>
-	internal struct TextPosition {
+	internal partial struct TextPosition {
 		private int line;
 		private int column;
 		public static readonly TextPosition Empty;

@@ -1,0 +1,7 @@
+namespace VelneNo.Editor
+{
+  internal partial interface ISyntaxEdit
+  {
+    IOutlining Outlining { get; }
+  }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Drawing;
+using System.Drawing.Printing;
+
+namespace VelneNo.Editor
+{
+  /// <summary>
+  /// A page of the editor's page layout (PageView): its paper, orientation, margins, header and
+  /// footer bands and index. PageView.CopyFrom reads a source page through it, and a page's
+  /// band (PageBand) asks it to relayout.
+  /// </summary>
+  internal interface PageItem
+  {
+    PaperKind PaperKind { get; set; }
+
+    Size PaperSize { get; set; }
+
+    bool Landscape { get; set; }
+
+    Margins Margins { get; set; }
+
+    int HeaderHeight { get; set; }
+
+    int FooterHeight { get; set; }
+
+    HeaderFooterInfo HeaderBand { get; set; }
+
+    HeaderFooterInfo FooterBand { get; set; }
+
+    bool ShowHeader { get; set; }
+
+    int PageIndex { get; }
+
+    void NotifyChanged();
+  }
+}
