@@ -18,7 +18,7 @@ namespace Devart.Shell.Common.Utils
   {
     private const int AttachParentProcess = -1;
     private const int SwHide = 0;
-    private const string ProvidersKey = "CommandLine";
+    private const string ProvidersKey = "CommandLineArguments";
 
     /// <summary>The shell's own switches for the windows mode.</summary>
     private static readonly string[] GuiSwitches = { "", "splash", "nosplash", "setup", "reset", "time", "log" };
@@ -139,9 +139,10 @@ namespace Devart.Shell.Common.Utils
     }
 
     /// <summary>
-    /// Reads the commands registered under "&lt;registryRoot&gt;CommandLine" (value name: the
-    /// command, value data: the id of the provider's service) into <paramref name="argumentMap"/>.
-    /// A missing key leaves the map as it is.
+    /// Reads the commands registered under "&lt;registryRoot&gt;CommandLineArguments" (each subkey's
+    /// name is a command switch, its default value the id of the module that handles it, as the
+    /// shell's other version reads them) into <paramref name="argumentMap"/>. A missing key leaves
+    /// the map as it is.
     /// </summary>
     public static void ReadCommandLineProviders(string registryRoot, Dictionary<string, Guid> argumentMap)
     {
@@ -153,13 +154,6 @@ namespace Devart.Shell.Common.Utils
         key = Registry.LocalMachine.OpenSubKey((registryRoot ?? string.Empty) + ProvidersKey, false);
         if (key == null)
           return;
-        foreach (string name in key.GetValueNames())
-        {
-          Guid id;
-          string value = key.GetValue(name) as string;
-          if (!string.IsNullOrEmpty(name) && value != null && TryParseGuid(value, out id))
-            argumentMap[name] = id;
-        }
         foreach (string name in key.GetSubKeyNames())
           using (RegistryKey sub = key.OpenSubKey(name, false))
           {
