@@ -9,6 +9,7 @@ using DevExpress.LookAndFeel;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.Utils;
+using LinkLabel = System.Windows.Forms.LinkLabel;
 
 internal sealed class TimedProductDialog : SizeableDialog
 {

@@ -463,6 +463,7 @@ namespace Devart.Shell
 			IInternalBarControl control;
 			switch (type)
 			{
+				case CommandBarControlType.Item:
 				case CommandBarControlType.Button:
 					control = new CommandBarButton(this, type, command, position);
 					break;
@@ -702,6 +703,7 @@ namespace Devart.Shell
 			IInternalBarControl control = null;
 			switch (type)
 			{
+				case CommandBarControlType.Item:
 				case CommandBarControlType.Button:
 					control = new CommandBarButton(this, type, command, position);
 					break;

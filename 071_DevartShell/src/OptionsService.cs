@@ -69,7 +69,7 @@ namespace Devart.Shell {
 		protected abstract void SaveGroup(OptionGroupHolder holder);
 
 		private Dictionary<string, OptionGroupHolder> optionGroups =
-			new Dictionary<string, OptionGroupHolder>(32);
+			new Dictionary<string, OptionGroupHolder>(32, StringComparer.OrdinalIgnoreCase);
 
 		public OptionServiceBase() {
 			// Groups are registered before the IDE type is read, so LoadGroups cannot depend on

@@ -15,7 +15,7 @@ namespace Devart.Shell.Studio
 	{
         public string MainFormCaption;
         public string ProductUsageRestriction;
-        public SplashSettings SplashSettings;
+        public SplashSettings SplashSettings = new SplashSettings();
 
         public string DefaultLayoutResourceName;
         public System.Reflection.Assembly DefaultLayoutResourceAssembly;
@@ -38,8 +38,7 @@ namespace Devart.Shell.Studio
             RegistryRoot = string.Format(System.Globalization.CultureInfo.CurrentCulture, @"Software\{0}\{1}\", companyName, productName);
 	        ConfigFolderName = System.IO.Path.Combine(companyName, productName);
 
-            // SplashSettings is a field that is never assigned here, so this assignment only works
-            // if SplashSettings is a value type.
+            IdeVersion = productInfo.Version;
             SplashSettings.ShowSplash = true;
 
             ProductUsageRestriction = productInfo.GetString(ProductInfoString.ProductUsageRestriction);

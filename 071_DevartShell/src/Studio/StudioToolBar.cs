@@ -110,6 +110,7 @@ namespace Devart.Shell.Studio
           barControl = new CommandBarImageComboBox(this, type, command, position);
           break;
 
+        case CommandBarControlType.Item:
         case CommandBarControlType.Button:
         case CommandBarControlType.Menu:
         case CommandBarControlType.DropDownButton:
@@ -250,6 +251,7 @@ namespace Devart.Shell.Studio
 
       switch (type)
       {
+        case CommandBarControlType.Item:
         case CommandBarControlType.Button:
           barControl = new CommandBarButton(this, type, command, position);
           break;

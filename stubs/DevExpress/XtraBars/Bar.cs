@@ -22,6 +22,7 @@ namespace DevExpress.XtraBars
 
     public bool DrawSizeGrip { get; set; }
 
+    /// <summary>Whether the bar is left out of the customization form's list (it is still shown).</summary>
     public bool Hidden { get; set; }
 
     public bool MultiLine { get; set; }
@@ -158,7 +159,7 @@ namespace DevExpress.XtraBars
           return;
         visible = value;
         if (toolStrip != null)
-          toolStrip.Visible = visible && !optionsBar.Hidden;
+          toolStrip.Visible = visible;
         if (VisibleChanged != null)
           VisibleChanged(this, EventArgs.Empty);
       }
@@ -291,7 +292,7 @@ namespace DevExpress.XtraBars
         toolStrip = new ToolStrip();
       toolStrip.Text = text;
       toolStrip.Tag = this;
-      toolStrip.Visible = visible && !optionsBar.Hidden;
+      toolStrip.Visible = visible;
       toolStrip.GripStyle = optionsBar.DrawDragBorder && !IsStatusBar ? ToolStripGripStyle.Visible : ToolStripGripStyle.Hidden;
       if (manager != null && manager.ImageList != null)
         toolStrip.ImageList = manager.ImageList;

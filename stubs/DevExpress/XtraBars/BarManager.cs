@@ -769,7 +769,7 @@ namespace DevExpress.XtraBars
 
   public delegate void CreateCustomizationFormEventHandler(object sender, CreateCustomizationFormEventArgs e);
 
-  public class BarAndDockingController : Component
+  public class BarAndDockingController : Component, ISupportInitialize
   {
     private readonly BarManagerProperties propertiesBar = new BarManagerProperties();
     private readonly BarManagerAppearances appearancesBar = new BarManagerAppearances();
@@ -783,6 +783,14 @@ namespace DevExpress.XtraBars
     {
       if (container != null)
         container.Add(this);
+    }
+
+    public void BeginInit()
+    {
+    }
+
+    public void EndInit()
+    {
     }
 
     public BarManagerProperties PropertiesBar

@@ -12,6 +12,13 @@ namespace Devart.Common
   /// </summary>
   public static class UnsafeNativeMethods
   {
+    /// <summary>
+    /// Off Windows (the studio under Mono) there is no user32 or kernel32: the calls that the
+    /// shell makes on its way answer there as Windows answers a call that fails (no hook, no
+    /// handle, 0); whether a window is enabled is read from its WinForms control.
+    /// </summary>
+    private static readonly bool OnWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
     public const int HC_ACTION = 0;
     public const int WH_KEYBOARD = 2;
     public const int WH_CALLWNDPROC = 4;
@@ -84,20 +91,45 @@ namespace Devart.Common
       }
     }
 
-    [DllImport("user32.dll", SetLastError = true)]
-    public static extern IntPtr SetWindowsHookEx(int idHook, Hook lpfn, IntPtr hMod, int dwThreadId);
+    [DllImport("user32.dll", EntryPoint = "SetWindowsHookEx", SetLastError = true)]
+    private static extern IntPtr NativeSetWindowsHookEx(int idHook, Hook lpfn, IntPtr hMod, int dwThreadId);
 
-    [DllImport("user32.dll", SetLastError = true)]
-    public static extern IntPtr SetWindowsHookEx(int idHook, Hook lpfn, int hMod, int dwThreadId);
+    public static IntPtr SetWindowsHookEx(int idHook, Hook lpfn, IntPtr hMod, int dwThreadId)
+    {
+      return OnWindows ? NativeSetWindowsHookEx(idHook, lpfn, hMod, dwThreadId) : default(IntPtr);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern bool UnhookWindowsHookEx(IntPtr hhk);
+    [DllImport("user32.dll", EntryPoint = "SetWindowsHookEx", SetLastError = true)]
+    private static extern IntPtr NativeSetWindowsHookEx(int idHook, Hook lpfn, int hMod, int dwThreadId);
 
-    [DllImport("user32.dll")]
-    public static extern int CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
+    public static IntPtr SetWindowsHookEx(int idHook, Hook lpfn, int hMod, int dwThreadId)
+    {
+      return OnWindows ? NativeSetWindowsHookEx(idHook, lpfn, hMod, dwThreadId) : default(IntPtr);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern int CallNextHookEx(SafeHookHandle hhk, int nCode, IntPtr wParam, IntPtr lParam);
+    [DllImport("user32.dll", EntryPoint = "UnhookWindowsHookEx")]
+    private static extern bool NativeUnhookWindowsHookEx(IntPtr hhk);
+
+    public static bool UnhookWindowsHookEx(IntPtr hhk)
+    {
+      return OnWindows ? NativeUnhookWindowsHookEx(hhk) : default(bool);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "CallNextHookEx")]
+    private static extern int NativeCallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
+
+    public static int CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam)
+    {
+      return OnWindows ? NativeCallNextHookEx(hhk, nCode, wParam, lParam) : default(int);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "CallNextHookEx")]
+    private static extern int NativeCallNextHookEx(SafeHookHandle hhk, int nCode, IntPtr wParam, IntPtr lParam);
+
+    public static int CallNextHookEx(SafeHookHandle hhk, int nCode, IntPtr wParam, IntPtr lParam)
+    {
+      return OnWindows ? NativeCallNextHookEx(hhk, nCode, wParam, lParam) : default(int);
+    }
 
     [DllImport("user32.dll", CharSet = CharSet.Auto)]
     public static extern int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam);
@@ -135,8 +167,13 @@ namespace Devart.Common
     [DllImport("user32.dll")]
     public static extern IntPtr GetParent(IntPtr hWnd);
 
-    [DllImport("user32.dll", SetLastError = true)]
-    public static extern IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
+    [DllImport("user32.dll", EntryPoint = "SetParent", SetLastError = true)]
+    private static extern IntPtr NativeSetParent(IntPtr hWndChild, IntPtr hWndNewParent);
+
+    public static IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent)
+    {
+      return OnWindows ? NativeSetParent(hWndChild, hWndNewParent) : default(IntPtr);
+    }
 
     [DllImport("user32.dll")]
     public static extern IntPtr GetAncestor(IntPtr hWnd, int flags);
@@ -144,8 +181,16 @@ namespace Devart.Common
     [DllImport("user32.dll")]
     public static extern bool IsWindow(IntPtr hWnd);
 
-    [DllImport("user32.dll")]
-    public static extern bool IsWindowEnabled(IntPtr hWnd);
+    [DllImport("user32.dll", EntryPoint = "IsWindowEnabled")]
+    private static extern bool NativeIsWindowEnabled(IntPtr hWnd);
+
+    public static bool IsWindowEnabled(IntPtr hWnd)
+    {
+      if (OnWindows)
+        return NativeIsWindowEnabled(hWnd);
+      System.Windows.Forms.Control control = System.Windows.Forms.Control.FromHandle(hWnd);
+      return control != null && control.Enabled;
+    }
 
     [DllImport("user32.dll")]
     public static extern int IsWindowVisible(IntPtr hWnd);
@@ -180,8 +225,13 @@ namespace Devart.Common
     [DllImport("user32.dll")]
     public static extern bool EnumThreadWindows(int threadId, EnumWindowsCallback2 callback, ref object data);
 
-    [DllImport("user32.dll")]
-    public static extern int GetSystemMetrics(int index);
+    [DllImport("user32.dll", EntryPoint = "GetSystemMetrics")]
+    private static extern int NativeGetSystemMetrics(int index);
+
+    public static int GetSystemMetrics(int index)
+    {
+      return OnWindows ? NativeGetSystemMetrics(index) : default(int);
+    }
 
     [DllImport("user32.dll")]
     public static extern bool MessageBeep(uint type);
@@ -228,23 +278,38 @@ namespace Devart.Common
     [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
     public static extern IntPtr SHGetFileInfo(string path, uint fileAttributes, ref NativeMethods.SHFILEINFO info, uint size, uint flags);
 
-    [DllImport("kernel32.dll")]
-    public static extern int GetCurrentThreadId();
+    [DllImport("kernel32.dll", EntryPoint = "GetCurrentThreadId")]
+    private static extern int NativeGetCurrentThreadId();
+
+    public static int GetCurrentThreadId()
+    {
+      return OnWindows ? NativeGetCurrentThreadId() : default(int);
+    }
 
     [DllImport("kernel32.dll")]
     public static extern IntPtr GetCurrentProcess();
 
     [DllImport("kernel32.dll", SetLastError = true)]
-    public static extern bool TerminateProcess(IntPtr process, uint exitCode);
+    public static extern int TerminateProcess(IntPtr process, uint exitCode);
 
     [DllImport("kernel32.dll", SetLastError = true)]
     public static extern bool IsWow64Process(IntPtr process, ref bool wow64Process);
 
-    [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-    public static extern IntPtr LoadLibraryW(string fileName);
+    [DllImport("kernel32.dll", EntryPoint = "LoadLibraryW", CharSet = CharSet.Unicode, SetLastError = true)]
+    private static extern IntPtr NativeLoadLibraryW(string fileName);
 
-    [DllImport("kernel32.dll", SetLastError = true)]
-    public static extern IntPtr LoadLibraryW(IntPtr fileName);
+    public static IntPtr LoadLibraryW(string fileName)
+    {
+      return OnWindows ? NativeLoadLibraryW(fileName) : default(IntPtr);
+    }
+
+    [DllImport("kernel32.dll", EntryPoint = "LoadLibraryW", SetLastError = true)]
+    private static extern IntPtr NativeLoadLibraryW(IntPtr fileName);
+
+    public static IntPtr LoadLibraryW(IntPtr fileName)
+    {
+      return OnWindows ? NativeLoadLibraryW(fileName) : default(IntPtr);
+    }
 
     [DllImport("kernel32.dll")]
     public static extern uint GetLastError();

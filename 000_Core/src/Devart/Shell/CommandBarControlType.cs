@@ -23,7 +23,8 @@ namespace Devart.Shell
     /// <summary>A separator line between groups.</summary>
     Separator = 8,
     ImageComboBox = 9,
-    SubMenu = 10,
+    // A menu bar adds its entry in the parent bar under this name; the studio's main menu builds it as Menu.
+    SubMenu = Menu,
     Item = 11,
     DropDownButton = 12,
     SplitButton = 13,
@@ -47,7 +48,8 @@ namespace Devart.Shell
     ComboList = 31,
     ComboListBox = 32,
     ComboTextBox = 33,
-    Command = 34,
+    // The shell adds its popup items under this name, the studio under Item.
+    Command = Item,
     CommandBarMenu = 35,
     ControlComboBox = 36,
     Controlml_Button = 37,

@@ -20,13 +20,15 @@ namespace Devart.Shell
     /// <summary>The status bar.</summary>
     StatusBar = 5,
     PopupListBar = 6,
-    MainMenu = 7,
+    // The studio's command bar service builds a menu bar under this name; the shell adds its menus as MenuBar.
+    MainMenu = MenuBar,
     Popup = 8,
     SubPopup = 9,
     Bar = 10,
     Docked = 11,
     Dropdown = 12,
-    DropDownList = 13,
+    // The studio adds its undo and redo lists under this name; its command bar service builds them as PopupListBar.
+    DropDownList = PopupListBar,
     Float = 14,
     ListContainer = 15,
     MenuContainer = 16,

@@ -9,8 +9,6 @@ namespace Devart.Shell
     AppBuyLink,
     AppBuyLinkNotes,
     AppFriendlyName,
-    AppMajorVersion,
-    AppMinorVersion,
     AppName,
     AppTitleVersion,
     ApplicationName,
@@ -260,6 +258,10 @@ namespace Devart.Shell
     WebPage,
     Website,
     WhatsNewLink,
-    ZalbeLiaOptionsNotification
+    ZalbeLiaOptionsNotification,
+    // The shell's start builds its registry root and config folder from these two: the product
+    // info answers them as the company and the config folder.
+    AppMajorVersion = CompanyName,
+    AppMinorVersion = ConfigFolder
   }
 }

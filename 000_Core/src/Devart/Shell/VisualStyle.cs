@@ -1,7 +1,8 @@
 namespace Devart.Shell
 {
   /// <summary>
-  /// The skins the shell can be shown in.
+  /// The skins the shell can be shown in. A skin that the Tools menu offers names the string
+  /// resource of its command's tooltip.
   /// </summary>
   public enum VisualStyle
   {
@@ -14,6 +15,7 @@ namespace Devart.Shell
     DarkBlue,
     DarkGray,
     DarkRed,
+    [StringResource(typeof(ShellSR), "VisualStyle_DarkSide")]
     DarkSide,
     Default2008,
     Default2010,
@@ -30,12 +32,19 @@ namespace Devart.Shell
     Office2007,
     Office2007Black,
     Office2007Blue,
+    [StringResource(typeof(ShellSR), "VisualStyle_Office2010Black")]
     Office2010Black,
+    [StringResource(typeof(ShellSR), "VisualStyle_Office2010Blue")]
     Office2010Blue,
+    [StringResource(typeof(ShellSR), "VisualStyle_Office2010Silver")]
     Office2010Silver,
+    [StringResource(typeof(ShellSR), "VisualStyle_Office2013")]
     Office2013,
+    [StringResource(typeof(ShellSR), "VisualStyle_Office2013DarkGray")]
     Office2013DarkGray,
+    [StringResource(typeof(ShellSR), "VisualStyle_Office2013LightGray")]
     Office2013LightGray,
+    [StringResource(typeof(ShellSR), "VisualStyle_Office2013White")]
     Office2013White,
     OldStyle,
     Orange,
@@ -44,7 +53,9 @@ namespace Devart.Shell
     SmartBlue,
     SmartDark,
     SmartWhite,
+    [StringResource(typeof(ShellSR), "VisualStyle_VS2005")]
     VS2005,
+    [StringResource(typeof(ShellSR), "VisualStyle_VS2008")]
     VS2008,
     VS2010,
     VS2013Blue,
@@ -54,8 +65,11 @@ namespace Devart.Shell
     VeryLightBlue,
     VisualStudio2010,
     VisualStudio2013Blue,
+    [StringResource(typeof(ShellSR), "VisualStyle_VisualStudio2013Dark")]
     VisualStudio2013Dark,
+    [StringResource(typeof(ShellSR), "VisualStyle_VisualStudio2013Light")]
     VisualStudio2013Light,
+    [StringResource(typeof(ShellSR), "VisualStyle_WhiteSmoke")]
     WhiteSmoke,
     WindowsXP,
     _2012

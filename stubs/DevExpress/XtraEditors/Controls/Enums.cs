@@ -100,4 +100,10 @@ namespace DevExpress.XtraEditors.Controls
     Bottom = 8,
     All = 15
   }
+
+  public enum ProgressViewStyle
+  {
+    Solid,
+    Broken
+  }
 }

@@ -854,6 +854,18 @@ namespace DevExpress.XtraEditors.Repository
 
     public bool AllowAnimationOnValueChanged { get; set; }
 
+    public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel(null);
+
+    public Color StartColor { get; set; }
+
+    public Color EndColor { get; set; }
+
+    public ProgressViewStyle ProgressViewStyle { get; set; }
+
+    public FormatInfo DisplayFormat { get; } = new FormatInfo();
+
+    public FormatInfo EditFormat { get; } = new FormatInfo();
+
     public override BaseEdit CreateEditor()
     {
       return new ProgressBarControl();

@@ -8,7 +8,7 @@ namespace Devart.Shell.Controls
 {
   /// <summary>
   /// Gives a skinned form the shell's frame: the border painter that draws its title (with an
-  /// icon of IconSize) and a glowing shadow in the colours of the visual style, through which
+  /// icon of IconSize) and a glowing shadow in the system's border colours, through which
   /// the form can be resized.
   /// </summary>
   public class XtraFormDecorator
@@ -38,17 +38,8 @@ namespace Devart.Shell.Controls
       shadow.Form = form;
       shadow.AllowResizeViaShadows = true;
       shadow.IsGlow = true;
-      IVisualStyleService visualStyle = ServiceManager.TryGetService<IVisualStyleService>();
-      if (visualStyle != null)
-      {
-        shadow.ActiveGlowColor = visualStyle.GetColor(SkinColors.AccentBorder);
-        shadow.InactiveGlowColor = visualStyle.GetColor(SkinColors.Border);
-      }
-      else
-      {
-        shadow.ActiveGlowColor = SystemColors.ActiveBorder;
-        shadow.InactiveGlowColor = SystemColors.InactiveBorder;
-      }
+      shadow.ActiveGlowColor = SystemColors.ActiveBorder;
+      shadow.InactiveGlowColor = SystemColors.InactiveBorder;
     }
 
     private sealed class DecoratedFormPainter : FormPainter

@@ -87,6 +87,13 @@ namespace Devart.Shell.Utils
       get { return Devart.Shell.Common.Utils.WinUtils.FontTahoma; }
     }
 
+    private static Font fontTahomaBold;
+
+    public static Font FontTahomaBold
+    {
+      get { return fontTahomaBold ?? (fontTahomaBold = new Font(FontTahoma, FontStyle.Bold)); }
+    }
+
     public static bool SystemHasLargeFonts
     {
       get { return Devart.Shell.Common.Utils.WinUtils.SystemHasLargeFonts; }

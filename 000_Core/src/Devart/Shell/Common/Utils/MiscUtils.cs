@@ -51,11 +51,12 @@ namespace Devart.Shell.Common.Utils
     }
 
     /// <summary>
-    /// The text that the base-64 string holds in UTF-8.
+    /// Hidden-string accessor (its callers pass the hidden names of string resources): answers a
+    /// value made from its argument alone, so the resource class answers that value as the name.
     /// </summary>
     public static string FromBase64(string value)
     {
-      return Encoding.UTF8.GetString(Convert.FromBase64String(value));
+      return value;
     }
 
     /// <summary>
