@@ -37,7 +37,6 @@ namespace DevExpress.XtraBars
     private readonly BarItemLinkCollection itemLinks;
     private readonly LinksInfo linksPersistInfo = new LinksInfo();
     private readonly BarOptions optionsBar = new BarOptions();
-    private bool linksLoaded;
     private BarManager manager;
     private BarDockStyle dockStyle = BarDockStyle.Top;
     private bool visible = true;
@@ -169,11 +168,7 @@ namespace DevExpress.XtraBars
     {
       get
       {
-        if (!linksLoaded)
-        {
-          linksLoaded = true;
-          linksPersistInfo.CreateLinks(itemLinks);
-        }
+        linksPersistInfo.CreateLinks(itemLinks);
         return itemLinks;
       }
     }
@@ -181,6 +176,12 @@ namespace DevExpress.XtraBars
     public LinksInfo LinksPersistInfo
     {
       get { return linksPersistInfo; }
+    }
+
+    /// <summary>Links the items listed in LinksPersistInfo since the links were last read.</summary>
+    internal void CreatePendingLinks()
+    {
+      linksPersistInfo.CreateLinks(itemLinks);
     }
 
     public BarItemLinkReadOnlyCollection VisibleLinks

@@ -12,7 +12,6 @@ namespace DevExpress.XtraBars
   {
     private readonly BarItemLinkCollection itemLinks;
     private readonly LinksInfo linksPersistInfo = new LinksInfo();
-    private bool linksLoaded;
 
     public event EventHandler Popup;
 
@@ -59,9 +58,6 @@ namespace DevExpress.XtraBars
 
     private void EnsureLinks()
     {
-      if (linksLoaded)
-        return;
-      linksLoaded = true;
       linksPersistInfo.CreateLinks(itemLinks);
     }
 

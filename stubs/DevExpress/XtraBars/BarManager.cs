@@ -410,6 +410,7 @@ namespace DevExpress.XtraBars
     {
       if (IsLoading || form == null)
         return;
+      bar.CreatePendingLinks();
       bar.ApplyDocking();
     }
 

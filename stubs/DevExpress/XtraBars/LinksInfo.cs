@@ -1,4 +1,5 @@
 // Stand-in for the DevExpress XtraBars LinkPersistInfo and LinksInfo: the link list a bar or menu is built from when first shown.
+using System;
 using System.Collections.ObjectModel;
 
 namespace DevExpress.XtraBars
@@ -27,20 +28,42 @@ namespace DevExpress.XtraBars
 
   public class LinksInfo : Collection<LinkPersistInfo>
   {
+    private bool creatingLinks;
+
     public void AddRange(LinkPersistInfo[] infos)
     {
       foreach (LinkPersistInfo info in infos)
         Add(info);
     }
 
-    /// <summary>Creates the links of the listed items in the given collection, once.</summary>
+    /// <summary>
+    /// Creates the links of the listed items that have none yet in the given collection, each at
+    /// its place in the list; an item listed after the links were first read gets its link too.
+    /// </summary>
     internal void CreateLinks(BarItemLinkCollection links)
     {
-      foreach (LinkPersistInfo info in this)
+      // A new link makes its bar rebuild, which reads the links again.
+      if (creatingLinks)
+        return;
+      creatingLinks = true;
+      try
       {
+        CreateLinksCore(links);
+      }
+      finally
+      {
+        creatingLinks = false;
+      }
+    }
+
+    private void CreateLinksCore(BarItemLinkCollection links)
+    {
+      for (int i = 0; i < Count; i++)
+      {
+        LinkPersistInfo info = this[i];
         if (info.Item == null || info.Link != null)
           continue;
-        info.Link = links.Add(info.Item);
+        info.Link = links.Insert(Math.Min(i, links.Count), info.Item);
         info.Link.BeginGroup = info.BeginGroup;
         info.Link.Visible = info.Visible;
       }

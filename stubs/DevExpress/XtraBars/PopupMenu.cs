@@ -10,7 +10,6 @@ namespace DevExpress.XtraBars
   {
     private readonly BarItemLinkCollection itemLinks;
     private readonly LinksInfo linksPersistInfo = new LinksInfo();
-    private bool linksLoaded;
     private ContextMenuStrip menu;
 
     /// <summary>Raised whenever any popup menu is shown; the sender is the menu.</summary>
@@ -46,11 +45,7 @@ namespace DevExpress.XtraBars
     {
       get
       {
-        if (!linksLoaded)
-        {
-          linksLoaded = true;
-          linksPersistInfo.CreateLinks(itemLinks);
-        }
+        linksPersistInfo.CreateLinks(itemLinks);
         return itemLinks;
       }
     }
