@@ -131,41 +131,101 @@ namespace Devart.Common
       return OnWindows ? NativeCallNextHookEx(hhk, nCode, wParam, lParam) : default(int);
     }
 
-    [DllImport("user32.dll", CharSet = CharSet.Auto)]
-    public static extern int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam);
+    [DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
+    private static extern int NativeSendMessage(IntPtr hWnd, int msg, int wParam, int lParam);
 
-    [DllImport("user32.dll", CharSet = CharSet.Auto)]
-    public static extern int SendMessage(IntPtr hWnd, int msg, int wParam, ref NativeMethods.COPYDATASTRUCT lParam);
+    public static int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam)
+    {
+      return OnWindows ? NativeSendMessage(hWnd, msg, wParam, lParam) : default(int);
+    }
 
-    [DllImport("user32.dll", CharSet = CharSet.Auto)]
-    public static extern bool PostMessage(IntPtr hWnd, int msg, int wParam, int lParam);
+    [DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
+    private static extern int NativeSendMessage(IntPtr hWnd, int msg, int wParam, ref NativeMethods.COPYDATASTRUCT lParam);
 
-    [DllImport("user32.dll", CharSet = CharSet.Auto)]
-    public static extern bool PeekMessage(ref NativeMethods.Message msg, IntPtr hWnd, uint messageFilterMin, uint messageFilterMax, uint flags);
+    public static int SendMessage(IntPtr hWnd, int msg, int wParam, ref NativeMethods.COPYDATASTRUCT lParam)
+    {
+      return OnWindows ? NativeSendMessage(hWnd, msg, wParam, ref lParam) : default(int);
+    }
 
-    [DllImport("user32.dll", CharSet = CharSet.Auto)]
-    public static extern bool PeekMessage(ref NativeMethods.Message msg, int hWnd, uint messageFilterMin, uint messageFilterMax, uint flags);
+    [DllImport("user32.dll", EntryPoint = "PostMessage", CharSet = CharSet.Auto)]
+    private static extern bool NativePostMessage(IntPtr hWnd, int msg, int wParam, int lParam);
 
-    [DllImport("user32.dll")]
-    public static extern IntPtr GetFocus();
+    public static bool PostMessage(IntPtr hWnd, int msg, int wParam, int lParam)
+    {
+      return OnWindows ? NativePostMessage(hWnd, msg, wParam, lParam) : default(bool);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern IntPtr SetFocus(IntPtr hWnd);
+    [DllImport("user32.dll", EntryPoint = "PeekMessage", CharSet = CharSet.Auto)]
+    private static extern bool NativePeekMessage(ref NativeMethods.Message msg, IntPtr hWnd, uint messageFilterMin, uint messageFilterMax, uint flags);
 
-    [DllImport("user32.dll")]
-    public static extern IntPtr GetActiveWindow();
+    public static bool PeekMessage(ref NativeMethods.Message msg, IntPtr hWnd, uint messageFilterMin, uint messageFilterMax, uint flags)
+    {
+      return OnWindows ? NativePeekMessage(ref msg, hWnd, messageFilterMin, messageFilterMax, flags) : default(bool);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern IntPtr GetForegroundWindow();
+    [DllImport("user32.dll", EntryPoint = "PeekMessage", CharSet = CharSet.Auto)]
+    private static extern bool NativePeekMessage(ref NativeMethods.Message msg, int hWnd, uint messageFilterMin, uint messageFilterMax, uint flags);
 
-    [DllImport("user32.dll")]
-    public static extern bool SetForegroundWindow(IntPtr hWnd);
+    public static bool PeekMessage(ref NativeMethods.Message msg, int hWnd, uint messageFilterMin, uint messageFilterMax, uint flags)
+    {
+      return OnWindows ? NativePeekMessage(ref msg, hWnd, messageFilterMin, messageFilterMax, flags) : default(bool);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern IntPtr GetDesktopWindow();
+    [DllImport("user32.dll", EntryPoint = "GetFocus")]
+    private static extern IntPtr NativeGetFocus();
 
-    [DllImport("user32.dll")]
-    public static extern IntPtr GetParent(IntPtr hWnd);
+    public static IntPtr GetFocus()
+    {
+      return OnWindows ? NativeGetFocus() : default(IntPtr);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "SetFocus")]
+    private static extern IntPtr NativeSetFocus(IntPtr hWnd);
+
+    public static IntPtr SetFocus(IntPtr hWnd)
+    {
+      return OnWindows ? NativeSetFocus(hWnd) : default(IntPtr);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "GetActiveWindow")]
+    private static extern IntPtr NativeGetActiveWindow();
+
+    public static IntPtr GetActiveWindow()
+    {
+      return OnWindows ? NativeGetActiveWindow() : default(IntPtr);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "GetForegroundWindow")]
+    private static extern IntPtr NativeGetForegroundWindow();
+
+    public static IntPtr GetForegroundWindow()
+    {
+      return OnWindows ? NativeGetForegroundWindow() : default(IntPtr);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "SetForegroundWindow")]
+    private static extern bool NativeSetForegroundWindow(IntPtr hWnd);
+
+    public static bool SetForegroundWindow(IntPtr hWnd)
+    {
+      return OnWindows ? NativeSetForegroundWindow(hWnd) : default(bool);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "GetDesktopWindow")]
+    private static extern IntPtr NativeGetDesktopWindow();
+
+    public static IntPtr GetDesktopWindow()
+    {
+      return OnWindows ? NativeGetDesktopWindow() : default(IntPtr);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "GetParent")]
+    private static extern IntPtr NativeGetParent(IntPtr hWnd);
+
+    public static IntPtr GetParent(IntPtr hWnd)
+    {
+      return OnWindows ? NativeGetParent(hWnd) : default(IntPtr);
+    }
 
     [DllImport("user32.dll", EntryPoint = "SetParent", SetLastError = true)]
     private static extern IntPtr NativeSetParent(IntPtr hWndChild, IntPtr hWndNewParent);
@@ -175,11 +235,21 @@ namespace Devart.Common
       return OnWindows ? NativeSetParent(hWndChild, hWndNewParent) : default(IntPtr);
     }
 
-    [DllImport("user32.dll")]
-    public static extern IntPtr GetAncestor(IntPtr hWnd, int flags);
+    [DllImport("user32.dll", EntryPoint = "GetAncestor")]
+    private static extern IntPtr NativeGetAncestor(IntPtr hWnd, int flags);
 
-    [DllImport("user32.dll")]
-    public static extern bool IsWindow(IntPtr hWnd);
+    public static IntPtr GetAncestor(IntPtr hWnd, int flags)
+    {
+      return OnWindows ? NativeGetAncestor(hWnd, flags) : default(IntPtr);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "IsWindow")]
+    private static extern bool NativeIsWindow(IntPtr hWnd);
+
+    public static bool IsWindow(IntPtr hWnd)
+    {
+      return OnWindows ? NativeIsWindow(hWnd) : default(bool);
+    }
 
     [DllImport("user32.dll", EntryPoint = "IsWindowEnabled")]
     private static extern bool NativeIsWindowEnabled(IntPtr hWnd);
@@ -192,38 +262,93 @@ namespace Devart.Common
       return control != null && control.Enabled;
     }
 
-    [DllImport("user32.dll")]
-    public static extern int IsWindowVisible(IntPtr hWnd);
+    [DllImport("user32.dll", EntryPoint = "IsWindowVisible")]
+    private static extern int NativeIsWindowVisible(IntPtr hWnd);
 
-    [DllImport("user32.dll")]
-    public static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
+    public static int IsWindowVisible(IntPtr hWnd)
+    {
+      return OnWindows ? NativeIsWindowVisible(hWnd) : default(int);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern bool ShowScrollBar(IntPtr hWnd, int wBar, bool bShow);
+    [DllImport("user32.dll", EntryPoint = "ShowWindow")]
+    private static extern bool NativeShowWindow(IntPtr hWnd, int nCmdShow);
 
-    [DllImport("user32.dll", SetLastError = true)]
-    public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags);
+    public static bool ShowWindow(IntPtr hWnd, int nCmdShow)
+    {
+      return OnWindows ? NativeShowWindow(hWnd, nCmdShow) : default(bool);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern bool GetWindowRect(IntPtr hWnd, ref NativeMethods.RECT rect);
+    [DllImport("user32.dll", EntryPoint = "ShowScrollBar")]
+    private static extern bool NativeShowScrollBar(IntPtr hWnd, int wBar, bool bShow);
 
-    [DllImport("user32.dll", CharSet = CharSet.Auto)]
-    public static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+    public static bool ShowScrollBar(IntPtr hWnd, int wBar, bool bShow)
+    {
+      return OnWindows ? NativeShowScrollBar(hWnd, wBar, bShow) : default(bool);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern bool RedrawWindow(IntPtr hWnd, IntPtr lprcUpdate, IntPtr hrgnUpdate, uint flags);
+    [DllImport("user32.dll", EntryPoint = "SetWindowPos", SetLastError = true)]
+    private static extern bool NativeSetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags);
 
-    [DllImport("user32.dll")]
-    public static extern bool DestroyWindow(IntPtr hWnd);
+    public static bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags)
+    {
+      return OnWindows ? NativeSetWindowPos(hWnd, hWndInsertAfter, x, y, cx, cy, flags) : default(bool);
+    }
 
-    [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-    public static extern IntPtr FindWindowW(string lpClassName, string lpWindowName);
+    [DllImport("user32.dll", EntryPoint = "GetWindowRect")]
+    private static extern bool NativeGetWindowRect(IntPtr hWnd, ref NativeMethods.RECT rect);
 
-    [DllImport("user32.dll")]
-    public static extern int GetWindowThreadProcessId(IntPtr hWnd, ref int processId);
+    public static bool GetWindowRect(IntPtr hWnd, ref NativeMethods.RECT rect)
+    {
+      return OnWindows ? NativeGetWindowRect(hWnd, ref rect) : default(bool);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern bool EnumThreadWindows(int threadId, EnumWindowsCallback2 callback, ref object data);
+    [DllImport("user32.dll", EntryPoint = "GetWindowLong", CharSet = CharSet.Auto)]
+    private static extern int NativeGetWindowLong(IntPtr hWnd, int nIndex);
+
+    public static int GetWindowLong(IntPtr hWnd, int nIndex)
+    {
+      return OnWindows ? NativeGetWindowLong(hWnd, nIndex) : default(int);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "RedrawWindow")]
+    private static extern bool NativeRedrawWindow(IntPtr hWnd, IntPtr lprcUpdate, IntPtr hrgnUpdate, uint flags);
+
+    public static bool RedrawWindow(IntPtr hWnd, IntPtr lprcUpdate, IntPtr hrgnUpdate, uint flags)
+    {
+      return OnWindows ? NativeRedrawWindow(hWnd, lprcUpdate, hrgnUpdate, flags) : default(bool);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "DestroyWindow")]
+    private static extern bool NativeDestroyWindow(IntPtr hWnd);
+
+    public static bool DestroyWindow(IntPtr hWnd)
+    {
+      return OnWindows ? NativeDestroyWindow(hWnd) : default(bool);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "FindWindowW", CharSet = CharSet.Unicode)]
+    private static extern IntPtr NativeFindWindowW(string lpClassName, string lpWindowName);
+
+    public static IntPtr FindWindowW(string lpClassName, string lpWindowName)
+    {
+      return OnWindows ? NativeFindWindowW(lpClassName, lpWindowName) : default(IntPtr);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "GetWindowThreadProcessId")]
+    private static extern int NativeGetWindowThreadProcessId(IntPtr hWnd, ref int processId);
+
+    public static int GetWindowThreadProcessId(IntPtr hWnd, ref int processId)
+    {
+      return OnWindows ? NativeGetWindowThreadProcessId(hWnd, ref processId) : default(int);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "EnumThreadWindows")]
+    private static extern bool NativeEnumThreadWindows(int threadId, EnumWindowsCallback2 callback, ref object data);
+
+    public static bool EnumThreadWindows(int threadId, EnumWindowsCallback2 callback, ref object data)
+    {
+      return OnWindows ? NativeEnumThreadWindows(threadId, callback, ref data) : default(bool);
+    }
 
     [DllImport("user32.dll", EntryPoint = "GetSystemMetrics")]
     private static extern int NativeGetSystemMetrics(int index);
@@ -233,29 +358,64 @@ namespace Devart.Common
       return OnWindows ? NativeGetSystemMetrics(index) : default(int);
     }
 
-    [DllImport("user32.dll")]
-    public static extern bool MessageBeep(uint type);
+    [DllImport("user32.dll", EntryPoint = "MessageBeep")]
+    private static extern bool NativeMessageBeep(uint type);
 
-    [DllImport("user32.dll")]
-    public static extern IntPtr GetSystemMenu(IntPtr hWnd, bool revert);
+    public static bool MessageBeep(uint type)
+    {
+      return OnWindows ? NativeMessageBeep(type) : default(bool);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern int EnableMenuItem(IntPtr hMenu, uint itemId, uint enable);
+    [DllImport("user32.dll", EntryPoint = "GetSystemMenu")]
+    private static extern IntPtr NativeGetSystemMenu(IntPtr hWnd, bool revert);
+
+    public static IntPtr GetSystemMenu(IntPtr hWnd, bool revert)
+    {
+      return OnWindows ? NativeGetSystemMenu(hWnd, revert) : default(IntPtr);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "EnableMenuItem")]
+    private static extern int NativeEnableMenuItem(IntPtr hMenu, uint itemId, uint enable);
+
+    public static int EnableMenuItem(IntPtr hMenu, uint itemId, uint enable)
+    {
+      return OnWindows ? NativeEnableMenuItem(hMenu, itemId, enable) : default(int);
+    }
 
     [DllImport("user32.dll")]
     public static extern bool SetProcessDPIAware();
 
-    [DllImport("user32.dll")]
-    public static extern bool DestroyIcon(IntPtr hIcon);
+    [DllImport("user32.dll", EntryPoint = "DestroyIcon")]
+    private static extern bool NativeDestroyIcon(IntPtr hIcon);
 
-    [DllImport("user32.dll")]
-    public static extern short GetAsyncKeyState(int virtualKey);
+    public static bool DestroyIcon(IntPtr hIcon)
+    {
+      return OnWindows ? NativeDestroyIcon(hIcon) : default(bool);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern int GetKeyboardState(byte[] keyState);
+    [DllImport("user32.dll", EntryPoint = "GetAsyncKeyState")]
+    private static extern short NativeGetAsyncKeyState(int virtualKey);
 
-    [DllImport("user32.dll")]
-    public static extern uint GetKeyboardLayout(uint threadId);
+    public static short GetAsyncKeyState(int virtualKey)
+    {
+      return OnWindows ? NativeGetAsyncKeyState(virtualKey) : default(short);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "GetKeyboardState")]
+    private static extern int NativeGetKeyboardState(byte[] keyState);
+
+    public static int GetKeyboardState(byte[] keyState)
+    {
+      return OnWindows ? NativeGetKeyboardState(keyState) : default(int);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "GetKeyboardLayout")]
+    private static extern uint NativeGetKeyboardLayout(uint threadId);
+
+    public static uint GetKeyboardLayout(uint threadId)
+    {
+      return OnWindows ? NativeGetKeyboardLayout(threadId) : default(uint);
+    }
 
     [DllImport("user32.dll")]
     public static extern int ToUnicodeEx(uint virtualKey, uint scanCode, byte[] keyState, [Out, MarshalAs(UnmanagedType.LPArray)] char[] buffer, int bufferSize, uint flags, uint layout);
@@ -332,53 +492,129 @@ namespace Devart.Common
     [DllImport("kernel32.dll", SetLastError = true)]
     public static extern bool GlobalMemoryStatusEx(ref NativeMethods.MEMORYSTATUSEX buffer);
 
-    [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl)]
-    public static extern void _fpreset();
+    [DllImport("msvcrt.dll", EntryPoint = "_fpreset", CallingConvention = CallingConvention.Cdecl)]
+    private static extern void Native_fpreset();
 
-    [DllImport("user32.dll")]
-    public static extern bool GetCursorPos(ref System.Drawing.Point point);
+    public static void _fpreset()
+    {
+      if (OnWindows)
+        Native_fpreset();
+    }
 
-    [DllImport("user32.dll", CharSet = CharSet.Auto)]
-    public static extern int GetClassName(int hWnd, StringBuilder className, int maxCount);
+    [DllImport("user32.dll", EntryPoint = "GetCursorPos")]
+    private static extern bool NativeGetCursorPos(ref System.Drawing.Point point);
+
+    public static bool GetCursorPos(ref System.Drawing.Point point)
+    {
+      return OnWindows ? NativeGetCursorPos(ref point) : default(bool);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "GetClassName", CharSet = CharSet.Auto)]
+    private static extern int NativeGetClassName(int hWnd, StringBuilder className, int maxCount);
+
+    public static int GetClassName(int hWnd, StringBuilder className, int maxCount)
+    {
+      return OnWindows ? NativeGetClassName(hWnd, className, maxCount) : default(int);
+    }
 
     [DllImport("user32.dll")]
     public static extern bool IsWindowUnicode(IntPtr hWnd);
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongPtrW")]
-    public static extern IntPtr SetWindowLongPtrW(IntPtr hWnd, int index, WndProc newProc);
+    private static extern IntPtr NativeSetWindowLongPtrW(IntPtr hWnd, int index, WndProc newProc);
+
+    public static IntPtr SetWindowLongPtrW(IntPtr hWnd, int index, WndProc newProc)
+    {
+      return OnWindows ? NativeSetWindowLongPtrW(hWnd, index, newProc) : default(IntPtr);
+    }
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongPtrW")]
-    public static extern IntPtr SetWindowLongPtrW(IntPtr hWnd, int index, IntPtr newLong);
+    private static extern IntPtr NativeSetWindowLongPtrW(IntPtr hWnd, int index, IntPtr newLong);
+
+    public static IntPtr SetWindowLongPtrW(IntPtr hWnd, int index, IntPtr newLong)
+    {
+      return OnWindows ? NativeSetWindowLongPtrW(hWnd, index, newLong) : default(IntPtr);
+    }
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongPtrA")]
-    public static extern IntPtr SetWindowLongPtrA(IntPtr hWnd, int index, WndProc newProc);
+    private static extern IntPtr NativeSetWindowLongPtrA(IntPtr hWnd, int index, WndProc newProc);
+
+    public static IntPtr SetWindowLongPtrA(IntPtr hWnd, int index, WndProc newProc)
+    {
+      return OnWindows ? NativeSetWindowLongPtrA(hWnd, index, newProc) : default(IntPtr);
+    }
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongPtrA")]
-    public static extern IntPtr SetWindowLongPtrA(IntPtr hWnd, int index, IntPtr newLong);
+    private static extern IntPtr NativeSetWindowLongPtrA(IntPtr hWnd, int index, IntPtr newLong);
+
+    public static IntPtr SetWindowLongPtrA(IntPtr hWnd, int index, IntPtr newLong)
+    {
+      return OnWindows ? NativeSetWindowLongPtrA(hWnd, index, newLong) : default(IntPtr);
+    }
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongW")]
-    public static extern IntPtr SetWindowLongW(IntPtr hWnd, int index, WndProc newProc);
+    private static extern IntPtr NativeSetWindowLongW(IntPtr hWnd, int index, WndProc newProc);
+
+    public static IntPtr SetWindowLongW(IntPtr hWnd, int index, WndProc newProc)
+    {
+      return OnWindows ? NativeSetWindowLongW(hWnd, index, newProc) : default(IntPtr);
+    }
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongW")]
-    public static extern IntPtr SetWindowLongW(IntPtr hWnd, int index, int newLong);
+    private static extern IntPtr NativeSetWindowLongW(IntPtr hWnd, int index, int newLong);
+
+    public static IntPtr SetWindowLongW(IntPtr hWnd, int index, int newLong)
+    {
+      return OnWindows ? NativeSetWindowLongW(hWnd, index, newLong) : default(IntPtr);
+    }
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongA")]
-    public static extern IntPtr SetWindowLongA(IntPtr hWnd, int index, WndProc newProc);
+    private static extern IntPtr NativeSetWindowLongA(IntPtr hWnd, int index, WndProc newProc);
+
+    public static IntPtr SetWindowLongA(IntPtr hWnd, int index, WndProc newProc)
+    {
+      return OnWindows ? NativeSetWindowLongA(hWnd, index, newProc) : default(IntPtr);
+    }
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongA")]
-    public static extern IntPtr SetWindowLongA(IntPtr hWnd, int index, int newLong);
+    private static extern IntPtr NativeSetWindowLongA(IntPtr hWnd, int index, int newLong);
+
+    public static IntPtr SetWindowLongA(IntPtr hWnd, int index, int newLong)
+    {
+      return OnWindows ? NativeSetWindowLongA(hWnd, index, newLong) : default(IntPtr);
+    }
 
     [DllImport("user32.dll", EntryPoint = "DefWindowProcW")]
-    public static extern int DefWindowProcW(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+    private static extern int NativeDefWindowProcW(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+    public static int DefWindowProcW(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
+    {
+      return OnWindows ? NativeDefWindowProcW(hWnd, msg, wParam, lParam) : default(int);
+    }
 
     [DllImport("user32.dll", EntryPoint = "DefWindowProcA")]
-    public static extern int DefWindowProcA(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+    private static extern int NativeDefWindowProcA(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+    public static int DefWindowProcA(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
+    {
+      return OnWindows ? NativeDefWindowProcA(hWnd, msg, wParam, lParam) : default(int);
+    }
 
     [DllImport("user32.dll", EntryPoint = "CallWindowProcW")]
-    public static extern int CallWindowProcW(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+    private static extern int NativeCallWindowProcW(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+    public static int CallWindowProcW(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
+    {
+      return OnWindows ? NativeCallWindowProcW(prevWndProc, hWnd, msg, wParam, lParam) : default(int);
+    }
 
     [DllImport("user32.dll", EntryPoint = "CallWindowProcA")]
-    public static extern int CallWindowProcA(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+    private static extern int NativeCallWindowProcA(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+    public static int CallWindowProcA(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
+    {
+      return OnWindows ? NativeCallWindowProcA(prevWndProc, hWnd, msg, wParam, lParam) : default(int);
+    }
 
     /// <summary>
     /// The desktop's and a folder's shell namespace (IShellFolder), in the order of its vtable.
@@ -459,20 +695,48 @@ namespace Devart.Common
       int HandleMenuMsg(uint uMsg, IntPtr wParam, IntPtr lParam);
     }
 
-    [DllImport("user32.dll", CharSet = CharSet.Auto)]
-    public static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+    [DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
+    private static extern IntPtr NativeSendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
-    [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-    public static extern IntPtr FindWindowEx(IntPtr hwndParent, IntPtr hwndChildAfter, string lpszClass, string lpszWindow);
+    public static IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
+    {
+      return OnWindows ? NativeSendMessage(hWnd, msg, wParam, lParam) : default(IntPtr);
+    }
 
-    [DllImport("user32.dll")]
-    public static extern bool EnumWindows(EnumWindowsCallback2 callback, ref object data);
+    [DllImport("user32.dll", EntryPoint = "FindWindowEx", CharSet = CharSet.Unicode)]
+    private static extern IntPtr NativeFindWindowEx(IntPtr hwndParent, IntPtr hwndChildAfter, string lpszClass, string lpszWindow);
 
-    [DllImport("user32.dll")]
-    public static extern uint GetWindowThreadProcessId(IntPtr hWnd, out uint processId);
+    public static IntPtr FindWindowEx(IntPtr hwndParent, IntPtr hwndChildAfter, string lpszClass, string lpszWindow)
+    {
+      return OnWindows ? NativeFindWindowEx(hwndParent, hwndChildAfter, lpszClass, lpszWindow) : default(IntPtr);
+    }
 
-    [DllImport("kernel32.dll")]
-    public static extern uint GetCurrentProcessId();
+    [DllImport("user32.dll", EntryPoint = "EnumWindows")]
+    private static extern bool NativeEnumWindows(EnumWindowsCallback2 callback, ref object data);
+
+    public static bool EnumWindows(EnumWindowsCallback2 callback, ref object data)
+    {
+      return OnWindows ? NativeEnumWindows(callback, ref data) : default(bool);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "GetWindowThreadProcessId")]
+    private static extern uint NativeGetWindowThreadProcessId(IntPtr hWnd, out uint processId);
+
+    public static uint GetWindowThreadProcessId(IntPtr hWnd, out uint processId)
+    {
+      if (OnWindows)
+        return NativeGetWindowThreadProcessId(hWnd, out processId);
+      processId = default(uint);
+      return default(uint);
+    }
+
+    [DllImport("kernel32.dll", EntryPoint = "GetCurrentProcessId")]
+    private static extern uint NativeGetCurrentProcessId();
+
+    public static uint GetCurrentProcessId()
+    {
+      return OnWindows ? NativeGetCurrentProcessId() : default(uint);
+    }
 
     [DllImport("user32.dll")]
     public static extern bool GetComboBoxInfo(IntPtr hWnd, ref NativeMethods.COMBOBOXINFO info);
