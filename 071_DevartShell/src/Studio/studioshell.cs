@@ -1128,9 +1128,9 @@ namespace Devart.Shell.Studio
 		{
 			if (String.Compare(id, "Shell", StringComparison.InvariantCultureIgnoreCase) == 0)
 				return new StudioShellOptionGroup();
-			else if(id == "Smtp")
+			else if (String.Compare(id, "Smtp", StringComparison.InvariantCultureIgnoreCase) == 0)
 				return new MailOptionGroup();
-			else if (id == "RestoreDocuments")
+			else if (String.Compare(id, "RestoreDocuments", StringComparison.InvariantCultureIgnoreCase) == 0)
 				return new RestoreDocumentsOptionGroup();
 			else
 				return base.CreateOptionGroup(id);

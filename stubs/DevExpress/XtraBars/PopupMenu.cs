@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraBars
 {
-  public class PopupMenu : PopupControl
+  public class PopupMenu : PopupControl, ISupportInitialize
   {
     private readonly BarItemLinkCollection itemLinks;
     private readonly LinksInfo linksPersistInfo = new LinksInfo();
@@ -98,6 +98,14 @@ namespace DevExpress.XtraBars
         menu = null;
       }
       base.Dispose(disposing);
+    }
+
+    public void BeginInit()
+    {
+    }
+
+    public void EndInit()
+    {
     }
   }
 

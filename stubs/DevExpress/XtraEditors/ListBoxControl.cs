@@ -226,7 +226,7 @@ namespace DevExpress.XtraEditors
     }
   }
 
-  public class CheckedListBoxControl : CheckedListBox
+  public class CheckedListBoxControl : CheckedListBox, ISupportInitialize
   {
     private readonly AppearanceObject appearance = new AppearanceObject();
     private readonly CheckedListBoxItemCollection items = new CheckedListBoxItemCollection();
@@ -300,6 +300,14 @@ namespace DevExpress.XtraEditors
     {
       for (int i = 0; i < Items.Count; i++)
         SetItemChecked(i, false);
+    }
+
+    public void BeginInit()
+    {
+    }
+
+    public void EndInit()
+    {
     }
   }
 }

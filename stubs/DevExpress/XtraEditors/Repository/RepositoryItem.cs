@@ -9,7 +9,7 @@ using DevExpress.XtraEditors.Mask;
 
 namespace DevExpress.XtraEditors.Repository
 {
-  public class RepositoryItem : Component
+  public class RepositoryItem : Component, ISupportInitialize
   {
     private readonly AppearanceObject appearance = new AppearanceObject();
     private readonly AppearanceObject appearanceDisabled = new AppearanceObject();
