@@ -114,10 +114,11 @@ namespace Devart.Shell
     public void SaveToCache( Stream stream )
     {
       IEnumerable<IExportDefinition> exports = ServiceManager.GetService<IMefService>().GetExports<ICommandLineProvider>();
-      // When MEF returns no exports nothing is written and the current map is kept, so a later
-      // load of this stream will not find the count it expects.
+      // When MEF returns no exports the current map is kept and an empty list is written, so a
+      // later load of this stream finds the count it expects.
       if( exports == null )
       {
+        StreamHelper.WriteInt( stream, 0 );
         return;
       }
       this.arguments.Clear();

@@ -320,8 +320,13 @@ namespace Devart.Common
     [DllImport("kernel32.dll", SetLastError = true)]
     public static extern bool AllocConsole();
 
-    [DllImport("kernel32.dll", SetLastError = true)]
-    public static extern bool FreeConsole();
+    [DllImport("kernel32.dll", EntryPoint = "FreeConsole", SetLastError = true)]
+    private static extern bool NativeFreeConsole();
+
+    public static bool FreeConsole()
+    {
+      return OnWindows ? NativeFreeConsole() : default(bool);
+    }
 
     [DllImport("kernel32.dll")]
     public static extern void GetSystemInfo(ref NativeMethods.SYSTEMINFO info);

@@ -21,22 +21,24 @@ namespace Devart.Shell.Common.Utils
     private const string ProvidersKey = "CommandLineArguments";
 
     /// <summary>The shell's own switches for the windows mode.</summary>
-    private static readonly string[] GuiSwitches = { "", "splash", "nosplash", "setup", "reset", "time", "log" };
+    private static readonly string[] GuiSwitches = { "", "splash", "nosplash", "time", "log" };
 
     /// <summary>The switches that choose the console mode.</summary>
     private static readonly string[] ConsoleModeSwitches = { "console", "quiet", "q" };
 
-    /// <summary>The shell's own switches that both modes take.</summary>
-    private static readonly string[] CommonSwitches = { "argfile", "console", "help", "?", "quiet", "q" };
+    /// <summary>The shell's own switches that both modes take (the console mode runs /setup and /reset too).</summary>
+    private static readonly string[] CommonSwitches = { "argfile", "console", "help", "?", "quiet", "q", "setup", "reset" };
 
     /// <summary>
     /// Chooses the console mode when the command line asks for it ("/console") or names a command
-    /// that is not one of the windows mode's own switches. True when <paramref name="ideType"/> was
-    /// changed.
+    /// that is not one of the windows mode's own switches. True when the mode is the console mode,
+    /// chosen here or already by the caller (the DevartCmd variable), so that the caller keeps it.
     /// </summary>
     public static bool DetectGUIMode(CommandLine commandLine, ref IdeType ideType)
     {
-      if (commandLine == null || ideType == IdeType.Console)
+      if (ideType == IdeType.Console)
+        return true;
+      if (commandLine == null)
         return false;
       string argument = commandLine.Argument;
       if (commandLine.HasOption("console") || (!string.IsNullOrEmpty(argument) && !IsShellSwitch(argument)))
@@ -84,7 +86,7 @@ namespace Devart.Shell.Common.Utils
       if (productInfo == null)
         throw new ArgumentNullException("productInfo");
       StringBuilder sb = new StringBuilder();
-      sb.AppendFormat(CultureInfo.CurrentCulture, "{0} version {1}", productInfo.GetString(ProductInfoString.ApplicationName), productInfo.Version);
+      sb.AppendFormat(CultureInfo.CurrentCulture, "{0} version {1}", productInfo.GetString(ProductInfoString.ProductName), productInfo.Version);
       sb.AppendLine();
       string copyright = productInfo.GetString(ProductInfoString.Copyright);
       if (!string.IsNullOrEmpty(copyright))
@@ -337,12 +339,12 @@ namespace Devart.Shell.Common.Utils
 
     /// <summary>
     /// The provider of the command: the service registered for it in the map, else the one that the
-    /// command line service creates. Null for an empty command; an unknown command throws
-    /// CommandLineUsageException.
+    /// command line service creates. Null for an empty command or one of the shell's own switches
+    /// ("/reset"); an unknown command throws CommandLineUsageException.
     /// </summary>
     public static ICommandLineProvider GetCommandLineProvider(string argument, Dictionary<string, Guid> argumentMap)
     {
-      if (string.IsNullOrEmpty(argument))
+      if (string.IsNullOrEmpty(argument) || IsShellSwitch(argument))
         return null;
       Guid id;
       if (argumentMap != null && argumentMap.TryGetValue(argument, out id))
@@ -351,7 +353,7 @@ namespace Devart.Shell.Common.Utils
         if (provider != null)
           return provider;
       }
-      ICommandLineService service = ServiceManager.TryGetService<ICommandLineService>();
+      ICommandLineService service = ServiceManager.GetService<ICommandLineService>();
       if (service != null)
         return service.GetCommandLineProvider(argument);
       throw new CommandLineUsageException(string.Format(CultureInfo.CurrentCulture, ShellSR.CmdLineInvalidSwitch, argument));
@@ -390,7 +392,7 @@ namespace Devart.Shell.Common.Utils
       List<string> arguments = new List<string>();
       if (argumentMap != null)
         arguments.AddRange(argumentMap.Keys);
-      ICommandLineService service = ServiceManager.TryGetService<ICommandLineService>();
+      ICommandLineService service = ServiceManager.GetService<ICommandLineService>();
       if (service != null)
         foreach (string argument in service.Arguments)
           if (!arguments.Exists(a => string.Equals(a, argument, StringComparison.OrdinalIgnoreCase)))
