@@ -333,8 +333,7 @@ namespace Devart.Shell
 
         pageControl.Visible = true;
 
-        // This dereferences OptionPage even when the failure label is shown.
-        bool pageAvailable = holder.OptionPage.IsPageAvailable;
+        bool pageAvailable = holder.OptionPage != null && holder.OptionPage.IsPageAvailable;
 
         bool showNotice = false;
 

@@ -1,5 +1,6 @@
 // Stand-in for the DevExpress XtraBars BarManager: holds the bars and items of a form and shows the bars as tool strips in its dock controls.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -624,6 +625,14 @@ namespace DevExpress.XtraBars
     {
       if (Contains(item))
         return;
+      // A dock control added without a side takes the first side no other one holds: top, bottom, left, right.
+      if (item.Dock == System.Windows.Forms.DockStyle.None)
+        foreach (System.Windows.Forms.DockStyle side in new[] { System.Windows.Forms.DockStyle.Top, System.Windows.Forms.DockStyle.Bottom, System.Windows.Forms.DockStyle.Left, System.Windows.Forms.DockStyle.Right })
+          if (this.All(control => control.Dock != side))
+          {
+            item.Dock = side;
+            break;
+          }
       base.InsertItem(index, item);
       if (item.Manager != manager)
         item.Manager = manager;

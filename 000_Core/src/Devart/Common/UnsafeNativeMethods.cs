@@ -15,7 +15,8 @@ namespace Devart.Common
     /// <summary>
     /// Off Windows (the studio under Mono) there is no user32 or kernel32: the calls that the
     /// shell makes on its way answer there as Windows answers a call that fails (no hook, no
-    /// handle, 0); whether a window is enabled is read from its WinForms control.
+    /// handle, 0); whether a window is enabled is read from its WinForms control, and a message
+    /// sent or posted to a window goes to Mono's own windowing layer.
     /// </summary>
     private static readonly bool OnWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
 
@@ -136,7 +137,7 @@ namespace Devart.Common
 
     public static int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam)
     {
-      return OnWindows ? NativeSendMessage(hWnd, msg, wParam, lParam) : default(int);
+      return OnWindows ? NativeSendMessage(hWnd, msg, wParam, lParam) : (int)MonoMessage("SendMessage", hWnd, msg, (IntPtr)wParam, (IntPtr)lParam);
     }
 
     [DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
@@ -152,7 +153,21 @@ namespace Devart.Common
 
     public static bool PostMessage(IntPtr hWnd, int msg, int wParam, int lParam)
     {
-      return OnWindows ? NativePostMessage(hWnd, msg, wParam, lParam) : default(bool);
+      return OnWindows ? NativePostMessage(hWnd, msg, wParam, lParam) : (bool)MonoMessage("PostMessage", hWnd, msg, (IntPtr)wParam, (IntPtr)lParam);
+    }
+
+    /// <summary>
+    /// Off Windows, a message to a window goes to Mono's own windowing layer (its internal
+    /// XplatUI, which queues or dispatches it to the WinForms window as Windows would).
+    /// </summary>
+    private static object MonoMessage(string method, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
+    {
+      Type xplatUI = typeof(System.Windows.Forms.Control).Assembly.GetType("System.Windows.Forms.XplatUI");
+      Type msgType = typeof(System.Windows.Forms.Control).Assembly.GetType("System.Windows.Forms.Msg");
+      System.Reflection.MethodInfo send = xplatUI.GetMethod(method, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public,
+        null, new Type[] { typeof(IntPtr), msgType, typeof(IntPtr), typeof(IntPtr) }, null);
+      object result = send.Invoke(null, new object[] { hWnd, Enum.ToObject(msgType, msg), wParam, lParam });
+      return result is IntPtr ? (object)((IntPtr)result).ToInt32() : result;
     }
 
     [DllImport("user32.dll", EntryPoint = "PeekMessage", CharSet = CharSet.Auto)]
@@ -705,7 +720,7 @@ namespace Devart.Common
 
     public static IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
     {
-      return OnWindows ? NativeSendMessage(hWnd, msg, wParam, lParam) : default(IntPtr);
+      return OnWindows ? NativeSendMessage(hWnd, msg, wParam, lParam) : (IntPtr)(int)MonoMessage("SendMessage", hWnd, msg, wParam, lParam);
     }
 
     [DllImport("user32.dll", EntryPoint = "FindWindowEx", CharSet = CharSet.Unicode)]

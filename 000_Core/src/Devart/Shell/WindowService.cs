@@ -12,7 +12,7 @@ namespace Devart.Shell
   /// windows it created in the shell's cache so they are created again on the next start.
   /// Subclasses create the document and tool windows of their main form.
   /// </summary>
-  public abstract class WindowService : CollectionBase, IWindowService
+  public abstract class WindowService : CollectionBase, IWindowService, ICacheable
   {
     private readonly List<ToolWindowRecord> toolWindowRecords = new List<ToolWindowRecord>();
     private IWindow activeWindow;

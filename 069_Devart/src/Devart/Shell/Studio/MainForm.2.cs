@@ -47,7 +47,7 @@ namespace Devart.Shell.Studio
 		private DevExpress.XtraBars.BarDockControl barDockControl4;
 		private DevExpress.XtraBars.Bar barStatus;
 		private StudioBarManager barManager;
-		private StudioDockManager dockManager;
+		private CustomDockManager dockManager;
 		private DevExpress.XtraBars.Docking2010.DocumentManager documentManager;
 		private StudioWidgetView widgetView;
 		private MainFormHelper formHelper;
@@ -318,7 +318,7 @@ namespace Devart.Shell.Studio
 			this.barDockControl2 = new DevExpress.XtraBars.BarDockControl();
 			this.barDockControl3 = new DevExpress.XtraBars.BarDockControl();
 			this.barDockControl4 = new DevExpress.XtraBars.BarDockControl();
-			this.dockManager = new StudioDockManager(this.components);
+			this.dockManager = new CustomDockManager(this.components);
 			this.documentManager = new StudioDocumentManager(this.components);
 			this.widgetView = new StudioWidgetView(this.components);
 			((System.ComponentModel.ISupportInitialize)(this.barManager)).BeginInit();
