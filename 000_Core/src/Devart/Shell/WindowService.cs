@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
+using Microsoft.Win32;
 
 namespace Devart.Shell
 {
@@ -354,9 +355,13 @@ namespace Devart.Shell
       }
     }
 
-    /// <summary>Writes the tool windows to the cache, in the form LoadFromCache reads.</summary>
+    /// <summary>
+    /// Writes the tool windows to the cache, in the form LoadFromCache reads: those the installer
+    /// registers and those created since.
+    /// </summary>
     public virtual void SaveToCache(Stream stream)
     {
+      this.ReadRegisteredToolWindows();
       BinaryWriter writer = new BinaryWriter(stream);
       writer.Write(this.toolWindowRecords.Count);
       foreach (ToolWindowRecord record in this.toolWindowRecords)
@@ -367,6 +372,37 @@ namespace Devart.Shell
         writer.Write(record.Icon);
       }
       writer.Flush();
+    }
+
+    /// <summary>
+    /// The tool windows registered under the shell's ToolWindows key: a subkey per window id, with
+    /// the module that creates its control, its caption and its icon id.
+    /// </summary>
+    private void ReadRegisteredToolWindows()
+    {
+      using (RegistryKey toolWindows = Registry.LocalMachine.OpenSubKey(ServiceManager.Shell.GetRegistryRoot(RegistryHive.LocalMachine) + "ToolWindows", false))
+      {
+        if (toolWindows == null)
+          return;
+        foreach (string name in toolWindows.GetSubKeyNames())
+        {
+          using (RegistryKey toolWindow = toolWindows.OpenSubKey(name, false))
+          {
+            try
+            {
+              Guid windowId = new Guid(name);
+              Guid moduleId = new Guid(toolWindow.GetValue("Module", string.Empty) as string);
+              int icon = Convert.ToInt32(toolWindow.GetValue("IconId", -1));
+              if (!this.toolWindowRecords.Exists(r => r.WindowId == windowId))
+                this.toolWindowRecords.Add(new ToolWindowRecord(windowId, moduleId, toolWindow.GetValue("Caption", string.Empty) as string, icon));
+            }
+            catch (FormatException e)
+            {
+              Common.Tracer.WriteException(e);
+            }
+          }
+        }
+      }
     }
 
     #endregion
