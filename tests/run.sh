@@ -6,7 +6,7 @@ dotnet build Studio.slnx -c Debug -nologo -v q
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)
 export MONO_IOMAP=all
 set +e
-xvfb-run -a mono "$runner/xunit.console.exe" tests/bin/Debug/net48/Tests.dll -noshadow -xml tests/bin/results.xml
+xvfb-run -a -s "-screen 0 1280x900x24" mono "$runner/xunit.console.exe" tests/bin/Debug/net48/Tests.dll -noshadow -xml tests/bin/results.xml
 rc=$?
 set -e
 python3 - <<'PY'

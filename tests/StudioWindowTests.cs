@@ -1,0 +1,111 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+  // The studio's window jobs as a user does them: Studio.exe under the tests' X display (tests/run.sh:
+  // 1280x900, no window manager, so the main form stands centred at 128,90 and 1024x720), its menus
+  // clicked with xdotool where they stand. Menu captions are the resource names (README "Start").
+  public class StudioWindowTests : IDisposable
+  {
+    static readonly string Bin = Path.GetDirectoryName(typeof(StudioWindowTests).Assembly.Location);
+    readonly string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "studio-" + Guid.NewGuid().ToString("N"))).FullName;
+
+    public void Dispose()
+    {
+      Directory.Delete(home, true);
+    }
+
+    string Settings(string file)
+    {
+      return Path.Combine(home, ".config", "Devart", "sytaTor Studio", file);
+    }
+
+    string UserRegistry(string key)
+    {
+      return Path.Combine(home, ".mono", "registry", "CurrentUser", "software", "devart", "sytator studio", key, "values.xml");
+    }
+
+    Process Start()
+    {
+      var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "Studio.exe") + "\"") { UseShellExecute = false };
+      psi.EnvironmentVariables["HOME"] = home;
+      psi.EnvironmentVariables["LANG"] = "en_US.UTF-8";
+      psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Bin, "registry");
+      Process studio = Process.Start(psi);
+      // The shell writes its UI cache before it makes the main form; the form is up a little later.
+      for (int i = 0; i < 120 && !File.Exists(Settings("uicache.dat")); i++)
+        Thread.Sleep(500);
+      Thread.Sleep(6000);
+      Assert.False(studio.HasExited, "the studio ended before its main window");
+      return studio;
+    }
+
+    static void Click(int x, int y)
+    {
+      using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", "mousemove " + x + " " + y + " click 1") { UseShellExecute = false }))
+        xdotool.WaitForExit();
+      Thread.Sleep(2000);
+    }
+
+    static void Exit(Process studio)
+    {
+      Click(215, 101); // File
+      Click(215, 372); // Exit
+      Assert.True(studio.WaitForExit(60000), "the studio did not end on File > Exit");
+      Assert.Equal(0, studio.ExitCode);
+    }
+
+    [Fact]
+    public void TheStudioShowsItsMainWindowAndKeepsItsLayoutOnExit()
+    {
+      using (Process studio = Start())
+      {
+        Click(575, 101); // View
+        Click(560, 125); // Error List
+        Exit(studio);
+      }
+      string layout = File.ReadAllText(Settings("Layout.xml"));
+      Assert.Contains("<Toolbar Name=\"CRMainMenu\"", layout);
+      Assert.Contains("<property name=\"Text\">Error List</property>", layout);
+      Assert.Contains("name=\"Width\"", File.ReadAllText(UserRegistry(Path.Combine("windows", "mainform"))));
+
+      // The next start reads that layout and keeps it.
+      using (Process studio = Start())
+        Exit(studio);
+      Assert.Contains("<property name=\"Text\">Error List</property>", File.ReadAllText(Settings("Layout.xml")));
+    }
+
+    [Fact]
+    public void AValueChangedInTheOptionsDialogIsKeptAcrossARestart()
+    {
+      string options = UserRegistry(Path.Combine("options", "restoredocuments"));
+      using (Process studio = Start())
+      {
+        Click(760, 101); // Tools
+        Click(787, 212); // Options
+        Click(400, 301); // Environment > Restore Documents
+        Click(890, 279); // restore the open documents (on by default)
+        Click(852, 617); // OK
+        Exit(studio);
+      }
+      Assert.Contains("<value name=\"RestoreOpenDocuments\"\ntype=\"string\">False</value>", File.ReadAllText(options));
+
+      // Opened again after a restart, the dialog shows the stored value and stores it again on OK.
+      using (Process studio = Start())
+      {
+        Click(760, 101);
+        Click(787, 212);
+        Click(400, 301);
+        Click(852, 617);
+        Exit(studio);
+      }
+      Assert.Contains("<value name=\"RestoreOpenDocuments\"\ntype=\"string\">False</value>", File.ReadAllText(options));
+    }
+  }
+}
