@@ -244,8 +244,9 @@ namespace DevExpress.XtraEditors
           box.Font = p.Appearance.Font;
         if (!p.Appearance.ForeColor.IsEmpty)
           box.ForeColor = p.Appearance.ForeColor;
+        // A text box can't be transparent: it then takes the colour behind the editor.
         if (!p.Appearance.BackColor.IsEmpty)
-          box.BackColor = p.Appearance.BackColor;
+          box.BackColor = p.Appearance.BackColor.A < 255 && Parent != null ? Parent.BackColor : p.Appearance.BackColor.A < 255 ? SystemColors.Window : p.Appearance.BackColor;
       }
       Padding = p.BorderStyle == BorderStyles.NoBorder ? Padding.Empty : new Padding(1);
       UpdateButtons();

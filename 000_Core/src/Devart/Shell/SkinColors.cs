@@ -66,8 +66,6 @@ namespace Devart.Shell
     CommonRequired,
     CommonSkinsBaseColor,
     CommonSkins_Control,
-    CommonSkins_Window_Background_Color,
-    CommonSkins_Window_Text_Color,
     CommonWindowColor,
     CommonWindowTextColor,
     CompoundMenuImageGutter1Color,
@@ -296,7 +294,6 @@ namespace Devart.Shell
     WindowBackgroundColor,
     WindowBottomLine,
     WindowColor,
-    WindowColorKey,
     WindowFont,
     WindowFrame,
     WindowText,
@@ -307,6 +304,11 @@ namespace Devart.Shell
     WorkspaceBackColor,
     WorkspaceCurrentLineColore,
     WorkspaceForeColor,
-    WorkspaceTextColor
+    WorkspaceTextColor,
+    // The window background and text of the skin under other names; the visual style service answers
+    // them as CommonWindowColor and CommonWindowTextColor.
+    WindowColorKey = CommonWindowColor,
+    CommonSkins_Window_Background_Color = CommonWindowColor,
+    CommonSkins_Window_Text_Color = CommonWindowTextColor
   }
 }

@@ -25,6 +25,20 @@ namespace Devart.Shell.Common
     {
       if (reader == null)
         throw new ArgumentNullException("reader");
+      try
+      {
+        return RenderCore(reader, width, height, useSystemDpi);
+      }
+      catch (FileNotFoundException)
+      {
+        // WPF's assemblies are not there (the studio under Mono): the image is not drawn.
+        return null;
+      }
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static System.Drawing.Image RenderCore(XmlReader reader, int width, int height, bool useSystemDpi)
+    {
       object content = XamlReader.Load(reader);
       UIElement element = ToElement(content);
       double dpiX = DefaultDpi;

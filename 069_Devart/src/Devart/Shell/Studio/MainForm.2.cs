@@ -49,7 +49,7 @@ namespace Devart.Shell.Studio
 		private StudioBarManager barManager;
 		private CustomDockManager dockManager;
 		private DevExpress.XtraBars.Docking2010.DocumentManager documentManager;
-		private StudioWidgetView widgetView;
+		private StudioTabbedView widgetView;
 		private MainFormHelper formHelper;
 		private XtraFormDecorator xtraFormDecorator;
 		/// <summary>
@@ -320,7 +320,7 @@ namespace Devart.Shell.Studio
 			this.barDockControl4 = new DevExpress.XtraBars.BarDockControl();
 			this.dockManager = new CustomDockManager(this.components);
 			this.documentManager = new StudioDocumentManager(this.components);
-			this.widgetView = new StudioWidgetView(this.components);
+			this.widgetView = new StudioTabbedView(this.components);
 			((System.ComponentModel.ISupportInitialize)(this.barManager)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.barController)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.dockManager)).BeginInit();
