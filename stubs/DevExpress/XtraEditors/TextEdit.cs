@@ -244,8 +244,9 @@ namespace DevExpress.XtraEditors
           box.Font = p.Appearance.Font;
         if (!p.Appearance.ForeColor.IsEmpty)
           box.ForeColor = p.Appearance.ForeColor;
+        // A text box paints no transparent background: a see-through colour takes the colour behind the editor.
         if (!p.Appearance.BackColor.IsEmpty)
-          box.BackColor = p.Appearance.BackColor;
+          box.BackColor = p.Appearance.BackColor.A == 255 ? p.Appearance.BackColor : Parent != null ? Parent.BackColor : SystemColors.Window;
       }
       Padding = p.BorderStyle == BorderStyles.NoBorder ? Padding.Empty : new Padding(1);
       UpdateButtons();

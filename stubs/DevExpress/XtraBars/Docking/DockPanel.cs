@@ -89,7 +89,15 @@ namespace DevExpress.XtraBars.Docking
       caption.TextAlign = ContentAlignment.MiddleLeft;
       caption.BackColor = SystemColors.ActiveCaption;
       caption.ForeColor = SystemColors.ActiveCaptionText;
-      caption.DoubleClick += delegate { if (options.FloatOnDblClick && options.AllowFloating) MakeFloat(); };
+      // A double click on the caption floats a docked panel (the manager's DockingOptions or the panel's own option ask
+      // for it) and docks a floating one back where it stood.
+      caption.DoubleClick += delegate
+      {
+        if (this.dock == DockingStyle.Float)
+          DockTo(savedDock);
+        else if (options.AllowFloating && (options.FloatOnDblClick || (this.dockManager != null && this.dockManager.DockingOptions.FloatOnDblClick)))
+          MakeFloat();
+      };
       Controls.Add(caption);
       if (createControlContainer)
       {
