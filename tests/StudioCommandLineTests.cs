@@ -92,5 +92,18 @@ namespace Tests
       Assert.Equal(0, Run("/console /setup", out output));
       Assert.True(File.Exists(cache));
     }
+
+    [Fact]
+    public void SetupCachesTheTextDocumentFactoryThatTheInstallerRegisters()
+    {
+      // The document service reads the Editors key (the default text document factory: any file, txt, xml) into the
+      // UI cache, where the open path looks a file's factory up by its extension.
+      string output, cache = Path.Combine(home, ".config", "Devart", "sytaTor Studio", "uicache.dat");
+      Assert.Equal(0, Run("/setup", out output));
+      string text = System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(cache));
+      Assert.Contains("Text Document", text);
+      Assert.Contains("TextFileFilter|*.txt", text);
+      Assert.Contains("XmlFileFilter|*.xml", text);
+    }
   }
 }

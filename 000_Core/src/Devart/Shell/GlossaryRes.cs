@@ -3,6 +3,8 @@ namespace Devart.Shell
   /// <summary>
   /// Common words of the shell's user interface: button captions, file filters, build names.
   /// No resource file holds these texts, so each property answers its own key, the same each time.
+  /// The file filters that a file dialog takes as they are add their pattern after the key
+  /// ("TextFileFilter|*.txt"), since a dialog refuses a filter without one.
   /// </summary>
   public static class GlossaryRes
   {
@@ -28,7 +30,7 @@ namespace Devart.Shell
 
     public static string AnyFileFilter
     {
-      get { return "AnyFileFilter"; }
+      get { return "AnyFileFilter|*.*"; }
     }
 
     public static string ApplyButton
@@ -423,7 +425,7 @@ namespace Devart.Shell
 
     public static string TextFileFilter
     {
-      get { return "TextFileFilter"; }
+      get { return "TextFileFilter|*.txt"; }
     }
 
     public static string Type
@@ -478,7 +480,7 @@ namespace Devart.Shell
 
     public static string XmlFileFilter
     {
-      get { return "XmlFileFilter"; }
+      get { return "XmlFileFilter|*.xml"; }
     }
 
     public static string YesButton
