@@ -90,13 +90,13 @@ namespace Tests
         Click(760, 101); // Tools
         Click(787, 212); // Options
         Click(400, 301); // Environment > Restore Documents
-        Click(890, 279); // restore the open documents (on by default)
+        Click(522, 351); // the second document type (XML), checked by default: off
         Click(852, 617); // OK
         Exit(studio);
       }
-      Assert.Contains("<value name=\"RestoreOpenDocuments\"\ntype=\"string\">False</value>", File.ReadAllText(options));
+      Assert.Contains("<value name=\"RestorableFileTypes\"\ntype=\"string\">txt</value>", File.ReadAllText(options));
 
-      // Opened again after a restart, the dialog shows the stored value and stores it again on OK.
+      // Opened again after a restart, the page shows the stored types and stores them again on OK.
       using (Process studio = Start())
       {
         Click(760, 101);
@@ -105,7 +105,7 @@ namespace Tests
         Click(852, 617);
         Exit(studio);
       }
-      Assert.Contains("<value name=\"RestoreOpenDocuments\"\ntype=\"string\">False</value>", File.ReadAllText(options));
+      Assert.Contains("<value name=\"RestorableFileTypes\"\ntype=\"string\">txt</value>", File.ReadAllText(options));
     }
   }
 }
