@@ -860,6 +860,7 @@ namespace Devart.Shell.Studio
 			RegisterObjectWithGuid(typeof(IFileChangeService).GUID, new ObjectCreator(CreateFileChangeService));
 			RegisterObjectWithGuid(typeof(IWindowService).GUID, new ObjectCreator(CreateWindowService));
 			RegisterObjectWithGuid(typeof(IStatusBarService).GUID, new ObjectCreator(CreateStatusBarService));
+			RegisterObjectWithGuid(typeof(ITextEditorService).GUID, delegate { return new StudioTextEditorService(); });
 			if (parameters.Features.Shortcuts)
 				RegisterObjectWithGuid(typeof(IShortcutManager).GUID, new ObjectCreator(CreateShortcutManager));
 			if (parameters.Features.OutputWindow)

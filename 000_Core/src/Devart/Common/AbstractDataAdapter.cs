@@ -6,9 +6,9 @@ namespace Devart.Common
   /// <summary>
   /// The providers' data adapter base (Devart.Data.DataAdapterBase, and through it
   /// SQLiteDataAdapter, derive from it): a DbDataAdapter whose fill, update and batching
-  /// behaviour the providers override.
+  /// behaviour the providers override; the data table (DbDataTable) knows it as its DataCommand.
   /// </summary>
-  internal abstract class AbstractDataAdapter : DbDataAdapter
+  internal abstract class AbstractDataAdapter : DataCommand
   {
     protected AbstractDataAdapter()
     {

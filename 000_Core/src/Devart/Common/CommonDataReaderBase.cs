@@ -96,6 +96,21 @@ namespace Devart.Common
       return new DateTimeOffset(GetDateTime(ordinal));
     }
 
+    /// <summary>Throws when no row is current (before the first Read or after the last).</summary>
+    protected void CheckData()
+    {
+      if (!IsResultReady())
+      {
+        throw new InvalidOperationException("No data exists for the row.");
+      }
+    }
+
+    /// <summary>The value of the named column as a string.</summary>
+    public string GetString(string name)
+    {
+      return GetString(GetOrdinal(name));
+    }
+
     /// <summary>Throws when the reader is closed; method names the member called.</summary>
     protected void CheckDisposed(string method)
     {

@@ -66,6 +66,26 @@ namespace Devart.Common
       public IntPtr hWnd;
     }
 
+    /// <summary>
+    /// A window's show state and positions (GetWindowPlacement); the normal-position rectangle's
+    /// sides stand as separate fields, as the code editor's frame painting reads them.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct WINDOWPLACEMENT
+    {
+      public int length;
+      public int flags;
+      public int showCmd;
+      public int ptMinPosition_x;
+      public int ptMinPosition_y;
+      public int ptMaxPosition_x;
+      public int ptMaxPosition_y;
+      public int rcNormalPosition_left;
+      public int rcNormalPosition_top;
+      public int rcNormalPosition_right;
+      public int rcNormalPosition_bottom;
+    }
+
     [StructLayout(LayoutKind.Sequential)]
     public struct RECT
     {

@@ -13,6 +13,7 @@ namespace Devart.Common
     private readonly Dictionary<string, ConnectionStringOptions> optionsCache = new Dictionary<string, ConnectionStringOptions>();
     private readonly Dictionary<ConnectionStringOptions, SchemaRequest> shared = new Dictionary<ConnectionStringOptions, SchemaRequest>();
     private bool sharedCache;
+    private readonly CommandDefaults commandDefaults = new CommandDefaults();
 
     protected abstract ConnectionStringOptions CreateOptions(string connectionString, ConnectionStringOptions options);
 
@@ -81,6 +82,12 @@ namespace Devart.Common
           return;
       }
       connection.Close();
+    }
+
+    /// <summary>The settings each new command of this provider gets with its first connection.</summary>
+    public CommandDefaults GetCommandDefaults()
+    {
+      return commandDefaults;
     }
 
     public bool GetSharedCache()

@@ -90,6 +90,12 @@ namespace Devart.Common
       {
         return UnhookWindowsHookEx(handle);
       }
+
+      /// <summary>Hands the hook's message on to the next hook of the chain.</summary>
+      public int CallNextHook(int code, IntPtr wParam, IntPtr lParam)
+      {
+        return CallNextHookEx(this, code, wParam, lParam);
+      }
     }
 
     [DllImport("user32.dll", EntryPoint = "SetWindowsHookEx", SetLastError = true)]
@@ -130,6 +136,14 @@ namespace Devart.Common
     public static int CallNextHookEx(SafeHookHandle hhk, int nCode, IntPtr wParam, IntPtr lParam)
     {
       return OnWindows ? NativeCallNextHookEx(hhk, nCode, wParam, lParam) : default(int);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "CallWindowProc")]
+    private static extern int NativeCallWindowProc(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+    public static int CallWindowProc(IntPtr prevWndProc, IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam)
+    {
+      return OnWindows ? NativeCallWindowProc(prevWndProc, hWnd, msg, wParam, lParam) : default(int);
     }
 
     [DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
@@ -315,6 +329,16 @@ namespace Devart.Common
     public static bool GetWindowRect(IntPtr hWnd, ref NativeMethods.RECT rect)
     {
       return OnWindows ? NativeGetWindowRect(hWnd, ref rect) : default(bool);
+    }
+
+    [DllImport("user32.dll", EntryPoint = "GetWindowPlacement")]
+    private static extern bool NativeGetWindowPlacement(IntPtr hWnd, ref NativeMethods.WINDOWPLACEMENT placement);
+
+    /// <summary>Fills <paramref name="placement"/> (its length is set here) with the window's show state and positions.</summary>
+    public static bool GetWindowPlacement(IntPtr hWnd, ref NativeMethods.WINDOWPLACEMENT placement)
+    {
+      placement.length = Marshal.SizeOf(typeof(NativeMethods.WINDOWPLACEMENT));
+      return OnWindows ? NativeGetWindowPlacement(hWnd, ref placement) : default(bool);
     }
 
     [DllImport("user32.dll", EntryPoint = "GetWindowLong", CharSet = CharSet.Auto)]

@@ -18,6 +18,12 @@ namespace Devart.Shell
     CodeAnalysisWarning,
     ShowServerErrors,
     ShowChanges,
-    SearchResult
+    SearchResult,
+
+    /// <summary>
+    /// Syntax errors (077 SyntaxErrorAnnotation): marks of the error kind, under the Error
+    /// category, which no other visual uses.
+    /// </summary>
+    SyntaxError = Error
   }
 }

@@ -8,5 +8,10 @@ namespace Devart.Shell
   /// </summary>
   public static class ControlsRes
   {
+    /// <summary>The wait overlay's caption (077 WaitControl); answers its own name, as the class holds no strings.</summary>
+    public static string WaitControl_lbWait_Text
+    {
+      get { return "WaitControl_lbWait_Text"; }
+    }
   }
 }

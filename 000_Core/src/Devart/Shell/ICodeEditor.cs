@@ -1,3 +1,5 @@
+using Devart.Shell.LanguageService;
+
 namespace Devart.Shell
 {
   /// <summary>
@@ -6,5 +8,7 @@ namespace Devart.Shell
   /// </summary>
   public interface ICodeEditor : ITextEditor
   {
+    /// <summary>The language source that parses the editor's text; null while none is attached.</summary>
+    IEditorSource EditorSource { get; set; }
   }
 }

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Windows.Forms;
 
 namespace Devart.Shell
 {
@@ -10,6 +12,12 @@ namespace Devart.Shell
   /// </summary>
   public interface ICodeNavigationBarProvider
   {
+    /// <summary>Raised when the entries changed and the bar must synchronize again.</summary>
+    event EventHandler SynchRequired;
+
+    /// <summary>The images of the entries, shown in both lists.</summary>
+    ImageList ImageList { get; }
+
     /// <summary>Binds the provider to the editor whose text it reads and moves in.</summary>
     void Initialize(ITextEditor editor);
 

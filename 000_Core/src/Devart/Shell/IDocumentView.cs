@@ -28,6 +28,9 @@ namespace Devart.Shell
 
     IDocumentViewControl Control { get; }
 
+    /// <summary>The document the view belongs to (set when the document registers the view).</summary>
+    IDocument Document { get; }
+
     event EventHandler VisibleChanged;
   }
 }

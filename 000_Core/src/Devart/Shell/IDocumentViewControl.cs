@@ -11,6 +11,9 @@ namespace Devart.Shell
   {
     IDocument Document { get; set; }
 
+    /// <summary>The document view the control shows, or null while the control is not a view of a document.</summary>
+    IDocumentView DocumentView { get; }
+
     bool HasDataToSerialize { get; }
 
     bool Modified { get; set; }

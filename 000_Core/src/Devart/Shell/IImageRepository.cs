@@ -13,6 +13,9 @@ namespace Devart.Shell
   {
     ImageList ImageList { get; }
 
+    /// <summary>The shared image list under the name the controls read it by (the same list as <see cref="ImageList"/>).</summary>
+    ImageList Images { get; }
+
     Size ImageSize { get; }
 
     int GetImageIndex(int imageId);

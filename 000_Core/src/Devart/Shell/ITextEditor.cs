@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Text;
 using System.Windows.Forms;
 
 namespace Devart.Shell
@@ -9,7 +10,7 @@ namespace Devart.Shell
   /// A text editor as the documents and tools see it: its text and lines, caret and selection,
   /// undo, scrolling, and the events of typing and changes. Positions are (column, line) points.
   /// </summary>
-  public interface ITextEditor : ICommandTarget
+  public interface ITextEditor : ICommandTarget, IPropertyProvider
   {
     /// <summary>The document the editor shows, or null.</summary>
     IDocument Document { get; set; }
@@ -29,6 +30,9 @@ namespace Devart.Shell
     bool ReadOnly { get; set; }
 
     object UndoManager { get; }
+
+    /// <summary>The markers drawn over the text (active row, highlights, errors).</summary>
+    ITextMarkerCollection Markers { get; }
 
     Point CaretPosition { get; set; }
 
@@ -50,6 +54,9 @@ namespace Devart.Shell
     Point OffsetToLineColumn(int offset);
 
     int LineColumnToOffset(int line, int column);
+
+    /// <summary>Loads the text of a file read in the given encoding; false when the editor's lines can't load files.</summary>
+    bool LoadFromFile(string fileName, Encoding encoding);
 
     bool AppendText(string text);
 

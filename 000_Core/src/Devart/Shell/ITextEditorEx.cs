@@ -4,14 +4,10 @@ using System.Drawing;
 namespace Devart.Shell
 {
   /// <summary>
-  /// A text editor with more than ITextEditor offers: its properties by name, the markers drawn
-  /// over its text, redrawing, and the caret's moves.
+  /// A text editor with more than ITextEditor offers: its properties by name, redrawing, and the caret's moves.
   /// </summary>
   public interface ITextEditorEx : ITextEditor, IPropertyProvider
   {
-    /// <summary>The markers drawn over the text (active row, highlights).</summary>
-    ITextMarkerCollection Markers { get; }
-
     /// <summary>Repaints the text, at once or on the next paint.</summary>
     void Redraw(bool immediately);
 

@@ -1,9 +1,10 @@
+using System;
 using System.Collections.Generic;
 
 namespace Devart.Shell
 {
-  /// <summary>The markers of a text editor: added over a span of its text, removed one by one or all at once.</summary>
-  public interface ITextMarkerCollection
+  /// <summary>The markers of a text editor: added over a span of its text, removed one by one or all at once; enumerated by the scroll-bar annotations.</summary>
+  public interface ITextMarkerCollection : IEnumerable<ITextMarker>
   {
     int Count { get; }
 
@@ -21,5 +22,12 @@ namespace Devart.Shell
     void EndUpdate();
 
     void RemoveAll();
+
+    event EventHandler<TextMarkerEventArgs> TextMarkerAdded;
+
+    event EventHandler<TextMarkerEventArgs> TextMarkerDeleted;
+
+    /// <summary>A marker moved; the arguments hold the span it had before.</summary>
+    event EventHandler<TextMarkerChangedEventArgs> TextMarkerChanged;
   }
 }

@@ -10,5 +10,40 @@ namespace Devart.Shell
     {
       get { return ResourceManager.GetString("FileOpenWithoutHighlight", resourceCulture); }
     }
+
+    internal static string EditIncrementFontSizeCmdText
+    {
+      get { return ResourceManager.GetString("EditIncrementFontSizeCmdText", resourceCulture); }
+    }
+
+    internal static string EditIncrementFontSizeCmdTooltip
+    {
+      get { return ResourceManager.GetString("EditIncrementFontSizeCmdTooltip", resourceCulture); }
+    }
+
+    internal static string EditDecrementFontSizeCmdText
+    {
+      get { return ResourceManager.GetString("EditDecrementFontSizeCmdText", resourceCulture); }
+    }
+
+    internal static string EditDecrementFontSizeCmdTooltip
+    {
+      get { return ResourceManager.GetString("EditDecrementFontSizeCmdTooltip", resourceCulture); }
+    }
+
+    internal static string EditSetDefaultFontSizeCmdText
+    {
+      get { return ResourceManager.GetString("EditSetDefaultFontSizeCmdText", resourceCulture); }
+    }
+
+    internal static string EditSetDefaulFontSizeCmdTooltip
+    {
+      get { return ResourceManager.GetString("EditSetDefaulFontSizeCmdTooltip", resourceCulture); }
+    }
+
+    internal static string UndoActionSurroundSelection
+    {
+      get { return ResourceManager.GetString("UndoActionSurroundSelection", resourceCulture); }
+    }
   }
 }

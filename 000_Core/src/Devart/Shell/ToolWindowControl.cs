@@ -14,7 +14,7 @@ namespace Devart.Shell
   [DesignerCategory("UserControl")]
   public class ToolWindowControl : UserControl, IToolWindowControl, ICommandTarget
   {
-    private readonly CommandTargetHelper commandTargetHelper = new CommandTargetHelper();
+    protected readonly CommandTargetHelper commandHelper = new CommandTargetHelper();
     private IToolWindow window;
     private Size floatingSize = Size.Empty;
     private IHelpContext helpContext;
@@ -81,7 +81,7 @@ namespace Devart.Shell
     [Browsable(false)]
     public virtual string ShortcutContext
     {
-      get { return this.commandTargetHelper.ShortcutContext; }
+      get { return this.commandHelper.ShortcutContext; }
     }
 
     /// <summary>Whether the control is seen: it and its parents are visible, and so is its window.</summary>
@@ -97,7 +97,13 @@ namespace Devart.Shell
     /// </summary>
     protected CommandTargetHelper CommandHelper
     {
-      get { return this.commandTargetHelper; }
+      get { return this.commandHelper; }
+    }
+
+    /// <summary>Whether Tab moves the focus to the next control; false leaves Tab to the control itself.</summary>
+    protected virtual bool CanProcessTab
+    {
+      get { return true; }
     }
 
     /// <summary>An inner control that gets the commands the window's own handlers do not take, or null.</summary>
@@ -138,6 +144,13 @@ namespace Devart.Shell
         handler(this, EventArgs.Empty);
     }
 
+    protected override bool ProcessDialogKey(Keys keyData)
+    {
+      if ((keyData & Keys.KeyCode) == Keys.Tab && (keyData & (Keys.Control | Keys.Alt)) == 0 && !this.CanProcessTab)
+        return false;
+      return base.ProcessDialogKey(keyData);
+    }
+
     protected virtual void OnFloatingSizeChanged()
     {
       EventHandler handler = this.FloatingSizeChanged;
@@ -151,13 +164,13 @@ namespace Devart.Shell
 
     public void RegisterCommandHandlers(string commandName, string commandGroup, CommandHandler invoke, CommandHandler update)
     {
-      this.commandTargetHelper.RegisterCommandHandlers(commandName, commandGroup, invoke, update);
+      this.commandHelper.RegisterCommandHandlers(commandName, commandGroup, invoke, update);
     }
 
     /// <summary>Updates a command: the window's own handlers first, then the active inner target.</summary>
     public virtual CommandStatus UpdateCommand(ICommand command, object instance)
     {
-      CommandStatus status = this.commandTargetHelper.UpdateCommand(command, instance);
+      CommandStatus status = this.commandHelper.UpdateCommand(command, instance);
       if (status == CommandStatus.StatusNotSupported || status == CommandStatus.StatusNotHandled)
       {
         ICommandTarget target = this.ActiveCommandTarget;
@@ -170,7 +183,7 @@ namespace Devart.Shell
     /// <summary>Carries out a command: the window's own handlers first, then the active inner target.</summary>
     public virtual CommandStatus InvokeCommand(ICommand command, object instance)
     {
-      CommandStatus status = this.commandTargetHelper.InvokeCommand(command, instance);
+      CommandStatus status = this.commandHelper.InvokeCommand(command, instance);
       if (status == CommandStatus.StatusNotSupported || status == CommandStatus.StatusNotHandled)
       {
         ICommandTarget target = this.ActiveCommandTarget;
@@ -187,7 +200,7 @@ namespace Devart.Shell
       if (disposing)
       {
         this.window = null;
-        this.commandTargetHelper.Dispose();
+        this.commandHelper.Dispose();
       }
       base.Dispose(disposing);
     }

@@ -131,6 +131,22 @@ namespace VelneNo.Common
     /// <summary>Draws text at (x, y), with its back colour when opaque (and painting backgrounds), clipped to rect when clip.</summary>
     public abstract void DrawText(string text, int length, Rectangle rect, int x, int y, bool opaque, bool clip);
 
+    /// <summary>
+    /// The same, with each character put charWidth pixels after the one before (the renderer's
+    /// whitespace symbols take the width of a space); charWidth -1 draws the text as it measures.
+    /// </summary>
+    public void DrawText(string text, int length, Rectangle rect, int x, int y, bool opaque, bool clip, int charWidth)
+    {
+      if (charWidth < 0 || text == null)
+      {
+        DrawText(text, length, rect, x, y, opaque, clip);
+        return;
+      }
+      int count = length < 0 ? text.Length : Math.Min(length, text.Length);
+      for (int i = 0; i < count; i++)
+        DrawText(text.Substring(i, 1), 1, rect, x + i * charWidth, y, opaque, clip);
+    }
+
     public void DrawText(string text, int length, int x, int y)
     {
       DrawText(text, length, Rectangle.Empty, x, y, true, false);
@@ -143,6 +159,15 @@ namespace VelneNo.Common
 
     /// <summary>A line in the pen colour from (x1, y1) to (x2, y2).</summary>
     public abstract void DrawLine(int x1, int y1, int x2, int y2);
+
+    /// <summary>Draws a line in <paramref name="color"/>; the pen colour is kept.</summary>
+    public void DrawLine(int x1, int y1, int x2, int y2, Color color)
+    {
+      Color saved = GetPenColor();
+      SetPenColor(color);
+      DrawLine(x1, y1, x2, y2);
+      SetPenColor(saved);
+    }
 
     public abstract void DrawDashedLine(int x1, int y1, int x2, int y2, Color color, int width, DashStyle style);
 

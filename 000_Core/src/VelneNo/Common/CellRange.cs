@@ -36,5 +36,10 @@ namespace VelneNo.Common
     void SetLocation(Point value);
 
     void SetRightBottom(Point value);
+
+    /// <summary>What the range stands for (SourceEditor compares and copies highlighted tokens' tags).</summary>
+    object GetTag();
+
+    void SetTag(object value);
   }
 }

@@ -47,6 +47,35 @@ namespace VelneNo.Common
       return found;
     }
 
+    /// <summary>
+    /// Finds key like FindSorted, but on a match index is the first entry that compares equal, so
+    /// a run of equal entries is read forward from it (CellGrid's row and range lookups); else the
+    /// index where key would be inserted.
+    /// </summary>
+    public bool b(object key, out int index, IComparer comparer)
+    {
+      int lo = 0;
+      int hi = Count - 1;
+      bool found = false;
+      while (lo <= hi)
+      {
+        int mid = (lo + hi) >> 1;
+        ftu = mid;
+        int result = comparer.Compare(this[mid], key);
+        if (result < 0)
+          lo = mid + 1;
+        else if (result > 0)
+          hi = mid - 1;
+        else
+        {
+          found = true;
+          hi = mid - 1;
+        }
+      }
+      index = lo;
+      return found;
+    }
+
     public bool ftv(object key, out int index, IComparer comparer)
     {
       return FindSorted(key, out index, comparer);
@@ -102,6 +131,12 @@ namespace VelneNo.Common
       return UpdatePosition(x, y, dx, dy, ref position, stick);
     }
 
+    /// <summary>SyntaxNode.ShiftBounds' name for UpdatePosition.</summary>
+    public static bool InBounds(int x, int y, int dx, int dy, ref Point position, bool stick)
+    {
+      return UpdatePosition(x, y, dx, dy, ref position, stick);
+    }
+
     /// <summary>True when point lies in rect (text coordinates: X column, Y line; Right/Bottom excluded).</summary>
     public static bool InsideRect(Point point, Rectangle rect)
     {
@@ -121,6 +156,12 @@ namespace VelneNo.Common
       if (point.Y == rect.Bottom)
         return inclusive ? point.X <= rect.Right : point.X < rect.Right;
       return true;
+    }
+
+    /// <summary>SyntaxNode's name for InsideRect (the end point excluded).</summary>
+    public static bool Contains(Point point, Rectangle rect)
+    {
+      return InsideRect(point, rect);
     }
 
     public static bool a(Point point, Rectangle rect)

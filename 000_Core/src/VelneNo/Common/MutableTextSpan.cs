@@ -10,6 +10,7 @@ namespace VelneNo.Common
   {
     private Point start;
     private Point end;
+    private object tag;
 
     public MutableTextSpan()
     {
@@ -32,6 +33,10 @@ namespace VelneNo.Common
       {
         return this.start;
       }
+      set
+      {
+        this.start = value;
+      }
     }
 
     public Point End
@@ -39,6 +44,10 @@ namespace VelneNo.Common
       get
       {
         return this.end;
+      }
+      set
+      {
+        this.end = value;
       }
     }
 
@@ -119,6 +128,17 @@ namespace VelneNo.Common
     public void SetRightBottom(Point value)
     {
       this.end = value;
+    }
+
+    /// <summary>What the range stands for (a source keeps a highlighted token's identity here).</summary>
+    public object GetTag()
+    {
+      return this.tag;
+    }
+
+    public void SetTag(object value)
+    {
+      this.tag = value;
     }
 
     public override string ToString()

@@ -8,8 +8,8 @@ namespace VelneNo.Editor
     a = 0,
     b = 1,
     c = 2,
-    Normal = 3,
-    PageLayout = 4,
-    Split = 5
+    Normal = a,
+    PageLayout = c,
+    Split = c
   }
 }

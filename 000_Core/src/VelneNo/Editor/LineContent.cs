@@ -7,7 +7,7 @@ namespace VelneNo.Editor
   /// character (low byte the syntax style index, the bits above it a TokenKind, as the renderers
   /// read them), its LineState bits and the highlighter's state at its start and end.
   /// </summary>
-  internal class LineContent
+  internal class LineContent : VelneNo.Syntax.IStringItem
   {
     private string text;
     private short[] styles;
@@ -23,6 +23,25 @@ namespace VelneNo.Editor
     public string GetText()
     {
       return text;
+    }
+
+    /// <summary>The text (077's line item form).</summary>
+    public string String
+    {
+      get { return text; }
+      set { pv(value); }
+    }
+
+    /// <summary>The style code of the character at index.</summary>
+    public short GetTextDataItem(int index)
+    {
+      return styles[index];
+    }
+
+    /// <summary>The number of style codes, one a character.</summary>
+    public int GetLength()
+    {
+      return styles.Length;
     }
 
     public string pu()

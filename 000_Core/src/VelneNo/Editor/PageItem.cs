@@ -7,7 +7,8 @@ namespace VelneNo.Editor
   /// <summary>
   /// A page of the editor's page layout (PageView): its paper, orientation, margins, header and
   /// footer bands and index. PageView.CopyFrom reads a source page through it, and a page's
-  /// band (PageBand) asks it to relayout.
+  /// band (PageBand) asks it to relayout; PrintPreviewPageList places (Origin), measures
+  /// (ClientArea, ContentArea), copies and paints its pages through it.
   /// </summary>
   internal interface PageItem
   {
@@ -31,6 +32,26 @@ namespace VelneNo.Editor
 
     int PageIndex { get; }
 
+    Point Origin { get; set; }
+
+    Rectangle ClientArea { get; }
+
+    Rectangle ContentArea { get; }
+
+    bool SyncWithDocument { get; set; }
+
+    void CopyFrom(PageItem source);
+
+    void Paint(VelneNo.Common.Canvas canvas);
+
     void NotifyChanged();
+
+    /// <summary>The page's area on the control (its client area).</summary>
+    Rectangle GetBounds();
+
+    Rectangle aw7();
+
+    /// <summary>The last display line the page holds.</summary>
+    int GetEndLine();
   }
 }

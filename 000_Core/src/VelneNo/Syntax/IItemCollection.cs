@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace VelneNo.Syntax
@@ -35,5 +37,23 @@ namespace VelneNo.Syntax
     int SelectedIndex();
 
     void SetSelectedIndex(int index);
+
+    /// <summary>The list's description (the completion list's detail popup caption).</summary>
+    string Description { get; }
+
+    /// <summary>The description's second part: the way back to the parent list.</summary>
+    string DescriptionFormat { get; }
+
+    /// <summary>True when items carry hints (shown beside the selected item).</summary>
+    bool HasHints { get; }
+
+    /// <summary>The hints by item (data) index.</summary>
+    IList<string> Hints { get; }
+
+    /// <summary>The font style of the list's hint text.</summary>
+    FontStyle TextStyle { get; set; }
+
+    /// <summary>The list this one was opened from (null for a top list).</summary>
+    IItemCollection Parent { get; }
   }
 }

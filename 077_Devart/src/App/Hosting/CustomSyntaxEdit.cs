@@ -25,7 +25,7 @@ namespace Devart.Shell
 	using VelneNo.Syntax;
 	using VelneNo.Syntax.Lexer;
 
-	internal class CustomSyntaxEdit : VelneNo.Editor.SyntaxEdit, Devart.Shell.IClipboardUser, Devart.Shell.ICustomSyntaxEdit, Devart.Shell.IUndoManagerProvider, Devart.Shell.ISearchable, Devart.Shell.ITextSearchProvider, Devart.Shell.IIncrementalSearchProvider, Devart.Shell.ITargetSelection
+	internal partial class CustomSyntaxEdit : VelneNo.Editor.SyntaxEdit, Devart.Shell.IClipboardUser, Devart.Shell.ICustomSyntaxEdit, Devart.Shell.IUndoManagerProvider, Devart.Shell.ISearchable, Devart.Shell.ITextSearchProvider, Devart.Shell.IIncrementalSearchProvider, Devart.Shell.ITargetSelection
 	{
 		private EventHandler<StringEventArgs> cutHandler;
 		private EventHandler<PasteEventArgs> pasteHandler;
@@ -1175,15 +1175,15 @@ namespace Devart.Shell
 				if (itemTable.ContainsKey(lexScheme.Styles[i].Name))
 				{
 					TextElement textElement = (TextElement)itemTable[lexScheme.Styles[i].Name];
-					if ((textElement.EnabledControls & ControlsMask.Fore) != 0)
+					if ((textElement.EnabledControls & TextElementControls.ForeColorArray) != 0)
 					{
 						lexScheme.Styles[i].ForeColor = ((textElement.ForeColor != Color.Transparent) ? textElement.ForeColor : Color.Empty);
 					}
-					if ((textElement.EnabledControls & ControlsMask.FontStyle) != 0)
+					if ((textElement.EnabledControls & TextElementControls.FontStyleArray) != 0)
 					{
 						lexScheme.Styles[i].FontStyle = textElement.FontStyle;
 					}
-					if ((textElement.EnabledControls & ControlsMask.Back) != 0)
+					if ((textElement.EnabledControls & TextElementControls.BackColorArray) != 0)
 					{
 						lexScheme.Styles[i].BackColor = ((textElement.BackColor != Color.Transparent) ? textElement.BackColor : Color.Empty);
 					}
@@ -1278,18 +1278,18 @@ namespace Devart.Shell
 		}
 		private void ApplyEditorOptions(IOptionGroup optionGroup, SortedList<string, ColoredElement> itemTable, bool inplaced)
 		{
-			kLeqgoUy7fp2JmHesZQN textEditor = this.ParentEditor as kLeqgoUy7fp2JmHesZQN;
+			TextEditorBase textEditor = this.ParentEditor as TextEditorBase;
 			if (textEditor != null)
 			{
 				// Each option is applied only if the editor has not overridden it, so per-editor
 				// overrides survive global option changes.
-				if (!textEditor.vaKUyJTufwJ("WordWrap"))
+				if (!textEditor.IsPropertyCustomized("WordWrap"))
 				{
 					this.SetWordWrap((bool)optionGroup.GetValue("WordWrap"));
 				}
 				textEditor.ShowNavigationBar = (bool)optionGroup.GetValue("ShowNavigationBar");
 				textEditor.HideNavigationBarIfEmpty = (bool)optionGroup.GetValue("HideNavigationBarIfEmpty");
-				if (!textEditor.vaKUyJTufwJ("Font"))
+				if (!textEditor.IsPropertyCustomized("Font"))
 				{
 					// When the font is not overridden per editor, the option table must contain a
 					// "Code" entry. The indexer throws if it is missing.
@@ -1315,15 +1315,15 @@ namespace Devart.Shell
 				// settings. Only the shared behaviour options below apply to them.
 				if (!inplaced)
 				{
-					if (!textEditor.vaKUyJTufwJ("ShowLineNumbers"))
+					if (!textEditor.IsPropertyCustomized("ShowLineNumbers"))
 					{
 						this.ShowLineNumbers = (bool)optionGroup.GetValue("ShowLineNumbers");
 					}
-					if (!textEditor.vaKUyJTufwJ("ViewWhiteSpaces"))
+					if (!textEditor.IsPropertyCustomized("ViewWhiteSpaces"))
 					{
 						base.WhiteSpace.Visible = (bool)optionGroup.GetValue("ShowWhiteSpaces");
 					}
-					if (!textEditor.vaKUyJTufwJ("HighlightCurrentLine"))
+					if (!textEditor.IsPropertyCustomized("HighlightCurrentLine"))
 					{
 						this.ApplyLineHighlight((bool)optionGroup.GetValue("HighlightCurrentLine"), itemTable);
 					}
@@ -1611,7 +1611,7 @@ namespace Devart.Shell
 			{
 				return;
 			}
-			VhC5H5UsSgjp7m0f6Sc0 markerCollection = (VhC5H5UsSgjp7m0f6Sc0)this.ParentEditor.Markers;
+			TextMarkerCollection markerCollection = (TextMarkerCollection)this.ParentEditor.Markers;
 			// Markers are drawn only over text or the area past the line end, and only when there
 			// are markers.
 			if (markerCollection == null || markerCollection.Count == 0 || (e.DrawState & (DrawState.Text | DrawState.BeyondEol)) == DrawState.None)
@@ -1636,7 +1636,7 @@ namespace Devart.Shell
 			}
 			if ((e.DrawState & DrawState.Text) != DrawState.None)
 			{
-				foreach (T6vORZUsAgv7owVQA2sy tokenMarker in markers)
+				foreach (TextMarker tokenMarker in markers)
 				{
 					Rectangle rectangle = this.ToDisplayRect(tokenMarker.TextSpan);
 					this.DrawMarkerWave(e, tokenMarker, rectangle);
@@ -1646,7 +1646,7 @@ namespace Devart.Shell
 			}
 			if ((e.DrawState & DrawState.BeyondEol) != DrawState.None)
 			{
-				foreach (T6vORZUsAgv7owVQA2sy tokenMarker2 in markers)
+				foreach (TextMarker tokenMarker2 in markers)
 				{
 					Rectangle rectangle2 = this.ToDisplayRect(tokenMarker2.TextSpan);
 					Point point = base.DisplayLines.PointToDisplayPoint(0, e.DrawInfo.Line);
@@ -1654,7 +1654,7 @@ namespace Devart.Shell
 					// A semantic marker that runs past the end of its last display line gets one
 					// space-wide wave beyond the end of line, so a missing trailing token still
 					// shows.
-					if (tokenMarker2.PD1Usd521rn() == Fprd3qUJznMwivfJswfB.Semantic && y == rectangle2.Bottom && rectangle2.Right > base.DisplayLines[y].Length)
+					if (tokenMarker2.VelneNoMarkerType == VelneNoMarkerType.WaveLine && y == rectangle2.Bottom && rectangle2.Right > base.DisplayLines[y].Length)
 					{
 						Rectangle rectangle3 = new Rectangle(e.Rect.Location, new Size(e.Painter.StringWidth(" "), e.Rect.Height));
 						// On the last line with whitespace shown, the wave is shifted left by one
@@ -1668,10 +1668,10 @@ namespace Devart.Shell
 				}
 			}
 		}
-		private void DrawMarkerWave(CustomDrawEventArgs e, T6vORZUsAgv7owVQA2sy tokenMarker, Rectangle displayRange)
+		private void DrawMarkerWave(CustomDrawEventArgs e, TextMarker tokenMarker, Rectangle displayRange)
 		{
 			int line = e.DrawInfo.Line;
-			if (tokenMarker.PD1Usd521rn() != Fprd3qUJznMwivfJswfB.Semantic || line < displayRange.Top || line > displayRange.Bottom)
+			if (tokenMarker.VelneNoMarkerType != VelneNoMarkerType.WaveLine || line < displayRange.Top || line > displayRange.Bottom)
 			{
 				return;
 			}
@@ -1714,7 +1714,7 @@ namespace Devart.Shell
 				e.Painter.DrawWave(rect, this.GetMarkerColor(tokenMarker.MarkerType));
 			}
 		}
-		private void DrawEmptyMarkerLine(CustomDrawEventArgs e, T6vORZUsAgv7owVQA2sy tokenMarker, Rectangle displayRange)
+		private void DrawEmptyMarkerLine(CustomDrawEventArgs e, TextMarker tokenMarker, Rectangle displayRange)
 		{
 			// Only empty (zero-length) markers whose line style requests LineOnEmptyMarker get a
 			// one-pixel vertical caret line at their column.
@@ -2285,7 +2285,7 @@ namespace Devart.Shell
 		{
 			get
 			{
-				return this.Document?.DocumentFactoryId ?? Guid.Empty;
+				return this.Document?.EditorFactoryId ?? Guid.Empty;
 			}
 		}
 		public virtual bool Find(IFindReplaceParameters parameters)

@@ -14,7 +14,6 @@ using Devart.Shell.Resources;
 using VelneNo.Common;
 using VelneNo.Editor;
 using VelneNo.Editor.TextSource;
-using VelneNo.Language;
 using VelneNo.Syntax.CodeCompletion;
 
 namespace Devart.Shell {
@@ -470,7 +469,7 @@ namespace Devart.Shell {
         // With no selection, the current line is selected so the command still acts on something;
         // the whole change is one undo step.
         if (edit.Selection.IsEmpty) {
-          edit.SelectLine();
+          edit.SelectCurrentLine();
         }
         if (isComment) {
           edit.Selection.CommentSelection();

@@ -206,7 +206,7 @@ namespace Devart.Shell
       /// </summary>
       public override void DeleteWordLeft()
       {
-        ((EditorHost)syntaxedit).ParentEditor.StartCompoundAction(TextEditorSR.UndoActionWordDeleteToStart);
+        ((ICustomSyntaxEdit)syntaxedit).ParentEditor.StartCompoundAction(TextEditorSR.UndoActionWordDeleteToStart);
         // One compound action groups the per-line deletions so that a single undo reverts them
         // all. The finally block closes it even if an exception is thrown.
         try
@@ -227,7 +227,7 @@ namespace Devart.Shell
         }
         finally
         {
-          ((EditorHost)syntaxedit).ParentEditor.FinishCompoundAction();
+          ((ICustomSyntaxEdit)syntaxedit).ParentEditor.FinishCompoundAction();
         }
       }
 
@@ -236,7 +236,7 @@ namespace Devart.Shell
       /// </summary>
       public override void DeleteWordRight()
       {
-        ((EditorHost)syntaxedit).ParentEditor.StartCompoundAction(TextEditorSR.UndoActionWordDeleteToEnd);
+        ((ICustomSyntaxEdit)syntaxedit).ParentEditor.StartCompoundAction(TextEditorSR.UndoActionWordDeleteToEnd);
         try
         {
           if (SelectionType == SelectionType.Block)
@@ -253,7 +253,7 @@ namespace Devart.Shell
         }
         finally
         {
-          ((EditorHost)syntaxedit).ParentEditor.FinishCompoundAction();
+          ((ICustomSyntaxEdit)syntaxedit).ParentEditor.FinishCompoundAction();
         }
       }
 
@@ -428,7 +428,7 @@ namespace Devart.Shell
         if (FirstLineToSwap < 0 || FirstLineToSwap > lineCount - 1)
           return;
 
-        ((EditorHost)syntaxedit).ParentEditor.StartCompoundAction(up ? TextEditorSR.MoveLinesUpAction : TextEditorSR.MoveLinesDownAction);
+        ((ICustomSyntaxEdit)syntaxedit).ParentEditor.StartCompoundAction(up ? TextEditorSR.MoveLinesUpAction : TextEditorSR.MoveLinesDownAction);
         try
         {
           // Moving past the last line needs a target line beyond the end. A temporary line break
@@ -460,7 +460,7 @@ namespace Devart.Shell
         }
         finally
         {
-          ((EditorHost)syntaxedit).ParentEditor.FinishCompoundAction();
+          ((ICustomSyntaxEdit)syntaxedit).ParentEditor.FinishCompoundAction();
         }
       }
 

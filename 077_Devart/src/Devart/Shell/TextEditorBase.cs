@@ -18,14 +18,13 @@ using VelneNo.Common;
 using VelneNo.Controls;
 using VelneNo.Editor;
 using VelneNo.Editor.TextSource;
-using VelneNo.Outlining;
 using VelneNo.Syntax;
 using VelneNo.Syntax.Lexer;
 using RichTextBoxScrollBars = System.Windows.Forms.RichTextBoxScrollBars;
 using ScrollBars = Devart.Shell.Common.ScrollBars;
 
 namespace Devart.Shell {
-  internal class TextEditorBase : ToolWindowControl, ITextEditor, IHelpContextProvider, IStatusBarUser,
+  internal partial class TextEditorBase : ToolWindowControl, ITextEditor, IHelpContextProvider, IStatusBarUser,
     ITextSearchProvider, IFilterCommands, ICustomizableTextEditor, IDocumentViewControl, IClipboardUser, ITextEditorEx,
     ISplittableEditor, ILineStylesProvider {
     private const int GWL_WNDPROC = -4;
@@ -1073,7 +1072,7 @@ namespace Devart.Shell {
       get { return symbolColorizer; }
       set {
         symbolColorizer = value;
-        syntaxEdit.EnableModifyMarkersOnTheFly = (value != null);
+        syntaxEdit.SetStyleModifierEnabled(value != null);
       }
     }
 
@@ -1157,7 +1156,7 @@ namespace Devart.Shell {
         switch (propertyName) {
           case "AllowOutlining":
             edit.Outlining.AllowOutlining = (bool)value;
-            edit.SuppressOutlining = true;
+            edit.SetOutliningSuppressed(true);
             break;
           case "AcceptTabs":
             edit.AcceptTabs = (bool)value;
@@ -1191,7 +1190,7 @@ namespace Devart.Shell {
             UpdateScrollBarsAppearance();
             break;
           case "GutterVisible":
-            edit.SetShowGutter((bool)value);
+            edit.SetGutterVisible((bool)value);
             break;
           case "HoldCaret":
             if ((bool)value)
@@ -1301,7 +1300,7 @@ namespace Devart.Shell {
             break;
           case "HighlightCurrentLine":
             if (value != null) {
-              edit.SetHighlightCurrentLine((bool)value, null);
+              edit.ApplyLineHighlight((bool)value, null);
               if (!modifiedProperties.Contains("HighlightCurrentLine"))
                 modifiedProperties.Add("HighlightCurrentLine");
             }
@@ -1742,15 +1741,15 @@ namespace Devart.Shell {
     #region Font size
 
     private void IncrementFontSizeHandler(ICommand sender, ref CommandStatus status, object pin) {
-      syntaxEdit.CheckFontChange(1);
+      syntaxEdit.ChangeFontSize(1);
     }
 
     private void DecrementFontSizeHandler(ICommand sender, ref CommandStatus status, object pin) {
-      syntaxEdit.CheckFontChange(-1);
+      syntaxEdit.ChangeFontSize(-1);
     }
 
     private void SetDefaultFontSizeHandler(ICommand sender, ref CommandStatus status, object pin) {
-      syntaxEdit.CheckFontChange(0);
+      syntaxEdit.ChangeFontSize(0);
     }
     #endregion
 
@@ -2118,7 +2117,7 @@ namespace Devart.Shell {
     #endregion
 
     public Bitmap GetScreenshot() {
-      return this.syntaxEdit.GetScreenshot();
+      return this.syntaxEdit.RenderToBitmap();
     }
 
     event System.Windows.Forms.KeyEventHandler ITextEditor.KeyUp {

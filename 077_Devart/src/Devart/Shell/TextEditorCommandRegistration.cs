@@ -125,12 +125,12 @@ namespace Devart.Shell
       commandBars.AddBarControl( CommandBarControlType.Button, "StopOutlining", "TextEditor", "EditOutliningMenu", 530, null, 0 );
       commandBars.AddBarControl( CommandBarControlType.Button, "StartOutlining", "TextEditor", "EditOutliningMenu", 540, null, 0 );
       // Code Editor
-      commandBars.AddCommandBar( CommandBarType.ShortcutMenu, "PopupCodeEditor", null, null, -1, false, null, null, ShellConstants.CodeEditorMenuId );
+      commandBars.AddCommandBar( CommandBarType.ShortcutMenu, "PopupCodeEditor", null, null, -1, false, null, null, Constants.CodeEditorMenuId );
       commandBars.AddBarControl( CommandBarControlType.Button, "Cut", "Standard", "PopupCodeEditor", 110, null, 0 );
       commandBars.AddBarControl( CommandBarControlType.Button, "Copy", "Standard", "PopupCodeEditor", 120, null, 0 );
       commandBars.AddBarControl( CommandBarControlType.Button, "Paste", "Standard", "PopupCodeEditor", 130, null, 0 );
       // syntaxEdtitor
-      commandBars.AddCommandBar( CommandBarType.ShortcutMenu, "PopupSyntaxEditor", null, null, -1, false, null, null, ShellConstants.SyntaxEditorMenuId );
+      commandBars.AddCommandBar( CommandBarType.ShortcutMenu, "PopupSyntaxEditor", null, null, -1, false, null, null, Constants.SyntaxEditorMenuId );
       commandBars.AddBarControl( CommandBarControlType.Button, "Cut", "Standard", "PopupSyntaxEditor", 1010, null, 0 );
       commandBars.AddBarControl( CommandBarControlType.Button, "Copy", "Standard", "PopupSyntaxEditor", 1020, null, 0 );
       commandBars.AddBarControl( CommandBarControlType.Button, "Paste", "Standard", "PopupSyntaxEditor", 1030, null, 0 );

@@ -95,11 +95,11 @@ namespace Devart.Shell
 			commandBars.AddBarControl(CommandBarControlType.Button, "StartOutlining", "TextEditor", "EditOutliningMenu", 540, null, CommandBarItemFlags.None);
 			// The code and syntax editor popups carry menu ids from ShellConstants, while the bars
 			// above use Guid.Empty.
-			commandBars.AddCommandBar(CommandBarType.PopupBar, "PopupCodeEditor", null, null, -1, false, null, null, ShellConstants.CodeEditorMenuId);
+			commandBars.AddCommandBar(CommandBarType.PopupBar, "PopupCodeEditor", null, null, -1, false, null, null, Constants.CodeEditorMenuId);
 			commandBars.AddBarControl(CommandBarControlType.Button, "Cut", "Standard", "PopupCodeEditor", 110, null, CommandBarItemFlags.None);
 			commandBars.AddBarControl(CommandBarControlType.Button, "Copy", "Standard", "PopupCodeEditor", 120, null, CommandBarItemFlags.None);
 			commandBars.AddBarControl(CommandBarControlType.Button, "Paste", "Standard", "PopupCodeEditor", 130, null, CommandBarItemFlags.None);
-			commandBars.AddCommandBar(CommandBarType.PopupBar, "PopupSyntaxEditor", null, null, -1, false, null, null, ShellConstants.SyntaxEditorMenuId);
+			commandBars.AddCommandBar(CommandBarType.PopupBar, "PopupSyntaxEditor", null, null, -1, false, null, null, Constants.SyntaxEditorMenuId);
 			commandBars.AddBarControl(CommandBarControlType.Button, "Cut", "Standard", "PopupSyntaxEditor", 1010, null, CommandBarItemFlags.None);
 			commandBars.AddBarControl(CommandBarControlType.Button, "Copy", "Standard", "PopupSyntaxEditor", 1020, null, CommandBarItemFlags.None);
 			commandBars.AddBarControl(CommandBarControlType.Button, "Paste", "Standard", "PopupSyntaxEditor", 1030, null, CommandBarItemFlags.None);

@@ -4,7 +4,7 @@ using Devart.Shell.UI;
 using Wintellect.PowerCollections;
 
 namespace Devart.Shell {
-  class TextMarkerCollection : ITextMarkerCollection, IDisposable {
+  partial class TextMarkerCollection : ITextMarkerCollection, IDisposable {
 
     #region Methods
 
@@ -24,7 +24,7 @@ namespace Devart.Shell {
 
     EventHandler<TextMarkerEventArgs> textMarkerAdded;
     EventHandler<TextMarkerEventArgs> textMarkerAdding;
-    EventHandler<TextMarkerEventArgs> textMarkerChanged;
+    EventHandler<TextMarkerChangedEventArgs> textMarkerChanged;
     EventHandler<TextMarkerEventArgs> textMarkerDeleted;
 
     private void OnTextMarkerAdded(TextMarkerEventArgs e) {
@@ -42,7 +42,7 @@ namespace Devart.Shell {
       }
       return (e.TextMarker.MarkerType != TextMarkerType.Active);
     }
-    private void OnTextMarkerChanged(TextMarkerEventArgs e) {
+    private void OnTextMarkerChanged(TextMarkerChangedEventArgs e) {
       if(textMarkerChanged != null)
         textMarkerChanged(_textEditor, e);
     }
@@ -88,7 +88,7 @@ namespace Devart.Shell {
 
     // Internal tracking
     void m_TextSpanChanged(TextMarker marker, TextSpan span) {
-      OnTextMarkerChanged(new TextMarkerEventArgs(marker));                            // Fire event
+      OnTextMarkerChanged(new TextMarkerChangedEventArgs(marker, span));                            // Fire event
     }
     void M_MarkerDeleting(object sender, EventArgs e) {
       TextMarker m = (TextMarker)sender;
@@ -178,7 +178,7 @@ namespace Devart.Shell {
       remove { textMarkerAdding -= value; }
     }
 
-    public event EventHandler<TextMarkerEventArgs> TextMarkerChanged {
+    public event EventHandler<TextMarkerChangedEventArgs> TextMarkerChanged {
       add { textMarkerChanged += value; }
       remove { textMarkerChanged -= value; }
     }

@@ -11,7 +11,7 @@ namespace Devart.Shell
     /// stay unchanged.
     /// </summary>
     [Guid("AA296E15-3DF0-454a-B6D0-15A68DEBDCF0")]
-    public class TextEditorService : ITextEditorService, ITextSearchProvider, IDisposable
+    public partial class TextEditorService : ITextEditorService, ITextSearchProvider, IDisposable
     {
         private ITextEditor activeEditor;
 

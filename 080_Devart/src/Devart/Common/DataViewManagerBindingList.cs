@@ -260,7 +260,7 @@ namespace Devart.Common
 					{
 						// Base property i is assumed to belong to Tables[i]. If there are more
 						// properties than tables, the indexer throws.
-						aw table = viewManager.DataSet.Tables[i] as aw;
+						DbDataTable table = viewManager.DataSet.Tables[i] as DbDataTable;
 						if (table == null)
 							itemProperties.Add(baseProperties[i]);
 						else
@@ -275,10 +275,10 @@ namespace Devart.Common
 			PropertyDescriptorCollection result;
 			result = ((ITypedList)viewManager).GetItemProperties(listAccessors);
 			int consumed;
-			aw childTable;
+			DbDataTable childTable;
 			// consumed is the index of the last accessor resolved to a table. Everything after it
 			// is forwarded to that table.
-			if ((childTable = ((au)viewManager.DataSet).a(null, listAccessors, 0, out consumed)) != null)
+			if ((childTable = ((DbDataSet)viewManager.DataSet).a(null, listAccessors, 0, out consumed)) != null)
 			{
 				if (consumed < listAccessors.Length - 1)
 				{

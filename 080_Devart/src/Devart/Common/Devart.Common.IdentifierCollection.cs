@@ -8,7 +8,7 @@ namespace Devart.Common {
     /// map. Quote wraps a name between the strings returned by syntax.p and syntax.o.
     /// </summary>
     [ListBindable(false)]
-    internal sealed class IdentifierCollection : CollectionBase, IList, ICollection, IEnumerable {
+    internal sealed partial class IdentifierCollection : CollectionBase, IList, ICollection, IEnumerable {
         private cu syntax;
         private SpanMap spanMap;
         private readonly bool flag;

@@ -5,7 +5,7 @@ namespace Devart.Common {
     /// Position comes from TextSpan, and every setter marks the span dirty so its length is taken
     /// from the regenerated text.
     /// </summary>
-    internal sealed class SqlIdentifier : TextSpan {
+    internal sealed partial class SqlIdentifier : TextSpan {
         private string catalog;
         private string schema;
         private string table;

@@ -4,7 +4,7 @@ namespace Devart.Common {
     /// A position range in SQL text, where -1 in Start or End means unset. Once marked dirty, the
     /// span is no longer valid, and its length comes from the formatted text.
     /// </summary>
-    internal class TextSpan {
+    internal partial class TextSpan {
         internal void MarkDirty() {
             this.dirty = true;
         }

@@ -153,7 +153,7 @@ namespace Devart.Common {
       this.Reset();
     }
 
-    public Lexer(string text, LexerOptions options) : this(text, LexerDefaults.Symbols, LexerDefaults.Keywords, options) {
+    public Lexer(string text, LexerOptions options) : this(text, SqlTokens.SymbolTokens, SqlTokens.KeywordTokens, options) {
     }
 
     public Lexer(string text, Hashtable symbols, Hashtable keywords, LexerOptions options) : this(symbols, keywords, options) {
@@ -161,7 +161,7 @@ namespace Devart.Common {
       this.Reset();
     }
 
-    public Lexer(TextReader reader, LexerOptions options) : this(reader, LexerDefaults.Symbols, LexerDefaults.Keywords, options) {
+    public Lexer(TextReader reader, LexerOptions options) : this(reader, SqlTokens.SymbolTokens, SqlTokens.KeywordTokens, options) {
     }
 
     public Lexer(TextReader reader, Hashtable symbols, Hashtable keywords, LexerOptions options) : this(symbols, keywords, options) {

@@ -11,19 +11,19 @@ namespace Devart.Common
     internal class ListSourcePropertyDescriptor : PropertyDescriptor
     {
         private PropertyDescriptor propertyDescriptor;
-        private ListSourceOwner owner;
+        private DbDataTable owner;
 
         /// <summary>
         /// Passes no attributes to the base, so attributes of the wrapped property are not exposed
         /// through this descriptor.
         /// </summary>
-        public ListSourcePropertyDescriptor(PropertyDescriptor propertyDescriptor, ListSourceOwner owner) : base(propertyDescriptor.Name, null)
+        public ListSourcePropertyDescriptor(PropertyDescriptor propertyDescriptor, DbDataTable owner) : base(propertyDescriptor.Name, null)
         {
             this.propertyDescriptor = propertyDescriptor;
             this.owner = owner;
         }
 
-        internal ListSourceOwner GetOwner()
+        internal DbDataTable GetOwner()
         {
             return owner;
         }

@@ -9,15 +9,15 @@ namespace Devart.Common
 	/// step.
 	/// </summary>
 	[ListBindable(false)]
-	internal sealed class ObjectNameCollection : CollectionBase, IList, ICollection, IEnumerable
+	internal sealed partial class ObjectNameCollection : CollectionBase, IList, ICollection, IEnumerable
 	{
-		private cp owner;
+		private SpanMap owner;
 
 		private cu quoting;
 
 		internal ObjectNameCollection(cu quoting, string name)
 		{
-			this.owner = new cp(this, name);
+			this.owner = new SpanMap(this, name);
 			this.quoting = quoting;
 		}
 
@@ -122,9 +122,9 @@ namespace Devart.Common
 			// owner is told the index.
 			if (base.Count == 1)
 			{
-				this.Owner.b().h();
+				this.Owner.GetScratch().MarkDirty();
 			}
-			this.Owner.a(index);
+			this.Owner.AddGap(index);
 		}
 
 		/// <summary>
@@ -158,7 +158,7 @@ namespace Devart.Common
 			return this.quoting.p() + name + this.quoting.o();
 		}
 
-		public cp Owner
+		public SpanMap Owner
 		{
 			get
 			{
@@ -171,7 +171,7 @@ namespace Devart.Common
 			string[] array = new string[5];
 			array[0] = this.GetType().FullName;
 			array[1] = " (";
-			array[2] = this.Owner.d();
+			array[2] = this.Owner.GetName();
 			array[3] = ") Count: ";
 			array[4] = base.Count.ToString();
 			return string.Concat(array);

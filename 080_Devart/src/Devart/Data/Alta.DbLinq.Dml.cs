@@ -47,7 +47,7 @@ namespace Devart.Data
             base.ReleaseResources(disposing);
         }
 
-        public override IDataRecordReader Build(IParameterCollection parameters, FetchMode mode)
+        public override IDataRecordReader Read(IParameterCollection parameters, FetchMode mode)
         {
             IDataRecordReader reader = null;
             if (resultCommmand != null)
@@ -101,7 +101,7 @@ namespace Devart.Data
                 // the table's column names.
                 foreach (ColumnMetadata c in Table.Fields)
                     s.AddColumn(new SqlColumn { Name = c.Name, Alias = c.Name });
-                resultCommmand = Connection.Execute(s, false);
+                resultCommmand = GetConnection().Execute(s, false);
             }
             else
             {
@@ -109,7 +109,7 @@ namespace Devart.Data
                 SqlDelete d = PrepareDmlMainCommand(statement, GetPrimaryKeyColumns(Table), out s);
                 // A null lookup means the delete runs on the collected parameters alone.
                 if (s != null)
-                    resultCommmand = Connection.Execute(s, false);
+                    resultCommmand = GetConnection().Execute(s, false);
                 mainCommmand = CreateSelectForStatement(d);
             }
         }
@@ -140,7 +140,7 @@ namespace Devart.Data
             protected override ISchemaProvider ResolveTable(SqlDelete statement)
             {
                 // The table is resolved by the name written in the DELETE statement.
-                return this.Columns.GetColumn(statement.Table.Name);
+                return this.GetMetadataSource().GetColumn(statement.Table.Name);
             }
 
             protected override ColumnInfoCollection BuildReturning(ISchemaProvider table, SqlDelete statement)

@@ -32,13 +32,13 @@ namespace Devart.Data
       converters.Add(DbType.Binary, new BinaryConverter());
       converters.Add(DbType.Boolean, new BooleanConverter());
       converters.Add(DbType.Byte, new ByteConverter());
-      converters.Add(DbType.Date, new DateTimeConverter(DbType.Date));
-      converters.Add(DbType.Time, new DateTimeConverter(DbType.Time));
-      converters.Add(DbType.DateTime, new DateTimeConverter(DbType.DateTime));
+      converters.Add(DbType.Date, new DateTimeConverter2(DbType.Date));
+      converters.Add(DbType.Time, new DateTimeConverter2(DbType.Time));
+      converters.Add(DbType.DateTime, new DateTimeConverter2(DbType.DateTime));
       converters.Add(DbType.Guid, new GuidConverter());
       converters.Add(DbType.Double, new DoubleConverter());
-      converters.Add(DbType.Decimal, new DecimalConverter());
-      converters.Add(DbType.Single, new SingleConverter());
+      converters.Add(DbType.Decimal, new DecimalTypeHandler());
+      converters.Add(DbType.Single, new SingleTypeHandler());
       // Int16 columns use the Int32 converter, so GetValue for such a column returns an Int32.
       converters.Add(DbType.Int16, new Int32Converter());
       converters.Add(DbType.Int32, new Int32Converter());

@@ -119,7 +119,7 @@ namespace Devart.Data
     internal static HashSet<string> GetReservedKeywords()
     {
       if (_reservedKeywords == null)
-        _reservedKeywords = new HashSet<string>(KeywordTable.fw.Keys.Where(IsLetter));
+        _reservedKeywords = new HashSet<string>(KeywordTable.KeywordMap.Keys.Where(IsLetter));
       return _reservedKeywords;
     }
 

@@ -64,14 +64,14 @@ namespace Devart.Data
                     // index 1.
                     sqlParameter.Name = "?" + (position + 1);
                     if (_parameters != null && position < _parameters.Count)
-                        sqlParameter.DataType = _parameters[position].GetSqlDataType();
+                        sqlParameter.DataType = _parameters[position].SqlDataType;
                     else
                         throw new System.InvalidOperationException(string.Format("A parameter with name '{0}' is missing in parameter collection.", sqlParameter.Name));
                 }
                 else
                 {
                     if (_parameters != null && _parameters.Count > 0 && _parameters.Contains(sqlParameter.Name))
-                        sqlParameter.DataType = _parameters[sqlParameter.Name].GetSqlDataType();
+                        sqlParameter.DataType = _parameters[sqlParameter.Name].SqlDataType;
                     else
                         throw new InvalidOperationException(string.Format("A parameter with name '{0}' is missing in parameter collection.", sqlParameter.Name));
                 }

@@ -269,9 +269,9 @@ namespace Devart.Data.Bigcommerce
         int GetCount(string resource);
     }
 
-    internal delegate void RequestEventHandler(object sender, RowUpdatingArgs e);
+    internal delegate void RequestEventHandler(object sender, System.Data.Common.RowUpdatingEventArgs e);
 
-    internal delegate void ResponseEventHandler(object sender, RowUpdatedArgs e);
+    internal delegate void ResponseEventHandler(object sender, System.Data.Common.RowUpdatedEventArgs e);
 
     internal enum NativeType
     {

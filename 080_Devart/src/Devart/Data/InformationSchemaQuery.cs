@@ -23,7 +23,7 @@ namespace Devart.Data
 		}
 		protected override IDataReaderCore BuildSelectCommand(SqlSelect A_0)
 		{
-			return new InformationSchemaRowBuilder(base.g(), A_0);
+			return new InformationSchemaRowBuilder(base.GetConnection(), A_0);
 		}
 		/// <summary>
 		/// The rewriter returns null for any select it cannot push down, so the cast result may be
@@ -31,7 +31,7 @@ namespace Devart.Data
 		/// </summary>
 		protected override SqlSelect RewriteSelect(SqlSelect A_0)
 		{
-			T0 cw = base.g();
+			T0 cw = base.GetConnection();
 			using ( FilterPushdownRewriter cx = new FilterPushdownRewriter(cw.Connection) )
 			{
 				return (SqlSelect)A_0.Accept(cx);
@@ -62,7 +62,7 @@ namespace Devart.Data
 			protected override ISchemaProvider ResolveTable(SqlSelect A_0)
 			{
 				SqlTable cw = (SqlTable)A_0.From;
-				return g().Connection.GetColumn(cw.Name);
+				return GetConnection().Connection.GetColumn(cw.Name);
 			}
 
 			
@@ -73,7 +73,7 @@ namespace Devart.Data
 				filterValues = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 				if (A_0.Where != null)
 					CollectFilterConditions(A_0.Where);
-				return TargetTable().Name;
+				return TargetTable.Name;
 			}
 
 			
@@ -97,7 +97,7 @@ namespace Devart.Data
 				string cy;
 				// Any object name other than the five SYS_* names falls through to the exception
 				// below.
-				if ( (cy = TargetTable().Name) != null )
+				if ( (cy = TargetTable.Name) != null )
 				{
 					string cw;
 					IEnumerable<ISchemaProvider> db;
@@ -107,22 +107,22 @@ namespace Devart.Data
 						// With a TABLE_NAME filter only that one table is listed, hidden or not.
 						// Without it, every non-hidden table is listed.
 						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
-							db = new ISchemaProvider[1] { g().Parameters.GetColumn(cw) };
+							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
 						else
-							db = from dr in g().Parameters.GetNames()
+							db = from dr in GetConnection().Parameters.GetNames()
 								 where !dr.Hidden
 								 select dr;
-						return new JsonTokenArrayCursor(BuildTableRows(db.ToArray()), ResultMapping(), 0);
+						return new JsonTokenArrayCursor(BuildTableRows(db.ToArray()), ResultMapping, 0);
 					case "SYS_COLUMNS":
 						IEnumerable<ColumnMetadata> df;
 						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
 						{
-							ISchemaProvider de = g().Parameters.GetColumn(cw);
+							ISchemaProvider de = GetConnection().Parameters.GetColumn(cw);
 							df = de.Fields;
 						}
 						else
 						{
-							df = from dg in g().Parameters.GetNames()
+							df = from dg in GetConnection().Parameters.GetNames()
 								 where !dg.Hidden
 								 from dh in dg.Fields
 								 where !dh.Hidden
@@ -133,12 +133,12 @@ namespace Devart.Data
 							df = (from dg in df
 								  where dg.Name == cw
 								  select dg);
-						return new JsonTokenArrayCursor(BuildColumnRows(df.ToArray()), ResultMapping(), 0);
+						return new JsonTokenArrayCursor(BuildColumnRows(df.ToArray()), ResultMapping, 0);
 					case "SYS_TABLE_CONSTRAINTS":
 						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
-							db = new ISchemaProvider[1] { g().Parameters.GetColumn(cw) };
+							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
 						else
-							db = from di in g().Parameters.GetNames()
+							db = from di in GetConnection().Parameters.GetNames()
 								 where !di.Hidden
 								 select di;
 						// An empty string means "no filter", because the row builders test with
@@ -156,12 +156,12 @@ namespace Devart.Data
 								dm = 2;
 							else if ( cw == "FOREIGN KEY" )
 								dm = 3;
-						return new JsonTokenArrayCursor(BuildTableConstraintRows(db.ToArray(), dl, dm), ResultMapping(), 0);
+						return new JsonTokenArrayCursor(BuildTableConstraintRows(db.ToArray(), dl, dm), ResultMapping, 0);
 					case "SYS_REFERENTIAL_CONSTRAINTS":
 						if ( A_0.TryGetValue("OBJECT", out cw) )
-							db = new ISchemaProvider[1] { g().Parameters.GetColumn(cw) };
+							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
 						else
-							db = from dr in g().Parameters.GetNames()
+							db = from dr in GetConnection().Parameters.GetNames()
 								 where !dr.Hidden
 								 select dr;
 						string dr1 = "", ds = "", dt = "";
@@ -171,25 +171,25 @@ namespace Devart.Data
 							ds = cw;
 						if ( A_0.TryGetValue("RELATED_OBJECT", out cw) )
 							dt = cw;
-						return new JsonTokenArrayCursor(BuildReferentialConstraintRows(db.ToArray(), dr1, ds, dt), ResultMapping(), 0);
+						return new JsonTokenArrayCursor(BuildReferentialConstraintRows(db.ToArray(), dr1, ds, dt), ResultMapping, 0);
 					case "SYS_KEY_COLUMN_USAGE":
 						if ( A_0.TryGetValue("TABLE_NAME", out cw) )
 						{
-							db = new ISchemaProvider[1] { g().Parameters.GetColumn(cw) };
+							db = new ISchemaProvider[1] { GetConnection().Parameters.GetColumn(cw) };
 						}
 						else
 						{
-							 db = from dr in g().Parameters.GetNames()
+							 db = from dr in GetConnection().Parameters.GetNames()
 								  where !dr.Hidden
 								  select dr;
 						}
 						string dy = "";
 						if ( A_0.TryGetValue("CONSTRAINT_NAME", out cw) )
 							dy = cw;
-						return new JsonTokenArrayCursor(BuildKeyColumnUsageRows(db.ToArray(), dy), ResultMapping(), 0);
+						return new JsonTokenArrayCursor(BuildKeyColumnUsageRows(db.ToArray(), dy), ResultMapping, 0);
 					}
 				}
-				throw new InvalidOperationException(string.Format("Unsupported information schema object '{0}'.", TargetTable().Name));
+				throw new InvalidOperationException(string.Format("Unsupported information schema object '{0}'.", TargetTable.Name));
 			}
 
 			

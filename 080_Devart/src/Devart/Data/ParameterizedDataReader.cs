@@ -111,7 +111,7 @@ namespace Devart.Data
           }
 
           foreach (var w in _columns)
-            _parameters[ParameterPrefix + w.Name].SetValue(_source.GetValue(_source.GetOrdinal(!string.IsNullOrEmpty(w.Alias) ? w.Alias : w.Name)));
+            _parameters[ParameterPrefix + w.Name].Value = _source.GetValue(_source.GetOrdinal(!string.IsNullOrEmpty(w.Alias) ? w.Alias : w.Name));
         }
         try
         {

@@ -25,7 +25,7 @@ namespace Devart.Data
       _curRow.Add(key, value);
     }
 
-    public override ParameterPlaceholder AddColumn(int index, ColumnMetadata fieldInfo = null, object elementFactory = null)
+    public override ParameterPlaceholder AddPlaceholder(int index, ColumnMetadata fieldInfo = null, object elementFactory = null)
     {
       if (_curRow == null)
         throw new InvalidOperationException("You have to invoke NewRow() method before filling the row.");
@@ -62,8 +62,8 @@ namespace Devart.Data
         rows.Add(newDict);
         foreach (KeyValuePair<string, object> p in dictionary)
           if (p.Value is ParameterPlaceholder)
-            newDict.Add(p.Key, parameters[((ParameterPlaceholder)p.Value).GetIndex()]
-              .GetValue());
+            newDict.Add(p.Key, parameters[((ParameterPlaceholder)p.Value).GetPosition()]
+              .Value);
           else
             newDict.Add(p.Key, p.Value);
       }

@@ -126,7 +126,7 @@ namespace Devart.Data
 		/// </summary>
 		private void Initialize(SqlNode statement, bool throwIfNotSupported)
 		{
-			var queryTables = TableResolver.GetTables(GetMetadataSource(), statement);
+			var queryTables = TableResolver.ResolveTables(GetMetadataSource(), statement);
 
 			// A statement with no service tables runs on the local context as is, unless the
 			// caller asked for an exception.
@@ -137,7 +137,7 @@ namespace Devart.Data
 				else
 				{
 					_finalized = true;
-					_selectStatement = GetContext().CreateStatement(statement, null);
+					_selectStatement = GetContext().Load(statement, null);
 					return;
 				}
 			}
@@ -244,14 +244,14 @@ namespace Devart.Data
 						column.Alias = "c" + k;
 					}
 
-					IDataReaderCore createTableStatement = GetContext().CreateStatement(CreateTempTable(selectStatement, tempTableName), null);
-					IDataReaderCore dropTableStatement = GetContext().CreateStatement(new SqlDropTable(tempTableName), null);
+					IDataReaderCore createTableStatement = GetContext().Load(CreateTempTable(selectStatement, tempTableName), null);
+					IDataReaderCore dropTableStatement = GetContext().Load(new SqlDropTable(tempTableName), null);
 					// A separate drop statement is created for cleanup because the first one is
 					// owned by the insert batch and disposed with it.
-					IDataReaderCore dropTableStatement2 = GetContext().CreateStatement(new SqlDropTable(tempTableName), null);
+					IDataReaderCore dropTableStatement2 = GetContext().Load(new SqlDropTable(tempTableName), null);
 					IDataReaderCore selectStmt = BuildSelectCommand(selectStatement);
 
-					IDataReaderCore insertStmt = GetContext().CreateStatement(CreateInsertStatement(selectStatement, sourceTable, tempTableName), null);
+					IDataReaderCore insertStmt = GetContext().Load(CreateInsertStatement(selectStatement, sourceTable, tempTableName), null);
 					// The leading drop removes a leftover table of the same name before create;
 					// the chained reader feeds each selected row into the insert.
 					insertStatements.Add(new OperationBatch(true, new IDataReaderCore[] { dropTableStatement, createTableStatement, new ChainedReader(selectStmt, insertStmt, GetConnection().IsPrepared) }));
@@ -270,7 +270,7 @@ namespace Devart.Data
 				_insertStatement = new OperationBatch(false, insertStatements.ToArray());
 			if (cleanupStatements.Count > 0)
 				_cleanupStatement = new OperationBatch(false, cleanupStatements.ToArray());
-			return GetContext().CreateStatement(statement, sqlTables);
+			return GetContext().Load(statement, sqlTables);
 		}
 
 		private SqlTableDeclaration CreateTempTable(SqlSelect statement, string tableName)

@@ -169,7 +169,7 @@ namespace Devart.Data
               break;
             case SqlNodeType.Constant:
               object objectValue = ((SqlConstant)value).Value;
-              isnull = (value == null || (TreatEmptyStringAsNull() && objectValue is string && string.IsNullOrEmpty((string)objectValue)));
+              isnull = (value == null || (TreatEmptyStringAsNull && objectValue is string && string.IsNullOrEmpty((string)objectValue)));
               break;
           }
 

@@ -125,7 +125,7 @@ namespace Devart.SSIS
 			{
 				','
 			}).ToDictionary((string x) => x, (string x) => "");
-			foreach (KeyValuePair<string, f> keyValuePair in TokenExchange.ReadJson(response))
+			foreach (KeyValuePair<string, JToken> keyValuePair in TokenExchange.ReadJson(response))
 			{
 				if (dictionary.ContainsKey(keyValuePair.Key))
 				{

@@ -61,7 +61,7 @@ namespace Newtonsoft.Json
         /// Gets the <see cref="SchemaModel"/> of this converter.
         /// </summary>
         /// <returns>The <see cref="Type"/> schema.</returns>
-        public virtual SchemaModel GetSchema()
+        public virtual Newtonsoft.Json.Schema.JsonSchema GetSchema()
         {
             // Null means the converter supplies no schema. A derived converter overrides this
             // method to describe its type.

@@ -141,7 +141,7 @@ namespace VelneNo.Editor
 				{
 					// The detail popup, its input box and back button count as part of this form.
 					return (control == detailPopup || control == detailPopup.Content ||
-						control == detailPopup.Content.InputBox || control == detailPopup.Content.BackButton);
+						control == detailPopup.Content.GetInputBox() || control == detailPopup.Content.GetUnderlineLabel());
 				}
 				return false;
 			}
@@ -202,8 +202,8 @@ namespace VelneNo.Editor
 						Close(true);
 					// While the detail popup shows but its input box lacks focus, typed characters
 					// are also sent to that box.
-					if (detailPopup != null && detailPopup.Visible && !detailPopup.Content.InputBox.Focused)
-						DisplayHelper.SendMessage(detailPopup.Content.InputBox.Handle, m.Msg, m.WParam, m.LParam);
+					if (detailPopup != null && detailPopup.Visible && !detailPopup.Content.GetInputBox().Focused)
+						DisplayHelper.SendMessage(detailPopup.Content.GetInputBox().Handle, m.Msg, m.WParam, m.LParam);
 				}
 			}
 			return base.ProcessKeyPreview(ref m);
@@ -233,16 +233,16 @@ namespace VelneNo.Editor
 		{
 			// The filter is cleared first so view rows map back to source data indexes.
 			FilterText = string.Empty;
-			ListControl.Images = Source != null && Source.Images != null ? Source.Images : Images;
+			ListControl.Images = Source != null && Source.Images() != null ? Source.Images() : Images;
 			// Sorting can move rows. The fast path checks the same row, else rows are searched for
 			// the source's data index.
-			if (Source != null && Source.SelectedIndex >= 0)
-				if (ListControl.GetDataIndex(Source.SelectedIndex) == Source.SelectedIndex)
-					ListControl.SelectedIndex = Source.SelectedIndex;
+			if (Source != null && Source.SelectedIndex() >= 0)
+				if (ListControl.GetDataIndex(Source.SelectedIndex()) == Source.SelectedIndex())
+					ListControl.SelectedIndex = Source.SelectedIndex();
 				else
 				{
 					for (int iOuter = 0; iOuter < ListControl.Items.Count; iOuter++)
-						if (ListControl.GetDataIndex(iOuter) == Source.SelectedIndex)
+						if (ListControl.GetDataIndex(iOuter) == Source.SelectedIndex())
 						{
 							ListControl.SelectedIndex = iOuter;
 							break;
@@ -332,7 +332,7 @@ namespace VelneNo.Editor
 				popup.Caption = Source.Description;
 				popup.CaptionFormat = Source.DescriptionFormat;
 				popup.InputText = string.Empty;
-				location.X = popup.Location.X + popup.Content.InputBox.Left;
+				location.X = popup.Location.X + popup.Content.GetInputBox().Left;
 				return true;
 			}
 			HideDetail();
@@ -454,7 +454,7 @@ namespace VelneNo.Editor
 			// Sorting applies only with more than one item, even when SortItems is true.
 			ListControl.Sorted = sortItems && source != null && source.Count > 1;
 			ListControl.Document = source;
-			ListControl.Images = source != null && source.Images != null ? source.Images : Images;
+			ListControl.Images = source != null && source.Images() != null ? source.Images() : Images;
 			HideHint();
 			Point location = Location;
 			// The form moves only when the new source has a description.
@@ -518,7 +518,7 @@ namespace VelneNo.Editor
 				if (Source.Parent != null)
 				{
 					Source = Source.Parent;
-					ListControl.SelectedIndex = Source.SelectedIndex;
+					ListControl.SelectedIndex = Source.SelectedIndex();
 				}
 				e.Handled = true;
 			}
@@ -533,7 +533,7 @@ namespace VelneNo.Editor
 			if (Source.Parent != null)
 			{
 				Source = Source.Parent;
-				ListControl.SelectedIndex = Source.SelectedIndex;
+				ListControl.SelectedIndex = Source.SelectedIndex();
 			}
 		}
 		/// <summary>
@@ -675,9 +675,9 @@ namespace VelneNo.Editor
 				{
 					detailPopup = new DetailPopup(GetEditorHost(), this);
 					// Handlers are attached once, when the popup is first created.
-					detailPopup.Content.InputBox.KeyPress += new KeyPressEventHandler(OnEditorKeyPress);
-					detailPopup.Content.InputBox.LostFocus += new EventHandler(OnLostFocus);
-					detailPopup.Content.BackButton.Click += new EventHandler(OnDetailClick);
+					detailPopup.Content.GetInputBox().KeyPress += new KeyPressEventHandler(OnEditorKeyPress);
+					detailPopup.Content.GetInputBox().LostFocus += new EventHandler(OnLostFocus);
+					detailPopup.Content.GetUnderlineLabel().Click += new EventHandler(OnDetailClick);
 				}
 				return detailPopup;
 			}

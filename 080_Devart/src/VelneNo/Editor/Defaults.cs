@@ -12,7 +12,7 @@ namespace VelneNo.Editor
 		/// them changes the default for every later reader.
 		/// </summary>
 		public static VelneNo.Editor.LineStyle2 DefaultSyntaxFlags = VelneNo.Editor.LineStyle2.c | VelneNo.Editor.LineStyle2.d | VelneNo.Editor.LineStyle2.e;
-		public static VelneNo.Editor.ci DefaultMarkFlags = VelneNo.Editor.ci.e | VelneNo.Editor.ci.f;
+		public static VelneNo.Editor.GutterOptions DefaultMarkFlags = VelneNo.Editor.GutterOptions.PaintBookMarks | VelneNo.Editor.GutterOptions.PaintLineModificators;
 		public static VelneNo.Editor.PopupOptions DefaultTokenKinds = VelneNo.Editor.PopupOptions.b | VelneNo.Editor.PopupOptions.c | VelneNo.Editor.PopupOptions.d | VelneNo.Editor.PopupOptions.e | VelneNo.Editor.PopupOptions.g | VelneNo.Editor.PopupOptions.h | VelneNo.Editor.PopupOptions.j | VelneNo.Editor.PopupOptions.k;
 		public static VelneNo.Editor.PrintOptions DefaultViewFlags = VelneNo.Editor.PrintOptions.b | VelneNo.Editor.PrintOptions.c | VelneNo.Editor.PrintOptions.d | VelneNo.Editor.PrintOptions.f | VelneNo.Editor.PrintOptions.g | VelneNo.Editor.PrintOptions.h | VelneNo.Editor.PrintOptions.i | VelneNo.Editor.PrintOptions.j;
 		public static VelneNo.Editor.DisplayKind DefaultPrintFlags = VelneNo.Editor.DisplayKind.j | VelneNo.Editor.DisplayKind.k | VelneNo.Editor.DisplayKind.s;
@@ -21,7 +21,7 @@ namespace VelneNo.Editor
 		public static VelneNo.Editor.FontChoice DefaultPaintFlags = VelneNo.Editor.FontChoice.b | VelneNo.Editor.FontChoice.c | VelneNo.Editor.FontChoice.e;
 		public static VelneNo.Editor.LineEndingKind DefaultLineFlags = VelneNo.Editor.LineEndingKind.i | VelneNo.Editor.LineEndingKind.k | VelneNo.Editor.LineEndingKind.l;
 		public static VelneNo.Editor.DecorationFlags DefaultSelectionMode = VelneNo.Editor.DecorationFlags.c;
-		public static VelneNo.Editor.cu DefaultFillFlags = VelneNo.Editor.cu.b | VelneNo.Editor.cu.c | VelneNo.Editor.cu.d;
+		public static VelneNo.Editor.ControlSplit DefaultFillFlags = VelneNo.Editor.ControlSplit.Resize | VelneNo.Editor.ControlSplit.Update | VelneNo.Editor.ControlSplit.Approach;
 		public static VelneNo.Editor.cb DefaultCaretFlags = VelneNo.Editor.cb.b | VelneNo.Editor.cb.c;
 		public static VelneNo.Editor.cn DefaultScrollFlags = VelneNo.Editor.cn.b | VelneNo.Editor.cn.d | VelneNo.Editor.cn.e;
 
@@ -184,7 +184,7 @@ namespace VelneNo.Editor
 		public static int LineThickness = 2;
 		public static int HitTolerance = 4;
 		public static int SidebarWidth = 40;
-		public static VelneNo.Editor.cw DefaultPrintMode = VelneNo.Editor.cw.b;
+		public static VelneNo.Editor.ValueSplit DefaultPrintMode = VelneNo.Editor.ValueSplit.Standard;
 		public static string PrintFontName = "Arial";
 		public static float SmallFontSize = 7f;
 		public static int DoubleBorderWidth = 2;

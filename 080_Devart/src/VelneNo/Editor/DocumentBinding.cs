@@ -243,7 +243,7 @@ namespace VelneNo.Editor
 					{
 						AnnotationBase marker = editor.GetSelectionLayer().GetCell(i);
 						if (marker is ExtendedAnnotation)
-							result[i] = new TokenInfo(marker.Line, marker.Column, marker.Offset, ((ExtendedAnnotation) marker).Name, ((ExtendedAnnotation) marker).Description, ((ExtendedAnnotation) marker).Category);
+							result[i] = new TokenInfo(marker.Line, marker.Column, marker.Offset, ((ExtendedAnnotation) marker).Name(), ((ExtendedAnnotation) marker).Description(), ((ExtendedAnnotation) marker).Category());
 						else
 							result[i] = new TokenInfo(marker.Line, marker.Column, marker.Offset, (string) null, (string) null, (string) null);
 					}
@@ -268,8 +268,8 @@ namespace VelneNo.Editor
 						// Items with any of name, description or category go back as TokenInfo;
 						// items with all three null go back as a bare CaretPosition, matching how
 						// the getter builds them.
-						if (item.Name != null || item.Description != null || item.Category != null)
-							editor.GetSelectionLayer().Add(new TokenInfo(item.Line, item.Column, item.Offset, item.Name, item.Description, item.Category));
+						if (item.Name() != null || item.Description() != null || item.Category() != null)
+							editor.GetSelectionLayer().Add(new TokenInfo(item.Line, item.Column, item.Offset, item.Name(), item.Description(), item.Category()));
 						else
 							editor.GetSelectionLayer().Add(new CaretPosition(item.Line, item.Column, item.Offset));
 					}
@@ -571,7 +571,7 @@ namespace VelneNo.Editor
 				if (editor == null)
 					// If no editor is attached, this class is meant to be an independent storage
 					return decoration;
-				return (EditorOptionsProxy)((IEditorSettings) editor.GetDocument()).GetOptions();
+				return (EditorOptionsProxy)((IEditorSettings) editor.GetDocument()).CreateSnapshot();
 			}
 			[System.Runtime.CompilerServices.SpecialName]
 			set
@@ -579,7 +579,7 @@ namespace VelneNo.Editor
 				decoration = value;
 				// A null options object is kept in the field but is not passed to the document.
 				if (editor != null && value != null)
-					((IEditorSettings) editor.GetDocument()).SetOptions(value);
+					((IEditorSettings) editor.GetDocument()).RestoreSnapshot(value);
 			}
 		}
 

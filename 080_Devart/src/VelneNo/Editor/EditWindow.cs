@@ -10,7 +10,7 @@ namespace VelneNo.Editor
 	/// Keeps a stack of named style spans. The effective style of a token comes from layering every
 	/// span from the bottom of the stack to the top.
 	/// </summary>
-	internal class ReaderBase
+	internal partial class ReaderBase
 	{
 		public ReaderBase()
 		{

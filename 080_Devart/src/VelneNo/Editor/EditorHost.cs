@@ -8,7 +8,7 @@ namespace VelneNo.Editor {
   /// Passes marker operations on to the TextEditor taken from the owner. When the owner is null,
   /// every call does nothing and returns 0, null, false, or true, depending on the method.
   /// </summary>
-  internal class EditorHost : HoverMarkerSettings, IEditorView {
+  internal partial class EditorHost : HoverMarkerSettings, IEditorView {
     private EditorHost2 owner;
     private TextEditor textEditor;
     private Color marginColor = Defaults.ShadowColor;
@@ -32,8 +32,8 @@ namespace VelneNo.Editor {
 
         // In split layout the bounds of the page under the point are used; otherwise the owner's
         // whole client rectangle is used.
-        if (owner.GetLayout().GetMode() == LayoutMode.Split) {
-          page = owner.GetLayout().GetPageAt(x, y);
+        if (owner.GetPages().GetLayoutMode() == LayoutMode.Split) {
+          page = owner.GetPages().GetPageAt(x, y);
           rect = page.GetBounds();
         } else
           rect = owner.GetClientRect();

@@ -24,11 +24,11 @@ namespace VelneNo.Editor
 
 		private LayoutMode colorScheme;
 
-		private cu wrapMode = Defaults.DefaultFillFlags;
+		private ControlSplit wrapMode = Defaults.DefaultFillFlags;
 
-		private cv caretStyle;
+		private RulerBars caretStyle;
 
-		private cw zoomLevel = Defaults.DefaultPrintMode;
+		private ValueSplit zoomLevel = Defaults.DefaultPrintMode;
 
 		public EditorOptionsBinder()
 		{
@@ -168,7 +168,7 @@ namespace VelneNo.Editor
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public cu WrapMode()
+		public ControlSplit WrapMode()
 		{
 			if (pageList == null)
 			{
@@ -178,7 +178,7 @@ namespace VelneNo.Editor
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void SetWrapMode(cu value)
+		public void SetWrapMode(ControlSplit value)
 		{
 			wrapMode = value;
 			if (pageList != null)
@@ -188,7 +188,7 @@ namespace VelneNo.Editor
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public cv CaretStyle()
+		public RulerBars CaretStyle()
 		{
 			if (pageList == null)
 			{
@@ -198,7 +198,7 @@ namespace VelneNo.Editor
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void SetCaretStyle(cv value)
+		public void SetCaretStyle(RulerBars value)
 		{
 			caretStyle = value;
 			if (pageList != null)
@@ -208,7 +208,7 @@ namespace VelneNo.Editor
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public cw ZoomLevel()
+		public ValueSplit ZoomLevel()
 		{
 			if (pageList == null)
 			{
@@ -218,7 +218,7 @@ namespace VelneNo.Editor
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public void SetZoomLevel(cw value)
+		public void SetZoomLevel(ValueSplit value)
 		{
 			zoomLevel = value;
 			if (pageList != null)
@@ -235,7 +235,7 @@ namespace VelneNo.Editor
 				return printSettings;
 			}
 			// Throws if the first page's state is not a PrintSettingsBinder.
-			return (PrintSettingsBinder)(object)((PageView)(object)pageList.FirstPage()).State();
+			return (PrintSettingsBinder)(object)((PageView)(object)pageList.FirstPage()).State;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -245,7 +245,7 @@ namespace VelneNo.Editor
 			// Null is stored but never pushed, so the first page's existing state stays.
 			if (pageList != null && value != null)
 			{
-				((PageView)(object)pageList.FirstPage()).State((object)value);
+				((PageView)(object)pageList.FirstPage()).State = (object)value;
 			}
 		}
 

@@ -73,7 +73,7 @@ namespace VelneNo.Editor
 		{
 			// When right is true, the row is compared in display coordinates, where wrapped lines
 			// differ from text rows. Otherwise the text row is compared directly.
-			if (FHost != null && ((FStyleFlags & MarkerFlags.Visible) != 0 || FLineNumber >= 0) && ((right && FHost.GetDisplayLines().TextPointToDisplayPoint(FLineNumber >= 0 ? new Point(0, FLineNumber) : FHost.GetCaretPosition()).Y == a_row) || (!right && (FLineNumber >= 0 ? FLineNumber : FHost.GetCaretPosition().Y) == a_row)))
+			if (FHost != null && ((FStyleFlags & MarkerFlags.Visible) != 0 || FLineNumber >= 0) && ((right && FHost.GetDisplayLines().PointToDisplayPoint(FLineNumber >= 0 ? new Point(0, FLineNumber) : FHost.GetCaretPosition()).Y == a_row) || (!right && (FLineNumber >= 0 ? FLineNumber : FHost.GetCaretPosition().Y) == a_row)))
 			{
 				if ((FStyleFlags & MarkerFlags.FocusedOnly) != 0)
 				{

@@ -78,7 +78,7 @@ namespace VelneNo.Editor
 			}
 
 			if (parser != null && owner != null)
-				parser.a(owner, reader, null);
+				parser.Initialize(owner, reader, null);
 			return !(parser == null);
 		}
 	}

@@ -15,7 +15,7 @@ namespace VelneNo.Editor
 	/// for change notification, and owns tab-stop and word-separator rules.
 	/// </summary>
 	[DefaultMember("Item")]
-	internal class IEditorSettings : ITextBuffer, ISearchTarget, ICollection, IEnumerable, HighlightedPair, ICaretTracker, IClipboardTarget, IEditorDocument, IStepper, IEditorView2, ISelectionHost, ISettingsHost, ISerializable
+	internal partial class IEditorSettings : ITextBuffer, ISearchTarget, ICollection, IEnumerable, HighlightedPair, ICaretTracker, IClipboardTarget, IEditorDocument, IStepper, IEditorView2, ISelectionHost, ISettingsHost, ISerializable
 	{
 		public IEditorSettings(SourceEditor owner) : this()
 		{
@@ -947,7 +947,7 @@ namespace VelneNo.Editor
 		{
 			// Formatting uses formatHost first, then the host's highlight service, then none.
 			FormatTransfer transfer = new FormatTransfer((this.formatHost != null) ? this.formatHost : ((this.host != null) ? this.host.GetHighlightService() : null), this, format);
-			return transfer.a(writer);
+			return transfer.WriteTo(writer);
 		}
 
 		public bool SaveToStream(Stream stream)

@@ -11,7 +11,7 @@ namespace VelneNo.Editor
 	/// owner's adv and rp calls, reports the changed line range through adw and adds
 	/// EditEventKind.i to the owner's pending event flags.
 	/// </summary>
-	internal class MarkerList : CellGrid, System.Collections.ICollection, System.Collections.IEnumerable, IMarkerCollection, System.Collections.IList
+	internal partial class MarkerList : CellGrid, System.Collections.ICollection, System.Collections.IEnumerable, IMarkerCollection, System.Collections.IList
 	{
 		private bi owner;
 

@@ -8,7 +8,7 @@ namespace VelneNo.Editor
 	/// </summary>
 	[System.Serializable]
 	[System.Reflection.DefaultMember("Item")]
-	internal class NotifyingItemList : System.Collections.ArrayList, IItemCollection, System.Collections.IList, System.Collections.ICollection, System.Collections.IEnumerable
+	internal class NotifyingItemList : System.Collections.ArrayList, IPaneCollection, System.Collections.IList, System.Collections.ICollection, System.Collections.IEnumerable
 	{
 		private IItemOwner owner;
 
@@ -55,7 +55,7 @@ namespace VelneNo.Editor
 		/// copying fails. Each source item is copied into a new snippet, so the lists share no
 		/// items.
 		/// </summary>
-		public virtual void ReplaceAll(IItemCollection items)
+		public virtual void ReplaceAll(IPaneCollection items)
 		{
 			if (owner != null)
 			{

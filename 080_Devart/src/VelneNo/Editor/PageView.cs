@@ -5,7 +5,7 @@ using VelneNo.Common;
 
 namespace VelneNo.Editor
 {
-    internal class PageView : PageItem
+    internal partial class PageView : PageItem
     {
         private PrintPreviewPageList document;
         private int headerHeight = Defaults.MinPageWidth;

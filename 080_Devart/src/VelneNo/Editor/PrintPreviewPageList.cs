@@ -11,7 +11,7 @@ using RulerUnits = VelneNo.Editor.ValueSplit;
 namespace VelneNo.Editor
 {
 	[System.Reflection.DefaultMember("Item")]
-	internal class PrintPreviewPageList : PageListBase, IEnumerable
+	internal partial class PrintPreviewPageList : PageListBase, IEnumerable
 	{
 		EditorHost2 host;
 		ArrayList pages;
@@ -30,7 +30,7 @@ namespace VelneNo.Editor
 		Size displayResolution;
 		IRulerSettings leftBar;
 		IRulerSettings topBar;
-		RulerOptions barOptions;
+		ControlSplit barOptions;
 		RulerUnits borderStyle;
 		RulerBars visibleBars;
 		bool selectingAll = false;
@@ -92,12 +92,12 @@ namespace VelneNo.Editor
 					PageItem page = GetPage(index);
 					// Only pages that follow the document settings take the shared setup; pages
 					// given their own settings are left as they are.
-					if (!page.SyncWithDocument())
+					if (!page.SyncWithDocument)
 						continue;
-					page.Margins(pageMargins);
-					page.PaperKind(paperKind);
-					page.PaperSize(pageSize);
-					page.Landscape(landscape);
+					page.Margins = pageMargins;
+					page.PaperKind = paperKind;
+					page.PaperSize = pageSize;
+					page.Landscape = landscape;
 				}
 			}
 			finally
@@ -192,8 +192,8 @@ namespace VelneNo.Editor
 			PageItem page = GetNearestPageAtPoint(host.GetView().GetPointFromPoint(host.GetCaretPosition()));
 			if (page == null)
 				return;
-			Rectangle clientArea = page.ClientArea();
-			Rectangle contentArea = page.ContentArea();
+			Rectangle clientArea = page.ClientArea;
+			Rectangle contentArea = page.ContentArea;
 			if ((this.visibleBars & RulerBars.Horizontal) != 0)
 			{
 				IRulerSettings horizontal = this.LeftBar();
@@ -240,7 +240,7 @@ namespace VelneNo.Editor
 					// start past a page that has not been laid out.
 					PageView previous = (PageView)this.GetPage(index - 1);
 					top = previous.ComputeBounds(true).Bottom;
-					line = previous.Scale() + 1;
+					line = previous.Scale + 1;
 				}
 				if (rebuild)
 				{
@@ -253,20 +253,20 @@ namespace VelneNo.Editor
 				while ((line < lineCount || lineCount == 0) && index <= lastIndex)
 				{
 					PageView page = this.GetOrCreatePage(index);
-					page.Gap(line);
+					page.Gap = line;
 					// The result is forced to at least one line per page, so "line" always
 					// advances and the loop ends even when the line height is zero or the content
 					// area is shorter than one line. Example: a content height of 900 with a line
 					// height of 15 gives 60 lines, covering lines line..line+59.
-					int linesPerPage = Math.Max((lineHeight > 0) ? (page.ContentArea().Height / lineHeight) : 1, 1);
-					page.Scale(line + linesPerPage - 1);
+					int linesPerPage = Math.Max((lineHeight > 0) ? (page.ContentArea.Height / lineHeight) : 1, 1);
+					page.Scale = line + linesPerPage - 1;
 					int left = (this.visibleBars & RulerBars.Vertical) != 0 ? Defaults.TitleHeight : 0;
 					int barHeight = (index == 0 && (this.visibleBars & RulerBars.Horizontal) != 0) ? Defaults.TitleHeight : 0;
 					// Pages are offset right by the header height in page layout, plus the ruler
 					// width when the vertical ruler shows. Only the first page is pushed down by
 					// the horizontal ruler height, and it also gets a 4-pixel top inset when there
 					// are no gaps.
-					page.Origin(new Point((pageLayout ? page.HeaderHeight() : 0) + left, top + (withGaps ? page.FooterHeight() : ((index == 0 && pageLayout) ? 4 : 0)) + barHeight));
+					page.Origin = new Point((pageLayout ? page.HeaderHeight : 0) + left, top + (withGaps ? page.FooterHeight : ((index == 0 && pageLayout) ? 4 : 0)) + barHeight);
 					top = top + page.ComputeBounds(true).Height + barHeight;
 					line += linesPerPage;
 					if (line >= lineCount)
@@ -309,14 +309,14 @@ namespace VelneNo.Editor
 				first = 0;
 				last = this.PageCount() - 1;
 			}
-			else if (this.host.GetSelection().IsEmpty())
+			else if (this.host.GetSelection().IsSelectionNone())
 			{
 				first = this.NearestPageIndexAtPoint(this.host.GetView().GetPointFromPoint(this.host.GetCaretPosition()));
 				last = first;
 			}
 			else
 			{
-				Rectangle rectangle = this.host.GetSelection().GetBounds();
+				Rectangle rectangle = this.host.GetSelection().GetSelectionRectangle();
 				first = this.NearestPageIndexAtPoint(this.host.GetView().GetPointFromPoint(rectangle.Location));
 				last = this.NearestPageIndexAtPoint(this.host.GetView().GetPointWithScroll(rectangle.Right, rectangle.Bottom));
 			}
@@ -334,22 +334,22 @@ namespace VelneNo.Editor
 						// on the horizontal one. Any other side is the trailing edge.
 						if (marker.GetSide() == 0)
 						{
-							page.TopMargin(marker.GetOffset());
+							page.TopMargin = marker.GetOffset();
 						}
 						else
 						{
-							page.BottomMargin(marker.GetOffset());
+							page.BottomMargin = marker.GetOffset();
 						}
 					}
 					else
 					{
 						if (marker.GetSide() == 0)
 						{
-							page.LeftMargin(marker.GetOffset());
+							page.LeftMargin = marker.GetOffset();
 						}
 						else
 						{
-							page.RightMargin(marker.GetOffset());
+							page.RightMargin = marker.GetOffset();
 						}
 					}
 				}
@@ -424,28 +424,28 @@ namespace VelneNo.Editor
 		{
 			if (leftBar != null)
 			{
-				if (layoutMode == VelneNo.Editor.LayoutMode.PageLayout && ((barOptions & RulerOptions.PageMarkers) != 0))
+				if (layoutMode == VelneNo.Editor.LayoutMode.PageLayout && ((barOptions & ControlSplit.PageMarkers) != 0))
 				{
 					IRulerSettings bar = leftBar;
-					bar.SetOptions(bar.GetOptions() | RulerOptions.PageMarkers);
+					bar.SetOptions(bar.GetOptions() | ControlSplit.PageMarkers);
 				}
 				else
 				{
 					IRulerSettings bar = leftBar;
-					bar.SetOptions(bar.GetOptions() & ~RulerOptions.PageMarkers);
+					bar.SetOptions(bar.GetOptions() & ~ControlSplit.PageMarkers);
 				}
 			}
 			if (topBar != null)
 			{
-				if (layoutMode == VelneNo.Editor.LayoutMode.PageLayout && ((barOptions & RulerOptions.PageMarkers) != 0))
+				if (layoutMode == VelneNo.Editor.LayoutMode.PageLayout && ((barOptions & ControlSplit.PageMarkers) != 0))
 				{
 					IRulerSettings bar = topBar;
-					bar.SetOptions(bar.GetOptions() | RulerOptions.PageMarkers);
+					bar.SetOptions(bar.GetOptions() | ControlSplit.PageMarkers);
 				}
 				else
 				{
 					IRulerSettings bar = topBar;
-					bar.SetOptions(bar.GetOptions() & ~RulerOptions.PageMarkers);
+					bar.SetOptions(bar.GetOptions() & ~ControlSplit.PageMarkers);
 				}
 			}
 		}
@@ -466,7 +466,7 @@ namespace VelneNo.Editor
 				page.Paint(canvas);
 				// The extra 2 pixels account for the gap drawn between pages, which keeps this
 				// bottom in step with what is painted.
-				bottom = page.ClientArea().Bottom + 1;
+				bottom = page.ClientArea.Bottom + 1;
 				if (showGaps)
 					bottom += 2;
 				if (bottom >= rectangle.Bottom)
@@ -491,14 +491,14 @@ namespace VelneNo.Editor
 
 		public int AddPage(PageItem page)
 		{
-			((PageView)page).Document(this);
-			((PageView)page).PageIndex(this.PageCount());
+			((PageView)page).Document = this;
+			((PageView)page).PageIndex = this.PageCount();
 			return this.pages.Add(page);
 		}
 
 		public void RemovePage(PageItem page)
 		{
-			((PageView)page).Document((PrintPreviewPageList)null);
+			((PageView)page).Document = (PrintPreviewPageList)null;
 			pages.Remove(page);
 		}
 
@@ -536,7 +536,7 @@ namespace VelneNo.Editor
 			if (updateCount == 0)
 			{
 				if (page != null)
-					((PaintSurface)host).Invalidate(((PageView)page).PrintArea());
+					((PaintSurface)host).Invalidate(((PageView)page).PrintArea);
 				else
 					((PaintSurface)host).Invalidate();
 			}
@@ -544,7 +544,7 @@ namespace VelneNo.Editor
 
 		public void RelayoutFromPage(PageItem page, bool rebuild)
 		{
-			this.LayoutPages(page.PageIndex(), int.MaxValue, rebuild);
+			this.LayoutPages(page.PageIndex, int.MaxValue, rebuild);
 		}
 
 		public void RelayoutAll()
@@ -570,7 +570,7 @@ namespace VelneNo.Editor
 				return index;
 			if (PageCount() > 0)
 			{
-				if (y < ((PageView)GetPage(0)).PrintArea().Top)
+				if (y < ((PageView)GetPage(0)).PrintArea.Top)
 					return 0;
 			}
 			return PageCount() - 1;
@@ -766,7 +766,7 @@ namespace VelneNo.Editor
 			if (pages[index] == page)
 				return;
 			pages[index] = page;
-			((PageView)page).Document(this);
+			((PageView)page).Document = this;
 			RelayoutAll();
 		}
 
@@ -839,7 +839,7 @@ namespace VelneNo.Editor
 		public int PageWidth()
 		{
 			// Page width is the client width plus header height on both sides.
-			return (FirstPage().ClientArea().Width + (FirstPage().HeaderHeight() * 2));
+			return (FirstPage().ClientArea.Width + (FirstPage().HeaderHeight * 2));
 		}
 
 		public int TotalHeight()
@@ -847,7 +847,7 @@ namespace VelneNo.Editor
 			// FirstPage creates a page when the list is empty, so this value is always measured
 			// from a real page.
 			PageItem lastPage = PageCount() > 0 ? GetPage(PageCount() - 1) : FirstPage();
-			return lastPage.Origin().Y + lastPage.ClientArea().Height + lastPage.FooterHeight();
+			return lastPage.Origin.Y + lastPage.ClientArea.Height + lastPage.FooterHeight;
 		}
 
 		public Color BarBackColor()
@@ -939,12 +939,12 @@ namespace VelneNo.Editor
 				topBar.SetUnit(style);
 		}
 
-		public RulerOptions BarOptions()
+		public ControlSplit BarOptions()
 		{
 			return barOptions;
 		}
 
-		public void SetBarOptions(RulerOptions options)
+		public void SetBarOptions(ControlSplit options)
 		{
 			if (barOptions == options)
 				return;
@@ -991,7 +991,7 @@ namespace VelneNo.Editor
 
 		public PaperKind PaperKind()
 		{
-			return this.FirstPage().PaperKind();
+			return this.FirstPage().PaperKind;
 		}
 
 		public void SetPaperKind(PaperKind kind)
@@ -1016,8 +1016,8 @@ namespace VelneNo.Editor
 			{
 				foreach (PageItem page in this)
 				{
-					page.PaperKind(kind);
-					page.PaperSize(size);
+					page.PaperKind = kind;
+					page.PaperSize = size;
 				}
 			}
 			finally
@@ -1089,7 +1089,7 @@ namespace VelneNo.Editor
 			/// </summary>
 			public int Compare(object x, object y)
 			{
-				Rectangle area = ((PageView)x).PrintArea();
+				Rectangle area = ((PageView)x).PrintArea;
 				int value = (int)y;
 				if (area.Top > value)
 					return 1;
@@ -1114,11 +1114,11 @@ namespace VelneNo.Editor
 			/// </summary>
 			public int Compare(object x, object y)
 			{
-				int first = ((PageView)x).Gap();
+				int first = ((PageView)x).Gap;
 				int value = (int)y;
 				if (first > value)
 					return 1;
-				if (((PageView)x).Scale() < value)
+				if (((PageView)x).Scale < value)
 					return -1;
 				return 0;
 			}

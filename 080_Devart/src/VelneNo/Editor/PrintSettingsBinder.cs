@@ -91,7 +91,7 @@ namespace VelneNo.Editor
 			{
 				return footerBandSettings;
 			}
-			return (FontSettingsBinder)(object)((PageBand)(object)pageView.FooterBand()).i();
+			return (FontSettingsBinder)(object)((PageBand)(object)pageView.FooterBand).i();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -100,7 +100,7 @@ namespace VelneNo.Editor
 			footerBandSettings = value;
 			if (pageView != null && value != null)
 			{
-				((PageBand)(object)pageView.FooterBand()).a((object)value);
+				((PageBand)(object)pageView.FooterBand).a((object)value);
 			}
 		}
 
@@ -114,7 +114,7 @@ namespace VelneNo.Editor
 			{
 				return footerSettings;
 			}
-			return (FontSettingsBinder)(object)((PageBand)(object)pageView.HeaderBand()).i();
+			return (FontSettingsBinder)(object)((PageBand)(object)pageView.HeaderBand).i();
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -123,7 +123,7 @@ namespace VelneNo.Editor
 			footerSettings = value;
 			if (pageView != null && value != null)
 			{
-				((PageBand)(object)pageView.HeaderBand()).a((object)value);
+				((PageBand)(object)pageView.HeaderBand).a((object)value);
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace VelneNo.Editor
 			{
 				return copies;
 			}
-			return pageView.HeaderHeight();
+			return pageView.HeaderHeight;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -146,7 +146,7 @@ namespace VelneNo.Editor
 			copies = value;
 			if (pageView != null)
 			{
-				pageView.HeaderHeight(value);
+				pageView.HeaderHeight = value;
 			}
 		}
 
@@ -160,7 +160,7 @@ namespace VelneNo.Editor
 			{
 				return scale;
 			}
-			return pageView.FooterHeight();
+			return pageView.FooterHeight;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -169,7 +169,7 @@ namespace VelneNo.Editor
 			scale = value;
 			if (pageView != null)
 			{
-				pageView.FooterHeight(value);
+				pageView.FooterHeight = value;
 			}
 		}
 
@@ -180,7 +180,7 @@ namespace VelneNo.Editor
 			{
 				return margins;
 			}
-			return pageView.Margins();
+			return pageView.Margins;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -191,7 +191,7 @@ namespace VelneNo.Editor
 			margins = value;
 			if (pageView != null)
 			{
-				pageView.Margins(value);
+				pageView.Margins = value;
 			}
 		}
 
@@ -202,7 +202,7 @@ namespace VelneNo.Editor
 			{
 				return paperSize;
 			}
-			return pageView.PaperSize();
+			return pageView.PaperSize;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -211,7 +211,7 @@ namespace VelneNo.Editor
 			paperSize = value;
 			if (pageView != null)
 			{
-				pageView.PaperSize(value);
+				pageView.PaperSize = value;
 			}
 		}
 
@@ -222,7 +222,7 @@ namespace VelneNo.Editor
 			{
 				return paperKind;
 			}
-			return pageView.PaperKind();
+			return pageView.PaperKind;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -231,7 +231,7 @@ namespace VelneNo.Editor
 			paperKind = value;
 			if (pageView != null)
 			{
-				pageView.PaperKind(value);
+				pageView.PaperKind = value;
 			}
 		}
 
@@ -242,7 +242,7 @@ namespace VelneNo.Editor
 			{
 				return landscape;
 			}
-			return pageView.Landscape();
+			return pageView.Landscape;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -251,7 +251,7 @@ namespace VelneNo.Editor
 			landscape = value;
 			if (pageView != null)
 			{
-				pageView.Landscape(value);
+				pageView.Landscape = value;
 			}
 		}
 
@@ -265,7 +265,7 @@ namespace VelneNo.Editor
 			{
 				return collate;
 			}
-			return pageView.ShowHeader();
+			return pageView.ShowHeader;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -274,7 +274,7 @@ namespace VelneNo.Editor
 			collate = value;
 			if (pageView != null)
 			{
-				pageView.ShowHeader(value);
+				pageView.ShowHeader = value;
 			}
 		}
 	}

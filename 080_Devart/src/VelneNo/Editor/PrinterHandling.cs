@@ -203,12 +203,12 @@ internal partial class EditorPrintDocument : PrintDocument
 		_printRenderer.Font = host.Font;
 		((SyntaxEditor)_printRenderer).RefreshHighlighting();
 		_printRenderer.SetWordWrap((_printer.GetFlags() & PrintOptions.WordWrap) != 0);
-		_printRenderer.GetGutter().Assign(host.GetGutter());
+		_printRenderer.GetGutter().CopyFrom(host.GetGutter());
 		// The gutter copied from the editor is hidden, and line numbers are turned on only by the
 		// LineNumbers option.
-		_printRenderer.GetGutter().SetVisible(false);
-		_printRenderer.GetGutter().SetOptions((_printer.GetFlags() & PrintOptions.LineNumbers) == 0 ? GutterOptions.None : GutterOptions.PaintLineNumbers);
-		_printRenderer.GetGutter().SetBackColor(_printRenderer.BackColor);
+		_printRenderer.GetGutter().ShowLineNumbers(false);
+		_printRenderer.GetGutter().Options((_printer.GetFlags() & PrintOptions.LineNumbers) == 0 ? GutterOptions.None : GutterOptions.PaintLineNumbers);
+		_printRenderer.GetGutter().BackColor(_printRenderer.BackColor);
 		
 		// Line numbers of a printed selection start at the selection's first line.
 		if ((_printer.GetFlags() & PrintOptions.Selection) != 0 && !host.GetSelection().IsSelectionNone())
@@ -216,7 +216,7 @@ internal partial class EditorPrintDocument : PrintDocument
 			CaretMarkerStyle gutter = _printRenderer.GetGutter();
 			// Shifts line numbering by the selection's top line so printed numbers match the lines
 			// in the editor.
-			gutter.SetLineNumbersStart(gutter.GetLineNumbersStart() + host.GetSelection().GetSelectionRectangle().Top);
+			gutter.LineNumberStart(gutter.LineNumberStart() + host.GetSelection().GetSelectionRectangle().Top);
 		}
 		_printRenderer.GetRuler().SetShowBorder(false);
 		_printRenderer.GetLineSeparator().SetPenStyle(PenStyle.None);
@@ -224,7 +224,7 @@ internal partial class EditorPrintDocument : PrintDocument
 		if ((_printer.GetFlags() & PrintOptions.UseColors) == 0)
 		{
 			_printRenderer.SetMonochrome(true);
-			_printRenderer.GetGutter().SetForeColor(_printRenderer.ForeColor);
+			_printRenderer.GetGutter().NumberTextColor(_printRenderer.ForeColor);
 		}
 		// Scrolling is reset so rendering starts at the first line and column rather than where
 		// the editor was scrolled.
@@ -271,8 +271,8 @@ internal partial class EditorPrintManager : IGdPrinter
 	public EditorPrintManager(EditorHost2 host)
 	{
 		this._host = host;
-		this._header = new PageBand(host.GetStyles().GetStyle(0));
-		this._footer = new PageBand(host.GetStyles().GetStyle(0));
+		this._header = new PageBand(host.GetPages().FirstPage());
+		this._footer = new PageBand(host.GetPages().FirstPage());
 		_printerSettings = new PrinterSettings();
 		_printDocument = CreatePrintDocument(_printerSettings);
 		// The settings are set again after the constructor; both assignments use the same
@@ -546,10 +546,10 @@ internal partial class EditorPrintManager : IGdPrinter
 	// Sets the options that can be chosen.
 	public void SetSecondaryFlags(PrintOptions option) => _secondaryFlags = option;
 
-	public object CreateMemento() => new PrintSessionMemento(this);
+	public object CreateMemento() => new ErrorSettings(this);
 	
 	// Restores the settings from the given memento.
-	public void RestoreMemento(object memento) => ((PrintSessionMemento)memento).ApplyTo(this);
+	public void RestoreMemento(object memento) => ((ErrorSettings)memento).Attach(this);
 
 	#region events
 	/// <summary>

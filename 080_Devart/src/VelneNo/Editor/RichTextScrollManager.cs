@@ -10,7 +10,7 @@ namespace VelneNo.Editor
 {
 	//******************************************************************************
 
-	internal class RichTextScrollManager : IItemOwner
+	internal partial class RichTextScrollManager : IItemOwner
 	{
 
 
@@ -51,8 +51,8 @@ namespace VelneNo.Editor
 		/// </summary>
 		private ScrollBar verticalScrollBar;
 
-		private IItemCollection horizontalPanes;
-		private IItemCollection verticalPanes;
+		private IPaneCollection horizontalPanes;
+		private IPaneCollection verticalPanes;
 
 		private IListItem horizontalSplitter;
 
@@ -512,7 +512,7 @@ namespace VelneNo.Editor
 			}
 		}
 
-		protected virtual void LayoutPanes(IItemCollection panes, bool vertical, ref Rectangle bounds)
+		protected virtual void LayoutPanes(IPaneCollection panes, bool vertical, ref Rectangle bounds)
 		{
 			LayoutSplitter(vertical, ref bounds);
 
@@ -1103,10 +1103,10 @@ namespace VelneNo.Editor
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public IItemCollection GetHorizontalPanes() => horizontalPanes;
+		public IPaneCollection GetHorizontalPanes() => horizontalPanes;
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public IItemCollection GetVerticalPanes() => verticalPanes;
+		public IPaneCollection GetVerticalPanes() => verticalPanes;
 
 		[System.Runtime.CompilerServices.SpecialName]
 		public NotifyingItemList HorizontalPaneList() => (NotifyingItemList)(object)horizontalPanes;

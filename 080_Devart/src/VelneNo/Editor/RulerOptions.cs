@@ -8,7 +8,7 @@ namespace VelneNo.Editor
 	/// Ruler options with two pens: a solid line pen and a dotted guide pen; changes repaint the
 	/// owner unless updates are suspended.
 	/// </summary>
-	internal class RulerOptions : RulerBase
+	internal partial class RulerOptions : RulerBase
 	{
 		private Pen linePen;
 		private Pen dotPen;

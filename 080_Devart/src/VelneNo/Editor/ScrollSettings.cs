@@ -51,14 +51,14 @@ internal class ScrollSettings
 			{
 				return name;
 			}
-			return VelneNo.Syntax.ColorText.ColorToText(style.LineColor);
+			return VelneNo.Syntax.ColorText.ColorToText(style.LineColor());
 		}
 		set
 		{
 			name = value;
 			if (style != null)
 			{
-				style.LineColor = VelneNo.Syntax.ColorText.ParseColor(value);
+				style.LineColor(VelneNo.Syntax.ColorText.ParseColor(value));
 			}
 		}
 	}

@@ -88,9 +88,9 @@ namespace VelneNo.Editor
 			{
 				// The item text is laid out first and then the key, if one exists, as further
 				// lines.
-				AppendLines(GetCurrentText(), Definition() != null?Definition().cb():0, true);
+				AppendLines(GetCurrentText(), Definition != null?Definition.cb():0, true);
 				string s = ((VelneNo.Syntax.ItemCollection)Source()).GetItemKey(index);
-				if (s != null && s != string.Empty) AppendLines(s, Definition() != null?Definition().cb():0, true);
+				if (s != null && s != string.Empty) AppendLines(s, Definition != null?Definition.cb():0, true);
 			}
 		}
 		

@@ -16,7 +16,7 @@ namespace VelneNo.Editor
 	/// Holds the text of an editor together with its undo history, syntax colouring and bracket state.
 	/// </summary>
 	[ToolboxBitmap(typeof(SourceEditor), "Images.TextSource.bmp")]
-	internal partial class SourceEditor : Component, ITextSource, IEditOperations, IUndoOperations, INavigation, ILineStorage, IFileStorage, ISyntaxOwner, IDocumentNotifier, IDocumentListener, ICaretTracker, IBracketMatcher, IEditorDocument, ILink, ILineStyle, ITextStyle, ISnapshotProvider
+	internal partial class SourceEditor : Component, ITextSource, IEditOperations, IUndoOperations, INavigation, ILineStorage, IFileStorage, ISyntaxOwner, IDocumentNotifier, IDocumentListener, ICaretTracker, IBracketMatcher, IEditorDocument, ILink, ILineStyles, ITextStyle, ISnapshotProvider
 	{
 		#region Fields
 
@@ -123,13 +123,13 @@ namespace VelneNo.Editor
 			}
 			ClearUndoStack();
 			ClearRedoStack();
-			buffer.DetachListener(this);
+			buffer.RemoveListener(this);
 		}
 
 		private void Initialize()
 		{
 			buffer = new IEditorSettings(this);
-			buffer.AttachListener(this);
+			buffer.AddListener(this);
 			undoList = new ArrayList();
 			redoList = new ArrayList();
 			pendingLines = new ArrayList();
@@ -619,22 +619,22 @@ namespace VelneNo.Editor
 			GetDocument().SetText(value);
 		}
 
-		public ICellLayer GetMarkerLayer()
+		public az GetMarkerLayer()
 		{
 			return markerLayer;
 		}
 
-		public void SetMarkerLayer(ICellLayer value)
+		public void SetMarkerLayer(az value)
 		{
 			markerLayer.LoadCells(value);
 		}
 
-		public CaretCollection GetSelectionLayer()
+		public IMarkerCollection GetSelectionLayer()
 		{
 			return selectionLayer;
 		}
 
-		public void SetSelectionLayer(CaretCollection value)
+		public void SetSelectionLayer(IMarkerCollection value)
 		{
 			selectionLayer.ReplaceAll(value);
 		}
@@ -1210,7 +1210,7 @@ namespace VelneNo.Editor
 			// A standalone buffer with no owner is used only to split the text into lines for
 			// insertion.
 			ITextBuffer document = new IEditorSettings((SourceEditor)null);
-			document.SaveFile(text);
+			document.SetText(text);
 			return InsertDocument(document);
 		}
 
@@ -2771,7 +2771,7 @@ namespace VelneNo.Editor
 			{
 				// Brackets inside styles the lexer skips (style - 1) are not indexed. With no
 				// syntax every bracket counts.
-				if (syntax == null || !syntax.GetLexer().IsSkippedStyle((byte)styles[i] - 1))
+				if (syntax == null || !((Language)syntax.b7()).IsTokenEnabled((byte)styles[i] - 1))
 				{
 					char c = text[i];
 					// Opening and closing characters are paired by their index in the two arrays,

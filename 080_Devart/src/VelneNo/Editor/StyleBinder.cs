@@ -68,7 +68,7 @@ namespace VelneNo.Editor
 			{
 				return flags;
 			}
-			return style.StyleFlags();
+			return style.StyleFlags;
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -77,7 +77,7 @@ namespace VelneNo.Editor
 			flags = value;
 			if (style != null)
 			{
-				style.StyleFlags(value);
+				style.StyleFlags = value;
 			}
 		}
 
@@ -90,7 +90,7 @@ namespace VelneNo.Editor
 			}
 			// Attached, the value is rebuilt from the style's colour, so it may differ in spelling
 			// from the string that was set.
-			return ColorText.ColorToText(style.TextColor());
+			return ColorText.ColorToText(style.TextColor);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -99,7 +99,7 @@ namespace VelneNo.Editor
 			textColorName = value;
 			if (style != null)
 			{
-				style.TextColor(ColorText.ParseColor(value));
+				style.TextColor = ColorText.ParseColor(value);
 			}
 		}
 
@@ -113,7 +113,7 @@ namespace VelneNo.Editor
 			{
 				return filter;
 			}
-			return ColorText.ColorToText(style.HighlightColor());
+			return ColorText.ColorToText(style.HighlightColor);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -122,7 +122,7 @@ namespace VelneNo.Editor
 			filter = value;
 			if (style != null)
 			{
-				style.HighlightColor(ColorText.ParseColor(value));
+				style.HighlightColor = ColorText.ParseColor(value);
 			}
 		}
 
@@ -133,7 +133,7 @@ namespace VelneNo.Editor
 			{
 				return secondaryName;
 			}
-			return ColorText.ColorToText(style.BorderColor());
+			return ColorText.ColorToText(style.BorderColor);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
@@ -142,7 +142,7 @@ namespace VelneNo.Editor
 			secondaryName = value;
 			if (style != null)
 			{
-				style.BorderColor(ColorText.ParseColor(value));
+				style.BorderColor = ColorText.ParseColor(value);
 			}
 		}
 	}

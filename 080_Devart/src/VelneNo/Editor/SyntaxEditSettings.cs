@@ -102,7 +102,7 @@ namespace VelneNo.Editor
       if (m_Bookmarks != null)
         m_Bookmarks.Refresh();
       if (m_Errors != null)
-        m_Errors.a();
+        m_Errors.Refresh();
       if (m_Indents != null)
         m_Indents.Capture();
       if (m_Carets != null)
@@ -114,7 +114,7 @@ namespace VelneNo.Editor
       if (m_Completions != null)
         m_Completions.Refresh();
       if (m_Scrolling != null)
-        m_Scrolling.a();
+        m_Scrolling.Refresh();
       if (m_PageSettings != null)
         m_PageSettings.Refresh();
       if (m_Tooltips != null)

@@ -13,7 +13,7 @@ namespace VelneNo.Editor
 		public SyntaxHighlighter()
 		{
 			reader = new HtmlReader();
-			reader.a(new da(ApplyStyle));
+			reader.a(new StyleChangedHandler(ApplyStyle));
 		}
 		
 		/// <summary>
@@ -35,9 +35,9 @@ namespace VelneNo.Editor
 			return s2.Index() + 1;
 		}
 		
-		protected void ApplyStyle(object A_0, StyleRequest A_1)
+		protected void ApplyStyle(object A_0, StyleEventArgs A_1)
 		{
-			if (A_1.e is ColorBuffer) ((ColorBuffer)A_1.e).AppendColored(A_1.a, (short)FindStyleIndex(A_1.b, A_1.c, A_1.d));
+			if (A_1.Tag is ColorBuffer) ((ColorBuffer)A_1.Tag).AppendColored(A_1.Text, (short)FindStyleIndex(A_1.ForeColor, A_1.BackColor, A_1.FontStyle));
 		}
 		
 		public int Colorize(int A_0, FontStyle A_1, ref string A_2, ref short[] A_3)

@@ -69,7 +69,7 @@ namespace VelneNo.Editor
             if (this.trailingLines == null) this.trailingLines = new System.Collections.Hashtable();
             this.trailingLines.Clear();
             SourceEditor document = (SourceEditor)editor.GetDocument();
-            foreach (LineEntry entry in document.GetLineEntries())
+            foreach (LineEntry entry in document.GetTokens())
                 if (entry.GetPosition().X >= document.GetDocument().GetLineLength(entry.GetPosition().Y))
                     this.trailingLines[entry.GetPosition().Y] = true;
         }
@@ -81,9 +81,9 @@ namespace VelneNo.Editor
         /// </summary>
         private void DrawHighlightFrame(int left, int top, int right, int bottom, int styleIndex, int start, int line, string text, bool selected, bool isFill)
         {
-            if (this.lineMarkers.BorderColor() != System.Drawing.Color.Empty)
+            if (this.lineMarkers.BorderColor != System.Drawing.Color.Empty)
             {
-                graphics.SetPenColor(this.lineMarkers.BorderColor());
+                graphics.SetPenColor(this.lineMarkers.BorderColor);
                 System.Drawing.Rectangle bounds = new System.Drawing.Rectangle(left, top, right - left, bottom - top);
                 DrawFlags flags = DrawFlags.Normal2;
                 if (!isFill)
@@ -174,11 +174,11 @@ namespace VelneNo.Editor
             {
                 // Background precedence: a bordered marker's resolved color first, then the
                 // highlighted-line text color, then the editor background for the locked state.
-                System.Drawing.Color backColor = marker != null && (marker.GetStyle() & DecorationFlags.Bordered) != 0 ? marker.ResolveColor(editor.GetBackgroundColor(locked)) : highlighted && this.lineMarkers.TextColor() != System.Drawing.Color.Empty ? this.lineMarkers.TextColor() : editor.GetBackgroundColor(locked);
+                System.Drawing.Color backColor = marker != null && (marker.GetStyle() & DecorationFlags.Bordered) != 0 ? marker.ResolveColor(editor.GetBackgroundColor(locked)) : highlighted && this.lineMarkers.TextColor != System.Drawing.Color.Empty ? this.lineMarkers.TextColor : editor.GetBackgroundColor(locked);
                 // The selection extends past the text only for full-row selection, block
                 // selection, or an empty line that is wholly selected. Otherwise the remainder is
                 // always drawn unselected.
-                bool splitSelection = inSelection && (this.selection.GetDisplayKind() & DisplayKind.FullRowSelect) != 0 || this.selection.GetSelectionType() == SelectionType.Block || wholeLine;
+                bool splitSelection = inSelection && (this.selection.GetEditOptions() & DisplayKind.FullRowSelect) != 0 || this.selection.GetSelectionType() == SelectionType.Block || wholeLine;
                 // With a transparent background or a background image, the plain, unselected parts
                 // are left unpainted so the image shows through. Highlighted or marked lines are
                 // still filled.
@@ -273,7 +273,7 @@ namespace VelneNo.Editor
         private int PositionToX(int position, int line)
         {
             if (position == int.MaxValue)
-                if ((editor.GetSelection().GetDisplayKind() & DisplayKind.FullRowSelect) != 0 || this.selection.GetSelectionType() == SelectionType.Block)
+                if ((editor.GetSelection().GetEditOptions() & DisplayKind.FullRowSelect) != 0 || this.selection.GetSelectionType() == SelectionType.Block)
                     position = editor.GetTextBounds().Width;
                 else
                     position = editor.GetClientPoint(this.lines.GetLineText(line).Length, line).X;
@@ -291,7 +291,7 @@ namespace VelneNo.Editor
         {
             start = 0;
             end = 0;
-            if (line >= 0 && line < this.lines.GetLineCount() && this.selection.TryGetLineRange(line, out start, out end) && end > start)
+            if (line >= 0 && line < this.lines.GetLineCount() && this.selection.TryGetSelectionSpan(line, out start, out end) && end > start)
             {
                 start = this.PositionToX(start, line);
                 end = this.PositionToX(end, line);
@@ -311,7 +311,7 @@ namespace VelneNo.Editor
             int right = this.PositionToX(selEnd, line);
             if (right > left)
             {
-                this.DrawBorderSides(new System.Drawing.Rectangle(left, y, right - left, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Left | System.Windows.Forms.Border3DSide.Right, this.selection.GetBorderColor());
+                this.DrawBorderSides(new System.Drawing.Rectangle(left, y, right - left, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Left | System.Windows.Forms.Border3DSide.Right, this.selection.GetGutterColor());
                 if (this.TryGetSelectionBounds(line - 1, out selStart, out selEnd))
                 {
                     // The line above starts further right, so the top edge is drawn from left up
@@ -319,17 +319,17 @@ namespace VelneNo.Editor
                     if (selStart > left)
                     {
                         selStart = System.Math.Min(selStart, right);
-                        this.DrawBorderSides(new System.Drawing.Rectangle(left, y, System.Math.Min(selStart, selEnd) - left, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Top, this.selection.GetBorderColor());
+                        this.DrawBorderSides(new System.Drawing.Rectangle(left, y, System.Math.Min(selStart, selEnd) - left, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Top, this.selection.GetGutterColor());
                     }
                     if (selEnd < right)
-                        this.DrawBorderSides(new System.Drawing.Rectangle(selEnd, y, right - selEnd, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Top, this.selection.GetBorderColor());
+                        this.DrawBorderSides(new System.Drawing.Rectangle(selEnd, y, right - selEnd, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Top, this.selection.GetGutterColor());
                 }
                 else
-                    this.DrawBorderSides(new System.Drawing.Rectangle(left, y, right - left, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Top, this.selection.GetBorderColor());
+                    this.DrawBorderSides(new System.Drawing.Rectangle(left, y, right - left, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Top, this.selection.GetGutterColor());
                 if (this.TryGetSelectionBounds(line + 1, out selStart, out selEnd))
                 {
                     if (selStart > left)
-                        this.DrawBorderSides(new System.Drawing.Rectangle(left, y, System.Math.Min(selStart, right) - left, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Bottom, this.selection.GetBorderColor());
+                        this.DrawBorderSides(new System.Drawing.Rectangle(left, y, System.Math.Min(selStart, right) - left, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Bottom, this.selection.GetGutterColor());
                     // The line below covers everything to the right, so no bottom edge is needed
                     // on that side.
                     if (selEnd >= right)
@@ -337,10 +337,10 @@ namespace VelneNo.Editor
                         return;
                     }
                     selEnd = System.Math.Max(selEnd, left);
-                    this.DrawBorderSides(new System.Drawing.Rectangle(selEnd, y, right - selEnd, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Bottom, this.selection.GetBorderColor());
+                    this.DrawBorderSides(new System.Drawing.Rectangle(selEnd, y, right - selEnd, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Bottom, this.selection.GetGutterColor());
                 }
                 else
-                    this.DrawBorderSides(new System.Drawing.Rectangle(left, y, right - left, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Bottom, this.selection.GetBorderColor());
+                    this.DrawBorderSides(new System.Drawing.Rectangle(left, y, right - left, graphics.GetLineHeight()), System.Windows.Forms.Border3DSide.Bottom, this.selection.GetGutterColor());
             }
         }
 
@@ -352,17 +352,17 @@ namespace VelneNo.Editor
         private void DrawMatchedTags(Canvas canvas)
         {
             SourceEditor document = (SourceEditor)editor.GetDocument();
-            if (document.GetSourceSelection() != null && document.GetTagSpans().Contains((CellRange)document.GetSourceSelection()))
+            if (document.GetSourceSelection() != null && document.GetSpans().Contains((CellRange)document.GetSourceSelection()))
             {
-                foreach (TagSpan tag in document.GetTagSpans())
-                    if (tag.Text() == document.GetSourceSelection().Text())
+                foreach (TagSpan tag in document.GetSpans())
+                    if (tag.Text == document.GetSourceSelection().Text)
                     {
                         // Zero-length tags (start equals end on one line) have nothing to frame.
-                        if (tag.End().Y == tag.Start().Y)
-                            if (tag.End().X == tag.Start().X) continue;
+                        if (tag.End.Y == tag.Start.Y)
+                            if (tag.End.X == tag.Start.X) continue;
 
-                        System.Drawing.Point start = editor.GetClientPoint(tag.Start());
-                        System.Drawing.Point end = editor.GetClientPoint(tag.End());
+                        System.Drawing.Point start = editor.GetClientPoint(tag.Start);
+                        System.Drawing.Point end = editor.GetClientPoint(tag.End);
                         // The height adds one line height, so a tag on a single line gets one row
                         // and a tag spanning lines covers every row from start to end.
                         System.Drawing.Rectangle bounds = new System.Drawing.Rectangle(start, new System.Drawing.Size(end.X - start.X, end.Y - start.Y + canvas.GetLineHeight()));
@@ -399,7 +399,7 @@ namespace VelneNo.Editor
             TokenKind kind = TokenKind.Plain;
             IEntry style = this.GetSyntaxAt(styleIndex, ref kind);
             bool hasImage = editor.HasBackgroundImage();
-            if (this.SyntaxDisabled())
+            if (this.SyntaxDisabled)
                 style = null;
             // end is inclusive. For example, start 2 and end 4 take three characters.
             string runText = start == 0 && end == -1 ? text : text.Substring(start, end - start + 1);
@@ -413,12 +413,12 @@ namespace VelneNo.Editor
                 }
                 else
                 {
-                    if (highlighted && this.lineMarkers.HighlightColor() != System.Drawing.Color.Empty)
-                        graphics.SetTextColor(this.lineMarkers.HighlightColor());
+                    if (highlighted && this.lineMarkers.HighlightColor != System.Drawing.Color.Empty)
+                        graphics.SetTextColor(this.lineMarkers.HighlightColor);
                     else
                         graphics.SetTextColor(this.AdjustForeColor(style.GetForeColor(), kind));
-                    if (highlighted && this.lineMarkers.TextColor() != System.Drawing.Color.Empty)
-                        graphics.SetBrushColor(this.lineMarkers.TextColor());
+                    if (highlighted && this.lineMarkers.TextColor != System.Drawing.Color.Empty)
+                        graphics.SetBrushColor(this.lineMarkers.TextColor);
                     else
                         graphics.SetBrushColor(this.AdjustBackColor(style.GetBackColor() != System.Drawing.Color.Empty ? style.GetBackColor() : editor.GetBackgroundColor(locked), kind));
                 }
@@ -433,12 +433,12 @@ namespace VelneNo.Editor
                 }
                 else
                 {
-                    if (highlighted && this.lineMarkers.HighlightColor() != System.Drawing.Color.Empty)
-                        graphics.SetTextColor(this.lineMarkers.HighlightColor());
+                    if (highlighted && this.lineMarkers.HighlightColor != System.Drawing.Color.Empty)
+                        graphics.SetTextColor(this.lineMarkers.HighlightColor);
                     else
                         graphics.SetTextColor(this.AdjustForeColor(editor.ForeColor, kind));
-                    if (highlighted && this.lineMarkers.TextColor() != System.Drawing.Color.Empty)
-                        graphics.SetBrushColor(this.lineMarkers.TextColor());
+                    if (highlighted && this.lineMarkers.TextColor != System.Drawing.Color.Empty)
+                        graphics.SetBrushColor(this.lineMarkers.TextColor);
                     else
                         graphics.SetBrushColor(this.AdjustBackColor(editor.GetBackgroundColor(locked), kind));
                 }
@@ -463,16 +463,16 @@ namespace VelneNo.Editor
             int width = graphics.MeasureText(runText);
             System.Drawing.Rectangle bounds = new System.Drawing.Rectangle(origin.X, origin.Y, width, graphics.GetLineHeight());
             int charWidth = -1;
-            if (!isSpecial && specialChars.ShowSpecialChars())
+            if (!isSpecial && specialChars.GetIsActive())
             {
-                if (specialChars.SpaceSymbol() != 0 && (kind & TokenKind.Whitespace) != 0)
+                if (specialChars.GetVerticalChar() != 0 && (kind & TokenKind.Whitespace) != 0)
                 {
-                    runText = new string(specialChars.SpaceSymbol(), runText.Length);
+                    runText = new string(specialChars.GetVerticalChar(), runText.Length);
                     charWidth = graphics.MeasureChars(' ', 1);
                 }
-                else if (specialChars.TabSymbol() != 0 && (kind & TokenKind.ControlChar) != 0)
+                else if (specialChars.GetHorizontalChar() != 0 && (kind & TokenKind.ControlChar) != 0)
                 {
-                    runText = new string(specialChars.TabSymbol(), runText.Length);
+                    runText = new string(specialChars.GetHorizontalChar(), runText.Length);
                     charWidth = graphics.MeasureChars(' ', 1);
                 }
             }
@@ -510,8 +510,8 @@ namespace VelneNo.Editor
             {
                 System.Drawing.Color penColor = graphics.GetPenColor();
                 System.Drawing.Color brushColor = graphics.GetBrushColor();
-                graphics.SetBrushColor(this.hoverMarkers.MarkerColor());
-                graphics.SetPenColor(this.hoverMarkers.MarkerColor());
+                graphics.SetBrushColor(this.hoverMarkers.GetMarginColor());
+                graphics.SetPenColor(this.hoverMarkers.GetMarginColor());
                 if (!RaiseDrawing(graphics, bounds, DrawPhase.Begin2, flags | DrawFlags.Shadowed, drawState))
                     graphics.DrawRectangle(bounds.Left, bounds.Top, bounds.Width - 1, bounds.Height - 1);
                 RaiseDrawing(graphics, bounds, DrawPhase.End2, flags | DrawFlags.Shadowed, drawState);
@@ -524,20 +524,20 @@ namespace VelneNo.Editor
             // The decoration frame is drawn only when the style uses a frame and the run has
             // non-blank text. Whitespace and control characters are excluded, so indentation is
             // never boxed.
-            if (this.decorationStyle.UseFrame() && (kind & TokenKind.Decorated) != 0 && (kind & TokenKind.ControlChar) == 0 && (kind & TokenKind.Whitespace) == 0 && runText.Trim() != string.Empty)
+            if (this.decorationStyle.IsHighlighted() && (kind & TokenKind.Decorated) != 0 && (kind & TokenKind.ControlChar) == 0 && (kind & TokenKind.Whitespace) == 0 && runText.Trim() != string.Empty)
             {
                 System.Drawing.Color brushColor = graphics.GetBrushColor();
-                graphics.SetBrushColor(this.decorationStyle.GetBackColor());
+                graphics.SetBrushColor(this.decorationStyle.BackColor());
                 if (!RaiseDrawing(graphics, bounds, DrawPhase.Begin2, flags | DrawFlags.Underlined, drawState))
                     graphics.DrawRectangle(bounds.Left, bounds.Top, bounds.Width - 1, bounds.Height - 1);
                 RaiseDrawing(graphics, bounds, DrawPhase.End2, flags | DrawFlags.Underlined, drawState);
                 graphics.SetBrushColor(brushColor);
             }
 
-            if (this.lineStyle.GetSpellCheckMode() && (kind & TokenKind.Matched) != 0)
+            if (this.lineStyle.Underlined() && (kind & TokenKind.Matched) != 0)
             {
                 if (!RaiseDrawing(graphics, bounds, DrawPhase.Begin2, flags | DrawFlags.Bracketed, drawState))
-                    graphics.DrawWave(bounds, markerForeColor != System.Drawing.Color.Empty ? markerForeColor : this.lineStyle.WaveColor());
+                    graphics.DrawWave(bounds, markerForeColor != System.Drawing.Color.Empty ? markerForeColor : this.lineStyle.LineColor());
                 RaiseDrawing(graphics, bounds, DrawPhase.End2, flags | DrawFlags.Bracketed, drawState);
             }
 
@@ -562,12 +562,12 @@ namespace VelneNo.Editor
             int selStart = 0;
             int selEnd = 0;
             int startX = position.X;
-            bool inSelection = this.showSelection & !this.selection.IsEmpty() && this.selection.TryGetLineRange(line, out selStart, out selEnd);
+            bool inSelection = this.showSelection & !this.selection.IsSelectionNone() && this.selection.TryGetSelectionSpan(line, out selStart, out selEnd);
             bool selected = false;
             bool guide = false;
             bool locked = editor.GetDocument().IsLineLocked(lineIndex);
             System.Collections.IList items = this.entries;
-            editor.GetDocument().GetMarkerLayer().CollectAt(lineIndex, items);
+            editor.GetDocument().GetMarkerLayer().CollectCellsAtRow(lineIndex, items);
             StyleColorEditor marker = this.FindDecorationAt(line, 0, items);
             bool showGuides = marker == null && editor.GetShowIndentGuides() && editor.GetIndentGuideColor() != System.Drawing.Color.Empty;
             int length = text.Length;
@@ -579,8 +579,8 @@ namespace VelneNo.Editor
             // A line is a wrapped continuation when the next row of the same text starts at a
             // column above 0. This is only checked when something depends on it: symbols, trailing
             // markers or guides.
-            if (specialChars.ShowSpecialChars() || this.trailingLines.Count > 0 || showGuides)
-                wrapped = editor.IsWordWrap() && this.lines.GetPoint(0, line + 1).X > 0;
+            if (specialChars.GetIsActive() || this.trailingLines.Count > 0 || showGuides)
+                wrapped = editor.IsWordWrapEnabled() && this.lines.GetPoint(0, line + 1).X > 0;
             // Continuation rows get no indent guides, because their leading space is not
             // indentation.
             if (wrapped)
@@ -655,28 +655,28 @@ namespace VelneNo.Editor
 
             if (position.X >= right)
                 return;
-            if (specialChars.ShowSpecialChars())
+            if (specialChars.GetIsActive())
             {
                 // A wrapped row shows the wrap symbol. The last line shows the end-of-file symbol,
                 // and other lines show the end-of-line symbol. An Empty symbol char means nothing
                 // is shown.
                 string eolText = string.Empty;
-                if (wrapped && specialChars.WrapChar() != 0)
-                    eolText = specialChars.WrapText();
+                if (wrapped && specialChars.GetBottomLeftChar() != 0)
+                    eolText = specialChars.GetBottomLeftString();
                 else if (!wrapped)
                 {
                     bool lastLine = line == this.lines.GetLineCount() - 1;
-                    if (lastLine && specialChars.EofChar() != 0)
-                        eolText = specialChars.EofText();
-                    else if (!lastLine && specialChars.EolChar() != 0)
-                        eolText = specialChars.EolText();
+                    if (lastLine && specialChars.GetTopRightChar() != 0)
+                        eolText = specialChars.GetTopRightString();
+                    else if (!lastLine && specialChars.GetTopLeftChar() != 0)
+                        eolText = specialChars.GetTopLeftString();
                 }
 
                 if (eolText != string.Empty)
                 {
                     // The end-of-line symbol is drawn selected only when the selection reaches
                     // past the text on this line under full-row or block selection.
-                    selected = inSelection && ((editor.GetSelection().GetDisplayKind() & DisplayKind.FullRowSelect) != 0 || this.selection.GetSelectionType() == SelectionType.Block) && selStart <= length && selEnd > length;
+                    selected = inSelection && ((editor.GetSelection().GetEditOptions() & DisplayKind.FullRowSelect) != 0 || this.selection.GetSelectionType() == SelectionType.Block) && selStart <= length && selEnd > length;
                     // Style index 256 and isSpecial true keep the symbol from being replaced again
                     // by space or tab symbols, and mark it Reversed for handlers.
                     position.X += this.DrawTextRun(position, eolText, 256, marker, selected, line, 0, 0, true, highlighted, locked, guide);
@@ -685,8 +685,8 @@ namespace VelneNo.Editor
 
             // The indent passed for guides is non-zero only for blank lines. On lines with text,
             // the guides were already drawn with the text runs.
-            this.FillLineRemainder(right, position, marker, inSelection, inSelection && text == string.Empty && selStart == 0 && selEnd == int.MaxValue && (this.selection.GetDisplayKind() & DisplayKind.FullRowSelect) == 0, originOffset, selStart, selEnd, line, highlighted, locked, showGuides, startX, text.TrimStart() == string.Empty ? indent : 0);
-            if (inSelection && (this.selection.GetDisplayKind() & DisplayKind.Indicated) != 0 && this.selection.GetBorderColor() != System.Drawing.Color.Empty)
+            this.FillLineRemainder(right, position, marker, inSelection, inSelection && text == string.Empty && selStart == 0 && selEnd == int.MaxValue && (this.selection.GetEditOptions() & DisplayKind.FullRowSelect) == 0, originOffset, selStart, selEnd, line, highlighted, locked, showGuides, startX, text.TrimStart() == string.Empty ? indent : 0);
+            if (inSelection && (this.selection.GetEditOptions() & DisplayKind.Indicated) != 0 && this.selection.GetGutterColor() != System.Drawing.Color.Empty)
                 this.DrawSelectionBorder(selStart, selEnd, position.Y, line, text.Length);
             // The trailing marker is drawn only on a line's final row and only if there is room
             // left before the clip edge. A selected run suppresses the marker tint.
@@ -718,12 +718,12 @@ namespace VelneNo.Editor
         /// </summary>
         private bool DrawEndOfFile(System.Drawing.Rectangle clip, System.Drawing.Point position, int line, bool locked, StyleColorEditor marker)
         {
-            if (specialChars.ShowSpecialChars() && specialChars.EofChar() != 0)
+            if (specialChars.GetIsActive() && specialChars.GetTopRightChar() != 0)
             {
                 int right = clip.Right;
                 int lineCount = editor.GetBuffer().Count;
                 bool highlighted = ((EditorStyle)this.lineMarkers).IsLineSelected(lineCount, false);
-                position.X += this.DrawTextRun(position, specialChars.EofText(), 256, marker, false, line, 0, 0, true, highlighted, locked, false);
+                position.X += this.DrawTextRun(position, specialChars.GetTopRightString(), 256, marker, false, line, 0, 0, true, highlighted, locked, false);
                 this.FillLineRemainder(right, position, marker, false, false, 0, 0, 0, lineCount, highlighted, locked, false, 0, 0);
                 return true;
             }
@@ -744,9 +744,9 @@ namespace VelneNo.Editor
                 System.Drawing.Point point = this.lines.GetPoint(column, line);
                 foreach (LinkedSegment segment in items)
                 {
-                    System.Drawing.Point start = new System.Drawing.Point(segment.Column(), segment.Line());
-                    System.Drawing.Point end = segment.Item() != null ? segment.Item().End() : new System.Drawing.Point(int.MaxValue, segment.Line());
-                    if (point.Y > start.Y || point.Y == start.Y && point.X >= start.X) if (point.Y < end.Y || point.Y == end.Y && point.X < end.X) if (segment.Offset() >= 0 && segment.Offset() < this.highlights.Count) return (StyleColorEditor)this.highlights[segment.Offset()];
+                    System.Drawing.Point start = new System.Drawing.Point(segment.Column, segment.Line);
+                    System.Drawing.Point end = segment.Item != null ? segment.Item.End : new System.Drawing.Point(int.MaxValue, segment.Line);
+                    if (point.Y > start.Y || point.Y == start.Y && point.X >= start.X) if (point.Y < end.Y || point.Y == end.Y && point.X < end.X) if (segment.Offset >= 0 && segment.Offset < this.highlights.Count) return (StyleColorEditor)this.highlights[segment.Offset];
                 }
             }
 
@@ -759,7 +759,7 @@ namespace VelneNo.Editor
         /// </summary>
         protected internal System.Drawing.Color ResolveBackColor(System.Drawing.Color color)
         {
-            if ((this.selection.GetDisplayKind() & DisplayKind.SyntaxColors) != 0)
+            if ((this.selection.GetEditOptions() & DisplayKind.SyntaxColors) != 0)
                 return color;
             return this.selectionForeColor;
         }
@@ -772,9 +772,9 @@ namespace VelneNo.Editor
         public override System.Drawing.FontStyle AdjustFontStyle(System.Drawing.FontStyle style, TokenKind kind)
         {
             if ((kind & TokenKind.Special) != 0)
-                return style | this.linkStyle.GetFontStyle();
-            if ((kind & TokenKind.Decorated) != 0 && !this.decorationStyle.UseFrame())
-                return style | this.decorationStyle.GetFontStyle();
+                return style | this.linkStyle.LinkFontStyle();
+            if ((kind & TokenKind.Decorated) != 0 && !this.decorationStyle.IsHighlighted())
+                return style | this.decorationStyle.FontStyle();
             return style;
         }
 
@@ -785,33 +785,33 @@ namespace VelneNo.Editor
         /// </summary>
         public override System.Drawing.Color AdjustForeColor(System.Drawing.Color color, TokenKind kind)
         {
-            if (this.UseControlForeColor())
+            if (this.UseControlForeColor)
                 return editor.ForeColor;
             System.Drawing.Color result;
             if ((kind & TokenKind.Special) != 0)
             {
-                result = this.linkStyle.GetForeColor();
+                result = this.linkStyle.LinkColor();
                 if (result != System.Drawing.Color.Empty)
                     return result;
             }
 
             if ((kind & TokenKind.Whitespace) != 0 || (kind & TokenKind.ControlChar) != 0)
             {
-                result = specialChars.GetForeColor();
+                result = specialChars.GetLineColor();
                 if (result != System.Drawing.Color.Empty)
                     return result;
             }
 
             if ((kind & TokenKind.Selected2) != 0)
             {
-                result = this.hoverMarkers.MarkerColor();
+                result = this.hoverMarkers.GetMarginColor();
                 if (result != System.Drawing.Color.Empty)
                     return result;
             }
 
-            if ((kind & TokenKind.Decorated) != 0 && !this.decorationStyle.UseFrame())
+            if ((kind & TokenKind.Decorated) != 0 && !this.decorationStyle.IsHighlighted())
             {
-                result = this.decorationStyle.GetForeColor();
+                result = this.decorationStyle.ForeColor();
                 if (result != System.Drawing.Color.Empty)
                     return result;
             }
@@ -833,9 +833,9 @@ namespace VelneNo.Editor
                     return errorColor;
             }
 
-            if ((kind & TokenKind.Decorated) != 0 && !this.decorationStyle.UseFrame())
+            if ((kind & TokenKind.Decorated) != 0 && !this.decorationStyle.IsHighlighted())
             {
-                System.Drawing.Color decorationColor = this.decorationStyle.GetBackColor();
+                System.Drawing.Color decorationColor = this.decorationStyle.BackColor();
                 if (decorationColor != System.Drawing.Color.Empty)
                     return decorationColor;
             }
@@ -870,7 +870,7 @@ namespace VelneNo.Editor
         {
             this.CollectTrailingLines();
             this.entries.Clear();
-            if (editor.IsFocused())
+            if (editor.Focused)
             {
                 this.selectionBackColor = this.selection.GetBackColor();
                 this.selectionForeColor = this.selection.GetForeColor();
@@ -880,13 +880,13 @@ namespace VelneNo.Editor
             {
                 // Without focus, the selection is shown in inactive colors, or hidden when
                 // HideSelection is set.
-                this.showSelection = (this.selection.GetDisplayKind() & DisplayKind.HideSelection) == 0;
-                this.selectionBackColor = this.selection.GetInactiveBackColor();
-                this.selectionForeColor = this.selection.GetInactiveForeColor();
+                this.showSelection = (this.selection.GetEditOptions() & DisplayKind.HideSelection) == 0;
+                this.selectionBackColor = this.selection.GetLineColor();
+                this.selectionForeColor = this.selection.GetCaretColor();
             }
 
-            this.foregroundEntry = Definition() != null ? Definition().GetScheme().GetStyles().FindByRole(CommonResources.ForegroundRole) : null;
-            this.backgroundEntry = Definition() != null ? Definition().GetScheme().GetStyles().FindByRole(CommonResources.BackgroundRole) : null;
+            this.foregroundEntry = Definition != null ? Definition.b7().Styles.FindEntry(CommonResources.ForegroundRole) : null;
+            this.backgroundEntry = Definition != null ? Definition.b7().Styles.FindEntry(CommonResources.BackgroundRole) : null;
             int rowHeight = canvas.GetLineHeight();
             int lineIndex = 0;
             for (int line = first; line < last; line++)
@@ -900,22 +900,22 @@ namespace VelneNo.Editor
                     break;
                 }
 
-                if ((editor.GetLineMarkers().StyleFlags() & MarkerFlags.ShowMarkers) != 0 && Definition() != null && Definition() is ISyntaxHighlighter && ((ISyntaxHighlighter)Definition()).HasSeparatorAfter(lineIndex))
+                if ((editor.GetLineMarkers().StyleFlags & MarkerFlags.ShowMarkers) != 0 && Definition != null && Definition is ISyntaxHighlighter && ((ISyntaxHighlighter)Definition).HasSeparatorAfter(lineIndex))
                 {
-                    canvas.SetPenColor(editor.GetLineMarkers().ShadowColor());
+                    canvas.SetPenColor(editor.GetLineMarkers().ShadowColor);
                     canvas.DrawLine(clip.Left, position.Y - 1, clip.Right - 1, position.Y - 1);
                 }
-                else if ((this.lineMarkers.StyleFlags() & MarkerFlags.ShowGutter) != 0)
+                else if ((this.lineMarkers.StyleFlags & MarkerFlags.ShowGutter) != 0)
                 {
                     // Unless HideWrapped is set, no separator is drawn between rows of one wrapped
                     // line.
-                    if ((this.lineMarkers.StyleFlags() & MarkerFlags.HideWrapped) == 0)
+                    if ((this.lineMarkers.StyleFlags & MarkerFlags.HideWrapped) == 0)
                         if (this.lines.GetPoint(0, line + 1).X != 0)
                         {
                             continue;
                         }
 
-                    canvas.SetPenColor(this.lineMarkers.BorderColor());
+                    canvas.SetPenColor(this.lineMarkers.BorderColor);
                     System.Drawing.Rectangle bounds = new System.Drawing.Rectangle(clip.Left, position.Y, clip.Width, canvas.GetLineHeight());
                     drawState.Reset();
                     drawState.EndOffset = line;
@@ -944,9 +944,9 @@ namespace VelneNo.Editor
                     RaiseDrawing(canvas, area, DrawPhase.End2, DrawFlags.CursorLine, drawState);
                 }
 
-                if ((this.lineMarkers.StyleFlags() & MarkerFlags.ShowGutter) != 0 && (this.lineMarkers.StyleFlags() & MarkerFlags.ShowTrailing) != 0)
+                if ((this.lineMarkers.StyleFlags & MarkerFlags.ShowGutter) != 0 && (this.lineMarkers.StyleFlags & MarkerFlags.ShowTrailing) != 0)
                 {
-                    canvas.SetPenColor(this.lineMarkers.BorderColor());
+                    canvas.SetPenColor(this.lineMarkers.BorderColor);
                     area = new System.Drawing.Rectangle(clip.Left, position.Y, clip.Width, canvas.GetLineHeight());
                     drawState.Reset();
                     drawState.EndOffset = last;
@@ -966,9 +966,9 @@ namespace VelneNo.Editor
 
         public void PaintAllCarets(Canvas canvas, System.Drawing.Rectangle clip)
         {
-            CaretCollection carets = editor.GetDocument().GetSelectionLayer();
+            IMarkerCollection carets = editor.GetDocument().GetSelectionLayer();
             for (int index = 0; index < carets.Count; index++)
-                this.PaintCaretMarker(canvas, carets.GetItem(index), clip);
+                this.PaintCaretMarker(canvas, carets.GetCell(index), clip);
         }
 
         /// <summary>
@@ -1006,6 +1006,6 @@ namespace VelneNo.Editor
         [System.Runtime.CompilerServices.SpecialName]
         public SyntaxEditor Host() => editor;
         [System.Runtime.CompilerServices.SpecialName]
-        public override SyntaxDefinition Definition() => editor.GetSyntaxDefinition();
+        public override SyntaxDefinition Definition => editor.uu();
     }
 }

@@ -5,7 +5,6 @@ using VelneNo.Syntax;
 
 namespace VelneNo.Editor
 {
-	[ System.Reflection.DefaultMember( "Item" ) ]
 	internal partial class TextEditor : DocumentLines, System.Collections.IEnumerator, VelneNo.Syntax.ISearchTarget, System.Collections.ICollection, System.Collections.IEnumerable, IEditorView2, IScrollable, HighlightedPair, ISelectionHost, IEditorView, IClipboardTarget, VelneNo.Syntax.IEditorDocument, IKeyboardHandler, VelneNo.Syntax.ICaretTracker
 	{
 		/// <summary>
@@ -354,7 +353,7 @@ namespace VelneNo.Editor
 		{
 			// Display lines are stored lines plus one for each wrap split, minus what markers.c()
 			// reports.
-			return this.buffer.Count + this.spans.Count - this.markers.c();
+			return this.buffer.Count + this.spans.Count - this.markers.ElementCount;
 		}
 		public int Count
 		{
@@ -902,13 +901,13 @@ namespace VelneNo.Editor
 				}
 				else
 				{
-					this.host.apt().w1();
+					this.host.apt().RebuildItems();
 				}
 			}
 			// Repaints after every call, including calls where the value did not change.
 			if (this.host != null)
 			{
-				((VelneNo.Common.PaintSurface)this.host).Invalidate();
+				((VelneNo.Editor.PaintSurface)this.host).Invalidate();
 			}
 		}
 		public VelneNo.Editor.LineStyle2 GetLineStyle()
@@ -974,8 +973,8 @@ namespace VelneNo.Editor
 			{
 				// With markers, the start line is adjusted by the markers and index is recounted
 				// from it, so index counts laid-out lines.
-				this.markers.a(ref start);
-				index = this.markers.c(start);
+				this.markers.ResolveLine(ref start);
+				index = this.markers.ResolveLineY(start);
 			}
 			int visibleLimit = 0;
 			Rectangle rectangle = this.host.ap7();
@@ -986,7 +985,7 @@ namespace VelneNo.Editor
 			{
 				if (start > 0)
 				{
-					page = layout.GetNearestPage(0, displayLine).PageIndex();
+					page = layout.GetNearestPage(0, displayLine).PageIndex;
 				}
 				else
 				{
@@ -994,7 +993,7 @@ namespace VelneNo.Editor
 				}
 				if (!this.wordWrap)
 				{
-					this.cachedWidth = ((VelneNo.Editor.PageView)layout.GetPage(page)).ContentWidth();
+					this.cachedWidth = ((VelneNo.Editor.PageView)layout.GetPage(page)).ContentWidth;
 				}
 			}
 			else
@@ -1018,7 +1017,7 @@ namespace VelneNo.Editor
 					{
 						if (layout.LayoutMode() != 0)
 						{
-							if (layout.GetPage(page).ClientArea().Top <= height)
+							if (layout.GetPage(page).ClientArea.Top <= height)
 							{
 								continue;
 							}
@@ -1038,13 +1037,13 @@ namespace VelneNo.Editor
 		{
 			// Moves to the next page once the current page cannot hold this display line. It lays
 			// out that page and, without word wrap, takes its content width.
-			if (layout.GetPage(page).Scale() < displayLine)
+			if (((VelneNo.Editor.PageView)layout.GetPage(page)).Scale < displayLine)
 			{
 				page++;
 				((VelneNo.Editor.PrintPreviewPageList)layout).LayoutPages(page, page, false);
 				if (!this.wordWrap)
 				{
-					width = ((VelneNo.Editor.PageView)layout.GetPage(page)).ContentWidth();
+					width = ((VelneNo.Editor.PageView)layout.GetPage(page)).ContentWidth;
 				}
 			}
 		}
@@ -1066,8 +1065,8 @@ namespace VelneNo.Editor
 			}
 			if (this.editingEnabled)
 			{
-				firstLine = this.markers.c(firstLine);
-				lastLine = this.markers.c(lastLine);
+				firstLine = this.markers.ResolveLineY(firstLine);
+				lastLine = this.markers.ResolveLineY(lastLine);
 			}
 			this.spans.RemoveSpansInRange(firstLine, lastLine);
 		}
@@ -1358,7 +1357,7 @@ namespace VelneNo.Editor
 		public bool WriteContent(System.IO.TextWriter writer, VelneNo.Editor.FileFormat format)
 		{
 			VelneNo.Editor.FormatTransfer transfer = new VelneNo.Editor.FormatTransfer(this.host, this.buffer, format);
-			return transfer.a(writer);
+			return transfer.WriteTo(writer);
 		}
 		public bool WriteToStreamWithFormat(System.IO.Stream stream, VelneNo.Editor.FileFormat format)
 		{
@@ -1456,13 +1455,13 @@ namespace VelneNo.Editor
 		{
 			if (this.editingEnabled)
 			{
-				this.markers.a(ref line);
+				this.markers.ResolveLine(ref line);
 				if (this.TryGetLine(line, ref text, ref styles, withStyles, false))
 				{
 					// Marker columns are limited by the original length, so earlier replacements
 					// cannot push a later start past the text actually present.
 					int length = text.Length;
-					this.markers.a(line, this.markerBuffer);
+					this.markers.FindIndex(line, this.markerBuffer);
 					// The buffer is walked from its last entry, so when the entries are in column
 					// order, replacing a later range does not shift earlier start columns.
 					for (int i = this.markerBuffer.Count - 1; i >= 0; i--)
@@ -1755,7 +1754,7 @@ namespace VelneNo.Editor
 				}
 				if (this.editingEnabled)
 				{
-					this.markers.a(ref point, false);
+					this.markers.ShiftPoint(ref point, false);
 				}
 				this.GetExpandedLine(point.Y, ref text, ref styles, withStyles, true);
 				result = point.Y;
@@ -1804,12 +1803,12 @@ namespace VelneNo.Editor
 			{
 				string text = string.Empty;
 				short[] styles = null;
-				this.GetExpandedLine(this.editingEnabled ? this.markers.d(point.Y) : point.Y, ref text, ref styles, false, false);
+				this.GetExpandedLine(this.editingEnabled ? this.markers.ResolveLineRaw(point.Y) : point.Y, ref text, ref styles, false, false);
 				point.X = ((VelneNo.Editor.IEditorSettings)this.buffer).a(text, point.X, roundUp);
 			}
 			if (this.editingEnabled)
 			{
-				this.markers.a(ref point, atMarkerEnd);
+				this.markers.ShiftPoint(ref point, atMarkerEnd);
 			}
 			return point;
 		}
@@ -1818,7 +1817,7 @@ namespace VelneNo.Editor
 			Point point = new Point(column, line);
 			if (this.editingEnabled)
 			{
-				this.markers.a(ref point);
+				this.markers.ResolvePoint(ref point);
 			}
 			if (point.X != 2147483647)
 			{
@@ -1840,7 +1839,7 @@ namespace VelneNo.Editor
 		protected internal bool IsAtLastLine()
 		{
 			// Outside column mode layout is never partial, so the view is always at its last line.
-			return !this.IsColumnMode() || this.lastFormattedLine >= this.buffer.Count - this.markers.c() - 1;
+			return !this.IsColumnMode() || this.lastFormattedLine >= this.buffer.Count - this.markers.ElementCount - 1;
 		}
 		protected internal void ScrollToCaret(bool refresh)
 		{
@@ -1857,14 +1856,14 @@ namespace VelneNo.Editor
 		{
 			if (this.editingEnabled)
 			{
-				this.markers.v3(rectangle);
+				this.markers.RemoveInRect(rectangle);
 			}
 		}
 		protected internal void ApplyEditAction(VelneNo.Syntax.EditAction action, int column, int line, int columnCount, int lineCount)
 		{
 			if (this.editingEnabled)
 			{
-				this.markers.v4(column, line, columnCount, lineCount);
+				this.markers.UpdatePositions(column, line, columnCount, lineCount);
 			}
 			this.TrackWidthChange(action, column, line, columnCount, lineCount);
 		}

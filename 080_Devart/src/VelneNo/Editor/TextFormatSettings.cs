@@ -24,7 +24,7 @@ namespace VelneNo.Editor
     private string hoverColor = Defaults.HighlightBackColor.Name;
     private string focusColor = Defaults.OkColor.Name;
     private StringAlignment textAlignment = StringFormat.GenericTypographic.Alignment;
-    private ci lineStyle = Defaults.DefaultMarkFlags;
+    private GutterOptions lineStyle = Defaults.DefaultMarkFlags;
     private int paddingX = Defaults.DigitLimit;
     private int paddingY = Defaults.CarriageReturnCode;
 
@@ -98,14 +98,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.kind;
-        return this.target.LineNumberWidth;
+        return this.target.LineNumberWidth();
       }
       set
       {
         this.kind = value;
         if (this.target == null)
           return;
-        this.target.LineNumberWidth = value;
+        this.target.LineNumberWidth(value);
       }
     }
 
@@ -119,17 +119,17 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.fillColor;
-        if (!(this.target.BackBrush is SolidBrush))
+        if (!(this.target.BackBrush() is SolidBrush))
           return string.Empty;
-        return VelneNo.Syntax.ColorText.ColorToText(((SolidBrush) this.target.BackBrush).Color);
+        return VelneNo.Syntax.ColorText.ColorToText(((SolidBrush) this.target.BackBrush()).Color);
       }
       set
       {
         // The field is always updated, even when the brush cannot take the colour.
         this.fillColor = value;
-        if (this.target == null || !(this.target.BackBrush is SolidBrush))
+        if (this.target == null || !(this.target.BackBrush() is SolidBrush))
           return;
-        ((SolidBrush) this.target.BackBrush).Color = VelneNo.Syntax.ColorText.ParseColor(value);
+        ((SolidBrush) this.target.BackBrush()).Color = VelneNo.Syntax.ColorText.ParseColor(value);
       }
     }
 
@@ -139,14 +139,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.borderColor;
-        return VelneNo.Syntax.ColorText.ColorToText(this.target.BorderPen.Color);
+        return VelneNo.Syntax.ColorText.ColorToText(this.target.BorderPen().Color);
       }
       set
       {
         this.borderColor = value;
         if (this.target == null)
           return;
-        this.target.BorderPen.Color = VelneNo.Syntax.ColorText.ParseColor(value);
+        this.target.BorderPen().Color = VelneNo.Syntax.ColorText.ParseColor(value);
       }
     }
 
@@ -156,14 +156,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.borderWidth;
-        return this.target.BorderPen.Width;
+        return this.target.BorderPen().Width;
       }
       set
       {
         this.borderWidth = value;
         if (this.target == null)
           return;
-        this.target.BorderPen.Width = value;
+        this.target.BorderPen().Width = value;
       }
     }
 
@@ -173,14 +173,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.showBorder;
-        return this.target.ShowLineNumbers;
+        return this.target.ShowLineNumbers();
       }
       set
       {
         this.showBorder = value;
         if (this.target == null)
           return;
-        this.target.ShowLineNumbers = value;
+        this.target.ShowLineNumbers(value);
       }
     }
 
@@ -190,14 +190,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.marginLeft;
-        return this.target.LineNumberStart;
+        return this.target.LineNumberStart();
       }
       set
       {
         this.marginLeft = value;
         if (this.target == null)
           return;
-        this.target.LineNumberStart = value;
+        this.target.LineNumberStart(value);
       }
     }
 
@@ -207,14 +207,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.marginTop;
-        return this.target.LeftPadding;
+        return this.target.LeftPadding();
       }
       set
       {
         this.marginTop = value;
         if (this.target == null)
           return;
-        this.target.LeftPadding = value;
+        this.target.LeftPadding(value);
       }
     }
 
@@ -224,14 +224,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.marginRight;
-        return this.target.RightPadding;
+        return this.target.RightPadding();
       }
       set
       {
         this.marginRight = value;
         if (this.target == null)
           return;
-        this.target.RightPadding = value;
+        this.target.RightPadding(value);
       }
     }
 
@@ -241,14 +241,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.headerColor;
-        return VelneNo.Syntax.ColorText.ColorToText(this.target.FoldLineColor);
+        return VelneNo.Syntax.ColorText.ColorToText(this.target.FoldLineColor());
       }
       set
       {
         this.headerColor = value;
         if (this.target == null)
           return;
-        this.target.FoldLineColor = VelneNo.Syntax.ColorText.ParseColor(value);
+        this.target.FoldLineColor(VelneNo.Syntax.ColorText.ParseColor(value));
       }
     }
 
@@ -258,14 +258,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.selectedColor;
-        return VelneNo.Syntax.ColorText.ColorToText(this.target.FoldBackColor);
+        return VelneNo.Syntax.ColorText.ColorToText(this.target.FoldBackColor());
       }
       set
       {
         this.selectedColor = value;
         if (this.target == null)
           return;
-        this.target.FoldBackColor = VelneNo.Syntax.ColorText.ParseColor(value);
+        this.target.FoldBackColor(VelneNo.Syntax.ColorText.ParseColor(value));
       }
     }
 
@@ -275,31 +275,31 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.textAlignment;
-        return this.target.NumberAlignment;
+        return this.target.NumberAlignment();
       }
       set
       {
         this.textAlignment = value;
         if (this.target == null)
           return;
-        this.target.NumberAlignment = value;
+        this.target.NumberAlignment(value);
       }
     }
 
-    public ci LineStyle
+    public GutterOptions LineStyle
     {
       get
       {
         if (this.target == null)
           return this.lineStyle;
-        return this.target.Options;
+        return this.target.Options();
       }
       set
       {
         this.lineStyle = value;
         if (this.target == null)
           return;
-        this.target.Options = value;
+        this.target.Options(value);
       }
     }
 
@@ -309,14 +309,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.paddingX;
-        return this.target.FallbackImageIndex;
+        return this.target.FallbackImageIndex();
       }
       set
       {
         this.paddingX = value;
         if (this.target == null)
           return;
-        this.target.FallbackImageIndex = value;
+        this.target.FallbackImageIndex(value);
       }
     }
 
@@ -326,14 +326,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.paddingY;
-        return this.target.CurrentImageIndex;
+        return this.target.CurrentImageIndex();
       }
       set
       {
         this.paddingY = value;
         if (this.target == null)
           return;
-        this.target.CurrentImageIndex = value;
+        this.target.CurrentImageIndex(value);
       }
     }
 
@@ -343,14 +343,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.bold;
-        return this.target.InvalidateOnChange;
+        return this.target.InvalidateOnChange();
       }
       set
       {
         this.bold = value;
         if (this.target == null)
           return;
-        this.target.InvalidateOnChange = value;
+        this.target.InvalidateOnChange(value);
       }
     }
 
@@ -360,14 +360,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.isActive;
-        return this.target.AutoUpdate;
+        return this.target.AutoUpdate();
       }
       set
       {
         this.isActive = value;
         if (this.target == null)
           return;
-        this.target.AutoUpdate = value;
+        this.target.AutoUpdate(value);
       }
     }
 
@@ -377,14 +377,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.hoverColor;
-        return VelneNo.Syntax.ColorText.ColorToText(this.target.LineNumberColor);
+        return VelneNo.Syntax.ColorText.ColorToText(this.target.LineNumberColor());
       }
       set
       {
         this.hoverColor = value;
         if (this.target == null)
           return;
-        this.target.LineNumberColor = VelneNo.Syntax.ColorText.ParseColor(value);
+        this.target.LineNumberColor(VelneNo.Syntax.ColorText.ParseColor(value));
       }
     }
 
@@ -394,14 +394,14 @@ namespace VelneNo.Editor
       {
         if (this.target == null)
           return this.focusColor;
-        return VelneNo.Syntax.ColorText.ColorToText(this.target.ActiveLineNumberColor);
+        return VelneNo.Syntax.ColorText.ColorToText(this.target.ActiveLineNumberColor());
       }
       set
       {
         this.focusColor = value;
         if (this.target == null)
           return;
-        this.target.ActiveLineNumberColor = VelneNo.Syntax.ColorText.ParseColor(value);
+        this.target.ActiveLineNumberColor(VelneNo.Syntax.ColorText.ParseColor(value));
       }
     }
   }

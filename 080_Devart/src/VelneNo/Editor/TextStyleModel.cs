@@ -7,7 +7,7 @@ namespace VelneNo.Editor
 	/// <summary>
 	/// Text style of an editor.
 	/// </summary>
-	internal class TextStyleModel : TextStyleBase, ITextStyle
+	internal partial class TextStyleModel : TextStyleBase, ITextStyle
 	{
 		#region Substance
 		// Newly created instances belong to an editor

@@ -64,9 +64,9 @@ internal class WordListOptions
       {
         // Each call builds a new array from the dialog's list; items that are not strings throw on
         // the cast.
-        string[] result = new string[dialog.KeywordItems.Count];
-        for (int i = 0; i < dialog.KeywordItems.Count; i++)
-          result[i] = (string)dialog.KeywordItems[i];
+        string[] result = new string[dialog.TextItems.Count];
+        for (int i = 0; i < dialog.TextItems.Count; i++)
+          result[i] = (string)dialog.TextItems[i];
         return result;
       }
       return keywords;
@@ -78,9 +78,9 @@ internal class WordListOptions
       {
         // The list is cleared before refilling, so repeated assignment does not build up
         // duplicates. A null value throws in the loop.
-        dialog.KeywordItems.Clear();
+        dialog.TextItems.Clear();
         foreach (string s in value)
-          dialog.KeywordItems.Add(s);
+          dialog.TextItems.Add(s);
       }
     }
   }
@@ -91,9 +91,9 @@ internal class WordListOptions
     {
       if (dialog != null)
       {
-        string[] result = new string[dialog.DelimiterItems.Count];
-        for (int i = 0; i < dialog.DelimiterItems.Count; i++)
-          result[i] = (string)dialog.DelimiterItems[i];
+        string[] result = new string[dialog.MenuItems.Count];
+        for (int i = 0; i < dialog.MenuItems.Count; i++)
+          result[i] = (string)dialog.MenuItems[i];
         return result;
       }
       return delimiters;
@@ -103,9 +103,9 @@ internal class WordListOptions
       delimiters = value;
       if (dialog != null)
       {
-        dialog.DelimiterItems.Clear();
+        dialog.MenuItems.Clear();
         foreach (string s in value)
-          dialog.DelimiterItems.Add(s);
+          dialog.MenuItems.Add(s);
       }
     }
   }
@@ -118,13 +118,13 @@ internal class WordListOptions
         return settings;
       // The field is written on every set, so it still holds the last value if the dialog is
       // detached.
-      return dialog.LineEnding;
+      return dialog.Flags;
     }
     set
     {
       settings = value;
       if (dialog != null)
-        dialog.LineEnding = value;
+        dialog.Flags = value;
     }
   }
 } // class WordListOptions

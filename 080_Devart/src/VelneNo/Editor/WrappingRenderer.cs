@@ -46,11 +46,11 @@ namespace VelneNo.Editor
 			foreach (string str in Line.a(A_0))
 			{
 				pa = new short[str.Length];
-				if (A_2 && Definition() != null)
+				if (A_2 && Definition != null)
 				{
 					// The state returned for one line is passed into the next, so a construct
 					// spanning lines keeps its coloring.
-					A_1 = Definition().b0(A_1, num, str, ref pa);
+					A_1 = Definition.b0(A_1, num, str, ref pa);
 				}
 				num = num + 1;
 				AppendSegment(str, pa);
@@ -101,9 +101,9 @@ namespace VelneNo.Editor
 		/// </summary>
 		protected internal bool Colorize(int A_0, FontStyle A_1, ref string A_2, ref short[] A_3)
 		{
-			if (Definition() is SyntaxHighlighter) ((SyntaxHighlighter)Definition()).Colorize(A_0, A_1, ref A_2, ref A_3);
+			if (Definition is SyntaxHighlighter) ((SyntaxHighlighter)Definition).Colorize(A_0, A_1, ref A_2, ref A_3);
 			else A_3 = new short[A_2.Length];
-			return Definition() is SyntaxHighlighter;
+			return Definition is SyntaxHighlighter;
 		}
 		
 		public VelneNo.Syntax.IItemCollection Source()
@@ -123,15 +123,15 @@ namespace VelneNo.Editor
 				source = A_0;
 				if (source != null && source.IsEditable())
 				{
-					if (Definition() != null)
+					if (Definition != null)
 					{
 						return;
 					}
-					uv(highlighter);
+					Definition = highlighter;
 				}
 				else
 				{
-					if (Definition() == highlighter) uv(null);
+					if (Definition == highlighter) Definition = null;
 				}
 			}
 		}

@@ -35,7 +35,7 @@ namespace VelneNo.Syntax
 			// CreateRules is virtual and called from the constructor, so a derived override runs
 			// before the derived constructor body.
 			this.ruleSet = this.CreateRules();
-			VelneNo.Common.m.a();
+			VelneNo.Common.CommonInitializer.Initialize();
 		}
 
 		#region 'Dispose method'
@@ -95,15 +95,15 @@ namespace VelneNo.Syntax
 			return this.updateCount;
 		}
 
-		public void AddStateChanged(IChangeListener listener)
+		public void AddStateChanged(VelneNo.Editor.IChangeListener listener)
 		{
 			// Removal works because delegates to the same method and target compare equal.
-			this.stateChanged += new EventHandler(listener.adu);
+			this.stateChanged += new EventHandler(listener.OnDocumentChanged);
 		}
 
-		public void RemoveStateChanged(IChangeListener listener)
+		public void RemoveStateChanged(VelneNo.Editor.IChangeListener listener)
 		{
-			this.stateChanged -= new EventHandler(listener.adu);
+			this.stateChanged -= new EventHandler(listener.OnDocumentChanged);
 		}
 
 		public void OnStateChanged()

@@ -10,7 +10,7 @@ namespace VelneNo.Syntax
 	/// Base item list whose per-item accessors return empty defaults. Serialization works only when
 	/// a subclass supplies GetItemType.
 	/// </summary>
-	internal class ItemCollection: ArrayList, IItemCollection
+	internal partial class ItemCollection: ArrayList, IItemCollection
 	{
 		/// <summary>
 		/// -1 means no selection.

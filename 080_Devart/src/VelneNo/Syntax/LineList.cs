@@ -5,7 +5,7 @@ using System.Text;
 
 namespace VelneNo.Syntax
 {
-	internal class LineList : ArrayList, ISearchTarget, ICollection, IEnumerable, ICaretTracker, IEditorDocument
+	internal partial class LineList : ArrayList, ISearchTarget, ICollection, IEnumerable, ICaretTracker, IEditorDocument
 	{
 		private string newLine = "\r\n";
 

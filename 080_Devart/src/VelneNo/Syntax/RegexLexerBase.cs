@@ -599,10 +599,10 @@ namespace VelneNo.Syntax
 			{
 				switch(kind)
 				{
-					case cb.b:
-					case cb.c:
-					case cb.d:
-					case cb.g:
+					case VelneNo.Syntax.cb.b:
+					case VelneNo.Syntax.cb.c:
+					case VelneNo.Syntax.cb.d:
+					case VelneNo.Syntax.cb.g:
 					{
 						Point origin = point;
 						HighlightRun run;
@@ -619,7 +619,7 @@ namespace VelneNo.Syntax
 
 							Point endPoint = new Point(-1, -1);
 							string name = string.Empty;
-							if(kind == cb.d)
+							if(kind == VelneNo.Syntax.cb.d)
 							{
 								int start, length;
 								object selection = this.GetFormatter().GetSelectionRange(text, run, ref name, ref point, ref endPoint, out start, out length, out flags);
@@ -638,7 +638,7 @@ namespace VelneNo.Syntax
 							{
 								object info;
 
-								if (kind == cb.g)
+								if (kind == VelneNo.Syntax.cb.g)
 									info = this.GetFormatter().GetTooltipInfo(text, run, ref name, ref point, ref endPoint, out flags);
 								else
 									info = this.GetFormatter().GetHoverInfo(text, run, ref name, ref point, ref endPoint, out flags);
@@ -680,7 +680,7 @@ namespace VelneNo.Syntax
 										// gets a partial-match index, or -1, when no unique match
 										// is found.
 										if (selected >= 0 || this.FindItemIndex(name, list, out found))
-											if (kind == cb.b)
+											if (kind == VelneNo.Syntax.cb.b)
 												if (selected >= 0 || !point.Equals(origin))
 													state.index = selected >= 0 ? selected : found;
 
@@ -697,7 +697,7 @@ namespace VelneNo.Syntax
 						}
 						break;
 					}
-					case cb.e:
+					case VelneNo.Syntax.cb.e:
 					{
 						HighlightRun target;
 						if(state.isActive)
@@ -721,7 +721,7 @@ namespace VelneNo.Syntax
 						}
 						break;
 					}
-					case cb.f:
+					case VelneNo.Syntax.cb.f:
 					{
 						state.anchor = this.GetRootNode();
 						break;

@@ -3,33 +3,21 @@ using System;
 namespace Devart.Shell.Common
 {
   /// <summary>A match found in a search target: where it is and the text of its line.</summary>
-  public class SearchResult : ISearchResult
+  public class SearchResult : Devart.Shell.Common.Text.TextAddress, ISearchResult
   {
     private readonly ISearchable target;
-    private readonly string moniker;
-    private readonly TextSpan textSpan;
 
+    /// <summary>A match in the target's text: a text address of the target's moniker and the match's span (offsets are not known here).</summary>
     public SearchResult(ISearchable target, TextSpan textSpan, string matchTextLine)
+      : base(target != null ? target.Moniker : null, textSpan, 0, 0)
     {
       this.target = target;
-      this.textSpan = textSpan;
       MatchTextLine = matchTextLine;
       if (target != null)
       {
-        moniker = target.Moniker;
         DocumentView = target.DocumentView;
         EditorFactoryId = target.EditorFactoryId;
       }
-    }
-
-    public string Moniker
-    {
-      get { return moniker; }
-    }
-
-    public TextSpan TextSpan
-    {
-      get { return textSpan; }
     }
 
     public ISearchable Target

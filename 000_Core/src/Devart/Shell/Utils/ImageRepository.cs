@@ -50,6 +50,11 @@ namespace Devart.Shell.Utils
       get { return imageList; }
     }
 
+    public ImageList Images
+    {
+      get { return imageList; }
+    }
+
     public Size ImageSize
     {
       get { return imageSize; }

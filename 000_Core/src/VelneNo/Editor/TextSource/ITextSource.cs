@@ -8,13 +8,13 @@ namespace VelneNo.Editor.TextSource
   /// bookmarks, update nesting, notify state and the edits that show it. SourceEditor
   /// implements it over its own members.
   /// </summary>
-  internal interface ITextSource : IUndo, ITextNotify
+  internal interface ITextSource : IUndo, ITextNotify, INavigate, IEdit
   {
     ITextStrings Lines { get; }
 
     IBookMarks BookMarks { get; }
 
-    Point Position { get; set; }
+    ILineStyles LineStyles { get; }
 
     int UpdateCount { get; }
 

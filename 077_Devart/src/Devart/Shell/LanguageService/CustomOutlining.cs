@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using VelneNo.Editor;
 using VelneNo.Editor.TextSource;
 using VelneNo.Syntax;
-using VelneNo.Text;
 using VelneNo.Common;
 
 namespace Devart.Shell.LanguageService

@@ -41,7 +41,7 @@ namespace Devart.Shell.UI
             LocalizeComponent();
             // When the shell turns the indent size option off, the indent size label and field are
             // hidden, though the value is still read and saved.
-            if (!ServiceManager.GetService<IShell>().InitParameters.Settings.IndentSizeOption)
+            if (!ServiceManager.GetService<IShell>().InitParameters.Features.IndentSizeOption)
             {
                 lbIndentSize.Visible = edIndentSize.Visible = false;
             }

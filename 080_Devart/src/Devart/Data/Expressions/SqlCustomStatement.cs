@@ -2,7 +2,7 @@ namespace Devart.Data.Expressions {
 /// <summary>
 /// Node that carries raw statement text together with an opaque tag.
 /// </summary>
-internal sealed class SqlCustomStatement: SqlNode
+internal sealed partial class SqlCustomStatement: SqlNode
 {
   private string _text;
   private object _tag;
@@ -38,7 +38,7 @@ internal sealed class SqlCustomStatement: SqlNode
 /// <summary>
 /// Wraps another statement node under the InformationSchema node type.
 /// </summary>
-internal sealed class SqlInformationSchemaStatement : SqlNode {
+internal sealed partial class SqlInformationSchemaStatement : SqlNode {
   private SqlNode _statement;
 
   internal SqlInformationSchemaStatement(SqlNode statement) :

@@ -134,7 +134,7 @@ namespace Devart.Data.Rest
 						{
 							text = s;
 						}
-						throw new RestResponseException(text, ex, result.StatusCode, token);
+						throw new RestResponseException(text, ex, result.StatusCode, token as Newtonsoft.Json.Linq.JObject);
 					}
 					if (result.ContentType != null && (result.ContentType.Contains("html") || result.ContentType.Contains("text/plain")))
 					{

@@ -89,7 +89,7 @@ namespace Devart.Data.SQLite
         // Positional parameters $1..$n in column order, so SetParameterValue indexes match
         // Columns.
         sql.Append("$" + (i + 1).ToString());
-        insertCommand.GetParameters().Add("$" + (i + 1), Columns[i].DataType);
+        insertCommand.GetParameters().AddParameter("$" + (i + 1), Columns[i].DataType);
       }
       sql.Append(")");
       insertCommand.CommandText = sql.ToString();

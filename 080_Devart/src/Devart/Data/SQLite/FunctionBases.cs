@@ -17,7 +17,7 @@ namespace Devart.Data.SQLite
 		{
 		}
 
-		protected sealed override object Invoke(object[] args, SQLiteConnection connection)
+		protected sealed override object ConvertValue(object[] args, SQLiteConnection connection)
 		{
 			return Evaluate((T1)args[0], (T2)args[1], connection);
 		}
@@ -35,7 +35,7 @@ namespace Devart.Data.SQLite
 		{
 		}
 
-		protected sealed override object Invoke(object[] args, SQLiteConnection connection)
+		protected sealed override object ConvertValue(object[] args, SQLiteConnection connection)
 		{
 			return Evaluate((T1)args[0], (T2)args[1], (T3)args[2], connection);
 		}
@@ -53,7 +53,7 @@ namespace Devart.Data.SQLite
 		{
 		}
 
-		protected sealed override object Invoke(object[] args, SQLiteConnection connection)
+		protected sealed override object ConvertValue(object[] args, SQLiteConnection connection)
 		{
 			return Evaluate((T1)args[0], (T2)args[1], (T3)args[2], (T4)args[3], (T5)args[4], (T6)args[5], connection);
 		}
@@ -71,7 +71,7 @@ namespace Devart.Data.SQLite
 		{
 		}
 
-		protected sealed override object Invoke(object[] args, SQLiteConnection connection)
+		protected sealed override object ConvertValue(object[] args, SQLiteConnection connection)
 		{
 			return Evaluate((T1)args[0], (T2)args[1], (T3)args[2], (T4)args[3], (T5)args[4], (T6)args[5], (T7)args[6], connection);
 		}
@@ -89,7 +89,7 @@ namespace Devart.Data.SQLite
 		{
 		}
 
-		protected sealed override object Invoke(object[] args, SQLiteConnection connection)
+		protected sealed override object ConvertValue(object[] args, SQLiteConnection connection)
 		{
 			return Evaluate(connection);
 		}

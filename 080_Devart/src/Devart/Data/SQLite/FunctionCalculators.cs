@@ -16,7 +16,7 @@ namespace Devart.Data.SQLite
     /// <summary>
     /// Sealed so derived functions implement only the typed Evaluate.
     /// </summary>
-    protected sealed override object InvokeBoxed(object[] args, SQLiteConnection connection)
+    protected sealed override object ConvertValue(object[] args, SQLiteConnection connection)
     {
       return Evaluate((T0)args[0], (T1)args[1], (T2)args[2], (T3)args[3], connection);
     }
@@ -29,7 +29,7 @@ namespace Devart.Data.SQLite
     public SqlFunction5() : base(5) { }
     public SqlFunction5(string name) : base(name, 5) { }
 
-    protected sealed override object InvokeBoxed(object[] args, SQLiteConnection connection)
+    protected sealed override object ConvertValue(object[] args, SQLiteConnection connection)
     {
       return Evaluate((T0)args[0], (T1)args[1], (T2)args[2], (T3)args[3], (T4)args[4], connection);
     }
@@ -42,7 +42,7 @@ namespace Devart.Data.SQLite
     public SqlFunction8() : base(8) { }
     public SqlFunction8(string name) : base(name, 8) { }
 
-    protected sealed override object InvokeBoxed(object[] args, SQLiteConnection connection)
+    protected sealed override object ConvertValue(object[] args, SQLiteConnection connection)
     {
       return Evaluate((T0)args[0], (T1)args[1], (T2)args[2], (T3)args[3], (T4)args[4], (T5)args[5], (T6)args[6], (T7)args[7], connection);
     }

@@ -74,7 +74,7 @@ namespace Devart.Data.SQLite
     private void ExecScalarFunc(nint context, int argCount, nint args)
     {
       if (this.func is ScalarFunction)
-        (this.func as ScalarFunction).OnInvoke(this.db, context, argCount, args);
+        (this.func as ScalarFunction).BindValue(this.db, context, argCount, args);
     }
 
     private void StepFunc(nint context, int argCount, nint args)

@@ -361,11 +361,11 @@ namespace Devart.Data.SQLite
       // Scalar functions get only a per-row callback. Aggregates get step and final callbacks.
       // Collations are registered by name only, without an argument count.
       if (aFunction is ScalarFunction)
-        sqlite.GetEngine().RegisterFunction(aFunction.GetName(), aFunction.GetArgumentCount(), funcImpl.RowCallback(), null, null);
+        sqlite.GetEngine().RegisterFunction(aFunction.GetName(), aFunction.GetArgumentCount(), funcImpl.RowCallback, null, null);
       else if (aFunction is SQLiteFunctionBase)
-          sqlite.GetEngine().RegisterFunction(aFunction.GetName(), aFunction.GetArgumentCount(), null, funcImpl.StepCallback(), funcImpl.FinalCallback());
+          sqlite.GetEngine().RegisterFunction(aFunction.GetName(), aFunction.GetArgumentCount(), null, funcImpl.StepCallback, funcImpl.FinalCallback);
       else if (aFunction is CollationFunction)
-          sqlite.GetEngine().RegisterFunction(aFunction.GetName(), funcImpl.ValueCallback(), funcImpl.AggregateCallback());
+          sqlite.GetEngine().RegisterFunction(aFunction.GetName(), funcImpl.ValueCallback, funcImpl.AggregateCallback);
       // The key is the name, a spaced colon and the argument count, e.g. "POWER : 2". Lookups
       // ignore case, so "power : 2" matches the same entry.
       string lFunc = aFunction.GetName() + " : " + aFunction.GetArgumentCount().ToString();

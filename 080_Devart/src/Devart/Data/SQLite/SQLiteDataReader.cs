@@ -898,7 +898,7 @@ namespace Devart.Data.SQLite
     public override string GetString(int i)
     {
       CheckFieldIndex(i, "GetString");
-      return queryResult.CurrentStatement.GetText(i);
+      return queryResult.CurrentStatement.GetString(i);
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ namespace Devart.Data.SQLite
     using System.IO;
 
     [LocalizedDescription("DbScript_Description"), Designer("Devart.Data.SQLite.Design.SQLiteScriptDesigner, Devart.Data.SQLite.Design")]
-    internal class SQLiteScript : Devart.Common.ScriptExecutor
+    internal partial class SQLiteScript : Devart.Common.ScriptExecutor
     {
         public SQLiteScript() : this((string) null, null)
         {

@@ -446,11 +446,11 @@ namespace Devart.Data.SQLite
 			return result;
 		}
 
-		internal static bool IsNullColumn(ColumnDefinition column)
+		internal static bool IsNullColumn(SQLiteColumnDefinition column)
 		{
 			// True only when the flags equal Null exactly, not when Null is combined with other
 			// flags.
-			if (column.GetFlags() == ColumnFlags.Null)
+			if (column.DataType == SQLiteType.Null)
 				return true;
 			return false;
 		}

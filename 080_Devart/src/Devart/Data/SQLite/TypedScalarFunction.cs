@@ -17,7 +17,7 @@ namespace Devart.Data.SQLite
     {
     }
 
-    protected sealed override object Evaluate(object[] args, SQLiteConnection connection)
+    protected sealed override object ConvertValue(object[] args, SQLiteConnection connection)
     {
       // A NULL argument arrives as null, so TArg must accept null or the cast throws.
       return (object) this.InvokeTyped((TArg) args[0], connection);

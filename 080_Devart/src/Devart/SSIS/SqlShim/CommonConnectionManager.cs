@@ -104,26 +104,26 @@ namespace Devart.SSIS.SqlShim
 		{
 			// Non-short-circuit OR; both operands are plain values, so the result matches ||.
 			if (license == null | refresh)
-				license = LicenseChecker.a(Helper);
+				license = LicenseChecker.Load(Helper);
 			return license;
 		}
 
 		internal void EnsureProductActivated()
 		{
 			license = GetProductLicense(refresh: false);
-			license.l();
+			license.GetStatusMessage();
 			// Activated, Trial and Expired states are allowed to connect; every other state
 			// throws.
-			switch (license.d())
+			switch (license.GetState())
 			{
 				case ProductState.NotInstalled:
 					throw new System.InvalidOperationException(string.Format("Devart SSIS Data Flow Components for {0} is not installed.", Helper.GetConnectionLabel()));
 				case ProductState.TrialExpired:
 					throw new System.InvalidOperationException(string.Format("Devart SSIS Data Flow Components for {0} trial was expired.", Helper.GetConnectionLabel()));
 				case ProductState.Incompatible:
-					throw new System.InvalidOperationException(string.Format("Devart SSIS Data Flow Componentsfor {0} subscription was expired. You can use Devart SSIS versions released before {1}.", Helper.GetConnectionLabel(), license.k().Value.Date.ToShortDateString()));
+					throw new System.InvalidOperationException(string.Format("Devart SSIS Data Flow Componentsfor {0} subscription was expired. You can use Devart SSIS versions released before {1}.", Helper.GetConnectionLabel(), license.GetExpirationDate().Value.Date.ToShortDateString()));
 				default:
-					throw new System.InvalidOperationException(string.Format("Unexpected state '{0}' of product 'Devart SSIS Data Flow Components for {1}'.", license.d(), Helper.GetConnectionLabel()));
+					throw new System.InvalidOperationException(string.Format("Unexpected state '{0}' of product 'Devart SSIS Data Flow Components for {1}'.", license.GetState(), Helper.GetConnectionLabel()));
 				case ProductState.Activated:
 				case ProductState.Trial:
 				case ProductState.Expired:

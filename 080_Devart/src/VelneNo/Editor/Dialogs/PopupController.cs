@@ -11,7 +11,7 @@ namespace VelneNo.Editor.Dialogs;
 /// The dialog, its settings and its owner are static, so every controller and every editor share
 /// one dialog and one history.
 /// </summary>
-internal class PopupController : b
+internal partial class PopupController : b
 {
 	private static o dialog = null;
 

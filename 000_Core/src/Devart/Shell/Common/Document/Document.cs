@@ -193,6 +193,9 @@ namespace Devart.Shell.Common.Document
         throw new ArgumentNullException("view");
       if (this.views.Find(view.Name) == null)
         this.views.Add(view);
+      DocumentView documentView = view as DocumentView;
+      if (documentView != null && documentView.Document == null)
+        documentView.Document = this;
     }
 
     /// <summary>

@@ -18,6 +18,7 @@ namespace Devart.Shell.Common.Document
     private readonly bool showInSelector;
     private bool visible;
     private IDocumentViewControl control;
+    private IDocument document;
 
     public DocumentView(string name, string caption, string uiContext, string shortcutContext, int imageId)
       : this(name, caption, null, uiContext, shortcutContext, imageId, true)
@@ -99,6 +100,13 @@ namespace Devart.Shell.Common.Document
     {
       get { return this.control; }
       set { this.control = value; }
+    }
+
+    /// <summary>The document the view belongs to; the document sets it when it registers the view.</summary>
+    public IDocument Document
+    {
+      get { return this.document; }
+      set { this.document = value; }
     }
 
     public event EventHandler VisibleChanged;

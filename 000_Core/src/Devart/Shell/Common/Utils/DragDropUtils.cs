@@ -10,12 +10,14 @@ namespace Devart.Shell.Common.Utils
   /// </summary>
   public static class DragDropUtils
   {
-    /// <summary>Sets the Copy effect for a drag of files, else None.</summary>
-    public static void CheckFileDrag(DragEventArgs e)
+    /// <summary>Sets the Copy effect for a drag of files, else None; answers whether the drag holds files (the editor handles other drags itself).</summary>
+    public static bool CheckFileDrag(DragEventArgs e)
     {
       if (e == null)
         throw new ArgumentNullException("e");
-      e.Effect = IsFileDrag(e.Data) && (e.AllowedEffect & DragDropEffects.Copy) != 0 ? DragDropEffects.Copy : DragDropEffects.None;
+      bool fileDrag = IsFileDrag(e.Data);
+      e.Effect = fileDrag && (e.AllowedEffect & DragDropEffects.Copy) != 0 ? DragDropEffects.Copy : DragDropEffects.None;
+      return fileDrag;
     }
 
     /// <summary>True when the data holds files from the file manager.</summary>
@@ -24,17 +26,17 @@ namespace Devart.Shell.Common.Utils
       return data != null && data.GetDataPresent(DataFormats.FileDrop);
     }
 
-    /// <summary>Opens each dropped file (a project, else in its editor); a file that fails is reported and the rest still open.</summary>
-    public static void DragDropFile(DragEventArgs e)
+    /// <summary>Opens each dropped file (a project, else in its editor); a file that fails is reported and the rest still open. Answers whether the drop held files.</summary>
+    public static bool DragDropFile(DragEventArgs e)
     {
       if (e == null)
         throw new ArgumentNullException("e");
       string[] files = IsFileDrag(e.Data) ? e.Data.GetData(DataFormats.FileDrop) as string[] : null;
       if (files == null || files.Length == 0)
-        return;
+        return false;
       IUIShell shell = ServiceManager.UIShell;
       if (shell == null)
-        return;
+        return true;
       foreach (string file in files)
       {
         try
@@ -46,6 +48,7 @@ namespace Devart.Shell.Common.Utils
           ServiceManager.HandleException(typeof(DragDropUtils), ex);
         }
       }
+      return true;
     }
   }
 }

@@ -15,7 +15,7 @@ namespace Devart.Shell.UI.Scrolling
 	/// Feeds the editor's scroll bar with one annotation description per marker source; every
 	/// change ends in OnAnnotationsChanged, which also tells the SyntaxEdit itself.
 	/// </summary>
-	public class SyntaxEditScrollAnnotationManager : ScrollAnnotationManagerBase
+	internal class SyntaxEditScrollAnnotationManager : ScrollAnnotationManagerBase
 	{
 		private readonly SyntaxEdit _syntaxEdit;
 		private readonly IDisposable _optionServiceCreationSubscription;
@@ -157,7 +157,7 @@ namespace Devart.Shell.UI.Scrolling
 
 			// The cast through object allows a type test against EditorHost; text markers are
 			// reloaded only when the editor is hosted and has a parent editor.
-			if ((object)_syntaxEdit is EditorHost editorHost)
+			if ((object)_syntaxEdit is ICustomSyntaxEdit editorHost)
 			{
 				ITextEditor textEditor = editorHost.ParentEditor;
 

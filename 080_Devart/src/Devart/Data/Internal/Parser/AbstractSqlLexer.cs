@@ -271,7 +271,7 @@ namespace Devart.Data.Internal.Parser {
 		public TokenSpan GetToken(bool previous) {
 			SqlToken token = (previous ? PreviousToken : currentToken) as SqlToken;
 			if (token == null) return null;
-			return token.GetSpan();
+			return token.GetTokenRange();
 		}
 
 		public void SetSource(ICollection source) {
@@ -297,10 +297,10 @@ namespace Devart.Data.Internal.Parser {
 						if (keyword == null && column == 1) keyword = PathSeparatorChar.ToString();
 						break;
 					case 1:
-						keyword = CharTable.GetString(22);
+						keyword = CharTable.GetSignifier(22);
 						break;
 					case 2:
-						keyword = CharTable.GetString(17);
+						keyword = CharTable.GetSignifier(17);
 						break;
 				}
 				if (keyword != null && column >= keyword.Length && column <= line.Length &&
@@ -312,7 +312,7 @@ namespace Devart.Data.Internal.Parser {
 		}
 
 		public virtual string GetCommentPrefix() {
-			return CharTable.GetString(8);
+			return CharTable.GetSignifier(8);
 		}
 
 		public string GetTextBetween(TextPosition start, TextPosition end) {
@@ -375,19 +375,19 @@ namespace Devart.Data.Internal.Parser {
 			endOfLineHandler = new ParseCallback(ScanToEndOfLine);
 			parameterHandler = new ParseCallback(ScanParameterMarker);
 
-			RegisterHandler(0, CharTable.GetString(15).ToCharArray(), numberHandler);
+			RegisterHandler(0, CharTable.GetSignifier(15).ToCharArray(), numberHandler);
 			RegisterHandler(0, blanks, whitespaceHandler);
-			RegisterHandler(0, CharTable.GetString(8)[0], commentHandler);
-			if (CharTable.GetString(9) != null) RegisterHandler(0, CharTable.GetString(9)[0], commentHandler);
+			RegisterHandler(0, CharTable.GetSignifier(8)[0], commentHandler);
+			if (CharTable.GetSignifier(9) != null) RegisterHandler(0, CharTable.GetSignifier(9)[0], commentHandler);
 			RegisterHandler(1, lineCommentHandler);
-			RegisterHandler(0, CharTable.GetString(1)[0], prefixedNameHandler);
+			RegisterHandler(0, CharTable.GetSignifier(1)[0], prefixedNameHandler);
 			RegisterHandler(1, terminatorHandler);
-			RegisterHandler(0, CharTable.GetString(24).ToCharArray(), escapedNameHandler);
+			RegisterHandler(0, CharTable.GetSignifier(24).ToCharArray(), escapedNameHandler);
 			RegisterHandler(10, escapedStringRule);
 			RegisterHandler(11, escapedStringRule);
-			string brackets = CharTable.GetString(14);
+			string brackets = CharTable.GetSignifier(14);
 			if (brackets != null) RegisterHandler(0, brackets.ToCharArray(), bracketHandler);
-			RegisterHandler(0, CharTable.GetString(7)[0], stringHandler);
+			RegisterHandler(0, CharTable.GetSignifier(7)[0], stringHandler);
 			RegisterHandler(0, '"', doubleQuoteHandler);
 			RegisterHandler(2, quotedStringRule);
 			RegisterHandler(3, quotedStringRule);
@@ -395,7 +395,7 @@ namespace Devart.Data.Internal.Parser {
 			RegisterHandler(8, blanks, whitespaceHandler);
 			// Both parameter prefix characters share one handler, which decides between a
 			// parameter and an identifier.
-			RegisterHandler(0, (CharTable.GetString(16) + CharTable.GetString(25)).ToCharArray(), parameterHandler);
+			RegisterHandler(0, (CharTable.GetSignifier(16) + CharTable.GetSignifier(25)).ToCharArray(), parameterHandler);
 			RegisterHandler(0, identifierHandler);
 		}
 
@@ -423,7 +423,7 @@ namespace Devart.Data.Internal.Parser {
 			// new line is scanned from state 0.
 			if (state == 6) state = 0;
 			int result = base.ScanToken(state, line, text, ref position, ref length, ref tokenType);
-			tokenType = CharTable.MapTokenType(tokenType);
+			tokenType = CharTable.MapFromCanonical(tokenType);
 			return result;
 		}
 
@@ -440,7 +440,7 @@ namespace Devart.Data.Internal.Parser {
 			int matched = 0;
 			while (tokenEnd < length) {
 				char ch = currentLine[tokenEnd];
-				if (!CharTable.Contains(ch, new int[] { charClass })) break;
+				if (!CharTable.ContainsAnyFlag(ch, new int[] { charClass })) break;
 				if (ch == pattern[matched]) {
 					matched++;
 					if (matched == pattern.Length) {
@@ -457,7 +457,7 @@ namespace Devart.Data.Internal.Parser {
 		}
 
 		protected virtual int ClassifyToken(int tokenType) {
-			int flags = CharTable.GetTokenFlags(tokenType);
+			int flags = CharTable.GetFlags(tokenType);
 			if (flags == 0) return 1;
 			// Checks run from most to least specific: digit, then letter (unless excluded), then
 			// special. Number-type tokens count as special only at the start of a line.
@@ -500,7 +500,7 @@ namespace Devart.Data.Internal.Parser {
 				}
 				if (currentToken.TokenIndex == CharTable.GetEndTokenType()) return currentToken;
 			}
-			if (exhausted) return TokenConstants.EofToken;
+			if (exhausted) return BaseToken.EofToken;
 			IToken token = currentToken;
 			// The very first call fetches the first token, or in replay mode takes it from the
 			// buffer, so tokenBuffer[0] always matches tokenIndex 0.
@@ -517,7 +517,7 @@ namespace Devart.Data.Internal.Parser {
 				if (index < 0) return null;
 				token = tokenBuffer[index];
 			} else if (currentToken.TokenIndex == -1) {
-				token = TokenConstants.EofToken;
+				token = BaseToken.EofToken;
 			} else if (k > 1) {
 				for (int i = 1; i < k; i++) {
 					int index = tokenIndex + i;
@@ -582,17 +582,17 @@ namespace Devart.Data.Internal.Parser {
 			if (continued) {
 				// Input ended inside an open string or comment. The partial text is returned as
 				// one token ending at the end of the last line, typed from raw type 32.
-				return CreateToken(CharTable.MapTokenType(32), startLine, lineIndex - 1, startColumn, GetSourceLines().GetLine(lineIndex - 1).Length);
+				return CreateToken(CharTable.MapFromCanonical(32), startLine, lineIndex - 1, startColumn, GetSourceLines().GetLine(lineIndex - 1).Length);
 			}
-			return TokenConstants.EofToken;
+			return BaseToken.EofToken;
 		}
 
 		private SqlToken CreateToken(int tokenType, int startLine, int endLine, int startColumn, int endColumn) {
 			SqlToken token = new SqlToken(GetSourceLines(), tokenType, startLine, endLine, startColumn, endColumn);
 			// The absolute positions are read when the token is created, so the token must be
 			// built right after scanning, before lineOffset changes.
-			token.AbsoluteStart = AbsoluteTokenEnd;
-			token.AbsoluteEnd = AbsoluteCursor;
+			token.StartOffset = AbsoluteTokenEnd;
+			token.StopOffset = AbsoluteCursor;
 			return token;
 		}
 
@@ -625,7 +625,7 @@ namespace Devart.Data.Internal.Parser {
 		public void Consume() {
 			// The index does not move past the EOF token, so repeated Consume calls at the end
 			// stay put.
-			if (currentToken != TokenConstants.EofToken) tokenIndex++;
+			if (currentToken != BaseToken.EofToken) tokenIndex++;
 			if (tokenIndex < tokenBuffer.Count) {
 				currentToken = tokenBuffer[tokenIndex];
 				if (currentToken.TokenIndex == CharTable.GetEndTokenType() && pendingEof) {
@@ -732,7 +732,7 @@ namespace Devart.Data.Internal.Parser {
 
 		private void ClearState() {
 			escaped = false;
-			quoteChar = CharTable.GetString(24)[0];
+			quoteChar = CharTable.GetSignifier(24)[0];
 			replayMode = false;
 			skipTrivia = false;
 			currentToken = null;
@@ -943,12 +943,12 @@ namespace Devart.Data.Internal.Parser {
 
 		protected virtual int ScanIdentifierOrKeyword() {
 			if (!ScanDelimitedPattern(true)) return ScanIdentifier();
-			return CharTable.GetKeywordType(GetTokenText().ToLower(CultureInfo.InvariantCulture), 1);
+			return CharTable.GetTokenTypeOf(GetTokenText().ToLower(CultureInfo.InvariantCulture), 1);
 		}
 
 		protected virtual int ScanIdentifier() {
 			if (MatchesSequence(pattern)) return 17;
-			return CharTable.GetKeywordType(GetTokenText(), 14);
+			return CharTable.GetTokenTypeOf(GetTokenText(), 14);
 		}
 
 		private int ScanParameterMarker() {
@@ -957,7 +957,7 @@ namespace Devart.Data.Internal.Parser {
 			bool found = ScanDelimitedPattern(false);
 			// The first prefix character needs an identifier to follow, while the second must
 			// stand alone. In any other case the text is scanned as an identifier.
-			if ((found && currentLine[start] == CharTable.GetString(16)[0]) || (!found && currentLine[start] == CharTable.GetString(25)[0])) {
+			if ((found && currentLine[start] == CharTable.GetSignifier(16)[0]) || (!found && currentLine[start] == CharTable.GetSignifier(25)[0])) {
 				return 19;
 			}
 			tokenEnd = start;
@@ -976,7 +976,7 @@ namespace Devart.Data.Internal.Parser {
 		}
 
 		protected virtual bool IsCommentStart() {
-			return MatchesLiteral(CharTable.GetString(8));
+			return MatchesLiteral(CharTable.GetSignifier(8));
 		}
 
 		private int ScanLineComment() {
@@ -988,9 +988,9 @@ namespace Devart.Data.Internal.Parser {
 				SkipIdentifier();
 				int tokenType = 0;
 				string word = GetTokenText().ToUpper(CultureInfo.InvariantCulture);
-				if (CharTable.Contains(word, new int[] { 21 })) {
+				if (CharTable.MatchesAnySignifier(word, new int[] { 21 })) {
 					tokenType = 10;
-				} else if (CharTable.Contains(word, new int[] { 20 })) {
+				} else if (CharTable.MatchesAnySignifier(word, new int[] { 20 })) {
 					tokenType = 16;
 				}
 				if (tokenType != 0) {
@@ -1003,14 +1003,14 @@ namespace Devart.Data.Internal.Parser {
 		}
 
 		protected virtual int ScanPrefixedName() {
-			if (MatchesLiteral(CharTable.GetString(1))) return ScanUntilTerminator();
+			if (MatchesLiteral(CharTable.GetSignifier(1))) return ScanUntilTerminator();
 			return ScanIdentifier();
 		}
 
 		protected virtual int ScanUntilTerminator() {
 			bool found = false;
 			while (!found && tokenEnd < currentLine.Length) {
-				found = MatchesSequence(CharTable.GetString(0));
+				found = MatchesSequence(CharTable.GetSignifier(0));
 			}
 			// If no terminator is found, state 1 is kept so the block carries on to the next line.
 			if (!found) SetState(1);
@@ -1047,9 +1047,9 @@ namespace Devart.Data.Internal.Parser {
 				// An opening escape-quote character sets state 10, and any other opening character
 				// sets state 11. On later lines the state alone tells which closing character to
 				// expect.
-				state = quote == CharTable.GetString(24)[0] ? 10 : 11;
+				state = quote == CharTable.GetSignifier(24)[0] ? 10 : 11;
 			} else if (GetState() == 10) {
-				quote = CharTable.GetString(24)[0];
+				quote = CharTable.GetSignifier(24)[0];
 			} else {
 				quote = GetEscapeChar();
 			}
@@ -1064,9 +1064,9 @@ namespace Devart.Data.Internal.Parser {
 			int state = GetState();
 			if (GetState() == 0) {
 				quote = currentLine[tokenEnd++];
-				state = quote == CharTable.GetString(7)[0] ? 2 : 3;
+				state = quote == CharTable.GetSignifier(7)[0] ? 2 : 3;
 			} else if (GetState() == 2) {
-				quote = CharTable.GetString(7)[0];
+				quote = CharTable.GetSignifier(7)[0];
 			} else {
 				quote = '"';
 			}
@@ -1077,7 +1077,7 @@ namespace Devart.Data.Internal.Parser {
 			int result = escaped ? 30 : 3;
 			char quote;
 			int state = ReadQuoteEscape(out quote);
-			if (!ScanUntilChar(quote, CharTable.GetString(23)[0], true)) {
+			if (!ScanUntilChar(quote, CharTable.GetSignifier(23)[0], true)) {
 				SetState(state);
 			} else {
 				SetState(0);
@@ -1089,7 +1089,7 @@ namespace Devart.Data.Internal.Parser {
 		protected virtual int ScanBracketOrQuote() {
 			// A bracket directly followed by the escape quote starts an escaped string. The
 			// escaped flag makes the token type 30 instead of 3.
-			if (tokenEnd + 1 < currentLine.Length && currentLine[tokenEnd + 1] == CharTable.GetString(24)[0]) {
+			if (tokenEnd + 1 < currentLine.Length && currentLine[tokenEnd + 1] == CharTable.GetSignifier(24)[0]) {
 				escaped = true;
 				tokenEnd++;
 				return ScanEscapedString();
@@ -1170,7 +1170,7 @@ namespace Devart.Data.Internal.Parser {
 			result.Add(' ');
 			result.Add('\t');
 			foreach (char ch in chars) {
-				if (!CharTable.Contains(ch, new int[] { 7, 26 })) result.Add(ch);
+				if (!CharTable.ContainsAnyFlag(ch, new int[] { 7, 26 })) result.Add(ch);
 			}
 			return result;
 		}
@@ -1183,7 +1183,7 @@ namespace Devart.Data.Internal.Parser {
 			// recognised, and a token kind otherwise.
 			position = position + length;
 			if (tokenType < 0) return -1;
-			return CharTable.GetTokenKind(tokenType);
+			return CharTable.MapToCanonical(tokenType);
 		}
 
 		public IList<string> Lines {

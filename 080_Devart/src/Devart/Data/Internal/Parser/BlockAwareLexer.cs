@@ -54,7 +54,7 @@ namespace Devart.Data.Internal.Parser
 		}
 		static BlockAwareLexer()
 		{
-			CharTable = SqlTokenizer.Instance();
+			CharTable = SqlTokenizer.Instance;
 		}
 		public BlockAwareLexer()
 		{
@@ -65,7 +65,7 @@ namespace Devart.Data.Internal.Parser
 		{
 			if (kind == KindAnyName && currentToken != null)
 			{
-				int newKind = currentToken.bge();
+				int newKind = currentToken.TokenIndex;
 				// BinarySearch requires allowedKinds to be sorted. The generic name is kept unless
 				// the current token has a plain identifier kind that is not listed.
 				if (newKind != KindNone && (!CharTable.IsIdentifier(newKind) || (allowedKinds != null && allowedKinds.BinarySearch(newKind) >= 0) || CharTable.IsDigitChar(newKind)))
@@ -75,7 +75,7 @@ namespace Devart.Data.Internal.Parser
 			
 			return kind;
 		}
-		protected override bool IsContentToken(int kind)
+		protected override bool IsTokenAccepted(int kind)
 		{
 			return (kind != KindIdentifier && kind != KindWhitespace && kind != KindSystemVariable && kind != KindNewLine);
 		}

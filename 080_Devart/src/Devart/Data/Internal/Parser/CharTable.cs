@@ -12,7 +12,7 @@ namespace Devart.Data.Internal.Parser
   /// class table and the keyword tables set by a subclass. Most predicates throw
   /// NotSupportedException unless overridden.
   /// </summary>
-  internal abstract class CharTable
+  internal abstract partial class CharTable
   {
     protected const ushort LetterFlag = 256;
     protected const ushort DigitFlag = 512;

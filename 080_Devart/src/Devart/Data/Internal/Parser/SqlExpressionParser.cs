@@ -129,12 +129,12 @@ namespace Devart.Data.Internal.Parser
 
 			if (o is string)
 				s = (string)o;
-			else if (o is ISerializable)
+			else if (o is StringStack)
 			{
-				ISerializable arr = (ISerializable)o;
+				StringStack arr = (StringStack)o;
 				// An empty ISerializable leaves s and alias null.
-				s = arr.GetCount() > 0 ? arr.GetItem(0) : s;
-				alias = arr.GetCount() > 1 ? arr.GetItem(1) : alias;
+				s = arr.GetCount() > 0 ? arr[0] : s;
+				alias = arr.GetCount() > 1 ? arr[1] : alias;
 			}
 
 			switch (type)
@@ -215,7 +215,7 @@ namespace Devart.Data.Internal.Parser
 
 			// A bare "''" is two chars long, which IsQuoted rejects, so it is tested separately to
 			// still type it as Char.
-			SqlDataType type = ParserHelper.IsQuoted(s) || s == "''" ? SqlDataType.Char : SqlDataType.Unknown;
+			SqlDataType type = ParserHelper.IsQuoted(s) || s == "''" ? SqlDataType.String : SqlDataType.Unknown;
 			return new SqlConstant(ParserHelper.Unquote(s), type);
 		}
 

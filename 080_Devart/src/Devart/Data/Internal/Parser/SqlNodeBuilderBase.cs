@@ -3,7 +3,7 @@ namespace Devart.Data.Internal.Parser
 	/// <summary>
 	/// Holds only the raw text it was built from.
 	/// </summary>
-	internal class SqlNodeBuilderBase
+	internal partial class SqlNodeBuilderBase
 	{
 		public string Text;
 	}

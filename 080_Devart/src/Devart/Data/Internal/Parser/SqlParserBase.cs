@@ -100,14 +100,14 @@ namespace Devart.Data.Internal.Parser
 		/// <summary>
 		/// With no builder, func is not run and default(T) is returned.
 		/// </summary>
-		public T Evaluate<T>(INameMapper func, params object[] args)
+		public T Evaluate<T>(eMethodCallback func, params object[] args)
 		{
 			if (Builder != null)
 				return (T)Builder.Execute(func, args);
 			return default(T);
 		}
 
-		public void Execute(INameMapper func, params object[] args)
+		public void Execute(eMethodCallback func, params object[] args)
 		{
 			Evaluate<object>(func, args);
 		}

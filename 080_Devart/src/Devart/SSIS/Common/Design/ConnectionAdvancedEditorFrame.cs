@@ -45,7 +45,7 @@ namespace Devart.SSIS.Common.Design
 	  public ConnectionAdvancedEditorFrame(ComponentBase vendor)
 		 : this()
 	  {
-		 Check.a((object)vendor, "vendor");
+		 Check.ThrowIfNull((object)vendor, "vendor");
 		 this.vendor = vendor;
 	  }
 

@@ -131,7 +131,7 @@ namespace Devart.SSIS.Common.Design
         /// <param name="vendor"></param>
         public ConnectionControlBase(ComponentBase vendor)
         {
-            Check.NotNull(vendor, "vendor");
+            Check.ThrowIfNull(vendor, "vendor");
             Provider = vendor;
 
             InitializeComponent();
@@ -409,9 +409,9 @@ namespace Devart.SSIS.Common.Design
         /// <summary>
         /// Get current connection parameters
         /// </summary>
-        public DbConnectionStringBuilder ConnectionBuilder
+        public DbConnectionStringBuilder ConnectionBuilder()
         {
-            get { return _connStringBld; }
+            return _connStringBld;
         }
 
         public bool PersistSecurityInfo
@@ -428,7 +428,7 @@ namespace Devart.SSIS.Common.Design
 
         void btOAuthConnect_Click(object sender, EventArgs e)
         {
-            using (var form = new ConnectionStringDialog(Provider, ConnectionBuilder))
+            using (var form = new ConnectionStringDialog(Provider, ConnectionBuilder()))
             {
                 if (form.ShowDialog(ParentForm) == DialogResult.OK)
                 {                    

@@ -77,7 +77,7 @@ namespace Devart.SSIS.Common.Design
           container.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
           container.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
           container.Dock = System.Windows.Forms.DockStyle.Fill;
-          container.AddConnectionChanged(new ComponentEventHandler(OnTypeChanged));
+          container.ConnectionChanged += new ComponentEventHandler(OnTypeChanged);
 
           // The builder is seeded from the connection manager's string first, then the manager's
           // settings are applied on top, and only then does the control load them. Reordering
@@ -131,7 +131,7 @@ namespace Devart.SSIS.Common.Design
             testconnection.Open();
             m_connectionEditor.OnConnectionOpened(testconnection);
             if (checkconn)
-              MessageLog.Information("Successfully connected.");
+              MessageLog.ShowInfo("Successfully connected.");
           }
           catch (Exception ex)
           {
@@ -141,14 +141,14 @@ namespace Devart.SSIS.Common.Design
             {
               string message = "Connection properties are not properly initialized.";
               if (checkconn)
-                MessageLog.Error(message);
+                MessageLog.ShowError(message);
               else
                 throw new InvalidOperationException(message);
             }
             else
             {
               if (checkconn)
-                MessageLog.ErrorEx(ex);
+                MessageLog.ShowException(ex);
               else
                 throw;
             }
@@ -181,7 +181,7 @@ namespace Devart.SSIS.Common.Design
         {
           if (advdlg.ShowDialog(this.ParentForm) == DialogResult.OK)
           {
-            container.ConnectionBuilder().ConnectionString = advdlg.AdvancedProperty.ConnectionString;
+            container.ConnectionBuilder().ConnectionString = advdlg.ConnectionBuilder.ConnectionString;
             container.LoadSettings();
           }
         }
@@ -208,7 +208,7 @@ namespace Devart.SSIS.Common.Design
       }
       catch (Exception ex)
       {
-        MessageLog.ErrorEx(ex);
+        MessageLog.ShowException(ex);
         return false;
       }
       finally

@@ -20,8 +20,8 @@ namespace Devart.SSIS.Common.Design
 
 	  public static void SaveFormLayout(string name, Form form)
 	  {
-		 Check.a(name, "name");
-		 Check.a((object)form, "form");
+		 Check.ThrowIfNullOrEmpty(name, "name");
+		 Check.ThrowIfNull((object)form, "form");
 		 // CreateSubKey opens the key or creates it on first save. The four values are stored as
 		 // DWORDs.
 		 using (RegistryKey registryKey = Registry.CurrentUser.CreateSubKey(FormLayoutStore.RegistryPath + name))
@@ -57,8 +57,8 @@ namespace Devart.SSIS.Common.Design
 	  /// </summary>
 	  public static bool RestoreFormLayout(string name, Form form)
 	  {
-		 Check.a(name, "name");
-		 Check.a((object)form, "form");
+		 Check.ThrowIfNullOrEmpty(name, "name");
+		 Check.ThrowIfNull((object)form, "form");
 		 using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(FormLayoutStore.RegistryPath + name))
 		 {
 			if (registryKey != null)

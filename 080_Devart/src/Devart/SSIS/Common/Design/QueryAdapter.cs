@@ -14,13 +14,13 @@ namespace Devart.SSIS.Common.Design
 	/// The connection must create a Devart.Common.ProviderCommand; any other command type makes the
 	/// cast throw InvalidCastException.
 	/// </summary>
-	internal class QueryAdapter : Devart.Common.RowSource
+	internal class QueryAdapter : Devart.Common.DataCommand
 	{
 		public QueryAdapter(string query, IDbConnection connection)
 		{
 			IDbCommand command = connection.CreateCommand();
 			command.CommandText = query;
-			SelectCommand = (Devart.Common.ProviderCommand)command;
+			SelectCommand = (Devart.Common.DBCommand)command;
 		}
 	}
 }

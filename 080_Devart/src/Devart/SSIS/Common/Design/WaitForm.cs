@@ -23,7 +23,7 @@ namespace Devart.SSIS.Common.Design
 	  public WaitForm(Action<BackgroundWorker> action)
 		 : this()
 	  {
-		 Check.a((object)action, "action");
+		 Check.ThrowIfNull((object)action, "action");
 		 this.action = action;
 		 this.worker = new BackgroundWorker();
 		 this.worker.WorkerSupportsCancellation = true;

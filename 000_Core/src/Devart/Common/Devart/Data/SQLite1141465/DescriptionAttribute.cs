@@ -1,0 +1,17 @@
+using System;
+
+namespace Devart.Common.Devart.Data.SQLite1141465
+{
+  /// <summary>
+  /// The SQLite provider's localized description under the name SQLiteCommandBuilder and SQLiteDataAdapter use: the
+  /// same lookup as LocalizedDescriptionAttribute (a resource key, falling back to the text).
+  /// </summary>
+  [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property | AttributeTargets.Event)]
+  internal class DescriptionAttribute : SqlShim1294312.LocalizedDescriptionAttribute
+  {
+    public DescriptionAttribute(string description)
+      : base(description)
+    {
+    }
+  }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Data;
+
+namespace Devart.Common
+{
+  /// <summary>
+  /// Arguments of a connection event (ConnectionEventHandler): the transaction that ended on the
+  /// connection (DbTransactionBase raises it when it is disposed).
+  /// </summary>
+  internal class bs : EventArgs
+  {
+    private readonly IDbTransaction transaction;
+
+    public bs(IDbTransaction transaction)
+    {
+      this.transaction = transaction;
+    }
+
+    public IDbTransaction Transaction
+    {
+      get { return transaction; }
+    }
+  }
+}

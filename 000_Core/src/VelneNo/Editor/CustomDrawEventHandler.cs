@@ -1,0 +1,4 @@
+namespace VelneNo.Editor
+{
+  internal delegate void CustomDrawEventHandler(object sender, CustomDrawEventArgs e);
+}

@@ -1,0 +1,12 @@
+using VelneNo.Syntax;
+
+namespace VelneNo.Editor
+{
+  internal partial class IEditorSettings
+  {
+    string ISearchTarget.GetLine(int index)
+    {
+      return GetLineText(index);
+    }
+  }
+}

@@ -1,0 +1,4 @@
+namespace VelneNo.Editor
+{
+  internal delegate void RenderRequestedEventHandler(object sender, RenderRequestedEventArgs e);
+}

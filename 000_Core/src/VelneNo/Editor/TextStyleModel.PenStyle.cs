@@ -1,0 +1,11 @@
+namespace VelneNo.Editor
+{
+  internal partial class TextStyleModel
+  {
+    /// <summary>How matched brackets are highlighted (None turns it off).</summary>
+    public void SetPenStyle(PenStyle value)
+    {
+      FillStyle(value);
+    }
+  }
+}

@@ -1,0 +1,8 @@
+namespace VelneNo.Syntax
+{
+  /// <summary>
+  /// The handler of HighlighterBase's style request (AddStyleRequested): it gets the scanned line's
+  /// text and its per-character style array and may change the styles.
+  /// </summary>
+  internal delegate void b0(object sender, TextEventArgs e);
+}
