@@ -1,0 +1,80 @@
+using System;
+using System.Data;
+using System.IO;
+using Devart.Shell;
+using Xunit;
+
+namespace Tests
+{
+  // The studio's SQLite provider (080, Devart.Data.SQLite) as a caller uses it through ADO.NET: a
+  // database file of the test's own, on the system's libsqlite3 (Studio.exe.config maps it under Mono).
+  public class SQLiteProviderTests : IDisposable
+  {
+    readonly string file = Path.Combine(Path.GetTempPath(), "studio-" + Guid.NewGuid().ToString("N") + ".db");
+
+    public void Dispose()
+    {
+      File.Delete(file);
+    }
+
+    IDbConnection Connect()
+    {
+      Type connection = typeof(IOptionGroup).Assembly.GetType("Devart.Data.SQLite.SQLiteConnection", true);
+      // FailIfMissing=false: the first connection creates the file.
+      var result = (IDbConnection)Activator.CreateInstance(connection, "Data Source=" + file + ";FailIfMissing=false");
+      result.Open();
+      return result;
+    }
+
+    static IDbCommand Command(IDbConnection connection, string text, params object[] nameValues)
+    {
+      IDbCommand command = connection.CreateCommand();
+      command.CommandText = text;
+      for (int i = 0; i < nameValues.Length; i += 2)
+      {
+        IDbDataParameter parameter = command.CreateParameter();
+        parameter.ParameterName = (string)nameValues[i];
+        parameter.Value = nameValues[i + 1];
+        command.Parameters.Add(parameter);
+      }
+      return command;
+    }
+
+    [Fact]
+    public void ATableIsCreatedAndItsRowsAreInsertedAndSelectedWithParameters()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        using (IDbCommand create = Command(connection, "CREATE TABLE dept (deptno INTEGER PRIMARY KEY, dname TEXT, budget REAL)"))
+          create.ExecuteNonQuery();
+        using (IDbCommand insert = Command(connection, "INSERT INTO dept (deptno, dname, budget) VALUES (:no, :name, :budget)", "no", 10, "name", "Accounting", "budget", 1500.5))
+          Assert.Equal(1, insert.ExecuteNonQuery());
+        using (IDbCommand insert = Command(connection, "INSERT INTO dept (deptno, dname, budget) VALUES (:no, :name, :budget)", "no", 20, "name", "O'Brien & Sons", "budget", DBNull.Value))
+          Assert.Equal(1, insert.ExecuteNonQuery());
+      }
+
+      // The rows are in the file: a new connection reads them back, filtered by a parameter.
+      using (IDbConnection connection = Connect())
+      using (IDbCommand select = Command(connection, "SELECT deptno, dname, budget FROM dept WHERE deptno >= :min ORDER BY deptno", "min", 10))
+      using (IDataReader reader = select.ExecuteReader())
+      {
+        Assert.True(reader.Read());
+        Assert.Equal(10L, Convert.ToInt64(reader.GetValue(0)));
+        Assert.Equal("Accounting", reader.GetString(1));
+        Assert.Equal(1500.5, Convert.ToDouble(reader.GetValue(2)));
+        Assert.True(reader.Read());
+        Assert.Equal("O'Brien & Sons", reader.GetString(1));
+        Assert.True(reader.IsDBNull(2));
+        Assert.False(reader.Read());
+      }
+    }
+
+    [Fact]
+    public void AWrongStatementIsReportedAsAnError()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand select = Command(connection, "SELECT * FROM no_such_table"))
+        Assert.ThrowsAny<Exception>(() => select.ExecuteReader().Dispose());
+    }
+  }
+}
