@@ -10,7 +10,8 @@ namespace Devart.Common
   /// Base of the providers' commands (SQLiteCommand). Holds the text, type, timeout and binding
   /// mode, and runs an execution as: BeginStatement, CreateExecutionHandle (prepares the
   /// statement), CreateReader (runs it and returns the reader), ApplyReader (hands the reader to
-  /// the connection), EndStatement. ExecuteNonQuery and ExecuteScalar read through such a reader.
+  /// the connection), EndStatement; the execution handle is disposed after CreateReader.
+  /// ExecuteNonQuery and ExecuteScalar read through such a reader.
   /// Parameters are found in the text (ApplyCommandText) when the command binds them by name.
   /// </summary>
   internal abstract class DBCommand : DbCommand
@@ -246,16 +247,13 @@ namespace Devart.Common
       BeginStatement();
       try
       {
-        IDisposable executor = CreateExecutionHandle(false, firstRecord, maxRecords);
         DbDataReader reader;
-        try
+        // The handle is given back once the reader is made; a handle whose statements the
+        // reader still reads (SQLite's ScriptExecutor after Invalidate) keeps them until the
+        // reader closes.
+        using (IDisposable executor = CreateExecutionHandle(false, firstRecord, maxRecords))
         {
           reader = CreateReader(behavior, executor, firstRecord, maxRecords);
-        }
-        catch
-        {
-          executor.Dispose();
-          throw;
         }
         ApplyReader(reader);
         return reader;
