@@ -1,12 +1,13 @@
 #!/usr/bin/env bash
-# Builds the solution and runs the xunit tests under Mono inside Xvfb; prints 'N passed, N failed'.
+# Builds the solution and runs the xunit tests under Mono inside Xvfb (kept from resetting between the
+# studio processes the tests start, which could otherwise find no display); prints 'N passed, N failed'.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build Studio.slnx -c Debug -nologo -v q
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472)
 export MONO_IOMAP=all
 set +e
-xvfb-run -a -s "-screen 0 1280x900x24" mono "$runner/xunit.console.exe" tests/bin/Debug/net48/Tests.dll -noshadow -xml tests/bin/results.xml
+xvfb-run -a -s "-screen 0 1280x900x24 -noreset" mono "$runner/xunit.console.exe" tests/bin/Debug/net48/Tests.dll -noshadow -xml tests/bin/results.xml
 rc=$?
 set -e
 python3 - <<'PY'
