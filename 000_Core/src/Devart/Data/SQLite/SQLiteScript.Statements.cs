@@ -61,7 +61,8 @@ namespace Devart.Data.SQLite
               blocks--;
           }
         }
-        else if (blocks > 0 && string.Compare(token.ToString(), "CASE", true, System.Globalization.CultureInfo.InvariantCulture) == 0)
+        // CASE stands in the SQLite keyword table, so it comes as a Keyword token too.
+        if (blocks > 0 && string.Compare(token.ToString(), "CASE", true, System.Globalization.CultureInfo.InvariantCulture) == 0)
           cases++;
         last = token;
       }
