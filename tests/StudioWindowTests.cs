@@ -75,10 +75,20 @@ namespace Tests
       Assert.Contains("<property name=\"Text\">Error List</property>", layout);
       Assert.Contains("name=\"Width\"", File.ReadAllText(UserRegistry(Path.Combine("windows", "mainform"))));
 
-      // The next start reads that layout and keeps it.
+      Assert.Contains("<property name=\"Visibility\">Visible</property>", Panel(layout, "Error List"));
+
+      // The next start reads that layout and keeps it: the Error List shown before the exit is shown again.
       using (Process studio = Start())
         Exit(studio);
-      Assert.Contains("<property name=\"Text\">Error List</property>", File.ReadAllText(Settings("Layout.xml")));
+      Assert.Contains("<property name=\"Visibility\">Visible</property>", Panel(File.ReadAllText(Settings("Layout.xml")), "Error List"));
+    }
+
+    // The saved properties of the dock panel with the given caption, from its Text to its last property.
+    static string Panel(string layout, string caption)
+    {
+      int start = layout.IndexOf("<property name=\"Text\">" + caption + "</property>", StringComparison.Ordinal);
+      Assert.True(start >= 0, "no panel " + caption + " in the layout");
+      return layout.Substring(start, layout.IndexOf("DockedAsTabbedDocument", start, StringComparison.Ordinal) - start);
     }
 
     [Fact]

@@ -114,6 +114,8 @@ namespace DevExpress.Utils.Serializing
       XmlWriterSettings settings = new XmlWriterSettings();
       settings.Indent = true;
       settings.CloseOutput = false;
+      // The shell puts this text inside its own layout file, where a second XML declaration is not allowed.
+      settings.OmitXmlDeclaration = true;
       using (XmlWriter writer = XmlWriter.Create(stream, settings))
       {
         writer.WriteStartElement(RootName);

@@ -200,8 +200,20 @@ namespace DevExpress.XtraBars.Docking
       return controller ?? (controller = new BarAndDockingController());
     }
 
-    /// <summary>The document manager that hosts panels docked as tabbed documents.</summary>
-    public DevExpress.XtraBars.Docking2010.DocumentManager DocumentManager { get; set; }
+    private DevExpress.XtraBars.Docking2010.DocumentManager documentManager;
+
+    /// <summary>The document manager that hosts panels docked as tabbed documents: unless one is set, the one
+    /// that hosts its documents on this manager's form.</summary>
+    public DevExpress.XtraBars.Docking2010.DocumentManager DocumentManager
+    {
+      get
+      {
+        if (documentManager == null && Form != null)
+          documentManager = DevExpress.XtraBars.Docking2010.DocumentManager.FromForm(Form).FirstOrDefault();
+        return documentManager;
+      }
+      set { documentManager = value; }
+    }
 
     public bool IsInitialized
     {
