@@ -6,8 +6,6 @@ namespace DevExpress.Utils
   public enum FormatType
   {
     None,
-    Numeric,
-    DateTime,
     Custom
   }
 
@@ -15,18 +13,6 @@ namespace DevExpress.Utils
   {
     public FormatType FormatType { get; set; }
 
-    public string FormatString { get; set; } = string.Empty;
-
     public IFormatProvider Format { get; set; }
-
-    /// <summary>The value as this format shows it.</summary>
-    public string GetDisplayText(object value)
-    {
-      if (value == null)
-        return string.Empty;
-      if (FormatType == FormatType.None)
-        return value.ToString();
-      return string.Format(Format, "{0:" + FormatString + "}", value);
-    }
   }
 }

@@ -20,7 +20,5 @@ namespace Devart.Shell
     public string CompanyName { get; set; }
 
     public string ConfigFolderName { get; set; }
-
-    public string ProductYear { get; set; }
   }
 }
