@@ -1133,6 +1133,8 @@ namespace Devart.Shell.Studio
 				return new MailOptionGroup();
 			else if (String.Compare(id, "RestoreDocuments", StringComparison.InvariantCultureIgnoreCase) == 0)
 				return new RestoreDocumentsOptionGroup();
+			else if (String.Compare(id, "Text", StringComparison.InvariantCultureIgnoreCase) == 0)
+				return new TextOptionGroup();
 			else
 				return base.CreateOptionGroup(id);
 		}

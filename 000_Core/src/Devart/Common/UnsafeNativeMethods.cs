@@ -561,8 +561,13 @@ namespace Devart.Common
       return OnWindows ? NativeGetClassName(hWnd, className, maxCount) : default(int);
     }
 
-    [DllImport("user32.dll")]
-    public static extern bool IsWindowUnicode(IntPtr hWnd);
+    [DllImport("user32.dll", EntryPoint = "IsWindowUnicode")]
+    private static extern bool NativeIsWindowUnicode(IntPtr hWnd);
+
+    public static bool IsWindowUnicode(IntPtr hWnd)
+    {
+      return OnWindows ? NativeIsWindowUnicode(hWnd) : default(bool);
+    }
 
     [DllImport("user32.dll", EntryPoint = "SetWindowLongPtrW")]
     private static extern IntPtr NativeSetWindowLongPtrW(IntPtr hWnd, int index, WndProc newProc);

@@ -53,7 +53,7 @@ namespace Devart.Shell
 		}
 
 		/// <summary>
-		/// Font name and size are kept on the "Text" element of the active theme, so each theme has
+		/// Font name and size are kept on the "Code" element (the name the editor and the options page read) of the active theme, so each theme has
 		/// its own font. The getter throws if that entry has not been filled yet, for example
 		/// before SetDefaults.
 		/// </summary>
@@ -61,12 +61,12 @@ namespace Devart.Shell
 		{
 			get
 			{
-				TextElement item = (TextElement)this.ActiveStyles["Text"];
+				TextElement item = (TextElement)this.ActiveStyles["Code"];
 				return item.FontName;
 			}
 			set
 			{
-				((TextElement)this.ActiveStyles["Text"]).FontName = value;
+				((TextElement)this.ActiveStyles["Code"]).FontName = value;
 			}
 		}
 
@@ -74,12 +74,12 @@ namespace Devart.Shell
 		{
 			get
 			{
-				TextElement item = (TextElement)this.ActiveStyles["Text"];
+				TextElement item = (TextElement)this.ActiveStyles["Code"];
 				return item.FontSize;
 			}
 			set
 			{
-				((TextElement)this.ActiveStyles["Text"]).FontSize = value;
+				((TextElement)this.ActiveStyles["Code"]).FontSize = value;
 			}
 		}
 
@@ -105,6 +105,7 @@ namespace Devart.Shell
 			base.AddOption("VirtualWhitespace", false);
 			base.AddOption("KeepTabs", false);
 			base.AddOption("BracketMatching", true);
+			base.AddOption("HighlightCurrentLine", false);
 			base.AddOption("PrintLinenumbers", false);
 			base.AddOption("PrintWhitespace", false);
 			base.AddOption("PrintTextHeader", true);
@@ -156,14 +157,14 @@ namespace Devart.Shell
 		/// Keys are case-sensitive, so "Whitespace" (editor whitespace) and "whitespace" (XML
 		/// whitespace) are separate elements, and so are "Comment" and "comments". The lower-case
 		/// keys hold XML colours even where a name suggests otherwise, such as "strings" holding
-		/// tag names. Renaming any key breaks lookups by that key, including the "Text" entry the
+		/// tag names. Renaming any key breaks lookups by that key, including the "Code" entry the
 		/// font properties rely on.
 		/// </summary>
 		private void FillLightStyles(SortedList<string, ColoredElement> styles)
 		{
 			TextElement textElement=new TextElement(FontStyle.Regular, SystemColors.ControlText, Color.Transparent, TextEditorSR.TextEditorOption_PlainText);
 			textElement.EnabledControls=TextElementControls.AllArray;
-			styles["Text"]= textElement;
+			styles["Code"]= textElement;
 			
 			textElement=new TextElement(FontStyle.Regular, Color.FromArgb(255, 219, 163), Color.FromArgb(51, 153, 255), TextEditorSR.TextEditorOption_SelectedLine, TextElementControls.ForeColorArray | TextElementControls.BackColorArray, false);
 			styles["SelectedLine"]= textElement;
@@ -282,7 +283,7 @@ namespace Devart.Shell
 		{
 			TextElement textElement = new TextElement(FontStyle.Regular, Color.FromArgb(220, 220, 220), Color.Transparent, TextEditorSR.TextEditorOption_PlainText);
 			textElement.EnabledControls = TextElementControls.AllArray;
-			styles["Text"] = textElement; 
+			styles["Code"] = textElement; 
 
 			textElement = new TextElement(FontStyle.Regular, Color.FromArgb(220, 220, 220), Color.FromArgb(51, 153, 255), TextEditorSR.TextEditorOption_SelectedLine, TextElementControls.ForeColorArray | TextElementControls.BackColorArray, false);
 			styles["SelectedLine"] = textElement;
@@ -427,7 +428,7 @@ namespace Devart.Shell
 		/// <summary>
 		/// Builds a fresh table for the current theme without touching the stored ones, so callers
 		/// can offer defaults without losing the user's edits. The font comes from TextElement's
-		/// defaults, not from the "Text" entry.
+		/// defaults, not from the "Code" entry.
 		/// </summary>
 		public IDictionary GetDefaults(out string fontName, out float fontSize)
 		{

@@ -153,11 +153,12 @@ namespace Devart.Shell.Common.OptionGroup
 
     #region IOptionGroup
 
+    /// <summary>The option's value; null for an option the group doesn't have (callers test for it).</summary>
     public virtual object GetValue(string optionName)
     {
       MemberInfo member = FindMember(optionName);
       if (member == null)
-        throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Option '{0}' is not supported by {1}.", optionName, GetType().Name), "optionName");
+        return null;
       return GetMemberValue(member);
     }
 
@@ -247,6 +248,27 @@ namespace Devart.Shell.Common.OptionGroup
       foreach (MemberInfo member in GetPersistentMembers())
       {
         object stored = key.GetValue(member.Name);
+        if (stored == null)
+          continue;
+        try
+        {
+          SetStoredValue(member, stored is string ? (string)stored : ToInvariantString(stored));
+        }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is NotSupportedException || e is InvalidCastException || e is OverflowException)
+        {
+          // A value that no longer fits the option keeps the option's current value.
+        }
+      }
+    }
+
+    /// <summary>Reads the options stored under their names in the storage's current node.</summary>
+    public virtual void Load(IObjectStorage storage)
+    {
+      if (storage == null)
+        return;
+      foreach (MemberInfo member in GetPersistentMembers())
+      {
+        object stored = storage[member.Name];
         if (stored == null)
           continue;
         try
