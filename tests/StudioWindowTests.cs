@@ -31,9 +31,9 @@ namespace Tests
       return Path.Combine(home, ".mono", "registry", "CurrentUser", "software", "devart", "sytator studio", key, "values.xml");
     }
 
-    Process Start()
+    Process Start(string args = "")
     {
-      var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "Studio.exe") + "\"") { UseShellExecute = false };
+      var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "Studio.exe") + "\" " + args) { UseShellExecute = false, WorkingDirectory = home };
       psi.EnvironmentVariables["HOME"] = home;
       psi.EnvironmentVariables["LANG"] = "en_US.UTF-8";
       psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Bin, "registry");
@@ -51,6 +51,12 @@ namespace Tests
       using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", "mousemove " + x + " " + y + " click 1") { UseShellExecute = false }))
         xdotool.WaitForExit();
       Thread.Sleep(2000);
+    }
+
+    static string Xdotool(string args)
+    {
+      using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true }))
+        return xdotool.StandardOutput.ReadToEnd();
     }
 
     static void Exit(Process studio)
@@ -81,6 +87,23 @@ namespace Tests
       using (Process studio = Start())
         Exit(studio);
       Assert.Contains("<property name=\"Visibility\">Visible</property>", Panel(File.ReadAllText(Settings("Layout.xml")), "Error List"));
+    }
+
+    [Fact]
+    public void WithTheSplashTheStartupWorkOfTheFirstIdleTickRunsOnTheMainForm()
+    {
+      // A file first and /time, the splash shown: /time's box stands on the main form, which it holds (the File
+      // menu does not open), rather than on the splash's thread while the main form goes on.
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;");
+      using (Process studio = Start("a.sql /time"))
+      {
+        Assert.NotEqual("", Xdotool("search --name Profiling"));
+        string windows = Xdotool("search --onlyvisible --name .");
+        Click(215, 101); // File
+        Assert.Equal(windows, Xdotool("search --onlyvisible --name ."));
+        studio.Kill();
+        studio.WaitForExit();
+      }
     }
 
     // The saved properties of the dock panel with the given caption, from its Text to its last property.

@@ -182,13 +182,20 @@ namespace DevExpress.XtraSplashScreen
       try
       {
         form = manager.CreateSplashForm();
+        // Shown before CloseForm may be called, and not by Application.Run: Mono raises Application.Idle on
+        // every thread whose message loop idles, so the main thread's handlers would run here; DoEvents
+        // pumps the splash's messages without Idle.
+        form.Show();
       }
       finally
       {
         formCreated.Set();
       }
-      if (form != null)
-        Application.Run(form);
+      while (!form.IsDisposed)
+      {
+        Application.DoEvents();
+        Thread.Sleep(20);
+      }
     }
 
     public void CloseForm()
