@@ -11,7 +11,7 @@ namespace Tests
   // The studio's window jobs as a user does them: Studio.exe under the tests' X display (tests/run.sh:
   // 1280x900, no window manager, so the main form stands centred at 128,90 and 1024x720), its menus
   // clicked with xdotool where they stand. Menu captions are the resource names (README "Start").
-  public class StudioWindowTests : IDisposable
+  public partial class StudioWindowTests : IDisposable
   {
     static readonly string Bin = Path.GetDirectoryName(typeof(StudioWindowTests).Assembly.Location);
     readonly string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "studio-" + Guid.NewGuid().ToString("N"))).FullName;

@@ -43,8 +43,8 @@ namespace Devart.Shell.Wizards
 		{
 			base.LoadStateInternal(reload);
 			UpdateButtons();
-			// Runs after UpdateButtons, so Next is left disabled whenever this page loads.
-			Wizard.SetButtonsState(WizardButtons.NextButton, false);
+			// No action runs from this page: Finish stays off, Next follows the choice.
+			Wizard.SetButtonsState(WizardButtons.FinishButton, false);
 		}
 
 		#endregion

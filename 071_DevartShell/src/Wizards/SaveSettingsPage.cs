@@ -109,14 +109,14 @@ namespace Devart.Shell.Wizards
 		private void SetNextFinishButtonState(bool enable)
 		{
 			ActionType actionType = (ActionType)(Wizard as IPropertyProvider).GetProperty("WizardPropertyActionType");
-			// Import ends on this page with Finish, while Export and Reset go on with Next. Any
-			// other action type leaves both buttons unchanged.
-			if (actionType == ActionType.Import)
+			// Export and Reset end on this page with Finish, while Import goes on with Next to the
+			// settings selection. Any other action type leaves both buttons unchanged.
+			if (actionType == ActionType.Export || actionType == ActionType.Reset)
 			{
 				Wizard.SetButtonsState(WizardButtons.NextButton, false);
 				Wizard.SetButtonsState(WizardButtons.FinishButton, (enable && !PathEmpty));
 			}
-			else if (actionType == ActionType.Export || actionType == ActionType.Reset)
+			else if (actionType == ActionType.Import)
 			{
 				Wizard.SetButtonsState(WizardButtons.FinishButton, false);
 				Wizard.SetButtonsState(WizardButtons.NextButton, (enable && !PathEmpty));

@@ -450,7 +450,7 @@ namespace Devart.Shell
 
     public static string UserSettingsFileFilter
     {
-      get { return "UserSettingsFileFilter"; }
+      get { return "UserSettingsFileFilter|*.settings"; }
     }
 
     public static string Version
