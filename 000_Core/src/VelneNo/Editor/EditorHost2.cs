@@ -10,7 +10,7 @@ namespace VelneNo.Editor
   /// (SourceEditor), its display lines (TextEditor), selection, gutter, ruler, scrolling and
   /// layout, and hands them to each other. SyntaxEditor is the control built on it.
   /// </summary>
-  internal partial class EditorHost2 : Control
+  internal partial class EditorHost2 : Control, IDocumentListener
   {
     private readonly SourceEditor document;
     private readonly TextEditor lines;
@@ -23,13 +23,13 @@ namespace VelneNo.Editor
     protected ShortcutRegistry shortcuts;
     private bool wordWrap;
     private int updateCount;
-    private int topLine;
 
     public EditorHost2()
     {
       SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
       document = CreateTextSource() as SourceEditor ?? new SourceEditor();
       document.SetHighlightService(this);
+      document.AttachListener(this);
       lines = CreateDisplayStrings();
       selection = new TextSelectionController(this);
       gutter = new Gutter(this);
@@ -251,13 +251,13 @@ namespace VelneNo.Editor
 
     public void SetTopLine(int line)
     {
-      topLine = Math.Max(0, Math.Min(line, Math.Max(lines.Count - 1, 0)));
+      scrolling.SetVerticalOffset(Math.Max(0, Math.Min(line, Math.Max(lines.Count - 1, 0))));
       Invalidate();
     }
 
     public int GetTopLine()
     {
-      return topLine;
+      return scrolling.GetVerticalOffset();
     }
 
     /// <summary>Selects whole lines from <paramref name="first"/> up to (not including) <paramref name="last"/>.</summary>
@@ -273,6 +273,21 @@ namespace VelneNo.Editor
       string text = lines.Count > 0 ? document.GetDocument().GetLineText(line) : string.Empty;
       document.MoveCaretTo(Math.Min(column, text.Length), line);
       Invalidate();
+    }
+
+    /// <summary>
+    /// The source's notifications: an edit moves the display lines' markers from the caret by its
+    /// deltas, a deleted block drops the markers in it, and the end of an edit (text or caret)
+    /// repaints the view.
+    /// </summary>
+    void IChangeListener.OnDocumentChanged(object sender, EventArgs e)
+    {
+      if (e is EditEventArgs)
+        lines.ApplyEditAction(((EditEventArgs)e).Kind, GetCaretPosition().X, GetCaretPosition().Y, ((EditEventArgs)e).Line, ((EditEventArgs)e).Column);
+      else if (e is RegionEventArgs)
+        lines.UpdateMarkersInRect(((RegionEventArgs)e).Region);
+      else if (!IsPaintLocked())
+        Invalidate();
     }
 
     public virtual void OnDocumentChanged(object sender, PositionChangedEventArgs e)
@@ -357,12 +372,12 @@ namespace VelneNo.Editor
 
     public void ScrollUp()
     {
-      SetTopLine(topLine - 1);
+      SetTopLine(GetTopLine() - 1);
     }
 
     public void ScrollDown()
     {
-      SetTopLine(topLine + 1);
+      SetTopLine(GetTopLine() + 1);
     }
 
     public void DeleteWordLeft()
@@ -426,7 +441,7 @@ namespace VelneNo.Editor
     {
       int lineHeight = Math.Max(Font.Height, 1);
       int charWidth = Math.Max(TextRenderer.MeasureText("W", Font).Width - 6, 1);
-      int line = topLine + Math.Max(y, 0) / lineHeight;
+      int line = GetTopLine() + Math.Max(y, 0) / lineHeight;
       int column = Math.Max(x - GetTextBounds().Left, 0) / charWidth;
       return new Point(column, line);
     }
@@ -439,9 +454,9 @@ namespace VelneNo.Editor
     public void ScrollToPoint(Point position)
     {
       int visible = GetLinesPerPage();
-      if (position.Y < topLine)
+      if (position.Y < GetTopLine())
         SetTopLine(position.Y);
-      else if (position.Y >= topLine + visible)
+      else if (position.Y >= GetTopLine() + visible)
         SetTopLine(position.Y - visible + 1);
     }
   }

@@ -3,7 +3,8 @@ using System;
 namespace VelneNo.Editor
 {
   /// <summary>
-  /// Undo options of a text source.
+  /// Undo options of a text source. Its default (b | c | e) is undo on, grouped, and kept after a
+  /// save (a save keeps the history when e is set): those are the same flags under their names.
   /// </summary>
   [Flags]
   public enum FontChoice
@@ -13,9 +14,9 @@ namespace VelneNo.Editor
     c = 0x2,
     e = 0x4,
     BreakOnLineChanges = 0x8,
-    GroupUndo = 0x10,
-    UndoAfterSave = 0x20,
-    UndoEnabled = 0x40,
+    GroupUndo = c,
+    UndoAfterSave = e,
+    UndoEnabled = b,
     UndoNavigation = 0x80
   }
 }

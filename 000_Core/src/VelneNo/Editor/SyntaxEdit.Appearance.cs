@@ -24,6 +24,7 @@ namespace VelneNo.Editor
     private LineSeparator lineSeparator;
     private EditLineStyles lineStyles;
     private CanvasPainter painterApi;
+    private int keyMode;
 
     /// <summary>A click in the gutter.</summary>
     public event EventHandler GutterClick;
@@ -389,6 +390,8 @@ namespace VelneNo.Editor
         ProcessIncrementalSearchKey(e);
       if (!e.Handled && ProcessKey(e.KeyData))
         e.Handled = true;
+      if (!e.Handled && KeyList.TryExecuteBinding(e.KeyData, ref keyMode))
+        e.SuppressKeyPress = true;
     }
 
     protected override void OnKeyPress(KeyPressEventArgs e)

@@ -1,4 +1,6 @@
 using System.Drawing;
+using System.Windows.Forms;
+using VelneNo.Common;
 
 namespace VelneNo.Editor
 {
@@ -110,6 +112,28 @@ namespace VelneNo.Editor
     public void SetIndentGuideColor(Color value)
     {
       SetAndRepaint(ref indentGuideColor, value);
+    }
+
+    /// <summary>Paints the display lines from the top line shown, the gutter beside them and the caret, through the renderer on the control's canvas.</summary>
+    protected override void OnPaint(PaintEventArgs e)
+    {
+      Canvas canvas = GetPainter();
+      canvas.StartDrawing(e.Graphics);
+      try
+      {
+        Rectangle text = GetTextBounds();
+        int top = GetScrolling().GetTopLine();
+        m().DrawLines(canvas, top, GetDisplayLines().GetLineCount(), aof(0, top), text, false);
+        GetGutter().Draw(canvas, new Rectangle(ClientRectangle.Left, text.Top, text.Left - ClientRectangle.Left, text.Height));
+        Point caret = GetClientPoint(GetCaretPosition());
+        if (Focused && text.Contains(caret))
+          e.Graphics.FillRectangle(Brushes.Black, caret.X, caret.Y, 1, canvas.GetLineHeight());
+      }
+      finally
+      {
+        canvas.EndDrawing();
+      }
+      base.OnPaint(e);
     }
   }
 }

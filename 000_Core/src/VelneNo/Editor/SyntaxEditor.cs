@@ -68,12 +68,10 @@ namespace VelneNo.Editor
       return new Point(text.Left + column * GetCharWidth(), (line - GetTopLine()) * lineHeight);
     }
 
-    /// <summary>Types a character at the caret.</summary>
+    /// <summary>Types a character at the caret; '\r' comes after Enter has broken the line (PerformEnterKey) and types nothing more.</summary>
     public void c(char ch)
     {
-      if (ch == '\r')
-        GetDocument().SplitLine();
-      else
+      if (ch != '\r')
         InsertTypedChar(ch);
     }
 

@@ -1,0 +1,56 @@
+using System;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using Devart.Shell;
+using Xunit;
+
+namespace Tests
+{
+  // The code editor control (VelneNo.Editor.SyntaxEdit, what 077's CustomSyntaxEdit derives from) driven through its
+  // own key and paint handlers.
+  public class EditorTests
+  {
+    static object Call(Control control, string method, params object[] args)
+    {
+      return control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null,
+        Array.ConvertAll(args, a => a.GetType()), null).Invoke(control, args);
+    }
+
+    [Fact]
+    public void TypedKeysChangeTheTextUndoRestoresItAndThePaintShowsIt()
+    {
+      var edit = (Control)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("VelneNo.Editor.SyntaxEdit", true), true);
+      using (var form = new Form { Size = new Size(400, 200) })
+      {
+        edit.Dock = DockStyle.Fill;
+        form.Controls.Add(edit);
+        form.Show();
+        edit.Text = "select 1";
+        Call(edit, "OnKeyDown", new KeyEventArgs(Keys.End));
+        Call(edit, "OnKeyPress", new KeyPressEventArgs('z'));
+        Assert.Equal("select 1z", edit.Text);
+
+        Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Shift | Keys.Left));
+        Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Shift | Keys.Left));
+        object selection = edit.GetType().GetProperty("Selection").GetValue(edit);
+        Assert.Equal("1z", selection.GetType().GetProperty("SelectedText").GetValue(selection));
+
+        Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Control | Keys.Z));
+        Assert.Equal("select 1", edit.Text);
+
+        using (var bitmap = new Bitmap(edit.Width, edit.Height))
+        {
+          using (Graphics graphics = Graphics.FromImage(bitmap))
+            Call(edit, "OnPaint", new PaintEventArgs(graphics, edit.ClientRectangle));
+          int dark = 0;
+          for (int x = 0; x < bitmap.Width; x++)
+            for (int y = 0; y < 20; y++)
+              if (bitmap.GetPixel(x, y).GetBrightness() < 0.3f)
+                dark++;
+          Assert.True(dark > 20, "the first line's text is painted");
+        }
+      }
+    }
+  }
+}
