@@ -271,6 +271,9 @@ namespace VelneNo.Editor
 
     private static void SetInfo(IntPtr hwnd, bool flat, bool vertical, ref ScrollInfo info)
     {
+      // Off Windows there is no native scroll bar to set (user32 has no SetScrollInfo under Mono).
+      if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+        return;
       int bar = vertical ? SB_VERT : SB_HORZ;
       if (flat)
         FlatSB_SetScrollInfo(hwnd, bar, ref info, true);

@@ -15,7 +15,7 @@ namespace VelneNo.Editor
     BreakOnLineChanges = 0x8,
     GroupUndo = 0x10,
     UndoAfterSave = 0x20,
-    UndoEnabled = 0x40,
+    UndoEnabled = b, // on by default (Defaults.DefaultPaintFlags), as the source's UndoOptions.EnableUndo is
     UndoNavigation = 0x80
   }
 }

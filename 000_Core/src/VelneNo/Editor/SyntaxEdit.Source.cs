@@ -14,5 +14,12 @@ namespace VelneNo.Editor
     {
       get { return Source.Lines; }
     }
+
+    /// <summary>The whole text: the source's lines (077's editor reads and sets a document's text through it); empty while the control is constructed.</summary>
+    public override string Text
+    {
+      get { return Source != null ? Lines.GetText() : string.Empty; }
+      set { Lines.SetText(value); }
+    }
   }
 }

@@ -59,7 +59,7 @@ namespace Devart.Shell.Forms
             FillItems(cbEncodings.Properties.Items);
 
             // A null Encoding selects the auto-detect entry. Otherwise the entry is found by
-            // comparing display names, and SelectedIndex is left at -1 when no entry matches.
+            // comparing code pages (Mono names every EncodingInfo by a resource key), and SelectedIndex is left at -1 when no entry matches.
             if (encoding == null)
                 cbEncodings.SelectedIndex = cbEncodings.Properties.Items.IndexOf(firstItem);
             else
@@ -68,7 +68,7 @@ namespace Devart.Shell.Forms
                 for (int i = 0; i < cbEncodings.Properties.Items.Count; i++)
                 {
                     ChooseFileItem item = (ChooseFileItem)cbEncodings.Properties.Items[i];
-                    if (item.EncodingInfo != null && item.EncodingInfo.DisplayName == encoding.EncodingName)
+                    if (item.EncodingInfo != null && item.EncodingInfo.CodePage == encoding.CodePage)
                     {
                         index = i;
                         break;

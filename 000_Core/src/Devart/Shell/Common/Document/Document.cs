@@ -386,7 +386,7 @@ namespace Devart.Shell.Common.Document
 
     /// <summary>
     /// Detaches the view controls from the document. A control whose handle was never created is
-    /// disposed here; one with a live handle is left to its window.
+    /// disposed here; one with a live handle is left to its window, which is disposed with the document.
     /// </summary>
     protected virtual void Dispose(bool disposing)
     {
@@ -403,6 +403,8 @@ namespace Devart.Shell.Common.Document
           control.Dispose();
       }
       this.views.Clear();
+      if (this.window != null)
+        this.window.Dispose();
       this.window = null;
     }
 
