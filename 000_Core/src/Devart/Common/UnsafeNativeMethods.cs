@@ -103,7 +103,58 @@ namespace Devart.Common
 
     public static IntPtr SetWindowsHookEx(int idHook, Hook lpfn, IntPtr hMod, int dwThreadId)
     {
-      return OnWindows ? NativeSetWindowsHookEx(idHook, lpfn, hMod, dwThreadId) : default(IntPtr);
+      if (OnWindows)
+        return NativeSetWindowsHookEx(idHook, lpfn, hMod, dwThreadId);
+      return idHook == WH_KEYBOARD ? MonoKeyboardHook.Set(lpfn) : default(IntPtr);
+    }
+
+    /// <summary>
+    /// Off Windows there are no hooks: a keyboard hook of the UI thread is a message filter that
+    /// hands the thread's key messages to the hook procedure as Windows would (virtual key, and
+    /// the transition bit 31 set on key up); a non-zero answer swallows the key.
+    /// </summary>
+    private sealed class MonoKeyboardHook : System.Windows.Forms.IMessageFilter
+    {
+      private static readonly System.Collections.Generic.Dictionary<IntPtr, MonoKeyboardHook> hooks = new System.Collections.Generic.Dictionary<IntPtr, MonoKeyboardHook>();
+      private static int lastHandle;
+      private readonly Hook hook;
+
+      private MonoKeyboardHook(Hook hook)
+      {
+        this.hook = hook;
+      }
+
+      public static IntPtr Set(Hook hook)
+      {
+        MonoKeyboardHook filter = new MonoKeyboardHook(hook);
+        IntPtr handle = new IntPtr(++lastHandle);
+        hooks[handle] = filter;
+        System.Windows.Forms.Application.AddMessageFilter(filter);
+        return handle;
+      }
+
+      public static bool Remove(IntPtr handle)
+      {
+        MonoKeyboardHook filter;
+        if (!hooks.TryGetValue(handle, out filter))
+          return false;
+        hooks.Remove(handle);
+        System.Windows.Forms.Application.RemoveMessageFilter(filter);
+        return true;
+      }
+
+      public bool PreFilterMessage(ref System.Windows.Forms.Message m)
+      {
+        const int WM_KEYDOWN = 0x100, WM_KEYUP = 0x101, WM_SYSKEYDOWN = 0x104, WM_SYSKEYUP = 0x105;
+        if (m.Msg != WM_KEYDOWN && m.Msg != WM_KEYUP && m.Msg != WM_SYSKEYDOWN && m.Msg != WM_SYSKEYUP)
+          return false;
+        int flags = 1;
+        if (m.Msg == WM_KEYUP || m.Msg == WM_SYSKEYUP)
+          flags |= unchecked((int)0xC0000000);
+        if (m.Msg == WM_SYSKEYDOWN || m.Msg == WM_SYSKEYUP)
+          flags |= 0x20000000;
+        return hook(HC_ACTION, m.WParam, new IntPtr(flags)) != 0;
+      }
     }
 
     [DllImport("user32.dll", EntryPoint = "SetWindowsHookEx", SetLastError = true)]
@@ -119,7 +170,7 @@ namespace Devart.Common
 
     public static bool UnhookWindowsHookEx(IntPtr hhk)
     {
-      return OnWindows ? NativeUnhookWindowsHookEx(hhk) : default(bool);
+      return OnWindows ? NativeUnhookWindowsHookEx(hhk) : MonoKeyboardHook.Remove(hhk);
     }
 
     [DllImport("user32.dll", EntryPoint = "CallNextHookEx")]
@@ -184,6 +235,17 @@ namespace Devart.Common
       return result is IntPtr ? (object)((IntPtr)result).ToInt32() : result;
     }
 
+    /// <summary>
+    /// Off Windows, the focused and the active window of the application come from Mono's
+    /// windowing layer (the active window stands for the foreground one: no other application's
+    /// windows are known).
+    /// </summary>
+    private static IntPtr MonoWindow(string method)
+    {
+      Type xplatUI = typeof(System.Windows.Forms.Control).Assembly.GetType("System.Windows.Forms.XplatUI");
+      return (IntPtr)xplatUI.GetMethod(method, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, null, Type.EmptyTypes, null).Invoke(null, null);
+    }
+
     [DllImport("user32.dll", EntryPoint = "PeekMessage", CharSet = CharSet.Auto)]
     private static extern bool NativePeekMessage(ref NativeMethods.Message msg, IntPtr hWnd, uint messageFilterMin, uint messageFilterMax, uint flags);
 
@@ -205,7 +267,7 @@ namespace Devart.Common
 
     public static IntPtr GetFocus()
     {
-      return OnWindows ? NativeGetFocus() : default(IntPtr);
+      return OnWindows ? NativeGetFocus() : MonoWindow("GetFocus");
     }
 
     [DllImport("user32.dll", EntryPoint = "SetFocus")]
@@ -221,7 +283,7 @@ namespace Devart.Common
 
     public static IntPtr GetActiveWindow()
     {
-      return OnWindows ? NativeGetActiveWindow() : default(IntPtr);
+      return OnWindows ? NativeGetActiveWindow() : MonoWindow("GetActive");
     }
 
     [DllImport("user32.dll", EntryPoint = "GetForegroundWindow")]
@@ -229,7 +291,7 @@ namespace Devart.Common
 
     public static IntPtr GetForegroundWindow()
     {
-      return OnWindows ? NativeGetForegroundWindow() : default(IntPtr);
+      return OnWindows ? NativeGetForegroundWindow() : MonoWindow("GetActive");
     }
 
     [DllImport("user32.dll", EntryPoint = "SetForegroundWindow")]
