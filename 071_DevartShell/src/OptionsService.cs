@@ -225,7 +225,7 @@ namespace Devart.Shell {
 					// Changes are copied into the live group first, then listeners are told and
 					// the group is saved.
 					holder.EditableGroup.CopyTo(holder.OptionGroup);
-					OnOptionsChanged(holder.Id, holder.OptionGroup);
+					OnOptionsChanged(groupId, holder.OptionGroup);
 					SaveGroup(holder);
 				}
 				holder.EditableGroup = null;

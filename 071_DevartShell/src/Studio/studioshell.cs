@@ -1018,6 +1018,8 @@ namespace Devart.Shell.Studio
 			base.SetupUI();
 
 			SetupCommandBars();
+			ServiceManager.Commands.RegisterCommandGroup("TextEditor", typeof(ShellBase).GUID);
+			TextEditorCommandRegistration.Register();
 			// Requesting the shortcut manager after the command bars are set up makes it see every
 			// command.
 			ServiceManager.GetService(typeof(IShortcutManager));
@@ -1121,6 +1123,10 @@ namespace Devart.Shell.Studio
 				return new Devart.Shell.OptionPages.DocumentCategoriesOptionsPage();
 			else if (id.Equals("EnvRestoreDocument", StringComparison.InvariantCultureIgnoreCase))
 				return new Devart.Shell.RestoreDocumentsOptionsPage();
+			else if (id.Equals("TextGeneral", StringComparison.InvariantCultureIgnoreCase))
+				return new Devart.Shell.UI.TextEditor.TextEditorGeneralOptions();
+			else if (id.Equals("TextFontColors", StringComparison.InvariantCultureIgnoreCase))
+				return new TextEditorOptions.FontColorsOptionPage();
 			else 
 				return base.CreateOptionPage(id);
 		}

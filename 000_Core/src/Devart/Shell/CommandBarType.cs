@@ -2,15 +2,15 @@ namespace Devart.Shell
 {
   /// <summary>
   /// The kind of a command bar. The values are distinct, since the command bar services create the
-  /// bar to show by switching on them; 1, 2 and 3 are the values that callers also write as numbers
-  /// (a submenu, a popup menu, a toolbar).
+  /// bar to show by switching on them, but for the names under which callers of other shell
+  /// versions add a kind the studio builds (aliases below).
   /// </summary>
   public enum CommandBarType
   {
     /// <summary>The main menu bar.</summary>
     MenuBar = 0,
-    /// <summary>A submenu of another bar.</summary>
-    Menu = 1,
+    /// <summary>A submenu of another bar: the studio's command bar service builds its submenus as MenuBar under a parent.</summary>
+    Menu = MenuBar,
     /// <summary>A popup menu opened from another bar or a window.</summary>
     PopupMenu = 2,
     /// <summary>A toolbar docked in the main window or a tool window.</summary>
@@ -37,8 +37,9 @@ namespace Devart.Shell
     PopupList = 19,
     Separator = 20,
     Shortcut = 21,
-    ShortcutMenu = 22,
-    StandardBar = 23,
+    // The text editor adds its shortcut menus and its toolbar under these names (077 TextEditorCommandRegistration).
+    ShortcutMenu = PopupMenu,
+    StandardBar = ToolBar,
     SubMenu = 24,
     Toolbox = 25,
     ToolWindow = 26,

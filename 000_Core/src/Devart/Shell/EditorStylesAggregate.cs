@@ -124,15 +124,19 @@ namespace Devart.Shell
       }
     }
 
-    /// <summary>Color.Empty (keep the colour of the text below) is stored as an empty field.</summary>
+    /// <summary>
+    /// Color.Empty (keep the colour of the text below) is stored as an empty field, a known colour
+    /// (Transparent, a system colour) by its name, so that it reads back equal to itself.
+    /// </summary>
     private static string ToText(Color color)
     {
-      return color.IsEmpty ? string.Empty : color.ToArgb().ToString(CultureInfo.InvariantCulture);
+      return color.IsEmpty ? string.Empty : color.IsKnownColor ? color.Name : color.ToArgb().ToString(CultureInfo.InvariantCulture);
     }
 
     private static Color FromText(string text)
     {
-      return text.Length == 0 ? Color.Empty : Color.FromArgb(int.Parse(text, CultureInfo.InvariantCulture));
+      int argb;
+      return text.Length == 0 ? Color.Empty : int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out argb) ? Color.FromArgb(argb) : Color.FromName(text);
     }
   }
 }

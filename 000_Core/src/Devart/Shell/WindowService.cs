@@ -79,7 +79,8 @@ namespace Devart.Shell
 
     /// <summary>
     /// The window to own dialogs: the last focusable form of the calling thread, or the one that
-    /// has the focus.
+    /// has the focus; before any form is shown, the main window (the main form, while it has no
+    /// handle yet to be the main window by).
     /// </summary>
     public IWin32Window DialogOwner
     {
@@ -95,7 +96,9 @@ namespace Devart.Shell
               break;
           }
         }
-        return owner;
+        if (owner == null && ServiceManager.MainWindow == null && ServiceManager.IsServiceLoaded(typeof(IMainForm)))
+          owner = ServiceManager.GetService(typeof(IMainForm)) as Form;
+        return owner ?? ServiceManager.MainWindow;
       }
     }
 

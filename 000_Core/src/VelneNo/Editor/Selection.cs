@@ -236,12 +236,12 @@ namespace VelneNo.Editor
 
     public void Indent()
     {
-      Controller.Indent();
+      Controller.ApplyAddIndent();
     }
 
     public void UnIndent()
     {
-      Controller.Unindent();
+      Controller.ApplyIndentLine();
     }
 
     public void LowerCase()

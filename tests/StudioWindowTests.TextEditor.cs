@@ -1,0 +1,63 @@
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+  // The text editor's option pages and menu commands, from the studio's start (positions as in StudioWindowTests).
+  public partial class StudioWindowTests
+  {
+    [Fact]
+    public void TheEditorFontSizeSetOnTheFontsAndColorsPageIsKeptAcrossARestart()
+    {
+      string text = UserRegistry(Path.Combine("options", "text"));
+      using (Process studio = Start())
+      {
+        Click(760, 101); // Tools
+        Click(787, 212); // Options
+        Click(308, 323); // Text Editor: open
+        Click(400, 367); // Fonts and Colors
+        Click(790, 291); // Size
+        Key("ctrl+a");
+        Type("14");
+        Key("Tab");
+        Click(852, 617); // OK
+        Exit(studio);
+      }
+      // The plain text item ("Code") holds the font; its colours are the known colours, by name.
+      Assert.Contains("<string>Code\tControlText\tTransparent\t0\tCourier New\t14</string>", File.ReadAllText(text));
+
+      // After a restart the dialog opens on the same page, which shows the stored size and stores it again on OK.
+      using (Process studio = Start())
+      {
+        Click(760, 101);
+        Click(787, 212);
+        Click(852, 617);
+        Exit(studio);
+      }
+      Assert.Contains("<string>Code\tControlText\tTransparent\t0\tCourier New\t14</string>", File.ReadAllText(text));
+    }
+
+    [Fact]
+    public void TheEditorsUpperCaseAndIndentCommandsChangeTheText()
+    {
+      string file = Path.Combine(home, "a.sql");
+      File.WriteAllText(file, "select 1;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Click(162, 154); // the editor, at its first line
+        Key("shift+End");
+        Click(380, 101); // Edit
+        Click(460, 351); // Advanced
+        Click(760, 352); // Make Upper
+        Click(380, 101);
+        Click(460, 351);
+        Click(760, 484); // Increase Indent
+        Click(215, 101); // File
+        Click(233, 197); // Save
+        Exit(studio);
+      }
+      Assert.StartsWith("  SELECT 1;", File.ReadAllText(file));
+    }
+  }
+}
