@@ -79,7 +79,9 @@ namespace VelneNo.Editor
 
 		~RichTextScrollManager()
 		{
-			// The finalizer empties both pane lists.
+			// The finalizer empties both pane lists. The host is let go first: its canvas may be
+			// finalized already, and the commit that each Clear makes would measure text on it.
+			host = null;
 			horizontalPanes.Clear();
 			verticalPanes.Clear();
 		}
