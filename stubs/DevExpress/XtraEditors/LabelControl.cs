@@ -257,8 +257,9 @@ namespace DevExpress.XtraEditors
 
     public override Size GetPreferredSize(Size proposedSize)
     {
+      // An auto-sized label keeps its text on one line (it grows sideways, not by wrapping).
       if (!allowHtmlString)
-        return base.GetPreferredSize(proposedSize);
+        return base.GetPreferredSize(AutoSize ? Size.Empty : proposedSize);
       Size size = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font);
       return new Size(size.Width + Padding.Horizontal, size.Height + Padding.Vertical);
     }

@@ -11,7 +11,8 @@ namespace Devart.Shell
     FindNext = 0x2,
     FindAll = 0x4,
     Replace = 0x8,
-    ReplaceAll = 0x10,
+    /// <summary>Replace All; a target offering it offers Replace too (the editor names only this one).</summary>
+    ReplaceAll = Replace | 0x10,
     Mark = 0x20,
     MarkAll = 0x40,
     Bookmark = 0x80,

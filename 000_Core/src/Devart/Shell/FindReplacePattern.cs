@@ -1,13 +1,16 @@
 namespace Devart.Shell
 {
-  /// <summary>How the find pattern is read: as plain text, a regular expression or wildcards.</summary>
+  /// <summary>
+  /// How the find pattern is read: as plain text (the parts name it None, Text or Off), a regular
+  /// expression (RegExp, Regular) or wildcards.
+  /// </summary>
   public enum FindReplacePattern
   {
     None = 0,
-    Text,
-    Off,
+    Text = None,
+    Off = None,
     RegExp,
-    Regular,
+    Regular = RegExp,
     Wildcards
   }
 }

@@ -36,7 +36,7 @@ namespace VelneNo.Editor
 		private Timer				parseTimer;
 		private Point				caret;
 		private bool				locked;
-		private static bool			readOnlyMode;
+		private bool				readOnlyMode;
 		private bool				modified;
 		private int					internalEditCount;
 		private bool				autoIndentOff;
