@@ -9,7 +9,7 @@ namespace Tests
 {
   // The code editor control (VelneNo.Editor.SyntaxEdit, what 077's CustomSyntaxEdit derives from) driven through its
   // own key and paint handlers.
-  public class EditorTests
+  public partial class EditorTests
   {
     static object Call(Control control, string method, params object[] args)
     {

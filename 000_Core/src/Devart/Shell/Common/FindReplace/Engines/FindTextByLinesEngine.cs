@@ -159,7 +159,8 @@ namespace Devart.Shell.Common.FindReplace.Engines
           int to = y == limit.Y ? Math.Min(limit.X, text.Length) : text.Length;
           for (Match match = regex.Match(text, from); match.Success; match = match.NextMatch())
           {
-            if (match.Index + match.Length > to)
+            // After the wrap the match the search began in (it starts before the origin) is found too.
+            if (match.Index + match.Length > to && !(wrapped && y == limit.Y && match.Index < to))
               break;
             if (match.Length > 0)
               return Found(match, y, new Point(match.Index + match.Length, y));
@@ -183,13 +184,14 @@ namespace Devart.Shell.Common.FindReplace.Engines
         {
           string text = lines[y] ?? string.Empty;
           int to = y == position.Y ? Math.Min(position.X, text.Length) : (y == end.Y ? Math.Min(end.X, text.Length) : text.Length);
-          int from = y == limit.Y ? Math.Min(limit.X, text.Length) : 0;
+          int from = y == limit.Y && !wrapped ? Math.Min(limit.X, text.Length) : 0;
           Match last = null;
           for (Match match = regex.Match(text, from); match.Success; match = match.NextMatch())
           {
             if (match.Index + match.Length > to)
               break;
-            if (match.Length > 0)
+            // After the wrap the origin's line gives the matches that end after the origin (the one the search began in too).
+            if (match.Length > 0 && (!wrapped || y != limit.Y || match.Index + match.Length > limit.X))
               last = match;
           }
           if (last != null)
