@@ -1,5 +1,8 @@
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
+using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -29,6 +32,123 @@ namespace Tests
         Exit(studio);
       }
       Assert.Equal(new[] { "select 1;", "hello" }, File.ReadAllLines(file));
+    }
+  
+
+    // The document tabs' strip as it is drawn (Mono reads the screen of the tests' X display).
+    static string Tabs()
+    {
+      using (Bitmap bitmap = new Bitmap(300, 20))
+      {
+        using (Graphics graphics = Graphics.FromImage(bitmap))
+          graphics.CopyFromScreen(128, 116, 0, 0, bitmap.Size);
+        StringBuilder pixels = new StringBuilder();
+        for (int y = 0; y < bitmap.Height; y++)
+          for (int x = 0; x < bitmap.Width; x++)
+            pixels.Append(bitmap.GetPixel(x, y).ToArgb()).Append(' ');
+        return pixels.ToString();
+      }
+    }
+
+    // An edit marks the document's tab as modified; File > Save takes the mark off again.
+    [Fact]
+    public void TheTabShowsTheModifiedMarkUntilTheDocumentIsSaved()
+    {
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Click(500, 400); // into the editor
+        string saved = Tabs();
+        Xdotool("type x");
+        Thread.Sleep(1000);
+        Assert.NotEqual(saved, Tabs());
+        Click(215, 101); // File
+        Click(230, 198); // Save
+        Assert.Equal(saved, Tabs());
+        Exit(studio);
+      }
+    }
+
+    // File > Open of a second file: a second tab; the first tab, clicked, takes what is typed, and
+    // File > Save writes it to the first file.
+    [Fact]
+    public void TwoFilesOpenInTabsAndAClickedTabIsTheActiveDocument()
+    {
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      File.WriteAllText(Path.Combine(home, "b.sql"), "select 2;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Open(Path.Combine(home, "b.sql"));
+        Click(153, 127); // the tab of a.sql
+        Click(500, 400);
+        Xdotool("type hello");
+        Click(215, 101); // File
+        Click(230, 198); // Save
+        Exit(studio);
+      }
+      Assert.Equal(new[] { "select 1;", "hello" }, File.ReadAllLines(Path.Combine(home, "a.sql")));
+      Assert.Equal(new[] { "select 2;" }, File.ReadAllLines(Path.Combine(home, "b.sql")));
+    }
+
+    // A file opened with File > Open is listed under File > Recent Files after a restart and
+    // opens from there.
+    [Fact]
+    public void AFileOpenedBeforeARestartReopensFromTheRecentFiles()
+    {
+      string file = Path.Combine(home, "b.sql");
+      File.WriteAllText(file, "select 2;\n");
+      using (Process studio = Start("/nosplash"))
+      {
+        Open(file);
+        Exit(studio);
+      }
+      using (Process studio = Start("/nosplash"))
+      {
+        Click(215, 101); // File
+        Click(280, 344); // Recent Files
+        Click(580, 345); // 1 .../b.sql
+        Click(500, 400);
+        Xdotool("type hello");
+        Click(215, 101); // File
+        Click(230, 198); // Save
+        Exit(studio);
+      }
+      Assert.Equal(new[] { "select 2;", "hello" }, File.ReadAllLines(file));
+    }
+
+    // File > Open: the file's name typed into the dialog, the encoding dialog's OK.
+    static void Open(string file)
+    {
+      Click(215, 101); // File
+      Click(230, 147); // Open
+      Click(670, 581); // File name
+      Xdotool("type " + file);
+      Xdotool("key Return");
+      Thread.Sleep(2000);
+      Click(693, 495); // OK
+    }
+
+    // View > Output shown, floated and docked again by double clicks on its caption, is shown
+    // docked again after a restart.
+    [Fact]
+    public void TheOutputWindowFloatsDocksAndIsShownAgainAfterARestart()
+    {
+      using (Process studio = Start())
+      {
+        Click(575, 101); // View
+        Click(560, 125); // Output: docked at the left
+        Xdotool("mousemove 200 125 click --repeat 2 --delay 80 1"); // floated
+        Thread.Sleep(2000);
+        Xdotool("mousemove 300 155 click --repeat 2 --delay 80 1"); // its caption on the float form: docked
+        Thread.Sleep(2000);
+        Exit(studio);
+      }
+      string output = Panel(File.ReadAllText(Settings("Layout.xml")), "Output");
+      Assert.Contains("<property name=\"Dock\">Left</property>", output);
+      Assert.DoesNotContain("<property name=\"FloatLocation\">0, 0</property>", output);
+      using (Process studio = Start())
+        Exit(studio);
+      Assert.Contains("<property name=\"Visibility\">Visible</property>", Panel(File.ReadAllText(Settings("Layout.xml")), "Output"));
     }
   }
 }

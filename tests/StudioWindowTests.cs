@@ -73,7 +73,7 @@ namespace Tests
       using (Process studio = Start())
       {
         Click(575, 101); // View
-        Click(560, 125); // Error List
+        Click(560, 147); // Error List (under Output)
         Exit(studio);
       }
       string layout = File.ReadAllText(Settings("Layout.xml"));

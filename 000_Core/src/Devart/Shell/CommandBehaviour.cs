@@ -195,8 +195,8 @@ namespace Devart.Shell
     /// <summary>Disabled when no command target handles the command.</summary>
     DisableIfNoHandler = 1L << 28,
 
-    /// <summary>A command of the file or document.</summary>
-    FileCommand = 1L << 29,
+    /// <summary>A command of a file or document whose handler sets its text and tooltip (a recent file's name).</summary>
+    FileCommand = CanChangeVisuals | CanChangeText | VisiblePropertyChanges,
     DocumentCommand = FileCommand,
 
     /// <summary>The command is routed to the command targets only.</summary>

@@ -124,7 +124,10 @@ namespace Devart.Shell
       }
     }
 
-    /// <summary>Color.Empty (keep the colour of the text below) is stored as an empty field.</summary>
+    /// <summary>
+    /// Color.Empty (keep the colour of the text below) is stored as an empty field; Color.Transparent,
+    /// which the editors compare against, is read back from its ARGB (alpha 0) as itself.
+    /// </summary>
     private static string ToText(Color color)
     {
       return color.IsEmpty ? string.Empty : color.ToArgb().ToString(CultureInfo.InvariantCulture);
@@ -132,7 +135,8 @@ namespace Devart.Shell
 
     private static Color FromText(string text)
     {
-      return text.Length == 0 ? Color.Empty : Color.FromArgb(int.Parse(text, CultureInfo.InvariantCulture));
+      Color color = text.Length == 0 ? Color.Empty : Color.FromArgb(int.Parse(text, CultureInfo.InvariantCulture));
+      return color.A == 0 && !color.IsEmpty ? Color.Transparent : color;
     }
   }
 }

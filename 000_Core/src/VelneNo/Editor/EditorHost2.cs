@@ -35,6 +35,9 @@ namespace VelneNo.Editor
       gutter = new Gutter(this);
       ruler = new RulerOptions(this);
       scrolling = new RichTextScrollManager(this);
+      // Its finalizer empties the pane lists, which lays the panes out on this control's canvas: at
+      // exit, with the canvas' font already finalized, that stopped the studio (exit code 255).
+      GC.SuppressFinalize(scrolling);
       layout = new EditorHost(this);
     }
 
@@ -278,7 +281,8 @@ namespace VelneNo.Editor
     /// <summary>
     /// The source's notifications: an edit moves the display lines' markers from the caret by its
     /// deltas, a deleted block drops the markers in it, and the end of an edit (text or caret)
-    /// repaints the view.
+    /// repaints the view; an edit that changed the text or the modified state is the control's
+    /// TextChanged, where the editors built on it learn of edits.
     /// </summary>
     void IChangeListener.OnDocumentChanged(object sender, EventArgs e)
     {
@@ -286,8 +290,13 @@ namespace VelneNo.Editor
         lines.ApplyEditAction(((EditEventArgs)e).Kind, GetCaretPosition().X, GetCaretPosition().Y, ((EditEventArgs)e).Line, ((EditEventArgs)e).Column);
       else if (e is RegionEventArgs)
         lines.UpdateMarkersInRect(((RegionEventArgs)e).Region);
-      else if (!IsPaintLocked())
-        Invalidate();
+      else
+      {
+        if ((document.GetEditState() & (EditEventKind.TextChanged | EditEventKind.ModifiedChanged)) != 0)
+          OnTextChanged(e);
+        if (!IsPaintLocked())
+          Invalidate();
+      }
     }
 
     public virtual void OnDocumentChanged(object sender, PositionChangedEventArgs e)

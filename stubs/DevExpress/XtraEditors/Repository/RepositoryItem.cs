@@ -464,6 +464,11 @@ namespace DevExpress.XtraEditors.Repository
         MeasureItem(sender, e);
     }
 
+    public override DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo()
+    {
+      return new DevExpress.XtraEditors.ViewInfo.ComboBoxViewInfo(this);
+    }
+
     public RepositoryItemComboBox()
     {
       items = CreateItemCollection();

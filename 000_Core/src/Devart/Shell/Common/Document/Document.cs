@@ -215,14 +215,27 @@ namespace Devart.Shell.Common.Document
       return view.Control;
     }
 
-    /// <summary>Makes a view ready to be shown: it gets its control and becomes visible.</summary>
+    /// <summary>
+    /// Makes a view ready to be shown: it gets its control, whose changes the document's window is
+    /// told of (its modified mark), and becomes visible.
+    /// </summary>
     public virtual void OpenView(IDocumentView view)
     {
       if (view == null)
         throw new ArgumentNullException("view");
       if (view.Control == null)
         this.CreateViewControl(view);
+      if (view.Control != null)
+      {
+        view.Control.Changed -= this.OnViewControlChanged;
+        view.Control.Changed += this.OnViewControlChanged;
+      }
       view.Visible = true;
+    }
+
+    private void OnViewControlChanged(object sender, EventArgs e)
+    {
+      this.OnStateChanged();
     }
 
     /// <summary>The name of the registered view that a logical view name stands for, or an empty string.</summary>

@@ -31,8 +31,9 @@ namespace Devart.Shell.Common.Utils
 
     /// <summary>
     /// Chooses the console mode when the command line asks for it ("/console") or names a command
-    /// that is not one of the windows mode's own switches. True when the mode is the console mode,
-    /// chosen here or already by the caller (the DevartCmd variable), so that the caller keeps it.
+    /// that is not one of the windows mode's own switches (the caller's windows mode stays). True
+    /// when a command line was read: the caller keeps the mode chosen here or by itself (the
+    /// DevartCmd variable's console mode, else its windows mode).
     /// </summary>
     public static bool DetectGUIMode(CommandLine commandLine, ref IdeType ideType)
     {
@@ -42,11 +43,8 @@ namespace Devart.Shell.Common.Utils
         return false;
       string argument = commandLine.Argument;
       if (commandLine.HasOption("console") || (!string.IsNullOrEmpty(argument) && !IsShellSwitch(argument)))
-      {
         ideType = IdeType.Console;
-        return true;
-      }
-      return false;
+      return true;
     }
 
     /// <summary>

@@ -223,8 +223,11 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         if (hostContent != null)
         {
           host.Controls.Remove(hostContent);
-          DetachGroups(hostContent);
-          hostContent.Dispose();
+          if (!(hostContent is DocumentGroupTabControl)) // a single group's tab control is the group's own: kept
+          {
+            DetachGroups(hostContent);
+            hostContent.Dispose();
+          }
           hostContent = null;
         }
         List<DocumentGroup> groups = documentGroups.Where(g => g.Visible && (g.Items.Count > 0 || documentGroups.Count == 1)).ToList();
