@@ -60,11 +60,21 @@ namespace Tests
         Click(500, 400); // into the editor
         string saved = Tabs();
         Xdotool("type x");
-        Thread.Sleep(1000);
-        Assert.NotEqual(saved, Tabs());
+        string tabs = Tabs();
+        for (int i = 0; i < 20 && tabs == saved; i++) // the caption is redrawn a little later
+        {
+          Thread.Sleep(500);
+          tabs = Tabs();
+        }
+        Assert.NotEqual(saved, tabs);
         Click(215, 101); // File
         Click(230, 198); // Save
-        Assert.Equal(saved, Tabs());
+        for (int i = 0; i < 20 && tabs != saved; i++)
+        {
+          Thread.Sleep(500);
+          tabs = Tabs();
+        }
+        Assert.Equal(saved, tabs);
         Exit(studio);
       }
     }

@@ -122,10 +122,16 @@ namespace Devart.Shell.Common.Document
       get { return this.initialView; }
     }
 
+    /// <summary>The window showing the document; it hears of the views' changes from then on.</summary>
     public IDocumentWindow Window
     {
       get { return this.window; }
-      set { this.window = value; }
+      set
+      {
+        this.window = value;
+        foreach (IDocumentView view in this.Views)
+          this.ListenTo(view);
+      }
     }
 
     public bool IsNew { get; protected set; }
@@ -225,12 +231,16 @@ namespace Devart.Shell.Common.Document
         throw new ArgumentNullException("view");
       if (view.Control == null)
         this.CreateViewControl(view);
-      if (view.Control != null)
-      {
-        view.Control.Changed -= this.OnViewControlChanged;
-        view.Control.Changed += this.OnViewControlChanged;
-      }
+      this.ListenTo(view);
       view.Visible = true;
+    }
+
+    private void ListenTo(IDocumentView view)
+    {
+      if (view.Control == null)
+        return;
+      view.Control.Changed -= this.OnViewControlChanged;
+      view.Control.Changed += this.OnViewControlChanged;
     }
 
     private void OnViewControlChanged(object sender, EventArgs e)
