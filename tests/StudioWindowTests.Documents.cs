@@ -90,6 +90,28 @@ namespace Tests
       Assert.Equal(new[] { "select 2;" }, File.ReadAllLines(Path.Combine(home, "b.sql")));
     }
 
+    // The Window menu lists the open documents as its own entries; the first, chosen, becomes the
+    // active document: what is typed is saved by File > Save to the first file.
+    [Fact]
+    public void ADocumentChosenFromTheWindowMenuIsTheActiveDocument()
+    {
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      File.WriteAllText(Path.Combine(home, "b.sql"), "select 2;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Open(Path.Combine(home, "b.sql"));
+        Click(960, 101); // Window
+        Click(920, 125); // 1 a.sql
+        Click(500, 400);
+        Xdotool("type hello");
+        Click(215, 101); // File
+        Click(230, 198); // Save
+        Exit(studio);
+      }
+      Assert.Equal(new[] { "select 1;", "hello" }, File.ReadAllLines(Path.Combine(home, "a.sql")));
+      Assert.Equal(new[] { "select 2;" }, File.ReadAllLines(Path.Combine(home, "b.sql")));
+    }
+
     // A file opened with File > Open is listed under File > Recent Files after a restart and
     // opens from there.
     [Fact]

@@ -232,7 +232,7 @@ namespace Devart.Shell.Studio
 					BarSubItem subitem = (windowMenu.NativeItem as SubMenuControl).BarItem as BarSubItem;
 
 					item.BarItem.Id = subitem.Manager.Items.Add(item.BarItem);
-					subitem.ItemLinks.Add(item.BarItem);
+					item.BarItemLink = subitem.ItemLinks.Add(item.BarItem);
 					builtInWindowMenu = (BarDockingMenuItem)item.BarItem;
 				}
 

@@ -1,7 +1,8 @@
 // Stand-in for the DevExpress XtraBars BarDockingMenuItem: the Window menu item that lists the documents of the
-// document managers on the bar manager's form, the active one checked; choosing one activates it.
+// document managers of the bar manager's form as entries of the menu itself, the active one checked; choosing one activates it.
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
 using DevExpress.XtraBars.Docking2010;
 using DevExpress.XtraBars.Docking2010.Views;
 
@@ -14,7 +15,26 @@ namespace DevExpress.XtraBars
     public BarDockingMenuItem()
     {
       MaxDocuments = 10;
-      Popup += delegate { RebuildDocumentList(); };
+    }
+
+    /// <summary>A hidden marker in the parent menu; the document entries follow it there.</summary>
+    protected internal override ToolStripItem CreateToolItem(BarItemLink link, bool inMenu)
+    {
+      ToolStripSeparator marker = new ToolStripSeparator();
+      marker.OwnerChanged += delegate
+      {
+        if (marker.Owner == null)
+          return;
+        RebuildDocumentList();
+        foreach (BarItemLink child in ItemLinks)
+          child.Render(marker.Owner.Items, true, false);
+      };
+      return marker;
+    }
+
+    protected internal override void UpdateToolItem(BarItemLink link, ToolStripItem item, bool inMenu)
+    {
+      item.Available = false;
     }
 
     /// <summary>How many documents the list shows at most.</summary>
@@ -33,6 +53,8 @@ namespace DevExpress.XtraBars
       int number = 0;
       foreach (DocumentManager manager in DocumentManager.FromForm(Manager == null ? null : Manager.Form))
       {
+        if ((manager.MdiParent ?? manager.ContainerControl) != Manager.Form)
+          continue; // an editor's own tabs
         BaseView view = manager.View;
         foreach (BaseDocument document in view.Documents)
         {
