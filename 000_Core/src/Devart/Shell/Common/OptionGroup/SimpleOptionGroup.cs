@@ -140,19 +140,6 @@ namespace Devart.Shell.Common.OptionGroup
       }
     }
 
-    public override void Load(IObjectStorage storage)
-    {
-      if (storage == null)
-        return;
-      base.Load(storage);
-      foreach (string name in names)
-      {
-        object stored = storage[name];
-        if (stored != null)
-          TrySetStored(name, stored);
-      }
-    }
-
     public override void Save(RegistryKey key)
     {
       if (key == null)
