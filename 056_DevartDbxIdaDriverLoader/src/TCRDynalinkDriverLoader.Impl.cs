@@ -7,7 +7,6 @@ namespace Devart.DbxIda.DriverLoader
 {
     #region Class TCRDynalinkDriverLoader
 
-    [TUnitName("Devart.DbxIda.DriverLoader.Loader")]
     public partial class TCRDynalinkDriverLoader : TDBXDynalinkDriverLoader
     {
         [CLSCompliant(false)]

@@ -6,7 +6,7 @@ namespace Devart.DbxIda.DriverLoader
 	/// The loader shares the Loader unit with TCRMethodTable and adds nothing to its base.
 	/// </summary>
 	[Borland.Delphi.TUnitNameAttribute("Devart.DbxIda.DriverLoader.Loader")]
-	public class TCRDynalinkDriverLoader : Borland.Data.TDBXDynalinkDriverLoader
+	public partial class TCRDynalinkDriverLoader : Borland.Data.TDBXDynalinkDriverLoader
 	{
 	}
 }

@@ -8,7 +8,6 @@ namespace Devart.DbxIda.DriverLoader
 {
     #region Class TCRMethodTable
 
-    [TUnitName("Devart.DbxIda.DriverLoader.Loader")]
     public partial class TCRMethodTable : TManagedMethodTable
     {
         [CLSCompliant(false)]

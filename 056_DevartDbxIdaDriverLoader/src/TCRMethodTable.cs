@@ -8,7 +8,7 @@ namespace Devart.DbxIda.DriverLoader
 	/// This class declares no members, so any method table entries come from TManagedMethodTable.
 	/// </summary>
 	[Borland.Delphi.TUnitNameAttribute("Devart.DbxIda.DriverLoader.Loader")]
-	public class TCRMethodTable : TManagedMethodTable
+	public partial class TCRMethodTable : TManagedMethodTable
 	{
 	}
 }

@@ -8,12 +8,12 @@ namespace Devart.DbxIda.DriverLoader
 	/// The driver and properties classes share one unit and add no members to their bases.
 	/// </summary>
 	[Borland.Delphi.TUnitNameAttribute("Devart.DbxIda.DriverLoader.DBXDevartInterBase")]
-	public class TDBXDevartInterBaseDriver : TDBXDynalinkDriverManaged
+	public partial class TDBXDevartInterBaseDriver : TDBXDynalinkDriverManaged
 	{
 	}
 
 	[Borland.Delphi.TUnitNameAttribute("Devart.DbxIda.DriverLoader.DBXDevartInterBase")]
-	public class TDBXDevartInterBaseProperties : TDBXProperties
+	public partial class TDBXDevartInterBaseProperties : TDBXProperties
 	{
 	}
 }

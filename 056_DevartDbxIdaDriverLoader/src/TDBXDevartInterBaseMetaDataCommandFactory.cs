@@ -10,7 +10,7 @@ namespace Devart.DbxIda.DriverLoader
 {
     #region TDBXDevartInterBaseMetaDataCommandFactory
     [TUnitName("Devart.DbxIda.DriverLoader.DbxDevartInterBaseReadOnlyMetaData")]
-    public class TDBXDevartInterBaseMetaDataCommandFactory : TDBXMetaDataCommandFactory
+    public partial class TDBXDevartInterBaseMetaDataCommandFactory : TDBXMetaDataCommandFactory
     {
         static TDBXDevartInterBaseMetaDataCommandFactory()
         {
