@@ -245,12 +245,6 @@ namespace Borland.Data
         FClasses.Remove(name);
     }
 
-    public bool HasClass(string name)
-    {
-      lock (FClasses)
-        return FClasses.ContainsKey(name);
-    }
-
     public object CreateInstance(string name)
     {
       __na21253d601aa31a4612b438b objectClass;

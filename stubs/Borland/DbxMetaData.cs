@@ -324,8 +324,6 @@ namespace Borland.Data
   {
     protected TDBXMetaDataReader FReader;
 
-    public TDBXMetaDataReader MetaDataReader => FReader;
-
     public virtual void Open() { }
 
     protected internal virtual bool IsIndexNamesGlobal() => false;
@@ -341,22 +339,6 @@ namespace Borland.Data
       int precision = Overrides != null && Overrides.Length > 0 && Overrides[0] >= 0 ? Overrides[0] : ColumnRow.get_Value(5).GetInt32(0);
       int scale = Overrides != null && Overrides.Length > 1 && Overrides[1] >= 0 ? Overrides[1] : ColumnRow.get_Value(6).GetInt32(0);
       Buffer.Append(string.Format(CultureInfo.InvariantCulture, DataType.CreateFormat ?? DataType.TypeName, precision, scale));
-    }
-
-    /// <summary>The type of a column row (its DbxDataType, column 12) as DDL.</summary>
-    public string MakeSqlDataType(TDBXTableRow ColumnRow, int[] Overrides)
-    {
-      var reader = (TDBXBaseMetaDataReader)FReader;
-      int dbxType = ColumnRow.get_Value(12).GetInt32(0);
-      string typeName = ColumnRow.get_Value(4).AsString;
-      foreach (TDBXDataTypeDescription type in reader.DataTypes)
-        if (type.DbxDataType == dbxType && (typeName == null || string.Equals(type.TypeName, typeName, StringComparison.OrdinalIgnoreCase)))
-        {
-          var buffer = new StringBuilder();
-          MakeSqlDataType(buffer, type, ColumnRow, Overrides);
-          return buffer.ToString();
-        }
-      throw new TDBXError("No data type for " + (typeName ?? dbxType.ToString(CultureInfo.InvariantCulture)));
     }
   }
 
