@@ -247,7 +247,7 @@ namespace Devart.Data
         case DbType.Double:
           return GetDouble(i);
         case DbType.Decimal:
-          return GetDecimal(i);
+          return GetDecimal(GetToken(i));
         case DbType.Single:
           return GetFloat(i);
         case DbType.Date:
