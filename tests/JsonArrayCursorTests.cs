@@ -8,7 +8,8 @@ namespace Tests
 {
   // The JSON array reader of the data providers (106's JsonArrayEnumerator is a copy of it and
   // stays out): 089 Devart.Data.JsonTokenArrayCursor on 080 JsonDataReader walks rows held in
-  // memory and reads each column from the row's property named as the column.
+  // memory (080 InformationSchemaQuery answers the SYS_* metadata queries with it) and reads each
+  // column from the row's property named as the column.
   public class JsonArrayCursorTests
   {
     static readonly Assembly Studio = typeof(IOptionGroup).Assembly;
