@@ -82,7 +82,7 @@ namespace Borland.Data
 
     public string Name { get; }
     public int DataType { get; }
-    public long Size { get; set; }
+    public long Size { get; }
   }
 
   public class TDBXValue
