@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.Data.Schema
+{
+  public interface ICompareControl
+  {
+  }
+}

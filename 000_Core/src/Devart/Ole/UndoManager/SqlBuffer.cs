@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.Ole.UndoManager
+{
+  public class SqlBuffer
+  {
+  }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.Shell.Common.Utils
+{
+  public interface IDataViewScriptGenerator
+  {
+  }
+}

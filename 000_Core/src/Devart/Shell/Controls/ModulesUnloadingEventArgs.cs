@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.Shell.Controls
+{
+  public class ModulesUnloadingEventArgs : EventArgs
+  {
+  }
+}

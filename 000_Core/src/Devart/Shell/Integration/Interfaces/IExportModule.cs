@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.Shell.Integration.Interfaces
+{
+  public interface IExportModule
+  {
+  }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Devart.Shell
+{
+  public enum JoinGroups
+  {
+    None
+  }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.Shell.Repository
+{
+  public class ObjectViewItemNodeBase
+  {
+  }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Devart.SytaTor.Analytics
+{
+  public enum DbEngine
+  {
+    None
+  }
+}

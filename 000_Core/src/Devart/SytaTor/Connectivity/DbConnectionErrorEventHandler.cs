@@ -1,0 +1,6 @@
+using System;
+
+namespace Devart.SytaTor.Connectivity
+{
+  public delegate void DbConnectionErrorEventHandler(object sender, EventArgs e);
+}

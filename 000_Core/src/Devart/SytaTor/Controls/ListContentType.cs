@@ -1,0 +1,12 @@
+using System;
+
+namespace Devart.SytaTor.Controls
+{
+  public enum ListContentType
+  {
+    Table,
+    View,
+    Procedure,
+    Function
+  }
+}

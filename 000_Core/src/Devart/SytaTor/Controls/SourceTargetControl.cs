@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.SytaTor.Controls
+{
+  public class SourceTargetControl
+  {
+  }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.SytaTor.DPE
+{
+  public interface IDdlScript
+  {
+  }
+}

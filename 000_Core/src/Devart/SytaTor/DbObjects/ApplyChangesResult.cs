@@ -1,0 +1,14 @@
+using System;
+
+namespace Devart.SytaTor.DbObjects
+{
+  public enum ApplyChangesResult
+  {
+    Error,
+    Partial,
+    Complete,
+    Cancel,
+    SuccessWithWarnings,
+    Success
+  }
+}

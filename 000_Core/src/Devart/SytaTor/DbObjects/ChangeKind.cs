@@ -1,0 +1,10 @@
+using System;
+
+namespace Devart.SytaTor.DbObjects
+{
+  public enum ChangeKind
+  {
+    Deleted,
+    Update
+  }
+}

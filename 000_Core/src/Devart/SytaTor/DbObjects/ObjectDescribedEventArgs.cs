@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.SytaTor.DbObjects
+{
+  public class ObjectDescribedEventArgs : EventArgs
+  {
+  }
+}

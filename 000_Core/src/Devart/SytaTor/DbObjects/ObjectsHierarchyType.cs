@@ -1,0 +1,11 @@
+using System;
+
+namespace Devart.SytaTor.DbObjects
+{
+  public enum ObjectsHierarchyType
+  {
+    Security,
+    Static,
+    Feature
+  }
+}

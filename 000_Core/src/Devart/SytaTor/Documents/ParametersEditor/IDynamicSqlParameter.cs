@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.SytaTor.Documents.ParametersEditor
+{
+  public interface IDynamicSqlParameter
+  {
+  }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.SytaTor.Interfaces.Connectivity
+{
+  public interface IConnectionStringFormatter
+  {
+  }
+}

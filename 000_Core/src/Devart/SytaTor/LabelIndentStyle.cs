@@ -1,0 +1,9 @@
+using System;
+
+namespace Devart.SytaTor
+{
+  public enum LabelIndentStyle
+  {
+    Normal
+  }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Devart.SytaTor
+{
+  public enum ObjectSearchMode
+  {
+    Name,
+    Source,
+    Data,
+    Names,
+    FullText
+  }
+}

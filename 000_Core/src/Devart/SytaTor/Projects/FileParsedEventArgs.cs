@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.SytaTor.Projects
+{
+  public class FileParsedEventArgs : EventArgs
+  {
+  }
+}

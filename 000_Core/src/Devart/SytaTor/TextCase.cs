@@ -1,0 +1,10 @@
+using System;
+
+namespace Devart.SytaTor
+{
+  public enum TextCase
+  {
+    UpperCase,
+    NoChange
+  }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.SytaTor.Utils
+{
+  public class DescribeProgressEventArgs : EventArgs
+  {
+  }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Devart.SytaTor
+{
+  public enum VariableIndentStyle
+  {
+    Dynamic,
+    Compact
+  }
+}

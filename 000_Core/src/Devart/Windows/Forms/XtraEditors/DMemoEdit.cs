@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.Windows.Forms.XtraEditors
+{
+  public class DMemoEdit
+  {
+  }
+}
