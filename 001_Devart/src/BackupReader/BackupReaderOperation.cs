@@ -2,13 +2,11 @@ using System;
 using Devart.SytaTor;
 using Devart.SytaTor.Data;
 using Devart.Shell;
-using Devart.Shell.Localization;
 using Devart.Shell.Utils;
 using System.Threading;
 using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.Utils;
-using Devart.SytaTor.Data.Interfaces;
-using Devart.SytaTor.DbObjectControllers;
+using Devart.Shell.Common.AsyncOperation;
 
 namespace BackupReader
 {

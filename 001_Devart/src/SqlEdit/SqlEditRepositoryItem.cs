@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Devart.Shell.Editors;
 
 namespace SqlEdit
 {

@@ -4,8 +4,6 @@ using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.Utils;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.Data.Interfaces;
-using Devart.SytaTor.Interfaces.Utils;
 using Devart.SytaTor.Interfaces;
 using Devart.Ole.UndoManager;
 

@@ -6,7 +6,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 using Devart.Windows.Forms;
-using Devart.Windows.Forms.Data;
 using Devart.Windows.Forms.XtraEditors;
 
 namespace Devart.SytaTor

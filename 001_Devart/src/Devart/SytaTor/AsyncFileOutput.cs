@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using Devart.Shell.Utils;
-using Devart.Shell.Utils.Interfaces;
 using Ionic.Zip;
 using System.Reflection;
 

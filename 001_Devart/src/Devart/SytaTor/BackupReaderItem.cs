@@ -1,7 +1,6 @@
 using System;
 using Devart.Shell.Utils;
 using Devart.Shell;
-using Devart.SytaTor.Data.RowIdentification;
 
 namespace Devart.SytaTor
 {

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using Devart.Shell.Utils;
 
 using Devart.Shell;
+using Devart.Shell.Common.AsyncOperation;
 
 namespace Devart.SytaTor {
 	/// <summary>

@@ -5,8 +5,6 @@ namespace Devart.SytaTor
   using System.Drawing;
   using System.Windows.Forms;
 
-  using Devart.SytaTor.CodeRefactor;
-  using Devart.SytaTor.Repository.Obsolete;
   using Devart.Shell;
   using Devart.SytaTor.LanguageService;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 using Devart.Shell;
-using Devart.Shell.Core.CommandLine;
 
 namespace Devart.SytaTor
 {

@@ -4,10 +4,10 @@ using System.IO;
 using System.Windows.Forms;
 
 using Devart.Common;
-using Devart.Data.Common;
 using Devart.Data.Schema;
 using Devart.SytaTor;
-using Devart.SytaTor.Properties;
+using Devart.Shell;
+using Devart.Shell.Common.Document;
 
 namespace Devart.SytaTor {
 

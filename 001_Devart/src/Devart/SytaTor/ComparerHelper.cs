@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 
 using Devart.Common;
-using Devart.Data.Common;
 using Devart.Data.Schema;
-using Devart.SytaTor.Properties;
 using Devart.SytaTor.Utils;
 
 namespace Devart.SytaTor {

@@ -15,7 +15,7 @@ namespace Devart.SytaTor
 	/// Tool window with a toolbar combo box that shows the active connection, offers a "new
 	/// connection" entry, and follows changes to the connection service.
 	/// </summary>
-	public class ConnectableToolWindowControl : Devart.Shell.Controls.ToolWindowControlWithToolbar, IConnectable
+	public class ConnectableToolWindowControl : Devart.Shell.ToolWindowControlWithToolbar, IConnectable
 	{
         #region Programming interface
 

@@ -16,17 +16,13 @@ using Devart.Shell.Common.Utils;
 using Devart.Shell.Controls;
 using Devart.Shell.Debugger;
 using CommandStatus = Devart.Shell.CommandStatus;
-using Devart.Shell.Common.Hierarchy;
 using System.Drawing;
 using Devart.Ole.UndoManager;
-using Devart.SytaTor.Compare;
 using System.Globalization;
 using System.Threading;
 using Devart.SytaTor.Utils;
-using Devart.SytaTor.Languages;
+using Devart.SytaTor.CodeDom;
 using ArgumentException = System.ArgumentException;
-using Devart.SytaTor.ScriptSupport;
-using Devart.SytaTor.DeclarationRepository;
 
 namespace Devart.SytaTor
 {

@@ -1,3 +1,4 @@
+using Devart.SytaTor.CodeDom;
 namespace Devart.SytaTor
 {
 	using System;
@@ -14,7 +15,6 @@ namespace Devart.SytaTor
 	using System.Xml.Serialization;
 
 	using Devart.SytaTor.DbObjects;
-	using Devart.SytaTor.Resources;
 	using Devart.SytaTor.Utils;
 
 	using Devart.Shell;

@@ -6,6 +6,7 @@ using System.IO;
 using Devart.Shell;
 using Devart.Shell.Utils;
 using Devart.Shell.TextEditor.Interfaces;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor
 {

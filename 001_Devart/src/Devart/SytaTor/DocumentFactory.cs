@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Devart.Common;
 using Devart.Shell;
-using Devart.SytaTor.Resources;
 using Devart.SytaTor.Utils;
 
 namespace Devart.SytaTor

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
-using Devart.SytaTor.Compare;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.DbObjects;
 using Devart.Shell;

@@ -1,3 +1,5 @@
+using Devart.Shell;
+using Devart.Shell.Common.OptionGroup;
 namespace Devart.SytaTor
 {
 	/// <summary>

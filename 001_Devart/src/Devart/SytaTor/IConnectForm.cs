@@ -1,5 +1,4 @@
 using Devart.Common;
-using Microsoft.VisualStudio.Data;
 
 namespace Devart.SytaTor
 {

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Crownwood.DotNetMagic.Controls;
 using System.Drawing;
 using Devart.Shell.Utils;
+using Devart.Shell.Common.OptionGroup;
 
 namespace Devart.SytaTor
 {

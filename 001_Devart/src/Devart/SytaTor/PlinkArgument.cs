@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Devart.Shell;
+using Devart.Shell.Common.OptionGroup;
 
 namespace Devart.SytaTor
 {

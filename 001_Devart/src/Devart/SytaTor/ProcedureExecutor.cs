@@ -15,12 +15,8 @@ using Devart.Shell.Common.AsyncOperation;
 using Devart.Shell.Common;
 
 using Devart.SytaTor.Data;
-using Devart.SytaTor.DataConnection;
 using Devart.SytaTor.DbObjects;
-using Devart.SytaTor.Editors;
-using Devart.SytaTor.Resources;
 using Devart.SytaTor.Utils;
-using Devart.SytaTor.Extensions;
 
 using DevExpress.XtraEditors;
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.Utils;
+using Devart.Shell;
 
 namespace Devart.SytaTor
 {

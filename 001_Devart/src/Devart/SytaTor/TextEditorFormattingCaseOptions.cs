@@ -1,8 +1,8 @@
 using System.Windows.Forms;
 using System.ComponentModel;
 using Devart.SytaTor.Wizards;
-using Devart.SytaTor.CommonRes;
 using Devart.SytaTor.Utils;
+using Devart.Shell.Controls;
 namespace Devart.SytaTor
 {
   /// <summary>

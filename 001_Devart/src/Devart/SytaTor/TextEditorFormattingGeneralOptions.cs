@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using Devart.SytaTor.Wizards;
 using Devart.SytaTor.Utils;
+using Devart.Shell.Controls;
 namespace Devart.SytaTor
 {
   /// <summary>

@@ -9,6 +9,7 @@ using Devart.Shell.Utils;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Globalization;
+using Devart.Shell.Common.OptionGroup;
 
 namespace Devart.SytaTor
 {

@@ -1,7 +1,6 @@
 namespace Devart.SytaTor.Analytics
 {
     using Data;
-    using DbEngine;
     using Shell;
     using System;
     using System.Collections.Generic;

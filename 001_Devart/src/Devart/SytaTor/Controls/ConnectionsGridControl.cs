@@ -11,7 +11,6 @@ using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Controls;
 using Devart.Shell.UI.XtraBars;
-using Devart.Windows.Forms.XtraGrid.Views.Grid;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;

@@ -10,6 +10,7 @@ using Devart.Shell.Utils;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.Utils;
+using Devart.SytaTor.CodeDom;
 using OperationAbortedException = Devart.Shell.OperationAbortedException;
 
 namespace Devart.SytaTor.Data

@@ -1,6 +1,4 @@
 using System;
-using Devart.Common.Providers;
-using Devart.SytaTor.LanguageService.Repository;
 using Devart.Shell;
 using Devart.Shell.Repository;
 using Devart.Shell.Utils;

@@ -8,14 +8,10 @@ using Devart.Shell.Interfaces;
 using Devart.Shell.Utils;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor.Interfaces;
-using Devart.SytaTor.Data.Interfaces;
 using Devart.SytaTor.Utils;
 
-using Devart.SytaTor.DbObjectsUI;
 
-using Devart.SytaTor.Projects.Formatting;
 using Devart.Shell.Wizard;
-using Devart.SytaTor.Wizards.Project;
 
 namespace Devart.SytaTor.Projects
 {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using Devart.Shell;
 using Devart.Shell.Common;
+using Devart.Shell.Common.OptionGroup;
 
 namespace Devart.SytaTor.Provider;
 

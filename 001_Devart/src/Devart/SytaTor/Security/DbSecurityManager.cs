@@ -19,7 +19,6 @@ using Devart.Shell.Controls;
 using Devart.SytaTor;
 using Devart.SytaTor.Controls;
 using Devart.SytaTor.DbObjects;
-using Devart.SytaTor.DbEditors;
 
 namespace Devart.SytaTor.Security
 {

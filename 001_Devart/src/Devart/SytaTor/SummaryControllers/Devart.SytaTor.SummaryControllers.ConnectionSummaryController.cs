@@ -1,7 +1,6 @@
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjects;
 using Devart.Shell;
-using Devart.Shell.Interfaces.VisualStudio;
 using System;
 using System.Collections;
 using System.Runtime.CompilerServices;

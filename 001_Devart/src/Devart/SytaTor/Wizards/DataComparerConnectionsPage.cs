@@ -6,6 +6,8 @@ using System.Windows.Forms;
 
 using Devart.SytaTor.Wizards;
 using Devart.SytaTor.Controls;
+using Devart.Shell;
+using Devart.Shell.Wizards;
 
 namespace Devart.SytaTor.Wizards
 {

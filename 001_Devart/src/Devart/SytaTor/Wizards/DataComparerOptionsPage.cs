@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
+using Devart.Shell;
+using Devart.Shell.Wizards;
 
 namespace Devart.SytaTor.Wizards
 {

@@ -12,6 +12,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.Utils;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.Wizards {
 	// Описывает и генерирует ДДЛ для указанных объектов

@@ -13,11 +13,9 @@ using Devart.Shell;
 using Devart.Shell.Wizards;
 using Devart.Shell.Utils;
 using Devart.Shell.Controls;
-using Devart.Shell.Projects;
 using Devart.SytaTor.Wizards;
 using Devart.Shell.Wizard;
 using Devart.Shell.TextEditor.Interfaces;
-using Devart.SytaTor.DbObjectsUI.PlatformDependent;
 
 namespace Devart.SytaTor.Wizards
 {

@@ -4,13 +4,11 @@ using System.Windows.Forms;
 using Devart.SytaTor;
 using Devart.SytaTor.Utils;
 using Devart.SytaTor.Wizards;
-using Devart.SytaTor.DbObjectsUI.PlatformDependent;
 using Devart.Shell;
 using Devart.Shell.Wizards;
 using Devart.Shell.Controls;
 using Devart.Shell.Wizard;
 using Devart.Shell.Utils;
-using Devart.Shell.Library;
 
 namespace Devart.SytaTor.Wizards
 {

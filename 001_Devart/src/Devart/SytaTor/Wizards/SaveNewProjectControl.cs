@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 
 using Devart.SytaTor.DbObjects;
-using Devart.SytaTor.UI;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
 using Devart.Shell.Controls;

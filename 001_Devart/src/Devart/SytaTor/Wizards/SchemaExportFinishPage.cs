@@ -4,17 +4,11 @@ namespace Devart.SytaTor.Wizards
   using System.Windows.Forms;
 
   using DevExpress.XtraEditors;
-  using DevExpress.XtraLayout;
 
-  using Devart.SytaTor.PopupForms;
-  using Devart.SytaTor.Resources;
   using Devart.SytaTor.Utils;
-  using Devart.SytaTor.Wizards.Logging;
 
   using Devart.Shell;
   using Devart.Shell.Wizards;
-  using Devart.Shell.ThredingUtils;
-  using Devart.Shell.Interfaces.ToolWindows;
   using Devart.Shell.Utils;
   using Devart.Shell.UI;
 

@@ -16,6 +16,7 @@ using Devart.Shell;
 using Devart.Shell.Utils;
 using Devart.Shell.Wizards;
 using Microsoft.Win32;
+using Devart.Shell.Common;
 
 namespace Devart.SytaTor.Wizards
 {

@@ -10,8 +10,6 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using Devart.Windows.Forms;
 using Devart.Windows.Forms.XtraEditors;
-using Devart.Windows.Forms.XtraGrid;
-using Devart.Windows.Forms.XtraGrid.Views.Grid;
 using System.Data;
 
 namespace Devart.SytaTor.Documents.ParametersEditor

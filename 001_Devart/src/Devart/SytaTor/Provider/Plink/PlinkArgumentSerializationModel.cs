@@ -4,6 +4,7 @@ using System.Text;
 using Devart.ComponentModel;
 using Devart.Shell;
 using Devart.Shell.Core;
+using Devart.Shell.Common.OptionGroup;
 
 namespace Devart.SytaTor.Provider.Plink;
 

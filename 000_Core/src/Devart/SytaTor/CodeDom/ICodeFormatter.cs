@@ -1,6 +1,6 @@
 using System;
 
-namespace Devart.SytaTor
+namespace Devart.SytaTor.CodeDom
 {
   public interface ICodeFormatter
   {

@@ -1,0 +1,9 @@
+namespace Devart.Shell.Controls
+{
+  /// <summary>
+  /// The combo box with an active item that shows the items' images.
+  /// </summary>
+  public class ImageComboBoxWithActiveItem : ComboBoxWithActiveItem
+  {
+  }
+}

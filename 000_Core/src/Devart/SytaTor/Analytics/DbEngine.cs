@@ -1,9 +1,0 @@
-using System;
-
-namespace Devart.SytaTor.Analytics
-{
-  public enum DbEngine
-  {
-    None
-  }
-}
