@@ -12,6 +12,7 @@ using Devart.SytaTor.Controls;
 using Devart.SytaTor.Data;
 using Devart.Shell;
 using Wintellect.PowerCollections;
+using CodeEditorUi;
 
 /// <summary>
 /// Lets the user pick an existing object from a list loaded in the background or type the name of a

@@ -23,5 +23,7 @@ namespace Devart.Shell
     public Type Resource { get; set; }
 
     public string Inherits { get; set; }
+
+    public string Feature { get; set; }
   }
 }

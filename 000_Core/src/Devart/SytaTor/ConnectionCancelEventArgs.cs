@@ -1,8 +1,17 @@
-using System;
+using System.ComponentModel;
 
 namespace Devart.SytaTor
 {
-  public class ConnectionCancelEventArgs : EventArgs
+  /// <summary>
+  /// A connection about to be modified or removed; a handler may cancel the change.
+  /// </summary>
+  public class ConnectionCancelEventArgs : CancelEventArgs
   {
+    public ConnectionCancelEventArgs(IDataConnection connection)
+    {
+      Connection = connection;
+    }
+
+    public IDataConnection Connection { get; }
   }
 }

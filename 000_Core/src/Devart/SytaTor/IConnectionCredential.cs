@@ -2,7 +2,13 @@ using System;
 
 namespace Devart.SytaTor
 {
-  public interface IConnectionCredential
+  /// <summary>
+  /// A named secret of a connection (a password) that the credentials repository keeps.
+  /// </summary>
+  public interface IConnectionCredential : IDisposable
   {
+    string Name { get; }
+
+    string GetValue();
   }
 }

@@ -1,8 +1,53 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Devart.Shell;
 
 namespace Devart.SytaTor
 {
-  public interface IDataConnectionService
+  /// <summary>
+  /// The studio's list of connections (the database explorer's roots): it creates, finds, edits, removes
+  /// and saves them.
+  /// </summary>
+  public interface IDataConnectionService : IList, IHierarchy
   {
+    new IDataConnection this[int index] { get; }
+
+    event ConnectionEventHandler ConnectionAdded;
+
+    event EventHandler<ConnectionCancelEventArgs> ConnectionModifying;
+
+    event ConnectionEventHandler ConnectionModified;
+
+    event EventHandler<ConnectionCancelEventArgs> ConnectionRemoving;
+
+    event ConnectionEventHandler ConnectionRemoved;
+
+    IDataConnection FindConnection(Guid provider, string connectionString, string name);
+
+    IDataConnection FindConnection(Guid provider, string connectionString, string name, Guid category);
+
+    IDataConnection CreateConnection(Guid provider, string connectionString, string name, bool find, bool openEditor = false);
+
+    IDataConnection AddConnection(IDataConnectionSupport connectionSupport);
+
+    IDataConnection DuplicateConnection(IDataConnection connection);
+
+    IDataConnection PromptAndAddConnection(Guid targetProvider, bool expand);
+
+    void ModifyConnection(IDataConnection connection, IWin32Window owner);
+
+    IList<IDataConnection> GetConnectionList(IConnectable connectable);
+
+    IEnumerable<IDataConnection> GetConnections();
+
+    void RemoveConnection(IDataConnection connection);
+
+    IDataConnection ManageConnections(Guid providerId, IDataConnection currentConnection, IWin32Window owner);
+
+    IDataConnection GetDefaultConnection(Guid providerId);
+
+    void SaveConnections();
   }
 }

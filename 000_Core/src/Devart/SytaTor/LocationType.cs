@@ -4,6 +4,7 @@ namespace Devart.SytaTor
 {
   public enum LocationType
   {
-    ProviderSpecific
+    ProviderSpecific,
+    File
   }
 }

@@ -2,24 +2,37 @@ using System;
 
 namespace Devart.SytaTor
 {
+  /// <summary>
+  /// How a schema object name converter checks, quotes and compares object names.
+  /// </summary>
   [Flags]
-  public enum ValidateOptions
+  public enum ValidateOptions : long
   {
     None = 0,
-    ObjectTypeFlags = 2,
-    Strict = 4,
-    NoSchemaOnWarn = 8,
-    NoSchemaOnError = 16,
-    Name = 32,
-    ValidateKeywords = 64,
-    All = 128,
-    IrregularIdentifiersIgnoreCase = 256,
-    Quote = 512,
-    SingleName = 1024,
-    Cut = 2048,
-    Full = 4096,
-    Auto = 8192,
-    QuotedIdentifier = 16384,
-    QuoteIfEmptySchemaName = 32768
+    AddDelimiters = 0x1,
+    All = 0x2,
+    Auto = 0x4,
+    Comparison = 0x8,
+    Cut = 0x10,
+    Default = 0x20,
+    DefaultFull = 0x40,
+    Full = 0x80,
+    IgnoreCase = 0x100,
+    IrregularIdentifiersIgnoreCase = 0x200,
+    Name = 0x400,
+    NoSchemaOnError = 0x800,
+    NoSchemaOnWarn = 0x1000,
+    ObjectTypeFlags = 0x2000,
+    PartialQualifiedName = 0x4000,
+    Quote = 0x8000,
+    QuoteIfEmptySchemaName = 0x10000,
+    QuoteIfKeyword = 0x20000,
+    QuoteIfNeeded = 0x40000,
+    QuoteIfNotCaseSensitive = 0x80000,
+    QuotedIdentifier = 0x100000,
+    SingleName = 0x200000,
+    Strict = 0x400000,
+    SupportNonLatinSymbols = 0x800000,
+    ValidateKeywords = 0x1000000
   }
 }

@@ -1,8 +1,18 @@
 using System;
+using System.Data;
 
 namespace Devart.SytaTor.Data
 {
-  public interface IDbCommandExtension
+  /// <summary>
+  /// A provider's command as the studio runs it: an IDbCommand that also checks and derives its parameters
+  /// and reads one page of a result.
+  /// </summary>
+  public interface IDbCommandExtension : IDbCommand
   {
+    bool ParameterCheck { get; set; }
+
+    void CreateParameters();
+
+    IDataReader ExecutePageReader(CommandBehavior behavior, int startRecord, int maxRecords);
   }
 }

@@ -1,11 +1,95 @@
 using System;
+using System.Collections;
+using System.Data;
+using System.Threading;
+using Devart.Shell;
+using Devart.SytaTor.Data;
 
 namespace Devart.SytaTor.DbObjects
 {
   /// <summary>
-  /// The base of the object model's database objects.
+  /// The base of the object model's database objects; a provider's objects give its members.
   /// </summary>
   public abstract class DbObject : IDbObject
   {
+    public abstract string Name { get; set; }
+
+    public abstract string FullName { get; set; }
+
+    public abstract string Owner { get; set; }
+
+    public abstract string SchemaName { get; set; }
+
+    public abstract Type ObjectClass { get; set; }
+
+    public abstract string ObjectType { get; set; }
+
+    public abstract IDbObject OwnerObject { get; set; }
+
+    public abstract long ObjectId { get; set; }
+
+    public abstract IDbObjectModel Model { get; }
+
+    public abstract string UID { get; }
+
+    public abstract DbObjectState ObjectState { get; set; }
+
+    public abstract ITextAddress Location { get; }
+
+    public abstract IDataConnectionSupport ConnectionSupport { get; }
+
+    public abstract IServerInformation ServerInformation { get; }
+
+    public abstract SchemaType SchemaType { get; }
+
+    public abstract bool IsNotCreated { get; }
+
+    public abstract bool IsSystem { get; }
+
+    public abstract IDbObject SortEntity { get; }
+
+    public abstract void CheckObjectValid();
+
+    public abstract IDbObject CloneTo(IDbObject destinationObject);
+
+    public abstract void CreateSchemaObjects(IDataReader reader, string groupName, IList list, bool forceRefresh, CancellationToken cancellation, bool cacheObjects, ITextCache textCache);
+
+    public abstract bool Describe(bool force, IOptionGroup options = null);
+
+    public abstract void DescribeAs(IDbObject dbObject);
+
+    public abstract string GetAlternativePath(SchemaType schemaType);
+
+    public abstract string GetAlterText(IDbObject originalObject, IOptionGroup options);
+
+    public abstract string GetAlterText(IDbObject originalObject, IOptionGroup options, IServerInformation serverInformation);
+
+    public abstract string GetDdlText(IOptionGroup options);
+
+    public abstract string GetDdlText(IOptionGroup options, IServerInformation serverInformation);
+
+    public abstract string GetDropText(IOptionGroup options);
+
+    public abstract string GetDropText(IOptionGroup options, IServerInformation serverInformation);
+
+    public abstract string GetPath();
+
+    public abstract string GetPath(SchemaType schemaType);
+
+    public abstract string GetRenameText(string newName);
+
+    public abstract IDataReader GetSchemaInfo(string groupName, SchemaType? schemaType, object[] criteria, string schemaCriteria, IDbCommandExtension command, CancellationToken cancellation);
+
+    public abstract string[] GetSchemaInfoGroups(IOptionGroup optionGroup);
+
+    public abstract bool IsGroupDescribed(string groupName);
+
+    public abstract void PartialCopyTo(IDbObject dbObject, params string[] data);
+
+    public abstract bool PartialDescribe(bool force, params string[] data);
+
+    public abstract void Rename(string newName);
+
+    public abstract void SetGroupDescribed(string groupName, bool value);
   }
 }

@@ -106,7 +106,7 @@ namespace Devart.SytaTor.Provider
                     IsSecured = true
                 });
             }
-            return new Models.DataConnectionModel(Provider, Id, ConnectionString, parameters);
+            return new DataConnectionModel(Provider, Id, ConnectionString, parameters);
         }
 
         public override string ToString()

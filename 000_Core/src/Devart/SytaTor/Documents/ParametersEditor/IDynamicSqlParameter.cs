@@ -2,7 +2,15 @@ using System;
 
 namespace Devart.SytaTor.Documents.ParametersEditor
 {
+  /// <summary>
+  /// A parameter of a SQL text whose value the user gives before it runs.
+  /// </summary>
   public interface IDynamicSqlParameter
   {
+    string Name { get; }
+
+    string Text { get; set; }
+
+    bool Ignored { get; set; }
   }
 }

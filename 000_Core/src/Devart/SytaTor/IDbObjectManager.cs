@@ -2,7 +2,7 @@ using System;
 
 namespace Devart.SytaTor
 {
-  public class Expression
+  public interface IDbObjectManager
   {
   }
 }

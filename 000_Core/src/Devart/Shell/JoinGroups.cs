@@ -1,9 +1,0 @@
-using System;
-
-namespace Devart.Shell
-{
-  public enum JoinGroups
-  {
-    None
-  }
-}

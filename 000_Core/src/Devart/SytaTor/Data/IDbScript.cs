@@ -1,0 +1,8 @@
+using System;
+
+namespace Devart.SytaTor.Data
+{
+  public interface IDbScript
+  {
+  }
+}
