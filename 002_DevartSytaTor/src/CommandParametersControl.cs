@@ -10,7 +10,6 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using Devart.Common;
-using DevExpress.XtraGrid.Commands;
 using System.Drawing;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;

@@ -2,7 +2,6 @@ using System;
 using Devart.Shell;
 using System.ComponentModel.Design;
 using Devart.Shell.Common;
-using Devart.Shell.Common.Factories;
 
 namespace Devart.SytaTor
 {

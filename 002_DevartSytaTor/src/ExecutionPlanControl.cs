@@ -10,10 +10,8 @@ namespace Devart.SytaTor {
   using Devart.Shell;
   using System.ComponentModel;
   using Devart.SytaTor.UI;
-  using Devart.SytaTor.Data.Metadata;
   using System.Data.Common;
 
-  using DevExpress.Data.Mask;
   using DevExpress.XtraEditors;
   using DevExpress.XtraEditors.Controls;
   using DevExpress.XtraTreeList;

@@ -7,7 +7,6 @@ using Crownwood.DotNetMagic.Controls;
 using Devart.SytaTor.DbObjects;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Shell.Common.Hierarchy;
 using Devart.Shell.Controls;
 using Node=Crownwood.DotNetMagic.Controls.Node;
 using TreeControl=Crownwood.DotNetMagic.Controls.TreeControl;

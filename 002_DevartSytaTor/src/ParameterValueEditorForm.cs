@@ -6,7 +6,6 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Controls;
-using Devart.Shell.ServiceManager;
 
 namespace Devart.SytaTor
 {

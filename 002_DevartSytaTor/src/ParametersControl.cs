@@ -18,7 +18,6 @@ using Devart.Shell;
 using Devart.Shell.Controls;
 using Devart.Shell.Resources;
 using Devart.Shell.Common;
-using Devart.SytaTor.Resources;
 
 namespace Devart.SytaTor
 {

@@ -16,7 +16,6 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.AsyncOperation;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.Common.Utils.Strings;
 
 namespace Devart.SytaTor
 {
@@ -24,7 +23,7 @@ namespace Devart.SytaTor
   /// Reads a SQL script, splits it into statements and hands them in buffers to a RestoreExecutor
   /// that runs them on a worker while reading continues.
   /// </summary>
-  public abstract class Restore : AsyncOperation, IErrorProvider, IDisposable
+  public abstract class Restore : Devart.Shell.Common.AsyncOperation.AsyncOperation, IErrorProvider, IDisposable
   {
     /// <summary>
     /// A buffer is swapped out at 1000 statements or about 16 MB of text, whichever comes first.

@@ -28,14 +28,8 @@ using Devart.Shell.Common.Utils;
 using Devart.Shell.Common;
 using Devart.Shell.Wizards;
 using Devart.SytaTor.UI;
-using Devart.Shell.UI.MainWindow.DocumentView;
 using Devart.Shell.Options;
-using Devart.Shell.ToolWindow;
 using Devart.Shell.UI;
-using Devart.Shell.Common.Code;
-using Devart.Shell.Code;
-using Devart.Shell.Logging;
-using Devart.Shell.Menu;
 using System.Collections;
 
 namespace Devart.SytaTor

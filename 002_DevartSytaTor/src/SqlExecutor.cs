@@ -16,7 +16,6 @@ using Devart.Shell;
 using Devart.Shell.Common.AsyncOperation;
 using Devart.Shell.Common.Utils;
 using Devart.SytaTor.Data;
-using Devart.SytaTor.Resources;
 using Devart.SytaTor.Utils;
 using SqlStatementStatus = Devart.SytaTor.Data.SqlStatementStatus;
 namespace Devart.SytaTor

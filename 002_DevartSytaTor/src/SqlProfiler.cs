@@ -17,7 +17,7 @@ namespace Devart.SytaTor
 	/// <summary>
 	/// Profiling engine implementation.
 	/// </summary>
-	public abstract class SqlProfiler : AsyncOperation
+	public abstract class SqlProfiler : Devart.Shell.Common.AsyncOperation.AsyncOperation
 	{
 		/// <summary>
 		/// Gets the duration of execution text.

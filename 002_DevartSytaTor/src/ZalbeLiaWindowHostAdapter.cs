@@ -14,12 +14,12 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Controls;
-using Devart.Shell.Dialog;
 using Devart.Shell.LanguageService;
 using DevExpress.XtraTab;
 using System.Linq;
 using System.Windows.Forms;
 using EventArgs=System.EventArgs;
+using TextSpan = Devart.Shell.TextSpan;
 
 namespace Devart.SytaTor
 {	

@@ -9,10 +9,8 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 
 using Devart.SytaTor.Controls;
-using Devart.SytaTor.Resources;
 using Devart.SytaTor.UI;
 using Devart.SytaTor.UI.Interfaces;
-using Devart.SytaTor.UI.Wizards;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Wizards;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 
-using Devart.SytaTor.UI.Wizards;
 using Devart.Shell;
 using Devart.Shell.Controls;
-using Devart.Shell.Controls.OptionsEditGrid;
 using Devart.Shell.Wizards;
 
 namespace Devart.SytaTor.Wizards

@@ -15,8 +15,6 @@ using Devart.Shell.Wizards;
 using Devart.SytaTor;
 using Devart.SytaTor.Utils;
 
-using Devart.Ole.Undo;
-using Devart.Shell.Services;
 
 using DbStringsRes = Devart.SytaTor.DbStringsRes;
 using DbErrorsRes = Devart.SytaTor.DbErrorsRes;

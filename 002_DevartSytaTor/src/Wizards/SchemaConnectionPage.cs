@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Windows.Forms;
 
-using Devart.SytaTor.Resources;
-using Devart.SytaTor.UI.Wizards;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Devart.Shell;
 using System.Reflection;
 using System.Text;
-using Devart.Shell.Services;
 using Devart.Shell.Common.Utils;
 using Devart.SytaTor;
 
