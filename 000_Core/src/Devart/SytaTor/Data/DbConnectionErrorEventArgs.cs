@@ -1,0 +1,17 @@
+using System;
+
+namespace Devart.SytaTor.Data
+{
+  /// <summary>
+  /// An error that a database connection reports.
+  /// </summary>
+  public class DbConnectionErrorEventArgs : EventArgs
+  {
+    public DbConnectionErrorEventArgs(Exception exception)
+    {
+      Exception = exception;
+    }
+
+    public Exception Exception { get; private set; }
+  }
+}
