@@ -4,7 +4,7 @@ using Devart.Shell.Common.AsyncOperation;
 
 namespace Devart.SytaTor
 {
-    internal class BackupReaderOperation: AsyncOperation, IDisposable
+    internal class BackupReaderOperation: Devart.Shell.Common.AsyncOperation.AsyncOperation, IDisposable
     {
         private Backup backup;
         private Action action;
