@@ -319,7 +319,7 @@ namespace Devart.SytaTor
       /// the base class.
       /// </summary>
       [MethodImpl(MethodImplOptions.NoInlining)]
-      protected virtual string CheckForRequiredOptions(string argument)
+      protected override string CheckForRequiredOptions(string argument)
       {
          if (argument == "execute" && string.IsNullOrEmpty(this.InputFile))
          {
