@@ -161,6 +161,20 @@ namespace Devart.SytaTor
             }
         }
 
+        /// <summary>The view of the document whose control this is, or null.</summary>
+        public IDocumentView DocumentView
+        {
+            get
+            {
+                IDocumentViewProvider provider = currentDocument as IDocumentViewProvider;
+                if (provider != null && provider.Views != null)
+                    foreach (IDocumentView view in provider.Views)
+                        if (view != null && view.Control == this)
+                            return view;
+                return null;
+            }
+        }
+
         /// <summary>
         /// Gets a value indicating whether [has data to serialize].
         /// </summary>
