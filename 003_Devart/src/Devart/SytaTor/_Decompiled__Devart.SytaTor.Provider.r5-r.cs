@@ -441,6 +441,8 @@ namespace Devart.SytaTor
 
       #region Fields
 
+      private bool operationDone;
+
       protected string executeProgressText;
 
       protected string executeDatabaseProgressText;
