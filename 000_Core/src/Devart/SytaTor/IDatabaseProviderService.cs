@@ -1,8 +1,17 @@
 using System;
+using System.Collections;
 
 namespace Devart.SytaTor
 {
-  public interface IDatabaseProviderService
+  /// <summary>
+  /// The database providers that the studio has, by position, id string or id.
+  /// </summary>
+  public interface IDatabaseProviderService : ICollection
   {
+    IDatabaseProvider this[int index] { get; }
+
+    IDatabaseProvider this[string idString] { get; }
+
+    IDatabaseProvider this[Guid id] { get; }
   }
 }

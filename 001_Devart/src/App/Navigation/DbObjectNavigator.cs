@@ -161,7 +161,7 @@ namespace App.Navigation
                 document1 = ServiceManager.UIShell.OpenEditor(
                     moniker,
                     viewName,
-                    editorId
+                    editorId, null, null, null
                 );
             }
             catch (NotImplementedException)

@@ -49,6 +49,12 @@ namespace Devart.SytaTor {
             }
         }
         
+        internal static string CategorySelectorControl_lbCategory_Text {
+            get {
+                return ResourceManager.GetString("CategorySelectorControl_lbCategory_Text", resourceCulture);
+            }
+        }
+        
         internal static string ConnectionEditorForm_btCancel_Text {
             get {
                 return ResourceManager.GetString("ConnectionEditorForm_btCancel_Text", resourceCulture);

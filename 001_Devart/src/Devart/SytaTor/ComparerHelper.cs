@@ -6,6 +6,7 @@ using System.Data;
 using Devart.Common;
 using Devart.Data.Schema;
 using Devart.SytaTor.Utils;
+using Devart.Shell.Utils;
 
 namespace Devart.SytaTor {
   

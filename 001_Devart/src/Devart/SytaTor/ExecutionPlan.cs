@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Data;
 using Devart.SytaTor.DbObjects;
 using Devart.Shell.Utils;
+using Devart.Shell.Common;
 using Devart.SytaTor.Interfaces;
 
 

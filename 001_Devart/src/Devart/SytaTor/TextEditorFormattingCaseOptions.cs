@@ -3,6 +3,8 @@ using System.ComponentModel;
 using Devart.SytaTor.Wizards;
 using Devart.SytaTor.Utils;
 using Devart.Shell.Controls;
+using Devart.Shell;
+using Devart.Shell.Utils;
 namespace Devart.SytaTor
 {
   /// <summary>

@@ -4,7 +4,7 @@ namespace Devart.SytaTor {
     /// </summary>
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
-    internal  class DbErrorsRes {
+    internal partial class DbErrorsRes {
         
         /// <summary>
         /// Created on first read of ResourceManager and kept for the life of the process. There is

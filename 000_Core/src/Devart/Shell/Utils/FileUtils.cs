@@ -12,7 +12,7 @@ namespace Devart.Shell.Utils
   /// FileUtils under the namespace that the files of the shell's other version name it by;
   /// each member is that of Devart.Shell.Common.Utils.FileUtils.
   /// </summary>
-  public static class FileUtils
+  public static partial class FileUtils
   {
     public static bool ArePathsEqual(string path1, string path2)
     {

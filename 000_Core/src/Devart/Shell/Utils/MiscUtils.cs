@@ -19,7 +19,7 @@ namespace Devart.Shell.Utils
   /// MiscUtils under the namespace that the files of the shell's other version name it by;
   /// each member is that of Devart.Shell.Common.Utils.MiscUtils.
   /// </summary>
-  public static class MiscUtils
+  public static partial class MiscUtils
   {
     public static long StartTiming()
     {

@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using Devart.SytaTor;
 using Devart.Shell;
+using Devart.ComponentModel.Extensions;
 namespace Devart.SytaTor.Connectivity
 {
 	internal class PlinkProcess : IDisposable

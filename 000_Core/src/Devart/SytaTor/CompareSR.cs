@@ -1,0 +1,13 @@
+namespace Devart.SytaTor
+{
+  /// <summary>
+  /// Strings of the studio that no resource file holds: each property answers its own key, the same each time.
+  /// </summary>
+  public static class CompareSR
+  {
+    public static string CmdLineDescSource2
+    {
+      get { return "CmdLineDescSource2"; }
+    }
+  }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace Devart.SytaTor
+{
+  /// <summary>
+  /// The monikers of database object documents: the object's type, its full name and its connection's name,
+  /// joined by a separator; a separator inside a quoted name part does not split it.
+  /// </summary>
+  public static class DocumentUtils
+  {
+    public const char MonikerSeparator = '\\';
+
+    public static string GenerateObjectMoniker(string fullName, string objectType, IDataConnection connection)
+    {
+      string connectionName = connection != null ? connection.Name : string.Empty;
+      return objectType + MonikerSeparator + fullName + MonikerSeparator + connectionName;
+    }
+
+    public static string[] SplitMoniker(string moniker)
+    {
+      return SplitMoniker(moniker, "\"", "\"");
+    }
+
+    /// <summary>
+    /// The parts of a moniker: [0] the object type, [1] the object's full name, [2] the connection's name.
+    /// </summary>
+    public static string[] SplitMoniker(string moniker, string quoteBegin, string quoteEnd)
+    {
+      List<string> parts = new List<string>();
+      StringBuilder part = new StringBuilder();
+      bool quoted = false;
+      for (int i = 0; i < (moniker ?? string.Empty).Length; i++)
+      {
+        char c = moniker[i];
+        if (!quoted && !string.IsNullOrEmpty(quoteBegin) && string.CompareOrdinal(moniker, i, quoteBegin, 0, quoteBegin.Length) == 0)
+          quoted = true;
+        else if (quoted && !string.IsNullOrEmpty(quoteEnd) && string.CompareOrdinal(moniker, i, quoteEnd, 0, quoteEnd.Length) == 0)
+          quoted = false;
+        else if (!quoted && c == MonikerSeparator && parts.Count < 2)
+        {
+          parts.Add(part.ToString());
+          part.Length = 0;
+          continue;
+        }
+        part.Append(c);
+      }
+      parts.Add(part.ToString());
+      while (parts.Count < 3)
+        parts.Add(string.Empty);
+      return parts.ToArray();
+    }
+  }
+}
