@@ -15,11 +15,9 @@ namespace Devart.SytaTor
   {
     IDataConnection DataConnection { get; set; }
 
-    IDataConnectionModel DataConnectionModel { get; }
-
     Guid Provider { get; }
 
-    string Name { get; set; }
+    string Name { get; }
 
     string ConnectionString { get; set; }
 

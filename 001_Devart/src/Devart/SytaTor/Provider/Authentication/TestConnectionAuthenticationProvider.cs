@@ -20,7 +20,7 @@ namespace Devart.SytaTor.Provider.Authentication
         credMap[item.Key] = new ConnectionCredential(item.Key, item.Value);
       // Saved credentials are reused only when the tested model matches the saved one apart from
       // ExecutionTimeout, so changing just the timeout keeps the stored login.
-      if(Shell.IocContainerExtentions.Resolve<IConnectionModelComparer>(testConnection.Provider.GetContainer()).Compare(testConnection.DataConnectionModel, originalConnection.DataConnectionModel, new string[] { "ExecutionTimeout" }, true))
+      if(Shell.IocContainerExtentions.Resolve<IConnectionModelComparer>(testConnection.Provider.GetContainer()).Compare(Shell.IocContainerExtentions.Resolve<IConnectionModelBuilder>(testConnection.Provider.GetContainer()).SetConnectionString(testConnection.ConnectionString).Build(), Shell.IocContainerExtentions.Resolve<IConnectionModelBuilder>(originalConnection.Provider.GetContainer()).SetConnectionString(originalConnection.ConnectionString).Build(), new string[] { "ExecutionTimeout" }, true))
       {
         var oldCredentials = Shell.IocContainerExtentions.Resolve<IConnectionCredentialsRepository>(originalConnection.Provider.GetContainer()).GetCredentials(originalConnection);
         if (oldCredentials != null)
