@@ -4,10 +4,9 @@ using System.Collections.Generic;
 using System.Data;
 
 using Devart.Common;
-using Devart.Data.Common;
 using Devart.Data.Schema;
-using Devart.SytaTor.Properties;
 using Devart.SytaTor.Utils;
+using Devart.Shell.Utils;
 
 namespace Devart.SytaTor {
   

@@ -1,8 +1,10 @@
 using System.Windows.Forms;
 using System.ComponentModel;
 using Devart.SytaTor.Wizards;
-using Devart.SytaTor.CommonRes;
 using Devart.SytaTor.Utils;
+using Devart.Shell.Controls;
+using Devart.Shell;
+using Devart.Shell.Utils;
 namespace Devart.SytaTor
 {
   /// <summary>
