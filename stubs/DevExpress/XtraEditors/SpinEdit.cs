@@ -16,7 +16,7 @@ namespace DevExpress.XtraEditors
     public SpinEdit()
     {
       SetStyle(ControlStyles.Selectable, false);
-      box = new NumericUpDown();
+      box = new SpinBox(this);
       box.Dock = DockStyle.Fill;
       box.ValueChanged += OnBoxValueChanged;
       box.TextChanged += delegate { OnTextChanged(EventArgs.Empty); };
@@ -124,6 +124,29 @@ namespace DevExpress.XtraEditors
       box.DecimalPlaces = p.IsFloatValue ? 2 : 0;
       box.Increment = p.Increment;
       box.ReadOnly = p.ReadOnly;
+    }
+  }
+
+  /// <summary>The number box of a SpinEdit: its up and down buttons go through the Spin handlers first.</summary>
+  internal class SpinBox : NumericUpDown
+  {
+    private readonly SpinEdit owner;
+
+    public SpinBox(SpinEdit owner)
+    {
+      this.owner = owner;
+    }
+
+    public override void UpButton()
+    {
+      if (!owner.Properties.RaiseSpin(owner, true))
+        base.UpButton();
+    }
+
+    public override void DownButton()
+    {
+      if (!owner.Properties.RaiseSpin(owner, false))
+        base.DownButton();
     }
   }
 

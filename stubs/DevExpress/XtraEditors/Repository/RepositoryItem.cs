@@ -21,6 +21,8 @@ namespace DevExpress.XtraEditors.Repository
 
     public event EventHandler EditValueChanged;
 
+    public event DevExpress.XtraEditors.Controls.CustomDisplayTextEventHandler CustomDisplayText;
+
     public event ChangingEventHandler EditValueChanging;
 
     public event CancelEventHandler Validating;
@@ -159,6 +161,17 @@ namespace DevExpress.XtraEditors.Repository
       return editValue == null ? NullText ?? string.Empty : editValue.ToString();
     }
 
+    /// <summary>The text shown for a value, as CustomDisplayText handlers give it.</summary>
+    internal string GetCustomDisplayText(object editValue)
+    {
+      string text = GetDisplayText(editValue);
+      if (CustomDisplayText == null)
+        return text;
+      DevExpress.XtraEditors.Controls.CustomDisplayTextEventArgs e = new DevExpress.XtraEditors.Controls.CustomDisplayTextEventArgs(editValue, text);
+      CustomDisplayText(this, e);
+      return e.DisplayText;
+    }
+
     public virtual void Assign(RepositoryItem item)
     {
       if (item == null)
@@ -170,6 +183,7 @@ namespace DevExpress.XtraEditors.Repository
       AutoHeight = item.AutoHeight;
       AllowHtmlDraw = item.AllowHtmlDraw;
       NullText = item.NullText;
+      CustomDisplayText = item.CustomDisplayText;
       OnPropertiesChanged();
     }
 
@@ -736,6 +750,18 @@ namespace DevExpress.XtraEditors.Repository
 
   public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
   {
+    public event DevExpress.XtraEditors.Controls.SpinEventHandler Spin;
+
+    /// <summary>Tells the Spin handlers of a spin of an editor; true when one of them stopped it.</summary>
+    internal bool RaiseSpin(object editor, bool isSpinUp)
+    {
+      if (Spin == null)
+        return false;
+      DevExpress.XtraEditors.Controls.SpinEventArgs e = new DevExpress.XtraEditors.Controls.SpinEventArgs(isSpinUp);
+      Spin(editor, e);
+      return e.Handled;
+    }
+
     private decimal minValue;
     private decimal maxValue = 100;
     private bool isFloatValue = true;
@@ -779,6 +805,20 @@ namespace DevExpress.XtraEditors.Repository
         increment = value;
         OnPropertiesChanged();
       }
+    }
+
+    public override void Assign(RepositoryItem item)
+    {
+      RepositoryItemSpinEdit source = item as RepositoryItemSpinEdit;
+      if (source != null)
+      {
+        minValue = source.minValue;
+        maxValue = source.maxValue;
+        isFloatValue = source.isFloatValue;
+        increment = source.increment;
+        Spin = source.Spin;
+      }
+      base.Assign(item);
     }
 
     public override BaseEdit CreateEditor()

@@ -47,6 +47,46 @@ namespace DevExpress.XtraGrid.Views.Base
 
   public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
 
+  public class FocusedColumnChangedEventArgs : EventArgs
+  {
+    public FocusedColumnChangedEventArgs(GridColumn prevFocusedColumn, GridColumn focusedColumn)
+    {
+      PrevFocusedColumn = prevFocusedColumn;
+      FocusedColumn = focusedColumn;
+    }
+
+    public GridColumn PrevFocusedColumn { get; private set; }
+
+    public GridColumn FocusedColumn { get; private set; }
+  }
+
+  public delegate void FocusedColumnChangedEventHandler(object sender, FocusedColumnChangedEventArgs e);
+
+  /// <summary>Lets a handler replace the text a cell shows for its value.</summary>
+  public class CustomColumnDisplayTextEventArgs : EventArgs
+  {
+    public CustomColumnDisplayTextEventArgs(int rowHandle, int listSourceRowIndex, GridColumn column, object value, string displayText)
+    {
+      RowHandle = rowHandle;
+      ListSourceRowIndex = listSourceRowIndex;
+      Column = column;
+      Value = value;
+      DisplayText = displayText;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public int ListSourceRowIndex { get; private set; }
+
+    public GridColumn Column { get; private set; }
+
+    public object Value { get; private set; }
+
+    public string DisplayText { get; set; }
+  }
+
+  public delegate void CustomColumnDisplayTextEventHandler(object sender, CustomColumnDisplayTextEventArgs e);
+
   public class CellValueChangedEventArgs : EventArgs
   {
     public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value)
@@ -312,6 +352,10 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public event FocusedRowChangedEventHandler FocusedRowChanged;
 
+    public event FocusedColumnChangedEventHandler FocusedColumnChanged;
+
+    public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+
     public event CellValueChangedEventHandler CellValueChanged;
 
     public event EventHandler ColumnFilterChanged;
@@ -369,7 +413,10 @@ namespace DevExpress.XtraGrid.Views.Base
       get { return focusedColumn; }
       set
       {
+        GridColumn previous = focusedColumn;
         focusedColumn = value;
+        if (previous != value && FocusedColumnChanged != null)
+          FocusedColumnChanged(this, new FocusedColumnChangedEventArgs(previous, value));
         Invalidate();
       }
     }
@@ -570,7 +617,7 @@ namespace DevExpress.XtraGrid.Views.Base
     internal string GetDisplayText(object value, GridColumn column)
     {
       if (column != null && column.ColumnEdit != null)
-        return column.ColumnEdit.GetDisplayText(value);
+        return column.ColumnEdit.GetCustomDisplayText(value);
       return value == null ? string.Empty : Convert.ToString(value, CultureInfo.CurrentCulture);
     }
 
@@ -623,7 +670,18 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public string GetRowCellDisplayText(int rowHandle, GridColumn column)
     {
-      return GetDisplayText(GetRowCellValue(rowHandle, column), column);
+      return GetDisplayText(GetRowCellValue(rowHandle, column), column, rowHandle);
+    }
+
+    /// <summary>The text a cell of a row shows, as CustomColumnDisplayText handlers give it.</summary>
+    internal string GetDisplayText(object value, GridColumn column, int rowHandle)
+    {
+      string text = GetDisplayText(value, column);
+      if (CustomColumnDisplayText == null)
+        return text;
+      CustomColumnDisplayTextEventArgs e = new CustomColumnDisplayTextEventArgs(rowHandle, GetDataSourceRowIndex(rowHandle), column, value, text);
+      CustomColumnDisplayText(this, e);
+      return e.DisplayText;
     }
 
     public object GetFocusedRowCellValue(GridColumn column)

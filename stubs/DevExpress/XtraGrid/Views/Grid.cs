@@ -478,7 +478,7 @@ namespace DevExpress.XtraGrid.Views.Grid
           if (column == editingColumn && handle == editingRowHandle)
             continue;
           object value = GetRowCellValue(handle, column);
-          string text = GetDisplayText(value, column);
+          string text = GetDisplayText(value, column, handle);
           AppearanceObject appearance = (AppearanceObject)column.AppearanceCell.Clone();
           appearance.ForeColor = rowFore;
           if (CustomDrawCell != null)
