@@ -148,7 +148,7 @@ namespace Devart.SytaTor
             try {
                 // Deletes on cancel, on a failed close or on an operation error; delete errors are
                 // ignored.
-                if (_isCancelling || _errKrillIt || State == BufferAsyncOperationState.Error) {
+                if (_isCancelling || _errKrillIt || State == BufferAsyncOperationState.Failed) {
                     if (File.Exists(FileName)) {
                         File.Delete(FileName);
                     }
@@ -202,10 +202,10 @@ namespace Devart.SytaTor
 
         private static string BuildEntryName(string fileName)
         {
-            string directory;
-            string name;
+            string directory = null;
+            string name = null;
 
-            FileUtils.DecomposePath(fileName, out directory, out name);
+            FileUtils.DecomposePath(fileName, ref directory, ref name);
 
             // A dot at index 0 is kept, so ".backup" gives ".backup.sql" and "db.txt" gives
             // "db.sql".
