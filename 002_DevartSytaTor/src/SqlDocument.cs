@@ -34,7 +34,7 @@ using System.Collections;
 
 namespace Devart.SytaTor
 {
-    public class SqlDocument : ConnectedDocument, ISupportStatusBar, ISqlDocument, IDocument, IConnectable, ISupportEncoding, IPersistFileFormat, ISupportSplittedLayout, IRestorableDocument
+    public class SqlDocument : ConnectedDocument, ISupportStatusBar, ISqlDocument, IDocument, IConnectable, ISupportEncoding, IPersistFileFormat, ISupportSplittedLayout, IRestorableDocument, IQueryProfilable
     {
         #region Private Constants
 
