@@ -387,12 +387,17 @@ namespace DevExpress.XtraEditors
       get { return collapsePanel == SplitCollapsePanel.Panel1 ? split.Panel1Collapsed : collapsePanel == SplitCollapsePanel.Panel2 && split.Panel2Collapsed; }
     }
 
+    public event SplitGroupPanelCollapsedEventHandler SplitGroupPanelCollapsed;
+
     public void SetPanelCollapsed(bool collapsed)
     {
+      bool was = IsPanelCollapsed;
       if (collapsePanel == SplitCollapsePanel.Panel1)
         split.Panel1Collapsed = collapsed;
       else if (collapsePanel == SplitCollapsePanel.Panel2)
         split.Panel2Collapsed = collapsed;
+      if (was != IsPanelCollapsed && SplitGroupPanelCollapsed != null)
+        SplitGroupPanelCollapsed(this, new SplitGroupPanelCollapsedEventArgs(collapsePanel == SplitCollapsePanel.Panel1 ? Panel1 : Panel2, IsPanelCollapsed));
     }
 
     public BorderStyles BorderStyle { get; set; }

@@ -87,6 +87,22 @@ namespace DevExpress.XtraGrid.Views.Base
 
   public delegate void CustomColumnDisplayTextEventHandler(object sender, CustomColumnDisplayTextEventArgs e);
 
+  /// <summary>A row whose values were committed (the stand-in commits each cell as it is set).</summary>
+  public class ValidateRowEventArgs : EventArgs
+  {
+    public ValidateRowEventArgs(int rowHandle, object row)
+    {
+      RowHandle = rowHandle;
+      Row = row;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public object Row { get; private set; }
+  }
+
+  public delegate void ValidateRowEventHandler(object sender, ValidateRowEventArgs e);
+
   public class CellValueChangedEventArgs : EventArgs
   {
     public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value)
@@ -355,6 +371,8 @@ namespace DevExpress.XtraGrid.Views.Base
     public event FocusedColumnChangedEventHandler FocusedColumnChanged;
 
     public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+
+    public event ValidateRowEventHandler ValidateRow;
 
     public event CellValueChangedEventHandler CellValueChanged;
 
@@ -712,6 +730,8 @@ namespace DevExpress.XtraGrid.Views.Base
         rowView.EndEdit();
       if (CellValueChanged != null)
         CellValueChanged(this, new CellValueChangedEventArgs(rowHandle, columns[fieldName], value));
+      if (ValidateRow != null)
+        ValidateRow(this, new ValidateRowEventArgs(rowHandle, row));
       Invalidate();
     }
 
