@@ -47,7 +47,7 @@ namespace DevExpress.XtraGrid
     }
   }
 
-  public class GridControl : Control, ISupportInitialize
+  public class GridControl : Control, ISupportInitialize, DevExpress.XtraPrinting.IPrintable
   {
     public const int InvalidRowHandle = int.MinValue;
     public const int NewItemRowHandle = int.MinValue + 1;
@@ -71,6 +71,26 @@ namespace DevExpress.XtraGrid
     protected override Size DefaultSize
     {
       get { return new Size(400, 200); }
+    }
+
+    /// <summary>True when the main view shows columns, which the grid prints as a table.</summary>
+    public bool IsPrintingAvailable
+    {
+      get { return mainView is ColumnView; }
+    }
+
+    /// <summary>Prints the shown columns and rows of the main view, with the text they show.</summary>
+    public void CreateArea(string areaName, DevExpress.XtraPrinting.BrickGraphics graph)
+    {
+      ColumnView view = mainView as ColumnView;
+      if (view == null)
+        return;
+      List<DevExpress.XtraGrid.Columns.GridColumn> columns = view.VisibleColumns;
+      List<string> captions = columns.ConvertAll(c => c.GetCaption());
+      List<IList<string>> rows = new List<IList<string>>();
+      for (int handle = 0; handle < view.RowCount; handle++)
+        rows.Add(columns.ConvertAll(c => view.GetRowCellDisplayText(handle, c)));
+      DevExpress.XtraPrinting.TablePrinter.Print(graph, captions, rows);
     }
 
     public BaseView MainView

@@ -234,7 +234,7 @@ namespace DevExpress.XtraTreeList
   }
 
   [ToolboxItem(true)]
-  public class TreeList : Control, ISupportInitialize
+  public class TreeList : Control, ISupportInitialize, DevExpress.XtraPrinting.IPrintable
   {
     private const int Indent = 18;
     private const int CheckSize = 13;
@@ -289,6 +289,32 @@ namespace DevExpress.XtraTreeList
       };
       Controls.Add(scrollBar);
       TreeLineStyle = LineStyle.Percent50;
+    }
+
+    public bool IsPrintingAvailable
+    {
+      get { return columns.VisibleColumns.Length > 0; }
+    }
+
+    /// <summary>Prints the shown columns of every node, a child under its parent with its first cell indented.</summary>
+    public void CreateArea(string areaName, DevExpress.XtraPrinting.BrickGraphics graph)
+    {
+      TreeListColumn[] shown = columns.VisibleColumns;
+      List<IList<string>> rows = new List<IList<string>>();
+      AddPrintRows(nodes, 0, shown, rows);
+      DevExpress.XtraPrinting.TablePrinter.Print(graph, shown.Select(c => c.Caption ?? c.FieldName).ToList(), rows);
+    }
+
+    private static void AddPrintRows(TreeListNodes level, int depth, TreeListColumn[] shown, List<IList<string>> rows)
+    {
+      foreach (TreeListNode node in level)
+      {
+        List<string> row = shown.Select(c => node.GetDisplayText(c)).ToList();
+        if (row.Count > 0)
+          row[0] = new string(' ', depth * 2) + row[0];
+        rows.Add(row);
+        AddPrintRows(node.Nodes, depth + 1, shown, rows);
+      }
     }
 
     public TreeListColumnCollection Columns
