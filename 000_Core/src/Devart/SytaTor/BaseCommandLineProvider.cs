@@ -18,6 +18,12 @@ namespace Devart.SytaTor
     private string argument = string.Empty;
     private bool progressBegun;
 
+    protected BaseCommandLineProvider()
+    {
+      RegShortOptionName("if", "inputfile");
+      RegShortOptionName("of", "outputfile");
+    }
+
     /// <summary>The command the provider runs ("execute", "restore", ...), in lower case.</summary>
     protected string Argument
     {

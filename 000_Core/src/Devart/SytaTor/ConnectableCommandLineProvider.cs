@@ -24,6 +24,7 @@ namespace Devart.SytaTor
     protected ConnectableCommandLineProvider(Guid providerId)
     {
       this.providerId = providerId;
+      RegShortOptionName(DatabaseShortKey, DatabaseKey);
     }
 
     /// <summary>The data provider whose container makes the connection.</summary>
