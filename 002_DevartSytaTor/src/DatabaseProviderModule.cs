@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Devart.Common;
-using Devart.SytaTor.Compare;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.LanguageService;

@@ -9,7 +9,6 @@ namespace Devart.SytaTor {
   using System.Data;
   using Devart.Shell;
   using System.ComponentModel;
-  using Devart.SytaTor.UI;
   using System.Data.Common;
 
   using DevExpress.XtraEditors;

@@ -27,7 +27,6 @@ using Devart.Shell.Common.Document;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Common;
 using Devart.Shell.Wizards;
-using Devart.SytaTor.UI;
 using Devart.Shell.Options;
 using Devart.Shell.UI;
 using System.Collections;

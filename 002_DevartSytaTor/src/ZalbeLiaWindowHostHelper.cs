@@ -1,5 +1,4 @@
 using System;
-using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell;
 using Devart.Shell.LanguageService;

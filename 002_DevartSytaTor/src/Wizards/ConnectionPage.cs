@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 
 using Devart.SytaTor.Controls;
-using Devart.SytaTor.UI;
-using Devart.SytaTor.UI.Interfaces;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Wizards;

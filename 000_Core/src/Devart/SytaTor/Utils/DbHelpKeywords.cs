@@ -1,0 +1,19 @@
+namespace Devart.SytaTor.Utils
+{
+  /// <summary>
+  /// The help topics of the studio's windows (a window names its topic as its help keyword); the help files were not
+  /// shipped, so each keyword answers its own name.
+  /// </summary>
+  public static class DbHelpKeywords
+  {
+    public static string SqlHistory
+    {
+      get { return "SqlHistory"; }
+    }
+
+    /// <summary>The help topics of grid columns.</summary>
+    public static class Columns
+    {
+    }
+  }
+}
