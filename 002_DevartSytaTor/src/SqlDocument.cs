@@ -27,14 +27,13 @@ using Devart.Shell.Common.Document;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Common;
 using Devart.Shell.Wizards;
-using Devart.SytaTor.UI;
 using Devart.Shell.Options;
 using Devart.Shell.UI;
 using System.Collections;
 
 namespace Devart.SytaTor
 {
-    public class SqlDocument : ConnectedDocument, ISupportStatusBar, ISqlDocument, IDocument, IConnectable, ISupportEncoding, IPersistFileFormat, ISupportSplittedLayout, IRestorableDocument
+    public class SqlDocument : ConnectedDocument, ISupportStatusBar, ISqlDocument, IDocument, IConnectable, ISupportEncoding, IPersistFileFormat, ISupportSplittedLayout, IRestorableDocument, IQueryProfilable
     {
         #region Private Constants
 
