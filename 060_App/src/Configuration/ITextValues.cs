@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 
-namespace Configuration
+namespace App.Configuration
 {
     /// <summary>
     /// Contract for reading one settings entry as text; Region is the only value that can also be

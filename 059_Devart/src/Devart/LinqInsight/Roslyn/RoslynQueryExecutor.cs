@@ -89,17 +89,17 @@ namespace Devart.LinqInsight.Roslyn
 
             // The rewriter needs the original node, so it is visited before the variable is
             // replaced with the rewritten tree.
-            var callSyntaxTransformer = new QueryRewriter(this._semanticModel, (SyntaxNode)syntaxNode, sourceCode.ConfigFiles);
+            var callSyntaxTransformer = new LinqQueryInlining.QueryInlineRewriter(this._semanticModel, (SyntaxNode)syntaxNode, sourceCode.ConfigFiles);
             syntaxNode = callSyntaxTransformer.Visit(syntaxNode);
             ExecutionBlock block = new ExecutionBlock();
             // Formatting uses the editor's workspace, so the shown code follows its formatting
             // options.
             block.DisplayCode = Microsoft.CodeAnalysis.Formatting.Formatter.Format(syntaxNode, document.Project.Solution.Workspace).ToFullString();
             block.MainCode = block.DisplayCode;
-            block.Provider = callSyntaxTransformer.GetProviderScript();
-            block.AppConfigPath = callSyntaxTransformer.GetApplicationConfigPath();
-            block.Usings = callSyntaxTransformer.GetUsingDirective();
-            block.Parameters = callSyntaxTransformer.BuildParameterList().ToList();
+            block.Provider = callSyntaxTransformer.GetQueryProviderInfo();
+            block.AppConfigPath = callSyntaxTransformer.GetConfigFilePath();
+            block.Usings = callSyntaxTransformer.GetReferencedNamespaces();
+            block.Parameters = callSyntaxTransformer.GetQueryParameters().ToList();
             return block;
         }
 

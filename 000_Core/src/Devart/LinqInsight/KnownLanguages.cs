@@ -1,0 +1,8 @@
+namespace Devart.LinqInsight
+{
+	public enum KnownLanguages
+	{
+		CSharp,
+		VisualBasic
+	}
+}

@@ -1,0 +1,12 @@
+namespace Devart.LinqInsight
+{
+	public enum KnownQueryProviders
+	{
+		LinqToSql,
+		LinqConnect,
+		EntityFramework,
+		NHibernate,
+		LinqToXML,
+		RavenDB
+	}
+}
