@@ -480,7 +480,7 @@ namespace LinqQueryInlining
 			if (String.IsNullOrEmpty(_configPath))
 			{
 				if (connection != null)
-					_configPath = connection.CurrentConfiguration.FilePath;
+					_configPath = ConfigUtils.GetConfigFilePath(connection);
 				else
 					_connectionStrings.TryGetValue(location, out _configPath);
 			}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 
 namespace Devart.LinqInsight.Implementation
@@ -13,6 +14,15 @@ namespace Devart.LinqInsight.Implementation
 	/// </summary>
 	public static class ConfigUtils
 	{
+		// The file each loaded connection came from (Mono's configuration has no CurrentConfiguration).
+		private static readonly ConditionalWeakTable<ConnectionStringSettings, string> sources = new ConditionalWeakTable<ConnectionStringSettings, string>();
+
+		public static string GetConfigFilePath(ConnectionStringSettings settings)
+		{
+			string file;
+			return sources.TryGetValue(settings, out file) ? file : null;
+		}
+
 		public static Dictionary<string, ConnectionStringSettings> LoadConnectionStrings(string configPath, string location, Dictionary<string, string> configMappings)
 		{
 			var result = new Dictionary<string, ConnectionStringSettings>();
@@ -24,7 +34,11 @@ namespace Devart.LinqInsight.Implementation
 			var map = new ExeConfigurationFileMap { ExeConfigFilename = file };
 			Configuration configuration = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
 			foreach (ConnectionStringSettings settings in configuration.ConnectionStrings.ConnectionStrings)
+			{
 				result[settings.Name] = settings;
+				sources.Remove(settings);
+				sources.Add(settings, file);
+			}
 			return result;
 		}
 
