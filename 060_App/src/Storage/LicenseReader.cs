@@ -3,7 +3,7 @@ namespace Storage
 	internal static class LicenseReader
 	{
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static global::LicenseRecord LoadFile(string path)
+		internal static global::Storage.LicenseRecord LoadFile(string path)
 		{
 			try
 			{
@@ -22,7 +22,7 @@ namespace Storage
 		}
 
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static global::LicenseRecord ParseBuffer(byte[] data, byte[] transformData)
+		internal static global::Storage.LicenseRecord ParseBuffer(byte[] data, byte[] transformData)
 		{
 			try
 			{
@@ -44,7 +44,7 @@ namespace Storage
 					global::System.Collections.Generic.Dictionary<int, object> fields = ReadFields(data);
 					if (fields != null && IsValidRecord(fields))
 					{
-						return new global::LicenseRecord(fields);
+						return new global::Storage.LicenseRecord(fields);
 					}
 				}
 				return null;
@@ -113,20 +113,20 @@ namespace Storage
 			{
 				int id = ReadInt32(data, offset);
 				offset += 4;
-				global::ValueKind kind = (global::ValueKind)data[offset];
+				global::ValueSerialization.ValueKind kind = (global::ValueSerialization.ValueKind)data[offset];
 				offset++;
 				short length = ReadInt16(data, offset);
 				offset += 2;
 				switch (kind)
 				{
-					case global::ValueKind.Boolean: fields[id] = data[offset++] != 0; break;
-					case global::ValueKind.Byte: fields[id] = data[offset++]; break;
-					case global::ValueKind.Int16: fields[id] = ReadInt16(data, offset); offset += 2; break;
-					case global::ValueKind.Int32: fields[id] = ReadInt32(data, offset); offset += 4; break;
-					case global::ValueKind.Int64: fields[id] = ReadInt64(data, offset); offset += 4; break;
-					case global::ValueKind.DateTime: fields[id] = new global::System.DateTime(ReadInt64(data, offset), global::System.DateTimeKind.Utc); offset += 8; break;
-					case global::ValueKind.String: fields[id] = ReadString(data, offset, length); offset += length * 2; break;
-					case global::ValueKind.Guid: fields[id] = ReadGuid(data, offset); offset += 16; break;
+					case global::ValueSerialization.ValueKind.Boolean: fields[id] = data[offset++] != 0; break;
+					case global::ValueSerialization.ValueKind.Byte: fields[id] = data[offset++]; break;
+					case global::ValueSerialization.ValueKind.Int16: fields[id] = ReadInt16(data, offset); offset += 2; break;
+					case global::ValueSerialization.ValueKind.Int32: fields[id] = ReadInt32(data, offset); offset += 4; break;
+					case global::ValueSerialization.ValueKind.Int64: fields[id] = ReadInt64(data, offset); offset += 4; break;
+					case global::ValueSerialization.ValueKind.DateTime: fields[id] = new global::System.DateTime(ReadInt64(data, offset), global::System.DateTimeKind.Utc); offset += 8; break;
+					case global::ValueSerialization.ValueKind.String: fields[id] = ReadString(data, offset, length); offset += length * 2; break;
+					case global::ValueSerialization.ValueKind.Guid: fields[id] = ReadGuid(data, offset); offset += 16; break;
 					default: return null;
 				}
 			}
@@ -141,7 +141,7 @@ namespace Storage
 			{
 				return false;
 			}
-			global::ResultKind kind = (global::ResultKind)(byte)value;
+			global::Storage.ResultKind kind = (global::Storage.ResultKind)(byte)value;
 			if (!fields.TryGetValue(1, out value) || string.IsNullOrEmpty(value as string))
 			{
 				return false;
@@ -154,7 +154,7 @@ namespace Storage
 			{
 				return false;
 			}
-			if (kind == global::ResultKind.TimeLimited)
+			if (kind == global::Storage.ResultKind.TimeLimited)
 			{
 				if (!fields.TryGetValue(4, out value) || !(value is global::System.DateTime))
 				{
@@ -165,7 +165,7 @@ namespace Storage
 					return false;
 				}
 			}
-			else if (kind != global::ResultKind.Perpetual && kind != global::ResultKind.Site)
+			else if (kind != global::Storage.ResultKind.Perpetual && kind != global::Storage.ResultKind.Site)
 			{
 				return false;
 			}

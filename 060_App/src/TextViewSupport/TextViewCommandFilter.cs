@@ -307,7 +307,7 @@ namespace TextViewSupport
 
       IVsTextEditorPropertyContainer editorProperty;
       IVsTextEditorPropertyCategoryContainer composedTextViewProp = (IVsTextEditorPropertyCategoryContainer)m_TextView;
-      Guid guid = DefGuidList.guidEditPropCategoryViewMasterSettings;
+      Guid guid = Microsoft.VisualStudio.Editor.DefGuidList.guidEditPropCategoryViewMasterSettings;
       ErrorHandler.ThrowOnFailure(composedTextViewProp.GetPropertyCategory(ref guid, out editorProperty));
       editorProperty.SetProperty(EnabledViewSetting, true);
       editorProperty.SetProperty(DisabledViewSetting, false);

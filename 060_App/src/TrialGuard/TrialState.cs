@@ -51,7 +51,7 @@ namespace TrialGuard
 				string text = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "LinqInsight.settings");
 				if (File.Exists(text))
 				{
-					LicenseRecord license = LicenseReader.qXYrLEAwgd(text);
+					Storage.LicenseRecord license = Storage.LicenseReader.LoadFile(text);
 					if (license != null)
 					{
 						this.isUnlicensed = (!license.YUlrVoksYC() || license.CCurNiDifF() != TrialState.productGuid || license.CcBrk3osUG() != 3500 || !license.UCKrCFu5R9(5));

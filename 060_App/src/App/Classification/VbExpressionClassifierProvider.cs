@@ -41,7 +41,7 @@ namespace App.Classification
         IClassifier Microsoft.VisualStudio.Text.Classification.IClassifierProvider.GetClassifier(ITextBuffer buffer)
         {
             // Each call builds a new tokenizer and classifier; nothing is cached per buffer here.
-            return new TokenizerClassifier(buffer, Devart.LinqInsight.ObjectFactory.CreateVBTokenizer(), ClassificationTypeRegistry, StandardClassificationService);
+            return new LinqInsight.VisualStudio.Classification.TokenClassifier(buffer, Devart.LinqInsight.ObjectFactory.CreateVBTokenizer(), ClassificationTypeRegistry, StandardClassificationService);
         }
     }
 }

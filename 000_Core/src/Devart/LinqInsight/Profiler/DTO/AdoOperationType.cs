@@ -1,0 +1,12 @@
+namespace Devart.LinqInsight.Profiler.DTO
+{
+	public enum AdoOperationType
+	{
+		ConnectionOpen,
+		ConnectionClose,
+		TransactionBegin,
+		TransactionCommit,
+		TransactionRollback,
+		CommandExecute
+	}
+}

@@ -1,0 +1,10 @@
+namespace Devart.LinqInsight.Profiler.DTO
+{
+	public enum KnownOrms
+	{
+		LinqConnect,
+		LinqToSql,
+		EntityFramework,
+		NHibernate
+	}
+}

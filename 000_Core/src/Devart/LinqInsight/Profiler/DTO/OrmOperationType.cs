@@ -1,0 +1,12 @@
+namespace Devart.LinqInsight.Profiler.DTO
+{
+	public enum OrmOperationType
+	{
+		Query,
+		Load,
+		SubmitChanges,
+		Insert,
+		Update,
+		Delete
+	}
+}
