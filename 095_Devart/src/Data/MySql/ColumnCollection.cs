@@ -1,7 +1,7 @@
 namespace Devart.Data.MySql {
 using System.Data.Common;
 using System.Security.Cryptography;
-using Devart.Common;
+using global::Devart.Common;
 
 	internal class ColumnCollection
 	{

@@ -1,7 +1,7 @@
 namespace Devart.Data.MySql {
 using System;
 using System.Data.Common;
-using Devart.Common;
+using global::Devart.Common;
 
 	internal class MySqlDetailedError : MySqlException
 	{

@@ -7,7 +7,7 @@ namespace Devart.Data.MySql
   using System.Data.SqlTypes;
   using System.Text;
   using System.ComponentModel;
-  using Devart.Common;
+  using global::Devart.Common;
   using System.IO;
   using System.ComponentModel.Design.Serialization;
   using System.Data.OleDb;
