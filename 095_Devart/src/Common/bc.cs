@@ -29,7 +29,7 @@ namespace Devart.Common
 
 namespace Devart.Data.MySql
 {
-	internal class MySqlException : global::Devart.Common.ProviderException
+	internal partial class MySqlException : global::Devart.Common.ProviderException
 	{
 		internal MySqlException()
 		{ }

@@ -679,7 +679,7 @@ namespace Devart.Data.MySql
                     return;
                 for (int A_0 = 0; A_0 < cak; ++A_0)
                 {
-                    PacketStream.m();
+                    PacketStream.n();
                     PacketStream.a((byte)25);
                     PacketStream.f(pendingStatements[A_0]);
                     PacketStream.d();
@@ -936,7 +936,7 @@ namespace Devart.Data.MySql
             var local_0 = global::Devart.Data.MySql.Authentication.AuthenticationPluginFactory.a(PacketStream, A_0);
             if (local_0 == null)
                 throw new InvalidOperationException(string.Format("Unknown authentication plugin '{0}'.", A_0.e));
-            int local_1 = local_0.l1();
+            int local_1 = local_0.Authenticate();
             if (local_1 == 0)
                 return;
             if (local_1 == 0xFE)
@@ -951,7 +951,7 @@ namespace Devart.Data.MySql
                 var local_2 = global::Devart.Data.MySql.Authentication.AuthenticationPluginFactory.a(PacketStream, A_0);
                 if (local_2 == null)
                     throw new InvalidOperationException(string.Format("Unknown authentication plugin '{0}'.", A_0.e));
-                int local_3 = local_2.l1();
+                int local_3 = local_2.Authenticate();
                 if (local_3 != 0)
                     throw new InvalidOperationException(string.Format("Unexpected authentication response.", new object[0]));
             }

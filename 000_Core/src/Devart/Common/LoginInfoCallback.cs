@@ -1,0 +1,5 @@
+namespace Devart.Common
+{
+  /// <summary>Tells of a value set on a connection's option group, by its connection string key.</summary>
+  internal delegate void LoginInfoCallback(string name, object value);
+}
