@@ -262,8 +262,8 @@ namespace Devart.Data.MySql
                         Status |= ServerStatusFlags.a;
                     if (PacketStream.i() > PacketStream.k())
                         PendingRows = PacketStream.w();
-                    var local_1 = new ResultSetReader(this, IsProtocol41() ? 7 : 5);
-                    local_1.f();
+                    var local_1 = new BufferedDataReader(this, IsProtocol41() ? 7 : 5);
+                    local_1.BufferRows();
                     A_0 = ReadColumnDefinitions(local_1, A_1);
                     a(RowStatus.b);
                 }
@@ -276,7 +276,7 @@ namespace Devart.Data.MySql
             }
         }
 
-        public ColumnMetadata[] ReadColumnDefinitions(ResultSetReader A_0, int A_1)
+        public ColumnMetadata[] ReadColumnDefinitions(BufferedDataReader A_0, int A_1)
         {
             var local_0 = new ColumnMetadata[A_1];
             ((ResultSetBaseType)A_0).a(local_0);
@@ -287,23 +287,23 @@ namespace Devart.Data.MySql
             {
                 for (var local_5 = 0; local_5 < A_1; ++local_5)
                 {
-                    if (A_0.jl())
+                    if (A_0.MoveNext())
                         break;
                     MySqlValueReader local_6 = MySqlValueReader.GetInstance(MySqlFieldType.String, false, GetEncoding());
-                    local_4 = A_0.jq(0, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(0, out local_1, out local_2);
                     local_6.GetString(local_4, local_1, local_2);
-                    local_4 = A_0.jq(1, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(1, out local_1, out local_2);
                     string local_7 = local_6.GetString(local_4, local_1, local_2);
-                    local_4 = A_0.jq(2, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(2, out local_1, out local_2);
                     string local_8 = local_6.GetString(local_4, local_1, local_2);
-                    local_4 = A_0.jq(3, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(3, out local_1, out local_2);
                     string local_9 = local_6.GetString(local_4, local_1, local_2);
-                    local_4 = A_0.jq(4, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(4, out local_1, out local_2);
                     string local_10 = local_6.GetString(local_4, local_1, local_2);
-                    local_4 = A_0.jq(5, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(5, out local_1, out local_2);
                     string local_11 = local_6.GetString(local_4, local_1, local_2);
                     MySqlValueReader local_12 = MySqlValueReader.GetInstance(MySqlFieldType.Long, false, GetEncoding());
-                    local_4 = A_0.jq(6, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(6, out local_1, out local_2);
                     int local_13 = local_12.GetInt16(local_4, local_1, 2);
                     int local_14 = local_12.GetInt32(local_4, local_1 + 2, 4);
                     MySqlFieldType local_15 = (MySqlFieldType)local_12.l(local_4, local_1 + 6, 1);
@@ -318,18 +318,18 @@ namespace Devart.Data.MySql
             {
                 for (var local_20 = 0; local_20 < A_1; ++local_20)
                 {
-                    if (A_0.jl())
+                    if (A_0.MoveNext())
                         break;
                     MySqlValueReader local_21 = MySqlValueReader.GetInstance(MySqlFieldType.String, false, GetEncoding());
-                    local_4 = A_0.jq(0, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(0, out local_1, out local_2);
                     string local_22 = local_21.GetString(local_4, local_1, local_2);
-                    local_4 = A_0.jq(1, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(1, out local_1, out local_2);
                     string local_23 = local_21.GetString(local_4, local_1, local_2);
-                    local_4 = A_0.jq(2, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(2, out local_1, out local_2);
                     int local_24 = MySqlValueReader.ReadUInt24(local_4, local_1);
-                    local_4 = A_0.jq(3, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(3, out local_1, out local_2);
                     var local_25 = (MySqlFieldType)(int)local_4[local_1];
-                    local_4 = A_0.jq(4, out local_1, out local_2);
+                    local_4 = A_0.GetBuffer(4, out local_1, out local_2);
                     int local_26;
                     int local_27;
                     if ((serverCapabilities & 4UL) != 0UL)
@@ -590,8 +590,8 @@ namespace Devart.Data.MySql
 
         public override ResultSetBase CreateStatement(byte[] A_0, int A_1)
         {
-            var local_0 = new PreparedStatement(this);
-            local_0.a(A_0, A_1);
+            var local_0 = new ParamResultReader(this);
+            local_0.SendCommand(A_0, A_1);
             return local_0;
         }
 
@@ -604,7 +604,7 @@ namespace Devart.Data.MySql
             int local_1;
             ReadResultHeader(out local_0, out local_1, global::Devart.Data.MySql.Devart.Data.MySql98838.CollationHelper.a(A_3));
             var local_2 = A_2 ? CreateBufferedResult(local_0, local_1) : CreateStreamingResult(local_0, local_1);
-            cam = local_2 == null ? 0 : local_2.jm();
+            cam = local_2 == null ? 0 : local_2.RowCount();
             if (local_2 == null)
                 a(RowStatus.a);
             return local_2;
@@ -616,10 +616,10 @@ namespace Devart.Data.MySql
                 return (ResultSetBaseType)null;
             if (i() != RowStatus.b)
                 throw new MySqlError(2014);
-            var local_0 = new ResultSetReader(this, A_0, A_1, false);
+            var local_0 = new BufferedDataReader(this, A_0, A_1, false);
             try
             {
-                local_0.f();
+                local_0.BufferRows();
             }
             catch
             {
@@ -636,15 +636,15 @@ namespace Devart.Data.MySql
                 return (ResultSetBaseType)null;
             if (i() != RowStatus.b)
                 throw new MySqlError(2014);
-            var local_0 = new ResultSetReader(this, A_0, A_1, false);
+            var local_0 = new BufferedDataReader(this, A_0, A_1, false);
             a(RowStatus.c);
             return local_0;
         }
 
         public override void ReleaseStatement(ResultSetBase A_0)
         {
-            var local_0 = (PreparedStatement)A_0;
-            if (local_0.e() == -1)
+            var local_0 = (ParamResultReader)A_0;
+            if (local_0.GetStatementId() == -1)
                 return;
 
             object obj = pendingStatements.SyncRoot;
@@ -657,8 +657,8 @@ namespace Devart.Data.MySql
                     Array.Copy(pendingStatements, 0, local_2, 0, cak);
                     pendingStatements = local_2;
                 }
-                pendingStatements[cak++] = local_0.e();
-                local_0.c();
+                pendingStatements[cak++] = local_0.GetStatementId();
+                local_0.ResetStatementId();
                 if (cak != 1)
                     return;
                 GC.ReRegisterForFinalize(this);

@@ -142,20 +142,11 @@ namespace Devart.Data.MySql
 
 		public abstract bool MoveNext();
 
-		public abstract int FieldCount
-		{
-			get;
-		}
+		public abstract int FieldCount();
 
-		public abstract bool IsOpen
-		{
-			get;
-		}
+		public abstract bool IsOpen();
 
-		public abstract int RowCount
-		{
-			get;
-		}
+		public abstract int RowCount();
 	}
 }
 namespace Devart.Data.MySql

@@ -76,8 +76,8 @@ namespace Devart.Data.MySql
 
 		#region Internal properies
 
-		public abstract int RowIndex { get; }
-		public abstract object Current { get; }
+		public abstract int RowIndex();
+		public abstract object Current();
 
 		public long Position
 		{
@@ -671,9 +671,9 @@ namespace Devart.Data.MySql
 
 		#region Internal methods/properies
 
-		public override int RowCount
+		public override int RowCount()
 		{
-			get { return (int)NativeBindings.Instance.mysql_num_rows(statementPointer); }
+			return (int)NativeBindings.Instance.mysql_num_rows(statementPointer);
 		}
 
 		public override bool AtEnd
@@ -681,9 +681,9 @@ namespace Devart.Data.MySql
 			get { return NativeBindings.Instance.mysql_eof(statementPointer) != 0; }
 		}
 
-		public override int FieldCount
+		public override int FieldCount()
 		{
-			get { return NativeBindings.Instance.mysql_field_count(resultPointer); }
+			return NativeBindings.Instance.mysql_field_count(resultPointer);
 		}
 		#endregion
 
@@ -786,14 +786,14 @@ namespace Devart.Data.MySql
 
 		#region Internal methods/properies
 
-		public override int RowCount
+		public override int RowCount()
 		{
-			get { return (int)NativeBindings.Instance.mysql_stmt_num_rows(statementHandle); }
+			return (int)NativeBindings.Instance.mysql_stmt_num_rows(statementHandle);
 		}
 
-		public override int FieldCount
+		public override int FieldCount()
 		{
-			get { return NativeBindings.Instance.mysql_stmt_field_count(statementHandle); }
+			return NativeBindings.Instance.mysql_stmt_field_count(statementHandle);
 		}
 
 		#endregion
