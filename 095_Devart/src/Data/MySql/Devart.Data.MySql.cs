@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using Devart.Common;
 
 namespace Devart.Data.MySql
 {
@@ -421,7 +422,7 @@ namespace Devart.Data.MySql
                 a(RowStatus.f);
                 throw new MySqlError(0, string.Format("Can't connect to SSH server on '{0}'", A_7 != null && A_7.a() != "" ? A_7.a() : A_0) + ":\r\n" + ex.Message);
             }
-            catch (global::Devart.Security.SSL.u ex)
+            catch (global::System.Security.Authentication.AuthenticationException ex)
             {
                 a(RowStatus.f);
                 throw new MySqlError(2026, ErrorClassifier.a(2026, 2026) + ":\r\n" + ex.Message, ex.InnerException);
@@ -579,7 +580,7 @@ namespace Devart.Data.MySql
                 {
                     throw new MySqlError(0, string.Format("Can't connect to SSH server on '{0}'", (object)(A_7 != null && A_7.a() != "" ? A_7.a() : A_0)) + ":\r\n" + ex.Message);
                 }
-                if (ex is global::Devart.Security.SSL.u)
+                if (ex is global::System.Security.Authentication.AuthenticationException)
                 {
                     throw new MySqlError(2026, ErrorClassifier.a(2026, (object)2026) + ":\r\n" + ex.Message, ex.InnerException);
                 }

@@ -167,7 +167,7 @@ namespace Devart.Data.MySql
 	[Designer("Devart.Data.MySql.Design.MySqlDataSetDesigner, Devart.Data.MySql.Design")]
 	[DesignTimeVisible(true)]
 	[LocalizedDescription("DbDataSet_Description")]
-	internal class MySqlDataSet : DbDataSetBase {
+	internal class MySqlDataSet : DbDataSet {
 		bool robust = false;
 
 		public MySqlDataSet()
@@ -180,7 +180,7 @@ namespace Devart.Data.MySql
 		private bool ShouldSerializeCurrentConnection() {
 			return robust || CurrentConnection != null;
 		}
-		public override DbTable CreateTableInstance() {
+		public override DbDataTable CreateTable() {
 			return new MySqlDataTable();
 		}
 		public DataTableCollection TableCollection { get { return Tables; } }
@@ -205,7 +205,7 @@ namespace Devart.Data.MySql {
 	[DesignTimeVisible(true)]
 	[Designer("Devart.Data.MySql.Design.MySqlDataTableDesigner, Devart.Data.MySql.Design")]
 	[DesignerSerializer("Devart.Data.MySql.Design.MySqlDataTableSerializer, Devart.Data.MySql.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-	internal class MySqlDataTable : DbTable {
+	internal class MySqlDataTable : DbDataTable {
 		private static bool ECustomUpdatesEnabled = true;
 
 		private MySqlRowUpdatedEventHandler miRowUpdatedHandler;
