@@ -470,8 +470,8 @@ namespace Devart.Data.MySql
       // session yet. They are attached here instead.
       if (Events[EventInfoMessage] != null)
       {
-        GetRequiredSession().Session().Subscribe(new NativeSession.InfoMessageCallback(OnInfoMessage));
-        GetRequiredSession().Session().Subscribe(new NativeSession.WarningCallback(ReadWarnings));
+        GetRequiredSession().Session().Subscribe(new MySqlConnectionBase.InfoMessageCallback(OnInfoMessage));
+        GetRequiredSession().Session().Subscribe(new MySqlConnectionBase.WarningCallback(ReadWarnings));
       }
     }
     #endregion
@@ -533,7 +533,7 @@ namespace Devart.Data.MySql
       MySqlOptionsParser.Instance.ClearPool(connection);
     }
 
-    internal NativeSession GetProtocolHandler()
+    internal MySqlConnectionBase GetProtocolHandler()
     {
       return GetRequiredSession().Session();
     }
@@ -954,8 +954,8 @@ namespace Devart.Data.MySql
         // one. This keeps a single subscription per session.
         if (Events[EventInfoMessage] == null && GetInnerConnection() is MySqlConnectionImpl)
         {
-          GetRequiredSession().Session().Subscribe(new NativeSession.InfoMessageCallback(OnInfoMessage));
-          GetRequiredSession().Session().Subscribe(new NativeSession.WarningCallback(ReadWarnings));
+          GetRequiredSession().Session().Subscribe(new MySqlConnectionBase.InfoMessageCallback(OnInfoMessage));
+          GetRequiredSession().Session().Subscribe(new MySqlConnectionBase.WarningCallback(ReadWarnings));
         }
         Events.AddHandler(EventInfoMessage, value);
       }
@@ -964,8 +964,8 @@ namespace Devart.Data.MySql
         Events.RemoveHandler(EventInfoMessage, value);
         if (Events[EventInfoMessage] == null && GetInnerConnection() is MySqlConnectionImpl)
         {
-          GetRequiredSession().Session().Unsubscribe(new NativeSession.InfoMessageCallback(OnInfoMessage));
-          GetRequiredSession().Session().Unsubscribe(new NativeSession.WarningCallback(ReadWarnings));
+          GetRequiredSession().Session().Unsubscribe(new MySqlConnectionBase.InfoMessageCallback(OnInfoMessage));
+          GetRequiredSession().Session().Unsubscribe(new MySqlConnectionBase.WarningCallback(ReadWarnings));
         }
       }
     }
@@ -1500,10 +1500,10 @@ namespace Devart.Data.MySql
         return;
       interval = interval * 1000;
 
-      NativeSession session = GetActiveSession();
+      MySqlConnectionBase session = GetActiveSession();
       if (session == null)
         return;
-      session.Subscribe(new NativeSession.KeepAliveCallback(OnKeepAliveStateChanged));
+      session.Subscribe(new MySqlConnectionBase.KeepAliveCallback(OnKeepAliveStateChanged));
 
       keepAliveTimer = new System.Timers.Timer(interval);
       keepAliveTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnKeepAliveTimer);
@@ -1516,10 +1516,10 @@ namespace Devart.Data.MySql
     /// </summary>
     private void StopKeepAliveTimer()
     {
-      NativeSession session = GetActiveSession();
+      MySqlConnectionBase session = GetActiveSession();
       if (session == null)
         return;
-      session.Unsubscribe(new NativeSession.KeepAliveCallback(OnKeepAliveStateChanged));
+      session.Unsubscribe(new MySqlConnectionBase.KeepAliveCallback(OnKeepAliveStateChanged));
 
       if (keepAliveTimer != null)
       {
@@ -1529,7 +1529,7 @@ namespace Devart.Data.MySql
       }
     }
 
-    private NativeSession GetActiveSession()
+    private MySqlConnectionBase GetActiveSession()
     {
       MySqlConnectionImpl session = GetInnerConnection() as MySqlConnectionImpl;
       if (session == null)
@@ -1635,7 +1635,7 @@ namespace Devart.Data.MySql
       {
         keepAliveTimer.Stop();
 
-        GetProtocolHandler().Unsubscribe(new NativeSession.KeepAliveCallback(OnKeepAliveStateChanged));
+        GetProtocolHandler().Unsubscribe(new MySqlConnectionBase.KeepAliveCallback(OnKeepAliveStateChanged));
         int timeOut = GetProtocolHandler().GetCommandTimeout();
         // The ping runs with a 5-second command timeout, so a dead link is detected quickly. The
         // original timeout is restored only when the ping succeeds. On failure the reconnect opens
@@ -1648,7 +1648,7 @@ namespace Devart.Data.MySql
         }
         GetProtocolHandler().SetCommandTimeout(timeOut); // For check alive - unset Timeout
 
-        GetProtocolHandler().Subscribe(new NativeSession.KeepAliveCallback(OnKeepAliveStateChanged));
+        GetProtocolHandler().Subscribe(new MySqlConnectionBase.KeepAliveCallback(OnKeepAliveStateChanged));
         keepAliveTimer.Start();
       }
     }

@@ -11,7 +11,7 @@ namespace Devart.Data.MySql
     /// </summary>
     internal class MySqlConnectionImpl : InternalConnection
     {
-        NativeSession session;
+        MySqlConnectionBase session;
         string xaTransactionId;
         bool xaStarted;
 
@@ -254,7 +254,7 @@ namespace Devart.Data.MySql
         /// <summary>
         /// Designates the physical connection to MySQL server.
         /// </summary>
-        public NativeSession Session
+        public MySqlConnectionBase Session
         {
             get { return session; }
         }

@@ -12,6 +12,7 @@ namespace Devart.Data.MySql
   using System.ComponentModel.Design.Serialization;
   using System.Data.OleDb;
   using System.Threading;
+  using DbColumn = global::Devart.Common.DbColumn;
 
   [Designer("Devart.Data.MySql.Design.MySqlLoaderDesigner, Devart.Data.MySql.Design")]
   [ResourceDescription("DbLoader_Description")]
