@@ -1,0 +1,8 @@
+namespace Devart.Security.SSL
+{
+  /// <summary>How an SSL session's handshake runs.</summary>
+  internal enum HandshakeMode
+  {
+    a
+  }
+}
