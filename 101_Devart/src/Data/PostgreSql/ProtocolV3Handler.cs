@@ -1033,6 +1033,7 @@ namespace Devart.Data.PostgreSql
             {
                 this.CurrentCommand().LastColumns()[i] = new ColumnDescriptor();
                 int typeOid = this.Stream().ReadInt32();
+                this.CurrentCommand().LastColumns()[i].TypeOid = typeOid;
                 if (this.Connection() != null && (this.Connection().GeometryOid() == typeOid || this.Connection().GeographyOid() == typeOid))
                 {
                     this.CurrentCommand().LastColumns()[i].DataType = 17;
