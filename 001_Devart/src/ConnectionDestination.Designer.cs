@@ -1,4 +1,5 @@
 using System;
+using Devart.SytaTor.Controls;
 
 partial class ConnectionDestination
 {

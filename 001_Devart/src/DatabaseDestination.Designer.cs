@@ -1,5 +1,6 @@
 using System;
 using DevExpress.XtraEditors.Controls;
+using Devart.SytaTor.Controls;
 
 partial class DatabaseDestination
 {

@@ -12,6 +12,12 @@ namespace DevExpress.XtraEditors
   public class BaseEdit : BaseControl, ISupportInitialize
   {
     private RepositoryItem properties;
+
+    /// <summary>The registration of this editor; an editor of a registered kind gives its own.</summary>
+    protected virtual DevExpress.XtraEditors.Registrator.EditorClassInfo EditorClassInfo
+    {
+      get { return null; }
+    }
     private object editValue;
     private object oldEditValue;
     private bool isModified;

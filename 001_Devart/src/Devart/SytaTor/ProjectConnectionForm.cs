@@ -8,7 +8,7 @@ namespace Devart.SytaTor
   using Devart.Common;
   using Devart.Shell;
    #region ProjectConnectionForm
-  public class ProjectConnectionForm : Shell.Controls.SizeableDialog
+  public class ProjectConnectionForm : Devart.Shell.Controls.SizeableDialog
   {
     /// <summary>
     /// The passed-in connection is preselected, and it is overwritten only when the dialog returns

@@ -71,7 +71,7 @@ namespace Devart.SytaTor
     /// "150" falls outside the range. The throw in the catch blocks stops execution before the
     /// range check.
     /// </summary>
-    public override void ValidateControls()
+    public override bool ValidateControls()
     {
       int num = 0;
       try
@@ -90,6 +90,7 @@ namespace Devart.SytaTor
       // is below 1.
       if (num < this.minValue || num > this.maxValue)
         this.ShowInvalidValueException((Exception) null);
+      return true;
     }
     /// <summary>
     /// Always throws. It moves focus to the margin box first so the user lands on the bad value.

@@ -104,6 +104,12 @@ namespace DevExpress.XtraEditors.Repository
       get { return GetType().Name.Replace("RepositoryItem", string.Empty); }
     }
 
+    /// <summary>The registration of the editor that this item's settings belong to; an item of a registered editor gives its own.</summary>
+    protected internal virtual DevExpress.XtraEditors.Registrator.EditorClassInfo EditorClassInfo
+    {
+      get { return null; }
+    }
+
     public bool IsLoading
     {
       get { return updateCount > 0; }

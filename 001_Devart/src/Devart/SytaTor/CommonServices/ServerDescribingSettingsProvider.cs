@@ -6,7 +6,7 @@ namespace Devart.SytaTor.CommonServices
     /// </summary>
     [Devart.Shell.UserSettingsOptionAttribute(
          "ServerDescribing",
-         Resource = typeof(Devart.SytaTor.Resources.ProviderSR),
+         Resource = typeof(Devart.SytaTor.ProviderSR),
          Name = "UserSettings_ServerDescribingCaption",
          Description = "UserSettings_ServerDescrbingDescription",
          Order = -1

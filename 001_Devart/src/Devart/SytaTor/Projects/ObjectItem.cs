@@ -6,6 +6,7 @@ using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
 using Devart.Shell.Utils;
+using Devart.SytaTor.UI.Hierarchy;
 
 namespace Devart.SytaTor.Projects
 {	

@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using Devart.Shell;
 using Devart.Shell.Utils;
+using Devart.SytaTor.UI.FindReplace;
 
 namespace Devart.SytaTor.Projects
 {

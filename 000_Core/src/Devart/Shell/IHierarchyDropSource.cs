@@ -1,0 +1,9 @@
+namespace Devart.Shell
+{
+  /// <summary>
+  /// A hierarchy node whose data can be dragged out of the hierarchy.
+  /// </summary>
+  public interface IHierarchyDropSource
+  {
+  }
+}
