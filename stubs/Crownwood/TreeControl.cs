@@ -133,6 +133,50 @@ namespace Crownwood.DotNetMagic.Controls
       Invalidate();
     }
 
+    /// <summary>Called after a node is selected, with the selected node.</summary>
+    public virtual void OnAfterSelect(Node node)
+    {
+    }
+
+    /// <summary>Called after a node's check box changes, with the node.</summary>
+    public virtual void OnAfterCheck(Node node)
+    {
+    }
+
+    /// <summary>Called after the tree is scrolled sideways.</summary>
+    protected virtual void OnHorzValueChanged(object sender, System.EventArgs e)
+    {
+    }
+
+    /// <summary>Called after the tree is scrolled up or down.</summary>
+    protected virtual void OnVertValueChanged(object sender, System.EventArgs e)
+    {
+    }
+
+    protected override void OnAfterSelect(TreeViewEventArgs e)
+    {
+      base.OnAfterSelect(e);
+      OnAfterSelect(e.Node as Node);
+    }
+
+    protected override void OnAfterCheck(TreeViewEventArgs e)
+    {
+      base.OnAfterCheck(e);
+      OnAfterCheck(e.Node as Node);
+    }
+
+    protected override void WndProc(ref Message m)
+    {
+      base.WndProc(ref m);
+      const int WM_HSCROLL = 0x114;
+      const int WM_VSCROLL = 0x115;
+      const int WM_MOUSEWHEEL = 0x20A;
+      if (m.Msg == WM_HSCROLL)
+        OnHorzValueChanged(this, System.EventArgs.Empty);
+      else if (m.Msg == WM_VSCROLL || m.Msg == WM_MOUSEWHEEL)
+        OnVertValueChanged(this, System.EventArgs.Empty);
+    }
+
     protected override void OnDrawNode(DrawTreeNodeEventArgs e)
     {
       Node node = e.Node as Node;

@@ -12,7 +12,7 @@ namespace Devart.Shell
   /// when the control loads, unless the derived control has added it already.
   /// </summary>
   [DesignerCategory("UserControl")]
-  public class ToolWindowControlWithToolbar : ToolWindowControl
+  public partial class ToolWindowControlWithToolbar : ToolWindowControl
   {
     protected BarManager barManager;
     protected BarAndDockingController barAndDockingController;
@@ -82,6 +82,7 @@ namespace Devart.Shell
 
     protected override void OnLoad(EventArgs e)
     {
+      EnsureToolbarInitialized();
       AttachToolBar();
       base.OnLoad(e);
     }

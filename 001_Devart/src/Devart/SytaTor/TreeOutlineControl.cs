@@ -1,3 +1,4 @@
+using Devart.Shell.Controls;
 namespace Devart.SytaTor
 {
     using Crownwood.DotNetMagic.Controls;
