@@ -2,7 +2,13 @@ using System;
 
 namespace Devart.Shell
 {
-  public interface IProjectConfiguration
+  /// <summary>
+  /// A build configuration of a project: its name, the project, and its settings by name.
+  /// </summary>
+  public interface IProjectConfiguration : IPropertyProvider
   {
+    string Name { get; }
+
+    IProject Project { get; }
   }
 }

@@ -20,7 +20,7 @@ namespace Devart.SytaTor
 
     event ConnectionEventHandler ConnectionModified;
 
-    event EventHandler<ConnectionCancelEventArgs> ConnectionRemoving;
+    event EventHandler<ConnectionsCancelEventArgs> ConnectionRemoving;
 
     event ConnectionEventHandler ConnectionRemoved;
 

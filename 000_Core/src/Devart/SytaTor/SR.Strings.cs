@@ -170,6 +170,11 @@ namespace Devart.SytaTor
       get { return "CompressionLevelNone"; }
     }
 
+    public static string ConfirmRemoveFileFromProject
+    {
+      get { return "ConfirmRemoveFileFromProject"; }
+    }
+
     public static string ConfirmRemoveFolderFromProject
     {
       get { return "ConfirmRemoveFolderFromProject"; }

@@ -82,7 +82,7 @@ namespace Devart.SytaTor
 					service.NodeMoved -= new EventHandler<NodeAddedEventArgs>(OnConnectionCollectionChanged);
 					service.NodeChanged -= new EventHandler<NodeEventArgs>(OnConnectionCollectionChanged);
 					service.ConnectionModifying -= new EventHandler<ConnectionCancelEventArgs>(service_ConnectionModifying);
-					service.ConnectionRemoving -= new EventHandler<ConnectionCancelEventArgs>(service_ConnectionRemoving);
+					service.ConnectionRemoving -= new EventHandler<ConnectionsCancelEventArgs>(service_ConnectionRemoving);
 				}
 
 				if (cancelTimer != null)
@@ -699,11 +699,11 @@ namespace Devart.SytaTor
 			e.Appearance.Font = GetFont(e.Item, e.Index);
 		}
 
-        private void service_ConnectionRemoving(object sender, ConnectionCancelEventArgs e)
+        private void service_ConnectionRemoving(object sender, ConnectionsCancelEventArgs e)
 		{
 			// Only the connection shown in this window matters; OperationAbortedException from an
 			// override cancels the removal.
-			if (!e.Cancel && ConnectionSupport != null && ConnectionSupport.DataConnection == e.Connection)
+			if (!e.Cancel && ConnectionSupport != null && e.Connections.Contains(ConnectionSupport.DataConnection))
 			{
 				try
 				{
@@ -742,7 +742,7 @@ namespace Devart.SytaTor
 			service.NodeMoved += new EventHandler<NodeAddedEventArgs>(OnConnectionCollectionChanged);
 			service.NodeChanged += new EventHandler<NodeEventArgs>(OnConnectionCollectionChanged);
 			service.ConnectionModifying += new EventHandler<ConnectionCancelEventArgs>(service_ConnectionModifying);
-			service.ConnectionRemoving += new EventHandler<ConnectionCancelEventArgs>(service_ConnectionRemoving);
+			service.ConnectionRemoving += new EventHandler<ConnectionsCancelEventArgs>(service_ConnectionRemoving);
 		}
 		#endregion
 

@@ -13,7 +13,7 @@ namespace Devart.Shell.Wizards
   /// result. Execute shows the wizard in a WizardForm, which drives it through NextPage, PrevPage,
   /// PrepareToExecute and DoExecute and follows its events. Reaching a finish page runs the wizard.
   /// </summary>
-  public abstract class Wizard : IWizard, IDisposable
+  public abstract partial class Wizard : IWizard, IDisposable
   {
     private sealed class PageRegistration
     {

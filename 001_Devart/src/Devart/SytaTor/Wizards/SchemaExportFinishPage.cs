@@ -12,7 +12,6 @@ namespace Devart.SytaTor.Wizards
   using Devart.Shell.Utils;
   using Devart.Shell.UI;
 
-  using logger = Devart.SytaTor.Utils.Logger;
 
   /// <summary>
   /// The view which provides UI for the wizard finish page

@@ -17,6 +17,8 @@ using Devart.Shell.Utils;
 using Devart.Shell.Wizards;
 using Microsoft.Win32;
 using Devart.Shell.Common;
+using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
+using SaveFileDialog = System.Windows.Forms.SaveFileDialog;
 
 namespace Devart.SytaTor.Wizards
 {
