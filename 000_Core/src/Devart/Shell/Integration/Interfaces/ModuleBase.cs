@@ -1,8 +1,0 @@
-using System;
-
-namespace Devart.Shell.Integration.Interfaces
-{
-  public class ModuleBase
-  {
-  }
-}
