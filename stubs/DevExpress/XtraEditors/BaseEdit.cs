@@ -73,6 +73,12 @@ namespace DevExpress.XtraEditors
       get { return GetType().Name; }
     }
 
+    /// <summary>The registration of this editor kind (its editor, settings and view info types), found by its type name.</summary>
+    protected virtual DevExpress.XtraEditors.Registrator.EditorClassInfo EditorClassInfo
+    {
+      get { return DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors[EditorTypeName]; }
+    }
+
     public object MenuManager { get; set; }
 
     public object OldEditValue

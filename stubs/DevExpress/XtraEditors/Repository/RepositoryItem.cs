@@ -106,6 +106,12 @@ namespace DevExpress.XtraEditors.Repository
       get { return GetType().Name.Replace("RepositoryItem", string.Empty); }
     }
 
+    /// <summary>The registration of this editor kind (its editor, settings and view info types), found by its type name.</summary>
+    protected virtual DevExpress.XtraEditors.Registrator.EditorClassInfo EditorClassInfo
+    {
+      get { return DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors[EditorTypeName]; }
+    }
+
     public bool IsLoading
     {
       get { return updateCount > 0; }

@@ -17,6 +17,28 @@ using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 
 namespace DevExpress.XtraGrid.Views.Grid
 {
+  /// <summary>Lets a handler change the look (font, colours) of one cell before it is drawn.</summary>
+  public class RowCellStyleEventArgs : EventArgs
+  {
+    public RowCellStyleEventArgs(int rowHandle, GridColumn column, AppearanceObject appearance, object cellValue)
+    {
+      RowHandle = rowHandle;
+      Column = column;
+      Appearance = appearance;
+      CellValue = cellValue;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public GridColumn Column { get; private set; }
+
+    public AppearanceObject Appearance { get; private set; }
+
+    public object CellValue { get; private set; }
+  }
+
+  public delegate void RowCellStyleEventHandler(object sender, RowCellStyleEventArgs e);
+
   public enum DrawFocusRectStyle
   {
     None,
@@ -178,11 +200,15 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public event BaseContainerValidateEditorEventHandler ValidatingEditor;
 
+    public event InvalidValueExceptionEventHandler InvalidValueException;
+
     public event EventHandler ShownEditor;
 
     public event EventHandler HiddenEditor;
 
     public event RowCellCustomDrawEventHandler CustomDrawCell;
+
+    public event RowCellStyleEventHandler RowCellStyle;
 
     public GridView()
     {
@@ -359,8 +385,11 @@ namespace DevExpress.XtraGrid.Views.Grid
         ValidatingEditor(this, e);
       if (!e.Valid)
       {
-        if (!string.IsNullOrEmpty(e.ErrorText))
-          MessageBox.Show(GridControl == null ? null : GridControl.FindForm(), e.ErrorText, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+        InvalidValueExceptionEventArgs invalid = new InvalidValueExceptionEventArgs(new EditorValueException(e.ErrorText), e.ErrorText, e.Value);
+        if (InvalidValueException != null)
+          InvalidValueException(this, invalid);
+        if (!string.IsNullOrEmpty(invalid.ErrorText))
+          MessageBox.Show(GridControl == null ? null : GridControl.FindForm(), invalid.ErrorText, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         activeEditor.Focus();
         return false;
       }
@@ -481,6 +510,13 @@ namespace DevExpress.XtraGrid.Views.Grid
           string text = GetDisplayText(value, column, handle);
           AppearanceObject appearance = (AppearanceObject)column.AppearanceCell.Clone();
           appearance.ForeColor = rowFore;
+          if (RowCellStyle != null)
+          {
+            Color cellBack = appearance.BackColor;
+            RowCellStyle(this, new RowCellStyleEventArgs(handle, column, appearance, value));
+            if (!selected && appearance.BackColor != cellBack && !appearance.BackColor.IsEmpty)
+              g.FillRectangle(cache.GetSolidBrush(appearance.BackColor), cell);
+          }
           if (CustomDrawCell != null)
           {
             RowCellCustomDrawEventArgs e = new RowCellCustomDrawEventArgs(cache, cell, appearance, handle, column, value, text);
@@ -489,7 +525,7 @@ namespace DevExpress.XtraGrid.Views.Grid
               continue;
             text = e.DisplayText;
           }
-          DrawCell(cache, cell, column, value, text, appearance, font, rowFore);
+          DrawCell(cache, cell, column, value, text, appearance, font, appearance.ForeColor);
           if (verticalLines)
             g.DrawLine(cache.GetPen(SystemColors.ControlLight), cell.Right - 1, cell.Top, cell.Right - 1, cell.Bottom - 1);
         }

@@ -1,8 +1,0 @@
-using System;
-
-namespace Devart.Shell.Controls
-{
-  public class RowCellStyleEventArgs : EventArgs
-  {
-  }
-}
