@@ -12,6 +12,12 @@ namespace DevExpress.XtraEditors
   public class BaseEdit : BaseControl, ISupportInitialize
   {
     private RepositoryItem properties;
+
+    /// <summary>The registration of this editor; an editor of a registered kind gives its own.</summary>
+    protected virtual DevExpress.XtraEditors.Registrator.EditorClassInfo EditorClassInfo
+    {
+      get { return null; }
+    }
     private object editValue;
     private object oldEditValue;
     private bool isModified;
@@ -71,12 +77,6 @@ namespace DevExpress.XtraEditors
     public virtual string EditorTypeName
     {
       get { return GetType().Name; }
-    }
-
-    /// <summary>The registration of this editor kind (its editor, settings and view info types), found by its type name.</summary>
-    protected virtual DevExpress.XtraEditors.Registrator.EditorClassInfo EditorClassInfo
-    {
-      get { return DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors[EditorTypeName]; }
     }
 
     public object MenuManager { get; set; }
