@@ -16,6 +16,7 @@ using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.Security;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
+using Devart.Shell.Common.OptionGroup;
 
 namespace Devart.SytaTor
 {

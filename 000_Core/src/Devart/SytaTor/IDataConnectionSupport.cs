@@ -21,7 +21,7 @@ namespace Devart.SytaTor
 
     string ConnectionString { get; set; }
 
-    string Database { get; set; }
+    string Database { get; }
 
     IServerInformation ServerInformation { get; }
 

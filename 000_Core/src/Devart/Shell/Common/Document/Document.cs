@@ -164,7 +164,7 @@ namespace Devart.Shell.Common.Document
     }
 
     /// <summary>Whether the document has no file of its own (it is saved by its owner).</summary>
-    public bool Virtual { get; set; }
+    public virtual bool Virtual { get; set; }
 
     public virtual object UndoManager
     {
