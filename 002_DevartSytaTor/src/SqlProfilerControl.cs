@@ -935,6 +935,18 @@ namespace Devart.SytaTor {
 			set { this.Document = value as SqlDocument; }
 		}
 
+		/// <summary>The view of the document whose control this is, or null.</summary>
+		IDocumentView IDocumentViewControl.DocumentView {
+			get {
+				IDocumentViewProvider provider = this.Document as IDocumentViewProvider;
+				if (provider != null && provider.Views != null)
+					foreach (IDocumentView view in provider.Views)
+						if (view != null && view.Control == this)
+							return view;
+				return null;
+			}
+		}
+
 		public bool HasDataToSerialize {
 			get { return true; }
 		}
