@@ -542,6 +542,14 @@ namespace Devart.SytaTor
     }
 
     /// <summary>
+    /// Writes a parameter back into its grid row, as CreateParameterRow fills a new one.
+    /// </summary>
+    protected virtual void CommitChangesToDataRow(IDataParameter parameter, DataRow row)
+    {
+      row.ItemArray = CreateParameterRow(parameter);
+    }
+
+    /// <summary>
     /// Returns values enumeration of parameter type.
     /// </summary>
     /// <returns>The type of array.</returns>
