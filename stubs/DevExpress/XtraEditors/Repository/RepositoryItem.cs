@@ -106,10 +106,10 @@ namespace DevExpress.XtraEditors.Repository
       get { return GetType().Name.Replace("RepositoryItem", string.Empty); }
     }
 
-    /// <summary>The registration of this editor kind (its editor, settings and view info types), found by its type name.</summary>
-    protected virtual DevExpress.XtraEditors.Registrator.EditorClassInfo EditorClassInfo
+    /// <summary>The registration of the editor that this item's settings belong to; an item of a registered editor gives its own.</summary>
+    protected internal virtual DevExpress.XtraEditors.Registrator.EditorClassInfo EditorClassInfo
     {
-      get { return DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors[EditorTypeName]; }
+      get { return null; }
     }
 
     public bool IsLoading
