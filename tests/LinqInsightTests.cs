@@ -3,8 +3,12 @@ using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using Devart.LinqInsight;
+using Devart.LinqInsight.VSPackage;
 using Devart.LinqInsight.Implementation;
 using Devart.LinqInsight.Roslyn;
 using Microsoft.CodeAnalysis;
@@ -84,6 +88,121 @@ class Program
       string assembly = executor.Compile(block, CancellationToken.None, out errors);
       Assert.Null(errors);
       Assert.Equal(new object[] { 30, 50, 80 }, (IEnumerable<object>)executor.Execute(assembly, block));
+    }
+
+    // The host's part (Visual Studio here): a COM object of any interfaces, whose calls the host answers.
+    sealed class HostObject : RealProxy, System.Runtime.Remoting.IRemotingTypeInfo
+    {
+      readonly Func<string, object[], object> answer;
+
+      HostObject(Type type, Func<string, object[], object> answer) : base(type)
+      {
+        this.answer = answer;
+      }
+
+      public string TypeName { get; set; }
+
+      public bool CanCastTo(Type type, object o)
+      {
+        return type.IsInterface;
+      }
+
+      public static T Create<T>(Func<string, object[], object> answer)
+      {
+        return (T)new HostObject(typeof(T), answer).GetTransparentProxy();
+      }
+
+      public override IMessage Invoke(IMessage message)
+      {
+        var call = (IMethodCallMessage)message;
+        object[] args = call.Args;
+        object result = answer(call.MethodName, args);
+        var method = (System.Reflection.MethodInfo)call.MethodBase;
+        if (result == null && method.ReturnType.IsValueType && method.ReturnType != typeof(void))
+          result = Activator.CreateInstance(method.ReturnType);
+        return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+      }
+    }
+
+    // Visual Studio's shell as far as the package's windows need it: it creates a tool window
+    // through the package that provides it and shows its frame.
+    sealed class Host : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+    {
+      public readonly Dictionary<Guid, object> Services = new Dictionary<Guid, object>();
+      public readonly Dictionary<Guid, object> Panes = new Dictionary<Guid, object>();
+      public readonly List<string> Shown = new List<string>();
+      readonly Dictionary<Guid, Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame> frames = new Dictionary<Guid, Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame>();
+      public Microsoft.VisualStudio.Shell.Interop.IVsPackage Package;
+
+      public Host()
+      {
+        Services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShell).GUID] = HostObject.Create<Microsoft.VisualStudio.Shell.Interop.IVsUIShell>(Shell);
+        Services[typeof(Microsoft.VisualStudio.Shell.Interop.SVsActivityLog).GUID] = HostObject.Create<Microsoft.VisualStudio.Shell.Interop.IVsActivityLog>((m, a) => 0);
+      }
+
+      object Shell(string method, object[] args)
+      {
+        if (method == "FindToolWindow")
+        {
+          var slot = (Guid)args[1];
+          if (!frames.ContainsKey(slot) && ((uint)args[0] & (uint)Microsoft.VisualStudio.Shell.Interop.__VSFINDTOOLWIN.FTW_fForceCreate) != 0)
+            Assert.Equal(0, Package.CreateTool(ref slot));
+          Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame frame;
+          frames.TryGetValue(slot, out frame);
+          args[2] = frame;
+          return 0;
+        }
+        if (method == "CreateToolWindow")
+        {
+          var slot = (Guid)args[4];
+          string caption = (string)args[7];
+          Panes[slot] = args[2];
+          var frame = HostObject.Create<Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame2>((m, a) =>
+          {
+            if (m == "Show")
+              Shown.Add(caption);
+            return 0;
+          });
+          frames[slot] = (Microsoft.VisualStudio.Shell.Interop.IVsWindowFrame)frame;
+          args[9] = frame;
+          return 0;
+        }
+        return 0;
+      }
+
+      public int QueryService(ref Guid service, ref Guid iid, out IntPtr obj)
+      {
+        object value;
+        obj = Services.TryGetValue(service, out value) ? Marshal.GetIUnknownForObject(value) : IntPtr.Zero;
+        return value == null ? unchecked((int)0x80004002) : 0;
+      }
+    }
+
+    [Fact]
+    public void PackageOpensItsWindowsAndRunsItsCommands()
+    {
+      // Visual Studio names its UI thread and its task context to the SDK: this thread's.
+      var flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+      typeof(Microsoft.VisualStudio.Shell.ThreadHelper).GetField("uiThreadDispatcher", flags).SetValue(null, System.Windows.Threading.Dispatcher.CurrentDispatcher);
+#pragma warning disable VSSDK005 // the host's own context: there is no Visual Studio to give one
+      typeof(Microsoft.VisualStudio.Shell.ThreadHelper).GetField("_joinableTaskContextCache", flags).SetValue(null, new Microsoft.VisualStudio.Threading.JoinableTaskContext());
+#pragma warning restore VSSDK005
+      var host = new Host();
+      var package = new LinqInsightPackage();
+      host.Package = package;
+      Assert.Equal(0, ((Microsoft.VisualStudio.Shell.Interop.IVsPackage)package).SetSite(host));
+
+      var commands = (Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget)package;
+      Guid set = new Guid("5E1A6D2C-3B61-4C8E-9E51-7C1A0A2F4B01");
+      var status = new[] { new Microsoft.VisualStudio.OLE.Interop.OLECMD { cmdID = 0x100 } };
+      Assert.Equal(0, commands.QueryStatus(ref set, 1, status, IntPtr.Zero));
+      // No solution is open: the run command is there but disabled.
+      Assert.Equal((uint)Microsoft.VisualStudio.OLE.Interop.OLECMDF.OLECMDF_SUPPORTED, status[0].cmdf & 3);
+
+      Assert.Equal(0, commands.Exec(ref set, 0x101, 0, IntPtr.Zero, IntPtr.Zero));
+      Assert.Equal(0, commands.Exec(ref set, 0x102, 0, IntPtr.Zero, IntPtr.Zero));
+      Assert.Equal(new[] { "LINQ Interactive", "LINQ Profiler" }, host.Shown);
+      Assert.IsType<Devart.LinqInsight.VSPackage.UI.LINQInteractiveWindowPane>(host.Panes[typeof(Devart.LinqInsight.VSPackage.UI.LINQInteractiveWindowPane).GUID]);
     }
   }
 }
