@@ -57,18 +57,24 @@ class Program
       }
     }
 
-    static IQueryExecutor Executor(string source, int line, int column, Client client)
+    // A project of its own name (each query's assembly is named after it and loaded once), built.
+    static SourceCodeInfo Info(string source, int line, int column, string assemblyName = null)
     {
+      assemblyName = assemblyName ?? "Sample" + Guid.NewGuid().ToString("N");
       var workspace = new AdhocWorkspace();
-      var project = workspace.AddProject(ProjectInfo.Create(ProjectId.CreateNewId(), VersionStamp.Create(), "Sample", "Sample", LanguageNames.CSharp,
+      var project = workspace.AddProject(ProjectInfo.Create(ProjectId.CreateNewId(), VersionStamp.Create(), assemblyName, assemblyName, LanguageNames.CSharp,
         compilationOptions: new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary),
         metadataReferences: new[] { typeof(object), typeof(Enumerable) }.Select(t => MetadataReference.CreateFromFile(t.Assembly.Location))));
       var document = workspace.AddDocument(project.Id, "Program.cs", Microsoft.CodeAnalysis.Text.SourceText.From(source));
       // The built project, whose resources the query's assembly takes.
-      string built = Path.Combine(Path.GetTempPath(), "Sample" + Guid.NewGuid().ToString("N") + ".dll");
+      string built = Path.Combine(Path.GetTempPath(), assemblyName + ".dll");
       Assert.True(document.Project.GetCompilationAsync().Result.Emit(built).Success);
-      var info = new SourceCodeInfo { FilePath = "Program.cs", CaretLine = line, CaretColumn = column, MethodName = "Main", AssemblyLocation = built, Tag = new Adapter { Document = document } };
-      return RoslynQueryExecutorFactory.Instance.CreateQueryExecutor(client, null, info);
+      return new SourceCodeInfo { FilePath = "Program.cs", CaretLine = line, CaretColumn = column, MethodName = "Main", AssemblyLocation = built, Tag = new Adapter { Document = document } };
+    }
+
+    static IQueryExecutor Executor(string source, int line, int column, Client client)
+    {
+      return RoslynQueryExecutorFactory.Instance.CreateQueryExecutor(client, null, Info(source, line, column));
     }
 
     [Fact]
@@ -88,6 +94,51 @@ class Program
       string assembly = executor.Compile(block, CancellationToken.None, out errors);
       Assert.Null(errors);
       Assert.Equal(new object[] { 30, 50, 80 }, (IEnumerable<object>)executor.Execute(assembly, block));
+    }
+
+    [Fact]
+    public void CaretOnNoQueryAsksTheClientWhichOne()
+    {
+      var client = new Client();
+      var executor = Executor(Source, 7, 9, client);
+      // A cancelled choice prepares nothing.
+      Assert.Null(executor.Prepare(CancellationToken.None));
+      Assert.Equal(2, client.Offered.Count);
+
+      client.Choice = 1;
+      Assert.Contains("Count()", executor.Prepare(CancellationToken.None).DisplayCode);
+    }
+
+    [Fact]
+    public void DataContextVariableGivesTheProviderAndTheConnectionOfTheConfigFile()
+    {
+      const string source = @"using System.Linq;
+namespace System.Data.Linq { public class DataContext { public DataContext(string connection) { } } }
+class Northwind : System.Data.Linq.DataContext
+{
+    public Northwind() : base(""Northwind"") { }
+    public IQueryable<int> Orders { get { return null; } }
+}
+class Program
+{
+    static void Main()
+    {
+        var db = new Northwind();
+        var query = db.Orders.Where(o => o > 1);
+    }
+}";
+      string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+      File.WriteAllText(config, "<?xml version=\"1.0\"?><configuration><connectionStrings><add name=\"Northwind\" connectionString=\"Data Source=orders\" /></connectionStrings></configuration>");
+      var info = Info(source, 13, 25, "Orders");
+      info.ConfigFiles["Orders"] = config;
+      var executor = RoslynQueryExecutorFactory.Instance.CreateQueryExecutor(new Client(), null, info);
+
+      ExecutionBlock block = executor.Prepare(CancellationToken.None);
+      Assert.Equal(KnownQueryProviders.LinqToSql, block.Provider.Kind);
+      Assert.Equal("Data Source=orders", block.Provider.PossibleConnectionString);
+      Assert.Equal(config, block.AppConfigPath);
+      // The context has no constructor that takes the connection: the program makes it as the source does.
+      Assert.Contains("var db = new Northwind();", ((Devart.LinqInsight.Implementation.QueryExecutor)executor).GenerateCode(block));
     }
 
     // The host's part (Visual Studio here): a COM object of any interfaces, whose calls the host answers.
@@ -202,7 +253,13 @@ class Program
       Assert.Equal(0, commands.Exec(ref set, 0x101, 0, IntPtr.Zero, IntPtr.Zero));
       Assert.Equal(0, commands.Exec(ref set, 0x102, 0, IntPtr.Zero, IntPtr.Zero));
       Assert.Equal(new[] { "LINQ Interactive", "LINQ Profiler" }, host.Shown);
-      Assert.IsType<Devart.LinqInsight.VSPackage.UI.LINQInteractiveWindowPane>(host.Panes[typeof(Devart.LinqInsight.VSPackage.UI.LINQInteractiveWindowPane).GUID]);
+      var pane = Assert.IsType<Devart.LinqInsight.VSPackage.UI.LINQInteractiveWindowPane>(host.Panes[typeof(Devart.LinqInsight.VSPackage.UI.LINQInteractiveWindowPane).GUID]);
+
+      // The run that the build listener hands to the window once the solution is built.
+      pane.GetType().GetMethod("jLnlEJapBd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(pane, new object[] { Info(Source, 8, 30) });
+      var view = (System.Windows.Forms.Control)pane.Window;
+      Assert.Contains(".Where(n => n > limit)", view.Controls.OfType<System.Windows.Forms.TextBox>().Single().Text);
+      Assert.Equal(new object[] { 30, 50, 80 }, view.Controls.OfType<System.Windows.Forms.ListBox>().Single().Items.Cast<object>());
     }
   }
 }
