@@ -16,7 +16,6 @@ namespace Devart.SytaTor
 	using Devart.Shell.Utils;
     using Devart.Shell.Controls;
     using Devart.Shell.LanguageService;
-	using Devart.Common.Design;
 	using Devart.SytaTor.DbObjects;
     using Devart.SytaTor.Utils;
 

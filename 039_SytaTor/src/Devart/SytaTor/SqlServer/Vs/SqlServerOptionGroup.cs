@@ -2,6 +2,7 @@ using System;
 using Devart.Shell;
 using System.ComponentModel;
 using Devart.Shell.Utils;
+using Devart.Shell.Common.OptionGroup;
 
 namespace Devart.SytaTor.SqlServer.Vs
 {
