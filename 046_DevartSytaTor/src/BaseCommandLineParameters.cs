@@ -1,4 +1,3 @@
-using Devart.Common.Encodings;
 using System.Windows.Forms;
 
 namespace Devart.SytaTor

@@ -2,7 +2,6 @@ namespace Devart.SytaTor
 {
     using System;
 
-    using Devart.Common.Encodings;
     using System.Windows.Forms;
 
     /// <summary>

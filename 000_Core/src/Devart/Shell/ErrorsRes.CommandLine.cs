@@ -7,5 +7,10 @@ namespace Devart.Shell
     {
       get { return ResourceManager.GetString("CmdLineSwitchAlreadyAvailable", resourceCulture); }
     }
+
+    public static string InvalidParameterValue
+    {
+      get { return ResourceManager.GetString("InvalidParameterValue", resourceCulture); }
+    }
   }
 }

@@ -18,6 +18,10 @@ namespace Devart.SytaTor
     private string argument = string.Empty;
     private bool progressBegun;
 
+    /// <summary>The values a switch takes for on and for off, in lower case (CommandLineOptionsReader.BoolReader).</summary>
+    public static readonly ICollection<string> OnParametersTypes = new HashSet<string> { "on", "yes", "true", "1" };
+    public static readonly ICollection<string> OffParametersTypes = new HashSet<string> { "off", "no", "false", "0" };
+
     protected BaseCommandLineProvider()
     {
       RegShortOptionName("if", "inputfile");
@@ -60,11 +64,11 @@ namespace Devart.SytaTor
     {
       try
       {
-        return DoWorkInternal(commandLine) ? CommandLineExitCodes.Success : CommandLineExitCodes.Failed;
+        return DoWorkInternal(commandLine) ? Devart.Shell.CommandLineExitCodes.Success : Devart.Shell.CommandLineExitCodes.Failed;
       }
       catch (OperationCanceledException)
       {
-        return CommandLineExitCodes.CtrlBreak;
+        return Devart.Shell.CommandLineExitCodes.CtrlBreak;
       }
       catch (CommandLineException ex)
       {

@@ -8,7 +8,7 @@ namespace Devart.SytaTor
   public static class CommandLineErrorCodes
   {
     /// <summary>The run failed (script errors, a failed operation).</summary>
-    public const int Unknown = CommandLineExitCodes.Failed;
+    public const int Unknown = Devart.Shell.CommandLineExitCodes.Failed;
 
     /// <summary>The server could not be connected to.</summary>
     public const int ConnectFailed = 40;
