@@ -16,10 +16,6 @@ namespace ValueSerialization
 			this.fields = fields;
 		}
 
-		internal DataRecord() : this(new Dictionary<int, object>())
-		{
-		}
-
 		/// <summary>
 		/// The field numbers.
 		/// </summary>

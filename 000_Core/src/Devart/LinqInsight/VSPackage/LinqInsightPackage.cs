@@ -18,7 +18,6 @@ namespace Devart.LinqInsight.VSPackage
 	/// profiler windows) with the host's command routing.
 	/// </summary>
 	[PackageRegistration(UseManagedResourcesOnly = true)]
-	[ProvideMenuResource("Menus.ctmenu", 1)]
 	[ProvideToolWindow(typeof(LINQInteractiveWindowPane))]
 	[ProvideToolWindow(typeof(ProfilerWindowPane))]
 	[Guid(PackageGuidString)]

@@ -15,15 +15,12 @@ namespace Devart.LinqInsight.VSPackage
 			this.serviceProvider = serviceProvider;
 		}
 
-		internal string LastMessage { get; private set; }
-		internal bool LastWasError { get; private set; }
-
 		/// <summary>
 		/// A notice, such as no method at the caret.
 		/// </summary>
 		internal void LbM8xpfAbK(string message)
 		{
-			Report(message, false);
+			Report(message);
 		}
 
 		/// <summary>
@@ -31,13 +28,11 @@ namespace Devart.LinqInsight.VSPackage
 		/// </summary>
 		internal void Fqp8Lq4wYp(string message)
 		{
-			Report(message, true);
+			Report(message);
 		}
 
-		private void Report(string message, bool error)
+		private void Report(string message)
 		{
-			LastMessage = message;
-			LastWasError = error;
 			var statusBar = serviceProvider.GetService(typeof(SVsStatusbar)) as IVsStatusbar;
 			if (statusBar != null)
 				statusBar.SetText(message);

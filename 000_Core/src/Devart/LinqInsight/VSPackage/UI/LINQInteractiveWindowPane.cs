@@ -31,17 +31,12 @@ namespace Devart.LinqInsight.VSPackage.UI
 			get { return view; }
 		}
 
-		internal QueryResultView View
-		{
-			get { return view; }
-		}
-
 		/// <summary>
 		/// A run waits for the solution's build.
 		/// </summary>
 		internal void RWVlo0qTju()
 		{
-			view.Show(null, null, "Building...");
+			view.ShowResult(null, null, "Building...");
 		}
 
 		/// <summary>
@@ -49,7 +44,7 @@ namespace Devart.LinqInsight.VSPackage.UI
 		/// </summary>
 		internal void IQYlNyf7jt()
 		{
-			view.Show(null, null, "Build failed.");
+			view.ShowResult(null, null, "Build failed.");
 		}
 
 		/// <summary>
@@ -60,7 +55,7 @@ namespace Devart.LinqInsight.VSPackage.UI
 		{
 			if (!(sourceCode.Tag is RoslynAdapter))
 			{
-				view.Show(null, null, "The source of this project cannot be analysed.");
+				view.ShowResult(null, null, "The source of this project cannot be analysed.");
 				return;
 			}
 			try
@@ -73,16 +68,16 @@ namespace Devart.LinqInsight.VSPackage.UI
 				string assembly = executor.Compile(block, CancellationToken.None, out errors);
 				if (errors != null && errors.Count > 0)
 				{
-					view.Show(block.DisplayCode, null, string.Join(Environment.NewLine, errors.Cast<CompilerError>().Select(e => e.Line + ": " + e.ErrorText)));
+					view.ShowResult(block.DisplayCode, null, string.Join(Environment.NewLine, errors.Cast<CompilerError>().Select(e => e.Line + ": " + e.ErrorText)));
 					return;
 				}
 				object result = executor.Execute(assembly, block);
 				var rows = result as IEnumerable;
-				view.Show(block.DisplayCode, rows == null || result is string ? new[] { result } : rows.Cast<object>(), null);
+				view.ShowResult(block.DisplayCode, rows == null || result is string ? new[] { result } : rows.Cast<object>(), null);
 			}
 			catch (Exception exception)
 			{
-				view.Show(null, null, exception.Message);
+				view.ShowResult(null, null, exception.Message);
 			}
 		}
 

@@ -20,22 +20,7 @@ namespace Devart.LinqInsight.VSPackage.UI
 			Controls.Add(message);
 		}
 
-		internal string Code
-		{
-			get { return code.Text; }
-		}
-
-		internal IEnumerable<string> Rows
-		{
-			get { return rows.Items.Cast<object>().Select(r => r == null ? "null" : r.ToString()); }
-		}
-
-		internal string Message
-		{
-			get { return message.Text; }
-		}
-
-		internal void Show(string queryCode, IEnumerable<object> values, string text)
+		internal void ShowResult(string queryCode, IEnumerable<object> values, string text)
 		{
 			code.Text = queryCode ?? string.Empty;
 			rows.Items.Clear();
