@@ -22,6 +22,7 @@ using System.Globalization;
 using System.Threading;
 using Devart.SytaTor.Utils;
 using Devart.SytaTor.CodeDom;
+using Devart.SytaTor.ScriptSupport;
 using ArgumentException = System.ArgumentException;
 
 namespace Devart.SytaTor

@@ -823,6 +823,11 @@ namespace Devart.SytaTor.Data
 		/// Restore errors are reported with the line position of the span. After cancel, errors are
 		/// dropped and null is returned.
 		/// </summary>
+		IError IErrorProvider.AddError(ErrorCategory category, string description, string moniker, object value)
+		{
+			return AddError(category, description, moniker, value is TextSpan ? (TextSpan)value : default(TextSpan));
+		}
+
 		public IError AddError(ErrorCategory category, string description, string moniker, TextSpan span)
 		{
 			if (cancel)

@@ -652,7 +652,7 @@ namespace Devart.SytaTor.Wizards
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		protected override void SaveTemplate()
+		public override void SaveTemplate()
 		{
 			// Validating the connection page first also normalizes and checks the output file name
 			// before anything is saved.
@@ -1347,7 +1347,7 @@ namespace Devart.SytaTor.Wizards
 			}
 		}
 
-		protected override bool AllowSaveTemplate
+		public override bool AllowSaveTemplate
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
@@ -1356,7 +1356,7 @@ namespace Devart.SytaTor.Wizards
 			}
 		}
 
-		protected override string SaveTemplateCaption
+		public override string SaveTemplateCaption
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get

@@ -123,7 +123,7 @@ namespace Devart.Shell.Common.Document
     }
 
     /// <summary>The window showing the document; it hears of the views' changes from then on.</summary>
-    public IDocumentWindow Window
+    public virtual IDocumentWindow Window
     {
       get { return this.window; }
       set
