@@ -14,20 +14,32 @@ namespace Devart.Shell.Common
       return new BrowseComponent(className, instance, name);
     }
 
+    /// <summary>The browse component of an object; readOnly shows its properties without letting them change.</summary>
+    public static IComponent GetBrowseComponent(string className, object instance, string name, bool readOnly)
+    {
+      return new BrowseComponent(className, instance, name, readOnly);
+    }
+
     private sealed class BrowseComponent : Component, ICustomTypeDescriptor
     {
       private readonly string className;
       private readonly object instance;
       private readonly string name;
+      private readonly bool readOnly;
 
-      public BrowseComponent(string className, object instance, string name)
+      public BrowseComponent(string className, object instance, string name, bool readOnly = false)
       {
         this.className = className;
         this.instance = instance;
         this.name = name;
+        this.readOnly = readOnly;
       }
 
-      public AttributeCollection GetAttributes() { return TypeDescriptor.GetAttributes(instance, true); }
+      public AttributeCollection GetAttributes()
+      {
+        AttributeCollection attributes = TypeDescriptor.GetAttributes(instance, true);
+        return readOnly ? AttributeCollection.FromExisting(attributes, ReadOnlyAttribute.Yes) : attributes;
+      }
       public string GetClassName() { return className; }
       public string GetComponentName() { return name; }
       public TypeConverter GetConverter() { return TypeDescriptor.GetConverter(instance, true); }

@@ -49,5 +49,25 @@ namespace Devart.Shell.Utils
         throw new MessageException(path);
       return valid;
     }
+
+    /// <summary>Whether a folder name is valid (not empty, no characters a file name cannot hold, not . or ..).</summary>
+    public static bool IsFolderNameValid(string name)
+    {
+      return IsDirectoryNameValid(name, false, null);
+    }
+
+    /// <summary>Moves a folder with its content to a new path.</summary>
+    public static void MoveDirectory(string sourcePath, string destinationPath)
+    {
+      Directory.Move(sourcePath, destinationPath);
+    }
+
+    /// <summary>The path made absolute against the base folder; an absolute path is kept.</summary>
+    public static string EvaluateAbsolutePath(string baseDirectory, string path)
+    {
+      if (string.IsNullOrEmpty(path) || Path.IsPathRooted(path))
+        return path;
+      return Path.GetFullPath(Path.Combine(baseDirectory ?? string.Empty, path));
+    }
   }
 }

@@ -9,7 +9,7 @@ namespace Devart.SytaTor.UI.Hierarchy
   {
     string Name { get; }
 
-    string Path { get; }
+    string Path { get; set; }
 
     bool Exists { get; }
 
