@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Devart.Shell;
 using Xunit;
 
@@ -37,6 +38,32 @@ namespace Tests
       reader.Start();
       Assert.False(reader.Join(1000), "the trial status was read with no data file");
       reader.Abort();
+    }
+    // The trial notice (TimedProductDialog): a trial with days left keeps it open through a countdown
+    // of six ticks after OK is pressed; an ended trial closes on the first tick; closing the window
+    // otherwise is refused.
+    [Fact]
+    public void TrialNoticeClosesOnlyAfterItsCountdown()
+    {
+      Type type = typeof(IProductInfo).Assembly.GetType("TimedProductDialog", true);
+      MethodInfo tick = type.GetMethod("timer1_Tick", BindingFlags.Instance | BindingFlags.NonPublic);
+      foreach (int daysLeft in new[] { 5, 0 })
+      {
+        using (Form dialog = (Form)Activator.CreateInstance(type, NewProductInfo(), (30 << 16) | daysLeft))
+        {
+          dialog.Show();
+          dialog.Close();
+          Assert.True(dialog.Visible, "the notice closed before OK");
+          type.GetMethod("button1_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { null, EventArgs.Empty });
+          int ticks = 0;
+          while (dialog.DialogResult != DialogResult.OK && ticks < 10)
+          {
+            tick.Invoke(dialog, new object[] { null, EventArgs.Empty });
+            ticks++;
+          }
+          Assert.Equal(daysLeft > 0 ? 6 : 1, ticks);
+        }
+      }
     }
   }
 }
