@@ -1,5 +1,4 @@
 using Devart.Shell;
-using Devart.Shell.Core.CommandLine;
 
 namespace Devart.SytaTor.Utils.ConsoleMode
 {
