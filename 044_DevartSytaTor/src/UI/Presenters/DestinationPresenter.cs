@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Devart.SytaTor.Controls;
 using Devart.SytaTor.Resources;
 using Devart.SytaTor.UI.Interfaces;
-using Devart.SytaTor.UI.Controls;
 using Devart.Shell;
 
 namespace Devart.SytaTor.UI.Presenters

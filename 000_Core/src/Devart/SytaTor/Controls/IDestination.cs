@@ -26,6 +26,6 @@ namespace Devart.SytaTor.Controls
 
     void SetupContent(IDestination destination);
 
-    event EventHandler<DestinationPropertyEventArgs> PropertyChanged;
+    event EventHandler<Devart.Shell.PropertyChangedEventArgs<DestinationProperty>> PropertyChanged;
   }
 }
