@@ -13,6 +13,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.UI;
 using Devart.SytaTor.UI.Interfaces;
 using Devart.Shell;
+using Devart.Shell.Controls;
 using WinFormsEvents = System.EventArgs;
 using ServiceManager = Devart.Shell.ServiceManager;
 using Label = System.Windows.Forms.Label;

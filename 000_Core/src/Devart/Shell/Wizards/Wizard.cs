@@ -13,7 +13,7 @@ namespace Devart.Shell.Wizards
   /// result. Execute shows the wizard in a WizardForm, which drives it through NextPage, PrevPage,
   /// PrepareToExecute and DoExecute and follows its events. Reaching a finish page runs the wizard.
   /// </summary>
-  public abstract class Wizard : IWizard, IDisposable
+  public abstract partial class Wizard : IWizard, IDisposable
   {
     private sealed class PageRegistration
     {
@@ -508,7 +508,7 @@ namespace Devart.Shell.Wizards
     /// </summary>
     public void DoExecute()
     {
-      if (executed || executing || aborted || !CanExecuteNow())
+      if (executed || executing || aborted || !CanExecuteNow() || !PreExecute())
         return;
       executing = true;
       Exception failure = null;
@@ -517,9 +517,11 @@ namespace Devart.Shell.Wizards
         DoExecuteInternal();
         if (wizardResult.State == WizardResultState.Undefined)
           wizardResult.State = WizardResultState.Finish;
+        if (aborted) OnExecutionFailed(true); else OnExecutionSucceeded();
       }
       catch (Exception ex)
       {
+        OnExecutionFailed(aborted);
         failure = ex;
         wizardResult.State = WizardResultState.Failed;
         wizardResult.Description = ex.Message;
