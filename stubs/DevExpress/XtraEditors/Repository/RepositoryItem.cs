@@ -49,6 +49,21 @@ namespace DevExpress.XtraEditors.Repository
 
     public BaseEdit OwnerEdit { get; internal set; }
 
+    /// <summary>Whether the item was disposed.</summary>
+    public bool IsDisposed { get; private set; }
+
+    protected override void Dispose(bool disposing)
+    {
+      IsDisposed = true;
+      base.Dispose(disposing);
+    }
+
+    /// <summary>The sender of the item's events: its editor, or the item itself when it stands alone.</summary>
+    protected internal object GetEventSender()
+    {
+      return (object)OwnerEdit ?? this;
+    }
+
     public AppearanceObject Appearance
     {
       get { return appearance; }

@@ -1,11 +1,63 @@
+using System;
 using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Repository;
 
 namespace Devart.Shell.Controls
 {
   /// <summary>
-  /// An image combo box whose edit value is the item chosen last (the connection lists, the category selector).
+  /// An image combo box whose edit value is the item chosen last (the connection lists, the category selector). Its
+  /// list ends with an active item (Properties.ActiveItem: "Refresh...", "Manage connections..."): choosing it does not
+  /// change the value but runs the box's action (OnActiveItemPressed, ActiveItemPressed) with the value it keeps.
   /// </summary>
   public class ComboBoxWithActiveItem : ImageComboBoxEdit
   {
+    public new RepositoryItemImageComboBoxWithActiveItem Properties
+    {
+      get { return (RepositoryItemImageComboBoxWithActiveItem)base.Properties; }
+    }
+
+    protected override RepositoryItem CreateRepositoryItem()
+    {
+      return new RepositoryItemImageComboBoxWithActiveItem();
+    }
+
+    /// <summary>Raised when the active item was chosen.</summary>
+    public event EventHandler<ActiveItemPressedEventArgs> ActiveItemPressed;
+
+    protected override void OnPopupShowing()
+    {
+      Properties.EnsureActiveItem();
+      base.OnPopupShowing();
+    }
+
+    protected override void OnEditValueChanging(ChangingEventArgs e)
+    {
+      if (Properties.IsActiveItem(e.NewValue))
+      {
+        e.Cancel = true;
+        object oldValue = e.OldValue is ImageComboBoxItem ? ((ImageComboBoxItem)e.OldValue).Value : e.OldValue;
+        BeginInvokeOrRun(() => OnActiveItemPressed(oldValue));
+        return;
+      }
+      base.OnEditValueChanging(e);
+    }
+
+    /// <summary>Runs the active item's action; the box's value stays oldValue.</summary>
+    protected virtual void OnActiveItemPressed(object oldValue)
+    {
+      EventHandler<ActiveItemPressedEventArgs> handler = ActiveItemPressed;
+      if (handler != null)
+        handler(this, new ActiveItemPressedEventArgs(oldValue));
+    }
+
+    private void BeginInvokeOrRun(Action action)
+    {
+      // The action may rebuild the list, which the list's own selection change must not see half done.
+      if (IsHandleCreated)
+        BeginInvoke(action);
+      else
+        action();
+    }
   }
 }

@@ -1,0 +1,119 @@
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Repository;
+
+namespace Devart.Shell.Controls
+{
+  /// <summary>
+  /// The settings of a combo box with an active item: the active item (a text or value shown last in the list) that,
+  /// chosen, runs the box's action instead of becoming its value; the list, filled once (InitializeObjects) before a
+  /// value is set, of items made from the listed objects (CreateComboBoxItem); the chosen object (SelectedItem).
+  /// </summary>
+  public class RepositoryItemImageComboBoxWithActiveItem : RepositoryItemImageComboBox
+  {
+    private object activeItem;
+    private bool isActive = true;
+    private object selectedItem;
+
+    /// <summary>Whether the active item is listed and runs its action.</summary>
+    public virtual bool IsActive
+    {
+      get { return isActive; }
+      set
+      {
+        isActive = value;
+        if (value)
+          EnsureActiveItem();
+        else
+          RemoveActiveItem();
+      }
+    }
+
+    /// <summary>Whether the list was filled.</summary>
+    public bool Initialized { get; protected set; }
+
+    /// <summary>The object chosen in the box (the value of its item).</summary>
+    public object SelectedItem
+    {
+      get
+      {
+        object value = OwnerEdit != null ? OwnerEdit.EditValue : selectedItem;
+        ImageComboBoxItem item = value as ImageComboBoxItem;
+        return item != null ? item.Value : value;
+      }
+      set
+      {
+        selectedItem = value;
+        if (OwnerEdit != null)
+          OwnerEdit.EditValue = value;
+      }
+    }
+
+    /// <summary>Fills the list; the base lists what Items holds and adds the active item.</summary>
+    public virtual bool InitializeObjects()
+    {
+      Initialized = true;
+      EnsureActiveItem();
+      return true;
+    }
+
+    /// <summary>Chooses a value, filling the list first if it was not.</summary>
+    public virtual void SetValue(object value)
+    {
+      if (!Initialized)
+        InitializeObjects();
+      SelectedItem = value;
+    }
+
+    /// <summary>The list item for an object: an item stays itself, any other object is shown by its text.</summary>
+    protected virtual object CreateComboBoxItem(object item)
+    {
+      return item as ImageComboBoxItem ?? new ImageComboBoxItem(System.Convert.ToString(item), item);
+    }
+
+    private void RemoveActiveItem()
+    {
+      ImageComboBoxItem old = activeItem == null ? null : Items.GetItem(activeItem);
+      if (old != null)
+        Items.Remove(old);
+    }
+
+    public object ActiveItem
+    {
+      get { return activeItem; }
+      set
+      {
+        RemoveActiveItem();
+        activeItem = value;
+        EnsureActiveItem();
+      }
+    }
+
+    /// <summary>Puts the active item at the end of the list when a refill of the list dropped it.</summary>
+    public void EnsureActiveItem()
+    {
+      if (activeItem == null || !IsActive)
+        return;
+      ImageComboBoxItem item = Items.GetItem(activeItem);
+      if (item != null && Items.IndexOf(item) == Items.Count - 1)
+        return;
+      if (item != null)
+        Items.Remove(item);
+      Items.Add(new ImageComboBoxItem(activeItem.ToString(), activeItem));
+    }
+
+    /// <summary>Whether a value chosen from the list (the item or its value) is the active item.</summary>
+    public bool IsActiveItem(object value)
+    {
+      if (activeItem == null || value == null || !IsActive)
+        return false;
+      ImageComboBoxItem item = value as ImageComboBoxItem;
+      return Equals(item != null ? item.Value : value, activeItem);
+    }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new ImageComboBoxWithActiveItem();
+    }
+  }
+}
