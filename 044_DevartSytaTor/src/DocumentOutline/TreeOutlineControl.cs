@@ -1,5 +1,4 @@
 using Devart.SytaTor.Data;
-using Devart.SytaTor.UIServices;
 using Devart.Shell;
 using Devart.Shell.Controls;
 using DevExpress.Utils;
@@ -9,17 +8,14 @@ using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Popup;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraTreeList;
-using DevExpress.XtraTreeList.Editors;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.Nodes.Operations;
 using DevExpress.XtraTreeList.ViewInfo;
-using Devart.Shell.UIServices;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Devart.Shell.Extensibility;
 using Wintellect.PowerCollections;
 
 namespace Devart.SytaTor.DocumentOutline

@@ -282,9 +282,13 @@ namespace DevExpress.XtraTreeList.Nodes
       get { return nodes ?? (nodes = new TreeListNodes(TreeList, this)); }
     }
 
-    public bool HasChildren
+    private bool hasChildren;
+
+    /// <summary>Whether the node has child nodes, or is marked as having some that are not loaded yet.</summary>
+    public virtual bool HasChildren
     {
-      get { return nodes != null && nodes.Count > 0; }
+      get { return hasChildren || (nodes != null && nodes.Count > 0); }
+      set { hasChildren = value; }
     }
 
     public int Level
@@ -400,7 +404,7 @@ namespace DevExpress.XtraTreeList.Nodes
         TreeList.Invalidate();
     }
 
-    public string GetDisplayText(object columnId)
+    public virtual string GetDisplayText(object columnId)
     {
       object value = GetValue(columnId);
       return value == null ? string.Empty : value.ToString();

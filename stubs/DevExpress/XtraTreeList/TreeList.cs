@@ -722,10 +722,9 @@ namespace DevExpress.XtraTreeList
     {
       if (node == focusedNode)
         return;
-      BeforeFocusNodeEventArgs before = new BeforeFocusNodeEventArgs(node, focusedNode);
-      if (BeforeFocusNode != null)
-        BeforeFocusNode(this, before);
-      if (!before.CanFocus)
+      bool canFocus = true;
+      RaiseBeforeFocusNode(focusedNode, node, ref canFocus);
+      if (!canFocus)
         return;
       TreeListNode old = focusedNode;
       focusedNode = node;
@@ -734,12 +733,28 @@ namespace DevExpress.XtraTreeList
         selection.Add(node);
       MakeNodeVisible(node);
       Invalidate();
-      if (FocusedNodeChanged != null)
-        FocusedNodeChanged(this, new FocusedNodeChangedEventArgs(old, node));
+      RaiseFocusedNodeChanged(old, node);
       if (AfterFocusNode != null)
         AfterFocusNode(this, new NodeEventArgs(node));
       if (SelectionChanged != null)
         SelectionChanged(this, EventArgs.Empty);
+    }
+
+    /// <summary>Asks BeforeFocusNode whether newNode may take the focus.</summary>
+    protected virtual void RaiseBeforeFocusNode(TreeListNode oldNode, TreeListNode newNode, ref bool canFocus)
+    {
+      BeforeFocusNodeEventArgs before = new BeforeFocusNodeEventArgs(newNode, oldNode);
+      before.CanFocus = canFocus;
+      if (BeforeFocusNode != null)
+        BeforeFocusNode(this, before);
+      canFocus = before.CanFocus;
+    }
+
+    /// <summary>Tells FocusedNodeChanged that the focus moved from oldNode to newNode.</summary>
+    protected virtual void RaiseFocusedNodeChanged(TreeListNode oldNode, TreeListNode newNode)
+    {
+      if (FocusedNodeChanged != null)
+        FocusedNodeChanged(this, new FocusedNodeChangedEventArgs(oldNode, newNode));
     }
 
     internal int IndentOf(TreeListNode node)
