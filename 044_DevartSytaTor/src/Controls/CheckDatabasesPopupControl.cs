@@ -8,6 +8,7 @@ using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
 using Devart.SytaTor;
+using NodeEventArgs = DevExpress.XtraTreeList.NodeEventArgs;
 
 namespace Devart.SytaTor.Controls
 {

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Text;
+using Devart.SytaTor.DataExport;
 
 namespace Devart.SytaTor.Controls
 {

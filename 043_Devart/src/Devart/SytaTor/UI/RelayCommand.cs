@@ -6,7 +6,7 @@ namespace Devart.SytaTor.UI
     /// <summary>
     /// ICommand that forwards Execute and CanExecute to delegates; both delegates must be non-null.
     /// </summary>
-    internal class RelayCommand : ICommand
+    public class RelayCommand : ICommand
     {
         #region Fields
         private Action<object> _execute;
