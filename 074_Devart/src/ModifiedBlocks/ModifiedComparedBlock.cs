@@ -9,10 +9,10 @@ namespace ModifiedBlocks
 	/// </summary>
 	internal class ModifiedComparedBlock : ComparedBlock, IModifiedComparedBlock
 	{
-		private LineStateSource sourceLineState;
+		private SymbolStateTable sourceLineState;
 
 		[System.Diagnostics.DebuggerStepThrough]
-		public ModifiedComparedBlock(IBlockScope scope, IComparedBlockResult result, LineStateSource sourceLineState)
+		public ModifiedComparedBlock(IBlockScope scope, IComparedBlockResult result, SymbolStateTable sourceLineState)
 			: base(scope, result)
 		{
 			this.SetSymbolStates(sourceLineState);
@@ -22,13 +22,13 @@ namespace ModifiedBlocks
 		/// Source of information about lines of block.
 		/// </summary>
 		[System.Diagnostics.DebuggerStepThrough]
-		public LineStateSource GetSymbolStates()
+		public SymbolStateTable GetSymbolStates()
 		{
 			return this.sourceLineState;
 		}
 
 		[System.Diagnostics.DebuggerStepThrough]
-		private void SetSymbolStates(LineStateSource value)
+		private void SetSymbolStates(SymbolStateTable value)
 		{
 			this.sourceLineState = value;
 		}

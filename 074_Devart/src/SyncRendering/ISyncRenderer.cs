@@ -1,5 +1,6 @@
 using Devart.Shell.Compare;
 using Devart.Shell;
+using Devart.Shell.TextCompare;
 
 namespace SyncRendering
 {

@@ -84,6 +84,10 @@ namespace Devart.Shell
     /// <summary>Raised for the mouse actions (down, up, move) in the text area.</summary>
     event EventHandler<TextMouseEventArgs> MouseAction;
 
+    event EventHandler<TextPaintEventArgs> TextPainted;
+
+    event ScrollChangesEventHandler ScrollChanged;
+
     event KeyEventHandler KeyDown;
 
     event KeyEventHandler KeyUp;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
-using Devart.Common.LexicalAnalysis;
 using Devart.Shell.Compare;
 
 namespace Devart.Shell.TextCompare

@@ -358,11 +358,11 @@ namespace Devart.Shell.TextCompare
 							srcCombinedBlock = new ModifiedComparedBlock(
 								new BlockScope(srcCurrentStartLine, srcCurrentStartLine),
 								combinedResult,
-								new LineStateSource(srcCurrentStartLine, 0));
+								new SymbolStateTable(srcCurrentStartLine, 0));
 							dstCombinedBlock = new ModifiedComparedBlock(
 								new BlockScope(dstCurrentStartLine, dstCurrentStartLine),
 								combinedResult,
-								new LineStateSource(dstCurrentStartLine, 0));
+								new SymbolStateTable(dstCurrentStartLine, 0));
 							combinedBlocksSrc[combinedBlocksSrc.Count - 1] = srcCombinedBlock;
 							combinedBlocksDst[combinedBlocksDst.Count - 1] = dstCombinedBlock;
                             srcCombinedBlock.GetSymbolStates().AddUniformLines(currentSrcBlock.Scope.EndLine - currentSrcBlock.Scope.StartLine);

@@ -25,6 +25,7 @@ namespace Devart.Shell.TextCompare
 		Auto,
 		Expand,
 		Collapse,
+		Update = Auto,
 	}
 
 	/// <summary>
@@ -38,6 +39,8 @@ namespace Devart.Shell.TextCompare
 		Remove = 1,
 		InsertBefore = 2,
 		InsertAfter = 3,
-		Selection = 16
+		Selection = 16,
+		None = Replace,
+		MergeFocus = 32
 	}
 }

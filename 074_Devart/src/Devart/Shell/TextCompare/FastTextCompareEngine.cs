@@ -4,7 +4,7 @@ using Devart.Shell.TextCompare;
 using System.Runtime.CompilerServices;
 using TextBlocks;
 using ModifiedTextBlocks;
-using CompareLengthArray = g4mivdlfyPTrhLGsiu.VxviLuEw3iiAi3jocr;
+using CompareLengthArray = g4mivdlfyPTrhLGsiu.SymbolStateTable;
 
 namespace Devart.Shell.TextCompare
 {

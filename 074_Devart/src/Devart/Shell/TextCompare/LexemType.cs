@@ -14,6 +14,7 @@ namespace Devart.Shell.TextCompare
 		Comment,
 		Directive,
 		Region,
-		Ignore
+		Ignore,
+		WhiteSpace
 	}
 }

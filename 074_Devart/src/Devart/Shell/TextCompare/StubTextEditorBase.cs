@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using Devart.Shell.Compare;
-using Devart.Shell.Compare.Controls;
 using Devart.Shell.Interfaces;
-using Devart.Shell.Logging;
 using Devart.Shell.UI;
 
 namespace Devart.Shell.TextCompare
@@ -160,7 +158,7 @@ namespace Devart.Shell.TextCompare
 		/// <summary>
 		/// Fills the editor contents with contents from the file <c>fileName</c>.
 		/// </summary>
-		public bool LoadFromFile(string fileName)
+		public bool LoadFromFile(string fileName, System.Text.Encoding encoding)
 		{
 			// Loading is not supported and throws instead of returning false.
 			throw new NotImplementedException();
@@ -202,7 +200,7 @@ namespace Devart.Shell.TextCompare
 			remove { }
 		}
 
-		event EventHandler<CaretPositionChangedEventArgs> ITextEditor.CaretPositionChanged
+		event EventHandler<CaretPositionChangedEventArgs> ITextEditorEx.CaretPositionChanged
 		{
 			add { }
 			remove { }

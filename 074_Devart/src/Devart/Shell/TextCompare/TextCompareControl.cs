@@ -12,7 +12,6 @@ using Devart.Common;
 using Devart.IoC;
 using Devart.Shell.Common;
 using Devart.Shell.Compare;
-using Devart.Shell.Interfaces.CodeCompare;
 using ModifiedBlocks;
 using SelectionUtilities;
 using SyncRendering;
@@ -2124,7 +2123,7 @@ namespace Devart.Shell.TextCompare {
 				// source's client height, the destination is pinned to its top too. This keeps
 				// both panes starting at their first line.
 				if (sourceState.GetScrollPosition() == sourceState.GetScrollMin() &&
-					destinationUnit.GetInRowsRangeYPlusHeight(destinationPositionInfo.StartLine, true, false) +
+					destinationUnit.GetLineCoordinate(destinationPositionInfo.StartLine, true, false) +
 					(int)(destinationState.GetScrollPosition() * destinationState.GetLineHeight()) <
 					sourceState.GetClientHeight()) {
 					destinationLine = destinationState.GetScrollMin();
@@ -2179,7 +2178,7 @@ namespace Devart.Shell.TextCompare {
 				sourceLineByVisiblCenter = Math.Max(sourceBlock.StartLine, viewportPair.GetFirstViewport().GetFirstVisibleLine());
 			}
 
-			int centerLineShift = viewportPair.GetFirstViewport().GetUnit().GetInRowsRangeYPlusHeight(sourceLineByVisiblCenter,
+			int centerLineShift = viewportPair.GetFirstViewport().GetUnit().GetLineCoordinate(sourceLineByVisiblCenter,
 				true, viewportPair.IsLargeOverlap());
 
 			//Following line detects position of the middle line in the source file in accordance with ratio of current block length (block including displayed line)
@@ -2196,7 +2195,7 @@ namespace Devart.Shell.TextCompare {
 				int correspondingLine = (int)(destinationBlock.StartLine +
 					((sourceLineByVisiblCenter - sourceBlock.StartLine) * (long)destinationBlockLinesCount / sourceBlockLinesCount));
 				lineShift = viewportPair.GetSecondViewport().GetUnit().
-					GetInRowsRangeYPlusHeight(correspondingLine, true, viewportPair.IsLargeOverlap());
+					GetLineCoordinate(correspondingLine, true, viewportPair.IsLargeOverlap());
 			}
 
 			// The pixel difference between the two lines is converted into a number of lines and

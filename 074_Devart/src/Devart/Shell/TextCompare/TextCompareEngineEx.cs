@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Complexes;
 using ComplexComparers;
 using Devart.Shell.Compare;
-using Devart.Shell.Compare.DiffEngine;
 using g4mivdlfyPTrhLGsiu;
 using Intervals.Trees;
 using LexemOccurrences;
@@ -1766,7 +1765,7 @@ namespace Devart.Shell.TextCompare
 				}
 			}
 		}
-		private void AddLineLengths(SymbolStateMap symbolStates, List<LexemsString> lines, TextCompareEngineEx.LexemStringOffset[] offsets, int startLine, int endLine)
+		private void AddLineLengths(SymbolStateTable symbolStates, List<LexemsString> lines, TextCompareEngineEx.LexemStringOffset[] offsets, int startLine, int endLine)
 		{
 			for (int i = startLine; i < endLine; i++)
 			{
@@ -1813,7 +1812,7 @@ namespace Devart.Shell.TextCompare
 		/// Ignored spans are marked Match over the conflict marks so skipped text is not
 		/// highlighted; lines flagged as not precise are left fully marked.
 		/// </summary>
-		private void MarkIgnoredRanges(SymbolStateMap symbolStates, TextCompareEngineEx.LexemStringOffset[] lineOffsets, int startLine, int endLine, bool[] notPrecisible)
+		private void MarkIgnoredRanges(SymbolStateTable symbolStates, TextCompareEngineEx.LexemStringOffset[] lineOffsets, int startLine, int endLine, bool[] notPrecisible)
 		{
 			for (int i = startLine; i < endLine; i++)
 			{
@@ -1843,7 +1842,7 @@ namespace Devart.Shell.TextCompare
 		/// Marks a half-open range; lines between the first and last are marked to their full row
 		/// length.
 		/// </summary>
-		private void MarkRange(SymbolStateMap symbolStates, TextPosition startPos, TextPosition endPos, ComparisonState state)
+		private void MarkRange(SymbolStateTable symbolStates, TextPosition startPos, TextPosition endPos, ComparisonState state)
 		{
 			for (int i = startPos.Line; i <= endPos.Line; i++)
 			{

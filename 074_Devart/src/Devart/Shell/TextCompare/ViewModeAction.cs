@@ -121,7 +121,7 @@ namespace Devart.Shell.TextCompare
             {
         UnitIndex.First,
         UnitIndex.Third,
-        this._textCompareControl.LayoutManager.IsUseForthUnit ? UnitIndex.Forth : UnitIndex.Second
+        this._textCompareControl.LayoutManager.IsUseForthUnit ? UnitIndex.Fourth : UnitIndex.Second
             })
             {
                 CompareUnit unit = this._textCompareControl.UnitsContainer[unitIndex];

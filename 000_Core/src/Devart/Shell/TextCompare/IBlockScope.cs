@@ -1,0 +1,12 @@
+namespace Devart.Shell.TextCompare
+{
+	/// <summary>A range of lines: from StartLine up to, not including, EndLine.</summary>
+	public interface IBlockScope
+	{
+		int StartLine { get; set; }
+
+		int EndLine { get; set; }
+
+		bool IsEmpty { get; }
+	}
+}
