@@ -63,7 +63,7 @@ namespace NccnAoUs2U2EqcnV2l
                 path = Path.Combine(path, "Devart.TextCompareNative.dll");
                 // The result is not checked. The flag is set even when this load fails, and later
                 // calls then rely on the default DLL search.
-                UnsafeNativeMethods.LoadLibrary(path);
+                UnsafeNativeMethods.LoadLibraryW(path);
                 libraryLoaded = true;
             }
         }

@@ -8,7 +8,7 @@ namespace Devart.Common
   /// Structures and constants of the Windows API that the shell exchanges with the system, and the
   /// device context calls.
   /// </summary>
-  public static class NativeMethods
+  public static partial class NativeMethods
   {
     public static readonly IntPtr HWND_TOP = IntPtr.Zero;
     public static readonly IntPtr HWND_NOTOPMOST = new IntPtr(-2);

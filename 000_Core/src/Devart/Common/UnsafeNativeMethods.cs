@@ -10,7 +10,7 @@ namespace Devart.Common
   /// process. Where callers hand a handle in as a number (0) as well as an IntPtr, both forms are
   /// declared.
   /// </summary>
-  public static class UnsafeNativeMethods
+  public static partial class UnsafeNativeMethods
   {
     /// <summary>
     /// Off Windows (the studio under Mono) there is no user32 or kernel32: the calls that the

@@ -88,6 +88,8 @@ namespace Devart.Shell
 
     event ScrollChangesEventHandler ScrollChanged;
 
+    string GetSpanText(TextSpan span);
+
     event KeyEventHandler KeyDown;
 
     event KeyEventHandler KeyUp;

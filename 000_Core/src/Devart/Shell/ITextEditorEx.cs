@@ -6,7 +6,7 @@ namespace Devart.Shell
   /// <summary>
   /// A text editor with more than ITextEditor offers: its properties by name, redrawing, and the caret's moves.
   /// </summary>
-  public interface ITextEditorEx : ITextEditor, IPropertyProvider
+  public interface ITextEditorEx : ITextEditor, IPropertyProvider, IDisposable
   {
     /// <summary>Repaints the text, at once or on the next paint.</summary>
     void Redraw(bool immediately);
@@ -15,5 +15,7 @@ namespace Devart.Shell
     Point DisplayPointToRealPoint(Point p);
 
     event EventHandler<CaretPositionChangedEventArgs> CaretPositionChanged;
+
+    Point ScreenToClient(Point p);
   }
 }

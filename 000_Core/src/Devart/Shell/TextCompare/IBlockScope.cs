@@ -1,7 +1,9 @@
+using System;
+
 namespace Devart.Shell.TextCompare
 {
 	/// <summary>A range of lines: from StartLine up to, not including, EndLine.</summary>
-	public interface IBlockScope
+	public interface IBlockScope : IComparable<IBlockScope>
 	{
 		int StartLine { get; set; }
 

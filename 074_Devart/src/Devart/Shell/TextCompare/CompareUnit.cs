@@ -14,6 +14,8 @@ using SelectionUtilities;
 
 namespace Devart.Shell.TextCompare
 {
+	using ScrollBars = Devart.Shell.Common.ScrollBars;
+	using FixedPanel = Devart.Shell.Compare.FixedPanel;
 	public abstract class CompareUnit : IDisposable
 	{
 		public sealed class CompareNavigateHelper
@@ -2072,7 +2074,7 @@ namespace Devart.Shell.TextCompare
 
 		private TextSpan GetCollapsedSpan(int lineIndex)
 		{
-			return this.regionManager.pf4o5edrdi(lineIndex, 0);
+			return this.regionManager.FindCollapsedRegionSpan(lineIndex, 0);
 		}
 
 		/// <summary>
@@ -2229,9 +2231,9 @@ namespace Devart.Shell.TextCompare
 			// value.
 			ScrollBars vBars = (ScrollBars)this.editor.GetProperty("ScrollBars");
 			if (this.isVerticalScrollBarInLeft)
-				vBars |= ScrollBars.VerticalLeft;
+				vBars |= ScrollBars.MakeLeft;
 			else
-				vBars &= ~ScrollBars.VerticalLeft;
+				vBars &= ~ScrollBars.MakeLeft;
 
 			this.editor.SetProperty("ScrollBars", vBars);
 		}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using Devart.Shell.Compare;
+using Devart.Shell.Common;
 using Devart.Shell.Interfaces;
 using Devart.Shell.UI;
 

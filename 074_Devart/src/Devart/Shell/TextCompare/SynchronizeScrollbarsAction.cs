@@ -56,7 +56,7 @@ namespace Devart.Shell.TextCompare
 			{
 				IMessageService service = _compareControl.GetService<IMessageService>();
 				if (service != null)
-					service.ShowMessage("Scrollbar synchronization is inaccessible when word wrap is on", string.Empty, MessageBoxIcon.Warning);
+					service.ShowWarning(_compareControl, "Scrollbar synchronization is inaccessible when word wrap is on");
 			}
 			else
 				_compareControl.Options.EnableScrollSynchronization = !_compareControl.IsSynchronizeScrollbars;

@@ -21,6 +21,7 @@ using Timer = System.Windows.Forms.Timer;
 #endregion
 
 namespace Devart.Shell.TextCompare {
+	using IocContainer = Devart.IoC.IocContainer;
 
 	#region TextCompareControl class
 
@@ -92,8 +93,8 @@ namespace Devart.Shell.TextCompare {
 
 			_serviceProvider = serviceProvider ?? new IocServiceProvider(null);
 			_engine = engine;
-			_symbolComparisonSupported = (engine.Capabilities & TextCompareEngineCapabilities.SymbolComparison)
-			                             == TextCompareEngineCapabilities.SymbolComparison;
+			_symbolComparisonSupported = (engine.Capabilities & TextEngineCaps.CanProcessSymbols)
+			                             == TextEngineCaps.CanProcessSymbols;
 
 			if (bInitialize) {
 				Initialize();
@@ -795,7 +796,7 @@ namespace Devart.Shell.TextCompare {
 			// scrolling happens.
 			if (destinationLine >= destinationState.GetFirstVisibleLine() &&
 				destinationLine <= destinationState.GetLastVisibleLine()) {
-				destinationState.GetUnit().NavigateHelper.NavigateToPosition(destinationUnit.Editor.CaretPosition, NavigateToPositionFlags.ActivateEditor);
+				destinationState.GetUnit().NavigateHelper.NavigateToPosition(destinationUnit.Editor.CaretPosition);
 				return;
 			}
 
@@ -850,7 +851,7 @@ namespace Devart.Shell.TextCompare {
 			// The caret is placed after the line's leading whitespace rather than at column 0.
 			int horizontalPosition = GetLineIndent(destinationUnit.Editor.GetLine(verticalPosition));
 
-			destinationState.GetUnit().NavigateHelper.NavigateToPosition(new Point(horizontalPosition, verticalPosition), NavigateToPositionFlags.ActivateEditor);
+			destinationState.GetUnit().NavigateHelper.NavigateToPosition(new Point(horizontalPosition, verticalPosition));
 		}
 
 		#endregion
@@ -1564,7 +1565,7 @@ namespace Devart.Shell.TextCompare {
 				DoubleBufferedSplitter splitter = sender as DoubleBufferedSplitter;
 				HostPanel sourceHostPanel = null;
 				HostPanel targetHostPanel = null;
-				_srcCmpSplitter.ObtainVerticalPanelsBySplitter(splitter, ref sourceHostPanel, ref targetHostPanel);
+				_srcCmpSplitter.ObtainVerticalPanelsBySplitter(splitter, out sourceHostPanel, out targetHostPanel);
 				CompareUnit sourceUnit = UnitsContainer[sourceHostPanel];
 				CompareUnit targetUnit = UnitsContainer[targetHostPanel];
 				if (sourceUnit != null && sourceUnit.Editor != null
@@ -4165,9 +4166,9 @@ namespace Devart.Shell.TextCompare {
 					ModifiedComparedBlock modifiedBlock = block as ModifiedComparedBlock;
 					for (int i = block.Scope.StartLine; i < block.Scope.EndLine; i++)
 					{
-						for (int j = modifiedBlock.GetSymbolStates().GetLineLength(i), columnIndex = 0; columnIndex < j; columnIndex++)
+						for (int j = modifiedBlock.GetSymbolStates().GetRowLength(i), columnIndex = 0; columnIndex < j; columnIndex++)
 						{
-							modifiedBlock.GetSymbolStates().SetSymbolState(i, columnIndex, ComparisonState.Identical);
+							modifiedBlock.GetSymbolStates().SetState(i, columnIndex, ComparisonState.Identical);
 						}
 					}
 				}
