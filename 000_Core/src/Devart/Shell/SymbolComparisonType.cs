@@ -1,15 +1,14 @@
 namespace Devart.Shell
 {
 	/// <summary>
-	/// How the texts of two changed lines are compared: not at all (None), symbol by symbol, word by word,
-	/// line by line, or by length. The callers name each kind under several names.
+	/// How the texts of two changed lines are compared: as whole lines only (None; the lines are still
+	/// read symbol by symbol to match them), symbol by symbol, or word by word. The callers name each
+	/// kind under several names.
 	/// </summary>
 	public enum SymbolComparisonType
 	{
-		None,
+		None, ByLine = None, Length = None,
 		Symbols, Symbol = Symbols, OnlySymbolComparison = Symbols,
-		Words, Word = Words, WordComparison = Words, WordBreaks = Words,
-		ByLine,
-		Length
+		Words, Word = Words, WordComparison = Words, WordBreaks = Words
 	}
 }

@@ -1,0 +1,34 @@
+using System.Linq;
+using Devart.Shell;
+using Devart.Shell.TextCompare;
+using Xunit;
+
+namespace Tests
+{
+  // The text compare engine (074) on two texts of our own, as the compare control's engine compares
+  // them: blocks of lines (source lines / target lines, end excluded) and their states.
+  public class TextCompareTests
+  {
+    const string Left = "select a\nfrom t\nwhere x = 1\norder by a\nlimit 5";
+    const string Right = "select a\nfrom t\nwhere x = 2\norder by a\ngroup by b\nlimit 5";
+
+    static string Blocks(ITextCompareResults results)
+    {
+      return string.Join(" ", results.Select(b => string.Format("{0}:{1}-{2}/{3}-{4}", Name(b.State), b.SourceStartLine, b.SourceEndLine, b.TargetStartLine, b.TargetEndLine)));
+    }
+
+    static string Name(ComparisonState state)
+    {
+      return state == ComparisonState.Identical ? "same" : state == ComparisonState.Changed ? "changed"
+        : state == ComparisonState.Added ? "added" : state == ComparisonState.Deleted ? "deleted" : state.ToString();
+    }
+
+    [Fact]
+    public void EngineFindsChangedAndAddedLines()
+    {
+      ITextCompareResults results = new DefaultTextCompareEngine().CompareTexts(Left, Right);
+      Assert.Equal("same:0-2/0-2 changed:2-3/2-3 same:3-4/3-4 added:4-4/4-5 same:4-5/5-6", Blocks(results));
+      Assert.Equal("same:0-2/0-2 changed:2-3/2-3 same:3-4/3-4 deleted:4-5/4-4 same:5-6/4-5", Blocks(new DefaultTextCompareEngine().CompareTexts(Right, Left)));
+    }
+  }
+}
