@@ -30,5 +30,25 @@ namespace Tests
       Assert.Equal("same:0-2/0-2 changed:2-3/2-3 same:3-4/3-4 added:4-4/4-5 same:4-5/5-6", Blocks(results));
       Assert.Equal("same:0-2/0-2 changed:2-3/2-3 same:3-4/3-4 deleted:4-5/4-4 same:5-6/4-5", Blocks(new DefaultTextCompareEngine().CompareTexts(Right, Left)));
     }
+
+    [Fact]
+    public void OptionsIgnoreCaseAndWhiteSpace()
+    {
+      var engine = new DefaultTextCompareEngine();
+      Assert.Equal("same:0-1/0-1 changed:1-2/1-2", Blocks(engine.CompareTexts("a\nSelect  X", "a\nselect x")));
+      engine.IgnoreCase = true;
+      Assert.Equal("same:0-1/0-1 changed:1-2/1-2", Blocks(engine.CompareTexts("a\nSelect  X", "a\nselect x")));
+      engine.IgnoreSpaces = true;
+      Assert.Equal("same:0-2/0-2", Blocks(engine.CompareTexts("a\nSelect  X", "a\nselect x")));
+    }
+
+    [Fact]
+    public void SymbolPrecisionMarksChangedSymbols()
+    {
+      var engine = new DefaultTextCompareEngine { SymbolComparison = SymbolComparisonType.Symbols };
+      var block = engine.CompareTexts(Left, Right).OfType<IModifiedTextBlock>().Single();
+      string states = new string(Enumerable.Range(0, 11).Select(i => block.GetTargetSymbolState(2, i) == ComparisonState.Identical ? '.' : '#').ToArray());
+      Assert.Equal("..........#", states);
+    }
   }
 }
