@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.Cache;
-using Devart.SytaTor.DbObjectModels.ConnectionProvider;
 using Devart.Shell.Common;
 using System.Threading.Tasks.Schedulers;
 using Devart.Shell;

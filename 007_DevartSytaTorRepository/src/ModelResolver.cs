@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.Data;

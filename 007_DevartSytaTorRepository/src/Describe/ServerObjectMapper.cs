@@ -8,7 +8,6 @@ using Devart.Shell.Common;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.Describe;
-using Devart.SytaTor.Repository.Settings;
 using Devart.SytaTor.Resources;
 
 namespace Devart.SytaTor.Repository.Describe

@@ -14,6 +14,18 @@ namespace Devart.SytaTor.Repository.Describe
         private Dictionary<string, IDictionary<DbObjectType, IDescribeModelCollection>> modelCollections;
         private List<IDbObjectModel> models;
 
+        public ServerReaderContext(IIocContainer container)
+        {
+            readers = new List<IServerReader>();
+            rootModels = new Dictionary<DbObjectType, IDbObjectModel>();
+            modelCollections = new Dictionary<string, IDictionary<DbObjectType, IDescribeModelCollection>>();
+            models = new List<IDbObjectModel>();
+            NameConverter = container.Resolve<ISchemaObjectNameConverter>();
+            UidGenerator = container.Resolve<IDbObjectUIDGenerator>();
+            SourceHelper = container.IsRegistered<ISourceHelper>() ? container.Resolve<ISourceHelper>() : null;
+            TypeHelper = container.IsRegistered<IDataTypeHelper>() ? container.Resolve<IDataTypeHelper>() : null;
+        }
+
         #region Public Properties
 
         public ModelLoadUpInfo Info { get; internal set; }

@@ -1,8 +1,38 @@
 using System;
+using System.Collections.Generic;
+
 
 namespace Devart.SytaTor
 {
+  /// <summary>
+  /// An object of the object model (a server, database, table, column...): its kind, name, unique id
+  /// and the ids of its parent and root, its parent and the other objects it refers to, its members and
+  /// where it is defined (null for an object read from a server).
+  /// </summary>
   public interface IDbObjectModel
   {
+    string UID { get; set; }
+
+    string ParentUID { get; set; }
+
+    string RootUID { get; set; }
+
+    DbObjectType Type { get; }
+
+    string Name { get; }
+
+    bool IsSystem { get; set; }
+
+    ILocation Location { get; }
+
+    IDbObjectReference Parent { get; }
+
+    IEnumerable<IDbObjectReference> References { get; }
+
+    IDbObjectModelCollection Members { get; }
+
+    void AddAlter(IAlterObjectModel alter);
+
+    void UpdateFrom(IDbObjectModel model);
   }
 }

@@ -2,7 +2,20 @@ using System;
 
 namespace Devart.SytaTor
 {
+  /// <summary>
+  /// A reference from one model to another by kind and name (under the reference of its parent), and
+  /// the object it resolved to.
+  /// </summary>
   public interface IDbObjectReference
   {
+    IDbObjectModel Object { get; set; }
+
+    IDbObjectReference Parent { get; }
+
+    DbObjectType Type { get; }
+
+    string Name { get; }
+
+    string Description { get; }
   }
 }

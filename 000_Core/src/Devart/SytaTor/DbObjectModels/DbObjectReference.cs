@@ -1,0 +1,33 @@
+namespace Devart.SytaTor.DbObjectModels
+{
+  /// <summary>
+  /// A reference by kind and name, under the reference of its parent object (null: at the top).
+  /// </summary>
+  public class DbObjectReference : IDbObjectReference
+  {
+    public DbObjectReference(DbObjectType type, string name, IDbObjectReference parent = null, string description = null)
+    {
+      Type = type;
+      Name = name;
+      Parent = parent;
+      Description = description;
+    }
+
+    /// <summary>A reference already resolved to a model.</summary>
+    public DbObjectReference(IDbObjectModel model, string description = null)
+      : this(model.Type, model.Name, model.Parent, description)
+    {
+      Object = model;
+    }
+
+    public IDbObjectModel Object { get; set; }
+
+    public IDbObjectReference Parent { get; private set; }
+
+    public DbObjectType Type { get; private set; }
+
+    public string Name { get; private set; }
+
+    public string Description { get; private set; }
+  }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Shell.Common;
+
+namespace Devart.SytaTor
+{
+  /// <summary>
+  /// The kinds of objects of the object model, as a mask: one bit a kind, combined with '|'; Contains
+  /// tells whether two masks share a kind.
+  /// </summary>
+  public sealed class DbObjectType : BitSet
+  {
+    private static readonly List<string> names = new List<string>();
+
+    public static readonly DbObjectType Unknown = Define("Unknown");
+    public static readonly DbObjectType Server = Define("Server");
+    public static readonly DbObjectType Database = Define("Database");
+    public static readonly DbObjectType Schema = Define("Schema");
+    public static readonly DbObjectType Table = Define("Table");
+    public static readonly DbObjectType View = Define("View");
+    public static readonly DbObjectType Column = Define("Column");
+    public static readonly DbObjectType Parameter = Define("Parameter");
+    public static readonly DbObjectType Index = Define("Index");
+    public static readonly DbObjectType Statistic = Define("Statistic");
+    public static readonly DbObjectType Trigger = Define("Trigger");
+    public static readonly DbObjectType ForeignKey = Define("ForeignKey");
+    public static readonly DbObjectType UniqueKey = Define("UniqueKey");
+    public static readonly DbObjectType DefaultConstraint = Define("DefaultConstraint");
+    public static readonly DbObjectType Default = Define("Default");
+    public static readonly DbObjectType Rule = Define("Rule");
+    public static readonly DbObjectType TableValuedFunction = Define("TableValuedFunction");
+    public static readonly DbObjectType TableSourceMembers = Define("TableSourceMembers");
+    public static readonly DbObjectType FileGroup = Define("FileGroup");
+    public static readonly DbObjectType DatabaseFile = Define("DatabaseFile");
+    public static readonly DbObjectType User = Define("User");
+    public static readonly DbObjectType DatabaseRole = Define("DatabaseRole");
+    public static readonly DbObjectType Permission = Define("Permission");
+    public static readonly DbObjectType ExtendedProperty = Define("ExtendedProperty");
+    public static readonly DbObjectType EventNotification = Define("EventNotification");
+    public static readonly DbObjectType SecurityPolicy = Define("SecurityPolicy");
+
+    private DbObjectType(int bit) : base(bit) { }
+
+    private DbObjectType(ulong[] words) : base(words) { }
+
+    private static DbObjectType Define(string name)
+    {
+      names.Add(name);
+      return new DbObjectType(names.Count - 1);
+    }
+
+    public static DbObjectType operator |(DbObjectType a, DbObjectType b)
+    {
+      return new DbObjectType(Or(a, b));
+    }
+
+    public static bool operator ==(DbObjectType a, DbObjectType b)
+    {
+      return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
+    }
+
+    public static bool operator !=(DbObjectType a, DbObjectType b)
+    {
+      return !(a == b);
+    }
+
+    public override bool Equals(object obj) { return base.Equals(obj); }
+
+    public override int GetHashCode() { return base.GetHashCode(); }
+
+    /// <summary>
+    /// The names of the kinds in the mask, joined by ", "; readable puts a space between the words of
+    /// each name.
+    /// </summary>
+    public static string ToString(DbObjectType type, bool readable)
+    {
+      if (ReferenceEquals(type, null))
+        return string.Empty;
+      return string.Join(", ", type.Bits.Select(bit => readable
+        ? string.Concat(names[bit].Select((c, i) => i > 0 && char.IsUpper(c) ? " " + c : c.ToString()))
+        : names[bit]));
+    }
+
+    public override string ToString()
+    {
+      return ToString(this, false);
+    }
+  }
+}

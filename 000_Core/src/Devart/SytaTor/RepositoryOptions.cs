@@ -1,0 +1,20 @@
+using System;
+using Devart.SytaTor.Repository;
+
+namespace Devart.SytaTor
+{
+  /// <summary>
+  /// What a repository is made with: the source of its objects and the handler of its errors.
+  /// </summary>
+  public class RepositoryOptions
+  {
+    public RepositoryOptions(IDbObjectSourceConnection connection)
+    {
+      Connection = connection;
+    }
+
+    public IDbObjectSourceConnection Connection { get; private set; }
+
+    public IErrorHandler ErrorHandler { get; set; }
+  }
+}
