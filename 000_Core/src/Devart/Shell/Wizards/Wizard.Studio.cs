@@ -37,20 +37,6 @@ namespace Devart.Shell.Wizards
     {
     }
 
-    /// <summary>Before a run: false stops it.</summary>
-    protected virtual bool PreExecute()
-    {
-      return true;
-    }
-
-    protected virtual void OnExecutionSucceeded()
-    {
-    }
-
-    protected virtual void OnExecutionFailed(bool aborted)
-    {
-    }
-
     /// <summary>After a run, with whether it succeeded.</summary>
     protected virtual void AfterWork(bool success)
     {
