@@ -27,6 +27,18 @@ namespace DevExpress.XtraEditors
 
     public event ChangingEventHandler EditValueChanging;
 
+    public event DevExpress.XtraEditors.Controls.ConvertEditValueEventHandler FormatEditValue
+    {
+      add { Properties.FormatEditValue += value; }
+      remove { Properties.FormatEditValue -= value; }
+    }
+
+    public event DevExpress.XtraEditors.Controls.ConvertEditValueEventHandler ParseEditValue
+    {
+      add { Properties.ParseEditValue += value; }
+      remove { Properties.ParseEditValue -= value; }
+    }
+
     public event EventHandler Modified;
 
     public BaseEdit()

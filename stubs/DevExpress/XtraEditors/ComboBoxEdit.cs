@@ -202,7 +202,7 @@ namespace DevExpress.XtraEditors
           if (box.DropDownStyle == ComboBoxStyle.DropDownList)
             box.SelectedIndex = -1;
           else
-            box.Text = Properties.GetDisplayText(EditValue);
+            box.Text = Properties.GetDisplayText(Properties.RaiseFormatEditValue(EditValue));
         }
       }
       finally

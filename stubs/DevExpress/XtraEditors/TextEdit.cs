@@ -177,7 +177,7 @@ namespace DevExpress.XtraEditors
     {
       if (inner == null)
         return;
-      string text = Properties.GetDisplayText(EditValue);
+      string text = Properties.GetDisplayText(Properties.RaiseFormatEditValue(EditValue));
       if (inner.Text == text)
         return;
       updatingInner = true;
@@ -201,7 +201,7 @@ namespace DevExpress.XtraEditors
     protected virtual void OnInnerTextChanged()
     {
       if (!updatingInner)
-        base.EditValue = inner.Text;
+        base.EditValue = Properties.RaiseParseEditValue(inner.Text);
       OnTextChanged(EventArgs.Empty);
     }
 

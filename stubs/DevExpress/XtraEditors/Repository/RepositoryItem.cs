@@ -182,6 +182,33 @@ namespace DevExpress.XtraEditors.Repository
       return editValue == null ? NullText ?? string.Empty : editValue.ToString();
     }
 
+    /// <summary>Raised before a value is shown: a handler may give the value to show instead.</summary>
+    public event DevExpress.XtraEditors.Controls.ConvertEditValueEventHandler FormatEditValue;
+
+    /// <summary>Raised when typed text becomes the value: a handler may give the value to keep instead.</summary>
+    public event DevExpress.XtraEditors.Controls.ConvertEditValueEventHandler ParseEditValue;
+
+    /// <summary>The value to show for an edit value, as FormatEditValue handlers give it.</summary>
+    internal object RaiseFormatEditValue(object editValue)
+    {
+      return RaiseConvert(FormatEditValue, editValue);
+    }
+
+    /// <summary>The value to keep for typed text, as ParseEditValue handlers give it.</summary>
+    internal object RaiseParseEditValue(object text)
+    {
+      return RaiseConvert(ParseEditValue, text);
+    }
+
+    private object RaiseConvert(DevExpress.XtraEditors.Controls.ConvertEditValueEventHandler handler, object value)
+    {
+      if (handler == null)
+        return value;
+      DevExpress.XtraEditors.Controls.ConvertEditValueEventArgs e = new DevExpress.XtraEditors.Controls.ConvertEditValueEventArgs(value);
+      handler((object)OwnerEdit ?? this, e);
+      return e.Value;
+    }
+
     /// <summary>The text shown for a value, as CustomDisplayText handlers give it.</summary>
     internal string GetCustomDisplayText(object editValue)
     {
