@@ -277,17 +277,17 @@ public partial class ConnectionDestination : DestinationControlBase, IDestinatio
 
   #region PropertyChanged
 
-  private EventHandler<DestinationPropertyEventArgs> FPropertyChanged;
+  private EventHandler<Devart.Shell.PropertyChangedEventArgs<DestinationProperty>> FPropertyChanged;
 
   /// <summary>
   /// Occurs when property is changed
   /// </summary>
-  event EventHandler<DestinationPropertyEventArgs> IDestination.PropertyChanged
+  event EventHandler<Devart.Shell.PropertyChangedEventArgs<DestinationProperty>> IDestination.PropertyChanged
   {
     // Explicit accessors keep the event on the interface only; subscribers come through
     // IDestination.
-    add { FPropertyChanged = (EventHandler<DestinationPropertyEventArgs>)Delegate.Combine(FPropertyChanged, value); }
-    remove { FPropertyChanged = (EventHandler<DestinationPropertyEventArgs>)Delegate.Remove(FPropertyChanged, value); }
+    add { FPropertyChanged = (EventHandler<Devart.Shell.PropertyChangedEventArgs<DestinationProperty>>)Delegate.Combine(FPropertyChanged, value); }
+    remove { FPropertyChanged = (EventHandler<Devart.Shell.PropertyChangedEventArgs<DestinationProperty>>)Delegate.Remove(FPropertyChanged, value); }
   }
 
   /// <summary>

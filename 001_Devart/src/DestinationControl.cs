@@ -37,7 +37,7 @@ public class DestinationControl : ScalableControl, IDestination
   private SimpleButton btEdit;
   private LabelControl lbServerVersion;
 
-  private event EventHandler<DestinationPropertyEventArgs> propertyChanged;
+  private event EventHandler<Devart.Shell.PropertyChangedEventArgs<DestinationProperty>> propertyChanged;
 
   private event EventHandler<NodeEventArgs> nodeChanged;
 
@@ -125,7 +125,7 @@ public class DestinationControl : ScalableControl, IDestination
     }
   }
 
-  event EventHandler<DestinationPropertyEventArgs> IDestination.PropertyChanged
+  event EventHandler<Devart.Shell.PropertyChangedEventArgs<DestinationProperty>> IDestination.PropertyChanged
   {
     add
     {

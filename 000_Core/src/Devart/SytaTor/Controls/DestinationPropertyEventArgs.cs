@@ -5,9 +5,9 @@ namespace Devart.SytaTor.Controls
   /// <summary>
   /// Which property of a destination changed.
   /// </summary>
-  public class DestinationPropertyEventArgs : EventArgs
+  public class DestinationPropertyEventArgs : Devart.Shell.PropertyChangedEventArgs<DestinationProperty>
   {
-    public DestinationPropertyEventArgs(DestinationProperty property)
+    public DestinationPropertyEventArgs(DestinationProperty property) : base(property)
     {
       Property = property;
     }
