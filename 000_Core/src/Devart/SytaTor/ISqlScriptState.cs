@@ -1,0 +1,12 @@
+using System;
+
+namespace Devart.SytaTor
+{
+  /// <summary>
+  /// The state of a SQL script at a position of its text, such as the database that a USE statement before it chose.
+  /// </summary>
+  public interface ISqlScriptState
+  {
+    string Database { get; }
+  }
+}
