@@ -84,6 +84,12 @@ namespace Devart.Shell
     /// <summary>Raised for the mouse actions (down, up, move) in the text area.</summary>
     event EventHandler<TextMouseEventArgs> MouseAction;
 
+    event EventHandler<TextPaintEventArgs> TextPainted;
+
+    event ScrollChangesEventHandler ScrollChanged;
+
+    string GetSpanText(TextSpan span);
+
     event KeyEventHandler KeyDown;
 
     event KeyEventHandler KeyUp;

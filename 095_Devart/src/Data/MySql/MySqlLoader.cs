@@ -7,11 +7,12 @@ namespace Devart.Data.MySql
   using System.Data.SqlTypes;
   using System.Text;
   using System.ComponentModel;
-  using Devart.Common;
+  using global::Devart.Common;
   using System.IO;
   using System.ComponentModel.Design.Serialization;
   using System.Data.OleDb;
   using System.Threading;
+  using DbColumn = global::Devart.Common.DbColumn;
 
   [Designer("Devart.Data.MySql.Design.MySqlLoaderDesigner, Devart.Data.MySql.Design")]
   [ResourceDescription("DbLoader_Description")]
