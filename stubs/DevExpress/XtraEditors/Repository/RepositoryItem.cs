@@ -49,6 +49,21 @@ namespace DevExpress.XtraEditors.Repository
 
     public BaseEdit OwnerEdit { get; internal set; }
 
+    /// <summary>Whether the item was disposed.</summary>
+    public bool IsDisposed { get; private set; }
+
+    protected override void Dispose(bool disposing)
+    {
+      IsDisposed = true;
+      base.Dispose(disposing);
+    }
+
+    /// <summary>The sender of the item's events: its editor, or the item itself when it stands alone.</summary>
+    protected internal object GetEventSender()
+    {
+      return (object)OwnerEdit ?? this;
+    }
+
     public AppearanceObject Appearance
     {
       get { return appearance; }
@@ -104,6 +119,12 @@ namespace DevExpress.XtraEditors.Repository
     public virtual string EditorTypeName
     {
       get { return GetType().Name.Replace("RepositoryItem", string.Empty); }
+    }
+
+    /// <summary>The registration of the editor that this item's settings belong to; an item of a registered editor gives its own.</summary>
+    protected internal virtual DevExpress.XtraEditors.Registrator.EditorClassInfo EditorClassInfo
+    {
+      get { return null; }
     }
 
     public bool IsLoading
