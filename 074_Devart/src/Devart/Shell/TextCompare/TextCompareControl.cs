@@ -12,7 +12,6 @@ using Devart.Common;
 using Devart.IoC;
 using Devart.Shell.Common;
 using Devart.Shell.Compare;
-using Devart.Shell.Interfaces.CodeCompare;
 using ModifiedBlocks;
 using SelectionUtilities;
 using SyncRendering;
@@ -22,6 +21,7 @@ using Timer = System.Windows.Forms.Timer;
 #endregion
 
 namespace Devart.Shell.TextCompare {
+	using IocContainer = Devart.IoC.IocContainer;
 
 	#region TextCompareControl class
 
@@ -93,8 +93,8 @@ namespace Devart.Shell.TextCompare {
 
 			_serviceProvider = serviceProvider ?? new IocServiceProvider(null);
 			_engine = engine;
-			_symbolComparisonSupported = (engine.Capabilities & TextCompareEngineCapabilities.SymbolComparison)
-			                             == TextCompareEngineCapabilities.SymbolComparison;
+			_symbolComparisonSupported = (engine.Capabilities & TextEngineCaps.CanProcessSymbols)
+			                             == TextEngineCaps.CanProcessSymbols;
 
 			if (bInitialize) {
 				Initialize();
@@ -796,7 +796,7 @@ namespace Devart.Shell.TextCompare {
 			// scrolling happens.
 			if (destinationLine >= destinationState.GetFirstVisibleLine() &&
 				destinationLine <= destinationState.GetLastVisibleLine()) {
-				destinationState.GetUnit().NavigateHelper.NavigateToPosition(destinationUnit.Editor.CaretPosition, NavigateToPositionFlags.ActivateEditor);
+				destinationState.GetUnit().NavigateHelper.NavigateToPosition(destinationUnit.Editor.CaretPosition);
 				return;
 			}
 
@@ -851,7 +851,7 @@ namespace Devart.Shell.TextCompare {
 			// The caret is placed after the line's leading whitespace rather than at column 0.
 			int horizontalPosition = GetLineIndent(destinationUnit.Editor.GetLine(verticalPosition));
 
-			destinationState.GetUnit().NavigateHelper.NavigateToPosition(new Point(horizontalPosition, verticalPosition), NavigateToPositionFlags.ActivateEditor);
+			destinationState.GetUnit().NavigateHelper.NavigateToPosition(new Point(horizontalPosition, verticalPosition));
 		}
 
 		#endregion
@@ -1565,7 +1565,7 @@ namespace Devart.Shell.TextCompare {
 				DoubleBufferedSplitter splitter = sender as DoubleBufferedSplitter;
 				HostPanel sourceHostPanel = null;
 				HostPanel targetHostPanel = null;
-				_srcCmpSplitter.ObtainVerticalPanelsBySplitter(splitter, ref sourceHostPanel, ref targetHostPanel);
+				_srcCmpSplitter.ObtainVerticalPanelsBySplitter(splitter, out sourceHostPanel, out targetHostPanel);
 				CompareUnit sourceUnit = UnitsContainer[sourceHostPanel];
 				CompareUnit targetUnit = UnitsContainer[targetHostPanel];
 				if (sourceUnit != null && sourceUnit.Editor != null
@@ -2124,7 +2124,7 @@ namespace Devart.Shell.TextCompare {
 				// source's client height, the destination is pinned to its top too. This keeps
 				// both panes starting at their first line.
 				if (sourceState.GetScrollPosition() == sourceState.GetScrollMin() &&
-					destinationUnit.GetInRowsRangeYPlusHeight(destinationPositionInfo.StartLine, true, false) +
+					destinationUnit.GetLineCoordinate(destinationPositionInfo.StartLine, true, false) +
 					(int)(destinationState.GetScrollPosition() * destinationState.GetLineHeight()) <
 					sourceState.GetClientHeight()) {
 					destinationLine = destinationState.GetScrollMin();
@@ -2179,7 +2179,7 @@ namespace Devart.Shell.TextCompare {
 				sourceLineByVisiblCenter = Math.Max(sourceBlock.StartLine, viewportPair.GetFirstViewport().GetFirstVisibleLine());
 			}
 
-			int centerLineShift = viewportPair.GetFirstViewport().GetUnit().GetInRowsRangeYPlusHeight(sourceLineByVisiblCenter,
+			int centerLineShift = viewportPair.GetFirstViewport().GetUnit().GetLineCoordinate(sourceLineByVisiblCenter,
 				true, viewportPair.IsLargeOverlap());
 
 			//Following line detects position of the middle line in the source file in accordance with ratio of current block length (block including displayed line)
@@ -2196,7 +2196,7 @@ namespace Devart.Shell.TextCompare {
 				int correspondingLine = (int)(destinationBlock.StartLine +
 					((sourceLineByVisiblCenter - sourceBlock.StartLine) * (long)destinationBlockLinesCount / sourceBlockLinesCount));
 				lineShift = viewportPair.GetSecondViewport().GetUnit().
-					GetInRowsRangeYPlusHeight(correspondingLine, true, viewportPair.IsLargeOverlap());
+					GetLineCoordinate(correspondingLine, true, viewportPair.IsLargeOverlap());
 			}
 
 			// The pixel difference between the two lines is converted into a number of lines and
@@ -4166,9 +4166,9 @@ namespace Devart.Shell.TextCompare {
 					ModifiedComparedBlock modifiedBlock = block as ModifiedComparedBlock;
 					for (int i = block.Scope.StartLine; i < block.Scope.EndLine; i++)
 					{
-						for (int j = modifiedBlock.GetSymbolStates().GetLineLength(i), columnIndex = 0; columnIndex < j; columnIndex++)
+						for (int j = modifiedBlock.GetSymbolStates().GetRowLength(i), columnIndex = 0; columnIndex < j; columnIndex++)
 						{
-							modifiedBlock.GetSymbolStates().SetSymbolState(i, columnIndex, ComparisonState.Identical);
+							modifiedBlock.GetSymbolStates().SetState(i, columnIndex, ComparisonState.Identical);
 						}
 					}
 				}

@@ -1,0 +1,69 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Devart.Shell;
+using Xunit;
+
+namespace Tests
+{
+  // Part 039: the product info that the start makes (Program: new ProductInfo()) and its trial check.
+  public class SqlServerTests
+  {
+    static IProductInfo NewProductInfo()
+    {
+      Type type = typeof(IProductInfo).Assembly.GetType("ProductInfo", true);
+      return (IProductInfo)Activator.CreateInstance(type, true);
+    }
+
+    [Fact]
+    public void ProductInfoTakesItsNamesFromTheAssemblysAttribute()
+    {
+      IProductInfo info = NewProductInfo();
+      Assert.Equal("sytaTor Studio", info.GetString(ProductInfoString.ProductName));
+      Assert.Equal("sytaTor Studio", info.GetString(ProductInfoString.DisplayName));
+      Assert.Equal("Devart sytaTor Studio", info.GetString(ProductInfoString.FullName));
+      Assert.Equal("sytaTor Studio", info.GetString(ProductInfoString.ConfigFolder));
+      Assert.Equal("mailto:support@vendor.example", info.GetString(ProductInfoString.SupportEmailUrl));
+      Assert.Equal("Professional", info.GetString(ProductInfoString.EditionName));
+      Assert.Equal(string.Empty, info.GetString(ProductInfoString.HomePage));
+    }
+
+    [Fact]
+    public void TrialStatusIsNotGivenWithoutTheInstallersDataFile()
+    {
+      object info = NewProductInfo();
+      PropertyInfo status = info.GetType().GetProperty("LaysenseStatus");
+      Thread reader = new Thread(() => { try { status.GetValue(info, null); } catch (Exception) { } }) { IsBackground = true };
+      reader.Start();
+      Assert.False(reader.Join(1000), "the trial status was read with no data file");
+      reader.Abort();
+    }
+    // The trial notice (TimedProductDialog): a trial with days left keeps it open through a countdown
+    // of six ticks after OK is pressed; an ended trial closes on the first tick; closing the window
+    // otherwise is refused.
+    [Fact]
+    public void TrialNoticeClosesOnlyAfterItsCountdown()
+    {
+      Type type = typeof(IProductInfo).Assembly.GetType("TimedProductDialog", true);
+      MethodInfo tick = type.GetMethod("timer1_Tick", BindingFlags.Instance | BindingFlags.NonPublic);
+      foreach (int daysLeft in new[] { 5, 0 })
+      {
+        using (Form dialog = (Form)Activator.CreateInstance(type, NewProductInfo(), (30 << 16) | daysLeft))
+        {
+          dialog.Show();
+          dialog.Close();
+          Assert.True(dialog.Visible, "the notice closed before OK");
+          type.GetMethod("button1_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { null, EventArgs.Empty });
+          int ticks = 0;
+          while (dialog.DialogResult != DialogResult.OK && ticks < 10)
+          {
+            tick.Invoke(dialog, new object[] { null, EventArgs.Empty });
+            ticks++;
+          }
+          Assert.Equal(daysLeft > 0 ? 6 : 1, ticks);
+        }
+      }
+    }
+  }
+}
