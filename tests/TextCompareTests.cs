@@ -50,5 +50,19 @@ namespace Tests
       string states = new string(Enumerable.Range(0, 11).Select(i => block.GetTargetSymbolState(2, i) == ComparisonState.Identical ? '.' : '#').ToArray());
       Assert.Equal("..........#", states);
     }
+
+    // What the compare units' next/previous difference and change marks rest on: the blocks of each
+    // side, the block under a line, and which lines a change touches.
+    [Fact]
+    public void BlocksOfEachSideAnswerLinesAndChanges()
+    {
+      ComparedBlocks source, target;
+      CompareEngineUtils.ConvertResults(new DefaultTextCompareEngine().CompareTexts(Left, Right), false, out source, out target);
+      Assert.Equal(new[] { 0, 0, 1, 2, 4 }, Enumerable.Range(0, 5).Select(source.GetBlockIndexByLine));
+      Assert.Equal(new[] { 0, 0, 1, 2, 3, 4 }, Enumerable.Range(0, 6).Select(target.GetBlockIndexByLine));
+      Assert.Same(target[3].Result, source[3].Result);
+      Assert.Equal(ComparisonState.Added, source.GetBlockByResult(target[3].Result).Result.State);
+      Assert.Equal(new[] { LineChangeType.None, LineChangeType.None, LineChangeType.Inside, LineChangeType.Bottom, LineChangeType.Line, LineChangeType.None }, source.GetChangeMap());
+    }
   }
 }
