@@ -64,5 +64,13 @@ namespace Tests
       Assert.Equal(ComparisonState.Added, source.GetBlockByResult(target[3].Result).Result.State);
       Assert.Equal(new[] { LineChangeType.None, LineChangeType.None, LineChangeType.Inside, LineChangeType.Bottom, LineChangeType.Line, LineChangeType.None }, source.GetChangeMap());
     }
+
+    // The fast engine runs the same compare through the native route library (stubs/TextCompareNative).
+    [Fact]
+    public void FastEngineFindsChangedAndAddedLines()
+    {
+      Assert.Equal("same:0-2/0-2 changed:2-3/2-3 same:3-4/3-4 added:4-4/4-5 same:4-5/5-6", Blocks(new FastTextCompareEngine().CompareTexts(Left, Right)));
+      Assert.Equal("same:0-2/0-2 changed:2-3/2-3 same:3-4/3-4 added:4-4/4-5 same:4-5/5-6", Blocks(new FastTextCompareEngine { FindSimilarLines = true }.CompareTexts(Left, Right)));
+    }
   }
 }
