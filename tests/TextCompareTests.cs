@@ -50,5 +50,27 @@ namespace Tests
       string states = new string(Enumerable.Range(0, 11).Select(i => block.GetTargetSymbolState(2, i) == ComparisonState.Identical ? '.' : '#').ToArray());
       Assert.Equal("..........#", states);
     }
+
+    // What the compare units' next/previous difference and change marks rest on: the blocks of each
+    // side, the block under a line, and which lines a change touches.
+    [Fact]
+    public void BlocksOfEachSideAnswerLinesAndChanges()
+    {
+      ComparedBlocks source, target;
+      CompareEngineUtils.ConvertResults(new DefaultTextCompareEngine().CompareTexts(Left, Right), false, out source, out target);
+      Assert.Equal(new[] { 0, 0, 1, 2, 4 }, Enumerable.Range(0, 5).Select(source.GetBlockIndexByLine));
+      Assert.Equal(new[] { 0, 0, 1, 2, 3, 4 }, Enumerable.Range(0, 6).Select(target.GetBlockIndexByLine));
+      Assert.Same(target[3].Result, source[3].Result);
+      Assert.Equal(ComparisonState.Added, source.GetBlockByResult(target[3].Result).Result.State);
+      Assert.Equal(new[] { LineChangeType.None, LineChangeType.None, LineChangeType.Inside, LineChangeType.Bottom, LineChangeType.Line, LineChangeType.None }, source.GetChangeMap());
+    }
+
+    // The fast engine runs the same compare through the native route library (stubs/TextCompareNative).
+    [Fact]
+    public void FastEngineFindsChangedAndAddedLines()
+    {
+      Assert.Equal("same:0-2/0-2 changed:2-3/2-3 same:3-4/3-4 added:4-4/4-5 same:4-5/5-6", Blocks(new FastTextCompareEngine().CompareTexts(Left, Right)));
+      Assert.Equal("same:0-2/0-2 changed:2-3/2-3 same:3-4/3-4 added:4-4/4-5 same:4-5/5-6", Blocks(new FastTextCompareEngine { FindSimilarLines = true }.CompareTexts(Left, Right)));
+    }
   }
 }
