@@ -250,15 +250,17 @@ namespace Devart.Shell
       values = new object[parameters.Length];
       if (given.Length > parameters.Length)
         return false;
+      int next = 0;
       for (int i = 0; i < parameters.Length; i++)
       {
         Type type = parameters[i].ParameterType;
-        if (i < given.Length)
+        object arg = next < given.Length ? given[next] : null;
+        // A given argument goes to the next parameter it fits; a parameter before it that it does not
+        // fit (the container itself, a service) is taken from the container.
+        if (next < given.Length && (arg == null ? !type.IsValueType || Nullable.GetUnderlyingType(type) != null : type.IsInstanceOfType(arg)))
         {
-          object arg = given[i];
-          if (arg == null ? type.IsValueType && Nullable.GetUnderlyingType(type) == null : !type.IsInstanceOfType(arg))
-            return false;
           values[i] = arg;
+          next++;
         }
         else if (this.FindRegistration(new RegistrationKey(type, null)) != null)
         {
@@ -273,7 +275,7 @@ namespace Devart.Shell
           return false;
         }
       }
-      return true;
+      return next == given.Length;
     }
 
     #endregion
