@@ -41,7 +41,8 @@ namespace Tests
     {
       public List<IDbObjectModel> Models = new List<IDbObjectModel>();
       public IList<IDbObjectModel> Load(IPropertiesCache cache, RepositoryOptions options, IProgress progress = null) { return new List<IDbObjectModel>(Models); }
-      public IList<IDbObjectModel> LoadUp(IList<ModelLoadUpInfo> loadUpList, IPropertiesCache cache, RepositoryOptions options, IProgress progress = null) { return new List<IDbObjectModel>(); }
+      public Func<IList<ModelLoadUpInfo>, IList<IDbObjectModel>> Members = infos => new List<IDbObjectModel>();
+      public IList<IDbObjectModel> LoadUp(IList<ModelLoadUpInfo> loadUpList, IPropertiesCache cache, RepositoryOptions options, IProgress progress = null) { return Members(loadUpList); }
       public void Save(IList<IDbObjectModel> originalObjects, IList<IDbObjectModel> modifiedObjects = null) { }
     }
 
@@ -102,6 +103,27 @@ namespace Tests
       mapper.Models.Add(new DbObjectModel(DbObjectType.Table, "orders", Db(), new Location()));
       var error = Assert.Throws<AggregateException>(() => CreateRepository(mapper).FillAsync().Wait());
       Assert.IsType<ObjectAlreadyExistsException>(error.InnerException);
+    }
+
+    // Members of a kind still marked for load-up are loaded (described) when they are first asked for.
+    [Fact]
+    public void MembersMarkedForLoadUpAreLoadedWhenAskedFor()
+    {
+      var mapper = new Mapper();
+      var db = new DatabaseModel("shop");
+      db.Members.LoadUpMask = DbObjectType.Table | DbObjectType.View;
+      mapper.Models.Add(db);
+      IDbObjectModel loadedFor = null;
+      var orders = new DbObjectModel(DbObjectType.Table, "orders", Db());
+      mapper.Members = infos => { loadedFor = infos.Single().Model; return new List<IDbObjectModel> { orders }; };
+      var repository = (DbObjectRepository)CreateRepository(mapper);
+      repository.Fill();
+
+      Assert.Empty(repository.GetMembers(Db(), DbObjectType.Schema));
+      Assert.Null(loadedFor);
+      Assert.Equal(new IDbObjectModel[] { orders }, repository.GetMembers(Db(), DbObjectType.Table));
+      Assert.Same(db, loadedFor);
+      Assert.Same(db, orders.Parent.Object);
     }
   }
 }

@@ -31,6 +31,10 @@ namespace Devart.SytaTor
 
     IDbObjectModelCollection Members { get; }
 
+    IDbObjectReference GetReference(string description);
+
+    IDbObjectReference AddReference(IDbObjectReference reference);
+
     void AddAlter(IAlterObjectModel alter);
 
     void UpdateFrom(IDbObjectModel model);

@@ -15,6 +15,6 @@ namespace Devart.SytaTor
 
     IList<IDbObjectModel> GetMembersByMask(DbObjectType mask);
 
-    IEnumerable<IDbObjectModel> GetMembersOfType(DbObjectType type);
+    IList<IDbObjectModel> GetMembersOfType(DbObjectType type);
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Devart.SytaTor.DbObjectModels
 {
@@ -49,6 +50,12 @@ namespace Devart.SytaTor.DbObjectModels
     {
       references.Add(reference);
       return reference;
+    }
+
+    /// <summary>The first reference of that description (the kind of link: "Storage", "TargetObject"...).</summary>
+    public IDbObjectReference GetReference(string description)
+    {
+      return references.FirstOrDefault(r => r.Description == description);
     }
 
     public void AddAlter(IAlterObjectModel alter)

@@ -30,9 +30,9 @@ namespace Devart.SytaTor.DbObjectModels
       return items.Where(m => mask != null && mask.Contains(m.Type)).ToList();
     }
 
-    public IEnumerable<IDbObjectModel> GetMembersOfType(DbObjectType type)
+    public IList<IDbObjectModel> GetMembersOfType(DbObjectType type)
     {
-      return items.Where(m => m.Type == type);
+      return items.Where(m => m.Type == type).ToList();
     }
 
     public IEnumerator<IDbObjectModel> GetEnumerator()

@@ -5,6 +5,10 @@ namespace Devart.SytaTor.DbObjectModels
   /// </summary>
   public class DbObjectReference : IDbObjectReference
   {
+    public DbObjectReference()
+    {
+    }
+
     public DbObjectReference(DbObjectType type, string name, IDbObjectReference parent = null, string description = null)
     {
       Type = type;
@@ -22,12 +26,12 @@ namespace Devart.SytaTor.DbObjectModels
 
     public IDbObjectModel Object { get; set; }
 
-    public IDbObjectReference Parent { get; private set; }
+    public IDbObjectReference Parent { get; set; }
 
-    public DbObjectType Type { get; private set; }
+    public DbObjectType Type { get; set; }
 
-    public string Name { get; private set; }
+    public string Name { get; set; }
 
-    public string Description { get; private set; }
+    public string Description { get; set; }
   }
 }
