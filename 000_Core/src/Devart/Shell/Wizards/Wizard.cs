@@ -508,7 +508,7 @@ namespace Devart.Shell.Wizards
     /// </summary>
     public void DoExecute()
     {
-      if (executed || executing || aborted || !CanExecuteNow())
+      if (executed || executing || aborted || !CanExecuteNow() || !PreExecute())
         return;
       executing = true;
       Exception failure = null;
@@ -517,9 +517,11 @@ namespace Devart.Shell.Wizards
         DoExecuteInternal();
         if (wizardResult.State == WizardResultState.Undefined)
           wizardResult.State = WizardResultState.Finish;
+        if (aborted) OnExecutionFailed(true); else OnExecutionSucceeded();
       }
       catch (Exception ex)
       {
+        OnExecutionFailed(aborted);
         failure = ex;
         wizardResult.State = WizardResultState.Failed;
         wizardResult.Description = ex.Message;
