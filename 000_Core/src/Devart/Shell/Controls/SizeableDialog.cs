@@ -14,7 +14,7 @@ namespace Devart.Shell.Controls
   /// more values beside them; every dialog shows the help topic of its HelpKeyword on F1 or the
   /// help button.
   /// </summary>
-  public class SizeableDialog : XtraForm
+  public partial class SizeableDialog : XtraForm
   {
     private const string DialogsKey = "Dialogs";
 
@@ -89,7 +89,7 @@ namespace Devart.Shell.Controls
 
     protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
     {
-      if ((layoutInfo & LayoutInfo.ScalableMinSize) != 0 && !MinimumSize.IsEmpty)
+      if ((layoutInfo & LayoutInfo.ScalableMinSize) != 0 && !MinimumSize.IsEmpty && !SuppressCustomScaleProcessing)
         MinimumSize = new Size((int)Math.Round(MinimumSize.Width * factor.Width), (int)Math.Round(MinimumSize.Height * factor.Height));
       base.ScaleControl(factor, specified);
     }
@@ -160,6 +160,8 @@ namespace Devart.Shell.Controls
       base.OnLoad(e);
       if (!DesignMode && (layoutInfo & (LayoutInfo.Wider | LayoutInfo.WiderWithCaption)) != 0)
         ApplyWidth();
+      if (!DesignMode)
+        AdjustControls();
       if (!DesignMode && useRegistrySaving)
         LoadRegistryInfo();
       if (!DesignMode && NeedCenterOnStart && WindowState == FormWindowState.Normal)
