@@ -35,6 +35,9 @@ namespace DevExpress.XtraTreeList.Columns
 
     public int VisibleIndex { get; set; }
 
+    /// <summary>The editor settings of the column's cells (whether their text is drawn as HTML).</summary>
+    public DevExpress.XtraEditors.Repository.RepositoryItem ColumnEdit { get; set; }
+
     public bool Visible
     {
       get { return VisibleIndex >= 0; }
