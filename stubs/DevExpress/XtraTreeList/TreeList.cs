@@ -41,6 +41,35 @@ namespace DevExpress.XtraTreeList
 
   public delegate void NodeEventHandler(object sender, NodeEventArgs e);
 
+  public class CustomDrawNodeCellEventArgs : NodeEventArgs
+  {
+    public CustomDrawNodeCellEventArgs(TreeListNode node, TreeListColumn column, string cellText, Rectangle bounds, Graphics graphics, AppearanceObject appearance)
+      : base(node)
+    {
+      Column = column;
+      CellText = cellText;
+      Bounds = bounds;
+      Graphics = graphics;
+      Appearance = appearance;
+    }
+
+    public TreeListColumn Column { get; private set; }
+
+    /// <summary>The text to draw; a handler may replace it.</summary>
+    public string CellText { get; set; }
+
+    public Rectangle Bounds { get; private set; }
+
+    public Graphics Graphics { get; private set; }
+
+    public AppearanceObject Appearance { get; private set; }
+
+    /// <summary>Set by a handler that drew the cell itself.</summary>
+    public bool Handled { get; set; }
+  }
+
+  public delegate void CustomDrawNodeCellEventHandler(object sender, CustomDrawNodeCellEventArgs e);
+
   public class BeforeFocusNodeEventArgs : NodeEventArgs
   {
     public BeforeFocusNodeEventArgs(TreeListNode node, TreeListNode oldNode)
@@ -258,6 +287,17 @@ namespace DevExpress.XtraTreeList
     public event NodeEventHandler AfterFocusNode;
 
     public event FocusedNodeChangedEventHandler FocusedNodeChanged;
+
+    /// <summary>Raised before a cell's text is drawn: a handler may change the text or draw the cell itself.</summary>
+    public event CustomDrawNodeCellEventHandler CustomDrawNodeCell;
+
+    internal CustomDrawNodeCellEventArgs RaiseCustomDrawNodeCell(TreeListNode node, TreeListColumn column, string cellText, Rectangle bounds, Graphics graphics, AppearanceObject appearance)
+    {
+      CustomDrawNodeCellEventArgs e = new CustomDrawNodeCellEventArgs(node, column, cellText, bounds, graphics, appearance);
+      if (CustomDrawNodeCell != null)
+        CustomDrawNodeCell(this, e);
+      return e;
+    }
 
     public event BeforeExpandEventHandler BeforeExpand;
 
@@ -1064,7 +1104,14 @@ namespace DevExpress.XtraTreeList.Painter
           Rectangle textBounds = new Rectangle(textLeft, row.Top, Math.Max(0, cellX + width - textLeft), row.Height);
           AppearanceObject cellAppearance = treeList.GetCellAppearance(node, columns[c]);
           Color color = focused && treeList.Focused ? SystemColors.HighlightText : (cellAppearance.ForeColor.IsEmpty ? treeList.ForeColor : cellAppearance.ForeColor);
-          TextRenderer.DrawText(g, node.GetDisplayText(columns[c]), cellAppearance.Font ?? font, textBounds, color, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left | TextFormatFlags.NoPrefix);
+          CustomDrawNodeCellEventArgs cell = treeList.RaiseCustomDrawNodeCell(node, columns[c], node.GetDisplayText(columns[c]), textBounds, g, cellAppearance);
+          if (!cell.Handled)
+          {
+            if (columns[c].ColumnEdit != null && columns[c].ColumnEdit.AllowHtmlDraw == DefaultBoolean.True)
+              DevExpress.Utils.Text.StringPainter.Default.DrawString(new GraphicsCache(g), DevExpress.Utils.Text.StringPainter.Default.Calculate(g, cellAppearance, cell.CellText, textBounds));
+            else
+              TextRenderer.DrawText(g, cell.CellText, cellAppearance.Font ?? font, textBounds, color, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.Left | TextFormatFlags.NoPrefix);
+          }
           cellX += width;
         }
       }
