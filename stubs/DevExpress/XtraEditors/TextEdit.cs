@@ -295,7 +295,7 @@ namespace DevExpress.XtraEditors
         control.MouseDown += delegate(object sender, MouseEventArgs e)
         {
           if (e.Button == MouseButtons.Left)
-            p.RaiseButtonPressed(new ButtonPressedEventArgs(current));
+            OnPressButton(new DevExpress.XtraEditors.Drawing.EditorButtonObjectInfoArgs(current));
         };
         control.Click += delegate { OnButtonClick(current); };
         buttonControls.Add(control);
@@ -303,6 +303,14 @@ namespace DevExpress.XtraEditors
         control.BringToFront();
       }
       inner.BringToFront();
+    }
+
+    /// <summary>A button is pressed (left mouse down): raises ButtonPressed.</summary>
+    protected virtual void OnPressButton(DevExpress.XtraEditors.Drawing.EditorButtonObjectInfoArgs buttonInfo)
+    {
+      RepositoryItemButtonEdit p = base.Properties as RepositoryItemButtonEdit;
+      if (p != null)
+        p.RaiseButtonPressed(new ButtonPressedEventArgs(buttonInfo.Button));
     }
 
     protected virtual void OnButtonClick(EditorButton button)
