@@ -301,6 +301,7 @@ namespace Devart.SytaTor.Controls
                 {
                     connectionOpenOperation = new ConnectionOpenOperation();
                     connectionOpenOperation.Connections = new IDataConnectionSupport[] { connectionSupport };
+                    connectionOpenOperation.Target = this; // its events come on this control's thread
                     connectionOpenOperation.Completed += ConnectionOpenOperation_Completed;
                     connectionOpenOperation.Failed += ConnectionOpenOperation_Failed;
                     // The open runs in the background; Initialize is cancelled so the popup does
