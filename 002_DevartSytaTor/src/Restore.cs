@@ -355,12 +355,12 @@ namespace Devart.SytaTor
              String.Compare(lexem, "SCHEMA", StringComparison.InvariantCultureIgnoreCase) == 0;
     }
 
-    protected virtual Devart.Common.Lexer GetLexer(string text)
+    internal virtual Devart.Common.Lexer GetLexer(string text)
     {
       return new Common.Lexer(text, SqlLexem.Symbols, SqlLexem.Keywords, LexerBehavior.ScanBracket | LexerBehavior.ScanComment);
     }
 
-    protected virtual string GetIdentifier(Devart.Common.Lexer lexer)
+    internal virtual string GetIdentifier(Devart.Common.Lexer lexer)
     {
       return lexer.GetNextToken().ToString();
     }

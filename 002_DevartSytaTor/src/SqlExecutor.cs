@@ -1380,7 +1380,7 @@ namespace Devart.SytaTor
       return !e.FetchingHandled;
     }
 
-    protected virtual Lexer GetLexer(string text)
+    internal virtual Lexer GetLexer(string text)
     {
       return null;
     }

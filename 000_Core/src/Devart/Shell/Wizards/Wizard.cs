@@ -716,12 +716,21 @@ namespace Devart.Shell.Wizards
       return new WizardPageInfo(pageId, pageCaption, allowNavigation);
     }
 
+    private PageRegistration pageToCreate;
+
+    /// <summary>Creates the page being shown (of its registered type); a wizard may set it up further.</summary>
+    protected virtual WizardPage CreatePage()
+    {
+      return (WizardPage)Activator.CreateInstance(pageToCreate.PageType, new object[] { this });
+    }
+
     private void ShowPage(string pageId, bool forward)
     {
       PageRegistration registration = Find(pageId);
       if (registration.Page == null || registration.Page.IsDisposed)
       {
-        WizardPage page = (WizardPage)Activator.CreateInstance(registration.PageType, new object[] { this });
+        pageToCreate = registration;
+        WizardPage page = CreatePage();
         page.Caption = registration.Caption;
         page.Description = registration.Description;
         page.HelpKeyword = registration.HelpKeyword;

@@ -1,0 +1,4 @@
+namespace Devart.SytaTor
+{
+  public delegate void MonitorEventHandler(object sender, MonitorEventArgs e);
+}

@@ -1,0 +1,8 @@
+namespace Devart.SytaTor
+{
+  public enum MonitorEventType
+  {
+    DbCommand,
+    Compile
+  }
+}

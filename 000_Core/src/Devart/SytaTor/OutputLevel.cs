@@ -1,0 +1,12 @@
+namespace Devart.SytaTor
+{
+  public enum OutputLevel
+  {
+    None,
+    Errors,
+    Warnings,
+    Normal,
+    Diagnostic,
+    OutputKindCount
+  }
+}

@@ -1,0 +1,10 @@
+namespace Devart.SytaTor
+{
+  public enum OutputMessageType
+  {
+    Info,
+    PaneOutput,
+    PaneStartGroup,
+    PaneFinishGroup
+  }
+}
