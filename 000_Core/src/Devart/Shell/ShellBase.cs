@@ -42,5 +42,29 @@ namespace Devart.Shell
       }
       return ConfigurationManager.AppSettings[key];
     }
+
+    /// <summary>
+    /// Fills the feature list (IFeaturesService) as the core services are registered: each switch of
+    /// the start's IShellFeatures that is on adds its feature name; a product's shell adds its own.
+    /// </summary>
+    protected virtual void InitializeFeatures(IFeaturesContainer features)
+    {
+      IShellFeatures flags = InitParameters != null ? InitParameters.Features : null;
+      if (flags == null)
+        return;
+      if (flags.SettingsManagment) features.AddFeature("SettingsManagment");
+      if (flags.ErrorList) features.AddFeature("ErrorList");
+      if (flags.OutputWindow) features.AddFeature("Output");
+      if (flags.DocumentCategories) features.AddFeature("DocumentsCategories");
+      if (flags.ProjectSupport) features.AddFeature("Projects");
+      if (flags.FindReplace) features.AddFeature("FindReplace");
+      if (flags.PropertyBrowser) features.AddFeature("PropertyBrowser");
+      if (flags.Shortcuts) features.AddFeature("Shortcuts");
+      if (flags.OptionsWindow) features.AddFeature("Options");
+      if (flags.AdvancedTextEditorOptions) features.AddFeature("AdvancedTextEditorOptions");
+      if (flags.AdvancedFontsColorsList) features.AddFeature("TextEditorAdvancedFontsColors");
+      if (flags.EnableSaveDialogFilterVSBehaviour) features.AddFeature("SaveDialogFilterLikeVS");
+      if (flags.SmtpOptions) features.AddFeature("SmtpOptions");
+    }
   }
 }

@@ -134,6 +134,7 @@ namespace Devart.Shell
     {
       ServiceManager.AddService(typeof(IGlobalsService).GUID, new GlobalsService());
       ServiceManager.RegisterService<IFeaturesService, FeaturesService>();
+      InitializeFeatures((IFeaturesContainer) ServiceManager.Features);
       ServiceManager.AddService(typeof(IMefService).GUID, new MefService());
       ServiceManager.RegisterService<ICommandLineService, CommandLineService>();
       ServiceManager.RegisterService(new ServiceInfo(typeof(IIocContainer).GUID, CreateIocContainerService(), true));
