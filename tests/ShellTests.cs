@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Xml;
 using Devart.Shell;
@@ -64,6 +65,24 @@ namespace Tests
       IFeaturesService first = ServiceManager.GetService<IFeaturesService>();
       Assert.IsType(features, first);
       Assert.Same(first, ServiceManager.GetService<IFeaturesService>());
+    }
+
+    [Fact]
+    public void TheStartsFeatureSwitchesFillTheFeatureList()
+    {
+      // ShellBase.RegisterCoreServices hands the new feature list to InitializeFeatures: a name for each switch of the start that is on.
+      var parameters = new ShellInitParameters();
+      parameters.Features.SmtpOptions = true;
+      parameters.Features.OutputWindow = false;
+      var shell = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Devart.Shell.Studio.StudioShell));
+      typeof(ShellBase).GetField("initParameters_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shell, parameters);
+      var features = (IFeaturesService)Create("Devart.Shell.FeaturesService");
+      typeof(ShellBase).GetMethod("InitializeFeatures", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(shell, new object[] { features });
+
+      Assert.True(features.IsAvailable("SmtpOptions"));
+      Assert.True(features.IsAvailable("ErrorList"));
+      Assert.False(features.IsAvailable("Output"));
+      Assert.False(features.IsAvailable("SaveDialogFilterLikeVS"));
     }
   }
 }
