@@ -231,7 +231,7 @@ namespace Devart.SytaTor.Security
 			return path.PathValue != null && path.PathValue.ToString() == "General";
 		}
 
-		public System.Threading.Tasks.Task<NavigationResult> Navigate(NavigationPath path, EventHandler<NavigationResultEventArgs> navigationCompletedAsyncCallback)
+		public NavigationResult Navigate(NavigationPath path, EventHandler<NavigationResultEventArgs> navigationCompletedAsyncCallback)
 		{
 			NavigationStatus res = NavigationStatus.Failure;
 			
@@ -242,7 +242,7 @@ namespace Devart.SytaTor.Security
 				res = NavigationStatus.Success;
 			}
 
-			return System.Threading.Tasks.Task.FromResult(new NavigationResult(res));
+			return new NavigationResult(res);
 		}
 
 		public string ContextName

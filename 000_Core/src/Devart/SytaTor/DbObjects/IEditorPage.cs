@@ -1,0 +1,29 @@
+using Devart.Shell;
+
+namespace Devart.SytaTor.DbObjects
+{
+  /// <summary>
+  /// A page of an object editor (General, Roles, Privileges...), made by the editor from its page
+  /// info when the page is first shown.
+  /// </summary>
+  public interface IEditorPage
+  {
+    string Id { get; }
+
+    bool Visible { get; }
+
+    string HelpKeyword { get; }
+
+    IHelpContext HelpContext { get; }
+
+    DbObjectEditor Editor { get; set; }
+
+    /// <summary>Shows the given object on the page.</summary>
+    void LoadToControls(DbObject dbObject);
+
+    /// <summary>Checks the page's values before they are applied; throws to stop the apply.</summary>
+    void BeforeApplyChanges();
+
+    void AfterApplyChanges();
+  }
+}

@@ -1,0 +1,70 @@
+// Stand-in for DevExpress.XtraTab's tab control and its page: a Windows Forms TabControl whose
+// SelectedPageChanging (raised before a page is selected, cancellable) and SelectedTabPage the
+// studio's editors use.
+using System.Windows.Forms;
+using DevExpress.Utils;
+
+namespace DevExpress.XtraTab
+{
+  public class XtraTabPage : TabPage
+  {
+  }
+
+  public class TabPageChangingEventArgs : TabPageCancelEventArgs
+  {
+    public TabPageChangingEventArgs(XtraTabPage prevPage, XtraTabPage page) : base(page)
+    {
+      PrevPage = prevPage;
+    }
+
+    public XtraTabPage PrevPage { get; private set; }
+  }
+
+  public class TabPageCancelEventArgs : System.ComponentModel.CancelEventArgs
+  {
+    public TabPageCancelEventArgs(XtraTabPage page)
+    {
+      Page = page;
+    }
+
+    public XtraTabPage Page { get; private set; }
+  }
+
+  public delegate void TabPageChangingEventHandler(object sender, TabPageChangingEventArgs e);
+
+  public class XtraTabControl : TabControl
+  {
+    public event TabPageChangingEventHandler SelectedPageChanging;
+
+    public XtraTabPage SelectedTabPage
+    {
+      get { return SelectedTab as XtraTabPage; }
+      set { SelectedTab = value; }
+    }
+
+    public int SelectedTabPageIndex
+    {
+      get { return SelectedIndex; }
+      set { SelectedIndex = value; }
+    }
+
+    public object Images
+    {
+      get { return ImageList; }
+      set { ImageList = value as ImageList; }
+    }
+
+    public DefaultBoolean ShowTabHeader { get; set; }
+
+    protected override void OnSelecting(TabControlCancelEventArgs e)
+    {
+      base.OnSelecting(e);
+      TabPageChangingEventHandler handler = SelectedPageChanging;
+      if (handler == null || e.Cancel || !(e.TabPage is XtraTabPage))
+        return;
+      TabPageChangingEventArgs args = new TabPageChangingEventArgs(SelectedTabPage, (XtraTabPage)e.TabPage);
+      handler(this, args);
+      e.Cancel = args.Cancel;
+    }
+  }
+}
