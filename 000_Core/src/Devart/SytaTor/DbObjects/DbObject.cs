@@ -42,7 +42,7 @@ namespace Devart.SytaTor.DbObjects
 
     public abstract SchemaType SchemaType { get; }
 
-    public abstract bool IsNotCreated { get; }
+    public abstract bool IsNotCreated { get; set; }
 
     public abstract bool IsSystem { get; }
 
@@ -85,6 +85,9 @@ namespace Devart.SytaTor.DbObjects
     public abstract bool IsGroupDescribed(string groupName);
 
     public abstract void PartialCopyTo(IDbObject dbObject, params string[] data);
+
+    /// <summary>Copies the object's definition into another object of its kind, with its described state when copyState is set.</summary>
+    public abstract void CopyTo(IDbObject dbObject, bool copyState);
 
     public abstract bool PartialDescribe(bool force, params string[] data);
 

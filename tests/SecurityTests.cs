@@ -1,0 +1,231 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using System.Windows.Forms;
+using Devart.Shell;
+using Devart.Shell.Utils;
+using Devart.SytaTor;
+using Devart.SytaTor.Data;
+using Devart.SytaTor.DbObjects;
+using Devart.SytaTor.Security;
+using DevExpress.XtraTab;
+using Xunit;
+using SchemaType = Devart.SytaTor.SchemaType;
+
+namespace Tests
+{
+  // The security manager's object editor (018's DbObjectEditorControl on DbSecurityEditor): a user or role is
+  // edited on its pages as a local copy, scripted to DDL against the object as given, and applied on its connection.
+  public class SecurityTests
+  {
+    // A user or role of its own, scripted as the server's DDL.
+    public class Principal : DbObject
+    {
+      public Principal(string kind, string name, bool notCreated, IDataConnectionSupport connection)
+      {
+        Kind = kind; Name = name; IsNotCreated = notCreated; this.connection = connection;
+      }
+      private readonly IDataConnectionSupport connection;
+      public string Kind;
+      public SortedSet<string> Privileges = new SortedSet<string>();
+      public override string Name { get; set; }
+      public override bool IsNotCreated { get; set; }
+      public override IDataConnectionSupport ConnectionSupport => connection;
+      public override IDbObject CloneTo(IDbObject destinationObject)
+      {
+        var copy = (Principal)destinationObject ?? new Principal(Kind, Name, IsNotCreated, connection);
+        copy.Name = Name; copy.IsNotCreated = IsNotCreated; copy.Privileges = new SortedSet<string>(Privileges);
+        return copy;
+      }
+      public override string GetDdlText(IOptionGroup options) =>
+        string.Join("\n", new[] { $"CREATE {Kind} {Name};" }.Concat(Privileges.Select(p => $"GRANT {p} TO {Name};")));
+      public override string GetAlterText(IDbObject originalObject, IOptionGroup options)
+      {
+        var old = ((Principal)originalObject).Privileges;
+        return string.Join("\n", Privileges.Except(old).Select(p => $"GRANT {p} TO {Name};")
+          .Concat(old.Except(Privileges).Select(p => $"REVOKE {p} FROM {Name};")));
+      }
+      public override string FullName { get; set; }
+      public override string Owner { get; set; }
+      public override string SchemaName { get; set; }
+      public override Type ObjectClass { get; set; }
+      public override string ObjectType { get; set; }
+      public override IDbObject OwnerObject { get; set; }
+      public override long ObjectId { get; set; }
+      public override DbObjectState ObjectState { get; set; }
+      public override IDbObjectModel Model => null;
+      public override string UID => Name;
+      public override ITextAddress Location => null;
+      public override IServerInformation ServerInformation => null;
+      public override SchemaType SchemaType => default(SchemaType);
+      public override bool IsSystem => false;
+      public override IDbObject SortEntity => this;
+      public override void CheckObjectValid() { }
+      public override void CreateSchemaObjects(IDataReader reader, string groupName, IList list, bool forceRefresh, CancellationToken cancellation, bool cacheObjects, ITextCache textCache) => throw new NotSupportedException();
+      public override bool Describe(bool force, IOptionGroup options = null) => true;
+      public override void DescribeAs(IDbObject dbObject) => throw new NotSupportedException();
+      public override string GetAlternativePath(SchemaType schemaType) => Name;
+      public override string GetAlterText(IDbObject originalObject, IOptionGroup options, IServerInformation serverInformation) => GetAlterText(originalObject, options);
+      public override string GetDdlText(IOptionGroup options, IServerInformation serverInformation) => GetDdlText(options);
+      public override string GetDropText(IOptionGroup options) => $"DROP {Kind} {Name};";
+      public override string GetDropText(IOptionGroup options, IServerInformation serverInformation) => GetDropText(options);
+      public override string GetPath() => Name;
+      public override string GetPath(SchemaType schemaType) => Name;
+      public override string GetRenameText(string newName) => throw new NotSupportedException();
+      public override IDataReader GetSchemaInfo(string groupName, SchemaType? schemaType, object[] criteria, string schemaCriteria, IDbCommandExtension command, CancellationToken cancellation) => throw new NotSupportedException();
+      public override string[] GetSchemaInfoGroups(IOptionGroup optionGroup) => new string[0];
+      public override bool IsGroupDescribed(string groupName) => true;
+      public override void PartialCopyTo(IDbObject dbObject, params string[] data) => CloneTo(dbObject);
+      public override void CopyTo(IDbObject dbObject, bool copyState) => CloneTo(dbObject);
+      public override bool PartialDescribe(bool force, params string[] data) => true;
+      public override void Rename(string newName) => Name = newName;
+      public override void SetGroupDescribed(string groupName, bool value) { }
+    }
+
+    // A connection that records the scripts run on it.
+    class Connection : RealProxy
+    {
+      public readonly List<string> Executed = new List<string>();
+      public Connection() : base(typeof(IDataConnectionSupport)) { }
+      public IDataConnectionSupport Support => (IDataConnectionSupport)GetTransparentProxy();
+      public override IMessage Invoke(IMessage msg)
+      {
+        var call = (IMethodCallMessage)msg;
+        if (call.MethodName != "ExecuteNonQuery")
+          throw new NotSupportedException(call.MethodName);
+        Executed.Add((string)call.Args[0]);
+        return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+      }
+    }
+
+    // The General page: the principal's name and its INSERT privilege.
+    public class PrincipalPage : SecurityEditorPage
+    {
+      public readonly TextBox NameBox = new TextBox();
+      public readonly CheckBox Insert = new CheckBox();
+      public PrincipalPage()
+      {
+        Controls.Add(NameBox);
+        Controls.Add(Insert);
+        NameBox.TextChanged += (s, e) => { if (!Loading) { LocalObject.Name = NameBox.Text; WasChanged = true; } };
+        Insert.CheckedChanged += (s, e) =>
+        {
+          if (Loading) return;
+          var privileges = ((Principal)LocalObject).Privileges;
+          if (Insert.Checked) privileges.Add("INSERT"); else privileges.Remove("INSERT");
+          WasChanged = true;
+        };
+      }
+      protected override void LoadToControlsInternal(DbObject dbObject)
+      {
+        NameBox.Text = dbObject.Name;
+        Insert.Checked = ((Principal)dbObject).Privileges.Contains("INSERT");
+      }
+    }
+
+    public class FailingPage : SecurityEditorPage
+    {
+      public FailingPage() { throw new InvalidOperationException("no rights"); }
+    }
+
+    public class PrincipalEditorControl : DbObjectEditorControl
+    {
+      public readonly XtraTabPage Privileges = new XtraTabPage();
+      public PrincipalEditorControl()
+      {
+        tabControl.TabPages.Add(Privileges);
+        RegisterTabPage("Privileges", -1, Privileges);
+      }
+      public XtraTabControl Tabs => tabControl;
+      protected override DbSecurityEditor CreateObjectEditor()
+      {
+        var editor = new DbSecurityEditor(null);
+        editor.EditorPages["General"].EditorPageType = typeof(PrincipalPage);
+        editor.EditorPages.Add(new EditorPageInfo("Privileges", "Privileges", editor.ContextName, string.Empty, -1, typeof(FailingPage), null));
+        return editor;
+      }
+    }
+
+    static PrincipalEditorControl NewControl()
+    {
+      if (ServiceManager.Images == null)
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new ImageRepository());
+      return new PrincipalEditorControl();
+    }
+
+    static PrincipalPage GeneralPage(PrincipalEditorControl control) =>
+      (PrincipalPage)control.DbObjectEditor.EditorPages["General"].EditorPage;
+
+    [Fact]
+    public void ANewUserEditedOnItsGeneralPageIsScriptedAsItsCreateDdl()
+    {
+      using (var control = NewControl())
+      {
+        var user = new Principal("USER", "", true, new Connection().Support);
+        int changes = 0;
+        control.DbObjectChanged += (s, e) => changes++;
+        control.Initialize(user, null);
+        Assert.Equal(0, changes);
+
+        GeneralPage(control).NameBox.Text = "bob";
+        GeneralPage(control).Insert.Checked = true;
+
+        Assert.Equal(2, changes);
+        Assert.Equal("CREATE USER bob;\nGRANT INSERT TO bob;", control.GetCurrentAlterText(true));
+        Assert.Equal(control.GetCurrentDdlText(false), control.GetCurrentAlterText(false));
+        Assert.Equal("", user.Name);
+      }
+    }
+
+    [Fact]
+    public void ARolesGrantedPrivilegeIsAppliedAsItsAlterScriptOnTheConnection()
+    {
+      using (var control = NewControl())
+      {
+        var connection = new Connection();
+        var role = new Principal("ROLE", "auditors", false, connection.Support);
+        role.Privileges.Add("SELECT");
+        control.Initialize(role, null);
+        GeneralPage(control).Insert.Checked = true;
+
+        Assert.Equal("GRANT INSERT TO auditors;", control.GetCurrentAlterText(true));
+        Assert.Equal(ApplyChangesResult.Success, control.ApplyChanges());
+        Assert.Equal(new[] { "GRANT INSERT TO auditors;" }, connection.Executed);
+        Assert.Equal(new[] { "INSERT", "SELECT" }, role.Privileges);
+        Assert.Equal("", control.GetCurrentAlterText(true));
+
+        // Unchecking gives the revoke; rejecting drops the edit and shows the object again.
+        GeneralPage(control).Insert.Checked = false;
+        Assert.Equal("REVOKE INSERT FROM auditors;", control.GetCurrentAlterText(true));
+        control.DbObjectEditor.RejectChanges();
+        Assert.True(GeneralPage(control).Insert.Checked);
+        Assert.False(control.DbObjectEditor.IsModified);
+        Assert.Equal("", control.GetCurrentAlterText(true));
+      }
+    }
+
+    [Fact]
+    public void APageThatFailsToLoadLeavesThePreviousPageSelected()
+    {
+      using (var form = new Form())
+      using (var control = NewControl())
+      {
+        form.Controls.Add(control);
+        control.Visible = true;
+        form.Show();
+        control.Initialize(new Principal("USER", "bob", false, new Connection().Support), null);
+
+        control.Tabs.SelectedTabPage = control.Privileges;
+
+        Assert.Equal("General", (string)control.Tabs.SelectedTabPage.Tag);
+        Assert.Null(control.DbObjectEditor.EditorPages["Privileges"].EditorPage);
+        Assert.Same(GeneralPage(control), control.DbObjectEditor.ActiveEditorPage);
+      }
+    }
+  }
+}
