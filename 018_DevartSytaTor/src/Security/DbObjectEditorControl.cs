@@ -19,7 +19,7 @@ namespace Devart.SytaTor.Security
 	/// <summary>
 	/// Contains all common code for controls embedded into Database Editor.
 	/// </summary>
-	public abstract class DbObjectEditorControl : UserControl, IHelpContextProvider, INavigable
+	public abstract class DbObjectEditorControl : UserControl, IHelpContextProvider, INavigable, IDbObjectEditor
 	{
 		private System.ComponentModel.IContainer components = null;
 
