@@ -19,7 +19,7 @@ namespace Devart.SytaTor.Security
 	/// <summary>
 	/// Contains all common code for controls embedded into Database Editor.
 	/// </summary>
-	public abstract class DbObjectEditorControl : UserControl, IHelpContextProvider, INavigable
+	public abstract class DbObjectEditorControl : UserControl, IHelpContextProvider, INavigable, IDbObjectEditor
 	{
 		private System.ComponentModel.IContainer components = null;
 
@@ -231,7 +231,7 @@ namespace Devart.SytaTor.Security
 			return path.PathValue != null && path.PathValue.ToString() == "General";
 		}
 
-		public System.Threading.Tasks.Task<NavigationResult> Navigate(NavigationPath path, EventHandler<NavigationResultEventArgs> navigationCompletedAsyncCallback)
+		public NavigationResult Navigate(NavigationPath path, EventHandler<NavigationResultEventArgs> navigationCompletedAsyncCallback)
 		{
 			NavigationStatus res = NavigationStatus.Failure;
 			
@@ -242,7 +242,7 @@ namespace Devart.SytaTor.Security
 				res = NavigationStatus.Success;
 			}
 
-			return System.Threading.Tasks.Task.FromResult(new NavigationResult(res));
+			return new NavigationResult(res);
 		}
 
 		public string ContextName
