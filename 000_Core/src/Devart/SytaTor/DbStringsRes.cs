@@ -125,9 +125,19 @@ namespace Devart.SytaTor
       get { return "DbTable_NewQuery"; }
     }
 
+    public static string DbTable_OpenDataInEditor
+    {
+      get { return "DbTable_OpenDataInEditor"; }
+    }
+
     public static string DbTable_RetrieveData
     {
       get { return "DbTable_RetrieveData"; }
+    }
+
+    public static string DbTable_SelectTopRows
+    {
+      get { return "DbTable_SelectTopRows"; }
     }
 
     public static string DbTable_Truncate
@@ -205,6 +215,11 @@ namespace Devart.SytaTor
       get { return "GenerateScriptAsCmdText"; }
     }
 
+    public static string GenerateScriptAsCompileCmdText
+    {
+      get { return "GenerateScriptAsCompileCmdText"; }
+    }
+
     public static string GenerateScriptAsCreateCmdText
     {
       get { return "GenerateScriptAsCreateCmdText"; }
@@ -213,6 +228,11 @@ namespace Devart.SytaTor
     public static string GenerateScriptAsCreateOrAlterCmdText
     {
       get { return "GenerateScriptAsCreateOrAlterCmdText"; }
+    }
+
+    public static string GenerateScriptAsCrudCmdText
+    {
+      get { return "GenerateScriptAsCrudCmdText"; }
     }
 
     public static string GenerateScriptAsDeleteCmdText
@@ -243,6 +263,11 @@ namespace Devart.SytaTor
     public static string GenerateScriptAsInsertUpdateStoredProcedureCmdText
     {
       get { return "GenerateScriptAsInsertUpdateStoredProcedureCmdText"; }
+    }
+
+    public static string GenerateScriptAsRegisterCmdText
+    {
+      get { return "GenerateScriptAsRegisterCmdText"; }
     }
 
     public static string GenerateScriptAsSelectCmdText

@@ -37,6 +37,8 @@ namespace Devart.Shell.Wizards
     private string caption;
     private Image headerImage;
     private WizardForm form;
+    private bool isModal = true;
+    private Point minimalSizeCorrection;
 
     /// <summary>The text of the button that runs the wizard.</summary>
     protected string actionText = GlossaryRes.FinishBtnText;
@@ -139,7 +141,8 @@ namespace Devart.Shell.Wizards
 
     public virtual bool IsModal
     {
-      get { return true; }
+      get { return isModal; }
+      protected set { isModal = value; }
     }
 
     public virtual bool AllowSaveTemplate
@@ -161,11 +164,12 @@ namespace Devart.Shell.Wizards
     public Point MinimalSizeCorrection
     {
       get { return GetMinimalSizeCorrection(); }
+      protected set { minimalSizeCorrection = value; }
     }
 
     protected virtual Point GetMinimalSizeCorrection()
     {
-      return Point.Empty;
+      return minimalSizeCorrection;
     }
 
     #endregion
@@ -373,6 +377,16 @@ namespace Devart.Shell.Wizards
       }
       if (CurrentPage != null)
         CurrentPage.LoadState();
+    }
+
+    /// <summary>Marks the pages of the given ids that were created to reload when next shown.</summary>
+    protected void ForcePagesReload(params string[] pageIds)
+    {
+      foreach (PageRegistration registration in pages)
+      {
+        if (registration.Page != null && Array.IndexOf(pageIds, registration.Id) >= 0)
+          registration.Page.NextTimeReload();
+      }
     }
 
     /// <summary>Tells the window that the sequence of pages has changed.</summary>
@@ -596,6 +610,7 @@ namespace Devart.Shell.Wizards
       currentPageId = null;
       aborted = false;
       executed = false;
+      modified = false;
       wizardResult.Reset();
       foreach (PageRegistration registration in pages)
       {
