@@ -11,7 +11,7 @@ namespace Devart.SytaTor
   /// A database object of a connection (database, schema, table, column, procedure ...): its names, owner,
   /// state, and the DDL that creates, alters, renames and drops it.
   /// </summary>
-  public interface IDbObject
+  public interface IDbObject : IDependencySortProvider
   {
     string Name { get; set; }
 
@@ -46,8 +46,6 @@ namespace Devart.SytaTor
     bool IsNotCreated { get; }
 
     bool IsSystem { get; }
-
-    IDbObject SortEntity { get; }
 
     void CheckObjectValid();
 
