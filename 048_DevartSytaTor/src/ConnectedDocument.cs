@@ -120,8 +120,8 @@ namespace Devart.SytaTor
                     ((Control)this.codeEditor).Enter -= this.CodeEditor_Enter;
                     // Parsed was only hooked when the projects module is registered, so the unhook
                     // follows the same condition.
-                    if (ServiceManager.Modules.IsModuleRegistered(CommonModules.ProjectsGuid) && this.codeEditor.Source != null)
-                        this.codeEditor.Source.Parsed -= this.Source_Parsed;
+                    if (ServiceManager.Modules.IsModuleRegistered(CommonModules.ProjectsGuid) && this.codeEditor.EditorSource != null)
+                        this.codeEditor.EditorSource.Parsed -= this.Source_Parsed;
 
                     if (this.adapterMultiHelper != null)
                     {
@@ -411,9 +411,9 @@ namespace Devart.SytaTor
                 // active configuration. Other documents take it from the connection, and they are
                 // left unchanged when there is none.
                 if (project != null && this.Item is FileItem)
-                    ((IDbSource)editor.Source).ServerInformation = (IServerInformation)((IProject)project).Configurations.ActiveConfiguration;
+                    ((IDbSource)editor.EditorSource).ServerInformation = (IServerInformation)((IProject)project).Configurations.ActiveConfiguration;
                 else if (this.ConnectionSupport != null)
-                    ((IDbSource)editor.Source).ServerInformation = this.ConnectionSupport.ServerInformation;
+                    ((IDbSource)editor.EditorSource).ServerInformation = this.ConnectionSupport.ServerInformation;
             }
         }
 
@@ -699,7 +699,7 @@ namespace Devart.SytaTor
         protected virtual void UpdateTextEditor(string text)
         {
             this.codeEditor.Text = text;
-            this.codeEditor.Source.IsDirty = true;
+            this.codeEditor.EditorSource.IsDirty = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -901,7 +901,7 @@ namespace Devart.SytaTor
 
             if (this.codeEditor != null)
             {
-                IDbSource source = (IDbSource)this.codeEditor.Source;
+                IDbSource source = (IDbSource)this.codeEditor.EditorSource;
                 this.UpdateSourceServerInformation(source);
 
                 IDbDeclarationRepository repository = source.Repository;
@@ -1039,7 +1039,7 @@ namespace Devart.SytaTor
             ((ICodeSource)source).IsDirty = true;
             source.ScriptState.Database = newDb;
 
-            IDbDeclarationRepository repository = (this.codeEditor.Source as IDbSource).Repository;
+            IDbDeclarationRepository repository = (this.codeEditor.EditorSource as IDbSource).Repository;
             if (repository != null)
                 repository.CurrentDatabase = newDb;
 
@@ -1051,9 +1051,9 @@ namespace Devart.SytaTor
         {
             // Script state and completion scope are refreshed only after the connection is open.
             // State changes toward closed are ignored.
-            if (this.codeEditor != null && this.codeEditor.Source != null && this.ConnectionSupport.IsOpen)
+            if (this.codeEditor != null && this.codeEditor.EditorSource != null && this.ConnectionSupport.IsOpen)
             {
-                IDbSource source = (IDbSource)this.codeEditor.Source;
+                IDbSource source = (IDbSource)this.codeEditor.EditorSource;
                 if (source != null && this.UpdateSourceScriptState(source, this.dataConnectionSupport.Database))
                     source.ParseAsync(new ParseOptions(ParseRequest.Semantic), (ISqlScriptState)null);
 
@@ -1152,7 +1152,7 @@ namespace Devart.SytaTor
                 if (this.codeEditor == null)
                     return false;
 
-                var source = this.codeEditor.Source as IDbSource;
+                var source = this.codeEditor.EditorSource as IDbSource;
                 // A debug launch needs a debuggable document with a connection, an editor and a
                 // language id that can be resolved for the whole source.
                 return source != null && source.GetLanguageId(new Point(-1, -1)) != Guid.Empty;
@@ -1328,7 +1328,7 @@ namespace Devart.SytaTor
             {
                 // Execution commands are hidden for editors hosted in a modal dialog and for
                 // editors without a parsed source.
-                visible = !IsModalDialogHost(codeEditor) && codeEditor.Source != null;
+                visible = !IsModalDialogHost(codeEditor) && codeEditor.EditorSource != null;
                 if (visible)
                 {
                     ISqlDocument document = codeEditor.Document as ISqlDocument;
@@ -1382,7 +1382,7 @@ namespace Devart.SytaTor
                 // The delimiter statement that applies at the start of the selection is prepended.
                 // This keeps the selected text parsing the same way it does inside the full
                 // script.
-                string sql = ((IDbSource)codeEditor.Source).GetDelimiterStatement(codeEditor.Selection.Location) + codeEditor.SelectedText;
+                string sql = ((IDbSource)codeEditor.EditorSource).GetDelimiterStatement(codeEditor.Selection.Location) + codeEditor.SelectedText;
                 CreateAndExecDocumentWithSql(codeEditor.Document, sql, codeEditor.Selection);
             }
         }
@@ -1396,8 +1396,8 @@ namespace Devart.SytaTor
 
             if (codeEditor != null)
             {
-                visible = !IsModalDialogHost(codeEditor) && codeEditor.Source != null &&
-                          ((codeEditor.Source.Options & CodeSourceOptions.FragmentParsing) == CodeSourceOptions.FragmentParsing);
+                visible = !IsModalDialogHost(codeEditor) && codeEditor.EditorSource != null &&
+                          ((codeEditor.EditorSource.Options & EditorSourceOptions.FragmentParsing) == EditorSourceOptions.FragmentParsing);
                 if (visible)
                 {
                     ISqlDocument document = codeEditor.Document as ISqlDocument;
@@ -1420,9 +1420,9 @@ namespace Devart.SytaTor
         {
             ICodeEditor codeEditor = ServiceManager.TextEditors.ActiveEditor as ICodeEditor;
 
-            if (codeEditor == null || codeEditor.Source == null) return;
+            if (codeEditor == null || codeEditor.EditorSource == null) return;
 
-            IDbSource source = codeEditor.Source as IDbSource;
+            IDbSource source = codeEditor.EditorSource as IDbSource;
             // The statement under the caret is found by the parser. If there is none, or its text
             // is empty, nothing runs.
             IScriptContext scriptContext = source.TryGetScriptContext(codeEditor.CaretPosition, TextAction.Execute);
@@ -1441,7 +1441,7 @@ namespace Devart.SytaTor
 
             if (codeEditor != null)
             {
-                IDbSource source = codeEditor.Source as IDbSource;
+                IDbSource source = codeEditor.EditorSource as IDbSource;
                 IScriptContext scriptContext = source.TryGetScriptContext(codeEditor.CaretPosition, TextAction.Execute);
                 Point end = codeEditor.CaretPosition;
                 if (scriptContext != null)
@@ -1471,7 +1471,7 @@ namespace Devart.SytaTor
             ZalbeLiaUtils.UpdateServerScope(this.dataConnectionSupport, this.DatabaseName, true);
 
             if (this.codeEditor != null)
-                this.codeEditor.Source.IsDirty = true;
+                this.codeEditor.EditorSource.IsDirty = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1484,7 +1484,7 @@ namespace Devart.SytaTor
         private void ClearSuggestions_Invoke(ICommand command, ref CommandStatus status, object instance)
         {
             if (this.codeEditor != null)
-                this.codeEditor.Source.IsDirty = true;
+                this.codeEditor.EditorSource.IsDirty = true;
             status = CommandStatus.Supported;
         }
 
@@ -1507,8 +1507,8 @@ namespace Devart.SytaTor
             {
                 this.CreateAdapterMultiHelpers();
 
-                if (this.codeEditor != null && this.codeEditor.Source != null)
-                    this.codeEditor.Source.IsDirty = true;
+                if (this.codeEditor != null && this.codeEditor.EditorSource != null)
+                    this.codeEditor.EditorSource.IsDirty = true;
             }
         }
 
@@ -1608,12 +1608,12 @@ namespace Devart.SytaTor
                 codeEditor = this.codeEditor;
 
             bool visible = ServiceManager.IsServiceRegistered<IQueryBuilderService>() && codeEditor != null &&
-              !codeEditor.ReadOnly && codeEditor.Source != null && this.ConnectionSupport != null;
+              !codeEditor.ReadOnly && codeEditor.EditorSource != null && this.ConnectionSupport != null;
             command.Visible = visible;
             if (visible)
             {
                 command.Enabled = !codeEditor.Selection.IsEmpty ||
-                  ((IDbSource)codeEditor.Source).IsActionEnabled(codeEditor.CaretPosition, TextAction.Design);
+                  ((IDbSource)codeEditor.EditorSource).IsActionEnabled(codeEditor.CaretPosition, TextAction.Design);
             }
             else
                 command.Enabled = false;
@@ -1627,7 +1627,7 @@ namespace Devart.SytaTor
                 codeEditor = this.codeEditor;
 
             bool enabled = ServiceManager.IsServiceRegistered<IQueryBuilderService>() && codeEditor != null &&
-              !codeEditor.ReadOnly && this.ConnectionSupport != null && codeEditor.Source != null;
+              !codeEditor.ReadOnly && this.ConnectionSupport != null && codeEditor.EditorSource != null;
             command.Enabled = enabled;
             command.Visible = enabled;
         }
@@ -1667,7 +1667,7 @@ namespace Devart.SytaTor
             document.CheckEditor();
             if (document.codeEditor != null)
             {
-                Guid languageId = ((IDbSource)document.codeEditor.Source).GetLanguageId(new Point(-1, -1));
+                Guid languageId = ((IDbSource)document.codeEditor.EditorSource).GetLanguageId(new Point(-1, -1));
                 DebugTarget target = new DebugTarget(this.container, languageId, initialStepKind, runToPoint, DebugTargetType.Project, document);
                 ServiceManager.Debugger.StartDebug(target);
             }
@@ -1735,7 +1735,7 @@ namespace Devart.SytaTor
             {
                 ICodeEditor codeEditor = this.Views["Code"].Control as ICodeEditor;
                 if (codeEditor != null)
-                    codeEditor.AddRemoveBreakpoint(codeEditor.CaretPosition);
+                    codeEditor.AddRemoveBreakpoint(this.container, codeEditor.CaretPosition, true);
             }
         }
 
@@ -1861,7 +1861,7 @@ namespace Devart.SytaTor
                         // using. Its DatabaseName may differ from the connection's default
                         // database.
                         if (document2 != null && ((ConnectedDocument)sqlDocument).SqlExecutor != null)
-                            ((ConnectedDocument)sqlDocument).SqlExecutor.Database = ((IConnectable)document2).DatabaseName;
+                            ((ConnectedDocument)sqlDocument).SqlExecutor.Database = ((ConnectedDocument)document2).DatabaseName;
 
                         sqlDocument.Sql = sql;
                         ServiceManager.Windows.CreateDocumentWindow((Devart.Shell.IDocument)sqlDocument);
@@ -1914,7 +1914,7 @@ namespace Devart.SytaTor
 
             IDbLanguageService languageService = this.container.ResolveDbLanguage();
             IDbSource source = (IDbSource)languageService.CreateSource();
-            this.codeEditor.Source = source;
+            this.codeEditor.EditorSource = source;
 
             this.UpdateSourceServerInformation(source);
 
@@ -2170,7 +2170,7 @@ namespace Devart.SytaTor
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ISqlScriptState GetScriptState(Point position)
         {
-            return ((IDbSource)this.codeEditor.Source).GetScriptState(position, TextAction.SqlCodeCompletion);
+            return ((IDbSource)this.codeEditor.EditorSource).GetScriptState(position, TextAction.SqlCodeCompletion);
         }
         #endregion
 
@@ -2251,7 +2251,7 @@ namespace Devart.SytaTor
             }
             if (this.codeEditor == null)
                 return null;
-            return this.codeEditor.Source as IOutline;
+            return this.codeEditor.EditorSource as IOutline;
         }
         #endregion
     }

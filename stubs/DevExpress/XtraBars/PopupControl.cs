@@ -7,8 +7,23 @@ using System.Windows.Forms;
 namespace DevExpress.XtraBars
 {
   [ToolboxItem(false)]
-  public abstract class PopupControl : Control, DevExpress.XtraBars.ViewInfo.IPopup
+  public abstract class PopupControl : Control, DevExpress.XtraBars.ViewInfo.IPopup, DevExpress.Utils.Menu.IDXDropDownControl
   {
+    void DevExpress.Utils.Menu.IDXDropDownControl.ShowDropDown(Point screenPoint)
+    {
+      ShowPopup(screenPoint);
+    }
+
+    void DevExpress.Utils.Menu.IDXDropDownControl.HideDropDown()
+    {
+      HidePopup();
+    }
+
+    bool DevExpress.Utils.Menu.IDXDropDownControl.IsOpened
+    {
+      get { return Opened; }
+    }
+
     public event EventHandler Popup;
 
     public event EventHandler CloseUp;

@@ -283,10 +283,10 @@ namespace DevExpress.XtraEditors
   {
     public event EventHandler ArrowButtonClick;
 
-    private DevExpress.XtraBars.PopupControl dropDownControl;
+    private DevExpress.Utils.Menu.IDXDropDownControl dropDownControl;
     private DropDownArrowStyle dropDownArrowStyle;
 
-    public DevExpress.XtraBars.PopupControl DropDownControl
+    public DevExpress.Utils.Menu.IDXDropDownControl DropDownControl
     {
       get { return dropDownControl; }
       set
@@ -335,7 +335,7 @@ namespace DevExpress.XtraEditors
 
     public bool IsOpened
     {
-      get { return DropDownControl != null && DropDownControl.Opened; }
+      get { return DropDownControl != null && DropDownControl.IsOpened; }
     }
 
     public void ShowDropDown()
@@ -344,13 +344,13 @@ namespace DevExpress.XtraEditors
         return;
       if (ArrowButtonClick != null)
         ArrowButtonClick(this, EventArgs.Empty);
-      DropDownControl.ShowPopup(PointToScreen(new Point(0, Height)));
+      DropDownControl.ShowDropDown(PointToScreen(new Point(0, Height)));
     }
 
     public void HideDropDown()
     {
       if (DropDownControl != null)
-        DropDownControl.HidePopup();
+        DropDownControl.HideDropDown();
     }
 
     protected override void OnClick(EventArgs e)

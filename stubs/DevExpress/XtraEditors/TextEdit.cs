@@ -44,6 +44,17 @@ namespace DevExpress.XtraEditors
       return new RepositoryItemTextEdit();
     }
 
+    /// <summary>The editor's layout: its text area (MaskBoxRect) is where the hosted control stands.</summary>
+    public DevExpress.XtraEditors.ViewInfo.TextEditViewInfo ViewInfo
+    {
+      get
+      {
+        DevExpress.XtraEditors.ViewInfo.TextEditViewInfo info = Properties.CreateViewInfo() as DevExpress.XtraEditors.ViewInfo.TextEditViewInfo ?? new DevExpress.XtraEditors.ViewInfo.TextEditViewInfo(Properties);
+        info.Bounds = inner.Bounds;
+        return info;
+      }
+    }
+
     /// <summary>The hosted WinForms control that does the editing.</summary>
     protected Control InnerControl
     {

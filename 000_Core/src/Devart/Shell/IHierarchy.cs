@@ -18,6 +18,9 @@ namespace Devart.Shell
 
     bool IsRefreshing { get; }
 
+    /// <summary>The window that shows the hierarchy; null while none does.</summary>
+    IHierarchyWindow HierarchyWindow { get; }
+
     /// <summary>Starts reloading the children of a node (of the whole tree for null).</summary>
     void StartRefresh(INode node);
 

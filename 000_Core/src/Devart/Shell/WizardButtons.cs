@@ -16,12 +16,15 @@ namespace Devart.Shell
     Cancel = 8,
     SaveTemplate = 16,
     SaveCommandLine = 32,
-    All = Next | Prev | Finish | Cancel | SaveTemplate | SaveCommandLine,
+    /// <summary>The studio wizards' button that shows the script of the changes.</summary>
+    Preview = 64,
+    All = Next | Prev | Finish | Cancel | SaveTemplate | SaveCommandLine | Preview,
 
     /// <summary>The page-level names of the same buttons.</summary>
     NextButton = Next,
     BackButton = Prev,
     FinishButton = Finish,
+    PreviewButton = Preview,
 
     /// <summary>
     /// The button that runs the wizard once the page's file has been browsed and its content

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Threading;
+using Devart.Shell;
 
 namespace Devart.SytaTor
 {
@@ -11,6 +13,33 @@ namespace Devart.SytaTor
   public static class DocumentUtils
   {
     public const char MonikerSeparator = '\\';
+
+    private static int newSqlDocumentCount;
+
+    /// <summary>
+    /// The moniker of a SQL document opened in a view ("Code", "Design", "Data"): the source's name, or for a new
+    /// document (no name) a numbered name that no other new document of this run has.
+    /// </summary>
+    public static string GenerateSqlMoniker(string name, string view)
+    {
+      if (!string.IsNullOrEmpty(name))
+        return name;
+      return "SQL" + Interlocked.Increment(ref newSqlDocumentCount).ToString(System.Globalization.CultureInfo.InvariantCulture) + ".sql";
+    }
+
+    /// <summary>Opens a new SQL document on the connection, holding the text.</summary>
+    public static ISqlDocument OpenNewSqlDocument(string sql, IDataConnectionSupport connectionSupport)
+    {
+      ISqlDocument document = ServiceManager.Documents.CreateDocument(GenerateSqlMoniker(string.Empty, "Code"), "Code", connectionSupport.Factory.EditorFactoryId, true, null, null, null) as ISqlDocument;
+      if (document == null)
+        return null;
+      IConnectable connectable = document as IConnectable;
+      if (connectable != null)
+        connectable.ConnectionSupport = connectionSupport;
+      document.Sql = sql;
+      ServiceManager.Windows.CreateDocumentWindow(document);
+      return document;
+    }
 
     public static string GenerateObjectMoniker(string fullName, string objectType, IDataConnection connection)
     {

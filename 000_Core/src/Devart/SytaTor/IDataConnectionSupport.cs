@@ -43,6 +43,12 @@ namespace Devart.SytaTor
 
     bool InTransaction { get; }
 
+    /// <summary>Ends the open transaction, keeping its work.</summary>
+    void Commit();
+
+    /// <summary>Ends the open transaction, undoing its work.</summary>
+    void Rollback();
+
     bool IsBusy { get; }
 
     bool IsOpen { get; }

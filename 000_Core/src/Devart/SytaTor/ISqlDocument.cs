@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
 using Devart.Shell;
 
 namespace Devart.SytaTor
@@ -17,6 +18,12 @@ namespace Devart.SytaTor
     string Sql { get; set; }
 
     void StartExecution();
+
+    /// <summary>Whether the document may run its SQL now (a connection, nothing running).</summary>
+    bool CanExecute();
+
+    /// <summary>Runs a fragment of the document's text (the text and where it stands in the document).</summary>
+    void StartFragmentExecution(string text, Rectangle range);
 
     void ShowData(IList<DataTable> dataTables);
   }

@@ -33,6 +33,8 @@ namespace Devart.SytaTor
     SingleName = 0x200000,
     Strict = 0x400000,
     SupportNonLatinSymbols = 0x800000,
-    ValidateKeywords = 0x1000000
+    ValidateKeywords = 0x1000000,
+    AddBrackets = 0x2000000,
+    IsCaseSensitive = 0x4000000
   }
 }

@@ -210,10 +210,39 @@ namespace DevExpress.Utils.Menu
     }
   }
 
+  /// <summary>What a drop-down button opens below itself: a popup menu of the bars or a context menu.</summary>
+  public interface IDXDropDownControl
+  {
+    /// <summary>Opens at a screen point.</summary>
+    void ShowDropDown(Point screenPoint);
+
+    void HideDropDown();
+
+    bool IsOpened { get; }
+  }
+
   /// <summary>A context menu; shown as a ContextMenuStrip at a point of a control.</summary>
-  public class DXPopupMenu : DXSubMenuItem
+  public class DXPopupMenu : DXSubMenuItem, IDXDropDownControl
   {
     public event EventHandler CloseUp;
+
+    private ContextMenuStrip openStrip;
+
+    void IDXDropDownControl.ShowDropDown(Point screenPoint)
+    {
+      ShowPopup(null, screenPoint);
+    }
+
+    void IDXDropDownControl.HideDropDown()
+    {
+      if (openStrip != null)
+        openStrip.Close();
+    }
+
+    bool IDXDropDownControl.IsOpened
+    {
+      get { return openStrip != null && openStrip.Visible; }
+    }
 
     public DXPopupMenu()
     {
@@ -229,13 +258,17 @@ namespace DevExpress.Utils.Menu
     {
       ContextMenuStrip strip = new ContextMenuStrip();
       FillItems(strip.Items);
+      openStrip = strip;
       strip.Closed += delegate
       {
+        openStrip = null;
         if (CloseUp != null)
           CloseUp(this, EventArgs.Empty);
         strip.BeginInvoke(new MethodInvoker(strip.Dispose));
       };
-      if (strip.Items.Count > 0)
+      if (strip.Items.Count > 0 && control == null)
+        strip.Show(point);
+      else if (strip.Items.Count > 0)
         strip.Show(control, point);
     }
   }

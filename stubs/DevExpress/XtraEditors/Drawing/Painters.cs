@@ -91,4 +91,8 @@ namespace DevExpress.XtraEditors.Drawing
   public class MemoEditPainter : TextEditPainter
   {
   }
+
+  public class ImageComboBoxEditPainter : ButtonEditPainter
+  {
+  }
 }

@@ -21,6 +21,18 @@ namespace DevExpress.XtraEditors.Registrator
       Image = image;
     }
 
+    /// <summary>An editor kind with its toolbox image named by index and the class that makes its accessible object.</summary>
+    public EditorClassInfo(string name, Type editorType, Type propertiesType, Type viewInfoType, BaseEditPainter painter, bool designTimeVisible, EditImageIndexes imageIndex, Type accessibleType)
+      : this(name, editorType, propertiesType, viewInfoType, painter, designTimeVisible, (System.Drawing.Image)null)
+    {
+      ImageIndex = imageIndex;
+      AccessibleType = accessibleType;
+    }
+
+    public EditImageIndexes ImageIndex { get; private set; }
+
+    public Type AccessibleType { get; private set; }
+
     public string Name { get; private set; }
 
     public Type EditorType { get; private set; }
@@ -40,6 +52,15 @@ namespace DevExpress.XtraEditors.Registrator
     {
       return (RepositoryItem)Activator.CreateInstance(PropertiesType);
     }
+  }
+
+  /// <summary>The toolbox images of the editor kinds.</summary>
+  public enum EditImageIndexes
+  {
+    TextEdit,
+    ButtonEdit,
+    ComboBoxEdit,
+    ImageComboBoxEdit
   }
 
   public class EditorClassInfoCollection : Collection<EditorClassInfo>

@@ -136,6 +136,13 @@ namespace DevExpress.XtraEditors.ViewInfo
     }
   }
 
+  public class ImageComboBoxEditViewInfo : ComboBoxViewInfo
+  {
+    public ImageComboBoxEditViewInfo(RepositoryItem item) : base(item)
+    {
+    }
+  }
+
   public class MemoEditViewInfo : TextEditViewInfo
   {
     public MemoEditViewInfo(RepositoryItem item) : base(item)

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.ComponentModel;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
@@ -25,8 +27,75 @@ namespace Devart.Shell.Controls
     /// <summary>Raised when the active item was chosen.</summary>
     public event EventHandler<ActiveItemPressedEventArgs> ActiveItemPressed;
 
+    private int editValueChangedLock;
+
+    /// <summary>Raised before the list is filled (Properties.Initialize).</summary>
+    public event CancelEventHandler Initialize
+    {
+      add { Properties.Initialize += value; }
+      remove { Properties.Initialize -= value; }
+    }
+
+    public Func<bool, ICollection> ObjectsGetter
+    {
+      get { return Properties.ObjectsGetter; }
+      set { Properties.ObjectsGetter = value; }
+    }
+
+    public bool ForceRefresh
+    {
+      get { return Properties.ForceRefresh; }
+      set { Properties.ForceRefresh = value; }
+    }
+
+    public bool CanBeEmpty
+    {
+      get { return Properties.CanBeEmpty; }
+      set { Properties.CanBeEmpty = value; }
+    }
+
+    public bool Initialized
+    {
+      get { return Properties.Initialized; }
+    }
+
+    /// <summary>Empties the list and the value; the next popup fills the list again.</summary>
+    public void Clear()
+    {
+      Properties.Clear();
+      EditValue = null;
+    }
+
+    /// <summary>Chooses a value, filling the list first if it was not.</summary>
+    public void SetValue(object value)
+    {
+      Properties.SetValue(value);
+    }
+
+    /// <summary>Holds EditValueChanged back until the matching UnLockEditValueChanged.</summary>
+    protected void LockEditValueChanged()
+    {
+      editValueChangedLock++;
+    }
+
+    protected void UnLockEditValueChanged()
+    {
+      editValueChangedLock--;
+    }
+
+    protected override void OnEditValueChanged()
+    {
+      if (editValueChangedLock == 0)
+        base.OnEditValueChanged();
+    }
+
     protected override void OnPopupShowing()
     {
+      if (!Properties.Initialized && !Properties.InitializeObjects())
+      {
+        BeginInvokeOrRun(ClosePopup);
+        return;
+      }
       Properties.EnsureActiveItem();
       base.OnPopupShowing();
     }

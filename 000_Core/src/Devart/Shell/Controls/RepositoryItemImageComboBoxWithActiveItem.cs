@@ -1,3 +1,6 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
@@ -49,12 +52,72 @@ namespace Devart.Shell.Controls
       }
     }
 
-    /// <summary>Fills the list; the base lists what Items holds and adds the active item.</summary>
+    /// <summary>Raised before the list is filled; a handler that fills it itself (or waits for it) cancels.</summary>
+    public event CancelEventHandler Initialize;
+
+    /// <summary>Lists the objects (the argument: whether to read them anew instead of from a cache).</summary>
+    public Func<bool, ICollection> ObjectsGetter { get; set; }
+
+    /// <summary>Whether the next fill reads the objects anew; reset after each fill.</summary>
+    public bool ForceRefresh { get; set; }
+
+    /// <summary>Whether the box may stay empty once filled; otherwise it takes the first object.</summary>
+    public bool CanBeEmpty { get; set; } = true;
+
+    /// <summary>Fills the list: a handler of Initialize may cancel, else ObjectsGetter lists the objects;
+    /// without one the base lists what Items holds; the active item comes last.</summary>
     public virtual bool InitializeObjects()
     {
+      CancelEventArgs e = new CancelEventArgs();
+      if (Initialize != null)
+        Initialize(this, e);
+      if (e.Cancel)
+        return false;
+      if (ObjectsGetter != null)
+        return InitializeObjects(ObjectsGetter);
       Initialized = true;
       EnsureActiveItem();
       return true;
+    }
+
+    /// <summary>Fills the list with the objects that getter lists (given ForceRefresh), keeping the chosen object.</summary>
+    public bool InitializeObjects(Func<bool, ICollection> getter)
+    {
+      object selected = SelectedItem;
+      BeginUpdate();
+      try
+      {
+        Items.Clear();
+        foreach (object item in getter(ForceRefresh))
+          Items.Add(CreateComboBoxItem(item));
+        Initialized = true;
+        EnsureActiveItem();
+      }
+      finally
+      {
+        ForceRefresh = false;
+        EndUpdate();
+      }
+      if (selected != null && Items.GetItem(selected) != null)
+        SelectedItem = selected;
+      else if (!CanBeEmpty && Items.Count > (activeItem != null && IsActive ? 1 : 0))
+        SelectedItem = ((ImageComboBoxItem)Items[0]).Value;
+      return true;
+    }
+
+    /// <summary>Shows the items' texts anew in the box (after an item's description changed).</summary>
+    public void RefreshText()
+    {
+      OnPropertiesChanged();
+    }
+
+    /// <summary>Empties the list and the choice; the next popup or SetValue fills it again.</summary>
+    public virtual void Clear()
+    {
+      Items.Clear();
+      Initialized = false;
+      selectedItem = null;
+      EnsureActiveItem();
     }
 
     /// <summary>Chooses a value, filling the list first if it was not.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Runtime.InteropServices;
 
 namespace Devart.Shell.Debugger
@@ -11,5 +12,23 @@ namespace Devart.Shell.Debugger
   {
     /// <summary>Raised when a debug session has started; the arguments carry its context.</summary>
     event EventHandler<DebugEventArgs> Started;
+
+    /// <summary>Whether a debug session runs.</summary>
+    bool IsStarted();
+
+    /// <summary>Whether the session waits for the user (stopped at a step or breakpoint).</summary>
+    bool IsWaiting();
+
+    /// <summary>The state of the session.</summary>
+    DebugStatus Status { get; }
+
+    /// <summary>Whether the session debugs the document of this moniker.</summary>
+    bool IsDocumentDebugging(string moniker);
+
+    /// <summary>Starts a session on the target.</summary>
+    void StartDebug(DebugTarget target);
+
+    /// <summary>Lets the running session go on to the position in the document.</summary>
+    void RunToCursor(Devart.SytaTor.IDebugDocument document, Point position);
   }
 }

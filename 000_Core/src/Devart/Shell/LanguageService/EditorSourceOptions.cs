@@ -6,6 +6,8 @@ namespace Devart.Shell.LanguageService
   public enum EditorSourceOptions
   {
     None = 0,
-    HighlightContours = 1
+    HighlightContours = 1,
+    /// <summary>The source parses the fragment of the text that is being run.</summary>
+    FragmentParsing = 2
   }
 }

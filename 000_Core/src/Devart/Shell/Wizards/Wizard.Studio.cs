@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Windows.Forms;
 
 namespace Devart.Shell.Wizards
 {
@@ -35,6 +36,35 @@ namespace Devart.Shell.Wizards
     /// <summary>Lets the wizard register or drop pages when its input changes the sequence.</summary>
     protected virtual void ChangeSequenceInternal()
     {
+    }
+
+    /// <summary>The wizard's window while it is shown, else null.</summary>
+    protected IWin32Window Window
+    {
+      get { return form; }
+    }
+
+    /// <summary>Whether the user changed the wizard's input (an abort then asks first).</summary>
+    public bool Modified { get; private set; }
+
+    protected void SetModified()
+    {
+      Modified = true;
+    }
+
+    /// <summary>Whether the wizard's run began.</summary>
+    public bool ExecutionStarted
+    {
+      get { return executing || executed; }
+    }
+
+    /// <summary>Closes the wizard's window; false when the window refused to close.</summary>
+    public bool Close()
+    {
+      if (form == null || form.IsDisposed)
+        return true;
+      form.Close();
+      return form == null || form.IsDisposed || !form.Visible;
     }
 
     /// <summary>After a run, with whether it succeeded.</summary>

@@ -25,11 +25,11 @@ namespace Devart.SytaTor.UI.FindReplace
 		private IHierarchy     parentHierarchy;
 		private INode          node;
 		private DateTime       modificationTime;
-		private int            iconIndex;
+		protected int          iconIndex;
 		private int            overlayIndex;
 		private bool           isExpanded;
 		private readonly bool  isVirtual;
-		private string         name;
+		protected string       name;
 
 		protected string objectType;
 		protected string dataFormat = "CF_FILESYSTEM_OBJECT";
@@ -65,7 +65,7 @@ namespace Devart.SytaTor.UI.FindReplace
 			// stays null.
 			try
 			{
-				Name = Path.GetFileName(folder);
+				Name = System.IO.Path.GetFileName(folder);
 			}
 			catch(ArgumentException)
 			{
@@ -337,7 +337,7 @@ namespace Devart.SytaTor.UI.FindReplace
 		/// <param name="text"> The folder text </param>
 		protected virtual void Rename(string text)
 		{
-			if (!FileUtils.IsFolderNameValid(text))
+			if (!Devart.Shell.Utils.FileUtils.IsFolderNameValid(text))
 				throw new MessageException(String.Format(UtilsSR.InvalidFolderName, FileUtils.GetInvalidCharsString(false)));
 			int sepPos = this.path.LastIndexOf('\\');
 			string newPath = "";
@@ -352,7 +352,7 @@ namespace Devart.SytaTor.UI.FindReplace
 			{
 				try
 				{
-					FileUtils.MoveDirectory(this.Path, newPath);
+					Devart.Shell.Utils.FileUtils.MoveDirectory(this.Path, newPath);
 				}
 				catch (Exception e)
 				{
