@@ -20,6 +20,19 @@ namespace Wintellect.PowerCollections
       return default(T);
     }
 
+    /// <summary>The index of the first item that matches, or -1 when none does.</summary>
+    public static int FindFirstIndexWhere<T>(IList<T> list, Predicate<T> predicate)
+    {
+      if (list == null)
+        throw new ArgumentNullException("list");
+      if (predicate == null)
+        throw new ArgumentNullException("predicate");
+      for (int i = 0; i < list.Count; i++)
+        if (predicate(list[i]))
+          return i;
+      return -1;
+    }
+
     /// <summary>The items of an untyped collection seen as T (each item is cast when read).</summary>
     public static IEnumerable<T> TypedAs<T>(IEnumerable untypedCollection)
     {

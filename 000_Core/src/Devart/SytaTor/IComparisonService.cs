@@ -1,8 +1,21 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using Devart.Shell;
 
 namespace Devart.SytaTor
 {
+  /// <summary>
+  /// A provider's schema comparison: writes the script that brings objects from one state to another.
+  /// </summary>
   public interface IComparisonService
   {
+    IIocContainer Container { get; }
+
+    /// <summary>The script that turns <paramref name="originalObject"/> into <paramref name="dbObject"/> (creates it when the original is null).</summary>
+    string GetAlterScript(IDbObject dbObject, IDbObject originalObject, ISchemaComparisonOptions options, bool includeDependencies, bool singleTransaction);
+
+    /// <summary>Writes the script that creates <paramref name="objects"/>, with <paramref name="targetObjects"/> as they stand now.</summary>
+    void WriteAlterScript(TextWriter writer, IList<IDbObject> objects, IList<IDbObject> targetObjects, ISchemaComparisonOptions options, bool singleTransaction);
   }
 }

@@ -2,7 +2,8 @@ using System;
 
 namespace Devart.SytaTor
 {
-  public interface IDbColumn
+  public interface IDbColumn : IDbObject
   {
+    IDbColumnType DataType { get; }
   }
 }

@@ -1,8 +1,10 @@
 using System;
+using Devart.Shell;
 
 namespace Devart.SytaTor
 {
-  public interface ISchemaComparisonOptions
+  /// <summary>The options of a schema comparison and of the scripts it writes.</summary>
+  public interface ISchemaComparisonOptions : IOptionGroup
   {
   }
 }

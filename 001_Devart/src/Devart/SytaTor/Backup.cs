@@ -18,6 +18,7 @@ using Devart.Shell;
 using Devart.Shell.Utils;
 using Devart.Shell.Wizard;
 using Wintellect.PowerCollections;
+using OperationAbortedException = Devart.Shell.OperationAbortedException;
 
 namespace Devart.SytaTor
 {
@@ -724,7 +725,7 @@ namespace Devart.SytaTor
 
 				// Assumes every column is a DbColumn; any other IDbColumn implementation throws
 				// here.
-				DbColumn col = (DbColumn)column;
+				DbObjects.DbColumn col = (DbObjects.DbColumn)column;
 
 				dmlColumnInfo.ColumnPrecision = col.Precision;
 				dmlColumnInfo.ColumnLength = col.Length;
@@ -1570,9 +1571,9 @@ namespace Devart.SytaTor
 			DdlGenerator.Command = Command;
 			if (backupTemplate.Mode == BackupMode.Data)
 			{
-				if (ddlGenerator is Devart.SytaTor.DbObjectControllers.DdlGenerator)
+				if (ddlGenerator is Devart.SytaTor.Wizards.DdlGenerator)
 				{
-					((Devart.SytaTor.DbObjectControllers.DdlGenerator)ddlGenerator).NoDdlGenerate = true;
+					((Devart.SytaTor.Wizards.DdlGenerator)ddlGenerator).NoDdlGenerate = true;
 				}
 				DdlGenerator.AnalyseDependencies = false;
 				IOptionGroup options = (IOptionGroup)backupTemplate.Options.Clone();

@@ -50,6 +50,12 @@ namespace Devart.SytaTor.DbObjects
 
     public abstract void CheckObjectValid();
 
+    /// <summary>A shallow copy of the object; a type with collections of its own copies them too.</summary>
+    public virtual object Clone()
+    {
+      return MemberwiseClone();
+    }
+
     public abstract IDbObject CloneTo(IDbObject destinationObject);
 
     public abstract void CreateSchemaObjects(IDataReader reader, string groupName, IList list, bool forceRefresh, CancellationToken cancellation, bool cacheObjects, ITextCache textCache);

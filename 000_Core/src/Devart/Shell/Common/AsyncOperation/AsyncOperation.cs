@@ -19,6 +19,9 @@ namespace Devart.Shell.Common.AsyncOperation
     private volatile bool isRunning;
     private string name;
 
+    /// <summary>True while the work runs in the thread that called Start (Start(true)), so events need no marshalling.</summary>
+    protected bool inMainThread;
+
     protected AsyncOperation()
       : this(null, true)
     {
@@ -104,6 +107,7 @@ namespace Devart.Shell.Common.AsyncOperation
       this.isDone = false;
       this.isRunning = true;
       this.finished.Reset();
+      this.inMainThread = inCurrentThread;
       if (inCurrentThread)
       {
         this.Run();

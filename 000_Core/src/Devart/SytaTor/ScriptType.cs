@@ -1,0 +1,11 @@
+using System;
+
+namespace Devart.SytaTor
+{
+  /// <summary>The kind of script a script builder writes.</summary>
+  public enum ScriptType
+  {
+    Ddl,
+    Dml
+  }
+}

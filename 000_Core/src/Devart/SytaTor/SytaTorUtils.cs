@@ -1,0 +1,85 @@
+using System;
+using System.Globalization;
+using System.Text;
+using Devart.Shell;
+
+namespace Devart.SytaTor
+{
+  /// <summary>
+  /// Helpers of the studio's database features: the current connection, names of object types, script headers.
+  /// </summary>
+  public static class SytaTorUtils
+  {
+    /// <summary>
+    /// The connection of the active document; when it has none and <paramref name="orFirst"/> is
+    /// true, the first connection of the connection list.
+    /// </summary>
+    public static IDataConnection GetCurrentConnection(bool orFirst = false)
+    {
+      IDocumentService documents = ServiceManager.Documents;
+      IConnectable connectable = documents == null ? null : documents.ActiveDocument as IConnectable;
+      if (connectable != null && connectable.ConnectionSupport != null && connectable.ConnectionSupport.DataConnection != null)
+        return connectable.ConnectionSupport.DataConnection;
+      if (!orFirst)
+        return null;
+      IDataConnectionService connections = ServiceManager.TryGetService<IDataConnectionService>();
+      return connections == null || connections.Count == 0 ? null : connections[0];
+    }
+
+    /// <summary>
+    /// The name of an object type as the user reads it: "ForeignKey" gives "foreign key", or
+    /// "foreign keys" when <paramref name="plural"/> is true.
+    /// </summary>
+    public static string GetStringResourceByType(string objectType, bool plural)
+    {
+      if (string.IsNullOrEmpty(objectType))
+        return objectType;
+      StringBuilder name = new StringBuilder(objectType.Length + 4);
+      for (int i = 0; i < objectType.Length; i++)
+      {
+        char c = objectType[i];
+        if (char.IsUpper(c) && i > 0 && !char.IsUpper(objectType[i - 1]))
+          name.Append(' ');
+        name.Append(c);
+      }
+      string text = name.ToString().ToLower(CultureInfo.CurrentCulture);
+      if (!plural)
+        return text;
+      if (text.EndsWith("s", StringComparison.Ordinal) || text.EndsWith("x", StringComparison.Ordinal))
+        return text + "es";
+      if (text.EndsWith("y", StringComparison.Ordinal) && text.Length > 1 && "aeiou".IndexOf(text[text.Length - 2]) < 0)
+        return text.Substring(0, text.Length - 1) + "ies";
+      return text + "s";
+    }
+
+    /// <summary>An object name for a one-line comment: line breaks become spaces, outer blanks go.</summary>
+    public static string TrimObjectName(string objectName)
+    {
+      if (objectName == null)
+        return null;
+      return objectName.Replace("\r\n", " ").Replace('\r', ' ').Replace('\n', ' ').Trim();
+    }
+
+    /// <summary>
+    /// The comment block a generated script starts with: the date, the server's version and the
+    /// database; with <paramref name="withConnectionName"/> also the connection's name.
+    /// </summary>
+    public static string GenerateScriptHeader(IDataConnectionSupport connectionSupport, bool withConnectionName)
+    {
+      StringBuilder header = new StringBuilder();
+      header.AppendLine("--");
+      header.AppendLine(string.Format(CultureInfo.CurrentCulture, "-- Script date {0}", DateTime.Now));
+      if (connectionSupport != null)
+      {
+        if (connectionSupport.ServerInformation != null)
+          header.AppendLine(string.Format(CultureInfo.CurrentCulture, "-- Server version: {0}", connectionSupport.ServerInformation));
+        if (!string.IsNullOrEmpty(connectionSupport.Database))
+          header.AppendLine(string.Format(CultureInfo.CurrentCulture, "-- Database: {0}", connectionSupport.Database));
+        if (withConnectionName && !string.IsNullOrEmpty(connectionSupport.Name))
+          header.AppendLine(string.Format(CultureInfo.CurrentCulture, "-- Connection: {0}", connectionSupport.Name));
+      }
+      header.AppendLine("--");
+      return header.ToString();
+    }
+  }
+}
