@@ -18,5 +18,8 @@ namespace Devart.Shell
     {
       get { return this.operation; }
     }
+
+    /// <summary>A value that the operation hands on with the event (for example, its results).</summary>
+    public object Parameter { get; set; }
   }
 }

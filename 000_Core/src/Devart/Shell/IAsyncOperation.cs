@@ -10,6 +10,12 @@ namespace Devart.Shell
 
     bool IsDone { get; }
 
+    /// <summary>Whether Cancel was called since the last start.</summary>
+    bool CancelRequested { get; }
+
+    /// <summary>Whether the last run ended by its work finishing (neither failed nor canceled).</summary>
+    bool HasCompleted { get; }
+
     void Cancel();
   }
 }

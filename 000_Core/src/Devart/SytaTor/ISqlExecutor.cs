@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using Devart.Shell;
 
 namespace Devart.SytaTor
@@ -9,27 +10,34 @@ namespace Devart.SytaTor
   /// </summary>
   public interface ISqlExecutor : IAsyncSqlOperation, IAsyncOperation
   {
-    IDataConnectionSupport ConnectionSupport { get; set; }
-
-    IErrorProvider ErrorProvider { get; set; }
-
-    string Moniker { get; set; }
-
-    bool NavigateToError { get; set; }
-
     int PageLength { get; set; }
 
     int PageOffset { get; set; }
 
     string Database { get; set; }
 
-    bool CancelRequested { get; }
+    IDataParameterCollection Parameters { get; }
+
+    /// <summary>Whether the run first checks the statements' parameters (and asks for their values).</summary>
+    bool ParameterCheck { get; set; }
+
+    void Start(bool inCurrentThread);
 
     event EventHandler<AsyncOperationEventArgs> Done;
+
+    event EventHandler<AsyncExceptionEventArgs> Failed;
+
+    event EventHandler<AsyncOperationEventArgs> Canceled;
 
     event EventHandler BeforeShowData;
 
     event EventHandler<ShowDataEventArgs> ShowData;
+
+    event EventHandler<SchemaTableAcquiredEventArgs> SchemaTableAcquired;
+
+    event EventHandler DatabaseListChanged;
+
+    event EventHandler DatabaseChanged;
 
     event EventHandler<StatementExecutingEventArgs> StatementExecuting;
 

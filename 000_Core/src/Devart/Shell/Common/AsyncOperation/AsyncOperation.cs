@@ -17,7 +17,13 @@ namespace Devart.Shell.Common.AsyncOperation
     private volatile bool cancelRequested;
     private volatile bool isDone = true;
     private volatile bool isRunning;
-    private string name;
+    private volatile bool hasCompleted;
+    /// <summary>The name set through Name; null while none is set.</summary>
+    protected string name;
+    /// <summary>Whether the work runs through Invoke, in the main thread (events are raised there directly).</summary>
+    protected bool inMainThread;
+    /// <summary>Whether the work runs in the thread that started it (Start(true) or Invoke).</summary>
+    protected bool inCurrentThread;
 
     protected AsyncOperation()
       : this(null, true)
@@ -79,6 +85,12 @@ namespace Devart.Shell.Common.AsyncOperation
       get { return this.isRunning; }
     }
 
+    /// <summary>Whether the last run ended by its work finishing (neither failed nor canceled).</summary>
+    public bool HasCompleted
+    {
+      get { return this.hasCompleted; }
+    }
+
     #endregion
 
     #region Operations
@@ -101,6 +113,8 @@ namespace Devart.Shell.Common.AsyncOperation
       if (startArgs.Cancel)
         return;
       this.cancelRequested = false;
+      this.hasCompleted = false;
+      this.inCurrentThread = inCurrentThread;
       this.isDone = false;
       this.isRunning = true;
       this.finished.Reset();
@@ -113,6 +127,20 @@ namespace Devart.Shell.Common.AsyncOperation
       thread.IsBackground = this.isBackground;
       thread.Name = this.Name;
       thread.Start();
+    }
+
+    /// <summary>Runs the work synchronously in the calling (main) thread; Invoke returns when it is over.</summary>
+    public void Invoke()
+    {
+      this.inMainThread = true;
+      try
+      {
+        this.Start(true);
+      }
+      finally
+      {
+        this.inMainThread = false;
+      }
     }
 
     /// <summary>Asks the running work to stop.</summary>
@@ -131,6 +159,35 @@ namespace Devart.Shell.Common.AsyncOperation
     }
 
     #endregion
+
+    /// <summary>Called by the work when it stops on a cancel that it met itself: the run ends as canceled.</summary>
+    protected void AcknowledgeCancel()
+    {
+      this.cancelRequested = true;
+    }
+
+    /// <summary>Calls <paramref name="method"/> (if any) on the thread of Target and waits for its result.</summary>
+    protected object ExecuteInMainThread(Delegate method, object[] args)
+    {
+      if (method == null)
+        return null;
+      ISynchronizeInvoke target = this.Target;
+      if (target != null && target.InvokeRequired)
+        return target.Invoke(method, args);
+      return method.DynamicInvoke(args);
+    }
+
+    /// <summary>Calls <paramref name="method"/> (if any) on the thread of Target without waiting; null when it ran at once.</summary>
+    protected IAsyncResult FireAsync(Delegate method, params object[] args)
+    {
+      if (method == null)
+        return null;
+      ISynchronizeInvoke target = this.Target;
+      if (target != null && target.InvokeRequired)
+        return target.BeginInvoke(method, args);
+      method.DynamicInvoke(args);
+      return null;
+    }
 
     #region Overridables
 
@@ -197,7 +254,10 @@ namespace Devart.Shell.Common.AsyncOperation
           else if (this.cancelRequested || failure != null)
             this.OnCanceled(new AsyncOperationEventArgs(this));
           else
+          {
+            this.hasCompleted = true;
             this.OnDone(new AsyncOperationEventArgs(this));
+          }
         }
         finally
         {
