@@ -199,7 +199,7 @@ namespace Devart.SytaTor
 		{
 			// Equal values keep the default style. Greater is shown in red, lesser in green, and
 			// both in bold.
-			if (profilerDifference != ProfilerDifference.Equal)
+			if (profilerDifference != ProfilerDifference.Nonsignificant)
 			{
 				appearance.Font = VisualStyleConstants.FontUIBold;
 				if (profilerDifference == ProfilerDifference.Greater)

@@ -1,4 +1,5 @@
 using System;
+using TextSpan = Devart.Shell.TextSpan;
 using System.ComponentModel;
 using System.Collections;
 using System.Collections.Generic;
@@ -1074,7 +1075,7 @@ namespace Devart.SytaTor
           // The user is asked at most once per executor. After that the stored multiTablesMode is
           // reused for every later statement. With a shared connection the mode is forced to Fill,
           // because a page reader cannot hold it.
-          if (multiTablesMode == MultiTablesMode.None)
+          if (multiTablesMode == MultiTablesMode.Ask)
           {
             if (useSameConnection)
               multiTablesMode = MultiTablesMode.Fill;

@@ -1,4 +1,5 @@
 using System;
+using TextSpan = Devart.Shell.TextSpan;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;

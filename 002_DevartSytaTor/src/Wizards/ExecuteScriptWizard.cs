@@ -224,9 +224,9 @@ namespace Devart.SytaTor.Wizards
 		protected override UISequenceSteps GetUISequenceStep(string pageId)
 		{
 			if ("PageExecuteScriptFile" == pageId)
-				return UISequenceSteps.objProperties;
+				return UISequenceSteps.Execute;
 			if ("PageProgress" == pageId)
-				return UISequenceSteps.update;
+				return UISequenceSteps.Update;
 			return base.GetUISequenceStep(pageId);
 		}
 		#endregion

@@ -32,5 +32,17 @@ namespace Devart.Shell
     public int NewEndIndex { get; private set; }
 
     public TextChangedReason Reason { get; private set; }
+
+    /// <summary>The range that the change replaced (X is the position in the line, Y the line).</summary>
+    public TextSpan OldSpan
+    {
+      get { return new TextSpan(this.StartIndex, this.StartLine, this.OldEndIndex, this.OldEndLine); }
+    }
+
+    /// <summary>The range of the new text (X is the position in the line, Y the line).</summary>
+    public TextSpan NewSpan
+    {
+      get { return new TextSpan(this.StartIndex, this.StartLine, this.NewEndIndex, this.NewEndLine); }
+    }
   }
 }

@@ -6,6 +6,12 @@ namespace Devart.Shell
     Undefined = 0,
     Finish,
     Canceled,
-    Failed
+    Failed,
+
+    /// <summary>Flag added to the state when the execution that the wizard started failed.</summary>
+    ExecutionFailed = 4,
+
+    /// <summary>Flag added to the state when the execution that the wizard started was canceled.</summary>
+    ExecutionCanceled = 8
   }
 }

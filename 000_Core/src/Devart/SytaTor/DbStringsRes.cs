@@ -185,6 +185,11 @@ namespace Devart.SytaTor
       get { return "Duplicate"; }
     }
 
+    public static string FinishPage_Description
+    {
+      get { return "FinishPage_Description"; }
+    }
+
     public static string FinishPage_MessageErrorsOccured
     {
       get { return "FinishPage_MessageErrorsOccured"; }

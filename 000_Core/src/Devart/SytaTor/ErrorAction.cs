@@ -10,6 +10,12 @@ namespace Devart.SytaTor
     Ignore,
     Continue,
     IgnoreAll,
-    Cancel
+    Cancel,
+
+    /// <summary>Go on past this error and every later one without asking again.</summary>
+    Always,
+
+    /// <summary>Stop the operation as failed.</summary>
+    Fail
   }
 }

@@ -80,6 +80,31 @@ namespace Devart.SytaTor
       get { return "DbSecurityManager_btnDelete_Text"; }
     }
 
+    public static string ExecuteScriptConnectionPage_chkCreateIfExists_Text
+    {
+      get { return "ExecuteScriptConnectionPage_chkCreateIfExists_Text"; }
+    }
+
+    public static string ExecuteScriptConnectionPage_gbArchiveInfo_Text
+    {
+      get { return "ExecuteScriptConnectionPage_gbArchiveInfo_Text"; }
+    }
+
+    public static string ExecuteScriptConnectionPage_lbArchiveComment_Text
+    {
+      get { return "ExecuteScriptConnectionPage_lbArchiveComment_Text"; }
+    }
+
+    public static string ExecuteScriptConnectionPage_lbFileEncoding_Text
+    {
+      get { return "ExecuteScriptConnectionPage_lbFileEncoding_Text"; }
+    }
+
+    public static string ExecuteScriptConnectionPage_lbSqlFilename_Text
+    {
+      get { return "ExecuteScriptConnectionPage_lbSqlFilename_Text"; }
+    }
+
     public static string LoadProjectControl_btTemplate_Text
     {
       get { return "LoadProjectControl_btTemplate_Text"; }
@@ -313,6 +338,51 @@ namespace Devart.SytaTor
     public static string SelectConnectionForm_this_Text
     {
       get { return "SelectConnectionForm_this_Text"; }
+    }
+
+    public static string SqlHistoryForm_btAppend_Text
+    {
+      get { return "SqlHistoryForm_btAppend_Text"; }
+    }
+
+    public static string SqlHistoryForm_btCancel_Text
+    {
+      get { return "SqlHistoryForm_btCancel_Text"; }
+    }
+
+    public static string SqlHistoryForm_btEdit_Text
+    {
+      get { return "SqlHistoryForm_btEdit_Text"; }
+    }
+
+    public static string SqlHistoryForm_btHelp_Text
+    {
+      get { return "SqlHistoryForm_btHelp_Text"; }
+    }
+
+    public static string SqlHistoryForm_miClear_Caption
+    {
+      get { return "SqlHistoryForm_miClear_Caption"; }
+    }
+
+    public static string SqlHistoryForm_miCopy_Caption
+    {
+      get { return "SqlHistoryForm_miCopy_Caption"; }
+    }
+
+    public static string SqlHistoryForm_miDelete_Caption
+    {
+      get { return "SqlHistoryForm_miDelete_Caption"; }
+    }
+
+    public static string SqlHistoryForm_miEdit_Caption
+    {
+      get { return "SqlHistoryForm_miEdit_Caption"; }
+    }
+
+    public static string SqlHistoryForm_this_Text
+    {
+      get { return "SqlHistoryForm_this_Text"; }
     }
 
     public static string SqlProfilerControl_btClearHistory_Hint

@@ -12,6 +12,12 @@ namespace Devart.SytaTor
     OtherSchema,
     SchemaOnly,
     SchemaAndData,
-    Old
+    Old,
+
+    /// <summary>The objects of the whole server.</summary>
+    Server,
+
+    /// <summary>The objects grouped by their kind.</summary>
+    Group
   }
 }

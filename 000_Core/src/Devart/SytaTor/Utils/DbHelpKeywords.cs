@@ -6,9 +6,34 @@ namespace Devart.SytaTor.Utils
   /// </summary>
   public static class DbHelpKeywords
   {
+    public static string ExecuteScriptFilePage
+    {
+      get { return "ExecuteScriptFilePage"; }
+    }
+
+    public static string OptionsGenerateDdlObjects
+    {
+      get { return "OptionsGenerateDdlObjects"; }
+    }
+
+    public static string OptionsProfiler
+    {
+      get { return "OptionsProfiler"; }
+    }
+
+    public static string SelectConnectionAndConnect
+    {
+      get { return "SelectConnectionAndConnect"; }
+    }
+
     public static string SqlHistory
     {
       get { return "SqlHistory"; }
+    }
+
+    public static string SqlProfiler
+    {
+      get { return "SqlProfiler"; }
     }
 
     /// <summary>The help topics of grid columns.</summary>

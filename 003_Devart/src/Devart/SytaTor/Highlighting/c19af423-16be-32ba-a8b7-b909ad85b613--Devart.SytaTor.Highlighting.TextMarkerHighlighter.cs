@@ -1,4 +1,5 @@
 using System;
+using TextSpan = Devart.Shell.TextSpan;
 using System.Drawing;
 using System.Windows.Forms;
 using Devart.Common;
