@@ -38,26 +38,6 @@ namespace Devart.Shell.Wizards
     {
     }
 
-    /// <summary>The wizard's window while it is shown, else null.</summary>
-    protected IWin32Window Window
-    {
-      get { return form; }
-    }
-
-    /// <summary>Whether the user changed the wizard's input (an abort then asks first).</summary>
-    public bool Modified { get; private set; }
-
-    protected void SetModified()
-    {
-      Modified = true;
-    }
-
-    /// <summary>Whether the wizard's run began.</summary>
-    public bool ExecutionStarted
-    {
-      get { return executing || executed; }
-    }
-
     /// <summary>Closes the wizard's window; false when the window refused to close.</summary>
     public bool Close()
     {
