@@ -30,7 +30,7 @@ namespace Crownwood.DotNetMagic.Controls
       get
       {
         if (Parent != null)
-          return new NodeCollection(Parent.Nodes);
+          return Parent.Nodes;
         if (TreeView != null)
           return new NodeCollection(TreeView.Nodes);
         return new NodeCollection(new TreeNode().Nodes);
@@ -66,5 +66,121 @@ namespace Crownwood.DotNetMagic.Controls
       }
       set { base.ForeColor = value; }
     }
-  }
+  
+    private CheckState checkState;
+
+    /// <summary>The node's children, read as Node.</summary>
+    public new NodeCollection Nodes
+    {
+      get { return new NodeCollection(base.Nodes, this); }
+    }
+
+    /// <summary>The node's check box state; Checked and Unchecked are the native check box's.</summary>
+    public CheckState CheckState
+    {
+      get { return checkState == CheckState.Mixed ? CheckState.Mixed : (Checked ? CheckState.Checked : CheckState.Unchecked); }
+      set
+      {
+        checkState = value;
+        bool check = value == CheckState.Checked;
+        if (Checked != check)
+          Checked = check;
+        else
+          TreeControl?.InvalidateNodeDrawing();
+      }
+    }
+
+    /// <summary>How the node shows its check box (Inherit: as its tree).</summary>
+    public NodeCheckStates CheckStates { get; set; } = NodeCheckStates.Inherit;
+
+    /// <summary>Whether the node is shown; a hidden node is skipped by the displayed-node walk and not drawn.</summary>
+    public bool Visible { get; set; } = true;
+
+    /// <summary>The next node shown below this one, or null.</summary>
+    public Node NextDisplayedNode
+    {
+      get
+      {
+        TreeNode n = NextVisibleNode;
+        while (n != null && !(n is Node node && node.Visible))
+          n = n.NextVisibleNode;
+        return n as Node;
+      }
+    }
+
+    /// <summary>The node shown above this one, or null.</summary>
+    public Node PreviousDisplayedNode
+    {
+      get
+      {
+        TreeNode n = PrevVisibleNode;
+        while (n != null && !(n is Node node && node.Visible))
+          n = n.PrevVisibleNode;
+        return n as Node;
+      }
+    }
+
+    /// <summary>The view controller that draws the node: its tree's.</summary>
+    public DefaultNodeVC VC
+    {
+      get { return TreeControl?.ViewController; }
+    }
+
+    public Image Image { get; set; }
+
+    public Image SelectedImage { get; set; }
+
+    /// <summary>Gives the node's tool tip text when the mouse rests on it (null: none).</summary>
+    public System.Func<string> TooltipProvider { get; set; }
+
+    public void ResetBackColor()
+    {
+      BackColor = Color.Empty;
+    }
+
+    public void ResetForeColor()
+    {
+      ForeColor = Color.Empty;
+    }
+
+    /// <summary>The node this node is a child of, or null for a root node.</summary>
+    public new Node Parent
+    {
+      get { return base.Parent as Node; }
+    }
+
+    /// <summary>The next node of the same level, or null.</summary>
+    public new Node NextNode
+    {
+      get { return base.NextNode as Node; }
+    }
+
+    /// <summary>Whether the node is among its tree's selected nodes.</summary>
+    public new bool IsSelected
+    {
+      get
+      {
+        TreeControl tc = TreeControl;
+        return tc != null ? tc.IsNodeSelected(this) : base.IsSelected;
+      }
+    }
+
+    /// <summary>Selects this node alone.</summary>
+    public void Select()
+    {
+      TreeControl tc = TreeControl;
+      if (tc != null)
+        tc.SelectNode(this, false, false);
+    }
+
+    /// <summary>Takes the node out of its tree and drops what it holds.</summary>
+    public void Dispose()
+    {
+      if (TreeView != null || Parent != null)
+        Remove();
+      Tag = null;
+      Image = null;
+      SelectedImage = null;
+    }
+}
 }

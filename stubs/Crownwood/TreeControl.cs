@@ -1,6 +1,7 @@
 // Stand-in for Crownwood.DotNetMagic.Controls.TreeControl (Crownwood DotNetMagic): a WinForms TreeView
 // whose node text is drawn and measured by a node view controller (ViewController, a DefaultNodeVC),
 // and which tracks the hot, drag-over, focused and label-edited nodes.
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -12,6 +13,11 @@ namespace Crownwood.DotNetMagic.Controls
     private Node hotNode;
     private Node dragOverNode;
     private Node labelEditNode;
+
+    private readonly List<Node> selectedNodes = new List<Node>();
+    private readonly ToolTip nodeToolTip = new ToolTip();
+    private bool selectingInternally;
+    private CheckStates checkStates;
 
     public TreeControl()
     {
@@ -80,10 +86,214 @@ namespace Crownwood.DotNetMagic.Controls
       get { return dragOverNode; }
     }
 
-    /// <summary>The node that has the focus (the selected node).</summary>
+    /// <summary>The node that has the focus (the selected node); setting it selects that node alone.</summary>
     public Node FocusNode
     {
       get { return SelectedNode as Node; }
+      set
+      {
+        if (value != null)
+          SelectNode(value, false, false);
+        else
+        {
+          ClearSelection();
+          selectingInternally = true;
+          try { SelectedNode = null; }
+          finally { selectingInternally = false; }
+        }
+      }
+    }
+
+    /// <summary>The node that has the focus, read as Node.</summary>
+    public new Node SelectedNode
+    {
+      get { return base.SelectedNode as Node; }
+      set { base.SelectedNode = value; }
+    }
+
+    /// <summary>The node at a point in client coordinates, or null.</summary>
+    public new Node GetNodeAt(Point pt)
+    {
+      return base.GetNodeAt(pt) as Node;
+    }
+
+    /// <summary>The tree's root nodes, read as Node.</summary>
+    public new NodeCollection Nodes
+    {
+      get { return new NodeCollection(base.Nodes, null); }
+    }
+
+    /// <summary>Whether one node or several can be selected (Ctrl+click adds a node, Shift+click a range).</summary>
+    public SelectMode SelectMode { get; set; } = SelectMode.Single;
+
+    /// <summary>The selected nodes, in the order they were selected.</summary>
+    public SelectedNodeCollection SelectedNodes
+    {
+      get
+      {
+        selectedNodes.RemoveAll(n => n.TreeView != this);
+        return new SelectedNodeCollection(new List<Node>(selectedNodes));
+      }
+    }
+
+    /// <summary>How the nodes show check boxes; any but None turns the tree's check boxes on.</summary>
+    public CheckStates CheckStates
+    {
+      get { return checkStates; }
+      set
+      {
+        checkStates = value;
+        CheckBoxes = value != CheckStates.None;
+      }
+    }
+
+    /// <summary>Whether a click on a selected node starts editing its label.</summary>
+    public bool AutoEdit
+    {
+      get { return LabelEdit; }
+      set { LabelEdit = value; }
+    }
+
+    /// <summary>Whether the user may expand and collapse nodes (by mouse or keyboard).</summary>
+    public bool CanUserExpandCollapse { get; set; } = true;
+
+    /// <summary>What a double click on a node does to its expansion.</summary>
+    public ClickExpandAction DoubleClickExpand { get; set; } = ClickExpandAction.Toggle;
+
+    /// <summary>The background of a selected node.</summary>
+    public Color SelectedBackColor { get; set; } = SystemColors.Highlight;
+
+    /// <summary>Lines scrolled by one notch of the mouse wheel.</summary>
+    public int MouseWheelUnits { get; set; } = 3;
+
+    /// <summary>Whether a collapsed node expands while a drag rests over it.</summary>
+    public bool ExpandOnDragHover { get; set; }
+
+    /// <summary>Whether EnsureDisplayed leaves the horizontal scroll position as it is.</summary>
+    public bool IgnoreEnsureDisplayedH { get; set; }
+
+    public bool IsNodeSelected(Node node)
+    {
+      return selectedNodes.Contains(node);
+    }
+
+    /// <summary>Selects a node, alone or added to the selection, and scrolls it into view when asked.</summary>
+    public void SelectNode(Node node, bool ensureDisplayed, bool addToSelection)
+    {
+      if (node == null)
+        return;
+      if (!addToSelection || SelectMode != SelectMode.Multiple)
+        ClearSelection(node);
+      if (!selectedNodes.Contains(node))
+        selectedNodes.Add(node);
+      selectingInternally = true;
+      try { SelectedNode = node; }
+      finally { selectingInternally = false; }
+      if (ensureDisplayed)
+        EnsureDisplayed(node);
+      InvalidateNodeDrawing();
+      OnAfterSelect(node);
+      AfterSelect?.Invoke(this, new NodeEventArgs(node));
+      OnAfterSelectionChanged();
+    }
+
+    /// <summary>Takes every node out of the selection.</summary>
+    public void DeselectAll()
+    {
+      if (selectedNodes.Count == 0)
+        return;
+      ClearSelection();
+      OnAfterSelectionChanged();
+    }
+
+    /// <summary>Takes every node out of the selection without telling of the change as a whole.</summary>
+    public void ClearSelection()
+    {
+      ClearSelection(null);
+    }
+
+    private void ClearSelection(Node keep)
+    {
+      foreach (Node n in selectedNodes.ToArray())
+      {
+        if (n == keep)
+          continue;
+        selectedNodes.Remove(n);
+        OnAfterDeselect(n);
+      }
+      InvalidateNodeDrawing();
+    }
+
+    /// <summary>The node shown at a height in client coordinates, or null.</summary>
+    public Node GetNodeAt(int y)
+    {
+      for (Node n = GetFirstNode(); n != null; n = n.NextDisplayedNode)
+        if (n.Bounds.Top <= y && y < n.Bounds.Bottom)
+          return n;
+      return null;
+    }
+
+    /// <summary>The first node shown, or null.</summary>
+    public Node GetFirstNode()
+    {
+      foreach (Node n in Nodes)
+        if (n.Visible)
+          return n;
+      return null;
+    }
+
+    public Node GetEditingNode()
+    {
+      return LabelEditNode;
+    }
+
+    /// <summary>Ends the label edit under way, keeping or dropping the new text.</summary>
+    public void StopLabelEdit(bool cancel)
+    {
+      if (labelEditNode != null)
+        labelEditNode.EndEdit(cancel);
+    }
+
+    public Point NodePointToClient(Point pt)
+    {
+      return pt;
+    }
+
+    public Rectangle GetDisplayBounds()
+    {
+      return ClientRectangle;
+    }
+
+    /// <summary>Scrolls the node into view, its parents expanded.</summary>
+    public void EnsureDisplayed(Node node)
+    {
+      node?.EnsureVisible();
+    }
+
+    /// <summary>Scrolls so that the node is the first one shown.</summary>
+    public void SetTopNode(Node node, bool ensureDisplayed, bool select)
+    {
+      if (node == null)
+        return;
+      TopNode = node;
+      if (select)
+        SelectNode(node, ensureDisplayed, false);
+    }
+
+    /// <summary>Hides the tool tip of a node, if one is shown.</summary>
+    public void HideToolTip(bool immediately)
+    {
+      nodeToolTip.Hide(this);
+    }
+
+    protected override void OnNodeMouseHover(TreeNodeMouseHoverEventArgs e)
+    {
+      base.OnNodeMouseHover(e);
+      string text = (e.Node as Node)?.TooltipProvider?.Invoke();
+      if (!string.IsNullOrEmpty(text))
+        nodeToolTip.Show(text, this, e.Node.Bounds.Left, e.Node.Bounds.Bottom + 2);
+      else
+        nodeToolTip.Hide(this);
     }
 
     /// <summary>The node whose label is being edited, or null.</summary>
@@ -110,7 +320,7 @@ namespace Crownwood.DotNetMagic.Controls
       if (!IsHandleCreated)
         return;
       using (Graphics g = CreateGraphics())
-        Calculate(Nodes, g);
+        Calculate(base.Nodes, g);
     }
 
     private void Calculate(TreeNodeCollection nodes, Graphics g)
@@ -138,6 +348,108 @@ namespace Crownwood.DotNetMagic.Controls
     {
     }
 
+    /// <summary>Called after a node loses the selection, with the node.</summary>
+    public virtual void OnAfterDeselect(Node node)
+    {
+    }
+
+    /// <summary>Called after the selection changed.</summary>
+    public virtual void OnAfterSelectionChanged()
+    {
+    }
+
+    /// <summary>Called before a node expands; false keeps it collapsed.</summary>
+    public virtual bool OnBeforeExpand(Node node)
+    {
+      return true;
+    }
+
+    /// <summary>Called when a drag of a node starts; a handler of NodeDrag or an override may cancel it.</summary>
+    protected virtual void StartDrag(StartDragEventArgs args)
+    {
+      NodeDrag?.Invoke(this, args);
+      if (!args.Cancel && args.Object != null)
+        DoDragDrop(args.Object, DragDropEffects.All);
+    }
+
+    public new event NodeEventHandler AfterSelect;
+
+    public new event NodeEventHandler AfterCheck;
+
+    public new event NodeEventHandler AfterExpand;
+
+    public new event NodeEventHandler AfterCollapse;
+
+    public new event CancelNodeEventHandler BeforeSelect;
+
+    public new event CancelNodeEventHandler BeforeCheck;
+
+    public new event CancelNodeEventHandler BeforeExpand;
+
+    public new event CancelNodeEventHandler BeforeCollapse;
+
+    public new event LabelEditEventHandler BeforeLabelEdit;
+
+    public new event LabelEditEventHandler AfterLabelEdit;
+
+    /// <summary>Raised when a drag of a node starts.</summary>
+    public event StartDragEventHandler NodeDrag;
+
+    protected override void OnItemDrag(ItemDragEventArgs e)
+    {
+      base.OnItemDrag(e);
+      StartDrag(new StartDragEventArgs(e.Item));
+    }
+
+    protected override void OnBeforeSelect(TreeViewCancelEventArgs e)
+    {
+      base.OnBeforeSelect(e);
+      e.Cancel = e.Cancel || RaiseCancel(BeforeSelect, e.Node);
+    }
+
+    protected override void OnBeforeCheck(TreeViewCancelEventArgs e)
+    {
+      base.OnBeforeCheck(e);
+      e.Cancel = e.Cancel || RaiseCancel(BeforeCheck, e.Node);
+    }
+
+    protected override void OnBeforeExpand(TreeViewCancelEventArgs e)
+    {
+      base.OnBeforeExpand(e);
+      if (!CanUserExpandCollapse && e.Action != TreeViewAction.Unknown && e.Action != TreeViewAction.Expand)
+        e.Cancel = true;
+      e.Cancel = e.Cancel || !OnBeforeExpand(e.Node as Node) || RaiseCancel(BeforeExpand, e.Node);
+    }
+
+    protected override void OnBeforeCollapse(TreeViewCancelEventArgs e)
+    {
+      base.OnBeforeCollapse(e);
+      if (!CanUserExpandCollapse && e.Action != TreeViewAction.Unknown && e.Action != TreeViewAction.Collapse)
+        e.Cancel = true;
+      e.Cancel = e.Cancel || RaiseCancel(BeforeCollapse, e.Node);
+    }
+
+    protected override void OnAfterExpand(TreeViewEventArgs e)
+    {
+      base.OnAfterExpand(e);
+      AfterExpand?.Invoke(this, new NodeEventArgs(e.Node as Node));
+    }
+
+    protected override void OnAfterCollapse(TreeViewEventArgs e)
+    {
+      base.OnAfterCollapse(e);
+      AfterCollapse?.Invoke(this, new NodeEventArgs(e.Node as Node));
+    }
+
+    private bool RaiseCancel(CancelNodeEventHandler handler, TreeNode node)
+    {
+      if (handler == null)
+        return false;
+      CancelNodeEventArgs args = new CancelNodeEventArgs(node as Node);
+      handler(this, args);
+      return args.Cancel;
+    }
+
     /// <summary>Called after a node's check box changes, with the node.</summary>
     public virtual void OnAfterCheck(Node node)
     {
@@ -155,14 +467,35 @@ namespace Crownwood.DotNetMagic.Controls
 
     protected override void OnAfterSelect(TreeViewEventArgs e)
     {
+      if (!selectingInternally && e.Node is Node clicked)
+      {
+        if (SelectMode == SelectMode.Multiple && (ModifierKeys & Keys.Control) != 0)
+        {
+          if (!selectedNodes.Contains(clicked))
+            selectedNodes.Add(clicked);
+        }
+        else
+          ClearSelection(clicked);
+        if (!selectedNodes.Contains(clicked))
+          selectedNodes.Add(clicked);
+        InvalidateNodeDrawing();
+      }
+      else if (selectingInternally)
+      {
+        base.OnAfterSelect(e);
+        return;
+      }
       base.OnAfterSelect(e);
       OnAfterSelect(e.Node as Node);
+      AfterSelect?.Invoke(this, new NodeEventArgs(e.Node as Node));
+      OnAfterSelectionChanged();
     }
 
     protected override void OnAfterCheck(TreeViewEventArgs e)
     {
       base.OnAfterCheck(e);
       OnAfterCheck(e.Node as Node);
+      AfterCheck?.Invoke(this, new NodeEventArgs(e.Node as Node));
     }
 
     protected override void WndProc(ref Message m)
@@ -221,6 +554,8 @@ namespace Crownwood.DotNetMagic.Controls
     {
       base.OnDragOver(e);
       Node node = GetNodeAt(PointToClient(new Point(e.X, e.Y))) as Node;
+      if (ExpandOnDragHover && node != null && !node.IsExpanded && node.GetNodeCount(false) > 0)
+        node.Expand();
       if (dragOverNode != node)
       {
         dragOverNode = node;
@@ -245,6 +580,12 @@ namespace Crownwood.DotNetMagic.Controls
     protected override void OnBeforeLabelEdit(NodeLabelEditEventArgs e)
     {
       base.OnBeforeLabelEdit(e);
+      if (!e.CancelEdit && BeforeLabelEdit != null)
+      {
+        LabelEditEventArgs args = new LabelEditEventArgs { Node = e.Node as Node, Label = e.Label };
+        BeforeLabelEdit(this, args);
+        e.CancelEdit = args.Cancel;
+      }
       if (!e.CancelEdit)
         labelEditNode = e.Node as Node;
     }
@@ -252,6 +593,12 @@ namespace Crownwood.DotNetMagic.Controls
     protected override void OnAfterLabelEdit(NodeLabelEditEventArgs e)
     {
       base.OnAfterLabelEdit(e);
+      if (!e.CancelEdit && AfterLabelEdit != null)
+      {
+        LabelEditEventArgs args = new LabelEditEventArgs { Node = e.Node as Node, Label = e.Label };
+        AfterLabelEdit(this, args);
+        e.CancelEdit = args.Cancel;
+      }
       Node node = e.Node as Node;
       labelEditNode = null;
       if (node != null && !e.CancelEdit && e.Label != null)

@@ -51,5 +51,17 @@ namespace Devart.Shell
     event EventHandler<NodeEventArgs> RefreshStarted;
 
     event EventHandler Refreshed;
+
+    /// <summary>The window the hierarchy is shown in; the window sets it when it adds the hierarchy.</summary>
+    IHierarchyWindow HierarchyWindow { get; set; }
+
+    /// <summary>The loaded descendants of a node, or null when they are not loaded yet.</summary>
+    IList GetChildrenRecursive(INode parentNode);
+
+    /// <summary>Raised when loading nodes in the background fails.</summary>
+    event EventHandler<Devart.SytaTor.HierarchyAsyncErrorEventArgs> AsyncError;
+
+    /// <summary>Raised when a refresh is cancelled.</summary>
+    event EventHandler Canceled;
   }
 }

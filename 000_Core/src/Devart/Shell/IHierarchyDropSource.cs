@@ -1,3 +1,5 @@
+using System.Windows.Forms;
+
 namespace Devart.Shell
 {
   /// <summary>
@@ -5,5 +7,8 @@ namespace Devart.Shell
   /// </summary>
   public interface IHierarchyDropSource
   {
+    bool HasDataObject { get; }
+
+    IDataObject CreateDataObject();
   }
 }

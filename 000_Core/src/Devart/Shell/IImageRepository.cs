@@ -24,6 +24,8 @@ namespace Devart.Shell
 
     int GetImageIndex(int imageId, SkinColors color);
 
+    int GetImageIndex(int imageId, int overlayId, SkinColors color);
+
     Image GetImage(int imageId);
 
     Image GetImage(int imageId, int overlayId);

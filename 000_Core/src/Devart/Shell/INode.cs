@@ -48,6 +48,10 @@ namespace Devart.Shell
     bool IsAlwaysLeaf { get; set; }
 
     bool IsExpanded { get; set; }
+    /// <summary>Whether a filter of the hierarchy window applies to the node's children.</summary>
+    bool AllowFilterChildren { get; }
+    /// <summary>Whether the hierarchy window shows the number of the node's children.</summary>
+    bool AllowCountChildren { get; }
 
     bool ConfirmDeleteNode();
 

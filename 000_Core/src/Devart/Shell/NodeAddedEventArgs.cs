@@ -25,5 +25,21 @@ namespace Devart.Shell
     {
       get { return this.previousNode; }
     }
-  }
+  
+    /// <summary>The added node (Node), under the name the hierarchy control reads.</summary>
+    public INode NewNode
+    {
+      get { return Node; }
+    }
+
+    public INode ParentNode
+    {
+      get { return this.parent; }
+    }
+
+    public INode PreviousSiblingNode
+    {
+      get { return this.previousNode; }
+    }
+}
 }

@@ -129,6 +129,11 @@ namespace Devart.Shell.Utils
       return GetIndex(Key(imageId, -1, color, Size.Empty), () => GetImage(imageId, color));
     }
 
+    public int GetImageIndex(int imageId, int overlayId, SkinColors color)
+    {
+      return GetIndex(Key(imageId, overlayId, color, Size.Empty), () => GetImage(imageId, overlayId, color));
+    }
+
     public Image GetImage(int imageId)
     {
       if (imageId < 0)

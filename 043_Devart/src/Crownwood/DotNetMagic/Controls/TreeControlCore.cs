@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Design;
 using System.Windows.Forms;
 using Crownwood.DotNetMagic.Common;
-using Crownwood.DotNetMagic.Docking;
 using Crownwood.DotNetMagic.Win32;
 using Crownwood.DotNetMagic.Controls;
 

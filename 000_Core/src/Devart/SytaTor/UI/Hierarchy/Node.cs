@@ -112,6 +112,16 @@ namespace Devart.SytaTor.UI.Hierarchy
     }
 
     [Browsable(false)]
+    public virtual bool AllowFilterChildren
+    {
+      get { return false; }
+    }
+
+    public virtual bool AllowCountChildren
+    {
+      get { return false; }
+    }
+
     public virtual bool HasDataObject
     {
       get { return false; }

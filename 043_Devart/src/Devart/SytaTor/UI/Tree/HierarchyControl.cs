@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using Crownwood.DotNetMagic.Controls;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
+using Devart.Shell.Controls;
 using CancelNodeEventArgs = Crownwood.DotNetMagic.Controls.CancelNodeEventArgs;
 using CancelNodeEventHandler = Crownwood.DotNetMagic.Controls.CancelNodeEventHandler;
 using CheckState = System.Windows.Forms.CheckState;
@@ -236,7 +237,7 @@ namespace Devart.SytaTor.UI.Tree
 			get { return allowDefaultAction; }
 			set {
 				allowDefaultAction = value;
-				this.DoubleClickExpand = allowDefaultAction ? ClickExpandAction.ToggleExpansion : ClickExpandAction.None;
+				this.DoubleClickExpand = allowDefaultAction ? ClickExpandAction.Toggle : ClickExpandAction.None;
 			}
 		}
 
@@ -2281,13 +2282,13 @@ namespace Devart.SytaTor.UI.Tree
 			commandTarget = null;
 			IPopupService popupService = (IPopupService)ServiceManager.CommandBars;
 			if (hierarchies.Count == 1) {
-				commandTarget = popupService.GetPopupProvider(hierarchies[0].GetType());
+				commandTarget = popupService.GetPopupProvider(hierarchies[0].GetType()) as ICommandTarget;
 			}
 			else {
 				for (int i = 0; i < nodes.Count; i++) {
 					INode node = nodes[i];
 					if (commandTarget == null) {
-						commandTarget = popupService.GetPopupProvider(node.ParentHierarchy.GetType());
+						commandTarget = popupService.GetPopupProvider(node.ParentHierarchy.GetType()) as ICommandTarget;
 					}
 					else if (popupService.GetPopupProvider(node.ParentHierarchy.GetType()) != commandTarget) {
 						commandTarget = null;

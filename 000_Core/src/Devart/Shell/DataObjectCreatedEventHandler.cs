@@ -1,0 +1,4 @@
+namespace Devart.Shell
+{
+  public delegate void DataObjectCreatedEventHandler(object sender, DataObjectCreatedArgs e);
+}
