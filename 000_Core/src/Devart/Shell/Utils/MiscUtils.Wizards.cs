@@ -2,13 +2,12 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using System.Text;
 
 namespace Devart.Shell.Utils
 {
   /// <summary>
   /// The helpers that the studio's wizards and script generators call: their header images and
-  /// window icons from the assembly's resources, a new project's path, and comment text.
+  /// window icons from the assembly's resources, a new project's path.
   /// </summary>
   public static partial class MiscUtils
   {
@@ -42,15 +41,6 @@ namespace Devart.Shell.Utils
         if (!File.Exists(path) && !(createFolder && Directory.Exists(folder)))
           return path;
       }
-    }
-
-    /// <summary>The text as comment lines: each line begins with the comment start; the text ends with a line break.</summary>
-    public static string CommentString(string text, string commentStart)
-    {
-      StringBuilder result = new StringBuilder();
-      foreach (string line in (text ?? string.Empty).Replace("\r\n", "\n").Split('\n'))
-        result.Append(commentStart).Append(' ').Append(line).AppendLine();
-      return result.ToString();
     }
   }
 }

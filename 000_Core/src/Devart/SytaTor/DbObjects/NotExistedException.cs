@@ -1,13 +1,16 @@
 using System;
+using System.Globalization;
 
 namespace Devart.SytaTor.DbObjects
 {
-  /// <summary>The named database object does not exist on the server.</summary>
+  /// <summary>
+  /// A database object that was asked for by name and is not on the server.
+  /// </summary>
   [Serializable]
   public class NotExistedException : Exception
   {
     public NotExistedException(string objectName)
-      : base(string.Format(System.Globalization.CultureInfo.CurrentCulture, DbErrorsRes.ObjectNotExists, objectName))
+      : base(string.Format(CultureInfo.CurrentCulture, "Object '{0}' does not exist.", objectName))
     {
       ObjectName = objectName;
     }

@@ -3,63 +3,33 @@ using System;
 namespace Devart.SytaTor.DbObjects
 {
   /// <summary>
-  /// The DDL of one script entry is ready: the object (null for an entry of no object, such as a
-  /// USE or delimiter statement), its names, the text, and the exception when it failed.
+  /// The DDL generated for one object, or the exception that stopped it.
   /// </summary>
   public class ObjectDdlGeneratedEventArgs : EventArgs
   {
-    private readonly IDbObject dbObject;
-    private readonly string owner;
-    private readonly string objectType;
-    private readonly string schema;
-    private readonly string name;
-    private readonly string ddl;
-    private readonly Exception exception;
-
     public ObjectDdlGeneratedEventArgs(IDbObject dbObject, string owner, string objectType, string schema, string name, string ddl, Exception exception)
     {
-      this.dbObject = dbObject;
-      this.owner = owner;
-      this.objectType = objectType;
-      this.schema = schema;
-      this.name = name;
-      this.ddl = ddl;
-      this.exception = exception;
+      DbObject = dbObject;
+      Owner = owner;
+      ObjectType = objectType;
+      Schema = schema;
+      Name = name;
+      Ddl = ddl;
+      Exception = exception;
     }
 
-    public IDbObject DbObject
-    {
-      get { return dbObject; }
-    }
+    public IDbObject DbObject { get; private set; }
 
-    public string Owner
-    {
-      get { return owner; }
-    }
+    public string Owner { get; private set; }
 
-    public string ObjectType
-    {
-      get { return objectType; }
-    }
+    public string ObjectType { get; private set; }
 
-    public string Schema
-    {
-      get { return schema; }
-    }
+    public string Schema { get; private set; }
 
-    public string Name
-    {
-      get { return name; }
-    }
+    public string Name { get; private set; }
 
-    public string Ddl
-    {
-      get { return ddl; }
-    }
+    public string Ddl { get; private set; }
 
-    public Exception Exception
-    {
-      get { return exception; }
-    }
+    public Exception Exception { get; private set; }
   }
 }

@@ -7,8 +7,7 @@ using Devart.SytaTor.DbObjects;
 namespace Devart.SytaTor.Utils
 {
   /// <summary>
-  /// Describes the objects it is given (by owner, type, schema and names) through a connection and
-  /// writes their DDL, reporting each entry, the progress and the errors.
+  /// Describes the objects added by AddObjectInfo and generates their DDL (a provider's DdlGenerator).
   /// </summary>
   public interface IDdlGenerator
   {
@@ -42,10 +41,8 @@ namespace Devart.SytaTor.Utils
 
     void Abort();
 
-    /// <summary>Generates the DDL, reporting it entry by entry only.</summary>
     void GenerateDdl();
 
-    /// <summary>Generates the DDL and answers it as a collection; null when aborted.</summary>
     IDdlCollection GetDdlCollection();
   }
 }
