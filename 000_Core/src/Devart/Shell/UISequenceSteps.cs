@@ -18,6 +18,22 @@ namespace Devart.Shell
     Finish = 16,
 
     /// <summary>The sequence stops here: the final step.</summary>
-    Stop = Finish
+    Stop = Finish,
+    /// <summary>A page passed over in the list of steps.</summary>
+    Skip = 32,
+    /// <summary>The page after which the run starts.</summary>
+    Start = 64,
+    /// <summary>The page that shows the run's progress (updated by the running work).</summary>
+    Progress = Update,
+    /// <summary>The last page, shown when the run is over.</summary>
+    Final = Finish,
+    /// <summary>A page of the run's options.</summary>
+    Options = 128,
+    /// <summary>A page of what is imported.</summary>
+    Import = 256,
+    /// <summary>A page of the error handling options.</summary>
+    Errors = 512,
+    /// <summary>A page where the source (a connection, a file) is chosen.</summary>
+    Choose = 1024
   }
 }

@@ -12,6 +12,9 @@ namespace Devart.Shell
     ExecutionFailed = 4,
 
     /// <summary>Flag added to the state when the execution that the wizard started was canceled.</summary>
-    ExecutionCanceled = 8
+    ExecutionCanceled = 8,
+
+    /// <summary>The run finished, with warnings to show.</summary>
+    Warning = 16
   }
 }

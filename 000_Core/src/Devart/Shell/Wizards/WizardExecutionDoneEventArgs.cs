@@ -6,6 +6,7 @@ namespace Devart.Shell.Wizards
   public class WizardExecutionDoneEventArgs : EventArgs
   {
     private readonly bool close;
+    private readonly Exception error;
 
     public WizardExecutionDoneEventArgs()
       : this(false)
@@ -15,6 +16,19 @@ namespace Devart.Shell.Wizards
     public WizardExecutionDoneEventArgs(bool close)
     {
       this.close = close;
+    }
+
+    /// <summary>The run ended with the error (null when it succeeded).</summary>
+    public WizardExecutionDoneEventArgs(Exception error, bool close)
+      : this(close)
+    {
+      this.error = error;
+    }
+
+    /// <summary>The error the run ended with; null when it succeeded.</summary>
+    public Exception Error
+    {
+      get { return error; }
     }
 
     public bool Close

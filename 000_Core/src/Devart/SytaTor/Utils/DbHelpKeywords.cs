@@ -6,6 +6,26 @@ namespace Devart.SytaTor.Utils
   /// </summary>
   public static class DbHelpKeywords
   {
+    public static string DdlObjectPage
+    {
+      get { return "DdlObjectPage"; }
+    }
+
+    public static string DdlOptionsPage
+    {
+      get { return "DdlOptionsPage"; }
+    }
+
+    public static string DdlOptionsProjectWizardPage
+    {
+      get { return "DdlOptionsProjectWizardPage"; }
+    }
+
+    public static string DdlProgressPage
+    {
+      get { return "DdlProgressPage"; }
+    }
+
     public static string ExecuteScriptFilePage
     {
       get { return "ExecuteScriptFilePage"; }
@@ -19,6 +39,36 @@ namespace Devart.SytaTor.Utils
     public static string OptionsProfiler
     {
       get { return "OptionsProfiler"; }
+    }
+
+    public static string ProjectBuildPage
+    {
+      get { return "ProjectBuildPage"; }
+    }
+
+    public static string ProjectImportPage
+    {
+      get { return "ProjectImportPage"; }
+    }
+
+    public static string ProjectNamePage
+    {
+      get { return "ProjectNamePage"; }
+    }
+
+    public static string ProjectObjectsPage
+    {
+      get { return "ProjectObjectsPage"; }
+    }
+
+    public static string ProjectOptionsPage
+    {
+      get { return "ProjectOptionsPage"; }
+    }
+
+    public static string ProjectProgressPage
+    {
+      get { return "ProjectProgressPage"; }
     }
 
     public static string SelectConnectionAndConnect

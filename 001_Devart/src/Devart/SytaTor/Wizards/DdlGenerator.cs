@@ -680,7 +680,7 @@ namespace Devart.SytaTor.Wizards {
 
 			IDbObject dbObject = connectionSupport.FindDatabase(owner, command);
 			if(dbObject != null) {
-				string[] schemaGroups = dbObject.GetSchemaInfoGroups();
+				string[] schemaGroups = dbObject.GetSchemaInfoGroups(options);
 				foreach (string group in schemaGroups) {
 					AddToObjectsInfo(owner, group, null, null);
 				}

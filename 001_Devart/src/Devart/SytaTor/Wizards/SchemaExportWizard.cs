@@ -128,7 +128,7 @@ namespace Devart.SytaTor.Wizards
 			// wherever the dialog defaults to.
 			if (ServiceManager.IsServiceLoaded<IGlobalsService>())
 			{
-				this.customExportFolder2 = RegUtils.GetDocumentDirectoryFromRegistry();
+				this.customExportFolder2 = Devart.Shell.Common.Utils.RegUtils.GetDocumentDirectoryFromRegistry();
 			}
 			this.customExportFolder = GetDirFromRegistry();
 			this.InitializeCustomTemplates();
@@ -182,7 +182,7 @@ namespace Devart.SytaTor.Wizards
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string GetDirFromRegistry()
 		{
-			return RegUtils.GetDirectoryFromRegistry(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "DbExportFolder", true);
+			return Devart.Shell.Common.Utils.RegUtils.GetDirectoryFromRegistry(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "DbExportFolder", true);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -498,7 +498,7 @@ namespace Devart.SytaTor.Wizards
 						}
 						// The folder is stored only after validation passes, so an invalid path
 						// never becomes the default for later runs.
-						RegUtils.SetDirectoryToRegistry(this.ExportFolder, "DbExportFolder");
+						Devart.Shell.Common.Utils.RegUtils.SetDirectoryToRegistry(this.ExportFolder, "DbExportFolder");
 					}
 					catch (ArgumentException exception)
 					{
