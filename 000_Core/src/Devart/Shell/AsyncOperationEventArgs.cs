@@ -14,6 +14,13 @@ namespace Devart.Shell
       this.operation = operation;
     }
 
+    /// <summary>The operation with the value it hands on.</summary>
+    public AsyncOperationEventArgs(IAsyncOperation operation, object parameter)
+      : this(operation)
+    {
+      Parameter = parameter;
+    }
+
     public IAsyncOperation AsyncOperation
     {
       get { return this.operation; }

@@ -79,7 +79,7 @@ namespace App.Highlighting
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override bool IsMarkerVisible(IHighlightTextMarker marker, Rectangle bounds)
         {
-            TextSpan ts = marker.Span;
+            Devart.Shell.TextSpan ts = marker.Span;
             // With word wrap a text line can span several screen rows, so only the line range is
             // tested and columns are ignored.
             if (!wordWrap)

@@ -13,6 +13,10 @@ namespace Devart.Shell.Wizards
   public class FinishPage : WizardPage
   {
     private TextBox tbResult;
+    private Button btOpenLogFile;
+
+    /// <summary>The page's layout: the result text on top, the log file's button below; pages add their own rows.</summary>
+    protected TableLayoutPanel tlPageLayout;
 
     /// <summary>For the designer only.</summary>
     public FinishPage()
@@ -29,6 +33,9 @@ namespace Devart.Shell.Wizards
     private void InitializeComponent()
     {
       tbResult = new TextBox();
+      btOpenLogFile = new Button();
+      tlPageLayout = new TableLayoutPanel();
+      tlPageLayout.SuspendLayout();
       SuspendLayout();
       tbResult.BorderStyle = BorderStyle.None;
       tbResult.Dock = DockStyle.Fill;
@@ -37,12 +44,49 @@ namespace Devart.Shell.Wizards
       tbResult.ScrollBars = ScrollBars.Vertical;
       tbResult.TabStop = false;
       tbResult.Name = "tbResult";
+      btOpenLogFile.AutoSize = true;
+      btOpenLogFile.Name = "btOpenLogFile";
+      btOpenLogFile.Text = "Open log file";
+      btOpenLogFile.Visible = false;
+      btOpenLogFile.Click += OpenLogFile_Click;
+      tlPageLayout.ColumnCount = 2;
+      tlPageLayout.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+      tlPageLayout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
+      tlPageLayout.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
+      tlPageLayout.Controls.Add(tbResult, 0, 0);
+      tlPageLayout.SetColumnSpan(tbResult, 2);
+      tlPageLayout.Controls.Add(btOpenLogFile, 0, 1);
+      tlPageLayout.Dock = DockStyle.Fill;
+      tlPageLayout.Name = "tlPageLayout";
       AutoScaleDimensions = new SizeF(6F, 13F);
-      Controls.Add(tbResult);
+      Controls.Add(tlPageLayout);
       Name = "FinishPage";
       Padding = new Padding(12);
       Size = new Size(513, 314);
+      tlPageLayout.ResumeLayout(false);
+      tlPageLayout.PerformLayout();
       ResumeLayout(false);
+    }
+
+    /// <summary>The log file of the run, which the page's button opens.</summary>
+    public string LogFilePath { get; set; }
+
+    /// <summary>Whether the page shows the button that opens the run's log file.</summary>
+    public bool OpenLogFileButtonEnabled
+    {
+      get { return btOpenLogFile.Visible; }
+      set { btOpenLogFile.Visible = value; }
+    }
+
+    private void OpenLogFile_Click(object sender, EventArgs e)
+    {
+      if (string.IsNullOrEmpty(LogFilePath))
+        return;
+      string path = Environment.ExpandEnvironmentVariables(LogFilePath);
+      if (System.IO.File.Exists(path))
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
+      else
+        ServiceManager.Messages.ShowWarning(this, string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorsRes.FileNotExists, path));
     }
 
     /// <summary>The text shown: the result's description, then its summary.</summary>

@@ -17,6 +17,7 @@ namespace Devart.Shell.Wizards
     private string caption;
     private string description;
     private string helpKeyword;
+    private bool isLoading;
     private bool canContinue = true;
     private bool reloadNextTime = true;
 
@@ -85,7 +86,21 @@ namespace Devart.Shell.Wizards
     {
       bool reload = reloadNextTime;
       reloadNextTime = false;
-      LoadStateInternal(reload);
+      isLoading = true;
+      try
+      {
+        LoadStateInternal(reload);
+      }
+      finally
+      {
+        isLoading = false;
+      }
+    }
+
+    /// <summary>Whether the page is being loaded from the wizard (its controls' change events come from the load, not the user).</summary>
+    protected bool IsLoading
+    {
+      get { return isLoading; }
     }
 
     /// <summary>

@@ -60,7 +60,7 @@ namespace Devart.SytaTor.Wizards
 
       // Setting Checked here raises CheckedChanged; the IsLoading check in the handler keeps that
       // from saving a template.
-      this.chkOpenTemplate.Checked = exportWizard.QuerySaveTemplate();
+      this.chkOpenTemplate.Checked = exportWizard.SaveTemplates;
     }
 
     private void InitializeComponent()
@@ -95,7 +95,7 @@ namespace Devart.SytaTor.Wizards
     {
       if (!IsLoading)
       {
-        this.exportWizard.SaveTemplate(this.chkOpenTemplate.Checked);
+        this.exportWizard.SaveTemplates = this.chkOpenTemplate.Checked;
       }
     }
 
