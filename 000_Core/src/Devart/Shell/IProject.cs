@@ -13,6 +13,12 @@ namespace Devart.Shell
     string ProjectPath { get; }
 
     /// <summary>The project factory that created the project.</summary>
+    /// <summary>Whether the project may not be changed now (it is read-only, or being built or updated).</summary>
+    bool IsLocked { get; }
+
+    /// <summary>The project's build configurations.</summary>
+    Devart.SytaTor.Projects.IProjectConfigurationProvider Configurations { get; }
+
     Guid FactoryId { get; }
 
     bool IsNew { get; }
