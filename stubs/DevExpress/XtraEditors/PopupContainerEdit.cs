@@ -83,7 +83,14 @@ namespace DevExpress.XtraEditors
       if (!popupOpen)
         return;
       PopupContainerForm form = (PopupContainerForm)PopupForm;
-      CloseUpEventArgs args = new CloseUpEventArgs(accept ? form.ResultValue : EditValue, accept);
+      object value = EditValue;
+      if (accept)
+      {
+        QueryResultValueEventArgs query = new QueryResultValueEventArgs(form.ResultValue);
+        Properties.RaiseQueryResultValue(this, query);
+        value = query.Value;
+      }
+      CloseUpEventArgs args = new CloseUpEventArgs(value, accept);
       popupOpen = false;
       form.HidePopupForm();
       if (Properties.PopupControl != null)
@@ -99,7 +106,25 @@ namespace DevExpress.XtraEditors.Repository
 {
   public class RepositoryItemPopupContainerEdit : RepositoryItemPopupBase
   {
+    public RepositoryItemPopupContainerEdit()
+    {
+      ShowPopupCloseButton = true;
+    }
+
     public PopupContainerControl PopupControl { get; set; }
+
+    /// <summary>Whether the popup shows its Close button (true by default).</summary>
+    public bool ShowPopupCloseButton { get; set; }
+
+    /// <summary>Raised when the popup closes with OK: a handler sets the value the editor takes.</summary>
+    public event QueryResultValueEventHandler QueryResultValue;
+
+    internal void RaiseQueryResultValue(object sender, QueryResultValueEventArgs e)
+    {
+      QueryResultValueEventHandler handler = QueryResultValue;
+      if (handler != null)
+        handler(sender, e);
+    }
   }
 }
 
@@ -163,7 +188,7 @@ namespace DevExpress.XtraEditors.Popup
     protected virtual void SetupButtons()
     {
       OkButton.Visible = fShowOkButton;
-      CloseButton.Visible = fCloseButtonStyle != BlobCloseButtonStyle.None;
+      CloseButton.Visible = fCloseButtonStyle != BlobCloseButtonStyle.None && OwnerEdit.Properties.ShowPopupCloseButton;
       buttonPanel.Visible = OkButton.Visible || CloseButton.Visible;
       int right = buttonPanel.ClientSize.Width - 3;
       foreach (SimpleButton button in new[] { CloseButton, OkButton })

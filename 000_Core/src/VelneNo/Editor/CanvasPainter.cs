@@ -48,6 +48,12 @@ namespace VelneNo.Editor
       set { canvas.SetBackColor(value); }
     }
 
+    public Color TextColor
+    {
+      get { return canvas.GetTextColor(); }
+      set { canvas.SetTextColor(value); }
+    }
+
     public int LineHeight
     {
       get { return canvas.GetLineHeight(); }
@@ -128,6 +134,11 @@ namespace VelneNo.Editor
     public void ExcludeClipRect(Rectangle rect)
     {
       canvas.ExcludeClipRect(rect.X, rect.Y, rect.Width, rect.Height);
+    }
+
+    public void TextOut(string text, int length, Rectangle rect, int x, int y, bool opaque, bool clip, int charWidth)
+    {
+      canvas.DrawText(text, length, rect, x, y, opaque, clip, charWidth);
     }
   }
 }

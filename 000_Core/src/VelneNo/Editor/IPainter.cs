@@ -15,6 +15,9 @@ namespace VelneNo.Editor
 
     Color BackColor { get; set; }
 
+    /// <summary>The color text is drawn in (ForeColor sets it too).</summary>
+    Color TextColor { get; set; }
+
     int LineHeight { get; }
 
     int FontWidth { get; }
@@ -42,5 +45,8 @@ namespace VelneNo.Editor
     void FillRectangle(Rectangle rect);
 
     void ExcludeClipRect(Rectangle rect);
+
+    /// <summary>Draws text at (x, y) in TextColor, on BackColor when opaque, cut to rect when clip; length -1 draws it all, charWidth -1 as it measures.</summary>
+    void TextOut(string text, int length, Rectangle rect, int x, int y, bool opaque, bool clip, int charWidth);
   }
 }

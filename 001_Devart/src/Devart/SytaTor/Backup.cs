@@ -1594,11 +1594,11 @@ namespace Devart.SytaTor
 				}
 				if (backupTemplate.Mode == BackupMode.Data)
 				{
-					DdlGenerator.AddObjectInfo(backupTemplate.Database, "Table", null);
+					DdlGenerator.AddObjectInfo(backupTemplate.Database, "Table", null, (ICollection<string>)null);
 				}
 				else
 				{
-					DdlGenerator.AddObjectInfo(backupTemplate.Database, null, null);
+					DdlGenerator.AddObjectInfo(backupTemplate.Database, null, null, (ICollection<string>)null);
 				}
 			}
 			else
@@ -1615,7 +1615,7 @@ namespace Devart.SytaTor
 							dbObjects = null;
 						}
 					}
-					DdlGenerator.AddObjectInfo(backupTemplate.Database, pair.Key, dbObjects);
+					DdlGenerator.AddObjectInfo(backupTemplate.Database, pair.Key, null, dbObjects);
 
 					if (dbObjects != null)
 					{

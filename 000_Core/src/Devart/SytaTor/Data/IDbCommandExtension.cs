@@ -14,5 +14,11 @@ namespace Devart.SytaTor.Data
     void CreateParameters();
 
     IDataReader ExecutePageReader(CommandBehavior behavior, int startRecord, int maxRecords);
+
+    /// <summary>Runs <paramref name="commandText"/> as this command's text; answers the rows affected.</summary>
+    int ExecuteNonQuery(string commandText);
+
+    /// <summary>Runs the query <paramref name="commandText"/>, reading values as the server of <paramref name="serverInformation"/> gives them.</summary>
+    IDataReader ExecuteReader(string commandText, IServerInformation serverInformation);
   }
 }

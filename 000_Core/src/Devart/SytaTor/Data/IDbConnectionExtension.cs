@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using Devart.Common;
+using Devart.SytaTor.Connectivity;
 
 namespace Devart.SytaTor.Data
 {
@@ -8,5 +10,13 @@ namespace Devart.SytaTor.Data
   /// </summary>
   public interface IDbConnectionExtension : IDbConnection
   {
+    /// <summary>Whether the connection, when lost, tries to reconnect by itself.</summary>
+    bool LocalFailover { get; set; }
+
+    event DbConnectionErrorEventHandler Error;
+
+    event StateChangeEventHandler StateChange;
+
+    event ConnectionLostEventHandler ConnectionLost;
   }
 }

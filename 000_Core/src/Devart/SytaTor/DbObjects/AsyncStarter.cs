@@ -11,7 +11,6 @@ namespace Devart.SytaTor.DbObjects
   public class AsyncStarter : AsyncOperation, IDisposable
   {
     private readonly ThreadStart work;
-    private bool failed;
 
     public AsyncStarter(object owner, ThreadStart work)
     {
@@ -19,23 +18,9 @@ namespace Devart.SytaTor.DbObjects
       Name = owner == null ? GetType().Name : owner.GetType().Name + "Worker";
     }
 
-    /// <summary>Blocks until the work is over; true when it ended neither failed nor canceled.</summary>
-    public bool WaitUntilDone()
-    {
-      WaitForCompletion();
-      return !failed && !CancelRequested;
-    }
-
     protected override void DoWork()
     {
-      failed = false;
       work();
-    }
-
-    protected override void OnFailed(AsyncExceptionEventArgs e)
-    {
-      failed = true;
-      base.OnFailed(e);
     }
 
     public void Dispose()

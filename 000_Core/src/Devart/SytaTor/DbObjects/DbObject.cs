@@ -10,7 +10,7 @@ namespace Devart.SytaTor.DbObjects
   /// <summary>
   /// The base of the object model's database objects; a provider's objects give its members.
   /// </summary>
-  public abstract class DbObject : IDbObject
+  public abstract class DbObject : IDbObject, IDependencySortProvider
   {
     public abstract string Name { get; set; }
 

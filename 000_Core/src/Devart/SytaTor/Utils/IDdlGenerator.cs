@@ -27,6 +27,9 @@ namespace Devart.SytaTor.Utils
 
     bool UseDefaultErrorHandler { get; set; }
 
+    /// <summary>Whether objects are read from the server again rather than taken from the cache.</summary>
+    bool ForceRefresh { get; set; }
+
     IOptionGroup Options { get; set; }
 
     void AddObjectInfo(string owner, string objectType, ICollection<IDbObject> dbObjects);

@@ -153,6 +153,11 @@ namespace Devart.SytaTor.Wizards {
 			set { useDefaultErrorHandler = value; }
 		}
 
+		public bool ForceRefresh {
+			get { return describer.ForceRefresh; }
+			set { describer.ForceRefresh = value; }
+		}
+
 		public IOptionGroup Options {
 			get { return options; }
 			set {

@@ -22,11 +22,9 @@ namespace Devart.Shell.Common.AsyncOperation
     protected string name;
     /// <summary>Whether the work runs through Invoke, in the main thread (events are raised there directly).</summary>
     protected bool inMainThread;
+    private volatile bool failed;
     /// <summary>Whether the work runs in the thread that started it (Start(true) or Invoke).</summary>
     protected bool inCurrentThread;
-
-    /// <summary>True while the work runs in the thread that called Start (Start(true)), so events need no marshalling.</summary>
-    protected bool inMainThread;
 
     protected AsyncOperation()
       : this(null, true)
@@ -121,7 +119,7 @@ namespace Devart.Shell.Common.AsyncOperation
       this.isDone = false;
       this.isRunning = true;
       this.finished.Reset();
-      this.inMainThread = inCurrentThread;
+      this.failed = false;
       if (inCurrentThread)
       {
         this.Run();
@@ -160,6 +158,13 @@ namespace Devart.Shell.Common.AsyncOperation
     public void WaitForCompletion()
     {
       this.finished.WaitOne();
+    }
+
+    /// <summary>Blocks until the work is over; true when it ended neither failed nor canceled.</summary>
+    public bool WaitUntilDone()
+    {
+      this.finished.WaitOne();
+      return !this.failed && !this.cancelRequested;
     }
 
     #endregion
@@ -249,6 +254,7 @@ namespace Devart.Shell.Common.AsyncOperation
       {
         failure = ex;
       }
+      this.failed = failure != null && !(failure is OperationCanceledException);
       this.InvokeOnTarget(delegate
       {
         try

@@ -1,8 +1,10 @@
 using System;
+using DevExpress.XtraEditors;
 
 namespace Devart.Windows.Forms.XtraEditors
 {
-  public class DMemoEdit
+  /// <summary>The studio's multi-line text editor.</summary>
+  public class DMemoEdit : MemoEdit
   {
   }
 }

@@ -10,6 +10,9 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using Devart.Windows.Forms;
 using Devart.Windows.Forms.XtraEditors;
+using Devart.Windows.Forms.XtraGrid;
+using Devart.Windows.Forms.XtraGrid.Views.Grid;
+using Devart.Shell.UI.XtraEditors;
 using System.Data;
 
 namespace Devart.SytaTor.Documents.ParametersEditor

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+
+namespace Devart.Shell
+{
+  /// <summary>
+  /// Combines the hash codes of several values into one (for GetHashCode of a class with several fields).
+  /// </summary>
+  public struct HashCodeBuilder
+  {
+    private int hash;
+    private bool started;
+
+    public void Add<T>(T value)
+    {
+      if (!started)
+      {
+        hash = 17;
+        started = true;
+      }
+      unchecked
+      {
+        hash = hash * 31 + (value == null ? 0 : EqualityComparer<T>.Default.GetHashCode(value));
+      }
+    }
+
+    public int ToHashCode()
+    {
+      return started ? hash : 17;
+    }
+  }
+}
