@@ -12,7 +12,7 @@ namespace Devart.Shell
   [Guid("75CC0F03-9656-4F3B-9E7A-BC74B7984BA0")]
   public interface ICommandService : ICommandTarget
   {
-    ICommand AddCommand(string commandName, string commandGroup, string category, string displayText, string toolTipText, int imageId, CommandBehaviour behavior = CommandBehaviour.None);
+    ICommand AddCommand(string commandName, string commandGroup, string category, string displayText, string toolTipText, int imageId, CommandBehaviour behavior);
 
     bool RemoveCommand(ICommand command);
 
