@@ -97,6 +97,12 @@ namespace DevExpress.Utils
 
     public event EventHandler Changed;
 
+    /// <summary>The height of a line in the appearance's font.</summary>
+    public int FontHeight
+    {
+      get { return Font.Height; }
+    }
+
     public AppearanceObject()
     {
     }

@@ -248,6 +248,8 @@ namespace DevExpress.XtraBars
 
     public BarStaticItemSize AutoSize { get; set; }
 
+    public BarItemBorderStyle BorderStyle { get; set; }
+
     internal override BarItemLink CreateLink(BarItemLinkCollection links)
     {
       return new BarStaticItemLink(links, this);

@@ -67,6 +67,9 @@ namespace DevExpress.XtraBars
 
     public int EditHeight { get; set; }
 
+    /// <summary>Whether a click on the item opens its editor.</summary>
+    public bool CanOpenEdit { get; set; } = true;
+
     public bool AutoFillWidth { get; set; }
 
     public DevExpress.XtraEditors.Controls.BorderStyles Border { get; set; }

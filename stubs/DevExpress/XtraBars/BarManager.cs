@@ -29,6 +29,9 @@ namespace DevExpress.XtraBars
 
     public event ItemClickEventHandler ItemClick;
 
+    /// <summary>Whether bars may be docked to the form's edges (false keeps them where they are).</summary>
+    public bool DockingEnabled { get; set; } = true;
+
     public event CreateToolbarEventHandler CreateToolbar;
 
     public event CreateCustomizationFormEventHandler CreateCustomizationForm;

@@ -47,6 +47,12 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>The editor's settings, made on first use by CreateRepositoryItem.</summary>
+    protected override void OnEnter(EventArgs e)
+    {
+      base.OnEnter(e);
+      Properties.RaiseEnter(this, e);
+    }
+
     public RepositoryItem Properties
     {
       get

@@ -287,6 +287,21 @@ namespace DevExpress.XtraEditors
       BorderStyle = BorderStyles.NoBorder;
     }
 
+    /// <summary>The smallest size the splitter leaves the panel.</summary>
+    public int MinSize
+    {
+      get { return MinimumSize.Width; }
+      set
+      {
+        MinimumSize = new Size(value, value);
+        Control owner = Parent;
+        while (owner != null && !(owner is SplitContainerControl))
+          owner = owner.Parent;
+        if (owner != null)
+          ((SplitContainerControl)owner).ApplyMinSizes();
+      }
+    }
+
     public bool ShowCaption { get; set; }
   }
 
@@ -388,6 +403,19 @@ namespace DevExpress.XtraEditors
     }
 
     public event SplitGroupPanelCollapsedEventHandler SplitGroupPanelCollapsed;
+
+    /// <summary>Whether the collapsible panel is collapsed (SetPanelCollapsed).</summary>
+    public bool Collapsed
+    {
+      get { return IsPanelCollapsed; }
+      set { SetPanelCollapsed(value); }
+    }
+
+    internal void ApplyMinSizes()
+    {
+      split.Panel1MinSize = Math.Max(0, panel1.MinSize);
+      split.Panel2MinSize = Math.Max(0, panel2.MinSize);
+    }
 
     public void SetPanelCollapsed(bool collapsed)
     {

@@ -23,6 +23,7 @@ namespace DevExpress.XtraEditors
       inner.Dock = DockStyle.Fill;
       inner.TextChanged += delegate { OnInnerTextChanged(); };
       HookInner(inner);
+      inner.MouseUp += OnInnerMouseUp;
       Controls.Add(inner);
       BackColor = SystemColors.Window;
       Padding = new Padding(1);
@@ -32,6 +33,24 @@ namespace DevExpress.XtraEditors
     protected override Size DefaultSize
     {
       get { return new Size(100, 20); }
+    }
+
+    /// <summary>Whether the editor paints through its faster path (the hosted text box always paints itself).</summary>
+    public bool UseOptimizedRendering { get; set; }
+
+    /// <summary>A right click opens the edit menu (Cut, Copy, Paste, Select All), which BeforeShowMenu handlers may change.</summary>
+    private void OnInnerMouseUp(object sender, MouseEventArgs e)
+    {
+      TextBox box = inner as TextBox;
+      if (e.Button != MouseButtons.Right || box == null)
+        return;
+      DevExpress.Utils.Menu.DXPopupMenu menu = new DevExpress.Utils.Menu.DXPopupMenu();
+      menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Cut", delegate { box.Cut(); }));
+      menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Copy", delegate { box.Copy(); }));
+      menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Paste", delegate { box.Paste(); }));
+      menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Select All", delegate { box.SelectAll(); }));
+      Properties.RaiseBeforeShowMenu(this, new BeforeShowMenuEventArgs(menu, e.Location));
+      menu.ShowPopup(inner, e.Location);
     }
 
     public new RepositoryItemTextEdit Properties

@@ -28,15 +28,61 @@ namespace DevExpress.XtraGrid.Columns
 
     public bool AllowSize { get; set; } = true;
 
-    public bool AllowSort { get; set; } = true;
+    public DefaultBoolean AllowSort { get; set; } = DefaultBoolean.Default;
+
+    public DefaultBoolean AllowGroup { get; set; } = DefaultBoolean.Default;
+
+    public DefaultBoolean AllowMerge { get; set; } = DefaultBoolean.Default;
+
+    public bool AllowIncrementalSearch { get; set; } = true;
+
+    public bool AllowShowHide { get; set; } = true;
+
+    public bool ShowInCustomizationForm { get; set; } = true;
 
     public bool FixedWidth { get; set; }
 
     public bool ShowCaption { get; set; } = true;
   }
 
+  /// <summary>How a column may be filtered.</summary>
+  public class OptionsColumnFilter
+  {
+    public bool AllowFilter { get; set; } = true;
+
+    public bool AllowAutoFilter { get; set; } = true;
+
+    public bool ImmediateUpdateAutoFilter { get; set; } = true;
+  }
+
   public class GridColumn
   {
+    private readonly OptionsColumnFilter optionsFilter = new OptionsColumnFilter();
+
+    public OptionsColumnFilter OptionsFilter
+    {
+      get { return optionsFilter; }
+    }
+
+    /// <summary>The hint of the column's header.</summary>
+    public string ToolTip { get; set; }
+
+    /// <summary>The column's place among the grouping columns; -1 when the view is not grouped by it.</summary>
+    public int GroupIndex { get; set; } = -1;
+
+    /// <summary>Groups the view by this column (after the columns it is grouped by already).</summary>
+    public void Group()
+    {
+      if (GroupIndex >= 0)
+        return;
+      int index = 0;
+      if (View != null)
+        foreach (GridColumn column in View.Columns)
+          if (column.GroupIndex >= index)
+            index = column.GroupIndex + 1;
+      GroupIndex = index;
+    }
+
     private readonly OptionsColumn optionsColumn = new OptionsColumn();
     private readonly AppearanceObjectEx appearanceCell = new AppearanceObjectEx();
     private readonly AppearanceObjectEx appearanceHeader = new AppearanceObjectEx();

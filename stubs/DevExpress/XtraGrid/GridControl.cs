@@ -139,6 +139,14 @@ namespace DevExpress.XtraGrid
 
     public bool UseEmbeddedNavigator { get; set; }
 
+    private readonly Control embeddedNavigator = new Control();
+
+    /// <summary>The navigator bar shown under the rows when UseEmbeddedNavigator is set.</summary>
+    public Control EmbeddedNavigator
+    {
+      get { return embeddedNavigator; }
+    }
+
     public object DataSource
     {
       get { return dataSource; }

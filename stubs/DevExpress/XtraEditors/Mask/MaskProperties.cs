@@ -22,6 +22,9 @@ namespace DevExpress.XtraEditors.Mask
 
     internal event EventHandler Changed;
 
+    /// <summary>The culture whose number and date formats the mask follows.</summary>
+    public System.Globalization.CultureInfo Culture { get; set; } = System.Globalization.CultureInfo.CurrentCulture;
+
     public string EditMask
     {
       get { return editMask; }

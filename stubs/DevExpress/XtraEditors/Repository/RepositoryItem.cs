@@ -21,6 +21,15 @@ namespace DevExpress.XtraEditors.Repository
 
     public event EventHandler EditValueChanged;
 
+    /// <summary>Raised when an editor of these settings gets the focus (the editor is the sender).</summary>
+    public event EventHandler Enter;
+
+    internal void RaiseEnter(object sender, EventArgs e)
+    {
+      if (Enter != null)
+        Enter(sender, e);
+    }
+
     public event DevExpress.XtraEditors.Controls.CustomDisplayTextEventHandler CustomDisplayText;
 
     public event ChangingEventHandler EditValueChanging;
@@ -232,6 +241,7 @@ namespace DevExpress.XtraEditors.Repository
       AllowHtmlDraw = item.AllowHtmlDraw;
       NullText = item.NullText;
       CustomDisplayText = item.CustomDisplayText;
+      Enter = item.Enter;
       OnPropertiesChanged();
     }
 
@@ -320,6 +330,15 @@ namespace DevExpress.XtraEditors.Repository
     public MaskProperties Mask
     {
       get { return mask; }
+    }
+
+    /// <summary>Raised before the editor's context menu opens; handlers may change its items.</summary>
+    public event BeforeShowMenuEventHandler BeforeShowMenu;
+
+    internal void RaiseBeforeShowMenu(object sender, BeforeShowMenuEventArgs e)
+    {
+      if (BeforeShowMenu != null)
+        BeforeShowMenu(sender, e);
     }
 
     public bool ValidateOnEnterKey { get; set; }
@@ -798,6 +817,13 @@ namespace DevExpress.XtraEditors.Repository
 
   public class RepositoryItemSpinEdit : RepositoryItemButtonEdit
   {
+    /// <summary>The mask of the value (Mask.EditMask).</summary>
+    public string EditMask
+    {
+      get { return Mask.EditMask; }
+      set { Mask.EditMask = value; }
+    }
+
     public event DevExpress.XtraEditors.Controls.SpinEventHandler Spin;
 
     /// <summary>Tells the Spin handlers of a spin of an editor; true when one of them stopped it.</summary>

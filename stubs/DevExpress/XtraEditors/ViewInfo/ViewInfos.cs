@@ -1,4 +1,5 @@
 // Stand-in for the DevExpress.XtraEditors.ViewInfo classes: what an editor's painter draws (bounds, value, text, appearance) and a list box's row height.
+using System;
 using System.Drawing;
 using DevExpress.Utils;
 using DevExpress.Utils.Drawing;
@@ -112,6 +113,18 @@ namespace DevExpress.XtraEditors.ViewInfo
       get { return Bounds; }
     }
 
+    /// <summary>The area the text is drawn in.</summary>
+    public Rectangle ContentRect
+    {
+      get { return Bounds; }
+    }
+
+    /// <summary>The size of <paramref name="text"/> in the paint appearance's font, wrapped at <paramref name="width"/>.</summary>
+    protected Size CalcTextSizeCore(Graphics g, string text, int width)
+    {
+      return System.Windows.Forms.TextRenderer.MeasureText(g, text ?? string.Empty, PaintAppearance.Font, new Size(Math.Max(1, width), int.MaxValue), System.Windows.Forms.TextFormatFlags.WordBreak);
+    }
+
     /// <summary>The last HTML layout of the display text, kept by view infos that draw HTML.</summary>
     public StringInfo StringInfo { get; set; }
 
@@ -140,6 +153,11 @@ namespace DevExpress.XtraEditors.ViewInfo
   {
     public MemoEditViewInfo(RepositoryItem item) : base(item)
     {
+    }
+
+    public new RepositoryItemMemoEdit Item
+    {
+      get { return base.Item as RepositoryItemMemoEdit ?? new RepositoryItemMemoEdit(); }
     }
   }
 

@@ -63,8 +63,19 @@ namespace DevExpress.XtraGrid.Views.Grid
     Row
   }
 
+  /// <summary>Where the row for entering a new record is shown.</summary>
+  public enum NewItemRowPosition
+  {
+    None,
+    Top,
+    Bottom
+  }
+
   public class GridOptionsView
   {
+    /// <summary>Where the view shows its row for a new record (None: no such row).</summary>
+    public NewItemRowPosition NewItemRowPosition { get; set; }
+
     public bool ShowGroupPanel { get; set; } = true;
 
     public bool ShowIndicator { get; set; } = true;
@@ -97,6 +108,9 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool ReadOnly { get; set; }
 
     public bool AllowIncrementalSearch { get; set; }
+
+    /// <summary>Tab on the last cell moves the focus to the next control.</summary>
+    public bool FocusLeaveOnTab { get; set; }
 
     public DefaultBoolean AllowAddRows { get; set; } = DefaultBoolean.Default;
 
@@ -149,13 +163,63 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool EnableAppearanceHideSelection { get; set; } = true;
 
     public bool MultiSelect { get; set; }
+
+    /// <summary>Whether the focused cell is drawn in the selection colours reversed.</summary>
+    public bool InvertSelection { get; set; }
   }
+
+  /// <summary>Which hints the view shows.</summary>
+  public class GridOptionsHint
+  {
+    public bool ShowCellHints { get; set; } = true;
+
+    public bool ShowColumnHeaderHints { get; set; } = true;
+  }
+
+  /// <summary>What a printout of the view holds.</summary>
+  public class GridOptionsPrint
+  {
+    public bool PrintHeader { get; set; } = true;
+  }
+
+  /// <summary>The appearances of the view's parts.</summary>
+  public class GridViewAppearances
+  {
+    private readonly AppearanceObject row = new AppearanceObject();
+
+    public AppearanceObject Row
+    {
+      get { return row; }
+    }
+  }
+
+  /// <summary>The row and column whose editor is asked for; a handler may set another repository item.</summary>
+  public class CustomRowCellEditEventArgs : EventArgs
+  {
+    public CustomRowCellEditEventArgs(int rowHandle, GridColumn column, RepositoryItem repositoryItem)
+    {
+      RowHandle = rowHandle;
+      Column = column;
+      RepositoryItem = repositoryItem;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public GridColumn Column { get; private set; }
+
+    public RepositoryItem RepositoryItem { get; set; }
+  }
+
+  public delegate void CustomRowCellEditEventHandler(object sender, CustomRowCellEditEventArgs e);
 
   public class GridOptionsNavigation
   {
     public bool AutoFocusNewRow { get; set; }
 
     public bool EnterMoveNextColumn { get; set; }
+
+    /// <summary>Whether the arrow keys move the focus to the next row past the row's last cell.</summary>
+    public bool AutoMoveRowFocus { get; set; }
 
     /// <summary>Tab and Shift+Tab move the focus from cell to cell (row by row) instead of to the next control.</summary>
     public bool UseTabKey { get; set; } = true;
@@ -210,6 +274,17 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public event RowCellStyleEventHandler RowCellStyle;
 
+    /// <summary>Asks for the editor of a cell; the repository item that the handler sets is used.</summary>
+    public event CustomRowCellEditEventHandler CustomRowCellEdit;
+
+    /// <summary>Raised when the number of rows changes.</summary>
+    public event EventHandler RowCountChanged;
+
+    private readonly GridOptionsHint optionsHint = new GridOptionsHint();
+    private readonly GridOptionsPrint optionsPrint = new GridOptionsPrint();
+    private readonly GridViewAppearances appearance = new GridViewAppearances();
+    private int lastRowCount;
+
     public GridView()
     {
       viewInfo = new GridViewInfo(this);
@@ -249,6 +324,160 @@ namespace DevExpress.XtraGrid.Views.Grid
     public GridOptionsNavigation OptionsNavigation
     {
       get { return optionsNavigation; }
+    }
+
+    public GridOptionsHint OptionsHint
+    {
+      get { return optionsHint; }
+    }
+
+    public GridOptionsPrint OptionsPrint
+    {
+      get { return optionsPrint; }
+    }
+
+    public GridViewAppearances Appearance
+    {
+      get { return appearance; }
+    }
+
+    /// <summary>The text of group rows ({0} the column, {1} the value).</summary>
+    public string GroupFormat { get; set; } = "{0}: {1}";
+
+    public GroupFooterShowMode GroupFooterShowMode
+    {
+      get { return optionsView.GroupFooterShowMode; }
+      set { optionsView.GroupFooterShowMode = value; }
+    }
+
+    /// <summary>How many rows BestFitColumns measures (-1 or 0: all).</summary>
+    public int BestFitMaxRowCount { get; set; } = -1;
+
+    /// <summary>The number of data rows.</summary>
+    public int DataRowCount
+    {
+      get { return RowCount; }
+    }
+
+    public bool IsDataRow(int rowHandle)
+    {
+      return IsValidRowHandle(rowHandle);
+    }
+
+    public bool IsNewItemRow(int rowHandle)
+    {
+      return rowHandle == GridControl.NewItemRowHandle;
+    }
+
+    /// <summary>Whether the focused cell may open an editor.</summary>
+    public bool CanShowEditor
+    {
+      get
+      {
+        GridColumn column = FocusedColumn;
+        return column != null && optionsBehavior.Editable && !optionsBehavior.ReadOnly && column.OptionsColumn.AllowEdit && !column.OptionsColumn.ReadOnly;
+      }
+    }
+
+    /// <summary>The repository item that edits a cell: the column's, or the one a CustomRowCellEdit handler gives.</summary>
+    protected RepositoryItem GetRowCellRepositoryItem(int rowHandle, GridColumn column)
+    {
+      RepositoryItem item = column.ColumnEdit;
+      if (CustomRowCellEdit != null)
+      {
+        CustomRowCellEditEventArgs e = new CustomRowCellEditEventArgs(rowHandle, column, item);
+        CustomRowCellEdit(this, e);
+        item = e.RepositoryItem;
+      }
+      return item;
+    }
+
+    /// <summary>Writes the edited value to the cell and keeps the editor open; false when the value is not valid.</summary>
+    public bool PostEditor()
+    {
+      if (activeEditor == null)
+        return true;
+      if (!ValidateEditor())
+        return false;
+      if (activeEditor.IsModified)
+      {
+        SetRowCellValue(editingRowHandle, editingColumn, activeEditor.EditValue);
+        activeEditor.IsModified = false;
+      }
+      return true;
+    }
+
+    /// <summary>Ends the edit of the focused row, so that its values reach the data source.</summary>
+    public void UpdateCurrentRow()
+    {
+      System.Data.DataRowView row = GetFocusedRow() as System.Data.DataRowView;
+      if (row != null && row.IsEdit)
+        row.EndEdit();
+    }
+
+    /// <summary>Selects every row.</summary>
+    public void SelectAll()
+    {
+      for (int i = 0; i < RowCount; i++)
+        SelectRow(i);
+    }
+
+    /// <summary>Puts the selected rows (the focused one when none is selected) on the clipboard as tab-separated text.</summary>
+    public void CopyToClipboard()
+    {
+      int[] rows = GetSelectedRows();
+      if (rows.Length == 0 && IsValidRowHandle(FocusedRowHandle))
+        rows = new int[] { FocusedRowHandle };
+      if (rows.Length == 0)
+        return;
+      List<GridColumn> visibleColumns = VisibleColumns;
+      System.Text.StringBuilder text = new System.Text.StringBuilder();
+      foreach (int row in rows)
+      {
+        for (int i = 0; i < visibleColumns.Count; i++)
+        {
+          if (i > 0)
+            text.Append('\t');
+          text.Append(GetRowCellDisplayText(row, visibleColumns[i]));
+        }
+        text.AppendLine();
+      }
+      Clipboard.SetText(text.ToString());
+    }
+
+    /// <summary>Sizes each visible column to its widest text (header and the first BestFitMaxRowCount rows).</summary>
+    public void BestFitColumns()
+    {
+      if (GridControl == null)
+        return;
+      Font font = GridControl.Font;
+      int rowCount = BestFitMaxRowCount > 0 ? Math.Min(BestFitMaxRowCount, RowCount) : RowCount;
+      foreach (GridColumn column in VisibleColumns)
+      {
+        int width = TextRenderer.MeasureText(column.GetCaption() ?? string.Empty, font).Width;
+        for (int row = 0; row < rowCount; row++)
+          width = Math.Max(width, TextRenderer.MeasureText(GetRowCellDisplayText(row, column) ?? string.Empty, font).Width);
+        column.Width = Math.Max(column.MinWidth, width + 10);
+      }
+      LayoutChanged();
+    }
+
+    /// <summary>The handle of the first row from <paramref name="startRowHandle"/> on whose cell in the column equals the value; InvalidRowHandle when none does.</summary>
+    public int LocateByValue(int startRowHandle, GridColumn column, object value)
+    {
+      for (int row = Math.Max(0, startRowHandle); row < RowCount; row++)
+      {
+        if (object.Equals(GetRowCellValue(row, column), value))
+          return row;
+      }
+      return GridControl.InvalidRowHandle;
+    }
+
+    /// <summary>Focuses the last row.</summary>
+    public void MoveLast()
+    {
+      if (RowCount > 0)
+        FocusedRowHandle = RowCount - 1;
     }
 
     public DrawFocusRectStyle FocusRectStyle { get; set; } = DrawFocusRectStyle.CellFocus;
@@ -344,7 +573,7 @@ namespace DevExpress.XtraGrid.Views.Grid
       Rectangle bounds = viewInfo.GetCellBounds(rowHandle, column);
       if (bounds.IsEmpty)
         return;
-      RepositoryItem item = column.ColumnEdit;
+      RepositoryItem item = GetRowCellRepositoryItem(rowHandle, column);
       BaseEdit editor = item == null ? new TextEdit() : item.CreateEditor();
       if (item != null && editor.Properties.GetType().IsInstanceOfType(item))
         editor.Properties.Assign(item);
@@ -464,6 +693,12 @@ namespace DevExpress.XtraGrid.Views.Grid
     public override void LayoutChanged()
     {
       base.LayoutChanged();
+      if (!IsUpdateLocked && RowCount != lastRowCount)
+      {
+        lastRowCount = RowCount;
+        if (RowCountChanged != null)
+          RowCountChanged(this, EventArgs.Empty);
+      }
       if (!IsUpdateLocked)
         TopRowIndex = topRowIndex;
     }
