@@ -25,9 +25,6 @@ namespace Devart.Shell.Common.AsyncOperation
     /// <summary>Whether the work runs in the thread that started it (Start(true) or Invoke).</summary>
     protected bool inCurrentThread;
 
-    /// <summary>True while the work runs in the thread that called Start (Start(true)), so events need no marshalling.</summary>
-    protected bool inMainThread;
-
     protected AsyncOperation()
       : this(null, true)
     {
