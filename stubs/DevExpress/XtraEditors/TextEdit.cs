@@ -23,6 +23,7 @@ namespace DevExpress.XtraEditors
       inner.Dock = DockStyle.Fill;
       inner.TextChanged += delegate { OnInnerTextChanged(); };
       HookInner(inner);
+      inner.MouseUp += OnInnerMouseUp;
       Controls.Add(inner);
       BackColor = SystemColors.Window;
       Padding = new Padding(1);
@@ -34,6 +35,24 @@ namespace DevExpress.XtraEditors
       get { return new Size(100, 20); }
     }
 
+    /// <summary>Whether the editor paints through its faster path (the hosted text box always paints itself).</summary>
+    public bool UseOptimizedRendering { get; set; }
+
+    /// <summary>A right click opens the edit menu (Cut, Copy, Paste, Select All), which BeforeShowMenu handlers may change.</summary>
+    private void OnInnerMouseUp(object sender, MouseEventArgs e)
+    {
+      TextBox box = inner as TextBox;
+      if (e.Button != MouseButtons.Right || box == null)
+        return;
+      DevExpress.Utils.Menu.DXPopupMenu menu = new DevExpress.Utils.Menu.DXPopupMenu();
+      menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Cut", delegate { box.Cut(); }));
+      menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Copy", delegate { box.Copy(); }));
+      menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Paste", delegate { box.Paste(); }));
+      menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Select All", delegate { box.SelectAll(); }));
+      Properties.RaiseBeforeShowMenu(this, new BeforeShowMenuEventArgs(menu, e.Location));
+      menu.ShowPopup(inner, e.Location);
+    }
+
     public new RepositoryItemTextEdit Properties
     {
       get { return (RepositoryItemTextEdit)base.Properties; }
@@ -42,6 +61,17 @@ namespace DevExpress.XtraEditors
     protected override RepositoryItem CreateRepositoryItem()
     {
       return new RepositoryItemTextEdit();
+    }
+
+    /// <summary>The editor's layout: its text area (MaskBoxRect) is where the hosted control stands.</summary>
+    public DevExpress.XtraEditors.ViewInfo.TextEditViewInfo ViewInfo
+    {
+      get
+      {
+        DevExpress.XtraEditors.ViewInfo.TextEditViewInfo info = Properties.CreateViewInfo() as DevExpress.XtraEditors.ViewInfo.TextEditViewInfo ?? new DevExpress.XtraEditors.ViewInfo.TextEditViewInfo(Properties);
+        info.Bounds = inner.Bounds;
+        return info;
+      }
     }
 
     /// <summary>The hosted WinForms control that does the editing.</summary>

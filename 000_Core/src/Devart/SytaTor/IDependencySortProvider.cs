@@ -2,9 +2,13 @@ using System;
 
 namespace Devart.SytaTor
 {
-  /// <summary>An item that takes part in a dependency sort: the object it stands for.</summary>
+  /// <summary>
+  /// What the dependency sorter orders: a database object, or a wrapper (a compared pair, a
+  /// sample) that stands for one.
+  /// </summary>
   public interface IDependencySortProvider
   {
+    /// <summary>The database object that the entry stands for, whose dependencies decide its place.</summary>
     IDbObject SortEntity { get; }
   }
 }
