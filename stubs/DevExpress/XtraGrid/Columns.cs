@@ -245,6 +245,14 @@ namespace DevExpress.XtraGrid.Columns
       return column;
     }
 
+    /// <summary>Adds a shown column bound to <paramref name="fieldName"/> with the header <paramref name="caption"/>.</summary>
+    public GridColumn AddVisible(string fieldName, string caption)
+    {
+      GridColumn column = AddField(fieldName);
+      column.Caption = caption;
+      return column;
+    }
+
     public void AddRange(GridColumn[] columns)
     {
       foreach (GridColumn column in columns)

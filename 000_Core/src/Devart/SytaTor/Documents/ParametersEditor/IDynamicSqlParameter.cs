@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Devart.SytaTor.Documents.ParametersEditor
 {
@@ -12,5 +13,10 @@ namespace Devart.SytaTor.Documents.ParametersEditor
     string Text { get; set; }
 
     bool Ignored { get; set; }
+
+    /// <summary>The offsets in the SQL text where the parameter stands.</summary>
+    IList<int> Entries { get; }
+
+    void AddEntry(int offset);
   }
 }
