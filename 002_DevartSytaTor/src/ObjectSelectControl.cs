@@ -32,7 +32,7 @@ namespace Devart.SytaTor
         private DevExpress.XtraEditors.LabelControl lbLeftText;
         private DevExpress.XtraEditors.LabelControl lbRightText;
         private System.Windows.Forms.ImageList imageList;
-        protected Devart.Shell.Controls.HierarchyControl hcObjects;
+        protected Devart.SytaTor.UI.Tree.HierarchyControl hcObjects;
         protected Devart.Shell.Controls.ImageListBox lbxDbObjects;
         protected DevExpress.XtraEditors.SimpleButton btRemove;
         protected DevExpress.XtraEditors.SimpleButton btAdd;
@@ -94,7 +94,7 @@ namespace Devart.SytaTor
         {
             this.components = new System.ComponentModel.Container();
             this.toolTip = new System.Windows.Forms.ToolTip();
-            this.hcObjects = new Devart.Shell.Controls.HierarchyControl();
+            this.hcObjects = new Devart.SytaTor.UI.Tree.HierarchyControl();
             this.lbLeftText = new DevExpress.XtraEditors.LabelControl();
             this.lbRightText = new DevExpress.XtraEditors.LabelControl();
             this.paneHeader = new System.Windows.Forms.Panel();

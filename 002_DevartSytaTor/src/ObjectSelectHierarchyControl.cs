@@ -10,6 +10,8 @@ using Devart.Shell.Common;
 using Devart.Shell.Controls;
 using Node=Crownwood.DotNetMagic.Controls.Node;
 using TreeControl=Crownwood.DotNetMagic.Controls.TreeControl;
+using NodeEventArgs=Crownwood.DotNetMagic.Controls.NodeEventArgs;
+using HierarchyControl=Devart.SytaTor.UI.Tree.HierarchyControl;
 using CheckState=System.Windows.Forms.CheckState;
 
 namespace Devart.SytaTor

@@ -18,6 +18,7 @@ using Devart.Shell.Controls;
 using Devart.SytaTor.Utils;
 using DevExpress.XtraGrid.Views.Grid;
 using CommandHandler = Devart.Shell.CommandHandler;
+using NodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
 
 namespace Devart.SytaTor {
 	public partial class SqlProfilerControl : ToolWindowControl, IDocumentViewControl, IClipboardUser {
