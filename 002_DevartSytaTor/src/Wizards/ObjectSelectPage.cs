@@ -493,7 +493,7 @@ namespace Devart.SytaTor.Wizards
       ResumeControls();
     }
 
-    private void hierarchy_AsyncError(object sender, AsyncExceptionEventArgs e)
+    private void hierarchy_AsyncError(object sender, HierarchyAsyncErrorEventArgs e)
     {
       ResumeControls();
     }

@@ -25,6 +25,8 @@ namespace Devart.Shell
     BackButton = Prev,
     FinishButton = Finish,
     PreviewButton = Preview,
+    Back = Prev,
+    BackNext = Next | Prev,
 
     /// <summary>
     /// The button that runs the wizard once the page's file has been browsed and its content

@@ -11,7 +11,7 @@ namespace Devart.SytaTor
   {
     IDataConnectionSupport ConnectionSupport { get; }
 
-    SchemaType SchemaType { get; }
+    SchemaType SchemaType { get; set; }
 
     event EventHandler<HierarchyAsyncErrorEventArgs> AsyncError;
   }

@@ -18,6 +18,9 @@ namespace Devart.SytaTor
     Server,
 
     /// <summary>The objects grouped by their kind.</summary>
-    Group
+    Group,
+
+    /// <summary>The objects as the connection's cache of them holds them.</summary>
+    Cache
   }
 }

@@ -35,7 +35,7 @@ namespace Devart.Shell.Wizards
     }
 
     /// <summary>Notes that the user changed the wizard's input.</summary>
-    protected void SetModified()
+    public void SetModified()
     {
       modified = true;
     }

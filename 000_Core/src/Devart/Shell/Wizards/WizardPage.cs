@@ -81,11 +81,22 @@ namespace Devart.Shell.Wizards
       reloadNextTime = true;
     }
 
+    /// <summary>Whether the page is loading itself from the wizard (LoadState runs); its controls' change handlers then leave the wizard alone.</summary>
+    protected bool IsLoading { get; private set; }
+
     public void LoadState()
     {
       bool reload = reloadNextTime;
       reloadNextTime = false;
-      LoadStateInternal(reload);
+      IsLoading = true;
+      try
+      {
+        LoadStateInternal(reload);
+      }
+      finally
+      {
+        IsLoading = false;
+      }
     }
 
     /// <summary>

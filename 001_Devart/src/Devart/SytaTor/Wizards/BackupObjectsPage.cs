@@ -24,7 +24,7 @@ namespace Devart.SytaTor.Wizards
     private ObjectSelectHierarchyControl objectSelectControl;
     private SchemaExportWizard FWizard;
 
-    private DataConnectionHierarchy hierarchy;
+    private IDataConnectionHierarchy hierarchy;
     private bool checkChanging;
     private bool hierarchyRefreshing;
     private bool restoreSelection;
@@ -56,7 +56,7 @@ namespace Devart.SytaTor.Wizards
         hierarchy.Refreshed -= StructureHierarchyRefreshed;
         hierarchy.AsyncError -= StructureHierarchyAsyncError;
         
-        hierarchy.Dispose();
+        hierarchy.TryDispose();
         hierarchy = null;
       }
       
@@ -133,11 +133,11 @@ namespace Devart.SytaTor.Wizards
           hierarchy.Refreshed -= StructureHierarchyRefreshed;
           hierarchy.AsyncError -= StructureHierarchyAsyncError;
 
-          hierarchy.Dispose();
+          hierarchy.TryDispose();
           hierarchy = null;
         }
 
-        hierarchy = (DataConnectionHierarchy)Wizard.GetProperty("StructureHierarchy");
+        hierarchy = (IDataConnectionHierarchy)Wizard.GetProperty("StructureHierarchy");
 
         // The counter goes up before the tree is bound, so Back and Next stay disabled until the
         // initial load raises Refreshed or AsyncError.
@@ -368,7 +368,7 @@ namespace Devart.SytaTor.Wizards
       StopRefresh(false);
     }
 
-    void StructureHierarchy_AsyncError(object sender, AsyncExceptionEventArgs e)
+    void StructureHierarchy_AsyncError(object sender, HierarchyAsyncErrorEventArgs e)
     {
       StopRefresh(false);
     }

@@ -27,7 +27,7 @@ namespace Devart.SytaTor.Wizards
     protected LabelControl lbWarning;
 
     private SchemaExportWizard exportWizard;
-    private DataConnectionHierarchy hierarchy;
+    private IDataConnectionHierarchy hierarchy;
     private bool isSelectionLocked;
     private bool isHandlingRefresh;
     private bool isSelectionInitialized;
@@ -68,7 +68,7 @@ namespace Devart.SytaTor.Wizards
         hierarchy.RefreshStarted -= refreshStartedHandler;
         hierarchy.Refreshed -= refreshedHandler;
         hierarchy.AsyncError -= asyncErrorHandler;
-        hierarchy.Dispose();
+        hierarchy.TryDispose();
         hierarchy = null;
       }
 
@@ -144,11 +144,11 @@ namespace Devart.SytaTor.Wizards
           hierarchy.RefreshStarted -= refreshStartedHandler;
           hierarchy.Refreshed -= refreshedHandler;
           hierarchy.AsyncError -= asyncErrorHandler;
-          hierarchy.Dispose();
+          hierarchy.TryDispose();
           hierarchy = null;
         }
 
-        hierarchy = (DataConnectionHierarchy)Wizard.GetProperty("StructureHierarchy");
+        hierarchy = (IDataConnectionHierarchy)Wizard.GetProperty("StructureHierarchy");
         // Suspends before InitializeTree so that buttons are locked until Refreshed or AsyncError
         // calls ResumeControls.
         SuspendControls();
@@ -438,7 +438,7 @@ namespace Devart.SytaTor.Wizards
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private void hierarchy_AsyncError(object c, AsyncExceptionEventArgs e)
+    private void hierarchy_AsyncError(object c, HierarchyAsyncErrorEventArgs e)
     {
       ResumeControls();
     }

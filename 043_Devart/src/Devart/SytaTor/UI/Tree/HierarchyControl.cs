@@ -22,11 +22,13 @@ using NodeCollection = Crownwood.DotNetMagic.Controls.NodeCollection;
 using NodeEventArgs = Devart.Shell.NodeEventArgs;
 using Timer = System.Windows.Forms.Timer;
 using TreeCheckState = Crownwood.DotNetMagic.Controls.CheckState;
-using TreeNodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
 using TreeNodeEventHandler = Crownwood.DotNetMagic.Controls.NodeEventHandler;
 
 namespace Devart.SytaTor.UI.Tree
 {
+	// Inside the namespace: 001's Devart.SytaTor.TreeNodeEventArgs (the option tree's) would hide an alias outside it.
+	using TreeNodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
+
 	public class HierarchyControl : CustomTreeView, IHierarchyWindow, ICommandTarget, IShortcutContextProvider
 	{
 		/// <summary>
