@@ -13,5 +13,7 @@ namespace Devart.Shell {
     public readonly static Guid ErrorList = new Guid("{D78612C7-9962-4B83-95D9-268046DAD23A}");
     public readonly static Guid FindReplace = new Guid("{6B756468-B215-4468-8EEC-53A50F1E4FED}");
     public readonly static Guid FindResults = new Guid("{EE938E4B-A05F-41CE-AA85-35B9636AD8C5}");
+    public readonly static Guid Explorer = new Guid("{FCED07FC-A915-41FC-921C-1CF036D5098E}");
+    public readonly static Guid FindObjectResults = new Guid("{CCC0BF73-1F10-4D00-8406-F3172A75A6E0}");
   }
 }

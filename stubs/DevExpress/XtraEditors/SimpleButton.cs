@@ -307,9 +307,22 @@ namespace DevExpress.XtraEditors
       }
     }
 
+    private bool showArrowButton = true;
+
+    /// <summary>Whether the drop-down arrow is shown at all (it also needs a drop-down control).</summary>
+    public bool ShowArrowButton
+    {
+      get { return showArrowButton; }
+      set
+      {
+        showArrowButton = value;
+        Invalidate();
+      }
+    }
+
     private bool ShowsArrow
     {
-      get { return dropDownControl != null && dropDownArrowStyle != DropDownArrowStyle.Hide; }
+      get { return showArrowButton && dropDownControl != null && dropDownArrowStyle != DropDownArrowStyle.Hide; }
     }
 
     public override Size CalcBestSize()

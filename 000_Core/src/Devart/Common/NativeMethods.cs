@@ -10,6 +10,9 @@ namespace Devart.Common
   /// </summary>
   public static partial class NativeMethods
   {
+    /// <summary>The HRESULT of success.</summary>
+    public const int S_OK = 0;
+
     public static readonly IntPtr HWND_TOP = IntPtr.Zero;
     public static readonly IntPtr HWND_NOTOPMOST = new IntPtr(-2);
 

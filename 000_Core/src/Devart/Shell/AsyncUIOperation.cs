@@ -12,5 +12,20 @@ namespace Devart.Shell
       : base(ServiceManager.SyncInvoke)
     {
     }
+
+    private string statusText;
+
+    /// <summary>The progress text of the operation, shown in the shell's status bar (set from any thread).</summary>
+    public string StatusText
+    {
+      get { return statusText; }
+      set
+      {
+        statusText = value;
+        IStatusBarService statusBar = ServiceManager.StatusBar;
+        if (statusBar != null)
+          FireAsync(new Action<string>(statusBar.SetText), value ?? string.Empty);
+      }
+    }
   }
 }

@@ -10,6 +10,9 @@ namespace Devart.Shell
 
     bool IsDone { get; }
 
+    /// <summary>Whether Cancel was asked for since the operation started.</summary>
+    bool CancelRequested { get; }
+
     void Cancel();
   }
 }

@@ -10,5 +10,8 @@ namespace Devart.Shell
   {
     /// <summary>The language source that parses the editor's text; null while none is attached.</summary>
     IEditorSource EditorSource { get; set; }
+
+    /// <summary>The language source of the text (EditorSource under the name the database documents use).</summary>
+    IEditorSource Source { get; set; }
   }
 }

@@ -14,6 +14,7 @@ namespace Devart.Shell
     None = 0x0,
     /// <summary>Save even when the item is not modified.</summary>
     Save = 0x1,
+    From = Save,
     /// <summary>Save only when the item is modified or new.</summary>
     SaveIfModified = 0x2,
     SaveIfDirty = SaveIfModified,

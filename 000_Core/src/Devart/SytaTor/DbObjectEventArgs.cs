@@ -4,5 +4,11 @@ namespace Devart.SytaTor
 {
   public class DbObjectEventArgs : EventArgs
   {
+    public DbObjectEventArgs(IDbObject dbObject)
+    {
+      DbObject = dbObject;
+    }
+
+    public IDbObject DbObject { get; private set; }
   }
 }

@@ -1,8 +1,119 @@
 using System;
+using System.Collections.Generic;
+using Devart.SytaTor.DbObjects;
 
 namespace Devart.SytaTor
 {
-  public class DbObjectManager
+  /// <summary>
+  /// Keeps the objects of a connection by id (their class, owner type and full name) and raises
+  /// the news of their changes. Locked by the connection's structure lock.
+  /// </summary>
+  public class DbObjectManager : IDbObjectManager, IDisposable
   {
+    private readonly Dictionary<string, IDbObject> objects = new Dictionary<string, IDbObject>();
+    private readonly object syncRoot;
+
+    public DbObjectManager(IDataConnectionSupport connectionSupport, object syncRoot)
+    {
+      ConnectionSupport = connectionSupport;
+      this.syncRoot = syncRoot ?? new object();
+    }
+
+    public IDataConnectionSupport ConnectionSupport { get; private set; }
+
+    public event EventHandler<DbObjectEventArgs> ObjectModified;
+
+    public event EventHandler<DbObjectEventArgs> ObjectRemoved;
+
+    public event EventHandler<DbObjectRenamedEventArgs> ObjectRenamed;
+
+    /// <summary>The id of an object of the class, full name and owner type (null for an object without owner).</summary>
+    public string GetObjectId(Type type, string fullName, string ownerType)
+    {
+      return type.FullName + "|" + ownerType + "|" + fullName;
+    }
+
+    private string GetObjectId(IDbObject dbObject)
+    {
+      return GetObjectId(dbObject.GetType(), dbObject.FullName, dbObject.OwnerObject != null ? dbObject.OwnerObject.ObjectType : null);
+    }
+
+    /// <summary>The object kept under the id, or null.</summary>
+    public IDbObject GetObject(string id)
+    {
+      IDbObject dbObject;
+      lock (syncRoot)
+        return id != null && objects.TryGetValue(id, out dbObject) ? dbObject : null;
+    }
+
+    public void AddObject(IDbObject dbObject)
+    {
+      AddObject(dbObject, true);
+    }
+
+    /// <summary>Keeps the object; without replaceExisting an object already kept under its id stays.</summary>
+    public void AddObject(IDbObject dbObject, bool replaceExisting)
+    {
+      string id = GetObjectId(dbObject);
+      lock (syncRoot)
+      {
+        if (replaceExisting || !objects.ContainsKey(id))
+          objects[id] = dbObject;
+      }
+    }
+
+    public void ModifyObject(IDbObject dbObject)
+    {
+      EventHandler<DbObjectEventArgs> handler = ObjectModified;
+      if (handler != null)
+        handler(this, new DbObjectEventArgs(dbObject));
+    }
+
+    public void RemoveObject(IDbObject dbObject)
+    {
+      string id = GetObjectId(dbObject);
+      lock (syncRoot)
+      {
+        IDbObject kept;
+        if (objects.TryGetValue(id, out kept) && ReferenceEquals(kept, dbObject))
+          objects.Remove(id);
+      }
+      EventHandler<DbObjectEventArgs> handler = ObjectRemoved;
+      if (handler != null)
+        handler(this, new DbObjectEventArgs(dbObject));
+    }
+
+    /// <summary>Keeps the object under the id of its new name and tells the documents of its old id.</summary>
+    public void RenameObject(IDbObject dbObject, string newFullName, string oldFullName)
+    {
+      string ownerType = dbObject.OwnerObject != null ? dbObject.OwnerObject.ObjectType : null;
+      string oldId = GetObjectId(dbObject.GetType(), oldFullName, ownerType);
+      string newId = GetObjectId(dbObject.GetType(), newFullName, ownerType);
+      lock (syncRoot)
+      {
+        objects.Remove(oldId);
+        objects[newId] = dbObject;
+      }
+      EventHandler<DbObjectRenamedEventArgs> handler = ObjectRenamed;
+      if (handler != null)
+        handler(this, new DbObjectRenamedEventArgs(oldId, newId, dbObject));
+    }
+
+    /// <summary>Hands the subscribers of this manager's events to another manager (the one that replaces it).</summary>
+    public void MoveEventsTo(IDbObjectManager target)
+    {
+      target.ObjectModified += ObjectModified;
+      target.ObjectRemoved += ObjectRemoved;
+      target.ObjectRenamed += ObjectRenamed;
+      ObjectModified = null;
+      ObjectRemoved = null;
+      ObjectRenamed = null;
+    }
+
+    public void Dispose()
+    {
+      lock (syncRoot)
+        objects.Clear();
+    }
   }
 }

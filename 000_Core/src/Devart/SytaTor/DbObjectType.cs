@@ -50,6 +50,13 @@ namespace Devart.SytaTor
       return new DbObjectType(names.Count - 1);
     }
 
+    /// <summary>The kind of that name (an object's ObjectType), or Unknown.</summary>
+    public static DbObjectType FromString(string name)
+    {
+      int bit = names.FindIndex(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+      return bit < 0 ? Unknown : new DbObjectType(bit);
+    }
+
     public static DbObjectType operator |(DbObjectType a, DbObjectType b)
     {
       return new DbObjectType(Or(a, b));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using Devart.Shell;
 
 namespace Devart.SytaTor
 {
@@ -16,6 +17,23 @@ namespace Devart.SytaTor
     {
       string connectionName = connection != null ? connection.Name : string.Empty;
       return objectType + MonikerSeparator + fullName + MonikerSeparator + connectionName;
+    }
+
+    /// <summary>The moniker of the object's document (its type, full name and connection).</summary>
+    public static string GenerateObjectMoniker(IDbObject dbObject)
+    {
+      IDataConnection connection = dbObject.ConnectionSupport != null ? dbObject.ConnectionSupport.DataConnection : null;
+      return GenerateObjectMoniker(dbObject.FullName, dbObject.ObjectType, connection);
+    }
+
+    /// <summary>
+    /// Opens the object in its provider's editor; with openCode on the editor's Code view.
+    /// </summary>
+    public static void EditObject(IHierarchy hierarchy, IDbObject dbObject, bool openCode)
+    {
+      IDataConnectionSupport connectionSupport = dbObject.ConnectionSupport;
+      Guid factoryId = connectionSupport != null && connectionSupport.Factory != null ? connectionSupport.Factory.EditorFactoryId : Guid.Empty;
+      ServiceManager.UIShell.OpenEditor(GenerateObjectMoniker(dbObject), openCode ? "Code" : string.Empty, factoryId, null, hierarchy, null, true);
     }
 
     public static string[] SplitMoniker(string moniker)

@@ -1,8 +1,23 @@
+using System.Collections.Generic;
+using System.Data;
+
 namespace Devart.SytaTor
 {
   /// <summary>A document's "Data" view: it takes the executed result sets, as a grid or as text.</summary>
   public interface IDataView : IDataConsumer
   {
     bool IsTextMode { get; set; }
+
+    /// <summary>Whether the view is fetching its rows now.</summary>
+    bool IsRefreshing { get; }
+
+    /// <summary>Moves to the row at the location (0-based) and its column of that name.</summary>
+    void NavigateTo(string columnName, int location);
+
+    /// <summary>Shows the result sets.</summary>
+    void ViewData(IList<DataTable> tables);
+
+    /// <summary>Drops the data shown.</summary>
+    void Clear();
   }
 }

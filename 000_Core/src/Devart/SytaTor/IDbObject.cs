@@ -11,7 +11,7 @@ namespace Devart.SytaTor
   /// A database object of a connection (database, schema, table, column, procedure ...): its names, owner,
   /// state, and the DDL that creates, alters, renames and drops it.
   /// </summary>
-  public interface IDbObject
+  public interface IDbObject : IDependencySortProvider
   {
     string Name { get; set; }
 
@@ -43,11 +43,9 @@ namespace Devart.SytaTor
 
     SchemaType SchemaType { get; }
 
-    bool IsNotCreated { get; }
+    bool IsNotCreated { get; set; }
 
     bool IsSystem { get; }
-
-    IDbObject SortEntity { get; }
 
     void CheckObjectValid();
 

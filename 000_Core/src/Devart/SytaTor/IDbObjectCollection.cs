@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 
 namespace Devart.SytaTor
 {
-  public interface IDbObjectCollection
+  /// <summary>A collection of database objects (a table's columns, a procedure's parameters...).</summary>
+  public interface IDbObjectCollection : ICollection
   {
   }
 }

@@ -14,5 +14,11 @@ namespace Devart.SytaTor
     IDbObjectModel Resolve(IDbObjectReference reference);
 
     System.Threading.Tasks.Task FillAsync(Repository.IProgress progress = null);
+
+    /// <summary>Reads the objects into the repository and waits for it to end.</summary>
+    void Fill(Repository.IProgress progress = null);
+
+    /// <summary>The repository's objects of the kind that have no parent (the databases).</summary>
+    System.Collections.Generic.IList<IDbObjectModel> GetRootObjects(DbObjectType type);
   }
 }

@@ -9,21 +9,13 @@ namespace Devart.SytaTor
   /// </summary>
   public interface ISqlExecutor : IAsyncSqlOperation, IAsyncOperation
   {
-    IDataConnectionSupport ConnectionSupport { get; set; }
-
-    IErrorProvider ErrorProvider { get; set; }
-
-    string Moniker { get; set; }
-
-    bool NavigateToError { get; set; }
+    new string Name { get; set; }
 
     int PageLength { get; set; }
 
     int PageOffset { get; set; }
 
     string Database { get; set; }
-
-    bool CancelRequested { get; }
 
     event EventHandler<AsyncOperationEventArgs> Done;
 
@@ -34,5 +26,10 @@ namespace Devart.SytaTor
     event EventHandler<StatementExecutingEventArgs> StatementExecuting;
 
     event EventHandler<StatementExecutingEventArgs> StatementExecutingSync;
+
+    event EventHandler<SchemaTableAcquiredEventArgs> SchemaTableAcquired;
+
+    /// <summary>Runs the SQL, on a worker thread or in the calling thread.</summary>
+    void Start(bool inCurrentThread);
   }
 }

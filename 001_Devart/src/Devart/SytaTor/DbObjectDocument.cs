@@ -65,6 +65,7 @@ namespace Devart.SytaTor
 		private int optionsMainViewSpace;
 		protected bool allowDataViewForTable = true;
 		private bool refreshEditorRequired = true;
+		private bool LockWindowUpdate { get; set; }
 
 		#endregion
 
@@ -235,7 +236,7 @@ namespace Devart.SytaTor
                     {
                         IOleUndoManager undomanager = (IOleUndoManager)(this.editor.TextEditor.UndoManager);
                         String str;
-                        lastModified = undomanager.GetLastUndoDescription(out str) == NativeMethods.S_OK;
+                        lastModified = undomanager.GetLastUndoDescription(out str) == Devart.Common.NativeMethods.S_OK;
                     }
                     // Designer undo is also possible with no text history, through a reload, for
                     // an existing object with unsaved edits.
@@ -256,7 +257,7 @@ namespace Devart.SytaTor
                 {
                     IOleUndoManager undomanager = (IOleUndoManager)(this.editor.TextEditor.UndoManager);
                     String str;
-                    return undomanager.GetLastRedoDescription(out str) == NativeMethods.S_OK;
+                    return undomanager.GetLastRedoDescription(out str) == Devart.Common.NativeMethods.S_OK;
                 }
                 else
                     return this.GetUndoDbObject() != null || base.CanRedo;
@@ -1659,7 +1660,7 @@ namespace Devart.SytaTor
             IComparisonService service;
 			bool createTemporaryTable;
 
-			ScriptGetter scriptGetter = null;
+			Func<ISchemaComparisonOptions, string> scriptGetter = null;
 
 			ServiceManager.ErrorList.RemoveErrors(this);
             ConnectionSupport.Open();
@@ -2300,7 +2301,7 @@ namespace Devart.SytaTor
                     {
                         IOleUndoManager undomanager = (IOleUndoManager)(this.editor.TextEditor.UndoManager);
                         String str;
-                        modified = undomanager.GetLastUndoDescription(out str) == NativeMethods.S_OK;
+                        modified = undomanager.GetLastUndoDescription(out str) == Devart.Common.NativeMethods.S_OK;
                         if (modified)
                             undomanager.UndoTo(null);
                     }

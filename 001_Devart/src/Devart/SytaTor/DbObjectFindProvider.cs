@@ -295,7 +295,7 @@ namespace Devart.SytaTor
 				ServiceManager.GetContainer(connectionSupport.Provider).Resolve<ISchemaObjectNameConverter>();
 
 			// Runs once per generated object. Throwing OperationCanceledException is what stops
-			// EnumerateDdl; a plain return would only skip this one object.
+			// GenerateDdl; a plain return would only skip this one object.
 			EventHandler<ObjectDdlGeneratedEventArgs> handler = delegate(object sender, ObjectDdlGeneratedEventArgs e)
 			{
 				if (operation.CancelRequested)
@@ -381,7 +381,7 @@ namespace Devart.SytaTor
 			ddlGenerator.ObjectDdlGenerated += handler;
 			try
 			{
-				ddlGenerator.EnumerateDdl();
+				ddlGenerator.GenerateDdl();
 			}
 			finally
 			{

@@ -29,7 +29,7 @@ namespace Devart.SytaTor
         private readonly Action<AsyncExceptionEventArgs> _failedHandler;
         private readonly ShowResultDataDelegate _showResultDataHandler;
         private readonly IIocContainer _container;
-        private readonly IDocument _document;
+        private IDocument _document;
         private IDbCommandExtension _command;
         private IDbProcedure _procedure;
         private IDataConnectionSupport _connectionSupport;
@@ -47,6 +47,16 @@ namespace Devart.SytaTor
         {
             get { return this._procedure; }
             set { this._procedure = value; }
+        }
+        public IDocument Document
+        {
+            get { return this._document; }
+            set { this._document = value; }
+        }
+        /// <summary>The parameters left on the command by the last run, or null before the first.</summary>
+        public IList Parameters
+        {
+            get { return this._command != null ? this._command.Parameters : null; }
         }
         protected IDataConnectionSupport ConnectionSupport
         {
@@ -463,8 +473,8 @@ namespace Devart.SytaTor
             this._showResultMessage = false;
             // The window must have a view named "Data" whose control implements IDataView. Showing
             // data also suppresses the result message box.
-            IDocumentView documentView = this._document.Window.Views.Find("Data");
-            this._document.Window.ShowView(documentView, true);
+            IDocumentView documentView = this._document.Views["Data"];
+            this._document.Window.ActiveView = documentView;
             ((IDataView)documentView.Control).ViewData(tables);
             this.OnShowData(tables);
         }

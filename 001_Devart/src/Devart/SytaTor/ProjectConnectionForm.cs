@@ -16,7 +16,7 @@ namespace Devart.SytaTor
     /// </summary>
     public static bool Show(IList<IDataConnection> connections, ref IDataConnection connection) {
       ProjectConnectionForm form = new ProjectConnectionForm(connections, connection);
-      if (form.ShowDialog(Shell.ServiceManager.MainWindow) == DialogResult.OK) {
+      if (form.ShowDialog(ServiceManager.MainWindow) == DialogResult.OK) {
         // A null or non-connection selection yields null here while the method still returns true,
         // so callers should check the result.
         connection = form.lbxSelection.SelectedItem as IDataConnection;        
@@ -49,7 +49,7 @@ namespace Devart.SytaTor
       this.TranslateForm();
       
       ServiceManager.Windows.AdjustControlsStyle(this);
-      this.LayoutInfo = Shell.Utils.LayoutInfo.ControlAcceptsWidth;
+      this.LayoutInfo = Devart.Shell.Common.Utils.LayoutInfo.ControlAcceptsWidth;
 
       this.HelpKeyword = SytaTor.Utils.DbHelpKeywords.ProjectConnectionForm;
     }

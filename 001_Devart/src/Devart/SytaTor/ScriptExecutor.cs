@@ -3,6 +3,7 @@ using System.Data;
 using Devart.Shell.Utils;
 using Devart.Shell.Interfaces;
 using Devart.Shell;
+using Devart.Shell.Common.AsyncOperation;
 
 namespace Devart.SytaTor
 {

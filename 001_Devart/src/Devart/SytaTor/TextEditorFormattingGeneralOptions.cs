@@ -4,6 +4,7 @@ using System.ComponentModel;
 using Devart.SytaTor.Wizards;
 using Devart.SytaTor.Utils;
 using Devart.Shell.Controls;
+using Devart.Shell; using Devart.Shell.Common;
 namespace Devart.SytaTor
 {
   /// <summary>

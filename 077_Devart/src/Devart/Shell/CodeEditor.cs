@@ -133,6 +133,7 @@ namespace Devart.Shell {
         this.syntaxEdit.EditorSource = value;
       }
     }
+    public Devart.Shell.LanguageService.IEditorSource Source { get { return EditorSource; } set { EditorSource = value; } }
 
     public void CommentCode() {
       this.ChangeBlockComment(true);

@@ -1,8 +1,11 @@
 using System;
+using System.Data;
 
 namespace Devart.SytaTor.Data
 {
-  public interface IDbDataReader
+  /// <summary>A provider's data reader.</summary>
+  public interface IDbDataReader : IDataReader
   {
+    bool HasRows { get; }
   }
 }

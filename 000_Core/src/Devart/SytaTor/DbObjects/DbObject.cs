@@ -10,7 +10,7 @@ namespace Devart.SytaTor.DbObjects
   /// <summary>
   /// The base of the object model's database objects; a provider's objects give its members.
   /// </summary>
-  public abstract class DbObject : IDbObject
+  public abstract class DbObject : IDbObject, IConnectionProvider
   {
     public abstract string Name { get; set; }
 
@@ -42,7 +42,7 @@ namespace Devart.SytaTor.DbObjects
 
     public abstract SchemaType SchemaType { get; }
 
-    public abstract bool IsNotCreated { get; }
+    public abstract bool IsNotCreated { get; set; }
 
     public abstract bool IsSystem { get; }
 
@@ -86,10 +86,34 @@ namespace Devart.SytaTor.DbObjects
 
     public abstract void PartialCopyTo(IDbObject dbObject, params string[] data);
 
+    /// <summary>Copies the object's definition into another object of its kind, with its described state when copyState is set.</summary>
+    public abstract void CopyTo(IDbObject dbObject, bool copyState);
+
     public abstract bool PartialDescribe(bool force, params string[] data);
 
     public abstract void Rename(string newName);
 
     public abstract void SetGroupDescribed(string groupName, bool value);
+
+    /// <summary>A copy of the object (CloneTo a new object).</summary>
+    public virtual object Clone()
+    {
+      return CloneTo(null);
+    }
+
+    /// <summary>The state of the object as its document sees it.</summary>
+    public virtual DbObjectState GetObjectState()
+    {
+      return ObjectState;
+    }
+
+    /// <summary>Marks every group of the object's schema information as not described, so that the next Describe reads it again.</summary>
+    public virtual void ResetDescribe()
+    {
+      string[] groups = GetSchemaInfoGroups(null);
+      if (groups != null)
+        foreach (string group in groups)
+          SetGroupDescribed(group, false);
+    }
   }
 }

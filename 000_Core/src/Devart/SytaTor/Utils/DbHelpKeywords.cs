@@ -11,6 +11,11 @@ namespace Devart.SytaTor.Utils
       get { return "SqlHistory"; }
     }
 
+    public static string ProjectConnectionForm
+    {
+      get { return "ProjectConnectionForm"; }
+    }
+
     /// <summary>The help topics of grid columns.</summary>
     public static class Columns
     {

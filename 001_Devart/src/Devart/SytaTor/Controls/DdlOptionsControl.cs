@@ -18,6 +18,7 @@ using DevExpress.Utils;
 using Devart.Shell;
 using Devart.Shell.Controls;
 using Devart.Shell.Utils;
+using Devart.Shell.Common.OptionGroup;
 namespace Devart.SytaTor.Controls {
 	/// <summary>
 	/// Options panel. The icon list on the left picks a category, and the grid lists that

@@ -17,7 +17,10 @@ namespace Devart.Shell.Common.AsyncOperation
     private volatile bool cancelRequested;
     private volatile bool isDone = true;
     private volatile bool isRunning;
-    private string name;
+    protected string name;
+
+    /// <summary>Whether the last Start ran the work in the calling thread.</summary>
+    protected bool inCurrentThread;
 
     protected AsyncOperation()
       : this(null, true)
@@ -47,6 +50,9 @@ namespace Devart.Shell.Common.AsyncOperation
     public event EventHandler<AsyncOperationEventArgs> Canceled;
 
     public event EventHandler<AsyncOperationEventArgs> Completed;
+
+    /// <summary>Raised by Start before the work begins; a handler that sets Cancel keeps it from starting.</summary>
+    public event CancelEventHandler StartOperation;
 
     #endregion
 
@@ -98,9 +104,13 @@ namespace Devart.Shell.Common.AsyncOperation
         throw new InvalidOperationException("The operation is already running.");
       CancelEventArgs startArgs = new CancelEventArgs();
       this.OnStart(startArgs);
+      CancelEventHandler startHandler = this.StartOperation;
+      if (!startArgs.Cancel && startHandler != null)
+        startHandler(this, startArgs);
       if (startArgs.Cancel)
         return;
       this.cancelRequested = false;
+      this.inCurrentThread = inCurrentThread;
       this.isDone = false;
       this.isRunning = true;
       this.finished.Reset();
@@ -213,6 +223,24 @@ namespace Devart.Shell.Common.AsyncOperation
           }
         }
       });
+    }
+
+    /// <summary>Whether the caller runs on the thread of Target (or there is no Target).</summary>
+    protected bool inMainThread
+    {
+      get { return this.Target == null || !this.Target.InvokeRequired; }
+    }
+
+    /// <summary>Calls the handler on the thread of Target without waiting for it; at once where there is no Target.</summary>
+    protected void FireAsync(Delegate handler, params object[] args)
+    {
+      if (handler == null)
+        return;
+      ISynchronizeInvoke target = this.Target;
+      if (target != null && target.InvokeRequired)
+        target.BeginInvoke(handler, args);
+      else
+        handler.DynamicInvoke(args);
     }
 
     private void InvokeOnTarget(Action action)

@@ -13,6 +13,12 @@ namespace Devart.Shell.Common.Utils
   /// </summary>
   public static class FileUtils
   {
+    /// <summary>The name with the characters a file name may not hold replaced (FileUtils of Devart.Shell.Utils).</summary>
+    public static string ValidateDocumentName(string name)
+    {
+      return Devart.Shell.Utils.FileUtils.ValidateDocumentName(name);
+    }
+
     /// <summary>
     /// Length in characters that GetShortPath shortens a path to when none is given.
     /// </summary>

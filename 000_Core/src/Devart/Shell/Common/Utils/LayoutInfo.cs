@@ -43,6 +43,8 @@ namespace Devart.Shell.Common.Utils
     /// <summary>The dialog is made wide enough for its caption.</summary>
     WiderWithCaption = 0x20000,
     /// <summary>The dialog's minimum size is scaled with the dialog when it is scaled to its font/DPI.</summary>
-    ScalableMinSize = 0x40000
+    ScalableMinSize = 0x40000,
+    /// <summary>The dialog's controls take the width the dialog is given.</summary>
+    ControlAcceptsWidth = 0x80000
   }
 }

@@ -217,6 +217,33 @@ namespace Devart.Shell.Common.Utils
       return pattern;
     }
 
+    /// <summary>Whether the text holds a wildcard (* or ?).</summary>
+    public static bool WildCardExist(string text)
+    {
+      return text != null && text.IndexOfAny(new[] { '*', '?' }) >= 0;
+    }
+
+    /// <summary>
+    /// The SQL LIKE pattern that finds the text: LIKE's own wildcards escaped, with * and ? as
+    /// wildcards when asked; unless wholeText, the text may stand anywhere in the value.
+    /// </summary>
+    public static string GetSqlPattern(string text, bool useWildCards, bool wholeText)
+    {
+      string pattern = (text ?? string.Empty).Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
+      if (useWildCards)
+        pattern = pattern.Replace('*', '%').Replace('?', '_');
+      return wholeText ? pattern : "%" + pattern + "%";
+    }
+
+    /// <summary>The text without its empty (or blank) lines.</summary>
+    public static string RemoveEmptyLines(string text)
+    {
+      if (string.IsNullOrEmpty(text))
+        return text;
+      string[] lines = text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
+      return string.Join(Environment.NewLine, Array.FindAll(lines, line => line.Trim().Length > 0));
+    }
+
     /// <summary>
     /// Puts the text on the clipboard; with copy the text stays there after the program ends.
     /// </summary>

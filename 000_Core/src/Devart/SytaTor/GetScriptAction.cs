@@ -1,0 +1,5 @@
+namespace Devart.SytaTor
+{
+  /// <summary>Makes the script of one change when it is asked for.</summary>
+  public delegate string GetScriptAction();
+}

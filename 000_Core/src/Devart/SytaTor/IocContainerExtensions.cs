@@ -1,0 +1,14 @@
+using System;
+using Devart.Shell;
+
+namespace Devart.SytaTor
+{
+  public static class IocContainerExtensions
+  {
+    /// <summary>The SQL language service of the provider whose container this is.</summary>
+    public static IDbLanguageService ResolveDbLanguage(this IIocContainer container)
+    {
+      return container.Resolve<IDbLanguageService>();
+    }
+  }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Data;
+using Devart.Shell;
+using Devart.SytaTor.Data;
+
+namespace Devart.SytaTor
+{
+  /// <summary>Runs queries for the studio's own needs and writes to the SQL log pane.</summary>
+  public static class QueryHelper
+  {
+    public const string SqlLogPane = "SqlLog";
+
+    /// <summary>The schema table (ColumnName, DataType...) of the query's result; the query itself is not run for its rows.</summary>
+    public static DataTable GetSchemaTable(IDataConnectionSupport connectionSupport, string query)
+    {
+      IDbConnectionExtension connection = connectionSupport.LockIDbConnection();
+      try
+      {
+        IDbCommandExtension command = connectionSupport.CreateCommand(query);
+        command.Connection = connection;
+        using (IDataReader reader = command.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
+          return reader.GetSchemaTable();
+      }
+      finally
+      {
+        connectionSupport.UnlockIDbConnection(connection);
+      }
+    }
+
+    /// <summary>Runs the SQL with the command (on its connection) and gives its reader.</summary>
+    public static IDataReader ExecuteReader(IDbCommandExtension command, string sql, IServerInformation serverInformation)
+    {
+      command.CommandText = sql;
+      return command.ExecuteReader();
+    }
+
+    /// <summary>Writes the message to the SQL log pane: as a line, or as the start or end of a group.</summary>
+    public static void OutputTextToSqlLog(OutputMessageType messageType, string message, bool activatePane, IServerInformation serverInformation)
+    {
+      IOutputService output = ServiceManager.Output;
+      if (output == null)
+        return;
+      switch (messageType)
+      {
+        case OutputMessageType.PaneStartGroup:
+          output.StartGroup(SqlLogPane, message, activatePane);
+          break;
+        case OutputMessageType.PaneFinishGroup:
+          output.EndGroup(SqlLogPane, message, activatePane);
+          break;
+        default:
+          output.OutputString(SqlLogPane, message + Environment.NewLine, activatePane);
+          break;
+      }
+    }
+  }
+}
