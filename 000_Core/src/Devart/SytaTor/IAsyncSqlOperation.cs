@@ -1,18 +1,17 @@
 using System;
+using System.Drawing;
 using Devart.Shell;
 
 namespace Devart.SytaTor
 {
   /// <summary>
-  /// An operation that runs SQL on a connection (a provider's "SqlExecutor"): the SQL, the document
-  /// it reports for and where its errors go.
+  /// A background operation that runs SQL on a connection: the text it runs (whole, or a fragment of it),
+  /// where it reports errors, and the run itself (in a thread of its own or through Invoke, synchronously).
   /// </summary>
-  public interface IAsyncSqlOperation
+  public interface IAsyncSqlOperation : IAsyncOperation
   {
-    string Sql { get; set; }
-
-    /// <summary>Whether the SQL is run statement by statement, as fragments of a script.</summary>
-    bool IsFragmentaryExecute { get; set; }
+    /// <summary>The operation's name (the document's), which its output and status show.</summary>
+    new string Name { get; set; }
 
     IDataConnectionSupport ConnectionSupport { get; set; }
 
@@ -22,7 +21,18 @@ namespace Devart.SytaTor
 
     bool NavigateToError { get; set; }
 
-    /// <summary>Raised when a run ends, done, failed or canceled.</summary>
+    string Sql { get; set; }
+
+    bool IsFragmentaryExecute { get; set; }
+
+    ISqlStatement FragmentSqlStatement { get; set; }
+
+    string FragmentText { get; set; }
+
+    Rectangle FragmentRange { get; set; }
+
+    void Invoke();
+
     event EventHandler<AsyncOperationEventArgs> Completed;
   }
 }

@@ -1,18 +1,21 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using Devart.Shell;
 
 namespace Devart.SytaTor
 {
-  /// <summary>The schema comparison engine of a provider: the script that turns one object into another.</summary>
+  /// <summary>
+  /// A provider's schema comparison: writes the script that brings objects from one state to another.
+  /// </summary>
   public interface IComparisonService
   {
-    /// <summary>The engine's own container (its options, ISchemaComparisonOptions).</summary>
     IIocContainer Container { get; }
 
-    /// <summary>
-    /// The script that makes target like source: a create script where target is null. includeDependencies
-    /// adds the objects that must change with it; withRefactoring wraps renames as refactoring.
-    /// </summary>
-    string GetAlterScript(IDbObject source, IDbObject target, IOptionGroup options, bool includeDependencies, bool withRefactoring);
+    /// <summary>The script that turns <paramref name="originalObject"/> into <paramref name="dbObject"/> (creates it when the original is null).</summary>
+    string GetAlterScript(IDbObject dbObject, IDbObject originalObject, ISchemaComparisonOptions options, bool includeDependencies, bool singleTransaction);
+
+    /// <summary>Writes the script that creates <paramref name="objects"/>, with <paramref name="targetObjects"/> as they stand now.</summary>
+    void WriteAlterScript(TextWriter writer, IList<IDbObject> objects, IList<IDbObject> targetObjects, ISchemaComparisonOptions options, bool singleTransaction);
   }
 }

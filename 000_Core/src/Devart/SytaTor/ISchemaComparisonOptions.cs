@@ -3,7 +3,7 @@ using Devart.Shell;
 
 namespace Devart.SytaTor
 {
-  /// <summary>The option group of a schema comparison (what is compared and how the script is made).</summary>
+  /// <summary>The options of a schema comparison and of the scripts it writes.</summary>
   public interface ISchemaComparisonOptions : IOptionGroup
   {
   }

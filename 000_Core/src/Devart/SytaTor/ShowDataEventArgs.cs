@@ -4,14 +4,19 @@ using System.Data;
 
 namespace Devart.SytaTor
 {
-  /// <summary>The result sets that an execution shows.</summary>
+  /// <summary>The result tables that an executor hands to its document to show; a handler may take them out of the list.</summary>
   public class ShowDataEventArgs : EventArgs
   {
+    private readonly IList<DataTable> tables;
+
     public ShowDataEventArgs(IList<DataTable> tables)
     {
-      Tables = tables;
+      this.tables = tables ?? new List<DataTable>();
     }
 
-    public IList<DataTable> Tables { get; private set; }
+    public IList<DataTable> Tables
+    {
+      get { return this.tables; }
+    }
   }
 }

@@ -50,6 +50,12 @@ namespace Devart.SytaTor.DbObjects
 
     public abstract void CheckObjectValid();
 
+    /// <summary>A shallow copy of the object; a type with collections of its own copies them too.</summary>
+    public virtual object Clone()
+    {
+      return MemberwiseClone();
+    }
+
     public abstract IDbObject CloneTo(IDbObject destinationObject);
 
     public abstract void CreateSchemaObjects(IDataReader reader, string groupName, IList list, bool forceRefresh, CancellationToken cancellation, bool cacheObjects, ITextCache textCache);
@@ -94,12 +100,6 @@ namespace Devart.SytaTor.DbObjects
     public abstract void Rename(string newName);
 
     public abstract void SetGroupDescribed(string groupName, bool value);
-
-    /// <summary>A copy of the object (CloneTo a new object).</summary>
-    public virtual object Clone()
-    {
-      return CloneTo(null);
-    }
 
     /// <summary>The state of the object as its document sees it.</summary>
     public virtual DbObjectState GetObjectState()

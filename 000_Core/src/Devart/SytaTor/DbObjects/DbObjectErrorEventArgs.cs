@@ -2,7 +2,9 @@ using System;
 
 namespace Devart.SytaTor.DbObjects
 {
-  /// <summary>An error met on database objects; a handler sets Handled and chooses the Action that follows.</summary>
+  /// <summary>
+  /// An error met while describing or generating objects; a handler sets Handled and the Action to take.
+  /// </summary>
   public class DbObjectErrorEventArgs : EventArgs
   {
     public DbObjectErrorEventArgs(bool handled, Exception exception, IDbObject[] dbObjects, ErrorAction action)
@@ -20,5 +22,8 @@ namespace Devart.SytaTor.DbObjects
     public IDbObject[] DbObjects { get; private set; }
 
     public ErrorAction Action { get; set; }
+
+    /// <summary>Group whose describing failed as a whole; null when the error is of single objects.</summary>
+    public string GroupName { get; set; }
   }
 }

@@ -1,53 +1,45 @@
 using System;
+using System.Collections.Generic;
 
 namespace Devart.SytaTor.DbObjects
 {
   /// <summary>
-  /// A table of the object model: its columns, constraints (the primary key among them), indexes
-  /// and triggers, each a collection of child objects kept by name.
+  /// A table of the object model: its columns, constraints, indexes and triggers (a provider's table derives from it).
   /// </summary>
-  public abstract class DbTable : DbObject
+  public abstract class DbTable : DbObject, IDbTable
   {
-    private readonly DbObjectCollection columns = new DbObjectCollection();
-    private readonly DbObjectCollection constraints = new DbObjectCollection();
-    private readonly DbObjectCollection indexes = new DbObjectCollection();
-    private readonly DbObjectCollection triggers = new DbObjectCollection();
-
-    public DbObjectCollection Columns
+    protected DbTable()
     {
-      get { return columns; }
+      Columns = new List<IDbColumn>();
+      Constraints = new DbObjectCollection();
+      Indexes = new DbObjectCollection();
+      Triggers = new DbObjectCollection();
     }
 
-    public DbObjectCollection Constraints
+    public IList<IDbColumn> Columns { get; private set; }
+
+    public DbObjectCollection Constraints { get; private set; }
+
+    public DbObjectCollection Indexes { get; private set; }
+
+    public DbObjectCollection Triggers { get; private set; }
+
+    /// <summary>The primary key among the Constraints; null when the table has none.</summary>
+    public IDbObject PrimaryKey { get; set; }
+
+    public void DeletePrimaryKey()
     {
-      get { return constraints; }
+      if (PrimaryKey == null)
+        return;
+      Constraints.Remove(PrimaryKey);
+      PrimaryKey = null;
     }
 
-    public DbObjectCollection Indexes
+    public void DeleteIndex(string name)
     {
-      get { return indexes; }
-    }
-
-    public DbObjectCollection Triggers
-    {
-      get { return triggers; }
-    }
-
-    /// <summary>The primary key among the constraints, or null.</summary>
-    public abstract IDbObject PrimaryKey { get; }
-
-    public virtual void DeletePrimaryKey()
-    {
-      IDbObject primaryKey = PrimaryKey;
-      if (primaryKey != null)
-        constraints.Remove(primaryKey);
-    }
-
-    public virtual void DeleteIndex(string name)
-    {
-      int index = indexes.IndexOf(name);
-      if (index != -1)
-        indexes.RemoveAt(index);
+      for (int i = Indexes.Count - 1; i >= 0; i--)
+        if (string.Equals(Indexes[i].Name, name, StringComparison.OrdinalIgnoreCase))
+          Indexes.RemoveAt(i);
     }
 
     /// <summary>
@@ -55,5 +47,25 @@ namespace Devart.SytaTor.DbObjects
     /// constraints and/or the unique indexes).
     /// </summary>
     public abstract void UpdateColumnsUnique(bool byConstraints, bool byIndexes);
+
+    /// <summary>A copy whose collections are its own, so removing from them leaves this table as it is.</summary>
+    public override object Clone()
+    {
+      DbTable table = (DbTable)base.Clone();
+      table.Columns = new List<IDbColumn>(Columns);
+      table.Constraints = Copy(Constraints);
+      table.Indexes = Copy(Indexes);
+      table.Triggers = Copy(Triggers);
+      return table;
+    }
+
+    private static DbObjectCollection Copy(DbObjectCollection source)
+    {
+      DbObjectCollection copy = new DbObjectCollection();
+      copy.IsSystem = source.IsSystem;
+      foreach (IDbObject item in source)
+        copy.Add(item);
+      return copy;
+    }
   }
 }

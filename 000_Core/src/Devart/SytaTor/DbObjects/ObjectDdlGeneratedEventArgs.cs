@@ -2,7 +2,9 @@ using System;
 
 namespace Devart.SytaTor.DbObjects
 {
-  /// <summary>The DDL that a DDL generator made for one object, or the error it met.</summary>
+  /// <summary>
+  /// The DDL generated for one object, or the exception that stopped it.
+  /// </summary>
   public class ObjectDdlGeneratedEventArgs : EventArgs
   {
     public ObjectDdlGeneratedEventArgs(IDbObject dbObject, string owner, string objectType, string schema, string name, string ddl, Exception exception)

@@ -6,6 +6,26 @@ namespace Devart.SytaTor.Utils
   /// </summary>
   public static class DbHelpKeywords
   {
+    public static string ExecuteScriptFilePage
+    {
+      get { return "ExecuteScriptFilePage"; }
+    }
+
+    public static string OptionsGenerateDdlObjects
+    {
+      get { return "OptionsGenerateDdlObjects"; }
+    }
+
+    public static string OptionsProfiler
+    {
+      get { return "OptionsProfiler"; }
+    }
+
+    public static string SelectConnectionAndConnect
+    {
+      get { return "SelectConnectionAndConnect"; }
+    }
+
     public static string SqlHistory
     {
       get { return "SqlHistory"; }
@@ -14,6 +34,11 @@ namespace Devart.SytaTor.Utils
     public static string ProjectConnectionForm
     {
       get { return "ProjectConnectionForm"; }
+    }
+
+    public static string SqlProfiler
+    {
+      get { return "SqlProfiler"; }
     }
 
     /// <summary>The help topics of grid columns.</summary>

@@ -7,8 +7,7 @@ using Devart.SytaTor.DbObjects;
 namespace Devart.SytaTor.Utils
 {
   /// <summary>
-  /// Makes the DDL of the objects added to it (AddObjectInfo), object by object
-  /// (ObjectDdlGenerated) or as one collection.
+  /// Describes the objects added by AddObjectInfo and generates their DDL (a provider's DdlGenerator).
   /// </summary>
   public interface IDdlGenerator
   {
@@ -26,7 +25,6 @@ namespace Devart.SytaTor.Utils
 
     bool AnalyseDependencies { get; set; }
 
-    /// <summary>Whether errors are shown by the generator itself rather than only raised as Error.</summary>
     bool UseDefaultErrorHandler { get; set; }
 
     IOptionGroup Options { get; set; }
@@ -43,7 +41,6 @@ namespace Devart.SytaTor.Utils
 
     void Abort();
 
-    /// <summary>Makes the DDL, raising ObjectDdlGenerated for each object.</summary>
     void GenerateDdl();
 
     IDdlCollection GetDdlCollection();
