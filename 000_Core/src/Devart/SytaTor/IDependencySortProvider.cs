@@ -2,10 +2,13 @@ using System;
 
 namespace Devart.SytaTor
 {
-  /// <summary>An item that the dependency sorter orders by the object it stands for.</summary>
+  /// <summary>
+  /// What the dependency sorter orders: a database object, or a wrapper (a compared pair, a
+  /// sample) that stands for one.
+  /// </summary>
   public interface IDependencySortProvider
   {
-    /// <summary>The object whose dependencies order the item; null puts it first.</summary>
+    /// <summary>The database object that the entry stands for, whose dependencies decide its place.</summary>
     IDbObject SortEntity { get; }
   }
 }

@@ -2,7 +2,10 @@ using System;
 
 namespace Devart.SytaTor.DbObjects
 {
-  /// <summary>An object defined by its source text (a procedure, function, view, trigger...); its DDL is that text.</summary>
+  /// <summary>
+  /// The base of the objects that hold source code (procedures, functions, triggers, packages):
+  /// their DDL is one statement that needs its own delimiter.
+  /// </summary>
   public abstract class DbSourceObject : DbObject
   {
     public static bool IsSourceObject(IDbObject dbObject)

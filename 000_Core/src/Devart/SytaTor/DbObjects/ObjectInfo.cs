@@ -2,6 +2,7 @@ using System;
 
 namespace Devart.SytaTor.DbObjects
 {
+  /// <summary>One entry of a generated script: the object's owner, type, schema and name, and its DDL.</summary>
   public class ObjectInfo : IObjectInfo
   {
     public ObjectInfo(string owner, string objectType, string schema, string name, string ddl)
