@@ -42,10 +42,5 @@ namespace Devart.SytaTor
     event EventHandler<StatementExecutingEventArgs> StatementExecuting;
 
     event EventHandler<StatementExecutingEventArgs> StatementExecutingSync;
-
-    event EventHandler<SchemaTableAcquiredEventArgs> SchemaTableAcquired;
-
-    /// <summary>Runs the SQL, on a worker thread or in the calling thread.</summary>
-    void Start(bool inCurrentThread);
   }
 }
