@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Globalization;
 using System.Text;
 using Devart.Shell;
@@ -80,6 +83,40 @@ namespace Devart.SytaTor
       }
       header.AppendLine("--");
       return header.ToString();
+    }
+
+    /// <summary>Throws a MessageException when the file cannot be written (its folder is missing, or it or the folder is read-only).</summary>
+    public static void CheckFileWriteAccess(string fileName)
+    {
+      string directory = Path.GetDirectoryName(Path.GetFullPath(fileName));
+      if (!Directory.Exists(directory))
+        throw new MessageException(string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorsRes.FolderNotExists, directory));
+      try
+      {
+        if (File.Exists(fileName))
+        {
+          using (new FileStream(fileName, FileMode.Open, FileAccess.Write, FileShare.ReadWrite)) { }
+        }
+        else
+        {
+          using (new FileStream(fileName, FileMode.CreateNew, FileAccess.Write, FileShare.None, 1, FileOptions.DeleteOnClose)) { }
+        }
+      }
+      catch (Exception ex)
+      {
+        if (ex is UnauthorizedAccessException || ex is IOException || ex is System.Security.SecurityException)
+          throw new MessageException(ex.Message, ex);
+        throw;
+      }
+    }
+
+    /// <summary>Opens the folder in the system's file manager (selecting the first of the files, where the file manager can).</summary>
+    public static void ShellOpenDirectory(string directory, IList<string> selectedFiles)
+    {
+      if (Environment.OSVersion.Platform == PlatformID.Win32NT && selectedFiles != null && selectedFiles.Count > 0)
+        Process.Start("explorer.exe", "/select,\"" + selectedFiles[0] + "\"");
+      else
+        Process.Start(new ProcessStartInfo(directory) { UseShellExecute = true });
     }
   }
 }

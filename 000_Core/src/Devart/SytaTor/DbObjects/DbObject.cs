@@ -10,7 +10,7 @@ namespace Devart.SytaTor.DbObjects
   /// <summary>
   /// The base of the object model's database objects; a provider's objects give its members.
   /// </summary>
-  public abstract class DbObject : IDbObject
+  public abstract class DbObject : IDbObject, IConnectionProvider
   {
     public abstract string Name { get; set; }
 
@@ -100,5 +100,20 @@ namespace Devart.SytaTor.DbObjects
     public abstract void Rename(string newName);
 
     public abstract void SetGroupDescribed(string groupName, bool value);
+
+    /// <summary>The state of the object as its document sees it.</summary>
+    public virtual DbObjectState GetObjectState()
+    {
+      return ObjectState;
+    }
+
+    /// <summary>Marks every group of the object's schema information as not described, so that the next Describe reads it again.</summary>
+    public virtual void ResetDescribe()
+    {
+      string[] groups = GetSchemaInfoGroups(null);
+      if (groups != null)
+        foreach (string group in groups)
+          SetGroupDescribed(group, false);
+    }
   }
 }

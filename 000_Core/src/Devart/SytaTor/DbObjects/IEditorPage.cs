@@ -10,7 +10,7 @@ namespace Devart.SytaTor.DbObjects
   {
     string Id { get; }
 
-    bool Visible { get; }
+    bool Visible { get; set; }
 
     string HelpKeyword { get; }
 
@@ -25,5 +25,11 @@ namespace Devart.SytaTor.DbObjects
     void BeforeApplyChanges();
 
     void AfterApplyChanges();
+
+    /// <summary>Makes the page the active one of its editor's window.</summary>
+    void Activate();
+
+    /// <summary>Writes what the page's controls hold into the editor's object.</summary>
+    void SaveControlsState();
   }
 }

@@ -31,6 +31,11 @@ namespace Devart.SytaTor.Utils
       get { return "SqlHistory"; }
     }
 
+    public static string ProjectConnectionForm
+    {
+      get { return "ProjectConnectionForm"; }
+    }
+
     public static string SqlProfiler
     {
       get { return "SqlProfiler"; }

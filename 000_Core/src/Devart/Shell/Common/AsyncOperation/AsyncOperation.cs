@@ -54,6 +54,9 @@ namespace Devart.Shell.Common.AsyncOperation
 
     public event EventHandler<AsyncOperationEventArgs> Completed;
 
+    /// <summary>Raised by Start before the work begins; a handler that sets Cancel keeps it from starting.</summary>
+    public event CancelEventHandler StartOperation;
+
     #endregion
 
     #region Properties
@@ -110,6 +113,9 @@ namespace Devart.Shell.Common.AsyncOperation
         throw new InvalidOperationException("The operation is already running.");
       CancelEventArgs startArgs = new CancelEventArgs();
       this.OnStart(startArgs);
+      CancelEventHandler startHandler = this.StartOperation;
+      if (!startArgs.Cancel && startHandler != null)
+        startHandler(this, startArgs);
       if (startArgs.Cancel)
         return;
       this.cancelRequested = false;
