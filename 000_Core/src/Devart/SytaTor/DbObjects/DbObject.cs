@@ -10,7 +10,7 @@ namespace Devart.SytaTor.DbObjects
   /// <summary>
   /// The base of the object model's database objects; a provider's objects give its members.
   /// </summary>
-  public abstract class DbObject : IDbObject, IConnectionProvider
+  public abstract class DbObject : IDbObject, IConnectionProvider, IDependencySortProvider
   {
     public abstract string Name { get; set; }
 

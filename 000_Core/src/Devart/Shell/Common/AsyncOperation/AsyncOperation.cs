@@ -22,6 +22,7 @@ namespace Devart.Shell.Common.AsyncOperation
     protected string name;
     /// <summary>Whether the work runs through Invoke, in the main thread (events are raised there directly).</summary>
     protected bool inMainThread;
+    private volatile bool failed;
     /// <summary>Whether the work runs in the thread that started it (Start(true) or Invoke).</summary>
     protected bool inCurrentThread;
 
@@ -124,7 +125,7 @@ namespace Devart.Shell.Common.AsyncOperation
       this.isDone = false;
       this.isRunning = true;
       this.finished.Reset();
-      this.inMainThread = inCurrentThread;
+      this.failed = false;
       if (inCurrentThread)
       {
         this.Run();
@@ -163,6 +164,13 @@ namespace Devart.Shell.Common.AsyncOperation
     public void WaitForCompletion()
     {
       this.finished.WaitOne();
+    }
+
+    /// <summary>Blocks until the work is over; true when it ended neither failed nor canceled.</summary>
+    public bool WaitUntilDone()
+    {
+      this.finished.WaitOne();
+      return !this.failed && !this.cancelRequested;
     }
 
     #endregion
@@ -252,6 +260,7 @@ namespace Devart.Shell.Common.AsyncOperation
       {
         failure = ex;
       }
+      this.failed = failure != null && !(failure is OperationCanceledException);
       this.InvokeOnTarget(delegate
       {
         try
