@@ -1,8 +1,25 @@
 using System;
+using Devart.SytaTor.Data;
 
 namespace Devart.SytaTor
 {
+  /// <summary>
+  /// What a connection tells of its server: its version, and named properties (delimiter, quoting, login...)
+  /// that the provider reads on Refresh and that may take arguments.
+  /// </summary>
   public interface IServerInformation
   {
+    string ServerVersion { get; }
+
+    /// <summary>Reads the server's properties again through the open <paramref name="connection"/>.</summary>
+    void Refresh(IDbConnectionExtension connection);
+
+    bool IsPropertySupported(string propertyName);
+
+    object GetProperty(string propertyName);
+
+    object GetProperty(string propertyName, params object[] args);
+
+    void SetProperty(string propertyName, object value);
   }
 }

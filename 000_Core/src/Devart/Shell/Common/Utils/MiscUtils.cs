@@ -26,6 +26,46 @@ namespace Devart.Shell.Common.Utils
     /// </summary>
     private const int DefaultCaptionWidth = 300;
 
+    /// <summary>Whether a value stands for SQL NULL (null or DBNull).</summary>
+    public static bool IsNull(object value)
+    {
+      return value == null || value is DBNull;
+    }
+
+    /// <summary>The text without its empty and blank lines.</summary>
+    public static string RemoveEmptyLines(string text)
+    {
+      if (string.IsNullOrEmpty(text))
+        return text;
+      StringBuilder result = new StringBuilder(text.Length);
+      foreach (string line in text.Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.None))
+      {
+        if (line.Trim().Length == 0)
+          continue;
+        if (result.Length > 0)
+          result.Append(Environment.NewLine);
+        result.Append(line);
+      }
+      return result.ToString();
+    }
+
+    /// <summary>
+    /// Gives the columns of <paramref name="table"/> the sizes that the reader's <paramref name="schemaTable"/> tells
+    /// (the ColumnSize of the row of the same ColumnName), kept in each column's ExtendedProperties["ColumnSize"].
+    /// </summary>
+    public static void SetColumnSizes(System.Data.DataTable table, System.Data.DataTable schemaTable)
+    {
+      if (table == null || schemaTable == null || !schemaTable.Columns.Contains("ColumnName") || !schemaTable.Columns.Contains("ColumnSize"))
+        return;
+      foreach (System.Data.DataRow row in schemaTable.Rows)
+      {
+        string name = row["ColumnName"] as string;
+        if (name == null || !table.Columns.Contains(name) || row["ColumnSize"] is DBNull)
+          continue;
+        table.Columns[name].ExtendedProperties["ColumnSize"] = Convert.ToInt32(row["ColumnSize"]);
+      }
+    }
+
     /// <summary>
     /// Whether the running build is the 32-bit one.
     /// </summary>

@@ -1,8 +1,0 @@
-using System;
-
-namespace Devart.SytaTor
-{
-  public class BeforeShowMenuEventArgs : EventArgs
-  {
-  }
-}
