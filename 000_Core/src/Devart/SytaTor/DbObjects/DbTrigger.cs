@@ -3,9 +3,9 @@ using System;
 namespace Devart.SytaTor.DbObjects
 {
   /// <summary>
-  /// A trigger of the object model, with the table (or view) it fires on.
+  /// A trigger of the object model, with the table (or view) it fires on (a source object: its DDL is its text).
   /// </summary>
-  public abstract class DbTrigger : DbObject
+  public abstract class DbTrigger : DbSourceObject
   {
     public string TableName { get; set; }
 
