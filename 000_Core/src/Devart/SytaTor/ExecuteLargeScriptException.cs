@@ -3,14 +3,14 @@ using System;
 namespace Devart.SytaTor
 {
   /// <summary>
-  /// Thrown when a script too large to open was handed to script execution instead: it stops the
-  /// opening of the file, and the provider's error handler takes it without a message.
+  /// Thrown when a script file was handed to execution instead of being opened; the error handler
+  /// takes it as handled, so the opening stops without a message.
   /// </summary>
   [Serializable]
   public class ExecuteLargeScriptException : Exception
   {
     public ExecuteLargeScriptException()
-      : base("The script is executed without being opened.")
+      : base("The script is executed instead of being opened.")
     {
     }
   }

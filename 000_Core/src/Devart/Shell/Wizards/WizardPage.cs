@@ -17,7 +17,6 @@ namespace Devart.Shell.Wizards
     private string caption;
     private string description;
     private string helpKeyword;
-    private bool isLoading;
     private bool canContinue = true;
     private bool reloadNextTime = true;
 
@@ -82,25 +81,22 @@ namespace Devart.Shell.Wizards
       reloadNextTime = true;
     }
 
+    /// <summary>Whether the page is loading itself from the wizard (LoadState runs); its controls' change handlers then leave the wizard alone.</summary>
+    protected bool IsLoading { get; private set; }
+
     public void LoadState()
     {
       bool reload = reloadNextTime;
       reloadNextTime = false;
-      isLoading = true;
+      IsLoading = true;
       try
       {
         LoadStateInternal(reload);
       }
       finally
       {
-        isLoading = false;
+        IsLoading = false;
       }
-    }
-
-    /// <summary>Whether the page is being loaded from the wizard (its controls' change events come from the load, not the user).</summary>
-    protected bool IsLoading
-    {
-      get { return isLoading; }
     }
 
     /// <summary>

@@ -4,11 +4,21 @@ using System.Collections.ObjectModel;
 namespace Devart.SytaTor.DbObjects
 {
   /// <summary>
-  /// A group of database objects in the object model (a provider's collections derive from it).
+  /// A group of database objects in the object model (a provider's collections derive from it),
+  /// kept in order and found by name.
   /// </summary>
   public class DbObjectCollection : Collection<IDbObject>, IDbObjectCollection
   {
     /// <summary>True for a collection of system objects (left out of a backup).</summary>
     public virtual bool IsSystem { get; set; }
+
+    /// <summary>The index of the object of that name, or -1.</summary>
+    public int IndexOf(string name)
+    {
+      for (int i = 0; i < Count; i++)
+        if (this[i].Name == name)
+          return i;
+      return -1;
+    }
   }
 }

@@ -42,6 +42,12 @@ namespace Devart.SytaTor.DbObjects
           Indexes.RemoveAt(i);
     }
 
+    /// <summary>
+    /// Sets again which columns are unique after the keys or indexes changed (from the unique
+    /// constraints and/or the unique indexes).
+    /// </summary>
+    public abstract void UpdateColumnsUnique(bool byConstraints, bool byIndexes);
+
     /// <summary>A copy whose collections are its own, so removing from them leaves this table as it is.</summary>
     public override object Clone()
     {

@@ -22,6 +22,7 @@ namespace Devart.Shell.Common.AsyncOperation
     protected string name;
     /// <summary>Whether the work runs through Invoke, in the main thread (events are raised there directly).</summary>
     protected bool inMainThread;
+    private volatile bool failed;
     /// <summary>Whether the work runs in the thread that started it (Start(true) or Invoke).</summary>
     protected bool inCurrentThread;
 
@@ -53,6 +54,9 @@ namespace Devart.Shell.Common.AsyncOperation
     public event EventHandler<AsyncOperationEventArgs> Canceled;
 
     public event EventHandler<AsyncOperationEventArgs> Completed;
+
+    /// <summary>Raised by Start before the work begins; a handler that sets Cancel keeps it from starting.</summary>
+    public event CancelEventHandler StartOperation;
 
     #endregion
 
@@ -110,6 +114,9 @@ namespace Devart.Shell.Common.AsyncOperation
         throw new InvalidOperationException("The operation is already running.");
       CancelEventArgs startArgs = new CancelEventArgs();
       this.OnStart(startArgs);
+      CancelEventHandler startHandler = this.StartOperation;
+      if (!startArgs.Cancel && startHandler != null)
+        startHandler(this, startArgs);
       if (startArgs.Cancel)
         return;
       this.cancelRequested = false;
@@ -118,7 +125,7 @@ namespace Devart.Shell.Common.AsyncOperation
       this.isDone = false;
       this.isRunning = true;
       this.finished.Reset();
-      this.inMainThread = inCurrentThread;
+      this.failed = false;
       if (inCurrentThread)
       {
         this.Run();
@@ -157,6 +164,13 @@ namespace Devart.Shell.Common.AsyncOperation
     public void WaitForCompletion()
     {
       this.finished.WaitOne();
+    }
+
+    /// <summary>Blocks until the work is over; true when it ended neither failed nor canceled.</summary>
+    public bool WaitUntilDone()
+    {
+      this.finished.WaitOne();
+      return !this.failed && !this.cancelRequested;
     }
 
     #endregion
@@ -246,6 +260,7 @@ namespace Devart.Shell.Common.AsyncOperation
       {
         failure = ex;
       }
+      this.failed = failure != null && !(failure is OperationCanceledException);
       this.InvokeOnTarget(delegate
       {
         try
