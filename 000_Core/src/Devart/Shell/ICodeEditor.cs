@@ -13,5 +13,11 @@ namespace Devart.Shell
 
     /// <summary>The language source of the text (EditorSource under the name the database documents use).</summary>
     IEditorSource Source { get; set; }
+
+    /// <summary>The help topics of the editor (F1 and the dynamic help).</summary>
+    IHelpContext HelpContext { get; }
+
+    /// <summary>Replaces the whole text without change notifications (the text a document loads).</summary>
+    void InitializeText(string text);
   }
 }

@@ -27,15 +27,15 @@ namespace Devart.SytaTor
 
     public event EventHandler<DbObjectRenamedEventArgs> ObjectRenamed;
 
-    /// <summary>The id of an object of the class, full name and owner type (null for an object without owner).</summary>
-    public string GetObjectId(Type type, string fullName, string ownerType)
+    /// <summary>The id of an object of the class, full name and owner's class (null for an object without owner).</summary>
+    public string GetObjectId(Type type, string fullName, Type ownerType)
     {
-      return type.FullName + "|" + ownerType + "|" + fullName;
+      return type.FullName + "|" + (ownerType != null ? ownerType.FullName : null) + "|" + fullName;
     }
 
     private string GetObjectId(IDbObject dbObject)
     {
-      return GetObjectId(dbObject.GetType(), dbObject.FullName, dbObject.OwnerObject != null ? dbObject.OwnerObject.ObjectType : null);
+      return GetObjectId(dbObject.GetType(), dbObject.FullName, dbObject.OwnerObject != null ? dbObject.OwnerObject.GetType() : null);
     }
 
     /// <summary>The object kept under the id, or null.</summary>
@@ -86,7 +86,7 @@ namespace Devart.SytaTor
     /// <summary>Keeps the object under the id of its new name and tells the documents of its old id.</summary>
     public void RenameObject(IDbObject dbObject, string newFullName, string oldFullName)
     {
-      string ownerType = dbObject.OwnerObject != null ? dbObject.OwnerObject.ObjectType : null;
+      Type ownerType = dbObject.OwnerObject != null ? dbObject.OwnerObject.GetType() : null;
       string oldId = GetObjectId(dbObject.GetType(), oldFullName, ownerType);
       string newId = GetObjectId(dbObject.GetType(), newFullName, ownerType);
       lock (syncRoot)

@@ -7,6 +7,10 @@ namespace Devart.SytaTor
   /// </summary>
   public interface ISqlScriptState
   {
-    string Database { get; }
+    /// <summary>The database that names without one are in.</summary>
+    string Database { get; set; }
+
+    /// <summary>Whether double quotes in the text quote names (rather than strings).</summary>
+    bool AnsiQuotes { get; set; }
   }
 }

@@ -16,5 +16,8 @@ namespace Devart.SytaTor
     public IDbObjectSourceConnection Connection { get; private set; }
 
     public IErrorHandler ErrorHandler { get; set; }
+
+    /// <summary>The document that is told of the errors met while the repository reads its sources.</summary>
+    public DbObjects.IErrorTarget ErrorTarget { get; set; }
   }
 }

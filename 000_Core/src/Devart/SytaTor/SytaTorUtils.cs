@@ -13,6 +13,15 @@ namespace Devart.SytaTor
   /// </summary>
   public static class SytaTorUtils
   {
+    /// <summary>Writes the object and the SQL run for it to the SQL log pane.</summary>
+    public static void AddSqlToOutput(IDataConnectionSupport connectionSupport, IDbObject dbObject, string sql, bool activatePane)
+    {
+      string text = dbObject != null ? dbObject.ObjectType + " " + dbObject.FullName : string.Empty;
+      if (!string.IsNullOrEmpty(sql))
+        text = text.Length > 0 ? text + ":" + Environment.NewLine + sql : sql;
+      QueryHelper.OutputTextToSqlLog(OutputMessageType.Info, text, activatePane, connectionSupport != null ? connectionSupport.ServerInformation : null);
+    }
+
     /// <summary>
     /// The connection of the active document; when it has none and <paramref name="orFirst"/> is
     /// true, the first connection of the connection list.

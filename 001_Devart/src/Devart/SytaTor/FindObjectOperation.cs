@@ -10,6 +10,7 @@ using Devart.SytaTor.DbObjects;
 using Devart.Shell;
 using Devart.Shell.Common.AsyncOperation;
 using Devart.Shell.Common.Utils;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor
 {
@@ -318,7 +319,7 @@ namespace Devart.SytaTor
       options.SetValue("ExcludeComments", true);
       try
       {
-        result = comparisonService.GetAlterScript(dbObject, null, options, true, false);
+        result = comparisonService.GetAlterScript(dbObject, null, (ISchemaComparisonOptions)options, true, false);
       }
       catch (NotSupportedException)
       {

@@ -8,6 +8,16 @@ namespace Devart.SytaTor.DbObjects
   /// </summary>
   public abstract class DbSourceObject : DbObject
   {
+    /// <summary>The object's source text, as its document holds it.</summary>
+    public string SourceText { get; set; }
+
+    /// <summary>Called when the source was saved to the server: the object exists and holds no unsaved change.</summary>
+    public virtual void OnSave()
+    {
+      IsNotCreated = false;
+      ObjectState = DbObjectState.Unchanged;
+    }
+
     public static bool IsSourceObject(IDbObject dbObject)
     {
       return dbObject is DbSourceObject;

@@ -9,6 +9,9 @@ namespace Devart.SytaTor.DbObjects
   {
     public string TableName { get; set; }
 
+    /// <summary>The owner (database) of the table the trigger is on.</summary>
+    public string TableOwner { get; set; }
+
     /// <summary>The type of the object the trigger is on ("Table", "View").</summary>
     public string TableObjectType { get; set; }
   }
