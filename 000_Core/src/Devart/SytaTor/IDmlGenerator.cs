@@ -1,11 +1,19 @@
 using System;
+using System.Collections.Generic;
+using Devart.Shell;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor
 {
-  /// <summary>A provider's writer of DML statements (INSERT, UPDATE, DELETE, SELECT) for a table's columns and values.</summary>
+  /// <summary>A provider's writer of DML statements and of values as SQL literals.</summary>
   public interface IDmlGenerator
   {
-    /// <summary>The value as an SQL literal of the column's type, written as <paramref name="parameters"/> say.</summary>
-    string FormatValue(DmlParameters parameters, DmlColumnInfo column, object value);
+    ICodeFormatter Formatter { get; set; }
+
+    IOptionGroup Options { get; set; }
+
+    string GenerateSelect(DmlParameters dmlParams, IList<DmlColumnInfo> dmlValues);
+
+    string FormatValue(DmlParameters dmlParams, DmlColumnInfo dmlColumn, object value);
   }
 }
