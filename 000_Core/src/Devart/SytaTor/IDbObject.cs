@@ -43,7 +43,7 @@ namespace Devart.SytaTor
 
     SchemaType SchemaType { get; }
 
-    bool IsNotCreated { get; }
+    bool IsNotCreated { get; set; }
 
     bool IsSystem { get; }
 
