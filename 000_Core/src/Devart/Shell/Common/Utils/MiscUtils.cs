@@ -32,23 +32,6 @@ namespace Devart.Shell.Common.Utils
       return value == null || value is DBNull;
     }
 
-    /// <summary>The text without its empty and blank lines.</summary>
-    public static string RemoveEmptyLines(string text)
-    {
-      if (string.IsNullOrEmpty(text))
-        return text;
-      StringBuilder result = new StringBuilder(text.Length);
-      foreach (string line in text.Split(new[] { "\r\n", "\n", "\r" }, StringSplitOptions.None))
-      {
-        if (line.Trim().Length == 0)
-          continue;
-        if (result.Length > 0)
-          result.Append(Environment.NewLine);
-        result.Append(line);
-      }
-      return result.ToString();
-    }
-
     /// <summary>
     /// Gives the columns of <paramref name="table"/> the sizes that the reader's <paramref name="schemaTable"/> tells
     /// (the ColumnSize of the row of the same ColumnName), kept in each column's ExtendedProperties["ColumnSize"].
