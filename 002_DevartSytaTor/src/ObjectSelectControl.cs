@@ -13,6 +13,8 @@ using Devart.Shell;
 using Devart.Shell.Controls;
 
 using Devart.SytaTor.DbObjects;
+using CheckState = System.Windows.Forms.CheckState;
+using ImageListBoxItem = DevExpress.XtraEditors.Controls.ImageListBoxItem;
 
 
 namespace Devart.SytaTor
@@ -160,7 +162,7 @@ namespace Devart.SytaTor
             this.hcObjects.SelectionChanged += new System.EventHandler(this.hcObjects_SelectionChanged);
             this.hcObjects.Lock += new System.EventHandler(this.hcObjects_Lock);
             this.hcObjects.Unlock += new System.EventHandler<Devart.Shell.Controls.UnlockEventArgs>(this.hcObjects_Unlock);
-            this.hcObjects.HierarchyError += new System.EventHandler<Devart.Shell.HierarchyAsyncErrorEventArgs>(this.hcObjects_HierarchyError);
+            this.hcObjects.HierarchyError += new System.EventHandler<HierarchyAsyncErrorEventArgs>(this.hcObjects_HierarchyError);
             // 
             // lbxDbObjects
             // 
@@ -570,8 +572,8 @@ namespace Devart.SytaTor
             Node node = hcObjects.GetFirstNode();
             if (node != null)
             {
-                hcObjects.SelectNode(node);
-                hcObjects.SetTopNode(node);
+                hcObjects.SelectNode(node, true, false);
+                hcObjects.SetTopNode(node, false, false);
             }
         }
         /// <summary>
@@ -920,8 +922,8 @@ namespace Devart.SytaTor
             {
                 // Lookup works only for HierarchyBase hierarchies. Any other hierarchy never finds
                 // a node.
-                return hierarchy is Devart.Shell.Common.Hierarchy.HierarchyBase ?
-                    ((Devart.Shell.Common.Hierarchy.HierarchyBase)hierarchy).ExpandPath(path, expand, true, true) :
+                return hierarchy is HierarchyBase ?
+                    ((HierarchyBase)hierarchy).ExpandPath(path, expand, true, true) :
                     null;
             }
             catch (Exception ex)

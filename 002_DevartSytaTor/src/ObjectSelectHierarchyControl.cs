@@ -287,8 +287,8 @@ namespace Devart.SytaTor
             Node curNode = hcObjects.GetFirstNode();
             if (curNode != null)
             {
-                hcObjects.SelectNode(curNode);
-                hcObjects.SetTopNode(curNode);
+                hcObjects.SelectNode(curNode, true, false);
+                hcObjects.SetTopNode(curNode, false, false);
             }
         }
 
@@ -639,7 +639,7 @@ namespace Devart.SytaTor
         {
             components = new System.ComponentModel.Container();
             toolTip = new System.Windows.Forms.ToolTip();
-            this.hcObjects = new Devart.Shell.Controls.HierarchyControl();
+            this.hcObjects = new Devart.SytaTor.UI.Tree.HierarchyControl();
             this.paneSelect = new System.Windows.Forms.Panel();
             this.paneSelect.SuspendLayout();
             this.SuspendLayout();

@@ -21,6 +21,7 @@ using Devart.Shell.Common.Utils;
 using Devart.Shell.Debugger;
 using Devart.Shell.LanguageService;
 using Wintellect.PowerCollections;
+using TextSpan = Devart.Shell.TextSpan;
 
 namespace Devart.SytaTor
 {
@@ -52,6 +53,7 @@ namespace Devart.SytaTor
         private bool parseOnSemanticForSyntaxErrorsChanged;
         private List<string> legalScopes = new List<string>();
         private CommandTargetHelper commandTargetHelper = new CommandTargetHelper();
+        private bool firstActivate = true;
         #endregion
 
         #region .ctor

@@ -6,7 +6,7 @@ namespace Devart.Shell
   /// </summary>
   public interface IAsyncOperation
   {
-    string Name { get; }
+    string Name { get; set; }
 
     bool IsDone { get; }
 

@@ -7,6 +7,10 @@ namespace Devart.Shell
   {
     None,
     SingleDimensional,
-    MultiDimensional
+    MultiDimensional,
+
+    /// <summary>The names the object select controls give the check of a node with its children (MultiDimensional).</summary>
+    Recursive = MultiDimensional,
+    TriState = MultiDimensional
   }
 }

@@ -15,6 +15,9 @@ namespace Devart.SytaTor
     /// <summary>Adds a node for the object and answers it.</summary>
     public abstract INode AddObject(object item);
 
+    /// <summary>Finds the node of a path (loading and, when asked, expanding the nodes on the way); null when none.</summary>
+    public abstract INode ExpandPath(string path, bool expand, bool exactPath, bool forceExpand);
+
     public virtual void OnNodeMoved(INode parentNode, INode prevSiblingNode, INode node)
     {
       EventHandler<NodeAddedEventArgs> handler = NodeMoved;

@@ -8,6 +8,15 @@ namespace Devart.SytaTor
   {
     bool IsTextMode { get; set; }
 
+    /// <summary>Whether the view fetches its rows a page at a time.</summary>
+    bool PaginalMode { get; }
+
+    /// <summary>The rows of a page.</summary>
+    int PageLength { get; }
+
+    /// <summary>Set while the view waits for rows that another window fetches.</summary>
+    bool WaitingForExternalData { get; set; }
+
     /// <summary>Whether the view is fetching its rows now.</summary>
     bool IsRefreshing { get; }
 

@@ -11,6 +11,9 @@ namespace Devart.SytaTor
   {
     ICodeFormatter CreateFormatter();
 
+    /// <summary>A new language source for a SQL editor.</summary>
+    Devart.Shell.LanguageService.IEditorSource CreateSource();
+
     ISchemaObjectNameConverter NameConverter { get; }
   }
 }

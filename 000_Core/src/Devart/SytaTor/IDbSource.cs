@@ -1,8 +1,40 @@
 using System;
+using System.Drawing;
+using Devart.Shell;
+using Devart.Shell.LanguageService;
 
 namespace Devart.SytaTor
 {
-  public interface IDbSource
+  /// <summary>
+  /// The language source of a SQL editor: it parses the editor's text for a server (its information, the current
+  /// database in its script state), resolves names through a declaration repository and reports errors to a provider.
+  /// </summary>
+  public interface IDbSource : IEditorSource
   {
+    IServerInformation ServerInformation { get; set; }
+
+    IDbDeclarationRepository Repository { get; set; }
+
+    IErrorProvider ErrorProvider { get; set; }
+
+    /// <summary>The state the script starts in (its database, quoting).</summary>
+    ISqlScriptState ScriptState { get; }
+
+    /// <summary>The language of the text at a position (-1, -1: the whole text); empty when none is known.</summary>
+    Guid GetLanguageId(Point position);
+
+    /// <summary>The statement delimiter in force at a position, as a statement that sets it.</summary>
+    string GetDelimiterStatement(Point position);
+
+    /// <summary>The statement at a position for an action; null when there is none.</summary>
+    IScriptContext TryGetScriptContext(Point position, TextAction action);
+
+    /// <summary>The text of a statement (with or without its trailing delimiter).</summary>
+    string GetText(IScriptContext context, bool withDelimiter);
+
+    bool IsActionEnabled(Point position, TextAction action);
+
+    /// <summary>The script state at a position for an action.</summary>
+    ISqlScriptState GetScriptState(Point position, TextAction action);
   }
 }

@@ -7,6 +7,9 @@ namespace Devart.SytaTor
   /// </summary>
   public interface ISqlScriptState
   {
-    string Database { get; }
+    string Database { get; set; }
+
+    /// <summary>Whether double quotes delimit names (not strings) in the script.</summary>
+    bool AnsiQuotes { get; set; }
   }
 }

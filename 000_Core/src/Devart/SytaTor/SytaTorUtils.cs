@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Globalization;
@@ -27,6 +28,41 @@ namespace Devart.SytaTor
         return null;
       IDataConnectionService connections = ServiceManager.TryGetService<IDataConnectionService>();
       return connections == null || connections.Count == 0 ? null : connections[0];
+    }
+
+    /// <summary>
+    /// The connectable window the user works in: the active document, or with <paramref name="toolWindows"/> the
+    /// active window when it is a connectable tool window; null when it is not connectable.
+    /// </summary>
+    public static IConnectable GetConnectable(bool toolWindows = false)
+    {
+      if (toolWindows && ServiceManager.Windows != null)
+      {
+        IToolWindow toolWindow = ServiceManager.Windows.ActiveWindow as IToolWindow;
+        if (toolWindow != null)
+          return toolWindow.HostedControl as IConnectable;
+      }
+      IDocumentService documents = ServiceManager.Documents;
+      return documents == null ? null : documents.ActiveDocument as IConnectable;
+    }
+
+    /// <summary>
+    /// Shows result tables in the shell's data window instead of the document's Data view; false when the shell
+    /// has no data window, so that the document shows them itself.
+    /// </summary>
+    public static bool OutputToDataWindow(IList<DataTable> tables, IDataConnectionSupport connectionSupport, bool keepFocus, bool autoOpen)
+    {
+      IDataViewService service = ServiceManager.TryGetService<IDataViewService>();
+      IDataView view = service == null ? null : service.DefaultDataView;
+      if (view == null || (!autoOpen && !((System.Windows.Forms.Control)view).Visible))
+        return false;
+      IConnectable connectable = view as IConnectable;
+      if (connectable != null)
+        connectable.ConnectionSupport = connectionSupport;
+      view.ViewData(tables);
+      if (!keepFocus)
+        ((System.Windows.Forms.Control)view).Focus();
+      return true;
     }
 
     /// <summary>

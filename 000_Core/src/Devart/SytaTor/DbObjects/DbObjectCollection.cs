@@ -12,6 +12,12 @@ namespace Devart.SytaTor.DbObjects
     /// <summary>True for a collection of system objects (left out of a backup).</summary>
     public virtual bool IsSystem { get; set; }
 
+    /// <summary>The object type of the collection's objects.</summary>
+    public virtual string ItemType { get; set; }
+
+    /// <summary>The object that holds the collection; null at the top.</summary>
+    public virtual IDbObject OwnerObject { get; set; }
+
     /// <summary>The index of the object of that name, or -1.</summary>
     public int IndexOf(string name)
     {

@@ -450,5 +450,14 @@ namespace Devart.Shell.Common.Utils
       }
       return encodings;
     }
+
+    /// <summary>A name of a file that does not exist yet: the base name with the extension, numbered when that exists.</summary>
+    public static string GetUniqueFileName(string baseName, string extension)
+    {
+      string fileName = baseName + extension;
+      for (int i = 1; File.Exists(fileName) || Directory.Exists(fileName); i++)
+        fileName = baseName + i.ToString(System.Globalization.CultureInfo.InvariantCulture) + extension;
+      return fileName;
+    }
   }
 }

@@ -1,0 +1,11 @@
+namespace Devart.SytaTor
+{
+  /// <summary>Makes the documents' Data views and holds the shell's data window (the view results may be redirected to).</summary>
+  public interface IDataViewService
+  {
+    IDataView CreateDataView();
+
+    /// <summary>The data window's view; null while the shell has none.</summary>
+    IDataView DefaultDataView { get; }
+  }
+}

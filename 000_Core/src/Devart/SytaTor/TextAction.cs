@@ -1,0 +1,46 @@
+namespace Devart.SytaTor
+{
+  /// <summary>What the editor asks the language source for at a position (which decides how the script around it is read).</summary>
+  public enum TextAction
+  {
+    Default,
+    Any,
+    Select,
+    Parse,
+    TextRanges,
+    PreferPrevious,
+    ValidateWithAllErrors,
+    TokenSearch,
+    StatementRange,
+    Paste,
+    ParameterInfo,
+    MemberList,
+    Execute,
+    CompleteWord,
+    UserArea,
+    Tokens,
+    StatementCompletion,
+    StarExpansion,
+    SqlCodeCompletion,
+    QuickInfo,
+    QueryStatement,
+    ParameterInfoList,
+    Other,
+    MergeValues,
+    ListMembers,
+    JoinWizard,
+    Highlight,
+    GetText,
+    Format,
+    ExecuteToCursor,
+    ExecuteCurrentStatement,
+    Design,
+    Definition,
+    ContextSearch,
+    Completion,
+    Backward,
+    Backspace,
+    AutoComplete,
+    AlertList
+  }
+}
