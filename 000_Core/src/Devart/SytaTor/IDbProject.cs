@@ -3,7 +3,10 @@ using Devart.Shell;
 
 namespace Devart.SytaTor
 {
-  /// <summary>A database project: a project of SQL scripts bound to a provider and a connection.</summary>
+  /// <summary>
+  /// A database project: a project of SQL scripts bound to a provider and a connection; its
+  /// documents' declarations, the scopes of its scripts, and a reparse of them.
+  /// </summary>
   public interface IDbProject : IProject
   {
     /// <summary>The project file's path; set before a new project is first saved.</summary>
@@ -14,5 +17,14 @@ namespace Devart.SytaTor
 
     /// <summary>The provider of the project's database.</summary>
     Guid ProviderId { get; }
+
+    /// <summary>The declarations of the project's scripts, which its documents' sources resolve names against.</summary>
+    IDbDeclarationRepository Repository { get; }
+
+    /// <summary>The scopes of the project's scripts.</summary>
+    IScriptScopeProvider ScopeProvider { get; }
+
+    /// <summary>Called when a document of the project was parsed again.</summary>
+    void OnReparsed();
   }
 }
