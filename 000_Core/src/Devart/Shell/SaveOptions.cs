@@ -67,6 +67,7 @@ namespace Devart.Shell
     Silently = Quiet,
     HideQuestion = Quiet,
     DontRequestToSaveChanges = Quiet,
+    NoPromt = Quiet,
     /// <summary>Untitled (new) items are not saved.</summary>
     DontSaveUntitled = 0x200,
     NoSaveDontPrompt = DontSaveUntitled,

@@ -16,5 +16,11 @@ namespace Devart.SytaTor
     {
       connectionSupport.UnlockIDbConnection(connection);
     }
+
+    /// <summary>The form of CreateObjectByType without throwError: null when no object of the types has the name.</summary>
+    public static IDbObject CreateObjectByType(this IDataConnectionSupport connectionSupport, string fullName, bool cacheObject, bool describe, string parentType, params string[] types)
+    {
+      return connectionSupport.CreateObjectByType(fullName, cacheObject, describe, false, parentType, types);
+    }
   }
 }

@@ -97,5 +97,19 @@ namespace Devart.SytaTor
         parts.Add(string.Empty);
       return parts.ToArray();
     }
+
+    /// <summary>
+    /// The path of the script file of an object in the folder: the object's name, with the
+    /// characters that a file name may not hold replaced by '_', and the extension .sql.
+    /// </summary>
+    public static string GetFileNameForObject(string directory, string objectName, string objectType)
+    {
+      StringBuilder name = new StringBuilder(objectName ?? objectType ?? string.Empty);
+      foreach (char c in System.IO.Path.GetInvalidFileNameChars())
+        name.Replace(c, '_');
+      if (name.Length == 0)
+        name.Append('_');
+      return System.IO.Path.Combine(directory, name.ToString() + ".sql");
+    }
   }
 }

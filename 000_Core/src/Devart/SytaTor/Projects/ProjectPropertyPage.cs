@@ -9,6 +9,18 @@ namespace Devart.SytaTor.Projects
   /// </summary>
   public class ProjectPropertyPage : UserControl
   {
+    /// <summary>Set while the page shows a configuration, so that its controls' change events write nothing back.</summary>
+    protected bool loading;
+
+    /// <summary>The page's help topic.</summary>
+    protected string helpKeyword;
+
+    /// <summary>The page's help topic (its help keyword).</summary>
+    public string HelpKeyword
+    {
+      get { return helpKeyword; }
+    }
+
     /// <summary>Raised after the page wrote a change to its configuration.</summary>
     public event EventHandler PropertyChanged;
 

@@ -152,7 +152,7 @@ namespace Devart.SytaTor.Projects
                 }
                 else
                 {
-                    INode node = ((HierarchyBase)dbObject.ConnectionSupport.Hierarchy).ExpandPath(dbObject.GetPath(), false, true);
+                    INode node = ((HierarchyBase)dbObject.ConnectionSupport.Hierarchy).ExpandPath(dbObject.GetPath(), false, true, false);
                     if (node == null)
                         throw new MessageException(String.Format(DbErrorsRes.ObjectNotExists, FullName));
                     node.ParentHierarchy.HierarchyWindow.SelectNode(node, true);

@@ -438,10 +438,10 @@ namespace Devart.SytaTor.Wizards
 
             if (IncludeAllObjects)
                 foreach (string objectType in objectTypes)
-                    ddlGenerator.AddObjectInfo(importDatabase, objectType, (ICollection<string>)null);
+                    ddlGenerator.AddObjectInfo(importDatabase, objectType, null, (ICollection<string>)null);
             else
                 foreach (IDbObject obj in SelectedObjects)
-                    ddlGenerator.AddObjectInfo(obj.Owner, obj.ObjectType, obj.Name);
+                    ddlGenerator.AddObjectInfo(obj.Owner, obj.ObjectType, obj.SchemaName, obj.Name);
 
             IDdlCollection collection = ddlGenerator.GetDdlCollection();
             // Nothing is written when generation returned no collection or was aborted.
@@ -622,7 +622,7 @@ namespace Devart.SytaTor.Wizards
         {
             if (propertyName == "ProjectPath")
             {
-                Project.ProjectPath = (string)value;
+                project.ProjectPath = (string)value;
                 return;
             }
 
