@@ -78,9 +78,9 @@ namespace Devart.SytaTor.Projects
             {
                 if (ParentNode == null)
                     return null;
-                // The parent must be a Folder whose NodeObject is the connection; with no parent
+                // The parent folder's NodeObject is the connection; with no parent
                 // there is no connection.
-                return ((Folder)ParentNode).NodeObject as IDataConnection;
+                return ParentNode.NodeObject as IDataConnection;
             }
         }
 
@@ -239,7 +239,7 @@ namespace Devart.SytaTor.Projects
         [Browsable(false)]
         public override object BrowseObject
         {
-            get { return BrowseComponentBuilder.GetBrowseComponent("ObjectItem", this, Name); }
+            get { return Devart.Shell.Common.BrowseComponentBuilder.GetBrowseComponent("ObjectItem", this, Name); }
         }
         #endregion Properties
 

@@ -59,7 +59,7 @@ namespace Devart.SytaTor.Projects
 			bool enabled = instance is ObjectItem;
 			if (!enabled)
 			{
-				FileItem item = instance as FileItem;
+				Devart.SytaTor.UI.FindReplace.FileItem item = instance as Devart.SytaTor.UI.FindReplace.FileItem;
 				enabled = item != null && item.Exists;
 			}
 			command.Enabled = enabled;

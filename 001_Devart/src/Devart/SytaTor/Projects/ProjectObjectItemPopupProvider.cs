@@ -31,7 +31,7 @@ namespace Devart.SytaTor.Projects
 			List<CommandInfo> result = base.GetPopupCommands(objectItem, command) as List<CommandInfo>;
 			try
 			{
-				IDbObject dbObject = (objectItem as ObjectItem).UnderlyingObject;
+				IDbObject dbObject = (objectItem as ObjectItem).GetDBObject();
 				IPopupProvider popupProvider = ServiceManager.CommandBars.GetPopupProvider(dbObject.GetType());
 				if (popupProvider != null)
 				{
@@ -120,7 +120,7 @@ namespace Devart.SytaTor.Projects
 				if (objectItem != null)
 				{
 					result = new List<IDbObject>();
-					result.Add(objectItem.UnderlyingObject);
+					result.Add(objectItem.GetDBObject());
 				}
 			}
 			else
@@ -134,7 +134,7 @@ namespace Devart.SytaTor.Projects
 						{
 							result = new List<IDbObject>();
 						}
-						result.Add(objectItem.UnderlyingObject);
+						result.Add(objectItem.GetDBObject());
 					}
 					else
 					{
