@@ -10,6 +10,9 @@ namespace Devart.SytaTor
   /// </summary>
   public interface IComparisonService
   {
+    /// <summary>The maker of the provider's comparison objects ("SchemaComparisonWizard"...).</summary>
+    IFactory this[Guid providerId] { get; }
+
     IIocContainer Container { get; }
 
     /// <summary>The script that turns <paramref name="originalObject"/> into <paramref name="dbObject"/> (creates it when the original is null).</summary>

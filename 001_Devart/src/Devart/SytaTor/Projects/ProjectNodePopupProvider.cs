@@ -181,8 +181,8 @@ namespace Devart.SytaTor.Projects
 		{
 			// Deploy is blocked while a debug session is running, but only when the debugger
 			// service is already loaded, so the check never forces it to load.
-			command.Enabled = !ServiceManager.IsServiceLoaded(typeof(IDebuggerService))
-				|| !ServiceManager.Debugger.HasDebugSession;
+			command.Enabled = !ServiceManager.IsServiceLoaded(typeof(Devart.Shell.Debugger.IDebuggerService))
+				|| !ServiceManager.Debugger.IsStarted();
 			command.Visible = true;
 			if (command.Enabled)
 			{
@@ -191,7 +191,7 @@ namespace Devart.SytaTor.Projects
 				Project_UpdateCommand(command, ref status, instance);
 				if (command.Enabled)
 				{
-					IProjectItem item = ProjectHierarchyPopupProvider.GetItem(instance);
+					IProjectItem item = ProjectHierarchyPopupProvider.GetProjectItem(instance);
 					IDbProject project = item == null ? null : item.Project as IDbProject;
 					command.Enabled = project != null && project.Connection != null;
 				}
@@ -201,7 +201,7 @@ namespace Devart.SytaTor.Projects
 		private void Deploy_Exec(ICommand command, ref CommandStatus status, object instance)
 		{
 			IProjectUpdateManager projectUpdateManager = (IProjectUpdateManager)ServiceManager.GetService(typeof(IProjectUpdateManager));
-			IProjectItem projectItem = ProjectHierarchyPopupProvider.GetItem(instance);
+			IProjectItem projectItem = ProjectHierarchyPopupProvider.GetProjectItem(instance);
 			// Deploy and Build both pass the same 240 to the update manager.
 			projectUpdateManager.StartUpdateProject(projectItem.Project, null, ProjectUpdateOperation.Deploy, 240);
 		}
@@ -209,7 +209,7 @@ namespace Devart.SytaTor.Projects
 		private void BuildProject_Exec(ICommand command, ref CommandStatus status, object instance)
 		{
 			IProjectUpdateManager projectUpdateManager = (IProjectUpdateManager)ServiceManager.GetService(typeof(IProjectUpdateManager));
-			IProjectItem projectItem = ProjectHierarchyPopupProvider.GetItem(instance);
+			IProjectItem projectItem = ProjectHierarchyPopupProvider.GetProjectItem(instance);
 			projectUpdateManager.StartUpdateProject(projectItem.Project, null, ProjectUpdateOperation.Build, 240);
 		}
 

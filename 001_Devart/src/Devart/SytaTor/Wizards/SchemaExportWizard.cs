@@ -621,9 +621,9 @@ namespace Devart.SytaTor.Wizards
 				this.selectedObjects = backupTemplate.DatabaseObjects;
 				this.ExportAll = false;
 			}
-			// Mode All sets both flags; Data or Structure sets one and clears the other.
+			// Mode All sets both flags; Data or Metadata (the structure) sets one and clears the other.
 			this.ExportData = (backupTemplate.Mode == BackupMode.Data) || (backupTemplate.Mode == BackupMode.All);
-			this.ExportStructure = (backupTemplate.Mode == BackupMode.Structure) || (backupTemplate.Mode == BackupMode.All);
+			this.ExportStructure = (backupTemplate.Mode == BackupMode.Metadata) || (backupTemplate.Mode == BackupMode.All);
 			backupTemplate.Options.CopyTo(this.OptionGroup);
 			this.customExportFolder2 = Path.GetDirectoryName(fileName);
 			this.customTemplates.AddItem(fileName);
