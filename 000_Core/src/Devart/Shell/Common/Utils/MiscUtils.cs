@@ -275,15 +275,6 @@ namespace Devart.Shell.Common.Utils
       return wholeText ? pattern : "%" + pattern + "%";
     }
 
-    /// <summary>The text without its empty (or blank) lines.</summary>
-    public static string RemoveEmptyLines(string text)
-    {
-      if (string.IsNullOrEmpty(text))
-        return text;
-      string[] lines = text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
-      return string.Join(Environment.NewLine, Array.FindAll(lines, line => line.Trim().Length > 0));
-    }
-
     /// <summary>
     /// Puts the text on the clipboard; with copy the text stays there after the program ends.
     /// </summary>
