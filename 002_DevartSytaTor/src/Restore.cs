@@ -1,4 +1,5 @@
 using System;
+using TextSpan = Devart.Shell.TextSpan;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;

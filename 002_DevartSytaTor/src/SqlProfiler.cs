@@ -1,6 +1,7 @@
 namespace Devart.SytaTor
 {
     using System;
+    using TextSpan = Devart.Shell.TextSpan;
     using System.ComponentModel;
     using System.Data;
     using System.Globalization;
@@ -219,7 +220,7 @@ namespace Devart.SytaTor
 
 			string s = resourceManager.GetString(result.ToString(0, result.Length-1));
 			// Missing resource keys fall back to a generic description.
-			return string.IsNullOrEmpty(s) ? SR.DefaultPlanItemDescription : s;
+			return string.IsNullOrEmpty(s) ? Devart.SytaTor.DbShell.Profiler.Resources.DefaultPlanItemDescription : s;
 		}
 
 		/// <summary>
@@ -378,7 +379,7 @@ namespace Devart.SytaTor
                 {
                     this.SqlExecutor.ErrorProvider.AddError(
                         ErrorCategory.Error,
-                        SR.ProfilingSeveralStatements,
+                        Devart.SytaTor.DbShell.Profiler.Resources.ProfilingSeveralStatements,
                         this.SqlExecutor.Moniker,
                         new TextSpan());
                 }

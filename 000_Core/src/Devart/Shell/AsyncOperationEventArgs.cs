@@ -14,6 +14,12 @@ namespace Devart.Shell
       this.operation = operation;
     }
 
+    public AsyncOperationEventArgs(IAsyncOperation operation, object parameter)
+      : this(operation)
+    {
+      this.Parameter = parameter;
+    }
+
     public IAsyncOperation AsyncOperation
     {
       get { return this.operation; }

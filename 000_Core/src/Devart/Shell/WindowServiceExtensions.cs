@@ -12,5 +12,27 @@ namespace Devart.Shell
     public static void AdjustControlsStyle(this IWindowService windows, Control control)
     {
     }
+
+    /// <summary>
+    /// Shows <paramref name="window"/> from any thread: on the shell's thread, activated or not. Nothing
+    /// happens for no window.
+    /// </summary>
+    public static void ShowWindowThreadSafe(this IWindowService windows, IWindow window, bool activate)
+    {
+      if (window == null)
+        return;
+      System.ComponentModel.ISynchronizeInvoke invoker = ServiceManager.SyncInvoke;
+      MethodInvoker show = delegate
+      {
+        if (activate)
+          window.Show();
+        else
+          window.ShowNoActivate();
+      };
+      if (invoker != null && invoker.InvokeRequired)
+        invoker.BeginInvoke(show, null);
+      else
+        show();
+    }
   }
 }

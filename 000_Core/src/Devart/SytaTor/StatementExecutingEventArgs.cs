@@ -18,6 +18,7 @@ namespace Devart.SytaTor
       {
         LineNumber = statement.LineNumber;
         LinePosition = statement.LinePosition;
+        Text = statement.Text;
       }
     }
 
@@ -30,5 +31,8 @@ namespace Devart.SytaTor
     public int LineNumber { get; set; }
 
     public int LinePosition { get; set; }
+
+    /// <summary>The text that runs: the statement's, unless a handler gives another.</summary>
+    public string Text { get; set; }
   }
 }
