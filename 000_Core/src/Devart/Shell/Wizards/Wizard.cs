@@ -438,7 +438,7 @@ namespace Devart.Shell.Wizards
         form.HeaderImage = headerImage;
         if (visualStyle != null)
           visualStyle.StyleChanged += VisualStyle_StyleChanged;
-        form.StartExecution(this, true, actionText);
+        form.StartExecution(this, needsNavigationButtons, actionText);
         if (!IsModal)
         {
           form.FormClosed += NonModalForm_FormClosed;
