@@ -47,6 +47,23 @@ namespace Devart.SytaTor
     }
 
     /// <summary>
+    /// What the About box tells of a document's connection: its name, database and server version, one a line;
+    /// empty without a connection.
+    /// </summary>
+    public static string GetConnectionAboutInfo(IDataConnectionSupport connectionSupport)
+    {
+      if (connectionSupport == null || connectionSupport.DataConnection == null)
+        return string.Empty;
+      StringBuilder info = new StringBuilder();
+      info.AppendLine(connectionSupport.DataConnection.Name);
+      if (!string.IsNullOrEmpty(connectionSupport.Database))
+        info.AppendLine(connectionSupport.Database);
+      if (connectionSupport.IsOpen && connectionSupport.ServerInformation != null)
+        info.AppendLine(connectionSupport.ServerInformation.ServerVersion);
+      return info.ToString();
+    }
+
+    /// <summary>
     /// Shows result tables in the shell's data window instead of the document's Data view; false when the shell
     /// has no data window, so that the document shows them itself.
     /// </summary>

@@ -3,5 +3,7 @@ namespace Devart.Shell.LanguageService
   /// <summary>The code source of an editor (its text buffer and parse state), as ZalbeLia hosts expose it.</summary>
   public interface ICodeSource
   {
+    /// <summary>Whether the text changed since the source parsed it (set: parse it again).</summary>
+    bool IsDirty { get; set; }
   }
 }

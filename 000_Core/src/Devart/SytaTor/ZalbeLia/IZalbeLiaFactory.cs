@@ -1,0 +1,10 @@
+using Devart.Shell;
+
+namespace Devart.SytaTor.ZalbeLia
+{
+  /// <summary>A provider's code completion factory: its option group tells how completion works for the provider's SQL.</summary>
+  public interface IZalbeLiaFactory
+  {
+    IOptionGroup Options { get; }
+  }
+}
