@@ -7,10 +7,9 @@ namespace Devart.SytaTor
   /// </summary>
   public interface ISqlScriptState
   {
-    /// <summary>The database that names without one are in.</summary>
     string Database { get; set; }
 
-    /// <summary>Whether double quotes in the text quote names (rather than strings).</summary>
+    /// <summary>Whether double quotes delimit names (not strings) in the script.</summary>
     bool AnsiQuotes { get; set; }
   }
 }
