@@ -12,21 +12,18 @@ namespace Devart.Shell
     /// <summary>The path of the project file.</summary>
     string ProjectPath { get; }
 
-    /// <summary>The project factory that created the project.</summary>
     /// <summary>Whether the project may not be changed now (it is read-only, or being built or updated).</summary>
     bool IsLocked { get; }
 
     /// <summary>The project's build configurations.</summary>
     Devart.SytaTor.Projects.IProjectConfigurationProvider Configurations { get; }
 
+    /// <summary>The project factory that created the project.</summary>
     Guid FactoryId { get; }
 
     bool IsNew { get; }
 
     bool Modified { get; }
-
-    /// <summary>The project's configurations and the active one.</summary>
-    Devart.SytaTor.Projects.IProjectConfigurationProvider Configurations { get; }
 
     /// <summary>Saves the project to <paramref name="projectPath"/>.</summary>
     void Save(string projectPath);
