@@ -55,6 +55,19 @@ namespace DevExpress.XtraGrid.Columns
     public bool ImmediateUpdateAutoFilter { get; set; } = true;
   }
 
+  /// <summary>A column's filter, as a criteria string ("[Category] = 'General'").</summary>
+  public class ColumnFilterInfo
+  {
+    public static readonly ColumnFilterInfo Empty = new ColumnFilterInfo(string.Empty);
+
+    public ColumnFilterInfo(string filterString)
+    {
+      FilterString = filterString ?? string.Empty;
+    }
+
+    public string FilterString { get; private set; }
+  }
+
   public class GridColumn
   {
     private readonly OptionsColumnFilter optionsFilter = new OptionsColumnFilter();
@@ -92,6 +105,20 @@ namespace DevExpress.XtraGrid.Columns
     private int visibleIndex = -1;
 
     public ColumnView View { get; internal set; }
+
+    private ColumnFilterInfo filterInfo = ColumnFilterInfo.Empty;
+
+    /// <summary>The column's filter; setting it filters the view's rows by the filter's criteria.</summary>
+    public ColumnFilterInfo FilterInfo
+    {
+      get { return filterInfo; }
+      set
+      {
+        filterInfo = value ?? ColumnFilterInfo.Empty;
+        if (View != null)
+          View.ActiveFilterString = filterInfo.FilterString;
+      }
+    }
 
     public string Name { get; set; }
 

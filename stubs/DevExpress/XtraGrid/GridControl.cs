@@ -142,6 +142,14 @@ namespace DevExpress.XtraGrid
     private readonly Control embeddedNavigator = new Control();
 
     /// <summary>The navigator bar shown under the rows when UseEmbeddedNavigator is set.</summary>
+    private DevExpress.LookAndFeel.UserLookAndFeel lookAndFeel;
+
+    /// <summary>The look and feel of the grid (the default one unless UseDefaultLookAndFeel is cleared).</summary>
+    public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel
+    {
+      get { return lookAndFeel ?? (lookAndFeel = new DevExpress.LookAndFeel.UserLookAndFeel(this)); }
+    }
+
     public Control EmbeddedNavigator
     {
       get { return embeddedNavigator; }
@@ -223,14 +231,20 @@ namespace DevExpress.XtraGrid
       if (CanFocus && !ContainsFocus)
         Focus();
       if (mainView != null)
+      {
         mainView.OnMouseDown(e);
+        mainView.RaiseMouseDown(e);
+      }
       base.OnMouseDown(e);
     }
 
     protected override void OnMouseUp(MouseEventArgs e)
     {
       if (mainView != null)
+      {
         mainView.OnMouseUp(e);
+        mainView.RaiseMouseUp(e);
+      }
       base.OnMouseUp(e);
     }
 
@@ -246,6 +260,13 @@ namespace DevExpress.XtraGrid
       if (mainView != null)
         mainView.OnKeyDown(e);
       base.OnKeyDown(e);
+    }
+
+    protected override void OnKeyPress(KeyPressEventArgs e)
+    {
+      if (mainView != null)
+        mainView.RaiseKeyPress(e);
+      base.OnKeyPress(e);
     }
 
     protected override void OnKeyUp(KeyEventArgs e)

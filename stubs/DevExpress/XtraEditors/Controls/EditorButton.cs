@@ -57,6 +57,9 @@ namespace DevExpress.XtraEditors.Controls
       }
     }
 
+    /// <summary>Where the button's image stands in the button.</summary>
+    public DevExpress.Utils.HorzAlignment ImageAlignment { get; set; }
+
     public bool Enabled
     {
       get { return enabled; }

@@ -199,6 +199,12 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public event KeyEventHandler KeyDown;
 
+    public event KeyPressEventHandler KeyPress;
+
+    public event MouseEventHandler MouseDown;
+
+    public event MouseEventHandler MouseUp;
+
     public event KeyEventHandler KeyUp;
 
     public event EventHandler Click;
@@ -316,6 +322,25 @@ namespace DevExpress.XtraGrid.Views.Base
 
     protected internal virtual void OnMouseWheel(MouseEventArgs e)
     {
+    }
+
+    /// <summary>Raises the view's mouse and key events of its grid control (after the view handled them).</summary>
+    internal void RaiseMouseDown(MouseEventArgs e)
+    {
+      if (MouseDown != null)
+        MouseDown(this, e);
+    }
+
+    internal void RaiseMouseUp(MouseEventArgs e)
+    {
+      if (MouseUp != null)
+        MouseUp(this, e);
+    }
+
+    internal void RaiseKeyPress(KeyPressEventArgs e)
+    {
+      if (KeyPress != null)
+        KeyPress(this, e);
     }
 
     protected internal virtual void OnKeyDown(KeyEventArgs e)
@@ -653,6 +678,13 @@ namespace DevExpress.XtraGrid.Views.Base
     {
       int handle = rows.IndexOf(dataSourceIndex);
       return handle < 0 ? GridControl.InvalidRowHandle : handle;
+    }
+
+    /// <summary>The visible index of the row after the given one (-1: the first), or GridControl.InvalidRowHandle after the last.</summary>
+    public int GetNextVisibleRow(int rowVisibleIndex)
+    {
+      int next = rowVisibleIndex + 1;
+      return next >= 0 && next < rows.Count ? next : GridControl.InvalidRowHandle;
     }
 
     public override int GetVisibleRowHandle(int rowVisibleIndex)

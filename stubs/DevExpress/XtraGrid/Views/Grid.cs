@@ -73,6 +73,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public class GridOptionsView
   {
+    /// <summary>Whether lines are drawn between the columns.</summary>
+    public bool ShowVertLines { get; set; } = true;
+
     /// <summary>Where the view shows its row for a new record (None: no such row).</summary>
     public NewItemRowPosition NewItemRowPosition { get; set; }
 
@@ -156,6 +159,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public class GridOptionsSelection
   {
+    /// <summary>Whether a click on the row indicator selects the row.</summary>
+    public bool UseIndicatorForSelection { get; set; } = true;
+
     public bool EnableAppearanceFocusedCell { get; set; } = true;
 
     public bool EnableAppearanceFocusedRow { get; set; } = true;
@@ -186,10 +192,22 @@ namespace DevExpress.XtraGrid.Views.Grid
   public class GridViewAppearances
   {
     private readonly AppearanceObject row = new AppearanceObject();
+    private readonly AppearanceObject focusedRow = new AppearanceObject();
+    private readonly AppearanceObject focusedCell = new AppearanceObject();
 
     public AppearanceObject Row
     {
       get { return row; }
+    }
+
+    public AppearanceObject FocusedRow
+    {
+      get { return focusedRow; }
+    }
+
+    public AppearanceObject FocusedCell
+    {
+      get { return focusedCell; }
     }
   }
 

@@ -7,6 +7,22 @@ namespace Devart.Shell.Controls
   /// </summary>
   public class CustomGridControl : GridControl
   {
+    /// <summary>The number of the data page's first row, in paged (paginal) mode.</summary>
+    public int CurrentPageOffset { get; set; }
+
+    /// <summary>Whether a click on a cell opens its editor at once.</summary>
+    public bool EditImmediatelly { get; set; }
+
+    /// <summary>The grid's shortcut menu, shown where the right mouse button is released (null: none).</summary>
+    public DevExpress.XtraBars.PopupMenu PopupMenu { get; set; }
+
+    protected override void OnMouseUp(System.Windows.Forms.MouseEventArgs e)
+    {
+      base.OnMouseUp(e);
+      if (e.Button == System.Windows.Forms.MouseButtons.Right && PopupMenu != null)
+        PopupMenu.ShowPopup(PointToScreen(e.Location));
+    }
+
     protected override void OnHandleCreated(System.EventArgs e)
     {
       if (MainView == null)

@@ -16,5 +16,14 @@ namespace Devart.Shell.Controls
       : base(gridControl)
     {
     }
+
+    /// <summary>Whether the selected rows stay selected when the focus moves to another row.</summary>
+    public bool KeepSelection { get; set; }
+
+    /// <summary>Whether the view is in its resting state: no cell editor is open.</summary>
+    public bool IsDefaultState
+    {
+      get { return !IsEditing; }
+    }
   }
 }

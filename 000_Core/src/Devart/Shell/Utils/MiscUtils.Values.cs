@@ -8,6 +8,12 @@ namespace Devart.Shell.Utils
   /// </summary>
   public static partial class MiscUtils
   {
+    /// <summary>Whether the flags value holds exactly one flag.</summary>
+    public static bool HasSingleEnumValue(int value)
+    {
+      return value != 0 && (value & (value - 1)) == 0;
+    }
+
     /// <summary>Whether a value stands for SQL NULL (null or DBNull).</summary>
     public static bool IsNull(object value)
     {

@@ -240,6 +240,15 @@ namespace Devart.Shell.Common.Utils
       return pattern;
     }
 
+    /// <summary>The text without its empty (or blank) lines.</summary>
+    public static string RemoveEmptyLines(string text)
+    {
+      if (string.IsNullOrEmpty(text))
+        return text;
+      string[] lines = text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
+      return string.Join(Environment.NewLine, Array.FindAll(lines, line => line.Trim().Length > 0));
+    }
+
     /// <summary>Whether the text holds a wildcard (* or ?).</summary>
     public static bool WildCardExist(string text)
     {
