@@ -144,6 +144,19 @@ namespace Crownwood.DotNetMagic.Controls
     }
 
     /// <summary>The node this node is a child of, or null for a root node.</summary>
+    /// <summary>Whether the node's children are shown; setting it expands or collapses the node.</summary>
+    public bool Expanded
+    {
+      get { return IsExpanded; }
+      set
+      {
+        if (value)
+          Expand();
+        else
+          Collapse();
+      }
+    }
+
     public new Node Parent
     {
       get { return base.Parent as Node; }

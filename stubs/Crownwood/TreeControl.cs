@@ -63,6 +63,18 @@ namespace Crownwood.DotNetMagic.Controls
 
     public Color HotForeColor { get; set; }
 
+    /// <summary>The back colour of the node under the mouse (Empty: the tree's).</summary>
+    public Color HotBackColor { get; set; }
+
+    /// <summary>The back colour of the selected node while the tree has no focus (Empty: the tree's).</summary>
+    public Color SelectedNoFocusBackColor { get; set; }
+
+    /// <summary>The part of the node space shown in the client area (node bounds are in client coordinates here, so it starts at 0, 0).</summary>
+    public Rectangle ClipRectangle
+    {
+      get { return new Rectangle(Point.Empty, ClientSize); }
+    }
+
     public bool UseHotFontStyle { get; set; }
 
     public FontStyle HotFontStyle { get; set; }
@@ -112,6 +124,11 @@ namespace Crownwood.DotNetMagic.Controls
     }
 
     /// <summary>The node at a point in client coordinates, or null.</summary>
+    public new Node GetNodeAt(int x, int y)
+    {
+      return GetNodeAt(new Point(x, y));
+    }
+
     public new Node GetNodeAt(Point pt)
     {
       return base.GetNodeAt(pt) as Node;
@@ -222,6 +239,12 @@ namespace Crownwood.DotNetMagic.Controls
         OnAfterDeselect(n);
       }
       InvalidateNodeDrawing();
+    }
+
+    /// <summary>The node shown at a height in client coordinates, or null.</summary>
+    public Node FindDisplayNodeFromY(int y)
+    {
+      return GetNodeAt(y);
     }
 
     /// <summary>The node shown at a height in client coordinates, or null.</summary>

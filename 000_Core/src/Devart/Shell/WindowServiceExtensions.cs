@@ -12,5 +12,11 @@ namespace Devart.Shell
     public static void AdjustControlsStyle(this IWindowService windows, Control control)
     {
     }
+
+    /// <summary>The shell window that holds the control, or null.</summary>
+    public static IWindow GetWindowFromControl(this IWindowService windows, Control control)
+    {
+      return Devart.Shell.Common.Utils.MiscUtils.GetWindowFromControl(control);
+    }
   }
 }

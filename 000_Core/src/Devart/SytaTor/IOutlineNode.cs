@@ -1,8 +1,22 @@
 using System;
+using System.Collections.Generic;
 
 namespace Devart.SytaTor
 {
+  /// <summary>A node of a document's outline (a statement, a query part...), as the outline window shows it.</summary>
   public interface IOutlineNode
   {
+    string Text { get; }
+
+    int ImageIndex { get; }
+
+    bool Visible { get; }
+
+    bool HasChildren { get; }
+
+    /// <summary>The node above, or null for the root.</summary>
+    IOutlineNode Parent { get; }
+
+    IList<IOutlineNode> Nodes { get; }
   }
 }

@@ -1,3 +1,4 @@
+using Devart.Shell;
 using Devart.Shell.Controls;
 namespace Devart.SytaTor
 {
@@ -30,7 +31,7 @@ namespace Devart.SytaTor
 
         public TreeOutlineControl(IOutline outline)
         {
-            base.BorderStyle = TreeBorderStyle.None;
+            base.BorderStyle = BorderStyle.None;
             base.DoubleClickExpand = ClickExpandAction.None;
             base.ImageList = ServiceManager.Images.ImageList;
             base.SetStyle(ControlStyles.DoubleBuffer, true);
@@ -312,7 +313,7 @@ namespace Devart.SytaTor
                 this.updateRequested = false;
                 // Under the "VS" shell the rebuild is posted rather than run inside the change
                 // notification.
-                if (ServiceManager.Shell.IdeType == "VS")
+                if (ServiceManager.Shell.IdeType == IdeType.VisualStudio)
                 {
                     ServiceManager.MarshalingControl.BeginInvoke(new EventHandler(this.OnRefreshRequested));
                 }
