@@ -11,6 +11,9 @@ namespace Devart.SytaTor
   {
     ICodeFormatter CreateFormatter();
 
+    /// <summary>Parses the script into the objects it creates (info.DbObjects), telling whether it has syntax errors.</summary>
+    void GetDatabaseObjects(System.IO.TextReader reader, DbObjectsInfo info);
+
     ISchemaObjectNameConverter NameConverter { get; }
   }
 }

@@ -29,6 +29,9 @@ namespace Devart.SytaTor
 
     IEnumerable<IDbObjectReference> References { get; }
 
+    /// <summary>The references of the model and of its members that no model was found for.</summary>
+    IEnumerable<IDbObjectReference> UnresolvedReferences { get; }
+
     IDbObjectModelCollection Members { get; }
 
     IDbObjectReference GetReference(string description);

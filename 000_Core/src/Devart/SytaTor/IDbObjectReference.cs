@@ -17,5 +17,8 @@ namespace Devart.SytaTor
     string Name { get; }
 
     string Description { get; }
+
+    /// <summary>Where the reference stands in its script, or null.</summary>
+    ILocation Location { get; }
   }
 }

@@ -183,7 +183,7 @@ namespace Devart.SytaTor
 
         public IHierarchy DbObjectHierarchy
 		{
-			get { return this.hierarchy; }
+			get { return this.hierarchy as IHierarchy; }
 		}
 
 		public override string Moniker
@@ -2765,7 +2765,7 @@ namespace Devart.SytaTor
 		{
 			// Available for debuggable objects when nothing is running or being debugged, and only
 			// when there is something to compile: an existing object, or a modified new one.
-			bool enabled, visible = (enabled = !IsRunning && Debuggable && (!ServiceManager.IsServiceLoaded<IDebuggerService>() || !ServiceManager.Debugger.IsDebugging()) &&
+			bool enabled, visible = (enabled = !IsRunning && Debuggable && (!ServiceManager.IsServiceLoaded<IDebuggerService>() || !ServiceManager.Debugger.IsStarted()) &&
 				(!this.IsNew || this.Modified));
 			command.Visible = visible;
 			command.Enabled = enabled;

@@ -42,6 +42,21 @@ namespace Devart.SytaTor.DbObjectModels
 
     public IEnumerable<IDbObjectReference> References { get { return references; } }
 
+    /// <summary>The references of the model and of its members that no model was found for.</summary>
+    public IEnumerable<IDbObjectReference> UnresolvedReferences
+    {
+      get
+      {
+        foreach (IDbObjectReference reference in references)
+          if (reference.Object == null)
+            yield return reference;
+        if (Members != null)
+          foreach (IDbObjectModel member in Members)
+            foreach (IDbObjectReference reference in member.UnresolvedReferences)
+              yield return reference;
+      }
+    }
+
     public IDbObjectModelCollection Members { get; private set; }
 
     public IList<IAlterObjectModel> Alters { get { return alters; } }

@@ -33,5 +33,8 @@ namespace Devart.SytaTor.DbObjectModels
     public string Name { get; set; }
 
     public string Description { get; set; }
+
+    /// <summary>Where the reference stands in its script, or null.</summary>
+    public ILocation Location { get; set; }
   }
 }

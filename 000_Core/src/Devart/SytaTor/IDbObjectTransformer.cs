@@ -1,0 +1,13 @@
+using System;
+using Devart.Shell;
+using Devart.SytaTor.DbObjects;
+
+namespace Devart.SytaTor
+{
+  /// <summary>A provider's conversion of repository models (built from scripts) into its database objects.</summary>
+  public interface IDbObjectTransformer
+  {
+    /// <summary>Fills the object from the model.</summary>
+    void ToDbObjectFromModel(IIocContainer container, DbObject dbObject, IDbObjectModel model);
+  }
+}
