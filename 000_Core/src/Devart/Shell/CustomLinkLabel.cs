@@ -1,8 +1,9 @@
-using System;
+using System.Windows.Forms;
 
 namespace Devart.Shell
 {
-  public class CustomLinkLabel
+  /// <summary>The shell's link label (the security manager's watermark, the update form's history link).</summary>
+  public class CustomLinkLabel : LinkLabel
   {
   }
 }

@@ -1,8 +1,10 @@
 using System;
+using Devart.SytaTor.UI.Tree;
 
 namespace Devart.SytaTor.DbObjects
 {
-  public class DbSecurityHierarchyControl
+  /// <summary>The security manager's tree of a connection's users, roles and their objects: a hierarchy control.</summary>
+  public class DbSecurityHierarchyControl : HierarchyControl
   {
   }
 }
