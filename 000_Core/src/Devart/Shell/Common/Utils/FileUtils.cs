@@ -130,6 +130,59 @@ namespace Devart.Shell.Common.Utils
     }
 
     /// <summary>
+    /// The encoding whose byte order mark starts <paramref name="preamble"/> (the first bytes of a text); the
+    /// system's default encoding when they hold none.
+    /// </summary>
+    public static Encoding GetEncoding(byte[] preamble)
+    {
+      int count = preamble == null ? 0 : preamble.Length;
+      if (count >= 3 && preamble[0] == 0xEF && preamble[1] == 0xBB && preamble[2] == 0xBF)
+        return Encoding.UTF8;
+      if (count >= 4 && preamble[0] == 0xFF && preamble[1] == 0xFE && preamble[2] == 0 && preamble[3] == 0)
+        return Encoding.UTF32;
+      if (count >= 2 && preamble[0] == 0xFF && preamble[1] == 0xFE)
+        return Encoding.Unicode;
+      if (count >= 2 && preamble[0] == 0xFE && preamble[1] == 0xFF)
+        return Encoding.BigEndianUnicode;
+      return Encoding.Default;
+    }
+
+    /// <summary>
+    /// Checks a path that the user gave: environment variables are expanded and a relative path is taken from
+    /// <paramref name="basePath"/> (the current directory when null); the full path is put back in <paramref name="path"/>.
+    /// With CheckExists the result tells whether the file exists.
+    /// </summary>
+    public static ValidatePathResult ValidatePath(ref string path, string basePath, ValidatePathOptions options)
+    {
+      if (string.IsNullOrEmpty(path) || path.Trim().Length == 0)
+        return ValidatePathResult.PathNotValid;
+      try
+      {
+        string expanded = Environment.ExpandEnvironmentVariables(path.Trim());
+        if (expanded.IndexOfAny(Path.GetInvalidPathChars()) >= 0)
+          return ValidatePathResult.PathNotValid;
+        if (!Path.IsPathRooted(expanded) && !string.IsNullOrEmpty(basePath))
+          expanded = Path.Combine(basePath, expanded);
+        path = Path.GetFullPath(expanded);
+      }
+      catch (ArgumentException)
+      {
+        return ValidatePathResult.PathNotValid;
+      }
+      catch (NotSupportedException)
+      {
+        return ValidatePathResult.PathNotValid;
+      }
+      catch (PathTooLongException)
+      {
+        return ValidatePathResult.PathNotValid;
+      }
+      if ((options & ValidatePathOptions.CheckExists) != 0)
+        return File.Exists(path) ? ValidatePathResult.Exists : ValidatePathResult.NotExists;
+      return ValidatePathResult.Valid;
+    }
+
+    /// <summary>
     /// The file's size in whole megabytes; 0 for a file of less than one.
     /// </summary>
     public static int GetFileLength(string fileName)
