@@ -358,7 +358,7 @@ namespace Devart.SytaTor
 
     internal virtual Devart.Common.Lexer GetLexer(string text)
     {
-      return new Common.Lexer(text, SqlLexem.Symbols, SqlLexem.Keywords, LexerBehavior.ScanBracket | LexerBehavior.ScanComment);
+      return new Devart.Common.Lexer(text, SqlLexem.Symbols, SqlLexem.Keywords, LexerBehavior.ScanBracket | LexerBehavior.ScanComment);
     }
 
     internal virtual string GetIdentifier(Devart.Common.Lexer lexer)

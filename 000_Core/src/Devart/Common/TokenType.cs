@@ -30,6 +30,12 @@ namespace Devart.Common
     h = Comment,
     i = Empty,
     j = EndOfFile,
-    k = NumberWithSuffix
+    k = NumberWithSuffix,
+
+    /// <summary>A word (the executors' lexer reads keywords as words when it is given no keyword table).</summary>
+    Word = Identifier,
+
+    /// <summary>The end of the text.</summary>
+    EOF = EndOfFile
   }
 }

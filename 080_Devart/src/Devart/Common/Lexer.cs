@@ -11,7 +11,7 @@ namespace Devart.Common {
   /// that is read through an 8192-character window held in text. NextToken, PeekToken and ScanUntil
   /// all continue from the current token, so the three share a single position.
   /// </summary>
-  internal sealed class Lexer {
+  internal sealed partial class Lexer {
     #region Constants Declaration
 
     public const int DefaultCustomTokenLength = 3;
