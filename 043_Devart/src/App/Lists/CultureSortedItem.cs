@@ -1,4 +1,5 @@
 using Devart.Shell.Controls;
+using DevExpress.XtraEditors.Controls;
 using System.Globalization;
 
 namespace App.Lists

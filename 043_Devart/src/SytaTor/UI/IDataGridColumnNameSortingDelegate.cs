@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Devart.Shell;
+using Devart.SytaTor;
 
 namespace SytaTor.UI
 {
