@@ -26,6 +26,7 @@ namespace Tests
       public readonly Dictionary<INode, List<INode>> Children = new Dictionary<INode, List<INode>>();
       public readonly List<INode> Roots = new List<INode>();
       public int Loads;
+      public bool Loading;
 
       public Item Add(Item parent, string name, bool leaf)
       {
@@ -37,7 +38,7 @@ namespace Tests
 
       public IList GetChildren(INode parentNode) { Loads++; return parentNode == null ? Roots : (Children.TryGetValue(parentNode, out var l) ? l : new List<INode>()); }
       public INode GetChild(INode parentNode, int childIndex) { return (INode)GetChildren(parentNode)[childIndex]; }
-      public int GetChildCount(INode parentNode) { return parentNode == null ? Roots.Count : (Children.TryGetValue(parentNode, out var l) ? l.Count : 0); }
+      public int GetChildCount(INode parentNode) { return Loading && parentNode != null ? -1 : parentNode == null ? Roots.Count : (Children.TryGetValue(parentNode, out var l) ? l.Count : 0); }
       public bool IsRefreshing { get { return false; } }
       public void StartRefresh(INode node) { }
       public void StopRefresh() { }
@@ -64,7 +65,19 @@ namespace Tests
       public event EventHandler<HierarchyAsyncErrorEventArgs> AsyncError;
       public event EventHandler Canceled;
 
-      public void RaiseAdded(INode parent, INode previous, INode node) { NodeAdded?.Invoke(this, new NodeAddedEventArgs(this, parent, previous, node)); }
+      // A background load as a server's hierarchy runs it: started, the children read, the node's children invalidated,
+      // refreshed; a root node added meanwhile is announced while the load runs.
+      public void Load(Item parent, string root, params string[] names)
+      {
+        RefreshStarted?.Invoke(this, new NodeEventArgs(this, parent));
+        foreach (string name in names)
+          Add(parent, name, true);
+        INode added = Add(null, root, true);
+        NodeAdded?.Invoke(this, new NodeAddedEventArgs(this, null, Roots[Roots.Count - 2], added));
+        Loading = false;
+        NodeChildrenInvalidated?.Invoke(this, new NodeEventArgs(this, parent));
+        Refreshed?.Invoke(this, EventArgs.Empty);
+      }
     }
 
     [Fact]
@@ -134,6 +147,32 @@ namespace Tests
 
         // A node with its children is checked or not: the mixed state is the tree's own.
         Assert.Throws<ArgumentException>(() => control.SetNodeChecked(db, CheckState.Indeterminate));
+      }
+    }
+
+    [Fact]
+    public void ChildrenLoadedInTheBackgroundAndNodesAddedMeanwhileAreShownWhenTheHierarchyIsRefreshed()
+    {
+      var tree = new Tree();
+      var db = tree.Add(null, "db", false);
+      if (ServiceManager.Images == null)
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
+      using (var form = new Form())
+      {
+        var control = new HierarchyControl();
+        form.Controls.Add(control);
+        form.Show();
+        control.AddHierarchy(tree);
+        tree.Loading = true;
+        control.ExpandNode(db);
+        Assert.False(control.IsNodeExpanded(db));
+
+        tree.Load(db, "db2", "orders", "customers");
+        TreeNode dbNode = control.Nodes[0];
+        Assert.Equal(new[] { "orders", "customers" }, dbNode.Nodes.Select(n => n.Text).ToArray());
+        Assert.True(control.IsNodeExpanded(db));
+        // The root node announced during the load was held until the refresh ended, then added after db.
+        Assert.Equal(new[] { "db", "db2" }, control.Nodes.Select(n => n.Text).ToArray());
       }
     }
 }
