@@ -25,9 +25,6 @@ namespace Devart.Shell
 
     bool Modified { get; }
 
-    /// <summary>The project's configurations and the active one.</summary>
-    Devart.SytaTor.Projects.IProjectConfigurationProvider Configurations { get; }
-
     /// <summary>Saves the project to <paramref name="projectPath"/>.</summary>
     void Save(string projectPath);
 
