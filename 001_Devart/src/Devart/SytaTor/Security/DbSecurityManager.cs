@@ -19,6 +19,7 @@ using Devart.Shell.Controls;
 using Devart.SytaTor;
 using Devart.SytaTor.Controls;
 using Devart.SytaTor.DbObjects;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.Security
 {
