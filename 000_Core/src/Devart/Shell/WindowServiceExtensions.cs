@@ -18,5 +18,27 @@ namespace Devart.Shell
     {
       return Devart.Shell.Common.Utils.MiscUtils.GetWindowFromControl(control);
     }
+
+    /// <summary>
+    /// Shows <paramref name="window"/> from any thread: on the shell's thread, activated or not. Nothing
+    /// happens for no window.
+    /// </summary>
+    public static void ShowWindowThreadSafe(this IWindowService windows, IWindow window, bool activate)
+    {
+      if (window == null)
+        return;
+      System.ComponentModel.ISynchronizeInvoke invoker = ServiceManager.SyncInvoke;
+      MethodInvoker show = delegate
+      {
+        if (activate)
+          window.Show();
+        else
+          window.ShowNoActivate();
+      };
+      if (invoker != null && invoker.InvokeRequired)
+        invoker.BeginInvoke(show, null);
+      else
+        show();
+    }
   }
 }

@@ -14,6 +14,9 @@ namespace Devart.SytaTor
     /// <summary>Parses the script into the objects it creates (info.DbObjects), telling whether it has syntax errors.</summary>
     void GetDatabaseObjects(System.IO.TextReader reader, DbObjectsInfo info);
 
+    /// <summary>A new language source for a SQL editor.</summary>
+    Devart.Shell.LanguageService.IEditorSource CreateSource();
+
     ISchemaObjectNameConverter NameConverter { get; }
   }
 }
