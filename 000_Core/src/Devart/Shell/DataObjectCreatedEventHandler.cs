@@ -1,4 +1,4 @@
 namespace Devart.Shell
 {
-  public delegate void DataObjectCreatedEventHandler(object sender, DataObjectCreatedArgs e);
+  public delegate void DataObjectCreatedEventHandler(IHierarchy sender, DataObjectCreatedArgs e);
 }
