@@ -165,6 +165,14 @@ namespace Crownwood.DotNetMagic.Controls
       }
     }
 
+    /// <summary>Takes this node out of its tree's selection.</summary>
+    public void Deselect()
+    {
+      TreeControl tc = TreeControl;
+      if (tc != null)
+        tc.DeselectNode(this, false);
+    }
+
     /// <summary>Selects this node alone.</summary>
     public void Select()
     {

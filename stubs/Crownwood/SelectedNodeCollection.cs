@@ -5,8 +5,23 @@ using System.Collections.Generic;
 
 namespace Crownwood.DotNetMagic.Controls
 {
-  public class SelectedNodeCollection : IEnumerable<Node>
+  public class SelectedNodeCollection : IEnumerable<Node>, ICollection
   {
+    void ICollection.CopyTo(System.Array array, int index)
+    {
+      ((ICollection)nodes).CopyTo(array, index);
+    }
+
+    bool ICollection.IsSynchronized
+    {
+      get { return false; }
+    }
+
+    object ICollection.SyncRoot
+    {
+      get { return this; }
+    }
+
     private readonly List<Node> nodes;
 
     internal SelectedNodeCollection(List<Node> nodes)

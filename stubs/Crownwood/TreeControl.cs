@@ -172,6 +172,56 @@ namespace Crownwood.DotNetMagic.Controls
     /// <summary>Whether EnsureDisplayed leaves the horizontal scroll position as it is.</summary>
     public bool IgnoreEnsureDisplayedH { get; set; }
 
+    /// <summary>The number of selected nodes.</summary>
+    public int SelectedCount
+    {
+      get { return SelectedNodes.Count; }
+    }
+
+    /// <summary>The background of the node under the mouse (Empty: the tree's background).</summary>
+    public Color HotBackColor { get; set; }
+
+    private TreeBorderStyle treeBorderStyle = TreeBorderStyle.Theme;
+
+    /// <summary>The tree's border: None has none, the 3D styles a sunken one, the others a single line.</summary>
+    public new TreeBorderStyle BorderStyle
+    {
+      get { return treeBorderStyle; }
+      set
+      {
+        treeBorderStyle = value;
+        base.BorderStyle = value == TreeBorderStyle.None ? System.Windows.Forms.BorderStyle.None
+          : value.ToString().EndsWith("3D") ? System.Windows.Forms.BorderStyle.Fixed3D : System.Windows.Forms.BorderStyle.FixedSingle;
+      }
+    }
+
+    /// <summary>Raised after a node loses the selection.</summary>
+    public event NodeEventHandler AfterDeselect;
+
+    /// <summary>Adds the node to the selection (with SelectMode.Multiple; otherwise it is selected alone).</summary>
+    public void SelectNode(Node node)
+    {
+      SelectNode(node, false, true);
+    }
+
+    /// <summary>Takes the node out of the selection; scrolls it into view when asked.</summary>
+    public void DeselectNode(Node node, bool ensureDisplayed)
+    {
+      if (node == null || !selectedNodes.Remove(node))
+        return;
+      if (ensureDisplayed)
+        EnsureDisplayed(node);
+      InvalidateNodeDrawing();
+      OnAfterDeselect(node);
+      OnAfterSelectionChanged();
+    }
+
+    /// <summary>Scrolls the node into view (its parents expanded); the flags say whether the view may scroll sideways and up as well.</summary>
+    public void EnsureDisplayed(Node node, bool horizontal, bool vertical)
+    {
+      EnsureDisplayed(node);
+    }
+
     public bool IsNodeSelected(Node node)
     {
       return selectedNodes.Contains(node);
@@ -348,9 +398,10 @@ namespace Crownwood.DotNetMagic.Controls
     {
     }
 
-    /// <summary>Called after a node loses the selection, with the node.</summary>
+    /// <summary>Called after a node loses the selection, with the node; raises AfterDeselect.</summary>
     public virtual void OnAfterDeselect(Node node)
     {
+      AfterDeselect?.Invoke(this, new NodeEventArgs(node));
     }
 
     /// <summary>Called after the selection changed.</summary>
