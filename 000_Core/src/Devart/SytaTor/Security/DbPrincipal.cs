@@ -1,8 +1,9 @@
-using System;
+using Devart.SytaTor.DbObjects;
 
 namespace Devart.SytaTor.Security
 {
-  public class DbPrincipal
+  /// <summary>The base of a provider's users and roles in the object model.</summary>
+  public abstract class DbPrincipal : DbObject, IDbPrincipal
   {
   }
 }
