@@ -63,9 +63,6 @@ namespace Crownwood.DotNetMagic.Controls
 
     public Color HotForeColor { get; set; }
 
-    /// <summary>The back colour of the node under the mouse (Empty: the tree's).</summary>
-    public Color HotBackColor { get; set; }
-
     /// <summary>The back colour of the selected node while the tree has no focus (Empty: the tree's).</summary>
     public Color SelectedNoFocusBackColor { get; set; }
 

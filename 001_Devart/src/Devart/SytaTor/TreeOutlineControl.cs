@@ -31,7 +31,7 @@ namespace Devart.SytaTor
 
         public TreeOutlineControl(IOutline outline)
         {
-            base.BorderStyle = BorderStyle.None;
+            base.BorderStyle = TreeBorderStyle.None;
             base.DoubleClickExpand = ClickExpandAction.None;
             base.ImageList = ServiceManager.Images.ImageList;
             base.SetStyle(ControlStyles.DoubleBuffer, true);
