@@ -19,5 +19,11 @@ namespace Devart.Common
 
     /// <summary>The reconnect attempt this event is for, from 1.</summary>
     public int AttemptNumber { get; private set; }
+
+    /// <summary>Why the connection was lost.</summary>
+    public ConnectionLostCause Cause { get; set; }
+
+    /// <summary>What the provider does next, as the handler decides; NotSet raises the error.</summary>
+    public RetryMode RetryMode { get; set; }
   }
 }

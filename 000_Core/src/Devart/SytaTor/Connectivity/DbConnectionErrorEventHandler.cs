@@ -2,5 +2,5 @@ using System;
 
 namespace Devart.SytaTor.Connectivity
 {
-  public delegate void DbConnectionErrorEventHandler(object sender, EventArgs e);
+  public delegate void DbConnectionErrorEventHandler(object sender, Devart.SytaTor.Data.DbConnectionErrorEventArgs e);
 }

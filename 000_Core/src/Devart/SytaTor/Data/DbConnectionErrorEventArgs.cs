@@ -13,5 +13,11 @@ namespace Devart.SytaTor.Data
     }
 
     public Exception Exception { get; private set; }
+
+    /// <summary>The error's message.</summary>
+    public string Message
+    {
+      get { return Exception == null ? string.Empty : Exception.Message; }
+    }
   }
 }

@@ -24,6 +24,10 @@ namespace Devart.Shell.Common.Utils
     MainWindowState = SizeLocationState,
     AllWindow = SizeLocationState,
     All = SizeLocationState,
+    WidthMask = Width,
+    HeightMask = Height,
+    /// <summary>The start position (location) of the window is kept.</summary>
+    StartPosition = Location,
 
     /// <summary>The dialog paints its own client area.</summary>
     CustomPaint = 0x100,
@@ -45,6 +49,12 @@ namespace Devart.Shell.Common.Utils
     /// <summary>The dialog's minimum size is scaled with the dialog when it is scaled to its font/DPI.</summary>
     ScalableMinSize = 0x40000,
     /// <summary>The dialog's controls take the width the dialog is given.</summary>
-    ControlAcceptsWidth = 0x80000
+    ControlAcceptsWidth = 0x80000,
+    /// <summary>The dialog takes the shell's visual style.</summary>
+    StyleableForm = 0x100000,
+    /// <summary>The dialog's controls keep the layout they were designed with.</summary>
+    DesignableControls = 0x200000,
+    /// <summary>The dialog's layout is left to its dialog controller.</summary>
+    DialogController = 0x400000
   }
 }
