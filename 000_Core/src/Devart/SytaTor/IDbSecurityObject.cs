@@ -7,5 +7,7 @@ namespace Devart.SytaTor
   /// </summary>
   public interface IDbSecurityObject
   {
+    /// <summary>A new, not yet created object of the type (a user, a role) on the connection.</summary>
+    IDbObject CreateDbObject(string objectType);
   }
 }

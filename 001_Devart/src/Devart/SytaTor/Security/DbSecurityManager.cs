@@ -285,7 +285,7 @@ namespace Devart.SytaTor.Security
           this.SecurityHierarchy.NodeDeleted -= SecurityHierarchy_NodeDeleted;
           this.SecurityHierarchy.RefreshStarted -= SecurityHierarchy_RefreshStarted;
         }
-        hierarchyControl.Hierarchy = (SecurityHierarchy)value;
+        hierarchyControl.Hierarchy = (ISecurityDataConnectionHierarchy)value;
         if (value != null)
         {
           this.SecurityHierarchy.NodeChanged += SecurityHierarchy_NodeChanged;
@@ -346,7 +346,7 @@ namespace Devart.SytaTor.Security
     {
       FlashMyControl(dbObject);
 
-      INode foundNode = this.SecurityHierarchy.ExpandPath(dbObject.GetAlternativePath(((DataConnectionHierarchy)hierarchyControl.Hierarchy).SchemaType), false, true, true);
+      INode foundNode = this.SecurityHierarchy.ExpandPath(dbObject.GetAlternativePath(hierarchyControl.Hierarchy.SchemaType), false, true, true);
       if (foundNode == null)
         throw new NotExistedException(dbObject.FullName);
 
@@ -444,7 +444,7 @@ namespace Devart.SytaTor.Security
       }
       else
       {
-        SecurityHierarchy = Container.Resolve<SecurityHierarchy>(newConnectionSupport);
+        SecurityHierarchy = Container.Resolve<ISecurityDataConnectionHierarchy>(newConnectionSupport);
       }
       this.UpdateControls();
     }
@@ -894,7 +894,7 @@ namespace Devart.SytaTor.Security
           if (Mode == DbSecurityManagerModes.NewObject)
           {
             dbObject.IsNotCreated = false;
-            INode node = ((SecurityHierarchy)this.SecurityHierarchy).AddObject(dbObject);
+            INode node = ((ISecurityDataConnectionHierarchy)this.SecurityHierarchy).AddObject(dbObject);
             IsObjectModified = false;
             hierarchyControl.SelectNode(node, true);
             hierarchyControl.RefreshSecurity();
@@ -1682,7 +1682,7 @@ namespace Devart.SytaTor.Security
       else if (!isPrincipal)
         privilegedObject = dbObject;
 
-      ((Devart.SytaTor.DbObjects.DataConnectionHierarchy)hierarchyControl.Hierarchy).SchemaType = this.SchemaType;
+      hierarchyControl.Hierarchy.SchemaType = this.SchemaType;
       hierarchyControl.SelectObject(principal);
     }
     [MethodImpl(MethodImplOptions.NoInlining)]
