@@ -13,6 +13,12 @@ namespace Devart.Shell
     {
     }
 
+    /// <summary>The shell window that holds the control, or null.</summary>
+    public static IWindow GetWindowFromControl(this IWindowService windows, Control control)
+    {
+      return Devart.Shell.Common.Utils.MiscUtils.GetWindowFromControl(control);
+    }
+
     /// <summary>
     /// Shows <paramref name="window"/> from any thread: on the shell's thread, activated or not. Nothing
     /// happens for no window.
