@@ -175,5 +175,37 @@ namespace Tests
         Assert.Equal(new[] { "db", "db2" }, control.Nodes.Select(n => n.Text).ToArray());
       }
     }
+
+    private class BatchModel : Devart.SytaTor.UI.CommandLineSettingsEditor.CmdEditorBuilderModel
+    {
+      public BatchModel() : base(null, new BaseCommandLineParameters()) { }
+      public override string GetCmdText() { return "\"Studio.exe\" /backup"; }
+    }
+
+    // The command line editor's model (013's wizards save their settings as a batch file through it).
+    [Fact]
+    public void TheCommandLineModelSavesABatchFileInUtf8AndCountsNestedUpdates()
+    {
+      var model = new BatchModel();
+      string file = System.IO.Path.GetTempFileName();
+      try
+      {
+        System.IO.File.WriteAllText(file, "old");
+        model.SaveCommandLineToFile(file, model.GetCmdText());
+        Assert.Equal("chcp 65001" + Environment.NewLine + "\"Studio.exe\" /backup" + Environment.NewLine, System.IO.File.ReadAllText(file));
+      }
+      finally { System.IO.File.Delete(file); }
+
+      var changes = new List<string>();
+      model.PropertyChanged += (s, e) => changes.Add(e.PropertyName + "=" + model.IsUpdating);
+      model.BeginUpdate();
+      model.BeginUpdate();
+      model.EndUpdate();
+      Assert.True(model.IsUpdating);
+      model.EndUpdate();
+      model.EndUpdate();
+      Assert.False(model.IsUpdating);
+      Assert.Equal(new[] { "IsUpdating=True", "IsUpdating=False" }, changes.ToArray());
+    }
 }
 }
