@@ -309,7 +309,7 @@ namespace Devart.SytaTor.Wizards
       this.edArchiveCommnent.Location = new System.Drawing.Point(8, 56);
       this.edArchiveCommnent.Name = "edArchiveCommnent";
       this.edArchiveCommnent.Properties.ReadOnly = true;
-      this.edArchiveCommnent.Properties.ScrollBars = ScrollBars.None;
+      this.edArchiveCommnent.Properties.ScrollBars = System.Windows.Forms.ScrollBars.None;
       this.edArchiveCommnent.Size = new System.Drawing.Size(430, 78);
       this.edArchiveCommnent.TabIndex = 2;
       this.edArchiveCommnent.Properties.WordWrap = false;

@@ -20,7 +20,7 @@ namespace Devart.SytaTor
 
     string Name { get; set; }
 
-    string DisplayConnectionString { get; }
+    string DisplayConnectionString { get; set; }
 
     Guid CategoryId { get; set; }
 
