@@ -28,5 +28,20 @@ namespace Devart.SytaTor
 
     /// <summary>Drops the data shown.</summary>
     void Clear();
+
+    /// <summary>The connection whose data the view shows and edits.</summary>
+    IDataConnectionSupport ConnectionSupport { get; set; }
+
+    /// <summary>The table the view shows; null while it shows none.</summary>
+    DataTable DataTable { get; }
+
+    /// <summary>Whether the view lets the user change its page options (page length, paginal mode).</summary>
+    bool CanManagePaginalOptions { get; set; }
+
+    /// <summary>Ends the edit of the current row, so that its values reach the table.</summary>
+    void EndEdit();
+
+    /// <summary>Asks the user what to do with changes not yet saved (before the data is run again).</summary>
+    void CheckChanges();
   }
 }
