@@ -283,10 +283,10 @@ namespace DevExpress.XtraEditors
   {
     public event EventHandler ArrowButtonClick;
 
-    private DevExpress.XtraBars.PopupControl dropDownControl;
+    private DevExpress.Utils.Menu.IDXDropDownControl dropDownControl;
     private DropDownArrowStyle dropDownArrowStyle;
 
-    public DevExpress.XtraBars.PopupControl DropDownControl
+    public DevExpress.Utils.Menu.IDXDropDownControl DropDownControl
     {
       get { return dropDownControl; }
       set
@@ -307,9 +307,22 @@ namespace DevExpress.XtraEditors
       }
     }
 
+    private bool showArrowButton = true;
+
+    /// <summary>Whether the drop-down arrow is shown at all (it also needs a drop-down control).</summary>
+    public bool ShowArrowButton
+    {
+      get { return showArrowButton; }
+      set
+      {
+        showArrowButton = value;
+        Invalidate();
+      }
+    }
+
     private bool ShowsArrow
     {
-      get { return dropDownControl != null && dropDownArrowStyle != DropDownArrowStyle.Hide; }
+      get { return showArrowButton && dropDownControl != null && dropDownArrowStyle != DropDownArrowStyle.Hide; }
     }
 
     public override Size CalcBestSize()
@@ -335,7 +348,7 @@ namespace DevExpress.XtraEditors
 
     public bool IsOpened
     {
-      get { return DropDownControl != null && DropDownControl.Opened; }
+      get { return DropDownControl != null && DropDownControl.IsOpened; }
     }
 
     public void ShowDropDown()
@@ -344,13 +357,13 @@ namespace DevExpress.XtraEditors
         return;
       if (ArrowButtonClick != null)
         ArrowButtonClick(this, EventArgs.Empty);
-      DropDownControl.ShowPopup(PointToScreen(new Point(0, Height)));
+      DropDownControl.ShowDropDown(PointToScreen(new Point(0, Height)));
     }
 
     public void HideDropDown()
     {
       if (DropDownControl != null)
-        DropDownControl.HidePopup();
+        DropDownControl.HideDropDown();
     }
 
     protected override void OnClick(EventArgs e)

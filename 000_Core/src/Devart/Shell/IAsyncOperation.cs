@@ -6,9 +6,15 @@ namespace Devart.Shell
   /// </summary>
   public interface IAsyncOperation
   {
-    string Name { get; }
+    string Name { get; set; }
 
     bool IsDone { get; }
+
+    /// <summary>Whether Cancel was called since the last start.</summary>
+    bool CancelRequested { get; }
+
+    /// <summary>Whether the last run ended by its work finishing (neither failed nor canceled).</summary>
+    bool HasCompleted { get; }
 
     void Cancel();
   }

@@ -14,6 +14,7 @@ namespace Devart.Shell
     None = 0x0,
     /// <summary>Save even when the item is not modified.</summary>
     Save = 0x1,
+    From = Save,
     /// <summary>Save only when the item is modified or new.</summary>
     SaveIfModified = 0x2,
     SaveIfDirty = SaveIfModified,
@@ -66,6 +67,7 @@ namespace Devart.Shell
     Silently = Quiet,
     HideQuestion = Quiet,
     DontRequestToSaveChanges = Quiet,
+    NoPromt = Quiet,
     /// <summary>Untitled (new) items are not saved.</summary>
     DontSaveUntitled = 0x200,
     NoSaveDontPrompt = DontSaveUntitled,

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Windows.Forms;
 
 namespace Devart.Shell.Wizards
 {
@@ -35,6 +36,15 @@ namespace Devart.Shell.Wizards
     /// <summary>Lets the wizard register or drop pages when its input changes the sequence.</summary>
     protected virtual void ChangeSequenceInternal()
     {
+    }
+
+    /// <summary>Closes the wizard's window; false when the window refused to close.</summary>
+    public bool Close()
+    {
+      if (form == null || form.IsDisposed)
+        return true;
+      form.Close();
+      return form == null || form.IsDisposed || !form.Visible;
     }
 
     /// <summary>After a run, with whether it succeeded.</summary>

@@ -79,5 +79,15 @@ namespace Devart.SytaTor.DbObjects
     public virtual void AfterApplyChanges()
     {
     }
+
+    public virtual void Activate()
+    {
+      Select();
+    }
+
+    /// <summary>A page that keeps values in its controls until they are applied writes them here; the base page writes its object as its controls change.</summary>
+    public virtual void SaveControlsState()
+    {
+    }
   }
 }

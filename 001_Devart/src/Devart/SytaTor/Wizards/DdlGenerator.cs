@@ -153,6 +153,11 @@ namespace Devart.SytaTor.Wizards {
 			set { useDefaultErrorHandler = value; }
 		}
 
+		public bool ForceRefresh {
+			get { return describer.ForceRefresh; }
+			set { describer.ForceRefresh = value; }
+		}
+
 		public IOptionGroup Options {
 			get { return options; }
 			set {
@@ -680,7 +685,7 @@ namespace Devart.SytaTor.Wizards {
 
 			IDbObject dbObject = connectionSupport.FindDatabase(owner, command);
 			if(dbObject != null) {
-				string[] schemaGroups = dbObject.GetSchemaInfoGroups();
+				string[] schemaGroups = dbObject.GetSchemaInfoGroups(options);
 				foreach (string group in schemaGroups) {
 					AddToObjectsInfo(owner, group, null, null);
 				}

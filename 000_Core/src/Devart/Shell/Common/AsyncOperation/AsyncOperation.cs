@@ -17,7 +17,14 @@ namespace Devart.Shell.Common.AsyncOperation
     private volatile bool cancelRequested;
     private volatile bool isDone = true;
     private volatile bool isRunning;
-    private string name;
+    private volatile bool hasCompleted;
+    /// <summary>The name set through Name; null while none is set.</summary>
+    protected string name;
+    /// <summary>Whether the work runs through Invoke, in the main thread (events are raised there directly).</summary>
+    protected bool inMainThread;
+    private volatile bool failed;
+    /// <summary>Whether the work runs in the thread that started it (Start(true) or Invoke).</summary>
+    protected bool inCurrentThread;
 
     protected AsyncOperation()
       : this(null, true)
@@ -47,6 +54,9 @@ namespace Devart.Shell.Common.AsyncOperation
     public event EventHandler<AsyncOperationEventArgs> Canceled;
 
     public event EventHandler<AsyncOperationEventArgs> Completed;
+
+    /// <summary>Raised by Start before the work begins; a handler that sets Cancel keeps it from starting.</summary>
+    public event CancelEventHandler StartOperation;
 
     #endregion
 
@@ -79,6 +89,12 @@ namespace Devart.Shell.Common.AsyncOperation
       get { return this.isRunning; }
     }
 
+    /// <summary>Whether the last run ended by its work finishing (neither failed nor canceled).</summary>
+    public bool HasCompleted
+    {
+      get { return this.hasCompleted; }
+    }
+
     #endregion
 
     #region Operations
@@ -98,12 +114,18 @@ namespace Devart.Shell.Common.AsyncOperation
         throw new InvalidOperationException("The operation is already running.");
       CancelEventArgs startArgs = new CancelEventArgs();
       this.OnStart(startArgs);
+      CancelEventHandler startHandler = this.StartOperation;
+      if (!startArgs.Cancel && startHandler != null)
+        startHandler(this, startArgs);
       if (startArgs.Cancel)
         return;
       this.cancelRequested = false;
+      this.hasCompleted = false;
+      this.inCurrentThread = inCurrentThread;
       this.isDone = false;
       this.isRunning = true;
       this.finished.Reset();
+      this.failed = false;
       if (inCurrentThread)
       {
         this.Run();
@@ -113,6 +135,20 @@ namespace Devart.Shell.Common.AsyncOperation
       thread.IsBackground = this.isBackground;
       thread.Name = this.Name;
       thread.Start();
+    }
+
+    /// <summary>Runs the work synchronously in the calling (main) thread; Invoke returns when it is over.</summary>
+    public void Invoke()
+    {
+      this.inMainThread = true;
+      try
+      {
+        this.Start(true);
+      }
+      finally
+      {
+        this.inMainThread = false;
+      }
     }
 
     /// <summary>Asks the running work to stop.</summary>
@@ -130,7 +166,43 @@ namespace Devart.Shell.Common.AsyncOperation
       this.finished.WaitOne();
     }
 
+    /// <summary>Blocks until the work is over; true when it ended neither failed nor canceled.</summary>
+    public bool WaitUntilDone()
+    {
+      this.finished.WaitOne();
+      return !this.failed && !this.cancelRequested;
+    }
+
     #endregion
+
+    /// <summary>Called by the work when it stops on a cancel that it met itself: the run ends as canceled.</summary>
+    protected void AcknowledgeCancel()
+    {
+      this.cancelRequested = true;
+    }
+
+    /// <summary>Calls <paramref name="method"/> (if any) on the thread of Target and waits for its result.</summary>
+    protected object ExecuteInMainThread(Delegate method, object[] args)
+    {
+      if (method == null)
+        return null;
+      ISynchronizeInvoke target = this.Target;
+      if (target != null && target.InvokeRequired)
+        return target.Invoke(method, args);
+      return method.DynamicInvoke(args);
+    }
+
+    /// <summary>Calls <paramref name="method"/> (if any) on the thread of Target without waiting; null when it ran at once.</summary>
+    protected IAsyncResult FireAsync(Delegate method, params object[] args)
+    {
+      if (method == null)
+        return null;
+      ISynchronizeInvoke target = this.Target;
+      if (target != null && target.InvokeRequired)
+        return target.BeginInvoke(method, args);
+      method.DynamicInvoke(args);
+      return null;
+    }
 
     #region Overridables
 
@@ -188,6 +260,7 @@ namespace Devart.Shell.Common.AsyncOperation
       {
         failure = ex;
       }
+      this.failed = failure != null && !(failure is OperationCanceledException);
       this.InvokeOnTarget(delegate
       {
         try
@@ -197,7 +270,10 @@ namespace Devart.Shell.Common.AsyncOperation
           else if (this.cancelRequested || failure != null)
             this.OnCanceled(new AsyncOperationEventArgs(this));
           else
+          {
+            this.hasCompleted = true;
             this.OnDone(new AsyncOperationEventArgs(this));
+          }
         }
         finally
         {

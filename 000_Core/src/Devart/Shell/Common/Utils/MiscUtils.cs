@@ -26,6 +26,29 @@ namespace Devart.Shell.Common.Utils
     /// </summary>
     private const int DefaultCaptionWidth = 300;
 
+    /// <summary>Whether a value stands for SQL NULL (null or DBNull).</summary>
+    public static bool IsNull(object value)
+    {
+      return value == null || value is DBNull;
+    }
+
+    /// <summary>
+    /// Gives the columns of <paramref name="table"/> the sizes that the reader's <paramref name="schemaTable"/> tells
+    /// (the ColumnSize of the row of the same ColumnName), kept in each column's ExtendedProperties["ColumnSize"].
+    /// </summary>
+    public static void SetColumnSizes(System.Data.DataTable table, System.Data.DataTable schemaTable)
+    {
+      if (table == null || schemaTable == null || !schemaTable.Columns.Contains("ColumnName") || !schemaTable.Columns.Contains("ColumnSize"))
+        return;
+      foreach (System.Data.DataRow row in schemaTable.Rows)
+      {
+        string name = row["ColumnName"] as string;
+        if (name == null || !table.Columns.Contains(name) || row["ColumnSize"] is DBNull)
+          continue;
+        table.Columns[name].ExtendedProperties["ColumnSize"] = Convert.ToInt32(row["ColumnSize"]);
+      }
+    }
+
     /// <summary>
     /// Whether the running build is the 32-bit one.
     /// </summary>
@@ -215,6 +238,33 @@ namespace Devart.Shell.Common.Utils
         pattern = @"\b" + pattern + @"\b";
       }
       return pattern;
+    }
+
+    /// <summary>The text without its empty (or blank) lines.</summary>
+    public static string RemoveEmptyLines(string text)
+    {
+      if (string.IsNullOrEmpty(text))
+        return text;
+      string[] lines = text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
+      return string.Join(Environment.NewLine, Array.FindAll(lines, line => line.Trim().Length > 0));
+    }
+
+    /// <summary>Whether the text holds a wildcard (* or ?).</summary>
+    public static bool WildCardExist(string text)
+    {
+      return text != null && text.IndexOfAny(new[] { '*', '?' }) >= 0;
+    }
+
+    /// <summary>
+    /// The SQL LIKE pattern that finds the text: LIKE's own wildcards escaped, with * and ? as
+    /// wildcards when asked; unless wholeText, the text may stand anywhere in the value.
+    /// </summary>
+    public static string GetSqlPattern(string text, bool useWildCards, bool wholeText)
+    {
+      string pattern = (text ?? string.Empty).Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
+      if (useWildCards)
+        pattern = pattern.Replace('*', '%').Replace('?', '_');
+      return wholeText ? pattern : "%" + pattern + "%";
     }
 
     /// <summary>
