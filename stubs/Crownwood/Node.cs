@@ -93,7 +93,7 @@ namespace Crownwood.DotNetMagic.Controls
     /// <summary>How the node shows its check box (Inherit: as its tree).</summary>
     public NodeCheckStates CheckStates { get; set; } = NodeCheckStates.Inherit;
 
-    /// <summary>Whether the node is shown; a hidden node is skipped by the displayed-node walk and not drawn.</summary>
+    /// <summary>Whether the node is shown; a hidden node is skipped by the displayed-node walk and its row is left blank.</summary>
     public bool Visible { get; set; } = true;
 
     /// <summary>The next node shown below this one, or null.</summary>

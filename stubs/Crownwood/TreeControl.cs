@@ -519,6 +519,8 @@ namespace Crownwood.DotNetMagic.Controls
         base.OnDrawNode(e);
         return;
       }
+      if (!node.Visible)
+        return;
       if (!node.Cache.IsSizeValid)
         viewController.MeasureSize(this, node, e.Graphics);
       Rectangle bounds = e.Bounds;
