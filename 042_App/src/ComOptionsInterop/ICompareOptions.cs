@@ -86,5 +86,9 @@ namespace ComOptionsInterop
 
 		[DispId(28)]
 		void Refresh();
+
+		void SetIgnoreWhitespace(bool value);
+
+		void SetIgnoreCase(bool value);
 	}
 }

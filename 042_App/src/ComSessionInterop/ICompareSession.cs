@@ -75,5 +75,11 @@ namespace ComSessionInterop
 		void Load(string p0);
 
 		string Name();
+
+		void SetIgnoreWhitespace(bool value);
+
+		void SetIgnoreCase(bool value);
+
+		void Close();
 	}
 }

@@ -158,7 +158,7 @@ namespace CompareEngines
             throw new System.NotSupportedException();
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public ITextCompareControl      CreateControl()
+        public ITextCompareControl      CreateCompareControl()
         {
             // Each call returns a new control bound to this engine. The control picks its COM path
             // from the engine's concrete type.

@@ -41,7 +41,7 @@ namespace CompareHosts
                 // language-specific handling.
                 if(languageService != null)
                 {
-                    editor.Source = languageService.CreateSource();
+                    editor.EditorSource = languageService.CreateSource();
                 }
                 // The context menu comes from the shell's "TextComparePopup" command bar, looked
                 // up when the editor is first created.

@@ -321,7 +321,7 @@ namespace CompareMapHints
       void AddBounds(IComparedBlock block, BlockCoords coords)
       {
         ComparisonState state = block.Result.State;
-        blockBounds.Add(new CompareUnit.BlockBound(coords.Y1, state, false, false, CompareUnit.BlockBoundType.Begin));
+        blockBounds.Add(new CompareUnit.BlockBound(coords.Y1, state, false, false, CompareUnit.BlockBoundType.Start));
         blockBounds.Add(new CompareUnit.BlockBound(coords.Y2, state, false, false, CompareUnit.BlockBoundType.End));
       }
 

@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using IocContainer = Devart.IoC.IocContainer;
 
 namespace TextCompareViews
 {
@@ -327,9 +328,9 @@ namespace TextCompareViews
     protected override CompareUnit CreateUnitInstance(UnitIndex index, HostPanel hostPanel)
     {
       CompareMapHints.DiffMapCompareUnit unit = new CompareMapHints.DiffMapCompareUnit(this.ServiceProvider, this, hostPanel, this.languageService);
-      if (index == UnitIndex.Left)
+      if (index == UnitIndex.First)
         this.leftUnit = unit;
-      else if (index == UnitIndex.Right)
+      else if (index == UnitIndex.Second)
         this.rightUnit = unit;
       // The side panel gets its theme colour as soon as the unit is built, since UpdateColors only
       // reaches units that already exist.
@@ -364,7 +365,7 @@ namespace TextCompareViews
     {
       ILineStylesProvider lineStyles = editor as ILineStylesProvider;
       if (lineStyles != null)
-        lineStyles.SetLineStyleBackColor(TextMarkerType.Phantom.ToString(), GdiPlusDiffPalette.Instance.GetColor(DiffPaletteColors.Changed));
+        lineStyles.SetLineStyleBackColor(TextMarkerType.Phantom.ToString(), ((IDiffPalette) GdiPlusDiffPalette.Instance).GetColor(DiffPaletteColors.Changed));
       if (((IocContainer) this.ServiceProvider).CanResolve(typeof (ColorProvider)))
       {
         ColorProvider colorProvider = ((IocContainer) this.ServiceProvider).Resolve<ColorProvider>();

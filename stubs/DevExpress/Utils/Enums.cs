@@ -72,7 +72,9 @@ namespace DevExpress.Utils
     LeftBottom,
     RightTop,
     RightCenter,
-    RightBottom
+    RightBottom,
+    /// <summary>At the point given to ShowHint.</summary>
+    Fixed
   }
 
   public enum ToolTipIconType

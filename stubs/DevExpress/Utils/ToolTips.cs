@@ -181,7 +181,47 @@ namespace DevExpress.Utils
     public bool AllowHtmlText { get; set; }
 
     public int AutoHide { get; set; }
+
+    public bool Rounded { get; set; }
+
+    /// <summary>An image shown as the tool tip, drawn by the controller's CustomDraw handlers.</summary>
+    public Image ToolTipImage { get; set; }
   }
+
+  public class ToolTipControllerCalcSizeEventArgs : EventArgs
+  {
+    public ToolTipControllerCalcSizeEventArgs(ToolTipControllerShowEventArgs showInfo, Size size)
+    {
+      ShowInfo = showInfo;
+      Size = size;
+    }
+
+    public ToolTipControllerShowEventArgs ShowInfo { get; private set; }
+
+    public Size Size { get; set; }
+  }
+
+  public delegate void ToolTipControllerCalcSizeEventHandler(object sender, ToolTipControllerCalcSizeEventArgs e);
+
+  public class ToolTipControllerCustomDrawEventArgs : EventArgs
+  {
+    public ToolTipControllerCustomDrawEventArgs(DevExpress.Utils.Drawing.GraphicsCache cache, ToolTipControllerShowEventArgs showInfo, Rectangle bounds)
+    {
+      Cache = cache;
+      ShowInfo = showInfo;
+      Bounds = bounds;
+    }
+
+    public DevExpress.Utils.Drawing.GraphicsCache Cache { get; private set; }
+
+    public ToolTipControllerShowEventArgs ShowInfo { get; private set; }
+
+    public Rectangle Bounds { get; private set; }
+
+    public bool Handled { get; set; }
+  }
+
+  public delegate void ToolTipControllerCustomDrawEventHandler(object sender, ToolTipControllerCustomDrawEventArgs e);
 
   public delegate void ToolTipControllerBeforeShowEventHandler(object sender, ToolTipControllerShowEventArgs e);
 
@@ -242,9 +282,55 @@ namespace DevExpress.Utils
 
     public event EventHandler Hide;
 
+    /// <summary>Asked for the size of a tool tip that shows an image.</summary>
+    public event ToolTipControllerCalcSizeEventHandler CalcSize;
+
+    /// <summary>Draws a tool tip that shows an image.</summary>
+    public event ToolTipControllerCustomDrawEventHandler CustomDraw;
+
+    private ToolTipControllerShowEventArgs imageHint;
+
     public ToolTipController()
     {
       toolTip.Popup += OnPopup;
+      toolTip.Draw += OnDraw;
+    }
+
+    public bool ShowShadow { get; set; }
+
+    /// <summary>Shows the hint at a point of the screen; a hint with an image is sized and drawn by the CalcSize and CustomDraw handlers.</summary>
+    public void ShowHint(ToolTipControllerShowEventArgs e, Point screenPoint)
+    {
+      if (BeforeShow != null)
+        BeforeShow(this, e);
+      if (!e.Show)
+        return;
+      Control control = e.SelectedControl ?? Form.ActiveForm;
+      if (control == null)
+        return;
+      imageHint = e.ToolTipImage != null ? e : null;
+      toolTip.OwnerDraw = imageHint != null && CustomDraw != null;
+      string text = e.SuperTip != null && !e.SuperTip.IsEmpty ? e.SuperTip.GetText() : e.ToolTip;
+      if (string.IsNullOrEmpty(text))
+        text = " ";
+      toolTip.Show(text, control, control.PointToClient(screenPoint), toolTip.AutoPopDelay);
+    }
+
+    private void OnDraw(object sender, DrawToolTipEventArgs e)
+    {
+      if (imageHint == null || CustomDraw == null)
+      {
+        e.DrawBackground();
+        e.DrawText();
+        return;
+      }
+      using (DevExpress.Utils.Drawing.GraphicsCache cache = new DevExpress.Utils.Drawing.GraphicsCache(e.Graphics))
+      {
+        ToolTipControllerCustomDrawEventArgs args = new ToolTipControllerCustomDrawEventArgs(cache, imageHint, e.Bounds);
+        CustomDraw(this, args);
+        if (!args.Handled)
+          e.Graphics.DrawImage(imageHint.ToolTipImage, e.Bounds.Location);
+      }
     }
 
     public ToolTipController(IContainer container) : this()
@@ -372,6 +458,14 @@ namespace DevExpress.Utils
 
     private void OnPopup(object sender, PopupEventArgs e)
     {
+      if (imageHint != null && toolTip.OwnerDraw)
+      {
+        ToolTipControllerCalcSizeEventArgs size = new ToolTipControllerCalcSizeEventArgs(imageHint, imageHint.ToolTipImage.Size);
+        if (CalcSize != null)
+          CalcSize(this, size);
+        e.ToolTipSize = size.Size;
+        return;
+      }
       if (BeforeShow == null || e.AssociatedControl == null)
         return;
       ToolTipControllerShowEventArgs args = new ToolTipControllerShowEventArgs(e.AssociatedControl, null, GetToolTip(e.AssociatedControl));

@@ -8,7 +8,7 @@ namespace Devart.Shell
 	public enum ComparisonState
 	{
 		None = 0, Unknown = 1, NotSet = None,
-		Identical = 2, Equal = Identical, Same = Identical, Match = Identical, NoChanges = Identical, Unchanged = Identical, Additional = Identical,
+		Identical = 2, Equal = Identical, Same = Identical, Match = Identical, NoChanges = Identical, Unchanged = Identical, Additional = Identical, NotModified = Identical,
 		Similar = 3,
 		Changed = 4, Modified = Changed, Different = Changed, NotEqual = Changed, NotMatch = Changed, Mismatch = Changed, Redaction = Changed, TotalChange = Changed, ModifiedAndTransferred = Changed, EndOfLineMismatch = Changed, NotSimilar = Changed, Conflict = Changed,
 		Added = 5, Inserted = Added, Insert = Added, New = Added, LineInserted = Added, InsertTatget = Added, AddedLeft = Added, LeftOnly = Added,

@@ -17,5 +17,8 @@ namespace Devart.Shell
     event EventHandler<CaretPositionChangedEventArgs> CaretPositionChanged;
 
     Point ScreenToClient(Point p);
+
+    /// <summary>A picture of the editor's text as shown (the compare view's map of differences draws on it).</summary>
+    Bitmap GetScreenshot();
   }
 }

@@ -7,8 +7,8 @@ namespace Devart.Shell
 	/// </summary>
 	public enum SymbolComparisonType
 	{
-		None, ByLine = None, Length = None,
+		None, ByLine = None, Length = None, Default = None,
 		Symbols, Symbol = Symbols, OnlySymbolComparison = Symbols,
-		Words, Word = Words, WordComparison = Words, WordBreaks = Words
+		Words, Word = Words, WordComparison = Words, WordBreaks = Words, Separate = Words
 	}
 }

@@ -91,6 +91,7 @@ namespace App.Comparison
         string GetRightLineText(int line, short panel);
         string GetPanelName(short panel);
         void SetPanelName(short panel, string name);
+        void SetDocumentType(short panel, int type);
         int GetPanelIndex(short panel);
         void SetPanelWidth(short panel, int width);
     }

@@ -13,5 +13,8 @@ namespace Devart.Shell.LanguageService
 
     /// <summary>The language's syntax schema; the language's own schema type (a SQL dialect's joins, ...).</summary>
     object SyntaxSchema { get; }
+
+    /// <summary>A new language source for a code editor of this language.</summary>
+    IEditorSource CreateSource();
   }
 }
