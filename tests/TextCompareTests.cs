@@ -1,6 +1,11 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Devart.Shell;
 using Devart.Shell.TextCompare;
+using Devart.SytaTor;
+using Moq;
 using Xunit;
 
 namespace Tests
@@ -71,6 +76,86 @@ namespace Tests
     {
       Assert.Equal("same:0-2/0-2 changed:2-3/2-3 same:3-4/3-4 added:4-4/4-5 same:4-5/5-6", Blocks(new FastTextCompareEngine().CompareTexts(Left, Right)));
       Assert.Equal("same:0-2/0-2 changed:2-3/2-3 same:3-4/3-4 added:4-4/4-5 same:4-5/5-6", Blocks(new FastTextCompareEngine { FindSimilarLines = true }.CompareTexts(Left, Right)));
+    }
+  
+    // The studio's text compare as its hosts take it: the service of TextComparerModule (registered
+    // under Studio/registry's Modules and Services), a compare view of two files in a window, with the
+    // shell's code editor service; options and command bars stand for the host's.
+    static TextCompareControl OpenView(Form form, string left, string right, IOptionGroup options)
+    {
+      if (!ServiceManager.IsServiceRegistered<ITextEditorService>())
+      {
+        object editors = Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.Studio.StudioTextEditorService", true), true);
+        ServiceManager.RegisterService(typeof(ITextEditorService).GUID, id => editors);
+        Host<ICommandBarService>();
+        Host<IImageRepository>();
+        Host<IShell>();
+        Host<IGlobalsService>();
+        Host<ICommandService>();
+        Host<IVisualStyleService>();
+        ServiceManager.GetService<IVisualStyleService>();
+        IOptionGroup group = new TextComparerModule().CreateOptionGroup("TextCompare");
+        var host = new Mock<IOptionService> { DefaultValue = DefaultValue.Mock };
+        host.Setup(o => o.GetOptionGroup("TextCompare")).Returns(group);
+        var text = (IOptionGroup)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.TextOptionGroup", true), true);
+        text.SetDefaults();
+        host.Setup(o => o.GetOptionGroup("Text")).Returns(text);
+        ServiceManager.RegisterService(typeof(IOptionService).GUID, id => host.Object);
+      }
+      var service = (ITextCompareService)new TextComparerModule().GetService(typeof(ITextCompareService).GUID);
+      ITextCompareControl view = service.CreateControl(null, Guid.Empty);
+      view.Create(form);
+      form.Show();
+      view.SetTexts(File.ReadAllText(left), File.ReadAllText(right), options);
+      var control = (TextCompareControl)view;
+      for (int i = 0; i < 200 && (control.InProgress || control.UnitsContainer.First().LeftResultsContainer.Results.Count + control.UnitsContainer.First().RightResultsContainer.Results.Count == 0); i++)
+      {
+        Application.DoEvents();
+        System.Threading.Thread.Sleep(20);
+      }
+      return control;
+    }
+
+    static void Host<T>() where T : class
+    {
+      T service = new Mock<T> { DefaultValue = DefaultValue.Mock }.Object;
+      ServiceManager.RegisterService(typeof(T).GUID, id => service);
+    }
+
+    static string Lf(string text)
+    {
+      return text.Replace("\r\n", "\n");
+    }
+
+    static string Temp(string name, string text)
+    {
+      string path = Path.Combine(Path.GetTempPath(), "compare-" + Guid.NewGuid().ToString("N") + "-" + name);
+      File.WriteAllText(path, text);
+      return path;
+    }
+
+    [Fact]
+    public void TwoFilesSideBySideNavigateMergeABlockAndSave()
+    {
+      string left = Temp("left.sql", Left), right = Temp("right.sql", Right);
+      using (var form = new Form { Size = new System.Drawing.Size(800, 400) })
+      {
+        TextCompareControl view = OpenView(form, left, right, null);
+        CompareUnit first = view.UnitsContainer[UnitIndex.First], second = view.UnitsContainer[UnitIndex.Second];
+        Assert.Equal(Left, Lf(first.Editor.Text));
+        Assert.Equal(Right, Lf(second.Editor.Text));
+        // The view opens on the first difference (line 2, changed); next goes to the added line, previous back.
+        Assert.Equal(2, view.ActiveUnit.Editor.CaretPosition.Y);
+        view.ActionService.ExecuteAction<NavigateToNextAction>();
+        Assert.Equal(4, view.ActiveUnit.Editor.CaretPosition.Y);
+        Assert.False(view.IsNextDifferenceAvailable);
+        view.ActionService.ExecuteAction<NavigateToPreviousAction>();
+        Assert.Equal(2, view.ActiveUnit.Editor.CaretPosition.Y);
+        view.ActionService.ExecuteAction<MergeReplaceToRightAction>();
+        Assert.Equal("select a\nfrom t\nwhere x = 1\norder by a\ngroup by b\nlimit 5", Lf(second.Editor.Text));
+        File.WriteAllText(right, second.Editor.Text);
+      }
+      Assert.Contains("where x = 1", File.ReadAllText(right));
     }
   }
 }
