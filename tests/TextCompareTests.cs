@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -156,6 +157,51 @@ namespace Tests
         File.WriteAllText(right, second.Editor.Text);
       }
       Assert.Contains("where x = 1", File.ReadAllText(right));
+    }
+  
+    static int Changes(TextCompareControl view)
+    {
+      CompareUnit first = view.UnitsContainer[UnitIndex.First];
+      return first.LeftResultsContainer.Results.Concat(first.RightResultsContainer.Results).Count(b => b.Result.State != ComparisonState.Identical);
+    }
+
+    // The compare options that the hosts hand to the view (their option group's IgnoreCase and
+    // IgnoreWhiteSpace) decide whether a line differing only in case and spaces is a change.
+    [Fact]
+    public void TheCompareOptionsIgnoreCaseAndWhiteSpace()
+    {
+      string left = Temp("left.sql", "select a\nFROM  T\nwhere x = 1"), right = Temp("right.sql", "select a\nfrom t\nwhere x = 1");
+      foreach (bool ignore in new[] { false, true })
+        using (var form = new Form { Size = new System.Drawing.Size(800, 400) })
+        {
+          var options = new Devart.Shell.Common.OptionGroup.SimpleOptionGroup(new Dictionary<string, object> { { "IgnoreCase", ignore }, { "IgnoreWhiteSpace", ignore } });
+          TextCompareControl view = OpenView(form, left, right, options);
+          Assert.Equal(ignore ? 0 : 1, Changes(view));
+          Assert.Equal(ignore, view.Options.IgnoreCase && view.Options.IgnoreSpaces);
+        }
+    }
+  
+    // The command-line compare: the service's command-line engine runs the user's compare program
+    // with both files (paths with spaces arrive as single arguments).
+    [Fact]
+    public void TheCommandLineCompareRunsTheUsersProgramOnBothFiles()
+    {
+      string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "compare " + Guid.NewGuid().ToString("N"))).FullName;
+      string left = Path.Combine(dir, "left file.sql"), right = Path.Combine(dir, "right file.sql"), script = Path.Combine(dir.Replace(" ", "-") + ".sh");
+      File.WriteAllText(left, Left);
+      File.WriteAllText(right, Right);
+      File.WriteAllText(script, "#!/bin/sh\ndiff \"$1\" \"$2\" > \"$1.diff\"\n");
+      using (var chmod = System.Diagnostics.Process.Start("chmod", "+x \"" + script + "\""))
+        chmod.WaitForExit();
+
+      var service = (ITextCompareService)new TextComparerModule().GetService(typeof(ITextCompareService).GUID);
+      ITextCompareEngine engine = service.GetEngine(TextCompareEngineType.CommandLine);
+      Assert.Equal(TextEngineCaps.CommandLine, engine.Capabilities);
+      engine.RunCommandLine(script + " {0} {1}", left, right, "Left", "Right");
+      for (int i = 0; i < 100 && (!File.Exists(left + ".diff") || new FileInfo(left + ".diff").Length == 0); i++)
+        System.Threading.Thread.Sleep(100);
+      Assert.Contains("> where x = 2", File.ReadAllText(left + ".diff"));
+      Assert.Throws<FileNotFoundException>(() => engine.RunCommandLine(Path.Combine(dir, "none") + " {0} {1}", left, right, "Left", "Right"));
     }
   }
 }
