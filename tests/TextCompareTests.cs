@@ -82,7 +82,7 @@ namespace Tests
     // The studio's text compare as its hosts take it: the service of TextComparerModule (registered
     // under Studio/registry's Modules and Services), a compare view of two files in a window, with the
     // shell's code editor service; options and command bars stand for the host's.
-    static TextCompareControl OpenView(Form form, string left, string right, IOptionGroup options)
+    static ITextCompareService Service()
     {
       if (!ServiceManager.IsServiceRegistered<ITextEditorService>())
       {
@@ -103,7 +103,12 @@ namespace Tests
         host.Setup(o => o.GetOptionGroup("Text")).Returns(text);
         ServiceManager.RegisterService(typeof(IOptionService).GUID, id => host.Object);
       }
-      var service = (ITextCompareService)new TextComparerModule().GetService(typeof(ITextCompareService).GUID);
+      return (ITextCompareService)new TextComparerModule().GetService(typeof(ITextCompareService).GUID);
+    }
+
+    static TextCompareControl OpenView(Form form, string left, string right, IOptionGroup options)
+    {
+      ITextCompareService service = Service();
       ITextCompareControl view = service.CreateControl(null, Guid.Empty);
       view.Create(form);
       form.Show();
@@ -194,14 +199,25 @@ namespace Tests
       using (var chmod = System.Diagnostics.Process.Start("chmod", "+x \"" + script + "\""))
         chmod.WaitForExit();
 
-      var service = (ITextCompareService)new TextComparerModule().GetService(typeof(ITextCompareService).GUID);
-      ITextCompareEngine engine = service.GetEngine(TextCompareEngineType.CommandLine);
+      ITextCompareEngine engine = Service().GetEngine(TextCompareEngineType.CommandLine);
       Assert.Equal(TextEngineCaps.CommandLine, engine.Capabilities);
       engine.RunCommandLine(script + " {0} {1}", left, right, "Left", "Right");
       for (int i = 0; i < 100 && (!File.Exists(left + ".diff") || new FileInfo(left + ".diff").Length == 0); i++)
         System.Threading.Thread.Sleep(100);
       Assert.Contains("> where x = 2", File.ReadAllText(left + ".diff"));
       Assert.Throws<FileNotFoundException>(() => engine.RunCommandLine(Path.Combine(dir, "none") + " {0} {1}", left, right, "Left", "Right"));
+    }
+  
+    // The service's lookups: the built-in engine stands in for a merge tool that is not installed, and
+    // an engine without a view of its own (the command line) is shown in the built-in view.
+    [Fact]
+    public void TheServiceFallsBackToTheBuiltInEngineAndView()
+    {
+      ITextCompareService service = Service();
+      Assert.Equal(new[] { "Default", "CommandLine" }, service.GetEngines().Select(e => e.Id));
+      Assert.Equal("Default", service.GetEngine(TextCompareEngineType.Native).Id);
+      using (var view = (Control)service.CreateControl("CommandLine", Guid.Empty))
+        Assert.IsAssignableFrom<TextCompareControl>(view);
     }
   }
 }
