@@ -24,6 +24,12 @@ namespace Devart.Shell.LanguageService
 
     void Parse();
 
+    /// <summary>Parses the text on a worker thread; Parsed is raised when it is done.</summary>
+    void ParseAsync();
+
+    /// <summary>The moniker of the document whose text the source parses.</summary>
+    string Moniker { get; set; }
+
     string GetWord(Point position);
   }
 }

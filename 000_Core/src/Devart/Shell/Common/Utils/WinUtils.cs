@@ -196,6 +196,33 @@ namespace Devart.Shell.Common.Utils
     }
 
     /// <summary>
+    /// Whether the process can get <paramref name="bytes"/> more of memory: the process's available virtual memory
+    /// and the available page file both hold it. Where the system does not tell (off Windows), true.
+    /// </summary>
+    public static bool CheckMemoryAvailable(ulong bytes)
+    {
+      ulong totalPhysical, availablePageFile, availableVirtual;
+      try
+      {
+        GetAvailableMemory(out totalPhysical, out availablePageFile, out availableVirtual);
+      }
+      catch (Exception e)
+      {
+        if (e is DllNotFoundException || e is EntryPointNotFoundException || e is System.ComponentModel.Win32Exception)
+          return true;
+        throw;
+      }
+      return availableVirtual >= bytes && availablePageFile >= bytes;
+    }
+
+    /// <summary>The name of the user the process runs as, with the domain: DOMAIN\user (the Windows authentication login).</summary>
+    public static string GetLoggedUserName()
+    {
+      string domain = Environment.UserDomainName;
+      return string.IsNullOrEmpty(domain) ? Environment.UserName : domain + "\\" + Environment.UserName;
+    }
+
+    /// <summary>
     /// Enables or greys the command of the window's system menu (SC_CLOSE for the close box).
     /// </summary>
     public static void EnableMenuItem(IntPtr handle, int command, bool enabled)
