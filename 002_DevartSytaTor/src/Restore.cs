@@ -341,7 +341,7 @@ namespace Devart.SytaTor
       else
         try
         {
-          Target.Invoke(Error, this, e);
+          Target.Invoke(Error, new object[] { this, e });
         }
         catch (Exception)
         {

@@ -333,6 +333,14 @@ namespace DevExpress.Utils
       toolTip.Show(text, control, point.X, point.Y + Cursor.Current.Size.Height, toolTip.AutoPopDelay);
     }
 
+    /// <summary>Shows the hint of an object's tool tip info; an info with no text shows nothing (it clears the current hint).</summary>
+    public void ShowHint(ToolTipControlInfo info)
+    {
+      if (info == null || string.IsNullOrEmpty(info.Text))
+        return;
+      ShowHint(new ToolTipControllerShowEventArgs(null, info.Object, info.Text));
+    }
+
     public void ShowHint(string text)
     {
       ShowHint(new ToolTipControllerShowEventArgs(null, null, text));
