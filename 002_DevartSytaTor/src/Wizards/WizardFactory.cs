@@ -22,7 +22,7 @@ namespace Devart.SytaTor.Wizards
 		{
 			get
 			{
-				return CommonConstants.ModuleIdDataEditor;
+				return ModuleGuids.ModuleConstants.ModuleIdDataEditor;
 			}
 		}
 
