@@ -17,6 +17,12 @@ namespace Devart.SytaTor.Wizards
 	/// </summary>
 	public abstract class SchemaWizard : SytaTorWizard
 	{
+		/// <summary>The databases of the wizard's connection, read again when <paramref name="force"/> is set; none without a connection.</summary>
+		public virtual System.Collections.ICollection GetDatabases(bool force)
+		{
+			return ConnectionSupport == null ? new string[0] : ConnectionSupport.GetDatabaseNames(force);
+		}
+
 		protected bool suppressInitialObjectModification;
 		private bool openResultFile;
 

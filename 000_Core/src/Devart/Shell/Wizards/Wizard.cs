@@ -142,7 +142,7 @@ namespace Devart.Shell.Wizards
     public virtual bool IsModal
     {
       get { return isModal; }
-      protected set { isModal = value; }
+      set { isModal = value; }
     }
 
     public virtual bool AllowSaveTemplate

@@ -32,7 +32,7 @@ namespace Devart.Shell.Common.Document
     private bool readOnly;
     private int imageId = -1;
     private Guid categoryId;
-    private bool disposed;
+    protected bool disposed;
 
     public Document(IHierarchy hierarchy, INode item, string initialView)
     {
