@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
 using Devart.Shell.LanguageService;
 
 namespace Devart.Shell
@@ -19,5 +23,35 @@ namespace Devart.Shell
 
     /// <summary>Replaces the whole text without change notifications (the text a document loads).</summary>
     void InitializeText(string text);
+
+    /// <summary>The control that edits the text (the active pane of a split editor).</summary>
+    Control ActiveEditor { get; }
+
+    /// <summary>The window handle of the text area.</summary>
+    IntPtr TextWindowHandle { get; }
+
+    /// <summary>Whether the text at the position (X the column, Y the line) is code (not a comment or string).</summary>
+    bool IsValidText(Point position);
+
+    /// <summary>The lexer style of the text at the position.</summary>
+    int GetLexerStyle(Point position);
+
+    /// <summary>Replaces each span with its text, in one undo step.</summary>
+    void MultiReplace(IEnumerable<KeyValuePair<TextSpan, string>> refactorItems);
+
+    /// <summary>The screen point of the text position (X the column, Y the line).</summary>
+    Point TextToScreen(int x, int y);
+
+    /// <summary>The text position (X the column, Y the line) at the screen point.</summary>
+    Point ScreenToText(int x, int y);
+
+    event EventHandler<StringEventArgs> TextCut;
+
+    event EventHandler<PasteEventArgs> TextPasted;
+
+    event EventHandler<CaretPositionChangedEventArgs> CaretPositionChanged;
+
+    /// <summary>Raised before a key press is handled; setting Handled keeps the editor from taking it.</summary>
+    event KeyPressEventHandler KeyPressing;
   }
 }
