@@ -36,5 +36,16 @@ namespace Devart.SytaTor
 
     /// <summary>The script state at a position for an action.</summary>
     ISqlScriptState GetScriptState(Point position, TextAction action);
+
+    /// <summary>Whether the source can parse its text now (its lexer is on); completion waits while it cannot.</summary>
+    bool CanParse { get; }
+
+    /// <summary>Raised when the lexer is turned on or off (the value tells which).</summary>
+    event EventHandler<EventArgs<bool>> LexerEnabledChanged;
+
+    /// <summary>Adds the targets whose names the source resolves (a connection's or a project's).</summary>
+    void RegisterTargetProvider(Devart.SytaTor.LanguageService.ScriptTargetProvider provider);
+
+    void UnregisterTargetProvider(Devart.SytaTor.LanguageService.ScriptTargetProvider provider);
   }
 }
