@@ -13,6 +13,8 @@ using Devart.Shell;
 using Devart.Shell.Controls;
 
 using Devart.SytaTor.DbObjects;
+using CheckState = System.Windows.Forms.CheckState;
+using ImageListBoxItem = DevExpress.XtraEditors.Controls.ImageListBoxItem;
 
 
 namespace Devart.SytaTor
@@ -32,7 +34,7 @@ namespace Devart.SytaTor
         private DevExpress.XtraEditors.LabelControl lbLeftText;
         private DevExpress.XtraEditors.LabelControl lbRightText;
         private System.Windows.Forms.ImageList imageList;
-        protected Devart.Shell.Controls.HierarchyControl hcObjects;
+        protected Devart.SytaTor.UI.Tree.HierarchyControl hcObjects;
         protected Devart.Shell.Controls.ImageListBox lbxDbObjects;
         protected DevExpress.XtraEditors.SimpleButton btRemove;
         protected DevExpress.XtraEditors.SimpleButton btAdd;
@@ -94,7 +96,7 @@ namespace Devart.SytaTor
         {
             this.components = new System.ComponentModel.Container();
             this.toolTip = new System.Windows.Forms.ToolTip();
-            this.hcObjects = new Devart.Shell.Controls.HierarchyControl();
+            this.hcObjects = new Devart.SytaTor.UI.Tree.HierarchyControl();
             this.lbLeftText = new DevExpress.XtraEditors.LabelControl();
             this.lbRightText = new DevExpress.XtraEditors.LabelControl();
             this.paneHeader = new System.Windows.Forms.Panel();
@@ -160,7 +162,7 @@ namespace Devart.SytaTor
             this.hcObjects.SelectionChanged += new System.EventHandler(this.hcObjects_SelectionChanged);
             this.hcObjects.Lock += new System.EventHandler(this.hcObjects_Lock);
             this.hcObjects.Unlock += new System.EventHandler<Devart.Shell.Controls.UnlockEventArgs>(this.hcObjects_Unlock);
-            this.hcObjects.HierarchyError += new System.EventHandler<Devart.Shell.HierarchyAsyncErrorEventArgs>(this.hcObjects_HierarchyError);
+            this.hcObjects.HierarchyError += new System.EventHandler<HierarchyAsyncErrorEventArgs>(this.hcObjects_HierarchyError);
             // 
             // lbxDbObjects
             // 
@@ -570,8 +572,8 @@ namespace Devart.SytaTor
             Node node = hcObjects.GetFirstNode();
             if (node != null)
             {
-                hcObjects.SelectNode(node);
-                hcObjects.SetTopNode(node);
+                hcObjects.SelectNode(node, true, false);
+                hcObjects.SetTopNode(node, false, false);
             }
         }
         /// <summary>
@@ -920,8 +922,8 @@ namespace Devart.SytaTor
             {
                 // Lookup works only for HierarchyBase hierarchies. Any other hierarchy never finds
                 // a node.
-                return hierarchy is Devart.Shell.Common.Hierarchy.HierarchyBase ?
-                    ((Devart.Shell.Common.Hierarchy.HierarchyBase)hierarchy).ExpandPath(path, expand, true, true) :
+                return hierarchy is HierarchyBase ?
+                    ((HierarchyBase)hierarchy).ExpandPath(path, expand, true, true) :
                     null;
             }
             catch (Exception ex)

@@ -125,9 +125,19 @@ namespace Devart.SytaTor
       get { return "DbTable_NewQuery"; }
     }
 
+    public static string DbTable_OpenDataInEditor
+    {
+      get { return "DbTable_OpenDataInEditor"; }
+    }
+
     public static string DbTable_RetrieveData
     {
       get { return "DbTable_RetrieveData"; }
+    }
+
+    public static string DbTable_SelectTopRows
+    {
+      get { return "DbTable_SelectTopRows"; }
     }
 
     public static string DbTable_Truncate
@@ -185,6 +195,11 @@ namespace Devart.SytaTor
       get { return "Duplicate"; }
     }
 
+    public static string FinishPage_Description
+    {
+      get { return "FinishPage_Description"; }
+    }
+
     public static string FinishPage_MessageErrorsOccured
     {
       get { return "FinishPage_MessageErrorsOccured"; }
@@ -205,6 +220,11 @@ namespace Devart.SytaTor
       get { return "GenerateScriptAsCmdText"; }
     }
 
+    public static string GenerateScriptAsCompileCmdText
+    {
+      get { return "GenerateScriptAsCompileCmdText"; }
+    }
+
     public static string GenerateScriptAsCreateCmdText
     {
       get { return "GenerateScriptAsCreateCmdText"; }
@@ -213,6 +233,11 @@ namespace Devart.SytaTor
     public static string GenerateScriptAsCreateOrAlterCmdText
     {
       get { return "GenerateScriptAsCreateOrAlterCmdText"; }
+    }
+
+    public static string GenerateScriptAsCrudCmdText
+    {
+      get { return "GenerateScriptAsCrudCmdText"; }
     }
 
     public static string GenerateScriptAsDeleteCmdText
@@ -243,6 +268,11 @@ namespace Devart.SytaTor
     public static string GenerateScriptAsInsertUpdateStoredProcedureCmdText
     {
       get { return "GenerateScriptAsInsertUpdateStoredProcedureCmdText"; }
+    }
+
+    public static string GenerateScriptAsRegisterCmdText
+    {
+      get { return "GenerateScriptAsRegisterCmdText"; }
     }
 
     public static string GenerateScriptAsSelectCmdText

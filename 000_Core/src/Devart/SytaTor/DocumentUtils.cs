@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Threading;
+using Devart.Shell;
 
 namespace Devart.SytaTor
 {
@@ -12,10 +14,54 @@ namespace Devart.SytaTor
   {
     public const char MonikerSeparator = '\\';
 
+    private static int newSqlDocumentCount;
+
+    /// <summary>
+    /// The moniker of a SQL document opened in a view ("Code", "Design", "Data"): the source's name, or for a new
+    /// document (no name) a numbered name that no other new document of this run has.
+    /// </summary>
+    public static string GenerateSqlMoniker(string name, string view)
+    {
+      if (!string.IsNullOrEmpty(name))
+        return name;
+      return "SQL" + Interlocked.Increment(ref newSqlDocumentCount).ToString(System.Globalization.CultureInfo.InvariantCulture) + ".sql";
+    }
+
+    /// <summary>Opens a new SQL document on the connection, holding the text.</summary>
+    public static ISqlDocument OpenNewSqlDocument(string sql, IDataConnectionSupport connectionSupport)
+    {
+      ISqlDocument document = ServiceManager.Documents.CreateDocument(GenerateSqlMoniker(string.Empty, "Code"), "Code", connectionSupport.Factory.EditorFactoryId, true, null, null, null) as ISqlDocument;
+      if (document == null)
+        return null;
+      IConnectable connectable = document as IConnectable;
+      if (connectable != null)
+        connectable.ConnectionSupport = connectionSupport;
+      document.Sql = sql;
+      ServiceManager.Windows.CreateDocumentWindow(document);
+      return document;
+    }
+
     public static string GenerateObjectMoniker(string fullName, string objectType, IDataConnection connection)
     {
       string connectionName = connection != null ? connection.Name : string.Empty;
       return objectType + MonikerSeparator + fullName + MonikerSeparator + connectionName;
+    }
+
+    /// <summary>The moniker of the object's document (its type, full name and connection).</summary>
+    public static string GenerateObjectMoniker(IDbObject dbObject)
+    {
+      IDataConnection connection = dbObject.ConnectionSupport != null ? dbObject.ConnectionSupport.DataConnection : null;
+      return GenerateObjectMoniker(dbObject.FullName, dbObject.ObjectType, connection);
+    }
+
+    /// <summary>
+    /// Opens the object in its provider's editor; with openCode on the editor's Code view.
+    /// </summary>
+    public static void EditObject(IHierarchy hierarchy, IDbObject dbObject, bool openCode)
+    {
+      IDataConnectionSupport connectionSupport = dbObject.ConnectionSupport;
+      Guid factoryId = connectionSupport != null && connectionSupport.Factory != null ? connectionSupport.Factory.EditorFactoryId : Guid.Empty;
+      ServiceManager.UIShell.OpenEditor(GenerateObjectMoniker(dbObject), openCode ? "Code" : string.Empty, factoryId, null, hierarchy, null, true);
     }
 
     public static string[] SplitMoniker(string moniker)
@@ -50,6 +96,20 @@ namespace Devart.SytaTor
       while (parts.Count < 3)
         parts.Add(string.Empty);
       return parts.ToArray();
+    }
+
+    /// <summary>
+    /// The path of the script file of an object in the folder: the object's name, with the
+    /// characters that a file name may not hold replaced by '_', and the extension .sql.
+    /// </summary>
+    public static string GetFileNameForObject(string directory, string objectName, string objectType)
+    {
+      StringBuilder name = new StringBuilder(objectName ?? objectType ?? string.Empty);
+      foreach (char c in System.IO.Path.GetInvalidFileNameChars())
+        name.Replace(c, '_');
+      if (name.Length == 0)
+        name.Append('_');
+      return System.IO.Path.Combine(directory, name.ToString() + ".sql");
     }
   }
 }
