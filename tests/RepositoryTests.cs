@@ -34,6 +34,7 @@ namespace Tests
 
     private class Location : ILocation
     {
+      public LocationType Type => LocationType.File;
     }
 
     // The caller's mapper: the models of the scripts, as a script mapper hands them in.

@@ -15,5 +15,7 @@ namespace Devart.Shell {
     public readonly static Guid FindResults = new Guid("{EE938E4B-A05F-41CE-AA85-35B9636AD8C5}");
     public readonly static Guid Explorer = new Guid("{FCED07FC-A915-41FC-921C-1CF036D5098E}");
     public readonly static Guid FindObjectResults = new Guid("{CCC0BF73-1F10-4D00-8406-F3172A75A6E0}");
+    public readonly static Guid TestResults = new Guid("{4E2C7A1B-3F6D-4B8E-9A05-7C1D2E3F4A51}");
+    public readonly static Guid TestManager = new Guid("{9B3D5F17-2A4C-4E6B-8D90-1F2E3D4C5B62}");
   }
 }

@@ -7,6 +7,8 @@ namespace TestRunner
     using System.Collections.Generic;
     using System.Linq;
     using TestEvents;
+    using TestExecutedEvents;
+    using TestExecutingEvents;
 
     using Devart.SytaTor;
     using Devart.SytaTor.SqlServer;

@@ -4,5 +4,6 @@ namespace Devart.SytaTor
 {
   public interface ILocation
   {
+    LocationType Type { get; }
   }
 }

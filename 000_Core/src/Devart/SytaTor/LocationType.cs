@@ -5,6 +5,7 @@ namespace Devart.SytaTor
   public enum LocationType
   {
     ProviderSpecific,
-    File
+    File,
+    Server
   }
 }
