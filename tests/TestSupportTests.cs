@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading.Tasks;
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.TestSupport.SqlServer;
+using Xunit;
+
+namespace Tests
+{
+  // 040's test runner (TestRunner.TestExecutor, as the test manager's Run commands call it through ITestRunner): the
+  // selected tests are grouped by server, each group runs on one session of the unit test framework (tSQLt) and every
+  // test gets one result; the licence check comes first.
+  public class TestSupportTests : IDisposable
+  {
+    // The shell's services are global: those the tests replace are put back after each test.
+    static readonly Guid[] replaced = { typeof(IWindowService).GUID, typeof(IAsyncOperationService).GUID, typeof(IIocContainer).GUID };
+    readonly object[] previous = replaced.Select(id => ServiceManager.GetService(id)).ToArray();
+
+    public void Dispose()
+    {
+      for (int i = 0; i < replaced.Length; i++)
+        if (previous[i] != null)
+          ServiceManager.AddService(replaced[i], previous[i]);
+    }
+
+    // An interface answered by a function of the member's name and arguments (a value type's default otherwise).
+    class Fake : RealProxy, IRemotingTypeInfo
+    {
+      readonly Func<string, object[], object> answer;
+      readonly Type[] types;
+      public Fake(Type type, Func<string, object[], object> answer, Type[] more) : base(type) { this.answer = answer; types = more.Concat(new[] { type }).ToArray(); }
+      public static T Of<T>(Func<string, object[], object> answer, params Type[] more) => (T)new Fake(typeof(T), answer, more).GetTransparentProxy();
+      public string TypeName { get; set; }
+      public bool CanCastTo(Type type, object o) => types.Any(type.IsAssignableFrom);
+      public override IMessage Invoke(IMessage msg)
+      {
+        var call = (IMethodCallMessage)msg;
+        try
+        {
+          object value = answer(call.MethodName, call.Args);
+          Type type = ((MethodInfo)call.MethodBase).ReturnType;
+          if (value == null && type.IsValueType && type != typeof(void))
+            value = Activator.CreateInstance(type);
+          return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+        }
+        catch (Exception x)
+        {
+          return new ReturnMessage(x, call);
+        }
+      }
+    }
+
+    // A server with the framework: each test's Result and Msg row, written by tSQLt.Run and read from tSQLt.TestResult.
+    static IDataConnectionSupport Server(Dictionary<string, string[]> results, List<string> executed)
+    {
+      Func<IDbCommand> command = () =>
+      {
+        string text = null;
+        object name = null;
+        var parameter = Fake.Of<IDbDataParameter>((m, a) => { if (m == "set_Value") name = a[0]; return null; });
+        var parameters = Fake.Of<IDataParameterCollection>((m, a) => null);
+        return Fake.Of<IDbCommand>((m, a) =>
+        {
+          switch (m)
+          {
+            case "set_CommandText": text = (string)a[0]; return null;
+            case "CreateParameter": return parameter;
+            case "get_Parameters": return parameters;
+            case "ExecuteNonQuery":
+              executed.Add(text + " " + name);
+              if (results[(string)name][0] != "Success")
+                throw new InvalidOperationException("Test Case Summary: 1 test case(s) executed, 0 succeeded, 1 failed");
+              return 0;
+            case "ExecuteReader":
+              var table = new DataTable();
+              table.Columns.Add("Result");
+              table.Columns.Add("Msg");
+              table.Rows.Add(results[(string)name]);
+              return table.CreateDataReader();
+          }
+          return null;
+        });
+      };
+      var session = Fake.Of<Devart.SytaTor.Data.IDbConnectionExtension>((m, a) => m == "CreateCommand" ? command() : null);
+      return Fake.Of<IDataConnectionSupport>((m, a) => m == "get_IsOpen" ? (object)true : m == "LockIDbConnection" ? session : null);
+    }
+
+    static IDbObjectModel Test(string database, string testClass, string name, ILocation location)
+    {
+      var db = Fake.Of<IDbObjectReference>((m, a) => m == "get_Name" ? database : null);
+      var schema = Fake.Of<IDbObjectReference>((m, a) => m == "get_Name" ? testClass : m == "get_Parent" ? db : null);
+      return Fake.Of<IDbObjectModel>((m, a) => m == "get_Name" ? name : m == "get_Parent" ? schema : m == "get_Location" ? location : null);
+    }
+
+    static ILocation Location(LocationType type, IDataConnectionSupport connection) =>
+      Fake.Of<IServerLocation>((m, a) => m == "get_Type" ? (object)type : m == "get_Connection" ? connection : null);
+
+    // The shell's services the runner calls: the tool windows, the UI thread's invoker (run in place here) and the
+    // provider's container, which hands out the product's licence (none: validation is skipped).
+    static void Shell(object productInfo)
+    {
+      ServiceManager.AddService(typeof(IWindowService).GUID, Fake.Of<IWindowService>((m, a) => m == "FindToolWindow" ? Fake.Of<IToolWindow>((n, b) => null) : null));
+      var target = Fake.Of<ISynchronizeInvokeEx>((m, a) => m == "BeginInvoke" ? ((Delegate)a[0]).DynamicInvoke((object[])a[1]) : null);
+      ServiceManager.AddService(typeof(IAsyncOperationService).GUID, Fake.Of<IAsyncOperationService>((m, a) => m == "get_Target" ? target : null));
+      var provider = Fake.Of<IIocContainer>((m, a) => m == "Resolve" ? productInfo : null);
+      ServiceManager.AddService(typeof(IIocContainer).GUID, Fake.Of<IIocContainer>((m, a) => m == "get_Item" ? provider : null));
+    }
+
+    // Runs the tests through the runner and answers each test's result, in the order reported, once Finished is raised.
+    static async Task<List<Tuple<IDbObjectModel, TestResult>>> Run(params IDbObjectModel[] tests)
+    {
+      object runner = Activator.CreateInstance(typeof(ServiceManager).Assembly.GetType("TestRunner.TestExecutor", true), true);
+      var results = new List<Tuple<IDbObjectModel, TestResult>>();
+      var finished = new TaskCompletionSource<bool>();
+      Handle(runner, "TestExecuted", e => results.Add(Tuple.Create((IDbObjectModel)Get(e, "Test"), (TestResult)Get(e, "TestResult"))));
+      Handle(runner, "Finished", e => finished.TrySetResult(true));
+      runner.GetType().GetMethod("RunTests").Invoke(runner, new object[] { tests });
+      await Task.WhenAny(finished.Task, Task.Delay(10000));
+      Assert.True(finished.Task.IsCompleted);
+      Assert.False((bool)Get(runner, "IsRunning"));
+      return results;
+    }
+
+    static object Get(object o, string property) => o.GetType().GetProperty(property).GetValue(o);
+
+    static void Handle(object runner, string name, Action<EventArgs> handler)
+    {
+      EventInfo info = runner.GetType().GetEvent(name);
+      info.AddEventHandler(runner, Delegate.CreateDelegate(info.EventHandlerType, new Handler(handler), typeof(Handler).GetMethod("Invoke")));
+    }
+
+    class Handler
+    {
+      readonly Action<EventArgs> action;
+      public Handler(Action<EventArgs> action) { this.action = action; }
+      public void Invoke(object sender, EventArgs e) => action(e);
+    }
+
+    [Fact]
+    public async Task RunTests_RunsEachTestOnItsServer_AndReportsFrameworkResult_OrErrorOffServer()
+    {
+      Shell(null);
+      var executed = new List<string>();
+      var server = Location(LocationType.Server, Server(new Dictionary<string, string[]>
+      {
+        ["[Sales].[test order total]"] = new[] { "Success", null },
+        ["[Sales].[test tax]"] = new[] { "Failure", "Expected: <10> but was: <12>" },
+      }, executed));
+      IDbObjectModel total = Test("Shop", "Sales", "test order total", server), tax = Test("Shop", "Sales", "test tax", server);
+      IDbObjectModel script = Test("Shop", "Sales", "test draft", Location(LocationType.File, null));
+
+      var results = await Run(total, tax, script);
+
+      Assert.Equal(new[] { "EXEC [Shop].tSQLt.Run @TestName = @name; [Sales].[test order total]", "EXEC [Shop].tSQLt.Run @TestName = @name; [Sales].[test tax]" }, executed);
+      Assert.Equal(new[] { total, tax, script }, results.Select(r => r.Item1).ToArray());
+      Assert.Equal(new[] { TestStatus.Succeded, TestStatus.Failed, TestStatus.Error }, results.Select(r => r.Item2.Status).ToArray());
+      Assert.Null(results[0].Item2.GetErrorMessage());
+      Assert.Equal("Expected: <10> but was: <12>", results[1].Item2.GetErrorMessage());
+      Assert.NotNull(results[2].Item2.GetErrorMessage());
+    }
+
+    // A licence that refuses the test support feature (validation cancelled) stops the run before it starts.
+    [Fact]
+    public void RunTests_LicenceRefused_RunsNothing()
+    {
+      Shell(Fake.Of<IProductInfo>((m, a) => { if (m == "ValidateLaysense") throw new OperationCanceledException(); return null; }, typeof(ILaysenseInfo)));
+      var executed = new List<string>();
+      var server = Location(LocationType.Server, Server(new Dictionary<string, string[]> { ["[Sales].[test tax]"] = new[] { "Success", null } }, executed));
+      object runner = Activator.CreateInstance(typeof(ServiceManager).Assembly.GetType("TestRunner.TestExecutor", true), true);
+      bool started = false;
+      Handle(runner, "Starting", e => started = true);
+      runner.GetType().GetMethod("RunTests").Invoke(runner, new object[] { new[] { Test("Shop", "Sales", "test tax", server) } });
+      Assert.False(started);
+      Assert.Empty(executed);
+    }
+  }
+}
