@@ -28,7 +28,7 @@ namespace Devart.SytaTor
 	/// events as named ZalbeLiaEvent calls and answers position, text and error queries. Dispose
 	/// must be called to detach the handlers added in the constructor.
 	/// </summary>
-	public class ZalbeLiaWindowHostAdapter : ZalbeLia.IZalbeLiaErrorsHost, IZalbeLiaWindowHost
+	public class ZalbeLiaWindowHostAdapter : ZalbeLia.IZalbeLiaErrorsHost, IZalbeLiaWindowHost, ICommandTarget
 	{
         private ICodeEditor editor;
         private Control nativeEditor;
@@ -298,7 +298,7 @@ namespace Devart.SytaTor
 
         public Devart.Shell.LanguageService.ICodeSource CodeSource
         {
-            get { return editor.Source; }
+            get { return editor.Source as Devart.Shell.LanguageService.ICodeSource; }
         }
 
         public bool ExpandLine(int line, int toLength)
@@ -475,7 +475,7 @@ namespace Devart.SytaTor
         {
             // Grouping the replacement in one compound action lets one undo revert the whole
             // completion.
-            using (StartCompoundAction(SR.AutoCompletionAction))
+            using ((IDisposable)StartCompoundAction(SR.AutoCompletionAction))
             {
                 return editor.ReplaceText(startPos, endPos, text);
             }

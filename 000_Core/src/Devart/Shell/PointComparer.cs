@@ -1,0 +1,16 @@
+using System.Drawing;
+
+namespace Devart.Shell
+{
+  /// <summary>Orders text positions (X the column, Y the line): by line, then by column.</summary>
+  public static class PointComparer
+  {
+    /// <summary>Less than zero when <paramref name="a"/> comes before <paramref name="b"/>, zero when they are the same, greater than zero after.</summary>
+    public static int ComparePoints(Point a, Point b)
+    {
+      if (a.Y != b.Y)
+        return a.Y < b.Y ? -1 : 1;
+      return a.X.CompareTo(b.X);
+    }
+  }
+}
