@@ -428,7 +428,7 @@ namespace Devart.SytaTor
                 // text stays Valid.
                 if (editor.GetLexerStyle(pt) == 13)
                 {
-                    string identity = ((Source)editor.Source).GetWord( pt);
+                    string identity = editor.Source.GetWord( pt);
                     if (nameConverter.GetQuoteKind(identity[0]) != QuoteKind.None)
                     {
                         state = ZalbeLiaTextState.Quoted;

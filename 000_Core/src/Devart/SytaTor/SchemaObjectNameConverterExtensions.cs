@@ -22,5 +22,18 @@ namespace Devart.SytaTor
     {
       return converter.Compare(converter.ClearQuotes(name1), converter.ClearQuotes(name2), ValidateOptions.Comparison);
     }
+
+    /// <summary>The kind of quote that <paramref name="c"/> opens: a string's single quote, or a name quote (the server's own or a standard one); None otherwise.</summary>
+    public static QuoteKind GetQuoteKind(this ISchemaObjectNameConverter converter, char c)
+    {
+      if (c == '\'')
+        return QuoteKind.SingleQuote;
+      if (c == '[')
+        return QuoteKind.Bracket;
+      string quote = converter == null ? null : converter.IdentQuoteBegin;
+      if (c == '"' || (!string.IsNullOrEmpty(quote) && quote[0] == c))
+        return QuoteKind.Double;
+      return QuoteKind.None;
+    }
   }
 }
