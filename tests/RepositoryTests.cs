@@ -30,6 +30,7 @@ namespace Tests
     private class Source : IDbObjectSourceConnection
     {
       public IDbObjectModel InitialServer { get; set; }
+      public Dictionary<DbObjectType, string> DefaultOwners { get; } = new Dictionary<DbObjectType, string>();
     }
 
     private class Location : ILocation

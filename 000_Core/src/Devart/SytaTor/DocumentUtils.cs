@@ -111,5 +111,38 @@ namespace Devart.SytaTor
         name.Append('_');
       return System.IO.Path.Combine(directory, name.ToString() + ".sql");
     }
+
+    /// <summary>
+    /// Opens a virtual "Data" document that runs the select on the object's connection, from the page at the offset.
+    /// With reuseOpened an open document of that name is taken again; otherwise a name no open document has is made
+    /// ("name (2)"...) and handed back in documentName. The window is created only with showWindow, the run started
+    /// only with execute.
+    /// </summary>
+    public static ISqlDocument RetrieveData(IDbObject dbObject, INode node, string name, string sql, int pageOffset, bool reuseOpened, ref string documentName, bool showWindow, bool execute)
+    {
+      IDataConnectionSupport connectionSupport = dbObject.ConnectionSupport;
+      string moniker = GenerateSqlMoniker(name, "Data");
+      ISqlDocument document = reuseOpened ? ServiceManager.Documents.FindDocument(moniker) as ISqlDocument : null;
+      if (document == null)
+      {
+        for (int i = 2; ServiceManager.Documents.FindDocument(moniker) != null; i++)
+          moniker = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} ({1})", name, i);
+        Guid factoryId = connectionSupport != null && connectionSupport.Factory != null ? connectionSupport.Factory.EditorFactoryId : Guid.Empty;
+        document = ServiceManager.Documents.CreateDocument(moniker, "Data", factoryId, true, null, null, node) as ISqlDocument;
+        if (document == null)
+          return null;
+      }
+      documentName = moniker;
+      IConnectable connectable = document as IConnectable;
+      if (connectable != null)
+        connectable.ConnectionSupport = connectionSupport;
+      document.Sql = sql;
+      document.Virtual = true;
+      if (showWindow && document.Window == null)
+        ServiceManager.Windows.CreateDocumentWindow(document);
+      if (execute)
+        document.StartExecution(pageOffset);
+      return document;
+    }
   }
 }

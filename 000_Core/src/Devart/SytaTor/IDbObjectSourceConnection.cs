@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Devart.SytaTor
 {
@@ -8,5 +9,8 @@ namespace Devart.SytaTor
   public interface IDbObjectSourceConnection
   {
     IDbObjectModel InitialServer { get; set; }
+
+    /// <summary>The owner taken for a name written without one, by the kind of owner (database, schema).</summary>
+    Dictionary<DbObjectType, string> DefaultOwners { get; }
   }
 }

@@ -19,6 +19,9 @@ namespace Devart.SytaTor
 
     void StartExecution();
 
+    /// <summary>Runs the document's SQL, fetching rows from the page that begins at the offset.</summary>
+    void StartExecution(int pageOffset);
+
     /// <summary>Whether the document may run its SQL now (a connection, nothing running).</summary>
     bool CanExecute();
 

@@ -2168,6 +2168,18 @@ namespace Devart.SytaTor
             }
         }
 
+		/// <summary>
+		/// The executor has read the result's schema: the Data view takes the document's connection, so that the
+		/// rows it shows are edited through it.
+		/// </summary>
+		private void OnDataAcquired(object sender, SchemaTableAcquiredEventArgs e)
+		{
+			IDocumentView dataView = this.Views["Data"];
+			IDataView view = dataView != null ? dataView.Control as IDataView : null;
+			if (view != null)
+				view.ConnectionSupport = this.ConnectionSupport;
+		}
+
 		protected virtual string GetSelectQueryText(DbObject dbObject)
 		{
 			return string.Format("SELECT * FROM {0}", dbObject.FullName);
@@ -2878,6 +2890,22 @@ namespace Devart.SytaTor
 			}
 			finally {
 				this.EndLoading();
+			}
+		}
+
+		/// <summary>
+		/// The server compiles the object when its DDL runs: an object not modified (so not saved just before) is
+		/// saved again. Without errors and with showMessage the compile message is shown.
+		/// </summary>
+		protected virtual void Compile(bool debug, bool showMessage, bool wasModified)
+		{
+			if (!wasModified && !SaveAsCompile())
+				return;
+
+			if (showMessage && GetErrors(this.Moniker).Count == 0)
+			{
+				IDbObjectCompiler compileHelper = this.container.Resolve<IDbObjectCompiler>();
+				ServiceManager.Messages.ShowMessage(null, compileHelper.GetCompileMessage(this.dbObject, CompilerMessageType.Close));
 			}
 		}
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Devart.SytaTor.DbObjectModels.Describe
 {
   /// <summary>
@@ -19,5 +21,7 @@ namespace Devart.SytaTor.DbObjectModels.Describe
     public ILocation Location { get { return ConnectionSupport as ILocation; } }
 
     public IDbObjectModel InitialServer { get; set; }
+
+    public Dictionary<DbObjectType, string> DefaultOwners { get; } = new Dictionary<DbObjectType, string>();
   }
 }
