@@ -46,6 +46,28 @@ namespace Devart.SytaTor.Projects
 
     public bool IgnoreErrors { get; set; }
 
+    private static int lastOperationId;
+
+    /// <summary>The build order is kept as the "BuildOrder" setting; without it the scripts build in the project's order.</summary>
+    public void ResetBuildOrder()
+    {
+      properties.Remove("BuildOrder");
+    }
+
+    /// <summary>A database project's configuration has every update operation; it runs while no other runs.</summary>
+    public virtual bool SupportsOperation(ProjectUpdateOperation operation, ref bool enabled)
+    {
+      IProjectUpdateManager manager = ServiceManager.GetService<IProjectUpdateManager>();
+      enabled = Project != null && manager != null && !manager.IsBusy;
+      return Enum.IsDefined(typeof(ProjectUpdateOperation), operation);
+    }
+
+    public virtual void PerformOperation(ProjectUpdateOperation operation, object parameter, int operationFlags, out int operationId)
+    {
+      operationId = System.Threading.Interlocked.Increment(ref lastOperationId);
+      ServiceManager.GetService<IProjectUpdateManager>().StartUpdateProject(Project, this, operation, operationFlags);
+    }
+
     public virtual bool IsPropertySupported(string propertyName)
     {
       return GetType().GetProperty(propertyName) != null || properties.ContainsKey(propertyName);

@@ -156,7 +156,7 @@ namespace Devart.SytaTor.Projects
                     if (node == null)
                         throw new MessageException(String.Format(DbErrorsRes.ObjectNotExists, FullName));
                     node.ParentHierarchy.HierarchyWindow.SelectNode(node, true);
-                    ServiceManager.Windows.FindToolWindow(DbExplorerToolWindow.DbExplorerId).Activate();
+                    ServiceManager.Windows.FindToolWindow(ToolWindows.Explorer).Activate();
                 }
             }
             catch (Exception e)
