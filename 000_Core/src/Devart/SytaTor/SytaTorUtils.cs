@@ -180,5 +180,42 @@ namespace Devart.SytaTor
       else
         Process.Start(new ProcessStartInfo(directory) { UseShellExecute = true });
     }
+
+    /// <summary>Comes to a connection for the connection string (see the 8-argument form).</summary>
+    public static IDataConnection CreateConnection(Guid providerId, Guid categoryId, string fileName, string connectionString, string name, ConnectionCreationOptions options)
+    {
+      return CreateConnection(providerId, categoryId, fileName, null, connectionString, name, options, false);
+    }
+
+    /// <summary>
+    /// Comes to a connection of the connection list for the connection string: an existing one of that string and name
+    /// unless the options ask for a new one. Without a name the file's name (a template, a backup, a document) names it;
+    /// a category other than Guid.Empty is set on it; with open the connection is opened.
+    /// </summary>
+    public static IDataConnection CreateConnection(Guid providerId, Guid categoryId, string fileName, System.Windows.Forms.IWin32Window owner, string connectionString, string name, ConnectionCreationOptions options, bool open)
+    {
+      if ((options & ConnectionCreationOptions.CheckConnectionStringCapability) != 0)
+      {
+        if (string.IsNullOrEmpty(connectionString))
+          throw new ArgumentException("The connection string is empty.", "connectionString");
+        new System.Data.Common.DbConnectionStringBuilder().ConnectionString = connectionString;
+      }
+      if (string.IsNullOrEmpty(name) && !string.IsNullOrEmpty(fileName))
+        name = Path.GetFileNameWithoutExtension(fileName);
+      IDataConnectionService connections = ServiceManager.GetService<IDataConnectionService>();
+      bool find = (options & ConnectionCreationOptions.CreateNew) == 0;
+      IDataConnection connection = connections.CreateConnection(providerId, connectionString, name, find);
+      if (connection == null)
+        return null;
+      if (categoryId != Guid.Empty && connection.CategoryId != categoryId)
+        connection.UpdateCategory(categoryId);
+      if ((options & ConnectionCreationOptions.StorePassword) != 0)
+        connection.SavePassword = true;
+      if ((options & ConnectionCreationOptions.ShowOptionsDialog) != 0)
+        connections.ModifyConnection(connection, owner);
+      if (open && !connection.IsOpen)
+        connection.Open();
+      return connection;
+    }
   }
 }
