@@ -144,7 +144,7 @@ namespace Devart.SytaTor.Wizards
 					node = nodes[0] as INode;
 				else
 					node = o as INode;
-				if (node != null && node.ParentHierarchy is SytaTor.Security.SecurityHierarchy)
+				if (node != null && node.ParentHierarchy is ISecurityDataConnectionHierarchy)
 					return ObjectsHierarchyType.Security;
                 IDbObject obj = o as IDbObject;
                 if (obj != null)

@@ -203,7 +203,7 @@ namespace Devart.SytaTor.Wizards
 			{
 				// The hierarchy uses the backup's skip filters, so the object tree shows only what
 				// the backup would export. Backup must be set before this property is read.
-				return new StructureHierarchy(this.ConnectionSupport, this.DatabaseName, new Func<string, Devart.SytaTor.DbObjects.DbObjectCollection, bool>(this.Backup.SkipCollectionItem), new Func<string, IDbObject, bool>(this.Backup.SkipChildrenItem));
+				return this.Container.Resolve<IDataConnectionHierarchy>("StructureHierarchy", this.ConnectionSupport, this.DatabaseName, new Func<string, Devart.SytaTor.DbObjects.DbObjectCollection, bool>(this.Backup.SkipCollectionItem), new Func<string, IDbObject, bool>(this.Backup.SkipChildrenItem));
 			}
 			if (propertyName == "EnabledOpenResult")
 			{
