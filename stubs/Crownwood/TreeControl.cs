@@ -192,6 +192,9 @@ namespace Crownwood.DotNetMagic.Controls
       get { return SelectedNodes.Count; }
     }
 
+    /// <summary>The background of the node under the mouse (Empty: the tree's background).</summary>
+    public Color HotBackColor { get; set; }
+
     private TreeBorderStyle treeBorderStyle = TreeBorderStyle.Theme;
 
     /// <summary>The tree's border: None has none, the 3D styles a sunken one, the others a single line.</summary>

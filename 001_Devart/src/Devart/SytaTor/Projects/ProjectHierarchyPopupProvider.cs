@@ -107,10 +107,10 @@ namespace Devart.SytaTor.Projects
 
             if (folder == null)
             {
-                ProjectRootHierarchy hierarchy = instance as ProjectRootHierarchy;
+                ProjectHierarchy hierarchy = instance as ProjectHierarchy;
                 if (hierarchy != null)
                 {
-                    folder = hierarchy.GetRootFolder();
+                    folder = hierarchy.GetChild(null, 0) as ProjectFolder;
                 }
             }
 
