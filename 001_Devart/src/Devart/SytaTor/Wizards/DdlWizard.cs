@@ -445,7 +445,7 @@ namespace Devart.SytaTor.Wizards
 			if (propertyName == "OptionGroup")
 				return OptionGroup;
 			if (propertyName == "StructureHierarchy")
-				return new ObjectsHierarchy(ConnectionSupport, ObjectsHierarchyType);
+				return Container.Resolve<IDataConnectionHierarchy>("ObjectsHierarchy", ConnectionSupport, ObjectsHierarchyType);
             if (propertyName == "ShowSecurity")
                 return this.ObjectsHierarchyType;
             if (propertyName == "SchemaType")
