@@ -144,7 +144,7 @@ namespace Devart.SytaTor.Wizards
 					node = nodes[0] as INode;
 				else
 					node = o as INode;
-				if (node != null && node.ParentHierarchy is SytaTor.Security.SecurityHierarchy)
+				if (node != null && node.ParentHierarchy is ISecurityDataConnectionHierarchy)
 					return ObjectsHierarchyType.Security;
                 IDbObject obj = o as IDbObject;
                 if (obj != null)
@@ -445,7 +445,7 @@ namespace Devart.SytaTor.Wizards
 			if (propertyName == "OptionGroup")
 				return OptionGroup;
 			if (propertyName == "StructureHierarchy")
-				return new ObjectsHierarchy(ConnectionSupport, ObjectsHierarchyType);
+				return Container.Resolve<IDataConnectionHierarchy>("ObjectsHierarchy", ConnectionSupport, ObjectsHierarchyType);
             if (propertyName == "ShowSecurity")
                 return this.ObjectsHierarchyType;
             if (propertyName == "SchemaType")
