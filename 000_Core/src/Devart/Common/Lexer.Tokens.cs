@@ -10,6 +10,7 @@ namespace Devart.Common
   {
     private LexerBehavior behavior;
     private Token currentToken;
+    private Token previousToken;
 
     /// <summary>A lexer of <paramref name="text"/> that knows the SQL symbols but no keywords: every word is an identifier (TokenType.Word).</summary>
     public Lexer(string text, LexerBehavior behavior)
@@ -38,8 +39,15 @@ namespace Devart.Common
         || (info.Category == TokenType.Comment && (behavior & (LexerBehavior.SkipComment | LexerBehavior.SkipSpecialComment)) != 0))
         info = NextToken();
       TokenType type = info.Text == null ? TokenType.EndOfFile : info.Category;
-      currentToken = new Token(type, info.Text ?? string.Empty, info.EndColumn);
+      previousToken = currentToken;
+      currentToken = new Token(type, info.Text ?? string.Empty, info.EndColumn, info.LastIndex);
       return currentToken;
+    }
+
+    /// <summary>The token that GetNextToken gave before the last one; an empty token when there is none.</summary>
+    public Token PeekPreviousToken()
+    {
+      return previousToken ?? new Token(TokenType.Empty, string.Empty, 0);
     }
 
     private static LexerOptions ToOptions(LexerBehavior behavior)

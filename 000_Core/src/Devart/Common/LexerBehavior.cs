@@ -11,6 +11,9 @@ namespace Devart.Common
     /// <summary>White space is skipped, not returned as tokens.</summary>
     SkipWhiteSpace = 0x1,
 
+    /// <summary>Blanks are omitted: a second name of SkipWhiteSpace.</summary>
+    OmitBlank = SkipWhiteSpace,
+
     /// <summary>Comments are skipped, not returned as tokens.</summary>
     SkipComment = 0x2,
 
