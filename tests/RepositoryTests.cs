@@ -32,7 +32,7 @@ namespace Tests
       public IDbObjectModel InitialServer { get; set; }
     }
 
-    private class Location : ILocation
+    private class Location : Devart.SytaTor.ScriptSupport.ScriptLocation
     {
     }
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Devart.SytaTor;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
+using Devart.SytaTor.ScriptSupport;
 
 namespace vRQE
 {

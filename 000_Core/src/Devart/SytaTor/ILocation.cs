@@ -4,5 +4,8 @@ namespace Devart.SytaTor
 {
   public interface ILocation
   {
+    LocationType Type { get; }
+
+    string Moniker { get; }
   }
 }

@@ -9,11 +9,35 @@ namespace Devart.SytaTor.ScriptSupport
 	/// Location inside a script file; Type is fixed, so only Moniker and Span vary between
 	/// instances.
 	/// </summary>
-	public class ScriptLocation : ILocation
+	public class ScriptLocation : IScriptLocation
 	{
 		private string moniker;
 
 		private TextSpan span;
+
+		public ScriptLocation()
+		{
+		}
+
+		public ScriptLocation(string moniker, TextSpan span, Guid providerId)
+		{
+			this.moniker = moniker;
+			this.span = span;
+			ProviderId = providerId;
+		}
+
+		public ScriptLocation(Guid providerId, string moniker, TextSpan span, LocationType type) : this(moniker, span, providerId)
+		{
+		}
+
+		public Guid ProviderId { get; set; }
+
+		public ILocation Parent { get; set; }
+
+		public IScriptLocation CreateNested(TextSpan span)
+		{
+			return new ScriptLocation(moniker, span, ProviderId) { Parent = this };
+		}
 
 		public LocationType Type
 		{

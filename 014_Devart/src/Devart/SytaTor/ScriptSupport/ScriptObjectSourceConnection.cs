@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Devart.SytaTor.DbObjectModels.Server;
 
 namespace Devart.SytaTor.ScriptSupport
 {
@@ -53,5 +52,7 @@ namespace Devart.SytaTor.ScriptSupport
 		}
 
         public Dictionary<DbObjectType, String> DefaultOwners { get; private set; }
+
+		public IDbObjectModel InitialServer { get; set; }
 	}
 }

@@ -57,5 +57,7 @@ namespace Devart.SytaTor.ScriptSupport
 		}
 
 		public Dictionary<DbObjectType, string> DefaultOwners { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
+
+		public IDbObjectModel InitialServer { get; set; }
 	}
 }

@@ -1,0 +1,9 @@
+namespace Devart.SytaTor
+{
+  /// <summary>Where the SQL parser starts in a text that it formats or reads: the rule of the text's kind.</summary>
+  public enum StartParseRule
+  {
+    /// <summary>A script of statements.</summary>
+    Default
+  }
+}
