@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.ScriptSupport;
+using Devart.SytaTor.ZalbeLia;
+using Xunit;
+
+namespace Tests
+{
+  // 014's script support: a folder of scripts opened as a source and walked file by file, and the
+  // reference detector that puts the parser's name parts together into the qualified names a script uses.
+  public class ScriptSupportTests
+  {
+    private static object Create(string typeName, params object[] args)
+    {
+      Type type = typeof(ScriptLocation).Assembly.GetType(typeName, true);
+      return Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
+    }
+
+    private static object Call(object target, string name, params object[] args)
+    {
+      return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public).Invoke(target, args);
+    }
+
+    private static object Get(object target, string name)
+    {
+      PropertyInfo property = target.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+      return property != null ? property.GetValue(target) : target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
+
+    [Fact]
+    public void ScriptsFolderIsOpenedAsSourceAndReadFileByFile()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), "scripts-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(folder, "tables"));
+      File.WriteAllText(Path.Combine(folder, "orders.sql"), "CREATE TABLE orders (id int)");
+      File.WriteAllText(Path.Combine(folder, "tables", "customers.sql"), "CREATE TABLE customers (id int)");
+      File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a script");
+      File.WriteAllText(Path.Combine(folder, "backup.sqlx"), "not a script either");
+      try
+      {
+        var connection = (IScriptSourceConnection)Create("UH.FolderScriptSourceConnection", new IocContainer(), new DirectoryInfo(folder));
+        connection.DefaultOwners[DbObjectType.Database] = "shop";
+        Assert.False(connection.IsOpened);
+        connection.Open();
+        Assert.True(connection.IsOpened);
+        Assert.Equal(2, Get(connection, "Count"));
+
+        var read = new Dictionary<string, string>();
+        while ((bool)Call(connection, "MoveNext"))
+        {
+          var location = (IScriptLocation)connection.Location;
+          Assert.Equal(LocationType.File, location.Type);
+          Assert.Equal(Path.GetFileName(location.Moniker), Get(connection, "Name"));
+          // Each file's own source takes the folder's default owners and reads the file's text.
+          object fileSource = Get(connection, "parser");
+          Assert.Equal("shop", ((IScriptSourceConnection)fileSource).DefaultOwners[DbObjectType.Database]);
+          read[location.Moniker] = ((ITextBuffer)Get(fileSource, "Buffer")).GetText();
+
+          // A span found in the file is located in the same script.
+          IScriptLocation nested = ((IScriptLocationFactory)fileSource).CreateLocation(new TextSpan(0, 0, 6, 0));
+          Assert.Equal(location.Moniker, nested.Moniker);
+          Assert.Same(location, ((ScriptLocation)nested).Parent);
+          Assert.Equal(new Point(6, 0), nested.Span.End);
+        }
+        Assert.Equal("CREATE TABLE orders (id int)", read[Path.Combine(folder, "orders.sql")]);
+        Assert.Equal("CREATE TABLE customers (id int)", read[Path.Combine(folder, "tables", "customers.sql")]);
+        connection.Close();
+        Assert.False(connection.IsOpened);
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
+    }
+
+    // The parser's syntax actions as the detector takes them: a name part, a qualifier dot, the end of a name, a code context.
+    private const uint NamePart = 196659, Dot = 196660, EndOfName = 196661, AddContext = 131075, LastContext = 131079, RemoveContext = 131077;
+
+    private static List<List<ReferenceNameEntry>> Detect(IReferenceDetector detector)
+    {
+      var names = new List<List<ReferenceNameEntry>>();
+      detector.Detected += (sender, e) => names.Add(e.Value.ToList());
+      return names;
+    }
+
+    private static bool Act(IReferenceDetector detector, uint action, params object[] args)
+    {
+      object result;
+      return detector.DoAction(action, args, out result);
+    }
+
+    [Fact]
+    public void ScriptNamesArePutTogetherFromTheParsersNameParts()
+    {
+      var detector = (IReferenceDetector)Create("Devart.SytaTor.ScriptSupport.Parsing.ReferenceDetector");
+      var names = Detect(detector);
+      // SELECT * FROM shop.dbo.orders JOIN customers
+      Act(detector, NamePart, "shop", new TextSpan(14, 0, 18, 0));
+      Act(detector, Dot, new TextSpan(18, 0, 19, 0));
+      Act(detector, NamePart, "dbo", new TextSpan(19, 0, 22, 0));
+      Act(detector, Dot, new TextSpan(22, 0, 23, 0));
+      Act(detector, NamePart, "orders", new TextSpan(23, 0, 29, 0));
+      // A name part that follows without a dot starts the next name.
+      Act(detector, NamePart, "customers", new TextSpan(35, 0, 44, 0));
+      Act(detector, EndOfName);
+
+      Assert.Equal(2, names.Count);
+      Assert.Equal(new[] { "shop", "dbo", "orders" }, names[0].Select(n => n.NamePart));
+      Assert.Equal(new Point(23, 0), names[0][2].Span.Start);
+      Assert.Equal(new[] { "customers" }, names[1].Select(n => n.NamePart));
+      Assert.False(Act(detector, 0x50001));
+    }
+
+    [Fact]
+    public void EachNamePartTakesTheContextInForceAtItsPosition()
+    {
+      var detector = (IReferenceDetector)Create("Devart.SytaTor.ScriptSupport.Parsing.ReferenceDetector");
+      var names = Detect(detector);
+      var column = (CodeContexts)3;
+      var table = (CodeContexts)4;
+      Act(detector, AddContext, column, new Point(7, 0));
+      Act(detector, AddContext, table, new Point(14, 0));
+      // A context that comes before the last one in the text is dropped.
+      Act(detector, AddContext, (CodeContexts)9, new Point(10, 0));
+      object last;
+      detector.DoAction(LastContext, new object[0], out last);
+      Assert.Equal(1, last);
+
+      Act(detector, NamePart, "x", new TextSpan(0, 0, 1, 0));
+      Act(detector, NamePart, "id", new TextSpan(7, 0, 9, 0));
+      Act(detector, NamePart, "orders", new TextSpan(14, 0, 20, 0));
+      // Leaving the table context: later names fall back to the column context.
+      Act(detector, RemoveContext);
+      Act(detector, NamePart, "total", new TextSpan(0, 1, 5, 1));
+      detector.Reset();
+
+      Assert.Equal(new[] { CodeContexts.None, column, table, column }, names.Select(n => n.Single().ContextId).ToArray());
+    }
+  }
+}
