@@ -7,7 +7,7 @@ namespace Devart.Shell
 	/// Shared string keys and values for Oracle script support. Many values are compared by exact
 	/// text elsewhere, so changing a value (not just a name) breaks lookups that match on it.
 	/// </summary>
-	internal static class Constants
+	internal static partial class Constants
 	{
 		#region constants 2014-03-28
 
@@ -512,7 +512,6 @@ namespace Devart.Shell
 
 		#region Profiler
 
-		public const string ProfilerGeneral = "ProfilerGeneral";
 		public const string OracleDdlOptions = "OracleDdlOptions";
 
 		#endregion
@@ -575,10 +574,8 @@ namespace Devart.Shell
 		public const string PageRolePrivileges = "PageRolePrivileges";
 		public const string PageTablespaceQuota = "PageTablespaceQuota";
 		/// <summary>
-		/// Page names; PageStorage has the same value as Storage, so a lookup cannot tell them
-		/// apart by value.
+		/// Page names (PageStorage stands in 055's part of the class).
 		/// </summary>
-		public const string PageStorage = "Storage";
 		public const string PageIotProperties = "IotProperties";
 		public const string PageMViewOptions = "MViewOptions";
 		public const string PageTableClusterOptions = "TableClusterOptions";
