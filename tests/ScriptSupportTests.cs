@@ -79,6 +79,33 @@ namespace Tests
       }
     }
 
+    [Fact]
+    public void ScriptsFolderTurnsOutdatedWhenAScriptChangesButNotForOtherFiles()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), "scripts-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      try
+      {
+        var connection = (IScriptSourceConnection)Create("UH.FolderScriptSourceConnection", new IocContainer(), new DirectoryInfo(folder));
+        connection.Open();
+        File.WriteAllText(Path.Combine(folder, "readme.txt"), "no script");
+        System.Threading.Thread.Sleep(1500);
+        Assert.False(connection.IsOutdated);
+        File.WriteAllText(Path.Combine(folder, "views.sql"), "CREATE VIEW v AS SELECT 1");
+        for (int i = 0; i < 50 && !connection.IsOutdated; i++)
+          System.Threading.Thread.Sleep(100);
+        Assert.True(connection.IsOutdated);
+        // Opening again reads the folder anew.
+        connection.Open();
+        Assert.False(connection.IsOutdated);
+        connection.Close();
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
+    }
+
     // The parser's syntax actions as the detector takes them: a name part, a qualifier dot, the end of a name, a code context.
     private const uint NamePart = 196659, Dot = 196660, EndOfName = 196661, AddContext = 131075, LastContext = 131079, RemoveContext = 131077;
 
