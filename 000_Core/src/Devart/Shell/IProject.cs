@@ -12,6 +12,12 @@ namespace Devart.Shell
     /// <summary>The path of the project file.</summary>
     string ProjectPath { get; }
 
+    /// <summary>Whether the project may not be changed now (it is read-only, or being built or updated).</summary>
+    bool IsLocked { get; }
+
+    /// <summary>The project's build configurations.</summary>
+    Devart.SytaTor.Projects.IProjectConfigurationProvider Configurations { get; }
+
     /// <summary>The project factory that created the project.</summary>
     Guid FactoryId { get; }
 

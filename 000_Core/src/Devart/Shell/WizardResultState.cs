@@ -6,6 +6,15 @@ namespace Devart.Shell
     Undefined = 0,
     Finish,
     Canceled,
-    Failed
+    Failed,
+
+    /// <summary>Flag added to the state when the execution that the wizard started failed.</summary>
+    ExecutionFailed = 4,
+
+    /// <summary>Flag added to the state when the execution that the wizard started was canceled.</summary>
+    ExecutionCanceled = 8,
+
+    /// <summary>The run finished, with warnings to show.</summary>
+    Warning = 16
   }
 }

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.DbObjects
   /// <summary>
   /// The base of the object model's database objects; a provider's objects give its members.
   /// </summary>
-  public abstract class DbObject : IDbObject
+  public abstract class DbObject : IDbObject, IConnectionProvider, IDependencySortProvider
   {
     public abstract string Name { get; set; }
 
@@ -49,6 +49,12 @@ namespace Devart.SytaTor.DbObjects
     public abstract IDbObject SortEntity { get; }
 
     public abstract void CheckObjectValid();
+
+    /// <summary>A shallow copy of the object; a type with collections of its own copies them too.</summary>
+    public virtual object Clone()
+    {
+      return MemberwiseClone();
+    }
 
     public abstract IDbObject CloneTo(IDbObject destinationObject);
 
@@ -94,5 +100,20 @@ namespace Devart.SytaTor.DbObjects
     public abstract void Rename(string newName);
 
     public abstract void SetGroupDescribed(string groupName, bool value);
+
+    /// <summary>The state of the object as its document sees it.</summary>
+    public virtual DbObjectState GetObjectState()
+    {
+      return ObjectState;
+    }
+
+    /// <summary>Marks every group of the object's schema information as not described, so that the next Describe reads it again.</summary>
+    public virtual void ResetDescribe()
+    {
+      string[] groups = GetSchemaInfoGroups(null);
+      if (groups != null)
+        foreach (string group in groups)
+          SetGroupDescribed(group, false);
+    }
   }
 }

@@ -6,9 +6,89 @@ namespace Devart.SytaTor.Utils
   /// </summary>
   public static class DbHelpKeywords
   {
+    public static string DdlObjectPage
+    {
+      get { return "DdlObjectPage"; }
+    }
+
+    public static string DdlOptionsPage
+    {
+      get { return "DdlOptionsPage"; }
+    }
+
+    public static string DdlOptionsProjectWizardPage
+    {
+      get { return "DdlOptionsProjectWizardPage"; }
+    }
+
+    public static string DdlProgressPage
+    {
+      get { return "DdlProgressPage"; }
+    }
+
+    public static string ExecuteScriptFilePage
+    {
+      get { return "ExecuteScriptFilePage"; }
+    }
+
+    public static string OptionsGenerateDdlObjects
+    {
+      get { return "OptionsGenerateDdlObjects"; }
+    }
+
+    public static string OptionsProfiler
+    {
+      get { return "OptionsProfiler"; }
+    }
+
+    public static string ProjectBuildPage
+    {
+      get { return "ProjectBuildPage"; }
+    }
+
+    public static string ProjectImportPage
+    {
+      get { return "ProjectImportPage"; }
+    }
+
+    public static string ProjectNamePage
+    {
+      get { return "ProjectNamePage"; }
+    }
+
+    public static string ProjectObjectsPage
+    {
+      get { return "ProjectObjectsPage"; }
+    }
+
+    public static string ProjectOptionsPage
+    {
+      get { return "ProjectOptionsPage"; }
+    }
+
+    public static string ProjectProgressPage
+    {
+      get { return "ProjectProgressPage"; }
+    }
+
+    public static string SelectConnectionAndConnect
+    {
+      get { return "SelectConnectionAndConnect"; }
+    }
+
     public static string SqlHistory
     {
       get { return "SqlHistory"; }
+    }
+
+    public static string ProjectConnectionForm
+    {
+      get { return "ProjectConnectionForm"; }
+    }
+
+    public static string SqlProfiler
+    {
+      get { return "SqlProfiler"; }
     }
 
     /// <summary>The help topics of grid columns.</summary>

@@ -19,6 +19,7 @@ using Devart.Shell.Controls;
 using Devart.SytaTor;
 using Devart.SytaTor.Controls;
 using Devart.SytaTor.DbObjects;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.Security
 {
@@ -284,7 +285,7 @@ namespace Devart.SytaTor.Security
           this.SecurityHierarchy.NodeDeleted -= SecurityHierarchy_NodeDeleted;
           this.SecurityHierarchy.RefreshStarted -= SecurityHierarchy_RefreshStarted;
         }
-        hierarchyControl.Hierarchy = (SecurityHierarchy)value;
+        hierarchyControl.Hierarchy = (ISecurityDataConnectionHierarchy)value;
         if (value != null)
         {
           this.SecurityHierarchy.NodeChanged += SecurityHierarchy_NodeChanged;
@@ -345,7 +346,7 @@ namespace Devart.SytaTor.Security
     {
       FlashMyControl(dbObject);
 
-      INode foundNode = this.SecurityHierarchy.ExpandPath(dbObject.GetAlternativePath(((DataConnectionHierarchy)hierarchyControl.Hierarchy).SchemaType), false, true, true);
+      INode foundNode = this.SecurityHierarchy.ExpandPath(dbObject.GetAlternativePath(hierarchyControl.Hierarchy.SchemaType), false, true, true);
       if (foundNode == null)
         throw new NotExistedException(dbObject.FullName);
 
@@ -443,7 +444,7 @@ namespace Devart.SytaTor.Security
       }
       else
       {
-        SecurityHierarchy = Container.Resolve<SecurityHierarchy>(newConnectionSupport);
+        SecurityHierarchy = Container.Resolve<ISecurityDataConnectionHierarchy>(newConnectionSupport);
       }
       this.UpdateControls();
     }
@@ -893,7 +894,7 @@ namespace Devart.SytaTor.Security
           if (Mode == DbSecurityManagerModes.NewObject)
           {
             dbObject.IsNotCreated = false;
-            INode node = ((SecurityHierarchy)this.SecurityHierarchy).AddObject(dbObject);
+            INode node = ((ISecurityDataConnectionHierarchy)this.SecurityHierarchy).AddObject(dbObject);
             IsObjectModified = false;
             hierarchyControl.SelectNode(node, true);
             hierarchyControl.RefreshSecurity();
@@ -1681,7 +1682,7 @@ namespace Devart.SytaTor.Security
       else if (!isPrincipal)
         privilegedObject = dbObject;
 
-      ((Devart.SytaTor.DbObjects.DataConnectionHierarchy)hierarchyControl.Hierarchy).SchemaType = this.SchemaType;
+      hierarchyControl.Hierarchy.SchemaType = this.SchemaType;
       hierarchyControl.SelectObject(principal);
     }
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -109,7 +109,7 @@ namespace Devart.SytaTor.ScriptSupport
 			var scriptSource = container.Resolve<IDbSource>(GetTextBuffer());
 			scriptSource.StartParseRule = StartRule;
             scriptSource.ServerInformation = ServerInformation;
-			scriptSource.ScriptState = ScriptState;
+			((ISourceParser)scriptSource).ScriptState = ScriptState;
 
 			return scriptSource;
 		}

@@ -11,6 +11,7 @@ using System.Windows.Forms;
 using Crownwood.DotNetMagic.Controls;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
+using Devart.Shell.Controls;
 using CancelNodeEventArgs = Crownwood.DotNetMagic.Controls.CancelNodeEventArgs;
 using CancelNodeEventHandler = Crownwood.DotNetMagic.Controls.CancelNodeEventHandler;
 using CheckState = System.Windows.Forms.CheckState;
@@ -21,11 +22,13 @@ using NodeCollection = Crownwood.DotNetMagic.Controls.NodeCollection;
 using NodeEventArgs = Devart.Shell.NodeEventArgs;
 using Timer = System.Windows.Forms.Timer;
 using TreeCheckState = Crownwood.DotNetMagic.Controls.CheckState;
-using TreeNodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
 using TreeNodeEventHandler = Crownwood.DotNetMagic.Controls.NodeEventHandler;
 
 namespace Devart.SytaTor.UI.Tree
 {
+	// Inside the namespace: 001's Devart.SytaTor.TreeNodeEventArgs (the option tree's) would hide an alias outside it.
+	using TreeNodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
+
 	public class HierarchyControl : CustomTreeView, IHierarchyWindow, ICommandTarget, IShortcutContextProvider
 	{
 		/// <summary>
@@ -236,7 +239,7 @@ namespace Devart.SytaTor.UI.Tree
 			get { return allowDefaultAction; }
 			set {
 				allowDefaultAction = value;
-				this.DoubleClickExpand = allowDefaultAction ? ClickExpandAction.ToggleExpansion : ClickExpandAction.None;
+				this.DoubleClickExpand = allowDefaultAction ? ClickExpandAction.Toggle : ClickExpandAction.None;
 			}
 		}
 
@@ -2281,13 +2284,13 @@ namespace Devart.SytaTor.UI.Tree
 			commandTarget = null;
 			IPopupService popupService = (IPopupService)ServiceManager.CommandBars;
 			if (hierarchies.Count == 1) {
-				commandTarget = popupService.GetPopupProvider(hierarchies[0].GetType());
+				commandTarget = popupService.GetPopupProvider(hierarchies[0].GetType()) as ICommandTarget;
 			}
 			else {
 				for (int i = 0; i < nodes.Count; i++) {
 					INode node = nodes[i];
 					if (commandTarget == null) {
-						commandTarget = popupService.GetPopupProvider(node.ParentHierarchy.GetType());
+						commandTarget = popupService.GetPopupProvider(node.ParentHierarchy.GetType()) as ICommandTarget;
 					}
 					else if (popupService.GetPopupProvider(node.ParentHierarchy.GetType()) != commandTarget) {
 						commandTarget = null;
