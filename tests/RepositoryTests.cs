@@ -33,9 +33,8 @@ namespace Tests
       public Dictionary<DbObjectType, string> DefaultOwners { get; } = new Dictionary<DbObjectType, string>();
     }
 
-    private class Location : ILocation
+    private class Location : Devart.SytaTor.ScriptSupport.ScriptLocation
     {
-      public LocationType Type => LocationType.File;
     }
 
     // The caller's mapper: the models of the scripts, as a script mapper hands them in.

@@ -11,6 +11,9 @@ namespace Devart.SytaTor
   /// </summary>
   public interface IDbSource : IEditorSource
   {
+    /// <summary>Where the parser starts in the source's text (the rule of the text's kind).</summary>
+    StartParseRule StartParseRule { get; set; }
+
     IServerInformation ServerInformation { get; set; }
 
     IDbDeclarationRepository Repository { get; set; }

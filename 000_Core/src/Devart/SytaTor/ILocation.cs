@@ -5,5 +5,7 @@ namespace Devart.SytaTor
   public interface ILocation
   {
     LocationType Type { get; }
+
+    string Moniker { get; }
   }
 }
