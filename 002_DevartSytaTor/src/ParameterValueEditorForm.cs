@@ -208,7 +208,7 @@ namespace Devart.SytaTor
 			}
 			catch (Exception ex)
 			{
-				Messages.ShowError(this, ex);
+				ServiceManager.Messages.ShowError(this, ex);
 			}
 		}
 

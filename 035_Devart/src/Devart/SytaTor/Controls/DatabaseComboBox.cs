@@ -16,7 +16,7 @@ namespace Devart.SytaTor.Controls
 {
     #region ComboBoxes
 
-    public class DatabaseComboBox : ComboBoxWithActiveItem
+    public class DatabaseComboBox : ImageComboBoxWithActiveItem
     {
         #region Fields
 
