@@ -316,11 +316,19 @@ namespace DevExpress.XtraBars
       return control != null && popupMenus.TryGetValue(control, out menu) ? menu : null;
     }
 
+    /// <summary>Raised before a context menu of a control opens; setting Cancel keeps it closed.</summary>
+    public event QueryShowPopupMenuEventHandler QueryShowPopupMenu;
+
     private void OnPopupControlMouseUp(object sender, MouseEventArgs e)
     {
       Control control = (Control)sender;
       PopupMenu menu;
-      if (e.Button == MouseButtons.Right && popupMenus.TryGetValue(control, out menu))
+      if (e.Button != MouseButtons.Right || !popupMenus.TryGetValue(control, out menu))
+        return;
+      QueryShowPopupMenuEventArgs args = new QueryShowPopupMenuEventArgs { Menu = menu, Control = control };
+      if (QueryShowPopupMenu != null)
+        QueryShowPopupMenu(this, args);
+      if (!args.Cancel)
         menu.ShowPopup(this, control.PointToScreen(e.Location));
     }
 
