@@ -69,6 +69,8 @@ namespace DevExpress.XtraTreeList.Columns
 
     public bool AllowSort { get; set; } = true;
 
+    public bool AllowMove { get; set; } = true;
+
     public bool AllowFocus { get; set; } = true;
 
     public bool ReadOnly { get; set; }

@@ -186,6 +186,9 @@ namespace DevExpress.XtraTreeList
     public bool ReadOnly { get; set; }
 
     public bool AutoChangeParent { get; set; } = true;
+
+    /// <summary>Whether a click on a selected node keeps the other selected nodes selected.</summary>
+    public bool KeepSelectedOnClick { get; set; } = true;
   }
 
   public class TreeListOptionsSelection
@@ -259,6 +262,13 @@ namespace DevExpress.XtraTreeList
     {
       Clear();
       Add(node);
+    }
+
+    public void Set(IEnumerable<TreeListNode> nodes)
+    {
+      Clear();
+      foreach (TreeListNode node in nodes)
+        Add(node);
     }
   }
 
@@ -360,6 +370,116 @@ namespace DevExpress.XtraTreeList
     public TreeListColumnCollection Columns
     {
       get { return columns; }
+    }
+
+    private object dataSource;
+
+    /// <summary>
+    /// The table the nodes are made from: one node a row, holding the row's values in the order of
+    /// the table's columns (the order PopulateColumns adds columns in) and the row as its data
+    /// record; a row whose ParentFieldName value is another row's KeyFieldName value is that row's
+    /// child. Setting another source rebuilds the nodes.
+    /// </summary>
+    public object DataSource
+    {
+      get { return dataSource; }
+      set
+      {
+        dataSource = value;
+        BeginUpdate();
+        try
+        {
+          nodes.Clear();
+          System.Data.DataTable table = value as System.Data.DataTable ?? (value is System.Data.DataView ? ((System.Data.DataView)value).Table : null);
+          if (table != null)
+            BindRows(table);
+        }
+        finally
+        {
+          EndUpdate();
+        }
+      }
+    }
+
+    private void BindRows(System.Data.DataTable table)
+    {
+      bool hierarchy = !string.IsNullOrEmpty(KeyFieldName) && !string.IsNullOrEmpty(ParentFieldName)
+        && table.Columns.Contains(KeyFieldName) && table.Columns.Contains(ParentFieldName);
+      HashSet<object> keys = new HashSet<object>();
+      Dictionary<object, List<System.Data.DataRow>> children = new Dictionary<object, List<System.Data.DataRow>>();
+      List<System.Data.DataRow> roots = new List<System.Data.DataRow>();
+      if (hierarchy)
+        foreach (System.Data.DataRow row in table.Rows)
+          keys.Add(row[KeyFieldName]);
+      foreach (System.Data.DataRow row in table.Rows)
+      {
+        object parent = hierarchy ? row[ParentFieldName] : null;
+        if (parent == null || parent == DBNull.Value || !keys.Contains(parent) || object.Equals(parent, row[KeyFieldName]))
+        {
+          roots.Add(row);
+          continue;
+        }
+        List<System.Data.DataRow> list;
+        if (!children.TryGetValue(parent, out list))
+          children[parent] = list = new List<System.Data.DataRow>();
+        list.Add(row);
+      }
+      foreach (System.Data.DataRow row in roots)
+        AppendRow(row, null, hierarchy, children);
+    }
+
+    private void AppendRow(System.Data.DataRow row, TreeListNode parent, bool hierarchy, Dictionary<object, List<System.Data.DataRow>> children)
+    {
+      TreeListNode node = AppendNode(row.ItemArray, parent, row);
+      List<System.Data.DataRow> list;
+      if (hierarchy && children.TryGetValue(row[KeyFieldName], out list))
+      {
+        children.Remove(row[KeyFieldName]);
+        foreach (System.Data.DataRow child in list)
+          AppendRow(child, node, hierarchy, children);
+      }
+    }
+
+    /// <summary>Replaces the columns by one visible column a field of the data source table.</summary>
+    public void PopulateColumns()
+    {
+      System.Data.DataTable table = dataSource as System.Data.DataTable ?? (dataSource is System.Data.DataView ? ((System.Data.DataView)dataSource).Table : null);
+      if (table == null)
+        return;
+      BeginUpdate();
+      try
+      {
+        columns.Clear();
+        foreach (System.Data.DataColumn dataColumn in table.Columns)
+        {
+          TreeListColumn column = columns.AddField(dataColumn.ColumnName);
+          column.Caption = dataColumn.Caption;
+          column.VisibleIndex = dataColumn.Ordinal;
+        }
+      }
+      finally
+      {
+        EndUpdate();
+      }
+    }
+
+    /// <summary>Widens or narrows each visible column to its caption and the texts of its cells.</summary>
+    public void BestFitColumns()
+    {
+      List<TreeListNode> all = new List<TreeListNode>();
+      NodesIterator.DoOperation(node => all.Add(node));
+      using (Graphics graphics = CreateGraphics())
+        foreach (TreeListColumn column in columns.VisibleColumns)
+        {
+          int width = TextRenderer.MeasureText(graphics, column.Caption ?? column.FieldName ?? string.Empty, Font).Width;
+          foreach (TreeListNode node in all)
+          {
+            int indent = column.VisibleIndex == 0 ? Indent * (node.Level + 1) : 0;
+            width = Math.Max(width, indent + TextRenderer.MeasureText(graphics, node.GetDisplayText(column), Font).Width);
+          }
+          column.Width = Math.Max(column.MinWidth, width + 8);
+        }
+      Invalidate();
     }
 
     public TreeListNodes Nodes
