@@ -295,7 +295,7 @@ namespace Devart.SytaTor {
       if (e.Button == MouseButtons.Right) {
         // Focus is taken first so the popup's commands act on this control.
         this.Focus();
-        ServiceManager.CommandBars.ShowPopup("PopupQueryProfiler", Cursor.Position);
+        ServiceManager.CommandBars.ShowPopup("PopupQueryProfiler", Cursor.Position, null);
       }
     }
 
@@ -309,7 +309,7 @@ namespace Devart.SytaTor {
       if (e.KeyCode == Keys.Apps && treeList.FocusedNode != null && treeList.FocusedColumn != null) {
         Rectangle rect = treeList.ViewInfo.RowsInfo[treeList.FocusedNode].Cells[treeList.FocusedColumn.AbsoluteIndex].Bounds;
         Point point = new Point(rect.Left, rect.Bottom);
-        ServiceManager.CommandBars.ShowPopup("PopupQueryProfiler", treeList.PointToScreen(point));
+        ServiceManager.CommandBars.ShowPopup("PopupQueryProfiler", treeList.PointToScreen(point), null);
       }
     }
   }

@@ -518,7 +518,7 @@ namespace DevExpress.XtraTreeList
 
     public object SelectImageList { get; set; }
 
-    public BorderStyle BorderStyle { get; set; }
+    public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
 
     public string KeyFieldName { get; set; }
 
@@ -941,7 +941,25 @@ namespace DevExpress.XtraTreeList
 
     internal int GetTextLeft(TreeListNode node)
     {
+      return GetImageLeft(node) + (SelectImageList is ImageList ? ((ImageList)SelectImageList).ImageSize.Width + 2 : 0);
+    }
+
+    internal int GetImageLeft(TreeListNode node)
+    {
       return IndentOf(node) + (OptionsView.ShowCheckBoxes ? CheckSize + 4 : 2);
+    }
+
+    /// <summary>Raised before a node's image is drawn: a handler may choose the image the node shows.</summary>
+    public event GetSelectImageEventHandler GetSelectImage;
+
+    /// <summary>The index in SelectImageList of the image a node shows: its own, or the one GetSelectImage chooses.</summary>
+    internal int GetNodeSelectImageIndex(TreeListNode node)
+    {
+      GetSelectImageEventArgs e = new GetSelectImageEventArgs(node);
+      e.NodeImageIndex = node == FocusedNode ? node.SelectImageIndex : node.ImageIndex;
+      if (GetSelectImage != null)
+        GetSelectImage(this, e);
+      return e.NodeImageIndex;
     }
 
     internal AppearanceObject GetCellAppearance(TreeListNode node, TreeListColumn column)
@@ -1214,6 +1232,13 @@ namespace DevExpress.XtraTreeList.Painter
           Rectangle check = treeList.GetCheckBounds(node, row);
           ButtonState state = node.CheckState == CheckState.Checked ? ButtonState.Checked : (node.CheckState == CheckState.Indeterminate ? ButtonState.Checked | ButtonState.Inactive : ButtonState.Normal);
           ControlPaint.DrawCheckBox(g, check, state | ButtonState.Flat);
+        }
+        ImageList images = treeList.SelectImageList as ImageList;
+        if (images != null)
+        {
+          int index = treeList.GetNodeSelectImageIndex(node);
+          if (index >= 0 && index < images.Images.Count)
+            g.DrawImage(images.Images[index], treeList.GetImageLeft(node), row.Y + (row.Height - images.ImageSize.Height) / 2, images.ImageSize.Width, images.ImageSize.Height);
         }
         int left = treeList.GetTextLeft(node);
         int cellX = 0;
