@@ -68,7 +68,7 @@ namespace Devart.SytaTor
                     List<IDataParameter> parameters =
                         new List<IDataParameter>(this.localObject.Parameters.Count);
                     for (int i = 0; i < this.localObject.Parameters.Count; i++) {
-                        parameters.Add(this.localObject.Parameters[i]);
+                        parameters.Add((IDataParameter)this.localObject.Parameters[i]);
                     }
                     
                     this.FillControls(parameters);

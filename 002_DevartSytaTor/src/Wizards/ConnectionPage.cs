@@ -12,6 +12,7 @@ using Devart.SytaTor.Controls;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Wizards;
+using Devart.SytaTor.UI.Interfaces;
 
 namespace Devart.SytaTor.Wizards
 {
@@ -255,9 +256,9 @@ namespace Devart.SytaTor.Wizards
 		{
         	FileDialog fd = FileDialog;
 
-        	string path, fileName;
+        	string path = null, fileName = null;
 
-			FileUtils.DecomposePath(edFileName.Text, out path, out fileName);
+			FileUtils.DecomposePath(edFileName.Text, ref path, ref fileName);
 
 			// Prefers the folder of the typed path when it exists; otherwise falls back to the
 			// last browsed folder.
@@ -326,7 +327,7 @@ namespace Devart.SytaTor.Wizards
 		{
 			this.cbFileEncoding.Properties.Items.Clear();
 
-			fileEncodings = FileUtils.GetSystemEncodings(true);
+			fileEncodings = new List<EncodingInfo>(FileUtils.GetSystemEncodings(true));
 
 			int count = fileEncodings.Count;
 			// Defaults to the first entry when FileEncoding is null or its code page is not in the

@@ -144,6 +144,12 @@ namespace DevExpress.XtraTreeList
 
   public delegate void GetCustomNodeCellStyleEventHandler(object sender, GetCustomNodeCellStyleEventArgs e);
 
+  /// <summary>The tree list's menu options: whether the column header menu may be shown.</summary>
+  public class TreeListOptionsMenu
+  {
+    public bool EnableColumnMenu { get; set; } = true;
+  }
+
   public class TreeListOptionsView
   {
     public bool ShowColumns { get; set; } = true;
@@ -498,6 +504,8 @@ namespace DevExpress.XtraTreeList
     }
 
     public TreeListOptionsView OptionsView { get; } = new TreeListOptionsView();
+
+    public TreeListOptionsMenu OptionsMenu { get; } = new TreeListOptionsMenu();
 
     public TreeListOptionsBehavior OptionsBehavior { get; } = new TreeListOptionsBehavior();
 
@@ -1147,6 +1155,12 @@ namespace DevExpress.XtraTreeList.ViewInfo
 
     public TreeListAppearanceCollection PaintAppearance { get; private set; }
 
+    /// <summary>The shown rows' layout: a row's bounds and its cells' bounds (indexed by the column's AbsoluteIndex).</summary>
+    public TreeListRowsInfo RowsInfo
+    {
+      get { return new TreeListRowsInfo(treeList); }
+    }
+
     public void CalcViewInfo()
     {
       Font font = treeList.Appearance.Row.Font ?? treeList.Font;
@@ -1170,6 +1184,50 @@ namespace DevExpress.XtraTreeList.ViewInfo
   public class RowInfo
   {
     public Rectangle Bounds { get; set; }
+
+    /// <summary>The row's cells, one per column in AbsoluteIndex order (a hidden column's bounds are empty).</summary>
+    public List<CellInfo> Cells { get; } = new List<CellInfo>();
+  }
+
+  public class CellInfo
+  {
+    public Rectangle Bounds { get; set; }
+  }
+
+  /// <summary>The layout of the rows the tree list shows, found by node.</summary>
+  public class TreeListRowsInfo
+  {
+    private readonly TreeList treeList;
+
+    public TreeListRowsInfo(TreeList treeList)
+    {
+      this.treeList = treeList;
+    }
+
+    /// <summary>The row of the node, or null when the node is not shown (collapsed parent, filtered out).</summary>
+    public RowInfo this[TreeListNode node]
+    {
+      get
+      {
+        int index = treeList.VisibleRows.IndexOf(node);
+        if (index < 0)
+          return null;
+        RowInfo row = new RowInfo { Bounds = treeList.GetRowBounds(index) };
+        TreeListColumn[] shown = treeList.Columns.VisibleColumns;
+        Rectangle[] cells = new Rectangle[treeList.Columns.Count];
+        int x = 0;
+        foreach (TreeListColumn column in shown)
+        {
+          int width = DevExpress.XtraTreeList.Painter.TreeListPainter.ColumnWidth(treeList, shown, column);
+          if (column.AbsoluteIndex >= 0 && column.AbsoluteIndex < cells.Length)
+            cells[column.AbsoluteIndex] = new Rectangle(x, row.Bounds.Top, width, row.Bounds.Height);
+          x += width;
+        }
+        foreach (Rectangle cell in cells)
+          row.Cells.Add(new CellInfo { Bounds = cell });
+        return row;
+      }
+    }
   }
 }
 
@@ -1262,7 +1320,7 @@ namespace DevExpress.XtraTreeList.Painter
       }
     }
 
-    private static int ColumnWidth(TreeList treeList, TreeListColumn[] columns, TreeListColumn column)
+    internal static int ColumnWidth(TreeList treeList, TreeListColumn[] columns, TreeListColumn column)
     {
       if (columns.Length == 1 || treeList.OptionsView.AutoWidth && column == columns[columns.Length - 1])
         return Math.Max(column.MinWidth, treeList.ClientSize.Width - columns.Where(c => c != column).Sum(c => c.Width));

@@ -36,6 +36,9 @@ namespace Devart.Shell
     /// <summary>Tells the service that the modal dialog of the last EnterModalMode is closed.</summary>
     void LeaveModalMode();
 
+    /// <summary>Takes a window made outside the service (a dialog, a form) into its list, once.</summary>
+    void RegisterWindow(IWindow window);
+
     event WindowEventHandler WindowCreated;
 
     event WindowEventHandler WindowReady;

@@ -212,6 +212,15 @@ namespace Devart.Shell
       return this.CreateToolWindow(windowId, moduleId, caption, icon);
     }
 
+    /// <summary>Takes a window made outside the service into the list (once) and raises WindowCreated.</summary>
+    public virtual void RegisterWindow(IWindow window)
+    {
+      if (window == null || this.Contains(window))
+        return;
+      this.List.Add(window);
+      this.OnWindowCreated(window);
+    }
+
     protected override void OnRemoveComplete(int index, object value)
     {
       base.OnRemoveComplete(index, value);

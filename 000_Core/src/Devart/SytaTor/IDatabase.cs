@@ -4,5 +4,7 @@ namespace Devart.SytaTor
 {
   public interface IDatabase
   {
+    /// <summary>The database's name.</summary>
+    string Name { get; }
   }
 }

@@ -11,5 +11,14 @@ namespace Devart.SytaTor
 
     /// <summary>The object that holds the collection; null for a collection at the top.</summary>
     IDbObject OwnerObject { get; }
+
+    /// <summary>The object at that index.</summary>
+    IDbObject this[int index] { get; }
+
+    /// <summary>Adds an object at the end.</summary>
+    void Add(IDbObject item);
+
+    /// <summary>Removes every object.</summary>
+    void Clear();
   }
 }

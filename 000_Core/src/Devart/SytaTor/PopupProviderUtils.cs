@@ -1,4 +1,5 @@
 using System;
+using Devart.Shell;
 
 namespace Devart.SytaTor
 {
@@ -12,6 +13,60 @@ namespace Devart.SytaTor
     {
       return dbObject != null && dbObject.ConnectionSupport != null && dbObject.ConnectionSupport.Hierarchy != null
         && !string.IsNullOrEmpty(dbObject.GetPath());
+    }
+
+    /// <summary>The database object a menu was opened on: the object itself, or the object of its explorer node.</summary>
+    public static IDbObject GetDbObject(object instance)
+    {
+      IDbObject dbObject = instance as IDbObject;
+      INode node = instance as INode;
+      return dbObject ?? (node != null ? node.NodeObject as IDbObject : null);
+    }
+
+    /// <summary>
+    /// The connection of an object or explorer node (looked for up the node's parents); with
+    /// orCurrent, the connection the user works in when the object gives none.
+    /// </summary>
+    public static IDataConnectionSupport GetConnectionSupportByObject(object obj, bool orCurrent)
+    {
+      for (object current = obj; current != null; )
+      {
+        IDataConnectionSupport support = GetOwnConnectionSupport(current);
+        if (support == null && current is INode)
+          support = GetOwnConnectionSupport(((INode)current).NodeObject);
+        if (support != null)
+          return support;
+        current = current is INode ? ((INode)current).ParentNode : null;
+      }
+      if (!orCurrent)
+        return null;
+      IDataConnection connection = SytaTorUtils.GetCurrentConnection(true);
+      return connection != null ? connection.ConnectionSupport : null;
+    }
+
+    /// <summary>The database of an explorer node: the node's own object or that of its nearest parent that is one.</summary>
+    public static IDatabase GetDatabase(INode node)
+    {
+      for (INode current = node; current != null; current = current.ParentNode)
+      {
+        IDatabase database = (current as IDatabase) ?? (current.NodeObject as IDatabase);
+        if (database != null)
+          return database;
+      }
+      return null;
+    }
+
+    private static IDataConnectionSupport GetOwnConnectionSupport(object obj)
+    {
+      if (obj is IDataConnectionSupport)
+        return (IDataConnectionSupport)obj;
+      if (obj is IDataConnection)
+        return ((IDataConnection)obj).ConnectionSupport;
+      if (obj is IConnectionProvider)
+        return ((IConnectionProvider)obj).ConnectionSupport;
+      if (obj is IDbObject)
+        return ((IDbObject)obj).ConnectionSupport;
+      return null;
     }
   }
 }

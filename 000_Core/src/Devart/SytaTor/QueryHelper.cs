@@ -27,6 +27,22 @@ namespace Devart.SytaTor
       }
     }
 
+    /// <summary>Runs the SQL text (the server takes its statements as one batch) on the connection's own link.</summary>
+    public static void ExecuteNonQuery(IDataConnectionSupport connectionSupport, string commandText)
+    {
+      IDbConnectionExtension connection = connectionSupport.LockIDbConnection();
+      try
+      {
+        IDbCommandExtension command = connectionSupport.CreateCommand(commandText);
+        command.Connection = connection;
+        command.ExecuteNonQuery();
+      }
+      finally
+      {
+        connectionSupport.UnlockIDbConnection(connection);
+      }
+    }
+
     /// <summary>Runs the SQL with the command (on its connection) and gives its reader.</summary>
     public static IDataReader ExecuteReader(IDbCommandExtension command, string sql, IServerInformation serverInformation)
     {

@@ -19,6 +19,9 @@ namespace Devart.Shell.Debugger
     /// <summary>Whether the session waits for the user (stopped at a step or breakpoint).</summary>
     bool IsWaiting();
 
+    /// <summary>Stops the debug session (asking the user first with prompt); false when the user refuses.</summary>
+    bool TerminateDebug(bool prompt);
+
     /// <summary>The state of the session.</summary>
     DebugStatus Status { get; }
 

@@ -11,6 +11,9 @@ namespace Devart.SytaTor.Data
   {
     bool ParameterCheck { get; set; }
 
+    /// <summary>True once the command was prepared on the server.</summary>
+    bool IsPrepared { get; }
+
     void CreateParameters();
 
     IDataReader ExecutePageReader(CommandBehavior behavior, int startRecord, int maxRecords);

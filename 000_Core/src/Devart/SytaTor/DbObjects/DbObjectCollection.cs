@@ -18,6 +18,15 @@ namespace Devart.SytaTor.DbObjects
     /// <summary>The object that holds the collection; null at the top.</summary>
     public virtual IDbObject OwnerObject { get; set; }
 
+    /// <summary>True once the collection was read from the server; clearing it sets it back to false.</summary>
+    public virtual bool Filled { get; set; }
+
+    protected override void ClearItems()
+    {
+      base.ClearItems();
+      Filled = false;
+    }
+
     /// <summary>The index of the object of that name, or -1.</summary>
     public int IndexOf(string name)
     {

@@ -16,7 +16,7 @@ namespace Devart.SytaTor.Controls
 {
     #region ComboBoxes
 
-    public class DatabaseComboBox : ImageComboBoxWithActiveItem
+    public partial class DatabaseComboBox : ImageComboBoxWithActiveItem
     {
         #region Fields
 
@@ -129,6 +129,7 @@ namespace Devart.SytaTor.Controls
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected virtual ICollection GetDatabaseNames(bool forceRefresh)
         {
+            if (presenter != null) { presenter.ConnectionSupport = connectionSupport; return presenter.GetDatabaseNames(forceRefresh); }
             if (connectionSupport != null)
                 return connectionSupport.GetDatabaseNames(forceRefresh);
             else
