@@ -173,7 +173,7 @@ namespace Devart.SytaTor
         private static IDataConnectionSupport FindConnectionSupport(NavigationPath path)
         {
             var connectionService = ServiceManager.GetService<IDataConnectionService>();
-            foreach (var connection in connectionService)
+            foreach (IDataConnection connection in connectionService)
             {
                 // Matching requires an exact, case-sensitive connection string comparison.
                 if (connection.ConnectionSupport.ConnectionString == path.NextPath.PathValue.ToString())

@@ -212,7 +212,7 @@ namespace Devart.SytaTor
             // cancelled, then success, warnings or errors. Each image is loaded once and cached in
             // its field.
             if (!IsOperationDone())
-                return new StatusInfo { Name = GetProgressText(), Image = runningImage ?? (runningImage = UiUtils.LoadingCircle) };
+                return new StatusInfo { Name = GetProgressText(), Image = runningImage ?? (runningImage = UI.UiUtils.LoadingCircle) };
             if (ConnectionSupport == null || !ConnectionSupport.IsOpen)
                 return new StatusInfo { Name = ProviderSR.DocumentStateDisconnected, Image = disconnectedImage ?? (disconnectedImage = ServiceManager.Images.GetImage(IdeImages.IMGRedCircle)) };
             if (!lastExecutionSuccessfull.HasValue)

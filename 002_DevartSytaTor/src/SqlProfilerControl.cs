@@ -144,7 +144,7 @@ namespace Devart.SytaTor {
 			set {
 				if (factory != value) {
 					factory = value;
-					sqlViewer.Source = ServiceManager.GetContainer(factory.Guid).ResolveLanguage().CreateSource();
+					sqlViewer.Source = ServiceManager.GetContainer(factory.Guid).ResolveDbLanguage().CreateSource();
 				}
 			}
 		}

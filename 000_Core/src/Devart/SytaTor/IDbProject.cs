@@ -26,5 +26,11 @@ namespace Devart.SytaTor
 
     /// <summary>Called when a document of the project was parsed again.</summary>
     void OnReparsed();
+
+    /// <summary>Stops the parsing of that item of the project (before its document takes the connection).</summary>
+    void CancelParse(IProjectItem item);
+
+    /// <summary>Parses the project's file of that moniker again (it was closed with changes not saved).</summary>
+    void ReparseFile(string moniker);
   }
 }

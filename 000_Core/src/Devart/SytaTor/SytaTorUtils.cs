@@ -24,6 +24,25 @@ namespace Devart.SytaTor
     }
 
     /// <summary>
+    /// True when the category service knows the connection category (its provider's categories are
+    /// registered with it); false for Guid.Empty, an unknown id or no category service.
+    /// </summary>
+    public static bool IsCategoryExists(Guid providerId, Guid categoryId)
+    {
+      ICategoryService categories = ServiceManager.TryGetService<ICategoryService>();
+      if (categories == null || categoryId == Guid.Empty)
+        return false;
+      try
+      {
+        return categories.GetCategory(categoryId) != null;
+      }
+      catch (ArgumentException)
+      {
+        return false;
+      }
+    }
+
+    /// <summary>
     /// The connection of the active document; when it has none and <paramref name="orFirst"/> is
     /// true, the first connection of the connection list.
     /// </summary>

@@ -1101,6 +1101,15 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
       return new GridHitInfo(column == null ? GridHitTest.Row : GridHitTest.RowCell, handle, column, pt);
     }
 
+    /// <summary>The cell of that row and column (as GetGridCellInfo(GridHitInfo) gives it); null when it is not shown.</summary>
+    public GridCellInfo GetGridCellInfo(int rowHandle, GridColumn column)
+    {
+      if (column == null)
+        return null;
+      Rectangle cell = GetCellBounds(rowHandle, column);
+      return cell.IsEmpty ? null : GetGridCellInfo(new GridHitInfo(GridHitTest.RowCell, rowHandle, column, new Point(cell.X, cell.Y)));
+    }
+
     /// <summary>The cell under the hit, with a view info of its column's editor laid out at the cell's size; null off the cells.</summary>
     public GridCellInfo GetGridCellInfo(GridHitInfo hitInfo)
     {

@@ -60,6 +60,10 @@ namespace Devart.SytaTor.Projects
 
     public abstract string Name { get; }
 
+    public abstract void CancelParse(IProjectItem item);
+
+    public abstract void ReparseFile(string moniker);
+
     public abstract string ProjectPath { get; set; }
 
     public abstract bool IsLocked { get; }

@@ -192,6 +192,65 @@ namespace Devart.Shell.Common.Document
 
     #region Views
 
+    /// <summary>
+    /// Writes the document's views into the design file: a "Views" element with a "View" element
+    /// (Name, Visible) for each view, holding what saveViewData writes for it. A copy (saveCopy) is
+    /// written the same way.
+    /// </summary>
+    protected void SerializeDocumentViewsToXml(System.Xml.XmlWriter writer, bool saveCopy, Func<IDocumentView, System.Xml.XmlWriter, bool> saveViewData)
+    {
+      writer.WriteStartElement("Views");
+      foreach (IDocumentView view in this.Views)
+      {
+        writer.WriteStartElement("View");
+        writer.WriteAttributeString("Name", view.Name);
+        writer.WriteAttributeString("Visible", view.Visible ? "true" : "false");
+        if (saveViewData != null)
+          saveViewData(view, writer);
+        writer.WriteEndElement();
+      }
+      writer.WriteEndElement();
+    }
+
+    /// <summary>
+    /// Reads the "Views" element the reader stands on (as SerializeDocumentViewsToXml writes it):
+    /// each known view gets its Visible state and loadViewData reads its content. A view that fails
+    /// to load does not stop the others: the first such error is given back (null when none).
+    /// </summary>
+    protected Exception DeserializeDocumentViewsFromXml(System.Xml.XmlReader reader, Func<IDocumentView, System.Xml.XmlReader, bool> loadViewData)
+    {
+      Exception error = null;
+      using (System.Xml.XmlReader views = reader.ReadSubtree())
+      {
+        while (views.Read())
+        {
+          if (views.NodeType != System.Xml.XmlNodeType.Element || views.Name != "View")
+            continue;
+          IDocumentView view = this.Views.Find(views.GetAttribute("Name"));
+          if (view == null)
+            continue;
+          string visible = views.GetAttribute("Visible");
+          if (visible != null)
+            view.Visible = visible == "true";
+          using (System.Xml.XmlReader viewData = views.ReadSubtree())
+          {
+            viewData.Read();
+            try
+            {
+              if (loadViewData != null)
+                loadViewData(view, viewData);
+            }
+            catch (Exception e)
+            {
+              if (error == null)
+                error = e;
+            }
+          }
+        }
+      }
+      return error;
+    }
+
     /// <summary>Adds a view to the document's views.</summary>
     protected void RegisterView(IDocumentView view)
     {
