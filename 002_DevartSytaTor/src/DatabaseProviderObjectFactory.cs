@@ -50,7 +50,7 @@ namespace Devart.SytaTor
                         {
                             DestinationPresenter = ServiceManager.GetContainer(Guid).Resolve<UI.Interfaces.ITableDestinationPresenter>()
                         };
-                        control.SetProperty(Controls.DestinationProperty.ProviderType, Guid);
+                        control.SetProperty(DestinationProperty.ProviderType, Guid);
                         return control;
                     });
 
