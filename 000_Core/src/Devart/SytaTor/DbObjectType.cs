@@ -30,7 +30,6 @@ namespace Devart.SytaTor
     public static readonly DbObjectType Default = Define("Default");
     public static readonly DbObjectType Rule = Define("Rule");
     public static readonly DbObjectType TableValuedFunction = Define("TableValuedFunction");
-    public static readonly DbObjectType TableSourceMembers = Define("TableSourceMembers");
     public static readonly DbObjectType FileGroup = Define("FileGroup");
     public static readonly DbObjectType DatabaseFile = Define("DatabaseFile");
     public static readonly DbObjectType User = Define("User");
@@ -39,6 +38,9 @@ namespace Devart.SytaTor
     public static readonly DbObjectType ExtendedProperty = Define("ExtendedProperty");
     public static readonly DbObjectType EventNotification = Define("EventNotification");
     public static readonly DbObjectType SecurityPolicy = Define("SecurityPolicy");
+
+    /// <summary>The kinds of members a table source holds (a table type under a table-valued parameter).</summary>
+    public static readonly DbObjectType TableSourceMembers = Column | Index | UniqueKey | DefaultConstraint;
 
     private DbObjectType(int bit) : base(bit) { }
 

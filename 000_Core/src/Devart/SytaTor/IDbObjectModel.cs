@@ -34,11 +34,16 @@ namespace Devart.SytaTor
 
     IDbObjectModelCollection Members { get; }
 
+    /// <summary>The objects that depend on this one (the triggers on a table...).</summary>
+    IEnumerable<IDbObjectModel> Dependencies { get; }
+
     IDbObjectReference GetReference(string description);
 
     IDbObjectReference AddReference(IDbObjectReference reference);
 
     void AddAlter(IAlterObjectModel alter);
+
+    void AddDependency(IDbObjectModel model);
 
     void UpdateFrom(IDbObjectModel model);
   }

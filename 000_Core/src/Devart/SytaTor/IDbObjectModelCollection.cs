@@ -9,6 +9,8 @@ namespace Devart.SytaTor
   {
     DbObjectType LoadUpMask { get; set; }
 
+    bool IsEmpty { get; }
+
     void Add(IDbObjectModel model);
 
     void Add(IEnumerable<IDbObjectModel> models);

@@ -11,6 +11,9 @@ namespace Devart.SytaTor
   {
     string ServerVersion { get; }
 
+    /// <summary>The version as one number: major * 1000000 + minor * 100000 + build (10.50.1600 is 10501600).</summary>
+    int ServerVersionNumber { get; }
+
     /// <summary>Reads the server's properties again through the open <paramref name="connection"/>.</summary>
     void Refresh(IDbConnectionExtension connection);
 

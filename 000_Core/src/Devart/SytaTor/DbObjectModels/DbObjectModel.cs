@@ -12,6 +12,7 @@ namespace Devart.SytaTor.DbObjectModels
   {
     private readonly List<IDbObjectReference> references = new List<IDbObjectReference>();
     private readonly List<IAlterObjectModel> alters = new List<IAlterObjectModel>();
+    private readonly List<IDbObjectModel> dependencies = new List<IDbObjectModel>();
 
     public DbObjectModel(DbObjectType type, string name, IDbObjectReference parent = null, ILocation location = null)
     {
@@ -61,6 +62,8 @@ namespace Devart.SytaTor.DbObjectModels
 
     public IList<IAlterObjectModel> Alters { get { return alters; } }
 
+    public IEnumerable<IDbObjectModel> Dependencies { get { return dependencies; } }
+
     public IDbObjectReference AddReference(IDbObjectReference reference)
     {
       references.Add(reference);
@@ -77,6 +80,20 @@ namespace Devart.SytaTor.DbObjectModels
     {
       if (!alters.Contains(alter))
         alters.Add(alter);
+    }
+
+    public void AddDependency(IDbObjectModel model)
+    {
+      if (!dependencies.Contains(model))
+        dependencies.Add(model);
+    }
+
+    /// <summary>Puts <paramref name="reference"/> in place of the reference of its description (none: removes it).</summary>
+    protected void SetReference(string description, IDbObjectReference reference)
+    {
+      references.RemoveAll(r => r.Description == description);
+      if (reference != null)
+        references.Add(reference);
     }
 
     /// <summary>Takes the name, system flag and location of a newer copy of this object.</summary>

@@ -13,6 +13,8 @@ namespace Devart.SytaTor.DbObjectModels
 
     public DbObjectType LoadUpMask { get; set; }
 
+    public bool IsEmpty { get { return items.Count == 0; } }
+
     public void Add(IDbObjectModel model)
     {
       if (!items.Contains(model))

@@ -8,5 +8,8 @@ namespace Devart.SytaTor.DbObjectModels.Data
     bool IsSystemType { get; }
 
     IDbObjectReference BaseType { get; }
+
+    /// <summary>The declared length; -1 for a max type (varchar(max)).</summary>
+    int Length { get; }
   }
 }

@@ -1,6 +1,5 @@
 using System.Data;
 using Devart.SytaTor.DbObjectModels;
-using Devart.SytaTor.Interfaces.Model;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Devart.SytaTor.DbObjectModels.SqlServer;
@@ -72,7 +71,7 @@ namespace Devart.SytaTor.Repository.SqlServer
     {
       // Covers only column properties whose grandparent type includes TableValuedFunction. Every
       // other property passes through unchanged.
-      if ((extendedProp.Parent.Type & DbObjectType.Column) != 0 && extendedProp.Parent.Parent.Type.Contains(DbObjectType.TableValuedFunction))
+      if (extendedProp.Parent.Type.Contains(DbObjectType.Column) && extendedProp.Parent.Parent.Type.Contains(DbObjectType.TableValuedFunction))
       {
         IDbObjectModel iDbObjectModel = base.Repository.Resolve(extendedProp.Parent.Parent);
         if (iDbObjectModel == null)

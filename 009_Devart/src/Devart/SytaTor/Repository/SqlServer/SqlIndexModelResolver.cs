@@ -3,7 +3,6 @@ using System.Linq;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.Shell;
-using Devart.Shell.Statements;
 
 namespace Devart.SytaTor.Repository.SqlServer
 {

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 
 using Devart.Data.SqlServer;
 using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.DbObjectModels.Data;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 
 namespace Devart.SytaTor.Repository.SqlServer

@@ -1,0 +1,15 @@
+namespace Devart.SytaTor.DbObjectModels.SqlServer
+{
+  /// <summary>
+  /// An extended property of an object; its text value's collation is the database's unless given.
+  /// </summary>
+  public class SqlExtendedPropertyModel : DbObjectModel
+  {
+    public SqlExtendedPropertyModel(string name, IDbObjectReference parent = null, ILocation location = null)
+      : base(DbObjectType.ExtendedProperty, name, parent, location)
+    {
+    }
+
+    public string Collation { get; set; }
+  }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Devart.SytaTor.DbObjectModels.SqlServer
+{
+  /// <summary>
+  /// A foreign key: the table it refers to ("TargetObject"), the columns it refers to
+  /// ("FK_ReferencesColumn") and the name of the key or unique index of that table they match.
+  /// </summary>
+  public class SqlForeignKeyModel : DbObjectModel
+  {
+    public SqlForeignKeyModel(string name, IDbObjectReference parent = null, ILocation location = null)
+      : base(DbObjectType.ForeignKey, name, parent, location)
+    {
+    }
+
+    public IDbObjectReference TargetTable
+    {
+      get { return GetReference("TargetObject"); }
+      set { SetReference("TargetObject", value); }
+    }
+
+    public string ReferencedConstraint { get; set; }
+
+    public IEnumerable<IDbObjectReference> GetReferencedColumns()
+    {
+      return References.Where(r => r.Description == "FK_ReferencesColumn").ToList();
+    }
+  }
+}

@@ -1,0 +1,19 @@
+namespace Devart.SytaTor.DbObjectModels.SqlServer
+{
+  /// <summary>
+  /// A permission granted or denied to a principal, its "Grantee" reference.
+  /// </summary>
+  public class SqlPermissionModel : DbObjectModel
+  {
+    public SqlPermissionModel(string name, IDbObjectReference parent = null, ILocation location = null)
+      : base(DbObjectType.Permission, name, parent, location)
+    {
+    }
+
+    public IDbObjectReference Grantee
+    {
+      get { return GetReference("Grantee"); }
+      set { SetReference("Grantee", value); }
+    }
+  }
+}

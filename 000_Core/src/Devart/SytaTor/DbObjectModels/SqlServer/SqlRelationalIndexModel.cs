@@ -1,0 +1,19 @@
+namespace Devart.SytaTor.DbObjectModels.SqlServer
+{
+  /// <summary>
+  /// A rowstore index; one made for a primary key or unique constraint names that key in its
+  /// "Index_RelatedKey" reference.
+  /// </summary>
+  public class SqlRelationalIndexModel : SqlIndexModel
+  {
+    public SqlRelationalIndexModel(string name, IDbObjectReference parent = null, ILocation location = null)
+      : base(name, parent, location)
+    {
+    }
+
+    public IDbObjectReference RelatedKey
+    {
+      get { return GetReference("Index_RelatedKey"); }
+    }
+  }
+}

@@ -1,0 +1,44 @@
+using System.Linq;
+
+namespace Devart.SytaTor.DbObjectModels.SqlServer
+{
+  /// <summary>
+  /// A SQL Server table: its storage, whether it is a FileTable or memory-optimized, and its
+  /// primary key (the unique key member marked primary).
+  /// </summary>
+  public class SqlTableModel : DbObjectModel, IDataStorageModel
+  {
+    public SqlTableModel(string name, IDbObjectReference parent = null, ILocation location = null)
+      : base(DbObjectType.Table, name, parent, location)
+    {
+    }
+
+    public IDbObjectReference Storage
+    {
+      get { return GetReference("Storage"); }
+      set { SetReference("Storage", value); }
+    }
+
+    public IDbObjectReference FileGroup
+    {
+      get { return Storage; }
+    }
+
+    public IDbObjectReference PartitionColumn
+    {
+      get { return GetReference("PartitionColumn"); }
+      set { SetReference("PartitionColumn", value); }
+    }
+
+    public bool IsDefaultFileGroup { get; set; }
+
+    public bool IsFileTable { get; set; }
+
+    public bool MemoryOptimization { get; set; }
+
+    public IDbObjectModel PrimaryKey
+    {
+      get { return Members.GetMembersOfType(DbObjectType.UniqueKey).OfType<SqlUniqueKeyModel>().FirstOrDefault(k => k.IsPrimary); }
+    }
+  }
+}

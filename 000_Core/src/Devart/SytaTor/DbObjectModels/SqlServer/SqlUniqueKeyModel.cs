@@ -1,0 +1,21 @@
+namespace Devart.SytaTor.DbObjectModels.SqlServer
+{
+  /// <summary>
+  /// A primary key or unique constraint; the index that enforces it is its "Key_RelatedIndex"
+  /// reference.
+  /// </summary>
+  public class SqlUniqueKeyModel : DbObjectModel
+  {
+    public SqlUniqueKeyModel(string name, IDbObjectReference parent = null, ILocation location = null)
+      : base(DbObjectType.UniqueKey, name, parent, location)
+    {
+    }
+
+    public bool IsPrimary { get; set; }
+
+    public IDbObjectReference RelatedIndex
+    {
+      get { return GetReference("Key_RelatedIndex"); }
+    }
+  }
+}
