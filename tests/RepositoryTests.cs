@@ -4,7 +4,9 @@ using System.Linq;
 using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
+using Devart.SytaTor.Repository.SqlServer;
 using Xunit;
 
 namespace Tests
@@ -125,6 +127,95 @@ namespace Tests
       Assert.Equal(new IDbObjectModel[] { orders }, repository.GetMembers(Db(), DbObjectType.Table));
       Assert.Same(db, loadedFor);
       Assert.Same(db, orders.Parent.Object);
+    }
+
+    // The SQL Server provider's repository: 009's module registration makes SqlServerObjectBinder the
+    // binder, which binds with the source's initial server (its collation, version, data folder).
+    private static IObjectRepository CreateSqlServerRepository(Mapper mapper, IDbObjectModel initialServer)
+    {
+      var container = new IocContainer();
+      container.SetDefaultNativeContainer();
+      new IocModuleRegistration().Register(container);
+      var providerModule = typeof(SqlServerObjectBinder).Assembly.GetType("Devart.SytaTor.Repository.SqlServer.IocModuleRegistration");
+      ((IIocModuleRegistration)Activator.CreateInstance(providerModule, true)).Register(container);
+      container.Register<DbObjectUIDGenerator, IDbObjectUIDGenerator>();
+      container.Register<NameConverter, ISchemaObjectNameConverter>();
+      IObjectRepository repository = container.Resolve<IObjectRepository>(new RepositoryOptions(new Source { InitialServer = initialServer }));
+      repository.Mapper = mapper;
+      return repository;
+    }
+
+    private static DbObjectReference SqlDb() { return new DbObjectReference(DbObjectType.Database, "shop", new DbObjectReference(DbObjectType.Server, "")); }
+    private static DbObjectReference Dbo() { return new DbObjectReference(DbObjectType.Schema, "dbo", SqlDb()); }
+    private static DbObjectReference Ref(DbObjectType type, string name, IDbObjectReference parent, string description) { return new DbObjectReference(type, name, parent, description); }
+    private static DbObjectReference TableRef(string table, string description = null) { return Ref(DbObjectType.Table, table, Dbo(), description); }
+
+    // The models a SQL Server scripts folder gives, in the order of its scripts (CREATE DATABASE shop ON PRIMARY
+    // (FILENAME 'shop.mdf'); orders with a key to customers, which comes later, and a trigger; customers with its
+    // primary key, whose index follows it): each finds its parent, its references (those that name what comes
+    // later when the group ends) and the settings it inherits, and a trigger is a dependency of its table.
+    [Fact]
+    public void FillBindsSqlServerModelsWithTheirReferencesAndDependencies()
+    {
+      var server = new SqlServerModel("") { CollationName = "Latin1_General_CI_AS", ServerVersion = 13000000, DefaultDataLocation = "/var/opt/mssql/data" };
+      var trigger = new TriggerModel("trg_orders", Dbo(), new Location());
+      trigger.AddReference(TableRef("orders", "TargetObject"));
+      var fk = new SqlForeignKeyModel("fk_orders_customers", TableRef("orders"), new Location()) { TargetTable = TableRef("customers", "TargetObject") };
+      fk.AddReference(Ref(DbObjectType.Column, "id", TableRef("customers"), "FK_ReferencesColumn"));
+      var pkIndex = new SqlRelationalIndexModel("pk_customers", TableRef("customers", "Parent"), new Location()) { IsUnique = true };
+      pkIndex.AddReference(Ref(DbObjectType.Column, "id", TableRef("customers"), "TargetColumns"));
+      pkIndex.AddReference(Ref(DbObjectType.UniqueKey, "pk_customers", TableRef("customers"), "Index_RelatedKey"));
+      var pk = new SqlUniqueKeyModel("pk_customers", TableRef("customers"), new Location()) { IsPrimary = true };
+      pk.AddReference(Ref(DbObjectType.Index, "pk_customers", TableRef("customers"), "Key_RelatedIndex"));
+      var id = new SqlColumnModel("id", TableRef("customers"), new Location());
+      var customers = new SqlTableModel("customers", Dbo(), new Location());
+      var orders = new SqlTableModel("orders", Dbo(), new Location());
+      var db = new SqlDatabaseModel("shop", new DbObjectReference(DbObjectType.Server, ""), new Location());
+      var primary = new SqlDbFileGroupModel("PRIMARY", SqlDb(), new Location()) { IsPrimary = true };
+      var file = new SqlDbFileModel("shop_data", SqlDb(), new Location()) { FileName = "shop.mdf" };
+      var mapper = new Mapper();
+      mapper.Models.AddRange(new IDbObjectModel[] { new SqlServerModel(""), db, primary, file, new DbObjectModel(DbObjectType.Schema, "dbo", SqlDb(), new Location()),
+        orders, fk, trigger, customers, id, pk, pkIndex });
+
+      IObjectRepository repository = CreateSqlServerRepository(mapper, server);
+      repository.Fill();
+
+      Assert.Equal("Latin1_General_CI_AS", db.CollationName);
+      Assert.Equal(130, db.CompatibilityLevel);
+      Assert.True(primary.IsDefault);
+      Assert.Equal("/var/opt/mssql/data/shop.mdf", file.FileName);
+      Assert.Same(primary, customers.Storage.Object);
+      Assert.Same(primary, pkIndex.Storage.Object);
+      Assert.Same(pk, pkIndex.RelatedKey.Object);
+      Assert.Same(pkIndex, pk.RelatedIndex.Object);
+      Assert.Same(pk, customers.PrimaryKey);
+      Assert.True(id.IsUnique);
+      Assert.Same(customers, fk.TargetTable.Object);
+      Assert.Equal("pk_customers", fk.ReferencedConstraint);
+      Assert.Same(orders, trigger.Target.Object);
+      Assert.Equal(new IDbObjectModel[] { trigger }, orders.Dependencies);
+      Assert.Empty(customers.Dependencies);
+    }
+
+    // A filegroup declared DEFAULT takes the default from PRIMARY, and a table that names no storage goes
+    // to it; a FILESTREAM filegroup keeps out of the choice.
+    [Fact]
+    public void ADefaultFilegroupTakesTheDefaultFromPrimaryAndHoldsTheTables()
+    {
+      var primary = new SqlDbFileGroupModel("PRIMARY", SqlDb()) { IsPrimary = true };
+      var data = new SqlDbFileGroupModel("data", SqlDb()) { IsDefault = true };
+      var stream = new SqlDbFileGroupModel("stream", SqlDb()) { IsDefault = true, FileGroupType = SqlDbFileGroupType.FileStream };
+      var table = new SqlTableModel("orders", Dbo());
+      var mapper = new Mapper();
+      mapper.Models.AddRange(new IDbObjectModel[] { new SqlServerModel(""), new SqlDatabaseModel("shop", new DbObjectReference(DbObjectType.Server, "")),
+        new DbObjectModel(DbObjectType.Schema, "dbo", SqlDb()), primary, data, stream, table });
+
+      CreateSqlServerRepository(mapper, new SqlServerModel("")).Fill();
+
+      Assert.False(primary.IsDefault);
+      Assert.True(data.IsDefault);
+      Assert.True(stream.IsDefault);
+      Assert.Same(data, table.Storage.Object);
     }
   }
 }
