@@ -217,5 +217,32 @@ namespace Tests
       Assert.True(stream.IsDefault);
       Assert.Same(data, table.Storage.Object);
     }
+
+    // What names another object is linked back from it: a rule bound to a column (sp_bindrule) and a
+    // default constraint of a column give the column a reference to them; a permission is added to its grantee,
+    // which comes later; dbo is a system user.
+    [Fact]
+    public void RulesDefaultsAndPermissionsAreLinkedBackFromWhatTheyName()
+    {
+      var column = new SqlColumnModel("state", TableRef("orders"));
+      var rule = new DbObjectModel(DbObjectType.Rule, "r_state", Dbo());
+      rule.AddReference(Ref(DbObjectType.Column, "state", TableRef("orders"), "TargetObject"));
+      var constraint = new DbObjectModel(DbObjectType.DefaultConstraint, "df_state", TableRef("orders"));
+      constraint.AddReference(Ref(DbObjectType.Column, "state", TableRef("orders"), "DefaultConstraint_Column"));
+      var permission = new SqlPermissionModel("SELECT", SqlDb()) { Grantee = Ref(DbObjectType.User, "app", SqlDb(), "Grantee") };
+      var app = new SqlPrincipalModel(DbObjectType.User, "app", SqlDb());
+      var dbo = new SqlPrincipalModel(DbObjectType.User, "dbo", SqlDb());
+      var mapper = new Mapper();
+      mapper.Models.AddRange(new IDbObjectModel[] { new SqlServerModel(""), new SqlDatabaseModel("shop", new DbObjectReference(DbObjectType.Server, "")),
+        new DbObjectModel(DbObjectType.Schema, "dbo", SqlDb()), new SqlTableModel("orders", Dbo()), column, rule, constraint, permission, app, dbo });
+
+      CreateSqlServerRepository(mapper, new SqlServerModel("")).Fill();
+
+      Assert.Same(rule, column.GetReference("Rule").Object);
+      Assert.Same(constraint, column.GetReference("DefaultObject").Object);
+      Assert.Equal(new[] { permission }, app.Permissions);
+      Assert.True(dbo.IsSystem);
+      Assert.False(app.IsSystem);
+    }
   }
 }
