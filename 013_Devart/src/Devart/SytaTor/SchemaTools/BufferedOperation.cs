@@ -6,7 +6,6 @@ using System.Data.SqlClient;
 using System.Threading.Tasks;
 using System.Threading;
 using System.Collections;
-using A8DG;
 using Devart.Shell;
 
 namespace Devart.SytaTor.SchemaTools
