@@ -920,7 +920,7 @@ namespace Devart.SytaTor
                         repository.ConnectionSupport = value == null ? null : this.dataConnectionSupport;
                     }
 
-                    source.ParseAsync(new ParseOptions(ParseRequest.Semantic), (ISqlScriptState)null);
+                    source.ParseAsync();
                 }
             }
             if (this.Window != null)
@@ -1057,7 +1057,7 @@ namespace Devart.SytaTor
             {
                 IDbSource source = (IDbSource)this.codeEditor.EditorSource;
                 if (source != null && this.UpdateSourceScriptState(source, this.dataConnectionSupport.Database))
-                    source.ParseAsync(new ParseOptions(ParseRequest.Semantic), (ISqlScriptState)null);
+                    source.ParseAsync();
 
                 if (this.adapterMultiHelper != null)
                     ZalbeLiaUtils.AddServerScope(this.ConnectionSupport, this.dataConnectionSupport.Database, false, true);
@@ -2164,8 +2164,8 @@ namespace Devart.SytaTor
             if (string.IsNullOrEmpty(activeDatabase) && this.ConnectionSupport != null && this.ConnectionSupport.IsOpen)
                 activeDatabase = this.ConnectionSupport.Database;
 
-            DefaultNameMap defaultNames = new DefaultNameMap();
-            defaultNames[DeclarationType.Database] = activeDatabase;
+            ZalbeLia.Core.Features.DefaultNameMap defaultNames = new ZalbeLia.Core.Features.DefaultNameMap(this.container);
+            defaultNames.SetCurrentOwner(DeclarationRepository.DeclarationType.Database, activeDatabase);
             return defaultNames;
         }
 

@@ -7,7 +7,7 @@ namespace Devart.Shell.Common
   /// <summary>
   /// A set of bit positions of any size, compared by value: the base of the object type masks.
   /// </summary>
-  public class BitSet : IEquatable<BitSet>
+  public class BitSet : IEquatable<BitSet>, IComparable<BitSet>
   {
     private readonly ulong[] words;
 
@@ -61,6 +61,19 @@ namespace Devart.Shell.Common
     public bool Equals(BitSet other)
     {
       return !ReferenceEquals(other, null) && words.SequenceEqual(other.words);
+    }
+
+    /// <summary>Orders sets by their highest bits (the keys of sorted lists of masks); equal sets compare 0.</summary>
+    public int CompareTo(BitSet other)
+    {
+      if (ReferenceEquals(other, null))
+        return 1;
+      if (words.Length != other.words.Length)
+        return words.Length.CompareTo(other.words.Length);
+      for (int i = words.Length - 1; i >= 0; i--)
+        if (words[i] != other.words[i])
+          return words[i].CompareTo(other.words[i]);
+      return 0;
     }
 
     public override bool Equals(object obj)

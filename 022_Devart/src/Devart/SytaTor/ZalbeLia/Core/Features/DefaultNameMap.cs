@@ -47,7 +47,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features
 			}
 			else
 			{
-				bool isExist = defaultName.Exists(n => _nameConverter.Compare(n, owner, false) == 0);
+				bool isExist = defaultName.Exists(n => _nameConverter.Compare(n, owner, ValidateOptions.None) == 0);
 
 				if (isExist)
 					return;
@@ -99,14 +99,14 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features
 		public bool IsDefaultOwner(BitSet type, string owner)
 		{
 			string currentName;
-			if (_currentOwners.TryGetValue(type, out currentName) && 0 == _nameConverter.Compare(owner, currentName, false))
+			if (_currentOwners.TryGetValue(type, out currentName) && 0 == _nameConverter.Compare(owner, currentName, ValidateOptions.None))
 				return true;
 
 			List<string> defaultName = null;
 			if (_defaultOwners != null)
 				_defaultOwners.TryGetValue(type, out defaultName);
 
-			return null != defaultName && defaultName.Exists(n => _nameConverter.Compare(n, owner, false) == 0);
+			return null != defaultName && defaultName.Exists(n => _nameConverter.Compare(n, owner, ValidateOptions.None) == 0);
 		}
 
 		/// <summary>
