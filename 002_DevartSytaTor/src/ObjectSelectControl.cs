@@ -698,7 +698,7 @@ namespace Devart.SytaTor
                         // owner), not the name. Two objects with the same name under different
                         // owners therefore stay separate entries. Reordering the parent's children
                         // changes the key, so a later uncheck would not find the entry.
-                        key = new Pair<int, string>(((Devart.Shell.Common.Node)node.ParentNode).Nodes.IndexOf(node),
+                        key = new Pair<int, string>(hierarchy.GetChildren(node.ParentNode).IndexOf(node),
                             ((IDbObject)node.NodeObject).Owner);
                         if (schemaType != default(SchemaType))
                             nameToShow = ServiceManager.GetContainer(dbHierarchy.ConnectionSupport.Provider)

@@ -318,6 +318,28 @@ namespace Devart.SytaTor.Wizards
       return dbObject.Owner;
     }
 
+    /// <summary>
+    /// Sets the show-all box for a new hierarchy from the wizard's schema type and binds the
+    /// hierarchy to the tree through the box's handler. An initial object outside the connected
+    /// database (OtherSchema) is found only among all objects, so the box is checked and held.
+    /// Without the box the tree is bound as it is.
+    /// </summary>
+    private void CheckShowAll()
+    {
+      if (!allowShowAll)
+      {
+        ocSelect.InitializeTree(hierarchy);
+        newHierarchy = false;
+        return;
+      }
+      SchemaType schType = (SchemaType)Wizard.GetProperty("SchemaType");
+      forceShowAll = schType == SchemaType.OtherSchema;
+      chkShowAll.CheckedChanged -= showAllChangedHandler;
+      chkShowAll.Checked = forceShowAll || schType == SchemaType.Server || schType == SchemaType.Cache;
+      chkShowAll.CheckedChanged += showAllChangedHandler;
+      chkShowAll_CheckedChanged(chkShowAll, null);
+    }
+
     private void SuspendControls()
     {
       // Suspends nest through a counter. Only the first one disables the check box and Cancel, and

@@ -21,6 +21,9 @@ namespace Devart.Shell
 
     bool HasNestedHierarchy { get; }
 
+    /// <summary>The object the property browser shows for the node, or null when it shows none.</summary>
+    object BrowseObject { get; }
+
     string Text { get; }
 
     string DisplayText { get; }

@@ -101,6 +101,21 @@ namespace Devart.SytaTor.DbObjects
 
     public abstract void SetGroupDescribed(string groupName, bool value);
 
+    /// <summary>
+    /// The object's name after its schema's ("schema.name"; the name alone where it has no schema).
+    /// With the option "QuoteObjectNames" each part is quoted by the name rules of its provider.
+    /// </summary>
+    public virtual string GetNameWithSchema(GenericOptions options = null)
+    {
+      string[] parts = string.IsNullOrEmpty(SchemaName) ? new[] { Name } : new[] { SchemaName, Name };
+      if (options == null || !true.Equals(options["QuoteObjectNames"]))
+        return string.Join(".", parts);
+      ISchemaObjectNameConverter converter = IocContainerExtentions.Resolve<ISchemaObjectNameConverter>(ServiceManager.GetContainer(ConnectionSupport.Provider));
+      for (int i = 0; i < parts.Length; i++)
+        parts[i] = converter.Validate(parts[i], ValidateOptions.Quote);
+      return converter.Build(parts);
+    }
+
     /// <summary>The state of the object as its document sees it.</summary>
     public virtual DbObjectState GetObjectState()
     {

@@ -1631,7 +1631,7 @@ namespace Devart.SytaTor.Security
       if (CurrentEditorControl != null)
       {
         SecurityManager_GotFocus(CurrentEditorControl.DbObjectEditor, e);
-        CurrentEditorControl.DbObjectEditor.UpdateSelectedObject();
+        ((ISelectedObjectsContainer)this.Window).SelectedObject = CurrentEditorControl.DbObjectEditor.LocalObject;
       }
       else if (ShowViewerForCollection && CurrentCollectionViewer != null)
         SecurityManager_GotFocus(CurrentCollectionViewer, e);

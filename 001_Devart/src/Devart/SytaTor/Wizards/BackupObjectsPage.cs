@@ -296,7 +296,7 @@ namespace Devart.SytaTor.Wizards
       this.objectSelectControl.Size = new System.Drawing.Size(450, 130);
       this.objectSelectControl.TabIndex = 4;
       this.objectSelectControl.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
-      this.objectSelectControl.UseFullName = false;
+      this.objectSelectControl.GetObjectNameFunc = o => o.Name;
       this.objectSelectControl.Lock += new EventHandler(ObjectSelectControl_Lock);
       this.objectSelectControl.Unlock += new EventHandler(objectSelectControl_Unlock);
       this.objectSelectControl.SelectedObjectsChanged += new System.EventHandler(this.objectSelectControl_SelectedObjectsChanged);

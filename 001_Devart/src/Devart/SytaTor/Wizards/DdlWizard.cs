@@ -304,7 +304,7 @@ namespace Devart.SytaTor.Wizards
 			if (CurrentPageId == ObjectSelectPageId)
 			{
 				ObjectSelectPage page = (ObjectSelectPage) CurrentPage;
-				hierarchy = page.GetHierarchy();
+				hierarchy = page.Hierarchy;
 			}
 
 			// Confirmation is asked only when work has started, a hierarchy is refreshing or the
