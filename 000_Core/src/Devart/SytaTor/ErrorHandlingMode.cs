@@ -8,6 +8,11 @@ namespace Devart.SytaTor
     Prompt,
     Ignore,
     IgnoreAll,
-    StopOnError
+    StopOnError,
+
+    // The names the error options page of the export wizards gives the same modes.
+    ErrorPrompt = Prompt,
+    ErrorIgnore = Ignore,
+    ErrorAbort = StopOnError
   }
 }

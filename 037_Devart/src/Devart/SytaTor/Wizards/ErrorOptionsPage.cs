@@ -156,7 +156,7 @@ namespace Devart.SytaTor.Wizards
 			this.LocalizeComponent();
 
 			// The log file editor is moved only when the shell culture is Russian.
-			if (string.Compare(ServiceManager.Shell.Culture.TwoLetterISOLanguageName, "ru", StringComparison.InvariantCultureIgnoreCase) == 0) // to fix controls' locations if runtime language is Russian 
+			if (string.Compare(ServiceManager.Shell.LocaleInfo.TwoLetterISOLanguageName, "ru", StringComparison.InvariantCultureIgnoreCase) == 0) // to fix controls' locations if runtime language is Russian 
 			{
 				this.edLogFile.Location = new Point(57, 2);
 			}
@@ -387,8 +387,8 @@ namespace Devart.SytaTor.Wizards
 		private void edLogFile_ButtonClick(object sender, EventArgs e)
 		{
 			SaveFileDialog sfdLogFile = new SaveFileDialog();
-			string logFilePath, logFileName;
-			FileUtils.DecomposePath(this.edLogFile.Text, out logFilePath, out logFileName);
+			string logFilePath = null, logFileName = null;
+			FileUtils.DecomposePath(this.edLogFile.Text, ref logFilePath, ref logFileName);
 
 			if (logFilterSavedName != logFilePath && Directory.Exists(logFilePath))
 				sfdLogFile.InitialDirectory = logFilePath;
