@@ -195,7 +195,12 @@ namespace DevExpress.XtraEditors
     {
       Properties.Appearance.ApplyTo(this);
       Invalidate();
+      if (PropertiesChanged != null)
+        PropertiesChanged(this, EventArgs.Empty);
     }
+
+    /// <summary>Raised after the editor's settings (Properties) changed and were applied.</summary>
+    public event EventHandler PropertiesChanged;
 
     protected override void OnValidating(CancelEventArgs e)
     {

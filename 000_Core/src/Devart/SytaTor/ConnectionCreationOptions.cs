@@ -17,6 +17,8 @@ namespace Devart.SytaTor
     /// <summary>The connection keeps its password when saved.</summary>
     StorePassword = 8,
     /// <summary>The connection's options dialog opens, so that the user checks or completes it.</summary>
-    ShowOptionsDialog = 16
+    ShowOptionsDialog = 16,
+    /// <summary>The connection is made for one task and not added to the connection list.</summary>
+    Temporary = 32
   }
 }

@@ -5,16 +5,23 @@ namespace Devart.SytaTor
   /// </summary>
   public enum DestinationProperty
   {
+    AllowEditConnections,
+    AllowSQLConnections,
     Connection,
     ConnectionEnabled,
     ConnectionId,
     ContentBottom,
     Database,
+    DatabaseComboboxEnabled,
+    DatabaseComboboxVisible,
+    DatabaseName,
     DatabaseMetadataProvider,
     Enabled,
+    Height,
     IsMetadataActual,
     Object,
     ObjectName,
+    Provider,
     ProviderType,
     Schema,
     SchemaName

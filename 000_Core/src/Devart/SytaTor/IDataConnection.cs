@@ -18,6 +18,9 @@ namespace Devart.SytaTor
 
     Guid Provider { get; }
 
+    /// <summary>The connection's own id, kept with it.</summary>
+    Guid Id { get; }
+
     string Name { get; set; }
 
     string DisplayConnectionString { get; set; }

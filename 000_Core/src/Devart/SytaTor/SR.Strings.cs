@@ -1269,5 +1269,15 @@ namespace Devart.SytaTor
     {
       get { return "ViewOutputParameters"; }
     }
+
+    public static string AskAbortExecution
+    {
+      get { return "AskAbortExecution"; }
+    }
+
+    public static string CloseButtonText
+    {
+      get { return "CloseButtonText"; }
+    }
   }
 }

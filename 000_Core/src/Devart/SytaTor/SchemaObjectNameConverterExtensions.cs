@@ -3,7 +3,7 @@ using System;
 namespace Devart.SytaTor
 {
   /// <summary>
-  /// The short forms of ISchemaObjectNameConverter.Compare that the object model calls.
+  /// The short forms of ISchemaObjectNameConverter.Compare that the object model calls, and the plain form of a typed name.
   /// </summary>
   public static class SchemaObjectNameConverterExtensions
   {
@@ -34,6 +34,12 @@ namespace Devart.SytaTor
       if (c == '"' || (!string.IsNullOrEmpty(quote) && quote[0] == c))
         return QuoteKind.Double;
       return QuoteKind.None;
+    }
+
+    /// <summary>A name as the user typed it made plain: without the spaces around it and without its quotes.</summary>
+    public static string NormalizeObjectName(this ISchemaObjectNameConverter converter, string name)
+    {
+      return string.IsNullOrEmpty(name) ? name : converter.ClearQuotes(name.Trim());
     }
   }
 }

@@ -236,5 +236,18 @@ namespace Devart.SytaTor
         connection.Open();
       return connection;
     }
+
+    /// <summary>The keys of the command's shortcut in the active scheme's table of that name ("Ctrl+S", or two keys
+    /// joined by "+"); null where the table or the command has none.</summary>
+    public static string GetShortcut(string tableName, ICommand command)
+    {
+      IShortcutManager manager = ServiceManager.Shortcuts;
+      IShortcutScheme scheme = manager == null ? null : manager.ActiveScheme;
+      IShortcutTable table = scheme == null ? null : scheme.ShortcutTables[tableName];
+      IShortcutTableEntry entry = table == null || command == null ? null : table.FindEntry(command);
+      if (entry == null)
+        return null;
+      return entry.FirstKey.ToString() + (entry.SecondKey == 0 ? string.Empty : "+" + entry.SecondKey.ToString());
+    }
   }
 }

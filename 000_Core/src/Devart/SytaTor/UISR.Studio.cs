@@ -1,7 +1,7 @@
 namespace Devart.SytaTor
 {
   /// <summary>
-  /// The studio's UI strings that 043's UISR does not hold (044's connection list uses them), whose resources were
+  /// The studio's UI strings that 043's UISR does not hold (044's connection list, destinations and command line editor use them), whose resources were
   /// not shipped: each property answers its own key, the same each time.
   /// </summary>
   internal partial class UISR
@@ -9,6 +9,36 @@ namespace Devart.SytaTor
     internal static string ConnectionComboBox_ChooseConnection
     {
       get { return "ConnectionComboBox_ChooseConnection"; }
+    }
+
+    internal static string CmdSettingsEditorForm_Login
+    {
+      get { return "CmdSettingsEditorForm_Login"; }
+    }
+
+    internal static string CmdSettingsEditorForm_Password
+    {
+      get { return "CmdSettingsEditorForm_Password"; }
+    }
+
+    internal static string TableDestinationControl_ProceduresAndFunctions
+    {
+      get { return "TableDestinationControl_ProceduresAndFunctions"; }
+    }
+
+    internal static string TableDestinationControl_Tables
+    {
+      get { return "TableDestinationControl_Tables"; }
+    }
+
+    internal static string TableDestinationControl_TablesAndViews
+    {
+      get { return "TableDestinationControl_TablesAndViews"; }
+    }
+
+    internal static string TableDestinationControl_Views
+    {
+      get { return "TableDestinationControl_Views"; }
     }
   }
 }

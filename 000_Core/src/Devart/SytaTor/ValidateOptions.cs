@@ -35,6 +35,12 @@ namespace Devart.SytaTor
     SupportNonLatinSymbols = 0x800000,
     ValidateKeywords = 0x1000000,
     AddBrackets = 0x2000000,
-    IsCaseSensitive = 0x4000000
+    IsCaseSensitive = 0x4000000,
+    /// <summary>The name may be given quoted (second name of QuotedIdentifier).</summary>
+    QuotedString = QuotedIdentifier,
+    /// <summary>A keyword is quoted (second name of QuoteIfKeyword).</summary>
+    KeywordQuoted = QuoteIfKeyword,
+    /// <summary>A name with characters an identifier may not hold is quoted (second name of QuoteIfNeeded).</summary>
+    HaveInvalidCharsQuoted = QuoteIfNeeded
   }
 }

@@ -28,6 +28,7 @@ namespace Devart.SytaTor
     public event EventHandler<Devart.Shell.EventArgs<bool>> ActionsDone;
     public event EventHandler<Devart.Shell.EventArgs<bool>> CustomObjectsListChanged;
     public event EventHandler<DatabaseActionCancelEventArgs> CancelRequested;
+    public event EventHandler OnClose;
 
     #region Constructors
 
@@ -160,11 +161,11 @@ namespace Devart.SytaTor
     #endregion Processing Events
 
     #region Support functions
-    private void OnConnectionRemoving(object sender, ConnectionCancelEventArgs e)
+    private void OnConnectionRemoving(object sender, ConnectionsCancelEventArgs e)
     {
       // Acts only when no other handler has already cancelled the removal and the removed
       // connection is the one this presenter uses; the view is then disposed.
-      if (!e.Cancel && (ConnectionSupport != null) && (ConnectionSupport.DataConnection == e.Connection))
+      if (!e.Cancel && (ConnectionSupport != null) && e.Connections.Contains(ConnectionSupport.DataConnection))
       {
         CancelAction();
         View.Dispose();

@@ -145,10 +145,16 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor
         stringList.Add("PowerShell");
       // The generated file runs only if it exists when the script reaches this line.
       sb.AppendLine().AppendFormat("@if exist {0} ", (object) resultFile);
-      sb.Append(this.executeCommandLineGenerator.GetCommandLineText((IEnumerable<string>) stringList));
+      sb.Append(this.executeCommandLineGenerator.GetCommandLineText(stringList));
       if (!this.AttributesToEnabledStatus["errorcode"])
         return;
       sb.AppendLine().Append(":exit");
+    }
+
+    /// <summary>An attribute's value was set: the editors and the script text are shown anew.</summary>
+    public virtual void ApplyAttributes()
+    {
+      this.OnModelDataChanged();
     }
 
     internal void OnModelDataChanged()

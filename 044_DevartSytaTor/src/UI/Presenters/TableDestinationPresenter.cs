@@ -179,7 +179,7 @@ namespace Devart.SytaTor.UI.Presenters
 				Subscribe(dataSourceProvider, true);
 				try
 				{
-					dataSourceProvider.Start(true);
+					((Devart.Shell.Common.AsyncOperation.AsyncOperation)dataSourceProvider).Start(true);
 				}
 				catch (Exception exception)
 				{
@@ -252,7 +252,7 @@ namespace Devart.SytaTor.UI.Presenters
 		{
 			if (subscribe)
 			{
-				operation.Done += ObjectsDestinationProvider_Done;
+				((Devart.Shell.Common.AsyncOperation.AsyncOperation)operation).Done += ObjectsDestinationProvider_Done;
 				subscribed = true;
 			}
 			else
@@ -261,7 +261,7 @@ namespace Devart.SytaTor.UI.Presenters
 				// the handler.
 				if (subscribed)
 				{
-					operation.Done -= ObjectsDestinationProvider_Done;
+					((Devart.Shell.Common.AsyncOperation.AsyncOperation)operation).Done -= ObjectsDestinationProvider_Done;
 					subscribed = false;
 				}
 			}

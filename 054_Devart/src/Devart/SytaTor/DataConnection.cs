@@ -321,7 +321,7 @@ namespace Devart.SytaTor
       get { return modifyDate; }
     }
 
-    internal Guid Id
+    public Guid Id
     {
       get { return id; }
     }

@@ -95,4 +95,9 @@ namespace DevExpress.XtraEditors.Drawing
   public class ImageComboBoxEditPainter : ButtonEditPainter
   {
   }
+
+  /// <summary>The painter an editor kind's registration names for a progress bar (the stand-in's bar draws itself).</summary>
+  public class ProgressBarPainter : BaseEditPainter
+  {
+  }
 }

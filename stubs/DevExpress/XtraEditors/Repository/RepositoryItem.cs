@@ -965,6 +965,21 @@ namespace DevExpress.XtraEditors.Repository
 
     public int Step { get; set; } = 10;
 
+    /// <summary>The position a value stands for: its number, kept between Minimum and Maximum (0 where it is none).</summary>
+    protected int ConvertValue(object value)
+    {
+      int position;
+      try
+      {
+        position = value == null || value is DBNull ? 0 : System.Convert.ToInt32(value);
+      }
+      catch (FormatException)
+      {
+        position = 0;
+      }
+      return Math.Max(Minimum, Math.Min(Maximum, position));
+    }
+
     public bool ShowTitle { get; set; }
 
     public bool PercentView { get; set; } = true;

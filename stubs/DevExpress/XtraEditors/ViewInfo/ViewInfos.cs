@@ -113,6 +113,12 @@ namespace DevExpress.XtraEditors.ViewInfo
       get { return Bounds; }
     }
 
+    /// <summary>The area of the editor's image: a square as tall as the editor, at its left.</summary>
+    public Rectangle GlyphBounds
+    {
+      get { return new Rectangle(Bounds.X, Bounds.Y, Bounds.Height, Bounds.Height); }
+    }
+
     /// <summary>The area the text is drawn in.</summary>
     public Rectangle ContentRect
     {

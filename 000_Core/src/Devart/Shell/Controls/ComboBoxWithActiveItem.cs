@@ -57,6 +57,7 @@ namespace Devart.Shell.Controls
     public bool Initialized
     {
       get { return Properties.Initialized; }
+      set { Properties.Initialized = value; }
     }
 
     /// <summary>Empties the list and the value; the next popup fills the list again.</summary>

@@ -32,8 +32,8 @@ namespace Devart.Shell.Controls
       }
     }
 
-    /// <summary>Whether the list was filled.</summary>
-    public bool Initialized { get; protected set; }
+    /// <summary>Whether the list was filled (set false, the next popup fills it again).</summary>
+    public bool Initialized { get; set; }
 
     /// <summary>The object chosen in the box (the value of its item).</summary>
     public object SelectedItem

@@ -21,9 +21,12 @@ namespace Devart.Shell.Controls
       get { return fontScaled; }
     }
 
+    /// <summary>Whether PerformFontScaling scales the control and its children (true by default).</summary>
+    public bool ScaleControls { get; set; } = true;
+
     public void PerformFontScaling()
     {
-      if (fontScaled)
+      if (fontScaled || !ScaleControls)
         return;
       fontScaled = true;
       SuspendLayout();

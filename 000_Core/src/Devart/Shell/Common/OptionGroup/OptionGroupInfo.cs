@@ -46,5 +46,15 @@ namespace Devart.Shell.Common.OptionGroup
     }
 
     public IOptionGroupController Controller { get; private set; }
+
+    /// <summary>The options of first's type whose values in first and second the comparer finds different.</summary>
+    public static IList<OptionInfo> GetDifferentOptions<T>(T first, T second, Devart.Shell.Common.Comparer.BaseOptionsGroupComparer<T> comparer)
+    {
+      List<OptionInfo> different = new List<OptionInfo>();
+      foreach (OptionInfo option in FromType(first.GetType()).Options)
+        if (!comparer.AreEqual(option, first, second))
+          different.Add(option);
+      return different;
+    }
   }
 }

@@ -28,6 +28,10 @@ namespace Devart.Shell.Common.Utils
     HeightMask = Height,
     /// <summary>The start position (location) of the window is kept.</summary>
     StartPosition = Location,
+    /// <summary>The position of the window is kept (second name of Location).</summary>
+    SavePosition = Location,
+    /// <summary>The size of the window is kept (second name of Size).</summary>
+    SaveSize = Size,
 
     /// <summary>The dialog paints its own client area.</summary>
     CustomPaint = 0x100,
