@@ -51,5 +51,32 @@ namespace Wintellect.PowerCollections
         list.Add((T)item);
       return list;
     }
+
+    /// <summary>Whether the two collections hold the same items, order and repeats aside.</summary>
+    public static bool EqualSets<T>(IEnumerable<T> collection1, IEnumerable<T> collection2)
+    {
+      HashSet<T> first = new HashSet<T>(collection1);
+      return first.SetEquals(collection2);
+    }
+
+    /// <summary>Finds item in a list sorted by comparer: answers how many items equal it, and in index the first of
+    /// them, or where it would be inserted when there is none.</summary>
+    public static int BinarySearch<T>(IList<T> list, T item, IComparer<T> comparer, out int index)
+    {
+      int low = 0, high = list.Count;
+      while (low < high)
+      {
+        int middle = low + (high - low) / 2;
+        if (comparer.Compare(list[middle], item) < 0)
+          low = middle + 1;
+        else
+          high = middle;
+      }
+      index = low;
+      int count = 0;
+      while (low + count < list.Count && comparer.Compare(list[low + count], item) == 0)
+        count++;
+      return count;
+    }
   }
 }

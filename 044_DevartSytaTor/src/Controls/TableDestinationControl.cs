@@ -19,14 +19,7 @@ using Devart.Shell.Interfaces;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.UI.Interfaces;
 using Devart.SytaTor.Utils;
-using Devart.SytaTor.Utils.Interfaces;
 using Devart.SytaTor.Interfaces;
-using Devart.SytaTor.Interfaces.Layouts;
-using Devart.SytaTor.Utils.Collections;
-using Devart.SytaTor.Utils.OverwriteTracking;
-using Devart.SytaTor.MetaData.Comparison;
-using Devart.SytaTor.UI.CommonDialogs.Widgets;
-using Devart.SytaTor.Interfaces.Comparison;
 using Devart.SytaTor.UI;
 
 namespace Devart.SytaTor.Controls
@@ -178,7 +171,7 @@ namespace Devart.SytaTor.Controls
         {
           rbTable.Text = UIRes.TableDestinationControl_ExistingViews;
         }
-        else if(listContentType == ListContentTypes.Table_View)
+        else if(listContentType == (ListContentTypes.Table|ListContentTypes.View))
         {
           rbTable.Text = UIRes.TableDestinationControl_ExistingTablesAndViews;
         }

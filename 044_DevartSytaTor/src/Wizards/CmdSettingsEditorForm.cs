@@ -9,6 +9,7 @@ using DevExpress.Xpf.Core;
 using Devart.SytaTor.UI.CommadLineSettingsEditor;
 using Devart.SytaTor.UI.CommadLineSettingsEditor.View;
 using Devart.SytaTor.UI.CommadLineSettingsEditor.ViewModels;
+using Devart.Shell;
 using Devart.SytaTor.UI.ViewModel;
 using Devart.Shell.Controls;
 using DControls =DevExpress.XtraEditors;

@@ -162,6 +162,12 @@ namespace DevExpress.XtraEditors
       set { Box.SelectedIndex = value < Box.Items.Count ? value : -1; }
     }
 
+    /// <summary>The index the choice moves to when the list is scrolled by delta items (kept inside the list).</summary>
+    protected virtual int GetNewScrollIndex(int delta)
+    {
+      return Math.Max(0, Math.Min(Properties.Items.Count - 1, SelectedIndex + delta));
+    }
+
     public object SelectedItem
     {
       get { return Box.SelectedItem; }

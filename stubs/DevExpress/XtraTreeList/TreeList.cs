@@ -689,6 +689,39 @@ namespace DevExpress.XtraTreeList
       }
     }
 
+    /// <summary>The nodes checked, at any level, in display order.</summary>
+    public List<TreeListNode> GetAllCheckedNodes()
+    {
+      List<TreeListNode> nodes = new List<TreeListNode>();
+      NodesIterator.DoOperation(node => { if (node.Checked) nodes.Add(node); });
+      return nodes;
+    }
+
+    /// <summary>The number of nodes at all levels.</summary>
+    public int AllNodesCount
+    {
+      get
+      {
+        int count = 0;
+        NodesIterator.DoOperation(node => count++);
+        return count;
+      }
+    }
+
+    /// <summary>Checks every node.</summary>
+    public void CheckAll()
+    {
+      NodesIterator.DoOperation(node => node.Checked = true);
+      Invalidate();
+    }
+
+    /// <summary>Clears the check of every node.</summary>
+    public void UncheckAll()
+    {
+      NodesIterator.DoOperation(node => node.Checked = false);
+      Invalidate();
+    }
+
     /// <summary>Sets the node's check state without raising the check events.</summary>
     public void SetNodeCheckState(TreeListNode node, CheckState state)
     {

@@ -29,5 +29,10 @@ namespace Devart.Shell
     /// The commands of the provider and their descriptions, for the help of the console mode.
     /// </summary>
     IDictionary<string, string> GetArgumentsDescription();
+
+    /// <summary>
+    /// The options of a command and their descriptions, in the given form.
+    /// </summary>
+    IDictionary<string, string> GetOptionsDescription(string argument, CommandLineOutputFormatType formatType);
   }
 }

@@ -48,6 +48,9 @@ namespace Devart.Shell
 
     void ShowMessage(IWin32Window owner, string message, string caption);
 
+    /// <summary>Shows a box with the message and the icon's picture, under the default caption.</summary>
+    void ShowMessage(IWin32Window owner, string message, MessageIcon icon);
+
     void ShowMessage(IWin32Window owner, string caption, string format, params object[] args);
 
     void ShowMessageFormatted(IWin32Window owner, string format, params object[] args);

@@ -24,6 +24,12 @@ namespace Devart.Shell
       return ShowCustomMessage(owner, message, caption, helpKeyword, buttonTexts, defaultButton, cancelButton, ToMessageBoxIcon(icon), checkBoxText, ref checkBoxChecked);
     }
 
+    public void ShowMessage(IWin32Window owner, string message, MessageIcon icon)
+    {
+      if (ServiceManager.Shell.IdeType != IdeType.VSEmbedded)
+        ShowMessageBox(owner, message, defaultCaption, MessageBoxButtons.OK, ToMessageBoxIcon(icon));
+    }
+
     /// <summary>The standard picture of the icon; a success is shown as information, a question without icon as none.</summary>
     private static MessageBoxIcon ToMessageBoxIcon(MessageIcon icon)
     {

@@ -91,6 +91,12 @@ namespace Devart.SytaTor
       return new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     }
 
+    /// <summary>The options of a command and their descriptions in a given form; by default the same in each form.</summary>
+    public virtual IDictionary<string, string> GetOptionsDescription(string argument, CommandLineOutputFormatType formatType)
+    {
+      return GetOptionsDescription(argument);
+    }
+
     protected abstract bool DoWorkInternal(ICommandLine commandLine);
 
     /// <summary>Takes one option of the command line; an option no provider knows is a usage error.</summary>

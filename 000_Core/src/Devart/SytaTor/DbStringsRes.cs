@@ -384,5 +384,15 @@ namespace Devart.SytaTor
     {
       get { return "WaitConnectionOpen"; }
     }
+
+    public static string BatchFileFilter
+    {
+      get { return "BatchFileFilter|*.bat"; }
+    }
+
+    public static string XmlFileFilter
+    {
+      get { return "XmlFileFilter|*.xml"; }
+    }
   }
 }

@@ -5,6 +5,7 @@ namespace Devart.SytaTor
   /// </summary>
   public enum DestinationProperty
   {
+    AllowCreation,
     AllowEditConnections,
     AllowSQLConnections,
     Connection,
@@ -14,16 +15,26 @@ namespace Devart.SytaTor
     Database,
     DatabaseComboboxEnabled,
     DatabaseComboboxVisible,
-    DatabaseName,
     DatabaseMetadataProvider,
+    DatabaseName,
+    DatabaseSchemaName,
+    DbObjectNameToCreate,
+    DestinationConnection,
+    DestinationConnectionName,
     Enabled,
+    ForceLoadObjects,
     Height,
     IsMetadataActual,
+    ListContentType,
     Object,
     ObjectName,
+    OnDoubleClick,
     Provider,
     ProviderType,
     Schema,
-    SchemaName
+    SchemaName,
+    SourceConnection,
+    SourceConnectionName,
+    TableName
   }
 }

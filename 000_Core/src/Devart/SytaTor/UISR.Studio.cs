@@ -40,5 +40,50 @@ namespace Devart.SytaTor
     {
       get { return "TableDestinationControl_Views"; }
     }
+
+    internal static string AllDatabasesChecked
+    {
+      get { return "AllDatabasesChecked"; }
+    }
+
+    internal static string CmdEditorBuilder_EnableEchoOff
+    {
+      get { return "CmdEditorBuilder_EnableEchoOff"; }
+    }
+
+    internal static string CmdEditorBuilder_Pause
+    {
+      get { return "CmdEditorBuilder_Pause"; }
+    }
+
+    internal static string CmdEditorBuilder_PowerShell
+    {
+      get { return "CmdEditorBuilder_PowerShell"; }
+    }
+
+    internal static string CmdEditorBuilder_PreviewTextBlockName
+    {
+      get { return "CmdEditorBuilder_PreviewTextBlockName"; }
+    }
+
+    internal static string CmdSettingsEditorForm_CommandLineIsValid
+    {
+      get { return "CmdSettingsEditorForm_CommandLineIsValid"; }
+    }
+
+    internal static string CmdSettingsEditorForm_CommandLineNotFound
+    {
+      get { return "CmdSettingsEditorForm_CommandLineNotFound"; }
+    }
+
+    internal static string CmdSettingsEditorForm_CommandLineSaveIsNotValid
+    {
+      get { return "CmdSettingsEditorForm_CommandLineSaveIsNotValid"; }
+    }
+
+    internal static string SelectDatabases
+    {
+      get { return "SelectDatabases"; }
+    }
   }
 }

@@ -22,6 +22,8 @@ namespace DevExpress.XtraEditors.Popup
 
   public class PopupListBoxForm : PopupBaseForm
   {
+    private readonly PopupListBox listBox = new PopupListBox();
+
     public PopupListBoxForm(ComboBoxEdit ownerEdit) : base(ownerEdit)
     {
     }
@@ -29,6 +31,53 @@ namespace DevExpress.XtraEditors.Popup
     public new ComboBoxEdit OwnerEdit
     {
       get { return (ComboBoxEdit)base.OwnerEdit; }
+    }
+
+    /// <summary>The list the form shows (its items are drawn through its DrawItem event).</summary>
+    public PopupListBox ListBox
+    {
+      get { return listBox; }
+    }
+
+    public DevExpress.XtraEditors.Repository.RepositoryItemComboBox Properties
+    {
+      get { return OwnerEdit.Properties; }
+    }
+
+    /// <summary>The index of the item chosen in the list (the owner editor's).</summary>
+    public int SelectedItemIndex
+    {
+      get { return OwnerEdit.SelectedIndex; }
+      set { OwnerEdit.SelectedIndex = value; }
+    }
+
+    /// <summary>A key pressed while the list is open: Up, Down, Home and Page Up move the choice, unless handled.</summary>
+    public virtual void ProcessKeyDown(KeyEventArgs e)
+    {
+      if (e.Handled)
+        return;
+      int index = SelectedItemIndex;
+      if (e.KeyCode == Keys.Up)
+        index--;
+      else if (e.KeyCode == Keys.Down)
+        index++;
+      else if (e.KeyCode == Keys.Home || e.KeyCode == Keys.Prior)
+        index = 0;
+      else
+        return;
+      if (index >= 0 && index < Properties.Items.Count)
+        SelectedItemIndex = index;
+      e.Handled = true;
+    }
+  }
+
+  /// <summary>The list box of a popup list form.</summary>
+  public class PopupListBox : ListBoxControl
+  {
+    /// <summary>The item at the index, or null where there is none.</summary>
+    public object GetItem(int index)
+    {
+      return index >= 0 && index < Items.Count ? Items[index] : null;
     }
   }
 

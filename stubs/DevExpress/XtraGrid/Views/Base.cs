@@ -637,6 +637,8 @@ namespace DevExpress.XtraGrid.Views.Base
       {
         foreach (GridColumn column in VisibleColumns)
         {
+          if (!column.OptionsFilter.AllowFilter)
+            continue;
           string text = GetDisplayText(GetFieldValue(row, column.FieldName), column);
           if (text.IndexOf(findFilterText, StringComparison.CurrentCultureIgnoreCase) >= 0)
             return true;
@@ -706,6 +708,14 @@ namespace DevExpress.XtraGrid.Views.Base
     public object GetFocusedRow()
     {
       return GetRow(focusedRowHandle);
+    }
+
+    /// <summary>The value of a column in the row at an index of the data source.</summary>
+    public object GetListSourceRowCellValue(int listSourceRowIndex, GridColumn column)
+    {
+      if (list == null || listSourceRowIndex < 0 || listSourceRowIndex >= list.Count || column == null)
+        return null;
+      return GetFieldValue(list[listSourceRowIndex], column.FieldName);
     }
 
     public object GetRowCellValue(int rowHandle, GridColumn column)

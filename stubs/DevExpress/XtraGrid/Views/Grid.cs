@@ -39,12 +39,35 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public delegate void RowCellStyleEventHandler(object sender, RowCellStyleEventArgs e);
 
+  /// <summary>Lets a handler change the look (font, colours) of a whole row before it is drawn.</summary>
+  public class RowStyleEventArgs : EventArgs
+  {
+    public RowStyleEventArgs(int rowHandle, AppearanceObject appearance)
+    {
+      RowHandle = rowHandle;
+      Appearance = appearance;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public AppearanceObject Appearance { get; private set; }
+  }
+
+  public delegate void RowStyleEventHandler(object sender, RowStyleEventArgs e);
+
   public enum DrawFocusRectStyle
   {
     None,
     CellFocus,
     RowFocus,
     RowFullFocus
+  }
+
+  public enum GridMultiSelectMode
+  {
+    RowSelect,
+    CellSelect,
+    CheckBoxRowSelect
   }
 
   public enum GroupFooterShowMode
@@ -115,6 +138,12 @@ namespace DevExpress.XtraGrid.Views.Grid
     /// <summary>Tab on the last cell moves the focus to the next control.</summary>
     public bool FocusLeaveOnTab { get; set; }
 
+    /// <summary>Whether the focused row stays focused when the data are read anew.</summary>
+    public bool KeepFocusedRowOnUpdate { get; set; } = true;
+
+    /// <summary>Whether rows copied to the clipboard come with the column captions.</summary>
+    public bool CopyToClipboardWithColumnHeaders { get; set; } = true;
+
     public DefaultBoolean AllowAddRows { get; set; } = DefaultBoolean.Default;
 
     public DefaultBoolean AllowDeleteRows { get; set; } = DefaultBoolean.Default;
@@ -169,6 +198,9 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool EnableAppearanceHideSelection { get; set; } = true;
 
     public bool MultiSelect { get; set; }
+
+    /// <summary>What a multiple selection selects (the stand-in selects rows).</summary>
+    public GridMultiSelectMode MultiSelectMode { get; set; }
 
     /// <summary>Whether the focused cell is drawn in the selection colours reversed.</summary>
     public bool InvertSelection { get; set; }
@@ -291,6 +323,8 @@ namespace DevExpress.XtraGrid.Views.Grid
     public event RowCellCustomDrawEventHandler CustomDrawCell;
 
     public event RowCellStyleEventHandler RowCellStyle;
+
+    public event RowStyleEventHandler RowStyle;
 
     /// <summary>Asks for the editor of a cell; the repository item that the handler sets is used.</summary>
     public event CustomRowCellEditEventHandler CustomRowCellEdit;
@@ -450,6 +484,12 @@ namespace DevExpress.XtraGrid.Views.Grid
         return;
       List<GridColumn> visibleColumns = VisibleColumns;
       System.Text.StringBuilder text = new System.Text.StringBuilder();
+      if (optionsBehavior.CopyToClipboardWithColumnHeaders)
+      {
+        for (int i = 0; i < visibleColumns.Count; i++)
+          text.Append(i > 0 ? "\t" : string.Empty).Append(visibleColumns[i].GetCaption());
+        text.AppendLine();
+      }
       foreach (int row in rows)
       {
         for (int i = 0; i < visibleColumns.Count; i++)
@@ -752,6 +792,15 @@ namespace DevExpress.XtraGrid.Views.Grid
         bool selected = IsRowSelected(handle) || focused;
         Color rowBack = selected ? (hideSelection ? SystemColors.ControlLight : SystemColors.Highlight) : back;
         Color rowFore = selected && !hideSelection ? SystemColors.HighlightText : SystemColors.WindowText;
+        if (RowStyle != null)
+        {
+          AppearanceObject rowAppearance = new AppearanceObject();
+          RowStyle(this, new RowStyleEventArgs(handle, rowAppearance));
+          if (!rowAppearance.ForeColor.IsEmpty && !selected)
+            rowFore = rowAppearance.ForeColor;
+          if (!rowAppearance.BackColor.IsEmpty && !selected)
+            g.FillRectangle(cache.GetSolidBrush(rowAppearance.BackColor), rowBounds);
+        }
         if (selected)
           g.FillRectangle(cache.GetSolidBrush(rowBack), rowBounds);
         foreach (GridColumn column in visibleColumns)

@@ -14,6 +14,9 @@ namespace Devart.SytaTor.Data
     /// <summary>True once the command was prepared on the server.</summary>
     bool IsPrepared { get; }
 
+    /// <summary>True while the command runs on the server.</summary>
+    bool IsExecuting { get; }
+
     void CreateParameters();
 
     IDataReader ExecutePageReader(CommandBehavior behavior, int startRecord, int maxRecords);

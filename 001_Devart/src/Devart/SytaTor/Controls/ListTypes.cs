@@ -17,18 +17,18 @@ namespace Devart.SytaTor.Controls
         /// <summary>
         /// Tables
         /// </summary>
-        Tables = 0x0001,
+        Table = 0x0001,
         /// <summary>
         /// Views
         /// </summary>
-        Views = 0x0002,
+        View = 0x0002,
         /// <summary>
         /// Procedures
         /// </summary>
-        Procedures = 0x0004,
+        Procedure = 0x0004,
         /// <summary>
         /// Functions
         /// </summary>
-        Functions = 0x0008,
+        Function = 0x0008,
     };
 }

@@ -10,11 +10,9 @@ using Devart.Shell;
 using Devart.SytaTor.UI.CommadLineSettingsEditor.ViewModels;
 using Devart.SytaTor.UI.CommadLineSettingsEditor.TemplateSelectors;
 using System.Windows.Media;
-using DevExpress.Xpf.Bars;
 using Devart.Shell.Common;
 using TemplateSelectorBase = Devart.SytaTor.UI.CommadLineSettingsEditor.TemplateSelectors.CmdAttributeValueTemplateSelector;
 using CmdAttributeTemplateSelector = Devart.SytaTor.UI.CommadLineSettingsEditor.TemplateSelectors.CmdAttributeTemplateSelector;
-using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Utils;
 
 namespace Devart.SytaTor.UI.CommadLineSettingsEditor.View
@@ -165,11 +163,11 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor.View
 		}
 		public void BindindTemplateWithAttributeValueViewModel(Type type, string templateKey)
 		{
-			this.AttributeValueTemplateSelector.AddSelectorType(type, (DataTemplate)this.Resources[templateKey]);
+			this.AttributeValueTemplateSelector.AddConverter(type, (DataTemplate)this.Resources[templateKey]);
 		}
 		public void BindindTemplateWithAttributeViewModel(Type type, string templateKey)
 		{
-			this.AttributeTemplateSelector.AddSelectorType(type, (DataTemplate)this.Resources[templateKey]);
+			this.AttributeTemplateSelector.AddTamplate(type, (DataTemplate)this.Resources[templateKey]);
 		}
 
 		/// <summary>

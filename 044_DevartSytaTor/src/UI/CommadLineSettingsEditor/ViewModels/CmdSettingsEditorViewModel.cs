@@ -98,7 +98,7 @@ namespace Devart.SytaTor.UI.CommadLineSettingsEditor.ViewModels
 			object resultObject = null;
 			result = CmdSettingsEditorUtils.GetSaveFileDialogValue(out resultObject, null, new object[] { DbStringsRes.XmlFileFilter });
 			if (result == true)
-			{ model.SaveConnectionParameters((string)resultObject); }
+			{ model.SaveCommandLineParametersToTextFile((string)resultObject); }
 			return result;
 		}
 
