@@ -35,6 +35,7 @@ namespace Devart.SytaTor.DocumentOutline
     private TreeListFilterControl filterControl;
     private PanelControl pnOutlineHost;
     private TreeOutlineControl defaultOutlineControl;
+    private readonly OutlineChangedEventHandler outlineChangedHandler;
     private Dictionary<IWindow, TreeOutlineControl> treeControls;
     private IToolWindow outlineWindow;
     private SortedList<string, bool> autoRefreshSettings;
@@ -45,6 +46,7 @@ namespace Devart.SytaTor.DocumentOutline
 	
     public OutlineWindowControl()
     {
+      this.outlineChangedHandler = (node, delayed) => this.CurrentOutline_OutlineChanged(node, EventArgs.Empty);
       this.InitializeComponent();
       this.InitializeStrings();
       this.outlineWindow = ServiceManager.Windows.FindToolWindow(ShellToolWindows.Outline);
@@ -169,10 +171,10 @@ namespace Devart.SytaTor.DocumentOutline
         if (this.currentDocumentOutline != value)
         {
           if (this.currentDocumentOutline != null)
-            this.currentDocumentOutline.OutlineChanged -= new System.EventHandler(this.CurrentOutline_OutlineChanged);
+            this.currentDocumentOutline.OutlineChanged -= this.outlineChangedHandler;
           this.currentDocumentOutline = value;
           if (this.currentDocumentOutline != null)
-            this.currentDocumentOutline.OutlineChanged += new System.EventHandler(this.CurrentOutline_OutlineChanged);
+            this.currentDocumentOutline.OutlineChanged += this.outlineChangedHandler;
           if (this.CurrentOutlineControl != null)
             this.CurrentOutlineControl.SetOutline(this.currentDocumentOutline);
         }

@@ -20,6 +20,9 @@ namespace DevExpress.XtraBars
 
     public bool DrawDragBorder { get; set; } = true;
 
+    /// <summary>Whether a border is drawn around the bar.</summary>
+    public bool DrawBorder { get; set; } = true;
+
     public bool DrawSizeGrip { get; set; }
 
     /// <summary>Whether the bar is left out of the customization form's list (it is still shown).</summary>

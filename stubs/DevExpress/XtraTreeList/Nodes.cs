@@ -213,6 +213,18 @@ namespace DevExpress.XtraTreeList.Nodes
       treeList.DeleteNode(node);
     }
 
+    public void RemoveAt(int index)
+    {
+      Remove(nodes[index]);
+    }
+
+    internal void MoveCore(TreeListNode node, int index)
+    {
+      if (!nodes.Remove(node))
+        return;
+      nodes.Insert(Math.Max(0, Math.Min(nodes.Count, index)), node);
+    }
+
     public void Clear()
     {
       foreach (TreeListNode node in nodes.ToArray())

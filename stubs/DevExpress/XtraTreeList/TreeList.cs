@@ -150,7 +150,7 @@ namespace DevExpress.XtraTreeList
     public bool EnableColumnMenu { get; set; } = true;
   }
 
-  public class TreeListOptionsView
+  public class TreeListOptionsView : DevExpress.Utils.Controls.BaseOptions
   {
     public bool ShowColumns { get; set; } = true;
 
@@ -195,6 +195,9 @@ namespace DevExpress.XtraTreeList
 
     /// <summary>Whether a click on a selected node keeps the other selected nodes selected.</summary>
     public bool KeepSelectedOnClick { get; set; } = true;
+
+    /// <summary>Whether a node is as tall as its cells' text needs (word-wrapped memo cells).</summary>
+    public bool AutoNodeHeight { get; set; }
   }
 
   public class TreeListOptionsSelection
@@ -237,8 +240,23 @@ namespace DevExpress.XtraTreeList
     public bool AllowFilterEditor { get; set; } = true;
   }
 
-  public class TreeListAppearanceCollection
+  public class TreeListAppearanceCollection : BaseAppearanceCollection
   {
+    public override void Assign(BaseAppearanceCollection source)
+    {
+      TreeListAppearanceCollection other = source as TreeListAppearanceCollection;
+      if (other == null)
+        return;
+      Row.Assign(other.Row);
+      FocusedRow.Assign(other.FocusedRow);
+      SelectedRow.Assign(other.SelectedRow);
+      HeaderPanel.Assign(other.HeaderPanel);
+      Empty.Assign(other.Empty);
+      TreeLine.Assign(other.TreeLine);
+      FocusedCell.Assign(other.FocusedCell);
+      HideSelectionRow.Assign(other.HideSelectionRow);
+    }
+
     public AppearanceObject Row { get; } = new AppearanceObject();
 
     public AppearanceObject FocusedRow { get; } = new AppearanceObject();
@@ -658,6 +676,27 @@ namespace DevExpress.XtraTreeList
       TreeListNode node = AppendNode(nodeData, parentNode);
       node.Tag = tag;
       return node;
+    }
+
+    /// <summary>The editors the columns use (ColumnEdit), kept with the tree list.</summary>
+    public DevExpress.XtraGrid.RepositoryItemCollection RepositoryItems { get; } = new DevExpress.XtraGrid.RepositoryItemCollection();
+
+    /// <summary>Raised before a node is made: a handler may make it itself.</summary>
+    public event CreateCustomNodeEventHandler CreateCustomNode;
+
+    protected virtual void RaiseCreateCustomNode(CreateCustomNodeEventArgs e)
+    {
+      if (CreateCustomNode != null)
+        CreateCustomNode(this, e);
+    }
+
+    /// <summary>Moves the node to the index among its siblings.</summary>
+    public void SetNodeIndex(TreeListNode node, int index)
+    {
+      if (node == null || node.Owner == null)
+        return;
+      node.Owner.MoveCore(node, index);
+      OnNodesChanged();
     }
 
     protected virtual TreeListNode CreateNode(int nodeId, TreeListNodes owner, object tag)

@@ -19,6 +19,12 @@ namespace Devart.SytaTor
     /// <summary>Moves the document to the node's part; false where the node has no place to go to.</summary>
     bool Navigate(IOutlineNode node);
 
+    /// <summary>Moves the document to the node's part; with activate the document also takes the focus.</summary>
+    bool Navigate(IOutlineNode node, bool activate);
+
+    /// <summary>The name of the kind of outline (the window keeps its auto refresh switch by it).</summary>
+    string Name { get; }
+
     /// <summary>Selects the node's part in the document without moving the focus to it.</summary>
     void Synchronize(IOutlineNode node);
 

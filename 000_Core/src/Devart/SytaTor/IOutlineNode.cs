@@ -18,5 +18,11 @@ namespace Devart.SytaTor
     IOutlineNode Parent { get; }
 
     IList<IOutlineNode> Nodes { get; }
+
+    /// <summary>Where the node's part stands in the document, or null where it has no place.</summary>
+    Devart.Shell.TextSpan TextSpan { get; }
+
+    /// <summary>Whether the outline window shows the node (or, not shown, its children in its place).</summary>
+    VisibilityState Visibility { get; }
   }
 }

@@ -13,6 +13,9 @@ namespace Devart.Shell.Debugger
     /// <summary>Raised when a debug session has started; the arguments carry its context.</summary>
     event EventHandler<DebugEventArgs> Started;
 
+    /// <summary>Raised after a debug session ended.</summary>
+    event EventHandler AfterTerminate;
+
     /// <summary>Whether a debug session runs.</summary>
     bool IsStarted();
 
