@@ -25,6 +25,9 @@ namespace DevExpress.XtraBars
 
     public event ItemClickEventHandler ItemClick;
 
+    /// <summary>The item's looks in its states.</summary>
+    public BarItemAppearances ItemAppearance { get; } = new BarItemAppearances();
+
     public event ItemClickEventHandler ItemPress;
 
     public BarItem()

@@ -396,11 +396,19 @@ namespace DevExpress.XtraBars
         if (item.ItemShortcut.IsExist && item.ItemShortcut.SecondKey == Keys.None && item.ItemShortcut.Key == key
           && item.Enabled && item.Visibility != BarItemVisibility.Never)
         {
+          ShortcutItemClickEventArgs e = new ShortcutItemClickEventArgs(item);
+          if (ShortcutItemClick != null)
+            ShortcutItemClick(this, e);
+          if (e.Cancel)
+            return false;
           item.PerformClick();
           return true;
         }
       return false;
     }
+
+    /// <summary>Raised before an item is clicked through its shortcut; a handler may cancel the click.</summary>
+    public event ShortcutItemClickEventHandler ShortcutItemClick;
 
     private void OnFormHandleCreated(object sender, EventArgs e)
     {

@@ -120,7 +120,7 @@ namespace DevExpress.XtraEditors
       int y;
       string align = ImageAlignToText.ToString();
       if (align.StartsWith("Right"))
-        x = Math.Min(client.Right - size.Width, client.Left + text.Width + 2);
+        x = Math.Min(client.Right - size.Width, client.Left + text.Width + IndentBetweenImageAndText);
       else if (align.StartsWith("Top") || align.StartsWith("Bottom"))
         x = align.EndsWith("Left") ? client.Left : align.EndsWith("Right") ? client.Right - size.Width : client.Left + (client.Width - size.Width) / 2;
       else
@@ -214,6 +214,9 @@ namespace DevExpress.XtraEditors
     public LineLocation LineLocation { get; set; }
 
     public ImageAlignToText ImageAlignToText { get; set; }
+
+    /// <summary>The space between the image and the text, in pixels.</summary>
+    public int IndentBetweenImageAndText { get; set; } = 2;
 
     public bool ShowLineShadow { get; set; }
 

@@ -213,6 +213,9 @@ namespace DevExpress.XtraGrid.Columns
 
     public DevExpress.Data.ColumnSortOrder SortOrder { get; set; }
 
+    /// <summary>Whether the column sorts and groups by its values or by their display texts.</summary>
+    public DevExpress.XtraGrid.ColumnSortMode SortMode { get; set; }
+
     public object Tag { get; set; }
 
     private void Changed()
@@ -308,6 +311,30 @@ namespace DevExpress.XtraGrid.Columns
         column.View = null;
       base.ClearItems();
       view.LayoutChanged();
+    }
+  }
+
+  /// <summary>A column's place in the sorting of a view.</summary>
+  public class GridColumnSortInfo
+  {
+    public GridColumnSortInfo(GridColumn column, DevExpress.Data.ColumnSortOrder sortOrder)
+    {
+      Column = column;
+      SortOrder = sortOrder;
+    }
+
+    public GridColumn Column { get; private set; }
+
+    public DevExpress.Data.ColumnSortOrder SortOrder { get; private set; }
+  }
+
+  /// <summary>The sorting of a view: adding a column's sort info sorts the view by it.</summary>
+  public class GridColumnSortInfoCollection : System.Collections.ObjectModel.Collection<GridColumnSortInfo>
+  {
+    protected override void InsertItem(int index, GridColumnSortInfo item)
+    {
+      base.InsertItem(index, item);
+      item.Column.SortOrder = item.SortOrder;
     }
   }
 }

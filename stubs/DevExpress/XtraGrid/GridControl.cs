@@ -47,10 +47,28 @@ namespace DevExpress.XtraGrid
     }
   }
 
+  /// <summary>Whether a column sorts and groups by its values or by their display texts.</summary>
+  public enum ColumnSortMode
+  {
+    Default,
+    Value,
+    DisplayText,
+    Custom
+  }
+
   public class GridControl : Control, ISupportInitialize, DevExpress.XtraPrinting.IPrintable
   {
     public const int InvalidRowHandle = int.MinValue;
     public const int NewItemRowHandle = int.MinValue + 1;
+
+    /// <summary>The controller of the grid's tooltips (null: the default one).</summary>
+    public DevExpress.Utils.ToolTipController ToolTipController { get; set; }
+
+    /// <summary>Whether the grid or one of its editors has the focus.</summary>
+    public bool IsFocused
+    {
+      get { return ContainsFocus; }
+    }
     public const int AutoFilterRowHandle = int.MinValue + 2;
 
     private readonly ViewRepositoryCollection viewCollection;

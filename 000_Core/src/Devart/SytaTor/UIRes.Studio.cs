@@ -240,5 +240,45 @@ namespace Devart.SytaTor
     {
       get { return "ProgressControl_btnOk_Text"; }
     }
+
+    internal static string NewProfileDialog_btCancel_Text
+    {
+      get { return "NewProfileDialog_btCancel_Text"; }
+    }
+
+    internal static string NewProfileDialog_btOk_Text
+    {
+      get { return "NewProfileDialog_btOk_Text"; }
+    }
+
+    internal static string NewProfileDialog_chbActivate_Properties_Caption
+    {
+      get { return "NewProfileDialog_chbActivate_Properties_Caption"; }
+    }
+
+    internal static string NewProfileDialog_lbCopySettings_Text
+    {
+      get { return "NewProfileDialog_lbCopySettings_Text"; }
+    }
+
+    internal static string NewProfileDialog_lbPath_Text
+    {
+      get { return "NewProfileDialog_lbPath_Text"; }
+    }
+
+    internal static string NewProfileDialog_lbProfileName_Text
+    {
+      get { return "NewProfileDialog_lbProfileName_Text"; }
+    }
+
+    internal static string NewProfileDialog_this_Text
+    {
+      get { return "NewProfileDialog_this_Text"; }
+    }
+
+    internal static string SaveProfileAsDialog_this_Text
+    {
+      get { return "SaveProfileAsDialog_this_Text"; }
+    }
   }
 }

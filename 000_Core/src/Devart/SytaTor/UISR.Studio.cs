@@ -85,5 +85,15 @@ namespace Devart.SytaTor
     {
       get { return "SelectDatabases"; }
     }
+
+    internal static string OptionsProfileNewDialog_ErrorMsg_FileExists
+    {
+      get { return "OptionsProfileNewDialog_ErrorMsg_FileExists"; }
+    }
+
+    internal static string OptionsProfileNewDialog_ErrorMsg_ProfileAlreadyExists
+    {
+      get { return "OptionsProfileNewDialog_ErrorMsg_ProfileAlreadyExists"; }
+    }
   }
 }

@@ -17,7 +17,6 @@ using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using Devart.SytaTor.UI.OptionsProfileDialog.ViewModel;
-using Devart.SytaTor.UI.OptionsProfileDialog.ViewModel.Services;
 using Devart.SytaTor.Utils.Profiles;
 using Devart.Shell;
 using Devart.Shell.Controls;

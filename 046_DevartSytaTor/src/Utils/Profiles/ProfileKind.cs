@@ -7,5 +7,9 @@ namespace Devart.SytaTor.Utils.Profiles
     {
         User,
         BuiltIn,
+        UserDefined = User,
+        UserProfile = User,
+        Devart = BuiltIn,
+        DefaultProfile = BuiltIn,
     }
 }

@@ -13,6 +13,15 @@ namespace DevExpress.XtraEditors.Controls
 
     internal event EventHandler Changed;
 
+    /// <summary>Raised when the button of the editor is clicked (after the editor's ButtonClick).</summary>
+    public event EventHandler Click;
+
+    internal void RaiseClick()
+    {
+      if (Click != null)
+        Click(this, EventArgs.Empty);
+    }
+
     public EditorButton() : this(ButtonPredefines.Ellipsis)
     {
     }

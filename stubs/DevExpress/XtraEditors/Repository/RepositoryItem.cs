@@ -444,6 +444,8 @@ namespace DevExpress.XtraEditors.Repository
     {
       if (ButtonClick != null)
         ButtonClick((object)OwnerEdit ?? this, e);
+      if (e.Button != null)
+        e.Button.RaiseClick();
     }
 
     protected internal virtual void RaiseButtonPressed(ButtonPressedEventArgs e)

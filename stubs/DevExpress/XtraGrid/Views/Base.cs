@@ -47,6 +47,49 @@ namespace DevExpress.XtraGrid.Views.Base
 
   public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
 
+  public class FocusedRowObjectChangedEventArgs : EventArgs
+  {
+    public FocusedRowObjectChangedEventArgs(int rowHandle, object row)
+    {
+      RowHandle = rowHandle;
+      Row = row;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public object Row { get; private set; }
+  }
+
+  public delegate void FocusedRowObjectChangedEventHandler(object sender, FocusedRowObjectChangedEventArgs e);
+
+  /// <summary>What a grid cell's tooltip is about: the row, the column and the cell's value.</summary>
+  public class CellToolTipInfo
+  {
+    public CellToolTipInfo(int rowHandle, GridColumn column, object value)
+    {
+      RowHandle = rowHandle;
+      Column = column;
+      Value = value;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public GridColumn Column { get; private set; }
+
+    public object Value { get; private set; }
+
+    public override bool Equals(object obj)
+    {
+      CellToolTipInfo other = obj as CellToolTipInfo;
+      return other != null && other.RowHandle == RowHandle && other.Column == Column;
+    }
+
+    public override int GetHashCode()
+    {
+      return RowHandle;
+    }
+  }
+
   public class FocusedColumnChangedEventArgs : EventArgs
   {
     public FocusedColumnChangedEventArgs(GridColumn prevFocusedColumn, GridColumn focusedColumn)
@@ -143,6 +186,57 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public bool Handled { get; set; }
   }
+
+  /// <summary>Lets a handler draw a row object that is no data row (a group row) itself; Info describes it.</summary>
+  public class RowObjectCustomDrawEventArgs : CustomDrawEventArgs
+  {
+    public RowObjectCustomDrawEventArgs(GraphicsCache cache, Rectangle bounds, AppearanceObject appearance, int rowHandle, object info)
+      : base(cache, bounds, appearance)
+    {
+      RowHandle = rowHandle;
+      Info = info;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public object Info { get; private set; }
+  }
+
+  public delegate void RowObjectCustomDrawEventHandler(object sender, RowObjectCustomDrawEventArgs e);
+
+  /// <summary>Lets a handler decide whether a row of the data source is shown (Visible, with Handled set).</summary>
+  public class RowFilterEventArgs : EventArgs
+  {
+    public RowFilterEventArgs(int listSourceRow)
+    {
+      ListSourceRow = listSourceRow;
+      Visible = true;
+    }
+
+    public int ListSourceRow { get; private set; }
+
+    public bool Visible { get; set; }
+
+    public bool Handled { get; set; }
+  }
+
+  public delegate void RowFilterEventHandler(object sender, RowFilterEventArgs e);
+
+  /// <summary>Lets a handler refuse an action on a row (a group row's collapse).</summary>
+  public class RowAllowEventArgs : EventArgs
+  {
+    public RowAllowEventArgs(int rowHandle)
+    {
+      RowHandle = rowHandle;
+      Allow = true;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public bool Allow { get; set; }
+  }
+
+  public delegate void RowAllowEventHandler(object sender, RowAllowEventArgs e);
 
   public class RowCellCustomDrawEventArgs : CustomDrawEventArgs
   {
@@ -401,6 +495,15 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public event CellValueChangedEventHandler CellValueChanged;
 
+    /// <summary>Raised for each row of the data source as the rows are filtered.</summary>
+    public event RowFilterEventHandler CustomRowFilter;
+
+    /// <summary>Raised before a group row is drawn (the stand-in shows no group rows).</summary>
+    public event RowObjectCustomDrawEventHandler CustomDrawGroupRow;
+
+    /// <summary>Raised before a group row collapses (the stand-in shows no group rows).</summary>
+    public event RowAllowEventHandler GroupRowCollapsing;
+
     public event EventHandler ColumnFilterChanged;
 
     public event DevExpress.Data.SelectionChangedEventHandler SelectionChanged;
@@ -510,6 +613,20 @@ namespace DevExpress.XtraGrid.Views.Base
     {
       if (FocusedRowChanged != null)
         FocusedRowChanged(this, new FocusedRowChangedEventArgs(previous, current));
+      if (FocusedRowObjectChanged != null)
+        FocusedRowObjectChanged(this, new FocusedRowObjectChangedEventArgs(current, GetRow(current)));
+    }
+
+    /// <summary>Raised after the focused row changed, with the row's object.</summary>
+    public event FocusedRowObjectChangedEventHandler FocusedRowObjectChanged;
+
+    /// <summary>The handle of the row whose object is row (by equality), or GridControl.InvalidRowHandle.</summary>
+    public int FindRow(object row)
+    {
+      for (int handle = 0; handle < RowCount; handle++)
+        if (Equals(GetRow(handle), row))
+          return handle;
+      return GridControl.InvalidRowHandle;
     }
 
     /// <summary>Makes a column for each field of the data source that has none yet.</summary>
@@ -633,6 +750,13 @@ namespace DevExpress.XtraGrid.Views.Base
         return false;
       if (!ReferenceEquals(activeFilter, null) && !activeFilter.Fit(name => GetFieldValue(row, name)))
         return false;
+      if (CustomRowFilter != null)
+      {
+        RowFilterEventArgs e = new RowFilterEventArgs(listIndex);
+        CustomRowFilter(this, e);
+        if (e.Handled)
+          return e.Visible;
+      }
       if (findFilterText.Length > 0)
       {
         foreach (GridColumn column in VisibleColumns)

@@ -55,6 +55,21 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public delegate void RowStyleEventHandler(object sender, RowStyleEventArgs e);
 
+  /// <summary>A row was clicked (Clicks: 2 for a double click).</summary>
+  public class RowClickEventArgs : MouseEventArgs
+  {
+    public RowClickEventArgs(MouseEventArgs e, int rowHandle) : base(e.Button, e.Clicks, e.X, e.Y, e.Delta)
+    {
+      RowHandle = rowHandle;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public bool Handled { get; set; }
+  }
+
+  public delegate void RowClickEventHandler(object sender, RowClickEventArgs e);
+
   public enum DrawFocusRectStyle
   {
     None,
@@ -262,8 +277,20 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public delegate void CustomRowCellEditEventHandler(object sender, CustomRowCellEditEventArgs e);
 
+  public class GridOptionsFilter
+  {
+    public bool AllowColumnMRUFilterList { get; set; } = true;
+
+    public bool AllowFilterEditor { get; set; } = true;
+
+    public bool AllowMRUFilterList { get; set; } = true;
+  }
+
   public class GridOptionsNavigation
   {
+    /// <summary>Whether Page Up and Page Down move by a page the way office programs do.</summary>
+    public bool UseOfficePageNavigation { get; set; } = true;
+
     public bool AutoFocusNewRow { get; set; }
 
     public bool EnterMoveNextColumn { get; set; }
@@ -326,6 +353,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public event RowStyleEventHandler RowStyle;
 
+    public event RowClickEventHandler RowClick;
+
     /// <summary>Asks for the editor of a cell; the repository item that the handler sets is used.</summary>
     public event CustomRowCellEditEventHandler CustomRowCellEdit;
 
@@ -362,6 +391,19 @@ namespace DevExpress.XtraGrid.Views.Grid
     {
       get { return optionsCustomization; }
     }
+
+    public GridOptionsFilter OptionsFilter { get; } = new GridOptionsFilter();
+
+    /// <summary>The sorting of the view, column by column.</summary>
+    public GridColumnSortInfoCollection SortInfo
+    {
+      get { return sortInfo ?? (sortInfo = new GridColumnSortInfoCollection()); }
+    }
+
+    private GridColumnSortInfoCollection sortInfo;
+
+    /// <summary>Raised before a cell's editor opens; a handler may cancel it.</summary>
+    public event CancelEventHandler ShowingEditor;
 
     public GridOptionsMenu OptionsMenu
     {
@@ -619,6 +661,13 @@ namespace DevExpress.XtraGrid.Views.Grid
       CloseEditor();
       GridColumn column = FocusedColumn;
       int rowHandle = FocusedRowHandle;
+      if (ShowingEditor != null)
+      {
+        CancelEventArgs showing = new CancelEventArgs();
+        ShowingEditor(this, showing);
+        if (showing.Cancel)
+          return;
+      }
       if (GridControl == null || column == null || !optionsBehavior.Editable || optionsBehavior.ReadOnly || !column.OptionsColumn.AllowEdit || column.OptionsColumn.ReadOnly)
         return;
       if (rowHandle == GridControl.NewItemRowHandle)
@@ -870,6 +919,13 @@ namespace DevExpress.XtraGrid.Views.Grid
       GridHitInfo hit = CalcHitInfo(e.Location);
       if (!hit.InRow)
         return;
+      if (RowClick != null)
+      {
+        RowClickEventArgs click = new RowClickEventArgs(e, hit.RowHandle);
+        RowClick(this, click);
+        if (click.Handled)
+          return;
+      }
       if (!CloseEditor())
         return;
       bool extend = optionsSelection.MultiSelect && (Control.ModifierKeys & Keys.Control) != 0;
@@ -953,6 +1009,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 {
+  /// <summary>What a group row shows: the text of its group value and the text drawn (by default the same).</summary>
+  public class GridGroupRowInfo
+  {
+    public string GroupValueText { get; set; }
+
+    public string GroupText { get; set; }
+  }
+
   public enum GridHitTest
   {
     None,

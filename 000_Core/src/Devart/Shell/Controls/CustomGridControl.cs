@@ -13,6 +13,9 @@ namespace Devart.Shell.Controls
     /// <summary>Whether a click on a cell opens its editor at once.</summary>
     public bool EditImmediatelly { get; set; }
 
+    /// <summary>Whether the disabled grid is painted greyed out (the designer's setting).</summary>
+    public bool UseDisabledStatePainter { get; set; } = true;
+
     /// <summary>The grid's shortcut menu, shown where the right mouse button is released (null: none).</summary>
     public DevExpress.XtraBars.PopupMenu PopupMenu { get; set; }
 

@@ -5,7 +5,7 @@ using Devart.SytaTor.Utils.Profiles;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.ServiceManager;
+using static Devart.Shell.ServiceManager;
 using Devart.Shell.Core.Utils;
 using Devart.Shell.Core.Runtime;
 

@@ -71,7 +71,7 @@ namespace Devart.SytaTor.UI.OptionsProfileDialog.ViewModel
         {
             // "Save as" works from the current editable copy, so unsaved edits go into the new
             // profile. Closing with OK there closes this dialog with OK as well.
-            using (var dlg = new SaveProfileAsDialog(new ViewModelInfo<SaveProfileAsViewModel>(_profilesModel, _profile.Editable), null))
+            using (var dlg = new SaveProfileAsDialog(new ViewModelInfo<SaveProfileAsViewModel>(_profilesModel, _profile.Editable)))
             {
                 if (dlg.ShowDialog(editProfileDialog) == DialogResult.OK)
                     editProfileDialog.DialogResult = DialogResult.OK;

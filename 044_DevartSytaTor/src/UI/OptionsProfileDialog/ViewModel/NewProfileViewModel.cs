@@ -9,7 +9,7 @@ using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Core.Utils;
 using Devart.Shell.Core.Runtime;
-using Devart.Shell.ServiceManager;
+using static Devart.Shell.ServiceManager;
 
 namespace Devart.SytaTor.UI.OptionsProfileDialog.ViewModel
 {

@@ -11,6 +11,7 @@ using Devart.SytaTor.UI.OptionsProfileDialog;
 using Devart.SytaTor.UI.OptionsProfileDialog.ViewModel;
 using Devart.Shell.Common;
 using Devart.Shell.Core.Runtime;
+using Devart.SytaTor.UI.Dialogs.Options.ProfileDialogs;
 
 namespace Devart.SytaTor.UI.OptionsProfileDialog.ViewModel
 {

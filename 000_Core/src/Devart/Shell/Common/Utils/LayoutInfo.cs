@@ -32,6 +32,9 @@ namespace Devart.Shell.Common.Utils
     SavePosition = Location,
     /// <summary>The size of the window is kept (second name of Size).</summary>
     SaveSize = Size,
+    /// <summary>The location of the window relative to its owner is kept (second name of Location, of an older version).</summary>
+    [Obsolete]
+    LocationInParent = Location,
 
     /// <summary>The dialog paints its own client area.</summary>
     CustomPaint = 0x100,

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Forms;
-using Devart.ComponentModel.MVVM;
+using Devart.Shell.Core.Mvvm;
 using Devart.SytaTor;
 using Devart.SytaTor.UI.OptionsProfileDialog.ViewModel;
 using Devart.Shell.Controls;
