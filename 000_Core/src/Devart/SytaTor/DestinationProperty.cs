@@ -5,18 +5,36 @@ namespace Devart.SytaTor
   /// </summary>
   public enum DestinationProperty
   {
+    AllowCreation,
+    AllowEditConnections,
+    AllowSQLConnections,
     Connection,
     ConnectionEnabled,
     ConnectionId,
     ContentBottom,
     Database,
+    DatabaseComboboxEnabled,
+    DatabaseComboboxVisible,
     DatabaseMetadataProvider,
+    DatabaseName,
+    DatabaseSchemaName,
+    DbObjectNameToCreate,
+    DestinationConnection,
+    DestinationConnectionName,
     Enabled,
+    ForceLoadObjects,
+    Height,
     IsMetadataActual,
+    ListContentType,
     Object,
     ObjectName,
+    OnDoubleClick,
+    Provider,
     ProviderType,
     Schema,
-    SchemaName
+    SchemaName,
+    SourceConnection,
+    SourceConnectionName,
+    TableName
   }
 }

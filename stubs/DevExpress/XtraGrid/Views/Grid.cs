@@ -39,12 +39,50 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public delegate void RowCellStyleEventHandler(object sender, RowCellStyleEventArgs e);
 
+  /// <summary>Lets a handler change the look (font, colours) of a whole row before it is drawn.</summary>
+  public class RowStyleEventArgs : EventArgs
+  {
+    public RowStyleEventArgs(int rowHandle, AppearanceObject appearance)
+    {
+      RowHandle = rowHandle;
+      Appearance = appearance;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public AppearanceObject Appearance { get; private set; }
+  }
+
+  public delegate void RowStyleEventHandler(object sender, RowStyleEventArgs e);
+
+  /// <summary>A row was clicked (Clicks: 2 for a double click).</summary>
+  public class RowClickEventArgs : MouseEventArgs
+  {
+    public RowClickEventArgs(MouseEventArgs e, int rowHandle) : base(e.Button, e.Clicks, e.X, e.Y, e.Delta)
+    {
+      RowHandle = rowHandle;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public bool Handled { get; set; }
+  }
+
+  public delegate void RowClickEventHandler(object sender, RowClickEventArgs e);
+
   public enum DrawFocusRectStyle
   {
     None,
     CellFocus,
     RowFocus,
     RowFullFocus
+  }
+
+  public enum GridMultiSelectMode
+  {
+    RowSelect,
+    CellSelect,
+    CheckBoxRowSelect
   }
 
   public enum GroupFooterShowMode
@@ -115,6 +153,12 @@ namespace DevExpress.XtraGrid.Views.Grid
     /// <summary>Tab on the last cell moves the focus to the next control.</summary>
     public bool FocusLeaveOnTab { get; set; }
 
+    /// <summary>Whether the focused row stays focused when the data are read anew.</summary>
+    public bool KeepFocusedRowOnUpdate { get; set; } = true;
+
+    /// <summary>Whether rows copied to the clipboard come with the column captions.</summary>
+    public bool CopyToClipboardWithColumnHeaders { get; set; } = true;
+
     public DefaultBoolean AllowAddRows { get; set; } = DefaultBoolean.Default;
 
     public DefaultBoolean AllowDeleteRows { get; set; } = DefaultBoolean.Default;
@@ -169,6 +213,9 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool EnableAppearanceHideSelection { get; set; } = true;
 
     public bool MultiSelect { get; set; }
+
+    /// <summary>What a multiple selection selects (the stand-in selects rows).</summary>
+    public GridMultiSelectMode MultiSelectMode { get; set; }
 
     /// <summary>Whether the focused cell is drawn in the selection colours reversed.</summary>
     public bool InvertSelection { get; set; }
@@ -230,8 +277,20 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public delegate void CustomRowCellEditEventHandler(object sender, CustomRowCellEditEventArgs e);
 
+  public class GridOptionsFilter
+  {
+    public bool AllowColumnMRUFilterList { get; set; } = true;
+
+    public bool AllowFilterEditor { get; set; } = true;
+
+    public bool AllowMRUFilterList { get; set; } = true;
+  }
+
   public class GridOptionsNavigation
   {
+    /// <summary>Whether Page Up and Page Down move by a page the way office programs do.</summary>
+    public bool UseOfficePageNavigation { get; set; } = true;
+
     public bool AutoFocusNewRow { get; set; }
 
     public bool EnterMoveNextColumn { get; set; }
@@ -292,6 +351,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public event RowCellStyleEventHandler RowCellStyle;
 
+    public event RowStyleEventHandler RowStyle;
+
+    public event RowClickEventHandler RowClick;
+
     /// <summary>Asks for the editor of a cell; the repository item that the handler sets is used.</summary>
     public event CustomRowCellEditEventHandler CustomRowCellEdit;
 
@@ -328,6 +391,19 @@ namespace DevExpress.XtraGrid.Views.Grid
     {
       get { return optionsCustomization; }
     }
+
+    public GridOptionsFilter OptionsFilter { get; } = new GridOptionsFilter();
+
+    /// <summary>The sorting of the view, column by column.</summary>
+    public GridColumnSortInfoCollection SortInfo
+    {
+      get { return sortInfo ?? (sortInfo = new GridColumnSortInfoCollection()); }
+    }
+
+    private GridColumnSortInfoCollection sortInfo;
+
+    /// <summary>Raised before a cell's editor opens; a handler may cancel it.</summary>
+    public event CancelEventHandler ShowingEditor;
 
     public GridOptionsMenu OptionsMenu
     {
@@ -450,6 +526,12 @@ namespace DevExpress.XtraGrid.Views.Grid
         return;
       List<GridColumn> visibleColumns = VisibleColumns;
       System.Text.StringBuilder text = new System.Text.StringBuilder();
+      if (optionsBehavior.CopyToClipboardWithColumnHeaders)
+      {
+        for (int i = 0; i < visibleColumns.Count; i++)
+          text.Append(i > 0 ? "\t" : string.Empty).Append(visibleColumns[i].GetCaption());
+        text.AppendLine();
+      }
       foreach (int row in rows)
       {
         for (int i = 0; i < visibleColumns.Count; i++)
@@ -579,6 +661,13 @@ namespace DevExpress.XtraGrid.Views.Grid
       CloseEditor();
       GridColumn column = FocusedColumn;
       int rowHandle = FocusedRowHandle;
+      if (ShowingEditor != null)
+      {
+        CancelEventArgs showing = new CancelEventArgs();
+        ShowingEditor(this, showing);
+        if (showing.Cancel)
+          return;
+      }
       if (GridControl == null || column == null || !optionsBehavior.Editable || optionsBehavior.ReadOnly || !column.OptionsColumn.AllowEdit || column.OptionsColumn.ReadOnly)
         return;
       if (rowHandle == GridControl.NewItemRowHandle)
@@ -752,6 +841,15 @@ namespace DevExpress.XtraGrid.Views.Grid
         bool selected = IsRowSelected(handle) || focused;
         Color rowBack = selected ? (hideSelection ? SystemColors.ControlLight : SystemColors.Highlight) : back;
         Color rowFore = selected && !hideSelection ? SystemColors.HighlightText : SystemColors.WindowText;
+        if (RowStyle != null)
+        {
+          AppearanceObject rowAppearance = new AppearanceObject();
+          RowStyle(this, new RowStyleEventArgs(handle, rowAppearance));
+          if (!rowAppearance.ForeColor.IsEmpty && !selected)
+            rowFore = rowAppearance.ForeColor;
+          if (!rowAppearance.BackColor.IsEmpty && !selected)
+            g.FillRectangle(cache.GetSolidBrush(rowAppearance.BackColor), rowBounds);
+        }
         if (selected)
           g.FillRectangle(cache.GetSolidBrush(rowBack), rowBounds);
         foreach (GridColumn column in visibleColumns)
@@ -821,6 +919,13 @@ namespace DevExpress.XtraGrid.Views.Grid
       GridHitInfo hit = CalcHitInfo(e.Location);
       if (!hit.InRow)
         return;
+      if (RowClick != null)
+      {
+        RowClickEventArgs click = new RowClickEventArgs(e, hit.RowHandle);
+        RowClick(this, click);
+        if (click.Handled)
+          return;
+      }
       if (!CloseEditor())
         return;
       bool extend = optionsSelection.MultiSelect && (Control.ModifierKeys & Keys.Control) != 0;
@@ -904,6 +1009,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 {
+  /// <summary>What a group row shows: the text of its group value and the text drawn (by default the same).</summary>
+  public class GridGroupRowInfo
+  {
+    public string GroupValueText { get; set; }
+
+    public string GroupText { get; set; }
+  }
+
   public enum GridHitTest
   {
     None,
