@@ -13,7 +13,7 @@ namespace Devart.Data.MySql
 	/// <include file='Doc/Common.xml' path='MyDocs/MyMembers[@name="MySqlCommandBuilder"]/Diagram/*'/>
 	[System.ComponentModel.Designer("Devart.Data.MySql.Design.MySqlCommandBuilderDesigner, Devart.Data.MySql.Design")]
 	[LocalizedDescription("DbCommandBuilder_Description")]
-	internal class MySqlCommandBuilder : StatementKind
+	internal class MySqlCommandBuilder : CommandBuilderBase
 	{
 		#region Fields
 
@@ -555,7 +555,7 @@ namespace Devart.Data.MySql
 			SetBaseOwner(value);
 		}
 
-		protected override char[] GetQuoteChars()
+		protected override char[] GetQuoteCharacters()
 		{
 			return new char[] { '`', '"' };
 		}

@@ -9,7 +9,7 @@ using Devart.Common;
 
 namespace Devart.Data.MySql
 {
-    [TypeConverter(typeof(az))]
+    [TypeConverter(typeof(MySqlDecimalConverter))]
     internal struct MySqlDecimal : IComparable, INullable, IFormattable, IXmlSerializable, IConvertible
     {
         private string stringValue;
