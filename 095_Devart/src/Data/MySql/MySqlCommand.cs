@@ -142,7 +142,7 @@ namespace Devart.Data.MySql
     public override void Prepare()
     {
       SqlStringHelper.CheckConnection(GetConnection());
-      if (!((MySqlConnectionSettings)connection.GetSettings()).GetIgnorePrepare())
+      if (!((MySqlOptions)connection.GetSettings()).GetIgnorePrepare())
         base.Prepare();
     }
 
@@ -1153,7 +1153,7 @@ namespace Devart.Data.MySql
         connection = value;
         if (connection != null)
         {
-          MySqlConnectionSettings csb = connection.GetSettings() as MySqlConnectionSettings;
+          MySqlOptions csb = connection.GetSettings() as MySqlOptions;
           if (csb != null)
           {
             // Connection defaults apply only to values the user has not set. The flag is cleared

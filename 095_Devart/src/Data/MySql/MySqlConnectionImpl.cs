@@ -15,7 +15,7 @@ namespace Devart.Data.MySql
         string xaTransactionId;
         bool xaStarted;
 
-        public MySqlConnectionImpl(MySqlConnectionOptions options, MySqlConnection connection)
+        public MySqlConnectionImpl(MySqlOptions options, MySqlConnection connection)
         {
             connectionOptions = options;
 
@@ -177,7 +177,7 @@ namespace Devart.Data.MySql
 
         protected override void ApplyConnectionSettings(DbConnectionOptions value)
         {
-            MySqlConnectionOptions options = (MySqlConnectionOptions)value;
+            MySqlOptions options = (MySqlOptions)value;
             // The database name is compared case-insensitively using the current culture. Any
             // difference forces a reset before reuse.
             if (String.Compare(options.GetDatabase(), SelectedDatabase, StringComparison.CurrentCultureIgnoreCase) != 0)
@@ -246,9 +246,9 @@ namespace Devart.Data.MySql
             return null;
         }
 
-        protected MySqlConnectionOptions ConnectionOptions
+        protected MySqlOptions ConnectionOptions
         {
-            get { return (MySqlConnectionOptions)GetConnectionOptions(); }
+            get { return (MySqlOptions)GetConnectionOptions(); }
         }
 
         /// <summary>
