@@ -1,0 +1,28 @@
+namespace Devart.Data.MySql
+{
+  /// <summary>
+  /// The value that a batch's USE or SET NAMES statement switches to (the database or the
+  /// charset name, unquoted), and which of the two it is; a result set keeps it as its owner.
+  /// </summary>
+  internal class ResultOwner
+  {
+    private readonly string value;
+    private readonly b1 kind;
+
+    public ResultOwner(string value, b1 kind)
+    {
+      this.value = value;
+      this.kind = kind;
+    }
+
+    public string GetValue()
+    {
+      return value;
+    }
+
+    public b1 GetKind()
+    {
+      return kind;
+    }
+  }
+}
