@@ -42,7 +42,7 @@ namespace Devart.Data.MySql
 		/// <include file='Doc/Common.xml' path='MyDocs/MyMembers[@name="MySqlCommandBuilder.ApplyParameterInfo"]/Overload[@name="ApplyParameterInfo(DbParameter,DataRow,StatementType,Boolean)"]/*'/>
 		protected override void ApplyParameterInfo(DbParameter parameter, DataRow datarow, StatementType statementType, bool whereClause)
 		{
-			MySqlParameter param = (MySqlParameter)parameter;
+			CommandParameter param = (CommandParameter)parameter;
 			object type = datarow["ProviderType"];
 			if (type is int)
 			{
