@@ -18,7 +18,7 @@ namespace Devart.Data.MySql
   TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design"),
   DesignerSerializer("Devart.Data.MySql.Design.MySqlConnectionSerializer, Devart.Data.MySql.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design"),
   Designer("Devart.Data.MySql.Design.MySqlConnectionDesigner, Devart.Data.MySql.Design"),
-  ResDescription("MySqlConnection_Description")
+  ResourceDescription("MySqlConnection_Description")
   ]
   internal class MySqlConnection : LoaderHost, IDbConnection, IDisposable, ICloneable
   {
@@ -945,7 +945,7 @@ namespace Devart.Data.MySql
       }
     }
 
-    [ResDescription("DbConnection_InfoMessage")]
+    [ResourceDescription("DbConnection_InfoMessage")]
     public event MySqlInfoMessageEventHandler InfoMessage
     {
       add

@@ -4,7 +4,7 @@ using System.Data;
 using System.Xml;
 using Devart.Data.MySql;
 using Devart.SSIS.Common;
-using Devart.SSIS.Common.Attributes;
+using Devart.SSIS.Attributes;
 using Microsoft.SqlServer.Dts.Runtime;
 using DbConnectionManager = Devart.SSIS.Common.CommonConnectionManager;
 
