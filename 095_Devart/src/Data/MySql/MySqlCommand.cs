@@ -729,9 +729,9 @@ namespace Devart.Data.MySql
       // execution on a suitable session and server version. A fetched value of -1 skips running it
       // here.
       bool needExec = !executeQuery
-        && (conn.Session() is ProtocolSession
-          || String.Compare(conn.ConnectionDatabaseString(), "04.01.01") >= 0)
-        && !(String.Compare(conn.ServerVersionString(), "04.01.01") < 0);      
+        && (conn.Session is ProtocolSession
+          || String.Compare(conn.ConnectionDatabaseString, "04.01.01") >= 0)
+        && !(String.Compare(conn.ServerVersionString, "04.01.01") < 0);      
 
       SqlStatementPreparer preparer = new SqlStatementPreparer(this, needExec, fetched, recordsAffected);      
       CommandExecutor comm = new CommandExecutor(connection.GetProtocolHandler(), preparer.GetSql(), preparer);
@@ -770,7 +770,7 @@ namespace Devart.Data.MySql
         throw new InvalidOperationException(ErrorMessages.GetString("TransactionNotDisposed"));
       
       MySqlConnectionImpl ctx = connection.GetRequiredSession();
-      ctx.Session().SetSessionId(CommandTimeout);
+      ctx.Session.SetSessionId(CommandTimeout);
       string cmdExecText = GenerateTraceTextCommand();
       
       MySqlDataReader r = null;
@@ -796,7 +796,7 @@ namespace Devart.Data.MySql
           comm = (CommandExecutor)CreateCommandExecutor(!comm.IsChainResult(), 0, -1);
           cmdExecText = comm.GetCommandText();
 
-          if (ctx.Session().HasMoreResults())
+          if (ctx.Session.HasMoreResults())
           {
             behavior = behavior & ~CommandBehavior.SchemaOnly;
             comm = (CommandExecutor)driverObj;
@@ -1091,7 +1091,7 @@ namespace Devart.Data.MySql
       // The query is stopped through a separate connection that is not pooled or enlisted, since
       // the original session is still busy. This path is used only on server version 50000 and
       // later; otherwise, or when no kill is needed, the connection is closed.
-      if (killQuery && GetConnection().GetRequiredSession().ServerVersionNumber() >= 50000)
+      if (killQuery && GetConnection().GetRequiredSession().ServerVersionNumber >= 50000)
       {
         try
         {

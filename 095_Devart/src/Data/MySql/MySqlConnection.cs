@@ -300,7 +300,7 @@ namespace Devart.Data.MySql
       // string comparison, not a numeric one. Older servers go to the branch below, which can only
       // check that the requested charset matches the server collation.
       if (!string.IsNullOrEmpty(queryString) && !string.IsNullOrEmpty(charset)
-        && String.Compare(GetRequiredSession().ServerVersionString(), "04.01") >= 0)
+        && String.Compare(GetRequiredSession().ServerVersionString, "04.01") >= 0)
       {
         MySqlCommand cmd = new MySqlCommand(queryString, this);
         try
@@ -368,7 +368,7 @@ namespace Devart.Data.MySql
           cmd.ExecuteNonQuery();
         }
       }
-      connectionId = GetRequiredSession().Session().GetThreadId();
+      connectionId = GetRequiredSession().Session.GetThreadId();
     }
 
     /// <summary>
@@ -397,7 +397,7 @@ namespace Devart.Data.MySql
         }
       }
 
-      if (String.Compare(GetRequiredSession().ServerVersionString(), "04.01") < 0)
+      if (String.Compare(GetRequiredSession().ServerVersionString, "04.01") < 0)
       {
         if (variables.Contains("character_set") && variables["character_set"] != null)
           charset = variables["character_set"].ToString();
@@ -470,8 +470,8 @@ namespace Devart.Data.MySql
       // session yet. They are attached here instead.
       if (Events[EventInfoMessage] != null)
       {
-        GetRequiredSession().Session().Subscribe(new MySqlConnectionBase.InfoMessageCallback(OnInfoMessage));
-        GetRequiredSession().Session().Subscribe(new MySqlConnectionBase.WarningCallback(ReadWarnings));
+        GetRequiredSession().Session.Subscribe(new MySqlConnectionBase.InfoMessageCallback(OnInfoMessage));
+        GetRequiredSession().Session.Subscribe(new MySqlConnectionBase.WarningCallback(ReadWarnings));
       }
     }
     #endregion
@@ -535,7 +535,7 @@ namespace Devart.Data.MySql
 
     internal MySqlConnectionBase GetProtocolHandler()
     {
-      return GetRequiredSession().Session();
+      return GetRequiredSession().Session;
     }
 
     /// <summary>
@@ -781,7 +781,7 @@ namespace Devart.Data.MySql
       string charsetName;
       if (session != null)
       {
-        charsetName = session.CharacterSet();
+        charsetName = session.CharacterSet;
         if (charsetName != String.Empty)
           return charsetName == "utf8" || charsetName == "utf8mb3";
       }
@@ -804,8 +804,8 @@ namespace Devart.Data.MySql
     public string GetCharacterSet()
     {
       MySqlConnectionImpl session = GetInnerConnection() as MySqlConnectionImpl;
-      if (session != null && session.CharacterSet() != String.Empty)
-        return session.CharacterSet();
+      if (session != null && session.CharacterSet != String.Empty)
+        return session.CharacterSet;
 
       MySqlOptions options = GetConnectionOptions() as MySqlOptions;
       if (options == null)
@@ -828,21 +828,21 @@ namespace Devart.Data.MySql
     /// </summary>
     public string GetEffectiveServerVersion()
     {
-      if (!(GetInnerConnection() is ClosedInnerConnection) && GetRequiredSession().Session() != null)
-        return GetRequiredSession().Session().GetCompatibleVersion();
+      if (!(GetInnerConnection() is ClosedInnerConnection) && GetRequiredSession().Session != null)
+        return GetRequiredSession().Session.GetCompatibleVersion();
 
       return "4.1";
     }
 
     public string GetServerStatus()
     {
-      return GetRequiredSession().ServerUserName();
+      return GetRequiredSession().ServerUserName;
     }
 
     public string GetServerInfo()
     {
       if (State == ConnectionState.Open)
-        return GetRequiredSession().ServerAddress();
+        return GetRequiredSession().ServerAddress;
       else
         return "";
     }
@@ -954,8 +954,8 @@ namespace Devart.Data.MySql
         // one. This keeps a single subscription per session.
         if (Events[EventInfoMessage] == null && GetInnerConnection() is MySqlConnectionImpl)
         {
-          GetRequiredSession().Session().Subscribe(new MySqlConnectionBase.InfoMessageCallback(OnInfoMessage));
-          GetRequiredSession().Session().Subscribe(new MySqlConnectionBase.WarningCallback(ReadWarnings));
+          GetRequiredSession().Session.Subscribe(new MySqlConnectionBase.InfoMessageCallback(OnInfoMessage));
+          GetRequiredSession().Session.Subscribe(new MySqlConnectionBase.WarningCallback(ReadWarnings));
         }
         Events.AddHandler(EventInfoMessage, value);
       }
@@ -964,8 +964,8 @@ namespace Devart.Data.MySql
         Events.RemoveHandler(EventInfoMessage, value);
         if (Events[EventInfoMessage] == null && GetInnerConnection() is MySqlConnectionImpl)
         {
-          GetRequiredSession().Session().Unsubscribe(new MySqlConnectionBase.InfoMessageCallback(OnInfoMessage));
-          GetRequiredSession().Session().Unsubscribe(new MySqlConnectionBase.WarningCallback(ReadWarnings));
+          GetRequiredSession().Session.Unsubscribe(new MySqlConnectionBase.InfoMessageCallback(OnInfoMessage));
+          GetRequiredSession().Session.Unsubscribe(new MySqlConnectionBase.WarningCallback(ReadWarnings));
         }
       }
     }
@@ -1129,7 +1129,7 @@ namespace Devart.Data.MySql
     {
       MySqlConnectionImpl session = GetInnerConnection() as MySqlConnectionImpl;
       if (session != null)
-        return session.SelectedDatabase();
+        return session.SelectedDatabase;
 
       MySqlOptions options = GetConnectionOptions() as MySqlOptions;
       if (options == null)
@@ -1535,7 +1535,7 @@ namespace Devart.Data.MySql
       if (session == null)
         return null;
 
-      return session.Session();
+      return session.Session;
     }
 
     /// <summary>
@@ -1786,7 +1786,7 @@ namespace Devart.Data.MySql
       if (session == null)
         return;
 
-      if (session.ServerVersionNumber() >= 50000)
+      if (session.ServerVersionNumber >= 50000)
       {
         try
         {
@@ -1816,7 +1816,7 @@ namespace Devart.Data.MySql
       if (session == null)
         return;
 
-      if (queryKilled && session.ServerVersionNumber() >= 50000)
+      if (queryKilled && session.ServerVersionNumber >= 50000)
       {
         queryKilled = false;
         MySqlCommand cmd = new MySqlCommand("SELECT * FROM fake_table LIMIT 0", this);

@@ -9,7 +9,7 @@ namespace Devart.Data.MySql
     /// <summary>
     /// Implements a physical database-specific connection for the MySql data provider.
     /// </summary>
-    internal class MySqlConnectionImpl : InternalConnection
+    internal partial class MySqlConnectionImpl : InternalConnection
     {
         MySqlConnectionBase session;
         string xaTransactionId;
@@ -676,7 +676,7 @@ namespace Devart.Data.MySql
             if (GetCurrentTransaction() != null)
             {
                 SetPendingClose(true);
-                owner.SetInternalConnection(ClosedInternalConnection.Instance, true);
+                owner.SetInternalConnection(ClosedInnerConnection.Instance, true);
                 base.SetEnlistedTransaction(null);
                 return;
             }

@@ -35,6 +35,7 @@ namespace Devart.Data.MySql
     public int GetConnectionTimeout() { return Number("Connection Timeout", 15); }
     public int GetDefaultCommandTimeout() { return Number("Default Command Timeout", 30); }
     public bool GetPooling() { return Flag("Pooling", true); }
+    public bool GetEnlist() { return Flag("Enlist", true); }
     public bool GetResetConnection() { return Flag("Reset Connection", false); }
     public int GetPingInterval() { return Number("Ping Interval", 0); }
     public bool GetCompress() { return Flag("Compress", false); }

@@ -1,0 +1,8 @@
+namespace Devart.Data.MySql
+{
+  /// <summary>How grave a connection's error is (ConnectionMonitor.RaiseError).</summary>
+  internal enum ErrorSeverity
+  {
+    Error
+  }
+}
