@@ -67,17 +67,17 @@ namespace Devart.Data.MySql
 			}
 		}
 
-		protected override void RefreshCommand(IDbCommand cmd, StatementType statementType)
+		protected override void ExecuteDefaultCommand(IDbCommand cmd, StatementType statementType)
 		{
-			RefreshCommandWithKeys(cmd, null, false, statementType);
+			ExecuteCommandWithIdentity(cmd, null, false, statementType);
 		}
 
-		protected override void RefreshCommandWithFlag(IDbCommand cmd, bool deciamlScale, StatementType statementType)
+		protected override void ExecuteCommand(IDbCommand cmd, bool deciamlScale, StatementType statementType)
 		{
-			RefreshCommandWithKeys(cmd, null, deciamlScale, statementType);
+			ExecuteCommandWithIdentity(cmd, null, deciamlScale, statementType);
 		}
 
-		protected override void RefreshCommandWithKeys(IDbCommand cmd, string[] parametersToSelect, bool deciamlScale, StatementType statementType)
+		protected override void ExecuteCommandWithIdentity(IDbCommand cmd, string[] parametersToSelect, bool deciamlScale, StatementType statementType)
 		{
 			IsDbConnectionSet = true;
 			string command2 = null;
@@ -87,7 +87,7 @@ namespace Devart.Data.MySql
 				command2 = AddInsertCommand((DataTableMapping)null, (DataRow)null, deciamlScale);
 			if (SqlStringHelper.IsSpace(command2))
 			{
-				base.RefreshCommandWithKeys(cmd, parametersToSelect, deciamlScale, statementType);
+				base.ExecuteCommandWithIdentity(cmd, parametersToSelect, deciamlScale, statementType);
 				return;
 			}
 			// The follow-up is appended after a ";" so both run as one batch. Clearing
@@ -96,7 +96,7 @@ namespace Devart.Data.MySql
 			_refreshState = null;
 		}
 
-		protected override string GetIdentityFunction()
+		protected override string GetIdentityQuery()
 		{
 			// Supplies the function that returns the generated key of the last insert on this
 			// connection.
@@ -524,18 +524,18 @@ namespace Devart.Data.MySql
 			SetBaseTableName(value);
 		}
 
-		public override string GetTableFilters()
+		public override string GetSchemaPartNames()
 		{
 			if (_tableFilters == null)
 				return string.Empty;
 			return string.Join(";", _tableFilters);
 		}
 
-		public override void SetTableFilters(string value)
+		public override void SetSchemaPartNames(string value)
 		{
 			// Resetting the same value does nothing. Blank input clears the filters, and any real
 			// change forces a schema refresh.
-			if (GetTableFilters() != value)
+			if (GetSchemaPartNames() != value)
 			{
 				if (SqlStringHelper.IsSpace(value))
 					_tableFilters = null;
@@ -560,14 +560,14 @@ namespace Devart.Data.MySql
 			return new char[] { '`', '"' };
 		}
 
-		public override string GetBaseSetting()
+		public override string GetCatalogSeparator()
 		{
-			return base.GetBaseSetting();
+			return base.GetCatalogSeparator();
 		}
 
-		public override void SetBaseSetting(string value)
+		public override void SetCatalogSeparator(string value)
 		{
-			base.SetBaseSetting(value);
+			base.SetCatalogSeparator(value);
 		}
 		#endregion
 	}

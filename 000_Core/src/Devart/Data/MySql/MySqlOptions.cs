@@ -10,6 +10,12 @@ namespace Devart.Data.MySql
   /// </summary>
   internal class MySqlOptions : DbConnectionOptions
   {
+    /// <summary>Process-wide: binary columns are read as text (their converters' cache is keyed on it).</summary>
+    public static bool BinaryAsString;
+
+    /// <summary>Process-wide: unsigned columns are read as the framework's unsigned types.</summary>
+    public static bool UnionTypes;
+
     private readonly MySqlConnectionStringBuilder values;
 
     public MySqlOptions(string connectionString)
