@@ -3,6 +3,7 @@ namespace Devart.Common
     using System;
     using System.Collections;
     using System.ComponentModel;
+    using global::Devart.Data.MySql;
 
     [ListBindable(false)]
     public class DbColumnCollection : CollectionBase

@@ -106,7 +106,7 @@ namespace Devart.Data.MySql
         // leaves the session Ready for the next command.
         if (session == null || session.GetStatus() == RowStatus.Broken)
           throw new MySqlError(2013);
-        if (!ExceptionHelper.IsRecoverable(ex))
+        if (!MySqlErrorInfo.IsConnectionError(ex))
           session.SetStatus(RowStatus.Ready);
         throw;
       }
@@ -313,7 +313,7 @@ namespace Devart.Data.MySql
 
       // The first 4 bytes of a Geometry value are dropped once per column. A value of 4 bytes or
       // fewer is consumed whole and treated as NULL.
-      if (Columns()[column].FieldType == MySqlFieldType.Geometry && !geometryHeaderSkipped)
+      if (Columns[column].FieldType == MySqlFieldType.Geometry && !geometryHeaderSkipped)
       {
         geometryHeaderSkipped = true;
         if (columnLength > 4)
@@ -421,7 +421,7 @@ namespace Devart.Data.MySql
         return base.GetChars2(column, dataOffset, target, targetOffset, count);
       ReadColumnLength(column);
 
-      if (Columns()[column].FieldType == MySqlFieldType.Geometry && !geometryHeaderSkipped)
+      if (Columns[column].FieldType == MySqlFieldType.Geometry && !geometryHeaderSkipped)
       {
         geometryHeaderSkipped = true;
         if (columnLength > 4)
@@ -557,7 +557,7 @@ namespace Devart.Data.MySql
       {
         if (session == null || session.GetStatus() == RowStatus.Broken)
           throw new MySqlError(2013);
-        if (!ExceptionHelper.IsRecoverable(ex))
+        if (!MySqlErrorInfo.IsConnectionError(ex))
           session.SetStatus(RowStatus.Ready);
         throw;
       }

@@ -144,7 +144,7 @@ namespace Devart.Data.MySql
                 {
                     // Name() on a collation entry is used as the charset name, the first
                     // constructor argument, which is the key shape CharsetByName uses.
-                    ret = CharsetByName[collation.Name()];
+                    ret = CharsetByName[collation.Name];
                 }
                 catch
                 {
@@ -221,8 +221,8 @@ namespace Devart.Data.MySql
                 // Precision() on the stored entry is compared with the server version. Each
                 // CollationById entry was built with a version constant as its last argument, so a
                 // collation added in 5.6 is refused on a 5.5 server.
-                if (serverVersion < key.Precision())
-                    throw new InvalidOperationException(string.Format("Charset '{0}' is supported by MySQL server {1} or later.", name, global::Devart.Data.MySql.Devart.Data.MySql98838.CollationHelper.FormatServerVersion(key.Precision())));
+                if (serverVersion < key.Precision)
+                    throw new InvalidOperationException(string.Format("Charset '{0}' is supported by MySQL server {1} or later.", name, global::Devart.Data.MySql.Devart.Data.MySql98838.CollationHelper.FormatServerVersion(key.Precision)));
                 else
                 {
                     // Ids 92 and 93 are the geostd8 rows in CollationById. They are sent as utf8
@@ -258,7 +258,7 @@ namespace Devart.Data.MySql
                 return res;
             try
             {
-                res = CollationById[id].Name();
+                res = CollationById[id].Name;
                 // Same 60004 to 69999 bounds as in ResolveCollationIdForCharset; the two methods
                 // must keep identical bounds or names will not round-trip.
                 if (serverVersion >= Version6_0_4 && serverVersion <= Version6_Max)

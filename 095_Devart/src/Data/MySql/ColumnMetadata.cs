@@ -80,7 +80,7 @@ namespace Devart.Data.MySql
             {
                 FieldType = MySqlFieldType.Guid;
             }
-            DbType = global::Devart.Data.MySql.Devart.Data.MySql98838.CollationHelper.a(FieldType);
+            DbType = global::Devart.Data.MySql.Devart.Data.MySql98838.CollationHelper.ToMySqlType(FieldType);
         }
 
         public bool IsNumericOrTimestamp(int timestampLength)
@@ -199,7 +199,7 @@ namespace Devart.Data.MySql
                 case MySqlType.TimeStamp:
                     return typeof(MySqlDateTime);
                 default:
-                    return global::Devart.Data.MySql.Devart.Data.MySql98838.CollationHelper.a(DbType, IsUnsigned(), DisplayLength, IsTinyBoolean());
+                    return global::Devart.Data.MySql.Devart.Data.MySql98838.CollationHelper.GetDataType(DbType, IsUnsigned(), DisplayLength, IsTinyBoolean());
             }
         }
     }

@@ -387,7 +387,7 @@ namespace Devart.Data.MySql
         {
           // Errors 1142 and 1146 make the lookup fall back to SHOW CREATE; any other error from
           // the mysql.proc query is rethrown.
-          if (ex.GetCode() != 1142 && ex.GetCode() != 1146)
+          if (ex.GetErrorCode() != 1142 && ex.GetErrorCode() != 1146)
             throw;
           fromProc = true;
         }  
@@ -406,7 +406,7 @@ namespace Devart.Data.MySql
         {
           // If the kind was not given, PROCEDURE is tried first and error 1305 triggers one retry
           // as FUNCTION. When the kind is already a function, the error is rethrown.
-          if (ex.GetCode() != 1305 || func)
+          if (ex.GetErrorCode() != 1305 || func)
             throw;
           func = true;
           describeProcedureStatement = "SHOW CREATE FUNCTION {0}";
@@ -1247,7 +1247,7 @@ namespace Devart.Data.MySql
     {
       if (connection != null)
         return connection.GetEncoding();
-      return EncodingHelper.DefaultEncoding();
+      return EncodingHelper.DefaultEncoding;
     }
     
     internal MySqlConnectionBase GetDriver()

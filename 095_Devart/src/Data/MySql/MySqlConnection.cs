@@ -282,7 +282,7 @@ namespace Devart.Data.MySql
             }
             catch
             {
-              GetProtocolHandler().SetEncoding(EncodingHelper.DefaultEncoding());
+              GetProtocolHandler().SetEncoding(EncodingHelper.DefaultEncoding);
             }
             return;
           }
@@ -335,7 +335,7 @@ namespace Devart.Data.MySql
               charset.ToLower(), serverCharset.ToLower());
         }
         else
-          GetProtocolHandler().SetEncoding(EncodingHelper.DefaultEncoding());
+          GetProtocolHandler().SetEncoding(EncodingHelper.DefaultEncoding);
       }
     }
 
@@ -852,7 +852,7 @@ namespace Devart.Data.MySql
       if (State == ConnectionState.Open)
         return GetProtocolHandler().GetEncoding();
       else
-        return EncodingHelper.DefaultEncoding();
+        return EncodingHelper.DefaultEncoding;
     }
 
     public override void ChangeDatabase(string value)

@@ -581,7 +581,7 @@ namespace Devart.Data.MySql
                     // Server error 1614 from XA END is tolerated here so the rollback below still
                     // runs. Any other MySqlException from XA END propagates before the rollback is
                     // attempted.
-                    if (ex.GetCode() != 1614)
+                    if (ex.GetErrorCode() != 1614)
                         throw;
                 }
             }

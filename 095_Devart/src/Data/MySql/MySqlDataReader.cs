@@ -59,9 +59,9 @@ namespace Devart.Data.MySql
         ResultHelper.RaiseError(bufferPointer);
 
       position = NativeBindings.LegacyApi.mysql_stmt_affected_rows(handle);
-      // Zero becomes -1 when IsQuery holds for StatusText(). Any other count passes through
+      // Zero becomes -1 when IsQuery holds for StatusText. Any other count passes through
       // unchanged.
-      position = (position == 0 && CollationHelper.IsQuery(StatusText())) ? -1 : position;
+      position = (position == 0 && CollationHelper.IsQuery(StatusText)) ? -1 : position;
 
       // Buffered mode stores the whole result client-side, so size holds the row count. Unbuffered
       // mode leaves size at 0.
@@ -157,7 +157,7 @@ namespace Devart.Data.MySql
         ErrorReporter.RaiseError(bufferPointer);
 
       position = NativeBindings.NativeApi.mysql_stmt_affected_rows(handle);
-      position = (position == 0 && CollationHelper.IsQuery(StatusText())) ? -1 : position;
+      position = (position == 0 && CollationHelper.IsQuery(StatusText)) ? -1 : position;
 
       if (buffered)
       {
@@ -470,7 +470,7 @@ namespace Devart.Data.MySql
       int paramCount;
       try
       {
-        command.ReadResultHeader(out paramsDesc, out paramCount, CollationHelper.IsQuery(StatusText()));
+        command.ReadResultHeader(out paramsDesc, out paramCount, CollationHelper.IsQuery(StatusText));
       }
       catch (NotSupportedException ex)
       {

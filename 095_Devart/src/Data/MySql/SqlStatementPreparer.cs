@@ -958,7 +958,7 @@ namespace Devart.Data.MySql
 													}
 													else if (value is char[])
 													{
-														if (command.GetEncoding() != EncodingHelper.DefaultEncoding())
+														if (command.GetEncoding() != EncodingHelper.DefaultEncoding)
 														{
 															byte[] ba = command.GetEncoding().GetBytes((char[])value);
 															paramBytes = CollationHelper.a(ba, ba.Length);
@@ -1013,7 +1013,7 @@ namespace Devart.Data.MySql
 													}
 													else
 													{
-														if (command.GetEncoding() != EncodingHelper.DefaultEncoding())
+														if (command.GetEncoding() != EncodingHelper.DefaultEncoding)
 														{
 															byte[] ba = command.GetEncoding().GetBytes(value.ToString());
 															paramBytes = CollationHelper.a(ba, ba.Length);

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Text;
 using Devart.Common;
 
@@ -35,6 +36,7 @@ namespace Devart.Data.MySql
     protected int openStatementCount;
 
     private RowStatus status;
+    private string userName = string.Empty;
     private int warningCount;
     private bool binary16AsGuid;
     private bool tinyOneAsBoolean = true;
@@ -276,6 +278,21 @@ namespace Devart.Data.MySql
     public bool CheckAlive() { return Ping(); }
     public void Flush() { DrainResults(true); }
     public void ReadResult(bool ignoreErrors) { ReadResponse(null, ignoreErrors); }
+    /// <summary>Sends a statement and reads its reply; rows it gives are dropped.</summary>
+    public void SendCommand(byte[] sql, int length, bool buffered, string text)
+    {
+      ResultSetBaseType rows = ExecuteQuery(sql, length, buffered, text);
+      if (rows != null)
+        rows.Dispose();
+    }
+    /// <summary>The user the session signed in as.</summary>
+    public string GetUserName() { return userName; }
+    public void SetUserName(string value) { userName = value ?? string.Empty; }
+    /// <summary>Closed once the session is closed; open before.</summary>
+    public ConnectionState State
+    {
+      get { return status == RowStatus.Closed ? ConnectionState.Closed : ConnectionState.Open; }
+    }
     public void SetCommandTimeout(int seconds) { SetSessionId(seconds); }
     public int GetCommandTimeout() { return SessionId(); }
 

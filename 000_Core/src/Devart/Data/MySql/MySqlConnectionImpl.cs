@@ -21,7 +21,8 @@ namespace Devart.Data.MySql
       protocolSession.SetTransport(TransportType.a);
       protocolSession.SetCompressed(compress);
       protocolSession.SetTimeout(connectionTimeout);
-      protocolSession.Connect(host, userId, password, database, port, null, 0, GetSshOptions(), GetSslSettings(), GetProxyInfo(), null, GetHttpTunnelOptions(), 0);
+      protocolSession.SetUserName(userId);
+      protocolSession.Connect(host, userId, password, database, port, null, 0, GetSshOptions(), GetSslSettings(), GetProxyInfo(), default(global::Devart.Common.ConnectionOptions), GetHttpTunnelOptions(), 0);
       session = protocolSession;
     }
   }

@@ -103,6 +103,22 @@ namespace Devart.Data.MySql
       return negative ? -value : value;
     }
 
+    protected static ulong ParseUInt64(byte[] buffer, int offset, int length)
+    {
+      ulong value = 0;
+      int end = offset + length;
+      if (length == 0)
+        throw new FormatException(ErrorMessages.GetString("IncorrectFormat"));
+      for (int i = offset; i < end; i++)
+      {
+        byte c = buffer[i];
+        if (c < '0' || c > '9')
+          throw new FormatException(ErrorMessages.GetString("IncorrectFormat"));
+        value = checked(value * 10 + (ulong)(c - '0'));
+      }
+      return value;
+    }
+
     protected string ConvertToString(byte[] buffer, int offset, int length)
     {
       return _stringEncoding.GetString(buffer, offset, length);
