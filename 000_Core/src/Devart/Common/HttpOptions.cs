@@ -21,6 +21,21 @@ namespace Devart.Common
       Init("HTTP Base64", base64);
     }
 
+    /// <summary>The settings as the physical connection reads them: the tunnel's address and sign-in, its proxy, compression and timeout.</summary>
+    public HttpOptions(string url, string user, string password, string proxyHost, int proxyPort, string proxyUser, string proxyPassword, string proxyDomain, int compression, int timeout)
+    {
+      Init("HTTP Url", url);
+      Init("HTTP User", user);
+      Init("HTTP Password", password);
+      Init("HTTP Proxy Host", proxyHost);
+      Init("HTTP Proxy Port", proxyPort);
+      Init("HTTP Proxy User", proxyUser);
+      Init("HTTP Proxy Password", proxyPassword);
+      Init("HTTP Proxy Domain", proxyDomain);
+      Init("HTTP Compression", compression);
+      Init("HTTP Timeout", timeout);
+    }
+
     public string GetUrl() { return Get("HTTP Url", string.Empty); }
     public string GetUser() { return Get("HTTP User", string.Empty); }
     public string GetPassword() { return Get("HTTP Password", string.Empty); }

@@ -280,7 +280,7 @@ namespace Devart.Data.MySql
         public ColumnMetadata[] ReadColumnDefinitions(BufferedDataReader A_0, int A_1)
         {
             var local_0 = new ColumnMetadata[A_1];
-            ((ResultSetBaseType)A_0).a(local_0);
+            ((ResultSetBaseType)A_0).Columns = local_0;
             int local_1;
             int local_2;
             byte[] local_4;

@@ -54,6 +54,8 @@ namespace Devart.Data.MySql
       return Value;
     }
 
+    public byte[] GetBytes() { return Value; }
+
     public long Length
     {
       get { return value == null ? 0 : value.Length; }

@@ -9,9 +9,10 @@ namespace Devart.Data.MySql
 {
   /// <summary>
   /// Reads the results of a MySQL command (MySqlCommand.ExecuteReaderCore): the rows of the
-  /// current result set, one at a time, each value read from the row's bytes by the converter of
-  /// its column's type (MySqlValueReader); results that carry no rows only add to the count of
-  /// changed rows. Closed, it drops the results not read and lets the command's connection go.
+  /// current result set, one at a time. The text protocol gives each value as text, which is read
+  /// through the String converter (MySqlValueReader) and turned into its column's type; results
+  /// that carry no rows only add to the count of changed rows. Closed, it drops the results not
+  /// read and lets the command's connection go.
   /// </summary>
   internal class MySqlDataReader : DbDataReader
   {
@@ -20,6 +21,7 @@ namespace Devart.Data.MySql
     private readonly CommandBehavior behavior;
     private ResultSetBaseType rows;
     private MySqlValueReader[] converters;
+    private MySqlValueReader text;
     private bool prepared;
     private bool onRow;
     private bool closed;
@@ -67,6 +69,7 @@ namespace Devart.Data.MySql
       if (rows == null || rows.Columns == null)
         return;
       Encoding encoding = command.GetEncoding();
+      text = MySqlValueReader.GetInstance(MySqlFieldType.String, false, encoding);
       converters = new MySqlValueReader[rows.ColumnCount];
       for (int i = 0; i < converters.Length; i++)
         converters[i] = MySqlValueReader.GetInstance(rows.Columns[i].FieldType, !rows.Columns[i].IsUnsigned(), encoding);
@@ -239,11 +242,28 @@ namespace Devart.Data.MySql
       return rows.IsNull(ordinal);
     }
 
+    /// <summary>The value as the provider's type of its column (MySqlDecimal, MySqlDateTime, MySqlString, MySqlBinary, MySqlGuid), else as GetValue gives it.</summary>
     public override object GetProviderSpecificValue(int ordinal)
     {
-      int offset, length;
-      byte[] buffer = Buffer(ordinal, out offset, out length);
-      return converters[ordinal].GetValue(buffer, rows.IsNull(ordinal) ? -1 : offset, length);
+      Type type = GetProviderSpecificFieldType(ordinal);
+      bool isNull = IsDBNull(ordinal);
+      if (type == typeof(MySqlDecimal))
+        return isNull ? MySqlDecimal.Null : GetMySqlDecimal(ordinal);
+      if (type == typeof(MySqlString))
+        return isNull ? MySqlString.Null : new MySqlString(GetString(ordinal));
+      if (type == typeof(MySqlBinary))
+        return GetMySqlBinary(ordinal);
+      if (type == typeof(MySqlBlob))
+        return isNull ? MySqlBlob.Null : new MySqlBlob(GetBytesValue(ordinal));
+      if (type == typeof(MySqlGuid))
+        return isNull ? MySqlGuid.Null : new MySqlGuid(GetGuid(ordinal));
+      if (type == typeof(MySqlDateTime) && !isNull)
+      {
+        int offset, length;
+        byte[] buffer = Buffer(ordinal, out offset, out length);
+        return text.ParseDateTimeValue(buffer, offset, length);
+      }
+      return GetValue(ordinal);
     }
 
     public override int GetProviderSpecificValues(object[] values)
@@ -254,24 +274,29 @@ namespace Devart.Data.MySql
       return count;
     }
 
-    /// <summary>The value as the framework's type of its column (DBNull for NULL).</summary>
+    /// <summary>The value as the type of its column (GetFieldType; DBNull for NULL).</summary>
     public override object GetValue(int ordinal)
     {
       if (IsDBNull(ordinal))
         return DBNull.Value;
       Type type = GetFieldType(ordinal);
-      object value = GetProviderSpecificValue(ordinal);
-      if (value is MySqlDecimal)
-        return ((MySqlDecimal)value).ToDecimalValue();
-      if (value is MySqlString || value is MySqlDateTime)
-        return type == typeof(DateTime) ? (object)GetDateTime(ordinal) : value.ToString();
-      if (value is MySqlBinary || value is MySqlBlob)
+      if (type == typeof(string))
+        return GetString(ordinal);
+      if (type == typeof(byte[]))
         return GetBytesValue(ordinal);
-      if (value is MySqlGuid)
-        return ((MySqlGuid)value).Guid;
-      if (value != null && type != null && value.GetType() != type && value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
-        return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-      return value;
+      if (type == typeof(bool))
+        return GetBoolean(ordinal);
+      if (type == typeof(DateTime))
+        return GetDateTime(ordinal);
+      if (type == typeof(TimeSpan))
+        return GetTimeSpan(ordinal);
+      if (type == typeof(Guid))
+        return GetGuid(ordinal);
+      if (type == typeof(decimal))
+        return GetDecimal(ordinal);
+      if (type == typeof(MySqlDateTime) || type == typeof(MySqlDecimal) || type == typeof(MySqlString) || type == typeof(MySqlBinary) || type == typeof(MySqlBlob) || type == typeof(MySqlGuid))
+        return GetProviderSpecificValue(ordinal);
+      return Convert.ChangeType(GetString(ordinal), type, CultureInfo.InvariantCulture);
     }
 
     public override int GetValues(object[] values)
@@ -296,7 +321,7 @@ namespace Devart.Data.MySql
     {
       int offset, length;
       byte[] buffer = Buffer(ordinal, out offset, out length);
-      return converters[ordinal].GetString(buffer, offset, length);
+      return text.GetString(buffer, offset, length);
     }
 
     public string GetStringValue(int ordinal)
@@ -308,7 +333,7 @@ namespace Devart.Data.MySql
     {
       int offset, length;
       byte[] buffer = Buffer(ordinal, out offset, out length);
-      return converters[ordinal].GetBoolean(buffer, offset, length);
+      return text.GetBoolean(buffer, offset, length);
     }
 
     public override byte GetByte(int ordinal)
@@ -326,21 +351,21 @@ namespace Devart.Data.MySql
     {
       int offset, length;
       byte[] buffer = Buffer(ordinal, out offset, out length);
-      return converters[ordinal].GetInt16(buffer, offset, length);
+      return short.Parse(text.GetString(buffer, offset, length), NumberStyles.Integer, CultureInfo.InvariantCulture);
     }
 
     public override int GetInt32(int ordinal)
     {
       int offset, length;
       byte[] buffer = Buffer(ordinal, out offset, out length);
-      return converters[ordinal].GetInt32(buffer, offset, length);
+      return int.Parse(text.GetString(buffer, offset, length), NumberStyles.Integer, CultureInfo.InvariantCulture);
     }
 
     public override long GetInt64(int ordinal)
     {
       int offset, length;
       byte[] buffer = Buffer(ordinal, out offset, out length);
-      return converters[ordinal].GetInt64(buffer, offset, length);
+      return long.Parse(text.GetString(buffer, offset, length), NumberStyles.Integer, CultureInfo.InvariantCulture);
     }
 
     public override float GetFloat(int ordinal)
@@ -367,28 +392,28 @@ namespace Devart.Data.MySql
     {
       int offset, length;
       byte[] buffer = Buffer(ordinal, out offset, out length);
-      return converters[ordinal].GetDateTime(buffer, offset, length);
+      return text.GetDateTime(buffer, offset, length);
     }
 
     public TimeSpan GetTimeSpan(int ordinal)
     {
       int offset, length;
       byte[] buffer = Buffer(ordinal, out offset, out length);
-      return converters[ordinal].GetTimeSpan(buffer, offset, length);
+      return text.GetTimeSpan(buffer, offset, length);
     }
 
     public override Guid GetGuid(int ordinal)
     {
       int offset, length;
       byte[] buffer = Buffer(ordinal, out offset, out length);
-      return converters[ordinal].GetGuidValue(buffer, offset, length).Guid;
+      return text.GetGuidValue(buffer, offset, length).Guid;
     }
 
     private byte[] GetBytesValue(int ordinal)
     {
       int offset, length;
       byte[] buffer = Buffer(ordinal, out offset, out length);
-      return converters[ordinal].GetBytes(buffer, offset, length);
+      return text.GetBytes(buffer, offset, length);
     }
 
     public byte[] GetBinaryBytes(int ordinal)

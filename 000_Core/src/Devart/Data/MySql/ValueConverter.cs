@@ -170,18 +170,44 @@ namespace Devart.Data.MySql
       return ConvertToByteArray(buffer, offset, length);
     }
 
-    public virtual long GetInt64(byte[] buffer, int offset, int length)
+    private int TargetWidth()
     {
       switch (targetType)
       {
-        case DbType.Byte: return buffer[offset];
-        case DbType.SByte: return (sbyte)buffer[offset];
-        case DbType.Int16: return ByteReader.ReadInt16(buffer, offset);
-        case DbType.UInt16: return ByteReader.ReadUInt16(buffer, offset);
-        case DbType.Int32: return ByteReader.ReadInt32(buffer, offset);
-        case DbType.UInt32: return ByteReader.ReadUInt32(buffer, offset);
+        case DbType.Byte:
+        case DbType.SByte: return 1;
+        case DbType.Int16:
+        case DbType.UInt16: return 2;
+        case DbType.Int32:
+        case DbType.UInt32: return 4;
         case DbType.Int64:
-        case DbType.UInt64: return ByteReader.ReadInt64(buffer, offset);
+        case DbType.UInt64: return 8;
+        default: return 0;
+      }
+    }
+
+    /// <summary>
+    /// A binary integer of the value's length (1 to 8 bytes; the target's width when the length
+    /// says nothing), little-endian, sign-extended for a signed target.
+    /// </summary>
+    private long ReadInteger(byte[] buffer, int offset, int length)
+    {
+      int width = length > 0 && length <= 8 ? length : TargetWidth();
+      ulong value = 0;
+      for (int i = 0; i < width; i++)
+        value |= (ulong)buffer[offset + i] << (8 * i);
+      bool signedTarget = targetType == DbType.SByte || targetType == DbType.Int16 || targetType == DbType.Int32 || targetType == DbType.Int64;
+      if (signedTarget && width < 8 && (value & (1UL << (8 * width - 1))) != 0)
+        value |= ulong.MaxValue << (8 * width);
+      return (long)value;
+    }
+
+    public virtual long GetInt64(byte[] buffer, int offset, int length)
+    {
+      if (TargetWidth() > 0)
+        return ReadInteger(buffer, offset, length);
+      switch (targetType)
+      {
         case DbType.Single: return (long)ByteReader.ReadSingle(buffer, offset);
         case DbType.Double: return (long)ByteReader.ReadDouble(buffer, offset);
         default:
