@@ -20,7 +20,7 @@ namespace Devart.Data.MySql
   Designer("Devart.Data.MySql.Design.MySqlConnectionDesigner, Devart.Data.MySql.Design"),
   ResourceDescription("MySqlConnection_Description")
   ]
-  internal class MySqlConnection : LoaderHost, IDbConnection, IDisposable, ICloneable
+  internal partial class MySqlConnection : LoaderHost, IDbConnection, IDisposable, ICloneable
   {
     #region Fields
     private SslSettings sslSettings;

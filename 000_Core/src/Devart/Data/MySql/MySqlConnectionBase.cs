@@ -158,11 +158,11 @@ namespace Devart.Data.MySql
     #region Options of the result columns and statements
 
     /// <summary>Whether BINARY(16) columns are read as GUIDs.</summary>
-    protected bool k() { return binary16AsGuid; }
+    public bool k() { return binary16AsGuid; }
     /// <summary>Whether TINYINT(1) columns are read as booleans.</summary>
     protected bool m() { return tinyOneAsBoolean; }
     /// <summary>Whether CHAR(36) columns are read as GUIDs.</summary>
-    protected bool l() { return char36AsGuid; }
+    public bool l() { return char36AsGuid; }
     /// <summary>The read timeout for the transport, in seconds.</summary>
     protected int n() { return SessionId(); }
     /// <summary>The encoding the transport starts with.</summary>

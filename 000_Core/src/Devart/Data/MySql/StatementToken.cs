@@ -4,7 +4,7 @@ namespace Devart.Data.MySql
   /// A token of the MySQL provider's SQL text: its kind, its value (the number, name, keyword or
   /// symbol), its code in the keyword table (-1 for none), and where it stands in the text (-1 for
   /// a token that the statement preparer made itself). The preparer reads kind, value and code as
-  /// bly, b and c.
+  /// bly, b and c, and where it stands as d and e.
   /// </summary>
   internal class StatementToken
   {
@@ -40,6 +40,18 @@ namespace Devart.Data.MySql
     public int c
     {
       get { return code; }
+    }
+
+    /// <summary>Where the token starts in the text (the preparer's d).</summary>
+    public int d
+    {
+      get { return start; }
+    }
+
+    /// <summary>Where the token ends in the text (the preparer's e).</summary>
+    public int e
+    {
+      get { return end; }
     }
 
     public override string ToString()
