@@ -24,7 +24,7 @@ namespace Devart.Data.MySql
   [ToolboxItem(true)]
   [Designer("Devart.Data.MySql.Design.MySqlDataAdapterDesigner, Devart.Data.MySql.Design")]
   [DesignTimeVisible(true)]
-  internal class MySqlDataAdapter : DataAdapterBase, IDbDataAdapter, IDataAdapter
+  internal partial class MySqlDataAdapter : DataAdapterBase, IDbDataAdapter, IDataAdapter
   {
     private MySqlCommand selectCommand;
     private MySqlCommand insertCommand;
@@ -740,7 +740,7 @@ namespace Devart.Data.MySql
 
       // Generated names de-duplicate repeated or empty reader names, so mapping lookups use these
       // names instead of the raw ones.
-      string[] mappedColNames = DataAdapterBase.GenerateColumnNames(columnNames);
+      string[] mappedColNames = GenerateColumnNames(columnNames);
 
       for (int i = 0; i < nr_fields; i++)
       {
@@ -754,7 +754,7 @@ namespace Devart.Data.MySql
         // skipped for the given schema action.
         if (dt.Columns[mappedcol] == null)
         {
-            if (!DataAdapterBase.ShouldUseHintColumn(mappedcol, dt.TableName, schemaAction))
+            if (!ShouldUseHintColumn(mappedcol, dt.TableName, schemaAction))
                 dt.Columns.Add(mappedcol, t);
         }
       }
@@ -766,7 +766,7 @@ namespace Devart.Data.MySql
   /// <summary>
   /// Provides a set of methods and properties that enable to send transactional SQL commands to MySQL.
   /// </summary>
-  internal class LocalTransaction: DbTransactionBase
+  internal partial class LocalTransaction: DbTransactionBase
   {
     private MySqlConnection connection;
     private IsolationLevel iso;
@@ -851,7 +851,7 @@ namespace Devart.Data.MySql
           this.GetConnection().activeTransaction = null;
           // The rollback is skipped on a broken connection, where a round trip would fail; the
           // server then discards the transaction with the session.
-          if (this.isopened && this.GetConnection().GetInternalConnection() != null && !this.GetConnection().GetInternalConnection().IsBroken())
+          if (this.isopened && this.GetConnection().GetInnerConnection() != null && !this.GetConnection().GetInnerConnection().IsBroken())
 			  {
                     this.BeginTrace(MySqlTrace.Rollback, connection);
 					this.GetConnection().RollbackTransaction();
