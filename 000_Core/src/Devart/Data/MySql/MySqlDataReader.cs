@@ -258,11 +258,7 @@ namespace Devart.Data.MySql
       if (type == typeof(MySqlGuid))
         return isNull ? MySqlGuid.Null : new MySqlGuid(GetGuid(ordinal));
       if (type == typeof(MySqlDateTime) && !isNull)
-      {
-        int offset, length;
-        byte[] buffer = Buffer(ordinal, out offset, out length);
-        return text.ParseDateTimeValue(buffer, offset, length);
-      }
+        return GetMySqlDateTime(ordinal);
       return GetValue(ordinal);
     }
 
@@ -294,8 +290,18 @@ namespace Devart.Data.MySql
         return GetGuid(ordinal);
       if (type == typeof(decimal))
         return GetDecimal(ordinal);
-      if (type == typeof(MySqlDateTime) || type == typeof(MySqlDecimal) || type == typeof(MySqlString) || type == typeof(MySqlBinary) || type == typeof(MySqlBlob) || type == typeof(MySqlGuid))
-        return GetProviderSpecificValue(ordinal);
+      if (type == typeof(MySqlDateTime))
+        return GetMySqlDateTime(ordinal);
+      if (type == typeof(MySqlDecimal))
+        return GetMySqlDecimal(ordinal);
+      if (type == typeof(MySqlString))
+        return new MySqlString(GetString(ordinal));
+      if (type == typeof(MySqlBinary))
+        return GetMySqlBinary(ordinal);
+      if (type == typeof(MySqlBlob))
+        return new MySqlBlob(GetBytesValue(ordinal));
+      if (type == typeof(MySqlGuid))
+        return new MySqlGuid(GetGuid(ordinal));
       return Convert.ChangeType(GetString(ordinal), type, CultureInfo.InvariantCulture);
     }
 
@@ -376,6 +382,13 @@ namespace Devart.Data.MySql
     public override double GetDouble(int ordinal)
     {
       return double.Parse(GetString(ordinal), NumberStyles.Float, CultureInfo.InvariantCulture);
+    }
+
+    public MySqlDateTime GetMySqlDateTime(int ordinal)
+    {
+      int offset, length;
+      byte[] buffer = Buffer(ordinal, out offset, out length);
+      return text.ParseDateTimeValue(buffer, offset, length);
     }
 
     public MySqlDecimal GetMySqlDecimal(int ordinal)

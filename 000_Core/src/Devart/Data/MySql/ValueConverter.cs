@@ -217,14 +217,15 @@ namespace Devart.Data.MySql
       }
     }
 
+    /// <summary>A binary integer of the value's own length; a number of another form through GetInt64.</summary>
     public virtual int GetInt32(byte[] buffer, int offset, int length)
     {
-      return checked((int)GetInt64(buffer, offset, length));
+      return TargetWidth() > 0 ? unchecked((int)ReadInteger(buffer, offset, length)) : checked((int)GetInt64(buffer, offset, length));
     }
 
     public virtual short GetInt16(byte[] buffer, int offset, int length)
     {
-      return checked((short)GetInt64(buffer, offset, length));
+      return TargetWidth() > 0 ? unchecked((short)ReadInteger(buffer, offset, length)) : checked((short)GetInt64(buffer, offset, length));
     }
 
     public byte GetUInt8(byte[] buffer, int offset, int length)
