@@ -733,7 +733,7 @@ namespace Devart.Data.MySql
           || String.Compare(conn.ConnectionDatabaseString, "04.01.01") >= 0)
         && !(String.Compare(conn.ServerVersionString, "04.01.01") < 0);      
 
-      SqlStatementPreparer preparer = new SqlStatementPreparer(this, needExec, fetched, recordsAffected);      
+      SqlStatementPreparer preparer = new SqlStatementPreparer(this, false, fetched, recordsAffected);      
       CommandExecutor comm = new CommandExecutor(connection.GetProtocolHandler(), preparer.GetSql(), preparer);
 
       if (needExec && fetched != -1)
