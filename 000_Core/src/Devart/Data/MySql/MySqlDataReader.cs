@@ -493,12 +493,12 @@ namespace Devart.Data.MySql
         DataRow row = table.NewRow();
         row[SchemaTableColumn.ColumnName] = column.ColumnName;
         row[SchemaTableColumn.ColumnOrdinal] = i;
-        row[SchemaTableColumn.ColumnSize] = column.Length;
-        row[SchemaTableColumn.NumericPrecision] = (short)Math.Min(column.Length, short.MaxValue);
+        row[SchemaTableColumn.ColumnSize] = column.DisplayLength;
+        row[SchemaTableColumn.NumericPrecision] = (short)Math.Min(column.DisplayLength, short.MaxValue);
         row[SchemaTableColumn.NumericScale] = (short)column.Decimals;
         row[SchemaTableColumn.DataType] = column.GetClrType();
         row[SchemaTableColumn.ProviderType] = (int)column.DbType;
-        row[SchemaTableColumn.IsLong] = column.Length > 65535;
+        row[SchemaTableColumn.IsLong] = column.DisplayLength > 65535;
         row[SchemaTableColumn.AllowDBNull] = !column.IsNotNull();
         row[SchemaTableColumn.IsUnique] = column.IsUniqueKey();
         row[SchemaTableColumn.IsKey] = column.IsPrimaryKey();
