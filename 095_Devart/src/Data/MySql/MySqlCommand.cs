@@ -142,7 +142,7 @@ namespace Devart.Data.MySql
     public override void Prepare()
     {
       SqlStringHelper.CheckConnection(GetConnection());
-      if (!((MySqlConnectionSettings)connection.GetSettings()).GetIgnorePrepare())
+      if (!((MySqlOptions)connection.GetSettings()).GetIgnorePrepare())
         base.Prepare();
     }
 
@@ -387,7 +387,7 @@ namespace Devart.Data.MySql
         {
           // Errors 1142 and 1146 make the lookup fall back to SHOW CREATE; any other error from
           // the mysql.proc query is rethrown.
-          if (ex.GetCode() != 1142 && ex.GetCode() != 1146)
+          if (ex.GetErrorCode() != 1142 && ex.GetErrorCode() != 1146)
             throw;
           fromProc = true;
         }  
@@ -406,7 +406,7 @@ namespace Devart.Data.MySql
         {
           // If the kind was not given, PROCEDURE is tried first and error 1305 triggers one retry
           // as FUNCTION. When the kind is already a function, the error is rethrown.
-          if (ex.GetCode() != 1305 || func)
+          if (ex.GetErrorCode() != 1305 || func)
             throw;
           func = true;
           describeProcedureStatement = "SHOW CREATE FUNCTION {0}";
@@ -729,11 +729,11 @@ namespace Devart.Data.MySql
       // execution on a suitable session and server version. A fetched value of -1 skips running it
       // here.
       bool needExec = !executeQuery
-        && (conn.Session() is ProtocolSession
-          || String.Compare(conn.ConnectionDatabaseString(), "04.01.01") >= 0)
-        && !(String.Compare(conn.ServerVersionString(), "04.01.01") < 0);      
+        && (conn.Session is ProtocolSession
+          || String.Compare(conn.ConnectionDatabaseString, "04.01.01") >= 0)
+        && !(String.Compare(conn.ServerVersionString, "04.01.01") < 0);      
 
-      SqlStatementPreparer preparer = new SqlStatementPreparer(this, needExec, fetched, recordsAffected);      
+      SqlStatementPreparer preparer = new SqlStatementPreparer(this, false, fetched, recordsAffected);      
       CommandExecutor comm = new CommandExecutor(connection.GetProtocolHandler(), preparer.GetSql(), preparer);
 
       if (needExec && fetched != -1)
@@ -770,7 +770,7 @@ namespace Devart.Data.MySql
         throw new InvalidOperationException(ErrorMessages.GetString("TransactionNotDisposed"));
       
       MySqlConnectionImpl ctx = connection.GetRequiredSession();
-      ctx.Session().SetSessionId(CommandTimeout);
+      ctx.Session.SetSessionId(CommandTimeout);
       string cmdExecText = GenerateTraceTextCommand();
       
       MySqlDataReader r = null;
@@ -796,7 +796,7 @@ namespace Devart.Data.MySql
           comm = (CommandExecutor)CreateCommandExecutor(!comm.IsChainResult(), 0, -1);
           cmdExecText = comm.GetCommandText();
 
-          if (ctx.Session().HasMoreResults())
+          if (ctx.Session.HasMoreResults())
           {
             behavior = behavior & ~CommandBehavior.SchemaOnly;
             comm = (CommandExecutor)driverObj;
@@ -1091,7 +1091,7 @@ namespace Devart.Data.MySql
       // The query is stopped through a separate connection that is not pooled or enlisted, since
       // the original session is still busy. This path is used only on server version 50000 and
       // later; otherwise, or when no kill is needed, the connection is closed.
-      if (killQuery && GetConnection().GetRequiredSession().ServerVersionNumber() >= 50000)
+      if (killQuery && GetConnection().GetRequiredSession().ServerVersionNumber >= 50000)
       {
         try
         {
@@ -1153,7 +1153,7 @@ namespace Devart.Data.MySql
         connection = value;
         if (connection != null)
         {
-          MySqlConnectionSettings csb = connection.GetSettings() as MySqlConnectionSettings;
+          MySqlOptions csb = connection.GetSettings() as MySqlOptions;
           if (csb != null)
           {
             // Connection defaults apply only to values the user has not set. The flag is cleared
@@ -1247,7 +1247,7 @@ namespace Devart.Data.MySql
     {
       if (connection != null)
         return connection.GetEncoding();
-      return EncodingHelper.DefaultEncoding();
+      return EncodingHelper.DefaultEncoding;
     }
     
     internal MySqlConnectionBase GetDriver()

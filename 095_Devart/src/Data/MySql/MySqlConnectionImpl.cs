@@ -9,13 +9,13 @@ namespace Devart.Data.MySql
     /// <summary>
     /// Implements a physical database-specific connection for the MySql data provider.
     /// </summary>
-    internal class MySqlConnectionImpl : InternalConnection
+    internal partial class MySqlConnectionImpl : InternalConnection
     {
         MySqlConnectionBase session;
         string xaTransactionId;
         bool xaStarted;
 
-        public MySqlConnectionImpl(MySqlConnectionOptions options, MySqlConnection connection)
+        public MySqlConnectionImpl(MySqlOptions options, MySqlConnection connection)
         {
             connectionOptions = options;
 
@@ -177,7 +177,7 @@ namespace Devart.Data.MySql
 
         protected override void ApplyConnectionSettings(DbConnectionOptions value)
         {
-            MySqlConnectionOptions options = (MySqlConnectionOptions)value;
+            MySqlOptions options = (MySqlOptions)value;
             // The database name is compared case-insensitively using the current culture. Any
             // difference forces a reset before reuse.
             if (String.Compare(options.GetDatabase(), SelectedDatabase, StringComparison.CurrentCultureIgnoreCase) != 0)
@@ -246,9 +246,9 @@ namespace Devart.Data.MySql
             return null;
         }
 
-        protected MySqlConnectionOptions ConnectionOptions
+        protected MySqlOptions ConnectionOptions
         {
-            get { return (MySqlConnectionOptions)GetConnectionOptions(); }
+            get { return (MySqlOptions)GetConnectionOptions(); }
         }
 
         /// <summary>
@@ -581,7 +581,7 @@ namespace Devart.Data.MySql
                     // Server error 1614 from XA END is tolerated here so the rollback below still
                     // runs. Any other MySqlException from XA END propagates before the rollback is
                     // attempted.
-                    if (ex.GetCode() != 1614)
+                    if (ex.GetErrorCode() != 1614)
                         throw;
                 }
             }
@@ -676,7 +676,7 @@ namespace Devart.Data.MySql
             if (GetCurrentTransaction() != null)
             {
                 SetPendingClose(true);
-                owner.SetInternalConnection(ClosedInternalConnection.Instance, true);
+                owner.SetInternalConnection(ClosedInnerConnection.Instance, true);
                 base.SetEnlistedTransaction(null);
                 return;
             }
