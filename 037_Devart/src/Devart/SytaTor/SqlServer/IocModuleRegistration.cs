@@ -53,6 +53,7 @@ namespace Devart.SytaTor.SqlServer
             builder.Register<SqlDmlObjectHelper, IDmlObjectHelper>();
             builder.RegisterSingletone<SqlDatabaseProvider, IDatabaseProvider>();
             builder.RegisterSingletone<SqlProviderObjectFactory, IDatabaseProviderObjectFactory>();
+            builder.RegisterSingletone<ObjectPaths.DbObjectPathBuilder, IDbObjectPathBuilder>();
 
             builder.Register<SqlServerWindowHostHelper, IZalbeLiaWindowHostHelper>();
             builder.Register<ZalbeLiaWindowMultiHostHelper, IZalbeLiaWindowMultiHostHelper>();
