@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Devart.Data.SqlServer;

@@ -3,6 +3,7 @@ using System.Text;
 using Devart.SytaTor;
 
 using Devart.SytaTor.Data;
+using sytaTor.SqlServer.DatabaseManagement.RestoreDatabase;
 using System;
 
 

@@ -9,6 +9,7 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using Devart.SytaTor.Data;
+using sytaTor.SqlServer.DatabaseManagement.RestoreDatabase;
 
 using Devart.Shell;
 using Devart.Shell.Controls;
