@@ -65,5 +65,28 @@ namespace Tests
         }
       }
     }
+
+    // Part 037's restore wizard: the backup sets that a restore up to a chosen set needs, from a history of
+    // my own (ordered as taken): the latest full backup before it, the latest differential on that backup,
+    // the logs after it; a differential needs only its full backup; another database's sets never join.
+    [Fact]
+    public void RestoreSequenceRunsFromTheLatestFullBackupThroughItsDifferentialAndLogs()
+    {
+      Func<string, Devart.SytaTor.Wizards.SqlServer.BackupSetType, int, Devart.SytaTor.Wizards.SqlServer.BackupSetInfo> set = (db, type, hour) =>
+        new Devart.SytaTor.Wizards.SqlServer.BackupSetInfo { DatabaseName = db, Type = type, StartDate = new DateTime(2026, 1, 1, hour, 0, 0) };
+      var full1 = set("shop", Devart.SytaTor.Wizards.SqlServer.BackupSetType.Database, 1);
+      var log1 = set("shop", Devart.SytaTor.Wizards.SqlServer.BackupSetType.Log, 2);
+      var full2 = set("shop", Devart.SytaTor.Wizards.SqlServer.BackupSetType.Database, 3);
+      var diff1 = set("shop", Devart.SytaTor.Wizards.SqlServer.BackupSetType.DifferentialDatabase, 4);
+      var other = set("crm", Devart.SytaTor.Wizards.SqlServer.BackupSetType.Log, 5);
+      var diff2 = set("shop", Devart.SytaTor.Wizards.SqlServer.BackupSetType.DifferentialDatabase, 6);
+      var log2 = set("shop", Devart.SytaTor.Wizards.SqlServer.BackupSetType.Log, 7);
+      var log3 = set("shop", Devart.SytaTor.Wizards.SqlServer.BackupSetType.Log, 8);
+      var history = new[] { full1, log1, full2, diff1, other, diff2, log2, log3 };
+      Assert.Equal(new[] { full2, diff2, log2, log3 }, Devart.SytaTor.Wizards.SqlServer.RestoreUtils.GetRestoreSequence(history, 7));
+      Assert.Equal(new[] { full2, diff1 }, Devart.SytaTor.Wizards.SqlServer.RestoreUtils.GetRestoreSequence(history, 3));
+      Assert.Equal(new[] { full1, log1 }, Devart.SytaTor.Wizards.SqlServer.RestoreUtils.GetRestoreSequence(history, 1));
+      Assert.Equal(new[] { other }, Devart.SytaTor.Wizards.SqlServer.RestoreUtils.GetRestoreSequence(history, 4));
+    }
   }
 }
