@@ -147,7 +147,7 @@ namespace TransferDatabaseBatch
       return null;
     }
 
-    public override void ReadOption(string command, ICommandLineOption option)
+    protected override void ReadOption(string command, ICommandLineOption option)
     {
       if (command == "transferdatabase") {
         if (CommandLineOptions.IsConnectionOption(option))

@@ -1,7 +1,6 @@
 using System;
 using Devart.Shell;
 using Devart.SytaTor.Sql;
-using Devart.SytaTor.Sql.Management;
 
 namespace Devart.SytaTor.Sql
 {

@@ -20,7 +20,7 @@ namespace Devart.SytaTor.SqlServer
     using Devart.SytaTor.Wizards;
     using Devart.SytaTor.Wizards.Generators;
     using Devart.Shell;
-    using Devart.Shell.Commands;
+    using static Devart.Shell.Commands;
     using Devart.Shell.Controls;
     using Devart.Shell.DocComments;
     using Devart.Shell.FormDesigner;

@@ -478,7 +478,7 @@ namespace Devart.SytaTor.SqlServer
       return base.ProcessErrorParsing(statementInfo, exceptionMessage, e);
     }
 
-    protected override Lexer GetLexer(string text)
+    internal override Lexer GetLexer(string text)
     {
       return new Lexer(text, MsSqlLexem.symbols, MsSqlLexem.keywords, LexerBehavior.Default);
     }

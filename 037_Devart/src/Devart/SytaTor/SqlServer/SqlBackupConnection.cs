@@ -10,7 +10,7 @@ namespace Devart.SytaTor.SqlServer
     using Devart.Shell;
     using Devart.SytaTor;
     using Devart.SytaTor.Data;
-    using Devart.SytaTor.DataConnectionSupport;
+    using static Devart.SytaTor.DataConnectionSupport;
 
     using Devart.SqlBackupReader;
 

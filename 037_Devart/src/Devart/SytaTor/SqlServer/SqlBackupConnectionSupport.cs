@@ -8,7 +8,7 @@ using System.IO;
 using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.Data;
-using Devart.SytaTor.DataConnectionSupport;
+using static Devart.SytaTor.DataConnectionSupport;
 using Devart.SqlBackupReader;
 
 namespace Devart.SytaTor.SqlServer

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Devart.Shell.Common;
 using Devart.Data.SqlServer;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.ServiceManager.Resources;
 
 namespace Devart.SytaTor.SqlServer
 {

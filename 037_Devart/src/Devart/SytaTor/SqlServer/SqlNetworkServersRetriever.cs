@@ -5,6 +5,7 @@ using System.Data.Common;
 using System.Data.OleDb;
 using Devart.SytaTor.Common.SqlServer;
 using Devart.Shell.Common.AsyncOperation;
+using AsyncOperation = Devart.Shell.Common.AsyncOperation.AsyncOperation;
 
 namespace Devart.SytaTor.SqlServer
 {

@@ -17,7 +17,7 @@ namespace Devart.SytaTor.SqlServer
             return string.Equals(lexem, "database", StringComparison.InvariantCultureIgnoreCase);
         }
 
-        protected override Lexer GetLexer(string text)
+        internal override Lexer GetLexer(string text)
         {
             return new Lexer(text, MsSqlLexem.symbols, MsSqlLexem.keywords, LexerBehavior.OptionLexems); 
         }

@@ -125,7 +125,7 @@ namespace Devart.SytaTor.SqlServer
 			this.DestinationPresenter = ServiceManager.GetContainer(provider).Resolve<ITableDestinationWithSchemaPresenter>();
 		}
 
-		protected override void OnPropertyChanged(PropertyChangedEventArgs<DestinationProperty> e)
+		protected internal override void OnPropertyChanged(PropertyChangedEventArgs<DestinationProperty> e)
 		{
 			// The same condition is tested again in finally so BeginInit and EndInit stay paired
 			// even if base handling throws.

@@ -8,7 +8,6 @@ using Devart.SytaTor.SqlServer;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Common;
 using Microsoft.Win32;
-using QuadeNiahell = Devart.Shell.ServiceManager.Shell;
 
 
 namespace Devart.SytaTor.SqlServer.ConnectionEditors {
@@ -161,7 +160,7 @@ namespace Devart.SytaTor.SqlServer.ConnectionEditors {
             List<string> strs = strs1;
             // OpenSubKey returns null when the key does not exist yet, leaving only the current
             // user in the list.
-            RegistryKey registryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(QuadeNiahell.GetRegistryRoot() + "MRU Lists\\");
+            RegistryKey registryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Devart.Shell.ServiceManager.Shell.GetRegistryRoot() + "MRU Lists\\");
             this.recentUsers.MaxCount = 10;
             this.recentUsers.ItemName = "User";
             if (registryKey != null) {
@@ -183,7 +182,7 @@ namespace Devart.SytaTor.SqlServer.ConnectionEditors {
             if (this.cbUser.Enabled && !string.IsNullOrEmpty(this.cbUser.Text)) {
                 this.recentUsers.AddItem(this.cbUser.Text);
                 // CreateSubKey opens the key or creates it on the first save.
-                RegistryKey registryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(QuadeNiahell.GetRegistryRoot() + "MRU Lists\\");
+                RegistryKey registryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Devart.Shell.ServiceManager.Shell.GetRegistryRoot() + "MRU Lists\\");
                 if (registryKey != null) {
                     this.recentUsers.SaveToRegistry(registryKey, "Recent Users (SQL Server)");
                     registryKey.Close();

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Devart.SytaTor.SqlServer.AttachDatabase;
 using Devart.SytaTor.SqlServer.DatabaseManagement;
 using Devart.Shell.Controls;
-using Devart.Shell.ServiceManager;
+using static Devart.Shell.ServiceManager;
 
 namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 {

@@ -12,6 +12,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.SqlServer.Profiler.Models;
 using Devart.Shell;
 using Devart.Shell.Common.AsyncOperation;
+using AsyncOperation = Devart.Shell.Common.AsyncOperation.AsyncOperation;
 using Devart.Shell.Common.Utils;
 using System.IO;
 using System.Text;
