@@ -7,6 +7,7 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.ComponentModel;
 using System.Collections.Generic;
+using Devart.SytaTor.SqlServer.DatabaseTransfer;
 
 namespace DatabaseTransferJobs
 {

@@ -4,6 +4,7 @@ namespace DevExpress.XtraEditors
     using DevExpress.XtraEditors.Popup;
     using System.Windows.Forms;
     using System.ComponentModel;
+    using DevExpress.XtraEditors.Controls;
 
     /// <summary>
     /// Defines a custom TreeListLookUpEdit control that can keep its dropdown list open and requests refreshing of its data source.

@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using Devart.Shell;
 using Devart.SytaTor;
 using Devart.Shell.Controls;
+using Devart.Shell.OptionPages;
 
 namespace Devart.SytaTor.SqlServer
 {

@@ -1,0 +1,4 @@
+namespace Devart.SytaTor
+{
+  public delegate void ServersListChanged(object sender, ServersCollectionChangedEventArgs e);
+}
