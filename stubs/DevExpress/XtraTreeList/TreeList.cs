@@ -661,20 +661,21 @@ namespace DevExpress.XtraTreeList
 
     public TreeListNode AppendNode(object nodeData, TreeListNode parentNode)
     {
+      return AppendNode(nodeData, parentNode, null);
+    }
+
+    /// <summary>Adds a node with the values and the tag under the parent (null: at the top); the tag reaches CreateNode.</summary>
+    public TreeListNode AppendNode(object nodeData, TreeListNode parentNode, object tag)
+    {
       TreeListNodes owner = parentNode == null ? nodes : parentNode.Nodes;
-      TreeListNode node = CreateNode(nextId++, owner, nodeData);
+      TreeListNode node = CreateNode(nextId++, owner, tag);
       node.Id = nextId - 1;
       node.Owner = owner;
       node.SetData(nodeData);
+      if (tag != null)
+        node.Tag = tag;
       owner.AddCore(node);
       OnNodesChanged();
-      return node;
-    }
-
-    public TreeListNode AppendNode(object nodeData, TreeListNode parentNode, object tag)
-    {
-      TreeListNode node = AppendNode(nodeData, parentNode);
-      node.Tag = tag;
       return node;
     }
 

@@ -21,8 +21,12 @@ namespace Devart.Shell.Controls
       get { return (RepositoryItemRefreshableComboBoxWithActiveItem)base.Properties; }
     }
 
+    /// <summary>A kind of box registered with settings of its own (EditorClassInfo) gets those.</summary>
     protected override RepositoryItem CreateRepositoryItem()
     {
+      DevExpress.XtraEditors.Registrator.EditorClassInfo info = EditorClassInfo;
+      if (info != null && info.PropertiesType != null)
+        return (RepositoryItem)System.Activator.CreateInstance(info.PropertiesType);
       return new RepositoryItemRefreshableComboBoxWithActiveItem();
     }
   }
