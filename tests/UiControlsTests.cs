@@ -207,5 +207,110 @@ namespace Tests
       Assert.False(model.IsUpdating);
       Assert.Equal(new[] { "IsUpdating=True", "IsUpdating=False" }, changes.ToArray());
     }
+    // 044's document outline: the outline of an open document (an IOutline that the document's source gives) in the
+    // outline window's tree (044 TreeOutlineControl, made by the window for each document).
+    private class ScriptNode : IOutlineNode
+    {
+      public ScriptNode(ScriptNode parent, string text)
+      {
+        Parent = parent;
+        Text = text;
+        if (parent != null)
+          parent.Nodes.Add(this);
+      }
+
+      public string Text { get; set; }
+      public int ImageIndex { get { return 0; } }
+      public bool Visible { get { return Visibility == VisibilityState.Visible; } }
+      public VisibilityState Visibility { get; set; }
+      public bool HasChildren { get { return Nodes.Count > 0; } }
+      public IOutlineNode Parent { get; private set; }
+      public IList<IOutlineNode> Nodes { get; } = new List<IOutlineNode>();
+      public TextSpan TextSpan { get { return null; } }
+    }
+
+    private class ScriptOutline : IOutline
+    {
+      public readonly List<string> Navigated = new List<string>();
+      public IOutlineNode Root { get; set; }
+      public IOutlineNode ActiveNode { get; set; }
+      public string Name { get { return "SQL"; } }
+      public bool Navigate(IOutlineNode node) { return Navigate(node, false); }
+      public bool Navigate(IOutlineNode node, bool activate) { Navigated.Add(node.Text + (activate ? "!" : "")); return true; }
+      public void Synchronize(IOutlineNode node) { }
+      public event OutlineChangedEventHandler OutlineChanged { add { } remove { } }
+      public event OutlineChangingEventHandler OutlineChanging { add { } remove { } }
+    }
+
+    [Fact]
+    public void TheOutlineTreeFollowsTheScriptAndADoubleClickMovesTheCaretToTheStatement()
+    {
+      var root = new ScriptNode(null, "script.sql");
+      var select = new ScriptNode(root, "SELECT");
+      new ScriptNode(select, "FROM orders");
+      var batch = new ScriptNode(root, "GO") { Visibility = VisibilityState.NotVisible };
+      new ScriptNode(batch, "INSERT");
+      var outline = new ScriptOutline { Root = root, ActiveNode = select };
+      Type treeType = typeof(Devart.SytaTor.DocumentOutline.OutlineWindowControl).Assembly.GetType("Devart.SytaTor.DocumentOutline.TreeOutlineControl");
+      using (var form = new Form())
+      {
+        var tree = (DevExpress.XtraTreeList.TreeList)Activator.CreateInstance(treeType, true);
+        form.Controls.Add(tree);
+        form.Show();
+        treeType.GetMethod("SetOutline").Invoke(tree, new object[] { outline });
+
+        // The hidden batch node's statement stands under the script in its place; the active statement is focused.
+        var top = tree.Nodes[0];
+        Assert.Equal(new[] { "SELECT", "INSERT" }, top.Nodes.Select(n => (string)n.GetValue(0)).ToArray());
+        Assert.Equal("SELECT", (string)tree.FocusedNode.GetValue(0));
+
+        // The script changed: the tree follows it.
+        new ScriptNode(root, "UPDATE");
+        treeType.GetMethod("UpdateOutline").Invoke(tree, null);
+        Assert.Equal(new[] { "SELECT", "INSERT", "UPDATE" }, tree.Nodes[0].Nodes.Select(n => (string)n.GetValue(0)).ToArray());
+
+        tree.FocusedNode = tree.Nodes[0].Nodes[2];
+        treeType.GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(tree, new object[] { EventArgs.Empty });
+        Assert.Equal("UPDATE!", outline.Navigated.Last());
+      }
+    }
+
+    // 044's grouped list box (035's server list): a heading for each group of the objects getter, empty groups left out;
+    // scrolling steps over the headings.
+    [Fact]
+    public void TheGroupedComboBoxListsEachNonEmptyGroupUnderItsHeadingAndScrollsPastHeadings()
+    {
+      using (var form = new Form())
+      {
+        var box = new Devart.SytaTor.Controls.ComboBoxGroupEdit("Searching...");
+        form.Controls.Add(box);
+        form.Show();
+        bool refreshed = false;
+        box.GroupedObjectsGetter = force =>
+        {
+          refreshed = force;
+          var groups = new Dictionary<string, ICollection>();
+          groups["Recent"] = new[] { "srv1" };
+          groups["Network"] = new string[0];
+          groups["Local"] = new[] { "(local)", "srv2" };
+          return groups;
+        };
+        box.ForceRefresh = true;
+        Assert.True(box.Properties.InitializeObjects());
+        Assert.True(refreshed);
+        Assert.False(box.ForceRefresh);
+        var items = box.Properties.Items.Cast<object>().ToList();
+        Assert.Equal(5, items.Count);
+        Assert.Equal("Recent", ((Devart.SytaTor.Controls.ComboBoxGroupItem)items[0]).ItemCaption);
+        Assert.Equal("Local", ((Devart.SytaTor.Controls.ComboBoxGroupItem)items[2]).ItemCaption);
+        Assert.Equal(string.Empty, items[2].ToString());
+
+        var scroll = typeof(Devart.SytaTor.Controls.ComboBoxGroupEdit).GetMethod("GetNewScrollIndex", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        box.SelectedIndex = 1;
+        Assert.Equal(3, (int)scroll.Invoke(box, new object[] { 1 }));
+        box.SelectedIndex = 1;
+        Assert.Equal(1, (int)scroll.Invoke(box, new object[] { -1 }));
+      }
+    }
 }
 }
