@@ -1,3 +1,4 @@
+// Stand-in for the vendor's SQL Server data provider (Devart.Data.SqlServer), which no registry serves: SqlAuthenticationMethod.
 namespace Devart.Data.SqlServer
 {
   /// <summary>

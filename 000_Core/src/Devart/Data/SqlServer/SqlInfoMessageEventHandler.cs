@@ -1,4 +1,0 @@
-namespace Devart.Data.SqlServer
-{
-  public delegate void SqlInfoMessageEventHandler(object sender, SqlInfoMessageEventArgs e);
-}
