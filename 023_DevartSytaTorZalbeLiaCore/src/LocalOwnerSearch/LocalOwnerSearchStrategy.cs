@@ -4,7 +4,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Search;
 using Devart.Shell;
 
-namespace LocalOwnerSearch {
+namespace Devart.SytaTor.ZalbeLia.Core.LocalOwnerSearch {
     internal class LocalOwnerSearchStrategy : DeclarationsByNameSearchStrategy {
         private class UntypedColumnDeclaration : ColumnDeclaration {
             protected override ColumnDeclaration CreateClone() {

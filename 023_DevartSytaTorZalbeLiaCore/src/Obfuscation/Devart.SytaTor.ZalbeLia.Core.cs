@@ -15,7 +15,7 @@ using Devart.Shell.Integration.Interfaces;
 using Devart.Shell.LanguageService;
 using Devart.Windows.Forms.Drawing;
 
-namespace Obfuscation
+namespace Devart.SytaTor.ZalbeLia.Core.Obfuscation
 {
 	public class Mark
 	{

@@ -295,7 +295,7 @@ namespace Devart.SytaTor.ZalbeLia
     }
     #endregion
 
-  internal class ComplexIdentifierState : ComplexIdentifierStateBase
+  internal class PeriodComplexIdentifierState : ComplexIdentifierStateBase
   {
     /// <summary>
     /// Stays -1 until a dot is found; IsFilterExists depends on it being non-negative.
@@ -304,7 +304,7 @@ namespace Devart.SytaTor.ZalbeLia
 
     private bool dotFound = false;
 
-    public ComplexIdentifierState(SqlSyntaxSchema schema) : base(schema) 
+    public PeriodComplexIdentifierState(SqlSyntaxSchema schema) : base(schema) 
     {
       syntaxSchema = schema;
     }
@@ -362,12 +362,12 @@ namespace Devart.SytaTor.ZalbeLia
 
     internal class SchemaObjectOwnerContext : SyntaxContext, IQuickInfoContext
       {
-        public SchemaObjectOwnerContext(ComplexIdentifierState detectorState, SqlSyntaxSchema syntaxSchema,ISchemaObjectNameConverter nameConverter, Point end) : base(null, end)
+        public SchemaObjectOwnerContext(PeriodComplexIdentifierState detectorState, SqlSyntaxSchema syntaxSchema,ISchemaObjectNameConverter nameConverter, Point end) : base(null, end)
         {
           Prepare(detectorState, syntaxSchema, nameConverter);
         }
 
-        void Prepare(ComplexIdentifierState detectorState, SqlSyntaxSchema syntaxSchema, ISchemaObjectNameConverter converter)
+        void Prepare(PeriodComplexIdentifierState detectorState, SqlSyntaxSchema syntaxSchema, ISchemaObjectNameConverter converter)
         {
           // Without a dot there is nothing to describe, so the context keeps its defaults.
           if(!detectorState.IsFilterExists)

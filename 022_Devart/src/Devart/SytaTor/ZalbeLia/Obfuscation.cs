@@ -19,7 +19,7 @@ namespace Devart.SytaTor.ZalbeLia
     }
 }
 
-namespace Obfuscation
+namespace Devart.SytaTor.ZalbeLia.Obfuscation
 {
     /// <summary>
     /// A plain counter: SomeMethod only increments _count, with no locking.

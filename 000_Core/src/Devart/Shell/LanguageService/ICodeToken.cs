@@ -1,0 +1,9 @@
+namespace Devart.Shell.LanguageService
+{
+    /// <summary>
+    /// The code completion engine's ICodeToken, as its callers use it.
+    /// </summary>
+    public interface ICodeToken
+    {
+    }
+}

@@ -1,0 +1,33 @@
+namespace Devart.SytaTor.LanguageService.Lexer
+{
+    public enum QuickInfoPromptType
+    {
+        AllColumns,
+        Asterisk,
+        AsteriskName,
+        ColumnList,
+        ColumnName,
+        Columns,
+        Databases,
+        Default,
+        Dot,
+        Empty,
+        Full,
+        FunctionParamList,
+        Item,
+        Keys,
+        Keyword,
+        MemberList,
+        Name,
+        NamePart,
+        NamedMember,
+        NoPrompt,
+        None,
+        ParameterTypeInfo,
+        Schema,
+        Short,
+        Simple,
+        TableMemberList,
+        Unknown
+    }
+}

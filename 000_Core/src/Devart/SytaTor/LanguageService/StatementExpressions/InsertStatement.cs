@@ -1,0 +1,7 @@
+namespace Devart.SytaTor.LanguageService.StatementExpressions
+{
+    public enum InsertStatement
+    {
+        ValidateValuesCount
+    }
+}

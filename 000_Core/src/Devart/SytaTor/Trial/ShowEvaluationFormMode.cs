@@ -1,0 +1,7 @@
+namespace Devart.SytaTor.Trial
+{
+    public enum ShowEvaluationFormMode
+    {
+        EveryStart
+    }
+}

@@ -1,0 +1,10 @@
+namespace Devart.SytaTor.ZalbeLia
+{
+    public enum CellRegion
+    {
+        Border,
+        Content,
+        Main,
+        Outer
+    }
+}

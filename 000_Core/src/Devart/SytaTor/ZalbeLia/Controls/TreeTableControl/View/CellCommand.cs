@@ -1,0 +1,12 @@
+namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl.View
+{
+    public enum CellCommand
+    {
+        Activate,
+        Collapse,
+        Expand,
+        None,
+        SelectNextSibling,
+        ToggleCheck
+    }
+}

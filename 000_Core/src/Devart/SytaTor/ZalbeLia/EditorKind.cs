@@ -1,0 +1,8 @@
+namespace Devart.SytaTor.ZalbeLia
+{
+    public enum EditorKind
+    {
+        DdlDmlEditor,
+        PureSqlEditor
+    }
+}

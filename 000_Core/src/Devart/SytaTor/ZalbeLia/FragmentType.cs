@@ -1,0 +1,12 @@
+namespace Devart.SytaTor.ZalbeLia
+{
+    public enum FragmentType
+    {
+        Code,
+        Expansion,
+        None,
+        Snippet,
+        SurroundsWith,
+        Unknown
+    }
+}

@@ -1,0 +1,10 @@
+namespace Devart.SytaTor.ZalbeLia.Integration.Commands
+{
+    public enum FileFormats
+    {
+        CSV,
+        JSON,
+        XLS,
+        XML
+    }
+}

@@ -1,0 +1,9 @@
+namespace Devart.SytaTor.ZalbeLia.Integration.PlugIns
+{
+    public enum SummaryErrorType
+    {
+        Nan,
+        Overflow,
+        UnsupportedType
+    }
+}

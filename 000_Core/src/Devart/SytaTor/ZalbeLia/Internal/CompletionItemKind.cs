@@ -1,0 +1,10 @@
+namespace Devart.SytaTor.ZalbeLia.Internal
+{
+    public enum CompletionItemKind
+    {
+        Declaration,
+        InteractiveDeclaration,
+        JoinSuggestion,
+        Keyword
+    }
+}

@@ -1,0 +1,9 @@
+namespace Devart.SytaTor.ZalbeLia.Layout
+{
+    public enum WidthUnit
+    {
+        Percent,
+        Pixel,
+        Pixels
+    }
+}

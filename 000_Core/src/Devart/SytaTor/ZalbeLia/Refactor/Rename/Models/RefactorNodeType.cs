@@ -1,0 +1,9 @@
+namespace Devart.SytaTor.ZalbeLia.Refactor.Rename.Models
+{
+    public enum RefactorNodeType
+    {
+        Category,
+        Declaration,
+        File
+    }
+}

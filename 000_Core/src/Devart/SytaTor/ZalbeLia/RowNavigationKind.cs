@@ -1,0 +1,9 @@
+namespace Devart.SytaTor.ZalbeLia
+{
+    public enum RowNavigationKind
+    {
+        ActivateSelection,
+        CheckPosition,
+        Navigate
+    }
+}

@@ -1,0 +1,11 @@
+namespace Devart.SytaTor.ZalbeLia
+{
+    public enum ZalbeLiaObjectType
+    {
+        Comparer,
+        Controller,
+        ControllerContext,
+        HighlightContextHelper,
+        KeywordComparer
+    }
+}
