@@ -1,5 +1,6 @@
 using System.Drawing;
 using Devart.SytaTor.ZalbeLia;
+using gp;
 
 /// <summary>
 /// Cell painter that draws the image the view supplies for a cell value. A cell with no image takes

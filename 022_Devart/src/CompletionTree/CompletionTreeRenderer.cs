@@ -1,3 +1,4 @@
+using gp;
 namespace CompletionTree {
  using System;
  using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core;
 namespace ComplexIdentifiers
 {
     using Devart.SytaTor.Data;

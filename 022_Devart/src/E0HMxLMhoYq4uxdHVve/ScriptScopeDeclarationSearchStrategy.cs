@@ -6,6 +6,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.Interfaces;
 using Devart.Shell;
 using System.Runtime.CompilerServices;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 namespace E0HMxLMhoYq4uxdHVve
 {
     /// <summary>

@@ -3,6 +3,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
+using Devart.SytaTor.ZalbeLia.Core;
 namespace G6
 {
 	/// <summary>

@@ -5,6 +5,8 @@ using Devart.SytaTor;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Refactor;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using ComplexIdentifierStateBase = Devart.SytaTor.ZalbeLia.ComplexIdentifierStateBase;
 namespace G6
 {
 	/// <summary>

@@ -5,6 +5,8 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Refactor;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 namespace G6
 {
 	/// <summary>

@@ -6,6 +6,9 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Refactor;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using ComplexIdentifierStateBase = Devart.SytaTor.ZalbeLia.ComplexIdentifierStateBase;
 namespace G6
 {
 	/// <summary>

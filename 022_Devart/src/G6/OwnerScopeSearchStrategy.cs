@@ -7,6 +7,9 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.DeclarationRepository;
 
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Search;
+using DeclarationResolver = Devart.SytaTor.ZalbeLia.DeclarationResolver;
 
 namespace G6
 {

@@ -7,6 +7,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Utils;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 
 namespace G6

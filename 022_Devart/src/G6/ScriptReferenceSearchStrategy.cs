@@ -7,6 +7,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.DeclarationRepository;
 
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace G6
 {

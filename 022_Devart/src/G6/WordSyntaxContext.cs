@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 namespace G6
 {
 	/// <summary>

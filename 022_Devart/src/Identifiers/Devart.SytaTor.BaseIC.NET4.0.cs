@@ -1,3 +1,4 @@
+using TreeTableControl = Devart.SytaTor.ZalbeLia.TreeTableControl;
 namespace Identifiers
 {
     using System;

@@ -1,3 +1,4 @@
+using TreePath = Devart.SytaTor.ZalbeLia.TreePath;
 namespace Ind8
 {
     using System;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace LocalOwnerSearch
 {

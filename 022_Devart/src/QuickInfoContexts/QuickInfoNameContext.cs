@@ -6,6 +6,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.CompilerServices;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using LookAheadComplexIdentifierState = Devart.SytaTor.ZalbeLia.LookAheadComplexIdentifierState;
 
 namespace QuickInfoContexts{
     /// <summary>

@@ -4,6 +4,9 @@ using Devart.SytaTor;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using LookAheadComplexIdentifierState = Devart.SytaTor.ZalbeLia.LookAheadComplexIdentifierState;
 
 namespace QuickInfoContexts
 {

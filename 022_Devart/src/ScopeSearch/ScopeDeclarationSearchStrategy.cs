@@ -4,6 +4,8 @@ using System.Linq;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.Search;
+using Devart.SytaTor.ZalbeLia.Refactor;
 
 namespace ScopeSearch
 {

@@ -8,6 +8,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace ScriptScopeSearch
 {

@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 namespace SqlCompletion
 {
 	using Devart.SytaTor;

@@ -7,6 +7,7 @@ using Devart.SytaTor.DeclarationRepository;
 using PeOXKZe91EiSbcgOM0;
 using nXi93QcubBp6Z3S5326;
 using y4sLqmcalHENWi6F8YU;
+using gp;
 
 namespace TreeInteraction
 {

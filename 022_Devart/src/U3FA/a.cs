@@ -14,6 +14,8 @@ using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.LanguageService;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace U3FA
 {

@@ -11,6 +11,8 @@ using Devart.Shell;
 using Devart.Shell.LanguageService;
 using Devart.Shell.Utils;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using OccurrenceSearch;
 
 namespace ZalbeLiaInternals
 {

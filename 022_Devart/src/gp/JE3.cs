@@ -11,6 +11,7 @@ using Devart.SytaTor.ZalbeLia.Core.Features.Common.Interfaces;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.Shell;
+using TreePath = Devart.SytaTor.ZalbeLia.TreePath;
 
 namespace gp
 {

@@ -19,6 +19,9 @@ using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.SytaTor.DeclarationRepository;
 
 using LoadUpResult = Devart.SytaTor.DeclarationRepository.LoadUpResult;
+using ListViewKind = Devart.SytaTor.ZalbeLia.ListViewKind;
+using TreePath = Devart.SytaTor.ZalbeLia.TreePath;
+using ZalbeLiaOptionGroup = Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup;
 
 namespace gp
 {

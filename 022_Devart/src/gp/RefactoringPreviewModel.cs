@@ -10,6 +10,7 @@ using Devart.SytaTor.ZalbeLia.Refactor;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
+using RefactorItemType = Devart.SytaTor.ZalbeLia.Refactor.RefactorItemType;
 
 namespace gp
 {

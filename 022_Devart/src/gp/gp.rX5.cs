@@ -3,6 +3,7 @@ using System.Drawing;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.Shell;
+using CodeSnippet = Devart.SytaTor.ZalbeLia.CodeSnippet;
 
 namespace gp;
 

@@ -33,6 +33,7 @@ using Devart.Windows.Forms.XtraGrid;
 using Devart.Windows.Forms.XtraGrid.Views.Grid;
 using Devart.Windows.Forms.XtraEditors.Repository;
 using Snippets.UI.ViewModel.Data;
+using CodeSnippet = Devart.SytaTor.ZalbeLia.CodeSnippet;
 
 namespace gp
 {

@@ -64,7 +64,7 @@ namespace o0F0Ofm9QYq2bkkNJZA
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool IsTableSource(object item)
 		{
-			global::Devart.SytaTor.DeclarationRepository.IDeclaration declaration = item as global::Devart.SytaTor.DeclarationRepository.IDeclaration;
+			global::Devart.SytaTor.IDeclaration declaration = item as global::Devart.SytaTor.IDeclaration;
 			if (declaration == null)
 			{
 				return false;
@@ -75,7 +75,7 @@ namespace o0F0Ofm9QYq2bkkNJZA
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private bool IsTableSourceMember(object item)
 		{
-			global::Devart.SytaTor.DeclarationRepository.IDeclaration declaration = item as global::Devart.SytaTor.DeclarationRepository.IDeclaration;
+			global::Devart.SytaTor.IDeclaration declaration = item as global::Devart.SytaTor.IDeclaration;
 			// True when any TableSourceMembers flag is set on the declaration type; a null or
 			// non-declaration item gives false.
 			return declaration != null && (declaration.Type & global::Devart.SytaTor.DeclarationRepository.DeclarationType.TableSourceMembers) != 0;
@@ -136,7 +136,7 @@ namespace o0F0Ofm9QYq2bkkNJZA
 			{
 				return null;
 			}
-			return (IList)global::Devart.SytaTor.DeclarationRepository.DeclarationExtensions.GetMembers((global::Devart.SytaTor.DeclarationRepository.IDeclaration)compositeDeclaration, global::Devart.SytaTor.DeclarationRepository.DeclarationType.TableSourceMembers, null, null, null);
+			return (IList)global::Devart.SytaTor.DeclarationRepository.DeclarationExtensions.GetMembers((global::Devart.SytaTor.IDeclaration)compositeDeclaration, global::Devart.SytaTor.DeclarationRepository.DeclarationType.TableSourceMembers, null, null, null);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -20,6 +20,7 @@ using Devart.SytaTor.Utils;
 using IContainer = Devart.Shell.IIocContainer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
+using CodeSnippet = Devart.SytaTor.ZalbeLia.CodeSnippet;
 
 namespace oG1w
 {

@@ -5,6 +5,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace x1Wr
 {

@@ -8,6 +8,9 @@ using Devart.SytaTor.LanguageService.SqlParser;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Search;
+using DeclarationResolver = Devart.SytaTor.ZalbeLia.DeclarationResolver;
 
 namespace yj
 {

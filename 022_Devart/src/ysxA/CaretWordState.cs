@@ -5,6 +5,8 @@ using Devart.Shell.LanguageService;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 
 namespace ysxA
 {

@@ -6,6 +6,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 
 namespace ysxA;
 

@@ -3,6 +3,7 @@ using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
 using System;
+using Devart.SytaTor.ZalbeLia.Core;
 
 namespace ysxA
 {

@@ -11,6 +11,7 @@ using Devart.SytaTor;
 using System.Drawing;
 using Devart.SytaTor.LanguageService;
 using System.Drawing.Drawing2D;
+using Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo;
 
 namespace ysxA
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace ysxA
 {

@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 namespace ysxA
 {
     /// <summary>
@@ -152,123 +153,123 @@ namespace Devart.SytaTor.ZalbeLia
     public class ZalbeLiaOptionGroup : Devart.Shell.Common.OptionGroup.OptionGroup
     {
         [System.ComponentModel.DefaultValue(true)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public static bool ShowSnippetPreview;
         [System.ComponentModel.DefaultValue(55)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public static int CodeSnippetsSplitterDistanceRatio;
         [System.ComponentModel.DefaultValue(180)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public static int SnippetManagerSplitterDistance;
         [System.ComponentModel.DefaultValue(true)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public static bool EnableZalbeLia;
         [System.ComponentModel.DefaultValue(true)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool UseConnectionPool;
         [System.ComponentModel.DefaultValue(true)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool QualifyColumnNameWithAlias;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(false)]
         public bool QualifyColumnName;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(Devart.SytaTor.ZalbeLia.QualificationType.AppendTable)]
         public QualificationType QualificationType;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(QuoteCondition.WhenRequired)]
         public QuoteCondition QuoteIdentifiers;
         [System.ComponentModel.DefaultValue(true)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool EnableAutoListMembers;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(200)]
         public int ListMembersTriggerTime;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(true)]
         public bool EnableAutoParameterInfo;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(Devart.SytaTor.ZalbeLia.FilterOptions.All)]
         public FilterOptions FilterOptions;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [Devart.SytaTor.FeaturedDefaultBoolValueAttribute("RelevantKeywordSorting")]
         public bool SortKeywordsByRelevance;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(false)]
         public bool AllowCircularList;
         /// <summary>
         /// Typing any of these characters commits the selected suggestion. An empty string disables
         /// commit by character.
         /// </summary>
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue("]().,;+-*/%&|^!~=<>")]
         public string CommitByCharacters;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(true)]
         public bool CommitByTab;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(false)]
         public bool CommitByWhitespace;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(false)]
         public bool BreakOnCommitFullyTypedWord;
         [System.ComponentModel.DefaultValue(false)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool EnableAutoCommit;
         [System.ComponentModel.DefaultValue(false)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool SelectItemsWhenUserInputExpected;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(true)]
         public bool SuggestJoinConditionsByColumnNames;
         [System.ComponentModel.DefaultValue(true)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool EnableHighlightOccurences;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(false)]
         public bool ReverseOrderInJoinCondition;
         [Devart.SytaTor.FeaturedDefaultBoolValueAttribute("IdentifierQuotation")]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool EnableInsertingParentheses;
         [System.ComponentModel.DefaultValue(false)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool ImmidiateCommitSnippet;
         /// <summary>
         /// Stays at the default of 3 unless the store holds another value.
         /// </summary>
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(3)]
         public int AutoRefreshTriggerTime;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public IgnoreDatabasesGroup IgnoreDatabases;
         [System.ComponentModel.DefaultValue(true)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool EnableMemberList;
         [System.ComponentModel.DefaultValue(true)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool EnableParameterInfo;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(true)]
         public bool EnableQuickInfo;
         [System.ComponentModel.DefaultValue(true)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool EnableSnippets;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(true)]
         public bool EnableSmartTag;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(true)]
         public bool EnableNavigation;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [Devart.SytaTor.FeaturedDefaultBoolValueAttribute("AliasMapping")]
         public bool EnableAliasGenerator;
         [System.ComponentModel.DefaultValue(false)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool GenerateAliasesInUpperCase;
         [System.ComponentModel.DefaultValue(false)]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public bool GenerateASClause;
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.TypeConverterAttribute(typeof(System.Drawing.SizeConverter))]
         [System.ComponentModel.Browsable(false)]
         public System.Drawing.Size MemberListSize;
@@ -361,19 +362,19 @@ namespace Devart.SytaTor.ZalbeLia
         }
 
         [Devart.SytaTor.FeaturedDefaultBoolValueAttribute("AutoRefreshSuggestionsCache")]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public virtual bool SmartRefresh { get; set; }
         [Devart.SytaTor.FeaturedDefaultBoolValueAttribute("AutoRefreshSuggestionsCache")]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public virtual bool AutoRefresh { get; set; }
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public AliasMapGroup AliasMap { get; set; }
         /// <summary>
         /// A static readonly font, so the persistence layer cannot replace it. The safe converter
         /// stops a bad stored value from throwing.
         /// </summary>
         [System.ComponentModel.TypeConverterAttribute(typeof(ysxA.SafeFontConverter))]
-        [Devart.Shell.PersistentAttribute]
+        [Devart.Shell.Common.OptionGroup.Persistent]
         public static readonly System.Drawing.Font Font = new System.Drawing.Font("Tahoma", 8F);
     }
 }

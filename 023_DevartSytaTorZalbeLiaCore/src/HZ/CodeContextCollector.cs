@@ -19,6 +19,10 @@ using Wintellect.PowerCollections;
 
 using CodeContext = Devart.SytaTor.ZalbeLia.Core.Contexts.CodeContext;
 using ICloneable = System.ICloneable;
+using Devart.SytaTor.ZalbeLia.Core;
+using ContextProcessData = Devart.SytaTor.ZalbeLia.Core.ContextDetection.ContextProcessData;
+using KeywordItem = Devart.SytaTor.ZalbeLia.Core.Features.Common.KeywordItem;
+using ZalbeLiaOptionGroup = Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup;
 
 namespace HZ
 {

@@ -7,6 +7,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.Shell;
+using ContextProcessData = Devart.SytaTor.ZalbeLia.Core.ContextDetection.ContextProcessData;
 
 namespace HZ;
 

@@ -13,6 +13,9 @@ using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils;
 using Devart.Shell;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core;
+using KeywordItem = Devart.SytaTor.ZalbeLia.Core.Features.Common.KeywordItem;
+using ZalbeLiaOptionGroup = Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup;
 
 namespace KEzE
 {

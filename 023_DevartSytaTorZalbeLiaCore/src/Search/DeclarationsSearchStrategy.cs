@@ -54,10 +54,10 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			// Only a script location gives a position. Without one, each scope is searched whole
 			// instead of being narrowed with FindScope.
 			var location = (path.Location.Type == LocationType.Script) ? ((IScriptLocation)path.Location).Span.Start : PointExtensions.InvalidPoint;
-			Devart.SytaTor.DeclarationRepository.IDeclaration declaration = null;
+			Devart.SytaTor.IDeclaration declaration = null;
 			for (int i = 0; i < list.Count && declaration == null; i++)
 			{
-				Devart.SytaTor.DeclarationRepository.IScope scope = list[i];
+				Devart.SytaTor.IScope scope = list[i];
 				// Scopes that are not script scopes are skipped.
 				if (!((PointExtensions.IsInvalidPoint(location) ? scope : Devart.SytaTor.ZalbeLia.Core.Search.TreeBasedDeclarationSearchStrategy.FindScope(scope, location, parameters)) is Devart.SytaTor.DeclarationRepository.IScriptScope scriptScope))
 				{
@@ -86,9 +86,9 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			return declaration;
 		}
 
-		private Devart.SytaTor.DeclarationRepository.IDeclaration FindInScopeTree(Devart.SytaTor.DeclarationRepository.IScriptScope scriptScope)
+		private Devart.SytaTor.IDeclaration FindInScopeTree(Devart.SytaTor.DeclarationRepository.IScriptScope scriptScope)
 		{
-			Devart.SytaTor.DeclarationRepository.IDeclaration decl = FindInScope(scriptScope);
+			Devart.SytaTor.IDeclaration decl = FindInScope(scriptScope);
 			if (decl == null)
 			{
 				foreach (Devart.SytaTor.DeclarationRepository.IScriptScope item in scriptScope.GetScopes())
@@ -103,10 +103,10 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			return decl;
 		}
 
-		private Devart.SytaTor.DeclarationRepository.IDeclaration FindInScope(Devart.SytaTor.DeclarationRepository.IScope scope)
+		private Devart.SytaTor.IDeclaration FindInScope(Devart.SytaTor.IScope scope)
 		{
-			Devart.SytaTor.DeclarationRepository.IDeclaration result = null;
-			foreach (Devart.SytaTor.DeclarationRepository.IDeclaration allDeclaration in scope.GetAllDeclarations())
+			Devart.SytaTor.IDeclaration result = null;
+			foreach (Devart.SytaTor.IDeclaration allDeclaration in scope.GetAllDeclarations())
 			{
 				// While parents remain, only the outermost parent is matched, and the search
 				// descends into its members. If nothing is found there, the remaining declarations
@@ -135,7 +135,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 		/// True only when both locations are script locations with the same moniker and the same
 		/// start. Any other kind of location counts as different.
 		/// </summary>
-		private bool IsSameLocation(Devart.SytaTor.DeclarationRepository.IDeclaration declarationThatCanBeFound)
+		private bool IsSameLocation(Devart.SytaTor.IDeclaration declarationThatCanBeFound)
 		{
 			IScriptLocation scriptLocation = declarationThatCanBeFound.Location as IScriptLocation;
 			if (scriptLocation != null && path.Location is IScriptLocation scriptLocation2 && scriptLocation.Moniker == scriptLocation2.Moniker)
@@ -150,15 +150,15 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 		/// compared instead. Members are visited group by group, as GroupByType returns them, and
 		/// the first hit ends both loops.
 		/// </summary>
-		private Devart.SytaTor.DeclarationRepository.IDeclaration FindInMembers(Devart.SytaTor.DeclarationRepository.IDeclaration decl, int level)
+		private Devart.SytaTor.IDeclaration FindInMembers(Devart.SytaTor.IDeclaration decl, int level)
 		{
-			Devart.SytaTor.DeclarationRepository.IDeclaration result = null;
+			Devart.SytaTor.IDeclaration result = null;
 			Devart.SytaTor.DeclarationRepository.ICompositeDeclaration compositeDeclaration = decl as Devart.SytaTor.DeclarationRepository.ICompositeDeclaration;
 			if (compositeDeclaration != null)
 			{
-				foreach ((BitSet, IEnumerable<Devart.SytaTor.DeclarationRepository.IDeclaration>) item in ((IDeclarationCollectionView)compositeDeclaration.Members).GroupByType((BitSet)null))
+				foreach ((BitSet, IEnumerable<Devart.SytaTor.IDeclaration>) item in ((IDeclarationCollectionView)compositeDeclaration.Members).GroupByType((BitSet)null))
 				{
-					foreach (Devart.SytaTor.DeclarationRepository.IDeclaration declaration in item.Item2)
+					foreach (Devart.SytaTor.IDeclaration declaration in item.Item2)
 					{
 						if (parentPaths.Count > level)
 						{

@@ -34,7 +34,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 		{
 		}
 
-		protected override void PrepareScopeSearch(IList<Devart.SytaTor.DeclarationRepository.IScope> scopes, Devart.SytaTor.DeclarationRepository.IScope scope, IIncompletesStorage loader)
+		protected override void PrepareScopeSearch(IList<Devart.SytaTor.IScope> scopes, Devart.SytaTor.IScope scope, IIncompletesStorage loader)
 		{
 			int count = scopes.Count;
 			base.PrepareScopeSearch(scopes, scope, loader);
@@ -44,18 +44,18 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			}
 		}
 
-		protected override IList<Devart.SytaTor.DeclarationRepository.IDeclaration> SearchInternal(IList<Devart.SytaTor.DeclarationRepository.IScope> scopes, IIncompletesStorage loader)
+		protected override IList<Devart.SytaTor.IDeclaration> SearchInternal(IList<Devart.SytaTor.IScope> scopes, IIncompletesStorage loader)
 		{
-			IList<Devart.SytaTor.DeclarationRepository.IDeclaration> list = base.SearchInternal(scopes, loader);
+			IList<Devart.SytaTor.IDeclaration> list = base.SearchInternal(scopes, loader);
 			// With no resolved FROM tables, the base results are returned unchanged.
 			Dictionary<Devart.SytaTor.DeclarationRepository.IDeclarationReference, List<string>> dictionary = GetFromListReferences(scopes, loader);
 			if (dictionary == null || dictionary.Count == 0)
 			{
 				return list;
 			}
-			foreach (Devart.SytaTor.DeclarationRepository.IScope scope in scopes)
+			foreach (Devart.SytaTor.IScope scope in scopes)
 			{
-				List<Devart.SytaTor.DeclarationRepository.IDeclaration> list2 = new List<Devart.SytaTor.DeclarationRepository.IDeclaration>(scope.GetDeclarations(DeclarationType.ForeignKey));
+				List<Devart.SytaTor.IDeclaration> list2 = new List<Devart.SytaTor.IDeclaration>(scope.GetDeclarations(DeclarationType.ForeignKey));
 				foreach (KeyValuePair<Devart.SytaTor.DeclarationRepository.IDeclarationReference, List<string>> item in dictionary)
 				{
 					// A FROM reference for which IsDeclarationBeforePosition holds, with
@@ -64,7 +64,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 					{
 						continue;
 					}
-					Devart.SytaTor.DeclarationRepository.IDeclaration referencedDeclaration = item.Key.ReferencedDeclaration;
+					Devart.SytaTor.IDeclaration referencedDeclaration = item.Key.ReferencedDeclaration;
 					foreach (Devart.SytaTor.DeclarationRepository.IForeignKey item2 in list2)
 					{
 						// A key counts only when its database full name equals the FROM table's.
@@ -117,24 +117,24 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 		/// macros substituted and is resolved first, and only resolved ones are recorded. Returns
 		/// null when no such item exists.
 		/// </summary>
-		private Dictionary<Devart.SytaTor.DeclarationRepository.IDeclarationReference, List<string>> GetFromListReferences(IList<Devart.SytaTor.DeclarationRepository.IScope> scopes, IIncompletesStorage loader)
+		private Dictionary<Devart.SytaTor.DeclarationRepository.IDeclarationReference, List<string>> GetFromListReferences(IList<Devart.SytaTor.IScope> scopes, IIncompletesStorage loader)
 		{
 			Dictionary<Devart.SytaTor.DeclarationRepository.IDeclarationReference, List<string>> dictionary = null;
-			using (IEnumerator<Devart.SytaTor.DeclarationRepository.IScope> enumerator = scopes.GetEnumerator())
+			using (IEnumerator<Devart.SytaTor.IScope> enumerator = scopes.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					Devart.SytaTor.DeclarationRepository.IScope current = enumerator.Current;
+					Devart.SytaTor.IScope current = enumerator.Current;
 					if (!IsActiveScriptScope(current))
 					{
 						continue;
 					}
 					fromListItem = FindFromListItem(base.initialScriptScope);
-					IList<Devart.SytaTor.DeclarationRepository.IDeclaration> obj = ((fromListItem != null) ? ((IDeclarationCollectionView)fromListItem.Members).GetMembersOfType(Container.Resolve<IServerTypesTree>().TableSourceTypes) : null);
+					IList<Devart.SytaTor.IDeclaration> obj = ((fromListItem != null) ? ((IDeclarationCollectionView)fromListItem.Members).GetMembersOfType(Container.Resolve<IServerTypesTree>().TableSourceTypes) : null);
 					if (obj != null)
 					{
 						dictionary = new Dictionary<Devart.SytaTor.DeclarationRepository.IDeclarationReference, List<string>>();
-						using (IEnumerator<Devart.SytaTor.DeclarationRepository.IDeclaration> enumerator2 = obj.GetEnumerator())
+						using (IEnumerator<Devart.SytaTor.IDeclaration> enumerator2 = obj.GetEnumerator())
 						{
 							Devart.SytaTor.DeclarationRepository.IDeclarationReference declarationReference;
 							while (enumerator2.MoveNext())
@@ -160,13 +160,13 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 		/// database's full name. Returns null for a null decl or when there is no Database
 		/// ancestor.
 		/// </summary>
-		private List<string> GetDatabaseFullName(Devart.SytaTor.DeclarationRepository.IDeclaration decl)
+		private List<string> GetDatabaseFullName(Devart.SytaTor.IDeclaration decl)
 		{
 			if (decl == null)
 			{
 				return null;
 			}
-			Devart.SytaTor.DeclarationRepository.IDeclaration declarationForCompletion;
+			Devart.SytaTor.IDeclaration declarationForCompletion;
 			for (declarationForCompletion = decl.Parent; declarationForCompletion != null && declarationForCompletion.Type != DeclarationType.Database; declarationForCompletion = declarationForCompletion.Parent)
 			{
 			}
@@ -205,7 +205,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 		/// True when decl owns the key. Otherwise the last reference name is compared with
 		/// decl.Name, ignoring case. Null ReferenceNames gives false.
 		/// </summary>
-		private bool IsForeignKeyOf(Devart.SytaTor.DeclarationRepository.IDeclarationReference foreignKey, Devart.SytaTor.DeclarationRepository.IDeclaration decl)
+		private bool IsForeignKeyOf(Devart.SytaTor.DeclarationRepository.IDeclarationReference foreignKey, Devart.SytaTor.IDeclaration decl)
 		{
 			if (foreignKey.Parent != decl)
 			{
@@ -223,16 +223,16 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 		/// when it resolves to that table, is declared before fromList, and GetRelativePos to
 		/// position is negative. The first such alias wins.
 		/// </summary>
-		private Devart.SytaTor.DeclarationRepository.Declaration CreateJoinClause(Devart.SytaTor.DeclarationRepository.IDeclarationReference fromList, Devart.SytaTor.DeclarationRepository.IDeclaration cloneDeclaration, IList<string> fromColumns, IList<string> toColumns, IIncompletesStorage loader)
+		private Devart.SytaTor.DeclarationRepository.Declaration CreateJoinClause(Devart.SytaTor.DeclarationRepository.IDeclarationReference fromList, Devart.SytaTor.IDeclaration cloneDeclaration, IList<string> fromColumns, IList<string> toColumns, IIncompletesStorage loader)
 		{
-			Devart.SytaTor.DeclarationRepository.IDeclaration referencedDeclaration = fromList.ReferencedDeclaration;
+			Devart.SytaTor.IDeclaration referencedDeclaration = fromList.ReferencedDeclaration;
 			if (referencedDeclaration == null || cloneDeclaration == null)
 			{
 				return null;
 			}
-			Devart.SytaTor.DeclarationRepository.IDeclaration declaration = null;
-			Devart.SytaTor.DeclarationRepository.IDeclaration declaration2 = null;
-			IList<Devart.SytaTor.DeclarationRepository.IDeclaration> membersOfType = ((IDeclarationCollectionView)fromListItem.Members).GetMembersOfType(DeclarationType.Alias);
+			Devart.SytaTor.IDeclaration declaration = null;
+			Devart.SytaTor.IDeclaration declaration2 = null;
+			IList<Devart.SytaTor.IDeclaration> membersOfType = ((IDeclarationCollectionView)fromListItem.Members).GetMembersOfType(DeclarationType.Alias);
 			if (membersOfType != null)
 			{
 				foreach (Devart.SytaTor.DeclarationRepository.IDeclarationReference item in membersOfType)

@@ -5,6 +5,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell;
 using System;
+using IToken = Devart.SytaTor.LanguageService.Lexer.IToken;
 
 namespace Devart.SytaTor.ZalbeLia.Core.SyntaxContexts
 {

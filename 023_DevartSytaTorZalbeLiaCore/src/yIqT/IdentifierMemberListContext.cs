@@ -9,6 +9,7 @@ using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using Devart.Shell.LanguageService;
+using ComplexIdentifierStateBase = Devart.SytaTor.ZalbeLia.Core.SyntaxContexts.ComplexIdentifierStateBase;
 
 namespace yIqT {
     internal class IdentifierMemberListContext : SyntaxContext, IMemberListContext

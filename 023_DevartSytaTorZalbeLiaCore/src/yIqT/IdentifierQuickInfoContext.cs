@@ -9,6 +9,8 @@ using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using Devart.Shell.LanguageService;
+using Devart.SytaTor.ZalbeLia.Core;
+using LookAheadComplexIdentifierState = Devart.SytaTor.ZalbeLia.Core.SyntaxContexts.LookAheadComplexIdentifierState;
 
 namespace yIqT {
     internal class IdentifierQuickInfoContext : SyntaxContext, IQuickInfoContext {

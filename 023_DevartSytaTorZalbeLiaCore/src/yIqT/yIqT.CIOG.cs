@@ -8,6 +8,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 using Devart.SytaTor.ZalbeLia.Core.Features;
 using Devart.Shell;
+using ContextProcessData = Devart.SytaTor.ZalbeLia.Core.ContextDetection.ContextProcessData;
 namespace yIqT
 {
   internal class CIOG

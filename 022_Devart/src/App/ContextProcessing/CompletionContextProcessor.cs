@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 namespace App.ContextProcessing
 {
     using Devart.SytaTor;

@@ -7,6 +7,8 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Point = System.Drawing.Point;
 using Size = System.Drawing.Size;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using ContextProcessData = Devart.SytaTor.ZalbeLia.ContextProcessData;
 
 namespace App.ContextProcessing
 {

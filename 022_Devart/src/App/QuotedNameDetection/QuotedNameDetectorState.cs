@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core;
 namespace App.QuotedNameDetection
 {
     using Devart.SytaTor.LanguageService;

@@ -12,6 +12,7 @@ using Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils;
 using Devart.SytaTor.ZalbeLia.Core.Search;
 using Devart.SytaTor.Utils;
 using Devart.Shell.Common;
+using BitSet = Devart.Shell.Common.BitSet;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 {

@@ -6,6 +6,7 @@ using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using Devart.Shell.Common;
 using Devart.SytaTor;
+using BitSet = Devart.Shell.Common.BitSet;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 {

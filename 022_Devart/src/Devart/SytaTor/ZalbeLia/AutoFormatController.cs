@@ -15,6 +15,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia.AddOn;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
 using Devart.SytaTor.ZalbeLia.Core.Features.AutoFormat;
+using Devart.SytaTor.ZalbeLia.Core;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -23,6 +23,7 @@ using Devart.SytaTor.ScriptSupport;
 using DevExpress.XtraEditors.Controls;
 using Devart.Shell.LanguageService;
 using Devart.Shell.TextEditor.Interfaces;
+using NodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
 
 #endregion
 

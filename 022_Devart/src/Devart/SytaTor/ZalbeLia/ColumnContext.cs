@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using Devart.Shell.Common;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -1,6 +1,7 @@
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
+using Devart.SytaTor.ZalbeLia.Core;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -7,6 +7,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Wintellect.PowerCollections;
 using Devart.Shell;
 using Devart.Shell.Common;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia
 {

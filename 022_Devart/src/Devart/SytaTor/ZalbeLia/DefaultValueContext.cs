@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 namespace Devart.SytaTor.ZalbeLia
 {
 	/// <summary>

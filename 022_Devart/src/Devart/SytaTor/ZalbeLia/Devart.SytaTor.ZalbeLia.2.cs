@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core;
 
 namespace Devart.SytaTor.ZalbeLia
 {
@@ -92,7 +93,7 @@ namespace Devart.SytaTor.ZalbeLia
 			return arrayList;
 		}
 
-		protected override void OnChanged(global::Devart.SytaTor.DeclarationRepository.IScope scope, global::System.Collections.Generic.IList<DeclarationUpdateInfo> declarations)
+		protected override void OnChanged(global::Devart.SytaTor.IScope scope, global::System.Collections.Generic.IList<DeclarationUpdateInfo> declarations)
 		{
 			// New declarations ended the pending load, so a later IsCacheActual check may succeed
 			// again.

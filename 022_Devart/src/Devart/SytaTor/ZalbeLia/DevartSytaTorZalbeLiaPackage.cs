@@ -9,6 +9,7 @@ using ServiceManager = Devart.Shell.ServiceManager;
 
 using Devart.SytaTor.DeclarationRepository;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core;
 
 namespace Devart.SytaTor.ZalbeLia
 {

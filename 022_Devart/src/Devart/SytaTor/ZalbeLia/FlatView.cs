@@ -10,6 +10,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace Devart.SytaTor.ZalbeLia {
     /// <summary>

@@ -7,6 +7,7 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using ysxA;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 
 namespace Devart.SytaTor.ZalbeLia;
 

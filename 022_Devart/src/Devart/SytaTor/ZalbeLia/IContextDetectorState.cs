@@ -1,5 +1,6 @@
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
+using Devart.SytaTor.ZalbeLia.Core;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -2,6 +2,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using System;
 using System.Collections.Generic;
+using Devart.SytaTor.ZalbeLia.Core;
 
 namespace Devart.SytaTor.ZalbeLia
 {

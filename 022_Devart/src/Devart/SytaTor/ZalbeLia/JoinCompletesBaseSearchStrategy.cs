@@ -8,6 +8,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.UI;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia
 {

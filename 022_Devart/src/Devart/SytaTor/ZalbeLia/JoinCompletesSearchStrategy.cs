@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -6,6 +6,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia
 {

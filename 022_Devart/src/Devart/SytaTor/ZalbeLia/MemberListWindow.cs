@@ -10,6 +10,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
+using gp;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -9,6 +9,7 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Configuration;
 using Devart.Extensions.Collections;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 
 namespace Devart.SytaTor.ZalbeLia
 {

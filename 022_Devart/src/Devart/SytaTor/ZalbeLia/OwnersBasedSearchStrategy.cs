@@ -6,6 +6,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 namespace Devart.SytaTor.ZalbeLia;
 
 public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStrategy

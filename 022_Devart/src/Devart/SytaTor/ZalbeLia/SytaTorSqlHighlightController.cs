@@ -14,6 +14,7 @@ using IocContainerExtentions = Devart.Shell.IocContainerExtentions;
 
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.LanguageService;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace Devart.SytaTor.ZalbeLia
 {

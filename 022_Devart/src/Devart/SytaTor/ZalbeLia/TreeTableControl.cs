@@ -6,6 +6,8 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.ComponentModel;
 using DevExpress.XtraEditors;
+using U3FA;
+using gp;
 
 namespace Devart.SytaTor.ZalbeLia
 {

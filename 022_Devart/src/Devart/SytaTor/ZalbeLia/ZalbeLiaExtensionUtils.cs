@@ -11,6 +11,7 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.UI;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core;
 
 namespace Devart.SytaTor.ZalbeLia
 {

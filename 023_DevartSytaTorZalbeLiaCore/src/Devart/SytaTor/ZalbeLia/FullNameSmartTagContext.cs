@@ -1,6 +1,7 @@
 using System.Drawing;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using Devart.SytaTor.ZalbeLia.Core;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -27,6 +27,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
+using NodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
 
 namespace Devart.SytaTor.Sql.ZalbeLia
 {

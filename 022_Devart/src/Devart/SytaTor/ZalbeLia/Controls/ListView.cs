@@ -13,6 +13,8 @@ using System.Drawing;
 using Devart.SytaTor.ZalbeLia.Controls.TreeTableControl.View;
 using System.Linq;
 using System.Windows.Forms;
+using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
+using Ind8;
 
 namespace Devart.SytaTor.ZalbeLia.Controls
 {

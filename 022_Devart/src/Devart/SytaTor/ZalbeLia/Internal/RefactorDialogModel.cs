@@ -16,6 +16,7 @@ using Devart.SytaTor.ZalbeLia.Resources;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.Interfaces.Properties;
 using Devart.SytaTor.Resources;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace Devart.SytaTor.ZalbeLia.Internal
 {

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Utils;
+using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor
 {

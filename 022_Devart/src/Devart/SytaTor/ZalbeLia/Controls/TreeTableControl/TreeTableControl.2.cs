@@ -9,6 +9,7 @@ using DevExpress.XtraEditors;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.SytaTor.ZalbeLia.MemberList.Views;
 using Devart.Shell;
+using U3FA;
 
 namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
 {

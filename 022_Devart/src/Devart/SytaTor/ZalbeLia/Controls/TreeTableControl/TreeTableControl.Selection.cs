@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Devart.Shell;
+using U3FA;
 
 namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
 {

@@ -6,6 +6,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.SytaTor.ZalbeLia.MemberList;
 using Devart.Shell;
+using U3FA;
 
 namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
 {

@@ -12,6 +12,7 @@ using Devart.SytaTor.ZalbeLia.Controls.TreeTableControl;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
+using Ind8;
 
 namespace Devart.SytaTor.ZalbeLia.MemberList.Views
 {

@@ -21,6 +21,7 @@ using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
 using Microsoft.Win32;
+using NodeEventArgs = DevExpress.XtraTreeList.NodeEventArgs;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor.Rename
 {
