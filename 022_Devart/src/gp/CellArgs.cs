@@ -14,7 +14,7 @@ namespace gp
 		/// Row index and row are set separately; nothing here keeps them in step.
 		/// </summary>
 		private int rowIndex;
-		private RvQ row;
+		private ModelItem row;
 
 		/// <summary>
 		/// Creates a new instance of the <see cref="CellArgs"/> class
@@ -49,11 +49,11 @@ namespace gp
 			this.rowIndex = value;
 		}
 
-		public RvQ GetRow()
+		public ModelItem GetRow()
 		{
 			return this.row;
 		}
-		public void SetRow(RvQ value)
+		public void SetRow(ModelItem value)
 		{
 			this.row = value;
 		}

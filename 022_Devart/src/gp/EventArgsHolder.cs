@@ -7,9 +7,9 @@ namespace gp
 	{
 		private readonly LoadUpResult result;
 
-		private readonly RvQ source;
+		private readonly ModelItem source;
 
-		public LoadUpCompletedEventArgs(RvQ a, LoadUpResult c)
+		public LoadUpCompletedEventArgs(ModelItem a, LoadUpResult c)
 		{
 			result = c;
 			source = a;
@@ -17,7 +17,7 @@ namespace gp
 
 		public LoadUpResult Result => result;
 
-		public RvQ Source => source;
+		public ModelItem Source => source;
 	}
 
 	internal class IndexEventArgs : EventArgs

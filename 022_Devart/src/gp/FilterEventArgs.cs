@@ -7,7 +7,7 @@ namespace gp
 		/// <summary>
 		/// Handled and index start as false and zero until a handler sets them.
 		/// </summary>
-		public FilterEventArgs(string filter, System.Collections.Generic.IList<RvQ> models)
+		public FilterEventArgs(string filter, System.Collections.Generic.IList<ModelItem> models)
 		{
 			this.filter = filter;
 			this.models = models;
@@ -28,7 +28,7 @@ namespace gp
 			return this.filter;
 		}
 
-		public System.Collections.Generic.IList<RvQ> GetModels()
+		public System.Collections.Generic.IList<ModelItem> GetModels()
 		{
 			return this.models;
 		}
@@ -45,7 +45,7 @@ namespace gp
 
 		private bool handled;
 		private readonly string filter;
-		private readonly System.Collections.Generic.IList<RvQ> models;
+		private readonly System.Collections.Generic.IList<ModelItem> models;
 		private int index;
 	}
 }

@@ -27,9 +27,9 @@ namespace gp
 
 		private readonly TreeTableFilter filter = new TreeTableFilter();
 
-		private List<RvQ> rootNodes = new List<RvQ>();
+		private List<ModelItem> rootNodes = new List<ModelItem>();
 
-		private List<RvQ> visibleNodes = new List<RvQ>();
+		private List<ModelItem> visibleNodes = new List<ModelItem>();
 
 		private int hiddenCount;
 
@@ -201,16 +201,16 @@ namespace gp
 			visibleNodes.Clear();
 		}
 
-		public void vEY(RvQ node, int index)
+		public void vEY(ModelItem node, int index)
 		{
 			// Collapsing removes exactly as many rows after the node as its child list holds;
 			// nested rows under expanded children are not counted here.
 			visibleNodes.RemoveRange(index + 1, node.xwZ().Count);
 		}
 
-		public bool REM(RvQ node, int index)
+		public bool REM(ModelItem node, int index)
 		{
-			IEnumerable<RvQ> enumerable = node.xwZ();
+			IEnumerable<ModelItem> enumerable = node.xwZ();
 			if (!node.Sv5())
 			{
 				node.Mvl(true);
@@ -218,7 +218,7 @@ namespace gp
 				{
 					// Children not built yet are produced by running the node through
 					// BuildVisibleNodes and skipping its first row, which is the node itself.
-					enumerable = BuildVisibleNodes(new List<RvQ> { node }, out var _)?.Skip(1);
+					enumerable = BuildVisibleNodes(new List<ModelItem> { node }, out var _)?.Skip(1);
 				}
 				int count = InsertNodes(enumerable, ++index);
 				BEJ args = new BEJ();
@@ -262,7 +262,7 @@ namespace gp
 			{
 				// When the new text narrows the previous one, only the rows already visible need
 				// refiltering; otherwise filtering restarts from the full root list.
-				List<RvQ> list = (filter.CanContinueFiltering(text) ? visibleNodes : rootNodes);
+				List<ModelItem> list = (filter.CanContinueFiltering(text) ? visibleNodes : rootNodes);
 				filter.Text = text;
 				if (list.Count > 0)
 				{
@@ -271,7 +271,7 @@ namespace gp
 			}
 		}
 
-		public RvQ PEz(int index)
+		public ModelItem PEz(int index)
 		{
 			if (index < 0 || index >= visibleNodes.Count)
 			{
@@ -291,7 +291,7 @@ namespace gp
 			object obj = path.Items[level];
 			for (int i = 0; i < visibleNodes.Count; i++)
 			{
-				RvQ rvQ = visibleNodes[i];
+				ModelItem rvQ = visibleNodes[i];
 				// Walks the visible rows once, matching the path items level by level; the search
 				// stops if a matched intermediate node is collapsed, since its children are not
 				// visible.
@@ -339,7 +339,7 @@ namespace gp
 			return enumerable;
 		}
 
-		private ProcessResult ProcessNode(List<RvQ> nodes, RvQ node, bool filtering)
+		private ProcessResult ProcessNode(List<ModelItem> nodes, ModelItem node, bool filtering)
 		{
 			bool expanded = filtering && node.Sv5();
 			(int childrenCount, int childIndex, FilterAction filterAction) = ((node.PwX() != null) ? ProcessExistingChildren(nodes, node, expanded) : ProcessNewChildren(nodes, node, expanded));
@@ -355,7 +355,7 @@ namespace gp
 			};
 		}
 
-		private int ApplyFilter(List<RvQ> nodes, RvQ node, int childrenCount, int childIndex, bool insert, bool expanded, ref int indexToSelect, ref FilterAction action)
+		private int ApplyFilter(List<ModelItem> nodes, ModelItem node, int childrenCount, int childIndex, bool insert, bool expanded, ref int indexToSelect, ref FilterAction action)
 		{
 			FilterAction filterAction = filter.GetFilterAction(node.Item, qTn(), out var hidden);
 			// Children of this node were appended before it, so its own row goes in front of them,
@@ -411,7 +411,7 @@ namespace gp
 			loader.m8f(OnLoadedUp);
 		}
 
-		private (Oau, IEnumerable<ICompletionItem>) AttachTable(RvQ node, IEnumerable<ICompletionItem> items)
+		private (Oau, IEnumerable<ICompletionItem>) AttachTable(ModelItem node, IEnumerable<ICompletionItem> items)
 		{
 			Oau table = itemsProvider.GetTableForItem(node.Item);
 			if (table != null)
@@ -422,7 +422,7 @@ namespace gp
 			return (table, items);
 		}
 
-		private (Oau, IEnumerable<ICompletionItem>) LoadChildren(RvQ node)
+		private (Oau, IEnumerable<ICompletionItem>) LoadChildren(ModelItem node)
 		{
 			DeclarationModelListResult listResult = GetMembers(node.Item);
 			IEnumerable<ICompletionItem> enumerable = ToCompletionItems(listResult);
@@ -445,13 +445,13 @@ namespace gp
 			return membersProvider.GetMembers(declarationCompletionItem.msV(), DeclarationType.TableSourceMembers, viewModel.GetSearchParameters());
 		}
 
-		private RvQ CreateNode(RvQ parent, ICompletionItem item, int index)
+		private ModelItem CreateNode(ModelItem parent, ICompletionItem item, int index)
 		{
-			RvQ rvQ = new RvQ(item, parent);
+			ModelItem rvQ = new ModelItem(item, parent);
 			rvQ.IvY(itemsProvider.NeedFilterChildren(item));
 			rvQ.Gv7(index);
 			rvQ.Mvl(itemsProvider.IsExpandedByDefault(item));
-			RvQ rvQ2 = rvQ;
+			ModelItem rvQ2 = rvQ;
 			// Only a root-level incomplete hint is queued for delayed loading here; child hints
 			// are queued against their parent by the callers.
 			if (parent == null && item is IncompleteDataHint)
@@ -461,15 +461,15 @@ namespace gp
 			return rvQ2;
 		}
 
-		private (int, int, FilterAction) ProcessNewChildren(List<RvQ> nodes, RvQ node, bool filtering)
+		private (int, int, FilterAction) ProcessNewChildren(List<ModelItem> nodes, ModelItem node, bool filtering)
 		{
 			var (table, enumerable) = (node.Kvi() ? LoadChildren(node) : (((Oau)null, (IEnumerable<ICompletionItem>)null)));
 			if (table == null)
 			{
 				return (0, -1, FilterAction.SkipItem);
 			}
-			List<RvQ> list = new List<RvQ>();
-			List<RvQ> list2 = new List<RvQ>();
+			List<ModelItem> list = new List<ModelItem>();
+			List<ModelItem> list2 = new List<ModelItem>();
 			int num = 0;
 			int num2 = -1;
 			FilterAction action = FilterAction.SkipItem;
@@ -481,7 +481,7 @@ namespace gp
 				{
 					loader.Add(node);
 				}
-				RvQ rvQ = CreateNode(node, item, list.Count);
+				ModelItem rvQ = CreateNode(node, item, list.Count);
 				ProcessResult processResult = ProcessChild(nodes, rvQ, filtering, list2, num, action);
 				num = processResult.ChildrenCount;
 				action = processResult.FilterAction;
@@ -497,22 +497,22 @@ namespace gp
 			return (num, num2, action);
 		}
 
-		private List<RvQ> CreateChildNodes(RvQ node, IEnumerable<ICompletionItem> items)
+		private List<ModelItem> CreateChildNodes(ModelItem node, IEnumerable<ICompletionItem> items)
 		{
-			List<RvQ> list = new List<RvQ>();
-			List<RvQ> list2 = new List<RvQ>();
+			List<ModelItem> list = new List<ModelItem>();
+			List<ModelItem> list2 = new List<ModelItem>();
 			foreach (ICompletionItem item in items)
 			{
 				if (item is IncompleteDataHint)
 				{
 					loader.Add(node);
 				}
-				RvQ rvQ = CreateNode(node, item, list2.Count);
+				ModelItem rvQ = CreateNode(node, item, list2.Count);
 				list.Add(rvQ);
 				list2.Add(rvQ);
 				if (rvQ.Sv5())
 				{
-					List<RvQ> list3 = GetDescendants(rvQ);
+					List<ModelItem> list3 = GetDescendants(rvQ);
 					if (list3 != null)
 					{
 						list.AddRange(list3);
@@ -524,7 +524,7 @@ namespace gp
 			return list;
 		}
 
-		private int Filter(IList<RvQ> nodes)
+		private int Filter(IList<ModelItem> nodes)
 		{
 			if (nodes == rootNodes)
 			{
@@ -536,9 +536,9 @@ namespace gp
 			return indexToSelect;
 		}
 
-		private List<RvQ> GetDescendants(RvQ node)
+		private List<ModelItem> GetDescendants(ModelItem node)
 		{
-			List<RvQ> result = null;
+			List<ModelItem> result = null;
 			if (node.PwX() == null)
 			{
 				var (table, enumerable) = LoadChildren(node);
@@ -567,15 +567,15 @@ namespace gp
 			}
 		}
 
-		private List<RvQ> GetExistingDescendants(RvQ node)
+		private List<ModelItem> GetExistingDescendants(ModelItem node)
 		{
-			List<RvQ> list = new List<RvQ>(node.xwZ().Count);
-			foreach (RvQ item in node.xwZ())
+			List<ModelItem> list = new List<ModelItem>(node.xwZ().Count);
+			foreach (ModelItem item in node.xwZ())
 			{
 				list.Add(item);
 				if (item.Sv5())
 				{
-					List<RvQ> list2 = GetDescendants(item);
+					List<ModelItem> list2 = GetDescendants(item);
 					if (list2 != null && list2.Count > 0)
 					{
 						list.AddRange(list2);
@@ -585,11 +585,11 @@ namespace gp
 			return list;
 		}
 
-		private List<RvQ> BuildVisibleNodes(IList<RvQ> nodes, out int indexToSelect)
+		private List<ModelItem> BuildVisibleNodes(IList<ModelItem> nodes, out int indexToSelect)
 		{
 			indexToSelect = -1;
-			List<RvQ> list = new List<RvQ>(nodes.Count);
-			foreach (RvQ node in nodes)
+			List<ModelItem> list = new List<ModelItem>(nodes.Count);
+			foreach (ModelItem node in nodes)
 			{
 				if (node.nvB() == null)
 				{
@@ -605,19 +605,19 @@ namespace gp
 			return list;
 		}
 
-		private int GetLevel(RvQ node)
+		private int GetLevel(ModelItem node)
 		{
 			return node.nvB()?.dwf().Sa8() ?? 0;
 		}
 
-		private int InsertNodes(IEnumerable<RvQ> nodes, int index)
+		private int InsertNodes(IEnumerable<ModelItem> nodes, int index)
 		{
 			int num = visibleNodes.Count;
 			visibleNodes.InsertRange(index, nodes);
 			return visibleNodes.Count - num;
 		}
 
-		private int InsertNode(List<RvQ> nodes, RvQ node, int index)
+		private int InsertNode(List<ModelItem> nodes, ModelItem node, int index)
 		{
 			int num = 1;
 			nodes.Insert(index, node);
@@ -625,7 +625,7 @@ namespace gp
 			// children; filtered children were already placed by ProcessNode.
 			if (node.Sv5() && !node.Kvi())
 			{
-				List<RvQ> list = GetDescendants(node);
+				List<ModelItem> list = GetDescendants(node);
 				if (list != null)
 				{
 					nodes.InsertRange(index + 1, list);
@@ -643,7 +643,7 @@ namespace gp
 			oneIsLeftHandler?.Invoke(this, val);
 		}
 
-		private ProcessResult ProcessChild(List<RvQ> nodes, RvQ child, bool filtering, List<RvQ> matched, int childrenCount, FilterAction action)
+		private ProcessResult ProcessChild(List<ModelItem> nodes, ModelItem child, bool filtering, List<ModelItem> matched, int childrenCount, FilterAction action)
 		{
 			ProcessResult processResult = ProcessNode(nodes, child, filtering);
 			int childIndexToSelect = processResult.ChildIndexToSelect;
@@ -674,7 +674,7 @@ namespace gp
 			};
 		}
 
-		private (int, int, FilterAction) ProcessExistingChildren(List<RvQ> nodes, RvQ node, bool filtering)
+		private (int, int, FilterAction) ProcessExistingChildren(List<ModelItem> nodes, ModelItem node, bool filtering)
 		{
 			if (!node.Kvi())
 			{
@@ -683,8 +683,8 @@ namespace gp
 			int num = 0;
 			int num2 = -1;
 			FilterAction action = FilterAction.SkipItem;
-			List<RvQ> list = new List<RvQ>();
-			foreach (RvQ child in node.PwX())
+			List<ModelItem> list = new List<ModelItem>();
+			foreach (ModelItem child in node.PwX())
 			{
 				ProcessResult processResult = ProcessChild(nodes, child, filtering, list, num, action);
 				num = processResult.ChildrenCount;
@@ -721,7 +721,7 @@ namespace gp
 			loadedHandler?.Invoke(this, args);
 		}
 
-		private void ReloadNode(RvQ node)
+		private void ReloadNode(ModelItem node)
 		{
 			node.Svh(true);
 			node.PwX().Clear();
@@ -736,7 +736,7 @@ namespace gp
 				// hint), so removing twice at the same index drops the node and that hint before
 				// the rebuilt block is inserted.
 				visibleNodes.RemoveAt(num);
-				List<RvQ> list = BuildVisibleNodes(new List<RvQ> { node }, out var _);
+				List<ModelItem> list = BuildVisibleNodes(new List<ModelItem> { node }, out var _);
 				int count = InsertNodes(list, num);
 				BEJ args = new BEJ();
 				// Two rows were removed above, so the net change reported is the inserted count

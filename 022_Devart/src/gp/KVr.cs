@@ -483,7 +483,7 @@ namespace gp
             }
         }
 
-        private void CollapseRow(RvQ row, int index)
+        private void CollapseRow(ModelItem row, int index)
         {
             if (!row.Sv5())
             {
@@ -584,7 +584,7 @@ namespace gp
             return new Point(horizontal, vertical);
         }
 
-        private Oau GetTable(RvQ row)
+        private Oau GetTable(ModelItem row)
         {
             return row?.nvB()?.dwf() ?? this.mainTable;
         }
@@ -597,7 +597,7 @@ namespace gp
         private TreePath GetTreePath(int index)
         {
             List<object> list = new List<object>();
-            for (RvQ i = this.model.PEz(index); i != null; i = i.nvB())
+            for (ModelItem i = this.model.PEz(index); i != null; i = i.nvB())
             {
                 list.Add(i.Item);
             }
@@ -667,11 +667,11 @@ namespace gp
             this.SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
-        private void SetChildrenCheckState(RvQ row, CheckState state, bool track)
+        private void SetChildrenCheckState(ModelItem row, CheckState state, bool track)
         {
             if (row.xwZ() != null)
             {
-                foreach (RvQ child in row.xwZ())
+                foreach (ModelItem child in row.xwZ())
                 {
                     Fsb item = child.Item as Fsb;
                     // A child that answers CsU is never checked by a parent cascade. Only children
@@ -681,14 +681,14 @@ namespace gp
                         this.SetCheckState(child, state, track);
                         if (child.LinkedItem != null)
                         {
-                            this.ApplyCheckState(child.LinkedItem as RvQ, state, false);
+                            this.ApplyCheckState(child.LinkedItem as ModelItem, state, false);
                         }
                     }
                 }
             }
         }
 
-        private void SetCheckState(RvQ row, CheckState state, bool track)
+        private void SetCheckState(ModelItem row, CheckState state, bool track)
         {
             row.DvA(state);
             if (state == CheckState.Checked)
@@ -707,10 +707,10 @@ namespace gp
             }
         }
 
-        private void UpdateParentCheckState(RvQ parent, bool track)
+        private void UpdateParentCheckState(ModelItem parent, bool track)
         {
             CheckState? checkState = null;
-            foreach (RvQ child in parent.xwZ())
+            foreach (ModelItem child in parent.xwZ())
             {
                 Fsb item = child.Item as Fsb;
                 // Children that answer CsU are left out of the parent's state. If every child is
@@ -734,7 +734,7 @@ namespace gp
             }
         }
 
-        private void ToggleCheck(RvQ row, int index)
+        private void ToggleCheck(ModelItem row, int index)
         {
             CheckState checkState = (row.dvO() == CheckState.Checked) ? CheckState.Unchecked : CheckState.Checked;
             if (checkState == CheckState.Checked)
@@ -750,13 +750,13 @@ namespace gp
             this.ApplyCheckState(row, checkState, true);
             if (row.LinkedItem != null)
             {
-                this.ApplyCheckState(row.LinkedItem as RvQ, checkState, false);
+                this.ApplyCheckState(row.LinkedItem as ModelItem, checkState, false);
             }
             base.Invalidate();
             this.checkedItemsChangedHandlers?.Invoke(this, this.checkedItems);
         }
 
-        private void ApplyCheckState(RvQ row, CheckState state, bool track)
+        private void ApplyCheckState(ModelItem row, CheckState state, bool track)
         {
             this.SetCheckState(row, state, track);
             // A child change updates its parent's summary. Only a root row cascades down to its
@@ -853,7 +853,7 @@ namespace gp
 
         private void DrawRow(LWm context, int index, Oau resizedTable)
         {
-            RvQ row = this.model.PEz(index);
+            ModelItem row = this.model.PEz(index);
             int top = this.GetRowTop(index);
             int bottom = top + this.rowHeight;
             Oau table = this.GetTable(row);
@@ -928,7 +928,7 @@ namespace gp
 
         private void MeasureTable(ref int index, Graphics graphics)
         {
-            RvQ row = this.model.PEz(index);
+            ModelItem row = this.model.PEz(index);
             Oau table = this.GetTable(row);
             int level = table.Sa8();
             // A table is measured only while resizing or if not yet measured. Child tables are
@@ -943,7 +943,7 @@ namespace gp
                 table.MaA(level * this.tablesIndent);
                 for (int i = index; i < this.model.QTW() && measured < limit; i++)
                 {
-                    RvQ current = this.model.PEz(i);
+                    ModelItem current = this.model.PEz(i);
                     Oau currentTable = this.GetTable(current);
                     if (currentTable == table)
                     {
@@ -996,7 +996,7 @@ namespace gp
             }
         }
 
-        private void MeasureRow(RvQ row, Oau table, Graphics graphics, int index)
+        private void MeasureRow(ModelItem row, Oau table, Graphics graphics, int index)
         {
             oWT context = new oWT(this);
             context.oWw(index);
@@ -1192,7 +1192,7 @@ namespace gp
             return result;
         }
 
-        private void ApplyCellAction(TreeCellAction action, RvQ row, int index)
+        private void ApplyCellAction(TreeCellAction action, ModelItem row, int index)
         {
             // Commit takes priority and ends handling; other flags in the same action are ignored.
             if (action.HasFlag(TreeCellAction.Commit))
@@ -1214,7 +1214,7 @@ namespace gp
             }
             if (action.HasFlag(TreeCellAction.MoveNext))
             {
-                RvQ next = this.model.PEz(index + 1);
+                ModelItem next = this.model.PEz(index + 1);
                 if (next != null && next.nvB() == row.nvB())
                 {
                     this.SelectRow(index + 1, true, true, Keys.None);
@@ -1225,7 +1225,7 @@ namespace gp
 
         private bool ProcessCellKey(Keys key)
         {
-            RvQ row = this.model.PEz(this.selectedIndex);
+            ModelItem row = this.model.PEz(this.selectedIndex);
             Oau table = this.GetTable(row);
             lWI context = new lWI(this);
             context.eW6(row);
@@ -1331,7 +1331,7 @@ namespace gp
 
         private bool NavigateTree(bool forward)
         {
-            RvQ row = this.model.PEz(this.selectedIndex);
+            ModelItem row = this.model.PEz(this.selectedIndex);
             if (row == null || !this.kJU())
             {
                 return false;
@@ -1396,7 +1396,7 @@ namespace gp
             {
                 return;
             }
-            RvQ row = cell.AvV();
+            ModelItem row = cell.AvV();
             anN column = cell.kvv();
             int rowIndex = cell.hvH();
             Gab control = this.View.GetControl(row.Item, column);
@@ -1438,7 +1438,7 @@ namespace gp
             // Only the left button starts a hit test; it also records the splitter under the
             // cursor as the active resize.
             vvW cell = (e.Button == MouseButtons.Left) ? this.HitTest(e.Location, out this.activeResize) : null;
-            RvQ row = cell?.AvV();
+            ModelItem row = cell?.AvV();
             if (row == null)
             {
                 return;
@@ -1534,7 +1534,7 @@ namespace gp
                 return null;
             }
             vvW result = null;
-            RvQ row = this.model.PEz(rowIndex);
+            ModelItem row = this.model.PEz(rowIndex);
             Oau table = this.GetTable(row);
             for (int i = 0; i < table.zal().Count; i++)
             {

@@ -22,11 +22,11 @@ namespace gp
 
 		public event EventHandler<UER> ItemLoadUp;
 		#endregion
-		private readonly Queue<RvQ> queue = new Queue<RvQ>();
+		private readonly Queue<ModelItem> queue = new Queue<ModelItem>();
 
 		#region Public actions
 
-		public void Add(RvQ modelItem)
+		public void Add(ModelItem modelItem)
 		{
 			this.queue.Enqueue(modelItem);
 		}
@@ -78,7 +78,7 @@ namespace gp
 			{
 				// The second count check guards against the queue being emptied between the loop
 				// test and the dequeue.
-				RvQ item = this.queue.Count > 0 ? this.queue.Dequeue() : null;
+				ModelItem item = this.queue.Count > 0 ? this.queue.Dequeue() : null;
 				if (item == null)
 					break;
 				// When the item has children, the declaration of the first child is loaded instead

@@ -21,7 +21,7 @@ namespace DevExpress.XtraEditors
     internal void OnTopIndexChanged(int oldValue, int newValue)
     {
       if (VScroll_Scroll != null)
-        VScroll_Scroll(this, new ScrollEventArgs(ScrollEventType.ThumbPosition, oldValue, newValue, ScrollOrientation.VerticalScroll));
+        VScroll_Scroll(this, new ScrollEventArgs(ScrollEventType.ThumbPosition, oldValue, newValue, System.Windows.Forms.ScrollOrientation.VerticalScroll));
       if (VScroll_ValueChanged != null)
         VScroll_ValueChanged(this, EventArgs.Empty);
     }
