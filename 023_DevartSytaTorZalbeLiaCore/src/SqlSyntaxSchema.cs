@@ -16,7 +16,7 @@ namespace Devart.SytaTor.ZalbeLia.Core
 	/// Gives keyword comparers that order token types by their position in each token set of the
 	/// schema.
 	/// </summary>
-	internal sealed class SqlSyntaxSchema
+	public sealed class SqlSyntaxSchema
 	{
 		private readonly Dictionary<TokenSetKind, SortedList<int, int>> categoryList;
 

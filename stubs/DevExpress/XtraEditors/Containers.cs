@@ -257,6 +257,29 @@ namespace DevExpress.XtraEditors
     {
       get { return appearance; }
     }
+
+    protected override void OnScroll(ScrollEventArgs se)
+    {
+      base.OnScroll(se);
+      OnScroll(this, new XtraScrollEventArgs(se.Type, se.OldValue, se.NewValue,
+        se.ScrollOrientation == System.Windows.Forms.ScrollOrientation.VerticalScroll ? ScrollOrientation.VerticalScroll : ScrollOrientation.HorizontalScroll));
+    }
+
+    /// <summary>Called when a scroll bar of the control has scrolled.</summary>
+    protected virtual void OnScroll(object sender, XtraScrollEventArgs e)
+    {
+    }
+
+    protected override void OnMouseWheel(MouseEventArgs e)
+    {
+      OnMouseWheelCore(e);
+    }
+
+    /// <summary>Scrolls the control by the wheel's turn.</summary>
+    protected virtual void OnMouseWheelCore(MouseEventArgs e)
+    {
+      base.OnMouseWheel(e);
+    }
   }
 
   public enum SplitPanelVisibility

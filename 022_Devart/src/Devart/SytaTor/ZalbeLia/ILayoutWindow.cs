@@ -12,7 +12,7 @@ namespace Devart.SytaTor.ZalbeLia
     /// <summary>
     /// Interpreted as a standalone or docked window.
     /// </summary>
-    internal enum WindowShowMode
+    public enum WindowShowMode
     {
         /// <summary> Will show a standalone window. </summary>
         Popup,
@@ -23,7 +23,7 @@ namespace Devart.SytaTor.ZalbeLia
     /// <summary>
     /// A window that can be shown either as a popup near the caret or as a docked window.
     /// </summary>
-    internal interface ILayoutWindow
+    public interface ILayoutWindow
     {
         void ShowWindow(IWin32Window owner, Point location);
         bool Visible { get; }
