@@ -1,6 +1,7 @@
 #region Using directives
 
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia;
 
 #endregion
 namespace gp

@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.ZalbeLia;
 
 namespace gp
 {

@@ -7,6 +7,7 @@ using DevExpress.Utils;
 using DevExpress.Utils.Drawing;
 using DevExpress.LookAndFeel;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia;
 
 #endregion
 namespace gp

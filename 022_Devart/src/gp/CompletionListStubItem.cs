@@ -2,6 +2,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename;
 using Devart.Windows.Forms.Drawing;
 using Devart.SytaTor;
+using Devart.SytaTor.ZalbeLia;
 
 namespace gp
 {

@@ -3,6 +3,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
 using Devart.SytaTor.ZalbeLia.Core.Interfaces;
 using Devart.Shell.Common;
+using Devart.SytaTor.ZalbeLia;
 
 namespace gp;
 

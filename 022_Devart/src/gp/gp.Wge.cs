@@ -2,6 +2,7 @@ using System.Diagnostics;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Windows.Forms.Drawing;
+using Devart.SytaTor.ZalbeLia;
 
 namespace gp;
 
