@@ -1,13 +1,9 @@
 using Antlr.Runtime;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.LanguageService.Formatter;
 using Devart.SytaTor.LanguageService.Lexer;
-using Devart.SytaTor.LanguageService.Parser.AutoCompletion;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Devart.SytaTor.LanguageService.Outlining;
-using Devart.SytaTor.LanguageService.Parser;
 using Devart.Shell;
 
 namespace Devart.SytaTor.ZalbeLia.Core

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Devart.SytaTor.Common.Abstract;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 

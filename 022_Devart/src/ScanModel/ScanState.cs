@@ -1,13 +1,9 @@
 using Devart.Common;
 using Devart.SytaTor;
-using Devart.SytaTor.Configuration;
-using Devart.SytaTor.Configuration.EnumSettings;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
-using Devart.SytaTor.Properties;
 using Devart.SytaTor.ZalbeLia;
-using Devart.SytaTor.ZalbeLia.Session;
 using Devart.Shell;
 using wgJs3oMWYUn6h5pJPTI;
 using System.Runtime.CompilerServices;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
-using Devart.SytaTor.UI.FindReplace;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.SytaTor;
 

@@ -12,14 +12,11 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Integration;
-using Devart.Shell.UI.Images;
 
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
-using Devart.SytaTor.UI.FindReplace;
 using Devart.SytaTor.UI.Hierarchy;
-using Devart.SytaTor.UI.Services.Hierarchy;
 
 namespace gp
 {

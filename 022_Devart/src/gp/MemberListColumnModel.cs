@@ -8,7 +8,6 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.SytaTor.UI;
-using Devart.SytaTor.UI.Animation;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Windows.Forms.Drawing;

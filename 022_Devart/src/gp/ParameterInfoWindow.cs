@@ -12,7 +12,6 @@ using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo;
-using Devart.SytaTor.UI.Animation;
 using Devart.Shell;
 namespace gp
 {

@@ -7,7 +7,6 @@ using Devart.Common;
 using System.Linq;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Shell.Core.Events;
 
 namespace gp
 {

@@ -1,5 +1,4 @@
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
-using Devart.SytaTor.UI.FindReplace;
 using Devart.Shell;
 using System.ComponentModel;
 using System.IO;

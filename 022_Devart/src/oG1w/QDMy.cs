@@ -15,7 +15,6 @@ using Devart.SytaTor.ZalbeLia.Core.Features;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.SytaTor.ZalbeLia.Core.Features.Refactoring;
 using Devart.SytaTor.ZalbeLia.Refactor;
-using Devart.SytaTor.ZalbeLia.Utils;
 using Devart.SytaTor.Utils;
 using IContainer = Devart.Shell.IIocContainer;
 using Devart.SytaTor.ZalbeLia;

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.LanguageService.SqlParser;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Wintellect.PowerCollections;

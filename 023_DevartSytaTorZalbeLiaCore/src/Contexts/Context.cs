@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.ZalbeLia.Core.Declarations;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 using Devart.SytaTor.ZalbeLia.Core.Interfaces;
 using Devart.Shell;

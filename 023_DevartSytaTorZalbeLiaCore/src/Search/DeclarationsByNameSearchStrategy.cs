@@ -3,8 +3,6 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
-using Devart.SytaTor.ZalbeLia.Core.Features.ResolveName;
-using Devart.SytaTor.Utils.Algorithms;
 using Devart.Shell;
 using Devart.Shell.Common;
 

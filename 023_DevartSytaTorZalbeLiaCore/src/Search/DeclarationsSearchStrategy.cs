@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.LanguageService.SQL.Parsing.SQLTokenizing;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
-using Devart.SytaTor.Utils.Algorithms;
 using Devart.Shell;
 using Devart.Shell.Common;
 

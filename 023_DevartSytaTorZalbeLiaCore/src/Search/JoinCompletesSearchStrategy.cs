@@ -4,16 +4,12 @@ using System.Drawing;
 using System.Linq;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.LanguageService.SQL.Parsing.SQLTokenizing;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
-using Devart.SytaTor.ZalbeLia.Core.Features.ResolveName;
-using Devart.SytaTor.Utils.Algorithms;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Shell.Drawing;
 using Devart.Shell.UI;
 using Devart.Windows.Forms.Drawing;
 

@@ -6,7 +6,6 @@ using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Shell.Drawing;
 using Devart.Windows.Forms.Drawing;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Search

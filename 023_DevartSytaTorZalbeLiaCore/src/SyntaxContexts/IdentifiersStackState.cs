@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 
 using Devart.SytaTor.Interfaces;
-using Devart.SytaTor.LanguageService.CommandBuilders;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 using Devart.SytaTor.LanguageService;

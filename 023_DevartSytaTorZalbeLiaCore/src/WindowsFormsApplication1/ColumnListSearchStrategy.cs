@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Devart.Common.Diagnostics;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Search;

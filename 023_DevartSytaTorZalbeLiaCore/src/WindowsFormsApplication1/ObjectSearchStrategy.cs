@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Devart.Common.Diagnostics;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.ZalbeLia.Core.Ast;
 using Devart.SytaTor.ZalbeLia.Core.Search;
 using Devart.Shell;
 using Devart.Shell.Common;

@@ -18,7 +18,6 @@ using Devart.SytaTor.Trial;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Debugger;
-using Devart.Shell.DocumentHistory;
 using dN5PJdCpNmFq0MRpufW;
 using DSMQlViLK893AkKLS2j;
 using FBXlx4iR8jjTbU0GWee;

@@ -7,7 +7,6 @@ namespace QueryResultGrid {
     using Devart.SytaTor.Integration.Interfaces;
     using Devart.SytaTor.ZalbeLia.Integration;
     using Devart.Shell;
-    using Devart.Shell.InternalOptions;
     using tiObnpZKDQ5ia8iUkTH;
 
     /// <summary>

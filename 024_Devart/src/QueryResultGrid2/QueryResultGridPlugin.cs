@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using Devart.SytaTor;
 using Devart.SytaTor.DataExport;
-using Devart.SytaTor.DataExport.Core.Output;
 using Devart.SytaTor.Integration.Interfaces;
 using Devart.SytaTor.ZalbeLia.Integration.Commands;
 using Devart.Shell;

@@ -10,7 +10,6 @@ namespace oE98CoimHpEoII3iul2 {
     using Devart.SytaTor.Utils;
     using Devart.Shell;
     using Devart.Shell.LanguageService;
-    using Devart.Shell.Services;
     using EnvDTE;
     using Microsoft.VisualStudio.Shell.Interop;
     using PJoUqgiA3cFh0Td2nur;

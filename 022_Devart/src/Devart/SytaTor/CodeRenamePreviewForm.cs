@@ -13,8 +13,6 @@ using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.Core.Data;
-using Devart.Shell.UI.XtraTreeList;
 
 namespace Devart.SytaTor
 {

@@ -10,7 +10,6 @@ using Devart.SytaTor.ZalbeLia.Refactor;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.Core.Data;
 using RefactorItemType = Devart.SytaTor.ZalbeLia.Refactor.RefactorItemType;
 
 namespace Devart.SytaTor

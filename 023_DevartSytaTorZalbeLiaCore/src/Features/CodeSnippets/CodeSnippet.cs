@@ -5,7 +5,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.Shell.Drawing;
 using ImageResource = Devart.Windows.Forms.Drawing.ImageResource;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets

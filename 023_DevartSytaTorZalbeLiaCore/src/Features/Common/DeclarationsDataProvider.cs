@@ -1,5 +1,4 @@
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.DeclarationRepository.Scopes;
 using Devart.SytaTor.ZalbeLia.Core.Search;
 using Devart.Shell;
 using System.Collections.Generic;

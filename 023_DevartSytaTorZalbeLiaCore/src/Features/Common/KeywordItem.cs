@@ -1,7 +1,6 @@
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell;
-using Devart.Shell.Drawing;
 using Devart.Shell.Resources;
 using Devart.Windows.Forms.Drawing;
 using System;

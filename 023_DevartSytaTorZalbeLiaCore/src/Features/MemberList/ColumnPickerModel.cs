@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.ZalbeLia.Core.Contexts.CodeContext;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;

@@ -6,8 +6,6 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 
 using Devart.SytaTor.LanguageService.Lexer;
-using Devart.SytaTor.ZalbeLia.Core.Contexts.CodeContext;
-using Devart.SytaTor.ZalbeLia.Core.EditableObjects;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils;
 using Devart.SytaTor.ZalbeLia.Core.Search;
 using Devart.SytaTor.Utils;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Search;
-using Devart.SytaTor.ZalbeLia.Core.Utils;
 using Devart.Shell.Common;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList {

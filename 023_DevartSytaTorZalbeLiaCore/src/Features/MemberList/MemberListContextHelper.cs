@@ -3,7 +3,6 @@ using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
-using Devart.SytaTor.ZalbeLia.Core.Utils;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
 using Devart.Shell.Common;

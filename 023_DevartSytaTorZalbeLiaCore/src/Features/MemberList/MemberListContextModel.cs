@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Antlr.Runtime;
-using Devart.SytaTor.ZalbeLia.Core.Contexts.CodeContext;
-using Devart.SytaTor.ZalbeLia.Core.EditableObjects;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using Devart.Shell.Common;

@@ -12,7 +12,6 @@ using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Shell.Drawing;
 using Cell = Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo.Cell;
 using ColoredElement = Devart.Shell.Common.ColoredElement;
 

@@ -3,7 +3,6 @@ using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using System.Drawing;
 using Devart.Shell;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
-using Devart.SytaTor.Parsing.Model;
 using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 using Devart.SytaTor.ZalbeLia.Core.Internal;
 

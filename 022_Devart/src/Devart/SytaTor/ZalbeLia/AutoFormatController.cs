@@ -5,9 +5,6 @@ using System.Drawing;
 using Devart.Shell;
 using Devart.Shell.Commands;
 using Devart.Shell.UI;
-using Devart.Shell.IO;
-using Devart.Shell.Storage;
-using Devart.Shell.Licensing;
 using Devart.Shell.Options;
 
 using Devart.SytaTor;

@@ -1,4 +1,3 @@
-using Devart.SytaTor.ObjectResolver;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell.Common;
@@ -7,7 +6,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
-using Devart.SytaTor.ZalbeLia.Keywords;
 
 namespace Devart.SytaTor.ZalbeLia {
 

@@ -5,7 +5,6 @@ using System.Drawing;
 using Devart.Shell;
 using Devart.Shell.Common;
 
-using Devart.SytaTor.ZalbeLia.Forms;
 using Wintellect.PowerCollections;
 using TextSpan = Devart.Shell.TextSpan;
 

@@ -445,7 +445,6 @@ namespace ysxA
 	using System.Windows.Forms;
 	using Devart.SytaTor.ZalbeLia;
 	using Devart.Shell;
-	using Devart.Shell.Core.Events;
 
 	internal class SnippetInsertionState
 	{

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Devart.Shell;
-using Devart.Shell.Core.Events;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -1,10 +1,7 @@
 using Devart.Common;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
-using Devart.SytaTor.ZalbeLia.Logic.Context.v3;
 using System.Drawing;
-using Devart.SytaTor.ZalbeLia.Resources;
-using Devart.SytaTor.VersionedStorage.Searching;
 
 namespace Devart.SytaTor.ZalbeLia
 {

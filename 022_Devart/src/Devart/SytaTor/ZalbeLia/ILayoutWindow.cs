@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Devart.Common;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Windows.Forms.Accessible;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -1,4 +1,3 @@
-using Devart.SytaTor.ZalbeLia.Keywords;
 using System;
 
 namespace Devart.SytaTor.ZalbeLia {

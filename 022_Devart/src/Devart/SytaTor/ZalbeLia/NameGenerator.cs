@@ -7,8 +7,6 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Shell.Configuration;
-using Devart.Extensions.Collections;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 
 namespace Devart.SytaTor.ZalbeLia

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo;
-using Devart.SytaTor.UI.Animation;
 using Devart.Shell;
 using DevExpress.XtraEditors;
 

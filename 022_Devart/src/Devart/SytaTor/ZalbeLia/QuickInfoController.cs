@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.Windows.Forms;
 using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
-using Devart.SytaTor.ZalbeLia.Core.TextSource;
 using Devart.Shell;
 using Devart.Shell.Core.Utils;
 using Devart.Shell.Debugger;

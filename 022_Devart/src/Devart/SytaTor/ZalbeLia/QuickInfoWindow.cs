@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
-using Devart.SytaTor.UI.Animation;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.UI;

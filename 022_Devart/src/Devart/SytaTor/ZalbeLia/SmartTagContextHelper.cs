@@ -2,7 +2,6 @@ using System.Drawing;
 using Devart.Common;
 using Devart.SytaTor;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.LanguageService.AST;
 
 namespace Devart.SytaTor.ZalbeLia
 {

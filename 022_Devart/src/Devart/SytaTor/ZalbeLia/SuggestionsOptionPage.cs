@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Devart.SytaTor.UI.VisualInternalization;
 using Devart.Shell;
-using Devart.Shell.Drawing;
-using Devart.Shell.UI.Forms.Options;
 using Devart.Windows.Forms;
 using Devart.Windows.Forms.Drawing;
 using Devart.Windows.Forms.XtraEditors;

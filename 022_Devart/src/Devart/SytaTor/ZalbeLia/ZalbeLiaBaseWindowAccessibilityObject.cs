@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.CompilerServices;
-using Devart.Shell.Core.Events;
 
 namespace Devart.SytaTor.ZalbeLia
 {

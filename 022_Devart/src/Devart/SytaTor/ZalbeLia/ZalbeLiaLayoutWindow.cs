@@ -5,7 +5,6 @@ using Devart.Common;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.Common.UI;
 using Devart.Shell.UI;
 
 namespace Devart.SytaTor.ZalbeLia

@@ -10,37 +10,16 @@ using Devart.Shell.Common.Utils;
 using Devart.Shell.Core.Interfaces.Services.Command;
 using Devart.Shell.Integration.Interfaces;
 using Devart.SytaTor;
-using Devart.SytaTor.DbObjectModels.Dml;
-using Devart.SytaTor.DbObjectModels.Gui;
-using Devart.SytaTor.DbObjectModels.Ui.Resx;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.Intellisense;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
 using Devart.SytaTor.ZalbeLia.Core.Features.Refactoring;
-using Devart.SytaTor.ZalbeLia.Core.Features.ZalbeLia;
-using Devart.SytaTor.ZalbeLia.Core.Features.SqlEditor;
-using Devart.SytaTor.ZalbeLia.Core.Models;
-using Devart.SytaTor.ZalbeLia.Core.Parsing;
 using Devart.SytaTor.ZalbeLia.Core.Search;
-using Devart.SytaTor.ZalbeLia.Core.UI;
-using Devart.SytaTor.ZalbeLia.Core.UI.Elements;
-using Devart.SytaTor.ZalbeLia.Core.UI.ObjectExplorer;
-using Devart.SytaTor.ZalbeLia.Core.UI.Popup;
-using Devart.SytaTor.ZalbeLia.Core.UI.SnippetManager;
-using Devart.SytaTor.ZalbeLia.Core.UI.SqlDatabases;
-using Devart.SytaTor.ZalbeLia.Data.SchemaMap;
-using Devart.SytaTor.ZalbeLia.Defs;
-using Devart.SytaTor.ZalbeLia.Properties;
 using Devart.SytaTor.ZalbeLia.Refactor;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
-using Devart.SytaTor.ZalbeLia.Utils;
 using Devart.SytaTor.UI;
-using Devart.SytaTor.UI.Badges;
 using Devart.SytaTor.Utils;
 using Devart.Shell.Core.Utils;
-using Devart.Shell.Services;
 using Devart.Shell.UI;
-using Devart.Shell.CommonShell;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Devart.SytaTor.Utils.DataAccess;
 using Devart.Shell;
 using Devart.Shell.Controls;
 using SD = System.Drawing;

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Windows.Forms.Accessible;
 
 namespace Devart.SytaTor.ZalbeLia
 {

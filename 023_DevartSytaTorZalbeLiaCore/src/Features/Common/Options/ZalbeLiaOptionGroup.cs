@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using Devart.SytaTor.ZalbeLia.Core.Features.SubstituteMacro;
 using Devart.Shell;
 using Devart.Shell.Common.OptionGroup;
 using Microsoft.Win32;

@@ -1,9 +1,7 @@
 using DevExpress.XtraEditors;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.ZalbeLia.Common.Snippets.CodeSnippets;
 using Devart.SytaTor.ZalbeLia.Controls.TreeTableControl;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
-using Devart.SytaTor.ZalbeLia.Core.Features.MemberList.MapComplete;
 using Devart.Shell;
 using System;
 using System.Collections.Generic;

@@ -11,10 +11,7 @@ using Devart.Shell;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia.Refactor;
 using Devart.SytaTor.Utils;
-using Devart.ShellUI;
-using Devart.SytaTor.ZalbeLia.Resources;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.Interfaces.Properties;
 using Devart.SytaTor.Resources;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 

@@ -1,7 +1,6 @@
 using Devart.SytaTor.ZalbeLia.Refactor;
 using Devart.SytaTor.Interfaces;
 using Devart.Shell;
-using Devart.SytaTor.ZalbeLia.Resources;
 
 namespace Devart.SytaTor.ZalbeLia.Internal
 {

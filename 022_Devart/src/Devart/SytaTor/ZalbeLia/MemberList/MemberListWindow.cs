@@ -6,7 +6,6 @@ using Devart.Common;
 using Devart.SytaTor.ZalbeLia.Controls;
 using Devart.SytaTor.ZalbeLia.Controls.TreeTableControl;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
-using Devart.SytaTor.ZalbeLia.Core.ZalbeLiaCore;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;

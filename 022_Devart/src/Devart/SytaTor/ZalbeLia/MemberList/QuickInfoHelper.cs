@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
-using Devart.SytaTor.ZalbeLia.Core.MetadataProviders;
 using Devart.Shell;
 using Devart.Shell.Common;
 

@@ -5,7 +5,6 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Common;
 using Devart.SytaTor.LanguageService.Lexer;
-using Devart.SytaTor.DeclarationRepository.Detectors;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor

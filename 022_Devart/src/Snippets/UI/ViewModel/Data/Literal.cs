@@ -1,4 +1,3 @@
-using Devart.ComponentModel.Data;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Snippets.UI.ViewModel.Data

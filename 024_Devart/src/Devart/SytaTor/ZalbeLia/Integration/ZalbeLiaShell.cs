@@ -11,10 +11,8 @@ using Devart.SytaTor.Integration;
 using Devart.SytaTor.Integration.Interfaces;
 using Devart.Data;
 using Devart.SytaTor.SqlServer;
-using Devart.SytaTor.Script;
 
 using Devart.SytaTor.DataExport;
-using Devart.SytaTor.DataExport.UI;
 
 using Devart.SytaTor.ZalbeLia;
 

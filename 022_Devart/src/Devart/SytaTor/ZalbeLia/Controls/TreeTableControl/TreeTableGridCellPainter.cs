@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Windows.Forms;
-using Devart.SytaTor.LanguageService.Presentation.Controls;
 
 namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using Devart.SytaTor.UI;
-using Devart.SytaTor.UI.Animation;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Interfaces;

@@ -7,7 +7,6 @@ namespace Devart.SytaTor.ZalbeLia.Integration.PlugIns
 	using System.Data;
 	using System.Data.Common;
 	using System.Data.SqlTypes;
-	using Devart.SytaTor.Licensing;
 	using Devart.Shell.Common.Utils;
 	using Microsoft.SqlServer.Types;
 

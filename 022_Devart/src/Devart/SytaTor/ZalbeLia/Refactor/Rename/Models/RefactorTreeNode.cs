@@ -1,4 +1,3 @@
-using Devart.ComponentModel.Data;
 using Devart.Shell;
 
 using System;

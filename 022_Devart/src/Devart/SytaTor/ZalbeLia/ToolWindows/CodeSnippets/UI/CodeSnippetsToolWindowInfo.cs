@@ -1,5 +1,4 @@
 using Devart.Shell;
-using Devart.Shell.Drawing;
 using Devart.Shell.UI;
 
 namespace Devart.SytaTor.ZalbeLia.ToolWindows.CodeSnippets.UI

@@ -1,9 +1,0 @@
-using System;
-
-namespace Devart.SytaTor.ZalbeLia
-{
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
-    public sealed class ModuleAttribute : Attribute
-    {
-    }
-}
