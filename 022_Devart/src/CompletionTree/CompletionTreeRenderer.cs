@@ -1,4 +1,5 @@
 using gp;
+using Devart.Shell.Common;
 namespace CompletionTree {
  using System;
  using System.Collections.Generic;

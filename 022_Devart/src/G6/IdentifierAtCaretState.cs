@@ -4,6 +4,7 @@ using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor;
 namespace G6
 {
 	/// <summary>

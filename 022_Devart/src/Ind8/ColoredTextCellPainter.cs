@@ -5,6 +5,7 @@ using Devart.SytaTor.ZalbeLia;
 using System.Text;
 using System.Windows.Forms;
 using DevTextBox=Devart.SytaTor.ZalbeLia.Core.Features.MemberList.TextColor;
+using Devart.SytaTor.CodeDom;
 namespace Ind8{
 /// <summary>
 /// Draws the cell text as a sequence of parts, each in its own color, laid out left to right.

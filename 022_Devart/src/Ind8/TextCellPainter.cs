@@ -3,6 +3,7 @@ using System.Drawing;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using System.Windows.Forms;
+using Devart.SytaTor.CodeDom;
 
 namespace Ind8{
 /// <summary>

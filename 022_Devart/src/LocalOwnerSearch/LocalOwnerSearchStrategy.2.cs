@@ -5,6 +5,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Search;
+using Devart.SytaTor;
 
 namespace LocalOwnerSearch
 {

@@ -6,6 +6,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.SytaTor.ZalbeLia.Core.Search;
 using Devart.SytaTor.ZalbeLia.Refactor;
+using Devart.SytaTor;
 
 namespace ScopeSearch
 {

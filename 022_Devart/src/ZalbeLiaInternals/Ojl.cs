@@ -13,6 +13,7 @@ using Devart.Shell.Utils;
 using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using OccurrenceSearch;
+using Devart.Shell.Common;
 
 namespace ZalbeLiaInternals
 {

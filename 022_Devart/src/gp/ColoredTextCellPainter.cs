@@ -4,6 +4,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using System.Text;
+using Devart.SytaTor.CodeDom;
 
 namespace gp
 {

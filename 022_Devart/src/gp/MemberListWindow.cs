@@ -18,6 +18,7 @@ using Devart.Shell.Resources;
 using Devart.Windows.Forms.XtraEditors;
 using DevExpress.Utils.DPI;
 using DevExpress.XtraEditors;
+using Devart.Shell.UI.XtraEditors;
 
 namespace gp;
 

@@ -4,6 +4,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.Windows.Forms;
+using Devart.SytaTor.CodeDom;
 
 namespace gp
 {

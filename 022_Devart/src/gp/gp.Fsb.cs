@@ -4,6 +4,7 @@ using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
 using Devart.SytaTor.ZalbeLia.Core.Interfaces;
 using Devart.Shell.Common;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor;
 
 namespace gp;
 

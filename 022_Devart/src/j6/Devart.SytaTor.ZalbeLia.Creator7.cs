@@ -4,6 +4,7 @@ using System.Drawing;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Timer = System.Windows.Forms.Timer;
+using Devart.SytaTor;
 
 namespace j6
 {

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
+using Devart.SytaTor;
 
 namespace oG1w
 {

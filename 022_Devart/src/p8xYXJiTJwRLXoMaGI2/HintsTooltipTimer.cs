@@ -6,6 +6,7 @@ using Devart.Shell;
 using System.Runtime.CompilerServices;
 using Devart.SytaTor.ZalbeLia;
 using CompletionEvents;
+using Devart.SytaTor;
 
 namespace p8xYXJiTJwRLXoMaGI2
 {

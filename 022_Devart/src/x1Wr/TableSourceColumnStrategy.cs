@@ -6,6 +6,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Devart.SytaTor.ZalbeLia.Core.Search;
+using Devart.SytaTor;
 
 namespace x1Wr
 {

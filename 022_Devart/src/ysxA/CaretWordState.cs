@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
+using Devart.SytaTor;
 
 namespace ysxA
 {

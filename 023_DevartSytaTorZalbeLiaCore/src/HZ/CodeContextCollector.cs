@@ -23,6 +23,7 @@ using Devart.SytaTor.ZalbeLia.Core;
 using ContextProcessData = Devart.SytaTor.ZalbeLia.Core.ContextDetection.ContextProcessData;
 using KeywordItem = Devart.SytaTor.ZalbeLia.Core.Features.Common.KeywordItem;
 using ZalbeLiaOptionGroup = Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup;
+using Devart.SytaTor.CodeDom;
 
 namespace HZ
 {

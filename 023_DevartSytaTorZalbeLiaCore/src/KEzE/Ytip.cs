@@ -16,6 +16,7 @@ using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia.Core;
 using KeywordItem = Devart.SytaTor.ZalbeLia.Core.Features.Common.KeywordItem;
 using ZalbeLiaOptionGroup = Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup;
+using Devart.SytaTor.CodeDom;
 
 namespace KEzE
 {

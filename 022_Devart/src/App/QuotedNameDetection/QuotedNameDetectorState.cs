@@ -1,4 +1,5 @@
 using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor;
 namespace App.QuotedNameDetection
 {
     using Devart.SytaTor.LanguageService;

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using Devart.Shell.LanguageService;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 

@@ -14,6 +14,7 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Cell = Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo.Cell;
 using ColoredElement = Devart.Shell.Common.ColoredElement;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo
 {

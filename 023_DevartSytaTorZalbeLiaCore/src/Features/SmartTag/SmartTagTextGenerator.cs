@@ -12,6 +12,7 @@ using Devart.SytaTor.Utils.Profiles;
 using Devart.Shell;
 using Devart.Shell.Common.OptionGroup;
 using Devart.Shell.Common.Utils;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.SmartTag
 {

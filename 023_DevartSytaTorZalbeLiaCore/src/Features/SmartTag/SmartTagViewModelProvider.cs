@@ -11,6 +11,7 @@ using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 using Devart.SytaTor.ZalbeLia.Core.Search;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.SmartTag
 {

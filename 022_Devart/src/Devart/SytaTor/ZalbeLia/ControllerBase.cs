@@ -7,6 +7,7 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.LanguageService;
 using Devart.Shell.Utils;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -13,6 +13,7 @@ using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using Devart.SytaTor.ZalbeLia.Core.Search;
 using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia {
  /// <summary>

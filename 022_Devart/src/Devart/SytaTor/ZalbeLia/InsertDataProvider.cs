@@ -10,6 +10,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.Shell;
 using Devart.Shell.TextEditor;
+using Devart.Shell.LanguageService;
 
 namespace Devart.SytaTor.ZalbeLia
 {

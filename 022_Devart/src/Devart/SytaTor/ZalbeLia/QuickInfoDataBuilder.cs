@@ -10,6 +10,7 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Wintellect.PowerCollections;
 using Devart.SytaTor;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -8,6 +8,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -6,6 +6,7 @@ using Devart.Shell;
 using System;
 using System.Text;
 using Devart.SytaTor;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia
 {

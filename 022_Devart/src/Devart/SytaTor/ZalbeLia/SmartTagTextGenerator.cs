@@ -7,6 +7,7 @@ using System.Text;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
+using Devart.SytaTor.CodeDom;
 namespace Devart.SytaTor.ZalbeLia
 {
   public partial class SmartTagTextGenerator

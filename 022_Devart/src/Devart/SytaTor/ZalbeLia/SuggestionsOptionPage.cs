@@ -7,6 +7,7 @@ using Devart.Windows.Forms.XtraEditors;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Repository;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
+using Devart.Shell.UI.XtraEditors;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Devart.Shell.Common;
+using Devart.SytaTor.UI.Hierarchy;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -7,6 +7,7 @@ using DevExpress.LookAndFeel;
 using DevExpress.Utils.Drawing;
 using Devart.Shell.Common.Utils;
 using Drawing = System.Drawing;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia
 {

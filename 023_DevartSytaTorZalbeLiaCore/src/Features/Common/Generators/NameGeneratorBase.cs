@@ -2,6 +2,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 using Devart.Shell;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
 {

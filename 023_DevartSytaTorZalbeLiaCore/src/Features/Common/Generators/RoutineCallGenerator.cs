@@ -10,6 +10,7 @@ using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.Shell;
 using Devart.Shell.Common;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
 {

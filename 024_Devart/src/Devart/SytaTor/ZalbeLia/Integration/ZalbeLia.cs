@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Devart.Shell.Common.OptionGroup;
 
 namespace Devart.SytaTor.ZalbeLia.Integration {
   using Devart.Shell;

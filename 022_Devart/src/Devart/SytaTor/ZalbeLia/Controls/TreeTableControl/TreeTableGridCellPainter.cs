@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
 {

@@ -22,6 +22,8 @@ using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
 using Microsoft.Win32;
 using NodeEventArgs = DevExpress.XtraTreeList.NodeEventArgs;
+using DevExpress.XtraGrid.Views.Base;
+using Devart.Shell.UI.XtraEditors;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor.Rename
 {
