@@ -1,4 +1,5 @@
 using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 namespace ColumnCompletion
 {
 	using System;

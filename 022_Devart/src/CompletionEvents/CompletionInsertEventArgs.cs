@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 namespace CompletionEvents
 {
 	using Devart.SytaTor;

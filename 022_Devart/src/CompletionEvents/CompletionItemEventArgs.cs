@@ -3,6 +3,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 namespace CompletionEvents
 {
     #region Using directives.

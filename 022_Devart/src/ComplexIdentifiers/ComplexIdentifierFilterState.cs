@@ -1,4 +1,6 @@
 using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 namespace ComplexIdentifiers
 {
     using Devart.SytaTor.Data;

@@ -5,6 +5,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 namespace G6
 {
 	/// <summary>

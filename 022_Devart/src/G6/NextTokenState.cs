@@ -1,6 +1,7 @@
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 namespace G6
 {
 	/// <summary>

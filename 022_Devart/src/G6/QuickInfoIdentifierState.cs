@@ -4,6 +4,8 @@ using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 namespace G6
 {
 	/// <summary>

@@ -5,6 +5,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.Shell;
 using Devart.Shell.LanguageService;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace G6
 {

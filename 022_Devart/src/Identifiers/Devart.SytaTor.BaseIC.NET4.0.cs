@@ -1,4 +1,5 @@
 using TreeTableControl = Devart.SytaTor.ZalbeLia.TreeTableControl;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 namespace Identifiers
 {
     using System;

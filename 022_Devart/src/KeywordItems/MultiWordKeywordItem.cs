@@ -1,6 +1,7 @@
 using System.Linq;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace KeywordItems
 {

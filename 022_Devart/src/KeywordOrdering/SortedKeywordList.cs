@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 namespace KeywordOrdering;
 
 internal class SortedKeywordList : List<KeywordItem>

@@ -8,6 +8,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Devart.Shell.Common;
 using System.ComponentModel;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Rj
 {

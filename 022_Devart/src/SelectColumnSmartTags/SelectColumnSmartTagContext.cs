@@ -1,4 +1,5 @@
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace SelectColumnSmartTags
 {

@@ -8,6 +8,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.DeclarationRepository;
 using uJMI4icRyUVSGKp1Io6;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace SnippetNavigation
 {

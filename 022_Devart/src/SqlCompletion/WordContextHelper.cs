@@ -1,4 +1,5 @@
 using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 namespace SqlCompletion
 {
 	using Devart.SytaTor;

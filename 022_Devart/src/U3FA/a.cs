@@ -16,6 +16,7 @@ using Devart.Shell.LanguageService;
 using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace U3FA
 {

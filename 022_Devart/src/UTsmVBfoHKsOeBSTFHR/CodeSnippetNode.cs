@@ -7,6 +7,7 @@ using Environment = System.Environment;
 using Devart.SytaTor;
 using SytaTor = Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 namespace UTsmVBfoHKsOeBSTFHR
 {
     /// <summary>

@@ -8,6 +8,7 @@ using Devart.Shell;
 using Devart.Shell.LanguageService;
 using Devart.Shell.TextEditor;
 using System.Drawing;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 namespace ZalbeLiaHelpers
 {
 	internal class SqlContextHelper : ContextHelperBase

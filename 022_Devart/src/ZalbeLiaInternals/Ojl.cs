@@ -14,6 +14,8 @@ using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using OccurrenceSearch;
 using Devart.Shell.Common;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 
 namespace ZalbeLiaInternals
 {

@@ -6,6 +6,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
 using Devart.Shell;
 using Devart.Shell.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace j6
 {

@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 namespace j6
 {
     using System;

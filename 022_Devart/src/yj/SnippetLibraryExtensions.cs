@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 
 namespace yj

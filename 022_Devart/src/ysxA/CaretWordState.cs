@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 using Devart.SytaTor;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace ysxA
 {

@@ -7,6 +7,7 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace ysxA;
 

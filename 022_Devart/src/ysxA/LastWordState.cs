@@ -4,6 +4,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
 using System;
 using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace ysxA
 {

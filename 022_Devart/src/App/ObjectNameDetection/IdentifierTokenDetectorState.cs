@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 namespace App.ObjectNameDetection
 {
     using Devart.SytaTor.LanguageService.Lexer;

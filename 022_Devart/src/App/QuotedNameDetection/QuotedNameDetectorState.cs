@@ -1,5 +1,6 @@
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 namespace App.QuotedNameDetection
 {
     using Devart.SytaTor.LanguageService;

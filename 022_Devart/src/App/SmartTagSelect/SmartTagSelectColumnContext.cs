@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 namespace App.SmartTagSelect
 {
     using Devart.SytaTor;

@@ -1,5 +1,6 @@
 using Devart.Shell.Common;
 using System;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace Devart.SytaTor.ZalbeLia {
   /// <summary>

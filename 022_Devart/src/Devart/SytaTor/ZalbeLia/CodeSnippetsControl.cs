@@ -24,6 +24,7 @@ using DevExpress.XtraEditors.Controls;
 using Devart.Shell.LanguageService;
 using Devart.Shell.TextEditor.Interfaces;
 using NodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 #endregion
 

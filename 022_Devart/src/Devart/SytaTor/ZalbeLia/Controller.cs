@@ -9,6 +9,7 @@ using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia.Refactor;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 
 

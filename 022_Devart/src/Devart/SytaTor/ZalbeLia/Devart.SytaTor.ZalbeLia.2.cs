@@ -8,6 +8,8 @@ using System.Linq;
 using System.Windows.Forms;
 using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -1,3 +1,6 @@
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 namespace Devart.SytaTor.ZalbeLia
 {
 	using Devart.SytaTor;

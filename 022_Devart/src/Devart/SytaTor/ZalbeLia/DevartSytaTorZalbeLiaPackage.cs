@@ -10,6 +10,7 @@ using ServiceManager = Devart.Shell.ServiceManager;
 using Devart.SytaTor.DeclarationRepository;
 using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 
 namespace Devart.SytaTor.ZalbeLia
 {

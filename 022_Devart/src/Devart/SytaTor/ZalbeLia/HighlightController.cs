@@ -8,6 +8,7 @@ using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using ysxA;
 using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace Devart.SytaTor.ZalbeLia;
 

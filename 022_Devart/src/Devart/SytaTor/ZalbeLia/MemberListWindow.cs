@@ -11,6 +11,7 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using gp;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -9,6 +9,7 @@ using Devart.Shell;
 using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;
 using Devart.SytaTor.CodeDom;
+using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
 
 namespace Devart.SytaTor.ZalbeLia
 {

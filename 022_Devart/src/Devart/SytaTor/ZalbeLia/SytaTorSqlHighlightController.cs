@@ -15,6 +15,7 @@ using IocContainerExtentions = Devart.Shell.IocContainerExtentions;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace Devart.SytaTor.ZalbeLia
 {

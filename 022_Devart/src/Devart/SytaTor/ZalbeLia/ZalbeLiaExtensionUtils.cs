@@ -12,6 +12,7 @@ using Devart.Shell.Common;
 using Devart.Shell.UI;
 using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -28,6 +28,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 using NodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.Sql.ZalbeLia
 {

@@ -5,6 +5,7 @@ using Wintellect.PowerCollections;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace Devart.SytaTor.ZalbeLia.Internal
 {
