@@ -19,7 +19,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 
 		public SearchTreeBuilder(Devart.Shell.IIocContainer container)
 		{
-			this.TypesTree = container.Resolve<Devart.SytaTor.IServerTypesTree>();
+			this.TypesTree = container.Resolve<Devart.SytaTor.ZalbeLia.IServerTypesTree>();
 		}
 
 		/// <summary>
@@ -109,7 +109,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 
 		#region Properties
 
-		protected Devart.SytaTor.IServerTypesTree TypesTree { get; private set; }
+		protected Devart.SytaTor.ZalbeLia.IServerTypesTree TypesTree { get; private set; }
 
 		#endregion Properties
 
@@ -492,12 +492,12 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			}
 			private System.Collections.Generic.List<NamePart> inputName;
 
-			public Devart.SytaTor.IServerTypesTree TypesTree
+			public Devart.SytaTor.ZalbeLia.IServerTypesTree TypesTree
 			{
 				get { return this.typesTree; }
 				set { this.typesTree = value; }
 			}
-			private Devart.SytaTor.IServerTypesTree typesTree;
+			private Devart.SytaTor.ZalbeLia.IServerTypesTree typesTree;
 
 			public DbObjectType AllowedResultTypes
 			{
