@@ -74,7 +74,7 @@ namespace Devart.Shell.Common
       if (element != null)
         return element;
       ImageSource source = content as ImageSource;
-      Drawing drawing = content as Drawing;
+      System.Windows.Media.Drawing drawing = content as System.Windows.Media.Drawing;
       if (source == null && drawing != null)
         source = new DrawingImage(drawing);
       if (source == null)
