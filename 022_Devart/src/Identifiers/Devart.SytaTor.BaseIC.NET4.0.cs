@@ -1,5 +1,6 @@
 using TreeTableControl = Devart.SytaTor.ZalbeLia.TreeTableControl;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Refactor;
 namespace Identifiers
 {
     using System;

@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Refactor;
 namespace j6
 {
     using Devart.SytaTor;

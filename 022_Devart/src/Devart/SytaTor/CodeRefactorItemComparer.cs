@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Refactor;
 
 namespace Devart.SytaTor
 {

@@ -1,5 +1,6 @@
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Refactor;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor.Models
 {
@@ -14,7 +15,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor.Models
             RenameWithText = renameOptions.NewName;
         }
 
-        public Devart.SytaTor.ZalbeLia.Refactor.Rename.Models.CodeRefactorItem RefactorItem { get; }
+        public Devart.SytaTor.ZalbeLia.Refactor.CodeRefactorItem RefactorItem { get; }
 
         public override string Moniker { get { return Address.Moniker; } }
 
@@ -30,12 +31,12 @@ namespace Devart.SytaTor.ZalbeLia.Refactor.Models
 
         public ITextAddress Address { get { return RefactorItem.Address; } }
 
-        private static string GetOriginalText(Devart.SytaTor.ZalbeLia.Refactor.Rename.Models.CodeRefactorItem item, string defaultString)
+        private static string GetOriginalText(Devart.SytaTor.ZalbeLia.Refactor.CodeRefactorItem item, string defaultString)
         {
             return FindTextEditor(item)?.GetSpanText(item.Address.TextSpan) ?? defaultString;
         }
         
-        private static string ReadMatchLine(Devart.SytaTor.ZalbeLia.Refactor.Rename.Models.CodeRefactorItem refactorItem)
+        private static string ReadMatchLine(Devart.SytaTor.ZalbeLia.Refactor.CodeRefactorItem refactorItem)
         {
             var address = refactorItem.Address;
             var moniker = address.Moniker;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Refactor;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor.Rename.Models
 {

@@ -3,6 +3,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
+using Devart.SytaTor.ZalbeLia.Refactor;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor.Rename.Views
 {
