@@ -3,6 +3,9 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 namespace G6
 {
 	/// <summary>

@@ -14,6 +14,9 @@ using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.LanguageService;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace U3FA
 {

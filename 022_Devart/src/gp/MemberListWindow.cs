@@ -11,17 +11,14 @@ using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
-using Devart.SytaTor.Utils.Collections.Generic;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Resources;
-using Devart.Shell.Settings;
-using Devart.Shell.UI.Adorners;
-using Devart.Shell.UI.Forms.Upgrade;
 using Devart.Windows.Forms.XtraEditors;
 using DevExpress.Utils.DPI;
 using DevExpress.XtraEditors;
+using Devart.Shell.UI.XtraEditors;
 
 namespace gp;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Devart.ComponentModel.Data;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Features.Refactoring;
@@ -10,6 +9,7 @@ using Devart.SytaTor.ZalbeLia.Refactor;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
+using RefactorItemType = Devart.SytaTor.ZalbeLia.Refactor.RefactorItemType;
 
 namespace gp
 {

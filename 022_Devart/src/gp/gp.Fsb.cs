@@ -3,6 +3,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
 using Devart.SytaTor.ZalbeLia.Core.Interfaces;
 using Devart.Shell.Common;
+using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor;
 
 namespace gp;
 

@@ -12,9 +12,9 @@ using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Shell.Drawing;
 using Cell = Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo.Cell;
 using ColoredElement = Devart.Shell.Common.ColoredElement;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo
 {

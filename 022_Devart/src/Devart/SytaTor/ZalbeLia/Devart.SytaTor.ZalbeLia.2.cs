@@ -7,6 +7,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 
 namespace Devart.SytaTor.ZalbeLia
 {
@@ -92,7 +95,7 @@ namespace Devart.SytaTor.ZalbeLia
 			return arrayList;
 		}
 
-		protected override void OnChanged(global::Devart.SytaTor.DeclarationRepository.IScope scope, global::System.Collections.Generic.IList<DeclarationUpdateInfo> declarations)
+		protected override void OnChanged(global::Devart.SytaTor.IScope scope, global::System.Collections.Generic.IList<DeclarationUpdateInfo> declarations)
 		{
 			// New declarations ended the pending load, so a later IsCacheActual check may succeed
 			// again.

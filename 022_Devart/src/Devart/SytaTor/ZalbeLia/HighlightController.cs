@@ -7,6 +7,8 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using ysxA;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace Devart.SytaTor.ZalbeLia;
 

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Devart.Common;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Windows.Forms.Accessible;
 
 namespace Devart.SytaTor.ZalbeLia
 {
@@ -12,7 +11,7 @@ namespace Devart.SytaTor.ZalbeLia
     /// <summary>
     /// Interpreted as a standalone or docked window.
     /// </summary>
-    internal enum WindowShowMode
+    public enum WindowShowMode
     {
         /// <summary> Will show a standalone window. </summary>
         Popup,
@@ -23,7 +22,7 @@ namespace Devart.SytaTor.ZalbeLia
     /// <summary>
     /// A window that can be shown either as a popup near the caret or as a docked window.
     /// </summary>
-    internal interface ILayoutWindow
+    public interface ILayoutWindow
     {
         void ShowWindow(IWin32Window owner, Point location);
         bool Visible { get; }

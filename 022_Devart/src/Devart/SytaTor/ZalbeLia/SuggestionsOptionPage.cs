@@ -1,15 +1,13 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Devart.SytaTor.UI.VisualInternalization;
 using Devart.Shell;
-using Devart.Shell.Drawing;
-using Devart.Shell.UI.Forms.Options;
 using Devart.Windows.Forms;
 using Devart.Windows.Forms.Drawing;
 using Devart.Windows.Forms.XtraEditors;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Repository;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
+using Devart.Shell.UI.XtraEditors;
 
 namespace Devart.SytaTor.ZalbeLia
 {

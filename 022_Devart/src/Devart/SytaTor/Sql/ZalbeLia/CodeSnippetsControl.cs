@@ -27,6 +27,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
+using NodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.Sql.ZalbeLia
 {
