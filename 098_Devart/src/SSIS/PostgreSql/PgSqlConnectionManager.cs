@@ -5,7 +5,7 @@ using System.Data;
 using System.Xml;
 using Devart.Data.PostgreSql;
 using Devart.SSIS.Common;
-using Devart.SSIS.Common.Attributes;
+using Devart.SSIS.Attributes;
 using Microsoft.SqlServer.Dts.Runtime;
 
 namespace Devart.SSIS.PostgreSql

@@ -13,7 +13,7 @@ namespace Devart.Data.PostgreSql
   /// </summary>
   [ResourceKey("DbMonitor_Description")]
   [Designer("Devart.Common.Design.DbMonitorDesigner, Devart.Data.Design")]
-  internal class MonitorTrace : DbMonitor
+  internal class MonitorTrace : Devart.Common.DbMonitor
   {
     static WeakReference instanceRef;
 

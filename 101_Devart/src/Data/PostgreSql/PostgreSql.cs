@@ -171,7 +171,7 @@ namespace Devart.Data.PostgreSql {
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Devart.Common.StatementType Category() {
+        public System.Data.StatementType Category() {
             return message.Category();
         }
     }
@@ -1154,7 +1154,7 @@ namespace Devart.Data.PostgreSql {
     }
 
     internal class PgSqlExecuteEventArgs : Devart.Common.ExecuteEventArgs {
-        internal PgSqlExecuteEventArgs(string text, int startOffset, int endOffset, int lineNumber, int columnNumber, Devart.Common.StatementType statementType) :
+        internal PgSqlExecuteEventArgs(string text, int startOffset, int endOffset, int lineNumber, int columnNumber, System.Data.StatementType statementType) :
             base(text, startOffset, endOffset, lineNumber, columnNumber, statementType) {
         }
 

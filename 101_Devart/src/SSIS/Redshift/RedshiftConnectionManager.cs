@@ -5,7 +5,7 @@ using System.Data;
 using System.Xml.Serialization;
 using Devart.Data.PostgreSql;
 using Devart.SSIS.Common;
-using Devart.SSIS.Common.Attributes;
+using Devart.SSIS.Attributes;
 using Devart.SSIS.Redshift.Design;
 using Microsoft.SqlServer.Dts.Design;
 using Microsoft.SqlServer.Dts.Runtime;

@@ -1,0 +1,25 @@
+using System;
+using System.Data;
+using System.Data.Common;
+
+namespace Devart.Common
+{
+  /// <summary>
+  /// A provider's public connection on the pooling connection factory (PgSqlConnection derives from it): it keeps the
+  /// connection string, takes an internal connection from its factory on Open and gives it back on Close.
+  /// </summary>
+  internal abstract class CoreConnection : ConnectionOwner
+  {
+    private readonly DbConnectionFactory factory;
+
+    protected CoreConnection(DbConnectionFactory factory)
+    {
+      this.factory = factory;
+    }
+
+    protected CoreConnection(CoreConnection connection)
+      : this(connection.factory)
+    {
+    }
+  }
+}
