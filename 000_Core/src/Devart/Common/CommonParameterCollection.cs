@@ -9,5 +9,10 @@ namespace Devart.Common
   internal abstract class CommonParameterCollection : DbParameterCollection
   {
     protected abstract CommandBase Owner { get; }
+    protected abstract Type ParameterType { get; set; }
+
+    protected abstract void OnParametersChanged();
+
+    protected abstract void ValidateParameter(object value);
   }
 }

@@ -21,5 +21,18 @@ namespace Devart.Common
       : this(connection.factory)
     {
     }
+    protected abstract DbCommand CreateValidationCommand();
+
+    protected internal abstract bool HasActiveTransaction();
+
+    protected abstract bool IsFatalError(Exception e);
+
+    protected abstract string DatabaseValue { get; set; }
+
+    protected abstract int ConnectionTimeoutValue { get; }
+
+    protected abstract void Reconnect();
+
+    protected abstract void OnConnectionError(Exception e);
   }
 }

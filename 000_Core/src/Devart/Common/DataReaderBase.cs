@@ -18,5 +18,10 @@ namespace Devart.Common
     {
       get { return behavior; }
     }
+    public abstract DateTimeOffset GetDateTimeOffset(int i);
+
+    protected abstract bool HasRecord();
+
+    public abstract bool IsEndOfData();
   }
 }

@@ -1,11 +1,13 @@
 using System;
+using System.Data.Common;
+using System.Data;
 
 namespace Devart.Common
 {
   /// <summary>The quote characters of a dialect's identifiers (SelectStatement derives from it).</summary>
-  internal class QuoteOptions
+  internal abstract class QuoteOptions
   {
-    public QuoteOptions(string leftQuote, string rightQuote)
+    protected QuoteOptions(string leftQuote, string rightQuote)
     {
       LeftQuote = leftQuote;
       RightQuote = rightQuote;
@@ -13,5 +15,22 @@ namespace Devart.Common
 
     public string LeftQuote { get; private set; }
     public string RightQuote { get; private set; }
+    protected abstract bool SkipCondition(object reader, bool whereClause);
+
+    protected abstract bool CanStartClause(int keyword);
+
+    protected abstract bool SkipOnlyKeyword(object reader, bool required);
+
+    protected abstract bool BuildQuery();
+
+    protected abstract bool SkipToken(int keyword);
+
+    public abstract void Reset();
+
+    protected abstract string AliasKeyword();
+
+    protected abstract object CreateTokenReader();
+
+    protected abstract bool ReadStatementEnd(object reader);
   }
 }

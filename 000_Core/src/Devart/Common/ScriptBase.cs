@@ -1,4 +1,5 @@
 using System;
+using System.Data.Common;
 using System.ComponentModel;
 using System.Data;
 
@@ -13,5 +14,16 @@ namespace Devart.Common
     {
       this.tokenizer = tokenizer;
     }
+    protected abstract System.Data.IDbCommand CreateCommand();
+
+    protected abstract void SyncFromServer();
+
+    public abstract string ConnectionString();
+
+    public abstract void ConnectionString(string value);
+
+    protected abstract int GetRecordsAffected();
+
+    protected abstract Devart.Common.ScriptAction ExecuteReader(Devart.Common.ScriptStatement statement, out System.Data.IDataReader reader);
   }
 }

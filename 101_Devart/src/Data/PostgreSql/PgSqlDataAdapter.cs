@@ -15,7 +15,7 @@ namespace Devart.Data.PostgreSql
   [Devart.Common.ResourceKey("DbDataAdapter_Description")]
   [Designer("Devart.Data.PostgreSql.Design.PgSqlDataAdapterDesigner, Devart.Data.PostgreSql.Design")]
   [DefaultEvent("RowUpdated")]
-  internal class PgSqlDataAdapter : Devart.Common.DbDataAdapter, IDbDataAdapter
+  internal class PgSqlDataAdapter : Devart.Common.AbstractDataAdapter, IDbDataAdapter
   {
     // Events
 

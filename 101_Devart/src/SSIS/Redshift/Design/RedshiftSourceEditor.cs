@@ -31,7 +31,7 @@ namespace Devart.SSIS.Redshift.Design
       Icon = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Redshift.Images.source.ico"));
     }
 
-    public override Devart.Common.DbDataAdapter CreateDataAdapter(IDbConnection connection)
+    public override Devart.Common.AbstractDataAdapter CreateDataAdapter(IDbConnection connection)
     {
       // The utility string is appended to the default connection string before the adapter gets
       // it; the connection passed in must be a PgSqlConnection or the cast throws.
