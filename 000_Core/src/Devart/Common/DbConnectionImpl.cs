@@ -19,7 +19,7 @@ namespace Devart.Common
 
     protected abstract void OnNotification(object obj);
 
-    public abstract bool CanUseTransactions { get; set; }
+    public abstract bool CanUseTransactions { get; }
 
     public abstract void EnlistTransaction(Guid transactionId, System.Transactions.IsolationLevel isolationLevel);
 
@@ -31,7 +31,7 @@ namespace Devart.Common
 
     public abstract void Abort();
 
-    public abstract string ServerVersion { get; set; }
+    public abstract string ServerVersion { get; }
 
     public abstract string NormalizedVersion { get; }
 
