@@ -24,6 +24,6 @@ namespace Devart.Common
 
     protected abstract int GetRecordsAffected();
 
-    protected abstract Devart.Common.ScriptAction ExecuteReader(Devart.Common.ScriptStatement statement, out System.Data.IDataReader reader);
+    protected abstract ScriptAction ExecuteReader(ScriptStatement statement, out System.Data.IDataReader reader);
   }
 }
