@@ -17,7 +17,7 @@ namespace Devart.Common
 	/// Lexical token with its kind, value and offsets; Length and Extent both measure from Origin,
 	/// not from Start.
 	/// </summary>
-	internal class Token
+	internal partial class Token
 	{
 		// Поля
 		public static Token Empty = new Token(SqlTokenKind.Empty, "", 0, 0, 0, 0, 0);

@@ -132,6 +132,18 @@ namespace Devart.Common
       }
     }
 
+    /// <summary>A value read as a byte (the provider's binary reader reads its integer types and narrows them).</summary>
+    public virtual byte ReadByteValue(byte[] bytes, int offset, int length)
+    {
+      return GetByte(bytes, offset, length);
+    }
+
+    /// <summary>A numeric value (the provider's binary reader reads the server's own numeric layout).</summary>
+    protected virtual decimal ReadNumeric(byte[] bytes, int offset, int length)
+    {
+      return GetDecimal(bytes, offset, length);
+    }
+
     protected abstract DateTime GetDateTimeValue(byte[] bytes, int offset, int count);
     protected abstract TimeSpan GetTimeSpanValue(byte[] bytes, int offset, int count);
     protected abstract string GetRawString(byte[] bytes, int offset, int count);

@@ -9,7 +9,7 @@ namespace Devart.Common
   /// A provider's monitor (SQLiteMonitor derives from it): the provider's name, whether it traces,
   /// and how a command parameter is shown in a trace.
   /// </summary>
-  internal abstract class DbMonitor : MonitorBase
+  internal abstract partial class DbMonitor : MonitorBase
   {
     protected virtual bool SupportsTrace
     {

@@ -9,7 +9,7 @@ namespace Devart.Data.PostgreSql
   /// error fields cross serialization boundaries with the exception.
   /// </summary>
   [Serializable]
-  internal class PgSqlException: DbException, ISerializable
+  internal class PgSqlException: DbException, System.Runtime.Serialization.ISerializable
   {
     private PgError brk;
     internal PgSqlException()

@@ -12,7 +12,7 @@ namespace Devart.Data.PostgreSql
   /// load.
   /// </summary>
   [Serializable]
-  internal sealed class PgError: ISerializable
+  internal sealed class PgError: System.Runtime.Serialization.ISerializable
   {
     internal ErrorCodes Severity;
     internal string Message;

@@ -46,12 +46,12 @@ namespace Devart.Data.PostgreSql
       }
     }
 
-    protected override bool SupportsTracing
+    protected override bool SupportsTrace
     {
       get { return true; }
     }
 
-    protected override string ProductName
+    protected override string ProviderName
     {
       get { return "obleZa for PostgreSQL"; }
     }

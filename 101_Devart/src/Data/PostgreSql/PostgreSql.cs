@@ -206,24 +206,21 @@ namespace Devart.Data.PostgreSql {
             dataType = value;
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
-        public override int Size() {
+        public override int Size { get {
             // Size has meaning only for Char and VarChar. Other types always report 0 and ignore
             // assignments.
             if (dataType != PgSqlType.Char && dataType != PgSqlType.VarChar) {
                 return 0;
             }
             else {
-                return base.Size();
+                return base.Size;
             }
         }
-
-        [System.Runtime.CompilerServices.SpecialName]
-        public override void Size(int value) {
+            set {
             if (dataType == PgSqlType.Char || dataType == PgSqlType.VarChar) {
-                base.Size(value);
+                base.Size = value;
             }
-        }
+        } }
     }
 
     [System.Reflection.DefaultMember("Item")]
@@ -772,24 +769,24 @@ namespace Devart.Data.PostgreSql {
         private PgSqlErrorHandler() {
         }
 
-        public override void HandleError(System.Exception exception) {
-            base.HandleError(exception);
+        public override void ThrowForError(System.Exception exception) {
+            base.ThrowForError(exception);
         }
 
-        public override void HandleWarning(System.Exception exception) {
-            base.HandleWarning(exception);
+        public override void ThrowForFailure(System.Exception exception) {
+            base.ThrowForFailure(exception);
         }
 
-        public override void HandleConnectionError(System.Exception exception) {
+        public override void ThrowForCancel(System.Exception exception) {
             // Connection errors are wrapped with SQLSTATE 08006 (connection_failure), and the
             // original exception is kept as the inner one.
             PgSqlException error = new PgSqlException(exception.Message, "08006", exception);
-            base.HandleConnectionError(error);
+            base.ThrowForCancel(error);
         }
 
-        public override void HandleConnectionWarning(System.Exception exception) {
+        public override void ThrowForAbort(System.Exception exception) {
             PgSqlException error = new PgSqlException(exception.Message, "08006", exception);
-            base.HandleConnectionWarning(error);
+            base.ThrowForAbort(error);
         }
     }
 

@@ -24,10 +24,10 @@ namespace Devart.Data.PostgreSql
         }
 
         [global::System.Runtime.CompilerServices.SpecialName]
-        public override ProtocolVersion Version()
+        public override ProtocolVersion Version { get
         {
             return ProtocolVersion.Ver30;
-        }
+        } }
 
         public override void StartCommand(PgSqlResultReader command)
         {

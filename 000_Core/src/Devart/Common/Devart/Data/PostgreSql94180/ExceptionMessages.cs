@@ -5,7 +5,7 @@ namespace Devart.Common.Devart.Data.PostgreSql94180
   /// tree holds, so each answer is made from the key and the arguments alone, as the data layer's
   /// ResourceMessages makes it (the key, then the arguments).
   /// </summary>
-  internal static class ExceptionMessages
+  internal class ExceptionMessages
   {
     public static string GetString(string key, params object[] args)
     {
