@@ -10,6 +10,8 @@ namespace Devart.Common
   /// </summary>
   internal abstract class AbstractDataAdapter : DataCommand
   {
+    protected virtual void OnFillComplete(System.Data.DataTable[] tables) { }
+
     protected AbstractDataAdapter()
     {
     }

@@ -31,10 +31,6 @@ namespace Devart.Common
 
     public abstract void Abort();
 
-    public abstract string ServerVersion { get; }
-
-    public abstract string NormalizedVersion { get; }
-
     public abstract System.Data.ConnectionState State { get; }
   }
 }

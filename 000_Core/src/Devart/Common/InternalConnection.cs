@@ -2,9 +2,26 @@ using System;
 
 namespace Devart.Common
 {
-  /// <summary>One open session with the server, pooled by a DbConnectionFactory and lent to a public connection.</summary>
+  /// <summary>
+  /// One open session with the server, made by a DbConnectionFactory for a public connection and kept in its pool
+  /// between uses: it tells the server's version and when it was made (a pool drops it after the connection
+  /// lifetime).
+  /// </summary>
   internal abstract class InternalConnection : IDisposable
   {
+    private readonly DateTime created = DateTime.UtcNow;
+
+    /// <summary>When the session was opened.</summary>
+    internal DateTime Created
+    {
+      get { return created; }
+    }
+
+    public abstract string ServerVersion { get; }
+
+    /// <summary>The server version as a zero-padded "major.minor" that compares as text.</summary>
+    public abstract string NormalizedVersion { get; }
+
     public void Dispose()
     {
       Dispose(true);

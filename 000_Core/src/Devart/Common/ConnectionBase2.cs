@@ -1,0 +1,78 @@
+using System;
+using System.ComponentModel;
+using System.Data.Common;
+
+namespace Devart.Common
+{
+  /// <summary>
+  /// A provider's bulk loader (PgSqlLoader derives from it): the connection and table it loads, the columns it
+  /// loads (made by the provider, or read from the table's schema), and its Error event. The provider starts the
+  /// load on its first row (WriteRow) and ends it in Load.
+  /// </summary>
+  internal abstract class ConnectionBase2 : Component
+  {
+    /// <summary>The key of the loader's Error handlers in its Events.</summary>
+    internal static readonly object ErrorEventKey = new object();
+
+    private DbConnection connection;
+    private string tableName = string.Empty;
+    private ColumnCollectionBase columns;
+
+    protected DbConnection GetConnection()
+    {
+      return connection;
+    }
+
+    protected void SetConnection(DbConnection value)
+    {
+      connection = value;
+    }
+
+    protected string GetTableName()
+    {
+      return tableName;
+    }
+
+    protected void SetTableName(string value)
+    {
+      tableName = value ?? string.Empty;
+    }
+
+    protected ColumnCollectionBase GetColumns()
+    {
+      if (columns == null)
+        columns = CreateColumnCollection();
+      return columns;
+    }
+
+    protected void CheckConnection()
+    {
+      if (connection == null)
+        throw new InvalidOperationException("The loader's connection is not set.");
+      if (connection.State != System.Data.ConnectionState.Open)
+        throw new InvalidOperationException("The loader's connection is not open.");
+    }
+
+    protected void CheckTableName()
+    {
+      if (string.IsNullOrEmpty(tableName))
+        throw new InvalidOperationException("The loader's table name is not set.");
+    }
+
+    public abstract void Load();
+
+    protected abstract ColumnCollectionBase CreateColumnCollection();
+
+    protected abstract string QuoteName(string name);
+
+    protected abstract string UnQuoteName(string name);
+
+    protected abstract ColumnBase CreateColumn(string name, Type type);
+
+    public abstract void FillColumnsFromSchema();
+
+    public abstract void SetValue(int index, object value);
+
+    public abstract void WriteRow();
+  }
+}
