@@ -571,8 +571,8 @@ namespace Devart.Common
             char ch;
             bool skipped;
 
-            lineStart = token.OriginOffset();
-            line = token.ColumnNumber();
+            lineStart = token.OriginOffset;
+            line = token.ColumnNumber;
             
             newLineStart = lineStart; newLine = line;
 
@@ -1103,8 +1103,8 @@ namespace Devart.Common
             int line;
             int newLine;
             
-            lineStart = current.OriginOffset();
-            line = current.ColumnNumber();
+            lineStart = current.OriginOffset;
+            line = current.ColumnNumber;
             
             newLineStart = lineStart; newLine = line;
 

@@ -476,7 +476,7 @@ namespace Devart.Data.PostgreSql
         }
         else
         {
-          string text = PgSqlUtils.ParamValueToStr(EncodingHelper.DefaultEncoding(), this.GetElementType(), item, false, false);
+          string text = PgSqlUtils.ParamValueToStr(EncodingHelper.DefaultEncoding, this.GetElementType(), item, false, false);
           if (text == null)
             builder.Append("NULL");
           else

@@ -1036,7 +1036,7 @@ namespace Devart.Data.PostgreSql {
             else {
                 // Timestamp-with-zone values use a Local-kind base only when the server zone
                 // setting is empty.
-                DateTime afDateBase = (FieldType == PgSqlType.TimeStampTZ && string.IsNullOrEmpty(ServerTimeZone.TimeZoneSetting())) ? localDateBase : dateBase;
+                DateTime afDateBase = (FieldType == PgSqlType.TimeStampTZ && string.IsNullOrEmpty(ServerTimeZone.TimeZoneSetting)) ? localDateBase : dateBase;
 
                 byte[] microseconds = new byte[8];
                 System.Buffer.BlockCopy(val, position, microseconds, 0, 8);
@@ -1191,7 +1191,7 @@ namespace Devart.Data.PostgreSql {
             for (int i = 0; i < count; i++) {
                 // Columns are matched by position, so the cached composite type must list them in
                 // wire order.
-                PgSqlColumn column = compositeType.Columns().a(i);
+                PgSqlColumn column = compositeType.Columns.a(i);
                 GetInt32Value(val, position, 4);
                 position += 4;
                 int valuelen = GetInt32Value(val, position, 4);
@@ -1199,7 +1199,7 @@ namespace Devart.Data.PostgreSql {
                 // A length of 0 is stored as null, the same as -1 (NULL). No value bytes are
                 // consumed in either case.
                 if (valuelen > 0) {
-                    result.a(column, PgSqlField.CreateCached(Connection, DataTypeMap.c(column.Oid(), Connection), column.Oid(), TextFormat, cdm, integerDateTimes, HexEncoded, UseDateTimeOffset, ReverseByteOrder).GetValue(val, position, valuelen));
+                    result.a(column, PgSqlField.CreateCached(Connection, DataTypeMap.c(column.Oid, Connection), column.Oid, TextFormat, cdm, integerDateTimes, HexEncoded, UseDateTimeOffset, ReverseByteOrder).GetValue(val, position, valuelen));
                     position += valuelen;
                 }
                 else {

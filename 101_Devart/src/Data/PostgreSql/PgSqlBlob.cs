@@ -178,7 +178,7 @@ namespace Devart.Data.PostgreSql
 
       // Only Length bytes are decoded, because GetBuffer can return a larger array than the data.
       byte[] arrayBytes = Data.GetBuffer();
-      return EncodingHelper.DefaultEncoding().GetString(arrayBytes, 0, (int)Data.Length);
+      return EncodingHelper.DefaultEncoding.GetString(arrayBytes, 0, (int)Data.Length);
     }
 
     public override bool Equals(object obj)

@@ -42,7 +42,7 @@ namespace Devart.Data.PostgreSql
       this.resultReader = reader;
       this.commandType = command.CommandType;
       this.fetchSize = command.GetFetchSize();
-      this.connection = command.Connection();
+      this.connection = command.Connection;
       this.internalConnection = this.connection.GetInternalConnection();
       this.schemaTables = new ArrayList();
       this.rowIndex = -1;
@@ -404,7 +404,7 @@ namespace Devart.Data.PostgreSql
       SelectStatement statement = new SelectStatement();
       QualifiedNameCollection tables = null;
       PartCollection parts = null;
-      string version = this.internalConnection.NormalizedVersion();
+      string version = this.internalConnection.NormalizedVersion;
       // For non-text commands, the command text is treated as a semicolon-separated list of table
       // names, one per result set. The last two dot-separated parts are used as schema and table,
       // and every column of that table is selected.
@@ -430,7 +430,7 @@ namespace Devart.Data.PostgreSql
           part.Schema(tableName.Database());
         }
 
-        tableName.Alias(tableName.Alias());
+        tableName.Alias = tableName.Alias;
         part.Table(tableName.Name());
         part.Column("*");
         tables.AddItem(tableName);
@@ -469,8 +469,8 @@ namespace Devart.Data.PostgreSql
             QualifiedName table = tables.GetItem(i);
             table.Name(NormalizeIdentifier(table.Name()));
             table.Database(NormalizeIdentifier(table.Database()));
-            table.Alias(NormalizeIdentifier(table.Alias()));
-            table.Server(NormalizeIdentifier(table.Server()));
+            table.Alias = NormalizeIdentifier(table.Alias);
+            table.Server = NormalizeIdentifier(table.Server);
           }
 
           for (int i = 0; i < parts.Count; i++)
@@ -585,7 +585,7 @@ namespace Devart.Data.PostgreSql
             else
             {
               foreach (QualifiedName table in tables)
-                if (string.Compare(table.Alias(), part.Table(), true) == 0 || string.Compare(table.Name(), part.Table(), true) == 0)
+                if (string.Compare(table.Alias, part.Table(), true) == 0 || string.Compare(table.Name(), part.Table(), true) == 0)
                 {
                   tableFilter = string.Format("tablename = '{0}'", table.Name());
                   break;
@@ -600,7 +600,7 @@ namespace Devart.Data.PostgreSql
             if (!ConnectionStringHelper.IsEmpty(part.Table()))
             {
               foreach (QualifiedName table in tables)
-                if (string.Compare(table.Alias(), part.Table(), true) == 0 || string.Compare(table.Name(), part.Table(), true) == 0)
+                if (string.Compare(table.Alias, part.Table(), true) == 0 || string.Compare(table.Name(), part.Table(), true) == 0)
                 {
                   columnFilter += string.Format(" and tablename = '{0}'", table.Name());
                   break;
@@ -617,7 +617,7 @@ namespace Devart.Data.PostgreSql
             // both the base type and the provider type.
             int baseType = Convert.ToInt32(info["basetype"]);
             if (this.internalConnection != null)
-              if (baseType == this.internalConnection.GeometryOid() || baseType == this.internalConnection.GeographyOid())
+              if (baseType == this.internalConnection.GeometryOid || baseType == this.internalConnection.GeographyOid)
                 baseType = 17;
             PgSqlType pgType = (PgSqlType)baseType;
             int precision, scale, size;
@@ -629,11 +629,11 @@ namespace Devart.Data.PostgreSql
             row[SchemaColumnNames.NumericScale] = scale;
             bool useProviderTypes = false;
             if (this.internalConnection != null)
-              useProviderTypes = this.internalConnection.Options().UseProviderTypes();
+              useProviderTypes = this.internalConnection.Options.UseProviderTypes();
             row[SchemaColumnNames.DataType] = PgSqlUtils.PgSqlTypeToType(baseType, useProviderTypes);
             int dataType = Convert.ToInt32(info["datatype"]);
             if (this.internalConnection != null)
-              if (dataType == this.internalConnection.GeometryOid() || dataType == this.internalConnection.GeographyOid())
+              if (dataType == this.internalConnection.GeometryOid || dataType == this.internalConnection.GeographyOid)
                 dataType = 17;
             row[SchemaColumnNames.ProviderType] = (int)DataTypeMap.GetProviderType(dataType, true);
             row[SchemaColumnNames.IsLong] = pgType == PgSqlType.ByteA;
@@ -662,7 +662,7 @@ namespace Devart.Data.PostgreSql
             // On Redshift, identity is detected from a default that starts with "identity"(. From
             // 10.00 it comes from the attidentity column of the catalog query; otherwise it is
             // always false.
-            if (this.internalConnection.IsRedshift())
+            if (this.internalConnection.IsRedshift)
               row[SchemaOptionalColumnNames.IsAutoIncrement] = info["defvalue"] != null && info["defvalue"] != DBNull.Value && info["defvalue"].ToString().StartsWith("\"identity\"(");
             else if (string.Compare(version, "10.00") >= 0)
               row[SchemaOptionalColumnNames.IsAutoIncrement] = (bool)info["IsAutoIncrement"];
@@ -835,7 +835,7 @@ namespace Devart.Data.PostgreSql
             row[providerSpecificDataTypeColumn] = specificType;
             // Computed columns, columns without a source table (table OID 0 on protocol 3), and
             // results with no single source table get empty base names and are read-only.
-            if (name.Trim() == "?column?" || (tableOid == 0 && this.internalConnection.ProtocolLevel() != ProtocolVersion.Ver20 || schemaName == string.Empty && tableName == string.Empty))
+            if (name.Trim() == "?column?" || (tableOid == 0 && this.internalConnection.ProtocolLevel != ProtocolVersion.Ver20 || schemaName == string.Empty && tableName == string.Empty))
             {
               if (name.Trim() == "?column?")
               {
@@ -890,7 +890,7 @@ namespace Devart.Data.PostgreSql
           row[isExpressionColumn] = false;
           row[defaultValueColumn] = DBNull.Value;
           row[providerSpecificDataTypeColumn] = specificType;
-          if (name.Trim() == "?column?" || tableOid == 0 && this.internalConnection.ProtocolLevel() != ProtocolVersion.Ver20)
+          if (name.Trim() == "?column?" || tableOid == 0 && this.internalConnection.ProtocolLevel != ProtocolVersion.Ver20)
           {
             if (name.Trim() == "?column?")
             {
@@ -962,7 +962,7 @@ namespace Devart.Data.PostgreSql
             return true;
           case PgSqlType.Line:
             // Before 09.04, line values are checked with the line-segment parser.
-            if (this.internalConnection.NormalizedVersion().CompareTo("09.04") >= 0)
+            if (this.internalConnection.NormalizedVersion.CompareTo("09.04") >= 0)
               PgSqlLine.Parse(value);
             else
               PgSqlLSeg.Parse(value);
@@ -1154,7 +1154,7 @@ namespace Devart.Data.PostgreSql
       this.CheckColumn(i);
       bool useProviderTypes = false;
       if (this.internalConnection != null)
-        useProviderTypes = this.internalConnection.Options().UseProviderTypes();
+        useProviderTypes = this.internalConnection.Options.UseProviderTypes();
       return PgSqlUtils.PgSqlTypeToType(this.resultReader.GetColumn(i).DataType, useProviderTypes);
     }
 
@@ -1169,9 +1169,9 @@ namespace Devart.Data.PostgreSql
     {
       this.CheckColumn(i);
       int typeOid = this.resultReader.GetColumn(i).TypeOid;
-      if (this.internalConnection != null && typeOid == this.internalConnection.GeometryOid())
+      if (this.internalConnection != null && typeOid == this.internalConnection.GeometryOid)
         return "GEOMETRY";
-      if (this.internalConnection != null && typeOid == this.internalConnection.GeographyOid())
+      if (this.internalConnection != null && typeOid == this.internalConnection.GeographyOid)
         return "GEOGRAPHY";
       // Types known to the enum are named from the enum in upper case; others are looked up by
       // OID.
@@ -1508,12 +1508,12 @@ namespace Devart.Data.PostgreSql
       data = this.fields[i].GetBytes(data, offset, dataLength);
       // Character counts and offsets are measured in characters decoded with the session encoding,
       // not in raw bytes.
-      int charCount = this.internalConnection.Session().GetEncoding().GetCharCount(data);
+      int charCount = this.internalConnection.Session.GetEncoding().GetCharCount(data);
       if (buffer == null || length <= 0)
         return charCount;
       if (fieldOffset + length > charCount)
         length = charCount - (int)fieldOffset;
-      this.internalConnection.Session().GetEncoding().GetChars(data, (int)fieldOffset, length, buffer, bufferOffset);
+      this.internalConnection.Session.GetEncoding().GetChars(data, (int)fieldOffset, length, buffer, bufferOffset);
       return length;
     }
 

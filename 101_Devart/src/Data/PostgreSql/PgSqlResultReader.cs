@@ -47,7 +47,7 @@ namespace Devart.Data.PostgreSql
             this.protocol = protocol;
             this.bufferResults = bufferResults;
             this.useExtended = useExtended;
-            this.Protocol (  ) . CurrentCommand ( this );
+            this.Protocol (  ) . CurrentCommand = this;
             this.commandText = commandText; } ~PgSqlResultReader (  ) { this.Close ( false ); }
 
         public void Dispose (  )
@@ -114,13 +114,13 @@ namespace Devart.Data.PostgreSql
         /// <summary>
         /// Protocol version 2.0 is always treated as extended even when useExtended is false.
         /// </summary>
-        public bool UsesExtendedQuery () { if ( ! useExtended ) return this.Protocol (  ) . Version () == ProtocolVersion.Ver20; return true; }
+        public bool UsesExtendedQuery () { if ( ! useExtended ) return this.Protocol (  ) .Version == ProtocolVersion.Ver20; return true; }
         /// <summary>
         /// For a cursor, rows are reported absent unless the protocol is in state i or j, where the
         /// answer depends on whether more result sets follow.
         /// </summary>
         public bool HasNoRows () { if ( this.UsesCursor (  ) ) {
-                    if ( this.Protocol (  ) . State () == ProtocolState.i || this.Protocol (  ) . State () == ProtocolState.j ) return hasMoreResults; return true; } if ( rowValues != null ) return rowValues . Count == 0; return true; }
+                    if ( this.Protocol (  ) .State == ProtocolState.i || this.Protocol (  ) .State == ProtocolState.j ) return hasMoreResults; return true; } if ( rowValues != null ) return rowValues . Count == 0; return true; }
         public bool UsesCursor () { return usesCursor; }
         public void SetUsesCursor ( bool value ) { usesCursor = value; }
         public bool UsesHexBinary () { return usesHexBinary; }
@@ -146,7 +146,7 @@ namespace Devart.Data.PostgreSql
         /// Execute suppresses the next Close call and keeps rows when cursor names are pending, so
         /// fetched cursor results accumulate into the result-set lists.
         /// </summary>
-        public void Execute (  ) { skipClose = true; if ( cursorNames == null ) this.ClearRows (  ); if ( this.UsesExtendedQuery (  ) ) { this.ClearResultSets (  ); this.Protocol (  ) . FinishCommand ( this.Self (  ) , true ); } else this.Protocol (  ) . OnCommandCancel ( this.Self (  ) ); this.RestoreFirstResultSet (  ); if ( this.UsesCursor (  ) ) { byteSource = new Devart.Common.PgSqlByteSource ( 8192 , this.Protocol (  ) . ClientEncoding (  ) ); hasMoreResults = columnsList . Count > 1; } }
+        public void Execute (  ) { skipClose = true; if ( cursorNames == null ) this.ClearRows (  ); if ( this.UsesExtendedQuery (  ) ) { this.ClearResultSets (  ); this.Protocol (  ) . FinishCommand ( this.Self (  ) , true ); } else this.Protocol (  ) . OnCommandCancel ( this.Self (  ) ); this.RestoreFirstResultSet (  ); if ( this.UsesCursor (  ) ) { byteSource = new Devart.Common.PgSqlByteSource ( 8192 , this.Protocol (  ) .ClientEncoding ); hasMoreResults = columnsList . Count > 1; } }
 
         /// <summary>
         /// The cursor name combines the command text hash, this instance's hash and the tick count
@@ -179,7 +179,7 @@ namespace Devart.Data.PostgreSql
         /// false at once.
         /// </summary>
         public bool LoadResult (  ) { if ( this.UsesExtendedQuery (  ) || this.BufferResults (  ) ) return false; if ( cursorNames == null ) this.ClearRows (  ); else this.RowValues (  ) . Clear (  ); if ( this.HasPendingRows (  ) ) { this.Protocol (  ) . OnCommandError ( this.Self (  ) );
-                this.RestoreFirstResultSet (  ); } if ( this.UsesCursor (  ) ) return this.Protocol (  ) . State (  ) == ProtocolState.i; return this.RowCount (  ) > 0; }
+                this.RestoreFirstResultSet (  ); } if ( this.UsesCursor (  ) ) return this.Protocol (  ) .State == ProtocolState.i; return this.RowCount (  ) > 0; }
 
         public ColumnDescriptor[] GetColumns (  ) { return columns; }
 
@@ -228,7 +228,7 @@ namespace Devart.Data.PostgreSql
             byte[] data = null;
             cursorNames = new string[ this.ColumnCount (  ) * this.RowCount (  ) ]; for ( int row = 0; row < this.RowCount (  ); row++ ) { for ( int column = 0; column < this.ColumnCount (  ); column++ ) {
                         data = this.GetFieldBytes ( row , column , out start , out length ); if ( data != null )
-                            cursorNames[ row * this.ColumnCount (  ) + column ] = Devart.Common.l.a ( data , start , length , this.Protocol (  ) . ClientEncoding (  ) ); }
+                            cursorNames[ row * this.ColumnCount (  ) + column ] = Devart.Common.l.a ( data , start , length , this.Protocol (  ) .ClientEncoding ); }
                 }
             this.Reset (  );
             // Starting at -1 makes the first MoveNextResultSet fetch cursor 0.
@@ -333,14 +333,14 @@ namespace Devart.Data.PostgreSql
         /// Outside UTF-8 the character count is taken as the byte count; UTF-8 needs decoding
         /// because characters vary in width.
         /// </summary>
-        public int GetCharCount ( int count ) { if ( this.Protocol (  ) . ClientEncoding (  ) != Encoding.UTF8 ) return this.Protocol (  ) . SkipBuffered ( count ); int position = 0; return this.ReadChars ( null , 0 , count , out position ); }
+        public int GetCharCount ( int count ) { if ( this.Protocol (  ) .ClientEncoding != Encoding.UTF8 ) return this.Protocol (  ) . SkipBuffered ( count ); int position = 0; return this.ReadChars ( null , 0 , count , out position ); }
 
         /// <summary>
         /// Returns false once a new result set appears, so draining stops at the boundary of the
         /// current cursor's data.
         /// </summary>
-        public bool FetchMore (  ) { if ( this.Protocol (  ) . State (  ) == ProtocolState.i ) { this.Protocol (  ) . DrainBuffers (  ); int resultSets = this.ResultSetCount (  ); this.Protocol (  ) . ReceiveUntilReady ( false ); if ( this.ResultSetCount (  ) >
-                    resultSets ) return false; return this.Protocol (  ) . State (  ) == ProtocolState.i; } return false; }
+        public bool FetchMore (  ) { if ( this.Protocol (  ) .State == ProtocolState.i ) { this.Protocol (  ) . DrainBuffers (  ); int resultSets = this.ResultSetCount (  ); this.Protocol (  ) . ReceiveUntilReady ( false ); if ( this.ResultSetCount (  ) >
+                    resultSets ) return false; return this.Protocol (  ) .State == ProtocolState.i; } return false; }
 
         /// <summary>
         /// Cursor expansion applies only to one buffered result with at least one row whose every

@@ -300,36 +300,36 @@ namespace Devart.Data.PostgreSql
                 return;
             }
 
-            PgSqlColumn property = objectType.Columns()[listAccessors[startIndex].Name];
-            PgSqlType type = property.PgType();
+            PgSqlColumn property = objectType.Columns[listAccessors[startIndex].Name];
+            PgSqlType type = property.PgType;
 
             if (type == PgSqlType.Row)
             {
-                GetProperties(propertyDescriptors, property.CompositeType(), listAccessors, startIndex + 1);
+                GetProperties(propertyDescriptors, property.CompositeType, listAccessors, startIndex + 1);
                 return;
             }
 
             propertyDescriptors.Clear();
-            PropertyDescriptor pgSqlPropertyDescriptor = new PgSqlFieldDescriptor(PgSqlUtils.PgSqlTypeToType((int)property.PgType(), property.IsArray()), property.ColumnName());
+            PropertyDescriptor pgSqlPropertyDescriptor = new PgSqlFieldDescriptor(PgSqlUtils.PgSqlTypeToType((int)property.PgType, property.IsArray), property.ColumnName);
             propertyDescriptors.Add(pgSqlPropertyDescriptor);
         }
 
         internal static void GetProperties(PropertyDescriptorCollection propertyDescriptors, PgSqlCompositeType pgSqlType)
         {
-            ColumnCollection properties = pgSqlType.Columns();
+            ColumnCollection properties = pgSqlType.Columns;
 
             propertyDescriptors.Clear();
 
             for (int i = 0; i < properties.Count; i++)
             {
-                PgSqlType columnType = properties[i].PgType();
+                PgSqlType columnType = properties[i].PgType;
                 PropertyDescriptor pgSqlPropertyDescriptor;
                 // Row-typed attributes are wrapped so their values surface as nested PgSqlRowView
                 // lists.
                 if (columnType == PgSqlType.Row)
-                    pgSqlPropertyDescriptor = new PgSqlNestedDescriptor(new PgSqlFieldDescriptor(PgSqlUtils.PgSqlTypeToType((int)properties[i].PgType(), properties[i].IsArray()), properties[i].ColumnName()));
+                    pgSqlPropertyDescriptor = new PgSqlNestedDescriptor(new PgSqlFieldDescriptor(PgSqlUtils.PgSqlTypeToType((int)properties[i].PgType, properties[i].IsArray), properties[i].ColumnName));
                 else
-                    pgSqlPropertyDescriptor = new PgSqlFieldDescriptor(PgSqlUtils.PgSqlTypeToType((int)properties[i].PgType(), properties[i].IsArray()), properties[i].ColumnName());
+                    pgSqlPropertyDescriptor = new PgSqlFieldDescriptor(PgSqlUtils.PgSqlTypeToType((int)properties[i].PgType, properties[i].IsArray), properties[i].ColumnName);
                 propertyDescriptors.Add(pgSqlPropertyDescriptor);
             }
         }
@@ -338,7 +338,7 @@ namespace Devart.Data.PostgreSql
         {
             PropertyDescriptorCollection result = new PropertyDescriptorCollection(null);
             if (value is PgSqlRow)
-                GetProperties(result, ((PgSqlRow)value).Descriptor(), listAccessors, 0);
+                GetProperties(result, ((PgSqlRow)value).Descriptor, listAccessors, 0);
             else
                 result.Add(new PgSqlFieldDescriptor(value.GetType(), value.GetType().ToString()));
             return result;
@@ -347,7 +347,7 @@ namespace Devart.Data.PostgreSql
         string ITypedList.GetListName(PropertyDescriptor[] listAccessors)
         {
             if (value is PgSqlRow)
-                return ((PgSqlRow)value).Descriptor().FullName();
+                return ((PgSqlRow)value).Descriptor.FullName();
             return value.GetType().ToString();
         }
 
@@ -368,7 +368,7 @@ namespace Devart.Data.PostgreSql
                 PgSqlRow row = dataView.RefreshObjectTree(version) as PgSqlRow;
                 if (row != null)
                 {
-                    return value = row.a(row.Descriptor().Columns()[propertyDescriptor.Name]);
+                    return value = row.a(row.Descriptor.Columns()[propertyDescriptor.Name]);
                 }
                 return null;
             }
@@ -509,13 +509,13 @@ namespace Devart.Data.PostgreSql
             PgSqlRow objectEx = value as PgSqlRow;
             if (objectEx != null)
             {
-                PgSqlRow objExNew = new PgSqlRow(objectEx.Descriptor());
+                PgSqlRow objExNew = new PgSqlRow(objectEx.Descriptor);
                 newValue = objExNew;
-                ColumnCollection attributes = objectEx.Descriptor().Columns();
+                ColumnCollection attributes = objectEx.Descriptor.Columns();
                 for (int i = 0; i < attributes.Count; i++)
                 {
                     PgSqlColumn attribute = attributes[i];
-                    if (attribute.CompositeType() == null)
+                    if (attribute.CompositeType == null)
                         objExNew.a(attribute, objectEx.a(attribute));
                 }
             }
@@ -537,11 +537,11 @@ namespace Devart.Data.PostgreSql
             if (objectEx != null)
             {
                 PgSqlRow objExNew = (PgSqlRow)newValue;
-                ColumnCollection attributes = objectEx.Descriptor().Columns();
+                ColumnCollection attributes = objectEx.Descriptor.Columns();
                 for (int i = 0; i < attributes.Count; i++)
                 {
                     PgSqlColumn attribute = attributes[i];
-                    if (attribute.CompositeType() == null)
+                    if (attribute.CompositeType == null)
                         objectEx.a(attribute, objExNew.a(attribute));
                 }
             }

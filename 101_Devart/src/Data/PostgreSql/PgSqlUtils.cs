@@ -207,7 +207,7 @@ namespace Devart.Data.PostgreSql
 			{
 				if (dataSourceValues.Count == 0)
 				{
-					System.Data.DataTable table = PgSqlProviderInfo.Instance().GetDataSources();
+					System.Data.DataTable table = PgSqlProviderInfo.Instance.GetDataSources();
 					ArrayList serversList = new ArrayList(table.Rows.Count);
 					foreach (System.Data.DataRow row in table.Rows)
 					{
@@ -993,7 +993,7 @@ namespace Devart.Data.PostgreSql
 			else if (type == typeof(string))
 				return encoding.GetBytes((string)value);
 			else if (type == typeof(PgSqlString))
-				return encoding.GetBytes(((PgSqlString)value).AsString());
+				return encoding.GetBytes(((PgSqlString)value).AsString);
 			else if (type == typeof(int))
 				return BitConverter.GetBytes((int)value);
 			else if (type == typeof(short))
@@ -2373,7 +2373,7 @@ namespace Devart.Data.PostgreSql
 							if (pgVal.IsNull)
 								valStr = null;
 							else
-								valStr = pgVal.AsString();
+								valStr = pgVal.AsString;
 						}
 						else
 							valStr = Convert.ToString(val, CultureInfo.InvariantCulture);
@@ -2403,7 +2403,7 @@ namespace Devart.Data.PostgreSql
 				case PgSqlType.Int:
 				case (PgSqlType)26: // oid
 					if (val is LargeObjectStream)
-						return BitConverter.GetBytes(IPAddress.HostToNetworkOrder(((LargeObjectStream)val).Oid()));
+						return BitConverter.GetBytes(IPAddress.HostToNetworkOrder(((LargeObjectStream)val).Oid));
 					return BitConverter.GetBytes(IPAddress.HostToNetworkOrder(Convert.ToInt32(val)));
 				case PgSqlType.SmallInt:
 					return BitConverter.GetBytes(IPAddress.HostToNetworkOrder((short)Convert.ToInt32(val)));
@@ -2835,16 +2835,16 @@ namespace Devart.Data.PostgreSql
 							if (val is string)
 							{
 								PgSqlLine line = PgSqlLine.Parse((string)val);
-								a = line.CoefficientA();
-								b = line.CoefficientB();
-								c = line.CoefficientC();
+								a = line.CoefficientA;
+								b = line.CoefficientB;
+								c = line.CoefficientC;
 							}
 							else
 							{
 								PgSqlLine line = (PgSqlLine)val;
-								a = line.CoefficientA();
-								b = line.CoefficientB();
-								c = line.CoefficientC();
+								a = line.CoefficientA;
+								b = line.CoefficientB;
+								c = line.CoefficientC;
 							}
 							byte[] bytesLine = new byte[24];
 							// C, B, A are written in reverse for the same reason, giving A, B, C
@@ -3410,7 +3410,7 @@ namespace Devart.Data.PostgreSql
 						int valLO;
 
 						if (val is LargeObjectStream)
-							valLO = System.Convert.ToInt32(((LargeObjectStream)val).Oid());
+							valLO = System.Convert.ToInt32(((LargeObjectStream)val).Oid);
 						else
 							valLO = Convert.ToInt32(val);
 						strVal = valLO.ToString(NumberFormatInfo.InvariantInfo);

@@ -30,7 +30,7 @@ namespace Devart.Data.PostgreSql {
         }
 
         public PgSqlScript(System.IO.Stream stream, PgSqlConnection connection) :
-            base(new Devart.Common.Tokenizer(new System.IO.StreamReader(stream, EncodingHelper.DefaultEncoding()), PgSqlConnectionDefaults.Keywords, PgSqlConnectionDefaults.Delimiters, Devart.Common.ParseOptions.SkipComments | Devart.Common.ParseOptions.SkipWhitespace)) {
+            base(new Devart.Common.Tokenizer(new System.IO.StreamReader(stream, EncodingHelper.DefaultEncoding), PgSqlConnectionDefaults.Keywords, PgSqlConnectionDefaults.Delimiters, Devart.Common.ParseOptions.SkipComments | Devart.Common.ParseOptions.SkipWhitespace)) {
             this.Connection(connection);
         }
 
@@ -374,17 +374,17 @@ namespace Devart.Data.PostgreSql {
                     // After COPY the server's replies are drained up to ready state. Simple and
                     // extended protocol need different read routines.
                     if (!reader.Command().GetUseExtendedProtocol()) {
-                        this.Connection().InternalConnection().ServerConnection().ReadMessages(true, true);
+                        this.Connection().InternalConnection.ServerConnection().ReadMessages(true, true);
                     }
                     else {
-                        this.Connection().InternalConnection().ServerConnection().ReceiveUntilReady(false);
+                        this.Connection().InternalConnection.ServerConnection().ReceiveUntilReady(false);
                     }
                 }
                 catch (System.Exception ex) {
                     this.Cleanup();
                     // Fatal connection errors are always rethrown. Other errors go to the Error
                     // event, and they are rethrown only when no handler sets Handled.
-                    if (this.Connection().InternalConnection().HandleFatalError(ex)) {
+                    if (this.Connection().InternalConnection.HandleFatalError(ex)) {
                         throw ex;
                     }
                     else {
@@ -455,11 +455,11 @@ namespace Devart.Data.PostgreSql {
                         PgSqlColumn2 column = new PgSqlColumn2();
                         column.DataType(dataType);
                         column.Name(this.QuoteName((string)schemaTable.Rows[i]["ColumnName"]));
-                        column.Size((int)schemaTable.Rows[i]["ColumnSize"]);
+                        column.Size = (int)schemaTable.Rows[i]["ColumnSize"];
                         // NumericPrecision comes back as a short, so it is unboxed as short first;
                         // unboxing it straight to int would throw.
-                        column.Precision((int)(short)schemaTable.Rows[i]["NumericPrecision"]);
-                        column.Scale((short)schemaTable.Rows[i]["NumericScale"]);
+                        column.Precision = (int)(short)schemaTable.Rows[i]["NumericPrecision"];
+                        column.Scale = (short)schemaTable.Rows[i]["NumericScale"];
                         this.Columns().Add(column);
                     }
                 }
@@ -532,7 +532,7 @@ namespace Devart.Data.PostgreSql {
                         bytes = System.Text.Encoding.UTF8.GetBytes(text);
                     }
                     else {
-                        bytes = EncodingHelper.DefaultEncoding().GetBytes(text);
+                        bytes = EncodingHelper.DefaultEncoding.GetBytes(text);
                     }
                     row.Write(bytes, 0, bytes.Length);
                     // No tab goes after the last column; a trailing separator would add an extra
@@ -552,7 +552,7 @@ namespace Devart.Data.PostgreSql {
                     if (this.Columns().Item(i) != null) {
                         byte[] data;
                         try {
-                            data = PgSqlUtils.ParamValueToBytes(this.dateStyle, this.encoding, this.Columns().Item(i).DataType(), this.values[i], 0, this.Connection().InternalConnection().IntegerDatetimes());
+                            data = PgSqlUtils.ParamValueToBytes(this.dateStyle, this.encoding, this.Columns().Item(i).DataType(), this.values[i], 0, this.Connection().InternalConnection.IntegerDatetimes());
                         }
                         catch (System.Exception) {
                             this.Cleanup();
@@ -625,8 +625,8 @@ namespace Devart.Data.PostgreSql {
             }
             // Sends the whole pending CopyData message and flushes it, so the server sees complete
             // messages only.
-            this.command.Connection().InternalConnection().Session().Write(this.buffer.ToArray());
-            this.command.Connection().InternalConnection().Session().Flush();
+            this.command.Connection.InternalConnection().Session().Write(this.buffer.ToArray());
+            this.command.Connection.InternalConnection().Session().Flush();
             // Resets the buffer and clears copyStarted so the next row opens a fresh CopyData
             // message with its own header.
             this.buffer.Position = 0L;
@@ -659,8 +659,8 @@ namespace Devart.Data.PostgreSql {
                 this.buffer.Write(length, 0, 4);
             }
             // Sends CopyDone on its own. Buffer state is then reset and copyStarted stays false.
-            this.command.Connection().InternalConnection().Session().Write(this.buffer.ToArray());
-            this.command.Connection().InternalConnection().Session().Flush();
+            this.command.Connection.InternalConnection().Session().Write(this.buffer.ToArray());
+            this.command.Connection.InternalConnection().Session().Flush();
             this.buffer.Position = 0L;
             this.buffer.SetLength(0L);
         }
@@ -753,7 +753,7 @@ namespace Devart.Data.PostgreSql {
                     object[] args = new object[5];
                     args[0] = column.Name();
                     args[1] = column.DataType();
-                    args[2] = column.Size();
+                    args[2] = column.Size;
                     args[3] = 0;
                     args[4] = 0;
                     return new System.ComponentModel.Design.Serialization.InstanceDescriptor(constructor, args);

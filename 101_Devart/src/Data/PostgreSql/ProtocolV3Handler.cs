@@ -60,7 +60,7 @@ namespace Devart.Data.PostgreSql
             // Errors while closing are swallowed so that ending a command never throws.
             try
             {
-                if (!this.IsVersion20())
+                if (!this.IsVersion20)
                 {
                     this.CloseStatement(command);
                 }
@@ -87,9 +87,9 @@ namespace Devart.Data.PostgreSql
             this.FlushAndReceive();
             // Any state other than Fetching or Executing means the portal is exhausted, so no more
             // rows are pending.
-            if (this.State() != ProtocolState.Fetching && this.State() != ProtocolState.Executing)
+            if (this.State != ProtocolState.Fetching && this.State != ProtocolState.Executing)
             {
-                this.CurrentCommand().SetHasPendingRows(false);
+                this.CurrentCommand.SetHasPendingRows(false);
                 if (command.IsConnected())
                 {
                     this.CloseStatement(command);
@@ -133,7 +133,7 @@ namespace Devart.Data.PostgreSql
 
             // Streaming path: Flush keeps the unnamed portal alive for later Execute calls.
             this.FlushAndReceive();
-            this.CurrentCommand(command);
+            this.CurrentCommand = command;
             // The statement is closed early only when the execution produced no rows and no result
             // sets.
             if (command.HasNoRows() && command.ResultSetCount() == 0 && command.IsConnected())
@@ -172,9 +172,9 @@ namespace Devart.Data.PostgreSql
             }
             catch
             {
-                if (this.Connection() != null)
+                if (this.Connection != null)
                 {
-                    this.Connection().Abort();
+                    this.Connection.Abort();
                 }
             }
         }
@@ -194,7 +194,7 @@ namespace Devart.Data.PostgreSql
         public override void ResetCommand(PgSqlResultReader command)
         {
             base.ResetCommand(command);
-            if (!this.IsVersion20())
+            if (!this.IsVersion20)
             {
                 try
                 {
@@ -237,7 +237,7 @@ namespace Devart.Data.PostgreSql
 
             // The current command is detached last, after all Close/Sync replies have been read
             // against it.
-            base.CurrentCommand(null);
+            base.CurrentCommand = null;
         }
 
         private string GetPortalName(string cursorName)
@@ -253,16 +253,16 @@ namespace Devart.Data.PostgreSql
         internal override int ReadRows(int functionOid, byte[][] arguments, int[] offsets, int[] lengths, byte[] result, int resultOffset)
         {
             OnMessageType('F');
-            this.Stream().WriteInt32(functionOid);
+            this.Stream.WriteInt32(functionOid);
             // Argument format-code count, then the code itself (1 = binary).
-            this.Stream().WriteInt16((short)1);
-            this.Stream().WriteInt16((short)1);
-            this.Stream().WriteInt16((short)arguments.Length);
+            this.Stream.WriteInt16((short)1);
+            this.Stream.WriteInt16((short)1);
+            this.Stream.WriteInt16((short)arguments.Length);
             for (int i = 0; i < arguments.Length; i++)
             {
                 if (arguments[i] == null)
                 {
-                    this.Stream().WriteInt32(-1);
+                    this.Stream.WriteInt32(-1);
                     continue;
                 }
 
@@ -280,18 +280,18 @@ namespace Devart.Data.PostgreSql
                     length = lengths[i];
                 }
 
-                this.Stream().WriteInt32(length);
-                this.Stream().WriteBytes(arguments[i], offset, length);
+                this.Stream.WriteInt32(length);
+                this.Stream.WriteBytes(arguments[i], offset, length);
             }
 
-            this.Stream().WriteInt16((short)1);
+            this.Stream.WriteInt16((short)1);
             OnFlush();
             this.FlushAndReceive();
             // Skips the FunctionCallResponse message length. resultLength is -1 for a NULL result,
             // and that value is passed to ReadBytes and returned as is.
-            this.Stream().ReadInt32();
-            int resultLength = this.Stream().ReadInt32();
-            this.Stream().ReadBytes(result, resultOffset, resultLength);
+            this.Stream.ReadInt32();
+            int resultLength = this.Stream.ReadInt32();
+            this.Stream.ReadBytes(result, resultOffset, resultLength);
             // Reads through to ReadyForQuery, so the connection is idle again when this returns.
             this.ReceiveUntilReady(true);
             return resultLength;
@@ -300,7 +300,7 @@ namespace Devart.Data.PostgreSql
         protected override void SendCleartextPassword(string password)
         {
             OnMessageType('p');
-            this.Stream().WriteString(password);
+            this.Stream.WriteString(password);
             OnFlush();
             this.Flush();
         }
@@ -310,10 +310,10 @@ namespace Devart.Data.PostgreSql
             byte[] salt = new byte[2];
             // A 2-byte salt for crypt authentication follows the request on the stream and must be
             // read before replying.
-            salt[0] = (byte)this.Stream().ReadChar();
-            salt[1] = (byte)this.Stream().ReadChar();
+            salt[0] = (byte)this.Stream.ReadChar();
+            salt[1] = (byte)this.Stream.ReadChar();
             OnMessageType('p');
-            this.Stream().WriteString(ByteStringHelper.Crypt(Encoding.ASCII.GetString(salt, 0, 2), password));
+            this.Stream.WriteString(ByteStringHelper.Crypt(Encoding.ASCII.GetString(salt, 0, 2), password));
             OnFlush();
             this.Flush();
         }
@@ -323,22 +323,22 @@ namespace Devart.Data.PostgreSql
             // A 4-byte salt for MD5 authentication is consumed from the request before computing
             // the hash.
             byte[] salt = new byte[4];
-            salt[0] = (byte)this.Stream().ReadChar();
-            salt[1] = (byte)this.Stream().ReadChar();
-            salt[2] = (byte)this.Stream().ReadChar();
-            salt[3] = (byte)this.Stream().ReadChar();
+            salt[0] = (byte)this.Stream.ReadChar();
+            salt[1] = (byte)this.Stream.ReadChar();
+            salt[2] = (byte)this.Stream.ReadChar();
+            salt[3] = (byte)this.Stream.ReadChar();
             byte[] hash = this.ComputeMd5Hash(user, password, salt);
             // No BeginMessage/EndMessage here, so ComputeMd5Hash's output must already hold the
             // length prefix and string terminator.
-            this.Stream().WriteChar('p');
-            this.Stream().WriteBytes(hash);
+            this.Stream.WriteChar('p');
+            this.Stream.WriteBytes(hash);
             this.Flush();
         }
 
         protected override void SendAuthData(byte[] data)
         {
             OnMessageType('p');
-            this.Stream().WriteBytes(data);
+            this.Stream.WriteBytes(data);
             OnFlush();
             this.Flush();
         }
@@ -356,19 +356,19 @@ namespace Devart.Data.PostgreSql
             // so the nonce is alphanumeric and needs no escaping.
             byte[] clientFirstBare = encoding.GetBytes(clientFirstPrefix + nonceSource.ToString().Replace("-", "").Substring(1, 24));
             this.OnMessageType('p');
-            this.Stream().WriteBytes(Encoding.ASCII.GetBytes(mechanism));
+            this.Stream.WriteBytes(Encoding.ASCII.GetBytes(mechanism));
             // Four zero bytes here sit where the mechanism terminator and the Int32 length of the
             // initial response normally go.
-            this.Stream().WriteBytes(new byte[4]);
-            this.Stream().WriteBytes(Encoding.ASCII.GetBytes(" n,,"));
-            this.Stream().WriteBytes(clientFirstBare);
+            this.Stream.WriteBytes(new byte[4]);
+            this.Stream.WriteBytes(Encoding.ASCII.GetBytes(" n,,"));
+            this.Stream.WriteBytes(clientFirstBare);
             this.OnFlush();
             this.Flush();
             char messageType;
             // Zero bytes are skipped. An 'E' message turns the server's error into an exception.
             do
             {
-                messageType = this.Stream().ReadChar();
+                messageType = this.Stream.ReadChar();
                 if (messageType == 'E')
                 {
                     throw new PgSqlException(ParseMessage(messageType));
@@ -378,13 +378,13 @@ namespace Devart.Data.PostgreSql
             // The length counts itself (4) and the auth code (4), so the payload is length - 8.
             int length = this.ReadMessageLength();
             // 11 is AuthenticationSASLContinue. Any other code aborts the login.
-            if (this.Stream().ReadInt32() != 11)
+            if (this.Stream.ReadInt32() != 11)
             {
                 throw new PgSqlException(global::Devart.Common.Devart.Data.PostgreSql94180.ExceptionMessages.GetString("Unexpected_Auth_Method"));
             }
 
-            byte[] serverFirst = this.Stream().ReadBytes(length - 8);
-            string serverFirstText = this.Stream().GetEncoding().GetString(serverFirst);
+            byte[] serverFirst = this.Stream.ReadBytes(length - 8);
+            string serverFirstText = this.Stream.GetEncoding().GetString(serverFirst);
             // The server-first message must have at least the r=, s= and i= attributes. The first
             // two characters of each are stripped as the attribute key.
             if (serverFirstText.Split(new char[] { ',' }).Length < 3)
@@ -400,10 +400,10 @@ namespace Devart.Data.PostgreSql
                 throw new PgSqlException(global::Devart.Common.Devart.Data.PostgreSql94180.ExceptionMessages.GetString("Unexpected_Server_Response"));
             }
 
-            byte[] serverNonceBytes = this.Stream().GetEncoding().GetBytes(serverNonce);
+            byte[] serverNonceBytes = this.Stream.GetEncoding().GetBytes(serverNonce);
             // SaltedPassword = PBKDF2-HMAC-SHA256(password, salt, i) with a 32-byte length, one
             // full SHA-256 block.
-            var saltedPassword = this.DeriveKey(32, this.Stream().GetEncoding().GetBytes(password), System.Convert.FromBase64String(salt), int.Parse(iterations));
+            var saltedPassword = this.DeriveKey(32, this.Stream.GetEncoding().GetBytes(password), System.Convert.FromBase64String(salt), int.Parse(iterations));
             byte[] clientKey;
             using (var clientKeyHmac = new System.Security.Cryptography.HMACSHA256(saltedPassword))
             {
@@ -439,15 +439,15 @@ namespace Devart.Data.PostgreSql
             }
 
             this.OnMessageType('p');
-            this.Stream().WriteBytes(Encoding.ASCII.GetBytes("c=biws,r="));
-            this.Stream().WriteBytes(serverNonceBytes);
-            this.Stream().WriteBytes(Encoding.ASCII.GetBytes(",p="));
-            this.Stream().WriteBytes(this.Stream().GetEncoding().GetBytes(System.Convert.ToBase64String(clientKey)));
+            this.Stream.WriteBytes(Encoding.ASCII.GetBytes("c=biws,r="));
+            this.Stream.WriteBytes(serverNonceBytes);
+            this.Stream.WriteBytes(Encoding.ASCII.GetBytes(",p="));
+            this.Stream.WriteBytes(this.Stream.GetEncoding().GetBytes(System.Convert.ToBase64String(clientKey)));
             this.OnFlush();
             this.Flush();
             do
             {
-                messageType = this.Stream().ReadChar();
+                messageType = this.Stream.ReadChar();
                 if (messageType == 'E')
                 {
                     throw new PgSqlException(ParseMessage(messageType));
@@ -456,12 +456,12 @@ namespace Devart.Data.PostgreSql
             while (messageType == 0);
             length = this.ReadMessageLength();
             // 12 is AuthenticationSASLFinal, which carries "v=" and the server signature.
-            if (this.Stream().ReadInt32() != 12)
+            if (this.Stream.ReadInt32() != 12)
             {
                 throw new PgSqlException(global::Devart.Common.Devart.Data.PostgreSql94180.ExceptionMessages.GetString("Unexpected_Auth_Method"));
             }
 
-            byte[] serverFinal = this.Stream().ReadBytes(length - 8);
+            byte[] serverFinal = this.Stream.ReadBytes(length - 8);
             byte[] serverKey;
             using (var serverKeyHmac = new System.Security.Cryptography.HMACSHA256(saltedPassword))
             {
@@ -476,7 +476,7 @@ namespace Devart.Data.PostgreSql
 
             // The server signature must match exactly. A mismatch means the server did not prove
             // knowledge of the password.
-            if (this.Stream().GetEncoding().GetString(serverFinal) != "v=" + System.Convert.ToBase64String(serverSignature))
+            if (this.Stream.GetEncoding().GetString(serverFinal) != "v=" + System.Convert.ToBase64String(serverSignature))
             {
             	throw new PgSqlException("Authentication failed.");
             }
@@ -563,29 +563,29 @@ namespace Devart.Data.PostgreSql
 
         protected override void OnMessageType(char messageType)
         {
-            this.Stream().WriteChar(messageType);
+            this.Stream.WriteChar(messageType);
             // Writes the type byte, then BeginMessage reserves the length. OnFlush (EndMessage)
             // must pair with every call.
-            this.Stream().BeginMessage();
+            this.Stream.BeginMessage();
         }
 
         protected override void OnFlush()
         {
-            this.Stream().EndMessage();
+            this.Stream.EndMessage();
         }
 
         protected override void SendStartupPacket(string database, string user)
         {
-            this.Stream().BeginMessage();
+            this.Stream.BeginMessage();
             // 196608 = 3 << 16, the protocol version 3.0 code sent in the startup packet.
-            this.Stream().WriteInt32(196608);
-            this.Stream().WriteString("user");
-            this.Stream().WriteString(user);
-            this.Stream().WriteString("database");
-            this.Stream().WriteString(database);
+            this.Stream.WriteInt32(196608);
+            this.Stream.WriteString("user");
+            this.Stream.WriteString(user);
+            this.Stream.WriteString("database");
+            this.Stream.WriteString(database);
             // An extra zero byte ends the name/value parameter list.
-            this.Stream().WriteChar('\0');
-            this.Stream().EndMessage();
+            this.Stream.WriteChar('\0');
+            this.Stream.EndMessage();
             this.Flush();
         }
 
@@ -597,35 +597,35 @@ namespace Devart.Data.PostgreSql
                 // length, which is read and discarded.
                 case '2':
                 {
-                    this.Stream().ReadInt32();
+                    this.Stream.ReadInt32();
                     return true;
                 }
 
                 case '3':
                 {
-                    this.Stream().ReadInt32();
+                    this.Stream.ReadInt32();
                     return true;
                 }
 
                 case '1':
                 {
-                    this.Stream().ReadInt32();
+                    this.Stream.ReadInt32();
                     return true;
                 }
 
                 case 'C':
                 {
                     bool handled = base.HandleMessage(messageType, fetchAll, throwOnError);
-                    if (this.IsVersion20())
+                    if (this.IsVersion20)
                     {
                         return handled;
                     }
 
                     // In streaming mode, CommandComplete ends the read loop and marks the command
                     // Ready without waiting for ReadyForQuery.
-                    if (this.CurrentCommand() != null && !this.CurrentCommand().BufferResults())
+                    if (this.CurrentCommand != null && !this.CurrentCommand.BufferResults())
                     {
-                        this.ChangeState(ProtocolState.Ready, this.CurrentCommand());
+                        this.ChangeState(ProtocolState.Ready, this.CurrentCommand);
                         return false;
                     }
 
@@ -642,15 +642,15 @@ namespace Devart.Data.PostgreSql
                 case 'K':
                 case 'S':
                 {
-                    this.Stream().ReadInt32();
+                    this.Stream.ReadInt32();
                     return base.HandleMessage(messageType, fetchAll, throwOnError);
                 }
 
                 case 'Z':
                 {
-                    this.Stream().ReadInt32();
+                    this.Stream.ReadInt32();
                     // ReadyForQuery carries a one-byte transaction status after its length.
-                    this.Stream().ReadChar();
+                    this.Stream.ReadChar();
                     return base.HandleMessage(messageType, fetchAll, throwOnError);
                 }
 
@@ -664,7 +664,7 @@ namespace Devart.Data.PostgreSql
                 {
                     // PortalSuspended: in v3, returning false stops the receive loop so the next
                     // Execute can fetch more rows.
-                    if (this.IsVersion20())
+                    if (this.IsVersion20)
                     {
                         return base.HandleMessage(messageType, fetchAll, throwOnError);
                     }
@@ -681,16 +681,16 @@ namespace Devart.Data.PostgreSql
 
         protected override int ReadMessageLength()
         {
-            return this.Stream().ReadInt32();
+            return this.Stream.ReadInt32();
         }
 
         protected override void ReadNotification()
         {
             this.ReadMessageLength();
-            int processId = this.Stream().ReadInt32();
-            string channel = this.Stream().ReadString();
-            string payload = this.Stream().ReadString();
-            this.Connection().SetSessionInfo(processId, channel, payload);
+            int processId = this.Stream.ReadInt32();
+            string channel = this.Stream.ReadString();
+            string payload = this.Stream.ReadString();
+            this.Connection.SetSessionInfo(processId, channel, payload);
         }
 
         protected override bool FetchRow(bool fetchAll)
@@ -698,36 +698,36 @@ namespace Devart.Data.PostgreSql
             // The length counts itself (4) and the column count (2), so length - 6 is the payload
             // of the field data.
             int length = this.ReadMessageLength() - 6;
-            this.Stream().ReadInt16();
+            this.Stream.ReadInt16();
             // In cursor mode the field data is left unread on the stream, and the column count is
             // recorded as pending.
-            if (this.CurrentCommand().UsesCursor())
+            if (this.CurrentCommand.UsesCursor())
             {
-                this.pendingBuffers = (int)this.CurrentCommand().ColumnCount();
+                this.pendingBuffers = (int)this.CurrentCommand.ColumnCount();
                 return false;
             }
 
-            if (this.CurrentCommand().UsesColumnPairs())
+            if (this.CurrentCommand.UsesColumnPairs())
             {
-                byte[] row = this.Stream().ReadBytes(length);
-                this.CurrentCommand().SplitBinaryRow(row, this.CurrentCommand().ColumnCount(), this.CurrentCommand().RowValues());
+                byte[] row = this.Stream.ReadBytes(length);
+                this.CurrentCommand.SplitBinaryRow(row, this.CurrentCommand.ColumnCount(), this.CurrentCommand.RowValues());
             }
             else
             {
-                for (int i = 0; i < this.CurrentCommand().ColumnCount(); ++i)
+                for (int i = 0; i < this.CurrentCommand.ColumnCount(); ++i)
                 {
-                    int fieldLength = this.Stream().ReadInt32();
+                    int fieldLength = this.Stream.ReadInt32();
                     byte[] field = null;
                     // Length -1 is a SQL NULL and is stored as a null entry, keeping column
                     // positions aligned.
                     if (fieldLength == -1)
                     {
-                        this.CurrentCommand().RowValues().Add(field);
+                        this.CurrentCommand.RowValues().Add(field);
                     }
                     else
                     {
-                        field = this.Stream().ReadBytes(fieldLength);
-                        this.CurrentCommand().RowValues().Add(field);
+                        field = this.Stream.ReadBytes(fieldLength);
+                        this.CurrentCommand.RowValues().Add(field);
                     }
                 }
             }
@@ -738,16 +738,16 @@ namespace Devart.Data.PostgreSql
         protected override void ReadRowDescription()
         {
             this.ReadMessageLength();
-            this.CurrentCommand().SetColumnCount((int)this.Stream().ReadInt16());
-            this.CurrentCommand().SetColumns(new ColumnDescriptor[this.CurrentCommand().ColumnCount()]);
+            this.CurrentCommand.SetColumnCount((int)this.Stream.ReadInt16());
+            this.CurrentCommand.SetColumns(new ColumnDescriptor[this.CurrentCommand.ColumnCount()]);
             // One bit per column, rounded up to whole bytes. For example, 9 columns need 2 bytes.
-            this.CurrentCommand().SetBuffer(new byte[(this.CurrentCommand().ColumnCount() + 7) / 8]);
-            this.CurrentCommand().SetRowValues(new System.Collections.ArrayList());
+            this.CurrentCommand.SetBuffer(new byte[(this.CurrentCommand.ColumnCount() + 7) / 8]);
+            this.CurrentCommand.SetRowValues(new System.Collections.ArrayList());
             int unnamedCount = 0;
-            for (int i = 0; i < this.CurrentCommand().ColumnCount(); ++i)
+            for (int i = 0; i < this.CurrentCommand.ColumnCount(); ++i)
             {
                 ColumnDescriptor column = new ColumnDescriptor();
-                column.Name = this.Stream().ReadString();
+                column.Name = this.Stream.ReadString();
                 // Unnamed expression columns get distinct names ?column0?, ?column1? and so on, so
                 // lookups by name don't collide.
                 if (column.Name == "?column?")
@@ -756,13 +756,13 @@ namespace Devart.Data.PostgreSql
                     ++unnamedCount;
                 }
 
-                column.TableOid = this.Stream().ReadInt32();
-                column.ColumnIndex = this.Stream().ReadInt16();
-                column.TypeOid = this.Stream().ReadInt32();
-                column.TypeSize = this.Stream().ReadInt16();
-                column.TypeModifier = this.Stream().ReadInt32();
-                column.FormatCode = this.Stream().ReadInt16();
-                if (this.Connection() != null && (this.Connection().GeometryOid() == column.TypeOid || this.Connection().GeographyOid() == column.TypeOid))
+                column.TableOid = this.Stream.ReadInt32();
+                column.ColumnIndex = this.Stream.ReadInt16();
+                column.TypeOid = this.Stream.ReadInt32();
+                column.TypeSize = this.Stream.ReadInt16();
+                column.TypeModifier = this.Stream.ReadInt32();
+                column.FormatCode = this.Stream.ReadInt16();
+                if (this.Connection != null && (this.Connection.GeometryOid() == column.TypeOid || this.Connection.GeographyOid() == column.TypeOid))
                 {
                     // Geometry and geography columns on this connection are mapped to data type 17
                     // instead of going through the OID map.
@@ -773,14 +773,14 @@ namespace Devart.Data.PostgreSql
                     column.DataType = (int)DataTypeMap.GetDataType(column.TypeOid, true);
                 }
 
-                if (!this.IsVersion20() && !this.Connection().IsVertica())
+                if (!this.IsVersion20 && !this.Connection.IsVertica())
                 {
                     // Format codes in v3 are chosen by the client: text for types that DataTypeMap
                     // marks as text, binary otherwise. Bind requests exactly these.
                     column.FormatCode = (short)(DataTypeMap.IsTextFormat(column.DataType) ? 0 : 1);
                 }
 
-                this.CurrentCommand().Columns()[i] = column;
+                this.CurrentCommand.Columns()[i] = column;
             }
         }
 
@@ -788,7 +788,7 @@ namespace Devart.Data.PostgreSql
         {
             this.ChangeState(ProtocolState.Executing, command);
             this.OnMessageType('Q');
-            this.Stream().WriteString(command.CommandText());
+            this.Stream.WriteString(command.CommandText());
             this.OnFlush();
             this.Flush();
         }
@@ -801,7 +801,7 @@ namespace Devart.Data.PostgreSql
             // so those bytes are put back in front of the rest.
             if (this.ReadMessageLength() == 1178686529)
             {
-                string[] parts = ("FATA" + this.Stream().ReadString()).Split(new char[] { ':' }, 2);
+                string[] parts = ("FATA" + this.Stream.ReadString()).Split(new char[] { ':' }, 2);
                 if (parts.Length == 2)
                 {
                     severity = parts[0].Trim();
@@ -832,14 +832,14 @@ namespace Devart.Data.PostgreSql
             string constraintName = string.Empty;
             while (true)
             {
-                char field = this.Stream().ReadChar();
+                char field = this.Stream.ReadChar();
                 // A zero field type ends the field list. Unknown field types are read and ignored.
                 if (field == 0)
                 {
                     break;
                 }
 
-                string value = this.Stream().ReadString();
+                string value = this.Stream.ReadString();
                 switch (field)
                 {
                     case 'S':
@@ -947,12 +947,12 @@ namespace Devart.Data.PostgreSql
                 }
             }
 
-            return new PgError(severity, code, message, detail, hint, position, where, file, line, routine, internalPosition, internalQuery, schemaName, tableName, columnName, dataTypeName, constraintName, this.CurrentCommand() != null ? this.CurrentCommand().CommandText() : string.Empty);
+            return new PgError(severity, code, message, detail, hint, position, where, file, line, routine, internalPosition, internalQuery, schemaName, tableName, columnName, dataTypeName, constraintName, this.CurrentCommand != null ? this.CurrentCommand.CommandText() : string.Empty);
         }
 
         protected override int ReadPacketSize()
         {
-            return this.Stream().ReadInt32();
+            return this.Stream.ReadInt32();
         }
 
         private void FlushAndReceive()
@@ -993,8 +993,8 @@ namespace Devart.Data.PostgreSql
 
             if (allBinary)
             {
-                this.Stream().WriteInt16((short)1);
-                this.Stream().WriteInt16((short)1);
+                this.Stream.WriteInt16((short)1);
+                this.Stream.WriteInt16((short)1);
                 return;
             }
 
@@ -1003,10 +1003,10 @@ namespace Devart.Data.PostgreSql
                 throw new PgSqlException("Error: SendFormatCodes");
             }
 
-            this.Stream().WriteInt16((short)columns.Length);
+            this.Stream.WriteInt16((short)columns.Length);
             for (int i = 0; i < columns.Length; ++i)
             {
-                this.Stream().WriteInt16(columns[i].FormatCode);
+                this.Stream.WriteInt16(columns[i].FormatCode);
             }
         }
 
@@ -1015,37 +1015,37 @@ namespace Devart.Data.PostgreSql
             this.ReadMessageLength();
             // The CopyResponse overall format and the per-column codes are read only to consume
             // them from the stream.
-            this.Stream().ReadChar();
-            short count = this.Stream().ReadInt16();
+            this.Stream.ReadChar();
+            short count = this.Stream.ReadInt16();
             short[] formats = new short[count];
             for (int i = 0; i < count; ++i)
             {
-                formats[i] = this.Stream().ReadInt16();
+                formats[i] = this.Stream.ReadInt16();
             }
         }
 
         private void ReadParameterDescription()
         {
             this.ReadMessageLength();
-            this.CurrentCommand().SetDataIndex((int)this.Stream().ReadInt16());
-            this.CurrentCommand().SetLastColumns(new ColumnDescriptor[this.CurrentCommand().DataIndex()]);
-            for (int i = 0; i < this.CurrentCommand().DataIndex(); ++i)
+            this.CurrentCommand.SetDataIndex((int)this.Stream.ReadInt16());
+            this.CurrentCommand.SetLastColumns(new ColumnDescriptor[this.CurrentCommand.DataIndex()]);
+            for (int i = 0; i < this.CurrentCommand.DataIndex(); ++i)
             {
-                this.CurrentCommand().LastColumns()[i] = new ColumnDescriptor();
-                int typeOid = this.Stream().ReadInt32();
-                this.CurrentCommand().LastColumns()[i].TypeOid = typeOid;
-                if (this.Connection() != null && (this.Connection().GeometryOid() == typeOid || this.Connection().GeographyOid() == typeOid))
+                this.CurrentCommand.LastColumns()[i] = new ColumnDescriptor();
+                int typeOid = this.Stream.ReadInt32();
+                this.CurrentCommand.LastColumns()[i].TypeOid = typeOid;
+                if (this.Connection != null && (this.Connection.GeometryOid() == typeOid || this.Connection.GeographyOid() == typeOid))
                 {
-                    this.CurrentCommand().LastColumns()[i].DataType = 17;
+                    this.CurrentCommand.LastColumns()[i].DataType = 17;
                 }
                 else
                 {
-                    this.CurrentCommand().LastColumns()[i].DataType = (int)DataTypeMap.GetDataType(typeOid, true);
+                    this.CurrentCommand.LastColumns()[i].DataType = (int)DataTypeMap.GetDataType(typeOid, true);
                 }
 
-                if (!this.IsVersion20())
+                if (!this.IsVersion20)
                 {
-                    this.CurrentCommand().LastColumns()[i].FormatCode = (short)(DataTypeMap.IsTextFormat(this.CurrentCommand().LastColumns()[i].DataType) ? 0 : 1);
+                    this.CurrentCommand.LastColumns()[i].FormatCode = (short)(DataTypeMap.IsTextFormat(this.CurrentCommand.LastColumns()[i].DataType) ? 0 : 1);
                 }
             }
         }
@@ -1057,38 +1057,38 @@ namespace Devart.Data.PostgreSql
 
         private void SendFlushMessage()
         {
-            this.Stream().WriteChar('H');
+            this.Stream.WriteChar('H');
             // Flush and Sync messages have no body, so their length is the 4-byte length field
             // alone.
-            this.Stream().WriteInt32(4);
+            this.Stream.WriteInt32(4);
         }
 
         private void SendSyncMessage()
         {
-            this.Stream().WriteChar('S');
-            this.Stream().WriteInt32(4);
+            this.Stream.WriteChar('S');
+            this.Stream.WriteInt32(4);
         }
 
         private void SendClose(string statementName)
         {
             this.OnMessageType('C');
-            this.Stream().WriteChar('S');
-            this.Stream().WriteString(statementName);
+            this.Stream.WriteChar('S');
+            this.Stream.WriteString(statementName);
             this.OnFlush();
         }
 
         private void SendParse(string statementName, string query)
         {
             this.OnMessageType('P');
-            this.Stream().WriteString(statementName);
-            this.Stream().WriteString(query);
+            this.Stream.WriteString(statementName);
+            this.Stream.WriteString(query);
             // Zero parameter types are sent, so the server infers every parameter type.
             // Describe('S') follows to learn those types.
-            this.Stream().WriteInt16((short)0);
+            this.Stream.WriteInt16((short)0);
             this.OnFlush();
             this.OnMessageType('D');
-            this.Stream().WriteChar('S');
-            this.Stream().WriteString(statementName);
+            this.Stream.WriteChar('S');
+            this.Stream.WriteString(statementName);
             this.OnFlush();
         }
 
@@ -1096,34 +1096,34 @@ namespace Devart.Data.PostgreSql
         {
             int count = parameters == null ? 0 : parameters.Length;
             this.OnMessageType('B');
-            this.Stream().WriteString(this.GetPortalName(command.CursorName()));
-            this.Stream().WriteString(this.GetStatementName(command.CursorName()));
+            this.Stream.WriteString(this.GetPortalName(command.CursorName()));
+            this.Stream.WriteString(this.GetStatementName(command.CursorName()));
             // Parameter format codes come from the described parameter types (LastColumns). Result
             // format codes come from Columns.
-            this.WriteFormatCodes(this.CurrentCommand().LastColumns());
-            this.Stream().WriteInt16((short)count);
+            this.WriteFormatCodes(this.CurrentCommand.LastColumns());
+            this.Stream.WriteInt16((short)count);
             for (int i = 0; i < count; ++i)
             {
                 byte[] parameter = parameters[i];
                 if (parameter != null)
                 {
-                    this.Stream().WriteInt32(parameter.Length);
-                    this.Stream().WriteBytes(parameter);
+                    this.Stream.WriteInt32(parameter.Length);
+                    this.Stream.WriteBytes(parameter);
                     continue;
                 }
 
-                this.Stream().WriteInt32(-1);
+                this.Stream.WriteInt32(-1);
             }
 
-            this.WriteFormatCodes(this.CurrentCommand().Columns());
+            this.WriteFormatCodes(this.CurrentCommand.Columns());
             this.OnFlush();
         }
 
         private void SendExecute(string portalName, int maxRows)
         {
             this.OnMessageType('E');
-            this.Stream().WriteString(portalName);
-            this.Stream().WriteInt32(maxRows);
+            this.Stream.WriteString(portalName);
+            this.Stream.WriteInt32(maxRows);
             this.OnFlush();
         }
     }

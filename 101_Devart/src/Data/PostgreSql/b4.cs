@@ -138,7 +138,7 @@ internal abstract class ProtocolHandler {
     {
       if (stream != null)
         return stream.GetEncoding();
-      return EncodingHelper.DefaultEncoding();
+      return EncodingHelper.DefaultEncoding;
     }
   }
 
@@ -179,7 +179,7 @@ internal abstract class ProtocolHandler {
           else if (clientInfo.SslMode == SslMode.Require || clientInfo.SslMode == SslMode.Prefer)
             stream = new PacketStream(host, port, timeout, clientInfo, null, null, null, log, sendTimeout, receiveSocketBufferSize);
           else
-            stream = new PacketStream(host, port, EncodingHelper.DefaultEncoding(), timeout, null, null, null, null, log, sendTimeout, receiveSocketBufferSize);
+            stream = new PacketStream(host, port, EncodingHelper.DefaultEncoding, timeout, null, null, null, null, log, sendTimeout, receiveSocketBufferSize);
           SendStartupPacket(database, userName);
           Authenticate(userName, password, integratedSecurity);
         }
@@ -216,7 +216,7 @@ internal abstract class ProtocolHandler {
     stream.FlushTransport();
     if (State != ProtocolState.Connected)
       return;
-    stream.SetEncoding(EncodingHelper.DefaultEncoding());
+    stream.SetEncoding(EncodingHelper.DefaultEncoding);
     ReceiveUntilReady(false, false, 'K', false);
     ReceiveUntilReady(false, false, 'N', true);
   }
