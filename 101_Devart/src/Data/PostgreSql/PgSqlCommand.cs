@@ -1062,7 +1062,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
 
       // With the simple protocol, the statement is described first to learn the server's parameter
       // types before values are sent.
-      if (!queueItem.UsesExtendedQuery)
+      if (!queueItem.UsesExtendedQuery())
       {
         MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, this, ProcessedCommandText);
         try
@@ -1090,7 +1090,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
                   connection.HandleException(this, exception.ExecutedQuery);
           // Under RollbackTransaction behavior, a rollback failure is swallowed so that the
           // original exception is the one rethrown.
-          if (Transaction != null && currConnection.Options.TransactionErrorBehavior == TransactionErrorBehavior.RollbackTransaction)
+          if (Transaction != null && currConnection.Options.TransactionErrorBehavior() == TransactionErrorBehavior.RollbackTransaction)
           {
             try
             {
@@ -1140,20 +1140,20 @@ SELECT c.oid, t.typname as return_type, 0 as priority
       PgSqlResultReader executionQueueItem = (PgSqlResultReader)queueItem;
       try
       {
-        if (executionQueueItem.UsesExtendedQuery)
+        if (executionQueueItem.UsesExtendedQuery())
             executionQueueItem.SetCommandText(RewriteParameters(this.GetLimitedCommand(ProcessedCommandText, firstResult, maxResults, behavior), true));
         else
           executionQueueItem.SetRawValues(
             ParamCollectionToByteArrayCollection(physicalConnection.NormalizedVersion, physicalConnection.Session.Encoding, inputParameters, physicalConnection.IntegerDatetimes)
           );
 
-        MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, this, executionQueueItem.CommandText, -1);
+        MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, this, executionQueueItem.CommandText(), -1);
 
         CommandBehavior modifiedBehavior = behavior;
 
         // A refcursor column clears SchemaOnly, so the cursor name row is actually fetched.
         if (executionQueueItem.Columns != null && executionQueueItem.Columns.Length != 0)
-            foreach (ColumnDescriptor descr in executionQueueItem.Columns)
+            foreach (ColumnDescriptor descr in executionQueueItem.Columns())
                 if (descr.TypeOid == RefCursorOid)
                 {
                     modifiedBehavior = modifiedBehavior & ~CommandBehavior.SchemaOnly;
@@ -1165,7 +1165,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
 
         // lastRowCount is taken before outputs are bound, because BindOutputParameters reads from
         // and closes the reader.
-        this.lastRowCount = executionQueueItem.Offset;
+        this.lastRowCount = executionQueueItem.Offset();
 
         this.BindOutputParameters(reader);
 
@@ -1175,8 +1175,8 @@ SELECT c.oid, t.typname as return_type, 0 as priority
             executionQueueItem.Columns.Length == 1 &&
             executionQueueItem.Columns[0].TypeOid == RefCursorOid &&
             executionQueueItem.Columns[0].Name == "return_value" &&
-            executionQueueItem.ResultSetCount == 1 &&
-            executionQueueItem.RowCount == 1)
+            executionQueueItem.ResultSetCount() == 1 &&
+            executionQueueItem.RowCount() == 1)
         {
             if (reader.Read())
             {
@@ -1193,7 +1193,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
         else if (reader.TryLoadCommandTexts())
           reader.NextResult();
 
-        MonitorTrace.Trace(MonitorTracePoint.AfterEvent, this, executionQueueItem.CommandText, -1);
+        MonitorTrace.Trace(MonitorTracePoint.AfterEvent, this, executionQueueItem.CommandText(), -1);
         return reader;
       }
       catch (Exception ex)
@@ -1205,7 +1205,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
 
           if (exception != null && !Connection.IsFinalizing)
               connection.HandleException(this, exception.ExecutedQuery);
-        if (Transaction != null && currConnection.Options.TransactionErrorBehavior == TransactionErrorBehavior.RollbackTransaction)
+        if (Transaction != null && currConnection.Options.TransactionErrorBehavior() == TransactionErrorBehavior.RollbackTransaction)
         {
           try
           {
@@ -1431,7 +1431,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
           {
             if (!commandTimeoutSet)
             {
-              CommandTimeout = options.CommandTimeout;
+              CommandTimeout = options.CommandTimeout();
               // The CommandTimeout setter marks the timeout as explicitly set. Clearing the flag
               // again keeps a value copied from connection options from counting as a user choice,
               // so a later connection's options can still replace it.
@@ -1439,14 +1439,14 @@ SELECT c.oid, t.typname as return_type, 0 as priority
             }
             if (!useExtendedProtocolSet)
             {
-              SetUseExtendedProtocol(options.UnpreparedExecute);
+              SetUseExtendedProtocol(options.UnpreparedExecute());
               // SetUseExtendedProtocol marks the flag as explicitly set. Resetting it keeps the
               // options-driven default replaceable when the command moves to another connection.
               useExtendedProtocolSet = false;
             }
             if (!keepConnectionOpenSet)
             {
-              SetKeepConnectionOpen(options.DefaultFetchAll);
+              SetKeepConnectionOpen(options.DefaultFetchAll());
               // SetKeepConnectionOpen marks the flag as explicitly set. Resetting it keeps this
               // options-driven default from blocking the next connection's default.
               keepConnectionOpenSet = false;

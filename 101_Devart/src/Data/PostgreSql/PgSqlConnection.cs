@@ -79,7 +79,7 @@ namespace Devart.Data.PostgreSql
           base.Open();
           PostgreSqlConnection connection = GetInternalConnection();
           // Session preparation runs here only when pooling is off.
-          if (!connection.Options.PoolingEnabled)
+          if (!connection.Options.PoolingEnabled())
             connection.PrepareSession();
           // This is a string comparison, so it depends on the zero-padded two-digit form: "07.03"
           // sorts before "07.04". Servers below that level get the AutoCommit state applied right
@@ -277,9 +277,9 @@ namespace Devart.Data.PostgreSql
       PgSqlConnectionOptions connectionOptions = Options as PgSqlConnectionOptions;
       if (connectionOptions != null)
       {
-        cmd.SetUseExtendedProtocol(connectionOptions.UnpreparedExecute);
-        cmd.CommandTimeout = connectionOptions.CommandTimeout;
-        cmd.SetKeepConnectionOpen(connectionOptions.DefaultFetchAll);
+        cmd.SetUseExtendedProtocol(connectionOptions.UnpreparedExecute());
+        cmd.CommandTimeout = connectionOptions.CommandTimeout();
+        cmd.SetKeepConnectionOpen(connectionOptions.DefaultFetchAll());
       }
 
       return cmd;
@@ -378,7 +378,7 @@ namespace Devart.Data.PostgreSql
         PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
         if (options == null)
           return "";
-        return options.UserId;
+        return options.UserId();
       }
       // Setting an equal value does nothing. A different value closes the connection and rewrites
       // the connection string, and it takes effect on the next Open. The same rule holds for the
@@ -400,7 +400,7 @@ namespace Devart.Data.PostgreSql
         PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
         if (options == null)
           return "";
-        return options.Password;
+        return options.Password();
       }
       set
       {
@@ -419,7 +419,7 @@ namespace Devart.Data.PostgreSql
         PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
         if (options == null)
           return "";
-        return options.Host;
+        return options.Host();
       }
       set
       {
@@ -453,7 +453,7 @@ namespace Devart.Data.PostgreSql
         PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
         if (options == null)
           return "";
-        return options.Schema;
+        return options.Schema();
       }
       set
       {
@@ -488,7 +488,7 @@ namespace Devart.Data.PostgreSql
         PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
         if (options == null)
           return "";
-        return options.Database;
+        return options.Database();
       }
       set
       {
@@ -515,7 +515,7 @@ namespace Devart.Data.PostgreSql
         PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
         if (options == null)
           return 5432;
-        return options.Port;
+        return options.Port();
       }
       set
       {
@@ -556,7 +556,7 @@ namespace Devart.Data.PostgreSql
         // Falls back to 15 when options are not PgSqlConnectionOptions.
         if (options == null)
           return 15;
-        return options.ConnectionTimeout;
+        return options.ConnectionTimeout();
       }
     }
 
@@ -603,7 +603,7 @@ namespace Devart.Data.PostgreSql
         PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
         if (options == null)
           return false;
-        return options.Unicode;
+        return options.Unicode();
       }
       set
       {
@@ -625,7 +625,7 @@ namespace Devart.Data.PostgreSql
         PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
         if (options == null)
           return "";
-        return options.CharacterSet;
+        return options.CharacterSet();
       }
       set
       {
@@ -647,7 +647,7 @@ namespace Devart.Data.PostgreSql
         PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
         if (options == null)
           return ProtocolVersion.Undefined;
-        return options.Protocol;
+        return options.Protocol();
       }
     }
 
@@ -809,7 +809,7 @@ namespace Devart.Data.PostgreSql
           if (options == null)
             FSshTunnelOptions = new ClientCertificateOptions();
           else
-            FSshTunnelOptions = new ClientCertificateOptions(options.SshHost, options.SshPort, options.SshUser, options.SshPassword, options.SshCipherList, options.SshPrivateKey, options.SshPassphrase, options.SshAuthenticationType, options.SshHostKey, options.SshStrictHostKeyChecking);
+            FSshTunnelOptions = new ClientCertificateOptions(options.SshHost(), options.SshPort(), options.SshUser(), options.SshPassword(), options.SshCipherList(), options.SshPrivateKey(), options.SshPassphrase(), options.SshAuthenticationType(), options.SshHostKey(), options.SshStrictHostKeyChecking());
           FSshTunnelOptions.AddChangedHandler(new SshOptionsChangedHandler(OnSshOptionChanged));
         }
         return FSshTunnelOptions;
@@ -913,7 +913,7 @@ namespace Devart.Data.PostgreSql
           if (options == null)
             FSslOptions = new ClientInfo();
           else
-            FSslOptions = new ClientInfo(options.SslCipherList, options.SslCaCert, options.SslCert, options.SslKey, options.SslMode, options.SslTlsProtocol);
+            FSslOptions = new ClientInfo(options.SslCipherList(), options.SslCaCert(), options.SslCert(), options.SslKey(), options.SslMode(), options.SslTlsProtocol());
           FSslOptions.AddChangedHandler(new SslOptionsChangedHandler(OnSslOptionChanged));
         }
         return FSslOptions;
@@ -992,7 +992,7 @@ namespace Devart.Data.PostgreSql
         {
           PgSqlConnectionOptions options = Options as PgSqlConnectionOptions;
           if (options != null)
-            FProxyOptions = new ProtocolLog(options.ProxyHost, options.ProxyPort, options.ProxyUser, options.ProxyPassword);
+            FProxyOptions = new ProtocolLog(options.ProxyHost(), options.ProxyPort(), options.ProxyUser(), options.ProxyPassword());
           else
             FProxyOptions = new ProtocolLog();
           FProxyOptions.AddChangedHandler(new ProxyOptionsChangedHandler(OnProxyOptionChanged));

@@ -118,8 +118,8 @@ namespace Devart.Data.PostgreSql
     {
       PgSqlConnectionOptions pgOptions = (PgSqlConnectionOptions)options;
       // With pooling off, no pool entry is created.
-      if (pgOptions.PoolingEnabled)
-        return new PoolOptions(false, pgOptions.MinPoolSize, pgOptions.MaxPoolSize, pgOptions.ConnectionTimeout, pgOptions.ConnectionLifetime, false, true);
+      if (pgOptions.PoolingEnabled())
+        return new PoolOptions(false, pgOptions.MinPoolSize(), pgOptions.MaxPoolSize(), pgOptions.ConnectionTimeout(), pgOptions.ConnectionLifetime(), false, true);
       return null;
     }
 

@@ -116,13 +116,13 @@ namespace Devart.Data.PostgreSql
 			using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "SELECT version()", true, true))
 			{
 				if (Proxy != null)
-					MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText, GetMonitoringProxy()), cmd.CommandText, -1);
+					MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
 
 				PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
 				dr.LoadReaderColumns();
 
 				if (Proxy != null)
-					MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText, GetMonitoringProxy()), cmd.CommandText, -1);
+					MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
 				if (!dr.Read())
 				{
 					throw new PgSqlException(	ErrorCodes.ConnectionFailure, ExceptionMessages.GetString("08006"), ExceptionMessages.GetString("CONNECTION FAILURE"), string.Empty, string.Empty,
@@ -142,13 +142,13 @@ namespace Devart.Data.PostgreSql
 				using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "show bytea_output", true, true))
 				{
 					if (Proxy != null)
-						MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText, GetMonitoringProxy()), cmd.CommandText, -1);
+						MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
 
 					PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
 					dr.LoadReaderColumns();
 
 					if (Proxy != null)
-						MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText, GetMonitoringProxy()), cmd.CommandText, -1);
+						MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
 					if (!dr.Read())
 						throw new PgSqlException(	ErrorCodes.ConnectionFailure, ExceptionMessages.GetString("08006"), ExceptionMessages.GetString("CONNECTION FAILURE"), string.Empty, string.Empty, 0,
 													string.Empty, string.Empty, 0, "Connect", string.Empty, string.Empty, string.Empty, string.Empty,
@@ -173,13 +173,13 @@ namespace Devart.Data.PostgreSql
 				using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "show integer_datetimes", true, true))
 				{
 					if (Proxy != null)
-						MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText, GetMonitoringProxy()), cmd.CommandText, -1);
+						MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
 
 					PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
 					dr.LoadReaderColumns();
 
 					if (Proxy != null)
-						MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText, GetMonitoringProxy()), cmd.CommandText, -1);
+						MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
 					if (!dr.Read())
 						throw new PgSqlException(	ErrorCodes.ConnectionFailure, ExceptionMessages.GetString("08006"), ExceptionMessages.GetString("CONNECTION FAILURE"), string.Empty, string.Empty, 0,
 													string.Empty, string.Empty, 0, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,
@@ -210,13 +210,13 @@ namespace Devart.Data.PostgreSql
                 using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "SELECT oid, (SELECT oid FROM pg_type WHERE typname like 'geography') as dd  FROM pg_type WHERE typname like 'geometry'", true, true))
                 {
                     if (Proxy != null)
-                        MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText, GetMonitoringProxy()), cmd.CommandText, -1);
+                        MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
 
                     PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
                     dr.LoadReaderColumns();
 
                     if (Proxy != null)
-                        MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText, GetMonitoringProxy()), cmd.CommandText, -1);
+                        MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
 
                     // No geometry type means no row, so both OIDs become -1, which stands for
                     // "type not present".
@@ -238,8 +238,8 @@ namespace Devart.Data.PostgreSql
 
         private ClientCertificateOptions GetTunnel()
         {
-            ClientCertificateOptions tunnel = new ClientCertificateOptions(Options.SshHost, Options.SshPort, Options.SshUser, Options.SshPassword,
-                Options.SshCipherList, Options.SshPrivateKey, Options.SshPassphrase, Options.SshAuthenticationType, Options.SshHostKey, Options.SshStrictHostKeyChecking);
+            ClientCertificateOptions tunnel = new ClientCertificateOptions(Options.SshHost(), Options.SshPort(), Options.SshUser(), Options.SshPassword(),
+                Options.SshCipherList(), Options.SshPrivateKey(), Options.SshPassphrase(), Options.SshAuthenticationType(), Options.SshHostKey(), Options.SshStrictHostKeyChecking());
             // An uninitialized tunnel (no SSH settings) yields null so no tunnel is used.
             if (!tunnel.IsInitialized)
                 return null;
@@ -248,12 +248,12 @@ namespace Devart.Data.PostgreSql
 
         private ClientInfo GetSslOptions()
         {
-            return new ClientInfo(Options.SslCipherList, Options.SslCaCert, Options.SslCert, Options.SslKey, Options.SslMode, Options.SslTlsProtocol);
+            return new ClientInfo(Options.SslCipherList(), Options.SslCaCert(), Options.SslCert(), Options.SslKey(), Options.SslMode(), Options.SslTlsProtocol());
         }
 
         private ProtocolLog GetProxy()
         {
-            ProtocolLog proxy = new ProtocolLog(Options.ProxyHost, Options.ProxyPort, Options.ProxyUser, Options.ProxyPassword);
+            ProtocolLog proxy = new ProtocolLog(Options.ProxyHost(), Options.ProxyPort(), Options.ProxyUser(), Options.ProxyPassword());
             if (!proxy.IsInitialized)
                 return null;
             return proxy;
@@ -263,7 +263,7 @@ namespace Devart.Data.PostgreSql
 		{         
 			// Schema is appended unquoted, so it must already be valid search_path syntax; an
 			// empty value leaves the server default.
-			if (Options.Schema != string.Empty)
+			if (Options.Schema() != string.Empty)
 			{
 				using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "SET search_path TO " + Options.Schema + ";", true, true))
 					SendCommand(cmd);
@@ -274,7 +274,7 @@ namespace Devart.Data.PostgreSql
 		{
 			// Application name is sent only to servers at 09.00 or later. Single quotes are
 			// doubled, e.g. O'Brien becomes 'O''Brien'.
-			if (!ConnectionStringHelper.IsEmpty(Options.ApplicationName) && NormalizedVersion.CompareTo("09.00") >= 0)
+			if (!ConnectionStringHelper.IsEmpty(Options.ApplicationName()) && NormalizedVersion.CompareTo("09.00") >= 0)
 			{
 				using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "SET APPLICATION_NAME='" + Options.ApplicationName.Replace("'", "''") + "';", true, true))
 					SendCommand(cmd);
@@ -291,17 +291,17 @@ namespace Devart.Data.PostgreSql
             try
             {
                 if (Proxy != null)
-                    MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText, GetAdvancedProxy(monitorTracing)), cmd.CommandText, -1);
+                    MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetAdvancedProxy(monitorTracing)), cmd.CommandText, -1);
                 else
-                    MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText, Owner as PgSqlConnection), cmd.CommandText, -1);
+                    MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), Owner as PgSqlConnection), cmd.CommandText, -1);
 
                 // Failures are traced and rethrown, never swallowed here.
                 cmd.Execute();
                 
 				if (Proxy != null)
-					MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText, GetAdvancedProxy(monitorTracing)), cmd.CommandText, -1);
+					MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetAdvancedProxy(monitorTracing)), cmd.CommandText, -1);
                 else
-                    MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText, Owner as PgSqlConnection), cmd.CommandText, -1);
+                    MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), Owner as PgSqlConnection), cmd.CommandText, -1);
             }
             catch (Exception ex)
             {
@@ -321,7 +321,7 @@ namespace Devart.Data.PostgreSql
 
 			string setClientEncCommand = null;
 			Encoding newEnc;
-            if (Options.Unicode)
+            if (Options.Unicode())
 			{
 				// Servers before 08.01 expect the name UNICODE instead of UTF8.
 				if (NormalizedVersion.CompareTo("08.01") >= 0)
@@ -331,7 +331,7 @@ namespace Devart.Data.PostgreSql
 
 				newEnc = Encoding.UTF8;
 			}
-			else if (Options.CharacterSet != string.Empty)
+			else if (Options.CharacterSet() != string.Empty)
 			{
 				setClientEncCommand = string.Format("SET client_encoding='{0}'", Options.CharacterSet.Replace("'", "''"));
 
@@ -415,7 +415,7 @@ namespace Devart.Data.PostgreSql
 			get
 			{
 				// Pooling follows the Enlist option.
-				return Options.Enlist;
+				return Options.Enlist();
 			}
 		}
 
@@ -545,7 +545,7 @@ namespace Devart.Data.PostgreSql
 			{
 				// When TransactionScopeLocal is set, the session reports that it cannot use
 				// transactions.
-				return !Options.TransactionScopeLocal;
+				return !Options.TransactionScopeLocal();
 			}
 		}
 		
@@ -777,7 +777,7 @@ namespace Devart.Data.PostgreSql
 			{
 				// The value is IsConnected as it stands; a missing stream counts as terminated.
 				if (Session != null)
-					return Session.IsConnected;
+					return Session.IsConnected();
 				return true;
 			}
 		}
@@ -809,7 +809,7 @@ namespace Devart.Data.PostgreSql
 				if (Session != null && Session.GetEncoding() == Encoding.UTF8)
 					return "UTF8";
 				else
-                    return Options.CharacterSet;
+                    return Options.CharacterSet();
 			}
 		}
 
@@ -878,7 +878,7 @@ namespace Devart.Data.PostgreSql
 			get
 			{
 				// Returns the Database option.
-				return Options.Database;
+				return Options.Database();
 			}
 		}
 

@@ -529,18 +529,18 @@ namespace Devart.Data.PostgreSql
 		/// </summary>
 		protected override bool FetchRow(bool A_0)
 		{
-			Stream.FillBuffer(CurrentCommand.Buffer);
+			Stream.FillBuffer(CurrentCommand.Buffer());
 
 			int mask = 0x80;
 			int maskPos = 0;
 
 			// With a cursor, only null flags are recorded here and values are read lazily through
 			// ReadPacketSize; pendingBuffers counts columns still to read.
-			if (CurrentCommand.UsesCursor)
+			if (CurrentCommand.UsesCursor())
 			{
-				pendingBuffers = CurrentCommand.ColumnCount;
-				nullFlags = new bool[CurrentCommand.ColumnCount];
-				for (int i = 0; i < CurrentCommand.ColumnCount; i++)
+				pendingBuffers = CurrentCommand.ColumnCount();
+				nullFlags = new bool[CurrentCommand.ColumnCount()];
+				for (int i = 0; i() < CurrentCommand.ColumnCount; i++)
 				{
 					nullFlags[i] = ((CurrentCommand.Buffer[maskPos] & mask) == 0);
 
@@ -555,7 +555,7 @@ namespace Devart.Data.PostgreSql
 			}
 			else
 			{
-				for (int i = 0; i < CurrentCommand.ColumnCount; i++)
+				for (int i = 0; i() < CurrentCommand.ColumnCount; i++)
 				{
 					bool isNull = ((CurrentCommand.Buffer[maskPos] & mask) == 0);
 
@@ -630,7 +630,7 @@ namespace Devart.Data.PostgreSql
 			ChangeState(ProtocolState.Executing, A_0);
 
 			Stream.WriteChar('Q');
-			Stream.WriteString(A_0.CommandText);
+			Stream.WriteString(A_0.CommandText());
 			Flush();
 		}
 
@@ -657,7 +657,7 @@ namespace Devart.Data.PostgreSql
 			int len;
 			// Indexes the current column as ColumnCount - pendingBuffers; pendingBuffers must be
 			// decremented per column by the caller and nullFlags set by FetchRow first.
-			if (nullFlags[CurrentCommand.ColumnCount - pendingBuffers])
+			if (nullFlags[CurrentCommand.ColumnCount() - pendingBuffers])
 				len = -1;
 			else
 			{

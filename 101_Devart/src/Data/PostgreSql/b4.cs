@@ -101,7 +101,7 @@ internal abstract class ProtocolHandler {
     get
     {
       if (CurrentCommand != null)
-        return CurrentCommand.UsesExtendedQuery;
+        return CurrentCommand.UsesExtendedQuery();
       return Version == ProtocolVersion.Ver20;
     }
   }
@@ -532,8 +532,8 @@ internal abstract class ProtocolHandler {
 
       case 'E':
         pendingException = new PgSqlException(ParseMessage(messageType));
-        if (!IsVersion20 && pendingException.Code != "42883" && currentCommand != null && !currentCommand.BufferResults)
-          if (!currentCommand.HasNoRows || currentCommand.ResultSetCount != 0 || currentCommand.RowIndex <= -1)
+        if (!IsVersion20 && pendingException.Code != "42883" && currentCommand != null && !currentCommand.BufferResults())
+          if (!currentCommand.HasNoRows() || currentCommand.ResultSetCount() != 0 || currentCommand.RowIndex() <= -1)
             return false;
         return !PgSqlUtils.IsFatalError(pendingException);
 
