@@ -160,7 +160,7 @@ namespace Devart.Common
 			// name is left to hold it.
 			if (Count == 1)
 			{
-				Helper.Bounds.Invalidate();
+				Helper.Bounds().Invalidate();
 			}
 			Helper.AppendSpan(index);
 		}

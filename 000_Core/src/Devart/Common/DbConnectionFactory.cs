@@ -51,17 +51,35 @@ namespace Devart.Common
             idle = pool.Idle.Pop();
           }
           if (CheckConnectionAlive(idle))
-            return idle;
+            return Activate(idle, owner);
           idle.Dispose();
         }
       }
-      return CreateConnectionWrapper(connectionOptions, pool, owner);
+      return Activate(CreateConnectionWrapper(connectionOptions, pool, owner), owner);
+    }
+
+    private static InternalConnection Activate(InternalConnection connection, ConnectionOwner owner)
+    {
+      DbConnectionImpl session = connection as DbConnectionImpl;
+      if (session != null)
+      {
+        try
+        {
+          session.Activate(owner);
+        }
+        catch
+        {
+          session.Dispose();
+          throw;
+        }
+      }
+      return connection;
     }
 
     /// <summary>Takes back a connection that its owner closed.</summary>
     internal void ReleaseConnection(InternalConnection connection, PgSqlConnectionStringBase connectionOptions)
     {
-      Pool pool = GetPool(connectionOptions);
+      Pool pool = connection.IsBroken ? null : GetPool(connectionOptions);
       if (pool != null)
       {
         bool expired = pool.Options.ConnectionLifetime > 0 && (DateTime.UtcNow - connection.Created).TotalSeconds > pool.Options.ConnectionLifetime;

@@ -17,6 +17,12 @@ namespace Devart.Common
       get { return created; }
     }
 
+    /// <summary>Whether the session failed and must not go back to a pool.</summary>
+    internal virtual bool IsBroken
+    {
+      get { return false; }
+    }
+
     public abstract string ServerVersion { get; }
 
     /// <summary>The server version as a zero-padded "major.minor" that compares as text.</summary>

@@ -72,7 +72,7 @@ namespace Devart.Data.PostgreSql
 
 		internal void Terminate()
 		{ 
-			MonitorTrace.Write(MonitorTracePoint.BeforeEvent, Owner);
+			MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, Owner);
 
 			// Skips the server call when there is no stream; IsTerminated reports true when
 			// Session is null.
@@ -88,7 +88,7 @@ namespace Devart.Data.PostgreSql
 				}
 			}
 
-			MonitorTrace.Write(MonitorTracePoint.AfterEvent, Owner);
+			MonitorTrace.Trace(MonitorTracePoint.AfterEvent, Owner);
 		}
 
 		public bool TryValidate()
@@ -116,13 +116,13 @@ namespace Devart.Data.PostgreSql
 			using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "SELECT version()", true, true))
 			{
 				if (Proxy != null)
-					MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
+					MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 
 				PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
 				dr.LoadReaderColumns();
 
 				if (Proxy != null)
-					MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
+					MonitorTrace.Trace(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 				if (!dr.Read())
 				{
 					throw new PgSqlException(	ErrorCodes.ConnectionFailure, ExceptionMessages.GetString("08006"), ExceptionMessages.GetString("CONNECTION FAILURE"), string.Empty, string.Empty,
@@ -142,13 +142,13 @@ namespace Devart.Data.PostgreSql
 				using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "show bytea_output", true, true))
 				{
 					if (Proxy != null)
-						MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
+						MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 
 					PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
 					dr.LoadReaderColumns();
 
 					if (Proxy != null)
-						MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
+						MonitorTrace.Trace(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 					if (!dr.Read())
 						throw new PgSqlException(	ErrorCodes.ConnectionFailure, ExceptionMessages.GetString("08006"), ExceptionMessages.GetString("CONNECTION FAILURE"), string.Empty, string.Empty, 0,
 													string.Empty, string.Empty, 0, "Connect", string.Empty, string.Empty, string.Empty, string.Empty,
@@ -173,13 +173,13 @@ namespace Devart.Data.PostgreSql
 				using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "show integer_datetimes", true, true))
 				{
 					if (Proxy != null)
-						MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
+						MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 
 					PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
 					dr.LoadReaderColumns();
 
 					if (Proxy != null)
-						MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
+						MonitorTrace.Trace(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 					if (!dr.Read())
 						throw new PgSqlException(	ErrorCodes.ConnectionFailure, ExceptionMessages.GetString("08006"), ExceptionMessages.GetString("CONNECTION FAILURE"), string.Empty, string.Empty, 0,
 													string.Empty, string.Empty, 0, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty,
@@ -210,13 +210,13 @@ namespace Devart.Data.PostgreSql
                 using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "SELECT oid, (SELECT oid FROM pg_type WHERE typname like 'geography') as dd  FROM pg_type WHERE typname like 'geometry'", true, true))
                 {
                     if (Proxy != null)
-                        MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
+                        MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 
                     PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
                     dr.LoadReaderColumns();
 
                     if (Proxy != null)
-                        MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText, -1);
+                        MonitorTrace.Trace(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 
                     // No geometry type means no row, so both OIDs become -1, which stands for
                     // "type not present".
@@ -276,7 +276,7 @@ namespace Devart.Data.PostgreSql
 			// doubled, e.g. O'Brien becomes 'O''Brien'.
 			if (!ConnectionStringHelper.IsEmpty(Options.ApplicationName()) && NormalizedVersion.CompareTo("09.00") >= 0)
 			{
-				using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "SET APPLICATION_NAME='" + Options.ApplicationName.Replace("'", "''") + "';", true, true))
+				using (PgSqlResultReader cmd = new PgSqlResultReader(ServerConnection, "SET APPLICATION_NAME='" + Options.ApplicationName().Replace("'", "''") + "';", true, true))
 					SendCommand(cmd);
 			}
 		}
@@ -291,17 +291,17 @@ namespace Devart.Data.PostgreSql
             try
             {
                 if (Proxy != null)
-                    MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetAdvancedProxy(monitorTracing)), cmd.CommandText, -1);
+                    MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetAdvancedProxy(monitorTracing)), cmd.CommandText(), -1);
                 else
-                    MonitorTrace.Write(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), Owner as PgSqlConnection), cmd.CommandText, -1);
+                    MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), Owner as PgSqlConnection), cmd.CommandText(), -1);
 
                 // Failures are traced and rethrown, never swallowed here.
                 cmd.Execute();
                 
 				if (Proxy != null)
-					MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetAdvancedProxy(monitorTracing)), cmd.CommandText, -1);
+					MonitorTrace.Trace(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetAdvancedProxy(monitorTracing)), cmd.CommandText(), -1);
                 else
-                    MonitorTrace.Write(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), Owner as PgSqlConnection), cmd.CommandText, -1);
+                    MonitorTrace.Trace(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), Owner as PgSqlConnection), cmd.CommandText(), -1);
             }
             catch (Exception ex)
             {
@@ -333,12 +333,12 @@ namespace Devart.Data.PostgreSql
 			}
 			else if (Options.CharacterSet() != string.Empty)
 			{
-				setClientEncCommand = string.Format("SET client_encoding='{0}'", Options.CharacterSet.Replace("'", "''"));
+				setClientEncCommand = string.Format("SET client_encoding='{0}'", Options.CharacterSet().Replace("'", "''"));
 
                 // Only UTF8 or UNICODE switch the client stream to UTF-8; any other character set
                 // leaves the stream on the default encoding while the server is told the requested
                 // name.
-                if (Options.CharacterSet.ToUpper() == "UTF8" || Options.CharacterSet.ToUpper() == "UNICODE")
+                if (Options.CharacterSet().ToUpper() == "UTF8" || Options.CharacterSet().ToUpper() == "UNICODE")
 					newEnc = Encoding.UTF8;
 				else
 					newEnc = EncodingHelper.DefaultEncoding;

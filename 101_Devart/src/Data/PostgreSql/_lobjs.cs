@@ -568,7 +568,7 @@ namespace Devart.Data.PostgreSql
 
 					// get the data
 					if (isNull)
-						CurrentCommand.RowValues.Add(null);
+						CurrentCommand.RowValues().Add(null);
 					else
 					{
 						// The 2.0 value length includes its own 4 bytes, so 4 is subtracted; a
@@ -580,7 +580,7 @@ namespace Devart.Data.PostgreSql
 						// When A_0 is true the value is still read from the stream, to stay in
 						// step, but discarded.
 						if (!A_0)
-							CurrentCommand.RowValues.Add(val);
+							CurrentCommand.RowValues().Add(val);
 					}
 				}
 
