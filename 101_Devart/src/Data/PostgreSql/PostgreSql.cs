@@ -848,7 +848,7 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[11];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataType();
+                        args[1] = parameter.GetPgSqlType();
                         args[2] = parameter.Size;
                         args[3] = parameter.Direction;
                         args[4] = parameter.IsNullable;
@@ -863,7 +863,7 @@ namespace Devart.Data.PostgreSql {
                         return new System.ComponentModel.Design.Serialization.InstanceDescriptor(constructor, args);
                     }
                 }
-                else if (parameter.SourceVersion != System.Data.DataRowVersion.Current || parameter.Scale != 0 || parameter.Precision != 0 || !parameter.IsNullable || parameter.Direction != System.Data.ParameterDirection.Input || ((parameter.Value != null && parameter.DataType() != PgSqlType.VarChar) || (parameter.SourceColumn != string.Empty && parameter.Value != null) || (parameter.Size != 0 && parameter.Value != null))) {
+                else if (parameter.SourceVersion != System.Data.DataRowVersion.Current || parameter.Scale != 0 || parameter.Precision != 0 || !parameter.IsNullable || parameter.Direction != System.Data.ParameterDirection.Input || ((parameter.Value != null && parameter.GetPgSqlType() != PgSqlType.VarChar) || (parameter.SourceColumn != string.Empty && parameter.Value != null) || (parameter.Size != 0 && parameter.Value != null))) {
                     System.Type[] types = new System.Type[10];
                     types[0] = typeof(string);
                     types[1] = typeof(PgSqlType);
@@ -879,7 +879,7 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[10];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataType();
+                        args[1] = parameter.GetPgSqlType();
                         args[2] = parameter.Size;
                         args[3] = parameter.Direction;
                         args[4] = parameter.IsNullable;
@@ -901,7 +901,7 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[4];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataType();
+                        args[1] = parameter.GetPgSqlType();
                         args[2] = parameter.Size;
                         args[3] = parameter.SourceColumn;
                         return new System.ComponentModel.Design.Serialization.InstanceDescriptor(constructor, args);
@@ -916,12 +916,12 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[3];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataType();
+                        args[1] = parameter.GetPgSqlType();
                         args[2] = parameter.Size;
                         return new System.ComponentModel.Design.Serialization.InstanceDescriptor(constructor, args);
                     }
                 }
-                else if (parameter.DataType() != PgSqlType.VarChar) {
+                else if (parameter.GetPgSqlType() != PgSqlType.VarChar) {
                     System.Type[] types = new System.Type[2];
                     types[0] = typeof(string);
                     types[1] = typeof(PgSqlType);
@@ -929,7 +929,7 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[2];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataType();
+                        args[1] = parameter.GetPgSqlType();
                         return new System.ComponentModel.Design.Serialization.InstanceDescriptor(constructor, args);
                     }
                 }
