@@ -695,7 +695,7 @@ namespace Devart.Data.PostgreSql {
                 // Which of the two line layouts applies depends on the string from
                 // Connection.aq().le() sorting before "09.04". The comparison is
                 // ordinal-by-culture on a fixed-width dotted string.
-                if (Connection.aq() != null && !(Connection.aq() is Devart.Common.o) && string.Compare(Connection.aq().le(), "09.04") < 0)
+                if (Connection.InternalConnection != null && string.Compare(Connection.InternalConnection.NormalizedVersion, "09.04") < 0)
                     return reader.ParseLineSegment(val, position, length);
                 else return reader.ParseLine(val, position, length);
                 case (int)PgSqlType.Path: return reader.ParsePath(val, position, length);
@@ -727,7 +727,7 @@ namespace Devart.Data.PostgreSql {
         /// "08.03", and 8 bytes otherwise. For example, 12345 becomes 123.45m.
         /// </summary>
         protected override decimal ParseMoney(byte[] val, int position, int length) {
-            if (Connection.aq() != null && !(Connection.aq() is Devart.Common.o) && string.Compare(Connection.aq().le(), "08.03") < 0)
+            if (Connection.InternalConnection != null && string.Compare(Connection.InternalConnection.NormalizedVersion, "08.03") < 0)
                 return (decimal)this.GetInt32Value(val, position, length) / 100.0m;
             else
                 return (decimal)GetInt64Value(val, position, length) / 100.0m;
@@ -744,7 +744,7 @@ namespace Devart.Data.PostgreSql {
                 case (int)PgSqlType.Lseg:
                     return ParseLineSegment(val, position, length).ToString();
                 case (int)PgSqlType.Line:
-                    if (Connection.aq() != null && !(Connection.aq() is Devart.Common.o) && string.Compare(Connection.aq().le(), "09.04") < 0)
+                    if (Connection.InternalConnection != null && string.Compare(Connection.InternalConnection.NormalizedVersion, "09.04") < 0)
                         return ParseLineSegment(val, position, length).ToString();
                     else return ParseLine(val, position, length).ToString();
                 case (int)PgSqlType.Path:
@@ -803,7 +803,7 @@ namespace Devart.Data.PostgreSql {
                 case (int)PgSqlType.Lseg:
                     return ParseLineSegment(val, position, length).ToString();
                 case (int)PgSqlType.Line:
-                    if (Connection.aq() != null && !(Connection.aq() is Devart.Common.o) && string.Compare(Connection.aq().le(), "09.04") < 0)
+                    if (Connection.InternalConnection != null && string.Compare(Connection.InternalConnection.NormalizedVersion, "09.04") < 0)
                         return ParseLineSegment(val, position, length).ToString();
                     else return ParseLine(val, position, length).ToString();
                 case (int)PgSqlType.Point:

@@ -15,7 +15,7 @@ namespace Devart.Data.PostgreSql
 			this.Type = DataTypeMap.d(oid);
 			// IsArray is taken from the connection options only when connection.aq() is a
 			// PostgreSqlConnection; otherwise it is false.
-			this.isArray = (connection.aq() is PostgreSqlConnection ? ((PostgreSqlConnection)connection.aq()).Options.an() : false);
+			this.isArray = (connection.InternalConnection is PostgreSqlConnection ? ((PostgreSqlConnection)connection.InternalConnection).Options.an() : false);
 		}
 
 		public string ColumnName

@@ -224,7 +224,7 @@ namespace Devart.Data.PostgreSql
             {
               // A '?' is treated as plain text only when the connection option
               // IgnoreUnnamedParameters is on. With no connection, '?' is always a placeholder.
-              if (cmdStrChar != '?' || connection == null || !((PgSqlConnectionOptions)connection.ConnectionOptions).IgnoreUnnamedParameters)
+              if (cmdStrChar != '?' || connection == null || !((PgSqlConnectionOptions)connection.Options).IgnoreUnnamedParameters)
               {
                 // A '::' sequence is a cast, so a ':' that follows another ':' never starts a
                 // parameter name.
@@ -321,7 +321,7 @@ namespace Devart.Data.PostgreSql
                         if (connection.Protocol == ProtocolVersion.Ver30 && !GetUseExtendedProtocol())
                           param = "$" + (FindParameterIndex(inputParameters, newParameterName) + 1);
                         else
-                          param = PgSqlUtils.ParamValueToStr(connection.PhysicalConnection.Session.Encoding, newParam.GetPgSqlType(), newParam.Value, true, connection.PhysicalConnection.IsRedshift);
+                          param = PgSqlUtils.ParamValueToStr(connection.GetInternalConnection().Session.Encoding, newParam.GetPgSqlType(), newParam.Value, true, connection.GetInternalConnection().IsRedshift);
                         // The placeholder is replaced in place, including its leading sigil at
                         // parameterStart - 1. Position and length are then recomputed because the
                         // inserted text can be longer or shorter. For example, ":id" (3 chars)
@@ -705,7 +705,7 @@ namespace Devart.Data.PostgreSql
               // With no schema in the name, the search uses current_schema(). If the Schema option
               // lists several comma-separated schemas, it uses an OR over those schemas.
               string nt = "n.nspname = current_schema()";
-              string nts = ((PgSqlConnectionOptions)connection.ConnectionOptions).Schema;
+              string nts = ((PgSqlConnectionOptions)connection.Options).Schema;
               if (!String.IsNullOrEmpty(nts))
               {
                   string[] ntsh = nts.Split(',');
@@ -873,7 +873,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
       /// </summary>
       protected override string GetCommandText()
       {
-          PostgreSqlConnection physicalConnection = connection.PhysicalConnection;
+          PostgreSqlConnection physicalConnection = connection.GetInternalConnection();
           String result = base.GetCommandText();
           // Only plain text under protocol 3.0 and the simple protocol is rewritten to $N
           // references. Other paths send the base text.
@@ -905,8 +905,8 @@ SELECT c.oid, t.typname as return_type, 0 as priority
             string serverVersion = "";
             try
             {
-              if (!(connection.InnerConnection is ClosedConnection))
-                serverVersion = connection.InnerConnection.NormalizedVersion;
+              if (connection.InternalConnection != null)
+                serverVersion = connection.InternalConnection.NormalizedVersion;
             }
             catch (NotSupportedException)
             {
@@ -1032,7 +1032,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
     /// </summary>
     protected override IDisposable BeginExecuteCore(bool referencable, int firstResult, int maxResults)
     {
-      PostgreSqlConnection physicalConnection = connection.PhysicalConnection;
+      PostgreSqlConnection physicalConnection = connection.GetInternalConnection();
 
       // Parameters are bound twice: GetCommandText may rewrite Parameters when parameter checking
       // is on, so the lists are rebuilt afterwards.
@@ -1079,7 +1079,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
         }
         catch (Exception ex)
         {
-          PostgreSqlConnection currConnection = Connection.PhysicalConnection;
+          PostgreSqlConnection currConnection = Connection.GetInternalConnection();
           MonitorTrace.Trace(ex, this);
           PgSqlException exception = ex as PgSqlException;
           currConnection.HandleFatalError(ex);
@@ -1134,9 +1134,9 @@ SELECT c.oid, t.typname as return_type, 0 as priority
     protected override DbDataReader ExecuteReaderCore(CommandBehavior behavior, IDisposable queueItem, int firstResult, int maxResults)
     {
       // An enlisted transaction that outlived its ambient scope blocks execution.
-      if (connection.PhysicalConnection.AmbientTransaction == null && connection.PhysicalConnection.EnlistedTransaction != null)
+      if (connection.GetInternalConnection().AmbientTransaction == null && connection.GetInternalConnection().EnlistedTransaction != null)
         throw new InvalidOperationException(ExceptionMessages.GetString("TransactionNotDisposed"));
-      PostgreSqlConnection physicalConnection = connection.PhysicalConnection;
+      PostgreSqlConnection physicalConnection = connection.GetInternalConnection();
       PgSqlResultReader executionQueueItem = (PgSqlResultReader)queueItem;
       try
       {
@@ -1198,7 +1198,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
       }
       catch (Exception ex)
       {
-        PostgreSqlConnection currConnection = connection.PhysicalConnection;
+        PostgreSqlConnection currConnection = connection.GetInternalConnection();
         MonitorTrace.Trace(ex, this);
         PgSqlException exception = ex as PgSqlException;
         currConnection.HandleFatalError(ex);
@@ -1223,7 +1223,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
       if (connection != null)
         if(connection.State != ConnectionState.Closed)
         {
-          PostgreSqlConnection physicalConnection = connection.PhysicalConnection;
+          PostgreSqlConnection physicalConnection = connection.GetInternalConnection();
           if (physicalConnection != null)
             physicalConnection.ResetConnection();
         }
@@ -1426,7 +1426,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
         connection = value;
         if (connection != null)
         {
-          PgSqlConnectionOptions options = connection.ConnectionOptions as PgSqlConnectionOptions;
+          PgSqlConnectionOptions options = connection.Options as PgSqlConnectionOptions;
           if (options != null)
           {
             if (!commandTimeoutSet)

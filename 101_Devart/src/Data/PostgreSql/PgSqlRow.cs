@@ -351,12 +351,12 @@ namespace Devart.Data.PostgreSql
                         bool byteaHexOutput = false;
                         bool compatibilityMode = false;
                         bool isRedshift = false;
-                        if (descriptor.Connection != null && descriptor.Connection.InnerConnection != null && descriptor.Connection.InnerConnection is PostgreSqlConnection)
+                        if (descriptor.Connection != null && descriptor.Connection.InternalConnection != null && descriptor.Connection.InternalConnection is PostgreSqlConnection)
                         {
-                            integerDatetimes = descriptor.Connection.ServerConnection.IntegerDatetimes;
-                            byteaHexOutput = descriptor.Connection.ServerConnection.ByteaHexOutput;
-                            isRedshift = descriptor.Connection.ServerConnection.IsRedshift;
-                            compatibilityMode = descriptor.Connection.ServerConnection.Options.CompatibilityMode;
+                            integerDatetimes = descriptor.Connection.GetInternalConnection().IntegerDatetimes;
+                            byteaHexOutput = descriptor.Connection.GetInternalConnection().ByteaHexOutput;
+                            isRedshift = descriptor.Connection.GetInternalConnection().IsRedshift;
+                            compatibilityMode = descriptor.Connection.GetInternalConnection().Options.CompatibilityMode;
                         }
                         PgSqlField converter = PgSqlField.CreateCached(descriptor.Connection, DataTypeMap.GetPgSqlType(column.Oid, descriptor.Connection), column.Oid, true, encoding, integerDatetimes, byteaHexOutput, compatibilityMode, isRedshift);
                         row[column] = converter.ConvertValue(data, fieldStart, end);
@@ -444,7 +444,7 @@ namespace Devart.Data.PostgreSql
                     value = PgSqlUtils.UnQuoteName(value.ToString());
                 }
 
-                buffers[i] = PgSqlUtils.ParamValueToBytes(this.connection.InnerConnection.NormalizedVersion, encoding, column.PgType, value, column.Oid, this.connection.ServerConnection.IntegerDatetimes);
+                buffers[i] = PgSqlUtils.ParamValueToBytes(this.connection.InternalConnection.NormalizedVersion, encoding, column.PgType, value, column.Oid, this.connection.GetInternalConnection().IntegerDatetimes);
                 if (buffers[i] != null) size = size + buffers[i].Length;
             }
 

@@ -56,7 +56,7 @@ namespace Devart.Data.PostgreSql {
             // The body runs only while timeoutApplied is false, and it leaves the flag false. The
             // connection's command timeout is therefore applied again on every call.
             if (!timeoutApplied && this.Connection() != null) {
-                PgSqlConnectionOptions options = this.Connection().ConnectionOptions() as PgSqlConnectionOptions;
+                PgSqlConnectionOptions options = this.Connection().Options as PgSqlConnectionOptions;
                 if (options != null) {
                     this.SetCommandTimeout(options.CommandTimeout());
                     timeoutApplied = false;
@@ -85,10 +85,10 @@ namespace Devart.Data.PostgreSql {
         }
 
         protected override int GetRecordsAffected() {
-            if (this.Connection() != null && this.Connection().ConnectionOptions() != null) {
+            if (this.Connection() != null && this.Connection().Options != null) {
                 // Returns the connection's command timeout value as the result whenever options
                 // exist; the base count is used only without a connection or options.
-                return ((PgSqlConnectionOptions)this.Connection().ConnectionOptions()).CommandTimeout();
+                return ((PgSqlConnectionOptions)this.Connection().Options).CommandTimeout();
             }
             else {
                 return base.GetRecordsAffected();
