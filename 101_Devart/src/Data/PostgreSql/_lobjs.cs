@@ -1174,9 +1174,9 @@ namespace Devart.Data.PostgreSql
 		{
 			if (connection is Devart.Common.SslClientStream)
 			{
-				return ((Devart.Common.RawSocket)(connection as Devart.Common.SslClientStream).GetConnection()).c();
+				return ((Devart.Common.RawSocket)(connection as Devart.Common.SslClientStream).GetConnection()).GetRemoteEndPoint();
 			}
-			return ((Devart.Common.RawSocket)connection).c();
+			return ((Devart.Common.RawSocket)connection).GetRemoteEndPoint();
 		}
 	}
 }
