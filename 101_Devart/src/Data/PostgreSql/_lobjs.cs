@@ -597,23 +597,23 @@ namespace Devart.Data.PostgreSql
 			for (int i = 0; i < nFields; i++)
 			{
 				ColumnDescriptor column = new ColumnDescriptor();
-				column.a = Stream.ReadNullTerminatedString();
+				column.Name = Stream.ReadNullTerminatedString();
 				// Unnamed result columns all arrive as "?column?"; numbering them from 1 keeps
 				// column names unique.
-				if (column.a == "?column?")
+				if (column.Name == "?column?")
 				{
-					column.a = string.Format("?column{0}?", (object)num3);
+					column.Name = string.Format("?column{0}?", (object)num3);
 					num3++;
 				}
-				column.e = Stream.ReadInt32();
-				column.f = Stream.ReadInt16();
-				column.g = Stream.ReadInt32();
+				column.TypeOid = Stream.ReadInt32();
+				column.TypeSize = Stream.ReadInt16();
+				column.TypeModifier = Stream.ReadInt32();
 
 				// Geometry and geography oids are only known per connection, so they are checked
 				// before the static type map.
-				if (Connection != null && (Connection.GeometryOid == column.e || Connection.GeographyOid == column.e))
-					column.d = 0x11;
-				else column.d = (int)DataTypeMap.a(column.e, true);
+				if (Connection != null && (Connection.GeometryOid == column.TypeOid || Connection.GeographyOid == column.TypeOid))
+					column.DataType = 0x11;
+				else column.DataType = (int)DataTypeMap.a(column.TypeOid, true);
 
 				bd[i] = column;
 			}
