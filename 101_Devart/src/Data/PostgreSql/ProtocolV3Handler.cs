@@ -688,8 +688,8 @@ namespace Devart.Data.PostgreSql
         {
             this.ReadMessageLength();
             int processId = this.Stream.ReadInt32();
-            string channel = this.Stream.ReadString();
-            string payload = this.Stream.ReadString();
+            string channel = this.Stream.ReadNullTerminatedString();
+            string payload = this.Stream.ReadNullTerminatedString();
             this.Connection.SetSessionInfo(processId, channel, payload);
         }
 
@@ -747,7 +747,7 @@ namespace Devart.Data.PostgreSql
             for (int i = 0; i < this.CurrentCommand.ColumnCount(); ++i)
             {
                 ColumnDescriptor column = new ColumnDescriptor();
-                column.Name = this.Stream.ReadString();
+                column.Name = this.Stream.ReadNullTerminatedString();
                 // Unnamed expression columns get distinct names ?column0?, ?column1? and so on, so
                 // lookups by name don't collide.
                 if (column.Name == "?column?")
@@ -801,7 +801,7 @@ namespace Devart.Data.PostgreSql
             // so those bytes are put back in front of the rest.
             if (this.ReadMessageLength() == 1178686529)
             {
-                string[] parts = ("FATA" + this.Stream.ReadString()).Split(new char[] { ':' }, 2);
+                string[] parts = ("FATA" + this.Stream.ReadNullTerminatedString()).Split(new char[] { ':' }, 2);
                 if (parts.Length == 2)
                 {
                     severity = parts[0].Trim();
@@ -839,7 +839,7 @@ namespace Devart.Data.PostgreSql
                     break;
                 }
 
-                string value = this.Stream.ReadString();
+                string value = this.Stream.ReadNullTerminatedString();
                 switch (field)
                 {
                     case 'S':

@@ -158,7 +158,7 @@ internal abstract class ProtocolHandler {
     this.log = log;
     if (certificateOptions != null)
       stream = new PacketStream(host, port, timeout, null, certificateOptions, CertificateValidator, ClientCertificateSelector, log, sendTimeout, receiveSocketBufferSize);
-    else if (clientInfo.SslMode == SslMode.Require || clientInfo.SslMode == SslMode.Prefer)
+    else if (clientInfo.GetSslMode() == SslMode.Require || clientInfo.GetSslMode() == SslMode.Prefer)
       stream = new PacketStream(host, port, timeout, clientInfo, null, null, null, log, sendTimeout, receiveSocketBufferSize);
     else
       stream = new PacketStream(host, port, timeout, null, null, null, null, log, sendTimeout, receiveSocketBufferSize);
@@ -176,7 +176,7 @@ internal abstract class ProtocolHandler {
         {
           if (certificateOptions != null)
             stream = new PacketStream(host, port, timeout, null, certificateOptions, CertificateValidator, ClientCertificateSelector, log, sendTimeout, receiveSocketBufferSize);
-          else if (clientInfo.SslMode == SslMode.Require || clientInfo.SslMode == SslMode.Prefer)
+          else if (clientInfo.GetSslMode() == SslMode.Require || clientInfo.GetSslMode() == SslMode.Prefer)
             stream = new PacketStream(host, port, timeout, clientInfo, null, null, null, log, sendTimeout, receiveSocketBufferSize);
           else
             stream = new PacketStream(host, port, EncodingHelper.DefaultEncoding, timeout, null, null, null, null, log, sendTimeout, receiveSocketBufferSize);
@@ -188,8 +188,8 @@ internal abstract class ProtocolHandler {
       }
       catch (PgSqlException e)
       {
-        if (certificateOptions == null && clientInfo.SslMode != SslMode.Disable) {
-          if (clientInfo.SslMode == SslMode.Allow) {
+        if (certificateOptions == null && clientInfo.GetSslMode() != SslMode.Disable) {
+          if (clientInfo.GetSslMode() == SslMode.Allow) {
             // If the server supports SSL, retry the connection
             stream = new PacketStream(host, port, timeout, clientInfo, null, null, null, log, sendTimeout, receiveSocketBufferSize);
             try {
@@ -200,7 +200,7 @@ internal abstract class ProtocolHandler {
               throw new PgSqlException(ExceptionMessages.GetString("AuthenticationFailedInSslMode"), sslException);
             }
           }
-          else if (clientInfo.SslMode == SslMode.Prefer) {
+          else if (clientInfo.GetSslMode() == SslMode.Prefer) {
             // If not, retry the connection without SSL
             stream = new PacketStream(host, port, timeout, null, null, null, null, log, sendTimeout, receiveSocketBufferSize);
             SendStartupPacket(database, userName);

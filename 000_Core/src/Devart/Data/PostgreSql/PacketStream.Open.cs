@@ -8,7 +8,8 @@ namespace Devart.Data.PostgreSql
   /// <summary>
   /// The half of the PostgreSQL packet stream that opens it (the rest stands in 101's _lobjs.cs): a TCP connection
   /// to the server (through the proxy when one is set, with the connection timeout), and, when the SSL options ask
-  /// for it, the SSL request and the TLS handshake. SSH tunnels are not available (see Devart.Security.Ssh.SshSession).
+  /// for it, the SSL request and the TLS handshake; and the read of a run of bytes. SSH tunnels are not available (see
+  /// Devart.Security.Ssh.SshSession).
   /// </summary>
   internal sealed partial class PacketStream
   {
@@ -43,6 +44,14 @@ namespace Devart.Data.PostgreSql
         HandleIoError(e);
         throw;
       }
+    }
+
+    /// <summary>The next count bytes of the message.</summary>
+    public byte[] ReadBytes(int count)
+    {
+      byte[] result = new byte[count];
+      ReadBytes(result, 0, count);
+      return result;
     }
   }
 }
