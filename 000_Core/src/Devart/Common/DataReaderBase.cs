@@ -8,7 +8,7 @@ namespace Devart.Common
 {
   /// <summary>
   /// A provider's forward-only reader (PgSqlDataReader derives from it): it keeps the command's behavior and
-  /// whether it is closed, finds columns by name (case first, then without case) and reads values by ordinal.
+  /// whether it is closed (operations on a closed reader or off a row are refused), finds columns by name (case first, then without case) and reads values by ordinal.
   /// </summary>
   internal abstract class DataReaderBase : DbDataReader
   {
@@ -30,6 +30,20 @@ namespace Devart.Common
     protected bool HasBehavior(CommandBehavior value)
     {
       return (behavior & value) == value;
+    }
+
+    /// <summary>Refuses an operation on a closed reader.</summary>
+    protected void CheckNotClosed(string operation)
+    {
+      if (closed)
+        throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, "Invalid attempt to call {0} when the reader is closed.", operation));
+    }
+
+    /// <summary>Refuses to read values while the reader stands on no row.</summary>
+    protected void CheckHasRow()
+    {
+      if (!HasRecord())
+        throw new InvalidOperationException("No data exists for the row.");
     }
 
     public override bool IsClosed

@@ -119,7 +119,7 @@ namespace Devart.Data.PostgreSql
 					MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 
 				PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
-				dr.LoadReaderColumns();
+				dr.Initialize();
 
 				if (Proxy != null)
 					MonitorTrace.Trace(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
@@ -145,7 +145,7 @@ namespace Devart.Data.PostgreSql
 						MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 
 					PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
-					dr.LoadReaderColumns();
+					dr.Initialize();
 
 					if (Proxy != null)
 						MonitorTrace.Trace(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
@@ -176,7 +176,7 @@ namespace Devart.Data.PostgreSql
 						MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 
 					PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
-					dr.LoadReaderColumns();
+					dr.Initialize();
 
 					if (Proxy != null)
 						MonitorTrace.Trace(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
@@ -213,7 +213,7 @@ namespace Devart.Data.PostgreSql
                         MonitorTrace.Trace(MonitorTracePoint.BeforeEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
 
                     PgSqlDataReader dr = new PgSqlDataReader(this, cmd);
-                    dr.LoadReaderColumns();
+                    dr.Initialize();
 
                     if (Proxy != null)
                         MonitorTrace.Trace(MonitorTracePoint.AfterEvent, new PgSqlCommand(cmd.CommandText(), GetMonitoringProxy()), cmd.CommandText(), -1);
