@@ -422,16 +422,16 @@ namespace Devart.Data.PostgreSql
         QualifiedName tableName = new QualifiedName((string)null, (string)null, (string)null);
         NamePart part = new NamePart(string.Empty, (string)null, (string)null, (string)null, string.Empty, (string)null, 0, 0);
         if (nameParts.Length == 1)
-          tableName.Name(PgSqlUtils.UnQuoteName(nameParts[0]));
+          tableName.Name = PgSqlUtils.UnQuoteName(nameParts[0]);
         else
         {
-          tableName.Database(PgSqlUtils.UnQuoteName(nameParts[nameParts.Length - 2]));
-          tableName.Name(PgSqlUtils.UnQuoteName(nameParts[nameParts.Length - 1]));
-          part.Schema(tableName.Database());
+          tableName.Database = PgSqlUtils.UnQuoteName(nameParts[nameParts.Length - 2]);
+          tableName.Name = PgSqlUtils.UnQuoteName(nameParts[nameParts.Length - 1]);
+          part.Schema(tableName.Database);
         }
 
         tableName.Alias = tableName.Alias;
-        part.Table(tableName.Name());
+        part.Table(tableName.Name);
         part.Column("*");
         tables.AddItem(tableName);
         parts.AddPart(part);
@@ -467,8 +467,8 @@ namespace Devart.Data.PostgreSql
           for (int i = 0; i < tables.Count; i++)
           {
             QualifiedName table = tables.GetItem(i);
-            table.Name(NormalizeIdentifier(table.Name()));
-            table.Database(NormalizeIdentifier(table.Database()));
+            table.Name = NormalizeIdentifier(table.Name);
+            table.Database = NormalizeIdentifier(table.Database);
             table.Alias = NormalizeIdentifier(table.Alias);
             table.Server = NormalizeIdentifier(table.Server);
           }
@@ -515,10 +515,10 @@ namespace Devart.Data.PostgreSql
           QualifiedName table = tables.GetItem(i);
           // A table without a schema is matched against current_schema(). Names are doubled on
           // single quotes and used inside LIKE, so % and _ in a name still act as wildcards.
-          string schema = ConnectionStringHelper.IsEmpty(table.Database()) ? "current_schema()" : "'" + EscapeLiteral(table.Database()) + "'";
+          string schema = ConnectionStringHelper.IsEmpty(table.Database) ? "current_schema()" : "'" + EscapeLiteral(table.Database) + "'";
           if (filter != string.Empty)
             filter += " OR ";
-          filter += string.Format(filterFormat, EscapeLiteral(table.Name()), schema);
+          filter += string.Format(filterFormat, EscapeLiteral(table.Name), schema);
         }
 
         filter = "(" + filter + ") ORDER BY tablename, fieldordinal;";
@@ -579,15 +579,15 @@ namespace Devart.Data.PostgreSql
               {
                 if (tableFilter != "")
                   tableFilter += " OR ";
-                tableFilter += string.Format("tablename = '{0}'", table.Name());
+                tableFilter += string.Format("tablename = '{0}'", table.Name);
               }
             }
             else
             {
               foreach (QualifiedName table in tables)
-                if (string.Compare(table.Alias, part.Table(), true) == 0 || string.Compare(table.Name(), part.Table(), true) == 0)
+                if (string.Compare(table.Alias, part.Table(), true) == 0 || string.Compare(table.Name, part.Table(), true) == 0)
                 {
-                  tableFilter = string.Format("tablename = '{0}'", table.Name());
+                  tableFilter = string.Format("tablename = '{0}'", table.Name);
                   break;
                 }
             }
@@ -600,9 +600,9 @@ namespace Devart.Data.PostgreSql
             if (!ConnectionStringHelper.IsEmpty(part.Table()))
             {
               foreach (QualifiedName table in tables)
-                if (string.Compare(table.Alias, part.Table(), true) == 0 || string.Compare(table.Name(), part.Table(), true) == 0)
+                if (string.Compare(table.Alias, part.Table(), true) == 0 || string.Compare(table.Name, part.Table(), true) == 0)
                 {
-                  columnFilter += string.Format(" and tablename = '{0}'", table.Name());
+                  columnFilter += string.Format(" and tablename = '{0}'", table.Name);
                   break;
                 }
             }
@@ -686,7 +686,7 @@ namespace Devart.Data.PostgreSql
               QualifiedName table = tables.GetItem(i);
               if (indexFilter != string.Empty)
                 indexFilter += " OR ";
-              indexFilter += string.Format(indexFilterFormat, EscapeLiteral(table.Name()));
+              indexFilter += string.Format(indexFilterFormat, EscapeLiteral(table.Name));
             }
 
             indexFilter = "(" + indexFilter + ")";
