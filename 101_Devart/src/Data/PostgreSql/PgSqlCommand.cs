@@ -1345,7 +1345,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
         if (connection == null)
           return null;
         else
-          return connection.Transaction;
+          return connection.ActiveTransaction;
       }
       set
       {}

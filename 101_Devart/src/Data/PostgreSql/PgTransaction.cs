@@ -89,7 +89,7 @@ namespace Devart.Data.PostgreSql
       // These are set only after BEGIN succeeds, so a failed BEGIN never registers this
       // transaction on the connection.
       local = true;
-      connection.Transaction = this;
+      connection.ActiveTransaction = this;
     }
     #endregion
 
@@ -105,12 +105,12 @@ namespace Devart.Data.PostgreSql
 
       if (OwnerConnection != null)
       {
-        OwnerConnection.Transaction = null;
+        OwnerConnection.ActiveTransaction = null;
 
         if (local)
         {
           FireBeforeComplete(TransactionEndReason.Rollback, connection);
-          OwnerConnection.RollbackInternal();
+          OwnerConnection.Rollback();
           FireComplete(TransactionEndReason.Rollback, connection);
         }
       }
@@ -123,7 +123,7 @@ namespace Devart.Data.PostgreSql
       CheckDisposed();
       ConnectionStringHelper.CheckTransactionNeed(connection);
       FireBeforeComplete(TransactionEndReason.Commit, connection);
-      connection.CommitInternal();
+      connection.Commit();
       FireComplete(TransactionEndReason.Commit, connection);
       // Clearing local before Dispose keeps Dispose from issuing a second rollback after the
       // commit.
@@ -136,7 +136,7 @@ namespace Devart.Data.PostgreSql
       CheckDisposed();
       ConnectionStringHelper.CheckTransactionNeed(connection);
       FireBeforeComplete(TransactionEndReason.Rollback, connection);
-      connection.RollbackInternal();
+      connection.Rollback();
       FireComplete(TransactionEndReason.Rollback, connection);
       local = false;
       Dispose(true);
