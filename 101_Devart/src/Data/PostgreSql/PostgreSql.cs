@@ -374,17 +374,17 @@ namespace Devart.Data.PostgreSql {
                     // After COPY the server's replies are drained up to ready state. Simple and
                     // extended protocol need different read routines.
                     if (!reader.Command().GetUseExtendedProtocol()) {
-                        this.Connection().InternalConnection.ServerConnection().ReadMessages(true, true);
+                        this.Connection().GetInternalConnection().ServerConnection.ReadMessages(true, true);
                     }
                     else {
-                        this.Connection().InternalConnection.ServerConnection().ReceiveUntilReady(false);
+                        this.Connection().GetInternalConnection().ServerConnection.ReceiveUntilReady(false);
                     }
                 }
                 catch (System.Exception ex) {
                     this.Cleanup();
                     // Fatal connection errors are always rethrown. Other errors go to the Error
                     // event, and they are rethrown only when no handler sets Handled.
-                    if (this.Connection().InternalConnection.HandleFatalError(ex)) {
+                    if (this.Connection().GetInternalConnection().HandleFatalError(ex)) {
                         throw ex;
                     }
                     else {
@@ -552,7 +552,7 @@ namespace Devart.Data.PostgreSql {
                     if (this.Columns().Item(i) != null) {
                         byte[] data;
                         try {
-                            data = PgSqlUtils.ParamValueToBytes(this.dateStyle, this.encoding, this.Columns().Item(i).DataType(), this.values[i], 0, this.Connection().InternalConnection.IntegerDatetimes());
+                            data = PgSqlUtils.ParamValueToBytes(this.dateStyle, this.encoding, this.Columns().Item(i).DataType(), this.values[i], 0, this.Connection().GetInternalConnection().IntegerDatetimes);
                         }
                         catch (System.Exception) {
                             this.Cleanup();
@@ -625,8 +625,8 @@ namespace Devart.Data.PostgreSql {
             }
             // Sends the whole pending CopyData message and flushes it, so the server sees complete
             // messages only.
-            this.command.Connection.InternalConnection().Session().Write(this.buffer.ToArray());
-            this.command.Connection.InternalConnection().Session().Flush();
+            this.command.Connection.GetInternalConnection().Session.Write(this.buffer.ToArray());
+            this.command.Connection.GetInternalConnection().Session.Flush();
             // Resets the buffer and clears copyStarted so the next row opens a fresh CopyData
             // message with its own header.
             this.buffer.Position = 0L;
@@ -659,8 +659,8 @@ namespace Devart.Data.PostgreSql {
                 this.buffer.Write(length, 0, 4);
             }
             // Sends CopyDone on its own. Buffer state is then reset and copyStarted stays false.
-            this.command.Connection.InternalConnection().Session().Write(this.buffer.ToArray());
-            this.command.Connection.InternalConnection().Session().Flush();
+            this.command.Connection.GetInternalConnection().Session.Write(this.buffer.ToArray());
+            this.command.Connection.GetInternalConnection().Session.Flush();
             this.buffer.Position = 0L;
             this.buffer.SetLength(0L);
         }
