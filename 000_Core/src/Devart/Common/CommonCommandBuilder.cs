@@ -19,13 +19,30 @@ namespace Devart.Common
 
     protected abstract char[] GetQuoteCharacters();
 
-    public abstract string GetSchemaSeparator();
+    private string schemaSeparator = ".";
+    private bool supportsSchema = true;
 
-    public abstract void SetSchemaSeparator(string value);
+    /// <summary>What stands between a schema and a table in the commands the builder writes.</summary>
+    public virtual string GetSchemaSeparator()
+    {
+      return schemaSeparator;
+    }
 
-    public abstract bool GetSupportsSchema();
+    public virtual void SetSchemaSeparator(string value)
+    {
+      schemaSeparator = value;
+    }
 
-    public abstract void SetSupportsSchema(bool value);
+    /// <summary>Whether the builder writes the schema before a table's name.</summary>
+    public virtual bool GetSupportsSchema()
+    {
+      return supportsSchema;
+    }
+
+    public virtual void SetSupportsSchema(bool value)
+    {
+      supportsSchema = value;
+    }
 
     protected abstract void AppendReturningClause(IDbCommand insertCommand, string[] refreshColumns, bool withRefresh, StatementType statementType);
   }

@@ -39,6 +39,12 @@ namespace Devart.Common
       get { return encoding; }
     }
 
+    /// <summary>The name of the column's type as messages show it.</summary>
+    public virtual string TypeName
+    {
+      get { return providerDbType.ToString(); }
+    }
+
     public virtual bool GetBoolean(byte[] value, int offset, int length)
     {
       return GetBooleanValue(value, offset, length);
