@@ -161,7 +161,7 @@ namespace Devart.Data.PostgreSql
       PgSqlParameter pgparam = (PgSqlParameter)parameter;
       object posttype = datarow[SchemaTableOptionalColumn.ProviderType, DataRowVersion.Default];
       
-      pgparam.IsNullable = Convert.ToBoolean(datarow[SchemaColumns.AllowDBNull]);
+      pgparam.IsNullable = Convert.ToBoolean(datarow[SchemaColumnNames.AllowDBNull]);
 
       // When the multicall check passes and SourceColumnNullMapping is set, the parameter is typed
       // from the fixed code 23 instead of the column's provider type.

@@ -451,7 +451,7 @@ namespace Devart.Data.PostgreSql {
                     // Skips int and bigint columns whose default starts with "nextval(", and any
                     // column flagged auto-increment, so sequence-generated keys are not loaded.
                     // All other types are always kept.
-                    if ((dataType != PgSqlType.Int && dataType != PgSqlType.BigInt || (schemaTable.Rows[i][Devart.Common.SchemaColumns.DefaultValue] == System.DBNull.Value || !schemaTable.Rows[i][Devart.Common.SchemaColumns.DefaultValue].ToString().StartsWith("nextval(")) && (schemaTable.Rows[i][Devart.Common.SchemaColumns.IsAutoIncrement] == System.DBNull.Value || !(bool)schemaTable.Rows[i][Devart.Common.SchemaColumns.IsAutoIncrement]))) {
+                    if ((dataType != PgSqlType.Int && dataType != PgSqlType.BigInt || (schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.DefaultValue] == System.DBNull.Value || !schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.DefaultValue].ToString().StartsWith("nextval(")) && (schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.IsAutoIncrement] == System.DBNull.Value || !(bool)schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.IsAutoIncrement]))) {
                         PgSqlColumn2 column = new PgSqlColumn2();
                         column.DataType(dataType);
                         column.Name(this.QuoteName((string)schemaTable.Rows[i]["ColumnName"]));
