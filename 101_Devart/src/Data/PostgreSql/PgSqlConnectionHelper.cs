@@ -13,7 +13,7 @@ namespace Devart.Data.PostgreSql
   /// </summary>
   [ResourceKey("DbMonitor_Description")]
   [Designer("Devart.Common.Design.DbMonitorDesigner, Devart.Data.Design")]
-  internal class MonitorTrace : DbMonitor
+  internal class MonitorTrace : Devart.Common.DbMonitor
   {
     static WeakReference instanceRef;
 
@@ -46,12 +46,12 @@ namespace Devart.Data.PostgreSql
       }
     }
 
-    protected override bool SupportsTracing
+    protected override bool SupportsTrace
     {
       get { return true; }
     }
 
-    protected override string ProductName
+    protected override string ProviderName
     {
       get { return "obleZa for PostgreSQL"; }
     }
@@ -118,8 +118,8 @@ namespace Devart.Data.PostgreSql
     {
       PgSqlConnectionOptions pgOptions = (PgSqlConnectionOptions)options;
       // With pooling off, no pool entry is created.
-      if (pgOptions.PoolingEnabled)
-        return new PoolOptions(false, pgOptions.MinPoolSize, pgOptions.MaxPoolSize, pgOptions.ConnectionTimeout, pgOptions.ConnectionLifetime, false, true);
+      if (pgOptions.PoolingEnabled())
+        return new PoolOptions(false, pgOptions.MinPoolSize(), pgOptions.MaxPoolSize(), pgOptions.ConnectionTimeout(), pgOptions.ConnectionLifetime(), false, true);
       return null;
     }
 

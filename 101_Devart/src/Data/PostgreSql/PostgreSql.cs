@@ -30,7 +30,7 @@ namespace Devart.Data.PostgreSql {
         }
 
         public PgSqlScript(System.IO.Stream stream, PgSqlConnection connection) :
-            base(new Devart.Common.Tokenizer(new System.IO.StreamReader(stream, EncodingHelper.DefaultEncoding()), PgSqlConnectionDefaults.Keywords, PgSqlConnectionDefaults.Delimiters, Devart.Common.ParseOptions.SkipComments | Devart.Common.ParseOptions.SkipWhitespace)) {
+            base(new Devart.Common.Tokenizer(new System.IO.StreamReader(stream, EncodingHelper.DefaultEncoding), PgSqlConnectionDefaults.Keywords, PgSqlConnectionDefaults.Delimiters, Devart.Common.ParseOptions.SkipComments | Devart.Common.ParseOptions.SkipWhitespace)) {
             this.Connection(connection);
         }
 
@@ -56,7 +56,7 @@ namespace Devart.Data.PostgreSql {
             // The body runs only while timeoutApplied is false, and it leaves the flag false. The
             // connection's command timeout is therefore applied again on every call.
             if (!timeoutApplied && this.Connection() != null) {
-                PgSqlConnectionOptions options = this.Connection().ConnectionOptions() as PgSqlConnectionOptions;
+                PgSqlConnectionOptions options = this.Connection().Options as PgSqlConnectionOptions;
                 if (options != null) {
                     this.SetCommandTimeout(options.CommandTimeout());
                     timeoutApplied = false;
@@ -85,10 +85,10 @@ namespace Devart.Data.PostgreSql {
         }
 
         protected override int GetRecordsAffected() {
-            if (this.Connection() != null && this.Connection().ConnectionOptions() != null) {
+            if (this.Connection() != null && this.Connection().Options != null) {
                 // Returns the connection's command timeout value as the result whenever options
                 // exist; the base count is used only without a connection or options.
-                return ((PgSqlConnectionOptions)this.Connection().ConnectionOptions()).CommandTimeout();
+                return ((PgSqlConnectionOptions)this.Connection().Options).CommandTimeout();
             }
             else {
                 return base.GetRecordsAffected();
@@ -171,7 +171,7 @@ namespace Devart.Data.PostgreSql {
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        public Devart.Common.StatementType Category() {
+        public System.Data.StatementType Category() {
             return message.Category();
         }
     }
@@ -206,24 +206,21 @@ namespace Devart.Data.PostgreSql {
             dataType = value;
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
-        public override int Size() {
+        public override int Size { get {
             // Size has meaning only for Char and VarChar. Other types always report 0 and ignore
             // assignments.
             if (dataType != PgSqlType.Char && dataType != PgSqlType.VarChar) {
                 return 0;
             }
             else {
-                return base.Size();
+                return base.Size;
             }
         }
-
-        [System.Runtime.CompilerServices.SpecialName]
-        public override void Size(int value) {
+            set {
             if (dataType == PgSqlType.Char || dataType == PgSqlType.VarChar) {
-                base.Size(value);
+                base.Size = value;
             }
-        }
+        } }
     }
 
     [System.Reflection.DefaultMember("Item")]
@@ -377,17 +374,17 @@ namespace Devart.Data.PostgreSql {
                     // After COPY the server's replies are drained up to ready state. Simple and
                     // extended protocol need different read routines.
                     if (!reader.Command().GetUseExtendedProtocol()) {
-                        this.Connection().InternalConnection().ServerConnection().ReadMessages(true, true);
+                        this.Connection().GetInternalConnection().ServerConnection.ReadMessages(true, true);
                     }
                     else {
-                        this.Connection().InternalConnection().ServerConnection().ReceiveUntilReady(false);
+                        this.Connection().GetInternalConnection().ServerConnection.ReceiveUntilReady(false);
                     }
                 }
                 catch (System.Exception ex) {
                     this.Cleanup();
                     // Fatal connection errors are always rethrown. Other errors go to the Error
                     // event, and they are rethrown only when no handler sets Handled.
-                    if (this.Connection().InternalConnection().HandleFatalError(ex)) {
+                    if (this.Connection().GetInternalConnection().HandleFatalError(ex)) {
                         throw ex;
                     }
                     else {
@@ -454,15 +451,15 @@ namespace Devart.Data.PostgreSql {
                     // Skips int and bigint columns whose default starts with "nextval(", and any
                     // column flagged auto-increment, so sequence-generated keys are not loaded.
                     // All other types are always kept.
-                    if ((dataType != PgSqlType.Int && dataType != PgSqlType.BigInt || (schemaTable.Rows[i][Devart.Common.SchemaColumns.DefaultValue] == System.DBNull.Value || !schemaTable.Rows[i][Devart.Common.SchemaColumns.DefaultValue].ToString().StartsWith("nextval(")) && (schemaTable.Rows[i][Devart.Common.SchemaColumns.IsAutoIncrement] == System.DBNull.Value || !(bool)schemaTable.Rows[i][Devart.Common.SchemaColumns.IsAutoIncrement]))) {
+                    if ((dataType != PgSqlType.Int && dataType != PgSqlType.BigInt || (schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.DefaultValue] == System.DBNull.Value || !schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.DefaultValue].ToString().StartsWith("nextval(")) && (schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.IsAutoIncrement] == System.DBNull.Value || !(bool)schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.IsAutoIncrement]))) {
                         PgSqlColumn2 column = new PgSqlColumn2();
                         column.DataType(dataType);
                         column.Name(this.QuoteName((string)schemaTable.Rows[i]["ColumnName"]));
-                        column.Size((int)schemaTable.Rows[i]["ColumnSize"]);
+                        column.Size = (int)schemaTable.Rows[i]["ColumnSize"];
                         // NumericPrecision comes back as a short, so it is unboxed as short first;
                         // unboxing it straight to int would throw.
-                        column.Precision((int)(short)schemaTable.Rows[i]["NumericPrecision"]);
-                        column.Scale((short)schemaTable.Rows[i]["NumericScale"]);
+                        column.Precision = (int)(short)schemaTable.Rows[i]["NumericPrecision"];
+                        column.Scale = (short)schemaTable.Rows[i]["NumericScale"];
                         this.Columns().Add(column);
                     }
                 }
@@ -535,7 +532,7 @@ namespace Devart.Data.PostgreSql {
                         bytes = System.Text.Encoding.UTF8.GetBytes(text);
                     }
                     else {
-                        bytes = EncodingHelper.DefaultEncoding().GetBytes(text);
+                        bytes = EncodingHelper.DefaultEncoding.GetBytes(text);
                     }
                     row.Write(bytes, 0, bytes.Length);
                     // No tab goes after the last column; a trailing separator would add an extra
@@ -555,7 +552,7 @@ namespace Devart.Data.PostgreSql {
                     if (this.Columns().Item(i) != null) {
                         byte[] data;
                         try {
-                            data = PgSqlUtils.ParamValueToBytes(this.dateStyle, this.encoding, this.Columns().Item(i).DataType(), this.values[i], 0, this.Connection().InternalConnection().IntegerDatetimes());
+                            data = PgSqlUtils.ParamValueToBytes(this.dateStyle, this.encoding, this.Columns().Item(i).DataType(), this.values[i], 0, this.Connection().GetInternalConnection().IntegerDatetimes);
                         }
                         catch (System.Exception) {
                             this.Cleanup();
@@ -628,8 +625,8 @@ namespace Devart.Data.PostgreSql {
             }
             // Sends the whole pending CopyData message and flushes it, so the server sees complete
             // messages only.
-            this.command.Connection().InternalConnection().Session().Write(this.buffer.ToArray());
-            this.command.Connection().InternalConnection().Session().Flush();
+            this.command.Connection.GetInternalConnection().Session.Write(this.buffer.ToArray());
+            this.command.Connection.GetInternalConnection().Session.Flush();
             // Resets the buffer and clears copyStarted so the next row opens a fresh CopyData
             // message with its own header.
             this.buffer.Position = 0L;
@@ -662,8 +659,8 @@ namespace Devart.Data.PostgreSql {
                 this.buffer.Write(length, 0, 4);
             }
             // Sends CopyDone on its own. Buffer state is then reset and copyStarted stays false.
-            this.command.Connection().InternalConnection().Session().Write(this.buffer.ToArray());
-            this.command.Connection().InternalConnection().Session().Flush();
+            this.command.Connection.GetInternalConnection().Session.Write(this.buffer.ToArray());
+            this.command.Connection.GetInternalConnection().Session.Flush();
             this.buffer.Position = 0L;
             this.buffer.SetLength(0L);
         }
@@ -756,7 +753,7 @@ namespace Devart.Data.PostgreSql {
                     object[] args = new object[5];
                     args[0] = column.Name();
                     args[1] = column.DataType();
-                    args[2] = column.Size();
+                    args[2] = column.Size;
                     args[3] = 0;
                     args[4] = 0;
                     return new System.ComponentModel.Design.Serialization.InstanceDescriptor(constructor, args);
@@ -772,24 +769,24 @@ namespace Devart.Data.PostgreSql {
         private PgSqlErrorHandler() {
         }
 
-        public override void HandleError(System.Exception exception) {
-            base.HandleError(exception);
+        public override void ThrowForError(System.Exception exception) {
+            base.ThrowForError(exception);
         }
 
-        public override void HandleWarning(System.Exception exception) {
-            base.HandleWarning(exception);
+        public override void ThrowForFailure(System.Exception exception) {
+            base.ThrowForFailure(exception);
         }
 
-        public override void HandleConnectionError(System.Exception exception) {
+        public override void ThrowForCancel(System.Exception exception) {
             // Connection errors are wrapped with SQLSTATE 08006 (connection_failure), and the
             // original exception is kept as the inner one.
             PgSqlException error = new PgSqlException(exception.Message, "08006", exception);
-            base.HandleConnectionError(error);
+            base.ThrowForCancel(error);
         }
 
-        public override void HandleConnectionWarning(System.Exception exception) {
+        public override void ThrowForAbort(System.Exception exception) {
             PgSqlException error = new PgSqlException(exception.Message, "08006", exception);
-            base.HandleConnectionWarning(error);
+            base.ThrowForAbort(error);
         }
     }
 
@@ -851,7 +848,7 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[11];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataType();
+                        args[1] = parameter.GetPgSqlType();
                         args[2] = parameter.Size;
                         args[3] = parameter.Direction;
                         args[4] = parameter.IsNullable;
@@ -866,7 +863,7 @@ namespace Devart.Data.PostgreSql {
                         return new System.ComponentModel.Design.Serialization.InstanceDescriptor(constructor, args);
                     }
                 }
-                else if (parameter.SourceVersion != System.Data.DataRowVersion.Current || parameter.Scale != 0 || parameter.Precision != 0 || !parameter.IsNullable || parameter.Direction != System.Data.ParameterDirection.Input || ((parameter.Value != null && parameter.DataType() != PgSqlType.VarChar) || (parameter.SourceColumn != string.Empty && parameter.Value != null) || (parameter.Size != 0 && parameter.Value != null))) {
+                else if (parameter.SourceVersion != System.Data.DataRowVersion.Current || parameter.Scale != 0 || parameter.Precision != 0 || !parameter.IsNullable || parameter.Direction != System.Data.ParameterDirection.Input || ((parameter.Value != null && parameter.GetPgSqlType() != PgSqlType.VarChar) || (parameter.SourceColumn != string.Empty && parameter.Value != null) || (parameter.Size != 0 && parameter.Value != null))) {
                     System.Type[] types = new System.Type[10];
                     types[0] = typeof(string);
                     types[1] = typeof(PgSqlType);
@@ -882,7 +879,7 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[10];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataType();
+                        args[1] = parameter.GetPgSqlType();
                         args[2] = parameter.Size;
                         args[3] = parameter.Direction;
                         args[4] = parameter.IsNullable;
@@ -904,7 +901,7 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[4];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataType();
+                        args[1] = parameter.GetPgSqlType();
                         args[2] = parameter.Size;
                         args[3] = parameter.SourceColumn;
                         return new System.ComponentModel.Design.Serialization.InstanceDescriptor(constructor, args);
@@ -919,12 +916,12 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[3];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataType();
+                        args[1] = parameter.GetPgSqlType();
                         args[2] = parameter.Size;
                         return new System.ComponentModel.Design.Serialization.InstanceDescriptor(constructor, args);
                     }
                 }
-                else if (parameter.DataType() != PgSqlType.VarChar) {
+                else if (parameter.GetPgSqlType() != PgSqlType.VarChar) {
                     System.Type[] types = new System.Type[2];
                     types[0] = typeof(string);
                     types[1] = typeof(PgSqlType);
@@ -932,7 +929,7 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[2];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataType();
+                        args[1] = parameter.GetPgSqlType();
                         return new System.ComponentModel.Design.Serialization.InstanceDescriptor(constructor, args);
                     }
                 }
@@ -1154,7 +1151,7 @@ namespace Devart.Data.PostgreSql {
     }
 
     internal class PgSqlExecuteEventArgs : Devart.Common.ExecuteEventArgs {
-        internal PgSqlExecuteEventArgs(string text, int startOffset, int endOffset, int lineNumber, int columnNumber, Devart.Common.StatementType statementType) :
+        internal PgSqlExecuteEventArgs(string text, int startOffset, int endOffset, int lineNumber, int columnNumber, System.Data.StatementType statementType) :
             base(text, startOffset, endOffset, lineNumber, columnNumber, statementType) {
         }
 

@@ -529,18 +529,18 @@ namespace Devart.Data.PostgreSql
 		/// </summary>
 		protected override bool FetchRow(bool A_0)
 		{
-			Stream.FillBuffer(CurrentCommand.Buffer);
+			Stream.FillBuffer(CurrentCommand.Buffer());
 
 			int mask = 0x80;
 			int maskPos = 0;
 
 			// With a cursor, only null flags are recorded here and values are read lazily through
 			// ReadPacketSize; pendingBuffers counts columns still to read.
-			if (CurrentCommand.UsesCursor)
+			if (CurrentCommand.UsesCursor())
 			{
-				pendingBuffers = CurrentCommand.ColumnCount;
-				nullFlags = new bool[CurrentCommand.ColumnCount];
-				for (int i = 0; i < CurrentCommand.ColumnCount; i++)
+				pendingBuffers = CurrentCommand.ColumnCount();
+				nullFlags = new bool[CurrentCommand.ColumnCount()];
+				for (int i = 0; i() < CurrentCommand.ColumnCount; i++)
 				{
 					nullFlags[i] = ((CurrentCommand.Buffer[maskPos] & mask) == 0);
 
@@ -555,7 +555,7 @@ namespace Devart.Data.PostgreSql
 			}
 			else
 			{
-				for (int i = 0; i < CurrentCommand.ColumnCount; i++)
+				for (int i = 0; i() < CurrentCommand.ColumnCount; i++)
 				{
 					bool isNull = ((CurrentCommand.Buffer[maskPos] & mask) == 0);
 
@@ -568,7 +568,7 @@ namespace Devart.Data.PostgreSql
 
 					// get the data
 					if (isNull)
-						CurrentCommand.RowValues.Add(null);
+						CurrentCommand.RowValues().Add(null);
 					else
 					{
 						// The 2.0 value length includes its own 4 bytes, so 4 is subtracted; a
@@ -580,7 +580,7 @@ namespace Devart.Data.PostgreSql
 						// When A_0 is true the value is still read from the stream, to stay in
 						// step, but discarded.
 						if (!A_0)
-							CurrentCommand.RowValues.Add(val);
+							CurrentCommand.RowValues().Add(val);
 					}
 				}
 
@@ -597,23 +597,23 @@ namespace Devart.Data.PostgreSql
 			for (int i = 0; i < nFields; i++)
 			{
 				ColumnDescriptor column = new ColumnDescriptor();
-				column.a = Stream.ReadNullTerminatedString();
+				column.Name = Stream.ReadNullTerminatedString();
 				// Unnamed result columns all arrive as "?column?"; numbering them from 1 keeps
 				// column names unique.
-				if (column.a == "?column?")
+				if (column.Name == "?column?")
 				{
-					column.a = string.Format("?column{0}?", (object)num3);
+					column.Name = string.Format("?column{0}?", (object)num3);
 					num3++;
 				}
-				column.e = Stream.ReadInt32();
-				column.f = Stream.ReadInt16();
-				column.g = Stream.ReadInt32();
+				column.TypeOid = Stream.ReadInt32();
+				column.TypeSize = Stream.ReadInt16();
+				column.TypeModifier = Stream.ReadInt32();
 
 				// Geometry and geography oids are only known per connection, so they are checked
 				// before the static type map.
-				if (Connection != null && (Connection.GeometryOid == column.e || Connection.GeographyOid == column.e))
-					column.d = 0x11;
-				else column.d = (int)DataTypeMap.a(column.e, true);
+				if (Connection != null && (Connection.GeometryOid == column.TypeOid || Connection.GeographyOid == column.TypeOid))
+					column.DataType = 0x11;
+				else column.DataType = (int)DataTypeMap.a(column.TypeOid, true);
 
 				bd[i] = column;
 			}
@@ -630,7 +630,7 @@ namespace Devart.Data.PostgreSql
 			ChangeState(ProtocolState.Executing, A_0);
 
 			Stream.WriteChar('Q');
-			Stream.WriteString(A_0.CommandText);
+			Stream.WriteString(A_0.CommandText());
 			Flush();
 		}
 
@@ -657,7 +657,7 @@ namespace Devart.Data.PostgreSql
 			int len;
 			// Indexes the current column as ColumnCount - pendingBuffers; pendingBuffers must be
 			// decremented per column by the caller and nullFlags set by FetchRow first.
-			if (nullFlags[CurrentCommand.ColumnCount - pendingBuffers])
+			if (nullFlags[CurrentCommand.ColumnCount() - pendingBuffers])
 				len = -1;
 			else
 			{
@@ -1174,9 +1174,9 @@ namespace Devart.Data.PostgreSql
 		{
 			if (connection is Devart.Common.SslClientStream)
 			{
-				return ((Devart.Common.RawSocket)(connection as Devart.Common.SslClientStream).GetConnection()).c();
+				return ((Devart.Common.RawSocket)(connection as Devart.Common.SslClientStream).GetConnection()).GetRemoteEndPoint();
 			}
-			return ((Devart.Common.RawSocket)connection).c();
+			return ((Devart.Common.RawSocket)connection).GetRemoteEndPoint();
 		}
 	}
 }
