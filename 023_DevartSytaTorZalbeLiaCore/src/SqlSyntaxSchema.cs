@@ -1,13 +1,9 @@
 using Antlr.Runtime;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.LanguageService.Formatter;
 using Devart.SytaTor.LanguageService.Lexer;
-using Devart.SytaTor.LanguageService.Parser.AutoCompletion;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Devart.SytaTor.LanguageService.Outlining;
-using Devart.SytaTor.LanguageService.Parser;
 using Devart.Shell;
 
 namespace Devart.SytaTor.ZalbeLia.Core
@@ -16,7 +12,7 @@ namespace Devart.SytaTor.ZalbeLia.Core
 	/// Gives keyword comparers that order token types by their position in each token set of the
 	/// schema.
 	/// </summary>
-	internal sealed class SqlSyntaxSchema
+	public sealed class SqlSyntaxSchema
 	{
 		private readonly Dictionary<TokenSetKind, SortedList<int, int>> categoryList;
 

@@ -11,6 +11,11 @@ using Devart.Shell;
 using Devart.Shell.LanguageService;
 using Devart.Shell.Utils;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
+using OccurrenceSearch;
+using Devart.Shell.Common;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 
 namespace ZalbeLiaInternals
 {

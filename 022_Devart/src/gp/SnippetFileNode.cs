@@ -1,11 +1,11 @@
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
-using Devart.SytaTor.UI.FindReplace;
 using Devart.Shell;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using Devart.Shell.Common;
 
 namespace gp
 {

@@ -18,21 +18,18 @@ using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
-using Devart.SytaTor.ZalbeLia.Resources.Images;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 using Devart.SytaTor.UI.Tree;
-using Devart.ComponentModel.Data;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Controls;
-using Devart.Windows.Forms.Utils;
 using Devart.Shell.UI.XtraBars;
 using Devart.Windows.Forms.XtraBars;
 using Devart.Windows.Forms.XtraGrid;
 using Devart.Windows.Forms.XtraGrid.Views.Grid;
-using Devart.Windows.Forms.XtraEditors.Repository;
 using Snippets.UI.ViewModel.Data;
+using CodeSnippet = Devart.SytaTor.ZalbeLia.CodeSnippet;
 
 namespace gp
 {

@@ -5,6 +5,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.Search;
+using Devart.SytaTor;
 
 namespace x1Wr
 {

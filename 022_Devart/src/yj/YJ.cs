@@ -4,10 +4,12 @@ using System.Runtime.CompilerServices;
 
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.LanguageService.SqlParser;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Search;
+using DeclarationResolver = Devart.SytaTor.ZalbeLia.DeclarationResolver;
 
 namespace yj
 {

@@ -6,6 +6,8 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace ysxA;
 

@@ -5,9 +5,6 @@ using System.Drawing;
 using Devart.Shell;
 using Devart.Shell.Commands;
 using Devart.Shell.UI;
-using Devart.Shell.IO;
-using Devart.Shell.Storage;
-using Devart.Shell.Licensing;
 using Devart.Shell.Options;
 
 using Devart.SytaTor;
@@ -15,6 +12,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia.AddOn;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Models;
 using Devart.SytaTor.ZalbeLia.Core.Features.AutoFormat;
+using Devart.SytaTor.ZalbeLia.Core;
 
 namespace Devart.SytaTor.ZalbeLia
 {

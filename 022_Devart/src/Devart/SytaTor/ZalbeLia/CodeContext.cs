@@ -1,4 +1,3 @@
-using Devart.SytaTor.ObjectResolver;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell.Common;
@@ -7,7 +6,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
-using Devart.SytaTor.ZalbeLia.Keywords;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace Devart.SytaTor.ZalbeLia {
 

@@ -23,6 +23,8 @@ using Devart.SytaTor.ScriptSupport;
 using DevExpress.XtraEditors.Controls;
 using Devart.Shell.LanguageService;
 using Devart.Shell.TextEditor.Interfaces;
+using NodeEventArgs = Crownwood.DotNetMagic.Controls.NodeEventArgs;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 #endregion
 

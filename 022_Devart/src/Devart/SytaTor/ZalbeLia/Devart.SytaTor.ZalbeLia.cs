@@ -1,3 +1,6 @@
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 namespace Devart.SytaTor.ZalbeLia
 {
 	using Devart.SytaTor;
@@ -445,7 +448,6 @@ namespace ysxA
 	using System.Windows.Forms;
 	using Devart.SytaTor.ZalbeLia;
 	using Devart.Shell;
-	using Devart.Shell.Core.Events;
 
 	internal class SnippetInsertionState
 	{

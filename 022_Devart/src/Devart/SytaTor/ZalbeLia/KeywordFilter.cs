@@ -1,5 +1,5 @@
-using Devart.SytaTor.ZalbeLia.Keywords;
 using System;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace Devart.SytaTor.ZalbeLia {
 

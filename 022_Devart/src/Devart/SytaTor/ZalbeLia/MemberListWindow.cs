@@ -10,6 +10,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
+using gp;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -8,6 +8,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;
+using Devart.SytaTor.CodeDom;
+using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
 
 namespace Devart.SytaTor.ZalbeLia
 {
