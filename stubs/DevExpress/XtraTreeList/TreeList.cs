@@ -299,6 +299,16 @@ namespace DevExpress.XtraTreeList
   [ToolboxItem(true)]
   public class TreeList : Control, ISupportInitialize, DevExpress.XtraPrinting.IPrintable
   {
+    /// <summary>A node object of a virtual tree: hands the tree its children and its cells' values, and takes an edited value.</summary>
+    public interface IVirtualTreeListData
+    {
+      void VirtualTreeGetChildNodes(VirtualTreeGetChildNodesInfo info);
+
+      void VirtualTreeGetCellValue(VirtualTreeGetCellValueInfo info);
+
+      void VirtualTreeSetCellValue(VirtualTreeSetCellValueInfo info);
+    }
+
     private const int Indent = 18;
     private const int CheckSize = 13;
     private readonly TreeListColumnCollection columns;
