@@ -7,6 +7,15 @@ namespace Wintellect.PowerCollections
 {
   public static class Algorithms
   {
+    /// <summary>The items of <paramref name="source"/> from the last to the first, read lazily.</summary>
+    public static IEnumerable<T> Reverse<T>(IList<T> source)
+    {
+      if (source == null)
+        throw new ArgumentNullException("source");
+      for (int i = source.Count - 1; i >= 0; i--)
+        yield return source[i];
+    }
+
     /// <summary>The first item that matches, or the default value when none does.</summary>
     public static T FindFirstWhere<T>(IEnumerable<T> collection, Predicate<T> predicate)
     {

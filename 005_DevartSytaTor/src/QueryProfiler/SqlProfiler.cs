@@ -394,10 +394,10 @@ namespace Devart.SytaTor.QueryProfiler
 
             // Rows with errors after loading make the whole fill fail, even when no exception was
             // thrown.
-            if (resultTable.GetErrors().GetLength(0) > 0)
+            if (((DataTable)resultTable).GetErrors().GetLength(0) > 0)
                 throw new InvalidOperationException();
 
-            return resultTable;
+            return (DataTable)resultTable;
         }
 
         /// <summary>
@@ -443,7 +443,7 @@ namespace Devart.SytaTor.QueryProfiler
         {
             // Only SELECT and DML statements can be profiled by default; subclasses may widen
             // this.
-            return statement.StatementType == Common.SqlStatementType.Select || statement.StatementType == Common.SqlStatementType.Dml;
+            return statement.StatementType == Data.SqlStatementType.Select || statement.StatementType == Data.SqlStatementType.Dml;
         }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Devart.SytaTor
 {
   /// <summary>
@@ -5,5 +7,18 @@ namespace Devart.SytaTor
   /// </summary>
   public interface IQueryProfilerElement
   {
+    object Data { get; }
+
+    IList<IQueryProfilerElement> Elements { get; }
+
+    ProfilerElementType ElementType { get; }
+
+    bool HasWarning { get; set; }
+
+    string Name { get; set; }
+
+    IQueryProfilerElement Parent { get; set; }
+
+    IQueryProfilerElement FindElement(ProfilerElementType elementType);
   }
 }
