@@ -202,7 +202,7 @@ namespace Devart.SytaTor.QueryProfiler
         /// </summary>
         private void InitializeComponent()
         {
-            textEditor = (ITextEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.Xml, null);
+            textEditor = (ITextEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.Xml);
             textEditor.ReadOnly = true;
             var properties = (IPropertyProvider)textEditor;
             properties.SetProperty("Inplaced", true);

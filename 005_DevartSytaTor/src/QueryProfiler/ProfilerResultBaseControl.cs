@@ -1,5 +1,4 @@
 using DevExpress.XtraPrinting;
-using DevExpress.Printing;
 using Devart.Shell.Controls;
 using Devart.Shell;
 using Devart.SytaTor;
