@@ -379,6 +379,8 @@ namespace Devart.SytaTor
             }
         }
 
+        public IEnumerable<IDataConnection> GetConnections() { foreach (IDataConnection connection in this) yield return connection; }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<IDataConnection> GetConnectionList(IConnectable connectable)
         {
@@ -1669,6 +1671,8 @@ namespace Devart.SytaTor
             }
             return 0;
         }
+
+        int IHierarchyDropTarget.Drop(IDataObject dataObject, int keyState, INode[] nodes, INode targetNode, out DragDropEffects effect) { return Drop(dataObject, keyState, null, targetNode, out effect); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int Drop(System.Windows.Forms.IDataObject dataObject, int keyState, INode parentNode, INode node, out System.Windows.Forms.DragDropEffects effect)

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using Devart.Shell;
 using Devart.Shell.Utils;
+using Devart.Shell.Common.OptionGroup;
 
 namespace Devart.SytaTor
 {
