@@ -8,7 +8,7 @@ namespace Devart.Shell
   /// The context menu provider of a hierarchy's nodes: it handles the standard commands on the selected nodes
   /// (Delete, Rename, Refresh, Properties), each allowed when every selected node is compatible with it.
   /// </summary>
-  public class HierarchyPopupProvider : PopupProvider
+  public partial class HierarchyPopupProvider : PopupProvider
   {
     protected bool isMultipleRefreshEnabled;
 
@@ -20,7 +20,7 @@ namespace Devart.Shell
     protected override void Initialize(string commandGroup, string commandPrefix)
     {
       base.Initialize(commandGroup, commandPrefix);
-      RegisterCommandHandlers("Delete", "Standard", OnDeleteInvoke, OnDeleteUpdate);
+      RegisterCommandHandlers("Delete", "Standard", DoDelete, OnDeleteUpdate);
       RegisterCommandHandlers("Rename", "Standard", OnRenameInvoke, OnRenameUpdate);
       RegisterCommandHandlers("Refresh", "Standard", OnRefreshInvoke, OnRefreshUpdate);
       RegisterCommandHandlers("Properties", "Standard", OnPropertiesInvoke, OnPropertiesUpdate);

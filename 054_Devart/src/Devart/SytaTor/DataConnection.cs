@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Devart.Shell;
 using Devart.Shell.Utils;
-using Devart.XData;
 using Devart.SytaTor.Utils;
 using Devart.Shell.CommonRes;
 
@@ -22,7 +21,7 @@ namespace Devart.SytaTor
   /// provider object holding the live connection is created only when first needed. It is also its
   /// own explorer tree node.
   /// </summary>
-  public sealed class DataConnection : IDataConnection, IDisposable
+  public sealed partial class DataConnection : IDataConnection, IDisposable
   {
     #region Fields
 
