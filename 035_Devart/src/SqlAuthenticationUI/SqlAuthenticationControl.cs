@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Devart.SytaTor.SqlServer;
 using Devart.SytaTor.Utils;
 using Devart.Shell.Utils;
+using Devart.Shell.Common;
 using DevExpress.XtraEditors;
 using Microsoft.Win32;
 

@@ -237,12 +237,12 @@ namespace SqlDataConnectionEditors {
         /// <summary>
         /// Список доступных серверов доступных MRU.
         /// </summary>
-        private Devart.Shell.Utils.MruList serverMru = new Devart.Shell.Utils.MruList();
+        private Devart.Shell.Common.MruList serverMru = new Devart.Shell.Common.MruList();
         
         /// <summary>
         /// Список доступных пользователей MRU.
         /// </summary>
-        private Devart.Shell.Utils.MruList userMru = new Devart.Shell.Utils.MruList();
+        private Devart.Shell.Common.MruList userMru = new Devart.Shell.Common.MruList();
         
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SqlDataConnectionEditor() {
@@ -311,7 +311,7 @@ namespace SqlDataConnectionEditors {
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public Devart.Shell.Utils.MruList GetServerMru() {
+        public Devart.Shell.Common.MruList GetServerMru() {
             return this.serverMru;
         }
         

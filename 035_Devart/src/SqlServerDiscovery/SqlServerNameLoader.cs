@@ -8,9 +8,6 @@ using DevExpress.Utils;
 using Devart.Data.SqlServer;
 using Devart.SytaTor;
 using Devart.SytaTor.Interfaces;
-using Devart.SytaTor.Interfaces.Compare;
-using Devart.SytaTor.Interfaces.DbObjects;
-using Devart.SytaTor.Interfaces.Export;
 using Devart.SytaTor.Utils;
 using Devart.Shell.Controls;
 using Devart.Shell.Studio;
@@ -19,11 +16,11 @@ using DevExpress.Utils.Drawing;
 using DevExpress.Utils.Menu;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
-using DevExpress.XtraBars.Ribbon.Gallery;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Drawing;
 using DevExpress.XtraEditors.ViewInfo;
+using AsyncOperation = Devart.Shell.Common.AsyncOperation.AsyncOperation;
 
 namespace SqlServerDiscovery
 {
