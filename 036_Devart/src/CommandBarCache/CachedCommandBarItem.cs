@@ -5,12 +5,12 @@ using Devart.Shell.Utils;
 namespace CommandBarCache
 {
 	/// <summary>Describes a command bar item that holds child items and can be cached</summary>
-	internal class CachedCommandBarItem : l5mB08rfFA5Yf4MvKbA.CommandBarControlBase, ICacheable
+	internal class CachedCommandBarItem : global::Addin.Menus.CommandBarControlBase, ICacheable
 	{
 		#region Fields
 
 		private bool _isVisible;
-		private List<l5mB08rfFA5Yf4MvKbA.CommandBarControlBase> _menuItems;
+		private List<global::Addin.Menus.CommandBarControlBase> _menuItems;
 
 		/// <summary>New group if true</summary>
 		private bool _BeginGroup;
@@ -39,7 +39,7 @@ namespace CommandBarCache
 
 		public CachedCommandBarItem()
 		{
-			_menuItems = new List<l5mB08rfFA5Yf4MvKbA.CommandBarControlBase>();
+			_menuItems = new List<global::Addin.Menus.CommandBarControlBase>();
 		}
 
 		/// <summary>Initialize the item</summary>
@@ -52,7 +52,7 @@ namespace CommandBarCache
 			_toolTip = toolTip;
 			_position = position;
 			_isTemporary = isTemporary;
-			_menuItems = new List<l5mB08rfFA5Yf4MvKbA.CommandBarControlBase>();
+			_menuItems = new List<global::Addin.Menus.CommandBarControlBase>();
 		}
 
 		#endregion
@@ -70,12 +70,12 @@ namespace CommandBarCache
 		}
 
 		/// <summary>Gets child items</summary>
-		public List<l5mB08rfFA5Yf4MvKbA.CommandBarControlBase> GetChildren()
+		public List<global::Addin.Menus.CommandBarControlBase> GetChildren()
 		{
 			return _menuItems;
 		}
 
-		private void SetChildren(List<l5mB08rfFA5Yf4MvKbA.CommandBarControlBase> value)
+		private void SetChildren(List<global::Addin.Menus.CommandBarControlBase> value)
 		{
 			_menuItems = value;
 		}
@@ -167,13 +167,13 @@ namespace CommandBarCache
 		/// Inserts the item into the collection after the last item with a lower position
 		/// </summary>
 		/// <param name="item">Menu Item to be added</param>
-		public void InsertChildSorted(l5mB08rfFA5Yf4MvKbA.CommandBarControlBase item)
+		public void InsertChildSorted(global::Addin.Menus.CommandBarControlBase item)
 		{
 			// The new item goes after the last child whose position is strictly lower, so it lands
 			// ahead of any children with an equal or higher position. Example: with positions 100,
 			// 200, 200, 300, a new 200 is inserted at index 1, before both existing 200s.
 			int index =
-				_menuItems.FindLastIndex(delegate(l5mB08rfFA5Yf4MvKbA.CommandBarControlBase c) { return c.Position < item.Position; });
+				_menuItems.FindLastIndex(delegate(global::Addin.Menus.CommandBarControlBase c) { return c.Position < item.Position; });
 			// When no child has a lower position, or the match is the last child, the item goes at
 			// the front of a non-empty list and at the end otherwise.
 			if (index < 0 || index >= _menuItems.Count - 1)
@@ -201,7 +201,7 @@ namespace CommandBarCache
 			int prevGroup = 0;
 			for (int i = 0; i < _menuItems.Count; i++)
 			{
-				l5mB08rfFA5Yf4MvKbA.CommandBarControlBase menuItem = _menuItems[i];
+				global::Addin.Menus.CommandBarControlBase menuItem = _menuItems[i];
 				// Positions are read in hundreds, so 205 and 290 share group 2 and 310 starts
 				// group 3. Every item that moves into a different hundred gets BeginGroup,
 				// including the first item when its position is 100 or more.
@@ -242,7 +242,7 @@ namespace CommandBarCache
 			int count = StreamHelper.ReadInt(stream);
 			for (int i = 0; i < count; i++)
 			{
-				l5mB08rfFA5Yf4MvKbA.CommandBarControlBase arg = null;
+				global::Addin.Menus.CommandBarControlBase arg = null;
 				// Each child starts with a flag that picks its concrete type. This must match the
 				// flag SaveToCache writes in front of each child.
 				bool arg_is_CachedCommandBarItem = StreamHelper.ReadBool(stream);
@@ -274,7 +274,7 @@ namespace CommandBarCache
 			// so saving changes the item in memory as well as the stream.
 			FixPositions();
 			StreamHelper.WriteInt(stream, GetChildren().Count);
-			foreach (l5mB08rfFA5Yf4MvKbA.CommandBarControlBase arg in GetChildren())
+			foreach (global::Addin.Menus.CommandBarControlBase arg in GetChildren())
 			{
 				StreamHelper.WriteBool(stream, arg is CachedCommandBarItem);
 				arg.SaveToCache(stream);

@@ -1,10 +1,9 @@
 using Devart.Shell.Utils;
 using System.IO;
-using Devart.Shell.Command;
 using Devart.Shell;
 
 using global::System.Runtime.CompilerServices;
-using l5mB08rfFA5Yf4MvKbA;
+using Addin.Menus;
 
 namespace CommandBarControl
 {

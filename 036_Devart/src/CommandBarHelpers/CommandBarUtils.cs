@@ -136,7 +136,7 @@ namespace CommandBarHelpers
 		}
 
 		/// <summary>Finds command bar by name. If the bar is not found, and ArgumentException was thrown, null is returned.</summary>
-		public static CommandBar FindCommandBarByName(CommandBars commandBars, string name)
+		public static CommandBar FindCommandBarByName(Microsoft.VisualStudio.CommandBars.CommandBars commandBars, string name)
 		{
 			CommandBar foundBar = null;
 			if (!string.IsNullOrEmpty(name))
@@ -228,7 +228,7 @@ namespace CommandBarHelpers
 		}
 
 		/// <summary>Deletes the controls of the popups with the specified name; on the menu bar the popups and their bars are deleted too.</summary>
-		public static void DeleteNamedPopups(CommandBar parentCommandBar, string popupName, CommandBars allBars)
+		public static void DeleteNamedPopups(CommandBar parentCommandBar, string popupName, Microsoft.VisualStudio.CommandBars.CommandBars allBars)
 		{
 			var popupsToRemove = new List<CommandBarPopup>();
 			foreach (CommandBarControl popup in parentCommandBar.Controls)

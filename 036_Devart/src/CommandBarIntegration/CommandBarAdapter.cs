@@ -15,7 +15,7 @@ using CommandBarHelpers;
 using PopupMenus;
 using ShortcutRegistration;
 
-namespace CommandBarIntegration {   
+namespace CommandBarIntegration {   using Command = EnvDTE.Command;
     /// <summary>
     /// Wraps one cached command bar definition as host command bars and controls. It tracks what it
     /// creates so that Dispose can remove it, and implements only Name, Type, Visible, Visibility

@@ -55,7 +55,7 @@ namespace CommandBarManagement {
         private CommandBarIntegration.CommandBarAdapter CreateAdapter(CommandBarCache.CachedCommandBarItem bar, CommandBar hostBar) {
             CommandBarIntegration.CommandBarAdapter adapter = new CommandBarIntegration.CommandBarAdapter(this.barManager, bar, hostBar);
             if (!bar.GetIsVisible()) {
-                foreach (l5mB08rfFA5Yf4MvKbA.CommandBarControlBase child in bar.GetChildren()) {
+                foreach (global::Addin.Menus.CommandBarControlBase child in bar.GetChildren()) {
                     CommandBarCache.CachedCommandBarItem childBar = child as CommandBarCache.CachedCommandBarItem;
                     if (childBar == null) {
                         adapter.AddControlSpec((global::CommandBarControl.CommandBarItem) child);
@@ -404,7 +404,7 @@ namespace CommandBarManagement {
         }
        
         private EnvDTE80.Commands2 dteCommands;
-        private CommandBars commandBars;
+        private Microsoft.VisualStudio.CommandBars.CommandBars commandBars;
         private BarManager barManager;
         private Dictionary<string, CommandBarIntegration.CommandBarAdapter> adapters =
             new Dictionary<string, CommandBarIntegration.CommandBarAdapter>();

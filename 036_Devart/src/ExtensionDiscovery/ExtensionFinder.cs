@@ -28,8 +28,8 @@ namespace ExtensionDiscovery {
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		public global::System.Collections.Generic.IList<global::ExtensionInfo> GetExtensions() {
-			global::System.Collections.Generic.List<global::ExtensionInfo> extensions = new global::System.Collections.Generic.List<global::ExtensionInfo>();
+		public global::System.Collections.Generic.IList<global::Extensions.ExtensionInfo> GetExtensions() {
+			global::System.Collections.Generic.List<global::Extensions.ExtensionInfo> extensions = new global::System.Collections.Generic.List<global::Extensions.ExtensionInfo>();
 			try {
 				if (HasExtensionManager) {
 					global::System.Type managerType = extensionManager.GetType();
@@ -40,7 +40,7 @@ namespace ExtensionDiscovery {
 						// Each entry is wrapped on its own so one unreadable extension is skipped
 						// and the rest are still listed.
 						try {
-							extensions.Add(new global::ExtensionInfo(item));
+							extensions.Add(new global::Extensions.ExtensionInfo(item));
 						}
 						catch {
 						}

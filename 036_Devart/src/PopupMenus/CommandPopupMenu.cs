@@ -12,9 +12,6 @@ using Microsoft.VisualStudio.CommandBars;
 
 using Devart.Shell;
 using Devart.Shell.Controls;
-using Devart.Shell.Data;
-using Devart.Shell.Tools;
-using Devart.Shell.ToolWindows;
 using CommandBars;
 namespace PopupMenus
 {

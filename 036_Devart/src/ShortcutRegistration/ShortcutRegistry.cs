@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Devart.Shell;
-using Devart.Shell.Command;
-using Devart.Shell.Singleton;
-using Devart.Shell.Constants;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 using EnvDTE;
 using Microsoft.VisualStudio.CommandBars;
 using EnvDTE80;
 using System.Windows.Forms;
-using Devart.SytaTor.SqlServer.AddIn.Interfaces;
+using Devart.SytaTor.Integration.Interfaces;
 using Devart.SytaTor.SqlServer.Addin.Shell;
 using Devart.Shell.Utils;
 

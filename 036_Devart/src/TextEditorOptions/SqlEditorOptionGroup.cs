@@ -5,7 +5,8 @@ namespace TextEditorOptions
 	using System.Drawing;
 	using EnvDTE;
 	using EnvDTE80;
-	using Devart.SytaTor.Vs;
+	using Devart.Shell.Common;
+	using Devart.Shell.Common.OptionGroup;
 	using Microsoft.Win32;
 	using Devart.Shell;
 	using Microsoft.VisualStudio.Shell.Interop;

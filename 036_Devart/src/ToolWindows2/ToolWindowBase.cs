@@ -14,9 +14,6 @@ using Microsoft.VisualStudio.CommandBars;
 
 using Devart.Shell;
 using Devart.Shell.Controls;
-using Devart.Shell.Data;
-using Devart.Shell.Tools;
-using Devart.Shell.ToolWindows;
 using Microsoft.VisualBasic.Compatibility.VB6;
 using Microsoft.VisualStudio.Shell;
 namespace ToolWindows2

@@ -7,8 +7,8 @@ namespace Devart.SytaTor.SqlServer.Addin.Shell
 	using System.Reflection;
 	using System.Text;
 	using System.Windows.Forms;
-	using Devart.SytaTor.SqlServer.AddIn;
-	using Devart.SytaTor.SqlServer.AddIn.Interfaces;
+	using Devart.SytaTor.DbObjectModels.Controllers.Crud;
+	using Devart.SytaTor.Integration.Interfaces;
 	using Devart.Shell;
 	using Devart.Shell.Controls;
 	using Devart.Shell.Utils;
@@ -50,7 +50,7 @@ namespace Devart.SytaTor.SqlServer.Addin.Shell
 			}
 		}
 
-		protected override bool IsRegisteredProduct(IProductInfo productInfo)
+		protected internal override bool IsRegisteredProduct(IProductInfo productInfo)
 		{
 			bool result = base.IsRegisteredProduct(productInfo);
 			string productCode = base.ProductInfo.GetString(ProductInfoString.VSTargetCode);
@@ -131,7 +131,7 @@ namespace Devart.SytaTor.SqlServer.Addin.Shell
 		{
 			// Error reporting is registered before the base services, so failures while they are
 			// set up can already be reported.
-			global::ErrorReporting2.ErrorReportService errorReportService = new global::ErrorReporting2.ErrorReportService();
+			global::Addin.ErrorReporting.ErrorReportService errorReportService = new global::Addin.ErrorReporting.ErrorReportService();
 			Devart.Shell.ServiceManager.AddService(typeof(IErrorReportService).GUID, errorReportService);
 			errorReportService.AddErrorHandler(new global::ErrorReporting.ErrorReportHandler(this));
 

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.SqlServer.Addin.Shell {
 		/// Picture and Mask take IPictureDisp, so both images go through the AxHost conversion.
 		/// They are set by reflection on _CommandBarButton.
 		/// </summary>
-		public static void SetToButton(System.Drawing.Image img, CommandBarButton button)
+		public static void SetToButton(System.Drawing.Image img, Microsoft.VisualStudio.CommandBars.CommandBarButton button)
 		{
 			SetAxHostProperty("Picture", button, PictureConverter.ToPictureDispatch(img));
 			SetAxHostProperty("Mask", button, PictureConverter.ToPictureDispatch(MakeBitmap(img)));
