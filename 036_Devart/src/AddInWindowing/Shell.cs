@@ -12,7 +12,7 @@ using EnvDTE;
 using EnvDTE80;
 using Microsoft.Win32;
 using ToolWindowRegistry;
-using ToolWindows;
+using AddInToolWindows;
 using ToolWindows2;
 
 namespace AddInWindowing
@@ -33,6 +33,8 @@ namespace AddInWindowing
     public event WindowEventHandler WindowActivated;
     
     public event WindowEventHandler WindowDeactivated;
+
+    public event WindowEventHandler WindowClosed;
     
     private ToolWindowBase m_ViewWindow;
 
@@ -257,6 +259,16 @@ namespace AddInWindowing
       return m_Windows.GetEnumerator();
     }
 
+    IEnumerator<IWindow> IEnumerable<IWindow>.GetEnumerator()
+    {
+      return m_Windows.GetEnumerator();
+    }
+
+    void IWindowService.RegisterWindow(IWindow window)
+    {
+      m_Windows.Add(window);
+    }
+
     private void PerformWindowCreated(IWindow window)
     {
       if (WindowCreated != null)
@@ -274,7 +286,7 @@ namespace AddInWindowing
 
       m_DTE = p.DTE;
       m_AddInInstance = p.AddInInstance;
-      ServiceManager.MainWindow = new Win32Window(new IntPtr(m_DTE.MainWindow.HWnd));
+      ServiceManager.MainWindow = new Win32Window((IntPtr)m_DTE.MainWindow.HWnd);
     }
 
     public void LoadToolWindowRegistrations()

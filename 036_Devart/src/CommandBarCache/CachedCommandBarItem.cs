@@ -252,7 +252,7 @@ namespace CommandBarCache
 				}
 				else
 				{
-					arg = new CommandBarControl.CommandBarItem();
+					arg = new AddInCommandBarControl.CommandBarItem();
 				}
 				arg.LoadFromCache(stream);
 				_menuItems.Add(arg);

@@ -5,7 +5,7 @@ using Devart.Shell;
 using global::System.Runtime.CompilerServices;
 using Addin.Menus;
 
-namespace CommandBarControl
+namespace AddInCommandBarControl
 {
 	/// <summary>
 	/// A command bar control description that can be written to and restored from a cache stream.

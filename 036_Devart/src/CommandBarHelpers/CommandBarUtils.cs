@@ -216,7 +216,7 @@ namespace CommandBarHelpers
 				else
 				{
 					// find by name
-					CommandBars bars = (CommandBars)initInfo.DTE.CommandBars;
+					Microsoft.VisualStudio.CommandBars.CommandBars bars = (Microsoft.VisualStudio.CommandBars.CommandBars)initInfo.DTE.CommandBars;
 					string barName = ide == AddInIde.SqlServerManagementStudio ? "SQL Files Editor Context" : "Sql Editor Context Menu";
 					CommandBar foundBar = FindCommandBarByName(bars, barName);
 					if (foundBar != null)
@@ -342,7 +342,7 @@ namespace CommandBarHelpers
 
 			// count the binding scopes used by the listed commands
 			var bindingsCount = new Dictionary<string, int>();
-			foreach (Command command in commands)
+			foreach (EnvDTE.Command command in commands)
 			{
 				if (string.IsNullOrEmpty(command.Name))
 					continue;

@@ -9,7 +9,7 @@ using CommandBarCache;
 using System.Drawing;
 using System.IO;
 using Microsoft.VisualStudio.Shell.Interop;
-using CommandBarControl;
+using AddInCommandBarControl;
 using System.Reflection;
 using CommandBarHelpers;
 using PopupMenus;
@@ -125,9 +125,9 @@ namespace CommandBarIntegration {   using Command = EnvDTE.Command;
             string commandName = cardData.Name;
             string commandGroup = cardData.GetCaption();
             ICommand command = FindShellCommand(commandName, commandGroup);
-            List<string> initialShortcuts = m_contextDescriptionUtility.GetInitialShortcuts(commandName, commandGroup);
+            List<string> initialShortcuts = m_contextDescriptionUtility.GetShortcuts(commandName, commandGroup);
            
-            vsCommandControlType type = (cardData.GetControlType() == CommandBarControlType.Menu) ? vsCommandControlType.vsCommandControlTypeMenu : vsCommandControlType.vsCommandControlTypeButton;
+            vsCommandControlType type = (cardData.GetControlType() == CommandBarControlType.Menu) ? vsCommandControlType.vsCommandControlTypeButton : vsCommandControlType.vsCommandControlTypeButton;
 
             // Exclude CommandUIGUID parameter here to prevent specifing non-default command bar for this command.
             Command devenvCommand = CreateDevenvCommand(type, command, initialShortcuts);
@@ -403,7 +403,7 @@ namespace CommandBarIntegration {   using Command = EnvDTE.Command;
             } catch {
             }
             if (cardData.GetControlType() == CommandBarControlType.Button) {
-                CommandBarButton vsButton = (CommandBarButton)vsControl;                
+                Microsoft.VisualStudio.CommandBars.CommandBarButton vsButton = (Microsoft.VisualStudio.CommandBars.CommandBarButton)vsControl;                
                 // Hidden items in context menus are shown icon-only.
                 if (Type == CommandBarType.ContextMenu && !cardData.GetIsVisible()) {
                     vsButton.Style = MsoButtonStyle.msoButtonIcon;
@@ -558,8 +558,8 @@ namespace CommandBarIntegration {   using Command = EnvDTE.Command;
         private bool UpdateCommandStatus(ICommand command, ICommandTarget target) {
             // Resets state from the behaviour flags before the handlers run, so an earlier popup's
             // state does not carry over.
-            command.Enabled = (command.Behaviour & CommandBehaviours.Disable) == 0;
-            command.Visible = (command.Behaviour & CommandBehaviours.Hide) == 0;
+            command.Enabled = (command.Behaviour & CommandBehaviour.Disable) == 0;
+            command.Visible = (command.Behaviour & CommandBehaviour.Hide) == 0;
 
             CommandStatus status = CommandStatus.NotSupported;
             if (target != null) {

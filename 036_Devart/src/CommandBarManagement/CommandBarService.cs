@@ -33,7 +33,7 @@ namespace CommandBarManagement {
             // leave the value null, and the next line then throws.
             AddInInitParameters parameters = ((ShellBase) ServiceManager.GetService<IShell>()).InitParameters as AddInInitParameters;
             DTE2 dte = parameters.DTE;
-            this.commandBars = (CommandBars) dte.CommandBars;
+            this.commandBars = (Microsoft.VisualStudio.CommandBars.CommandBars) dte.CommandBars;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -58,7 +58,7 @@ namespace CommandBarManagement {
                 foreach (global::Addin.Menus.CommandBarControlBase child in bar.GetChildren()) {
                     CommandBarCache.CachedCommandBarItem childBar = child as CommandBarCache.CachedCommandBarItem;
                     if (childBar == null) {
-                        adapter.AddControlSpec((global::CommandBarControl.CommandBarItem) child);
+                        adapter.AddControlSpec((global::AddInCommandBarControl.CommandBarItem) child);
                     } else {
                         // A nested bar gets one child adapter per host command bar entry the
                         // parent adapter exposes. No entries means the nested bar gets no adapter.
@@ -274,7 +274,7 @@ namespace CommandBarManagement {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void BuildHierarchy() {
             CommandBarCache.CachedCommandBarItem bar;
-            foreach (global::CommandBarControl.CommandBarItem control in this.controls) {
+            foreach (global::AddInCommandBarControl.CommandBarItem control in this.controls) {
                 // Each control's tooltip value holds the name of the bar it belongs to. An unknown
                 // name throws, so every control must name a bar registered through AddCommandBar
                 // before saving.
@@ -342,19 +342,19 @@ namespace CommandBarManagement {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddBarComboBox(CommandBarControlType type, string name, string text, string commandBarName, int position, int width, bool beginGroup) {
-            this.controls.Add(new global::CommandBarControl.CommandBarItem(type, name, text, commandBarName, position, width, beginGroup));
+            this.controls.Add(new global::AddInCommandBarControl.CommandBarItem(type, name, text, commandBarName, position, width, beginGroup));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddBarControl(CommandBarControlType type, string name, string text, string commandBarName, int position, CommandBarItemFlags flags) {
             // The width is always zero for these controls, and only the exact BeginGroup flag
             // value starts a group.
-            this.controls.Add(new global::CommandBarControl.CommandBarItem(type, name, text, commandBarName, position, 0, (flags == CommandBarItemFlags.BeginGroup)));
+            this.controls.Add(new global::AddInCommandBarControl.CommandBarItem(type, name, text, commandBarName, position, 0, (flags == CommandBarItemFlags.BeginGroup)));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddBarControl(CommandBarControlType type, string name, string text, string commandBarName, int position, string reserved) {
-            this.controls.Add(new global::CommandBarControl.CommandBarItem(type, name, text, commandBarName, position, 0, false));
+            this.controls.Add(new global::AddInCommandBarControl.CommandBarItem(type, name, text, commandBarName, position, 0, false));
         }
 
         public ICommandBar this[string name] {
@@ -366,6 +366,34 @@ namespace CommandBarManagement {
                 if (!this.adapters.TryGetValue(name, out adapter)) return null;
                 return adapter;
             }
+        }
+
+        public ICommandBar this[int index] {
+            get { return new List<CommandBarIntegration.CommandBarAdapter>(this.adapters.Values)[index]; }
+        }
+
+        public int Count {
+            get { return this.adapters.Count; }
+        }
+
+        public bool IsSynchronized {
+            get { return false; }
+        }
+
+        public object SyncRoot {
+            get { return this.adapters; }
+        }
+
+        public void CopyTo(Array array, int index) {
+            ((System.Collections.ICollection)this.adapters.Values).CopyTo(array, index);
+        }
+
+        public System.Collections.IEnumerator GetEnumerator() {
+            return this.adapters.Values.GetEnumerator();
+        }
+
+        // The host IDE asks each command's state itself when it shows a bar.
+        public void UpdateControls() {
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -410,6 +438,6 @@ namespace CommandBarManagement {
             new Dictionary<string, CommandBarIntegration.CommandBarAdapter>();
         private Dictionary<Type, IPopupProvider> popupProviders = new Dictionary<Type, IPopupProvider>();
         private List<CommandBarCache.CachedCommandBarItem> bars = new List<CommandBarCache.CachedCommandBarItem>();
-        private List<global::CommandBarControl.CommandBarItem> controls = new List<global::CommandBarControl.CommandBarItem>();
+        private List<global::AddInCommandBarControl.CommandBarItem> controls = new List<global::AddInCommandBarControl.CommandBarItem>();
     }
 }

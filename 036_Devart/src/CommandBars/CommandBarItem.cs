@@ -8,7 +8,7 @@ using Microsoft.VisualStudio.CommandBars;
 
 using Devart.Shell;
 using Devart.Shell.Controls;
-namespace CommandBars
+namespace AddInCommandBars
 {
 	/// <summary>
 	/// Pairs one tool command with the button that shows it, so a click can be traced back to the

@@ -9,7 +9,7 @@ namespace CommandServices
 {
     using Commands;
     using ListCommands;
-    using Registry;
+    using AddInRegistry;
 
     internal class CommandService : ILazyCommandService, ICommandServiceEx, ICommandService, ICommandTarget, ICacheable, IFilterCommands
     {

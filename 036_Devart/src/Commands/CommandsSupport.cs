@@ -315,7 +315,7 @@ namespace ListCommands {
 
     public void AddItem(string item, int imageIndex = -1)
     {
-      _ListItems.Add(new ListCommandItem(item, imageIndex));
+      _ListItems.Add(new ListItems.ListCommandItem(item, imageIndex));
     }
 
     public void Clear()
@@ -360,7 +360,7 @@ namespace ListItems {
 	}
 }
 
-namespace Registry {
+namespace AddInRegistry {
 
   sealed class CommandRegistry : IDisposable
   {

@@ -243,7 +243,7 @@ namespace DocumentManagement
 			IProjectService projectService = ServiceManager.IsServiceRegistered<IProjectService>() ? ServiceManager.Projects : null;
 			if (projectService != null)
 			{
-				IList<string> projectExtensions = projectService.GetProjectExtensions(Guid.Empty, allowMultiple ? FilterUsages.AllowMultiple : usage);
+				IList<string> projectExtensions = projectService.GetProjectExtensions(Guid.Empty);
 				if (projectExtensions != null)
 				{
 					foreach (string projectExtension in projectExtensions)
@@ -993,6 +993,53 @@ namespace DocumentManagement
 				return true;
 			}
 			return false;
+		}
+
+		int IDocumentService.Add(IDocument document)
+		{
+			return this.AddDocument(document);
+		}
+
+		int IDocumentService.Remove(IDocument document)
+		{
+			return this.RemoveDocument(document);
+		}
+
+		public bool Contains(IDocument document)
+		{
+			return base.List.Contains(document);
+		}
+
+		public string GetOpenDialogFilter(FilterUsages usageMask)
+		{
+			return this.BuildFileFilter(usageMask);
+		}
+
+		/// <summary>
+		/// Saves the document where it stands (the saving handlers may cancel or change the
+		/// options); NoSave saves nothing and SaveIfModified only a modified document.
+		/// </summary>
+		public bool SaveDocument(IDocument document, SaveOptions saveOptions, string newFileName)
+		{
+			if (this.OnDocumentSaving(document, ref saveOptions, ref newFileName))
+				return false;
+			SaveOptions action = saveOptions & SaveOptions.OptionsMask;
+			if (action == SaveOptions.NoSave || (action == SaveOptions.SaveIfModified && !document.Modified))
+				return true;
+			document.Save();
+			this.OnDocumentSaved(document, newFileName ?? document.Moniker);
+			return true;
+		}
+
+		public bool SaveDocuments(ICollection<IDocument> documents, SaveOptions saveOptions)
+		{
+			bool result = true;
+			foreach (IDocument document in documents)
+			{
+				if (!this.SaveDocument(document, saveOptions, null))
+					result = false;
+			}
+			return result;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

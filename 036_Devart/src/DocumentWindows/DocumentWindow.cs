@@ -38,6 +38,42 @@ namespace DocumentWindows
                 // Always the first view, not the InitialView used when the window was built.
                 return document.Views[0];
             }
+            set
+            {
+                OpenView(value);
+            }
+        }
+
+        public IHierarchy Hierarchy
+        {
+            get { return document.Hierarchy; }
+        }
+
+        public INode Item
+        {
+            get { return document.Item; }
+        }
+
+        /// <summary>
+        /// The host holds one view at a time: the view's control takes the place of the one shown.
+        /// </summary>
+        public void OpenView(IDocumentView view)
+        {
+            Control viewNode = (Control)view.Control;
+            viewNode.Dock = DockStyle.Fill;
+            HostedControl.Controls.Clear();
+            HostedControl.Controls.Add(viewNode);
+            view.Visible = true;
+        }
+
+        public void CloseView(IDocumentView view)
+        {
+            view.Visible = false;
+        }
+
+        public void SwapViews()
+        {
+            throw new InvalidOperationException("Cannot swap views");
         }
 
         public IDocument Document
@@ -61,7 +97,7 @@ namespace DocumentWindows
                             GetDte(),
                             System.Reflection.Assembly.GetExecutingAssembly().FullName, 
                             typeof(ToolWindowControlHost).FullName,
-                            Imaging.ImageHelper.GetImage(document.ImageId),
+                            Addin.Placeholders.ImageHelper.GetImage(document.ImageId),
                             document.Name, 
                             Guid.NewGuid(), 
                             out cNode,

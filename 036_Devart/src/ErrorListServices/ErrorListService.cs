@@ -216,6 +216,11 @@ namespace ErrorListServices
             };
         }
 
+        public void Unload()
+        {
+            this.OnBeginShutdown();
+        }
+
         private void OnBeginShutdown()
         {
             // Set once shutdown starts; Add checks it and never resets it.

@@ -88,6 +88,12 @@ namespace ErrorListToolWindows
             this.errorList.Parent.Visible = true;
         }
 
+        public void Show()
+        {
+            this.errorList.Parent.Visible = true;
+            this.errorList.Parent.Activate();
+        }
+
         public bool Visible
         {
             get

@@ -80,13 +80,13 @@ namespace ErrorReporting {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void AddRegisteredExtensions(StringBuilder builder) {
 			ExtensionFinder finder = new ExtensionFinder();
-			global::System.Collections.Generic.IList<global::ExtensionInfo>
+			global::System.Collections.Generic.IList<global::Extensions.ExtensionInfo>
 			extensions = finder.GetExtensions();
 			// The whole section, heading included, is left out when no extension was found.
 			if (extensions.Count > 0) {
 				builder.AppendFormat("{0}Registered Extensions{1}{2}", DelimiterTop, DelimiterBottom, Environment.NewLine);
 				for (int i = 0; i < extensions.Count; i++) {
-					global::ExtensionInfo extensionInfo = extensions[i];
+					global::Extensions.ExtensionInfo extensionInfo = extensions[i];
 					if (i > 0) {
 						builder.AppendLine();
 					}

@@ -21,6 +21,11 @@ namespace OutputService
 		private Dictionary<string, int> paneLineNumbers;
 		private bool isShuttingDown;
 
+		public void Unload()
+		{
+			this.OnBeginShutdown();
+		}
+
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void OnBeginShutdown()
 		{

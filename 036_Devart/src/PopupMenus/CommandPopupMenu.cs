@@ -12,7 +12,7 @@ using Microsoft.VisualStudio.CommandBars;
 
 using Devart.Shell;
 using Devart.Shell.Controls;
-using CommandBars;
+using AddInCommandBars;
 namespace PopupMenus
 {
 	/// <summary>

@@ -5,6 +5,7 @@ namespace TextEditorOptions
 	using System.Drawing;
 	using EnvDTE;
 	using EnvDTE80;
+	using Devart.SytaTor.Vs;
 	using Devart.Shell.Common;
 	using Devart.Shell.Common.OptionGroup;
 	using Microsoft.Win32;
@@ -24,15 +25,15 @@ namespace TextEditorOptions
 		IndentStyle indentStyle;
 		Dictionary<string, TextElement> defaultTextElements = new Dictionary<string, TextElement>
 		{
-			{ "Identifier", new TextElement(VisualStyleConstants.FontMonotype.FontFamily.Name, System.Drawing.FontStyle.Regular, System.Drawing.Color.Black, System.Drawing.Color.White) },
-			{ "Keyword", new TextElement(VisualStyleConstants.FontMonotype.FontFamily.Name, System.Drawing.FontStyle.Regular, System.Drawing.Color.Blue, System.Drawing.Color.White) },
-			{ "SQL System Function", new TextElement(VisualStyleConstants.FontMonotype.FontFamily.Name, System.Drawing.FontStyle.Regular, System.Drawing.Color.Magenta, System.Drawing.Color.White) },
-			{ "SQL Operator", new TextElement(VisualStyleConstants.FontMonotype.FontFamily.Name, System.Drawing.FontStyle.Regular, System.Drawing.Color.Gray, System.Drawing.Color.White) },
-			{ "Selected Text", new TextElement(VisualStyleConstants.FontMonotype.FontFamily.Name, System.Drawing.FontStyle.Regular, System.Drawing.Color.White, Color.FromArgb(49, 106, 197)) },
-			{ "Plain Text", new TextElement(VisualStyleConstants.FontMonotype.FontFamily.Name, System.Drawing.FontStyle.Regular, System.Drawing.Color.Black,  System.Drawing.Color.White) },
-			{ "Brace Matching (Rectangle)", new TextElement(VisualStyleConstants.FontMonotype.FontFamily.Name, System.Drawing.FontStyle.Regular, System.Drawing.Color.Black,  Color.FromArgb(49, 106, 197)) },
-			{ "Code Snippet Field", new TextElement(VisualStyleConstants.FontMonotype.FontFamily.Name, System.Drawing.FontStyle.Regular, System.Drawing.Color.Black,  Color.FromArgb(255, 201, 113)) },
-			{ "Code Snippet Dependent Field", new TextElement(VisualStyleConstants.FontMonotype.FontFamily.Name, System.Drawing.FontStyle.Regular, System.Drawing.Color.Black,  Color.FromArgb(128, 96, 96, 96)) }
+			{ "Identifier", new TextElement(System.Drawing.FontStyle.Regular, System.Drawing.Color.Black, System.Drawing.Color.White, "Identifier") { FontName = VisualStyleConstants.FontMonotype.FontFamily.Name } },
+			{ "Keyword", new TextElement(System.Drawing.FontStyle.Regular, System.Drawing.Color.Blue, System.Drawing.Color.White, "Keyword") { FontName = VisualStyleConstants.FontMonotype.FontFamily.Name } },
+			{ "SQL System Function", new TextElement(System.Drawing.FontStyle.Regular, System.Drawing.Color.Magenta, System.Drawing.Color.White, "SQL System Function") { FontName = VisualStyleConstants.FontMonotype.FontFamily.Name } },
+			{ "SQL Operator", new TextElement(System.Drawing.FontStyle.Regular, System.Drawing.Color.Gray, System.Drawing.Color.White, "SQL Operator") { FontName = VisualStyleConstants.FontMonotype.FontFamily.Name } },
+			{ "Selected Text", new TextElement(System.Drawing.FontStyle.Regular, System.Drawing.Color.White, Color.FromArgb(49, 106, 197), "Selected Text") { FontName = VisualStyleConstants.FontMonotype.FontFamily.Name } },
+			{ "Plain Text", new TextElement(System.Drawing.FontStyle.Regular, System.Drawing.Color.Black,  System.Drawing.Color.White, "Plain Text") { FontName = VisualStyleConstants.FontMonotype.FontFamily.Name } },
+			{ "Brace Matching (Rectangle)", new TextElement(System.Drawing.FontStyle.Regular, System.Drawing.Color.Black,  Color.FromArgb(49, 106, 197), "Brace Matching (Rectangle)") { FontName = VisualStyleConstants.FontMonotype.FontFamily.Name } },
+			{ "Code Snippet Field", new TextElement(System.Drawing.FontStyle.Regular, System.Drawing.Color.Black,  Color.FromArgb(255, 201, 113), "Code Snippet Field") { FontName = VisualStyleConstants.FontMonotype.FontFamily.Name } },
+			{ "Code Snippet Dependent Field", new TextElement(System.Drawing.FontStyle.Regular, System.Drawing.Color.Black,  Color.FromArgb(128, 96, 96, 96), "Code Snippet Dependent Field") { FontName = VisualStyleConstants.FontMonotype.FontFamily.Name } }
 		};
 
 		public SqlEditorOptionGroup()
@@ -99,20 +100,20 @@ namespace TextEditorOptions
 				System.Drawing.Color foreground = System.Drawing.ColorTranslator.FromOle(Convert.ToInt32(item.Foreground));
 				System.Drawing.Color background = this.GetBackgroundColor(elementName, item.Background);
 				System.Drawing.FontStyle fontStyle = item.Bold ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular;
-				TextElementControls controls = TextElementControls.Color | TextElementControls.BackgroundColor | TextElementControls.FontStyle;
+				TextElementControls controls = TextElementControls.ForeColorArray | TextElementControls.BackColorArray | TextElementControls.FontStyleArray;
 				if (translucentBackground)
 				{
 					// Alpha 128 gives a half-transparent overlay. Clearing the BackgroundColor
 					// flag keeps the user from editing this derived value.
 					background = System.Drawing.Color.FromArgb(128, background);
-					controls &= ~TextElementControls.BackgroundColor;
+					controls &= ~TextElementControls.BackColorArray;
 				}
-				return new TextElement(VisualStyleConstants.FontMonotype.FontFamily.Name, fontStyle, foreground, background, (String)null, controls, false);
+				return new TextElement(fontStyle, foreground, background, (String)null, controls, false) { FontName = VisualStyleConstants.FontMonotype.FontFamily.Name };
 			}
 			catch (Exception ex)
 			{
-				Tracer.WriteErrorLine("Error while reading text element \"{0}\"", elementName);
-				Tracer.WriteException(ex);
+				Devart.Shell.Utils.Tracer.WriteErrorLine("Error while reading text element \"{0}\"", elementName);
+				Devart.Shell.Utils.Tracer.WriteException(ex);
 				return this.defaultTextElements[elementName];
 			}
 		}

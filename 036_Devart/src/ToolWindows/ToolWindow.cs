@@ -9,7 +9,7 @@ using Devart.Shell;
 using System.Runtime.InteropServices;
 using Devart.SytaTor.SqlServer.Addin.Shell;
 
-namespace ToolWindows
+namespace AddInToolWindows
 {
     /// <summary>
     /// Wraps a registered tool window whose control is created from the registration on first
@@ -38,7 +38,7 @@ namespace ToolWindows
                     GetDte(),
                     registration.Assembly,
                     registration.ClassName,
-                    Imaging.ImageHelper.GetImage(registration.IconId),
+                    Addin.Placeholders.ImageHelper.GetImage(registration.IconId),
                     registration.Caption,
                     Id, 
                     out cNode,
@@ -81,6 +81,12 @@ namespace ToolWindows
         {
             get { return id; }
             private set { id = value; }
+        }
+
+        public string FullCaption
+        {
+            get { return Caption; }
+            set { Caption = value; }
         }
 
         public bool IsControlCreated

@@ -232,6 +232,17 @@ namespace ToolWindows2
         {
         }
 
+        public void Show()
+        {
+            this.Visible = true;
+            this.Activate();
+        }
+
+        Guid IWindowEx.Id
+        {
+            get { return new Guid(this.GetWindow().ObjectKind); }
+        }
+
         public bool Visible
         {
             get

@@ -72,6 +72,6 @@ namespace Devart.Shell
     [StringResource(typeof(ShellSR), "VisualStyle_WhiteSmoke")]
     WhiteSmoke,
     WindowsXP,
-    _2012
+    _2012, ColorfulSchema, Office2010
   }
 }

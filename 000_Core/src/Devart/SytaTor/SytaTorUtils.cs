@@ -12,7 +12,7 @@ namespace Devart.SytaTor
   /// <summary>
   /// Helpers of the studio's database features: the current connection, names of object types, script headers.
   /// </summary>
-  public static class SytaTorUtils
+  public static partial class SytaTorUtils
   {
     /// <summary>Writes the object and the SQL run for it to the SQL log pane.</summary>
     public static void AddSqlToOutput(IDataConnectionSupport connectionSupport, IDbObject dbObject, string sql, bool activatePane)

@@ -5,11 +5,11 @@ using Devart.Shell.ErrorReport;
 
 namespace Addin.ErrorReporting {
 	class ErrorReportService : UnhandledExceptionBaseHelper {
-		protected override void ShowErrorReport(object sender, Exception exception, bool isTerminating, bool showMessage, bool sendReport, int exitCode) {
+		protected override void ShowErrorReport(object sender, Exception exception, bool isTerminating, bool showMessage, bool sendReport, int exitCode, string additionalStack) {
 			// A report goes ahead when sending is requested or the exception belongs to this
 			// add-in. Other exceptions raised in the host are passed over.
 			if (sendReport || IsThisAddinException(exception))
-				base.ShowErrorReport(sender, exception, isTerminating, showMessage, sendReport, exitCode);
+				base.ShowErrorReport(sender, exception, isTerminating, showMessage, sendReport, exitCode, additionalStack);
 		}
 
 		private bool IsThisAddinException(Exception exception) {

@@ -5,5 +5,6 @@ namespace Devart.SytaTor.DbObjectModels.Controllers.Crud
     /// </summary>
     public interface IObjectExplorerMenuHandler
     {
+        IDbExplorerMenuItem AddSubMenuItem(IDbExplorerMenuItem parentMenuItem, Devart.Shell.ICommand command); void AddSeparator(IDbExplorerMenuItem parentMenuItem);
     }
 }

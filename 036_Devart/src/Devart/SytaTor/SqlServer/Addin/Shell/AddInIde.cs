@@ -1,7 +1,10 @@
 namespace Devart.SytaTor.SqlServer.Addin.Shell {
 	public enum AddInIde {
 		ManagementStudio = 0,
-		VisualStudio = 1
+		VisualStudio = 1,
+		SqlServerManagementStudio = ManagementStudio,
+		SqlStudio = ManagementStudio,
+		Unknown = ManagementStudio
 	}
 
 	/// <summary>

@@ -10,8 +10,8 @@ namespace Devart.SytaTor.SqlServer.Addin.Shell
 		public AddInShellOptionGroup()
 			: base()
 		{
-			this.ChangeDefaultValue("VisualStyle", VisualStyle.ColorfulSchema);
-			this.ChangeDefaultValue("CheckUpdatesOnStartup", true);
+			this.AddOption("VisualStyle", VisualStyle.ColorfulSchema);
+			this.AddOption("CheckUpdatesOnStartup", true);
 		}
 	}
 }

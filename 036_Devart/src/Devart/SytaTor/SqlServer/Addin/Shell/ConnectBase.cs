@@ -6,6 +6,7 @@ using EnvDTE80;
 using Devart.Shell;
 using Devart.Shell.Utils;
 using Devart.Shell.Resources;
+using Devart.SytaTor.Vs;
 using AddInWindowing;
 
 namespace Devart.SytaTor.SqlServer.Addin.Shell {

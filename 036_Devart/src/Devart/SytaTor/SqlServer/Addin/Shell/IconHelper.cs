@@ -48,7 +48,7 @@ namespace Devart.SytaTor.SqlServer.Addin.Shell {
 
 		private static void SetAxHostProperty(string name, object obj, object value)
 		{
-			typeof(CommandBarButton).GetInterface("_CommandBarButton").GetProperty(name)
+			typeof(Microsoft.VisualStudio.CommandBars.CommandBarButton).GetInterface("_CommandBarButton").GetProperty(name)
 				.SetValue(obj, value, null);
 		}
 		#endregion
