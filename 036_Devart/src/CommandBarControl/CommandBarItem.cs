@@ -1,12 +1,11 @@
 using Devart.Shell.Utils;
 using System.IO;
-using Devart.Shell.Command;
 using Devart.Shell;
 
 using global::System.Runtime.CompilerServices;
-using l5mB08rfFA5Yf4MvKbA;
+using Addin.Menus;
 
-namespace CommandBarControl
+namespace AddInCommandBarControl
 {
 	/// <summary>
 	/// A command bar control description that can be written to and restored from a cache stream.

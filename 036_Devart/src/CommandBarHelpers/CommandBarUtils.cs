@@ -136,7 +136,7 @@ namespace CommandBarHelpers
 		}
 
 		/// <summary>Finds command bar by name. If the bar is not found, and ArgumentException was thrown, null is returned.</summary>
-		public static CommandBar FindCommandBarByName(CommandBars commandBars, string name)
+		public static CommandBar FindCommandBarByName(Microsoft.VisualStudio.CommandBars.CommandBars commandBars, string name)
 		{
 			CommandBar foundBar = null;
 			if (!string.IsNullOrEmpty(name))
@@ -216,7 +216,7 @@ namespace CommandBarHelpers
 				else
 				{
 					// find by name
-					CommandBars bars = (CommandBars)initInfo.DTE.CommandBars;
+					Microsoft.VisualStudio.CommandBars.CommandBars bars = (Microsoft.VisualStudio.CommandBars.CommandBars)initInfo.DTE.CommandBars;
 					string barName = ide == AddInIde.SqlServerManagementStudio ? "SQL Files Editor Context" : "Sql Editor Context Menu";
 					CommandBar foundBar = FindCommandBarByName(bars, barName);
 					if (foundBar != null)
@@ -228,7 +228,7 @@ namespace CommandBarHelpers
 		}
 
 		/// <summary>Deletes the controls of the popups with the specified name; on the menu bar the popups and their bars are deleted too.</summary>
-		public static void DeleteNamedPopups(CommandBar parentCommandBar, string popupName, CommandBars allBars)
+		public static void DeleteNamedPopups(CommandBar parentCommandBar, string popupName, Microsoft.VisualStudio.CommandBars.CommandBars allBars)
 		{
 			var popupsToRemove = new List<CommandBarPopup>();
 			foreach (CommandBarControl popup in parentCommandBar.Controls)
@@ -342,7 +342,7 @@ namespace CommandBarHelpers
 
 			// count the binding scopes used by the listed commands
 			var bindingsCount = new Dictionary<string, int>();
-			foreach (Command command in commands)
+			foreach (EnvDTE.Command command in commands)
 			{
 				if (string.IsNullOrEmpty(command.Name))
 					continue;

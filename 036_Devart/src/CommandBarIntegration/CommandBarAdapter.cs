@@ -9,13 +9,13 @@ using CommandBarCache;
 using System.Drawing;
 using System.IO;
 using Microsoft.VisualStudio.Shell.Interop;
-using CommandBarControl;
+using AddInCommandBarControl;
 using System.Reflection;
 using CommandBarHelpers;
 using PopupMenus;
 using ShortcutRegistration;
 
-namespace CommandBarIntegration {   
+namespace CommandBarIntegration {   using Command = EnvDTE.Command;
     /// <summary>
     /// Wraps one cached command bar definition as host command bars and controls. It tracks what it
     /// creates so that Dispose can remove it, and implements only Name, Type, Visible, Visibility
@@ -125,9 +125,9 @@ namespace CommandBarIntegration {
             string commandName = cardData.Name;
             string commandGroup = cardData.GetCaption();
             ICommand command = FindShellCommand(commandName, commandGroup);
-            List<string> initialShortcuts = m_contextDescriptionUtility.GetInitialShortcuts(commandName, commandGroup);
+            List<string> initialShortcuts = m_contextDescriptionUtility.GetShortcuts(commandName, commandGroup);
            
-            vsCommandControlType type = (cardData.GetControlType() == CommandBarControlType.Menu) ? vsCommandControlType.vsCommandControlTypeMenu : vsCommandControlType.vsCommandControlTypeButton;
+            vsCommandControlType type = (cardData.GetControlType() == CommandBarControlType.Menu) ? vsCommandControlType.vsCommandControlTypeButton : vsCommandControlType.vsCommandControlTypeButton;
 
             // Exclude CommandUIGUID parameter here to prevent specifing non-default command bar for this command.
             Command devenvCommand = CreateDevenvCommand(type, command, initialShortcuts);
@@ -403,7 +403,7 @@ namespace CommandBarIntegration {
             } catch {
             }
             if (cardData.GetControlType() == CommandBarControlType.Button) {
-                CommandBarButton vsButton = (CommandBarButton)vsControl;                
+                Microsoft.VisualStudio.CommandBars.CommandBarButton vsButton = (Microsoft.VisualStudio.CommandBars.CommandBarButton)vsControl;                
                 // Hidden items in context menus are shown icon-only.
                 if (Type == CommandBarType.ContextMenu && !cardData.GetIsVisible()) {
                     vsButton.Style = MsoButtonStyle.msoButtonIcon;
@@ -558,8 +558,8 @@ namespace CommandBarIntegration {
         private bool UpdateCommandStatus(ICommand command, ICommandTarget target) {
             // Resets state from the behaviour flags before the handlers run, so an earlier popup's
             // state does not carry over.
-            command.Enabled = (command.Behaviour & CommandBehaviours.Disable) == 0;
-            command.Visible = (command.Behaviour & CommandBehaviours.Hide) == 0;
+            command.Enabled = (command.Behaviour & CommandBehaviour.Disable) == 0;
+            command.Visible = (command.Behaviour & CommandBehaviour.Hide) == 0;
 
             CommandStatus status = CommandStatus.NotSupported;
             if (target != null) {

@@ -11,9 +11,6 @@ using Microsoft.VisualStudio.CommandBars;
 
 using Devart.Shell;
 using Devart.Shell.Controls;
-using Devart.Shell.Data;
-using Devart.Shell.Tools;
-using Devart.Shell.ToolWindows;
 namespace ErrorListToolWindows
 {
     /// <summary>
@@ -89,6 +86,12 @@ namespace ErrorListToolWindows
         public void ShowNoActivate()
         {
             this.errorList.Parent.Visible = true;
+        }
+
+        public void Show()
+        {
+            this.errorList.Parent.Visible = true;
+            this.errorList.Parent.Activate();
         }
 
         public bool Visible

@@ -12,10 +12,7 @@ using Microsoft.VisualStudio.CommandBars;
 
 using Devart.Shell;
 using Devart.Shell.Controls;
-using Devart.Shell.Data;
-using Devart.Shell.Tools;
-using Devart.Shell.ToolWindows;
-using CommandBars;
+using AddInCommandBars;
 namespace PopupMenus
 {
 	/// <summary>
