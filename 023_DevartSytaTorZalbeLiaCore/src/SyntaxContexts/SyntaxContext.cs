@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace Devart.SytaTor.ZalbeLia.Core.SyntaxContexts
 {
-    public class SyntaxContext : ISyntaxContext
+    public class SyntaxContext : ISyntaxContext, System.ICloneable
     {
         #region Private Fields
 
@@ -104,6 +104,23 @@ namespace Devart.SytaTor.ZalbeLia.Core.SyntaxContexts
             {
                 SearchCriteria.Add(info);
             }
+        }
+
+        protected virtual void CopyTo(SyntaxContext syntaxContext)
+        {
+            // The clone gets its own list, so criteria added to it leave this context as it is.
+            syntaxContext.searchCriteria = new List<CriteriaInfo>(SearchCriteria);
+            syntaxContext.displayStart = displayStart;
+            syntaxContext.start = start;
+            syntaxContext.end = end;
+            syntaxContext.position = position;
+        }
+
+        public virtual object Clone()
+        {
+            SyntaxContext result = new SyntaxContext(searchCriteria, position);
+            CopyTo(result);
+            return result;
         }
 
         #endregion

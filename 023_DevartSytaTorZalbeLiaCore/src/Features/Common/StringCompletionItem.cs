@@ -10,7 +10,7 @@ public class StringCompletionItem : KeywordItem
     }
 
     /// <summary>
-    /// -1 shows no image for plain string items.
+    /// Plain string items show no image.
     /// </summary>
-    public override int ImageIndex => -1;
+    public override Devart.Windows.Forms.Drawing.ImageResource Image => Devart.Windows.Forms.Drawing.ImageResource.Empty;
 }

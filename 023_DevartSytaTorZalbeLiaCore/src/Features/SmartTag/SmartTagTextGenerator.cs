@@ -13,6 +13,7 @@ using Devart.Shell;
 using Devart.Shell.Common.OptionGroup;
 using Devart.Shell.Common.Utils;
 using Devart.SytaTor.CodeDom;
+using NameGenerator = Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators.NameGenerator;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.SmartTag
 {

@@ -5,5 +5,6 @@ namespace Devart.Shell.LanguageService
     /// </summary>
     public interface ICodeToken
     {
+        bool IsEof { get; }
     }
 }

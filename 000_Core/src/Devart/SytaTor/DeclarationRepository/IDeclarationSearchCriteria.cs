@@ -5,5 +5,6 @@ namespace Devart.SytaTor.DeclarationRepository
     /// </summary>
     public interface IDeclarationSearchCriteria
     {
+        Devart.Shell.Common.BitSet TypeFilter { get; set; }
     }
 }

@@ -241,6 +241,17 @@ namespace Devart.SytaTor.ZalbeLia {
       return true;
     }
 
+    public virtual bool DeclarationFilterPredicate(IDeclaration declaration, ISearchStrategyParameters parameters) {
+      return true;
+    }
+
+    public virtual bool MembersFilterPredicate(IDeclaration declaration, ISearchStrategyParameters parameters) {
+      return true;
+    }
+
+    public virtual void Process(IEnumerable<IMemberListItem> items) {
+    }
+
     public virtual T GetProperty<T>(string propertyName) {
       object value = null;
       // A missing name gives default(T); a stored value of another type throws on the cast.

@@ -30,7 +30,7 @@ namespace Devart.SytaTor.ZalbeLia
 		/// <summary>
 		/// Used as a shared filter by derived contexts.
 		/// </summary>
-		public static bool FilterColumns(IDeclaration declaration, ISyntaxContext syntaxContext, Point position)
+		public static bool FilterColumns(IDeclaration declaration, ISyntaxContext syntaxContext, Point position = default(Point))
 		{
 			// When any search criteria are present, every declaration passes.
 			bool flag = syntaxContext.SearchCriteria == null || syntaxContext.SearchCriteria.Count == 0;
