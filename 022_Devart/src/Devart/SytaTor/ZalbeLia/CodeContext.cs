@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using KeywordList = Devart.SytaTor.ZalbeLia.Core.KeywordList;
 
 namespace Devart.SytaTor.ZalbeLia {
 
