@@ -261,6 +261,10 @@ namespace Devart.SytaTor.ZalbeLia {
       return (T)value;
     }
 
+    public ContextProperties Properties {
+      get { return new ContextProperties(fProperties); }
+    }
+
     public ICodeContext SetProperty(string propertyName, object value) {
       fProperties[propertyName] = value;
       return this;

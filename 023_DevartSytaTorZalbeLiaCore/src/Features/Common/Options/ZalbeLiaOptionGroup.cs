@@ -15,7 +15,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Options
         /// <summary>
         /// Gets the <see cref="System.Drawing.Font"/> value of the <see cref="ZalbeLiaOptionGroup"/> class.
         /// </summary>
-        [TypeConverter(typeof(OptionFontConverter))]
+        [TypeConverter(typeof(Devart.SytaTor.ZalbeLia.Core.Internal.DefaultFontConverter))]
         [Persistent]
         public static readonly Font Font = new Font("Tahoma", 8);
 
