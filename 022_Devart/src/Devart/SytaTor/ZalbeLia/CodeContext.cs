@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using KeywordList = Devart.SytaTor.ZalbeLia.Core.KeywordList;
 
 namespace Devart.SytaTor.ZalbeLia {
 
@@ -241,12 +242,27 @@ namespace Devart.SytaTor.ZalbeLia {
       return true;
     }
 
+    public virtual bool DeclarationFilterPredicate(IDeclaration declaration, ISearchStrategyParameters parameters) {
+      return true;
+    }
+
+    public virtual bool MembersFilterPredicate(IDeclaration declaration, ISearchStrategyParameters parameters) {
+      return true;
+    }
+
+    public virtual void Process(IEnumerable<IMemberListItem> items) {
+    }
+
     public virtual T GetProperty<T>(string propertyName) {
       object value = null;
       // A missing name gives default(T); a stored value of another type throws on the cast.
       if (!fProperties.TryGetValue(propertyName, out value))
         return default(T);
       return (T)value;
+    }
+
+    public ContextProperties Properties {
+      get { return new ContextProperties(fProperties); }
     }
 
     public ICodeContext SetProperty(string propertyName, object value) {
