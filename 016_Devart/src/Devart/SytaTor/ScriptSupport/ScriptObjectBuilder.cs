@@ -10,6 +10,7 @@ using Devart.SytaTor.Utils;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.LanguageService;
+using Devart.SytaTor.LanguageService;
 
 namespace Devart.SytaTor.ScriptSupport
 {
@@ -48,7 +49,7 @@ namespace Devart.SytaTor.ScriptSupport
 		private IDbObjectReference currentDatabase;
 		private ScriptSourceConnection connection;
 		private IPropertiesCache propertiesCache;
-		private IErrorHandler errorTarget;
+		private Devart.SytaTor.Repository.IErrorHandler errorTarget;
 		protected bool isLocationDefined;
 		protected ISourceObject waitUpdateLocation;
 		private ScriptObject previousObject;
