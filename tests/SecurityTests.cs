@@ -13,6 +13,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.Security;
+using Devart.SytaTor.Security.MySql;
 using DevExpress.XtraTab;
 using Xunit;
 using SchemaType = Devart.SytaTor.SchemaType;
@@ -225,6 +226,78 @@ namespace Tests
         Assert.Equal("General", (string)control.Tabs.SelectedTabPage.Tag);
         Assert.Null(control.DbObjectEditor.EditorPages["Privileges"].EditorPage);
         Assert.Same(GeneralPage(control), control.DbObjectEditor.ActiveEditorPage);
+      }
+    }
+
+    // A MySQL user's General page: its password, its global SELECT privilege and the grant option.
+    public class MySqlUserPage : SecurityEditorPage
+    {
+      public readonly TextBox Password = new TextBox();
+      public readonly CheckBox Select = new CheckBox();
+      public readonly CheckBox GrantOption = new CheckBox();
+      public MySqlUserPage()
+      {
+        Controls.Add(Password);
+        Controls.Add(Select);
+        Controls.Add(GrantOption);
+        GrantOption.CheckedChanged += (s, e) =>
+        {
+          if (Loading) return;
+          ((MySqlUser)LocalObject).SystemPrivileges.Add(new PrivilegeBase("Grant Option"));
+          WasChanged = true;
+        };
+        Password.TextChanged += (s, e) => { if (!Loading) { ((MySqlUser)LocalObject).Password = Password.Text; WasChanged = true; } };
+        Select.CheckedChanged += (s, e) =>
+        {
+          if (Loading) return;
+          var privileges = ((MySqlUser)LocalObject).SystemPrivileges;
+          if (Select.Checked) privileges.Add(new PrivilegeBase("Select")); else privileges.RemoveAt(privileges.IndexOf("Select"));
+          WasChanged = true;
+        };
+      }
+      protected override void LoadToControlsInternal(DbObject dbObject) =>
+        Select.Checked = ((MySqlUser)dbObject).SystemPrivileges.IndexOf("Select") >= 0;
+    }
+
+    public class MySqlUserEditorControl : DbObjectEditorControl
+    {
+      protected override DbSecurityEditor CreateObjectEditor()
+      {
+        var editor = new DbSecurityEditor(null);
+        editor.EditorPages["General"].EditorPageType = typeof(MySqlUserPage);
+        return editor;
+      }
+    }
+
+    [Fact]
+    public void AMySqlUsersPasswordAndPrivilegesAreScriptedAsCreateUserAndGrant()
+    {
+      if (ServiceManager.Images == null)
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new ImageRepository());
+      using (var control = new MySqlUserEditorControl())
+      {
+        var connection = new Connection();
+        var user = new MySqlUser("o'brien", "localhost", connection.Support);
+        control.Initialize(user, null);
+        var page = (MySqlUserPage)control.DbObjectEditor.EditorPages["General"].EditorPage;
+        page.Password.Text = "p\\w'd";
+        page.Select.Checked = true;
+
+        Assert.Equal("CREATE USER 'o''brien'@'localhost' IDENTIFIED BY 'p\\\\w''d' REQUIRE NONE WITH MAX_QUERIES_PER_HOUR 0 MAX_UPDATES_PER_HOUR 0 MAX_CONNECTIONS_PER_HOUR 0 MAX_USER_CONNECTIONS 0;\n"
+          + "GRANT SELECT ON *.* TO 'o''brien'@'localhost';", control.GetCurrentAlterText(true));
+
+        // Once created, only what changed is scripted: the privilege taken away and the grant option given.
+        user.IsNotCreated = false;
+        user.SystemPrivileges.Add(new PrivilegeBase("Select"));
+        control.Initialize(user, null);
+        page = (MySqlUserPage)control.DbObjectEditor.EditorPages["General"].EditorPage;
+        page.Select.Checked = false;
+        page.GrantOption.Checked = true;
+        Assert.Equal("REVOKE SELECT ON *.* FROM 'o''brien'@'localhost';\nGRANT USAGE ON *.* TO 'o''brien'@'localhost' WITH GRANT OPTION;",
+          control.GetCurrentAlterText(true));
+        Assert.Equal(ApplyChangesResult.Success, control.ApplyChanges());
+        Assert.Single(connection.Executed);
+        Assert.Equal(new[] { "Grant Option" }, user.SystemPrivileges.Select(p => p.Name));
       }
     }
   }
