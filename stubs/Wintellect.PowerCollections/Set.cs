@@ -58,6 +58,21 @@ namespace Wintellect.PowerCollections
       return items.GetEnumerator();
     }
 
+    public Set<T> Clone()
+    {
+      return new Set<T>(items);
+    }
+
+    public void DifferenceWith(IEnumerable<T> other)
+    {
+      items.ExceptWith(other);
+    }
+
+    public void IntersectionWith(IEnumerable<T> other)
+    {
+      items.IntersectWith(other);
+    }
+
     IEnumerator IEnumerable.GetEnumerator()
     {
       return GetEnumerator();

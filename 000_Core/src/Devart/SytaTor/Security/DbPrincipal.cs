@@ -5,5 +5,6 @@ namespace Devart.SytaTor.Security
   /// <summary>The base of a provider's users and roles in the object model.</summary>
   public abstract class DbPrincipal : DbObject, IDbPrincipal
   {
+    public PrivilegeCollection SystemPrivileges { get; protected set; } = new PrivilegeCollection();
   }
 }

@@ -38,7 +38,6 @@ namespace Devart.SytaTor.Security.MySql
     public int MaxUpdates { get; set; }
     public int MaxConnections { get; set; }
     public int MaxUserConnections { get; set; }
-    public PrivilegeCollection SystemPrivileges { get; private set; } = new PrivilegeCollection();
 
     /// <summary>The account as MySQL names it: 'name'@'host'.</summary>
     public string Account
