@@ -9,7 +9,7 @@ namespace DatabaseModels
     internal class TestDatabaseModel : SqlDatabaseModel
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public TestDatabaseModel(ObjectModelName name, ILocation location) : base(name, location)
+        public TestDatabaseModel(ObjectModelName name, ILocation location) : base(name, location: location)
         {
         }
 

@@ -4,6 +4,7 @@ namespace ReaderProviders
     using System;
     using System.Runtime.CompilerServices;
     using Devart.SytaTor.DbObjectModels.SqlServer;
+    using Devart.SytaTor.DbObjectModels.Describe;
     using Devart.SytaTor.Repository;
     using System.Data.Common;
     using Devart.Shell;

@@ -61,7 +61,7 @@ namespace ServerReaders
             }
         }
 
-        public IList<string> DependsOn {
+        public ICollection<string> DependsOn {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get {
                 // A new empty list each time, so adding to it has no effect.

@@ -311,7 +311,7 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI
 			}
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void OnDestinationPropertyChanged(System.Object sender, Devart.Shell.PropertyChangedEventArgs<Devart.SytaTor.Controls.DestinationProperty> e)
+		private void OnDestinationPropertyChanged(System.Object sender, Devart.Shell.PropertyChangedEventArgs<Devart.SytaTor.DestinationProperty> e)
 		{
 			// Only a change of the data connection triggers a check; all other destination
 			// properties are ignored.

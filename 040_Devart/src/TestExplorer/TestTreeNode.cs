@@ -67,6 +67,10 @@ namespace TestExplorer
 
 		public bool IsDatabaseRootNode => Model.IsDatabase;
 
+		public bool IsDatabaseNode => IsDatabaseRootNode;
+
+		public TreeNodeModel GetNodeModel() => Model;
+
 		public int TestsCount => Model.TestsCount;
 
 		public int CheckedCount => Model.CheckedCount;

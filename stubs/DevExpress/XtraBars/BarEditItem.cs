@@ -16,6 +16,8 @@ namespace DevExpress.XtraBars
 
     public event EventHandler ShownEditor;
 
+    public event ItemCancelEventHandler ShowingEditor;
+
     public BarEditItem()
     {
     }
@@ -88,6 +90,7 @@ namespace DevExpress.XtraBars
       {
         if (Manager != null)
           Manager.ActiveEditItemLink = link as BarEditItemLink;
+        ShowingEditor?.Invoke(this, new ItemCancelEventArgs(this));
         if (ShownEditor != null)
           ShownEditor(this, EventArgs.Empty);
       };

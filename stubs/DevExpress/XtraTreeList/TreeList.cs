@@ -320,6 +320,8 @@ namespace DevExpress.XtraTreeList
 
     public event NodeEventHandler AfterFocusNode;
 
+    public event GetNodeDisplayValueEventHandler GetNodeDisplayValue;
+
     public event FocusedNodeChangedEventHandler FocusedNodeChanged;
 
     /// <summary>Raised before a cell's text is drawn: a handler may change the text or draw the cell itself.</summary>

@@ -11,9 +11,9 @@ namespace TestResults.Presentation
 	{
 		public TestResultsPresenter()
 		{
-			TestRunService.TestStarted += OnTestStarted;
-			TestRunService.TestFinished += OnTestFinished;
-			TestRunService.Prepare += OnPrepare;
+			TestRunService.TestExecuting += OnTestStarted;
+			TestRunService.TestExecuted += OnTestFinished;
+			TestRunService.Starting += OnPrepare;
 			TestRunService.Finished += OnFinished;
 		}
 
@@ -25,11 +25,11 @@ namespace TestResults.Presentation
 		protected override void BindRunEvents()
 		{
 			GetView().RunAll += (s, ev) => ResetModel(GetModel());
-			GetView().Stop += (s, ev) => TestRunService.StopAll();
+			GetView().Stop += (s, ev) => TestRunService.Stop();
 			base.BindRunEvents();
 		}
 
-		private void OnTestStarted(object c, DbObjectEvents.DbObjectModelEventArgs e)
+		private void OnTestStarted(object c, TestExecutingEvents.TestExecutingEventArgs e)
 		{
 			var model = GetModel();
 			var test = model.FirstOrDefault(item => item.Model == e.Test);
@@ -44,7 +44,7 @@ namespace TestResults.Presentation
 				updateView();			
 		}
 
-		private void OnTestFinished(object c, TestResultEventArgs e)
+		private void OnTestFinished(object c, TestExecutedEvents.TestExecutedEventArgs e)
 		{
 			var model = GetModel();
 			// Progress is raised before the lookup and outside the UI call, so it counts every
@@ -77,7 +77,7 @@ namespace TestResults.Presentation
 				updateView();
 		}
 
-		private void OnPrepare(object c, RunEventArgs e)
+		private void OnPrepare(object c, TestEvents.TestBatchEventArgs e)
 		{
 			GetModel().Clear();
 			var results = GetModel();
@@ -88,7 +88,7 @@ namespace TestResults.Presentation
 			GetModel().IsRunning = true;
 		}
 
-		private void OnFinished (object o, RunEventArgs e)
+		private void OnFinished (object o, TestEvents.TestBatchEventArgs e)
 		{
 			GetModel().IsRunning = false;
 		}

@@ -30,5 +30,7 @@ namespace Devart.Shell.Common.Utils
           return assembly.GetManifestResourceStream(name);
       return null;
     }
+
+    public static ExtendedAssemblyInfo GetInfo(Assembly assembly) => new ExtendedAssemblyInfo(assembly);
   }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Devart.SytaTor.TestSupport.SqlServer.UI.Models;
 using Devart.Shell;
-using EventArgs = Devart.Shell.EventArgs;
+using EventArgs = System.EventArgs;
 
 namespace Devart.SytaTor.TestSupport.SqlServer.UI.Views
 {

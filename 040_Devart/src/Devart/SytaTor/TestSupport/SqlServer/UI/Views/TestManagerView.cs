@@ -21,6 +21,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using System.Collections.Specialized;
+using NodeEventArgs = DevExpress.XtraTreeList.NodeEventArgs;
 
 namespace Devart.SytaTor.TestSupport.SqlServer.UI.Views
 {

@@ -23,7 +23,7 @@ using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using Devart.Shell.Controls;
 using Devart.Shell;
 using Devart.SytaTor.TestSupport.SqlServer.UI.Models;
-using Devart.SytaTor.TestSupport.SqlServer.UI.Presenters;
+using TestResults.Presentation;
 using Devart.SytaTor.Utils;
 using Devart.SytaTor.SqlServer;
 using TestStatusMapping;
