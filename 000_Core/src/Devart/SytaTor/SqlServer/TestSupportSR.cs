@@ -1,4 +1,4 @@
-namespace Devart.SytaTor.TestSupport.SqlServer
+namespace Devart.SytaTor.SqlServer
 {
   /// <summary>
   /// Strings of the test support that no resource file holds: each property answers its own key, the same each time.
@@ -338,6 +338,16 @@ namespace Devart.SytaTor.TestSupport.SqlServer
     public static string VersionConflict
     {
       get { return "VersionConflict"; }
+    }
+
+    public static string AddTestPage_ClassName
+    {
+      get { return "AddTestPage_ClassName"; }
+    }
+
+    public static string AddTestPage_TestName
+    {
+      get { return "AddTestPage_TestName"; }
     }
   }
 }
