@@ -38,6 +38,7 @@ namespace Devart.SytaTor
     public static readonly DbObjectType ExtendedProperty = Define("ExtendedProperty");
     public static readonly DbObjectType EventNotification = Define("EventNotification");
     public static readonly DbObjectType SecurityPolicy = Define("SecurityPolicy");
+    public static readonly DbObjectType Procedure = Define("Procedure");
 
     /// <summary>The kinds of members a table source holds (a table type under a table-valued parameter).</summary>
     public static readonly DbObjectType TableSourceMembers = Column | Index | UniqueKey | DefaultConstraint;
