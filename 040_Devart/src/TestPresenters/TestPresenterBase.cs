@@ -126,7 +126,7 @@ namespace TestPresenters
 			ILaysenseInfo service = ServiceManager.GetContainer(Constants.SqlProviderId).Resolve<IProductInfo>() as ILaysenseInfo;
 			if (service != null)
 			{
-				service.ValidateLaysense();
+				service.ValidateLaysense(10);
 			}
 
 			TestSupportHelpers.OpenTestProcedureAsync(e.Value.Model);

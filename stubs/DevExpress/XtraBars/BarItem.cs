@@ -11,6 +11,8 @@ namespace DevExpress.XtraBars
   [ToolboxItem(false)]
   public class BarItem : Component
   {
+    public string ShortcutKeyDisplayString { get; set; }
+
     private string caption = string.Empty;
     private bool enabled = true;
     private BarItemVisibility visibility = BarItemVisibility.Always;

@@ -70,6 +70,8 @@ namespace DevExpress.XtraGrid.Columns
 
   public class GridColumn
   {
+    public int MaxWidth { get; set; }
+
     private readonly OptionsColumnFilter optionsFilter = new OptionsColumnFilter();
 
     public OptionsColumnFilter OptionsFilter
@@ -331,6 +333,12 @@ namespace DevExpress.XtraGrid.Columns
   /// <summary>The sorting of a view: adding a column's sort info sorts the view by it.</summary>
   public class GridColumnSortInfoCollection : System.Collections.ObjectModel.Collection<GridColumnSortInfo>
   {
+    public void AddRange(GridColumnSortInfo[] sortInfos)
+    {
+      foreach (GridColumnSortInfo info in sortInfos)
+        Add(info);
+    }
+
     protected override void InsertItem(int index, GridColumnSortInfo item)
     {
       base.InsertItem(index, item);

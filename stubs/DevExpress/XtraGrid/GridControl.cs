@@ -58,6 +58,8 @@ namespace DevExpress.XtraGrid
 
   public class GridControl : Control, ISupportInitialize, DevExpress.XtraPrinting.IPrintable
   {
+    public event EventHandler DataSourceChanged;
+
     public const int InvalidRowHandle = int.MinValue;
     public const int NewItemRowHandle = int.MinValue + 1;
 
@@ -201,6 +203,7 @@ namespace DevExpress.XtraGrid
 
     private void OnDataSourceChanged()
     {
+      DataSourceChanged?.Invoke(this, EventArgs.Empty);
       foreach (BaseView view in viewCollection)
         view.OnDataSourceChanged();
     }

@@ -11,6 +11,8 @@ namespace DevExpress.XtraTreeList.Columns
 {
   public class TreeListColumn
   {
+    public TreeListOptionsColumnFilter OptionsFilter { get; } = new TreeListOptionsColumnFilter();
+
     public TreeListColumn()
     {
       Width = 75;
@@ -65,6 +67,8 @@ namespace DevExpress.XtraTreeList.Columns
 
   public class TreeListColumnOptions
   {
+    public bool AllowMoveToCustomizationForm { get; set; }
+
     public bool AllowEdit { get; set; } = true;
 
     public bool AllowSort { get; set; } = true;
@@ -367,6 +371,15 @@ namespace DevExpress.XtraTreeList.Nodes
     public bool Selected
     {
       get { return TreeList != null && TreeList.Selection.Contains(this); }
+      set
+      {
+        if (TreeList == null || value == Selected)
+          return;
+        if (value)
+          TreeList.Selection.Add(this);
+        else
+          TreeList.Selection.Remove(this);
+      }
     }
 
     public bool Focused

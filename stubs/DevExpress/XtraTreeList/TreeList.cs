@@ -147,6 +147,8 @@ namespace DevExpress.XtraTreeList
   /// <summary>The tree list's menu options: whether the column header menu may be shown.</summary>
   public class TreeListOptionsMenu
   {
+    public bool EnableFooterMenu { get; set; }
+
     public bool EnableColumnMenu { get; set; } = true;
   }
 
@@ -181,6 +183,10 @@ namespace DevExpress.XtraTreeList
 
   public class TreeListOptionsBehavior
   {
+    public bool ImmediateEditor { get; set; }
+
+    public bool MoveOnEdit { get; set; }
+
     public bool Editable { get; set; } = true;
 
     public bool AllowExpandOnDblClick { get; set; } = true;
@@ -213,6 +219,8 @@ namespace DevExpress.XtraTreeList
 
   public class TreeListOptionsFind
   {
+    public FindMode FindMode { get; set; }
+
     public bool AlwaysVisible { get; set; }
 
     public bool AllowFindPanel { get; set; }
@@ -299,6 +307,58 @@ namespace DevExpress.XtraTreeList
   [ToolboxItem(true)]
   public class TreeList : Control, ISupportInitialize, DevExpress.XtraPrinting.IPrintable
   {
+    public TreeListOptionsLayout OptionsLayout { get; } = new TreeListOptionsLayout();
+
+    public DevExpress.Utils.ToolTipController ToolTipController { get; set; }
+
+    public object ColumnsImageList { get; set; }
+
+    public event DevExpress.XtraEditors.Controls.BaseContainerValidateEditorEventHandler ValidatingEditor;
+
+    public event CancelEventHandler ShowingEditor;
+
+    /// <summary>Starts editing the focused node's name unless a ShowingEditor handler cancels it; the edited
+    /// value goes to the ValidatingEditor handlers, which may change it, and then into the node's first cell.</summary>
+    public void ShowEditor()
+    {
+      TreeListNode node = FocusedNode;
+      if (node == null || Columns.Count == 0)
+        return;
+      var cancel = new CancelEventArgs();
+      ShowingEditor?.Invoke(this, cancel);
+      if (cancel.Cancel)
+        return;
+      var box = new System.Windows.Forms.TextBox { Text = Convert.ToString(node.GetValue(Columns[0])), Parent = this };
+      box.Focus();
+      box.Leave += delegate
+      {
+        var e = new DevExpress.XtraEditors.Controls.BaseContainerValidateEditorEventArgs(box.Text);
+        ValidatingEditor?.Invoke(this, e);
+        if (e.Valid)
+          node.SetValue(Columns[0], e.Value);
+        box.Dispose();
+      };
+    }
+
+    public void RefreshNode(TreeListNode node) => Invalidate();
+
+    /// <summary>What lies at a point: the node there (none off the nodes) and whether the point is on its expand button.</summary>
+    public TreeListHitInfo CalcHitInfo(Point point)
+    {
+      TreeListNode node = GetNodeAt(point);
+      return new TreeListHitInfo(node, node == null ? HitInfoType.None : node.HasChildren && point.X < GetImageLeft(node) ? HitInfoType.Button : HitInfoType.Cell);
+    }
+
+    /// <summary>The text a node's cell shows: its value, as the GetNodeDisplayValue handlers change it.</summary>
+    internal string GetNodeDisplayText(TreeListColumn column, TreeListNode node)
+    {
+      if (GetNodeDisplayValue == null)
+        return node.GetDisplayText(column);
+      var e = new GetNodeDisplayValueEventArgs(column, node, node.GetDisplayText(column));
+      GetNodeDisplayValue(this, e);
+      return Convert.ToString(e.Value);
+    }
+
     private const int Indent = 18;
     private const int CheckSize = 13;
     private readonly TreeListColumnCollection columns;
@@ -1381,7 +1441,7 @@ namespace DevExpress.XtraTreeList.Painter
           Rectangle textBounds = new Rectangle(textLeft, row.Top, Math.Max(0, cellX + width - textLeft), row.Height);
           AppearanceObject cellAppearance = treeList.GetCellAppearance(node, columns[c]);
           Color color = focused && treeList.Focused ? SystemColors.HighlightText : (cellAppearance.ForeColor.IsEmpty ? treeList.ForeColor : cellAppearance.ForeColor);
-          CustomDrawNodeCellEventArgs cell = treeList.RaiseCustomDrawNodeCell(node, columns[c], node.GetDisplayText(columns[c]), textBounds, g, cellAppearance);
+          CustomDrawNodeCellEventArgs cell = treeList.RaiseCustomDrawNodeCell(node, columns[c], treeList.GetNodeDisplayText(columns[c], node), textBounds, g, cellAppearance);
           if (!cell.Handled)
           {
             if (columns[c].ColumnEdit != null && columns[c].ColumnEdit.AllowHtmlDraw == DefaultBoolean.True)

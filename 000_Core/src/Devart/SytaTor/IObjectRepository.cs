@@ -20,5 +20,11 @@ namespace Devart.SytaTor
 
     /// <summary>The repository's objects of the kind that have no parent (the databases).</summary>
     System.Collections.Generic.IList<IDbObjectModel> GetRootObjects(DbObjectType type);
+
+    System.Threading.Tasks.Task<System.Collections.Generic.IList<IDbObjectModel>> GetMembersAsync(IDbObjectReference reference, DbObjectType type);
+
+    System.Threading.Tasks.Task LoadUpAsync(System.Collections.Generic.IList<Repository.ModelLoadUpInfo> info, Repository.IProgress progress = null);
+
+    System.Threading.Tasks.Task<Repository.IUpdateResult> UpdateAsync(IDbObjectModel model);
   }
 }

@@ -172,6 +172,11 @@ namespace DevExpress.Utils.Drawing
 
   public class ObjectPainter
   {
+    /// <summary>Draws an object's default look; the stand-in's default look is the control's own background, so nothing is added.</summary>
+    public virtual void DrawObject(object info)
+    {
+    }
+
     /// <summary>Draws text; the glass effect of Aero is not drawn.</summary>
     public static void DrawTextOnGlass(Graphics graphics, string text, Font font, Rectangle bounds, Color color, TextFormatFlags flags)
     {

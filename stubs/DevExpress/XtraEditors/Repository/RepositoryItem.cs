@@ -523,6 +523,8 @@ namespace DevExpress.XtraEditors.Repository
 
   public class RepositoryItemComboBox : RepositoryItemPopupBase
   {
+    public bool DynamicPopupWidth { get; set; }
+
     private readonly ComboBoxItemCollection items;
     private bool sorted;
     private int dropDownRows = 7;

@@ -190,6 +190,8 @@ namespace DevExpress.XtraGrid.Views.Base
   /// <summary>Lets a handler draw a row object that is no data row (a group row) itself; Info describes it.</summary>
   public class RowObjectCustomDrawEventArgs : CustomDrawEventArgs
   {
+    public DevExpress.Utils.Drawing.ObjectPainter Painter { get; } = new DevExpress.Utils.Drawing.ObjectPainter();
+
     public RowObjectCustomDrawEventArgs(GraphicsCache cache, Rectangle bounds, AppearanceObject appearance, int rowHandle, object info)
       : base(cache, bounds, appearance)
     {

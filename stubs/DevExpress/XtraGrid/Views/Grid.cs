@@ -111,6 +111,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public class GridOptionsView
   {
+    public bool ShowFooter { get; set; }
+
     /// <summary>Whether lines are drawn between the columns.</summary>
     public bool ShowVertLines { get; set; } = true;
 
@@ -144,6 +146,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public class GridOptionsBehavior
   {
+    public GridEditingMode EditingMode { get; set; }
+
     public bool Editable { get; set; } = true;
 
     public bool ReadOnly { get; set; }
@@ -325,6 +329,32 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public class GridView : ColumnView
   {
+    public bool AllowEditorNullInput { get; set; }
+
+    public bool AllowReorderingDuringCustomization { get; set; }
+
+    public bool AlwaysShowHint { get; set; }
+
+    public ushort BestFitMaxColumnsCount { get; set; }
+
+    public string CustomizationHelpKeyword { get; set; }
+
+    public bool DoubleClickSupressesClick { get; set; }
+
+    public bool KeepSelection { get; set; }
+
+    public bool SimulateMultiCheck { get; set; }
+
+    public bool UseGdiPlusPainter { get; set; }
+
+    public event DevExpress.XtraGrid.Views.Base.RowObjectCustomDrawEventHandler CustomDrawFooter;
+
+    /// <summary>Redraws the footer, whose summaries the CustomDrawFooter handlers write.</summary>
+    public void UpdateSummary()
+    {
+      GridControl?.Invalidate();
+    }
+
     private readonly GridOptionsView optionsView = new GridOptionsView();
     private readonly GridOptionsBehavior optionsBehavior = new GridOptionsBehavior();
     private readonly GridOptionsCustomization optionsCustomization = new GridOptionsCustomization();

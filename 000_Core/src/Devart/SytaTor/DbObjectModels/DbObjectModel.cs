@@ -39,7 +39,7 @@ namespace Devart.SytaTor.DbObjectModels
 
     public ILocation Location { get; private set; }
 
-    public IDbObjectReference Parent { get; private set; }
+    public IDbObjectReference Parent { get; set; }
 
     public IEnumerable<IDbObjectReference> References { get { return references; } }
 

@@ -31,6 +31,51 @@ namespace Devart.SytaTor.Utils
       get { return "ExecuteScriptFilePage"; }
     }
 
+    public static string InstallSampleDatabaseFinishPage
+    {
+      get { return "InstallSampleDatabaseFinishPage"; }
+    }
+
+    public static string InstallSampleDatabaseProgressPage
+    {
+      get { return "InstallSampleDatabaseProgressPage"; }
+    }
+
+    public static string InstallSampleDatabaseTargetPage
+    {
+      get { return "InstallSampleDatabaseTargetPage"; }
+    }
+
+    public static string InstallTestFrameworkFinishPage
+    {
+      get { return "InstallTestFrameworkFinishPage"; }
+    }
+
+    public static string InstallTestFrameworkProgressPage
+    {
+      get { return "InstallTestFrameworkProgressPage"; }
+    }
+
+    public static string InstallTestFrameworkTargetPage
+    {
+      get { return "InstallTestFrameworkTargetPage"; }
+    }
+
+    public static string NewTestAddTestPage
+    {
+      get { return "NewTestAddTestPage"; }
+    }
+
+    public static string NewTestFinishPage
+    {
+      get { return "NewTestFinishPage"; }
+    }
+
+    public static string NewTestProgressPage
+    {
+      get { return "NewTestProgressPage"; }
+    }
+
     public static string OptionsGenerateDdlObjects
     {
       get { return "OptionsGenerateDdlObjects"; }
@@ -94,6 +139,16 @@ namespace Devart.SytaTor.Utils
     /// <summary>The help topics of grid columns.</summary>
     public static class Columns
     {
+    }
+
+    public static string TestListManagerWindow
+    {
+      get { return "TestListManagerWindow"; }
+    }
+
+    public static string TestResultsWindow
+    {
+      get { return "TestResultsWindow"; }
     }
   }
 }

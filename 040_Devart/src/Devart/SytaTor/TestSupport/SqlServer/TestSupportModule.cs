@@ -354,7 +354,7 @@ namespace Devart.SytaTor.TestSupport.SqlServer
             if (window != null)
             {
                 // The command instance is passed to the window unchanged, whatever its type.
-                window.SelectedObject = instance;
+                ((ISelectedObjectsContainer)window).SelectedObject = instance;
                 window.Activate();
             }
         }

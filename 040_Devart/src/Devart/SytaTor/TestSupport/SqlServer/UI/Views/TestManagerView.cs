@@ -244,10 +244,10 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI.Views
         /// </summary>
         private void FocusItemConnectionList()
         {
-            if (Window != null && Window.SelectedObject != null)
+            if (Window is ISelectedObjectsContainer container && container.SelectedObject != null)
             {
-                IDbObject dbObject = Window.SelectedObject as IDbObject;
-                IDataConnectionSupport dcs = dbObject != null ? dbObject.ConnectionSupport :  Window.SelectedObject as IDataConnectionSupport;
+                IDbObject dbObject = container.SelectedObject as IDbObject;
+                IDataConnectionSupport dcs = dbObject != null ? dbObject.ConnectionSupport :  container.SelectedObject as IDataConnectionSupport;
                 if (dcs != null)
                 {
                     cbConnectionList.EditValue = dcs.DataConnection;
