@@ -55,7 +55,7 @@ namespace InstallSampleDatabase2
 		protected override async void DoExecuteInternal()
 		{
 			// Cancel is turned off before the install starts and is not turned back on here.
-			SetButtonsState(WizardButtons.Cancel, value: false);
+			SetButtonsState(WizardButtons.Cancel, enabled: false);
 			ProgressTracker progress = new ProgressTracker();
 			progress.ProgressChanged += OnProgressChanged;
 			// Database comes from the target page; IsWizardValid requires it to be non-empty

@@ -16,7 +16,7 @@ namespace ReaderProviders
         public IDbObjectModel GetServerModel(ILocation location)
         {
             // The server node carries an empty name.
-            return new SqlServerModel(location) { Name = string.Empty};
+            return new SqlServerModel(string.Empty, location) { Name = string.Empty};
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

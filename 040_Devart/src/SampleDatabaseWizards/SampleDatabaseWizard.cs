@@ -22,7 +22,7 @@ namespace SampleDatabaseWizards
             actionText = TestSupportSR.InstallTestFrameworkAction;
             allowBackOut = false;
             needsNavigationButtons = false;
-            Provider = Devart.SytaTor.Constants.SqlProviderId;
+            Provider = Devart.Shell.Constants.SqlProviderId;
             Caption = TestSupportSR.InstallSampleDatabaseCaption;
         }
 

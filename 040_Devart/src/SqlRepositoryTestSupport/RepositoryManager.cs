@@ -16,7 +16,7 @@ using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
 using Devart.SytaTor.Repository.Describe;
 using Devart.SytaTor.Repository.SqlServer;
-//using Devart.SytaTor.Repository.SqlServer.Describe;
+using Devart.SytaTor.DbObjectModels.Describe;
 using Devart.SytaTor.SqlServer;
 //using Devart.SytaTor.SqlServer.DatabaseObjects;
 //using Devart.SytaTor.TestProject.SchemaObjects;
@@ -187,7 +187,7 @@ namespace SqlRepositoryTestSupport
         /// </summary>
         public async Task<RepositoryResult> InstallTestFramework(IDataConnectionSupport connection, string database, IProgress progressTarget)
         {
-            database = _container.Resolve<ISchemaObjectNameConverter>().Validate(database);
+            database = _container.Resolve<ISchemaObjectNameConverter>().Validate(database, ValidateOptions.Default);
             using (Stream stream = SupportResources.BuildExampleScript(database))
             {
                 ServiceManager.Output.OutputString("General", TestSupportSR.InstallingSampleDatabase, false);

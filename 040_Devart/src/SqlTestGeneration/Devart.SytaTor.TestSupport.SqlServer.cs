@@ -79,7 +79,7 @@ namespace SqlTestGeneration
 			// The location is cast without a check, so a test whose location is not a server
 			// location throws here.
 			var connection = ((Devart.SytaTor.IServerLocation)test.Location).Connection;
-			var container = Devart.Shell.ServiceManager.GetContainer(Devart.SytaTor.Constants.SqlProviderId);
+			var container = Devart.Shell.ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId);
 			var dbObject = Devart.Shell.IocContainerExtentions.Resolve<Devart.SytaTor.DbObjects.IDbObjectTransformer>(container).ToDbObjectFromModel(container, test, connection.ServerInformation);
 
 			var provider = Devart.Shell.IocContainerExtentions.Resolve<Devart.SytaTor.IOpenSqlDocumentProvider>(container);

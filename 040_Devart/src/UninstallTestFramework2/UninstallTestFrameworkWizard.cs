@@ -111,7 +111,7 @@ namespace UninstallTestFramework2
 
 		private void OnWizardFormLoad(object sender, EventArgs e)
 		{
-			SetButtonsState(WizardButtons.All, value: false);
+			SetButtonsState(WizardButtons.All, enabled: false);
 		}
 
 		private void OnProgressChanged(object sender, Devart.SytaTor.ProgressEventArgs e)

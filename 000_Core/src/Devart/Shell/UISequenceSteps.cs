@@ -34,6 +34,17 @@ namespace Devart.Shell
     /// <summary>A page of the error handling options.</summary>
     Errors = 512,
     /// <summary>A page where the source (a connection, a file) is chosen.</summary>
-    Choose = 1024
+    Choose = 1024,
+    /// <summary>The names the test support's wizards give their target, progress and finish pages.</summary>
+    EnableNext = Start,
+    Data = Start,
+    Configuration = Start,
+    WorkingPage = Start,
+    DisableCancel = Progress,
+    Preview = Progress,
+    Execution = Progress,
+    ResultsPage = Progress,
+    End = Final,
+    Results = Final
   }
 }

@@ -32,6 +32,9 @@ namespace Devart.Shell
     /// The button that runs the wizard once the page's file has been browsed and its content
     /// chosen (the import settings page ends the sequence with it): the Finish button.
     /// </summary>
-    Browse = Finish
+    Browse = Finish,
+    /// <summary>The names the test support's wizards give the Next and Finish buttons.</summary>
+    Forward = Next,
+    FINISH = Finish
   }
 }

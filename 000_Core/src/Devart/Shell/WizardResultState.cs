@@ -15,6 +15,14 @@ namespace Devart.Shell
     ExecutionCanceled = 8,
 
     /// <summary>The run finished, with warnings to show.</summary>
-    Warning = 16
+    Warning = 16,
+    /// <summary>The names the test support's wizards give the same states.</summary>
+    Success = Finish,
+    Succeeded = Finish,
+    WizardFinishedSuccesfully = Finish,
+    Normal = Finish,
+    Error = Failed,
+    WizardFinishedWithError = Failed,
+    ExecutionFailded = ExecutionFailed
   }
 }

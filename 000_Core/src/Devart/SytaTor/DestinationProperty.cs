@@ -35,6 +35,7 @@ namespace Devart.SytaTor
     SchemaName,
     SourceConnection,
     SourceConnectionName,
-    TableName
+    TableName,
+    DataConnection
   }
 }

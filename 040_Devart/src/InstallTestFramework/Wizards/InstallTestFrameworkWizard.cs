@@ -48,7 +48,7 @@ namespace InstallTestFramework.Wizards
             allowBackOut = false;
             needsNavigationButtons = false;
 
-            Provider = Devart.SytaTor.Constants.SqlProviderId;
+            Provider = Devart.Shell.Constants.SqlProviderId;
             Caption = TestSupportSR.InstallTestFrameworkCaption;
             HeaderImage = MiscUtils.GetImage(GetType().Assembly, "InstallFramework.png");
         }

@@ -24,6 +24,9 @@ namespace Devart.Shell.Controls
     /// <summary>Whether PerformFontScaling scales the control and its children (true by default).</summary>
     public bool ScaleControls { get; set; } = true;
 
+    /// <summary>Whether the control follows its active child itself rather than through the form (a designer setting).</summary>
+    public bool UseCustomActiveControlTracking { get; set; }
+
     public void PerformFontScaling()
     {
       if (fontScaled || !ScaleControls)

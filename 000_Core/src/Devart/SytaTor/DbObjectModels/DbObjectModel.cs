@@ -41,6 +41,8 @@ namespace Devart.SytaTor.DbObjectModels
 
     public IDbObjectReference Parent { get; set; }
 
+    public DbObjectModelProperties Properties { get; } = new DbObjectModelProperties();
+
     public IEnumerable<IDbObjectReference> References { get { return references; } }
 
     /// <summary>The references of the model and of its members that no model was found for.</summary>

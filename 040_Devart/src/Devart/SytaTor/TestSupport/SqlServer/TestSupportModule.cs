@@ -381,11 +381,11 @@ namespace Devart.SytaTor.TestSupport.SqlServer
 					var dbObject = node.NodeObject as IDbObject;
 					if (dbObject != null)
 					{
-                        if (dbObject.ObjectType == DbObjectType.Schema)
+                        if (DbObjectType.FromString(dbObject.ObjectType) == DbObjectType.Schema)
 						{
 							schemaName = dbObject.Name;
 						}
-                        else if (dbObject.ObjectType == DbObjectType.Database)
+                        else if (DbObjectType.FromString(dbObject.ObjectType) == DbObjectType.Database)
 						{
 							database = dbObject as IDatabase;
 						}

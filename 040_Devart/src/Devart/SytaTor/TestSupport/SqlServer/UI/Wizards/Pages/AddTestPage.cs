@@ -219,7 +219,7 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI.Wizards.Pages
             this.lbTestName = new DevExpress.XtraEditors.LabelControl();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
             this.panel1 = new System.Windows.Forms.Panel();
-            this.errorBox = new Devart.SytaTor.TestSupport.SqlServer.UI.Wizards.Pages.ConnectionErrorBox();
+            this.errorBox = new Devart.SytaTor.TestSupport.SqlServer.UI.ConnectionErrorBox();
             ((System.ComponentModel.ISupportInitialize)(this.gcConnection)).BeginInit();
             this.gcConnection.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.gcTest)).BeginInit();
@@ -249,7 +249,7 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI.Wizards.Pages
             this.databaseDestinationControl.Size = new System.Drawing.Size(601, 148);
             this.databaseDestinationControl.TabIndex = 0;
             this.databaseDestinationControl.UseCustomActiveControlTracking = false;
-            this.databaseDestinationControl.PropertyChanged += new System.EventHandler<Devart.Shell.PropertyChangedEventArgs<Devart.SytaTor.Controls.DestinationProperty>>(this.OnDestinationPropertyChanged);
+            this.databaseDestinationControl.PropertyChanged += new System.EventHandler<Devart.Shell.PropertyChangedEventArgs<Devart.SytaTor.DestinationProperty>>(this.OnDestinationPropertyChanged);
             // 
             // gcConnection
             // 

@@ -35,7 +35,7 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI.Wizards.Pages
 			this.cbConnections = new Devart.SytaTor.Controls.DestinationControl();
 			this.lbDatabase = new DevExpress.XtraEditors.LabelControl();
 			this.teDatabase = new DevExpress.XtraEditors.TextEdit();
-			this.errorBox = new Devart.SytaTor.TestSupport.ConnectionErrorBox();
+			this.errorBox = new Devart.SytaTor.TestSupport.SqlServer.UI.ConnectionErrorBox();
 			this.tlpPanel.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.teDatabase)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.teDatabase.Properties)).BeginInit();
@@ -77,7 +77,7 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI.Wizards.Pages
 			this.cbConnections.Size = new System.Drawing.Size(472, 58);
 			this.cbConnections.TabIndex = 0;
 			this.cbConnections.UseCustomActiveControlTracking = false;
-			this.cbConnections.PropertyChanged += new System.EventHandler<Devart.Shell.PropertyChangedEventArgs<Devart.SytaTor.Controls.DestinationProperty>>(this.cbConnections_PropertyChanged);
+			this.cbConnections.PropertyChanged += new System.EventHandler<Devart.Shell.PropertyChangedEventArgs<Devart.SytaTor.DestinationProperty>>(this.cbConnections_PropertyChanged);
 			// 
 			// lbDatabase
 			// 
