@@ -78,7 +78,7 @@ namespace DatabaseWizardPages {
 			// server is supported. Otherwise the warning is hidden.
 			if (!string.IsNullOrEmpty(this.Wizard.Database) && this.Connection != null && SupportResources.IsSupportedServer(this.Connection)) {
 				this.waitControl.Visible = true;
-				var state = await this.Wizard.GetTestSupportService().CheckServer(this.Connection, this.Wizard.Database);
+				var state = await this.Wizard.GetTestSupportService().LoadDatabase(this.Connection, this.Wizard.Database);
 				this.waitControl.Visible = false;
 				// A null state means nothing is installed to warn about, so the icon and message
 				// stay hidden.

@@ -127,7 +127,7 @@ namespace SqlServerTestWizards
 
                     // The second argument reports whether the user went through the wizard pages,
                     // so the form can decide how to close.
-                    this.OnExecutionDone(new WizardExecutionDoneEventArgs(null, this.GetWizardForm().WentThroughWizard()));
+                    this.OnExecutionDone(new WizardExecutionDoneEventArgs(null, this.GetWizardForm().IsCloseOnFinish()));
                 }
             }
             catch (Exception ex)

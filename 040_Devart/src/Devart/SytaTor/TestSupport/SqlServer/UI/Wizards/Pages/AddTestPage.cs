@@ -36,7 +36,7 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI.Wizards.Pages
         /// </summary>
         protected override bool CanContinue
         {
-            get { return m_addWizard.GetCanContinue(); }
+            get { return m_addWizard.IsValidState(); }
             set { }
         }
 
