@@ -317,7 +317,7 @@ namespace SqlRepositoryTestSupport
                 };
                 operation.StartOperation += delegate(object sender, CancelEventArgs args)
                 {
-                    progressTarget.StartProgress();
+                    progressTarget.StartProgress(null);
                 };
                 operation.Done += delegate(object sender, AsyncOperationEventArgs args)
                 {

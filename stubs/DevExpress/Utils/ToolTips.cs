@@ -113,7 +113,7 @@ namespace DevExpress.Utils
 
     public int MaxWidth { get; set; }
 
-    public bool AllowHtmlText { get; set; }
+    public DefaultBoolean AllowHtmlText { get; set; }
 
     public bool IsEmpty
     {

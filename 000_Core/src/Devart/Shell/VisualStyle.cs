@@ -72,6 +72,15 @@ namespace Devart.Shell
     [StringResource(typeof(ShellSR), "VisualStyle_WhiteSmoke")]
     WhiteSmoke,
     WindowsXP,
-    _2012
+    _2012,
+    /// <summary>The older skins that the test results window still names (its footer text is inset less in them).</summary>
+    Color,
+    ICQ,
+    MSN,
+    Native,
+    Office2003,
+    Office2010,
+    Toad,
+    VisualStudio2005
   }
 }

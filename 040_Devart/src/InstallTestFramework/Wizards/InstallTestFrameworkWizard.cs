@@ -50,7 +50,7 @@ namespace InstallTestFramework.Wizards
 
             Provider = Devart.Shell.Constants.SqlProviderId;
             Caption = TestSupportSR.InstallTestFrameworkCaption;
-            HeaderImage = MiscUtils.GetImage(GetType().Assembly, "InstallFramework.png");
+            HeaderImage = Devart.Shell.Utils.MiscUtils.GetImage(GetType().Assembly, "InstallFramework.png");
         }
 
         #endregion

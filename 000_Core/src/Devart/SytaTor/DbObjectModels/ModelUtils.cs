@@ -21,5 +21,14 @@ namespace Devart.SytaTor.DbObjectModels
       return systemPrincipals.Contains(name, StringComparer.OrdinalIgnoreCase)
         || (name.Length > 4 && name.StartsWith("##") && name.EndsWith("##"));
     }
+
+    /// <summary>The name of the database a model stands in: the first database among its parents, or null.</summary>
+    public static string GetDatabaseName(IDbObjectModel model)
+    {
+      for (IDbObjectReference parent = model.Parent; parent != null; parent = parent.Parent)
+        if (parent.Type == DbObjectType.Database)
+          return parent.Name;
+      return null;
+    }
   }
 }

@@ -11,5 +11,10 @@ namespace Devart.SytaTor.Repository
     }
 
     public IDbObjectModel Model { get; private set; }
+
+    /// <summary>The contents to load up beside the model's members (its scripts).</summary>
+    public System.Collections.Generic.List<ModelLoadUpCriteria> Criteria { get; } = new System.Collections.Generic.List<ModelLoadUpCriteria>();
+
+    public void Add(ModelLoadUpCriteria criteria) => Criteria.Add(criteria);
   }
 }
