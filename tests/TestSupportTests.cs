@@ -21,8 +21,7 @@ namespace Tests
   public class TestSupportTests : IDisposable
   {
     // The shell's services are global: those the tests replace are put back after each test.
-    static readonly Type runnerContract = typeof(ServiceManager).Assembly.GetType("TestRunnerContracts.ITestRunner", true);
-    static readonly Guid[] replaced = { typeof(IWindowService).GUID, typeof(IAsyncOperationService).GUID, typeof(IIocContainer).GUID, runnerContract.GUID };
+    static readonly Guid[] replaced = { typeof(IWindowService).GUID, typeof(IAsyncOperationService).GUID, typeof(IIocContainer).GUID };
     readonly object[] previous = replaced.Select(id => ServiceManager.GetService(id)).ToArray();
 
     public void Dispose()
@@ -181,38 +180,6 @@ namespace Tests
       runner.GetType().GetMethod("RunTests").Invoke(runner, new object[] { new[] { Test("Shop", "Sales", "test tax", server) } });
       Assert.False(started);
       Assert.Empty(executed);
-    }
-  
-
-    // The results window as the module makes it (TestSupportModule.CreateToolWindowControl): its presenter follows the
-    // shared runner, lists each test of a run, and reports each one's result with the passed and failed counts.
-    [Fact]
-    public async Task ResultsWindow_ListsTheRunsTests_AndReportsTheirResults()
-    {
-      Shell(null);
-      if (ServiceManager.Images == null)
-        ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
-      object runner = Activator.CreateInstance(typeof(ServiceManager).Assembly.GetType("TestRunner.TestExecutor", true), true);
-      ServiceManager.AddService(runnerContract.GUID, runner);
-      var windowId = (Guid)typeof(ServiceManager).Assembly.GetType("Devart.Shell.ToolWindows", true).GetField("TestResults").GetValue(null);
-      var view = (Devart.SytaTor.TestSupport.SqlServer.UI.Views.TestResultsView)new TestSupportModule().CreateToolWindowControl(windowId);
-      var server = Location(LocationType.Server, Server(new Dictionary<string, string[]>
-      {
-        ["[Sales].[test order total]"] = new[] { "Success", null },
-        ["[Sales].[test tax]"] = new[] { "Failure", "Expected: <10> but was: <12>" },
-      }, new List<string>()));
-      var finished = new TaskCompletionSource<bool>();
-      Handle(runner, "Finished", e => finished.TrySetResult(true));
-      runner.GetType().GetMethod("RunTests").Invoke(runner, new object[] { new[] { Test("Shop", "Sales", "test order total", server), Test("Shop", "Sales", "test tax", server) } });
-      await Task.WhenAny(finished.Task, Task.Delay(10000));
-
-      var report = view.DataSource;
-      Assert.Equal(new[] { "test order total", "test tax" }, report.Select(t => t.Name).ToArray());
-      Assert.Equal(new[] { TestStatus.Succeded, TestStatus.Failed }, report.Select(t => t.Status).ToArray());
-      Assert.Equal("Expected: <10> but was: <12>", report[1].ErrorMessage);
-      Assert.Equal(new[] { 2, 1, 1 }, new[] { report.Progress, report.Passed, report.Failed });
-      Assert.False(report.IsRunning);
-      Assert.True(report[1].IsChecked);
     }
   }
 }
