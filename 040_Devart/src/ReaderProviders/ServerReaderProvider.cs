@@ -4,6 +4,7 @@ namespace ReaderProviders
     using System;
     using System.Runtime.CompilerServices;
     using Devart.SytaTor.DbObjectModels.SqlServer;
+    using Devart.SytaTor.DbObjectModels.Describe;
     using Devart.SytaTor.Repository;
     using System.Data.Common;
     using Devart.Shell;
@@ -15,7 +16,7 @@ namespace ReaderProviders
         public IDbObjectModel GetServerModel(ILocation location)
         {
             // The server node carries an empty name.
-            return new SqlServerModel(location) { Name = string.Empty};
+            return new SqlServerModel(string.Empty, location) { Name = string.Empty};
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -10,16 +10,16 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Devart.Common;
 using Devart.SytaTor;
-using Devart.SytaTor.Common.AsyncOperations;
+//using Devart.SytaTor.Common.AsyncOperations;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
 using Devart.SytaTor.Repository.Describe;
 using Devart.SytaTor.Repository.SqlServer;
-using Devart.SytaTor.Repository.SqlServer.Describe;
+using Devart.SytaTor.DbObjectModels.Describe;
 using Devart.SytaTor.SqlServer;
-using Devart.SytaTor.SqlServer.DatabaseObjects;
-using Devart.SytaTor.TestProject.SchemaObjects;
+//using Devart.SytaTor.SqlServer.DatabaseObjects;
+//using Devart.SytaTor.TestProject.SchemaObjects;
 using Devart.SytaTor.TestSupport.SqlServer;
 using Devart.Shell;
 using DatabaseModels;
@@ -187,7 +187,7 @@ namespace SqlRepositoryTestSupport
         /// </summary>
         public async Task<RepositoryResult> InstallTestFramework(IDataConnectionSupport connection, string database, IProgress progressTarget)
         {
-            database = _container.Resolve<ISchemaObjectNameConverter>().Validate(database);
+            database = _container.Resolve<ISchemaObjectNameConverter>().Validate(database, ValidateOptions.Default);
             using (Stream stream = SupportResources.BuildExampleScript(database))
             {
                 ServiceManager.Output.OutputString("General", TestSupportSR.InstallingSampleDatabase, false);
@@ -317,7 +317,7 @@ namespace SqlRepositoryTestSupport
                 };
                 operation.StartOperation += delegate(object sender, CancelEventArgs args)
                 {
-                    progressTarget.StartProgress();
+                    progressTarget.StartProgress(null);
                 };
                 operation.Done += delegate(object sender, AsyncOperationEventArgs args)
                 {

@@ -79,7 +79,7 @@ namespace SqlTestGeneration
 			// The location is cast without a check, so a test whose location is not a server
 			// location throws here.
 			var connection = ((Devart.SytaTor.IServerLocation)test.Location).Connection;
-			var container = Devart.Shell.ServiceManager.GetContainer(Devart.SytaTor.Constants.SqlProviderId);
+			var container = Devart.Shell.ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId);
 			var dbObject = Devart.Shell.IocContainerExtentions.Resolve<Devart.SytaTor.DbObjects.IDbObjectTransformer>(container).ToDbObjectFromModel(container, test, connection.ServerInformation);
 
 			var provider = Devart.Shell.IocContainerExtentions.Resolve<Devart.SytaTor.IOpenSqlDocumentProvider>(container);
@@ -311,7 +311,7 @@ namespace Devart.SytaTor.TestSupport.SqlServer.UI
 			}
 		}
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void OnDestinationPropertyChanged(System.Object sender, Devart.Shell.PropertyChangedEventArgs<Devart.SytaTor.Controls.DestinationProperty> e)
+		private void OnDestinationPropertyChanged(System.Object sender, Devart.Shell.PropertyChangedEventArgs<Devart.SytaTor.DestinationProperty> e)
 		{
 			// Only a change of the data connection triggers a check; all other destination
 			// properties are ignored.

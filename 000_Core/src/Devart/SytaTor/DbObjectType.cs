@@ -40,6 +40,7 @@ namespace Devart.SytaTor
     public static readonly DbObjectType SecurityPolicy = Define("SecurityPolicy");
     public static readonly DbObjectType Variable = Define("Variable");
     public static readonly DbObjectType DataType = Define("DataType");
+    public static readonly DbObjectType Procedure = Define("Procedure");
 
     /// <summary>The kinds of members a table source holds (a table type under a table-valued parameter).</summary>
     public static readonly DbObjectType TableSourceMembers = Column | Index | UniqueKey | DefaultConstraint;

@@ -48,9 +48,9 @@ namespace InstallTestFramework.Wizards
             allowBackOut = false;
             needsNavigationButtons = false;
 
-            Provider = Devart.SytaTor.Constants.SqlProviderId;
+            Provider = Devart.Shell.Constants.SqlProviderId;
             Caption = TestSupportSR.InstallTestFrameworkCaption;
-            HeaderImage = MiscUtils.GetImage(GetType().Assembly, "InstallFramework.png");
+            HeaderImage = Devart.Shell.Utils.MiscUtils.GetImage(GetType().Assembly, "InstallFramework.png");
         }
 
         #endregion

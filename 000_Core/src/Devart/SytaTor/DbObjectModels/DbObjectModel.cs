@@ -39,7 +39,9 @@ namespace Devart.SytaTor.DbObjectModels
 
     public ILocation Location { get; private set; }
 
-    public IDbObjectReference Parent { get; private set; }
+    public IDbObjectReference Parent { get; set; }
+
+    public DbObjectModelProperties Properties { get; } = new DbObjectModelProperties();
 
     public IEnumerable<IDbObjectReference> References { get { return references; } }
 

@@ -354,7 +354,7 @@ namespace Devart.SytaTor.TestSupport.SqlServer
             if (window != null)
             {
                 // The command instance is passed to the window unchanged, whatever its type.
-                window.SelectedObject = instance;
+                ((ISelectedObjectsContainer)window).SelectedObject = instance;
                 window.Activate();
             }
         }
@@ -381,11 +381,11 @@ namespace Devart.SytaTor.TestSupport.SqlServer
 					var dbObject = node.NodeObject as IDbObject;
 					if (dbObject != null)
 					{
-                        if (dbObject.ObjectType == DbObjectType.Schema)
+                        if (DbObjectType.FromString(dbObject.ObjectType) == DbObjectType.Schema)
 						{
 							schemaName = dbObject.Name;
 						}
-                        else if (dbObject.ObjectType == DbObjectType.Database)
+                        else if (DbObjectType.FromString(dbObject.ObjectType) == DbObjectType.Database)
 						{
 							database = dbObject as IDatabase;
 						}
