@@ -1,3 +1,4 @@
+using Devart.Shell.Common.OptionGroup;
 using Devart.Shell;
 using Devart.Shell.Utils;
 using System.ComponentModel;

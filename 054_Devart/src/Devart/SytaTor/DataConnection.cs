@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Devart.Shell;
 using Devart.Shell.Utils;
-using Devart.XData;
 using Devart.SytaTor.Utils;
 using Devart.Shell.CommonRes;
 
@@ -598,6 +597,15 @@ namespace Devart.SytaTor
           SecurityInfo.TryGetValue("Pwd", out password);
         return (password != null);
       }
+      set
+      {
+        // Saved means a "Password" value is kept, possibly empty; not saved drops both keys.
+        if (value == SavePassword)
+          return;
+        SecurityInfo["Password"] = value ? string.Empty : null;
+        if (!value)
+          SecurityInfo["Pwd"] = null;
+      }
     }
     #endregion
     #endregion
@@ -665,6 +673,7 @@ namespace Devart.SytaTor
     public Guid CategoryId
     {
       get { return categoryId; }
+      set { UpdateCategory(value); }
     }
 
     [Browsable(true)] //should be visible in Properties view
@@ -1039,6 +1048,26 @@ namespace Devart.SytaTor
       {
         return !validated;
       }
+      // A connection is a leaf while it is not valid; that is not set from outside.
+      set { }
+    }
+
+    [Browsable(false)]
+    public string DisplayText
+    {
+      get { return Text; }
+    }
+
+    [Browsable(false)]
+    public bool AllowFilterChildren
+    {
+      get { return false; }
+    }
+
+    [Browsable(false)]
+    public bool AllowCountChildren
+    {
+      get { return false; }
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using Devart.Shell; using Devart.Shell.Common.OptionGroup;
 namespace Devart.SytaTor
 {
 	using System;

@@ -1,3 +1,4 @@
+using Devart.Shell.Common.OptionGroup;
 using DevExpress.XtraGrid.Columns;
 using Devart.Shell;
 using Devart.Shell.Utils;

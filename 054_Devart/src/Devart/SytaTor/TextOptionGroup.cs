@@ -1,3 +1,4 @@
+using Devart.Shell; using Devart.Shell.Common.OptionGroup;
 using System;
 using System.Collections;
 using System.ComponentModel;
