@@ -11,6 +11,8 @@ using System.Threading.Tasks;
 using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.TestSupport.SqlServer;
+using Devart.SytaTor.TestSupport.SqlServer.UI.Models;
+using Devart.SytaTor.TestSupport.SqlServer.UI.Views;
 using Xunit;
 
 namespace Tests
@@ -21,7 +23,9 @@ namespace Tests
   public class TestSupportTests : IDisposable
   {
     // The shell's services are global: those the tests replace are put back after each test.
-    static readonly Guid[] replaced = { typeof(IWindowService).GUID, typeof(IAsyncOperationService).GUID, typeof(IIocContainer).GUID };
+    static Type Internal(string name) => typeof(ServiceManager).Assembly.GetType(name, true);
+    static readonly Guid[] replaced = { typeof(IWindowService).GUID, typeof(IAsyncOperationService).GUID, typeof(IIocContainer).GUID,
+      Internal("MetadataServices.IRepositoryService").GUID, Internal("TestRunnerContracts.ITestRunner").GUID };
     readonly object[] previous = replaced.Select(id => ServiceManager.GetService(id)).ToArray();
 
     public void Dispose()
@@ -37,6 +41,7 @@ namespace Tests
       readonly Func<string, object[], object> answer;
       readonly Type[] types;
       public Fake(Type type, Func<string, object[], object> answer, Type[] more) : base(type) { this.answer = answer; types = more.Concat(new[] { type }).ToArray(); }
+      public static object Of(Type type, Func<string, object[], object> answer) => new Fake(type, answer, new Type[0]).GetTransparentProxy();
       public static T Of<T>(Func<string, object[], object> answer, params Type[] more) => (T)new Fake(typeof(T), answer, more).GetTransparentProxy();
       public string TypeName { get; set; }
       public bool CanCastTo(Type type, object o) => types.Any(type.IsAssignableFrom);
@@ -165,6 +170,69 @@ namespace Tests
       Assert.Null(results[0].Item2.GetErrorMessage());
       Assert.Equal("Expected: <10> but was: <12>", results[1].Item2.GetErrorMessage());
       Assert.NotNull(results[2].Item2.GetErrorMessage());
+    }
+
+    // The test manager (TestManagerPresenter, as ViewBinder starts it on the window's model): choosing a connection
+    // lists its databases, expanding one lists its test classes with their tests' counts, checking a class or a test
+    // keeps the checked counts of class and database, and Run Checked hands exactly the checked tests to the runner.
+    // The window's events are raised on a view left unbuilt: the control is not built off the UI thread (h40's test of
+    // the results window, built through the module, hung under Mono).
+    [Fact]
+    public void TestManager_ListsDatabasesClassesAndTests_CountsChecked_RunsChecked()
+    {
+      var connection = Fake.Of<IDataConnectionSupport>((m, a) => null);
+      IDbObjectModel Named(string name) => Fake.Of<IDbObjectModel>((m, a) => m == "get_Name" ? name : null);
+      var schemas = new Dictionary<string, string[]> { ["Sales"] = new[] { "test order total", "test tax" }, ["Stock"] = new[] { "test reorder" } };
+      Func<string, object[], object> repository = (m, a) =>
+      {
+        Assert.Same(connection, a.FirstOrDefault());
+        IList<IDbObjectModel> list =
+          m == "LoadDatabases" ? new[] { Named("Shop"), Named("HR") } :
+          m == "LoadSchemas" && (string)a[1] == "Shop" ? schemas.Keys.Select(Named).ToArray() :
+          m == "LoadChildObjects" && (string)a[1] == "Shop" ? schemas[(string)a[2]].Select(Named).ToArray() : new IDbObjectModel[0];
+        return Task.FromResult(list);
+      };
+      ServiceManager.AddService(Internal("MetadataServices.IRepositoryService").GUID, Fake.Of(Internal("MetadataServices.IRepositoryService"), repository));
+      var run = new List<string>();
+      ServiceManager.AddService(Internal("TestRunnerContracts.ITestRunner").GUID, Fake.Of(Internal("TestRunnerContracts.ITestRunner"),
+        (m, a) => { if (m == "RunTests") run.AddRange(((IEnumerable<IDbObjectModel>)a[0]).Select(t => t.Name)); return null; }));
+
+      var view = (TestManagerView)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(TestManagerView));
+      GC.SuppressFinalize(view);
+      var model = new TestManagerModel();
+      object binder = Activator.CreateInstance(Internal("Devart.SytaTor.TestSupport.SqlServer.UI.Views.ViewBinder"), true);
+      binder.GetType().GetMethod("Start").Invoke(binder, new object[] { view, model });
+      Assert.Same(model, view.DataSource);
+      view.DataSource = null; // the unbuilt view cannot redraw; the presenter keeps the model
+      // The repository's answers are complete tasks, so each handler has finished when the event returns.
+      Action<string, EventArgs> raise = (name, e) =>
+        ((Delegate)typeof(TestManagerView).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view)).DynamicInvoke(view, e);
+
+      raise("ConnectionChanged", new EventArgs<IDataConnectionSupport>(connection));
+      Assert.Equal(new[] { "Shop", "HR" }, model.Databases.Select(d => d.Name).ToArray());
+      Assert.False(model.IsRefreshing);
+      TreeNodeModel shop = model.Databases[0];
+      raise("DatabaseExpanded", new EventArgs<TreeNodeModel>(shop));
+      Assert.Equal(new[] { "Sales", "Stock" }, shop.Classes.Select(c => c.Name).ToArray());
+      Assert.Equal(new[] { 2, 1 }, shop.Classes.Select(c => c.TestsCount).ToArray());
+      Assert.Equal(3, shop.TestsCount);
+      Assert.True(shop.IsExpanded);
+      Assert.False(model.HasChecked);
+
+      TreeNodeModel sales = shop.Classes[0], stock = shop.Classes[1];
+      raise("ClassCheckedChanged", new TestNodeCheckedEventArgs { Model = sales, NewCheckState = true });
+      raise("CurrentNodeChanged", new EventArgs<TreeNodeModel>(stock));
+      Assert.Equal(new[] { "test reorder" }, model.GridModel.Select(t => t.Name).ToArray());
+      Assert.Equal(new[] { 2, 0 }, shop.Classes.Select(c => c.CheckedCount).ToArray());
+      Assert.True(sales.IsChecked);
+      Assert.Equal(2, shop.CheckedCount);
+      Assert.True(shop.HasChecked && !shop.IsChecked && model.HasChecked);
+      raise("TestCheckedChanged", new TestCheckedEventArgs { Model = model.GridModel[0], NewCheckState = true });
+      Assert.Equal(3, shop.CheckedCount);
+      Assert.True(shop.IsChecked && stock.IsChecked);
+
+      raise("RunChecked", EventArgs.Empty);
+      Assert.Equal(new[] { "test order total", "test reorder", "test tax" }, run.OrderBy(n => n).ToArray());
     }
 
     // A licence that refuses the test support feature (validation cancelled) stops the run before it starts.
