@@ -185,7 +185,7 @@ namespace Devart.Data.MySql
 		}
 		public DataTableCollection TableCollection { get { return Tables; } }
 		public DataRelationCollection RelationCollection { get { return Relations; } }
-		public MySqlConnection CurrentConnection { get { return (MySqlConnection)base.Connection; } set { base.Connection = value; } }
+		public MySqlConnection CurrentConnection { get { return (MySqlConnection)base.BaseConnection; } set { base.BaseConnection = value; } }
 
 	}
 }
@@ -205,7 +205,7 @@ namespace Devart.Data.MySql {
 	[DesignTimeVisible(true)]
 	[Designer("Devart.Data.MySql.Design.MySqlDataTableDesigner, Devart.Data.MySql.Design")]
 	[DesignerSerializer("Devart.Data.MySql.Design.MySqlDataTableSerializer, Devart.Data.MySql.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-	internal class MySqlDataTable : DbDataTable {
+	internal class MySqlDataTable : MySqlDataTableBase {
 		private static bool ECustomUpdatesEnabled = true;
 
 		private MySqlRowUpdatedEventHandler miRowUpdatedHandler;
@@ -388,7 +388,7 @@ namespace Devart.Data.MySql {
 						schema = Driver.QuoteIdentifier(schema);
 
 					if (table != null)
-						global::Devart.Data.MySql.Devart.Data.MySql98838.CollationHelper.SetReadOnly(identity, (DataConnection == null) ? SelectCommand.GetConnection() : DataConnection, schema, table);
+						global::Devart.Data.MySql.Devart.Data.MySql98838.CollationHelper.ConfigureAutoIncrementColumn(identity, (DataConnection == null) ? SelectCommand.GetConnection() : DataConnection, schema, table);
 				}
 			}
 		}

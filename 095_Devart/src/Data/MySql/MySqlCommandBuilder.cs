@@ -13,7 +13,7 @@ namespace Devart.Data.MySql
 	/// <include file='Doc/Common.xml' path='MyDocs/MyMembers[@name="MySqlCommandBuilder"]/Diagram/*'/>
 	[System.ComponentModel.Designer("Devart.Data.MySql.Design.MySqlCommandBuilderDesigner, Devart.Data.MySql.Design")]
 	[LocalizedDescription("DbCommandBuilder_Description")]
-	internal class MySqlCommandBuilder : CommandBuilderBase
+	internal class MySqlCommandBuilder : MySqlCommandBuilderBase
 	{
 		#region Fields
 
@@ -112,7 +112,7 @@ namespace Devart.Data.MySql
 
 			// Parameters of prepared text commands are kept; only stored procedures and unprepared
 			// commands are cleared.
-			if (cmd.CommandType == System.Data.CommandType.StoredProcedure || !cmd.Prepared)
+			if (cmd.CommandType == System.Data.CommandType.StoredProcedure || !cmd.IsPrepared())
 			{
 				cmd.GetParameterCollection().Clear();
 				cmd.ClearCommandState();

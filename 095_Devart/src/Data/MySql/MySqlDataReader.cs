@@ -8,6 +8,7 @@ using Devart.Data.MySql.Devart.Data.MySql98838;
 
 namespace Devart.Data.MySql
 {
+#if MYSQL_NATIVE_CLIENT // native client library classes (NativeBindings, held by no file); nothing creates them
   #region NativeStatementV1
 
   /// <summary>
@@ -202,6 +203,7 @@ namespace Devart.Data.MySql
 
   #endregion
 
+#endif
   #region ParamResultReader
 
   /// <summary>

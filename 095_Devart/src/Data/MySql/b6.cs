@@ -112,6 +112,7 @@ namespace Devart.Data.MySql
 		}
 	}
 
+#if MYSQL_NATIVE_CLIENT // native client library classes (NativeBindings, held by no file); nothing creates them
 	internal abstract class StatementResultBase : ResultSetBase
 	{
 		#region Internal methods/properies
@@ -1066,4 +1067,5 @@ namespace Devart.Data.MySql
 
 		#endregion
 	}
+#endif
 }
