@@ -85,6 +85,77 @@ namespace Tests
       }
     }
 
+    static object Create(string typeName, params object[] args)
+    {
+      return Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Data.MySql." + typeName, true), args);
+    }
+
+    void CreateDepartments(IDbConnection connection)
+    {
+      using (IDbCommand create = Command(connection, "CREATE TABLE " + table + " (deptno INT AUTO_INCREMENT PRIMARY KEY, dname VARCHAR(40) NOT NULL, loc VARCHAR(20))"))
+        create.ExecuteNonQuery();
+      using (IDbCommand insert = Command(connection, "INSERT INTO " + table + " (dname, loc) VALUES ('Accounting', 'NEW YORK'), ('Research', NULL)"))
+        insert.ExecuteNonQuery();
+    }
+
+    [Fact]
+    public void TheSchemaTableDescribesEachColumnWithItsKeyAndBaseTable()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        CreateDepartments(connection);
+        using (IDbCommand select = Command(connection, "SELECT deptno, dname, loc FROM " + table))
+        using (IDataReader reader = select.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
+        {
+          DataTable schema = reader.GetSchemaTable();
+          Assert.Equal(new[] { "deptno", "dname", "loc" }, new[] { schema.Rows[0]["ColumnName"], schema.Rows[1]["ColumnName"], schema.Rows[2]["ColumnName"] });
+          Assert.Equal(typeof(int), schema.Rows[0]["DataType"]);
+          Assert.Equal(new object[] { true, false }, new[] { schema.Rows[0]["IsKey"], schema.Rows[1]["IsKey"] });
+          Assert.Equal(new object[] { false, true }, new[] { schema.Rows[1]["AllowDBNull"], schema.Rows[2]["AllowDBNull"] });
+          Assert.Equal(table, schema.Rows[1]["BaseTableName"]);
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
+    [Fact]
+    public void AnAdaptersChangesGoBackThroughTheCommandBuilder()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        CreateDepartments(connection);
+        var adapter = (System.Data.Common.DbDataAdapter)Create("MySqlDataAdapter", "SELECT deptno, dname, loc FROM " + table, connection);
+        var builder = (System.Data.Common.DbCommandBuilder)Create("MySqlCommandBuilder", adapter);
+        DataTable data = new DataTable();
+        Assert.Equal(2, adapter.Fill(data));
+        data.Rows[1]["loc"] = "DALLAS";
+        data.Rows[0].Delete();
+        data.Rows.Add(null, "Sales", "CHICAGO");
+        Assert.Equal(3, adapter.Update(data));
+        Assert.Contains(builder.QuoteIdentifier("loc"), builder.GetUpdateCommand().CommandText);
+        using (IDbCommand count = Command(connection, "SELECT COUNT(*) FROM " + table + " WHERE loc IN ('DALLAS', 'CHICAGO') AND dname <> 'Accounting'"))
+          Assert.Equal(2L, Convert.ToInt64(count.ExecuteScalar()));
+      }
+    }
+
+    [Fact]
+    public void ADataTableFillsItselfFromItsSelectCommandAndSendsItsChangesBack()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        CreateDepartments(connection);
+        var data = (DataTable)Create("MySqlDataTable", "SELECT deptno, dname, loc FROM " + table + " ORDER BY deptno", connection);
+        data.GetType().GetMethod("Open", Type.EmptyTypes).Invoke(data, null);
+        Assert.Equal(2, data.Rows.Count);
+        Assert.Equal("Research", data.Rows[1]["dname"]);
+        Assert.True(data.Columns["deptno"].AutoIncrement);
+        data.Rows[1]["loc"] = "BOSTON";
+        Assert.Equal(1, data.GetType().GetMethod("Update", Type.EmptyTypes).Invoke(data, null));
+        using (IDbCommand loc = Command(connection, "SELECT loc FROM " + table + " WHERE dname = 'Research'"))
+          Assert.Equal("BOSTON", loc.ExecuteScalar());
+      }
+    }
+
     [Fact]
     public void ASelectFromAMissingTableRaisesTheServersError()
     {

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.Common;
 using System.Runtime.Serialization;
 using Devart.Common;
+using Devart.SytaTor.Data;
 
 namespace Devart.Data.MySql
 {
@@ -12,9 +13,10 @@ namespace Devart.Data.MySql
   /// four commands, a data adapter and command builder (made by InitializeCommands), fills itself
   /// through FillRows and FillFromReader, applies each schema row to its column while the columns
   /// are made, and configures the identity column once the reader is closed. Update sends the
-  /// changed rows back through the adapter.
+  /// changed rows back through the adapter. As the studio's IDbDataTable (the query profiler's
+  /// result tables) it opens on a reader the caller executed and fetches its rows on Fill.
   /// </summary>
-  internal abstract class MySqlDataTableBase : DbDataTable
+  internal abstract class MySqlDataTableBase : DbDataTable, IDbDataTable
   {
     private bool disposed;
     private bool suppressEvents;
@@ -27,6 +29,9 @@ namespace Devart.Data.MySql
     private DataTable fillSchema;
     private string columnMappingKey;
     private int identityColumn = -1;
+    private IDataReader openReader;
+    private bool fetchAll = true;
+    private bool fetchFinished;
 
     protected MySqlDataTableBase()
     {
@@ -248,5 +253,59 @@ namespace Devart.Data.MySql
     protected void SetSourceTableName(string value) { BaseDataTableMapping.SourceTable = value; }
     protected string GetColumnMappingKey() { return columnMappingKey; }
     protected void SetColumnMappingKey(string value) { columnMappingKey = value; }
+
+    IDbCommand IDbDataTable.SelectCommand
+    {
+      get { return selectCommand; }
+      set { SetSelect((DbCommand)value); }
+    }
+
+    /// <summary>With true, Open(reader) reads all rows at once; with false only the columns, and Fill reads the rows.</summary>
+    public bool FetchAll { get { return fetchAll; } set { fetchAll = value; } }
+
+    public bool IsFetchFinished { get { return fetchFinished; } }
+
+    public bool RetrieveAutoIncrementSeed { get; set; }
+
+    /// <summary>The table counts the rows it fetched; it sends no count query of its own.</summary>
+    public bool QueryRecordCount { get { return false; } }
+
+    public int RecordCount { get { return Rows.Count; } }
+
+    public event EventHandler FetchFinished;
+
+    /// <summary>Takes the columns of a reader the caller executed; its rows are read now (FetchAll) or by Fill.</summary>
+    public void Open(IDataReader reader)
+    {
+      openReader = reader;
+      fetchFinished = false;
+      for (int i = 0; i < reader.FieldCount; i++)
+        if (!Columns.Contains(reader.GetName(i)))
+          Columns.Add(reader.GetName(i), reader.GetFieldType(i));
+      if (fetchAll)
+        Fill();
+    }
+
+    /// <summary>Reads the rest of the opened reader's rows, or with no reader fills from the select command.</summary>
+    public void Fill()
+    {
+      if (openReader == null)
+      {
+        Open();
+        return;
+      }
+      IDataReader reader = openReader;
+      openReader = null;
+      dataReader = reader;
+      FillFromReader(reader);
+      fetchFinished = true;
+      if (FetchFinished != null)
+        FetchFinished(this, EventArgs.Empty);
+    }
+
+    public void FillForDisplay()
+    {
+      Fill();
+    }
   }
 }

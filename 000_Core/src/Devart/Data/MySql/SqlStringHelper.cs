@@ -115,10 +115,13 @@ namespace Devart.Data.MySql
       return value >= 'A' && value <= 'Z' ? (char)(value + ('a' - 'A')) : value;
     }
 
-    /// <summary>The data adapter hands its commands to the framework's DbDataAdapter as well.</summary>
+    /// <summary>
+    /// False: the framework's DbDataAdapter reads and sets its commands through the adapter's own
+    /// IDbDataAdapter members, so handing them to it as well would call back into the adapter.
+    /// </summary>
     public static bool UseBaseCommandProperties()
     {
-      return true;
+      return false;
     }
   }
 }
