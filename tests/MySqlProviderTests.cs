@@ -157,6 +157,46 @@ namespace Tests
     }
 
     [Fact]
+    public void ARolledBackTransactionLeavesNoRowAndACommittedOneKeepsIt()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        CreateDepartments(connection);
+        foreach (bool commit in new[] { false, true })
+        {
+          using (IDbTransaction transaction = connection.BeginTransaction())
+          using (IDbCommand insert = Command(connection, "INSERT INTO " + table + " (dname) VALUES (:name)", "name", "Operations"))
+          {
+            insert.Transaction = transaction;
+            Assert.Equal(1, insert.ExecuteNonQuery());
+            if (commit)
+              transaction.Commit();
+            else
+              transaction.Rollback();
+          }
+          using (IDbCommand count = Command(connection, "SELECT COUNT(*) FROM " + table + " WHERE dname = 'Operations'"))
+            Assert.Equal(commit ? 1L : 0L, Convert.ToInt64(count.ExecuteScalar()));
+        }
+      }
+    }
+
+    [Fact]
+    public void APreparedCommandRunsAgainWithNewParameterValues()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        CreateDepartments(connection);
+        using (IDbCommand select = Command(connection, "SELECT dname FROM " + table + " WHERE deptno = :no", "no", 1))
+        {
+          select.Prepare();
+          Assert.Equal("Accounting", select.ExecuteScalar());
+          ((IDbDataParameter)select.Parameters[0]).Value = 2;
+          Assert.Equal("Research", select.ExecuteScalar());
+        }
+      }
+    }
+
+    [Fact]
     public void ASelectFromAMissingTableRaisesTheServersError()
     {
       using (IDbConnection connection = Connect())
