@@ -82,6 +82,8 @@ namespace Tests
         }
         using (IDbCommand count = Command(connection, "SELECT COUNT(*) FROM " + table + " WHERE budget IS NOT NULL"))
           Assert.Equal(1L, Convert.ToInt64(count.ExecuteScalar()));
+        using (IDbCommand budget = Command(connection, "SELECT budget FROM " + table + " WHERE deptno = :no", "no", 10))
+          Assert.Equal("1500.50", Convert.ToString(budget.ExecuteScalar(), System.Globalization.CultureInfo.InvariantCulture));
       }
     }
 
@@ -104,7 +106,7 @@ namespace Tests
       using (IDbConnection connection = Connect())
       {
         CreateDepartments(connection);
-        using (IDbCommand select = Command(connection, "SELECT deptno, dname, loc FROM " + table))
+        using (IDbCommand select = Command(connection, "SELECT deptno, dname, loc, CAST(1.5 AS DECIMAL(10,2)) AS budget FROM " + table))
         using (IDataReader reader = select.ExecuteReader(CommandBehavior.SchemaOnly | CommandBehavior.KeyInfo))
         {
           DataTable schema = reader.GetSchemaTable();
@@ -113,6 +115,7 @@ namespace Tests
           Assert.Equal(new object[] { true, false }, new[] { schema.Rows[0]["IsKey"], schema.Rows[1]["IsKey"] });
           Assert.Equal(new object[] { false, true }, new[] { schema.Rows[1]["AllowDBNull"], schema.Rows[2]["AllowDBNull"] });
           Assert.Equal(table, schema.Rows[1]["BaseTableName"]);
+          Assert.Equal((short)2, schema.Rows[3]["NumericScale"]);
           Assert.False(reader.Read());
         }
       }

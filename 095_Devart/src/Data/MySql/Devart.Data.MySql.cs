@@ -312,7 +312,7 @@ namespace Devart.Data.MySql
                     int local_17 = local_12.l(local_4, local_1 + 9, 1);
                     var local_18 = "";
                     int local_19 = 0;
-                    local_0[local_5] = new ColumnMetadata(local_10, local_11, local_8, local_9, local_7, local_15, local_18, local_17, local_14, local_19, local_16, local_13, k(), m(), true, l());
+                    local_0[local_5] = new ColumnMetadata(local_10, local_11, local_8, local_9, local_7, local_15, local_18, local_19, local_14, local_17, local_16, local_13, k(), m(), true, l());
                 }
             }
             else
