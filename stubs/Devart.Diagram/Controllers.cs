@@ -1,0 +1,446 @@
+// Stand-in for the Devart.Diagram engine's controllers: one controller a model, made from the diagram's factory registry; a controller makes its model's shape, handles commands through its handlers and follows its model's changes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Devart.Diagram
+{
+    public class ServiceProviderBase : IServiceProvider
+    {
+        private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
+
+        public void AddService(Type type, object service) { services[type] = service; }
+        public void RemoveService(Type type) { services.Remove(type); }
+        public void RemoveAllServices() { services.Clear(); }
+
+        public virtual object GetService(Type type)
+        {
+            object service;
+            if (services.TryGetValue(type, out service))
+                return service;
+            return services.Values.FirstOrDefault(type.IsInstanceOfType);
+        }
+
+        public T GetService<T>() { return (T)GetService(typeof(T)); }
+    }
+
+    /// <summary>Maps model types to the controller types made for them (the nearest base type of a model counts).</summary>
+    public class ControllerFactoryRegistry : Dictionary<Type, Type>
+    {
+        public Type FindControllerType(Type modelType)
+        {
+            for (Type t = modelType; t != null; t = t.BaseType)
+            {
+                Type controller;
+                if (TryGetValue(t, out controller))
+                    return controller;
+            }
+            return null;
+        }
+    }
+
+    public abstract class Command { }
+    public class SelectCommand : Command { public bool AddToSelection { get; set; } }
+    public class DeleteCommand : Command { }
+    public class MoveCommand : Command { public PointD Offset { get; set; } }
+    public class FocusCommand : Command { }
+    public class MouseEnterCommand : Command { }
+    public class MouseLeaveCommand : Command { }
+    public class SetViewPortCommand : Command { public PointD Location { get; set; } }
+
+    public abstract class CommandHandler
+    {
+        protected CommandHandler(Controller controller, ControllerService controllerService)
+        {
+            Controller = controller;
+            ControllerService = controllerService;
+        }
+
+        public Controller Controller { get; }
+        public ControllerService ControllerService { get; }
+        public abstract Type CommandType { get; }
+        public abstract bool Execute(Command command);
+    }
+
+    public class CommandHandlerCollection : List<CommandHandler>
+    {
+        public void RemoveAll<T>() where T : Command { RemoveAll(h => typeof(T).IsAssignableFrom(h.CommandType)); }
+    }
+
+    public enum Response { None, Select, Focus }
+
+    /// <summary>A handler that shows a response shape (selection or focus frame) on a layer of the view.</summary>
+    public abstract class ResponseCommandHandlerBase<TCommand> : CommandHandler where TCommand : Command
+    {
+        protected ResponseCommandHandlerBase(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
+
+        public override Type CommandType => typeof(TCommand);
+        public IShape ResponseShape { get; protected set; }
+        protected abstract IShape ResponseLayer();
+        protected abstract IShape CreateDefaultResponse();
+
+        protected virtual void ValidateResponse(Command command)
+        {
+            var shape = Controller.Shape;
+            if (shape != null && !(ResponseShape is LinkShape))
+            {
+                ResponseShape.Location = shape.GetWorldLocation();
+                ResponseShape.Size = shape.Size;
+            }
+        }
+
+        public override bool Execute(Command command)
+        {
+            if (ResponseShape == null)
+                ResponseShape = CreateDefaultResponse();
+            ValidateResponse(command);
+            var layer = ResponseLayer() as LayerShape;
+            layer?.Set(Controller, ResponseShape);
+            ControllerService.OnCommandExecuted(Controller, command);
+            return true;
+        }
+    }
+
+    public class SelectCommandHandlerBase : ResponseCommandHandlerBase<SelectCommand>
+    {
+        public SelectCommandHandlerBase(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
+        protected override IShape ResponseLayer() { return ControllerService.ViewService.StaticResponseLayer.SelectResponseLayer; }
+        protected override IShape CreateDefaultResponse() { return new FrameResponse(ControllerService.ViewService, Response.Select, Controller); }
+    }
+
+    public class FocusCommandHandler : ResponseCommandHandlerBase<FocusCommand>
+    {
+        public FocusCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
+        protected override IShape ResponseLayer() { return ControllerService.ViewService.StaticResponseLayer.FocusResponseLayer; }
+        protected override IShape CreateDefaultResponse() { return new FrameResponse(ControllerService.ViewService, Response.Focus, Controller); }
+    }
+
+    public class DeleteCommandHandler : CommandHandler
+    {
+        public DeleteCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
+        public override Type CommandType => typeof(DeleteCommand);
+        public override bool Execute(Command command)
+        {
+            ControllerService.Diagram.ModelService.RootModel.RemoveChild(Controller.Model, true);
+            return true;
+        }
+    }
+
+    public class MoveCommandHandler : CommandHandler
+    {
+        public MoveCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
+        public override Type CommandType => typeof(MoveCommand);
+        public override bool Execute(Command command)
+        {
+            var model = Controller.Model as LinkableModelBase;
+            if (model == null)
+                return false;
+            model.Location = model.Location + ((MoveCommand)command).Offset;
+            return true;
+        }
+    }
+
+    public class Controller
+    {
+        private IShape shape;
+
+        public Controller(ControllerService controllerService, IModel model)
+        {
+            ControllerService = controllerService;
+            Model = model;
+            if (model != null)
+            {
+                model.Deleting += ModelDeleting;
+                model.Changed += ModelChanged;
+            }
+            RegisterCommandHandlers();
+        }
+
+        public IModel Model { get; }
+        public ControllerService ControllerService { get; }
+        public CommandHandlerCollection CommandHandlers { get; } = new CommandHandlerCollection();
+
+        public IShape Shape
+        {
+            get
+            {
+                if (shape == null)
+                {
+                    shape = CreateShape();
+                    if (shape != null)
+                        FillShape(shape);
+                }
+                return shape;
+            }
+        }
+
+        protected virtual void RegisterCommandHandlers()
+        {
+            CommandHandlers.Add(new SelectCommandHandlerBase(this, ControllerService));
+            CommandHandlers.Add(new FocusCommandHandler(this, ControllerService));
+            CommandHandlers.Add(new DeleteCommandHandler(this, ControllerService));
+            CommandHandlers.Add(new MoveCommandHandler(this, ControllerService));
+        }
+
+        protected virtual IShape CreateShape() { return new RectangleShape(ControllerService.ViewService, this); }
+
+        /// <summary>Copies the model's place and size to the shape.</summary>
+        protected virtual void FillShape(IShape shapeToFill)
+        {
+            if (Model is LinkableModelBase linkable)
+            {
+                shapeToFill.Location = linkable.Location;
+                shapeToFill.Size = linkable.Size;
+            }
+        }
+
+        public bool IsCommandTypeSupported(Type commandType)
+        {
+            return CommandHandlers.Any(h => h.CommandType.IsAssignableFrom(commandType));
+        }
+
+        public virtual bool Execute(Command command)
+        {
+            bool done = false;
+            foreach (var handler in CommandHandlers.ToArray())
+                if (handler.CommandType.IsInstanceOfType(command))
+                    done |= handler.Execute(command);
+            return done;
+        }
+
+        /// <summary>The bounds of the shapes of this controller's models (the root: of all).</summary>
+        public virtual RectangleD WorkArea
+        {
+            get
+            {
+                var s = Shape;
+                return s == null ? RectangleD.Empty : new RectangleD(s.GetWorldLocation(), s.Size);
+            }
+        }
+
+        public virtual void Refresh()
+        {
+            if (shape != null)
+                FillShape(shape);
+            ControllerService.ViewService.DrawService.Update();
+        }
+
+        protected virtual void ModelChanged(object sender, EventArgs e) { Refresh(); }
+
+        protected virtual void ModelDeleting(object sender, EventArgs e)
+        {
+            Model.Deleting -= ModelDeleting;
+            Model.Changed -= ModelChanged;
+            ControllerService.RemoveController(this);
+        }
+    }
+
+    public class LinkController : Controller
+    {
+        public LinkController(ControllerService controllerService, IModel model) : base(controllerService, model) { }
+
+        protected override IShape CreateShape() { return new LinkShape(ControllerService.ViewService, this); }
+
+        /// <summary>Routes the link between its two models' shapes by the active route algorithm.</summary>
+        protected override void FillShape(IShape shapeToFill)
+        {
+            var link = (LinkModel)Model;
+            var shape = (LinkShape)shapeToFill;
+            if (link.OutModel == null || link.InModel == null)
+                return;
+            ControllerService.LayoutService.Router.Route(shape, link.OutModel.Bounds, link.InModel.Bounds);
+        }
+    }
+
+    public class CommentController : Controller
+    {
+        public CommentController(ControllerService controllerService, IModel model) : base(controllerService, model) { }
+
+        protected override IShape CreateShape() { return new TextShape(ControllerService.ViewService, this); }
+
+        /// <summary>Places the comment at its holder's center moved by the comment's offset.</summary>
+        protected override void FillShape(IShape shapeToFill)
+        {
+            var comment = (CommentModel)Model;
+            var text = (TextShape)shapeToFill;
+            text.Text = comment.Text;
+            text.Font = comment.Font;
+            text.BackColor = comment.Color;
+            text.ForeColor = comment.TextColor;
+            if (comment.HolderModel is LinkableModelBase holder)
+            {
+                var r = holder.Bounds;
+                text.Location = new PointD(r.Left + r.Width / 2 + comment.CommentOffset.XValue, r.Top + r.Height / 2 + comment.CommentOffset.YValue);
+            }
+            var size = ControllerService.ViewService.FontHelper.MeasureString(comment.Text ?? string.Empty, comment.Font, System.Drawing.StringFormat.GenericDefault);
+            text.Size = size;
+        }
+    }
+
+    public class RootController : Controller
+    {
+        public RootController(ControllerService controllerService, IModel model) : base(controllerService, model) { }
+
+        protected override IShape CreateShape() { return new RootShape(ControllerService.ViewService, this); }
+        protected override void FillShape(IShape shapeToFill) { }
+
+        public override RectangleD WorkArea
+        {
+            get
+            {
+                var area = RectangleD.Empty;
+                foreach (var c in ControllerService.Controllers)
+                    if (c != this && c.Shape != null && !(c.Shape is LinkShape))
+                        area = RectangleD.Union(area, new RectangleD(c.Shape.GetWorldLocation(), c.Shape.Size));
+                return area;
+            }
+        }
+
+        public override void Refresh()
+        {
+            foreach (var c in ControllerService.Controllers)
+                if (c != this)
+                    c.Refresh();
+            base.Refresh();
+        }
+    }
+
+    public class SelectionService
+    {
+        private readonly List<Controller> selection = new List<Controller>();
+        public event EventHandler FocusChanged;
+        public event EventHandler SelectionChanged;
+
+        public Controller PrimarySelection { get; private set; }
+        public IList<Controller> Selection => selection.AsReadOnly();
+
+        public void Select(Controller controller, bool add)
+        {
+            if (!add)
+                selection.Clear();
+            if (controller != null && !selection.Contains(controller))
+                selection.Add(controller);
+            SelectionChanged?.Invoke(this, EventArgs.Empty);
+            if (PrimarySelection != controller)
+            {
+                PrimarySelection = controller;
+                FocusChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        internal void Forget(Controller controller)
+        {
+            selection.Remove(controller);
+            if (PrimarySelection == controller)
+                Select(null, true);
+        }
+    }
+
+    /// <summary>Makes and keeps the controllers of the diagram's models.</summary>
+    public class ControllerService : ServiceProviderBase
+    {
+        private readonly Dictionary<IModel, Controller> controllers = new Dictionary<IModel, Controller>();
+        private readonly List<Controller> ordered = new List<Controller>();
+        private int updateCount;
+        private IRootModel subscribed;
+
+        public ControllerService(Diagram diagram)
+        {
+            Diagram = diagram;
+            SelectionService = new SelectionService();
+            InteractionService = new InteractionService(this);
+            LayoutService = new LayoutService();
+            MeasureConverter = new MeasureConverter();
+        }
+
+        public Diagram Diagram { get; }
+        public ViewService ViewService => Diagram.ViewService;
+        public SelectionService SelectionService { get; }
+        public InteractionService InteractionService { get; }
+        public LayoutService LayoutService { get; }
+        public MeasureConverter MeasureConverter { get; }
+        public RootController RootController { get; private set; }
+        public bool IsUpdating => updateCount > 0;
+        public IEnumerable<Controller> Controllers => ordered;
+
+        public void BeginUpdate() { updateCount++; }
+
+        public void EndUpdate()
+        {
+            if (updateCount > 0 && --updateCount == 0 && RootController != null)
+                RootController.Refresh();
+        }
+
+        public Controller GetControllerForModel(IModel model)
+        {
+            Controller controller;
+            if (model == null)
+                return null;
+            if (!controllers.TryGetValue(model, out controller))
+                controller = CreateController(model);
+            return controller;
+        }
+
+        internal void SetRoot(IRootModel root)
+        {
+            foreach (var c in ordered.ToArray())
+                RemoveController(c);
+            RootController = root == null ? null : (RootController)GetControllerForModel(root);
+            if (root == null)
+                return;
+            if (subscribed != root)
+            {
+                subscribed = root;
+                root.ChildAdded += (s, e) => { if (Diagram.ModelService.RootModel == root) GetControllerForModel(e.Model); };
+                if (root is RootModel rootModel)
+                    rootModel.UpdateEnded += (s, e) => { if (!IsUpdating && RootController != null) RootController.Refresh(); };
+            }
+            foreach (var child in root.Children)
+                GetControllerForModel(child);
+        }
+
+        private Controller CreateController(IModel model)
+        {
+            Type type = Diagram.ControllerFactoryRegistry.FindControllerType(model.GetType());
+            if (type == null)
+                throw new InvalidOperationException("No controller is registered for the model " + model.GetType() + ".");
+            var controller = (Controller)Activator.CreateInstance(type, this, model);
+            controllers[model] = controller;
+            if (model is LinkModel)
+                ordered.Insert(RootController == null ? 0 : 1, controller);
+            else
+                ordered.Add(controller);
+            return controller;
+        }
+
+        internal void RemoveController(Controller controller)
+        {
+            if (controller.Model != null)
+                controllers.Remove(controller.Model);
+            ordered.Remove(controller);
+            SelectionService.Forget(controller);
+            ViewService.StaticResponseLayer.Forget(controller);
+        }
+
+        internal void OnCommandExecuted(Controller controller, Command command)
+        {
+            if (command is SelectCommand select)
+                SelectionService.Select(controller, select.AddToSelection);
+            else if (command is FocusCommand)
+                SelectionService.Select(controller, true);
+            ViewService.DrawService.Update();
+        }
+
+        /// <summary>The topmost controller whose shape holds the world point (links last), or the root's.</summary>
+        public Controller HitTest(PointD worldPoint)
+        {
+            for (int i = ordered.Count - 1; i >= 0; i--)
+            {
+                var c = ordered[i];
+                if (c != RootController && c.Shape != null && c.Shape.HitTest(worldPoint))
+                    return c;
+            }
+            return RootController;
+        }
+    }
+}

@@ -1,0 +1,288 @@
+// Stand-in for the Devart.Diagram engine's interaction: producers that take the mouse (selection, panning), the view port (place and zoom), keyboard handlers and the actions a diagram offers.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Devart.Diagram
+{
+    public class InteractionEventArgs : EventArgs
+    {
+        public InteractionEventArgs(Controller controller, PointD point) { Controller = controller; Point = point; }
+        public Controller Controller { get; }
+        public PointD Point { get; }
+    }
+
+    /// <summary>A handler of one controller's mouse events.</summary>
+    public class InteractionHandler
+    {
+        public InteractionHandler(Controller controller, ControllerService controllerService)
+        {
+            Controller = controller;
+            ControllerService = controllerService;
+        }
+
+        public Controller Controller { get; }
+        public ControllerService ControllerService { get; }
+        protected virtual void OnMouseEnter(InteractionEventArgs eventArgs) { }
+        protected virtual void OnMouseLeave(InteractionEventArgs eventArgs) { }
+        public void MouseEnter(InteractionEventArgs e) { OnMouseEnter(e); }
+        public void MouseLeave(InteractionEventArgs e) { OnMouseLeave(e); }
+    }
+
+    /// <summary>Takes the diagram's mouse events while it is active.</summary>
+    public abstract class InteractionProducer
+    {
+        protected InteractionProducer(ControllerService controllerService) { ControllerService = controllerService; }
+
+        public ControllerService ControllerService { get; }
+        public virtual void Init() { }
+        protected virtual void OnMouseDown(DiagramMouseEventArgs e) { }
+        protected virtual void OnMouseMove(DiagramMouseEventArgs e) { }
+        protected virtual void OnMouseUp(DiagramMouseEventArgs e) { }
+        internal void MouseDown(DiagramMouseEventArgs e) { OnMouseDown(e); }
+        internal void MouseMove(DiagramMouseEventArgs e) { OnMouseMove(e); }
+        internal void MouseUp(DiagramMouseEventArgs e) { OnMouseUp(e); }
+        protected void Finish() { ControllerService.InteractionService.ProducerService.RemoveActiveProducer(this); }
+    }
+
+    /// <summary>Selects the shape under the mouse.</summary>
+    public class SelectionProducer : InteractionProducer
+    {
+        private Controller target;
+
+        public SelectionProducer(ControllerService controllerService) : base(controllerService) { }
+
+        protected override void OnMouseDown(DiagramMouseEventArgs e)
+        {
+            target = e.Shape?.Controller;
+            if (e.Button != MouseButtons.Left)
+                Select(false);
+        }
+
+        /// <summary>Selects the shape the mouse went down on (and focuses it); on the background, clears the selection.</summary>
+        public void Select(bool addToSelection)
+        {
+            if (target == null || target is RootController)
+            {
+                ControllerService.SelectionService.Select(null, addToSelection);
+                foreach (var layer in ControllerService.ViewService.StaticResponseLayer.Layers)
+                    if (!addToSelection)
+                        layer.Clear();
+                ControllerService.ViewService.DrawService.Update();
+                return;
+            }
+            if (!addToSelection)
+                ControllerService.ViewService.StaticResponseLayer.Clear();
+            target.Execute(new SelectCommand { AddToSelection = addToSelection });
+            target.Execute(new FocusCommand());
+        }
+    }
+
+    /// <summary>Moves the view port with the mouse from StartPoint until the button goes up.</summary>
+    public class PanInteractionHandler : InteractionProducer
+    {
+        private readonly ViewPortService viewPortService;
+        private Point? lastScreen;
+
+        public PanInteractionHandler(ControllerService controllerService, ViewPortService viewPortService) : base(controllerService)
+        {
+            this.viewPortService = viewPortService;
+        }
+
+        public PointD StartPoint { get; set; }
+
+        protected override void OnMouseMove(DiagramMouseEventArgs e)
+        {
+            if (lastScreen.HasValue)
+            {
+                double dx = (e.Location.X - lastScreen.Value.X) / viewPortService.Scale, dy = (e.Location.Y - lastScreen.Value.Y) / viewPortService.Scale;
+                viewPortService.SetLocation(new PointD(viewPortService.Location.XValue - dx, viewPortService.Location.YValue - dy));
+            }
+            lastScreen = e.Location;
+        }
+
+        protected override void OnMouseUp(DiagramMouseEventArgs e)
+        {
+            ControllerService.ViewService.DrawService.Cursor = DiagramCursors.Default;
+            Finish();
+        }
+    }
+
+    public class ProducerService
+    {
+        private readonly List<InteractionProducer> active = new List<InteractionProducer>();
+        private InteractionProducer basic;
+
+        public InteractionProducer ActiveProducer => active.Count > 0 ? active[active.Count - 1] : basic;
+
+        public void SetActiveProducer(InteractionProducer producer)
+        {
+            basic = producer;
+            producer?.Init();
+        }
+
+        public void AddActiveProducer(InteractionProducer producer)
+        {
+            active.Add(producer);
+            producer.Init();
+        }
+
+        public void RemoveActiveProducer(InteractionProducer producer) { active.Remove(producer); }
+
+        internal void MouseDown(DiagramMouseEventArgs e) { if (!e.Handled) ActiveProducer?.MouseDown(e); }
+        internal void MouseMove(DiagramMouseEventArgs e) { ActiveProducer?.MouseMove(e); }
+        internal void MouseUp(DiagramMouseEventArgs e) { ActiveProducer?.MouseUp(e); }
+    }
+
+    /// <summary>The part of the world the control shows: its top left point and its scale.</summary>
+    public class ViewPortService
+    {
+        private readonly ControllerService controllerService;
+
+        public ViewPortService(ControllerService controllerService) { this.controllerService = controllerService; }
+
+        public PointD Location { get; private set; } = new PointD(0, 0);
+        public double Scale { get; private set; } = 1;
+        public event EventHandler Changed;
+
+        public void SetLocation(PointD location)
+        {
+            if (controllerService.RootController != null)
+                controllerService.RootController.Execute(new SetViewPortCommand { Location = location });
+            Location = location;
+            Changed?.Invoke(this, EventArgs.Empty);
+            controllerService.ViewService.DrawService.Update();
+        }
+
+        public void SetScale(double scale)
+        {
+            Scale = Math.Max(0.1, Math.Min(10, scale));
+            controllerService.MeasureConverter.Scale = Scale;
+            Changed?.Invoke(this, EventArgs.Empty);
+            controllerService.ViewService.DrawService.Update();
+        }
+
+        public void ZoomIn() { SetScale(Scale * 1.25); }
+        public void ZoomOut() { SetScale(Scale / 1.25); }
+
+        /// <summary>Scales the work area to the control's size and shows it from its top left corner.</summary>
+        public void ZoomToFit()
+        {
+            var area = controllerService.RootController?.WorkArea ?? RectangleD.Empty;
+            var control = controllerService.ViewService.DrawService.DiagramControl;
+            if (area.IsEmpty || control.Width <= 0 || control.Height <= 0)
+                return;
+            SetScale(Math.Min(control.Width / (area.Width + 20), control.Height / (area.Height + 20)));
+            SetLocation(new PointD(area.Left - 10, area.Top - 10));
+        }
+    }
+
+    public abstract class KeyboardHandler
+    {
+        protected KeyboardHandler(ControllerService controllerService) { ControllerService = controllerService; }
+        public ControllerService ControllerService { get; }
+        public virtual void OnKeyDown(KeyEventArgs e) { }
+    }
+
+    /// <summary>Arrows and page keys move the view port; plus and minus zoom.</summary>
+    public class DefaultKeyboardHandler : KeyboardHandler
+    {
+        public DefaultKeyboardHandler(ControllerService controllerService) : base(controllerService) { }
+
+        public override void OnKeyDown(KeyEventArgs e)
+        {
+            var viewPort = ControllerService.InteractionService.ViewPortService;
+            double step = 20 / viewPort.Scale, page = ControllerService.ViewService.DrawService.DiagramControl.Height / viewPort.Scale;
+            double dx = 0, dy = 0;
+            switch (e.KeyCode)
+            {
+                case Keys.Left: dx = -step; break;
+                case Keys.Right: dx = step; break;
+                case Keys.Up: dy = -step; break;
+                case Keys.Down: dy = step; break;
+                case Keys.Prior: dy = -page; break;
+                case Keys.Next: dy = page; break;
+                case Keys.Add: viewPort.ZoomIn(); e.Handled = true; return;
+                case Keys.Subtract: viewPort.ZoomOut(); e.Handled = true; return;
+                default: return;
+            }
+            viewPort.SetLocation(new PointD(viewPort.Location.XValue + dx, viewPort.Location.YValue + dy));
+            e.Handled = true;
+        }
+    }
+
+    public class InteractionService
+    {
+        private readonly List<KeyboardHandler> keyboardHandlers = new List<KeyboardHandler>();
+
+        public InteractionService(ControllerService controllerService)
+        {
+            ProducerService = new ProducerService();
+            ViewPortService = new ViewPortService(controllerService);
+            ActionService = new ActionService(controllerService);
+        }
+
+        public ProducerService ProducerService { get; }
+        public ViewPortService ViewPortService { get; }
+        public ActionService ActionService { get; }
+
+        public void RegisterKeyboardHandler(KeyboardHandler handler) { keyboardHandlers.Insert(0, handler); }
+        public void UnregisterKeyboardHandler(KeyboardHandler handler) { keyboardHandlers.Remove(handler); }
+
+        internal void KeyDown(KeyEventArgs e)
+        {
+            foreach (var handler in keyboardHandlers.ToArray())
+            {
+                handler.OnKeyDown(e);
+                if (e.Handled)
+                    return;
+            }
+        }
+    }
+
+    /// <summary>A named action on the diagram (for example a menu command).</summary>
+    public abstract class Action
+    {
+        protected Action(ControllerService controllerService) { ControllerService = controllerService; }
+
+        public ControllerService ControllerService { get; }
+        public abstract string Name { get; }
+        public virtual bool Enabled => true;
+        public virtual bool Visible => true;
+        protected abstract bool InternalExecute();
+
+        public bool Execute() { return Enabled && InternalExecute(); }
+    }
+
+    public class ActionCollection : List<Type> { }
+
+    public class ActionService
+    {
+        private readonly ControllerService controllerService;
+        private readonly Dictionary<Type, Action> actions = new Dictionary<Type, Action>();
+        private ActionCollection actionTypes = new ActionCollection();
+
+        public ActionService(ControllerService controllerService) { this.controllerService = controllerService; }
+
+        public ActionCollection ActionTypes
+        {
+            get { return actionTypes; }
+            set { actionTypes = value ?? new ActionCollection(); actions.Clear(); }
+        }
+
+        /// <summary>The action of a type that ActionTypes holds, made once; null for other types.</summary>
+        public Action GetAction(Type type)
+        {
+            Action action;
+            if (!actions.TryGetValue(type, out action))
+            {
+                if (!actionTypes.Contains(type))
+                    return null;
+                action = (Action)Activator.CreateInstance(type, controllerService);
+                actions[type] = action;
+            }
+            return action;
+        }
+    }
+}

@@ -1,0 +1,175 @@
+// Stand-in for the Devart.Diagram engine's models: a root model holding child models, linkable models with their links, links and comments; each change is told to the controllers through events.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace Devart.Diagram
+{
+    public interface ITreeItem<T>
+    {
+        IList<T> Children { get; }
+    }
+
+    public interface IModel
+    {
+        IModel Parent { get; set; }
+        event EventHandler Deleting;
+        event EventHandler Changed;
+        void RaiseDeleting();
+    }
+
+    public abstract class ModelBase : IModel
+    {
+        public IModel Parent { get; set; }
+        public event EventHandler Deleting;
+        public event EventHandler Changed;
+        public void RaiseDeleting() { Deleting?.Invoke(this, EventArgs.Empty); }
+        protected virtual void OnChanged()
+        {
+            var root = Parent as RootModel;
+            if (root != null && root.IsUpdating)
+                return;
+            Changed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>A model placed on the diagram at a location with a size, and the links that end (InLinks) or start (OutLinks) at it.</summary>
+    public abstract class LinkableModelBase : ModelBase
+    {
+        private PointD location = new PointD(0, 0);
+        private SizeD size = new SizeD(48, 48);
+        internal readonly List<LinkModel> inLinks = new List<LinkModel>();
+        internal readonly List<LinkModel> outLinks = new List<LinkModel>();
+
+        public PointD Location { get { return location; } set { location = value; OnChanged(); } }
+        public SizeD Size { get { return size; } set { size = value; OnChanged(); } }
+        public RectangleD Bounds => new RectangleD(location, size);
+        public LinkModel[] InLinks => inLinks.ToArray();
+        public LinkModel[] OutLinks => outLinks.ToArray();
+    }
+
+    /// <summary>A link from OutModel to InModel.</summary>
+    public class LinkModel : ModelBase
+    {
+        private LinkableModelBase outModel, inModel;
+
+        public LinkModel(LinkableModelBase outModel, LinkableModelBase inModel)
+        {
+            OutModel = outModel;
+            InModel = inModel;
+        }
+
+        public LinkableModelBase OutModel
+        {
+            get { return outModel; }
+            set { outModel?.outLinks.Remove(this); outModel = value; outModel?.outLinks.Add(this); OnChanged(); }
+        }
+
+        public LinkableModelBase InModel
+        {
+            get { return inModel; }
+            set { inModel?.inLinks.Remove(this); inModel = value; inModel?.inLinks.Add(this); OnChanged(); }
+        }
+
+        internal void Detach() { OutModel = null; InModel = null; }
+    }
+
+    public enum ShapeAlignStyle { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight }
+
+    /// <summary>A text shown beside its holder model, placed by an offset from the holder's center.</summary>
+    public class CommentModel : ModelBase
+    {
+        private string text;
+        private PointD offset = new PointD(0, 0);
+
+        public CommentModel(IModel holderModel) { HolderModel = holderModel; }
+        public CommentModel(IModel holderModel, ShapeAlignStyle align) : this(holderModel) { Align = align; }
+
+        public IModel HolderModel { get; }
+        public ShapeAlignStyle Align { get; set; }
+        public string Text { get { return text; } set { text = value; OnChanged(); } }
+        public Font Font { get; set; } = SystemFonts.DefaultFont;
+        public Color Color { get; set; } = Color.Transparent;
+        public Color TextColor { get; set; } = Color.Black;
+        public PointD CommentOffset { get { return offset; } set { offset = value; OnChanged(); } }
+    }
+
+    public interface IRootModel : IModel, ITreeItem<IModel>
+    {
+        bool GridEnabled { get; set; }
+        void AddChild(IModel model);
+        void RemoveChild(IModel model, bool removeLinks);
+        void BeginUpdate();
+        void EndUpdate();
+        event EventHandler<ModelEventArgs> ChildAdded;
+        event EventHandler<ModelEventArgs> ChildRemoved;
+    }
+
+    public class ModelEventArgs : EventArgs
+    {
+        public ModelEventArgs(IModel model) { Model = model; }
+        public IModel Model { get; }
+    }
+
+    public class RootModel : ModelBase, IRootModel
+    {
+        private readonly List<IModel> children = new List<IModel>();
+        private int updateCount;
+
+        public IList<IModel> Children => children;
+        public bool GridEnabled { get; set; } = true;
+        public bool IsUpdating => updateCount > 0;
+        public event EventHandler<ModelEventArgs> ChildAdded;
+        public event EventHandler<ModelEventArgs> ChildRemoved;
+        public event EventHandler UpdateEnded;
+
+        public void AddChild(IModel model)
+        {
+            if (model == null)
+                throw new ArgumentNullException(nameof(model));
+            model.Parent = this;
+            children.Add(model);
+            ChildAdded?.Invoke(this, new ModelEventArgs(model));
+        }
+
+        /// <summary>Removes a model; with removeLinks, also the links that start or end at it.</summary>
+        public void RemoveChild(IModel model, bool removeLinks)
+        {
+            if (removeLinks && model is LinkableModelBase linkable)
+                foreach (var link in linkable.InLinks.Concat(linkable.OutLinks))
+                    if (children.Contains(link))
+                        RemoveChild(link, false);
+            if (!children.Remove(model))
+                return;
+            model.RaiseDeleting();
+            (model as LinkModel)?.Detach();
+            model.Parent = null;
+            ChildRemoved?.Invoke(this, new ModelEventArgs(model));
+        }
+
+        public void BeginUpdate() { updateCount++; }
+
+        public void EndUpdate()
+        {
+            if (updateCount > 0 && --updateCount == 0)
+                UpdateEnded?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    internal static class ArrayConcat
+    {
+        public static IEnumerable<T> Concat<T>(this T[] a, T[] b) { foreach (var x in a) yield return x; foreach (var x in b) yield return x; }
+    }
+
+    public class ModelService
+    {
+        private IRootModel rootModel;
+        public event EventHandler RootModelChanged;
+
+        public IRootModel RootModel
+        {
+            get { return rootModel; }
+            set { rootModel = value; RootModelChanged?.Invoke(this, EventArgs.Empty); }
+        }
+    }
+}

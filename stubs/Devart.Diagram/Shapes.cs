@@ -1,0 +1,269 @@
+// Stand-in for the Devart.Diagram engine's shapes: what a controller draws for its model with GDI+ (boxes with an image and text, links as lines through bend points, comments, selection and focus frames), in world coordinates.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+
+namespace Devart.Diagram
+{
+    /// <summary>Draws in world coordinates on a Graphics that the view has moved and scaled.</summary>
+    public class GdiCanvas
+    {
+        public GdiCanvas(Graphics graphics) { Graphics = graphics; }
+
+        public Graphics Graphics { get; }
+
+        public void DrawLines(Pen pen, PointD[] points)
+        {
+            if (points.Length < 2)
+                return;
+            var pts = new PointF[points.Length];
+            for (int i = 0; i < points.Length; i++)
+                pts[i] = points[i].ToPointF();
+            Graphics.DrawLines(pen, pts);
+        }
+
+        public void FillRectangle(Color color, RectangleD r)
+        {
+            if (color.A == 0)
+                return;
+            using (var brush = new SolidBrush(color))
+                Graphics.FillRectangle(brush, r.ToRectangleF());
+        }
+
+        public void DrawRectangle(Pen pen, RectangleD r)
+        {
+            var f = r.ToRectangleF();
+            Graphics.DrawRectangle(pen, f.X, f.Y, f.Width, f.Height);
+        }
+
+        public void DrawString(string text, Font font, Color color, RectangleD r, StringFormat format)
+        {
+            using (var brush = new SolidBrush(color))
+                Graphics.DrawString(text, font, brush, r.ToRectangleF(), format);
+        }
+
+        public void DrawImage(Image image, RectangleD r) { Graphics.DrawImage(image, r.ToRectangleF()); }
+    }
+
+    public interface IShape
+    {
+        Controller Controller { get; }
+        PointD Location { get; set; }
+        SizeD Size { get; set; }
+        bool Visible { get; set; }
+        PointD GetWorldLocation();
+        bool HitTest(PointD worldPoint);
+        void Paint(GdiCanvas canvas);
+    }
+
+    public abstract class ShapeBase : IShape
+    {
+        protected readonly ViewService viewService;
+
+        protected ShapeBase(ViewService service, Controller controller)
+        {
+            viewService = service;
+            Controller = controller;
+        }
+
+        public Controller Controller { get; }
+        public DrawService DrawService => viewService.DrawService;
+        public PointD Location { get; set; } = new PointD(0, 0);
+        public SizeD Size { get; set; }
+        public bool Visible { get; set; } = true;
+        public string HintText { get; set; }
+        public IShape ParentShape { get; set; }
+
+        public PointD GetWorldLocation() { return ParentShape == null ? Location : ParentShape.GetWorldLocation() + Location; }
+        public PointD ToWorldPoint(PointD point) { return point.IsEmpty ? point : GetWorldLocation() + point; }
+        public RectangleD WorldBounds => new RectangleD(GetWorldLocation(), Size);
+        public virtual bool HitTest(PointD worldPoint) { return Visible && WorldBounds.Contains(worldPoint); }
+        public abstract void Paint(GdiCanvas canvas);
+    }
+
+    /// <summary>A box with an optional image above its text.</summary>
+    public class RectangleShape : ShapeBase
+    {
+        public RectangleShape(ViewService service, Controller controller) : base(service, controller) { }
+
+        public Color BackColor { get; set; } = Color.Transparent;
+        public Color BorderColor { get; set; } = Color.Empty;
+        public Color ForeColor { get; set; } = Color.Black;
+        public Image Image { get; set; }
+        public string Text { get; set; }
+        public Font Font { get; set; } = SystemFonts.DefaultFont;
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            var r = WorldBounds;
+            canvas.FillRectangle(BackColor, r);
+            if (Image != null)
+                canvas.DrawImage(Image, r);
+            if (!string.IsNullOrEmpty(Text))
+                using (var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
+                    canvas.DrawString(Text, Font, ForeColor, r, format);
+            if (!BorderColor.IsEmpty)
+                using (var pen = new Pen(BorderColor))
+                    canvas.DrawRectangle(pen, r);
+        }
+    }
+
+    public class TextShape : RectangleShape
+    {
+        public TextShape(ViewService service, Controller controller) : base(service, controller) { BorderColor = Color.Empty; }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            var r = WorldBounds;
+            canvas.FillRectangle(BackColor, r);
+            if (!string.IsNullOrEmpty(Text))
+                canvas.DrawString(Text, Font, ForeColor, r, StringFormat.GenericDefault);
+        }
+    }
+
+    /// <summary>A line from OutPoint through the bend points to InPoint (world points).</summary>
+    public class LinkShape : ShapeBase
+    {
+        private Pen pen = new Pen(Color.Black, 1);
+
+        public LinkShape(ViewService service, Controller controller) : base(service, controller) { }
+
+        public Pen Pen { get { return pen; } set { pen = value ?? new Pen(Color.Black, 1); } }
+        public PointD OutPoint { get; set; }
+        public PointD InPoint { get; set; }
+        public PointD[] BendPoints { get; set; } = new PointD[0];
+        public Response State { get; set; }
+
+        public PointD[] GetPoints()
+        {
+            var points = new List<PointD>();
+            points.Add(ToWorldPoint(OutPoint));
+            foreach (var p in BendPoints ?? new PointD[0])
+                points.Add(ToWorldPoint(p));
+            points.Add(ToWorldPoint(InPoint));
+            return points.ToArray();
+        }
+
+        public override bool HitTest(PointD p)
+        {
+            if (!Visible || (OutPoint.IsEmpty && InPoint.IsEmpty))
+                return false;
+            var pts = GetPoints();
+            double tolerance = Math.Max(3, pen.Width);
+            for (int i = 1; i < pts.Length; i++)
+                if (Distance(p, pts[i - 1], pts[i]) <= tolerance)
+                    return true;
+            return false;
+        }
+
+        private static double Distance(PointD p, PointD a, PointD b)
+        {
+            double dx = b.XValue - a.XValue, dy = b.YValue - a.YValue, len = dx * dx + dy * dy;
+            double t = len == 0 ? 0 : Math.Max(0, Math.Min(1, ((p.XValue - a.XValue) * dx + (p.YValue - a.YValue) * dy) / len));
+            double x = a.XValue + t * dx - p.XValue, y = a.YValue + t * dy - p.YValue;
+            return Math.Sqrt(x * x + y * y);
+        }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            if (OutPoint.IsEmpty && InPoint.IsEmpty)
+                return;
+            canvas.DrawLines(Pen, GetPoints());
+        }
+    }
+
+    /// <summary>The selection of a link: the link's line drawn again in the palette's selection colour.</summary>
+    public class LinkResponse : LinkShape
+    {
+        public LinkResponse(ViewService service, Response response, Controller controller) : base(service, controller)
+        {
+            State = response;
+            Pen = new Pen(service.Palette.SelectionColor, 3);
+        }
+    }
+
+    /// <summary>The selection or focus frame around a shape.</summary>
+    public class FrameResponse : ShapeBase
+    {
+        public FrameResponse(ViewService service, Response response, Controller controller) : base(service, controller) { State = response; }
+
+        public Response State { get; set; }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            using (var pen = new Pen(viewService.Palette.SelectionColor, State == Response.Focus ? 1 : 2))
+            {
+                if (State == Response.Focus)
+                    pen.DashStyle = DashStyle.Dot;
+                var r = WorldBounds;
+                canvas.DrawRectangle(pen, new RectangleD(r.Left - 2, r.Top - 2, r.Width + 4, r.Height + 4));
+            }
+        }
+    }
+
+    public class RootShape : ShapeBase
+    {
+        public RootShape(ViewService service, Controller controller) : base(service, controller) { }
+        public override bool HitTest(PointD worldPoint) { return true; }
+        public override void Paint(GdiCanvas canvas) { }
+    }
+
+    /// <summary>A layer that holds one response shape a controller and paints them over the diagram.</summary>
+    public class LayerShape : ShapeBase
+    {
+        private readonly Dictionary<Controller, IShape> shapes = new Dictionary<Controller, IShape>();
+        private readonly bool single;
+
+        public LayerShape(ViewService service, bool single) : base(service, null) { this.single = single; }
+
+        public void Set(Controller controller, IShape shape)
+        {
+            if (single)
+                shapes.Clear();
+            shapes[controller] = shape;
+        }
+
+        public void Forget(Controller controller) { shapes.Remove(controller); }
+        public void Clear() { shapes.Clear(); }
+        public bool Contains(Controller controller) { return shapes.ContainsKey(controller); }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            foreach (var shape in shapes.Values)
+                if (shape.Visible)
+                    shape.Paint(canvas);
+        }
+    }
+
+    public class StaticResponseLayer
+    {
+        public StaticResponseLayer(ViewService service)
+        {
+            SelectResponseLayer = new LayerShape(service, false);
+            LinkSelectResponseLayer = new LayerShape(service, false);
+            FocusResponseLayer = new LayerShape(service, true);
+        }
+
+        public LayerShape SelectResponseLayer { get; }
+        public LayerShape LinkSelectResponseLayer { get; }
+        public LayerShape FocusResponseLayer { get; }
+        internal IEnumerable<LayerShape> Layers => new[] { LinkSelectResponseLayer, SelectResponseLayer, FocusResponseLayer };
+
+        internal void Forget(Controller controller) { foreach (var l in Layers) l.Forget(controller); }
+        internal void Clear() { foreach (var l in Layers) l.Clear(); }
+    }
+
+    public static class ViewUtils
+    {
+        public static PointD[] ToWorldPoints(ShapeBase shape, PointD[] points)
+        {
+            if (points == null)
+                return null;
+            var result = new PointD[points.Length];
+            for (int i = 0; i < points.Length; i++)
+                result[i] = shape.ToWorldPoint(points[i]);
+            return result;
+        }
+    }
+}
