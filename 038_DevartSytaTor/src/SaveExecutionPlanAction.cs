@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Devart.Diagram;
-using Devart.Shell.Serialization;
 using Devart.SytaTor.SqlServer;
 using Devart.SytaTor.SqlServer.Profiler;
 using Devart.SytaTor.SqlServer.Profiler.Models;

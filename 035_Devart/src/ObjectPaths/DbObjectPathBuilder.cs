@@ -6,7 +6,6 @@ using System.Globalization;
 using Devart.SytaTor;
 using Devart.SytaTor.SqlServer;
 using Devart.Shell;
-using Devart.Shell.Data.DbPathBuilder;
 using Devart.Shell.Utils;
 using DB=Devart.SytaTor.DbObjects;
 using SQLSERVER=Devart.SytaTor.DbObjects.SqlServer;

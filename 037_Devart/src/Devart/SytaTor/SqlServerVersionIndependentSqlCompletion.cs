@@ -9,9 +9,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.OptionGroup;
-using Devart.Shell.Controls.CodeControls;
 using Devart.Shell.UI;
-using Devart.Shell.UI.UIControls;
 
 namespace Devart.SytaTor
 {

@@ -10,7 +10,6 @@ namespace Devart.SytaTor.SqlServer
   using System.Reflection;
 
   using Devart.Data.SqlServer;
-  using Devart.Data.SqlServer.SqlTypes;
   using Devart.SytaTor.DbObjects;
   using Devart.SytaTor.DbObjects.SqlServer;
   using Devart.Shell;

@@ -6,29 +6,16 @@ namespace Devart.SytaTor.SqlServer
     using Devart.Common;
     using Devart.Data.SqlServer;
     using Devart.SytaTor;
-    using Devart.SytaTor.Actions;
-    using Devart.SytaTor.Assignment;
-    using Devart.SytaTor.Commands;
-    using Devart.SytaTor.ComparisonStudio;
     using Devart.SytaTor.Controls;
     using Devart.SytaTor.DbObjects;
-    using Devart.SytaTor.SqlServer.Contexts;
     using Devart.SytaTor.SqlServer.Profiler;
-    using Devart.SytaTor.SqlServer.Viewers;
     using Devart.SytaTor.Security;
-    using Devart.SytaTor.Utils.Parser;
     using Devart.SytaTor.Wizards;
-    using Devart.SytaTor.Wizards.Generators;
     using Devart.Shell;
     using static Devart.Shell.Commands;
     using Devart.Shell.Controls;
-    using Devart.Shell.DocComments;
-    using Devart.Shell.FormDesigner;
     using Devart.Shell.LanguageService;
     using Devart.Shell.Options;
-    using Devart.Shell.Services;
-    using Devart.Shell.Storage;
-    using Devart.Shell.Export;
 
     /// <summary>
     /// Maps SQL Server implementations to the shared service interfaces when the module loads.

@@ -14,14 +14,12 @@ using Devart.Common;
 using Devart.Data.SqlServer;
 using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.DbObjects.SqlServer;
-using Devart.SytaTor.Security.Sql;
 using Devart.SytaTor.Utils;
 using Devart.Diagram.Editor;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.SytaTor.Data;
 using Devart.Shell.Common.OptionGroup;
-using MessageBox = Devart.Shell.MessageBox;
 using Tracer = Devart.Shell.Common.Tracer;
 
 namespace Devart.SytaTor.SqlServer

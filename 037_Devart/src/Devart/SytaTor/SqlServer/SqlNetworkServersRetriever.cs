@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.Common;
 using System.Data.OleDb;
-using Devart.SytaTor.Common.SqlServer;
 using Devart.Shell.Common.AsyncOperation;
 using AsyncOperation = Devart.Shell.Common.AsyncOperation.AsyncOperation;
 

@@ -9,8 +9,6 @@ using Devart.Shell;
 using Devart.Shell.Common.AsyncOperation;
 using Devart.SytaTor.SqlServer.ViewModels;
 using Wintellect.PowerCollections;
-using Devart.SytaTor.SqlServer.Services;
-using Devart.SytaTor.Data.SqlServer.Filters;
 
 namespace Devart.SytaTor.SqlServer
 {

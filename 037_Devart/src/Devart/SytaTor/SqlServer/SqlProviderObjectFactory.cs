@@ -1,13 +1,9 @@
 using System;
 using Devart.Data.SqlServer;
 using Devart.SytaTor.Controls;
-using Devart.SytaTor.Languages.Impl.SqlScript;
-using Devart.SytaTor.UI.Interfaces.DataConnect;
 using Devart.Shell;
 using System.Runtime.InteropServices;
-using Devart.SytaTor.SqlCbs;
 using Devart.SytaTor.UI;
-using Devart.SytaTor.UI.Impl;
 
 namespace Devart.SytaTor.SqlServer
 {

@@ -1,6 +1,5 @@
 using Devart.Shell;
 using Devart.SytaTor;
-using Devart.SytaTor.Common.SqlServer;
 
 namespace Devart.SytaTor.SqlServer
 {

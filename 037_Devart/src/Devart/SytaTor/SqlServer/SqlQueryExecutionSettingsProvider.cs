@@ -1,7 +1,6 @@
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.SytaTor;
-using Devart.SytaTor.Common.SqlServer;
 
 namespace Devart.SytaTor.SqlServer
 {

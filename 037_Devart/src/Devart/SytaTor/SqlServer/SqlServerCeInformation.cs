@@ -6,13 +6,9 @@ namespace Devart.SytaTor.SqlServer
     using Devart.Shell;
     using Devart.Shell.Options;
     using Devart.Common;
-    using Devart.Data.SqlServerCe;
     using Devart.SytaTor;
-    using Devart.SytaTor.Actions;
     using Devart.SytaTor.Data;
     using Devart.SytaTor.DbObjects;
-    using Devart.SytaTor.UI.Wizards;
-    using Devart.SytaTor.UI.Singletons;
 	using Microsoft.Win32;
 	
 	

@@ -10,19 +10,15 @@ namespace Devart.SytaTor.SqlServer
     using Devart.Data;
     using Devart.Shell;
     using Devart.Shell.Common;
-    using Devart.Shell.Common.ObjectSerializer;
     using Devart.Shell.Controls;
     using Devart.Shell.Options;
-    using Devart.Shell.Services;
     using Devart.Shell.LanguageService;
-    using Devart.SytaTor.Actions;
     using Devart.SytaTor.LanguageService;
     using Devart.SytaTor.Controls;
     using Devart.SytaTor.DbObjects;
     using Devart.SytaTor.DbObjects.SqlServer;
     using System.ComponentModel;
     using Devart.SytaTor.SqlServer.Profiler;
-    using Devart.SytaTor.SqlServer.Statistics;
 
     /// <summary>
     /// SQL Server query document that keeps per-document execution options and a live profiling

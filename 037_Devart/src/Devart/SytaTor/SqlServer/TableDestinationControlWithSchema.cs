@@ -12,7 +12,6 @@ using Devart.SytaTor.UI.Interfaces;
 using Devart.SytaTor;
 using Devart.SytaTor.Controls;
 using Devart.SytaTor.Resources;
-using Devart.SytaTor.Resources.SqlServer.Messages;
 
 namespace Devart.SytaTor.SqlServer
 {

@@ -4,12 +4,10 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Devart.Data.SqlServer;
 using Devart.SytaTor.Data;
-using Devart.SytaTor.Data.Routines;
 using Devart.SytaTor.DbObjects;
 using Devart.Shell;
 using AsyncOperation = Devart.Shell.Common.AsyncOperation.AsyncOperation;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.Definitions;
 
 namespace Devart.SytaTor.SqlServer.DatabaseManagement
 {

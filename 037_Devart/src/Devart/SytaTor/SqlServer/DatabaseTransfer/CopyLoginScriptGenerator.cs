@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using Devart.SytaTor.DbObjects.SqlServer;
-using Devart.SytaTor.Security.Sql;
-using Devart.SytaTor.SqlServer.DatabaseTransfer.Job;
 using Devart.Shell;
 
 namespace Devart.SytaTor.SqlServer.DatabaseTransfer

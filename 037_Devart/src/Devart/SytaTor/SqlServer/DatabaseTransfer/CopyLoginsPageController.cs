@@ -7,7 +7,6 @@ using Devart.SytaTor.Utils;
 using Devart.SytaTor.Data;
 using Devart.Shell;
 using Devart.Shell.Controls;
-using Devart.Shell.Controls.Tasks;
 using Devart.Shell.Common.Utils;
 
 namespace Devart.SytaTor.SqlServer.DatabaseTransfer

@@ -12,12 +12,8 @@ using Devart.SytaTor;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.SqlServer.DatabaseManagement;
 using Devart.SytaTor.SqlServer.DatabaseTransfer;
-using Devart.SytaTor.SqlServer.DatabaseTransfer.Database;
-using Devart.SytaTor.SqlServer.DatabaseTransfer.Database.Implementation;
-using Devart.SytaTor.SqlServer.DatabaseTransfer.Database.Interface;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.SytaTor.SqlServer.DataProviders.SqlServer.Management.DocumentParser;
 
 namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Devart.Data.SqlServer;
-using Devart.SytaTor.SqlServer.DatabaseTransfer.Job;
 using Devart.Shell;
 
 namespace Devart.SytaTor.SqlServer.DatabaseTransfer

@@ -3,15 +3,12 @@ using System.ComponentModel;
 using System.Data.Common;
 using System.Drawing;
 using Devart.Shell;
-using Devart.SytaTor.Common.SqlServer;
 using Devart.Shell.Wizards;
 using Devart.SytaTor.UI.Interfaces;
 using Devart.SytaTor.Controls;
 using Devart.Shell.Controls;
 using Devart.Shell.Wizard;
 using System.Windows.Forms;
-using Devart.Shell.Xml;
-using Devart.SytaTor.DbObjects.Metadata;
 using DevExpress.XtraEditors;
 
 namespace Devart.SytaTor.SqlServer.DatabaseTransfer

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Text;
-using Devart.SytaTor.SqlServer.Data.DatabaseTransfer;
 using Devart.SytaTor.Utils;
 using Devart.Shell.Controls;
 using Devart.SytaTor.SqlServer;

@@ -1,4 +1,3 @@
-using Devart.SytaTor.DatabaseTransfer;
 using Devart.SytaTor.SqlServer.AttachDatabase;
 using Devart.SytaTor.SqlServer.DatabaseManagement;
 using Devart.SytaTor.SqlServer.DetachDatabase;

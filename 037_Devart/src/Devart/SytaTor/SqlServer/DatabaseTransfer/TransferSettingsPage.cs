@@ -15,7 +15,6 @@ using Devart.Shell.Controls;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors;
 using DevExpress.Utils;
-using Devart.SytaTor.Common.SqlServer;
 
 namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 {

@@ -1,4 +1,3 @@
-using Devart.SytaTor.Wizards.Interfaces;
 
 using System.Data;
 

@@ -6,7 +6,6 @@ using System.Text;
 
 using Devart.SytaTor;
 using Devart.SytaTor.Data;
-using Devart.SytaTor.SqlServer.Backup.PropertyPages;
 using Devart.Shell;
 
 namespace Devart.SytaTor.Wizards.SqlServer

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Devart.Shell;
+
+namespace Devart.SytaTor.DbObjects.SqlServer
+{
+  /// <summary>
+  /// A SQL Server database: its state (online, offline, restoring, standby), encryption, files and filegroups.
+  /// </summary>
+  public class SqlDatabase : SqlDbObject
+  {
+    private static readonly string[] SystemDatabases = { "master", "model", "msdb", "tempdb" };
+
+    public SqlDatabase(IIocContainer container, string name, IDataConnectionSupport connectionSupport, IServerInformation serverInformation)
+      : base(container, name, null, null, connectionSupport, serverInformation)
+    {
+      ObjectType = "Database";
+      DbFiles = new List<SqlDbFile>();
+      Filegroups = new List<SqlDbFileGroup>();
+    }
+
+    public bool IsOffline { get; set; }
+    public bool IsRestoring { get; set; }
+    public bool IsInStandby { get; set; }
+    public bool IsEncrypted { get; set; }
+    public List<SqlDbFile> DbFiles { get; private set; }
+    public List<SqlDbFileGroup> Filegroups { get; private set; }
+
+    /// <summary>True for the server's own databases (master, model, msdb, tempdb), whatever their case.</summary>
+    public static bool IsSystemDatabase(string name)
+    {
+      return Array.Exists(SystemDatabases, s => string.Equals(s, name, StringComparison.OrdinalIgnoreCase));
+    }
+
+    public override bool IsSystem { get { return IsSystemDatabase(Name); } }
+
+    /// <summary>Reads the database's row of sys.databases: its name (first column), state_desc, is_in_standby and is_encrypted where the row has them.</summary>
+    public void InitializeFromReader(IDataReader reader)
+    {
+      Name = reader.GetString(0);
+      for (int i = 1; i < reader.FieldCount; i++)
+      {
+        object value = reader.IsDBNull(i) ? null : reader.GetValue(i);
+        switch (reader.GetName(i).ToLowerInvariant())
+        {
+          case "state_desc":
+            string state = Convert.ToString(value);
+            IsOffline = string.Equals(state, "OFFLINE", StringComparison.OrdinalIgnoreCase);
+            IsRestoring = string.Equals(state, "RESTORING", StringComparison.OrdinalIgnoreCase);
+            break;
+          case "is_in_standby":
+            IsInStandby = value != null && Convert.ToBoolean(value);
+            break;
+          case "is_encrypted":
+            IsEncrypted = value != null && Convert.ToBoolean(value);
+            break;
+        }
+      }
+      ObjectState = DbObjectState.Partial;
+    }
+
+    /// <summary>Forgets the files and filegroups read so far, so that they are read again.</summary>
+    public void ClearChildren()
+    {
+      DbFiles.Clear();
+      Filegroups.Clear();
+    }
+
+    public override string FullName { get { return QuoteName(Name); } set { } }
+
+    public override string GetDdlText(IOptionGroup options)
+    {
+      return "CREATE DATABASE " + QuoteName(Name);
+    }
+
+    public override string GetAlterText(IDbObject originalObject, IOptionGroup options)
+    {
+      return originalObject != null && originalObject.Name != Name ? ((SqlDatabase)originalObject).GetRenameText(Name) : string.Empty;
+    }
+
+    public override string GetRenameText(string newName)
+    {
+      return "ALTER DATABASE " + QuoteName(Name) + " MODIFY NAME = " + QuoteName(newName);
+    }
+
+    public override string GetDropText(IOptionGroup options)
+    {
+      return "DROP DATABASE " + QuoteName(Name);
+    }
+  }
+}
