@@ -25,5 +25,8 @@ namespace Devart.SytaTor
     /// script of each changed object when it is needed.
     /// </summary>
     string GetRefactorScript(IDbObject oldObject, IDbObject newObject, IList<IDbObject> dependentObjects, bool option1, bool option2, bool option3, IDictionary<IDbObject, GetScriptAction> possibleDiffs);
+
+    /// <summary>A name for a new object (037's profiler names a missing index by it).</summary>
+    string GenerateName(IDbObject dbObject);
   }
 }

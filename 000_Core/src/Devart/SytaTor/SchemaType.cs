@@ -21,6 +21,9 @@ namespace Devart.SytaTor
     Group,
 
     /// <summary>The objects as the connection's cache of them holds them.</summary>
-    Cache
+    Cache,
+
+    /// <summary>No kind of schema (an object that no schema lists, such as a missing index of a plan).</summary>
+    Undefined
   }
 }

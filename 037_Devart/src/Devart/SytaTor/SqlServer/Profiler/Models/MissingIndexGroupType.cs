@@ -176,7 +176,7 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
             }
 
             public string FullName {
-                get { return Name; }
+                get { return Name; } set { Name = value; }
             }
 
             public bool IsNotCreated { get; set; }
@@ -192,19 +192,19 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
             public string Name { get; set; }
 
             public long ObjectId {
-                get { return -1; }
+                get { return -1; } set { }
             }
 
             public DbObjectState ObjectState { get; set; }
 
             public string ObjectType {
-                get { return "Index"; }
+                get { return "Index"; } set { }
             }
 
-            public string Owner { get; set; }
+            public string Owner { get; set; } public Type ObjectClass { get; set; }
 
             public IDbObject OwnerObject {
-                get { return null; }
+                get { return null; } set { }
             }
 
             public string SchemaName { get; set; }
@@ -252,7 +252,7 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
                 throw new NotSupportedException();
             }
 
-            public void CreateSchemaObjects(System.Data.IDataReader reader, string groupName, IList list, bool forceRefresh, IAsyncOperation asyncOperation, bool cacheObjects, ITextCache textCache) {
+            public void CreateSchemaObjects(System.Data.IDataReader reader, string groupName, IList list, bool forceRefresh, System.Threading.CancellationToken asyncOperation, bool cacheObjects, ITextCache textCache) {
                 throw new NotSupportedException();
             }
 
@@ -304,7 +304,7 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
                 throw new NotSupportedException();
             }
 
-            public System.Data.IDataReader GetSchemaInfo(string groupName, SchemaType? schemaType, object[] criteria, string schemaCriteria, IDbCommandExtension command, IAsyncOperation asyncOperation) {
+            public System.Data.IDataReader GetSchemaInfo(string groupName, SchemaType? schemaType, object[] criteria, string schemaCriteria, IDbCommandExtension command, System.Threading.CancellationToken asyncOperation) {
                 throw new NotSupportedException();
             }
 
@@ -348,7 +348,7 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
                 }
 
                 public string FullName {
-                    get { return Name; }
+                    get { return Name; } set { Name = value; }
                 }
 
                 public bool IsNotCreated {
@@ -381,7 +381,7 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
 
                 public long ObjectId {
                     get;
-                    private set;
+                    set;
                 }
 
                 public DbObjectState ObjectState {
@@ -390,16 +390,16 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
                 }
 
                 public string ObjectType {
-                    get { return "Column"; }
+                    get { return "Column"; } set { }
                 }
 
-                public string Owner {
+                public Type ObjectClass { get; set; } public string Owner {
                     get;
                     set;
                 }
 
                 public IDbObject OwnerObject {
-                    get { return null; }
+                    get { return null; } set { }
                 }
 
                 public string SchemaName {
@@ -436,7 +436,7 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
                     throw new NotSupportedException();
                 }
 
-                public void CreateSchemaObjects(System.Data.IDataReader reader, string groupName, IList list, bool forceRefresh, IAsyncOperation asyncOperation, bool cacheObjects, ITextCache textCache) {
+                public void CreateSchemaObjects(System.Data.IDataReader reader, string groupName, IList list, bool forceRefresh, System.Threading.CancellationToken asyncOperation, bool cacheObjects, ITextCache textCache) {
                     throw new NotSupportedException();
                 }
 
@@ -488,7 +488,7 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
                     throw new NotSupportedException();
                 }
 
-                public System.Data.IDataReader GetSchemaInfo(string groupName, SchemaType? schemaType, object[] criteria, string schemaCriteria, IDbCommandExtension command, IAsyncOperation asyncOperation) {
+                public System.Data.IDataReader GetSchemaInfo(string groupName, SchemaType? schemaType, object[] criteria, string schemaCriteria, IDbCommandExtension command, System.Threading.CancellationToken asyncOperation) {
                     throw new NotSupportedException();
                 }
 
@@ -569,7 +569,7 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
                     get { return GlossaryRes.Columns; }
                 }
 
-                public IContainerObject OwnerObject {
+                public IDbObject OwnerObject {
                     get { return null; }
                 }
 
@@ -582,7 +582,7 @@ namespace Devart.SytaTor.SqlServer.Profiler.Models {
                 }
 
                 #region Not Supported
-                public int Add(IDbObject dbObject) {
+                public void Add(IDbObject dbObject) {
                     throw new NotSupportedException();
                 }
 

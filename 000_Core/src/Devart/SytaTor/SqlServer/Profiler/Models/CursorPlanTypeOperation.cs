@@ -1,0 +1,18 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: an operation of a cursor plan (open, fetch...) and its plan.
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class CursorPlanTypeOperation
+    {
+        public QueryPlanType QueryPlan { get; set; }
+        [XmlElement("UDF")]
+        public FunctionType[] UDF { get; set; }
+        [XmlAttribute]
+        public CursorPlanTypeOperationOperationType OperationType { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: a hash match and its build and probe inputs.
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class HashType : RelOpBaseType
+    {
+        [XmlArrayItem("ColumnReference", IsNullable = false)]
+        public ColumnReferenceType[] HashKeysBuild { get; set; }
+        [XmlArrayItem("ColumnReference", IsNullable = false)]
+        public ColumnReferenceType[] HashKeysProbe { get; set; }
+        public ScalarExpressionType ProbeResidual { get; set; }
+        [XmlElement("RelOp")]
+        public RelOpType[] RelOp { get; set; }
+        [XmlAttribute]
+        public bool BitmapCreator { get; set; }
+        [XmlIgnore]
+        public bool BitmapCreatorSpecified { get; set; }
+        [XmlAttribute]
+        public bool ManyToMany { get; set; }
+        [XmlIgnore]
+        public bool ManyToManySpecified { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: the server's internal details of an element, kept as read.
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class InternalInfoType
+    {
+        [XmlAnyElement]
+        public System.Xml.XmlElement[] Any { get; set; }
+        [XmlAnyAttribute]
+        public System.Xml.XmlAttribute[] AnyAttr { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: the logical operators of a scalar expression.
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public enum LogicalOperationType
+    {
+        AND,
+        IMPLIES,
+        [XmlEnum("IS NOT NULL")]
+        ISNOTNULL,
+        [XmlEnum("IS NULL")]
+        ISNULL,
+        IS,
+        IsFalseOrNull,
+        NOT,
+        OR,
+        XOR,
+    }
+}

@@ -1,0 +1,21 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: an index the optimizer missed: its table and column groups.
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class MissingIndexType
+    {
+        [XmlElement("ColumnGroup")]
+        public ColumnGroupType[] ColumnGroup { get; set; }
+        [XmlAttribute]
+        public string Database { get; set; }
+        [XmlAttribute]
+        public string Schema { get; set; }
+        [XmlAttribute]
+        public string Table { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: an operation of a RECEIVE statement's plan.
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class ReceivePlanTypeOperation
+    {
+        public QueryPlanType QueryPlan { get; set; }
+        [XmlAttribute]
+        public ReceivePlanTypeOperationOperationType OperationType { get; set; }
+    }
+}

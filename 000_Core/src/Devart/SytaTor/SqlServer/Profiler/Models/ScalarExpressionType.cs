@@ -1,0 +1,18 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: an element that holds one scalar expression (a predicate).
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class ScalarExpressionType
+    {
+        public ScalarType ScalarOperator { get; set; }
+        public override string ToString()
+        {
+            return ScalarOperator == null ? string.Empty : ScalarOperator.ToString();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: the seek predicates of an index seek.
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class SeekPredicatesType
+    {
+        [XmlElement("SeekPredicate", typeof(SeekPredicateType))]
+        [XmlElement("SeekPredicateNew", typeof(SeekPredicateNewType))]
+        [XmlElement("SeekPredicatePart", typeof(SeekPredicatePartType))]
+        public object[] Items { get; set; }
+    }
+}

@@ -1,0 +1,21 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: a spill to tempdb (its level and threads).
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class SpillToTempDbType
+    {
+        [XmlAttribute]
+        public ulong SpillLevel { get; set; }
+        [XmlIgnore]
+        public bool SpillLevelSpecified { get; set; }
+        [XmlAttribute]
+        public ulong SpilledThreadCount { get; set; }
+        [XmlIgnore]
+        public bool SpilledThreadCountSpecified { get; set; }
+    }
+}

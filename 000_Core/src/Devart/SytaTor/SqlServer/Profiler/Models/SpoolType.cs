@@ -1,0 +1,22 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: a spool and its input.
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class SpoolType : RelOpBaseType
+    {
+        public RelOpType RelOp { get; set; }
+        [XmlAttribute]
+        public bool Stack { get; set; }
+        [XmlIgnore]
+        public bool StackSpecified { get; set; }
+        [XmlAttribute]
+        public int PrimaryNodeId { get; set; }
+        [XmlIgnore]
+        public bool PrimaryNodeIdSpecified { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: a simple statement: its query plan, the functions and the procedure it calls.
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class StmtSimpleType : BaseStmtInfoType
+    {
+        public QueryPlanType QueryPlan { get; set; }
+        [XmlElement("UDF")]
+        public FunctionType[] UDF { get; set; }
+        public FunctionType StoredProc { get; set; }
+    }
+}

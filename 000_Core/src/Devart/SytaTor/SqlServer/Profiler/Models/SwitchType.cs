@@ -1,0 +1,14 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: a switch between its inputs.
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class SwitchType : ConcatType
+    {
+        public ScalarExpressionType Predicate { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+// Part of the SQL Server showplan XML model that 037/038's profiler reads (XmlSerializer classes of the showplan namespace), written from its callers: a wait warning (its kind and time).
+using System;
+using System.ComponentModel;
+using System.Xml.Serialization;
+
+namespace Devart.SytaTor.SqlServer.Profiler.Models
+{
+    [Serializable]
+    [XmlType(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/showplan")]
+    public class WaitWarningType
+    {
+        [XmlAttribute]
+        public string WaitType { get; set; }
+        [XmlAttribute]
+        public ulong WaitTime { get; set; }
+        [XmlIgnore]
+        public bool WaitTimeSpecified { get; set; }
+    }
+}
