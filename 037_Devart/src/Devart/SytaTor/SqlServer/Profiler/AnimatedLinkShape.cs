@@ -90,7 +90,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 				this.Pen = skin.GetLinkPen(Convert.ToInt32(Pen.Width));
 				return;
 			}
-			if (this.State == AnimatedLinkStates.NotStarted)
+			if (this.State == AnimatedLinkStates.Unstarted)
 			{
 				this.State = AnimatedLinkStates.Stopped;
 				ProfilerSkin skin = ((ServiceProviderBase)viewService).GetService<ProfilerSkin>();

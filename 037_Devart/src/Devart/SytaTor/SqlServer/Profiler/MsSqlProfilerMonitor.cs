@@ -108,7 +108,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 		public void Stop()
 		{
 			if (!IsDone)
-				CancelAndWait();
+				{ Cancel(); WaitForCompletion(); }
 		}
 
 		/// <summary>

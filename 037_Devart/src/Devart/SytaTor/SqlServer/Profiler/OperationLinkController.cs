@@ -111,7 +111,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			if (this.LinkModel.RealTime)
 			{
 				// Only the animated shape owns a timer that needs disposing.
-				shape.TryDispose();
+				Devart.Shell.ObjectExtensions.TryDispose(shape);
 			}
 			ProfilerService profilerService = ((ServiceProviderBase)base.ControllerService).GetService<ProfilerService>();
 			profilerService.LineWidthTypeChanged -= this.OnUpdateLineWidthes;
