@@ -36,6 +36,21 @@ namespace DevExpress.XtraTab
   {
     public event TabPageChangingEventHandler SelectedPageChanging;
 
+    /// <summary>Raised after another page was selected.</summary>
+    public event TabPageChangedEventHandler SelectedPageChanged;
+
+    private XtraTabPage lastPage;
+
+    protected override void OnSelectedIndexChanged(System.EventArgs e)
+    {
+      base.OnSelectedIndexChanged(e);
+      XtraTabPage prevPage = lastPage;
+      lastPage = SelectedTabPage;
+      TabPageChangedEventHandler handler = SelectedPageChanged;
+      if (handler != null)
+        handler(this, new TabPageChangedEventArgs(prevPage, lastPage));
+    }
+
     public XtraTabPage SelectedTabPage
     {
       get { return SelectedTab as XtraTabPage; }
