@@ -9,7 +9,7 @@ using Devart.Shell.Controls;
 
 namespace p9au
 {
-	internal class OptionsRestorePage : qpxb
+	internal class OptionsRestorePage : Devart.SytaTor.Wizards.SqlServer.RestoreBaseWizardPage
 	{
 		private GroupControl gbRestoreOptions;
 
@@ -71,8 +71,8 @@ namespace p9au
 			((BaseCheckEdit)cbWithReplication).Checked = options.ppis;
 			((BaseCheckEdit)cbWithRestrictedUser).Checked = options.ipiw;
 			((BaseEdit)cbRecoveryState).EditValue = (object)FormatRecoveryState(options.gpYu);
-			((Control)lbStandbyFile).Enabled = (((Control)tbStandbyFile).Enabled = options.gpYu == Kpij.Standby);
-			((Control)cbWithReplication).Enabled = options.gpYu != Kpij.NoRecovery;
+			((Control)lbStandbyFile).Enabled = (((Control)tbStandbyFile).Enabled = options.gpYu == Devart.SytaTor.Wizards.SqlServer.RecoveryState.StandBy);
+			((Control)cbWithReplication).Enabled = options.gpYu != Devart.SytaTor.Wizards.SqlServer.RecoveryState.NoRecovery;
 			((Control)tbStandbyFile).Text = options.TpYv;
 			((Control)pnSingleModeNotification).Visible = options.gpYJ;
 			((Control)cbTakeTailLog).Enabled = kpxJ();
@@ -89,32 +89,32 @@ namespace p9au
 		/// These strings must match the items added in the constructor and those returned by
 		/// FormatRecoveryState.
 		/// </summary>
-		private Kpij ParseRecoveryState(string value)
+		private Devart.SytaTor.Wizards.SqlServer.RecoveryState ParseRecoveryState(string value)
 		{
-			Kpij result = Kpij.Recovery;
+			Devart.SytaTor.Wizards.SqlServer.RecoveryState result = Devart.SytaTor.Wizards.SqlServer.RecoveryState.Recovery;
 			if (value == "RESTORE WITH NORECOVERY")
 			{
-				result = Kpij.NoRecovery;
+				result = Devart.SytaTor.Wizards.SqlServer.RecoveryState.NoRecovery;
 			}
 			else if (value == "RESTORE WITH STANDBY")
 			{
-				result = Kpij.Standby;
+				result = Devart.SytaTor.Wizards.SqlServer.RecoveryState.StandBy;
 			}
 			return result;
 		}
 
 		/// <summary>
-		/// Inverse of ParseRecoveryState. Any Kpij value other than NoRecovery and Standby is shown
+		/// Inverse of ParseRecoveryState. Any Devart.SytaTor.Wizards.SqlServer.RecoveryState value other than NoRecovery and Standby is shown
 		/// as RESTORE WITH RECOVERY.
 		/// </summary>
-		private string FormatRecoveryState(Kpij value)
+		private string FormatRecoveryState(Devart.SytaTor.Wizards.SqlServer.RecoveryState value)
 		{
 			string result = "RESTORE WITH RECOVERY";
-			if (value == Kpij.NoRecovery)
+			if (value == Devart.SytaTor.Wizards.SqlServer.RecoveryState.NoRecovery)
 			{
 				result = "RESTORE WITH NORECOVERY";
 			}
-			else if (value == Kpij.Standby)
+			else if (value == Devart.SytaTor.Wizards.SqlServer.RecoveryState.StandBy)
 			{
 				result = "RESTORE WITH STANDBY";
 			}

@@ -564,13 +564,13 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
     #region Variables
 
     TransferWizard transferWizard;
-    Controls.LoadProjectControl loadProjectControl;
+    SytaTor.Controls.LoadProjectControl loadProjectControl;
     System.Windows.Forms.TableLayoutPanel tlpSourceTargetLayout;
     System.Windows.Forms.TableLayoutPanel tlpButtonsLayout;
     DevExpress.XtraEditors.GroupControl sourceGroupControl;
     DevExpress.XtraEditors.GroupControl targetGroupControl;
-    Controls.DestinationControl sourceDestinationControl;
-    Controls.DestinationControl targetDestinationControl;
+    SytaTor.Controls.DestinationControl sourceDestinationControl;
+    SytaTor.Controls.DestinationControl targetDestinationControl;
     DevExpress.XtraEditors.LabelControl lbWarningTextSource;
     DevExpress.XtraEditors.LabelControl lbWarningTextTarget;
     DevExpress.XtraEditors.SimpleButton btSwapDestinations;

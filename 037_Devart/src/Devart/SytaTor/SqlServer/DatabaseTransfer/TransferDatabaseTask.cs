@@ -21,7 +21,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 
 		private TransferDatabasesInfo info;
 		private ProgressInfo progressInfo;
-		private Shell.Common.LogFile logFile;
+		private LogFile logFile;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="TransferDatabaseTask"/> class.
@@ -94,7 +94,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 							throw new InvalidOperationException(Shell.WizardSR.WizardFinishPage_NotSpecifiedLogFilePath);
 						}
 
-						logFile = new Shell.Common.LogFile(info.ErrorHandling.LogFilePath, Encoding.UTF8);
+						logFile = new LogFile(info.ErrorHandling.LogFilePath, Encoding.UTF8);
 						logFile.Start();
 						WriteLogCaption();
 					}
