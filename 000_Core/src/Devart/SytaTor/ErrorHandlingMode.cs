@@ -13,6 +13,7 @@ namespace Devart.SytaTor
     // The names the error options page of the export wizards gives the same modes.
     ErrorPrompt = Prompt,
     ErrorIgnore = Ignore,
-    ErrorAbort = StopOnError
+    ErrorAbort = StopOnError,
+    Normal = Prompt, Abort = StopOnError // the names the copy database wizard and its command line give them
   }
 }
