@@ -48,9 +48,9 @@ namespace Devart.Diagram
     public class MouseLeaveCommand : Command { }
     public class SetViewPortCommand : Command { public PointD Location { get; set; } }
 
-    public abstract class CommandHandler
+    public abstract class ControllerCommandHandler
     {
-        protected CommandHandler(Controller controller, ControllerService controllerService)
+        protected ControllerCommandHandler(Controller controller, ControllerService controllerService)
         {
             Controller = controller;
             ControllerService = controllerService;
@@ -62,7 +62,7 @@ namespace Devart.Diagram
         public abstract bool Execute(Command command);
     }
 
-    public class CommandHandlerCollection : List<CommandHandler>
+    public class CommandHandlerCollection : List<ControllerCommandHandler>
     {
         public void RemoveAll<T>() where T : Command { RemoveAll(h => typeof(T).IsAssignableFrom(h.CommandType)); }
     }
@@ -70,7 +70,7 @@ namespace Devart.Diagram
     public enum Response { None, Select, Focus }
 
     /// <summary>A handler that shows a response shape (selection or focus frame) on a layer of the view.</summary>
-    public abstract class ResponseCommandHandlerBase<TCommand> : CommandHandler where TCommand : Command
+    public abstract class ResponseCommandHandlerBase<TCommand> : ControllerCommandHandler where TCommand : Command
     {
         protected ResponseCommandHandlerBase(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
 
@@ -115,7 +115,7 @@ namespace Devart.Diagram
         protected override IShape CreateDefaultResponse() { return new FrameResponse(ControllerService.ViewService, Response.Focus, Controller); }
     }
 
-    public class DeleteCommandHandler : CommandHandler
+    public class DeleteCommandHandler : ControllerCommandHandler
     {
         public DeleteCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
         public override Type CommandType => typeof(DeleteCommand);
@@ -126,7 +126,7 @@ namespace Devart.Diagram
         }
     }
 
-    public class MoveCommandHandler : CommandHandler
+    public class MoveCommandHandler : ControllerCommandHandler
     {
         public MoveCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
         public override Type CommandType => typeof(MoveCommand);
