@@ -13,7 +13,6 @@ using DevExpress.Utils;
 using Devart.SytaTor;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.Interfaces;
-using Devart.SytaTor.ProfilerResources;
 using Devart.SytaTor.Provider;
 using Devart.SytaTor.SqlServer.Profiler;
 using Devart.SytaTor.SqlServer.Profiler.Hints;
