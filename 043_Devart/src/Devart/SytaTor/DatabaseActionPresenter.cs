@@ -109,6 +109,7 @@ namespace Devart.SytaTor
         ActionsStarted(this, EventArgs.Empty);
     }
     public abstract void CancelAction();
+    protected virtual bool CanExecuteAction() { return true; } // whether the actions may run now; the attach, detach and encryption presenters answer from their lists
     public bool Pause()
     {
       // Pausing needs someone to ask whether to go on; with no CancelRequested handler, Pause

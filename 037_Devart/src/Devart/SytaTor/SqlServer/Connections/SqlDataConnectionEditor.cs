@@ -718,7 +718,7 @@ namespace Devart.SytaTor.SqlServer.Connections
             {
                 string[] instances = SqlDataConnectionEditor.GetInstalledInstances(
                         "SOFTWARE\\Microsoft\\Microsoft SQL Server\\",
-                        Devart.SytaTor.RegistryView.Registry64);
+                        Microsoft.Win32.RegistryView.Registry64);
                 if (instances != null && instances.Length != 0)
                 {
                     list.AddRange(instances);
@@ -726,7 +726,7 @@ namespace Devart.SytaTor.SqlServer.Connections
 
                 instances = SqlDataConnectionEditor.GetInstalledInstances(
                         "SOFTWARE\\Microsoft\\Microsoft SQL Server\\",
-                        Devart.SytaTor.RegistryView.Registry32);
+                        Microsoft.Win32.RegistryView.Registry32);
                 if (instances != null && instances.Length != 0)
                 {
                     list.AddRange(instances);
@@ -736,7 +736,7 @@ namespace Devart.SytaTor.SqlServer.Connections
             {
                 string[] instances = SqlDataConnectionEditor.GetInstalledInstances(
                     "SOFTWARE\\Microsoft\\Microsoft SQL Server\\",
-                    Devart.SytaTor.RegistryView.Default);
+                    Microsoft.Win32.RegistryView.Default);
                 if (instances != null && instances.Length != 0)
                 {
                     list.AddRange(instances);
@@ -752,7 +752,7 @@ namespace Devart.SytaTor.SqlServer.Connections
         /// </summary>
         private static string[] GetInstalledInstances(
             string keyPath,
-            Devart.SytaTor.RegistryView view)
+            Microsoft.Win32.RegistryView view)
         {
             string[] array = null;
             System.IntPtr registryKey = System.IntPtr.Zero;
