@@ -15,7 +15,7 @@ namespace Devart.SytaTor.SqlServer
     using Devart.SytaTor.SqlServer.AttachDatabase;
     using Devart.SytaTor.SqlServer.DatabaseEncryption;
     using Devart.SytaTor.SqlServer.DatabaseTransfer;
-    using ProviderUI = Devart.SytaTor.DbObjects.SqlServer.SqlServerProviderUI;
+    using ProviderUI = Devart.SytaTor.DatabaseProviderUI;
 
     /// <summary>
     /// Provider module that adds SQL Server commands, handlers, option groups and option pages on
