@@ -16,6 +16,9 @@ namespace Devart.SytaTor
     Always,
 
     /// <summary>Stop the operation as failed.</summary>
-    Fail
+    Fail,
+
+    /// <summary>Stop at this error (013's SchemaWizard answers it for Yes).</summary>
+    Break
   }
 }

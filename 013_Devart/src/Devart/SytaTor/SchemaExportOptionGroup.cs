@@ -3,7 +3,7 @@ using System.ComponentModel;
 using Devart.SytaTor.DbObjects;
 using Devart.Shell;
 using Devart.Shell.Common.OptionGroup;
-using Devart.SytaTor.Compare;
+
 
 namespace Devart.SytaTor
 {
