@@ -6,7 +6,7 @@ using System.Windows.Forms.Integration;
 using Devart.SytaTor.Integration;
 using Devart.SytaTor.Integration.Interfaces;
 
-namespace UI
+namespace Devart.SytaTor.Integration.UI
 {
   /// <summary>
   /// COM-visible with a fixed GUID; the shell creates the tool window by this type's GUID string,

@@ -361,6 +361,8 @@ namespace Devart.SytaTor
 
     #region IProductInfo
 
+    public bool IsX86 { get { return MiscUtils.IsX86Edition; } }
+
     public BuildType BuildType
     {
       get { return BuildType.Standard; }

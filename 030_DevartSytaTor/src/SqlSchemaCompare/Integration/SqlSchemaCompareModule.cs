@@ -1,8 +1,9 @@
 using EnvDTE;
 using EnvDTE80;
+using Devart.SytaTor.SqlServer.Addin.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.Integration;
-using Devart.SytaTor.Integration.Base;
+using Devart.SytaTor.ZalbeLia.Integration;
 
 namespace Devart.SytaTor.SqlSchemaCompare.Integration
 {
@@ -17,7 +18,7 @@ namespace Devart.SytaTor.SqlSchemaCompare.Integration
             DTE2 applicationObject = serviceProvider.GetService<DTE2>();
 
             SqlSchemaCompareProductInfo productInfo = new SqlSchemaCompareProductInfo();
-            AddInInitParameters initParams = new AddInInitParameters(productInfo, applicationObject);
+            AddInInitParameters initParams = new AddInInitParameters(productInfo, applicationObject, serviceProvider.GetService<AddIn>());
 
             SqlSchemaCompareShell mainShell = new SqlSchemaCompareShell(initParams);
             return mainShell;

@@ -9,7 +9,10 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows;
 using Microsoft.Win32;
-using Devart.SytaTor.Integration.Base;
+using Devart.SytaTor.Integration.UI;
+using Devart.SytaTor.SqlServer.Addin.Shell;
+using Devart.SytaTor.ZalbeLia.Integration;
+using Devart.SytaTor.DbObjectModels.Controllers.Crud;
 using Devart.SytaTor.Integration.Interfaces;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
@@ -18,7 +21,7 @@ using NodeType = Devart.SytaTor.Integration.Interfaces.NodeType;
 namespace Devart.SytaTor.SqlSchemaCompare.Integration
 {
     [Guid("011FC400-086D-48E2-A9C1-C015EA7FD660")]
-	[Devart.Shell.Module("011FC400-086D-48E2-A9C1-C015EA7FD660", true)]
+	[Devart.Shell.Common.Module("011FC400-086D-48E2-A9C1-C015EA7FD660", true)]
     public class SqlSchemaCompareShell : AddInShell
     {
         public SqlSchemaCompareShell(AddInInitParameters initParams)
@@ -78,7 +81,7 @@ namespace Devart.SytaTor.SqlSchemaCompare.Integration
 		/// <summary>
 		/// Always reports the product as unregistered.
 		/// </summary>
-		protected override bool IsRegisteredProduct(IProductInfo productInfo)
+		protected internal override bool IsRegisteredProduct(IProductInfo productInfo)
 		{
 			return false;
 		}
@@ -92,7 +95,7 @@ namespace Devart.SytaTor.SqlSchemaCompare.Integration
 			InitializeDragDropHandler();
 
 			ActivateNewWindow();
-			var selectedNode = ServiceManager.Container.Resolve<IExplorerService>().GetSelectedNode();
+			var selectedNode = ((IObjectExplorerHelper)ServiceManager.Container.Resolve<IExplorerService>()).GetSelectedNode();
 			if (!addinControlViewModel.IsSourceBusy)
 				addinControlViewModel.SourceNode = selectedNode;
         }
@@ -105,7 +108,7 @@ namespace Devart.SytaTor.SqlSchemaCompare.Integration
 			InitializeDragDropHandler();
 
 			ActivateNewWindow();
-			var selectedNode = ServiceManager.Container.Resolve<IExplorerService>().GetSelectedNode();
+			var selectedNode = ((IObjectExplorerHelper)ServiceManager.Container.Resolve<IExplorerService>()).GetSelectedNode();
 			if (!addinControlViewModel.IsTargetBusy)
 				addinControlViewModel.TargetNode = selectedNode;
         }

@@ -14,6 +14,8 @@ using Devart.Shell.Common;
 using System.Windows.Input;
 using System.Windows.Forms;
 using System.Windows;
+using ICommand = System.Windows.Input.ICommand;
+using Visibility = System.Windows.Visibility;
 
 namespace Devart.SytaTor.Integration
 {
@@ -588,7 +590,7 @@ namespace Devart.SytaTor.Integration
     {
       String[] arguments = (String[])e.Argument;
 
-      if (DatabaseHelper.GetDatabaseState(arguments[0], arguments[1]) != DatabaseState.ONLINE)
+      if (DatabaseHelper.GetDatabaseState(arguments[0], arguments[1]) != DatabaseState.Online)
       {
         e.Result = "Database is under invalid state.";
       }

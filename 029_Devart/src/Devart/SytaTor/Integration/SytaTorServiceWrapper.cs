@@ -1,6 +1,7 @@
 using System;
 
 using Devart.SytaTor.Wcf;
+using Devart.Shell;
 using System.Runtime.InteropServices;
 
 namespace Devart.SytaTor.Integration

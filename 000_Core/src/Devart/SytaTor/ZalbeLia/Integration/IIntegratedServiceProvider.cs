@@ -5,5 +5,6 @@ namespace Devart.SytaTor.ZalbeLia.Integration
     /// </summary>
     public interface IIntegratedServiceProvider
     {
+        T GetService<T>();
     }
 }

@@ -1,8 +1,10 @@
 using EnvDTE;
 using EnvDTE80;
+using Devart.SytaTor.SqlServer.Addin.Shell;
 
 using Devart.SytaTor.Integration;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Integration;
 
 // ReSharper disable once CheckNamespace
 namespace Devart.SytaTor.SqlDataCompare.Integration
@@ -13,7 +15,7 @@ namespace Devart.SytaTor.SqlDataCompare.Integration
     {
       // The shell needs the DTE2 automation object to host its tool windows.
       var dte = serviceProvider.GetService<DTE2>();
-      return new SqlDataCompareShell(new AddInInitParameters(new SqlDataCompareProductInfo(), dte));
+      return new SqlDataCompareShell(new AddInInitParameters(new SqlDataCompareProductInfo(), dte, serviceProvider.GetService<AddIn>()));
     }
 
     /// <summary>

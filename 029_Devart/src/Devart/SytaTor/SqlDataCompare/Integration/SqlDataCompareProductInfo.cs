@@ -32,7 +32,7 @@ namespace Devart.SytaTor.SqlDataCompare.Integration
       SetSiteCode("sytator/sql/datacompare");
       SetSiteTargetIde(null);
       SetTopProductLink("www.vendor.example/sytator/sql/studio/");
-      SetLockedFeaturesRestrictionMessage(string.Format(global::SR.RestrictedFunctionalityMessage, ProductInfo.Studio));
+      SetLockedFeaturesRestrictionMessage(string.Format(SR.RestrictedFunctionalityMessage, ProductInfo.Studio));
       SetDocumentationLink(string.Format("{0}{1}/docs/{2}", ProductInfo.HttpDevart, url, "index.html"));
     }
     #endregion

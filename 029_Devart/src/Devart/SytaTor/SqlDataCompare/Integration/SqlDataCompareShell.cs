@@ -7,8 +7,12 @@ using EnvDTE80;
 using Devart.SytaTor.Integration;
 using Devart.SytaTor.Integration.Interfaces;
 using Devart.Shell;
-using Devart.Shell.Plugin;
+using Devart.SytaTor.DbObjectModels.Controllers.Crud;
+using Devart.SytaTor.Integration.UI;
+using Devart.SytaTor.ZalbeLia.Integration;
 using Devart.Shell.Studio;
+using Devart.Shell.Common;
+using Devart.SytaTor.SqlServer.Addin.Shell;
 
 namespace Devart.SytaTor.SqlDataCompare.Integration
 {
@@ -16,6 +20,10 @@ namespace Devart.SytaTor.SqlDataCompare.Integration
   [System.Runtime.InteropServices.Guid("011FC400-086D-48E2-A9C1-C015EA7FD660")]
   internal class SqlDataCompareShell : AddInShell
   {
+    public SqlDataCompareShell(AddInInitParameters initParams) : base(initParams)
+    {
+    }
+
     protected string ProductAssemblyName
     {
       get { return "datacompare.exe"; }
@@ -58,7 +66,7 @@ namespace Devart.SytaTor.SqlDataCompare.Integration
     {
     }
 
-    protected override bool IsRegisteredProduct(IProductInfo productInfo)
+    protected internal override bool IsRegisteredProduct(IProductInfo productInfo)
     {
       return false;
     }
@@ -105,7 +113,7 @@ namespace Devart.SytaTor.SqlDataCompare.Integration
       var windowManager = ServiceManager.GetService<IToolWindowManager>();
       
       windowManager.Initialize(serviceProvider.GetService<AddIn>(), serviceProvider.GetService<DTE2>());
-      var window = windowManager.Create(typeof(UI.AddInCompareControl), typeof(UI.AddInCompareControl).GUID.ToString(), DataCompareWindow, Resource.Logo);
+      var window = windowManager.Create(typeof(AddInCompareControl), typeof(AddInCompareControl).GUID.ToString(), DataCompareWindow, Resource.Logo);
       
       window.Activate();
 
@@ -116,7 +124,7 @@ namespace Devart.SytaTor.SqlDataCompare.Integration
       {
         view.ViewModel = addinControlViewModel;
         // The cast works because the window is created for AddInCompareControl.
-        addinControlViewModel.View = (UI.AddInCompareControl)view;
+        addinControlViewModel.View = (AddInCompareControl)view;
       }
     }
 
