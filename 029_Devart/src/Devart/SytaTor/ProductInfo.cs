@@ -231,6 +231,7 @@ namespace Devart.SytaTor
         case ProductInfoString.Company:
           return "Devart";
 
+        case ProductInfoString.DevartUrl:
         case ProductInfoString.Site:
           return "www.vendor.example";
         
@@ -268,18 +269,23 @@ namespace Devart.SytaTor
         case ProductInfoString.Email:
           return email;
 
+        case ProductInfoString.SupportUrl:
         case ProductInfoString.Support:
           return supportLink;
 
+        case ProductInfoString.OrderUrl:
         case ProductInfoString.Order:
           return orderLink;
 
+        case ProductInfoString.ForumUrl:
         case ProductInfoString.Forum:
           return forumLink;
 
+        case ProductInfoString.BlogUrl:
         case ProductInfoString.Blog:
           return blogLink;
 
+        case ProductInfoString.OnlineHelpUrl:
         case ProductInfoString.Documentation:
           return documentationLink;
 
