@@ -4,8 +4,6 @@ using Devart.SytaTor.SchemaTools;
 using Devart.SytaTor.UI.CommadLineSettingsEditor;
 using Devart.SytaTor.UI.CommadLineSettingsEditor.Interfaces;
 using Devart.SytaTor.UI.CommadLineSettingsEditor.ViewModels;
-using Devart.Utils;
-using Devart.Utils.ConsoleUtils;
 using Devart.Shell.Common.Utils;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;

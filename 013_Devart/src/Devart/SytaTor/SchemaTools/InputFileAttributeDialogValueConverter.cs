@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 
-using Devart.SytaTor.UI.CommandLineSettingsEditor;
-using Devart.SytaTor.UI.CommandLineSettingsEditor.Interfaces;
+using Devart.SytaTor.UI.CommadLineSettingsEditor;
+using Devart.SytaTor.UI.CommadLineSettingsEditor.Interfaces;
 
 namespace Devart.SytaTor.SchemaTools
 {
