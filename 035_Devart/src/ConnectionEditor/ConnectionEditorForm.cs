@@ -54,8 +54,8 @@ namespace ConnectionEditor
 				base.Size = new System.Drawing.Size(base.Size.Width + ((num >= 0) ? num : 0), base.Size.Height + ((num2 >= 0) ? num2 : 0));
 				// Both layout flags are assigned in turn; the second assignment is what the
 				// property holds afterwards.
-				base.LayoutInfo = Devart.Shell.Utils.LayoutInfo.CenterScreen;
-				base.LayoutInfo = Devart.Shell.Utils.LayoutInfo.MinimumSize;
+				base.LayoutInfo = Devart.Shell.Common.Utils.LayoutInfo.CenterScreen;
+				base.LayoutInfo = Devart.Shell.Common.Utils.LayoutInfo.MinimumSize;
 			}
 			// Must run after the size adjustment above so the minimum size matches the final
 			// dialog size.
@@ -163,7 +163,7 @@ namespace ConnectionEditor
 			btTestConnection = new DevExpress.XtraEditors.SimpleButton();
 			((System.Windows.Forms.Control)this).SuspendLayout();
 			((System.Windows.Forms.Control)btCancel).Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
-			((DevExpress.XtraEditors.BaseButton)btCancel).DialogResult = System.Windows.Forms.DialogResult.Cancel;
+			btCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			((System.Windows.Forms.Control)btCancel).Location = new System.Drawing.Point(316, 40);
 			((System.Windows.Forms.Control)btCancel).Name = "btCancel";
 			((System.Windows.Forms.Control)btCancel).Size = new System.Drawing.Size(75, 25);
@@ -182,7 +182,7 @@ namespace ConnectionEditor
 			((System.Windows.Forms.Control)groupBox).Name = "groupBox";
 			((System.Windows.Forms.Control)groupBox).Size = new System.Drawing.Size(298, 350);
 			((System.Windows.Forms.Control)groupBox).TabIndex = 0;
-			((DevExpress.XtraEditors.XtraPanel)groupBox).TabStop = false;
+			groupBox.TabStop = false;
 			((System.Windows.Forms.Control)btHelp).Anchor = (System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right);
 			((System.Windows.Forms.Control)btHelp).Location = new System.Drawing.Point(316, 72);
 			((System.Windows.Forms.Control)btHelp).Name = "btHelp";

@@ -243,6 +243,8 @@ namespace DevExpress.Utils
 
     public string Title { get; set; }
 
+    public Image ToolTipImage { get; set; }
+
     public SuperToolTip SuperTip { get; set; }
 
     public ToolTipType ToolTipType { get; set; }

@@ -27,7 +27,7 @@ namespace DevExpress.XtraEditors
     }
   }
 
-  public class ListBoxControl : ListBox
+  public class ListBoxControl : BaseListBoxControl
   {
     private const int WM_VSCROLL = 0x115;
     private const int WM_MOUSEWHEEL = 0x20A;
@@ -199,6 +199,7 @@ namespace DevExpress.XtraEditors
   {
     public ImageListBoxControl() : base(new ImageListBoxItemCollection())
     {
+      Items.Owner = this;
       DrawMode = DrawMode.OwnerDrawFixed;
     }
 

@@ -25,6 +25,12 @@ namespace Devart.Shell
       OnDeleteInvoke(command, ref status, instance);
     }
 
+    /// <summary>Whether a selection of several nodes may be deleted at once; the base deletes them one by one (DoDelete), so it may.</summary>
+    protected virtual bool CanMultiDelete()
+    {
+      return true;
+    }
+
     /// <summary>Whether a node may be refreshed: it must stand in a hierarchy that refreshes it.</summary>
     protected virtual bool CanRefresh(ICommand command, INode node, bool checkNested)
     {

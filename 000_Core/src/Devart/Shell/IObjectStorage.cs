@@ -9,6 +9,9 @@ namespace Devart.Shell
     /// <summary>Makes the child node of the name the current node; createNew makes it start empty.</summary>
     void OpenSubNode(string name, bool createNew);
 
+    /// <summary>Makes the existing child node of the name the current node; KeyNotFoundException when there is none.</summary>
+    void OpenSubNode(string name);
+
     /// <summary>Makes the parent of the current node the current node again.</summary>
     void CloseSubNode();
 

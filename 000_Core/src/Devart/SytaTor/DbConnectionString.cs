@@ -12,6 +12,7 @@ namespace Devart.SytaTor
   {
     private readonly Dictionary<string, string> values;
     private readonly string connectionString;
+    private bool modified;
 
     public DbConnectionString(string connectionString)
       : this(connectionString, null)
@@ -28,7 +29,7 @@ namespace Devart.SytaTor
         values[key] = Convert.ToString(builder[key]);
     }
 
-    /// <summary>The value of a key; null when the string has no such key.</summary>
+    /// <summary>The value of a key; null when the string has no such key. Setting a key changes the string (ToString).</summary>
     public string this[string key]
     {
       get
@@ -36,6 +37,22 @@ namespace Devart.SytaTor
         string value;
         return values.TryGetValue(key, out value) ? value : null;
       }
+      set
+      {
+        values[key] = value;
+        modified = true;
+      }
+    }
+
+    /// <summary>The connection string without the keys of the security info (the string shown and stored in plain text).</summary>
+    public static string CutUnnecessaryParameters(string connectionString, IDictionary<string, string> securityInfo)
+    {
+      DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
+      builder.ConnectionString = connectionString ?? string.Empty;
+      if (securityInfo != null)
+        foreach (string key in securityInfo.Keys)
+          builder.Remove(key);
+      return builder.ConnectionString;
     }
 
     public bool ContainsKey(string key)
@@ -45,7 +62,13 @@ namespace Devart.SytaTor
 
     public override string ToString()
     {
-      return connectionString;
+      if (!modified)
+        return connectionString;
+      DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
+      foreach (KeyValuePair<string, string> pair in values)
+        if (pair.Value != null)
+          builder[pair.Key] = pair.Value;
+      return builder.ConnectionString;
     }
   }
 }

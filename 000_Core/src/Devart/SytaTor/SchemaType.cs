@@ -21,6 +21,15 @@ namespace Devart.SytaTor
     Group,
 
     /// <summary>The objects as the connection's cache of them holds them.</summary>
-    Cache
+    Cache,
+
+    /// <summary>A connection shows the objects of its current schema only.</summary>
+    None,
+
+    /// <summary>A connection shows the objects of all schemas, grouped by schema.</summary>
+    GroupBySchema,
+
+    /// <summary>A connection shows the objects of all schemas in one list.</summary>
+    AllSchemas
   }
 }

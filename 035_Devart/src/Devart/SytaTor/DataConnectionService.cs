@@ -85,7 +85,7 @@ namespace Devart.SytaTor
             get { return (IDataConnection)List[index]; }
         }
 
-        public IImageCollection Images
+        public ImageList Images
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
             get { return ServiceManager.Images.Images; }
@@ -193,7 +193,7 @@ namespace Devart.SytaTor
         {
             // The connection is added to the list but not saved. The registry is written only by
             // the ShowInExplorer path or by a later SaveConnections call.
-            IDataConnection newConnection = new DataConnection(this, connectionSupport);
+            DataConnection newConnection = new DataConnection(this, connectionSupport);
             newConnection.ParentHierarchy = this;
             List.Add(newConnection);
             return newConnection;
@@ -259,7 +259,7 @@ namespace Devart.SytaTor
             IDataConnection newConnection = InternalCreateConnection(targetProvider);
             if (newConnection != null)
             {
-                newConnection.ParentHierarchy = this;
+                ((DataConnection)newConnection).ParentHierarchy = this;
                 List.Add(newConnection);
 
                 ShowInExplorer(newConnection, expand);
@@ -362,7 +362,7 @@ namespace Devart.SytaTor
                     }
                 }
 
-                ((DataConnection)connection).UpdateModifyDate();
+                ((DataConnection)connection).SetModified();
                 // The modify date is set before saving, so the merge in LoadConnections prefers
                 // this copy over the stored one.
                 SaveConnections();
@@ -903,7 +903,7 @@ namespace Devart.SytaTor
 
                 // A connection with no stored copy is kept only if IsCreatedByUser reports true.
                 // Any other is dropped from the saved set.
-                if (dcLocal.IsCreatedByUser())
+                if (dcLocal.IsNew)
                 {
                     loadedConnections.Add(dcLocal);
                 }
@@ -1037,7 +1037,7 @@ namespace Devart.SytaTor
                     // is placed after "9" rather than after "1".
                     using (RegistryKey cnKey = parentKey.CreateSubKey((cnNumber++).ToString()))
                     {
-                        cn.SaveOptions(cnKey);
+                        cn.SaveOptions(new RegistryStorage(cnKey));
                     }
                 }
             }
@@ -1141,7 +1141,7 @@ namespace Devart.SytaTor
                 ServiceManager.Messages.ShowWarning(null, CommonServicesSR.IdeDataConnectionService_NoProviders);
                 throw new OperationCanceledException();
             }
-            return new ConnectionEditorForm();
+            return new ConnectionEditor.ConnectionEditorForm();
         }
 
         #region Collection
@@ -1579,7 +1579,7 @@ namespace Devart.SytaTor
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void refreshHierarchy_AsyncError(object sender, AsyncExceptionEventArgs e)
+        private void refreshHierarchy_AsyncError(object sender, HierarchyAsyncErrorEventArgs e)
         {
             if (ServiceManager.Container.IsRegistered<IExplorerService>())
             {

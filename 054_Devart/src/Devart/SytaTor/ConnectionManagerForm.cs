@@ -48,7 +48,7 @@ namespace Devart.SytaTor
 
             lbConnStr.Font = WinUtils.FontTahomaBold;
 
-            LayoutInfo = LayoutInfo.Position | LayoutInfo.Size;
+            LayoutInfo = Devart.Shell.Common.Utils.LayoutInfo.Position | Devart.Shell.Common.Utils.LayoutInfo.Size;
             HelpKeyword = DbHelpKeywords.ConnectionManager;
 
             this._providerId = providerId;

@@ -337,6 +337,12 @@ namespace Devart.SytaTor
     #endregion
     #region Private Methods
 
+    // This version keeps a connection in the service's one list only: none was shared with another collection.
+    internal bool WasSharedBetweenCollections()
+    {
+      return false;
+    }
+
     internal void SetModified()
     {
       modifyDate = DateTime.Now;
@@ -712,7 +718,7 @@ namespace Devart.SytaTor
             {
               // A user abort leaves the connection valid and only sets nodeError. Any other
               // failure marks it invalid. Both are rethrown.
-              if (e is OperationAbortedException)
+              if (e is Devart.Shell.OperationAbortedException)
                 nodeError = true;
               else
                 IsValid = false;
@@ -869,7 +875,7 @@ namespace Devart.SytaTor
         {
           // Selection is checked before closing, because closing and collapsing the node can drop
           // it. It is restored afterwards.
-          selected = ExplorerService.GetConnectionsFromSelection(((IHierarchy)connectionService).HierarchyWindow).Contains(this);
+          selected = System.Linq.Enumerable.Any(((IHierarchy)connectionService).HierarchyWindow.SelectedNodes, node => ((IHierarchy)connectionService).HierarchyWindow.GetTopLevelNode(node) == this);
         }
 
         ConnectionSupport.Close();
@@ -931,7 +937,7 @@ namespace Devart.SytaTor
         {
           // A closed connection shows this object's own properties, with the provider object as
           // secondary.
-          browseObject = BrowseComponentBuilder.GetBrowseComponent(" ", this, Name, connectionSupport, false);
+          browseObject = Devart.Shell.Common.BrowseComponentBuilder.GetBrowseComponent(" ", this, Name, connectionSupport, false);
         }
         else
         {
@@ -943,7 +949,7 @@ namespace Devart.SytaTor
               // The padding grows with the provider's position, e.g. index 2 gives 6 spaces.
               // Provider objects are never built with the padding of the closed case.
               string offset = "".PadRight(i + 4, ' ');
-              browseObject = BrowseComponentBuilder.GetBrowseComponent(offset, connectionSupport, Name, this, false);
+              browseObject = Devart.Shell.Common.BrowseComponentBuilder.GetBrowseComponent(offset, connectionSupport, Name, this, false);
               break;
             }
           }

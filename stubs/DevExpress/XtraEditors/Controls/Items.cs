@@ -6,7 +6,13 @@ using System.ComponentModel;
 
 namespace DevExpress.XtraEditors.Controls
 {
-  public class ComboBoxItem
+  /// <summary>An item of a list box holding a value (the base of the combo box and list box items here).</summary>
+  public class ListBoxItem
+  {
+    public object Value { get; set; }
+  }
+
+  public class ComboBoxItem : ListBoxItem
   {
     public ComboBoxItem()
     {
@@ -16,8 +22,6 @@ namespace DevExpress.XtraEditors.Controls
     {
       Value = value;
     }
-
-    public object Value { get; set; }
 
     public override string ToString()
     {
@@ -83,6 +87,14 @@ namespace DevExpress.XtraEditors.Controls
     public ImageListBoxItem(string description, int imageIndex, object value) : base(description, value, imageIndex)
     {
     }
+
+    /// <summary>The image list of the list box that shows the item (ImageIndex is an index into it).</summary>
+    public object Images
+    {
+      get { return Owner == null ? null : Owner.ImageList; }
+    }
+
+    internal ImageListBoxControl Owner { get; set; }
   }
 
   public class CheckedListBoxItem : ComboBoxItem
@@ -315,13 +327,23 @@ namespace DevExpress.XtraEditors.Controls
 
   public class ImageListBoxItemCollection : ListBoxItemCollection
   {
+    internal ImageListBoxControl Owner { get; set; }
+
     public int Add(ImageListBoxItem item)
     {
+      item.Owner = Owner;
       return base.Add(item);
+    }
+
+    /// <summary>Adds an item standing for the value, shown with the image at imageIndex.</summary>
+    public int Add(object value, int imageIndex)
+    {
+      return Add(new ImageListBoxItem(value, imageIndex));
     }
 
     public void Insert(int index, ImageListBoxItem item)
     {
+      item.Owner = Owner;
       base.Insert(index, item);
     }
 

@@ -488,6 +488,8 @@ namespace DevExpress.XtraEditors.Repository
 
     public bool PopupSizeable { get; set; }
 
+    public DefaultBoolean AllowDropDownWhenReadOnly { get; set; }
+
     public bool ImmediatePopup { get; set; }
 
     public ShowDropDown ShowDropDown { get; set; }

@@ -6,6 +6,11 @@ namespace Devart.SytaTor.Utils
   /// </summary>
   public static class DbHelpKeywords
   {
+    public static string ConnectionManager
+    {
+      get { return "ConnectionManager"; }
+    }
+
     public static string DdlObjectPage
     {
       get { return "DdlObjectPage"; }

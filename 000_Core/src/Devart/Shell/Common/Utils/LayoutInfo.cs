@@ -62,6 +62,10 @@ namespace Devart.Shell.Common.Utils
     /// <summary>The dialog's controls keep the layout they were designed with.</summary>
     DesignableControls = 0x200000,
     /// <summary>The dialog's layout is left to its dialog controller.</summary>
-    DialogController = 0x400000
+    DialogController = 0x400000,
+    /// <summary>The dialog is centred on the screen.</summary>
+    CenterScreen = 0x800000,
+    /// <summary>The dialog keeps its minimum size (scaled with the dialog, as ScalableMinSize).</summary>
+    MinimumSize = ScalableMinSize
   }
 }

@@ -1,0 +1,38 @@
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Devart.Shell.Utils
+{
+  /// <summary>
+  /// Secrets (passwords, tokens) kept in settings: encrypted with DES under the caller's key and vector.
+  /// </summary>
+  public static partial class MiscUtils
+  {
+    /// <summary>The text (UTF-16) encrypted with DES-CBC under the key and vector; CryptographicException for a key DES refuses.</summary>
+    public static byte[] EncodeString(string value, byte[] key, byte[] iv)
+    {
+      using (DES des = DES.Create())
+      using (ICryptoTransform encryptor = des.CreateEncryptor(key, iv))
+        return Transform(encryptor, Encoding.Unicode.GetBytes(value));
+    }
+
+    /// <summary>The text of bytes made by EncodeString with the same key and vector.</summary>
+    public static string DecodeString(byte[] data, byte[] key, byte[] iv)
+    {
+      using (DES des = DES.Create())
+      using (ICryptoTransform decryptor = des.CreateDecryptor(key, iv))
+        return Encoding.Unicode.GetString(Transform(decryptor, data));
+    }
+
+    private static byte[] Transform(ICryptoTransform transform, byte[] data)
+    {
+      using (MemoryStream stream = new MemoryStream())
+      {
+        using (CryptoStream crypto = new CryptoStream(stream, transform, CryptoStreamMode.Write))
+          crypto.Write(data, 0, data.Length);
+        return stream.ToArray();
+      }
+    }
+  }
+}
