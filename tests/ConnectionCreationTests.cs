@@ -1,10 +1,21 @@
 using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Windows.Forms;
+using Devart.Shell;
 using Devart.SytaTor;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests
 {
-  public class ConnectionCreationTests
+  public class ConnectionCreationTests : IDisposable
   {
     // The schema export wizard reads a template's connection string with CheckConnectionStringCapability and shows an
     // ArgumentException as "invalid template file": a string that no builder reads, or none, must fail before any
@@ -16,6 +27,186 @@ namespace Tests
     {
       Assert.ThrowsAny<ArgumentException>(() => SytaTorUtils.CreateConnection(Guid.NewGuid(), Guid.Empty, "backup.xml", null,
         connectionString, "name", ConnectionCreationOptions.CheckConnectionStringCapability | ConnectionCreationOptions.StorePassword, false));
+    }
+
+    // The connection list (035 DataConnectionService, 054 DataConnection, 035's connection editor form) on a provider of
+    // the test's own, whose connection opens through the framework's SqlClient (no SQL Server can be had here). The
+    // shell's services that the list calls are replaced, and put back after each test.
+    static readonly Guid ProviderId = new Guid("6d1c3c83-2f4f-4b8e-9a53-35b0c0ffee35");
+    const string ProviderName = "h35b test provider";
+    static readonly string ProviderKey = @"Software\Devart\sytaTor Common Settings\Connections\" + ProviderName;
+    static readonly Guid[] replaced = { typeof(IUIShell).GUID, typeof(IShell).GUID, typeof(IOutputService).GUID, typeof(IMessageService).GUID,
+      typeof(IDocumentService).GUID, typeof(IIocContainer).GUID, typeof(IDatabaseProviderService).GUID, typeof(IDataConnectionService).GUID };
+    readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
+    readonly List<string> output = new List<string>();
+
+    public ConnectionCreationTests()
+    {
+      Registry.CurrentUser.DeleteSubKeyTree(ProviderKey, false);
+      ServiceManager.AddService(typeof(IUIShell).GUID, Fake.Of<IUIShell>((m, a) => m == "get_GUIMode" ? (object)GUIMode.Console : null));
+      ServiceManager.AddService(typeof(IShell).GUID, Fake.Of<IShell>((m, a) => null));
+      ServiceManager.AddService(typeof(IOutputService).GUID, Fake.Of<IOutputService>((m, a) => { if (m == "OutputString") output.Add((string)a[1]); return null; }));
+      ServiceManager.AddService(typeof(IMessageService).GUID, Fake.Of<IMessageService>((m, a) => null));
+      IIocContainer providerContainer = Fake.Of<IIocContainer>((m, a) => null);
+      ServiceManager.AddService(typeof(IIocContainer).GUID, Fake.Of<IIocContainer>((m, a) => m == "get_Item" ? providerContainer : null));
+      ServiceManager.AddService(typeof(IDocumentService).GUID, Fake.Of<IDocumentService>((m, a) => m == "GetEnumerator" ? new object[0].GetEnumerator() : null));
+      object provider = Fake.Of<IDatabaseProvider>((m, a) => m == "get_Guid" ? (object)ProviderId : m == "get_DisplayName" ? ProviderName
+        : m == "CreateObject" ? ((string)a[0] == "DataConnectionSupport" ? Support() : (string)a[0] == "DataConnectionEditor" ? new Editor() : null) : null, typeof(IFactory));
+      ServiceManager.AddService(typeof(IDatabaseProviderService).GUID, Fake.Of<IDatabaseProviderService>((m, a) =>
+        m == "get_Count" ? (object)1 : m == "get_Item" && (a[0] is int || ProviderId.Equals(a[0])) ? provider : null));
+    }
+
+    public void Dispose()
+    {
+      for (int i = 0; i < replaced.Length; i++)
+        if (previous[i] != null)
+          ServiceManager.AddService(replaced[i], previous[i]);
+        else
+          ServiceManager.RegisterService(replaced[i], id => null);
+      Registry.CurrentUser.DeleteSubKeyTree(ProviderKey, false);
+    }
+
+    // The studio's start: the connection list is created (loading what is stored) and registered as the service.
+    static DataConnectionService Start()
+    {
+      var service = new DataConnectionService(true);
+      ServiceManager.AddService(typeof(IDataConnectionService).GUID, service);
+      return service;
+    }
+
+    // New, edit (through the connection editor form, as Modify Connection runs it), test (up to the server, which cannot
+    // be reached), delete; the list is kept across a restart, the password only where it is saved.
+    [Fact]
+    public void ConnectionManager_NewEditTestDelete_ListKeptAcrossRestart()
+    {
+      DataConnectionService service = Start();
+      IDataConnection first = service.CreateConnection(ProviderId, "Data Source=nosuchhost.invalid;User ID=sa;Password=one;Connect Timeout=3", "Sales", false);
+      IDataConnection second = service.CreateConnection(ProviderId, "Data Source=other.invalid;User ID=dev", "Stock", false);
+      Assert.Equal(new[] { "Sales", "Stock" }, service.GetConnections().Select(c => c.Name));
+      Assert.Equal("Data Source=nosuchhost.invalid;User ID=sa;Connect Timeout=3", first.DisplayConnectionString);
+
+      Editor.Next = Tuple.Create("Archive", "Data Source=archive.invalid;User ID=dev");
+      var timer = new Timer { Interval = 200 };
+      timer.Tick += delegate
+      {
+        Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "StudioConnectionEditorForm");
+        if (form == null)
+          return;
+        timer.Stop();
+        ((IButtonControl)form.Controls.Find("btOK", true)[0]).PerformClick();
+      };
+      timer.Start();
+      service.ModifyConnection(second, null);
+      Assert.Equal("Archive", second.Name);
+      Assert.Contains(output, line => line.Contains("ConnectionModifiedRename"));
+
+      Assert.ThrowsAny<SqlException>(() => first.Open());
+
+      service.RemoveConnection(first);
+      Assert.Equal(new[] { "Archive" }, service.GetConnections().Select(c => c.Name));
+      service.Unload();
+
+      DataConnectionService restarted = Start();
+      IDataConnection kept = Assert.Single(restarted.GetConnections());
+      Assert.Equal("Archive", kept.Name);
+      Assert.Equal("Data Source=archive.invalid;User ID=dev", kept.DisplayConnectionString);
+      Assert.Equal(second.Id, kept.Id);
+    }
+
+    // The stored connections are numbered subkeys "0", "1", ... "10": they load in number order, not in the subkeys'
+    // text order (where "10" comes before "2"); a password that is not saved is not written.
+    [Fact]
+    public void Restart_KeepsTheOrderOfMoreThanTenConnections_AndNoUnsavedPassword()
+    {
+      DataConnectionService service = Start();
+      string[] names = Enumerable.Range(1, 12).Select(i => "Server " + i).ToArray();
+      foreach (string name in names)
+        service.CreateConnection(ProviderId, "Data Source=" + name.Replace(' ', '_') + ".invalid;User ID=sa", name, false);
+      service.SaveConnections();
+      using (RegistryKey key = Registry.CurrentUser.OpenSubKey(ProviderKey + @"\10"))
+        Assert.Null(key.GetValue("Password"));
+
+      Assert.Equal(names, Start().GetConnections().Select(c => c.Name));
+    }
+
+    // The provider's connection: the secret parameters are the password; opening goes to the server through SqlClient.
+    static IDataConnectionSupport Support()
+    {
+      string connectionString = null;
+      IDataConnection connection = null;
+      SchemaType schemaType = SchemaType.None;
+      IHierarchy objects = Fake.Of<IHierarchy>((m, a) => null);
+      Func<string, string> host = cs => new DbConnectionStringBuilder { ConnectionString = cs ?? "" }.TryGetValue("Data Source", out object value) ? (string)value : "";
+      return Fake.Of<IDataConnectionSupport>((m, a) =>
+      {
+        switch (m)
+        {
+          case "get_Provider": return ProviderId;
+          case "get_ConnectionString": return connectionString;
+          case "set_ConnectionString": connectionString = (string)a[0]; return null;
+          case "get_DataConnection": return connection;
+          case "set_DataConnection": connection = (IDataConnection)a[0]; return null;
+          case "get_SchemaType": return schemaType;
+          case "set_SchemaType": schemaType = (SchemaType)a[0]; return null;
+          case "get_Hierarchy": return objects;
+          case "GetDefaultName": return host(connectionString);
+          case "IsNameAutoGenerated": return ((string)a[0]).StartsWith(host(connectionString), StringComparison.Ordinal);
+          case "GetSecurityInfo":
+            var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
+            return new Dictionary<string, string> { { "Password", builder.TryGetValue("Password", out object password) ? (string)password : null } };
+          case "GetProperty": return a[0] as string == "Encoding" ? null : (object)true;
+          case "LoginEquivalentTo": return host((string)a[0]) == host(connectionString);
+          case "Open":
+            using (var sql = new SqlConnection(connectionString))
+              sql.Open();
+            return null;
+        }
+        return null;
+      });
+    }
+
+    // The provider's connection editor: what the user types is Next (name, connection string).
+    class Editor : UserControl, IDataConnectionEditor
+    {
+      public static Tuple<string, string> Next;
+      public object ConnectionString => Next.Item2;
+      public bool IsConnectionStringUsable => true;
+      public string HelpKeyword => "";
+      public event EventHandler Change;
+      public void LoadProperties(IDataConnection connection) { }
+      public void SaveProperties(IDataConnection connection)
+      {
+        connection.Name = Next.Item1;
+        connection.DisplayConnectionString = Next.Item2;
+      }
+      public void OnConnectionStringChanged() => Change?.Invoke(this, EventArgs.Empty);
+    }
+
+    // An interface answered by a function of the member's name and arguments (a value type's default otherwise).
+    class Fake : RealProxy, IRemotingTypeInfo
+    {
+      readonly Func<string, object[], object> answer;
+      readonly Type[] types;
+      Fake(Type type, Func<string, object[], object> answer, Type[] more) : base(type) { this.answer = answer; types = more.Concat(new[] { type }).ToArray(); }
+      public static T Of<T>(Func<string, object[], object> answer, params Type[] more) => (T)new Fake(typeof(T), answer, more).GetTransparentProxy();
+      public string TypeName { get; set; }
+      public bool CanCastTo(Type type, object o) => types.Any(type.IsAssignableFrom);
+      public override IMessage Invoke(IMessage msg)
+      {
+        var call = (IMethodCallMessage)msg;
+        try
+        {
+          object value = answer(call.MethodName, call.Args);
+          Type type = ((MethodInfo)call.MethodBase).ReturnType;
+          if (value == null && type.IsValueType && type != typeof(void))
+            value = Activator.CreateInstance(type);
+          return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+        }
+        catch (Exception x)
+        {
+          return new ReturnMessage(x, call);
+        }
+      }
     }
   }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Text;
 
 namespace Devart.SytaTor
 {
@@ -47,12 +48,11 @@ namespace Devart.SytaTor
     /// <summary>The connection string without the keys of the security info (the string shown and stored in plain text).</summary>
     public static string CutUnnecessaryParameters(string connectionString, IDictionary<string, string> securityInfo)
     {
-      DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
-      builder.ConnectionString = connectionString ?? string.Empty;
+      DbConnectionString parsed = new DbConnectionString(connectionString);
       if (securityInfo != null)
         foreach (string key in securityInfo.Keys)
-          builder.Remove(key);
-      return builder.ConnectionString;
+          parsed.modified |= parsed.values.Remove(key);
+      return parsed.ToString();
     }
 
     public bool ContainsKey(string key)
@@ -60,15 +60,50 @@ namespace Devart.SytaTor
       return values.ContainsKey(key);
     }
 
+    /// <summary>The string as given; once a key is set, its keys (as the string names them) with their values now.</summary>
     public override string ToString()
     {
       if (!modified)
         return connectionString;
-      DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
+      StringBuilder text = new StringBuilder();
+      HashSet<string> written = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+      foreach (string name in KeyNames(connectionString))
+        Append(text, name, this[name], written);
       foreach (KeyValuePair<string, string> pair in values)
-        if (pair.Value != null)
-          builder[pair.Key] = pair.Value;
-      return builder.ConnectionString;
+        Append(text, pair.Key, pair.Value, written);
+      return text.ToString();
+    }
+
+    private static void Append(StringBuilder text, string key, string value, HashSet<string> written)
+    {
+      if (value != null && written.Add(key))
+        DbConnectionStringBuilder.AppendKeyValuePair(text, key, value);
+    }
+
+    /// <summary>The keys of the string as it writes them: the text before '=' of each ';'-separated pair outside quotes.</summary>
+    private static IEnumerable<string> KeyNames(string connectionString)
+    {
+      char quote = '\0';
+      int start = 0;
+      for (int i = 0; i <= connectionString.Length; i++)
+      {
+        char c = i < connectionString.Length ? connectionString[i] : ';';
+        if (quote != '\0')
+        {
+          if (c == quote)
+            quote = '\0';
+        }
+        else if ((c == '"' || c == '\'') && connectionString.LastIndexOf('=', i) >= start)
+          quote = c;
+        else if (c == ';')
+        {
+          string pair = connectionString.Substring(start, i - start);
+          int equals = pair.IndexOf('=');
+          if (equals > 0)
+            yield return pair.Substring(0, equals).Trim();
+          start = i + 1;
+        }
+      }
     }
   }
 }

@@ -10,6 +10,7 @@ namespace Devart.SytaTor
   /// The studio's list of connections (the database explorer's roots): it creates, finds, edits, removes
   /// and saves them.
   /// </summary>
+  [System.Runtime.InteropServices.Guid("932D990D-90D5-4134-AC6B-201DEC9A6637")]
   public interface IDataConnectionService : IList, IHierarchy
   {
     new IDataConnection this[int index] { get; }
