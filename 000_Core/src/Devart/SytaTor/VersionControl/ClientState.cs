@@ -1,0 +1,10 @@
+namespace Devart.SytaTor.VersionControl
+{
+  public enum ClientState
+  {
+    Disconnected,
+    Busy,
+    Connected,
+    Normal = Connected
+  }
+}

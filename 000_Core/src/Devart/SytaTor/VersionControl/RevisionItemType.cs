@@ -1,0 +1,8 @@
+namespace Devart.SytaTor.VersionControl
+{
+  public enum RevisionItemType
+  {
+    File,
+    Folder
+  }
+}
