@@ -18,6 +18,7 @@ using NGit.Transport;
 using NGit.Treewalk;
 using Sharpen;
 using JSchException = NSch.JSchException;
+using Repository = NGit.Repository;
 
 namespace Devart.SytaTor.VersionControl
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using Mercurial;
+using Repository = Mercurial.Repository;
 
 using Path = System.IO.Path;
 using Wintellect.PowerCollections;

@@ -10,6 +10,7 @@ using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Credential = Perforce.P4.Credential;
 using File = Perforce.P4.File;
+using Repository = Perforce.P4.Repository;
 
 namespace Devart.SytaTor.VersionControl
 {

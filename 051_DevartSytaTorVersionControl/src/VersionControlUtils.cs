@@ -22,7 +22,7 @@ namespace Devart.SytaTor.VersionControl
 		{
 			Guard.ArgumentNotNull(connection, "connection");
 
-			IVersionControlPath repositoryPath = VersionControlFactory.CreatePath(connection.RepositoryInfo);
+			IVersionControlPath repositoryPath = VersionControlFactory.CreatePath(connection.RepositoryInfo, connection.RepositoryInfo.LocalFolder);
 			IList<string> folders = repositoryPath.SplitPath(path);
 			// An empty split means the path is the repository root, which always exists.
 			if (folders.Count == 0)

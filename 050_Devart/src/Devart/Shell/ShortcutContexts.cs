@@ -7,12 +7,11 @@ namespace Devart.Shell
     /// Each value is a shortcut scope key; a string constant is compiled into callers, so changing
     /// a value requires rebuilding every assembly that uses it.
     /// </summary>
-    internal static class ShortcutContexts
+    internal static partial class ShortcutContexts
     {
         /// <summary>
         /// Global names the scope that applies across the whole application.
         /// </summary>
-        public const string Global = "Global";
         public const string DatabaseExplorer = "DatabaseExplorer";
         public const string SecurityManager = "SecurityManager";
         public const string SessionManager = "SessionManager";
