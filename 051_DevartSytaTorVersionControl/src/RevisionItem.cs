@@ -17,7 +17,7 @@ namespace Devart.SytaTor.VersionControl
 
 		#region Ctors
 	
-		public RevisionItem(RevisionItemType itemType, ChangeType changeType, string nativeChangeTypeText, string path, string oldPath)
+		public RevisionItem(RevisionItemType itemType, ChangeType changeType, string nativeChangeTypeText, string path, string oldPath = null)
 		{
 			ItemType = itemType;
 			ChangeType = changeType;

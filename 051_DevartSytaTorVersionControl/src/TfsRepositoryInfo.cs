@@ -14,13 +14,15 @@ namespace Devart.SytaTor.VersionControl
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TfsRepositoryInfo()
         {
-            AuthenticationInfo = new AuthenticationInfo();
+            AuthenticationInfo = new TfsAuthenticationInfo();
             IsWindowsAuthenticationUsed = true;
         }
 
         public Uri ServerUri { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] set; }
 
         public AuthenticationInfo AuthenticationInfo { [MethodImpl(MethodImplOptions.NoInlining)] get; [MethodImpl(MethodImplOptions.NoInlining)] private set; }
+
+        public TfsAuthenticationInfo TfsAuthenticationInfo => (TfsAuthenticationInfo)AuthenticationInfo;
 
         public override VersionControlType VersionControl
         {

@@ -21,7 +21,7 @@ namespace Devart.SytaTor.VersionControl
 		public void Attach()
 		{
 			// The trial check runs before any command handlers or error handlers are registered.
-			TrialChecks_F25E7553AB42D84FA8E91669327DF835.Check();
+			TrialChecks.Check();
 			this.RegisterCommandHandlers();
 
 			// The handler added here is removed in Detach; the same instance must be used for both

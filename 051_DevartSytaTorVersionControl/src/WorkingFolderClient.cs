@@ -365,7 +365,7 @@ namespace Devart.SytaTor.VersionControl
 					// SplitPath is called again for each item, so the remote prefix list is
 					// rebuilt every time before the item segments are appended.
 					IList<string> remotePathArray = path.SplitPath(WorkingFolderInfo.RemoteFolder);
-					remotePathArray.AddRange(path.SplitPath(item.Path).ToArray());
+					((List<string>)remotePathArray).AddRange(path.SplitPath(item.Path));
 					string remoteFile = path.CombinePaths(remotePathArray, RepositoryPathType.Repository);
 					switch (item.ChangeType)
 					{

@@ -7,6 +7,31 @@ namespace Wintellect.PowerCollections
 {
   public static class Algorithms
   {
+    /// <summary>True when both collections hold as many items and each pair, in order, is equal by <paramref name="equalityComparer"/>.</summary>
+    public static bool EqualCollections<T>(IEnumerable<T> collection1, IEnumerable<T> collection2, BinaryPredicate<T> equalityComparer)
+    {
+      if (collection1 == null)
+        throw new ArgumentNullException("collection1");
+      if (collection2 == null)
+        throw new ArgumentNullException("collection2");
+      if (equalityComparer == null)
+        throw new ArgumentNullException("equalityComparer");
+      using (IEnumerator<T> first = collection1.GetEnumerator())
+      using (IEnumerator<T> second = collection2.GetEnumerator())
+      {
+        while (true)
+        {
+          bool more1 = first.MoveNext();
+          bool more2 = second.MoveNext();
+          if (more1 != more2)
+            return false;
+          if (!more1)
+            return true;
+          if (!equalityComparer(first.Current, second.Current))
+            return false;
+        }
+      }
+    }
     /// <summary>The items of <paramref name="source"/> from the last to the first, read lazily.</summary>
     public static IEnumerable<T> Reverse<T>(IList<T> source)
     {

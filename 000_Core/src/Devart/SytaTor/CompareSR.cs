@@ -9,5 +9,10 @@ namespace Devart.SytaTor
     {
       get { return "CmdLineDescSource2"; }
     }
+
+    public static string Serialization_OldFileMessage
+    {
+      get { return "Serialization_OldFileMessage"; }
+    }
   }
 }

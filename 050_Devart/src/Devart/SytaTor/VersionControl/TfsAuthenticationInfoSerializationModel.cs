@@ -1,6 +1,7 @@
 namespace Devart.SytaTor.VersionControl;
 
 using Devart.ComponentModel;
+using Devart.Shell.Core;
 
 using System;
 

@@ -1,8 +1,3 @@
-using Microsoft.TeamFoundation.Client;
-using Microsoft.TeamFoundation.VersionControl.Client;
-using Devart.SytaTor.VersionControl.VaultProxy;
-using Microsoft.VisualStudio.Services.Client.Interactive;
-using Microsoft.VisualStudio.Services.Common;
 
 namespace Devart.SytaTor.VersionControl
 {
@@ -17,6 +12,9 @@ namespace Devart.SytaTor.VersionControl
         TfsWindows = 2,
         VsOnlineBase = 3,
         VsOnlineToken = 4,
-        VsOnlineWeb = 5
+        VsOnlineWeb = 5,
+        Basic = TfsBase,
+        CurrentWindowsUser = TfsWindows,
+        Vsts = VsOnlineWeb
     }
 }
