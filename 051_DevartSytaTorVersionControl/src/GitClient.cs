@@ -18,10 +18,10 @@ using NGit.Transport;
 using NGit.Treewalk;
 using Sharpen;
 using JSchException = NSch.JSchException;
-using Repository = NGit.Repository;
 
 namespace Devart.SytaTor.VersionControl
 {
+    using Repository = NGit.Repository;
     public class GitClient : VersionControlClientBase
     {
         public bool WorkingOnline { get; set; }

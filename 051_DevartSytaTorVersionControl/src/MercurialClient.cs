@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using Mercurial;
-using Repository = Mercurial.Repository;
 
 using Path = System.IO.Path;
 using Wintellect.PowerCollections;
@@ -12,6 +11,7 @@ using Devart.Shell.Common.Utils;
 
 namespace Devart.SytaTor.VersionControl
 {
+    using Repository = Mercurial.Repository;
     public class MercurialClient: VersionControlClientBase
     {
         #region Constructor

@@ -10,10 +10,10 @@ using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Credential = Perforce.P4.Credential;
 using File = Perforce.P4.File;
-using Repository = Perforce.P4.Repository;
 
 namespace Devart.SytaTor.VersionControl
 {
+    using Repository = Perforce.P4.Repository;
     /// <summary>
     /// Represents a client to a Perforce repository.
     /// </summary>

@@ -7,6 +7,17 @@ namespace Wintellect.PowerCollections
 {
   public static class Algorithms
   {
+    /// <summary>Each item of the source converted, read lazily.</summary>
+    public static IEnumerable<TDest> Convert<TSource, TDest>(IEnumerable<TSource> sourceCollection, Converter<TSource, TDest> converter)
+    {
+      if (sourceCollection == null)
+        throw new ArgumentNullException("sourceCollection");
+      if (converter == null)
+        throw new ArgumentNullException("converter");
+      foreach (TSource item in sourceCollection)
+        yield return converter(item);
+    }
+
     /// <summary>True when both collections hold as many items and each pair, in order, is equal by <paramref name="equalityComparer"/>.</summary>
     public static bool EqualCollections<T>(IEnumerable<T> collection1, IEnumerable<T> collection2, BinaryPredicate<T> equalityComparer)
     {

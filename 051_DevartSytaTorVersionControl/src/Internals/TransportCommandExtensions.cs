@@ -15,6 +15,7 @@ using Tracer = Devart.Shell.Common.Tracer;
 
 namespace Devart.SytaTor.VersionControl.Internals
 {
+    using Repository = NGit.Repository;
     /// <summary>
     /// Wires credentials and per-transport settings into any NGit transport command (push, pull,
     /// fetch, clone) from the stored repository settings.

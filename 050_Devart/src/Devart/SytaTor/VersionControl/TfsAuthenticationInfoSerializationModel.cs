@@ -27,11 +27,11 @@ public class TfsAuthenticationInfoSerializationModel : AuthenticationInfoSeriali
 				User = authenticationInfo.User;
 				SavePassword = authenticationInfo.SavePassword;
 				// An unsaved or empty password is stored as null rather than encrypted.
-				Password = !authenticationInfo.SavePassword || string.IsNullOrEmpty(authenticationInfo.Password) ? null : StoredOption.Format(authenticationInfo.Password);
+				Password = !authenticationInfo.SavePassword || string.IsNullOrEmpty(authenticationInfo.Password) ? null : (byte[])StoredOption.Format(authenticationInfo.Password);
 				break;
 			case TfsAuthenticationType.TfsToken:
 			case TfsAuthenticationType.VsOnlineToken:
-				Token = string.IsNullOrEmpty(authenticationInfo.Token) ? null : StoredOption.Format(authenticationInfo.Token);
+				Token = string.IsNullOrEmpty(authenticationInfo.Token) ? null : (byte[])StoredOption.Format(authenticationInfo.Token);
 				break;
 		}
 	}
@@ -64,11 +64,11 @@ public class TfsAuthenticationInfoSerializationModel : AuthenticationInfoSeriali
 				// Runs after SavePassword is copied, so a stored password is restored only when
 				// the target ends up with saving enabled; otherwise any existing password on the
 				// target is cleared.
-				target.Password = !target.SavePassword || Password == null ? null : StoredOption.Parse(Password, null, LegacyFormatter);
+				target.Password = !target.SavePassword || Password == null ? null : (string)StoredOption.Parse(Password, null, LegacyFormatter);
 				break;
 			case TfsAuthenticationType.TfsToken:
 			case TfsAuthenticationType.VsOnlineToken:
-				tfsTarget.Token = Token == null ? null : StoredOption.Parse(Token, null, LegacyFormatter);
+				tfsTarget.Token = Token == null ? null : (string)StoredOption.Parse(Token, null, LegacyFormatter);
 				break;
 		}
 	}

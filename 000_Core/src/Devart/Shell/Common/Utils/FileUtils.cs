@@ -13,6 +13,27 @@ namespace Devart.Shell.Common.Utils
   /// </summary>
   public static class FileUtils
   {
+    /// <summary>
+    /// The path of <paramref name="path"/> relative to the folder <paramref name="root"/> (with
+    /// ".." where it lies outside); the path itself when the two are on different roots.
+    /// </summary>
+    public static string EvaluateRelativePath(string root, string path)
+    {
+      string folder = Path.GetFullPath(root).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+      var folderUri = new Uri(folder);
+      var pathUri = new Uri(Path.GetFullPath(path));
+      if (folderUri.Scheme != pathUri.Scheme)
+        return path;
+      string relative = Uri.UnescapeDataString(folderUri.MakeRelativeUri(pathUri).ToString());
+      return relative.Replace('/', Path.DirectorySeparatorChar);
+    }
+
+    /// <summary>A path in the temporary folder that no file holds yet (the file is not made).</summary>
+    public static string GetUniqueTempFileName()
+    {
+      return Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".tmp");
+    }
+
     /// <summary>The name with the characters a file name may not hold replaced (FileUtils of Devart.Shell.Utils).</summary>
     public static string ValidateDocumentName(string name)
     {
