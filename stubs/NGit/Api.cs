@@ -278,7 +278,7 @@ namespace NGit.Api
       arguments.AddRange(new[] { "commit", "-q", "-F", "-" });
       if (all) arguments.Add("-a");
       if (author != null) arguments.Add("--author=" + author);
-      GitCommandLine.Run(repository.WorkTree, message ?? string.Empty, arguments.ToArray());
+      GitCommandLine.RunWithInput(repository.WorkTree, message ?? string.Empty, arguments.ToArray());
       return new RevWalk(repository).ParseCommit(repository.Resolve("HEAD"));
     }
   }

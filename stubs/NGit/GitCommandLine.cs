@@ -10,10 +10,11 @@ namespace NGit
     /// <summary>Runs git with the arguments in the folder; a non-zero exit throws GitException with git's error text.</summary>
     public static string Run(string workingDirectory, params string[] arguments)
     {
-      return Run(workingDirectory, null, arguments);
+      return RunWithInput(workingDirectory, null, arguments);
     }
 
-    public static string Run(string workingDirectory, string input, params string[] arguments)
+    /// <summary>Runs git as Run does, writing the input to its standard input first.</summary>
+    public static string RunWithInput(string workingDirectory, string input, params string[] arguments)
     {
       var info = new ProcessStartInfo("git", Join(arguments))
       {

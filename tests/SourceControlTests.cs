@@ -1,0 +1,144 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Devart.SytaTor.VersionControl;
+using Xunit;
+
+namespace Tests
+{
+  // 051's Git client as its VersionControlFactory creates it, on a scripts folder of our own: a clone of a
+  // bare repository on this machine (the "server"), run through the git command line (stubs/NGit).
+  public class SourceControlTests : IDisposable
+  {
+    private readonly string root = Path.Combine(Path.GetTempPath(), "h21-vc-" + Guid.NewGuid().ToString("N"));
+    private readonly string remote;
+    private readonly string scripts;
+
+    public SourceControlTests()
+    {
+      remote = Path.Combine(root, "server.git");
+      scripts = Path.Combine(root, "scripts");
+      Directory.CreateDirectory(root);
+      Git(root, "init", "-q", "--bare", remote);
+      Git(root, "clone", "-q", remote, scripts);
+      Git(scripts, "config", "user.name", "Tester");
+      Git(scripts, "config", "user.email", "tester@example.org");
+      File.WriteAllText(Path.Combine(scripts, "tables.sql"), "CREATE TABLE t (id int);\n");
+      Git(scripts, "add", "tables.sql");
+      Git(scripts, "commit", "-q", "-m", "first");
+      Git(scripts, "push", "-q", "-u", "origin", "HEAD");
+    }
+
+    public void Dispose()
+    {
+      try { Directory.Delete(root, true); } catch (IOException) { }
+    }
+
+    private static string Git(string folder, params string[] arguments)
+    {
+      var info = new ProcessStartInfo("git", string.Join(" ", arguments.Select(a => a.Contains(' ') ? "\"" + a + "\"" : a)))
+      { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+      using (var process = Process.Start(info))
+      {
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        Assert.True(process.ExitCode == 0, process.StandardError.ReadToEnd());
+        return output;
+      }
+    }
+
+    private GitRepositoryInfo Link() => new GitRepositoryInfo { Name = "shop scripts", ServerUri = remote, LocalFolder = scripts };
+
+    private IVersionControlClient Connect()
+    {
+      IVersionControlClient client = VersionControlFactory.CreateClient(Link());
+      client.Connect();
+      return client;
+    }
+
+    [Fact]
+    public void LinkOfAScriptsFolderIsWrittenAndReadBack()
+    {
+      var serializer = new RepositoryInfoSerializer();
+      var text = new StringWriter();
+      using (var writer = XmlWriter.Create(text))
+        serializer.Serialize(writer, Link());
+      var read = (GitRepositoryInfo)serializer.Deserialize(XmlReader.Create(new StringReader(text.ToString())));
+      Assert.Equal(VersionControlType.Git, read.VersionControl);
+      Assert.Equal(new[] { "shop scripts", remote, scripts }, new[] { read.Name, read.ServerUri, read.LocalFolder });
+    }
+
+    [Fact]
+    public void ChangedScriptIsSeenAgainstTheRepositoryText()
+    {
+      File.WriteAllText(Path.Combine(scripts, "tables.sql"), "CREATE TABLE t (id int, name text);\n");
+      using (IVersionControlClient client = Connect())
+        Assert.Equal("CREATE TABLE t (id int);\n", client.GetFileText("tables.sql"));
+    }
+
+    [Fact]
+    public void CommitOfAddedAndChangedScriptsReachesTheServer()
+    {
+      File.WriteAllText(Path.Combine(scripts, "tables.sql"), "CREATE TABLE t (id int, name text);\n");
+      File.WriteAllText(Path.Combine(scripts, "views.sql"), "CREATE VIEW v AS SELECT 1;\n");
+      using (IVersionControlClient client = Connect())
+        client.CheckIn(new IRevisionItem[]
+        {
+          new RevisionItemStub(ChangeType.Added, "views.sql"),
+          new RevisionItemStub(ChangeType.Modified, "tables.sql")
+        }, "views and names");
+      Assert.Equal("views and names", Git(remote, "log", "-1", "--format=%s").Trim());
+      Assert.Equal(new[] { "tables.sql", "views.sql" }, Git(remote, "ls-tree", "--name-only", "HEAD").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
+    }
+
+    [Fact]
+    public void HistoryOfAScriptListsItsRevisionsNewestFirst()
+    {
+      File.WriteAllText(Path.Combine(scripts, "tables.sql"), "CREATE TABLE t (id int, name text);\n");
+      Git(scripts, "commit", "-q", "-a", "-m", "second");
+      Git(scripts, "push", "-q");
+      using (IVersionControlClient client = Connect())
+      {
+        IRevision[] history = client.GetHistory("tables.sql");
+        Assert.Equal(new[] { "second", "first" }, history.Select(r => r.Comment.Trim()).ToArray());
+        Assert.Equal(new[] { ChangeType.Modified, ChangeType.Added }, history.Select(r => r.Changeset.Single().ChangeType).ToArray());
+        Assert.Equal("Tester", history[0].UserName);
+      }
+    }
+
+    [Fact]
+    public void ScriptMissingFromTheRepositoryIsReportedAsNotFound()
+    {
+      using (IVersionControlClient client = Connect())
+        Assert.Throws<RevisionItemNotFoundException>(() => client.GetFileText("procedures.sql"));
+    }
+
+    [Fact]
+    public void RejectedPushRollsTheLocalCommitBack()
+    {
+      // Someone else pushed first: the server is ahead, so the push is refused.
+      string other = Path.Combine(root, "other");
+      Git(root, "clone", "-q", remote, other);
+      Git(other, "-c", "user.name=Other", "-c", "user.email=o@example.org", "commit", "-q", "--allow-empty", "-m", "theirs");
+      Git(other, "push", "-q");
+      string head = Git(scripts, "rev-parse", "HEAD");
+      File.WriteAllText(Path.Combine(scripts, "tables.sql"), "CREATE TABLE t (id bigint);\n");
+      using (IVersionControlClient client = Connect())
+        Assert.ThrowsAny<VersionControlException>(() => client.CheckIn(new IRevisionItem[] { new RevisionItemStub(ChangeType.Modified, "tables.sql") }, "mine"));
+      Assert.Equal(head, Git(scripts, "rev-parse", "HEAD"));
+    }
+
+    // A pending change as the source control part hands it to CheckIn.
+    private class RevisionItemStub : IRevisionItem
+    {
+      public RevisionItemStub(ChangeType changeType, string path) { ChangeType = changeType; Path = path; }
+      public RevisionItemType ItemType => RevisionItemType.File;
+      public ChangeType ChangeType { get; }
+      public string NativeChangeTypeText => ChangeType.ToString();
+      public string Path { get; }
+      public string OldPath => null;
+    }
+  }
+}
