@@ -5,6 +5,7 @@ namespace Devart.SytaTor.VersionControl
     /// <summary>
     /// Implements <see cref="IIocModuleRegistration"/> for the version control module.
     /// </summary>
+    [IocRegistration]
     public class IocModuleRegistration : IIocModuleRegistration
     {
         /// <summary>
