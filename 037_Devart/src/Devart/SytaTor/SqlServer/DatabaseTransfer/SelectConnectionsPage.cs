@@ -3,15 +3,12 @@ using System.ComponentModel;
 using System.Data.Common;
 using System.Drawing;
 using Devart.Shell;
-using Devart.SytaTor.Common.SqlServer;
 using Devart.Shell.Wizards;
 using Devart.SytaTor.UI.Interfaces;
 using Devart.SytaTor.Controls;
 using Devart.Shell.Controls;
 using Devart.Shell.Wizard;
 using System.Windows.Forms;
-using Devart.Shell.Xml;
-using Devart.SytaTor.DbObjects.Metadata;
 using DevExpress.XtraEditors;
 
 namespace Devart.SytaTor.SqlServer.DatabaseTransfer
@@ -567,13 +564,13 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
     #region Variables
 
     TransferWizard transferWizard;
-    Controls.LoadProjectControl loadProjectControl;
+    SytaTor.Controls.LoadProjectControl loadProjectControl;
     System.Windows.Forms.TableLayoutPanel tlpSourceTargetLayout;
     System.Windows.Forms.TableLayoutPanel tlpButtonsLayout;
     DevExpress.XtraEditors.GroupControl sourceGroupControl;
     DevExpress.XtraEditors.GroupControl targetGroupControl;
-    Controls.DestinationControl sourceDestinationControl;
-    Controls.DestinationControl targetDestinationControl;
+    SytaTor.Controls.DestinationControl sourceDestinationControl;
+    SytaTor.Controls.DestinationControl targetDestinationControl;
     DevExpress.XtraEditors.LabelControl lbWarningTextSource;
     DevExpress.XtraEditors.LabelControl lbWarningTextTarget;
     DevExpress.XtraEditors.SimpleButton btSwapDestinations;

@@ -1,4 +1,3 @@
-using Devart.SytaTor.DatabaseTransfer;
 using Devart.SytaTor.SqlServer.AttachDatabase;
 using Devart.SytaTor.SqlServer.DatabaseManagement;
 using Devart.SytaTor.SqlServer.DetachDatabase;
@@ -22,7 +21,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 
 		private TransferDatabasesInfo info;
 		private ProgressInfo progressInfo;
-		private Shell.Common.LogFile logFile;
+		private LogFile logFile;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="TransferDatabaseTask"/> class.
@@ -95,7 +94,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 							throw new InvalidOperationException(Shell.WizardSR.WizardFinishPage_NotSpecifiedLogFilePath);
 						}
 
-						logFile = new Shell.Common.LogFile(info.ErrorHandling.LogFilePath, Encoding.UTF8);
+						logFile = new LogFile(info.ErrorHandling.LogFilePath, Encoding.UTF8);
 						logFile.Start();
 						WriteLogCaption();
 					}
