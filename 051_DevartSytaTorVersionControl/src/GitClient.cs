@@ -21,6 +21,7 @@ using JSchException = NSch.JSchException;
 
 namespace Devart.SytaTor.VersionControl
 {
+    using Repository = NGit.Repository;
     public class GitClient : VersionControlClientBase
     {
         public bool WorkingOnline { get; set; }
