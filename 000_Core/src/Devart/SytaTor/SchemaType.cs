@@ -23,6 +23,9 @@ namespace Devart.SytaTor
     /// <summary>The objects as the connection's cache of them holds them.</summary>
     Cache,
 
+    /// <summary>No kind of schema (an object that no schema lists, such as a missing index of a plan).</summary>
+    Undefined,
+
     /// <summary>A connection shows the objects of its current schema only.</summary>
     None,
 
