@@ -47,7 +47,7 @@ namespace RP
 			// The link opens the company URL, which may differ from the website text shown in the
 			// message.
 			OpenUrlCommand val = new OpenUrlCommand(ServiceManager.Shell.ProductInfo.GetString(ProductInfoString.CompanyUrl));
-			((CommandBase)val).Execute((object)null);
+			((Devart.Shell.Common.CommandBase)val).Execute((object)null);
 		}
 
 		protected override void Dispose(bool disposing)

@@ -187,7 +187,7 @@ namespace Devart.Common
         /// Класс инициализируется на указанный 
         /// SQL-текст. 
         /// </summary>
-        public Tokenizer(String text, ParseOptions parseOptions) : this(text,SqlDelimiters.Symbols,SqlDelimiters.ReservedWords,parseOptions)
+        public Tokenizer(String text, ParseOptions parseOptions) : this(text,SqlDelimiters.Registry,SqlDelimiters.LookupTable,parseOptions)
         {
         }
         /// <summary>
@@ -204,7 +204,7 @@ namespace Devart.Common
         /// Класс инициализируется на указанный 
         /// TextReader.
         /// </summary>
-        public Tokenizer(TextReader reader, ParseOptions parseOptions) : this(reader,SqlDelimiters.Symbols,SqlDelimiters.ReservedWords,parseOptions)
+        public Tokenizer(TextReader reader, ParseOptions parseOptions) : this(reader,SqlDelimiters.Registry,SqlDelimiters.LookupTable,parseOptions)
         {
         }
         

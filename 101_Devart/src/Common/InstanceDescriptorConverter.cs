@@ -33,7 +33,7 @@ namespace Devart.Common
           // no such constructor exists, the base conversion is used instead.
           System.Reflection.ConstructorInfo ci = typeof(ProtocolLog).GetConstructor(new Type[] { typeof(string), typeof(int), typeof(string), typeof(string)});
           if (ci != null)
-            return new System.ComponentModel.Design.Serialization.InstanceDescriptor(ci, new object[] { password.PasswordOld, password.PasswordLength, password.PasswordSalt, password.Password });
+            return new System.ComponentModel.Design.Serialization.InstanceDescriptor(ci, new object[] { password.GetHost(), password.GetPort(), password.GetUser(), password.GetPassword() });
         }
       }
 

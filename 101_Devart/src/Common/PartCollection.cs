@@ -192,7 +192,7 @@ namespace Devart.Common
 
 		private string Quote(string value)
 		{
-			return this.quoteOptions.OpeningQuote() + value + this.quoteOptions.ClosingQuote();
+			return this.quoteOptions.LeftQuote + value + this.quoteOptions.RightQuote;
 		}
 
 		internal PartList Metadata()

@@ -67,8 +67,8 @@ namespace Devart.Common
 			this.name = name;
 			this.alias = alias;
 			this.expression = expression;
-			StartPosition = startPosition;
-			EndPosition = endPosition;
+			StartIndex = startPosition;
+			EndIndex = endPosition;
 		}
 
 		#endregion

@@ -46,11 +46,11 @@ namespace Devart.Common
 				// A replacement keeps the span of the item it replaces when that item came from
 				// parsed text (start not -1), so the rebuilt text lands in the same place.
 				QualifiedName qualifiedName = (QualifiedName)List[index];
-				int num = qualifiedName.StartPosition;
+				int num = qualifiedName.StartIndex;
 				if (num != -1)
 				{
-					value.StartPosition = num;
-					value.EndPosition = qualifiedName.EndPosition;
+					value.StartIndex = num;
+					value.EndIndex = qualifiedName.EndIndex;
 					value.Invalidate();
 				}
 				List[index] = value;
@@ -194,7 +194,7 @@ namespace Devart.Common
 		{
 			// No escaping is done: a close-quote character already inside the name is copied as
 			// is.
-			return (quoteOptions.OpenQuote + name) + quoteOptions.CloseQuote;
+			return (quoteOptions.LeftQuote + name) + quoteOptions.RightQuote;
 		}
 		#endregion
 

@@ -118,7 +118,7 @@ namespace Devart.Common
       if (this.GetDeferConnect())
       {
         this.tcpClient = new TcpClient();
-        if (!bn.h(host))
+        if (!System.Net.IPAddress.TryParse(host, out _))
         {
           this.tcpClient.Connect(host, port);
         }

@@ -596,7 +596,7 @@ namespace Devart.Common
       }
       catch (Exception ex)
       {
-        ErrorReporter.ReportOpenError(ex);
+        ErrorReporter.ThrowForError(ex);
       }
     }
 
@@ -609,7 +609,7 @@ namespace Devart.Common
       }
       catch (Exception ex)
       {
-        ErrorReporter.ReportCloseError(ex);
+        ErrorReporter.ThrowForFailure(ex);
       }
     }
 
@@ -628,7 +628,7 @@ namespace Devart.Common
       }
       catch (Exception ex)
       {
-        ErrorReporter.ReportReadError(ex);
+        ErrorReporter.ThrowForCancel(ex);
         return 0;
       }
       return result;
@@ -644,7 +644,7 @@ namespace Devart.Common
       }
       catch (Exception ex)
       {
-        ErrorReporter.ReportWriteError(ex);
+        ErrorReporter.ThrowForAbort(ex);
       }
     }
 
@@ -666,7 +666,7 @@ namespace Devart.Common
       get
       {
         if (this.errorReporter == null)
-          this.errorReporter = ErrorReporter.Default;
+          this.errorReporter = ErrorReporter.Instance;
         return this.errorReporter;
       }
       set { this.errorReporter = value; }

@@ -109,6 +109,12 @@ namespace Devart.Common
 
     protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
     {
+      return ExecuteReaderForExtension(behavior, 0, 0);
+    }
+
+    /// <summary>Runs the command and answers its reader of maxResults rows from firstResult on (0, 0: all rows).</summary>
+    protected DbDataReader ExecuteReaderForExtension(CommandBehavior behavior, int firstResult, int maxResults)
+    {
       if (Connection == null)
         throw new InvalidOperationException("The connection property has not been initialized.");
       if (Connection.State != ConnectionState.Open)
@@ -117,9 +123,9 @@ namespace Devart.Common
       OnExecuteStarted();
       try
       {
-        IDisposable item = BeginExecuteCore(false, 0, 0);
+        IDisposable item = BeginExecuteCore(false, firstResult, maxResults);
         IndirectExecutionQueueItem = item;
-        DbDataReader reader = ExecuteReaderCore(behavior, item, 0, 0);
+        DbDataReader reader = ExecuteReaderCore(behavior, item, firstResult, maxResults);
         OnReaderReady(reader);
         return reader;
       }
@@ -127,6 +133,22 @@ namespace Devart.Common
       {
         OnExecuteFinished();
       }
+    }
+
+    /// <summary>The reader of an execution begun asynchronously (a task that answers a reader).</summary>
+    protected DbDataReader EndExecuteReaderForExtension(IAsyncResult asyncResult)
+    {
+      System.Threading.Tasks.Task<DbDataReader> task = asyncResult as System.Threading.Tasks.Task<DbDataReader>;
+      if (task == null)
+        throw new ArgumentException("The result was not returned by this command.", "asyncResult");
+      return task.Result;
+    }
+
+    /// <summary>Cancels the execution in progress, if any (before the command moves to another connection).</summary>
+    protected void CancelIfNeeded()
+    {
+      if (IndirectExecutionQueueItem != null && Connection != null && Connection.State == ConnectionState.Open)
+        Cancel();
     }
 
     public override int ExecuteNonQuery()

@@ -14,6 +14,12 @@ namespace Devart.Common
     /// <summary>The key of the loader's Error handlers in its Events.</summary>
     internal static readonly object ErrorEventKey = new object();
 
+    /// <summary>Whether a load is in progress (rows may be written).</summary>
+    protected bool loading;
+
+    /// <summary>How many bytes of rows are gathered before they are sent.</summary>
+    protected int bufferSize = 65536;
+
     private DbConnection connection;
     private string tableName = string.Empty;
     private ColumnCollectionBase columns;
@@ -57,6 +63,12 @@ namespace Devart.Common
     {
       if (string.IsNullOrEmpty(tableName))
         throw new InvalidOperationException("The loader's table name is not set.");
+    }
+
+    protected void CheckStarted()
+    {
+      if (!loading)
+        throw new InvalidOperationException("The load is not started.");
     }
 
     public abstract void Load();

@@ -17,5 +17,44 @@ namespace Devart.Common
     }
 
     public abstract bool EquivalentTo(ConnectionStringBuilderBase connectionStringBuilder, bool loginOnly);
+
+    /// <summary>The statements run on every open of the connection, and once on its first open.</summary>
+    protected string initializationCommand = "";
+    protected string runOnceCommand = "";
+
+    public string GetInitializationCommands()
+    {
+      return initializationCommand;
+    }
+
+    public void SetInitializationCommands(string value)
+    {
+      SetValue("Initialization Command", value);
+      initializationCommand = value ?? "";
+    }
+
+    public string GetRunOnceCommands()
+    {
+      return runOnceCommand;
+    }
+
+    public void SetRunOnceCommands(string value)
+    {
+      SetValue("Run Once Command", value);
+      runOnceCommand = value ?? "";
+    }
+
+    private System.Collections.Hashtable propertyDescriptors;
+
+    /// <summary>The builder's property descriptors, made again on the next read once dropped.</summary>
+    protected System.Collections.Hashtable PropertyDescriptors
+    {
+      get { return propertyDescriptors ?? (propertyDescriptors = new System.Collections.Hashtable()); }
+    }
+
+    protected void ResetPropertyDescriptors()
+    {
+      propertyDescriptors = null;
+    }
   }
 }

@@ -49,6 +49,73 @@ namespace Devart.Common
     /// <summary>A value the owner keeps with the connection (its Tag).</summary>
     protected object TagValue { get; set; }
 
+    /// <summary>Whether the connection is a provider-specific subclass (an ORM's connection type over the provider's).</summary>
+    internal bool IsProviderSpecificClass { get; private set; }
+
+    protected void SetProviderSpecificClass(bool value)
+    {
+      IsProviderSpecificClass = value;
+    }
+
+    /// <summary>The connection's name (its Name).</summary>
+    protected string NameValue { get; set; }
+
+    /// <summary>Whether the connection's errors are left to its ConnectionLost handlers (its LocalFailover).</summary>
+    protected bool LocalFailoverValue { get; set; }
+
+    private ConnectionLostEventHandler connectionLost;
+    private FailoverManager failoverManager;
+
+    private readonly ConnectionProvider provider = new ConnectionProvider();
+
+    internal ConnectionProvider Provider
+    {
+      get { return provider; }
+    }
+
+    /// <summary>Puts another session in the connection's hands (the closed one, when its own is taken away).</summary>
+    internal void SetInnerConnection(InternalConnection connection, bool closed)
+    {
+      internalConnection = connection;
+      if (closed)
+        SetState(ConnectionState.Closed);
+    }
+
+    internal FailoverManager FailoverManager
+    {
+      get { return failoverManager ?? (failoverManager = new FailoverManager(this)); }
+    }
+
+    protected void AddConnectionLostHandler(ConnectionLostEventHandler value)
+    {
+      connectionLost += value;
+    }
+
+    protected void RemoveConnectionLostHandler(ConnectionLostEventHandler value)
+    {
+      connectionLost -= value;
+    }
+
+    /// <summary>Tells the ConnectionLost handlers; false when there are none.</summary>
+    internal bool RaiseConnectionLost(object sender, ConnectionLostEventArgs e)
+    {
+      ConnectionLostEventHandler handler = connectionLost;
+      if (handler == null)
+        return false;
+      handler(sender, e);
+      return true;
+    }
+
+    internal bool IsConnectionLost(Exception e)
+    {
+      return IsFatalError(e);
+    }
+
+    internal void Reopen()
+    {
+      Reconnect();
+    }
+
     public override string ConnectionString
     {
       get { return connectionString; }
@@ -150,11 +217,87 @@ namespace Devart.Common
       DatabaseValue = databaseName;
     }
 
+    /// <summary>Whether the connection is being disposed (its errors are no longer told to its handlers).</summary>
+    internal bool IsFinalizing { get; private set; }
+
+    private readonly CommandHandle commandHandle = new CommandHandle();
+
+    /// <summary>What the connection's commands share while one runs on it.</summary>
+    internal CommandHandle CommandHandle
+    {
+      get { return commandHandle; }
+    }
+
+    /// <summary>The command that runs on the connection now, and the reader it opened (null when none).</summary>
+    internal DbCommand ActiveCommand { get; private set; }
+
+    internal DbDataReader ActiveReader { get; private set; }
+
+    internal void OnCommandExecuting(DbCommand command)
+    {
+      if (ActiveReader != null && !ActiveReader.IsClosed)
+        throw new InvalidOperationException("There is already an open DataReader associated with this Connection which must be closed first.");
+      ActiveCommand = command;
+    }
+
+    internal void OnCommandExecuted(DbCommand command)
+    {
+      if (ActiveCommand == command)
+        ActiveCommand = null;
+    }
+
+    internal void OnReaderExecuted(DbDataReader reader)
+    {
+      ActiveReader = reader;
+    }
+
+    private IsolationLevel isolationLevel = IsolationLevel.Unspecified;
+
+    /// <summary>The isolation level the connection's work runs at (a clone takes it over).</summary>
+    internal IsolationLevel GetIsolationLevel()
+    {
+      return isolationLevel;
+    }
+
+    internal void SetIsolationLevel(IsolationLevel value)
+    {
+      isolationLevel = value;
+    }
+
+    /// <summary>Forgets a reader that was closed.</summary>
+    internal void UnregisterReader(DbDataReader reader)
+    {
+      if (ActiveReader == reader)
+        ActiveReader = null;
+    }
+
+    private ConnectionMonitor monitor;
+
+    internal ConnectionMonitor Monitor()
+    {
+      return monitor ?? (monitor = new ConnectionMonitor(this));
+    }
+
+    /// <summary>Closes the connection again where it was not open before (state: as it was then).</summary>
+    internal void RestoreState(ConnectionState state)
+    {
+      if (state != ConnectionState.Open && this.state == ConnectionState.Open)
+        Close();
+    }
+
     protected override void Dispose(bool disposing)
     {
-      if (disposing)
-        Close();
-      base.Dispose(disposing);
+      IsFinalizing = true;
+      try
+      {
+        if (disposing)
+          Close();
+        base.Dispose(disposing);
+      }
+      finally
+      {
+        IsFinalizing = false;
+      }
     }
 
     protected abstract DbCommand CreateValidationCommand();

@@ -43,6 +43,18 @@ namespace Devart.Common
       get { return threadTransaction; }
     }
 
+    /// <summary>The distributed transaction the session is enlisted in (null when none).</summary>
+    internal System.Transactions.Transaction EnlistedTransaction
+    {
+      get { return threadTransaction; }
+    }
+
+    /// <summary>The transaction of the current scope (null outside any).</summary>
+    internal System.Transactions.Transaction AmbientTransaction
+    {
+      get { return System.Transactions.Transaction.Current; }
+    }
+
     /// <summary>The local transaction begun on the session.</summary>
     protected DbTransaction LocalTransaction { get; set; }
 

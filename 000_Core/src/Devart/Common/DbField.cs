@@ -138,6 +138,12 @@ namespace Devart.Common
       }
     }
 
+    /// <summary>A one-character value.</summary>
+    public char GetChar(byte[] bytes, int offset, int length)
+    {
+      return GetCharValue(bytes, offset, length);
+    }
+
     /// <summary>A value read as a byte (the provider's binary reader reads its integer types and narrows them).</summary>
     public virtual byte ReadByteValue(byte[] bytes, int offset, int length)
     {
@@ -148,6 +154,46 @@ namespace Devart.Common
     protected virtual decimal ReadNumeric(byte[] bytes, int offset, int length)
     {
       return GetDecimal(bytes, offset, length);
+    }
+
+    /// <summary>A float8 in text form (with the server's Infinity, -Infinity and NaN).</summary>
+    protected double PgDouble(byte[] bytes, int offset, int count)
+    {
+      string text = GetRawText(bytes, offset, count).Trim();
+      switch (text)
+      {
+        case "Infinity": return double.PositiveInfinity;
+        case "-Infinity": return double.NegativeInfinity;
+        case "NaN": return double.NaN;
+        default: return double.Parse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+      }
+    }
+
+    /// <summary>A float4 in text form.</summary>
+    protected float PgSingle(byte[] bytes, int offset, int count)
+    {
+      return (float)PgDouble(bytes, offset, count);
+    }
+
+    /// <summary>An int4 in text form.</summary>
+    protected int PgInt32(byte[] bytes, int offset, int count)
+    {
+      return int.Parse(GetRawText(bytes, offset, count).Trim(), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>A numeric in text form; money text drops its currency sign and group separators first.</summary>
+    protected decimal ParseDecimal(byte[] bytes, int offset, int count, bool money)
+    {
+      string text = GetRawText(bytes, offset, count).Trim();
+      if (money)
+      {
+        System.Text.StringBuilder digits = new System.Text.StringBuilder();
+        foreach (char c in text)
+          if (char.IsDigit(c) || c == '.' || c == '-')
+            digits.Append(c);
+        text = digits.ToString();
+      }
+      return decimal.Parse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
     }
 
     protected abstract DateTime GetDateTimeValue(byte[] bytes, int offset, int count);

@@ -21,5 +21,11 @@ namespace Devart.Common
     public int LineNumber { get; private set; }
     public int ColumnNumber { get; private set; }
     public System.Data.StatementType StatementType { get; private set; }
+
+    /// <summary>What the script does with the statement (a handler sets it).</summary>
+    public ScriptAction Action { get; set; }
+
+    /// <summary>The reader of the statement, where a handler ran it itself.</summary>
+    protected System.Data.IDataReader dataReader;
   }
 }

@@ -17,5 +17,19 @@ namespace Devart.Common
     }
 
     public abstract NDataTable CreateDataTable();
+
+    [NonSerialized]
+    private System.Data.Common.DbConnection connection;
+
+    /// <summary>The connection the data set's tables are filled through.</summary>
+    protected System.Data.Common.DbConnection GetDbConnection()
+    {
+      return connection;
+    }
+
+    protected void SetDbConnection(System.Data.Common.DbConnection value)
+    {
+      connection = value;
+    }
   }
 }

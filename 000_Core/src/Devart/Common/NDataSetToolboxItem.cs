@@ -12,6 +12,11 @@ namespace Devart.Common
       : base(type)
     {
     }
+
+    /// <summary>For a toolbox item read back from its serialized state (Deserialize fills it).</summary>
+    protected NDataSetToolboxItem()
+    {
+    }
     protected abstract string GetProviderName();
 
     protected abstract string GetProductName();

@@ -129,5 +129,23 @@ namespace Devart.Common
     public abstract bool TransactionScopeLocal();
 
     public abstract bool ValidateConnection();
+
+    /// <summary>Whether readers answer the provider's own types for columns (no key of this connection string sets it).</summary>
+    public virtual bool UseProviderTypes()
+    {
+      return false;
+    }
+
+    /// <summary>Whether a composite type's columns are taken as arrays (no key of this connection string sets it).</summary>
+    public virtual bool an()
+    {
+      return false;
+    }
+
+    /// <summary>The statement a pooled connection is checked alive with.</summary>
+    public virtual string ValidationQuery
+    {
+      get { return "SELECT 1"; }
+    }
   }
 }

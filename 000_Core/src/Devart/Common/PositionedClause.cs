@@ -43,9 +43,22 @@ namespace Devart.Common
       return startIndex >= 0 && endIndex >= 0;
     }
 
-    public void MarkChanged()
+    public void Invalidate()
     {
       changed = true;
+    }
+
+    /// <summary>Takes the piece as it stands now as unchanged (after it was read from the text).</summary>
+    public void AcceptChanges()
+    {
+      changed = false;
+    }
+
+    /// <summary>The length of the piece's text.</summary>
+    public int Length()
+    {
+      string text = ToString();
+      return text == null ? 0 : text.Length;
     }
 
     public bool IsUnchanged()

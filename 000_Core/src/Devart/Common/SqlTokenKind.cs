@@ -6,7 +6,7 @@ namespace Devart.Common
     Unknown,
     Empty,
     EndOfFile,
-    EndOfText,
+    EndOfText = EndOfFile,
     WhiteSpace,
     Comment,
     Identifier,

@@ -13,7 +13,7 @@ namespace Devart.Common
   {
     private static readonly TraceSwitch level = new TraceSwitch("Devart", "The data providers' log");
 
-    private static void Write(TraceLevel at, string category, string message)
+    private static void Write(System.Diagnostics.TraceLevel at, string category, string message)
     {
       if (level.Level >= at)
         Trace.WriteLine(message, category);
@@ -24,15 +24,15 @@ namespace Devart.Common
       return buffer == null ? string.Empty : BitConverter.ToString(buffer);
     }
 
-    public static void c(string category, string message) { Write(TraceLevel.Verbose, category, message); }
-    public static void c(string category, byte[] buffer) { if (level.TraceVerbose) Write(TraceLevel.Verbose, category, Hex(buffer)); }
-    public static void b(string category, string message) { Write(TraceLevel.Verbose, category, message); }
-    public static void b(string category, byte[] buffer) { if (level.TraceVerbose) Write(TraceLevel.Verbose, category, Hex(buffer)); }
-    public static void a(string category, string message) { Write(TraceLevel.Info, category, message); }
-    public static void a(string category, byte[] buffer) { if (level.TraceInfo) Write(TraceLevel.Info, category, Hex(buffer)); }
-    public static void i(string message) { Write(TraceLevel.Warning, "Warning", message); }
-    public static void h(string message) { Write(TraceLevel.Info, "Notice", message); }
-    public static void g(string message) { Write(TraceLevel.Error, "Error", message); }
+    public static void c(string category, string message) { Write(System.Diagnostics.TraceLevel.Verbose, category, message); }
+    public static void c(string category, byte[] buffer) { if (level.TraceVerbose) Write(System.Diagnostics.TraceLevel.Verbose, category, Hex(buffer)); }
+    public static void b(string category, string message) { Write(System.Diagnostics.TraceLevel.Verbose, category, message); }
+    public static void b(string category, byte[] buffer) { if (level.TraceVerbose) Write(System.Diagnostics.TraceLevel.Verbose, category, Hex(buffer)); }
+    public static void a(string category, string message) { Write(System.Diagnostics.TraceLevel.Info, category, message); }
+    public static void a(string category, byte[] buffer) { if (level.TraceInfo) Write(System.Diagnostics.TraceLevel.Info, category, Hex(buffer)); }
+    public static void i(string message) { Write(System.Diagnostics.TraceLevel.Warning, "Warning", message); }
+    public static void h(string message) { Write(System.Diagnostics.TraceLevel.Info, "Notice", message); }
+    public static void g(string message) { Write(System.Diagnostics.TraceLevel.Error, "Error", message); }
     public static bool f(string category) { return level.TraceVerbose; }
     public static bool e(string category) { return level.TraceVerbose; }
     public static bool d(string category) { return level.TraceInfo; }

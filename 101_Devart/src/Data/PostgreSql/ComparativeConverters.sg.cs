@@ -35,8 +35,8 @@ namespace Devart.Data.PostgreSql
         if (constr != null)
         {
           // Argument order must follow the type array above.
-          object[] param = new object[] { obj.Host, obj.Port, obj.Database, obj.UserName, obj.Password, obj.ServerPublicKeyFile, obj.Pooling
-                                         , obj.SshAuthentication, obj.SshPassPhrase, obj.AllowPublicKeyRetrieval };
+          object[] param = new object[] { obj.GetSshHost(), obj.GetSshPort(), obj.GetSshUser(), obj.GetSshPassword(), obj.GetSshCipherList(), obj.GetSshPrivateKey(), obj.GetSshPassphrase()
+                                         , obj.GetSshAuthenticationType(), obj.GetSshHostKey(), obj.GetStrictHostKeyChecking() };
 
           return new InstanceDescriptor(constr, param);
         }
@@ -73,7 +73,7 @@ namespace Devart.Data.PostgreSql
         ConstructorInfo constr = typeof(ClientInfo).GetConstructor(temp);
         if (constr != null)
         {
-          object[] param = new object[] { ssl.CaCertificateFile, ssl.CaCertificatePath, ssl.ClientCertificateFile, ssl.ClientKeyFile, ssl.SslMode, ssl.SslKeyFilePassword };
+          object[] param = new object[] { ssl.GetSslCipherList(), ssl.GetSslCaCert(), ssl.GetSslCert(), ssl.GetSslKey(), ssl.GetSslMode(), ssl.GetSslTlsProtocol() };
 
           return new InstanceDescriptor(constr, param);
         }

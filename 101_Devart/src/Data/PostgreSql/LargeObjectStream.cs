@@ -301,7 +301,7 @@ namespace Devart.Data.PostgreSql
         public int Create()
         {
             // Only obtains a new oid; the stream still has to be opened before reading or writing.
-            FOid = FConnection.l().ab().Create();
+            FOid = FConnection.GetInternalConnection().TypeCache.Create();
 
             return FOid;
         }
@@ -334,7 +334,7 @@ namespace Devart.Data.PostgreSql
 
             // Deletes the object on the server; any buffered changes are discarded, not saved, and
             // the stream becomes null and closed.
-            FConnection.l().ab().Unlink(FOid);
+            FConnection.GetInternalConnection().TypeCache.Unlink(FOid);
 
 
             if (FIsBlob && FBlob != null)
@@ -370,7 +370,7 @@ namespace Devart.Data.PostgreSql
 
         private LargeObjectApi GetLargeObjectAPI()
         {
-            return FConnection.l().ab();
+            return FConnection.GetInternalConnection().TypeCache;
         }
 
         private void CheckClosed()

@@ -59,7 +59,7 @@ namespace Devart.Data.PostgreSql
             if (this.offset.Value() != value)
             {
                 this.offset.Value(value);
-                this.MarkChanged();
+                this.Invalidate();
             }
         }
 
@@ -75,7 +75,7 @@ namespace Devart.Data.PostgreSql
             if (this.limit.Value() != value)
             {
                 this.limit.Value(value);
-                this.MarkChanged();
+                this.Invalidate();
             }
         }
 
@@ -249,7 +249,7 @@ namespace Devart.Data.PostgreSql
                 if ((this.value == null && newValue != null) || (this.value != null && !this.value.Equals(newValue)))
                 {
                     this.value = newValue;
-                    this.MarkChanged();
+                    this.Invalidate();
                 }
             }
 

@@ -158,7 +158,7 @@ namespace Devart.Data.PostgreSql
 
             // The handlers are new delegates over the same methods; delegate equality lets them
             // match the keys created at subscribe time.
-            this.Connection.t().Unsubscribe(ConvertToCollection(AlertNames),
+            this.Connection.GetListener().Unsubscribe(ConvertToCollection(AlertNames),
                 new PoolOwner(OnNotification),
                 new PoolScope(OnException));
             RaiseStopped();

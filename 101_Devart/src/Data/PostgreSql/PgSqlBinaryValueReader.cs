@@ -668,7 +668,7 @@ namespace Devart.Data.PostgreSql {
         /// decoding as a top-level column of that type.
         /// </summary>
         private object ReadArrayElement(PgSqlType elementType, byte[] val, int position, int length) {
-            PgSqlBinaryValueReader reader = new PgSqlBinaryValueReader(Connection, elementType, TypeOid, cdm, integerDateTimes, HexEncoded, UseDateTimeOffset, ReverseByteOrder);
+            PgSqlBinaryValueReader reader = new PgSqlBinaryValueReader(Connection, elementType, TypeOid, Encoding, integerDateTimes, HexEncoded, UseDateTimeOffset, ReverseByteOrder);
             switch ((int)elementType) {
                 case (int)PgSqlType.Cursor: return new PgSqlCursor(reader.GetRawText(val, position, length), Connection);
                 case (int)PgSqlType.SmallInt: return reader.GetInt16Value(val, position, length);
@@ -999,7 +999,7 @@ namespace Devart.Data.PostgreSql {
             if (FieldType == PgSqlType.Interval)
                 return PgSqlInterval.ToTimeSpan(ParseInterval(val, position, length));
             if (FieldType == PgSqlType.TimeStamp || FieldType == PgSqlType.TimeStampTZ)
-                return ParseTimestamp(val, position, length, FieldType).m();
+                return ParseTimestamp(val, position, length, FieldType).GetTime();
             return PgSqlTime.ToTimeSpan(ParseTime(val, position, length, FieldType));
         }
 
@@ -1191,7 +1191,7 @@ namespace Devart.Data.PostgreSql {
             for (int i = 0; i < count; i++) {
                 // Columns are matched by position, so the cached composite type must list them in
                 // wire order.
-                PgSqlColumn column = compositeType.Columns.a(i);
+                PgSqlColumn column = compositeType.Columns[i];
                 GetInt32Value(val, position, 4);
                 position += 4;
                 int valuelen = GetInt32Value(val, position, 4);
@@ -1199,11 +1199,11 @@ namespace Devart.Data.PostgreSql {
                 // A length of 0 is stored as null, the same as -1 (NULL). No value bytes are
                 // consumed in either case.
                 if (valuelen > 0) {
-                    result.a(column, PgSqlField.CreateCached(Connection, DataTypeMap.c(column.Oid, Connection), column.Oid, TextFormat, cdm, integerDateTimes, HexEncoded, UseDateTimeOffset, ReverseByteOrder).GetValue(val, position, valuelen));
+                    result[column] = PgSqlField.CreateCached(Connection, DataTypeMap.c(column.Oid, Connection), column.Oid, TextFormat, Encoding, integerDateTimes, HexEncoded, UseDateTimeOffset, ReverseByteOrder).GetValue(val, position, valuelen);
                     position += valuelen;
                 }
                 else {
-                    result.a(column, null);
+                    result[column] = null;
                 }
             }
             return result;

@@ -159,7 +159,7 @@ namespace Devart.Data.PostgreSql
     protected override void ApplyParameterInfo(DbParameter parameter, DataRow datarow, StatementType statementType, bool whereClause)
     {
       PgSqlParameter pgparam = (PgSqlParameter)parameter;
-      object posttype = datarow[SchemaTableOptionalColumn.ProviderType, DataRowVersion.Default];
+      object posttype = datarow[SchemaTableColumn.ProviderType, DataRowVersion.Default];
       
       pgparam.IsNullable = Convert.ToBoolean(datarow[SchemaColumnNames.AllowDBNull]);
 
@@ -211,7 +211,7 @@ namespace Devart.Data.PostgreSql
       if (command == null)
         throw new ArgumentNullException();
 
-      if (!command.IsNormalized())
+      if (!command.IsPrepared)
       {
         command.Parameters.Clear();
         command.ResetCommand();

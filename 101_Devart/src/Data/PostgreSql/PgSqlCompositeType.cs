@@ -158,7 +158,7 @@ namespace Devart.Data.PostgreSql
                     }
                     finally
                     {
-                        connection.a(state);
+                        connection.RestoreState(state);
                     }
                 }
             }
@@ -207,7 +207,7 @@ namespace Devart.Data.PostgreSql
 			}
 			finally
 			{
-				connection.a(state);
+				connection.RestoreState(state);
 			}
 		}
 
@@ -252,7 +252,7 @@ namespace Devart.Data.PostgreSql
 			if (attributes != null && attributes.Rows.Count != 0)
 			{
 				compositeType.Columns.Clear();
-				compositeType.Connection.l().v().m();
+				compositeType.Connection.GetInternalConnection();
 				for (int i = 0; i < attributes.Rows.Count; i++)
 				{
 					DataRow dataRow = attributes.Rows[i];
@@ -302,7 +302,7 @@ namespace Devart.Data.PostgreSql
 			bool result;
 			if (this.Connection != null && other.Connection != null)
 			{
-				if (this.Connection.Database == other.Connection.Database && this.Connection.w() == other.Connection.w() && other.Oid == this.Oid)
+				if (this.Connection.Database == other.Connection.Database && this.Connection.Host == other.Connection.Host && other.Oid == this.Oid)
 				{
 					result = true;
 					return result;

@@ -80,7 +80,7 @@ namespace Devart.Data.PostgreSql
           PostgreSqlConnection connection = GetInternalConnection();
           // Session preparation runs here only when pooling is off.
           if (!connection.Options.PoolingEnabled())
-            connection.PrepareSession();
+            connection.ApplySessionSettings();
           // This is a string comparison, so it depends on the zero-padded two-digit form: "07.03"
           // sorts before "07.04". Servers below that level get the AutoCommit state applied right
           // after opening.
@@ -771,7 +771,7 @@ namespace Devart.Data.PostgreSql
     {
       PostgreSqlConnection connection = InternalConnection as PostgreSqlConnection;
       if (connection != null)
-        connection.Invalidate();
+        connection.Terminate();
       Close();
       Open();
     }

@@ -221,7 +221,7 @@ namespace Devart.Data.PostgreSql
       this.sshCipherList = this.b("ssh cipher list", "");
       this.sshPrivateKey = this.b("ssh private key", "");
       this.sshPassphrase = this.b("ssh passphrase", "");
-      this.sshAuthenticationType = this.ReadSshAuthenticationType("ssh authentication type", Devart.Common.SshAuthenticationType.Password);
+      this.sshAuthenticationType = this.ReadSshAuthenticationType("ssh authentication type", Devart.Data.PostgreSql.SshAuthenticationType.Password);
       this.sshHostKey = this.b("ssh host key", "");
       this.sshStrictHostKeyChecking = this.a("ssh strict host key checking", false);
       this.sslMode = this.ReadSslMode("sslmode", Devart.Data.PostgreSql.SslMode.Disable);

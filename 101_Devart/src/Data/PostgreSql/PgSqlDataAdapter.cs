@@ -585,9 +585,9 @@ namespace Devart.Data.PostgreSql
           bool unsigned = false;
           // The version is passed when provider-specific types are requested; the Unsigned option
           // is used only for CLR types.
-          string server_ver = dataReader.Connection.HostedProvider.NormalizedVersion;
-          if (dataReader.Connection.HostedProvider is PostgreSqlConnection)
-            unsigned = ((PostgreSqlConnection)dataReader.Connection.HostedProvider).Options.Unsigned;
+          string server_ver = dataReader.GetConnection().GetInternalConnection().NormalizedVersion;
+          if (dataReader.GetConnection().GetInternalConnection() is PostgreSqlConnection)
+            unsigned = dataReader.GetConnection().GetInternalConnection().Options.UseProviderTypes();
 
           switch (colType)
           {
@@ -640,7 +640,7 @@ namespace Devart.Data.PostgreSql
             {
               PgSqlRow sv = (PgSqlRow)dataRow[rootANCol];
               if (!this.ReturnProviderSpecificTypes)
-                dataRow[col] = sv.Get(rowFD);
+                dataRow[col] = sv[rowFD];
               else
                 dataRow[col] = sv.GetValueOrNull(rowFD);
             }
@@ -736,9 +736,9 @@ namespace Devart.Data.PostgreSql
           }
           catch (Exception ex)
           {
-            PostgreSqlConnection serverConnection = connection.InternalConnection;
+            PostgreSqlConnection serverConnection = connection.GetInternalConnection();
             serverConnection.HandleFatalError(ex);
-            MonitorTrace.OnError(ex, serverConnection);
+            MonitorTrace.TraceException(ex, serverConnection);
             // "throw ex" resets the stack trace to this line.
             throw ex;
           }
@@ -768,9 +768,9 @@ namespace Devart.Data.PostgreSql
       }
       catch (Exception ex)
       {
-        PostgreSqlConnection serverConnection = connection.InternalConnection;
+        PostgreSqlConnection serverConnection = connection.GetInternalConnection();
         serverConnection.HandleFatalError(ex);
-        MonitorTrace.OnError(ex, serverConnection);
+        MonitorTrace.TraceException(ex, serverConnection);
         throw ex;
       }
     }

@@ -119,7 +119,7 @@ namespace Devart.Data.PostgreSql
       {
         // The protocol is aborted before rethrowing so that a failed execute does not leave the
         // connection mid-message for the next command.
-        this.resultReader.Protocol().Abort();
+        this.resultReader.Protocol().DrainBuffers();
         throw exception;
       }
 
@@ -156,7 +156,7 @@ namespace Devart.Data.PostgreSql
       PgSqlField[] result = null;
       if (columns != null)
       {
-        bool extendedTypes = this.connection != null && this.connection.GetActiveConnection().ServerVersion() != null && !(string.Compare(this.connection.GetActiveConnection().NormalizedVersion(), "08.01") < 0);
+        bool extendedTypes = this.connection != null && this.connection.GetInternalConnection().ServerVersion != null && !(string.Compare(this.connection.GetInternalConnection().NormalizedVersion, "08.01") < 0);
         result = new PgSqlField[columns.Length];
         for (int i = 0; i < columns.Length; i++)
         {
@@ -280,7 +280,7 @@ namespace Devart.Data.PostgreSql
           {
             // SQLSTATE 34000 (invalid cursor name) is treated as end of data, not as an error, so
             // a cursor that is already gone simply ends the read loop.
-            if (exception.GetErrorInfo().SqlState() == "34000")
+            if (exception.ErrorCode == "34000")
               hasRow = false;
             else
               throw;
@@ -289,7 +289,7 @@ namespace Devart.Data.PostgreSql
       }
       catch (Exception exception)
       {
-        MonitorTrace.Report(exception, this.internalConnection);
+        MonitorTrace.TraceException(exception, this.internalConnection);
         PgSqlException pgSqlException = exception as PgSqlException;
         // Fatal-error handling and trace reporting run before the rethrow so the connection state
         // is updated even though the caller still gets the original exception.
@@ -298,7 +298,7 @@ namespace Devart.Data.PostgreSql
         {
           this.GetConnection().Monitor().TraceError(this, TraceCategory.DataReader, TraceEventKind.Error, exception);
           if (pgSqlException != null)
-            this.connection.RaiseError(this, pgSqlException.GetErrorInfo());
+            this.connection.OnError(this, pgSqlException.ErrorData);
         }
 
         throw;
@@ -345,7 +345,7 @@ namespace Devart.Data.PostgreSql
         {
           this.GetConnection().Monitor().TraceError(this, TraceCategory.DataReader, TraceEventKind.Error, exception);
           if (exception is PgSqlException)
-            this.connection.RaiseError(this, ((PgSqlException)exception).GetErrorInfo());
+            this.connection.OnError(this, ((PgSqlException)exception).ErrorData);
         }
 
         throw;
@@ -431,8 +431,8 @@ namespace Devart.Data.PostgreSql
         }
 
         tableName.Alias = tableName.Alias;
-        part.Table(tableName.Name);
-        part.Column("*");
+        part.Schema(tableName.Name);
+        part.Name("*");
         tables.AddItem(tableName);
         parts.AddPart(part);
       }
@@ -466,7 +466,7 @@ namespace Devart.Data.PostgreSql
           parts = parsed.SelectList();
           for (int i = 0; i < tables.Count; i++)
           {
-            QualifiedName table = tables.GetItem(i);
+            QualifiedName table = tables[i];
             table.Name = NormalizeIdentifier(table.Name);
             table.Database = NormalizeIdentifier(table.Database);
             table.Alias = NormalizeIdentifier(table.Alias);
@@ -475,11 +475,11 @@ namespace Devart.Data.PostgreSql
 
           for (int i = 0; i < parts.Count; i++)
           {
-            NamePart part = parts.GetPart(i);
-            part.Column(NormalizeIdentifier(part.Column()));
+            NamePart part = parts.Item(i);
+            part.Name(NormalizeIdentifier(part.Name()));
             part.Schema(NormalizeIdentifier(part.Schema()));
             part.Alias(NormalizeIdentifier(part.Alias()));
-            part.Catalog(NormalizeIdentifier(part.Catalog()));
+            part.Database(NormalizeIdentifier(part.Database()));
           }
 
           // A statement with no FROM list or no select list gives no table names to query the
@@ -512,7 +512,7 @@ namespace Devart.Data.PostgreSql
         string filter = string.Empty;
         for (int i = 0; i < tables.Count; i++)
         {
-          QualifiedName table = tables.GetItem(i);
+          QualifiedName table = tables[i];
           // A table without a schema is matched against current_schema(). Names are doubled on
           // single quotes and used inside LIKE, so % and _ in a name still act as wildcards.
           string schema = ConnectionStringHelper.IsEmpty(table.Database) ? "current_schema()" : "'" + EscapeLiteral(table.Database) + "'";
@@ -534,7 +534,7 @@ namespace Devart.Data.PostgreSql
         {
           if (schemaConnection.State != ConnectionState.Open)
             schemaConnection.Open();
-          command = schemaConnection.CreatePgSqlCommand();
+          command = schemaConnection.CreateCommand();
           command.CommandText = query.ToString();
           adapter = new PgSqlDataAdapter(command);
           columnInfo = new DataTable();
@@ -566,14 +566,14 @@ namespace Devart.Data.PostgreSql
         int ordinalCounter = 0;
         for (int partIndex = 0; partIndex < parts.Count; partIndex++)
         {
-          NamePart part = parts.GetPart(partIndex);
+          NamePart part = parts.Item(partIndex);
           DataRow[] infoRows = null;
           // For "*", every catalog row of the matching table(s) is used. With no table qualifier,
           // all tables in the FROM list are included.
-          if (part.Column() == "*")
+          if (part.Name() == "*")
           {
             string tableFilter = "";
-            if (part.Table() == "")
+            if (part.Schema() == "")
             {
               foreach (QualifiedName table in tables)
               {
@@ -585,7 +585,7 @@ namespace Devart.Data.PostgreSql
             else
             {
               foreach (QualifiedName table in tables)
-                if (string.Compare(table.Alias, part.Table(), true) == 0 || string.Compare(table.Name, part.Table(), true) == 0)
+                if (string.Compare(table.Alias, part.Schema(), true) == 0 || string.Compare(table.Name, part.Schema(), true) == 0)
                 {
                   tableFilter = string.Format("tablename = '{0}'", table.Name);
                   break;
@@ -596,11 +596,11 @@ namespace Devart.Data.PostgreSql
           }
           else
           {
-            string columnFilter = string.Format("fieldname = '{0}'", part.Column());
-            if (!ConnectionStringHelper.IsEmpty(part.Table()))
+            string columnFilter = string.Format("fieldname = '{0}'", part.Name());
+            if (!ConnectionStringHelper.IsEmpty(part.Schema()))
             {
               foreach (QualifiedName table in tables)
-                if (string.Compare(table.Alias, part.Table(), true) == 0 || string.Compare(table.Name, part.Table(), true) == 0)
+                if (string.Compare(table.Alias, part.Schema(), true) == 0 || string.Compare(table.Name, part.Schema(), true) == 0)
                 {
                   columnFilter += string.Format(" and tablename = '{0}'", table.Name);
                   break;
@@ -683,7 +683,7 @@ namespace Devart.Data.PostgreSql
             string indexFilterFormat = "c.relname LIKE '{0}'";
             for (int i = 0; i < tables.Count; i++)
             {
-              QualifiedName table = tables.GetItem(i);
+              QualifiedName table = tables[i];
               if (indexFilter != string.Empty)
                 indexFilter += " OR ";
               indexFilter += string.Format(indexFilterFormat, EscapeLiteral(table.Name));
@@ -764,8 +764,8 @@ namespace Devart.Data.PostgreSql
 
         if (sourceStatement != null && sourceStatement.FromList().Count == 1)
         {
-          schemaName = PgSqlUtils.UnQuoteName(sourceStatement.FromList().GetItem(0).Database());
-          tableName = PgSqlUtils.UnQuoteName(sourceStatement.FromList().GetItem(0).Name());
+          schemaName = PgSqlUtils.UnQuoteName(sourceStatement.FromList()[0].Database);
+          tableName = PgSqlUtils.UnQuoteName(sourceStatement.FromList()[0].Name);
           // An unqualified single table is assumed to be in schema "public".
           if (tableName != string.Empty && tableName != null && (schemaName == null || schemaName == string.Empty))
             schemaName = "public";
@@ -1387,7 +1387,7 @@ namespace Devart.Data.PostgreSql
       byte[] data = this.GetFieldData(i, out offset, out length);
       if (length == -1 || length == 0)
         return 0;
-      return this.fields[i].GetByte(data, offset, length);
+      return this.fields[i].ReadByteValue(data, offset, length);
     }
 
     /// <exclude/>
@@ -1423,7 +1423,7 @@ namespace Devart.Data.PostgreSql
       byte[] data = this.GetFieldData(i, out offset, out length);
       if (length == -1 || length == 0)
         return Guid.Empty;
-      return this.fields[i].GetGuid(data, offset, length);
+      return (Guid)this.fields[i].GetValue(data, offset, length);
     }
 
     /// <exclude/>
@@ -1989,7 +1989,7 @@ namespace Devart.Data.PostgreSql
     /// </summary>
     internal void ParseCommandTexts()
     {
-      Tokenizer tokenizer = new Tokenizer(this.commandText, LexerDefaults.Keywords, LexerDefaults.Symbols, ParseOptions.SkipComments | ParseOptions.SkipWhitespace);
+      Tokenizer tokenizer = new Tokenizer(this.commandText, PgSqlConnectionDefaults.Keywords, PgSqlConnectionDefaults.Symbols, ParseOptions.SkipComments | ParseOptions.SkipWhitespace);
       string current = string.Empty;
       ArrayList texts = new ArrayList();
       bool inStatement = false;

@@ -141,8 +141,8 @@ namespace Devart.Data.PostgreSql
 			{
 				foreach (DataRow dr in dt.Rows)
 				{
-					string schemaName = dr[SchemaTableOptionalColumn.BaseSchemaName].ToString();
-					string tableName = dr[SchemaTableOptionalColumn.BaseTableName].ToString();
+					string schemaName = dr[System.Data.Common.SchemaTableColumn.BaseSchemaName].ToString();
+					string tableName = dr[System.Data.Common.SchemaTableColumn.BaseTableName].ToString();
 
           // Columns without both a base schema and table, such as computed expressions, are
           // skipped.

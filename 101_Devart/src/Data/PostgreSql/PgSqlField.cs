@@ -29,8 +29,8 @@ namespace Devart.Data.PostgreSql
 
 		public static PgSqlField Create(PgSqlConnection conn, PgSqlType type, int typeOID, bool textFormat, PostgreSqlConnection serverConnection)
 		{
-			return CreateCached(conn, type, typeOID, textFormat, serverConnection.Session.Encoding, serverConnection.IntegerDatetimes,
-				serverConnection.ByteaHexOutput, serverConnection.Options.UseDateTimeOffset, serverConnection.IsRedshift);
+			return CreateCached(conn, type, typeOID, textFormat, serverConnection.Session.GetEncoding(), serverConnection.IntegerDatetimes,
+				serverConnection.ByteaHexOutput, serverConnection.Options.AllowDateTimeOffset(), serverConnection.IsRedshift);
 		}
 
 		public static PgSqlField CreateCached(PgSqlConnection conn, PgSqlType type, int typeOID, bool textFormat,
@@ -1032,7 +1032,7 @@ namespace Devart.Data.PostgreSql
 						// line segment. The string compare works because NormalizedVersion is
 						// zero-padded, so "09.03" sorts before "09.04". When no live connection is
 						// known the newer PgSqlLine is assumed.
-						if (Connection.InternalConnection != null && !(Connection.InternalConnection is DisconnectedConnection) &&
+						if (Connection.InternalConnection != null && !(Connection.InternalConnection is Devart.Common.ClosedConnectionImpl) &&
 							String.Compare(Connection.InternalConnection.NormalizedVersion, "09.04") < 0)
 							return typeof(PgSqlLSeg);
 						return typeof(PgSqlLine);
@@ -1109,7 +1109,7 @@ namespace Devart.Data.PostgreSql
 					return GetLineSegment(bytes, offset, length);
 				case PgSqlType.Line:
 					{
-						if (Connection.InternalConnection != null && !(Connection.InternalConnection is DisconnectedConnection) &&
+						if (Connection.InternalConnection != null && !(Connection.InternalConnection is Devart.Common.ClosedConnectionImpl) &&
 							String.Compare(Connection.InternalConnection.NormalizedVersion, "09.04") < 0)
 							return GetLineSegment(bytes, offset, length);
 						return GetLine(bytes, offset, length);

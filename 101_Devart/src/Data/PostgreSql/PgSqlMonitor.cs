@@ -21,13 +21,13 @@ namespace Devart.Data.PostgreSql
             // Listening uses its own cloned connection so waiting for notifications does not block
             // the caller's connection.
             this.FConnection = (PgSqlConnection)Connection.Clone();
-            this.FConnection.c(0);
-            this.FConnection.b(Connection.v());
-            this.FConnection.a(new ap(this.OnNotification));
+            this.FConnection.ConnectionString += ";Default Command Timeout=0";
+            this.FConnection.Password = Connection.Password;
+            this.FConnection.Notification += new LogMessageEventHandler(this.OnNotification);
             this.FConnection.Open();
             // The protocol handler is the shared lock object: the thread and LISTEN/UNLISTEN/Stop
             // all take Monitor on it.
-            this.FProtocol = this.FConnection.l().s();
+            this.FProtocol = this.FConnection.GetInternalConnection().ServerConnection;
         }
 
         public void Subscribe(string[] AlertNames, PoolOwner handler_Notification, PoolScope handler_Error)
@@ -82,7 +82,7 @@ namespace Devart.Data.PostgreSql
             this.fManualEvent.Reset();
             // Called before taking the lock, presumably to make the blocking receive return so the
             // thread releases the monitor.
-            this.FProtocol.ProcessMessages(this.FConnection.ae() == ProtocolVersion.Ver20);
+            this.FProtocol.ProcessMessages(this.FConnection.Protocol == ProtocolVersion.Ver20);
 
             Monitor.Enter(this.FProtocol);
             try
@@ -106,7 +106,7 @@ namespace Devart.Data.PostgreSql
         private void RemoveMoniorNotification(string AlertName)
         {
             this.fManualEvent.Reset();
-            this.FProtocol.ProcessMessages(this.FConnection.ae() == ProtocolVersion.Ver20);
+            this.FProtocol.ProcessMessages(this.FConnection.Protocol == ProtocolVersion.Ver20);
 
             Monitor.Enter(this.FProtocol);
             try
@@ -138,7 +138,7 @@ namespace Devart.Data.PostgreSql
         {
             // FIsRun is a stop flag despite its name: true ends the ThreadMain loop.
             this.FIsRun = true;
-            this.FProtocol.ProcessMessages(this.FConnection.ae() == ProtocolVersion.Ver20);
+            this.FProtocol.ProcessMessages(this.FConnection.Protocol == ProtocolVersion.Ver20);
 
             Monitor.Enter(this.FProtocol);
             try

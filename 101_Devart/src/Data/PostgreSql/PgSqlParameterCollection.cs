@@ -143,7 +143,7 @@ namespace Devart.Data.PostgreSql
 
     public override void RemoveAt(string parameterName)
     {
-      RemoveAt(IndexOfName(parameterName));
+      base.RemoveAt(parameterName);
     }
 
     public override void Clear()

@@ -86,7 +86,7 @@ namespace Devart.Data.PostgreSql
 		{
 			PgSqlCommandBuilder d = new PgSqlCommandBuilder();
 			// The builder is configured through the helper's k setting before it is returned.
-			d.k(true);
+			d.SetQuoted(true);
 			return d;
 		}
 

@@ -68,7 +68,7 @@ namespace Devart.Data.PostgreSql
                                 // Only a query-canceled error (SQLSTATE 57014) is swallowed, and
                                 // only when IgnoreCancel is set; every other server error
                                 // propagates.
-                                if ( ! ( this.IgnoreCancel (  ) && ( ex.s (  ) . d (  ) == "57014" ) ) ) throw;
+                                if ( ! ( this.IgnoreCancel (  ) && ( ex.ErrorCode == "57014" ) ) ) throw;
                             } }
 
                         // On finalization the protocol is not touched directly; a named cursor is
@@ -346,7 +346,7 @@ namespace Devart.Data.PostgreSql
         /// Cursor expansion applies only to one buffered result with at least one row whose every
         /// column has type code 1790.
         /// </summary>
-        private bool ContainsOnlyCursors (  ) { if ( ! this.BufferResults (  ) ) return false; if ( this.ResultSetCount (  ) == 1 && this.RowCount (  ) > 0 && this.ColumnCount (  ) > 0 ) { for ( int i = 0; i < this.ColumnCount (  ); i++ ) if ( columns[ i ] . d != 1790 )
+        private bool ContainsOnlyCursors (  ) { if ( ! this.BufferResults (  ) ) return false; if ( this.ResultSetCount (  ) == 1 && this.RowCount (  ) > 0 && this.ColumnCount (  ) > 0 ) { for ( int i = 0; i < this.ColumnCount (  ); i++ ) if ( columns[ i ] . TypeOid != 1790 )
                         return false; return true; } return false; }
         /// <summary>
         /// A null cursor name adds an empty result set so indexes still match cursorNames.

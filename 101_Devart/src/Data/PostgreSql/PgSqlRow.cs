@@ -356,7 +356,7 @@ namespace Devart.Data.PostgreSql
                             integerDatetimes = descriptor.Connection.GetInternalConnection().IntegerDatetimes;
                             byteaHexOutput = descriptor.Connection.GetInternalConnection().ByteaHexOutput;
                             isRedshift = descriptor.Connection.GetInternalConnection().IsRedshift;
-                            compatibilityMode = descriptor.Connection.GetInternalConnection().Options.CompatibilityMode;
+                            compatibilityMode = descriptor.Connection.GetInternalConnection().Options.AllowDateTimeOffset();
                         }
                         PgSqlField converter = PgSqlField.CreateCached(descriptor.Connection, DataTypeMap.GetPgSqlType(column.Oid, descriptor.Connection), column.Oid, true, encoding, integerDatetimes, byteaHexOutput, compatibilityMode, isRedshift);
                         row[column] = converter.ConvertValue(data, fieldStart, end);
@@ -501,7 +501,7 @@ namespace Devart.Data.PostgreSql
                 object value = this.GetValueOrNull(column);
                 if (value != null && value != System.DBNull.Value)
                 {
-                    string text = PgSqlUtils.ParamValueToStr(encoding, column.PgType, value, this.connection.ProtocolVersion == ProtocolVersion.Ver20,
+                    string text = PgSqlUtils.ParamValueToStr(encoding, column.PgType, value, this.connection.Protocol == ProtocolVersion.Ver20,
                         false);
                     // The escape prefix and surrounding single quotes of a SQL literal are
                     // removed, since composite fields use double-quote quoting instead.

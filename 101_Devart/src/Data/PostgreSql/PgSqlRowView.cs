@@ -347,7 +347,7 @@ namespace Devart.Data.PostgreSql
         string ITypedList.GetListName(PropertyDescriptor[] listAccessors)
         {
             if (value is PgSqlRow)
-                return ((PgSqlRow)value).Descriptor.FullName();
+                return ((PgSqlRow)value).Descriptor.FullName;
             return value.GetType().ToString();
         }
 
@@ -368,14 +368,14 @@ namespace Devart.Data.PostgreSql
                 PgSqlRow row = dataView.RefreshObjectTree(version) as PgSqlRow;
                 if (row != null)
                 {
-                    return value = row.a(row.Descriptor.Columns()[propertyDescriptor.Name]);
+                    return value = row[row.Descriptor.Columns[propertyDescriptor.Name]];
                 }
                 return null;
             }
-            cl rowView = parentRowView as cl;
+            DataRowView rowView = parentRowView as DataRowView;
             if (rowView != null)
             {
-                return value = rowView.m()[propertyDescriptor.Name, version];
+                return value = rowView.Row[propertyDescriptor.Name, version];
             }
             return null;
         }
@@ -394,9 +394,9 @@ namespace Devart.Data.PostgreSql
                 return;
             }
             
-            cl rowView = parentRowView as cl;
+            DataRowView rowView = parentRowView as DataRowView;
             if (rowView != null)
-                ((PgSqlDataTable)rowView.m().Table).GetCellValue(rowView, value, propertyDescriptor);
+                ((PgSqlDataTable)rowView.Row.Table).GetCellValue(rowView, value, propertyDescriptor);
         }
 
         internal void PostChanges()
@@ -409,7 +409,7 @@ namespace Devart.Data.PostgreSql
                 dataView.PostChanges();
                 return;
             }
-            cl rowView = parentRowView as cl;
+            DataRowView rowView = parentRowView as DataRowView;
             if (rowView != null)
                 ((IEditableObject)rowView).EndEdit();
         }
@@ -495,7 +495,7 @@ namespace Devart.Data.PostgreSql
 
             PgSqlRow objectEx = newValue as PgSqlRow;
             if (objectEx != null)
-                objectEx.a(propertyDescriptor.Name, value);
+                objectEx[propertyDescriptor.Name] = value;
             else
                 newValue = value;
         }
@@ -511,12 +511,12 @@ namespace Devart.Data.PostgreSql
             {
                 PgSqlRow objExNew = new PgSqlRow(objectEx.Descriptor);
                 newValue = objExNew;
-                ColumnCollection attributes = objectEx.Descriptor.Columns();
+                ColumnCollection attributes = objectEx.Descriptor.Columns;
                 for (int i = 0; i < attributes.Count; i++)
                 {
                     PgSqlColumn attribute = attributes[i];
                     if (attribute.CompositeType == null)
-                        objExNew.a(attribute, objectEx.a(attribute));
+                        objExNew[attribute] = objectEx[attribute];
                 }
             }
             else if (value is ICloneable)
@@ -537,12 +537,12 @@ namespace Devart.Data.PostgreSql
             if (objectEx != null)
             {
                 PgSqlRow objExNew = (PgSqlRow)newValue;
-                ColumnCollection attributes = objectEx.Descriptor.Columns();
+                ColumnCollection attributes = objectEx.Descriptor.Columns;
                 for (int i = 0; i < attributes.Count; i++)
                 {
                     PgSqlColumn attribute = attributes[i];
                     if (attribute.CompositeType == null)
-                        objectEx.a(attribute, objExNew.a(attribute));
+                        objectEx[attribute] = objExNew[attribute];
                 }
             }
             else if (newValue is ICloneable)
@@ -567,7 +567,7 @@ namespace Devart.Data.PostgreSql
         {
             PgSqlRow objectEx = Value as PgSqlRow;
             if (objectEx != null)
-                return objectEx.a(propertyDescriptor.Name);
+                return objectEx[propertyDescriptor.Name];
             else
                 return Value;
         }

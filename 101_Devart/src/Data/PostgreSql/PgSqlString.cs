@@ -41,8 +41,8 @@ namespace Devart.Data.PostgreSql
             {
                 // A null value and a value with no stream both read as an empty string, so
                 // AsString alone cannot tell null from empty.
-                if (isNull || stream == null) return "";
-                byte[] buffer = stream.GetBuffer();
+                if (NullFlag || Data == null) return "";
+                byte[] buffer = Data.GetBuffer();
                 // The whole underlying buffer is decoded, not just the written length, so any
                 // spare capacity shows up as NUL characters and is trimmed off here.
                 return Devart.Data.PostgreSql.EncodingHelper.DefaultEncoding.GetString(buffer, 0, buffer.Length).TrimEnd(new char[] { '\0' });
@@ -110,11 +110,11 @@ namespace Devart.Data.PostgreSql
             // The null marker is checked first so a null element is not read as an empty string.
             if (true == PgSqlUtils.ReadNullValueFromXml(reader))
             {
-                this.isNull = true;
+                this.NullFlag = true;
                 return;
             }
-            this.stream = new System.IO.MemoryStream(Devart.Data.PostgreSql.EncodingHelper.DefaultEncoding.GetBytes(reader.ReadElementString()));
-            this.isNull = false;
+            this.Data = new System.IO.MemoryStream(Devart.Data.PostgreSql.EncodingHelper.DefaultEncoding.GetBytes(reader.ReadElementString()));
+            this.NullFlag = false;
         }
 
         void System.Xml.Serialization.IXmlSerializable.WriteXml(System.Xml.XmlWriter writer)

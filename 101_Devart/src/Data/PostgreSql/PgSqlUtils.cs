@@ -234,8 +234,8 @@ namespace Devart.Data.PostgreSql
 			List<string> databaseList = new List<string>();
 			PgSqlConnection connection = new PgSqlConnection(connStr);
 			// Clearing the database and schema lets the connection open without a specific target.
-			connection.SetDatabase("");
-			connection.SetInitialSchema("");
+			connection.Database = "";
+			connection.Schema = "";
 
 			string sql = "SELECT datname FROM pg_database WHERE datallowconn = true and datname <> 'template1'";
 
@@ -316,7 +316,7 @@ namespace Devart.Data.PostgreSql
 		{
 			List<string> schemaList = new List<string>();
 			PgSqlConnection connection = new PgSqlConnection(connStr);
-			connection.SetInitialSchema("");
+			connection.Schema = "";
 
 			try
 			{
@@ -485,7 +485,7 @@ namespace Devart.Data.PostgreSql
 		/// </summary>
 		internal static string FormatObjectNameLikePattern(string objectName, DbConnection connection)
 		{
-			if (string.Compare(((PgSqlConnection)connection).GetServerInfo().GetNormalizedVersion(), "08.01") >= 0 && ((PgSqlConnection)connection).GetServerVersion().IndexOf("Redshift", StringComparison.InvariantCultureIgnoreCase) == -1)
+			if (string.Compare(((PgSqlConnection)connection).GetInternalConnection().NormalizedVersion, "08.01") >= 0 && ((PgSqlConnection)connection).ServerVersion.IndexOf("Redshift", StringComparison.InvariantCultureIgnoreCase) == -1)
 				return string.Format("E'{0}'", objectName.Replace("\\", "\\\\").Replace("'", "''").Replace("_", "\\\\_"));
 			else
 				return string.Format("'{0}'", objectName.Replace("'", "''").Replace("_", "\\_"));
@@ -509,7 +509,7 @@ namespace Devart.Data.PostgreSql
 				value.GetType() == typeof(PgSqlInet))
 					return value.ToString();
 			else if (value.GetType() == typeof(PgSqlBlob))
-				return ((PgSqlBlob)value).GetValue();
+				return ((PgSqlBlob)value).GetBytes();
 			else if (value.GetType() == typeof(PgSqlInterval))
 				return PgSqlInterval.ToTimeSpan((PgSqlInterval)value);
 			else if (value.GetType() == typeof(PgSqlTimeStamp))
@@ -517,7 +517,7 @@ namespace Devart.Data.PostgreSql
 			else if (value.GetType() == typeof(PgSqlTime))
 				return PgSqlTime.ToTimeSpan((PgSqlTime)value);
 			else if (value.GetType() == typeof(PgSqlCursor))
-				return ((PgSqlCursor)value).GetValue();
+				return ((PgSqlCursor)value).Name;
 
 			return value;
 		}
@@ -3522,7 +3522,7 @@ namespace Devart.Data.PostgreSql
 		{
 			// These SQLSTATE codes are connection failure, invalid catalog name and too many
 			// connections.
-			if (exception.GetCode() == "08006" || exception.GetCode() == "3D000" || exception.GetCode() == "53300")
+			if (exception.ErrorCode == "08006" || exception.ErrorCode == "3D000" || exception.ErrorCode == "53300")
 				return true;
 			return false;
 		}
@@ -3602,7 +3602,7 @@ namespace Devart.Data.PostgreSql
 		/// </summary>
 		internal static PgSqlConnection GetCloneIfConnectionIsBusy(PgSqlConnection conn)
 		{
-			if (conn == null || conn.State != ConnectionState.Open || !conn.GetProtocol().IsBusy())
+			if (conn == null || conn.State != ConnectionState.Open || conn.GetInternalConnection().IsReady)
 				return conn;
 
 			return (PgSqlConnection)conn.Clone();

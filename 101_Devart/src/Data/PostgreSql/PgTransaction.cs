@@ -51,7 +51,7 @@ namespace Devart.Data.PostgreSql
 
       // A local transaction cannot start inside the connector's distributed transaction. The check
       // runs before any statement is sent.
-      if (connection.Connector.DistributedTransaction != null)
+      if (connection.GetInternalConnection().EnlistedTransaction != null)
         throw new InvalidOperationException("Local transaction can not be started while in a distributed transaction.");
 
       // Begin the transaction

@@ -44,7 +44,7 @@ namespace Devart.Data.PostgreSql {
         }
 
         protected override System.Data.IDbCommand CreateCommand() {
-            PgSqlCommand command = this.Connection().CreatePgSqlCommand();
+            PgSqlCommand command = this.Connection().CreateCommand();
             // Script commands use the extended protocol and keep the connection open between
             // statements.
             command.SetUseExtendedProtocol(true);
@@ -105,7 +105,7 @@ namespace Devart.Data.PostgreSql {
                 PgSqlExecuteEventArgs args = new PgSqlExecuteEventArgs(statement.Text(), statement.StartOffset(), statement.EndOffset(), statement.LineNumber(), statement.ColumnNumber(), statement.StatementType());
                 executed(this, args);
                 reader = args.Reader();
-                return args.Action();
+                return args.Action;
             }
             else {
                 return action;
@@ -373,7 +373,7 @@ namespace Devart.Data.PostgreSql {
                     this.FinishCopy();
                     // After COPY the server's replies are drained up to ready state. Simple and
                     // extended protocol need different read routines.
-                    if (!reader.Command().GetUseExtendedProtocol()) {
+                    if (!this.command.GetUseExtendedProtocol()) {
                         this.Connection().GetInternalConnection().ServerConnection.ReadMessages(true, true);
                     }
                     else {
@@ -454,7 +454,7 @@ namespace Devart.Data.PostgreSql {
                     if ((dataType != PgSqlType.Int && dataType != PgSqlType.BigInt || (schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.DefaultValue] == System.DBNull.Value || !schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.DefaultValue].ToString().StartsWith("nextval(")) && (schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.IsAutoIncrement] == System.DBNull.Value || !(bool)schemaTable.Rows[i][Devart.Common.SchemaOptionalColumnNames.IsAutoIncrement]))) {
                         PgSqlColumn2 column = new PgSqlColumn2();
                         column.DataType(dataType);
-                        column.Name(this.QuoteName((string)schemaTable.Rows[i]["ColumnName"]));
+                        column.ParameterName = (this.QuoteName((string)schemaTable.Rows[i]["ColumnName"]));
                         column.Size = (int)schemaTable.Rows[i]["ColumnSize"];
                         // NumericPrecision comes back as a short, so it is unboxed as short first;
                         // unboxing it straight to int would throw.
@@ -528,7 +528,7 @@ namespace Devart.Data.PostgreSql {
                     byte[] bytes;
                     // Row bytes follow the connection's encoding: UTF-8 when it is Unicode,
                     // otherwise the default encoding.
-                    if (Connection().IsUnicode()) {
+                    if (Connection().Unicode) {
                         bytes = System.Text.Encoding.UTF8.GetBytes(text);
                     }
                     else {
@@ -592,7 +592,7 @@ namespace Devart.Data.PostgreSql {
 
         private void BeginCopyData() {
             if (!this.copyStarted) {
-                if (this.Connection().GetProtocolVersion() == ProtocolVersion.Ver30) {
+                if (this.Connection().Protocol == ProtocolVersion.Ver30) {
                     // In protocol 3.0 a CopyData message starts with the 'd' type byte followed by
                     // a 4-byte length; the length is left as a gap here and filled in by
                     // FlushBuffer once the message size is known.
@@ -611,7 +611,7 @@ namespace Devart.Data.PostgreSql {
             if (!this.copyStarted) {
                 return;
             }
-            if (this.Connection().GetProtocolVersion() == ProtocolVersion.Ver30) {
+            if (this.Connection().Protocol == ProtocolVersion.Ver30) {
                 // The message length counts itself but not the type byte, so it is the buffer
                 // length minus 1, sent in network (big-endian) order. Example: 'd' + 4 length
                 // bytes + 20 data bytes gives a buffer of 25 and a length of 24.
@@ -625,8 +625,8 @@ namespace Devart.Data.PostgreSql {
             }
             // Sends the whole pending CopyData message and flushes it, so the server sees complete
             // messages only.
-            this.command.Connection.GetInternalConnection().Session.Write(this.buffer.ToArray());
-            this.command.Connection.GetInternalConnection().Session.Flush();
+            this.command.Connection.GetInternalConnection().Session.WriteBytes(this.buffer.ToArray());
+            this.command.Connection.GetInternalConnection().Session.FlushOutputBuffer();
             // Resets the buffer and clears copyStarted so the next row opens a fresh CopyData
             // message with its own header.
             this.buffer.Position = 0L;
@@ -651,7 +651,7 @@ namespace Devart.Data.PostgreSql {
             // The trailer is sent as the last CopyData message before CopyDone, because protocol
             // order requires all data to come before CopyDone.
             this.FlushBuffer();
-            if (this.Connection().GetProtocolVersion() == ProtocolVersion.Ver30) {
+            if (this.Connection().Protocol == ProtocolVersion.Ver30) {
                 // CopyDone is 'c' (99) followed by a length of 4, which covers only the length
                 // field itself.
                 this.buffer.WriteByte(99);
@@ -659,8 +659,8 @@ namespace Devart.Data.PostgreSql {
                 this.buffer.Write(length, 0, 4);
             }
             // Sends CopyDone on its own. Buffer state is then reset and copyStarted stays false.
-            this.command.Connection.GetInternalConnection().Session.Write(this.buffer.ToArray());
-            this.command.Connection.GetInternalConnection().Session.Flush();
+            this.command.Connection.GetInternalConnection().Session.WriteBytes(this.buffer.ToArray());
+            this.command.Connection.GetInternalConnection().Session.FlushOutputBuffer();
             this.buffer.Position = 0L;
             this.buffer.SetLength(0L);
         }
@@ -751,7 +751,7 @@ namespace Devart.Data.PostgreSql {
                     // Precision and scale are always serialized as 0, so designer code does not
                     // keep them.
                     object[] args = new object[5];
-                    args[0] = column.Name();
+                    args[0] = column.ParameterName;
                     args[1] = column.DataType();
                     args[2] = column.Size;
                     args[3] = 0;
@@ -807,7 +807,7 @@ namespace Devart.Data.PostgreSql {
                 // Picks the shortest constructor that can rebuild the parameter. A type name comes
                 // first, then null mapping, then any non-default setting, and finally the plain
                 // forms.
-                if (parameter.DataTypeName() != null) {
+                if (parameter.GetTypeName() != null) {
                     System.Type[] types = new System.Type[7];
                     types[0] = typeof(string);
                     types[1] = typeof(string);
@@ -820,7 +820,7 @@ namespace Devart.Data.PostgreSql {
                     if (constructor != null) {
                         object[] args = new object[7];
                         args[0] = parameter.ParameterName;
-                        args[1] = parameter.DataTypeName();
+                        args[1] = parameter.GetTypeName();
                         args[2] = parameter.Direction;
                         args[3] = parameter.IsNullable;
                         args[4] = parameter.SourceColumn;

@@ -161,7 +161,7 @@ namespace Devart.Data.PostgreSql
 			catch (Exception ex)
 			{
 				this.byteaHexOutput = false;
-				MonitorTrace.Write(ex, this);
+				MonitorTrace.TraceException(ex, this);
 			}
 		}
 
@@ -192,7 +192,7 @@ namespace Devart.Data.PostgreSql
 			catch (Exception ex)
 			{
 				this.integerDatetimes = false;
-				MonitorTrace.Write(ex, this);
+				MonitorTrace.TraceException(ex, this);
 			}
 		}
 
@@ -232,7 +232,7 @@ namespace Devart.Data.PostgreSql
             catch (Exception ex)
             {
                 this.geometryOid = this.geographyOid = oid;
-                MonitorTrace.Write(ex, this);
+                MonitorTrace.TraceException(ex, this);
             }
 		}
 
@@ -241,7 +241,7 @@ namespace Devart.Data.PostgreSql
             ClientCertificateOptions tunnel = new ClientCertificateOptions(Options.SshHost(), Options.SshPort(), Options.SshUser(), Options.SshPassword(),
                 Options.SshCipherList(), Options.SshPrivateKey(), Options.SshPassphrase(), Options.SshAuthenticationType(), Options.SshHostKey(), Options.SshStrictHostKeyChecking());
             // An uninitialized tunnel (no SSH settings) yields null so no tunnel is used.
-            if (!tunnel.IsInitialized)
+            if (tunnel.IsDefault())
                 return null;
             return tunnel;
         }
@@ -305,7 +305,7 @@ namespace Devart.Data.PostgreSql
             }
             catch (Exception ex)
             {
-				MonitorTrace.Write(ex, this);
+				MonitorTrace.TraceException(ex, this);
                 throw;
             }
         }
@@ -512,14 +512,14 @@ namespace Devart.Data.PostgreSql
 		{
 			PgSqlConnection proxy = (PgSqlConnection)Proxy;
 			if (proxy != null)
-				proxy.SetNoticeHandler(notice);
+				proxy.OnInfoMessage(notice);
 		}
 
 		public void SetSessionInfo(int processId, string notice_proc_name, string errorCode)
 		{
 			PgSqlConnection proxy = (PgSqlConnection)Proxy;
 			if (proxy != null)
-				proxy.SetSessionInfo(processId, notice_proc_name, errorCode);
+				proxy.OnNotification(processId, notice_proc_name, errorCode);
 		}
 
 		internal bool HandleFatalError(Exception ex)
@@ -596,7 +596,7 @@ namespace Devart.Data.PostgreSql
 			// A fresh guid names the prepared transaction; Commit and Abort use COMMIT PREPARED or
 			// ROLLBACK PREPARED only while it is not Guid.Empty.
 			preparedTransactionGuid = Guid.NewGuid();
-			DbConnectionBase proxy = (DbConnectionBase)Proxy;
+			CoreConnection proxy = (CoreConnection)Proxy;
 			if (proxy == null)
 			{
 				using (PgSqlResultReader command = new PgSqlResultReader(ServerConnection, string.Format("PREPARE TRANSACTION '{0}'", preparedTransactionGuid), true, true))
@@ -622,7 +622,7 @@ namespace Devart.Data.PostgreSql
 
 		public override void Rollback2()
 		{
-			DbConnectionBase proxy = (DbConnectionBase)Proxy;
+			CoreConnection proxy = (CoreConnection)Proxy;
 			if (proxy == null)
 				return;
 
@@ -640,15 +640,15 @@ namespace Devart.Data.PostgreSql
 			else
 			{
 				PgSqlConnection connection = (PgSqlConnection)(object)proxy;
-				if (connection.CurrentTransaction != null && LocalTransaction != null)
-					connection.CurrentTransaction.Rollback();
+				if (connection.ActiveTransaction != null && LocalTransaction != null)
+					connection.ActiveTransaction.Rollback();
 				base.Rollback2();
 			}
 		}
 
 		public override void Commit()
 		{
-			DbConnectionBase proxy = (DbConnectionBase)Proxy;
+			CoreConnection proxy = (CoreConnection)Proxy;
 			if (proxy == null)
 			{
 				if (preparedTransactionGuid != System.Guid.Empty)
@@ -698,7 +698,7 @@ namespace Devart.Data.PostgreSql
             // second command.
             if (preparedTransactionCommitted)
                 return;
-            DbConnectionBase proxy = (DbConnectionBase)Proxy;
+            CoreConnection proxy = (CoreConnection)Proxy;
             if (proxy == null)
             {
                 if (preparedTransactionGuid != System.Guid.Empty)
@@ -902,7 +902,7 @@ namespace Devart.Data.PostgreSql
 		{
 			get
 			{
-				return (PgSqlConnectionOptions)ConnectionOptions;
+				return (PgSqlConnectionOptions)connectionOptions;
 			}
 		}
 		#endregion Accessors		

@@ -281,7 +281,7 @@ namespace Devart.Data.PostgreSql
                 }
 
                 this.Stream.WriteInt32(length);
-                this.Stream.WriteBytes(arguments[i], offset, length);
+                this.Stream.WriteBytesRange(arguments[i], offset, length);
             }
 
             this.Stream.WriteInt16((short)1);
@@ -762,7 +762,7 @@ namespace Devart.Data.PostgreSql
                 column.TypeSize = this.Stream.ReadInt16();
                 column.TypeModifier = this.Stream.ReadInt32();
                 column.FormatCode = this.Stream.ReadInt16();
-                if (this.Connection != null && (this.Connection.GeometryOid() == column.TypeOid || this.Connection.GeographyOid() == column.TypeOid))
+                if (this.Connection != null && (this.Connection.GeometryOid == column.TypeOid || this.Connection.GeographyOid == column.TypeOid))
                 {
                     // Geometry and geography columns on this connection are mapped to data type 17
                     // instead of going through the OID map.
@@ -773,7 +773,7 @@ namespace Devart.Data.PostgreSql
                     column.DataType = (int)DataTypeMap.GetDataType(column.TypeOid, true);
                 }
 
-                if (!this.IsVersion20 && !this.Connection.IsVertica())
+                if (!this.IsVersion20 && !this.Connection.IsVertica)
                 {
                     // Format codes in v3 are chosen by the client: text for types that DataTypeMap
                     // marks as text, binary otherwise. Bind requests exactly these.
@@ -1034,7 +1034,7 @@ namespace Devart.Data.PostgreSql
                 this.CurrentCommand.LastColumns()[i] = new ColumnDescriptor();
                 int typeOid = this.Stream.ReadInt32();
                 this.CurrentCommand.LastColumns()[i].TypeOid = typeOid;
-                if (this.Connection != null && (this.Connection.GeometryOid() == typeOid || this.Connection.GeographyOid() == typeOid))
+                if (this.Connection != null && (this.Connection.GeometryOid == typeOid || this.Connection.GeographyOid == typeOid))
                 {
                     this.CurrentCommand.LastColumns()[i].DataType = 17;
                 }

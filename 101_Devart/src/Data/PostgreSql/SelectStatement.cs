@@ -266,12 +266,12 @@ namespace Devart.Data.PostgreSql
             // order, so later offsets account for earlier edits.
             int shift = 0;
             int index = 0;
-            this.ReplaceParts(this.Columns().Items(), query, ref shift, ref index, this.AliasKeyword());
-            this.ReplaceParts(this.Tables().Items(), query, ref shift, ref index, " ");
+            this.ReplaceParts(this.Columns().Metadata(), query, ref shift, ref index, this.AliasKeyword());
+            this.ReplaceParts(this.Tables().Helper, query, ref shift, ref index, " ");
             QuoteOptions.ReplaceClause(this.WhereStart, this.WhereEnd, this.WhereText, query, ref shift, ref index, "WHERE");
-            this.ReplaceParts(this.GroupBy().Items(), query, ref shift, ref index, null);
+            this.ReplaceParts(this.GroupBy().Metadata(), query, ref shift, ref index, null);
             QuoteOptions.ReplaceClause(this.HavingStart, this.HavingEnd, this.HavingText, query, ref shift, ref index, "HAVING");
-            this.ReplaceParts(this.OrderBy().Items(), query, ref shift, ref index, null);
+            this.ReplaceParts(this.OrderBy().Metadata(), query, ref shift, ref index, null);
             if (this.LimitClause() != null)
             {
                 this.LimitClause().ReplaceIn(query, ref shift);
@@ -286,7 +286,7 @@ namespace Devart.Data.PostgreSql
         /// </summary>
         protected override bool BuildQuery()
         {
-            if (this.Columns().Items().Owner().IsTextPreserved())
+            if (this.IsTextPreserved())
             {
                 this.PatchQuery();
             }

@@ -121,7 +121,7 @@ namespace Devart.Data.PostgreSql
 			using (PgSqlResultReader command = new PgSqlResultReader(connection.ServerConnection, commandText, true, true))
 			{
 				PgSqlDataReader reader = new PgSqlDataReader(connection, command);
-				reader.h();
+				reader.Initialize();
 				while (reader.Read())
 				{
 					string name = reader.GetString(0);
@@ -434,7 +434,7 @@ namespace Devart.Data.PostgreSql
 			bytes[0] = (byte)Stream.ReadChar();
 			bytes[1] = (byte)Stream.ReadChar();
 
-			string pwd = ByteStringHelper.a(System.Text.Encoding.ASCII.GetString(bytes, 0, 2), A_0);
+			string pwd = ByteStringHelper.Crypt(System.Text.Encoding.ASCII.GetString(bytes, 0, 2), A_0);
 			Stream.WriteInt32(4 + pwd.Length + 1);
 			Stream.WriteString(pwd);
 			Flush();
@@ -540,9 +540,9 @@ namespace Devart.Data.PostgreSql
 			{
 				pendingBuffers = CurrentCommand.ColumnCount();
 				nullFlags = new bool[CurrentCommand.ColumnCount()];
-				for (int i = 0; i() < CurrentCommand.ColumnCount; i++)
+				for (int i = 0; i < CurrentCommand.ColumnCount(); i++)
 				{
-					nullFlags[i] = ((CurrentCommand.Buffer[maskPos] & mask) == 0);
+					nullFlags[i] = ((CurrentCommand.Buffer()[maskPos] & mask) == 0);
 
 					mask >>= 1;
 					if (mask == 0)
@@ -555,9 +555,9 @@ namespace Devart.Data.PostgreSql
 			}
 			else
 			{
-				for (int i = 0; i() < CurrentCommand.ColumnCount; i++)
+				for (int i = 0; i < CurrentCommand.ColumnCount(); i++)
 				{
-					bool isNull = ((CurrentCommand.Buffer[maskPos] & mask) == 0);
+					bool isNull = ((CurrentCommand.Buffer()[maskPos] & mask) == 0);
 
 					mask >>= 1;
 					if (mask == 0)

@@ -520,7 +520,7 @@ internal abstract class ProtocolHandler {
 
       case 'N':
         PgError error = ParseMessage(messageType);
-        if (Connection != null && !Connection.Options.BufferNotices) {
+        if (Connection != null && !Connection.Options.JoinStatementNotices()) {
           PostgreSqlConnection owner = Connection;
           Notice notice = new Notice();
           notice.Add(error);
@@ -532,7 +532,7 @@ internal abstract class ProtocolHandler {
 
       case 'E':
         pendingException = new PgSqlException(ParseMessage(messageType));
-        if (!IsVersion20 && pendingException.Code != "42883" && currentCommand != null && !currentCommand.BufferResults())
+        if (!IsVersion20 && pendingException.ErrorCode != "42883" && currentCommand != null && !currentCommand.BufferResults())
           if (!currentCommand.HasNoRows() || currentCommand.ResultSetCount() != 0 || currentCommand.RowIndex() <= -1)
             return false;
         return !PgSqlUtils.IsFatalError(pendingException);

@@ -19,6 +19,28 @@ namespace Devart.Data.PostgreSql
       get { return name; }
     }
 
+    private bool keepConnectionOpen;
+    private int fetchSize;
+
+    public void SetKeepConnectionOpen(bool value)
+    {
+      keepConnectionOpen = value;
+    }
+
+    public void SetFetchSize(int value)
+    {
+      fetchSize = value;
+    }
+
+    /// <summary>Reads the rows the cursor holds (FETCH ALL of it on its connection).</summary>
+    public PgSqlDataReader ExecuteReader(System.Data.CommandBehavior behavior)
+    {
+      PgSqlCommand command = new PgSqlCommand(string.Format("FETCH ALL FROM \"{0}\"", name.Replace("\"", "\"\"")), connection);
+      command.SetKeepConnectionOpen(keepConnectionOpen);
+      command.SetFetchSize(fetchSize);
+      return (PgSqlDataReader)command.ExecuteReader(behavior);
+    }
+
     public override string ToString()
     {
       return name;

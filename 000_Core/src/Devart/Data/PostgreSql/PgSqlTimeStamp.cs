@@ -209,6 +209,12 @@ namespace Devart.Data.PostgreSql
       return microseconds;
     }
 
+    /// <summary>The time of day.</summary>
+    public TimeSpan GetTime()
+    {
+      return new TimeSpan(microseconds * 10L);
+    }
+
     public TimeSpan GetTimeZoneOffset()
     {
       return TimeSpan.FromSeconds(offsetSeconds);
