@@ -12,7 +12,7 @@ namespace Devart.Data.PostgreSql
 	/// Session over one server connection. Connect probes the server version first because the
 	/// flavour flags, the version-gated queries and the session settings all depend on it.
 	/// </summary>
-	internal sealed class PostgreSqlConnection : Devart.Common.DbConnectionImpl
+	internal sealed partial class PostgreSqlConnection : Devart.Common.DbConnectionImpl
 	{
 		private string serverVersion;
 		private bool integerDatetimes;
@@ -241,7 +241,7 @@ namespace Devart.Data.PostgreSql
             ClientCertificateOptions tunnel = new ClientCertificateOptions(Options.SshHost(), Options.SshPort(), Options.SshUser(), Options.SshPassword(),
                 Options.SshCipherList(), Options.SshPrivateKey(), Options.SshPassphrase(), Options.SshAuthenticationType(), Options.SshHostKey(), Options.SshStrictHostKeyChecking());
             // An uninitialized tunnel (no SSH settings) yields null so no tunnel is used.
-            if (tunnel.IsDefault())
+            if (!tunnel.IsDefault())
                 return null;
             return tunnel;
         }
@@ -439,6 +439,7 @@ namespace Devart.Data.PostgreSql
 
 		private void Connect()
 		{
+			OpenServerConnection();
 			GetServerVersion();
 
 			// Flavour detection is mutually exclusive and checked in order Redshift, Denodo,
