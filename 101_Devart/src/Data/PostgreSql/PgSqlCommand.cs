@@ -1152,7 +1152,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
         CommandBehavior modifiedBehavior = behavior;
 
         // A refcursor column clears SchemaOnly, so the cursor name row is actually fetched.
-        if (executionQueueItem.Columns != null && executionQueueItem.Columns().Length != 0)
+        if (executionQueueItem.Columns() != null && executionQueueItem.Columns().Length != 0)
             foreach (ColumnDescriptor descr in executionQueueItem.Columns())
                 if (descr.TypeOid == RefCursorOid)
                 {
@@ -1171,7 +1171,7 @@ SELECT c.oid, t.typname as return_type, 0 as priority
 
         // A single refcursor "return_value" row is opened as a cursor, and that cursor's reader is
         // returned in place of this one.
-        if (executionQueueItem.Columns != null &&
+        if (executionQueueItem.Columns() != null &&
             executionQueueItem.Columns().Length == 1 &&
             executionQueueItem.Columns()[0].TypeOid == RefCursorOid &&
             executionQueueItem.Columns()[0].Name == "return_value" &&

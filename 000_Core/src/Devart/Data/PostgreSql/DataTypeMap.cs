@@ -158,10 +158,26 @@ namespace Devart.Data.PostgreSql
       return oid == Name ? "NAME" : oid.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
-    /// <summary>Columns are asked for in text form (the field readers read every type's text).</summary>
+    /// <summary>
+    /// Whether values of a type travel in text form: the character types and the types the provider has no binary
+    /// form of (PgSqlUtils.ParamValueToBytes writes, and PgSqlBinaryValueReader reads, the binary form of the others).
+    /// </summary>
     public static bool IsTextFormat(int dataType)
     {
-      return true;
+      switch ((PgSqlType)dataType)
+      {
+        case PgSqlType.ByteA: case PgSqlType.Boolean: case PgSqlType.BigInt: case PgSqlType.Int: case (PgSqlType)26:
+        case PgSqlType.SmallInt: case PgSqlType.Real: case PgSqlType.Double: case PgSqlType.Money: case PgSqlType.Numeric:
+        case PgSqlType.TimeTZ: case PgSqlType.Time: case PgSqlType.Date: case PgSqlType.Interval: case PgSqlType.TimeStamp:
+        case PgSqlType.TimeStampTZ: case PgSqlType.Bit: case PgSqlType.VarBit: case PgSqlType.Uuid:
+        case PgSqlType.TimeStampTZRange: case PgSqlType.TimeStampRange: case PgSqlType.IntRange: case PgSqlType.BigIntRange:
+        case PgSqlType.NumericRange: case PgSqlType.DateRange: case PgSqlType.Point: case PgSqlType.Circle: case PgSqlType.Box:
+        case PgSqlType.Line: case PgSqlType.LSeg: case PgSqlType.Path: case PgSqlType.Polygon: case PgSqlType.MacAddr:
+        case PgSqlType.MacAddr8: case PgSqlType.Inet: case PgSqlType.CIdr: case PgSqlType.Array: case PgSqlType.Row:
+          return false;
+        default:
+          return true;
+      }
     }
   }
 }
