@@ -7,11 +7,13 @@ namespace Devart.Common
   internal static class SchemaColumnNames
   {
     public static readonly string AllowDBNull = SchemaTableColumn.AllowDBNull;
-    public static readonly string BaseColumnName = SchemaTableColumn.BaseColumnName;
+    /// <summary>The reader fills this one with the result column's name (its alias, "?columnN?" when it has none).</summary>
+    public static readonly string BaseColumnName = SchemaTableColumn.ColumnName;
     public static readonly string BaseSchemaName = SchemaTableColumn.BaseSchemaName;
     public static readonly string BaseTableName = SchemaTableColumn.BaseTableName;
     public static readonly string ColumnMapping = SchemaTableOptionalColumn.ColumnMapping;
-    public static readonly string ColumnName = SchemaTableColumn.ColumnName;
+    /// <summary>The reader fills this one with the source column's name (empty for a computed column).</summary>
+    public static readonly string ColumnName = SchemaTableColumn.BaseColumnName;
     public static readonly string ColumnOrdinal = SchemaTableColumn.ColumnOrdinal;
     public static readonly string ColumnSize = SchemaTableColumn.ColumnSize;
     public static readonly string DataType = SchemaTableColumn.DataType;
