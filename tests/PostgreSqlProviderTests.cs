@@ -1,0 +1,76 @@
+using System;
+using System.Data;
+using Devart.Shell;
+using Xunit;
+
+namespace Tests
+{
+  // The studio's PostgreSQL provider (101, Devart.Data.PostgreSql) as a caller uses it through ADO.NET, against the
+  // PostgreSQL server that .ci/run installs and starts (127.0.0.1:5432, database and user studio_test). Without the
+  // server the tests fail.
+  public class PostgreSqlProviderTests
+  {
+    const string ConnectionString = "Host=127.0.0.1;Port=5432;User Id=studio_test;Password=studio_test;Database=studio_test;Pooling=false";
+
+    static IDbConnection Connect()
+    {
+      Type connection = typeof(IOptionGroup).Assembly.GetType("Devart.Data.PostgreSql.PgSqlConnection", true);
+      var result = (IDbConnection)Activator.CreateInstance(connection, ConnectionString);
+      result.Open();
+      return result;
+    }
+
+    static IDbCommand Command(IDbConnection connection, string text, params object[] nameValues)
+    {
+      IDbCommand command = connection.CreateCommand();
+      command.CommandText = text;
+      for (int i = 0; i < nameValues.Length; i += 2)
+      {
+        IDbDataParameter parameter = command.CreateParameter();
+        parameter.ParameterName = (string)nameValues[i];
+        parameter.Value = nameValues[i + 1];
+        command.Parameters.Add(parameter);
+      }
+      return command;
+    }
+
+    [Fact]
+    public void RowsAreInsertedWithParametersAndReadBackWithTheirColumns()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        Assert.Equal(ConnectionState.Open, connection.State);
+        using (IDbCommand create = Command(connection, "CREATE TEMP TABLE dept (deptno integer PRIMARY KEY, dname varchar(20), budget numeric(10,2))"))
+          create.ExecuteNonQuery();
+        using (IDbCommand insert = Command(connection, "INSERT INTO dept VALUES (:no, :name, :budget)", "no", 10, "name", "Accounting", "budget", 1500.5m))
+          Assert.Equal(1, insert.ExecuteNonQuery());
+        using (IDbCommand insert = Command(connection, "INSERT INTO dept VALUES (:no, :name, :budget)", "no", 20, "name", "Research", "budget", 20.25m))
+          insert.ExecuteNonQuery();
+        using (IDbCommand select = Command(connection, "SELECT deptno, dname, budget FROM dept WHERE deptno > :min ORDER BY deptno", "min", 15))
+        using (IDataReader reader = select.ExecuteReader())
+        {
+          DataTable schema = reader.GetSchemaTable();
+          Assert.Equal(new[] { "deptno", "dname", "budget" }, new[] { schema.Rows[0]["ColumnName"], schema.Rows[1]["ColumnName"], schema.Rows[2]["ColumnName"] });
+          Assert.Equal(typeof(int), reader.GetFieldType(0));
+          Assert.True(reader.Read());
+          Assert.Equal(20, reader.GetInt32(0));
+          Assert.Equal("Research", reader.GetString(1));
+          Assert.Equal(20.25m, reader.GetDecimal(2));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
+    [Fact]
+    public void AServerErrorComesBackAsAnExceptionAndTheConnectionStaysUsable()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        using (IDbCommand wrong = Command(connection, "SELECT * FROM no_such_table"))
+          Assert.Contains("no_such_table", Assert.ThrowsAny<Exception>(() => wrong.ExecuteReader()).Message);
+        using (IDbCommand scalar = Command(connection, "SELECT :a + 1", "a", 41))
+          Assert.Equal(42, Convert.ToInt32(scalar.ExecuteScalar()));
+      }
+    }
+  }
+}
