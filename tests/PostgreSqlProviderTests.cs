@@ -72,5 +72,26 @@ namespace Tests
           Assert.Equal(42, Convert.ToInt32(scalar.ExecuteScalar()));
       }
     }
+
+    [Fact]
+    public void AScriptRunsEachOfItsStatementsAndTheReaderNamesTheBaseTableOfItsColumns()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        Type script = typeof(IOptionGroup).Assembly.GetType("Devart.Data.PostgreSql.PgSqlScript", true);
+        using (var run = (IDisposable)Activator.CreateInstance(script, "CREATE TEMP TABLE emp (empno integer, ename varchar(10));\n" +
+          "INSERT INTO emp VALUES (1, 'King; Jr');\nINSERT INTO emp VALUES (2, 'Ford')", connection))
+          script.GetMethod("Execute").Invoke(run, null);
+        using (IDbCommand select = Command(connection, "SELECT ename, empno FROM emp ORDER BY empno"))
+        using (IDataReader reader = select.ExecuteReader(CommandBehavior.KeyInfo))
+        {
+          DataRow name = reader.GetSchemaTable().Rows[0];
+          Assert.Equal(new object[] { "ename", "ename", "emp" }, new[] { name["ColumnName"], name["BaseColumnName"], name["BaseTableName"] });
+          Assert.True(reader.Read());
+          Assert.Equal("King; Jr", reader.GetString(0));
+          Assert.True(reader.Read());
+        }
+      }
+    }
   }
 }

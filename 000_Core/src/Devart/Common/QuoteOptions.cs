@@ -110,62 +110,62 @@ namespace Devart.Common
       if (string.IsNullOrEmpty(text))
         return SetError("SelectStatement_Empty");
       Tokenizer reader = (Tokenizer)CreateTokenReader();
-      Token token = reader.NextToken();
+      Token token = Next(reader);
       if (!IsKeyword(token, Select))
         return SetError("SelectStatement_SelectExpected");
-      token = reader.NextToken();
+      token = Next(reader);
       if (IsKeyword(token, Distinct))
       {
         distinct = true;
-        token = reader.NextToken();
+        token = Next(reader);
         if (IsKeyword(token, On))
-          token = SkipParentheses(reader, reader.NextToken());
+          token = SkipParentheses(reader, Next(reader));
       }
       else if (IsKeyword(token, All))
       {
         all = true;
-        token = reader.NextToken();
+        token = Next(reader);
       }
       if (!ReadNames(reader, columns, true, From))
         return false;
-      token = reader.CurrentToken();
+      token = Current(reader);
       if (IsKeyword(token, From))
       {
-        reader.NextToken();
+        Next(reader);
         if (!ReadTables(reader))
           return false;
       }
-      token = reader.CurrentToken();
+      token = Current(reader);
       if (IsKeyword(token, Where))
       {
         int start = token.End;
         if (!SkipCondition(reader, true))
           return false;
-        SetCondition(true, start, reader.CurrentToken());
+        SetCondition(true, start, Current(reader));
       }
-      token = reader.CurrentToken();
+      token = Current(reader);
       if (IsKeyword(token, Group))
       {
-        if (!IsKeyword(reader.NextToken(), By))
+        if (!IsKeyword(Next(reader), By))
           return SetError("SelectStatement_ByExpected");
-        reader.NextToken();
+        Next(reader);
         if (!ReadNames(reader, groupBy, false, Having, Order))
           return false;
       }
-      token = reader.CurrentToken();
+      token = Current(reader);
       if (IsKeyword(token, Having))
       {
         int start = token.End;
         if (!SkipCondition(reader, false))
           return false;
-        SetCondition(false, start, reader.CurrentToken());
+        SetCondition(false, start, Current(reader));
       }
-      token = reader.CurrentToken();
+      token = Current(reader);
       if (IsKeyword(token, Order))
       {
-        if (!IsKeyword(reader.NextToken(), By))
+        if (!IsKeyword(Next(reader), By))
           return SetError("SelectStatement_ByExpected");
-        reader.NextToken();
+        Next(reader);
         if (!ReadNames(reader, orderBy, false))
           return false;
       }
@@ -235,8 +235,25 @@ namespace Devart.Common
       return token.Start >= 3000;
     }
 
-    /// <summary>Reads to the closing parenthesis of the one the token opens; answers the token after it.</summary>
-    private static Token SkipParentheses(Tokenizer reader, Token token)
+    /// <summary>The next token that is no white space or comment (the statement's tokenizer hands those on).</summary>
+    private static Token Next(Tokenizer reader)
+    {
+      Token token = reader.NextToken();
+      while (token.Kind == SqlTokenKind.WhiteSpace || token.Kind == SqlTokenKind.Comment)
+        token = reader.NextToken();
+      return token;
+    }
+
+    private static Token Current(Tokenizer reader)
+    {
+      Token token = reader.CurrentToken();
+      return token.Kind == SqlTokenKind.WhiteSpace || token.Kind == SqlTokenKind.Comment ? Next(reader) : token;
+    }
+
+    private int lastEnd;
+
+    /// <summary>Reads to the closing parenthesis of the one the token opens; answers the token after it (lastEnd: where it ends).</summary>
+    private Token SkipParentheses(Tokenizer reader, Token token)
     {
       int depth = 0;
       do
@@ -247,7 +264,8 @@ namespace Devart.Common
           depth--;
         else if (IsEnd(token))
           return token;
-        token = reader.NextToken();
+        lastEnd = token.End;
+        token = Next(reader);
       }
       while (depth > 0);
       return token;
@@ -261,7 +279,7 @@ namespace Devart.Common
     /// <summary>Reads a list of names or expressions separated by commas (the select list, GROUP BY, ORDER BY).</summary>
     private bool ReadNames(Tokenizer reader, PartCollection list, bool aliases, params int[] stops)
     {
-      Token token = reader.CurrentToken();
+      Token token = Current(reader);
       while (!IsListEnd(token, stops))
       {
         int start = token.Origin;
@@ -287,19 +305,19 @@ namespace Devart.Common
           {
             token = SkipParentheses(reader, token);
             simple = false;
-            end = reader.GetPreviousToken().End;
+            end = lastEnd;
             continue;
           }
           end = token.End;
-          token = reader.NextToken();
+          token = Next(reader);
         }
         string alias = string.Empty;
         if (aliases && IsKeyword(token, As))
-          token = reader.NextToken();
+          token = Next(reader);
         if (aliases && (token.Kind == SqlTokenKind.Identifier || token.Kind == SqlTokenKind.Quoted) && !IsListEnd(token, stops))
         {
           alias = Name(token);
-          token = reader.NextToken();
+          token = Next(reader);
         }
         NamePart part;
         if (simple && count % 2 == 1 && names.Count <= 4)
@@ -315,7 +333,7 @@ namespace Devart.Common
           part = new NamePart(string.Empty, string.Empty, string.Empty, string.Empty, alias, text.Substring(start, end - start).Trim(), start, end - 1);
         list.AddPart(part);
         if (IsSymbol(token, Comma))
-          token = reader.NextToken();
+          token = Next(reader);
       }
       return true;
     }
@@ -323,23 +341,23 @@ namespace Devart.Common
     /// <summary>Reads the FROM list: tables with their aliases, joined by commas or JOINs (ON and USING conditions skipped).</summary>
     private bool ReadTables(Tokenizer reader)
     {
-      Token token = reader.CurrentToken();
+      Token token = Current(reader);
       while (!IsListEnd(token, new int[0]))
       {
         if (IsSymbol(token, Comma) || IsJoinWord(token))
         {
-          token = reader.NextToken();
+          token = Next(reader);
           continue;
         }
         if (IsKeyword(token, On) || IsKeyword(token, Using))
         {
-          token = reader.NextToken();
+          token = Next(reader);
           while (!IsListEnd(token, new int[0]) && !IsSymbol(token, Comma) && !IsJoinWord(token))
-            token = IsSymbol(token, LeftParenthesis) ? SkipParentheses(reader, token) : reader.NextToken();
+            token = IsSymbol(token, LeftParenthesis) ? SkipParentheses(reader, token) : Next(reader);
           continue;
         }
         SkipOnlyKeyword(reader, false);
-        token = reader.CurrentToken();
+        token = Current(reader);
         int start = token.Origin;
         int end = token.End;
         List<string> names = new List<string>();
@@ -347,28 +365,28 @@ namespace Devart.Common
         if (IsSymbol(token, LeftParenthesis))
         {
           token = SkipParentheses(reader, token);
-          end = reader.GetPreviousToken().End;
+          end = lastEnd;
           expression = text.Substring(start, end - start);
         }
         else
         {
           names.Add(Name(token));
-          token = reader.NextToken();
+          token = Next(reader);
           while (IsSymbol(token, Dot))
           {
-            token = reader.NextToken();
+            token = Next(reader);
             names.Add(Name(token));
             end = token.End;
-            token = reader.NextToken();
+            token = Next(reader);
           }
         }
         string alias = string.Empty;
         if (IsKeyword(token, As))
-          token = reader.NextToken();
+          token = Next(reader);
         if ((token.Kind == SqlTokenKind.Identifier || token.Kind == SqlTokenKind.Quoted) && !IsListEnd(token, new int[0]))
         {
           alias = Name(token);
-          token = reader.NextToken();
+          token = Next(reader);
         }
         QualifiedName table = expression != null
           ? new QualifiedName(string.Empty, string.Empty, string.Empty, alias, expression, start, end - 1)
