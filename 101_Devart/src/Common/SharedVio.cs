@@ -696,6 +696,7 @@ namespace Devart.Common
     }
   }
 
+#if !WITH_095
   internal class ServerTimeoutException : TimeoutException
   {
     private string lastStep = string.Empty;
@@ -723,6 +724,7 @@ namespace Devart.Common
       get { return this.lastStep; }
     }
   }
+#endif
 
   internal class ConnectionEventArgs : System.EventArgs
   {
