@@ -73,6 +73,18 @@ namespace Wintellect.PowerCollections
       items.IntersectWith(other);
     }
 
+    public void AddMany(IEnumerable<T> collection)
+    {
+      items.UnionWith(collection);
+    }
+
+    public Set<T> Intersection(IEnumerable<T> other)
+    {
+      var result = Clone();
+      result.IntersectionWith(other);
+      return result;
+    }
+
     IEnumerator IEnumerable.GetEnumerator()
     {
       return GetEnumerator();

@@ -17,6 +17,8 @@ namespace Devart.SytaTor
 
     /// <summary>The script that turns <paramref name="originalObject"/> into <paramref name="dbObject"/> (creates it when the original is null).</summary>
     string GetAlterScript(IDbObject dbObject, IDbObject originalObject, ISchemaComparisonOptions options, bool includeDependencies, bool singleTransaction);
+    string GetAlterScript(IList<IDbObject> objects, IList<IDbObject> originalObjects, IOptionGroup options, bool includeDependencies, bool singleTransaction, bool generateGrants);
+    string GetAlterScript(IComparisonServiceParameters parameters);
 
     /// <summary>Writes the script that creates <paramref name="objects"/>, with <paramref name="targetObjects"/> as they stand now.</summary>
     void WriteAlterScript(TextWriter writer, IList<IDbObject> objects, IList<IDbObject> targetObjects, ISchemaComparisonOptions options, bool singleTransaction);

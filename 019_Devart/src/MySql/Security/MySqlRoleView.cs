@@ -11,7 +11,6 @@ using System.Runtime;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Columns;
 using Devart.SytaTor.Interfaces;
-using Devart.Shell.Common.Collections;
 
 #endregion #using Directives
 

@@ -28,6 +28,8 @@ namespace Devart.Shell.Common.Utils
     private const int DefaultCaptionWidth = 300;
 
     /// <summary>Whether a value stands for SQL NULL (null or DBNull).</summary>
+    public static int Max(params int[] values) { return System.Linq.Enumerable.Max(values); }
+
     public static bool IsNull(object value)
     {
       return value == null || value is DBNull;

@@ -34,6 +34,7 @@ namespace Devart.SytaTor.Security.MySql
     public string SslCipher { get; set; }
     public string X509Issuer { get; set; }
     public string X509Subject { get; set; }
+    public Authentications Authentication { get; set; }
     public int MaxQueries { get; set; }
     public int MaxUpdates { get; set; }
     public int MaxConnections { get; set; }
@@ -51,7 +52,7 @@ namespace Devart.SytaTor.Security.MySql
       return "'" + (value ?? string.Empty).Replace("\\", "\\\\").Replace("'", "''") + "'";
     }
 
-    private string Authentication()
+    private string Identification()
     {
       if (!string.IsNullOrEmpty(AuthenticationPlugin))
         return " IDENTIFIED WITH " + AuthenticationPlugin + (AuthenticationPluginString != null
@@ -59,8 +60,17 @@ namespace Devart.SytaTor.Security.MySql
       return Password != null ? " IDENTIFIED BY " + Quote(Password) : string.Empty;
     }
 
+    /// <summary>Whether the account may grant its privileges (it holds the Grant Option).</summary>
+    public bool WithGrantOptions
+    {
+      get { return SystemPrivileges.IndexOf("Grant Option") >= 0; }
+    }
+
     private string Require()
     {
+      if (Authentication == Authentications.Ssl) return " REQUIRE SSL";
+      if (Authentication == Authentications.X509) return " REQUIRE X509";
+      if (Authentication == Authentications.NotRequired) return " REQUIRE NONE";
       var parts = new List<string>();
       if (!string.IsNullOrEmpty(SslCipher)) parts.Add("CIPHER " + Quote(SslCipher));
       if (!string.IsNullOrEmpty(X509Issuer)) parts.Add("ISSUER " + Quote(X509Issuer));
@@ -89,7 +99,7 @@ namespace Devart.SytaTor.Security.MySql
 
     public override string GetDdlText(IOptionGroup options)
     {
-      var script = new StringBuilder("CREATE USER " + Account + Authentication() + Require() + Limits() + ";");
+      var script = new StringBuilder("CREATE USER " + Account + Identification() + Require() + Limits() + ";");
       string grant = Grant(Names(SystemPrivileges), SystemPrivileges.IndexOf("Grant Option") >= 0);
       if (grant != null) script.Append("\n").Append(grant);
       return script.ToString();
@@ -101,8 +111,8 @@ namespace Devart.SytaTor.Security.MySql
       var script = new List<string>();
       if (old.Name != Name || old.Host != Host)
         script.Add("RENAME USER " + old.Account + " TO " + Account + ";");
-      string alter = (Password != null || AuthenticationPlugin != old.AuthenticationPlugin || AuthenticationPluginString != old.AuthenticationPluginString ? Authentication() : string.Empty)
-        + (SslCipher != old.SslCipher || X509Issuer != old.X509Issuer || X509Subject != old.X509Subject ? Require() : string.Empty)
+      string alter = (Password != null || AuthenticationPlugin != old.AuthenticationPlugin || AuthenticationPluginString != old.AuthenticationPluginString ? Identification() : string.Empty)
+        + (Authentication != old.Authentication || SslCipher != old.SslCipher || X509Issuer != old.X509Issuer || X509Subject != old.X509Subject ? Require() : string.Empty)
         + (MaxQueries != old.MaxQueries || MaxUpdates != old.MaxUpdates || MaxConnections != old.MaxConnections || MaxUserConnections != old.MaxUserConnections ? Limits() : string.Empty);
       if (alter.Length > 0)
         script.Add("ALTER USER " + Account + alter + ";");
@@ -134,7 +144,7 @@ namespace Devart.SytaTor.Security.MySql
       var copy = (MySqlUser)destinationObject ?? new MySqlUser(Name, Host, connection);
       copy.Name = Name; copy.Host = Host; copy.Password = Password; copy.IsNotCreated = IsNotCreated;
       copy.AuthenticationPlugin = AuthenticationPlugin; copy.AuthenticationPluginString = AuthenticationPluginString;
-      copy.SslCipher = SslCipher; copy.X509Issuer = X509Issuer; copy.X509Subject = X509Subject;
+      copy.Authentication = Authentication; copy.SslCipher = SslCipher; copy.X509Issuer = X509Issuer; copy.X509Subject = X509Subject;
       copy.MaxQueries = MaxQueries; copy.MaxUpdates = MaxUpdates; copy.MaxConnections = MaxConnections; copy.MaxUserConnections = MaxUserConnections;
       copy.SystemPrivileges = SystemPrivileges.Copy();
       return copy;
