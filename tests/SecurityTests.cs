@@ -300,5 +300,98 @@ namespace Tests
         Assert.Equal(new[] { "Grant Option" }, user.SystemPrivileges.Select(p => p.Name));
       }
     }
+
+    // A MySQL 8 server: it supports the security properties and is not embedded.
+    class MySqlServer : Connection
+    {
+      class Info : RealProxy
+      {
+        public Info() : base(typeof(IServerInformation)) { }
+        public override IMessage Invoke(IMessage msg)
+        {
+          var call = (IMethodCallMessage)msg;
+          object value = call.MethodName == "get_ServerVersionNumber" ? 80023 : call.MethodName == "IsPropertySupported" ? (object)true : throw new NotSupportedException(call.MethodName);
+          return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+        }
+      }
+      public override IMessage Invoke(IMessage msg)
+      {
+        var call = (IMethodCallMessage)msg;
+        if (call.MethodName == "get_ServerInformation")
+          return new ReturnMessage(new Info().GetTransparentProxy(), null, 0, call.LogicalCallContext, call);
+        if (call.MethodName == "GetProperty")
+          return new ReturnMessage(false, null, 0, call.LogicalCallContext, call);
+        return base.Invoke(msg);
+      }
+    }
+
+    // The security editor with one of 019's pages as its General page, made from its type as the editor makes pages.
+    public class MySqlPageEditorControl : DbObjectEditorControl
+    {
+      public static string PageType;
+      protected override DbSecurityEditor CreateObjectEditor()
+      {
+        var editor = new DbSecurityEditor(null);
+        editor.EditorPages["General"].EditorPageType = typeof(DbSecurityEditor).Assembly.GetType(PageType, true);
+        return editor;
+      }
+      public Control Field(string name) => ((Control)DbObjectEditor.EditorPages["General"].EditorPage).Controls.Find(name, true)[0];
+    }
+
+    static MySqlPageEditorControl EditOn(string pageType, DbObject principal)
+    {
+      if (ServiceManager.Images == null)
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new ImageRepository());
+      MySqlPageEditorControl.PageType = pageType;
+      var control = new MySqlPageEditorControl();
+      control.Initialize(principal, null);
+      return control;
+    }
+
+    [Fact]
+    public void AMySqlUsersSslRequirementSetOnItsSslPageIsAppliedAsAlterUserRequire()
+    {
+      var server = new MySqlServer();
+      var user = new MySqlUser("ann", "%", server.Support) { IsNotCreated = false };
+      using (var control = EditOn("MySqlSecurity.Editors.MySqlUserSslEditorPage", user))
+      {
+        ((DevExpress.XtraEditors.ComboBoxEdit)control.Field("cbAuthentication")).SelectedIndex = (int)Authentications.Specified;
+        control.Field("edCipher").Text = "DHE-RSA-AES256-SHA";
+        control.Field("edSubject").Text = "/CN=o'neil";
+        Assert.Equal("ALTER USER 'ann'@'%' REQUIRE CIPHER 'DHE-RSA-AES256-SHA' AND SUBJECT '/CN=o''neil';", control.GetCurrentAlterText(true));
+        Assert.Equal(ApplyChangesResult.Success, control.ApplyChanges());
+        Assert.Equal(new[] { "ALTER USER 'ann'@'%' REQUIRE CIPHER 'DHE-RSA-AES256-SHA' AND SUBJECT '/CN=o''neil';" }, server.Executed);
+        Assert.Equal(Authentications.Specified, user.Authentication);
+
+        // Back to plain SSL: the requirement alone is scripted.
+        ((DevExpress.XtraEditors.ComboBoxEdit)control.Field("cbAuthentication")).SelectedIndex = (int)Authentications.Ssl;
+        Assert.Equal("ALTER USER 'ann'@'%' REQUIRE SSL;", control.GetCurrentAlterText(true));
+      }
+    }
+
+    [Fact]
+    public void AnSslRequirementOfGivenValuesWithNoneGivenIsRefusedBeforeAnythingRuns()
+    {
+      var server = new MySqlServer();
+      using (var control = EditOn("MySqlSecurity.Editors.MySqlUserSslEditorPage", new MySqlUser("ann", "%", server.Support) { IsNotCreated = false }))
+      {
+        ((DevExpress.XtraEditors.ComboBoxEdit)control.Field("cbAuthentication")).SelectedIndex = (int)Authentications.Specified;
+        Assert.Throws<MessageException>(() => control.ApplyChanges());
+        Assert.Empty(server.Executed);
+      }
+    }
+
+    [Fact]
+    public void ANewMySqlRoleNamedOnItsGeneralPageIsScriptedAsCreateRole()
+    {
+      var role = new MySqlRole("", "%", new MySqlServer().Support);
+      role.SystemPrivileges.Add(new PrivilegeBase("Select"));
+      using (var control = EditOn("MySql.Security.MySqlGeneralEditorPage", role))
+      {
+        control.Field("edName").Text = "readers";
+        control.Field("edHost").Text = " localhost ";
+        Assert.Equal("CREATE ROLE 'readers'@'localhost';\nGRANT SELECT ON *.* TO 'readers'@'localhost';", control.GetCurrentAlterText(true));
+      }
+    }
   }
 }

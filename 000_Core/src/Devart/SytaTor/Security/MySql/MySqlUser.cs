@@ -163,7 +163,7 @@ namespace Devart.SytaTor.Security.MySql
     public override DbObjectState ObjectState { get; set; }
     public override ITextAddress Location { get { return null; } }
     public override IDataConnectionSupport ConnectionSupport { get { return connection; } }
-    public override IServerInformation ServerInformation { get { return null; } }
+    public override IServerInformation ServerInformation { get { return connection == null ? null : connection.ServerInformation; } }
     public override SchemaType SchemaType { get { return default(SchemaType); } }
     public override bool IsNotCreated { get; set; }
     public override bool IsSystem { get { return false; } }
