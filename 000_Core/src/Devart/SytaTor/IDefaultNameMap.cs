@@ -7,5 +7,7 @@ namespace Devart.SytaTor
   /// </summary>
   public interface IDefaultNameMap
   {
+    /// <summary>The name of the default owner of that kind (the current database...), or null.</summary>
+    string GetCurrentOwner(Devart.Shell.Common.BitSet type);
   }
 }

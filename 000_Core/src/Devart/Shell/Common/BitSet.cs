@@ -7,7 +7,7 @@ namespace Devart.Shell.Common
   /// <summary>
   /// A set of bit positions of any size, compared by value: the base of the object type masks.
   /// </summary>
-  public class BitSet : IEquatable<BitSet>, IComparable<BitSet>
+  public partial class BitSet : IEquatable<BitSet>, IComparable<BitSet>
   {
     private readonly ulong[] words;
 

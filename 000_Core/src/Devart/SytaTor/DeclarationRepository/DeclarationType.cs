@@ -2,10 +2,122 @@ using Devart.Shell.Common;
 
 namespace Devart.SytaTor.DeclarationRepository
 {
-  /// <summary>The kinds of declarations of the completion engine, as bit masks (BitSet), one bit a kind.</summary>
+  /// <summary>
+  /// The kinds of declarations of the completion engine, as bit masks (BitSet), one bit a kind; the plural
+  /// names are unions of kinds that the engine searches together. None is the empty mask.
+  /// </summary>
   public static class DeclarationType
   {
-    /// <summary>A database: the owner that unqualified names of a script resolve in.</summary>
+    public static readonly BitSet None = 0UL;
     public static readonly BitSet Database = new BitSet(1);
+    public static readonly BitSet Column = new BitSet(2);
+    public static readonly BitSet Variable = new BitSet(3);
+    public static readonly BitSet Alias = new BitSet(4);
+    public static readonly BitSet Parameter = new BitSet(5);
+    public static readonly BitSet Table = new BitSet(6);
+    public static readonly BitSet Synonym = new BitSet(7);
+    public static readonly BitSet ColumnAlias = new BitSet(8);
+    public static readonly BitSet SelectListAlias = new BitSet(9);
+    public static readonly BitSet CteTable = new BitSet(10);
+    public static readonly BitSet BuiltInFunction = new BitSet(11);
+    public static readonly BitSet View = new BitSet(12);
+    public static readonly BitSet Schema = new BitSet(13);
+    public static readonly BitSet TableValuedFunction = new BitSet(14);
+    public static readonly BitSet MultiColumn = new BitSet(15);
+    public static readonly BitSet Function = new BitSet(16);
+    public static readonly BitSet DmlAlias = new BitSet(17);
+    public static readonly BitSet ColumnKeyword = new BitSet(18);
+    public static readonly BitSet SystemVariable = new BitSet(19);
+    public static readonly BitSet SystemDataType = new BitSet(20);
+    public static readonly BitSet MacrosVariable = new BitSet(21);
+    public static readonly BitSet JoinCondition = new BitSet(22);
+    public static readonly BitSet Index = new BitSet(23);
+    public static readonly BitSet ForeignKey = new BitSet(24);
+    public static readonly BitSet CursorParameter = new BitSet(25);
+    public static readonly BitSet Server = new BitSet(26);
+    public static readonly BitSet Sequence = new BitSet(27);
+    public static readonly BitSet Constant = new BitSet(28);
+    public static readonly BitSet BuiltInTableFunction = new BitSet(29);
+    public static readonly BitSet UserTableType = new BitSet(30);
+    public static readonly BitSet UserDataType = new BitSet(31);
+    public static readonly BitSet UnnamedQuery = new BitSet(32);
+    public static readonly BitSet TableVariable = new BitSet(33);
+    public static readonly BitSet Procedure = new BitSet(34);
+    public static readonly BitSet LinkedServer = new BitSet(35);
+    public static readonly BitSet JoinClause = new BitSet(36);
+    public static readonly BitSet CursorVariable = new BitSet(37);
+    public static readonly BitSet Cursor = new BitSet(38);
+    public static readonly BitSet ClrDataType = new BitSet(39);
+    public static readonly BitSet User = new BitSet(40);
+    public static readonly BitSet SystemVariablesModifier = new BitSet(41);
+    public static readonly BitSet MappedLabel = new BitSet(42);
+    public static readonly BitSet CollectionType = new BitSet(43);
+    public static readonly BitSet TableSource = new BitSet(44);
+    public static readonly BitSet NamedNotation = new BitSet(45);
+    public static readonly BitSet MappedStoredRoutine = new BitSet(46);
+    public static readonly BitSet FromListItem = new BitSet(47);
+    public static readonly BitSet UserVariable = new BitSet(48);
+    public static readonly BitSet Trigger = new BitSet(49);
+    public static readonly BitSet ToDbObjectConstant = new BitSet(50);
+    public static readonly BitSet StoredRoutine = new BitSet(51);
+    public static readonly BitSet SpatialReferenceSystem = new BitSet(52);
+    public static readonly BitSet Role = new BitSet(53);
+    public static readonly BitSet Package = new BitSet(54);
+    public static readonly BitSet ObjectType = new BitSet(55);
+    public static readonly BitSet MaterializedView = new BitSet(56);
+    public static readonly BitSet Label = new BitSet(57);
+    public static readonly BitSet Exception = new BitSet(58);
+    public static readonly BitSet DdlTrigger = new BitSet(59);
+    public static readonly BitSet Transaction = new BitSet(60);
+    public static readonly BitSet Sql = new BitSet(61);
+    public static readonly BitSet Event = new BitSet(62);
+    public static readonly BitSet ApplicationRole = new BitSet(63);
+    public static readonly BitSet XmlSchemaCollection = new BitSet(64);
+    public static readonly BitSet Window = new BitSet(65);
+    public static readonly BitSet TriggerFunction = new BitSet(66);
+    public static readonly BitSet Tablespace = new BitSet(67);
+    public static readonly BitSet Statistic = new BitSet(68);
+    public static readonly BitSet Rule = new BitSet(69);
+    public static readonly BitSet Record = new BitSet(70);
+    public static readonly BitSet Queue = new BitSet(71);
+    public static readonly BitSet PropertyValue = new BitSet(72);
+    public static readonly BitSet OutputParameter = new BitSet(73);
+    public static readonly BitSet InternalMember = new BitSet(74);
+    public static readonly BitSet FulltextStoplist = new BitSet(75);
+    public static readonly BitSet EventTriggerFunction = new BitSet(76);
+    public static readonly BitSet DmlTarget = new BitSet(77);
+    public static readonly BitSet Default = new BitSet(78);
+    public static readonly BitSet Cluster = new BitSet(79);
+    public static readonly BitSet ClrMethod = new BitSet(80);
+    public static readonly BitSet ClrClass = new BitSet(81);
+    public static readonly BitSet ClauseCompleteItem = new BitSet(82);
+    public static readonly BitSet Charset = new BitSet(83);
+    public static readonly BitSet ChangeSourceFunction = new BitSet(84);
+    public static readonly BitSet Assembly = new BitSet(85);
+    public static readonly BitSet UniqueKey = new BitSet(86);
+    public static readonly BitSet CheckConstraint = new BitSet(87);
+    public static readonly BitSet DefaultConstraint = new BitSet(88);
+    public static readonly BitSet PrimaryKey = new BitSet(89);
+    public static readonly BitSet TablesSourceTypes = Table | View | CteTable | TableValuedFunction | BuiltInTableFunction | TableVariable | Synonym | MaterializedView | UnnamedQuery | LinkedServer;
+    public static readonly BitSet TableSourceReferences = Alias | DmlAlias | CteTable | UnnamedQuery | FromListItem;
+    public static readonly BitSet Constraints = ForeignKey | UniqueKey | CheckConstraint | DefaultConstraint | PrimaryKey;
+    public static readonly BitSet TableSourceMembers = Column | MultiColumn | Index | Trigger | Statistic | Constraints;
+    public static readonly BitSet Aliases = Alias | ColumnAlias | SelectListAlias | DmlAlias;
+    public static readonly BitSet Parameters = Parameter | CursorParameter | OutputParameter;
+    public static readonly BitSet Functions = Function | BuiltInFunction | TableValuedFunction | BuiltInTableFunction | TriggerFunction | EventTriggerFunction;
+    public static readonly BitSet Procedures = Procedure | StoredRoutine | MappedStoredRoutine;
+    public static readonly BitSet SystemDataTypes = SystemDataType;
+    public static readonly BitSet UserDataTypes = UserDataType | UserTableType | ClrDataType | CollectionType;
+    public static readonly BitSet AllDataTypes = SystemDataTypes | UserDataTypes;
+    public static readonly BitSet InternalTypes = Record | CollectionType | ObjectType;
+    public static readonly BitSet CursorTypes = Cursor | CursorVariable;
+    public static readonly BitSet TypedItems = Column | Variable | Parameters | Constant | SystemVariable | UserVariable | MacrosVariable | TableVariable | CursorVariable;
+    public static readonly BitSet ObjectLevelMembers = TableSourceMembers | Parameters;
+    public static readonly BitSet BuiltInMembers = BuiltInFunction | BuiltInTableFunction | SystemVariable | SystemDataType;
+    public static readonly BitSet SchemaLevelObjects = Table | View | Function | TableValuedFunction | Procedure | Synonym | Sequence | UserDataType | UserTableType | MaterializedView | Package | XmlSchemaCollection | Queue | Rule | Default | Trigger;
+    public static readonly BitSet DatabaseLevelObjects = Schema | User | Role | ApplicationRole | Assembly | DdlTrigger | FulltextStoplist | Event;
+    public static readonly BitSet SourceTextObjects = View | Function | TableValuedFunction | Procedure | Trigger | DdlTrigger | Package | MaterializedView;
+    public static readonly BitSet MappedObjects = MappedLabel | MappedStoredRoutine;
+    public static readonly BitSet ColumnPrefix = Server | LinkedServer | Database | Schema | TablesSourceTypes | TableSourceReferences;
   }
 }

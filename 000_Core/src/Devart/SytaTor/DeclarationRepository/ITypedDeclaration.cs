@@ -1,9 +1,15 @@
 namespace Devart.SytaTor.DeclarationRepository
 {
-    /// <summary>
-    /// The code completion engine's ITypedDeclaration, as its callers use it.
-    /// </summary>
-    public interface ITypedDeclaration
+    /// <summary>A declaration of a data type (a column, variable, parameter, function result).</summary>
+    public interface ITypedDeclaration : IDeclaration
     {
+        IDataTypeInfo DataTypeInfo { get; }
+
+        /// <summary>The declaration of its type when that is a user type or a variable's type, else null.</summary>
+        IDeclaration TypeDeclaration { get; }
+
+        bool NeedResolve { get; }
+
+        bool IsResolved { get; }
     }
 }
