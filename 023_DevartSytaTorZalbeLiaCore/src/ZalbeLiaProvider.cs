@@ -342,8 +342,8 @@ namespace Devart.SytaTor.ZalbeLia.Core
                     var span = new HighlightSpan(token.TextSpan)
                     {
                         Intensity = HighlightIntensity.Strong,
-                        HighlightPosition = token.Type == CloseBracketToken ? HighlightPositionType.End : HighlightPositionType.Start,
-                        NavigationPosition = token.Type == CloseBracketToken ? NavigationPositionType.OnBackEdge : NavigationPositionType.OnForwardEdge,
+                        HighlightPosition = token.Type == CloseBracketToken ? HighlightPositionType.OnBackEdge : HighlightPositionType.OnFrontEdge,
+                        NavigationPosition = token.Type == CloseBracketToken ? NavigationPositionType.OnBackEdge : NavigationPositionType.OnFrontEdge,
                     };
 
                     if (fromStart)

@@ -87,5 +87,53 @@ namespace Wintellect.PowerCollections
         count++;
       return count;
     }
+      /// <summary>Sorts the list in place (not stable).</summary>
+    public static void SortInPlace<T>(IList<T> list, IComparer<T> comparer)
+    {
+      T[] items = new T[list.Count];
+      list.CopyTo(items, 0);
+      Array.Sort(items, comparer);
+      for (int i = 0; i < items.Length; i++)
+        list[i] = items[i];
+    }
+
+    public static void SortInPlace<T>(IList<T> list, Comparison<T> comparison)
+    {
+      SortInPlace(list, Comparer<T>.Create(comparison));
+    }
+
+    /// <summary>Sorts the list in place; items that compare equal keep their order.</summary>
+    public static void StableSortInPlace<T>(IList<T> list, IComparer<T> comparer)
+    {
+      List<T> sorted = new List<T>(System.Linq.Enumerable.OrderBy(list, item => item, comparer));
+      for (int i = 0; i < sorted.Count; i++)
+        list[i] = sorted[i];
+    }
+
+    public static void StableSortInPlace<T>(IList<T> list, Comparison<T> comparison)
+    {
+      StableSortInPlace(list, Comparer<T>.Create(comparison));
+    }
+
+    /// <summary>Removes the items that match from the collection and answers them.</summary>
+    public static ICollection<T> RemoveWhere<T>(ICollection<T> collection, Predicate<T> predicate)
+    {
+      List<T> removed = new List<T>();
+      foreach (T item in collection)
+        if (predicate(item))
+          removed.Add(item);
+      foreach (T item in removed)
+        collection.Remove(item);
+      return removed;
+    }
+
+    /// <summary>Whether an item of the collection matches.</summary>
+    public static bool Exists<T>(IEnumerable<T> collection, Predicate<T> predicate)
+    {
+      foreach (T item in collection)
+        if (predicate(item))
+          return true;
+      return false;
+    }
   }
 }

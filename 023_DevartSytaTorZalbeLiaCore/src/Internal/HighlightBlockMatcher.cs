@@ -158,7 +158,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Internal
 			// stop token.
 			if (item.Location != ItemLocation.NodeStart && item.Location != ItemLocation.SubNodeStart)
 			{
-				navigationContext = NavigationTarget.ToStopTokenBackEdge;
+				navigationContext = NavigationTarget.ToBackEdge;
 			}
 			else
 			{

@@ -61,7 +61,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 
       if (!addDeclarationAndContinue)
       {
-        if ((declaration.Type & DeclarationType.StoredRoutine) != Shell.Common.BitSet.EmptySet)
+        if ((declaration.Type & DeclarationType.StoredRoutine) != Shell.Common.BitSet.Empty)
         {
           match.Declaration.LoadMembers(DeclarationType.ObjectLevelMembers, loader);
 

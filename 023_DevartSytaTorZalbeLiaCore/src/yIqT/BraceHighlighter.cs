@@ -50,8 +50,8 @@ namespace yIqT {
                 // back to zero.
                 if ((spans.Count == 0 && balance == 1) || (spans.Count == 1 && balance == 0)) {
                     var span = new HighlightSpan(token.TextSpan, HighlightIntensity.Full,
-                        token.Type == RightBraceToken ? SpanPosition.Right : SpanPosition.Left,
-                        token.Type == RightBraceToken ? NavigationTarget.Right : NavigationTarget.Left);
+                        token.Type == RightBraceToken ? SpanPosition.BackEdge : SpanPosition.FrontEdge,
+                        token.Type == RightBraceToken ? NavigationTarget.ToBackEdge : NavigationTarget.ToFrontEdge);
 
                     if (isFwd)
                         spans.Add(span);

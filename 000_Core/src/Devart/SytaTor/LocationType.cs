@@ -6,6 +6,17 @@ namespace Devart.SytaTor
   {
     ProviderSpecific,
     File,
-    Server
+    Server,
+    Auxiliary,
+    BuiltIn,
+    Compilation,
+    CutFromEnd,
+    Database,
+    Module,
+    NOCutFromEnd,
+    Project,
+    Script,
+    ScriptSnapshot,
+    System
   }
 }

@@ -12,6 +12,10 @@ namespace Devart.SytaTor
     Double,
 
     /// <summary>A bracket: a quoted name.</summary>
-    Bracket
+    Bracket,
+    Default,
+    QuoteForce,
+    QuoteNameIfNeeded,
+    Unknown
   }
 }

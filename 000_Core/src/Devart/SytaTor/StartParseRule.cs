@@ -4,6 +4,11 @@ namespace Devart.SytaTor
   public enum StartParseRule
   {
     /// <summary>A script of statements.</summary>
-    Default
+    Default,
+    ExpressionList,
+    ParameterList,
+    SelectList,
+    SqlScript,
+    Statement
   }
 }

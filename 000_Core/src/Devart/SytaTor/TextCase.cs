@@ -5,6 +5,8 @@ namespace Devart.SytaTor
   public enum TextCase
   {
     UpperCase,
-    NoChange
+    NoChange,
+    Original,
+    WrittenCase
   }
 }

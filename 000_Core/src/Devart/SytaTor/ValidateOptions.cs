@@ -41,6 +41,13 @@ namespace Devart.SytaTor
     /// <summary>A keyword is quoted (second name of QuoteIfKeyword).</summary>
     KeywordQuoted = QuoteIfKeyword,
     /// <summary>A name with characters an identifier may not hold is quoted (second name of QuoteIfNeeded).</summary>
-    HaveInvalidCharsQuoted = QuoteIfNeeded
+    HaveInvalidCharsQuoted = QuoteIfNeeded,
+    AllowBrackets = 0x8000000,
+    BareSyntax = 0x10000000,
+    ForceQuote = 0x20000000,
+    IdentifiersAndShorthands = 0x40000000,
+    IgnoreQuotes = 0x80000000,
+    PreserveQuoted = 0x100000000,
+    QuoteDigitStart = 0x200000000
   }
 }

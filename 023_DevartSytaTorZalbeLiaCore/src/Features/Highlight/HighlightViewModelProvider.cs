@@ -11,15 +11,15 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Highlight {
     public class HighlightViewModelProvider : IZalbeLiaViewModelProvider {
         private readonly IIocContainer container;
         private readonly IDbEditorSource source;
-        private readonly SyntaxHighlighter _firstSyntaxHighlighter;
-        private readonly OccurrencesHighlighter _firstOccurencesHighlighter;
+        private readonly HighlightBracketsService _firstSyntaxHighlighter;
+        private readonly HighlightBlocksService _firstOccurencesHighlighter;
         private readonly IHighlightOccurrencesDataProvider _highlightOccurrencesDataProvider;
 
         public HighlightViewModelProvider(IIocContainer container, IZalbeLiaEnvironmentDescriptor environment, IDbEditorSource source) {
             this.container = container;
             this.source = source;
-            _firstSyntaxHighlighter = new SyntaxHighlighter(container, source);
-            _firstOccurencesHighlighter = new OccurrencesHighlighter(container, source);
+            _firstSyntaxHighlighter = new HighlightBracketsService(container, source);
+            _firstOccurencesHighlighter = new HighlightBlocksService(container, source);
             _highlightOccurrencesDataProvider = CreateHighlightOccurrencesDataProvider(container, environment, source);
         }
 
@@ -53,21 +53,21 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Highlight {
         }
 
         private void HandleInsertValues(List<HighlightViewModel> viewModelList, System.Drawing.Point relativePoint) {
-            var declarationsContext = new InnerBlockHighlightContextCreator(container);
-            var blockContext = declarationsContext.Create(source, relativePoint);
+            var declarationsContext = new HighlightDmlService(container);
+            var blockContext = declarationsContext.GetData(source, relativePoint);
 
             if (blockContext != null)
-                viewModelList.AddRange(blockContext.CreateViewModels().Select(vm => HandleKeyword(vm)));
+                viewModelList.AddRange(blockContext.ValueRows.Select(vm => HandleKeyword(vm)));
         }
 
         private void HandleBrackets(List<HighlightViewModel> viewModelList, IEnumerable<int> tokens, System.Drawing.Point point) {
             foreach (var token in tokens) {
-                if (token == _firstSyntaxHighlighter.LeftBracketToken ||
-                    token == _firstSyntaxHighlighter.RightBracketToken) {
-                    viewModelList.Add(HighlightViewModel.FromSpans(_firstSyntaxHighlighter.GetSpans(point, token), HighlightType.Brackets));
+                if (token == _firstSyntaxHighlighter.OpenBracketTokenType ||
+                    token == _firstSyntaxHighlighter.CloseBracketTokenType) {
+                    viewModelList.Add(HighlightViewModel.FromSpans(_firstSyntaxHighlighter.GetBracketSpans(point, token), HighlightType.Brackets));
                     continue;
                 }
-                viewModelList.Add(HighlightViewModel.FromSpans(_firstOccurencesHighlighter.GetSpans(point, token),
+                viewModelList.Add(HighlightViewModel.FromSpans(_firstOccurencesHighlighter.GetContextSpans(point, token),
                                                           HighlightType.SyntaxPairs));
             }
         }
@@ -75,11 +75,11 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Highlight {
         /// <summary>
         /// The first span of a block is primary and all later ones secondary.
         /// </summary>
-        private IEnumerable<HighlightSpan> ConvertSpans(HighlightBlock block) {
+        private IEnumerable<HighlightSpan> ConvertSpans(HighlightBracketsRow block) {
             HighlightIntensity spanIntensity = HighlightIntensity.Primary;
             // The intensity lives outside the lambda, so it is assigned in enumeration order and
             // only resets on a new call to this method.
-            var spans = block.GetTextSpans().Select(s => {
+            var spans = block.GetAllSpans().Select(s => {
                 var highlightSpan = new HighlightSpan(s, spanIntensity, SpanPosition.WholeSpan, NavigationTarget.ToFrontEdge);
                 spanIntensity = HighlightIntensity.Secondary;
                 return highlightSpan;
@@ -87,7 +87,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Highlight {
             return spans;
         }
 
-        private HighlightViewModel HandleKeyword(HighlightBlock block) {
+        private HighlightViewModel HandleKeyword(HighlightBracketsRow block) {
             return HighlightViewModel.FromSpans(ConvertSpans(block), HighlightType.InsertValues);
         }
     }

@@ -175,9 +175,9 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 				{
 					// Columns are not sorted by name, so they keep their grouping and are only
 					// ordered by their table's level below.
-					if ((x.Type & columnsBitSet) == BitSet.EmptyBitSet)
+					if ((x.Type & columnsBitSet) == BitSet.Empty)
 					{
-						if (isLocalOwnerStructure && (x.Type & tablesBitset) != BitSet.EmptyBitSet)
+						if (isLocalOwnerStructure && (x.Type & tablesBitset) != BitSet.Empty)
 						{
 							result = CompareByOwnerLevel(x, y);
 						}
@@ -188,7 +188,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 					}
 
 					if ((result == 0) && isGroupByOwner && (x.Parent != null) && (y.Parent != null)
-					    && ((x.Parent.Type & tablesBitset) != BitSet.EmptyBitSet))
+					    && ((x.Parent.Type & tablesBitset) != BitSet.Empty))
 					{
 						result = CompareByOwnerLevel(x.Parent, y.Parent);
 					}

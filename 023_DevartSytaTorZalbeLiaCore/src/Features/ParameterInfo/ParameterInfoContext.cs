@@ -31,7 +31,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo
             CommaLocations = item.Commas;
             InnerCallStackItemRanges = item.InnerCallStackItemRanges;
 
-            InfoType = item.IsInsert ? ParameterInfoType.Insert : ParameterInfoType.FunctionProcedure;
+            InfoType = item.IsInsert ? ParameterInfoType.InsertValues : ParameterInfoType.RoutineParameters;
             // Column names are kept only when present, so an empty list leaves ColumnNames null.
             if (item.InsertColumnNames?.Count > 0)
             {

@@ -32,11 +32,11 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo
 			// Routine calls need a non-empty code context with the ParameterInfoAllowed flag;
 			// insert values only need a code context.
 			if (codeContext == null || !(result.Context.SyntaxContext is ParameterInfoContext paramContext)
-				|| ((paramContext.InfoType == ParameterInfoType.Parameters) && (codeContext.IsEmpty || !ZalbeLiaExtensionUtils.GetFlag(codeContext, "ParameterInfoAllowed"))))
+				|| ((paramContext.InfoType == ParameterInfoType.RoutineParameters) && (codeContext.IsEmpty || !ZalbeLiaExtensionUtils.GetFlag(codeContext, "ParameterInfoAllowed"))))
 				return null;
 
 			var searchResult = _dataProvider.GetList(_environment, paramContext, codeContext);
-			ParameterInfoViewModel viewModel = (paramContext.InfoType == ParameterInfoType.Parameters) ? CreateParametersViewModel(searchResult, paramContext) : CreateInsertValuesViewModel(searchResult, paramContext);
+			ParameterInfoViewModel viewModel = (paramContext.InfoType == ParameterInfoType.RoutineParameters) ? CreateParametersViewModel(searchResult, paramContext) : CreateInsertValuesViewModel(searchResult, paramContext);
 			if (viewModel != null)
 				viewModel.UpdateInfo.UpdateContext = result;
 

@@ -6,6 +6,9 @@ namespace Devart.Shell.Common
   /// </summary>
   public partial class BitSet
   {
+    /// <summary>The set of no bits.</summary>
+    public static readonly BitSet Empty = new BitSet(new ulong[0]);
+
     public static BitSet operator |(BitSet a, BitSet b)
     {
       if (ReferenceEquals(a, null)) return b;

@@ -12,6 +12,8 @@ namespace Devart.SytaTor.DeclarationRepository
     Verbatim = 4,
     ReconvertIdentifier = 8,
     NonFormatting = 16,
-    IsCodeScriptWithoutName = 32
+    IsCodeScriptWithoutName = 32,
+    ExcludeParentName = 64,
+    FilterByServerContext = 128
   }
 }

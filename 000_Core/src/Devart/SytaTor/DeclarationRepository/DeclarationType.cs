@@ -98,6 +98,7 @@ namespace Devart.SytaTor.DeclarationRepository
     public static readonly BitSet CheckConstraint = new BitSet(87);
     public static readonly BitSet DefaultConstraint = new BitSet(88);
     public static readonly BitSet PrimaryKey = new BitSet(89);
+    public static readonly BitSet Sql92DataType = new BitSet(95);
     public static readonly BitSet TablesSourceTypes = Table | View | CteTable | TableValuedFunction | BuiltInTableFunction | TableVariable | Synonym | MaterializedView | UnnamedQuery | LinkedServer;
     public static readonly BitSet TableSourceReferences = Alias | DmlAlias | CteTable | UnnamedQuery | FromListItem;
     public static readonly BitSet Constraints = ForeignKey | UniqueKey | CheckConstraint | DefaultConstraint | PrimaryKey;

@@ -13,7 +13,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
 	{
 		Block,
 		BlockAndMove,
-		BlockIfLast
+		BlockIfLast,
+		Cancel
 	}
 
 	public interface ICompletionTextGenerator

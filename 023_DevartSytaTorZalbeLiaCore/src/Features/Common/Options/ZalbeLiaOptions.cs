@@ -7,7 +7,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Options
 	{
 		AppendTable,
 		AppendSchema,
-		AppendDatabase
+		AppendDatabase,
+		NoQualify
 	}
 
 	/// <summary>
