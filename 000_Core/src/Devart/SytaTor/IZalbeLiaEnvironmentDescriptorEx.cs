@@ -8,8 +8,8 @@ namespace Devart.SytaTor
   /// </summary>
   public interface IZalbeLiaEnvironmentDescriptorEx : IZalbeLiaEnvironmentDescriptor
   {
-    IDefaultNameMap GetDefaultOwners(Point position);
+    new IDefaultNameMap GetDefaultOwners(Point position);
 
-    ISqlScriptState GetScriptState(Point position);
+    new ISqlScriptState GetScriptState(Point position);
   }
 }
