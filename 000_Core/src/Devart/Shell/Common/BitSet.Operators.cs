@@ -25,6 +25,16 @@ namespace Devart.Shell.Common
       return new BitSet(result);
     }
 
+    /// <summary>The bits not in the set, over at least the first 128 bits.</summary>
+    public static BitSet operator ~(BitSet a)
+    {
+      ulong[] words = a == null ? new ulong[0] : a.words;
+      ulong[] result = new ulong[System.Math.Max(words.Length, 2)];
+      for (int i = 0; i < result.Length; i++)
+        result[i] = ~(i < words.Length ? words[i] : 0UL);
+      return new BitSet(result);
+    }
+
     public static bool operator ==(BitSet a, BitSet b)
     {
       return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);

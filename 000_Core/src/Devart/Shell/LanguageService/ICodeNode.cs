@@ -1,9 +1,16 @@
+using System.Collections.Generic;
+
 namespace Devart.Shell.LanguageService
 {
-    /// <summary>
-    /// The code completion engine's ICodeNode, as its callers use it.
-    /// </summary>
+    /// <summary>A node of a parsed code tree (a statement, a block): the tokens that open and close it, its parent and children.</summary>
     public interface ICodeNode
     {
+        ICodeNode ParentNode { get; }
+
+        IList<ICodeNode> Children { get; }
+
+        ICodeToken[] StartTokens { get; }
+
+        ICodeToken[] StopTokens { get; }
     }
 }

@@ -1,10 +1,14 @@
 namespace Devart.Shell.LanguageService
 {
-    /// <summary>
-    /// The code completion engine's ICodeToken, as its callers use it.
-    /// </summary>
+    /// <summary>A token of a parsed code tree: its kind, text and span.</summary>
     public interface ICodeToken
     {
+        int Type { get; }
+
+        string Text { get; }
+
+        TextSpan TextSpan { get; }
+
         bool IsEof { get; }
     }
 }

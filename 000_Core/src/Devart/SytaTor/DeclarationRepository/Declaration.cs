@@ -7,7 +7,7 @@ namespace Devart.SytaTor.DeclarationRepository
     /// <summary>
     /// A declaration of the repository: a name of a kind, with its image, place and owner, and named properties.
     /// </summary>
-    public class Declaration : IDeclaration
+    public class Declaration : IDeclaration, ICompletionItem, IFilterableItem
     {
         private DeclarationProperties properties = new DeclarationProperties();
 
@@ -46,6 +46,25 @@ namespace Devart.SytaTor.DeclarationRepository
         public virtual bool CanSelectAsBestMatch
         {
             get { return true; }
+        }
+
+        public virtual string Text
+        {
+            get { return Name; }
+        }
+
+        public ImageResource Overlay { get; set; }
+
+        public CompletionTextOptions Options { get; set; }
+
+        public bool IsFormattingAllowed
+        {
+            get { return (Options & CompletionTextOptions.NonFormatting) == 0; }
+        }
+
+        public bool IsCodeItem
+        {
+            get { return false; }
         }
 
         public IDeclarationProperties Properties

@@ -15,5 +15,17 @@ namespace Devart.SytaTor.LanguageService.Lexer
         string Text { get; }
 
         int Type { get; }
+
+        /// <summary>The kind the parser took the token for (a keyword used as a name...).</summary>
+        int RealType { get; }
+
+        Devart.Shell.TextSpan TextSpan { get; }
+
+        bool IsEof { get; }
+
+        bool IsHidden { get; }
+
+        /// <summary>False for a token cut off by the caret (an unclosed quote).</summary>
+        bool IsComplete { get; }
     }
 }
