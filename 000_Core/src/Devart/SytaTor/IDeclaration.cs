@@ -21,6 +21,10 @@ namespace Devart.SytaTor
 
     string Description { get; }
 
+    Devart.Windows.Forms.Drawing.ImageResource Image { get; }
+
+    Devart.Windows.Forms.Drawing.ImageResource Overlay { get; }
+
     string Details { get; }
 
     /// <summary>A member list's order among equal matches: the higher first.</summary>

@@ -1,4 +1,5 @@
-using System;
+using System.Collections.Generic;
+using Devart.Shell.Common;
 
 namespace Devart.SytaTor
 {
@@ -8,6 +9,13 @@ namespace Devart.SytaTor
   public interface IDefaultNameMap
   {
     /// <summary>The name of the default owner of that kind (the current database...), or null.</summary>
-    string GetCurrentOwner(Devart.Shell.Common.BitSet type);
+    string GetCurrentOwner(BitSet type);
+
+    void SetCurrentOwner(BitSet type, string name);
+
+    IEnumerable<KeyValuePair<BitSet, string>> GetCurrentOwners();
+
+    /// <summary>True when the owner of that kind and name is the current default one.</summary>
+    bool IsDefaultOwner(BitSet type, string name);
   }
 }

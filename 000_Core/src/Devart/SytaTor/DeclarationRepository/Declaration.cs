@@ -84,7 +84,7 @@ namespace Devart.SytaTor.DeclarationRepository
 
         public bool CheckPropertyStatus(string name, PropertyStatus status)
         {
-            return properties.GetStatus(name) == status;
+            return properties.GetPropertyStatus(name) == status;
         }
 
         public List<string> GetFullName(IDefaultNameMap map)

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.DeclarationRepository
 
         public bool IsPropertySupported(string name)
         {
-            return GetStatus(name) == PropertyStatus.Supported;
+            return GetPropertyStatus(name) == PropertyStatus.Supported;
         }
 
         /// <summary>The value set under that name, or the type's default when none is.</summary>
@@ -20,7 +20,7 @@ namespace Devart.SytaTor.DeclarationRepository
             return values.TryGetValue(name, out value) && value is T ? (T)value : default(T);
         }
 
-        public PropertyStatus GetStatus(string name)
+        public PropertyStatus GetPropertyStatus(string name)
         {
             PropertyStatus status;
             return statuses.TryGetValue(name, out status) ? status : PropertyStatus.None;
@@ -32,7 +32,7 @@ namespace Devart.SytaTor.DeclarationRepository
             statuses[name] = PropertyStatus.Supported;
         }
 
-        public void SetStatus(string name, PropertyStatus status)
+        public void SetPropertyStatus(string name, PropertyStatus status)
         {
             statuses[name] = status;
         }

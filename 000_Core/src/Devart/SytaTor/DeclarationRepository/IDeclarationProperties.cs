@@ -7,6 +7,8 @@ namespace Devart.SytaTor.DeclarationRepository
 
         T GetProperty<T>(string name);
 
-        PropertyStatus GetStatus(string name);
+        PropertyStatus GetPropertyStatus(string name);
+
+        void SetPropertyStatus(string name, PropertyStatus status);
     }
 }

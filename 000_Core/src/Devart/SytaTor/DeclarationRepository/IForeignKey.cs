@@ -1,9 +1,16 @@
+using System.Collections.Generic;
+
 namespace Devart.SytaTor.DeclarationRepository
 {
-    /// <summary>
-    /// The code completion engine's IForeignKey, as its callers use it.
-    /// </summary>
-    public interface IForeignKey
+    /// <summary>A foreign key of a table (its Parent): its columns and the table and columns they refer to.</summary>
+    public interface IForeignKey : IDeclaration
     {
+        IList<string> Columns { get; }
+
+        IList<string> ReferencedColumns { get; }
+
+        IDeclaration ReferencedDeclaration { get; }
+
+        ReferenceState State { get; }
     }
 }

@@ -1,9 +1,12 @@
+using System.Collections.Generic;
+
 namespace Devart.SytaTor.DeclarationRepository
 {
-    /// <summary>
-    /// The code completion engine's IProjectOwnerDeclaration, as its callers use it.
-    /// </summary>
-    public interface IProjectOwnerDeclaration
+    /// <summary>The owner of a project's scripts: the virtual owners its scripts name.</summary>
+    public interface IProjectOwnerDeclaration : ICompositeDeclaration
     {
+        bool IsInvisible { get; }
+
+        IEnumerable<IScriptVirtualOwner> GetOwners();
     }
 }

@@ -12,22 +12,19 @@ namespace Devart.SytaTor.DeclarationRepository
     /// references its text makes, and its child scopes in text order; a name not declared here is looked for
     /// in the parent scopes.
     /// </summary>
-    public class ScriptScope : IScriptScope
+    public class ScriptScope : Devart.SytaTor.Scope, IScriptScope
     {
         private readonly List<IScriptScope> scopes = new List<IScriptScope>();
-        private readonly List<IDeclaration> declarations = new List<IDeclaration>();
         private readonly List<IReference> references = new List<IReference>();
         private readonly Dictionary<object, object> localOwners = new Dictionary<object, object>();
 
         public ScriptScope(ScriptScopeType type, ILocation location)
+            : base(location)
         {
             Type = type;
-            Location = location;
         }
 
         public ScriptScopeType Type { get; private set; }
-
-        public ILocation Location { get; private set; }
 
         public IScriptScope ParentScope { get; private set; }
 
@@ -49,7 +46,7 @@ namespace Devart.SytaTor.DeclarationRepository
         /// <summary>The declarations of this scope that refer to others (aliases, table sources).</summary>
         public IEnumerable<IDeclarationReference> DeclarationReferences
         {
-            get { return declarations.OfType<IDeclarationReference>(); }
+            get { return GetAllDeclarations().OfType<IDeclarationReference>(); }
         }
 
         public TextSpan TextSpan
@@ -81,25 +78,9 @@ namespace Devart.SytaTor.DeclarationRepository
             scopes.Insert(index < 0 ? scopes.Count : index, scope);
         }
 
-        public void AddDeclaration(IDeclaration declaration)
-        {
-            declarations.Add(declaration);
-        }
-
         public void AddReference(IReference reference)
         {
             references.Add(reference);
-        }
-
-        /// <summary>The declarations of this scope whose kind shares a bit with the mask.</summary>
-        public IList<IDeclaration> GetDeclarations(BitSet type)
-        {
-            return declarations.Where(d => d.Type != null && d.Type.Contains(type)).ToList();
-        }
-
-        public IList<IDeclaration> GetAllDeclarations()
-        {
-            return declarations.ToList();
         }
 
         /// <summary>The innermost scope under this one whose span holds the position (and that the filter takes), or null.</summary>

@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Shell.Common;
+
+namespace Devart.SytaTor.DeclarationRepository
+{
+    /// <summary>The current default owner of each kind (database, schema); names compare without case.</summary>
+    public class DefaultNameMap : IDefaultNameMap
+    {
+        private readonly List<KeyValuePair<BitSet, string>> owners = new List<KeyValuePair<BitSet, string>>();
+
+        public string GetCurrentOwner(BitSet type)
+        {
+            return owners.Where(o => o.Key == type).Select(o => o.Value).FirstOrDefault();
+        }
+
+        public void SetCurrentOwner(BitSet type, string name)
+        {
+            owners.RemoveAll(o => o.Key == type);
+            if (name != null)
+                owners.Add(new KeyValuePair<BitSet, string>(type, name));
+        }
+
+        public IEnumerable<KeyValuePair<BitSet, string>> GetCurrentOwners()
+        {
+            return owners.ToList();
+        }
+
+        public bool IsDefaultOwner(BitSet type, string name)
+        {
+            string current = GetCurrentOwner(type);
+            return current != null && string.Equals(current, name, StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}
