@@ -37,7 +37,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 					var mm = properties.GetProperty<MemberModifier>("MemberModifier");
 					// A static filter requires the STATIC flag; any other filter accepts INSTANCE
 					// or a member with no modifier at all.
-					statisfyByMemberModifier = (criteria.ScopeTypeFilter == ScriptScopeType.STATIC ? mm.HasFlag(MemberModifier.STATIC) : mm.HasFlag(MemberModifier.INSTANCE) || mm == MemberModifier.None);
+					statisfyByMemberModifier = (criteria.ScopeTypeFilter == ScriptScopeType.STATIC ? mm.HasFlag(MemberModifier.Static) : mm.HasFlag(MemberModifier.Instance) || mm == MemberModifier.None);
 				}
 			}
 

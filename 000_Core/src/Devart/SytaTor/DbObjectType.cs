@@ -49,7 +49,7 @@ namespace Devart.SytaTor
 
     private DbObjectType(ulong[] words) : base(words) { }
 
-    private static DbObjectType Define(string name)
+    public static DbObjectType Define(string name)
     {
       names.Add(name);
       return new DbObjectType(names.Count - 1);

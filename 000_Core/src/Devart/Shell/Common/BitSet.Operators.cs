@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace Devart.Shell.Common
 {
   /// <summary>
@@ -8,6 +10,12 @@ namespace Devart.Shell.Common
   {
     /// <summary>The set of no bits.</summary>
     public static readonly BitSet Empty = new BitSet(new ulong[0]);
+
+    /// <summary>A set of no bits.</summary>
+    public BitSet()
+      : this(new ulong[0])
+    {
+    }
 
     public static BitSet operator |(BitSet a, BitSet b)
     {
@@ -22,6 +30,28 @@ namespace Devart.Shell.Common
       ulong[] result = new ulong[System.Math.Min(a.words.Length, b.words.Length)];
       for (int i = 0; i < result.Length; i++)
         result[i] = a.words[i] & b.words[i];
+      return new BitSet(result);
+    }
+
+    /// <summary>The bits in one set and not in the other.</summary>
+    public static BitSet operator ^(BitSet a, BitSet b)
+    {
+      ulong[] x = a == null ? new ulong[0] : a.words, y = b == null ? new ulong[0] : b.words;
+      ulong[] result = new ulong[System.Math.Max(x.Length, y.Length)];
+      for (int i = 0; i < result.Length; i++)
+        result[i] = (i < x.Length ? x[i] : 0UL) ^ (i < y.Length ? y[i] : 0UL);
+      return new BitSet(result);
+    }
+
+    /// <summary>The set moved up by that many bits (bit i becomes bit i + count).</summary>
+    public static BitSet operator <<(BitSet a, int count)
+    {
+      if (a == null)
+        return new BitSet();
+      int length = a.words.Length == 0 ? 0 : a.Bits.Max() + count + 1;
+      ulong[] result = new ulong[(length + 63) / 64];
+      foreach (int bit in a.Bits)
+        result[(bit + count) / 64] |= 1UL << ((bit + count) % 64);
       return new BitSet(result);
     }
 

@@ -14,7 +14,21 @@ namespace Devart.SytaTor.ZalbeLia
       Access = access;
     }
 
+    public CriteriaInfo(string text, MemberModifier access, string arguments)
+      : this(text, access)
+    {
+      Arguments = arguments;
+    }
+
+    public CriteriaInfo(string text)
+      : this(text, MemberModifier.None)
+    {
+    }
+
     public string Text { get; }
+
+    /// <summary>The text of a call's arguments when the part is a function call, else null.</summary>
+    public string Arguments { get; }
 
     public MemberModifier Access { get; }
 
