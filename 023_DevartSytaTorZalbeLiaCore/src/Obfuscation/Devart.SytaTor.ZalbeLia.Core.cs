@@ -31,7 +31,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Obfuscation
 
 namespace Devart.SytaTor.ZalbeLia
 {
-	public class ClauseCompleteItem : Declaration, zGum
+	public class ClauseCompleteItem : Declaration, IColorTextDeclaration
 	{
 		private readonly List<TextColor> textColors;
 

@@ -39,7 +39,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
       if (texSpan == null)
         return null;
 
-      TreeScope treeScope = TreeBasedDeclarationSearchStrategy.FindScope(scope, texSpan.Start, parameters);
+      IScope treeScope = TreeBasedDeclarationSearchStrategy.FindScope(scope, texSpan.Start, parameters);
       IList<IDeclaration> declarations = treeScope.GetAllDeclarations();
 
       foreach (var decl in declarations)

@@ -9,6 +9,9 @@ namespace Devart.SytaTor
   {
     TextSpan Span { get; }
 
+    /// <summary>The location this one is nested in, or null.</summary>
+    ILocation Parent { get; }
+
     IScriptLocation CreateNested(TextSpan span);
   }
 }

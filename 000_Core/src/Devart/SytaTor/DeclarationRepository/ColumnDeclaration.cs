@@ -3,7 +3,7 @@ using Devart.Windows.Forms.Drawing;
 namespace Devart.SytaTor.DeclarationRepository
 {
     /// <summary>A column of a table source, with its data type and an optional label (a mapped name and its image).</summary>
-    public class ColumnDeclaration : TypedDeclaration
+    public class ColumnDeclaration : TypedDeclaration, IColumnDeclaration
     {
         /// <summary>The image a column is shown with.</summary>
         public static ImageResource ColumnImage { get; set; } = ImageResource.Empty;
@@ -11,6 +11,12 @@ namespace Devart.SytaTor.DeclarationRepository
         public ColumnDeclaration(string name, IDataTypeInfo dataTypeInfo, ILocation location)
             : base(name, DeclarationType.Column, ColumnImage, dataTypeInfo, location)
         {
+        }
+
+        /// <summary>A value can be written to it: it is neither an identity nor a computed column.</summary>
+        public bool IsEditable
+        {
+            get { return !GetProperty<bool>("IsIdentity") && !GetProperty<bool>("IsComputed"); }
         }
 
         public string Label { get; set; }

@@ -77,5 +77,31 @@ namespace Devart.SytaTor.DeclarationRepository
             type.LoadMembers(typeFilter, loader);
             return type.Members.GetMembersByMask(typeFilter);
         }
+        /// <summary>
+        /// The members of the kinds in the mask: the declaration's own; else, for a reference (an alias), those of
+        /// the declaration it refers to (resolved first); else those it has through its type. Members not loaded
+        /// yet are asked for from the loader.
+        /// </summary>
+        public static IList<IDeclaration> GetMembers(this IDeclaration declaration, BitSet mask, IIncompletesStorage loader, IDeclarationResolver resolver, IDefaultNameMap defaultOwners)
+        {
+            ICompositeDeclaration composite = declaration as ICompositeDeclaration;
+            if (composite != null)
+            {
+                composite.LoadMembers(mask, loader);
+                IList<IDeclaration> own = composite.Members.GetMembersByMask(mask);
+                if (own.Count > 0)
+                    return own;
+            }
+            IDeclarationReference reference = declaration as IDeclarationReference;
+            if (reference != null)
+            {
+                if (reference.State != ReferenceState.Resolved && resolver != null)
+                    resolver.Resolve(declaration, defaultOwners, false, loader);
+                IDeclaration referenced = reference.ReferencedDeclaration;
+                if (referenced != null && !ReferenceEquals(referenced, declaration))
+                    return referenced.GetMembers(mask, loader, resolver, defaultOwners);
+            }
+            return declaration.GetTypedDeclarationMembers(mask, loader, resolver, defaultOwners);
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace Devart.SytaTor.DeclarationRepository
     /// A declaration that stands for another one named in the script (an alias of a table, a table source):
     /// the names it refers by, and what it resolved to, in which state and at which repository version.
     /// </summary>
-    public class ReferenceDeclaration : CompositeDeclaration, IDeclarationReference
+    public class ReferenceDeclaration : BaseReferenceDeclaration, IDeclarationReference
     {
         private string[] referenceNames;
         private string referenceText;
@@ -56,11 +56,6 @@ namespace Devart.SytaTor.DeclarationRepository
         public int RepositoryVersion { get; private set; }
 
         public ReferenceKind Kind { get; set; }
-
-        public bool IsUnnamed
-        {
-            get { return string.IsNullOrEmpty(Name); }
-        }
 
         public string CurrentDatabase { get; set; }
 

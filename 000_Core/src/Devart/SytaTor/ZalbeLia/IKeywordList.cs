@@ -1,9 +1,16 @@
 namespace Devart.SytaTor.ZalbeLia
 {
-    /// <summary>
-    /// The code completion engine's IKeywordList, as its callers use it.
-    /// </summary>
+    /// <summary>The keywords expected at the caret, and what else the parser expects there (a declaration, an identifier, functions, data types).</summary>
     public interface IKeywordList
     {
+        int Count { get; }
+
+        int ExpectedDataTypesNumber { get; }
+
+        int ExpectedFunctionsNumber { get; }
+
+        bool IsDeclarationExpected { get; }
+
+        bool IsIdentifierExpected { get; }
     }
 }

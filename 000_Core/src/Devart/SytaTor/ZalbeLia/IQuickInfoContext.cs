@@ -1,9 +1,12 @@
 namespace Devart.SytaTor.ZalbeLia
 {
-    /// <summary>
-    /// The code completion engine's IQuickInfoContext, as its callers use it.
-    /// </summary>
-    public interface IQuickInfoContext
+    /// <summary>The syntax context of a quick info: what the tip shows, the name part under the caret, and whether the name may be a function.</summary>
+    public interface IQuickInfoContext : ISyntaxContext
     {
+        Devart.SytaTor.LanguageService.Lexer.QuickInfoPromptType Type { get; }
+
+        int ActiveNamePartIndex { get; }
+
+        bool PossibleFunction { get; }
     }
 }

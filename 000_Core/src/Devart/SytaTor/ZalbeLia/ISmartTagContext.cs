@@ -3,7 +3,7 @@ namespace Devart.SytaTor.ZalbeLia
     /// <summary>
     /// The code completion engine's ISmartTagContext, as its callers use it.
     /// </summary>
-    public interface ISmartTagContext
+    public interface ISmartTagContext : ISyntaxContext
     {
     }
 }
