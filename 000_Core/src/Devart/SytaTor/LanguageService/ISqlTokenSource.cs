@@ -1,9 +1,16 @@
+using Devart.Shell.LanguageService;
+
 namespace Devart.SytaTor.LanguageService
 {
-    /// <summary>
-    /// The code completion engine's ISqlTokenSource, as its callers use it.
-    /// </summary>
+    /// <summary>Tokens of a script read one by one.</summary>
     public interface ISqlTokenSource
     {
+        ICodeToken CurrentToken { get; }
+
+        /// <summary>Moves to the next token; false past the last.</summary>
+        bool NextToken();
+
+        /// <summary>The same tokens, double-quoted ones read as names when ANSI quotes are on, else as strings.</summary>
+        ISqlTokenSource ConvertQuotedTokens(bool ansiQuotes);
     }
 }

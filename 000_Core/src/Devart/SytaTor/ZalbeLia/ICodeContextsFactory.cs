@@ -1,9 +1,8 @@
 namespace Devart.SytaTor.ZalbeLia
 {
-    /// <summary>
-    /// The code completion engine's ICodeContextsFactory, as its callers use it.
-    /// </summary>
+    /// <summary>Makes the code context of a kind (for a language, or the default one).</summary>
     public interface ICodeContextsFactory
     {
+        ICodeContext CreateContext(CodeContexts contextType, string languageName = null);
     }
 }

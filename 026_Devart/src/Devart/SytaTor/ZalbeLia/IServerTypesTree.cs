@@ -22,5 +22,9 @@ namespace Devart.SytaTor.ZalbeLia
 		/// Gets list of roots of custom data types.
 		/// </summary>
 		IList<TypesTreeNode> DataTypes { get; }
+
+		Devart.Shell.Common.BitSet TableSourceTypes { get; }
+
+		bool IsTableSource(IDeclaration declaration);
 	}
 }
