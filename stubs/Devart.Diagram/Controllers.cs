@@ -60,6 +60,8 @@ namespace Devart.Diagram
         public ControllerService ControllerService { get; }
         public abstract Type CommandType { get; }
         public abstract bool Execute(Command command);
+        public virtual void DisplayResponse(Command command) { }
+        public virtual void EraseResponse(Command command) { }
     }
 
     public class CommandHandlerCollection : List<ControllerCommandHandler>
@@ -91,21 +93,38 @@ namespace Devart.Diagram
 
         public override bool Execute(Command command)
         {
-            if (ResponseShape == null)
-                ResponseShape = CreateDefaultResponse();
-            ValidateResponse(command);
-            var layer = ResponseLayer() as LayerShape;
-            layer?.Set(Controller, ResponseShape);
+            DisplayResponse(command);
             ControllerService.OnCommandExecuted(Controller, command);
             return true;
         }
+
+        /// <summary>Shows the response shape (the controller's own, else the default) on the handler's layer.</summary>
+        public override void DisplayResponse(Command command)
+        {
+            if (ResponseShape == null)
+                ResponseShape = Controller.CreateResponse(typeof(TCommand) == typeof(FocusCommand) ? Response.Focus : Response.Select) ?? CreateDefaultResponse();
+            ValidateResponse(command);
+            var layer = ResponseLayer() as LayerShape;
+            layer?.Set(Controller, ResponseShape);
+        }
+
+        /// <summary>Takes the response shape off the handler's layer.</summary>
+        public override void EraseResponse(Command command)
+        {
+            (ResponseLayer() as LayerShape)?.Forget(Controller);
+        }
     }
+
+    /// <summary>What a selection asks of a controller (a plain click, or one that adds to the selection).</summary>
+    [Flags]
+    public enum SelectFlags { None = 0, Add = 1 }
 
     public class SelectCommandHandlerBase : ResponseCommandHandlerBase<SelectCommand>
     {
         public SelectCommandHandlerBase(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
         protected override IShape ResponseLayer() { return ControllerService.ViewService.StaticResponseLayer.SelectResponseLayer; }
         protected override IShape CreateDefaultResponse() { return new FrameResponse(ControllerService.ViewService, Response.Select, Controller); }
+        public override bool Execute(Command command) { return Controller.CanSelect(SelectFlags.None) && base.Execute(command); }
     }
 
     public class FocusCommandHandler : ResponseCommandHandlerBase<FocusCommand>
@@ -113,6 +132,7 @@ namespace Devart.Diagram
         public FocusCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
         protected override IShape ResponseLayer() { return ControllerService.ViewService.StaticResponseLayer.FocusResponseLayer; }
         protected override IShape CreateDefaultResponse() { return new FrameResponse(ControllerService.ViewService, Response.Focus, Controller); }
+        public override bool Execute(Command command) { return Controller.CanFocus() && base.Execute(command); }
     }
 
     public class DeleteCommandHandler : ControllerCommandHandler
@@ -194,6 +214,26 @@ namespace Devart.Diagram
             }
         }
 
+        public virtual bool CanSelect(SelectFlags selectFlags) { return true; }
+        public virtual bool CanFocus() { return true; }
+
+        /// <summary>The controller's own shape for a response (null: the handler's default frame).</summary>
+        public virtual IShape CreateResponse(Response response) { return null; }
+
+        public void DisplayResponse(Command command)
+        {
+            foreach (var handler in CommandHandlers.ToArray())
+                if (handler.CommandType.IsInstanceOfType(command))
+                    handler.DisplayResponse(command);
+        }
+
+        public void EraseResponse(Command command)
+        {
+            foreach (var handler in CommandHandlers.ToArray())
+                if (handler.CommandType.IsInstanceOfType(command))
+                    handler.EraseResponse(command);
+        }
+
         public bool IsCommandTypeSupported(Type commandType)
         {
             return CommandHandlers.Any(h => h.CommandType.IsAssignableFrom(commandType));
@@ -270,9 +310,12 @@ namespace Devart.Diagram
             if (comment.HolderModel is LinkableModelBase holder)
             {
                 var r = holder.Bounds;
-                text.Location = new PointD(r.Left + r.Width / 2 + comment.CommentOffset.XValue, r.Top + r.Height / 2 + comment.CommentOffset.YValue);
+                var anchor = comment.Port != null ? comment.Port.GetWorldLocation(r) : new PointD(r.Left + r.Width / 2, r.Top + r.Height / 2);
+                text.Location = new PointD(anchor.XValue + comment.CommentOffset.XValue, anchor.YValue + comment.CommentOffset.YValue);
             }
             var size = ControllerService.ViewService.FontHelper.MeasureString(comment.Text ?? string.Empty, comment.Font, System.Drawing.StringFormat.GenericDefault);
+            if (!comment.MaxSize.IsEmpty)
+                size = new SizeD(Math.Min(size.WidthValue, comment.MaxSize.WidthValue), Math.Min(size.HeightValue, comment.MaxSize.HeightValue));
             text.Size = size;
         }
     }

@@ -33,8 +33,33 @@ namespace Devart.Diagram
         }
     }
 
+    /// <summary>A model that links can start or end at, through its ports.</summary>
+    public interface ILinkableModel : IModel
+    {
+        PointD Location { get; set; }
+        SizeD Size { get; set; }
+        IList<Port> Ports { get; }
+    }
+
+    public enum PortAlignStyle { PortLeft, PortRight, PortMaximized, Hide }
+
+    /// <summary>A point of a model (relative to its top left corner) that a link or a comment is attached at.</summary>
+    public class Port
+    {
+        public PortAlignStyle Align { get; set; }
+        public PointD Location { get; set; }
+
+        /// <summary>The port's point on the diagram for a holder at the given bounds; a maximized port is the holder's center.</summary>
+        public PointD GetWorldLocation(RectangleD holderBounds)
+        {
+            if (Align == PortAlignStyle.PortMaximized || Location.IsEmpty)
+                return new PointD(holderBounds.Left + holderBounds.Width / 2, holderBounds.Top + holderBounds.Height / 2);
+            return new PointD(holderBounds.Left + Location.XValue, holderBounds.Top + Location.YValue);
+        }
+    }
+
     /// <summary>A model placed on the diagram at a location with a size, and the links that end (InLinks) or start (OutLinks) at it.</summary>
-    public abstract class LinkableModelBase : ModelBase
+    public abstract class LinkableModelBase : ModelBase, ILinkableModel
     {
         private PointD location = new PointD(0, 0);
         private SizeD size = new SizeD(48, 48);
@@ -42,7 +67,8 @@ namespace Devart.Diagram
         internal readonly List<LinkModel> outLinks = new List<LinkModel>();
 
         public PointD Location { get { return location; } set { location = value; OnChanged(); } }
-        public SizeD Size { get { return size; } set { size = value; OnChanged(); } }
+        public virtual SizeD Size { get { return size; } set { size = value; OnChanged(); } }
+        public IList<Port> Ports { get; } = new List<Port>();
         public RectangleD Bounds => new RectangleD(location, size);
         public LinkModel[] InLinks => inLinks.ToArray();
         public LinkModel[] OutLinks => outLinks.ToArray();
@@ -59,6 +85,17 @@ namespace Devart.Diagram
             InModel = inModel;
         }
 
+        /// <summary>A link between two models' ports; a null port is the model's center.</summary>
+        public LinkModel(ILinkableModel outModel, Port outPort, ILinkableModel inModel, Port inPort)
+            : this((LinkableModelBase)outModel, (LinkableModelBase)inModel)
+        {
+            OutPort = outPort;
+            InPort = inPort;
+        }
+
+        public Port OutPort { get; set; }
+        public Port InPort { get; set; }
+
         public LinkableModelBase OutModel
         {
             get { return outModel; }
@@ -74,7 +111,7 @@ namespace Devart.Diagram
         internal void Detach() { OutModel = null; InModel = null; }
     }
 
-    public enum ShapeAlignStyle { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight }
+    public enum ShapeAlignStyle { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight, ClientCenter, GridBag }
 
     /// <summary>A text shown beside its holder model, placed by an offset from the holder's center.</summary>
     public class CommentModel : ModelBase
@@ -82,10 +119,15 @@ namespace Devart.Diagram
         private string text;
         private PointD offset = new PointD(0, 0);
 
+        public CommentModel() { }
         public CommentModel(IModel holderModel) { HolderModel = holderModel; }
         public CommentModel(IModel holderModel, ShapeAlignStyle align) : this(holderModel) { Align = align; }
 
-        public IModel HolderModel { get; }
+        public IModel HolderModel { get; set; }
+        /// <summary>The holder's port the comment is attached at (none: the holder's center).</summary>
+        public Port Port { get; set; }
+        /// <summary>The largest size the comment's text is shown in (empty: no limit).</summary>
+        public SizeD MaxSize { get; set; }
         public ShapeAlignStyle Align { get; set; }
         public string Text { get { return text; } set { text = value; OnChanged(); } }
         public Font Font { get; set; } = SystemFonts.DefaultFont;

@@ -47,6 +47,9 @@ namespace Devart.Diagram
         public static bool operator ==(Dimension a, Dimension b) { return a.Equals(b); }
         public static bool operator !=(Dimension a, Dimension b) { return !a.Equals(b); }
         public static implicit operator Dimension(double pixels) { return new Dimension(pixels); }
+        public static Dimension operator +(Dimension a, Dimension b) { return new Dimension(a.ToPixels() + b.ToPixels()); }
+        public static Dimension operator -(Dimension a, Dimension b) { return new Dimension(a.ToPixels() - b.ToPixels()); }
+        public static Dimension operator /(Dimension a, double divisor) { return new Dimension(a.ToPixels() / divisor); }
         public override string ToString() { return Value.ToString(CultureInfo.InvariantCulture); }
     }
 
@@ -73,6 +76,7 @@ namespace Devart.Diagram
         public static readonly SizeD Empty = new SizeD();
         public SizeD(double width, double height) : this(width, height, MeasurementUnits.PixelUnit) { }
         public SizeD(double width, double height, MeasurementUnit unit) { Width = new Dimension(width, unit); Height = new Dimension(height, unit); }
+        public SizeD(Dimension width, Dimension height) { Width = width; Height = height; }
         public Dimension Width { get; set; }
         public Dimension Height { get; set; }
         public double WidthValue => Width.ToPixels();

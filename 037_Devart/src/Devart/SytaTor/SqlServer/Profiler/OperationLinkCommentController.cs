@@ -11,7 +11,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 	{
 		private CommentModel commentModel;
 		private OperationModel holderModel;
-		private Diagram.Diagram diagram;
+		private Devart.Diagram.Diagram diagram;
 		private LineWidthTypeState lineWidthState;
 
 		public OperationLinkCommentController(ControllerService controllerService, IModel model)

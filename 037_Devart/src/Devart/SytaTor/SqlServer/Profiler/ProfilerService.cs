@@ -14,12 +14,12 @@ namespace Devart.SytaTor.SqlServer.Profiler
 	{
 		#region Fields
 
-		private Diagram.Diagram diagram;
+		private Devart.Diagram.Diagram diagram;
 
 		private CostTypeState costTypeState;
 		private LineWidthTypeState lineWidthTypeState;
 
-		public ProfilerService(Diagram.Diagram diagram)
+		public ProfilerService(Devart.Diagram.Diagram diagram)
 		{
 			Guard.ArgumentNotNull(diagram, "diagram");
 			this.diagram = diagram;
