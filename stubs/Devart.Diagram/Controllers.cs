@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Drawing;
 
 namespace Devart.Diagram
 {
@@ -484,6 +485,58 @@ namespace Devart.Diagram
                     return c;
             }
             return RootController;
+        }
+    }
+}
+
+namespace Devart.Diagram
+{
+    /// <summary>The background a free-form root paints under its children, in its color.</summary>
+    public class BackLayerShape : RootShape
+    {
+        public BackLayerShape(ViewService service, Controller controller) : base(service, controller) { }
+
+        public Color Color { get; set; } = Color.Transparent;
+
+        /// <summary>Fills the whole painted area (the canvas's clip) with the layer's color.</summary>
+        public override void Paint(GdiCanvas canvas)
+        {
+            if (Color.A == 0)
+                return;
+            using (var brush = new SolidBrush(Color))
+                canvas.Graphics.FillRectangle(brush, canvas.Graphics.VisibleClipBounds);
+        }
+    }
+
+    /// <summary>A root whose children stand where their models place them, on a colored back layer, with actions of its own added to the diagram's.</summary>
+    public class FreeFormRootController : RootController
+    {
+        public FreeFormRootController(ControllerService controllerService, IModel model) : base(controllerService, model) { }
+
+        public BackLayerShape BackLayer => (BackLayerShape)Shape;
+
+        /// <summary>The controllers of the root's child models.</summary>
+        public IList<Controller> Children
+        {
+            get
+            {
+                var list = new List<Controller>();
+                foreach (var c in ControllerService.Controllers)
+                    if (c != this && c.Model != null && c.Model.Parent == Model)
+                        list.Add(c);
+                return list;
+            }
+        }
+
+        protected override IShape CreateShape() { return new BackLayerShape(ControllerService.ViewService, this); }
+
+        /// <summary>Adds action types to the diagram's actions (each once).</summary>
+        protected void RegisterAdditionalActions(Type[] actionTypes)
+        {
+            var actions = ControllerService.InteractionService.ActionService;
+            foreach (var type in actionTypes)
+                if (!actions.ActionTypes.Contains(type))
+                    actions.ActionTypes.Add(type);
         }
     }
 }

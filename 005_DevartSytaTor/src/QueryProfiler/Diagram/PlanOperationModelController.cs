@@ -26,7 +26,7 @@ namespace Devart.SytaTor.QueryProfiler.Diagram
 
     public IShape GetFocusingShape() => (IShape) panelShape;
 
-    public override bool Execute(Command command)
+    public override bool Execute(Devart.Diagram.Command command)
     {
       // Hovering raises the tooltip event before the normal command handling runs.
       if (command is MouseEnterCommand)
@@ -78,7 +78,7 @@ namespace Devart.SytaTor.QueryProfiler.Diagram
     protected override void RegisterCommandHandlers()
     {
       base.RegisterCommandHandlers();
-      base.CommandHandlers.Add((CommandHandler) new PlanOperationFocusCommandHandler((PlanOperationModelController) this, base.ControllerService));
+      base.CommandHandlers.Add((ControllerCommandHandler) new PlanOperationFocusCommandHandler((PlanOperationModelController) this, base.ControllerService));
     }
 
     protected override IShape CreateShape()
