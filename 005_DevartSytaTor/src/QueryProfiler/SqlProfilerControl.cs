@@ -23,6 +23,7 @@ using Devart.Shell.Core.Interfaces.PropertyBrowser;
 using Devart.Shell.Core.Interfaces.Services.Command;
 using Devart.Windows.Forms.Utils;
 using Devart.Windows.Forms.XtraBars;
+using Devart.Shell.UI.XtraBars;
 using Devart.Windows.Forms.XtraTreeList;
 using Wintellect.PowerCollections;
 using GridView = DevExpress.XtraGrid.Views.Grid.GridView;

@@ -137,6 +137,20 @@ namespace DevExpress.XtraBars
       }
     }
 
+    private StandaloneBarDockControl standaloneBarDockControl;
+
+    /// <summary>The standalone dock control the bar docks in; setting one makes the bar a standalone bar.</summary>
+    public StandaloneBarDockControl StandaloneBarDockControl
+    {
+      get { return standaloneBarDockControl; }
+      set
+      {
+        standaloneBarDockControl = value;
+        if (value != null)
+          DockStyle = BarDockStyle.Standalone;
+      }
+    }
+
     public bool IsFloating
     {
       get { return dockStyle == BarDockStyle.None; }

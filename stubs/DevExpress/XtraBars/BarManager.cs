@@ -440,7 +440,7 @@ namespace DevExpress.XtraBars
       if (IsLoading || form == null)
         return;
       ToolStrip strip = bar.EnsureToolStrip();
-      BarDockControl dock = dockControls[bar.DockStyle];
+      BarDockControl dock = bar.DockStyle == BarDockStyle.Standalone ? bar.StandaloneBarDockControl : dockControls[bar.DockStyle];
       if (dock != null)
       {
         if (strip.Parent != dock)
