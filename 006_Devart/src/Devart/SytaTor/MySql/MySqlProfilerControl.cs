@@ -12,6 +12,10 @@ using Devart.Shell;
 
 namespace Devart.SytaTor.MySql
 {
+	// The profiler of the query profiler part (Devart.SytaTor.QueryProfiler), not 002's of the same names in Devart.SytaTor, which this namespace would find first.
+	using SqlProfilerControl = Devart.SytaTor.QueryProfiler.SqlProfilerControl;
+	using IProfilerElementView = Devart.SytaTor.QueryProfiler.IProfilerElementView;
+	using ProfilerHistoryElement = Devart.SytaTor.QueryProfiler.ProfilerHistoryElement;
 	/// <summary>
 	/// Profiler control for MySQL: adds plan diagrams and SHOW PROFILE output to the base SQL
 	/// profiler and redraws an open comparison when the MySQL profiler options change.
