@@ -143,8 +143,8 @@ namespace Devart.Diagram
         void RemoveChild(IModel model, bool removeLinks);
         void BeginUpdate();
         void EndUpdate();
-        event EventHandler<ModelEventArgs> ChildAdded;
-        event EventHandler<ModelEventArgs> ChildRemoved;
+        event ModelChildChangedEventHandler ChildAdded;
+        event ModelChildChangedEventHandler ChildRemoved;
     }
 
     public class ModelEventArgs : EventArgs
@@ -152,6 +152,14 @@ namespace Devart.Diagram
         public ModelEventArgs(IModel model) { Model = model; }
         public IModel Model { get; }
     }
+
+    /// <summary>Tells of a child model added to or removed from a root.</summary>
+    public class ModelChildChangedEventArgs : ModelEventArgs
+    {
+        public ModelChildChangedEventArgs(IModel model) : base(model) { }
+    }
+
+    public delegate void ModelChildChangedEventHandler(object sender, ModelChildChangedEventArgs e);
 
     public class RootModel : ModelBase, IRootModel
     {
@@ -161,8 +169,8 @@ namespace Devart.Diagram
         public IList<IModel> Children => children;
         public bool GridEnabled { get; set; } = true;
         public bool IsUpdating => updateCount > 0;
-        public event EventHandler<ModelEventArgs> ChildAdded;
-        public event EventHandler<ModelEventArgs> ChildRemoved;
+        public event ModelChildChangedEventHandler ChildAdded;
+        public event ModelChildChangedEventHandler ChildRemoved;
         public event EventHandler UpdateEnded;
 
         public void AddChild(IModel model)
@@ -171,7 +179,7 @@ namespace Devart.Diagram
                 throw new ArgumentNullException(nameof(model));
             model.Parent = this;
             children.Add(model);
-            ChildAdded?.Invoke(this, new ModelEventArgs(model));
+            ChildAdded?.Invoke(this, new ModelChildChangedEventArgs(model));
         }
 
         /// <summary>Removes a model; with removeLinks, also the links that start or end at it.</summary>
@@ -186,7 +194,7 @@ namespace Devart.Diagram
             model.RaiseDeleting();
             (model as LinkModel)?.Detach();
             model.Parent = null;
-            ChildRemoved?.Invoke(this, new ModelEventArgs(model));
+            ChildRemoved?.Invoke(this, new ModelChildChangedEventArgs(model));
         }
 
         public void BeginUpdate() { updateCount++; }

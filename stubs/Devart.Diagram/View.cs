@@ -213,3 +213,18 @@ namespace Devart.Diagram
         }
     }
 }
+
+namespace Devart.Diagram
+{
+    /// <summary>The editor of a shape's text in place on the diagram: its WinForms control.</summary>
+    public interface ITextBox
+    {
+        System.Windows.Forms.Control EditorControl { get; }
+    }
+
+    /// <summary>Makes the in-place text editors; a diagram's view service holds one.</summary>
+    public interface IInlineEditorFactory
+    {
+        ITextBox CreateTextBox();
+    }
+}
