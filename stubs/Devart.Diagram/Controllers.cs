@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Drawing;
 
 namespace Devart.Diagram
 {
@@ -60,6 +61,8 @@ namespace Devart.Diagram
         public ControllerService ControllerService { get; }
         public abstract Type CommandType { get; }
         public abstract bool Execute(Command command);
+        public virtual void DisplayResponse(Command command) { }
+        public virtual void EraseResponse(Command command) { }
     }
 
     public class CommandHandlerCollection : List<ControllerCommandHandler>
@@ -91,21 +94,38 @@ namespace Devart.Diagram
 
         public override bool Execute(Command command)
         {
-            if (ResponseShape == null)
-                ResponseShape = CreateDefaultResponse();
-            ValidateResponse(command);
-            var layer = ResponseLayer() as LayerShape;
-            layer?.Set(Controller, ResponseShape);
+            DisplayResponse(command);
             ControllerService.OnCommandExecuted(Controller, command);
             return true;
         }
+
+        /// <summary>Shows the response shape (the controller's own, else the default) on the handler's layer.</summary>
+        public override void DisplayResponse(Command command)
+        {
+            if (ResponseShape == null)
+                ResponseShape = Controller.CreateResponse(typeof(TCommand) == typeof(FocusCommand) ? Response.Focus : Response.Select) ?? CreateDefaultResponse();
+            ValidateResponse(command);
+            var layer = ResponseLayer() as LayerShape;
+            layer?.Set(Controller, ResponseShape);
+        }
+
+        /// <summary>Takes the response shape off the handler's layer.</summary>
+        public override void EraseResponse(Command command)
+        {
+            (ResponseLayer() as LayerShape)?.Forget(Controller);
+        }
     }
+
+    /// <summary>What a selection asks of a controller (a plain click, or one that adds to the selection).</summary>
+    [Flags]
+    public enum SelectFlags { None = 0, Add = 1 }
 
     public class SelectCommandHandlerBase : ResponseCommandHandlerBase<SelectCommand>
     {
         public SelectCommandHandlerBase(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
         protected override IShape ResponseLayer() { return ControllerService.ViewService.StaticResponseLayer.SelectResponseLayer; }
         protected override IShape CreateDefaultResponse() { return new FrameResponse(ControllerService.ViewService, Response.Select, Controller); }
+        public override bool Execute(Command command) { return Controller.CanSelect(SelectFlags.None) && base.Execute(command); }
     }
 
     public class FocusCommandHandler : ResponseCommandHandlerBase<FocusCommand>
@@ -113,6 +133,7 @@ namespace Devart.Diagram
         public FocusCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
         protected override IShape ResponseLayer() { return ControllerService.ViewService.StaticResponseLayer.FocusResponseLayer; }
         protected override IShape CreateDefaultResponse() { return new FrameResponse(ControllerService.ViewService, Response.Focus, Controller); }
+        public override bool Execute(Command command) { return Controller.CanFocus() && base.Execute(command); }
     }
 
     public class DeleteCommandHandler : ControllerCommandHandler
@@ -194,6 +215,26 @@ namespace Devart.Diagram
             }
         }
 
+        public virtual bool CanSelect(SelectFlags selectFlags) { return true; }
+        public virtual bool CanFocus() { return true; }
+
+        /// <summary>The controller's own shape for a response (null: the handler's default frame).</summary>
+        public virtual IShape CreateResponse(Response response) { return null; }
+
+        public void DisplayResponse(Command command)
+        {
+            foreach (var handler in CommandHandlers.ToArray())
+                if (handler.CommandType.IsInstanceOfType(command))
+                    handler.DisplayResponse(command);
+        }
+
+        public void EraseResponse(Command command)
+        {
+            foreach (var handler in CommandHandlers.ToArray())
+                if (handler.CommandType.IsInstanceOfType(command))
+                    handler.EraseResponse(command);
+        }
+
         public bool IsCommandTypeSupported(Type commandType)
         {
             return CommandHandlers.Any(h => h.CommandType.IsAssignableFrom(commandType));
@@ -270,9 +311,12 @@ namespace Devart.Diagram
             if (comment.HolderModel is LinkableModelBase holder)
             {
                 var r = holder.Bounds;
-                text.Location = new PointD(r.Left + r.Width / 2 + comment.CommentOffset.XValue, r.Top + r.Height / 2 + comment.CommentOffset.YValue);
+                var anchor = comment.Port != null ? comment.Port.GetWorldLocation(r) : new PointD(r.Left + r.Width / 2, r.Top + r.Height / 2);
+                text.Location = new PointD(anchor.XValue + comment.CommentOffset.XValue, anchor.YValue + comment.CommentOffset.YValue);
             }
             var size = ControllerService.ViewService.FontHelper.MeasureString(comment.Text ?? string.Empty, comment.Font, System.Drawing.StringFormat.GenericDefault);
+            if (!comment.MaxSize.IsEmpty)
+                size = new SizeD(Math.Min(size.WidthValue, comment.MaxSize.WidthValue), Math.Min(size.HeightValue, comment.MaxSize.HeightValue));
             text.Size = size;
         }
     }
@@ -441,6 +485,58 @@ namespace Devart.Diagram
                     return c;
             }
             return RootController;
+        }
+    }
+}
+
+namespace Devart.Diagram
+{
+    /// <summary>The background a free-form root paints under its children, in its color.</summary>
+    public class BackLayerShape : RootShape
+    {
+        public BackLayerShape(ViewService service, Controller controller) : base(service, controller) { }
+
+        public Color Color { get; set; } = Color.Transparent;
+
+        /// <summary>Fills the whole painted area (the canvas's clip) with the layer's color.</summary>
+        public override void Paint(GdiCanvas canvas)
+        {
+            if (Color.A == 0)
+                return;
+            using (var brush = new SolidBrush(Color))
+                canvas.Graphics.FillRectangle(brush, canvas.Graphics.VisibleClipBounds);
+        }
+    }
+
+    /// <summary>A root whose children stand where their models place them, on a colored back layer, with actions of its own added to the diagram's.</summary>
+    public class FreeFormRootController : RootController
+    {
+        public FreeFormRootController(ControllerService controllerService, IModel model) : base(controllerService, model) { }
+
+        public BackLayerShape BackLayer => (BackLayerShape)Shape;
+
+        /// <summary>The controllers of the root's child models.</summary>
+        public IList<Controller> Children
+        {
+            get
+            {
+                var list = new List<Controller>();
+                foreach (var c in ControllerService.Controllers)
+                    if (c != this && c.Model != null && c.Model.Parent == Model)
+                        list.Add(c);
+                return list;
+            }
+        }
+
+        protected override IShape CreateShape() { return new BackLayerShape(ControllerService.ViewService, this); }
+
+        /// <summary>Adds action types to the diagram's actions (each once).</summary>
+        protected void RegisterAdditionalActions(Type[] actionTypes)
+        {
+            var actions = ControllerService.InteractionService.ActionService;
+            foreach (var type in actionTypes)
+                if (!actions.ActionTypes.Contains(type))
+                    actions.ActionTypes.Add(type);
         }
     }
 }
