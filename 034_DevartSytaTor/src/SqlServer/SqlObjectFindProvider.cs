@@ -7,12 +7,9 @@ using System;
 using System.Resources;
 using Devart.Data.SqlServer;
 using Devart.Shell.Common.AsyncOperation;
-using Devart.SytaTor.DbObjects.Storages;
 using System.Linq;
 using Core = Devart.SytaTor.SqlSearch;
 using Devart.Shell;
-using Devart.Shell.IOC;
-using Devart.SytaTor.Utils.Extensions;
 using Devart.SytaTor;
 using System.Collections;
 
@@ -41,12 +38,12 @@ namespace Devart.SytaTor.SqlServer
 		{
 			var result = new List<string>();
 			result.AddRange(typesGeneral);
-			if (mode == ObjectSearchMode.NameOnly)
+			if (mode == ObjectSearchMode.Name)
 			{
 				result.AddRange(typesName);
 			}
 
-			if (mode == ObjectSearchMode.FullTextSearch)
+			if (mode == ObjectSearchMode.Source)
 			{
 				result.AddRange(typesSource);
 			}
@@ -207,7 +204,7 @@ namespace Devart.SytaTor.SqlServer
 				dbObjectInfoList.AddRange((IEnumerable<Devart.SytaTor.DbObjectInfo>)this.FilterByName(str, database));
 				// Only the current database's matches are in the list at this point. They are
 				// processed according to the search mode.
-				if (this.operation.SearchMode == ObjectSearchMode.NameOnly)
+				if (this.operation.SearchMode == ObjectSearchMode.Name)
 				{
 					foreach (Devart.SytaTor.DbObjectInfo match in dbObjectInfoList)
 					{
@@ -217,7 +214,7 @@ namespace Devart.SytaTor.SqlServer
 						this.AddResult(match, string.Empty);
 					}
 				}
-				else if (this.operation.SearchMode == ObjectSearchMode.FullTextSearch)
+				else if (this.operation.SearchMode == ObjectSearchMode.Source)
 					this.FullTextSearch((IEnumerable<Devart.SytaTor.DbObjectInfo>)dbObjectInfoList);
 				else if (this.operation.SearchMode == ObjectSearchMode.Data)
 				{
@@ -841,7 +838,7 @@ WHERE [schema_id] != 4";
 
 			// In full-text mode, the assembled union is passed into the DDL search query together
 			// with the pattern. It therefore replaces the builder.
-			if (operation != null && operation.SearchMode == ObjectSearchMode.FullTextSearch)
+			if (operation != null && operation.SearchMode == ObjectSearchMode.Source)
 			{
 				sb = new StringBuilder(SqlMetadataSql.GetAllObjectsForDDL(ConnectionSupport.ServerInformation, dataSearchPatternConverted, sb.ToString(), SchemaType.Normal, null));
 			}

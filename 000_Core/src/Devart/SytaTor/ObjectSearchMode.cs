@@ -7,7 +7,7 @@ namespace Devart.SytaTor
     Name,
     Source,
     Data,
-    Names,
-    FullText
+    Names = Name,
+    FullText = Source
   }
 }

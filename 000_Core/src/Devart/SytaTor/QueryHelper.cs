@@ -50,6 +50,23 @@ namespace Devart.SytaTor
       return command.ExecuteReader();
     }
 
+    /// <summary>Runs the SQL on the connection's own link and hands its reader to the action, closing it after.</summary>
+    public static void ExecuteReader(IDataConnectionSupport connectionSupport, string sql, Action<IDataReader> readAction)
+    {
+      IDbConnectionExtension connection = connectionSupport.LockIDbConnection();
+      try
+      {
+        IDbCommandExtension command = connectionSupport.CreateCommand(sql);
+        command.Connection = connection;
+        using (IDataReader reader = command.ExecuteReader())
+          readAction(reader);
+      }
+      finally
+      {
+        connectionSupport.UnlockIDbConnection(connection);
+      }
+    }
+
     /// <summary>Writes the message to the SQL log pane: as a line, or as the start or end of a group.</summary>
     public static void OutputTextToSqlLog(OutputMessageType messageType, string message, bool activatePane, IServerInformation serverInformation)
     {

@@ -24,6 +24,9 @@ namespace Devart.SytaTor
     Cache,
 
     /// <summary>No kind of schema (an object that no schema lists, such as a missing index of a plan).</summary>
-    Undefined
+    Undefined,
+
+    /// <summary>The objects of the database's own schemas (the object search's catalog queries).</summary>
+    Normal
   }
 }

@@ -29,7 +29,7 @@ namespace Devart.SytaTor
 	/// input, then searches object names, formatted definition text or table data, and sends each
 	/// match to the results window through the synchronizer.
 	/// </summary>
-	public abstract class DbObjectFindProvider : IDbObjectFindProvider
+	public abstract partial class DbObjectFindProvider : IDbObjectFindProvider
 	{
 		#region Fields
 

@@ -6,6 +6,7 @@ namespace Devart.SytaTor.DbObjects.SqlServer
     Unknown,
     Scalar,
     Table,
-    Aggregate
+    Aggregate,
+    InlineTable
   }
 }

@@ -70,6 +70,12 @@ namespace Devart.SytaTor.DbObjects.SqlServer
       return type;
     }
 
+    /// <summary>The server's name of the provider's type code ("nvarchar", "sql_variant").</summary>
+    public static string GetTypeName(Devart.Data.SqlServer.SqlType type)
+    {
+      return type == Devart.Data.SqlServer.SqlType.Variant ? "sql_variant" : type.ToString().ToLowerInvariant();
+    }
+
     public static explicit operator string(SqlColumnType type)
     {
       return type == null ? null : type.Name;
