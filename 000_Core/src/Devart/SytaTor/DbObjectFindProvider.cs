@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using Devart.Shell;
 
@@ -11,6 +12,25 @@ namespace Devart.SytaTor
   /// </summary>
   public abstract partial class DbObjectFindProvider
   {
+    /// <summary>
+    /// Starts the search of the given mode on the connection (FindObjectControl's Find): a FindObjectOperation runs
+    /// SearchOperation in the background; the results go to the AddResultItem handlers on their own thread (the
+    /// results window), and OperationStop tells its end. With onlyPreview each match is a result of its own.
+    /// </summary>
+    public void StartSearch(ObjectSearchMode mode, bool onlyPreview)
+    {
+      showOnlyPreview = onlyPreview;
+      synchronizer = addItemHandler != null ? addItemHandler.Target as ISynchronizeInvoke : null;
+      if (exceptionEventHandler == null)
+        exceptionEventHandler = OperationExceptionHandler;
+      operation = new FindObjectOperation(SearchOperation, mode);
+      operation.ConnectionSupport = ConnectionSupport;
+      operation.Failed += exceptionEventHandler;
+      operation.Completed += Operation_Stopped;
+      CallOperationStart();
+      operation.Start();
+    }
+
     /// <summary>When it holds entries, only these objects (by type, "database.schema.name") are searched.</summary>
     public IDictionary<string, ICollection<string>> FindObjects { get; set; }
 
