@@ -7,6 +7,8 @@ using System.Threading;
 using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.Data;
+using Devart.SytaTor.DbObjects;
+using Devart.SytaTor.Utils;
 using Moq;
 using Xunit;
 
@@ -39,8 +41,38 @@ namespace Tests
       public object EndInvoke(IAsyncResult result) => throw new NotSupportedException();
     }
 
-    [Fact]
-    public void ANameSearchRunsTheCatalogQueryInEachDatabaseAndReportsTheObjectsWhoseNameMatches()
+    // The objects' scripts as the provider's DDL generator gives them ("schema.name" to its text).
+    public class DdlGenerator : IDdlGenerator
+    {
+      public static Dictionary<string, string> Scripts = new Dictionary<string, string>();
+      readonly List<string[]> added = new List<string[]>();
+      public event EventHandler<DescribeProgressEventArgs> Progress;
+      public event EventHandler<ObjectDdlGeneratedEventArgs> ObjectDdlGenerated;
+      public event EventHandler<DbObjectErrorEventArgs> Error;
+      public IDataConnectionSupport ConnectionSupport { get; set; }
+      public Devart.SytaTor.SchemaType SchemaType { get; set; }
+      public IDbCommandExtension Command { get; set; }
+      public bool AnalyseDependencies { get; set; }
+      public bool UseDefaultErrorHandler { get; set; }
+      public bool ForceRefresh { get; set; }
+      public IOptionGroup Options { get; set; }
+      public void AddObjectInfo(string owner, string objectType, ICollection<IDbObject> dbObjects) => throw new NotSupportedException();
+      public void AddObjectInfo(string owner, string objectType, string schema, ICollection<string> names) => throw new NotSupportedException();
+      public void AddObjectInfo(string owner, string objectType, string schema, string name) => added.Add(new[] { owner, objectType, schema, name });
+      public void AddObjectInfo(string owner, string objectType, IDbObject dbObject) => throw new NotSupportedException();
+      public void ClearObjectInfo() => added.Clear();
+      public void Abort() { }
+      public void GenerateDdl()
+      {
+        foreach (string[] o in added)
+          ObjectDdlGenerated(this, new ObjectDdlGeneratedEventArgs(new Mock<DbSourceObject>().Object, o[0], o[1], o[2], o[3], Scripts[o[2] + "." + o[3]], null));
+      }
+      public IDdlCollection GetDdlCollection() => throw new NotSupportedException();
+    }
+
+    // Runs a search of the mode through the provider that 034's registration registers, on a server whose catalog
+    // query answers the rows given (object name, schema, type code); gives the queries run and the results.
+    static List<IFindObjectResult> Search(ObjectSearchMode mode, string findWhat, string nameFilter, string[] databases, List<string> queries, params string[][] rows)
     {
       object previous = ServiceManager.GetService(typeof(IIocContainer).GUID);
       var root = new IocContainer();
@@ -50,20 +82,17 @@ namespace Tests
         Guid providerId = Guid.NewGuid();
         var container = (IocContainer)root.CreateContainer(providerId);
         container.Register(typeof(NameConverter), typeof(ISchemaObjectNameConverter));
+        container.Register(typeof(DdlGenerator), typeof(IDdlGenerator));
         var registration = (IIocModuleRegistration)Activator.CreateInstance(
           typeof(ServiceManager).Assembly.GetType("Devart.SytaTor.SqlSearch.SqlServer.IocModuleRegistration", true), true);
         registration.Register(container);
         var provider = (DbObjectFindProvider)((IIocContainer)container).Resolve(typeof(IDbObjectFindProvider));
 
-        // The server's catalog: object name, schema, type code and parent of each object.
         var catalog = new DataTable();
         foreach (string column in new[] { "object_id", "object_name", "schema_name", "object_type", "parent_name", "parent_type" })
           catalog.Columns.Add(column);
-        catalog.Rows.Add("1", "Customers", "dbo", "U", null, null);
-        catalog.Rows.Add("2", "Orders", "dbo", "U", null, null);
-        catalog.Rows.Add("3", "GetCustomer", "sales", "P", null, null);
-        catalog.Rows.Add("4", "PK_Orders", "dbo", "PK", "Orders", "U");
-        var queries = new List<string>();
+        for (int i = 0; i < rows.Length; i++)
+          catalog.Rows.Add(i.ToString(), rows[i][0], rows[i][1], rows[i][2], null, null);
         var command = new Mock<IDbCommandExtension> { DefaultValue = DefaultValue.Mock };
         command.SetupProperty(c => c.CommandText);
         command.SetupProperty(c => c.Connection);
@@ -82,27 +111,56 @@ namespace Tests
         provider.ConnectionSupport = connection.Object;
         provider.AddResultItem += results.Add;
         provider.OperationStop += (s, e) => stopped.Set();
-        provider.FindTypes = provider.GetSearchObjectTypes(ObjectSearchMode.Name);
+        provider.FindTypes = provider.GetSearchObjectTypes(mode);
         provider.FindOptions = new FindOptions { UseWildCards = true };
-        provider.OwnerObjects = new[] { "Sales", "HR" };
-        provider.FindWhat = provider.NameFilter = "*Customer*";
-        provider.StartSearch(ObjectSearchMode.Name, true);
+        provider.OwnerObjects = databases;
+        provider.FindWhat = findWhat;
+        provider.NameFilter = nameFilter;
+        provider.StartSearch(mode, true);
         Assert.True(stopped.WaitOne(20000));
-
-        // One query a database, run there; the names are matched in each database's objects, schemas too.
-        Assert.Equal(2, queries.Count);
-        Assert.StartsWith("USE [Sales];", queries[0]);
-        Assert.StartsWith("USE [HR];", queries[1]);
-        Assert.Contains("FROM sys.objects sysobj", queries[0]);
-        Assert.Equal(new[] { "Sales.Customers", "Sales.GetCustomer", "HR.Customers", "HR.GetCustomer" },
-          results.Found.Select(r => r.Owner + "." + r.Name));
-        Assert.Equal(new[] { "Table", "Procedure" }, results.Found.Take(2).Select(r => ((FindObjectResult)r).ObjectType));
+        return results.Found;
       }
       finally
       {
         if (previous != null)
           ServiceManager.AddService(typeof(IIocContainer).GUID, previous);
       }
+    }
+
+    [Fact]
+    public void ANameSearchRunsTheCatalogQueryInEachDatabaseAndReportsTheObjectsWhoseNameMatches()
+    {
+      var queries = new List<string>();
+      var found = Search(ObjectSearchMode.Name, "*Customer*", "*Customer*", new[] { "Sales", "H]R" }, queries,
+        new[] { "Customers", "dbo", "U" }, new[] { "Orders", "dbo", "U" }, new[] { "GetCustomer", "sales", "P" }, new[] { "PK_Orders", "dbo", "PK" });
+
+      // One query a database, run there (its name bracketed); the names are matched in each database's objects.
+      Assert.Equal(2, queries.Count);
+      Assert.StartsWith("USE [Sales];", queries[0]);
+      Assert.StartsWith("USE [H]]R];", queries[1]);
+      Assert.Contains("FROM sys.objects sysobj", queries[0]);
+      Assert.Equal(new[] { "Sales.Customers", "Sales.GetCustomer", "H]R.Customers", "H]R.GetCustomer" }, found.Select(r => r.Owner + "." + r.Name));
+      Assert.Equal(new[] { "Table", "Procedure" }, found.Take(2).Select(r => ((FindObjectResult)r).ObjectType));
+    }
+
+    // A source search scripts the objects the catalog gives and reports each line that holds the text.
+    [Fact]
+    public void ASourceSearchReportsTheLinesOfTheObjectsScriptsThatHoldTheText()
+    {
+      DdlGenerator.Scripts = new Dictionary<string, string>
+      {
+        ["sales.GetCustomer"] = "CREATE PROCEDURE sales.GetCustomer\nAS\nSELECT * FROM dbo.customers",
+        ["dbo.Orders"] = "CREATE TABLE dbo.Orders (id int)",
+      };
+      var queries = new List<string>();
+      var found = Search(ObjectSearchMode.Source, "*Customers*", "", new[] { "Sales" }, queries,
+        new[] { "GetCustomer", "sales", "P" }, new[] { "Orders", "dbo", "U" });
+
+      Assert.Contains("ddl_objects", Assert.Single(queries));
+      var line = (FindObjectResult)Assert.Single(found);
+      Assert.Equal("GetCustomer", line.Name);
+      Assert.Equal(3, line.Location);
+      Assert.Equal("SELECT * FROM dbo.customers", line.MatchData);
     }
   }
 }
