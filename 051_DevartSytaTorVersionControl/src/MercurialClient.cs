@@ -11,6 +11,7 @@ using Devart.Shell.Common.Utils;
 
 namespace Devart.SytaTor.VersionControl
 {
+    using Repository = Mercurial.Repository;
     public class MercurialClient: VersionControlClientBase
     {
         #region Constructor

@@ -13,6 +13,7 @@ using File = Perforce.P4.File;
 
 namespace Devart.SytaTor.VersionControl
 {
+    using Repository = Perforce.P4.Repository;
     /// <summary>
     /// Represents a client to a Perforce repository.
     /// </summary>

@@ -7,6 +7,42 @@ namespace Wintellect.PowerCollections
 {
   public static class Algorithms
   {
+    /// <summary>Each item of the source converted, read lazily.</summary>
+    public static IEnumerable<TDest> Convert<TSource, TDest>(IEnumerable<TSource> sourceCollection, Converter<TSource, TDest> converter)
+    {
+      if (sourceCollection == null)
+        throw new ArgumentNullException("sourceCollection");
+      if (converter == null)
+        throw new ArgumentNullException("converter");
+      foreach (TSource item in sourceCollection)
+        yield return converter(item);
+    }
+
+    /// <summary>True when both collections hold as many items and each pair, in order, is equal by <paramref name="equalityComparer"/>.</summary>
+    public static bool EqualCollections<T>(IEnumerable<T> collection1, IEnumerable<T> collection2, BinaryPredicate<T> equalityComparer)
+    {
+      if (collection1 == null)
+        throw new ArgumentNullException("collection1");
+      if (collection2 == null)
+        throw new ArgumentNullException("collection2");
+      if (equalityComparer == null)
+        throw new ArgumentNullException("equalityComparer");
+      using (IEnumerator<T> first = collection1.GetEnumerator())
+      using (IEnumerator<T> second = collection2.GetEnumerator())
+      {
+        while (true)
+        {
+          bool more1 = first.MoveNext();
+          bool more2 = second.MoveNext();
+          if (more1 != more2)
+            return false;
+          if (!more1)
+            return true;
+          if (!equalityComparer(first.Current, second.Current))
+            return false;
+        }
+      }
+    }
     /// <summary>The items of <paramref name="source"/> from the last to the first, read lazily.</summary>
     public static IEnumerable<T> Reverse<T>(IList<T> source)
     {
@@ -86,6 +122,54 @@ namespace Wintellect.PowerCollections
       while (low + count < list.Count && comparer.Compare(list[low + count], item) == 0)
         count++;
       return count;
+    }
+      /// <summary>Sorts the list in place (not stable).</summary>
+    public static void SortInPlace<T>(IList<T> list, IComparer<T> comparer)
+    {
+      T[] items = new T[list.Count];
+      list.CopyTo(items, 0);
+      Array.Sort(items, comparer);
+      for (int i = 0; i < items.Length; i++)
+        list[i] = items[i];
+    }
+
+    public static void SortInPlace<T>(IList<T> list, Comparison<T> comparison)
+    {
+      SortInPlace(list, Comparer<T>.Create(comparison));
+    }
+
+    /// <summary>Sorts the list in place; items that compare equal keep their order.</summary>
+    public static void StableSortInPlace<T>(IList<T> list, IComparer<T> comparer)
+    {
+      List<T> sorted = new List<T>(System.Linq.Enumerable.OrderBy(list, item => item, comparer));
+      for (int i = 0; i < sorted.Count; i++)
+        list[i] = sorted[i];
+    }
+
+    public static void StableSortInPlace<T>(IList<T> list, Comparison<T> comparison)
+    {
+      StableSortInPlace(list, Comparer<T>.Create(comparison));
+    }
+
+    /// <summary>Removes the items that match from the collection and answers them.</summary>
+    public static ICollection<T> RemoveWhere<T>(ICollection<T> collection, Predicate<T> predicate)
+    {
+      List<T> removed = new List<T>();
+      foreach (T item in collection)
+        if (predicate(item))
+          removed.Add(item);
+      foreach (T item in removed)
+        collection.Remove(item);
+      return removed;
+    }
+
+    /// <summary>Whether an item of the collection matches.</summary>
+    public static bool Exists<T>(IEnumerable<T> collection, Predicate<T> predicate)
+    {
+      foreach (T item in collection)
+        if (predicate(item))
+          return true;
+      return false;
     }
   }
 }

@@ -26,6 +26,15 @@ namespace Devart.SytaTor
     /// <summary>No kind of schema (an object that no schema lists, such as a missing index of a plan).</summary>
     Undefined,
 
+    /// <summary>A connection shows the objects of its current schema only.</summary>
+    None,
+
+    /// <summary>A connection shows the objects of all schemas, grouped by schema.</summary>
+    GroupBySchema,
+
+    /// <summary>A connection shows the objects of all schemas in one list.</summary>
+    AllSchemas,
+
     /// <summary>The objects of the database's own schemas (the object search's catalog queries).</summary>
     Normal
   }
