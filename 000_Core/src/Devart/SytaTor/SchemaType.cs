@@ -33,6 +33,9 @@ namespace Devart.SytaTor
     GroupBySchema,
 
     /// <summary>A connection shows the objects of all schemas in one list.</summary>
-    AllSchemas
+    AllSchemas,
+
+    /// <summary>The objects of the database's own schemas (the object search's catalog queries).</summary>
+    Normal
   }
 }

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using System.Threading;
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.Data;
+using Devart.SytaTor.DbObjects;
+using Devart.SytaTor.Utils;
+using Moq;
+using Xunit;
+
+namespace Tests
+{
+  // The object search (034's SQL Server provider, registered by 034's IocModuleRegistration): the catalog query runs in
+  // each chosen database on the search's connection, and the objects it gives are matched by name here.
+  public class SqlSearchTests
+  {
+    public class NameConverter : ISchemaObjectNameConverter
+    {
+      public string Validate(string name, ValidateOptions options) => name;
+      public string Build(params string[] parts) => string.Join(".", parts);
+      public int Compare(string name1, string name2, ValidateOptions options) => string.Compare(name1, name2, StringComparison.Ordinal);
+      public bool IsEqual(string name1, string name2, ValidateOptions options) => name1 == name2;
+      public string ClearQuotes(string name) => name;
+      public string DoubleStringQuote(string text) => text;
+      public string IdentQuoteBegin => "[";
+      public string IdentQuoteEnd => "]";
+    }
+
+    // The results window's side: it takes the results on its own thread (here the caller's).
+    class Results : ISynchronizeInvoke
+    {
+      public readonly List<IFindObjectResult> Found = new List<IFindObjectResult>();
+      public void Add(IFindObjectResult result) => Found.Add(result);
+      public bool InvokeRequired => false;
+      public object Invoke(Delegate method, object[] args) => method.DynamicInvoke(args);
+      public IAsyncResult BeginInvoke(Delegate method, object[] args) => throw new NotSupportedException();
+      public object EndInvoke(IAsyncResult result) => throw new NotSupportedException();
+    }
+
+    // The objects' scripts as the provider's DDL generator gives them ("schema.name" to its text).
+    public class DdlGenerator : IDdlGenerator
+    {
+      public static Dictionary<string, string> Scripts = new Dictionary<string, string>();
+      readonly List<string[]> added = new List<string[]>();
+      public event EventHandler<DescribeProgressEventArgs> Progress;
+      public event EventHandler<ObjectDdlGeneratedEventArgs> ObjectDdlGenerated;
+      public event EventHandler<DbObjectErrorEventArgs> Error;
+      public IDataConnectionSupport ConnectionSupport { get; set; }
+      public Devart.SytaTor.SchemaType SchemaType { get; set; }
+      public IDbCommandExtension Command { get; set; }
+      public bool AnalyseDependencies { get; set; }
+      public bool UseDefaultErrorHandler { get; set; }
+      public bool ForceRefresh { get; set; }
+      public IOptionGroup Options { get; set; }
+      public void AddObjectInfo(string owner, string objectType, ICollection<IDbObject> dbObjects) => throw new NotSupportedException();
+      public void AddObjectInfo(string owner, string objectType, string schema, ICollection<string> names) => throw new NotSupportedException();
+      public void AddObjectInfo(string owner, string objectType, string schema, string name) => added.Add(new[] { owner, objectType, schema, name });
+      public void AddObjectInfo(string owner, string objectType, IDbObject dbObject) => throw new NotSupportedException();
+      public void ClearObjectInfo() => added.Clear();
+      public void Abort() { }
+      public void GenerateDdl()
+      {
+        foreach (string[] o in added)
+          ObjectDdlGenerated(this, new ObjectDdlGeneratedEventArgs(new Mock<DbSourceObject>().Object, o[0], o[1], o[2], o[3], Scripts[o[2] + "." + o[3]], null));
+      }
+      public IDdlCollection GetDdlCollection() => throw new NotSupportedException();
+    }
+
+    // Runs a search of the mode through the provider that 034's registration registers, on a server whose catalog
+    // query answers the rows given (object name, schema, type code); gives the queries run and the results.
+    static List<IFindObjectResult> Search(ObjectSearchMode mode, string findWhat, string nameFilter, string[] databases, List<string> queries, params string[][] rows)
+    {
+      object previous = ServiceManager.GetService(typeof(IIocContainer).GUID);
+      var root = new IocContainer();
+      ServiceManager.AddService(typeof(IIocContainer).GUID, root);
+      try
+      {
+        Guid providerId = Guid.NewGuid();
+        var container = (IocContainer)root.CreateContainer(providerId);
+        container.Register(typeof(NameConverter), typeof(ISchemaObjectNameConverter));
+        container.Register(typeof(DdlGenerator), typeof(IDdlGenerator));
+        var registration = (IIocModuleRegistration)Activator.CreateInstance(
+          typeof(ServiceManager).Assembly.GetType("Devart.SytaTor.SqlSearch.SqlServer.IocModuleRegistration", true), true);
+        registration.Register(container);
+        var provider = (DbObjectFindProvider)((IIocContainer)container).Resolve(typeof(IDbObjectFindProvider));
+
+        var catalog = new DataTable();
+        foreach (string column in new[] { "object_id", "object_name", "schema_name", "object_type", "parent_name", "parent_type" })
+          catalog.Columns.Add(column);
+        for (int i = 0; i < rows.Length; i++)
+          catalog.Rows.Add(i.ToString(), rows[i][0], rows[i][1], rows[i][2], null, null);
+        var command = new Mock<IDbCommandExtension> { DefaultValue = DefaultValue.Mock };
+        command.SetupProperty(c => c.CommandText);
+        command.SetupProperty(c => c.Connection);
+        command.Setup(c => c.ExecuteReader()).Returns(() => { queries.Add(command.Object.CommandText); return catalog.CreateDataReader(); });
+        var server = new Mock<IServerInformation>();
+        server.As<IPropertyProvider>().Setup(p => p.IsPropertySupported(It.IsAny<string>())).Returns(true);
+        server.SetupGet(s => s.ServerVersionNumber).Returns(11000000);
+        var connection = new Mock<IDataConnectionSupport> { DefaultValue = DefaultValue.Mock };
+        connection.SetupGet(c => c.Provider).Returns(providerId);
+        connection.SetupGet(c => c.IsOpen).Returns(true);
+        connection.SetupGet(c => c.ServerInformation).Returns(server.Object);
+        connection.Setup(c => c.CreateCommand(It.IsAny<string>())).Returns(command.Object);
+
+        var results = new Results();
+        var stopped = new ManualResetEvent(false);
+        provider.ConnectionSupport = connection.Object;
+        provider.AddResultItem += results.Add;
+        provider.OperationStop += (s, e) => stopped.Set();
+        provider.FindTypes = provider.GetSearchObjectTypes(mode);
+        provider.FindOptions = new FindOptions { UseWildCards = true };
+        provider.OwnerObjects = databases;
+        provider.FindWhat = findWhat;
+        provider.NameFilter = nameFilter;
+        provider.StartSearch(mode, true);
+        Assert.True(stopped.WaitOne(20000));
+        return results.Found;
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(typeof(IIocContainer).GUID, previous);
+      }
+    }
+
+    [Fact]
+    public void ANameSearchRunsTheCatalogQueryInEachDatabaseAndReportsTheObjectsWhoseNameMatches()
+    {
+      var queries = new List<string>();
+      var found = Search(ObjectSearchMode.Name, "*Customer*", "*Customer*", new[] { "Sales", "H]R" }, queries,
+        new[] { "Customers", "dbo", "U" }, new[] { "Orders", "dbo", "U" }, new[] { "GetCustomer", "sales", "P" }, new[] { "PK_Orders", "dbo", "PK" });
+
+      // One query a database, run there (its name bracketed); the names are matched in each database's objects.
+      Assert.Equal(2, queries.Count);
+      Assert.StartsWith("USE [Sales];", queries[0]);
+      Assert.StartsWith("USE [H]]R];", queries[1]);
+      Assert.Contains("FROM sys.objects sysobj", queries[0]);
+      Assert.Equal(new[] { "Sales.Customers", "Sales.GetCustomer", "H]R.Customers", "H]R.GetCustomer" }, found.Select(r => r.Owner + "." + r.Name));
+      Assert.Equal(new[] { "Table", "Procedure" }, found.Take(2).Select(r => ((FindObjectResult)r).ObjectType));
+    }
+
+    // A source search scripts the objects the catalog gives and reports each line that holds the text.
+    [Fact]
+    public void ASourceSearchReportsTheLinesOfTheObjectsScriptsThatHoldTheText()
+    {
+      DdlGenerator.Scripts = new Dictionary<string, string>
+      {
+        ["sales.GetCustomer"] = "CREATE PROCEDURE sales.GetCustomer\nAS\nSELECT * FROM dbo.customers",
+        ["dbo.Orders"] = "CREATE TABLE dbo.Orders (id int)",
+      };
+      var queries = new List<string>();
+      var found = Search(ObjectSearchMode.Source, "*Customers*", "", new[] { "Sales" }, queries,
+        new[] { "GetCustomer", "sales", "P" }, new[] { "Orders", "dbo", "U" });
+
+      Assert.Contains("ddl_objects", Assert.Single(queries));
+      var line = (FindObjectResult)Assert.Single(found);
+      Assert.Equal("GetCustomer", line.Name);
+      Assert.Equal(3, line.Location);
+      Assert.Equal("SELECT * FROM dbo.customers", line.MatchData);
+    }
+  }
+}
