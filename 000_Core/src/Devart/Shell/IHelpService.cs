@@ -10,6 +10,9 @@ namespace Devart.Shell
     /// <summary>Adds keywords and the topics they lead to.</summary>
     void AddKeywordMap(Hashtable keywordTable);
 
+    /// <summary>Adds keywords and the web pages they lead to.</summary>
+    void AddWebKeywordMap(System.Collections.Generic.Dictionary<string, string> keywordTable);
+
     void ShowHelpFromF1Keyword(string keyword);
 
     void ShowHelpFromKeyword(string keyword);

@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Collections.Generic;
+
 namespace Devart.Shell.Common
 {
   /// <summary>
@@ -9,9 +12,7 @@ namespace Devart.Shell.Common
   {
     private const string Prefix = "Devart.Shell.";
 
-    public const string AddKeywordTable = Prefix + "AddKeywordTable";
     public const string AddNewFileForm = Prefix + "AddNewFileForm";
-    public const string AddWebKeywordTable = Prefix + "AddWebKeywordTable";
     public const string ChooseSearchFoldersForm = Prefix + "ChooseSearchFoldersForm";
     public const string CodeEditor = Prefix + "CodeEditor";
     public const string CodeTemplates = Prefix + "CodeTemplates";
@@ -62,5 +63,21 @@ namespace Devart.Shell.Common
     public const string TopicNotFound = Prefix + "TopicNotFound";
     public const string UpdateManager = Prefix + "UpdateManager";
     public const string WindowList = Prefix + "WindowList";
+
+    /// <summary>Adds a part's keywords and their help topic ids to the help service's keyword map.</summary>
+    public static void AddKeywordTable(Hashtable keywordTable)
+    {
+      IHelpService help = ServiceManager.Help;
+      if (help != null)
+        help.AddKeywordMap(keywordTable);
+    }
+
+    /// <summary>Adds a part's keywords and their web page names to the help service's web keyword map.</summary>
+    public static void AddWebKeywordTable(Dictionary<string, string> keywordTable)
+    {
+      IHelpService help = ServiceManager.Help;
+      if (help != null)
+        help.AddWebKeywordMap(keywordTable);
+    }
   }
 }

@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 
 namespace Devart.Shell.Utils
 {
@@ -7,9 +9,7 @@ namespace Devart.Shell.Utils
   /// </summary>
   public static class CommonHelpKeywords
   {
-    public const string AddKeywordTable = Devart.Shell.Common.CommonHelpKeywords.AddKeywordTable;
     public const string AddNewFileForm = Devart.Shell.Common.CommonHelpKeywords.AddNewFileForm;
-    public const string AddWebKeywordTable = Devart.Shell.Common.CommonHelpKeywords.AddWebKeywordTable;
     public const string ChooseSearchFoldersForm = Devart.Shell.Common.CommonHelpKeywords.ChooseSearchFoldersForm;
     public const string CodeEditor = Devart.Shell.Common.CommonHelpKeywords.CodeEditor;
     public const string CodeTemplates = Devart.Shell.Common.CommonHelpKeywords.CodeTemplates;
@@ -60,5 +60,15 @@ namespace Devart.Shell.Utils
     public const string TopicNotFound = Devart.Shell.Common.CommonHelpKeywords.TopicNotFound;
     public const string UpdateManager = Devart.Shell.Common.CommonHelpKeywords.UpdateManager;
     public const string WindowList = Devart.Shell.Common.CommonHelpKeywords.WindowList;
+
+    public static void AddKeywordTable(Hashtable keywordTable)
+    {
+      Devart.Shell.Common.CommonHelpKeywords.AddKeywordTable(keywordTable);
+    }
+
+    public static void AddWebKeywordTable(Dictionary<string, string> keywordTable)
+    {
+      Devart.Shell.Common.CommonHelpKeywords.AddWebKeywordTable(keywordTable);
+    }
   }
 }
