@@ -320,7 +320,7 @@ namespace Tests
         if (call.MethodName == "get_ServerInformation")
           return new ReturnMessage(new Info().GetTransparentProxy(), null, 0, call.LogicalCallContext, call);
         if (call.MethodName == "GetProperty")
-          return new ReturnMessage(false, null, 0, call.LogicalCallContext, call);
+          return new ReturnMessage((string)call.InArgs[0] == "SecurityObject" ? new Devart.SytaTor.Security.MySql.MySqlSecurity(new[] { "Select", "Reload", "Shutdown", "Super", "Create User", "Replication Client" }) : (object)false, null, 0, call.LogicalCallContext, call);
         return base.Invoke(msg);
       }
     }
@@ -391,6 +391,24 @@ namespace Tests
         control.Field("edName").Text = "readers";
         control.Field("edHost").Text = " localhost ";
         Assert.Equal("CREATE ROLE 'readers'@'localhost';\nGRANT SELECT ON *.* TO 'readers'@'localhost';", control.GetCurrentAlterText(true));
+      }
+    }
+  
+    [Fact]
+    public void APredefinedRoleCheckedOnTheRolesPageIsGrantedAsTheServersPrivilegesItHolds()
+    {
+      var user = new MySqlUser("ann", "%", new MySqlServer().Support) { IsNotCreated = false };
+      using (var control = EditOn("MySqlSecurity.RolesEditor.MySqlRolesEditorPage", user))
+      {
+        var view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)control.Field("dgPrivileges")).MainView;
+        Action<string, bool> check = (role, on) => view.SetRowCellValue(view.LocateByValue(0, view.Columns["Name"], role), view.Columns["Granted"], on);
+        check("ProcessAdmin", true);
+        Assert.Equal("GRANT RELOAD, SUPER ON *.* TO 'ann'@'%';", control.GetCurrentAlterText(true));
+
+        // A role taken away keeps what another checked role holds (UserAdmin: Create User, Reload).
+        check("UserAdmin", true);
+        check("ProcessAdmin", false);
+        Assert.Equal("GRANT CREATE USER, RELOAD ON *.* TO 'ann'@'%';", control.GetCurrentAlterText(true));
       }
     }
   }

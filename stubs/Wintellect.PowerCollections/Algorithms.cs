@@ -104,6 +104,14 @@ namespace Wintellect.PowerCollections
       return first.SetEquals(collection2);
     }
 
+    /// <summary>The collection's items in a new array, sorted by comparison.</summary>
+    public static T[] Sort<T>(IEnumerable<T> collection, Comparison<T> comparison)
+    {
+      List<T> items = new List<T>(collection);
+      items.Sort(comparison);
+      return items.ToArray();
+    }
+
     /// <summary>Finds item in a list sorted by comparer: answers how many items equal it, and in index the first of
     /// them, or where it would be inserted when there is none.</summary>
     public static int BinarySearch<T>(IList<T> list, T item, IComparer<T> comparer, out int index)

@@ -269,6 +269,14 @@ namespace DevExpress.XtraGrid.Columns
       return this[fieldName];
     }
 
+    /// <summary>Adds a column bound to no field; its cells show what CustomColumnDisplayText gives.</summary>
+    public GridColumn Add()
+    {
+      GridColumn column = new GridColumn();
+      Add(column);
+      return column;
+    }
+
     public GridColumn AddField(string fieldName)
     {
       GridColumn column = new GridColumn { FieldName = fieldName, Name = "col" + fieldName };

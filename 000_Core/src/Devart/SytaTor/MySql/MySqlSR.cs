@@ -9,5 +9,15 @@ namespace Devart.SytaTor.MySql
     internal static string AuthenticationNotRequired { get { return "AuthenticationNotRequired"; } }
     internal static string AuthenticationSpecified { get { return "AuthenticationSpecified"; } }
     internal static string SslOptionsAreNotSet { get { return "SslOptionsAreNotSet"; } }
+    internal static string RoleDBA { get { return "RoleDBA"; } }
+    internal static string RoleMaintenanceAdmin { get { return "RoleMaintenanceAdmin"; } }
+    internal static string RoleProcessAdmin { get { return "RoleProcessAdmin"; } }
+    internal static string RoleUserAdmin { get { return "RoleUserAdmin"; } }
+    internal static string RoleSecurityAdmin { get { return "RoleSecurityAdmin"; } }
+    internal static string RoleMonitorAdmin { get { return "RoleMonitorAdmin"; } }
+    internal static string RoleDbManager { get { return "RoleDbManager"; } }
+    internal static string RoleDbDesigner { get { return "RoleDbDesigner"; } }
+    internal static string RoleReplicationAdmin { get { return "RoleReplicationAdmin"; } }
+    internal static string RoleBackupAdmin { get { return "RoleBackupAdmin"; } }
   }
 }

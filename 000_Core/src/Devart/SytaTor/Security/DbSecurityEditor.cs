@@ -9,7 +9,7 @@ namespace Devart.SytaTor.Security
   /// made with the synchronization options, which a provider's editor tunes (the minimal ones for
   /// the script run on the server).
   /// </summary>
-  public class DbSecurityEditor : DbObjectEditor
+  public class DbSecurityEditor : DbObjectEditor, IDbEditor
   {
     protected string objectCreated;
     protected string objectAltered;
@@ -66,6 +66,29 @@ namespace Devart.SytaTor.Security
     protected override IOptionGroup GetScriptOptions(bool toUpdateDatabase)
     {
       return toUpdateDatabase ? MinimalSynchronizationOptions : SynchronizationOptions;
+    }
+
+    /// <summary>Updates the controls of a page that is made already; a key the editor has no page for does nothing.</summary>
+    public void UpdatePageControls(string pageId)
+    {
+      SecurityEditorPage page = EditorPages.Contains(pageId) ? EditorPages[pageId].EditorPage as SecurityEditorPage : null;
+      if (page != null)
+        page.UpdateControls();
+    }
+
+    /// <summary>Makes the global privileges page, when not made yet, and selects its tab.</summary>
+    public void ShowSystemPrivilegesPage()
+    {
+      LoadEditorPage("SystemPrivileges");
+      for (System.Windows.Forms.Control control = EditorPages["SystemPrivileges"].EditorPage as System.Windows.Forms.Control; control != null; control = control.Parent)
+      {
+        System.Windows.Forms.TabPage tab = control as System.Windows.Forms.TabPage;
+        if (tab != null && tab.Parent is System.Windows.Forms.TabControl)
+        {
+          ((System.Windows.Forms.TabControl)tab.Parent).SelectedTab = tab;
+          break;
+        }
+      }
     }
 
     /// <summary>Runs the changes and tells in the status bar that the object was created or altered.</summary>
