@@ -320,7 +320,7 @@ namespace Tests
         if (call.MethodName == "get_ServerInformation")
           return new ReturnMessage(new Info().GetTransparentProxy(), null, 0, call.LogicalCallContext, call);
         if (call.MethodName == "GetProperty")
-          return new ReturnMessage((string)call.InArgs[0] == "SecurityObject" ? new Devart.SytaTor.Security.MySql.MySqlSecurity(new[] { "Select", "Reload", "Shutdown", "Super", "Create User", "Replication Client" }) : (object)false, null, 0, call.LogicalCallContext, call);
+          return new ReturnMessage((string)call.InArgs[0] == "SecurityObject" ? new Devart.SytaTor.Security.MySql.MySqlSecurity(new[] { "Select", "Reload", "Shutdown", "Super", "Create User", "Replication Client", "Grant Option" }) : (object)false, null, 0, call.LogicalCallContext, call);
         return base.Invoke(msg);
       }
     }
@@ -409,6 +409,21 @@ namespace Tests
         check("UserAdmin", true);
         check("ProcessAdmin", false);
         Assert.Equal("GRANT CREATE USER, RELOAD ON *.* TO 'ann'@'%';", control.GetCurrentAlterText(true));
+      }
+    }
+  
+    [Fact]
+    public void AGlobalPrivilegeAndTheGrantOptionCheckedOnTheGlobalPrivilegesPageAreGranted()
+    {
+      var user = new MySqlUser("ann", "%", new MySqlServer().Support) { IsNotCreated = false };
+      using (var control = EditOn("MySqlSecurity.SystemPrivilegesEditor.MySqlSystemPrivilegesEditorPage", user))
+      {
+        var view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)control.Field("dgPrivileges")).MainView;
+        // The grant option is no row of the grid: its check box stands above it.
+        Assert.Equal(DevExpress.XtraGrid.GridControl.InvalidRowHandle, view.LocateByValue(0, view.Columns["Name"], "Grant Option"));
+        view.SetRowCellValue(view.LocateByValue(0, view.Columns["Name"], "Select"), view.Columns["Granted"], true);
+        ((DevExpress.XtraEditors.CheckEdit)control.Field("chkWithGrantOptions")).Checked = true;
+        Assert.Equal("GRANT SELECT ON *.* TO 'ann'@'%' WITH GRANT OPTION;", control.GetCurrentAlterText(true));
       }
     }
   }

@@ -8,7 +8,7 @@ using Devart.SytaTor.MySql;
 using Devart.SytaTor.Security;
 using Devart.SytaTor.Security.MySql;
 using Devart.Shell.Common.Utils;
-using RoleSecurityEditors;
+
 
 namespace MySqlSecurity.SystemPrivilegesEditor
 {
@@ -104,7 +104,7 @@ namespace MySqlSecurity.SystemPrivilegesEditor
                         ((IDbEditor)Editor).UpdatePageControls(Id);
                         break;
                     case "DatabaseRole":
-                        ((RoleSecurityEditor)Editor).UpdatePageControls(Id);
+                        ((IDbEditor)Editor).UpdatePageControls(Id);
                         break;
                 }
             }
