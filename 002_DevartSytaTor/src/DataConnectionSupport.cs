@@ -46,7 +46,7 @@ namespace Devart.SytaTor
 
         public abstract IDbScript CreateScript(string scriptText);
 
-        public abstract object GetProperty(string propertyName, params object[] args);
+        public virtual object GetProperty(string propertyName, params object[] args) { return GetProperty(propertyName); }
 
         public abstract string[] GetDatabaseNames(IDbCommandExtension command, bool forceUpdate);
 

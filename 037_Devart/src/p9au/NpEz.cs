@@ -9,15 +9,15 @@ using System.Windows.Forms;
 using Devart.SytaTor;
 using Devart.SytaTor.SqlServer;
 
-namespace p9au
+namespace Devart.SytaTor.SqlServer.DatabaseEncryption
 {
     /// <summary>
-    /// Settings panel for a database's encryption key and encryption switch. Call PpQt with the
-    /// model before spQu, because spQu reads the model on every step.
+    /// Settings panel for a database's encryption key and encryption switch. Set ViewModel to the
+    /// model before OnReady, because OnReady reads the model on every step.
     /// </summary>
-    internal class NpEz : UserControl, Devart.Shell.Controls.IWaitContainer
+    internal class EncryptionView : UserControl, Devart.Shell.Controls.IWaitContainer
     {
-        private XpQP model;
+        private EncryptionViewModel model;
 
         private Devart.Shell.Controls.WaitControl waitControl;
 
@@ -52,7 +52,7 @@ namespace p9au
         private System.Windows.Forms.TableLayoutPanel stateTableLayoutPanel;
 
         private DevExpress.XtraEditors.LabelControl lblEncryptionState;
-        public NpEz()
+        public EncryptionView()
         {
             InitializeComponent();
             LocalizeComponent();
@@ -61,16 +61,10 @@ namespace p9au
             WaitControl = Devart.Shell.Controls.WaitControl.PlaceStandardWaitControl(this, CommonServicesSR.PleaseWait);
         }
 
-        [System.Runtime.CompilerServices.SpecialName]
-        public XpQP zpQR()
+        public EncryptionViewModel ViewModel
         {
-            return model;
-        }
-
-        [System.Runtime.CompilerServices.SpecialName]
-        public void PpQt(XpQP value)
-        {
-            model = value;
+            get { return model; }
+            set { model = value; }
         }
 
         public Devart.Shell.Controls.WaitControl WaitControl
@@ -84,12 +78,12 @@ namespace p9au
         /// Rebuilds the layout, item lists and bindings from the model. Each binding is cleared
         /// before it is added again, because WinForms throws if the same property is bound twice.
         /// </summary>
-        public void spQu()
+        public void OnReady()
         {
             // With NoEncryption the regenerate and re-encrypt options are hidden. The indices
             // match InitializeComponent: column 1 is the 16 px indent, and rows 1 and 5 are the
             // spacers above cheRegenerate (row 2) and cheReencrypt (row 6).
-            if (zpQR().UpQA() == VpEs.NoEncryption)
+            if (ViewModel.EncryptionState == EncryptionState.NoEncryption)
             {
                 tableLayoutPanel.SuspendLayout();
                 // A width of 0 removes the indent, so the rows below start at column 2.
@@ -117,28 +111,28 @@ namespace p9au
             }
 
             // There is no default branch, so any other state leaves the label text unchanged.
-            switch (zpQR().UpQA())
+            switch (ViewModel.EncryptionState)
             {
-                case VpEs.NoEncryption:
+                case EncryptionState.NoEncryption:
                     lblEncryptionState.Text = MsSqlSR.NoEncryption;
                     break;
-                case VpEs.Unencrypted:
+                case EncryptionState.Unencrypted:
                     lblEncryptionState.Text = MsSqlSR.Unencrypted;
                     break;
-                case VpEs.EncryptionInProgress:
+                case EncryptionState.EncryptionInProgress:
                     lblEncryptionState.Text = MsSqlSR.EncryptionInProgress;
                     break;
-                case VpEs.Encrypted:
+                case EncryptionState.Encrypted:
                     lblEncryptionState.Text = MsSqlSR.Encrypted;
                     break;
-                case VpEs.KeyChangeInProgress:
+                case EncryptionState.KeyChangeInProgress:
                     lblEncryptionState.Text = MsSqlSR.KeyChangeInProgress;
                     break;
-                case VpEs.DecryptionInProgress:
+                case EncryptionState.DecryptionInProgress:
                     lblEncryptionState.Text = MsSqlSR.DecryptionInProgress;
                     break;
-                case VpEs.ProtectionСhangeInProgress:
-                    lblEncryptionState.Text = MsSqlSR.ProtectionСhangeInProgress;
+                case EncryptionState.ProtectionChangeInProgress:
+                    lblEncryptionState.Text = MsSqlSR.ProtectionChangeInProgress;
                     break;
             }
 
@@ -147,16 +141,16 @@ namespace p9au
             cbeEncryptionAlgorithms.Properties.BeginInit();
 
             cbeEncryptionAlgorithms.Properties.Items.Clear();
-            for (int i = 0; i < zpQR().WpQK().Count; i++)
+            for (int i = 0; i < ViewModel.EncryptionAlgorithms.Count; i++)
             {
-                cbeEncryptionAlgorithms.Properties.Items.Add(zpQR().WpQK()[i]);
+                cbeEncryptionAlgorithms.Properties.Items.Add(ViewModel.EncryptionAlgorithms[i]);
             }
 
             // The EditValue binding is added after the items, so the bound value can match an
             // entry in the list.
             cbeEncryptionAlgorithms.DataBindings.Clear();
 
-            cbeEncryptionAlgorithms.DataBindings.Add("EditValue", zpQR(), "SelectedEncryptionAlgorithm", false,
+            cbeEncryptionAlgorithms.DataBindings.Add("EditValue", ViewModel, "SelectedEncryptionAlgorithm", false,
                 DataSourceUpdateMode.OnPropertyChanged);
 
             // This branch runs only when a key exists. It is the only place the algorithm editors
@@ -168,7 +162,7 @@ namespace p9au
                 cbeEncryptionAlgorithms.DataBindings.Add("Enabled", cheRegenerate, "Checked");
 
                 cheRegenerate.DataBindings.Clear();
-                cheRegenerate.DataBindings.Add("Checked", zpQR(), "RegenerateEncryptionKey", false,
+                cheRegenerate.DataBindings.Add("Checked", ViewModel, "RegenerateEncryptionKey", false,
                     DataSourceUpdateMode.OnPropertyChanged);
             }
 
@@ -177,43 +171,43 @@ namespace p9au
             cbeCertificates.Properties.BeginInit();
 
             cbeCertificates.Properties.Items.Clear();
-            for (int i = 0; i < zpQR().DpQ7().Count; i++)
+            for (int i = 0; i < ViewModel.Certificates.Count; i++)
             {
-                cbeCertificates.Properties.Items.Add(zpQR().DpQ7()[i]);
+                cbeCertificates.Properties.Items.Add(ViewModel.Certificates[i]);
             }
 
             cbeCertificates.DataBindings.Clear();
             // Each key combo is enabled by its own radio button. The two radios share
             // RadioGroupIndex 0, so only one of them is checked at a time.
             cbeCertificates.DataBindings.Add("Enabled", cheUseCertificate, "Checked");
-            cbeCertificates.DataBindings.Add("EditValue", zpQR(), "SelectedCertificate", false, DataSourceUpdateMode.OnPropertyChanged);
+            cbeCertificates.DataBindings.Add("EditValue", ViewModel, "SelectedCertificate", false, DataSourceUpdateMode.OnPropertyChanged);
 
             cbeCertificates.Properties.EndInit();
 
             cbeAsymmetricKeys.Properties.BeginInit();
 
             cbeAsymmetricKeys.Properties.Items.Clear();
-            for (int i = 0; i < zpQR().OpQj().Count; i++)
+            for (int i = 0; i < ViewModel.AsymmetricKeys.Count; i++)
             {
-                cbeAsymmetricKeys.Properties.Items.Add(zpQR().OpQj()[i]);
+                cbeAsymmetricKeys.Properties.Items.Add(ViewModel.AsymmetricKeys[i]);
             }
 
             cbeAsymmetricKeys.DataBindings.Clear();
             cbeAsymmetricKeys.DataBindings.Add("Enabled", cheUseAsymmetricKey, "Checked");
-            cbeAsymmetricKeys.DataBindings.Add("EditValue", zpQR(), "SelectedAsymmetricKey", false, DataSourceUpdateMode.OnPropertyChanged);
+            cbeAsymmetricKeys.DataBindings.Add("EditValue", ViewModel, "SelectedAsymmetricKey", false, DataSourceUpdateMode.OnPropertyChanged);
 
             cbeAsymmetricKeys.Properties.EndInit();
 
             cheUseCertificate.DataBindings.Clear();
-            cheUseCertificate.DataBindings.Add("Checked", zpQR(), "UseCertificate", false,
+            cheUseCertificate.DataBindings.Add("Checked", ViewModel, "UseCertificate", false,
                 DataSourceUpdateMode.OnPropertyChanged);
 
             cheUseAsymmetricKey.DataBindings.Clear();
-            cheUseAsymmetricKey.DataBindings.Add("Checked", zpQR(), "UseAsymmetricKey", false,
+            cheUseAsymmetricKey.DataBindings.Add("Checked", ViewModel, "UseAsymmetricKey", false,
                 DataSourceUpdateMode.OnPropertyChanged);
 
             cheEncryptionEnabled.DataBindings.Clear();
-            cheEncryptionEnabled.DataBindings.Add("Checked", zpQR(), "EnableEncryption", false,
+            cheEncryptionEnabled.DataBindings.Add("Checked", ViewModel, "EnableEncryption", false,
                 DataSourceUpdateMode.OnPropertyChanged);
 
             if (cheReencrypt.Visible)
@@ -224,7 +218,7 @@ namespace p9au
                 cheUseAsymmetricKey.DataBindings.Add("Enabled", cheReencrypt, "Checked");
 
                 cheReencrypt.DataBindings.Clear();
-                cheReencrypt.DataBindings.Add("Checked", zpQR(), "ReencryptEncryptionKey", false,
+                cheReencrypt.DataBindings.Add("Checked", ViewModel, "ReencryptEncryptionKey", false,
                     DataSourceUpdateMode.OnPropertyChanged);
 
                 // Applied once now, because CheckedChanged does not fire for the value the binding

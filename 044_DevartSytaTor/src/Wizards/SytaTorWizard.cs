@@ -157,6 +157,8 @@ namespace Devart.SytaTor.Wizards
 		/// A wizard will scan all the container and displays the union of supported
 		/// nodes types in "Export All..." pages.
 		/// </summary>
+		protected virtual bool AllowNavigation => false;
+
 		protected virtual bool AllowShowAll
 		{
 			get { return false; }

@@ -13,5 +13,8 @@ namespace Devart.Common
     {
       return true;
     }
+
+    /// <summary>Raised when a transaction of the connection begins or ends (the server may end it itself).</summary>
+    public event System.EventHandler<TransactionStateChangedEventArgs> TransactionStateChanged;
   }
 }

@@ -64,6 +64,7 @@ namespace Devart.SytaTor
     {
       try
       {
+        BeforeDoWork(commandLine);
         return DoWorkInternal(commandLine) ? Devart.Shell.CommandLineExitCodes.Success : Devart.Shell.CommandLineExitCodes.Failed;
       }
       catch (OperationCanceledException)
@@ -95,6 +96,11 @@ namespace Devart.SytaTor
     public virtual IDictionary<string, string> GetOptionsDescription(string argument, CommandLineOutputFormatType formatType)
     {
       return GetOptionsDescription(argument);
+    }
+
+    /// <summary>Prepares the run (after the command line is read, before DoWorkInternal); the base has nothing to prepare.</summary>
+    protected virtual void BeforeDoWork(ICommandLine commandLine)
+    {
     }
 
     protected abstract bool DoWorkInternal(ICommandLine commandLine);

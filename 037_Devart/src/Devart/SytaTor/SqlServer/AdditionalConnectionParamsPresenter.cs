@@ -14,11 +14,11 @@ namespace Devart.SytaTor.SqlServer
     /// DocumentCategoriesOptions feature.
     /// </summary>
     [OptionPageAttribute(Id = "EnvDocumentCategories", Order = 20, Category = "Documents", Name = "OptionsForm_ProviderCategories", Resource = typeof(ShellSR), Feature = "DocumentCategoriesOptions"), EnvironmentOptionPageCategoryAttribute(), DocumentsOptionPageCategoryAttribute()]
-    class DocumentCategoriesOptionController : p9au.F9a7
+    class DocumentCategoriesOptionController : Devart.Shell.OptionPages.DocumentCategoriesOptionsPage
     {
         public DocumentCategoriesOptionController()
         {
-            V9KJ(Constants.SqlProviderId);
+            ProviderId = Constants.SqlProviderId;
         }
     }
     /// <summary>

@@ -492,7 +492,7 @@ namespace Devart.SytaTor.SqlServer
       SqlServerQueryExecOptionGroupHelper.TuneQueryExecution(ConnectionSupport, connection, QueryExecuteOptions);
     }
 
-    internal void GetErrorPositionForExternalScript(DbScript script, string errorMessage, out int errorLine, out int errorPosition, out int errorWidth, Exception e)
+    internal void GetErrorPositionForExternalScript(IDbScript script, string errorMessage, out int errorLine, out int errorPosition, out int errorWidth, Exception e)
     {
       errorLine = errorPosition = errorWidth = 0;
 

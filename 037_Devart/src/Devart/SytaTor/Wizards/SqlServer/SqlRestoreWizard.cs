@@ -207,9 +207,9 @@ namespace Devart.SytaTor.Wizards.SqlServer
             return base.GetMinimalSizeCorrection(dpi);
         }
 
-        protected override void OnExecutionCompleted()
+        protected override void OnExecutionSucceeded()
         {
-            base.OnExecutionCompleted();
+            base.OnExecutionSucceeded();
             // After a restore, the connection's tree node is refreshed so that it shows the
             // restored database.
             INode iNode = this.ConnectionSupport.DataConnection.NodeObject as INode;
