@@ -21,6 +21,12 @@ namespace DevExpress.XtraEditors.Registrator
       Image = image;
     }
 
+    /// <summary>An editor kind without a toolbox image.</summary>
+    public EditorClassInfo(string name, Type editorType, Type propertiesType, Type viewInfoType, BaseEditPainter painter, bool designTimeVisible)
+      : this(name, editorType, propertiesType, viewInfoType, painter, designTimeVisible, (System.Drawing.Image)null)
+    {
+    }
+
     /// <summary>An editor kind with its toolbox image named by index and the class that makes its accessible object.</summary>
     public EditorClassInfo(string name, Type editorType, Type propertiesType, Type viewInfoType, BaseEditPainter painter, bool designTimeVisible, EditImageIndexes imageIndex, Type accessibleType)
       : this(name, editorType, propertiesType, viewInfoType, painter, designTimeVisible, (System.Drawing.Image)null)

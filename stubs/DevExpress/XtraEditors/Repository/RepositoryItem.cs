@@ -428,7 +428,7 @@ namespace DevExpress.XtraEditors.Repository
       get { return buttons; }
     }
 
-    public TextEditStyles TextEditStyle
+    public virtual TextEditStyles TextEditStyle
     {
       get { return textEditStyle; }
       set
