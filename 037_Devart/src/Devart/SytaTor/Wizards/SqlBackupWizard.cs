@@ -15,7 +15,7 @@ namespace Devart.SytaTor.Wizards
 	/// Backup wizard for one SQL Server database; pages are registered in RegisterPages and the
 	/// script comes from the backup provider.
 	/// </summary>
-	internal class SqlBackupWizard : DbWizard
+	internal class SqlBackupWizard : Devart.SytaTor.Wizards.SqlServer.SqlBackupRestoreWizardBase
 	{
 		#region Fields
 		
