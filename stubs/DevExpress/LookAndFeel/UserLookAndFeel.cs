@@ -13,6 +13,16 @@ namespace DevExpress.LookAndFeel
     Skin
   }
 
+  public enum ActiveLookAndFeelStyle
+  {
+    Flat,
+    UltraFlat,
+    Style3D,
+    Office2003,
+    WindowsXP,
+    Skin
+  }
+
   public class UserLookAndFeel : DevExpress.Skins.ISkinProvider
   {
     private static UserLookAndFeel defaultLookAndFeel;
@@ -80,9 +90,18 @@ namespace DevExpress.LookAndFeel
       }
     }
 
-    public LookAndFeelStyle ActiveStyle
+    /// <summary>The style in force: the skin, else the Windows XP theme where it is on, else the style set.</summary>
+    public ActiveLookAndFeelStyle ActiveStyle
     {
-      get { return Active.style; }
+      get
+      {
+        UserLookAndFeel active = Active;
+        if (active.style == LookAndFeelStyle.Skin)
+          return ActiveLookAndFeelStyle.Skin;
+        if (active.useWindowsXPTheme)
+          return ActiveLookAndFeelStyle.WindowsXP;
+        return (ActiveLookAndFeelStyle)Enum.Parse(typeof(ActiveLookAndFeelStyle), active.style.ToString());
+      }
     }
 
     public string ActiveSkinName

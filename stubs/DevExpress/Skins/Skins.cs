@@ -167,6 +167,7 @@ namespace DevExpress.Skins
     public const string SkinForm = "Form";
     public const string SkinButton = "Button";
     public const string SkinLabelLine = "LabelLine";
+    public const string SkinToolTipSeparator = "ToolTipSeparator";
 
     public static Skin GetSkin(UserLookAndFeel lookAndFeel)
     {

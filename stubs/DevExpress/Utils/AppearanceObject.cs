@@ -35,6 +35,12 @@ namespace DevExpress.Utils
 
     public HKeyPrefix HotkeyPrefix { get; set; }
 
+    /// <summary>The options of text that wraps onto several lines, from the top left.</summary>
+    public static TextOptions DefaultOptionsMultiLine
+    {
+      get { return new TextOptions { VAlignment = VertAlignment.Top, WordWrap = WordWrap.Wrap }; }
+    }
+
     public StringFormat GetStringFormat()
     {
       StringFormat format = new StringFormat();
@@ -220,6 +226,12 @@ namespace DevExpress.Utils
     public StringFormat GetStringFormat()
     {
       return textOptions.GetStringFormat();
+    }
+
+    /// <summary>The horizontal alignment of the text (its text options').</summary>
+    public HorzAlignment HAlignment
+    {
+      get { return textOptions.HAlignment; }
     }
 
     public StringFormat GetStringFormat(TextOptions defaultOptions)

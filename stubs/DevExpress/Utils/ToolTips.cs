@@ -1,10 +1,14 @@
 // Stand-in for the DevExpress.Utils tool tips (ToolTipController, SuperToolTip and their items and event data), shown through a WinForms ToolTip.
+// A super tool tip is laid out by its items' view infos and drawn by their painters (DevExpress.Utils.ViewInfo).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
+using DevExpress.Utils.Drawing;
+using DevExpress.Utils.ToolTip.ViewInfo;
+using DevExpress.Utils.ViewInfo;
 
 namespace DevExpress.Utils
 {
@@ -20,9 +24,52 @@ namespace DevExpress.Utils
 
   public class BaseToolTipItem
   {
+    private BaseToolTipItemViewInfo viewInfo;
+    private ObjectPainter painter;
+
     public virtual string GetText()
     {
       return string.Empty;
+    }
+
+    /// <summary>The super tool tip that lays the item out (set when it is laid out).</summary>
+    public SuperToolTip Container { get; internal set; }
+
+    public BaseToolTipItemViewInfo ViewInfo
+    {
+      get { return viewInfo ?? (viewInfo = CreateViewInfo()); }
+    }
+
+    internal ObjectPainter Painter
+    {
+      get { return painter ?? (painter = CreatePainter()); }
+    }
+
+    /// <summary>A separator's look: a fixed height and a line across.</summary>
+    protected internal virtual BaseToolTipItemViewInfo CreateViewInfo()
+    {
+      return new BaseToolTipItemViewInfo(this);
+    }
+
+    protected internal virtual ObjectPainter CreatePainter()
+    {
+      return new ToolTipSeparatorItemPainter();
+    }
+
+    protected internal virtual BaseToolTipItem CreateInstance()
+    {
+      return (BaseToolTipItem)Activator.CreateInstance(GetType());
+    }
+
+    protected internal virtual void Assign(BaseToolTipItem source)
+    {
+    }
+
+    protected internal virtual BaseToolTipItem Clone()
+    {
+      BaseToolTipItem item = CreateInstance();
+      item.Assign(this);
+      return item;
     }
   }
 
@@ -59,9 +106,42 @@ namespace DevExpress.Utils
 
     public AppearanceObject Appearance { get; } = new AppearanceObject();
 
+    /// <summary>The widest the item's text may be; 0 leaves it to the super tool tip.</summary>
+    protected internal virtual int DefaultMaxWidth
+    {
+      get { return 0; }
+    }
+
+    public new ToolTipItemViewInfo ViewInfo
+    {
+      get { return (ToolTipItemViewInfo)base.ViewInfo; }
+    }
+
     public override string GetText()
     {
       return Text ?? string.Empty;
+    }
+
+    protected internal override BaseToolTipItemViewInfo CreateViewInfo()
+    {
+      return new ToolTipItemViewInfo(this);
+    }
+
+    protected internal override ObjectPainter CreatePainter()
+    {
+      return new ToolTipItemPainter();
+    }
+
+    protected internal override void Assign(BaseToolTipItem source)
+    {
+      ToolTipItem item = source as ToolTipItem;
+      if (item == null)
+        return;
+      Text = item.Text;
+      Image = item.Image;
+      LeftIndent = item.LeftIndent;
+      AllowHtmlText = item.AllowHtmlText;
+      Appearance.Assign(item.Appearance);
     }
   }
 
@@ -73,6 +153,11 @@ namespace DevExpress.Utils
 
     public ToolTipTitleItem(string text) : base(text)
     {
+    }
+
+    protected internal override BaseToolTipItemViewInfo CreateViewInfo()
+    {
+      return new ToolTipTitleItemViewInfo(this);
     }
   }
 
@@ -105,6 +190,7 @@ namespace DevExpress.Utils
   public class SuperToolTip
   {
     private readonly ToolTipItemCollection items = new ToolTipItemCollection();
+    private SuperToolTipViewInfo viewInfo;
 
     public ToolTipItemCollection Items
     {
@@ -118,6 +204,71 @@ namespace DevExpress.Utils
     public bool IsEmpty
     {
       get { return items.Count == 0; }
+    }
+
+    /// <summary>The widest the tip's items may be when MaxWidth is not set.</summary>
+    protected virtual int DefaultMaxWidth
+    {
+      get { return 300; }
+    }
+
+    internal int ActualMaxWidth
+    {
+      get { return MaxWidth > 0 ? MaxWidth : DefaultMaxWidth; }
+    }
+
+    /// <summary>The tip's bounds: its size as AdjustSize set it, at the origin of its content.</summary>
+    protected Rectangle Bounds { get; private set; }
+
+    protected SuperToolTipViewInfo ViewInfo
+    {
+      get { return viewInfo ?? (viewInfo = new SuperToolTipViewInfo(this)); }
+    }
+
+    protected void SetBounds(Rectangle bounds)
+    {
+      Bounds = bounds;
+      ViewInfo.Bounds = bounds;
+    }
+
+    /// <summary>Sizes the tip (to customSize, or to its items when it is empty) and places its items.</summary>
+    protected virtual void AdjustSize(Size customSize)
+    {
+      SetBounds(new Rectangle(Bounds.Location, customSize != Size.Empty ? customSize : ViewInfo.CalcSize()));
+      ViewInfo.CalcViewInfo();
+    }
+
+    /// <summary>Lays the tip out with a graphics to measure on, and answers its size.</summary>
+    internal Size Calculate(Graphics graphics)
+    {
+      foreach (BaseToolTipItem item in items)
+        item.Container = this;
+      ViewInfo.GInfo.AddGraphics(graphics);
+      try
+      {
+        AdjustSize(Size.Empty);
+      }
+      finally
+      {
+        ViewInfo.GInfo.ReleaseGraphics();
+      }
+      return Bounds.Size;
+    }
+
+    public void Assign(SuperToolTip source)
+    {
+      MaxWidth = source.MaxWidth;
+      AllowHtmlText = source.AllowHtmlText;
+      items.Clear();
+      foreach (BaseToolTipItem item in source.Items)
+        items.Add(item.Clone());
+    }
+
+    public virtual object Clone()
+    {
+      SuperToolTip tip = new SuperToolTip();
+      tip.Assign(this);
+      return tip;
     }
 
     public static SuperToolTip FromText(string text)
@@ -250,6 +401,9 @@ namespace DevExpress.Utils
     public ToolTipType ToolTipType { get; set; }
 
     public ToolTipLocation ToolTipLocation { get; set; }
+
+    /// <summary>How long, in milliseconds, the controller waits before it shows the hint.</summary>
+    public int Interval { get; set; }
   }
 
   public class ToolTipControllerGetActiveObjectInfoEventArgs : EventArgs
@@ -275,7 +429,9 @@ namespace DevExpress.Utils
   public class ToolTipController : Component
   {
     private static ToolTipController defaultController;
-    private readonly ToolTip toolTip = new ToolTip();
+    private readonly System.Windows.Forms.ToolTip toolTip = new System.Windows.Forms.ToolTip();
+    private ToolTipViewInfoBase superTipViewInfo;
+    private Timer showTimer;
     private readonly Dictionary<Control, string> texts = new Dictionary<Control, string>();
 
     public event ToolTipControllerBeforeShowEventHandler BeforeShow;
@@ -310,6 +466,7 @@ namespace DevExpress.Utils
       Control control = e.SelectedControl ?? Form.ActiveForm;
       if (control == null)
         return;
+      superTipViewInfo = null;
       imageHint = e.ToolTipImage != null ? e : null;
       toolTip.OwnerDraw = imageHint != null && CustomDraw != null;
       string text = e.SuperTip != null && !e.SuperTip.IsEmpty ? e.SuperTip.GetText() : e.ToolTip;
@@ -320,6 +477,12 @@ namespace DevExpress.Utils
 
     private void OnDraw(object sender, DrawToolTipEventArgs e)
     {
+      if (superTipViewInfo != null)
+      {
+        using (GraphicsCache cache = new GraphicsCache(e.Graphics))
+          superTipViewInfo.Draw(cache, e.Bounds.Location);
+        return;
+      }
       if (imageHint == null || CustomDraw == null)
       {
         e.DrawBackground();
@@ -417,6 +580,8 @@ namespace DevExpress.Utils
       Control control = e.SelectedControl ?? Form.ActiveForm;
       if (control == null)
         return;
+      superTipViewInfo = null;
+      toolTip.OwnerDraw = false;
       Point point = control.PointToClient(Cursor.Position);
       toolTip.Show(text, control, point.X, point.Y + Cursor.Current.Size.Height, toolTip.AutoPopDelay);
     }
@@ -424,9 +589,107 @@ namespace DevExpress.Utils
     /// <summary>Shows the hint of an object's tool tip info; an info with no text shows nothing (it clears the current hint).</summary>
     public void ShowHint(ToolTipControlInfo info)
     {
+      if (info != null && info.SuperTip != null && !info.SuperTip.IsEmpty)
+      {
+        ShowSuperTip(info);
+        return;
+      }
       if (info == null || string.IsNullOrEmpty(info.Text))
         return;
+      ActiveObject = info.Object;
       ShowHint(new ToolTipControllerShowEventArgs(null, info.Object, info.Text));
+    }
+
+    /// <summary>Whether the hint closes when it is clicked.</summary>
+    public DefaultBoolean CloseOnClick { get; set; }
+
+    /// <summary>The object whose hint was shown last.</summary>
+    public object ActiveObject { get; private set; }
+
+    /// <summary>The super tool tip being shown: a copy of the info's, made by CreateSuperToolTip.</summary>
+    protected SuperToolTip SuperTooltip { get; private set; }
+
+    /// <summary>The placement and drawing of the super tool tip being shown.</summary>
+    public ToolTipViewInfoBase ViewInfo
+    {
+      get { return superTipViewInfo; }
+    }
+
+    protected virtual SuperToolTip CreateSuperToolTip()
+    {
+      return new SuperToolTip();
+    }
+
+    protected virtual ToolTipViewInfoBase CreateViewInfo()
+    {
+      return new ToolTipViewInfoSuperTip(SuperTooltip);
+    }
+
+    /// <summary>
+    /// Lays the tip out at the cursor and shows it, after info.Interval milliseconds, as an
+    /// owner-drawn tool tip of the control under the cursor.
+    /// </summary>
+    private void ShowSuperTip(ToolTipControlInfo info)
+    {
+      StopShowTimer();
+      ActiveObject = info.Object;
+      SuperTooltip = CreateSuperToolTip();
+      SuperTooltip.Assign(info.SuperTip);
+      if (SuperTipMaxWidth > 0 && SuperTooltip.MaxWidth == 0)
+        SuperTooltip.MaxWidth = SuperTipMaxWidth;
+      superTipViewInfo = CreateViewInfo();
+      Point cursor = Cursor.Position;
+      GraphicsInfo ginfo = new GraphicsInfo();
+      try
+      {
+        superTipViewInfo.Calculate(ginfo.AddGraphics(null), cursor, new Rectangle(cursor, Size.Empty));
+      }
+      finally
+      {
+        ginfo.ReleaseGraphics();
+      }
+      if (info.Interval <= 0)
+      {
+        ShowSuperTipWindow();
+        return;
+      }
+      showTimer = new Timer();
+      showTimer.Interval = info.Interval;
+      showTimer.Tick += (sender, e) => { StopShowTimer(); ShowSuperTipWindow(); };
+      showTimer.Start();
+    }
+
+    private void ShowSuperTipWindow()
+    {
+      Control control = Control.FromChildHandle(WindowFromPointUnderCursor()) ?? Form.ActiveForm;
+      if (control == null || superTipViewInfo == null)
+        return;
+      imageHint = null;
+      toolTip.OwnerDraw = true;
+      toolTip.Show(" ", control, control.PointToClient(superTipViewInfo.Bounds.Location), toolTip.AutoPopDelay);
+    }
+
+    private static IntPtr WindowFromPointUnderCursor()
+    {
+      foreach (Form form in Application.OpenForms)
+      {
+        if (!form.Visible)
+          continue;
+        Point point = form.PointToClient(Cursor.Position);
+        Control child = form.GetChildAtPoint(point);
+        if (form.ClientRectangle.Contains(point))
+          return (child ?? form).Handle;
+      }
+      return IntPtr.Zero;
+    }
+
+    private void StopShowTimer()
+    {
+      if (showTimer == null)
+        return;
+      showTimer.Stop();
+      showTimer.Dispose();
+      showTimer = null;
     }
 
     public void ShowHint(string text)
@@ -450,6 +713,11 @@ namespace DevExpress.Utils
 
     public void HideHint()
     {
+      StopShowTimer();
+      superTipViewInfo = null;
+      SuperTooltip = null;
+      ActiveObject = null;
+      toolTip.OwnerDraw = false;
       foreach (Control control in texts.Keys)
         toolTip.Hide(control);
       if (Form.ActiveForm != null)
@@ -468,6 +736,11 @@ namespace DevExpress.Utils
 
     private void OnPopup(object sender, PopupEventArgs e)
     {
+      if (superTipViewInfo != null && toolTip.OwnerDraw)
+      {
+        e.ToolTipSize = superTipViewInfo.Bounds.Size;
+        return;
+      }
       if (imageHint != null && toolTip.OwnerDraw)
       {
         ToolTipControllerCalcSizeEventArgs size = new ToolTipControllerCalcSizeEventArgs(imageHint, imageHint.ToolTipImage.Size);

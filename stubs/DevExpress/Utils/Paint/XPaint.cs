@@ -46,6 +46,11 @@ namespace DevExpress.Utils.Paint
       TextRenderer.DrawText(cache.Graphics, text, font, bounds, foreColor, flags | TextFormatFlags.EndEllipsis);
     }
 
+    public virtual void DrawLine(System.Drawing.Graphics g, Pen pen, Point p1, Point p2)
+    {
+      g.DrawLine(pen, p1, p2);
+    }
+
     public virtual SizeF CalcTextSize(System.Drawing.Graphics g, string text, Font font, StringFormat format, int maxWidth)
     {
       return CalcTextSizeInt(g, text, font, format, maxWidth);

@@ -14,12 +14,81 @@ using DevExpress.Utils.Text.Internal;
 
 namespace DevExpress.Utils.Text
 {
-  public static class FontCache
+  /// <summary>A font's line height and the widths of single characters drawn in it.</summary>
+  public class FontCache
   {
+    private readonly Font font;
+
+    public FontCache(Graphics graphics, Font font)
+    {
+      this.font = font;
+      Height = (int)Math.Ceiling(font.GetHeight(graphics));
+    }
+
+    public int Height { get; private set; }
+
     public static bool IsReturn(char ch)
     {
       return ch == '\r' || ch == '\n';
     }
+
+    /// <summary>
+    /// The width of each character of the text as it stands in the text drawn with the format
+    /// (spaces counted, line breaks none), measured 32 characters at a time.
+    /// </summary>
+    public int[] GetCharactersWidth(Graphics graphics, string text, StringFormat format)
+    {
+      int[] widths = new int[text.Length];
+      using (StringFormat measure = new StringFormat(format))
+      {
+        measure.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces | StringFormatFlags.NoWrap;
+        for (int start = 0; start < text.Length; start += 32)
+        {
+          int count = Math.Min(32, text.Length - start);
+          CharacterRange[] ranges = new CharacterRange[count];
+          for (int i = 0; i < count; i++)
+            ranges[i] = new CharacterRange(start + i, 1);
+          measure.SetMeasurableCharacterRanges(ranges);
+          Region[] regions = graphics.MeasureCharacterRanges(text, font, new RectangleF(0, 0, float.MaxValue / 4, float.MaxValue / 4), measure);
+          for (int i = 0; i < count; i++)
+          {
+            widths[start + i] = IsReturn(text[start + i]) ? 0 : (int)Math.Round(regions[i].GetBounds(graphics).Width);
+            regions[i].Dispose();
+          }
+        }
+      }
+      return widths;
+    }
+  }
+
+  /// <summary>A line of a text: where it starts, how many characters it holds, and how wide it is.</summary>
+  public class TextLine
+  {
+    public TextLine()
+    {
+    }
+
+    public TextLine(int position, int length, int width)
+    {
+      Position = position;
+      Length = length;
+      Width = width;
+    }
+
+    public int Position { get; private set; }
+
+    public int Length { get; private set; }
+
+    public int Width { get; private set; }
+  }
+
+  /// <summary>The margins kept between a text's bounds and its characters.</summary>
+  public static class TextUtils
+  {
+    public const int LeftOffset = 1;
+    public const int TopOffset = 0;
+    public const int RightOffset = 1;
+    public const int BottomOffset = 0;
   }
 
   public class StringInfo

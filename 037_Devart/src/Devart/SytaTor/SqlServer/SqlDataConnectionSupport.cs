@@ -15,7 +15,6 @@ using Devart.Data.SqlServer;
 using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.DbObjects.SqlServer;
 using Devart.SytaTor.Utils;
-using Devart.Diagram.Editor;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.SytaTor.Data;

@@ -9,9 +9,6 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Views.Base;
-using DevExpress.XtraGrid.Views.Layout;
-using DevExpress.XtraGrid.Views.Layout.ViewInfo;
-using DevExpress.XtraGrid.Views.Base.ViewInfo;
 using Devart.SytaTor;
 
 
