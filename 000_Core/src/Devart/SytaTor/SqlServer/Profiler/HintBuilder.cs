@@ -13,25 +13,38 @@ namespace Devart.SytaTor.SqlServer.Profiler
             return node is RelOperationViewModel || node is StmtInfoViewModel || node is FunctionViewModel;
         }
 
-        /// <summary>The node's name as title, its description, then its estimated figures.</summary>
+        /// <summary>
+        /// The node's name as title, its description, then its estimated figures as name and value rows; every row is one
+        /// of the diagram's hint items, which the diagram's super tool tip stretches to one width.
+        /// </summary>
         public static SuperToolTip Build(object node)
         {
             var model = (BaseInfoViewModel)node;
             var hint = new SuperToolTip();
-            hint.Items.AddTitle(model.StatementValue == null ? string.Empty : model.StatementValue.ToString());
+            string title = model.StatementValue == null ? string.Empty : model.StatementValue.ToString();
+            if (title.Length > 0)
+                hint.Items.Add(new ToolTipTitleDiagram(title));
             if (!string.IsNullOrEmpty(model.Description))
-                hint.Items.Add(model.Description);
-            hint.Items.AddSeparator();
+                hint.Items.Add(new ToolTipCustomItem(model.Description));
+            hint.Items.Add(new ToolTipEmptyItem());
             var operation = model as RelOperationViewModel;
             if (operation != null)
             {
                 if (operation.HasActualRows)
-                    hint.Items.Add(MsSqlProfilerSR.ActualRows + ": " + operation.ActualRows);
-                hint.Items.Add(MsSqlProfilerSR.EstimatedRows + ": " + operation.Operation.EstimateRows);
-                hint.Items.Add(MsSqlProfilerSR.EstimatedOperatorCost + ": " + operation.Operation.EstimatedOperatorCost);
+                    AddProperty(hint, MsSqlProfilerSR.ActualRows, operation.ActualRows);
+                AddProperty(hint, MsSqlProfilerSR.EstimatedRows, operation.Operation.EstimateRows);
+                AddProperty(hint, MsSqlProfilerSR.EstimatedOperatorCost, operation.Operation.EstimatedOperatorCost);
             }
-            hint.Items.Add(MsSqlProfilerSR.EstimatedTotalSubtreeCost + ": " + model.EstTotalCostValue);
+            AddProperty(hint, MsSqlProfilerSR.EstimatedTotalSubtreeCost, model.EstTotalCostValue);
             return hint;
+        }
+
+        /// <summary>A row of the property's name and value; a property with no value gets no row.</summary>
+        private static void AddProperty(SuperToolTip hint, string name, object value)
+        {
+            string text = value == null ? null : System.Convert.ToString(value, System.Globalization.CultureInfo.CurrentCulture);
+            if (!string.IsNullOrEmpty(text))
+                hint.Items.Add(new ToolTipPropertyItem(name, text));
         }
     }
 }
