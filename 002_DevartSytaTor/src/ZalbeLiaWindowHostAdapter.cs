@@ -296,6 +296,8 @@ namespace Devart.SytaTor
                 ZalbeLiaEnabledChanged(this, e);
         }
 
+        public IEditorSource EditorSource { get { return editor.EditorSource; } }
+
         public Devart.Shell.LanguageService.ICodeSource CodeSource
         {
             get { return editor.Source as Devart.Shell.LanguageService.ICodeSource; }

@@ -1,3 +1,4 @@
+using Devart.Shell;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,3 +1,4 @@
+using Devart.Shell;
 using System.Drawing;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;

@@ -1,3 +1,4 @@
+using Devart.Shell.Drawing;
 using System;
 using System.Collections.Generic;
 using System.Linq;

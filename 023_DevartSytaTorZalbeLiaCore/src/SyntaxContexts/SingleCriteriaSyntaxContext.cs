@@ -1,3 +1,4 @@
+using Devart.Shell;
 using System.Collections.Generic;
 using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;

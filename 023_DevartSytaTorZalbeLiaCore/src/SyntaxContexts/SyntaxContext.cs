@@ -33,7 +33,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.SyntaxContexts
             List<CriteriaInfo> searchCriteria = new List<CriteriaInfo>();
             foreach (string searchCriterion in searchCriteriaNames)
             {
-                searchCriteria.Add(new CriteriaInfo(searchCriterion, DeclarationRepository.MemberModifier.None, null));   
+                searchCriteria.Add(new CriteriaInfo(searchCriterion, Devart.Shell.MemberModifier.None, null));   
             }
             this.searchCriteria = searchCriteria;
             this.position = displayStart = start = end = position;

@@ -13,7 +13,8 @@ namespace Devart.SytaTor
   {
     private static readonly List<string> names = new List<string>();
 
-    public static readonly DbObjectType Unknown = Define("Unknown");
+    /// <summary>No kind: the empty mask, so that (a &amp; b) != Unknown tells that two masks share a kind.</summary>
+    public static readonly DbObjectType Unknown = new DbObjectType(new ulong[0]);
     public static readonly DbObjectType Server = Define("Server");
     public static readonly DbObjectType Database = Define("Database");
     public static readonly DbObjectType Schema = Define("Schema");

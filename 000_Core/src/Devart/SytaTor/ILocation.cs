@@ -7,5 +7,8 @@ namespace Devart.SytaTor
     LocationType Type { get; }
 
     string Moniker { get; }
+
+    /// <summary>The data provider the location's objects are read through (its container holds the provider's services).</summary>
+    System.Guid ProviderId { get; }
   }
 }

@@ -17,5 +17,7 @@ namespace Devart.SytaTor
     public string Moniker { get; }
 
     public IDataConnectionSupport Connection { get; }
+
+    public System.Guid ProviderId => Connection == null ? System.Guid.Empty : Connection.Provider;
   }
 }

@@ -104,6 +104,8 @@ namespace Devart.SytaTor
 
       public IDataConnectionSupport Connection { get; private set; }
 
+      public System.Guid ProviderId { get { return Connection == null ? System.Guid.Empty : Connection.Provider; } }
+
       public string Database { get; private set; }
 
       public bool Async { get; private set; }

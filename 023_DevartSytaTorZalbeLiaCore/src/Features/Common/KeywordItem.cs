@@ -1,3 +1,4 @@
+using Devart.Shell.Drawing;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell;

@@ -10,5 +10,10 @@ namespace Devart.Shell.LanguageService
         TextSpan TextSpan { get; }
 
         bool IsEof { get; }
+
+        /// <summary>The kind the parser took the token for (a keyword used as a name...).</summary>
+        int RealType { get; }
+
+        bool IsHidden { get; }
     }
 }

@@ -3,7 +3,7 @@ namespace Devart.SytaTor.ZalbeLia
     /// <summary>The syntax context of a quick info: what the tip shows, the name part under the caret, and whether the name may be a function.</summary>
     public interface IQuickInfoContext : ISyntaxContext
     {
-        Devart.SytaTor.LanguageService.Lexer.QuickInfoPromptType Type { get; }
+        QuickInfoPromptType Type { get; }
 
         int ActiveNamePartIndex { get; }
 

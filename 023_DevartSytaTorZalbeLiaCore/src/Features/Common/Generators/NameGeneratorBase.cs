@@ -46,7 +46,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
             // Lookup is done in lower case so keyword matching ignores the identifier's case.
             var category = this.syntaxSchema.GetTokenCategories(this.syntaxSchema.GetTokenNumber(name.ToLowerInvariant()), null);
 
-			return (category & LanguageService.TokenCategory.Keyword) != 0;
+			return (category & TokenCategory.Keyword) != 0;
         }
     }
 }

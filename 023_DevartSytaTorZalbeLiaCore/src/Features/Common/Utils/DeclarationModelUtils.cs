@@ -19,8 +19,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils
             {
                 DisplayText = declaration.Name,
                 Type = declaration.Type,
-                ImageIndex = completionItem.ImageIndex,
-                OverlayIndex = completionItem.OverlayIndex,
+                Image = completionItem.Image,
+                Overlay = completionItem.Overlay,
                 IsTableSource = GetIsTableSource(declaration, typesTree),
                 IsTableSourceMember = GetIsTableSourceMember(declaration),
                 TypeString = GetDataTypeString(declaration),

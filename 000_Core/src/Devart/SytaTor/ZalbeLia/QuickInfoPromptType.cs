@@ -1,4 +1,4 @@
-namespace Devart.SytaTor.LanguageService.Lexer
+namespace Devart.SytaTor.ZalbeLia
 {
     public enum QuickInfoPromptType
     {

@@ -1,0 +1,69 @@
+using Devart.SytaTor.LanguageService.Lexer;
+using Devart.SytaTor.ZalbeLia;
+
+namespace Devart.SytaTor.LanguageService
+{
+  /// <summary>
+  /// The syntax schema of a SQL dialect: the ISyntaxSchema that a SQL language service registers,
+  /// with the SQL token kinds the code completion asks for (the members its callers use). The
+  /// grammar that gives the token numbers is in no file.
+  /// </summary>
+  public abstract class SqlSyntaxSchema : ISyntaxSchema
+  {
+    public abstract int GetTokenNumber(string text, int flags = 0);
+
+    public abstract System.Collections.Generic.IEnumerable<int> GetTokenSet(TokenSetKind kind);
+
+    public abstract bool IsKeyword(int type);
+
+    public abstract bool IsIdentifier(int type, bool keywordsAllowed, bool ansiQuotes = false);
+
+    public abstract bool IsIdentifier(IToken token, bool keywordsAllowed);
+
+    public abstract int InsertToken { get; }
+
+    public abstract int BeginToken { get; }
+
+    public abstract int EndToken { get; }
+
+    public abstract int LeftParenthesisToken { get; }
+
+    public abstract TokenCategory GetTokenCategories(int type, IServerInformation serverInformation = null);
+
+    public abstract bool IsReserved(int type, IServerInformation serverInformation = null);
+
+    public abstract bool IsDataType(int type, IServerInformation serverInformation = null);
+
+    /// <summary>withBrackets: only functions called with brackets.</summary>
+    public abstract bool IsFunction(int type, bool withBrackets = false);
+
+    public abstract bool IsAsterisk(IToken token);
+
+    public abstract bool IsOpenParenthesis(int type);
+
+    public abstract bool IsCloseParenthesis(int type);
+
+    public abstract bool IsComma(int type);
+
+    public abstract bool IsDot(int type);
+
+    public abstract bool IsDelimiter(int type);
+
+    public abstract bool IsRowSetFunction(int type);
+
+    public abstract bool IsSelectStatement(int type);
+
+    public abstract bool IsInsertValuesToken(int type);
+
+    public abstract bool IsUserVariable(string text);
+
+    /// <summary>The text of a signifier (a quote, a function call's bracket...) by its number.</summary>
+    public abstract string GetSignifierString(int signifier);
+
+    /// <summary>The token type a signifier is lexed as.</summary>
+    public abstract int GetSignifierNumber(int signifier);
+
+    /// <summary>True when the text is the signifier's.</summary>
+    public abstract bool GetIsSignifier(string text, int signifier);
+  }
+}
