@@ -6,6 +6,7 @@ namespace Devart.SytaTor.LanguageService
     using System.Windows.Forms;
 
     using Devart.SytaTor.Utils.Profiles;
+    using Devart.SytaTor.ZalbeLia;
     using Devart.Shell;
 
     #region ActiveFormatProfileSelector

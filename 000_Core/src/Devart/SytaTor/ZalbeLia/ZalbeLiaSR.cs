@@ -25,5 +25,10 @@ namespace Devart.SytaTor.ZalbeLia
     {
       get { return "EnableCodeCompletionCmdToolTip"; }
     }
+
+    internal static string EditFormatProfiles
+    {
+      get { return "EditFormatProfiles"; }
+    }
   }
 }
