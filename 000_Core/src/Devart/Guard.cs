@@ -11,7 +11,7 @@ namespace Devart
     /// <summary>
     /// Throws for null; else answers the value, so that the check can stand in an expression.
     /// </summary>
-    public static T ArgumentNotNull<T>(T argumentValue, string argumentName)
+    public static T ArgumentNotNull<T>(this T argumentValue, string argumentName)
     {
       if (argumentValue == null)
       {
