@@ -11,6 +11,7 @@ namespace Devart.SytaTor
   public class DbObjectManager : IDbObjectManager, IDisposable
   {
     private readonly Dictionary<string, IDbObject> objects = new Dictionary<string, IDbObject>();
+    private readonly Dictionary<string, CacheItemState> states = new Dictionary<string, CacheItemState>();
     private readonly object syncRoot;
 
     public DbObjectManager(IDataConnectionSupport connectionSupport, object syncRoot)
@@ -44,6 +45,29 @@ namespace Devart.SytaTor
       IDbObject dbObject;
       lock (syncRoot)
         return id != null && objects.TryGetValue(id, out dbObject) ? dbObject : null;
+    }
+
+    /// <summary>The object of the class kept under the full name, or a new one made with the arguments (the class's constructor's) and kept.</summary>
+    public IDbObject GetObject(string fullName, Type type, params object[] args)
+    {
+      string id = GetObjectId(type, fullName, null);
+      lock (syncRoot)
+      {
+        IDbObject dbObject;
+        if (!objects.TryGetValue(id, out dbObject))
+        {
+          dbObject = (IDbObject)Activator.CreateInstance(type, args);
+          objects[id] = dbObject;
+        }
+        return dbObject;
+      }
+    }
+
+    /// <summary>Notes how much of the kept object is known (a new object from the server Existed, a reused one Partial).</summary>
+    public void SetObjectCacheState(IDbObject dbObject, CacheItemState state)
+    {
+      lock (syncRoot)
+        states[GetObjectId(dbObject)] = state;
     }
 
     public void AddObject(IDbObject dbObject)
@@ -113,7 +137,10 @@ namespace Devart.SytaTor
     public void Dispose()
     {
       lock (syncRoot)
+      {
         objects.Clear();
+        states.Clear();
+      }
     }
   }
 }

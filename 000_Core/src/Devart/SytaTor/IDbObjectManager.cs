@@ -20,5 +20,17 @@ namespace Devart.SytaTor
 
     /// <summary>Forgets the object and tells that it was dropped.</summary>
     void RemoveObject(IDbObject dbObject);
+
+    /// <summary>The id of an object of the class, full name and owner's class.</summary>
+    string GetObjectId(Type type, string fullName, Type ownerType);
+
+    /// <summary>The object kept under the id, or null.</summary>
+    IDbObject GetObject(string id);
+
+    /// <summary>The object of the class kept under the full name, or a new one made with the arguments and kept.</summary>
+    IDbObject GetObject(string fullName, Type type, params object[] args);
+
+    /// <summary>Notes how much of the kept object is known.</summary>
+    void SetObjectCacheState(IDbObject dbObject, CacheItemState state);
   }
 }

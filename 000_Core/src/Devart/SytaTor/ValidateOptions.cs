@@ -48,6 +48,19 @@ namespace Devart.SytaTor
     IdentifiersAndShorthands = 0x40000000,
     IgnoreQuotes = 0x80000000,
     PreserveQuoted = 0x100000000,
-    QuoteDigitStart = 0x200000000
+    QuoteDigitStart = 0x200000000,
+    BracketName = 0x400000000,
+    Description = 0x800000000,
+    DisableCompatibilityLevel = 0x1000000000,
+    EnableSpaces = 0x2000000000,
+    EnableSystemKeyword = 0x4000000000,
+    EncloseFullyNamesOnly = 0x8000000000,
+    IgnoreEmptyParts = 0x10000000000,
+    IgnoreOnEmptyOrLongIdentifier = 0x20000000000,
+    Keyword = 0x40000000000,
+    TransformReservedWords = 0x80000000000,
+    Trim = 0x100000000000,
+    UseQuotedString = 0x200000000000,
+    ValidateBrackets = 0x400000000000
   }
 }
