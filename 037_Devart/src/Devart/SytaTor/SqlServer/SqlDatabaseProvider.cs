@@ -8,8 +8,8 @@ namespace Devart.SytaTor.SqlServer
 	internal class SqlDatabaseProvider : DatabaseProvider
 	{
 		public SqlDatabaseProvider()
-			: base (Devart.SytaTor.Constants.SqlProviderId,
-			Devart.SytaTor.Constants.ModuleIdSqlProvider,
+			: base (Devart.Shell.Constants.SqlProviderId,
+			Devart.Shell.Constants.ModuleIdSqlProvider,
 			"SQL Server")
 		{ }
 	}

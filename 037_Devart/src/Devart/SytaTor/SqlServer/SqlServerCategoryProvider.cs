@@ -28,7 +28,7 @@ namespace Devart.SytaTor.SqlServer
         Guid testId = new Guid("{E48BAE52-25BC-4AF0-BD93-C5CFC0C5AED4}");
 
         public SqlServerCategoryProvider()
-            : base(Devart.SytaTor.Constants.SqlProviderId)
+            : base(Devart.Shell.Constants.SqlProviderId)
         {
         }
 

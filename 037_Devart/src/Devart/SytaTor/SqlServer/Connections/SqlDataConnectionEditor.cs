@@ -127,7 +127,7 @@ namespace Devart.SytaTor.SqlServer.Connections
             this.CreateServerGroupNodes();
             this.LocalizeControls();
             Devart.Shell.IIocContainer iocContainer = Devart.Shell.ServiceManager.GetContainer(
-                Devart.SytaTor.Constants.SqlProviderId);
+                Devart.Shell.Constants.SqlProviderId);
             // Without a registered provider serverListProvider stays null, and the server-scanning
             // members below dereference it without a check.
             if (iocContainer.IsRegistered<Devart.SytaTor.IServerListProvider>())
@@ -220,7 +220,7 @@ namespace Devart.SytaTor.SqlServer.Connections
         private void LoadServers()
         {
             System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> servers =
-                this.serverListProvider.GetServers(Devart.SytaTor.Constants.SqlProviderId);
+                this.serverListProvider.GetServers(Devart.Shell.Constants.SqlProviderId);
             if (this.serverListProvider.IsScanningServers(null))
             {
                 this.FillLocalServers();

@@ -66,7 +66,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
             : base(wizard)
         {
             InitializeComponent();
-            IIocContainer container = ServiceManager.GetContainer(Devart.SytaTor.Constants.SqlProviderId);
+            IIocContainer container = ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId);
             cbTargetDatabase.Presenter = container.Resolve<IDatabaseComboBoxPresenter>();
             cbTargetDatabase.ConnectionSupport = null;
 
@@ -75,7 +75,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
             SetSubscription(true);
 
             cbConnection.DestinationPresenter = container.Resolve<IDestinationPresenter>();
-            cbConnection.SetProperty(DestinationProperty.Provider, Devart.SytaTor.Constants.SqlProviderId);
+            cbConnection.SetProperty(DestinationProperty.Provider, Devart.Shell.Constants.SqlProviderId);
         }
 
         private void SetSubscription(bool subscribe)

@@ -67,13 +67,13 @@ namespace Devart.SytaTor.Wizards.SqlServer
                 case "RestoreDatabaseWizard":
                     // Backup and restore wizards always use the SQL provider container, whatever
                     // the factory was built with.
-                    return new SqlRestoreWizard(ServiceManager.GetContainer(Devart.SytaTor.Constants.SqlProviderId));
+                    return new SqlRestoreWizard(ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId));
                 case "BackupWizard":
-                    return new SqlBackupWizard(ServiceManager.GetContainer(Devart.SytaTor.Constants.SqlProviderId));
+                    return new SqlBackupWizard(ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId));
                 case "SqlFormattingWizard":
                     return WizardFactory.Instantiate(() =>
                     {
-                        IIocContainer iocContainer = ServiceManager.GetContainer(Devart.SytaTor.Constants.SqlProviderId);
+                        IIocContainer iocContainer = ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId);
                         return new SqlFormattingWizard(iocContainer, iocContainer.ResolveDbLanguage());
                     });
             }

@@ -19,10 +19,10 @@ namespace sytaTor.SqlServer.DatabaseManagement.RestoreDatabase
             switch (type)
             {
                 case "BackupWizard":
-                    return new BackupWizard(Devart.Shell.ServiceManager.GetContainer(Devart.SytaTor.Constants.SqlProviderId));
+                    return new BackupWizard(Devart.Shell.ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId));
 
                 case "RestoreDatabaseWizard":
-                    return new RestoreDatabaseWizard(Devart.Shell.ServiceManager.GetContainer(Devart.SytaTor.Constants.SqlProviderId));
+                    return new RestoreDatabaseWizard(Devart.Shell.ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId));
 
                 case "SqlFormattingWizard":
                     return Instantiate(() => Devart.Shell.ServiceManager.GetService<ILanguageService>().CreateFormattingWizard());
