@@ -404,6 +404,8 @@ namespace DevExpress.Utils
 
     /// <summary>How long, in milliseconds, the controller waits before it shows the hint.</summary>
     public int Interval { get; set; }
+
+    public ToolTipIconType IconType { get; set; }
   }
 
   public class ToolTipControllerGetActiveObjectInfoEventArgs : EventArgs

@@ -247,6 +247,21 @@ namespace DevExpress.XtraEditors
   {
     private readonly AppearanceObject appearance = new AppearanceObject();
 
+    /// <summary>Whether the control scrolls a control that takes the focus into view.</summary>
+    public bool AlwaysScrollActiveControlIntoView { get; set; } = true;
+
+    /// <summary>How far a click on a scroll bar's arrow scrolls.</summary>
+    public int ScrollBarSmallChange
+    {
+      get { return VerticalScroll.SmallChange; }
+      set { VerticalScroll.SmallChange = value; HorizontalScroll.SmallChange = value; }
+    }
+
+    protected override System.Drawing.Point ScrollToControl(Control activeControl)
+    {
+      return AlwaysScrollActiveControlIntoView ? base.ScrollToControl(activeControl) : AutoScrollPosition;
+    }
+
     public XtraScrollableControl()
     {
       AutoScroll = true;

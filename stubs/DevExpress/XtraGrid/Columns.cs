@@ -82,6 +82,9 @@ namespace DevExpress.XtraGrid.Columns
     /// <summary>The hint of the column's header.</summary>
     public string ToolTip { get; set; }
 
+    /// <summary>How the column's cells show their values (where the column has no editor of its own).</summary>
+    public DevExpress.Utils.FormatInfo DisplayFormat { get; } = new DevExpress.Utils.FormatInfo();
+
     /// <summary>The column's place among the grouping columns; -1 when the view is not grouped by it.</summary>
     public int GroupIndex { get; set; } = -1;
 

@@ -10,6 +10,11 @@ namespace DevExpress.XtraTab
   {
   }
 
+  public class PageAppearance
+  {
+    public AppearanceObject PageClient { get; } = new AppearanceObject();
+  }
+
   public class TabPageChangingEventArgs : TabPageCancelEventArgs
   {
     public TabPageChangingEventArgs(XtraTabPage prevPage, XtraTabPage page) : base(page)
@@ -34,6 +39,38 @@ namespace DevExpress.XtraTab
 
   public class XtraTabControl : TabControl
   {
+    private readonly PageAppearance appearancePage = new PageAppearance();
+
+    public XtraTabControl()
+    {
+      appearancePage.PageClient.Changed += delegate { ApplyPageAppearance(); };
+    }
+
+    /// <summary>The look of the pages: the page client's colours go to every page.</summary>
+    public PageAppearance AppearancePage
+    {
+      get { return appearancePage; }
+    }
+
+    /// <summary>Whether the tabs wrap onto several rows (Default: one row).</summary>
+    public DefaultBoolean MultiLine
+    {
+      get { return Multiline ? DefaultBoolean.True : DefaultBoolean.False; }
+      set { Multiline = value == DefaultBoolean.True; }
+    }
+
+    protected override void OnControlAdded(ControlEventArgs e)
+    {
+      base.OnControlAdded(e);
+      ApplyPageAppearance();
+    }
+
+    private void ApplyPageAppearance()
+    {
+      foreach (TabPage page in TabPages)
+        appearancePage.PageClient.ApplyTo(page);
+    }
+
     public event TabPageChangingEventHandler SelectedPageChanging;
 
     /// <summary>Raised after another page was selected.</summary>

@@ -60,6 +60,12 @@ namespace DevExpress.XtraTreeList.Columns
 
     public TreeListColumnOptions OptionsColumn { get; } = new TreeListColumnOptions();
 
+    /// <summary>The hint of the column's header.</summary>
+    public string ToolTip { get; set; }
+
+    /// <summary>How the column's cells show their values.</summary>
+    public DevExpress.Utils.FormatInfo Format { get; } = new DevExpress.Utils.FormatInfo();
+
     public TreeList TreeList { get; internal set; }
 
     public object Tag { get; set; }
@@ -68,6 +74,9 @@ namespace DevExpress.XtraTreeList.Columns
   public class TreeListColumnOptions
   {
     public bool AllowMoveToCustomizationForm { get; set; }
+
+    /// <summary>Whether the user may drag the column's header edge to resize it.</summary>
+    public bool AllowSize { get; set; } = true;
 
     public bool AllowEdit { get; set; } = true;
 
@@ -437,6 +446,9 @@ namespace DevExpress.XtraTreeList.Nodes
     public virtual string GetDisplayText(object columnId)
     {
       object value = GetValue(columnId);
+      TreeListColumn column = columnId as TreeListColumn;
+      if (column != null && column.Format.FormatType != DevExpress.Utils.FormatType.None)
+        return column.Format.GetDisplayText(value);
       return value == null ? string.Empty : value.ToString();
     }
 

@@ -185,6 +185,9 @@ namespace DevExpress.XtraTreeList
   {
     public bool ImmediateEditor { get; set; }
 
+    /// <summary>Whether a node's height follows its cells' text.</summary>
+    public bool ResizeNodes { get; set; } = true;
+
     public bool MoveOnEdit { get; set; }
 
     public bool Editable { get; set; } = true;
@@ -356,7 +359,17 @@ namespace DevExpress.XtraTreeList
     public TreeListHitInfo CalcHitInfo(Point point)
     {
       TreeListNode node = GetNodeAt(point);
-      return new TreeListHitInfo(node, node == null ? HitInfoType.None : node.HasChildren && point.X < GetImageLeft(node) ? HitInfoType.Button : HitInfoType.Cell);
+      TreeListColumn hitColumn = null;
+      TreeListColumn[] shown = columns.VisibleColumns;
+      int x = 0;
+      foreach (TreeListColumn column in shown)
+      {
+        int width = DevExpress.XtraTreeList.Painter.TreeListPainter.ColumnWidth(this, shown, column);
+        if (node != null && point.X >= x && point.X < x + width)
+          hitColumn = column;
+        x += width;
+      }
+      return new TreeListHitInfo(node, hitColumn, node == null ? HitInfoType.None : node.HasChildren && point.X < GetImageLeft(node) ? HitInfoType.Button : HitInfoType.Cell);
     }
 
     /// <summary>The text a node's cell shows: its value, as the GetNodeDisplayValue handlers change it.</summary>

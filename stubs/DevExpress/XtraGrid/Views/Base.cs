@@ -62,6 +62,20 @@ namespace DevExpress.XtraGrid.Views.Base
 
   public delegate void FocusedRowObjectChangedEventHandler(object sender, FocusedRowObjectChangedEventArgs e);
 
+  /// <summary>The object a grid's tool tip is shown for (a cell's CellToolTipInfo), wrapped with the grid's hit point.</summary>
+  public class GridToolTipInfo
+  {
+    public GridToolTipInfo(object obj, System.Drawing.Point point)
+    {
+      Object = obj;
+      Point = point;
+    }
+
+    public object Object { get; private set; }
+
+    public System.Drawing.Point Point { get; private set; }
+  }
+
   /// <summary>What a grid cell's tooltip is about: the row, the column and the cell's value.</summary>
   public class CellToolTipInfo
   {
@@ -789,6 +803,8 @@ namespace DevExpress.XtraGrid.Views.Base
     {
       if (column != null && column.ColumnEdit != null)
         return column.ColumnEdit.GetCustomDisplayText(value);
+      if (column != null && column.DisplayFormat.FormatType != DevExpress.Utils.FormatType.None)
+        return column.DisplayFormat.GetDisplayText(value);
       return value == null ? string.Empty : Convert.ToString(value, CultureInfo.CurrentCulture);
     }
 

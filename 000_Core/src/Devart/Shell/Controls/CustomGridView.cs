@@ -17,6 +17,9 @@ namespace Devart.Shell.Controls
     {
     }
 
+    /// <summary>The images that the view's cells show by index (their custom draw handlers read it).</summary>
+    public object Images { get; set; }
+
     /// <summary>Whether the selected rows stay selected when the focus moves to another row.</summary>
     public bool KeepSelection { get; set; }
 

@@ -31,6 +31,20 @@ namespace Devart.SytaTor.SqlServer.Profiler
             ViewModelBuider.RegisterViewModel<RelOpType, RelOperationViewModel>();
         }
 
+        /// <summary>
+        /// Whether the server keeps no wait statistics of a session (sys.dm_exec_session_wait_stats came with SQL Server 2016,
+        /// version 13); so it is where the server's version is not known.
+        /// </summary>
+        public bool IsNotSupportWaitStats
+        {
+            get
+            {
+                string text = SqlExecutor == null || SqlExecutor.ConnectionSupport == null ? null : SqlExecutor.ConnectionSupport.ServerVersion;
+                Version version;
+                return string.IsNullOrEmpty(text) || !Version.TryParse(text.Trim().Split(' ')[0], out version) || version.Major < 13;
+            }
+        }
+
         /// <summary>A plan read from its XML (the XML kept with it).</summary>
         public static ShowPlanXML LoadPlan(string xml)
         {

@@ -34,7 +34,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 
 		public ProfilerDiagramView(MsSqlProfilerControl profilerControl)
 		{
-			Utils.WinUtils.FixFPU();
+			Devart.Shell.Utils.WinUtils.FixFPU();
 			this.profilerControl = profilerControl;
 			CreateDiagram();
 			diagramPopupProvider = new DiagramPopupProvider();
