@@ -102,7 +102,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 
 		protected virtual bool IsTypedObject(DbObjectType type)
 		{
-			return (type & DbObjectType.TypedItems) != DbObjectType.Unknown;
+			return (type & DeclarationType.TypedItems) != DbObjectType.Unknown;
 		}
 
 		#endregion Methods
@@ -120,18 +120,18 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			DbObjectType localOwnersTypes = parameters.AllowedLocalOwnersTypes;
 			// Only widened when table sources are allowed: table-source reference types of the
 			// local owners are added, then synonyms, parameters and variables are removed.
-			if (localOwnersTypes != DbObjectType.Unknown && (localOwnersTypes & DbObjectType.TableSource) != DbObjectType.Unknown)
+			if (localOwnersTypes != DbObjectType.Unknown && (localOwnersTypes & DeclarationType.TableSource) != DbObjectType.Unknown)
 			{
 				if (localMemberOwners != null)
 				{
 					foreach (IDeclaration localOwner in localMemberOwners)
 					{
 						DbObjectType localObjType = (DbObjectType)localOwner.Type;
-						if ((localObjType & DbObjectType.TableSourceReferences) != DbObjectType.Unknown)
+						if ((localObjType & DeclarationType.TableSourceReferences) != DbObjectType.Unknown)
 							localOwnersTypes = localOwnersTypes | localObjType;
 					}
 				}
-				localOwnersTypes = localOwnersTypes & ~DbObjectType.Synonym;
+				localOwnersTypes = localOwnersTypes & ~DeclarationType.Synonym;
 				localOwnersTypes = localOwnersTypes & ~(DbObjectType.Parameter | DbObjectType.Variable);
 			}
 

@@ -68,6 +68,25 @@ namespace Devart.SytaTor
       return new DbObjectType(Or(a, b));
     }
 
+    public static DbObjectType operator &(DbObjectType a, DbObjectType b)
+    {
+      return FromBits((BitSet)a & b);
+    }
+
+    public static DbObjectType operator ~(DbObjectType a)
+    {
+      return FromBits(~(BitSet)a);
+    }
+
+    private static DbObjectType FromBits(BitSet set)
+    {
+      int[] bits = set.Bits.ToArray();
+      ulong[] words = new ulong[bits.Length == 0 ? 0 : bits.Max() / 64 + 1];
+      foreach (int bit in bits)
+        words[bit / 64] |= 1UL << (bit % 64);
+      return new DbObjectType(words);
+    }
+
     public static bool operator ==(DbObjectType a, DbObjectType b)
     {
       return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);

@@ -17,6 +17,12 @@ namespace Devart.SytaTor
 
         ISqlTokenSource GetTokenSource(Point start, Point end);
 
+        /// <summary>The tokens of the statement; entireStatement false stops them at the position the context was found at.</summary>
+        ISqlTokenSource GetTokenSource(IScriptContext scriptContext, bool entireStatement);
+
+        /// <summary>The parsed tree of the source's text.</summary>
+        Devart.Shell.LanguageService.ICodeTree Tree { get; }
+
         ISqlTokenSource GetReverseTokens(Point position);
     }
 }

@@ -6,5 +6,14 @@ namespace Devart.SytaTor
   public interface IScriptContext
   {
     TextSpan TextSpan { get; }
+
+    /// <summary>The script's state at the statement (ANSI quotes, delimiter...).</summary>
+    ISqlScriptState State { get; }
+
+    /// <summary>The parser rule the statement is read from.</summary>
+    StartParseRule StartRule { get; }
+
+    /// <summary>True where the statement expects a new name (a declaration) at the position.</summary>
+    bool DeclarationExpected { get; }
   }
 }

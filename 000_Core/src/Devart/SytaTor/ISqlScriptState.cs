@@ -11,5 +11,8 @@ namespace Devart.SytaTor
 
     /// <summary>Whether double quotes delimit names (not strings) in the script.</summary>
     bool AnsiQuotes { get; set; }
+
+    /// <summary>The language of the text at the position when it is another language's text inside the script (null: the script's own).</summary>
+    string InjectionLanguage { get; }
   }
 }

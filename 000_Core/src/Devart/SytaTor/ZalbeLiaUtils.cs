@@ -18,6 +18,28 @@ namespace Devart.SytaTor
     private static readonly string[] nonLoginKeys = { "Password", "Pwd", "Database", "Initial Catalog" };
     private static readonly Dictionary<string, ServerScope> scopes = new Dictionary<string, ServerScope>(StringComparer.Ordinal);
 
+    /// <summary>A request to load the members of these kinds of the declaration, asked for by the reason given (on demand by default).</summary>
+    public static Devart.SytaTor.DeclarationRepository.DeclarationUpdateInfo GetUpdateInfo(IDeclaration declaration, Devart.SytaTor.DeclarationRepository.DeclarationUpdateReason reason, Devart.Shell.Common.BitSet mask)
+    {
+      return new Devart.SytaTor.DeclarationRepository.DeclarationUpdateInfo(declaration, reason, Devart.SytaTor.DeclarationRepository.DeclarationUpdateType.Members, mask);
+    }
+
+    public static Devart.SytaTor.DeclarationRepository.DeclarationUpdateInfo GetUpdateInfo(IDeclaration declaration, Devart.Shell.Common.BitSet mask)
+    {
+      return GetUpdateInfo(declaration, Devart.SytaTor.DeclarationRepository.DeclarationUpdateReason.OnDemand, mask);
+    }
+
+    /// <summary>A request to load one named property of the declaration (its row count, its source text...).</summary>
+    public static Devart.SytaTor.DeclarationRepository.DeclarationUpdateInfo GetUpdateInfo(IDeclaration declaration, Devart.SytaTor.DeclarationRepository.DeclarationUpdateReason reason, string property)
+    {
+      return new Devart.SytaTor.DeclarationRepository.DeclarationUpdateInfo(declaration, reason, Devart.SytaTor.DeclarationRepository.DeclarationUpdateType.Properties, null) { Property = property };
+    }
+
+    public static Devart.SytaTor.DeclarationRepository.DeclarationUpdateInfo GetUpdateInfo(IDeclaration declaration, string property)
+    {
+      return GetUpdateInfo(declaration, Devart.SytaTor.DeclarationRepository.DeclarationUpdateReason.OnDemand, property);
+    }
+
     /// <summary>Whether the provider has code completion (its container makes a completion factory), and so a connection scope.</summary>
     public static bool CanGetConnectionScopeMoniker(Guid provider)
     {

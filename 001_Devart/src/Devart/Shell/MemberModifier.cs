@@ -10,6 +10,7 @@ namespace Devart.Shell
     {
         None = 0,
         Instance = 1,
-        Static = 2
+        Static = 2,
+        Expression = 4
     }
 }

@@ -23,5 +23,8 @@ namespace Devart.SytaTor.DeclarationRepository
         public DeclarationUpdateType Type { get; private set; }
 
         public BitSet Mask { get; private set; }
+
+        /// <summary>The property to load, for a properties update of one property (null: all).</summary>
+        public string Property { get; set; }
     }
 }

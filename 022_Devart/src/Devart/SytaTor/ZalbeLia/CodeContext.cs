@@ -20,6 +20,7 @@ namespace Devart.SytaTor.ZalbeLia {
     private List<CodeContextTypes> fRanges = new List<CodeContextTypes>();
     private List<Predicate<KeywordItem>> fKeywordsFilters = new List<Predicate<KeywordItem>>();
     private static IServerTypesTree fTypesTree;
+    private static readonly Dictionary<Type, List<CodeContextTypes>> fRegisteredTypes = new Dictionary<Type, List<CodeContextTypes>>();
     private Dictionary<string, object> fProperties = new Dictionary<string, object>();
     private CodeContexts fId;
     private BitSet fTypeFilter;
@@ -42,6 +43,12 @@ namespace Devart.SytaTor.ZalbeLia {
         if (attr != null)
           AddRange(attr.Types);
       }
+
+      // Layers registered for the context's class (CodeContextsFactory) apply to all its instances.
+      List<CodeContextTypes> registered;
+      lock (fRegisteredTypes)
+        if (fRegisteredTypes.TryGetValue(GetType(), out registered))
+          registered.ForEach(AddRange);
 
       UpdateFilters();
 
@@ -67,6 +74,18 @@ namespace Devart.SytaTor.ZalbeLia {
 
     public CodeContext(CodeContexts id)
       : this(id, null, null, null) { }
+
+    /// <summary>Adds a layer of types to every context of the class made from now on.</summary>
+    public static void RegisterType(Type contextType, CodeContextTypes types) {
+      lock (fRegisteredTypes) {
+        List<CodeContextTypes> list;
+        if (!fRegisteredTypes.TryGetValue(contextType, out list))
+          fRegisteredTypes[contextType] = list = new List<CodeContextTypes>();
+        list.Add(types);
+      }
+    }
+
+    public static Devart.SytaTor.ZalbeLia.Core.SyntaxSchemaWrapper SyntaxSchemaWrapper { get; set; }
 
     public static IServerTypesTree TypesTree {
       get { return fTypesTree; }
@@ -149,7 +168,7 @@ namespace Devart.SytaTor.ZalbeLia {
     private void UpdateKeywordFilters() {
       if (fKeywords != null && fKeywordsFilters.Count > 0) {
         for (int i = 0; i < fKeywordsFilters.Count; i++)
-          fKeywords.AddFilter(fKeywordsFilters[i]);
+          fKeywords.RemoveWhere(fKeywordsFilters[i]);
       }
     }
 
@@ -227,7 +246,7 @@ namespace Devart.SytaTor.ZalbeLia {
       AddRange(types, ownerTypes, localOwnersFilter, localOwnersMask, keywordsFilter);
       UpdateFilters();
       if (fKeywords != null)
-        fKeywords.AddFilter(keywordsFilter);
+        fKeywords.RemoveWhere(keywordsFilter);
     }
 
     public void RemoveTypes(BitSet removeMask) {

@@ -16,7 +16,7 @@ namespace Devart.SytaTor.ZalbeLia {
 
 
     public CodeContextTypes(BitSet types, BitSet ownerTypes, BitSet localOwnersFilter, BitSet localOwnersMask, Predicate<KeywordItem> keywordsFilter,
-      bool extend) {
+      bool extend = true) {
 
       TypesFilter = types;
       OwnerTypesFilter = ownerTypes;
