@@ -24,6 +24,15 @@ namespace Devart.Shell
       }
     }
 
+    /// <summary>The combined hash code of the values.</summary>
+    public static int BuildHashCode(params object[] values)
+    {
+      HashCodeBuilder builder = new HashCodeBuilder();
+      foreach (object value in values)
+        builder.Add(value);
+      return builder.ToHashCode();
+    }
+
     public int ToHashCode()
     {
       return started ? hash : 17;

@@ -78,7 +78,8 @@ namespace Devart.SytaTor
       return FromBits(~(BitSet)a);
     }
 
-    private static DbObjectType FromBits(BitSet set)
+    /// <summary>The kinds of a mask made by BitSet's own operators.</summary>
+    internal static DbObjectType FromBits(BitSet set)
     {
       int[] bits = set.Bits.ToArray();
       ulong[] words = new ulong[bits.Length == 0 ? 0 : bits.Max() / 64 + 1];

@@ -11,6 +11,9 @@ namespace Devart.SytaTor
     {
         IScriptContext GetScriptContext(Point position);
 
+        /// <summary>The statement at the position as the action needs it (formatting, parameter info...).</summary>
+        IScriptContext GetScriptContext(Point position, TextAction action);
+
         ISqlScriptState GetScriptState(Point position);
 
         ISqlTokenSource GetTokenSource();

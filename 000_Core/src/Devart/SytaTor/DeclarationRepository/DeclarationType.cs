@@ -59,7 +59,11 @@ namespace Devart.SytaTor.DeclarationRepository
     public static readonly DbObjectType FromListItem = Kind("FromListItem");
     public static readonly DbObjectType UserVariable = Kind("UserVariable");
     public static readonly DbObjectType Trigger = Kind("Trigger");
-    public static readonly DbObjectType ToDbObjectConstant = Kind("ToDbObjectConstant");
+    /// <summary>The object model's name of the kinds of a declaration type ("Table", ...), as object paths and traces write it.</summary>
+    public static string ToDbObjectConstant(BitSet type)
+    {
+      return ReferenceEquals(type, null) ? null : DbObjectType.ToString(DbObjectType.FromBits(type), false);
+    }
     public static readonly DbObjectType StoredRoutine = Kind("StoredRoutine");
     public static readonly DbObjectType SpatialReferenceSystem = Kind("SpatialReferenceSystem");
     public static readonly DbObjectType Role = Kind("Role");

@@ -5,5 +5,7 @@ namespace Devart.SytaTor.ZalbeLia
     /// </summary>
     public interface ISmartTagContext : ISyntaxContext
     {
+        /// <summary>The kind of smart tag the place allows (SmartTagTypes).</summary>
+        int AllowedType { get; }
     }
 }

@@ -21,6 +21,11 @@ namespace Devart.SytaTor.ZalbeLia
       get { return "EnableCodeCompletionCmdText"; }
     }
 
+    internal static string AsteriskDeclarationCaption
+    {
+      get { return "AsteriskDeclarationCaption"; }
+    }
+
     internal static string EnableCodeCompletionCmdToolTip
     {
       get { return "EnableCodeCompletionCmdToolTip"; }

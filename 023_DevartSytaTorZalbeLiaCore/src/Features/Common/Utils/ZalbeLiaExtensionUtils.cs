@@ -160,7 +160,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils
         /// <param name="syntaxSchema">The syntax schema.</param>
         /// <param name="ansiQuotes">if set to <c>true</c> use ANSI quotes.</param>
         /// <returns>The result.</returns>
-        public static bool CanHighlightOccurrences(int token, ISyntaxSchema syntaxSchema, bool ansiQuotes)
+        public static bool CanHighlightOccurrences(this int token, ISyntaxSchema syntaxSchema, bool ansiQuotes)
         {
             // Any other token is highlighted only if the schema treats it as an identifier under
             // the given quoting mode.
