@@ -11,11 +11,20 @@ namespace Devart.SytaTor
     {
         IScriptContext GetScriptContext(Point position);
 
+        /// <summary>The statement at the position as the action needs it (formatting, parameter info...).</summary>
+        IScriptContext GetScriptContext(Point position, TextAction action);
+
         ISqlScriptState GetScriptState(Point position);
 
         ISqlTokenSource GetTokenSource();
 
         ISqlTokenSource GetTokenSource(Point start, Point end);
+
+        /// <summary>The tokens of the statement; entireStatement false stops them at the position the context was found at.</summary>
+        ISqlTokenSource GetTokenSource(IScriptContext scriptContext, bool entireStatement);
+
+        /// <summary>The parsed tree of the source's text.</summary>
+        Devart.Shell.LanguageService.ICodeTree Tree { get; }
 
         ISqlTokenSource GetReverseTokens(Point position);
     }
