@@ -93,5 +93,76 @@ namespace Tests
         }
       }
     }
+
+    // A table of the public schema (not a temporary one), so that the catalog query of KeyInfo finds it.
+    static string CreateDepartments(IDbConnection connection)
+    {
+      string table = "dept_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+      using (IDbCommand create = Command(connection, "CREATE TABLE " + table + " (deptno integer PRIMARY KEY, dname varchar(20) NOT NULL, loc varchar(20))"))
+        create.ExecuteNonQuery();
+      foreach (object[] row in new[] { new object[] { 10, "Accounting", "NEW YORK" }, new object[] { 20, "Research", "DALLAS" } })
+        using (IDbCommand insert = Command(connection, "INSERT INTO " + table + " VALUES (:no, :name, :loc)", "no", row[0], "name", row[1], "loc", row[2]))
+          insert.ExecuteNonQuery();
+      return table;
+    }
+
+    static void Drop(IDbConnection connection, string table)
+    {
+      using (IDbCommand drop = Command(connection, "DROP TABLE IF EXISTS " + table))
+        drop.ExecuteNonQuery();
+    }
+
+    [Fact]
+    public void ADataTableFillsItselfFromItsSelectCommandAndSendsItsChangesBack()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        string table = CreateDepartments(connection);
+        try
+        {
+          Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.PostgreSql.PgSqlDataTable", true);
+          var data = (DataTable)Activator.CreateInstance(type, "SELECT deptno, dname, loc FROM " + table + " ORDER BY deptno", connection);
+          type.GetMethod("Open", Type.EmptyTypes).Invoke(data, null);
+          Assert.Equal(2, data.Rows.Count);
+          Assert.Equal("Research", data.Rows[1]["dname"]);
+          Assert.Equal(new[] { data.Columns["deptno"] }, data.PrimaryKey);
+          data.Rows[1]["loc"] = "BOSTON";
+          data.Rows.Add(30, "Sales", "CHICAGO");
+          data.Rows[0].Delete();
+          Assert.Equal(3, type.GetMethod("Update", Type.EmptyTypes).Invoke(data, null));
+          using (IDbCommand rows = Command(connection, "SELECT string_agg(deptno || ':' || loc, ',' ORDER BY deptno) FROM " + table))
+            Assert.Equal("20:BOSTON,30:CHICAGO", rows.ExecuteScalar());
+        }
+        finally
+        {
+          Drop(connection, table);
+        }
+      }
+    }
+
+    [Fact]
+    public void KeyInfoMarksTheKeyAndRequiredColumnsInTheReadersSchema()
+    {
+      using (IDbConnection connection = Connect())
+      {
+        string table = CreateDepartments(connection);
+        try
+        {
+          using (IDbCommand select = Command(connection, "SELECT dname, deptno AS no, upper(loc) FROM " + table))
+          using (IDataReader reader = select.ExecuteReader(CommandBehavior.KeyInfo))
+          {
+            DataTable schema = reader.GetSchemaTable();
+            Assert.Equal(new object[] { "dname", "no", "upper" }, new[] { schema.Rows[0]["ColumnName"], schema.Rows[1]["ColumnName"], schema.Rows[2]["ColumnName"] });
+            Assert.Equal(new object[] { false, true, false }, new[] { schema.Rows[0]["IsKey"], schema.Rows[1]["IsKey"], schema.Rows[2]["IsKey"] });
+            Assert.Equal(new object[] { false, false }, new[] { schema.Rows[0]["AllowDBNull"], schema.Rows[1]["AllowDBNull"] });
+            Assert.Equal(table, schema.Rows[1]["BaseTableName"]);
+          }
+        }
+        finally
+        {
+          Drop(connection, table);
+        }
+      }
+    }
   }
 }

@@ -12,7 +12,7 @@ namespace Devart.Common
   /// piece keeps where it stands in the text, so that a changed statement is patched in place (BuildQuery).
   /// Keyword and symbol codes are those of the tokenizer's tables (Token.Start).
   /// </summary>
-  internal abstract class QuoteOptions
+  internal abstract partial class QuoteOptions
   {
     private const int From = 2001, Where = 2002, Order = 2003, By = 2004, Group = 2005, Union = 2006, As = 2007,
       All = 2008, Distinct = 2009, On = 2011, Inner = 2012, Left = 2013, Right = 2014, Outer = 2015, Join = 2016,

@@ -21,7 +21,7 @@ namespace Devart.Data.PostgreSql
 	[DesignTimeVisible(true)]
 	[Designer("Devart.Data.PostgreSql.Design.PgSqlDataTableDesigner, Devart.Data.PostgreSql.Design")]
 	[ResourceKey("DbDataTable_Description")]
-	internal class PgSqlDataTable : Devart.Common.cp, ISupportInitialize
+	internal class PgSqlDataTable : PgSqlDataTableBase, ISupportInitialize
 	{
 		public PgSqlDataTable()
 		{
@@ -186,7 +186,7 @@ namespace Devart.Data.PostgreSql
 						{
 							DataRow dataRow = kr.Rows[i];
 							DataColumn dataColumn = this.bl()[num];
-							string text2 = dataRow[Devart.Common.ak.d] as string;
+							string text2 = dataRow[SchemaColumnNames.BaseTableName] as string;
 							// A primary key is collected only while every key column comes from
 							// the same base table. Any second table name, or an empty first one,
 							// drops the key list.
@@ -207,26 +207,26 @@ namespace Devart.Data.PostgreSql
 								text = "";
 								arrayList = null;
 							}
-							object obj = dataRow[Devart.Common.ak.k];
+							object obj = dataRow[SchemaColumnNames.IsKey];
 							if (arrayList != null && this.b0() == MissingSchemaAction.AddWithKey && obj is bool && (bool)obj)
 							{
 								arrayList.Add(dataColumn);
 								if (!flag)
 								{
-									object obj2 = dataRow[Devart.Common.ak.a];
+									object obj2 = dataRow[SchemaColumnNames.AllowDBNull];
 									if (obj2 is bool && (bool)obj2)
 									{
 										flag = true;
 									}
 								}
 							}
-							object obj3 = dataRow[Devart.Common.ak.m];
+							object obj3 = dataRow[SchemaColumnNames.IsUnique];
 							if (this.b0() == MissingSchemaAction.AddWithKey && obj3 is bool && (bool)obj3 && (!(obj is bool) || !(bool)obj))
 							{
 								dataColumn.Unique = true;
 							}
-							dataColumn.ReadOnly = (bool)dataRow[Devart.Common.al.l];
-							dataColumn.AllowDBNull = (bool)dataRow[Devart.Common.ak.a];
+							dataColumn.ReadOnly = (bool)dataRow[SchemaOptionalColumnNames.IsReadOnly];
+							dataColumn.AllowDBNull = (bool)dataRow[SchemaColumnNames.AllowDBNull];
 						}
 					}
 					// Without a nullable key column the columns become the primary key. Otherwise
@@ -287,7 +287,7 @@ namespace Devart.Data.PostgreSql
 				{
 					if (!this.bx())
 					{
-						dataRow[num] = row.a(column);
+						dataRow[num] = row[column];
 					}
 					else
 					{
@@ -299,7 +299,7 @@ namespace Devart.Data.PostgreSql
 					PgSqlType type = column.Type;
 					if (type == PgSqlType.Row)
 					{
-						PgSqlRow nestedRow = row.a(column) as PgSqlRow;
+						PgSqlRow nestedRow = row[column] as PgSqlRow;
 						if (nestedRow != null)
 						{
 							this.CopyRowToDataRow(prefix + column.Name + ".", nestedRow, dataRow, column.CompositeType.Columns);
@@ -379,13 +379,13 @@ namespace Devart.Data.PostgreSql
 				string text = prefix + column.ColumnName;
 				if (column.CompositeType == null)
 				{
-					row.a(column, dataRow[text]);
+					row[column] = dataRow[text];
 				}
 				else
 				{
 					PgSqlRow nestedRow = new PgSqlRow(column.CompositeType);
 					this.CopyDataRowToRow(text + ".", nestedRow, dataRow);
-					row.a(column, nestedRow);
+					row[column] = nestedRow;
 				}
 			}
 		}
@@ -630,7 +630,7 @@ namespace Devart.Data.PostgreSql
 			}
 		}
 
-		internal Devart.Common.b1 DataAdapter
+		internal DataCommand DataAdapter
 		{
 			get
 			{
@@ -646,7 +646,7 @@ namespace Devart.Data.PostgreSql
 			this.TableMapping.ColumnMappings.Clear();
 		}
 
-		internal object GetCellValue(Devart.Common.cl row, object component, PropertyDescriptor descriptor)
+		internal object GetCellValue(DataRowView row, object component, PropertyDescriptor descriptor)
 		{
 			return this.b(row, component, descriptor);
 		}

@@ -172,6 +172,7 @@ namespace Devart.Data.PostgreSql
 			switch (FieldType)
 			{
 				case PgSqlType.Boolean:
+					return GetBooleanValue(value, offset, length);
 				case PgSqlType.Char:
 				case PgSqlType.Text:
 				case PgSqlType.VarChar:

@@ -2,7 +2,8 @@ namespace Devart.Data.PostgreSql
 {
   /// <summary>
   /// Where the protocol handler stands in its conversation with the server. The result reader asks
-  /// for i (a portal suspended with rows still to fetch) and j (rows being fetched) under their
+  /// for i (a streamed command still executing: the row it stopped at waits on the stream, as
+  /// ProtocolV3Handler.FetchRow leaves it in cursor mode) and j (rows being fetched) under their
   /// short names.
   /// </summary>
   internal enum ProtocolState
@@ -20,7 +21,7 @@ namespace Devart.Data.PostgreSql
     Ready,
     CopyIn,
     FunctionCall,
-    i = PortalSuspended,
+    i = Executing,
     j = Fetching
   }
 }
