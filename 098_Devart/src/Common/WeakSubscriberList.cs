@@ -162,12 +162,12 @@ namespace Devart.Common
       {
         get
         {
-          return ConnectionStringUtils.b(FController);
+          return ConnectionHelper.b(FController);
         }
 
         set
         {
-          ConnectionStringUtils.a(ref FController, value);
+          ConnectionHelper.a(ref FController, value);
         }
       }
 
