@@ -1,0 +1,54 @@
+using System;
+using System.Runtime.InteropServices;
+
+using Devart.Shell;
+using Devart.Shell.Common;
+using Devart.SytaTor.ProviderCache;
+
+namespace Devart.SytaTor
+{
+  /// <summary>
+  /// The studio's module of the connection list: the data-connection lines of 054's Visual Studio
+  /// module (SytaTorVsModule, left out with its part), registered in Studio/registry. It gives the
+  /// connection and provider services, registers the connection commands' handlers on attach and
+  /// adds the connection commands and toolbar. The provider service is 035's ProviderCollection,
+  /// the studio's list of 054's VS-only DatabaseProviderRegistry.
+  /// </summary>
+  [Guid("57599B5D-BDB0-4871-807A-BA4790C5C8FB")]
+  public sealed class DataConnectionModule : CommandTargetHelper, IModule
+  {
+    public void Attach()
+    {
+      DataConnectionService.RegisterCommandHandlers(this);
+    }
+
+    public void Detach()
+    {
+    }
+
+    public IToolWindowControl CreateToolWindowControl(Guid windowId)
+    {
+      return null;
+    }
+
+    /// <summary>Each call creates a new instance. Unknown ids return null.</summary>
+    public object GetService(Guid serviceId)
+    {
+      if (serviceId == typeof(IDataConnectionService).GUID)
+        return new DataConnectionService();
+      else if (serviceId == typeof(IDatabaseProviderService).GUID)
+        return new ProviderCollection();
+      return null;
+    }
+
+    /// <summary>The command groups are registered before the commands and bars that use them.</summary>
+    public void SetupUI()
+    {
+      ICommandService commands = ServiceManager.Commands;
+      Guid module = typeof(DataConnectionModule).GUID;
+      commands.RegisterCommandGroup("Document", module);
+      commands.RegisterCommandGroup("SytaTor", module);
+      DataConnectionService.SetupUI();
+    }
+  }
+}
