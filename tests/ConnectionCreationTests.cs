@@ -2,12 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Text;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Devart.Shell;
 using Devart.SytaTor;
 using Microsoft.Win32;
@@ -130,6 +134,44 @@ namespace Tests
     }
 
     // The provider's connection: the secret parameters are the password; opening goes to the server through SqlClient.
+    // The studio's start (README "Start"): the installer's registry data beside Studio.exe names the module of the
+    // connection and provider services, which hands them as the shell asks for them (IModule.GetService); /setup loads
+    // the modules and the module's SetupUI adds the connection commands and toolbar to the UI cache.
+    [Fact]
+    public void TheStudiosRegistryJoinsTheConnectionListToItsStart()
+    {
+      string bin = Path.GetDirectoryName(typeof(ConnectionCreationTests).Assembly.Location);
+      string root = Path.Combine(bin, "registry", "LocalMachine", "software", "devart", "sytator studio");
+      Func<string, string, string, string> value = (folder, key, name) => XElement.Load(Path.Combine(root, folder, key.ToLowerInvariant(), "values.xml"))
+        .Elements("value").Single(v => (string)v.Attribute("name") == name).Value;
+      string module = value("services", typeof(IDataConnectionService).GUID.ToString("B"), "Module");
+      Assert.Equal(module, value("services", typeof(IDatabaseProviderService).GUID.ToString("B"), "Module"));
+      var instance = (IModule)typeof(IModule).Assembly.CreateInstance(value("modules", module, "Class"));
+      Assert.IsType<DataConnectionService>(instance.GetService(typeof(IDataConnectionService).GUID));
+      Assert.IsAssignableFrom<IDatabaseProviderService>(instance.GetService(typeof(IDatabaseProviderService).GUID));
+
+      string home = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "studio-" + Guid.NewGuid().ToString("N"))).FullName;
+      try
+      {
+        var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "Studio.exe") + "\" /console /setup") { UseShellExecute = false };
+        psi.EnvironmentVariables["HOME"] = home;
+        psi.EnvironmentVariables["LANG"] = "en_US.UTF-8";
+        psi.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(bin, "registry");
+        using (Process studio = Process.Start(psi))
+        {
+          Assert.True(studio.WaitForExit(120000), "Studio.exe /setup did not end");
+          Assert.Equal(0, studio.ExitCode);
+        }
+        string cache = Encoding.UTF8.GetString(File.ReadAllBytes(Path.Combine(home, ".config", "Devart", "sytaTor Studio", "uicache.dat")));
+        Assert.Contains("ConnectionList", cache);
+        Assert.Contains("BeginTransaction", cache);
+      }
+      finally
+      {
+        Directory.Delete(home, true);
+      }
+    }
+
     static IDataConnectionSupport Support()
     {
       string connectionString = null;
