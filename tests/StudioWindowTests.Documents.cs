@@ -41,7 +41,7 @@ namespace Tests
       using (Bitmap bitmap = new Bitmap(300, 20))
       {
         using (Graphics graphics = Graphics.FromImage(bitmap))
-          graphics.CopyFromScreen(128, 116, 0, 0, bitmap.Size);
+          graphics.CopyFromScreen(128, 141, 0, 0, bitmap.Size);
         StringBuilder pixels = new StringBuilder();
         for (int y = 0; y < bitmap.Height; y++)
           for (int x = 0; x < bitmap.Width; x++)
@@ -89,7 +89,7 @@ namespace Tests
       using (Process studio = Start("a.sql /nosplash"))
       {
         Open(Path.Combine(home, "b.sql"));
-        Click(153, 127); // the tab of a.sql
+        Click(153, 152); // the tab of a.sql
         Click(500, 400);
         Xdotool("type hello");
         Click(215, 101); // File
@@ -169,9 +169,9 @@ namespace Tests
       {
         Click(575, 101); // View
         Click(560, 125); // Output: docked at the left
-        Xdotool("mousemove 200 125 click --repeat 2 --delay 80 1"); // floated
+        Xdotool("mousemove 200 150 click --repeat 2 --delay 80 1"); // floated
         Thread.Sleep(2000);
-        Xdotool("mousemove 300 155 click --repeat 2 --delay 80 1"); // its caption on the float form: docked
+        Xdotool("mousemove 300 180 click --repeat 2 --delay 80 1"); // its caption on the float form: docked
         Thread.Sleep(2000);
         Exit(studio);
       }

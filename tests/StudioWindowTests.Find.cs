@@ -35,11 +35,11 @@ namespace Tests
         Click(337, 101); // Edit
         Click(450, 322); // Find and Replace
         Click(760, 345); // Replace
-        Click(210, 202); // Find what
+        Click(210, 227); // Find what
         Xdotool("key ctrl+a type users");
-        Click(210, 252); // Replace with
+        Click(210, 277); // Replace with
         Xdotool("key ctrl+a type people");
-        Click(225, 513); // Replace All
+        Click(225, 538); // Replace All
         Xdotool("key Return"); // the message that the replace is done
         Thread.Sleep(2000);
         Click(215, 101); // File
@@ -78,11 +78,11 @@ namespace Tests
       string file = OpenSql();
       using (Process studio = Start("a.sql /nosplash"))
       {
-        Click(163, 170); // the start of the second line
+        Click(163, 195); // the start of the second line
         Click(337, 101); // Edit
         Click(450, 372); // Bookmarks
         Click(780, 374); // Toggle Bookmark
-        Click(163, 218); // the start of the last line
+        Click(163, 243); // the start of the last line
         Click(337, 101);
         Click(450, 372);
         Click(780, 396); // Previous Bookmark

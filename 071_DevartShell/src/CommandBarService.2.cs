@@ -736,6 +736,7 @@ namespace Devart.Shell
           if (info.Id != Guid.Empty)
             flags |= cbiFlagHasActiveXGuid;
           break;
+        case CommandBarType.ToolBar:
         case CommandBarType.MenuBar:
           flags |= cbiFlagHasVisibleAndEnabled;
           if (!string.IsNullOrEmpty(info.CommandName))

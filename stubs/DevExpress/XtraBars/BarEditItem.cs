@@ -104,6 +104,9 @@ namespace DevExpress.XtraBars
         editLink.Editor = editor;
       ToolStripControlHost host = new ToolStripControlHost(editor);
       host.AutoSize = false;
+      // Mono's host disposes its editor from its finalizer, off the UI thread, which ends the process at exit
+      // once the editor was drawn; the editor is disposed with the link's tool item or its form.
+      GC.SuppressFinalize(host);
       return host;
     }
 

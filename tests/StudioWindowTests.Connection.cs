@@ -1,0 +1,31 @@
+using System.Diagnostics;
+using System.Drawing;
+using Xunit;
+
+namespace Tests
+{
+  public partial class StudioWindowTests
+  {
+    // The connection list's module (issue 12) adds the Connection toolbar, shown by default: it stands in the row
+    // under the main menu with its captions drawn, and File > Exit still ends the studio.
+    [Fact]
+    public void TheConnectionToolbarStandsUnderTheMainMenu()
+    {
+      using (Process studio = Start())
+      {
+        int dark = 0;
+        using (Bitmap bitmap = new Bitmap(600, 20))
+        {
+          using (Graphics graphics = Graphics.FromImage(bitmap))
+            graphics.CopyFromScreen(128, 117, 0, 0, bitmap.Size);
+          for (int y = 0; y < bitmap.Height; y++)
+            for (int x = 0; x < bitmap.Width; x++)
+              if (bitmap.GetPixel(x, y).GetBrightness() < 0.3f)
+                dark++;
+        }
+        Assert.True(dark > 100, "no captions drawn under the main menu");
+        Exit(studio);
+      }
+    }
+  }
+}
