@@ -2,7 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Xml;
+using Devart.Shell;
 using Devart.SytaTor.VersionControl;
 using Xunit;
 
@@ -128,6 +132,66 @@ namespace Tests
       using (IVersionControlClient client = Connect())
         Assert.ThrowsAny<VersionControlException>(() => client.CheckIn(new IRevisionItem[] { new RevisionItemStub(ChangeType.Modified, "tables.sql") }, "mine"));
       Assert.Equal(head, Git(scripts, "rev-parse", "HEAD"));
+    }
+
+    // The studio's first start (ShellBase): the MEF service reads the exports of the assemblies that Studio.exe.config
+    // lists, then the IoC container service lets each [IocRegistration] module register and caches the registrations.
+    // 051's module gives the service that keeps the linked repositories, saved in vc.xml in the shell's config folder
+    // and read back by the next start. Run in a domain of its own, so that the shell services it sets stay out of the
+    // other tests.
+    [Fact]
+    public void TheStudiosContainerGivesTheRepositoryListThatKeepsALinkAcrossRestarts()
+    {
+      AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        domain.SetData("folders", new[] { root, remote, scripts });
+        domain.DoCallBack(StartTwiceWithALink);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+
+    private static void StartTwiceWithALink()
+    {
+      var folders = (string[])AppDomain.CurrentDomain.GetData("folders");
+      ServiceManager.AddService(typeof(IShell).GUID, new ConfigFolderShell(folders[0]).GetTransparentProxy());
+      Assembly studio = typeof(IMefService).Assembly;
+      var mef = (ICacheable)Activator.CreateInstance(studio.GetType("Devart.Shell.MefService", true), Path.Combine(Path.GetDirectoryName(studio.Location), "Studio.exe.config"));
+      mef.SaveToCache(new MemoryStream());
+      ServiceManager.AddService(typeof(IMefService).GUID, mef);
+      Type containerService = studio.GetType("Devart.Shell.IocContainerService", true);
+      var containers = (ICacheable)Activator.CreateInstance(containerService, true);
+      ServiceManager.AddService(typeof(IIocContainer).GUID, containers);
+      var cache = new MemoryStream();
+      containers.SaveToCache(cache);
+
+      var service = ServiceManager.Container.Resolve<IVersionControlService>();
+      Assert.Same(service, ServiceManager.Container.Resolve<IVersionControlService>());
+      service.AddRepository(new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] });
+      Assert.Throws<InvalidOperationException>(() => service.AddRepository(new GitRepositoryInfo { Name = "Shop Scripts" }));
+
+      // The next start reads the registrations from the UI cache.
+      containers = (ICacheable)Activator.CreateInstance(containerService, true);
+      ServiceManager.AddService(typeof(IIocContainer).GUID, containers);
+      cache.Position = 0;
+      containers.LoadFromCache(cache);
+      var read = (GitRepositoryInfo)ServiceManager.Container.Resolve<IVersionControlService>().FindRepository("SHOP SCRIPTS");
+      Assert.Equal(new[] { folders[1], folders[2] }, new[] { read.ServerUri, read.LocalFolder });
+    }
+
+    // The shell as far as the service asks it: its config folder (other members answer null).
+    private class ConfigFolderShell : RealProxy
+    {
+      private readonly string folder;
+      public ConfigFolderShell(string folder) : base(typeof(IShell)) { this.folder = folder; }
+      public override IMessage Invoke(IMessage msg)
+      {
+        var call = (IMethodCallMessage)msg;
+        return new ReturnMessage(call.MethodName == "get_ConfigFolder" ? folder : null, null, 0, call.LogicalCallContext, call);
+      }
     }
 
     // A pending change as the source control part hands it to CheckIn.

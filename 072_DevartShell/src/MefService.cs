@@ -164,6 +164,36 @@ namespace Devart.Shell
             }
 
             /// <summary>
+            /// The assembly's parts; where some of its types cannot load (under Mono: the WPF windows, whose
+            /// PresentationFramework it lacks), the exported types among those that do (a type whose members name a missing assembly is left out).
+            /// </summary>
+            private static ComposablePartCatalog LoadableCatalog(Assembly assembly)
+            {
+                try
+                {
+                    assembly.GetTypes();
+                    return new AssemblyCatalog(assembly);
+                }
+                catch (ReflectionTypeLoadException exception)
+                {
+                    Tracer.WriteException(exception);
+                    return new TypeCatalog(exception.Types.Where(type => type != null && type.IsDefined(typeof(ExportAttribute), true) && LoadsAsPart(type)));
+                }
+            }
+
+            private static bool LoadsAsPart(Type type)
+            {
+                try
+                {
+                    return new TypeCatalog(type).Parts.Any();
+                }
+                catch (Exception exception) when (exception is TypeLoadException || exception is FileNotFoundException)
+                {
+                    return false;
+                }
+            }
+
+            /// <summary>
             /// Runs inside the temporary domain, so Assembly.Load here does not keep the plug-in
             /// loaded in the host domain once that domain is unloaded. A failure on one name is
             /// traced and the remaining names are still explored.
@@ -206,7 +236,7 @@ namespace Devart.Shell
                 Tracer.WriteInfoLine("MEF Explore: " + assembly.FullName);
 
                 bool hasExports = false;
-                var container = new CompositionContainer(new AssemblyCatalog(assembly),
+                var container = new CompositionContainer(LoadableCatalog(assembly),
                     CompositionOptions.DisableSilentRejection | CompositionOptions.IsThreadSafe);
 
                 foreach (ComposablePartDefinition part in container.Catalog)
@@ -217,7 +247,7 @@ namespace Devart.Shell
 
                     // Parts that come from an AssemblyCatalog report that catalog as their origin,
                     // so the cast yields the defining assembly.
-                    Assembly origin = ((AssemblyCatalog)element.Origin).Assembly;
+                    Assembly origin = (element.Origin as AssemblyCatalog)?.Assembly ?? assembly;
 
                     foreach (System.ComponentModel.Composition.Primitives.ExportDefinition export in part.ExportDefinitions)
                     {
@@ -236,7 +266,9 @@ namespace Devart.Shell
                         {
                             if (pair.Value is Type)
                                 exportDefinition.Properties.Add(pair.Key, ((Type)pair.Value).AssemblyQualifiedName);
-                            else
+                            // A list (the editor exports of the Visual Studio parts built into the same assembly:
+                            // content types, drop formats) has no type code in the cache, and the shell reads none.
+                            else if (!(pair.Value is Array))
                                 exportDefinition.Properties.Add(pair.Key, pair.Value);
                         }
 
