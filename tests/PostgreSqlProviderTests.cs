@@ -164,5 +164,20 @@ namespace Tests
         }
       }
     }
+
+    // DbDataAdapter.Fill reads with SequentialAccess: the rows are streamed in batches of 100 from a portal.
+    [Fact]
+    public void AnAdapterFillsEveryStreamedRowWithItsBooleanValues()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand select = Command(connection, "SELECT n, n % 2 = 0 AS even FROM generate_series(1, 250) AS n"))
+      {
+        Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.PostgreSql.PgSqlDataAdapter", true);
+        var adapter = (System.Data.Common.DbDataAdapter)Activator.CreateInstance(type, select);
+        DataTable data = new DataTable();
+        Assert.Equal(250, adapter.Fill(data));
+        Assert.Equal(new object[] { 250, true, false }, new[] { data.Rows[249]["n"], data.Rows[249]["even"], data.Rows[0]["even"] });
+      }
+    }
   }
 }
