@@ -18,5 +18,8 @@ namespace Devart.SytaTor
     Devart.Shell.LanguageService.IEditorSource CreateSource();
 
     ISchemaObjectNameConverter NameConverter { get; }
+
+    /// <summary>Parses the text from the given rule into its expression (a select statement answers an ISelectExpression).</summary>
+    object GetExpression(string text, StartParseRule startRule, ISqlScriptState state);
   }
 }

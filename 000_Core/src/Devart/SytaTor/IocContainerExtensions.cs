@@ -10,5 +10,11 @@ namespace Devart.SytaTor
     {
       return container.Resolve<IDbLanguageService>();
     }
+
+    /// <summary>The language service that makes the provider's code sources (the SQL language service).</summary>
+    public static IDbLanguageService ResolveLanguage(this IIocContainer container)
+    {
+      return container.ResolveDbLanguage();
+    }
   }
 }

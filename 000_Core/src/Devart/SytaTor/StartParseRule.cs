@@ -9,6 +9,8 @@ namespace Devart.SytaTor
     ParameterList,
     SelectList,
     SqlScript,
-    Statement
+    Statement,
+    /// <summary>A select statement (its select list and from list).</summary>
+    SelectExpression3
   }
 }

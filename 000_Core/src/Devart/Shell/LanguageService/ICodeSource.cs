@@ -5,5 +5,8 @@ namespace Devart.Shell.LanguageService
   {
     /// <summary>Whether the text changed since the source parsed it (set: parse it again).</summary>
     bool IsDirty { get; set; }
+
+    /// <summary>The text the source parses (a string in memory or a file).</summary>
+    Devart.Shell.ITextBuffer TextBuffer { get; set; }
   }
 }
