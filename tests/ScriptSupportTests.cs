@@ -8,6 +8,7 @@ using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.ScriptSupport;
 using Devart.SytaTor.ZalbeLia;
+using Moq;
 using Xunit;
 
 namespace Tests
@@ -168,6 +169,38 @@ namespace Tests
       detector.Reset();
 
       Assert.Equal(new[] { CodeContexts.None, column, table, column }, names.Select(n => n.Single().ContextId).ToArray());
+    }
+
+    // 016's select query analyzer: the names a select uses, each column matched to the FROM entries it may
+    // come from (by alias, else by the table's last name parts; a bare name to all), empty owners filled.
+    [Fact]
+    public void SelectQueryAnalyzerMatchesEachColumnToTheTablesItMayComeFrom()
+    {
+      // SELECT o.id, total, customers.name, 'x', price * 2 FROM orders o, [shop.eu]..customers
+      Func<string, ExpressionType, string, SelectedItemInfo> item = (name, type, alias) => new SelectedItemInfo { Name = name, Type = type, Alias = alias };
+      var select = new Mock<ISelectExpression>();
+      select.Setup(s => s.GetSelectList()).Returns(new[] { item("o.id", ExpressionType.ObjectNames, null), item("total", ExpressionType.ObjectNames, "[t]"),
+        item("customers.name", ExpressionType.ObjectNames, null), item("'x'", ExpressionType.Text, null), item("price * 2", ExpressionType.CalculatedExpression, null) });
+      select.Setup(s => s.GetFromList()).Returns(new[] { item("orders", ExpressionType.ObjectNames, "o"), item("[shop.eu]..customers", ExpressionType.ObjectNames, null) });
+      var language = new Mock<IDbLanguageService>();
+      language.Setup(l => l.GetExpression(It.IsAny<string>(), StartParseRule.SelectExpression3, null)).Returns(select.Object);
+      var converter = new Mock<ISchemaObjectNameConverter>();
+      converter.SetupGet(c => c.IdentQuoteBegin).Returns("[");
+      converter.SetupGet(c => c.IdentQuoteEnd).Returns("]");
+      converter.Setup(c => c.ClearQuotes(It.IsAny<string>())).Returns((string n) => n == null ? null : n.Trim('[', ']'));
+      var container = new Mock<IIocContainer>();
+      container.Setup(c => c.Resolve<ISchemaObjectNameConverter>(It.IsAny<object[]>())).Returns(converter.Object);
+      container.Setup(c => c.Resolve<IDbLanguageService>(It.IsAny<object[]>())).Returns(language.Object);
+
+      IList<SelectItem> items = new SelectQueryAnalyzer(container.Object).Analyze("SELECT ...", null, new[] { "dbo" });
+
+      Assert.Equal(new[] { "o" }, items[0].Parents.Select(p => p.Alias));
+      Assert.Equal(new[] { "orders" }, items[0].Parents[0].FullName);
+      Assert.Equal("t", items[1].Alias);
+      Assert.Equal(2, items[1].Parents.Count);
+      Assert.Equal(new[] { "shop.eu", "dbo", "customers" }, items[2].Parents.Single().FullName);
+      Assert.Equal("'x'", items[3].ExpressionValue);
+      Assert.True(items[4].IsComputed);
     }
   }
 }
