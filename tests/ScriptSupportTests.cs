@@ -176,11 +176,12 @@ namespace Tests
     [Fact]
     public void SelectQueryAnalyzerMatchesEachColumnToTheTablesItMayComeFrom()
     {
-      // SELECT o.id, total, customers.name, 'x', price * 2 FROM orders o, [shop.eu]..customers
+      // SELECT o.id, total, customers.name, 'x', price * 2, [shop.eu]..customers.city FROM orders o, [shop.eu]..customers
       Func<string, ExpressionType, string, SelectedItemInfo> item = (name, type, alias) => new SelectedItemInfo { Name = name, Type = type, Alias = alias };
       var select = new Mock<ISelectExpression>();
       select.Setup(s => s.GetSelectList()).Returns(new[] { item("o.id", ExpressionType.ObjectNames, null), item("total", ExpressionType.ObjectNames, "[t]"),
-        item("customers.name", ExpressionType.ObjectNames, null), item("'x'", ExpressionType.Text, null), item("price * 2", ExpressionType.CalculatedExpression, null) });
+        item("customers.name", ExpressionType.ObjectNames, null), item("'x'", ExpressionType.Text, null), item("price * 2", ExpressionType.CalculatedExpression, null),
+        item("[shop.eu]..customers.city", ExpressionType.ObjectNames, null) });
       select.Setup(s => s.GetFromList()).Returns(new[] { item("orders", ExpressionType.ObjectNames, "o"), item("[shop.eu]..customers", ExpressionType.ObjectNames, null) });
       var language = new Mock<IDbLanguageService>();
       language.Setup(l => l.GetExpression(It.IsAny<string>(), StartParseRule.SelectExpression3, null)).Returns(select.Object);
@@ -201,6 +202,9 @@ namespace Tests
       Assert.Equal(new[] { "shop.eu", "dbo", "customers" }, items[2].Parents.Single().FullName);
       Assert.Equal("'x'", items[3].ExpressionValue);
       Assert.True(items[4].IsComputed);
+      // A column's empty owner is filled before it is matched: the whole table name must agree.
+      Assert.Equal(new[] { "shop.eu", "dbo", "customers", "city" }, items[5].FullName);
+      Assert.Equal("customers", items[5].Parents.Single().FullName[2]);
     }
   }
 }
