@@ -12,9 +12,16 @@ namespace Devart.Data.SqlServer
 
     public SqlConnection()
     {
+      connection.InfoMessage += delegate(object sender, System.Data.SqlClient.SqlInfoMessageEventArgs e)
+      {
+        SqlInfoMessageEventHandler handler = InfoMessage;
+        if (handler != null)
+          handler(this, new SqlInfoMessageEventArgs(e));
+      };
     }
 
     public SqlConnection(string connectionString)
+      : this()
     {
       ConnectionString = connectionString;
     }
@@ -42,6 +49,16 @@ namespace Devart.Data.SqlServer
     public override void ChangeDatabase(string databaseName) { connection.ChangeDatabase(databaseName); }
 
     public override void Open() { connection.Open(); }
+
+    /// <summary>The server's informational messages (PRINT, low severity errors).</summary>
+    public event SqlInfoMessageEventHandler InfoMessage;
+
+    /// <summary>Whether errors of the user's statements come as InfoMessage instead of an exception (batch going on).</summary>
+    public bool FireInfoMessageEventOnUserErrors
+    {
+      get { return connection.FireInfoMessageEventOnUserErrors; }
+      set { connection.FireInfoMessageEventOnUserErrors = value; }
+    }
 
     public override void Close() { connection.Close(); }
 

@@ -41,6 +41,11 @@ namespace Devart.SytaTor.Wizards
 		{
 			get { return _backupDBDataSource; }
 		}
+
+		public Devart.SytaTor.SqlServer.Backup.SqlBackupSettings BackupSettings
+		{
+			get { return _backupDBDataSource.Settings; }
+		}
 		
 		public SqlDatabase Database
 		{
