@@ -1,6 +1,6 @@
 // Stand-in for the SQL Server data provider's connection (Devart.Data.SqlServer): a connection through the
 // framework's System.Data.SqlClient that keeps the password it was given, as the server's connection string
-// drops it once the connection is open.
+// drops it once the connection is open; it hands on the server's info messages.
 using System.Data;
 using System.Data.Common;
 

@@ -6,6 +6,8 @@ namespace DevExpress.Utils
   public enum FormatType
   {
     None,
+    Numeric,
+    DateTime,
     Custom
   }
 

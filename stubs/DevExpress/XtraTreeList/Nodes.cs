@@ -26,6 +26,12 @@ namespace DevExpress.XtraTreeList.Columns
 
     public string FieldName { get; set; }
 
+    /// <summary>The hint shown over the column's header.</summary>
+    public string ToolTip { get; set; }
+
+    /// <summary>How the column's values are formatted for display.</summary>
+    public DevExpress.Utils.FormatInfo Format { get; } = new DevExpress.Utils.FormatInfo();
+
     public int Width { get; set; }
 
     public int MinWidth { get; set; }
