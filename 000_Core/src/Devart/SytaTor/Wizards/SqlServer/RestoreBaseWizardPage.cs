@@ -23,5 +23,15 @@ namespace Devart.SytaTor.Wizards.SqlServer
         return wizard != null ? wizard.ConnectionSupport : null;
       }
     }
+
+    /// <summary>What the restore wizard restores (its WizardPropertyRestoreSettings property), shared by its pages.</summary>
+    internal SqlRestoreSettings Settings
+    {
+      get
+      {
+        Wizard wizard = Wizard as Wizard;
+        return wizard != null ? wizard.GetProperty("WizardPropertyRestoreSettings") as SqlRestoreSettings : null;
+      }
+    }
   }
 }
