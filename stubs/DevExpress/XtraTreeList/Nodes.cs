@@ -66,12 +66,6 @@ namespace DevExpress.XtraTreeList.Columns
 
     public TreeListColumnOptions OptionsColumn { get; } = new TreeListColumnOptions();
 
-    /// <summary>The hint of the column's header.</summary>
-    public string ToolTip { get; set; }
-
-    /// <summary>How the column's cells show their values.</summary>
-    public DevExpress.Utils.FormatInfo Format { get; } = new DevExpress.Utils.FormatInfo();
-
     public TreeList TreeList { get; internal set; }
 
     public object Tag { get; set; }
