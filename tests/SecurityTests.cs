@@ -304,6 +304,8 @@ namespace Tests
     // A MySQL 8 server: it supports the security properties and is not embedded.
     class MySqlServer : Connection
     {
+      readonly Devart.SytaTor.Security.MySql.MySqlSecurity security = new Devart.SytaTor.Security.MySql.MySqlSecurity(new[] { "Select", "Reload", "Shutdown", "Super", "Create User", "Replication Client", "Grant Option" });
+      public MySqlServer(Devart.SytaTor.Security.MySql.MySqlSecurity security = null) { this.security = security ?? this.security; }
       class Info : RealProxy
       {
         public Info() : base(typeof(IServerInformation)) { }
@@ -320,7 +322,7 @@ namespace Tests
         if (call.MethodName == "get_ServerInformation")
           return new ReturnMessage(new Info().GetTransparentProxy(), null, 0, call.LogicalCallContext, call);
         if (call.MethodName == "GetProperty")
-          return new ReturnMessage((string)call.InArgs[0] == "SecurityObject" ? new Devart.SytaTor.Security.MySql.MySqlSecurity(new[] { "Select", "Reload", "Shutdown", "Super", "Create User", "Replication Client", "Grant Option" }) : (object)false, null, 0, call.LogicalCallContext, call);
+          return new ReturnMessage((string)call.InArgs[0] == "SecurityObject" ? security : (object)false, null, 0, call.LogicalCallContext, call);
         return base.Invoke(msg);
       }
     }
@@ -424,6 +426,32 @@ namespace Tests
         view.SetRowCellValue(view.LocateByValue(0, view.Columns["Name"], "Select"), view.Columns["Granted"], true);
         ((DevExpress.XtraEditors.CheckEdit)control.Field("chkWithGrantOptions")).Checked = true;
         Assert.Equal("GRANT SELECT ON *.* TO 'ann'@'%' WITH GRANT OPTION;", control.GetCurrentAlterText(true));
+      }
+    }
+
+    [Fact]
+    public void ThePrivilegesTheLocalServerShowsAreThoseThePredefinedRolesPageGrants()
+    {
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.MySql.MySqlConnection", true);
+      using (var connection = (IDbConnection)Activator.CreateInstance(type, "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test"))
+      {
+        connection.Open();
+        var support = new Moq.Mock<IDataConnectionSupport>();
+        support.Setup(c => c.CreateCommand("SHOW PRIVILEGES")).Returns(() =>
+        {
+          IDbCommand command = connection.CreateCommand();
+          command.CommandText = "SHOW PRIVILEGES";
+          var extension = new Moq.Mock<IDbCommandExtension>();
+          extension.Setup(c => c.ExecuteReader()).Returns(command.ExecuteReader);
+          return extension.Object;
+        });
+        var user = new MySqlUser("ann", "%", new MySqlServer(new Devart.SytaTor.Security.MySql.MySqlSecurity(support.Object)).Support) { IsNotCreated = false };
+        using (var control = EditOn("MySqlSecurity.RolesEditor.MySqlRolesEditorPage", user))
+        {
+          var view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)control.Field("dgPrivileges")).MainView;
+          view.SetRowCellValue(view.LocateByValue(0, view.Columns["Name"], "UserAdmin"), view.Columns["Granted"], true);
+          Assert.Equal("GRANT CREATE USER, RELOAD ON *.* TO 'ann'@'%';", control.GetCurrentAlterText(true));
+        }
       }
     }
   }

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using Devart.SytaTor.Data;
 
 namespace Devart.SytaTor.Security.MySql
 {
@@ -11,6 +14,19 @@ namespace Devart.SytaTor.Security.MySql
     public MySqlSecurity(IEnumerable<string> systemPrivileges)
     {
       SystemPrivileges = new List<string>(systemPrivileges);
+    }
+
+    /// <summary>
+    /// Reads the privileges that the server of <paramref name="connection"/> shows (SHOW PRIVILEGES), each word
+    /// capitalized as the security pages name them ("Create user" is "Create User").
+    /// </summary>
+    public MySqlSecurity(IDataConnectionSupport connection)
+    {
+      SystemPrivileges = new List<string>();
+      using (IDbCommandExtension command = connection.CreateCommand("SHOW PRIVILEGES"))
+      using (IDataReader reader = command.ExecuteReader())
+        while (reader.Read())
+          SystemPrivileges.Add(CultureInfo.InvariantCulture.TextInfo.ToTitleCase(reader.GetString(0).ToLowerInvariant()));
     }
 
     public List<string> SystemPrivileges { get; private set; }
