@@ -27,6 +27,13 @@ namespace Tests
       public bool IsEqual(string name1, string name2, ValidateOptions options) { return Compare(name1, name2, options) == 0; }
       public string ClearQuotes(string name) { return name.Trim('[', ']'); }
       public string DoubleStringQuote(string text) { return text.Replace("'", "''"); }
+      public string Validate(string name, ValidateOptions options, QuoteKind quoteKind, IServerInformation serverInfo) { return name; }
+      public string ValidatePureName(string name, ValidateOptions options, QuoteKind quoteKind, IServerInformation serverInfo) { return name; }
+      public string ValidateString(string text) { return "'" + DoubleStringQuote(text) + "'"; }
+      public bool IsQuoted(string name) { return name.StartsWith("[") && name.EndsWith("]"); }
+      public bool IsQuoted(string name, out QuoteKind startQuote, out QuoteKind endQuote) { startQuote = endQuote = IsQuoted(name) ? QuoteKind.Bracket : QuoteKind.None; return IsQuoted(name); }
+      public string[] Split(string name, bool dotsOnly = true) { return name.Split('.'); }
+      public int CompareUserNames(string name1, string name2) { return Compare(name1, name2, ValidateOptions.None); }
     }
 
     private class Source : IDbObjectSourceConnection

@@ -26,6 +26,13 @@ namespace Tests
       public bool IsEqual(string name1, string name2, ValidateOptions options) => name1 == name2;
       public string ClearQuotes(string name) => name;
       public string DoubleStringQuote(string text) => text;
+      public string Validate(string name, ValidateOptions options, QuoteKind quoteKind, IServerInformation serverInfo) => name;
+      public string ValidatePureName(string name, ValidateOptions options, QuoteKind quoteKind, IServerInformation serverInfo) => name;
+      public string ValidateString(string text) => "'" + text + "'";
+      public bool IsQuoted(string name) => false;
+      public bool IsQuoted(string name, out QuoteKind startQuote, out QuoteKind endQuote) { startQuote = endQuote = QuoteKind.None; return false; }
+      public string[] Split(string name, bool dotsOnly = true) => name.Split('.');
+      public int CompareUserNames(string name1, string name2) => Compare(name1, name2, ValidateOptions.None);
       public string IdentQuoteBegin => "[";
       public string IdentQuoteEnd => "]";
     }

@@ -117,7 +117,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 
 		protected virtual DbObjectType GetOwnersFilter(SearchStrategyParameters parameters, System.Collections.Generic.IList<IDeclaration> localMemberOwners)
 		{
-			DbObjectType localOwnersTypes = parameters.AllowedLocalOwnersTypes;
+			DbObjectType localOwnersTypes = DbObjectType.FromBits(parameters.AllowedLocalOwnersTypes);
 			// Only widened when table sources are allowed: table-source reference types of the
 			// local owners are added, then synonyms, parameters and variables are removed.
 			if (localOwnersTypes != DbObjectType.Unknown && (localOwnersTypes & DeclarationType.TableSource) != DbObjectType.Unknown)
@@ -155,8 +155,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 				LocalOwners = localMemberOwners,
 				BuildForMembers = buildForMembers,
 				TypesTree = this.TypesTree,
-				AllowedOwnersTypes = parameters.AllowedOwnersTypes,
-				AllowedResultTypes = parameters.AllowedResultTypes,
+				AllowedOwnersTypes = DbObjectType.FromBits(parameters.AllowedOwnersTypes),
+				AllowedResultTypes = DbObjectType.FromBits(parameters.AllowedResultTypes),
 			};
 
 			// Local owner types are removed from both filters so the general search does not list
@@ -292,8 +292,8 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 				BuildForMembers = context.BuildForMembers,
 				InputName = searchNameParts,
 				TypesTree = context.TypesTree,
-				AllowedOwnersTypes = allowedOwnersTypes,
-				AllowedResultTypes = allowedResultTypes,
+				AllowedOwnersTypes = DbObjectType.FromBits(allowedOwnersTypes),
+				AllowedResultTypes = DbObjectType.FromBits(allowedResultTypes),
 			};
 
 			return this.BuildSearchSubTree(declarationContext, parentSearchNode, declarationContext.TypesTree.Root, 0);

@@ -17,6 +17,12 @@ namespace Devart.SytaTor
       return converter.Compare(name1, name2, ignoreCase ? ValidateOptions.Comparison | ValidateOptions.IgnoreCase : ValidateOptions.Comparison);
     }
 
+    /// <summary>Validates the name with the default options.</summary>
+    public static string Validate(this ISchemaObjectNameConverter converter, string name)
+    {
+      return converter.Validate(name, ValidateOptions.Default);
+    }
+
     /// <summary>Compares the names with their quotes taken off.</summary>
     public static int CompareUnquoted(this ISchemaObjectNameConverter converter, string name1, string name2)
     {
