@@ -1,4 +1,5 @@
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell.Common;
 using System;
