@@ -21,7 +21,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
             nameConverter = container.Resolve<ISchemaObjectNameConverter>();
         }
 
-        internal string QuoteIfNeeded(string identifier)
+        internal string QuoteName(string identifier)
         {
 	        // Already quoted identifiers are returned unchanged so they are never double-quoted.
 	        if (!nameConverter.IsQuoted(identifier))
