@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Devart.SytaTor
+{
+  /// <summary>Helpers for collections (the types tree's nodes enumerate no children through it).</summary>
+  public static class CollectionUtils
+  {
+    /// <summary>An enumerator over no items.</summary>
+    public static IEnumerator<T> GetEmptyEnumerator<T>()
+    {
+      return Enumerable.Empty<T>().GetEnumerator();
+    }
+  }
+}
