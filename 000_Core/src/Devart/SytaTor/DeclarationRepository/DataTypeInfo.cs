@@ -20,6 +20,12 @@ namespace Devart.SytaTor.DeclarationRepository
 
         public string DefaultValue { get; private set; }
 
+        /// <summary>A record of a table's row (a type named as table%ROWTYPE).</summary>
+        public bool IsRowType
+        {
+            get { return Name != null && Name.EndsWith("%ROWTYPE", System.StringComparison.OrdinalIgnoreCase); }
+        }
+
         public string GetTypeString(ICodeFormatter formatter = null)
         {
             return string.IsNullOrEmpty(Arguments) ? Name : Name + "(" + Arguments + ")";
