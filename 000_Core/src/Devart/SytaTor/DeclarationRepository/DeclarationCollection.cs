@@ -83,7 +83,7 @@ namespace Devart.SytaTor.DeclarationRepository
         }
 
         /// <summary>The members by kind, kinds in the order first met; a null mask takes all kinds.</summary>
-        public IEnumerable<(BitSet, IEnumerable<IDeclaration>)> GroupByType(BitSet mask)
+        public IEnumerable<(BitSet, IEnumerable<IDeclaration>)> GroupByType(BitSet mask = null)
         {
             return members.Where(m => mask == null || (m.Type != null && m.Type.Contains(mask)))
                 .GroupBy(m => m.Type)

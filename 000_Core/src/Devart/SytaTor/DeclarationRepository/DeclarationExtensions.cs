@@ -82,7 +82,7 @@ namespace Devart.SytaTor.DeclarationRepository
         /// the declaration it refers to (resolved first); else those it has through its type. Members not loaded
         /// yet are asked for from the loader.
         /// </summary>
-        public static IList<IDeclaration> GetMembers(this IDeclaration declaration, BitSet mask, IIncompletesStorage loader, IDeclarationResolver resolver, IDefaultNameMap defaultOwners)
+        public static IList<IDeclaration> GetMembers(this IDeclaration declaration, BitSet mask, IIncompletesStorage loader, IDeclarationResolver resolver = null, IDefaultNameMap defaultOwners = null)
         {
             ICompositeDeclaration composite = declaration as ICompositeDeclaration;
             if (composite != null)
