@@ -861,6 +861,7 @@ namespace Devart.Shell.Studio
 			RegisterObjectWithGuid(typeof(IWindowService).GUID, new ObjectCreator(CreateWindowService));
 			RegisterObjectWithGuid(typeof(IStatusBarService).GUID, new ObjectCreator(CreateStatusBarService));
 			RegisterObjectWithGuid(typeof(ITextEditorService).GUID, delegate { return new StudioTextEditorService(); });
+			RegisterObjectWithGuid(typeof(IHelpService).GUID, delegate { return new BrilaBex.Help.StudioHelpService(); });
 			if (parameters.Features.Shortcuts)
 				RegisterObjectWithGuid(typeof(IShortcutManager).GUID, new ObjectCreator(CreateShortcutManager));
 			if (parameters.Features.OutputWindow)
