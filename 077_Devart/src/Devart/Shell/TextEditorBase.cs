@@ -256,7 +256,11 @@ namespace Devart.Shell {
 
     protected virtual IHelpContext CreateHelpContext() {
       IHelpService svc = ServiceManager.Help;
-      return svc != null ? svc.CreateEmptyHelpContext() : null;
+      // The editor's own keyword stands first; an owner (the output window, an object's code editor) replaces it.
+      IHelpContext context = svc != null ? svc.CreateEmptyHelpContext() : null;
+      if (context != null)
+        context.Keywords.Add(new HelpKeyword(Common.CommonHelpKeywords.CodeEditor, HelpKeywordUsage.F1Keyword));
+      return context;
     }
 
     protected virtual void CreateSyntaxEdit() {
