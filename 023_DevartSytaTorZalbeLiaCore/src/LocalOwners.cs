@@ -48,6 +48,32 @@ namespace Devart.SytaTor.ZalbeLia.Core
 		protected IIocContainer Container { get => container; private set => container = value; }
 
 		public bool IsEmpty => localOwners == null || localOwners.Count == 0;
+
+		/// <summary>More than one owner is known.</summary>
+		public bool HasMultipleOwners() => localOwners != null && localOwners.Count > 1;
+
+		/// <summary>Set by the search once the owners of the outer (correlated) scopes were collected.</summary>
+		public bool AreCorrelatedLocalOwnersLoaded { get; set; }
+
+		private List<string> identificationFieldNames;
+
+		/// <summary>The names of the fields that identify the owners' rows, as the search collected them.</summary>
+		public IList<string> GetIdentificationFieldNames() => identificationFieldNames;
+
+		/// <summary>Adds the names that are not there yet.</summary>
+		public void JoinIdentificationFieldNames(IEnumerable<string> names)
+		{
+			if (names == null)
+				return;
+			identificationFieldNames = identificationFieldNames ?? new List<string>();
+			identificationFieldNames.AddRange(names.Where(name => !identificationFieldNames.Contains(name)).ToList());
+		}
+
+		/// <summary>The name another copy of the owners search calls JoinIdentificationFieldNames.</summary>
+		public void M6C(IEnumerable<string> names) => JoinIdentificationFieldNames(names);
+
+		/// <summary>The name another copy of the owners search calls GetIdentificationFieldNames.</summary>
+		public IList<string> J6W() => GetIdentificationFieldNames();
 		/// <summary>
 		/// Returns null rather than an empty list when there are none, and the view is read-only.
 		/// </summary>

@@ -35,5 +35,13 @@ namespace Devart.SytaTor.ZalbeLia.Core
 				return new KeywordItem(Token, base.Text, Category);
 			}
 		}
+
+		/// <summary>
+		/// The last word alone, as a keyword of the same token and category.
+		/// </summary>
+		public KeywordItem GetLastKeyword()
+		{
+			return new KeywordItem(Token, keyword.Substring(keyword.LastIndexOf(' ') + 1), Category);
+		}
 	}
 }

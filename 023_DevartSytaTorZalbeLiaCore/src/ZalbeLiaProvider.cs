@@ -339,12 +339,9 @@ namespace Devart.SytaTor.ZalbeLia.Core
                 // partner.
                 if ((result.Count == 0 && balance == 1) || (result.Count == 1 && balance == 0))
                 {
-                    var span = new HighlightSpan(token.TextSpan)
-                    {
-                        Intensity = HighlightIntensity.Strong,
-                        HighlightPosition = token.Type == CloseBracketToken ? HighlightPositionType.OnBackEdge : HighlightPositionType.OnFrontEdge,
-                        NavigationPosition = token.Type == CloseBracketToken ? NavigationPositionType.OnBackEdge : NavigationPositionType.OnFrontEdge,
-                    };
+                    var span = new HighlightSpan(token.TextSpan, HighlightIntensity.Strong,
+                        token.Type == CloseBracketToken ? SpanPosition.BackEdge : SpanPosition.FrontEdge,
+                        token.Type == CloseBracketToken ? NavigationTarget.ToBackEdge : NavigationTarget.ToFrontEdge);
 
                     if (fromStart)
                         result.Add(span);
@@ -403,7 +400,7 @@ namespace Devart.SytaTor.ZalbeLia.Core
             output.Add(new HighlightSpan(tokens.Select(t => t.TextSpan)));
 
             if (item.Location == ItemLocation.NodeStart || item.Location == ItemLocation.SubNodeStart)
-                output[output.Count - 1].NavigationPosition = NavigationPositionType.OnBackEdge;
+                output[output.Count - 1] = new HighlightSpan(tokens.Select(t => t.TextSpan), navigateTo: NavigationTarget.ToBackEdge);
             return true;
         }
 

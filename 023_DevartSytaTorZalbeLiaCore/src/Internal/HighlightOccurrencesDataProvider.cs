@@ -64,7 +64,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Internal
 				ISqlTokenSource tokenSource = this.dbEditorSource.GetTokenSource();
 				while (tokenSource.NextToken())
 				{
-					IToken currentToken = tokenSource.CurrentToken;
+					IToken currentToken = (IToken)tokenSource.CurrentToken;
 					// Comparison ignores case, so a differently cased spelling of the same name is
 					// highlighted too.
 					if (ZalbeLiaExtensionUtils.CanHighlightOccurrences(currentToken.RealType, this.syntaxSchema, this.dbEditorSource.ScriptState.AnsiQuotes) && text.Equals(this.nameConverter.ClearQuotes(((ICodeToken)currentToken).Text), StringComparison.InvariantCultureIgnoreCase))

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Collections.Generic;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils;
 using Devart.Shell;
 using Devart.Shell.Common;

@@ -593,7 +593,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 						do
 						{
 							// Columns of a subquery are offered whatever the server context.
-							if (columnsEnumerator.Current is ICompletionItem item)
+							if (columnsEnumerator.Current is Declaration item)
 							  item.Options &= ~CompletionTextOptions.FilterByServerContext;
 							subquery.Members.Add(columnsEnumerator.Current);
 						}

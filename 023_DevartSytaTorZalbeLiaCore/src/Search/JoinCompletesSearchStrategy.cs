@@ -54,9 +54,9 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 				List<Devart.SytaTor.IDeclaration> list2 = new List<Devart.SytaTor.IDeclaration>(scope.GetDeclarations(DeclarationType.ForeignKey));
 				foreach (KeyValuePair<Devart.SytaTor.DeclarationRepository.IDeclarationReference, List<string>> item in dictionary)
 				{
-					// A FROM reference for which IsDeclarationBeforePosition holds, with
-					// ignoreContains set, gets no suggestions.
-					if (IsDeclarationBeforePosition(item.Key, base.position, ignoreContains: true))
+					// A FROM reference for which IsDeclarationBeforePosition holds, not inclusive
+					// (a reference that contains the place does not count), gets no suggestions.
+					if (IsDeclarationBeforePosition(item.Key, base.position, inclusive: false))
 					{
 						continue;
 					}
@@ -76,7 +76,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 						// name.
 						if (item2.State != ReferenceState.Resolved && IsForeignKeyOf(item2, referencedDeclaration))
 						{
-							Devart.SytaTor.ZalbeLia.Core.Features.ResolveName.Resolver.Resolve(item2, base.defaultOwners, useBasedDecl: false, loader);
+							Resolver.Resolve(item2, base.defaultOwners, false, loader);
 						}
 						// A key with no columns on either side cannot produce an ON condition.
 						if (item2.Columns.Count == 0 || item2.ReferencedColumns.Count == 0)
@@ -137,7 +137,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 							{
 								declarationReference = (Devart.SytaTor.DeclarationRepository.IDeclarationReference)enumerator2.Current;
 								SubstituteMacroses(declarationReference);
-								Devart.SytaTor.ZalbeLia.Core.Features.ResolveName.Resolver.Resolve(declarationReference, defaultOwners, useBasedDecl: false, loader);
+								Resolver.Resolve(declarationReference, defaultOwners, false, loader);
 								if (declarationReference.State == ReferenceState.Resolved)
 								{
 									dictionary.Add(declarationReference, GetDatabaseFullName(declarationReference.ReferencedDeclaration));
@@ -233,7 +233,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			{
 				foreach (Devart.SytaTor.DeclarationRepository.IDeclarationReference item in membersOfType)
 				{
-					if (Devart.SytaTor.ZalbeLia.Core.Features.ResolveName.Resolver.Resolve(item, defaultOwners, useBasedDecl: false, loader) && item.ReferencedDeclaration == referencedDeclaration && IsDeclarationBeforePosition(item, fromList, ignoreContains: false) && GetRelativePos(item, base.position) < 0)
+					if (Resolver.Resolve(item, defaultOwners, false, loader) && item.ReferencedDeclaration == referencedDeclaration && IsDeclarationBeforePosition(item, fromList, inclusive: true) && GetRelativePos(item, base.position) < 0)
 					{
 						declaration = item;
 						break;

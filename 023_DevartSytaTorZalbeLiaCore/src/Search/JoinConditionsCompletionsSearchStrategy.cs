@@ -234,7 +234,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
 			{
 				var tempList = new List<TextColor>();
 				var generatedCompletion = GenerateCondition(tempList, member, GetDeclaration(alias, declarationInDBtable), tableColumns, curentColumns);
-				list.Add(new ClauseCompleteItem(generatedCompletion.condition, generatedCompletion.tables, tempList, DeclarationType.JoinCondition, isForeignKey ? FK_IMAGE : COLUMN_NAME_IMAGE));
+				list.Add(new ClauseCompleteItem(generatedCompletion.condition, generatedCompletion.parameters, tempList, DeclarationType.JoinCondition, isForeignKey ? FK_IMAGE : COLUMN_NAME_IMAGE));
 			}
 
 			return list;

@@ -268,7 +268,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
     {
       List<IDeclaration> result = new List<IDeclaration>();
       IDeclaration[] stack = this.searchStack.ToArray();
-      result.AddRange(stack.Reverse());
+      result.AddRange(System.Linq.Enumerable.Reverse(stack));
       result.Add(declaration);
       return result;
     }

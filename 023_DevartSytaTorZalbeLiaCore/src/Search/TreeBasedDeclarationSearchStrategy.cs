@@ -184,7 +184,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Search
       } 
       else
       {
-        result = scriptScope.GetNestedScope(textPosition, null) ?? scriptScope;
+        result = (ScriptScope)scriptScope.GetNestedScope(textPosition, null) ?? scriptScope;
       }
       return result;
     }

@@ -99,6 +99,36 @@ namespace Devart.SytaTor.ZalbeLia.Core.SyntaxContexts
             get { return tokens.Count == 1 && TokenInfo.IsNumber(tokens[0].Item1.Type); }
         }
 
+        /// <summary>True when the identifier ends with a member access (a dot) and waits for its next part.</summary>
+        public bool EndsWithSeparator()
+        {
+            return WaitForIdentifier;
+        }
+
+        /// <summary>The name that the member list contexts of another copy call EndsWithSeparator.</summary>
+        public bool yW9()
+        {
+            return EndsWithSeparator();
+        }
+
+        /// <summary>The name that the member list contexts of another copy call EndsWithSeparator.</summary>
+        public bool IsFromClauseComplex()
+        {
+            return EndsWithSeparator();
+        }
+
+        /// <summary>True when no word is typed at the caret.</summary>
+        public bool IsFilterEmpty()
+        {
+            return !IsFilterExists;
+        }
+
+        /// <summary>True when the identifier is complete (it waits for no next part), so a call may start on it.</summary>
+        public bool OG8T()
+        {
+            return !WaitForIdentifier;
+        }
+
         #endregion
 
 

@@ -4,6 +4,7 @@ using System.Drawing;
 
 using Devart.SytaTor.Interfaces;
 using Devart.SytaTor.LanguageService.Lexer;
+using Devart.SytaTor.ZalbeLia.Integration;
 using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 
 using Devart.SytaTor;
+using Devart.Shell;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;

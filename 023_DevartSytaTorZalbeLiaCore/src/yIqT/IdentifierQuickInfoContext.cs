@@ -10,6 +10,7 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor.ZalbeLia.Core;
+using Devart.Shell;
 using LookAheadComplexIdentifierState = Devart.SytaTor.ZalbeLia.Core.SyntaxContexts.LookAheadComplexIdentifierState;
 
 namespace yIqT {

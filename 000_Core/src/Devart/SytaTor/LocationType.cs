@@ -17,6 +17,7 @@ namespace Devart.SytaTor
     Project,
     Script,
     ScriptSnapshot,
-    System
+    System,
+    Dll
   }
 }

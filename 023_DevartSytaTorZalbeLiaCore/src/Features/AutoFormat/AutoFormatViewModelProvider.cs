@@ -53,7 +53,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.AutoFormat
 
             var model = new AutoFormatViewModel
                 {
-                    CurrentToken = new TokenModel(current),
+                    CurrentToken = new TokenModel((global::Devart.SytaTor.LanguageService.Lexer.IToken)current),
                 };
 
             // Stops at the first non-hidden earlier token or at the start of the text, so
@@ -62,7 +62,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.AutoFormat
             {
                 current = token.CurrentToken;
                 if (!current.IsHidden)
-                    model.PrevToken = new TokenModel(current);
+                    model.PrevToken = new TokenModel((global::Devart.SytaTor.LanguageService.Lexer.IToken)current);
             }
 
             return model;

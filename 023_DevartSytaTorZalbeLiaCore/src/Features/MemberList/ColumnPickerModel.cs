@@ -294,7 +294,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 
 		private string GetText(string team)
 		{
-			return textGenerator.Generate(new KeywordItem(-1, team), null).Text;
+			return textGenerator.Generate(new KeywordItem(-1, team, TokenCategory.Default), null).Text;
 		}
 	}
 }

@@ -163,7 +163,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 
         private KeywordModel CreateKeywordModel(KeywordItem keyword)
         {
-            var phrase = keyword as PhraseItem;
+            var phrase = keyword as MultiKeywordItem;
             if (phrase == null)
             {
                 return new KeywordModel(keyword.Text);

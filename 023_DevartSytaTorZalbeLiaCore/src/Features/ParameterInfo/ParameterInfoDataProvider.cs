@@ -45,7 +45,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo
 			// A fresh column-list context is built for the injection language at the cursor,
 			// ignoring the caller's code context.
 			var parameters = new Search.SearchStrategyParameters { Environment = environment, SyntaxContext = syntaxContext, CodeContext = Container.Resolve<ICodeContextsFactory>().CreateContext(CodeContexts.ColumnList, environment.GetScriptState(syntaxContext.Position).InjectionLanguage) };
-			return new LocalDatabaseObjectsSearchStrategy(Container, parameters);
+			return new Search.DeclarationsByNameSearchStrategy(Container, parameters);
 		}
 
 		IDeclarationSearchStrategy<IList<IDeclaration>> CreateDeclarationSearchStrategy(IZalbeLiaEnvironmentDescriptor environment, ISyntaxContext syntaxContext, ICodeContext codeContext)

@@ -31,7 +31,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo
             // cast.
             ComplexIdentifierStateBase complexIdentifierStateBase = ((IdentifiersStackState)state).LastState;
             cutOffset = GetCutOffset(complexIdentifierStateBase, relativePoint);
-            return new QuickInfoPositionContext(
+            return new global::Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.QuickInfoSyntaxContext(
                 complexIdentifierStateBase as LookAheadComplexIdentifierState,
                 (SqlSyntaxSchema)Devart.Shell.IocContainerExtentions.Resolve<ISyntaxSchema>(this.container), nameConverter, relativePoint);
         }

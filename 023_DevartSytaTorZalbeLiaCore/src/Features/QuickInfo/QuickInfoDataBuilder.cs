@@ -561,7 +561,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo
                 var parameters = GetHugestImplementation(parentDeclaration).GetParameters();
                 foreach (var parameter in parameters)
                 {
-                    var tvRow = GetParameterTableValue(parameter);
+                    var tvRow = GetParameterTableValue((ParameterDeclaration)parameter);
                     tvRow.Image = parameter.Image;
                     tvRow.Overlay = parameter.Overlay;
                     result.Add(tvRow);

@@ -126,7 +126,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Refactoring
                 DefaultOwners = defaultNames,
                 Environment = this.environment
             };
-            ReferencesByDeclarationSearchStrategy strategy = new ReferencesByDeclarationSearchStrategy(container, declaration, declarationResolver, parameters);
+            var strategy = new global::Devart.SytaTor.ZalbeLia.Core.Extensions.ZalbeLia.Search.ReferenceSearch(container, declaration, declarationResolver, parameters);
             // References are searched only in the active script, not in other open scripts or the
             // database.
             return declarationRepository.GetDeclarations(strategy, new List<string> { environment.ActiveScope }).Result;
@@ -140,7 +140,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Refactoring
                 DefaultOwners = defaultNames,
                 Environment = this.environment
             };
-            DeclarationByPositionSearchStrategy strategy = new DeclarationByPositionSearchStrategy(position, asOwner: true, declarationResolver, parameters);
+            DeclarationByPositionSearchStrategy strategy = new DeclarationByPositionSearchStrategy(position, true, declarationResolver, parameters);
             List<string> monikers = new List<string> { moniker };
             IRepositorySearchResult<IDeclaration> repositorySearchResult = declarationRepository.GetDeclarations(strategy, monikers);
             // Info left incomplete by the position search is passed to LoadUp before the result is

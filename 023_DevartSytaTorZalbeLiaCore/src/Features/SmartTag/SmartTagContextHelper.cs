@@ -27,7 +27,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.SmartTag
         protected override ISyntaxContext CreateSyntaxContext(IContextDetectorState state, Point relativePoint, out Point cutOffset)
         {
             var complexState = ((IdentifiersStackState)state).LastState;
-            var smartTagContext = new SmartTagContext(complexState, relativePoint, (SqlSyntaxSchema)container.Resolve<ISyntaxSchema>(), nameConverter);
+            var smartTagContext = new FullNameSmartTagContext(complexState, relativePoint, (SqlSyntaxSchema)container.Resolve<ISyntaxSchema>(), nameConverter);
             // For a column-or-table tag, or when there are no tokens, the cut offset stays at the
             // caret. Otherwise it is computed from the identifier tokens.
             cutOffset = smartTagContext.AllowedType != SmartTagAllowedType.ColumnOrTable && complexState.Tokens.Count > 0

@@ -24,5 +24,8 @@ namespace Devart.SytaTor.CodeDom
     /// delimiter given; ansiQuotes reads double quotes as name quotes.
     /// </summary>
     string FormatText(string text, IOptionGroup options, bool splitStatements, StartParseRule rule, string delimiter, bool ansiQuotes);
+
+    /// <summary>Formats the text by the options (the language's own when null) as the settings say.</summary>
+    string FormatText(string text, IOptionGroup options, CodeFormatterSettings settings);
   }
 }

@@ -22,7 +22,7 @@ namespace Devart.SytaTor.DeclarationRepository
 
         public string Name { get; protected set; }
 
-        public BitSet Type { get; protected set; }
+        public BitSet Type { get; protected internal set; }
 
         public ImageResource Image { get; set; }
 

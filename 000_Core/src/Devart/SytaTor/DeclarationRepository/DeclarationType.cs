@@ -79,6 +79,7 @@ namespace Devart.SytaTor.DeclarationRepository
     public static readonly DbObjectType ApplicationRole = Kind("ApplicationRole");
     public static readonly DbObjectType XmlSchemaCollection = Kind("XmlSchemaCollection");
     public static readonly DbObjectType Window = Kind("Window");
+    public static readonly DbObjectType Collation = Kind("Collation");
     public static readonly DbObjectType TriggerFunction = Kind("TriggerFunction");
     public static readonly DbObjectType Tablespace = Kind("Tablespace");
     public static readonly DbObjectType Statistic = Kind("Statistic");

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Devart.SytaTor.DeclarationRepository
 {
     /// <summary>A foreign key of a table (its Parent): its columns and the table and columns they refer to.</summary>
-    public interface IForeignKey : IDeclaration
+    public interface IForeignKey : IDeclarationReference
     {
         IList<string> Columns { get; }
 

@@ -6,7 +6,7 @@ namespace Devart.SytaTor.DeclarationRepository
         IDataTypeInfo DataTypeInfo { get; }
 
         /// <summary>The declaration of its type when that is a user type or a variable's type, else null.</summary>
-        IDeclaration TypeDeclaration { get; }
+        IDeclaration TypeDeclaration { get; set; }
 
         bool NeedResolve { get; }
 

@@ -21,5 +21,8 @@ namespace Devart.SytaTor.DeclarationRepository
         }
 
         public bool IsPrimaryKey { get; private set; }
+
+        /// <summary>The index stands for a unique constraint (the loader that reads it says so).</summary>
+        public bool IsUniqueConstraint { get; set; }
     }
 }

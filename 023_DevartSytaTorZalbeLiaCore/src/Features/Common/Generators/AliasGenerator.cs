@@ -30,6 +30,9 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
             }
         }
 
+        /// <summary>The name the join completion calls GenerateAsClause by.</summary>
+        internal bool bGwp() => GenerateAsClause;
+
         private bool UnsuitableByType(IDeclaration declaration)
         {
             return options.AliasMap.Actions.Find(ex => ex.Type == AliasActionType.NoAlias && ex.Match(declaration)) != null;
@@ -209,7 +212,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
             var alias = aliasName = GenerateAlias(declaration, localOwners);
             if (ServiceManager.Features.IsAvailable("IdentifierQuotation"))
             {
-                alias = QuoteIdentifier(alias);
+                alias = QuoteName(alias);
             }
 
             if (generateAs)

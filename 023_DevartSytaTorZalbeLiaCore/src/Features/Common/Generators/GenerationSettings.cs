@@ -4,7 +4,7 @@ using System.Text;
 
 namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
 {
-	public class GenerationSettings : ICloneable
+	public class GenerationSettings : ICloneable, System.Collections.IEnumerable
 	{
 		private Dictionary<string, object> values = new Dictionary<string, object>();
 
@@ -41,6 +41,17 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
 		    Guard.ArgumentNotNullOrEmpty(setting, "setting");
 		
 		    values[setting] = value;
+		}
+
+		/// <summary>Sets the value, so that a settings object can be written as a collection initializer.</summary>
+		public void Add(string setting, object value)
+		{
+			SetValue(setting, value);
+		}
+
+		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+		{
+			return values.GetEnumerator();
 		}
 
 		public object this[string setting]

@@ -501,6 +501,12 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
 			return new AliasedResult(text, insertedAlias, text.Length);
 		}
 
+		/// <summary>The alias generator the names are made with.</summary>
+		public AliasGenerator GetAliasGenerator() => aliasGenerator;
+
+		/// <summary>The name the join completion calls GetAliasGenerator by.</summary>
+		public AliasGenerator gGwX() => GetAliasGenerator();
+
 		public string GenerateKeyword(string keyword)
 		{
 			return formatter.FormatWord(keyword, "TextCase_Keyword");

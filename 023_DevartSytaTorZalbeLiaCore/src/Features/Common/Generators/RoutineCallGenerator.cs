@@ -135,7 +135,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
 			bool generateAsAlias = settings.GetValueOrDefault<bool>("GenerateAlias");
 			settings["GenerateAlias"] = false;
 
-            string text = nameGenerator.Generate(declaration, settings).Text;
+            string text = nameGenerator.Generate((ICompletionItem)declaration, settings).Text;
             int caretOffset = text.Length;
 
             FunctionDeclaration function = declaration as FunctionDeclaration;
@@ -158,7 +158,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators
             string alias = string.Empty;
             if (generateAsAlias)
             {
-                AliasedResult result = (AliasedResult)nameGenerator.GetAliasGenerator().Generate(declaration, settings);
+                AliasedResult result = (AliasedResult)nameGenerator.GetAliasGenerator().Generate((ICompletionItem)declaration, settings);
                 alias = result.Alias;
                 if (!string.IsNullOrEmpty(result.Text))
                     text = string.Format("{0} {1}", text, result.Text);

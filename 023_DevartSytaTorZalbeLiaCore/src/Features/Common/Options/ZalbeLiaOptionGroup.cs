@@ -231,7 +231,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Options
 
             // Cloud storage loads both subgroups explicitly; other storage relies on the base load
             // for IgnoreDatabases.
-            if (storage.Type == StorageType.Cloud)
+            if (storage.GetStorageType() == StorageType.Cloud)
             {
                 AliasMap.Load(storage);
                 IgnoreDatabases.Load(storage);

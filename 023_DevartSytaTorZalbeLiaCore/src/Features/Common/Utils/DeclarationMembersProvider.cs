@@ -30,7 +30,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils
                 membersFilter, 
                 searchPathResult.IncompleteInfo, 
                 declarationResolver, 
-                parameters.Environment.GetDefaultOwners())
+                parameters.Environment.GetDefaultOwners(parameters.Location))
                 .Where(d => parameters.CodeContext.MembersFilterPredicate(d, parameters));
 
             var model = GetModelList(declarations, path.Version);

@@ -25,7 +25,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils
                 IsTableSourceMember = GetIsTableSourceMember(declaration),
                 TypeString = GetDataTypeString(declaration),
                 ParentName = GetParentNameString(declaration),
-                Path = DeclarationUtil.BuildPath(declaration)
+                Path = global::Devart.SytaTor.ZalbeLia.Core.Search.DeclarationByPathSearchStrategy.BuildPath(declaration, -1)
             };
         }
 

@@ -76,7 +76,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils
                 Environment = environment,
                 CodeContext = context,
             };
-            var strategy = new LocalOwnersStrategy(ServiceManager.GetContainer(environment.FactoryId), strategyParameters);
+            var strategy = new global::Devart.SytaTor.ZalbeLia.Core.Analysis.LocalOwnersSearchStrategy(ServiceManager.GetContainer(environment.FactoryId), strategyParameters);
 
             // Only the active scope is searched, unlike the legal scopes used for general lists.
             return repository.GetDeclarations(strategy, new List<string> { environment.ActiveScope });

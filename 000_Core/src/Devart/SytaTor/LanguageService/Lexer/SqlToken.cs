@@ -37,6 +37,9 @@ namespace Devart.SytaTor.LanguageService.Lexer
 
         public bool IsComplete { get; set; }
 
+        /// <summary>The lines of the text the token was read from (a function call's raw text is cut from them).</summary>
+        public Devart.Shell.IStringListEx TextSource { get; set; }
+
         public bool IsEof => Type == EofType;
 
         public Devart.Shell.TextSpan TextSpan => new Devart.Shell.TextSpan(Start, End);

@@ -5,5 +5,7 @@ namespace Devart.SytaTor.ZalbeLia.Integration
     /// </summary>
     public interface ICallStackManager
     {
+        /// <summary>The frame the paused debugger shows (null while it runs).</summary>
+        Devart.Shell.Debugger.IStackFrame CurrentFrame { get; }
     }
 }
