@@ -1,8 +1,14 @@
+using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Devart.Shell;
 using Devart.SytaTor.LanguageService;
+using Devart.SytaTor;
 using Devart.SytaTor.LanguageService.Lexer;
+using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 using Moq;
@@ -71,6 +77,26 @@ namespace Tests
       var twoWords = Read((IdentifierType, "dbo", 0, RelativePosition.BeforeToken),
         (IdentifierType, "ord", 4, RelativePosition.OnTokenEnd));
       Assert.Equal(new[] { "ord" }, twoWords.Tokens.Select(t => t.Item1.Text).ToArray());
+    }
+
+    [Fact]
+    public void FunctionPlaceHidesOneWordFunctionKeywordsOnly()
+    {
+      var container = new Mock<IIocContainer>();
+      container.Setup(c => c.Resolve<IComparer<ICompletionItem>>(It.IsAny<object[]>()))
+        .Returns(Comparer<ICompletionItem>.Create((a, b) => string.CompareOrdinal(a.Text, b.Text)));
+      Type studio = typeof(KeywordItem).Assembly.GetType("Devart.SytaTor.ZalbeLia.Core.KeywordList");
+      var keywords = (List<KeywordItem>)Activator.CreateInstance(studio, container.Object, new ZalbeLiaOptionGroup(container.Object), null);
+      keywords.Add(new KeywordItem(1, "count", TokenCategory.Function));
+      keywords.Add((KeywordItem)Activator.CreateInstance(typeof(KeywordItem).Assembly.GetType("Devart.SytaTor.ZalbeLia.Core.MultiKeywordItem"),
+        2, new[] { "current", "date" }, TokenCategory.Function));
+      keywords.Add(new KeywordItem(3, "distinct", TokenCategory.Keyword));
+
+      // the context of a built-in function's name (select | from t) takes its keyword list
+      var context = new BuiltInFunctionContext(CodeContexts.BuiltInFunction) { Keywords = (IKeywordList)keywords };
+
+      Assert.Equal(new[] { "current date", "distinct" }, keywords.Select(k => k.Text).ToArray());
+      Assert.Same(keywords, context.Keywords);
     }
   }
 }
