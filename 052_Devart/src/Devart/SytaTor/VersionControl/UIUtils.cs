@@ -49,6 +49,20 @@ namespace Devart.SytaTor.VersionControl
         }
 
         /// <summary>
+        /// An image list of the version control systems' icons, each under its type's name.
+        /// </summary>
+        public static ImageList GetVersionControlImageList()
+        {
+            var list = new ImageList { ColorDepth = ColorDepth.Depth32Bit };
+            foreach (VersionControlType type in Enum.GetValues(typeof(VersionControlType)))
+            {
+                try { list.Images.Add(type.ToString(), ServiceManager.Images.Images.Images[GetImageForVcType(type)]); }
+                catch (ArgumentException) { }
+            }
+            return list;
+        }
+
+        /// <summary>
         /// Returns the shared image list index of the icon for a version control type, all tinted
         /// with the same skin color; an unlisted type throws ArgumentException.
         /// </summary>
