@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
-using Devart.ComponentModel.MVVM;
+using Devart.Shell.Common;
 using Devart.SytaTor.VersionControl;
 using Devart.SytaTor.VersionControl.ViewModels;
 

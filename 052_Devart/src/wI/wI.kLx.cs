@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Forms;
-using Devart.ComponentModel.MVVM;
+using Devart.Shell.Common;
 using Devart.SytaTor;
 using Devart.SytaTor.VersionControl;
 using Devart.SytaTor.VersionControl.ViewModels;

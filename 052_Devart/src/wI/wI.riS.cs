@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using Devart.ComponentModel;
-using Devart.ComponentModel.MVVM;
+using Devart.Shell.Common;
 using Devart.SytaTor.VersionControl;
 
 namespace wI

@@ -11,10 +11,10 @@ using System.ComponentModel;
 using System.Security.Cryptography.X509Certificates;
 using System.IO;
 using ConnectionTesting;
-using NameModels;
-using Authentication2;
+using Devart.SytaTor.VersionControl.ViewModels;
+using AuthenticationOptions = Devart.SytaTor.VersionControl.SshInfoViewModel;
 using ServerModels;
-using HttpAuthentication;
+using HttpAuthenticationViewModel = P2c4.HttpAuthenticationViewModel;
 using VersionControl.Git.Ui;
 
 namespace GitConnection

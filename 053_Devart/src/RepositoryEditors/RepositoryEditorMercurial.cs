@@ -11,7 +11,7 @@ using Devart.Shell.Controls;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 
-using NameModels;
+using Devart.SytaTor.VersionControl.ViewModels;
 using ViewModels;
 using RepositoryViewModels;
 using ConnectionTesting;

@@ -9,11 +9,11 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Controls;
 using ConnectionTesting;
-using Authentication;
-using NameModels;
-using KVllHQTOlMUG4mtKFM;
+using AuthenticationViewModel = P2c4.AuthenticationViewModel;
+using Devart.SytaTor.VersionControl.ViewModels;
+using DatabaseFolderViewModel = Devart.SytaTor.VersionControl.ViewModels.RepositoryDatabaseFolderViewModel;
 using Nw43kaEU4kxEth0OvB;
-using sqShCBNKeurIrriFfr;
+using VersionControl.Svn;
 
 namespace RepositoryEditors
 {

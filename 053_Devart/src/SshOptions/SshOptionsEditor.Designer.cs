@@ -9,11 +9,11 @@ using Devart.SytaTor;
 using Devart.Shell;
 using Devart.Shell.Controls;
 using Devart.Shell.Common;
-using Authentication2;
+using AuthenticationOptions = Devart.SytaTor.VersionControl.SshInfoViewModel;
 
 #endregion
 
-namespace SshOptions {
+namespace SshOptionsEditors {
 	internal class SshOptionsEditor : UserControl {
 		/// <summary> 
 		/// Required designer variable.

@@ -8,10 +8,10 @@ using Devart.SytaTor.VersionControl.ViewModels;
 using Devart.Shell;
 using Devart.Shell.Common;
 using ConnectionTesting;
-using NameModels;
+using Devart.SytaTor.VersionControl.ViewModels;
 using ServerModels;
-using Authentication;
-using FolderModels;
+using AuthenticationViewModel = P2c4.AuthenticationViewModel;
+using DatabaseFolderViewModel = Devart.SytaTor.VersionControl.ViewModels.RepositoryDatabaseFolderViewModel;
 
 namespace VaultConnection {
 	/// <summary>

@@ -20,7 +20,7 @@ namespace WorkspaceDialogs
     private ButtonEdit edFolder;
     private SimpleButton btOk;
     private SimpleButton btCancel;
-    private SelectionViews.WorkspaceSelectionViewModel m_viewModel;
+    private wI.NewPerforceWorkspaceViewModel m_viewModel;
 
     public CreatePerforceWorkspaceForm()
     {
@@ -30,7 +30,7 @@ namespace WorkspaceDialogs
       LocalizeComponent();
     }
 
-    public void SetViewModel(SelectionViews.WorkspaceSelectionViewModel viewModel)
+    public void SetViewModel(wI.NewPerforceWorkspaceViewModel viewModel)
     {
       // Rebinding runs only for a different view model; passing the same instance again adds no
       // duplicate bindings.

@@ -1128,6 +1128,19 @@ namespace DevExpress.XtraTreeList
       return e.NodeImageIndex;
     }
 
+    /// <summary>Raised for a node's state image: a handler may choose the image in StateImageList the node shows.</summary>
+    public event GetStateImageEventHandler GetStateImage;
+
+    /// <summary>The index in StateImageList of a node's state image: its own, or the one GetStateImage chooses.</summary>
+    internal int GetNodeStateImageIndex(TreeListNode node)
+    {
+      GetStateImageEventArgs e = new GetStateImageEventArgs(node);
+      e.NodeImageIndex = node.StateImageIndex;
+      if (GetStateImage != null)
+        GetStateImage(this, e);
+      return e.NodeImageIndex;
+    }
+
     internal AppearanceObject GetCellAppearance(TreeListNode node, TreeListColumn column)
     {
       AppearanceObject result = new AppearanceObject();

@@ -36,6 +36,8 @@ namespace Devart.SytaTor
     SourceConnection,
     SourceConnectionName,
     TableName,
-    DataConnection
+    DataConnection,
+    RepositoryInfo,
+    IsHistorySupported
   }
 }

@@ -4,5 +4,6 @@ namespace Devart.SytaTor
 {
   public interface IForm
   {
+    System.Windows.Forms.DialogResult ShowDialog();
   }
 }

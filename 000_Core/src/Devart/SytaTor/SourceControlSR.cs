@@ -3,7 +3,7 @@ namespace Devart.SytaTor
   /// <summary>
   /// Strings of source control that no resource file holds: each property answers its own key, the same each time.
   /// </summary>
-  public static class SourceControlSR
+  public static partial class SourceControlSR
   {
     public static string CommandLineDisplayName
     {

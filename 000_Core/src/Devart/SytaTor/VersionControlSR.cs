@@ -3,7 +3,7 @@ namespace Devart.SytaTor
   /// <summary>
   /// Strings of version control that no resource file holds: each property answers its own key, the same each time.
   /// </summary>
-  public static class VersionControlSR
+  public static partial class VersionControlSR
   {
     public static string CannotConnectTo
     {

@@ -4,15 +4,15 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using Authentication;
+using AuthenticationViewModel = P2c4.AuthenticationViewModel;
 using ConnectionTesting;
 using Devart.SytaTor;
 using Devart.SytaTor.VersionControl;
 using Devart.SytaTor.VersionControl.ViewModels;
 using Devart.Shell;
 using Devart.Shell.Common;
-using NameModels;
-using SelectionViews;
+using Devart.SytaTor.VersionControl.ViewModels;
+using WorkspaceSelectionViewModel = wI.NewPerforceWorkspaceViewModel;
 using ServerModels;
 using WorkspaceDialogs;
 

@@ -304,7 +304,7 @@ namespace DevExpress.XtraEditors.Controls
       base.AddRange(values);
     }
 
-    public ImageComboBoxItem GetItem(object value)
+    public virtual ImageComboBoxItem GetItem(object value)
     {
       foreach (object item in this)
       {

@@ -29,6 +29,8 @@ namespace Devart.Shell.Common
         OnPropertyChanged(propertyName);
     }
 
+    protected void OnPropertyChanged<T>(Expression<Func<T>> property) { OnPropertyChanged(((MemberExpression)property.Body).Member.Name); }
+
     protected void RaisePropertyChanged(string propertyName)
     {
       OnPropertyChanged(propertyName);

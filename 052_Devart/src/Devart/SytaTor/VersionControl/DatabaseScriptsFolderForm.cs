@@ -10,6 +10,7 @@ using DevExpress.XtraTreeList.Nodes;
 using Devart.ComponentModel;
 using Devart.Shell;
 using Devart.Shell.Controls;
+using Devart.Windows.Forms.Utils;
 using Devart.SytaTor;
 using Devart.SytaTor.VersionControl.ViewModels;
 

@@ -21,7 +21,7 @@ using Devart.Shell.Controls;
 using Devart.Shell.Core.Interfaces.Services.Command;
 using Devart.Shell.Drawing;
 using Devart.Shell.Resources;
-using Devart.Windows.Forms.Data;
+using Devart.Windows.Forms.Utils;
 
 namespace Devart.SytaTor.VersionControl
 {

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using Devart.ComponentModel;
-using Devart.ComponentModel.MVVM;
+using Devart.Shell.Common;
 
 namespace Devart.SytaTor.VersionControl
 {

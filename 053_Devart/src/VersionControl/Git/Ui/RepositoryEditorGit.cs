@@ -11,12 +11,12 @@ using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
-using NameModels;
+using Devart.SytaTor.VersionControl.ViewModels;
 using Nw43kaEU4kxEth0OvB;
 using GitConnection;
-using SshOptions;
+using SshOptionsEditors;
 using ConnectionTesting;
-using HttpAuthentication;
+using HttpAuthenticationViewModel = P2c4.HttpAuthenticationViewModel;
 
 namespace VersionControl.Git.Ui
 {

@@ -39,7 +39,7 @@ namespace Devart.SytaTor.VersionControl.Controls
       this.btRefresh = new DevExpress.XtraEditors.SimpleButton();
       this.btSelectHead = new DevExpress.XtraEditors.SimpleButton();
       this.btSelect = new DevExpress.XtraEditors.SimpleButton();
-      this.riDate = new Devart.Shell.Controls.RepositoryItemDateTimeEdit();
+      this.riDate = new Devart.SytaTor.UI.Editors.RepositoryItemDateTimeEdit();
       this.tmRvCommentLoad = new System.Windows.Forms.Timer(this.components);
       this.tlpMain.SuspendLayout();
       ((System.ComponentModel.ISupportInitialize)(this.gvHistory)).BeginInit();
@@ -214,7 +214,7 @@ namespace Devart.SytaTor.VersionControl.Controls
     private DevExpress.XtraEditors.SimpleButton btSelectHead;
     private TableLayoutPanel tlpButtons;
     private Shell.Controls.FilterGridControl filter;
-    private Shell.Controls.RepositoryItemDateTimeEdit riDate;
+    private Devart.SytaTor.UI.Editors.RepositoryItemDateTimeEdit riDate;
     private Timer tmRvCommentLoad;
   }
 }

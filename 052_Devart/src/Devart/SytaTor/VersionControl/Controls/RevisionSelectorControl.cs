@@ -232,7 +232,7 @@ namespace Devart.SytaTor.VersionControl.Controls
 
     public string Comment { get; set; }
 
-    public Image EqualityImage { get; set; }
+    public Devart.Shell.Drawing.ImageDescriptor EqualityImage { get; set; }
 
     public System.Collections.Generic.IEnumerable<IRevision> GetSelectedRevisions(bool withFakeSelection)
     {
@@ -295,11 +295,11 @@ namespace Devart.SytaTor.VersionControl.Controls
 
     public string SourceCaption { get; set; }
 
-    public Image SourceImage { get; set; }
+    public int SourceImageIndex { get; set; }
 
     public string TargetCaption { get; set; }
 
-    public Image TargetImage { get; set; }
+    public int TargetImageIndex { get; set; }
     #endregion
 
     WaitControl wc;

@@ -6,7 +6,7 @@ using Devart.ComponentModel;
 using Devart.SytaTor.VersionControl;
 using Devart.Shell.Controls;
 using Devart.Shell.Drawing;
-using Devart.Windows.Forms.Data;
+using Devart.Windows.Forms.Utils;
 using DevExpress.Data;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using wI;

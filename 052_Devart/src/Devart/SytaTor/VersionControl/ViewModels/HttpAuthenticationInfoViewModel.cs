@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using Devart.ComponentModel.MVVM;
+using Devart.Shell.Common;
 
 namespace Devart.SytaTor.VersionControl.ViewModels
 {

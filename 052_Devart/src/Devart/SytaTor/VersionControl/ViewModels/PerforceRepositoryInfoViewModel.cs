@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Devart.ComponentModel.MVVM;
+using Devart.Shell.Common;
 using Devart.Shell;
 
 namespace Devart.SytaTor.VersionControl.ViewModels

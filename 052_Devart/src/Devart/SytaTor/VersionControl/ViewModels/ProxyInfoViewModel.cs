@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using Devart.ComponentModel.MVVM;
+using Devart.Shell.Common;
 
 namespace Devart.SytaTor.VersionControl.ViewModels
 {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Devart.ComponentModel.MVVM;
+using Devart.Shell.Common;
 using Devart.Shell;
 
 namespace Devart.SytaTor.VersionControl.ViewModels

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using Devart.ComponentModel.MVVM;
+using Devart.Shell.Common;
 using Devart.Shell;
 
 namespace Devart.SytaTor.VersionControl.ViewModels
@@ -8,11 +8,11 @@ namespace Devart.SytaTor.VersionControl.ViewModels
     /// <summary>
     /// Edits and checks the link name, which is stored directly on the link info.
     /// </summary>
-    public class RepositoryNameViewModel : ViewModelBase
+    public partial class RepositoryNameViewModel : ViewModelBase
     {
         private string nameErrorText;
-        private readonly IRepositoryInfo repositoryInfo;
-        private readonly string defaultName;
+        private IRepositoryInfo repositoryInfo;
+        private string defaultName;
 
         public RepositoryNameViewModel(IRepositoryInfo repositoryInfo)
         {
@@ -25,7 +25,7 @@ namespace Devart.SytaTor.VersionControl.ViewModels
         [Bindable(BindableSupport.Yes)]
         public string Name
         {
-            get => repositoryInfo.Name;
+            get => repositoryInfo?.Name;
             set
             {
                 if (string.Equals(repositoryInfo.Name, value))

@@ -11,5 +11,6 @@ namespace Devart.SytaTor.VersionControl.ViewModels
     TestConnection,
     Create,
     Edit,
+    SaveNew = Create, SaveEdit = Edit, Modify = Edit,
   }
 }

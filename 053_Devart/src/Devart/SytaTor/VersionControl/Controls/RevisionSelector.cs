@@ -19,7 +19,7 @@ namespace Devart.SytaTor.VersionControl.Controls
   /// </summary>
   public class RevisionSelector : PopupContainerEdit, IRevisionSelector, IBindablePropertyProvider<DestinationProperty>
   {
-    private RevisionControls.RevisionBrowser control;
+    private RevisionSelectorControl control;
     private IRepositoryInfo repositoryInfo;
     private EditorButton revisionStateEditorButton;
 
@@ -28,7 +28,7 @@ namespace Devart.SytaTor.VersionControl.Controls
     /// </summary>
     public RevisionSelector()
     {
-      this.control = new RevisionControls.RevisionBrowser();
+      this.control = new RevisionSelectorControl();
       this.control.Dock = DockStyle.Fill;
       this.control.Padding = new Padding(8, 8, 8, 0);
       this.control.RevisionSelected += this.RevisionSelectorControlRevisionSelected;

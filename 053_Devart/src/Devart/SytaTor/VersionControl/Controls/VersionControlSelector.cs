@@ -16,7 +16,7 @@ namespace Devart.SytaTor.VersionControl.Controls {
 	/// Drop-down of stored repositories whose selection lives in the presenter's view model; it
 	/// also opens dialogs to add or edit one.
 	/// </summary>
-	public class VersionControlSelector : ImageComboBoxWithActiveItem, IVersionControlSelector, IBindablePropertyProvider<Devart.SytaTor.Controls.DestinationProperty> {
+	public class VersionControlSelector : ImageComboBoxWithActiveItem, IVersionControlSelector, Devart.SytaTor.Controls.IBindablePropertyProvider<Devart.SytaTor.DestinationProperty> {
 		public VersionControlSelector() {
 			presenter = new VersionControlSelectorPresenter(this);
 			// The view model must exist before the handler below subscribes to it.
@@ -37,11 +37,11 @@ namespace Devart.SytaTor.VersionControl.Controls {
 
 		#region IBindablePropertyProvider
 
-		public object GetProperty(Devart.SytaTor.Controls.DestinationProperty propertyId) {
+		public object GetProperty(Devart.SytaTor.DestinationProperty propertyId) {
 			switch(propertyId) {
-				case Devart.SytaTor.Controls.DestinationProperty.RepositoryInfo:
+				case Devart.SytaTor.DestinationProperty.RepositoryInfo:
 					return this.RepositoryInfo;
-				case Devart.SytaTor.Controls.DestinationProperty.IsHistorySupported:
+				case Devart.SytaTor.DestinationProperty.IsHistorySupported:
 					// False rather than an error when no repository is selected.
 					return this.RepositoryInfo != null && VersionControlUtils.IsHistorySupported(this.RepositoryInfo.VersionControl);
 				default:
@@ -49,13 +49,13 @@ namespace Devart.SytaTor.VersionControl.Controls {
 			}
 		}
 
-		public bool IsPropertySupported(Devart.SytaTor.Controls.DestinationProperty propertyId) {
-			return propertyId == Devart.SytaTor.Controls.DestinationProperty.RepositoryInfo || propertyId == Devart.SytaTor.Controls.DestinationProperty.IsHistorySupported;
+		public bool IsPropertySupported(Devart.SytaTor.DestinationProperty propertyId) {
+			return propertyId == Devart.SytaTor.DestinationProperty.RepositoryInfo || propertyId == Devart.SytaTor.DestinationProperty.IsHistorySupported;
 		}
 
-		public event EventHandler<PropertyChangedEventArgs<Devart.SytaTor.Controls.DestinationProperty>> PropertyChanged;
-		public void SetProperty(Devart.SytaTor.Controls.DestinationProperty propertyId, object value) {
-			if(propertyId == Devart.SytaTor.Controls.DestinationProperty.RepositoryInfo) {
+		public event EventHandler<PropertyChangedEventArgs<Devart.SytaTor.DestinationProperty>> PropertyChanged;
+		public void SetProperty(Devart.SytaTor.DestinationProperty propertyId, object value) {
+			if(propertyId == Devart.SytaTor.DestinationProperty.RepositoryInfo) {
 				// Wraps the given info in a new view model; setting the view model raises its
 				// change event, which ViewModel_PropertyChanged passes on as RepositoryInfo.
 				this.presenter.ViewModel.RepositoryViewModel = value == null ? null : new RepositoryViewModel((IRepositoryInfo)value, 0);
@@ -92,7 +92,7 @@ namespace Devart.SytaTor.VersionControl.Controls {
 			// Only a change of the selected repository is passed on; IsHistorySupported gets no
 			// event of its own, though it follows the selection.
 			if(e.PropertyName == BindingHelper.Name<RepositoryViewModel>(() => this.presenter.ViewModel.RepositoryViewModel) && this.PropertyChanged != null) {
-				this.PropertyChanged(this, new PropertyChangedEventArgs<Devart.SytaTor.Controls.DestinationProperty>(Devart.SytaTor.Controls.DestinationProperty.RepositoryInfo));
+				this.PropertyChanged(this, new PropertyChangedEventArgs<Devart.SytaTor.DestinationProperty>(Devart.SytaTor.DestinationProperty.RepositoryInfo));
 			}
 		}
 

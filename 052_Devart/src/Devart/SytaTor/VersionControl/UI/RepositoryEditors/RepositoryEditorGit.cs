@@ -10,7 +10,7 @@ using Devart.SytaTor.VersionControl.ViewModels;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.Windows.Forms;
-using Devart.Windows.Forms.Data;
+using Devart.Windows.Forms.Utils;
 using Devart.Windows.Forms.XtraEditors;
 
 namespace Devart.SytaTor.VersionControl.UI.RepositoryEditors

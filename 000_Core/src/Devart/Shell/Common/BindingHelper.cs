@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.Linq.Expressions;
+using System.Windows.Forms;
+
+namespace Devart.Shell.Common
+{
+  /// <summary>
+  /// Data binding of a control's property to a view model's property named by lambdas instead of strings, both ways,
+  /// the view model updated as the control changes; and the name of a property a lambda reads.
+  /// </summary>
+  public static class BindingHelper
+  {
+    public static Binding Bind<TControl, TModel, TValue>(TControl control, Expression<Func<TControl, TValue>> controlProperty,
+      TModel model, Expression<Func<TModel, TValue>> modelProperty)
+      where TControl : Control
+    {
+      return control.DataBindings.Add(Path(controlProperty.Body), model, Path(modelProperty.Body), true, DataSourceUpdateMode.OnPropertyChanged);
+    }
+
+    /// <summary>The name of the property (or field) that the lambda reads.</summary>
+    public static string Name<T>(Expression<Func<T>> property)
+    {
+      return Member(property.Body).Member.Name;
+    }
+
+    /// <summary>The dotted path of members from the lambda's parameter to the property it reads.</summary>
+    private static string Path(Expression body)
+    {
+      var names = new List<string>();
+      for (MemberExpression member = Member(body); member != null; member = member.Expression as MemberExpression)
+        names.Insert(0, member.Member.Name);
+      return string.Join(".", names);
+    }
+
+    private static MemberExpression Member(Expression body)
+    {
+      UnaryExpression convert = body as UnaryExpression;
+      return (MemberExpression)(convert != null ? convert.Operand : body);
+    }
+  }
+}
