@@ -46,6 +46,7 @@ namespace Tests
     class Completion : IZalbeLiaFactory
     {
       public IOptionGroup Options { get { return null; } }
+      public Devart.SytaTor.ZalbeLia.ICodeContext CreateContext(Devart.SytaTor.ZalbeLia.CodeContexts contextType) { return null; }
     }
 
     static IDataConnectionSupport Connection(Guid provider, string connectionString)

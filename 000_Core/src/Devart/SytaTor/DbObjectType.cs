@@ -42,6 +42,16 @@ namespace Devart.SytaTor
     public static readonly DbObjectType Variable = Define("Variable");
     public static readonly DbObjectType DataType = Define("DataType");
     public static readonly DbObjectType Procedure = Define("Procedure");
+    public static readonly DbObjectType Function = Define("Function");
+    public static readonly DbObjectType Aggregate = Define("Aggregate");
+    public static readonly DbObjectType CheckConstraint = Define("CheckConstraint");
+    public static readonly DbObjectType Synonym = Define("Synonym");
+
+    /// <summary>The kinds a FROM entry may name.</summary>
+    public static readonly DbObjectType TableSource = Table | View | TableValuedFunction | Function | Synonym;
+
+    /// <summary>The kinds that stand directly in a database (their names are qualified by it).</summary>
+    public static readonly DbObjectType SchemaLevelObjects = Table | View | Procedure | Function | Aggregate | TableValuedFunction | Synonym | Default | Rule | DataType;
 
     /// <summary>The kinds of members a table source holds (a table type under a table-valued parameter).</summary>
     public static readonly DbObjectType TableSourceMembers = Column | Index | UniqueKey | DefaultConstraint;

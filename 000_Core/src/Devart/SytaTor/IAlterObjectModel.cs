@@ -11,6 +11,6 @@ namespace Devart.SytaTor
   {
     IEnumerable<IDbObjectReference> Targets { get; }
 
-    Func<IDbObjectModel, AlterActionType> AlterAction { get; }
+    Func<IDbObjectModel, AlterActionType> AlterAction { get; set; }
   }
 }

@@ -19,13 +19,13 @@ namespace Devart.SytaTor
 
     DbObjectType Type { get; }
 
-    string Name { get; }
+    string Name { get; set; }
 
     bool IsSystem { get; set; }
 
     ILocation Location { get; }
 
-    IDbObjectReference Parent { get; }
+    IDbObjectReference Parent { get; set; }
 
     IEnumerable<IDbObjectReference> References { get; }
 

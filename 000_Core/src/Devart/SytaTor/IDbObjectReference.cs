@@ -10,7 +10,7 @@ namespace Devart.SytaTor
   {
     IDbObjectModel Object { get; set; }
 
-    IDbObjectReference Parent { get; }
+    IDbObjectReference Parent { get; set; }
 
     DbObjectType Type { get; }
 

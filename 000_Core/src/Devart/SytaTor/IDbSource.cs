@@ -50,5 +50,15 @@ namespace Devart.SytaTor
     void RegisterTargetProvider(Devart.SytaTor.LanguageService.ScriptTargetProvider provider);
 
     void UnregisterTargetProvider(Devart.SytaTor.LanguageService.ScriptTargetProvider provider);
+
+    /// <summary>The language service that made this source.</summary>
+    ILanguageService LanguageService { get; }
+
+    void RegisterTargetProvider(Devart.SytaTor.LanguageService.ISyntaxTargetProvider provider);
+
+    void UnregisterTargetProvider(Devart.SytaTor.LanguageService.ISyntaxTargetProvider provider);
+
+    /// <summary>Parses the text, handing the actions to the targets that the registered providers give for these options.</summary>
+    void Parse(Devart.SytaTor.LanguageService.ParseOptions options, ISqlScriptState state);
   }
 }

@@ -17,6 +17,9 @@ namespace Devart.SytaTor
 
     public IErrorHandler ErrorHandler { get; set; }
 
+    /// <summary>Whether the script builder also collects the objects that routine bodies name.</summary>
+    public bool DetectDependencies { get; set; }
+
     /// <summary>The document that is told of the errors met while the repository reads its sources.</summary>
     public DbObjects.IErrorTarget ErrorTarget { get; set; }
   }

@@ -13,6 +13,15 @@ namespace Devart.SytaTor
       Error = error;
     }
 
+    /// <summary>An error met while <paramref name="model"/> was being built.</summary>
+    public ScriptObjectBuilderException(IError error, IDbObjectModel model)
+      : this(error)
+    {
+      Model = model;
+    }
+
     public IError Error { get; private set; }
+
+    public IDbObjectModel Model { get; private set; }
   }
 }

@@ -4,7 +4,7 @@ namespace Devart.SytaTor.DbObjectModels
   /// A column of a table, view or table type: its data type (the "DataType" reference) and whether
   /// a unique index covers it.
   /// </summary>
-  public class ColumnModel : DbObjectModel
+  public class ColumnModel : DbObjectModel, ITypedObjectModel
   {
     public ColumnModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(DbObjectType.Column, name, parent, location)
@@ -18,5 +18,11 @@ namespace Devart.SytaTor.DbObjectModels
     }
 
     public bool IsUnique { get; set; }
+
+    public bool Nullable { get; set; } = true;
+
+    public string DefaultValue { get; set; }
+
+    public string Collation { get; set; }
   }
 }

@@ -31,7 +31,7 @@ namespace Devart.SytaTor.DbObjectModels
 
     public string RootUID { get; set; }
 
-    public DbObjectType Type { get; private set; }
+    public DbObjectType Type { get; set; }
 
     public string Name { get; set; }
 

@@ -5,6 +5,6 @@ namespace Devart.SytaTor.DbObjectModels
   /// </summary>
   public interface IDbSystemNamedObject
   {
-    bool IsSystemNamed { get; }
+    bool IsSystemNamed { get; set; }
   }
 }

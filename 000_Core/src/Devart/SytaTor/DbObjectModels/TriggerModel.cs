@@ -15,5 +15,10 @@ namespace Devart.SytaTor.DbObjectModels
     {
       get { return GetReference("TargetObject"); }
     }
+
+    /// <summary>When the trigger fires (FOR, AFTER, INSTEAD OF).</summary>
+    public string ExecutionTime { get; set; }
+
+    public bool Enabled { get; set; } = true;
   }
 }

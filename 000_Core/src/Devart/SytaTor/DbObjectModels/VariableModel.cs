@@ -3,7 +3,7 @@ namespace Devart.SytaTor.DbObjectModels
   /// <summary>
   /// A variable declared in a script or a routine body; its data type is the "DataType" reference.
   /// </summary>
-  public class VariableModel : DbObjectModel
+  public class VariableModel : DbObjectModel, ITypedObjectModel
   {
     public VariableModel(string name, ILocation location = null)
       : base(DbObjectType.Variable, name, null, location)
@@ -15,5 +15,8 @@ namespace Devart.SytaTor.DbObjectModels
       get { return GetReference("DataType"); }
       set { SetReference("DataType", value); }
     }
+
+    /// <summary>The value the variable is declared with.</summary>
+    public string Value { get; set; }
   }
 }

@@ -6,5 +6,8 @@ namespace Devart.SytaTor.ZalbeLia
   public interface IZalbeLiaFactory
   {
     IOptionGroup Options { get; }
+
+    /// <summary>The provider's code context of that kind (what a name there may refer to).</summary>
+    ICodeContext CreateContext(CodeContexts contextType);
   }
 }

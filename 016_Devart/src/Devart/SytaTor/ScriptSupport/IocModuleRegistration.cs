@@ -13,7 +13,7 @@ namespace Devart.SytaTor.ScriptSupport
 			builder.Register<ScriptObjectFolderMapper, IObjectMapper>("FolderMapper");
 			builder.Register<ScriptSourceConnection, IDbObjectSourceConnection>("ScriptSource");
 			builder.Register<ScriptFolderSourceConnection, IDbObjectSourceConnection>("FolderSource");
-			builder.Register<ReferenceDetector, IReferenceDetector>();
+			builder.Register<Parsing.ReferenceDetector, IReferenceDetector>();
 		}
 	}
 }

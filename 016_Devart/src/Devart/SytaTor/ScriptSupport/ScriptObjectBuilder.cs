@@ -4,6 +4,7 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.DbObjectModels.Data;
 using Devart.SytaTor.Repository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.Utils;
@@ -1286,7 +1287,7 @@ namespace Devart.SytaTor.ScriptSupport
 		{
 			if (this.isQuotedIdentifier.HasValue)
 			{
-				var ansiSettingsProvider = model as IAnsiSettingsProvider;
+				var ansiSettingsProvider = model as IAnsiQuotesSettingProvider;
 				if (ansiSettingsProvider != null)
 					ansiSettingsProvider.AnsiQuotes = this.isQuotedIdentifier.Value;
 			}

@@ -7,7 +7,7 @@ namespace Devart.SytaTor.DbObjectModels.Data
   {
     bool IsSystemType { get; }
 
-    IDbObjectReference BaseType { get; }
+    IDbObjectReference BaseType { get; set; }
 
     /// <summary>The declared length; -1 for a max type (varchar(max)).</summary>
     int Length { get; }

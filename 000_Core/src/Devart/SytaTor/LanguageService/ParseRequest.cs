@@ -1,0 +1,9 @@
+namespace Devart.SytaTor.LanguageService
+{
+    /// <summary>What a parse of a source is asked for.</summary>
+    public enum ParseRequest
+    {
+        /// <summary>A full parse raising the syntax actions (the script object builder's request).</summary>
+        Syntax
+    }
+}
