@@ -4,8 +4,13 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using Devart.Shell;
+using Devart.Shell.LanguageService;
 using Devart.SytaTor;
+using Devart.SytaTor.CodeDom;
+using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ScriptSupport;
 using Devart.SytaTor.ZalbeLia;
 using Moq;
@@ -205,6 +210,105 @@ namespace Tests
       // A column's empty owner is filled before it is matched: the whole table name must agree.
       Assert.Equal(new[] { "shop.eu", "dbo", "customers", "city" }, items[5].FullName);
       Assert.Equal("customers", items[5].Parents.Single().FullName[2]);
+    }
+
+    // The provider's part of the object builder (017's SQL Server builder is not in): the models of the kinds a script names.
+    private class Builder : ScriptObjectBuilder
+    {
+      public Builder(IIocContainer container) : base(container) { }
+      protected override void SetFunctionProperty(string propertyName, params object[] parameters) { }
+      protected override void SetProcedureProperty(string propertyName, params object[] parameters) { }
+      protected override void SetTableProperty(string propertyName, params object[] parameters) { }
+      protected override T CreateDbObjectInstance<T>(string type, ILocation location, IList<string> names, params object[] parameters)
+      {
+        IDbObjectReference parent = GetRootReferenceByMember(names, DbObjectType.FromString(type));
+        if (type == "Column")
+          return (T)(DbObjectModel)new ColumnModel(null, null, location);
+        return (T)(type == "Database" ? new DatabaseModel(null) : new DbObjectModel(DbObjectType.FromString(type), null, parent, location));
+      }
+    }
+
+    // No built part parses SQL (the parser is in 022-027, not in): the source plays it, raising the
+    // builder's syntax actions for each "CREATE TABLE name (column type [NOT NULL], ...)" of its text.
+    private static IDbSource Parser()
+    {
+      var source = new Mock<IDbSource> { DefaultValue = DefaultValue.Mock };
+      var text = source.As<ICodeSource>().SetupProperty(s => s.TextBuffer);
+      var providers = new List<ISyntaxTargetProvider>();
+      source.Setup(s => s.RegisterTargetProvider(It.IsAny<ISyntaxTargetProvider>())).Callback<ISyntaxTargetProvider>(providers.Add);
+      source.Setup(s => s.UnregisterTargetProvider(It.IsAny<ISyntaxTargetProvider>())).Callback<ISyntaxTargetProvider>(p => providers.Remove(p));
+      source.Setup(s => s.Parse(It.IsAny<ParseOptions>(), It.IsAny<ISqlScriptState>())).Callback<ParseOptions, ISqlScriptState>((options, state) =>
+      {
+        foreach (ISyntaxActionTarget target in providers.Select(p => p.BeforeParse(options)).Where(t => t != null))
+          foreach (System.Text.RegularExpressions.Match table in Regex.Matches(((ICodeSource)source.Object).TextBuffer.GetText(), @"CREATE TABLE ([\w.]+) \((.*)\)"))
+          {
+            target.DoAction(0x80003, new object[] { Point.Empty });
+            target.DoAction(0x80007, new object[] { "Table", table.Groups[1].Value.Split('.').ToList() });
+            foreach (string[] column in table.Groups[2].Value.Split(',').Select(c => c.Trim().Split(' ')))
+            {
+              target.DoAction(0x80003, new object[] { Point.Empty });
+              target.DoAction(0x80007, new object[] { "Column", column[0] });
+              target.DoAction(0x80008, new object[] { new List<string> { column[1] }, new List<string>() });
+              target.DoAction(0x80006, new object[] { "IsNotNull", column.Length > 2 });
+              target.DoAction(0x80004, new object[] { Point.Empty });
+            }
+            target.DoAction(0x80004, new object[] { Point.Empty });
+          }
+      });
+      return source.Object;
+    }
+
+    private class Language : IDbLanguageService
+    {
+      public ICodeFormatter CreateFormatter() { return null; }
+      public void GetDatabaseObjects(TextReader reader, DbObjectsInfo info) { }
+      public IEditorSource CreateSource() { return Parser(); }
+      public ISchemaObjectNameConverter NameConverter { get { return null; } }
+      public object GetExpression(string text, StartParseRule startRule, ISqlScriptState state) { return null; }
+    }
+
+    [Fact]
+    public void ScriptsFolderIsReadIntoTheObjectsItsScriptsCreate()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), "scripts-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(folder, "sub"));
+      File.WriteAllText(Path.Combine(folder, "a.sql"), "CREATE TABLE orders (id int NOT NULL, note varchar)\nCREATE TABLE sales.customers (id int)");
+      File.WriteAllText(Path.Combine(folder, "sub", "b.sql"), "CREATE TABLE items (code int)");
+      File.WriteAllText(Path.Combine(folder, "notes.txt"), "CREATE TABLE skipped (id int)");
+      try
+      {
+        // The shell's root container, as IocContainerService makes it from the exported registrations.
+        var container = new IocContainer();
+        container.SetDefaultNativeContainer();
+        new Devart.SytaTor.ScriptSupport.IocModuleRegistration().Register(container);
+        container.Register(typeof(Language), typeof(IDbLanguageService));
+        container.Register(typeof(SqlSearchTests.NameConverter), typeof(ISchemaObjectNameConverter));
+        container.Register(typeof(DataTypeHelper), typeof(IDataTypeHelper));
+        container.Register(typeof(Builder), typeof(ScriptObjectBuilder));
+
+        var connection = container.Resolve<IDbObjectSourceConnection>("FolderSource", new DirectoryInfo(folder));
+        connection.DefaultOwners[DbObjectType.Database] = "shop";
+        var mapper = container.Resolve<IObjectMapper>("FolderMapper", connection);
+        IList<IDbObjectModel> models = mapper.Load(null, new RepositoryOptions(connection));
+
+        // One database model a database, however many scripts name it; a qualified name makes its own.
+        Assert.Equal(new[] { "Database shop", "Table orders", "Column id", "Column note", "Database sales", "Table customers", "Column id", "Table items", "Column code" },
+          models.Select(m => m.ToString()).ToArray());
+        var orders = models[1];
+        Assert.Equal("shop", orders.Parent.Name);
+        Assert.Equal("sales", models[5].Parent.Name);
+        var id = (ColumnModel)models[2];
+        Assert.Equal("orders", id.Parent.Name);
+        Assert.False(id.Nullable);
+        Assert.True(((ColumnModel)models[3]).Nullable);
+        Assert.Equal("int", id.DataType.Name);
+        Assert.EndsWith("a.sql", orders.Location.Moniker);
+        Assert.EndsWith("b.sql", models[7].Location.Moniker);
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
     }
   }
 }

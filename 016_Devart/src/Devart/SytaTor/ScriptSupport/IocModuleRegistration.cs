@@ -3,6 +3,7 @@ using Devart.SytaTor.Repository;
 
 namespace Devart.SytaTor.ScriptSupport
 {
+	[IocRegistration]
 	public class IocModuleRegistration : IIocModuleRegistration
 	{
 		public void Register(IIocContainerBuilder builder)
