@@ -224,6 +224,10 @@ namespace Tests
         IDbObjectReference parent = GetRootReferenceByMember(names, DbObjectType.FromString(type));
         if (type == "Column")
           return (T)(DbObjectModel)new ColumnModel(null, null, location);
+        if (type == "UniqueKey")
+          return (T)(DbObjectModel)new UniqueKeyModel(null, null, location);
+        if (type == "CheckConstraint")
+          return (T)(DbObjectModel)new CheckConstraintModel(null, null, location);
         return (T)(type == "Database" ? new DatabaseModel(null) : new DbObjectModel(DbObjectType.FromString(type), null, parent, location));
       }
     }
@@ -309,6 +313,56 @@ namespace Tests
       {
         Directory.Delete(folder, true);
       }
+    }
+
+    [Fact]
+    public void UnnamedConstraintsAreSystemNamedAndNothingIsBuiltInsideABodyOrWhileDisabled()
+    {
+      var container = new IocContainer();
+      container.SetDefaultNativeContainer();
+      new Devart.SytaTor.ScriptSupport.IocModuleRegistration().Register(container);
+      container.Register(typeof(Language), typeof(IDbLanguageService));
+      container.Register(typeof(SqlSearchTests.NameConverter), typeof(ISchemaObjectNameConverter));
+      container.Register(typeof(DataTypeHelper), typeof(IDataTypeHelper));
+      var connection = container.Resolve<IDbObjectSourceConnection>("ScriptSource", "", new ScriptLocation("s.sql", TextSpan.Empty, Guid.Empty));
+      connection.DefaultOwners[DbObjectType.Database] = "shop";
+      var builder = new Builder(container);
+      IList<IDbObjectModel> models = builder.Build(connection, null, new RepositoryOptions(connection));
+      // The parser's actions after the parse of the text (the test plays it, as above).
+      Action<uint, object[]> act = (id, args) => builder.DoAction(id, args);
+      act(0x80003, new object[] { Point.Empty });
+      act(0x80007, new object[] { "Table", new List<string> { "t" } });
+      act(0x80003, new object[] { Point.Empty });
+      act(0x80007, new object[] { "UniqueKey" });
+      act(0x80006, new object[] { "IsPrimary" });
+      act(0x80004, new object[] { Point.Empty });
+      act(0x80003, new object[] { Point.Empty });
+      act(0x80007, new object[] { "CheckConstraint", "ck" });
+      act(0x80006, new object[] { "SetExpression", "a > 0" });
+      act(0x80004, new object[] { Point.Empty });
+      act(0x80004, new object[] { Point.Empty });
+      act(0x80001, new object[] { false });
+      act(0x80003, new object[] { Point.Empty });
+      act(0x80007, new object[] { "Table", new List<string> { "hidden" } });
+      act(0x80004, new object[] { Point.Empty });
+      act(0x80001, new object[] { true });
+      act(0x80003, new object[] { Point.Empty });
+      act(0x80007, new object[] { "Procedure", new List<string> { "p" } });
+      act(0x80010, new object[0]);
+      act(0x80003, new object[] { Point.Empty });
+      act(0x80007, new object[] { "Table", new List<string> { "inner" } });
+      act(0x80004, new object[] { Point.Empty });
+      act(0x80011, new object[0]);
+      act(0x80004, new object[] { Point.Empty });
+
+      var key = (UniqueKeyModel)models[2];
+      Assert.Equal(new[] { "Database shop", "Table t", "UniqueKey " + key.Name, "CheckConstraint ck", "Procedure p" }, models.Select(m => m.ToString()).ToArray());
+      Assert.True(key.IsSystemNamed && key.IsPrimary);
+      Assert.True(Guid.TryParse(key.Name, out Guid unused));
+      Assert.Equal("t", key.Parent.Name);
+      var check = (CheckConstraintModel)models[3];
+      Assert.False(check.IsSystemNamed);
+      Assert.Equal("a > 0", check.LogicalExpression);
     }
   }
 }
