@@ -3,6 +3,7 @@ using Devart.SytaTor.Repository;
 
 namespace Devart.SytaTor.ScriptSupport
 {
+	[IocRegistration]
 	public class IocModuleRegistration : IIocModuleRegistration
 	{
 		public void Register(IIocContainerBuilder builder)
@@ -13,7 +14,7 @@ namespace Devart.SytaTor.ScriptSupport
 			builder.Register<ScriptObjectFolderMapper, IObjectMapper>("FolderMapper");
 			builder.Register<ScriptSourceConnection, IDbObjectSourceConnection>("ScriptSource");
 			builder.Register<ScriptFolderSourceConnection, IDbObjectSourceConnection>("FolderSource");
-			builder.Register<ReferenceDetector, IReferenceDetector>();
+			builder.Register<Parsing.ReferenceDetector, IReferenceDetector>();
 		}
 	}
 }
