@@ -10,7 +10,7 @@ namespace Devart.SytaTor.UI.ViewModel
         bool Checked { get; set; }
 
         [Browsable(false)]
-        Devart.SytaTor.Controls.IDbObject Value { get; }
+        Devart.SytaTor.IDbObject Value { get; }
 
         [Browsable(false)]
         string Name { get; }
