@@ -46,6 +46,22 @@ namespace DevExpress.XtraEditors
       SetStyle(ControlStyles.Selectable, true);
     }
 
+    /// <summary>The error the editor shows (its tool tip); empty when it has none.</summary>
+    public string ErrorText
+    {
+      get { return errorText; }
+      set
+      {
+        errorText = value ?? string.Empty;
+        if (toolTip == null)
+          toolTip = new ToolTip();
+        toolTip.SetToolTip(this, errorText);
+      }
+    }
+
+    private string errorText = string.Empty;
+    private ToolTip toolTip;
+
     /// <summary>The editor's settings, made on first use by CreateRepositoryItem.</summary>
     protected override void OnEnter(EventArgs e)
     {

@@ -235,6 +235,13 @@ namespace DevExpress.XtraEditors
       OnTextChanged(EventArgs.Empty);
     }
 
+    /// <summary>The typed text becomes the edit value, as the ParseEditValue handlers give it.</summary>
+    public virtual void ParseEditorValue()
+    {
+      if (inner != null)
+        EditValue = Properties.RaiseParseEditValue(inner.Text);
+    }
+
     protected override void OnEditValueRejected()
     {
       SyncInnerFromValue();
