@@ -44,6 +44,40 @@ namespace DevExpress.XtraEditors
     public BaseEdit()
     {
       SetStyle(ControlStyles.Selectable, true);
+      LookAndFeel.StyleChanged += OnLookAndFeelChanged;
+    }
+
+    /// <summary>Where the editor stands: in a grid or tree cell, or outside one.</summary>
+    public DevExpress.XtraEditors.Controls.InplaceType InplaceType { get; set; }
+
+    /// <summary>Enter moves the focus to the next control.</summary>
+    public bool EnterMoveNextControl { get; set; }
+
+    /// <summary>Input that a cell editor hands on to this editor, as if it came from the user.</summary>
+    public void SendMouse(MouseEventArgs e)
+    {
+      OnMouseDown(e);
+    }
+
+    public void SendMouseUp(Point location, MouseButtons button)
+    {
+      OnMouseUp(new MouseEventArgs(button, 1, location.X, location.Y, 0));
+    }
+
+    public void SendKey(KeyEventArgs e)
+    {
+      OnKeyDown(e);
+    }
+
+    public void SendKeyUp(KeyEventArgs e)
+    {
+      OnKeyUp(e);
+    }
+
+    /// <summary>The editor's look changed: it is drawn again.</summary>
+    protected virtual void OnLookAndFeelChanged(object sender, EventArgs e)
+    {
+      Invalidate();
     }
 
     /// <summary>The error the editor shows (its tool tip); empty when it has none.</summary>
@@ -240,6 +274,11 @@ namespace DevExpress.XtraEditors
     {
       base.OnKeyDown(e);
       Properties.RaiseKeyDown(this, e);
+      if (EnterMoveNextControl && !e.Handled && e.KeyCode == Keys.Enter && e.Modifiers == Keys.None && Parent != null)
+      {
+        Parent.SelectNextControl(this, true, true, true, true);
+        e.Handled = true;
+      }
     }
 
     public void BeginInit()

@@ -235,11 +235,15 @@ namespace DevExpress.XtraEditors
       OnTextChanged(EventArgs.Empty);
     }
 
-    /// <summary>The typed text becomes the edit value, as the ParseEditValue handlers give it.</summary>
+    /// <summary>The typed text becomes the edit value through the ParseEditValue handlers and the item's own parsing (which may throw on text it can't read).</summary>
     public virtual void ParseEditorValue()
     {
-      if (inner != null)
-        EditValue = Properties.RaiseParseEditValue(inner.Text);
+      if (inner == null)
+        return;
+      object value = Properties.RaiseParseEditValue(inner.Text);
+      bool handled;
+      object parsed = Properties.DoParseEditValue(value, out handled);
+      EditValue = handled ? parsed : value;
     }
 
     protected override void OnEditValueRejected()

@@ -342,6 +342,7 @@ namespace DevExpress.XtraTreeList
       if (cancel.Cancel)
         return;
       var box = new System.Windows.Forms.TextBox { Text = Convert.ToString(node.GetValue(Columns[0])), Parent = this };
+      ActiveEditor = box;
       box.Focus();
       box.Leave += delegate
       {
@@ -349,8 +350,19 @@ namespace DevExpress.XtraTreeList
         ValidatingEditor?.Invoke(this, e);
         if (e.Valid)
           node.SetValue(Columns[0], e.Value);
+        ActiveEditor = null;
         box.Dispose();
       };
+    }
+
+    /// <summary>The editor shown by ShowEditor while a cell is edited; null otherwise.</summary>
+    public Control ActiveEditor { get; private set; }
+
+    /// <summary>Ends the edit: the value goes through the ValidatingEditor handlers into the cell.</summary>
+    public void CloseEditor()
+    {
+      if (ActiveEditor != null)
+        Focus();
     }
 
     public void RefreshNode(TreeListNode node) => Invalidate();

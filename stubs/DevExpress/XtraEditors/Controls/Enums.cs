@@ -49,7 +49,16 @@ namespace DevExpress.XtraEditors.Controls
   {
     Standard,
     Radio,
-    UserDefined
+    UserDefined,
+    /// <summary>A radio box that the user can't clear once it is checked.</summary>
+    RadioChecked
+  }
+
+  /// <summary>Where an editor stands: on a form, in a cell, or beside a cell (outside it).</summary>
+  public enum InplaceType
+  {
+    Standalone,
+    Outside
   }
 
   public enum EditValueChangedFiringMode

@@ -58,6 +58,11 @@ namespace DevExpress.XtraEditors.Drawing
   {
   }
 
+  /// <summary>The painter of a check editor (the stand-in's check editors draw through WinForms).</summary>
+  public class CheckEditPainter : BaseEditPainter
+  {
+  }
+
   public class TextEditPainter : BaseEditPainter
   {
     /// <summary>Whether the colours of a laid out HTML string follow the editor's appearance before it is drawn.</summary>

@@ -35,6 +35,13 @@ namespace DevExpress.XtraEditors.Registrator
       AccessibleType = accessibleType;
     }
 
+    /// <summary>An editor kind with its toolbox image and the class that makes its accessible object.</summary>
+    public EditorClassInfo(string name, Type editorType, Type propertiesType, Type viewInfoType, BaseEditPainter painter, bool designTimeVisible, System.Drawing.Image image, Type accessibleType)
+      : this(name, editorType, propertiesType, viewInfoType, painter, designTimeVisible, image)
+    {
+      AccessibleType = accessibleType;
+    }
+
     public EditImageIndexes ImageIndex { get; private set; }
 
     public Type AccessibleType { get; private set; }

@@ -188,7 +188,55 @@ namespace DevExpress.XtraEditors.Repository
 
     public virtual string GetDisplayText(object editValue)
     {
-      return editValue == null ? NullText ?? string.Empty : editValue.ToString();
+      return GetDisplayText(null, editValue);
+    }
+
+    /// <summary>The text shown for a value: NullText for an empty value, else the value in the given format (or as it writes itself).</summary>
+    public virtual string GetDisplayText(FormatInfo format, object editValue)
+    {
+      if (IsNullValue(editValue))
+        return NullText ?? string.Empty;
+      return format != null && format.FormatType != FormatType.None ? format.GetDisplayText(editValue) : editValue.ToString();
+    }
+
+    /// <summary>Whether a value counts as empty (shown as NullText).</summary>
+    protected internal virtual bool IsNullValue(object editValue)
+    {
+      return editValue == null;
+    }
+
+    /// <summary>The item's own parsing of a typed value; handled is false when it leaves the value as it is.</summary>
+    protected internal virtual object DoParseEditValue(object val, out bool handled)
+    {
+      handled = false;
+      return val;
+    }
+
+    /// <summary>Whether the item parses its edit value.</summary>
+    protected virtual bool AllowFormatEditValue
+    {
+      get { return true; }
+    }
+
+    /// <summary>While set, the item's own parsing is off.</summary>
+    public bool LockFormatParse { get; set; }
+
+    /// <summary>Whether the display format applies: while the owner editor is not being edited.</summary>
+    protected virtual bool IsUseDisplayFormat
+    {
+      get { return OwnerEdit == null || !OwnerEdit.ContainsFocus; }
+    }
+
+    /// <summary>The alignment of the value's text when none is set.</summary>
+    public virtual HorzAlignment DefaultAlignment
+    {
+      get { return HorzAlignment.Near; }
+    }
+
+    /// <summary>The look of the item changed: its editors are drawn again.</summary>
+    protected virtual void OnLookAndFeelChanged(object sender, EventArgs e)
+    {
+      OnPropertiesChanged();
     }
 
     /// <summary>Raised before a value is shown: a handler may give the value to show instead.</summary>
@@ -808,6 +856,16 @@ namespace DevExpress.XtraEditors.Repository
     public object ValueChecked { get; set; } = true;
 
     public object ValueUnchecked { get; set; } = false;
+
+    /// <summary>The check state of a value: ValueChecked is Checked, ValueUnchecked Unchecked, any other Indeterminate when grayed is allowed.</summary>
+    protected virtual CheckState GetStateByValue(object val, bool allowGrayed)
+    {
+      if (Equals(val, ValueChecked))
+        return CheckState.Checked;
+      if (Equals(val, ValueUnchecked) || !allowGrayed)
+        return CheckState.Unchecked;
+      return CheckState.Indeterminate;
+    }
 
     protected internal virtual void RaiseCheckedChanged(object sender, EventArgs e)
     {

@@ -32,6 +32,9 @@ namespace DevExpress.XtraEditors.ViewInfo
 
     public RepositoryItem Item { get; private set; }
 
+    /// <summary>The format the value is drawn in.</summary>
+    public FormatInfo Format { get; } = new FormatInfo();
+
     public BaseEdit OwnerEdit
     {
       get { return Item == null ? null : Item.OwnerEdit; }
@@ -99,6 +102,14 @@ namespace DevExpress.XtraEditors.ViewInfo
     {
       if (OwnerEdit != null)
         Bounds = OwnerEdit.ClientRectangle;
+    }
+  }
+
+  /// <summary>What a check editor's painter draws.</summary>
+  public class CheckEditViewInfo : BaseEditViewInfo
+  {
+    public CheckEditViewInfo(RepositoryItem item) : base(item)
+    {
     }
   }
 

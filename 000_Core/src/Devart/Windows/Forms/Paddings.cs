@@ -8,5 +8,13 @@ namespace Devart.Windows.Forms
   {
     /// <summary>The space between a dialog's border and its content.</summary>
     public static readonly Padding DefaultPadding = new Padding(8);
+
+    /// <summary>Anchors a control to the given sides of its cell with no margin, and hands it back (to add it in one expression).</summary>
+    public static Control Stick(Control control, AnchorStyles anchor)
+    {
+      control.Anchor = anchor;
+      control.Margin = Padding.Empty;
+      return control;
+    }
   }
 }

@@ -19,7 +19,7 @@ namespace Devart.Shell.Common.Utils
   /// Helpers of the shell's services and windows: monikers, captions, links, clipboard, timing,
   /// registry strings, object creation and search patterns.
   /// </summary>
-  public static class MiscUtils
+  public static partial class MiscUtils
   {
     public static string ToHexWithPrefix(byte[] bytes) { return bytes == null ? null : "0x" + Devart.Shell.Utils.MiscUtils.ToHex(bytes); }
     /// <summary>
