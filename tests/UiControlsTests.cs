@@ -312,5 +312,47 @@ namespace Tests
         Assert.Equal(1, (int)scroll.Invoke(box, new object[] { -1 }));
       }
     }
+
+    // 043's number cell editor (NumberEdit on RepositoryItemNumberEdit): a double shows all 17 digits only while
+    // its option reads "R" (a change in another option group leaves it), typed text becomes the column's number
+    // type when the editor is validated, and text that is no number keeps the editor with the reason.
+    [Fact]
+    public void TheNumberEditorShowsRoundTripDigitsByItsOptionAndReadsTypedTextAsTheColumnsType()
+    {
+      var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+      System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+      IOptionService before = ServiceManager.Options;
+      string format = "R";
+      var options = new Moq.Mock<IOptionService>();
+      options.Setup(o => o.GetValue("DataEditor", "FloatFormat")).Returns(() => format);
+      ServiceManager.RegisterService(typeof(IOptionService).GUID, id => options.Object);
+      try
+      {
+        var item = new Devart.SytaTor.UI.Editors.RepositoryItemNumberEdit("DataEditor", "FloatFormat", typeof(double), TypeCode.Double);
+        Assert.Equal("0.10000000000000001", item.GetDisplayText(0.1));
+        format = "G";
+        options.Raise(o => o.OptionsChanged += null, new OptionsChangedEventArgs("Other", null));
+        Assert.Equal("0.10000000000000001", item.GetDisplayText(0.1));
+        options.Raise(o => o.OptionsChanged += null, new OptionsChangedEventArgs("DataEditor", null));
+        Assert.Equal("0.1", item.GetDisplayText(0.1));
+
+        using (var edit = new Devart.SytaTor.UI.Editors.NumberEdit())
+        {
+          edit.Properties.Assign(item);
+          edit.Text = "2.5";
+          Assert.True(edit.DoValidate());
+          Assert.Equal(2.5, edit.EditValue);
+          edit.Text = "two";
+          Assert.False(edit.DoValidate());
+          Assert.NotEmpty(edit.ErrorText);
+        }
+        item.Dispose();
+      }
+      finally
+      {
+        ServiceManager.RegisterService(typeof(IOptionService).GUID, id => before);
+        System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+      }
+    }
 }
 }

@@ -109,7 +109,8 @@ namespace DevExpress.XtraEditors
       {
         if (properties == null)
         {
-          properties = CreateRepositoryItem();
+          // An editor of a registered kind makes the settings its registration names.
+          properties = EditorClassInfo != null ? (RepositoryItem)Activator.CreateInstance(EditorClassInfo.PropertiesType) : CreateRepositoryItem();
           properties.OwnerEdit = this;
           properties.PropertiesChanged += delegate { OnPropertiesChanged(); };
         }
