@@ -44,7 +44,57 @@ namespace DevExpress.XtraEditors
     public BaseEdit()
     {
       SetStyle(ControlStyles.Selectable, true);
+      LookAndFeel.StyleChanged += OnLookAndFeelChanged;
     }
+
+    /// <summary>Where the editor stands: in a grid or tree cell, or outside one.</summary>
+    public DevExpress.XtraEditors.Controls.InplaceType InplaceType { get; set; }
+
+    /// <summary>Enter moves the focus to the next control.</summary>
+    public bool EnterMoveNextControl { get; set; }
+
+    /// <summary>Input that a cell editor hands on to this editor, as if it came from the user.</summary>
+    public void SendMouse(MouseEventArgs e)
+    {
+      OnMouseDown(e);
+    }
+
+    public void SendMouseUp(Point location, MouseButtons button)
+    {
+      OnMouseUp(new MouseEventArgs(button, 1, location.X, location.Y, 0));
+    }
+
+    public void SendKey(KeyEventArgs e)
+    {
+      OnKeyDown(e);
+    }
+
+    public void SendKeyUp(KeyEventArgs e)
+    {
+      OnKeyUp(e);
+    }
+
+    /// <summary>The editor's look changed: it is drawn again.</summary>
+    protected virtual void OnLookAndFeelChanged(object sender, EventArgs e)
+    {
+      Invalidate();
+    }
+
+    /// <summary>The error the editor shows (its tool tip); empty when it has none.</summary>
+    public string ErrorText
+    {
+      get { return errorText; }
+      set
+      {
+        errorText = value ?? string.Empty;
+        if (toolTip == null)
+          toolTip = new ToolTip();
+        toolTip.SetToolTip(this, errorText);
+      }
+    }
+
+    private string errorText = string.Empty;
+    private ToolTip toolTip;
 
     /// <summary>The editor's settings, made on first use by CreateRepositoryItem.</summary>
     protected override void OnEnter(EventArgs e)
@@ -59,7 +109,8 @@ namespace DevExpress.XtraEditors
       {
         if (properties == null)
         {
-          properties = CreateRepositoryItem();
+          // An editor of a registered kind makes the settings its registration names.
+          properties = EditorClassInfo != null ? (RepositoryItem)Activator.CreateInstance(EditorClassInfo.PropertiesType) : CreateRepositoryItem();
           properties.OwnerEdit = this;
           properties.PropertiesChanged += delegate { OnPropertiesChanged(); };
         }
@@ -224,6 +275,11 @@ namespace DevExpress.XtraEditors
     {
       base.OnKeyDown(e);
       Properties.RaiseKeyDown(this, e);
+      if (EnterMoveNextControl && !e.Handled && e.KeyCode == Keys.Enter && e.Modifiers == Keys.None && Parent != null)
+      {
+        Parent.SelectNextControl(this, true, true, true, true);
+        e.Handled = true;
+      }
     }
 
     public void BeginInit()
