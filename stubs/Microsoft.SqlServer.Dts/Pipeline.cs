@@ -315,6 +315,9 @@ namespace Microsoft.SqlServer.Dts.Pipeline
       return column;
     }
 
+    public virtual void DeleteOutputColumn(int outputID, int outputColumnID) =>
+      ComponentMetaData.OutputCollection.FindObjectByID(outputID).OutputColumnCollection.RemoveObjectByID(outputColumnID);
+
     /// <summary>Adds (read only, read write) or removes (don't use) the input column for an upstream column.</summary>
     public virtual IDTSInputColumn100 SetUsageType(int inputID, IDTSVirtualInput100 virtualInput, int lineageID, DTSUsageType usageType)
     {

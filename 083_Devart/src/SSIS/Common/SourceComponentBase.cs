@@ -42,14 +42,14 @@ namespace Devart.SSIS.Common
             output.ExternalMetadataColumnCollection.IsUsed = true;
             var p = ComponentMetaData.CustomPropertyCollection.New();
             p.Name = "SelectStatement";
-            p.Description = MessageFormatter.Format("Specifies the SQL statement used by the component to extract data from {0}.", Helper.GetShortName());
+            p.Description = ComponentHelperBase.FormatMessage("Specifies the SQL statement used by the component to extract data from {0}.", Helper.GetProductName());
             p.UITypeEditor = typeof(Common.Design.SourceSelectStmtEditor).AssemblyQualifiedName;
             // The timeout starts at the helper's default. PreExecute treats that exact value as
             // "leave the command's own timeout untouched".
             var top = ComponentMetaData.CustomPropertyCollection.New();
             top.Name = "CommandTimeout";
             top.Description = "The number of seconds before a command times out. A value of 0 indicates an infinite time-out.";
-            top.Value = Helper.GetTimeoutSeconds();
+            top.Value = Helper.GetCommandTimeout();
         }
 
         public override DTSValidationStatus Validate()
@@ -136,7 +136,7 @@ namespace Devart.SSIS.Common
             int commandTimeout = (int)ComponentMetaData.CustomPropertyCollection["CommandTimeout"].Value;
             // Only a value that differs from the default is applied. A value of 0 is passed
             // through to the command.
-            if (commandTimeout != Helper.GetTimeoutSeconds()) command.CommandTimeout = commandTimeout;
+            if (commandTimeout != Helper.GetCommandTimeout()) command.CommandTimeout = commandTimeout;
 #pragma warning restore 618
         }
 
@@ -244,7 +244,7 @@ namespace Devart.SSIS.Common
             int length = 0;
             int precision = 0;
             int scale = 0;
-            Helper.MapColumnType(out dotnetType, out dtsType, out length, out scale, out precision, out UDTsize, schemaRow);
+            Helper.MapColumnMetadata(out dotnetType, out dtsType, out length, out scale, out precision, out UDTsize, schemaRow);
             outputColumn.Name = (string)schemaRow["ColumnName"];
             outputColumn.SetDataTypeProperties(dtsType, length, precision, scale, UDTsize);
             BufferValueReader.CreateOneToOneMapping(ComponentMetaData.OutputCollection[0].ExternalMetadataColumnCollection, outputColumn);

@@ -77,11 +77,13 @@ namespace Devart.SSIS.MySql
             return 30;
         }
 
+#if SSIS_DESIGNER
         public override DesignerBase CreateDesigner(System.IServiceProvider ServiceProvider, Microsoft.SqlServer.Dts.Pipeline.Wrapper.IDTSComponentMetaData100 MetaData, Microsoft.SqlServer.Dts.Runtime.Variables Variables, Microsoft.SqlServer.Dts.Runtime.Connections Connections, bool DestSupportsPreparation)
         {
             return new Devart.SSIS.MySql.Design.MySqlDesigner(ServiceProvider, MetaData,
                                                           Variables, Connections, DestSupportsPreparation);
         }
+#endif
 
         /// <summary>
         /// Runs the command with SchemaOnly and KeyInfo, so the column metadata comes back without

@@ -31,7 +31,7 @@ namespace Devart.SSIS.Common.Design
             if (package == null) return null;
             Variables vars = package.Variables;
 
-            ComponentHelper helper = BufferValueReader.GetComponentHelper(metadata);
+            ComponentHelperBase helper = BufferValueReader.GetComponentHelper(metadata);
             if (helper == null) return null;
             // The designer gets package variables and all package connections, so the query can
             // reference them.
