@@ -493,8 +493,8 @@ namespace Devart.Data.MySql
         DataRow row = table.NewRow();
         row[SchemaTableColumn.ColumnName] = column.ColumnName;
         row[SchemaTableColumn.ColumnOrdinal] = i;
-        row[SchemaTableColumn.ColumnSize] = column.DisplayLength;
-        row[SchemaTableColumn.NumericPrecision] = (short)Math.Min(column.DisplayLength, short.MaxValue);
+        row[SchemaTableColumn.ColumnSize] = column.DisplayLength / Math.Max(column.CharacterSize, 1);
+        row[SchemaTableColumn.NumericPrecision] = (short)Math.Min(column.DbType == MySqlType.Decimal ? column.DisplayLength - (column.Decimals > 0 ? 1 : 0) - (column.IsUnsigned() ? 0 : 1) : column.DisplayLength, short.MaxValue);
         row[SchemaTableColumn.NumericScale] = (short)column.Decimals;
         row[SchemaTableColumn.DataType] = column.GetClrType();
         row[SchemaTableColumn.ProviderType] = (int)column.DbType;

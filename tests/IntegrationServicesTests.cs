@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Xml;
+using Devart.SSIS.MySql;
+using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
+using Microsoft.SqlServer.Dts.Runtime;
+using Microsoft.SqlServer.Dts.Runtime.Wrapper;
+using Xunit;
+
+namespace Tests
+{
+  // The host's part for the MySQL Integration Services components (095 with 083's source base): a package
+  // with the product's connection manager, the source's metadata (stubs/Microsoft.SqlServer.Dts), the design
+  // time calls in the order the designer makes them, and the helper's schema work against the local MariaDB
+  // (127.0.0.1:3306, studio_test).
+  public class IntegrationServicesTests : IDisposable
+  {
+    const string ConnectionString = "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test";
+    readonly string table = "ssis_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+    readonly List<string> fired = new List<string>();
+
+    public void Dispose()
+    {
+      using (IDbConnection connection = Connect())
+        Execute(connection, "DROP TABLE IF EXISTS " + table);
+    }
+
+    static IDbConnection Connect()
+    {
+      Type type = typeof(MySqlSource).Assembly.GetType("Devart.Data.MySql.MySqlConnection", true);
+      var connection = (IDbConnection)Activator.CreateInstance(type, ConnectionString);
+      connection.Open();
+      return connection;
+    }
+
+    static void Execute(IDbConnection connection, string text)
+    {
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = text;
+        command.ExecuteNonQuery();
+      }
+    }
+
+    (MySqlSource, ComponentMetaData100) NewSource()
+    {
+      var source = new MySqlSource();
+      var metaData = new ComponentMetaData100(source) { Name = "MySql Source" };
+      metaData.Fired += (s, e) => fired.Add(e.Kind + ": " + e.Description);
+      metaData.Instantiate().ProvideComponentProperties();
+      return (source, metaData);
+    }
+
+    static object Helper() => typeof(MySqlSource).Assembly.GetType("Devart.SSIS.MySql.MySqlHelper", true).GetField("Instance").GetValue(null);
+
+    static object Call(object target, string method, params object[] args) => target.GetType().GetMethod(method).Invoke(target, args);
+
+    [Fact]
+    public void TheSourceSetsUpItsPropertiesAndValidatesItsConnectionAndStatement()
+    {
+      var (source, metaData) = NewSource();
+      Assert.Equal(new[] { "DesignObject", "Retry Count", "Retry Interval", "SelectStatement", "CommandTimeout" },
+        metaData.CustomPropertyCollection.Cast<IDTSCustomProperty100>().Select(p => p.Name));
+      Assert.Same(source, metaData.CustomPropertyCollection["DesignObject"].Value);
+      Assert.Equal(30, metaData.CustomPropertyCollection["CommandTimeout"].Value);
+      Assert.Equal("Devart MySql", metaData.RuntimeConnectionCollection[0].Name);
+      Assert.Equal("Source Output", metaData.OutputCollection[0].Name);
+      CManagedComponentWrapper design = metaData.Instantiate();
+
+      Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
+      Assert.Equal("Error: No ConnectionManager specified.", fired.Last());
+
+      var package = new Package();
+      metaData.RuntimeConnectionCollection[0].ConnectionManager = package.Connections.Add("DevartMySql", new MySqlConnectionManager { ConnectionString = ConnectionString });
+      Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
+      Assert.Equal("Error: The SQL statement is not specified.", fired.Last());
+
+      design.SetComponentProperty("SelectStatement", "SELECT 1");
+      Assert.Equal(DTSValidationStatus.VS_ISBROKEN, design.Validate());
+      // Offline the columns are not made up: the output stays empty until a connection gives the schema.
+      design.ReinitializeMetaData();
+      Assert.Equal(0, metaData.OutputCollection[0].OutputColumnCollection.Count);
+      Assert.Throws<Microsoft.SqlServer.Dts.Pipeline.PipelineComponentHResultException>(() => design.InsertOutputColumnAt(metaData.OutputCollection[0].ID, 0, "x", ""));
+    }
+
+    [Fact]
+    public void TheConnectionIsRefusedWithoutALicenceAndForAnotherKindOfManager()
+    {
+      var (source, metaData) = NewSource();
+      var package = new Package();
+      metaData.RuntimeConnectionCollection[0].ConnectionManager = package.Connections.Add("DevartMySql", new MySqlConnectionManager { ConnectionString = ConnectionString });
+      Exception refused = Assert.Throws<Exception>(() => metaData.Instantiate().AcquireConnections(null));
+      Assert.Equal("An error occurred with the following error message: \"Devart SSIS Data Flow Components for MySQL is not installed.\"", refused.Message);
+      Assert.Equal("Error: " + refused.Message, fired.Last());
+
+      metaData.RuntimeConnectionCollection[0].ConnectionManager = package.Connections.Add("ADO.NET", new MySqlConnectionManager());
+      refused = Assert.Throws<Exception>(() => metaData.Instantiate().AcquireConnections(null));
+      Assert.Equal("Unsupported connection manager type 'ADO.NET'. Only \"DevartMySql\" connection managers are supported.", refused.Message);
+    }
+
+    [Fact]
+    public void TheConnectionManagerSavesThePasswordApartFromItsConnectionString()
+    {
+      var manager = new MySqlConnectionManager { ConnectionString = ConnectionString };
+      Assert.DoesNotContain("Password", manager.ConnectionString);
+      Assert.Equal(DTSExecResult.Success, manager.Validate(null));
+
+      var document = new XmlDocument();
+      manager.SaveToXML(document, null);
+      Assert.Equal("MySqlConnectionManager", document.DocumentElement.Name);
+      XmlElement password = (XmlElement)document.DocumentElement.SelectSingleNode("Password");
+      Assert.Equal("studio_test", password.InnerText);
+      Assert.Equal("1", password.GetAttribute("Sensitive"));
+
+      var loaded = new MySqlConnectionManager();
+      loaded.LoadFromXML(document.DocumentElement, null);
+      Assert.Equal(manager.ConnectionString, loaded.ConnectionString);
+      var again = new XmlDocument();
+      loaded.SaveToXML(again, null);
+      Assert.Equal(document.OuterXml, again.OuterXml);
+      XmlElement other = new XmlDocument().CreateElement("OtherManager");
+      Assert.Throws<Exception>(() => loaded.LoadFromXML(other, null));
+    }
+
+    [Fact]
+    public void TheHelperGivesEachColumnOfAQueryItsDataFlowType()
+    {
+      object helper = Helper();
+      using (IDbConnection connection = Connect())
+      {
+        Execute(connection, "CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(100), note VARCHAR(5000), amount DECIMAL(65,30), price DECIMAL(10,2), made DATETIME, took TIME, data BLOB, flags BIT(3))");
+        var schema = (DataTable)Call(helper, "GetQuerySchema", "SELECT * FROM " + table, connection, false);
+        var mapped = new List<string>();
+        foreach (DataRow row in schema.Rows)
+        {
+          object[] args = { null, null, null, null, null, null, row };
+          Call(helper, "MapColumnMetadata", args);
+          mapped.Add(string.Format("{0}:{1}:{2}:{3}:{4}", args[0], args[1], args[2], args[4], args[3]));
+        }
+        Assert.Equal(new[] {
+          "id:DT_I4:0:0:0", "name:DT_WSTR:100:0:0", "note:DT_NTEXT:0:0:0", "amount:DT_NUMERIC:0:29:28", "price:DT_NUMERIC:0:10:2",
+          "made:DT_DBTIMESTAMP:0:0:0", "took:DT_DBTIME:0:0:0", "data:DT_IMAGE:0:0:0", "flags:DT_I8:0:0:0" }, mapped);
+
+        Assert.Contains(table, (string[])Call(helper, "GetTableNames", connection));
+        Assert.Equal("`order`", Call(helper, "QuoteIdentifier", "order"));
+        Assert.Equal("`my table`", Call(helper, "QuoteIdentifier", "my table"));
+        Assert.Equal("my table", Call(helper, "UnquoteIdentifier", "`my table`"));
+        Assert.True((bool)Call(helper, "IsRetryableException", new InvalidOperationException("lost", new System.Net.Sockets.SocketException(10054))));
+        Assert.False((bool)Call(helper, "IsRetryableException", new InvalidOperationException("bad")));
+      }
+    }
+  }
+}
