@@ -342,6 +342,7 @@ namespace DevExpress.XtraTreeList
       if (cancel.Cancel)
         return;
       var box = new System.Windows.Forms.TextBox { Text = Convert.ToString(node.GetValue(Columns[0])), Parent = this };
+      ActiveEditor = box;
       box.Focus();
       box.Leave += delegate
       {
@@ -349,8 +350,19 @@ namespace DevExpress.XtraTreeList
         ValidatingEditor?.Invoke(this, e);
         if (e.Valid)
           node.SetValue(Columns[0], e.Value);
+        ActiveEditor = null;
         box.Dispose();
       };
+    }
+
+    /// <summary>The editor shown by ShowEditor while a cell is edited; null otherwise.</summary>
+    public Control ActiveEditor { get; private set; }
+
+    /// <summary>Ends the edit: the value goes through the ValidatingEditor handlers into the cell.</summary>
+    public void CloseEditor()
+    {
+      if (ActiveEditor != null)
+        Focus();
     }
 
     public void RefreshNode(TreeListNode node) => Invalidate();
@@ -1125,6 +1137,19 @@ namespace DevExpress.XtraTreeList
       e.NodeImageIndex = node == FocusedNode ? node.SelectImageIndex : node.ImageIndex;
       if (GetSelectImage != null)
         GetSelectImage(this, e);
+      return e.NodeImageIndex;
+    }
+
+    /// <summary>Raised for a node's state image: a handler may choose the image in StateImageList the node shows.</summary>
+    public event GetStateImageEventHandler GetStateImage;
+
+    /// <summary>The index in StateImageList of a node's state image: its own, or the one GetStateImage chooses.</summary>
+    internal int GetNodeStateImageIndex(TreeListNode node)
+    {
+      GetStateImageEventArgs e = new GetStateImageEventArgs(node);
+      e.NodeImageIndex = node.StateImageIndex;
+      if (GetStateImage != null)
+        GetStateImage(this, e);
       return e.NodeImageIndex;
     }
 
