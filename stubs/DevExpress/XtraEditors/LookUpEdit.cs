@@ -1,7 +1,9 @@
 // Stand-in for the DevExpress.XtraEditors LookUpEdit: a drop-down list of the rows of Properties.DataSource,
 // showing their DisplayMember; the chosen row's ValueMember (or the row itself) is the editor's value.
+using System;
 using System.ComponentModel;
 using System.Windows.Forms;
+using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors
@@ -53,6 +55,16 @@ namespace DevExpress.XtraEditors
       Box.DroppedDown = false;
     }
 
+    protected override bool ShowsButton(EditorButton button)
+    {
+      return button.Visible && button.Kind != ButtonPredefines.Combo && button.Kind != ButtonPredefines.DropDown;
+    }
+
+    protected override void OnInnerTextChanged()
+    {
+      OnTextChanged(EventArgs.Empty);
+    }
+
     protected override RepositoryItem CreateRepositoryItem()
     {
       return new RepositoryItemLookUpEdit();
@@ -82,6 +94,7 @@ namespace DevExpress.XtraEditors
           box.DisplayMember = Properties.DisplayMember;
         if (!string.IsNullOrEmpty(Properties.ValueMember))
           box.ValueMember = Properties.ValueMember;
+        box.MaxDropDownItems = Math.Max(1, Properties.DropDownRows);
       }
       finally
       {
