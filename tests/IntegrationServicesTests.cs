@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Xml;
 using Devart.SSIS.MySql;
+using Devart.SSIS.PostgreSql;
 using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Microsoft.SqlServer.Dts.Runtime;
 using Microsoft.SqlServer.Dts.Runtime.Wrapper;
@@ -18,6 +19,7 @@ namespace Tests
   public class IntegrationServicesTests : IDisposable
   {
     const string ConnectionString = "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test";
+    const string PgConnectionString = "Host=127.0.0.1;Port=5432;User Id=studio_test;Password=studio_test;Database=studio_test;Pooling=false";
     readonly string table = "ssis_" + Guid.NewGuid().ToString("N").Substring(0, 8);
     readonly List<string> fired = new List<string>();
 
@@ -27,10 +29,10 @@ namespace Tests
         Execute(connection, "DROP TABLE IF EXISTS " + table);
     }
 
-    static IDbConnection Connect()
+    static IDbConnection Connect(string provider = "MySql.MySqlConnection", string connectionString = ConnectionString)
     {
-      Type type = typeof(MySqlSource).Assembly.GetType("Devart.Data.MySql.MySqlConnection", true);
-      var connection = (IDbConnection)Activator.CreateInstance(type, ConnectionString);
+      Type type = typeof(MySqlSource).Assembly.GetType("Devart.Data." + provider, true);
+      var connection = (IDbConnection)Activator.CreateInstance(type, connectionString);
       connection.Open();
       return connection;
     }
@@ -53,7 +55,7 @@ namespace Tests
       return (source, metaData);
     }
 
-    static object Helper() => typeof(MySqlSource).Assembly.GetType("Devart.SSIS.MySql.MySqlHelper", true).GetField("Instance").GetValue(null);
+    static object Helper(string name = "MySql.MySqlHelper") => typeof(MySqlSource).Assembly.GetType("Devart.SSIS." + name, true).GetField("Instance").GetValue(null);
 
     static object Call(object target, string method, params object[] args) => target.GetType().GetMethod(method).Invoke(target, args);
 
@@ -149,6 +151,58 @@ namespace Tests
         Assert.Equal("my table", Call(helper, "UnquoteIdentifier", "`my table`"));
         Assert.True((bool)Call(helper, "IsRetryableException", new InvalidOperationException("lost", new System.Net.Sockets.SocketException(10054))));
         Assert.False((bool)Call(helper, "IsRetryableException", new InvalidOperationException("bad")));
+      }
+    }
+
+    [Fact]
+    public void ThePostgreSqlSourceValidatesAndIsRefusedWithoutALicence()
+    {
+      var source = new PgSqlSource();
+      var metaData = new ComponentMetaData100(source) { Name = "PostgreSql Source" };
+      metaData.Fired += (s, e) => fired.Add(e.Kind + ": " + e.Description);
+      CManagedComponentWrapper design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      Assert.Equal("Devart PostgreSql", metaData.RuntimeConnectionCollection[0].Name);
+      metaData.RuntimeConnectionCollection[0].ConnectionManager = new Package().Connections.Add("DevartPostgreSql", new PgSqlConnectionManager { ConnectionString = PgConnectionString });
+      Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
+      Assert.Equal("Error: The SQL statement is not specified.", fired.Last());
+      Exception refused = Assert.Throws<Exception>(() => design.AcquireConnections(null));
+      Assert.Equal("An error occurred with the following error message: \"Devart SSIS Data Flow Components for PostgreSQL is not installed.\"", refused.Message);
+    }
+
+    [Fact]
+    public void ThePostgreSqlHelperMapsColumnsAndItsCommandReadsEveryRow()
+    {
+      object helper = Helper("PostgreSql.PostgreSqlHelper");
+      using (IDbConnection connection = Connect("PostgreSql.PgSqlConnection", PgConnectionString))
+      {
+        try
+        {
+          Execute(connection, "CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(100), price NUMERIC(10,2), made TIMESTAMP, ok BOOLEAN, data BYTEA)");
+          var schema = (DataTable)Call(helper, "GetQuerySchema", "SELECT * FROM " + table, connection, false);
+          var mapped = new List<string>();
+          foreach (DataRow row in schema.Rows)
+          {
+            object[] args = { null, null, null, null, null, null, row };
+            Call(helper, "MapColumnMetadata", args);
+            mapped.Add(string.Format("{0}:{1}:{2}:{3}:{4}", args[0], args[1], args[2], args[4], args[3]));
+          }
+          Assert.Equal(new[] { "id:DT_I4:0:0:0", "name:DT_WSTR:100:0:0", "price:DT_NUMERIC:0:10:2", "made:DT_DBTIMESTAMP:0:0:0", "ok:DT_BOOL:0:0:0", "data:DT_IMAGE:0:0:0" }, mapped);
+          Assert.Contains("public." + table, (string[])Call(helper, "GetTableNames", connection));
+
+          // The source's command: fetched 100 rows at a time, all 250 come through.
+          var command = (System.Data.Common.DbCommand)Call(helper, "CreateCommand", connection);
+          command.CommandText = "SELECT generate_series(1, 250)";
+          int rows = 0;
+          using (IDataReader reader = command.ExecuteReader())
+            while (reader.Read())
+              rows += reader.GetInt32(0) == rows + 1 ? 1 : 0;
+          Assert.Equal(250, rows);
+        }
+        finally
+        {
+          Execute(connection, "DROP TABLE IF EXISTS " + table);
+        }
       }
     }
   }

@@ -138,7 +138,7 @@ namespace Devart.SSIS.PostgreSql
       }
     }
 
-    internal override ProviderHelperBase Helper
+    internal override ComponentHelperBase Helper
     {
       get
       {

@@ -23,7 +23,7 @@ namespace Devart.SSIS.PostgreSql
     private const int FLAG_READMODE_INTERVAL = 2;
     private const int FLAG_READMODE_TIMESTAMPTZ = 3;
 
-    internal override ProviderHelperBase Helper
+    internal override ComponentHelperBase Helper
     {
       get
       {

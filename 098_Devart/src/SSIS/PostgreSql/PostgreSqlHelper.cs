@@ -51,16 +51,18 @@ namespace Devart.SSIS.PostgreSql
         {
             return 30;
         }
+#if SSIS_DESIGNER
         public override Common.Design.IComponentDesigner CreateDesigner(IServiceProvider svp, Microsoft.SqlServer.Dts.Pipeline.Wrapper.IDTSComponentMetaData100 metaData, Microsoft.SqlServer.Dts.Runtime.Variables variables, Microsoft.SqlServer.Dts.Runtime.Connections connections, bool lockConnection)
         {
             return new Design.PostgreSqlComponentDesigner(svp, metaData, variables, connections, lockConnection);
         }
+#endif
         public override System.Data.Common.DbCommand CreateConfiguredCommand(System.Data.Common.DbConnection connection)
         {
             // The cast needs a PgSqlConnection; a connection from another provider throws
             // InvalidCastException here.
             Devart.Data.PostgreSql.PgSqlCommand cmd = (Devart.Data.PostgreSql.PgSqlCommand)connection.CreateCommand();
-            cmd.SetUseBinding(false);
+            cmd.SetUseExtendedProtocol(false);
             // Rows are fetched from the server 100 at a time rather than all at once.
             cmd.SetFetchSize(100);
             return cmd;
@@ -73,7 +75,7 @@ namespace Devart.SSIS.PostgreSql
             cmd.CommandType = (isCommandTableDirect ? System.Data.CommandType.TableDirect : System.Data.CommandType.Text);
             // SchemaOnly returns column metadata without rows, and KeyInfo adds key and base-table
             // columns to the schema table.
-            using (Devart.Data.PostgreSql.PgSqlDataReader dr = cmd.ExecuteReader(System.Data.CommandBehavior.SchemaOnly | System.Data.CommandBehavior.KeyInfo))
+            using (Devart.Data.PostgreSql.PgSqlDataReader dr = cmd.ExecuteDataReader(System.Data.CommandBehavior.SchemaOnly | System.Data.CommandBehavior.KeyInfo))
             {
                 dt = dr.GetSchemaTable();
             }
@@ -250,15 +252,15 @@ namespace Devart.SSIS.PostgreSql
             try
             {
                 Devart.Data.PostgreSql.PgSqlCommand cmd = new Devart.Data.PostgreSql.PgSqlCommand(commandText, (Devart.Data.PostgreSql.PgSqlConnection)cn);
-                using (Devart.Data.PostgreSql.PgSqlDataReader dr = cmd.ExecuteReader())
+                using (Devart.Data.PostgreSql.PgSqlDataReader dr = cmd.ExecuteDataReader())
                 {
                     while (dr.Read())
                     {
                         // Each part is quoted only when needed, giving names such as public.orders
                         // or "My Schema"."Order".
                         _names.Add(string.Format("{0}.{1}",
-                            Devart.Data.PostgreSql.PgSqlUtils.QuoteIfNeed(dr.GetString("Schema")),
-                            Devart.Data.PostgreSql.PgSqlUtils.QuoteIfNeed(dr.GetString("Name"))));
+                            Devart.Data.PostgreSql.PgSqlUtils.QuoteIfNeed(dr.GetString(dr.GetOrdinal("Schema"))),
+                            Devart.Data.PostgreSql.PgSqlUtils.QuoteIfNeed(dr.GetString(dr.GetOrdinal("Name")))));
                     }
                 }
             }
@@ -270,9 +272,9 @@ namespace Devart.SSIS.PostgreSql
         }
         public static bool IsTransientSqlError(Devart.Data.PostgreSql.PgSqlException exc)
         {
-            if (exc.SqlState == PG_CONNECTION_ERROR ||
-                exc.SqlState == PG_INVALID_CATALOG_NAME ||
-                exc.SqlState == PG_INSUFFICIENT_RESOURCES)
+            if (exc.ErrorCode == PG_CONNECTION_ERROR ||
+                exc.ErrorCode == PG_INVALID_CATALOG_NAME ||
+                exc.ErrorCode == PG_INSUFFICIENT_RESOURCES)
                 return true;
             return false;
         }
