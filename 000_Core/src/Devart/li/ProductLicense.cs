@@ -1,16 +1,13 @@
 using System;
-using System.IO;
-using Devart.Licensing;
 using Devart.SSIS.Common;
 
 namespace Devart.li
 {
   /// <summary>
-  /// The licence state of one provider's Integration Services components, looked up in the SSIS
-  /// licence folder that the installer names in the registry (LicenseChecker.GetLicenseFolder). The
-  /// tree holds no reader for the signed key files, so a key file found there is not taken as valid:
-  /// the state is NotInstalled, and the connection managers refuse to connect (the check stays in
-  /// force; no key is made or assumed).
+  /// The licence state of one provider's Integration Services components. The tree holds no reader
+  /// for the product's signed SSIS key files, so no key is taken as valid: the state is NotInstalled,
+  /// and the connection managers refuse to connect (the check stays in force; no key is made or
+  /// assumed).
   /// </summary>
   internal sealed class ProductLicense
   {
@@ -21,12 +18,6 @@ namespace Devart.li
     {
       this.state = state;
       this.expirationDate = expirationDate;
-    }
-
-    /// <summary>The key file that would hold the provider's licence, e.g. SSISMySQL.lic.</summary>
-    internal static string GetKeyFile(ComponentHelperBase helper)
-    {
-      return Path.Combine(LicenseChecker.GetLicenseFolder(), helper.GetDtsTag() + ".lic");
     }
 
     internal static ProductLicense Create(ComponentHelperBase helper)
