@@ -13,20 +13,14 @@ using Devart.SytaTor.Integration;
 using Devart.SytaTor.Integration.Interfaces;
 using Devart.SytaTor.Repository;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.SqlServer;
+using Devart.SytaTor.SqlServer.Addin.Shell;
 using Devart.SytaTor.Trial;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Debugger;
-using dN5PJdCpNmFq0MRpufW;
-using DSMQlViLK893AkKLS2j;
-using FBXlx4iR8jjTbU0GWee;
-using iMUt6WpnQc68r1GO2ns;
-using NsTjpJIW7h6umCH3Qak;
 using QueryResultGrid2;
-using s1cGCMilKQAbHEXZnxs;
-using xUdZqupMewtSMsB7a58;
-using yGn9YsdwiKIxiFqfnSF;
 using ICommand = Devart.Shell.ICommand;
 
 namespace D5Ttx9iV9GmBrSmZfu2

@@ -1,9 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
-using CsRrD1Zp1bcaQjCsDGc;
 using Devart.SytaTor.Integration;
-using hBQQ4NZsTQOdFARGxIy;
-using PJg80QsMUPN33lGX9a5;
 
 namespace DocumentHandling
 {

@@ -7,8 +7,6 @@ using System.Text;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.SytaTor.Trial;
-using NsTjpJIW7h6umCH3Qak;
-using yGn9YsdwiKIxiFqfnSF;
 
 namespace FeHu5oNhTblWR1qqeq
 {
@@ -403,6 +401,8 @@ namespace FeHu5oNhTblWR1qqeq
             // If a tag or id was never set, it adds nothing to the string.
             return StringTable.GetString(5778) + productTag + StringTable.GetString(5808) + productId + StringTable.GetString(5814) + editionSuffix + osSuffix + StringTable.GetString(5850);
         }
+
+        public bool IsX86 { get { return MiscUtils.IsX86Edition; } }
 
         public BuildType BuildType
         {

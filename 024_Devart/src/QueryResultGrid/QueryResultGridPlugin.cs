@@ -7,7 +7,6 @@ namespace QueryResultGrid {
     using Devart.SytaTor.Integration.Interfaces;
     using Devart.SytaTor.ZalbeLia.Integration;
     using Devart.Shell;
-    using tiObnpZKDQ5ia8iUkTH;
 
     /// <summary>
     /// Keeps one summary panel per result grid and shows it according to the options and how many

@@ -3,11 +3,6 @@ namespace nKgRDQZLZLqnX0Nh9RW {
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;
     using System.Windows.Controls;
-    using hBQQ4NZsTQOdFARGxIy;
-    using MwCMHhZR6JVy8x45SFC;
-    using Na8laqs2oQEpfYK0TDC;
-    using PJg80QsMUPN33lGX9a5;
-    using xbfENhZeUZALWyDG0XO;
 
     /// <summary>
     /// Turns a TabsUpdated notification into one message per tab and ignores every other kind.

@@ -12,8 +12,6 @@ namespace oE98CoimHpEoII3iul2 {
     using Devart.Shell.LanguageService;
     using EnvDTE;
     using Microsoft.VisualStudio.Shell.Interop;
-    using PJoUqgiA3cFh0Td2nur;
-    using RXa37lijKqkIGK08kMN;
 
     /// <summary>
     /// Wraps a database project so its SQL scripts feed code completion and it follows renames and

@@ -13,7 +13,7 @@ namespace Devart.SytaTor.ZalbeLia.Integration.PlugIns
 	/// <summary>
 	/// Converts item values in QueryPreview in normal form.
 	/// </summary>
-	[LicenseProvider(typeof(SytaTorProvider))]
+	[LicenseProvider(typeof(Devart.SytaTor.Licensing.SytaTorProvider))]
 	public static class QueryResultConverter
 	{
 		private const int DecimalScale = 28;
