@@ -8,7 +8,7 @@ namespace Devart.SytaTor.ZalbeLia.Integration
     {
       // One shared IProductInfo instance serves every resolve, including the one passed to the
       // trial notice.
-      builder.RegisterSingletone<ZalbeLiaProductInfo, IProductInfo>();
+      builder.RegisterSingletone<FeHu5oNhTblWR1qqeq.ProductInfo, IProductInfo>();
     }
   }
 }

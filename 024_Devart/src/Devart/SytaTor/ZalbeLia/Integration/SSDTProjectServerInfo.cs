@@ -33,7 +33,7 @@ namespace Devart.SytaTor.ZalbeLia.Integration
 
     public Guid Provider
     {
-      get { return Constants.SqlProviderId; }
+      get { return Devart.Shell.Constants.SqlProviderId; }
     }
 
     #endregion
