@@ -533,7 +533,7 @@ namespace FeHu5oNhTblWR1qqeq
                 case ProductInfoString.AuCopyright:
                     // The year is taken from the clock on each call and formatted with the shell's
                     // culture, not the thread's.
-                    return string.Format(Devart.Shell.ServiceManager.Shell.Culture, StringsRes.DevartCopyrightFormat, DateTime.Now.Year.ToString());
+                    return string.Format(Devart.Shell.ServiceManager.Shell.LocaleInfo, StringsRes.DevartCopyrightFormat, DateTime.Now.Year.ToString());
                 case ProductInfoString.ProductTitle:
                     return GetProductTitle();
                 case ProductInfoString.BuildName:

@@ -11,6 +11,8 @@ namespace Devart.Shell
   {
     public string ProductName { get; set; }
 
+    public string ProductYear { get; set; }
+
     public string ProductEdition { get; set; }
 
     public string ProductPrefix { get; set; }
