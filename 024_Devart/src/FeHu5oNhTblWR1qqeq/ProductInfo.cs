@@ -7,8 +7,6 @@ using System.Text;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.SytaTor.Trial;
-using NsTjpJIW7h6umCH3Qak;
-using yGn9YsdwiKIxiFqfnSF;
 
 namespace FeHu5oNhTblWR1qqeq
 {
@@ -404,6 +402,8 @@ namespace FeHu5oNhTblWR1qqeq
             return StringTable.GetString(5778) + productTag + StringTable.GetString(5808) + productId + StringTable.GetString(5814) + editionSuffix + osSuffix + StringTable.GetString(5850);
         }
 
+        public bool IsX86 { get { return MiscUtils.IsX86Edition; } }
+
         public BuildType BuildType
         {
             // This is always Release, whatever BuildType the assembly attribute holds. That
@@ -533,7 +533,7 @@ namespace FeHu5oNhTblWR1qqeq
                 case ProductInfoString.AuCopyright:
                     // The year is taken from the clock on each call and formatted with the shell's
                     // culture, not the thread's.
-                    return string.Format(Devart.Shell.ServiceManager.Shell.Culture, StringsRes.DevartCopyrightFormat, DateTime.Now.Year.ToString());
+                    return string.Format(Devart.Shell.ServiceManager.Shell.LocaleInfo, StringsRes.DevartCopyrightFormat, DateTime.Now.Year.ToString());
                 case ProductInfoString.ProductTitle:
                     return GetProductTitle();
                 case ProductInfoString.BuildName:
