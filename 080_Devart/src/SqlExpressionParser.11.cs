@@ -4,7 +4,7 @@ internal partial class SqlExpressionParser : Devart.Data.Internal.Parser.SqlPars
 	/// Binds the shared prediction tables to this decision. The source name is carried in any
 	/// NoViableAltError raised while predicting it.
 	/// </summary>
-	protected class AlternativeSelector : Antlr.Runtime.DfaPredictor
+	protected class AlternativeSelector : Antlr.Runtime.Dfa
 	{
 		public AlternativeSelector(Antlr.Runtime.BaseRecognizer recognizer)
 		{

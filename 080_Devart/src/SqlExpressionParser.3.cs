@@ -485,7 +485,7 @@ internal partial class SqlExpressionParser : SqlParserBase
     {
         SqlNode result = null;
         IToken token = null;
-        Devart.Data.Internal.Parser.g g = null;
+        Devart.Data.Internal.Parser.StringStack g = null;
         try
         {
             int num = 2;
@@ -634,9 +634,9 @@ internal partial class SqlExpressionParser : SqlParserBase
     /// token 34. For example, an input of the form "a.b" yields a g object holding two parts, added
     /// in order.
     /// </summary>
-    public Devart.Data.Internal.Parser.g ParseQualifiedName()
+    public Devart.Data.Internal.Parser.StringStack ParseQualifiedName()
     {
-        Devart.Data.Internal.Parser.g result = null;
+        Devart.Data.Internal.Parser.StringStack result = null;
         IToken t = null;
         IToken t2 = null;
         try
@@ -686,14 +686,14 @@ internal partial class SqlExpressionParser : SqlParserBase
             {
                 // The parts are added in source order, so a g object can end up holding one part
                 // or two.
-                result = new Devart.Data.Internal.Parser.g();
+                result = new Devart.Data.Internal.Parser.StringStack();
                 if (t != null)
                 {
-                    result.a(t.Text);
+                    result.Add(t.Text);
                 }
                 if (t2 != null)
                 {
-                    result.a(t2.Text);
+                    result.Add(t2.Text);
                 }
             }
         }

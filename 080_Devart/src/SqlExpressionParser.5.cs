@@ -1062,7 +1062,7 @@ internal partial class SqlExpressionParser : SqlParserBase
             if (input.LA(1) >= 107 && input.LA(1) <= 114)
             {
                 this.RecordFollow(1, new TokenBitSet(new ulong[0]));
-                this.ArgumentStartSet();
+                this.ConsumeToken();
                 // Clears the error-recovery and failure flags after a successful set match so that
                 // later checks of Failed see success.
                 ErrorRecovery = false;
@@ -1110,7 +1110,7 @@ internal partial class SqlExpressionParser : SqlParserBase
             if (input.LA(1) >= 115 && input.LA(1) <= 116)
             {
                 this.RecordFollow(1, new TokenBitSet(new ulong[0]));
-                this.ArgumentStartSet();
+                this.ConsumeToken();
                 ErrorRecovery = false;
                 Failed = false;
             }
@@ -1258,7 +1258,7 @@ internal partial class SqlExpressionParser : SqlParserBase
             if (input.LA(1) >= 117 && input.LA(1) <= 119)
             {
                 this.RecordFollow(1, new TokenBitSet(new ulong[0]));
-                this.ArgumentStartSet();
+                this.ConsumeToken();
                 ErrorRecovery = false;
                 Failed = false;
             }
@@ -1301,7 +1301,7 @@ internal partial class SqlExpressionParser : SqlParserBase
             if (input.LA(1) >= 120 && input.LA(1) <= 122)
             {
                 this.RecordFollow(1, new TokenBitSet(new ulong[0]));
-                this.ArgumentStartSet();
+                this.ConsumeToken();
                 ErrorRecovery = false;
                 Failed = false;
             }
@@ -1764,7 +1764,7 @@ internal partial class SqlExpressionParser : SqlParserBase
                 // This follow set differs from the empty sets used by the other single-token set
                 // matches. Keep it if the tokens allowed after the char keyword change.
                 this.RecordFollow(1, new TokenBitSet(new ulong[] { 2UL, 0UL, 4UL }));
-                this.ArgumentStartSet();
+                this.ConsumeToken();
                 ErrorRecovery = false;
                 Failed = false;
             }

@@ -172,11 +172,11 @@ internal partial class SqlExpressionParser : Devart.Data.Internal.Parser.SqlPars
         {
             // Token 30 is the clause keyword and must come first. The search condition is parsed
             // but not kept here, so no node is returned.
-            Match(input, 30, DfaStateK5);
+            Match(input, 198, DfaStateK5);
             if (failed)
                 return;
             PushFollow(DfaStateK6);
-            ParseSearchCondition();
+            ParseWhereSearchCondition();
             LeaveRule(-1, DfaStateK6);
             followStackPointer--;
             if (failed)
@@ -234,14 +234,14 @@ internal partial class SqlExpressionParser : Devart.Data.Internal.Parser.SqlPars
             if (backtracking == 0)
             {
                 // With a qualifier the column name is the qualifier text followed by "*", and
-                // without one it is just "*". Any separator is up to NameBuilder.
-                var o = new Devart.Data.Internal.Parser.NameBuilder();
+                // without one it is just "*"; the StringStack keeps the qualifier apart as the column's owner.
+                var o = new Devart.Data.Internal.Parser.StringStack();
                 if (a != null)
                 {
-                    o.Append(a.Text);
+                    o.Add(a.Text);
                 }
 
-                o.Append("*");
+                o.Add("*");
                 r = CreateNode<Devart.Data.Expressions.SqlNode>(Devart.Data.Internal.Parser.ParserAction.CreateNode, new object[] { Devart.Data.Expressions.SqlNodeType.Column, o });
             }
         }
@@ -732,7 +732,7 @@ internal partial class SqlExpressionParser : Devart.Data.Internal.Parser.SqlPars
         try
         {
             PushFollow(DfaStateLx);
-            name = ParseQualifiedName();
+            name = ParseTableName();
             LeaveRule(-1, DfaStateLx);
             followStackPointer--;
             if (failed)

@@ -246,7 +246,7 @@ internal partial class SqlExpressionParser : SqlParserBase {
                // successful match that ends any recovery in progress.
                ExpectSet(1, new TokenBitSet(new ulong[]{0UL, 16UL}));
                ConsumeToken();
-               errorRecovery = false;
+               ErrorRecovery = false;
                failed = false;
             }
             else {
@@ -408,7 +408,7 @@ internal partial class SqlExpressionParser : SqlParserBase {
                   break;
                case 2:
                   PushFollow(DfaStateCim);
-                  expressions = ParseExpressionList();
+                  expressions = ParseArgumentList();
                   ExpectSet(-1, DfaStateCim);
                   followStackPointer--;
                   if (failed) return result;
@@ -639,7 +639,7 @@ internal partial class SqlExpressionParser : SqlParserBase {
                // this token, unlike ParseComparison.
                ExpectSet(1, new TokenBitSet(new ulong[0]));
                ConsumeToken();
-               errorRecovery = false;
+               ErrorRecovery = false;
                failed = false;
             }
             else {

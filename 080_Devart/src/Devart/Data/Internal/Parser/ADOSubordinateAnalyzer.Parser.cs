@@ -91,8 +91,8 @@ namespace Antlr.Runtime {
 		}
 
 		public static readonly int EofTokenType = -1;
-		public static readonly BaseToken InvalidToken = new CommonToken(EofTokenType);
-		public static readonly BaseToken EofToken = new CommonToken(0);
+		public static readonly BaseToken InvalidToken = new CommonToken(InvalidTokenType);
+		public static readonly BaseToken EofToken = new CommonToken(EofTokenType);
 		public static readonly int MinTokenType = 4;
 		public static readonly BaseToken SkipToken = new CommonToken(0);
 	}

@@ -7,7 +7,7 @@ namespace Devart.Data.Internal.Parser
 	using System.Collections;
 	using Devart.Data.Expressions;
 
-	internal abstract class SqlParserBase : Antlr.Runtime.TreeRewriteAdapter
+	internal abstract partial class SqlParserBase : Antlr.Runtime.TreeRewriteAdapter
 	{
 		protected const int TokenBufferSize = 400;
 

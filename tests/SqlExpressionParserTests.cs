@@ -1,0 +1,62 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using Xunit;
+
+namespace Tests
+{
+  // The cloud providers' SQL parser (080's generated Sql92 SqlExpressionParser, joined on SqlParserBase
+  // with its missing rules, follow sets and tables), as Parser2's SqlStatementParser runs it: a statement
+  // in, the statement's expression node out. The parser's classes are internal, so they are read by name.
+  public class SqlExpressionParserTests
+  {
+    private static object Parse(string sql)
+    {
+      Type parserType = Type.GetType("Devart.Data.Internal.Parser.SqlStatementParser, Studio", true);
+      object parser = Activator.CreateInstance(parserType, true);
+      try
+      {
+        return parserType.GetMethod("ParseStatement").Invoke(parser, new object[] { sql });
+      }
+      catch (TargetInvocationException e)
+      {
+        throw e.InnerException;
+      }
+    }
+
+    private static object Field(object node, string name)
+    {
+      return node.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(node);
+    }
+
+    [Fact]
+    public void SelectWithWhereAndOrderByParsesIntoSelectNode()
+    {
+      object select = Parse("SELECT a, b FROM orders WHERE b = 1 ORDER BY a DESC");
+
+      Assert.Equal("SqlSelect", select.GetType().Name);
+      Assert.Equal(2, ((ICollection)Field(select, "Columns")).Count);
+      Assert.Equal("orders", Field(Field(select, "From"), "Name"));
+      Assert.Equal("SqlBinary", Field(select, "Where").GetType().Name);
+      Assert.Equal(1, ((ICollection)Field(select, "OrderBy")).Count);
+    }
+
+    [Fact]
+    public void DeleteWithWhereParsesIntoDeleteNode()
+    {
+      object delete = Parse("DELETE FROM orders WHERE id = 7");
+
+      Assert.Equal("SqlDelete", delete.GetType().Name);
+      Assert.Equal("orders", Field(Field(delete, "Table"), "Name"));
+      Assert.Equal("SqlBinary", Field(delete, "Where").GetType().Name);
+    }
+
+    [Fact]
+    public void SyntaxErrorIsReportedWithItsPosition()
+    {
+      InvalidOperationException error = Assert.Throws<InvalidOperationException>(() => Parse("SELECT FROM orders"));
+
+      Assert.Contains("line 1, column 8", error.Message);
+    }
+  }
+}
