@@ -30,15 +30,38 @@ namespace Tests
     }
 
     [Fact]
-    public void SelectWithWhereAndOrderByParsesIntoSelectNode()
+    public void SelectWithWhereGroupByAndOrderByParsesIntoSelectNode()
     {
-      object select = Parse("SELECT a, b FROM orders WHERE b = 1 ORDER BY a DESC");
+      object select = Parse("SELECT a, COUNT(*) FROM orders WHERE b = 'x' GROUP BY a ORDER BY a DESC");
 
       Assert.Equal("SqlSelect", select.GetType().Name);
       Assert.Equal(2, ((ICollection)Field(select, "Columns")).Count);
       Assert.Equal("orders", Field(Field(select, "From"), "Name"));
       Assert.Equal("SqlBinary", Field(select, "Where").GetType().Name);
+      Assert.Equal(1, ((ICollection)Field(select, "GroupBy")).Count);
       Assert.Equal(1, ((ICollection)Field(select, "OrderBy")).Count);
+    }
+
+    [Fact]
+    public void InsertWithValuesParsesIntoInsertNode()
+    {
+      object insert = Parse("INSERT INTO orders (id, note) VALUES (7, 'it''s')");
+
+      Assert.Equal("SqlInsert", insert.GetType().Name);
+      Assert.Equal("orders", Field(Field(insert, "Table"), "Name"));
+      Assert.Equal(2, ((ICollection)Field(insert, "Columns")).Count);
+      Assert.Equal(2, ((ICollection)Field(insert, "Values")).Count);
+    }
+
+    [Fact]
+    public void UpdateWithSetAndWhereParsesIntoUpdateNode()
+    {
+      object update = Parse("UPDATE orders SET note = 'y', qty = 2 WHERE id = 7");
+
+      Assert.Equal("SqlUpdate", update.GetType().Name);
+      Assert.Equal(2, ((ICollection)Field(update, "Columns")).Count);
+      Assert.Equal(2, ((ICollection)Field(update, "Values")).Count);
+      Assert.Equal("SqlBinary", Field(update, "Where").GetType().Name);
     }
 
     [Fact]

@@ -238,7 +238,7 @@ namespace Devart.Data.Internal.Parser
     protected string GetTokenText(int t) => GetText(t);
     protected string TokenText(int t) => GetText(t);
     protected string TokenText(IToken token) => GetText(token);
-    protected string GetPrecedingText(int t) => GetText(-t);
+    protected string GetPrecedingText(int t) => GetText(t);
     public static string a(string separator, params object[] values) => Join(separator, values);
     public static string JoinText(string separator, params object[] values) => Join(separator, values);
     public static string FormatText(string separator, params object[] values) => Join(separator, values);
