@@ -26,6 +26,11 @@ namespace Devart.Data.SqlServer
       get { return errors[index]; }
     }
 
+    public void RemoveAt(int index)
+    {
+      errors.RemoveAt(index);
+    }
+
     public IEnumerator<SqlError> GetEnumerator()
     {
       return errors.GetEnumerator();

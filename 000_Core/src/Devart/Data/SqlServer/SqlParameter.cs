@@ -13,7 +13,7 @@ namespace Devart.Data.SqlServer
     {
     }
 
-    public SqlDbType SqlType { get { return parameter.SqlDbType; } set { parameter.SqlDbType = value; } }
+    public SqlType SqlType { get { return (SqlType)parameter.SqlDbType; } set { parameter.SqlDbType = (SqlDbType)value; } }
 
     public string UdtTypeName { get { return parameter.UdtTypeName; } set { parameter.UdtTypeName = value; } }
 
@@ -34,6 +34,21 @@ namespace Devart.Data.SqlServer
     public override bool SourceColumnNullMapping { get { return parameter.SourceColumnNullMapping; } set { parameter.SourceColumnNullMapping = value; } }
 
     public override object Value { get { return parameter.Value; } set { parameter.Value = value; } }
+
+    /// <summary>A copy of this parameter as the framework's client takes it.</summary>
+    internal System.Data.SqlClient.SqlParameter ToSqlClient()
+    {
+      return (System.Data.SqlClient.SqlParameter)((System.ICloneable)parameter).Clone();
+    }
+
+    public SqlParameter Clone()
+    {
+      var copy = new SqlParameter();
+      copy.parameter.SqlDbType = parameter.SqlDbType;
+      copy.ParameterName = ParameterName; copy.Direction = Direction; copy.Size = Size; copy.Value = Value;
+      copy.IsNullable = IsNullable; copy.SourceColumn = SourceColumn; copy.UdtTypeName = UdtTypeName; copy.TypeName = TypeName;
+      return copy;
+    }
 
     public override void ResetDbType()
     {

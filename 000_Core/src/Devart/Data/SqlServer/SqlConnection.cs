@@ -3,10 +3,13 @@
 // drops it once the connection is open; it hands on the server's info messages.
 using System.Data;
 using System.Data.Common;
+using Devart.Common;
+using Devart.SytaTor.Connectivity;
+using Devart.SytaTor.Data;
 
 namespace Devart.Data.SqlServer
 {
-  public class SqlConnection : DbConnection
+  public class SqlConnection : DbConnection, IDbConnectionExtension
   {
     private readonly System.Data.SqlClient.SqlConnection connection = new System.Data.SqlClient.SqlConnection();
 
@@ -18,6 +21,35 @@ namespace Devart.Data.SqlServer
         if (handler != null)
           handler(this, new SqlInfoMessageEventArgs(e));
       };
+      connection.StateChange += delegate(object sender, StateChangeEventArgs e) { OnStateChange(e); };
+    }
+
+    /// <summary>The framework's connection that this one runs on.</summary>
+    internal System.Data.SqlClient.SqlConnection InnerConnection { get { return connection; } }
+
+    /// <summary>Whether the connection, when lost, tries to reconnect by itself.</summary>
+    public bool LocalFailover { get; set; }
+
+    public event DbConnectionErrorEventHandler Error;
+
+    public event ConnectionLostEventHandler ConnectionLost;
+
+    /// <summary>Tells the error to Error and, where it broke the connection, to ConnectionLost; answers the error.</summary>
+    internal SqlException OnError(SqlException exception)
+    {
+      DbConnectionErrorEventHandler error = Error;
+      if (error != null)
+        error(this, new DbConnectionErrorEventArgs(exception));
+      ConnectionLostEventHandler lost = ConnectionLost;
+      if (lost != null && connection.State != ConnectionState.Open)
+        lost(this, new ConnectionLostEventArgs(exception, 1));
+      return exception;
+    }
+
+    /// <summary>Changes the password of the SQL Server login that <paramref name="connectionString"/> names.</summary>
+    public static void ChangePassword(string connectionString, string newPassword)
+    {
+      System.Data.SqlClient.SqlConnection.ChangePassword(connectionString, newPassword);
     }
 
     public SqlConnection(string connectionString)
