@@ -69,5 +69,10 @@ namespace Devart.SytaTor
     {
       get { return "StopExecutionCmdToolTip"; }
     }
+
+    public static string PleaseWait
+    {
+      get { return "PleaseWait"; }
+    }
   }
 }

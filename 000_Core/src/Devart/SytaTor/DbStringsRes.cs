@@ -394,5 +394,50 @@ namespace Devart.SytaTor
     {
       get { return "XmlFileFilter|*.xml"; }
     }
+
+    public static string DisableAllTriggers
+    {
+      get { return "DisableAllTriggers"; }
+    }
+
+    public static string DisableNoEllipsis
+    {
+      get { return "DisableNoEllipsis"; }
+    }
+
+    public static string EnableAllTriggers
+    {
+      get { return "EnableAllTriggers"; }
+    }
+
+    public static string EnableNoEllipsis
+    {
+      get { return "EnableNoEllipsis"; }
+    }
+
+    public static string NewObjectMenu
+    {
+      get { return "NewObjectMenu"; }
+    }
+
+    public static string NewProcedure
+    {
+      get { return "NewProcedure"; }
+    }
+
+    public static string NewSynonym
+    {
+      get { return "NewSynonym"; }
+    }
+
+    public static string NewTable
+    {
+      get { return "NewTable"; }
+    }
+
+    public static string NewView
+    {
+      get { return "NewView"; }
+    }
   }
 }

@@ -20,5 +20,11 @@ namespace Devart.SytaTor
 
     /// <summary>Removes every object.</summary>
     void Clear();
+
+    /// <summary>Reads the objects (again when <paramref name="force"/> is set) and adds them to <paramref name="list"/> where one is given.</summary>
+    void CreateChildren(IList list, Devart.SytaTor.Data.IDbCommandExtension command, bool force, SchemaType schemaType, Devart.Shell.IAsyncOperation asyncOperation);
+
+    /// <summary>Forgets the objects read, so that they are read again.</summary>
+    void ClearChildren();
   }
 }

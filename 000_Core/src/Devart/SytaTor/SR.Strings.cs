@@ -1279,5 +1279,65 @@ namespace Devart.SytaTor
     {
       get { return "CloseButtonText"; }
     }
+
+    public static string AlreadyExists
+    {
+      get { return "AlreadyExists"; }
+    }
+
+    public static string CreateScriptsFolderOrSnapshotCmdText
+    {
+      get { return "CreateScriptsFolderOrSnapshotCmdText"; }
+    }
+
+    public static string CreateScriptsFolderOrSnapshotCmdToolTip
+    {
+      get { return "CreateScriptsFolderOrSnapshotCmdToolTip"; }
+    }
+
+    public static string CreateSnapshotCmdText
+    {
+      get { return "CreateSnapshotCmdText"; }
+    }
+
+    public static string DataConnectionEditor_ConnectionNull
+    {
+      get { return "DataConnectionEditor_ConnectionNull"; }
+    }
+
+    public static string NewSchemaSnapshotCmdText
+    {
+      get { return "NewSchemaSnapshotCmdText"; }
+    }
+
+    public static string NewSchemaSnapshotCmdToolTip
+    {
+      get { return "NewSchemaSnapshotCmdToolTip"; }
+    }
+
+    public static string OkText
+    {
+      get { return "OkText"; }
+    }
+
+    public static string SourceTargetControl_ChangeDestinationsHint
+    {
+      get { return "SourceTargetControl_ChangeDestinationsHint"; }
+    }
+
+    public static string SourceTargetControl_CopySourceToTargetHint
+    {
+      get { return "SourceTargetControl_CopySourceToTargetHint"; }
+    }
+
+    public static string SourceTargetControl_CopyTargetToSourceHint
+    {
+      get { return "SourceTargetControl_CopyTargetToSourceHint"; }
+    }
+
+    public static string SqlExecutor_SFCannotExecute
+    {
+      get { return "SqlExecutor_SFCannotExecute"; }
+    }
   }
 }

@@ -36,6 +36,12 @@ namespace Devart.SytaTor
     AllSchemas,
 
     /// <summary>The objects of the database's own schemas (the object search's catalog queries).</summary>
-    Normal
+    Normal,
+
+    /// <summary>A connection shows all databases of the server.</summary>
+    Full,
+
+    /// <summary>A connection shows its current database alone.</summary>
+    Database
   }
 }

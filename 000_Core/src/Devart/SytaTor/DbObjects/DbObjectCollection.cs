@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using Devart.Shell;
+using Devart.SytaTor.Data;
 using System.Collections.ObjectModel;
 
 namespace Devart.SytaTor.DbObjects
@@ -10,6 +13,26 @@ namespace Devart.SytaTor.DbObjects
   public class DbObjectCollection : Collection<IDbObject>, IDbObjectCollection
   {
     /// <summary>True for a collection of system objects (left out of a backup).</summary>
+    public DbObjectCollection()
+    {
+    }
+
+    /// <summary>A collection named <paramref name="name"/> whose objects <paramref name="createObjects"/> reads.</summary>
+    public DbObjectCollection(object owner, string name, CreateObjectsDelegate createObjects)
+    {
+      Owner = owner;
+      Name = name;
+      ItemType = name;
+      CreateObjects = createObjects;
+    }
+
+    public object Owner { get; private set; }
+
+    /// <summary>The collection's name, as a tree shows its node.</summary>
+    public string Name { get; set; }
+
+    public CreateObjectsDelegate CreateObjects { get; private set; }
+
     public virtual bool IsSystem { get; set; }
 
     /// <summary>The object type of the collection's objects.</summary>
@@ -28,6 +51,27 @@ namespace Devart.SytaTor.DbObjects
     }
 
     /// <summary>The index of the object of that name, or -1.</summary>
+    public virtual void CreateChildren(IList list, IDbCommandExtension command, bool force, SchemaType schemaType, IAsyncOperation asyncOperation)
+    {
+      if (CreateObjects != null && (force || !Filled))
+      {
+        var read = new ArrayList();
+        CreateObjects(read, command, force, schemaType, asyncOperation);
+        Clear();
+        foreach (IDbObject dbObject in read)
+          Add(dbObject);
+        Filled = true;
+      }
+      if (list != null)
+        foreach (IDbObject dbObject in this)
+          list.Add(dbObject);
+    }
+
+    public virtual void ClearChildren()
+    {
+      Clear();
+    }
+
     public int IndexOf(string name)
     {
       for (int i = 0; i < Count; i++)

@@ -28,5 +28,31 @@ namespace Devart.SytaTor.DbObjects
     {
       get { return subCollections; }
     }
+
+    /// <summary>Reads the objects, then adds the sub-collections (each a node of its own) after them.</summary>
+    public override void CreateChildren(System.Collections.IList list, Devart.SytaTor.Data.IDbCommandExtension command, bool force, SchemaType schemaType, Devart.Shell.IAsyncOperation asyncOperation)
+    {
+      base.CreateChildren(list, command, force, schemaType, asyncOperation);
+      if (list != null)
+        foreach (IDbObjectCollection collection in subCollections)
+          list.Add(collection);
+    }
+
+    public override void ClearChildren()
+    {
+      base.ClearChildren();
+      foreach (IDbObjectCollection collection in subCollections)
+        collection.ClearChildren();
+    }
+
+    /// <summary>The object of that name in one of the sub-collections (as they were read); null where none holds it.</summary>
+    public IDbObject FindInSubCollection(string name)
+    {
+      foreach (IDbObjectCollection collection in subCollections)
+        foreach (IDbObject dbObject in collection)
+          if (string.Equals(dbObject.Name, name, System.StringComparison.OrdinalIgnoreCase))
+            return dbObject;
+      return null;
+    }
   }
 }

@@ -1322,5 +1322,10 @@ namespace Devart.SytaTor.SqlServer
         {
             get { return ResourceManager.GetString("WarningNotReattachedTo", resourceCulture); }
         }
+
+        public static string ProtectionChangeInProgress
+        {
+            get { return ResourceManager.GetString("ProtectionChangeInProgress", resourceCulture); }
+        }
     }
 }

@@ -54,7 +54,7 @@ GROUP BY
 			try {
 				// Rows come back as name/count pairs kept in two parallel lists, so the same index
 				// in each refers to the same database.
-				Devart.SytaTor.Utils.QueryHelper.ExecuteReader(connection, sqlText,
+				Devart.SytaTor.QueryHelper.ExecuteReader(connection, sqlText,
 					delegate(IDataReader reader) {
 						while (reader.Read()) {
 							databaseNames.Add(reader.GetString(0));

@@ -70,7 +70,7 @@ namespace Devart.SytaTor.SqlServer
 
           // No password prompt is needed for integrated security or Active Directory password
           // authentication. An unparsable connection string falls back to the base decision.
-          return base.PromptForPassword && !csb.IntegratedSecurity && csb.Authentication != SqlAuthentication.ActiveDirectoryPassword;
+          return base.PromptForPassword && !csb.IntegratedSecurity && csb.Authentication != SqlAuthenticationMethod.ActiveDirectoryPassword;
         }
         catch(ArgumentException)
         {
@@ -999,11 +999,11 @@ namespace Devart.SytaTor.SqlServer
       if (string.IsNullOrEmpty(csb.DataSource))
         csb.DataSource = LocalServerName;
 
-      return Devart.Common.Utils.Compare(csb.UserID, builder.UserID, false)
+      return Devart.Common.ConnectionStringHelper.CompareStrings(csb.UserID, builder.UserID, false)
                    && csb.Authentication == builder.Authentication
-                   && Devart.Common.Utils.Compare(csb.WorkstationID, builder.WorkstationID, true)
-                   && Devart.Common.Utils.Compare(csb.DataSource, builder.DataSource, true)
-                   && Devart.Common.Utils.Compare(csb.InitialCatalog, builder.InitialCatalog, true);
+                   && Devart.Common.ConnectionStringHelper.CompareStrings(csb.WorkstationID, builder.WorkstationID, true)
+                   && Devart.Common.ConnectionStringHelper.CompareStrings(csb.DataSource, builder.DataSource, true)
+                   && Devart.Common.ConnectionStringHelper.CompareStrings(csb.InitialCatalog, builder.InitialCatalog, true);
     }
 
     public override object Clone()
@@ -1045,7 +1045,7 @@ namespace Devart.SytaTor.SqlServer
       // ADMIN: is the dedicated admin connection, which allows one session only, so the connection
       // is not shared.
       if (csb.DataSource.StartsWith("ADMIN:", StringComparison.OrdinalIgnoreCase))
-        ConnectionLockingMode = ConnectionLockingMode.Single;
+        ConnectionLockingMode = ConnectionLockingMode.SingleExclusiveConnection;
     }
 
     protected override bool IsFatalError(DbConnectionErrorEventArgs e)
@@ -1454,7 +1454,7 @@ namespace Devart.SytaTor.SqlServer
           do
           {
           }
-          while (lexer.Current.Type != TokenType.Space && lexer.GetNextToken().Type != TokenType.Identifier);
+          while (lexer.Current.Type != TokenType.WhiteSpace && lexer.GetNextToken().Type != TokenType.Identifier);
         }
         if (lexer.Current.Type == TokenType.Identifier && lexer.Current.ToString().ToUpperInvariant() != "SELECT")
           return false;

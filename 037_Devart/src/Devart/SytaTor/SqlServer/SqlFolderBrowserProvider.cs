@@ -7,6 +7,7 @@ using System.IO;
 using Devart.SytaTor;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.Utils;
+using Devart.SytaTor.DbObjects.SqlServer;
 using Devart.Shell;
 
 namespace Devart.SytaTor.SqlServer

@@ -6,6 +6,7 @@ namespace Devart.SytaTor.SqlServer
     using System.Linq;
     using System.Runtime.InteropServices;
     using Devart.Data.SqlServer;
+    using Devart.SytaTor.SqlServer.Profiler;
     using Devart.Shell;
     using Microsoft.Win32;
     using Devart.SytaTor;

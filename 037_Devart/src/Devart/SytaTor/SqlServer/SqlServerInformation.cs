@@ -8,6 +8,7 @@ using Devart.Data;
 using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.Utils;
+using Devart.SytaTor.DbObjects.SqlServer;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.Interfaces;
 using Devart.Shell.Common.Utils;

@@ -59,7 +59,7 @@ ORDER BY name, objectType";
 		{
 			owner.BackupSettings.BackupSetName = tbName.Text;
 			owner.BackupSettings.BackupSetDescription = tbDescription.Text;
-			owner.BackupSettings.BackupSetExpireType = (rbAfter.Checked) ? BackupSetExpireType.After : BackupSetExpireType.Date;
+			owner.BackupSettings.BackupSetExpireType = (rbAfter.Checked) ? BackupSetExpireType.ByDay : BackupSetExpireType.ByDate;
 			owner.BackupSettings.BackupSetExpireDay = (int)tbAfter.Value;
 			owner.BackupSettings.BackupSetExpireDate = this.dtEdit.DateTime;
 			owner.BackupSettings.CompressBackup = this.chkCompressBackup.Checked;

@@ -168,7 +168,7 @@ namespace Devart.SytaTor.Wizards
 
         protected override IScriptGenerator CreateScriptGenerator()
 		{
-			return new SqlBackupTextGenerator(_backupDBDataSource);
+			return new Devart.SytaTor.SqlServer.BackupScripting.BackupScriptGenerator(_backupDBDataSource.Settings);
 		}
 
 		protected override UISequenceSteps GetUISequenceStep(string pageName)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Devart.SqlBackupReader;
+using Devart.SytaTor.DbObjects.SqlServer;
 
 namespace Devart.SytaTor.SqlServer.Backup
 {
@@ -11,13 +12,15 @@ namespace Devart.SytaTor.SqlServer.Backup
   public class SqlBackupSettings
   {
     private readonly List<string> backupDevices = new List<string>();
+    private readonly List<SqlDbFile> files = new List<SqlDbFile>();
+    private readonly List<SqlDbFileGroup> fileGroups = new List<SqlDbFileGroup>();
 
     public SqlBackupSettings()
     {
       BackupType = BackupType.Full;
       BackupToExisting = true;
       AppendToExisting = true;
-      BackupSetExpireType = BackupSetExpireType.After;
+      BackupSetExpireType = BackupSetExpireType.ByDay;
       BackupSetExpireDate = DateTime.Today;
       TruncateTransactionLog = true;
       RecoverTransactionLog = true;
@@ -26,7 +29,31 @@ namespace Devart.SytaTor.SqlServer.Backup
     /// <summary>The connection to the server of the database.</summary>
     public IDataConnectionSupport ConnectionSupport { get; set; }
 
+    /// <summary>The name of the database backed up.</summary>
+    public string Database { get; set; }
+
     public BackupType BackupType { get; set; }
+
+    /// <summary>The files of the database backed up, where only some are (none: the whole database).</summary>
+    public IList<SqlDbFile> Files
+    {
+      get { return files; }
+    }
+
+    /// <summary>The filegroups backed up, where only some are (none: the whole database).</summary>
+    public IList<SqlDbFileGroup> FileGroups
+    {
+      get { return fileGroups; }
+    }
+
+    /// <summary>Whether the whole database is backed up (no files or filegroups chosen).</summary>
+    public bool IsDatabaseBackup
+    {
+      get { return files.Count == 0 && fileGroups.Count == 0; }
+    }
+
+    /// <summary>The percent steps at which the server reports the backup's progress (0: none).</summary>
+    public int Stats { get; set; }
 
     /// <summary>A copy-only backup, which leaves the server's backup sequence as it is.</summary>
     public bool CopyOnlyBackup { get; set; }
@@ -65,10 +92,10 @@ namespace Devart.SytaTor.SqlServer.Backup
 
     public BackupSetExpireType BackupSetExpireType { get; set; }
 
-    /// <summary>The days after which the backup set expires (BackupSetExpireType.After).</summary>
+    /// <summary>The days after which the backup set expires (BackupSetExpireType.ByDay).</summary>
     public int BackupSetExpireDay { get; set; }
 
-    /// <summary>The date on which the backup set expires (BackupSetExpireType.Date).</summary>
+    /// <summary>The date on which the backup set expires (BackupSetExpireType.ByDate).</summary>
     public DateTime BackupSetExpireDate { get; set; }
 
     public bool CompressBackup { get; set; }

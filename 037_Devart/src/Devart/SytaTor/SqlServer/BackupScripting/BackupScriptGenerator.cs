@@ -5,7 +5,6 @@ using Devart.SytaTor.SqlServer.Backup;
 using Devart.Shell;
 using Devart.SqlBackupReader;
 using System.Text;
-using p9au;
 
 namespace Devart.SytaTor.SqlServer.BackupScripting
 {
@@ -15,7 +14,7 @@ namespace Devart.SytaTor.SqlServer.BackupScripting
 	/// </summary>
 	internal class BackupScriptGenerator : IScriptGenerator
 	{
-		private hpof backup;
+		private SqlBackupSettings backup;
 		private IIocContainer container;
 
 		protected ISchemaObjectNameConverter GetNameConverter()
@@ -28,23 +27,23 @@ namespace Devart.SytaTor.SqlServer.BackupScripting
 			StringBuilder stringBuilder = new StringBuilder();
 			StringBuilder stringBuilder2 = new StringBuilder();
 			stringBuilder.AppendFormat("BACKUP {0} {1}", this.backup.BackupType == BackupType.Log ? "LOG" : "DATABASE", this.GetNameConverter().Validate(this.backup.Database, ValidateOptions.AddBrackets | ValidateOptions.CompositeNameValidate | ValidateOptions.SkipServerName)).AppendLine();
-			// FILE and FILEGROUP clauses are added only when Cp9J is false, and they go on their
+			// FILE and FILEGROUP clauses are added only when IsDatabaseBackup is false, and they go on their
 			// own line between the database name and TO.
-			if (!this.backup.Cp9J())
+			if (!this.backup.IsDatabaseBackup)
 			{
 				stringBuilder2.Length = 0;
 				foreach (SqlDbFile file in this.backup.Files)
 				{
 					this.AppendValue(stringBuilder2, ", ", string.Format("FILE = N'{0}'", this.GetNameConverter().DoubleStringQuote(file.Name)));
 				}
-				foreach (SqlDbFileGroup raw in this.backup.rpow())
+				foreach (SqlDbFileGroup raw in this.backup.FileGroups)
 				{
 					this.AppendValue(stringBuilder2, ", ", string.Format("FILEGROUP = N'{0}'", this.GetNameConverter().DoubleStringQuote(raw.Name)));
 				}
 				stringBuilder.AppendLine(stringBuilder2.ToString());
 			}
 			stringBuilder2.Length = 0;
-			foreach (string str in this.backup.jp9u())
+			foreach (string str in this.backup.BackupDevices)
 			{
 				this.AppendValue(stringBuilder2, ", ", string.Format("DISK = N'{0}'", this.GetNameConverter().DoubleStringQuote(str)));
 			}
@@ -54,47 +53,47 @@ namespace Devart.SytaTor.SqlServer.BackupScripting
 			{
 				this.AppendValue(stringBuilder2, ", ", "DIFFERENTIAL");
 			}
-			if (this.backup.Gp94())
+			if (this.backup.CopyOnlyBackup)
 			{
 				this.AppendValue(stringBuilder2, ", ", "COPY_ONLY");
 			}
 			// The compression clause is written only for server version numbers of at least
-			// 10000000, and never together with COPY_ONLY or with Up9X.
-			if (!this.backup.Gp94() && !this.backup.Up9X() && this.backup.ConnectionSupport.ServerInformation.ServerVersionNumber >= 10000000)
+			// 10000000, and never together with COPY_ONLY or with BackupToExisting.
+			if (!this.backup.CopyOnlyBackup && !this.backup.BackupToExisting && this.backup.ConnectionSupport.ServerInformation.ServerVersionNumber >= 10000000)
 			{
-				this.AppendValue(stringBuilder2, ", ", this.backup.Ip9A() ? "COMPRESSION" : "NO_COMPRESSION");
+				this.AppendValue(stringBuilder2, ", ", this.backup.CompressBackup ? "COMPRESSION" : "NO_COMPRESSION");
 			}
-			if (!string.IsNullOrEmpty(this.backup.Sp9o()))
+			if (!string.IsNullOrEmpty(this.backup.BackupSetDescription))
 			{
-				this.AppendValue(stringBuilder2, ", ", string.Format("DESCRIPTION = N'{0}'", this.GetNameConverter().DoubleStringQuote(this.backup.Sp9o())));
+				this.AppendValue(stringBuilder2, ", ", string.Format("DESCRIPTION = N'{0}'", this.GetNameConverter().DoubleStringQuote(this.backup.BackupSetDescription)));
 			}
-			if (!string.IsNullOrEmpty(this.backup.Tp9U()))
+			if (!string.IsNullOrEmpty(this.backup.BackupSetName))
 			{
-				this.AppendValue(stringBuilder2, ", ", string.Format("NAME = N'{0}'", this.GetNameConverter().DoubleStringQuote(this.backup.Tp9U())));
+				this.AppendValue(stringBuilder2, ", ", string.Format("NAME = N'{0}'", this.GetNameConverter().DoubleStringQuote(this.backup.BackupSetName)));
 			}
 			// An expiry date takes precedence over a retention period; RETAINDAYS is written only
 			// when it is positive.
-			if (this.backup.Fp9i() == BackupSetExpireType.ByDate)
+			if (this.backup.BackupSetExpireType == BackupSetExpireType.ByDate)
 			{
 				// The date is written as month/day/year with literal slashes, e.g. 03/07/2024.
-				this.AppendValue(stringBuilder2, ", ", string.Format("EXPIREDATE = N'{0:MM'/'dd'/'yyyy}'", this.backup.Bp9E()));
+				this.AppendValue(stringBuilder2, ", ", string.Format("EXPIREDATE = N'{0:MM'/'dd'/'yyyy}'", this.backup.BackupSetExpireDate));
 			}
-			else if (this.backup.Kp9I() > 0)
+			else if (this.backup.BackupSetExpireDay > 0)
 			{
-				this.AppendValue(stringBuilder2, ", ", string.Format("RETAINDAYS = {0}", this.backup.Kp9I()));
+				this.AppendValue(stringBuilder2, ", ", string.Format("RETAINDAYS = {0}", this.backup.BackupSetExpireDay));
 			}
-			// Up9X appends to the existing media set with NOFORMAT; otherwise the media is
+			// BackupToExisting appends to the existing media set with NOFORMAT; otherwise the media is
 			// reformatted with FORMAT and INIT.
-			if (this.backup.Up9X())
+			if (this.backup.BackupToExisting)
 			{
 				this.AppendValue(stringBuilder2, ", ", "NOFORMAT");
-				this.AppendValue(stringBuilder2, ", ", this.backup.qp9W() ? "NOINIT" : "INIT");
-				if (this.backup.Vp96())
+				this.AppendValue(stringBuilder2, ", ", this.backup.AppendToExisting ? "NOINIT" : "INIT");
+				if (this.backup.CheckMediaSetName)
 				{
 					this.AppendValue(stringBuilder2, ", ", "NOSKIP");
-					if (!string.IsNullOrEmpty(this.backup.xp9d()))
+					if (!string.IsNullOrEmpty(this.backup.MediaSetName))
 					{
-						this.AppendValue(stringBuilder2, ", ", string.Format("MEDIANAME = N'{0}'", this.GetNameConverter().DoubleStringQuote(this.backup.xp9d())));
+						this.AppendValue(stringBuilder2, ", ", string.Format("MEDIANAME = N'{0}'", this.GetNameConverter().DoubleStringQuote(this.backup.MediaSetName)));
 					}
 				}
 				else
@@ -106,21 +105,21 @@ namespace Devart.SytaTor.SqlServer.BackupScripting
 			{
 				this.AppendValue(stringBuilder2, ", ", "FORMAT");
 				this.AppendValue(stringBuilder2, ", ", "INIT");
-				if (!string.IsNullOrEmpty(this.backup.yp9s()))
+				if (!string.IsNullOrEmpty(this.backup.MediaSetDescription))
 				{
-					this.AppendValue(stringBuilder2, ", ", string.Format("MEDIADESCRIPTION = N'{0}'", this.GetNameConverter().DoubleStringQuote(this.backup.yp9s())));
+					this.AppendValue(stringBuilder2, ", ", string.Format("MEDIADESCRIPTION = N'{0}'", this.GetNameConverter().DoubleStringQuote(this.backup.MediaSetDescription)));
 				}
-				if (!string.IsNullOrEmpty(this.backup.xp9d()))
+				if (!string.IsNullOrEmpty(this.backup.MediaSetName))
 				{
-					this.AppendValue(stringBuilder2, ", ", string.Format("MEDIANAME = N'{0}'", this.GetNameConverter().DoubleStringQuote(this.backup.xp9d())));
+					this.AppendValue(stringBuilder2, ", ", string.Format("MEDIANAME = N'{0}'", this.GetNameConverter().DoubleStringQuote(this.backup.MediaSetName)));
 				}
 			}
 			this.AppendValue(stringBuilder2, ", ", "NOREWIND");
 			this.AppendValue(stringBuilder2, ", ", "NOUNLOAD");
-			if (this.backup.zp9V())
+			if (this.backup.EncryptBackup)
 			{
 				string text = string.Empty;
-				switch (this.backup.Vp92())
+				switch (this.backup.EncryptAlgorithm)
 				{
 				case EncryptAlgorithm.Aes128:
 					text = "AES_128";
@@ -136,42 +135,42 @@ namespace Devart.SytaTor.SqlServer.BackupScripting
 					break;
 				}
 				// Any "]" in the key or certificate name is doubled so the bracketed identifier
-				// stays closed; a Qp9Z value other than "Certificate" selects ASYMMETRIC KEY.
-				this.AppendValue(stringBuilder2, ", ", string.Format("ENCRYPTION(ALGORITHM = {0}, SERVER {1} = [{2}])", text, this.backup.Qp9Z() == "Certificate" ? "CERTIFICATE" : "ASYMMETRIC KEY", (this.backup.sp9l() ?? string.Empty).Replace("]", "]]")));
+				// stays closed; a CertificateType value other than "Certificate" selects ASYMMETRIC KEY.
+				this.AppendValue(stringBuilder2, ", ", string.Format("ENCRYPTION(ALGORITHM = {0}, SERVER {1} = [{2}])", text, this.backup.CertificateType == "Certificate" ? "CERTIFICATE" : "ASYMMETRIC KEY", (this.backup.CertificateName ?? string.Empty).Replace("]", "]]")));
 			}
-			if (this.backup.Qppn() > 0)
+			if (this.backup.Stats > 0)
 			{
-				this.AppendValue(stringBuilder2, ", ", string.Format("STATS = {0}", this.backup.Qppn()));
+				this.AppendValue(stringBuilder2, ", ", string.Format("STATS = {0}", this.backup.Stats));
 			}
-			if (this.backup.Vpp3())
+			if (this.backup.PerformChecksum)
 			{
 				this.AppendValue(stringBuilder2, ", ", "CHECKSUM");
 			}
-			if (this.backup.Jppr())
+			if (this.backup.ContinueOnError)
 			{
 				this.AppendValue(stringBuilder2, ", ", "CONTINUE_AFTER_ERROR");
 			}
 			// NO_TRUNCATE and NORECOVERY are emitted only for log backups.
 			if (this.backup.BackupType == BackupType.Log)
 			{
-				if (!this.backup.rppp())
+				if (!this.backup.TruncateTransactionLog)
 				{
 					this.AppendValue(stringBuilder2, ", ", "NO_TRUNCATE");
 				}
-				if (!this.backup.Nppk())
+				if (!this.backup.RecoverTransactionLog)
 				{
 					this.AppendValue(stringBuilder2, ", ", "NORECOVERY");
 				}
 			}
 			stringBuilder.Append(" WITH ").Append(stringBuilder2);
-			if (this.backup.pppx())
+			if (this.backup.VerifyBackup)
 			{
 				stringBuilder.AppendLine().Append("GO");
 			}
-			if (this.backup.oppv())
+			if (this.backup.VerifyBackup)
 			{
 				stringBuilder2.Length = 0;
-				foreach (string arg in this.backup.jp9u())
+				foreach (string arg in this.backup.BackupDevices)
 				{
 					this.AppendValue(stringBuilder2, ", ", string.Format("DISK = N'{0}'", this.GetNameConverter().DoubleStringQuote(arg)));
 				}
@@ -195,7 +194,7 @@ namespace Devart.SytaTor.SqlServer.BackupScripting
 			sb.Append(newValue);
 		}
 
-		public BackupScriptGenerator(hpof backup)
+		public BackupScriptGenerator(SqlBackupSettings backup)
 		{
 			this.backup = backup;
 			this.container = ServiceManager.GetContainer(Constants.SqlProviderId);

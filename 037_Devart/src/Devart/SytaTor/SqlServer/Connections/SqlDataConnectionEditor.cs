@@ -870,11 +870,11 @@ namespace Devart.SytaTor.SqlServer.Connections
                     }
 
                     string sql =
-                        Devart.SytaTor.SqlServer.SqlMetadataSql.GetDatabasesText(
+                        Devart.SytaTor.DbObjects.SqlServer.SqlMetadataSql.GetDatabasesText(
                             new ServerInformation() { ServerVersion = sqlDataConnectionSupport.ServerVersion },
                             Devart.SytaTor.SqlServer.DatabaseTypes.Online,
                             true);
-                    Devart.SytaTor.Utils.QueryHelper.ExecuteReader(
+                    Devart.SytaTor.QueryHelper.ExecuteReader(
                         sqlDataConnectionSupport,
                         sql,
                         delegate (System.Data.IDataReader reader)

@@ -6,6 +6,7 @@ using System.Text;
 using Devart.Data.SqlServer;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.DbObjects;
+using Devart.SytaTor.DbObjects.SqlServer;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 

@@ -6,6 +6,7 @@ using System.Text;
 using Devart.SytaTor.Utils;
 using Devart.Shell.Controls;
 using Devart.SytaTor.SqlServer;
+using Devart.SytaTor.DbObjects.SqlServer;
 
 namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 {

@@ -1,0 +1,19 @@
+using Devart.Shell;
+
+namespace Devart.SytaTor.DbObjects.SqlServer
+{
+  /// <summary>A Service Broker conversation priority of a database: scripted from its text (Text) as the server gives it, dropped by its kind and name.</summary>
+  public class SqlBrokerPriority : SqlSourceObject
+  {
+    public SqlBrokerPriority(IIocContainer container, string name, string database, IDataConnectionSupport connectionSupport, IServerInformation serverInformation)
+      : base(container, name, database, null, connectionSupport, serverInformation)
+    {
+      ObjectType = "BrokerPriority";
+    }
+
+    protected override string Keyword
+    {
+      get { return "BROKER PRIORITY"; }
+    }
+  }
+}

@@ -1,0 +1,14 @@
+using Devart.Shell;
+
+namespace Devart.SytaTor.DbObjects.SqlServer
+{
+  /// <summary>A Service Broker route of a database: scripted from its text (Text) as the server gives it, dropped by its kind and name.</summary>
+  public class SqlRoute : SqlSourceObject
+  {
+    public SqlRoute(IIocContainer container, string name, string database, IDataConnectionSupport connectionSupport, IServerInformation serverInformation)
+      : base(container, name, database, null, connectionSupport, serverInformation)
+    {
+      ObjectType = "Route";
+    }
+  }
+}
