@@ -403,6 +403,8 @@ namespace Devart.Diagram
         public InteractionService InteractionService { get; }
         public LayoutService LayoutService { get; }
         public MeasureConverter MeasureConverter { get; }
+        private ImageExportService imageExportService;
+        public ImageExportService ImageExportService => imageExportService ?? (imageExportService = new ImageExportService(Diagram));
         public RootController RootController { get; private set; }
         public bool IsUpdating => updateCount > 0;
         public IEnumerable<Controller> Controllers => ordered;

@@ -388,6 +388,21 @@ namespace DevExpress.Utils
       Text = text;
     }
 
+    public ToolTipControlInfo(object obj, string text, string title)
+      : this(obj, text)
+    {
+      Title = title;
+    }
+
+    public ToolTipControlInfo(object obj, string text, string title, ToolTipIconType iconType)
+      : this(obj, text, title)
+    {
+      IconType = iconType;
+    }
+
+    /// <summary>Shows the hint at once, without the controller's delay.</summary>
+    public bool ImmediateToolTip { get; set; }
+
     public object Object { get; set; }
 
     public string Text { get; set; }
@@ -650,7 +665,7 @@ namespace DevExpress.Utils
       {
         ginfo.ReleaseGraphics();
       }
-      if (info.Interval <= 0)
+      if (info.Interval <= 0 || info.ImmediateToolTip)
       {
         ShowSuperTipWindow();
         return;

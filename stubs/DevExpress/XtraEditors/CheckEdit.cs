@@ -7,16 +7,24 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors
 {
-  public class BaseCheckEdit : BaseEdit
+  public abstract class BaseCheckEdit : BaseEdit
   {
+    /// <summary>Raised when the check state changes.</summary>
+    public event EventHandler CheckedChanged;
+
+    public abstract bool Checked { get; set; }
+
+    protected void RaiseCheckedChanged()
+    {
+      if (CheckedChanged != null)
+        CheckedChanged(this, EventArgs.Empty);
+    }
   }
 
   public class CheckEdit : BaseCheckEdit
   {
     private readonly CheckBox box;
     private bool syncing;
-
-    public event EventHandler CheckedChanged;
 
     public event EventHandler CheckStateChanged;
 
@@ -55,7 +63,7 @@ namespace DevExpress.XtraEditors
       set { Properties.Caption = value; }
     }
 
-    public bool Checked
+    public override bool Checked
     {
       get { return box.CheckState == CheckState.Checked; }
       set { CheckState = value ? CheckState.Checked : CheckState.Unchecked; }
@@ -117,8 +125,7 @@ namespace DevExpress.XtraEditors
             other.Checked = false;
         }
       Properties.RaiseCheckedChanged(this, EventArgs.Empty);
-      if (CheckedChanged != null)
-        CheckedChanged(this, EventArgs.Empty);
+      RaiseCheckedChanged();
       if (CheckStateChanged != null)
         CheckStateChanged(this, EventArgs.Empty);
     }

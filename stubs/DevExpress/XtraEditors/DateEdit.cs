@@ -9,11 +9,27 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors.Repository
 {
-  public class RepositoryItemDateEdit : RepositoryItem
+  public class RepositoryItemDateEdit : RepositoryItemPopupBase
   {
+    /// <summary>The settings of the time part of the drop-down calendar.</summary>
+    public RepositoryItemTimeEdit CalendarTimeProperties { get; } = new RepositoryItemTimeEdit();
+
+    public override BaseEdit CreateEditor()
+    {
+      return new DateEdit();
+    }
+
     public bool ShowClear { get; set; }
 
     public DefaultBoolean VistaDisplayMode { get; set; }
+  }
+}
+
+namespace DevExpress.XtraEditors.Repository
+{
+  /// <summary>The settings of a time editor.</summary>
+  public class RepositoryItemTimeEdit : RepositoryItemButtonEdit
+  {
   }
 }
 
@@ -66,6 +82,19 @@ namespace DevExpress.XtraEditors
         syncing = false;
       }
       base.OnEditValueChanged();
+    }
+
+    /// <summary>A mask (a date and time format, standard or custom) is the picker's format.</summary>
+    protected override void OnPropertiesChanged()
+    {
+      base.OnPropertiesChanged();
+      string mask = Properties.Mask.EditMask;
+      if (string.IsNullOrEmpty(mask))
+        return;
+      System.Globalization.DateTimeFormatInfo format = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat;
+      picker.Format = DateTimePickerFormat.Custom;
+      picker.CustomFormat = mask == "G" ? format.ShortDatePattern + " " + format.LongTimePattern : mask == "g" ? format.ShortDatePattern + " " + format.ShortTimePattern
+        : mask == "d" ? format.ShortDatePattern : mask == "D" ? format.LongDatePattern : mask == "t" ? format.ShortTimePattern : mask == "T" ? format.LongTimePattern : mask;
     }
 
     protected override void OnEditValueRejected()

@@ -83,6 +83,16 @@ namespace DevExpress.XtraEditors
 
     public string ToolTip { get; set; }
 
+    /// <summary>Whether the label shows its tool tips.</summary>
+    public bool ShowToolTips { get; set; } = true;
+
+    /// <summary>The label's border: none, a single line (Simple, Flat and the like) or a sunken one (Style3D).</summary>
+    public new DevExpress.XtraEditors.Controls.BorderStyles BorderStyle
+    {
+      get { return base.BorderStyle == System.Windows.Forms.BorderStyle.None ? DevExpress.XtraEditors.Controls.BorderStyles.NoBorder : base.BorderStyle == System.Windows.Forms.BorderStyle.Fixed3D ? DevExpress.XtraEditors.Controls.BorderStyles.Style3D : DevExpress.XtraEditors.Controls.BorderStyles.Simple; }
+      set { base.BorderStyle = value == DevExpress.XtraEditors.Controls.BorderStyles.NoBorder || value == DevExpress.XtraEditors.Controls.BorderStyles.Default ? System.Windows.Forms.BorderStyle.None : value == DevExpress.XtraEditors.Controls.BorderStyles.Style3D ? System.Windows.Forms.BorderStyle.Fixed3D : System.Windows.Forms.BorderStyle.FixedSingle; }
+    }
+
     private void OnDefaultStyleChanged(object sender, EventArgs e)
     {
       OnLookAndFeelChanged(sender, e);
@@ -320,7 +330,7 @@ namespace DevExpress.XtraEditors
     {
       base.OnMouseMove(e);
       CalcImageBounds();
-      ToolTipControlInfo info = GetToolTipInfo(e.Location);
+      ToolTipControlInfo info = ShowToolTips ? GetToolTipInfo(e.Location) : null;
       string text = info == null ? null : info.Text;
       if (text != shownToolTip)
       {

@@ -16,6 +16,12 @@ namespace DevExpress.XtraEditors.Repository
 {
   public class RepositoryItemTreeListLookUpEdit : RepositoryItemPopupBase
   {
+    /// <summary>Drops the texts shown for values, so the editors show them anew from the tree.</summary>
+    public void ClearTextCache()
+    {
+      OnPropertiesChanged();
+    }
+
     private TreeList treeList;
     private object dataSource;
 

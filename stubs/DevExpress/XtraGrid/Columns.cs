@@ -149,6 +149,21 @@ namespace DevExpress.XtraGrid.Columns
       return Caption;
     }
 
+    /// <summary>When the cells show their editor's buttons; Default takes the view's mode.</summary>
+    public ShowButtonModeEnum ShowButtonMode { get; set; }
+
+    /// <summary>Sizes the column to its widest text (the header and the view's rows).</summary>
+    public void BestFit()
+    {
+      if (View == null)
+        return;
+      System.Drawing.Font font = View.GridControl != null ? View.GridControl.Font : System.Windows.Forms.Control.DefaultFont;
+      int best = System.Windows.Forms.TextRenderer.MeasureText(GetCaption(), font).Width;
+      for (int row = 0; row < View.RowCount; row++)
+        best = Math.Max(best, System.Windows.Forms.TextRenderer.MeasureText(View.GetRowCellDisplayText(row, this) ?? string.Empty, font).Width);
+      Width = Math.Max(MinWidth, best + 10);
+    }
+
     public Type ColumnType { get; internal set; } = typeof(object);
 
     /// <summary>The narrowest the column may be made.</summary>

@@ -35,6 +35,19 @@ namespace DevExpress.XtraGrid
 
   public class RepositoryItemCollection : List<RepositoryItem>
   {
+    /// <summary>Makes, adds and answers the settings item of the editor of that name (ImageComboBoxEdit: RepositoryItemImageComboBox).</summary>
+    public RepositoryItem Add(string editorName)
+    {
+      foreach (Type type in typeof(RepositoryItem).Assembly.GetTypes())
+        if (typeof(RepositoryItem).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null
+          && (type.Name == "RepositoryItem" + editorName || type.Name + "Edit" == "RepositoryItem" + editorName))
+        {
+          RepositoryItem item = (RepositoryItem)Activator.CreateInstance(type);
+          Add(item);
+          return item;
+        }
+      throw new ArgumentException("No editor is registered under the name " + editorName + ".", "editorName");
+    }
   }
 
   public class EditorContainerRepository
@@ -274,6 +287,21 @@ namespace DevExpress.XtraGrid
       if (mainView != null)
         mainView.OnMouseWheel(e);
       base.OnMouseWheel(e);
+    }
+
+    /// <summary>Raised when a key is pressed in a view's open cell editor.</summary>
+    public event KeyEventHandler EditorKeyDown;
+
+    internal void RaiseEditorKeyDown(object sender, KeyEventArgs e)
+    {
+      if (EditorKeyDown != null)
+        EditorKeyDown(sender, e);
+    }
+
+    /// <summary>The view under a point of the control (the main view; null outside the control).</summary>
+    public BaseView GetViewAt(Point point)
+    {
+      return ClientRectangle.Contains(point) ? MainView : null;
     }
 
     protected override void OnKeyDown(KeyEventArgs e)

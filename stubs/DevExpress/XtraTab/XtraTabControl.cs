@@ -8,6 +8,25 @@ namespace DevExpress.XtraTab
 {
   public class XtraTabPage : TabPage
   {
+    private readonly PageAppearance appearance = new PageAppearance();
+
+    public XtraTabPage()
+    {
+      appearance.PageClient.Changed += delegate { appearance.PageClient.ApplyTo(this); };
+    }
+
+    /// <summary>The page's own look, over the tab control's AppearancePage.</summary>
+    public PageAppearance Appearance
+    {
+      get { return appearance; }
+    }
+
+    /// <summary>The hint of the page's tab.</summary>
+    public string Tooltip
+    {
+      get { return ToolTipText; }
+      set { ToolTipText = value; }
+    }
   }
 
   public class PageAppearance
@@ -44,7 +63,11 @@ namespace DevExpress.XtraTab
     public XtraTabControl()
     {
       appearancePage.PageClient.Changed += delegate { ApplyPageAppearance(); };
+      ShowToolTips = true;
     }
+
+    /// <summary>The border around the pages (the Windows Forms tab control draws its own).</summary>
+    public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
 
     /// <summary>The look of the pages: the page client's colours go to every page.</summary>
     public PageAppearance AppearancePage
@@ -68,7 +91,12 @@ namespace DevExpress.XtraTab
     private void ApplyPageAppearance()
     {
       foreach (TabPage page in TabPages)
+      {
         appearancePage.PageClient.ApplyTo(page);
+        XtraTabPage xtraPage = page as XtraTabPage;
+        if (xtraPage != null)
+          xtraPage.Appearance.PageClient.ApplyTo(page);
+      }
     }
 
     public event TabPageChangingEventHandler SelectedPageChanging;

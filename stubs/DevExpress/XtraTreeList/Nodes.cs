@@ -60,6 +60,9 @@ namespace DevExpress.XtraTreeList.Columns
 
     public SortOrder SortOrder { get; set; }
 
+    /// <summary>Whether the column sorts by its values, its display texts or a handler's order.</summary>
+    public DevExpress.XtraGrid.ColumnSortMode SortMode { get; set; }
+
     public DevExpress.Utils.AppearanceObject AppearanceCell { get; } = new DevExpress.Utils.AppearanceObject();
 
     public DevExpress.Utils.AppearanceObject AppearanceHeader { get; } = new DevExpress.Utils.AppearanceObject();
@@ -409,6 +412,23 @@ namespace DevExpress.XtraTreeList.Nodes
     public TreeListNode FirstNode
     {
       get { return HasChildren ? nodes[0] : null; }
+    }
+
+    public TreeListNode LastNode
+    {
+      get { return HasChildren ? nodes[nodes.Count - 1] : null; }
+    }
+
+    /// <summary>The node shown below this one; null for the last shown node.</summary>
+    public TreeListNode NextVisibleNode
+    {
+      get { return TreeList == null ? null : TreeList.GetNodeByVisibleIndex(TreeList.GetVisibleIndexByNode(this) + 1); }
+    }
+
+    /// <summary>The node shown above this one; null for the first shown node.</summary>
+    public TreeListNode PrevVisibleNode
+    {
+      get { int index = TreeList == null ? -1 : TreeList.GetVisibleIndexByNode(this); return index > 0 ? TreeList.GetNodeByVisibleIndex(index - 1) : null; }
     }
 
     public object this[object columnId]

@@ -66,7 +66,44 @@ namespace DevExpress.XtraTreeList
 
     /// <summary>Set by a handler that drew the cell itself.</summary>
     public bool Handled { get; set; }
+
+    private GraphicsCache cache;
+    private DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo editViewInfo;
+
+    /// <summary>Brushes and pens over the cell's graphics.</summary>
+    public GraphicsCache Cache
+    {
+      get { return cache ?? (cache = new GraphicsCache(Graphics)); }
+    }
+
+    /// <summary>What the cell's editor would draw: the node's value in the column.</summary>
+    public DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo EditViewInfo
+    {
+      get
+      {
+        if (editViewInfo == null)
+        {
+          editViewInfo = new DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo(Column == null ? null : Column.ColumnEdit);
+          editViewInfo.EditValue = Column == null ? null : Node.GetValue(Column);
+          editViewInfo.Bounds = Bounds;
+        }
+        return editViewInfo;
+      }
+    }
   }
+
+  public class BeforeCollapseEventArgs : NodeEventArgs
+  {
+    public BeforeCollapseEventArgs(TreeListNode node)
+      : base(node)
+    {
+      CanCollapse = true;
+    }
+
+    public bool CanCollapse { get; set; }
+  }
+
+  public delegate void BeforeCollapseEventHandler(object sender, BeforeCollapseEventArgs e);
 
   public delegate void CustomDrawNodeCellEventHandler(object sender, CustomDrawNodeCellEventArgs e);
 
@@ -173,6 +210,8 @@ namespace DevExpress.XtraTreeList
     public bool ShowFocusedFrame { get; set; } = true;
 
     public bool ShowHierarchyIndentationLines { get; set; } = true;
+
+    public bool ExpandButtonCentered { get; set; } = true;
 
     public bool EnableAppearanceEvenRow { get; set; }
 
@@ -382,7 +421,6 @@ namespace DevExpress.XtraTreeList
       return Convert.ToString(e.Value);
     }
 
-    private const int Indent = 18;
     private const int CheckSize = 13;
     private readonly TreeListColumnCollection columns;
     private readonly TreeListNodes nodes;
@@ -423,6 +461,37 @@ namespace DevExpress.XtraTreeList
     public event NodeEventHandler AfterExpand;
 
     public event NodeEventHandler AfterCollapse;
+
+    /// <summary>Raised before the user collapses a node: a handler may keep it expanded.</summary>
+    public event BeforeCollapseEventHandler BeforeCollapse;
+
+    /// <summary>Raised for each node as the nodes are filtered: a handler that sets the node's visibility itself sets Handled.</summary>
+    public event FilterNodeEventHandler FilterNode;
+
+    /// <summary>The width of a level of the tree's indentation.</summary>
+    public int TreeLevelWidth { get; set; } = 18;
+
+    private int Indent
+    {
+      get { return TreeLevelWidth; }
+    }
+
+    /// <summary>Reads the data source anew (its nodes are rebuilt).</summary>
+    public void RefreshDataSource()
+    {
+      if (dataSource != null)
+        DataSource = dataSource;
+      else
+        Invalidate();
+    }
+
+    /// <summary>The node whose KeyFieldName value is the key; without a key field, the node of that id.</summary>
+    public TreeListNode FindNodeByKeyID(object keyID)
+    {
+      if (!string.IsNullOrEmpty(KeyFieldName))
+        return FindNodeByFieldValue(KeyFieldName, keyID);
+      return keyID is int ? FindNodeByID((int)keyID) : null;
+    }
 
     public event NodeEventHandler AfterCheckNode;
 
@@ -954,7 +1023,7 @@ namespace DevExpress.XtraTreeList
       try
       {
         foreach (TreeListNode node in nodes)
-          FilterNode(node);
+          FilterNodeCore(node);
       }
       finally
       {
@@ -962,12 +1031,19 @@ namespace DevExpress.XtraTreeList
       }
     }
 
-    private bool FilterNode(TreeListNode node)
+    private bool FilterNodeCore(TreeListNode node)
     {
       bool childVisible = false;
       if (node.HasChildren)
         foreach (TreeListNode child in node.Nodes)
-          childVisible |= FilterNode(child);
+          childVisible |= FilterNodeCore(child);
+      if (FilterNode != null)
+      {
+        FilterNodeEventArgs filter = new FilterNodeEventArgs(node);
+        FilterNode(this, filter);
+        if (filter.Handled)
+          return node.Visible;
+      }
       bool matches = findFilterText.Length == 0 || columns.VisibleColumns.Any(c => node.GetDisplayText(c).IndexOf(findFilterText, StringComparison.CurrentCultureIgnoreCase) >= 0);
       CustomRowFilterEventArgs e = new CustomRowFilterEventArgs(node, matches || childVisible);
       if (CustomRowFilter != null)
@@ -1194,6 +1270,13 @@ namespace DevExpress.XtraTreeList
         if (BeforeExpand != null)
           BeforeExpand(this, before);
         if (!before.CanExpand)
+          return;
+      }
+      else if (BeforeCollapse != null)
+      {
+        BeforeCollapseEventArgs before = new BeforeCollapseEventArgs(node);
+        BeforeCollapse(this, before);
+        if (!before.CanCollapse)
           return;
       }
       node.Expanded = !node.Expanded;

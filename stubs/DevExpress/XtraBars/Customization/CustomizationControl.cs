@@ -81,7 +81,7 @@ namespace DevExpress.XtraBars.Customization
       cbOptions_showFullMenusAfterDelay = new CheckEdit { Location = new Point(40, 52), Size = new Size(300, 20) };
       cbOptions_showFullMenusAfterDelay.Properties.Caption = "&Show full menus after a short delay";
       btOptions_Reset = new SimpleButton { Text = "&Reset my usage data", Location = new Point(24, 80), Size = new Size(150, 24) };
-      lbDivider3 = new LabelControl { Location = new Point(8, 173), Size = new Size(333, 2), AutoSizeMode = LabelAutoSizeMode.None, BorderStyle = BorderStyle.Fixed3D };
+      lbDivider3 = new LabelControl { Location = new Point(8, 173), Size = new Size(333, 2), AutoSizeMode = LabelAutoSizeMode.None, BorderStyle = DevExpress.XtraEditors.Controls.BorderStyles.Style3D };
       lbOptions_Other = new LabelControl { Text = "Other", Location = new Point(16, 112) };
       cbOptions_largeIcons = new CheckEdit { Location = new Point(24, 130), Size = new Size(300, 20) };
       cbOptions_largeIcons.Properties.Caption = "&Large icons";

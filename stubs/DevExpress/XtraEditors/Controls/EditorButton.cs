@@ -46,6 +46,9 @@ namespace DevExpress.XtraEditors.Controls
 
     public object Tag { get; set; }
 
+    /// <summary>The button's colours and font.</summary>
+    public DevExpress.Utils.AppearanceObject Appearance { get; } = new DevExpress.Utils.AppearanceObject();
+
     public int Width { get; set; } = -1;
 
     public bool IsLeft { get; set; }

@@ -525,6 +525,9 @@ namespace DevExpress.XtraEditors.Repository
 
   public class RepositoryItemComboBox : RepositoryItemPopupBase
   {
+    /// <summary>How the drop-down marks the item under the mouse.</summary>
+    public DevExpress.XtraEditors.HighlightStyle HighlightedItemStyle { get; set; }
+
     public bool DynamicPopupWidth { get; set; }
 
     private readonly ComboBoxItemCollection items;
@@ -716,6 +719,14 @@ namespace DevExpress.XtraEditors.Repository
 
   public class RepositoryItemMemoEdit : RepositoryItemTextEdit
   {
+    /// <summary>How the value is shown where the editor is not open (FormatType None: as it writes itself).</summary>
+    public FormatInfo DisplayFormat { get; } = new FormatInfo();
+
+    public override string GetDisplayText(object editValue)
+    {
+      return DisplayFormat.FormatType == FormatType.None ? base.GetDisplayText(editValue) : DisplayFormat.GetDisplayText(editValue);
+    }
+
     private ScrollBars scrollBars = ScrollBars.Vertical;
     private bool wordWrap = true;
 
@@ -1043,5 +1054,15 @@ namespace DevExpress.XtraEditors.Repository
     {
       return editValue is System.Drawing.Image ? string.Empty : base.GetDisplayText(editValue);
     }
+  }
+}
+
+namespace DevExpress.XtraEditors
+{
+  public enum HighlightStyle
+  {
+    Default,
+    Standard,
+    Skinned
   }
 }

@@ -254,8 +254,19 @@ namespace DevExpress.XtraGrid.Views.Base
 
   public delegate void RowAllowEventHandler(object sender, RowAllowEventArgs e);
 
+  /// <summary>Whether a view shows its horizontal scroll bar.</summary>
+  public enum ScrollVisibility
+  {
+    Never,
+    Always,
+    Auto
+  }
+
   public class RowCellCustomDrawEventArgs : CustomDrawEventArgs
   {
+    /// <summary>The cell being drawn; a handler may empty its CellValueRect to draw no value.</summary>
+    public DevExpress.XtraGrid.Views.Grid.ViewInfo.GridCellInfo Cell { get; set; }
+
     public RowCellCustomDrawEventArgs(GraphicsCache cache, Rectangle bounds, AppearanceObject appearance, int rowHandle, GridColumn column, object cellValue, string displayText)
       : base(cache, bounds, appearance)
     {
@@ -337,10 +348,21 @@ namespace DevExpress.XtraGrid.Views.Base
       }
     }
 
+    private object detailSource;
+
+    /// <summary>The rows of the view: a detail view's own child list, else its grid's data source.</summary>
     public object DataSource
     {
-      get { return gridControl == null ? null : gridControl.DataSource; }
+      get { return detailSource ?? (gridControl == null ? null : gridControl.DataSource); }
     }
+
+    internal void SetDetailSource(object source)
+    {
+      detailSource = source;
+      OnDataSourceChanged();
+    }
+
+    public object Tag { get; set; }
 
     public bool IsUpdateLocked
     {

@@ -142,6 +142,19 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool ColumnAutoWidth { get; set; } = true;
 
     public bool EnableAppearanceEvenRow { get; set; }
+
+    /// <summary>When the columns show their editors' buttons (a column's own mode wins over Default).</summary>
+    public ShowButtonModeEnum ShowButtonMode { get; set; }
+  }
+
+  /// <summary>How a master view shows its rows' detail views.</summary>
+  public class GridOptionsDetail
+  {
+    public bool AllowZoomDetail { get; set; } = true;
+
+    public bool ShowDetailTabs { get; set; } = true;
+
+    public bool EnableMasterViewMode { get; set; } = true;
   }
 
   public class GridOptionsBehavior
@@ -173,6 +186,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     /// <summary>What opens a cell's editor besides a double click or F2: a press (MouseDown, or MouseDownFocused on the focused cell), or a click (Click, MouseUp).</summary>
     public EditorShowMode EditorShowMode { get; set; }
+
+    public bool SmartVertScrollBar { get; set; } = true;
   }
 
   public class GridOptionsCustomization
@@ -405,6 +420,81 @@ namespace DevExpress.XtraGrid.Views.Grid
       : this()
     {
       GridControl = gridControl;
+    }
+
+    private readonly GridOptionsDetail optionsDetail = new GridOptionsDetail();
+    private readonly Dictionary<int, GridView> details = new Dictionary<int, GridView>();
+
+    /// <summary>Raised after a master row's detail view is made (ExpandMasterRow).</summary>
+    public event CustomMasterRowEventHandler MasterRowExpanded;
+
+    /// <summary>Raised when a cell is clicked (before the click focuses the row).</summary>
+    public event RowCellClickEventHandler RowCellClick;
+
+    public GridOptionsDetail OptionsDetail
+    {
+      get { return optionsDetail; }
+    }
+
+    public int DetailVerticalIndent { get; set; }
+
+    public ScrollVisibility HorzScrollVisibility { get; set; }
+
+    /// <summary>Makes the detail view of a master row over the row's child list: the relation's rows of a DataRowView, else the row's list property at relationIndex.</summary>
+    public void ExpandMasterRow(int rowHandle)
+    {
+      ExpandMasterRow(rowHandle, 0);
+    }
+
+    public void ExpandMasterRow(int rowHandle, int relationIndex)
+    {
+      if (!optionsDetail.EnableMasterViewMode || details.ContainsKey(rowHandle) || !IsValidRowHandle(rowHandle))
+        return;
+      object children = GetChildList(GetRow(rowHandle), relationIndex);
+      if (children == null)
+        return;
+      GridView detail = new GridView();
+      detail.SetDetailSource(children);
+      detail.PopulateColumns();
+      details[rowHandle] = detail;
+      if (MasterRowExpanded != null)
+        MasterRowExpanded(this, new CustomMasterRowEventArgs(rowHandle, relationIndex));
+    }
+
+    private static object GetChildList(object row, int relationIndex)
+    {
+      System.Data.DataRowView rowView = row as System.Data.DataRowView;
+      if (rowView != null)
+      {
+        System.Data.DataRelationCollection relations = rowView.Row.Table.ChildRelations;
+        return relationIndex < relations.Count ? rowView.CreateChildView(relations[relationIndex]) : null;
+      }
+      if (row == null)
+        return null;
+      int index = 0;
+      foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(row))
+        if (typeof(System.Collections.IList).IsAssignableFrom(property.PropertyType) && index++ == relationIndex)
+          return property.GetValue(row);
+      return null;
+    }
+
+    /// <summary>The detail view of an expanded master row; null while the row is collapsed.</summary>
+    public BaseView GetDetailView(int rowHandle, int relationIndex)
+    {
+      GridView detail;
+      return details.TryGetValue(rowHandle, out detail) ? detail : null;
+    }
+
+    public void CollapseAllDetails()
+    {
+      foreach (GridView detail in details.Values)
+        detail.Dispose();
+      details.Clear();
+    }
+
+    public void RefreshRow(int rowHandle)
+    {
+      Invalidate();
     }
 
     public GridOptionsView OptionsView
@@ -729,6 +819,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     private void EditorKeyDown(object sender, KeyEventArgs e)
     {
+      if (GridControl != null)
+        GridControl.RaiseEditorKeyDown(sender, e);
+      if (e.Handled)
+        return;
       if (e.KeyCode == Keys.Enter)
       {
         CloseEditor();
@@ -901,8 +995,9 @@ namespace DevExpress.XtraGrid.Views.Grid
           if (CustomDrawCell != null)
           {
             RowCellCustomDrawEventArgs e = new RowCellCustomDrawEventArgs(cache, cell, appearance, handle, column, value, text);
+            e.Cell = new GridCellInfo(handle, column, cell, null);
             CustomDrawCell(this, e);
-            if (e.Handled)
+            if (e.Handled || e.Cell.CellValueRect.Width <= 0 || e.Cell.CellValueRect.Height <= 0)
               continue;
             text = e.DisplayText;
           }
@@ -949,6 +1044,13 @@ namespace DevExpress.XtraGrid.Views.Grid
       GridHitInfo hit = CalcHitInfo(e.Location);
       if (!hit.InRow)
         return;
+      if (RowCellClick != null && hit.InRowCell)
+      {
+        RowCellClickEventArgs cellClick = new RowCellClickEventArgs(e, hit.RowHandle, hit.Column);
+        RowCellClick(this, cellClick);
+        if (cellClick.Handled)
+          return;
+      }
       if (RowClick != null)
       {
         RowClickEventArgs click = new RowClickEventArgs(e, hit.RowHandle);
@@ -1053,7 +1155,8 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
     Column,
     RowCell,
     Row,
-    EmptyRow
+    EmptyRow,
+    DetailButton
   }
 
   public class GridHitInfo
@@ -1103,8 +1206,12 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
       RowHandle = rowHandle;
       Column = column;
       Bounds = bounds;
+      CellValueRect = bounds;
       ViewInfo = viewInfo;
     }
+
+    /// <summary>Where the cell's value is drawn; an empty rectangle draws no value.</summary>
+    public Rectangle CellValueRect { get; set; }
 
     public int RowHandle { get; private set; }
 

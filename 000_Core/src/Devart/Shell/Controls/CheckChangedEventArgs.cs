@@ -18,5 +18,10 @@ namespace Devart.Shell.Controls
     public int RowHandle { get; private set; }
 
     public bool Checked { get; private set; }
+
+    public System.Windows.Forms.CheckState CheckState
+    {
+      get { return Checked ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked; }
+    }
   }
 }

@@ -75,6 +75,18 @@ namespace Devart.Shell.Controls
         HeaderCheckToggled(this, args);
     }
 
+    /// <summary>Draws the check column's header anew from its rows' checks (after the rows' values changed in code).</summary>
+    public void UpdateCheckStates(GridColumn column)
+    {
+      if (checkColumns.Contains(column))
+        Invalidate();
+    }
+
+    public void UpdateAllCheckStates()
+    {
+      Invalidate();
+    }
+
     private bool IsChecked(GridColumn column, int rowHandle)
     {
       object value = GetRowCellValue(rowHandle, column);

@@ -7,5 +7,8 @@ namespace Devart.Shell.Controls
   public interface IWaitContainer
   {
     bool Enabled { get; set; }
+
+    /// <summary>The wait control shown over the container while it waits.</summary>
+    WaitControl WaitControl { get; }
   }
 }

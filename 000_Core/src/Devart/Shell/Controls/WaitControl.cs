@@ -1,3 +1,5 @@
+using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Devart.Shell.Controls
@@ -39,6 +41,39 @@ namespace Devart.Shell.Controls
     {
       get { return BorderStyle != BorderStyle.None; }
       set { BorderStyle = value ? BorderStyle.FixedSingle : BorderStyle.None; }
+    }
+
+    private const string StandardName = "StandardWaitControl";
+
+    /// <summary>Places a hidden wait control with the description in the middle of the parent, kept there as the parent resizes; one a parent.</summary>
+    public static WaitControl PlaceStandardWaitControl(Control parent, string description)
+    {
+      RemoveStandardWaitControl(parent);
+      WaitControl wait = new WaitControl { Name = StandardName, Description = description, Visible = false, DrawBorder = true, Size = new Size(200, 44) };
+      parent.Controls.Add(wait);
+      wait.OnParentSizeChanged(parent, EventArgs.Empty);
+      parent.SizeChanged += wait.OnParentSizeChanged;
+      return wait;
+    }
+
+    /// <summary>Takes the parent's standard wait control off it and disposes it.</summary>
+    public static void RemoveStandardWaitControl(Control parent)
+    {
+      foreach (Control found in parent.Controls.Find(StandardName, false))
+      {
+        WaitControl wait = found as WaitControl;
+        if (wait == null)
+          continue;
+        parent.SizeChanged -= wait.OnParentSizeChanged;
+        parent.Controls.Remove(wait);
+        wait.Dispose();
+      }
+    }
+
+    private void OnParentSizeChanged(object sender, EventArgs e)
+    {
+      Control parent = (Control)sender;
+      Location = new Point(Math.Max(0, (parent.ClientSize.Width - Width) / 2), Math.Max(0, (parent.ClientSize.Height - Height) / 2));
     }
   }
 }

@@ -18,7 +18,7 @@ namespace Devart.SytaTor.SqlServer
     {
         public DocumentCategoriesOptionController()
         {
-            ProviderId = Constants.SqlProviderId;
+            ContainerId = Constants.SqlProviderId;
         }
     }
     /// <summary>

@@ -580,5 +580,36 @@ namespace Devart.Shell.Common.Utils
         return new Bitmap(image);
       }
     }
+
+    /// <summary>Puts a control (a text editor made by the editor service) in the place of a placeholder: the same parent, place and order, and with copyLayout the placeholder's bounds, docking, anchors, name, tab index and visibility; the placeholder is disposed.</summary>
+    public static void SubstituteControl(object substitute, ref System.Windows.Forms.Control control, bool copyLayout)
+    {
+      System.Windows.Forms.Control newControl = (System.Windows.Forms.Control)substitute;
+      System.Windows.Forms.Control parent = control.Parent;
+      if (copyLayout)
+      {
+        newControl.Bounds = control.Bounds;
+        newControl.Dock = control.Dock;
+        if (control.Dock == System.Windows.Forms.DockStyle.None)
+          newControl.Anchor = control.Anchor;
+        newControl.Margin = control.Margin;
+        newControl.Name = control.Name;
+        newControl.TabIndex = control.TabIndex;
+        newControl.Visible = control.Visible;
+      }
+      if (parent != null)
+      {
+        int index = parent.Controls.GetChildIndex(control);
+        System.Windows.Forms.TableLayoutPanel table = parent as System.Windows.Forms.TableLayoutPanel;
+        System.Windows.Forms.TableLayoutPanelCellPosition cell = table != null ? table.GetCellPosition(control) : default(System.Windows.Forms.TableLayoutPanelCellPosition);
+        parent.Controls.Remove(control);
+        parent.Controls.Add(newControl);
+        parent.Controls.SetChildIndex(newControl, index);
+        if (table != null)
+          table.SetCellPosition(newControl, cell);
+      }
+      control.Dispose();
+      control = newControl;
+    }
   }
 }

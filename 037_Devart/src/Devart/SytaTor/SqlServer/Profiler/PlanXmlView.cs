@@ -22,7 +22,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 		{
 			this.InitializeComponent();
 
-			xmlEditor = (ITextEditor)ServiceManager.TextEditors.CreateEditor(Shell.TextEditorType.Xml);
+			xmlEditor = (ITextEditor)ServiceManager.TextEditors.CreateEditor(Devart.Shell.TextEditorType.Xml);
 			// The placeholder TextBox from InitializeComponent is replaced by the editor control.
 			MiscUtils.SubstituteControl(xmlEditor, ref this.edXmlText, true);
 

@@ -434,7 +434,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
 			diagram.ViewService.DrawService.MouseMove += DrawService_MouseMove;
 			diagram.ViewService.DrawService.MouseUp += DrawService_MouseUp;
 			controllerService.SelectionService.FocusChanged += SelectionService_FocusChanged;
-			controllerService.InteractionService.RegisterKeyboardHandler(new ProfilerDiagramKeyboardHandler(diagram.ControllerService));
+			controllerService.InteractionService.RegisterKeyboardHandler(new Devart.SytaTor.QueryProfiler.Diagram.ProfilerDiagramKeyboardHandler(diagram.ControllerService));
 
 			controllerService.InteractionService.ProducerService.SetActiveProducer(new PlanSelectionProducer(controllerService));
 

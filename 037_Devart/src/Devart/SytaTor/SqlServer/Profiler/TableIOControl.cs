@@ -26,7 +26,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
     public class TableIOControl : ProfilerPropertiesControl
     {
         public TableIOControl(SqlProfilerControl profilerControl)
-            : base(profilerControl)
+            : base(profilerControl, null, "SqlProfiler")
         {
             dgPropertiesView.Images = ServiceManager.Images.ImageList;
 

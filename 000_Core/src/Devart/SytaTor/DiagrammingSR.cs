@@ -1,0 +1,71 @@
+namespace Devart.SytaTor
+{
+    /// <summary>
+    /// The DiagrammingSR string table of the diagrams' commands, messages and print markup modes (Devart.SytaTor.DiagrammingSR.resources). The tables were not shipped: 000_Core/resources holds it with each key answering its own name.
+    /// </summary>
+    public class DiagrammingSR
+    {
+        private static global::System.Resources.ResourceManager resourceMan;
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal DiagrammingSR()
+        {
+        }
+
+        public static global::System.Resources.ResourceManager ResourceManager
+        {
+            get
+            {
+                if (object.ReferenceEquals(resourceMan, null))
+                    resourceMan = new global::System.Resources.ResourceManager("Devart.SytaTor.DiagrammingSR", typeof(DiagrammingSR).Assembly);
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture
+        {
+            get { return resourceCulture; }
+            set { resourceCulture = value; }
+        }
+
+        public static string CannotExportToReadOnlyFile
+        {
+            get { return ResourceManager.GetString("CannotExportToReadOnlyFile", resourceCulture); }
+        }
+
+        public static string ExDiagramCannotBeExported
+        {
+            get { return ResourceManager.GetString("ExDiagramCannotBeExported", resourceCulture); }
+        }
+
+        public static string ExportToImageCmdToolTip
+        {
+            get { return ResourceManager.GetString("ExportToImageCmdToolTip", resourceCulture); }
+        }
+
+        public static string NoneMarkupMode
+        {
+            get { return ResourceManager.GetString("NoneMarkupMode", resourceCulture); }
+        }
+
+        public static string PageMarginsAndOverlapMarksMarkupMode
+        {
+            get { return ResourceManager.GetString("PageMarginsAndOverlapMarksMarkupMode", resourceCulture); }
+        }
+
+        public static string PageMarginsMarkupMode
+        {
+            get { return ResourceManager.GetString("PageMarginsMarkupMode", resourceCulture); }
+        }
+
+        public static string PrintCmdText
+        {
+            get { return ResourceManager.GetString("PrintCmdText", resourceCulture); }
+        }
+
+        public static string PrintCmdToolTip
+        {
+            get { return ResourceManager.GetString("PrintCmdToolTip", resourceCulture); }
+        }
+    }
+}
