@@ -25,6 +25,23 @@ namespace Devart.Common
       this.behavior = behavior;
     }
 
+    /// <summary>A lexer of <paramref name="text"/> with the given symbols and keywords, white space and comments read as tokens.</summary>
+    public Lexer(string text, Hashtable symbols, Hashtable keywords)
+      : this(text, symbols, keywords, LexerBehavior.Default)
+    {
+    }
+
+    /// <summary>The text read; setting it starts the reading over on the new text.</summary>
+    public string Text
+    {
+      get { return GetSourceText(); }
+      set
+      {
+        SetSourceText(value);
+        currentToken = previousToken = null;
+      }
+    }
+
     /// <summary>The token that GetNextToken gave last; an empty token before the first call.</summary>
     public Token Current
     {

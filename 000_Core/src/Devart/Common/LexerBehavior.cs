@@ -24,6 +24,27 @@ namespace Devart.Common
     ScanBracket = 0x8,
 
     /// <summary>Comments are read as tokens of their own.</summary>
-    ScanComment = 0x10
+    ScanComment = 0x10,
+
+    /// <summary>A name whose opening quote or bracket is missing (name]) is read as a name.</summary>
+    AllowOpenPrefix = 0x20,
+
+    /// <summary>A name whose closing quote or bracket is missing ([name) is read as a name.</summary>
+    AllowOpenSuffix = 0x40,
+
+    /// <summary>A bracketed name ([name]) is read as one identifier (a second name of ScanBracket).</summary>
+    ParseSqlServerBrackets = ScanBracket,
+
+    /// <summary>A Unicode string (N'text') is read as one string.</summary>
+    ParseUnicodeStrings = 0x80,
+
+    /// <summary>A name in double quotes is read as one identifier.</summary>
+    ParseDelimitedIdentifier = 0x100,
+
+    /// <summary>Numbers are read as numbers.</summary>
+    ParseNumerics = 0x200,
+
+    /// <summary>The words of a statement's options (WITH ...) are read as keywords.</summary>
+    OptionLexems = 0x400
   }
 }

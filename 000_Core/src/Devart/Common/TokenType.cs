@@ -36,6 +36,9 @@ namespace Devart.Common
     Word = Identifier,
 
     /// <summary>The end of the text.</summary>
-    EOF = EndOfFile
+    EOF = EndOfFile,
+
+    /// <summary>The end of the statement text (a second name of EndOfFile).</summary>
+    EOS = EndOfFile
   }
 }

@@ -45,6 +45,15 @@ namespace Devart.Shell
     Execution = Progress,
     ResultsPage = Progress,
     End = Final,
-    Results = Final
+    Results = Final,
+
+    /// <summary>The last page before the wizard generates its script and runs it: the run starts from it.</summary>
+    AboveGenerate = 2048 | Execute,
+
+    /// <summary>The last page the user fills in; the wizard runs from it at once.</summary>
+    LastUserPageForImmediateExeution = 4096 | Execute,
+
+    /// <summary>A page that the step count leaves out (the progress page).</summary>
+    NonCountablePage = 8192
   }
 }

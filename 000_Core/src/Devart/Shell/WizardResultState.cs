@@ -23,6 +23,12 @@ namespace Devart.Shell
     Normal = Finish,
     Error = Failed,
     WizardFinishedWithError = Failed,
-    ExecutionFailded = ExecutionFailed
+    ExecutionFailded = ExecutionFailed,
+
+    /// <summary>The run was stopped by the user (a second name of ExecutionCanceled).</summary>
+    Abort = ExecutionCanceled,
+
+    /// <summary>The run failed (a second name of ExecutionFailed).</summary>
+    Failure = ExecutionFailed
   }
 }

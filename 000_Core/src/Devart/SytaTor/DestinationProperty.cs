@@ -36,6 +36,15 @@ namespace Devart.SytaTor
     SourceConnection,
     SourceConnectionName,
     TableName,
-    DataConnection
+    DataConnection,
+
+    /// <summary>The connection a destination control starts on, chosen before it opens.</summary>
+    PredefinedDataConnection,
+
+    /// <summary>The provider whose connections a destination control lists.</summary>
+    DataConnectionManager,
+
+    /// <summary>The id of the provider whose objects a destination control lists.</summary>
+    ProviderId
   }
 }

@@ -4,10 +4,12 @@ using Devart.SytaTor.DbObjects;
 
 namespace Devart.SytaTor
 {
-  public interface IDbTable : IDbObject
+  public interface IDbTable : IDbObject, IDbColumnsContainer
   {
-    IList<IDbColumn> Columns { get; }
-
     DbObjectCollection Triggers { get; }
+
+    DbObjectCollection Constraints { get; }
+
+    DbObjectCollection Indexes { get; }
   }
 }

@@ -5,6 +5,9 @@ namespace Devart.SytaTor
     Info,
     PaneOutput,
     PaneStartGroup,
-    PaneFinishGroup
+    PaneFinishGroup,
+
+    /// <summary>A line of the output pane (a second name of PaneOutput).</summary>
+    Common = PaneOutput
   }
 }

@@ -86,5 +86,29 @@ namespace Devart.SytaTor
           break;
       }
     }
+
+    /// <summary>Runs the SQL on the connection's own link (in <paramref name="database"/> where one is named) and gives the first value of its result.</summary>
+    public static object ExecuteScalar(IDataConnectionSupport connectionSupport, string sql, string database = null)
+    {
+      IDbConnectionExtension connection = connectionSupport.LockIDbConnection(database);
+      try
+      {
+        IDbCommandExtension command = connectionSupport.CreateCommand(sql);
+        command.Connection = connection;
+        return command.ExecuteScalar();
+      }
+      finally
+      {
+        connectionSupport.UnlockIDbConnection(connection);
+      }
+    }
+
+    /// <summary>Runs the query on the connection's own link and gives its rows as a table.</summary>
+    public static DataTable ReadTable(IDataConnectionSupport connectionSupport, string sql)
+    {
+      var table = new DataTable();
+      ExecuteReader(connectionSupport, sql, reader => table.Load(reader));
+      return table;
+    }
   }
 }

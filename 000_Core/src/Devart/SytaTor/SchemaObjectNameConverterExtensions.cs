@@ -7,6 +7,12 @@ namespace Devart.SytaTor
   /// </summary>
   public static class SchemaObjectNameConverterExtensions
   {
+    /// <summary>Validates a name that may hold several parts (database.schema.name) where <paramref name="composite"/> is set, or one name.</summary>
+    public static string Validate(this ISchemaObjectNameConverter converter, string name, bool composite)
+    {
+      return converter.Validate(name, composite ? ValidateOptions.CompositeNameValidate : ValidateOptions.None);
+    }
+
     public static int Compare(this ISchemaObjectNameConverter converter, string name1, string name2)
     {
       return converter.Compare(name1, name2, ValidateOptions.Comparison);

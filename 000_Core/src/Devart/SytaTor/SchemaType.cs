@@ -42,6 +42,15 @@ namespace Devart.SytaTor
     Full,
 
     /// <summary>A connection shows its current database alone.</summary>
-    Database
+    Database,
+
+    /// <summary>The objects as the server holds them now (read again, not from a cache).</summary>
+    Actual,
+
+    /// <summary>The objects in the server's own grouping (databases, then schemas).</summary>
+    Native,
+
+    /// <summary>A database of a server from SQL Server 2005 on (schemas apart from owners).</summary>
+    MSSQL2005
   }
 }

@@ -61,6 +61,10 @@ namespace Devart.SytaTor
     TransformReservedWords = 0x80000000000,
     Trim = 0x100000000000,
     UseQuotedString = 0x200000000000,
-    ValidateBrackets = 0x400000000000
+    ValidateBrackets = 0x400000000000,
+    /// <summary>The name may hold several parts (database.schema.name), each validated.</summary>
+    CompositeNameValidate = 0x800000000000,
+    /// <summary>A server name before the database is dropped.</summary>
+    SkipServerName = 0x1000000000000
   }
 }

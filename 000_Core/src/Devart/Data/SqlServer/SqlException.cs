@@ -9,7 +9,7 @@ namespace Devart.Data.SqlServer
   /// and line. Made from the framework's SQL client exception, which it keeps as its inner exception.
   /// </summary>
   [Serializable]
-  public sealed class SqlException : DbException
+  public class SqlException : DbException
   {
     public SqlException(System.Data.SqlClient.SqlException exception)
       : base(exception.Message, exception)

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace Devart.SytaTor.Security
 {
   /// <summary>
@@ -5,5 +8,22 @@ namespace Devart.SytaTor.Security
   /// </summary>
   public abstract class DbSecurity
   {
+    private readonly Dictionary<string, IDbObject> objects = new Dictionary<string, IDbObject>(StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>The security object of that kind and name: made through the kind's constructor with <paramref name="args"/> the first time, then kept.</summary>
+    public IDbObject GetObject(string fullName, Type type, params object[] args)
+    {
+      string key = type.FullName + "|" + fullName;
+      lock (objects)
+      {
+        IDbObject dbObject;
+        if (!objects.TryGetValue(key, out dbObject))
+        {
+          dbObject = (IDbObject)Activator.CreateInstance(type, args);
+          objects[key] = dbObject;
+        }
+        return dbObject;
+      }
+    }
   }
 }

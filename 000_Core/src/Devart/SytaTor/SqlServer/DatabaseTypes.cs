@@ -11,6 +11,8 @@ namespace Devart.SytaTor.SqlServer
     System = 2,
     Snapshot = 4,
     Schema = 8,
+    /// <summary>Only the databases that are online.</summary>
+    Online = 16,
     UserSchema = User | Schema,
     SystemSchema = System | Schema,
     UserSchemaSystem = User | Schema | System,

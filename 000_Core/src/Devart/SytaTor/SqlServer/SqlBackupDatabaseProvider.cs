@@ -31,7 +31,7 @@ namespace Devart.SytaTor.SqlServer
     /// <summary>The files the backup is written to.</summary>
     public IList<string> GetBackupDevices()
     {
-      return settings.BackupDevices;
+      return settings.FilesList;
     }
   }
 }

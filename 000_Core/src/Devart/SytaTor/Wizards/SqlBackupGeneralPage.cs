@@ -72,7 +72,7 @@ namespace Devart.SytaTor.Wizards
         cbBackupType.SelectedItem = settings.BackupType;
         chkCopyOnly.Checked = settings.CopyOnlyBackup;
         lbFiles.Items.Clear();
-        foreach (string file in settings.BackupDevices)
+        foreach (string file in settings.FilesList)
           lbFiles.Items.Add(file);
       }
       base.LoadStateInternal(reload);
@@ -87,9 +87,9 @@ namespace Devart.SytaTor.Wizards
       if (cbBackupType.SelectedItem != null)
         settings.BackupType = (BackupType)cbBackupType.SelectedItem;
       settings.CopyOnlyBackup = chkCopyOnly.Checked;
-      settings.BackupDevices.Clear();
+      settings.FilesList.Clear();
       foreach (string file in lbFiles.Items)
-        settings.BackupDevices.Add(file);
+        settings.FilesList.Add(file);
       base.SaveState();
     }
   }

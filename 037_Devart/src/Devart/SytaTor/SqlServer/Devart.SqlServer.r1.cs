@@ -3,6 +3,7 @@ namespace Devart.SytaTor.SqlServer
   using System;
   using System.Collections.Generic;
   using System.Data;
+  using System.Data.SqlTypes;
   using System.Data.Common;
   using System.Data.Odbc;
   using System.Data.OleDb;

@@ -72,7 +72,7 @@ namespace Devart.SytaTor.SqlServer
         return;
 
       System.Data.SqlClient.SqlParameter p = new System.Data.SqlClient.SqlParameter();
-      p.SqlDbType = parameter.SqlType;
+      p.SqlDbType = (SqlDbType)parameter.SqlType;
       p.Value = parameter.Value;
       p.Direction = ParameterDirection.Input;
       p.UdtTypeName = parameter.UdtTypeName;

@@ -29,7 +29,7 @@ namespace Devart.SytaTor.SqlServer
 		{
 			get
 			{
-				return Constants.SqlProviderId;
+				return Devart.Shell.Constants.SqlProviderId;
 			}
 		}
 

@@ -101,7 +101,7 @@ namespace Devart.SytaTor.Wizards
       SuspendLayout();
       // Element sizes are derived from the group width; the media set fields start 50 pixels right
       // of the second element and are 50 pixels narrower than the first.
-      List<PointF> sizes = SqlBackupWizard.GetElementsSize(gbOverwriteMedia.Width, 9);
+      List<PointF> sizes = SqlBackupWizard.GetLinePoints(gbOverwriteMedia.Width, 9);
 
       edMediaSetName.Left = edMediaSetDescription.Left = lbMediaSetName.Left = lbMediaSetDescription.Left = (int) sizes[1].X + 50;
       edMediaSetName.Width = edMediaSetDescription.Width = (int) sizes[0].Y - 50;

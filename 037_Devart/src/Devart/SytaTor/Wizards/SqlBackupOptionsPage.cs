@@ -180,7 +180,7 @@ ORDER BY name, objectType";
 			SuspendLayout();
 			// This value sets how the group width is split between the first and second columns.
 			int firstColumnCoef = 9;
-			List<System.Drawing.PointF> list = SqlBackupWizard.GetElementsSize(this.gbBackupSet.Width, firstColumnCoef);
+			List<System.Drawing.PointF> list = SqlBackupWizard.GetLinePoints(this.gbBackupSet.Width, firstColumnCoef);
 			this.cbAlgorithm.Width = this.tbName.Width = (int)list[0].Y;
 			this.lbDescription.Left = this.lbCertificate.Left = this.tbDescription.Left = this.cbCertificate.Left = (int)list[1].X;
 			this.tbDescription.Width = this.cbCertificate.Width = (int)list[1].Y;

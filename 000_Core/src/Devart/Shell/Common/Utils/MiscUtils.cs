@@ -21,7 +21,7 @@ namespace Devart.Shell.Common.Utils
   /// </summary>
   public static class MiscUtils
   {
-    public static string ToHexWithPrefix(byte[] bytes) { return bytes == null ? null : "0x" + Devart.Shell.Utils.MiscUtils.ToHex(bytes); }
+    public static string ToHexWithPrefix(this byte[] bytes) { return bytes == null ? null : "0x" + Devart.Shell.Utils.MiscUtils.ToHex(bytes); }
     /// <summary>
     /// Width in pixels that GetShortCaption fits a caption into when the owner gives none.
     /// </summary>

@@ -298,5 +298,10 @@ namespace Devart.Shell.Common.Utils
     {
       get { return ScaleFactor > 1f; }
     }
+    /// <summary>Whether the system is 64-bit, so that the registry has a 32-bit view beside the 64-bit one.</summary>
+    public static bool IsUnderWin64()
+    {
+      return Environment.Is64BitOperatingSystem;
+    }
   }
 }

@@ -22,6 +22,8 @@ namespace Devart.SytaTor.DbObjects.SqlServer
     public bool IsNumeric { get { return Is(NumericTypes); } }
     public bool IsDateTime { get { return Is(new[] { "date", "datetime", "datetime2", "smalldatetime", "time" }); } }
     public bool IsDateTimeOffset { get { return Is(new[] { "datetimeoffset" }); } }
+    public bool IsString { get { return Is(new[] { "char", "varchar", "nchar", "nvarchar", "text", "ntext", "sysname" }); } }
+    public bool IsBinary { get { return Is(new[] { "binary", "varbinary", "image", "timestamp", "rowversion" }); } }
 
     private bool Is(string[] names)
     {

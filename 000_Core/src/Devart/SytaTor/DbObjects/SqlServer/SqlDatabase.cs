@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using Devart.Shell;
+using Devart.SytaTor.Data;
 
 namespace Devart.SytaTor.DbObjects.SqlServer
 {
@@ -60,11 +62,52 @@ namespace Devart.SytaTor.DbObjects.SqlServer
       ObjectState = DbObjectState.Partial;
     }
 
-    /// <summary>Forgets the files and filegroups read so far, so that they are read again.</summary>
+    /// <summary>Forgets the files and filegroups read so far, and the objects of its folders, so that they are read again.</summary>
     public void ClearChildren()
     {
       DbFiles.Clear();
       Filegroups.Clear();
+      if (folders != null)
+        foreach (DbObjectCollection folder in folders)
+          folder.ClearChildren();
+    }
+
+    private DbObjectCollection[] folders;
+
+    /// <summary>
+    /// Adds the database's folders (tables, views, procedures, functions) to <paramref name="list"/>; each folder
+    /// reads its objects from the database's sys.objects when it is opened.
+    /// </summary>
+    public void CreateChildren(IList list, IDbCommandExtension command, bool force, SchemaType schemaType, IAsyncOperation asyncOperation)
+    {
+      if (folders == null)
+        folders = new[]
+        {
+          Folder("Table", "'U'", (name, schema) => new SqlTable(Container, name, Name, schema, ConnectionSupport, ServerInformation)),
+          Folder("View", "'V'", (name, schema) => new SqlView(Container, name, Name, schema, ConnectionSupport, ServerInformation)),
+          Folder("Procedure", "'P', 'PC'", (name, schema) => new SqlProcedure(Container, name, Name, schema, ConnectionSupport, ServerInformation)),
+          Folder("Function", "'FN', 'IF', 'TF', 'FS', 'FT'", (name, schema) => new SqlFunction(Container, name, Name, schema, ConnectionSupport, ServerInformation))
+        };
+      foreach (DbObjectCollection folder in folders)
+        list.Add(folder);
+    }
+
+    private DbObjectCollection Folder(string itemType, string types, Func<string, string, SqlDbObject> create)
+    {
+      string sql = SqlMetadataSql.SpecifyDatabase(Name, "SELECT o.name, s.name FROM sys.objects AS o JOIN sys.schemas AS s ON s.schema_id = o.schema_id WHERE o.type IN (" + types + ") AND o.is_ms_shipped = 0 ORDER BY s.name, o.name");
+      var folder = new DbObjectCollection(this, itemType, (list, command, force, schemaType, asyncOperation) =>
+        QueryHelper.ExecuteReader(ConnectionSupport, sql, reader =>
+        {
+          while (reader.Read())
+          {
+            SqlDbObject dbObject = create(reader.GetString(0), reader.GetString(1));
+            dbObject.OwnerObject = this;
+            list.Add(dbObject);
+          }
+        }));
+      folder.ItemType = itemType;
+      folder.OwnerObject = this;
+      return folder;
     }
 
     public override string FullName { get { return QuoteName(Name); } set { } }

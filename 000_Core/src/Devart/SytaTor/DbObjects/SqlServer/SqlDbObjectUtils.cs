@@ -46,5 +46,16 @@ namespace Devart.SytaTor.DbObjects.SqlServer
         default: return SchemaObjectType.Unknown;
       }
     }
+    private static readonly string[] SchemaObjectTypes =
+    {
+      "Table", "View", "Procedure", "Function", "Trigger", "Synonym", "Default", "Rule", "Sequence", "Queue",
+      "UserTableType", "UserDataType", "ClrType", "XmlSchemaCollection", "SecurityPolicy", "Unknown"
+    };
+
+    /// <summary>Whether objects of that kind stand in a schema (their names are schema.name).</summary>
+    public static bool IsSchemaObject(string objectType)
+    {
+      return System.Array.IndexOf(SchemaObjectTypes, objectType) >= 0;
+    }
   }
 }

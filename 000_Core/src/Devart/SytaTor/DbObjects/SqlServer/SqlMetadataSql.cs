@@ -1,3 +1,4 @@
+using System.Text;
 using Devart.Shell;
 
 namespace Devart.SytaTor.DbObjects.SqlServer
@@ -119,6 +120,57 @@ WHERE tbl.type IN ('U', 'V') AND ind.name IS NOT NULL AND ind.is_primary_key = 0
     public static string GetAllObjectsForDDL(IServerInformation serverInformation, string pattern, string objectsQuery, SchemaType schemaType, string schema)
     {
       return "SELECT ddl_objects.* FROM (\r\n" + objectsQuery + "\r\n) ddl_objects";
+    }
+    /// <summary>
+    /// The databases of the server of the kinds <paramref name="types"/> asks for: their names alone, or with their
+    /// state (name, state_desc, is_in_standby, is_encrypted) as SqlDatabase.InitializeFromReader reads them.
+    /// </summary>
+    public static string GetDatabasesText(IServerInformation serverInformation, Devart.SytaTor.SqlServer.DatabaseTypes types, bool namesOnly)
+    {
+      return GetDatabasesText(serverInformation, types, namesOnly, null, null);
+    }
+
+    /// <summary>As above, for a schema read with criteria: the criteria are not applied here, the databases all listed.</summary>
+    public static string GetDatabasesText(IServerInformation serverInformation, Devart.SytaTor.SqlServer.DatabaseTypes types, bool namesOnly, object[] criteria, IIocContainer container)
+    {
+      var sql = new StringBuilder(namesOnly ? "SELECT d.name" : "SELECT d.name, d.state_desc, d.is_in_standby, d.is_encrypted");
+      sql.Append(" FROM sys.databases AS d WHERE 1 = 1");
+      bool user = (types & Devart.SytaTor.SqlServer.DatabaseTypes.User) != 0;
+      bool system = (types & Devart.SytaTor.SqlServer.DatabaseTypes.System) != 0;
+      bool snapshot = (types & Devart.SytaTor.SqlServer.DatabaseTypes.Snapshot) != 0;
+      if (!user)
+        sql.Append(" AND d.database_id <= 4");
+      if (!system)
+        sql.Append(" AND d.database_id > 4");
+      if (!snapshot)
+        sql.Append(" AND d.source_database_id IS NULL");
+      if ((types & Devart.SytaTor.SqlServer.DatabaseTypes.Online) != 0)
+        sql.Append(" AND d.state_desc = N'ONLINE'");
+      return sql.Append(" ORDER BY d.name").ToString();
+    }
+
+    /// <summary>The databases with their access and state (name, isSystem, user_access, state_desc).</summary>
+    public static string GetDatabaseShortInfoQuery(IServerInformation serverInformation)
+    {
+      return "SELECT d.name, CAST(CASE WHEN d.database_id <= 4 THEN 1 ELSE 0 END AS bit) AS isSystem, CAST(d.user_access AS int) AS user_access, d.state_desc FROM sys.databases AS d ORDER BY d.name";
+    }
+
+    /// <summary>The folder where the server puts new data files.</summary>
+    public static string GetDefaultDataPathSql(IServerInformation serverInformation)
+    {
+      return "SELECT CAST(SERVERPROPERTY('InstanceDefaultDataPath') AS nvarchar(4000))";
+    }
+
+    /// <summary>The names of the server's logins.</summary>
+    public static string GetLogins()
+    {
+      return "SELECT name FROM sys.server_principals WHERE type IN ('S', 'U', 'G') ORDER BY name";
+    }
+
+    /// <summary>The names of the server's collations.</summary>
+    public static string GetCollations()
+    {
+      return "SELECT name FROM sys.fn_helpcollations() ORDER BY name";
     }
   }
 }

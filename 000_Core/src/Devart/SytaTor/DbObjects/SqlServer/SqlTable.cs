@@ -15,11 +15,15 @@ namespace Devart.SytaTor.DbObjects.SqlServer
       Columns = new List<IDbColumn>();
       Triggers = new DbObjectCollection { ItemType = "Trigger", OwnerObject = this };
       Statistics = new DbObjectCollection { ItemType = "Statistic", OwnerObject = this };
+      Constraints = new DbObjectCollection { ItemType = "Constraint", OwnerObject = this };
+      Indexes = new DbObjectCollection { ItemType = "Index", OwnerObject = this };
     }
 
     public IList<IDbColumn> Columns { get; private set; }
     public DbObjectCollection Triggers { get; private set; }
     public DbObjectCollection Statistics { get; private set; }
+    public DbObjectCollection Constraints { get; private set; }
+    public DbObjectCollection Indexes { get; private set; }
 
     public override string GetDdlText(IOptionGroup options)
     {

@@ -11,13 +11,15 @@ namespace Devart.SytaTor.SqlServer.Backup
   /// </summary>
   public class SqlBackupSettings
   {
-    private readonly List<string> backupDevices = new List<string>();
     private readonly List<SqlDbFile> files = new List<SqlDbFile>();
     private readonly List<SqlDbFileGroup> fileGroups = new List<SqlDbFileGroup>();
 
     public SqlBackupSettings()
     {
       BackupType = BackupType.Full;
+      FilesList = new List<string>();
+      FullDbBackup = true;
+      AddBatchDelimeter = true;
       BackupToExisting = true;
       AppendToExisting = true;
       BackupSetExpireType = BackupSetExpireType.ByDay;
@@ -34,23 +36,23 @@ namespace Devart.SytaTor.SqlServer.Backup
 
     public BackupType BackupType { get; set; }
 
-    /// <summary>The files of the database backed up, where only some are (none: the whole database).</summary>
+    /// <summary>The files of the database backed up, where only some are (where FullDbBackup is false).</summary>
     public IList<SqlDbFile> Files
     {
       get { return files; }
     }
 
-    /// <summary>The filegroups backed up, where only some are (none: the whole database).</summary>
+    /// <summary>The filegroups backed up, where only some are (where FullDbBackup is false).</summary>
     public IList<SqlDbFileGroup> FileGroups
     {
       get { return fileGroups; }
     }
 
-    /// <summary>Whether the whole database is backed up (no files or filegroups chosen).</summary>
-    public bool IsDatabaseBackup
-    {
-      get { return files.Count == 0 && fileGroups.Count == 0; }
-    }
+    /// <summary>Whether the whole database is backed up (false: the Files and FileGroups alone).</summary>
+    public bool FullDbBackup { get; set; }
+
+    /// <summary>Whether a GO ends the BACKUP statement, so that the script runs as batches.</summary>
+    public bool AddBatchDelimeter { get; set; }
 
     /// <summary>The percent steps at which the server reports the backup's progress (0: none).</summary>
     public int Stats { get; set; }
@@ -59,10 +61,7 @@ namespace Devart.SytaTor.SqlServer.Backup
     public bool CopyOnlyBackup { get; set; }
 
     /// <summary>The files (or devices) the backup is written to.</summary>
-    public IList<string> BackupDevices
-    {
-      get { return backupDevices; }
-    }
+    public List<string> FilesList { get; set; }
 
     /// <summary>Write to the existing media set (false: format a new one).</summary>
     public bool BackupToExisting { get; set; }

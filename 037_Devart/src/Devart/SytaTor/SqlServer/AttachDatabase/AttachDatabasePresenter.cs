@@ -26,7 +26,7 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
 
     public AttachDatabasePresenter() : base()
     {
-      this.actionExecutor = new MultiActionExecutor(ServiceManager.Container[SytaTor.Constants.SqlProviderId]);
+      this.actionExecutor = new MultiActionExecutor(ServiceManager.Container[Devart.Shell.Constants.SqlProviderId]);
       this.actionExecutor.Started += new EventHandler<Shell.EventArgs<MultiActionResult>>(actionExecutor_Started);
       this.actionExecutor.Executed += new EventHandler<Shell.EventArgs<MultiActionResult>>(actionExecutor_Executed);
       this.actionExecutor.Done += new EventHandler(actionExecutor_Done);

@@ -27,9 +27,9 @@ namespace Devart.SytaTor.SqlServer.BackupScripting
 			StringBuilder stringBuilder = new StringBuilder();
 			StringBuilder stringBuilder2 = new StringBuilder();
 			stringBuilder.AppendFormat("BACKUP {0} {1}", this.backup.BackupType == BackupType.Log ? "LOG" : "DATABASE", this.GetNameConverter().Validate(this.backup.Database, ValidateOptions.AddBrackets | ValidateOptions.CompositeNameValidate | ValidateOptions.SkipServerName)).AppendLine();
-			// FILE and FILEGROUP clauses are added only when IsDatabaseBackup is false, and they go on their
+			// FILE and FILEGROUP clauses are added only when FullDbBackup is false, and they go on their
 			// own line between the database name and TO.
-			if (!this.backup.IsDatabaseBackup)
+			if (!this.backup.FullDbBackup)
 			{
 				stringBuilder2.Length = 0;
 				foreach (SqlDbFile file in this.backup.Files)
@@ -43,7 +43,7 @@ namespace Devart.SytaTor.SqlServer.BackupScripting
 				stringBuilder.AppendLine(stringBuilder2.ToString());
 			}
 			stringBuilder2.Length = 0;
-			foreach (string str in this.backup.BackupDevices)
+			foreach (string str in this.backup.FilesList)
 			{
 				this.AppendValue(stringBuilder2, ", ", string.Format("DISK = N'{0}'", this.GetNameConverter().DoubleStringQuote(str)));
 			}
@@ -163,14 +163,14 @@ namespace Devart.SytaTor.SqlServer.BackupScripting
 				}
 			}
 			stringBuilder.Append(" WITH ").Append(stringBuilder2);
-			if (this.backup.VerifyBackup)
+			if (this.backup.AddBatchDelimeter)
 			{
 				stringBuilder.AppendLine().Append("GO");
 			}
 			if (this.backup.VerifyBackup)
 			{
 				stringBuilder2.Length = 0;
-				foreach (string arg in this.backup.BackupDevices)
+				foreach (string arg in this.backup.FilesList)
 				{
 					this.AppendValue(stringBuilder2, ", ", string.Format("DISK = N'{0}'", this.GetNameConverter().DoubleStringQuote(arg)));
 				}

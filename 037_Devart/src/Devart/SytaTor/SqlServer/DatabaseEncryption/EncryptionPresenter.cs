@@ -182,7 +182,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseEncryption
 
             // A database with no encryption key needs an algorithm plus either a certificate or an
             // asymmetric key, chosen by UseCertificate.
-            if (viewModel.EncryptionState == EncryptionState.NotEncrypted)
+            if (viewModel.EncryptionState == EncryptionState.NoEncryption)
             {
                 if (viewModel.SelectedEncryptionAlgorithm == null)
                     return false;
@@ -348,7 +348,7 @@ WHERE (DB_ID() = dek.database_id)";
                 // For a database with no key, the first algorithm and first certificate become the
                 // defaults; the certificate path is forced only when no certificate was
                 // preselected.
-                if (viewModel.EncryptionState == EncryptionState.NotEncrypted)
+                if (viewModel.EncryptionState == EncryptionState.NoEncryption)
                 {
                     if (viewModel.SelectedEncryptionAlgorithm == null)
                         viewModel.SelectedEncryptionAlgorithm = viewModel.EncryptionAlgorithms.FirstOrDefault();

@@ -35,7 +35,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseEncryption
 
             // A new key is created and protected in one statement; encryption is switched on only
             // if requested, so the key may be created without it.
-            if (model.EncryptionState == EncryptionState.NotEncrypted)
+            if (model.EncryptionState == EncryptionState.NoEncryption)
             {
                 builder.AppendLine().AppendLine("GO")
                        .AppendLine("CREATE DATABASE ENCRYPTION KEY")

@@ -673,7 +673,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
 			try
 			{
 				connectionExtension = connectionSupport.LockIDbConnection();
-				Data.IDbScript script = connectionSupport.CreateScript(string.Empty);
+				IDbScript script = connectionSupport.CreateScript(string.Empty);
 				script.ScriptText = text;
 				script.Connection = connectionExtension;
 				script.Execute();

@@ -227,7 +227,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
                 AddBatchDelimeter = false
             };
 
-            var generator = new SqlBackupScriptGenerator(backupSetting);
+            var generator = new Devart.SytaTor.SqlServer.BackupScripting.BackupScriptGenerator(backupSetting);
             return generator.Generate(serverInfo);
         }
 

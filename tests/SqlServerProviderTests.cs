@@ -1,0 +1,120 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Devart.Shell;
+using Devart.SqlBackupReader;
+using Devart.SytaTor;
+using Devart.SytaTor.SqlServer.Backup;
+using Xunit;
+
+namespace Tests
+{
+  // Issues 12/13 (037): the SQL Server backup wizard's script, built by 037's BackupScriptGenerator from the
+  // settings its pages chose.
+  public class SqlServerProviderTests : IDisposable
+  {
+    readonly object previousContainer = ServiceManager.TryGetService(typeof(IIocContainer).GUID);
+
+    public SqlServerProviderTests()
+    {
+      // The SQL Server provider's container answers its name rules: brackets, quotes doubled.
+      var names = Fake.Of<ISchemaObjectNameConverter>((m, a) =>
+        m == "Validate" ? "[" + ((string)a[0]).Replace("]", "]]") + "]" : m == "DoubleStringQuote" ? ((string)a[0]).Replace("'", "''") : null);
+      var provider = Fake.Of<IIocContainer>((m, a) => m == "Resolve" ? names : null);
+      ServiceManager.AddService(typeof(IIocContainer).GUID, Fake.Of<IIocContainer>((m, a) => m == "get_Item" ? provider : null));
+    }
+
+    public void Dispose()
+    {
+      if (previousContainer != null)
+        ServiceManager.AddService(typeof(IIocContainer).GUID, previousContainer);
+      else
+        ServiceManager.RegisterService(typeof(IIocContainer).GUID, id => null);
+    }
+
+    static string Script(SqlBackupSettings settings)
+    {
+      Type type = typeof(SqlBackupSettings).Assembly.GetType("Devart.SytaTor.SqlServer.BackupScripting.BackupScriptGenerator", true);
+      return ((IScriptGenerator)Activator.CreateInstance(type, settings)).Generate(null);
+    }
+
+    static SqlBackupSettings Settings(int serverVersion)
+    {
+      var server = Fake.Of<IServerInformation>((m, a) => m == "get_ServerVersionNumber" ? (object)serverVersion : null);
+      var settings = new SqlBackupSettings { Database = "Sho'p", ConnectionSupport = Fake.Of<IDataConnectionSupport>((m, a) => m == "get_ServerInformation" ? server : null) };
+      settings.FilesList.Add(@"C:\backup\shop.bak");
+      return settings;
+    }
+
+    [Fact]
+    public void BackupScript_IsBuiltFromTheWizardsSettings()
+    {
+      SqlBackupSettings settings = Settings(13000000);
+      settings.BackupType = BackupType.Diff;
+      settings.BackupToExisting = false;
+      settings.MediaSetName = "Week's";
+      settings.BackupSetName = "Nightly";
+      settings.BackupSetExpireDay = 7;
+      settings.PerformChecksum = true;
+      settings.VerifyBackup = true;
+      Assert.Equal(Lines(
+        "BACKUP DATABASE [Sho'p]",
+        @"TO DISK = N'C:\backup\shop.bak' WITH DIFFERENTIAL, NO_COMPRESSION, NAME = N'Nightly', RETAINDAYS = 7, FORMAT, INIT, MEDIANAME = N'Week''s', NOREWIND, NOUNLOAD, CHECKSUM",
+        "GO",
+        "declare @backupSetId as int",
+        "select @backupSetId = position from msdb..backupset where database_name=N'Sho''p' and backup_set_id=(select max(backup_set_id) from msdb..backupset where database_name=N'Sho''p' )",
+        "if @backupSetId is null begin raiserror(N'Verify failed. Backup information for database ''Sho''p'' not found.', 16, 1) end",
+        @"RESTORE VERIFYONLY FROM DISK = N'C:\backup\shop.bak' WITH  FILE = @backupSetId,  NOUNLOAD,  NOREWIND",
+        "GO", ""), Script(settings));
+    }
+
+    // A log backup appended to the existing media set: no compression (not with an existing set), no format,
+    // the tail of the log left unrecovered; a copy-only one; filegroups alone where the whole database is not backed up.
+    [Fact]
+    public void BackupScript_LogToExistingMedia_AndFilegroups()
+    {
+      SqlBackupSettings settings = Settings(13000000);
+      settings.BackupType = BackupType.Log;
+      settings.CopyOnlyBackup = true;
+      settings.CheckMediaSetName = true;
+      settings.MediaSetName = "Set";
+      settings.RecoverTransactionLog = false;
+      settings.AddBatchDelimeter = false;
+      settings.BackupSetExpireType = BackupSetExpireType.ByDate;
+      settings.BackupSetExpireDate = new DateTime(2027, 3, 7);
+      Assert.Equal(Lines("BACKUP LOG [Sho'p]", @"TO DISK = N'C:\backup\shop.bak' WITH COPY_ONLY, EXPIREDATE = N'03/07/2027', NOFORMAT, NOINIT, NOSKIP, MEDIANAME = N'Set', NOREWIND, NOUNLOAD, NORECOVERY"), Script(settings));
+
+      settings = Settings(9000000);
+      settings.FullDbBackup = false;
+      settings.FileGroups.Add(new Devart.SytaTor.DbObjects.SqlServer.SqlDbFileGroup { Name = "PRIMARY" });
+      settings.AppendToExisting = false;
+      settings.AddBatchDelimeter = false;
+      Assert.Equal(Lines("BACKUP DATABASE [Sho'p]", "FILEGROUP = N'PRIMARY'", @"TO DISK = N'C:\backup\shop.bak' WITH NOFORMAT, INIT, SKIP, NOREWIND, NOUNLOAD"), Script(settings));
+    }
+
+    static string Lines(params string[] lines) => string.Join(Environment.NewLine, lines);
+
+    // An interface answered by a function of the member's name and arguments (a value type's default otherwise).
+    class Fake : RealProxy, IRemotingTypeInfo
+    {
+      readonly Func<string, object[], object> answer;
+      readonly Type type;
+      Fake(Type type, Func<string, object[], object> answer) : base(type) { this.answer = answer; this.type = type; }
+      public static T Of<T>(Func<string, object[], object> answer) => (T)new Fake(typeof(T), answer).GetTransparentProxy();
+      public string TypeName { get; set; }
+      public bool CanCastTo(Type target, object o) => target.IsAssignableFrom(type);
+      public override IMessage Invoke(IMessage msg)
+      {
+        var call = (IMethodCallMessage)msg;
+        object value = answer(call.MethodName, call.Args);
+        Type returnType = ((MethodInfo)call.MethodBase).ReturnType;
+        if (value == null && returnType.IsValueType && returnType != typeof(void))
+          value = Activator.CreateInstance(returnType);
+        return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+      }
+    }
+  }
+}
