@@ -65,19 +65,19 @@ namespace p9au
 		private void UpdateControls()
 		{
 			// Push the stored options into the controls. Checking the tail-log boxes only when
-			// kpxJ() allows it keeps a stored true from showing while the option is unavailable.
-			PpiG options = JpxR();
-			((BaseCheckEdit)cbWithReplace).Checked = options.zpiz;
-			((BaseCheckEdit)cbWithReplication).Checked = options.ppis;
-			((BaseCheckEdit)cbWithRestrictedUser).Checked = options.ipiw;
-			((BaseEdit)cbRecoveryState).EditValue = (object)FormatRecoveryState(options.gpYu);
-			((Control)lbStandbyFile).Enabled = (((Control)tbStandbyFile).Enabled = options.gpYu == Devart.SytaTor.Wizards.SqlServer.RecoveryState.StandBy);
-			((Control)cbWithReplication).Enabled = options.gpYu != Devart.SytaTor.Wizards.SqlServer.RecoveryState.NoRecovery;
-			((Control)tbStandbyFile).Text = options.TpYv;
-			((Control)pnSingleModeNotification).Visible = options.gpYJ;
-			((Control)cbTakeTailLog).Enabled = kpxJ();
-			((BaseCheckEdit)cbTakeTailLog).Checked = options.KpYR && ((Control)cbTakeTailLog).Enabled;
-			((BaseCheckEdit)chkWithNorecovery).Checked = options.EpYt && ((Control)cbTakeTailLog).Enabled;
+			// CanTakeTailLog() allows it keeps a stored true from showing while the option is unavailable.
+			Devart.SytaTor.Wizards.SqlServer.SqlRestoreSettings options = Settings;
+			((BaseCheckEdit)cbWithReplace).Checked = options.Replace;
+			((BaseCheckEdit)cbWithReplication).Checked = options.KeepReplication;
+			((BaseCheckEdit)cbWithRestrictedUser).Checked = options.RestrictedUser;
+			((BaseEdit)cbRecoveryState).EditValue = (object)FormatRecoveryState(options.RecoveryState);
+			((Control)lbStandbyFile).Enabled = (((Control)tbStandbyFile).Enabled = options.RecoveryState == Devart.SytaTor.Wizards.SqlServer.RecoveryState.StandBy);
+			((Control)cbWithReplication).Enabled = options.RecoveryState != Devart.SytaTor.Wizards.SqlServer.RecoveryState.NoRecovery;
+			((Control)tbStandbyFile).Text = options.StandByFile;
+			((Control)pnSingleModeNotification).Visible = options.CloseConnections;
+			((Control)cbTakeTailLog).Enabled = CanTakeTailLog();
+			((BaseCheckEdit)cbTakeTailLog).Checked = options.TakeTailLog && ((Control)cbTakeTailLog).Enabled;
+			((BaseCheckEdit)chkWithNorecovery).Checked = options.NoRecoveryTailLog && ((Control)cbTakeTailLog).Enabled;
 			((Control)tbTailLogFile).Text = options.ipYr;
 			((Control)chkWithNorecovery).Enabled = (((Control)lbBackupFile).Enabled = (((Control)tbTailLogFile).Enabled = ((BaseCheckEdit)cbTakeTailLog).Checked));
 			// Runs after every control is set, so the wizard buttons see the final state.
@@ -135,19 +135,19 @@ namespace p9au
 			// the identical values written back keep that from looping into further changes.
 			if (!base.IsLoading)
 			{
-				PpiG options = JpxR();
-				options.zpiz = ((BaseCheckEdit)cbWithReplace).Checked;
-				options.ppis = ((BaseCheckEdit)cbWithReplication).Checked;
-				options.ipiw = ((BaseCheckEdit)cbWithRestrictedUser).Checked;
-				options.gpYJ = ((BaseCheckEdit)cbCloseConnections).Checked;
+				Devart.SytaTor.Wizards.SqlServer.SqlRestoreSettings options = Settings;
+				options.Replace = ((BaseCheckEdit)cbWithReplace).Checked;
+				options.KeepReplication = ((BaseCheckEdit)cbWithReplication).Checked;
+				options.RestrictedUser = ((BaseCheckEdit)cbWithRestrictedUser).Checked;
+				options.CloseConnections = ((BaseCheckEdit)cbCloseConnections).Checked;
 				// Default the tail-log NORECOVERY flag to on the first time tail-log is ticked,
-				// since KpYR still holds the old value here. Keep the box's state when tail-log
-				// was already on, and clear it whenever tail-log is off. Example: KpYR false, box
+				// since TakeTailLog still holds the old value here. Keep the box's state when tail-log
+				// was already on, and clear it whenever tail-log is off. Example: TakeTailLog false, box
 				// unticked, tail-log ticked gives true.
-				options.EpYt = (((BaseCheckEdit)chkWithNorecovery).Checked || !options.KpYR) && ((BaseCheckEdit)cbTakeTailLog).Checked;
-				// Must come after the EpYt line, which reads the previous KpYR to tell a fresh
+				options.NoRecoveryTailLog = (((BaseCheckEdit)chkWithNorecovery).Checked || !options.TakeTailLog) && ((BaseCheckEdit)cbTakeTailLog).Checked;
+				// Must come after the NoRecoveryTailLog line, which reads the previous TakeTailLog to tell a fresh
 				// enable from a toggle of the NORECOVERY box.
-				options.KpYR = ((BaseCheckEdit)cbTakeTailLog).Checked;
+				options.TakeTailLog = ((BaseCheckEdit)cbTakeTailLog).Checked;
 				UpdateControls();
 			}
 		}
@@ -156,8 +156,8 @@ namespace p9au
 		{
 			if (!base.IsLoading)
 			{
-				PpiG options = JpxR();
-				options.gpYu = ParseRecoveryState((string)((BaseEdit)cbRecoveryState).EditValue);
+				Devart.SytaTor.Wizards.SqlServer.SqlRestoreSettings options = Settings;
+				options.RecoveryState = ParseRecoveryState((string)((BaseEdit)cbRecoveryState).EditValue);
 				UpdateControls();
 			}
 		}
@@ -168,7 +168,7 @@ namespace p9au
 		/// </summary>
 		private string BrowseFile(string filePath, string title)
 		{
-			f9Bw dbEntityServerView=new f9Bw(base.ConnectionSupport);
+			Devart.SytaTor.SqlServer.SqlFolderBrowserProvider dbEntityServerView=new Devart.SytaTor.SqlServer.SqlFolderBrowserProvider(base.ConnectionSupport);
 			string directoryName=System.IO.Path.GetDirectoryName(filePath);
 			string fileName=System.IO.Path.GetFileName(filePath);
 			using (FolderBrowserForm folderBrowserForm = new FolderBrowserForm((IFileSystemBrowserProvider)dbEntityServerView, directoryName))
@@ -192,8 +192,8 @@ namespace p9au
 
 		private void OnStandbyFileButtonClick(object sender, ButtonPressedEventArgs e)
 		{
-			PpiG options = JpxR();
-			options.TpYv = BrowseFile(options.TpYv, MsSqlSR.OptionsRestorePage_CreateRollbackFile);
+			Devart.SytaTor.Wizards.SqlServer.SqlRestoreSettings options = Settings;
+			options.StandByFile = BrowseFile(options.StandByFile, MsSqlSR.OptionsRestorePage_CreateRollbackFile);
 			UpdateControls();
 		}
 
@@ -203,15 +203,15 @@ namespace p9au
 			// only when the value object changes, not on every Text refresh from UpdateControls.
 			if (!base.IsLoading && (object)((BaseEdit)tbStandbyFile).OldEditValue!=((BaseEdit)tbStandbyFile).EditValue)
 			{
-				PpiG options = JpxR();
-				options.TpYv = ((Control)tbStandbyFile).Text;
+				Devart.SytaTor.Wizards.SqlServer.SqlRestoreSettings options = Settings;
+				options.StandByFile = ((Control)tbStandbyFile).Text;
 				UpdateControls();
 			}
 		}
 
 		private void OnTailLogFileButtonClick(object sender, ButtonPressedEventArgs e)
 		{
-			PpiG options = JpxR();
+			Devart.SytaTor.Wizards.SqlServer.SqlRestoreSettings options = Settings;
 			options.ipYr = BrowseFile(options.ipYr, "Create tail-log backup file");
 			UpdateControls();
 		}
@@ -220,7 +220,7 @@ namespace p9au
 		{
 			if (!base.IsLoading && (object)((BaseEdit)tbTailLogFile).OldEditValue!=((BaseEdit)tbTailLogFile).EditValue)
 			{
-				PpiG options = JpxR();
+				Devart.SytaTor.Wizards.SqlServer.SqlRestoreSettings options = Settings;
 				options.ipYr = ((Control)tbTailLogFile).Text;
 				UpdateControls();
 			}

@@ -80,11 +80,11 @@ namespace Devart.SytaTor
 
     string[] GetDatabaseNames(IDbCommandExtension command, bool forceUpdate);
 
-    IDbObject FindDatabase(string databaseName, IDbCommandExtension command);
+    IDbObject FindDatabase(string databaseName, IDbCommandExtension command = null);
 
     IDbConnectionExtension CreateIDbConnection();
 
-    IDbCommandExtension CreateCommand(string commandText);
+    IDbCommandExtension CreateCommand(string commandText = null);
 
     IDbCommandExtension CloneCommand(IDbCommandExtension command);
 

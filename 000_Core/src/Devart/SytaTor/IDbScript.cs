@@ -22,6 +22,12 @@ namespace Devart.SytaTor
 
     void Execute();
 
+    /// <summary>Runs the next statement and gives its reader; false when no statement is left.</summary>
+    bool ExecuteNext(out System.Data.IDataReader reader);
+
+    /// <summary>Stops the script: the running statement is cancelled on the server and no other one starts.</summary>
+    void Cancel();
+
     event EventHandler<DbStatementExecuteEventArgs> StatementExecute;
 
     event EventHandler<ScriptErrorEventArgs> Error;

@@ -103,6 +103,41 @@ namespace Devart.SytaTor
       }
     }
 
+    /// <summary>
+    /// Runs the SQL in <paramref name="database"/> (the connection's own where none is named) with the values of
+    /// <paramref name="parameterValues"/> as @p0, @p1... and hands its reader to the action, closing it after.
+    /// </summary>
+    public static void ExecuteReader(IDataConnectionSupport connectionSupport, string sql, object[] parameterValues, Action<IDataReader> readAction, string database)
+    {
+      IDbConnectionExtension connection = connectionSupport.LockIDbConnection(database);
+      try
+      {
+        IDbCommandExtension command = connectionSupport.CreateCommand(sql);
+        command.Connection = connection;
+        for (int i = 0; parameterValues != null && i < parameterValues.Length; i++)
+        {
+          IDbDataParameter parameter = command.CreateParameter();
+          parameter.ParameterName = "@p" + i;
+          parameter.Value = parameterValues[i] ?? DBNull.Value;
+          command.Parameters.Add(parameter);
+        }
+        using (IDataReader reader = command.ExecuteReader())
+          readAction(reader);
+      }
+      finally
+      {
+        connectionSupport.UnlockIDbConnection(connection);
+      }
+    }
+
+    /// <summary>Runs the command on <paramref name="connection"/> and hands its reader to the action, closing it after.</summary>
+    public static void ExecuteReader(IDbConnection connection, IDbCommand command, Action<IDataReader> readAction)
+    {
+      command.Connection = connection;
+      using (IDataReader reader = command.ExecuteReader())
+        readAction(reader);
+    }
+
     /// <summary>Runs the query on the connection's own link and gives its rows as a table.</summary>
     public static DataTable ReadTable(IDataConnectionSupport connectionSupport, string sql)
     {

@@ -15,6 +15,9 @@ namespace Devart.Data.SqlServer
     private static readonly Regex GoLine = new Regex(@"^\s*GO\s*(--.*)?$", RegexOptions.IgnoreCase);
     private string scriptText;
     private ArrayList statements;
+    private int next;
+    private volatile bool canceled;
+    private SqlCommand running;
 
     public SqlScript(string scriptText, SqlConnection connection)
     {
@@ -29,7 +32,7 @@ namespace Devart.Data.SqlServer
     public string ScriptText
     {
       get { return scriptText; }
-      set { scriptText = value ?? string.Empty; statements = null; }
+      set { scriptText = value ?? string.Empty; statements = null; next = 0; }
     }
 
     /// <summary>One batch of the script, with where it starts.</summary>
@@ -77,8 +80,11 @@ namespace Devart.Data.SqlServer
     /// </summary>
     public void Execute()
     {
+      canceled = false;
       foreach (SqlStatement statement in Statements)
       {
+        if (canceled)
+          return;
         var e = new DbStatementExecuteEventArgs(null, statement.Text, SqlStatementType.Unknown, statement.Offset, statement.LineNumber, 1);
         EventHandler<DbStatementExecuteEventArgs> handler = StatementExecute;
         if (handler != null)
@@ -89,8 +95,8 @@ namespace Devart.Data.SqlServer
           continue;
         try
         {
-          var command = new SqlCommand(statement.Text, (SqlConnection)Connection) { CommandTimeout = CommandTimeout };
-          command.ExecuteNonQuery();
+          running = new SqlCommand(statement.Text, (SqlConnection)Connection) { CommandTimeout = CommandTimeout };
+          running.ExecuteNonQuery();
         }
         catch (Exception ex)
         {
@@ -102,6 +108,25 @@ namespace Devart.Data.SqlServer
             throw;
         }
       }
+    }
+
+    public bool ExecuteNext(out System.Data.IDataReader reader)
+    {
+      reader = null;
+      if (canceled || next >= Statements.Count)
+        return false;
+      var statement = (SqlStatement)Statements[next++];
+      running = new SqlCommand(statement.Text, (SqlConnection)Connection) { CommandTimeout = CommandTimeout };
+      reader = running.ExecuteReader();
+      return true;
+    }
+
+    public void Cancel()
+    {
+      canceled = true;
+      SqlCommand command = running;
+      if (command != null)
+        command.Cancel();
     }
 
     private static ArrayList Split(string text)

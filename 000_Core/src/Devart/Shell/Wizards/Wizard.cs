@@ -736,7 +736,9 @@ namespace Devart.Shell.Wizards
     /// <summary>Creates the page being shown (of its registered type); a wizard may set it up further.</summary>
     protected virtual WizardPage CreatePage()
     {
-      return (WizardPage)Activator.CreateInstance(pageToCreate.PageType, new object[] { this });
+      var page = (WizardPage)Activator.CreateInstance(pageToCreate.PageType, new object[] { this });
+      page.Id = pageToCreate.Id;
+      return page;
     }
 
     private void ShowPage(string pageId, bool forward)

@@ -37,6 +37,11 @@ namespace Devart.Shell.Wizards
       get { return wizard; }
     }
 
+    /// <summary>The id the wizard registered the page under.</summary>
+    [Browsable(false)]
+    [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+    public string Id { get; set; }
+
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public string Caption

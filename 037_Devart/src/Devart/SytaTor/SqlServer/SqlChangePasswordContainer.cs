@@ -13,8 +13,8 @@ namespace Devart.SytaTor.SqlServer
 
 		public bool ChangePrompt(IDataConnectionSupport connectionSupport)
 		{
-			SqlChangePasswordFrom passwordDialog = new SqlChangePasswordFrom();
-			passwordDialog.Initialize(connectionSupport);
+			SqlChangePasswordForm passwordDialog = new SqlChangePasswordForm();
+			passwordDialog.SetConnectionSupport(connectionSupport);
 			passwordDialog.StartPosition = FormStartPosition.CenterScreen;
 
 			DialogResult res;

@@ -55,11 +55,11 @@ namespace Devart.SytaTor.SqlServer
 
 			// User ID is compared with the flag false and server names, workstation and catalog
 			// with true; authentication must match exactly.
-			return Utils.Compare(builder1.UserID, builder2.UserID, false) &&
+			return Devart.Common.ConnectionStringHelper.CompareStrings(builder1.UserID, builder2.UserID, false) &&
 				(builder1.Authentication == builder2.Authentication) &&
-				Utils.Compare(builder1.WorkstationID, builder2.WorkstationID, true) &&
-				Utils.Compare(builder1.DataSource, builder2.DataSource, true) &&
-				Utils.Compare(builder1.InitialCatalog, builder2.InitialCatalog, true);
+				Devart.Common.ConnectionStringHelper.CompareStrings(builder1.WorkstationID, builder2.WorkstationID, true) &&
+				Devart.Common.ConnectionStringHelper.CompareStrings(builder1.DataSource, builder2.DataSource, true) &&
+				Devart.Common.ConnectionStringHelper.CompareStrings(builder1.InitialCatalog, builder2.InitialCatalog, true);
 		}
 	}
 }

@@ -75,7 +75,7 @@ namespace Devart.SytaTor.SqlServer
         {
             get
             {
-                return ConnectionSupport is ISqlBackupConnectionSupport;
+                return connectionSupport is ISqlBackupConnectionSupport;
             }
         }
 

@@ -533,5 +533,14 @@ namespace Devart.Shell.Common.Utils
         fileName = baseName + i.ToString(System.Globalization.CultureInfo.InvariantCulture) + extension;
       return fileName;
     }
+    /// <summary>A size in megabytes as text ("12.50 MB", "1.25 GB"); an empty text for a negative (unknown) size.</summary>
+    public static string GetSizeString(double megabytes, IFormatProvider provider)
+    {
+      if (megabytes < 0)
+        return string.Empty;
+      return megabytes >= 1024
+        ? (megabytes / 1024).ToString("0.00", provider) + " GB"
+        : megabytes.ToString("0.00", provider) + " MB";
+    }
   }
 }

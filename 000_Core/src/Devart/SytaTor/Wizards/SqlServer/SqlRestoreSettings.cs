@@ -23,7 +23,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
 
     public List<BackupSetInfo> BackupList { get; set; }
 
-    public List<DatabaseFileInfo> DatabaseFiles { get; set; }
+    public List<DatabaseFileInfo> DatabaseFiles;
 
     public RecoveryState RecoveryState { get; set; }
 

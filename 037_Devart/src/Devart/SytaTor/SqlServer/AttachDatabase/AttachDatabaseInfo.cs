@@ -34,7 +34,7 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
 	    {
             get
             {
-                return filesInfo.Files;
+                return (System.Collections.IList)filesInfo.Files;
             }
 	    }
 
