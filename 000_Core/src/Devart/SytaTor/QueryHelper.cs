@@ -86,5 +86,64 @@ namespace Devart.SytaTor
           break;
       }
     }
+
+    /// <summary>Runs the SQL on the connection's own link (in <paramref name="database"/> where one is named) and gives the first value of its result.</summary>
+    public static object ExecuteScalar(IDataConnectionSupport connectionSupport, string sql, string database = null)
+    {
+      IDbConnectionExtension connection = connectionSupport.LockIDbConnection(database);
+      try
+      {
+        IDbCommandExtension command = connectionSupport.CreateCommand(sql);
+        command.Connection = connection;
+        return command.ExecuteScalar();
+      }
+      finally
+      {
+        connectionSupport.UnlockIDbConnection(connection);
+      }
+    }
+
+    /// <summary>
+    /// Runs the SQL in <paramref name="database"/> (the connection's own where none is named) with the values of
+    /// <paramref name="parameterValues"/> as @p0, @p1... and hands its reader to the action, closing it after.
+    /// </summary>
+    public static void ExecuteReader(IDataConnectionSupport connectionSupport, string sql, object[] parameterValues, Action<IDataReader> readAction, string database)
+    {
+      IDbConnectionExtension connection = connectionSupport.LockIDbConnection(database);
+      try
+      {
+        IDbCommandExtension command = connectionSupport.CreateCommand(sql);
+        command.Connection = connection;
+        for (int i = 0; parameterValues != null && i < parameterValues.Length; i++)
+        {
+          IDbDataParameter parameter = command.CreateParameter();
+          parameter.ParameterName = "@p" + i;
+          parameter.Value = parameterValues[i] ?? DBNull.Value;
+          command.Parameters.Add(parameter);
+        }
+        using (IDataReader reader = command.ExecuteReader())
+          readAction(reader);
+      }
+      finally
+      {
+        connectionSupport.UnlockIDbConnection(connection);
+      }
+    }
+
+    /// <summary>Runs the command on <paramref name="connection"/> and hands its reader to the action, closing it after.</summary>
+    public static void ExecuteReader(IDbConnection connection, IDbCommand command, Action<IDataReader> readAction)
+    {
+      command.Connection = connection;
+      using (IDataReader reader = command.ExecuteReader())
+        readAction(reader);
+    }
+
+    /// <summary>Runs the query on the connection's own link and gives its rows as a table.</summary>
+    public static DataTable ReadTable(IDataConnectionSupport connectionSupport, string sql)
+    {
+      var table = new DataTable();
+      ExecuteReader(connectionSupport, sql, reader => table.Load(reader));
+      return table;
+    }
   }
 }

@@ -8,6 +8,7 @@ using Devart.Data;
 using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.Utils;
+using Devart.SytaTor.DbObjects.SqlServer;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.Interfaces;
 using Devart.Shell.Common.Utils;
@@ -74,7 +75,7 @@ namespace Devart.SytaTor.SqlServer
         {
             get
             {
-                return ConnectionSupport is ISqlBackupConnectionSupport;
+                return connectionSupport is ISqlBackupConnectionSupport;
             }
         }
 
