@@ -1,7 +1,10 @@
 using System;
 using System.Collections;
 using System.Reflection;
+using System.Windows.Forms;
+using Devart.Shell;
 using Devart.SytaTor;
+using Moq;
 using Xunit;
 
 namespace Tests
@@ -111,6 +114,65 @@ namespace Tests
       Assert.Equal(2, branches.Count); // THEN and ELSE; the condition has no plan of its own
       Assert.Equal("SELECT 1", Get(Children(branches[0])[0], "StatementValue"));
       Assert.True(double.IsNaN((double)Get(element.FindElement("Plan Tree").Data, "SubtreeCost")));
+    }
+
+    // Issue 20's job through 037's own profiler control (the control the SQL document shows its profiling in): a saved
+    // plan's statement, as a profiling result, is shown as the control shows a
+    // node chosen in its history: its diagram element draws the plan's operators on the diagram view.
+    [Fact]
+    public void ProfilingResult_IsShownByTheSqlServerProfilerControl_OnItsDiagram()
+    {
+      typeof(TextCompareTests).GetMethod("Service", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); // the shared host services
+      if (!ServiceManager.IsServiceRegistered<IDocumentService>())
+      {
+        IDocumentService documents = new Mock<IDocumentService> { DefaultValue = DefaultValue.Mock }.Object;
+        ServiceManager.RegisterService(typeof(IDocumentService).GUID, id => documents);
+      }
+      var profilerOptions = new SqlProfilerOptionGroup();
+      var options = ServiceManager.Options as IMocked<IOptionService>; // the host's, as the shared host mocks it
+      if (options != null)
+      {
+        options.Mock.Setup(o => o.GetOptionGroup("SqlProfiler")).Returns(profilerOptions);
+        options.Mock.Setup(o => o.GetValue("SqlProfiler", It.IsAny<string>())).Returns((string group, string name) => profilerOptions.GetValue(name));
+      }
+      var images = ServiceManager.Images as IMocked<IImageRepository>; // blank images: the mock can't make one
+      if (images != null)
+      {
+        images.Mock.Setup(i => i.GetImage(It.IsAny<int>())).Returns(() => new System.Drawing.Bitmap(16, 16));
+        images.Mock.Setup(i => i.GetImage(It.IsAny<int>(), It.IsAny<int>(), It.IsAny<int>(), It.IsAny<SkinColors>())).Returns(() => new System.Drawing.Bitmap(16, 16));
+      }
+      object plan = LoadPlan(SeekPlan);
+      ProfilerElement statement = StatementElement(plan, 1);
+      var result = new ProfilerHistoryElement(statement.Name, DateTime.Now, 12f, null, new[] { statement });
+      using (var form = new Form())
+      {
+        var control = (SqlProfilerControl)Activator.CreateInstance(Studio.GetType("Devart.SytaTor.SqlServer.Profiler.MsSqlProfilerControl", true), true);
+        control.Dock = DockStyle.Fill;
+        form.Controls.Add(control);
+        form.Show();
+        // the SQL viewer's language source, which the SQL language service gives it
+        var viewer = (ICodeEditor)typeof(SqlProfilerControl).GetField("sqlViewer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
+        var source = new Mock<Devart.Shell.LanguageService.IEditorSource> { DefaultValue = DefaultValue.Mock };
+        source.As<IDisposable>(); // the editor disposes its source
+        viewer.Source = source.Object;
+        // as the control shows the element of a node chosen in its history: the statement's diagram
+        control.GetType().GetMethod("ShowInfo", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(ProfilerHistoryElement), typeof(ProfilerElement) }, null)
+          .Invoke(control, new object[] { result, statement.FindElement("Diagram") });
+        object view = null;
+        for (int i = 0; i < 100 && (view == null || Get(view, "ViewModel") == null); i++)
+        {
+          Application.DoEvents();
+          System.Threading.Thread.Sleep(20);
+          view = typeof(SqlProfilerControl).GetField("currentElementView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(control);
+        }
+
+        Assert.Equal("ProfilerDiagramView", view.GetType().Name);
+        Assert.Same(Get(statement.FindElement("Diagram").Data, "RootModel"), Get(view, "ViewModel"));
+        object diagram = view.GetType().GetField("diagram", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+        IList shapes = (IList)Get(Get(Get(diagram, "ModelService"), "RootModel"), "Children");
+        Assert.True(shapes.Count >= 5, "the statement, its three operators and their links"); // links join each operator to its parent
+        Assert.Same(result, Get(view, "ProfilerResult"));
+      }
     }
   }
 }

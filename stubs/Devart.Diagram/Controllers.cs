@@ -259,10 +259,23 @@ namespace Devart.Diagram
             }
         }
 
+        private bool filling;
+
+        /// <summary>Fills the shape from the model anew; a model change made while the shape is being filled does not fill it again.</summary>
         public virtual void Refresh()
         {
-            if (shape != null)
-                FillShape(shape);
+            if (shape != null && !filling)
+            {
+                filling = true;
+                try
+                {
+                    FillShape(shape);
+                }
+                finally
+                {
+                    filling = false;
+                }
+            }
             ControllerService.ViewService.DrawService.Update();
         }
 
@@ -452,6 +465,7 @@ namespace Devart.Diagram
                 throw new InvalidOperationException("No controller is registered for the model " + model.GetType() + ".");
             var controller = (Controller)Activator.CreateInstance(type, this, model);
             controllers[model] = controller;
+            _ = controller.Shape; // a controller has its shape from its start, as its layout reads it
             if (model is LinkModel)
                 ordered.Insert(RootController == null ? 0 : 1, controller);
             else

@@ -244,9 +244,12 @@ namespace Devart.Diagram
     /// <summary>A named action on the diagram (for example a menu command).</summary>
     public abstract class Action
     {
-        protected Action(ControllerService controllerService) { ControllerService = controllerService; }
+        /// <summary>The diagram's controllers, as the actions of the diagram read them.</summary>
+        protected readonly ControllerService controllerService;
 
-        public ControllerService ControllerService { get; }
+        protected Action(ControllerService controllerService) { this.controllerService = controllerService; }
+
+        public ControllerService ControllerService => controllerService;
         public abstract string Name { get; }
         public virtual bool Enabled => true;
         public virtual bool Visible => true;

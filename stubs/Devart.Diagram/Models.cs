@@ -133,7 +133,7 @@ namespace Devart.Diagram
         public Font Font { get; set; } = SystemFonts.DefaultFont;
         public Color Color { get; set; } = Color.Transparent;
         public Color TextColor { get; set; } = Color.Black;
-        public PointD CommentOffset { get { return offset; } set { offset = value; OnChanged(); } }
+        public PointD CommentOffset { get { return offset; } set { if (offset.Equals(value)) return; offset = value; OnChanged(); } }
     }
 
     public interface IRootModel : IModel, ITreeItem<IModel>

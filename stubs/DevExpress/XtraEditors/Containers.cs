@@ -264,6 +264,7 @@ namespace DevExpress.XtraEditors
 
     public XtraScrollableControl()
     {
+      SetStyle(ControlStyles.SupportsTransparentBackColor, true);
       AutoScroll = true;
       appearance.Changed += delegate { appearance.ApplyTo(this); };
     }
@@ -344,8 +345,19 @@ namespace DevExpress.XtraEditors
   }
 
   /// <summary>Two panels side by side or one above the other, on a WinForms SplitContainer.</summary>
-  public class SplitContainerControl : ContainerControl
+  public class SplitContainerControl : ContainerControl, ISupportInitialize
   {
+    /// <summary>The designer's initialization: the layout waits until EndInit.</summary>
+    public void BeginInit()
+    {
+      SuspendLayout();
+    }
+
+    public void EndInit()
+    {
+      ResumeLayout();
+    }
+
     private readonly SplitContainer split = new SplitContainer();
     private readonly SplitGroupPanel panel1 = new SplitGroupPanel();
     private readonly SplitGroupPanel panel2 = new SplitGroupPanel();

@@ -56,8 +56,19 @@ namespace DevExpress.XtraTab
 
   public delegate void TabPageChangingEventHandler(object sender, TabPageChangingEventArgs e);
 
-  public class XtraTabControl : TabControl
+  public class XtraTabControl : TabControl, System.ComponentModel.ISupportInitialize
   {
+    /// <summary>The designer's initialization: the layout waits until EndInit.</summary>
+    public void BeginInit()
+    {
+      SuspendLayout();
+    }
+
+    public void EndInit()
+    {
+      ResumeLayout();
+    }
+
     private readonly PageAppearance appearancePage = new PageAppearance();
 
     public XtraTabControl()

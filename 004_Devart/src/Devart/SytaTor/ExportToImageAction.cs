@@ -8,7 +8,7 @@ using Devart.SytaTor.Diagramming;
 
 namespace Devart.SytaTor
 {
-	internal class ExportToImageAction : Action
+	internal class ExportToImageAction : Devart.Diagram.Action
 	{
 		public override string Name => DiagrammingSR.ExportToImageCmdToolTip;
 

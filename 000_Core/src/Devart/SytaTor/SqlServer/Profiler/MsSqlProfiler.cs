@@ -70,7 +70,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
             };
             if (statistics != null)
                 elements.Add(new ProfilerElement("TableIO", new QueryStatisticsViewModel(statistics)));
-            return new ProfilerElement(statement.StatementText, plan, "Plan", statementModel.HasWarnings, elements.ToArray());
+            return new ProfilerElement(statement.StatementText, plan, "Sql", statementModel.HasWarnings, elements.ToArray());
         }
 
         /// <summary>The elements of each statement of the plans, in their order.</summary>
