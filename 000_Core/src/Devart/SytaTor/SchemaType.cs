@@ -36,6 +36,21 @@ namespace Devart.SytaTor
     AllSchemas,
 
     /// <summary>The objects of the database's own schemas (the object search's catalog queries).</summary>
-    Normal
+    Normal,
+
+    /// <summary>A connection shows all databases of the server.</summary>
+    Full,
+
+    /// <summary>A connection shows its current database alone.</summary>
+    Database,
+
+    /// <summary>The objects as the server holds them now (read again, not from a cache).</summary>
+    Actual,
+
+    /// <summary>The objects in the server's own grouping (databases, then schemas).</summary>
+    Native,
+
+    /// <summary>A database of a server from SQL Server 2005 on (schemas apart from owners).</summary>
+    MSSQL2005
   }
 }
