@@ -2,7 +2,8 @@ using Devart.Shell;
 using Devart.Shell.Interfaces;
 using Devart.SytaTor.Interfaces;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.LanguageService.SelectStatement;
+using Devart.SytaTor.LanguageService.StatementExpressions;
+using Devart.SytaTor.CodeDom;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,6 +12,7 @@ using System.Text;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+	using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
 	public abstract class SqlGenerator
 	{
 		private ICodeFormatter formatter;

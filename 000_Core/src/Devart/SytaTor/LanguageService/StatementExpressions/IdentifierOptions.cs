@@ -1,0 +1,16 @@
+using System;
+
+namespace Devart.SytaTor.LanguageService.StatementExpressions
+{
+  /// <summary>How an item of a statement answers its identifier (its name, or its alias with MarkAliases).</summary>
+  [Flags]
+  public enum IdentifierOptions
+  {
+    None = 0,
+    SkipWildCards = 1,
+    MarkAliases = 2,
+    IdentifierQuotationOnDemand = 4,
+    DotsInMultiIdentifier = 8,
+    OmitQuotation = 16
+  }
+}
