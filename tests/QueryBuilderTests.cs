@@ -92,3 +92,110 @@ namespace Tests
     }
   }
 }
+
+namespace Tests
+{
+  using System.Reflection;
+  using System.Runtime.Remoting.Messaging;
+  using System.Runtime.Remoting.Proxies;
+  using Devart.Shell;
+  using Devart.SytaTor.LanguageService.StatementExpressions;
+  using Devart.SytaTor.QueryBuilder;
+
+  // Issue 20: the query builder's SQL text, written by 004's SqlGenerator from a statement model of tables, joins,
+  // columns, criteria, grouping and sorting.
+  public class QueryBuilderTests
+  {
+    // The provider's generator: the language's operators and functions (the provider's language service stands in).
+    private class Generator : SqlGenerator
+    {
+      public Generator() : base(Guid.Empty) { operators = new Operators(); functions = new Functions(); }
+    }
+
+    // An interface that answers each call by the function given.
+    private class Fake : RealProxy
+    {
+      private readonly Func<string, object> answer;
+      public Fake(Type type, Func<string, object> answer) : base(type) { this.answer = answer; }
+      public override IMessage Invoke(IMessage msg)
+      {
+        IMethodCallMessage call = (IMethodCallMessage)msg;
+        return new ReturnMessage(answer(call.MethodName), null, 0, call.LogicalCallContext, call);
+      }
+    }
+
+    private static string Sql(SelectStatement statement)
+    {
+      object language = new Fake(typeof(IDbLanguageService), m => null).GetTransparentProxy();
+      object provider = new Fake(typeof(IDatabaseProvider), m => m == "CreateObject" ? language : null).GetTransparentProxy();
+      Guid id = typeof(IDatabaseProviderService).GUID;
+      object previous = ServiceManager.TryGetService(id);
+      ServiceManager.AddService(id, new Fake(typeof(IDatabaseProviderService), m => provider).GetTransparentProxy());
+      try
+      {
+        return new Generator().Generate(statement, false);
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(id, previous);
+      }
+    }
+
+    private static MultiOperation Operation(string op, params Expression[] operands)
+    {
+      MultiOperation operation = new MultiOperation();
+      operation.Operators.Add(op);
+      foreach (Expression operand in operands)
+        operation.Add(operand);
+      return operation;
+    }
+
+    private static FromListItem Table(SelectStatement statement, string name, string alias)
+    {
+      FromListItem table = new FromListItem(name) { Alias = alias };
+      statement.FromList.Add(table);
+      return table;
+    }
+
+    [Fact]
+    public void Generate_WritesTheSelectOfTablesJoinsColumnsCriteriaGroupingAndSorting()
+    {
+      SelectStatement statement = new SelectStatement(null, null);
+      FromListItem customers = Table(statement, "Customers", "c");
+      FromListItem orders = Table(statement, "Orders", "o");
+      statement.JoinList.Add(new JoinItem { LeftJoinItem = customers, RightJoinItem = orders, JoinType = JoinType.LeftJoin,
+        Condition = Operation("Equality", new Expression("c.Id"), new Expression("o.CustomerId")) });
+      statement.SelectList.Add(new SelectListItem("c.Name") { Alias = "Customer" });
+      statement.SelectList.Add(new SelectListItem("COUNT(o.Id)") { Alias = "Orders" });
+      statement.WhereList = Operation("And", Operation("Equality", new Expression("c.Country"), new Expression("'DE'")),
+        Operation("Greater", new Expression("o.Total"), new Expression("100")));
+      statement.GroupList.Add(new GroupListItem("c.Name"));
+      statement.HavingList = Operation("Greater", new FunctionOperation("COUNT", new Expression("o.Id")), new Expression("1"));
+      statement.OrderList.Add(new GroupListItem("c.Name") { Order = OrderType.Desc });
+      statement.OrderList.Add(new GroupListItem("Orders") { Order = OrderType.Asc });
+
+      Assert.Equal("SELECT c.Name AS Customer, COUNT(o.Id) AS Orders FROM Customers c Left Outer Join Orders o ON c.Id = o.CustomerId"
+        + " WHERE c.Country = 'DE' AND o.Total > 100 GROUP BY c.Name HAVING COUNT(o.Id) > 1 ORDER BY c.Name Desc, Orders", Sql(statement));
+    }
+
+    [Fact]
+    public void Generate_ParenthesisesByPriority_ListsFreeTablesBeforeJoinChains_AndWritesSubqueries()
+    {
+      SelectStatement statement = new SelectStatement(null, null);
+      statement.SelectList.Add(new SelectListItem("*"));
+      statement.SelectList.Add(new SelectListItem("a.X"));
+      FromListItem a = Table(statement, "A", "a"), b = Table(statement, "B", "b"), c = Table(statement, "C", "c");
+      Table(statement, "D", null);
+      statement.JoinList.Add(new JoinItem { LeftJoinItem = a, RightJoinItem = b, JoinType = JoinType.InnerJoin, Condition = new Expression("a.Id = b.Id") });
+      statement.JoinList.Add(new JoinItem { LeftJoinItem = b, RightJoinItem = c, JoinType = JoinType.CrossJoin });
+      SelectStatement subquery = new SelectStatement(null, null);
+      Table(subquery, "E", null);
+      MultiOperation or = Operation("Or", new Expression("a.X = 1"), new Expression("a.X = 2"));
+      statement.WhereList = Operation("And", or, new FunctionOperation("EXISTS", subquery));
+
+      Assert.Equal("SELECT *, a.X FROM D, A a Inner Join B b ON a.Id = b.Id Cross Join C c WHERE (a.X = 1 OR a.X = 2) AND EXISTS(SELECT *  FROM E)", Sql(statement));
+      Assert.Equal("SELECT 1 FROM DUAL", Sql(new SelectStatement(null, null) { SelectList = { new SelectListItem("1") } }));
+    }
+  }
+}
