@@ -16,6 +16,7 @@ namespace Devart.SytaTor.VersionControl
     CommandLine,
     Subversion = Svn,
     TFS = Tfs,
+    TeamFoundationServer = Tfs,
     VaultWebservice = Vault,
     DVCS = Git
   }

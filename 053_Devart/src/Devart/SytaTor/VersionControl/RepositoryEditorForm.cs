@@ -253,7 +253,7 @@ namespace Devart.SytaTor.VersionControl
         {
             // If RequestCancel returns true, Cancel stops a running test and keeps the dialog
             // open. Only when it returns false does Cancel close the dialog.
-            if (this.CurrentRepositoryEditor.ViewModel.RequestCancel())
+            if (this.CurrentRepositoryEditor.ViewModel.IsConnectionTesting())
             {
                 this.CurrentRepositoryEditor.ViewModel.CancelTestConnection();
                 this.ResetWaitControlVisible();

@@ -258,7 +258,7 @@ namespace Devart.SytaTor.VersionControl
 			this.edRepositoryInfo.Name = "edRepositoryInfo";
 			this.edRepositoryInfo.Properties.BorderStyle = BorderStyles.NoBorder;
 			this.edRepositoryInfo.Properties.ReadOnly = true;
-			this.edRepositoryInfo.Properties.ScrollBars = ScrollBars.None;
+			this.edRepositoryInfo.Properties.ScrollBars = System.Windows.Forms.ScrollBars.None;
 			this.edRepositoryInfo.Size = new Size(346, 43);
 			this.edRepositoryInfo.TabIndex = 1;
 			this.edRepositoryInfo.UseOptimizedRendering = true;

@@ -1,4 +1,4 @@
-namespace GSh7ompThVUs5l9x7G
+namespace Devart.SytaTor.VersionControl
 {
   /// <summary>
   /// The help keys of the version control dialogs under the names 053's forms read; the keys are 052's HelpKeywords.
