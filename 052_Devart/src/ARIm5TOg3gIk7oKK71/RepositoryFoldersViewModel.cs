@@ -7,7 +7,6 @@ using Devart.SytaTor.VersionControl;
 using Devart.SytaTor.VersionControl.ViewModels;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.UI.Forms;
 
 namespace ARIm5TOg3gIk7oKK71
 {

@@ -9,8 +9,11 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors.Repository
 {
-  public class RepositoryItemDateEdit : RepositoryItem
+  public class RepositoryItemDateEdit : RepositoryItemPopupBase
   {
+    /// <summary>The settings of the time part of the drop-down calendar.</summary>
+    public RepositoryItemButtonEdit CalendarTimeProperties { get; } = new RepositoryItemButtonEdit();
+
     public bool ShowClear { get; set; }
 
     public DefaultBoolean VistaDisplayMode { get; set; }

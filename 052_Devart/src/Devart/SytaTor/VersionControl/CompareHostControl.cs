@@ -696,7 +696,9 @@ namespace Devart.SytaTor.VersionControl
             Collapsed = !Collapsed;
         }
 
-        // ICommandTarget
+        // ICommandTarget: commands are answered by name below (or by the inner comparer), none is registered.
+        void ICommandTarget.RegisterCommandHandlers(string commandName, string commandGroup, CommandHandler invokeHandler, CommandHandler updateHandler) { throw new NotSupportedException(); }
+
         public CommandStatus UpdateCommand(ICommand command, object instance)
         {
             // In Data mode, the three toolbar toggles are answered here so their checked state

@@ -39,7 +39,7 @@ namespace Devart.SytaTor.VersionControl.Controls
       this.btRefresh = new DevExpress.XtraEditors.SimpleButton();
       this.btSelectHead = new DevExpress.XtraEditors.SimpleButton();
       this.btSelect = new DevExpress.XtraEditors.SimpleButton();
-      this.riDate = new Devart.SytaTor.UI.Editors.RepositoryItemDateTimeEdit();
+      this.riDate = new DevExpress.XtraEditors.Repository.RepositoryItemDateEdit();
       this.tmRvCommentLoad = new System.Windows.Forms.Timer(this.components);
       this.tlpMain.SuspendLayout();
       ((System.ComponentModel.ISupportInitialize)(this.gvHistory)).BeginInit();
@@ -178,8 +178,6 @@ namespace Devart.SytaTor.VersionControl.Controls
       this.riDate.AllowDropDownWhenReadOnly = DevExpress.Utils.DefaultBoolean.False;
       this.riDate.CalendarTimeProperties.Buttons.AddRange(new DevExpress.XtraEditors.Controls.EditorButton[] {
             new DevExpress.XtraEditors.Controls.EditorButton(DevExpress.XtraEditors.Controls.ButtonPredefines.Combo)});
-      this.riDate.FormatOptionGroupName = null;
-      this.riDate.FormatOptionName = null;
       this.riDate.Mask.EditMask = "G";
       this.riDate.Name = "riDate";
       // 
@@ -214,7 +212,7 @@ namespace Devart.SytaTor.VersionControl.Controls
     private DevExpress.XtraEditors.SimpleButton btSelectHead;
     private TableLayoutPanel tlpButtons;
     private Shell.Controls.FilterGridControl filter;
-    private Devart.SytaTor.UI.Editors.RepositoryItemDateTimeEdit riDate;
+    private DevExpress.XtraEditors.Repository.RepositoryItemDateEdit riDate;
     private Timer tmRvCommentLoad;
   }
 }
