@@ -9,5 +9,6 @@ namespace Devart.SytaTor.VersionControl
         Ssh,
         Http,
         Invalid,
+        Https = Http,
     }
 }

@@ -809,13 +809,10 @@ namespace DevExpress.XtraEditors.Repository
     }
   }
 
-  public class RepositoryItemCheckEdit : RepositoryItem
+  /// <summary>The settings that check editors share: the caption beside the box and whether the editor's width follows it.</summary>
+  public class BaseRepositoryItemCheckEdit : RepositoryItem
   {
     private string caption = string.Empty;
-    private CheckStyles checkStyle;
-    private int radioGroupIndex = -1;
-
-    public event EventHandler CheckedChanged;
 
     public string Caption
     {
@@ -826,6 +823,16 @@ namespace DevExpress.XtraEditors.Repository
         OnPropertiesChanged();
       }
     }
+
+    public bool AutoWidth { get; set; }
+  }
+
+  public class RepositoryItemCheckEdit : BaseRepositoryItemCheckEdit
+  {
+    private CheckStyles checkStyle;
+    private int radioGroupIndex = -1;
+
+    public event EventHandler CheckedChanged;
 
     public CheckStyles CheckStyle
     {
@@ -848,8 +855,6 @@ namespace DevExpress.XtraEditors.Repository
     }
 
     public bool AllowGrayed { get; set; }
-
-    public bool AutoWidth { get; set; }
 
     public HorzAlignment GlyphAlignment { get; set; }
 

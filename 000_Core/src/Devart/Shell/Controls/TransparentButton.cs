@@ -16,12 +16,27 @@ namespace Devart.Shell.Controls
     private bool transparent = true;
     private bool hot;
     private bool pressed;
+    private bool pushed;
 
     public TransparentButton()
     {
       SetStyle(ControlStyles.SupportsTransparentBackColor | ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint, true);
       Size = new Size(20, 20);
     }
+
+    /// <summary>A toggle's state: a pushed button is drawn pressed until it is released by code.</summary>
+    public bool Pushed
+    {
+      get { return this.pushed; }
+      set
+      {
+        this.pushed = value;
+        Invalidate();
+      }
+    }
+
+    /// <summary>The button's kind in the designer; drawing is the same for each.</summary>
+    public DevExpress.XtraEditors.ViewInfo.CalcButtonType ButtonType { get; set; }
 
     /// <summary>The glyph drawn when the button has no image.</summary>
     public ButtonPredefines Kind
@@ -79,10 +94,10 @@ namespace Devart.Shell.Controls
     {
       Rectangle bounds = ClientRectangle;
       Graphics g = e.Graphics;
-      bool highlighted = Enabled && (this.hot || this.pressed);
+      bool highlighted = Enabled && (this.hot || this.pressed || this.pushed);
       if (!this.transparent || highlighted)
       {
-        Color back = this.pressed ? SystemColors.ControlDark : highlighted ? SystemColors.ControlLight : (BackColor.A == 255 ? BackColor : SystemColors.Control);
+        Color back = this.pressed || this.pushed ? SystemColors.ControlDark : highlighted ? SystemColors.ControlLight : (BackColor.A == 255 ? BackColor : SystemColors.Control);
         using (Brush brush = new SolidBrush(back))
           g.FillRectangle(brush, bounds);
         g.DrawRectangle(SystemPens.ControlDark, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);

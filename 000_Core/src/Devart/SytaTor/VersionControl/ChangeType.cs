@@ -14,6 +14,8 @@ namespace Devart.SytaTor.VersionControl
     Add = Added,
     Delete = Deleted,
     Modify = Modified,
-    Edited = Modified
+    Edited = Modified,
+    Rename = Renamed,
+    Updated = Modified
   }
 }

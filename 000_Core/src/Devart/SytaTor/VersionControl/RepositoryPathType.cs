@@ -22,6 +22,10 @@ namespace Devart.SytaTor.VersionControl
     VaultItem = ServerSpecificCharacter,
     Absolute = ServerAbsolute,
     BackSlash = Local,
-    MixedForwardSlash = Local
+    MixedForwardSlash = Local,
+    OSPath = Local,
+    Relative = Server,
+    Versioned = ServerSpecificCharacter,
+    DepotRemote = Depot
   }
 }

@@ -1,0 +1,9 @@
+using DevExpress.XtraEditors;
+
+namespace Devart.Windows.Forms.XtraEditors
+{
+  /// <summary>The studio's text editor with buttons.</summary>
+  public class DButtonEdit : ButtonEdit
+  {
+  }
+}
