@@ -41,6 +41,13 @@ namespace DevExpress.XtraEditors
 
     public event EventHandler Modified;
 
+    /// <summary>Lets handlers change the text shown for the value (the editor's settings raise it).</summary>
+    public event DevExpress.XtraEditors.Controls.CustomDisplayTextEventHandler CustomDisplayText
+    {
+      add { Properties.CustomDisplayText += value; }
+      remove { Properties.CustomDisplayText -= value; }
+    }
+
     public BaseEdit()
     {
       SetStyle(ControlStyles.Selectable, true);

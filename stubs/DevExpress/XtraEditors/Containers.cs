@@ -408,6 +408,13 @@ namespace DevExpress.XtraEditors
       }
     }
 
+    /// <summary>Whether the user may not move the splitter.</summary>
+    public bool IsSplitterFixed
+    {
+      get { return split.IsSplitterFixed; }
+      set { split.IsSplitterFixed = value; }
+    }
+
     public SplitFixedPanel FixedPanel
     {
       get { return fixedPanel; }

@@ -144,6 +144,22 @@ namespace DevExpress.XtraGrid.Columns
       }
     }
 
+    public string GetTextCaption()
+    {
+      return Caption;
+    }
+
+    /// <summary>The width that shows the caption and every row's display text of the column whole.</summary>
+    public int GetBestWidth()
+    {
+      var font = System.Windows.Forms.Control.DefaultFont;
+      int best = System.Windows.Forms.TextRenderer.MeasureText(Caption ?? string.Empty, font).Width;
+      if (View != null)
+        for (int row = 0; row < View.RowCount; row++)
+          best = Math.Max(best, System.Windows.Forms.TextRenderer.MeasureText(View.GetRowCellDisplayText(row, this) ?? string.Empty, font).Width);
+      return Math.Max(MinWidth, best + 8);
+    }
+
     public string GetCaption()
     {
       return Caption;

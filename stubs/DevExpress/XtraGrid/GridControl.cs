@@ -208,6 +208,12 @@ namespace DevExpress.XtraGrid
         view.OnDataSourceChanged();
     }
 
+    /// <summary>Lays the views out before the control is shown, so that their columns and rows are there at once.</summary>
+    public void ForceInitialize()
+    {
+      EndInit();
+    }
+
     public void RefreshDataSource()
     {
       OnDataSourceChanged();

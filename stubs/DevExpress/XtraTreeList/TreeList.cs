@@ -620,6 +620,9 @@ namespace DevExpress.XtraTreeList
 
     public TreeListOptionsView OptionsView { get; } = new TreeListOptionsView();
 
+    /// <summary>Whether a disabled tree is drawn greyed; the tree is drawn the same either way.</summary>
+    public bool UseDisabledStatePainter { get; set; } = true;
+
     public TreeListOptionsMenu OptionsMenu { get; } = new TreeListOptionsMenu();
 
     public TreeListOptionsBehavior OptionsBehavior { get; } = new TreeListOptionsBehavior();

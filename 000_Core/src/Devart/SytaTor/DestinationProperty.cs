@@ -38,6 +38,10 @@ namespace Devart.SytaTor
     TableName,
     DataConnection,
     RepositoryInfo,
-    IsHistorySupported
+    IsHistorySupported,
+    RevisionId,
+    FileInVersionControlPath,
+    HistoryRepositoryInfo,
+    ZipReceivedRevision
   }
 }

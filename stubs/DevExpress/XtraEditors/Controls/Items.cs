@@ -294,6 +294,22 @@ namespace DevExpress.XtraEditors.Controls
 
   public class ImageComboBoxItemCollection : ComboBoxItemCollection
   {
+    public ImageComboBoxItemCollection()
+    {
+    }
+
+    public ImageComboBoxItemCollection(DevExpress.XtraEditors.Repository.RepositoryItemImageComboBox properties)
+      : base(properties)
+    {
+    }
+
+    /// <summary>Adds an item for each value of the enum, in its order, described by the value's name.</summary>
+    public void AddEnum<T>()
+    {
+      foreach (object value in System.Enum.GetValues(typeof(T)))
+        Add(new ImageComboBoxItem(value.ToString(), value));
+    }
+
     public int Add(ImageComboBoxItem item)
     {
       return base.Add(item);

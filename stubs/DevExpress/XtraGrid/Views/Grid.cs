@@ -290,6 +290,16 @@ namespace DevExpress.XtraGrid.Views.Grid
     public bool AllowMRUFilterList { get; set; } = true;
   }
 
+  /// <summary>The find panel's options: whether it may be shown, the columns it searches ("*" for all) and its Find button.</summary>
+  public class GridOptionsFind
+  {
+    public bool AllowFindPanel { get; set; } = true;
+
+    public string FindFilterColumns { get; set; } = "*";
+
+    public bool ShowFindButton { get; set; } = true;
+  }
+
   public class GridOptionsNavigation
   {
     /// <summary>Whether Page Up and Page Down move by a page the way office programs do.</summary>
@@ -356,6 +366,21 @@ namespace DevExpress.XtraGrid.Views.Grid
     }
 
     private readonly GridOptionsView optionsView = new GridOptionsView();
+    private readonly GridOptionsFind optionsFind = new GridOptionsFind();
+
+    public GridOptionsFind OptionsFind
+    {
+      get { return optionsFind; }
+    }
+
+    /// <summary>Whether the find panel is shown (ShowFindPanel shows it when AllowFindPanel is set); its text is FindFilterText.</summary>
+    public bool IsFindPanelVisible { get; private set; }
+
+    public void ShowFindPanel()
+    {
+      if (optionsFind.AllowFindPanel)
+        IsFindPanelVisible = true;
+    }
     private readonly GridOptionsBehavior optionsBehavior = new GridOptionsBehavior();
     private readonly GridOptionsCustomization optionsCustomization = new GridOptionsCustomization();
     private readonly GridOptionsMenu optionsMenu = new GridOptionsMenu();
