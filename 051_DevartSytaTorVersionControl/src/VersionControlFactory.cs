@@ -131,6 +131,8 @@ namespace Devart.SytaTor.VersionControl
 			}
 		}
 
+		public static IVersionControlPath CreatePath(IRepositoryInfo repositoryInfo) => CreatePath(repositoryInfo, repositoryInfo.LocalFolder);
+
 		public static IVersionControlPath CreatePath(IRepositoryInfo repositoryInfo, string localFolder)
 		{
 			switch (repositoryInfo.VersionControl)

@@ -116,6 +116,8 @@ namespace Devart.SytaTor.VersionControl
 			return Path.Combine(sourceFolderRoot, Path.GetFileNameWithoutExtension(Path.GetRandomFileName()));
 		}
 
+		public static System.Threading.Tasks.Task TestConnectionAsync(IRepositoryInfo repositoryInfo, CancellationToken cancellationToken) => System.Threading.Tasks.Task.Run(() => repositoryInfo.TestConnection(cancellationToken), cancellationToken);
+
 		public static void TestConnection(this IRepositoryInfo repositoryInfo, CancellationToken cancellationToken)
 		{
 			IVersionControlClient client = VersionControlFactory.CreateClient(repositoryInfo);

@@ -26,7 +26,9 @@ namespace ServerModels
     {
       versionControl = info.VersionControl;
       recent = RecentRepositoryList.LoadFromRegistry(versionControl);
-      serverUri = info.ServerUri;
+      // The Git and Perforce infos hold the address as text, the Svn, Tfs and Vault infos as a Uri.
+      object uri = info.GetType().GetProperty("ServerUri")?.GetValue(info, null);
+      serverUri = uri == null ? null : uri.ToString();
     }
 
     public void SetRepositoryInfo(IRepositoryInfo info) { SetInfo(info); }
@@ -70,5 +72,41 @@ namespace ServerModels
     }
 
     public void AddSettings(string uri, string user, IRepositoryInfo info) { AddToKnownConnections(uri, user, info); }
+
+    // The names that the Svn, Tfs and Vault editors call the same members by.
+    public void Load(IRepositoryInfo info) { SetInfo(info); }
+
+    public void SyncWith(IRepositoryInfo info) { SetInfo(info); }
+
+    public string ServerUri
+    {
+      get { return GetServerUri(); }
+      set { SetServerUri(value); }
+    }
+
+    public string LastServer
+    {
+      get { return GetServerUri(); }
+      set { SetServerUri(value); }
+    }
+
+    public ICollection<string> Items
+    {
+      get { return GetKnownServers(); }
+    }
+
+    public ICollection<string> UsersCollection
+    {
+      get { return GetKnownUsers(); }
+    }
+
+    public ICollection<string> GetUsernames() { return GetKnownUsers(); }
+
+    /// <summary>Whether the server is signed in to with the Windows account (Tfs); kept for the editor.</summary>
+    public bool IsWindowsAuthenticationUsed { get; set; }
+
+    public void Add(string uri, string user, IRepositoryInfo info) { AddToKnownConnections(uri, user, info); }
+
+    public void AddServerUriAndUsername(string uri, string user, IRepositoryInfo info) { AddToKnownConnections(uri, user, info); }
   }
 }

@@ -74,7 +74,7 @@ namespace ARIm5TOg3gIk7oKK71
             // Blank text and paths that FileUtils.IsPathValid rejects both show the same
             // no-location error.
             FolderErrorText = string.IsNullOrWhiteSpace(Folder) ||
-                              !FileUtils.IsPathValid(Folder, true, false) ? SourceControlSR.ErrorNoLocationEntered : null;
+                              !Devart.Shell.Utils.FileUtils.IsPathValid(Folder, true, false) ? SourceControlSR.ErrorNoLocationEntered : null;
             return string.IsNullOrEmpty(FolderErrorText);
         }
     }

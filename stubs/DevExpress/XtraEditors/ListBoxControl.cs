@@ -211,12 +211,22 @@ namespace DevExpress.XtraEditors
 
     public object ImageList { get; set; }
 
+    /// <summary>The property of a bound item that gives its image index.</summary>
+    public string ImageIndexMember { get; set; } = string.Empty;
+
     protected override void DrawDefaultItem(DrawItemEventArgs e)
     {
       e.DrawBackground();
       Rectangle text = e.Bounds;
       ImageComboBoxItem item = Items[e.Index] as ImageComboBoxItem;
-      Image image = item == null ? null : ImageCollection.GetImageListImage(ImageList, item.ImageIndex);
+      int imageIndex = item != null ? item.ImageIndex : -1;
+      if (item == null && !string.IsNullOrEmpty(ImageIndexMember) && Items[e.Index] != null)
+      {
+        System.ComponentModel.PropertyDescriptor member = System.ComponentModel.TypeDescriptor.GetProperties(Items[e.Index])[ImageIndexMember];
+        if (member != null)
+          imageIndex = System.Convert.ToInt32(member.GetValue(Items[e.Index]));
+      }
+      Image image = imageIndex < 0 ? null : ImageCollection.GetImageListImage(ImageList, imageIndex);
       if (image != null)
       {
         e.Graphics.DrawImage(image, text.Left + 1, text.Top + (text.Height - image.Height) / 2, image.Width, image.Height);

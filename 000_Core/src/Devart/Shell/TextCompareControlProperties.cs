@@ -9,6 +9,8 @@ namespace Devart.Shell
 		None = 0,
 		LineNumbers = 1,
 		WordWrap = 2,
-		ViewWhiteSpaces = 4
+		ViewWhiteSpaces = 4,
+		ShowLineNumbers = LineNumbers,
+		ShowWhiteSpaces = ViewWhiteSpaces
 	}
 }

@@ -5,6 +5,11 @@ namespace Devart.SytaTor
   /// </summary>
   public static partial class CommonServicesSR
   {
+    public static string PleaseWait
+    {
+      get { return "PleaseWait"; }
+    }
+
     public static string ConfirmCaption
     {
       get { return "ConfirmCaption"; }

@@ -10,6 +10,21 @@ namespace Devart.SytaTor
       get { return "CmdLineDescSource2"; }
     }
 
+    public static string LockKeyColumnsToolTip
+    {
+      get { return "LockKeyColumnsToolTip"; }
+    }
+
+    public static string HideUnmodifiedColumnsToolTip
+    {
+      get { return "HideUnmodifiedColumnsToolTip"; }
+    }
+
+    public static string HideEmptyColumnsToolTip
+    {
+      get { return "HideEmptyColumnsToolTip"; }
+    }
+
     public static string Serialization_OldFileMessage
     {
       get { return "Serialization_OldFileMessage"; }

@@ -25,6 +25,22 @@ namespace Devart.Shell.Controls
 
     public event EventHandler CheckedChanged;
 
+    /// <summary>The check box in the group's caption.</summary>
+    public CheckBox CheckEdit
+    {
+      get { return checkBox; }
+    }
+
+    /// <summary>Whether the caption's check box may be changed.</summary>
+    public bool CheckEditEnabled
+    {
+      get { return checkBox.Enabled; }
+      set { checkBox.Enabled = value; }
+    }
+
+    /// <summary>The look of the caption's check box, as the designer sets it.</summary>
+    public DevExpress.XtraEditors.Controls.CheckStyles CheckStyle { get; set; }
+
     [DefaultValue(false)]
     public bool Checked
     {

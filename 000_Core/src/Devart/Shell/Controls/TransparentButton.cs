@@ -35,6 +35,13 @@ namespace Devart.Shell.Controls
       }
     }
 
+    /// <summary>The colour of the button's text; Empty for the control's fore colour.</summary>
+    public Color TextColor
+    {
+      get { return ForeColor; }
+      set { ForeColor = value; }
+    }
+
     /// <summary>The button's kind in the designer; drawing is the same for each.</summary>
     public DevExpress.XtraEditors.ViewInfo.CalcButtonType ButtonType { get; set; }
 

@@ -9,6 +9,9 @@ namespace Devart.Windows.Forms
     /// <summary>The space between a dialog's border and its content.</summary>
     public static readonly Padding DefaultPadding = new Padding(8);
 
+    /// <summary>The space a control keeps around it in a layout (Windows Forms' own default margin).</summary>
+    public static readonly Padding DefaultMargin = new Padding(3);
+
     /// <summary>Anchors a control to the given sides of its cell with no margin, and hands it back (to add it in one expression).</summary>
     public static Control Stick(Control control, AnchorStyles anchor)
     {

@@ -121,7 +121,7 @@ namespace VersionControl.Git.Ui
 			// The list is rebuilt on every open so it reflects server addresses the view model
 			// knows at that moment; clearing first keeps entries from piling up across openings.
 			edRemote.Properties.Items.Clear();
-			foreach (string text in viewModel.GetKnownServerUris())
+			foreach (string text in viewModel.GetKnownServers())
 			{
 				edRemote.Properties.Items.Add(text);
 			}
