@@ -7,7 +7,6 @@ using Devart.SytaTor.VersionControl;
 using Devart.SytaTor.VersionControl.ViewModels;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.UI.Forms;
 
 namespace ARIm5TOg3gIk7oKK71
 {
@@ -75,7 +74,7 @@ namespace ARIm5TOg3gIk7oKK71
             // Blank text and paths that FileUtils.IsPathValid rejects both show the same
             // no-location error.
             FolderErrorText = string.IsNullOrWhiteSpace(Folder) ||
-                              !FileUtils.IsPathValid(Folder, true, false) ? SourceControlSR.ErrorNoLocationEntered : null;
+                              !Devart.Shell.Utils.FileUtils.IsPathValid(Folder, true, false) ? SourceControlSR.ErrorNoLocationEntered : null;
             return string.IsNullOrEmpty(FolderErrorText);
         }
     }

@@ -5,6 +5,11 @@ namespace Devart.SytaTor
   /// </summary>
   public static partial class CommonServicesSR
   {
+    public static string PleaseWait
+    {
+      get { return "PleaseWait"; }
+    }
+
     public static string ConfirmCaption
     {
       get { return "ConfirmCaption"; }
@@ -68,11 +73,6 @@ namespace Devart.SytaTor
     public static string StopExecutionCmdToolTip
     {
       get { return "StopExecutionCmdToolTip"; }
-    }
-
-    public static string PleaseWait
-    {
-      get { return "PleaseWait"; }
     }
   }
 }

@@ -47,6 +47,10 @@ namespace Devart.SytaTor
     DataConnectionManager,
 
     /// <summary>The id of the provider whose objects a destination control lists.</summary>
-    ProviderId
+    ProviderId,
+    RevisionId,
+    FileInVersionControlPath,
+    HistoryRepositoryInfo,
+    ZipReceivedRevision
   }
 }

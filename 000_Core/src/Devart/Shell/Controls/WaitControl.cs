@@ -9,6 +9,7 @@ namespace Devart.Shell.Controls
   /// </summary>
   public class WaitControl : UserControl
   {
+    private readonly Label captionLabel = new Label();
     private readonly Label label = new Label();
     private readonly ProgressBar bar = new ProgressBar();
 
@@ -22,6 +23,23 @@ namespace Devart.Shell.Controls
       bar.Visible = false;
       Controls.Add(bar);
       Controls.Add(label);
+      captionLabel.AutoSize = true;
+      captionLabel.Dock = DockStyle.Top;
+      Controls.Add(captionLabel);
+    }
+
+    /// <summary>The first line: what is being waited for.</summary>
+    public string Caption
+    {
+      get { return captionLabel.Text; }
+      set { captionLabel.Text = value; }
+    }
+
+    /// <summary>The panel's text is its caption.</summary>
+    public override string Text
+    {
+      get { return Caption; }
+      set { Caption = value; }
     }
 
     public string Description
