@@ -454,5 +454,50 @@ namespace Tests
         }
       }
     }
+  
+
+    // A MySQL 8 server that the user's general page also asks for its login and embedded state.
+    class MySqlLoginServer : MySqlServer
+    {
+      public override IMessage Invoke(IMessage msg)
+      {
+        var call = (IMethodCallMessage)msg;
+        if (call.MethodName == "LoginEquivalentTo" || call.MethodName == "get_ConnectionString")
+          return new ReturnMessage(call.MethodName == "LoginEquivalentTo" ? (object)false : "", null, 0, call.LogicalCallContext, call);
+        return base.Invoke(msg);
+      }
+    }
+
+    [Fact]
+    public void AUsersExpiryLockAndLimitEditedOnItsGeneralPageAreAnAlterUserTheLocalServerAccepts()
+    {
+      var user = new MySqlUser("h19g_tmp", "localhost", new MySqlLoginServer().Support) { IsNotCreated = false, AuthenticationPlugin = "mysql_native_password" };
+      string ddl;
+      using (var control = EditOn("MySqlUserEditors.MySqlUserEditorPage", user))
+      {
+        control.Field("cbExpireInterval").Text = "30";
+        ((DevExpress.XtraEditors.CheckEdit)control.Field("cbAccountLock")).Checked = true;
+        ((DevExpress.XtraEditors.SpinEdit)control.Field("edMaxQueries")).Value = 100;
+        ddl = control.GetCurrentAlterText(true);
+        Assert.Equal("ALTER USER 'h19g_tmp'@'localhost' WITH MAX_QUERIES_PER_HOUR 100 MAX_UPDATES_PER_HOUR 0 MAX_CONNECTIONS_PER_HOUR 0 MAX_USER_CONNECTIONS 0 PASSWORD EXPIRE INTERVAL 30 DAY ACCOUNT LOCK;", ddl);
+
+        // Never expiring: only that changes against the user as given.
+        control.Field("cbExpireInterval").Text = "";
+        ((RadioButton)control.Field("rbNever")).Checked = true;
+        ((DevExpress.XtraEditors.CheckEdit)control.Field("cbAccountLock")).Checked = false;
+        ((DevExpress.XtraEditors.SpinEdit)control.Field("edMaxQueries")).Value = 0;
+        Assert.Equal("ALTER USER 'h19g_tmp'@'localhost' PASSWORD EXPIRE NEVER;", control.GetCurrentAlterText(true));
+      }
+      // The studio_test account may not alter users: the server reads the statement and refuses the right, not the syntax.
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.MySql.MySqlConnection", true);
+      using (var connection = (IDbConnection)Activator.CreateInstance(type, "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test"))
+      {
+        connection.Open();
+        IDbCommand command = connection.CreateCommand();
+        command.CommandText = ddl;
+        var refused = Record.Exception(() => command.ExecuteNonQuery());
+        Assert.True(refused == null || refused.Message.Contains("CREATE USER privilege"), refused?.Message);
+      }
+    }
   }
 }

@@ -13,6 +13,7 @@ namespace MySqlUserEditors
     using DevExpress.XtraEditors;
     using DevExpress.XtraEditors.Controls;
     using DevExpress.XtraEditors.Repository;
+    using Devart.SytaTor;
     using Devart.SytaTor.DbObjects;
     using Devart.SytaTor.MySql;
     using Devart.SytaTor.Security;

@@ -137,8 +137,11 @@ namespace DevExpress.XtraEditors
     }
   }
 
-  public class PanelControl : Panel
+  public class PanelControl : Panel, ISupportInitialize
   {
+    public void BeginInit() { }
+    public void EndInit() { }
+
     private readonly AppearanceObject appearance = new AppearanceObject();
     private readonly UserLookAndFeel lookAndFeel;
     private BorderStyles borderStyle = BorderStyles.Default;

@@ -43,7 +43,7 @@ namespace DevExpress.XtraEditors
 
     public decimal Value
     {
-      get { return box.Value; }
+      get { return Convert.ToDecimal(EditValue ?? 0m); }
       set { EditValue = value; }
     }
 

@@ -58,6 +58,9 @@ namespace Devart.Shell.Controls
     /// <summary>Lists the objects (the argument: whether to read them anew instead of from a cache).</summary>
     public Func<bool, ICollection> ObjectsGetter { get; set; }
 
+    /// <summary>Whether a listed object matches a text typed or set in the box (the owner's rule, e.g. ignoring case).</summary>
+    public Func<object, string, bool> ItemsComparer { get; set; }
+
     /// <summary>Whether the next fill reads the objects anew; reset after each fill.</summary>
     public bool ForceRefresh { get; set; }
 

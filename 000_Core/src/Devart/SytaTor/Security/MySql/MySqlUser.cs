@@ -35,10 +35,15 @@ namespace Devart.SytaTor.Security.MySql
     public string X509Issuer { get; set; }
     public string X509Subject { get; set; }
     public Authentications Authentication { get; set; }
-    public int MaxQueries { get; set; }
-    public int MaxUpdates { get; set; }
-    public int MaxConnections { get; set; }
-    public int MaxUserConnections { get; set; }
+    public long MaxQueries { get; set; }
+    public long MaxUpdates { get; set; }
+    public long MaxConnections { get; set; }
+    public long MaxUserConnections { get; set; }
+    public ExpireMode ExpireMode { get; set; }
+    /// <summary>The days a password lives in the Interval mode.</summary>
+    public int ExpireInterval { get; set; }
+    public DateTime ExpireDate { get; set; }
+    public bool AccountLock { get; set; }
 
     /// <summary>The account as MySQL names it: 'name'@'host'.</summary>
     public string Account
@@ -84,6 +89,18 @@ namespace Devart.SytaTor.Security.MySql
         + " MAX_CONNECTIONS_PER_HOUR " + MaxConnections + " MAX_USER_CONNECTIONS " + MaxUserConnections;
     }
 
+    private string PasswordExpire()
+    {
+      if (ExpireMode == ExpireMode.Never) return " PASSWORD EXPIRE NEVER";
+      if (ExpireMode == ExpireMode.Interval) return " PASSWORD EXPIRE INTERVAL " + ExpireInterval + " DAY";
+      return ExpireMode == ExpireMode.Default ? " PASSWORD EXPIRE DEFAULT" : " PASSWORD EXPIRE";
+    }
+
+    private string Lock()
+    {
+      return AccountLock ? " ACCOUNT LOCK" : " ACCOUNT UNLOCK";
+    }
+
     private static IEnumerable<string> Names(PrivilegeCollection privileges)
     {
       return privileges.Where(p => !string.Equals(p.Name, "Grant Option", StringComparison.OrdinalIgnoreCase))
@@ -99,7 +116,8 @@ namespace Devart.SytaTor.Security.MySql
 
     public override string GetDdlText(IOptionGroup options)
     {
-      var script = new StringBuilder("CREATE USER " + Account + Identification() + Require() + Limits() + ";");
+      var script = new StringBuilder("CREATE USER " + Account + Identification() + Require() + Limits()
+        + (ExpireMode != ExpireMode.Default ? PasswordExpire() : string.Empty) + (AccountLock ? Lock() : string.Empty) + ";");
       string grant = Grant(Names(SystemPrivileges), SystemPrivileges.IndexOf("Grant Option") >= 0);
       if (grant != null) script.Append("\n").Append(grant);
       return script.ToString();
@@ -113,7 +131,9 @@ namespace Devart.SytaTor.Security.MySql
         script.Add("RENAME USER " + old.Account + " TO " + Account + ";");
       string alter = (Password != null || AuthenticationPlugin != old.AuthenticationPlugin || AuthenticationPluginString != old.AuthenticationPluginString ? Identification() : string.Empty)
         + (Authentication != old.Authentication || SslCipher != old.SslCipher || X509Issuer != old.X509Issuer || X509Subject != old.X509Subject ? Require() : string.Empty)
-        + (MaxQueries != old.MaxQueries || MaxUpdates != old.MaxUpdates || MaxConnections != old.MaxConnections || MaxUserConnections != old.MaxUserConnections ? Limits() : string.Empty);
+        + (MaxQueries != old.MaxQueries || MaxUpdates != old.MaxUpdates || MaxConnections != old.MaxConnections || MaxUserConnections != old.MaxUserConnections ? Limits() : string.Empty)
+        + (ExpireMode != old.ExpireMode || ExpireMode == ExpireMode.Interval && ExpireInterval != old.ExpireInterval ? PasswordExpire() : string.Empty)
+        + (AccountLock != old.AccountLock ? Lock() : string.Empty);
       if (alter.Length > 0)
         script.Add("ALTER USER " + Account + alter + ";");
       var now = Names(SystemPrivileges).ToList();
@@ -146,6 +166,7 @@ namespace Devart.SytaTor.Security.MySql
       copy.AuthenticationPlugin = AuthenticationPlugin; copy.AuthenticationPluginString = AuthenticationPluginString;
       copy.Authentication = Authentication; copy.SslCipher = SslCipher; copy.X509Issuer = X509Issuer; copy.X509Subject = X509Subject;
       copy.MaxQueries = MaxQueries; copy.MaxUpdates = MaxUpdates; copy.MaxConnections = MaxConnections; copy.MaxUserConnections = MaxUserConnections;
+      copy.ExpireMode = ExpireMode; copy.ExpireInterval = ExpireInterval; copy.ExpireDate = ExpireDate; copy.AccountLock = AccountLock;
       copy.SystemPrivileges = SystemPrivileges.Copy();
       return copy;
     }
