@@ -499,5 +499,18 @@ namespace Tests
         Assert.True(refused == null || refused.Message.Contains("CREATE USER privilege"), refused?.Message);
       }
     }
+  
+
+    [Fact]
+    public void AnExpiryIntervalOutsideOneTo65535DaysIsRefusedBeforeAnythingRuns()
+    {
+      var server = new MySqlLoginServer();
+      using (var control = EditOn("MySqlUserEditors.MySqlUserEditorPage", new MySqlUser("ann", "%", server.Support) { IsNotCreated = false, AuthenticationPlugin = "mysql_native_password" }))
+      {
+        control.Field("cbExpireInterval").Text = "70000";
+        Assert.Throws<MessageException>(() => control.ApplyChanges());
+        Assert.Empty(server.Executed);
+      }
+    }
   }
 }
