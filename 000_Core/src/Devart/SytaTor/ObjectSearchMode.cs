@@ -8,6 +8,10 @@ namespace Devart.SytaTor
     Source,
     Data,
     Names = Name,
-    FullText = Source
+    FullText = Source,
+    SimpleSearch = Name,
+    FullTextSearch = Source,
+    DataSearch = Data,
+    Objects = Name
   }
 }

@@ -12,7 +12,6 @@ using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using Devart.Shell;
 using Devart.Shell.Controls;
 using Devart.Shell.Utils;
-using Devart.SytaTor.Properties;
 using Devart.SytaTor.Utils;
 using DevExpress.Data;
 using DevExpress.Utils.Drawing;
@@ -21,7 +20,6 @@ using DevExpress.XtraEditors.Controls;
 using Wintellect.PowerCollections;
 using DataTable=System.Data.DataTable;
 using Devart.Shell.Interfaces;
-using Devart.Shell.Services;
 using DataRow = System.Data.DataRow;
 
 namespace Devart.SytaTor

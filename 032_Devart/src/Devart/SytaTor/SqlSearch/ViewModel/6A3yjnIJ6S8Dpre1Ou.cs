@@ -1,4 +1,3 @@
-using Devart.SytaTor.SqlSearch.Core;
 
 namespace Devart.SytaTor.SqlSearch.ViewModel
 {
