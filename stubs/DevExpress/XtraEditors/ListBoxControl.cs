@@ -248,10 +248,25 @@ namespace DevExpress.XtraEditors
       get { return items; }
     }
 
+    private SortOrder sortOrder = SortOrder.None;
+
+    /// <summary>The order of the items by their text (None: as added); the items are sorted as they change.</summary>
+    public SortOrder SortOrder
+    {
+      get { return sortOrder; }
+      set
+      {
+        sortOrder = value;
+        OnItemsChanged(this, new CollectionChangeEventArgs(CollectionChangeAction.Refresh, null));
+      }
+    }
+
     /// <summary>Reloads the list box's own items from <see cref="Items"/>, checked as their items say.</summary>
     private void OnItemsChanged(object sender, CollectionChangeEventArgs e)
     {
       ObjectCollection list = base.Items;
+      if (sortOrder != SortOrder.None)
+        items.Sort((a, b) => (sortOrder == SortOrder.Descending ? -1 : 1) * string.Compare(GetItemText(a), GetItemText(b), StringComparison.CurrentCulture));
       BeginUpdate();
       try
       {

@@ -68,6 +68,20 @@ namespace DevExpress.XtraEditors
       Properties.RaisePopup(this, EventArgs.Empty);
     }
 
+    /// <summary>Raised when the popup closes with OK: a handler sets the value the editor takes.</summary>
+    public event QueryResultValueEventHandler QueryResultValue
+    {
+      add { Properties.QueryResultValue += value; }
+      remove { Properties.QueryResultValue -= value; }
+    }
+
+    /// <summary>Raised when the editor shows its value: a handler may give the text shown.</summary>
+    public event QueryDisplayTextEventHandler QueryDisplayText
+    {
+      add { Properties.QueryDisplayText += value; }
+      remove { Properties.QueryDisplayText -= value; }
+    }
+
     public override void ClosePopup()
     {
       ClosePopup(true);
@@ -118,6 +132,18 @@ namespace DevExpress.XtraEditors.Repository
 
     /// <summary>Raised when the popup closes with OK: a handler sets the value the editor takes.</summary>
     public event QueryResultValueEventHandler QueryResultValue;
+
+    public event QueryDisplayTextEventHandler QueryDisplayText;
+
+    /// <summary>The value's text, as a QueryDisplayText handler gives it.</summary>
+    public override string GetDisplayText(object editValue)
+    {
+      QueryDisplayTextEventArgs e = new QueryDisplayTextEventArgs(editValue, base.GetDisplayText(editValue));
+      QueryDisplayTextEventHandler handler = QueryDisplayText;
+      if (handler != null)
+        handler(GetEventSender(), e);
+      return e.DisplayText;
+    }
 
     internal void RaiseQueryResultValue(object sender, QueryResultValueEventArgs e)
     {

@@ -198,6 +198,11 @@ namespace DevExpress.XtraTreeList
 
     public bool AllowIncrementalSearch { get; set; }
 
+    public bool AllowCopyToClipboard { get; set; } = true;
+
+    /// <summary>Whether checking a node checks its children, and their states give the parent's.</summary>
+    public bool AllowRecursiveNodeChecking { get; set; }
+
     public bool ReadOnly { get; set; }
 
     public bool AutoChangeParent { get; set; } = true;

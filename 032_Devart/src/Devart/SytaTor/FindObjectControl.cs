@@ -461,7 +461,7 @@ namespace Devart.SytaTor
 
         if (key != null)
         {
-          MruList list = new MruList();
+          Devart.Shell.Common.MruList list = new Devart.Shell.Common.MruList();
           list.MaxCount = (int)cbObjectName.Properties.MaxItemCount;
           list.LoadFromRegistry(key, "ObjectName");
           foreach (string s in list.ItemList)
@@ -522,7 +522,7 @@ namespace Devart.SytaTor
 
         if (key != null)
         {
-          MruList list = new MruList();
+          Devart.Shell.Common.MruList list = new Devart.Shell.Common.MruList();
           list.MaxCount = (int)cbObjectName.Properties.MaxItemCount;
           foreach (string s in cbObjectName.Properties.Items)
             list.AddItem(s);
@@ -896,8 +896,8 @@ namespace Devart.SytaTor
       this.exLookIn.Name = "exLookIn";
       this.exLookIn.Size = new System.Drawing.Size(256, 403);
       this.exLookIn.TabIndex = 5;
-      this.exLookIn.Collapse += this.expandableControlExpanded;
-      this.exLookIn.Expand += this.expandableControlExpanded;
+      this.exLookIn.ExpandedChanged += this.expandableControlExpanded;
+      this.exLookIn.ExpandedChanged += this.expandableControlExpanded;
       //
       // lbConnection
       //
@@ -1073,8 +1073,8 @@ namespace Devart.SytaTor
       this.exFindOptions.Name = "exFindOptions";
       this.exFindOptions.Size = new System.Drawing.Size(256, 105);
       this.exFindOptions.TabIndex = 6;
-      this.exFindOptions.Expand += this.expandableControlExpanded;
-      this.exFindOptions.Collapse += this.expandableControlExpanded;
+      this.exFindOptions.ExpandedChanged += this.expandableControlExpanded;
+      this.exFindOptions.ExpandedChanged += this.expandableControlExpanded;
 
       //
       // chkCase

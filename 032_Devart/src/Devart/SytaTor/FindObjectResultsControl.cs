@@ -522,7 +522,7 @@ namespace Devart.SytaTor
                 edTextResults.SetProperty("HoldCaret", true);
 			}
 
-            edTextResults.CaretPositionChanged += new EventHandler<CaretPositionChangedEventArgs>(edTextResults_CaretPositionChanged);
+            ((ITextEditorEx)edTextResults).CaretPositionChanged += new EventHandler<CaretPositionChangedEventArgs>(edTextResults_CaretPositionChanged);
             edTextResults.KeyDown +=new KeyEventHandler(edTextResults_KeyDown);
             edTextResults.KeyUp += new KeyEventHandler(edTextResults_KeyUp);
             edTextResults.MouseAction += new EventHandler<TextMouseEventArgs>(edTextResults_MouseAction);
@@ -1324,7 +1324,7 @@ namespace Devart.SytaTor
 				e.Handled = DoEditOrNavigate();
 			}
 
-			if (e.Button == MouseButtons.Right && e.MouseAction==TextMouseAction.Down)
+			if (e.Button == MouseButtons.Right && e.MouseAction==TextMouseAction.MouseDown)
 			{
 				e.Handled = false;
 				this.ShowPopupMenu(Cursor.Position);

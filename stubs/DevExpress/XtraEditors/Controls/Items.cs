@@ -160,6 +160,12 @@ namespace DevExpress.XtraEditors.Controls
       }
     }
 
+    /// <summary>Puts the items in order, telling no one (the list box that asks refills itself).</summary>
+    internal void Sort(Comparison<object> comparison)
+    {
+      items.Sort(comparison);
+    }
+
     public virtual int Add(object item)
     {
       items.Add(item);

@@ -619,6 +619,14 @@ namespace DevExpress.XtraGrid.Views.Grid
       get { return viewInfo; }
     }
 
+    public GridViewInfo GetViewInfo()
+    {
+      return viewInfo;
+    }
+
+    /// <summary>Lets a handler compare two rows by a column itself (the stand-in shows rows in their source's order, so it is not raised).</summary>
+    public event DevExpress.XtraGrid.Views.Base.CustomColumnSortEventHandler CustomColumnSort;
+
     public BaseEdit ActiveEditor
     {
       get { return activeEditor; }
@@ -1115,6 +1123,17 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
     public DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo ViewInfo { get; private set; }
   }
 
+  /// <summary>Where a shown row lies.</summary>
+  public class GridRowInfo : DevExpress.Utils.Drawing.GraphicsInfoArgs
+  {
+    public GridRowInfo(int rowHandle, Rectangle bounds) : base(bounds)
+    {
+      RowHandle = rowHandle;
+    }
+
+    public int RowHandle { get; private set; }
+  }
+
   /// <summary>Where the headers, rows and cells of a grid view lie.</summary>
   public class GridViewInfo
   {
@@ -1203,6 +1222,13 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
       if (!ColumnBands().TryGetValue(column, out band))
         return Rectangle.Empty;
       return new Rectangle(band.X, bounds.Y, band.Width, HeaderHeight);
+    }
+
+    /// <summary>Where a row lies now, or null when it is not shown.</summary>
+    public GridRowInfo GetGridRowInfo(int rowHandle)
+    {
+      Rectangle row = GetRowBounds(rowHandle);
+      return row.IsEmpty ? null : new GridRowInfo(rowHandle, row);
     }
 
     public Rectangle GetRowBounds(int rowHandle)

@@ -4,7 +4,7 @@ namespace Devart.SytaTor.Utils
   /// The help topics of the studio's windows (a window names its topic as its help keyword); the help files were not
   /// shipped, so each keyword answers its own name.
   /// </summary>
-  public static class DbHelpKeywords
+  public static partial class DbHelpKeywords
   {
     public static string ConnectionManager
     {
