@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.Data;
@@ -106,6 +108,7 @@ namespace Tests
         command.Setup(c => c.ExecuteReader()).Returns(() => { queries.Add(command.Object.CommandText); return catalog.CreateDataReader(); });
         var server = new Mock<IServerInformation>();
         server.As<IPropertyProvider>().Setup(p => p.IsPropertySupported(It.IsAny<string>())).Returns(true);
+        server.As<IPropertyProvider>().Setup(p => p.GetProperty("UseSchemaInLocalization")).Returns(false);
         server.SetupGet(s => s.ServerVersionNumber).Returns(11000000);
         var connection = new Mock<IDataConnectionSupport> { DefaultValue = DefaultValue.Mock };
         connection.SetupGet(c => c.Provider).Returns(providerId);
@@ -118,19 +121,83 @@ namespace Tests
         provider.ConnectionSupport = connection.Object;
         provider.AddResultItem += results.Add;
         provider.OperationStop += (s, e) => stopped.Set();
+        if (Window != null)
+          Window(provider, connection);
+        else
+        {
         provider.FindTypes = provider.GetSearchObjectTypes(mode);
         provider.FindOptions = new FindOptions { UseWildCards = true };
         provider.OwnerObjects = databases;
         provider.FindWhat = findWhat;
         provider.NameFilter = nameFilter;
         provider.StartSearch(mode, true);
-        Assert.True(stopped.WaitOne(20000));
+        }
+        // The window's side takes the results on its own thread (this one), so its messages are let through while waiting.
+        for (int wait = 0; !stopped.WaitOne(10) && wait < 2000; wait++)
+          Application.DoEvents();
+        Assert.True(stopped.WaitOne(0));
         return results.Found;
       }
       finally
       {
         if (previous != null)
           ServiceManager.AddService(typeof(IIocContainer).GUID, previous);
+      }
+    }
+
+    // Set by a test that starts the search from the search window (given the provider and the connection) instead.
+    static Action<DbObjectFindProvider, Mock<IDataConnectionSupport>> Window;
+
+    // The Find Object window (032), given a connection and a database as the Find Object command gives them: Start runs a
+    // name search of the text typed in Find what there, through the provider that the connection's database provider gives.
+    [Fact]
+    public void TheFindObjectWindowStartsANameSearchOfItsTextInTheConnectionsDatabase()
+    {
+      var warnings = new List<string>();
+      var saved = new[] { typeof(IDatabaseProviderService), typeof(IDataConnectionService), typeof(IImageRepository), typeof(IMessageService), typeof(IFeaturesService), typeof(IShell), typeof(IVisualStyleService) }
+        .ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      var savedSyncInvoke = ServiceManager.SyncInvoke;
+      Window = (provider, connection) =>
+      {
+        var databaseProvider = new Mock<IDatabaseProvider>();
+        databaseProvider.Setup(p => p.CreateObject("ObjectFindProvider")).Returns(provider);
+        var providers = new Mock<IDatabaseProviderService>();
+        providers.Setup(p => p[It.IsAny<Guid>()]).Returns(databaseProvider.Object);
+        var messages = new Mock<IMessageService> { DefaultValue = DefaultValue.Mock };
+        messages.Setup(m => m.ShowWarning(It.IsAny<IWin32Window>(), It.IsAny<string>())).Callback<IWin32Window, string>((w, text) => warnings.Add(text));
+        ServiceManager.AddService(typeof(IDatabaseProviderService).GUID, providers.Object);
+        ServiceManager.AddService(typeof(IDataConnectionService).GUID, new Mock<IDataConnectionService> { DefaultValue = DefaultValue.Mock }.Object);
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new Mock<IImageRepository> { DefaultValue = DefaultValue.Mock }.Object);
+        ServiceManager.AddService(typeof(IMessageService).GUID, messages.Object);
+        ServiceManager.AddService(typeof(IFeaturesService).GUID, new Mock<IFeaturesService>().Object);
+        ServiceManager.AddService(typeof(IShell).GUID, new Mock<IShell> { DefaultValue = DefaultValue.Mock }.Object);
+        ServiceManager.AddService(typeof(IVisualStyleService).GUID, new Mock<IVisualStyleService> { DefaultValue = DefaultValue.Mock }.Object);
+
+        ServiceManager.SyncInvoke = ServiceManager.SyncInvoke ?? new SynchronizeInvokeEx();
+        var window = new FindObjectControl();
+        ((IFindObjectControl)window).ConnectionSupport = connection.Object;
+        ((IFindObjectControl)window).InitialDatabase = "Sales";
+        var findWhat = (DevExpress.XtraEditors.MRUEdit)typeof(FindObjectControl).GetField("cbFindWhat", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+        findWhat.EditValue = findWhat.Text = "*Customer*";
+        ((DevExpress.XtraEditors.CheckEdit)typeof(FindObjectControl).GetField("chkWildCards", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window)).Checked = true;
+        typeof(FindObjectControl).GetMethod("btStart_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { null, EventArgs.Empty });
+        Assert.Empty(warnings);
+      };
+      try
+      {
+        var queries = new List<string>();
+        var found = Search(ObjectSearchMode.Name, null, null, null, queries,
+          new[] { "Customers", "dbo", "U" }, new[] { "Orders", "dbo", "U" });
+
+        Assert.StartsWith("USE [Sales];", Assert.Single(queries));
+        Assert.Equal("Sales.Customers", Assert.Single(found).Owner + "." + found[0].Name);
+      }
+      finally
+      {
+        Window = null;
+        ServiceManager.SyncInvoke = savedSyncInvoke;
+        foreach (var service in saved.Where(service => service.Value != null))
+          ServiceManager.AddService(service.Key.GUID, service.Value);
       }
     }
 

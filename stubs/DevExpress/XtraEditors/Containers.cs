@@ -137,8 +137,19 @@ namespace DevExpress.XtraEditors
     }
   }
 
-  public class PanelControl : Panel
+  public class PanelControl : Panel, ISupportInitialize
   {
+    /// <summary>A designer's batch of settings: the layout waits until EndInit.</summary>
+    public void BeginInit()
+    {
+      SuspendLayout();
+    }
+
+    public void EndInit()
+    {
+      ResumeLayout();
+    }
+
     private readonly AppearanceObject appearance = new AppearanceObject();
     private readonly UserLookAndFeel lookAndFeel;
     private BorderStyles borderStyle = BorderStyles.Default;
