@@ -20,7 +20,7 @@ namespace Devart.Data
 
     private DataConnection connection;
     private IParameterCollection executionParameters;
-    private SqlLexer lexer;
+    private BlockAwareLexer lexer;
     private SqlParserBase parser;
     /// <summary>
     /// These flags record an explicit user setting, so that attaching a connection does not
@@ -43,7 +43,7 @@ namespace Devart.Data
 
     internal CommandBase()
     {
-      lexer = new SqlLexer();
+      lexer = new BlockAwareLexer();
       parser = new global::SqlExpressionParser(lexer);
     }
 
@@ -250,11 +250,11 @@ namespace Devart.Data
         }
       }
 
-      lexer.SetSource(text);
+      lexer.SetFullText(text);
       SqlNode node = null;
       // When parsing fails, the error message quotes the full command text, including any prefix.
       if (parser.Parse(false))
-        node = parser.GetResult();
+        node = parser.GetSqlNode();
       else
         throw new InvalidOperationException("You have an error in your SQL syntax: '" + GetCommandText() + "'.");
 
