@@ -12,7 +12,7 @@ namespace Devart.Data
 	/// and maps keyword names to indices. Subclasses give the arrays and may add their own keywords
 	/// after LastKeywordIndex.
 	/// </summary>
-	internal abstract class SqlShimConnectionStringBuilder : ConnectionStringBase
+	internal abstract class SqlShimConnectionStringBuilder : ConnectionStringBuilderBase
 	{
 		private bool persistSecurityInfo;
 		/// <summary>
@@ -63,7 +63,7 @@ namespace Devart.Data
 			connectionLifetime = 0;
 			connectionTimeout = 60;
 			defaultCommandTimeout = 60;
-			this.initialization = "";
+			this.initializationCommand = "";
 			metadataServer = null;
 			cacheFolder = null;
 			utcDates = false;
@@ -217,7 +217,7 @@ namespace Devart.Data
 		{
 			get { return proxyOptions.Host; }
 			// String settings use SetValueBase, while value types use SetValue.
-			set { SetValueBase("Proxy Host", value); proxyOptions.Host = value; }
+			set { SetValue("Proxy Host", value); proxyOptions.Host = value; }
 		}
 
 		[Category("Proxy Options")]
@@ -237,7 +237,7 @@ namespace Devart.Data
 		public string ProxyUser
 		{
 			get { return proxyOptions.User; }
-			set { SetValueBase("Proxy User", value); proxyOptions.User = value; }
+			set { SetValue("Proxy User", value); proxyOptions.User = value; }
 		}
 
 		[Category("Proxy Options")]
@@ -250,7 +250,7 @@ namespace Devart.Data
 			get { return proxyOptions.Password; }
 			// PasswordPropertyText masks the value in the property grid; it does not change what
 			// is stored.
-			set { SetValueBase("Proxy Password", value); proxyOptions.Password = value; }
+			set { SetValue("Proxy Password", value); proxyOptions.Password = value; }
 		}
 
 		[Category("Initialization")]
@@ -281,7 +281,7 @@ namespace Devart.Data
 		internal string MetadataServer
 		{
 			get { return metadataServer; }
-			set { SetValueBase("Metadata Server", value); metadataServer = value; }
+			set { SetValue("Metadata Server", value); metadataServer = value; }
 		}
 
 		[Browsable(false)]
@@ -289,7 +289,7 @@ namespace Devart.Data
 		internal String CacheFolder
 		{
 			get { return cacheFolder; }
-			set { SetValueBase("Cache Folder", value); cacheFolder = value; }
+			set { SetValue("Cache Folder", value); cacheFolder = value; }
 		}
 
 		/// <summary>
@@ -404,7 +404,7 @@ namespace Devart.Data
 		/// Builders of any other type are never equal. loginOnly is not used, so the whole string
 		/// is compared.
 		/// </summary>
-		public override bool EquivalentTo(ConnectionStringBase connectionStringBuilder, bool loginOnly)
+		public override bool EquivalentTo(ConnectionStringBuilderBase connectionStringBuilder, bool loginOnly)
 		{
 			var stringBuilderBase = connectionStringBuilder as SqlShimConnectionStringBuilder;
 
@@ -559,9 +559,9 @@ namespace Devart.Data
 				case CommonKeywords.ProxyPassword:
 					return ProxyPassword;				
 				case CommonKeywords.InitializationCommand:
-					return Initialization;
+					return GetInitializationCommands();
 				case CommonKeywords.RunOnceCommand:
-					return RunOnce;
+					return GetRunOnceCommands();
 				case CommonKeywords.MetadataServer:
 					// Reads the field directly, since the property is internal and hidden.
 					return metadataServer;
@@ -590,75 +590,75 @@ namespace Devart.Data
 			switch (index)
 			{
 				case CommonKeywords.PersistSecurityInfo:
-					PersistSecurityInfo = ValueConverter.ToBool(value);
+					PersistSecurityInfo = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
 					break;
 
 				case CommonKeywords.Pooling:
-					Pooling = ValueConverter.ToBool(value);
+					Pooling = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
 					break;
 
 				case CommonKeywords.MinPoolSize:
-					MinPoolSize = ValueConverter.ToInt(value);
+					MinPoolSize = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToInt(value);
 					break;
 
 				case CommonKeywords.MaxPoolSize:
-					MaxPoolSize = ValueConverter.ToInt(value);
+					MaxPoolSize = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToInt(value);
 					break;
 
 				case CommonKeywords.ConnectionLifetime:
-					ConnectionLifetime = ValueConverter.ToInt(value);
+					ConnectionLifetime = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToInt(value);
 					break;
 
 				case CommonKeywords.ConnectionTimeout:
-					ConnectionTimeout = ValueConverter.ToInt(value);
+					ConnectionTimeout = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToInt(value);
 					break;
 
 				case CommonKeywords.DefaultCommandTimeout:
-					DefaultCommandTimeout = ValueConverter.ToInt(value);
+					DefaultCommandTimeout = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToInt(value);
 					break;
 
 				case CommonKeywords.ProxyHost:
-					ProxyHost = ValueConverter.ToText(value);
+					ProxyHost = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 
 				case CommonKeywords.ProxyPort:
-					ProxyPort = ValueConverter.ToInt(value);
+					ProxyPort = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToInt(value);
 					break;
 
 				case CommonKeywords.ProxyUser:
-					ProxyUser = ValueConverter.ToText(value);
+					ProxyUser = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 
 				case CommonKeywords.ProxyPassword:
-					ProxyPassword = ValueConverter.ToText(value);
+					ProxyPassword = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 
 				case CommonKeywords.InitializationCommand:
-					Initialization = ValueConverter.ToText(value);
+					SetInitializationCommands(Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value));
 					break;
 
 				case CommonKeywords.RunOnceCommand:
-					RunOnce = ValueConverter.ToText(value);
+					SetRunOnceCommands(Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value));
 					break;
 
 				case CommonKeywords.MetadataServer:
-					MetadataServer = ValueConverter.ToText(value);
+					MetadataServer = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 				
 				case CommonKeywords.CacheFolder:
-					CacheFolder = ValueConverter.ToText(value);
+					CacheFolder = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 
 				case CommonKeywords.UtcDates:
-					UtcDates = ValueConverter.ToBool(value);
+					UtcDates = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
 					break;
 
 				case CommonKeywords.Readonly:
-					Readonly = ValueConverter.ToBool(value);
+					Readonly = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
 					break;
 
 				case CommonKeywords.LocalSQLEngine:
-					LocalSQLEngine = ValueConverter.ToBool(value);
+					LocalSQLEngine = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
 					break;
 
 				default:
@@ -720,11 +720,11 @@ namespace Devart.Data
 					break;
 
 				case CommonKeywords.InitializationCommand:
-					initialization = string.Empty;
+					initializationCommand = string.Empty;
 					break;
 					
 				case CommonKeywords.RunOnceCommand:
-					runOnce = string.Empty;
+					runOnceCommand = string.Empty;
 					break;
 
 				case CommonKeywords.MetadataServer:

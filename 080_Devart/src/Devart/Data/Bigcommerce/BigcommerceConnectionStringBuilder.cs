@@ -107,7 +107,7 @@ namespace Devart.Data.Bigcommerce
 			{
 				// Records the value in the underlying keyword store before caching it in the
 				// field.
-				a("Authentication Type", (int)value);
+				SetValue("Authentication Type", (int)value);
 				authenticationType = value;
 			}
 		}
@@ -121,7 +121,7 @@ namespace Devart.Data.Bigcommerce
 			get => server;
 			set
 			{
-				b("Server", value);
+				SetValue("Server", value);
 				server = value;
 			}
 		}
@@ -135,7 +135,7 @@ namespace Devart.Data.Bigcommerce
 			get => userId;
 			set
 			{
-				b("User Id", value);
+				SetValue("User Id", value);
 				userId = value;
 			}
 		}
@@ -150,7 +150,7 @@ namespace Devart.Data.Bigcommerce
 			get => authenticationToken;
 			set
 			{
-				b("Authentication Token", value);
+				SetValue("Authentication Token", value);
 				authenticationToken = value;
 			}
 		}
@@ -164,7 +164,7 @@ namespace Devart.Data.Bigcommerce
 			get => storeId;
 			set
 			{
-				b("Store Id", value);
+				SetValue("Store Id", value);
 				storeId = value;
 			}
 		}
@@ -179,7 +179,7 @@ namespace Devart.Data.Bigcommerce
 			get => clientId;
 			set
 			{
-				b("Client Id", value);
+				SetValue("Client Id", value);
 				clientId = value;
 			}
 		}
@@ -194,7 +194,7 @@ namespace Devart.Data.Bigcommerce
 			get => accessToken;
 			set
 			{
-				b("Access Token", value);
+				SetValue("Access Token", value);
 
 				accessToken = value;
 			}
@@ -209,12 +209,12 @@ namespace Devart.Data.Bigcommerce
 			get => storeDates;
 			set
 			{
-				a("Store Dates", value);
+				SetValue("Store Dates", value);
 				storeDates = value;
 			}
 		}
 
-		public override bool EquivalentTo(ConnectionStringBase connectionStringBuilder, bool loginOnly)
+		public override bool EquivalentTo(ConnectionStringBuilderBase connectionStringBuilder, bool loginOnly)
 		{
 			var dbConnectionStringBuilder = connectionStringBuilder as BigcommerceConnectionStringBuilder;
 			if (dbConnectionStringBuilder == null)
@@ -281,25 +281,25 @@ namespace Devart.Data.Bigcommerce
 					AuthenticationType = ConvertToAuthenticationType(value);
 					break;
 				case 19:
-					Server = ValueConverter.ToText(value);
+					Server = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 				case 20:
-					UserId = ValueConverter.ToText(value);
+					UserId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 				case 21:
-					AuthenticationToken = ValueConverter.ToText(value);
+					AuthenticationToken = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 				case 22:
-					StoreId = ValueConverter.ToText(value);
+					StoreId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 				case 23:
-					ClientId = ValueConverter.ToText(value);
+					ClientId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 				case 24:
-					AccessToken = ValueConverter.ToText(value);
+					AccessToken = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 				case 25:
-					StoreDates = ValueConverter.ToBool(value);
+					StoreDates = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
 					break;
 				default:
 					base.SetAt(index, keyword, value);
@@ -361,7 +361,7 @@ namespace Devart.Data.Bigcommerce
 		{
 			if (value is AuthenticationType)
 				return (AuthenticationType)value;
-			var text = ValueConverter.ToText(value);
+			var text = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 			// Case-insensitive; an empty value means Basic.
 			switch (text.ToLowerInvariant())
 			{

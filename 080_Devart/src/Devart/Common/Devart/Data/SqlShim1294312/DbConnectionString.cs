@@ -118,7 +118,7 @@ namespace Devart.Common.Devart.Data.SqlShim1294312
 
 		public override bool CanResetValue(object component)
 		{
-			ConnectionStringBase builder = component as ConnectionStringBase;
+			ConnectionStringBuilderBase builder = component as ConnectionStringBuilderBase;
 			if (builder != null)
 			{
 				// Reset is offered only when the keyword has a stored value.
@@ -129,7 +129,7 @@ namespace Devart.Common.Devart.Data.SqlShim1294312
 
 		public override object GetValue(object component)
 		{
-			ConnectionStringBase builder = component as ConnectionStringBase;
+			ConnectionStringBuilderBase builder = component as ConnectionStringBuilderBase;
 			object obj2;
 			if ((builder != null) && builder.TryGetValue(this.DisplayName, out obj2))
 			{
@@ -141,7 +141,7 @@ namespace Devart.Common.Devart.Data.SqlShim1294312
 
 		public override void ResetValue(object component)
 		{
-			ConnectionStringBase builder = component as ConnectionStringBase;
+			ConnectionStringBuilderBase builder = component as ConnectionStringBuilderBase;
 			if (builder != null)
 			{
 				// Removing the keyword restores its default.
@@ -155,7 +155,7 @@ namespace Devart.Common.Devart.Data.SqlShim1294312
 
 		public override void SetValue(object component, object value)
 		{
-			ConnectionStringBase builder = component as ConnectionStringBase;
+			ConnectionStringBuilderBase builder = component as ConnectionStringBuilderBase;
 			if (builder != null)
 			{
 				// An empty string from the grid becomes null, so clearing a text field removes the
@@ -175,13 +175,13 @@ namespace Devart.Common.Devart.Data.SqlShim1294312
 		/// Does nothing here; subclasses override it to refresh dependent state after a notifying
 		/// change.
 		/// </summary>
-		protected virtual void RefreshComponent(ConnectionStringBase component)
+		protected virtual void RefreshComponent(ConnectionStringBuilderBase component)
 		{
 		}
 
 		public override bool ShouldSerializeValue(object component)
 		{
-			ConnectionStringBase builder = component as ConnectionStringBase;
+			ConnectionStringBuilderBase builder = component as ConnectionStringBuilderBase;
 			if (builder != null)
 			{
 				return builder.ShouldSerialize(this.DisplayName);
