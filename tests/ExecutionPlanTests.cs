@@ -52,7 +52,7 @@ namespace Tests
 
     static object LoadPlan(string xml)
     {
-      return Call("Devart.SytaTor.SqlServer.Profiler.MsSqlProfiler", "LoadPlan", xml);
+      return Call("Devart.SytaTor.SqlServer.Profiler.MsSqlProfiler", "ReadPlan", xml);
     }
 
     static ProfilerElement StatementElement(object plan, int statementId)

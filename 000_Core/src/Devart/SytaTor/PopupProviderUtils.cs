@@ -16,7 +16,7 @@ namespace Devart.SytaTor
     }
 
     /// <summary>The database object a menu was opened on: the object itself, or the object of its explorer node.</summary>
-    public static IDbObject GetDbObject(object instance)
+    public static IDbObject GetDbObject(this object instance)
     {
       IDbObject dbObject = instance as IDbObject;
       INode node = instance as INode;

@@ -58,10 +58,10 @@ namespace Devart.SytaTor.SqlServer
 
             builder.Register<SqlCommandParametersControl, IParametersControl>();
             builder.Register<ConnectionsGridControl, ConnectionsGridControl>();
-            builder.Register<UI.Presenters.DestinationPresenter, UI.Interfaces.IDestinationPresenter>();
-            builder.Register<UI.Presenters.DatabaseComboBoxPresenter, UI.Interfaces.IDatabaseComboBoxPresenter>();
-            builder.Register<UI.Presenters.DatabaseDestinationPresenter, UI.Interfaces.IDatabaseDestinationPresenter>();
-            builder.Register<SqlServerTableDestinationPresenter, UI.Interfaces.ITableDestinationPresenter>();
+            builder.Register<SytaTor.UI.Presenters.DestinationPresenter, SytaTor.UI.Interfaces.IDestinationPresenter>();
+            builder.Register<SytaTor.UI.Presenters.DatabaseComboBoxPresenter, SytaTor.UI.Interfaces.IDatabaseComboBoxPresenter>();
+            builder.Register<SytaTor.UI.Presenters.DatabaseDestinationPresenter, SytaTor.UI.Interfaces.IDatabaseDestinationPresenter>();
+            builder.Register<SqlServerTableDestinationPresenter, SytaTor.UI.Interfaces.ITableDestinationPresenter>();
             builder.Register<TableDestinationWithSchemaPresenter, ITableDestinationWithSchemaPresenter>();
         }
     }

@@ -556,7 +556,7 @@ namespace Devart.SytaTor.SqlServer
             switch (id)
             {
                 case "SqlProfiler":
-                    return new MsSqlProfilerOptionGroup();
+                    return new SqlProfilerOptionGroup();
                 case "ProfilerPageSettings":
                     return new global::Devart.SytaTor.Diagramming.DiagrammingOptionsGroup();
                 case "SqlServerQueryExecution":
@@ -571,11 +571,11 @@ namespace Devart.SytaTor.SqlServer
             switch (id)
             {
                 case "ProfilerGeneral":
-                    return new MsSqlProfilerOptionsControl();
+                    return new SqlProfilerOptionsControl("SqlProfiler");
                 case "Page":
-                    return new ProfilerOptionsPagePage();
+                    return new global::Devart.SytaTor.Diagramming.OptionsPagePage("ProfilerPageSettings");
                 case "Print":
-                    return new ProfilerOptionsPagePrint();
+                    return new global::Devart.SytaTor.Diagramming.OptionsPagePrint("ProfilerPageSettings");
                 case "QueryExecutionGeneral":
                     // The id string passed here matches the group id handled in CreateOptionGroup.
                     return new QueryExecutionOptionsControl("SqlServerQueryExecution");

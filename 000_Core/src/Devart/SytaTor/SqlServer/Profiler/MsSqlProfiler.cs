@@ -46,11 +46,42 @@ namespace Devart.SytaTor.SqlServer.Profiler
         }
 
         /// <summary>A plan read from its XML (the XML kept with it).</summary>
-        public static ShowPlanXML LoadPlan(string xml)
+        public static ShowPlanXML ReadPlan(string xml)
         {
             var plan = (ShowPlanXML)planSerializer.Deserialize(new StringReader(xml));
             plan.Xml = xml;
             return plan;
+        }
+
+        /// <summary>
+        /// Loads a saved plan file (.sqlplan) as the profiler's result, its statements' text as the query; false where
+        /// the file is not there or holds no plan.
+        /// </summary>
+        public bool LoadPlan(string fileName)
+        {
+            if (!File.Exists(fileName))
+                return false;
+            ShowPlanXML plan;
+            try
+            {
+                plan = ReadPlan(File.ReadAllText(fileName));
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
+            }
+            ProfilerElement[] elements = CreateProfilerElements(new[] { plan });
+            if (elements.Length == 0)
+                return false;
+            var query = new List<string>();
+            foreach (var batch in plan.BatchSequence)
+                foreach (var block in batch)
+                    if (block.Items != null)
+                        foreach (var statement in block.Items)
+                            query.Add(statement.StatementText);
+            plan.SqlQuery = string.Join(Environment.NewLine, query);
+            profilerResult = new ProfilerHistoryElement(plan.SqlQuery, File.GetLastWriteTime(fileName), 0, GetPropertiesTable(), elements);
+            return true;
         }
 
         /// <summary>The profiler's element of one statement of a plan: its diagram, plan tree, top operations, plan XML and, where measured, its table reads.</summary>
@@ -113,7 +144,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
                                 while (reader.Read())
                                     if (isPlan)
                                     {
-                                        var plan = LoadPlan(reader.GetString(0));
+                                        var plan = ReadPlan(reader.GetString(0));
                                         plan.Actual = !planOnly;
                                         plan.SqlQuery = query;
                                         plans.Add(plan);
