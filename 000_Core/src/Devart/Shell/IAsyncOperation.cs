@@ -17,5 +17,9 @@ namespace Devart.Shell
     bool HasCompleted { get; }
 
     void Cancel();
+
+    event System.EventHandler<AsyncOperationEventArgs> Done;
+
+    void Start(bool inCurrentThread);
   }
 }

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
     /// <summary>
     /// The SQL Server query profiler, written from its callers (037's provider registration, SQL document, profiler view and history): it runs a query with the server's XML plans turned on and makes, for each statement of each plan, the profiler's elements (diagram, plan tree, top operations, plan XML, table reads); It registers the plan view models the plan's elements are shown through.
     /// </summary>
-    internal class MsSqlProfiler : SqlProfiler
+    internal partial class MsSqlProfiler : SqlProfiler
     {
         /// <summary>The column of the result sets that carry a statement's XML plan.</summary>
         private const string ShowPlanColumn = "Microsoft SQL Server 2005 XML Showplan";
@@ -136,6 +136,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
                     command.ExecuteNonQuery();
                     try
                     {
+                        StartMonitor(command, query);
                         command.CommandText = query;
                         using (var reader = command.ExecuteReader())
                             do
@@ -164,7 +165,9 @@ namespace Devart.SytaTor.SqlServer.Profiler
                 command = null;
                 connectionSupport.UnlockIDbConnection(connection);
             }
-            return new ProfilerHistoryElement(query, start, (float)(DateTime.Now - start).TotalMilliseconds, GetPropertiesTable(), CreateProfilerElements(plans));
+            var result = new ProfilerHistoryElement(query, start, (float)(DateTime.Now - start).TotalMilliseconds, GetPropertiesTable(), CreateProfilerElements(plans));
+            StopMonitor(result);
+            return result;
         }
     }
 }
