@@ -50,7 +50,7 @@ namespace Devart.Shell.Common
     /// Registers the handlers of the command; registering again replaces them. A command without
     /// an update handler is enabled whenever it is asked about.
     /// </summary>
-    public virtual void RegisterCommandHandlers(string commandName, string commandGroup, CommandHandler invokeHandler, CommandHandler updateHandler)
+    public virtual void RegisterCommandHandlers(string commandName, string commandGroup, CommandHandler invokeHandler, CommandHandler updateHandler = null)
     {
       HandlerEntry entry = new HandlerEntry();
       entry.Invoke = invokeHandler;
