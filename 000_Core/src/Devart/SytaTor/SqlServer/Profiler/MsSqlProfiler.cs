@@ -80,7 +80,9 @@ namespace Devart.SytaTor.SqlServer.Profiler
                         foreach (var statement in block.Items)
                             query.Add(statement.StatementText);
             plan.SqlQuery = string.Join(Environment.NewLine, query);
-            profilerResult = new ProfilerHistoryElement(plan.SqlQuery, File.GetLastWriteTime(fileName), 0, GetPropertiesTable(), elements);
+            // A plan file opened with no connection has no server to describe.
+            bool connected = SqlExecutor != null && SqlExecutor.ConnectionSupport != null;
+            profilerResult = new ProfilerHistoryElement(plan.SqlQuery, File.GetLastWriteTime(fileName), 0, connected ? GetPropertiesTable() : null, elements);
             return true;
         }
 
