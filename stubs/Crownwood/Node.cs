@@ -87,7 +87,25 @@ namespace Crownwood.DotNetMagic.Controls
           Checked = check;
         else
           TreeControl?.InvalidateNodeDrawing();
+        NotifyCheckState(false);
       }
+    }
+
+    private CheckState raisedCheckState;
+
+    /// <summary>Raised when the node's check state changes (set in code or clicked by the user).</summary>
+    public event System.EventHandler CheckStateChanged;
+
+    /// <summary>Raises CheckStateChanged once for each new state; a click by the user ends a mixed state.</summary>
+    internal void NotifyCheckState(bool byUser)
+    {
+      if (byUser)
+        checkState = Checked ? CheckState.Checked : CheckState.Unchecked;
+      CheckState state = CheckState;
+      if (state == raisedCheckState)
+        return;
+      raisedCheckState = state;
+      CheckStateChanged?.Invoke(this, System.EventArgs.Empty);
     }
 
     /// <summary>How the node shows its check box (Inherit: as its tree).</summary>

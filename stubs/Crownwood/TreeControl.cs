@@ -161,6 +161,17 @@ namespace Crownwood.DotNetMagic.Controls
       }
     }
 
+    /// <summary>Where the lines between nodes are drawn (the native tree draws them everywhere or nowhere).</summary>
+    public LineBoxVisibility LineVisibility
+    {
+      get { return !ShowLines ? LineBoxVisibility.Nowhere : ShowRootLines ? LineBoxVisibility.Everywhere : LineBoxVisibility.OnlyBelowRoot; }
+      set
+      {
+        ShowLines = value != LineBoxVisibility.Nowhere;
+        ShowRootLines = value == LineBoxVisibility.Everywhere || value == LineBoxVisibility.OnlyAtRoot;
+      }
+    }
+
     /// <summary>Whether a click on a selected node starts editing its label.</summary>
     public bool AutoEdit
     {
@@ -565,6 +576,7 @@ namespace Crownwood.DotNetMagic.Controls
     protected override void OnAfterCheck(TreeViewEventArgs e)
     {
       base.OnAfterCheck(e);
+      (e.Node as Node)?.NotifyCheckState(e.Action != TreeViewAction.Unknown);
       OnAfterCheck(e.Node as Node);
       AfterCheck?.Invoke(this, new NodeEventArgs(e.Node as Node));
     }

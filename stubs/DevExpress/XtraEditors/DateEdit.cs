@@ -42,9 +42,17 @@ namespace DevExpress.XtraEditors
 
     public event CustomDrawDayNumberCellEventHandler DrawItem;
 
+    /// <summary>Raised when the picker's calendar closes; a handler may change the value taken or refuse it.</summary>
+    public event DevExpress.XtraEditors.Controls.CloseUpEventHandler CloseUp
+    {
+      add { Properties.CloseUp += value; }
+      remove { Properties.CloseUp -= value; }
+    }
+
     public DateEdit()
     {
       picker.ValueChanged += OnPickerValueChanged;
+      picker.CloseUp += OnPickerCloseUp;
       HookInner(picker);
       Controls.Add(picker);
       SetEditValueCore(picker.Value.Date);
@@ -103,6 +111,14 @@ namespace DevExpress.XtraEditors
       if (EditValue is DateTime)
         picker.Value = (DateTime)EditValue;
       syncing = false;
+    }
+
+    private void OnPickerCloseUp(object sender, EventArgs e)
+    {
+      var args = new DevExpress.XtraEditors.Controls.CloseUpEventArgs(picker.Value, true);
+      Properties.RaiseCloseUp(this, args);
+      if (args.AcceptValue)
+        EditValue = args.Value;
     }
 
     private void OnPickerValueChanged(object sender, EventArgs e)

@@ -53,6 +53,22 @@ namespace Devart.Shell.Controls
 
     public string SelectedFile { get { return fileBox.Text; } set { fileBox.Text = value; } }
 
+    /// <summary>The files named in the file name box (several split by ';'), each in the chosen folder; null when none is named.</summary>
+    public string[] SelectedFiles
+    {
+      get
+      {
+        string[] names = SelectedFile.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+        if (names.Length == 0)
+          return null;
+        string folder = SelectedPath;
+        string separator = folder.StartsWith("/", StringComparison.Ordinal) ? "/" : "\\";
+        for (int i = 0; i < names.Length; i++)
+          names[i] = folder.Length == 0 || folder.EndsWith(separator, StringComparison.Ordinal) ? folder + names[i].Trim() : folder + separator + names[i].Trim();
+        return names;
+      }
+    }
+
     /// <summary>The chosen folder, in the form the provider's source uses.</summary>
     public string SelectedPath
     {

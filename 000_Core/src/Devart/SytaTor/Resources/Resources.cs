@@ -29,6 +29,10 @@ namespace Devart.SytaTor.Resources
       get { return (Icon)Get("ExecuteScriptIcon", () => Icon.FromHandle(new Bitmap(32, 32).GetHicon())); }
     }
 
+    /// <summary>The icons of the SQL Server backup and restore wizards.</summary>
+    public static Icon BackupDataIcon { get { return (Icon)Get("BackupDataIcon", () => Icon.FromHandle(new Bitmap(32, 32).GetHicon())); } }
+    public static Icon RestoreDataIcon { get { return (Icon)Get("RestoreDataIcon", () => Icon.FromHandle(new Bitmap(32, 32).GetHicon())); } }
+
     /// <summary>The loading picture shown on a light skin.</summary>
     public static Image LoadingCircleLight
     {

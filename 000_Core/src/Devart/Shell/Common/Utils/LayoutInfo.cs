@@ -66,6 +66,12 @@ namespace Devart.Shell.Common.Utils
     /// <summary>The dialog is centred on the screen.</summary>
     CenterScreen = 0x800000,
     /// <summary>The dialog keeps its minimum size (scaled with the dialog, as ScalableMinSize).</summary>
-    MinimumSize = ScalableMinSize
+    MinimumSize = ScalableMinSize,
+    /// <summary>The dialog's minimum size bounds it (second name of ScalableMinSize).</summary>
+    IsMinSizeConstraint = ScalableMinSize,
+    /// <summary>The dialog's maximum size bounds it.</summary>
+    IsMaxSizeConstraint = 0x1000000,
+    /// <summary>The dialog's size is a constraint its controls are laid out in.</summary>
+    IsSizeConstraint = 0x2000000
   }
 }

@@ -15,7 +15,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
         {
             var container = ServiceManager.GetContainer(Constants.SqlProviderId);
 
-            var compareService = ServiceManager.GetContainer(Constants.SqlProviderId).Resolve<Compare.IComparisonService>();
+            var compareService = ServiceManager.GetContainer(Constants.SqlProviderId).Resolve<IComparisonService>();
 
             var compareOptions = compareService.Container.Resolve<ISchemaComparisonOptions>();
             compareOptions.SetValue("CompareServerObjects", true);

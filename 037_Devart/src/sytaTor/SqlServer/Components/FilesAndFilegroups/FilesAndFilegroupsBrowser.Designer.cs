@@ -64,10 +64,10 @@ namespace sytaTor.SqlServer.Components.FilesAndFilegroups
             | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
             this.treeFilesAndFilegroups.AutoEdit = false;
-            this.treeFilesAndFilegroups.CheckStates = Crownwood.DotNetMagic.Controls.CheckStates.ThreeStates;
+            this.treeFilesAndFilegroups.CheckStates = Crownwood.DotNetMagic.Controls.CheckStates.ThreeStateCheck;
             this.tlpLayout.SetColumnSpan(this.treeFilesAndFilegroups, 2);
             this.treeFilesAndFilegroups.FocusNode = null;
-            this.treeFilesAndFilegroups.LineVisibility = Crownwood.DotNetMagic.Controls.LineBoxVisibility.HideAlways;
+            this.treeFilesAndFilegroups.LineVisibility = Crownwood.DotNetMagic.Controls.LineBoxVisibility.Nowhere;
             this.treeFilesAndFilegroups.Location = new System.Drawing.Point(0, 0);
             this.treeFilesAndFilegroups.Margin = new System.Windows.Forms.Padding(0);
             this.treeFilesAndFilegroups.Name = "treeFilesAndFilegroups";
