@@ -60,6 +60,12 @@ namespace DevExpress.XtraGrid.Columns
   {
     public static readonly ColumnFilterInfo Empty = new ColumnFilterInfo(string.Empty);
 
+    /// <summary>No filter.</summary>
+    public ColumnFilterInfo()
+      : this(string.Empty)
+    {
+    }
+
     public ColumnFilterInfo(string filterString)
     {
       FilterString = filterString ?? string.Empty;

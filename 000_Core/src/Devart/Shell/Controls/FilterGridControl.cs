@@ -50,6 +50,13 @@ namespace Devart.Shell.Controls
       set { textBox.Text = value; }
     }
 
+    /// <summary>Clears the typed text and shows all the view's rows again.</summary>
+    public void ResetFilter()
+    {
+      FilterText = string.Empty;
+      UpdateFilter();
+    }
+
     /// <summary>Applies the typed text to the view (no filter while the box is disabled).</summary>
     public void UpdateFilter()
     {

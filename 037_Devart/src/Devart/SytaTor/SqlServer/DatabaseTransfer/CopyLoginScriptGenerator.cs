@@ -76,7 +76,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
                     {
                         loginClone = login.Clone() as SqlLogin;
                         loginClone.IsEnabled = true;
-                        builder.AppendLine(compareService.GetAlterScript(login, loginClone, compareOptions, true, false, true));
+                        builder.AppendLine(compareService.GetAlterScript(new List<IDbObject> { login }, new List<IDbObject> { loginClone }, compareOptions, true, false, true));
                     }
 
                     // Both lists are reused, so they are cleared to keep each script to a single
