@@ -117,7 +117,7 @@ namespace Devart.SytaTor.Controls {
         /// Replaces the whole list. The drop-down arrow is hidden when the list is empty. A null
         /// collection throws in foreach.
         /// </summary>
-        public void LoadTemplateList(System.Collections.Specialized.StringCollection templates) {
+        public void LoadTemplateList(System.Collections.IEnumerable templates) {
             Templates.Clear();
             foreach(string s in templates)
                 Templates.Add(new TemplateEntry(s));

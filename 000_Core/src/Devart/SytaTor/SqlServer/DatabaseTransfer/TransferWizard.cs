@@ -66,6 +66,26 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
       }
     }
 
+    /// <summary>Whether the copy's settings came from a loaded project (its logins mode is then kept).</summary>
+    public bool TransferInfoLoadedFromTemplate { get; private set; }
+
+    /// <summary>Loads a saved copy database project into the copy's settings (the Load Project control's handler); false when it cannot be read.</summary>
+    public bool LoadTemplate(string fileName)
+    {
+      try
+      {
+        new DbTransferTemplate(TransferInfo).LoadFromFile(fileName);
+      }
+      catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is System.Xml.XmlException || e is FormatException)
+      {
+        MessageBox.Show(e.Message, Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        return false;
+      }
+      TransferInfoLoadedFromTemplate = true;
+      CustomTemplates.AddItem(fileName);
+      return true;
+    }
+
     /// <summary>True when both connections name the same server (their data sources, whatever their case).</summary>
     public static bool CheckIsSameServer(IDataConnectionSupport source, IDataConnectionSupport target)
     {

@@ -21,7 +21,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
         private TransferDatabaseTask task;
 
         public SqlTransferCommandLineProvider(Guid providerId)
-            : base(providerId)
+            : base()
         {
             optionsReader = new OptionsReader();
         }
