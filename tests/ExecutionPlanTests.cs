@@ -123,7 +123,7 @@ namespace Tests
     public void ProfilingResult_IsShownByTheSqlServerProfilerControl_OnItsDiagram()
     {
       typeof(TextCompareTests).GetMethod("Service", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); // the shared host services
-      if (!ServiceManager.IsServiceRegistered<IDocumentService>())
+      if (ServiceManager.TryGetService<IDocumentService>() == null) // another test's host may have registered none that answers
       {
         IDocumentService documents = new Mock<IDocumentService> { DefaultValue = DefaultValue.Mock }.Object;
         ServiceManager.RegisterService(typeof(IDocumentService).GUID, id => documents);
