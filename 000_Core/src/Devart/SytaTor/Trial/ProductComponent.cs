@@ -1,0 +1,13 @@
+// Stand-in for the licence-server client library (which no served package holds): it accepts no key,
+// so the product is never licensed and the evaluation counts as expired.
+using Devart.Shell;
+
+namespace Devart.SytaTor.Trial
+{
+  public class ProductComponent
+  {
+    private static readonly ProductComponent current = new ProductComponent();
+    public static ProductComponent GetCurrent() { return current; }
+    public void InitializePart(IProductInfo product, IInitializeContainer container) { }
+  }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the licence-server client library (which no served package holds): it accepts no key,
+// so the product is never licensed and the evaluation counts as expired.
+using Devart.Shell;
+
+namespace Devart.SytaTor.Trial
+{
+  /// <summary>Joins the licence client to the shell.</summary>
+  public class ShellActivationAdapter
+  {
+    public ShellActivationAdapter(IProductInfo product, IInitializeContainer container) { }
+    public object GetSetupAvatarRetriever() { return null; }
+  }
+}
