@@ -269,6 +269,12 @@ namespace DevExpress.Utils
       return cache == null ? new SolidBrush(GetBackColor()) : cache.GetSolidBrush(GetBackColor());
     }
 
+    /// <summary>Fills the bounds with the back colour.</summary>
+    public void FillRectangle(GraphicsCache cache, Rectangle bounds)
+    {
+      cache.Graphics.FillRectangle(GetBackBrush(cache), bounds);
+    }
+
     public void DrawBackground(GraphicsCache cache, Rectangle bounds)
     {
       if (!backColor.IsEmpty)

@@ -11,6 +11,9 @@ namespace DevExpress.XtraEditors
   [ToolboxItem(false)]
   public class BaseEdit : BaseControl, ISupportInitialize
   {
+    /// <summary>The icon an editor shows beside an invalid value.</summary>
+    public static System.Drawing.Image DefaultErrorIcon { get; } = System.Drawing.SystemIcons.Error.ToBitmap();
+
     private RepositoryItem properties;
 
     /// <summary>The registration of this editor; an editor of a registered kind gives its own.</summary>

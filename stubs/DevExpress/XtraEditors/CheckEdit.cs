@@ -24,6 +24,9 @@ namespace DevExpress.XtraEditors
   public class CheckEdit : BaseCheckEdit
   {
     private readonly CheckBox box;
+
+    /// <summary>Whether a layout control sizes the editor to its text (a layout setting; the editor keeps its own size).</summary>
+    public bool AutoSizeInLayoutControl { get; set; }
     private bool syncing;
 
     public event EventHandler CheckStateChanged;

@@ -129,6 +129,9 @@ namespace DevExpress.XtraGrid.Columns
 
     public string FieldName { get; set; }
 
+    /// <summary>The column's handle: its index in the view's columns.</summary>
+    public int ColumnHandle { get { return AbsoluteIndex; } }
+
     public int AbsoluteIndex
     {
       get { return View == null ? -1 : View.Columns.IndexOf(this); }

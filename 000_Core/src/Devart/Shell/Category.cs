@@ -16,11 +16,11 @@ namespace Devart.Shell
 
     public Guid Id { get; private set; }
 
-    public string Name { get; private set; }
+    public string Name { get; set; }
 
     public CategoryShape Shape { get; private set; }
 
-    public Color Color { get; private set; }
+    public Color Color { get; set; }
 
     public object Clone()
     {

@@ -8,6 +8,7 @@ namespace Devart.SytaTor
   public static class HelpKeywords
   {
     public const string AttachDatabaseForm = "AttachDatabaseForm";
+    public const string fast_code_shortcuts_ssms_titlesandtabs = "fast_code_shortcuts_ssms_titlesandtabs";
     public const string BackupDatabaseBackupOptionsPage = "BackupDatabaseBackupOptionsPage";
     public const string BackupDatabaseFinishPage = "BackupDatabaseFinishPage";
     public const string BackupDatabaseGeneralPage = "BackupDatabaseGeneralPage";

@@ -4,6 +4,7 @@ namespace DevExpress.XtraEditors.ViewInfo
   public enum CalcButtonType
   {
     None,
-    Simple
+    Simple,
+    DropDown
   }
 }

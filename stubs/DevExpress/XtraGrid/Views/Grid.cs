@@ -1238,6 +1238,12 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
     /// <summary>Where the cell's value is drawn; an empty rectangle draws no value.</summary>
     public Rectangle CellValueRect { get; set; }
 
+    /// <summary>The value the cell shows.</summary>
+    public object CellValue
+    {
+      get { return Column != null && Column.View != null ? Column.View.GetRowCellValue(RowHandle, Column) : null; }
+    }
+
     public int RowHandle { get; private set; }
 
     public GridColumn Column { get; private set; }

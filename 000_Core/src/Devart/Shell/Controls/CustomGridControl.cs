@@ -19,6 +19,15 @@ namespace Devart.Shell.Controls
     /// <summary>The grid's shortcut menu, shown where the right mouse button is released (null: none).</summary>
     public DevExpress.XtraBars.PopupMenu PopupMenu { get; set; }
 
+    /// <summary>Raised for each key pressed in the grid.</summary>
+    public event System.Windows.Forms.KeyEventHandler ProcessGridKey;
+
+    protected override void OnKeyDown(System.Windows.Forms.KeyEventArgs e)
+    {
+      base.OnKeyDown(e);
+      ProcessGridKey?.Invoke(this, e);
+    }
+
     protected override void OnMouseUp(System.Windows.Forms.MouseEventArgs e)
     {
       base.OnMouseUp(e);

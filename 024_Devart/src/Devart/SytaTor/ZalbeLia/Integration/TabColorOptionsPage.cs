@@ -225,7 +225,7 @@ namespace Devart.SytaTor.ZalbeLia.Integration
             if (service == null)
                 return;
 
-            envProvider = service.GetCategoryProvider(SytaTor.Constants.SqlProviderId);
+            envProvider = service.GetCategoryProvider(Devart.Shell.Constants.SqlProviderId);
 
             UpdateFromGroup(group);
 
@@ -325,7 +325,7 @@ namespace Devart.SytaTor.ZalbeLia.Integration
 
         private void ResetCategoryToDefault()
         {
-            envProvider?.Reset();
+            (envProvider as CategoryProvider)?.ResetToDefaults();
         }
 
         private void ApplyTabsColorMatchesChanges()

@@ -34,8 +34,8 @@ namespace Devart.SytaTor.ZalbeLia.Integration
             InitializeRegionResources();
             InitializeAdditionalControls();
 
-            AddInInitParameters param = (AddInInitParameters)ServiceManager.Shell.InitParameters;
-            lbRestrinctionNote.Visible = !(tlpOptions.Enabled = param.IDETypeVersion.IsSSMS());
+            var param = (Devart.SytaTor.SqlServer.Addin.Shell.AddInInitParameters)ServiceManager.Shell.InitParameters;
+            lbRestrinctionNote.Visible = !(tlpOptions.Enabled = param.AddInIde == Devart.SytaTor.SqlServer.Addin.Shell.AddInIde.ManagementStudio);
         }
 
         public override bool CanResetPageDefaults
