@@ -12,7 +12,7 @@ public class ProductLicenseProvider : LicenseProvider
     public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions)
     {
         if (allowExceptions)
-            throw new LicenseException(type, instance);
+            throw instance == null ? new LicenseException(type) : new LicenseException(type, instance);
         return null;
     }
 }
