@@ -33,7 +33,7 @@ namespace Tests
 
     static object Operator()
     {
-      object plan = Call("MsSqlProfiler", "LoadPlan", Plan);
+      object plan = Call("MsSqlProfiler", "ReadPlan", Plan);
       object statement = plan.GetType().GetMethod("GetStatement").Invoke(plan, new object[] { 1 });
       ProfilerElement element = (ProfilerElement)Call("MsSqlProfiler", "CreateProfilerElement", plan, statement, null);
       object root = element.FindElement("Plan Tree").Data;
