@@ -118,6 +118,9 @@ namespace Devart.SytaTor.VersionControl
 
 		public static System.Threading.Tasks.Task TestConnectionAsync(IRepositoryInfo repositoryInfo, CancellationToken cancellationToken) => System.Threading.Tasks.Task.Run(() => repositoryInfo.TestConnection(cancellationToken), cancellationToken);
 
+		/// <summary>The names that match one of the masks (* and ?, case ignored); no masks keep every name.</summary>
+		public static string[] ApplyFilter(string[] names, string[] masks) => masks == null || masks.Length == 0 ? names : System.Array.FindAll(names, name => System.Array.Exists(masks, mask => System.Text.RegularExpressions.Regex.IsMatch(System.IO.Path.GetFileName(name), "^" + System.Text.RegularExpressions.Regex.Escape(mask).Replace(@"\*", ".*").Replace(@"\?", ".") + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase)));
+
 		public static void TestConnection(this IRepositoryInfo repositoryInfo, CancellationToken cancellationToken)
 		{
 			IVersionControlClient client = VersionControlFactory.CreateClient(repositoryInfo);

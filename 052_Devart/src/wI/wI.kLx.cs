@@ -146,7 +146,7 @@ namespace wI
 				try
 				{
 					perforceClient.Connect();
-					PerforceWorkspace[] workspaces = perforceClient.WorkspaceHelper.GetWorkspaces(true);
+					PerforceWorkspace[] workspaces = System.Linq.Enumerable.ToArray(perforceClient.WorkspaceHelper.GetWorkspaces(true));
 					foreach (PerforceWorkspace perforceWorkspace in workspaces)
 					{
 						// Names are compared ignoring case, so "Dev" and "dev" count as the same

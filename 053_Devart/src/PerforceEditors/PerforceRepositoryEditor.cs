@@ -102,7 +102,7 @@ namespace PerforceEditors
 
 		private void btNewWorkspace_Click(object sender, EventArgs e)
 		{
-			if (ViewModelInternal.CreateNew(this))
+			if (ViewModelInternal.ShowSelectWorkspaceDialog(this))
 			{
 				// Marking the combo uninitialized makes it fetch workspaces again, so a newly
 				// created one appears.

@@ -69,7 +69,7 @@ namespace WorkspaceDialogs
       BindingHelper.Bind(edDepot, x => x.ErrorText, m_viewModel, x => x.DepotNameErrorText);
       // The folder editor binds to the view model's directory locator, not to the view model
       // itself.
-      BindingHelper.Bind(edFolder, x => x.Text, m_viewModel.GetDirectoryLocator(), x => x.Folder);
+      BindingHelper.Bind(edFolder, x => x.Text, m_viewModel.DatabaseFolderViewModel, x => x.Folder);
     }
 
     #endregion
@@ -242,14 +242,14 @@ namespace WorkspaceDialogs
 
     private void edFolder_ButtonClick(object sender, DevExpress.XtraEditors.Controls.ButtonPressedEventArgs e)
     {
-      m_viewModel.BrowseFolder(this);
+      m_viewModel.BrowseDatabaseFolder(this);
     }
 
     private void btOk_Click(object sender, EventArgs e)
     {
       // No DialogResult is set when saving fails, so the dialog stays open and the bound error
       // texts remain visible.
-      if (m_viewModel.SaveSettings())
+      if (m_viewModel.CreateWorkspace())
         DialogResult=DialogResult.OK;
     }
 

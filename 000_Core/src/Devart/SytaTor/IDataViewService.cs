@@ -7,5 +7,8 @@ namespace Devart.SytaTor
 
     /// <summary>The data window's view; null while the shell has none.</summary>
     IDataView DefaultDataView { get; }
+
+    /// <summary>The data control whose large-object values the data viewer window shows; null: none.</summary>
+    ILobDataProvider ActiveLobDataControl { get; set; }
   }
 }

@@ -147,7 +147,7 @@ namespace SqlChangeAutomation.Extensions
 
                 view.SourceImageIndex = ServiceManager.Images.GetImageIndex(1006, 2438);
                 view.TargetImageIndex = ServiceManager.Images.GetImageIndex(1006);
-                view.EqualityImage = ServiceManager.Images.GetImage(53);
+                view.EqualityImage = new Devart.Shell.Drawing.ImageDescriptor(ServiceManager.Images.GetImageIndex(53));
 
                 if (info.Source == null)
                 {

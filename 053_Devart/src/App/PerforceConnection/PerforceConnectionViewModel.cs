@@ -388,7 +388,7 @@ namespace App.PerforceConnection
 		public override bool Validate(ValidationType validationType)
 		{
 			bool flag = true;
-			if (!NameViewModel.OnValidating(validationType))
+			if (!NameViewModel.Validate(validationType))
 			{
 				flag = false;
 			}
@@ -458,8 +458,7 @@ namespace App.PerforceConnection
 
 			using (CreatePerforceWorkspaceForm form = new CreatePerforceWorkspaceForm())
 			{
-				WorkspaceSelectionViewModel viewModel = new WorkspaceSelectionViewModel(GetIocContainer());
-				viewModel.RepositoryInfo = repositoryInfo;
+				WorkspaceSelectionViewModel viewModel = new WorkspaceSelectionViewModel(GetIocContainer(), repositoryInfo);
 				form.SetViewModel(viewModel);
 
 				if (form.ShowDialog(owner) == DialogResult.OK)
@@ -526,7 +525,7 @@ namespace App.PerforceConnection
 			{
 				client.Connect();
 				workspace = client.WorkspaceHelper.GetWorkspace(Workspace, true, null);
-				_maps.AddRange(workspace.Mappings.ToArray());
+				foreach (var mapping in workspace.Mappings) _maps.Add(mapping);
 			}
 
 			SetMappingsLoaded(true);

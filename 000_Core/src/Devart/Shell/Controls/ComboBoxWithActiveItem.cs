@@ -54,6 +54,9 @@ namespace Devart.Shell.Controls
       set { Properties.CanBeEmpty = value; }
     }
 
+    /// <summary>Choosing the active item empties the list and the value, so the next popup fills the list again.</summary>
+    public bool ClearOnActiveItem { get; set; }
+
     public bool Initialized
     {
       get { return Properties.Initialized; }
@@ -116,6 +119,8 @@ namespace Devart.Shell.Controls
     /// <summary>Runs the active item's action; the box's value stays oldValue.</summary>
     protected virtual void OnActiveItemPressed(object oldValue)
     {
+      if (ClearOnActiveItem)
+        Clear();
       EventHandler<ActiveItemPressedEventArgs> handler = ActiveItemPressed;
       if (handler != null)
         handler(this, new ActiveItemPressedEventArgs(oldValue));

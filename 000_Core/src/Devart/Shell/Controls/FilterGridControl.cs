@@ -43,6 +43,21 @@ namespace Devart.Shell.Controls
     /// <summary>The columns (field names) whose text the filter does not search.</summary>
     public string[] ExcludeColumnNames { get; set; }
 
+    /// <summary>The box shows how many rows match.</summary>
+    public bool ShowCount { get; set; }
+
+    /// <summary>The matched text is marked in the grid's cells.</summary>
+    public bool DrawEntrances { get; set; }
+
+    /// <summary>After filtering the first row is focused.</summary>
+    public bool NavigateToFirstItemAfterFiltering { get; set; }
+
+    /// <summary>The box's own controls are scaled with the form.</summary>
+    public bool ScaleControls { get; set; }
+
+    /// <summary>The form, not the box, tracks which control is active.</summary>
+    public bool UseCustomActiveControlTracking { get; set; }
+
     /// <summary>The typed text.</summary>
     public string FilterText
     {
@@ -58,6 +73,8 @@ namespace Devart.Shell.Controls
       foreach (GridColumn column in view.Columns)
         column.OptionsFilter.AllowFilter = ExcludeColumnNames == null || Array.IndexOf(ExcludeColumnNames, column.FieldName) < 0;
       view.FindFilterText = Enabled ? textBox.Text : string.Empty;
+      if (NavigateToFirstItemAfterFiltering && view.RowCount > 0)
+        view.FocusedRowHandle = 0;
     }
 
     protected override void OnEnabledChanged(EventArgs e)

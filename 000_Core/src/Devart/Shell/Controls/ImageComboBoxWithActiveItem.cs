@@ -5,5 +5,7 @@ namespace Devart.Shell.Controls
   /// </summary>
   public class ImageComboBoxWithActiveItem : ComboBoxWithActiveItem
   {
+    /// <summary>The caller binds the value (DataBindings on EditValue).</summary>
+    public bool UseBinding { get; set; }
   }
 }

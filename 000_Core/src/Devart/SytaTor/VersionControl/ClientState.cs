@@ -5,6 +5,7 @@ namespace Devart.SytaTor.VersionControl
     Disconnected,
     Busy,
     Connected,
-    Normal = Connected
+    Normal = Connected,
+    Unknown
   }
 }

@@ -26,6 +26,8 @@ namespace Devart.SytaTor.VersionControl
     OSPath = Local,
     Relative = Server,
     Versioned = ServerSpecificCharacter,
-    DepotRemote = Depot
+    DepotRemote = Depot,
+    Name = Server,
+    LocalOrRepository = Server
   }
 }

@@ -18,6 +18,7 @@ namespace Devart.SytaTor.VersionControl
     TFS = Tfs,
     TeamFoundationServer = Tfs,
     VaultWebservice = Vault,
-    DVCS = Git
+    DVCS = Git,
+    GIT = Git
   }
 }

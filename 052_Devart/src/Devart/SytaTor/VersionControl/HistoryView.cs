@@ -973,7 +973,7 @@ namespace Devart.SytaTor.VersionControl
             this.fgcRevisionsList.ShowCount = true;
             this.fgcRevisionsList.Size = new System.Drawing.Size(180, 20);
             this.fgcRevisionsList.TabIndex = 3;
-            this.fgcRevisionsList.ApplyFilter += new System.EventHandler<Devart.Windows.Forms.Data.ApplyFilterEventArgs>(this.fgcRevisionsList_ApplyFilter);
+            this.fgcRevisionsList.ApplyFilter += new System.EventHandler<Devart.Shell.Controls.ApplyFilterEventArgs>(this.fgcRevisionsList_ApplyFilter);
             //
             // lbSelect
             //

@@ -21,8 +21,8 @@ namespace Devart.SytaTor.VersionControl
         {
             var service = ServiceManager.GetService<ITextCompareService>();
             Argument.VerifyNotNull(service, "service");
-            var sqlLanguageService = ServiceManager.GetService<ILanguageService>();
-            var control = service.CreateControl(sqlLanguageService);
+            var sqlLanguageService = ServiceManager.GetService<Devart.Shell.LanguageService.ILanguageService>();
+            var control = service.CreateControl(null, sqlLanguageService == null ? Guid.Empty : sqlLanguageService.Id);
             Argument.VerifyNotNull(control, "ComparerControl");
             // The cast assumes the service returns a WinForms Control; any other implementation
             // throws InvalidCastException here.
@@ -70,10 +70,10 @@ namespace Devart.SytaTor.VersionControl
         {
             switch (vcType)
             {
-                case VersionControlType.Bazaar:
-                    return ServiceManager.Images.GetImageIndex(Resources.Bazaar, SkinColors.DarkRedText);
-                case VersionControlType.CVS:
-                    return ServiceManager.Images.GetImageIndex(Resources.CVS, SkinColors.DarkRedText);
+                case VersionControlType.WorkingFolder:
+                    return ServiceManager.Images.GetImageIndex(Resources.Folder, SkinColors.DarkRedText);
+                case VersionControlType.Vault:
+                    return ServiceManager.Images.GetImageIndex(Resources.Vault, SkinColors.DarkRedText);
                 case VersionControlType.GIT:
                     return ServiceManager.Images.GetImageIndex(Resources.GIT, SkinColors.DarkRedText);
                 case VersionControlType.Mercurial:
@@ -84,8 +84,8 @@ namespace Devart.SytaTor.VersionControl
                     return ServiceManager.Images.GetImageIndex(Resources.SVN, SkinColors.DarkRedText);
                 case VersionControlType.TFS:
                     return ServiceManager.Images.GetImageIndex(Resources.TFS, SkinColors.DarkRedText);
-                case VersionControlType.Plastic:
-                    return ServiceManager.Images.GetImageIndex(Resources.Plastic, SkinColors.DarkRedText);
+                case VersionControlType.CommandLine:
+                    return ServiceManager.Images.GetImageIndex(Resources.CommandLine, SkinColors.DarkRedText);
                 default:
                     throw new ArgumentException(vcType.ToString());
             }

@@ -281,16 +281,16 @@ namespace Devart.SytaTor.VersionControl
                     return new RepositoryEditorSvn(ServiceManager.Container);
                 case VersionControlType.TeamFoundationServer:
                     return new RepositoryEditorTfs(ServiceManager.Container);
-                case VersionControlType.Mercurial:
-                    return new EditorForType2(ServiceManager.Container);
+                case VersionControlType.Vault:
+                    return new h11OoXksYUtthldFZs.EditorForType2(ServiceManager.Container);
                 case VersionControlType.Perforce:
                     return new PerforceRepositoryEditor(ServiceManager.Container);
                 case VersionControlType.Git:
                     return new RepositoryEditorGit(ServiceManager.Container);
-                case VersionControlType.SourceSafe:
-                    return new EditorForType5(ServiceManager.Container);
-                case VersionControlType.PlasticSCM:
-                    return new EditorForType7(ServiceManager.Container);
+                case VersionControlType.Mercurial:
+                    return new h11OoXksYUtthldFZs.EditorForType5(ServiceManager.Container);
+                case VersionControlType.CommandLine:
+                    return new h11OoXksYUtthldFZs.EditorForType7(ServiceManager.Container);
                 default:
                     throw new NotImplementedException(type.ToString());
             }

@@ -66,6 +66,10 @@ namespace Devart.Shell.Common.Utils
     /// <summary>The dialog is centred on the screen.</summary>
     CenterScreen = 0x800000,
     /// <summary>The dialog keeps its minimum size (scaled with the dialog, as ScalableMinSize).</summary>
-    MinimumSize = ScalableMinSize
+    MinimumSize = ScalableMinSize,
+    /// <summary>The user may resize the dialog.</summary>
+    Resize = 0x1000000,
+    /// <summary>The user may maximize the dialog.</summary>
+    Maximize = 0x2000000
   }
 }

@@ -33,6 +33,7 @@ namespace Devart.SytaTor.Comparison.Data
 
     void SetTabPageCaptions(string allCaption, string sourceCaption, string differentCaption, string targetCaption, string equalCaption, string conflictCaption);
 
-    void ChangeDirection(bool leftToRight);
+    /// <summary>Shows the synchronization from left to right (true), right to left (false) or with no direction (null).</summary>
+    void ChangeDirection(bool? leftToRight);
   }
 }

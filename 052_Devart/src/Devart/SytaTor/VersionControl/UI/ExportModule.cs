@@ -27,7 +27,7 @@ namespace Devart.SytaTor.VersionControl.UI
 			// The first two go straight into the global service container rather than the builder,
 			// so they are available outside this module's registration scope.
 			Devart.Shell.ServiceManager.Container.Register<RepositoryEditorForm, IRepositoryEditorForm>();
-			Devart.Shell.ServiceManager.Container.Register<R2m5.R2Hs, IUserInteractionHandler>();
+			Devart.Shell.ServiceManager.Container.Register<UserInteractionHandler, IUserInteractionHandler>();
 			builder.Register<VersionControlSelector, IVersionControlSelector>();
 			builder.Register<VersionControlFileSelector, IVersionControlFileSelector>();
 			builder.Register<RevisionSelector, IRevisionSelector>();

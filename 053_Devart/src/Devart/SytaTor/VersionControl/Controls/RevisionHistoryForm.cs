@@ -58,9 +58,9 @@ namespace Devart.SytaTor.VersionControl.Controls
     /// <param name="providerId">提供程序编号</param>
     public void Initialize(IRepositoryInfo repositoryInfo, string providerId)
     {
-      // The second argument is passed as null; only the repository and provider identify the
-      // history to show.
-      this.historyView.Initialize(repositoryInfo, null, providerId);
+      // The shell's container and the repository identify the history to show (this HistoryView
+      // takes no provider).
+      this.historyView.Initialize(ServiceManager.Container, repositoryInfo);
       // Applies the current shell visual style, since the view is created before the style is
       // known.
       this.historyView.OnDefaultStyleChanged(ServiceManager.VisualStyle);
@@ -169,11 +169,11 @@ namespace Devart.SytaTor.VersionControl.Controls
       this.historyView.ScaleControls = true;
       this.historyView.Size = new Size(924, 469);
       this.historyView.SourceCaption = "";
-      this.historyView.SourceImage = null;
+      this.historyView.SourceImageIndex = -1;
       this.historyView.TabIndex = 1;
       this.historyView.TargetCaption = "";
-      this.historyView.TargetImage = null;
-      ((CustomContainer)this.historyView).UseCustomActiveControlTracking = false;
+      this.historyView.TargetImageIndex = -1;
+      this.historyView.UseCustomActiveControlTracking = false;
       this.historyView.SelectedRevisionsChanged += new EventHandler(this.OnHistoryViewSelectedRevisionChanged);
 
       // btSelect
