@@ -58,7 +58,7 @@ namespace h11OoXksYUtthldFZs
 
     public override bool Validate(ValidationType validationType)
     {
-      ServerUriErrorText = string.IsNullOrWhiteSpace(ServerUri) ? SourceControlSR.ServerUriEmpty : null;
+      ServerUriErrorText = string.IsNullOrWhiteSpace(ServerUri) ? Devart.SytaTor.SourceControlSR.ErrorNoValidUrlEntered : null;
       bool valid = NameViewModel.Validate(validationType);
       return DatabaseFolderViewModel.Validate() & valid & ServerUriErrorText == null;
     }
