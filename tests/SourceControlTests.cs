@@ -182,6 +182,66 @@ namespace Tests
       Assert.Equal(new[] { folders[1], folders[2] }, new[] { read.ServerUri, read.LocalFolder });
     }
 
+    // The New Repository command (051) opens the repository dialog (053's RepositoryEditorForm, registered by 052);
+    // the user picks Git, gives the remote, the name, user and mail, and OK links the repository to the list.
+    [Fact]
+    public void NewRepositoryCommandLinksAGitRepositoryThroughTheDialog()
+    {
+      AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        domain.SetData("folders", new[] { root, remote, scripts });
+        domain.DoCallBack(LinkThroughTheDialog);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+
+    private static void LinkThroughTheDialog()
+    {
+      var folders = (string[])AppDomain.CurrentDomain.GetData("folders");
+      ServiceManager.AddService(typeof(IShell).GUID, new ConfigFolderShell(folders[0]).GetTransparentProxy());
+      Assembly studio = typeof(IMefService).Assembly;
+      var mef = (ICacheable)Activator.CreateInstance(studio.GetType("Devart.Shell.MefService", true), Path.Combine(Path.GetDirectoryName(studio.Location), "Studio.exe.config"));
+      mef.SaveToCache(new MemoryStream());
+      ServiceManager.AddService(typeof(IMefService).GUID, mef);
+      ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
+      var containers = (ICacheable)Activator.CreateInstance(studio.GetType("Devart.Shell.IocContainerService", true), true);
+      ServiceManager.AddService(typeof(IIocContainer).GUID, containers);
+      containers.SaveToCache(new MemoryStream());
+
+      EventHandler fill = null;
+      fill = (sender, e) =>
+      {
+        var form = System.Windows.Forms.Application.OpenForms.OfType<IRepositoryEditorForm>().FirstOrDefault() as System.Windows.Forms.Form;
+        if (form == null)
+          return;
+        System.Windows.Forms.Application.Idle -= fill;
+        Invoke(form, "SetCurrentEditorType", VersionControlType.Git);
+        object editor = form.GetType().GetProperty("CurrentEditor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        object model = editor.GetType().GetProperty("ViewModel").GetValue(editor);
+        foreach (var value in new[] { Tuple.Create("UserName", "Tester"), Tuple.Create("Mail", "tester@example.org"), Tuple.Create("ServerUri", folders[1]) })
+          model.GetType().GetProperty(value.Item1).SetValue(model, value.Item2);
+        var name = model.GetType().GetMethod("GetSettings").Invoke(model, null);
+        name.GetType().GetProperty("Name").SetValue(name, "shop scripts");
+        Invoke(form, "btOk_Click", null, EventArgs.Empty);
+      };
+      System.Windows.Forms.Application.Idle += fill;
+      object module = Activator.CreateInstance(studio.GetType("Devart.SytaTor.VersionControl.VersionControlModule", true), true);
+      // The module's start runs the trial check before its commands are registered: the test begins behind it.
+      studio.GetType("TrialChecks", true).GetMethod("Check", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+      var status = default(CommandStatus);
+      module.GetType().GetMethod("NewRepository_Invoke", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { null, status, null });
+
+      var linked = (GitRepositoryInfo)ServiceManager.Container.Resolve<IVersionControlService>().FindRepository("shop scripts");
+      Assert.Equal(folders[1], linked.ServerUri);
+    }
+
+    private static void Invoke(object target, string method, params object[] arguments) =>
+      target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).Invoke(target, arguments);
+
     // The shell as far as the service asks it: its config folder (other members answer null).
     private class ConfigFolderShell : RealProxy
     {

@@ -48,6 +48,8 @@ namespace GitConnection
             SetConnectionSettings(new ConnectionSettings(container));
             SetRemoteBranches(new List<string>());
             defaultInfo = new GitRepositoryInfo();
+            // The editor binds its controls before the dialog hands in the info: until then they show an empty one.
+            repositoryInfo = new GitRepositoryInfo();
         }
 
         public override IRepositoryInfo RepositoryInfo
