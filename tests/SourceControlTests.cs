@@ -212,6 +212,9 @@ namespace Tests
       ServiceManager.AddService(typeof(IIocContainer).GUID, containers);
       containers.SaveToCache(new MemoryStream());
 
+      // Windows always has the personal certificate stores that the Git editor lists; Mono makes them on first use.
+      foreach (var location in new[] { System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser, System.Security.Cryptography.X509Certificates.StoreLocation.LocalMachine })
+        new System.Security.Cryptography.X509Certificates.X509Store(System.Security.Cryptography.X509Certificates.StoreName.My, location).Open(System.Security.Cryptography.X509Certificates.OpenFlags.ReadWrite);
       EventHandler fill = null;
       fill = (sender, e) =>
       {

@@ -49,7 +49,7 @@ namespace GitConnection
             SetRemoteBranches(new List<string>());
             defaultInfo = new GitRepositoryInfo();
             // The editor binds its controls before the dialog hands in the info: until then they show an empty one.
-            repositoryInfo = new GitRepositoryInfo();
+            RepositoryInfo = new GitRepositoryInfo();
         }
 
         public override IRepositoryInfo RepositoryInfo
