@@ -52,7 +52,7 @@ namespace Tests
 
     static object LoadPlan(string xml)
     {
-      return Call("Devart.SytaTor.SqlServer.Profiler.MsSqlProfiler", "LoadPlan", xml);
+      return Call("Devart.SytaTor.SqlServer.Profiler.MsSqlProfiler", "ReadPlan", xml);
     }
 
     static ProfilerElement StatementElement(object plan, int statementId)
@@ -123,7 +123,7 @@ namespace Tests
     public void ProfilingResult_IsShownByTheSqlServerProfilerControl_OnItsDiagram()
     {
       typeof(TextCompareTests).GetMethod("Service", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); // the shared host services
-      if (!ServiceManager.IsServiceRegistered<IDocumentService>())
+      if (ServiceManager.TryGetService<IDocumentService>() == null) // another test's host may have registered none that answers
       {
         IDocumentService documents = new Mock<IDocumentService> { DefaultValue = DefaultValue.Mock }.Object;
         ServiceManager.RegisterService(typeof(IDocumentService).GUID, id => documents);

@@ -139,8 +139,16 @@ namespace DevExpress.XtraEditors
 
   public class PanelControl : Panel, ISupportInitialize
   {
-    public void BeginInit() { }
-    public void EndInit() { }
+    /// <summary>A designer's batch of settings: the layout waits until EndInit.</summary>
+    public void BeginInit()
+    {
+      SuspendLayout();
+    }
+
+    public void EndInit()
+    {
+      ResumeLayout();
+    }
 
     private readonly AppearanceObject appearance = new AppearanceObject();
     private readonly UserLookAndFeel lookAndFeel;

@@ -60,6 +60,12 @@ namespace DevExpress.XtraGrid.Columns
   {
     public static readonly ColumnFilterInfo Empty = new ColumnFilterInfo(string.Empty);
 
+    /// <summary>No filter.</summary>
+    public ColumnFilterInfo()
+      : this(string.Empty)
+    {
+    }
+
     public ColumnFilterInfo(string filterString)
     {
       FilterString = filterString ?? string.Empty;
@@ -128,6 +134,9 @@ namespace DevExpress.XtraGrid.Columns
     public string Name { get; set; }
 
     public string FieldName { get; set; }
+
+    /// <summary>The column's handle: its index in the view's columns.</summary>
+    public int ColumnHandle { get { return AbsoluteIndex; } }
 
     public int AbsoluteIndex
     {

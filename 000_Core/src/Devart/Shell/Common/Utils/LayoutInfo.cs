@@ -67,9 +67,15 @@ namespace Devart.Shell.Common.Utils
     CenterScreen = 0x800000,
     /// <summary>The dialog keeps its minimum size (scaled with the dialog, as ScalableMinSize).</summary>
     MinimumSize = ScalableMinSize,
+    /// <summary>The dialog's minimum size bounds it (second name of ScalableMinSize).</summary>
+    IsMinSizeConstraint = ScalableMinSize,
+    /// <summary>The dialog's maximum size bounds it.</summary>
+    IsMaxSizeConstraint = 0x1000000,
+    /// <summary>The dialog's size is a constraint its controls are laid out in.</summary>
+    IsSizeConstraint = 0x2000000,
     /// <summary>The user may resize the dialog.</summary>
-    Resize = 0x1000000,
+    Resize = 0x4000000,
     /// <summary>The user may maximize the dialog.</summary>
-    Maximize = 0x2000000
+    Maximize = 0x8000000
   }
 }

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
     /// <summary>
     /// The SQL Server query profiler, written from its callers (037's provider registration, SQL document, profiler view and history): it runs a query with the server's XML plans turned on and makes, for each statement of each plan, the profiler's elements (diagram, plan tree, top operations, plan XML, table reads); It registers the plan view models the plan's elements are shown through.
     /// </summary>
-    internal class MsSqlProfiler : SqlProfiler
+    internal partial class MsSqlProfiler : SqlProfiler
     {
         /// <summary>The column of the result sets that carry a statement's XML plan.</summary>
         private const string ShowPlanColumn = "Microsoft SQL Server 2005 XML Showplan";
@@ -46,11 +46,44 @@ namespace Devart.SytaTor.SqlServer.Profiler
         }
 
         /// <summary>A plan read from its XML (the XML kept with it).</summary>
-        public static ShowPlanXML LoadPlan(string xml)
+        public static ShowPlanXML ReadPlan(string xml)
         {
             var plan = (ShowPlanXML)planSerializer.Deserialize(new StringReader(xml));
             plan.Xml = xml;
             return plan;
+        }
+
+        /// <summary>
+        /// Loads a saved plan file (.sqlplan) as the profiler's result, its statements' text as the query; false where
+        /// the file is not there or holds no plan.
+        /// </summary>
+        public bool LoadPlan(string fileName)
+        {
+            if (!File.Exists(fileName))
+                return false;
+            ShowPlanXML plan;
+            try
+            {
+                plan = ReadPlan(File.ReadAllText(fileName));
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
+            }
+            ProfilerElement[] elements = CreateProfilerElements(new[] { plan });
+            if (elements.Length == 0)
+                return false;
+            var query = new List<string>();
+            foreach (var batch in plan.BatchSequence)
+                foreach (var block in batch)
+                    if (block.Items != null)
+                        foreach (var statement in block.Items)
+                            query.Add(statement.StatementText);
+            plan.SqlQuery = string.Join(Environment.NewLine, query);
+            // A plan file opened with no connection has no server to describe.
+            bool connected = SqlExecutor != null && SqlExecutor.ConnectionSupport != null;
+            profilerResult = new ProfilerHistoryElement(plan.SqlQuery, File.GetLastWriteTime(fileName), 0, connected ? GetPropertiesTable() : null, elements);
+            return true;
         }
 
         /// <summary>The profiler's element of one statement of a plan: its diagram, plan tree, top operations, plan XML and, where measured, its table reads.</summary>
@@ -105,6 +138,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
                     command.ExecuteNonQuery();
                     try
                     {
+                        StartMonitor(command, query);
                         command.CommandText = query;
                         using (var reader = command.ExecuteReader())
                             do
@@ -113,7 +147,7 @@ namespace Devart.SytaTor.SqlServer.Profiler
                                 while (reader.Read())
                                     if (isPlan)
                                     {
-                                        var plan = LoadPlan(reader.GetString(0));
+                                        var plan = ReadPlan(reader.GetString(0));
                                         plan.Actual = !planOnly;
                                         plan.SqlQuery = query;
                                         plans.Add(plan);
@@ -133,7 +167,9 @@ namespace Devart.SytaTor.SqlServer.Profiler
                 command = null;
                 connectionSupport.UnlockIDbConnection(connection);
             }
-            return new ProfilerHistoryElement(query, start, (float)(DateTime.Now - start).TotalMilliseconds, GetPropertiesTable(), CreateProfilerElements(plans));
+            var result = new ProfilerHistoryElement(query, start, (float)(DateTime.Now - start).TotalMilliseconds, GetPropertiesTable(), CreateProfilerElements(plans));
+            StopMonitor(result);
+            return result;
         }
     }
 }

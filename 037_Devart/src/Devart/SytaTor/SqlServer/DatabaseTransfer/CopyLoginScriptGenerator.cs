@@ -15,7 +15,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
         {
             var container = ServiceManager.GetContainer(Constants.SqlProviderId);
 
-            var compareService = ServiceManager.GetContainer(Constants.SqlProviderId).Resolve<Compare.IComparisonService>();
+            var compareService = ServiceManager.GetContainer(Constants.SqlProviderId).Resolve<IComparisonService>();
 
             var compareOptions = compareService.Container.Resolve<ISchemaComparisonOptions>();
             compareOptions.SetValue("CompareServerObjects", true);
@@ -76,7 +76,7 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
                     {
                         loginClone = login.Clone() as SqlLogin;
                         loginClone.IsEnabled = true;
-                        builder.AppendLine(compareService.GetAlterScript(login, loginClone, compareOptions, true, false, true));
+                        builder.AppendLine(compareService.GetAlterScript(new List<IDbObject> { login }, new List<IDbObject> { loginClone }, compareOptions, true, false, true));
                     }
 
                     // Both lists are reused, so they are cleared to keep each script to a single
