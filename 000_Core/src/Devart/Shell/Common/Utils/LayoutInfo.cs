@@ -72,6 +72,10 @@ namespace Devart.Shell.Common.Utils
     /// <summary>The dialog's maximum size bounds it.</summary>
     IsMaxSizeConstraint = 0x1000000,
     /// <summary>The dialog's size is a constraint its controls are laid out in.</summary>
-    IsSizeConstraint = 0x2000000
+    IsSizeConstraint = 0x2000000,
+    /// <summary>The user may resize the dialog.</summary>
+    Resize = 0x4000000,
+    /// <summary>The user may maximize the dialog.</summary>
+    Maximize = 0x8000000
   }
 }
