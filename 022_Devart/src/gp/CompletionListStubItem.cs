@@ -47,6 +47,10 @@ namespace gp
             get { return this.storage; }
         }
 
+        public bool CanSelectAsBestMatch => false;
+
+        public bool IsCodeItem => false;
+
         /// <summary>
         /// Gets the text for the item
         /// </summary>

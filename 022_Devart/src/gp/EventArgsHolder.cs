@@ -1,4 +1,5 @@
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor;
 using System;
 
 namespace gp

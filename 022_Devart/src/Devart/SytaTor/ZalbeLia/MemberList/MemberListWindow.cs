@@ -6,6 +6,7 @@ using Devart.Common;
 using Devart.SytaTor.ZalbeLia.Controls;
 using Devart.SytaTor.ZalbeLia.Controls.TreeTableControl;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.ZalbeLia.Internal;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;

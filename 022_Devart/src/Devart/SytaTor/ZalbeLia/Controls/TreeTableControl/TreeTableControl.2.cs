@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.ZalbeLia.Internal;
 using Devart.SytaTor.ZalbeLia.MemberList.Views;
 using Devart.Shell;
 using U3FA;

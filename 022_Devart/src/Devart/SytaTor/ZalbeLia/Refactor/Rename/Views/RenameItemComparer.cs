@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
 using Devart.SytaTor.ZalbeLia.Refactor;
+using Devart.Shell;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor.Rename.Views
 {
