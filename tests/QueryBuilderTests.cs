@@ -99,6 +99,8 @@ namespace Tests
   using System.Runtime.Remoting.Messaging;
   using System.Runtime.Remoting.Proxies;
   using Devart.Shell;
+  using Devart.Shell.LanguageService;
+  using Devart.SytaTor.LanguageService;
   using Devart.SytaTor.LanguageService.StatementExpressions;
   using Devart.SytaTor.QueryBuilder;
 
@@ -196,6 +198,57 @@ namespace Tests
 
       Assert.Equal("SELECT *, a.X FROM D, A a Inner Join B b ON a.Id = b.Id Cross Join C c WHERE (a.X = 1 OR a.X = 2) AND EXISTS(SELECT *  FROM E)", Sql(statement));
       Assert.Equal("SELECT 1 FROM DUAL", Sql(new SelectStatement(null, null) { SelectList = { new SelectListItem("1") } }));
+    }
+      // A language service of the base's own parsing (the provider's formatter, sources and names are not asked for).
+    private class Language : LanguageServiceBase
+    {
+      public override Devart.SytaTor.CodeDom.ICodeFormatter CreateFormatter() { throw new NotSupportedException(); }
+      public override void GetDatabaseObjects(System.IO.TextReader reader, DbObjectsInfo info) { throw new NotSupportedException(); }
+      public override Devart.Shell.LanguageService.IEditorSource CreateSource() { throw new NotSupportedException(); }
+      public override ISchemaObjectNameConverter NameConverter { get { throw new NotSupportedException(); } }
+      public override object GetExpression(string text, StartParseRule startRule, ISqlScriptState state) { throw new NotSupportedException(); }
+    }
+
+    private static object Parse(string text, CodeContext context = CodeContext.Unknown)
+    {
+      return ((IDbLanguageService)new Language()).GetExpression(text, context);
+    }
+
+    [Fact]
+    public void GetExpression_LoadsAQueryTextIntoTheModel_ThatGeneratesTheSameSelect()
+    {
+      SelectStatement statement = (SelectStatement)Parse("select c.Name as Customer, COUNT(o.Id) Orders from Customers c left join Orders o on c.Id = o.CustomerId"
+        + " where c.Country = 'DE' and o.Total > 100 group by c.Name having COUNT(o.Id) > 1 order by c.Name desc, Orders");
+
+      Assert.Equal(JoinType.LeftJoin, statement.JoinList[0].JoinType);
+      Assert.Equal("c", statement.JoinList[0].LeftJoinItem.Alias);
+      Assert.Equal("Orders", statement.SelectList[1].Alias);
+      Assert.Equal("SELECT c.Name AS Customer, COUNT(o.Id) AS Orders FROM Customers c Left Outer Join Orders o ON c.Id = o.CustomerId"
+        + " WHERE c.Country = 'DE' AND o.Total > 100 GROUP BY c.Name HAVING COUNT(o.Id) > 1 ORDER BY c.Name Desc, Orders", Sql(statement));
+    }
+
+    [Fact]
+    public void GetExpression_JoinsToTheTableTheConditionNames_KeepsPriorities_SubqueriesAndTheTextAfterTheClauses()
+    {
+      SelectStatement statement = (SelectStatement)Parse("SELECT DISTINCT a.* FROM A a JOIN B b ON a.Id = b.AId JOIN C c ON c.AId = a.Id, D"
+        + " WHERE (a.X = 1 OR a.X - (2 - 1) = 0) AND a.Y IN (1, 2) AND NOT a.Z LIKE 'q%' AND a.W IS NOT NULL"
+        + " AND EXISTS (SELECT 1 FROM E WHERE E.Id = a.Id) LIMIT 10");
+
+      Assert.Same(statement.FromList[0], statement.JoinList[1].LeftJoinItem);
+      Assert.Equal("SELECT DISTINCT a.* FROM D, A a Inner Join B b ON a.Id = b.AId Inner Join C c ON c.AId = a.Id WHERE (a.X = 1 OR a.X - (2 - 1) = 0)"
+        + " AND a.Y IN (1, 2) AND NOT a.Z LIKE 'q%' AND a.W IS NOT NULL AND EXISTS(SELECT 1 FROM E WHERE E.Id = a.Id) LIMIT 10", Sql(statement));
+    }
+
+    [Fact]
+    public void GetExpression_ReadsTheItemOrConditionItsPlaceTakes_AndRefusesTextItCannotRead()
+    {
+      Assert.Equal("Total", ((SelectListItem)Parse("o.Price * o.Quantity AS Total", CodeContext.SelectList)).Alias);
+      Assert.Equal(OrderType.Desc, ((GroupListItem)Parse("o.Total DESC", CodeContext.OrderList)).Order);
+      Assert.Equal("And", ((MultiOperation)Parse("a = 1 AND b <> 2", CodeContext.WhereList)).Operators[0]);
+      Assert.Throws<ParsingFailException>(() => Parse("SELECT FROM t"));
+      Assert.Throws<ParsingFailException>(() => Parse("SELECT a FROM t WHERE"));
+      Assert.Throws<ParsingFailException>(() => Parse("SELECT 'a FROM t"));
+      Assert.Throws<ParsingFailException>(() => Parse("c.Name AS", CodeContext.SelectList));
     }
   }
 }

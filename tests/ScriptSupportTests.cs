@@ -269,6 +269,7 @@ namespace Tests
       public IEditorSource CreateSource() { return Parser(); }
       public ISchemaObjectNameConverter NameConverter { get { return null; } }
       public object GetExpression(string text, StartParseRule startRule, ISqlScriptState state) { return null; }
+      public object GetExpression(string text, Devart.SytaTor.LanguageService.StatementExpressions.CodeContext codeContext) { return null; }
     }
 
     [Fact]

@@ -21,5 +21,8 @@ namespace Devart.SytaTor
 
     /// <summary>Parses the text from the given rule into its expression (a select statement answers an ISelectExpression).</summary>
     object GetExpression(string text, StartParseRule startRule, ISqlScriptState state);
+
+    /// <summary>Parses the text into the statement model, as the given place of a statement takes it.</summary>
+    object GetExpression(string text, Devart.SytaTor.LanguageService.StatementExpressions.CodeContext codeContext);
   }
 }
