@@ -14,7 +14,7 @@ namespace Devart.SytaTor.Diagramming
     /// Resolves the value of a macro in header, footer, watermark.
     /// </summary>
     /// <param name="sender">Event source.</param>
-    public static void PrintServicePageMacroResolve(object sender, Diagram.Diagram diagram, PageMacroResolveEventArgs e)
+    public static void PrintServicePageMacroResolve(object sender, Devart.Diagram.Diagram diagram, PageMacroResolveEventArgs e)
     {
       // Macros are case-sensitive: 't' and 'd' give short forms, 'T' and 'D' long ones. Any other
       // character leaves e.Value unchanged.

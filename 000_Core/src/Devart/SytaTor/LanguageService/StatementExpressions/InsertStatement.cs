@@ -1,7 +1,11 @@
 namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
-    public enum InsertStatement
+    /// <summary>
+    /// An INSERT statement of the model. ValidateValuesCount: whether the statement's rows must hold as many
+    /// values as its column list (the insert highlighter turns it off while it reads a statement being typed).
+    /// </summary>
+    public class InsertStatement
     {
-        ValidateValuesCount
+        public static bool ValidateValuesCount { get; set; } = true;
     }
 }
