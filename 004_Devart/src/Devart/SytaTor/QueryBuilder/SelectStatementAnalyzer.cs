@@ -5,7 +5,7 @@ namespace Devart.SytaTor.QueryBuilder
     using System.Collections.Generic;
     using System.Globalization;
 
-    using Devart.SytaTor.LanguageService.SelectStatement;
+    using Devart.SytaTor.LanguageService.StatementExpressions;
     using Devart.SytaTor.Utils;
     using Devart.Shell;
 

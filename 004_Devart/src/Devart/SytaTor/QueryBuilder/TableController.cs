@@ -4,7 +4,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Devart.Diagram;
 using Devart.Shell.Utils;
-using Devart.SytaTor.LanguageService.SelectStatement;
+using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.SytaTor.LanguageService;
 
 namespace Devart.SytaTor.QueryBuilder
