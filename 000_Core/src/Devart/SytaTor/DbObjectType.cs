@@ -46,6 +46,42 @@ namespace Devart.SytaTor
     public static readonly DbObjectType Aggregate = Define("Aggregate");
     public static readonly DbObjectType CheckConstraint = Define("CheckConstraint");
     public static readonly DbObjectType Synonym = Define("Synonym");
+    public static readonly DbObjectType ApplicationRole = Define("ApplicationRole");
+    public static readonly DbObjectType Assembly = Define("Assembly");
+    public static readonly DbObjectType AsymmetricKey = Define("AsymmetricKey");
+    public static readonly DbObjectType AvailabilityGroup = Define("AvailabilityGroup");
+    public static readonly DbObjectType BrokerPriority = Define("BrokerPriority");
+    public static readonly DbObjectType Certificate = Define("Certificate");
+    public static readonly DbObjectType Contract = Define("Contract");
+    public static readonly DbObjectType Credential = Define("Credential");
+    public static readonly DbObjectType CryptographicProvider = Define("CryptographicProvider");
+    public static readonly DbObjectType Endpoint = Define("Endpoint");
+    public static readonly DbObjectType FulltextCatalog = Define("FulltextCatalog");
+    public static readonly DbObjectType FulltextStoplist = Define("FulltextStoplist");
+    public static readonly DbObjectType Login = Define("Login");
+    public static readonly DbObjectType MessageType = Define("MessageType");
+    public static readonly DbObjectType PartitionFunction = Define("PartitionFunction");
+    public static readonly DbObjectType PartitionScheme = Define("PartitionScheme");
+    public static readonly DbObjectType Queue = Define("Queue");
+    public static readonly DbObjectType RemoteServiceBinding = Define("RemoteServiceBinding");
+    public static readonly DbObjectType Route = Define("Route");
+    public static readonly DbObjectType SearchPropertyList = Define("SearchPropertyList");
+    public static readonly DbObjectType Sequence = Define("Sequence");
+    public static readonly DbObjectType ServerRole = Define("ServerRole");
+    public static readonly DbObjectType Service = Define("Service");
+    public static readonly DbObjectType Signature = Define("Signature");
+    public static readonly DbObjectType SymmetricKey = Define("SymmetricKey");
+    public static readonly DbObjectType UserDataType = Define("UserDataType");
+    public static readonly DbObjectType UserTableType = Define("UserTableType");
+    public static readonly DbObjectType XmlSchemaCollection = Define("XmlSchemaCollection");
+
+    public static readonly DbObjectType Routine = Procedure | Function | Aggregate | TableValuedFunction;
+    public static readonly DbObjectType UserDataTypes = UserDataType | UserTableType;
+    public static readonly DbObjectType AllDataTypes = DataType | UserDataTypes;
+    public static readonly DbObjectType DatabasePrincipals = User | DatabaseRole | ApplicationRole;
+    public static readonly DbObjectType ServerPrincipals = Login | ServerRole;
+    public static readonly DbObjectType ServerLevelObjects = Database | ServerPrincipals | Endpoint | Credential | CryptographicProvider | AvailabilityGroup;
+    public static readonly DbObjectType DatabaseLevelObjects = Schema | DatabasePrincipals | Assembly | Certificate | AsymmetricKey | SymmetricKey | FulltextCatalog | FulltextStoplist | SearchPropertyList | PartitionFunction | PartitionScheme | MessageType | Contract | Service | Route | RemoteServiceBinding | BrokerPriority;
 
     /// <summary>The kinds a FROM entry may name.</summary>
     public static readonly DbObjectType TableSource = Table | View | TableValuedFunction | Function | Synonym;

@@ -6,6 +6,7 @@ using System.Text;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
+using Devart.SytaTor.Script;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.SytaTor.SqlServer;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.SqlServer;
 using Devart.Shell;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.SqlServer;
 using Devart.Shell;

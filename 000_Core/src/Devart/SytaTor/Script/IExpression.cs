@@ -1,0 +1,8 @@
+namespace Devart.SytaTor.Script
+{
+  /// <summary>A parsed SQL expression: its text as written.</summary>
+  public interface IExpression
+  {
+    string Text { get; }
+  }
+}
