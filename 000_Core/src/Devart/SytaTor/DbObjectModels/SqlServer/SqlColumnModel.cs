@@ -6,6 +6,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlColumnModel : ColumnModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlColumnModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlColumnModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(name, parent, location)
     {

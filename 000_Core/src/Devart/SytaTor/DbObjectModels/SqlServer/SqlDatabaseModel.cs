@@ -6,6 +6,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlDatabaseModel : DatabaseModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlDatabaseModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlDatabaseModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(name, parent, location)
     {

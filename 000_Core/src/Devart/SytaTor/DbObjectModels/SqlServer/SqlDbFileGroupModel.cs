@@ -6,6 +6,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlDbFileGroupModel : DbObjectModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlDbFileGroupModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlDbFileGroupModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(DbObjectType.FileGroup, name, parent, location)
     {

@@ -5,6 +5,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlDbFileModel : DbObjectModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlDbFileModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlDbFileModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(DbObjectType.DatabaseFile, name, parent, location)
     {

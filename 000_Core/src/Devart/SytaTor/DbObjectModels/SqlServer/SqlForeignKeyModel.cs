@@ -9,6 +9,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlForeignKeyModel : DbObjectModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlForeignKeyModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlForeignKeyModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(DbObjectType.ForeignKey, name, parent, location)
     {

@@ -8,6 +8,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlFullTextIndexModel : IndexModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlFullTextIndexModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlFullTextIndexModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(name, parent, location)
     {

@@ -5,6 +5,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlPermissionModel : DbObjectModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlPermissionModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlPermissionModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(DbObjectType.Permission, name, parent, location)
     {

@@ -6,6 +6,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlRelationalIndexModel : SqlIndexModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlRelationalIndexModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlRelationalIndexModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(name, parent, location)
     {

@@ -5,6 +5,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlStatisticsModel : DbObjectModel, IDbSystemNamedObject
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlStatisticsModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlStatisticsModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(DbObjectType.Statistic, name, parent, location)
     {

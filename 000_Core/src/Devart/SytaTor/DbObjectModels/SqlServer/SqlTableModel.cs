@@ -8,6 +8,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlTableModel : DbObjectModel, IDataStorageModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlTableModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlTableModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(DbObjectType.Table, name, parent, location)
     {

@@ -6,6 +6,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlUniqueKeyModel : DbObjectModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlUniqueKeyModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlUniqueKeyModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(DbObjectType.UniqueKey, name, parent, location)
     {

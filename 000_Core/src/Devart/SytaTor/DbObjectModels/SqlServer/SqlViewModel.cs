@@ -5,6 +5,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlViewModel : DbObjectModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlViewModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlViewModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(DbObjectType.View, name, parent, location)
     {
