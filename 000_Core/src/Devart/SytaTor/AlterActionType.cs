@@ -3,6 +3,11 @@ namespace Devart.SytaTor
   public enum AlterActionType
   {
     None,
-    Rebind
+    Rebind,
+    Add,
+    Alter,
+    Empty,
+    ModifyObject,
+    RemoveObject
   }
 }

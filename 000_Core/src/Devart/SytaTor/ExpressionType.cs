@@ -8,6 +8,7 @@ namespace Devart.SytaTor
     ObjectNames,
     ObjectColumnNames,
     Text,
-    CalculatedExpression
+    CalculatedExpression,
+    Constant
   }
 }

@@ -36,6 +36,7 @@ namespace Devart.SytaTor.DbObjectModels
     public DbObjectType Type
     {
       get { return First.Type; }
+      set { First.Type = value; }
     }
 
     public string Name
@@ -51,6 +52,12 @@ namespace Devart.SytaTor.DbObjectModels
     public ILocation Location
     {
       get { return First.Location; }
+    }
+
+    public object Data
+    {
+      get { return First.Data; }
+      set { First.Data = value; }
     }
   }
 }

@@ -30,5 +30,19 @@ namespace Devart.SytaTor.DbObjectModels
           return parent.Name;
       return null;
     }
+
+    /// <summary>
+    /// The LCID of a language named in English ("English": 1033, "French": 1036, or a culture's full name
+    /// such as "English (United Kingdom)"), or 0 for a name that no culture has.
+    /// </summary>
+    public static int GetLanguageIdByName(string name)
+    {
+      var cultures = System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.AllCultures);
+      var culture = cultures.FirstOrDefault(c => string.Equals(c.EnglishName, name, StringComparison.OrdinalIgnoreCase) || string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase));
+      if (culture == null || culture.LCID == 0x1000)
+        return 0;
+      // A language without a country stands for its default sublanguage (SUBLANG_DEFAULT, 1 << 10).
+      return culture.IsNeutralCulture ? culture.LCID | 0x400 : culture.LCID;
+    }
   }
 }

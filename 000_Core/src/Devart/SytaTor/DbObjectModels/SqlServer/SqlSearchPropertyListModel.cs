@@ -1,0 +1,19 @@
+namespace Devart.SytaTor.DbObjectModels.SqlServer
+{
+  /// <summary>A search property list: its properties, or the list it was copied from (its SourceList reference).</summary>
+  public class SqlSearchPropertyListModel : DbObjectModel, ISqlAuthorizableModel
+  {
+    public SqlSearchPropertyListModel(ObjectModelName name, ILocation location)
+      : base(DbObjectType.SearchPropertyList, name, null, location)
+    {
+    }
+
+    public IDbObjectReference SourceList
+    {
+      get { return GetReference("SourceList"); }
+      set { SetReference("SourceList", value); }
+    }
+
+    public System.Collections.Generic.List<SqlSearchProperty> SearchProperties { get; } = new System.Collections.Generic.List<SqlSearchProperty>();
+  }
+}
