@@ -212,7 +212,7 @@ namespace Tests
       Assert.Equal("customers", items[5].Parents.Single().FullName[2]);
     }
 
-    // The provider's part of the object builder (017's SQL Server builder is not in): the models of the kinds a script names.
+    // A provider's part of the object builder, standing for any provider: the models of the kinds a script names.
     private class Builder : ScriptObjectBuilder
     {
       public Builder(IIocContainer container) : base(container) { }
@@ -248,12 +248,19 @@ namespace Tests
           {
             target.DoAction(0x80003, new object[] { Point.Empty });
             target.DoAction(0x80007, new object[] { "Table", table.Groups[1].Value.Split('.').ToList() });
-            foreach (string[] column in table.Groups[2].Value.Split(',').Select(c => c.Trim().Split(' ')))
+            foreach (string[] column in Regex.Split(table.Groups[2].Value, @",(?![^(]*\))").Select(c => c.Trim().Split(' ')))
             {
               target.DoAction(0x80003, new object[] { Point.Empty });
               target.DoAction(0x80007, new object[] { "Column", column[0] });
               target.DoAction(0x80008, new object[] { new List<string> { column[1] }, new List<string>() });
-              target.DoAction(0x80006, new object[] { "IsNotNull", column.Length > 2 });
+              target.DoAction(0x80006, new object[] { "IsNotNull", column.Contains("NOT") });
+              // IDENTITY(seed,increment), as the SQL Server grammar raises it.
+              System.Text.RegularExpressions.Match identity = Regex.Match(string.Join(" ", column), @"IDENTITY\((\d+),(\d+)\)");
+              if (identity.Success)
+              {
+                target.DoAction(0x80006, new object[] { "IsIdentity" });
+                target.DoAction(0x80006, new object[] { "IdentityParameters", identity.Groups[1].Value, identity.Groups[2].Value });
+              }
               target.DoAction(0x80004, new object[] { Point.Empty });
             }
             target.DoAction(0x80004, new object[] { Point.Empty });
@@ -363,6 +370,104 @@ namespace Tests
       var check = (CheckConstraintModel)models[3];
       Assert.False(check.IsSystemNamed);
       Assert.Equal("a > 0", check.LogicalExpression);
+    }
+
+    // The container as the start makes it: each exported script support registration (016's, and 017's SQL Server
+    // builder and select analyzer) registered as IocContainerService registers the [IocRegistration] exports.
+    private static IocContainer SqlServerContainer()
+    {
+      var container = new IocContainer();
+      container.SetDefaultNativeContainer();
+      Type[] types;
+      try { types = typeof(ScriptObjectBuilder).Assembly.GetTypes(); }
+      catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); } // the WPF types don't load under Mono
+      foreach (Type type in types.Where(t => t.Namespace != null && t.Namespace.StartsWith("Devart.SytaTor.ScriptSupport")
+        && t.GetCustomAttributes(typeof(IocRegistrationAttribute), false).Any()))
+        ((IIocModuleRegistration)Activator.CreateInstance(type)).Register(container);
+      container.Register(typeof(Language), typeof(IDbLanguageService));
+      container.Register(typeof(SqlSearchTests.NameConverter), typeof(ISchemaObjectNameConverter));
+      container.Register(typeof(DataTypeHelper), typeof(IDataTypeHelper));
+      return container;
+    }
+
+    [Fact]
+    public void ScriptsFolderIsReadIntoSqlServerObjectsBy017sBuilder()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), "scripts-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      File.WriteAllText(Path.Combine(folder, "orders.sql"), "CREATE TABLE sales.orders (id int IDENTITY(100,5) NOT NULL, total money)");
+      try
+      {
+        IocContainer container = SqlServerContainer();
+        Assert.IsType<Devart.SytaTor.ScriptSupport.SqlServer.SqlScriptObjectBuilder>(container.Resolve<ScriptObjectBuilder>());
+        var connection = container.Resolve<IDbObjectSourceConnection>("FolderSource", new DirectoryInfo(folder));
+        connection.DefaultOwners[DbObjectType.Database] = "shop";
+        connection.DefaultOwners[DbObjectType.Schema] = "dbo";
+        IList<IDbObjectModel> models = container.Resolve<IObjectMapper>("FolderMapper", connection).Load(null, new RepositoryOptions(connection));
+
+        // A two-part name is schema.table under the default database.
+        Assert.Equal(new[] { "Database shop", "Schema sales", "Table orders", "Column id", "Column total" }, models.Select(m => m.ToString()).ToArray());
+        Assert.Equal("sales", models[2].Parent.Name);
+        Assert.Equal("shop", models[2].Parent.Parent.Name);
+        Assert.IsType<Devart.SytaTor.DbObjectModels.SqlServer.SqlDatabaseModel>(models[0]);
+        Assert.IsType<Devart.SytaTor.DbObjectModels.SqlServer.SqlTableModel>(models[2]);
+        var id = (Devart.SytaTor.DbObjectModels.SqlServer.SqlColumnModel)models[3];
+        Assert.True(id.IsIdentity);
+        Assert.Equal(100, id.IdentitySeed);
+        Assert.Equal(5, id.IdentityIncrement);
+        Assert.False(id.Nullable);
+        var total = (Devart.SytaTor.DbObjectModels.SqlServer.SqlColumnModel)models[4];
+        Assert.False(total.IsIdentity);
+        Assert.True(total.Nullable);
+        Assert.Equal("money", total.DataType.Name);
+        Assert.Equal("orders", total.Parent.Name);
+      }
+      finally
+      {
+        Directory.Delete(folder, true);
+      }
+    }
+
+    private static IList<IDbObjectModel> BuildSqlServer(Action<Action<uint, object[]>> play)
+    {
+      IocContainer container = SqlServerContainer();
+      var connection = container.Resolve<IDbObjectSourceConnection>("ScriptSource", "", new ScriptLocation("s.sql", TextSpan.Empty, Guid.Empty));
+      connection.DefaultOwners[DbObjectType.Database] = "shop";
+      connection.DefaultOwners[DbObjectType.Schema] = "dbo";
+      ScriptObjectBuilder builder = container.Resolve<ScriptObjectBuilder>();
+      IList<IDbObjectModel> models = builder.Build(connection, null, new RepositoryOptions(connection));
+      play((id, args) => builder.DoAction(id, args));
+      return models;
+    }
+
+    // GRANT: one permission model a grantee and permission, on the target at the database's level; with no
+    // target, server permissions go to the server's logins and roles.
+    [Fact]
+    public void GrantMakesOnePermissionAGranteeAndPermissionAtTheTargetsLevel()
+    {
+      Func<object[][], IList<IDbObjectModel>> grant = properties => BuildSqlServer(act =>
+      {
+        act(0x80003, new object[] { Point.Empty });
+        act(0x80007, new object[] { "Permission" });
+        foreach (object[] property in properties)
+          act(0x80006, property);
+        act(0x80004, new object[] { new Point(40, 0) });
+      });
+
+      var onTable = grant(new[] { new object[] { "State", "GRANT" }, new object[] { "Permission", "SELECT", null }, new object[] { "Permission", "INSERT", null },
+        new object[] { "Grantee", "ann" }, new object[] { "Grantee", "bob" }, new object[] { "Target", new List<string> { "dbo", "orders" }, null, null } })
+        .OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlPermissionModel>().ToList();
+      Assert.Equal(new[] { "ann SELECT", "ann INSERT", "bob SELECT", "bob INSERT" }, onTable.Select(p => p.Grantee.Name + " " + p.Permission));
+      Assert.All(onTable, p => Assert.Equal(Devart.SytaTor.DbObjectModels.SqlServer.PermissionState.Grant, p.State));
+      Assert.All(onTable, p => Assert.Equal(DbObjectType.Database, p.Parent.Type));
+      Assert.All(onTable, p => Assert.Equal(DbObjectType.DatabasePrincipals, p.Grantee.Type));
+      Assert.Equal("orders", onTable[0].Target.Name);
+
+      var server = grant(new[] { new object[] { "State", "DENY" }, new object[] { "Permission", "CONNECT SQL", null }, new object[] { "Grantee", "guest_login" } })
+        .OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlPermissionModel>().Single();
+      Assert.Equal(Devart.SytaTor.DbObjectModels.SqlServer.PermissionState.Deny, server.State);
+      Assert.Equal(DbObjectType.Server, server.Parent.Type);
+      Assert.Equal(DbObjectType.ServerPrincipals, server.Grantee.Type);
     }
   }
 }

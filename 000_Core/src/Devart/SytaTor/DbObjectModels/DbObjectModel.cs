@@ -98,6 +98,19 @@ namespace Devart.SytaTor.DbObjectModels
         references.Add(reference);
     }
 
+    /// <summary>
+    /// Puts <paramref name="value"/> in the place of the reference <paramref name="old"/> that a property of the
+    /// model held, whatever their descriptions, and answers it.
+    /// </summary>
+    protected IDbObjectReference SwapReference(IDbObjectReference old, IDbObjectReference value)
+    {
+      if (old != null)
+        references.Remove(old);
+      if (value != null && !references.Contains(value))
+        references.Add(value);
+      return value;
+    }
+
     /// <summary>Takes the name, system flag and location of a newer copy of this object.</summary>
     public virtual void UpdateFrom(IDbObjectModel model)
     {

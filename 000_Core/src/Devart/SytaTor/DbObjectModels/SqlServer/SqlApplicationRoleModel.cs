@@ -10,10 +10,13 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public string Password { get; set; }
 
+    private IDbObjectReference defaultSchema;
+
+    /// <summary>The reference set here, or else the one described "DefaultSchema".</summary>
     public IDbObjectReference DefaultSchema
     {
-      get { return GetReference("DefaultSchema"); }
-      set { SetReference("DefaultSchema", value); }
+      get { return defaultSchema ?? GetReference("DefaultSchema"); }
+      set { defaultSchema = SwapReference(DefaultSchema, value); }
     }
   }
 }

@@ -26,16 +26,22 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public StoplistLocation StoplistState { get; set; }
 
+    private IDbObjectReference searchPropertyList;
+
+    /// <summary>The reference set here, or else the one described "SearchPropertyList".</summary>
     public IDbObjectReference SearchPropertyList
     {
-      get { return GetReference("SearchPropertyList"); }
-      set { SetReference("SearchPropertyList", value); }
+      get { return searchPropertyList ?? GetReference("SearchPropertyList"); }
+      set { searchPropertyList = SwapReference(SearchPropertyList, value); }
     }
 
+    private IDbObjectReference stoplist;
+
+    /// <summary>The reference set here, or else the one described "Stoplist".</summary>
     public IDbObjectReference Stoplist
     {
-      get { return GetReference("Stoplist"); }
-      set { SetReference("Stoplist", value); }
+      get { return stoplist ?? GetReference("Stoplist"); }
+      set { stoplist = SwapReference(Stoplist, value); }
     }
   }
 }

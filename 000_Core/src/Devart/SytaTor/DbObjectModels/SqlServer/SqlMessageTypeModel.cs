@@ -10,10 +10,13 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public MessageValidationType ValidationType { get; set; }
 
+    private IDbObjectReference validationSchema;
+
+    /// <summary>The reference set here, or else the one described "ValidationSchema".</summary>
     public IDbObjectReference ValidationSchema
     {
-      get { return GetReference("ValidationSchema"); }
-      set { SetReference("ValidationSchema", value); }
+      get { return validationSchema ?? GetReference("ValidationSchema"); }
+      set { validationSchema = SwapReference(ValidationSchema, value); }
     }
   }
 }

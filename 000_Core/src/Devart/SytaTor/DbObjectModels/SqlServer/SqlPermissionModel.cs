@@ -16,32 +16,44 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     {
     }
 
+    private IDbObjectReference grantee;
+
+    /// <summary>The reference set here, or else the one described "Grantee".</summary>
     public IDbObjectReference Grantee
     {
-      get { return GetReference("Grantee"); }
-      set { SetReference("Grantee", value); }
+      get { return grantee ?? GetReference("Grantee"); }
+      set { grantee = SwapReference(Grantee, value); }
     }
 
     public string Permission { get; set; }
 
     public PermissionState State { get; set; }
 
+    private IDbObjectReference owner;
+
+    /// <summary>The reference set here, or else the one described "Owner".</summary>
     public IDbObjectReference Owner
     {
-      get { return GetReference("Owner"); }
-      set { SetReference("Owner", value); }
+      get { return owner ?? GetReference("Owner"); }
+      set { owner = SwapReference(Owner, value); }
     }
 
+    private IDbObjectReference target;
+
+    /// <summary>The reference set here, or else the one described "Target".</summary>
     public IDbObjectReference Target
     {
-      get { return GetReference("Target"); }
-      set { SetReference("Target", value); }
+      get { return target ?? GetReference("Target"); }
+      set { target = SwapReference(Target, value); }
     }
 
+    private IDbObjectReference targetColumn;
+
+    /// <summary>The reference set here, or else the one described "TargetColumn".</summary>
     public IDbObjectReference TargetColumn
     {
-      get { return GetReference("TargetColumn"); }
-      set { SetReference("TargetColumn", value); }
+      get { return targetColumn ?? GetReference("TargetColumn"); }
+      set { targetColumn = SwapReference(TargetColumn, value); }
     }
   }
 }

@@ -8,10 +8,13 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     {
     }
 
+    private IDbObjectReference sourceList;
+
+    /// <summary>The reference set here, or else the one described "SourceList".</summary>
     public IDbObjectReference SourceList
     {
-      get { return GetReference("SourceList"); }
-      set { SetReference("SourceList", value); }
+      get { return sourceList ?? GetReference("SourceList"); }
+      set { sourceList = SwapReference(SourceList, value); }
     }
 
     public System.Collections.Generic.List<SqlSearchProperty> SearchProperties { get; } = new System.Collections.Generic.List<SqlSearchProperty>();

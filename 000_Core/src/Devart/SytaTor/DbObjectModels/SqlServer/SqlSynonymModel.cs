@@ -8,10 +8,13 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     {
     }
 
+    private IDbObjectReference target;
+
+    /// <summary>The reference set here, or else the one described "Target".</summary>
     public IDbObjectReference Target
     {
-      get { return GetReference("Target"); }
-      set { SetReference("Target", value); }
+      get { return target ?? GetReference("Target"); }
+      set { target = SwapReference(Target, value); }
     }
   }
 }

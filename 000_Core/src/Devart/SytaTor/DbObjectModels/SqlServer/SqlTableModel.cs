@@ -67,10 +67,13 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public bool TrackColumnsUpdated { get; set; }
 
+    private IDbObjectReference historyTable;
+
+    /// <summary>The reference set here, or else the one described "HistoryTable".</summary>
     public IDbObjectReference HistoryTable
     {
-      get { return GetReference("HistoryTable"); }
-      set { SetReference("HistoryTable", value); }
+      get { return historyTable ?? GetReference("HistoryTable"); }
+      set { historyTable = SwapReference(HistoryTable, value); }
     }
 
     public System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<int>> DataCompression { get; } = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<int>>();

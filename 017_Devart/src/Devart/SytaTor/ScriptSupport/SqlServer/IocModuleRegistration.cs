@@ -3,6 +3,7 @@ using Devart.Shell;
 
 namespace Devart.SytaTor.ScriptSupport.SqlServer
 {
+    [IocRegistration]
     public class IocModuleRegistration : IIocModuleRegistration
     {
         #region IIocModuleRegistration Members
