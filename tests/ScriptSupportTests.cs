@@ -469,5 +469,45 @@ namespace Tests
       Assert.Equal(DbObjectType.Server, server.Parent.Type);
       Assert.Equal(DbObjectType.ServerPrincipals, server.Grantee.Type);
     }
+
+    // CREATE DATABASE: sizes read with their units (a growth in %), and a primary filegroup that names no file
+    // gets the default one, named after the database.
+    [Fact]
+    public void DatabaseFilesTakeTheirSizesAndAnEmptyPrimaryFilegroupGetsTheDefaultFile()
+    {
+      Func<string, string, IList<IDbObjectModel>> create = (database, file) => BuildSqlServer(act =>
+      {
+        act(0x80003, new object[] { Point.Empty });
+        act(0x80007, new object[] { "Database", new List<string> { database } });
+        act(0x80003, new object[] { Point.Empty });
+        act(0x80007, new object[] { "Filegroup", new List<string>() });
+        if (file != null)
+        {
+          act(0x80003, new object[] { Point.Empty });
+          act(0x80007, new object[] { "DatabaseFile", new List<string> { file } });
+          act(0x80006, new object[] { "Size", "10", "GB" });
+          act(0x80006, new object[] { "Filegrowth", "20", "%" });
+          act(0x80006, new object[] { "MaxSize", "", null });
+          act(0x80004, new object[] { Point.Empty });
+        }
+        act(0x80004, new object[] { Point.Empty });
+        act(0x80004, new object[] { Point.Empty });
+      });
+      Func<IList<IDbObjectModel>, Devart.SytaTor.DbObjectModels.SqlServer.SqlDbFileModel> fileOf = models => models.OfType<Devart.SytaTor.DbObjectModels.SqlServer.SqlDbFileModel>().Single();
+
+      var given = fileOf(create("sales", "sales_data"));
+      Assert.Equal("sales_data", given.Name);
+      Assert.Equal(10, given.Size.Value);
+      Assert.Equal(Devart.SytaTor.DbObjectModels.SqlServer.BinaryPrefixes.Gb, given.Size.Unit);
+      Assert.Equal(Devart.SytaTor.DbObjectModels.SqlServer.BinaryPrefixes.Pers, given.Filegrowth.Unit);
+      Assert.Null(given.MaxSize);
+      Assert.Equal("PRIMARY", given.GetReference("Filegroup").Name);
+
+      var byDefault = fileOf(create("stock", null));
+      Assert.Equal("stock.mdf", byDefault.FileName);
+      Assert.True(byDefault.IsPrimary);
+      Assert.Equal(5, byDefault.Size.Value);
+      Assert.Equal(Devart.SytaTor.DbObjectModels.SqlServer.BinaryPrefixes.Mb, byDefault.Filegrowth.Unit);
+    }
   }
 }

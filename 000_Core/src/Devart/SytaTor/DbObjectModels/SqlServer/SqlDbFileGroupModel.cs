@@ -19,7 +19,14 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public SqlDbFileGroupType FileGroupType { get; set; }
 
-    public bool IsPrimary { get; set; }
+    private bool isPrimary;
+
+    /// <summary>Whether it is the database's PRIMARY filegroup (set so, or named so: a script's filegroup with no name is named PRIMARY).</summary>
+    public bool IsPrimary
+    {
+      get { return isPrimary || string.Equals(Name, "PRIMARY", System.StringComparison.OrdinalIgnoreCase); }
+      set { isPrimary = value; }
+    }
 
     public bool IsDefault { get; set; }
   }
