@@ -275,7 +275,8 @@ namespace Tests
       public void GetDatabaseObjects(TextReader reader, DbObjectsInfo info) { }
       public IEditorSource CreateSource() { return Parser(); }
       public ISchemaObjectNameConverter NameConverter { get { return null; } }
-      public object GetExpression(string text, StartParseRule startRule, ISqlScriptState state) { return null; }
+      public static object Expression; // what the parse of a text answers (none: null)
+      public object GetExpression(string text, StartParseRule startRule, ISqlScriptState state) { return Expression; }
     }
 
     [Fact]
@@ -508,6 +509,29 @@ namespace Tests
       Assert.True(byDefault.IsPrimary);
       Assert.Equal(5, byDefault.Size.Value);
       Assert.Equal(Devart.SytaTor.DbObjectModels.SqlServer.BinaryPrefixes.Mb, byDefault.Filegrowth.Unit);
+    }
+
+    // 017's name resolution: SQL Server's part before a table name is its schema, filled with the default
+    // schema (the second default owner); the database part, when written, stays as written.
+    [Fact]
+    public void SqlServerSelectAnalyzerFillsAnEmptySchemaWithTheDefaultSchema()
+    {
+      var select = new Mock<ISelectExpression>();
+      select.Setup(s => s.GetSelectList()).Returns(new[] { new SelectedItemInfo { Name = "o.id", Type = ExpressionType.ObjectNames } });
+      select.Setup(s => s.GetFromList()).Returns(new[] { new SelectedItemInfo { Name = "shop..orders", Type = ExpressionType.ObjectNames, Alias = "o" },
+        new SelectedItemInfo { Name = "stock.items", Type = ExpressionType.ObjectNames } });
+      Language.Expression = select.Object;
+      try
+      {
+        IList<SelectItem> items = SqlServerContainer().Resolve<SelectQueryAnalyzer>().Analyze("SELECT ...", null, new[] { "shop", "dbo" });
+        OwnerItem orders = items.Single().Parents.Single();
+        Assert.Equal(new[] { "shop", "dbo", "orders" }, orders.FullName);
+        Assert.Equal("o", orders.Alias);
+      }
+      finally
+      {
+        Language.Expression = null;
+      }
     }
   }
 }
