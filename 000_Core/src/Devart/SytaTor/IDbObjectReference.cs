@@ -12,7 +12,7 @@ namespace Devart.SytaTor
 
     IDbObjectReference Parent { get; set; }
 
-    DbObjectType Type { get; }
+    DbObjectType Type { get; set; }
 
     string Name { get; }
 
@@ -20,5 +20,8 @@ namespace Devart.SytaTor
 
     /// <summary>Where the reference stands in its script, or null.</summary>
     ILocation Location { get; }
+
+    /// <summary>What the reference carries beside its name (a numbered procedure's number).</summary>
+    object Data { get; set; }
   }
 }

@@ -11,6 +11,8 @@ namespace Devart.SytaTor
     SqlScript,
     Statement,
     /// <summary>A select statement (its select list and from list).</summary>
-    SelectExpression3
+    SelectExpression3,
+    /// <summary>A single expression.</summary>
+    Expression
   }
 }

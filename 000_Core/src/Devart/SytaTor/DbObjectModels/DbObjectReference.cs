@@ -24,6 +24,15 @@ namespace Devart.SytaTor.DbObjectModels
       Object = model;
     }
 
+    /// <summary>A copy of another reference (the same kind, name, parent, object and place).</summary>
+    public DbObjectReference(IDbObjectReference reference)
+      : this(reference.Type, reference.Name, reference.Parent, reference.Description)
+    {
+      Object = reference.Object;
+      Location = reference.Location;
+      Data = reference.Data;
+    }
+
     public IDbObjectModel Object { get; set; }
 
     public IDbObjectReference Parent { get; set; }
@@ -36,5 +45,7 @@ namespace Devart.SytaTor.DbObjectModels
 
     /// <summary>Where the reference stands in its script, or null.</summary>
     public ILocation Location { get; set; }
+
+    public object Data { get; set; }
   }
 }

@@ -6,6 +6,7 @@ using System.Text;
 using Devart.SytaTor;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjectModels.SqlServer;
+using Devart.SytaTor.Script;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.SytaTor.SqlServer;
@@ -450,7 +451,7 @@ namespace Devart.SytaTor.ScriptSupport.SqlServer
 			try
 			{
 				IDbLanguageService service = IocContainerExtensions.ResolveDbLanguage(base.Container);
-				IExpression expression = service.GetExpression(value, StartParseRule.Expression, null);
+				IExpression expression = service.GetExpression(value, StartParseRule.Expression, null) as IExpression;
 				if (expression != null)
 				{
 					DetectValueType(property, expression);
