@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Devart.Shell;
+using Devart.SytaTor.Projects;
+using Xunit;
+using SaveOptions = Devart.Shell.SaveOptions;
+
+namespace Tests
+{
+  // Issue 12's core jobs through the classes that the studio's start joins (Studio/registry).
+  public class StudioCoreJobsTests : IDisposable
+  {
+    static readonly string Bin = Path.GetDirectoryName(typeof(StudioCoreJobsTests).Assembly.Location);
+    readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "project-" + Guid.NewGuid().ToString("N"))).FullName;
+
+    public void Dispose()
+    {
+      Directory.Delete(dir, true);
+    }
+
+    // The project service as the start finds it: the service's module in the installer's registry data.
+    static IProjectService ProjectService()
+    {
+      string root = Path.Combine(Bin, "registry", "LocalMachine", "software", "devart", "sytator studio");
+      Func<string, string, string> value = (path, name) => XElement.Load(Path.Combine(root, path, "values.xml"))
+        .Elements("value").Single(v => (string)v.Attribute("name") == name).Value;
+      string module = value(Path.Combine("services", typeof(IProjectService).GUID.ToString("B")), "Module").ToLowerInvariant();
+      var instance = (IModule)typeof(IModule).Assembly.CreateInstance(value(Path.Combine("modules", module), "Class"));
+      return (IProjectService)instance.GetService(typeof(IProjectService).GUID);
+    }
+
+    [Fact]
+    public void AProjectWithAFolderAndAScriptIsSavedAndReopened()
+    {
+      string path = Path.Combine(dir, "Sales.dbp"), script = Path.Combine(dir, "orders.sql");
+      File.WriteAllText(script, "SELECT 1;");
+      IProjectService service = ProjectService();
+      var project = (DbProject)service.CreateProject(Guid.Empty, path, true);
+      var node = (ProjectNode)project.GetChild(null, 0);
+      node.AddNewFolder();
+      var folder = (ProjectFolder)project.GetChild(node, 0);
+      folder.AddFileItem(script);
+      Assert.True(project.Modified);
+      // The shell's document service saves a project through the workspace.
+      var workspace = (IProjectWorkspace)service;
+      SaveOptions options = SaveOptions.NoPromt;
+      string fileName = null;
+      Assert.True(workspace.PreSaveProject(project, ref options, ref fileName) && workspace.SaveProject(project, ref options, ref fileName));
+      Assert.False(project.Modified);
+
+      IProjectService reopened = ProjectService();
+      Assert.Null(reopened.CreateProject(Guid.Empty, Path.Combine(dir, "none.dbp"), false));
+      var again = (IProject)reopened.CreateProject(Guid.Empty, path, false);
+      Assert.Equal("Sales", again.Name);
+      Assert.False(again.IsNew);
+      INode againFolder = again.GetChild(again.GetChild(null, 0), 0);
+      Assert.Equal("NewFolder1", againFolder.Text);
+      Assert.Same(againFolder, again.GetItemByMoniker(script, true).ParentNode);
+      Assert.Equal(Guid.Empty, reopened.SelectProjectFactory(script));
+    }
+  }
+}
