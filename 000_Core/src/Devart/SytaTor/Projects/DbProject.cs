@@ -308,7 +308,7 @@ namespace Devart.SytaTor.Projects
 
     private void ReadItems(ProjectFolder folder, XmlElement element, string directory)
     {
-      foreach (XmlElement child in element.ChildNodes)
+      foreach (XmlElement child in element.SelectNodes("Folder|File"))
       {
         if (child.Name == "Folder")
         {
