@@ -51,7 +51,10 @@ namespace Tests
       Assert.False(project.Modified);
 
       IProjectService reopened = ProjectService();
+      // A missing file, or one that is no project file, opens no project (the shell then says so).
       Assert.Null(reopened.CreateProject(Guid.Empty, Path.Combine(dir, "none.dbp"), false));
+      File.WriteAllText(Path.Combine(dir, "bad.dbp"), "SELECT 1;");
+      Assert.Null(reopened.CreateProject(Guid.Empty, Path.Combine(dir, "bad.dbp"), false));
       var again = (IProject)reopened.CreateProject(Guid.Empty, path, false);
       Assert.Equal("Sales", again.Name);
       Assert.False(again.IsNew);

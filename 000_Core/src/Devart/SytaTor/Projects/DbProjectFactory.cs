@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Devart.Shell;
+using Devart.Shell.Common;
 
 namespace Devart.SytaTor.Projects
 {
@@ -22,14 +23,24 @@ namespace Devart.SytaTor.Projects
       get { return "Database Projects (*.dbp)|*.dbp"; }
     }
 
-    /// <summary>Null when an existing project is asked for and the file is missing.</summary>
+    /// <summary>Null when an existing project is asked for and the file is missing or is no project file.</summary>
     public IProject CreateProject(string projectPath, bool isNew)
     {
       if (!isNew && !File.Exists(projectPath))
         return null;
       DbProject project = new DbProject(projectPath, isNew);
       if (!isNew)
-        project.Load();
+      {
+        try
+        {
+          project.Load();
+        }
+        catch (System.Xml.XmlException e)
+        {
+          Tracer.WriteException(e);
+          return null;
+        }
+      }
       return project;
     }
   }
