@@ -78,7 +78,7 @@ namespace p9au
 			((Control)cbTakeTailLog).Enabled = CanTakeTailLog();
 			((BaseCheckEdit)cbTakeTailLog).Checked = options.TakeTailLog && ((Control)cbTakeTailLog).Enabled;
 			((BaseCheckEdit)chkWithNorecovery).Checked = options.NoRecoveryTailLog && ((Control)cbTakeTailLog).Enabled;
-			((Control)tbTailLogFile).Text = options.ipYr;
+			((Control)tbTailLogFile).Text = options.TailLogFile;
 			((Control)chkWithNorecovery).Enabled = (((Control)lbBackupFile).Enabled = (((Control)tbTailLogFile).Enabled = ((BaseCheckEdit)cbTakeTailLog).Checked));
 			// Runs after every control is set, so the wizard buttons see the final state.
 			UpdateButtons();
@@ -212,7 +212,7 @@ namespace p9au
 		private void OnTailLogFileButtonClick(object sender, ButtonPressedEventArgs e)
 		{
 			Devart.SytaTor.Wizards.SqlServer.SqlRestoreSettings options = Settings;
-			options.ipYr = BrowseFile(options.ipYr, "Create tail-log backup file");
+			options.TailLogFile = BrowseFile(options.TailLogFile, "Create tail-log backup file");
 			UpdateControls();
 		}
 
@@ -221,7 +221,7 @@ namespace p9au
 			if (!base.IsLoading && (object)((BaseEdit)tbTailLogFile).OldEditValue!=((BaseEdit)tbTailLogFile).EditValue)
 			{
 				Devart.SytaTor.Wizards.SqlServer.SqlRestoreSettings options = Settings;
-				options.ipYr = ((Control)tbTailLogFile).Text;
+				options.TailLogFile = ((Control)tbTailLogFile).Text;
 				UpdateControls();
 			}
 		}

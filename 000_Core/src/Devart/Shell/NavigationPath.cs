@@ -21,6 +21,9 @@ namespace Devart.Shell
 
     public NavigationPath NextPath { get; set; }
 
+    /// <summary>Other steps that may come after this one in the place of NextPath (one of several folders).</summary>
+    public System.Collections.Generic.List<NavigationPath> NextPathes { get; } = new System.Collections.Generic.List<NavigationPath>();
+
     /// <summary>Whether PathValue is a regular expression to match rather than a value.</summary>
     public bool IsRegexp { get; set; }
 

@@ -7,6 +7,6 @@ namespace Devart.SytaTor
   /// </summary>
   public interface IDatabaseMetadataProvider : IMetadataProvider
   {
-    IDataConnectionSupport ConnectionSupport { get; }
+    IDataConnectionSupport ConnectionSupport { get; set; }
   }
 }

@@ -5,5 +5,7 @@ namespace Devart.SytaTor
   /// </summary>
   public interface IDbObjectFactory
   {
+    /// <summary>A new database of the connection's server, to be edited before it is created.</summary>
+    IDbObject CreateDatabase(IDataConnectionSupport connectionSupport);
   }
 }

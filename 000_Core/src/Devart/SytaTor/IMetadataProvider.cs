@@ -9,6 +9,6 @@ namespace Devart.SytaTor
   {
     StorageTypes Type { get; }
 
-    string SchemaName { get; }
+    string SchemaName { get; set; }
   }
 }

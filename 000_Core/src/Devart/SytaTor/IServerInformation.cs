@@ -14,6 +14,9 @@ namespace Devart.SytaTor
     /// <summary>The version as one number: major * 1000000 + minor * 100000 + build (10.50.1600 is 10501600).</summary>
     int ServerVersionNumber { get; }
 
+    /// <summary>The number of a version text, as <see cref="ServerVersionNumber"/> gives it.</summary>
+    int GetServerVersionNumber(string serverVersion);
+
     /// <summary>Reads the server's properties again through the open <paramref name="connection"/>.</summary>
     void Refresh(IDbConnectionExtension connection);
 

@@ -69,6 +69,13 @@ namespace Devart.SytaTor
             }
         }
 
+        /// <summary>A value of the given options, or of the group registered as "SqlServerQueryExecution" when none are given.</summary>
+        public static T GetOptionValue<T>(Func<SqlServerQueryExecOptionGroup, T> getValue, SqlServerQueryExecOptionGroup options)
+        {
+            SqlServerQueryExecOptionGroup og = options ?? ServiceManager.Options.GetOptionGroup("SqlServerQueryExecution") as SqlServerQueryExecOptionGroup;
+            return og == null ? default(T) : getValue(og);
+        }
+
         public static string GetOnOffText(this bool b)
         {
             return b ? "ON" : "OFF";

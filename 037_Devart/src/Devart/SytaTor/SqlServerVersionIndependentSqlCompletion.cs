@@ -56,13 +56,13 @@ namespace Devart.SytaTor
         {
             IDefaultNameMap tmp = infoProvider.GetDefaultOwners(position);
 
-            if (!tmp.Contains(DeclarationType.Schema))
+            if (tmp.GetCurrentOwner(DeclarationType.Schema) == null)
             {
                 // Copies the entries into a new map instead of writing into the returned one, so
                 // the wrapped provider's object is left untouched.
-                DefaultNameMap withSchema = new DefaultNameMap((IEnumerable<KeyValuePair<BitSet, string>>)tmp);
+                DefaultNameMap withSchema = new DefaultNameMap(tmp.GetCurrentOwners());
                 withSchema[DeclarationType.Schema] = infoProvider.ConnectionSupport != null && infoProvider.ConnectionSupport.IsOpen
-                    ? infoProvider.ConnectionSupport.ServerInformation.GetProperty("DefaultSchema", new object[] { tmp[DeclarationType.Database] }).ToString()
+                    ? infoProvider.ConnectionSupport.ServerInformation.GetProperty("DefaultSchema", new object[] { tmp.GetCurrentOwner(DeclarationType.Database) }).ToString()
                     : "dbo";
                 tmp = withSchema;
             }

@@ -24,6 +24,7 @@ namespace Devart.SytaTor
             this.LayoutInfo = DocumentWindowLayouts.Standard;
             this.NeedCenterOnStart = true;
         }
+        public DatabaseActionDialog(int imageId) : this() { } // the image id is the icon of 044's dialog; this one shows none
 
         #endregion .ctor
 

@@ -8,7 +8,7 @@ namespace Devart.SytaTor
   /// <summary>
   /// IsRunning is true from ExecuteActions until OnExecutionDone or an abort in ProcessPauseReason.
   /// </summary>
-  public abstract class DatabaseActionPresenter: IDisposable
+  public abstract class DatabaseActionPresenter: IDisposable, System.ComponentModel.INotifyPropertyChanged
   {
     public class DatabaseActionCancelEventArgs : System.EventArgs
     {
@@ -29,6 +29,9 @@ namespace Devart.SytaTor
     public event EventHandler<Devart.Shell.EventArgs<bool>> CustomObjectsListChanged;
     public event EventHandler<DatabaseActionCancelEventArgs> CancelRequested;
     public event EventHandler OnClose;
+    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+    protected void OnPropertyChanged(string name) { if (PropertyChanged != null) PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(name)); }
+    protected void Close() { if (OnClose != null) OnClose(this, EventArgs.Empty); } // the dialog that hosts the view closes on OnClose
 
     #region Constructors
 

@@ -10,6 +10,23 @@ namespace Devart.SytaTor.DeclarationRepository
     {
         private readonly List<KeyValuePair<BitSet, string>> owners = new List<KeyValuePair<BitSet, string>>();
 
+        public DefaultNameMap()
+        {
+        }
+
+        /// <summary>A map holding a copy of the given owners.</summary>
+        public DefaultNameMap(IEnumerable<KeyValuePair<BitSet, string>> owners)
+        {
+            this.owners.AddRange(owners);
+        }
+
+        /// <summary>The current owner of the kind; setting null removes it.</summary>
+        public string this[BitSet type]
+        {
+            get { return GetCurrentOwner(type); }
+            set { SetCurrentOwner(type, value); }
+        }
+
         public string GetCurrentOwner(BitSet type)
         {
             return owners.Where(o => o.Key == type).Select(o => o.Value).FirstOrDefault();

@@ -12,7 +12,7 @@ namespace Devart.SytaTor.Utils
     /// unique set (a new connection), a number in brackets is added while another connection of
     /// the list holds the name.
     /// </summary>
-    public static string Validate(string name, bool unique)
+    public static string Validate(string name, bool unique = false)
     {
       string result = (name ?? string.Empty).Trim();
       foreach (char c in new[] { '\r', '\n', '\t', '\\', '/' })

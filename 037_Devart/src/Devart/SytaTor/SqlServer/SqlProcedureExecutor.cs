@@ -14,6 +14,8 @@ namespace Devart.SytaTor.SqlServer
     {
         int infoMessagesMarshalled;
 
+        public SqlProcedureExecutor(Devart.Shell.IIocContainer container, Devart.Shell.IDocument document) : base(container, document) { }
+
         /// <summary>
         /// The return value of a plain procedure is ignored; functions keep theirs.
         /// </summary>

@@ -531,7 +531,7 @@ namespace Devart.SytaTor.SqlServer
             // The argument true is passed when getting the current connection; ConnectionSupport
             // is then read without a null check.
             var connectionSupport = SytaTorUtils.GetCurrentConnection(true).ConnectionSupport;
-            DocumentUtils.EditObject(null, DbObjectFactory.CreateDatabase(connectionSupport));
+            DocumentUtils.EditObject(null, DbObjectFactory.CreateDatabase(connectionSupport), false);
         }
 
         /// <summary>

@@ -79,7 +79,7 @@ namespace Devart.SytaTor.SqlServer
             case "ServerInformation":
                 return Instantiate(() => new SqlServerInformation());
             case "DataConnectionEditor":
-                return Instantiate(() => new SqlDataConnectionEditor());
+                return Instantiate(() => new Connections.SqlDataConnectionEditor());
             case "DataConnectionPromptDialog":
                 return Instantiate(() => new SqlConnectForm());
             case "TableDestinationControl":

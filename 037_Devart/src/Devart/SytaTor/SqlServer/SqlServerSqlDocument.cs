@@ -118,7 +118,7 @@ namespace Devart.SytaTor.SqlServer
             base.OnConnectionSupportStateChange();
 
             //Update command (if a new state disallows using an alive monitor, we need disable this command)
-            ServiceManager.Commands.UpdateCommand("LiveProfileMode", CommandContext.DocumentContext);
+            ServiceManager.Commands.UpdateCommand("LiveProfileMode", CommandContext.DocumentContext, null);
         }
 
         protected override void OnConnectionChanged(IDataConnectionSupport oldConnection)

@@ -103,7 +103,7 @@ namespace Devart.SytaTor.Wizards
 
 			// Russian captions are wider, so the minimum size grows by 225 by 20 instead of 25 by
 			// 0.
-			if (ServiceManager.Shell.Culture.TwoLetterISOLanguageName.Equals("ru", StringComparison.InvariantCultureIgnoreCase))
+			if (ServiceManager.Shell.LocaleInfo.TwoLetterISOLanguageName.Equals("ru", StringComparison.InvariantCultureIgnoreCase))
 				MinimalSizeCorrection = new Point(MinimalSizeCorrection.X + 225, MinimalSizeCorrection.Y + 20);
 			else
 			    MinimalSizeCorrection = new Point(MinimalSizeCorrection.X + 25, MinimalSizeCorrection.Y);

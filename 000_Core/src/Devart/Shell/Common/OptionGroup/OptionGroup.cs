@@ -282,6 +282,22 @@ namespace Devart.Shell.Common.OptionGroup
       }
     }
 
+    /// <summary>Writes the options under their names in the storage's current node, as Load(IObjectStorage) reads them; unless forceSave is true, an option at its default value is not written.</summary>
+    public virtual void Save(IObjectStorage storage, bool forceSave)
+    {
+      if (storage == null)
+        return;
+      foreach (MemberInfo member in GetPersistentMembers())
+      {
+        if (!CanStoreAsString(GetMemberType(member)))
+          continue;
+        string text = ToStoredString(member);
+        object defaultValue = GetDefaultValue(member.Name);
+        if (text != null && (forceSave || defaultValue == null || text != ToInvariantString(defaultValue)))
+          storage[member.Name] = text;
+      }
+    }
+
     public virtual void Save(RegistryKey key)
     {
       if (key == null)

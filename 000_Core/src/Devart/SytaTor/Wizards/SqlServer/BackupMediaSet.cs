@@ -6,8 +6,6 @@ namespace Devart.SytaTor.Wizards.SqlServer
   /// <summary>The devices a backup was written to; a restore reads them all (RESTORE ... FROM DISK = ..., DISK = ...).</summary>
   public class BackupMediaSet
   {
-    private readonly List<BackupMediaFamily> backupMediaList = new List<BackupMediaFamily>();
-
     /// <summary>msdb's media_set_id; -1 for a media set read from a file.</summary>
     public int MediaSetId { get; set; }
 
@@ -19,9 +17,6 @@ namespace Devart.SytaTor.Wizards.SqlServer
 
     public string Description { get; set; }
 
-    public List<BackupMediaFamily> BackupMediaList
-    {
-      get { return backupMediaList; }
-    }
+    public List<BackupMediaFamily> BackupMediaList { get; set; } = new List<BackupMediaFamily>();
   }
 }

@@ -79,7 +79,7 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
       var browser = new DevControls.FolderBrowserForm(new SqlFolderBrowserProvider(this.ConnectionSupport), String.IsNullOrEmpty(fileInfo.Location) ?
         this.lastSelectedPath : System.IO.Path.GetDirectoryName(fileInfo.Location));
       browser.ShowFiles = true;
-      if (fileInfo.Type == FileType.Data)
+      if (fileInfo.Type == DatabaseFileTypes.Data)
       {
         browser.Filter = "Database Files (*.mdf)|*.mdf";
       }
@@ -274,7 +274,7 @@ namespace Devart.SytaTor.SqlServer.AttachDatabase
       {
         info.Status = OperationStatus.Success;
         if (this.ConnectionSupport.DataConnection != null)
-          this.ConnectionSupport.DataConnection.NestedHierarchy.StartRefresh();
+          this.ConnectionSupport.DataConnection.NestedHierarchy.StartRefresh(null);
       }
       else
       {

@@ -347,7 +347,7 @@ namespace Devart.SytaTor.SqlServer.Connections
             this.categorySelectorControl.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right)));
             this.categorySelectorControl.CategoryId = new System.Guid("00000000-0000-0000-0000-000000000000");
-            this.categorySelectorControl.EditOptionsPath = null;
+            this.categorySelectorControl.EditOprionsPath = null;
             this.categorySelectorControl.Font = new System.Drawing.Font("Tahoma", 8.25F);
             this.categorySelectorControl.Location = new System.Drawing.Point(8, 316);
             this.categorySelectorControl.Name = "categorySelectorControl";

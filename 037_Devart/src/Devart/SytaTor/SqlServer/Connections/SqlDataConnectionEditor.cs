@@ -90,7 +90,7 @@ namespace Devart.SytaTor.SqlServer.Connections
                 "DatabaseExplorer");
             if (Devart.Shell.ServiceManager.Features.IsAvailable("DocumentsCategories"))
             {
-                this.categorySelectorControl.EditOptionsPath = System.IO.Path.Combine(
+                this.categorySelectorControl.EditOprionsPath = System.IO.Path.Combine(
                     "Environment",
                     "Documents",
                     "EnvDocumentCategories");
@@ -871,7 +871,7 @@ namespace Devart.SytaTor.SqlServer.Connections
 
                     string sql =
                         Devart.SytaTor.DbObjects.SqlServer.SqlMetadataSql.GetDatabasesText(
-                            new ServerInformation() { ServerVersion = sqlDataConnectionSupport.ServerVersion },
+                            new SqlServerInformation() { ServerVersion = sqlDataConnectionSupport.ServerVersion },
                             Devart.SytaTor.SqlServer.DatabaseTypes.Online,
                             true);
                     Devart.SytaTor.QueryHelper.ExecuteReader(

@@ -130,7 +130,7 @@ namespace Devart.SytaTor.Wizards.SqlServer
             this.cbConnection.Size = new System.Drawing.Size(587, 76);
             this.cbConnection.TabIndex = 1;
             this.cbConnection.UseCustomActiveControlTracking = false;
-            this.cbConnection.PropertyChanged += new System.EventHandler<Devart.Shell.PropertyChangedEventArgs<Devart.SytaTor.Controls.DestinationProperty>>(this.cbConnection_PropertyChanged);
+            this.cbConnection.PropertyChanged += new System.EventHandler<Devart.Shell.PropertyChangedEventArgs<Devart.SytaTor.DestinationProperty>>(this.cbConnection_PropertyChanged);
             // 
             // gbRestoreSource
             // 

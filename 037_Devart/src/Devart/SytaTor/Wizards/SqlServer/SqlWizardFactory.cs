@@ -70,12 +70,14 @@ namespace Devart.SytaTor.Wizards.SqlServer
                     return new SqlRestoreWizard(ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId));
                 case "BackupWizard":
                     return new SqlBackupWizard(ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId));
+#if SQL_FORMATTING_WIZARD // the formatting wizard (SqlFormattingWizard) stands in no file of the tree
                 case "SqlFormattingWizard":
                     return WizardFactory.Instantiate(() =>
                     {
                         IIocContainer iocContainer = ServiceManager.GetContainer(Devart.Shell.Constants.SqlProviderId);
                         return new SqlFormattingWizard(iocContainer, iocContainer.ResolveDbLanguage());
                     });
+#endif
             }
             return base.CreateWizard(wizardType);
         }
