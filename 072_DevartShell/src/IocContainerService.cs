@@ -63,7 +63,8 @@ namespace Devart.Shell
             // registers after an earlier one.
             IIocModuleRegistration module = (IIocModuleRegistration)moduleConstructorInfo.Invoke(null);
             Tracer.WriteInfoLine("IocContainerService::LoadModules: '{0}'", moduleType.AssemblyQualifiedName);            
-            module.Register(container);
+            string containerId = exportDef.GetProperty<string>("ContainerId"); // a provider's registration fills the provider's container
+            module.Register(string.IsNullOrEmpty(containerId) ? container : this.root.CreateContainer(new Guid(containerId)));
           }
         }
       }
@@ -89,13 +90,13 @@ namespace Devart.Shell
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsRegistered<T>()
     {
-      return root.IsRegistered<T>();
+      return root != null && root.IsRegistered<T>(); // nothing is registered before the container is loaded (the modules' SetupUI, when the UI cache is made)
     }
     
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool IsRegistered<T>(string serviceName)
     {
-      return root.IsRegistered<T>(serviceName);
+      return root != null && root.IsRegistered<T>(serviceName);
     }
     
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -19,5 +19,11 @@ namespace Devart.Shell
     }
 
     public string Feature { get; set; }
+
+    /// <summary>
+    /// The id of the IoC container that the registration fills (a data provider's, which its
+    /// module reads through ServiceManager.GetContainer); the plug-in's own when none is given.
+    /// </summary>
+    public string ContainerId { get; set; }
   }
 }

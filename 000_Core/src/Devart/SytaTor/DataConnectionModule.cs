@@ -12,10 +12,11 @@ namespace Devart.SytaTor
   /// module (SytaTorVsModule, left out with its part), registered in Studio/registry. It gives the
   /// connection and provider services, registers the connection commands' handlers on attach and
   /// adds the connection commands and toolbar. The provider service is 035's ProviderCollection,
-  /// the studio's list of 054's VS-only DatabaseProviderRegistry.
+  /// the studio's list of 054's VS-only DatabaseProviderRegistry. It makes the "Document" option
+  /// group (035's DocumentOptionGroup), as 054's module does, which the provider modules read.
   /// </summary>
   [Guid("57599B5D-BDB0-4871-807A-BA4790C5C8FB")]
-  public sealed class DataConnectionModule : CommandTargetHelper, IModule
+  public sealed class DataConnectionModule : CommandTargetHelper, IModule, IOptionProvider
   {
     public void Attach()
     {
@@ -38,6 +39,16 @@ namespace Devart.SytaTor
         return new DataConnectionService();
       else if (serviceId == typeof(IDatabaseProviderService).GUID)
         return new ProviderCollection();
+      return null;
+    }
+
+    public IOptionGroup CreateOptionGroup(string id)
+    {
+      return id == "Document" ? new DocumentOptionGroup() : null;
+    }
+
+    public IOptionPage CreateOptionPage(string id)
+    {
       return null;
     }
 

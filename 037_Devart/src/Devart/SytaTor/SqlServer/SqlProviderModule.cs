@@ -102,6 +102,7 @@ namespace Devart.SytaTor.SqlServer
             base.SetupUI();
 
             var commands = ServiceManager.Commands;
+            commands.RegisterCommandGroup("Diagram", ModuleId); // the plan diagram's commands below; no other built module registers the group
             ProviderUI.SetupUI(CommandGroup);
 
             // The formatter command exists only when the AdvancedFormatting feature is registered;
