@@ -102,6 +102,7 @@ namespace Devart.SytaTor.SqlServer
             base.SetupUI();
 
             var commands = ServiceManager.Commands;
+            commands.RegisterCommandGroup("Diagram", ModuleId); // the plan diagram's commands below; no other built module registers the group
             ProviderUI.SetupUI(CommandGroup);
 
             // The formatter command exists only when the AdvancedFormatting feature is registered;
@@ -531,7 +532,7 @@ namespace Devart.SytaTor.SqlServer
             // The argument true is passed when getting the current connection; ConnectionSupport
             // is then read without a null check.
             var connectionSupport = SytaTorUtils.GetCurrentConnection(true).ConnectionSupport;
-            DocumentUtils.EditObject(null, DbObjectFactory.CreateDatabase(connectionSupport));
+            DocumentUtils.EditObject(null, DbObjectFactory.CreateDatabase(connectionSupport), false);
         }
 
         /// <summary>
