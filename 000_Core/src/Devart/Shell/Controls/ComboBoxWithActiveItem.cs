@@ -63,9 +63,6 @@ namespace Devart.Shell.Controls
       set { Properties.Initialized = value; }
     }
 
-    /// <summary>Whether choosing the active item (a Refresh item) also empties the list, so that the next popup fills it again.</summary>
-    public bool ClearOnActiveItem { get; set; }
-
     /// <summary>Empties the list and the value; the next popup fills the list again.</summary>
     public void Clear()
     {
@@ -113,7 +110,7 @@ namespace Devart.Shell.Controls
       {
         e.Cancel = true;
         object oldValue = e.OldValue is ImageComboBoxItem ? ((ImageComboBoxItem)e.OldValue).Value : e.OldValue;
-        BeginInvokeOrRun(() => { if (ClearOnActiveItem) Properties.Clear(); OnActiveItemPressed(oldValue); });
+        BeginInvokeOrRun(() => OnActiveItemPressed(oldValue));
         return;
       }
       base.OnEditValueChanging(e);
