@@ -127,21 +127,21 @@ namespace Devart.Data
           {
             if (!commandTimeoutSet)
             {
-              CommandTimeout = options.DefaultCommandTimeout();
+              CommandTimeout = options.DefaultCommandTimeout;
               // The public setter marks the value as user-set, so the flag is cleared again to let
               // a later connection apply its own default.
               commandTimeoutSet = false;
             }
             if (!readOnlySet)
             {
-              SetReadOnly(options.LocalSqlEngine());
+              SetReadOnly(options.LocalSqlEngine);
               readOnlySet = false;
             }
             if (!fetchSizeSet)
             {
               // The fetch size default is taken from the connection option named FailoverRetries
               // and is written to the field directly, so the flag stays clear.
-              fetchSize = options.FailoverRetries();
+              fetchSize = options.FailoverRetries;
               fetchSizeSet = false;
             }
           }
@@ -160,12 +160,12 @@ namespace Devart.Data
     /// </summary>
     protected override IDisposable PrepareStatement(bool prepare, int startRecord, int maxRecords)
     {
-      WrappedConnection connectionHandle = connection.GetWrappedConnection();
+      WrappedConnection connectionHandle = connection.OpenConnection();
       SqlNode statement = null;
       try
       {
         statement = (SqlNode)ParseStatement();
-        CheckReadOnly(statement, ((ConnectionOptions)connection.GetOptions()).ReadOnly());
+        CheckReadOnly(statement, ((ConnectionOptions)connection.GetOptions()).ReadOnly);
       }
       catch (ServiceSelectException)
       {
@@ -195,8 +195,8 @@ namespace Devart.Data
             executionParameters.Add(parameters[i].ParameterName.ToLower(), parameters[i].DbType, null);
         }
 
-        statement = ParameterBinder.Bind(statement, executionParameters, ((ConnectionOptions)connection.GetOptions()).UtcDates());
-        string[] tableNames = TableResolver.GetTableNames(statement);
+        statement = DateTimeLiterals.Rewrite(statement, executionParameters, ((ConnectionOptions)connection.GetOptions()).UtcDates);
+        string[] tableNames = TableResolver.CollectTableNames(statement);
         if (tableNames != null)
         {
           // Any non-empty name known to the inner connection marks this as an information-schema
@@ -267,7 +267,7 @@ namespace Devart.Data
 
     protected override DbDataReader ExecuteReaderCore(CommandBehavior behavior, IDisposable state, int startRecord, int maxRecords)
     {
-      WrappedConnection wrapped = connection.GetWrappedConnection();
+      WrappedConnection wrapped = connection.OpenConnection();
       // The timeout and fetch size are written to the shared inner connection on every execution,
       // so the values of the last command run are the ones that stay there.
       wrapped.GetInnerConnection().CommandTimeout = CommandTimeout;
@@ -282,8 +282,8 @@ namespace Devart.Data
           {
             // Each lookup uses the parameter name as written, so every parameter must have been
             // added during PrepareStatement.
-            executionParameters[parameters[i].ParameterName].SetValue(GetParameterValue(parameters[i]));
-            executionParameters[parameters[i].ParameterName].SetDbType(parameters[i].DbType);
+            executionParameters[parameters[i].ParameterName].Value = GetParameterValue(parameters[i]);
+            executionParameters[parameters[i].ParameterName].DbType = parameters[i].DbType;
           }
         }
 
@@ -566,7 +566,7 @@ namespace Devart.Data
         // String values for DateTime or Time types are parsed with the current culture; any other
         // non-DateTime value makes the cast throw.
         DateTime value = parameter.Value is DateTime ? (DateTime)parameter.Value : DateTime.Parse((string)parameter.Value);
-        if (((ConnectionOptions)connection.GetOptions()).UtcDates())
+        if (((ConnectionOptions)connection.GetOptions()).UtcDates)
           return value;
         // Unless UtcDates is set, values are converted to UTC, and a value of kind Unspecified is
         // treated as local time.

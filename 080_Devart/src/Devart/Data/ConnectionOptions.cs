@@ -17,9 +17,9 @@ namespace Devart.Data
 		/// Keys match case-sensitively on Unix and ignore case elsewhere; GetKeyHash follows the
 		/// same rule.
 		/// </summary>
-		protected static readonly StringComparison KeyComparison = DataUtilities.IsRunningOnUnix() ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
+		protected static readonly StringComparison KeyComparison = DataUtilities.IsRunningOnUnix ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
 
-		private static bool isUnix = DataUtilities.IsRunningOnUnix();
+		private static bool isUnix = DataUtilities.IsRunningOnUnix;
 
 		private bool persistSecurityInfo;
 

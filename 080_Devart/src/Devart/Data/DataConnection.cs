@@ -44,23 +44,23 @@ namespace Devart.Data
 
         protected override System.Data.Common.DbCommand CreateDbCommand()
         {
-            ProviderCommand command = (ProviderCommand)base.CreateDbCommand();
-            ConnectionOptions connection = Connection as ConnectionOptions;
+            DbCommand command = base.CreateDbCommand();
+            ConnectionOptions connection = GetOptions() as ConnectionOptions;
             if (connection != null)
             {
                 // When Connection is not a ConnectionOptions, the command keeps the settings from
                 // the base factory.
-                command.CommandTimeout = connection.DefaultCommandTimeout();
+                command.CommandTimeout = connection.DefaultCommandTimeout;
                 // Fetch size is set only on CommandBase commands.
                 if (command is CommandBase)
-                    ((CommandBase)command).SetFetchSize(connection.FailoverRetries());
+                    ((CommandBase)command).SetFetchSize(connection.FailoverRetries);
             }
             return command;
         }
 
-        public void Open()
+        public override void Open()
         {
-            // Throws through OpenConnection when no wrapped internal connection exists.
+            base.Open();
             OpenConnection().CloseActiveTransaction();
         }
     }

@@ -7,7 +7,7 @@ namespace Devart.Data {
 /// Input-only parameter. The stored DbType of -1 means "not set", so the type is inferred from
 /// Value.
 /// </summary>
-internal abstract class DbParameterBase : ParameterBase, ICloneable {
+internal abstract class DbParameterBase : Devart.Common.DBParameter, ICloneable {
 
     private byte m_precision;
 

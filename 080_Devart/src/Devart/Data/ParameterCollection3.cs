@@ -7,8 +7,7 @@ using Devart.Common;
 
 namespace Devart.Data
 {
-  [DefaultMember("Item")]
-  abstract class ParameterCollection3<T> : Devart.Common.DbParameterCollection where T : DbParameterBase, new()
+  abstract class ParameterCollection3<T> : Devart.Common.DBParameterCollection where T : DbParameterBase, new()
   {
     private Devart.Common.Command command;
 
@@ -126,7 +125,7 @@ namespace Devart.Data
     /// Null values and values of any other parameter type are rejected before they enter the
     /// collection, so every item can be cast to T.
     /// </summary>
-    override protected void CheckParameter(object value)
+    override protected void CheckParameterType(object value)
     {
       if (value == null)
         throw new ArgumentException(string.Format(Devart.Common.Devart.Data.SqlShim1294312.ResourceMessages.GetString("ParameterNull"), typeof(T).ToString()));
@@ -134,7 +133,7 @@ namespace Devart.Data
         throw new ArgumentException(string.Format(Devart.Common.Devart.Data.SqlShim1294312.ResourceMessages.GetString("InvalidParameterType"), typeof(T).ToString()));
     }
 
-    override protected Devart.Common.Command Command
+    override protected Devart.Common.DBCommand Command
     {
       get
       {

@@ -24,8 +24,8 @@ namespace Devart.Data
     protected override PoolSettings TryCreateRowUpdateInfo(ShimConnectionOptions options)
     {
       ConnectionOptions connectionOptions = (ConnectionOptions)options;
-      if (connectionOptions.Pooling())
-        return new PoolSettings(false, connectionOptions.MinPoolSize(), connectionOptions.MaxPoolSize(), connectionOptions.ConnectionTimeout(), connectionOptions.ConnectionLifetime(), false, true);
+      if (connectionOptions.Pooling)
+        return new PoolSettings(false, connectionOptions.MinPoolSize, connectionOptions.MaxPoolSize, connectionOptions.ConnectionTimeout, connectionOptions.ConnectionLifetime, false, true);
       return null;
     }
 

@@ -24,19 +24,19 @@ namespace Devart.Data {
 
     protected string commandText;
 
-    internal ResultSetDataReaderBase(DbCommandBase command, IDataRecordReader resultSet, CommandBehavior behavior)
+    internal ResultSetDataReaderBase(CommandBase command, IDataRecordReader resultSet, CommandBehavior behavior)
       : base(behavior) {
         if (resultSet == null)
           throw new ArgumentNullException("resultSet");
         m_data = resultSet;
         connection = (DataConnection)command.Connection;
-        closed = false;
+        Closed = false;
 
         // The record-reader's FieldCount2 is reported as RecordsAffected.
         m_recordsAffected = resultSet.FieldCount2;
 
-        ConnectionOptions connectionOpenParams = (ConnectionOptions)connection.Params;
-        m_serverTimeZone = connectionOpenParams.UtcDates();
+        ConnectionOptions connectionOpenParams = (ConnectionOptions)connection.GetOptions();
+        m_serverTimeZone = connectionOpenParams.UtcDates;
 
         // TableDirect commands hold only a table name, so they are turned into a full SELECT.
         commandText = command.CommandType == CommandType.TableDirect ?
@@ -45,7 +45,7 @@ namespace Devart.Data {
     }
 
     protected virtual Type GetClrType(DbType type) {
-      return DbTypeMapper.GetClrType(type);
+      return DbTypeMapper.ToSystemType(type);
     }
 
     protected virtual int GetProviderTypeCode(DbType type) {
@@ -66,7 +66,11 @@ namespace Devart.Data {
     /// <summary>
     /// A closed reader always counts as exhausted.
     /// </summary>
-    public override bool IsResultExhausted() {
+    protected override bool IsResultReady() {
+      return !IsExhausted();
+    }
+
+    public override bool IsExhausted() {
       if (!IsClosed)
         return m_data.HasRows;
       return true;
@@ -76,7 +80,7 @@ namespace Devart.Data {
       get { return m_recordsAffected; }
     }
 
-    protected override bool SupportsRowState() {
+    protected virtual bool SupportsRowState() {
       return true;
     }
 
@@ -104,7 +108,7 @@ namespace Devart.Data {
       }
       catch (Exception e) {
         // Runs before the rethrow, so the connection must still be open here.
-        PoolTracer.Process(connection.GetSettings().GetErrorOptions(), e, connection.GetNativeConnection());
+        PoolTracer.Trace(connection.GetMonitor().GetContext(), e, connection);
         throw;
       }
     }
@@ -125,7 +129,7 @@ namespace Devart.Data {
     }
 
     public override string GetDataTypeName(int ordinal) {
-      return DbTypeMapper.GetTypeName(m_data.Schema[ordinal].DbType);
+      return DbTypeMapper.ToString(m_data.Schema[ordinal].DbType);
     }
 
     public override bool IsDBNull(int ordinal) {
@@ -247,7 +251,50 @@ namespace Devart.Data {
     /// Rebuilds the column list so BaseServerName sits just before BaseCatalogName and the two
     /// extra flags come last. First throws if BaseCatalogName is missing from the incoming table.
     /// </summary>
-    protected override void FillSchemaTable(DataTable dataTable) {
+    public override DataTable GetSchemaTable() {
+      CheckDisposed("GetSchemaTable");
+      DataTable dataTable = new DataTable("SchemaTable");
+      foreach (string name in new[] { ColumnNames.ColumnName, ExtraColumnNames.BaseCatalogName, ColumnNames.BaseSchemaName, ColumnNames.BaseTableName })
+        dataTable.Columns.Add(name, typeof(string));
+      foreach (string name in new[] { ColumnNames.ColumnOrdinal, ColumnNames.ColumnSize, ColumnNames.NumericPrecision, ColumnNames.NumericScale, ColumnNames.ProviderType })
+        dataTable.Columns.Add(name, typeof(int));
+      foreach (string name in new[] { ColumnNames.DataType, ExtraColumnNames.ProviderSpecificDataType })
+        dataTable.Columns.Add(name, typeof(Type));
+      foreach (string name in new[] { ColumnNames.IsLong, ColumnNames.AllowDBNull, ColumnNames.IsAliased, ColumnNames.IsExpression, ColumnNames.IsKey, ColumnNames.IsUnique })
+        dataTable.Columns.Add(name, typeof(bool));
+      FillSchemaTable(dataTable);
+      return dataTable;
+    }
+
+    public override int GetValues(object[] values) {
+      int count = Math.Min(values.Length, FieldCount);
+      for (int i = 0; i < count; i++)
+        values[i] = GetValue(i);
+      return count;
+    }
+
+    public override int GetOrdinal(string name) {
+      int ordinal;
+      if (m_data == null || !m_data.TryGetOrdinal(name, out ordinal))
+        throw new IndexOutOfRangeException(name);
+      return ordinal;
+    }
+
+    public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) {
+      CheckRecord(ordinal, "GetBytes");
+      return m_data.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
+    }
+
+    public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) {
+      CheckRecord(ordinal, "GetChars");
+      return m_data.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
+    }
+
+    public override System.Collections.IEnumerator GetEnumerator() {
+      return new DbEnumerator(this);
+    }
+
+    protected virtual void FillSchemaTable(DataTable dataTable) {
       DataColumn isReadOnlyColumn = new DataColumn(ExtraColumnNames.IsReadOnly, typeof(bool));
       DataColumn baseServerNameColumn = new DataColumn(ExtraColumnNames.BaseServerName, typeof(string));
       DataColumn isHiddenColumn = new DataColumn(ExtraColumnNames.IsHidden, typeof(bool));
@@ -285,7 +332,7 @@ namespace Devart.Data {
         row[ColumnNames.IsExpression] = column.IsExpression;
         row[ColumnNames.IsKey] = column.IsKey;
         row[ColumnNames.IsUnique] = column.IsUnique;
-        row[ColumnNames.BaseCatalogName] = DBNull.Value;
+        row[ExtraColumnNames.BaseCatalogName] = DBNull.Value;
         // Expression columns have no base schema or table, so those cells are null.
         if (column.IsExpression) {
           row[ColumnNames.BaseSchemaName] = DBNull.Value;
@@ -310,7 +357,7 @@ namespace Devart.Data {
     /// Metadata calls use this form.
     /// </summary>
     private void CheckShortRecord(int ordinal, string method) {
-      if (closed)
+      if (Closed)
         throw new InvalidOperationException(String.Format(ResourceMessages.GetString("DataReaderClosed"), method));
       // Negative ordinals are not checked here and are left to the schema indexer.
       if (ordinal >= m_data.Schema.Count)
@@ -322,7 +369,7 @@ namespace Devart.Data {
     /// before any data is read.
     /// </summary>
     private void CheckRecord(int ordinal, string method) {
-      if (closed)
+      if (Closed)
         throw new InvalidOperationException(String.Format(ResourceMessages.GetString("DataReaderClosed"), method));
       if (ordinal >= m_data.Schema.Count)
         throw new IndexOutOfRangeException("Result set index too big.");
@@ -334,8 +381,8 @@ namespace Devart.Data {
     /// Idempotent. The closed flag is set first, so a repeat call or the finalizer does nothing.
     /// </summary>
     private void Close(bool closing) {
-      if (!closed) {
-        closed = true;
+      if (!Closed) {
+        Closed = true;
         GC.SuppressFinalize(this);
 
         if (m_data != null) {
@@ -346,7 +393,7 @@ namespace Devart.Data {
         if (connection != null) {
           connection.RemoveDataReader(this);
           // With CloseConnection, closing the reader also closes the connection that owns it.
-          if (HasBehavior(CommandBehavior.CloseConnection))
+          if (IsBehavior(CommandBehavior.CloseConnection))
             connection.Close();
         }
         connection = null;
@@ -368,7 +415,7 @@ namespace Devart.Data {
       return value;
     }
     private static bool IsBaseCatalogName(DataColumn value) {
-      return value.ColumnName == ColumnNames.BaseCatalogName;
+      return value.ColumnName == ExtraColumnNames.BaseCatalogName;
     }
   }
 }

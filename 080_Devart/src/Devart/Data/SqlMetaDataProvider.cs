@@ -20,7 +20,7 @@ namespace Devart.Data
       this.productName = productName;
     }
 
-    public override DataTable GetCollection(DbConnection connection, PooledConnection pooledConnection, string collectionName, string[] restrictions)
+    public override DataTable GetSchemaTable(DbConnection connection, PooledConnection pooledConnection, string collectionName, string[] restrictions)
     {
       // The pooled connection must be a WrappedConnection, or this cast throws
       // InvalidCastException. Its inner object's Parameters supply the schema that every
@@ -154,7 +154,7 @@ namespace Devart.Data
       row[DbMetaDataColumnNames.DataSourceProductName] = this.productName;
       row[DbMetaDataColumnNames.DataSourceProductVersion] = connection.ServerVersion;
       // Works only when the connection is a DataConnection, or this cast throws.
-      row[DbMetaDataColumnNames.DataSourceProductVersionNormalized] = ((DataConnection) connection).GetWrappedConnection().GetVersionString();
+      row[DbMetaDataColumnNames.DataSourceProductVersionNormalized] = ((DataConnection) connection).OpenConnection().GetVersionString();
       // Parameters are written with a ':' prefix, so parameter "id" becomes ":id".
       row[DbMetaDataColumnNames.ParameterMarkerFormat] = ":{0}";
       row[DbMetaDataColumnNames.ParameterMarkerPattern] = @"@[\p{Lo}\p{Lu}\p{Ll}\p{Lm}_@#][\p{Lo}\p{Lu}\p{Ll}\p{Lm}\p{Nd}\uff3f_@#\$]*(?=\s+|$)";
@@ -220,12 +220,12 @@ namespace Devart.Data
       foreach (DbType dbType in dbTypes)
       {
         var row = table.NewRow();
-        string typeName = DbTypeMapper.GetTypeName(dbType);
+        string typeName = DbTypeMapper.ToString(dbType);
         row[DbMetaDataColumnNames.TypeName] = typeName;
         // ProviderDbType holds the numeric DbType value, the same number written to ProviderType
         // in Columns.
         row[DbMetaDataColumnNames.ProviderDbType] = (int) dbType;
-        row[DbMetaDataColumnNames.DataType] = DbTypeMapper.GetDataTypeName(dbType);
+        row[DbMetaDataColumnNames.DataType] = DbTypeMapper.ToSystemType(dbType).FullName;
         // No type is reported as a concurrency type.
         row[DbMetaDataColumnNames.IsConcurrencyType] = false;
         table.Rows.Add(row);
@@ -433,7 +433,7 @@ namespace Devart.Data
             position++;
           }
 
-          row["DataType"] = DbTypeMapper.GetTypeName(column.DbType);
+          row["DataType"] = DbTypeMapper.ToString(column.DbType);
           // Stores the DbType enum, which the int column converts to its numeric value.
           row[SchemaTableColumn.ProviderType] = column.DbType;
           row["NativeProviderType"] = column.NativeType;
@@ -618,7 +618,7 @@ namespace Devart.Data
             // Name is always empty. Only Column and Value identify the entry.
             row["Name"] = string.Empty;
             row["Value"] = value.Name;
-            row["IsDefault"] = value.IsDefault;
+            row["IsDefault"] = ((NamedValue)value).Flag;
             table.Rows.Add(row);
           }
         }

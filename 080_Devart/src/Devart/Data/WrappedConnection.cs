@@ -11,9 +11,9 @@ namespace Devart.Data {
   /// </summary>
   internal sealed class WrappedConnection : Devart.Common.Devart.Data.SqlShim1294312.PooledConnection {
     private IDataCommand m_connection;
-    private readonly ConnectionFactory m_provider;
+    private readonly ProviderFactoryBase m_provider;
 
-    internal WrappedConnection(ConnectionFactory provider, Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions connectionOptions) {
+    internal WrappedConnection(ProviderFactoryBase provider, Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions connectionOptions) {
       base.ConnectionOptions = connectionOptions;
       m_provider = provider;
       Open();
@@ -70,7 +70,7 @@ namespace Devart.Data {
     private void Open() {
       // The wrapped object gets a clone of the options, so later changes to this connection's
       // Params do not reach it.
-      m_connection = m_provider.CreateProvider((ConnectionOptions)((ICloneable)Params).Clone());
+      m_connection = m_provider.CreateRowAdapter((ConnectionOptions)((ICloneable)Params).Clone());
       m_connection.Prepare();
     }
 
@@ -98,8 +98,12 @@ namespace Devart.Data {
 
       public override void Commit() {
         // Commit reports at Warning level and Rollback at Info level.
-        CheckDisposed(TraceLevel.Warning, m_connection);
-        ProcessNotExistedTransaction(TraceLevel.Warning, m_connection);
+        CheckNotDisposed();
+        TraceStart(TraceLevel.Warning, m_connection);
+      }
+
+      public override System.Data.IsolationLevel IsolationLevel {
+        get { return System.Data.IsolationLevel.Unspecified; }
       }
 
       protected override DbConnection DbConnection {
@@ -107,8 +111,8 @@ namespace Devart.Data {
       }
 
       public override void Rollback() {
-        CheckDisposed(TraceLevel.Info, m_connection);
-        ProcessNotExistedTransaction(TraceLevel.Info, m_connection);
+        CheckNotDisposed();
+        TraceStart(TraceLevel.Info, m_connection);
       }
     }
   }

@@ -378,7 +378,7 @@ namespace Devart.Data.MySql
             }
         }
 
-        public override void Connect(string A_0, string A_1, string A_2, string A_3, int A_4, string A_5, int A_6, SshOptions A_7, SslSettings A_8, global::Devart.Common.LoginInfo A_9, ConnectionOptions A_10, global::Devart.Common.HttpTunnelOptions A_11, int A_12)
+        public override void Connect(string A_0, string A_1, string A_2, string A_3, int A_4, string A_5, int A_6, SshOptions A_7, SslSettings A_8, global::Devart.Common.LoginInfo A_9, global::Devart.Common.ConnectionOptions A_10, global::Devart.Common.HttpTunnelOptions A_11, int A_12)
         {
             f();
             var local_0 = PacketStream;

@@ -22,7 +22,7 @@ namespace Devart.Data.PostgreSql
         TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design"),
         Designer("Devart.Data.PostgreSql.Design.PgSqlCommandDesigner, Devart.Data.PostgreSql.Design")
     ]
-    internal class PgSqlCommand : CommandBase, ICloneable
+    internal class PgSqlCommand : Devart.Common.CommandBase, ICloneable
     {
     private const int RefCursorOid = 1790;
 

@@ -166,7 +166,7 @@ namespace Devart.Data.PostgreSql
     {
       get { return typeof(PgSqlParameter); }
     }
-    protected override CommandBase Owner
+    protected override Devart.Common.CommandBase Owner
     {
       get { return OwnerCommand; }
     }

@@ -179,7 +179,7 @@ namespace Devart.Data.MySql
 
     #region The session's commands
 
-    public abstract void Connect(string host, string user, string password, string database, int port, string pipeOrSocket, int clientFlags, SshOptions ssh, SslSettings ssl, LoginInfo proxy, ConnectionOptions options, HttpTunnelOptions httpTunnel, int flags);
+    public abstract void Connect(string host, string user, string password, string database, int port, string pipeOrSocket, int clientFlags, SshOptions ssh, SslSettings ssl, LoginInfo proxy, global::Devart.Common.ConnectionOptions options, HttpTunnelOptions httpTunnel, int flags);
 
     public abstract void Disconnect();
 

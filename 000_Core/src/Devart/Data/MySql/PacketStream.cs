@@ -49,7 +49,7 @@ namespace Devart.Data.MySql
     /// server's handshake is read next (f()); aa() turns the stream into TLS after the client's
     /// SSL request.
     /// </summary>
-    public void a(string host, int port, int timeout, SslSettings ssl, SshOptions ssh, LoginInfo proxy, ConnectionOptions options, HttpTunnelOptions httpTunnel, string pipeName, string socketPath, int flags)
+    public void a(string host, int port, int timeout, SslSettings ssl, SshOptions ssh, LoginInfo proxy, global::Devart.Common.ConnectionOptions options, HttpTunnelOptions httpTunnel, string pipeName, string socketPath, int flags)
     {
       if (ssh != null || httpTunnel != null || pipeName != null || socketPath != null || (proxy != null && !string.IsNullOrEmpty(proxy.GetHost())))
         throw new NotSupportedException("Only TCP/IP connections are supported.");

@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using Devart.Common;
 using Devart.SytaTor.SqlServer.Profiler.Models;
 using Devart.Diagram;
+using Command = Devart.Diagram.Command;
 using EventArgs = Devart.Shell.EventArgs<Devart.SytaTor.SqlServer.Profiler.LineWidthTypeState>;
 
 
