@@ -1,7 +1,7 @@
 using System;
 using Devart.Shell;
 
-namespace Devart
+namespace Devart.Shell.Integration.Interfaces
 {
   /// <summary>
   /// What a module's RegisterCommands is handed: adds the module's commands and command groups
