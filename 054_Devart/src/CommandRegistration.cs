@@ -2,6 +2,7 @@ using System;
 using Devart.SytaTor;
 using Devart.Shell;
 
+namespace Devart.SytaTor.Vs {
 internal class CommandRegistration
 {
     /// <summary>
@@ -444,7 +445,7 @@ internal class CommandRegistration
         }
         if (ps.CurrentProject != null)
         {
-            ICommandTarget ct = 
+            IPopupProvider ct = 
                 ((IPopupService)ServiceManager.CommandBars).GetPopupProvider(
                 ps.CurrentProject.GetType());
             status = ct.UpdateCommand(command, ps.CurrentProject.HierarchyWindow.SelectedNodes);
@@ -462,7 +463,7 @@ internal class CommandRegistration
         if (ps == null) return;
         if (ps.CurrentProject != null)
         {
-            ICommandTarget ct = 
+            IPopupProvider ct = 
                 ((IPopupService)ServiceManager.CommandBars).GetPopupProvider(
                 ps.CurrentProject.GetType());
             status = ct.InvokeCommand(command, ps.CurrentProject.HierarchyWindow.SelectedNodes);
@@ -500,7 +501,7 @@ internal class CommandRegistration
             bool result = false;
             // The command shows only when the active configuration supports synchronizing, and it
             // stays disabled while the update manager is busy.
-            if (!config.SupportsOperation(ProjectUpdateOperation.ProjectSynchronize, ref result))
+            if (!config.SupportsOperation(ProjectUpdateOperation.Update, ref result))
             {
                 command.Visible = false;
                 command.Enabled = false;
@@ -521,7 +522,7 @@ internal class CommandRegistration
         // when no project or active configuration exists.
         int handled;
         ((IProjectService)ServiceManager.GetService(typeof(IProjectService))).CurrentProject.Configurations.
-            ActiveConfiguration.PerformOperation(ProjectUpdateOperation.ProjectSynchronize, null, 
+            ActiveConfiguration.PerformOperation(ProjectUpdateOperation.Update, null, 
             0, out handled);
     }
 
@@ -531,4 +532,5 @@ internal class CommandRegistration
         IToolWindow toolWin = ServiceManager.Windows.FindToolWindow(KnownGuids.NovemberGuid);
         toolWin.Activate();
     }
+}
 }

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Devart.Shell;
 using System.ComponentModel;
 using Devart.Shell.Interfaces;
-using Devart.Shell.Vs.Common;
 using Microsoft.VisualStudio.TextManager.Interop;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -15,6 +14,7 @@ using System.Text.RegularExpressions;
 
 namespace Devart.Shell.Vs
 {
+	using TextSpan = Microsoft.VisualStudio.TextManager.Interop.TextSpan;
 	/// <summary>
 	/// Tool window pane whose caption and content come from the IToolWindow registered under this
 	/// pane type's GUID; commands and find requests go to the hosted control or to the core editor
