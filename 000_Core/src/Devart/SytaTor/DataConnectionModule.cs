@@ -12,7 +12,9 @@ namespace Devart.SytaTor
   /// module (SytaTorVsModule, left out with its part), registered in Studio/registry. It gives the
   /// connection and provider services, registers the connection commands' handlers on attach and
   /// adds the connection commands and toolbar. The provider service is 035's ProviderCollection,
-  /// the studio's list of 054's VS-only DatabaseProviderRegistry.
+  /// the studio's list of 054's VS-only DatabaseProviderRegistry. The module's Find Object lines
+  /// come along: 054's CommandRegistration (its commands and their handlers, Find Object among
+  /// them) and the search and results windows (032) that Find Object opens.
   /// </summary>
   [Guid("57599B5D-BDB0-4871-807A-BA4790C5C8FB")]
   public sealed class DataConnectionModule : CommandTargetHelper, IModule
@@ -20,6 +22,7 @@ namespace Devart.SytaTor
     public void Attach()
     {
       DataConnectionService.RegisterCommandHandlers(this);
+      Vs.CommandRegistration.RegisterHandlers(this);
     }
 
     public void Detach()
@@ -28,6 +31,10 @@ namespace Devart.SytaTor
 
     public IToolWindowControl CreateToolWindowControl(Guid windowId)
     {
+      if (windowId == KnownGuids.JulietGuid)
+        return new FindObjectControl();
+      else if (windowId == KnownGuids.KiloGuid)
+        return new FindObjectResultsControl();
       return null;
     }
 
@@ -48,6 +55,8 @@ namespace Devart.SytaTor
       Guid module = typeof(DataConnectionModule).GUID;
       commands.RegisterCommandGroup("Document", module);
       commands.RegisterCommandGroup("SytaTor", module);
+      commands.RegisterCommandGroup("Summary", module);
+      Vs.CommandRegistration.RegisterCommands();
       DataConnectionService.SetupUI();
     }
   }

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Shell;
+using Devart.SytaTor;
+using Moq;
+using Xunit;
+
+namespace Tests
+{
+  // 054's Find Object command as the studio joins it: the connection module (registered in Studio/registry) holds its
+  // handler (054 CommandRegistration) and makes the search window (032) for the tool window registered there.
+  public class VsPackageTests
+  {
+    static readonly Guid FindObjectWindow = new Guid("DAF1E166-7DC0-453A-B77C-511B92EB5704");
+
+    // Runs Find Object through the module with the explorer's connection (database "Sales") and the node selected
+    // (made for that connection); gives the search window the command showed and whether its tool window was activated.
+    static FindObjectControl FindObject(Func<IDataConnectionSupport, INode> selected, out bool activated)
+    {
+      var types = new[] { typeof(IDatabaseProviderService), typeof(IDataConnectionService), typeof(IImageRepository), typeof(IMessageService), typeof(IFeaturesService), typeof(IShell), typeof(IVisualStyleService), typeof(IWindowService), typeof(IExplorerService) };
+      var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      try
+      {
+        // The connection's data provider gives the window its search provider (034's, in the studio).
+        var databaseProvider = new Mock<IDatabaseProvider>();
+        databaseProvider.Setup(p => p.CreateObject("ObjectFindProvider")).Returns(new Mock<IDbObjectFindProvider> { DefaultValue = DefaultValue.Mock }.Object);
+        var providers = new Mock<IDatabaseProviderService>();
+        providers.Setup(p => p[It.IsAny<Guid>()]).Returns(databaseProvider.Object);
+        ServiceManager.AddService(typeof(IDatabaseProviderService).GUID, providers.Object);
+        foreach (Type type in types.Skip(1).Take(6))
+        {
+          var service = (Mock)Activator.CreateInstance(typeof(Mock<>).MakeGenericType(type));
+          service.DefaultValue = DefaultValue.Mock;
+          ServiceManager.AddService(type.GUID, service.Object);
+        }
+        ServiceManager.SyncInvoke = ServiceManager.SyncInvoke ?? new SynchronizeInvokeEx();
+        var module = new DataConnectionModule();
+        module.Attach();
+        var window = (FindObjectControl)module.CreateToolWindowControl(FindObjectWindow);
+        bool shown = false;
+        var toolWindow = new Mock<IToolWindow>();
+        toolWindow.SetupGet(w => w.HostedControl).Returns(window);
+        toolWindow.Setup(w => w.Activate()).Callback(() => shown = true);
+        var windows = new Mock<IWindowService>();
+        windows.Setup(w => w.FindToolWindow(FindObjectWindow)).Returns(toolWindow.Object);
+        ServiceManager.AddService(typeof(IWindowService).GUID, windows.Object);
+
+        var connection = new Mock<IDataConnectionSupport> { DefaultValue = DefaultValue.Mock };
+        connection.SetupGet(c => c.Database).Returns("Sales");
+        var explorer = new Mock<IExplorerService> { DefaultValue = DefaultValue.Mock };
+        explorer.SetupGet(e => e.CurrentConnection.ConnectionSupport).Returns(connection.Object);
+        explorer.SetupGet(e => e.HierarchyWindow.SelectedNodes).Returns(selected == null ? new List<INode>() : new List<INode> { selected(connection.Object) });
+        ServiceManager.AddService(typeof(IExplorerService).GUID, explorer.Object);
+
+        var command = new Mock<ICommand>();
+        command.SetupGet(c => c.Name).Returns("FindObject");
+        command.SetupGet(c => c.Group).Returns("SytaTor");
+        Assert.Equal(CommandStatus.StatusHandled, module.InvokeCommand(command.Object, null));
+        Assert.Same(connection.Object, ((IFindObjectControl)window).ConnectionSupport);
+        activated = shown;
+        return window;
+      }
+      finally
+      {
+        foreach (var service in saved.Where(service => service.Value != null))
+          ServiceManager.AddService(service.Key.GUID, service.Value);
+      }
+    }
+
+    [Fact]
+    public void FindObjectShowsTheSearchWindowOnTheExplorersConnectionAndDatabase()
+    {
+      bool activated;
+      var window = FindObject(null, out activated);
+      Assert.True(activated);
+      Assert.Equal("Sales", ((IFindObjectControl)window).InitialDatabase);
+    }
+
+    // A selected node takes the database it stands under, when that database is of the same connection.
+    [Fact]
+    public void FindObjectTakesTheDatabaseTheSelectedNodeStandsUnder()
+    {
+      Func<string, string, IDataConnectionSupport, INode, INode> node = (type, name, connection, parent) =>
+      {
+        var dbObject = new Mock<IDbObject>();
+        dbObject.SetupGet(o => o.ObjectType).Returns(type);
+        dbObject.SetupGet(o => o.Name).Returns(name);
+        dbObject.SetupGet(o => o.ConnectionSupport).Returns(connection);
+        var result = new Mock<INode>();
+        result.SetupGet(n => n.NodeObject).Returns(dbObject.Object);
+        result.SetupGet(n => n.ParentNode).Returns(parent);
+        return result.Object;
+      };
+      bool activated;
+      Assert.Equal("HR", ((IFindObjectControl)FindObject(c => node("Table", "Orders", c, node("Database", "HR", c, null)), out activated)).InitialDatabase);
+      // A database of another connection is not taken: the explorer's connection keeps its own.
+      var other = new Mock<IDataConnectionSupport>().Object;
+      Assert.Equal("Sales", ((IFindObjectControl)FindObject(c => node("Table", "Orders", c, node("Database", "HR", other, null)), out activated)).InitialDatabase);
+    }
+  }
+}
