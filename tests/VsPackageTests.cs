@@ -44,6 +44,8 @@ namespace Tests
         toolWindow.Setup(w => w.Activate()).Callback(() => shown = true);
         var windows = new Mock<IWindowService>();
         windows.Setup(w => w.FindToolWindow(FindObjectWindow)).Returns(toolWindow.Object);
+        // The service stays for the tests after (ServiceManager removes none): the connection list walks its windows.
+        windows.Setup(w => w.GetEnumerator()).Returns(() => new List<IWindow>().GetEnumerator());
         ServiceManager.AddService(typeof(IWindowService).GUID, windows.Object);
 
         var connection = new Mock<IDataConnectionSupport> { DefaultValue = DefaultValue.Mock };
