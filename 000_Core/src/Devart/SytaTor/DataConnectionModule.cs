@@ -14,6 +14,8 @@ namespace Devart.SytaTor
   /// adds the connection commands and toolbar. The provider service is 035's ProviderCollection,
   /// the studio's list of 054's VS-only DatabaseProviderRegistry. It makes the "Document" option
   /// group (035's DocumentOptionGroup), as 054's module does, which the provider modules read.
+  /// The module's Find Object lines come along: 054's CommandRegistration (its commands and their
+  /// handlers, Find Object among them) and the search and results windows (032) that Find Object opens.
   /// </summary>
   [Guid("57599B5D-BDB0-4871-807A-BA4790C5C8FB")]
   public sealed class DataConnectionModule : CommandTargetHelper, IModule, IOptionProvider
@@ -21,6 +23,7 @@ namespace Devart.SytaTor
     public void Attach()
     {
       DataConnectionService.RegisterCommandHandlers(this);
+      Vs.CommandRegistration.RegisterHandlers(this);
     }
 
     public void Detach()
@@ -29,6 +32,10 @@ namespace Devart.SytaTor
 
     public IToolWindowControl CreateToolWindowControl(Guid windowId)
     {
+      if (windowId == KnownGuids.JulietGuid)
+        return new FindObjectControl();
+      else if (windowId == KnownGuids.KiloGuid)
+        return new FindObjectResultsControl();
       return null;
     }
 
@@ -59,6 +66,8 @@ namespace Devart.SytaTor
       Guid module = typeof(DataConnectionModule).GUID;
       commands.RegisterCommandGroup("Document", module);
       commands.RegisterCommandGroup("SytaTor", module);
+      commands.RegisterCommandGroup("Summary", module);
+      Vs.CommandRegistration.RegisterCommands();
       DataConnectionService.SetupUI();
     }
   }
