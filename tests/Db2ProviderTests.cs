@@ -1,0 +1,52 @@
+using System;
+using System.Data;
+using System.Reflection;
+using Devart.Shell;
+using IBM.Data.DB2Types;
+using Xunit;
+
+namespace Tests
+{
+  // The DB2 provider (083, Devart.Data.DB2). No DB2 server can be had: IBM's client is the stand-in in
+  // stubs/IBM.Data.DB2, so what is tested is the provider's own logic in front of the connection.
+  public class Db2ProviderTests
+  {
+    static readonly Type Mapper = typeof(IOptionGroup).Assembly.GetType("Devart.Data.DB2.DB2TypeMapper", true);
+
+    static object Call(string method, object argument) =>
+      Mapper.GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, new[] { argument });
+
+    [Fact]
+    public void SqlTypeNamesGiveTheProvidersTypeAndItsDbType()
+    {
+      Assert.Equal("VarChar", Call("ParseTypeName", " varchar ").ToString());
+      Assert.Equal("Double", Call("ParseTypeName", "DOUBLE PRECISION").ToString());
+      Assert.Equal("Char", Call("ParseTypeName", "char for bit data").ToString());
+      Assert.Equal("TimeStampWithTimeZone", Call("ParseTypeName", "TIMESTAMP WITH TIME ZONE").ToString());
+      Assert.Equal("Invalid", Call("ParseTypeName", "VARCHAR(20)").ToString());
+      Assert.Equal("Invalid", Call("ParseTypeName", null).ToString());
+
+      Type db2Type = Mapper.Assembly.GetType("Devart.Data.DB2.DB2Type", true);
+      DbType Db(string name) => (DbType)Call("DB2TypeToDbType", Enum.Parse(db2Type, name));
+      Assert.Equal(DbType.StringFixedLength, Db("Char"));
+      Assert.Equal(DbType.Single, Db("Float"));
+      Assert.Equal(DbType.DateTimeOffset, Db("TimeStampWithTimeZone"));
+      Assert.Equal(DbType.Binary, Db("RowId"));
+    }
+
+    [Fact]
+    public void ClientValuesAreWrappedAndHandedBackUnchanged()
+    {
+      object wrapped = Call("WrapValue", new DB2Decimal(12.50m));
+      Assert.Equal("DecimalValue", wrapped.GetType().Name);
+      Assert.Equal(wrapped.GetType(), Call("ToDevartType", typeof(DB2Decimal)));
+      Assert.Equal(12.50m, ((DB2Decimal)Call("UnwrapValue", wrapped)).Value);
+      Assert.Equal("text", Call("WrapValue", "text"));
+      Assert.Same(DBNull.Value, Call("UnwrapValue", DBNull.Value));
+
+      // The provider's types and the client's are converted by value: each name must come back as itself.
+      foreach (IBM.Data.DB2.DB2Type type in Enum.GetValues(typeof(IBM.Data.DB2.DB2Type)))
+        Assert.Equal(type.ToString(), Call("FromIbmType", type).ToString());
+    }
+  }
+}
