@@ -48,5 +48,26 @@ namespace Tests
       foreach (IBM.Data.DB2.DB2Type type in Enum.GetValues(typeof(IBM.Data.DB2.DB2Type)))
         Assert.Equal(type.ToString(), Call("FromIbmType", type).ToString());
     }
+
+    [Fact]
+    public void TheConnectionStringIsReadThroughItsKeywordsAndSynonyms()
+    {
+      Type builderType = Mapper.Assembly.GetType("Devart.Data.DB2.DB2ConnectionStringBuilder", true);
+      var builder = (System.Data.Common.DbConnectionStringBuilder)Activator.CreateInstance(builderType,
+        "Server=db2host:50000;Database=SAMPLE;UID=db2inst1;PWD=secret;Max Pool Size=20;Pooling=no;FitHighPrecisionType=string");
+      object Property(string name) => builderType.GetProperty(name).GetValue(builder, null);
+      Assert.Equal("db2host:50000", Property("Server"));
+      Assert.Equal("db2inst1", Property("UserID"));
+      Assert.Equal(20, Property("MaxPoolSize"));
+      Assert.Equal(false, Property("Pooling"));
+      Assert.Equal("String", Property("FitHighPrecisionType").ToString());
+      Assert.Equal("SAMPLE", builder["initial catalog"]);
+
+      builder.Remove("Max Pool Size");
+      Assert.Equal(100, Property("MaxPoolSize"));
+      Assert.Throws<ArgumentException>(() => builder["No Such Option"] = "x");
+      Assert.ThrowsAny<Exception>(() => builder["Max Pool Size"] = "0");
+      Assert.ThrowsAny<Exception>(() => builder["FitHighPrecisionType"] = "Float");
+    }
   }
 }

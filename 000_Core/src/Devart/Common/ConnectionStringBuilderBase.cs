@@ -16,7 +16,7 @@ namespace Devart.Common
         base[keyword] = value;
     }
 
-    public abstract bool EquivalentTo(ConnectionStringBuilderBase connectionStringBuilder, bool loginOnly);
+    public virtual bool EquivalentTo(ConnectionStringBuilderBase connectionStringBuilder, bool loginOnly) { return EquivalentTo((DbConnectionStringBuilder)connectionStringBuilder); }
 
     /// <summary>The statements run on every open of the connection, and once on its first open.</summary>
     protected string initializationCommand = "";

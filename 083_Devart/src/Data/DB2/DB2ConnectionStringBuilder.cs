@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Drawing.Design;
 using System.Data;
 using Devart.Data.DB2;
-using Devart.Data.DB2.Devart.Data.Utilities;
 
 using Devart.Common;
 
@@ -389,7 +388,7 @@ namespace Devart.Data.DB2
 				WalletID, WalletPwd, StatementConcentrator, DisableCursorHold, RetrieveXmlInBinaryFormat,
 				DB2Explain, ClientAccountingString, ClientApplicationName, ClientUserID, ClientWorkstationName,
 				ProgramId, ProgramName, SessionTimeZone, FitHighPrecisionType, TargetPrincipal, RetryParameterBindingOnError, ConnectNodeNumber, CurrentPackageSet,
-          GetInitializationCommand(), GetRunOnceCommand()
+          GetInitializationCommands(), GetRunOnceCommands()
         };
       }
     }
@@ -537,9 +536,9 @@ namespace Devart.Data.DB2
         case Keywords.CurrentPackageSet:
           return CurrentPackageSet;
         case Keywords.InitializationCommand:
-          return GetInitializationCommand();
+          return GetInitializationCommands();
         case Keywords.RunOnceCommand:
-          return GetRunOnceCommand();
+          return GetRunOnceCommands();
         default:
           // This is reached only if a Keywords member has no case above. The message uses the
           // canonical name at that index.
@@ -1045,10 +1044,10 @@ namespace Devart.Data.DB2
           CLISchema = ConnectionValueReader.ReadString(value);
           break;
         case Keywords.InitializationCommand:
-          SetInitializationCommand(ConnectionValueReader.ReadString(value));
+          SetInitializationCommands(ConnectionValueReader.ReadString(value));
           break;
         case Keywords.RunOnceCommand:
-          SetRunOnceCommand(ConnectionValueReader.ReadString(value));
+          SetRunOnceCommands(ConnectionValueReader.ReadString(value));
           break;
         default:
           throw new ArgumentException(ResourceMessages.GetString("KeywordNotSupported", keyword.ToString()));

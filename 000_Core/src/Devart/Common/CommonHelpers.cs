@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+
+namespace Devart.Common
+{
+  /// <summary>The providers' small checks and look-ups (the DB2 connection string builder's).</summary>
+  internal static class CommonHelpers
+  {
+    public static bool TryGetValue(Hashtable table, object key, out object value)
+    {
+      value = key == null ? null : table[key];
+      return value != null;
+    }
+
+    public static void CheckNotNull(object value, string name)
+    {
+      if (value == null)
+        throw new ArgumentNullException(name);
+    }
+
+    public static bool ObjectsEqual(object x, object y)
+    {
+      return Equals(x, y);
+    }
+  }
+}
