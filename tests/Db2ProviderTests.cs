@@ -69,5 +69,23 @@ namespace Tests
       Assert.ThrowsAny<Exception>(() => builder["Max Pool Size"] = "0");
       Assert.ThrowsAny<Exception>(() => builder["FitHighPrecisionType"] = "Float");
     }
+
+    [Fact]
+    public void TheClientsRefusalToConnectIsHandedOnAsTheProvidersErrorWithItsSqlState()
+    {
+      Exception refusal = Assert.ThrowsAny<Exception>(() => new IBM.Data.DB2.DB2Connection("Server=db2host:50000;Database=SAMPLE").Open());
+      Type exceptionType = Mapper.Assembly.GetType("Devart.Data.DB2.Db2BulkException", true);
+      MethodInfo wrap = exceptionType.GetMethod("Wrap", BindingFlags.Static | BindingFlags.NonPublic);
+      var wrapped = (System.Data.Common.DbException)wrap.Invoke(null, new object[] { refusal });
+      Assert.IsType(exceptionType, wrapped);
+      Assert.Contains("SQL30081N", wrapped.Message);
+      Assert.Equal(-30081, wrapped.ErrorCode);
+      var errors = (System.Collections.ICollection)exceptionType.GetMethod("GetErrorCollection").Invoke(wrapped, null);
+      object first = Assert.Single(errors);
+      Assert.Equal("08001", first.GetType().GetProperty("SqlState").GetValue(first, null));
+
+      var other = new InvalidOperationException("closed");
+      Assert.Same(other, wrap.Invoke(null, new object[] { other }));
+    }
   }
 }

@@ -18,6 +18,12 @@ namespace Devart.Common
         throw new ArgumentNullException(name);
     }
 
+    /// <summary>The null check of an argument (CheckNotNull under the providers' other name).</summary>
+    public static void a(object value, string name)
+    {
+      CheckNotNull(value, name);
+    }
+
     public static bool ObjectsEqual(object x, object y)
     {
       return Equals(x, y);

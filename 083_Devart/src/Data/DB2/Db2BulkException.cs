@@ -10,7 +10,7 @@ namespace Devart.Data.DB2
 	/// GetErrorCollection fall back to base values or an empty list.
 	/// </summary>
 	[Serializable]
-	internal class Db2BulkException : DbException, ISerializable
+	internal class Db2BulkException : DbException, System.Runtime.Serialization.ISerializable
 	{
 		#region Constructors
 
