@@ -14,6 +14,9 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     IDbObjectReference PartitionColumn { get; set; }
 
+    /// <summary>The partitions (their numbers; none: all) that each DATA_COMPRESSION kind applies to.</summary>
+    System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<int>> DataCompression { get; }
+
     bool IsDefaultFileGroup { get; set; }
   }
 }

@@ -10,6 +10,8 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     FileStream,
     Memory,
     FileStreamDataFileGroup = FileStream,
-    FILESTREAM = FileStream
+    FILESTREAM = FileStream,
+    None = DataFileGroup,
+    In_Memory = Memory
   }
 }

@@ -8,6 +8,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// </summary>
   public class SqlFullTextIndexModel : IndexModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlFullTextIndexModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlFullTextIndexModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(name, parent, location)
     {
@@ -15,5 +21,27 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     }
 
     public IList<FullTextIndexColumnDetails> ColumnsDetails { get; private set; }
+
+    public ChangeTracking ChangeTrackingState { get; set; }
+
+    public StoplistLocation StoplistState { get; set; }
+
+    private IDbObjectReference searchPropertyList;
+
+    /// <summary>The reference set here, or else the one described "SearchPropertyList".</summary>
+    public IDbObjectReference SearchPropertyList
+    {
+      get { return searchPropertyList ?? GetReference("SearchPropertyList"); }
+      set { searchPropertyList = SwapReference(SearchPropertyList, value); }
+    }
+
+    private IDbObjectReference stoplist;
+
+    /// <summary>The reference set here, or else the one described "Stoplist".</summary>
+    public IDbObjectReference Stoplist
+    {
+      get { return stoplist ?? GetReference("Stoplist"); }
+      set { stoplist = SwapReference(Stoplist, value); }
+    }
   }
 }

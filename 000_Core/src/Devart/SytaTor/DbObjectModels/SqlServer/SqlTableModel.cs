@@ -6,8 +6,14 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// A SQL Server table: its storage, whether it is a FileTable or memory-optimized, and its
   /// primary key (the unique key member marked primary).
   /// </summary>
-  public class SqlTableModel : DbObjectModel, IDataStorageModel
+  public class SqlTableModel : TableModel, IDataStorageModel
   {
+    /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
+    public SqlTableModel(ObjectModelName name, ILocation location)
+      : this(name, null, location)
+    {
+    }
+
     public SqlTableModel(string name, IDbObjectReference parent = null, ILocation location = null)
       : base(DbObjectType.Table, name, parent, location)
     {
@@ -40,5 +46,36 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     {
       get { return Members.GetMembersOfType(DbObjectType.UniqueKey).OfType<SqlUniqueKeyModel>().FirstOrDefault(k => k.IsPrimary); }
     }
+
+    public bool ChangeTracking { get; set; }
+
+    public bool DataConsistencyCheck { get; set; }
+
+    public string DirectoryName { get; set; }
+
+    public bool Durability { get; set; }
+
+    public string FileCollation { get; set; }
+
+    public HistoryPeriodUnit HistoryRetentionPeriod { get; set; }
+
+    public bool IsEnabled { get; set; }
+
+    public bool IsSystemVersioning { get; set; }
+
+    public string LockEscalation { get; set; }
+
+    public bool TrackColumnsUpdated { get; set; }
+
+    private IDbObjectReference historyTable;
+
+    /// <summary>The reference set here, or else the one described "HistoryTable".</summary>
+    public IDbObjectReference HistoryTable
+    {
+      get { return historyTable ?? GetReference("HistoryTable"); }
+      set { historyTable = SwapReference(HistoryTable, value); }
+    }
+
+    public System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<int>> DataCompression { get; } = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<int>>();
   }
 }

@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Shell.Common;
+
+namespace Devart.SytaTor.DbObjectModels.SqlServer
+{
+  /// <summary>
+  /// The events a trigger fires on, as a mask: one bit an event name (INSERT, UPDATE, DELETE, a DDL event or
+  /// event group, LOGON), given its bit the first time it is named; case is ignored.
+  /// </summary>
+  public sealed class SqlTriggerEvent : BitSet
+  {
+    private static readonly List<string> names = new List<string>();
+
+    private SqlTriggerEvent(int bit) : base(bit) { }
+
+    private SqlTriggerEvent(ulong[] words) : base(words) { }
+
+    /// <summary>The event of that name.</summary>
+    public static SqlTriggerEvent FromString(string name)
+    {
+      string key = name.Trim().ToUpperInvariant();
+      lock (names)
+      {
+        int bit = names.IndexOf(key);
+        if (bit < 0)
+        {
+          names.Add(key);
+          bit = names.Count - 1;
+        }
+        return new SqlTriggerEvent(bit);
+      }
+    }
+
+    /// <summary>The events of a trigger's FOR/AFTER list (none: an empty mask).</summary>
+    public static SqlTriggerEvent FromList(IEnumerable<string> list)
+    {
+      var result = new SqlTriggerEvent(new ulong[0]);
+      if (list != null)
+        foreach (string name in list)
+          result = new SqlTriggerEvent(Or(result, FromString(name)));
+      return result;
+    }
+
+    /// <summary>Each event of the mask on its own.</summary>
+    public IEnumerable<SqlTriggerEvent> AsPrimitives()
+    {
+      return Bits.Select(bit => new SqlTriggerEvent(bit)).ToList();
+    }
+
+    public override string ToString()
+    {
+      lock (names)
+        return string.Join(", ", Bits.Select(bit => names[bit]));
+    }
+  }
+}
