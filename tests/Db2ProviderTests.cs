@@ -1,0 +1,91 @@
+using System;
+using System.Data;
+using System.Reflection;
+using Devart.Shell;
+using IBM.Data.DB2Types;
+using Xunit;
+
+namespace Tests
+{
+  // The DB2 provider (083, Devart.Data.DB2). No DB2 server can be had: IBM's client is the stand-in in
+  // stubs/IBM.Data.DB2, so what is tested is the provider's own logic in front of the connection.
+  public class Db2ProviderTests
+  {
+    static readonly Type Mapper = typeof(IOptionGroup).Assembly.GetType("Devart.Data.DB2.DB2TypeMapper", true);
+
+    static object Call(string method, object argument) =>
+      Mapper.GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Invoke(null, new[] { argument });
+
+    [Fact]
+    public void SqlTypeNamesGiveTheProvidersTypeAndItsDbType()
+    {
+      Assert.Equal("VarChar", Call("ParseTypeName", " varchar ").ToString());
+      Assert.Equal("Double", Call("ParseTypeName", "DOUBLE PRECISION").ToString());
+      Assert.Equal("Char", Call("ParseTypeName", "char for bit data").ToString());
+      Assert.Equal("TimeStampWithTimeZone", Call("ParseTypeName", "TIMESTAMP WITH TIME ZONE").ToString());
+      Assert.Equal("Invalid", Call("ParseTypeName", "VARCHAR(20)").ToString());
+      Assert.Equal("Invalid", Call("ParseTypeName", null).ToString());
+
+      Type db2Type = Mapper.Assembly.GetType("Devart.Data.DB2.DB2Type", true);
+      DbType Db(string name) => (DbType)Call("DB2TypeToDbType", Enum.Parse(db2Type, name));
+      Assert.Equal(DbType.StringFixedLength, Db("Char"));
+      Assert.Equal(DbType.Single, Db("Float"));
+      Assert.Equal(DbType.DateTimeOffset, Db("TimeStampWithTimeZone"));
+      Assert.Equal(DbType.Binary, Db("RowId"));
+    }
+
+    [Fact]
+    public void ClientValuesAreWrappedAndHandedBackUnchanged()
+    {
+      object wrapped = Call("WrapValue", new DB2Decimal(12.50m));
+      Assert.Equal("DecimalValue", wrapped.GetType().Name);
+      Assert.Equal(wrapped.GetType(), Call("ToDevartType", typeof(DB2Decimal)));
+      Assert.Equal(12.50m, ((DB2Decimal)Call("UnwrapValue", wrapped)).Value);
+      Assert.Equal("text", Call("WrapValue", "text"));
+      Assert.Same(DBNull.Value, Call("UnwrapValue", DBNull.Value));
+
+      // The provider's types and the client's are converted by value: each name must come back as itself.
+      foreach (IBM.Data.DB2.DB2Type type in Enum.GetValues(typeof(IBM.Data.DB2.DB2Type)))
+        Assert.Equal(type.ToString(), Call("FromIbmType", type).ToString());
+    }
+
+    [Fact]
+    public void TheConnectionStringIsReadThroughItsKeywordsAndSynonyms()
+    {
+      Type builderType = Mapper.Assembly.GetType("Devart.Data.DB2.DB2ConnectionStringBuilder", true);
+      var builder = (System.Data.Common.DbConnectionStringBuilder)Activator.CreateInstance(builderType,
+        "Server=db2host:50000;Database=SAMPLE;UID=db2inst1;PWD=secret;Max Pool Size=20;Pooling=no;FitHighPrecisionType=string");
+      object Property(string name) => builderType.GetProperty(name).GetValue(builder, null);
+      Assert.Equal("db2host:50000", Property("Server"));
+      Assert.Equal("db2inst1", Property("UserID"));
+      Assert.Equal(20, Property("MaxPoolSize"));
+      Assert.Equal(false, Property("Pooling"));
+      Assert.Equal("String", Property("FitHighPrecisionType").ToString());
+      Assert.Equal("SAMPLE", builder["initial catalog"]);
+
+      builder.Remove("Max Pool Size");
+      Assert.Equal(100, Property("MaxPoolSize"));
+      Assert.Throws<ArgumentException>(() => builder["No Such Option"] = "x");
+      Assert.ThrowsAny<Exception>(() => builder["Max Pool Size"] = "0");
+      Assert.ThrowsAny<Exception>(() => builder["FitHighPrecisionType"] = "Float");
+    }
+
+    [Fact]
+    public void TheClientsRefusalToConnectIsHandedOnAsTheProvidersErrorWithItsSqlState()
+    {
+      Exception refusal = Assert.ThrowsAny<Exception>(() => new IBM.Data.DB2.DB2Connection("Server=db2host:50000;Database=SAMPLE").Open());
+      Type exceptionType = Mapper.Assembly.GetType("Devart.Data.DB2.Db2BulkException", true);
+      MethodInfo wrap = exceptionType.GetMethod("Wrap", BindingFlags.Static | BindingFlags.NonPublic);
+      var wrapped = (System.Data.Common.DbException)wrap.Invoke(null, new object[] { refusal });
+      Assert.IsType(exceptionType, wrapped);
+      Assert.Contains("SQL30081N", wrapped.Message);
+      Assert.Equal(-30081, wrapped.ErrorCode);
+      var errors = (System.Collections.ICollection)exceptionType.GetMethod("GetErrorCollection").Invoke(wrapped, null);
+      object first = Assert.Single(errors);
+      Assert.Equal("08001", first.GetType().GetProperty("SqlState").GetValue(first, null));
+
+      var other = new InvalidOperationException("closed");
+      Assert.Same(other, wrap.Invoke(null, new object[] { other }));
+    }
+  }
+}
