@@ -195,12 +195,12 @@ namespace Devart.SytaTor.ZalbeLia
         ShowPreview = true
       };
       RefactoringViewModel refactoringViewModel = refactoringEngine.Find(path);
-      using (CodeRefactorDataSource dataSource = new CodeRefactorDataSource(container, emptyOptionsModel, refactoringViewModel))
+      using (RenameController dataSource = new RenameController(container, emptyOptionsModel, refactoringViewModel))
       {
-        using (RenameView renameView = new RenameView(dataSource, emptyOptionsModel))
+        using (RefactorPreviewForm renameView = new RefactorPreviewForm(dataSource, emptyOptionsModel))
         {
           if (((Form) renameView).ShowDialog() == DialogResult.OK)
-            this.RenameAll(dataSource.Result, emptyOptionsModel);
+            this.RenameAll(dataSource.AllRefactorItems, emptyOptionsModel);
         }
       }
     }
