@@ -247,7 +247,7 @@ namespace Devart.SytaTor.ZalbeLia
       return declarations != null && declarations.Result != null && declarations.Result.Count > 0 ? declarations.Result[0] : (IDeclaration) null;
     }
 
-    private void RegisterPopups() => ((IPopupService) ServiceManager.CommandBars).RegisterPopupProvider(typeof (SnippetManagerView), (IPopupProvider) new SnippetManagerViewPopupProvider());
+    private void RegisterPopups() => ((IPopupService) ServiceManager.CommandBars).RegisterPopupProvider(typeof (CodeSnippetHierarchy), (IPopupProvider) CodeSnippetPopupProvider.Instance);
 
     private void SnippetManager_Invoke(ICommand command, ref CommandStatus status, object instance)
     {
@@ -258,10 +258,10 @@ namespace Devart.SytaTor.ZalbeLia
       INode node = instance as INode;
       if (node != null)
       {
-        // When a node is passed, its parent hierarchy is assumed to be a SnippetManagerView, and
+        // When a node is passed, its parent hierarchy is assumed to be a CodeSnippetHierarchy, and
         // the connection comes from it. Otherwise a Guid instance is used, or Guid.Empty if there
         // is none.
-        empty = ((SnippetManagerView) node.ParentHierarchy).BehindConnectionId;
+        empty = ((CodeSnippetHierarchy) node.ParentHierarchy).ProviderId;
       }
       else
       {
@@ -272,7 +272,7 @@ namespace Devart.SytaTor.ZalbeLia
       // closes, which restores the previous DPI mode.
       using (DpiHelper.EnterDpiAwarenessScope(DpiAwarenessContext.SystemAware))
       {
-        using (SnippetManager snippetManager = new SnippetManager(empty, node))
+        using (SnippetManagerForm snippetManager = new SnippetManagerForm(empty, node))
           ((Form) snippetManager).ShowDialog((IWin32Window) ServiceManager.MainWindow);
       }
     }
