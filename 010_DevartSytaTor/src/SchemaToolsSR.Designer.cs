@@ -51,6 +51,7 @@ namespace Devart.SytaTor {
             }
         }
         
+        public static string RunScriptOnMultipleTargetsForm_Text { get { return ResourceManager.GetString("RunScriptOnMultipleTargetsForm_Text", resourceCulture); } }
         public static string CmdLineCopyDatabaseArgument {
             get {
                 return ResourceManager.GetString("CmdLineCopyDatabaseArgument", resourceCulture);

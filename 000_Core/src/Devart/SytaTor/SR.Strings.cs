@@ -305,6 +305,11 @@ namespace Devart.SytaTor
       get { return "ExecuteScriptFinishPage_Successfully"; }
     }
 
+    public static string ExecuteScriptOnMultipleTargetsMenuText
+    {
+      get { return "ExecuteScriptOnMultipleTargetsMenuText"; }
+    }
+
     public static string ExecuteScriptMenuText
     {
       get { return "ExecuteScriptMenuText"; }

@@ -51,6 +51,10 @@ namespace Devart.SytaTor
       set { this.compressionLevel = value; }
     }
 
+    public string Password { get; set; }
+
+    public Ionic.Zip.EncryptionAlgorithm Encryption { get; set; }
+
     public void SaveToXml(XmlWriter writer)
     {
       writer.WriteStartElement("Compression");

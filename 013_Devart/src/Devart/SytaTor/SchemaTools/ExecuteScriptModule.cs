@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Devart.Shell;
 using Devart.Shell.Core.Interfaces.Services.Command;
 using Devart.Shell.Integration.Interfaces;
+using Devart.SytaTor.Wizards;
 
 namespace Devart.SytaTor.SchemaTools
 {
@@ -79,7 +80,7 @@ namespace Devart.SytaTor.SchemaTools
 
         private void RunScriptOnMultipleTargets_Update(ICommand command, ref CommandStatus status, object instance)
         {
-            command.Visible = ServiceManager.Windows.ActiveDocumentWindow?.Document != null;
+            command.Visible = (ServiceManager.Windows.ActiveDocumentWindow as IDocumentWindow)?.Document != null;
             command.Enabled = true;
         }
 
@@ -383,9 +384,9 @@ using System.Collections.Generic;
 
 		private static string GetUniqueEntryName(string fileName)
 		{
-			string path;
-			string name;
-			FileUtils.DecomposePath(fileName, out path, out name);
+			string path = null;
+			string name = null;
+			FileUtils.DecomposePath(fileName, ref path, ref name);
 
 			int index = name.LastIndexOf('.');
 			// index > 0 keeps names starting with a dot intact; "out.tar.gz" becomes
