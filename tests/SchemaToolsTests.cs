@@ -1,7 +1,10 @@
 using System;
 using System.Reflection;
 using Devart.Shell;
+using Devart.SytaTor;
 using Devart.SytaTor.Integration;
+using Devart.SytaTor.SchemaTools;
+using Devart.SytaTor.Wizards;
 using EnvDTE;
 using EnvDTE80;
 using Moq;
@@ -95,6 +98,67 @@ namespace Tests
       options.SetValue("ScriptDMLTriggers", false);
       Assert.False((bool)options.GetValue("IncludeDMLTriggers"));
       Assert.True(options.IsOptionSupported("ScriptDMLTriggers"));
+    }
+
+    // Part 013: the execute script module, as a provider's module derives from it with the provider's id (no built
+    // provider does yet, and no provider container is made at the start), runs the execute script wizard of the
+    // provider's container on the script file that the command is given, on the provider's default connection; the
+    // wizard opens (not modal) with its connection page, whose database list the shell's container gives.
+    class ProviderExecuteScriptModule : ExecuteScriptModule
+    {
+      public ProviderExecuteScriptModule(Guid providerId) : base(providerId) { }
+    }
+
+    [Fact]
+    public void TheExecuteScriptCommandRunsTheProvidersWizardOnTheGivenScriptAndDefaultConnection()
+    {
+      Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IFeaturesService).GUID, typeof(IDataConnectionService).GUID,
+        typeof(IVisualStyleService).GUID, typeof(IImageRepository).GUID };
+      object[] previous = Array.ConvertAll(replaced, ServiceManager.TryGetService);
+      var root = new IocContainer();
+      var providerContainer = new IocContainer(Guid.NewGuid(), root);
+      root.Register(typeof(Devart.SytaTor.UI.Presenters.DatabaseComboBoxPresenter), typeof(Devart.SytaTor.UI.Interfaces.IDatabaseComboBoxPresenter));
+      providerContainer.RegisterSingletone(typeof(ExecuteScriptWizard), typeof(ExecuteScriptWizard));
+      var connection = new Mock<IDataConnection>();
+      connection.SetupGet(c => c.Name).Returns("shop on localhost");
+      var support = new Mock<IDataConnectionSupport>();
+      support.SetupGet(c => c.DataConnection).Returns(connection.Object);
+      connection.SetupGet(c => c.ConnectionSupport).Returns(support.Object);
+      var connections = new Mock<IDataConnectionService>();
+      connections.Setup(c => c.GetDefaultConnection(providerContainer.Id)).Returns(connection.Object);
+      connections.Setup(c => c.GetEnumerator()).Returns(() => new[] { connection.Object }.GetEnumerator());
+      ServiceManager.AddService(replaced[0], root);
+      ServiceManager.AddService(replaced[1], new Mock<IFeaturesService>().Object);
+      ServiceManager.AddService(replaced[2], connections.Object);
+      var style = new Mock<IVisualStyleService>();
+      style.Setup(v => v.GetColor(It.IsAny<SkinColors>())).Returns(System.Drawing.Color.White);
+      ServiceManager.AddService(replaced[3], style.Object);
+      ServiceManager.AddService(replaced[4], new Mock<IImageRepository>().Object);
+      try
+      {
+        var module = new ProviderExecuteScriptModule(providerContainer.Id);
+        module.Attach(null);
+        var command = new Mock<ICommand>();
+        command.SetupGet(c => c.Name).Returns("ExecuteScript");
+        command.SetupGet(c => c.Group).Returns("ScriptExecution");
+
+        Assert.Equal(CommandStatus.StatusHandled, ((ICommandTarget)module).InvokeCommand(command.Object, "/tmp/shop.sql"));
+        var wizard = providerContainer.Resolve<ExecuteScriptWizard>();
+        Assert.Equal("/tmp/shop.sql", wizard.FileName);
+        Assert.Equal("shop on localhost", wizard.ConnectionName);
+        System.Windows.Forms.Form form = System.Windows.Forms.Application.OpenForms[System.Windows.Forms.Application.OpenForms.Count - 1];
+        Assert.IsAssignableFrom<SytaTorWizardForm>(form);
+        form.Close();
+        wizard.Dispose();
+      }
+      finally
+      {
+        for (int i = 0; i < replaced.Length; i++)
+          if (previous[i] != null)
+            ServiceManager.AddService(replaced[i], previous[i]);
+          else
+            ServiceManager.RegisterService(replaced[i], id => null);
+      }
     }
   }
 }
