@@ -17,9 +17,10 @@ namespace DevExpress.XtraEditors
     private RepositoryItem properties;
 
     /// <summary>The registration of this editor; an editor of a registered kind gives its own.</summary>
+    /// <summary>The registration of the editor's kind (EditorTypeName), when one was registered.</summary>
     protected virtual DevExpress.XtraEditors.Registrator.EditorClassInfo EditorClassInfo
     {
-      get { return null; }
+      get { return DevExpress.XtraEditors.Registrator.EditorRegistrationInfo.Default.Editors[EditorTypeName]; }
     }
     private object editValue;
     private object oldEditValue;

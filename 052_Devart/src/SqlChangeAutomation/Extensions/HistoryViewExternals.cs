@@ -251,7 +251,8 @@ namespace SqlChangeAutomation.Extensions
             CleanErrors();
             CancelAsync();
 
-            historyHelper.GetHistoryAsync(items);
+            // No items: one path-less item asks the client for the whole repository's history.
+            historyHelper.GetHistoryAsync(items ?? new string[1]);
         }
 
         /// <summary>

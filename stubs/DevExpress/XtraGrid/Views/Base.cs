@@ -667,6 +667,14 @@ namespace DevExpress.XtraGrid.Views.Base
       return GridControl.InvalidRowHandle;
     }
 
+    /// <summary>A view without columns makes them from its new data source's fields.</summary>
+    protected internal override void OnDataSourceChanged()
+    {
+      if (columns.Count == 0)
+        PopulateColumns();
+      base.OnDataSourceChanged();
+    }
+
     /// <summary>Makes a column for each field of the data source that has none yet.</summary>
     public void PopulateColumns()
     {

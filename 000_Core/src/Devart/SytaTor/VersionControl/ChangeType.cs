@@ -5,7 +5,6 @@ namespace Devart.SytaTor.VersionControl
   /// </summary>
   public enum ChangeType
   {
-    None,
     Added,
     Deleted,
     Modified,

@@ -349,6 +349,7 @@ namespace Devart.SytaTor.VersionControl
             switch (value)
             {
                 case ChangeType.Add:
+                case ChangeType.Copied:
                     return ServiceManager.Images.GetImageIndex(MetroIconId.Add_16x16);
                 case ChangeType.Delete:
                     return ServiceManager.Images.GetImageIndex(MetroIconId.Delete_16x16);
