@@ -84,6 +84,19 @@ namespace Devart.Common
       return GetExecutionText();
     }
 
+    private bool reinitializing;
+
+    /// <summary>True while the command is being reinitialized: its parameters are not rebuilt again meanwhile.</summary>
+    public bool IsParametersLocked()
+    {
+      return reinitializing;
+    }
+
+    public void SetReinitializing(bool value)
+    {
+      reinitializing = value;
+    }
+
     /// <summary>Forgets the prepared state: the text is parsed again on the next execution.</summary>
     protected void ResetState()
     {

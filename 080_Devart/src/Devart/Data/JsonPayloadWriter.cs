@@ -38,7 +38,12 @@ namespace Devart.Data
 		/// Converts a row value into a JSON literal. A null or DBNull value that survives coercion
 		/// is replaced by GetDefaultValue, so this class writes "" rather than JSON null.
 		/// </summary>
-		protected override string ToJsonLiteral(object value, DbType dbType, ColumnMetadata column)
+		protected override string FormatValue(object value, DbType dbType, ColumnMetadata column)
+		{
+			return ToJsonLiteral(value, dbType, column);
+		}
+
+		protected virtual string ToJsonLiteral(object value, DbType dbType, ColumnMetadata column)
 		{
 			value = CoerceValue(value, dbType, column);
 			if (value == null || value is DBNull)
@@ -86,20 +91,20 @@ namespace Devart.Data
 								// DateTime and Time branches, the format is also applied with the
 								// current culture.
 								DateTime d = value is String ? DateTime.Parse((string)value) : (DateTime)value;
-								value = d.ToString(this.DateFormat);
+								value = d.ToString(this.GetDateFormat());
 								break;
 							}
 						case DbType.DateTime2:
 						case DbType.DateTime:
 							{
 								DateTime d = value is String ? DateTime.Parse((string)value) : (DateTime)value;
-								value = d.ToString(this.DateTimeFormat, System.Globalization.CultureInfo.InvariantCulture);
+								value = d.ToString(this.GetDateTimeFormat(), System.Globalization.CultureInfo.InvariantCulture);
 								break;
 							}
 						case DbType.Time:
 							{
 								DateTime d = value is String ? DateTime.Parse((string)value) : (DateTime)value;
-								value = d.ToString(this.TimeFormat, System.Globalization.CultureInfo.InvariantCulture);
+								value = d.ToString(this.GetTimeFormat(), System.Globalization.CultureInfo.InvariantCulture);
 								break;
 							}
 						case DbType.Guid:
@@ -203,13 +208,13 @@ namespace Devart.Data
 				// Both sides go through ToJsonLiteral, so the comparison uses the same coercion,
 				// enum mapping and formatting. For example, a reference value of 1 and a field
 				// value of "1" for Int32 both become "1".
-				string depVal = ToJsonLiteral(context[dep.Ordinal].Boxed, dep.DbType, dep.Column);
+				string depVal = ToJsonLiteral(context[dep.Ordinal].Value, dep.DbType, dep.Column);
 				string compVal = ToJsonLiteral(dep.ReferenceValue, dep.DbType, dep.Column);
 				if (String.Equals(depVal, compVal))
 				{
 					if (dep.Next != null)
 						dep.Next.Prefix = StringDelimiter;
-					return String.Format("{0}{1}:{2}{3}{4}{5}", dep.Prefix, dep.QuotedName, dep.BeforeValue, ToJsonLiteral(context[placeholder.Key].Boxed, placeholder.Column != null ? placeholder.Column.DbType : context[placeholder.Key].DbType, placeholder.Column), dep.AfterValue, dep.Suffix);
+					return String.Format("{0}{1}:{2}{3}{4}{5}", dep.Prefix, dep.QuotedName, dep.BeforeValue, ToJsonLiteral(context[placeholder.GetPosition()].Value, placeholder.GetMetadata() != null ? placeholder.GetMetadata().DbType : context[placeholder.GetPosition()].DbType, placeholder.GetMetadata()), dep.AfterValue, dep.Suffix);
 				}
 				else
 				{
@@ -227,11 +232,11 @@ namespace Devart.Data
 				else if (node is ComputedPlaceholder)
 					value = ((ComputedPlaceholder)node).ResolveJson(context);
 				else
-					value = context[placeholder.Key].Boxed;
+					value = context[placeholder.GetPosition()].Value;
 				// When the value is null, the node's DefaultValue is used before the node is
 				// treated as absent.
-				if ((value == null || Convert.IsDBNull(value)) && node.DefaultValue != null)
-					value = node.DefaultValue;
+				if ((value == null || Convert.IsDBNull(value)) && node.GetValue() != null)
+					value = node.GetValue();
 				if (value == null || Convert.IsDBNull(value))
 				{
 					if (node.Next != null)
@@ -246,13 +251,13 @@ namespace Devart.Data
 					return String.Format("{0}{1}{2}", node.Prefix, value, node.Suffix);
 				// Deferred text is already-built JSON from a nested writer, so it is inserted raw
 				// rather than as a string literal.
-				string valueText = node is DeferredPlaceholder ? value.ToString() : ToJsonLiteral(value, placeholder.Column != null ? placeholder.Column.DbType : context[placeholder.Key].DbType, placeholder.Column);
+				string valueText = node is DeferredPlaceholder ? value.ToString() : ToJsonLiteral(value, placeholder.GetMetadata() != null ? placeholder.GetMetadata().DbType : context[placeholder.GetPosition()].DbType, placeholder.GetMetadata());
 				return String.Format("{0}{1}:{2}{3}{4}{5}", node.Prefix, node.QuotedName, node.BeforeValue, valueText, node.AfterValue, node.Suffix);
 			}
 			else
 				return base.RenderPlaceholder(placeholder, context);
 		}
-		protected override string FormatJsonColumn(ParameterCollection2.FieldReference fieldValue, object valueObj)
+		protected override string RenderArray(ParameterCollection2.FieldReference fieldValue, object valueObj)
 		{
 			// A null, DBNull or empty string renders as an empty JSON array. Any other value must
 			// parse as JSON, and the parsed value is written out again.
@@ -266,7 +271,7 @@ namespace Devart.Data
 				}
 				catch
 				{
-					throw new System.FormatException(String.Format("The value of the column {0} has incorrect JSON format.", fieldValue.Column.Name));
+					throw new System.FormatException(String.Format("The value of the column {0} has incorrect JSON format.", fieldValue.GetMetadata().Name));
 				}
 			}
 		}
@@ -284,7 +289,7 @@ namespace Devart.Data
 			if (currentState.State != WriterState.Empty && currentState.State != WriterState.ArrayOpen && currentState.State != WriterState.ElementWritten && currentState.State != WriterState.PropertyNamed)
 				throw new InvalidOperationException("Can not start object.");
 			if (currentState.State == WriterState.ElementWritten)
-				Add(StringDelimiter);
+				AppendText(StringDelimiter);
 			if (currentState.State == WriterState.ArrayOpen)
 				currentState.State = WriterState.ElementWritten;
 			if (currentState.State == WriterState.PropertyNamed || currentState.State == WriterState.ElementWritten)
@@ -294,7 +299,7 @@ namespace Devart.Data
 			}
 			// At the root no frame is pushed; the existing frame is reused.
 			currentState.State = WriterState.ObjectOpen;
-			Add("{");
+			AppendText("{");
 		}
 		/// <summary>
 		/// Starts a new json-array.
@@ -305,7 +310,7 @@ namespace Devart.Data
 				throw new InvalidOperationException("Can not start Array.");
 
 			if (currentState.State == WriterState.ElementWritten)
-				Add(StringDelimiter);
+				AppendText(StringDelimiter);
 			if (currentState.State == WriterState.ArrayOpen)
 				currentState.State = WriterState.ElementWritten;
 			if (currentState.State == WriterState.PropertyNamed || currentState.State == WriterState.ElementWritten)
@@ -314,7 +319,7 @@ namespace Devart.Data
 				currentState = new ContainerFrame(WriterState.ArrayOpen, false, null);
 			}
 			currentState.State = WriterState.ArrayOpen;
-			Add("[");
+			AppendText("[");
 		}
 		/// <summary>
 		/// Closes the current json-object.
@@ -334,7 +339,7 @@ namespace Devart.Data
 			}
 			else
 				currentState.State = WriterState.Empty;
-			Add("}");
+			AppendText("}");
 		}
 		/// <summary>
 		/// Closes the current json-array.
@@ -352,7 +357,7 @@ namespace Devart.Data
 			}
 			else
 				currentState.State = WriterState.Empty;
-			Add("]");
+			AppendText("]");
 		}
 
 		/// <summary>
@@ -366,7 +371,7 @@ namespace Devart.Data
 			// The first real property after placeholders goes back through the placeholder chain
 			// and gives each a comma Suffix, because at render time a property follows them.
 			if (currentState.HasProperties)
-				Add(StringDelimiter);
+				AppendText(StringDelimiter);
 			else
 			{
 				currentState.HasProperties = true;
@@ -377,8 +382,8 @@ namespace Devart.Data
 				currentState.Tail = null;
 			}
 			currentState.State = WriterState.PropertyNamed;
-			Add(EscapeJsonString(text));
-			Add(":");
+			AppendText(EscapeJsonString(text));
+			AppendText(":");
 		}
 		/// <summary>
 		/// Adds the new value to the current json-object or json-array.
@@ -392,12 +397,12 @@ namespace Devart.Data
 				throw new InvalidOperationException("Can not add value name.");
 
 			if (currentState.State == WriterState.ElementWritten)
-				Add(StringDelimiter);
+				AppendText(StringDelimiter);
 			else if (currentState.State == WriterState.ArrayOpen)
 				currentState.State = WriterState.ElementWritten;
 			else if (currentState.State == WriterState.PropertyNamed)
 				currentState.State = WriterState.EntryWritten;
-			Add(ToJsonLiteral(value, dbType, column));
+			AppendText(ToJsonLiteral(value, dbType, column));
 		}
 
 		/// <summary>
@@ -413,7 +418,7 @@ namespace Devart.Data
 				throw new InvalidOperationException("Can not add placeholder name.");
 
 			if (currentState.State == WriterState.ElementWritten)
-				Add(StringDelimiter);
+				AppendText(StringDelimiter);
 			else if (currentState.State == WriterState.ArrayOpen)
 				currentState.State = WriterState.ElementWritten;
 			else if (currentState.State == WriterState.PropertyNamed)
@@ -428,18 +433,18 @@ namespace Devart.Data
 		/// <param name="column">A field column.</param>
 		/// <param name="parameterName">An object that can provide a parameter name.</param>
 		/// <returns></returns>
-		public override ParameterCollection2.ParameterPlaceholder AddNamedPlaceholder(int fieldKey, ColumnMetadata column, string parameterName)
+		public override ParameterCollection2.ParameterPlaceholder AddArrayPlaceholder(int fieldKey, ColumnMetadata column, string parameterName)
 		{
 			if (currentState.State != WriterState.PropertyNamed && currentState.State != WriterState.ArrayOpen && currentState.State != WriterState.ElementWritten)
 				throw new InvalidOperationException("Can not add placeholder name.");
 
 			if (currentState.State == WriterState.ElementWritten)
-				Add(StringDelimiter);
+				AppendText(StringDelimiter);
 			else if (currentState.State == WriterState.ArrayOpen)
 				currentState.State = WriterState.ElementWritten;
 			else if (currentState.State == WriterState.PropertyNamed)
 				currentState.State = WriterState.EntryWritten;
-			return base.AddNamedPlaceholder(fieldKey, column, parameterName);
+			return base.AddArrayPlaceholder(fieldKey, column, parameterName);
 		}
 
 		/// <summary>
@@ -450,7 +455,7 @@ namespace Devart.Data
 		{
 			// The space appears to keep literal text between consecutive placeholders; that text
 			// is what Add receives.
-			Add(" ");
+			AppendText(" ");
 			WriteRecordValue(value);
 		}
 
@@ -460,7 +465,7 @@ namespace Devart.Data
 		/// <param name="value">An embedded value.</param>
 		public void WriteComputedPlaceholder(ComputedPlaceholder value)
 		{
-			Add(" ");
+			AppendText(" ");
 			WriteRecordValue(value);
 		}
 
@@ -479,7 +484,7 @@ namespace Devart.Data
 			if (currentState.State != WriterState.ArrayOpen && currentState.State != WriterState.ElementWritten)
 				throw new InvalidOperationException("Can not add SimpleNullableCustomPropertyPlaceholder.");
 			var val = new NullableCustomPropertyPlaceholder(this, fieldKey, column, valuePath, subObjectName, subPropertyName);
-			Add(" ");
+			AppendText(" ");
 			WriteRecordValue(val);
 			currentState.State = WriterState.ElementWritten;
 		}
@@ -487,7 +492,7 @@ namespace Devart.Data
 		{
 			if (currentState.State != WriterState.ObjectOpen && currentState.State != WriterState.EntryWritten)
 				throw new InvalidOperationException("Can not add recordplaceholder.");
-			Add(" ");
+			AppendText(" ");
 			NestedRecordPlaceholder ph = new NestedRecordPlaceholder(name, builder, emptyValue);
 			WriteRecordValue(ph);
 		}
@@ -495,7 +500,7 @@ namespace Devart.Data
 		{
 			if (currentState.State != WriterState.ObjectOpen && currentState.State != WriterState.EntryWritten)
 				throw new InvalidOperationException("Can not add recordplaceholder.");
-			Add(" ");
+			AppendText(" ");
 			var ph = new PlaceholderNode(fieldKey, column, parameterName);
 			ph.QuotedName = EscapeJsonString(String.IsNullOrEmpty(propertyName) ? column.Name : propertyName);
 			WriteRecordValue(ph);
@@ -515,7 +520,7 @@ namespace Devart.Data
 				currentState.Tail.Next = value;
 			currentState.Tail = value;
 			
-			base.AddPlaceholder(value);
+			Register(value);
 		}
 
 		/// <summary>
@@ -639,7 +644,7 @@ namespace Devart.Data
 			}
 			public override string ResolveJson(IParameterCollection context)
 			{
-				object value = context[Key].Boxed;
+				object value = context[GetPosition()].Value;
 				// A null or empty value makes the whole sub-object absent; RenderPlaceholder then
 				// drops the placeholder and passes its prefix on. DBNull is not checked here.
 				if (value == null || (value is String && String.IsNullOrEmpty((string)value)))
@@ -651,7 +656,7 @@ namespace Devart.Data
 					val.AppendLine("{");
 					val.AppendFormat("\"{0}\": \"{1}\",", subObjectName, subPropertyName);
 					val.AppendLine();
-					val.AppendFormat("\"{0}\": {1}", valuePath, owner.ToJsonLiteral(value, Column.DbType, Column));
+					val.AppendFormat("\"{0}\": {1}", valuePath, owner.ToJsonLiteral(value, GetMetadata().DbType, GetMetadata()));
 					val.AppendLine();
 					val.AppendLine("}");
 					return val.ToString();
@@ -797,7 +802,7 @@ namespace Devart.Data
 			}
 			public override string ResolveDeferred(IParameterCollection context)
 			{
-				string val = (string)nestedWriter.BuildQueryString(context);
+				string val = (string)nestedWriter.GetValue(context);
 				// The outer braces are stripped only to test for emptiness. An empty nested object
 				// such as "{}" becomes EmptyValue, which may be null, and RenderPlaceholder then
 				// omits the property.

@@ -17,12 +17,17 @@ namespace Devart.Data
       base.QuoteSuffix = QuoteCharacters[0].ToString();
     }
 
-    protected override bool IsQuotedIdentifier(string value, bool strict)
+    protected override bool IsQuoteCharacter(string value, bool strict)
     {
       return value == "\"";
     }
 
-    protected override char[] QuoteCharacters
+    protected override char[] GetQuoteCharacters()
+    {
+      return QuoteCharacters;
+    }
+
+    protected char[] QuoteCharacters
     {
       get { return new char[] { '"' }; }
     }
@@ -51,13 +56,13 @@ namespace Devart.Data
       set { }
     }
 
-    public override bool IsCatalogSupported
+    public bool IsCatalogSupported
     {
       get { return false; }
       set { }
     }
 
-    public override bool IsSchemaSupported
+    public bool IsSchemaSupported
     {
       get { return false; }
       set { }

@@ -25,7 +25,7 @@ namespace Devart.Data.PostgreSql
       socket.SetSettings(proxy);
       socket.ConnectRetries = timeout > 0 ? timeout * 1000 : 0;
       bool ssl = sslOptions != null && sslOptions.GetSslMode() != SslMode.Disable;
-      ConnectionBase opened = ssl ? (ConnectionBase)new SslClientStream(socket, host, validator, selector) : socket;
+      global::Devart.Common.ConnectionBase opened = ssl ? (global::Devart.Common.ConnectionBase)new SslClientStream(socket, host, validator, selector) : socket;
       try
       {
         opened.Open();

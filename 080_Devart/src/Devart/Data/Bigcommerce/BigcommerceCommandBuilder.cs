@@ -16,6 +16,8 @@ namespace Devart.Data.Bigcommerce
   [LocalizedDescription("DbCommandBuilder_Description")]
   internal class BigcommerceCommandBuilder : QuotedCommandBuilderBase
   {
+    private string[] excludedColumns;
+
     #region Constructors
 
     public BigcommerceCommandBuilder()
@@ -47,42 +49,42 @@ namespace Devart.Data.Bigcommerce
     /// </summary>
     public new BigcommerceCommand GetInsertCommand()
     {
-      return (BigcommerceCommand)GetInsertCommandBase();
+      return (BigcommerceCommand)base.GetInsertCommand();
     }
 
     public new BigcommerceCommand GetInsertCommand(bool useColumnsForParameterNames)
     {
-      return (BigcommerceCommand)GetInsertCommandBase(useColumnsForParameterNames);
+      return (BigcommerceCommand)base.GetInsertCommand(useColumnsForParameterNames);
     }
 
     public new BigcommerceCommand GetInsertCommand(string[] primaryKeyColumns, bool mapColumnNames)
     {
-      return (BigcommerceCommand)GetInsertCommandBase(primaryKeyColumns, mapColumnNames);
+      return (BigcommerceCommand)base.GetInsertCommand(primaryKeyColumns, mapColumnNames);
     }
 
     public new BigcommerceCommand GetUpdateCommand()
     {
-      return (BigcommerceCommand)GetUpdateCommandBase();
+      return (BigcommerceCommand)base.GetUpdateCommand();
     }
 
     public new BigcommerceCommand GetUpdateCommand(bool useColumnsForParameterNames)
     {
-      return (BigcommerceCommand)GetUpdateCommandBase(useColumnsForParameterNames);
+      return (BigcommerceCommand)base.GetUpdateCommand(useColumnsForParameterNames);
     }
 
     public new BigcommerceCommand GetUpdateCommand(string[] primaryKeyColumns, bool mapColumnNames)
     {
-      return (BigcommerceCommand)GetUpdateCommandBase(primaryKeyColumns, mapColumnNames);
+      return (BigcommerceCommand)base.GetUpdateCommand(primaryKeyColumns, mapColumnNames);
     }
 
     public new BigcommerceCommand GetDeleteCommand()
     {
-      return (BigcommerceCommand)GetDeleteCommandBase();
+      return (BigcommerceCommand)base.GetDeleteCommand();
     }
 
     public new BigcommerceCommand GetDeleteCommand(bool useColumnsForParameterNames)
     {
-      return (BigcommerceCommand)GetDeleteCommandBase(useColumnsForParameterNames);
+      return (BigcommerceCommand)base.GetDeleteCommand(useColumnsForParameterNames);
     }
 
     /// <summary>
@@ -91,19 +93,19 @@ namespace Devart.Data.Bigcommerce
     [EditorBrowsable(EditorBrowsableState.Never)]
     public BigcommerceCommand GetSourceCommand()
     {
-      return (BigcommerceCommand)GetSourceCommandBase();
+      return (BigcommerceCommand)GetSelectCommand();
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public BigcommerceCommand GetSourceCommand(bool useColumnsForParameterNames)
     {
-      return (BigcommerceCommand)GetSourceCommandBase(useColumnsForParameterNames);
+      return (BigcommerceCommand)GetSelectCommand(useColumnsForParameterNames);
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public new BigcommerceCommand GetDeleteCommand(string[] primaryKeyColumns, bool mapColumnNames)
     {
-      return (BigcommerceCommand)GetDeleteCommandBase(primaryKeyColumns, mapColumnNames);
+      return (BigcommerceCommand)base.GetDeleteCommand(primaryKeyColumns, mapColumnNames);
     }
 
     #endregion
@@ -112,19 +114,19 @@ namespace Devart.Data.Bigcommerce
 
     public string GetQuotePrefix()
     {
-      return GetQuotePrefixBase();
+      return QuotePrefix;
     }
 
     public void SetQuotePrefix(string value)
     {
-      SetQuotePrefixBase(value);
+      QuotePrefix = value;
     }
 
     /// <summary>
     /// A null list reads back as an empty string; entries are joined with ";". Example: {"Id",
     /// "Name"} gives "Id;Name".
     /// </summary>
-    public override string GetExcludedColumns()
+    public string GetExcludedColumns()
     {
       if (excludedColumns == null)
         return string.Empty;
@@ -135,7 +137,7 @@ namespace Devart.Data.Bigcommerce
     /// Comparing with the joined form means RefreshSchema runs only on a real change; a null or
     /// empty value clears the list.
     /// </summary>
-    public override void SetExcludedColumns(string value)
+    public void SetExcludedColumns(string value)
     {
       if (GetExcludedColumns() != value)
       {
@@ -149,12 +151,12 @@ namespace Devart.Data.Bigcommerce
 
     public string GetQuoteSuffix()
     {
-      return GetQuoteSuffixBase();
+      return QuoteSuffix;
     }
 
     public void SetQuoteSuffix(string value)
     {
-      SetQuoteSuffixBase(value);
+      QuoteSuffix = value;
     }
 
     /// <summary>
@@ -183,10 +185,15 @@ namespace Devart.Data.Bigcommerce
       if (adapter != null)
       {
         if (adapter == DataAdapter)
-          ((BigcommerceDataAdapter)adapter).RemoveRowUpdatingHandler(new RequestEventHandler(RowUpdatingHandler));
+          ((BigcommerceDataAdapter)adapter).RemoveRowUpdatingHandler(new RequestEventHandler(OnRowUpdating));
         else
-          ((BigcommerceDataAdapter)adapter).AddRowUpdatingHandler(new RequestEventHandler(RowUpdatingHandler));
+          ((BigcommerceDataAdapter)adapter).AddRowUpdatingHandler(new RequestEventHandler(OnRowUpdating));
       }
+    }
+
+    private void OnRowUpdating(object sender, RowUpdatingEventArgs e)
+    {
+      RowUpdatingHandler(e);
     }
 
     public BigcommerceDataAdapter GetDataAdapter()

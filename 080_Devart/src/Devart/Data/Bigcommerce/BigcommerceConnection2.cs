@@ -16,13 +16,13 @@ namespace Devart.Data.Bigcommerce
 	[DesignTimeVisible(true)]
 	[TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design")]
 	[ToolboxItem(true)]
-	internal class BigcommerceConnection2 : SqlShimConnection, IDbConnection, IDisposable, ICloneable
+	internal class BigcommerceConnection2 : DataConnection, IDbConnection, IDisposable, ICloneable
 	{
 		/// <summary>
 		/// Initializes a new instance of the <see cref="BigcommerceConnection2"/> class.
 		/// </summary>
 		public BigcommerceConnection2()
-			: base((ConnectionOptions)BigcommerceProviderInfo.a)
+			: base(BigcommerceProviderInfo.Instance)
 		{
 		}
 

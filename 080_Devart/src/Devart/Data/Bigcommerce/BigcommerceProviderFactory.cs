@@ -6,7 +6,7 @@ namespace Devart.Data.Bigcommerce
     /// <summary>
     /// Creates the provider-specific ADO.NET objects; one shared instance is used.
     /// </summary>
-    internal class BigcommerceProviderFactory : ProviderBase
+    internal class BigcommerceProviderFactory : DbProviderFactory, IServiceProvider
     {
         public static BigcommerceProviderFactory Instance = new BigcommerceProviderFactory();
 
@@ -22,13 +22,13 @@ namespace Devart.Data.Bigcommerce
         /// The service object is loaded once and cached for all instances; the check is not locked,
         /// so concurrent first calls may each load it.
         /// </summary>
-        protected override object GetService(Type serviceType)
+        object IServiceProvider.GetService(Type serviceType)
         {
             if (_service == null)
             {
                 string asmName = "Bigcommerce";
                 string asmVersion = "1.0.0.0";
-                _service = ProviderBase.GetService(asmName, asmVersion);
+                _service = Type.GetType("Devart.Data." + asmName + ".Entity." + asmName + "EntityProviderServices, Devart.Data." + asmName + ".Entity, Version=" + asmVersion, false);
             }
             return _service;
         }

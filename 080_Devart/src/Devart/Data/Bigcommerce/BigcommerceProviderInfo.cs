@@ -22,7 +22,7 @@ namespace Devart.Data.Bigcommerce
       return BigcommerceProviderFactory.Instance;
     }
 
-    internal override MonitorLogger GetServiceProvider()
+    internal override Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger GetServiceProvider()
     {
       return BigcommerceDbMonitor.GetInstance();
     }

@@ -7,7 +7,7 @@ namespace Devart.Data.Bigcommerce
 	/// Holds a store's request options. Parameters is created once and exposed read-only, so
 	/// callers fill it in place and never replace it.
 	/// </summary>
-	internal sealed class BigcommerceRequestOptions : BigcommerceRequestBase
+	internal sealed class BigcommerceRequestOptions : ColumnDefinition
 	{
 		private readonly Dictionary<ResourceKind, string> parameters;
 		private string storeHash;

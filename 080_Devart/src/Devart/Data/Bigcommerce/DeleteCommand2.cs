@@ -6,7 +6,7 @@ namespace Devart.Data.Bigcommerce
 	using Devart.Data;
 	using Devart.Data.Expressions;
 
-	internal sealed class DeleteCommand2 : DeleteBase<IBigcommerceConnection, ApiCommand>
+	internal sealed class DeleteCommand2 : DeleteBuilderBase<IBigcommerceConnection, ApiCommand>
 	{
 		
 		internal DeleteCommand2(IBigcommerceConnection connection, SqlDelete statement) : 
@@ -25,27 +25,27 @@ namespace Devart.Data.Bigcommerce
 			// marked SkipValidation becomes the only key.
 			if (table.Name == "ProductsBulkPricingRules")
 			{
-				SqlBinary where = this.e.Where as SqlBinary;
+				SqlBinary where = this.SqlAst.Where as SqlBinary;
 				if (where != null && where.Operation == BinaryOperation.Equals)
 				{
 					// Assumes the left side of the equality is a column; any other shape fails the
 					// cast.
 					ColumnMetadata column = table.GetTable(((SqlColumn)where.Left).Name);
-					if (column.Primary || ((BigcommerceRequestOptions)column).SkipValidation())
+					if (column.Primary || ((BigcommerceRequestOptions)column).SkipValidation)
 						return new ColumnMetadata[] { column };
 				}
 			}
 
 			// Aliased tables other than ProductVideos add the SkipValidation field to the base
 			// keys.
-			if (((BigcommerceTable)table).HasAliasName())
+			if (((BigcommerceTable)table).HasAliasName)
 			{
 				if (table.Name != "ProductVideos")
 				{
 					List<ColumnMetadata> actual = new List<ColumnMetadata>(base.GetPrimaryKeyColumns(table));
 					// Single throws unless exactly one field qualifies, so the null check after it
 					// never fires.
-					ColumnMetadata key = Enumerable.Single(table.Fields, f => ((BigcommerceRequestOptions)f).SkipValidation());
+					ColumnMetadata key = Enumerable.Single(table.Fields, f => ((BigcommerceRequestOptions)f).SkipValidation);
 
 					if (key != null)
 						actual.Add(key);
@@ -57,7 +57,7 @@ namespace Devart.Data.Bigcommerce
 			return base.GetPrimaryKeyColumns(table);
 		}
 
-		private sealed class DeleteExecutor : DeleteCommand2.bva
+		private sealed class DeleteExecutor : DeleteCommand2.TableResolver
 		{			
 			internal DeleteExecutor(IBigcommerceConnection connection, SqlDelete statement) : base(connection, statement)
 			{
@@ -66,7 +66,7 @@ namespace Devart.Data.Bigcommerce
 
 			protected override ApiCommand CreateResult(SqlDelete statement, IParameterCollection parameters)
 			{
-				return RequestBuilder.BuildDelete((BigcommerceTable)this.TargetTable(), statement, parameters);
+				return RequestBuilder.BuildDelete((BigcommerceTable)this.TargetTable, statement, parameters);
 			}
 
 			protected override IDataRecordReader ReadResult(IParameterCollection parameters)
@@ -89,7 +89,7 @@ namespace Devart.Data.Bigcommerce
 
 			private int Delete(IParameterCollection parameters)
 			{
-				return this.GetConnection().GetCount((string)this.Result().GetValue(parameters));
+				return this.GetConnection().GetCount((string)this.Result.GetValue(parameters));
 			}
 		}
 	}

@@ -30,9 +30,9 @@ namespace Devart.Data.Bigcommerce
             // The three filters split the columns into disjoint sets. HasClientSecret marks a
             // column nested under a named sub-object. Among the rest, IncludeDeleted picks those
             // written as field placeholders instead of plain properties.
-            var readOnlyColumnPairs = columnIndexPairs.Where(pair => !pair.Key.HasClientSecret() && pair.Key.IncludeDeleted());
-            var writeOnlyColumnPairs = columnIndexPairs.Where(pair => !pair.Key.HasClientSecret() && !pair.Key.IncludeDeleted());
-            var nestedColumnPairs = columnIndexPairs.Where(pair => pair.Key.HasClientSecret());
+            var readOnlyColumnPairs = columnIndexPairs.Where(pair => !pair.Key.HasClientSecret && pair.Key.IncludeDeleted);
+            var writeOnlyColumnPairs = columnIndexPairs.Where(pair => !pair.Key.HasClientSecret && !pair.Key.IncludeDeleted);
+            var nestedColumnPairs = columnIndexPairs.Where(pair => pair.Key.HasClientSecret);
 
             var request = new JsonDataConverter(timeout);
             request.WriteStartObject();
@@ -50,17 +50,17 @@ namespace Devart.Data.Bigcommerce
             // For a child resource the WHERE clause is expected to be an AND of two equalities.
             // The right-hand one holds the parent key and the left-hand one the row key, giving
             // "Alias/{parent}/Schema/{id}". Any other WHERE shape fails on the casts.
-            if (entity.HasAliasName())
+            if (entity.HasAliasName)
             {
                 SqlBinary @operator = (SqlBinary)original.Where;
                 SqlBinary parameterOperator = (SqlBinary)@operator.Left;
                 SqlBinary entityOperator = (SqlBinary)@operator.Right;
 
-                request.GetMetadata().Append(entity.AliasName() + "/");
-                request.GetMetadata().AppendParameter(parameters.IndexOf(((SqlParameter)entityOperator.Right).Name), null, null);
+                request.GetMetadata().AppendText(entity.AliasName + "/");
+                request.GetMetadata().AddPlaceholder(parameters.IndexOf(((SqlParameter)entityOperator.Right).Name), null, null);
 
-                request.GetMetadata().Append("/" + entity.SchemaName() + "/");
-                request.GetMetadata().AppendParameter(parameters.IndexOf(((SqlParameter)parameterOperator.Right).Name), null, null);
+                request.GetMetadata().AppendText("/" + entity.SchemaName + "/");
+                request.GetMetadata().AddPlaceholder(parameters.IndexOf(((SqlParameter)parameterOperator.Right).Name), null, null);
             }
             else
             {
@@ -68,8 +68,8 @@ namespace Devart.Data.Bigcommerce
                 // parameter, giving "Schema/{id}".
                 SqlBinary @operator = (SqlBinary)original.Where;
 
-                request.GetMetadata().Append(entity.SchemaName() + "/");
-                request.GetMetadata().AppendParameter(parameters.IndexOf(((SqlParameter)@operator.Right).Name), null, null);
+                request.GetMetadata().AppendText(entity.SchemaName + "/");
+                request.GetMetadata().AddPlaceholder(parameters.IndexOf(((SqlParameter)@operator.Right).Name), null, null);
             }
 
             return request;
@@ -82,17 +82,17 @@ namespace Devart.Data.Bigcommerce
             IEnumerable<KeyValuePair<BigcommerceRequestOptions, int>> columnIndexPairs = original.Columns.Select((column, index) => new KeyValuePair<BigcommerceRequestOptions, int>((BigcommerceRequestOptions)entity.GetTable(column.Name), index));
             var parametersColumnIndexPairs = entity.ProcessCustomFields(original, ref columnIndexPairs);
 
-            if (entity.HasAliasName())
+            if (entity.HasAliasName)
             {
                 // Single throws unless exactly one inserted column is flagged SkipValidation. That
                 // column's value must be a parameter, not a constant.
-                newIdentifierParameter = ((SqlParameter)original.Values[columnIndexPairs.Single(pair => pair.Key.SkipValidation()).Value]).Name;
-                columnIndexPairs = columnIndexPairs.Where(pair => !pair.Key.SkipValidation());
+                newIdentifierParameter = ((SqlParameter)original.Values[columnIndexPairs.Single(pair => pair.Key.SkipValidation).Value]).Name;
+                columnIndexPairs = columnIndexPairs.Where(pair => !pair.Key.SkipValidation);
             }
 
-            var paramPairs = columnIndexPairs.Where(pair => !pair.Key.HasClientSecret() && !pair.Key.IncludeDeleted());
-            var readOnlyPairs = columnIndexPairs.Where(pair => !pair.Key.HasClientSecret() && pair.Key.IncludeDeleted());
-            var nestedPairs = columnIndexPairs.Where(pair => pair.Key.HasClientSecret());
+            var paramPairs = columnIndexPairs.Where(pair => !pair.Key.HasClientSecret && !pair.Key.IncludeDeleted);
+            var readOnlyPairs = columnIndexPairs.Where(pair => !pair.Key.HasClientSecret && pair.Key.IncludeDeleted);
+            var nestedPairs = columnIndexPairs.Where(pair => pair.Key.HasClientSecret);
 
             var request = new JsonDataConverter(timeout);
             request.WriteStartObject();
@@ -104,17 +104,17 @@ namespace Devart.Data.Bigcommerce
             AppendPerTableData(entity, request, original, parameters, parametersColumnIndexPairs);
 
             request.WriteEndObject();
-            if (entity.HasAliasName())
+            if (entity.HasAliasName)
             {
-                request.GetMetadata().Append(entity.AliasName() + "/");
-                request.GetMetadata().AppendParameter(parameters.IndexOf(newIdentifierParameter), null, null);
+                request.GetMetadata().AppendText(entity.AliasName + "/");
+                request.GetMetadata().AddPlaceholder(parameters.IndexOf(newIdentifierParameter), null, null);
                 // An insert targets the collection, so the path has no trailing identifier:
                 // "Alias/{parent}/Schema".
-                request.GetMetadata().Append("/" + entity.SchemaName());
+                request.GetMetadata().AppendText("/" + entity.SchemaName);
             }
             else
             {
-                request.GetMetadata().Append(entity.SchemaName());
+                request.GetMetadata().AppendText(entity.SchemaName);
             }
 
             return request;
@@ -125,7 +125,7 @@ namespace Devart.Data.Bigcommerce
             var deleter = new DeleteRequest();
             // ProductVideos has a parent alias, but it is deleted by a single id, so it falls
             // through to the branch below.
-            if (entity.HasAliasName() && entity.Name() != "ProductVideos")
+            if (entity.HasAliasName && entity.Name() != "ProductVideos")
             {
                 // A bulk pricing rule deleted by one equality is addressed by its own key if the
                 // column is primary. Otherwise the value is taken as the parent key, which deletes
@@ -136,14 +136,14 @@ namespace Devart.Data.Bigcommerce
 
                     if (entity.GetTable(((SqlColumn)op.Left).Name).Primary)
                     {
-                        deleter.Append(entity.AliasName() + "/" + entity.SchemaName() + "/");
-                        deleter.AppendParameter(parameters.IndexOf(((SqlParameter)op.Right).Name), null, null);
+                        deleter.AppendText(entity.AliasName + "/" + entity.SchemaName + "/");
+                        deleter.AddPlaceholder(parameters.IndexOf(((SqlParameter)op.Right).Name), null, null);
                     }
                     else
                     {
-                        deleter.Append(entity.AliasName() + "/");
-                        deleter.AppendParameter(parameters.IndexOf(((SqlParameter)op.Right).Name), null, null);
-                        deleter.Append("/" + entity.SchemaName());
+                        deleter.AppendText(entity.AliasName + "/");
+                        deleter.AddPlaceholder(parameters.IndexOf(((SqlParameter)op.Right).Name), null, null);
+                        deleter.AppendText("/" + entity.SchemaName);
                     }
                 }
                 else
@@ -152,11 +152,11 @@ namespace Devart.Data.Bigcommerce
                     SqlBinary parameterOperator = (SqlBinary)@operator.Left;
                     SqlBinary entityOperator = (SqlBinary)@operator.Right;
 
-                    deleter.Append(entity.AliasName() + "/");
-                    deleter.AppendParameter(parameters.IndexOf(((SqlParameter)entityOperator.Right).Name), null, null);
+                    deleter.AppendText(entity.AliasName + "/");
+                    deleter.AddPlaceholder(parameters.IndexOf(((SqlParameter)entityOperator.Right).Name), null, null);
 
-                    deleter.Append("/" + entity.SchemaName() + "/");
-                    deleter.AppendParameter(parameters.IndexOf(((SqlParameter)parameterOperator.Right).Name), null, null);
+                    deleter.AppendText("/" + entity.SchemaName + "/");
+                    deleter.AddPlaceholder(parameters.IndexOf(((SqlParameter)parameterOperator.Right).Name), null, null);
                 }
             }
             else
@@ -166,10 +166,10 @@ namespace Devart.Data.Bigcommerce
                 // ProductVideos still needs its parent segment in the path, even though only one
                 // key value is appended.
                 if (entity.Name() != "ProductVideos")
-                    deleter.Append(entity.SchemaName() + "/");
+                    deleter.AppendText(entity.SchemaName + "/");
                 else
-                    deleter.Append(entity.AliasName() + "/" + entity.SchemaName() + "/");
-                deleter.AppendParameter(parameters.IndexOf(((SqlParameter)op.Right).Name), null, null);
+                    deleter.AppendText(entity.AliasName + "/" + entity.SchemaName + "/");
+                deleter.AddPlaceholder(parameters.IndexOf(((SqlParameter)op.Right).Name), null, null);
             }
 
             return deleter;
@@ -182,14 +182,14 @@ namespace Devart.Data.Bigcommerce
                 // Field placeholders carry their own property name. Plain columns write the name
                 // first and then a value placeholder.
                 if (isReadOnly)
-                    request.WriteFieldPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, pair.Key.StoreHash(), null);
+                    request.WriteFieldPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, pair.Key.StoreHash, null);
                 else
                 {
-                    request.WritePropertyName(pair.Key.StoreHash());
+                    request.WritePropertyName(pair.Key.StoreHash);
                     // Booleans use a named placeholder with the column's ResourcePath, while every
                     // other type uses a plain placeholder.
-                    if (pair.Key.ProviderType() == BigcommerceTypes.Boolean)
-                        request.AddNamedPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, pair.Key.ResourcePath());
+                    if (pair.Key.Ordinal == (int)NativeType.Boolean)
+                        request.AddArrayPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, pair.Key.ResourcePath);
                     else
                         request.AddPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, null);
                 }
@@ -200,16 +200,16 @@ namespace Devart.Data.Bigcommerce
         {
             // Columns that share a ClientSecret value become one sub-object under that name, for
             // example "address": { "city": ..., "zip": ... }.
-            foreach (var group in columnPairs.GroupBy(pair => pair.Key.ClientSecret()))
+            foreach (var group in columnPairs.GroupBy(pair => pair.Key.ClientSecret))
             {
                 request.WritePropertyName(group.Key);
                 request.WriteStartObject();
 
                 foreach (var pair in group)
                 {
-                    request.WritePropertyName(pair.Key.StoreHash());
-                    if (pair.Key.ProviderType() == BigcommerceTypes.Boolean)
-                        request.AddNamedPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, pair.Key.ResourcePath());
+                    request.WritePropertyName(pair.Key.StoreHash);
+                    if (pair.Key.Ordinal == (int)NativeType.Boolean)
+                        request.AddArrayPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, pair.Key.ResourcePath);
                     else
                         request.AddPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, null);
                 }
@@ -234,8 +234,8 @@ namespace Devart.Data.Bigcommerce
 
                 if (result)
                 {
-                    parametersColumnIndexPairs = columnIndexPairs.Where(pair => pair.Key.ParamName() == "CategoryAccess_Type" || pair.Key.ParamName() == "CategoryAccess_Categories");
-                    columnIndexPairs = columnIndexPairs.Where(pair => pair.Key.ParamName() != "CategoryAccess_Type" && pair.Key.ParamName() != "CategoryAccess_Categories");
+                    parametersColumnIndexPairs = columnIndexPairs.Where(pair => pair.Key.StoreHash == "CategoryAccess_Type" || pair.Key.StoreHash == "CategoryAccess_Categories");
+                    columnIndexPairs = columnIndexPairs.Where(pair => pair.Key.StoreHash != "CategoryAccess_Type" && pair.Key.StoreHash != "CategoryAccess_Categories");
                 }
             }
 
@@ -247,8 +247,8 @@ namespace Devart.Data.Bigcommerce
 
                 if (result)
                 {
-                    parametersColumnIndexPairs = columnIndexPairs.Where(pair => pair.Key.ParamName() == "PriceAdjuster_Type" || pair.Key.ParamName() == "PriceAdjuster_Value" || pair.Key.ParamName() == "WeightAdjuster_Type" || pair.Key.ParamName() == "WeightAdjuster_Value");
-                    columnIndexPairs = columnIndexPairs.Where(pair => pair.Key.ParamName() != "PriceAdjuster_Type" && pair.Key.ParamName() != "PriceAdjuster_Value" && pair.Key.ParamName() != "WeightAdjuster_Type" && pair.Key.ParamName() != "WeightAdjuster_Value");
+                    parametersColumnIndexPairs = columnIndexPairs.Where(pair => pair.Key.StoreHash == "PriceAdjuster_Type" || pair.Key.StoreHash == "PriceAdjuster_Value" || pair.Key.StoreHash == "WeightAdjuster_Type" || pair.Key.StoreHash == "WeightAdjuster_Value");
+                    columnIndexPairs = columnIndexPairs.Where(pair => pair.Key.StoreHash != "PriceAdjuster_Type" && pair.Key.StoreHash != "PriceAdjuster_Value" && pair.Key.StoreHash != "WeightAdjuster_Type" && pair.Key.StoreHash != "WeightAdjuster_Value");
                 }
             }
 
@@ -268,16 +268,16 @@ namespace Devart.Data.Bigcommerce
                     // FirstOrDefault yields a default pair with a null Key when a column is
                     // absent. The CategoryAccess_Type key is always present in this branch, but
                     // the categories column is dereferenced without a check.
-                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.ParamName() == "CategoryAccess_Type");
-                    var categoriesPair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.ParamName() == "CategoryAccess_Categories");
+                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "CategoryAccess_Type");
+                    var categoriesPair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "CategoryAccess_Categories");
 
-                    request.WritePropertyName(typePair.Key.ClientSecret());
+                    request.WritePropertyName(typePair.Key.ClientSecret);
                     request.WriteStartObject();
-                    request.WritePropertyName(typePair.Key.StoreHash());
+                    request.WritePropertyName(typePair.Key.StoreHash);
                     var typePlaceholder = request.AddPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[typePair.Value]).Name), typePair.Key, null);
                     // The categories value is written only in relation to the type placeholder at
-                    // typePlaceholder.Index(), with "specific" as the type value it depends on.
-                    request.AddDependentFieldPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[categoriesPair.Value]).Name), categoriesPair.Key, categoriesPair.Key.StoreHash(), typePlaceholder.Index(), typePair.Key, "specific");
+                    // typePlaceholder.GetPosition(), with "specific" as the type value it depends on.
+                    request.AddDependentFieldPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[categoriesPair.Value]).Name), categoriesPair.Key, categoriesPair.Key.StoreHash, typePlaceholder.GetPosition(), typePair.Key, "specific");
                     request.WriteEndObject();
                     // Returning here skips the ProductRules block, which cannot apply to this
                     // table anyway.
@@ -289,8 +289,8 @@ namespace Devart.Data.Bigcommerce
             {
                 if (original.Columns.Exists(column => column.Name.Equals("PriceAdjuster_Type", StringComparison.InvariantCultureIgnoreCase) || column.Name.Equals("PriceAdjuster_Value", StringComparison.InvariantCultureIgnoreCase)))
                 {
-                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.ParamName() == "PriceAdjuster_Type");
-                    var valuePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.ParamName() == "PriceAdjuster_Value");
+                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "PriceAdjuster_Type");
+                    var valuePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "PriceAdjuster_Value");
 
                     // Either half of an adjuster may be missing from the statement, so each half
                     // is mapped only when its key exists. The object is built from whatever is
@@ -307,8 +307,8 @@ namespace Devart.Data.Bigcommerce
                 // adjuster, the other, or both.
                 if (original.Columns.Exists(column => column.Name.Equals("WeightAdjuster_Type", StringComparison.InvariantCultureIgnoreCase) || column.Name.Equals("WeightAdjuster_Value", StringComparison.InvariantCultureIgnoreCase)))
                 {
-                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.ParamName() == "WeightAdjuster_Type");
-                    var valuePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.ParamName() == "WeightAdjuster_Value");
+                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "WeightAdjuster_Type");
+                    var valuePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "WeightAdjuster_Value");
 
                     var weightAdjuster = new JsonDataConverter.JsonPropertyWriter("weight_adjuster");
                     if (typePair.Key != null)
@@ -350,7 +350,7 @@ namespace Devart.Data.Bigcommerce
 
                 // SchemaName is the API resource name when one is set; otherwise the table name is
                 // used.
-                string controller = _entity.HasSchemaName() ? _entity.SchemaName() : _entity.Name();
+                string controller = _entity.HasSchemaName ? _entity.SchemaName : _entity.Name();
                 // A null WHERE is handled inside GetSimpleWhereCondition, but the cast requires
                 // any WHERE that is present to be a binary expression.
                 var simpleWhere = GetSimpleWhereCondition((SqlBinary)node.Where);
@@ -359,13 +359,13 @@ namespace Devart.Data.Bigcommerce
                 // endpoint with no paging or filters.
                 if (node.Columns.Count == 1 && node.Columns[0].IsExpression && node.Columns[0].Expression.Type == SqlNodeType.AggregateFunction)
                 {
-                    if (_entity.HasAliasName())
+                    if (_entity.HasAliasName)
                     {
-                        selector.Append(_entity.AliasName() + "/" + controller + "/count");
+                        selector.AppendText(_entity.AliasName + "/" + controller + "/count");
                     }
                     else
                     {
-                        selector.Append(controller + "/count");
+                        selector.AppendText(controller + "/count");
                     }
                 }
                 else
@@ -400,14 +400,14 @@ namespace Devart.Data.Bigcommerce
                         // "products/5". Paging and filters are skipped in that case.
                         if (simpleWhere != null)
                         {
-                            if (_entity.HasAliasName())
+                            if (_entity.HasAliasName)
                             {
-                                selector.Append(_entity.AliasName() + "/" + controller + "/");
+                                selector.AppendText(_entity.AliasName + "/" + controller + "/");
                                 AppendValue(selector, simpleWhere.Right, _entity.GetTable(((SqlColumn)simpleWhere.Left).Name));
                             }
                             else
                             {
-                                selector.Append(controller + "/");
+                                selector.AppendText(controller + "/");
                                 AppendValue(selector, simpleWhere.Right, _entity.GetTable(((SqlColumn)simpleWhere.Left).Name));
                             }
                         }
@@ -415,28 +415,28 @@ namespace Devart.Data.Bigcommerce
                         {
                             SqlBinary nested = null;
 
-                            if (_entity.HasAliasName())
+                            if (_entity.HasAliasName)
                             {
                                 // Looks for an equality whose column AccessToken matches the
                                 // parent alias, and uses its value as the parent key in
                                 // "Alias/{key}/controller".
-                                nested = GetSomeWhereCondition((SqlBinary)node.Where, _entity.AliasName());
+                                nested = GetSomeWhereCondition((SqlBinary)node.Where, _entity.AliasName);
                                 if (nested != null)
                                 {
-                                    selector.Append(_entity.AliasName() + "/");
+                                    selector.AppendText(_entity.AliasName + "/");
                                     AppendValue(selector, nested.Right, _entity.GetTable(((SqlColumn)nested.Left).Name));
-                                    selector.Append("/" + controller);
+                                    selector.AppendText("/" + controller);
                                 }
                                 else
                                 {
                                     // Without a parent key the parent segment is kept and the
                                     // request goes out with no key value.
-                                    selector.Append(_entity.AliasName() + "/" + controller);
+                                    selector.AppendText(_entity.AliasName + "/" + controller);
                                 }
                             }
                             else
                             {
-                                selector.Append(controller);
+                                selector.AppendText(controller);
                             }
 
                             // A value of -1 means no LIMIT was given. An offset of 0 is used when
@@ -470,7 +470,7 @@ namespace Devart.Data.Bigcommerce
             private ApiRequest SelectOptions(SqlNode node)
             {
                 // The parent table is looked up by the alias name.
-                var entity = (BigcommerceTable)_entity.Database().GetColumn(_entity.AliasName());
+                var entity = (BigcommerceTable)_entity.Database().GetColumn(_entity.AliasName);
                 var id = GetColumnCondition((SqlBinary)node, "Id");
                 var productId = GetColumnCondition((SqlBinary)node, "ProductId");
 
@@ -479,39 +479,39 @@ namespace Devart.Data.Bigcommerce
                 if (productId != null)
                 {
                     var selector = new FieldParameter();
-                    selector.Append(entity.SchemaName() + "/");
+                    selector.AppendText(entity.SchemaName + "/");
                     var column = (BigcommerceRequestOptions)_entity.GetTable(((SqlColumn)productId.Left).Name);
-                    selector.Format(column.ParamName());
+                    selector.Format = column.StoreHash;
                     AppendValue(selector, productId.Right, column);
-                    selector.Append("/" + _entity.SchemaName());
+                    selector.AppendText("/" + _entity.SchemaName);
                     if (id != null)
                     {
-                        selector.Append("/");
+                        selector.AppendText("/");
                         AppendValue(selector, id.Right, _entity.GetTable(((SqlColumn)id.Left).Name));
                     }
-                    selector.Append(".json");
+                    selector.AppendText(".json");
                     return selector;
                 }
                 else
                 {
                     var selector = new FieldParameter();
-                    selector.Append(entity.SchemaName() + "/");
+                    selector.AppendText(entity.SchemaName + "/");
                     // Without a ProductId, a nullable parent loader lists every product. The
                     // FallbackRequest then fills the added "@p_ProductId" parameter per parent to
                     // fetch each child list. ProductId is taken from the parent, and the remaining
                     // fields come from the child.
                     _parameters.Add("@p_ProductId", DbType.Int64, null);
-                    selector.AppendParameter(_parameters.IndexOf("@p_ProductId"), null, null);
-                    selector.Append("/" + _entity.SchemaName());
+                    selector.AddPlaceholder(_parameters.IndexOf("@p_ProductId"), null, null);
+                    selector.AppendText("/" + _entity.SchemaName);
                     if (id != null)
                     {
-                        selector.Append("/");
+                        selector.AppendText("/");
                         AppendValue(selector, id.Right, _entity.GetTable(((SqlColumn)id.Left).Name));
                     }
 
                     var loader = new FieldParameter();
-                    loader.IsNullable(true);
-                    loader.Append(entity.SchemaName() + ".json");
+                    loader.IsNullable = true;
+                    loader.AppendText(entity.SchemaName + ".json");
                     AppendLimit(loader, -1, -1);
 
                     var union = new FallbackRequest(loader, selector);
@@ -524,30 +524,30 @@ namespace Devart.Data.Bigcommerce
 
             private ApiRequest SelectGoogleSearch(SqlNode node)
             {
-                var entity = (BigcommerceTable)_entity.Database().GetColumn(_entity.AliasName());
+                var entity = (BigcommerceTable)_entity.Database().GetColumn(_entity.AliasName);
                 var productId = GetColumnCondition((SqlBinary)node, "ProductId");
 
                 if (productId != null)
                 {
                     var selector = new FieldParameter();
-                    selector.Append(entity.SchemaName() + "/");
+                    selector.AppendText(entity.SchemaName + "/");
                     AppendValue(selector, productId.Right, _entity.GetTable(((SqlColumn)productId.Left).Name));
-                    selector.Append("/" + _entity.SchemaName() + ".json");
+                    selector.AppendText("/" + _entity.SchemaName + ".json");
                     return selector;
                 }
                 else
                 {
                     var selector = new FieldParameter();
-                    selector.Append(entity.SchemaName() + "/");
+                    selector.AppendText(entity.SchemaName + "/");
                     // This is the same parent-then-child fallback as for product options, added
                     // under the same "@p_ProductId" name.
                     _parameters.Add("@p_ProductId", DbType.Int64, null);
-                    selector.AppendParameter(_parameters.IndexOf("@p_ProductId"), null, null);
-                    selector.Append("/" + _entity.SchemaName());
+                    selector.AddPlaceholder(_parameters.IndexOf("@p_ProductId"), null, null);
+                    selector.AppendText("/" + _entity.SchemaName);
 
                     var loader = new FieldParameter();
-                    loader.IsNullable(true);
-                    loader.Append(entity.SchemaName() + ".json");
+                    loader.IsNullable = true;
+                    loader.AppendText(entity.SchemaName + ".json");
                     AppendLimit(loader, -1, -1);
 
                     var union = new FallbackRequest(loader, selector);
@@ -560,22 +560,22 @@ namespace Devart.Data.Bigcommerce
 
             private ApiRequest SelectProductOption(SqlNode node)
             {
-                var entity = (BigcommerceTable)_entity.Database().GetColumn(_entity.AliasName());
+                var entity = (BigcommerceTable)_entity.Database().GetColumn(_entity.AliasName);
                 var id = GetColumnCondition((SqlBinary)node, "Id");
                 var productOptionId = GetColumnCondition((SqlBinary)node, "OrderProductId");
 
                 var selector = new FieldParameter();
                 // The optional id is attached through Precision or DefaultValue instead of as a
                 // path segment. Any OrderProductId is appended as a path value.
-                selector.IsOutput(true);
+                selector.IsOutput = true;
 
-                selector.Append(entity.AliasName() + "/" + entity.SchemaName());
+                selector.AppendText(entity.AliasName + "/" + entity.SchemaName);
                 if (id != null)
                     AppendValue(selector, id.Right);
 
                 if (productOptionId != null)
                 {
-                    selector.Append("/");
+                    selector.AppendText("/");
                     AppendValue(selector, productOptionId.Right, _entity.GetTable(((SqlColumn)productOptionId.Left).Name));
                 }
                 else
@@ -590,18 +590,18 @@ namespace Devart.Data.Bigcommerce
                 var productId = GetColumnCondition((SqlBinary)node, "ProductId");
 
                 var selector = new FieldParameter();
-                selector.Append(_entity.AliasName() + "/");
+                selector.AppendText(_entity.AliasName + "/");
 
                 // With ProductId the path is "Alias/{productId}/Schema[/{id}]". A single video
                 // needs no paging.
                 if (productId != null)
                 {
                     AppendValue(selector, productId.Right, _entity.GetTable(((SqlColumn)productId.Left).Name));
-                    selector.Append("/" + _entity.SchemaName());
+                    selector.AppendText("/" + _entity.SchemaName);
 
                     if (id != null)
                     {
-                        selector.Append("/");
+                        selector.AppendText("/");
                         AppendValue(selector, id.Right, _entity.GetTable(((SqlColumn)id.Left).Name));
                     }
                     else
@@ -611,7 +611,7 @@ namespace Devart.Data.Bigcommerce
                 {
                     // Without ProductId the id, if any, is attached through Precision or
                     // DefaultValue, and paging is always added.
-                    selector.Append(_entity.SchemaName());
+                    selector.AppendText(_entity.SchemaName);
                     if (id != null)
                     {
                         AppendValue(selector, id.Right);
@@ -627,13 +627,13 @@ namespace Devart.Data.Bigcommerce
                 var id = GetColumnCondition((SqlBinary)node, "Id");
                 var customerId = GetColumnCondition((SqlBinary)node, "CustomerId");
                 var selector = new FieldParameter();
-                selector.IsOutput(true);
+                selector.IsOutput = true;
 
-                var controller = (BigcommerceTable)_entity.Database().GetColumn(_entity.AliasName());
-                selector.Append(controller.SchemaName());
+                var controller = (BigcommerceTable)_entity.Database().GetColumn(_entity.AliasName);
+                selector.AppendText(controller.SchemaName);
                 if (customerId != null)
                 {
-                    selector.Append("/");
+                    selector.AppendText("/");
                     AppendValue(selector, customerId.Right, _entity.GetTable(((SqlColumn)customerId.Left).Name));
                 }
 
@@ -642,7 +642,7 @@ namespace Devart.Data.Bigcommerce
                     // The separator is written here only when no customer segment already ended
                     // the path, since the split handler receives isOpt as true in that case.
                     if (customerId == null)
-                        selector.Append("/");
+                        selector.AppendText("/");
                     AppendValue(selector, id.Right, customerId != null);
                 }
 
@@ -660,32 +660,32 @@ namespace Devart.Data.Bigcommerce
                 var addressId = GetColumnCondition((SqlBinary)node, "CustomerAddressId");
                 var customerId = GetColumnCondition((SqlBinary)node, "CustomerId");
                 var selector = new FieldParameter();
-                selector.IsOutput(true);
+                selector.IsOutput = true;
 
-                var controller = (BigcommerceTable)_entity.Database().GetColumn(_entity.AliasName());
+                var controller = (BigcommerceTable)_entity.Database().GetColumn(_entity.AliasName);
                 // CustomerAddressCustomFields sits two levels down, so the alias is followed twice
                 // to reach the customer resource: "customers[/{id}]/addresses[/{addressId}]".
-                var parent = (BigcommerceTable)_entity.Database().GetColumn(controller.AliasName());
-                selector.Append(parent.SchemaName());
+                var parent = (BigcommerceTable)_entity.Database().GetColumn(controller.AliasName);
+                selector.AppendText(parent.SchemaName);
 
                 if (customerId != null)
                 {
-                    selector.Append("/");
+                    selector.AppendText("/");
                     AppendValue(selector, customerId.Right, _entity.GetTable(((SqlColumn)customerId.Left).Name));
                 }
 
-                selector.Append("/" + controller.SchemaName());
+                selector.AppendText("/" + controller.SchemaName);
 
                 if (addressId != null)
                 {
-                    selector.Append("/");
+                    selector.AppendText("/");
                     AppendValue(selector, addressId.Right, _entity.GetTable(((SqlColumn)addressId.Left).Name));
                 }
 
                 if (id != null)
                 {
                     if (addressId == null)
-                        selector.Append("/");
+                        selector.AppendText("/");
                     AppendValue(selector, id.Right, addressId != null);
                 }
 
@@ -707,10 +707,10 @@ namespace Devart.Data.Bigcommerce
                 _parameters.Add(":customoffset", DbType.Int32, customOffset);
                 _parameters.Add(":page", DbType.Int32, null);
                 _parameters.Add(":limit", DbType.Int32, null);
-                sql.Append("?page=");
-                sql.AppendParameter(_parameters.IndexOf(":page"), null, null);
-                sql.Append("&limit=");
-                sql.AppendParameter(_parameters.IndexOf(":limit"), null, null);
+                sql.AppendText("?page=");
+                sql.AddPlaceholder(_parameters.IndexOf(":page"), null, null);
+                sql.AppendText("&limit=");
+                sql.AddPlaceholder(_parameters.IndexOf(":limit"), null, null);
             }
 
             /// <summary>
@@ -731,7 +731,7 @@ namespace Devart.Data.Bigcommerce
                 {
                     // The leading "&" relies on the "?page=..." query having been appended before
                     // this point.
-                    sql.Append("&");
+                    sql.AppendText("&");
                     AppendKnownWhereCondition(sql, entityCondition);
                 }
             }
@@ -744,28 +744,28 @@ namespace Devart.Data.Bigcommerce
                     // Parameters maps each operation to a query name for the column. A column with
                     // no Products name but with both a Customers and an Options name sends the
                     // same value under both names.
-                    if (!column.Parameters().ContainsKey(ResourceKind.Products) && column.Parameters().ContainsKey(ResourceKind.Customers) && column.Parameters().ContainsKey(ResourceKind.Options))
+                    if (!column.Parameters.ContainsKey(ResourceKind.Products) && column.Parameters.ContainsKey(ResourceKind.Customers) && column.Parameters.ContainsKey(ResourceKind.Options))
                     {
-                        sql.Append(column.Parameters()[ResourceKind.Customers] + "=");
+                        sql.AppendText(column.Parameters[ResourceKind.Customers] + "=");
                         AppendValue(sql, whereCondition.Right, column);
-                        sql.Append("&");
-                        sql.Append(column.Parameters()[ResourceKind.Options] + "=");
+                        sql.AppendText("&");
+                        sql.AppendText(column.Parameters[ResourceKind.Options] + "=");
                         AppendValue(sql, whereCondition.Right, column);
                     }
                     else
                     {
-                        sql.Append(column.Parameters()[ResourceKind.Products] + "=");
+                        sql.AppendText(column.Parameters[ResourceKind.Products] + "=");
                         AppendValue(sql, whereCondition.Right, column);
                     }
                 }
                 else if (whereCondition.Operation == BinaryOperation.GreaterThanOrEquals)
                 {
-                    sql.Append(column.Parameters()[ResourceKind.Options] + "=");
+                    sql.AppendText(column.Parameters[ResourceKind.Options] + "=");
                     AppendValue(sql, whereCondition.Right, column);
                 }
                 else
                 {
-                    sql.Append(column.Parameters()[ResourceKind.Customers] + "=");
+                    sql.AppendText(column.Parameters[ResourceKind.Customers] + "=");
                     AppendValue(sql, whereCondition.Right, column);
                 }
             }
@@ -774,13 +774,13 @@ namespace Devart.Data.Bigcommerce
             {
                 if (node.Type == SqlNodeType.Parameter)
                 {
-                    sql.AppendParameter(_parameters.IndexOf(((SqlParameter)node).Name), null, null);
+                    sql.AddPlaceholder(_parameters.IndexOf(((SqlParameter)node).Name), null, null);
                 }
                 else
                 {
                     // Constants are written with the column's DbType, while parameters stay as
                     // placeholders to be bound later.
-                    sql.Append(((SqlConstant)node).Value, column.DbType, column);
+                    sql.AppendValue(((SqlConstant)node).Value, column.DbType, column);
                 }
             }
 
@@ -821,7 +821,7 @@ namespace Devart.Data.Bigcommerce
                     var column = (BigcommerceRequestOptions)_entity.GetTable(((SqlColumn)op.Left).Name);
                     // This comparison uses the current culture, unlike the invariant-culture
                     // matches in ProcessCustomFields.
-                    return string.Equals(column.AccessToken(), name, StringComparison.CurrentCultureIgnoreCase) ? op : null;
+                    return string.Equals(column.AccessToken, name, StringComparison.CurrentCultureIgnoreCase) ? op : null;
                 }
 
                 if (op.Operation == BinaryOperation.And)
@@ -873,11 +873,11 @@ namespace Devart.Data.Bigcommerce
             {
                 if (node.Type == SqlNodeType.Parameter)
                 {
-                    sql.Precision(_parameters.IndexOf(((SqlParameter)node).Name));
+                    sql.Precision = _parameters.IndexOf(((SqlParameter)node).Name);
                 }
                 else
                 {
-                    sql.DefaultValue(((SqlConstant)node).Value);
+                    sql.DefaultValue = ((SqlConstant)node).Value;
                 }
             }
 

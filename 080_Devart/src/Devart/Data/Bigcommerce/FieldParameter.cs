@@ -6,7 +6,7 @@ using Devart.Data;
 
 namespace Devart.Data.Bigcommerce
 {
-  internal class FieldParameter : ParameterBase
+  internal class FieldParameter : ApiRequest
   {
     public bool IsNullable
     {
@@ -54,7 +54,7 @@ namespace Devart.Data.Bigcommerce
     public FieldParameter()
     {
       // Default format string and Precision -1 apply until the caller sets other values.
-      j("yyyy-MM-ddTHH:mm:ssZ");
+      Format = "yyyy-MM-ddTHH:mm:ssZ";
       Precision = -1;
     }
 
@@ -62,13 +62,13 @@ namespace Devart.Data.Bigcommerce
 
     #region  Overriden methods
 
-    protected override string ConvertValue(object objectValue, DbType dbType, ColumnMetadata fieldInfo)
+    protected override string FormatValue(object objectValue, DbType dbType, ColumnMetadata fieldInfo)
     {
       if (objectValue != null && !(objectValue is DBNull))
       {
         // Only for an option marked IncludeDeleted whose value matches Format is the value copied
         // into Size; Convert.ToInt64 throws on non-numeric input.
-        if (fieldInfo != null && (fieldInfo as BigcommerceRequestOptions).IncludeDeleted && (fieldInfo as BigcommerceRequestOptions).bpa() == Format)
+        if (fieldInfo != null && (fieldInfo as BigcommerceRequestOptions).IncludeDeleted && (fieldInfo as BigcommerceRequestOptions).StoreHash == Format)
           Size = Convert.ToInt64(objectValue);
         if (dbType == DbType.Decimal)
         {
@@ -82,13 +82,13 @@ namespace Devart.Data.Bigcommerce
         }
       }      
 
-      return base.ConvertValue(objectValue, dbType, fieldInfo);
+      return base.FormatValue(objectValue, dbType, fieldInfo);
     }
 
     public void AddSplitHandler(int index, bool submitOnly)
     {
       SplitValueHandler vc = new SplitValueHandler(index, new SplitValueCallback(SetSplitResult), submitOnly);
-      ((ParameterCollection2)this).a(vc);
+      ((ParameterCollection2)this).Register(vc);
     }
 
     public void SetSplitValue(object var, bool submitOnly)
@@ -99,7 +99,7 @@ namespace Devart.Data.Bigcommerce
       isEmpty = (url == "" || eventStatus == "");
       DefaultValue = eventStatus;
       if (!submitOnly)
-        a(url, DbType.String, null);
+        AppendValue(url, DbType.String, null);
     }
     #endregion
 
@@ -116,10 +116,10 @@ namespace Devart.Data.Bigcommerce
       /// Same split as SetSplitValue but applied per row, reporting emptiness and second half
       /// through the callback.
       /// </summary>
-      public override string ResolveValue(IParameterCollection row)
+      public override string Render(IParameterCollection row)
       {
         string url, eventStatus;
-        FieldParameter.SplitOnDash(row[k()].brr(), out url, out eventStatus);
+        FieldParameter.SplitOnDash(row[GetPosition()].Value, out url, out eventStatus);
         callback(url == "" || eventStatus == "", eventStatus);
         if (!submitOnly)
           return url;

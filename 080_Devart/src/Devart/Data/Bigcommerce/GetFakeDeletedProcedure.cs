@@ -67,7 +67,7 @@ namespace Devart.Data.Bigcommerce
 				{
 					// The first argument is read as the table name.
 					string tableName = (string)parameters[this.argumentNames[0]].Value;
-					ICollection<ColumnMetadata> fields = this.connection.a().GetColumn(tableName).Fields;
+					ICollection<ColumnMetadata> fields = this.connection.Parameters.GetColumn(tableName).Fields;
 					// Single throws when the table has no primary key or a composite one.
 					ColumnMetadata keyColumn = Enumerable.Single(fields, field => field.Primary);
 					ColumnInfoCollection columns = new ColumnInfoCollection();

@@ -68,7 +68,7 @@ namespace Devart.Data.Bigcommerce
     /// Empty or DBNull input yields an empty array. Other input must be a JSON array, and a parse
     /// failure is rethrown as FormatException naming the column.
     /// </summary>
-    protected override string FormatJsonColumn(ParameterCollection2.FieldReference param, object value)
+    protected override string RenderArray(ParameterCollection2.FieldReference param, object value)
     {
       if (value is System.DBNull || String.IsNullOrEmpty(value as String))
         return "[]";      
@@ -117,10 +117,10 @@ namespace Devart.Data.Bigcommerce
       BigcommerceTable type;
       // The path is first looked up as a column of the parent table and otherwise as a table's
       // full name.
-      if (column.ParentTable.Metadata.Contains(column.ResourcePath))
-        type = (BigcommerceTable)column.ParentTable.Metadata.GetColumn(column.ResourcePath);
+      if (column.Table.Metadata.Contains(column.ResourcePath))
+        type = (BigcommerceTable)column.Table.Metadata.GetColumn(column.ResourcePath);
       else
-        type = ((Metadata)column.ParentTable.Metadata).GetTableByFullName(column.ResourcePath);
+        type = ((Metadata)column.Table.Metadata).GetObject(column.ResourcePath);
 
       foreach (Newtonsoft.Json.Linq.JObject record in value)
       {
@@ -129,14 +129,14 @@ namespace Devart.Data.Bigcommerce
         foreach (BigcommerceRequestOptions typeColumn in type.Fields)
         {
           Newtonsoft.Json.Linq.JToken token = record.GetValue(typeColumn.Name, StringComparison.CurrentCultureIgnoreCase);
-          if (typeColumn.IsColumnVisible && token != null)
+          if (!typeColumn.IsHidden && token != null)
           {
             object val = null;
 
-            if (typeColumn.NativeType == 9)          
+            if (typeColumn.Ordinal == 9)          
               val = BuildJSONObjectByMetadata(typeColumn, (Newtonsoft.Json.Linq.JArray)token);
             else          
-              val = CoerceValue(((Newtonsoft.Json.Linq.JValue)token).Value, typeColumn.ColumnTypeValue, (ColumnMetadata)typeColumn);
+              val = CoerceValue(((Newtonsoft.Json.Linq.JValue)token).Value, typeColumn.DbType, (ColumnMetadata)typeColumn);
 
             values.Add(new KeyValuePair<BigcommerceRequestOptions, object>(typeColumn, val));
           }
@@ -152,7 +152,7 @@ namespace Devart.Data.Bigcommerce
           {
             string propName = pair.Key.StoreHash;
             // This one field is sent as "id" instead of its StoreHash property name.
-            if (pair.Key.ParentTable.Name == "OrderProductOptions" && pair.Key.Name == "ProductOptionId")
+            if (pair.Key.Table.Name == "OrderProductOptions" && pair.Key.Name == "ProductOptionId")
               propName = "id";
             row.Add(propName, pair.Value is Newtonsoft.Json.Linq.JArray ?
               (Newtonsoft.Json.Linq.JToken)pair.Value :

@@ -11,7 +11,7 @@ namespace Devart.Data.Bigcommerce
   /// catalog's own objects. A few helper tables live only in mRedirectTables and are found with
   /// GetObject. Relations are derived from the foreign table names stored on columns.
   /// </summary>
-  internal sealed class Metadata : VirtualCatalogBase
+  internal sealed class Metadata : SchemaObjectCache
   {
     private readonly Dictionary<string, BigcommerceTable> mRedirectTables;
 
@@ -57,7 +57,7 @@ namespace Devart.Data.Bigcommerce
       return mRedirectTables.ContainsKey(objectName.ToUpper());
     }
 
-    protected override TableBase CreateTableDefinition()
+    protected override EntityDefinition CreateDefinition()
     {
       return new BigcommerceTable(this);
     }
@@ -75,7 +75,7 @@ namespace Devart.Data.Bigcommerce
     /// name one created later in this list. Customers does this with CustomerGroups, and
     /// GiftCertificates with Orders.
     /// </summary>
-    protected override void BuildAllTables()
+    protected override void PopulateObjects()
     {
       Create_BlogPosts();
       Create_BlogTags();
@@ -128,7 +128,7 @@ namespace Devart.Data.Bigcommerce
     /// Both steps read AccessToken on the columns, so the columns must already exist when this
     /// runs.
     /// </summary>
-    protected override void BuildRelations(TableBase tables)
+    protected override void PopulateObject(EntityDefinition tables)
     {
       AddConstraints(this, tables);
       AddNavigations(this, tables);
@@ -1338,7 +1338,7 @@ namespace Devart.Data.Bigcommerce
     {
       // CreateTableDefinition is called directly, so this table is never passed through AddObject
       // and is known only through mRedirectTables.
-      BigcommerceTable dbTable = (BigcommerceTable)CreateTableDefinition();
+      BigcommerceTable dbTable = (BigcommerceTable)CreateDefinition();
       dbTable.Name = "Item";
       dbTable.SetSchemaName("item");
       dbTable.IsUpdatable = false;
@@ -1355,7 +1355,7 @@ namespace Devart.Data.Bigcommerce
 
     private void Create_Condition()
     {
-      BigcommerceTable dbTable = (BigcommerceTable)CreateTableDefinition();
+      BigcommerceTable dbTable = (BigcommerceTable)CreateDefinition();
       dbTable.Name = "Condition";
       dbTable.SetSchemaName("condition");
       dbTable.IsUpdatable = false;
@@ -1369,7 +1369,7 @@ namespace Devart.Data.Bigcommerce
 
     private void Create_SkuOption()
     {
-      BigcommerceTable dbTable = (BigcommerceTable)CreateTableDefinition();
+      BigcommerceTable dbTable = (BigcommerceTable)CreateDefinition();
       dbTable.Name = "SkuOption";
       dbTable.SetSchemaName("option");
       dbTable.IsUpdatable = false;
@@ -1535,7 +1535,7 @@ namespace Devart.Data.Bigcommerce
       return dbColumn;
     }
 
-    private void AddConstraints(VirtualCatalogBase catalog, TableBase tables)
+    private void AddConstraints(SchemaObjectCache catalog, EntityDefinition tables)
     {
       ISchemaProvider foreignTable = null;
       foreach (BigcommerceRequestOptions column in tables.Fields)
@@ -1545,7 +1545,7 @@ namespace Devart.Data.Bigcommerce
           // The referenced table is looked up by the name stored in AccessToken, so that name must
           // be a table built in BuildAllTables.
           foreignTable = catalog.GetColumn(column.AccessToken);
-          RelationDefinition relation = null;
+          ForeignKeyInfo relation = null;
           // Orders has three columns pointing at TaxClasses: ShippingCostTaxClassId,
           // HandlingCostTaxClassId and WrappingCostTaxClassId. The plain "Orders_TaxClasses" name
           // would be the same for all three, so the part of the column name before "TaxClassId" is
@@ -1579,7 +1579,7 @@ namespace Devart.Data.Bigcommerce
       }
     }
 
-    private void AddNavigations(VirtualCatalogBase catalog, TableBase tables)
+    private void AddNavigations(SchemaObjectCache catalog, EntityDefinition tables)
     {
       ColumnMetadata[] columns = null;
       foreach (ISchemaProvider provider in catalog.GetNames())
@@ -1597,7 +1597,7 @@ namespace Devart.Data.Bigcommerce
             {
               // One index per referencing column, named "ThisTable_OtherTable", for example
               // "Orders_OrderProducts" for OrderProducts.OrderId.
-              RelationDefinition relation = tables.AddIndex(string.Concat(tables.Name, "_", provider.Name));
+              ForeignKeyInfo relation = tables.AddIndex(string.Concat(tables.Name, "_", provider.Name));
               relation.ReferencedTable = tables.GetTable("Id");
               relation.ParentColumn = provider.Name;
               relation.ReferencedColumn = column.Name;
@@ -1607,15 +1607,15 @@ namespace Devart.Data.Bigcommerce
       }
     }
 
-    private void SetRawStringTypeInfos(BigcommerceRequestBase column, string rawStrings)
+    private void SetRawStringTypeInfos(ColumnDefinition column, string rawStrings)
     {
       // Empty entries are dropped, so "a,,b" gives two values. An empty or comma-only string
       // leaves the column unchanged.
       string[] rawStringArray = rawStrings.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
       if (rawStringArray.Length > 0) {
-        EnumValueDefinition[] entries = new EnumValueDefinition[rawStringArray.Length];
+        NamedValue[] entries = new NamedValue[rawStringArray.Length];
         for (int i = 0; i < rawStringArray.Length; i++) {
-          entries[i] = new EnumValueDefinition();
+          entries[i] = new NamedValue();
           // Name and Value are the same raw string, for example "free_shipping" for both.
           entries[i].Name = rawStringArray[i];
           entries[i].Value = rawStringArray[i];

@@ -167,7 +167,7 @@ namespace Devart.Data.Bigcommerce
       /// </summary>
       private object ReadKey(IParameterCollection row)
       {
-        return GetConnection().SetValue(Result.a().GetValue(row) as string, Result.GetValue(row) as string);
+        return GetConnection().SetValue(Result.GetMetadata().GetValue(row) as string, Result.GetValue(row) as string);
       }
 
       #endregion

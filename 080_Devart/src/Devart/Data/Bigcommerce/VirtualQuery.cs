@@ -38,13 +38,14 @@ namespace Devart.Data.Bigcommerce
 			return new SelectExecutor(this, query);
 		}
 
-		protected override RecordReaderBase CreateDefaultReader(IBigcommerceConnection connection, ISchemaProvider table, ColumnInfoCollection columns, ApiRequest request, IParameterCollection parameters)
-		{		
+		protected override RecordReaderBase CreateDefaultReader(IBigcommerceConnection connection, ISchemaProvider table, ColumnInfoCollection columns, ExpressionBase expression, IParameterCollection parameters)
+		{
+			ApiRequest request = (ApiRequest)expression;		
 			// Tables whose request is marked as output go to a paging reader chosen by table name;
 			// any other name in that branch throws. All other requests go to the plain REST
 			// reader.
 			FieldParameter commandContext = (FieldParameter)request;
-			if (commandContext.IsOutput())
+			if (commandContext.IsOutput)
 				switch (table.Name)
 				{
 					// Customer and customer-address custom fields share the same pager type.
@@ -78,13 +79,13 @@ namespace Devart.Data.Bigcommerce
 		
 			protected override ApiRequest CreateResult(SqlSelect query, IParameterCollection parameters)
 			{
-				return RequestBuilder.BuildSelect((BigcommerceTable)this.TargetTable(), query, parameters);
+				return RequestBuilder.BuildSelect((BigcommerceTable)this.TargetTable, query, parameters);
 			}
 
 			protected override IDataRecordReader ReadResult(IParameterCollection parameters)
 			{
 				// Result() holds the request built by CreateResult, so that must run first.
-				return this.owner.CreateReader(this.GetConnection(), this.TargetTable(), this.ResultMapping(), this.Result(), parameters);
+				return this.owner.CreateReader(this.GetConnection(), this.TargetTable, this.ResultMapping, this.Result, parameters);
 			}
 		}
 	}
