@@ -109,6 +109,24 @@ namespace Devart.Data.Bigcommerce
       return rows;
     }
 
+    /// <summary>
+    /// The row under the table's column names: each column's value is the service's field of its native name
+    /// (StoreHash), inside the object named by ClientSecret where the native name was dotted.
+    /// </summary>
+    protected override JObject TransformToken(JObject row)
+    {
+      JObject result = new JObject();
+      foreach (ColumnMetadata field in table.Fields)
+      {
+        BigcommerceRequestOptions column = (BigcommerceRequestOptions)field;
+        JToken owner = column.HasClientSecret ? row[column.ClientSecret] : row;
+        JToken value = owner is JObject ? owner[column.StoreHash] : null;
+        if (value != null)
+          result[column.Name] = value;
+      }
+      return result;
+    }
+
     protected override bool LoadNextPage()
     {
       while (true)

@@ -634,9 +634,8 @@ namespace Devart.Data.Bigcommerce
       CreateColumn(dbTable, "DisplayStyle", "display_style", NativeType.String, true, false);
       // OrderProductOptions is both a catalog table and an entry here, so the
       // "OrderProductOptions" ResourcePath on OrderProducts also resolves through GetObject. This
-      // runs from BuildAllTables, so building the tables twice on one instance would throw on this
-      // Add.
-      mRedirectTables.Add(dbTable.Name.ToUpper(), dbTable);
+      // runs from BuildAllTables again after the catalog is cleared, so the entry is replaced.
+      mRedirectTables[dbTable.Name.ToUpper()] = dbTable;
     }    
     
     private void Create_OrderShippingAddresses()
