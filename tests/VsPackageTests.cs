@@ -20,6 +20,7 @@ namespace Tests
     {
       var types = new[] { typeof(IDatabaseProviderService), typeof(IDataConnectionService), typeof(IImageRepository), typeof(IMessageService), typeof(IFeaturesService), typeof(IShell), typeof(IVisualStyleService), typeof(IWindowService), typeof(IExplorerService) };
       var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      var savedSyncInvoke = ServiceManager.SyncInvoke;
       try
       {
         // The connection's data provider gives the window its search provider (034's, in the studio).
@@ -67,6 +68,8 @@ namespace Tests
       {
         foreach (var service in saved.Where(service => service.Value != null))
           ServiceManager.AddService(service.Key.GUID, service.Value);
+        // The invoker marshals to this test's thread, which pumps no more after it: the tests after take their own.
+        ServiceManager.SyncInvoke = savedSyncInvoke;
       }
     }
 
