@@ -109,7 +109,7 @@ namespace Tests
       public ProviderExecuteScriptModule(Guid providerId) : base(providerId) { }
     }
 
-    [Fact(Skip = "Hangs after other tests in one run: the wizard page loads its warning image through XamlImage, which marshals to a control no thread pumps")]
+    [Fact]
     public void TheExecuteScriptCommandRunsTheProvidersWizardOnTheGivenScriptAndDefaultConnection()
     {
       Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IFeaturesService).GUID, typeof(IDataConnectionService).GUID,

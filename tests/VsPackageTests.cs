@@ -73,7 +73,7 @@ namespace Tests
       }
     }
 
-    [Fact(Skip = "Leaves the connection module's handlers on the shared connection service, which later tests of one run then trip on")]
+    [Fact]
     public void FindObjectShowsTheSearchWindowOnTheExplorersConnectionAndDatabase()
     {
       bool activated;
@@ -83,7 +83,7 @@ namespace Tests
     }
 
     // A selected node takes the database it stands under, when that database is of the same connection.
-    [Fact(Skip = "Leaves the connection module's handlers on the shared connection service, which later tests of one run then trip on")]
+    [Fact]
     public void FindObjectTakesTheDatabaseTheSelectedNodeStandsUnder()
     {
       Func<string, string, IDataConnectionSupport, INode, INode> node = (type, name, connection, parent) =>
