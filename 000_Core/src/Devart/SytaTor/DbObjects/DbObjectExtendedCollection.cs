@@ -11,6 +11,7 @@ namespace Devart.SytaTor.DbObjects
     private readonly List<IDbObjectCollection> subCollections = new List<IDbObjectCollection>();
 
     public DbObjectExtendedCollection(object owner, string name, CreateObjectsDelegate createObjects)
+      : base(owner, name, createObjects)
     {
       Owner = owner;
       ItemType = name;

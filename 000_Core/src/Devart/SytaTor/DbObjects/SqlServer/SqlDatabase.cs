@@ -10,7 +10,7 @@ namespace Devart.SytaTor.DbObjects.SqlServer
   /// <summary>
   /// A SQL Server database: its state (online, offline, restoring, standby), encryption, files and filegroups.
   /// </summary>
-  public class SqlDatabase : SqlDbObject
+  public class SqlDatabase : SqlDbObject, IContainerObject
   {
     private static readonly string[] SystemDatabases = { "master", "model", "msdb", "tempdb" };
 
@@ -90,6 +90,17 @@ namespace Devart.SytaTor.DbObjects.SqlServer
         };
       foreach (DbObjectCollection folder in folders)
         list.Add(folder);
+    }
+
+    /// <summary>Puts an object at the index of the folder of its type (the folders made first).</summary>
+    public void InsertChild(int index, object child)
+    {
+      IDbObject dbObject = (IDbObject)child;
+      CreateChildren(new ArrayList(), null, false, SchemaType.Full, null);
+      DbObjectCollection folder = Array.Find(folders, f => f.ItemType == dbObject.ObjectType);
+      if (folder == null)
+        throw new ArgumentException(dbObject.ObjectType);
+      folder.Insert(index, dbObject);
     }
 
     private DbObjectCollection Folder(string itemType, string types, Func<string, string, SqlDbObject> create)

@@ -1,0 +1,106 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.DbObjects;
+using Devart.SytaTor.DbObjects.SqlServer;
+using Moq;
+using Xunit;
+
+namespace Tests
+{
+  // The database explorer's tree of a SQL Server connection (000_Core DataConnectionHierarchy), as 037's connection
+  // support hands it out from the provider's container that 037's registration fills. No SQL Server can be had here:
+  // the tree runs up to the connection, to a server name of the test's own where nothing listens.
+  public class SqlServerExplorerTests : IDisposable
+  {
+    static readonly Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IModuleManager).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IUIShell).GUID };
+    readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
+    static readonly Guid SqlProviderId = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"); // 055 Constants.SqlProviderId
+    readonly IIocContainer provider;
+
+    public SqlServerExplorerTests()
+    {
+      var modules = new Mock<IModuleManager>();
+      modules.Setup(m => m.IsModuleRegistered(CommonModules.ObjectExplorerGuid)).Returns(true);
+      ServiceManager.AddService(typeof(IModuleManager).GUID, modules.Object);
+      var shell = new Mock<IShell> { DefaultValue = DefaultValue.Mock };
+      shell.SetupGet(s => s.ApplicationName).Returns("h12s explorer test");
+      shell.SetupGet(s => s.IdeType).Returns(IdeType.Studio);
+      ServiceManager.AddService(typeof(IShell).GUID, shell.Object);
+      var ui = new Mock<IUIShell>();
+      ui.SetupGet(u => u.GUIMode).Returns(GUIMode.Console);
+      ServiceManager.AddService(typeof(IUIShell).GUID, ui.Object);
+      var root = new IocContainer();
+      ServiceManager.AddService(typeof(IIocContainer).GUID, root);
+      var container = root.CreateContainer(SqlProviderId);
+      var registration = (IIocModuleRegistration)Activator.CreateInstance(
+        typeof(ServiceManager).Assembly.GetType("Devart.SytaTor.SqlServer.IocModuleRegistration", true), true);
+      registration.Register(container);
+      provider = root[SqlProviderId];
+      // The provider list hands out 037's provider (SqlDatabaseProvider) from its container.
+      var providers = new Mock<IDatabaseProviderService>();
+      providers.Setup(p => p[SqlProviderId]).Returns(() => provider.Resolve<IDatabaseProvider>());
+      ServiceManager.AddService(typeof(IDatabaseProviderService).GUID, providers.Object);
+    }
+
+    public void Dispose()
+    {
+      for (int i = 0; i < replaced.Length; i++)
+        if (previous[i] != null)
+          ServiceManager.AddService(replaced[i], previous[i]);
+        else
+          ServiceManager.RegisterService(replaced[i], id => null);
+    }
+
+    IDataConnectionSupport Connection()
+    {
+      var support = provider.Resolve<IDataConnectionSupport>();
+      support.ConnectionString = "Data Source=127.0.0.1,1;Initial Catalog=shop;User ID=sa;Password=secret;Connect Timeout=3";
+      return support;
+    }
+
+    // Asks for the node's children as the explorer's tree does (-1: read in the background) and waits for the end.
+    static Exception Expand(IHierarchy hierarchy, INode node)
+    {
+      Exception error = null;
+      var done = new ManualResetEvent(false);
+      EventHandler refreshed = (s, e) => done.Set();
+      EventHandler<HierarchyAsyncErrorEventArgs> failed = (s, e) => { error = e.Exception; done.Set(); };
+      hierarchy.Refreshed += refreshed;
+      hierarchy.AsyncError += failed;
+      try
+      {
+        if (hierarchy.GetChildCount(node) != -1)
+          return null;
+        Assert.True(done.WaitOne(30000));
+        return error;
+      }
+      finally
+      {
+        hierarchy.Refreshed -= refreshed;
+        hierarchy.AsyncError -= failed;
+      }
+    }
+
+    [Fact]
+    public void TheConnectionsTreeReadsItsDatabasesFromTheServerAndReportsAnUnreachableServer()
+    {
+      IDataConnectionSupport support = Connection();
+      // The explorer's node of the connection shows the connection support's tree below it.
+      var node = new DataConnection(new Mock<IDataConnectionService>().Object, support);
+      var hierarchy = Assert.IsAssignableFrom<IDataConnectionHierarchy>(((INode)node).NestedHierarchy);
+      Assert.Same(support, hierarchy.ConnectionSupport);
+      Assert.Same(hierarchy, support.Hierarchy);
+
+      Exception error = Expand(hierarchy, null);
+      // Reading the databases opened the connection: the framework's SqlClient found no server there.
+      Assert.IsType<System.Data.SqlClient.SqlException>(error);
+      Assert.False(support.IsOpen);
+      Assert.Empty(hierarchy.GetChildren(null));
+    }
+  }
+}
