@@ -102,5 +102,43 @@ namespace Tests
       Assert.False(support.IsOpen);
       Assert.Empty(hierarchy.GetChildren(null));
     }
+    // The schema export's object page (001 SchemaExportWizard's "StructureHierarchy") starts at the wizard's
+    // database: its folders, less those the backup's filter skips by object type; a folder reads its objects from the
+    // server (played here by the command's rows: name, schema), less those the filter skips; a new object joins its folder.
+    [Fact]
+    public void TheSchemaExportsTreeStartsAtItsDatabaseAndLeavesOutWhatTheBackupSkips()
+    {
+      var rows = new System.Data.DataTable();
+      rows.Columns.Add("name");
+      rows.Columns.Add("schema");
+      rows.Rows.Add("customers", "sales");
+      rows.Rows.Add("orders", "dbo");
+      var command = new Mock<Devart.SytaTor.Data.IDbCommandExtension> { DefaultValue = DefaultValue.Mock };
+      command.Setup(c => c.ExecuteReader()).Returns(() => rows.CreateDataReader());
+      var support = new Mock<IDataConnectionSupport> { DefaultValue = DefaultValue.Mock };
+      var shop = new SqlDatabase(provider, "shop", support.Object, null);
+      support.Setup(s => s.FindDatabase("shop", null)).Returns(shop);
+      support.Setup(s => s.CreateCommand(It.Is<string>(sql => sql.Contains("'U'")))).Returns(command.Object);
+      Func<string, DbObjectCollection, bool> skipCollection = (type, collection) => type == "View";
+      Func<string, IDbObject, bool> skipChildren = (type, dbObject) => type == "Table" && dbObject.SchemaName == "sales";
+      var hierarchy = provider.Resolve<IDataConnectionHierarchy>("StructureHierarchy", support.Object, "shop", skipCollection, skipChildren);
+
+      Assert.Null(Expand(hierarchy, null));
+      INode[] folders = hierarchy.GetChildren(null).Cast<INode>().ToArray();
+      Assert.Equal(new[] { "Table", "Procedure", "Function" }, folders.Select(f => f.Text));
+      Assert.False(folders[0].IsAlwaysLeaf);
+
+      var invoice = new SqlTable(provider, "invoice", "shop", "dbo", support.Object, null) { OwnerObject = shop };
+      Assert.Null(((HierarchyBase)hierarchy).AddObject(invoice));
+      Assert.Null(Expand(hierarchy, folders[0]));
+      INode orders = Assert.Single(hierarchy.GetChildren(folders[0]).Cast<INode>());
+      Assert.Equal("orders", orders.Text);
+      Assert.True(orders.IsAlwaysLeaf);
+
+      INode added = ((HierarchyBase)hierarchy).AddObject(invoice);
+      Assert.Same(folders[0], added.ParentNode);
+      Assert.Equal(2, hierarchy.GetChildCount(folders[0]));
+      Assert.Same(added, ((HierarchyBase)hierarchy).ExpandPath(invoice.GetPath(SchemaType.Full), true, true, false));
+    }
   }
 }

@@ -145,7 +145,7 @@ namespace Devart.SytaTor
       NodeChanged?.Invoke(this, new NodeEventArgs(this, node));
     }
 
-    /// <summary>Adds a node for a new object under the loaded collection of its owner and type; null when none is loaded.</summary>
+    /// <summary>Adds a node for a new object under the collection of its owner and type; null where that collection's objects are not read yet (they come with it).</summary>
     public override INode AddObject(object item)
     {
       IDbObject dbObject = item as IDbObject;
@@ -156,11 +156,12 @@ namespace Devart.SytaTor
         if (dbObject != null && collection != null && collection.ItemType == dbObject.ObjectType && collection.OwnerObject == dbObject.OwnerObject)
           parent = node;
       }
-      if (parent == null)
+      List<INode> siblings = parent != null ? Loaded(parent) : null;
+      if (siblings == null)
         return null;
       var added = new DataConnectionHierarchyNode(item, parent, this);
       lock (syncRoot)
-        Loaded(parent).Add(added);
+        siblings.Add(added);
       NodeAdded?.Invoke(this, new NodeAddedEventArgs(this, parent, null, added));
       return added;
     }
