@@ -139,6 +139,32 @@ namespace Tests
       Assert.Same(folders[0], added.ParentNode);
       Assert.Equal(2, hierarchy.GetChildCount(folders[0]));
       Assert.Same(added, ((HierarchyBase)hierarchy).ExpandPath(invoice.GetPath(SchemaType.Full), true, true, false));
+
+      // The explorer's Refresh of the folder (HierarchyControl.RefreshNode) reads it from the server again.
+      rows.Rows.Add("lines", "dbo");
+      var refreshed = new ManualResetEvent(false);
+      hierarchy.Refreshed += (s, e) => refreshed.Set();
+      hierarchy.StartRefresh(folders[0]);
+      Assert.True(refreshed.WaitOne(30000));
+      Assert.Equal(new[] { "orders", "lines" }, hierarchy.GetChildren(folders[0]).Cast<INode>().Select(n => n.Text));
+    }
+    // The explorer's Refresh of a connection's node goes through the connection list (035 DataConnectionService),
+    // which refreshes the connection's tree and ends its own refresh when the tree reports the unreachable server.
+    [Fact]
+    public void RefreshingTheConnectionsNodeRefreshesItsTreeUpToTheServer()
+    {
+      IDataConnectionSupport support = Connection();
+      var list = new DataConnectionService(false);
+      var connection = new DataConnection(list, support);
+      Exception error = null;
+      var ended = new ManualResetEvent(false);
+      ((INode)connection).NestedHierarchy.AsyncError += (s, e) => error = e.Exception;
+      list.Refreshed += (s, e) => ended.Set();
+
+      list.StartRefresh(connection);
+      Assert.True(ended.WaitOne(30000));
+      Assert.False(list.IsRefreshing);
+      Assert.IsType<System.Data.SqlClient.SqlException>(error);
     }
   }
 }
