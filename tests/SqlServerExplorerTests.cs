@@ -166,5 +166,22 @@ namespace Tests
       Assert.False(list.IsRefreshing);
       Assert.IsType<System.Data.SqlClient.SqlException>(error);
     }
+    // A connection's Databases folder (037 SqlDataConnectionSupport's DbObjectExtendedCollection) lists the databases
+    // its reader reads, then its sub-folders (system databases, snapshots) as nodes of their own.
+    [Fact]
+    public void TheDatabasesFolderListsTheDatabasesItReadsThenItsSubFolders()
+    {
+      var support = new Mock<IDataConnectionSupport>().Object;
+      var databases = new DbObjectExtendedCollection(support, "Databases", (list, command, force, schemaType, operation) =>
+        list.Add(new SqlDatabase(provider, "shop", support, null)));
+      var system = new DbObjectCollection(support, "System Databases", null);
+      databases.SubCollections.Add(system);
+
+      var children = new ArrayList();
+      databases.CreateChildren(children, null, false, SchemaType.Full, null);
+      Assert.Equal("shop", ((IDbObject)children[0]).Name);
+      Assert.Same(system, children[1]);
+      Assert.True(databases.Filled);
+    }
   }
 }
