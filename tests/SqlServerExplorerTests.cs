@@ -1,0 +1,187 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.DbObjects;
+using Devart.SytaTor.DbObjects.SqlServer;
+using Moq;
+using Xunit;
+
+namespace Tests
+{
+  // The database explorer's tree of a SQL Server connection (000_Core DataConnectionHierarchy), as 037's connection
+  // support hands it out from the provider's container that 037's registration fills. No SQL Server can be had here:
+  // the tree runs up to the connection, to a server name of the test's own where nothing listens.
+  public class SqlServerExplorerTests : IDisposable
+  {
+    static readonly Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IModuleManager).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IUIShell).GUID };
+    readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
+    static readonly Guid SqlProviderId = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"); // 055 Constants.SqlProviderId
+    readonly IIocContainer provider;
+
+    public SqlServerExplorerTests()
+    {
+      var modules = new Mock<IModuleManager>();
+      modules.Setup(m => m.IsModuleRegistered(CommonModules.ObjectExplorerGuid)).Returns(true);
+      ServiceManager.AddService(typeof(IModuleManager).GUID, modules.Object);
+      var shell = new Mock<IShell> { DefaultValue = DefaultValue.Mock };
+      shell.SetupGet(s => s.ApplicationName).Returns("h12s explorer test");
+      shell.SetupGet(s => s.IdeType).Returns(IdeType.Studio);
+      ServiceManager.AddService(typeof(IShell).GUID, shell.Object);
+      var ui = new Mock<IUIShell>();
+      ui.SetupGet(u => u.GUIMode).Returns(GUIMode.Console);
+      ServiceManager.AddService(typeof(IUIShell).GUID, ui.Object);
+      var root = new IocContainer();
+      ServiceManager.AddService(typeof(IIocContainer).GUID, root);
+      var container = root.CreateContainer(SqlProviderId);
+      var registration = (IIocModuleRegistration)Activator.CreateInstance(
+        typeof(ServiceManager).Assembly.GetType("Devart.SytaTor.SqlServer.IocModuleRegistration", true), true);
+      registration.Register(container);
+      provider = root[SqlProviderId];
+      // The provider list hands out 037's provider (SqlDatabaseProvider) from its container.
+      var providers = new Mock<IDatabaseProviderService>();
+      providers.Setup(p => p[SqlProviderId]).Returns(() => provider.Resolve<IDatabaseProvider>());
+      ServiceManager.AddService(typeof(IDatabaseProviderService).GUID, providers.Object);
+    }
+
+    public void Dispose()
+    {
+      for (int i = 0; i < replaced.Length; i++)
+        if (previous[i] != null)
+          ServiceManager.AddService(replaced[i], previous[i]);
+        else
+          ServiceManager.RegisterService(replaced[i], id => null);
+    }
+
+    IDataConnectionSupport Connection()
+    {
+      var support = provider.Resolve<IDataConnectionSupport>();
+      support.ConnectionString = "Data Source=127.0.0.1,1;Initial Catalog=shop;User ID=sa;Password=secret;Connect Timeout=3";
+      return support;
+    }
+
+    // Asks for the node's children as the explorer's tree does (-1: read in the background) and waits for the end.
+    static Exception Expand(IHierarchy hierarchy, INode node)
+    {
+      Exception error = null;
+      var done = new ManualResetEvent(false);
+      EventHandler refreshed = (s, e) => done.Set();
+      EventHandler<HierarchyAsyncErrorEventArgs> failed = (s, e) => { error = e.Exception; done.Set(); };
+      hierarchy.Refreshed += refreshed;
+      hierarchy.AsyncError += failed;
+      try
+      {
+        if (hierarchy.GetChildCount(node) != -1)
+          return null;
+        Assert.True(done.WaitOne(30000));
+        return error;
+      }
+      finally
+      {
+        hierarchy.Refreshed -= refreshed;
+        hierarchy.AsyncError -= failed;
+      }
+    }
+
+    [Fact]
+    public void TheConnectionsTreeReadsItsDatabasesFromTheServerAndReportsAnUnreachableServer()
+    {
+      IDataConnectionSupport support = Connection();
+      // The explorer's node of the connection shows the connection support's tree below it.
+      var node = new DataConnection(new Mock<IDataConnectionService>().Object, support);
+      var hierarchy = Assert.IsAssignableFrom<IDataConnectionHierarchy>(((INode)node).NestedHierarchy);
+      Assert.Same(support, hierarchy.ConnectionSupport);
+      Assert.Same(hierarchy, support.Hierarchy);
+
+      Exception error = Expand(hierarchy, null);
+      // Reading the databases opened the connection: the framework's SqlClient found no server there.
+      Assert.IsType<System.Data.SqlClient.SqlException>(error);
+      Assert.False(support.IsOpen);
+      Assert.Empty(hierarchy.GetChildren(null));
+    }
+    // The schema export's object page (001 SchemaExportWizard's "StructureHierarchy") starts at the wizard's
+    // database: its folders, less those the backup's filter skips by object type; a folder reads its objects from the
+    // server (played here by the command's rows: name, schema), less those the filter skips; a new object joins its folder.
+    [Fact]
+    public void TheSchemaExportsTreeStartsAtItsDatabaseAndLeavesOutWhatTheBackupSkips()
+    {
+      var rows = new System.Data.DataTable();
+      rows.Columns.Add("name");
+      rows.Columns.Add("schema");
+      rows.Rows.Add("customers", "sales");
+      rows.Rows.Add("orders", "dbo");
+      var command = new Mock<Devart.SytaTor.Data.IDbCommandExtension> { DefaultValue = DefaultValue.Mock };
+      command.Setup(c => c.ExecuteReader()).Returns(() => rows.CreateDataReader());
+      var support = new Mock<IDataConnectionSupport> { DefaultValue = DefaultValue.Mock };
+      var shop = new SqlDatabase(provider, "shop", support.Object, null);
+      support.Setup(s => s.FindDatabase("shop", null)).Returns(shop);
+      support.Setup(s => s.CreateCommand(It.Is<string>(sql => sql.Contains("'U'")))).Returns(command.Object);
+      Func<string, DbObjectCollection, bool> skipCollection = (type, collection) => type == "View";
+      Func<string, IDbObject, bool> skipChildren = (type, dbObject) => type == "Table" && dbObject.SchemaName == "sales";
+      var hierarchy = provider.Resolve<IDataConnectionHierarchy>("StructureHierarchy", support.Object, "shop", skipCollection, skipChildren);
+
+      Assert.Null(Expand(hierarchy, null));
+      INode[] folders = hierarchy.GetChildren(null).Cast<INode>().ToArray();
+      Assert.Equal(new[] { "Table", "Procedure", "Function" }, folders.Select(f => f.Text));
+      Assert.False(folders[0].IsAlwaysLeaf);
+
+      var invoice = new SqlTable(provider, "invoice", "shop", "dbo", support.Object, null) { OwnerObject = shop };
+      Assert.Null(((HierarchyBase)hierarchy).AddObject(invoice));
+      Assert.Null(Expand(hierarchy, folders[0]));
+      INode orders = Assert.Single(hierarchy.GetChildren(folders[0]).Cast<INode>());
+      Assert.Equal("orders", orders.Text);
+      Assert.True(orders.IsAlwaysLeaf);
+
+      INode added = ((HierarchyBase)hierarchy).AddObject(invoice);
+      Assert.Same(folders[0], added.ParentNode);
+      Assert.Equal(2, hierarchy.GetChildCount(folders[0]));
+      Assert.Same(added, ((HierarchyBase)hierarchy).ExpandPath(invoice.GetPath(SchemaType.Full), true, true, false));
+
+      // The explorer's Refresh of the folder (HierarchyControl.RefreshNode) reads it from the server again.
+      rows.Rows.Add("lines", "dbo");
+      var refreshed = new ManualResetEvent(false);
+      hierarchy.Refreshed += (s, e) => refreshed.Set();
+      hierarchy.StartRefresh(folders[0]);
+      Assert.True(refreshed.WaitOne(30000));
+      Assert.Equal(new[] { "orders", "lines" }, hierarchy.GetChildren(folders[0]).Cast<INode>().Select(n => n.Text));
+    }
+    // The explorer's Refresh of a connection's node goes through the connection list (035 DataConnectionService),
+    // which refreshes the connection's tree and ends its own refresh when the tree reports the unreachable server.
+    [Fact]
+    public void RefreshingTheConnectionsNodeRefreshesItsTreeUpToTheServer()
+    {
+      IDataConnectionSupport support = Connection();
+      var list = new DataConnectionService(false);
+      var connection = new DataConnection(list, support);
+      Exception error = null;
+      var ended = new ManualResetEvent(false);
+      ((INode)connection).NestedHierarchy.AsyncError += (s, e) => error = e.Exception;
+      list.Refreshed += (s, e) => ended.Set();
+
+      list.StartRefresh(connection);
+      Assert.True(ended.WaitOne(30000));
+      Assert.False(list.IsRefreshing);
+      Assert.IsType<System.Data.SqlClient.SqlException>(error);
+    }
+    // A connection's Databases folder (037 SqlDataConnectionSupport's DbObjectExtendedCollection) lists the databases
+    // its reader reads, then its sub-folders (system databases, snapshots) as nodes of their own.
+    [Fact]
+    public void TheDatabasesFolderListsTheDatabasesItReadsThenItsSubFolders()
+    {
+      var support = new Mock<IDataConnectionSupport>().Object;
+      var databases = new DbObjectExtendedCollection(support, "Databases", (list, command, force, schemaType, operation) =>
+        list.Add(new SqlDatabase(provider, "shop", support, null)));
+      var system = new DbObjectCollection(support, "System Databases", null);
+      databases.SubCollections.Add(system);
+
+      var children = new ArrayList();
+      databases.CreateChildren(children, null, false, SchemaType.Full, null);
+      Assert.Equal("shop", ((IDbObject)children[0]).Name);
+      Assert.Same(system, children[1]);
+      Assert.True(databases.Filled);
+    }
+  }
+}
