@@ -87,5 +87,28 @@ namespace Tests
       var other = new InvalidOperationException("closed");
       Assert.Same(other, wrap.Invoke(null, new object[] { other }));
     }
+    // The command's check for native SQL (Db2Command.MayHaveNativeParameters) reads the text with the shared lexer over
+    // the DB2 tables: a routine's keywords count, the same words in a comment or a quoted name do not.
+    [Fact]
+    public void TheDb2LexerTablesTellTheRoutineKeywordsOfACommandText()
+    {
+      Type tables = Mapper.Assembly.GetType("Devart.Data.DB2.Devart.Data.Utilities.LexerTables", true);
+      object Table(string name) => tables.GetField(name).GetValue(null);
+      Type lexerType = Mapper.Assembly.GetType("Devart.Common.Lexer", true);
+      Type options = Mapper.Assembly.GetType("Devart.Common.LexerOptions", true);
+      object lexer = Activator.CreateInstance(lexerType, "create procedure p() begin -- declare\n select \"DECLARE\" from t; end",
+        Table("SettingCodes"), Table("KeywordCodes"), Enum.Parse(options, "SkipWhitespace, SkipComments"));
+      var keywords = new System.Collections.Generic.List<string>();
+      for (object token = lexerType.GetMethod("NextToken").Invoke(lexer, null); token.ToString().Length > 0; token = lexerType.GetMethod("NextToken").Invoke(lexer, null))
+        if (token.GetType().GetField("Category").GetValue(token).ToString() == "Keyword")
+          keywords.Add(token + "=" + token.GetType().GetField("Line").GetValue(token));
+      Assert.Contains("procedure=3003", keywords);
+      Assert.Contains("begin=3001", keywords);
+      Assert.Contains("end=3020", keywords);
+      Assert.DoesNotContain(keywords, k => k.StartsWith("declare") || k.StartsWith("DECLARE"));
+
+      var words = (System.Collections.Hashtable)Mapper.Assembly.GetType("Devart.Data.DB2.KeywordTokens", true).GetField("Keywords").GetValue(null);
+      Assert.Equal(3002, words["DECLARE"]);
+    }
   }
 }

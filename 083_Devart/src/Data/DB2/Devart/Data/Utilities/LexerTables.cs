@@ -45,8 +45,8 @@ namespace Devart.Data.DB2.Devart.Data.Utilities
     static LexerTables()
     {
       // Copies of the shared tables, so the entries added below affect only this dialect.
-      SettingCodes = new Hashtable(global::Devart.Common.Devart.Data.DB276296.a.cdk);
-      KeywordCodes = new Hashtable(global::Devart.Common.Devart.Data.DB276296.a.b);
+      SettingCodes = new Hashtable(global::Devart.Common.SqlTokens.SymbolTokens);
+      KeywordCodes = new Hashtable(global::Devart.Common.SqlTokens.KeywordTokens);
 
       DelimiterChars = new char[] {'"'};
       QuoteChars = new char[] {'"'};
