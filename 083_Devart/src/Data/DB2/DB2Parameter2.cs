@@ -12,7 +12,7 @@ namespace Devart.Data.DB2
   /// Represents a parameter to a <see cref="Db2Command"/> object, and optionally, its mapping to <see cref="DataSet"/> columns.
   /// </summary>
   [TypeConverter(typeof(DB2ParameterConverter))]
-  internal class DB2Parameter2 : DbParameterBase, IDbDataParameter, IDataParameter, ICloneable
+  internal class DB2Parameter2 : global::Devart.Common.DbParameterBase, IDbDataParameter, IDataParameter, ICloneable
 	{
 
 		/// <summary>

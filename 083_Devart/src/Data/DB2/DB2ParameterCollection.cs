@@ -173,7 +173,7 @@ namespace Devart.Data.DB2
 			return typeof(DB2Parameter2);
 		}
 
-		protected override DbCommandBase GetOwner()
+		protected override DbCommand GetOwner()
 		{
 			return Command;
 		}
