@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
+using Devart.SytaTor.ZalbeLia.Refactor.Rename.Views;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
@@ -22,7 +23,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 	{
 		private readonly RenameController renameController;
 
-		private IEnumerable<RenameResultItem> refactorItemsMarkers;
+		private IEnumerable<RenameItem> refactorItemsMarkers;
 
 		private string currentMoniker = string.Empty;
 
@@ -76,18 +77,18 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 			base.Dispose(disposing);
 		}
 
-		private static readonly RefactorItemsComparer instanceComp = new RefactorItemsComparer();
+		private static readonly RenameItemComparer instanceComp = new RenameItemComparer();
 
 		/// <summary>
-		/// Result items are ordered by RefactorItemsComparer; any other pair, such as file or
+		/// Result items are ordered by RenameItemComparer; any other pair, such as file or
 		/// category nodes, uses the base ordering.
 		/// </summary>
 		protected override int GetCompareResult(RefactorTreeNode node1, RefactorTreeNode node2, int level)
 		{
-			RenameResultItem item1 = node1 as RenameResultItem;
+			RenameItem item1 = node1 as RenameItem;
 			if (item1 != null)
 			{
-				RenameResultItem item2 = node2 as RenameResultItem;
+				RenameItem item2 = node2 as RenameItem;
 				if (item2 != null)
 					return instanceComp.Compare(item1, item2);
 			}
@@ -121,7 +122,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 		/// </summary>
 		protected override void NodeCheckStateChanged(TreeListNode node)
 		{
-			var item = tlChanges.GetDataRecordByNode(node) as RenameResultItem;
+			var item = tlChanges.GetDataRecordByNode(node) as RenameItem;
 			if (item == null)
 				return;
 
@@ -136,7 +137,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 		/// </summary>
 		protected override void EndUpdateAfterCheck()
 		{
-			List<RenameResultItem> list = toUpdateResultsList.ConvertAll(a => (RenameResultItem)a);
+			List<RenameItem> list = toUpdateResultsList.ConvertAll(a => (RenameItem)a);
 			list.Sort(instanceComp);
 
 			int j = list.Count - 1;
@@ -150,7 +151,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 		{
 			base.AfterSelect(node);
 			var refactorItem = (RefactorTreeNode)tlChanges.GetDataRecordByNode(node);
-			var codeRefactorItem = refactorItem as RenameResultItem;
+			var codeRefactorItem = refactorItem as RenameItem;
 
 			LoadPreview(refactorItem);
 			NavigateToResult(codeRefactorItem);
@@ -179,7 +180,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
             currentResult = null;
             currentMoniker = moniker;
 
-            IEnumerable<RenameResultItem> markingRefactorItems;
+            IEnumerable<RenameItem> markingRefactorItems;
 
             // Markers from the previous document have to be deleted first, otherwise they would
             // stay on the reused editor.
@@ -238,7 +239,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
         /// column 14, next match at column 15 becomes column 19. Rows move by lengthShift, the
         /// running sum of LinesChanged.
         /// </summary>
-        private TextSpan GetSelectionBlock(RenameResultItem item, ref Point startFirst, ref Point endFirst, ref int lengthShift)
+        private TextSpan GetSelectionBlock(RenameItem item, ref Point startFirst, ref Point endFirst, ref int lengthShift)
         {
             var startSelection = new Point();
             var endSelection = new Point();

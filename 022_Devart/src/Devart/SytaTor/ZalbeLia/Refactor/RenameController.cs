@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Features.Refactoring;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
+using Devart.SytaTor.ZalbeLia.Refactor.Rename.Views;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 
@@ -24,7 +25,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 
 		private readonly ISchemaObjectNameConverter schemaObjectNameConverter;
 
-		private readonly Dictionary<string, List<RenameResultItem>> actualResultItemsMap;
+		private readonly Dictionary<string, List<RenameItem>> actualResultItemsMap;
 
 		private DeclarationNode declarationsNode;
 		private DeclarationNode stringsNode;
@@ -41,7 +42,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 			this.container = container;
 			this.options = renameOptions;
 
-			actualResultItemsMap = new Dictionary<string, List<RenameResultItem>>();
+			actualResultItemsMap = new Dictionary<string, List<RenameItem>>();
 			schemaObjectNameConverter = container.Resolve<ISchemaObjectNameConverter>();
 			classifiedRefactoringItems = container.Resolve<IRefactoringHelper>().GetRefactorItems(refactoringViewModel).Cast<CodeRefactorItem>().ToList();
 			InitializeLinesShift();
@@ -106,7 +107,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 		/// Throws KeyNotFoundException when the moniker has no registered results; callers only
 		/// pass monikers of nodes built from results.
 		/// </summary>
-		public IEnumerable<RenameResultItem> GetResultItemsForMoniker(string moniker)
+		public IEnumerable<RenameItem> GetResultItemsForMoniker(string moniker)
 		{
 			return actualResultItemsMap[NormalizeMoniker(moniker)];
 		}
@@ -184,7 +185,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 						Add(GetRootNodeByType(item.Type), rootNode);
 					}
 
-					RenameResultItem r = new RenameResultItem(item, this.options, null);
+					RenameItem r = new RenameItem(item, this.options, null);
 					RegisterResultItem(r);
 
 					Add(rootNode, r);
@@ -264,12 +265,12 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 			return this.stringsNode;
 		}
 
-		private void RegisterResultItem(RenameResultItem item)
+		private void RegisterResultItem(RenameItem item)
 		{
 			string moniker = NormalizeMoniker(item.Address.Moniker);
 			if (!actualResultItemsMap.TryGetValue(moniker, out var items))
 			{
-				items = new List<RenameResultItem>();
+				items = new List<RenameItem>();
 				actualResultItemsMap.Add(moniker, items);
 			}
 			items.Add(item);
