@@ -169,6 +169,7 @@ namespace Devart.SytaTor
 
         private void editor_TextChanged(object sender, TextChangedEventArgs e)
 		{
+            bufferVersion++;
             ITextEditor editor = sender as ITextEditor;
             Point posBeforeEvent = editor.CaretPosition;
             // Only typing that ends at the caret counts as a typed character; other typing falls
@@ -487,6 +488,47 @@ namespace Devart.SytaTor
         {
             // if we change text not doing this, all rest ItemsToReplace text spans will be wrong
             editor.MultiReplace(replaceItems.OrderByDescending(pair => pair.Key, new TextSpanComparer()));
+        }
+
+        private int bufferVersion;
+
+        /// <summary>Counts the changes of the editor's text (editor_TextChanged).</summary>
+        public int BufferVersion
+        {
+            get { return bufferVersion; }
+        }
+
+        public IStringListEx Lines
+        {
+            get { return editor.Lines as IStringListEx; }
+        }
+
+        public bool IsBlockSelection
+        {
+            get { return editor is TextEditorBase && ((TextEditorBase)editor).IsBlockSelection; }
+        }
+
+        public void FinishCompoundAction()
+        {
+            editor.FinishCompoundAction();
+        }
+
+        public bool ReplaceTextWithRestoreSelection(Point startPos, Point endPos, string text)
+        {
+            Rectangle selection = editor.Selection;
+            Point caret = editor.CaretPosition;
+            bool replaced = ReplaceText(startPos, endPos, text);
+            editor.CaretPosition = caret;
+            if (!selection.IsEmpty)
+                editor.Selection = selection;
+            return replaced;
+        }
+
+        public void MultiReplace(IEnumerable<KeyValuePair<TextSpan, string>> replaceItems, int bufferVersion)
+        {
+            if (bufferVersion != -1 && bufferVersion != this.bufferVersion)
+                throw new Devart.SytaTor.LanguageService.SourceChangedException();
+            MultiReplace(replaceItems);
         }
 
         public string GetTextInRange(Point startPoint, Point endPoint)
