@@ -113,7 +113,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.ContextDetection
 
 		private void UpdateCodeContexts(List<ContextProcessData> contexts, IScriptContext scriptContext, ContextRequest request, ISqlScriptState scriptState)
 		{
-			CodeContextDetector detector = new CodeContextDetector(container, windowHost, cancellationToken);
+			HZ.CodeContextCollector detector = new HZ.CodeContextCollector(container, windowHost, cancellationToken);
 			foreach (ContextProcessData item in contexts)
 			{
 				// Cancellation is checked per item; an exception leaves earlier items with
@@ -131,7 +131,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.ContextDetection
 				// The "after" stream starts where "before" ended and runs to the end of the text,
 				// so the two never overlap.
 				ITokenStreamEx after = CreateRangeTokenStream(before.EofPosition, new Point(int.MaxValue, int.MaxValue));
-				item.Context.CodeContext = detector.DetectCodeContext(before, after, item, scriptState, scriptContext.StartRule);
+				item.Context.CodeContext = detector.GetCodeContext(before, after, item, scriptState, scriptContext.StartRule);
 				item.Status = ContextStatus.CodeContextUpdated;
 			}
 		}

@@ -17,7 +17,8 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Wintellect.PowerCollections;
 
-using CodeContext = Devart.SytaTor.ZalbeLia.Core.Contexts.CodeContext;
+using CodeContext = Devart.SytaTor.ZalbeLia.CodeContext;
+using SqlToken = Devart.SytaTor.LanguageService.Lexer.SqlToken;
 using ICloneable = System.ICloneable;
 using Devart.SytaTor.ZalbeLia.Core;
 using ContextProcessData = Devart.SytaTor.ZalbeLia.Core.ContextDetection.ContextProcessData;
@@ -123,7 +124,7 @@ namespace HZ
 			bool hasCriteria = searchCriteria != null && searchCriteria.Count > 0;
 			this.ParseScript(point, tokens, scriptState, startRule);
 			int nextToken = CodeContextCollector.GetCurrentTokenType(lookaheadTokens, point);
-			O1i keywords = this.CollectKeywords(point, nextToken, data.Request.Feature);
+			KeywordList keywords = this.CollectKeywords(point, nextToken, data.Request.Feature);
 			List<ContextFrame> frames = this.TakeContextFrames(data.Request.Feature, keywords);
 			ContextFrame frame = ((frames != null) ? frames.LastOrDefault<ContextFrame>() : null);
 			Devart.SytaTor.ZalbeLia.CodeContexts value = ((frame != null) ? frame.GetContext() : CodeContexts.None);
@@ -181,7 +182,7 @@ namespace HZ
 			return ((IIntStream)tokens).LA(2);
 		}
 
-		private static bool IsContextAccepted(ZalbeLiaFeature feature, O1i keywords, ContextFrame frame)
+		private static bool IsContextAccepted(ZalbeLiaFeature feature, KeywordList keywords, ContextFrame frame)
 		{
 			return keywords.IsIdentifierExpected || feature == ZalbeLiaFeature.JoinClause || (keywords.ExpectedFunctionsNumber > 0 && frame.GetContext() == CodeContexts.N_FUNCTION_CALL) || (frame.GetContext() == CodeContexts.N_UNQUALIFIED_JOIN && feature == ZalbeLiaFeature.TableReferenceClauses) || frame.GetContext() == CodeContexts.N_MERGE_UPDATE_ACTION || frame.GetContext() == CodeContexts.N_INTO_CLAUSE || frame.GetContext() == CodeContexts.N_OUTPUT_INTO_CLAUSE || frame.GetContext() == CodeContexts.N_OVER_PARTITION_BY_CLAUSE || frame.GetContext() == CodeContexts.N_OVER_ORDER_BY_CLAUSE || frame.GetContext() == CodeContexts.N_CREATE_TRIGGER || frame.GetContext() == CodeContexts.N_ALTER_TRIGGER || frame.GetContext() == CodeContexts.N_GROUPBY_CLAUSE || frame.GetContext() == CodeContexts.N_QOD_CLAUSE || frame.GetContext() == CodeContexts.N_OVER_CLAUSE || frame.GetContext() == CodeContexts.N_CASE_EXPRESSION || frame.GetContext() == CodeContexts.N_CASE_WHEN_CLAUSES || frame.GetContext() == CodeContexts.N_CASE_ELSE_CLAUSE || frame.GetContext() == CodeContexts.N_TOP_PERCENT_CLAUSE || frame.GetContext() == CodeContexts.N_TOP_WITH_TIES_CLAUSE || frame.GetContext() == CodeContexts.N_FORCED_INDEX_CLAUSE || frame.GetContext() == CodeContexts.N_FORCED_INDEX_ORDER_CLAUSE || frame.GetContext() == CodeContexts.N_SELECT_STATEMENT || frame.GetContext() == CodeContexts.N_INSERT_STATEMENT || frame.GetContext() == CodeContexts.N_UPDATE_STATEMENT || frame.GetContext() == CodeContexts.N_DELETE_STATEMENT || frame.GetContext() == CodeContexts.N_MERGE_STATEMENT || frame.GetContext() == CodeContexts.N_MERGE_MATCHED_CLAUSE || frame.GetContext() == CodeContexts.N_SET_CLAUSE || frame.GetContext() == CodeContexts.N_SET_CLAUSE_ASSIGNMENT || frame.GetContext() == CodeContexts.N_VALUES_CLAUSE || frame.GetContext() == CodeContexts.N_VALUES_CLAUSE_ITEM_LIST || frame.GetContext() == CodeContexts.N_UPDATE_FROM_CLAUSE || frame.GetContext() == CodeContexts.N_ON_DUPLICATE_KEY_CLAUSE || frame.GetContext() == CodeContexts.N_OUTPUT_CLAUSE || frame.GetContext() == CodeContexts.N_OUTPUT_ITEM_LIST || frame.GetContext() == CodeContexts.N_WHERE_CLAUSE || frame.GetContext() == CodeContexts.N_HAVING_CLAUSE || frame.GetContext() == CodeContexts.N_SELECT_LIST;
 		}
@@ -241,11 +242,11 @@ namespace HZ
 			return result;
 		}
 
-		private O1i CollectKeywords(Point position, int nextToken, ZalbeLiaFeature feature)
+		private KeywordList CollectKeywords(Point position, int nextToken, ZalbeLiaFeature feature)
 		{
 			List<ExpectedTokens> list = this.TakeExpectedTokens(position);
 			IComparer<int> ascending = ((feature == ZalbeLiaFeature.Core) ? this.GetKeywordComparer(position) : null);
-			O1i keywords = new O1i(this.container, this.options, ascending);
+			KeywordList keywords = new KeywordList(this.container, this.options, ascending);
 			Devart.SytaTor.TextCase textCase = this.codeFormatter.Options.GetValue<Devart.SytaTor.TextCase>("TextCase_Keyword");
 			bool collectKeywords = feature == ZalbeLiaFeature.Core || feature == ZalbeLiaFeature.NonKeywords;
 			PhraseMap phraseMap = null;
@@ -256,7 +257,7 @@ namespace HZ
 			foreach (ExpectedTokens expected in list)
 			{
 				this.cancellationToken.ThrowIfCancellationRequested();
-				keywords.I1b();
+				keywords.BeginGroup();
 				foreach (int token in expected)
 				{
 					this.cancellationToken.ThrowIfCancellationRequested();
@@ -268,9 +269,9 @@ namespace HZ
 						}
 						// A keyword is added only once, even when several token sets at the caret
 						// expect it.
-						if (this.syntaxSchema.IsKeyword(token) && !keywords.g1c(token))
+						if (this.syntaxSchema.IsKeyword(token) && !keywords.ContainsToken(token))
 						{
-							keywords.U15(this.CreateKeywordItem(textCase, new int[] { token }));
+							keywords.AddKeyword(this.CreateKeywordItem(textCase, new int[] { token }));
 						}
 					}
 					// Data-type and function counts are gathered for every feature, including
@@ -287,10 +288,10 @@ namespace HZ
 					keywords.IsDeclarationExpected |= (token == 53);
 					keywords.IsIdentifierExpected |= this.IsIdentifierToken(token);
 				}
-				keywords.I1B();
+				keywords.SortGroup();
 			}
 
-			keywords.c1K();
+			keywords.SortAll();
 			if (phraseMap != null)
 			{
 				this.ExpandPhrases(keywords, phraseMap, textCase);
@@ -360,7 +361,7 @@ namespace HZ
 		}
 
 
-		private List<ContextFrame> TakeContextFrames(ZalbeLiaFeature feature, O1i keywords)
+		private List<ContextFrame> TakeContextFrames(ZalbeLiaFeature feature, KeywordList keywords)
 		{
 			List<ContextFrame> list = new List<ContextFrame>();
 			while (this.contextStack.Count > 0)
@@ -890,7 +891,7 @@ namespace HZ
 		/// Returns true if there is support provided for auto-completion
 		/// </summary>
 		/// <returns>True if there is support provided for auto-completion</returns>
-		private bool IsCompletionSupported(O1i keywords)
+		private bool IsCompletionSupported(KeywordList keywords)
 		{
 			return this.advancedKeywordCompletion || keywords.Count > 0 || keywords.IsIdentifierExpected;
 		}
@@ -911,7 +912,7 @@ namespace HZ
 			return result;
 		}
 
-		private void ExpandPhrases(O1i keywords, PhraseMap phraseMap, Devart.SytaTor.TextCase textCase)
+		private void ExpandPhrases(KeywordList keywords, PhraseMap phraseMap, Devart.SytaTor.TextCase textCase)
 		{
 			for (int i = 0; i < keywords.Count; i++)
 			{

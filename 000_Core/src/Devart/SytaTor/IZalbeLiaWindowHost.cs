@@ -21,6 +21,8 @@ namespace Devart.SytaTor
 
     IntPtr Handle { get; }
 
+    ZalbeLiaHostType HostType { get; }
+
     Point CaretPosition { get; set; }
 
     Point ScrollPosition { get; set; }

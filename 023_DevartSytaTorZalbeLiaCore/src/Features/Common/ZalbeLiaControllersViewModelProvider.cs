@@ -54,7 +54,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common
         /// <returns>Enumerable of <see cref="ContextUpdateResult"/>.</returns>
         public IEnumerable<ContextUpdateResult> FillContexts(UpdatingContextsRequest request)
         {
-            var helpersCache = new Dictionary<ContextCacheKey, List<ContextProcessData>>();
+            var helpersCache = new Dictionary<ContextRequest, List<ContextProcessData>>();
 
             foreach (ContextRequestData data in request.Data)
             {
@@ -74,7 +74,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common
 
                 // Requests with the same position, cut-to-position mode and feature share a bucket
                 // so they are processed together in one pass.
-                var cacheKey = new ContextCacheKey(data.AbsolutePosition, helper.NeedCutTextToPosition, data.Feature);
+                var cacheKey = new ContextRequest(data.AbsolutePosition, !helper.NeedCutTextToPosition, data.Feature);
                 List<ContextProcessData> helperData;
                 if (!helpersCache.TryGetValue(cacheKey, out helperData))
                 {
@@ -86,10 +86,10 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common
 
             // All buckets are processed before any result is built, because the view models read
             // the contexts the processor fills in.
-            var processor = new ContextProcessor(container, host, environment, request.CancellationToken);
-            foreach (KeyValuePair<ContextCacheKey, List<ContextProcessData>> pair in helpersCache)
+            var processor = new ContextUpdater(container, host, environment, request.CancellationToken);
+            foreach (KeyValuePair<ContextRequest, List<ContextProcessData>> pair in helpersCache)
             {
-                processor.Process(pair.Value, pair.Key);
+                processor.UpdateContexts(pair.Value, pair.Key);
             }
 
             var result = new List<ContextUpdateResult>();

@@ -703,6 +703,14 @@ namespace Devart.SytaTor.ZalbeLia.Refactor.Rename
             return ServiceManager.Commands.UpdateCommand(command, instance, GetCommandTargets());
         }
 
+        /// <summary>
+        /// The form keeps no handlers of its own: it hands its commands to the preview host.
+        /// </summary>
+        public void RegisterCommandHandlers(string commandName, string commandGroup, CommandHandler invoke, CommandHandler update)
+        {
+            throw new NotSupportedException();
+        }
+
         private IList<ICommandTarget> GetCommandTargets()
         {
             List<ICommandTarget> targets = new List<ICommandTarget>();
