@@ -10,7 +10,7 @@ using System.Drawing;
 using System.Linq;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking;
-using ZalbeLiaSR = Devart.SytaTor.ZalbeLiaSR;
+using ZalbeLiaSR = Devart.SytaTor.ZalbeLia.ZalbeLiaSR;
 namespace Devart.SytaTor.ZalbeLia
 {
 	/// <summary>
