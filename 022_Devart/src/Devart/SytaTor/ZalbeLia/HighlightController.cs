@@ -71,9 +71,9 @@ public class HighlightController : IZalbeLiaController, IDisposable
     /// <summary>
     /// Delay in milliseconds before context detection starts after a restart.
     /// </summary>
-    public int UpdateContextDelay => 1000;
+    public int UpdateViewModelDelay => 1000;
 
-    public event EventHandler UpdateContextDelayChanged;
+    public event EventHandler UpdateViewModelDelayChanged;
 
     private bool IsHighlightEnabled
     {
@@ -257,7 +257,7 @@ public class HighlightController : IZalbeLiaController, IDisposable
 
     private void OnUpdateContextDelayChanged()
     {
-        UpdateContextDelayChanged?.Invoke(this, EventArgs.Empty);
+        UpdateViewModelDelayChanged?.Invoke(this, EventArgs.Empty);
     }
 
     private void HighlightOccurrences()
@@ -373,10 +373,10 @@ public class HighlightController : IZalbeLiaController, IDisposable
         // Markers are cleared and any pending detection stopped before deciding whether to start a
         // new one, so a disabled or inactive editor ends up with no highlights.
         RemoveMarkers();
-        hostManager.StopUpdateContext(this);
+        hostManager.StopUpdateViewModel(this);
         if (IsHighlightActive)
         {
-            hostManager.StartUpdateContext(this, windowHost.CaretPosition);
+            hostManager.StartUpdateViewModel(this, windowHost.CaretPosition);
         }
     }
 

@@ -9,6 +9,7 @@ namespace Devart.SytaTor.ZalbeLia
 	/// </summary>
 	public interface IHostManager : IHostEventEmitter
 	{
+		IZalbeLiaWindowHost Host { get; }
 		EventsChain EventsChain { get; }
 		CompletionMode Mode { get; set; }
 		IZalbeLiaController GetController(ZalbeLiaFeature feature);

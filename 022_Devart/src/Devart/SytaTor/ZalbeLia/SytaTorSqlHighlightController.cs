@@ -73,7 +73,7 @@ namespace Devart.SytaTor.ZalbeLia
       get { return _currentContext; }
     }
 
-    public int UpdateContextDelay
+    public int UpdateViewModelDelay
     {
       get { return 1000; }
     }
@@ -151,7 +151,7 @@ namespace Devart.SytaTor.ZalbeLia
       }
     }
 
-    public event EventHandler UpdateContextDelayChanged;
+    public event EventHandler UpdateViewModelDelayChanged;
 
     #endregion
 
