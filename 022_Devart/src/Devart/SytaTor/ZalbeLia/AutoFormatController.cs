@@ -40,7 +40,7 @@ namespace Devart.SytaTor.ZalbeLia
 				case "CharTyped":
 					return OnCharTyped((ZalbeLiaEventArgs<char>) eventArgs);
 				case "ViewModelUpdated":
-					return OnUpdateViewModel((ViewModelEventArgs) eventArgs);
+					return OnUpdateViewModel((ViewModelUpdatedArgs) eventArgs);
 				case "TextChanged":
 					// Re-arms the flag so later text changes get priority 0 in preview.
 					m_previewTextChanged = false;
@@ -93,9 +93,9 @@ namespace Devart.SytaTor.ZalbeLia
 			return false;
 		}
 
-		private bool OnUpdateViewModel(ViewModelEventArgs args)
+		private bool OnUpdateViewModel(ViewModelUpdatedArgs args)
 		{
-			var data = args.GetData<AutoFormatViewModel>();
+			var data = args.GetViewModel<AutoFormatViewModel>();
 			if (data != null)
 				DoFormat(data.CurrentToken, data.PrevToken);
 			return false;

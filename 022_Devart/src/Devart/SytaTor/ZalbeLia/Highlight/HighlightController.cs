@@ -258,7 +258,7 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 				case "CaretPositionChanged":
 					return IsActive() && this.OnCaretPositionChanged((CaretPosChangedZalbeLiaArgs)eventArgs);
 				case "ViewModelUpdated":
-					return this.OnViewModelUpdated((ViewModelUpdatedZalbeLiaArgs)eventArgs);
+					return this.OnViewModelUpdated((ViewModelUpdatedArgs)eventArgs);
 				case "GoToSyntaxPair":
 					GoToSyntaxPair(HighlightType.Syntax | HighlightType.InitCandidates | HighlightType.Brace, eventArgs);
 					return true;
@@ -378,7 +378,7 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 			return false;
 		}
 
-		private bool OnViewModelUpdated(ViewModelUpdatedZalbeLiaArgs a) {
+		private bool OnViewModelUpdated(ViewModelUpdatedArgs a) {
 			if (IsHighlighting()) {
 				HighlightViewModel viewModel = a.GetViewModel<HighlightViewModel>();
 				if (viewModel != null)

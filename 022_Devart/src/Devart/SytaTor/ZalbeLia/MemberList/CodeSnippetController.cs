@@ -146,7 +146,7 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
       return false;
     }
 
-    bool ViewModelUpdated(ObjectListViewModelEventArgs args)
+    bool ViewModelUpdated(ViewModelUpdatedArgs args)
     {
       if (AddResultToList())
       {
