@@ -82,7 +82,7 @@ namespace Devart.Shell.Vs
 				// closes.
 				WindowFrameNotifier h = new WindowFrameNotifier();
 				h.AddCloseHandler(new EventHandler<CancelEventArgs>(OnFrameClosing));
-				((VsToolWindow)toolWindow).GetWindowFrame().SetProperty(-3011, h);
+				((IVsWindowFrame)this.Frame).SetProperty(-3011, h);
 			}
 		}
 
@@ -196,6 +196,8 @@ namespace Devart.Shell.Vs
 		/// </summary>
 		string sprevsearch;
 		uint uprevopts;
+		bool firstSearch = true;
+		FindReplaceOptions searchOptions;
 
 		int IVsFindTarget.Find(string pszSearch, uint grfOptions, int fResetStartPoint, IVsFindHelper pHelper, out uint pResult)
 		{
@@ -213,43 +215,38 @@ namespace Devart.Shell.Vs
 			{
 				sprevsearch = pszSearch;
 				uprevopts = grfOptions;
-				s.FirstSearch = true;
+				firstSearch = true;
 			}
 			bool found = false;
-			if (fResetStartPoint == 0 && !s.FirstSearch)
+			if (fResetStartPoint == 0 && !firstSearch)
 				found = s.FindNext();
 			else
 			{
 				uint uopt = grfOptions;
-				TextSearchOptions opt = TextSearchOptions.Default;
-				// Each find option bit from the shell is mapped to the matching TextSearchOptions
-				// flag; automatic highlighting is always added.
+				FindReplaceOptions opt = FindReplaceOptions.None;
+				// Each find option bit from the shell is mapped to the matching FindReplaceOptions
+				// flag; the shell's bits with no such flag (highlighting, MRU, replace UI, preserve
+				// case, prompt on replace) are not passed on.
 				if ((uopt & 0x8u) != 0)
-					opt = opt | TextSearchOptions.MatchCase;
+					opt = opt | FindReplaceOptions.MatchCase;
 				if ((uopt & 0x1u) != 0)
-					opt = opt | TextSearchOptions.Whole;
-				opt = opt | TextSearchOptions.AutoHiLighting;
-				if ((uopt & 0x400u) != 0)
-					opt = opt | TextSearchOptions.DoNotSaveToMRU;
-				if ((uopt & 0x100u) != 0)
-					opt = opt | TextSearchOptions.FR_DoNotReplaceUI;
+					opt = opt | FindReplaceOptions.WholeWord;
 				if ((uopt & 0x200u) != 0)
-					opt = opt | TextSearchOptions.Backward;
-				if ((uopt & 0x2000u) != 0)
-					opt = opt | TextSearchOptions.IsRegExp;
-				if ((uopt & 0x4u) != 0)
-					opt = opt | TextSearchOptions.DisablePreserveCase;
-				if ((uopt & 0x10u) != 0)
-					opt = opt | TextSearchOptions.PromptOnReplace;
+					opt = opt | FindReplaceOptions.Backward;
 				if ((uopt & 0x2u) != 0)
-					opt = opt | TextSearchOptions.NoResults;
+					opt = opt | FindReplaceOptions.NoMessages;
+				FindReplaceParameters parameters = new FindReplaceParameters();
+				parameters.Pattern = pszSearch;
+				parameters.Options = searchOptions = opt;
 				Regex r = null;
-				if ((opt & TextSearchOptions.IsRegExp) != 0)
+				if ((uopt & 0x2000u) != 0)
 				{
 					// The Regex is built with default options; a malformed pattern throws here.
 					r = new Regex(pszSearch);
+					parameters.PatternType = FindReplacePattern.RegExp;
 				}
-				found = s.Find(pszSearch, opt, r);
+				found = s.Find(parameters);
+				firstSearch = false;
 			}
 			// pResult is 1 when a match is found and 0 otherwise; S_OK is returned either way.
 			if (found)
@@ -306,15 +303,15 @@ namespace Devart.Shell.Vs
 			ISearchable s = _searchable();
 			if (s == null)
 				return VSConstants.E_NOTIMPL;
-			DocumentEditorControl.FindStateInfo t = new DocumentEditorControl.FindStateInfo();
+			FindStateInfo t = new FindStateInfo();
 			t.FindTarget = s;
-			t.Options = s.Options;
-			t.SearchLoopPredicate = s.FirstSearch;
+			t.Options = searchOptions;
+			t.SearchLoopPredicate = firstSearch;
 			t.SearchPattern = s.CurrentText;
-			t.ViewMoniker = s.DocumentMoniker;
+			t.ViewMoniker = s.Moniker;
 			t.WindowFrame = s.DocumentView;
 			if (s.TargetSelection != null)
-				t.WindowRect = s.TargetSelection.SelectionRectangle;
+				t.WindowRect = s.TargetSelection.ScreenRect;
 			ppunk = t;
 			return VSConstants.S_OK;
 		}
@@ -330,10 +327,10 @@ namespace Devart.Shell.Vs
 			RECT r = new RECT();
 			if (s.TargetSelection != null)
 			{
-				r.top = s.TargetSelection.SelectionRectangle.Top;
-				r.left = s.TargetSelection.SelectionRectangle.Left;
-				r.bottom = s.TargetSelection.SelectionRectangle.Bottom;
-				r.right = s.TargetSelection.SelectionRectangle.Right;
+				r.top = s.TargetSelection.ScreenRect.Top;
+				r.left = s.TargetSelection.ScreenRect.Left;
+				r.bottom = s.TargetSelection.ScreenRect.Bottom;
+				r.right = s.TargetSelection.ScreenRect.Right;
 			}
 			// prc must hold at least one element. An empty RECT is written when there is no target
 			// selection.
