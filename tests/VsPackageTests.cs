@@ -103,5 +103,111 @@ namespace Tests
       var other = new Mock<IDataConnectionSupport>().Object;
       Assert.Equal("Sales", ((IFindObjectControl)FindObject(c => node("Table", "Orders", c, node("Database", "HR", other, null)), out activated)).InitialDatabase);
     }
+    // The host's part for a tool window of the package: Visual Studio makes the pane its package names
+    // (ProvideToolWindow) and sites it with its own service provider; the pane shows the studio's tool window
+    // registered under the pane's GUID.
+    class HostServices : Microsoft.VisualStudio.OLE.Interop.IServiceProvider
+    {
+      public int QueryService(ref Guid service, ref Guid riid, out IntPtr ppvObject)
+      {
+        ppvObject = IntPtr.Zero;
+        return unchecked((int)0x80004002);
+      }
+    }
+
+    // A window of the studio that the find dialog searches (ITextSearchProvider) with the target it hands out.
+    class SearchWindow : System.Windows.Forms.Control, ITextSearchProvider
+    {
+      public Mock<ISearchable> Target = new Mock<ISearchable>();
+      public int ItemCount { get { return 1; } }
+      public ITextSearchProvider NextTarget { get { return null; } }
+      public ITextSearchProvider SearchTarget { get { return Target.As<ITextSearchProvider>().Object; } }
+    }
+
+    // The studio's window service gives the tool window registered under an id, with the control made for that id.
+    static T OpenPane<T>(Func<Guid, System.Windows.Forms.Control> hostedFor) where T : Devart.Shell.Vs.VsToolWindowPane, new()
+    {
+      var saved = ServiceManager.GetService(typeof(IWindowService).GUID);
+      try
+      {
+        var windows = new Mock<IWindowService>();
+        windows.Setup(w => w.FindToolWindow(It.IsAny<Guid>())).Returns<Guid>(id =>
+        {
+          var toolWindow = new Mock<IToolWindow>();
+          toolWindow.SetupGet(w => w.HostedControl).Returns(hostedFor(id));
+          return toolWindow.Object;
+        });
+        windows.Setup(w => w.GetEnumerator()).Returns(() => new List<IWindow>().GetEnumerator());
+        ServiceManager.AddService(typeof(IWindowService).GUID, windows.Object);
+        var pane = new T();
+        ((Microsoft.VisualStudio.Shell.Interop.IVsWindowPane)pane).SetSite(new HostServices());
+        return pane;
+      }
+      finally
+      {
+        if (saved != null)
+          ServiceManager.AddService(typeof(IWindowService).GUID, saved);
+      }
+    }
+
+    [Fact]
+    public void TheHostOpensTheFindObjectPaneOnTheStudiosFindObjectWindow()
+    {
+      var types = new[] { typeof(IImageRepository), typeof(IMessageService), typeof(IFeaturesService), typeof(IShell), typeof(IVisualStyleService), typeof(IDatabaseProviderService), typeof(IDataConnectionService) };
+      var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      try
+      {
+        foreach (Type type in types)
+        {
+          var service = (Mock)Activator.CreateInstance(typeof(Mock<>).MakeGenericType(type));
+          service.DefaultValue = DefaultValue.Mock;
+          ServiceManager.AddService(type.GUID, service.Object);
+        }
+        // The studio's connection module makes the search window for the id the pane stands under.
+        var module = new DataConnectionModule();
+        var pane = OpenPane<Devart.SytaTor.Vs.FindObjectsPane>(id => (System.Windows.Forms.Control)module.CreateToolWindowControl(id));
+        Assert.IsType<FindObjectControl>(pane.Window);
+      }
+      finally
+      {
+        foreach (var service in saved.Where(service => service.Value != null))
+          ServiceManager.AddService(service.Key.GUID, service.Value);
+      }
+    }
+
+    // The find dialog's calls on a pane: a new pattern or new options start a search with the dialog's options,
+    // the same again goes on from the last match.
+    [Fact]
+    public void ThePaneFindsWithTheDialogsOptionsAndGoesOnWithTheSamePattern()
+    {
+      var savedShell = ServiceManager.GetService(typeof(IShell).GUID);
+      ServiceManager.AddService(typeof(IShell).GUID, new Mock<IShell> { DefaultValue = DefaultValue.Mock }.Object);
+      try
+      {
+        var window = new SearchWindow();
+        var parameters = new List<IFindReplaceParameters>();
+        window.Target.Setup(s => s.Find(It.IsAny<IFindReplaceParameters>())).Callback<IFindReplaceParameters>(parameters.Add).Returns(true);
+        window.Target.Setup(s => s.FindNext()).Returns(false);
+        var find = (Microsoft.VisualStudio.TextManager.Interop.IVsFindTarget)OpenPane<Devart.SytaTor.Vs.FindObjectResultsPane>(id => window);
+        uint found;
+        find.Find("ord.rs", 0x8u | 0x2000u, 0, null, out found);
+        Assert.Equal(1u, found);
+        Assert.Equal("ord.rs", parameters[0].Pattern);
+        const FindReplaceOptions asked = FindReplaceOptions.MatchCase | FindReplaceOptions.WholeWord | FindReplaceOptions.Up;
+        Assert.Equal(FindReplaceOptions.MatchCase, parameters[0].Options & asked);
+        Assert.Equal(FindReplacePattern.RegExp, parameters[0].PatternType);
+        find.Find("ord.rs", 0x8u | 0x2000u, 0, null, out found);
+        Assert.Equal(0u, found);
+        window.Target.Verify(s => s.FindNext(), Times.Once());
+        find.Find("ord.rs", 0x1u, 0, null, out found);
+        Assert.Equal(FindReplaceOptions.WholeWord, parameters[1].Options & asked);
+        Assert.Equal(FindReplacePattern.None, parameters[1].PatternType);
+      }
+      finally
+      {
+        if (savedShell != null)
+          ServiceManager.AddService(typeof(IShell).GUID, savedShell);
+      }
+    }
   }
 }
