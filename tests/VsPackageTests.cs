@@ -145,8 +145,10 @@ namespace Tests
       }
       finally
       {
-        if (saved != null)
-          ServiceManager.AddService(typeof(IWindowService).GUID, saved);
+        // ServiceManager removes none: where no window service stood, one that finds no window takes this one's place.
+        var none = new Mock<IWindowService>();
+        none.Setup(w => w.GetEnumerator()).Returns(() => new List<IWindow>().GetEnumerator());
+        ServiceManager.AddService(typeof(IWindowService).GUID, saved ?? none.Object);
       }
     }
 
