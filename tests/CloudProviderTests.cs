@@ -52,6 +52,30 @@ namespace Tests
     }
 
     [Fact]
+    public void InsertUpdateAndDeleteChangeTheStoreRecords()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO Products (Name, \"Type\", Price, Weight, Categories, Availability) VALUES ('Chair', 'physical', 12.5, 2, '[1]', 'available')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Dictionary<string, object> chair = store.Records("products").Single(r => (string)r["name"] == "Chair");
+        Assert.Equal(3L, Convert.ToInt64(chair["id"]));
+        Assert.Equal(12.5m, Convert.ToDecimal(chair["price"]));
+        Assert.Equal(1, Convert.ToInt32(((System.Collections.IList)chair["categories"])[0]));
+
+        command.CommandText = "UPDATE Products SET Price = 15, IsVisible = 1 WHERE Id = 3";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal(15m, Convert.ToDecimal(chair["price"]));
+        Assert.Equal(true, chair["is_visible"]);
+
+        command.CommandText = "DELETE FROM Products WHERE Name = 'Lamp'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal(new[] { "Desk", "Chair" }, store.Records("products").Select(r => (string)r["name"]));
+      }
+    }
+
+    [Fact]
     public void ListsTheStoreTables()
     {
       using (var connection = (System.Data.Common.DbConnection)Connect())

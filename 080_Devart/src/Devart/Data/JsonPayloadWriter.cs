@@ -48,7 +48,7 @@ namespace Devart.Data
 			value = CoerceValue(value, dbType, column);
 			if (value == null || value is DBNull)
 				value = GetDefaultValue(column);
-			return JsonConvert.ToString(value);
+			return value is Newtonsoft.Json.Linq.JToken ? ((Newtonsoft.Json.Linq.JToken)value).ToString(Formatting.None) : JsonConvert.ToString(value);
 		}
 		/// <summary>
 		/// Normalizes a raw value to the CLR type that matches dbType. Null and DBNull both come

@@ -170,22 +170,22 @@ namespace Devart.Data.Bigcommerce
       return false;
     }    
 
-    /// <summary>Sends a new record (POST) to the resource and answers the record the service returns.</summary>
+    /// <summary>Sends a new record (POST) to the resource and answers the id of the record the service returns (a long, or a string for string-id tables).</summary>
     public object GetValue(string query, string body)
     {
       return Send(query, "POST", body);
     }
 
-    /// <summary>Sends the changed fields (PUT) to the record's resource and answers the record the service returns.</summary>
+    /// <summary>Sends the changed fields (PUT) to the record's resource and answers the id of the record the service returns.</summary>
     public object SetValue(string query, string body)
     {
       return Send(query, "PUT", body);
     }
 
-    private JToken Send(string query, string method, string body)
+    private object Send(string query, string method, string body)
     {
       string url = string.Format("{0}/{1}", Path, query);
-      return ExecuteWithRetry<JToken>(() => _client.ParseResponseToken(_client.SendRequest(url, method, new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(body ?? string.Empty)), "application/json", null, _auth)));
+      return ((JValue)ExecuteWithRetry<JToken>(() => _client.ParseResponseToken(_client.SendRequest(url, method, new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(body ?? string.Empty)), "application/json", null, _auth)))["id"]).Value;
     }
 
     protected override System.Data.Common.DbException WrapException(Exception exception)

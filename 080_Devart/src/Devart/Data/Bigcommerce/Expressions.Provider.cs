@@ -186,9 +186,9 @@ namespace Devart.Data.Bigcommerce
                 else
                 {
                     request.WritePropertyName(pair.Key.StoreHash);
-                    // Booleans use a named placeholder with the column's ResourcePath, while every
-                    // other type uses a plain placeholder.
-                    if (pair.Key.Ordinal == (int)NativeType.Boolean)
+                    // Arrays use a named placeholder with the column's ResourcePath (rendered by
+                    // RenderArray), while every other type uses a plain placeholder.
+                    if (pair.Key.Ordinal == (int)NativeType.Array)
                         request.AddArrayPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, pair.Key.ResourcePath);
                     else
                         request.AddPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, null);
@@ -208,7 +208,7 @@ namespace Devart.Data.Bigcommerce
                 foreach (var pair in group)
                 {
                     request.WritePropertyName(pair.Key.StoreHash);
-                    if (pair.Key.Ordinal == (int)NativeType.Boolean)
+                    if (pair.Key.Ordinal == (int)NativeType.Array)
                         request.AddArrayPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, pair.Key.ResourcePath);
                     else
                         request.AddPlaceholder(parameters.IndexOf(((SqlParameter)original.Values[pair.Value]).Name), pair.Key, null);
