@@ -76,6 +76,23 @@ namespace Tests
     }
 
     [Fact]
+    public void CustomerGroupSendsItsCategoriesOnlyForSpecificAccess()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO CustomerGroups (Name, CategoryAccess_Type, CategoryAccess_Categories) VALUES ('Gold', 'specific', '[4,5]')";
+        command.ExecuteNonQuery();
+        command.CommandText = "INSERT INTO CustomerGroups (Name, CategoryAccess_Type, CategoryAccess_Categories) VALUES ('Basic', 'all', '[4]')";
+        command.ExecuteNonQuery();
+      }
+      var access = store.Records("customer_groups").Select(r => (Dictionary<string, object>)r["category_access"]).ToList();
+      Assert.Equal("specific", access[0]["type"]);
+      Assert.Equal(new[] { 4, 5 }, ((System.Collections.IEnumerable)access[0]["categories"]).Cast<object>().Select(Convert.ToInt32));
+      Assert.Equal(new[] { "type" }, access[1].Keys);
+    }
+
+    [Fact]
     public void ListsTheStoreTables()
     {
       using (var connection = (System.Data.Common.DbConnection)Connect())

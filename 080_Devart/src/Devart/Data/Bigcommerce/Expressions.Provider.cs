@@ -219,7 +219,7 @@ namespace Devart.Data.Bigcommerce
         }
 
         /// <summary>
-        /// Column names are matched case-insensitively here, but ParamName is compared with exact
+        /// The statement's column names are matched case-insensitively here, but each pair's column Name is compared with exact
         /// case.
         /// </summary>
         private static IEnumerable<KeyValuePair<BigcommerceRequestOptions, int>> ProcessCustomFields(this BigcommerceTable entity, SqlUpdateStatementBase original, ref IEnumerable<KeyValuePair<BigcommerceRequestOptions, int>> columnIndexPairs)
@@ -234,8 +234,8 @@ namespace Devart.Data.Bigcommerce
 
                 if (result)
                 {
-                    parametersColumnIndexPairs = columnIndexPairs.Where(pair => pair.Key.StoreHash == "CategoryAccess_Type" || pair.Key.StoreHash == "CategoryAccess_Categories");
-                    columnIndexPairs = columnIndexPairs.Where(pair => pair.Key.StoreHash != "CategoryAccess_Type" && pair.Key.StoreHash != "CategoryAccess_Categories");
+                    parametersColumnIndexPairs = columnIndexPairs.Where(pair => pair.Key.Name == "CategoryAccess_Type" || pair.Key.Name == "CategoryAccess_Categories");
+                    columnIndexPairs = columnIndexPairs.Where(pair => pair.Key.Name != "CategoryAccess_Type" && pair.Key.Name != "CategoryAccess_Categories");
                 }
             }
 
@@ -247,8 +247,8 @@ namespace Devart.Data.Bigcommerce
 
                 if (result)
                 {
-                    parametersColumnIndexPairs = columnIndexPairs.Where(pair => pair.Key.StoreHash == "PriceAdjuster_Type" || pair.Key.StoreHash == "PriceAdjuster_Value" || pair.Key.StoreHash == "WeightAdjuster_Type" || pair.Key.StoreHash == "WeightAdjuster_Value");
-                    columnIndexPairs = columnIndexPairs.Where(pair => pair.Key.StoreHash != "PriceAdjuster_Type" && pair.Key.StoreHash != "PriceAdjuster_Value" && pair.Key.StoreHash != "WeightAdjuster_Type" && pair.Key.StoreHash != "WeightAdjuster_Value");
+                    parametersColumnIndexPairs = columnIndexPairs.Where(pair => pair.Key.Name == "PriceAdjuster_Type" || pair.Key.Name == "PriceAdjuster_Value" || pair.Key.Name == "WeightAdjuster_Type" || pair.Key.Name == "WeightAdjuster_Value");
+                    columnIndexPairs = columnIndexPairs.Where(pair => pair.Key.Name != "PriceAdjuster_Type" && pair.Key.Name != "PriceAdjuster_Value" && pair.Key.Name != "WeightAdjuster_Type" && pair.Key.Name != "WeightAdjuster_Value");
                 }
             }
 
@@ -268,8 +268,8 @@ namespace Devart.Data.Bigcommerce
                     // FirstOrDefault yields a default pair with a null Key when a column is
                     // absent. The CategoryAccess_Type key is always present in this branch, but
                     // the categories column is dereferenced without a check.
-                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "CategoryAccess_Type");
-                    var categoriesPair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "CategoryAccess_Categories");
+                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.Name == "CategoryAccess_Type");
+                    var categoriesPair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.Name == "CategoryAccess_Categories");
 
                     request.WritePropertyName(typePair.Key.ClientSecret);
                     request.WriteStartObject();
@@ -289,8 +289,8 @@ namespace Devart.Data.Bigcommerce
             {
                 if (original.Columns.Exists(column => column.Name.Equals("PriceAdjuster_Type", StringComparison.InvariantCultureIgnoreCase) || column.Name.Equals("PriceAdjuster_Value", StringComparison.InvariantCultureIgnoreCase)))
                 {
-                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "PriceAdjuster_Type");
-                    var valuePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "PriceAdjuster_Value");
+                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.Name == "PriceAdjuster_Type");
+                    var valuePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.Name == "PriceAdjuster_Value");
 
                     // Either half of an adjuster may be missing from the statement, so each half
                     // is mapped only when its key exists. The object is built from whatever is
@@ -307,8 +307,8 @@ namespace Devart.Data.Bigcommerce
                 // adjuster, the other, or both.
                 if (original.Columns.Exists(column => column.Name.Equals("WeightAdjuster_Type", StringComparison.InvariantCultureIgnoreCase) || column.Name.Equals("WeightAdjuster_Value", StringComparison.InvariantCultureIgnoreCase)))
                 {
-                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "WeightAdjuster_Type");
-                    var valuePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.StoreHash == "WeightAdjuster_Value");
+                    var typePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.Name == "WeightAdjuster_Type");
+                    var valuePair = parametersColumnIndexPairs.FirstOrDefault(parametersColumn => parametersColumn.Key.Name == "WeightAdjuster_Value");
 
                     var weightAdjuster = new JsonDataConverter.JsonPropertyWriter("weight_adjuster");
                     if (typePair.Key != null)
