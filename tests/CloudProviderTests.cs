@@ -93,6 +93,20 @@ namespace Tests
     }
 
     [Fact]
+    public void ChildRecordIsInsertedUnderItsParent()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO ProductsBulkPricingRules (ProductId, \"Min\", \"Type\", TypeValue) VALUES (2, 5, 'price', 2.5)";
+        Assert.Equal(1, command.ExecuteNonQuery());
+      }
+      Dictionary<string, object> rule = store.Records("products/2/discount_rules").Single();
+      Assert.Equal(5, Convert.ToInt32(rule["min"]));
+      Assert.False(rule.ContainsKey("product_id"));
+    }
+
+    [Fact]
     public void ListsTheStoreTables()
     {
       using (var connection = (System.Data.Common.DbConnection)Connect())

@@ -12,6 +12,7 @@ namespace Devart.Common
   {
     private readonly Dictionary<string, ConnectionStringOptions> optionsCache = new Dictionary<string, ConnectionStringOptions>();
     private readonly Dictionary<ConnectionStringOptions, SchemaRequest> shared = new Dictionary<ConnectionStringOptions, SchemaRequest>();
+    private readonly Dictionary<ConnectionStringOptions, Stack<SchemaRequest>> pooled = new Dictionary<ConnectionStringOptions, Stack<SchemaRequest>>();
     private bool sharedCache;
     private readonly CommandDefaults commandDefaults = new CommandDefaults();
 
@@ -65,13 +66,24 @@ namespace Devart.Common
         SchemaRequest connection;
         if (options != null && shared.TryGetValue(options, out connection) && connection.State == System.Data.ConnectionState.Open)
           return connection;
+        Stack<SchemaRequest> idle;
+        if (options != null && pooled.TryGetValue(options, out idle) && idle.Count > 0)
+        {
+          connection = idle.Pop();
+          connection.SetOwner(context);
+          return connection;
+        }
       }
       SchemaRequest result = CreateConnection(options, context, context);
       result.SetOwner(context);
       return result;
     }
 
-    /// <summary>Gives an internal connection back: a shared one stays open, others are closed.</summary>
+    /// <summary>
+    /// Gives an internal connection back: a shared one stays open; with pooling on, open ones are kept for the next
+    /// Open with the same options up to the pool's minimum size (so an in-memory database outlives its last owner);
+    /// others are closed.
+    /// </summary>
     public void Release(SchemaRequest connection)
     {
       if (connection == null)
@@ -80,6 +92,20 @@ namespace Devart.Common
       {
         if (shared.ContainsValue(connection))
           return;
+        ConnectionStringOptions options = connection.GetOptions();
+        ConnectionPoolInfo pool = options == null ? null : GetPoolInfo(options);
+        if (pool != null && connection.State == System.Data.ConnectionState.Open)
+        {
+          Stack<SchemaRequest> idle;
+          if (!pooled.TryGetValue(options, out idle))
+            pooled[options] = idle = new Stack<SchemaRequest>();
+          if (idle.Count < pool.MinPoolSize)
+          {
+            connection.SetOwner(null);
+            idle.Push(connection);
+            return;
+          }
+        }
       }
       connection.Close();
     }

@@ -312,9 +312,9 @@ namespace Devart.Data
       if (insert)
         FieldsForInsert = new HashSet<ColumnMetadata>();
 
-      // Insert needs the Variable flag and update needs the Sized flag, and every bit of the flag
-      // must be set.
-      ParameterFlags kind = insert ? ParameterFlags.Variable : ParameterFlags.Sized;
+      // Insert needs the Fixed flag (Createable) and update needs the Variable flag (Updateable),
+      // as UpdateCommand2 reads them, and every bit of the flag must be set.
+      ParameterFlags kind = insert ? ParameterFlags.Fixed : ParameterFlags.Variable;
       for (int i = 0; i < columns.Count; i++)
       {
         SqlColumn column = columns[i];
