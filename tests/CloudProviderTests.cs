@@ -52,6 +52,22 @@ namespace Tests
     }
 
     [Fact]
+    public void SelectWithAFilterTheServiceCannotRunIsFilteredLocally()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Id, Name FROM Products WHERE Name > 'E'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Lamp", reader.GetString(1));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
+    [Fact]
     public void InsertUpdateAndDeleteChangeTheStoreRecords()
     {
       using (IDbConnection connection = Connect())

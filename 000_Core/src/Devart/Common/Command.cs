@@ -111,12 +111,49 @@ namespace Devart.Common
 
     protected sealed override IDisposable CreateExecutionHandle(bool scroll, int firstRecord, int maxRecords)
     {
-      return PrepareStatement(scroll, firstRecord, maxRecords);
+      return new KeptStatement(this, PrepareStatement(scroll, firstRecord, maxRecords));
     }
 
     protected sealed override DbDataReader CreateReader(CommandBehavior behavior, IDisposable executor, int firstRecord, int maxRecords)
     {
-      return ExecuteReaderCore(behavior, executor, firstRecord, maxRecords);
+      return ExecuteReaderCore(behavior, ((KeptStatement)executor).Statement, firstRecord, maxRecords);
+    }
+
+    // The executed statement whose reader may still read from it (a temp-table select's local tables); it is
+    // released when the command runs again or is disposed.
+    private IDisposable lastStatement;
+
+    private void KeepStatement(IDisposable statement)
+    {
+      if (lastStatement != null && lastStatement != statement)
+        lastStatement.Dispose();
+      lastStatement = statement;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing)
+        KeepStatement(null);
+      base.Dispose(disposing);
+    }
+
+    /// <summary>The handle DBCommand disposes once the reader is made: it hands the statement back to the command.</summary>
+    private sealed class KeptStatement : IDisposable
+    {
+      private readonly Command command;
+
+      public KeptStatement(Command command, IDisposable statement)
+      {
+        this.command = command;
+        Statement = statement;
+      }
+
+      public IDisposable Statement { get; private set; }
+
+      public void Dispose()
+      {
+        command.KeepStatement(Statement);
+      }
     }
 
     protected sealed override string BuildStoredProcedure(string name)
