@@ -52,6 +52,77 @@ namespace Tests
     }
 
     [Fact]
+    public void SelectWithAFilterTheServiceCannotRunIsFilteredLocally()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Id, Name FROM Products WHERE Name > 'E'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Lamp", reader.GetString(1));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
+    [Fact]
+    public void InsertUpdateAndDeleteChangeTheStoreRecords()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO Products (Name, \"Type\", Price, Weight, Categories, Availability) VALUES ('Chair', 'physical', 12.5, 2, '[1]', 'available')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Dictionary<string, object> chair = store.Records("products").Single(r => (string)r["name"] == "Chair");
+        Assert.Equal(3L, Convert.ToInt64(chair["id"]));
+        Assert.Equal(12.5m, Convert.ToDecimal(chair["price"]));
+        Assert.Equal(1, Convert.ToInt32(((System.Collections.IList)chair["categories"])[0]));
+
+        command.CommandText = "UPDATE Products SET Price = 15, IsVisible = 1 WHERE Id = 3";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal(15m, Convert.ToDecimal(chair["price"]));
+        Assert.Equal(true, chair["is_visible"]);
+
+        command.CommandText = "DELETE FROM Products WHERE Name = 'Lamp'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal(new[] { "Desk", "Chair" }, store.Records("products").Select(r => (string)r["name"]));
+      }
+    }
+
+    [Fact]
+    public void CustomerGroupSendsItsCategoriesOnlyForSpecificAccess()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO CustomerGroups (Name, CategoryAccess_Type, CategoryAccess_Categories) VALUES ('Gold', 'specific', '[4,5]')";
+        command.ExecuteNonQuery();
+        command.CommandText = "INSERT INTO CustomerGroups (Name, CategoryAccess_Type, CategoryAccess_Categories) VALUES ('Basic', 'all', '[4]')";
+        command.ExecuteNonQuery();
+      }
+      var access = store.Records("customer_groups").Select(r => (Dictionary<string, object>)r["category_access"]).ToList();
+      Assert.Equal("specific", access[0]["type"]);
+      Assert.Equal(new[] { 4, 5 }, ((System.Collections.IEnumerable)access[0]["categories"]).Cast<object>().Select(Convert.ToInt32));
+      Assert.Equal(new[] { "type" }, access[1].Keys);
+    }
+
+    [Fact]
+    public void ChildRecordIsInsertedUnderItsParent()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO ProductsBulkPricingRules (ProductId, \"Min\", \"Type\", TypeValue) VALUES (2, 5, 'price', 2.5)";
+        Assert.Equal(1, command.ExecuteNonQuery());
+      }
+      Dictionary<string, object> rule = store.Records("products/2/discount_rules").Single();
+      Assert.Equal(5, Convert.ToInt32(rule["min"]));
+      Assert.False(rule.ContainsKey("product_id"));
+    }
+
+    [Fact]
     public void ListsTheStoreTables()
     {
       using (var connection = (System.Data.Common.DbConnection)Connect())
