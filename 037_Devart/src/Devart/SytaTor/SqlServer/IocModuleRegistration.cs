@@ -28,6 +28,7 @@ namespace Devart.SytaTor.SqlServer
             builder.Register<SqlDataConnectionSupport, IDataConnectionSupport>();
             builder.Register<SqlCeConnectionSupport, ICeDataConnectionSupport>();
             builder.Register<SqlServerInformation, IServerInformation>();
+            builder.Register<SqlServerLanguageService, IDbLanguageService>();
             builder.RegisterSingletone<global::ProductInfo, IProductInfo>(); // the studio's product (039), which the provider module reads on attach
 
             // Category, database provider, object factory and wizard factory are singletons, so

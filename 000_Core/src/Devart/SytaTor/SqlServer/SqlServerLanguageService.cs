@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using Devart.Shell.LanguageService;
+using Devart.SytaTor.CodeDom;
+using Devart.SytaTor.LanguageService;
+using Devart.SytaTor.LanguageService.StatementExpressions;
+
+namespace Devart.SytaTor.SqlServer
+{
+  /// <summary>
+  /// SQL Server's language service, registered in the SQL provider's container (037's
+  /// IocModuleRegistration): the SQL document's editor source with T-SQL colours, the [ ] name rules,
+  /// and the statement model of a query text (LanguageServiceBase).
+  /// </summary>
+  public class SqlServerLanguageService : LanguageServiceBase, Devart.Shell.LanguageService.ILanguageService
+  {
+    private readonly SqlServerNameConverter nameConverter = new SqlServerNameConverter();
+
+    public Guid Id
+    {
+      get { return Devart.Shell.Constants.SqlProviderId; }
+    }
+
+    public object SyntaxSchema
+    {
+      get { return null; }
+    }
+
+    public override IEditorSource CreateSource()
+    {
+      return new SqlServerSource(this);
+    }
+
+    public override ISchemaObjectNameConverter NameConverter
+    {
+      get { return this.nameConverter; }
+    }
+
+    /// <summary>No formatter of SQL Server's text is in the studio yet.</summary>
+    public override ICodeFormatter CreateFormatter()
+    {
+      throw new NotSupportedException("No SQL Server code formatter is in this build.");
+    }
+
+    /// <summary>No parser of SQL Server's scripts into their objects is in the studio yet.</summary>
+    public override void GetDatabaseObjects(TextReader reader, DbObjectsInfo info)
+    {
+      throw new NotSupportedException("No SQL Server script parser is in this build.");
+    }
+
+    /// <summary>A select statement (the query builder's rule) is parsed into the statement model.</summary>
+    public override object GetExpression(string text, StartParseRule startRule, ISqlScriptState state)
+    {
+      return this.GetExpression(text, CodeContext.Unknown);
+    }
+  }
+}
