@@ -20,6 +20,7 @@ namespace Devart.SytaTor.SqlServer
     /// <summary>
     /// Maps SQL Server implementations to the shared service interfaces when the module loads.
     /// </summary>
+    [IocRegistration(ContainerId = Constants.SqlProviderIdString)]
     public class IocModuleRegistration : IIocModuleRegistration
     {
         public void Register(IIocContainerBuilder builder)
