@@ -12,7 +12,7 @@ namespace Devart.SytaTor.SqlServer
   /// text through its lexer, reads words and statements from the editor's lines (split at GO lines)
   /// and keeps the server, repository and error provider that the document gives it.
   /// </summary>
-  internal class SqlServerSource : IDbSource
+  internal class SqlServerSource : IDbSource, ICodeSource
   {
     private readonly SqlServerLanguageService languageService;
     private readonly SqlServerLexer lexer = new SqlServerLexer();
@@ -49,6 +49,9 @@ namespace Devart.SytaTor.SqlServer
     }
 
     public bool IsDirty { get; set; }
+
+    /// <summary>The text the source reads when it is no editor's (a script file or string).</summary>
+    public ITextBuffer TextBuffer { get; set; }
 
     public string Moniker { get; set; }
 

@@ -30,6 +30,7 @@ namespace Devart.SytaTor.SqlServer
             builder.Register<SqlCeConnectionSupport, ICeDataConnectionSupport>();
             builder.Register<SqlServerInformation, IServerInformation>();
             builder.Register<SqlServerLanguageService, IDbLanguageService>();
+            builder.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
             builder.RegisterSingletone<global::ProductInfo, IProductInfo>(); // the studio's product (039), which the provider module reads on attach
 
             // Category, database provider, object factory and wizard factory are singletons, so
@@ -52,7 +53,7 @@ namespace Devart.SytaTor.SqlServer
 
             // The procedure executor is registered only when the SQL Server editors module is
             // present.
-            if (ServiceManager.Modules.IsModuleRegistered(Modules.SqlServerEditorsGuid))
+            if (ServiceManager.Modules != null && ServiceManager.Modules.IsModuleRegistered(Modules.SqlServerEditorsGuid))
                 builder.Register<SqlProcedureExecutor, IProcedureExecutor>();
 
             builder.Register<SqlTypesMap, IProviderTypesMap>();
