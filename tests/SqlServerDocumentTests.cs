@@ -59,5 +59,30 @@ namespace Tests
         File.Delete(file);
       }
     }
-  }
+
+    // The SQL document's editor source (the provider's language service) colours T-SQL: keywords, strings and
+    // comments each in their style, plain names in none; a block comment goes on into the next line.
+    [Fact]
+    public void TheSqlSourceColoursKeywordsStringsAndCommentsAndCarriesABlockCommentToTheNextLine()
+    {
+      object colorizer = new Devart.SytaTor.SqlServer.SqlServerLanguageService().CreateSource().CodeColorizer;
+      MethodInfo scan = colorizer.GetType().GetMethod("ScanStyles");
+      string line = "SELECT name FROM t WHERE n = 'it''s' -- note";
+      object[] args = { 0, 0, line, new short[line.Length] };
+      Assert.Equal(0, scan.Invoke(colorizer, args));
+      short[] styles = (short[])args[3];
+      short keyword = styles[0], text = styles[line.IndexOf('\'')], comment = styles[line.IndexOf("--")];
+      Assert.Equal(new short[] { keyword, keyword, 0, 0 }, new[] { styles[5], styles[line.IndexOf("WHERE")], styles[7], styles[6] });
+      Assert.True(keyword > 0 && text > 0 && comment > 0 && keyword != text && text != comment);
+      Assert.Equal(text, styles[line.IndexOf("''") + 3]);
+
+      args = new object[] { 0, 1, "GO /* a", new short[7] };
+      int state = (int)scan.Invoke(colorizer, args);
+      Assert.NotEqual(0, state);
+      args = new object[] { state, 2, "b */ GO", new short[7] };
+      Assert.Equal(0, scan.Invoke(colorizer, args));
+      Assert.Equal(comment, ((short[])args[3])[0]);
+      Assert.Equal(keyword, ((short[])args[3])[5]);
+    }
+}
 }
