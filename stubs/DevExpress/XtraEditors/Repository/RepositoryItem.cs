@@ -1117,6 +1117,11 @@ namespace DevExpress.XtraEditors.Repository
     {
       return editValue is System.Drawing.Image ? string.Empty : base.GetDisplayText(editValue);
     }
+
+    public override BaseEdit CreateEditor()
+    {
+      return new PictureEdit();
+    }
   }
 }
 
