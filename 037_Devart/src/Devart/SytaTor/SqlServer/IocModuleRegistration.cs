@@ -20,6 +20,7 @@ namespace Devart.SytaTor.SqlServer
     /// <summary>
     /// Maps SQL Server implementations to the shared service interfaces when the module loads.
     /// </summary>
+    [IocRegistration(ContainerId = Constants.SqlProviderIdString)]
     public class IocModuleRegistration : IIocModuleRegistration
     {
         public void Register(IIocContainerBuilder builder)
@@ -30,6 +31,8 @@ namespace Devart.SytaTor.SqlServer
             builder.Register<SqlServerInformation, IServerInformation>();
             builder.Register<DataConnectionHierarchy, IDataConnectionHierarchy>();
             builder.Register<DataConnectionHierarchy, IDataConnectionHierarchy>(global::StudioConstants.StructureHierarchyKey);
+            builder.Register<SqlServerLanguageService, IDbLanguageService>();
+            builder.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
             builder.RegisterSingletone<global::ProductInfo, IProductInfo>(); // the studio's product (039), which the provider module reads on attach
 
             // Category, database provider, object factory and wizard factory are singletons, so
@@ -52,7 +55,7 @@ namespace Devart.SytaTor.SqlServer
 
             // The procedure executor is registered only when the SQL Server editors module is
             // present.
-            if (ServiceManager.Modules.IsModuleRegistered(Modules.SqlServerEditorsGuid))
+            if (ServiceManager.Modules != null && ServiceManager.Modules.IsModuleRegistered(Modules.SqlServerEditorsGuid))
                 builder.Register<SqlProcedureExecutor, IProcedureExecutor>();
 
             builder.Register<SqlTypesMap, IProviderTypesMap>();
