@@ -162,6 +162,7 @@ namespace Tests
       var mef = (ICacheable)Activator.CreateInstance(studio.GetType("Devart.Shell.MefService", true), Path.Combine(Path.GetDirectoryName(studio.Location), "Studio.exe.config"));
       mef.SaveToCache(new MemoryStream());
       ServiceManager.AddService(typeof(IMefService).GUID, mef);
+      ServiceManager.AddService(typeof(IModuleManager).GUID, new Moq.Mock<IModuleManager>().Object); // the start's module manager, which 037's registration asks
       Type containerService = studio.GetType("Devart.Shell.IocContainerService", true);
       var containers = (ICacheable)Activator.CreateInstance(containerService, true);
       ServiceManager.AddService(typeof(IIocContainer).GUID, containers);
@@ -207,6 +208,7 @@ namespace Tests
       var mef = (ICacheable)Activator.CreateInstance(studio.GetType("Devart.Shell.MefService", true), Path.Combine(Path.GetDirectoryName(studio.Location), "Studio.exe.config"));
       mef.SaveToCache(new MemoryStream());
       ServiceManager.AddService(typeof(IMefService).GUID, mef);
+      ServiceManager.AddService(typeof(IModuleManager).GUID, new Moq.Mock<IModuleManager>().Object); // the start's module manager, which 037's registration asks
       ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
       var containers = (ICacheable)Activator.CreateInstance(studio.GetType("Devart.Shell.IocContainerService", true), true);
       ServiceManager.AddService(typeof(IIocContainer).GUID, containers);

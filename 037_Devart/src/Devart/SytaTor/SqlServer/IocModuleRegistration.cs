@@ -55,7 +55,7 @@ namespace Devart.SytaTor.SqlServer
 
             // The procedure executor is registered only when the SQL Server editors module is
             // present.
-            if (ServiceManager.Modules != null && ServiceManager.Modules.IsModuleRegistered(Modules.SqlServerEditorsGuid))
+            if (ServiceManager.Modules.IsModuleRegistered(Modules.SqlServerEditorsGuid))
                 builder.Register<SqlProcedureExecutor, IProcedureExecutor>();
 
             builder.Register<SqlTypesMap, IProviderTypesMap>();
