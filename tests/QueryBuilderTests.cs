@@ -117,12 +117,13 @@ namespace Tests
     // An interface that answers each call by the function given.
     private class Fake : RealProxy
     {
-      private readonly Func<string, object> answer;
-      public Fake(Type type, Func<string, object> answer) : base(type) { this.answer = answer; }
+      private readonly Func<IMethodCallMessage, object> answer;
+      public Fake(Type type, Func<string, object> answer) : this((IMethodCallMessage call) => answer(call.MethodName), type) { }
+      public Fake(Func<IMethodCallMessage, object> answer, Type type) : base(type) { this.answer = answer; }
       public override IMessage Invoke(IMessage msg)
       {
         IMethodCallMessage call = (IMethodCallMessage)msg;
-        return new ReturnMessage(answer(call.MethodName), null, 0, call.LogicalCallContext, call);
+        return new ReturnMessage(answer(call), null, 0, call.LogicalCallContext, call);
       }
     }
 
@@ -249,6 +250,73 @@ namespace Tests
       Assert.Throws<ParsingFailException>(() => Parse("SELECT a FROM t WHERE"));
       Assert.Throws<ParsingFailException>(() => Parse("SELECT 'a FROM t"));
       Assert.Throws<ParsingFailException>(() => Parse("c.Name AS", CodeContext.SelectList));
+    }
+
+    // The provider's name rules: names in double quotes, compared without case.
+    private class Names : SchemaObjectNameConverter
+    {
+      public override string IdentQuoteBegin { get { return "\""; } }
+      public override string IdentQuoteEnd { get { return "\""; } }
+      public override string Validate(string name, ValidateOptions options) { return name; }
+      public override string Build(params string[] parts) { return string.Join(".", parts); }
+      public override int Compare(string name1, string name2, ValidateOptions options) { return string.Compare(name1, name2, StringComparison.OrdinalIgnoreCase); }
+      public override bool IsEqual(string name1, string name2, ValidateOptions options) { return Compare(name1, name2, options) == 0; }
+      public override string ClearQuotes(string name) { return name.Trim('"'); }
+      public override string DoubleStringQuote(string text) { return text.Replace("'", "''"); }
+    }
+
+    // A database object (a table of columns, a column of its table) that answers its name, its table or its columns.
+    private static T DbObject<T>(string name, object owner, params string[] columns)
+    {
+      List<IDbColumn> list = new List<IDbColumn>();
+      object dbObject = new Fake(typeof(T), m => m == "get_Name" ? name : m == "get_Columns" ? list : m == "get_OwnerObject" ? owner : null).GetTransparentProxy();
+      foreach (string column in columns)
+        list.Add(DbObject<IDbColumn>(column, dbObject));
+      return (T)dbObject;
+    }
+
+    // The connection of a database of Customers and Orders, as the provider's connection support answers the analyzer.
+    private static IDataConnectionSupport Connection()
+    {
+      Dictionary<string, IDbTable> tables = new Dictionary<string, IDbTable>(StringComparer.OrdinalIgnoreCase) {
+        { "Customers", DbObject<IDbTable>("Customers", null, "Id", "Name", "Country") },
+        { "Orders", DbObject<IDbTable>("Orders", null, "Id", "CustomerId", "Total") } };
+      object language = new Language();
+      object names = new Names();
+      object factory = new Fake((IMethodCallMessage call) =>
+        call.MethodName != "CreateObject" ? null : (string)call.Args[0] == "LanguageService" ? language : (string)call.Args[0] == "SchemaObjectNameConverter" ? names
+        : (string)call.Args[0] == "Operators" ? new Operators() : null, typeof(IDatabaseProviderObjectFactory)).GetTransparentProxy();
+      return (IDataConnectionSupport)new Fake((IMethodCallMessage call) =>
+        call.MethodName == "get_Factory" ? factory : call.MethodName == "CreateObjectByType" && tables.ContainsKey((string)call.Args[0]) ? tables[(string)call.Args[0]] : null, typeof(IDataConnectionSupport)).GetTransparentProxy();
+    }
+
+    [Fact]
+    public void ResolveReferences_BindsALoadedQueryToItsTables_MovesWhereComparisonsOfTwoTablesIntoJoins()
+    {
+      IDataConnectionSupport connection = Connection();
+      SelectStatement statement = (SelectStatement)Parse("select c.Name, COUNT(o.Id) Orders from Customers c, Orders o"
+        + " where o.CustomerId = c.Id and Country = 'DE' group by c.Name order by Orders desc");
+
+      new SelectStatementAnalyzer(connection).ResolveReferences(statement);
+
+      Assert.Equal("Customers", ((IDbObject)statement.FromList[0].Reference).Name);
+      Assert.Equal("Name", ((IDbObject)statement.SelectList[0].Reference).Name);
+      Assert.Same(statement.FromList[0], statement.JoinList[0].RightJoinItem);
+      Assert.Equal("SELECT c.Name, COUNT(o.Id) AS Orders FROM Orders o Inner Join Customers c ON o.CustomerId = c.Id"
+        + " WHERE c.Country = 'DE' GROUP BY c.Name ORDER BY Orders Desc", Sql(statement));
+    }
+
+    [Fact]
+    public void Analyze_RefusesNamesNoTableOrMoreThanOneTableGives_AndAliasesInWhere()
+    {
+      SelectStatementAnalyzer analyzer = new SelectStatementAnalyzer(Connection());
+      Func<string, SelectStatement> load = text => { SelectStatement s = (SelectStatement)Parse(text); analyzer.ResolveReferences(s); return s; };
+
+      Assert.Throws<AnalyzerException>(() => load("select c.Phone from Customers c"));
+      Assert.Throws<AnalyzerException>(() => load("select Id from Customers c, Orders o"));
+      Assert.Throws<AnalyzerException>(() => load("select c.Name N from Customers c where N = 'x'"));
+      Assert.Throws<AnalyzerException>(() => load("select c.Name N, c.Id N from Customers c"));
+      Assert.Equal("SELECT c.Name FROM Customers c", Sql(load("select c.Name from Customers c, dual")));
     }
   }
 }

@@ -20,6 +20,18 @@ namespace Devart.SytaTor
 
     public abstract bool IsEqual(string name1, string name2, ValidateOptions options);
 
+    /// <summary>Compares two names as the server does; with quoted, either may be given quoted.</summary>
+    public virtual int Compare(string name1, string name2, bool quoted = true)
+    {
+      return Compare(name1, name2, quoted ? ValidateOptions.Comparison | ValidateOptions.QuotedIdentifier : ValidateOptions.Comparison);
+    }
+
+    /// <summary>Joins the parts of a name (Full: all of them, dot-separated, as Build(parts)).</summary>
+    public virtual string Build(SchemaObjectNameFormat format, params string[] parts)
+    {
+      return Build(parts);
+    }
+
     public abstract string ClearQuotes(string name);
 
     public abstract string DoubleStringQuote(string text);

@@ -42,6 +42,8 @@ namespace Devart.SytaTor
     KeywordQuoted = QuoteIfKeyword,
     /// <summary>A name with characters an identifier may not hold is quoted (second name of QuoteIfNeeded).</summary>
     HaveInvalidCharsQuoted = QuoteIfNeeded,
+    /// <summary>An identifier is quoted where it needs it (third name of QuoteIfNeeded).</summary>
+    IdentifierQuote = QuoteIfNeeded,
     AllowBrackets = 0x8000000,
     BareSyntax = 0x10000000,
     ForceQuote = 0x20000000,

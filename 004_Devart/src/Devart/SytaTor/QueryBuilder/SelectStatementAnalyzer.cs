@@ -8,6 +8,7 @@ namespace Devart.SytaTor.QueryBuilder
     using Devart.SytaTor.LanguageService.StatementExpressions;
     using Devart.SytaTor.Utils;
     using Devart.Shell;
+    using Devart.Shell.LanguageService;
 
     /// <summary>
     /// Resolves the names in a SELECT statement built by the query designer. Each pass (Describe,

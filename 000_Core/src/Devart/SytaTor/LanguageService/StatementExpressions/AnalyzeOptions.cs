@@ -4,7 +4,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
   /// <summary>
   /// The passes of the statement analyzer: describe the items, resolve their references, record the links
-  /// (joins) between them, clear their text; General runs these four, Optimize tidies the ORDER BY list.
+  /// (joins) between them, clear their text; General resolves the references and records the links, Optimize tidies the ORDER BY list.
   /// </summary>
   [Flags]
   public enum AnalyzeOptions
@@ -15,6 +15,6 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     Links = 4,
     ClearText = 8,
     Optimize = 16,
-    General = Describe | References | Links | ClearText
+    General = References | Links
   }
 }

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using Devart.Shell;
+
 namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
   /// <summary>
@@ -31,6 +35,9 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     /// <summary>The object (a table, a column) that the node names.</summary>
     public object Reference { get; set; }
 
+    /// <summary>Where the node's text stands in the query text.</summary>
+    public TextSpan TextSpan { get; set; }
+
     /// <summary>The nearest select statement that holds the node (the node itself for a statement).</summary>
     public SelectStatement Statement
     {
@@ -43,9 +50,71 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       }
     }
 
+    /// <summary>The clause of its nearest statement that holds the node (Unknown outside a statement).</summary>
+    public SelectClauseType SelectClauseType
+    {
+      get
+      {
+        for (Expression e = this; e.ParentExpression != null; e = e.ParentExpression)
+        {
+          SelectStatement statement = e.ParentExpression as SelectStatement;
+          if (statement != null)
+            return statement.GetClauseType(e);
+        }
+        return SelectClauseType.Unknown;
+      }
+    }
+
+    /// <summary>
+    /// The node's name: a wildcard's qualifier with ".*"; a name whose text the analysis cleared comes from its
+    /// reference (the column's name after the FROM item that gives it, or the alias of the select item it names).
+    /// </summary>
     public virtual string GetIdentifier(IdentifierOptions options)
     {
-      return Text;
+      if (ExpressionType == ExpressionType.WildcardIdentifier)
+        return string.IsNullOrEmpty(Text) ? "*" : Text.EndsWith("*", StringComparison.Ordinal) ? Text : Text + ".*";
+      if (!string.IsNullOrEmpty(Text) || ExpressionType != ExpressionType.Reference)
+        return Text;
+      for (SelectStatement statement = Statement; statement != null; statement = statement.ParentExpression == null ? null : statement.ParentExpression.Statement)
+      {
+        foreach (FromListItem item in statement.FromList)
+          if (item.Links.Contains(this))
+            return item.GetIdentifier(IdentifierOptions.MarkAliases | IdentifierOptions.SkipWildCards) + "." + statement.GetName(Reference, false);
+        foreach (SelectListItem item in statement.SelectList)
+          if (item.Links.Contains(this))
+            return item.GetIdentifier(IdentifierOptions.MarkAliases);
+      }
+      return Statement == null ? Text : Statement.GetName(Reference, false);
+    }
+
+    /// <summary>Whether the node says the same as the other: the same kind, text and reference, and equal parts.</summary>
+    public virtual bool IsEqual(Expression expression)
+    {
+      if (expression == null || expression.GetType() != GetType() || expression.ExpressionType != ExpressionType
+        || !string.Equals(expression.Text, Text, StringComparison.OrdinalIgnoreCase) || expression.Reference != Reference)
+        return false;
+      List<Expression> parts = new List<Expression>(GetParts()), otherParts = new List<Expression>(expression.GetParts());
+      if (parts.Count != otherParts.Count)
+        return false;
+      for (int i = 0; i < parts.Count; i++)
+        if (parts[i] == null ? otherParts[i] != null : !parts[i].IsEqual(otherParts[i]))
+          return false;
+      return true;
+    }
+
+    /// <summary>The nodes the node holds (a list's items, a wrapped expression, a join's condition, a statement's clauses).</summary>
+    public virtual IEnumerable<Expression> GetParts()
+    {
+      yield break;
+    }
+
+    /// <summary>Gives the other node this node's text, kind, reference and span.</summary>
+    public void CopyTo(Expression expression)
+    {
+      expression.Text = Text;
+      expression.ExpressionType = ExpressionType;
+      expression.Reference = Reference;
+      expression.TextSpan = TextSpan;
     }
 
     public override string ToString()

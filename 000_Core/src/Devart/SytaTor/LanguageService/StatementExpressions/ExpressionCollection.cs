@@ -64,6 +64,21 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       items.Add(Own(item));
     }
 
+    public bool Replace(Expression oldExpression, Expression newExpression)
+    {
+      int index = items.IndexOf(oldExpression as T);
+      if (index < 0 || !(newExpression is T))
+        return false;
+      this[index] = (T)newExpression;
+      return true;
+    }
+
+    public override IEnumerable<Expression> GetParts()
+    {
+      foreach (T item in items)
+        yield return item;
+    }
+
     public void Insert(int index, T item)
     {
       items.Insert(index, Own(item));

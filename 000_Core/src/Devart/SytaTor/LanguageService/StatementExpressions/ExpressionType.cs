@@ -10,6 +10,12 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     Reference,
     WildcardIdentifier,
     Join,
-    SelectStatement
+    SelectStatement,
+    /// <summary>The names the analyzer reads the kinds by: a column (or table) name, a wildcard, a literal, a subquery, a composite node.</summary>
+    ColumnReference = Reference,
+    AsteriskReference = WildcardIdentifier,
+    Literal = Expression,
+    Select = SelectStatement,
+    GeneralComplex = Join
   }
 }

@@ -1,10 +1,17 @@
+using System.Collections.Generic;
+
 namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
-  /// <summary>An item of a FROM list: a table's name (or a subquery), its alias and the text that follows it.</summary>
-  public class FromListItem : Expression
+  /// <summary>
+  /// An item of a FROM list: a table's name (or the subquery it wraps), its alias and the text that follows it.
+  /// Links are the joins and the nodes of the statement that name the item's columns.
+  /// </summary>
+  public class FromListItem : CompoundExpression
   {
+    private readonly List<Expression> links = new List<Expression>();
+
     public FromListItem(string text)
-      : base(text)
+      : base(text, null)
     {
     }
 
@@ -12,14 +19,32 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 
     public string PostOptions { get; set; }
 
-    /// <summary>The alias with MarkAliases; else the name, without its schema with SkipWildCards.</summary>
+    public List<Expression> Links
+    {
+      get { return links; }
+    }
+
+    /// <summary>
+    /// The alias with MarkAliases or SkipWildCards (the name the statement knows the item by); else the name (the
+    /// table's, once the analysis cleared the text), without its schema with SkipWildCards.
+    /// </summary>
     public override string GetIdentifier(IdentifierOptions options)
     {
-      if ((options & IdentifierOptions.MarkAliases) != 0 && !string.IsNullOrEmpty(Alias))
+      if ((options & (IdentifierOptions.MarkAliases | IdentifierOptions.SkipWildCards)) != 0 && !string.IsNullOrEmpty(Alias))
         return Alias;
-      if ((options & IdentifierOptions.SkipWildCards) != 0 && Text != null)
-        return Text.Substring(Text.LastIndexOf('.') + 1);
-      return Text;
+      IDbObject table = Reference as IDbObject;
+      string name = string.IsNullOrEmpty(Text) && table != null ? ((options & IdentifierOptions.SkipWildCards) != 0 || string.IsNullOrEmpty(table.FullName) ? table.Name : table.FullName) : Text;
+      if ((options & IdentifierOptions.SkipWildCards) != 0 && name != null)
+        return name.Substring(name.LastIndexOf('.') + 1);
+      return name;
+    }
+
+    /// <summary>The column of the item's table (or subquery) with its name after the item's alias.</summary>
+    public ColumnInfo CreateColumnInfo(object column)
+    {
+      SelectStatement statement = Statement;
+      string name = statement == null ? column.ToString() : statement.GetName(column, false);
+      return new ColumnInfo(this, column, GetIdentifier(IdentifierOptions.MarkAliases | IdentifierOptions.SkipWildCards) + "." + name);
     }
   }
 }

@@ -1,10 +1,15 @@
 namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
-  /// <summary>An item of a GROUP BY or ORDER BY list, with its sort order.</summary>
-  public class GroupListItem : Expression
+  /// <summary>An item of a GROUP BY or ORDER BY list (a name, or the complex expression it wraps), with its sort order.</summary>
+  public class GroupListItem : CompoundExpression
   {
+    public GroupListItem()
+      : this(null)
+    {
+    }
+
     public GroupListItem(string text)
-      : base(text)
+      : base(text, null)
     {
     }
 

@@ -11,6 +11,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     MarkAliases = 2,
     IdentifierQuotationOnDemand = 4,
     DotsInMultiIdentifier = 8,
-    OmitQuotation = 16
+    OmitQuotation = 16,
+    RemoveDatabase = 32
   }
 }

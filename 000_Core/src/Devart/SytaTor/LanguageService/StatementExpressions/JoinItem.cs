@@ -14,7 +14,24 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 
     public JoinType JoinType { get; set; }
 
-    public Expression Condition { get; set; }
+    private Expression condition;
+
+    /// <summary>The join's condition, held by the join.</summary>
+    public Expression Condition
+    {
+      get { return condition; }
+      set
+      {
+        condition = value;
+        if (value != null)
+          value.ParentExpression = this;
+      }
+    }
+
+    public override System.Collections.Generic.IEnumerable<Expression> GetParts()
+    {
+      yield return condition;
+    }
 
     public string PreOptions { get; set; }
 

@@ -1,40 +1,22 @@
-using System.Collections.Generic;
-
 namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
   /// <summary>
   /// Operands joined by operators (a AND b AND c, a + b): one operator for all of them, or operator i
   /// between operand i and i+1.
   /// </summary>
-  public class MultiOperation : Expression
+  public class MultiOperation : ExpressionCollection<Expression>
   {
-    private readonly List<Expression> operands = new List<Expression>();
-    private readonly List<string> operators = new List<string>();
+    private readonly System.Collections.Generic.List<string> operators = new System.Collections.Generic.List<string>();
 
-    public MultiOperation()
-    {
-      ExpressionType = ExpressionType.Join;
-    }
-
-    public List<string> Operators
+    public System.Collections.Generic.List<string> Operators
     {
       get { return operators; }
     }
 
-    public int Count
+    public override bool IsEqual(Expression expression)
     {
-      get { return operands.Count; }
-    }
-
-    public Expression this[int index]
-    {
-      get { return operands[index]; }
-    }
-
-    public void Add(Expression operand)
-    {
-      operand.ParentExpression = this;
-      operands.Add(operand);
+      MultiOperation other = expression as MultiOperation;
+      return other != null && string.Join(" ", operators) == string.Join(" ", other.operators) && base.IsEqual(expression);
     }
   }
 }

@@ -61,6 +61,12 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       return associative.Contains(name);
     }
 
+    /// <summary>Whether the operator compares its two operands (=, &lt;&gt;, &lt;, &gt;, &lt;=, &gt;=).</summary>
+    public bool IsComparisonOperator(string name)
+    {
+      return Array.IndexOf(new[] { "Equality", "Inequality", "Less", "Greater", "LessOrEqual", "GreaterOrEqual" }, name) >= 0;
+    }
+
     public bool IsAssociativeOperator(string name)
     {
       return associative.Contains(name);

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using Devart.Shell;
 
 namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
@@ -22,7 +26,8 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 
     private T Own<T>(T list) where T : Expression
     {
-      list.ParentExpression = this;
+      if (list != null)
+        list.ParentExpression = this;
       return list;
     }
 
@@ -39,11 +44,25 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 
     public ExpressionCollection<JoinItem> JoinList { get; private set; }
 
-    public Expression WhereList { get; set; }
+    private Expression whereList;
+    private Expression havingList;
+    private readonly List<SelectStatement> subqueries = new List<SelectStatement>();
+
+    /// <summary>The WHERE condition, held by the statement.</summary>
+    public Expression WhereList
+    {
+      get { return whereList; }
+      set { whereList = Own(value); }
+    }
 
     public GroupItemCollection GroupList { get; private set; }
 
-    public Expression HavingList { get; set; }
+    /// <summary>The HAVING condition, held by the statement.</summary>
+    public Expression HavingList
+    {
+      get { return havingList; }
+      set { havingList = Own(value); }
+    }
 
     public GroupItemCollection OrderList { get; private set; }
 
@@ -57,7 +76,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     /// <summary>Whether the item is the bare "*" (all columns of all tables).</summary>
     public static bool IsGlobalMultiIdentifier(SelectListItem item)
     {
-      return item != null && item.Text != null && item.Text.Trim() == "*";
+      return item != null && item.Text != null && (item.Text.Trim() == "*" || (item.Text.Length == 0 && item.ExpressionType == ExpressionType.WildcardIdentifier));
     }
 
     /// <summary>Whether a join of the item's statement joins the item.</summary>
@@ -70,6 +89,12 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     /// <summary>The name the statement gives the referenced object (a table item without an alias goes by it).</summary>
     public string GetName(object reference, bool fullName)
     {
+      IDbObject dbObject = reference as IDbObject;
+      if (dbObject != null)
+        return fullName && !string.IsNullOrEmpty(dbObject.FullName) ? dbObject.FullName : dbObject.Name;
+      SelectListItem item = reference as SelectListItem;
+      if (item != null)
+        return !string.IsNullOrEmpty(item.Alias) ? item.Alias : item.Reference != null ? GetName(item.Reference, fullName) : item.GetIdentifier(IdentifierOptions.SkipWildCards);
       return reference == null ? null : reference.ToString();
     }
 
@@ -89,6 +114,333 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
         group.Add(join);
       }
       return groups;
+    }
+
+    /// <summary>The operators of the statement's language (null: the provider's are asked for).</summary>
+    public Operators Operators { get; set; }
+
+    /// <summary>The provider's rules for names, by which the analysis compares them.</summary>
+    public SchemaObjectNameConverter NameConverter { get; set; }
+
+    /// <summary>The longest alias the server takes (0: no limit).</summary>
+    public int MaxAliasLength { get; set; }
+
+    /// <summary>Whether the select list holds a wildcard (*, t.*).</summary>
+    public bool AsteriskSelected
+    {
+      get { return SelectList.Any(item => item.ExpressionType == ExpressionType.AsteriskReference || IsGlobalMultiIdentifier(item)); }
+    }
+
+    /// <summary>The subqueries whose analysis ended within this statement's (Subscribe).</summary>
+    public IList<SelectStatement> SubQueries
+    {
+      get { return subqueries; }
+    }
+
+    public override IEnumerable<Expression> GetParts()
+    {
+      return new Expression[] { SelectList, FromList, JoinList, WhereList, GroupList, HavingList, OrderList };
+    }
+
+    /// <summary>The clause that the statement's own part is.</summary>
+    public SelectClauseType GetClauseType(Expression part)
+    {
+      if (part == SelectList) return SelectClauseType.SelectList;
+      if (part == FromList) return SelectClauseType.FromList;
+      if (part == JoinList) return SelectClauseType.JoinList;
+      if (part == WhereList) return SelectClauseType.WhereList;
+      if (part == GroupList) return SelectClauseType.GroupList;
+      if (part == HavingList) return SelectClauseType.HavingList;
+      if (part == OrderList) return SelectClauseType.OrderList;
+      return SelectClauseType.Unknown;
+    }
+
+    private bool SameName(string name1, string name2)
+    {
+      return NameConverter != null ? NameConverter.Compare(name1, name2, false) == 0 : string.Equals(name1, name2, StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>Refuses an alias that one of the items has already (by the names' rules, or exactly with caseSensitive).</summary>
+    public void CheckAlias(string alias, IList<FromListItem> items, bool caseSensitive)
+    {
+      foreach (FromListItem item in items)
+        if (caseSensitive ? item.Alias == alias : SameName(item.Alias, alias))
+          throw new MessageException(string.Format(CultureInfo.CurrentCulture, DbErrorsRes.AliasExists, alias));
+    }
+
+    /// <summary>Refuses a select item's alias longer than the server takes.</summary>
+    public void CheckSelectAliases()
+    {
+      foreach (SelectListItem item in SelectList)
+        if (MaxAliasLength > 0 && item.Alias != null && item.Alias.Length > MaxAliasLength)
+          throw new MessageException(string.Format(CultureInfo.CurrentCulture, DbErrorsRes.AliasNotAllowed, item.Alias));
+    }
+
+    private string UniqueAlias(string name, IEnumerable<string> taken)
+    {
+      List<string> names = taken.Where(n => !string.IsNullOrEmpty(n)).ToList();
+      string alias = name;
+      for (int i = 1; names.Any(n => SameName(n, alias)); i++)
+      {
+        string number = i.ToString(CultureInfo.InvariantCulture);
+        alias = (MaxAliasLength > 0 && name.Length + number.Length > MaxAliasLength ? name.Substring(0, MaxAliasLength - number.Length) : name) + number;
+      }
+      return alias;
+    }
+
+    /// <summary>Gives the FROM item an alias of its table's name (a subquery: "t"), with a number where another item has it.</summary>
+    public void GenerateFromItemAlias(FromListItem item)
+    {
+      string name = item.ExpressionType == ExpressionType.GeneralComplex ? "t" : item.GetIdentifier(IdentifierOptions.SkipWildCards);
+      item.Alias = UniqueAlias(name, FromList.Where(other => other != item).Select(other => other.Alias));
+    }
+
+    /// <summary>Gives the select item an alias "Expr" with a number that no other item's alias (nor, within a subquery, column name) has.</summary>
+    public void GenerateColumnAlias(SelectListItem item, bool aliasesOnly)
+    {
+      IEnumerable<string> taken = SelectList.Where(other => other != item).Select(other => other.Alias);
+      if (!aliasesOnly)
+        taken = taken.Concat(SelectList.Where(other => other != item && other.ExpressionType == ExpressionType.ColumnReference).Select(other => GetName(other, false)));
+      item.Alias = UniqueAlias("Expr", taken.Concat(new[] { "Expr" }));
+    }
+
+    /// <summary>Whether the item is more than a name, a wildcard or (unless literals) a literal; with subqueries, a subquery counts.</summary>
+    public bool IsComplex(SelectListItem item, SelectClauseType clause, bool literals, bool subqueries)
+    {
+      switch (item.ExpressionType)
+      {
+        case ExpressionType.GeneralComplex:
+          return subqueries || FindSubQueries(item, 0, null) == 0;
+        case ExpressionType.Literal:
+          return literals;
+        default:
+          return false;
+      }
+    }
+
+    /// <summary>The subqueries within the expression (the enumerator sees each and may stop the search): their count.</summary>
+    public static int FindSubQueries(Expression expression, int transitionOffset, SubQueryEnumerator enumerator)
+    {
+      int count = 0;
+      Stack<Expression> pending = new Stack<Expression>(expression.GetParts());
+      while (pending.Count > 0)
+      {
+        Expression part = pending.Pop();
+        if (part == null)
+          continue;
+        SelectStatement subquery = part as SelectStatement;
+        if (subquery != null)
+        {
+          count++;
+          if (enumerator != null && enumerator(subquery, transitionOffset))
+            break;
+        }
+        foreach (Expression inner in part.GetParts())
+          pending.Push(inner);
+      }
+      return count;
+    }
+
+    /// <summary>The position in the select list that a number of ORDER BY or GROUP BY names (0: no number).</summary>
+    public static int GetGliIndex(GroupListItem item)
+    {
+      int index;
+      return int.TryParse(item.Text, NumberStyles.Integer, CultureInfo.InvariantCulture, out index) ? index : 0;
+    }
+
+    /// <summary>The item that the handler finds for the expression in the statements around the statement, nearest first.</summary>
+    public static Expression FindItemInSuperQueries(SelectStatement statement, Expression expression, SelectClauseType clause, FindItemHandler find)
+    {
+      for (SelectStatement outer = Outer(statement); outer != null; outer = Outer(outer))
+      {
+        Expression item = find(outer, expression, clause);
+        if (item != null)
+          return item;
+      }
+      return null;
+    }
+
+    private static SelectStatement Outer(SelectStatement statement)
+    {
+      return statement.ParentExpression == null ? null : statement.ParentExpression.Statement;
+    }
+
+    /// <summary>The join whose condition holds the expression.</summary>
+    public static JoinItem FindJoinByCondition(Expression expression)
+    {
+      for (Expression e = expression; e != null; e = e.ParentExpression)
+        if (e is JoinItem)
+          return (JoinItem)e;
+      return null;
+    }
+
+    /// <summary>The chain of joins that holds the join.</summary>
+    public JoinGroup FindFirstJoinGroup(JoinItem join)
+    {
+      return GetJoinGroups().FirstOrDefault(group => group.Contains(join));
+    }
+
+    /// <summary>Puts the new node in the old one's place within the parent (a list, a wrapper, a join, a statement's condition).</summary>
+    public static void SwapExpressions(Expression parent, Expression oldExpression, Expression newExpression)
+    {
+      if (oldExpression == newExpression || parent == null)
+        return;
+      IExpressionCollection list = parent as IExpressionCollection;
+      CompoundExpression compound = parent as CompoundExpression;
+      JoinItem join = parent as JoinItem;
+      SelectStatement statement = parent as SelectStatement;
+      if (list != null)
+        list.Replace(oldExpression, newExpression);
+      else if (compound != null && compound.Expression == oldExpression)
+        compound.Expression = newExpression;
+      else if (join != null && join.Condition == oldExpression)
+        join.Condition = newExpression;
+      else if (statement != null && statement.WhereList == oldExpression)
+        statement.WhereList = newExpression;
+      else if (statement != null && statement.HavingList == oldExpression)
+        statement.HavingList = newExpression;
+      else
+        return;
+      oldExpression.ParentExpression = null;
+    }
+
+    /// <summary>
+    /// Takes a part out of its condition: out of an AND or OR list (a list left with one operand gives way to it),
+    /// or the whole WHERE, HAVING or join condition.
+    /// </summary>
+    public static void DropPartExpression(Expression part)
+    {
+      Expression parent = part.ParentExpression;
+      MultiOperation operation = parent as MultiOperation;
+      if (operation != null)
+      {
+        int index = operation.IndexOf(part);
+        operation.RemoveAt(index);
+        if (operation.Operators.Count > 1)
+          operation.Operators.RemoveAt(Math.Max(0, index - 1));
+        if (operation.Count == 1)
+          SwapExpressions(operation.ParentExpression, operation, operation[0]);
+      }
+      else if (parent != null)
+        SwapExpressions(parent, part, null);
+      part.ParentExpression = null;
+    }
+
+    /// <summary>Adds the part to the condition with AND (OR with useOr): to its list where the condition is one, else a new one of both.</summary>
+    public static void InsertExpression(ref Expression condition, Expression part, bool useOr)
+    {
+      string op = useOr ? "Or" : "And";
+      MultiOperation operation = condition as MultiOperation;
+      if (condition == null)
+        condition = part;
+      else if (operation != null && operation.Operators.Count == 1 && operation.Operators[0] == op)
+        operation.Add(part);
+      else
+      {
+        operation = new MultiOperation();
+        operation.Operators.Add(op);
+        operation.Add(condition);
+        operation.Add(part);
+        condition = operation;
+      }
+    }
+
+    /// <summary>The FROM item (of this statement or one around it) whose links hold the column.</summary>
+    private static FromListItem LinkedItem(Expression column)
+    {
+      for (SelectStatement statement = column.Statement; statement != null; statement = Outer(statement))
+        foreach (FromListItem item in statement.FromList)
+          if (item.Links.Contains(column))
+            return item;
+      return null;
+    }
+
+    private static IEnumerable<Expression> Columns(Expression expression)
+    {
+      if (expression == null || expression is SelectStatement)
+        yield break;
+      if (expression.ExpressionType == ExpressionType.ColumnReference)
+        yield return expression;
+      foreach (Expression part in expression.GetParts())
+        foreach (Expression column in Columns(part))
+          yield return column;
+    }
+
+    /// <summary>
+    /// Refuses a join condition (once the columns are linked) that names a column of a FROM item of this statement
+    /// that is neither side of the join nor an item joined before it in its chain.
+    /// </summary>
+    public void ValidateJoinCondition(Expression condition, JoinItem join, bool linked)
+    {
+      if (condition == null || !linked)
+        return;
+      JoinGroup group = FindFirstJoinGroup(join);
+      List<FromListItem> joined = new List<FromListItem>();
+      foreach (JoinItem item in group.Take(group.IndexOf(join) + 1))
+        joined.AddRange(new[] { item.LeftJoinItem, item.RightJoinItem });
+      foreach (Expression column in Columns(condition))
+      {
+        FromListItem item = LinkedItem(column);
+        if (item != null && item.Statement == this && !joined.Contains(item))
+          throw new MessageException(string.Format(CultureInfo.CurrentCulture, DbErrorsRes.InvalidJoinCondition, column.GetIdentifier(IdentifierOptions.None)));
+      }
+    }
+
+    /// <summary>
+    /// Writes each comparison of a join's condition (alone or in its AND list) between a column of the right item
+    /// and one of the left item the other way round, so that the left item's column comes first.
+    /// </summary>
+    public void NormalizeJoinConditions()
+    {
+      Dictionary<string, string> mirrored = new Dictionary<string, string> { { "Equality", "Equality" }, { "Inequality", "Inequality" },
+        { "Less", "Greater" }, { "Greater", "Less" }, { "LessOrEqual", "GreaterOrEqual" }, { "GreaterOrEqual", "LessOrEqual" } };
+      foreach (JoinItem join in JoinList)
+      {
+        MultiOperation condition = join.Condition as MultiOperation;
+        if (condition == null)
+          continue;
+        IEnumerable<Expression> comparisons = condition.Operators.Count == 1 && condition.Operators[0] == "And" ? condition : new Expression[] { condition };
+        foreach (MultiOperation comparison in comparisons.OfType<MultiOperation>().ToList())
+        {
+          string mirror;
+          if (comparison.Count != 2 || comparison.Operators.Count != 1 || !mirrored.TryGetValue(comparison.Operators[0], out mirror))
+            continue;
+          if (LinkedItem(comparison[0]) == join.RightJoinItem && LinkedItem(comparison[1]) == join.LeftJoinItem)
+          {
+            Expression left = comparison[0], right = comparison[1];
+            comparison.Clear();
+            comparison.Add(right);
+            comparison.Add(left);
+            comparison.Operators[0] = mirror;
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// The columns that a FROM item (all the statement's items with null) gives: its table's, or its subquery's select
+    /// items. The two flags of the designer's column lists change nothing here.
+    /// </summary>
+    public IList<ColumnInfo> GetAvailableColumns(FromListItem fromItem, bool qualified, bool validated)
+    {
+      List<ColumnInfo> columns = new List<ColumnInfo>();
+      foreach (FromListItem item in fromItem == null ? (IEnumerable<FromListItem>)FromList : new[] { fromItem })
+      {
+        SelectStatement subquery = item.Expression as SelectStatement;
+        IDbColumnsContainer table = item.Reference as IDbColumnsContainer;
+        if (subquery != null)
+          columns.AddRange(subquery.SelectList.Select(column => item.CreateColumnInfo(column)));
+        else if (table != null)
+          columns.AddRange(table.Columns.Select(column => item.CreateColumnInfo(column)));
+      }
+      return columns;
+    }
+
+    /// <summary>Takes in a subquery whose analysis ended within this statement's.</summary>
+    public void Subscribe(SelectStatement subquery)
+    {
+      if (!subqueries.Contains(subquery))
+        subqueries.Add(subquery);
     }
   }
 }

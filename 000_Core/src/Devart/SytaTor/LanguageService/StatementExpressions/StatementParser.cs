@@ -165,8 +165,8 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     private SelectListItem ParseSelectItem()
     {
       int start = position;
-      ParseOr();
-      SelectListItem item = new SelectListItem(Slice(start));
+      Expression expression = ParseOr();
+      SelectListItem item = Wrap(new SelectListItem(Slice(start)), expression);
       item.Alias = ParseAlias();
       return item;
     }
@@ -174,12 +174,31 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     private GroupListItem ParseGroupItem(bool sorted)
     {
       int start = position;
-      ParseOr();
-      GroupListItem item = new GroupListItem(Slice(start));
+      Expression expression = ParseOr();
+      GroupListItem item = Wrap(new GroupListItem(Slice(start)), expression);
       if (sorted && Accept("DESC"))
         item.Order = OrderType.Desc;
       else if (sorted && Accept("ASC"))
         item.Order = OrderType.Asc;
+      return item;
+    }
+
+    /// <summary>
+    /// The item takes a name, a wildcard (by its qualifier) or a literal as its own kind and text, and wraps any
+    /// other expression (an operation, a function, a subquery) as a complex item.
+    /// </summary>
+    private static T Wrap<T>(T item, Expression expression) where T : CompoundExpression
+    {
+      if (expression.GetType() == typeof(Expression))
+      {
+        item.ExpressionType = expression.ExpressionType;
+        item.Text = expression.Text;
+      }
+      else
+      {
+        item.ExpressionType = ExpressionType.GeneralComplex;
+        item.Expression = expression;
+      }
       return item;
     }
 
@@ -201,15 +220,16 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     private FromListItem ParseTableItem()
     {
       int start = position;
+      SelectStatement subquery = null;
       if (IsSymbol("("))
       {
         position++;
-        ParseStatement(new Expression());
+        subquery = ParseStatement(new Expression());
         Expect(")");
       }
       else
         ParseName();
-      FromListItem item = new FromListItem(Slice(start));
+      FromListItem item = new FromListItem(Slice(start)) { ExpressionType = subquery == null ? ExpressionType.ColumnReference : ExpressionType.GeneralComplex, Expression = subquery };
       item.Alias = ParseAlias();
       return item;
     }
@@ -429,13 +449,14 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       if (IsSymbol("*"))
       {
         position++;
-        return new Expression("*") { ExpressionType = ExpressionType.WildcardIdentifier };
+        return new Expression(string.Empty) { ExpressionType = ExpressionType.WildcardIdentifier };
       }
       if ((token.Kind != TokenKind.Word || keywords.Contains(token.Text)) && token.Kind != TokenKind.Quoted)
         throw Error();
       bool wildcard = ParseName();
       if (!IsSymbol("("))
-        return new Expression(Slice(start)) { ExpressionType = wildcard ? ExpressionType.WildcardIdentifier : ExpressionType.Reference };
+        return wildcard ? new Expression(Slice(start).TrimEnd('*').TrimEnd().TrimEnd('.').TrimEnd()) { ExpressionType = ExpressionType.WildcardIdentifier }
+          : new Expression(Slice(start)) { ExpressionType = ExpressionType.Reference };
       string function = Slice(start);
       position++;
       Expression argument = null;
