@@ -318,5 +318,30 @@ namespace Tests
       Assert.Throws<AnalyzerException>(() => load("select c.Name N, c.Id N from Customers c"));
       Assert.Equal("SELECT c.Name FROM Customers c", Sql(load("select c.Name from Customers c, dual")));
     }
+
+    [Fact]
+    public void Analyze_ReadsWhatTheDesignerAddsClauseByClause_IntoTheSelectItBuilds()
+    {
+      SelectStatementAnalyzer analyzer = new SelectStatementAnalyzer(Connection());
+      SelectStatement statement = new SelectStatement(new Language(), null);
+      Func<SelectClauseType, string, Expression> read = (clause, text) => analyzer.Analyze(statement, clause, text, null);
+      FromListItem customers = (FromListItem)read(SelectClauseType.FromList, "Customers");
+      statement.FromList.Add(customers);
+      FromListItem orders = (FromListItem)read(SelectClauseType.FromList, "Orders o");
+      statement.FromList.Add(orders);
+      Assert.Equal("Customers1", ((FromListItem)read(SelectClauseType.FromList, "Customers")).Alias);
+
+      statement.JoinList.Add(new JoinItem { LeftJoinItem = customers, RightJoinItem = orders, JoinType = JoinType.LeftJoin,
+        Condition = read(SelectClauseType.JoinList, "Customers.Id = o.CustomerId") });
+      statement.SelectList.Add((SelectListItem)read(SelectClauseType.SelectList, "Name"));
+      statement.SelectList.Add((SelectListItem)read(SelectClauseType.SelectList, "SUM(o.Total) AS Spent"));
+      statement.WhereList = read(SelectClauseType.WhereList, "Country = 'DE' OR Total > 100");
+      statement.GroupList.Add((GroupListItem)read(SelectClauseType.GroupList, "Name"));
+      statement.OrderList.Add((GroupListItem)read(SelectClauseType.OrderList, "Spent DESC"));
+
+      Assert.Equal("SELECT Customers.Name, SUM(o.Total) AS Spent FROM Customers Left Outer Join Orders o ON Customers.Id = o.CustomerId"
+        + " WHERE Customers.Country = 'DE' OR o.Total > 100 GROUP BY Customers.Name ORDER BY Spent Desc", Sql(statement));
+      Assert.Throws<AnalyzerException>(() => read(SelectClauseType.WhereList, "Spent > 1"));
+    }
   }
 }
