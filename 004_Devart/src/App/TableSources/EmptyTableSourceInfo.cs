@@ -2,6 +2,7 @@ using System.Collections;
 using Devart.SytaTor;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.StatementExpressions;
+using Devart.SytaTor.QueryBuilder;
 
 namespace App.TableSources
 {
