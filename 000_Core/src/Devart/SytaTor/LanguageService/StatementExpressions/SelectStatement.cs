@@ -46,7 +46,6 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 
     private Expression whereList;
     private Expression havingList;
-    private readonly List<SelectStatement> subqueries = new List<SelectStatement>();
 
     /// <summary>The WHERE condition, held by the statement.</summary>
     public Expression WhereList
@@ -131,11 +130,8 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       get { return SelectList.Any(item => item.ExpressionType == ExpressionType.AsteriskReference || IsGlobalMultiIdentifier(item)); }
     }
 
-    /// <summary>The subqueries whose analysis ended within this statement's (Subscribe).</summary>
-    public IList<SelectStatement> SubQueries
-    {
-      get { return subqueries; }
-    }
+    /// <summary>A change of the statement's model (or of a subquery it subscribed to).</summary>
+    public event EventHandler<StatementChangedEventArgs> Changed;
 
     public override IEnumerable<Expression> GetParts()
     {
@@ -436,11 +432,18 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       return columns;
     }
 
-    /// <summary>Takes in a subquery whose analysis ended within this statement's.</summary>
+    /// <summary>Tells the statement's listeners of the changes of a subquery whose analysis ended within this statement's (once).</summary>
     public void Subscribe(SelectStatement subquery)
     {
-      if (!subqueries.Contains(subquery))
-        subqueries.Add(subquery);
+      subquery.Changed -= OnSubqueryChanged;
+      subquery.Changed += OnSubqueryChanged;
+    }
+
+    private void OnSubqueryChanged(object sender, StatementChangedEventArgs e)
+    {
+      EventHandler<StatementChangedEventArgs> changed = Changed;
+      if (changed != null)
+        changed(sender, e);
     }
   }
 }
