@@ -123,7 +123,8 @@ namespace Tests
       public override IMessage Invoke(IMessage msg)
       {
         IMethodCallMessage call = (IMethodCallMessage)msg;
-        return new ReturnMessage(answer(call), null, 0, call.LogicalCallContext, call);
+        object result = answer(call);
+        return result is Exception ? new ReturnMessage((Exception)result, call) : new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
       }
     }
 
@@ -287,7 +288,8 @@ namespace Tests
         call.MethodName != "CreateObject" ? null : (string)call.Args[0] == "LanguageService" ? language : (string)call.Args[0] == "SchemaObjectNameConverter" ? names
         : (string)call.Args[0] == "Operators" ? new Operators() : null, typeof(IDatabaseProviderObjectFactory)).GetTransparentProxy();
       return (IDataConnectionSupport)new Fake((IMethodCallMessage call) =>
-        call.MethodName == "get_Factory" ? factory : call.MethodName == "CreateObjectByType" && tables.ContainsKey((string)call.Args[0]) ? tables[(string)call.Args[0]] : null, typeof(IDataConnectionSupport)).GetTransparentProxy();
+        call.MethodName == "get_Factory" ? factory : call.MethodName != "CreateObjectByType" ? null : tables.ContainsKey((string)call.Args[0]) ? tables[(string)call.Args[0]]
+        : (bool)call.Args[3] ? (object)new MessageException("No table " + call.Args[0]) : null, typeof(IDataConnectionSupport)).GetTransparentProxy();
     }
 
     [Fact]
@@ -313,6 +315,7 @@ namespace Tests
       Func<string, SelectStatement> load = text => { SelectStatement s = (SelectStatement)Parse(text); analyzer.ResolveReferences(s); return s; };
 
       Assert.Throws<AnalyzerException>(() => load("select c.Phone from Customers c"));
+      Assert.Throws<AnalyzerException>(() => load("select Name from Clients"));
       Assert.Throws<AnalyzerException>(() => load("select Id from Customers c, Orders o"));
       Assert.Throws<AnalyzerException>(() => load("select c.Name N from Customers c where N = 'x'"));
       Assert.Throws<AnalyzerException>(() => load("select c.Name N, c.Id N from Customers c"));

@@ -671,7 +671,7 @@ namespace Devart.SytaTor.QueryBuilder
                             // In the Describe pass, a FROM item is bound to a table or view in the
                             // database schema. A lookup failure is reported as an
                             // AnalyzerException.
-                            expression.Reference = this._connectionSupport.CreateObjectByType(expression.Text, true, true, null, new string[] { "Table", "View" });
+                            expression.Reference = this._connectionSupport.CreateObjectByType(expression.Text, true, true, true, null, new string[] { "Table", "View" });
                         }
                         catch (MessageException exception3)
                         {
