@@ -8,6 +8,7 @@ namespace Devart.SytaTor.QueryBuilder
     using Devart.SytaTor.LanguageService.StatementExpressions;
     using Devart.SytaTor.Utils;
     using Devart.Shell;
+    using Devart.Shell.LanguageService;
 
     /// <summary>
     /// Resolves the names in a SELECT statement built by the query designer. Each pass (Describe,
@@ -670,7 +671,7 @@ namespace Devart.SytaTor.QueryBuilder
                             // In the Describe pass, a FROM item is bound to a table or view in the
                             // database schema. A lookup failure is reported as an
                             // AnalyzerException.
-                            expression.Reference = this._connectionSupport.CreateObjectByType(expression.Text, true, true, null, new string[] { "Table", "View" });
+                            expression.Reference = this._connectionSupport.CreateObjectByType(expression.Text, true, true, true, null, new string[] { "Table", "View" });
                         }
                         catch (MessageException exception3)
                         {
