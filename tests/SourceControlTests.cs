@@ -199,11 +199,15 @@ namespace Tests
       }
     }
 
-    private static void LinkThroughTheDialog()
+    // The studio's start (ShellBase) as far as the version control windows need it: config folder, UI thread, the features that a product's shell adds (VersionControl), MEF exports, images, IoC modules.
+    private static Assembly StartStudio(string configFolder)
     {
-      var folders = (string[])AppDomain.CurrentDomain.GetData("folders");
-      ServiceManager.AddService(typeof(IShell).GUID, new ConfigFolderShell(folders[0]).GetTransparentProxy());
+      ServiceManager.AddService(typeof(IShell).GUID, new ConfigFolderShell(configFolder).GetTransparentProxy());
+      ServiceManager.SyncInvoke = new SynchronizeInvokeEx();
       Assembly studio = typeof(IMefService).Assembly;
+      var features = Activator.CreateInstance(studio.GetType("Devart.Shell.FeaturesService", true), true);
+      ((IFeaturesContainer)features).AddFeature("VersionControl");
+      ServiceManager.AddService(typeof(IFeaturesService).GUID, features);
       var mef = (ICacheable)Activator.CreateInstance(studio.GetType("Devart.Shell.MefService", true), Path.Combine(Path.GetDirectoryName(studio.Location), "Studio.exe.config"));
       mef.SaveToCache(new MemoryStream());
       ServiceManager.AddService(typeof(IMefService).GUID, mef);
@@ -211,6 +215,13 @@ namespace Tests
       var containers = (ICacheable)Activator.CreateInstance(studio.GetType("Devart.Shell.IocContainerService", true), true);
       ServiceManager.AddService(typeof(IIocContainer).GUID, containers);
       containers.SaveToCache(new MemoryStream());
+      return studio;
+    }
+
+    private static void LinkThroughTheDialog()
+    {
+      var folders = (string[])AppDomain.CurrentDomain.GetData("folders");
+      Assembly studio = StartStudio(folders[0]);
 
       // Windows always has the personal certificate stores that the Git editor lists; Mono makes them on first use.
       foreach (var location in new[] { System.Security.Cryptography.X509Certificates.StoreLocation.CurrentUser, System.Security.Cryptography.X509Certificates.StoreLocation.LocalMachine })
@@ -240,6 +251,68 @@ namespace Tests
 
       var linked = (GitRepositoryInfo)ServiceManager.Container.Resolve<IVersionControlService>().FindRepository("shop scripts");
       Assert.Equal(folders[1], linked.ServerUri);
+    }
+
+    // The revision history dialog (053, registered by 052 in the studio's module container) lists the linked repository's
+    // revisions; two selected revisions show their changed script, older on the left, newer on the right, in the
+    // text compare's view (042's service, as TextComparerModule gives it).
+    [Fact]
+    public void HistoryDialogComparesTwoRevisionsOfAScriptInTheCompareView()
+    {
+      File.WriteAllText(Path.Combine(scripts, "tables.sql"), "CREATE TABLE t (id int, name text);\n");
+      Git(scripts, "commit", "-q", "-a", "-m", "second", "--date=2030-01-01T00:00:00");
+      Git(scripts, "push", "-q");
+      AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        domain.SetData("folders", new[] { root, remote, scripts });
+        domain.DoCallBack(CompareFromHistory);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+
+    private static void CompareFromHistory()
+    {
+      var folders = (string[])AppDomain.CurrentDomain.GetData("folders");
+      var compare = typeof(TextCompareTests).GetMethod("Service", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+      Assembly studio = StartStudio(folders[0]);
+      ServiceManager.AddService(typeof(ITextCompareService).GUID, compare);
+      // The client manager loads 051's module, whose start runs the trial check: the test begins behind it.
+      ServiceManager.AddService(typeof(IModuleManager).GUID, new Moq.Mock<IModuleManager>().Object);
+      studio.GetType("TrialChecks", true).GetMethod("Check", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+      using (var form = (Devart.SytaTor.VersionControl.Controls.RevisionHistoryForm)ServiceManager.Container.GetChilden().First(c => c.IsRegistered<IRevisionHistoryForm>()).Resolve<IRevisionHistoryForm>())
+      {
+        form.Initialize(new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] }, null);
+        form.Show();
+        object view = Field(form, "historyView");
+        var revisions = (DevExpress.XtraGrid.Views.Grid.GridView)Field(view, "gvRevisions");
+        Pump(() => revisions.DataRowCount == 2);
+        revisions.ClearSelection();
+        revisions.SelectRow(0);
+        revisions.SelectRow(1);
+        var control = (Devart.Shell.TextCompare.TextCompareControl)Field(Field(view, "textCompareHostControl"), "textCompareControl");
+        Pump(() => control.UnitsContainer[Devart.Shell.TextCompare.UnitIndex.Second].Editor.Text.Contains("name text"));
+        Assert.Equal("CREATE TABLE t (id int);", control.UnitsContainer[Devart.Shell.TextCompare.UnitIndex.First].Editor.Text.Trim());
+        // The second row was picked before the first pick's list came: the changed script is listed once.
+        Assert.Equal(1, ((DevExpress.XtraGrid.Views.Grid.GridView)Field(view, "gvRevisionItems")).DataRowCount);
+      }
+    }
+
+    private static object Field(object target, string name) =>
+      target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+
+    private static void Pump(Func<bool> done)
+    {
+      for (int i = 0; i < 500 && !done(); i++)
+      {
+        System.Windows.Forms.Application.DoEvents();
+        System.Threading.Thread.Sleep(20);
+      }
+      if (!done())
+        throw new TimeoutException("The history window did not get there.");
     }
 
     private static void Invoke(object target, string method, params object[] arguments) =>

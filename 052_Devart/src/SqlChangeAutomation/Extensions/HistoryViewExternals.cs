@@ -39,6 +39,8 @@ namespace SqlChangeAutomation.Extensions
         private DataColumn revisionItemsSourceColumn;
         private DataColumn revisionItemsTargetColumn;
         private DataRow _lastSelection;
+        // File text reads started whose completion handler has not run yet.
+        private int textsToCome;
 
         /// <summary>
         /// Represents the error provider used to report messages.
@@ -327,11 +329,13 @@ namespace SqlChangeAutomation.Extensions
             if (getSource)
             {
                 historyHelper.GetFileTextAsync(info.SourceFilePath, info.Source == null ? null : info.Source.RevisionId);
+                textsToCome++;
             }
 
             if (getFilteredTarget)
             {
                 remoteTargetFilesHelper.GetFileTextAsync(info.ItemLocalPath, info.Target == null ? null : info.Target.RevisionId);
+                textsToCome++;
             }
         }
 
@@ -629,6 +633,7 @@ namespace SqlChangeAutomation.Extensions
 
         private void OnGetSourceFileTextDone(object sender, string data, Exception e)
         {
+            textsToCome--;
             try
             {
                 if (IsExceptionIgnorable(e))
@@ -637,8 +642,8 @@ namespace SqlChangeAutomation.Extensions
 
                     // This is the second step of the sequential fetch: now that the source is in,
                     // the target is requested on the other helper. The return still runs the
-                    // finally block, but IsIdle is false because the target read has just started,
-                    // so the view waits for the target callback.
+                    // finally block, but the target read has just started, so the view waits for
+                    // the target callback.
                     if (!IsMultipleConnectionsAllowed)
                     {
                         GetFilesText(false, true);
@@ -652,10 +657,11 @@ namespace SqlChangeAutomation.Extensions
             }
             finally
             {
-                // Each completion handler reports to the view only once both helpers are idle. The
-                // view is therefore updated a single time after the last of the two reads
-                // finishes, whichever one that is.
-                if (IsIdle)
+                // Each completion handler reports to the view only once both helpers are idle and
+                // every read started has delivered its text (a helper is idle before its handler
+                // runs). The view is therefore updated a single time after the last of the two
+                // reads finishes, whichever one that is.
+                if (IsIdle && textsToCome == 0)
                 {
                     view.OnGetFilesTextDone(info.GetSourceContent(), info.GetTargetContent());
                 }
@@ -664,6 +670,7 @@ namespace SqlChangeAutomation.Extensions
 
         private void OnGetTargetFileTextDone(object sender, string data, Exception e)
         {
+            textsToCome--;
             try
             {
                 if (IsExceptionIgnorable(e))
@@ -677,7 +684,7 @@ namespace SqlChangeAutomation.Extensions
             }
             finally
             {
-                if (IsIdle)
+                if (IsIdle && textsToCome == 0)
                 {
                     view.OnGetFilesTextDone(info.GetSourceContent(), info.GetTargetContent());
                 }
@@ -692,6 +699,9 @@ namespace SqlChangeAutomation.Extensions
 
             try
             {
+                // A selection changed again before this answer came drops the rows of the answer
+                // before it, so each changed item is listed once.
+                revisionItems.Clear();
                 if (!IsExceptionIgnorable(e))
                 {
                     OnGetAsyncException(sender, e);
