@@ -282,8 +282,7 @@ namespace Tests
       var compare = typeof(TextCompareTests).GetMethod("Service", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
       Assembly studio = StartStudio(folders[0]);
       ServiceManager.AddService(typeof(ITextCompareService).GUID, compare);
-      // The client manager loads 051's module, whose start runs the trial check: the test begins behind it.
-      ServiceManager.AddService(typeof(IModuleManager).GUID, new Moq.Mock<IModuleManager>().Object);
+      // The client manager loads 051's module (through the played module manager), whose start runs the trial check: the test begins behind it.
       studio.GetType("TrialChecks", true).GetMethod("Check", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
       using (var form = (Devart.SytaTor.VersionControl.Controls.RevisionHistoryForm)ServiceManager.Container.GetChilden().First(c => c.IsRegistered<IRevisionHistoryForm>()).Resolve<IRevisionHistoryForm>())
       {
