@@ -7,7 +7,7 @@ using System.Xml;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.SytaTor.Services;
-using Devart.SytaTor.Utils.Components;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -17,6 +17,7 @@ using Devart.Shell.Controls;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.ZalbeLia
 {

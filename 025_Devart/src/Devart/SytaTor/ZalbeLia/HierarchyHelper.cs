@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Devart.SytaTor.ZalbeLia.Data;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.Shell;
 
 namespace Devart.SytaTor.ZalbeLia

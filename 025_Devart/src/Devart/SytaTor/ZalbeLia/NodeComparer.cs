@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Devart.Shell.RegExp;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.Shell.Common.Utils;
 using Devart.Shell;
 using Devart.Shell.Common;

@@ -18,7 +18,7 @@ using Devart.Shell.Common.Utils;
 using Devart.Shell.Controls;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.Utils;
-using Devart.SytaTor.Utils.ZalbeLiaModel;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.ZalbeLia
 {

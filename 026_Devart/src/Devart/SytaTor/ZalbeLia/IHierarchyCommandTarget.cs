@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Devart.SytaTor.ComponentModel.Interfaces;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.Shell;
 using Devart.SytaTor.Resources;
 using Devart.SytaTor;
