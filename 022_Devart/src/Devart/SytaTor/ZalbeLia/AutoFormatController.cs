@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Devart.Shell;
-using Devart.Shell.Commands;
+using static Devart.Shell.Commands;
 using Devart.Shell.UI;
 using Devart.Shell.Options;
 

@@ -2,6 +2,7 @@ using System.Runtime.CompilerServices;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace Devart.SytaTor.ZalbeLia {
     /// <summary>
