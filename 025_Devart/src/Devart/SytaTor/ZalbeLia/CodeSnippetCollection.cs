@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Devart.Shell.Common;
 using Devart.Shell;
 using System.Windows.Forms;
+using Devart.SytaTor.UI.FindReplace;
 
 namespace Devart.SytaTor.ZalbeLia
 {

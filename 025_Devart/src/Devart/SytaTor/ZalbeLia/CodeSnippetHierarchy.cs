@@ -10,6 +10,7 @@ using Devart.SytaTor;
 using System.Collections;
 using Devart.Shell.Common.Utils;
 using System.Globalization;
+using Devart.SytaTor.UI.Hierarchy;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -1,5 +1,6 @@
 namespace Devart.SytaTor.ZalbeLia {
     using System.Drawing;
+    using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 	/// <summary>
 	/// Carries the item being inserted together with the start and end points of the text span it
