@@ -164,7 +164,7 @@ namespace Devart.SytaTor.ZalbeLia
     {
       private IToken token = null;
       private SqlSyntaxSchema schema = null;
-      public SyntaxTokenSearcher(Devart.Shell.LanguageService.ISyntaxSchema schema)
+      public SyntaxTokenSearcher(Devart.SytaTor.ISyntaxSchema schema)
       {
         this.schema = (SqlSyntaxSchema)schema;
       }
@@ -244,7 +244,7 @@ namespace Devart.SytaTor.ZalbeLia
         }
       }
 
-      private bool IsIdentifier(IToken token, Devart.Shell.LanguageService.ISyntaxSchema schema)
+      private bool IsIdentifier(IToken token, Devart.SytaTor.ISyntaxSchema schema)
       {
         // A type 7 token counts as an identifier only when its type is not reserved in the schema.
         return token.TokenInfo == 7 && !((SqlSyntaxSchema)schema).IsReserved(token.Type);

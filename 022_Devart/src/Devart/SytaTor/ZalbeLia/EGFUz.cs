@@ -348,13 +348,13 @@ command.Enabled=!fHost.ReadOnly;
 return status;}
 class SyntaxActionTargetProvider:ISyntaxTargetProvider {readonly ISyntaxActionTarget target;
 
-Devart.Shell.LanguageService.IIdentifiedByMoniker factory;
+Devart.Shell.IIdentifiedByMoniker factory;
 
 public SyntaxActionTargetProvider(ISyntaxActionTarget target) {
 
 this.target=target;
 }
-public Devart.Shell.LanguageService.IIdentifiedByMoniker Source {get{return factory;
+public Devart.Shell.IIdentifiedByMoniker Source {get{return factory;
 }
 set {factory=value;
 }
