@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Xml;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.SytaTor.Services;
+using FileItem = Devart.SytaTor.UI.FindReplace.FileItem;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.ZalbeLia

@@ -723,7 +723,7 @@ namespace Devart.SytaTor.ZalbeLia
 		{
 			this.components = new System.ComponentModel.Container();
 			this.splitContainer = new DevExpress.XtraEditors.SplitContainerControl();
-			this.hierarchyControl = new Devart.Shell.Controls.HierarchyControl();
+			this.hierarchyControl = new Devart.SytaTor.UI.Tree.HierarchyControl();
 			this.barManager = new DevExpress.XtraBars.BarManager();
 			this.toolBar = new DevExpress.XtraBars.Bar();
 			this.btRefresh = new DevExpress.XtraBars.BarButtonItem();
@@ -923,7 +923,7 @@ namespace Devart.SytaTor.ZalbeLia
 		private bool isMerging;
 		private bool disposed;
 		private int splitterDistanceRatio;
-		private Devart.Shell.Controls.HierarchyControl hierarchyControl;
+		private Devart.SytaTor.UI.Tree.HierarchyControl hierarchyControl;
 		private DevExpress.XtraBars.BarDockControl barDockControlTop;
 		private DevExpress.XtraBars.BarDockControl barDockControlBottom;
 		private DevExpress.XtraBars.BarDockControl barDockControlLeft;

@@ -83,7 +83,7 @@ namespace Devart.SytaTor.ZalbeLia
 		private System.Windows.Forms.TableLayoutPanel tlpInnerTitleContainer2;
 		private System.Windows.Forms.TableLayoutPanel tlpBodyContainer;
 		private System.Windows.Forms.TableLayoutPanel tlpButtonsContainer;
-		private Devart.Shell.Controls.HierarchyControl hierarchyControl;
+		private Devart.SytaTor.UI.Tree.HierarchyControl hierarchyControl;
 		private DevExpress.XtraEditors.LabelControl lbDescription;
 		private DevExpress.XtraEditors.LabelControl lbShortcut;
 		private DevExpress.XtraEditors.LabelControl lbTitle;
@@ -1322,7 +1322,7 @@ namespace Devart.SytaTor.ZalbeLia
 			tlpLocation = new System.Windows.Forms.TableLayoutPanel();
 			lbLocation = new DevExpress.XtraEditors.LabelControl();
 			edLocation = new DevExpress.XtraEditors.TextEdit();
-			hierarchyControl = new Devart.Shell.Controls.HierarchyControl();
+			hierarchyControl = new Devart.SytaTor.UI.Tree.HierarchyControl();
 			tlpTitleContainer = new System.Windows.Forms.TableLayoutPanel();
 			tlpInnerTitleContainer = new System.Windows.Forms.TableLayoutPanel();
 			tlpInnerTitleContainer2 = new System.Windows.Forms.TableLayoutPanel();
