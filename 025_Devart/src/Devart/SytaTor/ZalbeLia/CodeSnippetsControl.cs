@@ -17,6 +17,7 @@ using Devart.Shell.Controls;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.ZalbeLia
 {
@@ -722,7 +723,7 @@ namespace Devart.SytaTor.ZalbeLia
 		{
 			this.components = new System.ComponentModel.Container();
 			this.splitContainer = new DevExpress.XtraEditors.SplitContainerControl();
-			this.hierarchyControl = new Devart.Shell.Controls.HierarchyControl();
+			this.hierarchyControl = new Devart.SytaTor.UI.Tree.HierarchyControl();
 			this.barManager = new DevExpress.XtraBars.BarManager();
 			this.toolBar = new DevExpress.XtraBars.Bar();
 			this.btRefresh = new DevExpress.XtraBars.BarButtonItem();
@@ -922,7 +923,7 @@ namespace Devart.SytaTor.ZalbeLia
 		private bool isMerging;
 		private bool disposed;
 		private int splitterDistanceRatio;
-		private Devart.Shell.Controls.HierarchyControl hierarchyControl;
+		private Devart.SytaTor.UI.Tree.HierarchyControl hierarchyControl;
 		private DevExpress.XtraBars.BarDockControl barDockControlTop;
 		private DevExpress.XtraBars.BarDockControl barDockControlBottom;
 		private DevExpress.XtraBars.BarDockControl barDockControlLeft;
