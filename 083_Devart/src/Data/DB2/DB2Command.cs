@@ -70,22 +70,22 @@ namespace Devart.Data.DB2
         {
             // Preparation happens in BeginExecution, and the returned runner is the state that
             // ExecuteNonQueryCore uses.
-            IDisposable m = BeginExecution(true, 0, 0);
+            IDisposable m = BeginExecuteCore(true, 0, 0);
             return ExecuteNonQueryCore(CommandBehavior.Default, m, 0, 0);
         }
 
-        public DB2DataReader ExecuteDataReaderRange(CommandBehavior behavior, int startRecord, int maxRecords) { return (DB2DataReader)base.ExecuteReader(behavior, startRecord, maxRecords); }
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior, int startRecord, int maxRecords)
+        public DB2DataReader ExecuteDataReaderRange(CommandBehavior behavior, int startRecord, int maxRecords) { return (DB2DataReader)ExecuteDbDataReader(behavior, startRecord, maxRecords); }
+        protected DbDataReader ExecuteDbDataReader(CommandBehavior behavior, int startRecord, int maxRecords)
         {
             // A negative startRecord is rejected before paging starts.
             if (startRecord < 0)
-                throw new ArgumentException(ResourceMessages.GetResourceString("DB2Command_StartRecordPositive"));
-            return (DB2DataReader)base.ExecuteDbDataReader(behavior, startRecord, maxRecords);
+                throw new ArgumentException(ResourceMessages.GetString("DB2Command_StartRecordPositive"));
+            return (DB2DataReader)ExecuteReaderForExtension(behavior, startRecord, maxRecords);
         }
 
         public XmlReader ExecuteXmlReader()
         {
-            IDisposable m = BeginExecution(true, 0, 0);
+            IDisposable m = BeginExecuteCore(true, 0, 0);
             return ExecuteXmlReaderCore(m);
         }
 
@@ -117,16 +117,16 @@ namespace Devart.Data.DB2
             return new DB2Parameter2();
         }
 
-        protected override void RegisterWithConnection()
+        protected override void OnExecuteStarted()
         {
             if ((GetDb2Connection() != null))
-                GetDb2Connection().AddCommand(this);
+                GetDb2Connection().BeginCommand(this);
         }
 
-        protected override void UnregisterFromConnection()
+        protected override void OnExecuteFinished()
         {
             if ((GetDb2Connection() != null))
-                GetDb2Connection().RemoveCommand(this);
+                GetDb2Connection().EndCommand(this);
         }
 
         internal void ReleaseCommandState()
@@ -134,17 +134,17 @@ namespace Devart.Data.DB2
             base.ReleaseState();
         }
 
-        protected override void RegisterDataReader(DbDataReader value)
+        protected override void OnReaderReady(DbDataReader value)
         {
             if ((GetDb2Connection() != null))
-                GetDb2Connection().SetLastReader(value);
+                GetDb2Connection().AttachReader(value);
         }
 
         /// <summary>
         /// When MayHaveNativeParameters finds a listed keyword, the method returns before scanning,
         /// so the existing parameter collection is left exactly as it was.
         /// </summary>
-        protected override void ParseParameters(string value)
+        protected override void ResolveParameters(string value)
         {
             // Scan command for parameters and create ParameterCollection if needed
             if (MayHaveNativeParameters(value))
@@ -287,7 +287,7 @@ namespace Devart.Data.DB2
                                             ParamName = commandStringBuilder.ToString(startPos - 1, i - startPos + 1);
                                             break;
                                         default:
-                                            throw new InvalidOperationException(ResourceMessages.GetResourceString("ParamHolderNotSupported", c));
+                                            throw new InvalidOperationException(ResourceMessages.GetString("ParamHolderNotSupported", c));
                                     }
 
                                     // get parameter
@@ -341,14 +341,14 @@ namespace Devart.Data.DB2
             // found stays -1 when no token matches.
             found = -1;
 
-            Token t;
-            while ((t = tok.NextToken()).Kind != TokenKind.EndOfInput)
+            TokenInfo t;
+            while ((t = tok.NextToken()).Category != TokenType.EndOfFile)
             {
-                if (t.Kind == TokenKind.Keyword)
+                if (t.Category == TokenType.Keyword)
                 {
                     foreach (int m in match)
                     {
-                        if (t.IntValue == m)
+                        if (t.Line == m)
                         {
                             found = m;
                             return true;
@@ -393,7 +393,7 @@ namespace Devart.Data.DB2
                 m_parameters = value;
             }
             else
-                ClearParameters();
+                ClearParameterState();
         }
 
         protected override DbParameter CreateDbParameter()
@@ -401,7 +401,7 @@ namespace Devart.Data.DB2
             return NewParameter();
         }
 
-        protected override void ClearParameters()
+        protected override void ClearParameterState()
         {
             if (m_parameters != null)
             {
@@ -409,7 +409,7 @@ namespace Devart.Data.DB2
             }
         }
 
-        protected override string NormalizeCommandText(string commandText)
+        protected override string BuildFunctionCallText(string commandText)
         {
             return commandText;
         }
@@ -419,28 +419,28 @@ namespace Devart.Data.DB2
         /// DB2 exception and traced, and OnError is raised unless the connection is already raising
         /// one. The connection execution is then released so it can run the next command.
         /// </summary>
-        protected override IDisposable BeginExecution(bool prepare, int startRecord, int maxRecords)
+        protected override IDisposable BeginExecuteCore(bool prepare, int startRecord, int maxRecords)
         {
             try
             {
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandText());
-                ActiveConnection connection = GetOpenConnection();
+                Db2Monitor.TraceCommandText(MonitorTracePoint.BeforeEvent, this, GetCommandText());
+                Db2ProxyConnection connection = GetOpenConnection();
                 ScriptRunnerBase executor = CreateExecutor(prepare, startRecord, maxRecords);
                 if (!executor.IsPrepared())
                     executor.Prepare(connection);
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandText());
+                Db2Monitor.TraceCommandText(MonitorTracePoint.AfterEvent, this, GetCommandText());
                 return executor;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 DB2Connection db2Connection = GetDb2Connection();
                 if (db2Connection != null)
                 {
                     if (!db2Connection.IsRaisingError())
-                        db2Connection.OnError(error);
-                    db2Connection.ReleaseExecution();
+                        db2Connection.RaiseErrorEvent(error);
+                    db2Connection.ReleaseCompletedTransaction();
                 }
                 // A converted exception is thrown as new. When no conversion happened, "throw;"
                 // rethrows with the original stack trace.
@@ -450,13 +450,13 @@ namespace Devart.Data.DB2
             }
         }
 
-        private ActiveConnection GetOpenConnection()
+        private Db2ProxyConnection GetOpenConnection()
         {
             if (GetDb2Connection() == null)
-                throw new InvalidOperationException(ResourceMessages.GetResourceString("ConnectionNotInit"));
-            ActiveConnection connection = GetDb2Connection().GetActiveConnection() as ActiveConnection;
+                throw new InvalidOperationException(ResourceMessages.GetString("ConnectionNotInit"));
+            Db2ProxyConnection connection = GetDb2Connection().GetInternalConnection() as Db2ProxyConnection;
             if (connection == null)
-                throw new InvalidOperationException(ResourceMessages.GetResourceString("ConnNotOpen"));
+                throw new InvalidOperationException(ResourceMessages.GetString("ConnNotOpen"));
             return connection;
         }
 
@@ -484,10 +484,10 @@ namespace Devart.Data.DB2
                 // object.
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
                 // The executing command is cleared in finally, so a failed execution does not
                 // leave this command marked as running on the connection.
-                GetDb2Connection().SetExecutingCommand(this);
+                GetDb2Connection().SetActiveCommand(this);
                 DB2DataReader reader;
                 try
                 {
@@ -500,27 +500,27 @@ namespace Devart.Data.DB2
                     else
                     {
                         if (startRecord < 0)
-                            throw new ArgumentException(ResourceMessages.GetResourceString("DB2Command_StartRecordPositive"));
+                            throw new ArgumentException(ResourceMessages.GetString("DB2Command_StartRecordPositive"));
                         reader = executor.ExecuteReader(startRecord, maxRecords);
                     }
                 }
                 finally
                 {
-                    GetDb2Connection().SetExecutingCommand(null);
+                    GetDb2Connection().SetActiveCommand(null);
                 }
                 // Output values are copied only after a successful execution. A failure goes to
                 // the catch block and skips the copy.
                 CopyOutputParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
                 return reader;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
-                    GetDb2Connection().OnError(error);
-                GetDb2Connection().ReleaseExecution();
+                    GetDb2Connection().RaiseErrorEvent(error);
+                GetDb2Connection().ReleaseCompletedTransaction();
                 if (error != ex)
                     throw error;
                 throw;
@@ -533,8 +533,8 @@ namespace Devart.Data.DB2
             {
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
-                GetDb2Connection().SetExecutingCommand(this);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
+                GetDb2Connection().SetActiveCommand(this);
                 int result;
                 try
                 {
@@ -542,20 +542,20 @@ namespace Devart.Data.DB2
                 }
                 finally
                 {
-                    GetDb2Connection().SetExecutingCommand(null);
+                    GetDb2Connection().SetActiveCommand(null);
                 }
                 CopyOutputParameters(executor);
                 // The affected-row count is passed to the trace. The reader paths pass -1 instead.
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), result);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), result);
                 return result;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
-                    GetDb2Connection().OnError(error);
-                GetDb2Connection().ReleaseExecution();
+                    GetDb2Connection().RaiseErrorEvent(error);
+                GetDb2Connection().ReleaseCompletedTransaction();
                 if (error != ex)
                     throw error;
                 throw;
@@ -568,8 +568,8 @@ namespace Devart.Data.DB2
             {
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
-                GetDb2Connection().SetExecutingCommand(this);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
+                GetDb2Connection().SetActiveCommand(this);
                 XmlReader reader;
                 try
                 {
@@ -577,18 +577,18 @@ namespace Devart.Data.DB2
                 }
                 finally
                 {
-                    GetDb2Connection().SetExecutingCommand(null);
+                    GetDb2Connection().SetActiveCommand(null);
                 }
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
                 return reader;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
-                    GetDb2Connection().OnError(error);
-                GetDb2Connection().ReleaseExecution();
+                    GetDb2Connection().RaiseErrorEvent(error);
+                GetDb2Connection().ReleaseCompletedTransaction();
                 if (error != ex)
                     throw error;
                 throw;
@@ -650,7 +650,7 @@ namespace Devart.Data.DB2
             }
             command.SetDb2Connection(GetDb2Connection());
             command.UpdatedRowSource = UpdatedRowSource;
-            command.SetParameterCheck(GetParameterCheck());
+            command.SetParameterCheck(ParameterCheck);
             return command;
         }
 
@@ -664,7 +664,7 @@ namespace Devart.Data.DB2
             ApplyState();
         }
 
-        protected override void DeriveParameters(string commandText)
+        protected override void DeriveParametersFromFunction(string commandText)
         {
             // The command text is set first, which triggers placeholder parsing before the derived
             // list replaces it.
@@ -680,7 +680,7 @@ namespace Devart.Data.DB2
                 {
                     // A separate native command of type StoredProcedure is used only to ask the
                     // provider for the parameter list. It is not executed.
-                    IBM.Data.DB2.DB2Command command = new IBM.Data.DB2.DB2Command(commandText, m_connection.GetInnerConnection().GetNativeConnection());
+                    IBM.Data.DB2.DB2Command command = new IBM.Data.DB2.DB2Command(commandText, m_connection.GetNativeConnection().GetNativeConnection());
                     command.CommandType = CommandType.StoredProcedure;
 
                     IBM.Data.DB2.DB2CommandBuilder.DeriveParameters(command);
@@ -695,10 +695,10 @@ namespace Devart.Data.DB2
             }
             catch (IBM.Data.DB2.DB2Exception Ex)
             {
-                throw Db2BulkException.CreateDB2Exception(Ex);
+                throw Db2BulkException.Wrap(Ex);
             }
             
-            bool oldMode = GetParameterCheck();
+            bool oldMode = ParameterCheck;
 
             // With parameter checking on, the derived list goes through SetDB2ParameterCollection,
             // so named parameters already on the command are kept. Otherwise the collection is
@@ -819,7 +819,7 @@ namespace Devart.Data.DB2
                     return null;
                 }
            
-                return m_connection.Transaction;
+                return m_connection.CurrentTransaction();
             }
             set
             {
@@ -852,7 +852,7 @@ namespace Devart.Data.DB2
             return GetIdentifier();
         }
 
-        protected override CommandDescriptor GetCommandInfo()
+        protected override CommandHandle GetCommandHandle()
         {
             return m_connection.GetCommandDescriptor();
         }

@@ -21,7 +21,7 @@ namespace Devart.Data.DB2
   Designer("Devart.Data.DB2.Design.DB2ConnectionDesigner, Devart.Data.DB2.Design"),
   TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design"),
   LoaderDescription("DbConnection_Description")]
-  internal class DB2Connection : ConnectionBase, IDbConnection, ICloneable
+  internal class DB2Connection : CRConnection, IDbConnection, ICloneable
   {
     private static readonly object InfoMessageKey = new object();
     private static object ErrorKey = new object();
@@ -137,11 +137,11 @@ namespace Devart.Data.DB2
     {
       CheckConnectionOpen();
 
-      using (GetLogManager().TraceAction())
+      using (GetErrorContext().Enter())
       {
         try
         {
-          GetInternalConnection().ChangeDatabase2(databaseName);
+          GetNativeConnection().ChangeDatabase2(databaseName);
           // The settings are updated only after the server switch succeeds, so a failed switch
           // leaves the configured database name as it was.
           ConnectionSettings.SetDatabase(databaseName);
@@ -151,7 +151,7 @@ namespace Devart.Data.DB2
           // The wrapped exception is used only for logging; the caller receives the original
           // exception.
           Exception e = Db2BulkException.Wrap(exception);
-          GetLogManager().LogMessage(this, ErrorScope.Execute, ErrorAction.Abort, e);
+          GetErrorContext().Evaluate(this, ErrorScope.Execute, ErrorAction.Abort, e);
           throw;
         }
       }
@@ -202,17 +202,17 @@ namespace Devart.Data.DB2
 
         IDbTransaction it = null;
         it = connection.BeginDbTransaction(isolationLevel);
-        CommonHelpers.AssertNotNull(it, "nativeTransaction");
+        CommonHelpers.CheckNotNull(it, "nativeTransaction");
 
         // The Changing event fires before _Transaction is assigned and Changed fires after it, so
         // IsTransactionActive is false for Changing listeners and true for Changed listeners.
-        base.OnStateChanging(ConnectionInfo.Transaction);
+        base.OnBeforeTransaction(TraceLevel.Error);
         _Transaction = new DB2Transaction(this, it);
-        base.OnStateChanged(ConnectionInfo.Transaction);
+        base.OnAfterTransaction(TraceLevel.Error);
         // The ending and ended handlers are attached only after the state events, so a listener on
         // those events sees a transaction with no handlers yet.
-        _Transaction.SetEndingHandler(new TransactionEndingHandler(OnTransactionEnding));
-        _Transaction.SetEndedHandler(new TransactionEndedHandler(OnTransactionEnded));
+        _Transaction.SetTraceHandler(new TraceEventHandler(base.OnTrace));
+        _Transaction.SetConnectionHandler(new ConnectionEventHandler(OnTransactionClosed));
         return _Transaction;
       }
       catch (IBM.Data.DB2.DB2Exception e)
@@ -239,7 +239,7 @@ namespace Devart.Data.DB2
     public new DB2Transaction BeginTransaction(System.Data.IsolationLevel il)
     {
       DB2Transaction transaction = null;
-      using (GetLogManager().ActivateActionContext(true))
+      using (GetErrorContext().Enter(true))
       {
         // Retries for as long as the log manager returns anything other than Abort, so the log
         // manager alone decides how many attempts are made.
@@ -253,7 +253,7 @@ namespace Devart.Data.DB2
           catch (Exception e)
           {
             Exception even = Db2BulkException.Wrap(e);
-            ErrorAction action = GetLogManager().LogMessage(this, ErrorScope.Connect, ErrorAction.Retry, even);
+            ErrorAction action = GetErrorContext().Evaluate(this, ErrorScope.Connect, ErrorAction.Retry, even);
             if (action != ErrorAction.Abort)
               continue;
 
@@ -428,10 +428,20 @@ namespace Devart.Data.DB2
       }
     }
 
+    protected override string GetDataSourceCore()
+    {
+      return DataSource;
+    }
+
+    protected override void SetDataSourceCore(string value)
+    {
+      SetServer(value);
+    }
+
     /// <summary>
     /// The name of the database.
     /// </summary>
-    public new string Database
+    public override string Database
     {
       get { return GetDatabaseName(); }
     }
@@ -441,7 +451,7 @@ namespace Devart.Data.DB2
       SetDatabaseName(value);
     }
 
-    protected override string GetDatabaseName()
+    protected string GetDatabaseName()
     {
       // A live proxy connection takes precedence, so a name switched by ChangeDatabase is returned
       // ahead of the configured one.
@@ -454,7 +464,7 @@ namespace Devart.Data.DB2
       return settings.GetDatabase();
     }
 
-    protected override void SetDatabaseName(string value)
+    protected void SetDatabaseName(string value)
     {
       if (value != GetDatabaseName())
       {
@@ -478,7 +488,7 @@ namespace Devart.Data.DB2
       get { return base.ConnectionTimeout; }
     }
 
-    protected override int GetConnectTimeout()
+    protected override int GetDefaultConnectionTimeout()
     {
       Db2ConnectionSettings settings = ConnectionSettings;
       // Falls back to 15 seconds both when the setting is absent and when no settings exist; the
@@ -530,7 +540,7 @@ namespace Devart.Data.DB2
     {
       get
       {
-        return GetInternalConnection().GetServerVersion();
+        return GetNativeConnection().GetServerVersion();
       }
     }
 
@@ -587,7 +597,7 @@ namespace Devart.Data.DB2
     /// <summary>
     /// An internal method.
     /// </summary>
-    protected internal override bool IsTransactionActive()
+    protected internal override bool HasTransaction()
     {
       return _Transaction != null;
     }
@@ -598,8 +608,8 @@ namespace Devart.Data.DB2
       // raised; _Transaction itself is not cleared here.
       if (CurrentTransaction() != null && CurrentTransaction().IsConnectionZombied())
       {
-        base.OnStateChanging(ConnectionInfo.Dispose2);
-        base.OnStateChanged(ConnectionInfo.Dispose2);
+        base.OnBeforeTransaction(TraceLevel.Info);
+        base.OnAfterTransaction(TraceLevel.Info);
       }
     }
 

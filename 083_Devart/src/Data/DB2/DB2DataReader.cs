@@ -15,7 +15,7 @@ namespace Devart.Data.DB2
 	/// DB2Exception raised by the native reader is rethrown as the exception built by
 	/// Db2BulkException.Wrap. Other exceptions, such as those from Convert, pass through unchanged.
 	/// </summary>
-	internal class DB2DataReader : DbDataReaderBase, IDataReader, IDataRecord, IEnumerable, IDisposable
+	internal class DB2DataReader : DataReaderBase, IDataReader, IDataRecord, IEnumerable, IDisposable
 	{
 		private const string DirectSpecificTypeName = "DB2DirectSpecificType";
 
@@ -40,8 +40,8 @@ namespace Devart.Data.DB2
 			runner = scriptRunner;
 			closeOption = closeFlag;
 			connection = command.GetDb2Connection();
-			CommonHelpers.CheckArgumentNotNull(scriptRunner.GetInnerCommand(), "InnerCommand");
-			CommonHelpers.CheckArgumentNotNull(scriptRunner.GetInnerCommand().Connection, "Connection");
+			CommonHelpers.CheckNotNull(scriptRunner.GetInnerCommand(), "InnerCommand");
+			CommonHelpers.CheckNotNull(scriptRunner.GetInnerCommand().Connection, "Connection");
 		}
 
 		/// <summary>
@@ -118,7 +118,7 @@ namespace Devart.Data.DB2
 		/// </summary>
 		public override bool Read()
 		{
-			using (connection.GetErrorContext().EnterScope())
+			using (connection.GetErrorContext().Enter())
 			{
 				try
 				{
@@ -133,7 +133,7 @@ namespace Devart.Data.DB2
 					// transaction is released. Only then is the same wrapped instance thrown, so
 					// handlers and the caller see one object.
 					Exception error = Db2BulkException.Wrap(e);
-					connection.GetErrorContext().HandleError(connection, ErrorScope.DataReader, ErrorAction.Abort, error);
+					connection.GetErrorContext().Evaluate(connection, ErrorScope.DataReader, ErrorAction.Abort, error);
 					connection.RaiseErrorEvent(error);
 					connection.ReleaseCompletedTransaction();
 					throw error;
@@ -146,7 +146,7 @@ namespace Devart.Data.DB2
 			// The cached schema is dropped before moving on, even if NextResult then fails. This
 			// prevents the next result set from reusing the previous one's columns.
 			schemaTableCache = null;
-			using (connection.GetErrorContext().EnterScope())
+			using (connection.GetErrorContext().Enter())
 			{
 				try
 				{
@@ -167,7 +167,7 @@ namespace Devart.Data.DB2
 				catch (IBM.Data.DB2.DB2Exception e)
 				{
 					Exception error = Db2BulkException.Wrap(e);
-					connection.GetErrorContext().HandleError(connection, ErrorScope.DataReader, ErrorAction.Abort, error);
+					connection.GetErrorContext().Evaluate(connection, ErrorScope.DataReader, ErrorAction.Abort, error);
 					connection.RaiseErrorEvent(error);
 					connection.ReleaseCompletedTransaction();
 					throw error;
@@ -188,11 +188,18 @@ namespace Devart.Data.DB2
 				return null;
 		}
 
+		public override DataTable GetSchemaTable()
+		{
+			DataTable table = new DataTable("SchemaTable");
+			FillSchemaTable(table);
+			return table;
+		}
+
 		/// <summary>
 		/// Existing columns are removed first. If the native schema is null, the table is left with
 		/// no columns.
 		/// </summary>
-		protected override void FillSchemaTable(DataTable table)
+		protected void FillSchemaTable(DataTable table)
 		{
 			table.Columns.Clear();
 			DataTable dataTable = GetInnerSchemaTable();
@@ -203,10 +210,10 @@ namespace Devart.Data.DB2
 				for (int x = 0; x < cols.Length; x++)
 				{
 					// Columns are cloned because a DataColumn can belong to only one DataTable.
-					DataColumn c = global::Devart.Data.DB2.Devart.Data.Utilities.Db2Helper.CloneColumn(cols[x]);
+					DataColumn c = DB2Utils.CloneColumn(cols[x]);
 					table.Columns.Add(c);
 				}
-				global::Devart.Data.DB2.Devart.Data.Utilities.Db2Helper.CopyRows(table, dataTable.Rows);
+				DB2Utils.AddRows(table, dataTable.Rows);
 			}
 		}
 
@@ -526,7 +533,7 @@ namespace Devart.Data.DB2
 		{
 			// A null column returns Guid.Empty instead of throwing.
 			CheckNotClosed(@"GetGuid");
-			ValidateReader();
+			CheckHasRow();
 			try
 			{
 				if (reader.IsDBNull(i))
@@ -629,7 +636,7 @@ namespace Devart.Data.DB2
 		public override Int32 GetValues(object[] values)
 		{
 			CheckNotClosed("GetValues");
-			ValidateReader();
+			CheckHasRow();
 			if (values == null) throw new ArgumentNullException("values");
 			// At most FieldCount values are copied. With 5 columns and a 3-element array, 3 are
 			// filled and 3 is returned. Slots past FieldCount in a longer array are left
@@ -684,7 +691,7 @@ namespace Devart.Data.DB2
 		public override Int32 GetProviderSpecificValues(object[] values)
 		{
 			CheckNotClosed("GetProviderSpecificValues");
-			ValidateReader();
+			CheckHasRow();
 			if (values == null) throw new ArgumentNullException("values");
 			int count = FieldCount;
 			if (values.Length < count)
@@ -721,7 +728,7 @@ namespace Devart.Data.DB2
 		public Int32 GetDB2Values(object[] values)
 		{
 			CheckNotClosed("GetDB2Values");
-			ValidateReader();
+			CheckHasRow();
 			if (values == null) throw new ArgumentNullException("values");
 			int count = FieldCount;
 			if (values.Length < count)
@@ -1228,7 +1235,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		protected override bool IsValidRowInternal()
+		protected override bool HasRecord()
 		{
 			try
 			{
@@ -1326,7 +1333,7 @@ namespace Devart.Data.DB2
 			return reader;
 		}
 
-		public override bool IsEmptyResult()
+		public override bool IsEndOfData()
 		{
 			// Before the first Read, the answer comes from HasRows. After it, the answer reflects
 			// the last Read, so once a Read has returned false past the final row, this returns

@@ -14,11 +14,11 @@ namespace Devart.Data.DB2
 	/// Inner connection around an IBM DB2Connection. Most methods turn client DB2Exception into
 	/// Db2BulkException.
 	/// </summary>
-	internal class Db2ProxyConnection : global::Devart.Common.ConnectionContext
+	internal class Db2ProxyConnection : global::Devart.Common.SchemaRequest
 	{
 		#region Constructors
 
-		private Db2ProxyConnection()
+		private Db2ProxyConnection(global::Devart.Common.ConnectionStringOptions options, object owner) : base(options)
 		{
 			realConnection = new IBM.Data.DB2.DB2Connection();
 
@@ -30,8 +30,8 @@ namespace Devart.Data.DB2
 			this.AttachStateChangeHandler();
 		}
 
-		public Db2ProxyConnection(global::Devart.Common.ConnectionOptions options)
-			: this()
+		public Db2ProxyConnection(global::Devart.Common.ConnectionStringOptions options)
+			: this(options, null)
 		{
 			try
 			{
@@ -73,9 +73,9 @@ namespace Devart.Data.DB2
 
 		#region Methods
 		
-		public override void ReleaseTransaction()
+		public void ReleaseTransaction()
 		{
-			global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.z();
+			global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.GetOwner();
 			if (owned == null)
 				return;
 			if (this.aj() != null)
@@ -93,7 +93,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		protected override void CloseConnection(bool removeFromPool)
+		protected void CloseConnection(bool removeFromPool)
 		{
 			if (bki != null)
 				Db2Monitor.TraceInternalConnection(MonitorTracePoint.BeforeEvent, this);
@@ -137,7 +137,7 @@ namespace Devart.Data.DB2
 				Db2Monitor.TraceInternalConnection(MonitorTracePoint.AfterEvent, this);
 		}
 
-		public override void ChangeDatabase2(string database)
+		public void ChangeDatabase2(string database)
 		{
 			try
 			{
@@ -153,7 +153,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		public override DbTransaction BeginDbTransaction(System.Data.IsolationLevel il)
+		public DbTransaction BeginDbTransaction(System.Data.IsolationLevel il)
 		{
 			try
 			{
@@ -194,9 +194,9 @@ namespace Devart.Data.DB2
 				this.d(transaction);
 		}
 
-		public override void EnlistTransactionScope(Guid txId, System.Transactions.IsolationLevel il)
+		public void EnlistTransactionScope(Guid txId, System.Transactions.IsolationLevel il)
 		{
-			this.e(this.z());
+			this.e(this.GetOwner());
 
 			try
 			{
@@ -233,7 +233,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		public override void CommitTransaction()
+		public void CommitTransaction()
 		{
 			try
 			{
@@ -248,7 +248,7 @@ namespace Devart.Data.DB2
 				{
 					// Without a local transaction, COMMIT text is sent only when z() returns null.
 					// Otherwise nothing happens.
-					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.z();
+					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.GetOwner();
 					if (owned == null)
 						ExecuteNonQuery("COMMIT TRANSACTION;");
 				}
@@ -259,7 +259,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		public override void RollbackTransaction()
+		public void RollbackTransaction()
 		{
 			try
 			{
@@ -270,7 +270,7 @@ namespace Devart.Data.DB2
 				}
 				else
 				{
-					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.z();
+					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.GetOwner();
 					if (owned == null)
 						ExecuteNonQuery("ROLLBACK TRANSACTION;");
 				}
@@ -292,14 +292,14 @@ namespace Devart.Data.DB2
 			{
 				// A Db2Command is built only for tracing. It carries the owner only when z() is
 				// non-null, and -1 is passed as the parameter count.
-				Db2Monitor.TraceCommandEvent(global::Devart.Common.MonitorTracePoint.BeforeEvent, new Db2Command(sql, this.z() != null ? GetOwnerConnection() : null), sql, -1);
+				Db2Monitor.TraceCommandEvent(global::Devart.Common.MonitorTracePoint.BeforeEvent, new Db2Command(sql, this.GetOwner() != null ? GetOwnerConnection() : null), sql, -1);
 
 				using (DB2Command cmd = new DB2Command(sql, realConnection))
 				{
 					cmd.CommandType = commandType;
 					cmd.ExecuteNonQuery();
 				}
-				Db2Monitor.TraceCommandEvent(global::Devart.Common.MonitorTracePoint.AfterEvent, new Db2Command(sql, this.z() != null ? GetOwnerConnection() : null), sql, -1);
+				Db2Monitor.TraceCommandEvent(global::Devart.Common.MonitorTracePoint.AfterEvent, new Db2Command(sql, this.GetOwner() != null ? GetOwnerConnection() : null), sql, -1);
 			}
 			catch (Exception ex)
 			{
@@ -314,7 +314,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		protected override void DisposeConnection()
+		protected void DisposeConnection()
 		{
 			base.DisposeConnection();
 			// The IBM connection is disposed here only when bkh.gu() is true. Errors from Dispose
@@ -327,18 +327,18 @@ namespace Devart.Data.DB2
 				catch {}
 		}
 
-		protected override void ResetState()
+		protected void ResetState()
 		{
 		}
 
-		protected override void OnHandleReleased(object owner)
+		protected void OnHandleReleased(object owner)
 		{
 		}
 
-		protected override void OpenConnection()
+		protected void OpenConnection()
 		{
 			DB2Connection cnn = null;
-			if (this.z() != null)
+			if (this.GetOwner() != null)
 				cnn = GetOwnerConnection();
 			if (GetConnectionState() == ConnectionState.Closed)
 			{
@@ -396,16 +396,36 @@ namespace Devart.Data.DB2
 				// The owner, if any, gets the error event and releases its completed transaction
 				// before the exception leaves.
 				Exception e = Db2BulkException.Wrap(ex);
-				if (this.z() != null)
+				if (this.GetOwner() != null)
 				{
-					((DB2Connection)this.z()).RaiseErrorEvent(e);
-					((DB2Connection)this.z()).ReleaseCompletedTransaction();
+					((DB2Connection)this.GetOwner()).RaiseErrorEvent(e);
+					((DB2Connection)this.GetOwner()).ReleaseCompletedTransaction();
 				}
 				if (e != ex)
 					throw e;
 				else
 					throw;
 			}
+		}
+
+		public override string GetConnection()
+		{
+			return "IBM.Data.DB2";
+		}
+
+		public override string GetRestrictions()
+		{
+			return GetServerVersion();
+		}
+
+		public override ConnectionState State
+		{
+			get { return GetConnectionState(); }
+		}
+
+		public override void Close()
+		{
+			CloseConnection(false);
 		}
 
 		internal void FlushPendingEvents()
@@ -430,7 +450,7 @@ namespace Devart.Data.DB2
 				info.Add(rec);
 			}
 			Db2InfoMessageEventArgs inf = new Db2InfoMessageEventArgs(info, "Devart obleZa for DB2");
-			object comm = this.z();
+			object comm = this.GetOwner();
 			// With no owner yet, the message is queued for FlushPendingEvents.
 			if (comm != null)
 			{
@@ -446,7 +466,7 @@ namespace Devart.Data.DB2
 			try
 			{
 				// A Closed state on the native connection also closes the owner.
-				if (e.CurrentState == ConnectionState.Closed && this.z() != null)
+				if (e.CurrentState == ConnectionState.Closed && this.GetOwner() != null)
 					this.GetOwnerConnection().Close();
 			}
 			catch (Exception ex)
@@ -477,32 +497,32 @@ namespace Devart.Data.DB2
 
 		private DB2Connection GetOwnerConnection()
 		{
-			DB2Connection cnn = (DB2Connection)this.z();
+			DB2Connection cnn = (DB2Connection)this.GetOwner();
 			// Throws only when both z() and aj() return null. With aj() set it may return null.
 			if (cnn == null && this.aj() == null)
-				throw new InvalidOperationException(global::Devart.Common.ResourceMessages.a("InternalConnectionWithoutProxy"));
+				throw new InvalidOperationException(ResourceMessages.GetString("InternalConnectionWithoutProxy"));
 			return cnn;
 		}
 		#endregion
 
 		#region Properties
 
-		protected override bool IsEnlistable()
+		protected bool IsEnlistable()
 		{
 			return false;
 		}
 		
-		public override string GetServerVersion()
+		public string GetServerVersion()
 		{
 			return nativeVersion;
 		}
 
-		public override string GetNormalizedServerVersion()
+		public string GetNormalizedServerVersion()
 		{
-			return global::Devart.Data.DB2.Devart.Data.Utilities.Db2Helper.NormalizeVersion(nativeVersion);
+			return DB2Utils.NormalizeVersion(nativeVersion);
 		}
 
-		public override ConnectionState GetConnectionState()
+		public ConnectionState GetConnectionState()
 		{
 			return realConnection.State;
 		}
@@ -524,7 +544,7 @@ namespace Devart.Data.DB2
 
 		protected Db2ConnectionSettings GetSettings()
 		{
-			return (Db2ConnectionSettings)this.ao();
+			return (Db2ConnectionSettings)this.GetOptions();
 		}
 		#endregion
 
