@@ -9,7 +9,7 @@ namespace Devart.Data.DB2
     public ScriptRunner(Db2Command command)
       : base(command)
     {
-      this.prepareCommand = command.ab();
+      this.prepareCommand = command.IsPrepared;
     }
 
     /// <summary>
@@ -25,7 +25,7 @@ namespace Devart.Data.DB2
       }
       catch (DB2Exception ex)
       {
-        throw Db2BulkException.a(ex);
+        throw Db2BulkException.Wrap(ex);
       }
     }
   }
