@@ -40,7 +40,8 @@ namespace Tests
     const string ProviderName = "h35b test provider";
     static readonly string ProviderKey = @"Software\Devart\sytaTor Common Settings\Connections\" + ProviderName;
     static readonly Guid[] replaced = { typeof(IUIShell).GUID, typeof(IShell).GUID, typeof(IOutputService).GUID, typeof(IMessageService).GUID,
-      typeof(IDocumentService).GUID, typeof(IIocContainer).GUID, typeof(IDatabaseProviderService).GUID, typeof(IDataConnectionService).GUID };
+      typeof(IDocumentService).GUID, typeof(IIocContainer).GUID, typeof(IDatabaseProviderService).GUID, typeof(IDataConnectionService).GUID,
+      typeof(IWindowService).GUID };
     readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
     readonly List<string> output = new List<string>();
 
@@ -54,6 +55,8 @@ namespace Tests
       IIocContainer providerContainer = Fake.Of<IIocContainer>((m, a) => null);
       ServiceManager.AddService(typeof(IIocContainer).GUID, Fake.Of<IIocContainer>((m, a) => m == "get_Item" ? providerContainer : null));
       ServiceManager.AddService(typeof(IDocumentService).GUID, Fake.Of<IDocumentService>((m, a) => m == "GetEnumerator" ? new object[0].GetEnumerator() : null));
+      // The start's window service, with no window open: the connection toolbar's handlers walk it when a connection is added.
+      ServiceManager.AddService(typeof(IWindowService).GUID, Fake.Of<IWindowService>((m, a) => m == "GetEnumerator" ? ((IEnumerable<IWindow>)new IWindow[0]).GetEnumerator() : null));
       object provider = Fake.Of<IDatabaseProvider>((m, a) => m == "get_Guid" ? (object)ProviderId : m == "get_DisplayName" ? ProviderName
         : m == "CreateObject" ? ((string)a[0] == "DataConnectionSupport" ? Support() : (string)a[0] == "DataConnectionEditor" ? new Editor() : null) : null, typeof(IFactory));
       ServiceManager.AddService(typeof(IDatabaseProviderService).GUID, Fake.Of<IDatabaseProviderService>((m, a) =>
