@@ -5,7 +5,7 @@ using Devart.Data.Rest;
 
 namespace Devart.Data.FreshBooks
 {
-  internal class AccessTokenAuthorizer : IRequestCustomizer
+  internal class AccessTokenAuthorizer : IRestRequestFilter
   {
     private string accessToken;
 
@@ -19,7 +19,7 @@ namespace Devart.Data.FreshBooks
       this.accessToken = accessToken;
     }
 
-    public void ApplyAuthorization(WebRequest request)
+    public void Apply(WebRequest request)
     {
       string authHeaderContent = GetAuthorizationHeaderContent();     
       request.Headers.Add(HttpRequestHeader.Authorization, authHeaderContent);

@@ -43,7 +43,7 @@ namespace Devart.Data.FreshBooks
             /// <summary>
             /// Reports "0" to the callback before returning the text unchanged.
             /// </summary>
-            public override string FormatCondition(DataCommand command)
+            public override string FormatCondition(IParameterCollection command)
             {
                 string value = ValueAdjuster.SplitPart(command.GetParameter(ParameterIndex()).GetValue(), firstPart);
                 changed(value == "0");

@@ -11,7 +11,7 @@ namespace Devart.Data.FreshBooks {
       _LineNumbers = new HashSet<int>();
     }
 
-    public override TKey GetId<TKey>(DataCommand recordInfo) {
+    public override TKey GetId<TKey>(IParameterCollection recordInfo) {
       if(idColumnIndex == -1)
         throw new InvalidOperationException("Invalid parameter index for ID column.");
 

@@ -52,7 +52,7 @@ namespace Devart.Data.FreshBooks
             idColumnIndex = index;
         }
 
-        public T GetId<T>(DataCommand command)
+        public T GetId<T>(IParameterCollection command)
         {
             if (idColumnIndex == -1)
             {

@@ -104,7 +104,7 @@ namespace Devart.Data.FreshBooks
                 this.adjust = adjust;
             }
 
-            public override string FormatCondition(DataCommand command)
+            public override string FormatCondition(IParameterCollection command)
             {
                 object value = ValueAdjuster.AdjustValue(command.GetParameter(ParameterIndex()).GetValue(), Column().DbType, adjust);
                 return owner.FormatLiteral(value, Column().DbType, Column());

@@ -2,7 +2,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.FreshBooks
 {
-  internal sealed class DeleteCommand2 : DeleteCommandBase<RequestContext, RequestResult>
+  internal sealed class DeleteCommand2 : DeleteBuilderBase<RequestContext, RequestResult>
   {
     internal DeleteCommand2(RequestContext context, SqlDelete delete)
       : base(context, delete)
@@ -14,24 +14,24 @@ namespace Devart.Data.FreshBooks
       return new DeleteExecutor(this.GetConnection(), delete);
     }
 
-    private sealed class DeleteExecutor : DeleteCommandBase<RequestContext, RequestResult>.DeleteExecutorBase
+    private sealed class DeleteExecutor : DeleteBuilderBase<RequestContext, RequestResult>.DeleteExecutorBase
     {
       internal DeleteExecutor(RequestContext context, SqlDelete delete)
         : base(context, delete)
       {
       }
 
-      protected override RequestResult CreateCommand(SqlDelete delete, DataCommand command)
+      protected override RequestResult CreateCommand(SqlDelete delete, IParameterCollection command)
       {
         return RestCommandFactory.CreateModification((TableDefinition)this.GetTable(), delete, command, this.GetContext());
       }
 
-      protected override DataReader ExecuteSingle(DataCommand command)
+      protected override IDataRecordReader ExecuteSingle(IParameterCollection command)
       {
         return new AffectedRowsReader(this.DeleteRecord(command));
       }
 
-      protected override DataReader ExecuteBatch(BatchDataCommand command)
+      protected override IDataRecordReader ExecuteBatch(BatchDataCommand command)
       {
         int count = 0;
         while (command.Next())
@@ -45,7 +45,7 @@ namespace Devart.Data.FreshBooks
       /// For requests that return an entity, a row counts as deleted only when a non-empty string
       /// id or a non-zero numeric id comes back.
       /// </summary>
-      private int DeleteRecord(DataCommand command)
+      private int DeleteRecord(IParameterCollection command)
       {
         if (this.GetRequest().ReturnsEntity())
         {

@@ -10,7 +10,7 @@ namespace Devart.Data.FreshBooks {
 	using Devart.Data.Expressions;
 	using Newtonsoft.Json.Linq;
 
-	internal partial class FreshBooksConnection : ConnectionBase2, RequestContext, IConnection, IDisposable {
+	internal partial class FreshBooksConnection : ConnectionBase, RequestContext, IDataCommand, IDisposable {
 		/// <summary>
 		/// The settings are kept here as well as passed to the base class, so Authenticate can read
 		/// the token file, client id and secrets.
@@ -23,7 +23,7 @@ namespace Devart.Data.FreshBooks {
 		private const string BaseUri = "https://api.freshbooks.com";
 		private FreshBooksOptions settings;
 		private RestClient restClient;
-		private IRequestCustomizer oAuthHeader;
+		private IRestRequestFilter oAuthHeader;
 		private string serverVersion;
 		private string host;
 
@@ -43,7 +43,7 @@ namespace Devart.Data.FreshBooks {
 		/// Returns null without sending anything when the request is a null value, and also when
 		/// the service answers with code "404" or "13009".
 		/// </summary>
-		public JObject GetResource(DateUtcAdapter request, DataCommand command) {
+		public JObject GetResource(DateUtcAdapter request, IParameterCollection command) {
 
 			string requestUri = string.Format("{0}/{1}", BaseUri, request.ToJson(command));
 
@@ -74,7 +74,7 @@ namespace Devart.Data.FreshBooks {
 			List<int> result = new List<int>();
 
 			
-			TableDefinition table = (TableDefinition)GetActiveSession().GetTable(tableName);
+			TableDefinition table = (TableDefinition)Parameters.GetObject(tableName);
 			if (table.IsCacheable && table.HasColumn("State")) {
 
 				// Single throws unless the table has exactly one primary column.
@@ -92,7 +92,7 @@ namespace Devart.Data.FreshBooks {
 				// filterable.
 				bool nested = table.GetColumn("Updated").Filterable;
 				SelectCommand2 cmd = new SelectCommand2(this, sqlTable, nested);
-				DataReader r = cmd.Execute(null, ExecuteMode.Default);
+				IDataRecordReader r = cmd.Execute(null, FetchMode.Buffered);
 				while(r.Read()) {
 					// Column 0 is the primary key and is read as an Int32.
 					result.Add(r.GetInt32(0));
@@ -106,7 +106,7 @@ namespace Devart.Data.FreshBooks {
 		/// Stored-procedure statements map to GetDeletedProcedure. Any other node type goes to the
 		/// base class, which handles custom and information-schema statements.
 		/// </summary>
-		public override BaseCommand CreateCommand(SqlNode node, bool nested = false) {
+		public override IDataReaderCore Execute(SqlNode node, bool nested = false) {
 			switch (node.Type) {
 				case SqlNodeType.Union:
 					return new SelectCommand2(this, (SqlUnion)node, nested);
@@ -121,7 +121,7 @@ namespace Devart.Data.FreshBooks {
 				case SqlNodeType.StoredProcedure:
 					return new GetDeletedProcedure(this, (SqlStoredProcedure)node);
 				default:
-					return base.CreateCommand(node, nested);
+					return base.Execute(node, nested);
 			}
 		}
 
@@ -131,7 +131,7 @@ namespace Devart.Data.FreshBooks {
 		/// An existing client is reused if it still passes a credentials check. Any failure of that
 		/// check is swallowed and falls through to a full sign-in.
 		/// </summary>
-		protected override void Authenticate() {
+		protected override void ResetConnection() {
 			if (restClient != null) {
 				try {
 					CheckCredentials();
@@ -187,14 +187,14 @@ namespace Devart.Data.FreshBooks {
 			CheckCredentials();
 		}
 
-		protected override void ResetState() {
+		protected override void Disconnect() {
 			oAuthHeader = null;
 			restClient = null;
 			serverVersion = null;
 			host = null;
 		}
 
-		protected override ConnectionSession CreateSession(Devart.Data.ICredentials credentials) {
+		protected override IColumnCollection CreateSession(INameMapper credentials) {
 			return FreshBooksModel.Instance;
 		}
 
@@ -202,7 +202,7 @@ namespace Devart.Data.FreshBooks {
 		/// XOR of the two hashes: the same user name and password always give the same key, though
 		/// different pairs may collide.
 		/// </summary>
-		protected override int GetPoolKey(ConnectionParameters model) {
+		protected override int GetRetryLimit(ConnectionOptions model) {
 			FreshBooksOptions s = (FreshBooksOptions)model;
 			return s.UserName.GetHashCode() ^ s.Password.GetHashCode();
 		}
@@ -210,7 +210,7 @@ namespace Devart.Data.FreshBooks {
 		/// <summary>
 		/// Only an HTTP 401 RestException counts, which lets ExecuteWithRetry sign in again once.
 		/// </summary>
-		protected override bool IsAuthorizationError(Exception ex) {
+		protected override bool IsSessionLost(Exception ex) {
 			// Workaround for unauthorized request
 			if (ex is RestException && ((RestException)ex).StatusCode == HttpStatusCode.Unauthorized) {
 				return true;
@@ -224,7 +224,7 @@ namespace Devart.Data.FreshBooks {
 		/// IsOptionalException can recognise it. For other JSON error bodies, the message and code
 		/// come from ParseErrorMessage.
 		/// </summary>
-		protected override DbException TranslateException(Exception ex) {
+		protected override DbException WrapException(Exception ex) {
 			if (ex is FreshBooksException)
 				return (FreshBooksException)ex;
 

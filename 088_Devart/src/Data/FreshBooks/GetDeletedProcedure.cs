@@ -7,7 +7,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.FreshBooks
 {
-  internal sealed class GetDeletedProcedure : StoredProcedureBinder<RequestContext>
+  internal sealed class GetDeletedProcedure : StoredProcedureExecutor<RequestContext>
   {
     private const string ProcedureName = "getdeleted";
 
@@ -20,7 +20,7 @@ namespace Devart.Data.FreshBooks
     /// The argument order is: table name, start date, end date, and two boolean options; any other
     /// procedure name gets null.
     /// </summary>
-    protected override List<DbType> GetProcedureArgumentTypes(string name)
+    protected override List<DbType> GetArgumentTypes(string name)
     {
       switch (name.ToLowerInvariant())
       {
@@ -36,12 +36,12 @@ namespace Devart.Data.FreshBooks
       return null;
     }
 
-    protected override ICommandExecutor CreateInnerCommand(SqlStoredProcedure procedure)
+    protected override IDataReaderCore BuildCommand(SqlStoredProcedure procedure)
     {
       return new GetDeletedProcedureExecutor(this.GetConnection(), procedure);
     }
 
-    private sealed class GetDeletedProcedureExecutor : CommandExecutor
+    private sealed class GetDeletedProcedureExecutor : DbCommandBase
     {
       private string procedureName;
       private string[] parameterNames;
@@ -59,25 +59,25 @@ namespace Devart.Data.FreshBooks
           throw new NotSupportedException(string.Format("Stored procedure '{0}' clause is not supported.", this.procedureName));
       }
 
-      public override DataReader Execute(DataCommand command, ExecutionBehavior behavior)
+      public override IDataRecordReader Read(IParameterCollection command, FetchMode behavior)
       {
         switch (this.procedureName.ToLowerInvariant())
         {
           case ProcedureName:
-            string tableName = (string)command.GetParameter(this.parameterNames[0]).GetValue();
-            DateTime startDate = Convert.ToDateTime(command.GetParameter(this.parameterNames[1]).GetValue());
-            DateTime endDate = Convert.ToDateTime(command.GetParameter(this.parameterNames[2]).GetValue());
-            bool firstOption = Convert.ToBoolean(command.GetParameter(this.parameterNames[3]).GetValue());
-            bool secondOption = Convert.ToBoolean(command.GetParameter(this.parameterNames[4]).GetValue());
-            ITable table = this.context.GetModel().GetTable(tableName);
+            string tableName = (string)command[this.parameterNames[0]].Value;
+            DateTime startDate = Convert.ToDateTime(command[this.parameterNames[1]].Value);
+            DateTime endDate = Convert.ToDateTime(command[this.parameterNames[2]].Value);
+            bool firstOption = Convert.ToBoolean(command[this.parameterNames[3]].Value);
+            bool secondOption = Convert.ToBoolean(command[this.parameterNames[4]].Value);
+            ISchemaProvider table = this.context.Parameters.GetColumn(tableName);
             // Single throws unless the table has exactly one primary key field.
-            Devart.Data.ColumnDefinition keyColumn = table.Fields.Single(field => field.Primary);
+            ColumnMetadata keyColumn = table.Fields.Single(field => field.Primary);
             int[] ids = this.context.GetUpdatedIds(table.Name, startDate, endDate, firstOption, secondOption);
-            FieldList fields = new FieldList();
-            fields.Add(new FieldInfo(keyColumn));
-            fields.Complete();
+            ColumnInfoCollection fields = new ColumnInfoCollection();
+            fields.Add(new ColumnInfo(keyColumn));
+            fields.Seal();
             // Only int keys are returned, in a single key column.
-            return new IdListReader<int>(fields, 0, ids);
+            return new ArrayDataReader<int>(fields, 0, ids);
         }
         throw new InvalidOperationException(this.procedureName);
       }

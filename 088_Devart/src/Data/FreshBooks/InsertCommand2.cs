@@ -21,7 +21,7 @@ namespace Devart.Data.FreshBooks
       {
       }
 
-      protected override RequestResult CreateCommand(SqlInsert insert, DataCommand command)
+      protected override RequestResult CreateCommand(SqlInsert insert, IParameterCollection command)
       {
         return RestCommandFactory.CreateModification((TableDefinition)this.GetTable(), insert, command, this.GetContext());
       }
@@ -30,7 +30,7 @@ namespace Devart.Data.FreshBooks
       /// Public tables return a string id; others return an int id, or the int result of
       /// ExecuteInsert when no entity comes back.
       /// </summary>
-      protected override DataReader ExecuteInsert(DataCommand command)
+      protected override IDataRecordReader ExecuteInsert(IParameterCollection command)
       {
         if (this.GetRequest().ReturnsEntity())
         {

@@ -52,7 +52,7 @@ namespace Devart.Data.FreshBooks
         /// Requires SetIdColumnIndex first; -1 means no ID parameter was assigned. The parameter
         /// value is converted with Convert.ChangeType, so it must be convertible to T.
         /// </summary>
-        public virtual T GetId<T>(DataCommand command)
+        public virtual T GetId<T>(IParameterCollection command)
         {
             if (idColumnIndex == -1)
             {
@@ -66,7 +66,7 @@ namespace Devart.Data.FreshBooks
         /// Returns 0 when the value is null or empty, has no '-', starts or ends with '-', or the
         /// tail is not an int.
         /// </summary>
-        protected int ParseId(DataCommand command)
+        protected int ParseId(IParameterCollection command)
         {
             if (idColumnIndex == -1)
             {
@@ -119,7 +119,7 @@ namespace Devart.Data.FreshBooks
         /// Produces { "&lt;endpoint&gt;": { "lines": [...] } }. The endpoint comes from the table
         /// registered under this table's IdField, not from this table itself.
         /// </summary>
-        public object ToJson(DataCommand command)
+        public object ToJson(IParameterCollection command)
         {
             var record = CreateRecord(command);
             var lines = CreateLines(record, command);

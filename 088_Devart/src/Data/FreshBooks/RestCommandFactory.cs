@@ -10,7 +10,7 @@ namespace Devart.Data.FreshBooks
 {
     internal static class RestCommandFactory
     {
-        internal static DateUtcAdapter Select(TableDefinition apiInfo, SqlSelect select, DataCommand provider, RequestContext cmdParams)
+        internal static DateUtcAdapter Select(TableDefinition apiInfo, SqlSelect select, IParameterCollection provider, RequestContext cmdParams)
         {
             SelectUrlBuilder result = new SelectUrlBuilder(provider, apiInfo, cmdParams);
 
@@ -19,7 +19,7 @@ namespace Devart.Data.FreshBooks
             return result.GetResult();
         }
 
-        internal static RequestResult Insert(TableDefinition apiInfo, SqlInsert insert, DataCommand provider, RequestContext cmdParams)
+        internal static RequestResult Insert(TableDefinition apiInfo, SqlInsert insert, IParameterCollection provider, RequestContext cmdParams)
         {
             // Tables with an IdField are lines of a parent record. Their writes are built as two
             // requests: one read of the parent, and one against the parent's lines.
@@ -29,7 +29,7 @@ namespace Devart.Data.FreshBooks
                 return BasicInsert(apiInfo, insert, provider, cmdParams);
         }
 
-        internal static RequestResult BasicInsert(TableDefinition apiInfo, SqlInsert insert, DataCommand provider, RequestContext cmdParams)
+        internal static RequestResult BasicInsert(TableDefinition apiInfo, SqlInsert insert, IParameterCollection provider, RequestContext cmdParams)
         {
             DateFormatSettings upsert = new DateFormatSettings(apiInfo.Name);
             DateUtcAdapter upsertContent = new DateUtcAdapter();
@@ -69,7 +69,7 @@ namespace Devart.Data.FreshBooks
         /// request at "&lt;parent list&gt;/&lt;key&gt;/lines" with paging, and a body that leaves
         /// out the key column.
         /// </summary>
-        internal static RequestResult SelectInsert(TableDefinition apiInfo, SqlInsert insert, DataCommand provider, RequestContext cmdParams)
+        internal static RequestResult SelectInsert(TableDefinition apiInfo, SqlInsert insert, IParameterCollection provider, RequestContext cmdParams)
         {
             CompositeIdColumn selectInsert = new CompositeIdColumn(apiInfo, cmdParams);
             BooleanAdapter query = new BooleanAdapter();
@@ -119,7 +119,7 @@ namespace Devart.Data.FreshBooks
             return new RequestResult(query, selectInsert, string.Empty, true);
         }
 
-        internal static DataObjectBase Update(TableDefinition apiInfo, SqlUpdate update, DataCommand provider, RequestContext cmdParams)
+        internal static DataObjectBase Update(TableDefinition apiInfo, SqlUpdate update, IParameterCollection provider, RequestContext cmdParams)
         {
             if (apiInfo.HasIdField)
                 return SelectUpdate(apiInfo, update, provider, cmdParams);
@@ -138,7 +138,7 @@ namespace Devart.Data.FreshBooks
                 return UpdateNoRequiredColumns(apiInfo, update, provider, cmdParams, null);
         }
 
-        internal static RequestResult UpdateNoRequiredColumns(TableDefinition apiInfo, SqlUpdate update, DataCommand provider, RequestContext cmdParams, bool? SetRequired)
+        internal static RequestResult UpdateNoRequiredColumns(TableDefinition apiInfo, SqlUpdate update, IParameterCollection provider, RequestContext cmdParams, bool? SetRequired)
         {
             DateFormatSettings upsert = new DateFormatSettings(apiInfo.Name);
             DateUtcAdapter upsertContent = new DateUtcAdapter();
@@ -187,7 +187,7 @@ namespace Devart.Data.FreshBooks
         /// Works like SelectInsert, but the id placeholders are written as boolean columns, and
         /// every updated column, the key included, goes into the body.
         /// </summary>
-        internal static RequestResult SelectUpdate(TableDefinition apiInfo, SqlUpdate update, DataCommand provider, RequestContext cmdParams)
+        internal static RequestResult SelectUpdate(TableDefinition apiInfo, SqlUpdate update, IParameterCollection provider, RequestContext cmdParams)
         {
             IdColumn selectUpdate = new IdColumn(apiInfo, cmdParams);
             BooleanAdapter query = new BooleanAdapter();
@@ -232,7 +232,7 @@ namespace Devart.Data.FreshBooks
             return new RequestResult(query, selectUpdate);
         }
 
-        internal static RequestResult Delete(TableDefinition apiInfo, SqlDelete delete, DataCommand provider, RequestContext cmdParams)
+        internal static RequestResult Delete(TableDefinition apiInfo, SqlDelete delete, IParameterCollection provider, RequestContext cmdParams)
         {
             if (apiInfo.HasIdField)
                 return SelectDelete(apiInfo, delete, provider, cmdParams);
@@ -241,7 +241,7 @@ namespace Devart.Data.FreshBooks
         }
 
 
-        internal static RequestResult BasicDelete(TableDefinition apiInfo, SqlDelete delete, DataCommand provider, RequestContext cmdParams)
+        internal static RequestResult BasicDelete(TableDefinition apiInfo, SqlDelete delete, IParameterCollection provider, RequestContext cmdParams)
         {
             DateFormatSettings jsonGenerator = new DateFormatSettings();
             DateUtcAdapter query = new DateUtcAdapter();
@@ -281,7 +281,7 @@ namespace Devart.Data.FreshBooks
         /// Builds a read of the parent, plus a lines request with paging, for the row being
         /// deleted. No body is written here.
         /// </summary>
-        internal static RequestResult SelectDelete(TableDefinition apiInfo, SqlDelete delete, DataCommand provider, RequestContext cmdParams)
+        internal static RequestResult SelectDelete(TableDefinition apiInfo, SqlDelete delete, IParameterCollection provider, RequestContext cmdParams)
         {
             DeleteRequestWriter deleteGenerator = new DeleteRequestWriter(apiInfo, cmdParams);
             BooleanAdapter query = new BooleanAdapter();
@@ -310,7 +310,7 @@ namespace Devart.Data.FreshBooks
             return new RequestResult(query, deleteGenerator, string.Empty, true);
         }
 
-        private static void GenerateUpsertRequest(DateFormatSettings generator, SqlUpdateStatementBase statement, DataCommand provider, IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters)
+        private static void GenerateUpsertRequest(DateFormatSettings generator, SqlUpdateStatementBase statement, IParameterCollection provider, IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters)
         {
             foreach (KeyValuePair<ColumnDefinition, int> parameter in parameters)
             {
@@ -324,7 +324,7 @@ namespace Devart.Data.FreshBooks
         /// group. For example, the paths [address] and [address, geo] write the column under
         /// "address", then recurse at depth+1 to write "geo" inside it.
         /// </summary>
-        private static void GenerateNestedUpsertRequest(DateFormatSettings generator, SqlUpdateStatementBase statement, DataCommand provider, IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters, int depth)
+        private static void GenerateNestedUpsertRequest(DateFormatSettings generator, SqlUpdateStatementBase statement, IParameterCollection provider, IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters, int depth)
         {
             // Columns that share a parent name are written into one object, so a property name is
             // never repeated at the same level.
@@ -357,7 +357,7 @@ namespace Devart.Data.FreshBooks
         /// get a named placeholder that carries DisplayName. All other columns get a plain
         /// placeholder.
         /// </summary>
-        private static void WriteColumnValue(DateFormatSettings generator, SqlUpdateStatementBase statement, DataCommand provider, KeyValuePair<ColumnDefinition, int> parameter)
+        private static void WriteColumnValue(DateFormatSettings generator, SqlUpdateStatementBase statement, IParameterCollection provider, KeyValuePair<ColumnDefinition, int> parameter)
         {
             int index = provider.RegisterParameter(((SqlParameter)statement.Values[parameter.Value]).Name);
 
@@ -372,7 +372,7 @@ namespace Devart.Data.FreshBooks
         /// with a type, then looked up again by name to get the placeholder index, so both calls
         /// must use the same name.
         /// </summary>
-        private static void AddInclude(IUrlWriter generator, DataCommand provider, bool placeSymbol = true)
+        private static void AddInclude(IUrlWriter generator, IParameterCollection provider, bool placeSymbol = true)
         {
             generator.Add((placeSymbol) ? "?" : "&");
             generator.Add("per_page=");
@@ -390,13 +390,13 @@ namespace Devart.Data.FreshBooks
         {
             private DateUtcAdapter url;
             private TableDefinition table;
-            private DataCommand provider;
+            private IParameterCollection provider;
             private string accountId;
             private string accessToken;
             private bool hasSettings;
             private bool isFirstParameter = true;
 
-            internal SelectUrlBuilder(DataCommand provider, TableDefinition table, RequestContext cmdParams)
+            internal SelectUrlBuilder(IParameterCollection provider, TableDefinition table, RequestContext cmdParams)
             {
                 this.provider = provider;
                 this.table = table;

@@ -2,7 +2,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.FreshBooks
 {
-  internal sealed class SelectCommand2 : QueryBuilderBase<FreshBooksConnection, DateUtcAdapter>
+  internal sealed class SelectCommand2 : TempTableReaderBase<FreshBooksConnection, DateUtcAdapter>
   {
     internal SelectCommand2(FreshBooksConnection connection, SqlUnion query, bool namedParams)
       : base(connection, query, namedParams, null)
@@ -33,14 +33,14 @@ namespace Devart.Data.FreshBooks
       return new SelectExecutor(this.GetConnection(), query);
     }
 
-    private sealed class SelectExecutor : QueryBuilderBase<FreshBooksConnection, DateUtcAdapter>.RowSourceBase
+    private sealed class SelectExecutor : TempTableReaderBase<FreshBooksConnection, DateUtcAdapter>.RowSourceBase
     {
       internal SelectExecutor(FreshBooksConnection connection, SqlSelect query)
         : base(connection, query)
       {
       }
 
-      protected override DateUtcAdapter CreateQuery(SqlSelect query, DataCommand command)
+      protected override DateUtcAdapter CreateQuery(SqlSelect query, IParameterCollection command)
       {
         return RestCommandFactory.CreateSelect((TableDefinition)this.GetTable(), query, command, (RequestContext)this.GetContext());
       }
@@ -48,7 +48,7 @@ namespace Devart.Data.FreshBooks
       /// <summary>
       /// Timestamp requests need the extended reader; all other requests use the plain REST reader.
       /// </summary>
-      protected override DataReader ExecuteQuery(DataCommand command)
+      protected override IDataRecordReader ExecuteQuery(IParameterCollection command)
       {
         RestDataReader reader;
         if (this.GetRequest().IsTimestamp)

@@ -4,7 +4,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.FreshBooks
 {
-  internal sealed class UpdateCommand2 : UpdateCommandBase<RequestContext, DataObjectBase>
+  internal sealed class UpdateCommand2 : UpdateCommand2<RequestContext, DataObjectBase>
   {
     internal UpdateCommand2(RequestContext context, SqlUpdate update)
       : base(context, update)
@@ -32,14 +32,14 @@ namespace Devart.Data.FreshBooks
       return columns;
     }
 
-    private sealed class UpdateExecutor : UpdateCommandBase<RequestContext, DataObjectBase>.UpdateExecutorBase
+    private sealed class UpdateExecutor : UpdateCommand2<RequestContext, DataObjectBase>.UpdateExecutorBase
     {
       internal UpdateExecutor(RequestContext context, SqlUpdate update)
         : base(context, update)
       {
       }
 
-      protected override DataObjectBase CreateCommand(SqlUpdate update, DataCommand command)
+      protected override DataObjectBase CreateCommand(SqlUpdate update, IParameterCollection command)
       {
         return RestCommandFactory.CreateUpdate((TableDefinition)this.GetTable(), update, command, this.GetContext());
       }
@@ -47,7 +47,7 @@ namespace Devart.Data.FreshBooks
       /// <summary>
       /// An empty or zero id yields a reader with no rows rather than one holding the empty value.
       /// </summary>
-      protected override DataReader ExecuteUpdate(DataCommand command)
+      protected override IDataRecordReader ExecuteUpdate(IParameterCollection command)
       {
         if (((TableDefinition)this.GetTable()).IsPublic)
         {
@@ -72,7 +72,7 @@ namespace Devart.Data.FreshBooks
       /// Rows whose request returns an empty or zero id are dropped, so the reader can hold fewer
       /// ids than there were batch rows.
       /// </summary>
-      protected override DataReader ExecuteUpdateBatch(BatchDataCommand command)
+      protected override IDataRecordReader ExecuteUpdateBatch(BatchDataCommand command)
       {
         if (((TableDefinition)this.GetTable()).IsPublic)
         {
@@ -95,7 +95,7 @@ namespace Devart.Data.FreshBooks
         return this.CreateIdReader<int>(numericIds.ToArray());
       }
 
-      private T ExecuteRequest<T>(DataObjectBase request, DataCommand command)
+      private T ExecuteRequest<T>(DataObjectBase request, IParameterCollection command)
       {
         if (request is CombinedRequestResult)
         {

@@ -1,0 +1,20 @@
+using System;
+
+namespace Devart.Data.FreshBooks
+{
+  /// <summary>
+  /// The FreshBooks inner connection as its commands see it (the counterpart of the Bigcommerce
+  /// provider's IBigcommerceConnection): the account and token of the signed-in user, and the ids
+  /// of records deleted in a time span. FreshBooksConnection implements it.
+  /// </summary>
+  internal interface RequestContext : IDataCommand, IDisposable
+  {
+    string GetAccountId();
+
+    string GetAccessToken();
+
+    bool HasSettings();
+
+    int[] GetUpdatedIds(string tableName, DateTime dateFrom, DateTime dateTo, bool includeFrom, bool includeTo);
+  }
+}
