@@ -6,7 +6,7 @@ namespace Devart.Data.FreshBooks
     /// <summary>
     /// Column metadata. ParentPath holds the enclosing JSON object names for nested fields.
     /// </summary>
-    internal sealed class ColumnDefinition : FieldBase
+    internal sealed class ColumnDefinition : Devart.Data.ColumnDefinition
     {
         string columnName;
 

@@ -10,7 +10,7 @@ namespace Devart.Data.FreshBooks
 	/// path to named columns, and parent/child relations are derived from column DefaultValue
 	/// entries that name tables.
 	/// </summary>
-	internal sealed class FreshBooksModel : SchemaModelBase
+	internal sealed class FreshBooksModel : SchemaObjectCache
 	{
 		/// <summary>
 		/// A single shared model is used, and the private constructor keeps it the only instance.
@@ -25,7 +25,7 @@ namespace Devart.Data.FreshBooks
 		/// FindTable casts the result of AddObject to TableDefinition, which relies on this factory
 		/// always creating TableDefinition instances.
 		/// </summary>
-		protected override EntityMetadata CreateTable()
+		protected override EntityDefinition CreateDefinition()
 		{
 			return new TableDefinition(this);
 		}
@@ -43,7 +43,7 @@ namespace Devart.Data.FreshBooks
 		/// Each Setup method registers one table through FindTable and defines all of its columns.
 		/// Relations are built afterwards in BuildLinks from the DefaultValue markers.
 		/// </summary>
-		protected override void BuildTables()
+		protected override void PopulateObjects()
 		{
 			SetupClientSchema();
 			SetupStaffSchema();
@@ -60,7 +60,7 @@ namespace Devart.Data.FreshBooks
 			SetupTaskSchema();
 		}
 
-		protected override void BuildLinks(EntityMetadata table)
+		protected override void PopulateObject(EntityDefinition table)
 		{
 			// Parent relations for this table are added before the child relations that other
 			// tables' reference columns imply.

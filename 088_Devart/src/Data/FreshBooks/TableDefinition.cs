@@ -4,7 +4,7 @@ namespace Devart.Data.FreshBooks
     /// Table metadata for the service: the API endpoint, entity and list names, paging and caching
     /// flags, and the name of the ID field.
     /// </summary>
-    internal sealed class TableDefinition : SchemaObject
+    internal sealed class TableDefinition : EntityDefinition
     {
         string endpoint;
 
@@ -29,7 +29,7 @@ namespace Devart.Data.FreshBooks
         /// <summary>
         /// Makes every field added to this table a ColumnDefinition.
         /// </summary>
-        protected override FieldBase CreateField()
+        protected override Devart.Data.ColumnDefinition CreateField()
         {
             return new ColumnDefinition();
         }

@@ -10,7 +10,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.FreshBooksClassic
 {
-	internal class ClassicConnection : ConnectionBase2, RecordContext, IConnection, IDisposable
+	internal class ClassicConnection : ConnectionBase, RecordContext, IDataCommand, IDisposable
 	{
 		private const string API_PATH = "api/2.1/xml-in";
 		private const string ERROR_FIELD_REQUIRED = "50010";
@@ -122,7 +122,7 @@ namespace Devart.Data.FreshBooksClassic
 			}
 		}
 
-		public override CommandRunner CreateCommand(SqlNode node, bool flag = false)
+		public override IDataReaderCore Execute(SqlNode node, bool flag = false)
 		{
 			switch (node.Type)
 			{
@@ -140,7 +140,7 @@ namespace Devart.Data.FreshBooksClassic
 		 * Overrided methods
 		 */
 
-		protected override void Authenticate()
+		protected override void ResetConnection()
 		{
 			// Builds the client and then sends a probe request, so bad credentials fail at open
 			// time. The probe response is not passed to Check.
@@ -156,18 +156,18 @@ namespace Devart.Data.FreshBooksClassic
 			}
 		}
 		
-		protected override void ResetState()
+		protected override void Disconnect()
 		{
 			authenticator = null;
 			client = null;
 		}
 
-		protected override Devart.Data.ConnectionSession CreateSession(Devart.Data.ICredentials credentials)
+		protected override IColumnCollection CreateSession(INameMapper credentials)
 		{
 			return FreshBooksModel.Instance;
 		}
 
-		protected override int GetPoolKey(ConnectionParameters parameters)
+		protected override int GetRetryLimit(ConnectionOptions parameters)
 		{
 			Devart.Data.FreshBooks.FreshBooksOptions au = (Devart.Data.FreshBooks.FreshBooksOptions)parameters;
 			// The key combines token and URL, so both must be non-null. Different pairs can
@@ -175,12 +175,12 @@ namespace Devart.Data.FreshBooksClassic
 			return au.AuthenticationToken.GetHashCode() ^ au.Url.GetHashCode();
 		}
 
-		protected override bool IsAuthorizationError(Exception exception)
+		protected override bool IsSessionLost(Exception exception)
 		{
 			return false;
 		}
 
-		protected override System.Data.Common.DbException TranslateException(Exception exception)
+		protected override System.Data.Common.DbException WrapException(Exception exception)
 		{
 			return new Devart.Data.FreshBooks.FreshBooksException(exception.Message, exception);
 		}

@@ -1,7 +1,7 @@
 namespace Devart.Data.FreshBooksClassic
 {
 
-    internal sealed class XmlNodeInfo : FieldBase
+    internal sealed class XmlNodeInfo : ColumnDefinition
     {
         string elementName;
         string[] childNames;
@@ -80,7 +80,7 @@ namespace Devart.Data.FreshBooksClassic
     /// Describes one table of the XML interface; RowName is the element written around each nested
     /// line item and IsAutoBill selects the nested reader for queries.
     /// </summary>
-    internal sealed class XmlTableInfo : SchemaObject
+    internal sealed class XmlTableInfo : EntityDefinition
 	{
         string rowName;
         bool isAutoBill;
@@ -96,7 +96,7 @@ namespace Devart.Data.FreshBooksClassic
         /// Fields of this table are created as XmlNodeInfo, which the converter relies on when it
         /// casts column metadata.
         /// </summary>
-        protected override FieldBase CreateField()
+        protected override ColumnDefinition CreateField()
         {
             return new XmlNodeInfo();
         }

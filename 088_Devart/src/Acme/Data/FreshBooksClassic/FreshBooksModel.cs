@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using Acme.Data;
 
-namespace Acme.Data.FreshBooksClassic
+namespace Devart.Data.FreshBooksClassic
 {
     internal sealed class FreshBooksModel : SchemaObjectCache
     {
@@ -45,7 +45,7 @@ namespace Acme.Data.FreshBooksClassic
             return tables.ContainsKey(objectName.ToUpper());
         }
 
-        protected override SchemaObject CreateObjectInstance()
+        protected override EntityDefinition CreateDefinition()
         {
             return new XmlTableInfo(this);
         }
@@ -62,7 +62,7 @@ namespace Acme.Data.FreshBooksClassic
         /// <summary>
         /// The order here sets the order in which tables are added to the cache.
         /// </summary>
-        protected override void InitializeObjects()
+        protected override void PopulateObjects()
         {
             InitializeCategory();
             InitializeClient();
@@ -85,7 +85,7 @@ namespace Acme.Data.FreshBooksClassic
             InitializeContractor();
         }
 
-        protected override void InitializeObject(SchemaObject obj)
+        protected override void PopulateObject(EntityDefinition obj)
         {
             AddParentRelations(this, obj);
             AddChildRelations(this, obj);
