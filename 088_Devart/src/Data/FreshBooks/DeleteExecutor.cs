@@ -9,29 +9,29 @@ namespace Devart.Data.FreshBooks
     {
     }
 
-    protected override ICommandExecutor CreateDeleteExecutor(SqlDelete delete)
+    protected override IDataReaderCore CreateSelectForStatement(SqlDelete delete)
     {
       return new DeleteExecutor(this.GetConnection(), delete);
     }
 
-    private sealed class DeleteExecutor : DeleteBuilderBase<RequestContext, RequestResult>.DeleteExecutorBase
+    private sealed class DeleteExecutor : DeleteBuilderBase<RequestContext, RequestResult>.TableResolver
     {
       internal DeleteExecutor(RequestContext context, SqlDelete delete)
         : base(context, delete)
       {
       }
 
-      protected override RequestResult CreateCommand(SqlDelete delete, IParameterCollection command)
+      protected override RequestResult CreateResult(SqlDelete delete, IParameterCollection command)
       {
         return RestCommandFactory.CreateModification((TableDefinition)this.GetTable(), delete, command, this.GetContext());
       }
 
-      protected override IDataRecordReader ExecuteSingle(IParameterCollection command)
+      protected override IDataRecordReader ReadResult(IParameterCollection command)
       {
         return new AffectedRowsReader(this.DeleteRecord(command));
       }
 
-      protected override IDataRecordReader ExecuteBatch(BatchDataCommand command)
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection command)
       {
         int count = 0;
         while (command.Next())

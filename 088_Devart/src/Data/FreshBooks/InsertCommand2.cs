@@ -9,19 +9,19 @@ namespace Devart.Data.FreshBooks
     {
     }
 
-    protected override ICommandExecutor CreateInsertExecutor(SqlInsert insert)
+    protected override IDataReaderCore CreateSelectForStatement(SqlInsert insert)
     {
       return new InsertExecutor(this.GetConnection(), insert);
     }
 
-    private sealed class InsertExecutor : InsertCommandBase<RequestContext, RequestResult>.InsertExecutorBase
+    private sealed class InsertExecutor : InsertCommandBase<RequestContext, RequestResult>.InsertStatementBase
     {
       internal InsertExecutor(RequestContext context, SqlInsert insert)
         : base(context, insert)
       {
       }
 
-      protected override RequestResult CreateCommand(SqlInsert insert, IParameterCollection command)
+      protected override RequestResult CreateResult(SqlInsert insert, IParameterCollection command)
       {
         return RestCommandFactory.CreateModification((TableDefinition)this.GetTable(), insert, command, this.GetContext());
       }
@@ -30,7 +30,7 @@ namespace Devart.Data.FreshBooks
       /// Public tables return a string id; others return an int id, or the int result of
       /// ExecuteInsert when no entity comes back.
       /// </summary>
-      protected override IDataRecordReader ExecuteInsert(IParameterCollection command)
+      protected override IDataRecordReader ReadResult(IParameterCollection command)
       {
         if (this.GetRequest().ReturnsEntity())
         {

@@ -23,24 +23,24 @@ namespace Devart.Data.FreshBooks
       return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetModel(), query, false);
     }
 
-    protected override SqlSelect RewriteSelectIncludingDeleted(SqlSelect query)
+    protected override SqlSelect RewriteTempSelect(SqlSelect query)
     {
       return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetModel(), query, true);
     }
 
-    protected override ICommandExecutor CreateReader(SqlSelect query)
+    protected override IDataReaderCore BuildSelectCommand(SqlSelect query)
     {
       return new SelectExecutor(this.GetConnection(), query);
     }
 
-    private sealed class SelectExecutor : TempTableReaderBase<FreshBooksConnection, DateUtcAdapter>.RowSourceBase
+    private sealed class SelectExecutor : TempTableReaderBase<FreshBooksConnection, DateUtcAdapter>.SelectSourceBase
     {
       internal SelectExecutor(FreshBooksConnection connection, SqlSelect query)
         : base(connection, query)
       {
       }
 
-      protected override DateUtcAdapter CreateQuery(SqlSelect query, IParameterCollection command)
+      protected override DateUtcAdapter CreateResult(SqlSelect query, IParameterCollection command)
       {
         return RestCommandFactory.CreateSelect((TableDefinition)this.GetTable(), query, command, (RequestContext)this.GetContext());
       }
@@ -48,7 +48,7 @@ namespace Devart.Data.FreshBooks
       /// <summary>
       /// Timestamp requests need the extended reader; all other requests use the plain REST reader.
       /// </summary>
-      protected override IDataRecordReader ExecuteQuery(IParameterCollection command)
+      protected override IDataRecordReader ReadResult(IParameterCollection command)
       {
         RestDataReader reader;
         if (this.GetRequest().IsTimestamp)

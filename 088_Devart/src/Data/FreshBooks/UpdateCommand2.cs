@@ -11,7 +11,7 @@ namespace Devart.Data.FreshBooks
     {
     }
 
-    protected override ICommandExecutor CreateUpdateExecutor(SqlUpdate update)
+    protected override IDataReaderCore CreateSelectForStatement(SqlUpdate update)
     {
       return new UpdateExecutor(this.GetConnection(), update);
     }
@@ -19,7 +19,7 @@ namespace Devart.Data.FreshBooks
     /// <summary>
     /// Only TimeEntry has a fixed update column list; for any other table null is returned.
     /// </summary>
-    protected override List<Devart.Data.ColumnDefinition> GetUpdateColumns(ITable table, SqlDmlStatement statement)
+    protected override List<ColumnMetadata> GetAdditionalColumns(ISchemaProvider table, SqlDmlStatement statement)
     {
       List<Devart.Data.ColumnDefinition> columns = null;
       if (table.Name == "TimeEntry")
@@ -32,14 +32,14 @@ namespace Devart.Data.FreshBooks
       return columns;
     }
 
-    private sealed class UpdateExecutor : UpdateCommand2<RequestContext, DataObjectBase>.UpdateExecutorBase
+    private sealed class UpdateExecutor : UpdateCommand2<RequestContext, DataObjectBase>.KeyFilterBase
     {
       internal UpdateExecutor(RequestContext context, SqlUpdate update)
         : base(context, update)
       {
       }
 
-      protected override DataObjectBase CreateCommand(SqlUpdate update, IParameterCollection command)
+      protected override DataObjectBase CreateResult(SqlUpdate update, IParameterCollection command)
       {
         return RestCommandFactory.CreateUpdate((TableDefinition)this.GetTable(), update, command, this.GetContext());
       }
@@ -47,7 +47,7 @@ namespace Devart.Data.FreshBooks
       /// <summary>
       /// An empty or zero id yields a reader with no rows rather than one holding the empty value.
       /// </summary>
-      protected override IDataRecordReader ExecuteUpdate(IParameterCollection command)
+      protected override IDataRecordReader ReadResult(IParameterCollection command)
       {
         if (((TableDefinition)this.GetTable()).IsPublic)
         {
@@ -72,7 +72,7 @@ namespace Devart.Data.FreshBooks
       /// Rows whose request returns an empty or zero id are dropped, so the reader can hold fewer
       /// ids than there were batch rows.
       /// </summary>
-      protected override IDataRecordReader ExecuteUpdateBatch(BatchDataCommand command)
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection command)
       {
         if (((TableDefinition)this.GetTable()).IsPublic)
         {
