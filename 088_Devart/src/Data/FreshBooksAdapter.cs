@@ -18,7 +18,7 @@ namespace Devart.Data
 
 		protected override ShimConnectionInfo GetConnectionInfo(ShimConnectionOptions options)
 		{
-			ConnectionParameters osc = (ConnectionParameters)options;
+			ConnectionOptions osc = (ConnectionOptions)options;
 			// Connection info is returned only when a proxy is used. Null means a direct
 			// connection.
 			if (osc.UseProxy)
@@ -26,7 +26,7 @@ namespace Devart.Data
 			return null;
 		}
 		
-		internal abstract IConnection CreateConnection(ConnectionParameters parameters);
+		internal abstract IConnection CreateConnection(ConnectionOptions parameters);
 
 		protected abstract string ProviderName { get; }
 
@@ -63,7 +63,7 @@ namespace Devart.Data.FreshBooks
 			return new FreshBooksOptions(connectionString);
 		}
 
-		internal override IConnection CreateConnection(Devart.Data.ConnectionParameters parameters)
+		internal override IConnection CreateConnection(Devart.Data.ConnectionOptions parameters)
 		{
 			FreshBooksOptions csd = (FreshBooksOptions)parameters;
 

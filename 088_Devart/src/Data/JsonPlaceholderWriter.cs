@@ -191,7 +191,7 @@ namespace Devart.Data {
     /// <summary>
     /// For internal use only.
     /// </summary>
-    protected override string RenderPlaceholder(CommandBuilderPlaceholder Placeholder, DataCommand RecordInfo) {
+    protected override string RenderPlaceholder(CommandBuilderPlaceholder Placeholder, IParameterCollection RecordInfo) {
       // A dependent placeholder writes its own field only when the field at its Index formats to
       // the same JSON text as its stored Value. Otherwise it writes nothing.
       if(Placeholder is DependentFieldPlaceholder) {
@@ -614,7 +614,7 @@ namespace Devart.Data {
     /// For internal use only.
     /// </summary>
     internal abstract class ValuePlaceholder : FieldPlaceholder {
-      public abstract string RenderValue(DataCommand RecordInfo);
+      public abstract string RenderValue(IParameterCollection RecordInfo);
 
       public ValuePlaceholder()
         : this(-1) {
@@ -639,7 +639,7 @@ namespace Devart.Data {
     /// For internal use only.
     /// </summary>
     internal abstract class NullablePlaceholder : FieldPlaceholder {
-      public abstract string RenderCustomValue(DataCommand RecordInfo);
+      public abstract string RenderCustomValue(IParameterCollection RecordInfo);
 
       public NullablePlaceholder()
         : base(-1) {
@@ -667,7 +667,7 @@ namespace Devart.Data {
         _Writer = Writer;
       }
 
-      public override string RenderCustomValue(DataCommand RecordInfo) {
+      public override string RenderCustomValue(IParameterCollection RecordInfo) {
         object value = RecordInfo.GetField(Index()).GetValue();
         // An empty or null value gives null, so RenderPlaceholder drops this array element.
         if(value == null || value is string && string.IsNullOrEmpty((string)value))
@@ -742,7 +742,7 @@ namespace Devart.Data {
         set { _EmptyValue = value; }
       }
 
-      public override string RenderValue(DataCommand RecordInfo) {
+      public override string RenderValue(IParameterCollection RecordInfo) {
         // The nested writer's JSON is treated as empty when only braces and whitespace are left,
         // and then EmptyValue is returned; when EmptyValue is null the property is dropped.
         string json = (string)Writer.ToJson(RecordInfo);

@@ -26,7 +26,7 @@ namespace Devart.Data
 			// base formatting.
 			return ValueConverter2.ReplaceUnicode(base.FormatLiteral(val, type, column));
 		}
-		protected override string FormatNode(DotNetValue val, DataCommand command)
+		protected override string FormatNode(DotNetValue val, IParameterCollection command)
 		{
 			// Condition nodes render their own text; all other values fall through to the base
 			// formatting.
@@ -51,7 +51,7 @@ namespace Devart.Data
 			{
 			}
 
-			public abstract string FormatCondition(DataCommand command);
+			public abstract string FormatCondition(IParameterCollection command);
 		}
 	}
 

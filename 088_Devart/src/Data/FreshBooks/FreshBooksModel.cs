@@ -836,7 +836,7 @@ namespace Devart.Data.FreshBooks
 			return column;
 		}
 
-		private void SetupTableRelations(SchemaModelBase model, EntityMetadata table)
+		private void SetupTableRelations(SchemaObjectCache model, EntityDefinition table)
 		{
 			// A non-empty DefaultValue on a column is used as the name of the parent table, not as
 			// a default. The value must exactly match a name passed to FindTable in BuildTables,
@@ -864,7 +864,7 @@ namespace Devart.Data.FreshBooks
 			}
 		}
 
-		private void SetupTableRelationsInverse(SchemaModelBase model, EntityMetadata table)
+		private void SetupTableRelationsInverse(SchemaObjectCache model, EntityDefinition table)
 		{
 			foreach (ITable itable in model.GetAllObjects())
 			{

@@ -17,7 +17,7 @@ namespace Devart.Data.FreshBooksClassic
 		private const string ERROR_DUPLICATE = "40040";
 
 		private Devart.Data.FreshBooks.FreshBooksOptions options;
-		private IRequestCustomizer authenticator;
+		private IRestRequestFilter authenticator;
 		private RestClient2 client;
 		private string endpointUrl;
 		private static string[] languages;

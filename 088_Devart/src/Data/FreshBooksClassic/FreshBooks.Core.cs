@@ -10,7 +10,7 @@ namespace Devart.Data.FreshBooksClassic
     {
     }
 
-    protected override CommandRunner CreateRunner(Devart.Data.Expressions.SqlDelete statement)
+    protected override IDataReaderCore CreateRunner(Devart.Data.Expressions.SqlDelete statement)
     {
         return new DeleteRunner(this.g(), statement);
     }
@@ -22,12 +22,12 @@ namespace Devart.Data.FreshBooksClassic
         {
         }
 
-        protected override JsonToXmlConverter ExecuteDelete(Devart.Data.Expressions.SqlDelete statement, DataCommand parameters)
+        protected override JsonToXmlConverter ExecuteDelete(Devart.Data.Expressions.SqlDelete statement, IParameterCollection parameters)
         {
             return SqlRequestBuilder.BuildDelete((XmlTableInfo)this.d(), statement, parameters);
         }
 
-        protected override ExecutionResult ReadRowCount(DataCommand parameters)
+        protected override ExecutionResult ReadRowCount(IParameterCollection parameters)
         {
             int rowsAffected = DeleteRow(parameters);
 
@@ -37,7 +37,7 @@ namespace Devart.Data.FreshBooksClassic
         /// <summary>
         /// Sums the per-row counts. For example, three rows deleted with 1 each gives 3.
         /// </summary>
-        protected override ExecutionResult ReadRowsCount(DataReader parameters)
+        protected override ExecutionResult ReadRowsCount(IDataRecordReader parameters)
         {
             int rowsAffected = 0;
 
@@ -47,7 +47,7 @@ namespace Devart.Data.FreshBooksClassic
             return new CountResult(rowsAffected);
         }
 
-        private int DeleteRow(DataCommand parameters)
+        private int DeleteRow(IParameterCollection parameters)
         {
             // The row id is read from the parameters as a string and passed to the delete call.
             string id = (string)this.f().g0(parameters);

@@ -10,7 +10,7 @@ namespace Devart.Data.FreshBooksClassic
     {
     }
 
-    protected override CommandRunner CreateRunner(Devart.Data.Expressions.SqlInsert statement)
+    protected override IDataReaderCore CreateRunner(Devart.Data.Expressions.SqlInsert statement)
     {
         return new InsertRunner(this.g(), statement);
     }
@@ -45,12 +45,12 @@ namespace Devart.Data.FreshBooksClassic
         {
         }
 
-        protected override JsonToXmlConverter ExecuteInsert(Devart.Data.Expressions.SqlInsert statement, DataCommand parameters)
+        protected override JsonToXmlConverter ExecuteInsert(Devart.Data.Expressions.SqlInsert statement, IParameterCollection parameters)
         {
             return SqlRequestBuilder.BuildInsert((XmlTableInfo)this.d(), statement, parameters);
         }
 
-        protected override ExecutionResult ReadRateValue(DataCommand parameters)
+        protected override ExecutionResult ReadRateValue(IParameterCollection parameters)
         {
             // The value returned is the id that the service assigned to the new record.
             string newId = this.g().h0((string)this.f().g0(parameters));

@@ -175,7 +175,7 @@ namespace Devart.Data.FreshBooksClassic
             idIndex = paramIndex;
         }
 
-        public string GetIdValue(DataCommand param)
+        public string GetIdValue(IParameterCollection param)
         {
             // SetIdColumnIndex must be called before reading the ID, otherwise this throws.
             if (idIndex == -1)
@@ -197,7 +197,7 @@ namespace Devart.Data.FreshBooksClassic
                 get { return cols; }
                 private set { cols = value; }
             }
-            public override string RenderAutoBillXml(DataCommand args)
+            public override string RenderAutoBillXml(IParameterCollection args)
             {
                 string template = "<autobill/>";
                 // Single throws unless exactly one column is mapped to each of year, month, name,

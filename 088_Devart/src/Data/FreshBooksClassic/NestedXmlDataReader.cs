@@ -13,7 +13,7 @@ namespace Devart.Data.FreshBooksClassic
   {
     #region Constructor
 
-    internal NestedXmlDataReader(RequestSource source, DataCommand parameters, XmlTableInfo metadata, ClassicConnection client, ColumnCollection set)
+    internal NestedXmlDataReader(RequestSource source, IParameterCollection parameters, XmlTableInfo metadata, ClassicConnection client, ColumnCollection set)
       : base(source, parameters, metadata, client, set)
     {
     }

@@ -9,7 +9,7 @@ namespace Devart.Data.FreshBooksClassic
   /// <summary>
   /// Adds an Authorization header to every request passed through ApplyAuthorization.
   /// </summary>
-  internal class OAuthAuthenticator : IRequestCustomizer
+  internal class OAuthAuthenticator : IRestRequestFilter
     {
         private string authenticationToken;
 

@@ -2,7 +2,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.FreshBooksClassic
 {
-	internal sealed class SelectQueryBuilder : QueryBuilderBase<ClassicConnection, RequestSource>
+	internal sealed class SelectQueryBuilder : TempTableReaderBase<ClassicConnection, RequestSource>
 	{
         internal SelectQueryBuilder(ClassicConnection connection, SqlUnion queryExpression, bool prepare)
             : base(connection, queryExpression, prepare, null)
@@ -28,26 +28,26 @@ namespace Devart.Data.FreshBooksClassic
             return SelectRewriteHelper.RewriteSelectWithFallback((FreshBooksModel)this.Model, source, true);
         }
 
-        protected override CommandRunner CreateRowSource(SqlSelect source)
+        protected override IDataReaderCore CreateRowSource(SqlSelect source)
         {
             return new RowSource(this.Connection, source);
         }
 
-        private sealed class RowSource : QueryBuilderBase<ClassicConnection, RequestSource>.RowSourceBase
+        private sealed class RowSource : TempTableReaderBase<ClassicConnection, RequestSource>.RowSourceBase
         {
             internal RowSource(ClassicConnection connection, SqlSelect source) 
                 : base(connection, source)
             {
             }
 
-            protected override RequestSource CreateStatement(SqlSelect queryExpression, DataCommand command)
+            protected override RequestSource CreateStatement(SqlSelect queryExpression, IParameterCollection command)
             {
                 // The connection's time zone is passed on so dates in the request follow the
                 // account's zone.
                 return SqlRequestBuilder.BuildSelect((XmlTableInfo)this.Table, queryExpression, command, this.Connection.TimeZone);
             }
 
-            protected override ExecutionResult CreateReader(DataCommand command)
+            protected override ExecutionResult CreateReader(IParameterCollection command)
             {
                 // Auto-bill tables carry nested card data, so they need the nested reader; all
                 // other tables use the flat reader.

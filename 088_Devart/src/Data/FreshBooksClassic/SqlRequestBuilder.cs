@@ -19,13 +19,13 @@ namespace Devart.Data.FreshBooksClassic {
     /// Builds the XML request for a SELECT; the result is a ".get" for a primary key equality,
     /// otherwise a ".list".
     /// </summary>
-    internal static JsonToXmlConverter BuildSelect(XmlTableInfo metadata, Devart.Data.Expressions.SqlSelect node, DataCommand parameters, TimeZoneInfo timeZone) {
+    internal static JsonToXmlConverter BuildSelect(XmlTableInfo metadata, Devart.Data.Expressions.SqlSelect node, IParameterCollection parameters, TimeZoneInfo timeZone) {
       SelectRequestBuilder builder = new SelectRequestBuilder(parameters, metadata, timeZone);
       builder.BuildSelectRequest(node);
       return builder.GetRequest();
     }
 
-    internal static JsonToXmlConverter BuildInsert(XmlTableInfo metadata, Devart.Data.Expressions.SqlInsert node, DataCommand parameters) {
+    internal static JsonToXmlConverter BuildInsert(XmlTableInfo metadata, Devart.Data.Expressions.SqlInsert node, IParameterCollection parameters) {
       // Pairs each inserted column's metadata with its position, which indexes node.Values.
       var updateCacheList = node.Columns.Cast<Devart.Data.Expressions.SqlColumn>()
                             .Select((column, index) => new KeyValuePair<XmlNodeInfo, int>((XmlNodeInfo)metadata.GetField(column.Name), index));
@@ -58,7 +58,7 @@ namespace Devart.Data.FreshBooksClassic {
     /// Builds "&lt;row&gt;.update"; the WHERE must be a single equality between a column and a
     /// parameter, or the casts throw.
     /// </summary>
-    internal static JsonToXmlConverter BuildUpdate(XmlTableInfo metadata, Devart.Data.Expressions.SqlUpdate node, DataCommand parameters) {
+    internal static JsonToXmlConverter BuildUpdate(XmlTableInfo metadata, Devart.Data.Expressions.SqlUpdate node, IParameterCollection parameters) {
       XmlNodeInfo updatecolumn = null;
 
       JsonToXmlConverter xml = new JsonToXmlConverter();
@@ -101,7 +101,7 @@ namespace Devart.Data.FreshBooksClassic {
     /// Builds "&lt;row&gt;.delete" from a single column = parameter condition; the id element sits
     /// directly under request, not inside a row element.
     /// </summary>
-    internal static JsonToXmlConverter BuildDelete(XmlTableInfo metadata, Devart.Data.Expressions.SqlDelete node, DataCommand parameters)
+    internal static JsonToXmlConverter BuildDelete(XmlTableInfo metadata, Devart.Data.Expressions.SqlDelete node, IParameterCollection parameters)
     {
       XmlNodeInfo deletecolumn = null;
 
@@ -126,7 +126,7 @@ namespace Devart.Data.FreshBooksClassic {
       return xml;
     }
 
-    private static void WriteColumns(JsonToXmlConverter xml, Devart.Data.Expressions.SqlUpdateStatementBase node, DataCommand parameters, IEnumerable<KeyValuePair<XmlNodeInfo, int>> nonArrayColumns) {
+    private static void WriteColumns(JsonToXmlConverter xml, Devart.Data.Expressions.SqlUpdateStatementBase node, IParameterCollection parameters, IEnumerable<KeyValuePair<XmlNodeInfo, int>> nonArrayColumns) {
       foreach (var column in nonArrayColumns) {
         xml.WriteStartField(column.Key.ElementName, "");
         xml.CloseStartTag();
@@ -144,7 +144,7 @@ namespace Devart.Data.FreshBooksClassic {
     /// Groups columns by their path element at this level and writes one element per group,
     /// recursing for deeper paths.
     /// </summary>
-    private static void WriteNestedColumns(JsonToXmlConverter xml, Devart.Data.Expressions.SqlUpdateStatementBase node, DataCommand parameters, IEnumerable<KeyValuePair<XmlNodeInfo, int>> ArrayColumns, int level, bool ignorePrimary) {
+    private static void WriteNestedColumns(JsonToXmlConverter xml, Devart.Data.Expressions.SqlUpdateStatementBase node, IParameterCollection parameters, IEnumerable<KeyValuePair<XmlNodeInfo, int>> ArrayColumns, int level, bool ignorePrimary) {
       foreach(var grouping in ArrayColumns.GroupBy(column => column.Key.ChildNames[level])) {
         // The "autobill" group is written by its own writer; ignorePrimary is true for updates and
         // false for inserts.
@@ -191,14 +191,14 @@ namespace Devart.Data.FreshBooksClassic {
 
       private XmlTableInfo _cache;
 
-      private DataCommand _parameters;
+      private IParameterCollection _parameters;
 
       private TimeZoneInfo _timeZone;
       #endregion
 
       #region Constructors
 
-      internal SelectRequestBuilder(DataCommand parameters, XmlTableInfo cache, TimeZoneInfo timeZone)
+      internal SelectRequestBuilder(IParameterCollection parameters, XmlTableInfo cache, TimeZoneInfo timeZone)
       {
         _parameters = parameters;
         _cache = cache;

@@ -3,14 +3,14 @@ namespace Devart.Data.FreshBooksClassic
   using System;
   using System.Collections.Generic;
 
-  internal sealed class UpdateExecutor : UpdateCommandBase<RecordContext, JsonToXmlConverter>
+  internal sealed class UpdateExecutor : UpdateCommand2<RecordContext, JsonToXmlConverter>
   {
     internal UpdateExecutor(RecordContext connection, Devart.Data.Expressions.SqlUpdate statement)
       : base(connection, statement)
     {
     }
 
-    protected override CommandRunner CreateRunner(Devart.Data.Expressions.SqlUpdate statement)
+    protected override IDataReaderCore CreateRunner(Devart.Data.Expressions.SqlUpdate statement)
     {
         return new UpdateRunner(this.g(), statement);
     }
@@ -60,12 +60,12 @@ namespace Devart.Data.FreshBooksClassic
         {
         }
 
-        protected override JsonToXmlConverter ExecuteUpdate(Devart.Data.Expressions.SqlUpdate statement, DataCommand parameters)
+        protected override JsonToXmlConverter ExecuteUpdate(Devart.Data.Expressions.SqlUpdate statement, IParameterCollection parameters)
         {
             return SqlRequestBuilder.BuildUpdate((XmlTableInfo)this.d(), statement, parameters);
         }
 
-        protected override ExecutionResult ReadStringArray(DataCommand parameters)
+        protected override ExecutionResult ReadStringArray(IParameterCollection parameters)
         {
             string requiredValue = ValueForRequiredColumns(parameters);
             // An empty array means the row was not reported as updated.
@@ -74,7 +74,7 @@ namespace Devart.Data.FreshBooksClassic
             return this.a<string>(requiredValues);
         }
 
-        protected override ExecutionResult ReadAllStrings(DataReader parameters)
+        protected override ExecutionResult ReadAllStrings(IDataRecordReader parameters)
         {
             List<string> requiredValues = new List<string>();
 
@@ -93,7 +93,7 @@ namespace Devart.Data.FreshBooksClassic
             return this.a<string>(requiredValues.ToArray());
         }
 
-        private string ValueForRequiredColumns(DataCommand parameters)
+        private string ValueForRequiredColumns(IParameterCollection parameters)
         {
             string value = this.f().a(parameters);
 

@@ -114,7 +114,7 @@ namespace Devart.Data.FreshBooksClassic
 
     protected ClassicConnection transport;
 
-    protected DataCommand command;
+    protected IParameterCollection command;
 
     protected int pageNumber;
 
@@ -131,7 +131,7 @@ namespace Devart.Data.FreshBooksClassic
     /// Builds a reader for a live request and fetches the first page at once, so a request failure
     /// surfaces from the constructor.
     /// </summary>
-    internal XmlDataReader(RequestSource source, DataCommand parameters, XmlTableInfo metadata, ClassicConnection client, ColumnCollection set)
+    internal XmlDataReader(RequestSource source, IParameterCollection parameters, XmlTableInfo metadata, ClassicConnection client, ColumnCollection set)
       : base(set, 0)
     {
       transport = client;
