@@ -12,7 +12,7 @@ namespace Devart.Data.FreshBooks
     [ToolboxBitmap(typeof(FreshBooksCommandBuilder), "Images.FreshBooksCommandBuilder.bmp")]
     [Devart.Common.Devart.Data.SqlShim1315239.Description("DbCommandBuilder_Description")]
     [Designer("Devart.Data.FreshBooks.Design.FreshBooksCommandBuilderDesigner, Devart.Data.FreshBooks.Design")]
-    internal class FreshBooksCommandBuilder : CommandBuilderBase
+    internal class FreshBooksCommandBuilder : QuotedCommandBuilderBase
     {
         #region Constructors
 
