@@ -3,14 +3,14 @@ namespace Devart.Data.FreshBooksClassic
   /// <summary>
   /// Runs a delete as one service call per affected row.
   /// </summary>
-  internal sealed class DeleteExecutor : CommandBase<RecordContext, JsonToXmlConverter>
+  internal sealed class DeleteExecutor : DeleteBuilderBase<RecordContext, JsonToXmlConverter>
   {
     internal DeleteExecutor(RecordContext connection, Devart.Data.Expressions.SqlDelete statement)
       : base(connection, statement)
     {
     }
 
-    protected override IDataReaderCore CreateRunner(Devart.Data.Expressions.SqlDelete statement)
+    protected override IDataReaderCore CreateSelectForStatement(Devart.Data.Expressions.SqlDelete statement)
     {
         return new DeleteRunner(this.g(), statement);
     }

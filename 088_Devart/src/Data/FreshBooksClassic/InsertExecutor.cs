@@ -10,7 +10,7 @@ namespace Devart.Data.FreshBooksClassic
     {
     }
 
-    protected override IDataReaderCore CreateRunner(Devart.Data.Expressions.SqlInsert statement)
+    protected override IDataReaderCore CreateSelectForStatement(Devart.Data.Expressions.SqlInsert statement)
     {
         return new InsertRunner(this.g(), statement);
     }

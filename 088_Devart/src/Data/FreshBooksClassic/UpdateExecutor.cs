@@ -10,7 +10,7 @@ namespace Devart.Data.FreshBooksClassic
     {
     }
 
-    protected override IDataReaderCore CreateRunner(Devart.Data.Expressions.SqlUpdate statement)
+    protected override IDataReaderCore CreateSelectForStatement(Devart.Data.Expressions.SqlUpdate statement)
     {
         return new UpdateRunner(this.g(), statement);
     }
