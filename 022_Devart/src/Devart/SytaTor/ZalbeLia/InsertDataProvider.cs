@@ -11,6 +11,7 @@ using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.Shell;
 using Devart.Shell.TextEditor;
 using Devart.Shell.LanguageService;
+using ILanguageService = Devart.Shell.LanguageService.ILanguageService;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -98,7 +98,7 @@ namespace Devart.SytaTor.ZalbeLia
                     OnQuickInfo();
                     return true;
                 case "ViewModelUpdated":
-                    return OnViewModelUpdated((QuickInfoUpdatedEventArgs)eventArgs);
+                    return OnViewModelUpdated((ViewModelUpdatedArgs)eventArgs);
                 case "MouseMove":
                     return OnMouseMove(((ZalbeLiaEventArgs<MouseEventArgs>)eventArgs).Data);
                 case "MouseLeave":
@@ -146,11 +146,11 @@ namespace Devart.SytaTor.ZalbeLia
             return false;
         }
 
-        private bool OnViewModelUpdated(QuickInfoUpdatedEventArgs args)
+        private bool OnViewModelUpdated(ViewModelUpdatedArgs args)
         {
             // Models that arrive while the host is inactive are dropped.
             if (host.IsActive)
-                UpdateHints(args.Model<QuickInfoViewModel>());
+                UpdateHints(args.GetViewModel<QuickInfoViewModel>());
             
             return false;
         }

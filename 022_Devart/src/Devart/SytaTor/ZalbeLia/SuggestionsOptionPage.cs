@@ -8,6 +8,7 @@ using DevExpress.Utils;
 using DevExpress.XtraEditors.Repository;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 using Devart.Shell.UI.XtraEditors;
+using DLabelControl = Devart.Windows.Forms.XtraEditors.DLabelControl;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -137,7 +137,7 @@ namespace Devart.SytaTor.ZalbeLia
           return ProcessCaretPositionChanged(args);
         
         case "ContextUpdated":
-          return ProcessContextUpdated((UpdateContextEventArgs)args);
+          return ProcessContextUpdated((App.Events.ContextUpdatedEventArgs)args);
         
         default:
           break;
@@ -223,7 +223,7 @@ namespace Devart.SytaTor.ZalbeLia
       return false;
     }
 
-    private bool ProcessContextUpdated(UpdateContextEventArgs args)
+    private bool ProcessContextUpdated(App.Events.ContextUpdatedEventArgs args)
     {
       // IsAllowedHost already includes IsEnable.
       if( IsAllowedHost && IsEnable )
