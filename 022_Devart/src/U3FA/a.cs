@@ -404,7 +404,7 @@ namespace U3FA
       return !string.IsNullOrEmpty(line) && (IsNonWhiteSpace(line, position1) || IsNonWhiteSpace(line, cursorPosition1));
     }
 
-    public override IContextDetectorState CreateState(Devart.SytaTor.LanguageService.ISyntaxSchema syntax)
+    public override IContextDetectorState CreateState(Devart.SytaTor.ISyntaxSchema syntax)
     {
       detectionStart = MiscUtils.StartTiming();
       Tracer.WriteInfoLine("Detecting word under cursor");

@@ -174,7 +174,7 @@ namespace Devart.SytaTor.ZalbeLia
         [System.ComponentModel.DefaultValue(false)]
         public bool QualifyColumnName;
         [Devart.Shell.Common.OptionGroup.Persistent]
-        [System.ComponentModel.DefaultValue(Devart.SytaTor.ZalbeLia.QualificationType.AppendTable)]
+        [System.ComponentModel.DefaultValue(Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.QualificationType.AppendTable)]
         public QualificationType QualificationType;
         [Devart.Shell.Common.OptionGroup.Persistent]
         [System.ComponentModel.DefaultValue(QuoteCondition.WhenRequired)]
@@ -189,7 +189,7 @@ namespace Devart.SytaTor.ZalbeLia
         [System.ComponentModel.DefaultValue(true)]
         public bool EnableAutoParameterInfo;
         [Devart.Shell.Common.OptionGroup.Persistent]
-        [System.ComponentModel.DefaultValue(Devart.SytaTor.ZalbeLia.FilterOptions.All)]
+        [System.ComponentModel.DefaultValue(Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.FilterOptions.All)]
         public FilterOptions FilterOptions;
         [Devart.Shell.Common.OptionGroup.Persistent]
         [Devart.SytaTor.FeaturedDefaultBoolValueAttribute("RelevantKeywordSorting")]
