@@ -70,7 +70,7 @@ namespace Devart.Data.DB2
         {
             // Preparation happens in BeginExecution, and the returned runner is the state that
             // ExecuteNonQueryCore uses.
-            IDisposable m = BeginExecution(true, 0, 0);
+            IDisposable m = BeginExecuteCore(true, 0, 0);
             return ExecuteNonQueryCore(CommandBehavior.Default, m, 0, 0);
         }
 
@@ -85,7 +85,7 @@ namespace Devart.Data.DB2
 
         public XmlReader ExecuteXmlReader()
         {
-            IDisposable m = BeginExecution(true, 0, 0);
+            IDisposable m = BeginExecuteCore(true, 0, 0);
             return ExecuteXmlReaderCore(m);
         }
 
@@ -117,13 +117,13 @@ namespace Devart.Data.DB2
             return new DB2Parameter2();
         }
 
-        protected override void RegisterWithConnection()
+        protected override void OnExecuteStarted()
         {
             if ((GetDb2Connection() != null))
                 GetDb2Connection().AddCommand(this);
         }
 
-        protected override void UnregisterFromConnection()
+        protected override void OnExecuteFinished()
         {
             if ((GetDb2Connection() != null))
                 GetDb2Connection().RemoveCommand(this);
@@ -134,7 +134,7 @@ namespace Devart.Data.DB2
             base.ReleaseState();
         }
 
-        protected override void RegisterDataReader(DbDataReader value)
+        protected override void OnReaderReady(DbDataReader value)
         {
             if ((GetDb2Connection() != null))
                 GetDb2Connection().SetLastReader(value);
@@ -144,7 +144,7 @@ namespace Devart.Data.DB2
         /// When MayHaveNativeParameters finds a listed keyword, the method returns before scanning,
         /// so the existing parameter collection is left exactly as it was.
         /// </summary>
-        protected override void ParseParameters(string value)
+        protected override void ResolveParameters(string value)
         {
             // Scan command for parameters and create ParameterCollection if needed
             if (MayHaveNativeParameters(value))
@@ -393,7 +393,7 @@ namespace Devart.Data.DB2
                 m_parameters = value;
             }
             else
-                ClearParameters();
+                ClearParameterState();
         }
 
         protected override DbParameter CreateDbParameter()
@@ -401,7 +401,7 @@ namespace Devart.Data.DB2
             return NewParameter();
         }
 
-        protected override void ClearParameters()
+        protected override void ClearParameterState()
         {
             if (m_parameters != null)
             {
@@ -409,7 +409,7 @@ namespace Devart.Data.DB2
             }
         }
 
-        protected override string NormalizeCommandText(string commandText)
+        protected override string BuildFunctionCallText(string commandText)
         {
             return commandText;
         }
@@ -419,7 +419,7 @@ namespace Devart.Data.DB2
         /// DB2 exception and traced, and OnError is raised unless the connection is already raising
         /// one. The connection execution is then released so it can run the next command.
         /// </summary>
-        protected override IDisposable BeginExecution(bool prepare, int startRecord, int maxRecords)
+        protected override IDisposable BeginExecuteCore(bool prepare, int startRecord, int maxRecords)
         {
             try
             {
@@ -664,7 +664,7 @@ namespace Devart.Data.DB2
             ApplyState();
         }
 
-        protected override void DeriveParameters(string commandText)
+        protected override void DeriveParametersFromFunction(string commandText)
         {
             // The command text is set first, which triggers placeholder parsing before the derived
             // list replaces it.
@@ -852,7 +852,7 @@ namespace Devart.Data.DB2
             return GetIdentifier();
         }
 
-        protected override CommandDescriptor GetCommandInfo()
+        protected override CommandHandle GetCommandHandle()
         {
             return m_connection.GetCommandDescriptor();
         }
