@@ -79,6 +79,7 @@ namespace IBM.Data.DB2
     public override void Cancel() { }
     public override int ExecuteNonQuery() { CheckOpen(); return 0; }
     public override object ExecuteScalar() { CheckOpen(); return null; }
+    public System.Xml.XmlReader ExecuteXmlReader() { CheckOpen(); return null; }
     public override void Prepare() => CheckOpen();
     protected override DbParameter CreateDbParameter() => new DB2Parameter();
     protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) { CheckOpen(); return null; }

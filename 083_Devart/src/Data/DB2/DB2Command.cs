@@ -74,13 +74,13 @@ namespace Devart.Data.DB2
             return ExecuteNonQueryCore(CommandBehavior.Default, m, 0, 0);
         }
 
-        public DB2DataReader ExecuteDataReaderRange(CommandBehavior behavior, int startRecord, int maxRecords) { return (DB2DataReader)base.ExecuteReader(behavior, startRecord, maxRecords); }
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior, int startRecord, int maxRecords)
+        public DB2DataReader ExecuteDataReaderRange(CommandBehavior behavior, int startRecord, int maxRecords) { return (DB2DataReader)ExecuteDbDataReader(behavior, startRecord, maxRecords); }
+        protected DbDataReader ExecuteDbDataReader(CommandBehavior behavior, int startRecord, int maxRecords)
         {
             // A negative startRecord is rejected before paging starts.
             if (startRecord < 0)
                 throw new ArgumentException(ResourceMessages.GetResourceString("DB2Command_StartRecordPositive"));
-            return (DB2DataReader)base.ExecuteDbDataReader(behavior, startRecord, maxRecords);
+            return (DB2DataReader)ExecuteReaderForExtension(behavior, startRecord, maxRecords);
         }
 
         public XmlReader ExecuteXmlReader()
@@ -424,7 +424,7 @@ namespace Devart.Data.DB2
             try
             {
                 DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandText());
-                ActiveConnection connection = GetOpenConnection();
+                Db2ProxyConnection connection = GetOpenConnection();
                 ScriptRunnerBase executor = CreateExecutor(prepare, startRecord, maxRecords);
                 if (!executor.IsPrepared())
                     executor.Prepare(connection);
@@ -450,11 +450,11 @@ namespace Devart.Data.DB2
             }
         }
 
-        private ActiveConnection GetOpenConnection()
+        private Db2ProxyConnection GetOpenConnection()
         {
             if (GetDb2Connection() == null)
                 throw new InvalidOperationException(ResourceMessages.GetResourceString("ConnectionNotInit"));
-            ActiveConnection connection = GetDb2Connection().GetActiveConnection() as ActiveConnection;
+            Db2ProxyConnection connection = GetDb2Connection().GetInternalConnection() as Db2ProxyConnection;
             if (connection == null)
                 throw new InvalidOperationException(ResourceMessages.GetResourceString("ConnNotOpen"));
             return connection;

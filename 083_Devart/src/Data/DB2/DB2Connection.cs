@@ -21,7 +21,7 @@ namespace Devart.Data.DB2
   Designer("Devart.Data.DB2.Design.DB2ConnectionDesigner, Devart.Data.DB2.Design"),
   TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design"),
   LoaderDescription("DbConnection_Description")]
-  internal class DB2Connection : ConnectionBase, IDbConnection, ICloneable
+  internal class DB2Connection : CRConnection, IDbConnection, ICloneable
   {
     private static readonly object InfoMessageKey = new object();
     private static object ErrorKey = new object();
@@ -428,10 +428,20 @@ namespace Devart.Data.DB2
       }
     }
 
+    protected override string GetDataSourceCore()
+    {
+      return DataSource;
+    }
+
+    protected override void SetDataSourceCore(string value)
+    {
+      SetServer(value);
+    }
+
     /// <summary>
     /// The name of the database.
     /// </summary>
-    public new string Database
+    public override string Database
     {
       get { return GetDatabaseName(); }
     }
@@ -441,7 +451,7 @@ namespace Devart.Data.DB2
       SetDatabaseName(value);
     }
 
-    protected override string GetDatabaseName()
+    protected string GetDatabaseName()
     {
       // A live proxy connection takes precedence, so a name switched by ChangeDatabase is returned
       // ahead of the configured one.
@@ -454,7 +464,7 @@ namespace Devart.Data.DB2
       return settings.GetDatabase();
     }
 
-    protected override void SetDatabaseName(string value)
+    protected void SetDatabaseName(string value)
     {
       if (value != GetDatabaseName())
       {
@@ -478,7 +488,7 @@ namespace Devart.Data.DB2
       get { return base.ConnectionTimeout; }
     }
 
-    protected override int GetConnectTimeout()
+    protected override int GetDefaultConnectionTimeout()
     {
       Db2ConnectionSettings settings = ConnectionSettings;
       // Falls back to 15 seconds both when the setting is absent and when no settings exist; the
@@ -556,7 +566,7 @@ namespace Devart.Data.DB2
       base.SetPoolingEnabled(value);
     }
 
-    protected override void Reopen()
+    protected void Reopen()
     {
       // The proxy's connection string is refreshed before Close and Open, so the reopened
       // connection uses the current settings.
@@ -568,13 +578,13 @@ namespace Devart.Data.DB2
       Open();
     }
 
-    protected override void HandleFailure(Exception ex)
+    protected void HandleFailure(Exception ex)
     {
       RaiseErrorEvent(ex);
       ReleaseCompletedTransaction();
     }
 
-    protected override bool IsRetryable(Exception ex)
+    protected bool IsRetryable(Exception ex)
     {
       // Only a Db2BulkException that reports itself retryable returns true; raw provider
       // exceptions and all other types are never retried.
@@ -587,7 +597,7 @@ namespace Devart.Data.DB2
     /// <summary>
     /// An internal method.
     /// </summary>
-    protected internal override bool IsTransactionActive()
+    protected internal override bool HasTransaction()
     {
       return _Transaction != null;
     }

@@ -15,7 +15,7 @@ namespace Devart.Data.DB2
 	/// DB2Exception raised by the native reader is rethrown as the exception built by
 	/// Db2BulkException.Wrap. Other exceptions, such as those from Convert, pass through unchanged.
 	/// </summary>
-	internal class DB2DataReader : DbDataReaderBase, IDataReader, IDataRecord, IEnumerable, IDisposable
+	internal class DB2DataReader : DataReaderBase, IDataReader, IDataRecord, IEnumerable, IDisposable
 	{
 		private const string DirectSpecificTypeName = "DB2DirectSpecificType";
 
@@ -188,11 +188,18 @@ namespace Devart.Data.DB2
 				return null;
 		}
 
+		public override DataTable GetSchemaTable()
+		{
+			DataTable table = new DataTable("SchemaTable");
+			FillSchemaTable(table);
+			return table;
+		}
+
 		/// <summary>
 		/// Existing columns are removed first. If the native schema is null, the table is left with
 		/// no columns.
 		/// </summary>
-		protected override void FillSchemaTable(DataTable table)
+		protected void FillSchemaTable(DataTable table)
 		{
 			table.Columns.Clear();
 			DataTable dataTable = GetInnerSchemaTable();
@@ -1228,7 +1235,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		protected override bool IsValidRowInternal()
+		protected override bool HasRecord()
 		{
 			try
 			{
@@ -1326,7 +1333,7 @@ namespace Devart.Data.DB2
 			return reader;
 		}
 
-		public override bool IsEmptyResult()
+		public override bool IsEndOfData()
 		{
 			// Before the first Read, the answer comes from HasRows. After it, the answer reflects
 			// the last Read, so once a Read has returned false past the final row, this returns

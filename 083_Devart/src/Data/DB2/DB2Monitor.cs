@@ -12,9 +12,9 @@ namespace Devart.Data.DB2
 	/// <summary>
 	/// Represents a monitor that can be used to coordinate events occurring in the obleZa for DB2 Data Access Components.
 	/// </summary>
-	[global::Devart.Common.LoaderDescriptionAttribute("DbMonitor_Description")]
+	[LoaderDescription("DbMonitor_Description")]
 	[System.ComponentModel.Designer("Devart.Data.DB2.Design.DB2MonitorDesigner, Devart.Data.DB2.Design")]
-	internal class Db2Monitor : global::Devart.Common.ConnectionRegistry
+	internal class Db2Monitor : global::Devart.Common.DbMonitor
 	{
 		#region Fields
 		/// <summary>
@@ -26,10 +26,10 @@ namespace Devart.Data.DB2
 
 		#region Private Methods
 
-		protected override void ParseParameterDetails(System.Data.IDbDataParameter parameter, out string direction
+		protected override void GetTraceParameters(System.Data.IDbDataParameter parameter, out string direction
 			, out string value, out string declaration, out string length)
 		{
-			base.ParseParameterDetails(parameter, out direction, out value, out declaration, out length);
+			base.GetTraceParameters(parameter, out direction, out value, out declaration, out length);
 
 			// After the base fills the details, value is replaced by the parameter's DB2 type
 			// name.
@@ -92,7 +92,7 @@ namespace Devart.Data.DB2
 		/// <summary>
 		/// Gets whether the current DB2Monitor instance is default.
 		/// </summary>
-		public override bool IsActiveMonitor()
+		public bool IsActiveMonitor()
 		{
 			// Compares by reference with the monitor read from the weak slot.
 			return GetActiveMonitor() == this;
@@ -101,7 +101,7 @@ namespace Devart.Data.DB2
 		/// <summary>
 		/// Sets whether the current DB2Monitor instance to be default.
 		/// </summary>
-		public override void SetActive(bool value)
+		public override void SetEnabled(bool value)
 		{
 			Db2Monitor current = GetActiveMonitor();
 
@@ -115,12 +115,14 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		protected override string GetMonitorName()
+		protected override string ProviderName { get { return GetMonitorName(); } }
+
+		protected string GetMonitorName()
 		{
 			return "obleZa for DB2";	
 		}
 
-		protected override bool IsMonitorEnabled()
+		public override bool IsEnabled()
 		{
 			// Always reports enabled.
 			return true;

@@ -10,7 +10,7 @@ namespace Devart.Data.DB2
  /// Wraps a native DB2 transaction. It counts as completed once its connection field is null; after
  /// that, every commit, rollback or savepoint call throws.
  /// </summary>
- internal class DB2Transaction : ch
+ internal class DB2Transaction : DbTransactionBase
  {
   private DB2Connection connection;
 

@@ -14,11 +14,11 @@ namespace Devart.Data.DB2
 	/// Inner connection around an IBM DB2Connection. Most methods turn client DB2Exception into
 	/// Db2BulkException.
 	/// </summary>
-	internal class Db2ProxyConnection : global::Devart.Common.ConnectionContext
+	internal class Db2ProxyConnection : global::Devart.Common.SchemaRequest
 	{
 		#region Constructors
 
-		private Db2ProxyConnection()
+		private Db2ProxyConnection(global::Devart.Common.ConnectionStringOptions options, object owner) : base(options)
 		{
 			realConnection = new IBM.Data.DB2.DB2Connection();
 
@@ -30,8 +30,8 @@ namespace Devart.Data.DB2
 			this.AttachStateChangeHandler();
 		}
 
-		public Db2ProxyConnection(global::Devart.Common.ConnectionOptions options)
-			: this()
+		public Db2ProxyConnection(global::Devart.Common.ConnectionStringOptions options)
+			: this(options, null)
 		{
 			try
 			{
@@ -73,7 +73,7 @@ namespace Devart.Data.DB2
 
 		#region Methods
 		
-		public override void ReleaseTransaction()
+		public void ReleaseTransaction()
 		{
 			global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.z();
 			if (owned == null)
@@ -93,7 +93,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		protected override void CloseConnection(bool removeFromPool)
+		protected void CloseConnection(bool removeFromPool)
 		{
 			if (bki != null)
 				Db2Monitor.TraceInternalConnection(MonitorTracePoint.BeforeEvent, this);
@@ -137,7 +137,7 @@ namespace Devart.Data.DB2
 				Db2Monitor.TraceInternalConnection(MonitorTracePoint.AfterEvent, this);
 		}
 
-		public override void ChangeDatabase2(string database)
+		public void ChangeDatabase2(string database)
 		{
 			try
 			{
@@ -153,7 +153,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		public override DbTransaction BeginDbTransaction(System.Data.IsolationLevel il)
+		public DbTransaction BeginDbTransaction(System.Data.IsolationLevel il)
 		{
 			try
 			{
@@ -194,7 +194,7 @@ namespace Devart.Data.DB2
 				this.d(transaction);
 		}
 
-		public override void EnlistTransactionScope(Guid txId, System.Transactions.IsolationLevel il)
+		public void EnlistTransactionScope(Guid txId, System.Transactions.IsolationLevel il)
 		{
 			this.e(this.z());
 
@@ -233,7 +233,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		public override void CommitTransaction()
+		public void CommitTransaction()
 		{
 			try
 			{
@@ -259,7 +259,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		public override void RollbackTransaction()
+		public void RollbackTransaction()
 		{
 			try
 			{
@@ -314,7 +314,7 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		protected override void DisposeConnection()
+		protected void DisposeConnection()
 		{
 			base.DisposeConnection();
 			// The IBM connection is disposed here only when bkh.gu() is true. Errors from Dispose
@@ -327,15 +327,15 @@ namespace Devart.Data.DB2
 				catch {}
 		}
 
-		protected override void ResetState()
+		protected void ResetState()
 		{
 		}
 
-		protected override void OnHandleReleased(object owner)
+		protected void OnHandleReleased(object owner)
 		{
 		}
 
-		protected override void OpenConnection()
+		protected void OpenConnection()
 		{
 			DB2Connection cnn = null;
 			if (this.z() != null)
@@ -406,6 +406,26 @@ namespace Devart.Data.DB2
 				else
 					throw;
 			}
+		}
+
+		public override string GetConnection()
+		{
+			return "IBM.Data.DB2";
+		}
+
+		public override string GetRestrictions()
+		{
+			return GetServerVersion();
+		}
+
+		public override ConnectionState State
+		{
+			get { return GetConnectionState(); }
+		}
+
+		public override void Close()
+		{
+			CloseConnection(false);
 		}
 
 		internal void FlushPendingEvents()
@@ -487,22 +507,22 @@ namespace Devart.Data.DB2
 
 		#region Properties
 
-		protected override bool IsEnlistable()
+		protected bool IsEnlistable()
 		{
 			return false;
 		}
 		
-		public override string GetServerVersion()
+		public string GetServerVersion()
 		{
 			return nativeVersion;
 		}
 
-		public override string GetNormalizedServerVersion()
+		public string GetNormalizedServerVersion()
 		{
 			return global::Devart.Data.DB2.Devart.Data.Utilities.Db2Helper.NormalizeVersion(nativeVersion);
 		}
 
-		public override ConnectionState GetConnectionState()
+		public ConnectionState GetConnectionState()
 		{
 			return realConnection.State;
 		}
