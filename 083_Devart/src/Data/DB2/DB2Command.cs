@@ -79,7 +79,7 @@ namespace Devart.Data.DB2
         {
             // A negative startRecord is rejected before paging starts.
             if (startRecord < 0)
-                throw new ArgumentException(ResourceMessages.GetResourceString("DB2Command_StartRecordPositive"));
+                throw new ArgumentException(ResourceMessages.GetString("DB2Command_StartRecordPositive"));
             return (DB2DataReader)ExecuteReaderForExtension(behavior, startRecord, maxRecords);
         }
 
@@ -287,7 +287,7 @@ namespace Devart.Data.DB2
                                             ParamName = commandStringBuilder.ToString(startPos - 1, i - startPos + 1);
                                             break;
                                         default:
-                                            throw new InvalidOperationException(ResourceMessages.GetResourceString("ParamHolderNotSupported", c));
+                                            throw new InvalidOperationException(ResourceMessages.GetString("ParamHolderNotSupported", c));
                                     }
 
                                     // get parameter
@@ -423,18 +423,18 @@ namespace Devart.Data.DB2
         {
             try
             {
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandText());
+                Db2Monitor.TraceCommandText(MonitorTracePoint.BeforeEvent, this, GetCommandText());
                 Db2ProxyConnection connection = GetOpenConnection();
                 ScriptRunnerBase executor = CreateExecutor(prepare, startRecord, maxRecords);
                 if (!executor.IsPrepared())
                     executor.Prepare(connection);
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandText());
+                Db2Monitor.TraceCommandText(MonitorTracePoint.AfterEvent, this, GetCommandText());
                 return executor;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 DB2Connection db2Connection = GetDb2Connection();
                 if (db2Connection != null)
                 {
@@ -453,10 +453,10 @@ namespace Devart.Data.DB2
         private Db2ProxyConnection GetOpenConnection()
         {
             if (GetDb2Connection() == null)
-                throw new InvalidOperationException(ResourceMessages.GetResourceString("ConnectionNotInit"));
+                throw new InvalidOperationException(ResourceMessages.GetString("ConnectionNotInit"));
             Db2ProxyConnection connection = GetDb2Connection().GetInternalConnection() as Db2ProxyConnection;
             if (connection == null)
-                throw new InvalidOperationException(ResourceMessages.GetResourceString("ConnNotOpen"));
+                throw new InvalidOperationException(ResourceMessages.GetString("ConnNotOpen"));
             return connection;
         }
 
@@ -484,7 +484,7 @@ namespace Devart.Data.DB2
                 // object.
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
                 // The executing command is cleared in finally, so a failed execution does not
                 // leave this command marked as running on the connection.
                 GetDb2Connection().SetExecutingCommand(this);
@@ -500,7 +500,7 @@ namespace Devart.Data.DB2
                     else
                     {
                         if (startRecord < 0)
-                            throw new ArgumentException(ResourceMessages.GetResourceString("DB2Command_StartRecordPositive"));
+                            throw new ArgumentException(ResourceMessages.GetString("DB2Command_StartRecordPositive"));
                         reader = executor.ExecuteReader(startRecord, maxRecords);
                     }
                 }
@@ -511,13 +511,13 @@ namespace Devart.Data.DB2
                 // Output values are copied only after a successful execution. A failure goes to
                 // the catch block and skips the copy.
                 CopyOutputParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
                 return reader;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
                     GetDb2Connection().OnError(error);
                 GetDb2Connection().ReleaseExecution();
@@ -533,7 +533,7 @@ namespace Devart.Data.DB2
             {
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
                 GetDb2Connection().SetExecutingCommand(this);
                 int result;
                 try
@@ -546,13 +546,13 @@ namespace Devart.Data.DB2
                 }
                 CopyOutputParameters(executor);
                 // The affected-row count is passed to the trace. The reader paths pass -1 instead.
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), result);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), result);
                 return result;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
                     GetDb2Connection().OnError(error);
                 GetDb2Connection().ReleaseExecution();
@@ -568,7 +568,7 @@ namespace Devart.Data.DB2
             {
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
                 GetDb2Connection().SetExecutingCommand(this);
                 XmlReader reader;
                 try
@@ -579,13 +579,13 @@ namespace Devart.Data.DB2
                 {
                     GetDb2Connection().SetExecutingCommand(null);
                 }
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
                 return reader;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
                     GetDb2Connection().OnError(error);
                 GetDb2Connection().ReleaseExecution();
@@ -695,7 +695,7 @@ namespace Devart.Data.DB2
             }
             catch (IBM.Data.DB2.DB2Exception Ex)
             {
-                throw Db2BulkException.CreateDB2Exception(Ex);
+                throw Db2BulkException.Wrap(Ex);
             }
             
             bool oldMode = GetParameterCheck();

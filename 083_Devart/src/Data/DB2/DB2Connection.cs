@@ -202,7 +202,7 @@ namespace Devart.Data.DB2
 
         IDbTransaction it = null;
         it = connection.BeginDbTransaction(isolationLevel);
-        CommonHelpers.AssertNotNull(it, "nativeTransaction");
+        CommonHelpers.CheckNotNull(it, "nativeTransaction");
 
         // The Changing event fires before _Transaction is assigned and Changed fires after it, so
         // IsTransactionActive is false for Changing listeners and true for Changed listeners.

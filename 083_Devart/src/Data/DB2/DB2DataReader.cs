@@ -40,8 +40,8 @@ namespace Devart.Data.DB2
 			runner = scriptRunner;
 			closeOption = closeFlag;
 			connection = command.GetDb2Connection();
-			CommonHelpers.CheckArgumentNotNull(scriptRunner.GetInnerCommand(), "InnerCommand");
-			CommonHelpers.CheckArgumentNotNull(scriptRunner.GetInnerCommand().Connection, "Connection");
+			CommonHelpers.CheckNotNull(scriptRunner.GetInnerCommand(), "InnerCommand");
+			CommonHelpers.CheckNotNull(scriptRunner.GetInnerCommand().Connection, "Connection");
 		}
 
 		/// <summary>

@@ -45,32 +45,32 @@ namespace Devart.Data.DB2
 		/// </summary>
 		internal static void TraceInternalConnection(global::Devart.Common.MonitorTracePoint tracePoint, Db2ProxyConnection connection)
 		{
-			global::Devart.Common.@as.a(GetActiveMonitor(), tracePoint, connection);
+			TraceBase(GetActiveMonitor(), tracePoint, connection);
 		}
 
 		internal static void TraceCommandEvent(global::Devart.Common.MonitorTracePoint tracePoint, System.Data.IDbCommand command, string commandText, int paramsCount)
 		{
-			global::Devart.Common.@as.a(GetActiveMonitor(), tracePoint, command, commandText, paramsCount);
+			TraceBase(GetActiveMonitor(), tracePoint, command, commandText, paramsCount);
 		}
 
 		internal static void TraceCommandText(global::Devart.Common.MonitorTracePoint tracePoint, System.Data.IDbCommand command, string commandText)
 		{
-			global::Devart.Common.@as.a(GetActiveMonitor(), tracePoint, command, commandText);
+			TraceBase(GetActiveMonitor(), tracePoint, command, commandText);
 		}
 
 		internal static void TraceError(Exception exception, object context)
 		{
-			global::Devart.Common.@as.a(GetActiveMonitor(), exception, context);
+			TraceBase(GetActiveMonitor(), exception, context);
 		}
 
 		internal static void TraceConnectionClosed(global::Devart.Common.MonitorTracePoint tracePoint, DB2Connection connection)
 		{
-			global::Devart.Common.@as.b(GetActiveMonitor(), tracePoint, connection);
+			TraceCloseBase(GetActiveMonitor(), tracePoint, connection);
 		}
 
 		internal static void TraceProxyConnection(global::Devart.Common.MonitorTracePoint tracePoint, DB2Connection connection)
 		{
-			global::Devart.Common.@as.a(GetActiveMonitor(), tracePoint, connection);
+			TraceBase(GetActiveMonitor(), tracePoint, connection);
 		}
 		#endregion
 

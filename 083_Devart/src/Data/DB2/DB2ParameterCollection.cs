@@ -188,9 +188,9 @@ namespace Devart.Data.DB2
     {
       // Null and foreign parameter types are rejected with separate messages.
       if (value == null)
-        throw new ArgumentException(string.Format(ResourceMessages.Value("ParameterNull"), typeof(DB2Parameter2).ToString()));
+        throw new ArgumentException(string.Format(ResourceMessages.GetString("ParameterNull"), typeof(DB2Parameter2).ToString()));
       if (value is DB2Parameter2 == false)
-        throw new ArgumentException(string.Format(ResourceMessages.Value("InvalidParameterType"), typeof(DB2Parameter2).ToString()));
+        throw new ArgumentException(string.Format(ResourceMessages.GetString("InvalidParameterType"), typeof(DB2Parameter2).ToString()));
     }
 
     /// <summary>
