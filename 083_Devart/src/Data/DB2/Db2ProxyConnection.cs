@@ -75,7 +75,7 @@ namespace Devart.Data.DB2
 		
 		public void ReleaseTransaction()
 		{
-			global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.z();
+			global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.GetOwner();
 			if (owned == null)
 				return;
 			if (this.aj() != null)
@@ -196,7 +196,7 @@ namespace Devart.Data.DB2
 
 		public void EnlistTransactionScope(Guid txId, System.Transactions.IsolationLevel il)
 		{
-			this.e(this.z());
+			this.e(this.GetOwner());
 
 			try
 			{
@@ -248,7 +248,7 @@ namespace Devart.Data.DB2
 				{
 					// Without a local transaction, COMMIT text is sent only when z() returns null.
 					// Otherwise nothing happens.
-					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.z();
+					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.GetOwner();
 					if (owned == null)
 						ExecuteNonQuery("COMMIT TRANSACTION;");
 				}
@@ -270,7 +270,7 @@ namespace Devart.Data.DB2
 				}
 				else
 				{
-					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.z();
+					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.GetOwner();
 					if (owned == null)
 						ExecuteNonQuery("ROLLBACK TRANSACTION;");
 				}
@@ -292,14 +292,14 @@ namespace Devart.Data.DB2
 			{
 				// A Db2Command is built only for tracing. It carries the owner only when z() is
 				// non-null, and -1 is passed as the parameter count.
-				Db2Monitor.TraceCommandEvent(global::Devart.Common.MonitorTracePoint.BeforeEvent, new Db2Command(sql, this.z() != null ? GetOwnerConnection() : null), sql, -1);
+				Db2Monitor.TraceCommandEvent(global::Devart.Common.MonitorTracePoint.BeforeEvent, new Db2Command(sql, this.GetOwner() != null ? GetOwnerConnection() : null), sql, -1);
 
 				using (DB2Command cmd = new DB2Command(sql, realConnection))
 				{
 					cmd.CommandType = commandType;
 					cmd.ExecuteNonQuery();
 				}
-				Db2Monitor.TraceCommandEvent(global::Devart.Common.MonitorTracePoint.AfterEvent, new Db2Command(sql, this.z() != null ? GetOwnerConnection() : null), sql, -1);
+				Db2Monitor.TraceCommandEvent(global::Devart.Common.MonitorTracePoint.AfterEvent, new Db2Command(sql, this.GetOwner() != null ? GetOwnerConnection() : null), sql, -1);
 			}
 			catch (Exception ex)
 			{
@@ -338,7 +338,7 @@ namespace Devart.Data.DB2
 		protected void OpenConnection()
 		{
 			DB2Connection cnn = null;
-			if (this.z() != null)
+			if (this.GetOwner() != null)
 				cnn = GetOwnerConnection();
 			if (GetConnectionState() == ConnectionState.Closed)
 			{
@@ -396,10 +396,10 @@ namespace Devart.Data.DB2
 				// The owner, if any, gets the error event and releases its completed transaction
 				// before the exception leaves.
 				Exception e = Db2BulkException.Wrap(ex);
-				if (this.z() != null)
+				if (this.GetOwner() != null)
 				{
-					((DB2Connection)this.z()).RaiseErrorEvent(e);
-					((DB2Connection)this.z()).ReleaseCompletedTransaction();
+					((DB2Connection)this.GetOwner()).RaiseErrorEvent(e);
+					((DB2Connection)this.GetOwner()).ReleaseCompletedTransaction();
 				}
 				if (e != ex)
 					throw e;
@@ -450,7 +450,7 @@ namespace Devart.Data.DB2
 				info.Add(rec);
 			}
 			Db2InfoMessageEventArgs inf = new Db2InfoMessageEventArgs(info, "Devart obleZa for DB2");
-			object comm = this.z();
+			object comm = this.GetOwner();
 			// With no owner yet, the message is queued for FlushPendingEvents.
 			if (comm != null)
 			{
@@ -466,7 +466,7 @@ namespace Devart.Data.DB2
 			try
 			{
 				// A Closed state on the native connection also closes the owner.
-				if (e.CurrentState == ConnectionState.Closed && this.z() != null)
+				if (e.CurrentState == ConnectionState.Closed && this.GetOwner() != null)
 					this.GetOwnerConnection().Close();
 			}
 			catch (Exception ex)
@@ -497,7 +497,7 @@ namespace Devart.Data.DB2
 
 		private DB2Connection GetOwnerConnection()
 		{
-			DB2Connection cnn = (DB2Connection)this.z();
+			DB2Connection cnn = (DB2Connection)this.GetOwner();
 			// Throws only when both z() and aj() return null. With aj() set it may return null.
 			if (cnn == null && this.aj() == null)
 				throw new InvalidOperationException(global::Devart.Common.ResourceMessages.a("InternalConnectionWithoutProxy"));
@@ -544,7 +544,7 @@ namespace Devart.Data.DB2
 
 		protected Db2ConnectionSettings GetSettings()
 		{
-			return (Db2ConnectionSettings)this.ao();
+			return (Db2ConnectionSettings)this.GetOptions();
 		}
 		#endregion
 
