@@ -70,22 +70,22 @@ namespace Devart.Data.DB2
         {
             // Preparation happens in BeginExecution, and the returned runner is the state that
             // ExecuteNonQueryCore uses.
-            IDisposable m = BeginExecution(true, 0, 0);
+            IDisposable m = BeginExecuteCore(true, 0, 0);
             return ExecuteNonQueryCore(CommandBehavior.Default, m, 0, 0);
         }
 
-        public DB2DataReader ExecuteDataReaderRange(CommandBehavior behavior, int startRecord, int maxRecords) { return (DB2DataReader)base.ExecuteReader(behavior, startRecord, maxRecords); }
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior, int startRecord, int maxRecords)
+        public DB2DataReader ExecuteDataReaderRange(CommandBehavior behavior, int startRecord, int maxRecords) { return (DB2DataReader)ExecuteDbDataReader(behavior, startRecord, maxRecords); }
+        protected DbDataReader ExecuteDbDataReader(CommandBehavior behavior, int startRecord, int maxRecords)
         {
             // A negative startRecord is rejected before paging starts.
             if (startRecord < 0)
-                throw new ArgumentException(ResourceMessages.GetResourceString("DB2Command_StartRecordPositive"));
-            return (DB2DataReader)base.ExecuteDbDataReader(behavior, startRecord, maxRecords);
+                throw new ArgumentException(ResourceMessages.GetString("DB2Command_StartRecordPositive"));
+            return (DB2DataReader)ExecuteReaderForExtension(behavior, startRecord, maxRecords);
         }
 
         public XmlReader ExecuteXmlReader()
         {
-            IDisposable m = BeginExecution(true, 0, 0);
+            IDisposable m = BeginExecuteCore(true, 0, 0);
             return ExecuteXmlReaderCore(m);
         }
 
@@ -117,13 +117,13 @@ namespace Devart.Data.DB2
             return new DB2Parameter2();
         }
 
-        protected override void RegisterWithConnection()
+        protected override void OnExecuteStarted()
         {
             if ((GetDb2Connection() != null))
                 GetDb2Connection().AddCommand(this);
         }
 
-        protected override void UnregisterFromConnection()
+        protected override void OnExecuteFinished()
         {
             if ((GetDb2Connection() != null))
                 GetDb2Connection().RemoveCommand(this);
@@ -134,7 +134,7 @@ namespace Devart.Data.DB2
             base.ReleaseState();
         }
 
-        protected override void RegisterDataReader(DbDataReader value)
+        protected override void OnReaderReady(DbDataReader value)
         {
             if ((GetDb2Connection() != null))
                 GetDb2Connection().SetLastReader(value);
@@ -144,7 +144,7 @@ namespace Devart.Data.DB2
         /// When MayHaveNativeParameters finds a listed keyword, the method returns before scanning,
         /// so the existing parameter collection is left exactly as it was.
         /// </summary>
-        protected override void ParseParameters(string value)
+        protected override void ResolveParameters(string value)
         {
             // Scan command for parameters and create ParameterCollection if needed
             if (MayHaveNativeParameters(value))
@@ -287,7 +287,7 @@ namespace Devart.Data.DB2
                                             ParamName = commandStringBuilder.ToString(startPos - 1, i - startPos + 1);
                                             break;
                                         default:
-                                            throw new InvalidOperationException(ResourceMessages.GetResourceString("ParamHolderNotSupported", c));
+                                            throw new InvalidOperationException(ResourceMessages.GetString("ParamHolderNotSupported", c));
                                     }
 
                                     // get parameter
@@ -393,7 +393,7 @@ namespace Devart.Data.DB2
                 m_parameters = value;
             }
             else
-                ClearParameters();
+                ClearParameterState();
         }
 
         protected override DbParameter CreateDbParameter()
@@ -401,7 +401,7 @@ namespace Devart.Data.DB2
             return NewParameter();
         }
 
-        protected override void ClearParameters()
+        protected override void ClearParameterState()
         {
             if (m_parameters != null)
             {
@@ -409,7 +409,7 @@ namespace Devart.Data.DB2
             }
         }
 
-        protected override string NormalizeCommandText(string commandText)
+        protected override string BuildFunctionCallText(string commandText)
         {
             return commandText;
         }
@@ -419,22 +419,22 @@ namespace Devart.Data.DB2
         /// DB2 exception and traced, and OnError is raised unless the connection is already raising
         /// one. The connection execution is then released so it can run the next command.
         /// </summary>
-        protected override IDisposable BeginExecution(bool prepare, int startRecord, int maxRecords)
+        protected override IDisposable BeginExecuteCore(bool prepare, int startRecord, int maxRecords)
         {
             try
             {
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandText());
-                ActiveConnection connection = GetOpenConnection();
+                Db2Monitor.TraceCommandText(MonitorTracePoint.BeforeEvent, this, GetCommandText());
+                Db2ProxyConnection connection = GetOpenConnection();
                 ScriptRunnerBase executor = CreateExecutor(prepare, startRecord, maxRecords);
                 if (!executor.IsPrepared())
                     executor.Prepare(connection);
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandText());
+                Db2Monitor.TraceCommandText(MonitorTracePoint.AfterEvent, this, GetCommandText());
                 return executor;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 DB2Connection db2Connection = GetDb2Connection();
                 if (db2Connection != null)
                 {
@@ -450,13 +450,13 @@ namespace Devart.Data.DB2
             }
         }
 
-        private ActiveConnection GetOpenConnection()
+        private Db2ProxyConnection GetOpenConnection()
         {
             if (GetDb2Connection() == null)
-                throw new InvalidOperationException(ResourceMessages.GetResourceString("ConnectionNotInit"));
-            ActiveConnection connection = GetDb2Connection().GetActiveConnection() as ActiveConnection;
+                throw new InvalidOperationException(ResourceMessages.GetString("ConnectionNotInit"));
+            Db2ProxyConnection connection = GetDb2Connection().GetInternalConnection() as Db2ProxyConnection;
             if (connection == null)
-                throw new InvalidOperationException(ResourceMessages.GetResourceString("ConnNotOpen"));
+                throw new InvalidOperationException(ResourceMessages.GetString("ConnNotOpen"));
             return connection;
         }
 
@@ -484,7 +484,7 @@ namespace Devart.Data.DB2
                 // object.
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
                 // The executing command is cleared in finally, so a failed execution does not
                 // leave this command marked as running on the connection.
                 GetDb2Connection().SetExecutingCommand(this);
@@ -500,7 +500,7 @@ namespace Devart.Data.DB2
                     else
                     {
                         if (startRecord < 0)
-                            throw new ArgumentException(ResourceMessages.GetResourceString("DB2Command_StartRecordPositive"));
+                            throw new ArgumentException(ResourceMessages.GetString("DB2Command_StartRecordPositive"));
                         reader = executor.ExecuteReader(startRecord, maxRecords);
                     }
                 }
@@ -511,13 +511,13 @@ namespace Devart.Data.DB2
                 // Output values are copied only after a successful execution. A failure goes to
                 // the catch block and skips the copy.
                 CopyOutputParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
                 return reader;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
                     GetDb2Connection().OnError(error);
                 GetDb2Connection().ReleaseExecution();
@@ -533,7 +533,7 @@ namespace Devart.Data.DB2
             {
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
                 GetDb2Connection().SetExecutingCommand(this);
                 int result;
                 try
@@ -546,13 +546,13 @@ namespace Devart.Data.DB2
                 }
                 CopyOutputParameters(executor);
                 // The affected-row count is passed to the trace. The reader paths pass -1 instead.
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), result);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), result);
                 return result;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
                     GetDb2Connection().OnError(error);
                 GetDb2Connection().ReleaseExecution();
@@ -568,7 +568,7 @@ namespace Devart.Data.DB2
             {
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
-                DB2Monitor.TraceCommand(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
                 GetDb2Connection().SetExecutingCommand(this);
                 XmlReader reader;
                 try
@@ -579,13 +579,13 @@ namespace Devart.Data.DB2
                 {
                     GetDb2Connection().SetExecutingCommand(null);
                 }
-                DB2Monitor.TraceCommand(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
+                Db2Monitor.TraceCommandEvent(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
                 return reader;
             }
             catch (Exception ex)
             {
-                Exception error = Db2BulkException.CreateDB2Exception(ex);
-                DB2Monitor.TraceError(error, this);
+                Exception error = Db2BulkException.Wrap(ex);
+                Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
                     GetDb2Connection().OnError(error);
                 GetDb2Connection().ReleaseExecution();
@@ -664,7 +664,7 @@ namespace Devart.Data.DB2
             ApplyState();
         }
 
-        protected override void DeriveParameters(string commandText)
+        protected override void DeriveParametersFromFunction(string commandText)
         {
             // The command text is set first, which triggers placeholder parsing before the derived
             // list replaces it.
@@ -695,7 +695,7 @@ namespace Devart.Data.DB2
             }
             catch (IBM.Data.DB2.DB2Exception Ex)
             {
-                throw Db2BulkException.CreateDB2Exception(Ex);
+                throw Db2BulkException.Wrap(Ex);
             }
             
             bool oldMode = GetParameterCheck();
@@ -852,7 +852,7 @@ namespace Devart.Data.DB2
             return GetIdentifier();
         }
 
-        protected override CommandDescriptor GetCommandInfo()
+        protected override CommandHandle GetCommandHandle()
         {
             return m_connection.GetCommandDescriptor();
         }
