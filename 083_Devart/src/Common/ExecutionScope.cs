@@ -4,14 +4,14 @@ namespace Devart.Common
 {
 	internal class ExecutionScope : CommandDescriptor, IDisposable
 	{
-		ConnectionBase context;
+		CRConnection context;
 		int transactionCount = 0;
 		int affectedRows = 0;
 		ErrorAction doVerdict = ErrorAction.Retry;
 
 		bool autocommitState = false;
 
-		internal ExecutionScope(ConnectionBase context)
+		internal ExecutionScope(CRConnection context)
 		{
 			this.context = context;
 		}

@@ -9,7 +9,7 @@ namespace Devart.Common
   /// string and its parsed options, opens an internal connection through the provider factory and
   /// gives it back on Close, and tracks the state.
   /// </summary>
-  internal abstract class CRConnection : DBPooling
+  internal abstract partial class CRConnection : DBPooling
   {
     private readonly ProviderFactoryBase provider;
     private string connectionString = string.Empty;

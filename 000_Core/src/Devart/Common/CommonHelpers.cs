@@ -4,7 +4,7 @@ using System.Collections;
 namespace Devart.Common
 {
   /// <summary>The providers' small checks and look-ups (the DB2 connection string builder's).</summary>
-  internal static class CommonHelpers
+  internal static partial class CommonHelpers
   {
     public static bool TryGetValue(Hashtable table, object key, out object value)
     {

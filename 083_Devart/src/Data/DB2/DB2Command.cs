@@ -120,13 +120,13 @@ namespace Devart.Data.DB2
         protected override void OnExecuteStarted()
         {
             if ((GetDb2Connection() != null))
-                GetDb2Connection().AddCommand(this);
+                GetDb2Connection().BeginCommand(this);
         }
 
         protected override void OnExecuteFinished()
         {
             if ((GetDb2Connection() != null))
-                GetDb2Connection().RemoveCommand(this);
+                GetDb2Connection().EndCommand(this);
         }
 
         internal void ReleaseCommandState()
@@ -137,7 +137,7 @@ namespace Devart.Data.DB2
         protected override void OnReaderReady(DbDataReader value)
         {
             if ((GetDb2Connection() != null))
-                GetDb2Connection().SetLastReader(value);
+                GetDb2Connection().AttachReader(value);
         }
 
         /// <summary>
@@ -439,8 +439,8 @@ namespace Devart.Data.DB2
                 if (db2Connection != null)
                 {
                     if (!db2Connection.IsRaisingError())
-                        db2Connection.OnError(error);
-                    db2Connection.ReleaseExecution();
+                        db2Connection.RaiseErrorEvent(error);
+                    db2Connection.ReleaseCompletedTransaction();
                 }
                 // A converted exception is thrown as new. When no conversion happened, "throw;"
                 // rethrows with the original stack trace.
@@ -487,7 +487,7 @@ namespace Devart.Data.DB2
                 Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
                 // The executing command is cleared in finally, so a failed execution does not
                 // leave this command marked as running on the connection.
-                GetDb2Connection().SetExecutingCommand(this);
+                GetDb2Connection().SetActiveCommand(this);
                 DB2DataReader reader;
                 try
                 {
@@ -506,7 +506,7 @@ namespace Devart.Data.DB2
                 }
                 finally
                 {
-                    GetDb2Connection().SetExecutingCommand(null);
+                    GetDb2Connection().SetActiveCommand(null);
                 }
                 // Output values are copied only after a successful execution. A failure goes to
                 // the catch block and skips the copy.
@@ -519,8 +519,8 @@ namespace Devart.Data.DB2
                 Exception error = Db2BulkException.Wrap(ex);
                 Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
-                    GetDb2Connection().OnError(error);
-                GetDb2Connection().ReleaseExecution();
+                    GetDb2Connection().RaiseErrorEvent(error);
+                GetDb2Connection().ReleaseCompletedTransaction();
                 if (error != ex)
                     throw error;
                 throw;
@@ -534,7 +534,7 @@ namespace Devart.Data.DB2
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
                 Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
-                GetDb2Connection().SetExecutingCommand(this);
+                GetDb2Connection().SetActiveCommand(this);
                 int result;
                 try
                 {
@@ -542,7 +542,7 @@ namespace Devart.Data.DB2
                 }
                 finally
                 {
-                    GetDb2Connection().SetExecutingCommand(null);
+                    GetDb2Connection().SetActiveCommand(null);
                 }
                 CopyOutputParameters(executor);
                 // The affected-row count is passed to the trace. The reader paths pass -1 instead.
@@ -554,8 +554,8 @@ namespace Devart.Data.DB2
                 Exception error = Db2BulkException.Wrap(ex);
                 Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
-                    GetDb2Connection().OnError(error);
-                GetDb2Connection().ReleaseExecution();
+                    GetDb2Connection().RaiseErrorEvent(error);
+                GetDb2Connection().ReleaseCompletedTransaction();
                 if (error != ex)
                     throw error;
                 throw;
@@ -569,7 +569,7 @@ namespace Devart.Data.DB2
                 ScriptRunnerBase executor = (ScriptRunnerBase)state;
                 PrepareParameters(executor);
                 Db2Monitor.TraceCommandEvent(MonitorTracePoint.BeforeEvent, this, GetCommandIdentifier(), -1);
-                GetDb2Connection().SetExecutingCommand(this);
+                GetDb2Connection().SetActiveCommand(this);
                 XmlReader reader;
                 try
                 {
@@ -577,7 +577,7 @@ namespace Devart.Data.DB2
                 }
                 finally
                 {
-                    GetDb2Connection().SetExecutingCommand(null);
+                    GetDb2Connection().SetActiveCommand(null);
                 }
                 Db2Monitor.TraceCommandEvent(MonitorTracePoint.AfterEvent, this, GetCommandIdentifier(), -1);
                 return reader;
@@ -587,8 +587,8 @@ namespace Devart.Data.DB2
                 Exception error = Db2BulkException.Wrap(ex);
                 Db2Monitor.TraceError(error, this);
                 if (!GetDb2Connection().IsRaisingError())
-                    GetDb2Connection().OnError(error);
-                GetDb2Connection().ReleaseExecution();
+                    GetDb2Connection().RaiseErrorEvent(error);
+                GetDb2Connection().ReleaseCompletedTransaction();
                 if (error != ex)
                     throw error;
                 throw;

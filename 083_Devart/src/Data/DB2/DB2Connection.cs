@@ -137,7 +137,7 @@ namespace Devart.Data.DB2
     {
       CheckConnectionOpen();
 
-      using (GetLogManager().TraceAction())
+      using (GetErrorContext().Enter())
       {
         try
         {
@@ -151,7 +151,7 @@ namespace Devart.Data.DB2
           // The wrapped exception is used only for logging; the caller receives the original
           // exception.
           Exception e = Db2BulkException.Wrap(exception);
-          GetLogManager().LogMessage(this, ErrorScope.Execute, ErrorAction.Abort, e);
+          GetErrorContext().Evaluate(this, ErrorScope.Execute, ErrorAction.Abort, e);
           throw;
         }
       }
@@ -206,13 +206,13 @@ namespace Devart.Data.DB2
 
         // The Changing event fires before _Transaction is assigned and Changed fires after it, so
         // IsTransactionActive is false for Changing listeners and true for Changed listeners.
-        base.OnStateChanging(ConnectionInfo.Transaction);
+        base.OnBeforeTransaction(TraceLevel.Error);
         _Transaction = new DB2Transaction(this, it);
-        base.OnStateChanged(ConnectionInfo.Transaction);
+        base.OnAfterTransaction(TraceLevel.Error);
         // The ending and ended handlers are attached only after the state events, so a listener on
         // those events sees a transaction with no handlers yet.
-        _Transaction.SetEndingHandler(new TransactionEndingHandler(OnTransactionEnding));
-        _Transaction.SetEndedHandler(new TransactionEndedHandler(OnTransactionEnded));
+        _Transaction.SetTraceHandler(new TraceEventHandler(base.OnTrace));
+        _Transaction.SetConnectionHandler(new ConnectionEventHandler(OnTransactionClosed));
         return _Transaction;
       }
       catch (IBM.Data.DB2.DB2Exception e)
@@ -239,7 +239,7 @@ namespace Devart.Data.DB2
     public new DB2Transaction BeginTransaction(System.Data.IsolationLevel il)
     {
       DB2Transaction transaction = null;
-      using (GetLogManager().ActivateActionContext(true))
+      using (GetErrorContext().Enter(true))
       {
         // Retries for as long as the log manager returns anything other than Abort, so the log
         // manager alone decides how many attempts are made.
@@ -253,7 +253,7 @@ namespace Devart.Data.DB2
           catch (Exception e)
           {
             Exception even = Db2BulkException.Wrap(e);
-            ErrorAction action = GetLogManager().LogMessage(this, ErrorScope.Connect, ErrorAction.Retry, even);
+            ErrorAction action = GetErrorContext().Evaluate(this, ErrorScope.Connect, ErrorAction.Retry, even);
             if (action != ErrorAction.Abort)
               continue;
 
@@ -566,7 +566,7 @@ namespace Devart.Data.DB2
       base.SetPoolingEnabled(value);
     }
 
-    protected void Reopen()
+    protected override void Reopen()
     {
       // The proxy's connection string is refreshed before Close and Open, so the reopened
       // connection uses the current settings.
@@ -578,13 +578,13 @@ namespace Devart.Data.DB2
       Open();
     }
 
-    protected void HandleFailure(Exception ex)
+    protected override void HandleFailure(Exception ex)
     {
       RaiseErrorEvent(ex);
       ReleaseCompletedTransaction();
     }
 
-    protected bool IsRetryable(Exception ex)
+    protected override bool IsRetryable(Exception ex)
     {
       // Only a Db2BulkException that reports itself retryable returns true; raw provider
       // exceptions and all other types are never retried.
@@ -608,8 +608,8 @@ namespace Devart.Data.DB2
       // raised; _Transaction itself is not cleared here.
       if (CurrentTransaction() != null && CurrentTransaction().IsConnectionZombied())
       {
-        base.OnStateChanging(ConnectionInfo.Dispose2);
-        base.OnStateChanged(ConnectionInfo.Dispose2);
+        base.OnBeforeTransaction(TraceLevel.Info);
+        base.OnAfterTransaction(TraceLevel.Info);
       }
     }
 

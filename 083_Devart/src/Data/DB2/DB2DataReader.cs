@@ -118,7 +118,7 @@ namespace Devart.Data.DB2
 		/// </summary>
 		public override bool Read()
 		{
-			using (connection.GetErrorContext().EnterScope())
+			using (connection.GetErrorContext().Enter())
 			{
 				try
 				{
@@ -133,7 +133,7 @@ namespace Devart.Data.DB2
 					// transaction is released. Only then is the same wrapped instance thrown, so
 					// handlers and the caller see one object.
 					Exception error = Db2BulkException.Wrap(e);
-					connection.GetErrorContext().HandleError(connection, ErrorScope.DataReader, ErrorAction.Abort, error);
+					connection.GetErrorContext().Evaluate(connection, ErrorScope.DataReader, ErrorAction.Abort, error);
 					connection.RaiseErrorEvent(error);
 					connection.ReleaseCompletedTransaction();
 					throw error;
@@ -146,7 +146,7 @@ namespace Devart.Data.DB2
 			// The cached schema is dropped before moving on, even if NextResult then fails. This
 			// prevents the next result set from reusing the previous one's columns.
 			schemaTableCache = null;
-			using (connection.GetErrorContext().EnterScope())
+			using (connection.GetErrorContext().Enter())
 			{
 				try
 				{
@@ -167,7 +167,7 @@ namespace Devart.Data.DB2
 				catch (IBM.Data.DB2.DB2Exception e)
 				{
 					Exception error = Db2BulkException.Wrap(e);
-					connection.GetErrorContext().HandleError(connection, ErrorScope.DataReader, ErrorAction.Abort, error);
+					connection.GetErrorContext().Evaluate(connection, ErrorScope.DataReader, ErrorAction.Abort, error);
 					connection.RaiseErrorEvent(error);
 					connection.ReleaseCompletedTransaction();
 					throw error;
@@ -210,10 +210,10 @@ namespace Devart.Data.DB2
 				for (int x = 0; x < cols.Length; x++)
 				{
 					// Columns are cloned because a DataColumn can belong to only one DataTable.
-					DataColumn c = global::Devart.Data.DB2.Devart.Data.Utilities.Db2Helper.CloneColumn(cols[x]);
+					DataColumn c = DB2Utils.CloneColumn(cols[x]);
 					table.Columns.Add(c);
 				}
-				global::Devart.Data.DB2.Devart.Data.Utilities.Db2Helper.CopyRows(table, dataTable.Rows);
+				DB2Utils.AddRows(table, dataTable.Rows);
 			}
 		}
 

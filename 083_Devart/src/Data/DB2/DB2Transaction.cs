@@ -29,7 +29,7 @@ namespace Devart.Data.DB2
 
   protected override void Dispose(bool disposing)
   {
-   if (!disposing || this.bko)
+   if (!disposing || this.disposed)
    {
      return;
    }
@@ -43,7 +43,7 @@ namespace Devart.Data.DB2
      }
      // Detaches even when no rollback ran, so the connection stops referring to this transaction.
      this.DetachConnection();
-     this.bko = true;
+     this.disposed = true;
    }
    catch (DB2Exception ex)
    {
@@ -73,24 +73,24 @@ namespace Devart.Data.DB2
 
   public override void Commit()
   {
-   this.g();
+   this.CheckNotDisposed();
    this.EnsureActive();
-   using (this.connection.ae().jg())
+   using (this.connection.GetErrorContext().Enter())
    {
-     this.a(ConnectionInfo.b, this.connection);
+     this.TraceStart(TraceLevel.Warning, this.connection);
      Db2Monitor.TraceConnectionClosed(MonitorTracePoint.BeforeEvent, this.connection);
      try
      {
       // If this throws, pending stays true and the connection stays attached, so a later Dispose
       // still tries a rollback.
       this.nativeTransaction.Commit();
-      this.b(ConnectionInfo.b, this.connection);
+      this.TraceEnd(TraceLevel.Warning, this.connection);
      }
      catch (Exception ex)
      {
       Exception wrapped = Db2BulkException.Wrap(ex);
       Db2Monitor.TraceError(wrapped, this.connection.GetNativeConnection());
-      this.connection.ae().ji(this.connection, ErrorScope.Execute, ErrorAction.Abort, wrapped);
+      this.connection.GetErrorContext().Evaluate(this.connection, ErrorScope.Execute, ErrorAction.Abort, wrapped);
       this.connection.RaiseErrorEvent(wrapped);
       // Rethrowing the original keeps its stack trace when wrapping returned the same exception.
       if (wrapped == ex)
@@ -121,21 +121,21 @@ namespace Devart.Data.DB2
 
   public void CreateSavepoint(string savepointName)
   {
-   this.g();
+   this.CheckNotDisposed();
    this.EnsureActive();
-   using (this.connection.ae().jg())
+   using (this.connection.GetErrorContext().Enter())
    {
-     this.a(ConnectionInfo.d, this.connection);
+     this.TraceStart(TraceLevel.Verbose, this.connection);
      try
      {
       this.GetNativeTransaction().SetSavepoint(savepointName);
-      this.b(ConnectionInfo.d, this.connection);
+      this.TraceEnd(TraceLevel.Verbose, this.connection);
      }
      catch (Exception ex)
      {
       Exception wrapped = Db2BulkException.Wrap(ex);
       Db2Monitor.TraceError(wrapped, this.connection.GetNativeConnection());
-      this.connection.ae().ji(this.connection, ErrorScope.Execute, ErrorAction.Abort, wrapped);
+      this.connection.GetErrorContext().Evaluate(this.connection, ErrorScope.Execute, ErrorAction.Abort, wrapped);
       this.connection.RaiseErrorEvent(wrapped);
       if (wrapped == ex)
       {
@@ -148,21 +148,21 @@ namespace Devart.Data.DB2
 
   public void ReleaseSavepoint2(string savepointName)
   {
-   this.g();
+   this.CheckNotDisposed();
    this.EnsureActive();
-   using (this.connection.ae().jg())
+   using (this.connection.GetErrorContext().Enter())
    {
-     this.a(ConnectionInfo.e, this.connection);
+     this.TraceStart(TraceLevel.Debug, this.connection);
      try
      {
       this.GetNativeTransaction().ReleaseSavepoint(savepointName);
-      this.b(ConnectionInfo.e, this.connection);
+      this.TraceEnd(TraceLevel.Debug, this.connection);
      }
      catch (Exception ex)
      {
       Exception wrapped = Db2BulkException.Wrap(ex);
       Db2Monitor.TraceError(wrapped, this.connection.GetNativeConnection());
-      this.connection.ae().ji(this.connection, ErrorScope.Execute, ErrorAction.Abort, wrapped);
+      this.connection.GetErrorContext().Evaluate(this.connection, ErrorScope.Execute, ErrorAction.Abort, wrapped);
       this.connection.RaiseErrorEvent(wrapped);
       if (wrapped == ex)
       {
@@ -175,11 +175,11 @@ namespace Devart.Data.DB2
 
   internal void RollbackInternal(string savepointName)
   {
-   this.g();
+   this.CheckNotDisposed();
    this.EnsureActive();
-   using (this.connection.ae().jg())
+   using (this.connection.GetErrorContext().Enter())
    {
-     this.a(ConnectionInfo.Dispose2, this.connection);
+     this.TraceStart(TraceLevel.Info, this.connection);
      Db2Monitor.TraceProxyConnection(MonitorTracePoint.BeforeEvent, this.connection);
      try
      {
@@ -187,13 +187,13 @@ namespace Devart.Data.DB2
       if (savepointName != null)
       {
         this.GetNativeTransaction().Rollback(savepointName);
-        this.b(ConnectionInfo.f, this.connection);
+        this.TraceEnd(TraceLevel.Trace, this.connection);
         Db2Monitor.TraceProxyConnection(MonitorTracePoint.AfterEvent, this.connection);
       }
       else
       {
         this.nativeTransaction.Rollback();
-        this.b(ConnectionInfo.Dispose2, this.connection);
+        this.TraceEnd(TraceLevel.Info, this.connection);
         Db2Monitor.TraceProxyConnection(MonitorTracePoint.AfterEvent, this.connection);
         this.DetachConnection();
       }
@@ -202,7 +202,7 @@ namespace Devart.Data.DB2
      {
       Exception wrapped = Db2BulkException.Wrap(ex);
       Db2Monitor.TraceError(wrapped, this.connection.GetNativeConnection());
-      this.connection.ae().ji(this.connection, ErrorScope.Execute, ErrorAction.Abort, wrapped);
+      this.connection.GetErrorContext().Evaluate(this.connection, ErrorScope.Execute, ErrorAction.Abort, wrapped);
       this.connection.RaiseErrorEvent(wrapped);
       if (wrapped == ex)
       {

@@ -519,7 +519,7 @@ namespace Devart.Data.DB2
 
 		public string GetNormalizedServerVersion()
 		{
-			return global::Devart.Data.DB2.Devart.Data.Utilities.Db2Helper.NormalizeVersion(nativeVersion);
+			return DB2Utils.NormalizeVersion(nativeVersion);
 		}
 
 		public ConnectionState GetConnectionState()
