@@ -650,7 +650,7 @@ namespace Devart.Data.DB2
             }
             command.SetDb2Connection(GetDb2Connection());
             command.UpdatedRowSource = UpdatedRowSource;
-            command.SetParameterCheck(GetParameterCheck());
+            command.SetParameterCheck(ParameterCheck);
             return command;
         }
 
@@ -680,7 +680,7 @@ namespace Devart.Data.DB2
                 {
                     // A separate native command of type StoredProcedure is used only to ask the
                     // provider for the parameter list. It is not executed.
-                    IBM.Data.DB2.DB2Command command = new IBM.Data.DB2.DB2Command(commandText, m_connection.GetInnerConnection().GetNativeConnection());
+                    IBM.Data.DB2.DB2Command command = new IBM.Data.DB2.DB2Command(commandText, m_connection.GetNativeConnection().GetNativeConnection());
                     command.CommandType = CommandType.StoredProcedure;
 
                     IBM.Data.DB2.DB2CommandBuilder.DeriveParameters(command);
@@ -698,7 +698,7 @@ namespace Devart.Data.DB2
                 throw Db2BulkException.Wrap(Ex);
             }
             
-            bool oldMode = GetParameterCheck();
+            bool oldMode = ParameterCheck;
 
             // With parameter checking on, the derived list goes through SetDB2ParameterCollection,
             // so named parameters already on the command are kept. Otherwise the collection is
@@ -819,7 +819,7 @@ namespace Devart.Data.DB2
                     return null;
                 }
            
-                return m_connection.Transaction;
+                return m_connection.CurrentTransaction();
             }
             set
             {

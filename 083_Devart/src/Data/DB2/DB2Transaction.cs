@@ -218,7 +218,7 @@ namespace Devart.Data.DB2
    if (this.IsCompleted())
    {
      // Reached by any call made after a commit or a full rollback.
-     throw new InvalidOperationException(ResourceMessages.a("DB2Transaction_AlreadyUsed"));
+     throw new InvalidOperationException(ResourceMessages.GetString("DB2Transaction_AlreadyUsed"));
    }
    CommonHelpers.a(this.connection);
   }

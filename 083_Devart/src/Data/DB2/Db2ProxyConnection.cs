@@ -500,7 +500,7 @@ namespace Devart.Data.DB2
 			DB2Connection cnn = (DB2Connection)this.GetOwner();
 			// Throws only when both z() and aj() return null. With aj() set it may return null.
 			if (cnn == null && this.aj() == null)
-				throw new InvalidOperationException(global::Devart.Common.ResourceMessages.a("InternalConnectionWithoutProxy"));
+				throw new InvalidOperationException(ResourceMessages.GetString("InternalConnectionWithoutProxy"));
 			return cnn;
 		}
 		#endregion

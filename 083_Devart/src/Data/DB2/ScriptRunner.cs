@@ -25,7 +25,7 @@ namespace Devart.Data.DB2
       }
       catch (DB2Exception ex)
       {
-        throw Db2BulkException.a(ex);
+        throw Db2BulkException.Wrap(ex);
       }
     }
   }
