@@ -108,6 +108,7 @@ namespace IBM.Data.DB2
     public abstract DateTimeOffset GetDateTimeOffset(int ordinal);
     public abstract TimeSpan GetTimeSpan(int ordinal);
     public abstract DB2Type GetDB2Type(int ordinal);
+    public abstract object GetDB2Value(int ordinal);
     public abstract IBM.Data.DB2Types.DB2Binary GetDB2Binary(int ordinal);
     public abstract IBM.Data.DB2Types.DB2Blob GetDB2Blob(int ordinal);
     public abstract IBM.Data.DB2Types.DB2Clob GetDB2Clob(int ordinal);

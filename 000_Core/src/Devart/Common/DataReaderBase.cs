@@ -16,6 +16,7 @@ namespace Devart.Common
 
     /// <summary>Set by the provider's reader when it is closed.</summary>
     protected bool closed;
+    protected DataTable schemaTableCache;
 
     protected DataReaderBase(CommandBehavior behavior)
     {

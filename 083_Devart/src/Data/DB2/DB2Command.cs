@@ -341,14 +341,14 @@ namespace Devart.Data.DB2
             // found stays -1 when no token matches.
             found = -1;
 
-            Token t;
-            while ((t = tok.NextToken()).Kind != TokenKind.EndOfInput)
+            TokenInfo t;
+            while ((t = tok.NextToken()).Category != TokenType.EndOfFile)
             {
-                if (t.Kind == TokenKind.Keyword)
+                if (t.Category == TokenType.Keyword)
                 {
                     foreach (int m in match)
                     {
-                        if (t.IntValue == m)
+                        if (t.Line == m)
                         {
                             found = m;
                             return true;

@@ -141,7 +141,7 @@ namespace Devart.Data.DB2
       {
         try
         {
-          GetInternalConnection().ChangeDatabase2(databaseName);
+          GetNativeConnection().ChangeDatabase2(databaseName);
           // The settings are updated only after the server switch succeeds, so a failed switch
           // leaves the configured database name as it was.
           ConnectionSettings.SetDatabase(databaseName);
@@ -540,7 +540,7 @@ namespace Devart.Data.DB2
     {
       get
       {
-        return GetInternalConnection().GetServerVersion();
+        return GetNativeConnection().GetServerVersion();
       }
     }
 

@@ -533,7 +533,7 @@ namespace Devart.Data.DB2
 		{
 			// A null column returns Guid.Empty instead of throwing.
 			CheckNotClosed(@"GetGuid");
-			ValidateReader();
+			CheckHasRow();
 			try
 			{
 				if (reader.IsDBNull(i))
@@ -636,7 +636,7 @@ namespace Devart.Data.DB2
 		public override Int32 GetValues(object[] values)
 		{
 			CheckNotClosed("GetValues");
-			ValidateReader();
+			CheckHasRow();
 			if (values == null) throw new ArgumentNullException("values");
 			// At most FieldCount values are copied. With 5 columns and a 3-element array, 3 are
 			// filled and 3 is returned. Slots past FieldCount in a longer array are left
@@ -691,7 +691,7 @@ namespace Devart.Data.DB2
 		public override Int32 GetProviderSpecificValues(object[] values)
 		{
 			CheckNotClosed("GetProviderSpecificValues");
-			ValidateReader();
+			CheckHasRow();
 			if (values == null) throw new ArgumentNullException("values");
 			int count = FieldCount;
 			if (values.Length < count)
@@ -728,7 +728,7 @@ namespace Devart.Data.DB2
 		public Int32 GetDB2Values(object[] values)
 		{
 			CheckNotClosed("GetDB2Values");
-			ValidateReader();
+			CheckHasRow();
 			if (values == null) throw new ArgumentNullException("values");
 			int count = FieldCount;
 			if (values.Length < count)
