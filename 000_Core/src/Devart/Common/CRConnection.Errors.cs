@@ -10,6 +10,13 @@ namespace Devart.Common
   {
     private ExecutionScope errorContext;
     private bool raisingError;
+    private readonly CommandHandle commandHandle = new CommandHandle();
+
+    /// <summary>What the connection's commands share while one runs on it.</summary>
+    internal CommandHandle GetCommandDescriptor()
+    {
+      return commandHandle;
+    }
 
     internal ExecutionScope GetErrorContext()
     {

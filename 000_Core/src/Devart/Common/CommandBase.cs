@@ -11,7 +11,7 @@ namespace Devart.Common
   /// reader (ExecuteReaderCore), the connection is told of the reader and that the command ended. ExecuteNonQuery
   /// reads every result and answers the rows affected; ExecuteScalar answers the first column of the first row.
   /// </summary>
-  internal abstract class CommandBase : DbCommand
+  internal abstract partial class CommandBase : DbCommand
   {
     private string commandText = string.Empty;
     private int commandTimeout = 30;

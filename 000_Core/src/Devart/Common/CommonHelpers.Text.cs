@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Data;
 
 namespace Devart.Common
 {
@@ -30,6 +31,25 @@ namespace Devart.Common
         pos++;
       }
       return result;
+    }
+
+    /// <summary>The object a weak slot still holds (null when it is empty or collected).</summary>
+    public static object b(WeakReference slot)
+    {
+      return slot == null ? null : slot.Target;
+    }
+
+    /// <summary>Puts the object in the weak slot (null empties it).</summary>
+    public static void a(ref WeakReference slot, object value)
+    {
+      slot = value == null ? null : new WeakReference(value);
+    }
+
+    /// <summary>Refuses the step when the connection is missing or not open.</summary>
+    public static void a(IDbConnection connection)
+    {
+      if (connection == null || connection.State != ConnectionState.Open)
+        throw new InvalidOperationException("Connection must be opened.");
     }
   }
 }

@@ -94,7 +94,7 @@ namespace Devart.Data.DB2
             // An End call needs a runner from an earlier execution on this command.
             if (m_activeAdapter == null)
                 throw new InvalidOperationException();
-            return base.EndExecuteNonQueryQ(asyncResult);
+            return base.EndExecuteNonQueryForExtension(asyncResult);
         }
 
 
@@ -102,7 +102,7 @@ namespace Devart.Data.DB2
         {
             if (m_activeAdapter == null)
                 throw new InvalidOperationException();
-            return (DB2DataReader)base.EndExecuteReaderQ(asyncResult);
+            return (DB2DataReader)base.EndExecuteReaderForExtension(asyncResult);
         }
 
         public override void Cancel()
@@ -131,7 +131,7 @@ namespace Devart.Data.DB2
 
         internal void ReleaseCommandState()
         {
-            base.ReleaseState();
+            base.OnReset();
         }
 
         protected override void OnReaderReady(DbDataReader value)
@@ -661,7 +661,7 @@ namespace Devart.Data.DB2
 
         internal void ApplyPendingState()
         {
-            ApplyState();
+            Prepare();
         }
 
         protected override void DeriveParametersFromFunction(string commandText)
@@ -844,12 +844,12 @@ namespace Devart.Data.DB2
 
         internal ScriptRunnerBase GetExecutor()
         {
-            return (ScriptRunnerBase)GetExecutionState();
+            return (ScriptRunnerBase)IndirectExecutionQueueItem;
         }
 
         internal string GetCommandIdentifier()
         {
-            return GetIdentifier();
+            return ProcessedCommandText;
         }
 
         protected override CommandHandle GetCommandHandle()

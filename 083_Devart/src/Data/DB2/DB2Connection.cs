@@ -706,22 +706,22 @@ namespace Devart.Data.DB2
 
     public string GetSetting()
     {
-      return GetSettingCore();
+      return GetKey();
     }
 
     public void SetSetting(string value)
     {
-      SetSettingCore(value);
+      SetKey(value);
     }
 
     public object GetSettingValue()
     {
-      return GetSettingValueCore();
+      return GetEncryption();
     }
 
     public void SetSettingValue(object value)
     {
-      base.SetSettingValueCore(value);
+      base.SetEncryption(value);
     }
 
     #endregion

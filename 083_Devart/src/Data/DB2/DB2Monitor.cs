@@ -110,7 +110,7 @@ namespace Devart.Data.DB2
 			// active leaves the active one in place, and repeated calls do not run a(value) again.
 			if (isDefaultMonitor != value)
 			{
-				this.a(value);
+				this.SetIsActive(value);
 				SetActiveMonitor(value ? this : null);
 			}
 		}

@@ -402,7 +402,7 @@ namespace Devart.Data.DB2
     {
       List<string> schemas = new List<string>();
 
-      ServerType2 conMode = ParseServerType(connection.BaseMode);
+      ServerType2 conMode = ParseServerType(connection.GetServerType());
 
       using (IDbCommand command = connection.CreateCommand())
       {
@@ -443,7 +443,7 @@ namespace Devart.Data.DB2
       tables.Clear();
       if (connection != null)
       {
-        ServerType2 mode = ParseServerType(((DB2Connection)connection).BaseMode);
+        ServerType2 mode = ParseServerType(((DB2Connection)connection).GetServerType());
 
         string request;
 
@@ -520,7 +520,7 @@ namespace Devart.Data.DB2
       procedures.Clear();
       if (connection != null)
       {
-        ServerType2 mode = ParseServerType(((DB2Connection)connection).BaseMode);
+        ServerType2 mode = ParseServerType(((DB2Connection)connection).GetServerType());
 
         string request;
 
