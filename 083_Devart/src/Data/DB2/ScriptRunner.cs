@@ -9,7 +9,7 @@ namespace Devart.Data.DB2
     public ScriptRunner(Db2Command command)
       : base(command)
     {
-      this.prepareCommand = command.ab();
+      this.prepareCommand = command.IsPrepared;
     }
 
     /// <summary>
