@@ -75,7 +75,7 @@ namespace Devart.Data.DB2
 		
 		public void ReleaseTransaction()
 		{
-			global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.GetOwner();
+			CRConnection owned = (CRConnection)this.GetOwner();
 			if (owned == null)
 				return;
 			if (this.aj() != null)
@@ -95,7 +95,7 @@ namespace Devart.Data.DB2
 
 		protected void CloseConnection(bool removeFromPool)
 		{
-			if (bki != null)
+			if (Db2Monitor.GetActiveMonitor() != null)
 				Db2Monitor.TraceInternalConnection(MonitorTracePoint.BeforeEvent, this);
 
 			try
@@ -133,7 +133,7 @@ namespace Devart.Data.DB2
 
 			// Runs outside the try, so DB2 errors from it are not wrapped here.
 			ReleaseTransaction();
-			if (bki != null)
+			if (Db2Monitor.GetActiveMonitor() != null)
 				Db2Monitor.TraceInternalConnection(MonitorTracePoint.AfterEvent, this);
 		}
 
@@ -248,7 +248,7 @@ namespace Devart.Data.DB2
 				{
 					// Without a local transaction, COMMIT text is sent only when z() returns null.
 					// Otherwise nothing happens.
-					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.GetOwner();
+					CRConnection owned = (CRConnection)this.GetOwner();
 					if (owned == null)
 						ExecuteNonQuery("COMMIT TRANSACTION;");
 				}
@@ -270,7 +270,7 @@ namespace Devart.Data.DB2
 				}
 				else
 				{
-					global::Devart.Common.ConnectionBase owned = (global::Devart.Common.ConnectionBase)this.GetOwner();
+					CRConnection owned = (CRConnection)this.GetOwner();
 					if (owned == null)
 						ExecuteNonQuery("ROLLBACK TRANSACTION;");
 				}
@@ -550,7 +550,9 @@ namespace Devart.Data.DB2
 
 		#region Data
 
-		internal DB2Transaction Transaction;
+		internal IBM.Data.DB2.DB2Transaction Transaction;
+		private Db2ConnectionSettings bkh;
+		private Guid bkc;
 		private IBM.Data.DB2.DB2Connection realConnection;
 		private string connectionString;
 		private string nativeVersion = "";
