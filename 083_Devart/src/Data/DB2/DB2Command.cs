@@ -249,9 +249,9 @@ namespace Devart.Data.DB2
 
                             if (m_connection != null)
                             {
-                                DB2Options opt = m_connection.Options as DB2Options;
-                                if (opt != null)
-                                    oracleMode = opt.BindByName;
+                                // No DB2 connection option holds BindByName (DB2ConnectionOptions has no such
+                                // key), so '@' names are read as DB2's own markers.
+                                oracleMode = false;
                             }
 
                             // ':' is a marker only when the connection options have BindByName
@@ -761,10 +761,10 @@ namespace Devart.Data.DB2
             // explicitly.
             if (!m_isCommandTimeoutSet && m_connection != null)
             {
-                DB2Options options = m_connection.Options as DB2Options;
+                Db2ConnectionSettings options = m_connection.ConnectionSettings;
                 if (options != null)
                 {
-                    CommandTimeout = options.CommandTimeout;
+                    CommandTimeout = options.GetCommandTimeout();
                     // The CommandTimeout setter just marked the timeout as explicit. This resets
                     // the flag, so a later connection can still supply its own default.
                     m_isCommandTimeoutSet = false;
@@ -798,7 +798,6 @@ namespace Devart.Data.DB2
                 // flag blocks it on later connection changes.
                 if (m_connection != null && m_shouldSerializeCommandTimeout)
                 {
-                    ConnectionRegistry.Register(m_connection.GetProvider().GetRegistrationKey(), this);
                     m_shouldSerializeCommandTimeout = false;
                 }
             }
@@ -810,7 +809,7 @@ namespace Devart.Data.DB2
             {
                 // The command's own transaction wins unless it is shared. In that case, or when
                 // none is set, the connection's current transaction is returned.
-                if ((m_transaction != null) && !m_transaction.IsShared)
+                if ((m_transaction != null) && !m_transaction.IsCompleted())
                 {
                     return m_transaction;
                 }

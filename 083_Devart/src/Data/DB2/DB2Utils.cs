@@ -323,6 +323,15 @@ namespace Devart.Data.DB2
       return false;
     }
 
+    /// <summary>A name as the catalog holds it: a "quoted" name loses its quotes (doubled quotes become one, as
+    /// DB2CommandBuilder2.UnquoteIdentifier does); an unquoted one is passed as given.</summary>
+    internal static string UnquoteIdentifier(string identifier)
+    {
+      if (identifier != null && identifier.Length >= 2 && identifier[0] == '"' && identifier[identifier.Length - 1] == '"')
+        return identifier.Substring(1, identifier.Length - 2).Replace("\"\"", "\"");
+      return identifier;
+    }
+
     internal static bool IsFixedLengthType(string type)
     {
       string upperType = type.ToUpper(CultureInfo.InvariantCulture);
@@ -340,7 +349,7 @@ namespace Devart.Data.DB2
       {
         if (dataSources.Count == 0)
         {
-          DataTable sources = ServerBrowser.GetDataSources();
+          DataTable sources = IBM.Data.DB2.DB2DataSourceEnumerator.Instance.GetDataSources();
           ArrayList list = new ArrayList(sources.Rows.Count);
           foreach (DataRow row in sources.Rows)
           {
@@ -368,7 +377,7 @@ namespace Devart.Data.DB2
       if (CommonHelpers.IsEmpty(serverName))
         serverName = "localhost";
 
-      DataTable table = ServerBrowser.GetDatabases(serverName, null, null);
+      DataTable table = IBM.Data.DB2.DB2DataSourceEnumerator.Instance.GetDataSources(serverName, null, null, null);
       List<string> res = new List<string>();
       foreach (DataRow row in table.Rows)
       {

@@ -14,7 +14,7 @@ namespace Devart.Data.DB2
 	/// Inner connection around an IBM DB2Connection. Most methods turn client DB2Exception into
 	/// Db2BulkException.
 	/// </summary>
-	internal class Db2ProxyConnection : global::Devart.Common.SchemaRequest
+	internal class Db2ProxyConnection : global::Devart.Common.SchemaRequest, System.Transactions.IEnlistmentNotification
 	{
 		#region Constructors
 
@@ -80,16 +80,15 @@ namespace Devart.Data.DB2
 				return;
 			if (this.aj() != null)
 			{
-				base.a(true);
-				owned.a(global::Devart.Common.h.d, true);
-				global::Devart.Common.CommonHelpers.a(ref bjz, null);
+				// The owner closes inside a scope: the proxy stays with the scope and closes when it ends.
+				pendingClose = true;
+				this.SetOwner(null);
 			}
 			else
 			{
 				DB2Connection cn = (DB2Connection)owned;
 				if (cn.CurrentTransaction() != null && this.ab() != null)
 					cn.CurrentTransaction().Rollback();
-				base.ReleaseTransaction();
 			}
 		}
 
@@ -316,7 +315,6 @@ namespace Devart.Data.DB2
 
 		protected void DisposeConnection()
 		{
-			base.DisposeConnection();
 			// The IBM connection is disposed here only when bkh.gu() is true. Errors from Dispose
 			// are ignored.
 			if (bkh.gu())	
@@ -359,12 +357,81 @@ namespace Devart.Data.DB2
 			else
 			if (realConnection.State == ConnectionState.Closed)
 				realConnection.Open();
-			base.OpenConnection();
 			
 			// Runs after every open, so schema and path are reapplied to a reopened native
 			// connection.
 			this.ApplyCurrentSchema();
 			
+		}
+
+		/// <summary>The System.Transactions scope this connection takes part in (null when none).</summary>
+		private System.Transactions.Transaction aj()
+		{
+			return enlistedTransaction;
+		}
+
+		/// <summary>The local DB2 transaction that stands in for the scope.</summary>
+		private IBM.Data.DB2.DB2Transaction ab()
+		{
+			return Transaction;
+		}
+
+		/// <summary>Takes part in the ambient transaction (as MySql's InternalConnection.Enlist): a local DB2 transaction follows its outcome.</summary>
+		private void d(System.Transactions.Transaction transaction)
+		{
+			if (transaction == null || enlistedTransaction != null)
+				return;
+			bkc = transaction.TransactionInformation.DistributedIdentifier;
+			EnlistTransactionScope(bkc, transaction.IsolationLevel);
+			enlistedTransaction = transaction;
+			transaction.EnlistVolatile(this, System.Transactions.EnlistmentOptions.None);
+		}
+
+		/// <summary>A scope cannot start while the owner has a local transaction open.</summary>
+		private void e(object owner)
+		{
+			DB2Connection cn = owner as DB2Connection;
+			if (cn != null && cn.CurrentTransaction() != null)
+				throw new InvalidOperationException("Connection already has a local transaction; it cannot enlist in a transaction scope.");
+		}
+
+		void System.Transactions.IEnlistmentNotification.Prepare(System.Transactions.PreparingEnlistment preparingEnlistment)
+		{
+			preparingEnlistment.Prepared();
+		}
+
+		void System.Transactions.IEnlistmentNotification.Commit(System.Transactions.Enlistment enlistment)
+		{
+			try { CommitTransaction(); }
+			finally { EndEnlistment(); enlistment.Done(); }
+		}
+
+		void System.Transactions.IEnlistmentNotification.Rollback(System.Transactions.Enlistment enlistment)
+		{
+			try { RollbackTransaction(); }
+			finally { EndEnlistment(); enlistment.Done(); }
+		}
+
+		void System.Transactions.IEnlistmentNotification.InDoubt(System.Transactions.Enlistment enlistment)
+		{
+			EndEnlistment();
+			enlistment.Done();
+		}
+
+		private void EndEnlistment()
+		{
+			enlistedTransaction = null;
+			if (pendingClose)
+			{
+				pendingClose = false;
+				Close();
+			}
+		}
+
+		/// <summary>Hands the owner's current connection string to the client again (Reopen calls it before Close/Open).</summary>
+		internal void UpdateConnectionString()
+		{
+			connectionString = this.GetOptions().ToString();
 		}
 
 		private void ReadServerVersion()
@@ -376,9 +443,9 @@ namespace Devart.Data.DB2
 		{
 			// Schema and function path are both set to the same configured value. Skipped when it
 			// is null or empty.
-			if (!string.IsNullOrEmpty(this.GetSettings().n()))
+			if (!string.IsNullOrEmpty(this.GetSettings().GetCurrentSchema()))
 			{
-				this.ExecuteNonQuery(string.Format("SET CURRENT SCHEMA = {0}; SET CURRENT PATH = {0}", this.GetSettings().n()));
+				this.ExecuteNonQuery(string.Format("SET CURRENT SCHEMA = {0}; SET CURRENT PATH = {0}", this.GetSettings().GetCurrentSchema()));
 			}
 		}
 
@@ -551,6 +618,8 @@ namespace Devart.Data.DB2
 		#region Data
 
 		internal IBM.Data.DB2.DB2Transaction Transaction;
+		private System.Transactions.Transaction enlistedTransaction;
+		private bool pendingClose;
 		private Db2ConnectionSettings bkh;
 		private Guid bkc;
 		private IBM.Data.DB2.DB2Connection realConnection;
