@@ -110,5 +110,37 @@ namespace Tests
       var words = (System.Collections.Hashtable)Mapper.Assembly.GetType("Devart.Data.DB2.KeywordTokens", true).GetField("Keywords").GetValue(null);
       Assert.Equal(3002, words["DECLARE"]);
     }
+
+    [Fact]
+    public void OpenHandsOnTheClientsRefusalAndCommandsBindTheirParametersForTheClient()
+    {
+      System.Reflection.Assembly studio = Mapper.Assembly;
+      Type connectionType = studio.GetType("Devart.Data.DB2.DB2Connection", true);
+      var connection = (System.Data.Common.DbConnection)Activator.CreateInstance(connectionType, "Server=db2.invalid:50000;Database=SAMPLE;User ID=db2inst1;Password=pw");
+      var error = Assert.ThrowsAny<System.Data.Common.DbException>(() => connection.Open());
+      Assert.Equal("Devart.Data.DB2.Db2BulkException", error.GetType().FullName);
+      Assert.Contains("SQL30081N", error.Message);
+      var errors = (System.Collections.IList)error.GetType().GetMethod("GetErrorCollection").Invoke(error, null);
+      Assert.Equal("08001", errors[0].GetType().GetProperty("SqlState").GetValue(errors[0]));
+      Assert.Equal(ConnectionState.Closed, connection.State);
+
+      Type commandType = studio.GetType("Devart.Data.DB2.Db2Command", true);
+      var command = (IDbCommand)Activator.CreateInstance(commandType, "SELECT * FROM EMP WHERE EMPNO = @ID AND WORKDEPT = @DEPT", connection);
+      object parameters = commandType.GetMethod("GetParameterCollection", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(command, null);
+      MethodInfo add = parameters.GetType().GetMethod("AddNamedValue");
+      add.Invoke(parameters, new object[] { "@ID", "000010" });
+      add.Invoke(parameters, new object[] { "@DEPT", 11 });
+      Assert.Equal(2, command.Parameters.Count);
+
+      Type runnerType = studio.GetType("Devart.Data.DB2.ScriptRunnerBase", true);
+      object runner = Activator.CreateInstance(runnerType, command);
+      commandType.GetMethod("PrepareParameters", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(command, new[] { runner });
+      var native = (IBM.Data.DB2.DB2ParameterCollection)runnerType.GetMethod("GetNativeParameters").Invoke(runner, null);
+      Assert.Equal(2, native.Count);
+      Assert.Equal("@ID", native[0].ParameterName);
+      Assert.Equal("000010", native[0].Value);
+      Assert.Equal("@DEPT", native[1].ParameterName);
+      Assert.Equal(11, native[1].Value);
+    }
   }
 }

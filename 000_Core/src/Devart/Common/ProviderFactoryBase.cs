@@ -8,7 +8,7 @@ namespace Devart.Common
   /// derives from it): parses and caches connection options, creates internal connections for an
   /// owning connection, and holds the shared-cache setting and the shared connections.
   /// </summary>
-  internal abstract class ProviderFactoryBase
+  internal abstract partial class ProviderFactoryBase
   {
     private readonly Dictionary<string, ConnectionStringOptions> optionsCache = new Dictionary<string, ConnectionStringOptions>();
     private readonly Dictionary<ConnectionStringOptions, SchemaRequest> shared = new Dictionary<ConnectionStringOptions, SchemaRequest>();

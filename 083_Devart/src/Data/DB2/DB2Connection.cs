@@ -24,6 +24,7 @@ namespace Devart.Data.DB2
   internal class DB2Connection : CRConnection, IDbConnection, ICloneable
   {
     private static readonly object InfoMessageKey = new object();
+    private static readonly object ConnectionEventKey = new object();
     private static object ErrorKey = new object();
 
     private static object LockObject = new object();
@@ -69,7 +70,7 @@ namespace Devart.Data.DB2
     /// <param name="connection"></param>
     public static void ReleaseToPool(DB2Connection connection)
     {
-      Db2ConnectionFactory.Instance.Release(connection);
+      Db2ConnectionFactory.Instance.Release(connection.GetInternalConnection());
     }
 
     #endregion
@@ -558,12 +559,12 @@ namespace Devart.Data.DB2
     /// </summary>
     public bool IsPooled()
     {
-      return IsPoolingEnabled();
+      return ConnectionSettings.j();
     }
 
     public void SetPooling(bool value)
     {
-      base.SetPoolingEnabled(value);
+      ConnectionSettings.a("Pooling", value ? "true" : "false");
     }
 
     protected override void Reopen()
@@ -636,12 +637,12 @@ namespace Devart.Data.DB2
 
     public void AddConnectionEventHandler(ConnectionEventHandler value)
     {
-      AddConnectionEvent(value);
+      Events.AddHandler(ConnectionEventKey, value);
     }
 
     public void RemoveConnectionEventHandler(ConnectionEventHandler value)
     {
-      RemoveConnectionEvent(value);
+      Events.RemoveHandler(ConnectionEventKey, value);
     }
 
     /// <summary>
@@ -669,7 +670,7 @@ namespace Devart.Data.DB2
       return _Transaction;
     }
 
-    private Db2ConnectionSettings ConnectionSettings
+    internal Db2ConnectionSettings ConnectionSettings
     {
       get { return (Db2ConnectionSettings)GetOptions(); }
       set { base.SetOptions(value); }

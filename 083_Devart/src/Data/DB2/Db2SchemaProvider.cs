@@ -24,7 +24,7 @@ namespace Devart.Data.DB2
 		#endregion
 		#region Methods
 		#region GetSchemaOverride
-        public override DataTable GetSchema2(DbConnection connection, global::Devart.Common.ConnectionContext factory, string collectionName, string[] restrictions)
+        public override DataTable GetSchema(DbConnection connection, global::Devart.Common.SchemaRequest factory, string collectionName, string[] restrictions)
         {
             global::Devart.Common.CommonHelpers.a(connection);
             // Collection names match ignoring case, so "functions" selects the same branch as
@@ -65,12 +65,12 @@ namespace Devart.Data.DB2
     		foreach (DataRow row in resultDataTable.Rows)
     		{
                 row["TypeName"] = row["SQL_TYPE_NAME"];
-    			row["IsLong"] = Db2Helper.IsLongDataType(row["SQL_TYPE_NAME"].ToString());
+    			row["IsLong"] = DB2Utils.IsLargeDataType(row["SQL_TYPE_NAME"].ToString());
     			row["ProviderDbType"] = row["PROVIDER_TYPE"];
                 row["DataType"] = row["FRAMEWORK_TYPE"];
                 row["IsBestMatch"] = true;
                 row["ColumnSize"] = row["COLUMN_SIZE"];
-                row["IsFixedLength"] = Db2Helper.IsFixedLengthType(row["SQL_TYPE_NAME"].ToString());
+                row["IsFixedLength"] = DB2Utils.IsFixedLengthType(row["SQL_TYPE_NAME"].ToString());
                 row["CreateParameters"] = row["CREATE_PARAMS"];
             }
         #endregion
@@ -192,20 +192,20 @@ namespace Devart.Data.DB2
             using (Db2Command cmd = (Db2Command)con.CreateCommand())
             {
                 cmd.SetCommandText("CALL SYSIBM.SQLFUNCTIONS(@CATALOG, @SCHEMA, @NAME, NULL)");
-                cmd.GetParameterCollection().a("@CATALOG", GetTrullyCatalog(con, realRestr[0]));
+                cmd.GetParameterCollection().AddNamedValue("@CATALOG", GetTrullyCatalog(con, realRestr[0]));
                 // Null or empty restrictions are sent as SQL NULL; other values are unquoted
                 // first.
-                cmd.GetParameterCollection().a("@SCHEMA", !string.IsNullOrEmpty(realRestr[1]) ? Db2Helper.UnquoteIdentifier(realRestr[1]) : null);
-                cmd.GetParameterCollection().a("@NAME", !string.IsNullOrEmpty(realRestr[2]) ? Db2Helper.UnquoteIdentifier(realRestr[2]) : null);                
+                cmd.GetParameterCollection().AddNamedValue("@SCHEMA", !string.IsNullOrEmpty(realRestr[1]) ? DB2Utils.UnquoteIdentifier(realRestr[1]) : null);
+                cmd.GetParameterCollection().AddNamedValue("@NAME", !string.IsNullOrEmpty(realRestr[2]) ? DB2Utils.UnquoteIdentifier(realRestr[2]) : null);                
                 using (DB2DataReader reader = cmd.ExecuteDataReader())
                 {
                     while (reader.Read())
                     {
                         DataRow row = resultTable.NewRow();
-                        row["FUNCTION_CATALOG"] = reader.an("FUNCTION_CAT");
-                        row["FUNCTION_SCHEMA"] = reader.an("FUNCTION_SCHEM");
-                        row["FUNCTION_NAME"] = reader.an("FUNCTION_NAME");
-                        row["REMARKS"] = reader.an("REMARKS");
+                        row["FUNCTION_CATALOG"] = reader["FUNCTION_CAT"];
+                        row["FUNCTION_SCHEMA"] = reader["FUNCTION_SCHEM"];
+                        row["FUNCTION_NAME"] = reader["FUNCTION_NAME"];
+                        row["REMARKS"] = reader["REMARKS"];
 
                         resultTable.Rows.Add(row);
                     }
@@ -233,12 +233,13 @@ namespace Devart.Data.DB2
             using (Db2Command cmd = (Db2Command)con.CreateCommand())
             {
                 cmd.SetCommandText("CALL SYSIBM.SQLFUNCTIONCOLS(@CATALOG, @SCHEMA, @FUNCTION, @PARAMETER, NULL)");
-                cmd.GetParameterCollection().a("@CATALOG", GetTrullyCatalog(con, realRestr[0]));
-                cmd.GetParameterCollection().a("@SCHEMA", !string.IsNullOrEmpty(realRestr[1]) ? Db2Helper.UnquoteIdentifier(realRestr[1]) : null);
-                cmd.GetParameterCollection().a("@FUNCTION", !string.IsNullOrEmpty(realRestr[2]) ? Db2Helper.UnquoteIdentifier(realRestr[2]) : null);
-                cmd.GetParameterCollection().a("@PARAMETER", !string.IsNullOrEmpty(realRestr[3]) ? Db2Helper.UnquoteIdentifier(realRestr[3]) : null);
-                DB2DataAdapter adapter = new DB2DataAdapter(cmd);
-                adapter.Fill(resultTable);
+                cmd.GetParameterCollection().AddNamedValue("@CATALOG", GetTrullyCatalog(con, realRestr[0]));
+                cmd.GetParameterCollection().AddNamedValue("@SCHEMA", !string.IsNullOrEmpty(realRestr[1]) ? DB2Utils.UnquoteIdentifier(realRestr[1]) : null);
+                cmd.GetParameterCollection().AddNamedValue("@FUNCTION", !string.IsNullOrEmpty(realRestr[2]) ? DB2Utils.UnquoteIdentifier(realRestr[2]) : null);
+                cmd.GetParameterCollection().AddNamedValue("@PARAMETER", !string.IsNullOrEmpty(realRestr[3]) ? DB2Utils.UnquoteIdentifier(realRestr[3]) : null);
+                // Filled from the procedure's result set (what DB2DataAdapter.Fill does; its file is out).
+                using (DB2DataReader reader = cmd.ExecuteDataReader())
+                    resultTable.Load(reader);
             }
 
             resultTable.Columns["FUNCTION_CAT"].ColumnName = "FUNCTION_CATALOG";

@@ -21,7 +21,15 @@ namespace Devart.Data.DB2
       {
         // Preparation runs only when the command asked for it at construction.
         if (this.prepareCommand)
-          DB2CommandBuilder2.PrepareCommand(this.n());
+        {
+          // DB2CommandBuilder2.PrepareCommand's body (its file is out: it needs QueryCommandBuilder and DB2DataAdapter).
+          Db2Command command = GetCommand();
+          if (command.CommandType == System.Data.CommandType.StoredProcedure || !command.IsPrepared)
+          {
+            command.GetParameterCollection().Clear();
+            command.ApplyPendingState();
+          }
+        }
       }
       catch (DB2Exception ex)
       {
