@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Text;
+
+namespace Devart.Data.Oracle
+{
+  /// <summary>
+  /// The direct-mode wire of an Oracle session (OracleSession.WireStream): a TCP connection to the
+  /// listener (TcpConnection) that carries TNS packets. Written from its callers in 097: the packets
+  /// (Packet and its kinds) share its input buffer dfj, output buffer dfk and received length dfo,
+  /// send through a(buffer, length) and read through a(out type); OracleSession resets it, connects
+  /// it over the addresses of a descriptor and asks IsOpen.
+  /// </summary>
+  internal class ConnectionContext
+  {
+    private const int HeaderLength = 8;
+
+    internal byte[] dfj = new byte[ushort.MaxValue + 1];
+    internal byte[] dfk = new byte[ushort.MaxValue + 1];
+    internal int dfo;
+
+    private TcpConnection tcp;
+    private Stream stream;
+    private bool isOpen;
+    private int connectTimeout;
+    private int sessionDataUnit;
+    private Encoding encoding = Encoding.ASCII;
+
+    public bool IsOpen
+    {
+      get { return isOpen && tcp != null && tcp.IsConnected; }
+    }
+
+    /// <summary>The session data unit agreed with the listener (0 before it accepts).</summary>
+    public int SessionDataUnit
+    {
+      get { return sessionDataUnit; }
+    }
+
+    /// <summary>Seconds to wait for the listener; 0 connects on the calling thread.</summary>
+    public void SetConnectTimeout(int seconds)
+    {
+      connectTimeout = seconds;
+    }
+
+    public void Reset()
+    {
+      Close();
+      dfo = 0;
+      sessionDataUnit = 0;
+    }
+
+    public void Close()
+    {
+      isOpen = false;
+      if (tcp != null)
+        tcp.Close();
+      tcp = null;
+      stream = null;
+    }
+
+    /// <summary>
+    /// Tries the addresses in order (Text1 host, Text2 port, Text3 server, Text4 SID, Text5 service
+    /// name) until a listener accepts; the error of the last one is thrown.
+    /// </summary>
+    public void Connect(List<ConnectParams> description, bool alternateFlags)
+    {
+      OracleException error = null;
+      foreach (ConnectParams address in description)
+      {
+        try
+        {
+          Connect(address.Text1, Convert.ToInt32(address.Text2), address.Text4, address.Text5, address.Text3, alternateFlags);
+          return;
+        }
+        catch (OracleException ex)
+        {
+          Close();
+          error = ex;
+        }
+      }
+      throw error ?? new OracleException(12154, Devart.Common.ResourceLookup.a("ORA12154"));
+    }
+
+    private void Connect(string host, int port, string sid, string serviceName, string server, bool alternateFlags)
+    {
+      OpenSocket(host, port);
+      ConnectPacket connect = new ConnectPacket(this, host, port, sid, serviceName, server, alternateFlags);
+      connect.WriteHeader();
+      while (true)
+      {
+        int type;
+        a(out type);
+        switch (type)
+        {
+          case NetProtocol.TnsPacketType2:
+            AcceptPacket accept = new AcceptPacket(this);
+            accept.ReadHeader();
+            sessionDataUnit = accept.SessionDataUnit;
+            isOpen = true;
+            return;
+          case NetProtocol.TnsPacketType4:
+            new RefusePacket(this).ReadHeader();
+            return;
+          case NetProtocol.TnsPacketType5:
+            RedirectPacket redirect = new RedirectPacket(this);
+            redirect.ReadHeader();
+            Close();
+            Connect(redirect.Host, redirect.Port, sid, serviceName, server, alternateFlags);
+            return;
+          case NetProtocol.TnsPacketType11:
+            connect.WriteHeader();
+            break;
+          default:
+            NetProtocol.ThrowUnknownError(type);
+            break;
+        }
+      }
+    }
+
+    /// <summary>A listener that can't be reached is ORA-12541, a host that can't be found ORA-12545.</summary>
+    private void OpenSocket(string host, int port)
+    {
+      tcp = new TcpConnection();
+      tcp.ReceiveTimeout = NetProtocol.DefaultReceiveTimeout * 30;
+      tcp.SendTimeout = NetProtocol.DefaultSendTimeout * 30;
+      try
+      {
+        tcp.Connect(connectTimeout * 1000, host, port);
+      }
+      catch (SocketException ex)
+      {
+        tcp = null;
+        if (ex.SocketErrorCode == SocketError.HostNotFound || ex.SocketErrorCode == SocketError.NoData)
+          throw new OracleException(12545, Devart.Common.ResourceLookup.a("ORA12545"));
+        throw new OracleException(12541, Devart.Common.ResourceLookup.a("ORA12541"));
+      }
+      stream = tcp.GetStream();
+    }
+
+    /// <summary>Clears the packet checksum of the header being written.</summary>
+    internal void f()
+    {
+      dfk[2] = 0;
+      dfk[3] = 0;
+    }
+
+    /// <summary>Sends one written packet.</summary>
+    internal void a(byte[] buffer, int length)
+    {
+      if (stream == null)
+        throw new OracleException(3114, Devart.Common.ResourceLookup.a("ORA03114"));
+      try
+      {
+        stream.Write(buffer, 0, length);
+        stream.Flush();
+      }
+      catch (IOException)
+      {
+        Close();
+        throw new OracleException(3113, Devart.Common.ResourceLookup.a("ORA03113"));
+      }
+    }
+
+    /// <summary>Reads one packet into dfj; dfo is its whole length, type the kind in its header.</summary>
+    internal void a(out int type)
+    {
+      if (stream == null)
+        throw new OracleException(3114, Devart.Common.ResourceLookup.a("ORA03114"));
+      ReadFully(0, HeaderLength);
+      dfo = dfj[0] << 8 | dfj[1];
+      if (dfo < HeaderLength)
+        NetProtocol.ThrowNetworkError(0);
+      ReadFully(HeaderLength, dfo - HeaderLength);
+      type = dfj[4];
+    }
+
+    private void ReadFully(int offset, int count)
+    {
+      try
+      {
+        while (count > 0)
+        {
+          int read = stream.Read(dfj, offset, count);
+          if (read <= 0)
+            break;
+          offset += read;
+          count -= read;
+        }
+      }
+      catch (IOException)
+      {
+        count = -1;
+      }
+      if (count != 0)
+      {
+        Close();
+        throw new OracleException(3113, Devart.Common.ResourceLookup.a("ORA03113"));
+      }
+    }
+
+    /// <summary>The session data unit the client asks for.</summary>
+    internal int y()
+    {
+      return NetProtocol.BufferSizeSetting;
+    }
+
+    /// <summary>The largest transport unit the client takes.</summary>
+    internal int z()
+    {
+      return NetProtocol.MaxPacketSize;
+    }
+
+    /// <summary>The encoding of the listener's texts (descriptors, refusals, redirects).</summary>
+    internal Encoding p()
+    {
+      return encoding;
+    }
+  }
+}
