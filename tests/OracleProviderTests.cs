@@ -1,0 +1,122 @@
+using System;
+using System.Collections;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using Devart.Shell;
+using Xunit;
+
+namespace Tests
+{
+  // The Oracle provider (097, Devart.Data.Oracle) in direct mode: its own wire to an Oracle listener. No Oracle
+  // server can be had, so the listener is either missing (a port of this machine where nothing listens) or a
+  // small one of the test's own on 127.0.0.1 that answers the connect packet.
+  public class OracleProviderTests
+  {
+    static readonly Assembly Studio = typeof(IOptionGroup).Assembly;
+    static readonly Type Wire = Studio.GetType("Devart.Data.Oracle.ConnectionContext", true);
+    static readonly Type Address = Studio.GetType("Devart.Data.Oracle.ConnectParams", true);
+
+    static IList Addresses(params object[] hostPortService)
+    {
+      var list = (IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(Address));
+      for (int i = 0; i < hostPortService.Length; i += 3)
+      {
+        object entry = Activator.CreateInstance(Address, true);
+        Address.GetField("Text1").SetValue(entry, hostPortService[i]);
+        Address.GetField("Text2").SetValue(entry, hostPortService[i + 1].ToString());
+        Address.GetField("Text5").SetValue(entry, hostPortService[i + 2]);
+        list.Add(entry);
+      }
+      return list;
+    }
+
+    // Connects the wire as OracleSession does; answers the provider's error number, or 0 when the listener accepts.
+    static int Connect(object wire, IList addresses)
+    {
+      try
+      {
+        Wire.GetMethod("Connect", new[] { addresses.GetType(), typeof(bool) }).Invoke(wire, new object[] { addresses, false });
+        return 0;
+      }
+      catch (TargetInvocationException ex)
+      {
+        Assert.Equal("OracleException", ex.InnerException.GetType().Name);
+        return (int)ex.InnerException.GetType().GetProperty("Code").GetValue(ex.InnerException, null);
+      }
+    }
+
+    static int FreePort()
+    {
+      var probe = new TcpListener(IPAddress.Loopback, 0);
+      probe.Start();
+      int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+      probe.Stop();
+      return port;
+    }
+
+    static bool IsOpen(object wire) => (bool)Wire.GetProperty("IsOpen").GetValue(wire, null);
+
+    // A listener of one connection: it takes the connect packet (its descriptor goes to `descriptor`) and answers
+    // with a packet of the given type and body.
+    static int Listen(byte type, byte[] body, StringBuilder descriptor)
+    {
+      var listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      new Thread(() =>
+      {
+        using (TcpClient client = listener.AcceptTcpClient())
+        {
+          NetworkStream stream = client.GetStream();
+          var packet = new byte[4096];
+          int read = 0;
+          while (read < 8 || read < (packet[0] << 8 | packet[1]))
+            read += stream.Read(packet, read, packet.Length - read);
+          descriptor.Append(Encoding.ASCII.GetString(packet, 34, read - 34));
+          var answer = new byte[8 + body.Length];
+          answer[0] = (byte)(answer.Length >> 8);
+          answer[1] = (byte)answer.Length;
+          answer[4] = type;
+          body.CopyTo(answer, 8);
+          stream.Write(answer, 0, answer.Length);
+          stream.Read(packet, 0, 1);
+        }
+        listener.Stop();
+      }) { IsBackground = true }.Start();
+      return ((IPEndPoint)listener.LocalEndpoint).Port;
+    }
+
+    [Fact]
+    public void OpeningTheWireToAListenerThatCantBeReachedIsRefusedWithOra12541()
+    {
+      object wire = Activator.CreateInstance(Wire, true);
+      Assert.Equal(12541, Connect(wire, Addresses("127.0.0.1", FreePort(), "XE")));
+      Assert.False(IsOpen(wire));
+    }
+
+    [Fact]
+    public void TheListenersRefusalIsTheProvidersErrorAfterEachAddressWasTriedAndAnAcceptOpensTheWire()
+    {
+      // The first address can't be reached, the second refuses the service: its own error number is thrown.
+      var descriptor = new StringBuilder();
+      string refusal = "(DESCRIPTION=(TMP=)(VSNNUM=0)(ERR=12514)(ERROR_STACK=(ERROR=(CODE=12514)(EMFI=4))))";
+      byte[] body = new byte[4 + refusal.Length];
+      body[0] = 1; body[2] = (byte)(refusal.Length >> 8); body[3] = (byte)refusal.Length;
+      Encoding.ASCII.GetBytes(refusal).CopyTo(body, 4);
+      int port = Listen(4, body, descriptor);
+      object wire = Activator.CreateInstance(Wire, true);
+      Assert.Equal(12514, Connect(wire, Addresses("127.0.0.1", FreePort(), "XE", "127.0.0.1", port, "NOSUCH")));
+      Assert.Equal("(DESCRIPTION=(ADDRESS=(PROTOCOL=tcp)(HOST=127.0.0.1)(PORT=" + port + "))(CONNECT_DATA=(SERVICE_NAME=NOSUCH)))", descriptor.ToString());
+      Assert.False(IsOpen(wire));
+
+      // An accept (version 315, session data unit 8192, transport unit 2048) opens it; the smaller unit is kept.
+      port = Listen(2, new byte[] { 1, 59, 0, 0, 32, 0, 8, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, new StringBuilder());
+      Assert.Equal(0, Connect(wire, Addresses("127.0.0.1", port, "XE")));
+      Assert.True(IsOpen(wire));
+      Assert.Equal(2048, Wire.GetProperty("SessionDataUnit").GetValue(wire, null));
+      Wire.GetMethod("Close").Invoke(wire, null);
+    }
+  }
+}
