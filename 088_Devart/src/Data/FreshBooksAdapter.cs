@@ -1,7 +1,7 @@
 #region Using Directives
 using System.Data.Common;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1315239;
+using Devart.Common.Devart.Data.SqlShim1294312;
 #endregion
 
 namespace Devart.Data
@@ -69,7 +69,7 @@ namespace Devart.Data.FreshBooks
 
 			// Picks the implementation by API version: Classic gets the XML client, and every
 			// other value gets the newer connection.
-			if (csd.ApiVersion == FreshBooksApiVersion.Classic)
+			if (csd.ApiVersion == APIVersion.Classic)
 				return new Devart.Data.FreshBooksClassic.ClassicConnection(csd);
 			else
 				return new FreshBooksConnection(csd);

@@ -18,79 +18,55 @@ namespace Devart.Data.FreshBooks
 
         string defaultValue;
 
-        ColumnTypeInfo typeInfo;
+        FilterCollection typeInfo;
 
         internal ColumnDefinition()
         {
-            TypeInfo(new ColumnTypeInfo());
+            TypeInfo = new FilterCollection();
         }
 
         /// <summary>
         /// A null path and an empty path both mean a top-level column.
         /// </summary>
-        internal bool HasParentPath()
+        internal bool HasParentPath
         {
-            return ParentPath() != null ? ParentPath().Length > 0 : false;
+            get { return ParentPath != null ? ParentPath.Length > 0 : false; }
         }
 
-        internal string ColumnName()
+        internal string ColumnName
         {
-            return columnName;
+            get { return columnName; }
+            set { columnName = value; }
         }
 
-        internal void ColumnName(string value)
+        internal string[] ParentPath
         {
-            columnName = value;
+            get { return parentPath; }
+            set { parentPath = value; }
         }
 
-        internal string[] ParentPath()
+        public string DisplayName
         {
-            return parentPath;
+            get { return displayName; }
+            set { displayName = value; }
         }
 
-        internal void ParentPath(string[] value)
+        internal bool IsKey
         {
-            parentPath = value;
+            get { return isKey; }
+            set { isKey = value; }
         }
 
-        public string DisplayName()
+        internal string DefaultValue
         {
-            return displayName;
+            get { return defaultValue; }
+            set { defaultValue = value; }
         }
 
-        public void DisplayName(string value)
+        public FilterCollection TypeInfo
         {
-            displayName = value;
-        }
-
-        internal bool IsKey()
-        {
-            return isKey;
-        }
-
-        internal void IsKey(bool value)
-        {
-            isKey = value;
-        }
-
-        internal string DefaultValue()
-        {
-            return defaultValue;
-        }
-
-        internal void DefaultValue(string value)
-        {
-            defaultValue = value;
-        }
-
-        public ColumnTypeInfo TypeInfo()
-        {
-            return typeInfo;
-        }
-
-        void TypeInfo(ColumnTypeInfo value)
-        {
-            typeInfo = value;
+            get { return typeInfo; }
+            set { typeInfo = value; }
         }
     }
 }

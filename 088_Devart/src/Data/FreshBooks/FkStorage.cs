@@ -61,6 +61,12 @@ namespace Devart.Data.FreshBooks {
 
       return FindFilter(filterType).Name;
     }
+
+    // The model and the request builders call these under their own names.
+    public void AddField(FilterItem filter) { Add(filter); }
+    public FilterItem GetFilter(FilterType type) { return FindFilter(type); }
+    public bool HasFilter(FilterType type) { return Contains(type); }
+    public bool Supports(FilterType type) { return Contains(type); }
   }
 
   /// <summary>

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Data.Common;
 
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1315239;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data.FreshBooks
 {

@@ -15,7 +15,7 @@ namespace Devart.Data.FreshBooks
   [ToolboxItem(true)]
   [DesignTimeVisible(true)]
   [ToolboxBitmap(typeof(FreshBooksDataAdapter), "Images.FreshBooksDataAdapter.bmp")]
-  [Devart.Common.Devart.Data.SqlShim1315239.Description("DbDataAdapter_Description")]
+  [Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescription("DbDataAdapter_Description")]
   [Designer("Devart.Data.FreshBooks.Design.FreshBooksDataAdapterDesigner, Devart.Data.FreshBooks.Design")]
   [DesignerSerializer("Devart.Data.FreshBooks.Design.FreshBooksDataAdapterSerializer, Devart.Data.FreshBooks.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [DefaultEvent("RowUpdated")]

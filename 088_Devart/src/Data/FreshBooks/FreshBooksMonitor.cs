@@ -6,7 +6,7 @@ using System.Data;
 using System.Data.Common;
 using Devart.Common;
 using System.Threading;
-using Devart.Common.Devart.Data.SqlShim1315239;
+using Devart.Common.Devart.Data.SqlShim1294312;
 #endregion
 
 namespace Devart.Data.FreshBooks
@@ -18,10 +18,10 @@ namespace Devart.Data.FreshBooks
 	/// </summary>
 	[ToolboxItem(true)]
 	[DesignTimeVisible(true)]
-	[Devart.Common.Devart.Data.SqlShim1315239.ShimDescription("DbMonitor_Description")]
+	[Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescription("DbMonitor_Description")]
 	[Designer("Devart.Common.Design.DbMonitorDesigner, Devart.Data.Design")]
 	[global::System.Drawing.ToolboxBitmap(typeof(FreshBooksMonitor), "Images.FreshBooksMonitor.bmp")]
-	internal sealed class FreshBooksMonitor : Devart.Common.Devart.Data.SqlShim1315239.ShimMonitor
+	internal sealed class FreshBooksMonitor : Devart.Common.Devart.Data.SqlShim1294312.ShimMonitor
 	{
 		/// <summary>
 		/// The monitor is held weakly, so an active monitor does not stay alive only because it is

@@ -104,13 +104,13 @@ namespace Devart.Data.FreshBooks
             columnsByPath = new Dictionary<string, ColumnDefinition>();
             foreach (ColumnDefinition column in table.Fields())
             {
-                if (column.HasParentPath())
+                if (column.HasParentPath)
                 {
-                    columnsByPath.Add(string.Join(".", column.ParentPath()) + "." + column.ColumnName(), column);
+                    columnsByPath.Add(string.Join(".", column.ParentPath) + "." + column.ColumnName, column);
                 }
                 else
                 {
-                    columnsByPath.Add(column.ColumnName(), column);
+                    columnsByPath.Add(column.ColumnName, column);
                 }
             }
         }
@@ -128,7 +128,7 @@ namespace Devart.Data.FreshBooks
             body.Add("lines", lines);
 
             var result = new JObject();
-            var endpoint = ((TableDefinition)table.Database().GetObject(table.IdField())).Endpoint();
+            var endpoint = ((TableDefinition)table.Database().GetObject(table.IdField)).Endpoint;
             result.Add(endpoint, body);
 
             return result.ToString();
@@ -167,7 +167,7 @@ namespace Devart.Data.FreshBooks
                     if (columnsByPath.ContainsKey(property.Key))
                     {
                         var column = columnsByPath[property.Key];
-                        if (column.IsUpdatable() || column.IsInsertable() || column.ColumnName() == "lineid")
+                        if (column.IsUpdatable() || column.IsInsertable() || column.ColumnName == "lineid")
                         {
                             result.Add(property.Key, property.Value);
                         }

@@ -34,96 +34,64 @@ namespace Devart.Data.FreshBooks
             return new ColumnDefinition();
         }
 
-        internal string Endpoint()
+        internal string Endpoint
         {
-            return endpoint;
+            get { return endpoint; }
+            set { endpoint = value; }
         }
 
-        internal void Endpoint(string value)
+        internal string EntityName
         {
-            endpoint = value;
+            get { return entityName; }
+            set { entityName = value; }
         }
 
-        internal string EntityName()
+        internal string ListName
         {
-            return entityName;
+            get { return listName; }
+            set { listName = value; }
         }
 
-        internal void EntityName(string value)
+        internal string SingularName
         {
-            entityName = value;
+            get { return singularName; }
+            set { singularName = value; }
         }
 
-        internal string ListName()
+        internal bool IsPageable
         {
-            return listName;
+            get { return isPageable; }
+            set { isPageable = value; }
         }
 
-        internal void ListName(string value)
+        public bool IsPublic
         {
-            listName = value;
-        }
-
-        internal string SingularName()
-        {
-            return singularName;
-        }
-
-        internal void SingularName(string value)
-        {
-            singularName = value;
-        }
-
-        internal bool IsPageable()
-        {
-            return isPageable;
-        }
-
-        internal void IsPageable(bool value)
-        {
-            isPageable = value;
-        }
-
-        public bool IsPublic()
-        {
-            return isPublic;
-        }
-
-        public void IsPublic(bool value)
-        {
-            isPublic = value;
+            get { return isPublic; }
+            set { isPublic = value; }
         }
 
         /// <summary>
         /// Hides the option-bit IsCacheable of SchemaObject with its own flag, so the two values
         /// can differ depending on the reference type used.
         /// </summary>
-        internal new bool IsCacheable()
+        internal new bool IsCacheable
         {
-            return isCacheable;
+            get { return isCacheable; }
+            set { isCacheable = value; }
         }
 
-        internal new void IsCacheable(bool value)
+        internal string IdField
         {
-            isCacheable = value;
-        }
-
-        internal string IdField()
-        {
-            return idField;
-        }
-
-        internal void IdField(string value)
-        {
-            idField = value;
+            get { return idField; }
+            set { idField = value; }
         }
 
         /// <summary>
         /// Null and empty both count as having no ID field.
         /// </summary>
-        internal bool HasIdField()
+        internal bool HasIdField
         {
-            return !string.IsNullOrEmpty(this.IdField());
+            get { return !string.IsNullOrEmpty(this.IdField); }
         }
     }
 }

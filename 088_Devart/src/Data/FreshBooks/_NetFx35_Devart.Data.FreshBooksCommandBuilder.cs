@@ -10,7 +10,7 @@ namespace Devart.Data.FreshBooks
     /// FreshBooksCommand, so the base must only build FreshBooksCommand instances for this builder.
     /// </summary>
     [ToolboxBitmap(typeof(FreshBooksCommandBuilder), "Images.FreshBooksCommandBuilder.bmp")]
-    [Devart.Common.Devart.Data.SqlShim1315239.Description("DbCommandBuilder_Description")]
+    [Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescription("DbCommandBuilder_Description")]
     [Designer("Devart.Data.FreshBooks.Design.FreshBooksCommandBuilderDesigner, Devart.Data.FreshBooks.Design")]
     internal class FreshBooksCommandBuilder : QuotedCommandBuilderBase
     {

@@ -145,7 +145,7 @@ namespace Devart.Data.FreshBooksClassic
 			// Builds the client and then sends a probe request, so bad credentials fail at open
 			// time. The probe response is not passed to Check.
 			authenticator = new OAuthAuthenticator(options.AuthenticationToken);
-			client = new RestClient2(options.RequestOptions, false, false);
+			client = new RestClient2(options.GetRestProxy(), false, false);
 
 			byte[] td = Encoding.UTF8.GetBytes("<request method=\"system.current\"/>");
 			using (MemoryStream ms = new MemoryStream())

@@ -7,7 +7,7 @@ namespace Devart.Data.FreshBooksClassic
   using System.Text;
 
   /// <summary>
-  /// Adds an Authorization header to every request passed through ApplyAuthorization.
+  /// Adds an Authorization header to every request passed through Apply.
   /// </summary>
   internal class OAuthAuthenticator : IRestRequestFilter
     {
@@ -46,7 +46,7 @@ namespace Devart.Data.FreshBooksClassic
           this.consumerKeySecret = consumerKeySecret;
         }
 
-        public void ApplyAuthorization(WebRequest request)
+        public void Apply(WebRequest request)
         {
             // A new header value is built for each request.
             string token = CreateAuthenticationToken();

@@ -15,24 +15,20 @@ namespace Devart.Data.Rest {
 	/// JSON-oriented HTTP client. Failed responses become RestException, with the parsed body when
 	/// it is available.
 	/// </summary>
-	internal class RestClient : RestClientBase {
-		internal RestClient(IWebProxy proxy, bool allowAutoRedirect = false, bool useDefaultCredentials = false)
-			: base(proxy, allowAutoRedirect, useDefaultCredentials) {
-		}
-
+	internal partial class RestClient : RestClientBase {
 		public JObject GetObject(string uri, string method = "GET", string contentType = null, System.Nullable<int> actionTimeoutMs = null) {
 			HttpWebResponse response = SendWebRequest(uri, method, null, contentType, null, null, actionTimeoutMs);
 			return ReadObject(response, true);
 		}
 
-		public JObject RequestObject(string uri, string method, string contentType, IRequestCustomizer authHeader = null) {
+		public JObject RequestObject(string uri, string method, string contentType, IRestRequestFilter authHeader = null) {
 			HttpWebResponse response = SendWebRequest(uri, method, null, contentType, null, authHeader);
 			// Only a non-OK status makes an unparseable body an error. An OK body that is not JSON
 			// is wrapped in a "status" object.
 			return ReadObject(response, response.StatusCode != HttpStatusCode.OK);
 		}
 
-		public JToken RequestJson(string uri, string method, string contentType, IRequestCustomizer authHeader = null) {
+		public JToken RequestJson(string uri, string method, string contentType, IRestRequestFilter authHeader = null) {
 			using (HttpWebResponse response = SendWebRequest(uri, method, null, contentType, null, authHeader)) {
 				// 204 gives null. The response is disposed here, unlike in the other helpers.
 				if (response.StatusCode == HttpStatusCode.NoContent)
@@ -42,7 +38,7 @@ namespace Devart.Data.Rest {
 			}
 		}
 
-		public JObject SendBody(string uri, string method, Stream postStream, string contentType = null, IRequestCustomizer authHeader = null, System.Nullable<int> actionTimeoutMs = null) {
+		public JObject SendBody(string uri, string method, Stream postStream, string contentType = null, IRestRequestFilter authHeader = null, System.Nullable<int> actionTimeoutMs = null) {
 			HttpWebResponse response = SendWebRequest(uri, method, postStream, contentType, null, authHeader, actionTimeoutMs);
 			return ReadObject(response, response.StatusCode != HttpStatusCode.OK);
 		}
@@ -61,7 +57,7 @@ namespace Devart.Data.Rest {
 		/// Content type defaults to JSON UTF-8 and Accept to JSON. A range is added only when both
 		/// bounds are given.
 		/// </summary>
-		public override HttpWebResponse SendWebRequest(string uri, string method = "GET", Stream requestStream = null, string contentType = null, Dictionary<string, string> headers = null, IRequestCustomizer authHeader = null, System.Nullable<int> actionTimeoutMs = null, System.Nullable<int> rangeFrom = null, System.Nullable<int> rangeTo = null, string accept = null) {
+		public virtual HttpWebResponse SendWebRequest(string uri, string method = "GET", Stream requestStream = null, string contentType = null, Dictionary<string, string> headers = null, IRestRequestFilter authHeader = null, System.Nullable<int> actionTimeoutMs = null, System.Nullable<int> rangeFrom = null, System.Nullable<int> rangeTo = null, string accept = null) {
 
 			HttpWebResponse result = null;
 
@@ -74,7 +70,7 @@ namespace Devart.Data.Rest {
 				request.AddRange(rangeFrom.Value, rangeTo.Value);
 
 			if (authHeader != null) {
-				authHeader.ApplyAuthorization(request);
+				authHeader.Apply(request);
 			}
 
 			try {

@@ -13,7 +13,7 @@ namespace Devart.Data.Rest
       {
       }
 
-        public override HttpWebResponse SendWebRequest(string url, string method = "GET", Stream requestStream = null, string contentType = null, Dictionary<string, string> headers = null, IRequestCustomizer authInfo = null, int? timeoutMs = null, int? readWriteTimeoutMs = null, int? keepAliveTimeoutMs = null, string accept = null)
+        public override HttpWebResponse SendWebRequest(string url, string method = "GET", Stream requestStream = null, string contentType = null, Dictionary<string, string> headers = null, IRestRequestFilter authInfo = null, int? timeoutMs = null, int? readWriteTimeoutMs = null, int? keepAliveTimeoutMs = null, string accept = null)
         {
             HttpWebResponse webResponse = null;
 
@@ -23,7 +23,7 @@ namespace Devart.Data.Rest
             HttpWebRequest httpWebRequest = this.a(url, method, contentType, "application/xml", headers, timeoutMs);
 
             if (authInfo != null)
-                authInfo.ApplyAuthorization(httpWebRequest);
+                authInfo.Apply(httpWebRequest);
 
             try
             {
@@ -82,21 +82,21 @@ namespace Devart.Data.Rest
             }
         }
 
-        public XDocument SendForXml(string url, string method, Stream requestStream, Dictionary<string, string> headers = null, IRequestCustomizer authInfo = null, int? timeoutMs = null)
+        public XDocument SendForXml(string url, string method, Stream requestStream, Dictionary<string, string> headers = null, IRestRequestFilter authInfo = null, int? timeoutMs = null)
         {
             HttpWebResponse response = SendWebRequest(url, method, requestStream, null, headers, authInfo, timeoutMs);
 
             return this.d(response, true);
         }
 
-        public XDocument GetXml(string url, string method, IRequestCustomizer authInfo = null, int? timeoutMs = null)
+        public XDocument GetXml(string url, string method, IRestRequestFilter authInfo = null, int? timeoutMs = null)
         {
             HttpWebResponse response = SendWebRequest(url, method, null, null, null, authInfo, timeoutMs);
 
             return this.d(response, true);
         }
 
-        public bool SendNoContent(string url, string method, IRequestCustomizer authInfo = null)
+        public bool SendNoContent(string url, string method, IRestRequestFilter authInfo = null)
         {
             using (HttpWebResponse response = SendWebRequest(url, method, null, null, null, authInfo, null))
             {

@@ -10,7 +10,7 @@ namespace Devart.Data.Rest
 	/// HTTP client that sends JSON requests and turns error replies into RestResponseException or
 	/// RestException2, carrying the status code and the parsed body.
 	/// </summary>
-	internal class RestClient : RestClientBase
+	internal partial class RestClient : RestClientBase
 	{
 		private static Func<string, Newtonsoft.Json.Linq.JToken> responseTokenParser;
 
