@@ -1,6 +1,6 @@
 using System.Data;
-using Devart.Common.Grammar;
-using Devart.Data.Linq.Sql;
+using SqlShimLanguage = Devart.Data.ParameterCollection2;
+using DotNetValue = Devart.Data.ParameterCollection2.ParameterPlaceholder;
 
 namespace Devart.Data
 {
@@ -16,24 +16,25 @@ namespace Devart.Data
 		{
 		}
 
-		public void AddValue(object val, DbType type = DbType.String, ColumnDefinition column = null)
+		public void AddValue(object val, DbType type = DbType.String, ColumnMetadata column = null)
 		{
-			Add(FormatLiteral(val, type, column));
+			Add(FormatValue(val, type, column));
 		}
-		protected override string FormatLiteral(object val, DbType type, ColumnDefinition column)
+		public void Add(string text) { AppendText(text); }
+		protected override string FormatValue(object val, DbType type, ColumnMetadata column)
 		{
 			// Every literal, including those from AddValue, passes through ReplaceUnicode after
 			// base formatting.
-			return ValueConverter2.ReplaceUnicode(base.FormatLiteral(val, type, column));
+			return ValueConverter2.ReplaceUnicode(base.FormatValue(val, type, column));
 		}
-		protected override string FormatNode(DotNetValue val, IParameterCollection command)
+		protected override string RenderPlaceholder(DotNetValue val, IParameterCollection command)
 		{
 			// Condition nodes render their own text; all other values fall through to the base
 			// formatting.
 			if (val is ConditionNode)
 				return ((ConditionNode)val).FormatCondition(command);
 
-			return base.FormatNode(val, command);
+			return base.RenderPlaceholder(val, command);
 		}
 
 		internal abstract class ConditionNode : DotNetValue
@@ -47,7 +48,7 @@ namespace Devart.Data
 			public ConditionNode(int sourceIndex) : this(sourceIndex, null)
 			{
 			}
-			public ConditionNode(int sourceIndex, ColumnDefinition column, object val = null) : base(sourceIndex, column, val)
+			public ConditionNode(int sourceIndex, ColumnMetadata column, object val = null) : base(sourceIndex, column, val)
 			{
 			}
 

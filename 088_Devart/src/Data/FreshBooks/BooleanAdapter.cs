@@ -25,7 +25,7 @@ namespace Devart.Data.FreshBooks
         public void AddBooleanColumn(int parameterIndex, bool firstPart)
         {
             BooleanColumnHandler handler = new BooleanAdapter.BooleanColumnHandler(parameterIndex, firstPart, SetNullValue);
-            this.AddCondition(handler);
+            this.Register(handler);
         }
 
         internal class BooleanColumnHandler : SqlLiteralWriter.ConditionNode
@@ -45,7 +45,7 @@ namespace Devart.Data.FreshBooks
             /// </summary>
             public override string FormatCondition(IParameterCollection command)
             {
-                string value = ValueAdjuster.SplitPart(command.GetParameter(ParameterIndex()).GetValue(), firstPart);
+                string value = ValueAdjuster.SplitPart(command[ParameterIndex()].Value, firstPart);
                 changed(value == "0");
                 return value;
             }

@@ -16,7 +16,7 @@ namespace Devart.Data.FreshBooks {
         throw new InvalidOperationException("Invalid parameter index for ID column.");
 
       // The ID column must hold an integer line number; conversion exceptions propagate.
-      var idLineNumber = Convert.ToInt32(recordInfo.GetField(idColumnIndex).GetValue());
+      var idLineNumber = Convert.ToInt32(recordInfo[idColumnIndex].Value);
       var dependantId = GetDependantLineNumber(recordInfo);
 
       // The key joins two numbers with a hyphen, for example line 3 with dependant 12 gives

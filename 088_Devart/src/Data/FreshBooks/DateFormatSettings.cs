@@ -5,7 +5,7 @@ namespace Devart.Data.FreshBooks
     /// <summary>
     /// Formatter with a per-entity date format and its own ID parameter index.
     /// </summary>
-    class DateFormatSettings : JsonPlaceholderWriter, ItemSchemaPair
+    class DateFormatSettings : JsonPayloadWriter, ItemSchemaPair
     {
         SqlLiteralWriter parameters;
 
@@ -42,7 +42,7 @@ namespace Devart.Data.FreshBooks
         /// <summary>
         /// No default value is supplied for any column.
         /// </summary>
-        protected override object GetDefaultValue(Devart.Data.ColumnDefinition column)
+        protected override object GetDefaultValue(ColumnMetadata column)
         {
             return null;
         }
@@ -58,7 +58,7 @@ namespace Devart.Data.FreshBooks
             {
                 throw new InvalidOperationException("Invalid parameter index for ID column.");
             }
-            return (T)Convert.ChangeType(command.GetParameter(idColumnIndex).GetValue(), typeof(T));
+            return (T)Convert.ChangeType(command[idColumnIndex].Value, typeof(T));
         }
     }
 }

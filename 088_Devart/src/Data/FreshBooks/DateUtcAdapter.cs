@@ -20,36 +20,28 @@ namespace Devart.Data.FreshBooks
 
         string formatString;
 
-        public bool IsNullValue()
+        public bool IsNullValue
         {
-            return isNullValue;
+            get { return isNullValue; }
         }
 
-        public bool IsTimestamp()
+        public bool IsTimestamp
         {
-            return isTimestamp;
+            get { return isTimestamp; }
+            set { isTimestamp = value; }
         }
 
-        public void IsTimestamp(bool value)
+        public string FormatString
         {
-            isTimestamp = value;
-        }
-
-        public string FormatString()
-        {
-            return formatString;
-        }
-
-        public void FormatString(string value)
-        {
-            formatString = value;
+            get { return formatString; }
+            set { formatString = value; }
         }
 
         /// <summary>
         /// Null, DBNull and calls without a column pass straight to the base writer. Only DateTime
         /// columns named exactly "Updated" are converted.
         /// </summary>
-        protected override string FormatLiteral(object value, DbType dbType, Devart.Data.ColumnDefinition column)
+        protected override string FormatValue(object value, DbType dbType, ColumnMetadata column)
         {
             if (value != null && value != DBNull.Value && column != null)
             {
@@ -75,7 +67,7 @@ namespace Devart.Data.FreshBooks
                     }
                 }
             }
-            return base.FormatLiteral(value, dbType, column);
+            return base.FormatValue(value, dbType, column);
         }
 
         #region Conditions
@@ -89,7 +81,7 @@ namespace Devart.Data.FreshBooks
         public void AddDateColumn(int parameterIndex, Devart.Data.ColumnDefinition column, bool adjust)
         {
             DateColumnHandler handler = new DateUtcAdapter.DateColumnHandler(this, parameterIndex, column, adjust);
-            this.AddCondition(handler);
+            this.Register(handler);
         }
 
         internal class DateColumnHandler : SqlLiteralWriter.ConditionNode
@@ -106,7 +98,7 @@ namespace Devart.Data.FreshBooks
 
             public override string FormatCondition(IParameterCollection command)
             {
-                object value = ValueAdjuster.AdjustValue(command.GetParameter(ParameterIndex()).GetValue(), Column().DbType, adjust);
+                object value = ValueAdjuster.AdjustValue(command[ParameterIndex()].Value, Column().DbType, adjust);
                 return owner.FormatLiteral(value, Column().DbType, Column());
             }
         }

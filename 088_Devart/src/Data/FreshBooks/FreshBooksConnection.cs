@@ -45,7 +45,7 @@ namespace Devart.Data.FreshBooks {
 		/// </summary>
 		public JObject GetResource(DateUtcAdapter request, IParameterCollection command) {
 
-			string requestUri = string.Format("{0}/{1}", BaseUri, request.ToJson(command));
+			string requestUri = string.Format("{0}/{1}", BaseUri, request.GetValue(command));
 
 			JObject result = null;
 			if (!request.IsNullValue) {

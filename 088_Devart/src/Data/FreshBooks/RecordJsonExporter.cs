@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.FreshBooks
 {
-    internal abstract partial class RecordJsonExporter : DataObjectBase, IRecordSerializer, ItemSchemaPair
+    internal abstract partial class RecordJsonExporter : DataObjectBase, IValueProvider, ItemSchemaPair
     {
         TableDefinition table;
 
@@ -16,26 +16,18 @@ namespace Devart.Data.FreshBooks
 
         DateFormatSettings formatSettings;
 
-        public DateFormatSettings FormatSettings()
+        public DateFormatSettings FormatSettings
         {
-            return formatSettings;
-        }
-
-        void FormatSettings(DateFormatSettings value)
-        {
-            formatSettings = value;
+            get { return formatSettings; }
+            set { formatSettings = value; }
         }
 
         BooleanAdapter adapter;
 
-        public BooleanAdapter Adapter()
+        public BooleanAdapter Adapter
         {
-            return adapter;
-        }
-
-        void Adapter(BooleanAdapter value)
-        {
-            adapter = value;
+            get { return adapter; }
+            set { adapter = value; }
         }
 
         public bool IsEnabled()
@@ -58,7 +50,7 @@ namespace Devart.Data.FreshBooks
             {
                 throw new InvalidOperationException("Invalid parameter index for ID column.");
             }
-            return (T)Convert.ChangeType(command.GetParameter(idColumnIndex).GetValue(), typeof(T));
+            return (T)Convert.ChangeType(command[idColumnIndex].Value, typeof(T));
         }
 
         /// <summary>
@@ -73,7 +65,7 @@ namespace Devart.Data.FreshBooks
                 throw new InvalidOperationException("Invalid parameter index for ID column.");
             }
             int id = 0;
-            var value = (string)command.GetParameter(idColumnIndex).GetValue();
+            var value = (string)command[idColumnIndex].Value;
             if (!string.IsNullOrEmpty(value))
             {
                 var separator = value.IndexOf('-');
@@ -99,8 +91,8 @@ namespace Devart.Data.FreshBooks
         {
             this.definition = definition;
             this.table = table;
-            FormatSettings(new DateFormatSettings());
-            Adapter(new BooleanAdapter());
+            FormatSettings = new DateFormatSettings();
+            Adapter = new BooleanAdapter();
             columnsByPath = new Dictionary<string, ColumnDefinition>();
             foreach (ColumnDefinition column in table.Fields())
             {
@@ -119,7 +111,7 @@ namespace Devart.Data.FreshBooks
         /// Produces { "&lt;endpoint&gt;": { "lines": [...] } }. The endpoint comes from the table
         /// registered under this table's IdField, not from this table itself.
         /// </summary>
-        public object ToJson(IParameterCollection command)
+        public object GetValue(IParameterCollection command)
         {
             var record = CreateRecord(command);
             var lines = CreateLines(record, command);

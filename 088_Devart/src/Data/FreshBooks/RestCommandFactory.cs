@@ -48,9 +48,9 @@ namespace Devart.Data.FreshBooks
             else
                 upsertContent.Add(string.Format(apiInfo.ListName, cmdParams.GetAccessToken()));
 
-            upsert.StartObject();
+            upsert.WriteStartObject();
             upsert.WritePropertyName(apiInfo.Endpoint);
-            upsert.StartObject();
+            upsert.WriteStartObject();
 
             // no nested parameters
             GenerateUpsertRequest(upsert, insert, provider, noNestedParameters);
@@ -58,8 +58,8 @@ namespace Devart.Data.FreshBooks
             // nested parameters
             GenerateNestedUpsertRequest(upsert, insert, provider, nestedParameters, 0);
             
-            upsert.EndObject();
-            upsert.EndObject();
+            upsert.WriteEndObject();
+            upsert.WriteEndObject();
 
             return new RequestResult(upsertContent, upsert, apiInfo.Endpoint);
         }
@@ -81,7 +81,7 @@ namespace Devart.Data.FreshBooks
             KeyValuePair<ColumnDefinition, int> getterParameter = parameters.Single(p => p.Key.IsKey);
             // The same registered index is used for the parent-read URL, the lines URL and the id
             // column, so all three refer to one parameter value.
-            int query_id = provider.RegisterParameter(((SqlParameter)insert.Values[getterParameter.Value]).Name);
+            int query_id = provider.IndexOf(((SqlParameter)insert.Values[getterParameter.Value]).Name);
            
             if (apiInfo.IsPageable)
             {
@@ -89,7 +89,7 @@ namespace Devart.Data.FreshBooks
             }
 
             query.Add(cApi.ListName + "/");
-            query.WriteParameterPlaceholder(query_id, null, null);
+            query.AddPlaceholder(query_id, null, null);
 
             if (apiInfo.IsPageable)
             {
@@ -97,12 +97,12 @@ namespace Devart.Data.FreshBooks
             }
 
             selectInsert.Adapter.Add(cApi.ListName + "/");
-            selectInsert.Adapter.WriteParameterPlaceholder(query_id, null, null);
+            selectInsert.Adapter.AddPlaceholder(query_id, null, null);
             selectInsert.Adapter.Add("/lines");
             AddInclude(selectInsert.Adapter, provider, true);
             ((RecordJsonExporter)selectInsert).SetIdColumnIndex(query_id);
             
-            selectInsert.FormatSettings.StartObject();
+            selectInsert.FormatSettings.WriteStartObject();
 
             // The key column is left out of the body because it already appears in the URL path.
             IEnumerable<KeyValuePair<ColumnDefinition, int>> noNestedParameters = parameters.Where(p => !p.Key.HasParentPath && !p.Key.IsKey);
@@ -114,7 +114,7 @@ namespace Devart.Data.FreshBooks
             // nested parameters
             GenerateNestedUpsertRequest(selectInsert.FormatSettings, insert, provider, nestedParameters, 0);
 
-            selectInsert.FormatSettings.EndObject();
+            selectInsert.FormatSettings.WriteEndObject();
 
             return new RequestResult(query, selectInsert, string.Empty, true);
         }
@@ -154,12 +154,12 @@ namespace Devart.Data.FreshBooks
             else
                 upsertContent.Add(string.Format(apiInfo.ListName, cmdParams.GetAccessToken()) + "/");
 
-            int id = provider.RegisterParameter(((SqlParameter)where.Right).Name);
-            upsertContent.WriteParameterPlaceholder(id, null, null);
+            int id = provider.IndexOf(((SqlParameter)where.Right).Name);
+            upsertContent.AddPlaceholder(id, null, null);
             upsert.SetIdColumnIndex(id);
-            upsert.StartObject();
+            upsert.WriteStartObject();
             upsert.WritePropertyName(apiInfo.Endpoint);
-            upsert.StartObject();
+            upsert.WriteStartObject();
                       
             IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters = update.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetParameter(c.Name), index));
             
@@ -177,8 +177,8 @@ namespace Devart.Data.FreshBooks
             // nested parameters
             GenerateNestedUpsertRequest(upsert, update, provider, nestedParameters, 0);
            
-            upsert.EndObject();
-            upsert.EndObject();
+            upsert.WriteEndObject();
+            upsert.WriteEndObject();
 
             return new RequestResult(upsertContent, upsert, apiInfo.Endpoint);
         }
@@ -192,7 +192,7 @@ namespace Devart.Data.FreshBooks
             IdColumn selectUpdate = new IdColumn(apiInfo, cmdParams);
             BooleanAdapter query = new BooleanAdapter();
             SqlBinary where = (SqlBinary)update.Where;
-            int query_id = provider.RegisterParameter(((SqlParameter)where.Right).Name);
+            int query_id = provider.IndexOf(((SqlParameter)where.Right).Name);
             TableDefinition cApi = (TableDefinition)apiInfo.GetTypeMapper().GetAPI(apiInfo.IdField);
 
             if (apiInfo.IsPageable)
@@ -216,7 +216,7 @@ namespace Devart.Data.FreshBooks
             selectUpdate.Adapter.Add("/lines");
             AddInclude(selectUpdate.Adapter, provider, true);
             selectUpdate.SetIdColumnIndex(query_id);
-            selectUpdate.FormatSettings.StartObject();
+            selectUpdate.FormatSettings.WriteStartObject();
 
             IEnumerable<KeyValuePair<ColumnDefinition, int>> noNestedParameters = update.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetParameter(c.Name), index)).Where(p => !p.Key.HasParentPath);
             IEnumerable<KeyValuePair<ColumnDefinition, int>> nestedParameters = update.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetParameter(c.Name), index)).Where(p => p.Key.HasParentPath);
@@ -227,7 +227,7 @@ namespace Devart.Data.FreshBooks
             // nested parameters
             GenerateNestedUpsertRequest(selectUpdate.FormatSettings, update, provider, nestedParameters, 0);
            
-            selectUpdate.FormatSettings.EndObject();
+            selectUpdate.FormatSettings.WriteEndObject();
 
             return new RequestResult(query, selectUpdate);
         }
@@ -246,7 +246,7 @@ namespace Devart.Data.FreshBooks
             DateFormatSettings jsonGenerator = new DateFormatSettings();
             DateUtcAdapter query = new DateUtcAdapter();
             SqlBinary where = (SqlBinary)delete.Where;
-            int query_id = provider.RegisterParameter(((SqlParameter)where.Right).Name);
+            int query_id = provider.IndexOf(((SqlParameter)where.Right).Name);
             
             if (apiInfo.IsPageable)
             {
@@ -256,20 +256,20 @@ namespace Devart.Data.FreshBooks
             else
                 query.Add(string.Format(apiInfo.ListName, cmdParams.GetAccessToken()) + "/");
 
-            query.WriteParameterPlaceholder(query_id, null, null);
+            query.AddPlaceholder(query_id, null, null);
 
             // Only cacheable tables get a body, and it sets vis_state to 1, so the row is marked
             // rather than removed. For other tables the body stays empty.
             if (apiInfo.IsCacheable)
             {
                 jsonGenerator.SetIdColumnIndex(query_id);
-                jsonGenerator.StartObject();
+                jsonGenerator.WriteStartObject();
                 jsonGenerator.WritePropertyName(apiInfo.Endpoint);
-                jsonGenerator.StartObject();
+                jsonGenerator.WriteStartObject();
                 jsonGenerator.WritePropertyName("vis_state");
                 jsonGenerator.WriteValue(1, DbType.Int32, null);
-                jsonGenerator.EndObject();
-                jsonGenerator.EndObject();
+                jsonGenerator.WriteEndObject();
+                jsonGenerator.WriteEndObject();
             }
 
             // The last argument is IsCacheable, so it is true exactly when a vis_state body was
@@ -286,7 +286,7 @@ namespace Devart.Data.FreshBooks
             DeleteRequestWriter deleteGenerator = new DeleteRequestWriter(apiInfo, cmdParams);
             BooleanAdapter query = new BooleanAdapter();
             SqlBinary where = (SqlBinary)delete.Where;
-            int query_id = provider.RegisterParameter(((SqlParameter)where.Right).Name);
+            int query_id = provider.IndexOf(((SqlParameter)where.Right).Name);
 
             if (apiInfo.IsPageable)
             {
@@ -335,7 +335,7 @@ namespace Devart.Data.FreshBooks
                 IEnumerable<KeyValuePair<ColumnDefinition, int>> lastLevelParameters = group.Where(p => p.Key.ParentPath.Length == depth + 1);
                 IEnumerable<KeyValuePair<ColumnDefinition, int>> deeperParameters = group.Where(p => p.Key.ParentPath.Length > depth + 1);
 
-                generator.StartObject();
+                generator.WriteStartObject();
 
                 foreach (KeyValuePair<ColumnDefinition, int> parameter in lastLevelParameters)
                 {
@@ -348,7 +348,7 @@ namespace Devart.Data.FreshBooks
                 if (deeperParameters.Count() > 0)
                     GenerateNestedUpsertRequest(generator, statement, provider, deeperParameters, depth + 1);
 
-                generator.EndObject();
+                generator.WriteEndObject();
             }
         }
 
@@ -359,12 +359,12 @@ namespace Devart.Data.FreshBooks
         /// </summary>
         private static void WriteColumnValue(DateFormatSettings generator, SqlUpdateStatementBase statement, IParameterCollection provider, KeyValuePair<ColumnDefinition, int> parameter)
         {
-            int index = provider.RegisterParameter(((SqlParameter)statement.Values[parameter.Value]).Name);
+            int index = provider.IndexOf(((SqlParameter)statement.Values[parameter.Value]).Name);
 
             if (parameter.Key.Kind == ColumnKind.Enum)
-                generator.WriteNamedPlaceholder(index, parameter.Key, parameter.Key.DisplayName);
+                generator.AddArrayPlaceholder(index, parameter.Key, parameter.Key.DisplayName);
             else
-                generator.WriteParameterPlaceholder(index, parameter.Key, null);
+                generator.AddPlaceholder(index, parameter.Key, null);
         }
 
         /// <summary>
@@ -372,14 +372,14 @@ namespace Devart.Data.FreshBooks
         /// with a type, then looked up again by name to get the placeholder index, so both calls
         /// must use the same name.
         /// </summary>
-        private static void AddInclude(IUrlWriter generator, IParameterCollection provider, bool placeSymbol = true)
+        private static void AddInclude(SqlLiteralWriter generator, IParameterCollection provider, bool placeSymbol = true)
         {
             generator.Add((placeSymbol) ? "?" : "&");
             generator.Add("per_page=");
             generator.AddValue(100, DbType.String, null);
-            provider.RegisterParameter(":page", DbType.Int32, null);
+            provider.IndexOf(":page", DbType.Int32, null);
             generator.Add("&page=");
-            generator.WriteParameterPlaceholder(provider.RegisterParameter(":page"), null, null);
+            generator.AddPlaceholder(provider.IndexOf(":page"), null, null);
         }
 
         /// <summary>
@@ -525,7 +525,7 @@ namespace Devart.Data.FreshBooks
             /// The first pass writes only vis_state filters, so they come before the other filters.
             /// If the query set no vis_state, the default filter is used instead.
             /// </summary>
-            private void AppendFilters(IUrlWriter writer, SqlBinary condition)
+            private void AppendFilters(SqlLiteralWriter writer, SqlBinary condition)
             {
                 if (table.IsCacheable && condition != null)
                     AppendCondition(condition, true);
@@ -543,13 +543,13 @@ namespace Devart.Data.FreshBooks
                     AppendCondition(condition, false);
             }
 
-            private void AppendInclude(IUrlWriter writer, string name, bool placeSymbol = false)
+            private void AppendInclude(SqlLiteralWriter writer, string name, bool placeSymbol = false)
             {
                 writer.Add(placeSymbol ? "?" : "&");
                 writer.Add("include[]=" + name);
             }
 
-            private void AppendIncludes(IUrlWriter writer)
+            private void AppendIncludes(SqlLiteralWriter writer)
             {
                 if (!string.IsNullOrEmpty(table.SingularName))
                 {
@@ -652,7 +652,7 @@ namespace Devart.Data.FreshBooks
             {
                 if (node.Type == SqlNodeType.Parameter)
                 {
-                    writer.WriteParameterPlaceholder(provider.RegisterParameter(((SqlParameter)node).Name), column, null);
+                    writer.AddPlaceholder(provider.IndexOf(((SqlParameter)node).Name), column, null);
                     return;
                 }
 
@@ -663,7 +663,7 @@ namespace Devart.Data.FreshBooks
             {
                 if (node.Type == SqlNodeType.Parameter)
                 {
-                    writer.AddDateColumn(provider.RegisterParameter(((SqlParameter)node).Name), column, isLowerBound);
+                    writer.AddDateColumn(provider.IndexOf(((SqlParameter)node).Name), column, isLowerBound);
                     return;
                 }
 
@@ -674,7 +674,7 @@ namespace Devart.Data.FreshBooks
             {
                 if (node.Type == SqlNodeType.Parameter)
                 {
-                    writer.AddBooleanColumn(provider.RegisterParameter(((SqlParameter)node).Name), value);
+                    writer.AddBooleanColumn(provider.IndexOf(((SqlParameter)node).Name), value);
                     return;
                 }
 

@@ -106,7 +106,7 @@ namespace Devart.Data.FreshBooks
             foreach (string name in combined.KeyNames)
             {
               ColumnDefinition column = (ColumnDefinition)this.GetTable().GetColumn(name);
-              command.GetParameter("@p_" + column.GetName()).SetValue((object)result);
+              command["@p_" + column.GetName()].Value = (object)result;
             }
           }
           foreach (DataObjectBase item in combined.Items)
