@@ -2,6 +2,7 @@
 using System.Data.Common;
 using Devart.Common;
 using Devart.Common.Devart.Data.SqlShim1294312;
+using ShimConnectionOptions = Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions;
 #endregion
 
 namespace Devart.Data
@@ -9,30 +10,30 @@ namespace Devart.Data
 	/// <summary>
 	/// Shared base that maps connection options to shim commands, proxy settings and metadata.
 	/// </summary>
-	internal abstract class ProviderBase : ShimProviderBase
+	internal abstract class ProviderBase : ProviderFactoryBase
 	{
-		protected override ShimCommand CreateCommand(ShimConnectionOptions options, object state, ShimCommandContext context)
+		protected override PooledConnection CreateCommandResult(ShimConnectionOptions options, object state, ConnectionRequest context)
 		{
-			return new ProviderCommand(this, options);
+			return new WrappedConnection(this, options);
 		}
 
-		protected override ShimConnectionInfo GetConnectionInfo(ShimConnectionOptions options)
+		protected override PoolSettings TryCreateRowUpdateInfo(ShimConnectionOptions options)
 		{
 			ConnectionOptions osc = (ConnectionOptions)options;
 			// Connection info is returned only when a proxy is used. Null means a direct
 			// connection.
-			if (osc.UseProxy)
-				return new ShimConnectionInfo(false, osc.ProxyHost, osc.ProxyPort, osc.ProxyUser, osc.ProxyPassword, false, true);
+			if (osc.Pooling)
+				return new PoolSettings(false, osc.MinPoolSize, osc.MaxPoolSize, osc.ConnectionTimeout, osc.ConnectionLifetime, false, true);
 			return null;
 		}
 		
-		internal abstract IConnection CreateConnection(ConnectionOptions parameters);
+		internal abstract override IDataCommand CreateRowAdapter(ConnectionOptions parameters);
 
-		protected abstract string ProviderName { get; }
+		protected abstract override string GetProviderName();
 
-		protected override ShimMetaData CreateMetaDataProvider(ShimCommand command)
+		protected override Devart.Common.Devart.Data.SqlShim1294312.ConnectionOwner CreateProviderServices(PooledConnection command)
 		{
-			return new ProviderMetaData(ProviderName);
+			return new SqlMetaDataProvider(GetProviderName());
 		}
 	}
 }
@@ -48,22 +49,22 @@ namespace Devart.Data.FreshBooks
 
 		private FreshBooksProvider() { }
 
-		public override System.Data.Common.DbProviderFactory GetProviderFactory
+		public override System.Data.Common.DbProviderFactory GetDbProviderFactory()
 		{
-			get { return FreshBooksProviderFactories.Instance; }
+			return FreshBooksProviderFactories.Instance;
 		}
 
-		internal override Devart.Common.MonitorBase GetMonitor
+		internal override MonitorLogger GetServiceProvider()
 		{
-			get { return FreshBooksMonitor.Instance; }
+			return FreshBooksMonitor.Instance;
 		}
 
-		protected override ShimConnectionOptions CreateOptions(string connectionString, ShimConnectionOptions options)
+		protected override ShimConnectionOptions CreateConnectionCore(string connectionString, ShimConnectionOptions options)
 		{
 			return new FreshBooksOptions(connectionString);
 		}
 
-		internal override IConnection CreateConnection(Devart.Data.ConnectionOptions parameters)
+		internal override IDataCommand CreateRowAdapter(Devart.Data.ConnectionOptions parameters)
 		{
 			FreshBooksOptions csd = (FreshBooksOptions)parameters;
 
@@ -75,9 +76,9 @@ namespace Devart.Data.FreshBooks
 				return new FreshBooksConnection(csd);
 		}
 
-		protected override string ProviderName
+		protected override string GetProviderName()
 		{
-			get { return "FreshBooks"; }
+			return "FreshBooks";
 		}
 	}
 }

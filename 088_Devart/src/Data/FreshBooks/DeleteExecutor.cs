@@ -23,22 +23,22 @@ namespace Devart.Data.FreshBooks
 
       protected override RequestResult CreateResult(SqlDelete delete, IParameterCollection command)
       {
-        return RestCommandFactory.CreateModification((TableDefinition)this.GetTable(), delete, command, this.GetContext());
+        return RestCommandFactory.CreateModification((TableDefinition)this.TargetTable, delete, command, this.GetConnection());
       }
 
       protected override IDataRecordReader ReadResult(IParameterCollection command)
       {
-        return new AffectedRowsReader(this.DeleteRecord(command));
+        return new ReaderRow(this.DeleteRecord(command));
       }
 
       protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection command)
       {
         int count = 0;
-        while (command.Next())
+        while (command.IsReadOnly())
           count += this.DeleteRecord(command);
         // The batch result is the total of per-row counts, 0 or 1 each when the request returns an
         // entity.
-        return new AffectedRowsReader(count);
+        return new ReaderRow(count);
       }
 
       /// <summary>
@@ -47,24 +47,24 @@ namespace Devart.Data.FreshBooks
       /// </summary>
       private int DeleteRecord(IParameterCollection command)
       {
-        if (this.GetRequest().ReturnsEntity())
+        if (this.Result.ReturnsEntity())
         {
           // Public tables use string ids; all other tables use int ids.
-          if (((TableDefinition)this.GetTable()).IsPublic)
+          if (((TableDefinition)this.TargetTable).IsPublic)
           {
-            string id = this.GetContext().ExecuteAndGetId<string>(this.GetRequest(), command);
+            string id = this.GetConnection().ExecuteAndGetId<string>(this.Result, command);
             if (string.IsNullOrEmpty(id))
               return 0;
             else
               return 1;
           }
-          int num = this.GetContext().ExecuteAndGetId<int>(this.GetRequest(), command);
+          int num = this.GetConnection().ExecuteAndGetId<int>(this.Result, command);
           if (num == 0)
             return 0;
           return 1;
         }
         else
-          return this.GetContext().ExecuteDelete(this.GetRequest(), command);
+          return this.GetConnection().ExecuteDelete(this.Result, command);
       }
     }
   }

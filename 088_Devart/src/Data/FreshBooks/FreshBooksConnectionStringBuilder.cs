@@ -52,7 +52,7 @@ namespace Devart.Data.FreshBooks
       string[] temp = new String[29];
       // The argument to InitKeywords is passed as shown. Keys added here that differ only in
       // letter case would collide.
-      Hashtable hashtable = ConnectionStringHelpers.InitKeywords(true);
+      Hashtable hashtable = ConnectionHelper.a(true);
       // Common keywords are added first, and the FreshBooks ones fill slots above them.
       AddCommonKeywords(temp, hashtable);
 
@@ -417,7 +417,7 @@ namespace Devart.Data.FreshBooks
     /// <param name="loginOnly">The comparison to be made for login-only parameters.</param>
     /// <returns><b>True</b> if the connection information of the two objects are equivalent, otherwise - <b>False</b>.</returns>
     /// <include file='Docs/FreshBooksConnectionStringBuilder.xml' path='//Member[@name="EquivalentTo"]/*'/>
-    public override bool EquivalentTo(ConnectionStringBase connectionStringBuilder, bool loginOnly)
+    public override bool EquivalentTo(ConnectionStringBuilderBase connectionStringBuilder, bool loginOnly)
     {
       // Any other builder type is never equivalent, even when its text is the same.
       if (connectionStringBuilder is FreshBooksConnectionStringBuilder == false)
@@ -430,15 +430,15 @@ namespace Devart.Data.FreshBooks
         // Every field compared here goes through StrCompare with true, and APIVersion is compared
         // by value. FreshbooksTimeZone and IncludeDeleted are left out of the login-only check.
         return
-          ConnectionStringHelpers.StrCompare(this.Server, csb.Server, true) &&
-          ConnectionStringHelpers.StrCompare(this.AuthenticationToken, csb.AuthenticationToken, true) &&
+          ConnectionHelper.c(this.Server, csb.Server, true) &&
+          ConnectionHelper.c(this.AuthenticationToken, csb.AuthenticationToken, true) &&
           this.APIVersion == csb.APIVersion &&
-          ConnectionStringHelpers.StrCompare(this.ClientId, csb.ClientId, true) &&
-          ConnectionStringHelpers.StrCompare(this.ClientSecret, csb.ClientSecret, true) &&
-          ConnectionStringHelpers.StrCompare(this.AccessToken, csb.AccessToken, true) &&
-          ConnectionStringHelpers.StrCompare(this.RefreshToken, csb.RefreshToken, true) &&
-          ConnectionStringHelpers.StrCompare(this.OAuthStorage, csb.OAuthStorage, true) &&
-          ConnectionStringHelpers.StrCompare(this.CompanyName, csb.CompanyName, true);
+          ConnectionHelper.c(this.ClientId, csb.ClientId, true) &&
+          ConnectionHelper.c(this.ClientSecret, csb.ClientSecret, true) &&
+          ConnectionHelper.c(this.AccessToken, csb.AccessToken, true) &&
+          ConnectionHelper.c(this.RefreshToken, csb.RefreshToken, true) &&
+          ConnectionHelper.c(this.OAuthStorage, csb.OAuthStorage, true) &&
+          ConnectionHelper.c(this.CompanyName, csb.CompanyName, true);
       }
       else
         return base.EquivalentTo(connectionStringBuilder);

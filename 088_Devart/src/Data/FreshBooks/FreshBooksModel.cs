@@ -895,7 +895,7 @@ namespace Devart.Data.FreshBooks
 			}
 		}
 
-		private void SetupColumnEnum(FieldMetadata column, string enumInfo)
+		private void SetupColumnEnum(Devart.Data.ColumnDefinition column, string enumInfo)
 		{
 			// The format is comma-separated "Source=Value" pairs. Empty entries are dropped, so an
 			// empty string leaves the column without defined values. No label or value may contain

@@ -21,7 +21,7 @@ namespace Devart.Data.FreshBooks
 	[Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescription("DbMonitor_Description")]
 	[Designer("Devart.Common.Design.DbMonitorDesigner, Devart.Data.Design")]
 	[global::System.Drawing.ToolboxBitmap(typeof(FreshBooksMonitor), "Images.FreshBooksMonitor.bmp")]
-	internal sealed class FreshBooksMonitor : Devart.Common.Devart.Data.SqlShim1294312.ShimMonitor
+	internal sealed class FreshBooksMonitor : Devart.Common.Devart.Data.SqlShim1294312.PoolTracer
 	{
 		/// <summary>
 		/// The monitor is held weakly, so an active monitor does not stay alive only because it is
@@ -31,42 +31,42 @@ namespace Devart.Data.FreshBooks
 
 		internal static FreshBooksMonitor Instance
 		{
-			get => (FreshBooksMonitor)Devart.Common.ConnectionStringHelpers.GetTarget(FreshBooksMonitorPtr);
-			set => Devart.Common.ConnectionStringHelpers.SetTarget(ref FreshBooksMonitorPtr, value);
+			get => (FreshBooksMonitor)ConnectionHelper.GetWeakReferenceTarget(FreshBooksMonitorPtr);
+			set => ConnectionHelper.SetWeakReferenceTarget(ref FreshBooksMonitorPtr, value);
 		}
 
 		/// <summary>
 		/// A monitor is active only while it is the current instance. A collected monitor reads as
 		/// inactive.
 		/// </summary>
-		public override bool IsActive => Instance == this;
+		public override bool IsEnabled() => Instance == this;
 
 		/// <summary>
 		/// Registers or unregisters only when the state actually changes, so repeated calls with
 		/// the same value do nothing. Activating this monitor replaces any other active one, but
 		/// only this one is re-registered.
 		/// </summary>
-		public override void SetActive(bool instance)
+		public override void SetEnabled(bool instance)
 		{
 			FreshBooksMonitor monitor = Instance;
 			bool flag = (monitor == this);
 			if (flag != instance)
 			{
-				Register(instance);
+				SetActive(instance);
 				Instance = (instance) ? this : null;
 			}
 		}
 
 		#region Overrides
 
-		protected override string DisplayName => "obleZa for FreshBooks";
+		protected override string GetDescription() => "obleZa for FreshBooks";
 
-		protected override bool AllowsTracing => true;
+		protected override bool IsSupported() => true;
 
-		protected override void FormatParameter(IDbDataParameter parameter, out string itemName, out string itemType,
+		protected override void GetParameterInfo(IDbDataParameter parameter, out string itemName, out string itemType,
 			out string itemDirection, out string itemValue)
 		{
-			base.FormatParameter(parameter, out itemName, out itemType, out itemDirection, out itemValue);
+			base.GetParameterInfo(parameter, out itemName, out itemType, out itemDirection, out itemValue);
 			// The parameter must be a FreshBooksParameter, or the cast throws. Its DbType replaces
 			// the type text from the base formatter.
 			itemType = ((FreshBooksParameter)parameter).DbType.ToString();
@@ -81,32 +81,32 @@ namespace Devart.Data.FreshBooks
 		/// </summary>
 		internal static void Trace(MonitorTracePoint eventType, object connection)
 		{
-			TracePoint(Instance, eventType, connection);
+			MonitorLogger.Trace(Instance, eventType, connection);
 		}
 
 		internal static void Trace(MonitorTracePoint eventType, IDbCommand command, string message, int count)
 		{
-			TracePoint(Instance, eventType, command, message, count);
+			MonitorLogger.Trace(Instance, eventType, command, message, count);
 		}
 
 		internal static void Trace(MonitorTracePoint eventType, IDbCommand command, string message)
 		{
-			TracePoint(Instance, eventType, command, message);
+			MonitorLogger.Trace(Instance, eventType, command, message);
 		}
 
-		internal static void TraceError(Exception exception, ProviderCommand command)
+		internal static void TraceError(Exception exception, WrappedConnection command)
 		{
-			LogError(Instance, exception, command);
+			MonitorLogger.Trace(Instance, exception, (object)command);
 		}
 
 		internal static void TraceConnectionState(MonitorTracePoint eventType, FreshBooksConnection2 connection)
 		{
-			BeginShowConnection(Instance, eventType, connection);
+			MonitorLogger.Trace(Instance, eventType, (IDbConnection)connection);
 		}
 
 		internal static void TraceConnection(MonitorTracePoint eventType, FreshBooksConnection2 connection)
 		{
-			EndShowConnection(Instance, eventType, connection);
+			MonitorLogger.TraceConnection(Instance, eventType, (IDbConnection)connection);
 		}
 
 		#endregion

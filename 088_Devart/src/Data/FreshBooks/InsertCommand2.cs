@@ -23,7 +23,7 @@ namespace Devart.Data.FreshBooks
 
       protected override RequestResult CreateResult(SqlInsert insert, IParameterCollection command)
       {
-        return RestCommandFactory.CreateModification((TableDefinition)this.GetTable(), insert, command, this.GetContext());
+        return RestCommandFactory.CreateModification((TableDefinition)this.TargetTable, insert, command, this.GetConnection());
       }
 
       /// <summary>
@@ -32,18 +32,18 @@ namespace Devart.Data.FreshBooks
       /// </summary>
       protected override IDataRecordReader ReadResult(IParameterCollection command)
       {
-        if (this.GetRequest().ReturnsEntity())
+        if (this.Result.ReturnsEntity())
         {
-          if (((TableDefinition)this.GetTable()).IsPublic)
+          if (((TableDefinition)this.TargetTable).IsPublic)
           {
-            string id = this.GetContext().ExecuteAndGetId<string>(this.GetRequest(), command);
-            return this.CreateIdReader<string>(id);
+            string id = this.GetConnection().ExecuteAndGetId<string>(this.Result, command);
+            return this.Await<string>(id);
           }
-          int numericId = this.GetContext().ExecuteAndGetId<int>(this.GetRequest(), command);
-          return this.CreateIdReader<int>(numericId);
+          int numericId = this.GetConnection().ExecuteAndGetId<int>(this.Result, command);
+          return this.Await<int>(numericId);
         }
-        int result = this.GetContext().ExecuteInsert(this.GetRequest(), command);
-        return this.CreateIdReader<int>(result);
+        int result = this.GetConnection().ExecuteInsert(this.Result, command);
+        return this.Await<int>(result);
       }
     }
   }

@@ -42,7 +42,7 @@ namespace Devart.Data.FreshBooks
 
       protected override DateUtcAdapter CreateResult(SqlSelect query, IParameterCollection command)
       {
-        return RestCommandFactory.CreateSelect((TableDefinition)this.GetTable(), query, command, (RequestContext)this.GetContext());
+        return RestCommandFactory.CreateSelect((TableDefinition)this.TargetTable, query, command, (RequestContext)this.GetConnection());
       }
 
       /// <summary>
@@ -51,10 +51,10 @@ namespace Devart.Data.FreshBooks
       protected override IDataRecordReader ReadResult(IParameterCollection command)
       {
         RestDataReader reader;
-        if (this.GetRequest().IsTimestamp)
-          reader = new ExtendedRestDataReader(this.GetRequest(), command, (TableDefinition)this.GetTable(), this.GetContext(), this.GetColumns());
+        if (this.Result.IsTimestamp)
+          reader = new ExtendedRestDataReader(this.Result, command, (TableDefinition)this.TargetTable, this.GetConnection(), this.GetColumns());
         else
-          reader = new RestDataReader(this.GetRequest(), command, (TableDefinition)this.GetTable(), this.GetContext(), this.GetColumns());
+          reader = new RestDataReader(this.Result, command, (TableDefinition)this.TargetTable, this.GetConnection(), this.GetColumns());
         // The reader is initialized before it is returned, so callers receive it ready to read.
         reader.Initialize();
         return reader;

@@ -41,7 +41,7 @@ namespace Devart.Data.FreshBooks
 
       protected override DataObjectBase CreateResult(SqlUpdate update, IParameterCollection command)
       {
-        return RestCommandFactory.CreateUpdate((TableDefinition)this.GetTable(), update, command, this.GetContext());
+        return RestCommandFactory.CreateUpdate((TableDefinition)this.TargetTable, update, command, this.GetConnection());
       }
 
       /// <summary>
@@ -49,23 +49,23 @@ namespace Devart.Data.FreshBooks
       /// </summary>
       protected override IDataRecordReader ReadResult(IParameterCollection command)
       {
-        if (((TableDefinition)this.GetTable()).IsPublic)
+        if (((TableDefinition)this.TargetTable).IsPublic)
         {
-          string id = this.ExecuteRequest<string>(this.GetRequest(), command);
+          string id = this.ExecuteRequest<string>(this.Result, command);
           string[] ids;
           if (string.IsNullOrEmpty(id))
             ids = new string[0];
           else
             ids = new string[] { id };
-          return this.CreateIdReader<string>(ids);
+          return this.BuildReader<string>(ids);
         }
-        int numericId = this.ExecuteRequest<int>(this.GetRequest(), command);
+        int numericId = this.ExecuteRequest<int>(this.Result, command);
         int[] numericIds;
         if (numericId == 0)
           numericIds = new int[0];
         else
           numericIds = new int[] { numericId };
-        return this.CreateIdReader<int>(numericIds);
+        return this.BuildReader<int>(numericIds);
       }
 
       /// <summary>
@@ -74,25 +74,25 @@ namespace Devart.Data.FreshBooks
       /// </summary>
       protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection command)
       {
-        if (((TableDefinition)this.GetTable()).IsPublic)
+        if (((TableDefinition)this.TargetTable).IsPublic)
         {
           List<string> ids = new List<string>();
-          while (command.Next())
+          while (command.IsReadOnly())
           {
-            string id = this.ExecuteRequest<string>(this.GetRequest(), command);
+            string id = this.ExecuteRequest<string>(this.Result, command);
             if (!string.IsNullOrEmpty(id))
               ids.Add(id);
           }
-          return this.CreateIdReader<string>(ids.ToArray());
+          return this.BuildReader<string>(ids.ToArray());
         }
         List<int> numericIds = new List<int>();
-        while (command.Next())
+        while (command.IsReadOnly())
         {
-          int numericId = this.ExecuteRequest<int>(this.GetRequest(), command);
+          int numericId = this.ExecuteRequest<int>(this.Result, command);
           if (numericId != 0)
             numericIds.Add(numericId);
         }
-        return this.CreateIdReader<int>(numericIds.ToArray());
+        return this.BuildReader<int>(numericIds.ToArray());
       }
 
       private T ExecuteRequest<T>(DataObjectBase request, IParameterCollection command)
@@ -105,7 +105,7 @@ namespace Devart.Data.FreshBooks
           {
             foreach (string name in combined.KeyNames)
             {
-              ColumnDefinition column = (ColumnDefinition)this.GetTable().GetColumn(name);
+              ColumnDefinition column = (ColumnDefinition)this.TargetTable.GetColumn(name);
               command["@p_" + column.GetName()].Value = (object)result;
             }
           }
@@ -113,7 +113,7 @@ namespace Devart.Data.FreshBooks
             result = this.ExecuteRequest<T>(item, command);
           return result;
         }
-        return this.GetContext().ExecuteAndGetId<T>((RequestResult)request, command);
+        return this.GetConnection().ExecuteAndGetId<T>((RequestResult)request, command);
       }
     }
   }

@@ -162,12 +162,12 @@ namespace Devart.Data.FreshBooks
         /// Joins the included names with ';', the same separator SetIncludedNames splits on, so a
         /// get then set round-trips. Null yields an empty string.
         /// </summary>
-        public override string GetIncludedNames()
+        public string GetIncludedNames()
         {
             return InternalQuotedColumns != null ? string.Join(";", InternalQuotedColumns) : string.Empty;
         }
 
-        public override void SetIncludedNames(string value)
+        public void SetIncludedNames(string value)
         {
             // Skipping an unchanged value avoids a needless RefreshSchema call.
             if (GetIncludedNames() != value)

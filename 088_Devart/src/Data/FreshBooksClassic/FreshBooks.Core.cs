@@ -12,47 +12,47 @@ namespace Devart.Data.FreshBooksClassic
 
     protected override IDataReaderCore CreateSelectForStatement(Devart.Data.Expressions.SqlDelete statement)
     {
-        return new DeleteRunner(this.g(), statement);
+        return new DeleteRunner(this.GetConnection(), statement);
     }
 
-    private sealed class DeleteRunner : CommandRunnerBase
+    private sealed class DeleteRunner : DeleteBuilderBase<RecordContext, JsonToXmlConverter>.TableResolver
     {
         internal DeleteRunner(RecordContext connection, Devart.Data.Expressions.SqlDelete statement)
             : base(connection, statement)
         {
         }
 
-        protected override JsonToXmlConverter ExecuteDelete(Devart.Data.Expressions.SqlDelete statement, IParameterCollection parameters)
+        protected override JsonToXmlConverter CreateResult(Devart.Data.Expressions.SqlDelete statement, IParameterCollection parameters)
         {
-            return SqlRequestBuilder.BuildDelete((XmlTableInfo)this.d(), statement, parameters);
+            return SqlRequestBuilder.BuildDelete((XmlTableInfo)this.TargetTable, statement, parameters);
         }
 
-        protected override ExecutionResult ReadRowCount(IParameterCollection parameters)
+        protected override IDataRecordReader ReadResult(IParameterCollection parameters)
         {
             int rowsAffected = DeleteRow(parameters);
 
-            return new CountResult(rowsAffected);
+            return new ReaderRow(rowsAffected);
         }
 
         /// <summary>
         /// Sums the per-row counts. For example, three rows deleted with 1 each gives 3.
         /// </summary>
-        protected override ExecutionResult ReadRowsCount(IDataRecordReader parameters)
+        protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection parameters)
         {
             int rowsAffected = 0;
 
-            while (parameters.bod())
+            while (parameters.IsReadOnly())
                 rowsAffected += DeleteRow(parameters);
 
-            return new CountResult(rowsAffected);
+            return new ReaderRow(rowsAffected);
         }
 
         private int DeleteRow(IParameterCollection parameters)
         {
             // The row id is read from the parameters as a string and passed to the delete call.
-            string id = (string)this.f().g0(parameters);
+            string id = (string)this.Result.g0(parameters);
 
-            return this.g().h2(id);
+            return this.GetConnection().h2(id);
         }
     }
   }

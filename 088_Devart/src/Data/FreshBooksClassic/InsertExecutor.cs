@@ -12,16 +12,16 @@ namespace Devart.Data.FreshBooksClassic
 
     protected override IDataReaderCore CreateSelectForStatement(Devart.Data.Expressions.SqlInsert statement)
     {
-        return new InsertRunner(this.g(), statement);
+        return new InsertRunner(this.GetConnection(), statement);
     }
 
     /// <summary>
     /// A Project insert that lacks Rate gets the Rate field added to the statement's columns.
     /// Returns null when nothing needs to be added.
     /// </summary>
-    protected override List<ColumnDefinition> GetMissingColumns(ITable table, Devart.Data.Expressions.SqlDmlStatement statement)
+    protected override List<ColumnMetadata> GetAdditionalColumns(ISchemaProvider table, Devart.Data.Expressions.SqlDmlStatement statement)
     {
-        List<ColumnDefinition> result = null;
+        List<ColumnMetadata> result = null;
 
         if (table.Name == "Project")
         {
@@ -30,32 +30,32 @@ namespace Devart.Data.FreshBooksClassic
             // The column match is case-insensitive, so "RATE" also counts as present.
             if (!columns.Exists(delegate(Devart.Data.Expressions.SqlColumn column) { return column.Name.ToLower() == "rate"; }))
             {
-                result = new List<ColumnDefinition>();
-                result.Add(table.GetField("Rate"));
+                result = new List<ColumnMetadata>();
+                result.Add(table.GetTable("Rate"));
             }
         }
 
         return result;
     }
 
-    private sealed class InsertRunner : InsertRunnerBase
+    private sealed class InsertRunner : InsertCommandBase<RecordContext, JsonToXmlConverter>.InsertStatementBase
     {
         internal InsertRunner(RecordContext connection, Devart.Data.Expressions.SqlInsert statement)
             : base(connection, statement)
         {
         }
 
-        protected override JsonToXmlConverter ExecuteInsert(Devart.Data.Expressions.SqlInsert statement, IParameterCollection parameters)
+        protected override JsonToXmlConverter CreateResult(Devart.Data.Expressions.SqlInsert statement, IParameterCollection parameters)
         {
-            return SqlRequestBuilder.BuildInsert((XmlTableInfo)this.d(), statement, parameters);
+            return SqlRequestBuilder.BuildInsert((XmlTableInfo)this.TargetTable, statement, parameters);
         }
 
-        protected override ExecutionResult ReadRateValue(IParameterCollection parameters)
+        protected override IDataRecordReader ReadResult(IParameterCollection parameters)
         {
             // The value returned is the id that the service assigned to the new record.
-            string newId = this.g().h0((string)this.f().g0(parameters));
+            string newId = this.GetConnection().h0((string)this.Result.g0(parameters));
 
-            return this.a<string>(newId);
+            return this.Await<string>(newId);
         }
     }
   }

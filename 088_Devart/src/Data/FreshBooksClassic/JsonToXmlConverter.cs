@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.FreshBooksClassic
 {
-	internal class JsonToXmlConverter : XmlWriterBase
+	internal class JsonToXmlConverter : Devart.Data.TagXmlWriter
 	{
         private TimeZoneInfo provider;
         int columnIndex;
@@ -58,12 +58,12 @@ namespace Devart.Data.FreshBooksClassic
             }
         }
 
-        protected override string ConvertParameterValue(object value, DbType paramType, ColumnDefinition descriptor)
+        protected override string FormatValue(object value, DbType paramType, ColumnMetadata descriptor)
         {
             // A missing value with a non-null default is written as the default rendered as a
             // string, ignoring the column type.
             if (value == null && descriptor != null && descriptor.HasDefault && descriptor.DefaultValue != null)
-                return base.ConvertParameterValue(descriptor.DefaultValue, DbType.String, null);
+                return base.FormatValue(descriptor.DefaultValue, DbType.String, null);
             if (value != null && paramType == DbType.DateTime && descriptor != null)
             {
                 // String dates are parsed with the current culture before conversion; the value is
@@ -79,10 +79,10 @@ namespace Devart.Data.FreshBooksClassic
 
                 return ((DateTime)value).ToString(XmlDateTimeFormat);
             }
-            return base.ConvertParameterValue(value, paramType, descriptor);
+            return base.FormatValue(value, paramType, descriptor);
         }
 
-        protected override string ConvertJsonValue(RequestSource.StatementField column, object value)
+        protected override string RenderArray(ParameterCollection2.FieldReference column, object value)
         {
             // DBNull, null and empty strings give an empty element; a non-string object also
             // counts as empty here, because "as string" yields null.
@@ -139,7 +139,7 @@ namespace Devart.Data.FreshBooksClassic
                             if (columnMetadata.ProviderType == 7)
                                 arrVal = getChildArray(columnMetadata, (JArray)val);
                             else
-                                arrVal = base.ConvertParameterValue(((JValue)val).Value, columnMetadata.DbType, (ColumnDefinition)columnMetadata);
+                                arrVal = base.FormatValue(((JValue)val).Value, columnMetadata.DbType, (ColumnDefinition)columnMetadata);
                             arrayItems.Add(new KeyValuePair<XmlNodeInfo, object>(columnMetadata, arrVal));
                         }
                     }
@@ -180,10 +180,10 @@ namespace Devart.Data.FreshBooksClassic
             // SetIdColumnIndex must be called before reading the ID, otherwise this throws.
             if (idIndex == -1)
                 throw new InvalidOperationException("Invalid parameter index for ID column.");
-            return (string)param.GetInternalParam(idIndex).Value;
+            return (string)param[idIndex].Value;
         }
 
-        internal class AutoBillWriter : XmlWriterBase.FragmentWriterBase
+        internal class AutoBillWriter : Devart.Data.TagXmlWriter.RenderableNode
         {
             private bool isEnable;
             Dictionary<int, XmlNodeInfo> cols;
@@ -197,7 +197,7 @@ namespace Devart.Data.FreshBooksClassic
                 get { return cols; }
                 private set { cols = value; }
             }
-            public override string RenderAutoBillXml(IParameterCollection args)
+            public override string RenderContent(IParameterCollection args)
             {
                 string template = "<autobill/>";
                 // Single throws unless exactly one column is mapped to each of year, month, name,
@@ -209,14 +209,14 @@ namespace Devart.Data.FreshBooksClassic
                 var gatewayKV = ColumnsByIndex.Single(kv => kv.Value.ElementName == "gateway_name");
                 // The card block is written only when a gateway name is given; otherwise an empty
                 // autobill element is sent.
-                if (!String.IsNullOrEmpty(args.GetInternalParam(gatewayKV.Key).Value as string))
+                if (!String.IsNullOrEmpty(args[gatewayKV.Key].Value as string))
                 {
                     string autobill = "    <autobill>\r\n      <gateway_name>{0}</gateway_name>\r\n      <card>\r\n        <number>{1}</number>\r\n        <name>{2}</name>\r\n        <expiration>\r\n          <month>{3}</month>\r\n          <year>{4}</year>\r\n        </expiration>\r\n      </card>\r\n    </autobill>";
-                    template = string.Format(autobill, args.GetInternalParam(gatewayKV.Key).Value, 
-                                                            args.GetInternalParam(numberKV.Key).Value, 
-                                                            args.GetInternalParam(nameKV.Key).Value, 
-                                                            args.GetInternalParam(monthKV.Key).Value, 
-                                                            args.GetInternalParam(yearKV.Key).Value);
+                    template = string.Format(autobill, args[gatewayKV.Key].Value, 
+                                                            args[numberKV.Key].Value, 
+                                                            args[nameKV.Key].Value, 
+                                                            args[monthKV.Key].Value, 
+                                                            args[yearKV.Key].Value);
                 }
                 // When auto-billing is disabled nothing is written, even though the template was
                 // built.

@@ -13,7 +13,7 @@ namespace Devart.Data.FreshBooksClassic
   {
     #region Constructor
 
-    internal NestedXmlDataReader(RequestSource source, IParameterCollection parameters, XmlTableInfo metadata, ClassicConnection client, ColumnCollection set)
+    internal NestedXmlDataReader(ParameterCollection2 source, IParameterCollection parameters, XmlTableInfo metadata, ClassicConnection client, ColumnInfoCollection set)
       : base(source, parameters, metadata, client, set)
     {
     }
@@ -25,7 +25,7 @@ namespace Devart.Data.FreshBooksClassic
     /// Keeps fetching pages until one yields matching lines or no pages remain, so empty pages do
     /// not end the read early.
     /// </summary>
-    protected override bool FetchNextPage()
+    protected override bool HasMoreRows()
     {
       bool fetchAgain = true;
       while (fetchAgain)
@@ -33,16 +33,16 @@ namespace Devart.Data.FreshBooksClassic
         if (!base.FetchNextPage())
           break;
 
-        Count = 0;
+        RowsRead = 0;
         fetchAgain = false;
         List<XElement> lines = new List<XElement>();
         // Foreign key element name, e.g. Prefix "Invoice" gives "invoice_id".
         string foreignKeyName = table.Prefix.ToLower() + "_id";
 
-        while (_enumerator.MoveNext())
+        while (Rows.MoveNext())
         {
-          XElement parent = _enumerator.Current.Element(XName.Get(foreignKeyName, xmlNamespace));
-          XElement items = _enumerator.Current.Element(XName.Get(table.TableName, xmlNamespace));
+          XElement parent = Rows.Current.Element(XName.Get(foreignKeyName, xmlNamespace));
+          XElement items = Rows.Current.Element(XName.Get(table.TableName, xmlNamespace));
           // Each line gets the parent id as its first element; outside estimates line_id becomes
           // "parentId_lineId" so it is unique across parents.
           lines.AddRange(items.Elements().Select(line => {
@@ -63,23 +63,23 @@ namespace Devart.Data.FreshBooksClassic
           {
             List<XElement> single = new List<XElement>();
             single.Add(match);
-            _enumerator = single.GetEnumerator();
-            HasMorePages = false;
-            Count = 1;
+            Rows = single.GetEnumerator();
+            CanFetchMore = false;
+            RowsRead = 1;
           }
           else
-            fetchAgain = HasMorePages;
+            fetchAgain = CanFetchMore;
         }
         else
         {
-          _enumerator = lines.GetEnumerator();
-          Count = lines.Count;
-          if (Count == 0)
-            fetchAgain = HasMorePages;
+          Rows = lines.GetEnumerator();
+          RowsRead = lines.Count;
+          if (RowsRead == 0)
+            fetchAgain = CanFetchMore;
         }
       }
 
-      return Count > 0;
+      return RowsRead > 0;
     }
     #endregion
   }

@@ -2,7 +2,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.FreshBooksClassic
 {
-	internal sealed class SelectQueryBuilder : TempTableReaderBase<ClassicConnection, RequestSource>
+	internal sealed class SelectQueryBuilder : TempTableReaderBase<ClassicConnection, JsonToXmlConverter>
 	{
         internal SelectQueryBuilder(ClassicConnection connection, SqlUnion queryExpression, bool prepare)
             : base(connection, queryExpression, prepare, null)
@@ -18,42 +18,42 @@ namespace Devart.Data.FreshBooksClassic
         /// Top-level and nested selects use the same rewrite; the flag tells it whether the select
         /// is nested.
         /// </summary>
-        protected override SqlSelect PrepareSelect(SqlSelect source)
+        protected override SqlSelect RewriteSelect(SqlSelect source)
         {
-            return SelectRewriteHelper.RewriteSelectWithFallback((FreshBooksModel)this.Model, source, false);
+            return SelectRewriteHelper.RewriteSelectWithFallback((FreshBooksModel)this.GetModel(), source, false);
         }
 
-        protected override SqlSelect PrepareSelectNested(SqlSelect source)
+        protected override SqlSelect RewriteTempSelect(SqlSelect source)
         {
-            return SelectRewriteHelper.RewriteSelectWithFallback((FreshBooksModel)this.Model, source, true);
+            return SelectRewriteHelper.RewriteSelectWithFallback((FreshBooksModel)this.GetModel(), source, true);
         }
 
-        protected override IDataReaderCore CreateRowSource(SqlSelect source)
+        protected override IDataReaderCore BuildSelectCommand(SqlSelect source)
         {
-            return new RowSource(this.Connection, source);
+            return new RowSource(this.GetConnection(), source);
         }
 
-        private sealed class RowSource : TempTableReaderBase<ClassicConnection, RequestSource>.RowSourceBase
+        private sealed class RowSource : TempTableReaderBase<ClassicConnection, JsonToXmlConverter>.SelectSourceBase
         {
             internal RowSource(ClassicConnection connection, SqlSelect source) 
                 : base(connection, source)
             {
             }
 
-            protected override RequestSource CreateStatement(SqlSelect queryExpression, IParameterCollection command)
+            protected override JsonToXmlConverter CreateResult(SqlSelect queryExpression, IParameterCollection command)
             {
                 // The connection's time zone is passed on so dates in the request follow the
                 // account's zone.
-                return SqlRequestBuilder.BuildSelect((XmlTableInfo)this.Table, queryExpression, command, this.Connection.TimeZone);
+                return SqlRequestBuilder.BuildSelect((XmlTableInfo)this.TargetTable, queryExpression, command, this.GetConnection().TimeZone);
             }
 
-            protected override ExecutionResult CreateReader(IParameterCollection command)
+            protected override IDataRecordReader ReadResult(IParameterCollection command)
             {
                 // Auto-bill tables carry nested card data, so they need the nested reader; all
                 // other tables use the flat reader.
-                if (((XmlTableInfo)this.Table).IsAutoBill)
-                    return new NestedXmlDataReader(this.CommandId, command, (XmlTableInfo)this.Table, this.Connection, this.CommandTimeout);
-                return new XmlDataReader(this.CommandId, command, (XmlTableInfo)this.Table, this.Connection, this.CommandTimeout);
+                if (((XmlTableInfo)this.TargetTable).IsAutoBill)
+                    return new NestedXmlDataReader(this.CommandId, command, (XmlTableInfo)this.TargetTable, this.GetConnection(), this.CommandTimeout);
+                return new XmlDataReader(this.CommandId, command, (XmlTableInfo)this.TargetTable, this.GetConnection(), this.CommandTimeout);
             }
         }
 	}

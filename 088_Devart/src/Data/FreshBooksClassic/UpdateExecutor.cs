@@ -12,7 +12,7 @@ namespace Devart.Data.FreshBooksClassic
 
     protected override IDataReaderCore CreateSelectForStatement(Devart.Data.Expressions.SqlUpdate statement)
     {
-        return new UpdateRunner(this.g(), statement);
+        return new UpdateRunner(this.GetConnection(), statement);
     }
 
     /// <summary>
@@ -20,9 +20,9 @@ namespace Devart.Data.FreshBooksClassic
     /// any column starting with "autobill" bring in all five autobill fields. Otherwise returns
     /// null.
     /// </summary>
-    protected override List<ColumnDefinition> GetMissingColumns(ITable table, Devart.Data.Expressions.SqlDmlStatement statement)
+    protected override List<ColumnMetadata> GetAdditionalColumns(ISchemaProvider table, Devart.Data.Expressions.SqlDmlStatement statement)
     {
-        List<ColumnDefinition> result = null;
+        List<ColumnMetadata> result = null;
 
         if (table.Name == "Project")
         {
@@ -30,9 +30,9 @@ namespace Devart.Data.FreshBooksClassic
 
             if (columns.Exists(delegate(Devart.Data.Expressions.SqlColumn column) { return column.Name.ToLower() == "billmethod" || column.Name.ToLower() == "rate"; }))
             {
-                result = new List<ColumnDefinition>();
-                result.Add(table.GetField("BillMethod"));
-                result.Add(table.GetField("Rate"));
+                result = new List<ColumnMetadata>();
+                result.Add(table.GetTable("BillMethod"));
+                result.Add(table.GetTable("Rate"));
             }
         }
         else if (table.Name == "Recurring")
@@ -41,46 +41,46 @@ namespace Devart.Data.FreshBooksClassic
 
             if (columns.Exists(delegate(Devart.Data.Expressions.SqlColumn column) { return column.Name.ToLower().StartsWith("autobill"); }))
             {
-                result = new List<ColumnDefinition>();
-                result.Add(table.GetField("Autobill_GatewayName"));
-                result.Add(table.GetField("Autobill_Card_Number"));
-                result.Add(table.GetField("Autobill_Card_Name"));
-                result.Add(table.GetField("Autobill_Card_Expiration_Month"));
-                result.Add(table.GetField("Autobill_Card_Expiration_Year"));
+                result = new List<ColumnMetadata>();
+                result.Add(table.GetTable("Autobill_GatewayName"));
+                result.Add(table.GetTable("Autobill_Card_Number"));
+                result.Add(table.GetTable("Autobill_Card_Name"));
+                result.Add(table.GetTable("Autobill_Card_Expiration_Month"));
+                result.Add(table.GetTable("Autobill_Card_Expiration_Year"));
             }
         }
 
         return result;
     }
 
-    private sealed class UpdateRunner : UpdateRunnerBase
+    private sealed class UpdateRunner : UpdateCommand2<RecordContext, JsonToXmlConverter>.KeyFilterBase
     {
         internal UpdateRunner(RecordContext connection, Devart.Data.Expressions.SqlUpdate statement)
             : base(connection, statement)
         {
         }
 
-        protected override JsonToXmlConverter ExecuteUpdate(Devart.Data.Expressions.SqlUpdate statement, IParameterCollection parameters)
+        protected override JsonToXmlConverter CreateResult(Devart.Data.Expressions.SqlUpdate statement, IParameterCollection parameters)
         {
-            return SqlRequestBuilder.BuildUpdate((XmlTableInfo)this.d(), statement, parameters);
+            return SqlRequestBuilder.BuildUpdate((XmlTableInfo)this.TargetTable, statement, parameters);
         }
 
-        protected override ExecutionResult ReadStringArray(IParameterCollection parameters)
+        protected override IDataRecordReader ReadResult(IParameterCollection parameters)
         {
             string requiredValue = ValueForRequiredColumns(parameters);
             // An empty array means the row was not reported as updated.
             string[] requiredValues = (requiredValue == null) ? new string[] { } : new string[] { requiredValue };
 
-            return this.a<string>(requiredValues);
+            return this.BuildReader<string>(requiredValues);
         }
 
-        protected override ExecutionResult ReadAllStrings(IDataRecordReader parameters)
+        protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection parameters)
         {
             List<string> requiredValues = new List<string>();
 
             string requiredValue = null;
 
-            while (parameters.bod())
+            while (parameters.IsReadOnly())
             {
                 // Rows the service did not report as updated are left out, so the array can be
                 // shorter than the row count.
@@ -90,14 +90,14 @@ namespace Devart.Data.FreshBooksClassic
                     requiredValues.Add(requiredValue);
             }
 
-            return this.a<string>(requiredValues.ToArray());
+            return this.BuildReader<string>(requiredValues.ToArray());
         }
 
         private string ValueForRequiredColumns(IParameterCollection parameters)
         {
-            string value = this.f().a(parameters);
+            string value = this.Result.a(parameters);
 
-            int result = this.g().h1((string)this.f().g0(parameters), ((XmlTableInfo)this.d()).RowName());
+            int result = this.GetConnection().h1((string)this.Result.g0(parameters), ((XmlTableInfo)this.TargetTable).RowName());
 
             // The value is returned only when h1 reports a nonzero result for this row.
             return result != 0 ? value : null;

@@ -17,7 +17,7 @@ namespace Devart.Data.FreshBooksClassic
   /// Reads rows from the service's XML replies; each row is one XElement, and fields are found
   /// through XmlNodeInfo by column ordinal.
   /// </summary>
-  internal class XmlDataReader : DataReaderBase, System.Data.IDataRecord
+  internal class XmlDataReader : RowReaderBase, System.Data.IDataRecord
   {
     #region Types
 
@@ -58,7 +58,7 @@ namespace Devart.Data.FreshBooksClassic
         return TimeZoneInfo.ConvertTimeToUtc(System.Convert.ToDateTime(value), timeZoneInfo);
       }
 
-      protected override object ConvertValue(object value)
+      protected override object ParseValue(object value)
       {
         return ToDateTime(value);
       }
@@ -94,7 +94,7 @@ namespace Devart.Data.FreshBooksClassic
         return dateTime;
       }
 
-      protected override object ConvertValue(object value)
+      protected override object ParseValue(object value)
       {
         return ToDateTime(value);
       }
@@ -131,7 +131,7 @@ namespace Devart.Data.FreshBooksClassic
     /// Builds a reader for a live request and fetches the first page at once, so a request failure
     /// surfaces from the constructor.
     /// </summary>
-    internal XmlDataReader(RequestSource source, IParameterCollection parameters, XmlTableInfo metadata, ClassicConnection client, ColumnCollection set)
+    internal XmlDataReader(ParameterCollection2 source, IParameterCollection parameters, XmlTableInfo metadata, ClassicConnection client, ColumnInfoCollection set)
       : base(set, 0)
     {
       transport = client;
@@ -143,7 +143,7 @@ namespace Devart.Data.FreshBooksClassic
 
       _FieldsCache = new Dictionary<int, XmlNodeInfo>(set.Count);
       for (int i = 0; i < set.Count; i++)
-        _FieldsCache.Add(i, (XmlNodeInfo)metadata.GetField(Columns[i].Name));
+        _FieldsCache.Add(i, (XmlNodeInfo)metadata.GetField(Schema[i].Name));
 
       // Set before the converters are used, so every DateTime column except "Updated" converts
       // with the connection's zone.
@@ -163,53 +163,53 @@ namespace Devart.Data.FreshBooksClassic
     /// Builds a reader over data already in hand; it has no transport or request, so FetchNextPage
     /// must be overridden (ElementDataReader does).
     /// </summary>
-    internal XmlDataReader(XmlTableInfo metadata, ColumnCollection set)
+    internal XmlDataReader(XmlTableInfo metadata, ColumnInfoCollection set)
       : base(set, -1)
     {
       table = metadata;
 
       _FieldsCache = new Dictionary<int, XmlNodeInfo>(set.Count);
       for (int i = 0; i < set.Count; i++)
-        _FieldsCache.Add(i, (XmlNodeInfo)metadata.GetField(Columns[i].Name));
+        _FieldsCache.Add(i, (XmlNodeInfo)metadata.GetField(Schema[i].Name));
     }
     #endregion
 
     #region Methods
 
-    protected override void Dispose(bool disposing) {
+    protected override void DisposeCore(bool disposing) {
       transport = null;
       request = null;
-      base.Dispose(disposing);
+      base.DisposeCore(disposing);
     }
 
     /// <summary>
-    /// Sends the request for pageNumber and sets HasMorePages and Count from the reply's first
+    /// Sends the request for pageNumber and sets CanFetchMore and Count from the reply's first
     /// child element.
     /// </summary>
-    protected override bool FetchNextPage()
+    protected override bool HasMoreRows()
     {
       XDocument doc = null;
       // The ":page" parameter exists only for list requests (see ListDefaultNodes), so single-row
       // requests render unchanged.
-      if (command.ContainsParameter(":page"))
-        command.GetParameter(":page").Value = pageNumber;
+      if (command.Contains(":page"))
+        command[":page"].Value = pageNumber;
 
-      doc = transport.SendRawRequest((string)request.Render(command));
+      doc = transport.SendRawRequest((string)request.GetValue(command));
 
       XElement responce = (XElement)doc.FirstNode;
       xmlNamespace = responce.GetDefaultNamespace().NamespaceName;
       XElement envelope = (XElement)responce.FirstNode;
 
-      // An error reply yields no rows and stops paging; Count = 0 makes the method return false.
+      // An error reply yields no rows and stops paging; RowsRead = 0 makes the method return false.
       if(envelope.Name.LocalName == "error") {
-        HasMorePages = false;
-        Count = 0;
-        HasData = true;
+        CanFetchMore = false;
+        RowsRead = 0;
+        EndOfData = true;
       } else if (envelope.Name.LocalName == table.RowName) {
-        _enumerator = ((IEnumerable)responce.Nodes()).OfType<XElement>().GetEnumerator();
+        Rows = ((IEnumerable)responce.Nodes()).OfType<XElement>().GetEnumerator();
         ++pageNumber;
-        HasMorePages = false;
-        Count = 1;
+        CanFetchMore = false;
+        RowsRead = 1;
       }
       else
       { //lists
@@ -222,23 +222,23 @@ namespace Devart.Data.FreshBooksClassic
         // Continues from the page the server reports rather than the one requested.
         pageNumber = page + 1;
 
-        HasMorePages = pages - page > 0;
+        CanFetchMore = pages - page > 0;
 
-        _enumerator = ((IEnumerable)envelope.Nodes()).OfType<XElement>().GetEnumerator();
+        Rows = ((IEnumerable)envelope.Nodes()).OfType<XElement>().GetEnumerator();
         // Count for the last page is the remainder: per_page 100, page 3, total 250 gives nodes
-        // 300, so Count = 100 - 50 = 50.
+        // 300, so RowsRead = 100 - 50 = 50.
         int nodes = per_page * page;
-        Count = nodes > total ? per_page - (nodes - total) : per_page;
+        RowsRead = nodes > total ? per_page - (nodes - total) : per_page;
       }
 
-      return Count > 0;
+      return RowsRead > 0;
     }
 
-    protected override string GetStringValue(int ordinal)
+    protected override string GetRawValue(int ordinal)
     {
       string value = null;
       XmlNodeInfo metadata = _FieldsCache[ordinal];
-      XElement current = _enumerator.Current;
+      XElement current = Rows.Current;
 
       // ChildNames is a path of nested elements; any missing step gives a null field value.
       if(metadata.HasChildNames) {
@@ -276,19 +276,19 @@ namespace Devart.Data.FreshBooksClassic
 
     protected override void InitializeConverters()
     {
-      _DataConverters = new ValueConverter[FieldCount];
+      Converters = new ValueConverter[FieldCount];
       for (int i = 0; i < FieldCount; i++)
       {
-        if (Columns[i].DbType == DbType.DateTime)
+        if (Schema[i].DbType == DbType.DateTime)
         {
           // "Updated" values are treated as Eastern time regardless of the connection's zone.
-          if (Columns[i].Name == "Updated")
-            _DataConverters[i] = new EasternDateTimeHandler();
+          if (Schema[i].Name == "Updated")
+            Converters[i] = new EasternDateTimeHandler();
           else
-            _DataConverters[i] = DateTimeConverter;
+            Converters[i] = DateTimeConverter;
         }
         else
-          _DataConverters[i] = ValueConverterFactory.Create(Columns[i].DbType);
+          Converters[i] = ConverterRegistry.GetConverter(Schema[i].DbType);
       }
     }
 
@@ -362,15 +362,15 @@ namespace Devart.Data.FreshBooksClassic
         base(metadata, ColumnCollectionFactory.Create(metadata.Fields))
       {
         xmlNamespace = element.GetDefaultNamespace().NamespaceName;
-        _enumerator = element.Elements().GetEnumerator();
-        Count = element.Elements().Count();
-        HasMorePages = false;
+        Rows = element.Elements().GetEnumerator();
+        RowsRead = element.Elements().Count();
+        CanFetchMore = false;
       }
 
       /// <summary>
       /// All rows are loaded in the constructor, so a further fetch has nothing to send.
       /// </summary>
-      protected override bool FetchNextPage()
+      protected override bool HasMoreRows()
       {
         return true;
       }

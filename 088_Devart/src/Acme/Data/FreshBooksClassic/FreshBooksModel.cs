@@ -758,7 +758,7 @@ namespace Devart.Data.FreshBooksClassic
         /// has the same element name, for example Invoice.ClientId ("client_id") to Client.Id
         /// ("client_id").
         /// </summary>
-        private void AddParentRelations(SchemaObjectCache cache, SchemaObject obj)
+        private void AddParentRelations(SchemaObjectCache cache, EntityDefinition obj)
         {
             var references = cache.GetAllObjects().Where(other => other.Name != obj.Name);
             // Only names ending in "Id" are tried, so a field like
@@ -796,7 +796,7 @@ namespace Devart.Data.FreshBooksClassic
         /// Mirror of the parent links. Language gets its three children by hand, and any other
         /// table becomes the parent of every table holding a field named table name plus "Id".
         /// </summary>
-        private void AddChildRelations(SchemaObjectCache cache, SchemaObject obj)
+        private void AddChildRelations(SchemaObjectCache cache, EntityDefinition obj)
         {
             if (obj.Name == "Language")
             {
@@ -839,7 +839,7 @@ namespace Devart.Data.FreshBooksClassic
             }
         }
 
-        private void SetAllowedValues(FieldBase field, string list)
+        private void SetAllowedValues(ColumnDefinition field, string list)
         {
             // An empty or comma-only list leaves the field without allowed values instead of
             // setting an empty set. Text and Value are the same string.
