@@ -45,7 +45,7 @@ namespace Devart.Data.FreshBooks {
 		/// </summary>
 		public JObject GetResource(DateUtcAdapter request, IParameterCollection command) {
 
-			string requestUri = string.Format("{0}/{1}", BaseUri, request.GetValue(command));
+			string requestUri = string.Format("{0}/{1}", ApiUri, request.GetValue(command));
 
 			JObject result = null;
 			if (!request.IsNullValue) {
@@ -212,7 +212,7 @@ namespace Devart.Data.FreshBooks {
 		/// </summary>
 		protected override bool IsSessionLost(Exception ex) {
 			// Workaround for unauthorized request
-			if (ex is RestException && ((RestException)ex).StatusCode == HttpStatusCode.Unauthorized) {
+			if (ex is RestException && ((RestException)ex).StatusCode() == HttpStatusCode.Unauthorized) {
 				return true;
 			}
 
@@ -228,22 +228,22 @@ namespace Devart.Data.FreshBooks {
 			if (ex is FreshBooksException)
 				return (FreshBooksException)ex;
 
-			if (ex is RestException) {
-				var re = (RestException)ex;
+			if (ex is RestResponseException) {
+				var re = (RestResponseException)ex;
 				string message = re.Message;
 				string code = "0";
 
-				if (re.StatusCode == HttpStatusCode.Unauthorized) {
+				if (re.StatusCode() == HttpStatusCode.Unauthorized) {
 					message = "Authorization failed";
-					if (re.Response != null) {
-						string errorMesage = (string)re.Response["message"];
+					if (re.Response() != null) {
+						string errorMesage = (string)re.Response()["message"];
 						if (!string.IsNullOrEmpty(errorMesage))
 							message = string.Format("{0}: {1}", message, errorMesage);
 					}
-				} else if (re.StatusCode == HttpStatusCode.NotFound) {
+				} else if (re.StatusCode() == HttpStatusCode.NotFound) {
 					code = "404";
-				} else if (re.Response != null && re.Response is JObject) {
-					string serverMessage = ParseErrorMessage((JObject)re.Response, ref code);
+				} else if (re.Response() != null && re.Response() is JObject) {
+					string serverMessage = ParseErrorMessage((JObject)re.Response(), ref code);
 					if (!string.IsNullOrEmpty(serverMessage))
 						message = serverMessage;
 				}
@@ -278,7 +278,7 @@ namespace Devart.Data.FreshBooks {
 				throw new ArgumentNullException("RestClient");
 
 			// A cheap authenticated call. A 401 here surfaces as an authorization error.
-			JObject response = restClient.RequestObject("https://api.freshbooks.com/auth/api/v1/users/me", "GET", null, oAuthHeader);
+			JObject response = restClient.RequestObject(ApiUri + "/auth/api/v1/users/me", "GET", null, oAuthHeader);
 
 			ParseVersion(response, this.settings.AccountName);
 		}

@@ -110,7 +110,7 @@ namespace Devart.Data.Rest {
 							if (error == null && !string.IsNullOrEmpty(content))
 								errorMessage = content;
 
-							throw new RestException(errorMessage, wex, result.StatusCode, error);
+							throw new RestResponseException(errorMessage, wex, result.StatusCode, error as JObject);
 						}
 
 						if (result.ContentType.Contains("html") || result.ContentType.Contains("text/plain")) {
@@ -118,7 +118,7 @@ namespace Devart.Data.Rest {
 							if (!string.IsNullOrEmpty(content))
 								errorMessage = content;
 
-							throw new RestException(errorMessage, wex, result.StatusCode, null);
+							throw new RestResponseException(errorMessage, wex, result.StatusCode, null);
 						}
 
 						if (result.ContentType.Contains("xml")) {
@@ -127,10 +127,10 @@ namespace Devart.Data.Rest {
 						}
 					}
 
-					throw new RestException(errorMessage, wex, result.StatusCode, null);
+					throw new RestResponseException(errorMessage, wex, result.StatusCode, null);
 				}
 
-				throw new RestException(errorMessage, wex);
+				throw new RestResponseException(errorMessage, wex);
 			}
 		}
 
@@ -191,7 +191,7 @@ namespace Devart.Data.Rest {
 			}
 
 			if (throwIfNull && !string.IsNullOrEmpty(input))
-				throw new RestException("Invalid response from service.");
+				throw new RestResponseException("Invalid response from service.");
 
 			return null;
 		}
