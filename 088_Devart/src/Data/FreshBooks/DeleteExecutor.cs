@@ -23,7 +23,7 @@ namespace Devart.Data.FreshBooks
 
       protected override RequestResult CreateResult(SqlDelete delete, IParameterCollection command)
       {
-        return RestCommandFactory.CreateModification((TableDefinition)this.TargetTable, delete, command, this.GetConnection());
+        return RestCommandFactory.Delete((TableDefinition)this.TargetTable, delete, command, this.GetConnection());
       }
 
       protected override IDataRecordReader ReadResult(IParameterCollection command)

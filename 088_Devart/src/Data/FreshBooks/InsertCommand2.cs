@@ -23,7 +23,7 @@ namespace Devart.Data.FreshBooks
 
       protected override RequestResult CreateResult(SqlInsert insert, IParameterCollection command)
       {
-        return RestCommandFactory.CreateModification((TableDefinition)this.TargetTable, insert, command, this.GetConnection());
+        return RestCommandFactory.Insert((TableDefinition)this.TargetTable, insert, command, this.GetConnection());
       }
 
       /// <summary>

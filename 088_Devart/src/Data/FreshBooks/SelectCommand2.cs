@@ -42,7 +42,7 @@ namespace Devart.Data.FreshBooks
 
       protected override DateUtcAdapter CreateResult(SqlSelect query, IParameterCollection command)
       {
-        return RestCommandFactory.CreateSelect((TableDefinition)this.TargetTable, query, command, (RequestContext)this.GetConnection());
+        return RestCommandFactory.Select((TableDefinition)this.TargetTable, query, command, (RequestContext)this.GetConnection());
       }
 
       /// <summary>
@@ -52,9 +52,9 @@ namespace Devart.Data.FreshBooks
       {
         RestDataReader reader;
         if (this.Result.IsTimestamp)
-          reader = new ExtendedRestDataReader(this.Result, command, (TableDefinition)this.TargetTable, this.GetConnection(), this.GetColumns());
+          reader = new ExtendedRestDataReader(this.Result, command, (TableDefinition)this.TargetTable, this.GetConnection(), this.ResultMapping);
         else
-          reader = new RestDataReader(this.Result, command, (TableDefinition)this.TargetTable, this.GetConnection(), this.GetColumns());
+          reader = new RestDataReader(this.Result, command, (TableDefinition)this.TargetTable, this.GetConnection(), this.ResultMapping);
         // The reader is initialized before it is returned, so callers receive it ready to read.
         reader.Initialize();
         return reader;

@@ -41,7 +41,7 @@ namespace Devart.Data.FreshBooks
 
       protected override DataObjectBase CreateResult(SqlUpdate update, IParameterCollection command)
       {
-        return RestCommandFactory.CreateUpdate((TableDefinition)this.TargetTable, update, command, this.GetConnection());
+        return RestCommandFactory.Update((TableDefinition)this.TargetTable, update, command, this.GetConnection());
       }
 
       /// <summary>
