@@ -45,7 +45,7 @@ namespace Devart.Data.FreshBooks
         {
             // Delegates to the base implementation; no FreshBooks-specific parameter discovery is
             // added here.
-            CommandBuilderBase.DeriveCommandParameters(command);
+            QuotedCommandBuilderBase.RunWithParameterReset(command);
         }
         #endregion
 
@@ -57,7 +57,7 @@ namespace Devart.Data.FreshBooks
         /// </summary>
         public FreshBooksCommand GetInsertCommand()
         {
-            return (FreshBooksCommand)InternalInsertCommand();
+            return (FreshBooksCommand)base.GetInsertCommand();
         }
         /// <summary>
         /// Gets the automatically generated <see cref="FreshBooksCommand"/> object
@@ -65,7 +65,7 @@ namespace Devart.Data.FreshBooks
         /// </summary>
         public FreshBooksCommand GetDeleteCommand()
         {
-            return (FreshBooksCommand)InternalDeleteCommand();
+            return (FreshBooksCommand)base.GetDeleteCommand();
         }
         /// <summary>
         /// Gets the automatically generated <see cref="FreshBooksCommand"/> object
@@ -73,7 +73,7 @@ namespace Devart.Data.FreshBooks
         /// </summary>
         public FreshBooksCommand GetDeleteCommand(bool refresh)
         {
-            return (FreshBooksCommand)InternalDeleteCommand(refresh);
+            return (FreshBooksCommand)base.GetDeleteCommand(refresh);
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Devart.Data.FreshBooks
         /// </summary>
         public FreshBooksCommand GetUpdateCommand()
         {
-            return (FreshBooksCommand)InternalUpdateCommand();
+            return (FreshBooksCommand)base.GetUpdateCommand();
         }
         /// <summary>
         /// Gets the automatically generated <see cref="FreshBooksCommand"/> object
@@ -89,7 +89,7 @@ namespace Devart.Data.FreshBooks
         /// </summary>
         public FreshBooksCommand GetUpdateCommand(bool refresh)
         {
-            return (FreshBooksCommand)InternalUpdateCommand(refresh);
+            return (FreshBooksCommand)base.GetUpdateCommand(refresh);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Devart.Data.FreshBooks
         /// </summary>
         public FreshBooksCommand GetInsertCommand(bool refresh)
         {
-            return (FreshBooksCommand)InternalInsertCommand(refresh);
+            return (FreshBooksCommand)base.GetInsertCommand(refresh);
         }
 
         /// <summary>
@@ -107,11 +107,11 @@ namespace Devart.Data.FreshBooks
         /// </summary>
         public FreshBooksCommand GetInsertCommand(string[] primaryKeys, bool refresh)
         {
-            return (FreshBooksCommand)InternalInsertCommand(primaryKeys, refresh);
+            return (FreshBooksCommand)base.GetInsertCommand(primaryKeys, refresh);
         }
         public FreshBooksCommand GetUpdateCommand(string[] primaryKeys, bool refresh)
         {
-            return (FreshBooksCommand)InternalUpdateCommand(primaryKeys, refresh);
+            return (FreshBooksCommand)base.GetUpdateCommand(primaryKeys, refresh);
         }
 
         /// <summary>
@@ -121,13 +121,13 @@ namespace Devart.Data.FreshBooks
         [EditorBrowsable(EditorBrowsableState.Never)]
         public FreshBooksCommand GetSelectCommand()
         {
-            return (FreshBooksCommand)InternalSelectCommand();
+            return (FreshBooksCommand)base.GetSelectCommand();
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public FreshBooksCommand GetSelectCommand(bool refresh)
         {
-            return (FreshBooksCommand)InternalSelectCommand(refresh);
+            return (FreshBooksCommand)base.GetSelectCommand(refresh);
         }
 
         /// <summary>
@@ -137,25 +137,25 @@ namespace Devart.Data.FreshBooks
         [EditorBrowsable(EditorBrowsableState.Never)]
         public FreshBooksCommand GetDeleteCommand(string[] primaryKeys, bool refresh)
         {
-            return (FreshBooksCommand)InternalDeleteCommand(primaryKeys, refresh);
+            return (FreshBooksCommand)base.GetDeleteCommand(primaryKeys, refresh);
         }
 
         /// <summary>
-        /// Despite its name this reads InternalUseFunctionForWhere, so the quote prefix and that
+        /// Despite its name this reads QuotePrefix, so the quote prefix and that
         /// base setting are one value.
         /// </summary>
         public string GetQuotePrefix()
         {
-            return InternalUseFunctionForWhere;
+            return QuotePrefix;
         }
 
         /// <summary>
-        /// Writes InternalUseFunctionForWhere; changing the quote prefix changes that base setting
+        /// Writes QuotePrefix; changing the quote prefix changes that base setting
         /// too.
         /// </summary>
         public void SetQuotePrefix(string value)
         {
-            InternalUseFunctionForWhere = value;
+            QuotePrefix = value;
         }
 
         /// <summary>
@@ -185,21 +185,21 @@ namespace Devart.Data.FreshBooks
         }
 
         /// <summary>
-        /// Despite its name this reads InternalIdentityFunction, so the quote suffix and that base
+        /// Despite its name this reads QuoteSuffix, so the quote suffix and that base
         /// setting are one value.
         /// </summary>
         public string GetQuoteSuffix()
         {
-            return InternalIdentityFunction;
+            return QuoteSuffix;
         }
 
         /// <summary>
-        /// Writes InternalIdentityFunction; changing the quote suffix changes that base setting
+        /// Writes QuoteSuffix; changing the quote suffix changes that base setting
         /// too.
         /// </summary>
         public void SetQuoteSuffix(string value)
         {
-            InternalIdentityFunction = value;
+            QuoteSuffix = value;
         }
 
         /// <summary>
@@ -218,6 +218,11 @@ namespace Devart.Data.FreshBooks
         #endregion
 
         #region Protected Methods
+
+        // The names the included-names property keeps, and the adapter's row updating event sent to the base.
+        private string[] InternalQuotedColumns;
+
+        private void RowUpdating(object sender, FreshBooksRowUpdatingEventArgs e) { RowUpdatingHandler(e); }
 
         /// <summary>
         /// Sets the row updating event handler on an adapter.
