@@ -45,7 +45,7 @@ namespace Devart.Data.FreshBooks
             /// </summary>
             public override string FormatCondition(IParameterCollection command)
             {
-                string value = ValueAdjuster.SplitPart(command[ParameterIndex()].Value, firstPart);
+                string value = ValueAdjuster.SplitPart(command[GetPosition()].Value, firstPart);
                 changed(value == "0");
                 return value;
             }

@@ -98,8 +98,8 @@ namespace Devart.Data.FreshBooks
 
             public override string FormatCondition(IParameterCollection command)
             {
-                object value = ValueAdjuster.AdjustValue(command[ParameterIndex()].Value, Column().DbType, adjust);
-                return owner.FormatLiteral(value, Column().DbType, Column());
+                object value = ValueAdjuster.AdjustValue(command[GetPosition()].Value, GetMetadata().DbType, adjust);
+                return owner.FormatValue(value, GetMetadata().DbType, GetMetadata());
             }
         }
 

@@ -74,26 +74,26 @@ namespace Devart.Data.FreshBooks {
 			List<int> result = new List<int>();
 
 			
-			TableDefinition table = (TableDefinition)Parameters.GetObject(tableName);
-			if (table.IsCacheable && table.HasColumn("State")) {
+			TableDefinition table = (TableDefinition)Parameters.GetColumn(tableName);
+			if (table.IsCacheable && table.HasTable("State")) {
 
 				// Single throws unless the table has exactly one primary column.
 				SqlSelect sqlTable = new SqlSelect() {
 					From = new SqlTable(tableName),
-					Columns = new List<SqlColumn>() { new SqlColumn() { Name = table.GetColumns().Single(c => c.Primary).Name }  },
+					Columns = new List<SqlColumn>() { new SqlColumn() { Name = table.Fields.Single(c => c.Primary).Name }  },
 					Where = new SqlBinary(BinaryOperation.And,
 							new SqlBinary(BinaryOperation.Equals, new SqlColumn() { Name = "State", TableName = tableName }, new SqlConstant() { Value = "Deleted", ValueType = SqlDataType.String }),
 							new SqlBinary(BinaryOperation.And,
-								new SqlBinary(includeFrom ? BinaryOperation.GreaterThanEqual : BinaryOperation.GreaterThan, new SqlColumn() { Name = "Updated", TableName = tableName }, new SqlConstant() { Value = dateFrom, ValueType = SqlDataType.DateTime }),
-								new SqlBinary(includeTo ? BinaryOperation.LessThanEqual : BinaryOperation.LessThan, new SqlColumn() { Name = "Updated", TableName = tableName }, new SqlConstant() { Value = dateTo, ValueType = SqlDataType.DateTime })))
+								new SqlBinary(includeFrom ? BinaryOperation.GreaterThanOrEquals : BinaryOperation.GreaterThan, new SqlColumn() { Name = "Updated", TableName = tableName }, new SqlConstant() { Value = dateFrom, ValueType = SqlDataType.DateTime }),
+								new SqlBinary(includeTo ? BinaryOperation.LessThanOrEquals : BinaryOperation.LessThan, new SqlColumn() { Name = "Updated", TableName = tableName }, new SqlConstant() { Value = dateTo, ValueType = SqlDataType.DateTime })))
 				};
 
 				// The nested flag for the select comes from whether the Updated column is
 				// filterable.
-				bool nested = table.GetColumn("Updated").Filterable;
+				bool nested = table.GetTable("Updated").Filterable;
 				SelectCommand2 cmd = new SelectCommand2(this, sqlTable, nested);
-				IDataRecordReader r = cmd.Execute(null, FetchMode.Buffered);
-				while(r.Read()) {
+				IDataRecordReader r = cmd.Read(null, FetchMode.Buffered);
+				while(r.NextResult()) {
 					// Column 0 is the primary key and is read as an Int32.
 					result.Add(r.GetInt32(0));
 				}

@@ -103,7 +103,7 @@ namespace Devart.Data.FreshBooks
           return null;
         // Needs currentObj set before columns and WHERE are visited, since VisitColumn and
         // VisitBinary look fields up on it.
-        currentObj = (TableDefinition)metaDataCollections.GetObject(((SqlTable)stmt.From).Name);
+        currentObj = (TableDefinition)metaDataCollections.GetColumn(((SqlTable)stmt.From).Name);
 
         for (int ord = 0; ord < statement.Columns.Count; ord++)
         {
@@ -167,7 +167,7 @@ namespace Devart.Data.FreshBooks
         // Computed columns cannot be requested from the API.
         if (expr.IsExpression)
           return null;
-        Devart.Data.ColumnDefinition column = currentObj.GetField(expr.Name);
+        Devart.Data.ColumnDefinition column = currentObj.GetTable(expr.Name);
         // GetField is assumed to find the column; no null check is made here.
         if (isSearch && !column.Filterable)
           return null;
@@ -201,7 +201,7 @@ namespace Devart.Data.FreshBooks
             // rejected.
             if (left.Type != SqlNodeType.Column || (right.Type != SqlNodeType.Constant && right.Type != SqlNodeType.Parameter))
               return null;
-            ColumnDefinition cEquals = (ColumnDefinition)currentObj.GetField(((SqlColumn)left).Name);
+            ColumnDefinition cEquals = (ColumnDefinition)currentObj.GetTable(((SqlColumn)left).Name);
             // Equality is also allowed when the field supports a range filter, for example as a
             // range from v to v, or supports search.
             if (!cEquals.TypeInfo.Supports(FilterType.Equals) && !cEquals.TypeInfo.Supports(FilterType.Between) && !cEquals.SupportsSearchAndConcatenation())
@@ -211,7 +211,7 @@ namespace Devart.Data.FreshBooks
           case BinaryOperation.NotEquals:
             if (left.Type != SqlNodeType.Column || (right.Type != SqlNodeType.Constant && right.Type != SqlNodeType.Parameter))
               return null;
-            ColumnDefinition cNotEquals = (ColumnDefinition)currentObj.GetField(((SqlColumn)left).Name);
+            ColumnDefinition cNotEquals = (ColumnDefinition)currentObj.GetTable(((SqlColumn)left).Name);
             if (!cNotEquals.TypeInfo.Supports(FilterType.NotEquals))
               return null;
             break;
@@ -222,7 +222,7 @@ namespace Devart.Data.FreshBooks
           case BinaryOperation.GreaterThanOrEquals:
             if (left.Type != SqlNodeType.Column || (right.Type != SqlNodeType.Constant && right.Type != SqlNodeType.Parameter))
               return null;
-            ColumnDefinition cBetween = (ColumnDefinition)currentObj.GetField(((SqlColumn)left).Name);
+            ColumnDefinition cBetween = (ColumnDefinition)currentObj.GetTable(((SqlColumn)left).Name);
             if (!cBetween.TypeInfo.Supports(FilterType.Between))
               return null;
             break;

@@ -33,7 +33,7 @@ namespace Devart.Data.FreshBooks
         {
             DateFormatSettings upsert = new DateFormatSettings(apiInfo.Name);
             DateUtcAdapter upsertContent = new DateUtcAdapter();
-            IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters = insert.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetParameter(c.Name), index));
+            IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters = insert.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetTable(c.Name), index));
             IEnumerable<KeyValuePair<ColumnDefinition, int>> noNestedParameters = parameters.Where(p => !p.Key.HasParentPath);
             IEnumerable<KeyValuePair<ColumnDefinition, int>> nestedParameters = parameters.Where(p => p.Key.HasParentPath);
             
@@ -74,7 +74,7 @@ namespace Devart.Data.FreshBooks
             CompositeIdColumn selectInsert = new CompositeIdColumn(apiInfo, cmdParams);
             BooleanAdapter query = new BooleanAdapter();
             TableDefinition cApi = (TableDefinition)apiInfo.GetTypeMapper().GetAPI(apiInfo.IdField);
-            IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters = insert.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetParameter(c.Name), index));
+            IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters = insert.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetTable(c.Name), index));
             
             // Single throws unless exactly one inserted column is the key. The key's value must be
             // a SQL parameter, because the cast fails on a literal.
@@ -161,7 +161,7 @@ namespace Devart.Data.FreshBooks
             upsert.WritePropertyName(apiInfo.Endpoint);
             upsert.WriteStartObject();
                       
-            IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters = update.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetParameter(c.Name), index));
+            IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters = update.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetTable(c.Name), index));
             
             // With null, no filter applies and every column is sent. With true, only vis_state is
             // kept. With false, vis_state is left out.
@@ -218,8 +218,8 @@ namespace Devart.Data.FreshBooks
             selectUpdate.SetIdColumnIndex(query_id);
             selectUpdate.FormatSettings.WriteStartObject();
 
-            IEnumerable<KeyValuePair<ColumnDefinition, int>> noNestedParameters = update.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetParameter(c.Name), index)).Where(p => !p.Key.HasParentPath);
-            IEnumerable<KeyValuePair<ColumnDefinition, int>> nestedParameters = update.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetParameter(c.Name), index)).Where(p => p.Key.HasParentPath);
+            IEnumerable<KeyValuePair<ColumnDefinition, int>> noNestedParameters = update.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetTable(c.Name), index)).Where(p => !p.Key.HasParentPath);
+            IEnumerable<KeyValuePair<ColumnDefinition, int>> nestedParameters = update.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetTable(c.Name), index)).Where(p => p.Key.HasParentPath);
 
             // no nested parameters
             GenerateUpsertRequest(selectUpdate.FormatSettings, update, provider, noNestedParameters);
@@ -440,7 +440,7 @@ namespace Devart.Data.FreshBooks
                         url.FormatString = "charset=\"utf-8\"";
                     }
 
-                    ColumnDefinition column = (ColumnDefinition)table.GetParameter(((SqlColumn)keyCondition.Left).Name);
+                    ColumnDefinition column = (ColumnDefinition)table.GetTable(((SqlColumn)keyCondition.Left).Name);
                     WriteValue(url, keyCondition.Right, column);
                     AppendIncludes(url);
                     return;
@@ -497,13 +497,13 @@ namespace Devart.Data.FreshBooks
                 else if (parentIdCondition != null)
                 {
                     result.Add(parentTable.ListName + "/");
-                    WriteValue(result, parentIdCondition.Right, (ColumnDefinition)table.GetParameter(((SqlColumn)parentIdCondition.Left).Name));
+                    WriteValue(result, parentIdCondition.Right, (ColumnDefinition)table.GetTable(((SqlColumn)parentIdCondition.Left).Name));
                     result.Add("/" + table.ListName);
 
                     if (lineIdCondition != null)
                     {
                         result.Add("/");
-                        WriteValue(result, lineIdCondition.Right, (ColumnDefinition)table.GetParameter(((SqlColumn)lineIdCondition.Left).Name));
+                        WriteValue(result, lineIdCondition.Right, (ColumnDefinition)table.GetTable(((SqlColumn)lineIdCondition.Left).Name));
                     }
                     else
                         AddInclude(result, provider, true);
@@ -579,7 +579,7 @@ namespace Devart.Data.FreshBooks
                     return;
                 }
 
-                ColumnDefinition column = (ColumnDefinition)table.GetParameter(((SqlColumn)condition.Left).Name);
+                ColumnDefinition column = (ColumnDefinition)table.GetTable(((SqlColumn)condition.Left).Name);
 
                 // A vis_state condition is always skipped in the second pass, so it is never
                 // written twice.
@@ -688,7 +688,7 @@ namespace Devart.Data.FreshBooks
                 if (condition == null || condition.Operation != BinaryOperation.Equals)
                     return null;
 
-                if (!table.GetParameter(((SqlColumn)condition.Left).Name).Primary)
+                if (!table.GetTable(((SqlColumn)condition.Left).Name).Primary)
                     return null;
 
                 return condition;
@@ -709,7 +709,7 @@ namespace Devart.Data.FreshBooks
 
                 if (condition.Operation == BinaryOperation.Equals)
                 {
-                    Devart.Data.ColumnDefinition column = table.GetParameter(((SqlColumn)condition.Left).Name);
+                    Devart.Data.ColumnDefinition column = table.GetTable(((SqlColumn)condition.Left).Name);
                     if (column.Name != columnName)
                         return null;
                     return condition;

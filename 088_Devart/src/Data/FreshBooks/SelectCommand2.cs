@@ -20,12 +20,12 @@ namespace Devart.Data.FreshBooks
     /// </summary>
     protected override SqlSelect RewriteSelect(SqlSelect query)
     {
-      return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetModel(), query, false);
+      return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetMetadataSource(), query, false);
     }
 
     protected override SqlSelect RewriteTempSelect(SqlSelect query)
     {
-      return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetModel(), query, true);
+      return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetMetadataSource(), query, true);
     }
 
     protected override IDataReaderCore BuildSelectCommand(SqlSelect query)

@@ -21,13 +21,13 @@ namespace Devart.Data.FreshBooks
     /// </summary>
     protected override List<ColumnMetadata> GetAdditionalColumns(ISchemaProvider table, SqlDmlStatement statement)
     {
-      List<Devart.Data.ColumnDefinition> columns = null;
+      List<ColumnMetadata> columns = null;
       if (table.Name == "TimeEntry")
       {
-        columns = new List<Devart.Data.ColumnDefinition>();
-        columns.Add(table.GetColumn("IsLogged"));
-        columns.Add(table.GetColumn("StartedAt"));
-        columns.Add(table.GetColumn("Duration"));
+        columns = new List<ColumnMetadata>();
+        columns.Add(table.GetTable("IsLogged"));
+        columns.Add(table.GetTable("StartedAt"));
+        columns.Add(table.GetTable("Duration"));
       }
       return columns;
     }
@@ -105,8 +105,8 @@ namespace Devart.Data.FreshBooks
           {
             foreach (string name in combined.KeyNames)
             {
-              ColumnDefinition column = (ColumnDefinition)this.TargetTable.GetColumn(name);
-              command["@p_" + column.GetName()].Value = (object)result;
+              ColumnDefinition column = (ColumnDefinition)this.TargetTable.GetTable(name);
+              command["@p_" + column.Name].Value = (object)result;
             }
           }
           foreach (DataObjectBase item in combined.Items)
