@@ -167,7 +167,7 @@ namespace Devart.Data.FreshBooks
         // Computed columns cannot be requested from the API.
         if (expr.IsExpression)
           return null;
-        Devart.Data.ColumnDefinition column = currentObj.GetTable(expr.Name);
+        Devart.Data.ColumnDefinition column = (Devart.Data.ColumnDefinition)currentObj.GetTable(expr.Name);
         // GetField is assumed to find the column; no null check is made here.
         if (isSearch && !column.Filterable)
           return null;
