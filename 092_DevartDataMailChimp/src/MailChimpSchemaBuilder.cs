@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.MailChimp
 {
-  internal sealed class MailChimpSchemaBuilder : SchemaBuilderBase
+  internal sealed class MailChimpSchemaBuilder : SchemaObjectCache
   {
     private MailChimpConnection connection;
     private MergeFieldsOptions mergeFieldsOptions;
@@ -310,54 +310,54 @@ namespace Devart.Data.MailChimp
         MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference_CampaignFeedbacks = obj.CreateChildReference("CampaignFeedbacks");
-      reference_CampaignFeedbacks.AddKey(reference_FieldId);
+      reference_CampaignFeedbacks.AddUniqueKey(reference_FieldId);
       reference_CampaignFeedbacks.ReferenceObjectName = "CampaignFeedbacks";
       reference_CampaignFeedbacks.ReferenceObjectFieldName = "CampaignId";
 
       var reference_SentTo = obj.CreateChildReference("SentTo");
-      reference_SentTo.AddKey(reference_FieldId);
+      reference_SentTo.AddUniqueKey(reference_FieldId);
       reference_SentTo.ReferenceObjectName = "SentTo";
       reference_SentTo.ReferenceObjectFieldName = "CampaignId";
 
       var reference_Clicked = obj.CreateChildReference("Clicked");
-      reference_Clicked.AddKey(reference_FieldId);
+      reference_Clicked.AddUniqueKey(reference_FieldId);
       reference_Clicked.ReferenceObjectName = "Clicked";
       reference_Clicked.ReferenceObjectFieldName = "CampaignId";
 
       var reference_ClickedMembers = obj.CreateChildReference("ClickedMembers");
-      reference_ClickedMembers.AddKey(reference_FieldId);
+      reference_ClickedMembers.AddUniqueKey(reference_FieldId);
       reference_ClickedMembers.ReferenceObjectName = "ClickedMembers";
       reference_ClickedMembers.ReferenceObjectFieldName = "CampaignId";
 
       var reference_Locations = obj.CreateChildReference("Locations");
-      reference_Locations.AddKey(reference_FieldId);
+      reference_Locations.AddUniqueKey(reference_FieldId);
       reference_Locations.ReferenceObjectName = "Locations";
       reference_Locations.ReferenceObjectFieldName = "CampaignId";
 
       var reference_CampaignAbuses = obj.CreateChildReference("CampaignAbuses");
-      reference_CampaignAbuses.AddKey(reference_FieldId);
+      reference_CampaignAbuses.AddUniqueKey(reference_FieldId);
       reference_CampaignAbuses.ReferenceObjectName = "CampaignAbuses";
       reference_CampaignAbuses.ReferenceObjectFieldName = "CampaignId";
 
       var reference_CampaignAdvices = obj.CreateChildReference("CampaignAdvices");
-      reference_CampaignAdvices.AddKey(reference_FieldId);
+      reference_CampaignAdvices.AddUniqueKey(reference_FieldId);
       reference_CampaignAdvices.ReferenceObjectName = "CampaignAdvices";
       reference_CampaignAdvices.ReferenceObjectFieldName = "CampaignId";
 
       var reference_CampaignUnsubscribedMembers = obj.CreateChildReference("CampaignUnsubscribedMembers");
-      reference_CampaignUnsubscribedMembers.AddKey(reference_FieldId);
+      reference_CampaignUnsubscribedMembers.AddUniqueKey(reference_FieldId);
       reference_CampaignUnsubscribedMembers.ReferenceObjectName = "CampaignUnsubscribedMembers";
       reference_CampaignUnsubscribedMembers.ReferenceObjectFieldName = "CampaignId";
 
       var reference_ListMemberActivities = obj.CreateChildReference("ListMemberActivities");
-      reference_ListMemberActivities.AddKey(reference_FieldId);
+      reference_ListMemberActivities.AddUniqueKey(reference_FieldId);
       reference_ListMemberActivities.ReferenceObjectName = "ListMemberActivities";
       reference_ListMemberActivities.ReferenceObjectFieldName = "CampaignId";
 
       // A second link to ListMemberActivities, through ParentCampaignId, so activity rows reached
       // through a child campaign can also be tied to their parent.
       var reference_ListMemberActivities_ParentCampaign = obj.CreateChildReference("ListMemberActivities_ParentCampaign");
-      reference_ListMemberActivities_ParentCampaign.AddKey(reference_FieldId);
+      reference_ListMemberActivities_ParentCampaign.AddUniqueKey(reference_FieldId);
       reference_ListMemberActivities_ParentCampaign.ReferenceObjectName = "ListMemberActivities";
       reference_ListMemberActivities_ParentCampaign.ReferenceObjectFieldName = "ParentCampaignId";
 
@@ -430,7 +430,7 @@ namespace Devart.Data.MailChimp
       field_ListId.SupportedFilterOperation = FilterOperation.Equality;
 
       var reference = obj.CreateReference("Lists");
-      reference.AddKey(field_ListId);
+      reference.AddUniqueKey(field_ListId);
       reference.ReferenceObjectName = "Lists";
       reference.ReferenceObjectFieldName = "Id";
 
@@ -440,7 +440,7 @@ namespace Devart.Data.MailChimp
       field_FolderId.SupportedFilterOperation = FilterOperation.Equality;
 
       var reference2 = obj.CreateReference("CampaignFolders");
-      reference2.AddKey(field_FolderId);
+      reference2.AddUniqueKey(field_FolderId);
       reference2.ReferenceObjectName = "CampaignFolders";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -449,7 +449,7 @@ namespace Devart.Data.MailChimp
       field_TemplateId.Updateable = false;
 
       var reference3 = obj.CreateReference("Templates");
-      reference3.AddKey(field_TemplateId);
+      reference3.AddUniqueKey(field_TemplateId);
       reference3.ReferenceObjectName = "Templates";
       reference3.ReferenceObjectFieldName = "Id";
 
@@ -616,7 +616,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference1 = obj.CreateChildReference("Campaigns");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "Campaigns";
       reference1.ReferenceObjectFieldName = "FolderId";
 
@@ -632,7 +632,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
       var reference1 = obj.CreateChildReference("Files");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "Files";
       reference1.ReferenceObjectFieldName = "FolderId";
 
@@ -660,7 +660,7 @@ namespace Devart.Data.MailChimp
       field_FolderId.Sortable = true;
 
       var reference = obj.CreateReference("Folders");
-      reference.AddKey(field_FolderId);
+      reference.AddUniqueKey(field_FolderId);
       reference.ReferenceObjectName = "Folders";
       reference.ReferenceObjectFieldName = "Id";
 
@@ -708,7 +708,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "feedback_id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
       var reference1 = obj.CreateChildReference("CampaignFeedbacks");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "CampaignFeedbacks";
       reference1.ReferenceObjectFieldName = "ParentId";
 
@@ -720,7 +720,7 @@ namespace Devart.Data.MailChimp
       field_CampaignId.ReturningApiName = "campaign_id";
 
       var reference2 = obj.CreateReference("Campaigns");
-      reference2.AddKey(field_CampaignId);
+      reference2.AddUniqueKey(field_CampaignId);
       reference2.ReferenceObjectName = "Campaigns";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -729,7 +729,7 @@ namespace Devart.Data.MailChimp
       var field_ParentId = CreateField(obj, "ParentId", "parent_id", MailChimpNativeType.Long, FilterOperation.None, 100);
 
       var reference3 = obj.CreateReference("CampaignFeedbackss");
-      reference3.AddKey(field_ParentId);
+      reference3.AddUniqueKey(field_ParentId);
       reference3.ReferenceObjectName = "CampaignFeedbacks";
       reference3.ReferenceObjectFieldName = "Id";
 
@@ -762,7 +762,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
       var reference1 = obj.CreateChildReference("Campaigns");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "Campaigns";
       reference1.ReferenceObjectFieldName = "TemplateId";
 
@@ -771,7 +771,7 @@ namespace Devart.Data.MailChimp
       var field_FolderId = CreateField(obj, "FolderId", "folder_id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
 
       var reference2 = obj.CreateReference("TemplateFolders");
-      reference2.AddKey(field_FolderId);
+      reference2.AddUniqueKey(field_FolderId);
       reference2.ReferenceObjectName = "TemplateFolders";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -816,7 +816,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference1 = obj.CreateChildReference("Templates");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "Templates";
       reference1.ReferenceObjectFieldName = "FolderId";
 
@@ -831,127 +831,127 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference1 = obj.CreateChildReference("Campaigns");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "Campaigns";
       reference1.ReferenceObjectFieldName = "ListId";
 
       var reference2 = obj.CreateChildReference("Conversations");
-      reference2.AddKey(field_Id);
+      reference2.AddUniqueKey(field_Id);
       reference2.ReferenceObjectName = "Conversations";
       reference2.ReferenceObjectFieldName = "ListId";
 
       var reference3 = obj.CreateChildReference("ConversationMessages");
-      reference3.AddKey(field_Id);
+      reference3.AddUniqueKey(field_Id);
       reference3.ReferenceObjectName = "ConversationMessages";
       reference3.ReferenceObjectFieldName = "ListId";
 
       var reference4 = obj.CreateChildReference("ClickedMembers");
-      reference4.AddKey(field_Id);
+      reference4.AddUniqueKey(field_Id);
       reference4.ReferenceObjectName = "ClickedMembers";
       reference4.ReferenceObjectFieldName = "ListId";
 
       var reference5 = obj.CreateChildReference("Automations");
-      reference5.AddKey(field_Id);
+      reference5.AddUniqueKey(field_Id);
       reference5.ReferenceObjectName = "Automations";
       reference5.ReferenceObjectFieldName = "ListId";
 
       var reference6 = obj.CreateChildReference("AutomationEmails");
-      reference6.AddKey(field_Id);
+      reference6.AddUniqueKey(field_Id);
       reference6.ReferenceObjectName = "AutomationEmails";
       reference6.ReferenceObjectFieldName = "ListId";
 
       var reference7 = obj.CreateChildReference("ListClients");
-      reference7.AddKey(field_Id);
+      reference7.AddUniqueKey(field_Id);
       reference7.ReferenceObjectName = "ListClients";
       reference7.ReferenceObjectFieldName = "ListId";
 
       var reference8 = obj.CreateChildReference("ListActivities");
-      reference8.AddKey(field_Id);
+      reference8.AddUniqueKey(field_Id);
       reference8.ReferenceObjectName = "ListActivities";
       reference8.ReferenceObjectFieldName = "ListId";
 
       var reference9 = obj.CreateChildReference("SentTo");
-      reference9.AddKey(field_Id);
+      reference9.AddUniqueKey(field_Id);
       reference9.ReferenceObjectName = "ListId";
       reference9.ReferenceObjectFieldName = "CampaignId";
 
       var reference10 = obj.CreateChildReference("ListMembers");
-      reference10.AddKey(field_Id);
+      reference10.AddUniqueKey(field_Id);
       reference10.ReferenceObjectName = "ListMembers";
       reference10.ReferenceObjectFieldName = "ListId";
 
       var reference11 = obj.CreateChildReference("ListMergeFields");
-      reference11.AddKey(field_Id);
+      reference11.AddUniqueKey(field_Id);
       reference11.ReferenceObjectName = "ListMergeFields";
       reference11.ReferenceObjectFieldName = "ListId";
 
       var reference12 = obj.CreateChildReference("ListMemberNotes");
-      reference12.AddKey(field_Id);
+      reference12.AddUniqueKey(field_Id);
       reference12.ReferenceObjectName = "ListMemberNotes";
       reference12.ReferenceObjectFieldName = "ListId";
 
       var reference13 = obj.CreateChildReference("ListMemberGoals");
-      reference13.AddKey(field_Id);
+      reference13.AddUniqueKey(field_Id);
       reference13.ReferenceObjectName = "ListMemberGoals";
       reference13.ReferenceObjectFieldName = "ListId";
 
       var reference14 = obj.CreateChildReference("ListMemberActivities");
-      reference14.AddKey(field_Id);
+      reference14.AddUniqueKey(field_Id);
       reference14.ReferenceObjectName = "ListMemberActivities";
       reference14.ReferenceObjectFieldName = "ListId";
 
       var reference15 = obj.CreateChildReference("ListMemberTags");
-      reference15.AddKey(field_Id);
+      reference15.AddUniqueKey(field_Id);
       reference15.ReferenceObjectName = "ListMemberTags";
       reference15.ReferenceObjectFieldName = "ListId";
 
       var reference16 = obj.CreateChildReference("InterestGroupCategories");
-      reference16.AddKey(field_Id);
+      reference16.AddUniqueKey(field_Id);
       reference16.ReferenceObjectName = "InterestGroupCategories";
       reference16.ReferenceObjectFieldName = "ListId";
 
       var reference17 = obj.CreateChildReference("InterestGroups");
-      reference17.AddKey(field_Id);
+      reference17.AddUniqueKey(field_Id);
       reference17.ReferenceObjectName = "InterestGroups";
       reference17.ReferenceObjectFieldName = "ListId";
 
       var reference18 = obj.CreateChildReference("StaticSegments");
-      reference18.AddKey(field_Id);
+      reference18.AddUniqueKey(field_Id);
       reference18.ReferenceObjectName = "StaticSegments";
       reference18.ReferenceObjectFieldName = "ListId";
 
       var reference19 = obj.CreateChildReference("StaticSegmentMembers");
-      reference19.AddKey(field_Id);
+      reference19.AddUniqueKey(field_Id);
       reference19.ReferenceObjectName = "StaticSegmentMembers";
       reference19.ReferenceObjectFieldName = "ListId";
 
       var reference20 = obj.CreateChildReference("SavedSegments");
-      reference20.AddKey(field_Id);
+      reference20.AddUniqueKey(field_Id);
       reference20.ReferenceObjectName = "SavedSegments";
       reference20.ReferenceObjectFieldName = "ListId";
 
       var reference21 = obj.CreateChildReference("ListWebhooks");
-      reference21.AddKey(field_Id);
+      reference21.AddUniqueKey(field_Id);
       reference21.ReferenceObjectName = "ListWebhooks";
       reference21.ReferenceObjectFieldName = "ListId";
 
       var reference22 = obj.CreateChildReference("TwitterLeadGenerationCards");
-      reference22.AddKey(field_Id);
+      reference22.AddUniqueKey(field_Id);
       reference22.ReferenceObjectName = "TwitterLeadGenerationCards";
       reference22.ReferenceObjectFieldName = "ListId";
 
       var reference23 = obj.CreateChildReference("CampaignAbuses");
-      reference23.AddKey(field_Id);
+      reference23.AddUniqueKey(field_Id);
       reference23.ReferenceObjectName = "CampaignAbuses";
       reference23.ReferenceObjectFieldName = "ListId";
 
       var reference24 = obj.CreateChildReference("CampaignUnsubscribedMembers");
-      reference24.AddKey(field_Id);
+      reference24.AddUniqueKey(field_Id);
       reference24.ReferenceObjectName = "CampaignUnsubscribedMembers";
       reference24.ReferenceObjectFieldName = "ListId";
 
       var reference25 = obj.CreateChildReference("ListMemberInterests");
-      reference25.AddKey(field_Id);
+      reference25.AddUniqueKey(field_Id);
       reference25.ReferenceObjectName = "ListMemberInterests";
       reference25.ReferenceObjectFieldName = "ListId";
 
@@ -1084,7 +1084,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "unique_email_id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference = obj.CreateChildReference("ListMemberInterests");
-      reference.AddKey(field_Id);
+      reference.AddUniqueKey(field_Id);
       reference.ReferenceObjectName = "ListMemberInterests";
       reference.ReferenceObjectFieldName = "ListMemberId";
 
@@ -1100,7 +1100,7 @@ namespace Devart.Data.MailChimp
       field_ListId.UniqueKeyName = "UK_" + obj.GetNativeName();
 
       var reference1 = obj.CreateReference("Lists");
-      reference1.AddKey(field_ListId);
+      reference1.AddUniqueKey(field_ListId);
       reference1.ReferenceObjectName = "Lists";
       reference1.ReferenceObjectFieldName = "Id";
 
@@ -1195,7 +1195,7 @@ namespace Devart.Data.MailChimp
         MailChimpNativeType.Long, true, 100, false);
 
       var lastNoteReference = obj.CreateReference("ListMemberNotes");
-      lastNoteReference.AddKey(field_LastNoteId);
+      lastNoteReference.AddUniqueKey(field_LastNoteId);
       lastNoteReference.ReferenceObjectName = "ListMemberNotes";
       lastNoteReference.ReferenceObjectFieldName = "Id";
 
@@ -1249,7 +1249,7 @@ namespace Devart.Data.MailChimp
       selectStatement1.From = new SqlTable("Lists");
       // The column list for the Lists query is taken from the ListMergeFields definition. This
       // works only while both tables have a column named exactly "Id".
-      foreach (IColumn keyField in mlistfieldsObj.GetColumns().Where(delegate(IColumn f) { return f.Name == "Id"; }))
+      foreach (ISerializable keyField in mlistfieldsObj.GetColumns().Where(delegate(ISerializable f) { return f.Name == "Id"; }))
         selectStatement1.AddColumn(new SqlColumn() { Name = keyField.Name });
 
       var r1 = connection.CreateCommand(selectStatement1, true);
@@ -1274,7 +1274,7 @@ namespace Devart.Data.MailChimp
         selectStatement2.From = new SqlTable("ListMergeFields");
         // Only the columns read below are selected. Renaming any of them in
         // BuildFieldsForListMergeFields breaks GetOrdinal here.
-        foreach (IColumn keyField in mlistfieldsObj.GetColumns().Where(delegate(IColumn f) {
+        foreach (ISerializable keyField in mlistfieldsObj.GetColumns().Where(delegate(ISerializable f) {
           return f.Name == "ListId" || f.Name == "Tag" || f.Name == "Name" || f.Name == "Required" ||
                 f.Name == "DefaultValue" || f.Name == "Type" || f.Name == "Choices";
         }))
@@ -1460,7 +1460,7 @@ namespace Devart.Data.MailChimp
         {
           // A merge field whose name matches a built-in column such as Email or Status is not
           // added. The built-in column keeps that name.
-          if (!obj.ContainsField(field1.Name))
+          if (!obj.HasTable(field1.Name))
           {
             // Two distinct names that map to the same tag would write the same merge_fields key.
             // Each one finds the other here, so both are skipped. Example: Name "First" with tag
@@ -1548,7 +1548,7 @@ namespace Devart.Data.MailChimp
       field_ListId.ReturningApiName = "list_id";
 
       var reference1 = obj.CreateReference("Lists");
-      reference1.AddKey(field_ListId);
+      reference1.AddUniqueKey(field_ListId);
       reference1.ReferenceObjectName = "Lists";
       reference1.ReferenceObjectFieldName = "Id";
 
@@ -1605,7 +1605,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
       var reference1 = obj.CreateChildReference("ListMembers");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "ListMembers";
       reference1.ReferenceObjectFieldName = "LastNoteId";
 
@@ -1620,7 +1620,7 @@ namespace Devart.Data.MailChimp
       field_ListId.ReturningApiName = "list_id";
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -1641,7 +1641,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference1 = obj.CreateChildReference("InterestGroups");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "InterestGroups";
       reference1.ReferenceObjectFieldName = "InterestGroupCategoryId";
 
@@ -1649,7 +1649,7 @@ namespace Devart.Data.MailChimp
       field_ListId.ReturningApiName = "list_id";
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -1675,7 +1675,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference1 = obj.CreateChildReference("ListMemberInterests");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "ListMemberInterests";
       reference1.ReferenceObjectFieldName = "InterestGroupId";
 
@@ -1683,7 +1683,7 @@ namespace Devart.Data.MailChimp
       field_ListId.ReturningApiName = "list_id";
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -1692,7 +1692,7 @@ namespace Devart.Data.MailChimp
       field_InterestGroupCategoryId.ReturningApiName = "category_id";
 
       var reference3 = obj.CreateReference("InterestGroupCategories");
-      reference3.AddKey(field_InterestGroupCategoryId);
+      reference3.AddUniqueKey(field_InterestGroupCategoryId);
       reference3.ReferenceObjectName = "InterestGroupCategories";
       reference3.ReferenceObjectFieldName = "Id";
 
@@ -1710,7 +1710,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
       var reference1 = obj.CreateChildReference("StaticSegmentMembers");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "StaticSegmentMembers";
       reference1.ReferenceObjectFieldName = "SegmentId";
 
@@ -1718,7 +1718,7 @@ namespace Devart.Data.MailChimp
       field_ListId.ReturningApiName = "list_id";
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -1746,7 +1746,7 @@ namespace Devart.Data.MailChimp
       field_StaticSegmentId.ReturningApiName = "segment_id";
 
       var reference1 = obj.CreateReference("StaticSegments");
-      reference1.AddKey(field_StaticSegmentId);
+      reference1.AddUniqueKey(field_StaticSegmentId);
       reference1.ReferenceObjectName = "StaticSegments";
       reference1.ReferenceObjectFieldName = "Id";
 
@@ -1754,7 +1754,7 @@ namespace Devart.Data.MailChimp
       field_ListId.ReturningApiName = "list_id";
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -1770,7 +1770,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.None, -1, true);
 
       var reference = obj.CreateChildReference("SavedSegmentMembers");
-      reference.AddKey(field_Id);
+      reference.AddUniqueKey(field_Id);
       reference.ReferenceObjectName = "SavedSegmentMembers";
       reference.ReferenceObjectFieldName = "SegmentId";
 
@@ -1778,7 +1778,7 @@ namespace Devart.Data.MailChimp
       field_ListId.ReturningApiName = "list_id";
 
       var reference1 = obj.CreateReference("Lists");
-      reference1.AddKey(field_ListId);
+      reference1.AddUniqueKey(field_ListId);
       reference1.ReferenceObjectName = "Lists";
       reference1.ReferenceObjectFieldName = "Id";
 
@@ -1811,7 +1811,7 @@ namespace Devart.Data.MailChimp
       var field_ListId = CreateRequiredField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
       field_ListId.ReturningApiName = "list_id";
       var reference1 = obj.CreateReference("Lists");
-      reference1.AddKey(field_ListId);
+      reference1.AddUniqueKey(field_ListId);
       reference1.ReferenceObjectName = "Lists";
       reference1.ReferenceObjectFieldName = "Id";
 
@@ -1844,14 +1844,14 @@ namespace Devart.Data.MailChimp
       field_SegmentId.Primary = true;
 
       var reference1 = obj.CreateReference("SavedSegments");
-      reference1.AddKey(field_SegmentId);
+      reference1.AddUniqueKey(field_SegmentId);
       reference1.ReferenceObjectName = "SavedSegments";
       reference1.ReferenceObjectFieldName = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50);
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -1866,7 +1866,7 @@ namespace Devart.Data.MailChimp
         MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference2 = obj.CreateReference("ListMembers");
-      reference2.AddKey(field_ListMemberId);
+      reference2.AddUniqueKey(field_ListMemberId);
       reference2.ReferenceObjectName = "ListMembers";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -1874,14 +1874,14 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 50, true);
 
       var reference3 = obj.CreateReference("InterestGroups");
-      reference3.AddKey(field_InterestGroupId);
+      reference3.AddUniqueKey(field_InterestGroupId);
       reference3.ReferenceObjectName = "InterestGroups";
       reference3.ReferenceObjectFieldName = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50);
 
       var reference4 = obj.CreateReference("Lists");
-      reference4.AddKey(field_ListId);
+      reference4.AddUniqueKey(field_ListId);
       reference4.ReferenceObjectName = "Lists";
       reference4.ReferenceObjectFieldName = "Id";
 
@@ -1893,14 +1893,14 @@ namespace Devart.Data.MailChimp
       var field_LinkId = CreateField(obj, "LinkId", "id", MailChimpNativeType.String, FilterOperation.None, 50, true);
 
       var reference1 = obj.CreateChildReference("ClickedMembers");
-      reference1.AddKey(field_LinkId);
+      reference1.AddUniqueKey(field_LinkId);
       reference1.ReferenceObjectName = "ClickedMembers";
       reference1.ReferenceObjectFieldName = "LinkId";
 
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
 
       var reference2 = obj.CreateReference("Campaigns");
-      reference2.AddKey(field_CampaignId);
+      reference2.AddUniqueKey(field_CampaignId);
       reference2.ReferenceObjectName = "Campaigns";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -1927,7 +1927,7 @@ namespace Devart.Data.MailChimp
       var field_LinkId = CreateField(obj, "LinkId", "id", MailChimpNativeType.String, FilterOperation.None, 50, true);
 
       var reference1 = obj.CreateReference("Clicked");
-      reference1.AddKey(field_LinkId);
+      reference1.AddUniqueKey(field_LinkId);
       reference1.ReferenceObjectName = "Clicked";
       reference1.ReferenceObjectFieldName = "LinkId";
 
@@ -1936,14 +1936,14 @@ namespace Devart.Data.MailChimp
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
 
       var reference2 = obj.CreateReference("Campaigns");
-      reference2.AddKey(field_CampaignId);
+      reference2.AddUniqueKey(field_CampaignId);
       reference2.ReferenceObjectName = "Campaigns";
       reference2.ReferenceObjectFieldName = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "list_id", MailChimpNativeType.String, FilterOperation.None, 50, false);
 
       var reference3 = obj.CreateReference("Lists");
-      reference3.AddKey(field_ListId);
+      reference3.AddUniqueKey(field_ListId);
       reference3.ReferenceObjectName = "Lists";
       reference3.ReferenceObjectFieldName = "Id";
 
@@ -1956,21 +1956,21 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference1 = obj.CreateChildReference("ConversationMessages");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "ConversationMessages";
       reference1.ReferenceObjectFieldName = "ConversationId";
 
       var field_CampaignId = CreateField(obj, "CampaignId", "campaign_id", MailChimpNativeType.String, FilterOperation.Equality, 50);
 
       var reference2 = obj.CreateReference("Campaigns");
-      reference2.AddKey(field_CampaignId);
+      reference2.AddUniqueKey(field_CampaignId);
       reference2.ReferenceObjectName = "Campaigns";
       reference2.ReferenceObjectFieldName = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "list_id", MailChimpNativeType.String, FilterOperation.Equality, 50);
 
       var reference3 = obj.CreateReference("Lists");
-      reference3.AddKey(field_ListId);
+      reference3.AddUniqueKey(field_ListId);
       reference3.ReferenceObjectName = "Lists";
       reference3.ReferenceObjectFieldName = "Id";
 
@@ -2016,14 +2016,14 @@ namespace Devart.Data.MailChimp
       field_ConversationId.Nullable = false;
 
       var reference1 = obj.CreateReference("Conversations");
-      reference1.AddKey(field_ConversationId);
+      reference1.AddUniqueKey(field_ConversationId);
       reference1.ReferenceObjectName = "Conversations";
       reference1.ReferenceObjectFieldName = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "list_id", MailChimpNativeType.String, FilterOperation.Equality, 50);
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -2051,7 +2051,7 @@ namespace Devart.Data.MailChimp
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference1 = obj.CreateChildReference("AutomationEmails");
-      reference1.AddKey(field_Id);
+      reference1.AddUniqueKey(field_Id);
       reference1.ReferenceObjectName = "AutomationEmails";
       reference1.ReferenceObjectFieldName = "AutomationId";
 
@@ -2094,7 +2094,7 @@ namespace Devart.Data.MailChimp
       var field_ListId = CreateField(obj, "ListId", "list_id", "recipients", MailChimpNativeType.String, true, 50, false);
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
       
@@ -2147,7 +2147,7 @@ namespace Devart.Data.MailChimp
       field_AutomationId.Nullable = false;
       
       var reference1 = obj.CreateReference("Automations");
-      reference1.AddKey(field_AutomationId);
+      reference1.AddUniqueKey(field_AutomationId);
       reference1.ReferenceObjectName = "Automations";
       reference1.ReferenceObjectFieldName = "Id";
 
@@ -2174,14 +2174,14 @@ namespace Devart.Data.MailChimp
       var field_ListId = CreateField(obj, "ListId", "list_id", "recipients", MailChimpNativeType.String, true, 50, false);
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
       var field_TemplateId = CreateField(obj, "TemplateId", "template_id", "settings", MailChimpNativeType.Long, false, 100, false);
 
       var reference3 = obj.CreateReference("Templates");
-      reference3.AddKey(field_TemplateId);
+      reference3.AddUniqueKey(field_TemplateId);
       reference3.ReferenceObjectName = "Templates";
       reference3.ReferenceObjectFieldName = "Id";
 
@@ -2297,7 +2297,7 @@ namespace Devart.Data.MailChimp
       field_ListId.Nullable = false;
       
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -2312,7 +2312,7 @@ namespace Devart.Data.MailChimp
       field_ListId.Nullable = false;
       
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -2343,7 +2343,7 @@ namespace Devart.Data.MailChimp
       field_CampaignId.Nullable = false;
       
       var reference3 = obj.CreateReference("Campaigns");
-      reference3.AddKey(field_CampaignId);
+      reference3.AddUniqueKey(field_CampaignId);
       reference3.ReferenceObjectName = "Campaigns";
       reference3.ReferenceObjectFieldName = "Id";
 
@@ -2360,7 +2360,7 @@ namespace Devart.Data.MailChimp
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference3 = obj.CreateReference("Campaigns");
-      reference3.AddKey(field_CampaignId);
+      reference3.AddUniqueKey(field_CampaignId);
       reference3.ReferenceObjectName = "Campaigns";
       reference3.ReferenceObjectFieldName = "Id";
 
@@ -2374,7 +2374,7 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 50);
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -2417,7 +2417,7 @@ namespace Devart.Data.MailChimp
         FilterOperation.Equality, 50);
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -2446,7 +2446,7 @@ namespace Devart.Data.MailChimp
       field_ListId.Primary = true;
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -2472,7 +2472,7 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 50);
 
       var reference1 = obj.CreateReference("Campaigns");
-      reference1.AddKey(field_CampaignId);
+      reference1.AddUniqueKey(field_CampaignId);
       reference1.ReferenceObjectName = "Campaigns";
       reference1.ReferenceObjectFieldName = "Id";
 
@@ -2486,7 +2486,7 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 50);
 
       var reference3 = obj.CreateReference("ParentCampaigns");
-      reference3.AddKey(field_ParentCampaignId);
+      reference3.AddUniqueKey(field_ParentCampaignId);
       reference3.ReferenceObjectName = "Campaigns";
       reference3.ReferenceObjectFieldName = "Id";
 
@@ -2510,7 +2510,7 @@ namespace Devart.Data.MailChimp
         FilterOperation.Equality, 50);
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -2526,7 +2526,7 @@ namespace Devart.Data.MailChimp
       field_ListId.ReturningApiName = "list_id";
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -2564,14 +2564,14 @@ namespace Devart.Data.MailChimp
       field_CampaignId.Nullable = false;
       
       var reference1 = obj.CreateReference("Campaigns");
-      reference1.AddKey(field_CampaignId);
+      reference1.AddUniqueKey(field_CampaignId);
       reference1.ReferenceObjectName = "Campaigns";
       reference1.ReferenceObjectFieldName = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "list_id", MailChimpNativeType.String, FilterOperation.None, 50);
 
       var reference2 = obj.CreateReference("Lists");
-      reference2.AddKey(field_ListId);
+      reference2.AddUniqueKey(field_ListId);
       reference2.ReferenceObjectName = "Lists";
       reference2.ReferenceObjectFieldName = "Id";
 
@@ -2591,7 +2591,7 @@ namespace Devart.Data.MailChimp
       field_CampaignId.Nullable = false;
       
       var reference1 = obj.CreateReference("Campaigns");
-      reference1.AddKey(field_CampaignId);
+      reference1.AddUniqueKey(field_CampaignId);
       reference1.ReferenceObjectName = "Campaigns";
       reference1.ReferenceObjectFieldName = "Id";
 
@@ -2611,7 +2611,7 @@ namespace Devart.Data.MailChimp
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var reference4 = obj.CreateReference("Campaigns");
-      reference4.AddKey(field_CampaignId);
+      reference4.AddUniqueKey(field_CampaignId);
       reference4.ReferenceObjectName = "Campaigns";
       reference4.ReferenceObjectFieldName = "Id";
 
@@ -2624,7 +2624,7 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 50);
 
       var reference3 = obj.CreateReference("Lists");
-      reference3.AddKey(field_ListId);
+      reference3.AddUniqueKey(field_ListId);
       reference3.ReferenceObjectName = "Lists";
       reference3.ReferenceObjectFieldName = "Id";
 
@@ -2640,7 +2640,7 @@ namespace Devart.Data.MailChimp
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
 
       var reference5 = obj.CreateReference("Campaigns");
-      reference5.AddKey(field_CampaignId);
+      reference5.AddUniqueKey(field_CampaignId);
       reference5.ReferenceObjectName = "Campaigns";
       reference5.ReferenceObjectFieldName = "Id";
 
@@ -2652,7 +2652,7 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 50);
 
       var reference3 = obj.CreateReference("Lists");
-      reference3.AddKey(field_ListId);
+      reference3.AddUniqueKey(field_ListId);
       reference3.ReferenceObjectName = "Lists";
       reference3.ReferenceObjectFieldName = "Id";
 

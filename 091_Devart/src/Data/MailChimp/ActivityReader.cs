@@ -3,7 +3,7 @@ namespace Devart.Data.MailChimp
 {
     internal class ActivityReader : PagedDataReader
     {
-        internal ActivityReader(IApiConnection connection, Devart.Data.EntityBase entity, Devart.Data.FieldCollection fields, ApiRequestSettings settings, Devart.Data.CommandContext command)
+        internal ActivityReader(IApiConnection connection, Devart.Data.ISchemaProvider entity, Devart.Data.ColumnInfoCollection fields, ApiRequestSettings settings, Devart.Data.IParameterCollection command)
             : base(connection, entity, fields, settings, command)
         { }
 

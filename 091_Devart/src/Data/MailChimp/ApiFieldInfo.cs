@@ -8,7 +8,7 @@ namespace Devart.Data.MailChimp
 	/// Field metadata with the API names used in requests and responses, filter support and the
 	/// lists a custom field belongs to.
 	/// </summary>
-	internal sealed class ApiFieldInfo : Column2
+	internal sealed class ApiFieldInfo : ColumnDefinition
 	{
 		private FilterOperation supportedFilterOperation;
 
@@ -110,9 +110,9 @@ namespace Devart.Data.MailChimp
 			CustomFieldLists = new List<string>();
 		}
 
-		public override void Serialize(BinaryWriter A_0)
+		public override void Write(BinaryWriter A_0)
 		{
-			base.Serialize(A_0);
+			base.Write(A_0);
 			// Null strings are written as empty, so after a round trip null names come back as
 			// empty strings.
 			A_0.Write((ApiName != null) ? ApiName : string.Empty);
@@ -134,9 +134,9 @@ namespace Devart.Data.MailChimp
 			}
 		}
 
-		public override void Deserialize(BinaryReader A_0)
+		public override void Read(BinaryReader A_0)
 		{
-			base.Deserialize(A_0);
+			base.Read(A_0);
 			ApiName = A_0.ReadString();
 			ReturningApiName = A_0.ReadString();
 			ParentFieldName = A_0.ReadString();

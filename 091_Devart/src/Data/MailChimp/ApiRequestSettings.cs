@@ -156,7 +156,7 @@ namespace Devart.Data.MailChimp
 			SupportLimit = true;
 		}
 
-		protected override string h4(object A_0, System.Data.DbType A_1, ColumnBase A_2)
+		protected override string h4(object A_0, System.Data.DbType A_1, ColumnMetadata A_2)
 		{
 			if (A_2 != null && A_0 != null)
 			{
@@ -200,7 +200,7 @@ namespace Devart.Data.MailChimp
 		/// <summary>
 		/// Default values: -1 for type 4, an empty array for type 9, an empty object for type 8.
 		/// </summary>
-		protected override object ji(ColumnBase A_0)
+		protected override object ji(ColumnMetadata A_0)
 		{
 			if (A_0 != null)
 			{

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Devart.Common.Devart.Data.SqlShim1560838;
+using Devart.Common.Devart.Data.SqlShim1294312;
 using Devart.Data;
 
 namespace Devart.Data.MailChimp
@@ -10,7 +10,7 @@ namespace Devart.Data.MailChimp
 	/// <summary>
 	/// Table metadata; new tables start read-only and visible.
 	/// </summary>
-	internal sealed class ApiTableInfo : TableSchema
+	internal sealed class ApiTableInfo : EntityDefinition
 	{
 		private bool isReadOnly;
 
@@ -28,7 +28,7 @@ namespace Devart.Data.MailChimp
 
 		private string returnField;
 
-		public ApiTableInfo(SchemaBuilderBase A_0)
+		public ApiTableInfo(SchemaObjectCache A_0)
 			: base(A_0)
 		{
 			// Writable tables must set IsReadOnly to false explicitly.
@@ -138,7 +138,7 @@ namespace Devart.Data.MailChimp
 			return (ApiFieldInfo)AddField(A_0);
 		}
 
-		protected override Column2 CreateFieldInstance()
+		protected override ColumnDefinition CreateField()
 		{
 			return new ApiFieldInfo();
 		}
@@ -154,9 +154,9 @@ namespace Devart.Data.MailChimp
 			while (!string.IsNullOrEmpty(current.ValueLabel))
 			{
 				// Fields is taken from this table at every step, not from current.
-				ICollection<ColumnBase> fields = Fields;
+				ICollection<ColumnMetadata> fields = Fields;
 				// First throws if no field matches DefaultValue.
-				ApiFieldInfo field = (ApiFieldInfo)fields.First(delegate(ColumnBase column)
+				ApiFieldInfo field = (ApiFieldInfo)fields.First(delegate(ColumnMetadata column)
 				{
 					return ((ApiFieldInfo)column).Name == current.DefaultValue;
 				});
@@ -173,9 +173,9 @@ namespace Devart.Data.MailChimp
 			return result;
 		}
 
-		public override void Serialize(BinaryWriter A_0)
+		public override void Write(BinaryWriter A_0)
 		{
-			base.Serialize(A_0);
+			base.Write(A_0);
 			// The write order must match Deserialize; null strings come back as empty.
 			A_0.Write((TableApiName != null) ? TableApiName : string.Empty);
 			A_0.Write((ParentApiName != null) ? ParentApiName : string.Empty);
@@ -187,9 +187,9 @@ namespace Devart.Data.MailChimp
 			A_0.Write(IsVisible);
 		}
 
-		public override void Deserialize(BinaryReader A_0)
+		public override void Read(BinaryReader A_0)
 		{
-			base.Deserialize(A_0);
+			base.Read(A_0);
 			TableApiName = A_0.ReadString();
 			ParentApiName = A_0.ReadString();
 			IsSelectable = A_0.ReadBoolean();

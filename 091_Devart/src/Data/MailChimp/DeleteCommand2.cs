@@ -4,7 +4,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.MailChimp
 {
-    internal sealed class DeleteCommand2 : DeleteCommandBase<IApiConnection, CommandDescriptor>
+    internal sealed class DeleteCommand2 : DeleteBuilderBase<IApiConnection, ExpressionBase>
     {
         internal DeleteCommand2(IApiConnection context, SqlDelete dmlStatement)
             : base(context, dmlStatement)
@@ -12,18 +12,18 @@ namespace Devart.Data.MailChimp
         }
         #region Nested objects
 
-        private sealed class DeleteStatementExecutor : DeleteCommandBase<IApiConnection, CommandDescriptor>.DeleteExecutorBase
+        private sealed class DeleteStatementExecutor : DeleteBuilderBase<IApiConnection, ExpressionBase>.TableResolver
         {
             internal DeleteStatementExecutor(DeleteCommand2 owner, SqlDelete dmlStatement)
-                : base(owner.Context, dmlStatement)
+                : base(owner.GetConnection(), dmlStatement)
             {}
 
-            protected override CommandDescriptor CreateDeleteDescriptor(SqlDelete dmlStatement, CommandContext context)
+            protected override ExpressionBase CreateResult(SqlDelete dmlStatement, IParameterCollection context)
             {
                 return RequestFactory.CreateDmlRequest(DmlObject, dmlStatement, context);
             }
 
-            protected override ExecutionResult ExecuteDelete(CommandContext context)
+            protected override IDataRecordReader ReadResult(IParameterCollection context)
             {
                 try
                 {
@@ -49,7 +49,7 @@ namespace Devart.Data.MailChimp
 
         #region Methods
 
-        protected override Command CreateDeleteExecutor(SqlDelete dmlStatement)
+        protected override IDataReaderCore CreateSelectForStatement(SqlDelete dmlStatement)
         {
             return new DeleteStatementExecutor(this, dmlStatement);
         }
@@ -58,17 +58,17 @@ namespace Devart.Data.MailChimp
         /// List members and static segment members are keyed by EmailHash instead of primary
         /// columns; the field map keys of the table are appended in both cases.
         /// </summary>
-        protected override ColumnBase[] GetDeletableFields(EntityBase dmlObject)
+        protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider dmlObject)
         {
-            List<ColumnBase> list;
+            List<ColumnMetadata> list;
 
             if ((dmlObject.Name == "ListMembers") || (dmlObject.Name == "StaticSegmentMembers"))
             {
-                list = new List<ColumnBase>(dmlObject.Fields.Where(x => x.Name == "EmailHash"));
+                list = new List<ColumnMetadata>(dmlObject.Fields.Where(x => x.Name == "EmailHash"));
             }
             else
             {
-                list = new List<ColumnBase>(dmlObject.Fields.Where(x => x.Primary));
+                list = new List<ColumnMetadata>(dmlObject.Fields.Where(x => x.Primary));
             }
             
             list.AddRange(((ApiTableInfo)dmlObject).BuildFieldMap().Keys.ToArray<ApiFieldInfo>());

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Devart.Data.MailChimp
 {
-  internal sealed class FakeDeletedProcedure : StoredProcedureBase<IApiConnection>
+  internal sealed class FakeDeletedProcedure : StoredProcedureExecutor<IApiConnection>
   {
     private const string GetFakeDeletedName = "getfakedeleted";
 
@@ -17,7 +17,7 @@ namespace Devart.Data.MailChimp
     /// Only getfakedeleted, matched without regard to case, has a parameter list: a single string.
     /// Any other name gives null.
     /// </summary>
-    protected override List<System.Data.DbType> GetParameterTypes(string procName)
+    protected override List<System.Data.DbType> GetArgumentTypes(string procName)
     {
       switch (procName.ToLowerInvariant())
       {
@@ -27,14 +27,14 @@ namespace Devart.Data.MailChimp
       return null;
     }
 
-    protected override Command CreateProcedureExecutor(Expressions.SqlStoredProcedure dmlStatement)
+    protected override IDataReaderCore BuildCommand(Expressions.SqlStoredProcedure dmlStatement)
     {
       return new FakeDeletedProcedureExecutor(Context, dmlStatement);
     }
 
     #region Nested objects
 
-    private sealed class FakeDeletedProcedureExecutor : CommandExecutorBase 
+    private sealed class FakeDeletedProcedureExecutor : DbCommandBase 
     {
       private IApiConnection _context;
       private string[] _parameters;
@@ -60,17 +60,17 @@ namespace Devart.Data.MailChimp
         }
       }
 
-      public override ExecutionResult Execute(CommandContext arguments, ResultSettings settings)
+      public override IDataRecordReader Read(IParameterCollection arguments, FetchMode settings)
       {
         switch (_procName.ToLowerInvariant())
         {
           case GetFakeDeletedName:
             string listName = (string)arguments.GetParameter(_parameters[0]).GetValue();
             // The table has to have exactly one primary column, or Single throws.
-            ColumnBase keyColumn = _context.Schema.GetTable(listName).Fields.Single(x=>x.Primary);
+            ColumnMetadata keyColumn = _context.Schema.GetTable(listName).Fields.Single(x=>x.Primary);
           
-            ResultColumn keyValue = new ResultColumn(keyColumn);
-            FieldCollection selectList = new FieldCollection();
+            ColumnInfo keyValue = new ColumnInfo(keyColumn);
+            ColumnInfoCollection selectList = new ColumnInfoCollection();
             selectList.Add(keyValue);
             selectList.AsReadOnly();
             
@@ -81,7 +81,7 @@ namespace Devart.Data.MailChimp
         throw new InvalidOperationException(_procName);
       }
 
-      protected override void ReleaseCore(bool success)
+      protected override void ReleaseResources(bool success)
       {
         // The connection is dropped only after a successful run.
         if (success)

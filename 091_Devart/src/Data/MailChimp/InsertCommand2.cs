@@ -2,7 +2,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.MailChimp
 {
-    internal sealed class InsertCommand2 : InsertCommandBase<IApiConnection, CommandDescriptor>
+    internal sealed class InsertCommand2 : InsertCommandBase<IApiConnection, ExpressionBase>
     {
         internal InsertCommand2(IApiConnection context, Expressions.SqlInsert dmlStatement)
             : base(context, dmlStatement)
@@ -12,7 +12,7 @@ namespace Devart.Data.MailChimp
 
         #region Methods
 
-        protected override Command CreateInsertExecutor(Expressions.SqlInsert dmlStatement)
+        protected override IDataReaderCore CreateSelectForStatement(Expressions.SqlInsert dmlStatement)
         {
             return new InsertStatementExecutor(Context, dmlStatement);
         }
@@ -25,36 +25,36 @@ namespace Devart.Data.MailChimp
 
         #region Nested objects
 
-        private sealed class InsertStatementExecutor : InsertCommandBase<IApiConnection, CommandDescriptor>.InsertExecutorBase
+        private sealed class InsertStatementExecutor : InsertCommandBase<IApiConnection, ExpressionBase>.InsertStatementBase
         {
             internal InsertStatementExecutor(IApiConnection context, Expressions.SqlInsert dmlStatement)
                 : base(context, dmlStatement)
             {
             }
 
-            protected override CommandDescriptor CreateInsertDescriptor(Expressions.SqlInsert dmlStatement, CommandContext context)
+            protected override ExpressionBase CreateResult(Expressions.SqlInsert dmlStatement, IParameterCollection context)
             {
                 return RequestFactory.CreateDmlRequest(DmlObject, dmlStatement, context);
             }
 
-            private JToken Execute(CommandDescriptor data, CommandContext propertyValues)
+            private JToken Execute(ExpressionBase data, IParameterCollection propertyValues)
             {
-                if (data is CompositeNode)
+                if (data is CompositeExpression)
                 {
-                    CompositeNode childRequest = data as CompositeNode;
+                    CompositeExpression childRequest = data as CompositeExpression;
                     JToken responseData = Execute(childRequest.GetParent(), propertyValues);
 
                     // A node without column names passes nothing down, but its children still run.
                     if(childRequest.GetColumnNames() != null)
                         foreach (string propertyName in childRequest.GetColumnNames())
                         {
-                            ApiFieldInfo jsonPath = (ApiFieldInfo)DmlObject.GetField(propertyName);
+                            ApiFieldInfo jsonPath = (ApiFieldInfo)DmlObject.GetTable(propertyName);
                             // The parameter is named after the field and its value is read from
                             // the response under the field's API name.
                             propertyValues.GetParameter("@p_"+ jsonPath.Name).SetValue(responseData[jsonPath.ApiName]);
                         }
 
-                    foreach (CommandDescriptor childData in childRequest.GetChildren())
+                    foreach (ExpressionBase childData in childRequest.GetChildren())
                         Execute(childData, propertyValues);
 
                     // The parent's response is returned, not the children's, so the caller's
@@ -64,7 +64,7 @@ namespace Devart.Data.MailChimp
                 return Context.Insert((ApiRequestSettings) data, propertyValues);
             }
 
-            protected override ExecutionResult ExecuteInsert(CommandContext propertyValues)
+            protected override IDataRecordReader ReadResult(IParameterCollection propertyValues)
             {
                 try
                 {

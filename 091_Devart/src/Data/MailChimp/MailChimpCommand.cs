@@ -5,7 +5,7 @@ using System.Data;
 using System.Data.Common;
 using System.Drawing;
 using Devart.Data;
-using Devart.Common.Devart.Data.SqlShim1560838;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data.MailChimp
 {
@@ -16,7 +16,7 @@ namespace Devart.Data.MailChimp
   [DesignTimeVisible(true)]
   [ToolboxBitmap(typeof(MailChimpCommand), "Images.MailChimpCommand.bmp")]
   [DesignerSerializer("Devart.Data.MailChimp.Design.MailChimpCommandSerializer, Devart.Data.MailChimp.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-  internal class MailChimpCommand : ProviderCommand
+  internal class MailChimpCommand : CommandBase
   {
     private MailChimpParameterCollection parameters;
 
@@ -126,7 +126,7 @@ namespace Devart.Data.MailChimp
     /// Parameters are cloned one by one, so edits to the copy's parameters do not touch this
     /// command's collection.
     /// </summary>
-    protected override ProviderCommand CloneCommand()
+    protected override CommandBase CloneCommand()
     {
       MailChimpCommand clone = (MailChimpCommand)base.CloneCommand();
       // Skips the lazy collection when it was never created, so cloning does not allocate an empty
@@ -139,7 +139,7 @@ namespace Devart.Data.MailChimp
       return clone;
     }
 
-    internal override MailChimpReaderBase CreateDataReader(ExecutionResult result, CommandBehavior behavior)
+    internal override ResultSetDataReaderBase CreateDataReader(IDataRecordReader result, CommandBehavior behavior)
     {
       return new DataReader(this, result, behavior);
     }
@@ -148,7 +148,7 @@ namespace Devart.Data.MailChimp
     /// Provider exceptions pass through unchanged; anything else is wrapped with its message kept
     /// and the original as inner exception.
     /// </summary>
-    protected override DbException WrapException(Exception exception)
+    protected override DbException ConvertException(Exception exception)
     {
       if (exception is MailChimpException)
         return (MailChimpException)exception;

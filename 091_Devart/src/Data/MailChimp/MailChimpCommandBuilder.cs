@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace Devart.Data.MailChimp
 {
-    [Devart.Common.Devart.Data.SqlShim1560838.LocalizedDescription("DbCommandBuilder_Description")]
+    [Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescription("DbCommandBuilder_Description")]
     [Designer("Devart.Data.MailChimp.Design.MailChimpCommandBuilderDesigner, Devart.Data.MailChimp.Design")] 
     [ToolboxBitmap(typeof(MailChimpCommandBuilder), "Images.MailChimpCommandBuilder.bmp")]
     internal class MailChimpCommandBuilder : CommandBuilderBase

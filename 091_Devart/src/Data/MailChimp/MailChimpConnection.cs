@@ -9,20 +9,20 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.MailChimp
 {
-	internal class MailChimpConnection : ConnectionBase, IApiConnection, Connection, IDisposable
+	internal partial class MailChimpConnection : ConnectionBase, IApiConnection, IDataCommand, IDisposable
 	{
 		private string urlFormat;
 
-		private RestServiceClient client;
+		private RestClient client;
 
-		private RequestOptions requestOptions;
+		private IRestRequestFilter requestOptions;
 
-		internal MailChimpConnection2 Options => (MailChimpConnection2)ConnectionInfo;
+		internal MailChimpConnection2 Options => (MailChimpConnection2)base.Options;
 
 		/// <summary>
 		/// Maps each statement kind to its command class; anything else goes to the base.
 		/// </summary>
-		public override Command CreateStatement(SqlNode A_0, bool A_1 = false)
+		public override IDataReaderCore Execute(SqlNode A_0, bool A_1 = false)
 		{
 			switch (A_0.Type)
 			{
@@ -39,7 +39,7 @@ namespace Devart.Data.MailChimp
 			case SqlNodeType.StoredProcedure:
 				return new FakeDeletedProcedure(this, (SqlStoredProcedure)A_0);
 			default:
-				return base.CreateStatement(A_0, A_1);
+				return base.Execute(A_0, A_1);
 			}
 		}
 
@@ -48,7 +48,7 @@ namespace Devart.Data.MailChimp
 			return Options.GetApiKey();
 		}
 
-		public JToken ExecuteRequest(ApiRequestSettings A_0, CommandContext A_1)
+		public JToken ExecuteRequest(ApiRequestSettings A_0, IParameterCollection A_1)
 		{
 			string body = null;
 			// Only POST, PUT and PATCH send a body; an empty body is sent as no stream.
@@ -59,7 +59,7 @@ namespace Devart.Data.MailChimp
 			if (!string.IsNullOrEmpty(body))
 			{
 				// The stream is disposed once the request completes.
-				using (Stream stream = ToStream(body))
+				using (Stream stream = ToMemoryStream(body))
 				{
 					return PerformRequest(string.Format(urlFormat, A_0.Uri.bp8(A_1)), A_0.WebRequestMethod, stream);
 				}
@@ -67,24 +67,24 @@ namespace Devart.Data.MailChimp
 			return PerformRequest(string.Format(urlFormat, A_0.Uri.bp8(A_1)), A_0.WebRequestMethod, null);
 		}
 
-		public JToken SendRequest(ApiRequestSettings A_0, CommandContext A_1)
+		public JToken SendRequest(ApiRequestSettings A_0, IParameterCollection A_1)
 		{
 			return ExecuteRequest(A_0, A_1);
 		}
 
-		public JToken SendQuery(ApiRequestSettings A_0, CommandContext A_1)
+		public JToken SendQuery(ApiRequestSettings A_0, IParameterCollection A_1)
 		{
 			return ExecuteRequest(A_0, A_1);
 		}
 
-		public void Submit(ApiRequestSettings A_0, CommandContext A_1)
+		public void Submit(ApiRequestSettings A_0, IParameterCollection A_1)
 		{
 			ExecuteRequest(A_0, A_1);
 		}
 
 		private JToken PerformRequest(string A_0, string A_1, Stream A_2)
 		{
-			return Execute<JToken>(delegate
+			return ExecuteWithRetry<JToken>(delegate
 			{
 				Dictionary<string, string> headers = new Dictionary<string, string>();
 				// PATCH is sent as POST with a method-override header.
@@ -95,7 +95,7 @@ namespace Devart.Data.MailChimp
 				}
 				HttpWebResponse response = client.SendRequest(A_0, A_1, A_2, null, headers, requestOptions, null, null, null, null);
 				// The response body is parsed as JSON.
-				return client.ParseJToken(response, true);
+				return client.ParseResponseToken(response, true);
 			});
 		}
 
@@ -107,37 +107,37 @@ namespace Devart.Data.MailChimp
 		/// <summary>
 		/// Client and options are dropped here and have to be set up again before the next request.
 		/// </summary>
-		protected override void ResetConnection()
+		protected override void Disconnect()
 		{
 			requestOptions = null;
 			client = null;
 		}
 
-		protected override MetadataSource CreateExecutor(ConnectionInfo A_0)
+		protected override IColumnCollection CreateSession(INameMapper A_0)
 		{
 			// Lists and ListMergeFields are loaded up front.
-			o metadata = new o(this, A_0, Options);
-			TableSchema lists = (TableSchema)metadata.br5("Lists");
+			MailChimpSchemaBuilder metadata = new MailChimpSchemaBuilder(this, A_0, Options);
+			EntityDefinition lists = (EntityDefinition)metadata.GetColumn("Lists");
 			lists.EnsureLoaded();
-			TableSchema mergeFields = (TableSchema)metadata.br5("ListMergeFields");
+			EntityDefinition mergeFields = (EntityDefinition)metadata.GetColumn("ListMergeFields");
 			mergeFields.EnsureLoaded();
 			return metadata;
 		}
 
-		protected override bool ShouldRetry(Exception A_0)
+		protected override bool IsSessionLost(Exception A_0)
 		{
 			// Failed requests are never retried.
 			return false;
 		}
 
-		protected override int GetConnectionHash(ConnectionOptions A_0)
+		protected override int GetRetryLimit(ConnectionOptions A_0)
 		{
 			MailChimpConnection2 options = (MailChimpConnection2)A_0;
 			// Connections are grouped by a hash of the API key alone, so equal keys share a group.
 			return options.GetApiKey().GetHashCode();
 		}
 
-		private class ApiKeyAuthenticator : RequestOptions
+		private class ApiKeyAuthenticator : IRestRequestFilter
 		{
 			private const string HeaderName = "Authorization";
 
@@ -154,7 +154,7 @@ namespace Devart.Data.MailChimp
 				apiKey = A_0;
 			}
 
-			public void Authenticate(WebRequest A_0)
+			public void Apply(WebRequest A_0)
 			{
 				// The header value is "apikey " followed by the key.
 				A_0.Headers.Add(HeaderName, "apikey " + apiKey);

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1560838;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data.MailChimp
 {

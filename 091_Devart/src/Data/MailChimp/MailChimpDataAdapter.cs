@@ -11,7 +11,7 @@ namespace Devart.Data.MailChimp
     /// These attributes serve the designer and toolbox only; they do not change runtime behavior.
     /// </summary>
     [DesignTimeVisible(true)]
-    [Devart.Common.Devart.Data.SqlShim1560838.LocalizedDescription("DbDataAdapter_Description")]
+    [Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescription("DbDataAdapter_Description")]
     [ToolboxBitmap(typeof(MailChimpDataAdapter), "Images.MailChimpDataAdapter.bmp")]
     [ToolboxItem(true)]
     [Designer("Devart.Data.MailChimp.Design.MailChimpDataAdapterDesigner, Devart.Data.MailChimp.Design")]

@@ -21,7 +21,7 @@ namespace Devart.Data.MailChimp
     /// The value is split on '$' and the part at the exception's ordinal is returned; for example,
     /// "a$b$c" with ordinal 1 gives "b".
     /// </summary>
-    protected override string ExtractFormattedPart(IUriBuilder.DataException parameter, CommandContext parameters)
+    protected override string ExtractFormattedPart(IUriBuilder.DataException parameter, IParameterCollection parameters)
     {
       if (parameter is ErrorCodeException)
       {

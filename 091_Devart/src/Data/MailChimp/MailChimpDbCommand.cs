@@ -7,28 +7,28 @@ namespace Devart.Data.MailChimp
 	/// <summary>
 	/// Builds updates one row at a time, since batching is switched off.
 	/// </summary>
-	sealed class MailChimpUpdateBuilder : DmlDbCommand<IApiConnection, CommandDescriptor>
+	sealed class MailChimpUpdateBuilder : UpdateCommand2<IApiConnection, ExpressionBase>
 	{
     internal MailChimpUpdateBuilder(IApiConnection connection, SqlUpdate update) : base(connection, update)
     {
     }
-    protected override Command CreateExecutor(SqlUpdate update) => new MailChimpUpdateExecutor(this, update);
+    protected override IDataReaderCore CreateSelectForStatement(SqlUpdate update) => new MailChimpUpdateExecutor(this, update);
     protected override bool SupportsBatch => false;
     /// <summary>
     /// Key and update-required fields come first, followed by every mapped field of the table.
     /// </summary>
-    protected override ColumnBase[] GetUpdateColumns(EntityBase alias) => alias.Fields.OfType<ApiFieldInfo>()
+    protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider alias) => alias.Fields.OfType<ApiFieldInfo>()
       .Where(f => f.Primary || f.RequiredForUpdate).ToList().Concat(((ApiTableInfo)alias).BuildFieldMap().Keys.ToArray()).ToList().ToArray();
 
-    class MailChimpUpdateExecutor : UpdateStatement
+    class MailChimpUpdateExecutor : KeyFilterBase
     {
       internal MailChimpUpdateExecutor(MailChimpUpdateBuilder command, SqlUpdate update) : base(command.Connection, update)
       {
       }
 
-      protected override CommandDescriptor BuildCommand(SqlUpdate sqlNode, CommandContext parameters) => RequestFactory.CreateDmlRequest(Alias, sqlNode, parameters);
+      protected override ExpressionBase CreateResult(SqlUpdate sqlNode, IParameterCollection parameters) => RequestFactory.CreateDmlRequest(Alias, sqlNode, parameters);
 
-      protected override ExecutionResult ExecuteSingle(CommandContext parameters)
+      protected override IDataRecordReader ReadResult(IParameterCollection parameters)
       {
         try
         {
@@ -51,7 +51,7 @@ namespace Devart.Data.MailChimp
           return new RowsAffectedResult(0);
         }
       }
-      protected override ExecutionResult ExecuteBatch(ApiRequest request)
+      protected override IDataRecordReader ExecuteBatch(ApiRequest request)
       {
         JObject obj = new JObject(); 
         while (request.NextRecord())
@@ -82,12 +82,12 @@ namespace Devart.Data.MailChimp
         else
           return new RowsAffectedResult(obj.Count);
       }
-      JToken ProcessChild(CommandDescriptor parameters, CommandContext data)
+      JToken ProcessChild(ExpressionBase parameters, IParameterCollection data)
       {
         JToken result;
-        if (parameters is CompositeNode)
+        if (parameters is CompositeExpression)
         {
-          CompositeNode nested = (CompositeNode)parameters;
+          CompositeExpression nested = (CompositeExpression)parameters;
           // The parent request runs first so its response can feed the child requests.
           result = ProcessChild(nested.GetParent(), data);
 
@@ -102,7 +102,7 @@ namespace Devart.Data.MailChimp
             }
           }
 
-          foreach (CommandDescriptor child in nested.GetChildren())
+          foreach (ExpressionBase child in nested.GetChildren())
             ProcessChild(child, data);
 
           return result;

@@ -10,7 +10,7 @@ using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
 using System.Data;
 using System.Runtime.CompilerServices;
-using Devart.Common.Devart.Data.SqlShim1560838;
+using Devart.Common.Devart.Data.SqlShim1294312;
 using Devart.Data;
 using Devart.Data.Expressions;
 using Devart.Data.MailChimp;
@@ -27,7 +27,7 @@ namespace Devart.Data.MailChimp
 
 		internal MailChimpConnection Client;
 
-		internal Dictionary<ColumnBase, object> PendingValues;
+		internal Dictionary<ColumnMetadata, object> PendingValues;
 
 		internal List<ApiRequestSettings> Requests;
 
@@ -107,7 +107,7 @@ namespace Devart.Data.MailChimp
             // Update and delete address rows by key, so every primary field must be among the
             // loaded columns.
             if (Mode == LoaderMode.Update || Mode == LoaderMode.Delete)
-                foreach (ColumnBase column in this._entity.Fields.Where(x => x.Primary))
+                foreach (ColumnMetadata column in this._entity.Fields.Where(x => x.Primary))
                 {
                     if (!this._columns.Contains(column.Name))
                         throw new InvalidOperationException(String.Format("Key field '{0}' is required to update, and delete operations.", column.Name));
@@ -116,11 +116,11 @@ namespace Devart.Data.MailChimp
 			this.Columns = new List<ApiFieldInfo>();
 			for (int i = 0; i < this._columns.Count; i++)
 			{
-				var col = this._entity.GetField(this._columns[i].Name);
+				var col = this._entity.GetTable(this._columns[i].Name);
 				this.Columns.Add((ApiFieldInfo)col);
 			}
 
-			this.PendingValues = new Dictionary<ColumnBase, object>();
+			this.PendingValues = new Dictionary<ColumnMetadata, object>();
 			this.Requests = new List<ApiRequestSettings>();
 			this._transactions = new List<DelimitedValueSource>();
 			this._isOpened = true;
@@ -229,9 +229,9 @@ namespace Devart.Data.MailChimp
 					if (keyValues.Length < 2)
 						throw new MailChimpException(string.Format("The property value '{0}' has not valid format.", keyValue), null);
 
-					var emailHash = (ApiFieldInfo)this._entity.GetField("EmailHash");
-					var email = (ApiFieldInfo)this._entity.GetField("Email");
-					var listId = (ApiFieldInfo)this._entity.GetField("ListId");
+					var emailHash = (ApiFieldInfo)this._entity.GetTable("EmailHash");
+					var email = (ApiFieldInfo)this._entity.GetTable("Email");
+					var listId = (ApiFieldInfo)this._entity.GetTable("ListId");
 
 					// The member key is resolved in order: an explicit EmailHash, then the MD5 of
 					// the lower-cased Email, then a lookup by unique_email_id. If the lookup
@@ -297,7 +297,7 @@ namespace Devart.Data.MailChimp
 			}
 
 			// Pending values are reset even when no request was built, so each row starts empty.
-			this.PendingValues = new Dictionary<ColumnBase, object>();
+			this.PendingValues = new Dictionary<ColumnMetadata, object>();
 		}
 
 		/// <summary>

@@ -5,7 +5,7 @@ using Devart.Data.Rest;
 
 namespace Devart.Data.MailChimp
 {
-	internal class MailChimpProviderFactory : ApiProviderBase
+	internal class MailChimpProviderFactory : ProviderFactoryBase
 	{
 		/// <summary>
 		/// The single shared factory; the constructor is private.
@@ -26,12 +26,12 @@ namespace Devart.Data.MailChimp
 			return MailChimpMonitor.GetInstance();
 		}
 
-		protected override Devart.Common.Devart.Data.SqlShim1560838.b h7(string A_0, Devart.Common.Devart.Data.SqlShim1560838.b A_1)
+		protected override Devart.Common.Devart.Data.SqlShim1294312.b h7(string A_0, Devart.Common.Devart.Data.SqlShim1294312.b A_1)
 		{
 			return new MailChimpConnection2(A_0);
 		}
 
-		internal override Connection CreateConnection(ConnectionOptions A_0)
+		internal override IDataCommand CreateConnection(ConnectionOptions A_0)
 		{
 			MailChimpConnection2 options = (MailChimpConnection2)A_0;
 			// API version value 0 gets the V2 connection class; any other value gets the current

@@ -8,31 +8,31 @@ namespace Devart.Data.MailChimp
   /// Turns a SELECT or UNION into API requests and picks a record reader by the name of the object
   /// being read.
   /// </summary>
-  internal sealed class MailChimpSelectCommand : QueryBuilderBase<IApiConnection, CommandDescriptor>
+  internal sealed class MailChimpSelectCommand : TempTableReaderBase<IApiConnection, ExpressionBase>
   {
     internal MailChimpSelectCommand(IApiConnection context, SqlUnion selectStatement, bool isCount)
-      : base(context, selectStatement, isCount, (MetadataSource)null)
+      : base(context, selectStatement, isCount, (IColumnCollection)null)
     {
     }
 
     internal MailChimpSelectCommand(IApiConnection context, SqlSelect selectStatement, bool isCount)
-      : base(context, selectStatement, isCount, (MetadataSource)null)
+      : base(context, selectStatement, isCount, (IColumnCollection)null)
     {
     }
 
     #region Nested objects
 
-    private sealed class SelectRowSource : QueryBuilderBase<IApiConnection, CommandDescriptor>.RowSourceBase
+    private sealed class SelectRowSource : TempTableReaderBase<IApiConnection, ExpressionBase>.SelectSourceBase
     {
-      private QueryBuilderBase<IApiConnection, CommandDescriptor> _owner;
-      private CommandDescriptor _command; 
-      internal SelectRowSource(QueryBuilderBase<IApiConnection, CommandDescriptor> owner, SqlSelect selectStatement)
-        : base(owner.Context, selectStatement)
+      private TempTableReaderBase<IApiConnection, ExpressionBase> _owner;
+      private ExpressionBase _command; 
+      internal SelectRowSource(TempTableReaderBase<IApiConnection, ExpressionBase> owner, SqlSelect selectStatement)
+        : base(owner.GetConnection(), selectStatement)
       {
         _owner = owner;
       }
 
-      protected override CommandDescriptor CreateResultDescriptor(SqlSelect select, CommandContext context)
+      protected override ExpressionBase CreateResult(SqlSelect select, IParameterCollection context)
       {
         // The descriptor is kept so ExecuteSelect sends the same request that was built for this
         // select.
@@ -40,9 +40,9 @@ namespace Devart.Data.MailChimp
         return _command;
       }
 
-      protected override ExecutionResult ExecuteSelect(CommandContext context)
+      protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
-        return _owner.ExecuteQuery(Context, DmlObject, Handle(), _command, context);
+        return _owner.CreateReader(GetConnection(), TargetTable, ResultMapping, _command, context);
       }
     }
 
@@ -50,9 +50,9 @@ namespace Devart.Data.MailChimp
 
     #region Methods
 
-    protected override SqlSelect WrapSelect(SqlSelect selectStatement)
+    protected override SqlSelect RewriteSelect(SqlSelect selectStatement)
     {
-      return QueryRewriter.Rewrite(Metadata, selectStatement);
+      return QueryRewriter.Rewrite(GetMetadataSource(), selectStatement);
     }
 
     /// <summary>
@@ -60,13 +60,13 @@ namespace Devart.Data.MailChimp
     /// null are grouping, filtering, distinct and limit cleared so that every row of the object is
     /// counted.
     /// </summary>
-    protected override SqlSelect StripToCountSelect(SqlSelect selectStatement)
+    protected override SqlSelect RewriteTempSelect(SqlSelect selectStatement)
     {
       SqlSelect cloned = (SqlSelect)selectStatement.Clone();
       if (cloned.OrderBy != null)
       {
         cloned.OrderBy = null;
-        SqlSelect rewritten = QueryRewriter.Rewrite(Metadata, cloned);
+        SqlSelect rewritten = QueryRewriter.Rewrite(GetMetadataSource(), cloned);
         if (rewritten != null)
           return rewritten;
       }
@@ -79,12 +79,12 @@ namespace Devart.Data.MailChimp
       return cloned;
     }
 
-    protected override Command CreateRowSource(SqlSelect selectStatement)
+    protected override IDataReaderCore BuildSelectCommand(SqlSelect selectStatement)
     {
       return new SelectRowSource(this, selectStatement);
     }
 
-    protected override DataRecordBase CreateRecordReader(IApiConnection connection, EntityBase entity, FieldCollection fields, CommandDescriptor command, CommandContext context)
+    protected override RecordReaderBase CreateDefaultReader(IApiConnection connection, ISchemaProvider entity, ColumnInfoCollection fields, ExpressionBase command, IParameterCollection context)
     {
       var request = (ApiRequestSettings)command;
       // The reader depends on the object name; any object not listed here falls back to

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Devart.Common.Devart.Data.SqlShim1560838;
+using Devart.Common.Devart.Data.SqlShim1294312;
 using Devart.Data;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -12,11 +12,11 @@ namespace Devart.Data.MailChimp
 	{
 		protected MailChimpConnection connection;
 
-		protected EntityBase context;
+		protected ISchemaProvider context;
 
 		protected ApiRequestSettings settings;
 
-		protected CommandContext command;
+		protected IParameterCollection command;
 
 		protected int pageIndex;
 
@@ -28,7 +28,7 @@ namespace Devart.Data.MailChimp
 
 		protected bool isSingleResult;
 
-		internal PagedDataReader(IApiConnection A_0, EntityBase A_1, FieldCollection A_2, ApiRequestSettings A_3, CommandContext A_4) : base(A_2, 0)
+		internal PagedDataReader(IApiConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, ApiRequestSettings A_3, IParameterCollection A_4) : base(A_2, 0)
 		{
 			connection = (MailChimpConnection)A_0;
 			context = A_1;
@@ -71,7 +71,7 @@ namespace Devart.Data.MailChimp
 			FetchNextPage();
 		}
 
-		internal PagedDataReader(IApiConnection A_0, EntityBase A_1, FieldCollection A_2, JArray A_3) : base(A_2, A_3.Count())
+		internal PagedDataReader(IApiConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, JArray A_3) : base(A_2, A_3.Count())
 		{
 			connection = (MailChimpConnection)A_0;
 			context = A_1;
@@ -156,7 +156,7 @@ namespace Devart.Data.MailChimp
 
 		public override string GetString(int i)
 		{
-			ColumnBase column = context.GetField(bpu()[i].Name);
+			ColumnMetadata column = context.GetTable(bpu()[i].Name);
 			// Fields of native type 1 have their string passed through an extra conversion.
 			if (column.NativeType == 1)
 			{

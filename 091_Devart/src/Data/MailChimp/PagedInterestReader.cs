@@ -4,7 +4,7 @@ namespace Devart.Data.MailChimp
 {
     internal class PagedInterestReader : PagedDataReader
     {
-        internal PagedInterestReader(IApiConnection connection, Devart.Data.EntityBase entity, Devart.Data.FieldCollection fields, ApiRequestSettings settings, Devart.Data.CommandContext command)
+        internal PagedInterestReader(IApiConnection connection, Devart.Data.ISchemaProvider entity, Devart.Data.ColumnInfoCollection fields, ApiRequestSettings settings, Devart.Data.IParameterCollection command)
             : base(connection, entity, fields, settings, command)
         { }
 

@@ -7,7 +7,7 @@ namespace Devart.Data.MailChimp
     /// </summary>
     internal class PassThroughReader : PagedDataReader
     {
-        internal PassThroughReader(IApiConnection connection, Devart.Data.EntityBase entity, Devart.Data.FieldCollection fields, ApiRequestSettings settings, Devart.Data.CommandContext command)
+        internal PassThroughReader(IApiConnection connection, Devart.Data.ISchemaProvider entity, Devart.Data.ColumnInfoCollection fields, ApiRequestSettings settings, Devart.Data.IParameterCollection command)
             : base(connection, entity, fields, settings, command)
         { }
     }

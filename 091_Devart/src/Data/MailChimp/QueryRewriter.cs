@@ -11,7 +11,7 @@ namespace Devart.Data.MailChimp
     /// </summary>
     internal static class QueryRewriter
     {
-        internal static SqlSelect Rewrite(MetadataSource schema, SqlSelect sqlSelect)
+        internal static SqlSelect Rewrite(IColumnCollection schema, SqlSelect sqlSelect)
         {
             // The rewriter holds per-query filter state, so a fresh instance is used for each call
             // and released afterwards.
@@ -22,7 +22,7 @@ namespace Devart.Data.MailChimp
         }
         private sealed class SelectRewriter : SqlRewriter
         {
-            private MetadataSource schema;
+            private IColumnCollection schema;
             /// <summary>
             /// Fields already used in a comparison in the WHERE clause; a field may appear only
             /// once.
@@ -35,7 +35,7 @@ namespace Devart.Data.MailChimp
             private List<FieldInfoBase> okToFilter;
             private ApiTableInfo request;
 
-            internal SelectRewriter(MetadataSource schema)
+            internal SelectRewriter(IColumnCollection schema)
             {
                 this.schema = schema;
                 this.filtered = new List<FieldInfoBase>();
@@ -241,7 +241,7 @@ namespace Devart.Data.MailChimp
 
                 SqlColumn sqlColumn = (SqlColumn)node.Argument;
                 // Sorting is allowed only on a field the request marks as sortable.
-                field = (ApiFieldInfo)this.request.GetField(sqlColumn.Name);
+                field = (ApiFieldInfo)this.request.GetTable(sqlColumn.Name);
                 if (!field.Sortable)
                     return null;
 
@@ -291,7 +291,7 @@ namespace Devart.Data.MailChimp
                                 case SqlNodeType.Parameter:
                                     {
                                         SqlColumn check = (SqlColumn)expr.Left;
-                                        ApiFieldInfo param = (ApiFieldInfo)this.request.GetField(check.Name);
+                                        ApiFieldInfo param = (ApiFieldInfo)this.request.GetTable(check.Name);
                                         if (!param.Filterable)
                                             return null;
 

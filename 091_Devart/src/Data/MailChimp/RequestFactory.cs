@@ -9,14 +9,14 @@ namespace Devart.Data.MailChimp
 {
   internal static class RequestFactory
   {
-    internal static CommandDescriptor CreateSelectRequest(EntityBase entity, SqlSelect statement, CommandContext parameters)
+    internal static ExpressionBase CreateSelectRequest(ISchemaProvider entity, SqlSelect statement, IParameterCollection parameters)
     {
       RequestCompiler creator = new RequestCompiler(entity, parameters);
       creator.CompileSelect(statement);
       return creator.Build();
     }    
   
-    internal static CommandDescriptor CreateDmlRequest(EntityBase entity, SqlDmlStatement statement, CommandContext parameters)
+    internal static ExpressionBase CreateDmlRequest(ISchemaProvider entity, SqlDmlStatement statement, IParameterCollection parameters)
     {
       RequestCompiler creator = new RequestCompiler(entity, parameters);
       creator.CompileDmlStatement(statement);
@@ -25,20 +25,20 @@ namespace Devart.Data.MailChimp
 
     internal sealed class RequestCompiler
     {
-      private CommandDescriptor request;
-      private CommandContext parameters;
+      private ExpressionBase request;
+      private IParameterCollection parameters;
 
       private List<CollectedCondition> whereColumns = new List<CollectedCondition>();
 
       private ApiTableInfo table;
 
-      internal RequestCompiler(EntityBase entity, CommandContext parameters)
+      internal RequestCompiler(ISchemaProvider entity, IParameterCollection parameters)
       {
         table = (ApiTableInfo)entity;
         this.parameters = parameters;
       }
 
-      internal CommandDescriptor Build()
+      internal ExpressionBase Build()
       {
         return request;
       }
@@ -54,7 +54,7 @@ namespace Devart.Data.MailChimp
           // A condition on the primary key of ListMembers is resolved with one direct lookup
           // instead of the parent chain. The same condition value fills both URI slots (index 0
           // and 1), so the list segment and the unique_email_id filter both come from one value.
-          sqlWhereColumn = whereColumns.FirstOrDefault(a => table.GetField(a.Column).Primary);
+          sqlWhereColumn = whereColumns.FirstOrDefault(a => table.GetTable(a.Column).Primary);
           if (sqlWhereColumn != null)
           {              
             ApiRequestSettings memberRequest = new ApiRequestSettings("GET");
@@ -86,7 +86,7 @@ namespace Devart.Data.MailChimp
         {          
           // This mirrors the ListMembers lookup above, keyed by ListMemberId, and reads its rows
           // from the same "members" result.
-          sqlWhereColumn = whereColumns.FirstOrDefault(a => table.GetField(a.Column).Name == "ListMemberId");
+          sqlWhereColumn = whereColumns.FirstOrDefault(a => table.GetTable(a.Column).Name == "ListMemberId");
           if (sqlWhereColumn != null)
           {              
             ApiRequestSettings interestRequest = new ApiRequestSettings("GET");
@@ -113,7 +113,7 @@ namespace Devart.Data.MailChimp
           }
         }
 
-        CommandDescriptor getRequest = null;
+        ExpressionBase getRequest = null;
         // Each mapped field names a parent table whose id must be known before the child path can
         // be built. The map is walked in its own order, and each step can use the ids gathered by
         // the steps before it.
@@ -125,7 +125,7 @@ namespace Devart.Data.MailChimp
           // request can fill it from the previous step's result at run time. Its index becomes the
           // key in indexedKeys.
           parameters.Add("@p_" + pairMappings.Key.Name, DbType.String, null);
-          sqlWhereColumn = whereColumns.FirstOrDefault(a => table.GetField(a.Column) == pairMappings.Key);
+          sqlWhereColumn = whereColumns.FirstOrDefault(a => table.GetTable(a.Column) == pairMappings.Key);
 
           IUriBuilder nextRequest;
 
@@ -212,7 +212,7 @@ namespace Devart.Data.MailChimp
             // This chains the requests so that each parent's result feeds the next level. The
             // column list names the value passed down, and the alias list excludes it together
             // with the keys already resolved.
-            CompositeNode multiRequest = new CompositeNode(getRequest, (CommandDescriptor)nextRequest);              
+            CompositeExpression multiRequest = new CompositeExpression(getRequest, (ExpressionBase)nextRequest);              
             multiRequest.SetColumnNames(new string[] { pairMappings.Value.DefaultValue });
             multiRequest.SetAliasNames(table.Fields.Where(a => a.Name != pairMappings.Value.DefaultValue && !indexedKeys.Values.Select(k => k.Key).Any(k => k == a)).Select(a => a.Name).ToArray());      
             multiRequest.SetFlagThree(nextRequest is JsonObjectRequest);
@@ -220,7 +220,7 @@ namespace Devart.Data.MailChimp
             getRequest = multiRequest;
           }
           else          
-            getRequest = (CommandDescriptor)nextRequest;
+            getRequest = (ExpressionBase)nextRequest;
              
           // The key is the index of the "@p_" placeholder registered above, and later path
           // building appends that index. Registering the same field name twice would give a
@@ -263,7 +263,7 @@ namespace Devart.Data.MailChimp
         // skipped.
         foreach (var backProp in whereColumns)
         {            
-          var whereProp = (ApiFieldInfo)table.GetField(backProp.Column);
+          var whereProp = (ApiFieldInfo)table.GetTable(backProp.Column);
 
           bool HasID = false;
 
@@ -305,11 +305,11 @@ namespace Devart.Data.MailChimp
             // separate content call. The primary key is always added so that the follow-up call
             // has an id to use.
             if (table.Name == "Campaigns")            
-              selectProperties = sqlSelect.Columns.Select(a => (ApiFieldInfo)table.GetField(a.Name))
+              selectProperties = sqlSelect.Columns.Select(a => (ApiFieldInfo)table.GetTable(a.Name))
                 .Where(a => !string.Equals(a.Name, "ContentHtml", StringComparison.InvariantCultureIgnoreCase) && !string.Equals(a.Name, "ContentText", StringComparison.InvariantCultureIgnoreCase))
                 .Union(new ApiFieldInfo[] { (ApiFieldInfo)table.Fields.Single(a => a.Primary) });
             else            
-              selectProperties = sqlSelect.Columns.Select(a => (ApiFieldInfo)table.GetField(a.Name)).Where(a => !requestMapping.Keys.Contains(a));
+              selectProperties = sqlSelect.Columns.Select(a => (ApiFieldInfo)table.GetTable(a.Name)).Where(a => !requestMapping.Keys.Contains(a));
             
             // The field list is limited to fewer than 30 columns; wider selections fetch full
             // objects without a fields filter. When the filter is written, UseQueryParameters
@@ -346,7 +346,7 @@ namespace Devart.Data.MailChimp
 
           foreach (var backProp in whereColumns)
           {            
-            var whereProp = (ApiFieldInfo)table.GetField(backProp.Column);
+            var whereProp = (ApiFieldInfo)table.GetTable(backProp.Column);
 
             // Parent keys are already in the path, so they are not repeated as query filters. The
             // operators >= and <= become since_ and before_ prefixes; for example CreatedAt >= x
@@ -405,7 +405,7 @@ namespace Devart.Data.MailChimp
           {            
             mainRequest.Uri.Append(UseQueryParameters ? "?" : "&");
             mainRequest.Uri.Append("sort_field=");
-            mainRequest.Uri.Append(((ApiFieldInfo)table.GetField(((SqlColumn)sqlSelect.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
+            mainRequest.Uri.Append(((ApiFieldInfo)table.GetTable(((SqlColumn)sqlSelect.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
             mainRequest.Uri.Append("&");
             mainRequest.Uri.Append("sort_dir=");
             mainRequest.Uri.Append(sqlSelect.OrderBy[0].Ascending ? "asc" : "desc", DbType.String, null);              
@@ -427,7 +427,7 @@ namespace Devart.Data.MailChimp
             ContentRequest.Uri.Append(parameters.IndexOf("@p_Id"), null, null);
             ContentRequest.Uri.Append("/content");
 
-            CompositeNode campaignRequest = new CompositeNode(mainRequest, ContentRequest);
+            CompositeExpression campaignRequest = new CompositeExpression(mainRequest, ContentRequest);
             campaignRequest.SetColumnNames(new string[] { "Id"});
             campaignRequest.SetAliasNames(new string[] { "ContentText", "ContentHtml" });
             campaignRequest.SetFlagOne(true);
@@ -442,7 +442,7 @@ namespace Devart.Data.MailChimp
         // whether the main request is keyed directly by a primary id.
         if (!string.IsNullOrEmpty(table.ValueLabel))
         {
-          CompositeNode multiRequest = new CompositeNode(getRequest, mainRequest);
+          CompositeExpression multiRequest = new CompositeExpression(getRequest, mainRequest);
           multiRequest.SetColumnNames(new string[] { table.DefaultValue });
           multiRequest.SetAliasNames(table.Fields.Where(a => a.Name != table.DefaultValue && !indexedKeys.Values.Select(k => k.Key).Any(k => k == a)).Select(a => a.Name).ToArray());          
           multiRequest.SetFlagThree(UsesID);
@@ -458,7 +458,7 @@ namespace Devart.Data.MailChimp
       /// This overload adds the generic paging and then records the LIMIT count and offset as
       /// separate custom parameters. The casts mean that LIMIT and OFFSET must be constants.
       /// </summary>
-      private void AppendLimitParts(ApiRequestSettings request, SqlLimit limit, CommandContext parameters, bool firstParam = false)
+      private void AppendLimitParts(ApiRequestSettings request, SqlLimit limit, IParameterCollection parameters, bool firstParam = false)
       {               
         AppendLimitParts(request, parameters, firstParam);
         if (limit != null)
@@ -475,7 +475,7 @@ namespace Devart.Data.MailChimp
       /// The page and limit parameters are registered without values, so the executor supplies them
       /// per page. firstParam decides whether the query string starts here.
       /// </summary>
-      private void AppendLimitParts(ApiRequestSettings request, CommandContext parameters, bool firstParam = false)
+      private void AppendLimitParts(ApiRequestSettings request, IParameterCollection parameters, bool firstParam = false)
       {        
         parameters.Add(request.ApiPageParam, DbType.Int32, null);
         parameters.Add(request.ApiLimitParam, DbType.Int32, null);
@@ -507,7 +507,7 @@ namespace Devart.Data.MailChimp
         ApiFieldInfo prop;
         for (int i = 0; i < ((SqlUpdateStatementBase)sqlDml).Columns.Count; i++)
         {
-          prop = (ApiFieldInfo)table.GetField(((SqlUpdateStatementBase)sqlDml).Columns[i].Name);
+          prop = (ApiFieldInfo)table.GetTable(((SqlUpdateStatementBase)sqlDml).Columns[i].Name);
           requestParameters.Add(new KeyValuePair<ApiFieldInfo, SqlNode>(prop, (SqlParameter)((SqlUpdateStatementBase)sqlDml).Values[i]));
         }
 
@@ -531,7 +531,7 @@ namespace Devart.Data.MailChimp
           prop.ApiName = "static_segment";
           ((FieldInfoBase)prop).DbType = DbType.String;
           prop.NativeType = 9;
-          ((FieldInfoBase)prop).Parent = (EntityBase)table;
+          ((FieldInfoBase)prop).Parent = (ISchemaProvider)table;
           requestParameters.Insert(0, new KeyValuePair<ApiFieldInfo, SqlNode>(prop, new SqlConstant(new JObject())));
         }
 
@@ -546,10 +546,10 @@ namespace Devart.Data.MailChimp
             // its content. The composite passes the new Id into the content call's "@p_Id".
             if (requestParameters.Exists(a => a.Key.Primary == false && a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"))
             {
-              var mainRequestRequest = new ApiRequestSettings("POST");
-              mainRequestRequest.Uri.Append("campaigns");
-              AppendGroupedValues(mainRequestRequest, requestParameters.Where(a => a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"), parameters, false);              
-              campaignRequestes.Add(mainRequestRequest);
+              var mainRequest = new ApiRequestSettings("POST");
+              mainRequest.Uri.Append("campaigns");
+              AppendGroupedValues(mainRequest, requestParameters.Where(a => a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"), parameters, false);              
+              campaignRequestes.Add(mainRequest);
             }
             if (requestParameters.Exists(a => a.Key.Name == "ContentText" || a.Key.Name == "ContentHtml"))
             {
@@ -567,7 +567,7 @@ namespace Devart.Data.MailChimp
               request = request = campaignRequestes.First();
             else
             {
-              CompositeNode multiRequest = new CompositeNode(campaignRequestes[0], campaignRequestes[1]);
+              CompositeExpression multiRequest = new CompositeExpression(campaignRequestes[0], campaignRequestes[1]);
               multiRequest.SetColumnNames(new string[] {"Id" });              
               this.request = multiRequest;
             }
@@ -601,7 +601,7 @@ namespace Devart.Data.MailChimp
         ApiFieldInfo prop;
         for (int i = 0; i < ((SqlUpdateStatementBase)sqlDml).Columns.Count; i++)
         {
-          prop = (ApiFieldInfo)table.GetField(((SqlUpdateStatementBase)sqlDml).Columns[i].Name);
+          prop = (ApiFieldInfo)table.GetTable(((SqlUpdateStatementBase)sqlDml).Columns[i].Name);
           requestParameters.Add(new KeyValuePair<ApiFieldInfo, SqlNode>(prop, (SqlParameter)((SqlUpdateStatementBase)sqlDml).Values[i]));
         }
 
@@ -611,7 +611,7 @@ namespace Devart.Data.MailChimp
         // found; a SET value for the same field wins.
         foreach (var whereParameter in whereColumns.Where(a => a.Value.Type == SqlNodeType.Parameter || a.Value.Type == SqlNodeType.Constant))
         {
-          ApiFieldInfo whereProp = (ApiFieldInfo)table.GetField(whereParameter.Column);
+          ApiFieldInfo whereProp = (ApiFieldInfo)table.GetTable(whereParameter.Column);
           if (!requestParameters.Any(a => a.Key == whereProp))
             requestParameters.Add(new KeyValuePair<ApiFieldInfo, SqlNode>(whereProp, whereParameter.Value));            
         }          
@@ -633,13 +633,13 @@ namespace Devart.Data.MailChimp
             List<ApiRequestSettings> campaignRequestes = new List<ApiRequestSettings>();
             if (requestParameters.Exists(a => a.Key.Primary == false && a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"))
             {
-              var mainRequestRequest = new ApiRequestSettings("PATCH");
-              mainRequestRequest.Uri.Append("campaigns/");
+              var mainRequest = new ApiRequestSettings("PATCH");
+              mainRequest.Uri.Append("campaigns/");
               // The key must be a parameter here, because the cast to SqlParameter fails on a
               // constant condition.
-              mainRequestRequest.Uri.Append(parameters.IndexOf(((SqlParameter)whereReqKeyWalue.Value).Name), whereReqKeyWalue.Key, null);              
-              AppendGroupedValues(mainRequestRequest, requestParameters.Where(a => a.Key.Primary == false && a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"), parameters, false);              
-              campaignRequestes.Add(mainRequestRequest);
+              mainRequest.Uri.Append(parameters.IndexOf(((SqlParameter)whereReqKeyWalue.Value).Name), whereReqKeyWalue.Key, null);              
+              AppendGroupedValues(mainRequest, requestParameters.Where(a => a.Key.Primary == false && a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"), parameters, false);              
+              campaignRequestes.Add(mainRequest);
             }
             if (requestParameters.Exists(a => a.Key.Name == "ContentText" || a.Key.Name == "ContentHtml"))
             {
@@ -653,7 +653,7 @@ namespace Devart.Data.MailChimp
             if (campaignRequestes.Count == 1)
               request = campaignRequestes.First();
             else
-              this.request = new CompositeNode(campaignRequestes[0], campaignRequestes[1]);            
+              this.request = new CompositeExpression(campaignRequestes[0], campaignRequestes[1]);            
             break;
           default:
 
@@ -684,7 +684,7 @@ namespace Devart.Data.MailChimp
         // Every delete condition must be a parameter. Its current text value is looked up by name
         // and later used as an index through IndexOf.
         foreach(var wherePorp in whereColumns)
-          requestParameters.Add(new KeyValuePair<ApiFieldInfo, string>((ApiFieldInfo)table.GetField(wherePorp.Column), parameters.GetByName(((SqlParameter)wherePorp.Value).Name).GetValueAsText()));
+          requestParameters.Add(new KeyValuePair<ApiFieldInfo, string>((ApiFieldInfo)table.GetTable(wherePorp.Column), parameters.GetByName(((SqlParameter)wherePorp.Value).Name).GetValueAsText()));
   
         KeyValuePair<ApiFieldInfo, string> whereReqKeyValue;
         
@@ -709,7 +709,7 @@ namespace Devart.Data.MailChimp
         request = campaginRequest;
       }
 
-      internal static void AppendGroupedValues(ApiCommandBase uri, IEnumerable<KeyValuePair<ApiFieldInfo, SqlNode>> requestParameters, CommandContext parameters, bool json)
+      internal static void AppendGroupedValues(ApiCommandBase uri, IEnumerable<KeyValuePair<ApiFieldInfo, SqlNode>> requestParameters, IParameterCollection parameters, bool json)
       {
         uri.OpeneBrace();
         // Fields are grouped by ParentFieldName. Ungrouped fields (an empty key) sort first and
@@ -829,7 +829,7 @@ namespace Devart.Data.MailChimp
       private void AppendRequestBody(JsonObjectRequest request, CollectedCondition whereColumn)
       {        
         request.OpeneBrace();
-        ApiFieldInfo prop = (ApiFieldInfo)table.GetField(whereColumn.Column);
+        ApiFieldInfo prop = (ApiFieldInfo)table.GetTable(whereColumn.Column);
         
         if (whereColumn.Value.Type == SqlNodeType.Parameter)        
           request.Add(prop.Name, parameters.IndexOf(((SqlParameter)whereColumn.Value).Name), prop, null);        

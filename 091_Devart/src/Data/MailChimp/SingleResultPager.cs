@@ -1,5 +1,5 @@
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1560838;
+using Devart.Common.Devart.Data.SqlShim1294312;
 using Devart.Data;
 using Devart.Data.Rest;
 using Newtonsoft.Json;
@@ -13,7 +13,7 @@ namespace Devart.Data.MailChimp
 		/// Sets isSingleResult only after the base constructor returns, so the first page fetched
 		/// inside that constructor still sees it false.
 		/// </summary>
-		internal SingleResultPager(IApiConnection A_0, EntityBase A_1, FieldCollection A_2, ApiRequestSettings A_3, CommandContext A_4) : base(A_0, A_1, A_2, A_3, A_4)
+		internal SingleResultPager(IApiConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, ApiRequestSettings A_3, IParameterCollection A_4) : base(A_0, A_1, A_2, A_3, A_4)
 		{
 			isSingleResult = A_3.SingleResult;
 		}
@@ -21,7 +21,7 @@ namespace Devart.Data.MailChimp
 		/// <summary>
 		/// Wraps an array already in memory; no request is sent.
 		/// </summary>
-		internal SingleResultPager(IApiConnection A_0, EntityBase A_1, FieldCollection A_2, JArray A_3) : base(A_0, A_1, A_2, A_3)
+		internal SingleResultPager(IApiConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, JArray A_3) : base(A_0, A_1, A_2, A_3)
 		{
 		}
 	}

@@ -12,15 +12,15 @@ namespace Devart.Data.MailChimpV2
   internal class PagedMailChimpReader : RecordReaderBase
   {
     private MailChimpConnection connection;
-    private EntityBase entity;
+    private ISchemaProvider entity;
     private ApiRequestConfig config;
-    private CommandContext context;
+    private IParameterCollection context;
     private int pageIndex;
     private int pageSize;
     private int offset;
     private bool singlePage;
 
-    internal PagedMailChimpReader(g A_0, EntityBase A_1, FieldCollection A_2, ApiRequestConfig A_3, CommandContext A_4)
+    internal PagedMailChimpReader(g A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, ApiRequestConfig A_3, IParameterCollection A_4)
       : base(A_2, 0)
     {
       this.connection = (MailChimpConnection) A_0;
@@ -130,11 +130,11 @@ namespace Devart.Data.MailChimpV2
 
     public override string GetString(int i)
     {
-      ColumnBase tableField = this.entity.bsp(this.GetFields()[i].Name);
+      ColumnMetadata tableField = this.entity.bsp(this.Schema[i].Name);
       // Native type 6 columns hold enum values and are returned as their display text.
       if (tableField.NativeType != (byte) 6)
         return base.GetString(i);
-      return this.GetEnumDisplayValue(tableField, base.GetString(i));
+      return this.ResolveEnumName(tableField, base.GetString(i));
     }
   }
 }

@@ -51,7 +51,7 @@ namespace Devart.Data.MailChimpV2
     /// JSON-typed columns must hold a JSON object; anything that does not parse as one raises
     /// MailChimpException naming the property and table.
     /// </summary>
-    protected override string FormatParameterValue(object value, DbType type, ColumnBase columnSchema)
+    protected override string FormatParameterValue(object value, DbType type, ColumnMetadata columnSchema)
     {
       if (columnSchema != null && value != null)
       {

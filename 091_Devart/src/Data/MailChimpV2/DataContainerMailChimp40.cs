@@ -8,7 +8,7 @@ namespace Devart.Data.MailChimpV2
 {
   internal class HtmlResultProcessor : PagedMailChimpReader
   {    
-    internal HtmlResultProcessor(MailChimpCommand command, EntityBase contRes, FieldCollection res, ApiRequestConfig schema, CommandContext parameters)
+    internal HtmlResultProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -28,7 +28,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class ImageResultProcessor : PagedMailChimpReader
   {
-    internal ImageResultProcessor(MailChimpCommand command, EntityBase contRes, FieldCollection res, ApiRequestConfig schema, CommandContext parameters)
+    internal ImageResultProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -75,7 +75,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class DefaultResultProcessor : PagedMailChimpReader
   {
-    internal DefaultResultProcessor(MailChimpCommand command, EntityBase contRes, FieldCollection res, ApiRequestConfig schema, CommandContext parameters)
+    internal DefaultResultProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -83,7 +83,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class InterestGroupProcessor : PagedMailChimpReader
   {
-    internal InterestGroupProcessor(MailChimpCommand command, EntityBase contRes, FieldCollection res, ApiRequestConfig schema, CommandContext parameters)
+    internal InterestGroupProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -134,7 +134,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class InterestGroupsOptionalProcessor : PagedMailChimpReader
   {
-    internal InterestGroupsOptionalProcessor(MailChimpCommand command, EntityBase contRes, FieldCollection res, ApiRequestConfig schema, CommandContext parameters)
+    internal InterestGroupsOptionalProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -159,7 +159,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class DeviceImageProcessor : PagedMailChimpReader
   {
-    internal DeviceImageProcessor(MailChimpCommand command, EntityBase contRes, FieldCollection res, ApiRequestConfig schema, CommandContext parameters)
+    internal DeviceImageProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -203,7 +203,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class CampaignOptionalProcessor : PagedMailChimpReader
   {
-    internal CampaignOptionalProcessor(MailChimpCommand command, EntityBase contRes, FieldCollection res, ApiRequestConfig schema, CommandContext parameters)
+    internal CampaignOptionalProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -229,7 +229,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class MergeVarsProcessor : PagedMailChimpReader
   {
-    internal MergeVarsProcessor(MailChimpCommand command, EntityBase contRes, FieldCollection res, ApiRequestConfig schema, CommandContext parameters)
+    internal MergeVarsProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -249,7 +249,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class ListMemberRecordReader : PagedMailChimpReader
   {
-    internal ListMemberRecordReader(MailChimpCommand command, EntityBase contRes, FieldCollection res, ApiRequestConfig schema, CommandContext parameters)
+    internal ListMemberRecordReader(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -259,7 +259,7 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     public override string GetString(int i)
     {
-      if (String.Equals(GetFields()[i].Name, "CountryCode", StringComparison.OrdinalIgnoreCase))
+      if (String.Equals(Schema[i].Name, "CountryCode", StringComparison.OrdinalIgnoreCase))
       {
         var jToken = GetJToken(i);
         if (jToken != null && jToken.Type == JTokenType.String && string.IsNullOrEmpty((string)jToken))
@@ -274,7 +274,7 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     public override bool IsDBNull(int i)
     {
-      if(String.Equals(GetFields()[i].Name, "CountryCode", StringComparison.OrdinalIgnoreCase)) //CountryCode field may have "" value
+      if(String.Equals(Schema[i].Name, "CountryCode", StringComparison.OrdinalIgnoreCase)) //CountryCode field may have "" value
         return false;
 
       var jToken = GetJToken(i);
@@ -284,7 +284,7 @@ namespace Devart.Data.MailChimpV2
           jToken.Type != JTokenType.Undefined && 
           (jToken.Type != JTokenType.String || 
           !string.IsNullOrEmpty((string)jToken) ||
-          String.Equals(GetFields()[i].Name, "CountryCode", StringComparison.OrdinalIgnoreCase)))
+          String.Equals(Schema[i].Name, "CountryCode", StringComparison.OrdinalIgnoreCase)))
           if (jToken.Type == JTokenType.Array)
             return ((JArray) jToken).Count == 0;
         else

@@ -8,7 +8,7 @@ namespace Devart.Data.MailChimpV2
 {
   #region FakeDeletedProcedureCommand
 
-  internal sealed class FakeDeletedProcedureCommand: StoredProcedureBase<Release>
+  internal sealed class FakeDeletedProcedureCommand: StoredProcedureExecutor<Release>
   {
     private const string FakeDeletedProcedureName = "getfakedeleted";
 
@@ -32,12 +32,12 @@ namespace Devart.Data.MailChimpV2
       else return null;
     }
 
-    protected override Command CreateProcedureExecutor(SqlStoredProcedure storedProcedure)
+    protected override IDataReaderCore BuildCommand(SqlStoredProcedure storedProcedure)
     {
       return new FakeDeletedProcedureExecutor(Session, storedProcedure);
     }
 
-    private sealed class FakeDeletedProcedureExecutor : CommandExecutorBase
+    private sealed class FakeDeletedProcedureExecutor : DbCommandBase
     {
       private string _name;
       private string[] _argNames;
@@ -58,19 +58,19 @@ namespace Devart.Data.MailChimpV2
           throw new NotSupportedException(string.Format("Stored procedure '{0}' clause is not supported.", _name));
       }
 
-      public override ExecutionResult Execute(CommandContext output, ResultSettings settings)
+      public override IDataRecordReader Read(IParameterCollection output, FetchMode settings)
       {
         switch (_name.ToLowerInvariant())
         {
           case "getfakedeleted":
             // The first argument must be a string that names a table in the session's data buffer.
             string listId = (string)output[_argNames[0]].Value;
-            EntityBase subTable = _session.DataBuffer.GetTable(listId);
+            ISchemaProvider subTable = _session.DataBuffer.GetTable(listId);
             // Single throws unless the table has exactly one primary key column.
-            ColumnBase primaryKeyColumn = subTable.Fields.Single(column => column.Primary);
+            ColumnMetadata primaryKeyColumn = subTable.Fields.Single(column => column.Primary);
             
-            FieldCollection reader = new FieldCollection();
-            reader.Add(new ResultColumn(primaryKeyColumn));
+            ColumnInfoCollection reader = new ColumnInfoCollection();
+            reader.Add(new ColumnInfo(primaryKeyColumn));
             reader.AsReadOnly();
 
             // No indexes, so the result has the key column's schema and zero rows.
@@ -81,7 +81,7 @@ namespace Devart.Data.MailChimpV2
         }        
       }
 
-      protected override void ReleaseCore(bool disposing)
+      protected override void ReleaseResources(bool disposing)
       {
         // Only the session reference is dropped; the session itself is not disposed here.
         if (disposing)

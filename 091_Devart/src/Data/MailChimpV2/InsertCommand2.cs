@@ -8,11 +8,11 @@ using Devart.Common;
 
 namespace Devart.Data.MailChimpV2
 {
-  internal sealed class InsertCommand2 : InsertCommandBase<MailChimpConnection, CommandDescriptor>
+  internal sealed class InsertCommand2 : InsertCommandBase<MailChimpConnection, ExpressionBase>
   {
     internal InsertCommand2(MailChimpConnection connection, SqlInsert insert) : base(connection, insert) { }
 
-    protected override Command CreateExecutor(SqlInsert insert)
+    protected override IDataReaderCore CreateExecutor(SqlInsert insert)
     {
       return new InsertExecutor(this.Connection, insert);
     }
@@ -22,18 +22,18 @@ namespace Devart.Data.MailChimpV2
       return false;
     }
 
-    private sealed class InsertExecutor : InsertCommandBase<MailChimpConnection, CommandDescriptor>.InsertExecutorBase
+    private sealed class InsertExecutor : InsertCommandBase<MailChimpConnection, ExpressionBase>.InsertStatementBase
     {
-      static Func<ResultColumn, bool> fIsKey = col => col.IsKey;
+      static Func<ColumnInfo, bool> fIsKey = col => col.IsKey;
 
       internal InsertExecutor(MailChimpConnection connection, SqlInsert insert) : base(connection, insert) { }
 
-      protected override CommandDescriptor ExecuteInsert(SqlInsert insert, CommandContext context)
+      protected override ExpressionBase ExecuteInsert(SqlInsert insert, IParameterCollection context)
       {
         return RequestFactory.BuildRequest(this.Table, insert, context);
       }
 
-      protected override ExecutionResult ExecuteAndFetch(CommandContext context)
+      protected override IDataRecordReader ExecuteAndFetch(IParameterCollection context)
       {
         Prepare();
 
@@ -54,7 +54,7 @@ namespace Devart.Data.MailChimpV2
           return new RowsAffectedResult(1);
       }
 
-      private ExecutionResult ProcessId(string val)
+      private IDataRecordReader ProcessId(string val)
       {
         if (this.Returning.Count == 1 && this.Returning[0].IsKey)
         {
@@ -66,7 +66,7 @@ namespace Devart.Data.MailChimpV2
             return new ValuesResult<long>(this.Returning, 1, new long[] { Int64.Parse(val) });
         }
         else
-          return ((Connection)this.Connection).SearchByPKs(this.CreateKeyValues<string>(val), true).Run(null, ResultSettings.LastValue);
+          return ((Connection)this.Connection).SearchByPKs(this.CreateKeyValues<string>(val), true).Run(null, FetchMode.LastValue);
       }
 
       private void Prepare()

@@ -16,7 +16,7 @@ namespace Devart.Data.MailChimpV2
     /// <summary>
     /// Sends the key in the Authorization header as "apikey &lt;key&gt;".
     /// </summary>
-    private class ApiKeyAuthenticator : RequestOptions
+    private class ApiKeyAuthenticator : IRestRequestFilter
     {
       public ApiKeyAuthenticator(string apiKey)
       {
@@ -26,7 +26,7 @@ namespace Devart.Data.MailChimpV2
 
       private const string HeaderName = "Authorization";
       private string apiKey;
-      public void Authenticate(WebRequest request) { request.Headers.Add(MailChimpConnection.ApiKeyAuthenticator.HeaderName, "apikey " + this.apiKey); }
+      public void Apply(WebRequest request) { request.Headers.Add(MailChimpConnection.ApiKeyAuthenticator.HeaderName, "apikey " + this.apiKey); }
     }
 
     public MailChimpConnection(MailChimpConnection2 options)
@@ -36,11 +36,11 @@ namespace Devart.Data.MailChimpV2
 
     internal MailChimpConnection2 Client
     {
-      get { return (MailChimpConnection2)this.ConnectionInfo; }
+      get { return (MailChimpConnection2)base.Options; }
     }
 
     #region Override methods
-    public override Command CreateStatement(Devart.Data.Expressions.SqlNode statement, bool schemaOnly = false)
+    public override IDataReaderCore Execute(Devart.Data.Expressions.SqlNode statement, bool schemaOnly = false)
     {
       switch (statement.Type)
       {
@@ -63,7 +63,7 @@ namespace Devart.Data.MailChimpV2
           return new FakeDeletedProcedureCommand(this, (Devart.Data.Expressions.SqlStoredProcedure)statement);
       }
 
-      return base.CreateStatement(statement, schemaOnly);
+      return base.Execute(statement, schemaOnly);
     }
     #endregion
 
@@ -76,13 +76,13 @@ namespace Devart.Data.MailChimpV2
     /// A request with a rendered body is POSTed as UTF-8; an empty body means GET. API v3 paths
     /// come from the rendered Uri, v2 paths from MethodUrl.
     /// </summary>
-    public JToken SendRequest(ApiRequestConfig request, CommandContext context)
+    public JToken SendRequest(ApiRequestConfig request, IParameterCollection context)
     {
       context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
       string body = (string)request.Render(context);
       if (!string.IsNullOrEmpty(body))
       {
-        using (Stream utf8Stream = this.ToStream(body))
+        using (Stream utf8Stream = this.ToMemoryStream(body))
         {
           return this.ExecuteRequest(string.Format(CultureInfo.InvariantCulture, this.urlFormat, (object)(request.IsAPIv3 ? "3.0/" + request.Uri.Render(context) : "2.0/" + request.MethodUrl)), "POST", utf8Stream);
         }
@@ -98,15 +98,15 @@ namespace Devart.Data.MailChimpV2
     /// member is immediately unsubscribed using the id from the response, so the created member
     /// ends in the requested state.
     /// </summary>
-    public JToken SubscribeAndReturn(ApiRequestConfig request, CommandContext context)
+    public JToken SubscribeAndReturn(ApiRequestConfig request, IParameterCollection context)
     {
       context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
       JToken response = this.SendRequest(request, context);
       if (request.MethodUrl == "lists/subscribe" && request.StaticReturning != null)
       {
-        FieldCollection fields = new FieldCollection();
-        fields.Add(new ResultColumn(this.Executor.GetTable("ListMembers").GetField("Status")));
-        fields.Add(new ResultColumn(this.Executor.GetTable("ListMembers").GetField("ListId")));
+        ColumnInfoCollection fields = new ColumnInfoCollection();
+        fields.Add(new ColumnInfo(this.Parameters.GetColumn("ListMembers").GetTable("Status")));
+        fields.Add(new ColumnInfo(this.Parameters.GetColumn("ListMembers").GetTable("ListId")));
         StaticResultReader reader = new StaticResultReader(request.StaticReturning, fields, context);
         reader.IsLoaded();
         if (!reader.IsDBNull(0) && reader.GetString(0) == "Unsubscribed") this.UnsubscribeMember(reader.GetString(1), (string)response[request.ReturningIdColumnName], context);
@@ -119,18 +119,18 @@ namespace Devart.Data.MailChimpV2
     /// the update request and unsubscribing after it, so the member is on the list while it is
     /// updated.
     /// </summary>
-    public JToken UpdateMember(ApiRequestConfig request, CommandContext context)
+    public JToken UpdateMember(ApiRequestConfig request, IParameterCollection context)
     {
       context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
       StaticResultReader reader = null;
       if (request.MethodUrl == "lists/update-member" && request.StaticReturning != null)
       {
-        FieldCollection fields = new FieldCollection();
-        fields.Add(new ResultColumn(this.Executor.GetTable("ListMembers").GetField("Status")));
-        fields.Add(new ResultColumn(this.Executor.GetTable("ListMembers").GetField("ListId")));
-        fields.Add(new ResultColumn(this.Executor.GetTable("ListMembers").GetField("Id")));
-        FieldCollection returningFields = fields;
-        ResultColumn isEmptyColumn = new ResultColumn();
+        ColumnInfoCollection fields = new ColumnInfoCollection();
+        fields.Add(new ColumnInfo(this.Parameters.GetColumn("ListMembers").GetTable("Status")));
+        fields.Add(new ColumnInfo(this.Parameters.GetColumn("ListMembers").GetTable("ListId")));
+        fields.Add(new ColumnInfo(this.Parameters.GetColumn("ListMembers").GetTable("Id")));
+        ColumnInfoCollection returningFields = fields;
+        ColumnInfo isEmptyColumn = new ColumnInfo();
         isEmptyColumn.Name = "IsEmpty";
         isEmptyColumn.DbType = DbType.Boolean;
         returningFields.Add(isEmptyColumn);
@@ -156,7 +156,7 @@ namespace Devart.Data.MailChimpV2
     /// The member is kept and no goodbye or notification mail is sent. An error saying the member
     /// is already not subscribed is ignored, so repeating the call is harmless.
     /// </summary>
-    private void UnsubscribeMember(string listId, string memberId, CommandContext context)
+    private void UnsubscribeMember(string listId, string memberId, IParameterCollection context)
     {
       ApiRequestConfig methodInfo = new ApiRequestConfig();
       methodInfo.MethodUrl = "lists/unsubscribe";
@@ -191,7 +191,7 @@ namespace Devart.Data.MailChimpV2
     /// Subscribes without double opt-in and updates an existing member; an "already subscribed"
     /// error is ignored.
     /// </summary>
-    private void SubscribeMember(string listId, string memberId, CommandContext context)
+    private void SubscribeMember(string listId, string memberId, IParameterCollection context)
     {
       ApiRequestConfig methodInfo = new ApiRequestConfig();
       methodInfo.MethodUrl = "lists/subscribe";
@@ -220,7 +220,7 @@ namespace Devart.Data.MailChimpV2
       }
     }
 
-    public void ExecuteAndCheck(ApiRequestConfig request, CommandContext context)
+    public void ExecuteAndCheck(ApiRequestConfig request, IParameterCollection context)
     {
       context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
       JToken response = this.SendRequest(request, context);
@@ -229,35 +229,35 @@ namespace Devart.Data.MailChimpV2
 
     private JToken ExecuteRequest(string path, string httpMethod, Stream body)
     {
-      return this.Execute<JToken>(() =>
+      return this.ExecuteWithRetry<JToken>(() =>
       {
         HttpWebResponse response = this.restClient.SendRequest(path, httpMethod, body, null, null, this.requestOptions, default(int?), default(int?), default(int?), null);
-        return this.restClient.ParseJToken(response, true);
+        return this.restClient.ParseResponseToken(response, true);
       });
     }
 
-    protected override void ResetConnection()
+    protected override void Disconnect()
     {
       this.requestOptions = null;
       this.restClient = null;
     }
 
-    protected override MetadataSource CreateExecutor(Devart.Data.ConnectionInfo connectionInfo)
+    protected override IColumnCollection CreateSession(INameMapper connectionInfo)
     {
       return new MailChimpSchemaBuilder(this, connectionInfo, this.Client);
     }
 
     private string urlFormat;
-    private RestServiceClient restClient;
-    private RequestOptions requestOptions;
+    private RestClient restClient;
+    private IRestRequestFilter requestOptions;
 
     /// <summary>
     /// The reset-and-retry path in ConnectionBase is never used here; only transient network errors
     /// are retried.
     /// </summary>
-    protected override bool ShouldRetry(Exception exception) { return false; }
+    protected override bool IsSessionLost(Exception exception) { return false; }
 
-    protected override DbException TranslateException(Exception exception)
+    protected override DbException WrapException(Exception exception)
     {
       if (exception is RestException2)
       {
@@ -280,7 +280,7 @@ namespace Devart.Data.MailChimpV2
     /// <summary>
     /// Connections with the same API key hash alike.
     /// </summary>
-    protected override int GetConnectionHash(ConnectionOptions options)
+    protected override int GetRetryLimit(ConnectionOptions options)
     {
       MailChimpConnection2 connectionOptions = (MailChimpConnection2)options;
       return connectionOptions.GetApiKey().GetHashCode();

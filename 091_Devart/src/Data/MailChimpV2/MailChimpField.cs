@@ -4,7 +4,7 @@ namespace Devart.Data.MailChimpV2
   using System.Collections.Generic;
   using System.IO;
 
-  internal sealed class MailChimpField : Column2
+  internal sealed class MailChimpField : ColumnDefinition
   {
     internal string ApiName { get; set; }
     internal string ParentFieldName { get; set; }
@@ -23,9 +23,9 @@ namespace Devart.Data.MailChimpV2
       CustomFieldLists = new List<string>();
     }
 
-    public override void Serialize(BinaryWriter writer)
+    public override void Write(BinaryWriter writer)
     {
-      base.Serialize(writer);
+      base.Write(writer);
       writer.Write(ApiName ?? String.Empty);
       writer.Write(ParentFieldName ?? String.Empty);
       writer.Write((Int32)SupportedFilterOperation);
@@ -40,9 +40,9 @@ namespace Devart.Data.MailChimpV2
         writer.Write(item);
     }
 
-    public override void Deserialize(BinaryReader reader)
+    public override void Read(BinaryReader reader)
     {
-      base.Deserialize(reader);
+      base.Read(reader);
       ApiName = reader.ReadString();
       ParentFieldName = reader.ReadString();
       SupportedFilterOperation = (FilterOperation)reader.ReadInt32();

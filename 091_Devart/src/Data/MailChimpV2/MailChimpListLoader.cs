@@ -6,7 +6,7 @@ using System.Linq;
 using Devart.Data.MailChimp;
 using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
-using Devart.Common.Devart.Data.SqlShim1560838;
+using Devart.Common.Devart.Data.SqlShim1294312;
 using Devart.Common;
 using System.Drawing;
 namespace Devart.Data.MailChimpV2
@@ -75,13 +75,13 @@ namespace Devart.Data.MailChimpV2
 		private int _idIndex = -1;
 		private int _listIdIndex = -1;
 
-		private List<KeyValuePair<string, Dictionary<ColumnBase, object>>> _jsonBatch;
+		private List<KeyValuePair<string, Dictionary<ColumnMetadata, object>>> _jsonBatch;
 		private Dictionary<string, string> _existingIds;
 
 		public override void BeginLoad()
 		{
 			base.BeginLoad();
-			_jsonBatch = new List<KeyValuePair<string, Dictionary<ColumnBase, object>>>();
+			_jsonBatch = new List<KeyValuePair<string, Dictionary<ColumnMetadata, object>>>();
 			apiSession = (MailChimpConnection)Connection.ConnectionAgent.Session;
 			if (string.Equals(Metadata.Name, "ListMembers"))
 			{
@@ -119,7 +119,7 @@ namespace Devart.Data.MailChimpV2
 				// 201 begins.
 				if (_jsonBatch.Count >= BatchCount)
 					Flush();
-				CurrentValues = new Dictionary<ColumnBase, object>();
+				CurrentValues = new Dictionary<ColumnMetadata, object>();
 			}
 			else
 				base.AddRow();
@@ -172,15 +172,15 @@ namespace Devart.Data.MailChimpV2
 					// Insert and Upsert cannot look a list up by Id, so a missing ListId is queued
 					// under an error key.
 					if (Mode == LoaderMode.Insert || Mode == LoaderMode.Upsert)
-						_jsonBatch.Add(new KeyValuePair<string, Dictionary<ColumnBase, object>>("Error:The value for the ListID field is invalid.", CurrentValues));
+						_jsonBatch.Add(new KeyValuePair<string, Dictionary<ColumnMetadata, object>>("Error:The value for the ListID field is invalid.", CurrentValues));
 					else
-						_jsonBatch.Add(new KeyValuePair<string, Dictionary<ColumnBase, object>>(_existingIds[CurrentValues[_mappings[_idIndex]].ToString()], CurrentValues));
+						_jsonBatch.Add(new KeyValuePair<string, Dictionary<ColumnMetadata, object>>(_existingIds[CurrentValues[_mappings[_idIndex]].ToString()], CurrentValues));
 				}
 				else
-					_jsonBatch.Add(new KeyValuePair<string, Dictionary<ColumnBase, object>>(CurrentValues[_mappings[_listIdIndex]].ToString(), CurrentValues));
+					_jsonBatch.Add(new KeyValuePair<string, Dictionary<ColumnMetadata, object>>(CurrentValues[_mappings[_listIdIndex]].ToString(), CurrentValues));
 			}
 			else
-				_jsonBatch.Add(new KeyValuePair<string, Dictionary<ColumnBase, object>>(_existingIds[CurrentValues[_mappings[_idIndex]].ToString()], CurrentValues));
+				_jsonBatch.Add(new KeyValuePair<string, Dictionary<ColumnMetadata, object>>(_existingIds[CurrentValues[_mappings[_idIndex]].ToString()], CurrentValues));
 		}
 
 		/// <summary>
@@ -220,9 +220,9 @@ namespace Devart.Data.MailChimpV2
 			// Unsubscribe. Update stores member Ids here, Insert stores e-mails.
 			Dictionary<string, List<string>> subscribedPerListId = new Dictionary<string, List<string>>();
 			Dictionary<string, List<string>> unsubscribedPerListId = new Dictionary<string, List<string>>();
-			ColumnBase statusColumn = Metadata.GetField("Status");
+			ColumnMetadata statusColumn = Metadata.GetTable("Status");
 			bool hasStatusMapping = _mappings.Any(c => c.Value.Name == "Status");
-			ColumnBase idColumn = Metadata.GetField("Id");
+			ColumnMetadata idColumn = Metadata.GetTable("Id");
 			// When Status is mapped on Update, member Ids are sorted here into subscribed and
 			// unsubscribed lists. Rows with any other status are not collected.
 			if (Mode == LoaderMode.Update)
@@ -337,7 +337,7 @@ namespace Devart.Data.MailChimpV2
 						if ((Mode != LoaderMode.Update))
 						{
 							object email;
-							if (batchPair.Value.TryGetValue(Metadata.GetField("Email"), out email))
+							if (batchPair.Value.TryGetValue(Metadata.GetTable("Email"), out email))
 								emailObj.Add("email", new Newtonsoft.Json.Linq.JValue(email));
 						}
 						object leId;
@@ -354,11 +354,11 @@ namespace Devart.Data.MailChimpV2
 							{
 								if (!unsubscribedPerListId.ContainsKey(keyValuePair.Key))
 									unsubscribedPerListId.Add(keyValuePair.Key, new List<string>());
-								unsubscribedPerListId[keyValuePair.Key].Add((string)batchPair.Value[Metadata.GetField("Email")]);
+								unsubscribedPerListId[keyValuePair.Key].Add((string)batchPair.Value[Metadata.GetTable("Email")]);
 							}
 						}
 						object emailType;
-						if (batchPair.Value.TryGetValue(Metadata.GetField("EmailType"), out emailType))
+						if (batchPair.Value.TryGetValue(Metadata.GetTable("EmailType"), out emailType))
 						{
 							emailJsonIsEmpty = false;
 							batchObj.Add("email_type", new Newtonsoft.Json.Linq.JValue(emailType == null ? "" : emailType));
@@ -369,17 +369,17 @@ namespace Devart.Data.MailChimpV2
 						if (Mode != LoaderMode.Insert)
 						{
 							object email;
-							if (batchPair.Value.TryGetValue(Metadata.GetField("email"), out email))
+							if (batchPair.Value.TryGetValue(Metadata.GetTable("email"), out email))
 								mergeFieldObj.Add("email", new Newtonsoft.Json.Linq.JValue(email == null ? "" : email));
 						}
 						object ipOpt;
-						if (batchPair.Value.TryGetValue(Metadata.GetField("IpOpt"), out ipOpt))
+						if (batchPair.Value.TryGetValue(Metadata.GetTable("IpOpt"), out ipOpt))
 							mergeFieldObj.Add("ip_opt", new Newtonsoft.Json.Linq.JValue(ipOpt == null ? "" : ipOpt));
 						object timestampOpt;
-						if (batchPair.Value.TryGetValue(Metadata.GetField("TimestampOpt"), out timestampOpt))
+						if (batchPair.Value.TryGetValue(Metadata.GetTable("TimestampOpt"), out timestampOpt))
 							mergeFieldObj.Add("timestamp_opt", new Newtonsoft.Json.Linq.JValue(timestampOpt == null ? "" : timestampOpt));
 						object language;
-						if (batchPair.Value.TryGetValue(Metadata.GetField("Language"), out language))
+						if (batchPair.Value.TryGetValue(Metadata.GetTable("Language"), out language))
 							mergeFieldObj.Add("mc_language", new Newtonsoft.Json.Linq.JValue(language == null ? "" : language));
 						foreach (var mergeField in from c in batchPair.Value where ((MailChimpField)c.Key).ParentFieldName == "merges" select c)
 						{
@@ -543,7 +543,7 @@ namespace Devart.Data.MailChimpV2
 			// Cleared only after every list group is done. An exception thrown earlier leaves the
 			// batch in place.
 			_jsonBatch.Clear();
-			CurrentValues = new Dictionary<ColumnBase, object>();
+			CurrentValues = new Dictionary<ColumnMetadata, object>();
 		}
 
 		/// <summary>

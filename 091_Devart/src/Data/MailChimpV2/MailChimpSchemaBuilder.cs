@@ -12,7 +12,7 @@ namespace Devart.Data.MailChimpV2
   /// each table's columns and master/detail links are defined on demand by name in
   /// DefineTableColumns.
   /// </summary>
-  internal sealed class MailChimpSchemaBuilder : SchemaBuilderBase
+  internal sealed class MailChimpSchemaBuilder : SchemaObjectCache
   {
     private MailChimpConnection _connection;
     private MailChimpConnection2 _mailChimpConnection;
@@ -24,7 +24,7 @@ namespace Devart.Data.MailChimpV2
       _connection = connection;
     }
 
-    protected override TableSchema CreateTable()
+    protected override EntityDefinition CreateTable()
     {
       return new Table(this);
     }
@@ -92,7 +92,7 @@ namespace Devart.Data.MailChimpV2
     /// A table name without a case here throws NotSupportedException. Images and Files share one
     /// column layout.
     /// </summary>
-    protected override void DefineTableColumns(TableSchema node)
+    protected override void DefineTableColumns(EntityDefinition node)
     {
       switch (node.Name)
       {
@@ -178,7 +178,7 @@ namespace Devart.Data.MailChimpV2
 
       // A folder id links templates, campaigns and A/B campaigns through their FolderId column.
       // Each detail here must match a GetMasterTable("Folders") call on the detail side.
-      ForeignKey detail = table.CreateDetail("Templates");
+      ForeignKeyInfo detail = table.CreateDetail("Templates");
       detail.AddColumn(folderId);
       detail.DetailName = "Templates";
       detail.MasterName = "FolderId";
@@ -221,7 +221,7 @@ namespace Devart.Data.MailChimpV2
       MailChimpField campaignId = this.AddColumn(table, "Id", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
 
-      ForeignKey detail = table.CreateDetail("Conversations");
+      ForeignKeyInfo detail = table.CreateDetail("Conversations");
       detail.AddColumn(campaignId);
       detail.DetailName = "Conversations";
       detail.MasterName = "CampaignId";
@@ -264,7 +264,7 @@ namespace Devart.Data.MailChimpV2
       col = this.MakeUpdateable(table, "ListId", "list_id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
       col.Nullable = true;
-      ForeignKey masterTable = table.GetMasterTable("Lists");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Lists";
       masterTable.MasterName = "Id";
@@ -486,7 +486,7 @@ namespace Devart.Data.MailChimpV2
       col = this.AddColumn(table, "ListId", "list_id", "recipients",
        MailChimpNativeType.String, false, 100);
       col.Nullable = true;
-      ForeignKey masterTable = table.GetMasterTable("Lists");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Lists";
       masterTable.MasterName = "Id";
@@ -563,7 +563,7 @@ namespace Devart.Data.MailChimpV2
       MailChimpField listMemberId = this.AddColumn(table, "Id", "leid",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
 
-      ForeignKey detail = table.CreateDetail("SentTo");
+      ForeignKeyInfo detail = table.CreateDetail("SentTo");
       detail.AddColumn(listMemberId);
       detail.DetailName = "SentTo";
       detail.MasterName = "ListMemberId";
@@ -594,7 +594,7 @@ namespace Devart.Data.MailChimpV2
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
       col.UniqueKeyName = "UK_" + table.Name;
 
-      ForeignKey masterTable = table.GetMasterTable("Lists");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Lists";
       masterTable.MasterName = "Id";
@@ -758,14 +758,14 @@ namespace Devart.Data.MailChimpV2
           field.HasDefault = !String.IsNullOrEmpty(field.DefaultValue);
           MailChimpNativeType type = ParseMergeFieldType((string)mergeField["field_type"]);
           field.NativeType = (int)type;
-          ((Column2)field).DbType = ToDbType(type);
+          ((ColumnDefinition)field).DbType = ToDbType(type);
 
           // Lengths: enum gets 50, other strings 255. Json also maps to DbType.String, so it first
           // gets 255 and is then raised to 2000 by the next check.
           if (field.DbType == DbType.String)
-            ((Column2)field).Length = type == MailChimpNativeType.Enum ? 50 : 255;
+            ((ColumnDefinition)field).Length = type == MailChimpNativeType.Enum ? 50 : 255;
           if (type == MailChimpNativeType.Json)
-            ((Column2)field).Length = 2000;
+            ((ColumnDefinition)field).Length = 2000;
 
           if (type == MailChimpNativeType.Enum)
           {
@@ -774,7 +774,7 @@ namespace Devart.Data.MailChimpV2
             // an enum value with the same name and API value. The choice equal to the field
             // default (ordinal comparison) is marked as the default.
             JArray enumValues = (JArray)mergeField["choices"];
-            field.EnumValues = new EnumItem[enumValues.Count];
+            field.EnumValues = new NamedValue[enumValues.Count];
             for (int i = 0; i < enumValues.Count; i++)
               field.EnumValues[i] = new EnumValue
               {
@@ -894,7 +894,7 @@ namespace Devart.Data.MailChimpV2
       // if another surviving field uses the same tag under a different name. In the tag case,
       // neither of the two fields is added.
       foreach (var field in allFields)
-        if (!skippedFields.Contains(field.Name, StringComparer.OrdinalIgnoreCase) && !table.ContainsField(field.Name))
+        if (!skippedFields.Contains(field.Name, StringComparer.OrdinalIgnoreCase) && !table.HasTable(field.Name))
           if (!allFields.Exists(f => string.Equals(f.ApiName, field.ApiName, StringComparison.OrdinalIgnoreCase) && !object.ReferenceEquals(f, field)))
           {
             MailChimpField column = this.AddColumn(table, field.Name, field.ApiName, "merges", (MailChimpNativeType)field.NativeType, false, field.Length);
@@ -950,7 +950,7 @@ namespace Devart.Data.MailChimpV2
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
       col.Required = true;
       col.Createable = true;
-      ForeignKey masterTable = table.GetMasterTable("Lists");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Lists";
       masterTable.MasterName = "Id";
@@ -1016,7 +1016,7 @@ namespace Devart.Data.MailChimpV2
 
       MailChimpField col = this.MakeUpdateable(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
-      ForeignKey masterTable = table.GetMasterTable("Lists");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Lists";
       masterTable.MasterName = "Id";
@@ -1046,7 +1046,7 @@ namespace Devart.Data.MailChimpV2
 
       MailChimpField col = this.MakeUpdateable(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
-      ForeignKey masterTable = table.GetMasterTable("Lists");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Lists";
       masterTable.MasterName = "Id";
@@ -1066,14 +1066,14 @@ namespace Devart.Data.MailChimpV2
       MailChimpField id = this.AddColumn(table, "Id", "id",
         MailChimpNativeType.Long, FilterOperation.None, -1, true);
 
-      ForeignKey detail = table.CreateDetail("InterestGroups");
+      ForeignKeyInfo detail = table.CreateDetail("InterestGroups");
       detail.AddColumn(id);
       detail.DetailName = "InterestGroups";
       detail.MasterName = "GroupingId";
 
       MailChimpField col = this.MakeUpdateable(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
-      ForeignKey masterTable = table.GetMasterTable("Lists");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Lists";
       masterTable.MasterName = "Id";
@@ -1102,7 +1102,7 @@ namespace Devart.Data.MailChimpV2
       groupingId.Primary = true;
       groupingId.Updateable = false;
 
-      ForeignKey masterTable = table.GetMasterTable("InterestGroupings");
+      ForeignKeyInfo masterTable = table.GetMasterTable("InterestGroupings");
       masterTable.AddColumn(groupingId);
       masterTable.DetailName = "InterestGroupings";
       masterTable.MasterName = "Id";
@@ -1132,7 +1132,7 @@ namespace Devart.Data.MailChimpV2
       MailChimpField listId = this.AddColumn(table, "Id", "id",
         MailChimpNativeType.String, FilterOperation.None, 100, true);
 
-      ForeignKey detail = table.CreateDetail("Campaigns");
+      ForeignKeyInfo detail = table.CreateDetail("Campaigns");
       detail.AddColumn(listId);
       detail.DetailName = "Campaigns";
       detail.MasterName = "ListId";
@@ -1257,7 +1257,7 @@ namespace Devart.Data.MailChimpV2
       MailChimpField templateId = AddColumn(table, "Id", "id",
         MailChimpNativeType.Long, FilterOperation.None, -1, true);
 
-      ForeignKey detail = table.CreateDetail("Campaigns");
+      ForeignKeyInfo detail = table.CreateDetail("Campaigns");
       detail.AddColumn(templateId);
       detail.DetailName = "Campaigns";
       detail.MasterName = "TemplateId";
@@ -1284,7 +1284,7 @@ namespace Devart.Data.MailChimpV2
       col = this.AddColumn(table, "EditSource", "edit_source", MailChimpNativeType.Boolean, FilterOperation.None, 100);
       col = this.AddColumn(table, "FolderId", "folder_id",
         MailChimpNativeType.Long, FilterOperation.Equal, 100, false);
-      ForeignKey masterTable = table.GetMasterTable("Folders");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Folders");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Folders";
       masterTable.MasterName = "Id";
@@ -1300,7 +1300,7 @@ namespace Devart.Data.MailChimpV2
       col.Nullable = false;
       col.Primary = true;
 
-      ForeignKey masterTable = table.GetMasterTable("Lists");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Lists";
       masterTable.MasterName = "Id";
@@ -1325,7 +1325,7 @@ namespace Devart.Data.MailChimpV2
         MailChimpNativeType.String, FilterOperation.Equal, 100);
       col.Nullable = false;
 
-      ForeignKey masterTable = table.GetMasterTable("Lists");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Lists";
       masterTable.MasterName = "Id";
@@ -1345,7 +1345,7 @@ namespace Devart.Data.MailChimpV2
     private void CreateConversations(Table table)
     {
       MailChimpField id = this.AddColumn(table, "Id", "unique_id", MailChimpNativeType.String, FilterOperation.None, 100, true);
-      ForeignKey detail = table.CreateDetail("ConversationMessages");
+      ForeignKeyInfo detail = table.CreateDetail("ConversationMessages");
       detail.AddColumn(id);
       detail.DetailName = "ConversationMessages";
       detail.MasterName = "ConversationId";
@@ -1353,7 +1353,7 @@ namespace Devart.Data.MailChimpV2
       this.AddColumn(table, "MessageCount", "message_count", MailChimpNativeType.Long, FilterOperation.None, 100);
       MailChimpField col = this.AddColumn(table, "CampaignId", "campaign_id",
         MailChimpNativeType.String, FilterOperation.Equal, 100);
-      ForeignKey masterTable = table.GetMasterTable("Campaigns");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Campaigns";
       masterTable.MasterName = "Id";
@@ -1388,7 +1388,7 @@ namespace Devart.Data.MailChimpV2
       col.Nullable = false;
       col.SupportedFilterOperation = FilterOperation.Equal;
 
-      ForeignKey masterTable = table.GetMasterTable("Conversations");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Conversations");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Conversations";
       masterTable.MasterName = "Id";
@@ -1407,7 +1407,7 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = this.AddColumn(table, "ListId", "list_id",
         MailChimpNativeType.String, FilterOperation.Equal, 100);
       col.Nullable = false;
-      ForeignKey masterTable = table.GetMasterTable("Lists");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Lists";
       masterTable.MasterName = "Id";
@@ -1438,7 +1438,7 @@ namespace Devart.Data.MailChimpV2
       // CampaignId reads the API field "id". Most report tables follow the same pattern.
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equal, 100);
       col.Nullable = false;
-      ForeignKey masterTable = table.GetMasterTable("Campaigns");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Campaigns";
       masterTable.MasterName = "Id";
@@ -1480,7 +1480,7 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100);
       col.Nullable = false;
-      ForeignKey masterTable = table.GetMasterTable("Campaigns");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Campaigns";
       masterTable.MasterName = "Id";
@@ -1506,7 +1506,7 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100);
       col.Nullable = false;
-      ForeignKey masterTable = table.GetMasterTable("Campaigns");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Campaigns";
       masterTable.MasterName = "Id";
@@ -1530,7 +1530,7 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100);
       col.Nullable = false;
-      ForeignKey masterTable = table.GetMasterTable("Campaigns");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Campaigns";
       masterTable.MasterName = "Id";
@@ -1559,14 +1559,14 @@ namespace Devart.Data.MailChimpV2
       // LinkId is the key of Clicked and is inherited by ClickedMembers.
       MailChimpField linkId = this.AddColumn(table, "LinkId", "id", MailChimpNativeType.String,
         FilterOperation.None, 100, true);
-      ForeignKey detail = table.CreateDetail("ClickedMembers");
+      ForeignKeyInfo detail = table.CreateDetail("ClickedMembers");
       detail.AddColumn(linkId);
       detail.DetailName = "ClickedMembers";
       detail.MasterName = "LinkId";
 
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100, false);
-      ForeignKey masterTable = table.GetMasterTable("Campaigns");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
       masterTable.AddColumn(col);
       masterTable.DetailName = "Campaigns";
       masterTable.MasterName = "Id";
@@ -1584,7 +1584,7 @@ namespace Devart.Data.MailChimpV2
       // ClickedMembers is keyed by LinkId, which points back to its Clicked row.
       MailChimpField linkId = this.AddColumn(table, "LinkId", "id", MailChimpNativeType.String,
         FilterOperation.None, 100, true);
-      ForeignKey masterTable = table.GetMasterTable("Clicked");
+      ForeignKeyInfo masterTable = table.GetMasterTable("Clicked");
       masterTable.AddColumn(linkId);
       masterTable.DetailName = "Clicked";
       masterTable.MasterName = "LinkId";
@@ -1660,7 +1660,7 @@ namespace Devart.Data.MailChimpV2
       col.ApiName = apiName;
 
       col.NativeType = (int)type;
-      ((Column2)col).DbType = ToDbType(type);
+      ((ColumnDefinition)col).DbType = ToDbType(type);
 
       col.Enum = (type == MailChimpNativeType.Enum);
       // A primary key is always non-nullable and never writable through create or update.
@@ -1673,7 +1673,7 @@ namespace Devart.Data.MailChimpV2
       }
 
       if (col.DbType == DbType.String)
-        ((Column2)col).Length = length;
+        ((ColumnDefinition)col).Length = length;
 
       // A FilterOperation of None, which is zero, leaves the column unfilterable. Flags can be
       // combined, for example GreaterThan | LessThan for date ranges.

@@ -12,26 +12,26 @@ namespace Devart.Data.MailChimpV2
   /// Update command for the email marketing tables; returned rows are never supported and some
   /// tables limit which fields can act as keys.
   /// </summary>
-  internal sealed class MailChimpUpdateCommand : SqlUpdateDecoder<Release, CommandDescriptor>
+  internal sealed class MailChimpUpdateCommand : UpdateCommand2<Release, ExpressionBase>
   {
     internal MailChimpUpdateCommand(Release session, SqlUpdate update)
       : base(session, update)
     {
     }
 
-    protected override Command CreateStatementExecutor(SqlUpdate updateNode)
+    protected override IDataReaderCore CreateStatementExecutor(SqlUpdate updateNode)
     {
       return new UpdateExecutor(this, updateNode);
     }
 
-    private sealed class UpdateExecutor : SqlUpdateDecoder<Release, CommandDescriptor>.DecoderResult
+    private sealed class UpdateExecutor : UpdateCommand2<Release, ExpressionBase>.KeyFilterBase
     {
       internal UpdateExecutor(MailChimpUpdateCommand decoder, SqlUpdate update)
       : base(decoder.Session, update)
       {
       }
 
-      protected override CommandDescriptor BuildUpdateRequest(SqlUpdate updateNode, CommandContext outputParameters)
+      protected override ExpressionBase BuildUpdateRequest(SqlUpdate updateNode, IParameterCollection outputParameters)
       {
         return RequestFactory.BuildRequest(Table, (SqlDmlStatement)updateNode, outputParameters);      
       }
@@ -40,7 +40,7 @@ namespace Devart.Data.MailChimpV2
       /// Each call issues one request chain for one row, so it always reports exactly one row
       /// affected.
       /// </summary>
-      protected override ExecutionResult ExecuteUpdate(CommandContext outputParameters)
+      protected override IDataRecordReader ExecuteUpdate(IParameterCollection outputParameters)
       {      
         // The check runs before any request, so nothing is sent when returned rows are asked for.
         if (Returning)
@@ -50,7 +50,7 @@ namespace Devart.Data.MailChimpV2
         return new RowsAffectedResult(1);
       }
 
-      protected override ExecutionResult ExecuteBatchUpdate(BatchCommandContext outputParametersArray)
+      protected override IDataRecordReader ExecuteBatchUpdate(BatchCommandContext outputParametersArray)
       {
         if (Returning)
           throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", Table.Name));
@@ -66,15 +66,15 @@ namespace Devart.Data.MailChimpV2
         return new RowsAffectedResult(recordsAffected);
       }
 
-      private JToken ProcessRecord(CommandDescriptor sqlStatementResult, CommandContext inputParams)
+      private JToken ProcessRecord(ExpressionBase sqlStatementResult, IParameterCollection inputParams)
       {
         try
         {
           // A composite node runs its parent first, copies named values from the parent's JSON
           // reply into the "@p_" parameters, then runs the children with them.
-          if (sqlStatementResult is CompositeNode)
+          if (sqlStatementResult is CompositeExpression)
           {
-            CompositeNode statementManyResult = (CompositeNode)sqlStatementResult;
+            CompositeExpression statementManyResult = (CompositeExpression)sqlStatementResult;
             JToken token = this.ProcessRecord(statementManyResult.GetParent(), inputParams);
             if (statementManyResult.GetColumnNames() != null)
             {
@@ -88,7 +88,7 @@ namespace Devart.Data.MailChimpV2
             }
 
             JToken childToken = null;
-            foreach (CommandDescriptor childStatementResult in statementManyResult.GetChildren())
+            foreach (ExpressionBase childStatementResult in statementManyResult.GetChildren())
               childToken = this.ProcessRecord(childStatementResult, inputParams);
             // Only the last child's reply is returned; it is null if there are no children.
             return childToken;
@@ -121,7 +121,7 @@ namespace Devart.Data.MailChimpV2
     /// Folders limit key fields to the primary keys plus Type. The four list-scoped tables use the
     /// primary keys plus ListId. Table names are matched ignoring case.
     /// </summary>
-    protected override ColumnBase[] GetFieldsForTable(EntityBase table)
+    protected override ColumnMetadata[] GetFieldsForTable(ISchemaProvider table)
     {
       if (String.Equals(table.Name, "folders", StringComparison.InvariantCultureIgnoreCase))
         return table.Fields.Where(column => column.Primary || ((MailChimpField)column).Name == "Type").ToArray();

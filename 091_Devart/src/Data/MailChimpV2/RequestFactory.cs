@@ -14,14 +14,14 @@ namespace Devart.Data.MailChimpV2
   /// </summary>
   static class RequestFactory
   {
-    internal static CommandDescriptor BuildRequest(EntityBase entity, SqlSelect select, CommandContext context)
+    internal static ExpressionBase BuildRequest(ISchemaProvider entity, SqlSelect select, IParameterCollection context)
     {
       RequestBuilder builder = new RequestBuilder(entity, context);
       builder.BuildSelectRequest(select);
       return builder.Result();
     }
 
-    internal static CommandDescriptor BuildRequest(EntityBase entity, SqlDmlStatement statement, CommandContext context)
+    internal static ExpressionBase BuildRequest(ISchemaProvider entity, SqlDmlStatement statement, IParameterCollection context)
     {
       RequestBuilder builder = new RequestBuilder(entity, context);
       builder.BuildDmlRequest(statement);
@@ -34,19 +34,19 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     private sealed class RequestBuilder
     {
-      private CommandDescriptor result;
-      private CommandContext context;
-      private TableSchema table;
+      private ExpressionBase result;
+      private IParameterCollection context;
+      private EntityDefinition table;
       private List<FilterClause> filters;
 
-      internal CommandDescriptor Result()
+      internal ExpressionBase Result()
       {
         return this.result;
       }
 
-      internal RequestBuilder(EntityBase entity, CommandContext context)
+      internal RequestBuilder(ISchemaProvider entity, IParameterCollection context)
       {
-        this.table = (TableSchema) (object) entity;
+        this.table = (EntityDefinition) (object) entity;
         this.context = context;
         this.filters = new List<FilterClause>();
       }
@@ -71,7 +71,7 @@ namespace Devart.Data.MailChimpV2
               request.j();
               foreach (FilterClause filter in this.filters)
               {
-                string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+                string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
                 // Some list column names differ from the filter names that lists/list accepts, so
                 // they are renamed here. For example, the id column is sent as list_id.
                 if (apiName == "id")
@@ -106,7 +106,7 @@ namespace Devart.Data.MailChimpV2
             this.AddOrderBy(request, select.OrderBy, "sort_field");
             this.AddLimit(request, select.Limit);
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "files":
           case "images":
@@ -121,7 +121,7 @@ namespace Devart.Data.MailChimpV2
             this.AddOrderBy(request, select.OrderBy, "sort_by");
             request.l();
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "folders":
             // The folder type parameter is registered before the request refers to it by index.
@@ -132,13 +132,13 @@ namespace Devart.Data.MailChimpV2
             request.l();
             // The folder Type comes from a filter if there is one. Otherwise two fixed rows are
             // produced, "campaign" and "template", so folders/list runs once for each type.
-            FilterClause folderTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Type"));
+            FilterClause folderTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Type"));
             JsonObjectRequest folderTypeSource = new JsonObjectRequest();
             if (folderTypeFilter != null)
               this.SetFilterValue(folderTypeSource, folderTypeFilter);
             else
             {
-              ColumnBase folderTypeField = (MailChimpField) this.table.GetField("Type");
+              ColumnMetadata folderTypeField = (MailChimpField) this.table.GetTable("Type");
               folderTypeSource.a();
               folderTypeSource.a(folderTypeField.Name, (object) "campaign");
               folderTypeSource.a();
@@ -147,15 +147,15 @@ namespace Devart.Data.MailChimpV2
             // The first child produces Type rows and the second runs once per row. The Type value
             // is passed into the request through the parameter registered above, and it is
             // returned as a column next to the request's result columns.
-            CompositeNode folders = new CompositeNode((CommandDescriptor) folderTypeSource, (CommandDescriptor) request);
+            CompositeExpression folders = new CompositeExpression((ExpressionBase) folderTypeSource, (ExpressionBase) request);
             folders.SetColumnNames(new string[1]
             {
               "Type"
             });
             // Every column except Type is filled from the folders/list response; Type comes from
             // the source rows.
-            folders.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "Type")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) folders;
+            folders.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "Type")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) folders;
             break;
           case "campaigns":
             request.MethodUrl = "campaigns/list";
@@ -165,7 +165,7 @@ namespace Devart.Data.MailChimpV2
               request.j();
               foreach (FilterClause filter in this.filters)
               {
-                string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+                string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
                 if (apiName == "id")
                   apiName = "campaign_id";
                 // send_time becomes sendtime_start for >= and sendtime_end for <=. Other operators
@@ -202,7 +202,7 @@ namespace Devart.Data.MailChimpV2
               contentRequest.l();
               // campaigns/content runs once for each campaign row, with the row's Id bound to
               // "@p_id". Its text and HTML are added to the row as ContentText and ContentHtml.
-              CompositeNode campaigns = new CompositeNode((CommandDescriptor) request, (CommandDescriptor) contentRequest);
+              CompositeExpression campaigns = new CompositeExpression((ExpressionBase) request, (ExpressionBase) contentRequest);
               campaigns.SetColumnNames(new string[1]
               {
                 "Id"
@@ -214,10 +214,10 @@ namespace Devart.Data.MailChimpV2
               });
               campaigns.SetFlagOne(true);
               campaigns.SetFlagTwo(true);
-              this.result = (CommandDescriptor) campaigns;
+              this.result = (ExpressionBase) campaigns;
               break;
             }
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "abtestingcampaigns":
             // The shared request is replaced because this table uses the version 3 interface. That
@@ -235,7 +235,7 @@ namespace Devart.Data.MailChimpV2
             {
               foreach (FilterClause filter in this.filters)
               {
-                string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+                string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
                 // Both the send_time and create_time bounds become since_ or before_ parameters in
                 // the same way as for version 2 campaigns.
                 if (apiName == "send_time")
@@ -255,7 +255,7 @@ namespace Devart.Data.MailChimpV2
                 request.Uri.n("&");
                 request.Uri.n(apiName);
                 request.Uri.n("=");
-                ColumnBase filterField = (MailChimpField) this.table.GetField(filter.Column);
+                ColumnMetadata filterField = (MailChimpField) this.table.GetTable(filter.Column);
                 // Filter values are written into the URI, either as a bound parameter or as a
                 // constant formatted by the column's DbType.
                 if (filter.Value.Type == SqlNodeType.Parameter)
@@ -271,18 +271,18 @@ namespace Devart.Data.MailChimpV2
             {
               request.Uri.n("&");
               request.Uri.n("sort_field=");
-              request.Uri.a((object) ((MailChimpField) this.table.GetField(((SqlColumn) select.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
+              request.Uri.a((object) ((MailChimpField) this.table.GetTable(((SqlColumn) select.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
               request.Uri.n("&");
               request.Uri.n("sort_dir=");
               request.Uri.a((object) (select.OrderBy[0].Ascending ? "asc" : "desc"), DbType.String, null);
             }
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "templates":
             request.MethodUrl = "templates/list";
             request.f("types");
             request.j();
-            FilterClause templateTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Type"));
+            FilterClause templateTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Type"));
             if (templateTypeFilter != null)
             {
               string templateType;
@@ -339,7 +339,7 @@ namespace Devart.Data.MailChimpV2
             // name.
             foreach (FilterClause filter in this.filters)
             {
-              string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+              string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
               request.f(apiName);
               this.WriteFilterValue((IParamWriter) request, filter);
             }
@@ -360,7 +360,7 @@ namespace Devart.Data.MailChimpV2
               infoRequest.l();
               // This is the same chaining as for campaign content: the Id of each list row feeds
               // one info call, and its Html is added to the row.
-              CompositeNode templates = new CompositeNode((CommandDescriptor) request, (CommandDescriptor) infoRequest);
+              CompositeExpression templates = new CompositeExpression((ExpressionBase) request, (ExpressionBase) infoRequest);
               templates.SetColumnNames(new string[1]
               {
                 "Id"
@@ -371,37 +371,37 @@ namespace Devart.Data.MailChimpV2
               });
               templates.SetFlagOne(true);
               templates.SetFlagTwo(true);
-              this.result = (CommandDescriptor) templates;
+              this.result = (ExpressionBase) templates;
               break;
             }
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "listmembers":
-            FilterClause memberListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor memberListSource;
+            FilterClause memberListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase memberListSource;
             if (memberListFilter != null)
             {
               JsonObjectRequest listIdRequest = new JsonObjectRequest();
               this.SetFilterValue(listIdRequest, memberListFilter);
-              memberListSource = (CommandDescriptor) listIdRequest;
+              memberListSource = (ExpressionBase) listIdRequest;
             }
             else
-              memberListSource = (CommandDescriptor) this.BuildListsRequest();
+              memberListSource = (ExpressionBase) this.BuildListsRequest();
             // The source supplies ListId values. Either it is the single filtered ListId, or every
             // list found by BuildListsRequest. Child requests are added later, depending on the
             // filters.
-            CompositeNode members = new CompositeNode(memberListSource);
+            CompositeExpression members = new CompositeExpression(memberListSource);
             members.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            members.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            members.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             // "@p_ListId" is filled from each ListId row of the source node and referenced by
             // every child request below. It must be registered before those requests look up its
             // index.
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            FilterClause memberIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Id"));
-            FilterClause memberEmailFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Email"));
+            FilterClause memberIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Id"));
+            FilterClause memberEmailFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Email"));
             // A filter on Id or Email switches to a single lists/member-info lookup instead of
             // listing members by status. Id takes precedence and is sent as leid; Email is used
             // only when there is no Id filter.
@@ -432,14 +432,14 @@ namespace Devart.Data.MailChimpV2
               memberInfoRequest.l();
               // The lookup request becomes the child that runs once for each ListId produced by
               // the list source.
-              members.GetChildren().Add((CommandDescriptor) memberInfoRequest);
+              members.GetChildren().Add((ExpressionBase) memberInfoRequest);
               // The flag records whether the lookup was keyed by Id (leid) rather than by Email.
               members.SetFlagThree(memberIdFilter != null);
               members.SetFlagTwo(true);
             }
             else
             {
-              FilterClause memberStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Status"));
+              FilterClause memberStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Status"));
               // One lists/members request is built per status, so all three member states are
               // read. With a Status filter the loop stops after its first pass, which leaves a
               // single request that carries the filter value instead of the loop's status.
@@ -472,54 +472,54 @@ namespace Devart.Data.MailChimpV2
                 this.AddPaging(membersRequest);
                 membersRequest.l();
                 membersRequest.l();
-                members.GetChildren().Add((CommandDescriptor) membersRequest);
+                members.GetChildren().Add((ExpressionBase) membersRequest);
                 // With a Status filter, the first request already holds the filtered status.
                 // Stopping here keeps the same status from being fetched three times.
                 if (memberStatusFilter != null)
                   break;
               }
             }
-            this.result = (CommandDescriptor) members;
+            this.result = (ExpressionBase) members;
             break;
           case "listmergefields":
-            FilterClause mergeFieldsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor mergeFieldsSource;
+            FilterClause mergeFieldsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase mergeFieldsSource;
             if (mergeFieldsListFilter != null)
             {
               JsonObjectRequest listIdRequest = new JsonObjectRequest();
               this.SetFilterValue(listIdRequest, mergeFieldsListFilter);
-              mergeFieldsSource = (CommandDescriptor) listIdRequest;
+              mergeFieldsSource = (ExpressionBase) listIdRequest;
             }
             else
-              mergeFieldsSource = (CommandDescriptor) this.BuildListsRequest();
+              mergeFieldsSource = (ExpressionBase) this.BuildListsRequest();
             // This request runs once per ListId row. The ListId column is passed so the bound
             // value is converted with that column's type.
             request.MethodUrl = "lists/merge-vars";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_ListId"), this.table.GetField("ListId"), (object) null);
+            request.bp9(this.context.IndexOf("@p_ListId"), this.table.GetTable("ListId"), (object) null);
             request.l();
-            CompositeNode mergeFields = new CompositeNode(mergeFieldsSource, (CommandDescriptor) request);
+            CompositeExpression mergeFields = new CompositeExpression(mergeFieldsSource, (ExpressionBase) request);
             mergeFields.SetColumnNames(new string[1]
             {
               "ListId"
             });
             // ListId comes from the source rows, and every other column comes from the merge-vars
             // response. The same split applies to each table keyed by list below.
-            mergeFields.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) mergeFields;
+            mergeFields.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) mergeFields;
             break;
           case "savedsegments":
-            FilterClause savedSegmentsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor savedSegmentsSource;
+            FilterClause savedSegmentsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase savedSegmentsSource;
             if (savedSegmentsListFilter != null)
             {
               JsonObjectRequest listIdRequest = new JsonObjectRequest();
               this.SetFilterValue(listIdRequest, savedSegmentsListFilter);
-              savedSegmentsSource = (CommandDescriptor) listIdRequest;
+              savedSegmentsSource = (ExpressionBase) listIdRequest;
             }
             else
-              savedSegmentsSource = (CommandDescriptor) this.BuildListsRequest();
+              savedSegmentsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/segments";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
@@ -529,25 +529,25 @@ namespace Devart.Data.MailChimpV2
             // method.
             request.b((object) "saved", DbType.String, null);
             request.l();
-            CompositeNode savedSegments = new CompositeNode(savedSegmentsSource, (CommandDescriptor) request);
+            CompositeExpression savedSegments = new CompositeExpression(savedSegmentsSource, (ExpressionBase) request);
             savedSegments.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            savedSegments.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) savedSegments;
+            savedSegments.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) savedSegments;
             break;
           case "staticsegments":
-            FilterClause staticSegmentsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor staticSegmentsSource;
+            FilterClause staticSegmentsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase staticSegmentsSource;
             if (staticSegmentsListFilter != null)
             {
               JsonObjectRequest listIdRequest = new JsonObjectRequest();
               this.SetFilterValue(listIdRequest, staticSegmentsListFilter);
-              staticSegmentsSource = (CommandDescriptor) listIdRequest;
+              staticSegmentsSource = (ExpressionBase) listIdRequest;
             }
             else
-              staticSegmentsSource = (CommandDescriptor) this.BuildListsRequest();
+              staticSegmentsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/static-segments";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
@@ -558,25 +558,25 @@ namespace Devart.Data.MailChimpV2
             request.ApiPageParam = ":segments_page";
             this.AddPaging(request);
             request.l();
-            CompositeNode staticSegments = new CompositeNode(staticSegmentsSource, (CommandDescriptor) request);
+            CompositeExpression staticSegments = new CompositeExpression(staticSegmentsSource, (ExpressionBase) request);
             staticSegments.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            staticSegments.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) staticSegments;
+            staticSegments.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) staticSegments;
             break;
           case "interestgroupings":
-            FilterClause groupingsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor groupingsSource;
+            FilterClause groupingsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase groupingsSource;
             if (groupingsListFilter != null)
             {
               JsonObjectRequest listIdRequest = new JsonObjectRequest();
               this.SetFilterValue(listIdRequest, groupingsListFilter);
-              groupingsSource = (CommandDescriptor) listIdRequest;
+              groupingsSource = (ExpressionBase) listIdRequest;
             }
             else
-              groupingsSource = (CommandDescriptor) this.BuildListsRequest();
+              groupingsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/interest-groupings";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
@@ -587,25 +587,25 @@ namespace Devart.Data.MailChimpV2
             // the rows are mapped.
             request.b((object) false, DbType.Boolean, null);
             request.l();
-            CompositeNode groupings = new CompositeNode(groupingsSource, (CommandDescriptor) request);
+            CompositeExpression groupings = new CompositeExpression(groupingsSource, (ExpressionBase) request);
             groupings.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            groupings.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) groupings;
+            groupings.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) groupings;
             break;
           case "interestgroups":
-            FilterClause groupsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor groupsSource;
+            FilterClause groupsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase groupsSource;
             if (groupsListFilter != null)
             {
               JsonObjectRequest listIdRequest = new JsonObjectRequest();
               this.SetFilterValue(listIdRequest, groupsListFilter);
-              groupsSource = (CommandDescriptor) listIdRequest;
+              groupsSource = (ExpressionBase) listIdRequest;
             }
             else
-              groupsSource = (CommandDescriptor) this.BuildListsRequest();
+              groupsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/interest-groupings";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
@@ -613,67 +613,67 @@ namespace Devart.Data.MailChimpV2
             request.f("counts");
             request.b((object) true, DbType.Boolean, null);
             request.l();
-            CompositeNode groups = new CompositeNode(groupsSource, (CommandDescriptor) request);
+            CompositeExpression groups = new CompositeExpression(groupsSource, (ExpressionBase) request);
             groups.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            groups.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) groups;
+            groups.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) groups;
             break;
           case "locations":
-            FilterClause locationsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor locationsSource;
+            FilterClause locationsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase locationsSource;
             if (locationsListFilter != null)
             {
               JsonObjectRequest listIdRequest = new JsonObjectRequest();
               this.SetFilterValue(listIdRequest, locationsListFilter);
-              locationsSource = (CommandDescriptor) listIdRequest;
+              locationsSource = (ExpressionBase) listIdRequest;
             }
             else
-              locationsSource = (CommandDescriptor) this.BuildListsRequest();
+              locationsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/locations";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_ListId"), null, null);
             request.l();
-            CompositeNode locations = new CompositeNode(locationsSource, (CommandDescriptor) request);
+            CompositeExpression locations = new CompositeExpression(locationsSource, (ExpressionBase) request);
             locations.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            locations.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) locations;
+            locations.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) locations;
             break;
           case "clients":
-            FilterClause clientsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor clientsSource;
+            FilterClause clientsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase clientsSource;
             if (clientsListFilter != null)
             {
               JsonObjectRequest listIdRequest = new JsonObjectRequest();
               this.SetFilterValue(listIdRequest, clientsListFilter);
-              clientsSource = (CommandDescriptor) listIdRequest;
+              clientsSource = (ExpressionBase) listIdRequest;
             }
             else
-              clientsSource = (CommandDescriptor) this.BuildListsRequest();
+              clientsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/clients";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_ListId"), null, null);
             request.l();
-            CompositeNode clients = new CompositeNode(clientsSource, (CommandDescriptor) request);
+            CompositeExpression clients = new CompositeExpression(clientsSource, (ExpressionBase) request);
             clients.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            clients.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) clients;
+            clients.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) clients;
             break;
           case "vips":
             // VIP members take no filters and no paging; only the apikey is sent.
             request.MethodUrl = "vip/members";
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "conversations":
             request.MethodUrl = "conversations/list";
@@ -681,26 +681,26 @@ namespace Devart.Data.MailChimpV2
             // operator.
             foreach (FilterClause filter in this.filters)
             {
-              string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+              string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
               request.f(apiName);
               this.WriteFilterValue((IParamWriter) request, filter);
             }
             this.AddLimit(request, select.Limit);
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "conversationmessages":
             request.MethodUrl = "conversations/messages";
             request.f("conversation_id");
             // Messages are fetched per conversation. The source is either the filtered
             // ConversationId or every conversation, read page by page.
-            FilterClause conversationFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ConversationId"));
-            CommandDescriptor conversationSource;
+            FilterClause conversationFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ConversationId"));
+            ExpressionBase conversationSource;
             if (conversationFilter != null)
             {
               JsonObjectRequest conversationIdRequest = new JsonObjectRequest();
               this.SetFilterValue(conversationIdRequest, conversationFilter);
-              conversationSource = (CommandDescriptor) conversationIdRequest;
+              conversationSource = (ExpressionBase) conversationIdRequest;
             }
             else
             {
@@ -713,33 +713,33 @@ namespace Devart.Data.MailChimpV2
               conversationsRequest.ApiPageParam = ":conversation_page";
               this.AddPaging(conversationsRequest);
               conversationsRequest.l();
-              conversationSource = (CommandDescriptor) conversationsRequest;
+              conversationSource = (ExpressionBase) conversationsRequest;
             }
             // "@p_ConversationId" is filled from each source row. It must be registered before the
             // messages request writes its index.
             this.context.Add("@p_ConversationId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_ConversationId"), null, null);
             request.l();
-            CompositeNode messages = new CompositeNode(conversationSource, (CommandDescriptor) request);
+            CompositeExpression messages = new CompositeExpression(conversationSource, (ExpressionBase) request);
             messages.SetColumnNames(new string[1]
             {
               "ConversationId"
             });
-            messages.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ConversationId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) messages;
+            messages.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ConversationId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) messages;
             break;
           case "sentto":
             request.MethodUrl = "reports/sent-to";
             request.f("cid");
             // A CampaignId filter limits the report to one campaign. Without one, every campaign
             // is read with its own paging parameters and the report runs once per campaign.
-            FilterClause sentToCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor sentToSource;
+            FilterClause sentToCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase sentToSource;
             if (sentToCampaignFilter != null)
             {
               JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
               this.SetFilterValue(campaignIdRequest, sentToCampaignFilter);
-              sentToSource = (CommandDescriptor) campaignIdRequest;
+              sentToSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -752,14 +752,14 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
               campaignsRequest.l();
-              sentToSource = (CommandDescriptor) campaignsRequest;
+              sentToSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
             request.f("opts");
             request.j();
             // A Status filter is sent inside opts as the report's status option.
-            FilterClause sentToStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Status"));
+            FilterClause sentToStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Status"));
             if (sentToStatusFilter != null)
             {
               request.f("status");
@@ -770,25 +770,25 @@ namespace Devart.Data.MailChimpV2
             this.AddPaging(request);
             request.l();
             request.l();
-            CompositeNode sentTo = new CompositeNode(sentToSource, (CommandDescriptor) request);
+            CompositeExpression sentTo = new CompositeExpression(sentToSource, (ExpressionBase) request);
             sentTo.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            sentTo.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            sentTo.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             sentTo.SetFlagTwo(true);
-            this.result = (CommandDescriptor) sentTo;
+            this.result = (ExpressionBase) sentTo;
             break;
           case "opened":
             request.MethodUrl = "reports/opened";
             request.f("cid");
-            FilterClause openedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor openedSource;
+            FilterClause openedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase openedSource;
             if (openedCampaignFilter != null)
             {
               JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
               this.SetFilterValue(campaignIdRequest, openedCampaignFilter);
-              openedSource = (CommandDescriptor) campaignIdRequest;
+              openedSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -801,7 +801,7 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
               campaignsRequest.l();
-              openedSource = (CommandDescriptor) campaignsRequest;
+              openedSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
@@ -810,25 +810,25 @@ namespace Devart.Data.MailChimpV2
             this.AddPaging(request);
             request.l();
             request.l();
-            CompositeNode opened = new CompositeNode(openedSource, (CommandDescriptor) request);
+            CompositeExpression opened = new CompositeExpression(openedSource, (ExpressionBase) request);
             opened.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            opened.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            opened.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             opened.SetFlagTwo(true);
-            this.result = (CommandDescriptor) opened;
+            this.result = (ExpressionBase) opened;
             break;
           case "notopened":
             request.MethodUrl = "reports/not-opened";
             request.f("cid");
-            FilterClause notOpenedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor notOpenedSource;
+            FilterClause notOpenedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase notOpenedSource;
             if (notOpenedCampaignFilter != null)
             {
               JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
               this.SetFilterValue(campaignIdRequest, notOpenedCampaignFilter);
-              notOpenedSource = (CommandDescriptor) campaignIdRequest;
+              notOpenedSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -841,7 +841,7 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
               campaignsRequest.l();
-              notOpenedSource = (CommandDescriptor) campaignsRequest;
+              notOpenedSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
@@ -850,25 +850,25 @@ namespace Devart.Data.MailChimpV2
             this.AddPaging(request);
             request.l();
             request.l();
-            CompositeNode notOpened = new CompositeNode(notOpenedSource, (CommandDescriptor) request);
+            CompositeExpression notOpened = new CompositeExpression(notOpenedSource, (ExpressionBase) request);
             notOpened.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            notOpened.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            notOpened.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             notOpened.SetFlagTwo(true);
-            this.result = (CommandDescriptor) notOpened;
+            this.result = (ExpressionBase) notOpened;
             break;
           case "bouncemessages":
             request.MethodUrl = "reports/bounce-messages";
             request.f("cid");
-            FilterClause bounceCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor bounceSource;
+            FilterClause bounceCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase bounceSource;
             if (bounceCampaignFilter != null)
             {
               JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
               this.SetFilterValue(campaignIdRequest, bounceCampaignFilter);
-              bounceSource = (CommandDescriptor) campaignIdRequest;
+              bounceSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -881,7 +881,7 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
               campaignsRequest.l();
-              bounceSource = (CommandDescriptor) campaignsRequest;
+              bounceSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
@@ -889,7 +889,7 @@ namespace Devart.Data.MailChimpV2
             request.j();
             // A Date filter is sent as "since" whatever its operator, so any comparison acts as a
             // lower bound.
-            FilterClause bounceDateFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Date"));
+            FilterClause bounceDateFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Date"));
             if (bounceDateFilter != null)
             {
               request.f("since");
@@ -898,14 +898,14 @@ namespace Devart.Data.MailChimpV2
             this.AddPaging(request);
             request.l();
             request.l();
-            CompositeNode bounces = new CompositeNode(bounceSource, (CommandDescriptor) request);
+            CompositeExpression bounces = new CompositeExpression(bounceSource, (ExpressionBase) request);
             bounces.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            bounces.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            bounces.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             bounces.SetFlagTwo(true);
-            this.result = (CommandDescriptor) bounces;
+            this.result = (ExpressionBase) bounces;
             break;
           case "clicked":
             // The clicked report uses the version 3 interface. Its URI is built as
@@ -915,13 +915,13 @@ namespace Devart.Data.MailChimpV2
             request.IsAPIv3 = true;
             request.RetrieveResultName = "urls_clicked";
             request.Uri.n("/reports/");
-            FilterClause clickedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor clickedSource;
+            FilterClause clickedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase clickedSource;
             if (clickedCampaignFilter != null)
             {
               JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
               this.SetFilterValue(campaignIdRequest, clickedCampaignFilter);
-              clickedSource = (CommandDescriptor) campaignIdRequest;
+              clickedSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -934,31 +934,31 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiPageParam = ":campaigns_page";
               // The bare "campaigns" path has no query yet, so paging starts with "?".
               this.AddUriPaging(campaignsRequest, true);
-              clickedSource = (CommandDescriptor) campaignsRequest;
+              clickedSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             request.Uri.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
             request.Uri.n("/click-details");
             this.AddUriPaging(request, true);
-            CompositeNode clicked = new CompositeNode(clickedSource, (CommandDescriptor) request);
+            CompositeExpression clicked = new CompositeExpression(clickedSource, (ExpressionBase) request);
             clicked.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            clicked.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            clicked.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             clicked.SetFlagTwo(true);
-            this.result = (CommandDescriptor) clicked;
+            this.result = (ExpressionBase) clicked;
             break;
           // There are three levels here: campaigns, then the clicked links of each campaign, then
           // the members who clicked each link. Each level feeds its key into the next URI.
           case "clickedmembers":
-            FilterClause clickedMembersCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor clickedMembersSource;
+            FilterClause clickedMembersCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase clickedMembersSource;
             if (clickedMembersCampaignFilter != null)
             {
               JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
               this.SetFilterValue(campaignIdRequest, clickedMembersCampaignFilter);
-              clickedMembersSource = (CommandDescriptor) campaignIdRequest;
+              clickedMembersSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -970,7 +970,7 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiLimitParam = ":campaigns_limit";
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddUriPaging(campaignsRequest, true);
-              clickedMembersSource = (CommandDescriptor) campaignsRequest;
+              clickedMembersSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             // The links level has its own ":links_" paging names, so it can page independently of
@@ -985,12 +985,12 @@ namespace Devart.Data.MailChimpV2
             linksRequest.ApiLimitParam = ":links_limit";
             linksRequest.ApiPageParam = ":links_page";
             this.AddUriPaging(linksRequest, true);
-            CompositeNode links = new CompositeNode(clickedMembersSource, (CommandDescriptor) linksRequest);
+            CompositeExpression links = new CompositeExpression(clickedMembersSource, (ExpressionBase) linksRequest);
             links.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            links.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            links.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             links.SetFlagTwo(true);
             // "@p_LinkId" is filled from each link row. "@p_CampaignId" is still bound from the
             // outer level.
@@ -1006,16 +1006,16 @@ namespace Devart.Data.MailChimpV2
             request.Uri.n("/members");
             this.AddUriPaging(request, true);
             // The links node is the source here, so each link row drives one members request.
-            CompositeNode clickedMembers = new CompositeNode((CommandDescriptor) links, (CommandDescriptor) request);
+            CompositeExpression clickedMembers = new CompositeExpression((ExpressionBase) links, (ExpressionBase) request);
             clickedMembers.SetColumnNames(new string[1]
             {
               "LinkId"
             });
             // CampaignId and LinkId come from the outer rows, so they are left out of the columns
             // read from the members response.
-            clickedMembers.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId" && column.Name != "LinkId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            clickedMembers.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId" && column.Name != "LinkId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             clickedMembers.SetFlagTwo(true);
-            this.result = (CommandDescriptor) clickedMembers;
+            this.result = (ExpressionBase) clickedMembers;
             break;
           // An unknown table name throws, so each table the service supports needs its own case
           // here.
@@ -1036,8 +1036,8 @@ namespace Devart.Data.MailChimpV2
         request.j();
         request.f("apikey");
         request.bp9(this.context.IndexOf(":apikey"), null, null);
-        FilterClause listIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-        FilterClause listNameFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListName"));
+        FilterClause listIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+        FilterClause listNameFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListName"));
         if (listIdFilter != null || listNameFilter != null)
         {
           request.f("filters");
@@ -1074,7 +1074,7 @@ namespace Devart.Data.MailChimpV2
         if (orderBy == null || orderBy.Count != 1)
           return;
         request.f(sortFieldName);
-        request.b((object) ((MailChimpField) this.table.GetField(((SqlColumn) orderBy[0].Argument).Name)).ApiName, DbType.String, null);
+        request.b((object) ((MailChimpField) this.table.GetTable(((SqlColumn) orderBy[0].Argument).Name)).ApiName, DbType.String, null);
         request.f("sort_dir");
         request.b((object) (orderBy[0].Ascending ? "asc" : "desc"), DbType.String, null);
       }
@@ -1166,7 +1166,7 @@ namespace Devart.Data.MailChimpV2
         List<KeyValuePair<MailChimpField, string>> values = new List<KeyValuePair<MailChimpField, string>>();
         for (int index = 0; index < ((SqlUpdateStatementBase) statement).Columns.Count; ++index)
         {
-          MailChimpField field = (MailChimpField) this.table.GetField(((SqlUpdateStatementBase) statement).Columns[index].Name);
+          MailChimpField field = (MailChimpField) this.table.GetTable(((SqlUpdateStatementBase) statement).Columns[index].Name);
           // Inserted values must be parameters. Their names are kept so each field can be bound by
           // its index in the context.
           string name = ((SqlParameter) ((SqlUpdateStatementBase) statement).Values[index]).Name;
@@ -1392,7 +1392,7 @@ namespace Devart.Data.MailChimpV2
             throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Insert operation.", (object) this.table.Name));
         }
         request.l();
-        this.result = (CommandDescriptor) request;
+        this.result = (ExpressionBase) request;
       }
 
       internal void BuildUpdateRequest(SqlDmlStatement statement)
@@ -1404,12 +1404,12 @@ namespace Devart.Data.MailChimpV2
         // These pairs are added before the SET pairs, and the interest-group and merge-field
         // updates rely on that order to tell old values from new ones.
         foreach (FilterClause filter in this.filters.Where<FilterClause>((Func<FilterClause, bool>) (clause => clause.Value.Type == SqlNodeType.Parameter)))
-          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetField(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
+          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetTable(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
         // SET columns and values are matched by position. Each value must be a parameter, because
         // the cast rejects constants and expressions.
         for (int index = 0; index < ((SqlUpdateStatementBase) statement).Columns.Count; ++index)
         {
-          MailChimpField field = (MailChimpField) this.table.GetField(((SqlUpdateStatementBase) statement).Columns[index].Name);
+          MailChimpField field = (MailChimpField) this.table.GetTable(((SqlUpdateStatementBase) statement).Columns[index].Name);
           string name = ((SqlParameter) ((SqlUpdateStatementBase) statement).Values[index]).Name;
           values.Add(new KeyValuePair<MailChimpField, string>(field, name));
         }
@@ -1479,12 +1479,12 @@ namespace Devart.Data.MailChimpV2
             // non-key column must be set.
             if (campaignRequests.Count == 1)
             {
-              this.result = (CommandDescriptor) campaignRequests.First<ApiRequestConfig>();
+              this.result = (ExpressionBase) campaignRequests.First<ApiRequestConfig>();
               break;
             }
             // When both option fields and content fields change, two campaigns/update calls are
             // chained: options first, then content. The list can hold at most these two entries.
-            this.result = (CommandDescriptor) new CompositeNode((CommandDescriptor) campaignRequests[0], (CommandDescriptor) campaignRequests[1]);
+            this.result = (ExpressionBase) new CompositeExpression((ExpressionBase) campaignRequests[0], (ExpressionBase) campaignRequests[1]);
             break;
           case "folders":
             request.MethodUrl = "folders/update";
@@ -1496,7 +1496,7 @@ namespace Devart.Data.MailChimpV2
             request.f("type");
             this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "templates":
             request.MethodUrl = "templates/update";
@@ -1513,7 +1513,7 @@ namespace Devart.Data.MailChimpV2
             }
             request.l();
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "listmembers":
             // This starts as true and is cleared by every optional member field written below, so
@@ -1604,7 +1604,7 @@ namespace Devart.Data.MailChimpV2
               // Status was written to the request. The returned row can then carry that fact.
               request.StaticReturning.a("IsEmpty", (object) fCheckAnyFieldSet);
             }
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "savedsegments":
             request.MethodUrl = "lists/segment-update";
@@ -1649,7 +1649,7 @@ namespace Devart.Data.MailChimpV2
             request.l();
             request.l();
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "staticsegments":
             request.MethodUrl = "lists/segment-update";
@@ -1667,7 +1667,7 @@ namespace Devart.Data.MailChimpV2
             }
             request.l();
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "interestgroupings":
             List<ApiRequestConfig> groupingRequests = new List<ApiRequestConfig>();
@@ -1695,12 +1695,12 @@ namespace Devart.Data.MailChimpV2
             {
               // Only the first two requests are chained, which covers the case where both Name and
               // form_field change.
-              this.result = (CommandDescriptor) new CompositeNode((CommandDescriptor) groupingRequests[0], (CommandDescriptor) groupingRequests[1]);
+              this.result = (ExpressionBase) new CompositeExpression((ExpressionBase) groupingRequests[0], (ExpressionBase) groupingRequests[1]);
               break;
             }
             // At least one of Name or form_field must be set. An empty list makes this index
             // throw.
-            this.result = (CommandDescriptor) groupingRequests[0];
+            this.result = (ExpressionBase) groupingRequests[0];
             break;
           case "interestgroups":
             request.MethodUrl = "lists/interest-group-update";
@@ -1719,7 +1719,7 @@ namespace Devart.Data.MailChimpV2
             // @n. If only one Name is present, both take the same parameter.
             this.WriteValue((IParamWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "listmergefields":
             request.MethodUrl = "lists/merge-var-update";
@@ -1746,7 +1746,7 @@ namespace Devart.Data.MailChimpV2
             }
             request.l();
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           default:
             throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Update operation.", (object) this.table.Name));
@@ -1759,7 +1759,7 @@ namespace Devart.Data.MailChimpV2
         this.AddFilterClauses(((SqlDelete) statement).Where);
         List<KeyValuePair<MailChimpField, string>> values = new List<KeyValuePair<MailChimpField, string>>();
         foreach (FilterClause filter in this.filters)
-          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetField(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
+          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetTable(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
         ApiRequestConfig request = new ApiRequestConfig();
         request.j();
         this.context.Add(":apikey", DbType.String, (object) null);
@@ -1844,7 +1844,7 @@ namespace Devart.Data.MailChimpV2
             throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Delete operation.", (object) this.table.Name));
         }
         request.l();
-        this.result = (CommandDescriptor) request;
+        this.result = (ExpressionBase) request;
       }
 
       /// <summary>
@@ -1884,7 +1884,7 @@ namespace Devart.Data.MailChimpV2
       /// </summary>
       private void WriteFilterValue(IParamWriter writer, FilterClause filter)
       {
-        ColumnBase field = (MailChimpField) this.table.GetField(filter.Column);
+        ColumnMetadata field = (MailChimpField) this.table.GetTable(filter.Column);
         if (filter.Value.Type == SqlNodeType.Parameter)
           writer.bp9(this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
         else
@@ -1898,7 +1898,7 @@ namespace Devart.Data.MailChimpV2
       private void SetFilterValue(JsonObjectRequest target, FilterClause filter)
       {
         target.a();
-        ColumnBase field = (MailChimpField) this.table.GetField(filter.Column);
+        ColumnMetadata field = (MailChimpField) this.table.GetTable(filter.Column);
         if (filter.Value.Type == SqlNodeType.Parameter)
           target.a(field.Name, this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
         else
@@ -1915,7 +1915,7 @@ namespace Devart.Data.MailChimpV2
 
       private void WriteNamedValue(IParamWriter writer, KeyValuePair<MailChimpField, string> pair, string name)
       {
-        writer.a(this.context.IndexOf(pair.Value), (ColumnBase) pair.Key, name, (object) null);
+        writer.a(this.context.IndexOf(pair.Value), (ColumnMetadata) pair.Key, name, (object) null);
       }
 
       /// <summary>

@@ -9,7 +9,7 @@ namespace Devart.Data.MailChimpV2
   /// </summary>
   internal static class SqlSelectRewriter
   {
-    internal static SqlSelect RewriteSelect(MetadataSource connection, SqlSelect select)
+    internal static SqlSelect RewriteSelect(IColumnCollection connection, SqlSelect select)
     {
       using (MailChimpSqlRewriter visitor = new MailChimpSqlRewriter(connection))
         return (SqlSelect)select.Accept(visitor);
@@ -17,11 +17,11 @@ namespace Devart.Data.MailChimpV2
 
     class MailChimpSqlRewriter: Expressions.SqlRewriter
     {
-      MetadataSource _connection;
-      TableSchema _table;
+      IColumnCollection _connection;
+      EntityDefinition _table;
       List<string> _filterColumnsForUsed;
 
-      internal MailChimpSqlRewriter(MetadataSource connection)
+      internal MailChimpSqlRewriter(IColumnCollection connection)
       {
         _connection = connection;
         _filterColumnsForUsed = new List<string>();
@@ -68,7 +68,7 @@ namespace Devart.Data.MailChimpV2
 
         // The table schema must be set before columns, WHERE or ORDER BY are visited, since those
         // visits look up fields in it.
-        _table = (TableSchema)_connection.GetMappedSchema(((SqlTable)retval.From).Name);
+        _table = (EntityDefinition)_connection.GetMappedSchema(((SqlTable)retval.From).Name);
 
         for (int i = 0; i < statement.Columns.Count; i++)
         {
