@@ -11,9 +11,9 @@ namespace Devart.Data.MailChimp
   internal sealed class MailChimpSchemaBuilder : SchemaObjectCache
   {
     private MailChimpConnection connection;
-    private MergeFieldsOptions mergeFieldsOptions;
+    private MailChimpConnection2 mergeFieldsOptions;
 
-    internal MailChimpSchemaBuilder(MailChimpConnection connection, SchemaContext context, MergeFieldsOptions mergeFieldsOptions)
+    internal MailChimpSchemaBuilder(MailChimpConnection connection, INameMapper context, MailChimpConnection2 mergeFieldsOptions)
       : base(context)
     {
       this.mergeFieldsOptions = mergeFieldsOptions;
@@ -21,12 +21,12 @@ namespace Devart.Data.MailChimp
     }
 
     /// <summary>
-    /// Every table created by CreateTable is a MailChimpTable, so the casts in DefineTable and
+    /// Every table created by CreateTable is a ApiTableInfo, so the casts in DefineTable and
     /// ConfigureTable rely on this override.
     /// </summary>
-    protected override TableDefinition CreateTableInstance()
+    protected override EntityDefinition CreateDefinition()
     {
-      return new MailChimpTable(this);
+      return new ApiTableInfo(this);
     }
 
     /// <summary>
@@ -35,30 +35,30 @@ namespace Devart.Data.MailChimp
     /// and parentFieldName name the parent table and the child column that holds the parent key in
     /// the path.
     /// </summary>
-    internal MailChimpTable DefineTable(string name, string api, string returnApi, string parentName = null, string parentFieldName = null)
+    internal ApiTableInfo DefineTable(string name, string api, string returnApi, string parentName = null, string parentFieldName = null)
     {
-      MailChimpTable obj = (MailChimpTable)base.CreateTable(name);
-      obj.ApiName = api;
-      obj.ReturnApiName = returnApi;
-      obj.ParentName = parentName;
-      obj.ParentFieldName = parentFieldName;
+      ApiTableInfo obj = (ApiTableInfo)base.AddObject(name);
+      obj.TableApiName = api;
+      obj.ReturnField = returnApi;
+      obj.ValueLabel = parentName;
+      obj.DefaultValue = parentFieldName;
       return obj;
     }
     /// <summary>
     /// Same as DefineTable, but the table accepts no delete or update and sets UseReadPrefix to
     /// false. Insert is still toggled per table below where it is set explicitly.
     /// </summary>
-    internal MailChimpTable DefineReadOnlyTable(string name, string api, string returnApi, string parentName = null, string parentFieldName = null)
+    internal ApiTableInfo DefineReadOnlyTable(string name, string api, string returnApi, string parentName = null, string parentFieldName = null)
     {
-      MailChimpTable obj = (MailChimpTable)base.CreateTable(name);
+      ApiTableInfo obj = (ApiTableInfo)base.AddObject(name);
       obj.IsReadOnly = true;
-      obj.SupportsDelete = false;
-      obj.SupportsUpdate = false;
-      obj.UseReadPrefix = false;
-      obj.ApiName = api;
-      obj.ReturnApiName = returnApi;
-      obj.ParentName = parentName;
-      obj.ParentFieldName = parentFieldName;
+      obj.IsDeletable = false;
+      obj.IsUpdatable = false;
+      obj.IsVisible = false;
+      obj.TableApiName = api;
+      obj.ReturnField = returnApi;
+      obj.ValueLabel = parentName;
+      obj.DefaultValue = parentFieldName;
       return obj;
     }
 
@@ -66,7 +66,7 @@ namespace Devart.Data.MailChimp
     /// Names here must match the cases in ConfigureTable, or configuration throws
     /// NotSupportedException.
     /// </summary>
-    protected override void DefineAllTables()
+    protected override void PopulateObjects()
     {
       var folders = DefineTable("Folders", "file-manager/folders", "folders");
 
@@ -97,12 +97,12 @@ namespace Devart.Data.MailChimp
       var staticSegments = DefineTable("StaticSegments", "segments", "segments", "Lists", "ListId");
 
       var staticSegmentMembers = DefineTable("StaticSegmentMembers", "members", "members", "StaticSegments", "SegmentId");
-      staticSegmentMembers.SupportsUpdate = false;
+      staticSegmentMembers.IsUpdatable = false;
 
       var savedSegments = DefineTable("SavedSegments", "segments", "segments", "Lists", "ListId");
 
       var listWebhooks = DefineTable("ListWebhooks", "webhooks", "webhooks", "Lists", "ListId");
-      listWebhooks.SupportsInsert = false;
+      listWebhooks.IsInsertable = false;
       listWebhooks.UseParentFieldForSelect = false;
 
       var savedSegmentMembers = DefineReadOnlyTable("SavedSegmentMembers", "members", "members", "SavedSegments", "SegmentId");
@@ -117,13 +117,13 @@ namespace Devart.Data.MailChimp
 
       // Report tables are requested under the "reports" prefix rather than the parent's own path.
       var clicked = DefineReadOnlyTable("Clicked", "click-details", "urls_clicked", "Campaigns", "CampaignId");
-      clicked.ApiPrefix = "reports";
-      clicked.UseApiPrefix = true;
+      clicked.ParentApiName = "reports";
+      clicked.IsSelectable = true;
 
       // ClickedMembers sets ApiPrefix but leaves UseApiPrefix unset, unlike the other report
       // tables.
       var clickedMembers = DefineReadOnlyTable("ClickedMembers", "members", "members", "Clicked", "LinkId");
-      clickedMembers.ApiPrefix = "reports";
+      clickedMembers.ParentApiName = "reports";
 
       var listClients = DefineReadOnlyTable("ListClients", "clients", "clients", "Lists", "ListId");
       listClients.UseParentFieldForSelect = false;
@@ -132,15 +132,15 @@ namespace Devart.Data.MailChimp
       listActivities.UseParentFieldForSelect = false;
 
       var locations = DefineReadOnlyTable("Locations", "locations", "locations", "Campaigns", "CampaignId");
-      locations.ApiPrefix = "reports";
-      locations.UseApiPrefix = true;
+      locations.ParentApiName = "reports";
+      locations.IsSelectable = true;
       locations.UseParentFieldForSelect = false;
 
 
       var sentTo = DefineReadOnlyTable("SentTo", "sent-to", "sent_to", "Campaigns", "CampaignId");
-      sentTo.SupportsInsert = false;
-      sentTo.ApiPrefix = "reports";
-      sentTo.UseApiPrefix = true;
+      sentTo.IsInsertable = false;
+      sentTo.ParentApiName = "reports";
+      sentTo.IsSelectable = true;
 
       var listMemberGoals = DefineReadOnlyTable("ListMemberGoals", "goals", "goals", "ListMembers", "EmailHash");
       listMemberGoals.UseParentFieldForSelect = false;
@@ -152,250 +152,250 @@ namespace Devart.Data.MailChimp
       listMemberTags.UseParentFieldForSelect = false;
 
       var twitterLeadGenCards = DefineReadOnlyTable("TwitterLeadGenerationCards", "twitter-lead-gen-cards", "twitter_lead_gen_cards", "Lists", "ListId");
-      twitterLeadGenCards.SupportsInsert = false;
+      twitterLeadGenCards.IsInsertable = false;
       twitterLeadGenCards.UseParentFieldForSelect = false;
 
       var campaignAbuses = DefineReadOnlyTable("CampaignAbuses", "abuse-reports", "abuse_reports", "Campaigns", "CampaignId");
-      campaignAbuses.ApiPrefix = "reports";
-      campaignAbuses.UseApiPrefix = true;
+      campaignAbuses.ParentApiName = "reports";
+      campaignAbuses.IsSelectable = true;
       campaignAbuses.UseParentFieldForSelect = false;
 
       var campaignAdvices = DefineReadOnlyTable("CampaignAdvices", "advice", "advice", "Campaigns", "CampaignId");
-      campaignAdvices.ApiPrefix = "reports";
-      campaignAdvices.UseApiPrefix = true;
+      campaignAdvices.ParentApiName = "reports";
+      campaignAdvices.IsSelectable = true;
       campaignAdvices.UseParentFieldForSelect = false;
 
       var campaignUnsubscribedMembers = DefineReadOnlyTable("CampaignUnsubscribedMembers", "unsubscribed", "unsubscribes", "Campaigns", "CampaignId");
-      campaignUnsubscribedMembers.ApiPrefix = "reports";
-      campaignUnsubscribedMembers.UseApiPrefix = true;
+      campaignUnsubscribedMembers.ParentApiName = "reports";
+      campaignUnsubscribedMembers.IsSelectable = true;
 
       var campaignEmailActivities = DefineReadOnlyTable("CampaignEmailActivities", "email-activity", "emails", "Campaigns", "CampaignId");
-      campaignEmailActivities.ApiPrefix = "reports";
-      campaignEmailActivities.UseApiPrefix = true;
-      campaignEmailActivities.SupportsInsert = false;
+      campaignEmailActivities.ParentApiName = "reports";
+      campaignEmailActivities.IsSelectable = true;
+      campaignEmailActivities.IsInsertable = false;
 
       // Shares the "members" segment with ListMembers but reads it as per-interest rows.
       var listMemberInterests = DefineReadOnlyTable("ListMemberInterests", "members", "members", "Lists", "ListId");
-      listMemberInterests.SupportsInsert = false;
+      listMemberInterests.IsInsertable = false;
       listMemberInterests.UseParentFieldForSelect = false;
     }
 
     /// <summary>
     /// Dispatches by native name. Any table defined in DefineAllTables without a case here throws.
     /// </summary>
-    protected override void ConfigureTable(TableDefinition obj)
+    protected override void PopulateObject(EntityDefinition obj)
     {
-      switch (obj.GetNativeName())
+      switch (obj.Name)
       {
         case "Folders":
-          BuildFieldsForFolders((MailChimpTable)obj);
+          BuildFieldsForFolders((ApiTableInfo)obj);
           break;
         case "Files":
-          BuildFieldsForFiles((MailChimpTable)obj);
+          BuildFieldsForFiles((ApiTableInfo)obj);
           break;
         case "Campaigns":
-          BuildFieldsForCampaigns((MailChimpTable)obj);
+          BuildFieldsForCampaigns((ApiTableInfo)obj);
           break;
         case "CampaignFolders":
-          BuildFieldsForCampaignFolders((MailChimpTable)obj);
+          BuildFieldsForCampaignFolders((ApiTableInfo)obj);
           break;
         case "CampaignFeedbacks":
-          BuildFieldsForCampaignFeedbacks((MailChimpTable)obj);
+          BuildFieldsForCampaignFeedbacks((ApiTableInfo)obj);
           break;
         case "Templates":
-          BuildFieldsForTemplates((MailChimpTable)obj);
+          BuildFieldsForTemplates((ApiTableInfo)obj);
           break;
         case "TemplateFolders":
-          BuildFieldsForTemplateFolders((MailChimpTable)obj);
+          BuildFieldsForTemplateFolders((ApiTableInfo)obj);
           break;
         case "Lists":
-          BuildFieldsForLists((MailChimpTable)obj);
+          BuildFieldsForLists((ApiTableInfo)obj);
           break;
         case "ListMembers":
-          BuildFieldsForListMembers((MailChimpTable)obj);
+          BuildFieldsForListMembers((ApiTableInfo)obj);
           break;
         case "ListMergeFields":
-          BuildFieldsForListMergeFields((MailChimpTable)obj);
+          BuildFieldsForListMergeFields((ApiTableInfo)obj);
           break;
         case "ListMemberNotes":
-          BuildFieldsForListMemberNotes((MailChimpTable)obj);
+          BuildFieldsForListMemberNotes((ApiTableInfo)obj);
           break;
         case "InterestGroupCategories":
-          BuildFieldsForInterestGroupCategories((MailChimpTable)obj);
+          BuildFieldsForInterestGroupCategories((ApiTableInfo)obj);
           break;
         case "InterestGroups":
-          BuildFieldsForInterestGroups((MailChimpTable)obj);
+          BuildFieldsForInterestGroups((ApiTableInfo)obj);
           break;
         case "StaticSegments":
-          BuildFieldsForStaticSegments((MailChimpTable)obj);
+          BuildFieldsForStaticSegments((ApiTableInfo)obj);
           break;
         case "StaticSegmentMembers":
-          BuildFieldsForStaticSegmentMembers((MailChimpTable)obj);
+          BuildFieldsForStaticSegmentMembers((ApiTableInfo)obj);
           break;
         case "SavedSegments":
-          BuildFieldsForSavedSegments((MailChimpTable)obj);
+          BuildFieldsForSavedSegments((ApiTableInfo)obj);
           break;
         case "ListWebhooks":
-          BuildFieldsForListWebhooks((MailChimpTable)obj);
+          BuildFieldsForListWebhooks((ApiTableInfo)obj);
           break;
         case "SavedSegmentMembers":
-          BuildFieldsForSavedSegmentMembers((MailChimpTable)obj);
+          BuildFieldsForSavedSegmentMembers((ApiTableInfo)obj);
           break;
         case "ListMemberInterests":
-          BuildFieldsForListMemberInterests((MailChimpTable)obj);
+          BuildFieldsForListMemberInterests((ApiTableInfo)obj);
           break;
         case "Clicked":
-          BuildFieldsForClicked((MailChimpTable)obj);
+          BuildFieldsForClicked((ApiTableInfo)obj);
           break;
         case "ClickedMembers":
-          BuildFieldsForClickedMembers((MailChimpTable)obj);
+          BuildFieldsForClickedMembers((ApiTableInfo)obj);
           break;
         case "Conversations":
-          BuildFieldsForConversations((MailChimpTable)obj);
+          BuildFieldsForConversations((ApiTableInfo)obj);
           break;
         case "ConversationMessages":
-          BuildFieldsForConversationMessages((MailChimpTable)obj);
+          BuildFieldsForConversationMessages((ApiTableInfo)obj);
           break;
         case "Automations":
-          BuildFieldsForAutomations((MailChimpTable)obj);
+          BuildFieldsForAutomations((ApiTableInfo)obj);
           break;
         case "AutomationEmails":
-          BuildFieldsForAutomationEmails((MailChimpTable)obj);
+          BuildFieldsForAutomationEmails((ApiTableInfo)obj);
           break;
         case "ListClients":
-          BuildFieldsForListClients((MailChimpTable)obj);
+          BuildFieldsForListClients((ApiTableInfo)obj);
           break;
         case "ListActivities":
-          BuildFieldsForListActivities((MailChimpTable)obj);
+          BuildFieldsForListActivities((ApiTableInfo)obj);
           break;
         case "SentTo":
-          BuildFieldsForSentTo((MailChimpTable)obj);
+          BuildFieldsForSentTo((ApiTableInfo)obj);
           break;
         case "ListMemberGoals":
-          BuildFieldsForListMemberGoals((MailChimpTable)obj);
+          BuildFieldsForListMemberGoals((ApiTableInfo)obj);
           break;
         case "ListMemberActivities":
-          BuildFieldsForListMemberActivities((MailChimpTable)obj);
+          BuildFieldsForListMemberActivities((ApiTableInfo)obj);
           break;
         case "ListMemberTags":
-          BuildFieldsForListMemberTags((MailChimpTable)obj);
+          BuildFieldsForListMemberTags((ApiTableInfo)obj);
           break;
         case "TwitterLeadGenerationCards":
-          BuildFieldsForTwitterLeadGenerationCards((MailChimpTable)obj);
+          BuildFieldsForTwitterLeadGenerationCards((ApiTableInfo)obj);
           break;
         case "Locations":
-          BuildFieldsForLocations((MailChimpTable)obj);
+          BuildFieldsForLocations((ApiTableInfo)obj);
           break;
         case "CampaignAbuses":
-          BuildFieldsForCampaignAbuses((MailChimpTable)obj);
+          BuildFieldsForCampaignAbuses((ApiTableInfo)obj);
           break;
         case "CampaignAdvices":
-          BuildFieldsForCampaignAdvices((MailChimpTable)obj);
+          BuildFieldsForCampaignAdvices((ApiTableInfo)obj);
           break;
         case "CampaignUnsubscribedMembers":
-          BuildFieldsForCampaignUnsubscribedMembers((MailChimpTable)obj);
+          BuildFieldsForCampaignUnsubscribedMembers((ApiTableInfo)obj);
           break;
         case "CampaignEmailActivities":
-          BuildFieldsForCampaignEmailActivities((MailChimpTable)obj);
+          BuildFieldsForCampaignEmailActivities((ApiTableInfo)obj);
           break;
         default:
-          throw new NotSupportedException(obj.GetNativeName());
+          throw new NotSupportedException(obj.Name);
       }
     }
 
-    private void BuildFieldsForCampaigns(MailChimpTable obj)
+    private void BuildFieldsForCampaigns(ApiTableInfo obj)
     {
       // Campaign id is the key every child reference below joins on.
       var reference_FieldId = CreateField(obj, "Id", "id",
         MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference_CampaignFeedbacks = obj.CreateChildReference("CampaignFeedbacks");
-      reference_CampaignFeedbacks.AddUniqueKey(reference_FieldId);
-      reference_CampaignFeedbacks.ReferenceObjectName = "CampaignFeedbacks";
-      reference_CampaignFeedbacks.ReferenceObjectFieldName = "CampaignId";
+      var reference_CampaignFeedbacks = obj.AddIndex("CampaignFeedbacks");
+      reference_CampaignFeedbacks.ReferencedTable = reference_FieldId;
+      reference_CampaignFeedbacks.ParentColumn = "CampaignFeedbacks";
+      reference_CampaignFeedbacks.ReferencedColumn = "CampaignId";
 
-      var reference_SentTo = obj.CreateChildReference("SentTo");
-      reference_SentTo.AddUniqueKey(reference_FieldId);
-      reference_SentTo.ReferenceObjectName = "SentTo";
-      reference_SentTo.ReferenceObjectFieldName = "CampaignId";
+      var reference_SentTo = obj.AddIndex("SentTo");
+      reference_SentTo.ReferencedTable = reference_FieldId;
+      reference_SentTo.ParentColumn = "SentTo";
+      reference_SentTo.ReferencedColumn = "CampaignId";
 
-      var reference_Clicked = obj.CreateChildReference("Clicked");
-      reference_Clicked.AddUniqueKey(reference_FieldId);
-      reference_Clicked.ReferenceObjectName = "Clicked";
-      reference_Clicked.ReferenceObjectFieldName = "CampaignId";
+      var reference_Clicked = obj.AddIndex("Clicked");
+      reference_Clicked.ReferencedTable = reference_FieldId;
+      reference_Clicked.ParentColumn = "Clicked";
+      reference_Clicked.ReferencedColumn = "CampaignId";
 
-      var reference_ClickedMembers = obj.CreateChildReference("ClickedMembers");
-      reference_ClickedMembers.AddUniqueKey(reference_FieldId);
-      reference_ClickedMembers.ReferenceObjectName = "ClickedMembers";
-      reference_ClickedMembers.ReferenceObjectFieldName = "CampaignId";
+      var reference_ClickedMembers = obj.AddIndex("ClickedMembers");
+      reference_ClickedMembers.ReferencedTable = reference_FieldId;
+      reference_ClickedMembers.ParentColumn = "ClickedMembers";
+      reference_ClickedMembers.ReferencedColumn = "CampaignId";
 
-      var reference_Locations = obj.CreateChildReference("Locations");
-      reference_Locations.AddUniqueKey(reference_FieldId);
-      reference_Locations.ReferenceObjectName = "Locations";
-      reference_Locations.ReferenceObjectFieldName = "CampaignId";
+      var reference_Locations = obj.AddIndex("Locations");
+      reference_Locations.ReferencedTable = reference_FieldId;
+      reference_Locations.ParentColumn = "Locations";
+      reference_Locations.ReferencedColumn = "CampaignId";
 
-      var reference_CampaignAbuses = obj.CreateChildReference("CampaignAbuses");
-      reference_CampaignAbuses.AddUniqueKey(reference_FieldId);
-      reference_CampaignAbuses.ReferenceObjectName = "CampaignAbuses";
-      reference_CampaignAbuses.ReferenceObjectFieldName = "CampaignId";
+      var reference_CampaignAbuses = obj.AddIndex("CampaignAbuses");
+      reference_CampaignAbuses.ReferencedTable = reference_FieldId;
+      reference_CampaignAbuses.ParentColumn = "CampaignAbuses";
+      reference_CampaignAbuses.ReferencedColumn = "CampaignId";
 
-      var reference_CampaignAdvices = obj.CreateChildReference("CampaignAdvices");
-      reference_CampaignAdvices.AddUniqueKey(reference_FieldId);
-      reference_CampaignAdvices.ReferenceObjectName = "CampaignAdvices";
-      reference_CampaignAdvices.ReferenceObjectFieldName = "CampaignId";
+      var reference_CampaignAdvices = obj.AddIndex("CampaignAdvices");
+      reference_CampaignAdvices.ReferencedTable = reference_FieldId;
+      reference_CampaignAdvices.ParentColumn = "CampaignAdvices";
+      reference_CampaignAdvices.ReferencedColumn = "CampaignId";
 
-      var reference_CampaignUnsubscribedMembers = obj.CreateChildReference("CampaignUnsubscribedMembers");
-      reference_CampaignUnsubscribedMembers.AddUniqueKey(reference_FieldId);
-      reference_CampaignUnsubscribedMembers.ReferenceObjectName = "CampaignUnsubscribedMembers";
-      reference_CampaignUnsubscribedMembers.ReferenceObjectFieldName = "CampaignId";
+      var reference_CampaignUnsubscribedMembers = obj.AddIndex("CampaignUnsubscribedMembers");
+      reference_CampaignUnsubscribedMembers.ReferencedTable = reference_FieldId;
+      reference_CampaignUnsubscribedMembers.ParentColumn = "CampaignUnsubscribedMembers";
+      reference_CampaignUnsubscribedMembers.ReferencedColumn = "CampaignId";
 
-      var reference_ListMemberActivities = obj.CreateChildReference("ListMemberActivities");
-      reference_ListMemberActivities.AddUniqueKey(reference_FieldId);
-      reference_ListMemberActivities.ReferenceObjectName = "ListMemberActivities";
-      reference_ListMemberActivities.ReferenceObjectFieldName = "CampaignId";
+      var reference_ListMemberActivities = obj.AddIndex("ListMemberActivities");
+      reference_ListMemberActivities.ReferencedTable = reference_FieldId;
+      reference_ListMemberActivities.ParentColumn = "ListMemberActivities";
+      reference_ListMemberActivities.ReferencedColumn = "CampaignId";
 
       // A second link to ListMemberActivities, through ParentCampaignId, so activity rows reached
       // through a child campaign can also be tied to their parent.
-      var reference_ListMemberActivities_ParentCampaign = obj.CreateChildReference("ListMemberActivities_ParentCampaign");
-      reference_ListMemberActivities_ParentCampaign.AddUniqueKey(reference_FieldId);
-      reference_ListMemberActivities_ParentCampaign.ReferenceObjectName = "ListMemberActivities";
-      reference_ListMemberActivities_ParentCampaign.ReferenceObjectFieldName = "ParentCampaignId";
+      var reference_ListMemberActivities_ParentCampaign = obj.AddIndex("ListMemberActivities_ParentCampaign");
+      reference_ListMemberActivities_ParentCampaign.ReferencedTable = reference_FieldId;
+      reference_ListMemberActivities_ParentCampaign.ParentColumn = "ListMemberActivities";
+      reference_ListMemberActivities_ParentCampaign.ReferencedColumn = "ParentCampaignId";
 
 
 
       int nameLength = 150;
       var field_Subject = CreateField(obj, "Subject", "subject_line", "settings", MailChimpNativeType.String, false, nameLength, false);
-      field_Subject.Required = true;
+      field_Subject.IsAutoIncrement = true;
 
       int titleLength = 150;
       var field_Title = CreateField(obj, "Title", "title", "settings", MailChimpNativeType.String, false, titleLength, false);
 
       var field_FromName = CreateField(obj, "FromName", "from_name", "settings", MailChimpNativeType.String, false, 100, false);
-      field_FromName.Required = true;
+      field_FromName.IsAutoIncrement = true;
 
       var field_ReplyTo = CreateField(obj, "ReplyTo", "reply_to", "settings", MailChimpNativeType.String, false, 100, false);
-      field_ReplyTo.Required = true;
+      field_ReplyTo.IsAutoIncrement = true;
 
       var field_ToName = CreateField(obj, "ToName", "to_name", "settings", MailChimpNativeType.String, false, 100, false);
 
       // The campaign type is required on insert and cannot be changed afterwards.
       var field_Type = CreateRequiredField(obj, "Type", "type", MailChimpNativeType.Enum, FilterOperation.Equality, 20, false);
-      field_Type.EnumValues = new[] {
-          new MailChimpEnumValue {Value = "Regular", NativeValue = "regular"},
-          new MailChimpEnumValue {Value = "Plaintext", NativeValue = "plaintext"},
-          new MailChimpEnumValue {Value = "Absplit", NativeValue = "absplit"},
-          new MailChimpEnumValue {Value = "Rss", NativeValue = "rss"},
-          new MailChimpEnumValue {Value = "Variate", NativeValue = "variate"}
+      field_Type.Columns = new[] {
+          new NamedValue {Name = "Regular", Value = "regular"},
+          new NamedValue {Name = "Plaintext", Value = "plaintext"},
+          new NamedValue {Name = "Absplit", Value = "absplit"},
+          new NamedValue {Name = "Rss", Value = "rss"},
+          new NamedValue {Name = "Variate", Value = "variate"}
       };
-      field_Type.Updateable = false;
+      field_Type.IsUpdatable = false;
 
       var field_Status = CreateField(obj, "Status", "status", MailChimpNativeType.Enum, FilterOperation.Equality, 10);
-      field_Status.EnumValues = new[] {
-          new MailChimpEnumValue {Value = "Save", NativeValue = "save"},
-          new MailChimpEnumValue {Value = "Paused", NativeValue = "paused"},
-          new MailChimpEnumValue {Value = "Schedule", NativeValue = "schedule"},
-          new MailChimpEnumValue {Value = "Sending", NativeValue = "sending"},
-          new MailChimpEnumValue {Value = "Sent", NativeValue = "sent"}
+      field_Status.Columns = new[] {
+          new NamedValue {Name = "Save", Value = "save"},
+          new NamedValue {Name = "Paused", Value = "paused"},
+          new NamedValue {Name = "Schedule", Value = "schedule"},
+          new NamedValue {Name = "Sending", Value = "sending"},
+          new NamedValue {Name = "Sent", Value = "sent"}
       };
 
       var field_CreatedDate = CreateField(obj, "CreatedDate", "create_time",
@@ -424,34 +424,34 @@ namespace Devart.Data.MailChimp
       // is the only nested field here made filterable, by equality.
       var field_ListId = CreateField(obj, "ListId", "list_id", "recipients",
         MailChimpNativeType.String, false, 50, false);
-      field_ListId.Required = true;
-      field_ListId.Nullable = true;
-      field_ListId.Filterable = true;
+      field_ListId.IsAutoIncrement = true;
+      field_ListId.IsIndexed = true;
+      field_ListId.IsSearchable = true;
       field_ListId.SupportedFilterOperation = FilterOperation.Equality;
 
-      var reference = obj.CreateReference("Lists");
-      reference.AddUniqueKey(field_ListId);
-      reference.ReferenceObjectName = "Lists";
-      reference.ReferenceObjectFieldName = "Id";
+      var reference = obj.AddUniqueKey("Lists");
+      reference.ReferencedTable = field_ListId;
+      reference.ParentColumn = "Lists";
+      reference.ReferencedColumn = "Id";
 
       var field_FolderId = CreateField(obj, "FolderId", "folder_id", "settings",
         MailChimpNativeType.String, false, 50, false);
-      field_FolderId.Filterable = true;
+      field_FolderId.IsSearchable = true;
       field_FolderId.SupportedFilterOperation = FilterOperation.Equality;
 
-      var reference2 = obj.CreateReference("CampaignFolders");
-      reference2.AddUniqueKey(field_FolderId);
-      reference2.ReferenceObjectName = "CampaignFolders";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("CampaignFolders");
+      reference2.ReferencedTable = field_FolderId;
+      reference2.ParentColumn = "CampaignFolders";
+      reference2.ReferencedColumn = "Id";
 
       var field_TemplateId = CreateField(obj, "TemplateId", "template_id", "settings",
         MailChimpNativeType.Long, false, 100, false);
-      field_TemplateId.Updateable = false;
+      field_TemplateId.IsUpdatable = false;
 
-      var reference3 = obj.CreateReference("Templates");
-      reference3.AddUniqueKey(field_TemplateId);
-      reference3.ReferenceObjectName = "Templates";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("Templates");
+      reference3.ReferencedTable = field_TemplateId;
+      reference3.ParentColumn = "Templates";
+      reference3.ReferencedColumn = "Id";
 
       var field_UseConverstation = CreateField(obj, "UseConversation", "use_conversation", "settings",
           MailChimpNativeType.Boolean, false, 100, false);
@@ -485,11 +485,11 @@ namespace Devart.Data.MailChimp
 
       var field_Variate_WinningCriteria = CreateField(obj, "Variate_WinnerCriteria", "winner_criteria", "variate_settings",
           MailChimpNativeType.Enum, false, 20, false);
-      field_Variate_WinningCriteria.EnumValues = new[] {
-          new MailChimpEnumValue {Value = "Opens", NativeValue = "opens"},
-          new MailChimpEnumValue {Value = "Clicks", NativeValue = "clicks"},
-          new MailChimpEnumValue {Value = "Manual", NativeValue = "manual"},
-          new MailChimpEnumValue {Value = "TotalRevenue", NativeValue = "total_revenue"}
+      field_Variate_WinningCriteria.Columns = new[] {
+          new NamedValue {Name = "Opens", Value = "opens"},
+          new NamedValue {Name = "Clicks", Value = "clicks"},
+          new NamedValue {Name = "Manual", Value = "manual"},
+          new NamedValue {Name = "TotalRevenue", Value = "total_revenue"}
       };
 
       var field_Variate_WaitTime = CreateField(obj, "Variate_WaitTime", "wait_time", "variate_settings",
@@ -515,10 +515,10 @@ namespace Devart.Data.MailChimp
 
       var field_RSS_Frequency = CreateField(obj, "RSS_Frequency", "frequency", "rss_opts",
           MailChimpNativeType.Enum, false, 10, false);
-      field_RSS_Frequency.EnumValues = new[] {
-          new MailChimpEnumValue {Value = "Daily", NativeValue = "daily"},
-          new MailChimpEnumValue {Value = "Weekly", NativeValue = "weekly"},
-          new MailChimpEnumValue {Value = "Monthly", NativeValue = "monthly"}
+      field_RSS_Frequency.Columns = new[] {
+          new NamedValue {Name = "Daily", Value = "daily"},
+          new NamedValue {Name = "Weekly", Value = "weekly"},
+          new NamedValue {Name = "Monthly", Value = "monthly"}
       };
 
       var field_RSS_ConstrainRSSImg = CreateField(obj, "RSS_ConstrainRSSImg", "constrain_rss_img", "rss_opts",
@@ -537,7 +537,7 @@ namespace Devart.Data.MailChimp
 
       var field_Tracking_TextClicks = CreateField(obj, "Tracking_TextClicks", "text_clicks", "tracking",
           MailChimpNativeType.Boolean, false, 100, false);
-      field_Tracking_TextClicks.HasDefault = true;
+      field_Tracking_TextClicks.IsForeignKey = true;
       field_Tracking_TextClicks.DefaultValue = "true";
       // TextClicks is sent on every update, so the tracking object is not written without it.
       field_Tracking_TextClicks.RequiredForUpdate = true;
@@ -611,14 +611,14 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, int.MaxValue, false);
     }
 
-    private void BuildFieldsForCampaignFolders(MailChimpTable obj)
+    private void BuildFieldsForCampaignFolders(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference1 = obj.CreateChildReference("Campaigns");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "Campaigns";
-      reference1.ReferenceObjectFieldName = "FolderId";
+      var reference1 = obj.AddIndex("Campaigns");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "Campaigns";
+      reference1.ReferencedColumn = "FolderId";
 
       var field_Name = CreateRequiredField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100, true);
 
@@ -626,15 +626,15 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForFolders(MailChimpTable obj)
+    private void BuildFieldsForFolders(ApiTableInfo obj)
     {
       // Numeric id. The -1 length is ignored because lengths apply only to strings.
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
-      var reference1 = obj.CreateChildReference("Files");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "Files";
-      reference1.ReferenceObjectFieldName = "FolderId";
+      var reference1 = obj.AddIndex("Files");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "Files";
+      reference1.ReferencedColumn = "FolderId";
 
       var field_Name = CreateRequiredField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100, true);
 
@@ -647,39 +647,39 @@ namespace Devart.Data.MailChimp
         FilterOperation.Comparison | FilterOperation.Range, 100);
     }
 
-    private void BuildFieldsForFiles(MailChimpTable obj)
+    private void BuildFieldsForFiles(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
-      field_Id.Sortable = true;
+      field_Id.IsNullable = true;
 
       var field_Name = CreateRequiredField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100, true);
-      field_Name.Updateable = false;
-      field_Name.Sortable = true;
+      field_Name.IsUpdatable = false;
+      field_Name.IsNullable = true;
 
       var field_FolderId = CreateField(obj, "FolderId", "folder_id", MailChimpNativeType.Long, FilterOperation.None, 100, false);
-      field_FolderId.Sortable = true;
+      field_FolderId.IsNullable = true;
 
-      var reference = obj.CreateReference("Folders");
-      reference.AddUniqueKey(field_FolderId);
-      reference.ReferenceObjectName = "Folders";
-      reference.ReferenceObjectFieldName = "Id";
+      var reference = obj.AddUniqueKey("Folders");
+      reference.ReferencedTable = field_FolderId;
+      reference.ParentColumn = "Folders";
+      reference.ReferencedColumn = "Id";
 
       var field_Type = CreateField(obj, "Type", "type", MailChimpNativeType.Enum, FilterOperation.Equality, 10, false);
-      field_Type.Updateable = false;
-      field_Type.Sortable = true;
-      field_Type.EnumValues = new[] {
-          new MailChimpEnumValue {Value = "Image", NativeValue = "image"},
-          new MailChimpEnumValue {Value = "File", NativeValue = "file"}
+      field_Type.IsUpdatable = false;
+      field_Type.IsNullable = true;
+      field_Type.Columns = new[] {
+          new NamedValue {Name = "Image", Value = "image"},
+          new NamedValue {Name = "File", Value = "file"}
       };
 
       var field_Size = CreateField(obj, "Size", "size", MailChimpNativeType.Long, FilterOperation.None, 100);
-      field_Size.Sortable = true;
+      field_Size.IsNullable = true;
 
       var field_Width = CreateField(obj, "Width", "width", MailChimpNativeType.Long, FilterOperation.None, 100);
-      field_Width.Sortable = true;
+      field_Width.IsNullable = true;
 
       var field_Height = CreateField(obj, "Height", "height", MailChimpNativeType.Long, FilterOperation.None, 100);
-      field_Height.Sortable = true;
+      field_Height.IsNullable = true;
 
       var field_FullSizeUrl = CreateField(obj, "FullSizeUrl", "full_size_url", MailChimpNativeType.String,
         FilterOperation.None, 1000);
@@ -689,62 +689,62 @@ namespace Devart.Data.MailChimp
 
       var field_CreatedBy = CreateField(obj, "CreatedBy", "created_by", MailChimpNativeType.String,
         FilterOperation.Equality, 100);
-      field_CreatedBy.Sortable = true;
+      field_CreatedBy.IsNullable = true;
 
       var field_CreatedDate = CreateField(obj, "CreatedDate", "created_at", MailChimpNativeType.DateTime,
         FilterOperation.Comparison | FilterOperation.Range, 100);
-      field_CreatedDate.Sortable = true;
+      field_CreatedDate.IsNullable = true;
 
       // File content is required on insert but may be null when read back.
       var field_FileData = CreateRequiredField(obj, "FileData", "file_data", MailChimpNativeType.String,
         FilterOperation.None, int.MaxValue, true);
-      field_FileData.Nullable = true;
+      field_FileData.IsIndexed = true;
     }
 
-    private void BuildFieldsForCampaignFeedbacks(MailChimpTable obj)
+    private void BuildFieldsForCampaignFeedbacks(ApiTableInfo obj)
     {
       // Feedback rows can reply to other feedback. The self-reference through ParentId expresses
       // that thread.
       var field_Id = CreateField(obj, "Id", "feedback_id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
-      var reference1 = obj.CreateChildReference("CampaignFeedbacks");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "CampaignFeedbacks";
-      reference1.ReferenceObjectFieldName = "ParentId";
+      var reference1 = obj.AddIndex("CampaignFeedbacks");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "CampaignFeedbacks";
+      reference1.ReferencedColumn = "ParentId";
 
       // The campaign id goes into the request path as "id", while responses return it as
       // "campaign_id".
       var field_CampaignId = CreateRequiredField(obj, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equality, 50, true);
-      field_CampaignId.Updateable = false;
+      field_CampaignId.IsUpdatable = false;
       field_CampaignId.ReturningApiName = "campaign_id";
 
-      var reference2 = obj.CreateReference("Campaigns");
-      reference2.AddUniqueKey(field_CampaignId);
-      reference2.ReferenceObjectName = "Campaigns";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Campaigns");
+      reference2.ReferencedTable = field_CampaignId;
+      reference2.ParentColumn = "Campaigns";
+      reference2.ReferencedColumn = "Id";
 
       var field_Message = CreateRequiredField(obj, "Message", "message", MailChimpNativeType.String, FilterOperation.None, 100, true);
 
       var field_ParentId = CreateField(obj, "ParentId", "parent_id", MailChimpNativeType.Long, FilterOperation.None, 100);
 
-      var reference3 = obj.CreateReference("CampaignFeedbackss");
-      reference3.AddUniqueKey(field_ParentId);
-      reference3.ReferenceObjectName = "CampaignFeedbacks";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("CampaignFeedbackss");
+      reference3.ReferencedTable = field_ParentId;
+      reference3.ParentColumn = "CampaignFeedbacks";
+      reference3.ReferencedColumn = "Id";
 
       var field_BlockId = CreateField(obj, "BlockId", "block_id", MailChimpNativeType.Long, FilterOperation.None, 100, false);
 
       var field_IsComplete = CreateField(obj, "IsComplete", "is_complete", MailChimpNativeType.Boolean, FilterOperation.None, 100, false);
 
       var field_Source = CreateField(obj, "Source", "source", MailChimpNativeType.Enum, FilterOperation.Equality, 10);
-      field_Source.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Api", NativeValue = "api"},
-            new MailChimpEnumValue {Value = "Email", NativeValue = "email"},
-            new MailChimpEnumValue {Value = "Sms", NativeValue = "sms"},
-            new MailChimpEnumValue {Value = "Web", NativeValue = "web"},
-            new MailChimpEnumValue {Value = "iOS", NativeValue = "ios"},
-            new MailChimpEnumValue {Value = "Android", NativeValue = "android"}
+      field_Source.Columns = new[] {
+            new NamedValue {Name = "Api", Value = "api"},
+            new NamedValue {Name = "Email", Value = "email"},
+            new NamedValue {Name = "Sms", Value = "sms"},
+            new NamedValue {Name = "Web", Value = "web"},
+            new NamedValue {Name = "iOS", Value = "ios"},
+            new NamedValue {Name = "Android", Value = "android"}
         };
 
       var field_CreatedBy = CreateField(obj, "CreatedBy", "created_by", MailChimpNativeType.String,
@@ -757,36 +757,36 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
     }
     
-    private void BuildFieldsForTemplates(MailChimpTable obj)
+    private void BuildFieldsForTemplates(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
-      var reference1 = obj.CreateChildReference("Campaigns");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "Campaigns";
-      reference1.ReferenceObjectFieldName = "TemplateId";
+      var reference1 = obj.AddIndex("Campaigns");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "Campaigns";
+      reference1.ReferencedColumn = "TemplateId";
 
       var field_Name = CreateRequiredField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100, true);
 
       var field_FolderId = CreateField(obj, "FolderId", "folder_id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
 
-      var reference2 = obj.CreateReference("TemplateFolders");
-      reference2.AddUniqueKey(field_FolderId);
-      reference2.ReferenceObjectName = "TemplateFolders";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("TemplateFolders");
+      reference2.ReferencedTable = field_FolderId;
+      reference2.ParentColumn = "TemplateFolders";
+      reference2.ReferencedColumn = "Id";
 
       // Template HTML is required on insert but can come back null.
       var field_Html = CreateRequiredField(obj, "Html", "html", MailChimpNativeType.String,
         FilterOperation.None, int.MaxValue, true);
-      field_Html.Nullable = true;
+      field_Html.IsIndexed = true;
 
       var field_Active = CreateField(obj, "Active", "active", MailChimpNativeType.Boolean, FilterOperation.None, 100, false);
 
       var field_Type = CreateField(obj, "Type", "type", MailChimpNativeType.Enum, FilterOperation.Equality, 10);
-      field_Type.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "User", NativeValue = "user"},
-            new MailChimpEnumValue {Value = "Gallery", NativeValue = "gallery"},
-            new MailChimpEnumValue {Value = "Base", NativeValue = "base"}
+      field_Type.Columns = new[] {
+            new NamedValue {Name = "User", Value = "user"},
+            new NamedValue {Name = "Gallery", Value = "gallery"},
+            new NamedValue {Name = "Base", Value = "base"}
         };
 
       var field_DragAndDrop = CreateField(obj, "DragAndDrop", "drag_and_drop",
@@ -811,14 +811,14 @@ namespace Devart.Data.MailChimp
         FilterOperation.Comparison | FilterOperation.Range, 100);
     }
 
-    private void BuildFieldsForTemplateFolders(MailChimpTable obj)
+    private void BuildFieldsForTemplateFolders(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference1 = obj.CreateChildReference("Templates");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "Templates";
-      reference1.ReferenceObjectFieldName = "FolderId";
+      var reference1 = obj.AddIndex("Templates");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "Templates";
+      reference1.ReferencedColumn = "FolderId";
 
       var field_Name = CreateRequiredField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100, true);
 
@@ -826,134 +826,134 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForLists(MailChimpTable obj)
+    private void BuildFieldsForLists(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference1 = obj.CreateChildReference("Campaigns");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "Campaigns";
-      reference1.ReferenceObjectFieldName = "ListId";
+      var reference1 = obj.AddIndex("Campaigns");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "Campaigns";
+      reference1.ReferencedColumn = "ListId";
 
-      var reference2 = obj.CreateChildReference("Conversations");
-      reference2.AddUniqueKey(field_Id);
-      reference2.ReferenceObjectName = "Conversations";
-      reference2.ReferenceObjectFieldName = "ListId";
+      var reference2 = obj.AddIndex("Conversations");
+      reference2.ReferencedTable = field_Id;
+      reference2.ParentColumn = "Conversations";
+      reference2.ReferencedColumn = "ListId";
 
-      var reference3 = obj.CreateChildReference("ConversationMessages");
-      reference3.AddUniqueKey(field_Id);
-      reference3.ReferenceObjectName = "ConversationMessages";
-      reference3.ReferenceObjectFieldName = "ListId";
+      var reference3 = obj.AddIndex("ConversationMessages");
+      reference3.ReferencedTable = field_Id;
+      reference3.ParentColumn = "ConversationMessages";
+      reference3.ReferencedColumn = "ListId";
 
-      var reference4 = obj.CreateChildReference("ClickedMembers");
-      reference4.AddUniqueKey(field_Id);
-      reference4.ReferenceObjectName = "ClickedMembers";
-      reference4.ReferenceObjectFieldName = "ListId";
+      var reference4 = obj.AddIndex("ClickedMembers");
+      reference4.ReferencedTable = field_Id;
+      reference4.ParentColumn = "ClickedMembers";
+      reference4.ReferencedColumn = "ListId";
 
-      var reference5 = obj.CreateChildReference("Automations");
-      reference5.AddUniqueKey(field_Id);
-      reference5.ReferenceObjectName = "Automations";
-      reference5.ReferenceObjectFieldName = "ListId";
+      var reference5 = obj.AddIndex("Automations");
+      reference5.ReferencedTable = field_Id;
+      reference5.ParentColumn = "Automations";
+      reference5.ReferencedColumn = "ListId";
 
-      var reference6 = obj.CreateChildReference("AutomationEmails");
-      reference6.AddUniqueKey(field_Id);
-      reference6.ReferenceObjectName = "AutomationEmails";
-      reference6.ReferenceObjectFieldName = "ListId";
+      var reference6 = obj.AddIndex("AutomationEmails");
+      reference6.ReferencedTable = field_Id;
+      reference6.ParentColumn = "AutomationEmails";
+      reference6.ReferencedColumn = "ListId";
 
-      var reference7 = obj.CreateChildReference("ListClients");
-      reference7.AddUniqueKey(field_Id);
-      reference7.ReferenceObjectName = "ListClients";
-      reference7.ReferenceObjectFieldName = "ListId";
+      var reference7 = obj.AddIndex("ListClients");
+      reference7.ReferencedTable = field_Id;
+      reference7.ParentColumn = "ListClients";
+      reference7.ReferencedColumn = "ListId";
 
-      var reference8 = obj.CreateChildReference("ListActivities");
-      reference8.AddUniqueKey(field_Id);
-      reference8.ReferenceObjectName = "ListActivities";
-      reference8.ReferenceObjectFieldName = "ListId";
+      var reference8 = obj.AddIndex("ListActivities");
+      reference8.ReferencedTable = field_Id;
+      reference8.ParentColumn = "ListActivities";
+      reference8.ReferencedColumn = "ListId";
 
-      var reference9 = obj.CreateChildReference("SentTo");
-      reference9.AddUniqueKey(field_Id);
-      reference9.ReferenceObjectName = "ListId";
-      reference9.ReferenceObjectFieldName = "CampaignId";
+      var reference9 = obj.AddIndex("SentTo");
+      reference9.ReferencedTable = field_Id;
+      reference9.ParentColumn = "ListId";
+      reference9.ReferencedColumn = "CampaignId";
 
-      var reference10 = obj.CreateChildReference("ListMembers");
-      reference10.AddUniqueKey(field_Id);
-      reference10.ReferenceObjectName = "ListMembers";
-      reference10.ReferenceObjectFieldName = "ListId";
+      var reference10 = obj.AddIndex("ListMembers");
+      reference10.ReferencedTable = field_Id;
+      reference10.ParentColumn = "ListMembers";
+      reference10.ReferencedColumn = "ListId";
 
-      var reference11 = obj.CreateChildReference("ListMergeFields");
-      reference11.AddUniqueKey(field_Id);
-      reference11.ReferenceObjectName = "ListMergeFields";
-      reference11.ReferenceObjectFieldName = "ListId";
+      var reference11 = obj.AddIndex("ListMergeFields");
+      reference11.ReferencedTable = field_Id;
+      reference11.ParentColumn = "ListMergeFields";
+      reference11.ReferencedColumn = "ListId";
 
-      var reference12 = obj.CreateChildReference("ListMemberNotes");
-      reference12.AddUniqueKey(field_Id);
-      reference12.ReferenceObjectName = "ListMemberNotes";
-      reference12.ReferenceObjectFieldName = "ListId";
+      var reference12 = obj.AddIndex("ListMemberNotes");
+      reference12.ReferencedTable = field_Id;
+      reference12.ParentColumn = "ListMemberNotes";
+      reference12.ReferencedColumn = "ListId";
 
-      var reference13 = obj.CreateChildReference("ListMemberGoals");
-      reference13.AddUniqueKey(field_Id);
-      reference13.ReferenceObjectName = "ListMemberGoals";
-      reference13.ReferenceObjectFieldName = "ListId";
+      var reference13 = obj.AddIndex("ListMemberGoals");
+      reference13.ReferencedTable = field_Id;
+      reference13.ParentColumn = "ListMemberGoals";
+      reference13.ReferencedColumn = "ListId";
 
-      var reference14 = obj.CreateChildReference("ListMemberActivities");
-      reference14.AddUniqueKey(field_Id);
-      reference14.ReferenceObjectName = "ListMemberActivities";
-      reference14.ReferenceObjectFieldName = "ListId";
+      var reference14 = obj.AddIndex("ListMemberActivities");
+      reference14.ReferencedTable = field_Id;
+      reference14.ParentColumn = "ListMemberActivities";
+      reference14.ReferencedColumn = "ListId";
 
-      var reference15 = obj.CreateChildReference("ListMemberTags");
-      reference15.AddUniqueKey(field_Id);
-      reference15.ReferenceObjectName = "ListMemberTags";
-      reference15.ReferenceObjectFieldName = "ListId";
+      var reference15 = obj.AddIndex("ListMemberTags");
+      reference15.ReferencedTable = field_Id;
+      reference15.ParentColumn = "ListMemberTags";
+      reference15.ReferencedColumn = "ListId";
 
-      var reference16 = obj.CreateChildReference("InterestGroupCategories");
-      reference16.AddUniqueKey(field_Id);
-      reference16.ReferenceObjectName = "InterestGroupCategories";
-      reference16.ReferenceObjectFieldName = "ListId";
+      var reference16 = obj.AddIndex("InterestGroupCategories");
+      reference16.ReferencedTable = field_Id;
+      reference16.ParentColumn = "InterestGroupCategories";
+      reference16.ReferencedColumn = "ListId";
 
-      var reference17 = obj.CreateChildReference("InterestGroups");
-      reference17.AddUniqueKey(field_Id);
-      reference17.ReferenceObjectName = "InterestGroups";
-      reference17.ReferenceObjectFieldName = "ListId";
+      var reference17 = obj.AddIndex("InterestGroups");
+      reference17.ReferencedTable = field_Id;
+      reference17.ParentColumn = "InterestGroups";
+      reference17.ReferencedColumn = "ListId";
 
-      var reference18 = obj.CreateChildReference("StaticSegments");
-      reference18.AddUniqueKey(field_Id);
-      reference18.ReferenceObjectName = "StaticSegments";
-      reference18.ReferenceObjectFieldName = "ListId";
+      var reference18 = obj.AddIndex("StaticSegments");
+      reference18.ReferencedTable = field_Id;
+      reference18.ParentColumn = "StaticSegments";
+      reference18.ReferencedColumn = "ListId";
 
-      var reference19 = obj.CreateChildReference("StaticSegmentMembers");
-      reference19.AddUniqueKey(field_Id);
-      reference19.ReferenceObjectName = "StaticSegmentMembers";
-      reference19.ReferenceObjectFieldName = "ListId";
+      var reference19 = obj.AddIndex("StaticSegmentMembers");
+      reference19.ReferencedTable = field_Id;
+      reference19.ParentColumn = "StaticSegmentMembers";
+      reference19.ReferencedColumn = "ListId";
 
-      var reference20 = obj.CreateChildReference("SavedSegments");
-      reference20.AddUniqueKey(field_Id);
-      reference20.ReferenceObjectName = "SavedSegments";
-      reference20.ReferenceObjectFieldName = "ListId";
+      var reference20 = obj.AddIndex("SavedSegments");
+      reference20.ReferencedTable = field_Id;
+      reference20.ParentColumn = "SavedSegments";
+      reference20.ReferencedColumn = "ListId";
 
-      var reference21 = obj.CreateChildReference("ListWebhooks");
-      reference21.AddUniqueKey(field_Id);
-      reference21.ReferenceObjectName = "ListWebhooks";
-      reference21.ReferenceObjectFieldName = "ListId";
+      var reference21 = obj.AddIndex("ListWebhooks");
+      reference21.ReferencedTable = field_Id;
+      reference21.ParentColumn = "ListWebhooks";
+      reference21.ReferencedColumn = "ListId";
 
-      var reference22 = obj.CreateChildReference("TwitterLeadGenerationCards");
-      reference22.AddUniqueKey(field_Id);
-      reference22.ReferenceObjectName = "TwitterLeadGenerationCards";
-      reference22.ReferenceObjectFieldName = "ListId";
+      var reference22 = obj.AddIndex("TwitterLeadGenerationCards");
+      reference22.ReferencedTable = field_Id;
+      reference22.ParentColumn = "TwitterLeadGenerationCards";
+      reference22.ReferencedColumn = "ListId";
 
-      var reference23 = obj.CreateChildReference("CampaignAbuses");
-      reference23.AddUniqueKey(field_Id);
-      reference23.ReferenceObjectName = "CampaignAbuses";
-      reference23.ReferenceObjectFieldName = "ListId";
+      var reference23 = obj.AddIndex("CampaignAbuses");
+      reference23.ReferencedTable = field_Id;
+      reference23.ParentColumn = "CampaignAbuses";
+      reference23.ReferencedColumn = "ListId";
 
-      var reference24 = obj.CreateChildReference("CampaignUnsubscribedMembers");
-      reference24.AddUniqueKey(field_Id);
-      reference24.ReferenceObjectName = "CampaignUnsubscribedMembers";
-      reference24.ReferenceObjectFieldName = "ListId";
+      var reference24 = obj.AddIndex("CampaignUnsubscribedMembers");
+      reference24.ReferencedTable = field_Id;
+      reference24.ParentColumn = "CampaignUnsubscribedMembers";
+      reference24.ReferencedColumn = "ListId";
 
-      var reference25 = obj.CreateChildReference("ListMemberInterests");
-      reference25.AddUniqueKey(field_Id);
-      reference25.ReferenceObjectName = "ListMemberInterests";
-      reference25.ReferenceObjectFieldName = "ListId";
+      var reference25 = obj.AddIndex("ListMemberInterests");
+      reference25.ReferencedTable = field_Id;
+      reference25.ParentColumn = "ListMemberInterests";
+      reference25.ReferencedColumn = "ListId";
 
 
       var field_Name = CreateRequiredField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100, true);
@@ -963,7 +963,7 @@ namespace Devart.Data.MailChimp
       var field_DefaultFromEmail = CreateField(obj, "FromEmail", "from_email", "campaign_defaults", MailChimpNativeType.String, false, 100, true);
 
       var field_DefaultSubject = CreateField(obj, "Subject", "subject", "campaign_defaults", MailChimpNativeType.String, false, 100, true);
-      field_DefaultSubject.HasDefault = true;
+      field_DefaultSubject.IsForeignKey = true;
       // A single-space default keeps the nested value non-empty when the user gives none.
       field_DefaultSubject.DefaultValue = " ";
 
@@ -978,7 +978,7 @@ namespace Devart.Data.MailChimp
       var field_City = CreateField(obj, "City", "city", "contact", MailChimpNativeType.String, false, 100, true);
 
       var field_State = CreateField(obj, "State", "state", "contact", MailChimpNativeType.String, false, 100, true);
-      field_State.HasDefault = true;
+      field_State.IsForeignKey = true;
       field_State.DefaultValue = " ";
 
       var field_Zip = CreateField(obj, "Zip", "zip", "contact", MailChimpNativeType.String, false, 100, true);
@@ -992,14 +992,14 @@ namespace Devart.Data.MailChimp
 
       var field_UserSelectableEmailType = CreateField(obj, "EmailTypeOption", "email_type_option",
         MailChimpNativeType.Boolean, FilterOperation.None, 100, false);
-      field_UserSelectableEmailType.HasDefault = true;
+      field_UserSelectableEmailType.IsForeignKey = true;
       field_UserSelectableEmailType.DefaultValue = "false";
 
       var field_Visibility = CreateField(obj, "Visibility", "visibility", MailChimpNativeType.Enum,
         FilterOperation.Equality, 10, false);
-      field_Visibility.EnumValues = new[] {
-        new MailChimpEnumValue {Value="Pub", NativeValue="pub"},
-        new MailChimpEnumValue {Value="Prv", NativeValue="prv"}
+      field_Visibility.Columns = new[] {
+        new NamedValue {Name="Pub", Value="pub"},
+        new NamedValue {Name="Prv", Value="prv"}
        };
 
       var field_UseArchiveBar = CreateField(obj, "UseArchiveBar", "use_archive_bar",
@@ -1077,56 +1077,56 @@ namespace Devart.Data.MailChimp
         MailChimpNativeType.Date, true, 100, false);
     }
 
-    private void BuildFieldsForListMembers(MailChimpTable obj)
+    private void BuildFieldsForListMembers(ApiTableInfo obj)
     {
       // The row id is the member's unique_email_id. The EmailHash ("id") and ListId pair forms the
       // unique key used for updates.
       var field_Id = CreateField(obj, "Id", "unique_email_id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference = obj.CreateChildReference("ListMemberInterests");
-      reference.AddUniqueKey(field_Id);
-      reference.ReferenceObjectName = "ListMemberInterests";
-      reference.ReferenceObjectFieldName = "ListMemberId";
+      var reference = obj.AddIndex("ListMemberInterests");
+      reference.ReferencedTable = field_Id;
+      reference.ParentColumn = "ListMemberInterests";
+      reference.ReferencedColumn = "ListMemberId";
 
       var field_Email = CreateRequiredField(obj, "Email", "email_address", MailChimpNativeType.String,
         FilterOperation.None, 100, true);
-      field_Email.Updateable = false;
+      field_Email.IsUpdatable = false;
       // Email cannot be updated. It is the DML key used to address the member on insert.
-      field_Email.DMLKey = true;
+      field_Email.IsComputed = true;
 
       var field_ListId = CreateRequiredField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
       field_ListId.ReturningApiName = "list_id";
       // ListId and EmailHash share one unique key name, so together they identify a member.
-      field_ListId.UniqueKeyName = "UK_" + obj.GetNativeName();
+      field_ListId.KeyName = "UK_" + obj.Name;
 
-      var reference1 = obj.CreateReference("Lists");
-      reference1.AddUniqueKey(field_ListId);
-      reference1.ReferenceObjectName = "Lists";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("Lists");
+      reference1.ReferencedTable = field_ListId;
+      reference1.ParentColumn = "Lists";
+      reference1.ReferencedColumn = "Id";
 
       var field_EmailHash = CreateField(obj, "EmailHash", "id", MailChimpNativeType.String,
         FilterOperation.Equality, 100);
-      field_EmailHash.UniqueKeyName = "UK_" + obj.GetNativeName();
+      field_EmailHash.KeyName = "UK_" + obj.Name;
       // Updates need EmailHash because it addresses the member in the path.
       field_EmailHash.RequiredForUpdate = true;
 
       var field_EmailType = CreateField(obj, "EmailType", "email_type", MailChimpNativeType.Enum,
         FilterOperation.Equality, 10, false);
-      field_EmailType.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Html", NativeValue = "html"},
-            new MailChimpEnumValue {Value = "Text", NativeValue = "text"}
+      field_EmailType.Columns = new[] {
+            new NamedValue {Name = "Html", Value = "html"},
+            new NamedValue {Name = "Text", Value = "text"}
         };
 
       var field_Status = CreateField(obj, "Status", "status", MailChimpNativeType.Enum, FilterOperation.Equality, 20, false);
-      field_Status.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Subscribed", NativeValue = "subscribed", IsDefault = true},
-            new MailChimpEnumValue {Value = "Unsubscribed", NativeValue = "unsubscribed"},
-            new MailChimpEnumValue {Value = "Cleaned", NativeValue = "cleaned"},
-            new MailChimpEnumValue {Value = "Pending", NativeValue = "pending"}
+      field_Status.Columns = new[] {
+            new NamedValue {Name = "Subscribed", Value = "subscribed", Flag = true},
+            new NamedValue {Name = "Unsubscribed", Value = "unsubscribed"},
+            new NamedValue {Name = "Cleaned", Value = "cleaned"},
+            new NamedValue {Name = "Pending", Value = "pending"}
         };
       // The default is expressed by display name, not native value, matching the IsDefault entry.
       field_Status.DefaultValue = "Subscribed";
-      field_Status.HasDefault = true;
+      field_Status.IsForeignKey = true;
 
       var field_UniqueEmailId = CreateField(obj, "UniqueEmailId", "unique_email_id",
         MailChimpNativeType.String, FilterOperation.Equality, 50);
@@ -1194,10 +1194,10 @@ namespace Devart.Data.MailChimp
       var field_LastNoteId = CreateField(obj, "LastNoteId", "note_id", "last_note",
         MailChimpNativeType.Long, true, 100, false);
 
-      var lastNoteReference = obj.CreateReference("ListMemberNotes");
-      lastNoteReference.AddUniqueKey(field_LastNoteId);
-      lastNoteReference.ReferenceObjectName = "ListMemberNotes";
-      lastNoteReference.ReferenceObjectFieldName = "Id";
+      var lastNoteReference = obj.AddUniqueKey("ListMemberNotes");
+      lastNoteReference.ReferencedTable = field_LastNoteId;
+      lastNoteReference.ParentColumn = "ListMemberNotes";
+      lastNoteReference.ReferencedColumn = "Id";
 
       // The custom columns depend on live data. If reading or merging fails, the exception is
       // swallowed so that the rest of the schema still builds. When the behavior is None, the
@@ -1206,7 +1206,7 @@ namespace Devart.Data.MailChimp
       {
         // Custom fields are inserted before LastUpdate and CreatedDate, so those two columns
         // follow the merge fields in column order.
-        if (mergeFieldsOptions.JoinMergeFieldsBehavior != MergeFieldsDetectionBehavior.None)
+        if (mergeFieldsOptions.GetMergeFieldsBehavior() != MergeFieldsDetectionBehavior.None)
           BuildCustomFields(obj);
       }
       catch(Exception) 
@@ -1228,9 +1228,9 @@ namespace Devart.Data.MailChimp
     /// the empty catch in BuildFieldsForListMembers, so ListMembers then gets no custom fields
     /// rather than a partial error.
     /// </summary>
-    private void BuildCustomFields(MailChimpTable obj)
+    private void BuildCustomFields(ApiTableInfo obj)
     {
-      var parameters = new QueryParameters();
+      var parameters = new ParameterCollection();
 
       // These tags are never turned into columns, even when a list defines them.
       string[] excludeFields = new[] {
@@ -1238,24 +1238,24 @@ namespace Devart.Data.MailChimp
           "ARCHIVE", "USER_URL", "DATE", "EMAIL", "EMAIL_TYPE", "TO"
         };
 
-      List<List<MailChimpField>> customListFields = new List<List<MailChimpField>>();
+      List<List<ApiFieldInfo>> customListFields = new List<List<ApiFieldInfo>>();
 
-      FindTable("Lists");
+      GetColumn("Lists");
 
-      var mlistfieldsObj = (TableDefinition)FindTable("ListMergeFields");
+      var mlistfieldsObj = (EntityDefinition)GetColumn("ListMergeFields");
 
       List<string> lists = new List<string>();
       var selectStatement1 = new SqlSelect();
       selectStatement1.From = new SqlTable("Lists");
       // The column list for the Lists query is taken from the ListMergeFields definition. This
       // works only while both tables have a column named exactly "Id".
-      foreach (ISerializable keyField in mlistfieldsObj.GetColumns().Where(delegate(ISerializable f) { return f.Name == "Id"; }))
+      foreach (ColumnMetadata keyField in mlistfieldsObj.Fields.Where(delegate(ColumnMetadata f) { return f.Name == "Id"; }))
         selectStatement1.AddColumn(new SqlColumn() { Name = keyField.Name });
 
-      var r1 = connection.CreateCommand(selectStatement1, true);
+      var r1 = connection.Execute(selectStatement1, true);
 
-      var listReader = r1.ExecuteReader(parameters, CommandBehaviors.Default);
-      while (listReader.Read())
+      var listReader = r1.Read(parameters, FetchMode.Buffered);
+      while (listReader.NextResult())
       {
         lists.Add(listReader.GetString(0));
       }
@@ -1268,13 +1268,13 @@ namespace Devart.Data.MailChimp
 
       foreach (string list in lists)
       {
-        List<MailChimpField> fields = new List<MailChimpField>();
+        List<ApiFieldInfo> fields = new List<ApiFieldInfo>();
         customListFields.Add(fields);
         var selectStatement2 = new SqlSelect();
         selectStatement2.From = new SqlTable("ListMergeFields");
         // Only the columns read below are selected. Renaming any of them in
         // BuildFieldsForListMergeFields breaks GetOrdinal here.
-        foreach (ISerializable keyField in mlistfieldsObj.GetColumns().Where(delegate(ISerializable f) {
+        foreach (ColumnMetadata keyField in mlistfieldsObj.Fields.Where(delegate(ColumnMetadata f) {
           return f.Name == "ListId" || f.Name == "Tag" || f.Name == "Name" || f.Name == "Required" ||
                 f.Name == "DefaultValue" || f.Name == "Type" || f.Name == "Choices";
         }))
@@ -1286,47 +1286,47 @@ namespace Devart.Data.MailChimp
           Right = new SqlConstant(list)
         };
 
-        var r2 = connection.CreateCommand(selectStatement2, true);
+        var r2 = connection.Execute(selectStatement2, true);
 
-        var fieldReader = r2.ExecuteReader(parameters, CommandBehaviors.Default);
+        var fieldReader = r2.Read(parameters, FetchMode.Buffered);
 
-        while (fieldReader.Read())
+        while (fieldReader.NextResult())
         {
           // A merge field is filtered out by its tag, never by its display name.
           if (!excludeFields.Contains(fieldReader.GetString(fieldReader.GetOrdinal("Tag"))))
           {
-            MailChimpField column = new MailChimpField();
+            ApiFieldInfo column = new ApiFieldInfo();
             column.ApiName = fieldReader.GetString(fieldReader.GetOrdinal("Tag"));
 
             // UseTagNameAsFieldName exposes the tag itself as the column name. Otherwise the
             // list's display name is used, which the merge step below then matches across lists.
-            if (mergeFieldsOptions.UseTagNameAsFieldName)
+            if (mergeFieldsOptions.GetUseMergeTagAsFieldName())
               column.Name = column.ApiName;
             else
               column.Name = fieldReader.GetString(fieldReader.GetOrdinal("Name"));
-            column.Required = fieldReader.GetBoolean(fieldReader.GetOrdinal("Required"));
+            column.IsAutoIncrement = fieldReader.GetBoolean(fieldReader.GetOrdinal("Required"));
             column.DefaultValue = fieldReader.GetString(fieldReader.GetOrdinal("DefaultValue"));
             // An empty default becomes null, so HasDefault is false. Enum choices are then marked
             // default only if a choice equals null, which never happens.
             if (String.IsNullOrEmpty(column.DefaultValue))
               column.DefaultValue = null;
-            column.HasDefault = !String.IsNullOrEmpty(column.DefaultValue);
+            column.IsForeignKey = !String.IsNullOrEmpty(column.DefaultValue);
 
             // An unknown merge type throws here, which aborts the whole custom-field build.
             var type = ConvertType(fieldReader.GetString(fieldReader.GetOrdinal("Type")));
-            column.NativeType = (int)type;
-            ((ColumnTypeInfo)column).DbType = ToDbType((MailChimpNativeType)column.NativeType);
+            column.Ordinal = (int)type;
+            column.DbType = ToDbType((MailChimpNativeType)column.Ordinal);
             // String-backed merge fields get 50 characters for enums and 255 otherwise. Address
             // maps to DbType.String too, so it first gets 255 and is then widened to 2000.
             if (column.DbType == DbType.String)
-              ((ColumnTypeInfo)column).Length = type == MailChimpNativeType.Enum ? 50 : 255;
+              column.Length = type == MailChimpNativeType.Enum ? 50 : 255;
 
             if (type == MailChimpNativeType.Address)
-              ((ColumnTypeInfo)column).Length = 2000;
+              column.Length = 2000;
 
             if (type == MailChimpNativeType.Enum)
             {
-              column.Enum = true;
+              column.IsIdentity = true;
               string choice = fieldReader.GetString(fieldReader.GetOrdinal("Choices"));
               if (!String.IsNullOrEmpty(choice))
               {
@@ -1334,13 +1334,13 @@ namespace Devart.Data.MailChimp
                 // value and the native value.
                 JArray result = JArray.Parse(choice);
 
-                column.EnumValues = new EnumValue[result.Count];
+                column.Columns = new NamedValue[result.Count];
                 for (int i = 0; i < result.Count; i++)
                 {
-                  column.EnumValues[i] = new MailChimpEnumValue {
+                  column.Columns[i] = new NamedValue {
+                    Name = result[i].Value<string>(),
                     Value = result[i].Value<string>(),
-                    NativeValue = result[i].Value<string>(),
-                    IsDefault = string.Equals(result[i].Value<string>(), column.DefaultValue)
+                    Flag = string.Equals(result[i].Value<string>(), column.DefaultValue)
                   };
 
                 }
@@ -1349,7 +1349,7 @@ namespace Devart.Data.MailChimp
 
             // Only JoinAll records which lists own each field. The merged column later carries
             // that list of owners.
-            if (mergeFieldsOptions.JoinMergeFieldsBehavior == MergeFieldsDetectionBehavior.JoinAll)
+            if (mergeFieldsOptions.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinAll)
               column.CustomFieldLists.Add(fieldReader.GetString(fieldReader.GetOrdinal("ListId")));
 
             fields.Add(column);
@@ -1358,7 +1358,7 @@ namespace Devart.Data.MailChimp
       }
 
       List<string> fieldNames = new List<string>();
-      List<MailChimpField> addedFields = new List<MailChimpField>();
+      List<ApiFieldInfo> addedFields = new List<ApiFieldInfo>();
       // Merge rule: a name is dropped (put in fieldNames) when a same-named field in a later list
       // has a different ApiName, native type, default or enum values. With JoinCommon it is also
       // dropped when Required differs or when any later list lacks it. With JoinAll such fields
@@ -1367,7 +1367,7 @@ namespace Devart.Data.MailChimp
       // tagged with both lists, plus X made optional.
       for (int i = 0; i < customListFields.Count; i++)
       {
-        foreach (MailChimpField field1 in customListFields[i])
+        foreach (ApiFieldInfo field1 in customListFields[i])
         {
           if (!fieldNames.Contains(field1.Name, StringComparer.OrdinalIgnoreCase))
           {
@@ -1378,7 +1378,7 @@ namespace Devart.Data.MailChimp
               // keeps going.
               if (!fieldNames.Contains(field1.Name, StringComparer.OrdinalIgnoreCase))
               {
-                MailChimpField field2 = customListFields[j].FirstOrDefault(delegate(MailChimpField f)
+                ApiFieldInfo field2 = customListFields[j].FirstOrDefault(delegate(ApiFieldInfo f)
                   {
                     return String.Equals(f.Name, field1.Name, StringComparison.OrdinalIgnoreCase);
                   });
@@ -1389,41 +1389,41 @@ namespace Devart.Data.MailChimp
                   // compare in order via SequenceEqual, so the same choices in a different order
                   // count as different.
                   if (!String.Equals(field1.ApiName, field2.ApiName, StringComparison.OrdinalIgnoreCase) ||
-                      !object.Equals(field1.NativeType, field2.NativeType) ||
+                      !object.Equals(field1.Ordinal, field2.Ordinal) ||
                       !String.Equals(field1.DefaultValue, field2.DefaultValue) ||
-                       (field1.EnumValues == null ? field2.EnumValues != null : (field2.EnumValues == null || !field1.EnumValues.SequenceEqual(field2.EnumValues))))
+                       (field1.Columns == null ? field2.Columns != null : (field2.Columns == null || !field1.Columns.SequenceEqual(field2.Columns))))
                   {
                     fieldNames.Add(field1.Name);
                     break;
                   }
 
-                  if (field1.Required != field2.Required)
+                  if (field1.IsAutoIncrement != field2.IsAutoIncrement)
                   {
-                    if (mergeFieldsOptions.JoinMergeFieldsBehavior == MergeFieldsDetectionBehavior.JoinCommon)
+                    if (mergeFieldsOptions.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinCommon)
                     {
                       fieldNames.Add(field1.Name);
                       break;
                     }
                     else
-                      field1.Required = field2.Required = false;
+                      field1.IsAutoIncrement = field2.IsAutoIncrement = false;
                   }
                 }
                 else
                 {
-                  if (mergeFieldsOptions.JoinMergeFieldsBehavior == MergeFieldsDetectionBehavior.JoinCommon)
+                  if (mergeFieldsOptions.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinCommon)
                   {
                     fieldNames.Add(field1.Name);
                     break;
                   }
                   else
-                    field1.Required = false;
+                    field1.IsAutoIncrement = false;
                 }
               }
             }
             if (!fieldNames.Contains(field1.Name, StringComparer.OrdinalIgnoreCase))
             {
               var sameNameField = addedFields.FirstOrDefault(
-                delegate(MailChimpField f) {
+                delegate(ApiFieldInfo f) {
                   return String.Equals(f.Name, field1.Name, StringComparison.OrdinalIgnoreCase);
                 });
 
@@ -1431,18 +1431,18 @@ namespace Devart.Data.MailChimp
               {
                 // In JoinAll, a name first seen in the last list appears in no earlier list, so it
                 // cannot be required for every list's rows.
-                if (mergeFieldsOptions.JoinMergeFieldsBehavior == MergeFieldsDetectionBehavior.JoinAll && (i == customListFields.Count - 1))
-                  field1.Required = false;
+                if (mergeFieldsOptions.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinAll && (i == customListFields.Count - 1))
+                  field1.IsAutoIncrement = false;
 
                 addedFields.Add(field1);
               }
-              else if (mergeFieldsOptions.JoinMergeFieldsBehavior == MergeFieldsDetectionBehavior.JoinAll)
+              else if (mergeFieldsOptions.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinAll)
               {
                 // Keeps one field per name and records every list that defines it. The field stays
                 // required only if every list that has it agrees.
                 sameNameField.CustomFieldLists.AddRange(field1.CustomFieldLists);
-                if (sameNameField.Required !=field1.Required)
-                  sameNameField.Required = field1.Required = false;
+                if (sameNameField.IsAutoIncrement !=field1.IsAutoIncrement)
+                  sameNameField.IsAutoIncrement = field1.IsAutoIncrement = false;
               }
             }
           }
@@ -1450,11 +1450,11 @@ namespace Devart.Data.MailChimp
 
         // With JoinCommon only the first list's fields are candidates. A field absent from the
         // first list cannot be common to all lists, so the loop stops after i == 0.
-        if (mergeFieldsOptions.JoinMergeFieldsBehavior == MergeFieldsDetectionBehavior.JoinCommon)
+        if (mergeFieldsOptions.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinCommon)
           break;
       }
 
-      foreach (MailChimpField field1 in addedFields)
+      foreach (ApiFieldInfo field1 in addedFields)
       {
         if (!fieldNames.Contains(field1.Name, StringComparer.OrdinalIgnoreCase))
         {
@@ -1465,21 +1465,21 @@ namespace Devart.Data.MailChimp
             // Two distinct names that map to the same tag would write the same merge_fields key.
             // Each one finds the other here, so both are skipped. Example: Name "First" with tag
             // FNAME and Name "Given" with tag FNAME gives no column for FNAME.
-            if (addedFields.Exists(delegate(MailChimpField f) { return String.Equals(f.ApiName, field1.ApiName, StringComparison.OrdinalIgnoreCase) && !Object.ReferenceEquals(f, field1); }))
+            if (addedFields.Exists(delegate(ApiFieldInfo f) { return String.Equals(f.ApiName, field1.ApiName, StringComparison.OrdinalIgnoreCase) && !Object.ReferenceEquals(f, field1); }))
               continue;
             else
             {
               // Merge fields are nested under "merge_fields" in the member payload. They are never
               // filterable, and their length comes from the per-type rules above.
               var field = CreateField(obj, field1.Name, field1.ApiName, "merge_fields",
-                (MailChimpNativeType)field1.NativeType, false, field1.Length, false);
-              field.Custom = true;
-              field.Filterable = false;
+                (MailChimpNativeType)field1.Ordinal, false, field1.Length, false);
+              field.IsReadOnly = true;
+              field.IsSearchable = false;
 
-              field.Required = field1.Required;
-              field.HasDefault = field1.HasDefault;
+              field.IsAutoIncrement = field1.IsAutoIncrement;
+              field.IsForeignKey = field1.IsForeignKey;
               field.DefaultValue = field1.DefaultValue;
-              field.EnumValues = field1.EnumValues;
+              field.Columns = field1.Columns;
 
               field.CustomFieldLists.AddRange(field1.CustomFieldLists);
             }
@@ -1535,53 +1535,53 @@ namespace Devart.Data.MailChimp
       }
     }
 
-    private void BuildFieldsForListMergeFields(MailChimpTable obj)
+    private void BuildFieldsForListMergeFields(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "merge_id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
       // Lists and merge fields are addressed by list id plus merge id, so ListId is also primary
       // yet still settable on insert.
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
-      field_ListId.Primary = true;
-      field_ListId.Required = true;
-      field_ListId.Createable = true;
+      field_ListId.IsPrimaryKey = true;
+      field_ListId.IsAutoIncrement = true;
+      field_ListId.IsFilterable = true;
       field_ListId.ReturningApiName = "list_id";
 
-      var reference1 = obj.CreateReference("Lists");
-      reference1.AddUniqueKey(field_ListId);
-      reference1.ReferenceObjectName = "Lists";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("Lists");
+      reference1.ReferencedTable = field_ListId;
+      reference1.ParentColumn = "Lists";
+      reference1.ReferencedColumn = "Id";
 
       var field_Name = CreateRequiredField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100, true);
 
       var field_Tag = CreateField(obj, "Tag", "tag", MailChimpNativeType.String, FilterOperation.None, 10, false);
 
       var field_Type = CreateRequiredField(obj, "Type", "type", MailChimpNativeType.Enum, FilterOperation.Equality, 20, true);
-      field_Type.Updateable = false;
-      field_Type.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Text", NativeValue = "text", IsDefault = true},
-            new MailChimpEnumValue {Value = "Number", NativeValue = "number"},
-            new MailChimpEnumValue {Value = "Radio", NativeValue = "radio"},
-            new MailChimpEnumValue {Value = "Dropdown", NativeValue = "dropdown"},
-            new MailChimpEnumValue {Value = "Date", NativeValue = "date"},
-            new MailChimpEnumValue {Value = "Address", NativeValue = "address"},
-            new MailChimpEnumValue {Value = "Phone", NativeValue = "phone"},
-            new MailChimpEnumValue {Value = "Url", NativeValue = "url"},
-            new MailChimpEnumValue {Value = "Imageurl", NativeValue = "imageurl"},
-            new MailChimpEnumValue {Value = "Zip", NativeValue = "zip"},
-            new MailChimpEnumValue {Value = "Birthday", NativeValue = "birthday"}
+      field_Type.IsUpdatable = false;
+      field_Type.Columns = new[] {
+            new NamedValue {Name = "Text", Value = "text", Flag = true},
+            new NamedValue {Name = "Number", Value = "number"},
+            new NamedValue {Name = "Radio", Value = "radio"},
+            new NamedValue {Name = "Dropdown", Value = "dropdown"},
+            new NamedValue {Name = "Date", Value = "date"},
+            new NamedValue {Name = "Address", Value = "address"},
+            new NamedValue {Name = "Phone", Value = "phone"},
+            new NamedValue {Name = "Url", Value = "url"},
+            new NamedValue {Name = "Imageurl", Value = "imageurl"},
+            new NamedValue {Name = "Zip", Value = "zip"},
+            new NamedValue {Name = "Birthday", Value = "birthday"}
           };
       // The merge type must always be present. Enum names here must cover every case in
       // ConvertType.
-      field_Type.Nullable = false;
+      field_Type.IsIndexed = false;
 
       var field_Required = CreateField(obj, "Required", "required", MailChimpNativeType.Boolean, FilterOperation.Equality, 100, false);
       field_Required.DefaultValue = "false";
-      field_Required.HasDefault = true;
+      field_Required.IsForeignKey = true;
 
       var field_Public = CreateField(obj, "Public", "public", MailChimpNativeType.Boolean, FilterOperation.None, 100, false);
       field_Public.DefaultValue = "true";
-      field_Public.HasDefault = true;
+      field_Public.IsForeignKey = true;
 
       var field_DefaultValue = CreateField(obj, "DefaultValue", "default_value", MailChimpNativeType.String, FilterOperation.None, 100, false);
 
@@ -1600,14 +1600,14 @@ namespace Devart.Data.MailChimp
       var field_HelpText = CreateField(obj, "HelpText", "help_text", MailChimpNativeType.String, FilterOperation.None, 2000, false);
     }
 
-    private void BuildFieldsForListMemberNotes(MailChimpTable obj)
+    private void BuildFieldsForListMemberNotes(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
-      var reference1 = obj.CreateChildReference("ListMembers");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "ListMembers";
-      reference1.ReferenceObjectFieldName = "LastNoteId";
+      var reference1 = obj.AddIndex("ListMembers");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "ListMembers";
+      reference1.ReferencedColumn = "LastNoteId";
 
       // EmailHash and ListId both map to the path segment "id". Responses return them as email_id
       // and list_id.
@@ -1619,10 +1619,10 @@ namespace Devart.Data.MailChimp
         FilterOperation.Equality, 50, false);
       field_ListId.ReturningApiName = "list_id";
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Note = CreateRequiredField(obj, "Note", "note", MailChimpNativeType.String, FilterOperation.None, 2000, true);
 
@@ -1636,33 +1636,33 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForInterestGroupCategories(MailChimpTable obj)
+    private void BuildFieldsForInterestGroupCategories(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference1 = obj.CreateChildReference("InterestGroups");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "InterestGroups";
-      reference1.ReferenceObjectFieldName = "InterestGroupCategoryId";
+      var reference1 = obj.AddIndex("InterestGroups");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "InterestGroups";
+      reference1.ReferencedColumn = "InterestGroupCategoryId";
 
       var field_ListId = CreateRequiredField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
       field_ListId.ReturningApiName = "list_id";
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Title = CreateRequiredField(obj, "Title", "title", MailChimpNativeType.String, FilterOperation.None, 100, true);
       field_Title.RequiredForUpdate = true;
 
       var field_Type = CreateRequiredField(obj, "Type", "type", MailChimpNativeType.Enum, FilterOperation.Equality, 20, true);
       field_Type.RequiredForUpdate = true;
-      field_Type.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "CheckBoxes", NativeValue = "checkboxes"},
-            new MailChimpEnumValue {Value = "DropDown", NativeValue = "dropdown"},
-            new MailChimpEnumValue {Value = "Radio", NativeValue = "radio"},
-            new MailChimpEnumValue {Value = "Hidden", NativeValue = "hidden"}
+      field_Type.Columns = new[] {
+            new NamedValue {Name = "CheckBoxes", Value = "checkboxes"},
+            new NamedValue {Name = "DropDown", Value = "dropdown"},
+            new NamedValue {Name = "Radio", Value = "radio"},
+            new NamedValue {Name = "Hidden", Value = "hidden"}
         };
 
       var field_DisplayOrder = CreateField(obj, "DisplayOrder", "display_order",
@@ -1670,31 +1670,31 @@ namespace Devart.Data.MailChimp
 
     }
 
-    private void BuildFieldsForInterestGroups(MailChimpTable obj)
+    private void BuildFieldsForInterestGroups(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference1 = obj.CreateChildReference("ListMemberInterests");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "ListMemberInterests";
-      reference1.ReferenceObjectFieldName = "InterestGroupId";
+      var reference1 = obj.AddIndex("ListMemberInterests");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "ListMemberInterests";
+      reference1.ReferencedColumn = "InterestGroupId";
 
       var field_ListId = CreateRequiredField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
       field_ListId.ReturningApiName = "list_id";
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_InterestGroupCategoryId = CreateRequiredField(obj, "InterestGroupCategoryId", "id", MailChimpNativeType.String,
         FilterOperation.Equality, 50, false);
       field_InterestGroupCategoryId.ReturningApiName = "category_id";
 
-      var reference3 = obj.CreateReference("InterestGroupCategories");
-      reference3.AddUniqueKey(field_InterestGroupCategoryId);
-      reference3.ReferenceObjectName = "InterestGroupCategories";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("InterestGroupCategories");
+      reference3.ReferencedTable = field_InterestGroupCategoryId;
+      reference3.ParentColumn = "InterestGroupCategories";
+      reference3.ReferencedColumn = "Id";
 
       var field_Name = CreateRequiredField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100, true);
       field_Name.RequiredForUpdate = true;
@@ -1705,22 +1705,22 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForStaticSegments(MailChimpTable obj)
+    private void BuildFieldsForStaticSegments(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
-      var reference1 = obj.CreateChildReference("StaticSegmentMembers");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "StaticSegmentMembers";
-      reference1.ReferenceObjectFieldName = "SegmentId";
+      var reference1 = obj.AddIndex("StaticSegmentMembers");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "StaticSegmentMembers";
+      reference1.ReferencedColumn = "SegmentId";
 
       var field_ListId = CreateRequiredField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
       field_ListId.ReturningApiName = "list_id";
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Name = CreateRequiredField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100, true);
 
@@ -1733,7 +1733,7 @@ namespace Devart.Data.MailChimp
         FilterOperation.Comparison | FilterOperation.Range, 100);
     }
 
-    private void BuildFieldsForStaticSegmentMembers(MailChimpTable obj)
+    private void BuildFieldsForStaticSegmentMembers(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "unique_email_id", MailChimpNativeType.String, FilterOperation.None, 50, true);
 
@@ -1741,22 +1741,22 @@ namespace Devart.Data.MailChimp
       // since it places the member into the segment.
       var field_StaticSegmentId = CreateRequiredField(obj, "SegmentId", "id", MailChimpNativeType.Long,
         FilterOperation.Equality, -1, false);
-      field_StaticSegmentId.Primary = true;
-      field_StaticSegmentId.Createable = true;
+      field_StaticSegmentId.IsPrimaryKey = true;
+      field_StaticSegmentId.IsFilterable = true;
       field_StaticSegmentId.ReturningApiName = "segment_id";
 
-      var reference1 = obj.CreateReference("StaticSegments");
-      reference1.AddUniqueKey(field_StaticSegmentId);
-      reference1.ReferenceObjectName = "StaticSegments";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("StaticSegments");
+      reference1.ReferencedTable = field_StaticSegmentId;
+      reference1.ParentColumn = "StaticSegments";
+      reference1.ReferencedColumn = "Id";
 
       var field_ListId = CreateRequiredField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
       field_ListId.ReturningApiName = "list_id";
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Email = CreateRequiredField(obj, "EmailAddress", "email_address", MailChimpNativeType.String,
         FilterOperation.None, 100, true);
@@ -1765,32 +1765,32 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForSavedSegments(MailChimpTable obj)
+    private void BuildFieldsForSavedSegments(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.None, -1, true);
 
-      var reference = obj.CreateChildReference("SavedSegmentMembers");
-      reference.AddUniqueKey(field_Id);
-      reference.ReferenceObjectName = "SavedSegmentMembers";
-      reference.ReferenceObjectFieldName = "SegmentId";
+      var reference = obj.AddIndex("SavedSegmentMembers");
+      reference.ReferencedTable = field_Id;
+      reference.ParentColumn = "SavedSegmentMembers";
+      reference.ReferencedColumn = "SegmentId";
 
       var field_ListId = CreateRequiredField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
       field_ListId.ReturningApiName = "list_id";
 
-      var reference1 = obj.CreateReference("Lists");
-      reference1.AddUniqueKey(field_ListId);
-      reference1.ReferenceObjectName = "Lists";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("Lists");
+      reference1.ReferencedTable = field_ListId;
+      reference1.ParentColumn = "Lists";
+      reference1.ReferencedColumn = "Id";
 
       var field_Name = CreateRequiredField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100, true);
 
       var field_Match = CreateField(obj, "Match", "match", "options", MailChimpNativeType.Enum, false, 10, false);
-      field_Match.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Any", NativeValue = "any", IsDefault = true},
-            new MailChimpEnumValue {Value = "All", NativeValue = "all"},
+      field_Match.Columns = new[] {
+            new NamedValue {Name = "Any", Value = "any", Flag = true},
+            new NamedValue {Name = "All", Value = "all"},
         };
       field_Match.DefaultValue = "Any";
-      field_Match.HasDefault = true;
+      field_Match.IsForeignKey = true;
 
       // Conditions are nested under options and required on insert.
       var field_Conditions = CreateField(obj, "Conditions", "conditions", "options", MailChimpNativeType.JsonArray, false, 8000, true);
@@ -1804,16 +1804,16 @@ namespace Devart.Data.MailChimp
         FilterOperation.Comparison | FilterOperation.Range, 100);
     }
 
-    private void BuildFieldsForListWebhooks(MailChimpTable obj)
+    private void BuildFieldsForListWebhooks(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var field_ListId = CreateRequiredField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
       field_ListId.ReturningApiName = "list_id";
-      var reference1 = obj.CreateReference("Lists");
-      reference1.AddUniqueKey(field_ListId);
-      reference1.ReferenceObjectName = "Lists";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("Lists");
+      reference1.ReferencedTable = field_ListId;
+      reference1.ParentColumn = "Lists";
+      reference1.ReferencedColumn = "Id";
 
       var field_Url = CreateRequiredField(obj, "Url", "url", MailChimpNativeType.String, FilterOperation.None, 1000, true);
 
@@ -1836,73 +1836,73 @@ namespace Devart.Data.MailChimp
       var field_SourceApi = CreateField(obj, "API", "api", "sources", MailChimpNativeType.Boolean, false, 100, false);
     }
 
-    private void BuildFieldsForSavedSegmentMembers(MailChimpTable obj)
+    private void BuildFieldsForSavedSegmentMembers(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "unique_email_id", MailChimpNativeType.String, FilterOperation.None, 50, true);
 
       var field_SegmentId = CreateField(obj, "SegmentId", "id", MailChimpNativeType.Long, FilterOperation.Equality, 100);
-      field_SegmentId.Primary = true;
+      field_SegmentId.IsPrimaryKey = true;
 
-      var reference1 = obj.CreateReference("SavedSegments");
-      reference1.AddUniqueKey(field_SegmentId);
-      reference1.ReferenceObjectName = "SavedSegments";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("SavedSegments");
+      reference1.ReferencedTable = field_SegmentId;
+      reference1.ParentColumn = "SavedSegments";
+      reference1.ReferencedColumn = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50);
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_EmailHash = CreateField(obj, "EmailHash", "id", MailChimpNativeType.String, FilterOperation.None, 100);
 
       var field_Email = CreateField(obj, "Email", "email_address", MailChimpNativeType.String, FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForListMemberInterests(MailChimpTable obj)
+    private void BuildFieldsForListMemberInterests(ApiTableInfo obj)
     {
       var field_ListMemberId = CreateField(obj, "ListMemberId", "unique_email_id",
         MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference2 = obj.CreateReference("ListMembers");
-      reference2.AddUniqueKey(field_ListMemberId);
-      reference2.ReferenceObjectName = "ListMembers";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("ListMembers");
+      reference2.ReferencedTable = field_ListMemberId;
+      reference2.ParentColumn = "ListMembers";
+      reference2.ReferencedColumn = "Id";
 
       var field_InterestGroupId = CreateField(obj, "InterestGroupId", "interest_group_id", MailChimpNativeType.String,
         FilterOperation.None, 50, true);
 
-      var reference3 = obj.CreateReference("InterestGroups");
-      reference3.AddUniqueKey(field_InterestGroupId);
-      reference3.ReferenceObjectName = "InterestGroups";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("InterestGroups");
+      reference3.ReferencedTable = field_InterestGroupId;
+      reference3.ParentColumn = "InterestGroups";
+      reference3.ReferencedColumn = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50);
 
-      var reference4 = obj.CreateReference("Lists");
-      reference4.AddUniqueKey(field_ListId);
-      reference4.ReferenceObjectName = "Lists";
-      reference4.ReferenceObjectFieldName = "Id";
+      var reference4 = obj.AddUniqueKey("Lists");
+      reference4.ReferencedTable = field_ListId;
+      reference4.ParentColumn = "Lists";
+      reference4.ReferencedColumn = "Id";
 
       var field_Email = CreateField(obj, "Email", "email_address", MailChimpNativeType.String, FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForClicked(MailChimpTable obj)
+    private void BuildFieldsForClicked(ApiTableInfo obj)
     {
       var field_LinkId = CreateField(obj, "LinkId", "id", MailChimpNativeType.String, FilterOperation.None, 50, true);
 
-      var reference1 = obj.CreateChildReference("ClickedMembers");
-      reference1.AddUniqueKey(field_LinkId);
-      reference1.ReferenceObjectName = "ClickedMembers";
-      reference1.ReferenceObjectFieldName = "LinkId";
+      var reference1 = obj.AddIndex("ClickedMembers");
+      reference1.ReferencedTable = field_LinkId;
+      reference1.ParentColumn = "ClickedMembers";
+      reference1.ReferencedColumn = "LinkId";
 
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
 
-      var reference2 = obj.CreateReference("Campaigns");
-      reference2.AddUniqueKey(field_CampaignId);
-      reference2.ReferenceObjectName = "Campaigns";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Campaigns");
+      reference2.ReferencedTable = field_CampaignId;
+      reference2.ParentColumn = "Campaigns";
+      reference2.ReferencedColumn = "Id";
 
       var field_Url = CreateField(obj, "Url", "url", MailChimpNativeType.String, FilterOperation.None, 255, false);
 
@@ -1922,57 +1922,57 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100, false);
     }
 
-    private void BuildFieldsForClickedMembers(MailChimpTable obj)
+    private void BuildFieldsForClickedMembers(ApiTableInfo obj)
     {
       var field_LinkId = CreateField(obj, "LinkId", "id", MailChimpNativeType.String, FilterOperation.None, 50, true);
 
-      var reference1 = obj.CreateReference("Clicked");
-      reference1.AddUniqueKey(field_LinkId);
-      reference1.ReferenceObjectName = "Clicked";
-      reference1.ReferenceObjectFieldName = "LinkId";
+      var reference1 = obj.AddUniqueKey("Clicked");
+      reference1.ReferencedTable = field_LinkId;
+      reference1.ParentColumn = "Clicked";
+      reference1.ReferencedColumn = "LinkId";
 
       var field_Email = CreateField(obj, "Email", "email_address", MailChimpNativeType.String, FilterOperation.None, 100, true);
 
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
 
-      var reference2 = obj.CreateReference("Campaigns");
-      reference2.AddUniqueKey(field_CampaignId);
-      reference2.ReferenceObjectName = "Campaigns";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Campaigns");
+      reference2.ReferencedTable = field_CampaignId;
+      reference2.ParentColumn = "Campaigns";
+      reference2.ReferencedColumn = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "list_id", MailChimpNativeType.String, FilterOperation.None, 50, false);
 
-      var reference3 = obj.CreateReference("Lists");
-      reference3.AddUniqueKey(field_ListId);
-      reference3.ReferenceObjectName = "Lists";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("Lists");
+      reference3.ReferencedTable = field_ListId;
+      reference3.ParentColumn = "Lists";
+      reference3.ReferencedColumn = "Id";
 
       var field_TotalClicks = CreateField(obj, "TotalClicks", "clicks", MailChimpNativeType.Long,
         FilterOperation.None, 100, false);
     }
 
-    private void BuildFieldsForConversations(MailChimpTable obj)
+    private void BuildFieldsForConversations(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference1 = obj.CreateChildReference("ConversationMessages");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "ConversationMessages";
-      reference1.ReferenceObjectFieldName = "ConversationId";
+      var reference1 = obj.AddIndex("ConversationMessages");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "ConversationMessages";
+      reference1.ReferencedColumn = "ConversationId";
 
       var field_CampaignId = CreateField(obj, "CampaignId", "campaign_id", MailChimpNativeType.String, FilterOperation.Equality, 50);
 
-      var reference2 = obj.CreateReference("Campaigns");
-      reference2.AddUniqueKey(field_CampaignId);
-      reference2.ReferenceObjectName = "Campaigns";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Campaigns");
+      reference2.ReferencedTable = field_CampaignId;
+      reference2.ParentColumn = "Campaigns";
+      reference2.ReferencedColumn = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "list_id", MailChimpNativeType.String, FilterOperation.Equality, 50);
 
-      var reference3 = obj.CreateReference("Lists");
-      reference3.AddUniqueKey(field_ListId);
-      reference3.ReferenceObjectName = "Lists";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("Lists");
+      reference3.ReferencedTable = field_ListId;
+      reference3.ParentColumn = "Lists";
+      reference3.ReferencedColumn = "Id";
 
       var field_MessageCount = CreateField(obj, "MessageCount", "message_count", MailChimpNativeType.Long,
         FilterOperation.None, 100);
@@ -2008,24 +2008,24 @@ namespace Devart.Data.MailChimp
           true, 100, false);
     }
 
-    private void BuildFieldsForConversationMessages(MailChimpTable obj)
+    private void BuildFieldsForConversationMessages(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var field_ConversationId = CreateField(obj, "ConversationId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50);
-      field_ConversationId.Nullable = false;
+      field_ConversationId.IsIndexed = false;
 
-      var reference1 = obj.CreateReference("Conversations");
-      reference1.AddUniqueKey(field_ConversationId);
-      reference1.ReferenceObjectName = "Conversations";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("Conversations");
+      reference1.ReferencedTable = field_ConversationId;
+      reference1.ParentColumn = "Conversations";
+      reference1.ReferencedColumn = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "list_id", MailChimpNativeType.String, FilterOperation.Equality, 50);
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_FromLabel = CreateField(obj, "FromLabel", "from_label", MailChimpNativeType.String,
         FilterOperation.None, 100);
@@ -2046,14 +2046,14 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForAutomations(MailChimpTable obj)
+    private void BuildFieldsForAutomations(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference1 = obj.CreateChildReference("AutomationEmails");
-      reference1.AddUniqueKey(field_Id);
-      reference1.ReferenceObjectName = "AutomationEmails";
-      reference1.ReferenceObjectFieldName = "AutomationId";
+      var reference1 = obj.AddIndex("AutomationEmails");
+      reference1.ReferencedTable = field_Id;
+      reference1.ParentColumn = "AutomationEmails";
+      reference1.ReferencedColumn = "AutomationId";
 
       var field_Title = CreateField(obj, "Title", "title", "settings", MailChimpNativeType.String, true, 100, false);
 
@@ -2085,18 +2085,18 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
 
       var field_Status = CreateField(obj, "Status", "status", MailChimpNativeType.Enum, FilterOperation.None, 10);
-      field_Status.EnumValues = new[] {
-          new MailChimpEnumValue {Value = "Save", NativeValue = "save"},
-          new MailChimpEnumValue {Value = "Paused", NativeValue = "paused"},
-          new MailChimpEnumValue {Value = "Sending", NativeValue = "sending"}
+      field_Status.Columns = new[] {
+          new NamedValue {Name = "Save", Value = "save"},
+          new NamedValue {Name = "Paused", Value = "paused"},
+          new NamedValue {Name = "Sending", Value = "sending"}
       };
 
       var field_ListId = CreateField(obj, "ListId", "list_id", "recipients", MailChimpNativeType.String, true, 50, false);
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
       
       var field_Tracking_Opens = CreateField(obj, "Tracking_Opens", "opens", "tracking", MailChimpNativeType.Boolean, true, 100, false);
 
@@ -2138,18 +2138,18 @@ namespace Devart.Data.MailChimp
           MailChimpNativeType.JsonObject, true, int.MaxValue, false);
     }
 
-    private void BuildFieldsForAutomationEmails(MailChimpTable obj)
+    private void BuildFieldsForAutomationEmails(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var field_AutomationId = CreateField(obj, "AutomationId", "id", MailChimpNativeType.String,
         FilterOperation.Equality, 50);
-      field_AutomationId.Nullable = false;
+      field_AutomationId.IsIndexed = false;
       
-      var reference1 = obj.CreateReference("Automations");
-      reference1.AddUniqueKey(field_AutomationId);
-      reference1.ReferenceObjectName = "Automations";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("Automations");
+      reference1.ReferencedTable = field_AutomationId;
+      reference1.ParentColumn = "Automations";
+      reference1.ReferencedColumn = "Id";
 
       var field_Subject = CreateField(obj, "Subject", "subject_line", "settings", MailChimpNativeType.String, true, 100, false);
 
@@ -2173,17 +2173,17 @@ namespace Devart.Data.MailChimp
 
       var field_ListId = CreateField(obj, "ListId", "list_id", "recipients", MailChimpNativeType.String, true, 50, false);
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_TemplateId = CreateField(obj, "TemplateId", "template_id", "settings", MailChimpNativeType.Long, false, 100, false);
 
-      var reference3 = obj.CreateReference("Templates");
-      reference3.AddUniqueKey(field_TemplateId);
-      reference3.ReferenceObjectName = "Templates";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("Templates");
+      reference3.ReferencedTable = field_TemplateId;
+      reference3.ParentColumn = "Templates";
+      reference3.ReferencedColumn = "Id";
 
       var field_Position = CreateField(obj, "Position", "position",
         MailChimpNativeType.Long, FilterOperation.None, 100);
@@ -2204,45 +2204,45 @@ namespace Devart.Data.MailChimp
         MailChimpNativeType.String, FilterOperation.None, 1000);
 
       var field_Status = CreateField(obj, "Status", "status", MailChimpNativeType.Enum, FilterOperation.None, 10);
-      field_Status.EnumValues = new[] {
-          new MailChimpEnumValue {Value = "Save", NativeValue = "save"},
-          new MailChimpEnumValue {Value = "Paused", NativeValue = "paused"},
-          new MailChimpEnumValue {Value = "Sending", NativeValue = "sending"}
+      field_Status.Columns = new[] {
+          new NamedValue {Name = "Save", Value = "save"},
+          new NamedValue {Name = "Paused", Value = "paused"},
+          new NamedValue {Name = "Sending", Value = "sending"}
       };
 
       var field_ContentType = CreateField(obj, "ContentType", "content_type", MailChimpNativeType.Enum, FilterOperation.None, 20);
-      field_ContentType.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Template", NativeValue = "template"},
-            new MailChimpEnumValue {Value = "DragAndDrop", NativeValue = "drag_and_drop"},
-            new MailChimpEnumValue {Value = "Html", NativeValue = "html"},
-            new MailChimpEnumValue {Value = "Url", NativeValue = "url"}
+      field_ContentType.Columns = new[] {
+            new NamedValue {Name = "Template", Value = "template"},
+            new NamedValue {Name = "DragAndDrop", Value = "drag_and_drop"},
+            new NamedValue {Name = "Html", Value = "html"},
+            new NamedValue {Name = "Url", Value = "url"}
         };
 
       var field_DelayAmount = CreateField(obj, "DelayAmount", "amount", "delay", MailChimpNativeType.Long, true, 100, false);
 
       var field_DelayType = CreateField(obj, "DelayType", "type", "delay", MailChimpNativeType.Enum, true, 10, false);
-      field_DelayType.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Now", NativeValue = "now"},
-            new MailChimpEnumValue {Value = "Day", NativeValue = "day"},
-            new MailChimpEnumValue {Value = "Hour", NativeValue = "hour"},
-            new MailChimpEnumValue {Value = "Week", NativeValue = "week"}
+      field_DelayType.Columns = new[] {
+            new NamedValue {Name = "Now", Value = "now"},
+            new NamedValue {Name = "Day", Value = "day"},
+            new NamedValue {Name = "Hour", Value = "hour"},
+            new NamedValue {Name = "Week", Value = "week"}
         };
 
       var field_DelayDirection = CreateField(obj, "DelayDirection", "direction", "delay", MailChimpNativeType.Enum, true, 10, false);
-      field_DelayDirection.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Before", NativeValue = "before"},
-            new MailChimpEnumValue {Value = "After", NativeValue = "after"}
+      field_DelayDirection.Columns = new[] {
+            new NamedValue {Name = "Before", Value = "before"},
+            new NamedValue {Name = "After", Value = "after"}
         };
 
       var field_DelayAction = CreateField(obj, "DelayAction", "action", "delay", MailChimpNativeType.Enum, true, 20, false);
-      field_DelayAction.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Signup", NativeValue = "signup"},
-            new MailChimpEnumValue {Value = "SentEmail", NativeValue = "sent_email"},
-            new MailChimpEnumValue {Value = "ClickedEmail", NativeValue = "clicked_email"},
-            new MailChimpEnumValue {Value = "NotClickedEmail", NativeValue = "not_clicked_email"},
-            new MailChimpEnumValue {Value = "OpenedEmail", NativeValue = "opened_email"},
-            new MailChimpEnumValue {Value = "NotOpenedEmail", NativeValue = "not_opened_email"},
-            new MailChimpEnumValue {Value = "API", NativeValue = "api"}
+      field_DelayAction.Columns = new[] {
+            new NamedValue {Name = "Signup", Value = "signup"},
+            new NamedValue {Name = "SentEmail", Value = "sent_email"},
+            new NamedValue {Name = "ClickedEmail", Value = "clicked_email"},
+            new NamedValue {Name = "NotClickedEmail", Value = "not_clicked_email"},
+            new NamedValue {Name = "OpenedEmail", Value = "opened_email"},
+            new NamedValue {Name = "NotOpenedEmail", Value = "not_opened_email"},
+            new NamedValue {Name = "API", Value = "api"}
         };
 
       var field_Tracking_Opens = CreateField(obj, "Tracking_Opens", "opens", "tracking", MailChimpNativeType.Boolean, true, 100, false);
@@ -2291,30 +2291,30 @@ namespace Devart.Data.MailChimp
           MailChimpNativeType.JsonObject, true, int.MaxValue, false);
     }
 
-    private void BuildFieldsForListClients(MailChimpTable obj)
+    private void BuildFieldsForListClients(ApiTableInfo obj)
     {
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50);
-      field_ListId.Nullable = false;
+      field_ListId.IsIndexed = false;
       
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Name = CreateField(obj, "Name", "client", MailChimpNativeType.String, FilterOperation.None, 100);
 
       var field_TotalMembers = CreateField(obj, "TotalMembers", "members", MailChimpNativeType.String, FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForListActivities(MailChimpTable obj)
+    private void BuildFieldsForListActivities(ApiTableInfo obj)
     {
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50);
-      field_ListId.Nullable = false;
+      field_ListId.IsIndexed = false;
       
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Day = CreateField(obj, "Day", "day", MailChimpNativeType.Date, FilterOperation.None, 100);
 
@@ -2337,15 +2337,15 @@ namespace Devart.Data.MailChimp
       var field_OtherRemoves = CreateField(obj, "OtherRemoves", "other_removes", MailChimpNativeType.Long, FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForLocations(MailChimpTable obj)
+    private void BuildFieldsForLocations(ApiTableInfo obj)
     {
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50);
-      field_CampaignId.Nullable = false;
+      field_CampaignId.IsIndexed = false;
       
-      var reference3 = obj.CreateReference("Campaigns");
-      reference3.AddUniqueKey(field_CampaignId);
-      reference3.ReferenceObjectName = "Campaigns";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("Campaigns");
+      reference3.ReferencedTable = field_CampaignId;
+      reference3.ParentColumn = "Campaigns";
+      reference3.ReferencedColumn = "Id";
 
       var field_CountryCode = CreateField(obj, "CountryCode", "country_code", MailChimpNativeType.String, FilterOperation.None, 100);
 
@@ -2354,15 +2354,15 @@ namespace Devart.Data.MailChimp
       var field_Opens = CreateField(obj, "Opens", "opens", MailChimpNativeType.Long, FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForSentTo(MailChimpTable obj)
+    private void BuildFieldsForSentTo(ApiTableInfo obj)
     {
       // SentTo rows take the campaign id as their primary key together with Email.
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference3 = obj.CreateReference("Campaigns");
-      reference3.AddUniqueKey(field_CampaignId);
-      reference3.ReferenceObjectName = "Campaigns";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("Campaigns");
+      reference3.ReferencedTable = field_CampaignId;
+      reference3.ParentColumn = "Campaigns";
+      reference3.ReferencedColumn = "Id";
 
       var field_Email = CreateField(obj, "Email", "email_address", MailChimpNativeType.String,
         FilterOperation.None, 100, true);
@@ -2373,18 +2373,18 @@ namespace Devart.Data.MailChimp
       var field_ListId = CreateField(obj, "Listd", "list_id", MailChimpNativeType.String,
         FilterOperation.None, 50);
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Status = CreateField(obj, "Status", "status", MailChimpNativeType.Enum,
         FilterOperation.Equality, 10);
-      field_Status.Nullable = false;
-      field_Status.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Sent", NativeValue = "sent"},
-            new MailChimpEnumValue {Value = "Hard", NativeValue = "hard"},
-            new MailChimpEnumValue {Value = "Soft", NativeValue = "soft"}
+      field_Status.IsIndexed = false;
+      field_Status.Columns = new[] {
+            new NamedValue {Name = "Sent", Value = "sent"},
+            new NamedValue {Name = "Hard", Value = "hard"},
+            new NamedValue {Name = "Soft", Value = "soft"}
         };
 
 
@@ -2396,17 +2396,17 @@ namespace Devart.Data.MailChimp
 
       var field_SplitGroup = CreateField(obj, "SplitGroup", "absplit_group", MailChimpNativeType.Enum,
         FilterOperation.None, 10);
-      field_SplitGroup.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "A", NativeValue = "a"},
-            new MailChimpEnumValue {Value = "B", NativeValue = "b"},
-            new MailChimpEnumValue {Value = "Winner", NativeValue = "winner"}
+      field_SplitGroup.Columns = new[] {
+            new NamedValue {Name = "A", Value = "a"},
+            new NamedValue {Name = "B", Value = "b"},
+            new NamedValue {Name = "Winner", Value = "winner"}
         };
 
       var field_TimezoneGroup = CreateField(obj, "TimezoneGroup", "gmt_offset", MailChimpNativeType.Long,
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForListMemberGoals(MailChimpTable obj)
+    private void BuildFieldsForListMemberGoals(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "goal_id", MailChimpNativeType.Long, FilterOperation.None, -1, true);
 
@@ -2416,10 +2416,10 @@ namespace Devart.Data.MailChimp
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String,
         FilterOperation.Equality, 50);
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Event = CreateField(obj, "Event", "event", MailChimpNativeType.String,
         FilterOperation.None, 100);
@@ -2435,35 +2435,35 @@ namespace Devart.Data.MailChimp
     /// Activity rows have no id. EmailHash, ListId, Action and Timestamp together form the primary
     /// key.
     /// </summary>
-    private void BuildFieldsForListMemberActivities(MailChimpTable obj)
+    private void BuildFieldsForListMemberActivities(ApiTableInfo obj)
     {
       var field_EmailHash = CreateField(obj, "EmailHash", "id", MailChimpNativeType.String,
         FilterOperation.Equality, 50);
-      field_EmailHash.Primary = true;
+      field_EmailHash.IsPrimaryKey = true;
 
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String,
         FilterOperation.Equality, 50);
-      field_ListId.Primary = true;
+      field_ListId.IsPrimaryKey = true;
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Action = CreateField(obj, "Action", "action", MailChimpNativeType.Enum,
         FilterOperation.None, 10);
-      field_Action.Primary = true;
-      field_Action.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Open", NativeValue = "open"},
-            new MailChimpEnumValue {Value = "Click", NativeValue = "click"},
-            new MailChimpEnumValue {Value = "Bounce", NativeValue = "bounce"},
-            new MailChimpEnumValue {Value = "Sent", NativeValue = "sent"},
-            new MailChimpEnumValue {Value = "Unsubscribe", NativeValue = "unsub"}
+      field_Action.IsPrimaryKey = true;
+      field_Action.Columns = new[] {
+            new NamedValue {Name = "Open", Value = "open"},
+            new NamedValue {Name = "Click", Value = "click"},
+            new NamedValue {Name = "Bounce", Value = "bounce"},
+            new NamedValue {Name = "Sent", Value = "sent"},
+            new NamedValue {Name = "Unsubscribe", Value = "unsub"}
         };
 
       var field_Timestamp = CreateField(obj, "Timestamp", "timestamp", MailChimpNativeType.DateTime,
         FilterOperation.None, 100);
-      field_Timestamp.Primary = true;
+      field_Timestamp.IsPrimaryKey = true;
 
       var field_Url = CreateField(obj, "Url", "url", MailChimpNativeType.String,
         FilterOperation.None, 1000);
@@ -2471,10 +2471,10 @@ namespace Devart.Data.MailChimp
       var field_CampaignId = CreateField(obj, "CampaignId", "campaign_id", MailChimpNativeType.String,
         FilterOperation.None, 50);
 
-      var reference1 = obj.CreateReference("Campaigns");
-      reference1.AddUniqueKey(field_CampaignId);
-      reference1.ReferenceObjectName = "Campaigns";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("Campaigns");
+      reference1.ReferencedTable = field_CampaignId;
+      reference1.ParentColumn = "Campaigns";
+      reference1.ReferencedColumn = "Id";
 
       var field_CampaignTitle = CreateField(obj, "CampaignTitle", "title", MailChimpNativeType.String,
         FilterOperation.None, 150);
@@ -2485,10 +2485,10 @@ namespace Devart.Data.MailChimp
       var field_ParentCampaignId = CreateField(obj, "ParentCampaignId", "parent_campaign", MailChimpNativeType.String,
         FilterOperation.None, 50);
 
-      var reference3 = obj.CreateReference("ParentCampaigns");
-      reference3.AddUniqueKey(field_ParentCampaignId);
-      reference3.ReferenceObjectName = "Campaigns";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("ParentCampaigns");
+      reference3.ReferencedTable = field_ParentCampaignId;
+      reference3.ParentColumn = "Campaigns";
+      reference3.ReferencedColumn = "Id";
 
       // CreatedDate and LastUpdate both read the same timestamp, because activity rows are never
       // changed after they are recorded.
@@ -2499,7 +2499,7 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForListMemberTags(MailChimpTable obj)
+    private void BuildFieldsForListMemberTags(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.None, -1, true);
 
@@ -2509,26 +2509,26 @@ namespace Devart.Data.MailChimp
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String,
         FilterOperation.Equality, 50);
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Name = CreateField(obj, "Name", "name", MailChimpNativeType.String,
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForTwitterLeadGenerationCards(MailChimpTable obj)
+    private void BuildFieldsForTwitterLeadGenerationCards(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
       var field_ListId = CreateField(obj, "ListId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
       field_ListId.ReturningApiName = "list_id";
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Name = CreateField(obj, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100);
 
@@ -2556,24 +2556,24 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 1000);
     }
 
-    private void BuildFieldsForCampaignAbuses(MailChimpTable obj)
+    private void BuildFieldsForCampaignAbuses(ApiTableInfo obj)
     {
       var field_Id = CreateField(obj, "Id", "id", MailChimpNativeType.Long, FilterOperation.Equality, -1, true);
 
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50);
-      field_CampaignId.Nullable = false;
+      field_CampaignId.IsIndexed = false;
       
-      var reference1 = obj.CreateReference("Campaigns");
-      reference1.AddUniqueKey(field_CampaignId);
-      reference1.ReferenceObjectName = "Campaigns";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("Campaigns");
+      reference1.ReferencedTable = field_CampaignId;
+      reference1.ParentColumn = "Campaigns";
+      reference1.ReferencedColumn = "Id";
 
       var field_ListId = CreateField(obj, "ListId", "list_id", MailChimpNativeType.String, FilterOperation.None, 50);
 
-      var reference2 = obj.CreateReference("Lists");
-      reference2.AddUniqueKey(field_ListId);
-      reference2.ReferenceObjectName = "Lists";
-      reference2.ReferenceObjectFieldName = "Id";
+      var reference2 = obj.AddUniqueKey("Lists");
+      reference2.ReferencedTable = field_ListId;
+      reference2.ParentColumn = "Lists";
+      reference2.ReferencedColumn = "Id";
 
       var field_Email = CreateField(obj, "Email", "email_address", MailChimpNativeType.String,
         FilterOperation.None, 100);
@@ -2585,35 +2585,35 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForCampaignAdvices(MailChimpTable obj)
+    private void BuildFieldsForCampaignAdvices(ApiTableInfo obj)
     {
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50);
-      field_CampaignId.Nullable = false;
+      field_CampaignId.IsIndexed = false;
       
-      var reference1 = obj.CreateReference("Campaigns");
-      reference1.AddUniqueKey(field_CampaignId);
-      reference1.ReferenceObjectName = "Campaigns";
-      reference1.ReferenceObjectFieldName = "Id";
+      var reference1 = obj.AddUniqueKey("Campaigns");
+      reference1.ReferencedTable = field_CampaignId;
+      reference1.ParentColumn = "Campaigns";
+      reference1.ReferencedColumn = "Id";
 
       var field_Type = CreateField(obj, "Type", "type", MailChimpNativeType.Enum, FilterOperation.Equality, 10);
-      field_Type.Nullable = false;
-      field_Type.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Negative", NativeValue = "negative"},
-            new MailChimpEnumValue {Value = "Positive", NativeValue = "positive"},
-            new MailChimpEnumValue {Value = "Neutral", NativeValue = "advice-neutralstat"}
+      field_Type.IsIndexed = false;
+      field_Type.Columns = new[] {
+            new NamedValue {Name = "Negative", Value = "negative"},
+            new NamedValue {Name = "Positive", Value = "positive"},
+            new NamedValue {Name = "Neutral", Value = "advice-neutralstat"}
         };
 
       var field_Message = CreateField(obj, "Message", "message", MailChimpNativeType.String, FilterOperation.None, 2000);
     }
 
-    private void BuildFieldsForCampaignUnsubscribedMembers(MailChimpTable obj)
+    private void BuildFieldsForCampaignUnsubscribedMembers(ApiTableInfo obj)
     {
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, true);
 
-      var reference4 = obj.CreateReference("Campaigns");
-      reference4.AddUniqueKey(field_CampaignId);
-      reference4.ReferenceObjectName = "Campaigns";
-      reference4.ReferenceObjectFieldName = "Id";
+      var reference4 = obj.AddUniqueKey("Campaigns");
+      reference4.ReferencedTable = field_CampaignId;
+      reference4.ParentColumn = "Campaigns";
+      reference4.ReferencedColumn = "Id";
 
       var field_Email = CreateField(obj, "Email", "email_address", MailChimpNativeType.String, FilterOperation.None, 100, true);
 
@@ -2623,10 +2623,10 @@ namespace Devart.Data.MailChimp
       var field_ListId = CreateField(obj, "Listd", "list_id", MailChimpNativeType.String,
         FilterOperation.None, 50);
 
-      var reference3 = obj.CreateReference("Lists");
-      reference3.AddUniqueKey(field_ListId);
-      reference3.ReferenceObjectName = "Lists";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("Lists");
+      reference3.ReferencedTable = field_ListId;
+      reference3.ParentColumn = "Lists";
+      reference3.ReferencedColumn = "Id";
 
       var field_Reason = CreateField(obj, "Reason", "reason", MailChimpNativeType.String,
         FilterOperation.None, 2000);
@@ -2635,14 +2635,14 @@ namespace Devart.Data.MailChimp
         FilterOperation.None, 100);
     }
 
-    private void BuildFieldsForCampaignEmailActivities(MailChimpTable obj)
+    private void BuildFieldsForCampaignEmailActivities(ApiTableInfo obj)
     {
       var field_CampaignId = CreateField(obj, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equality, 50, false);
 
-      var reference5 = obj.CreateReference("Campaigns");
-      reference5.AddUniqueKey(field_CampaignId);
-      reference5.ReferenceObjectName = "Campaigns";
-      reference5.ReferenceObjectFieldName = "Id";
+      var reference5 = obj.AddUniqueKey("Campaigns");
+      reference5.ReferencedTable = field_CampaignId;
+      reference5.ParentColumn = "Campaigns";
+      reference5.ReferencedColumn = "Id";
 
       var field_Email = CreateField(obj, "Email", "email_address", MailChimpNativeType.String, FilterOperation.None, 100, false);
 
@@ -2651,25 +2651,25 @@ namespace Devart.Data.MailChimp
       var field_ListId = CreateField(obj, "Listd", "list_id", MailChimpNativeType.String,
         FilterOperation.None, 50);
 
-      var reference3 = obj.CreateReference("Lists");
-      reference3.AddUniqueKey(field_ListId);
-      reference3.ReferenceObjectName = "Lists";
-      reference3.ReferenceObjectFieldName = "Id";
+      var reference3 = obj.AddUniqueKey("Lists");
+      reference3.ReferencedTable = field_ListId;
+      reference3.ParentColumn = "Lists";
+      reference3.ReferencedColumn = "Id";
 
       var field_Action = CreateField(obj, "Action", "action", MailChimpNativeType.Enum, FilterOperation.None, 10);
-      field_Action.EnumValues = new[] {
-            new MailChimpEnumValue {Value = "Open", NativeValue = "open"},
-            new MailChimpEnumValue {Value = "Click", NativeValue = "click"},
-            new MailChimpEnumValue {Value = "Bounce", NativeValue = "bounce"}
+      field_Action.Columns = new[] {
+            new NamedValue {Name = "Open", Value = "open"},
+            new NamedValue {Name = "Click", Value = "click"},
+            new NamedValue {Name = "Bounce", Value = "bounce"}
         };
 
       var field_Timestamp = CreateField(obj, "Timestamp", "timestamp", MailChimpNativeType.DateTime,
         FilterOperation.None, 100);
 
       var field_BounceType = CreateField(obj, "BounceType", "type", MailChimpNativeType.Enum, FilterOperation.None, 10);
-      field_BounceType.EnumValues = new[] {
-           new MailChimpEnumValue {Value = "Hard", NativeValue = "hard"},
-           new MailChimpEnumValue {Value = "Soft", NativeValue = "soft"}
+      field_BounceType.Columns = new[] {
+           new NamedValue {Name = "Hard", Value = "hard"},
+           new NamedValue {Name = "Soft", Value = "soft"}
       };
       
       var field_ClickedURL = CreateField(obj, "ClickedUrl", "url", MailChimpNativeType.String, FilterOperation.None, 1000);
@@ -2689,27 +2689,27 @@ namespace Devart.Data.MailChimp
     /// "settings" for settings.subject_line. readOnly = true blocks both insert and update. The
     /// field is never primary or filterable unless set afterwards.
     /// </summary>
-    private MailChimpField CreateField(MailChimpTable obj, string name,
+    private ApiFieldInfo CreateField(ApiTableInfo obj, string name,
       string apiName, string parentName, MailChimpNativeType nativeType, bool readOnly = false, int length = 100, bool required = false)
     {
       var field = CreateField(obj, name, apiName, nativeType, FilterOperation.None, length, false);
       field.ParentFieldName = parentName;
-      field.Required = required;
-      field.Createable = !readOnly;
-      field.Updateable = !readOnly;
+      field.IsAutoIncrement = required;
+      field.IsFilterable = !readOnly;
+      field.IsUpdatable = !readOnly;
       return field;
     }
 
     /// <summary>
     /// Non-nullable field required on insert. updateable = false makes it insert-only.
     /// </summary>
-    private MailChimpField CreateRequiredField(MailChimpTable obj, string name, string apiName,
+    private ApiFieldInfo CreateRequiredField(ApiTableInfo obj, string name, string apiName,
       MailChimpNativeType nativeType, FilterOperation filter = FilterOperation.None, int length = 100, bool updateable = true)
     {
       var field = CreateField(obj, name, apiName, nativeType, filter, length, false);
-      field.Required = true;
-      field.Nullable = false;
-      field.Updateable = updateable;
+      field.IsAutoIncrement = true;
+      field.IsIndexed = false;
+      field.IsUpdatable = updateable;
       return field;
     }
 
@@ -2718,12 +2718,12 @@ namespace Devart.Data.MailChimp
     /// given) binds here rather than to the primary-key overload, because this overload needs no
     /// default filled in.
     /// </summary>
-    private MailChimpField CreateField(MailChimpTable obj, string name,
+    private ApiFieldInfo CreateField(ApiTableInfo obj, string name,
       string apiName, MailChimpNativeType nativeType, FilterOperation filter = FilterOperation.None, int length = 100)
     {
       var field = CreateField(obj, name, apiName, nativeType, filter, length, false);
-      field.Createable = false;
-      field.Updateable = false;
+      field.IsFilterable = false;
+      field.IsUpdatable = false;
       return field;
     }
 
@@ -2732,26 +2732,26 @@ namespace Devart.Data.MailChimp
     /// never written. Length applies only to string-backed types, so for Long ids the value -1 is
     /// ignored.
     /// </summary>
-    private MailChimpField CreateField(MailChimpTable obj, string name, string apiName,
+    private ApiFieldInfo CreateField(ApiTableInfo obj, string name, string apiName,
       MailChimpNativeType nativeType, FilterOperation filter = FilterOperation.None, int length = 100, bool primary = false)
     {
-      MailChimpField field = obj.AddField(name);
+      ApiFieldInfo field = obj.FindField(name);
       field.ApiName = apiName;
-      field.NativeType = (int)nativeType;
-      ((ColumnTypeInfo)field).DbType = ToDbType(nativeType);
-      field.Enum = nativeType == MailChimpNativeType.Enum;
+      field.Ordinal = (int)nativeType;
+      field.DbType = ToDbType(nativeType);
+      field.IsIdentity = nativeType == MailChimpNativeType.Enum;
       if (primary)
       {
-        field.Primary = true;
-        field.Nullable = false;
-        field.Createable = false;
-        field.Updateable = false;
+        field.IsPrimaryKey = true;
+        field.IsIndexed = false;
+        field.IsFilterable = false;
+        field.IsUpdatable = false;
       }
       if (field.DbType == DbType.String)
-        ((ColumnTypeInfo)field).Length = length;
+        field.Length = length;
       if (filter != FilterOperation.None)
       {
-        field.Filterable = true;
+        field.IsSearchable = true;
         field.SupportedFilterOperation = filter;
       }
       return field;

@@ -8,9 +8,9 @@ namespace Devart.Data.MailChimp
   /// Typed reader returned by MailChimpCommand.ExecuteReader; all reading comes from the base
   /// class.
   /// </summary>
-  public sealed class MailChimpDataReader : SqlShimDataReader
+  internal sealed class MailChimpDataReader : ResultSetDataReaderBase
   {
-    internal MailChimpDataReader(MailChimpCommand command, IResultSet resultSet, System.Data.CommandBehavior behavior) :
+    internal MailChimpDataReader(MailChimpCommand command, IDataRecordReader resultSet, System.Data.CommandBehavior behavior) :
       base(command, resultSet, behavior)
     {
     }

@@ -6,7 +6,7 @@ namespace Devart.Data.MailChimp
   /// <summary>
   /// Represents a parameter to a <see cref="MailChimpCommand"/> and optionally, its mapping to DataSet columns.
   /// </summary>
-  public sealed class MailChimpParameter : SqlShimParameter
+  internal sealed class MailChimpParameter : DbParameterBase
   {
     /// <summary>
     /// Instantiates a new instance of the <see cref="MailChimpParameter">MailChimpParameter</see> class.

@@ -8,7 +8,7 @@ namespace Devart.Data.MailChimp
   /// Typed parameter collection owned by one command; hidden from list data binding.
   /// </summary>
   [System.ComponentModel.ListBindable(false)]
-  public sealed class MailChimpParameterCollection : SqlShimParameterCollection<MailChimpParameter>
+  internal sealed class MailChimpParameterCollection : ParameterCollection3<MailChimpParameter>
   {
     #region Constructors
 

@@ -7,7 +7,7 @@ namespace Devart.Data.MailChimp
   /// <summary>
   /// Represents a set of methods for creating instances of the MailChimp provider's implementation of the data source classes.
   /// </summary>
-  public class MailChimpProviderFactory : SqlShimProviderFactory
+  internal class MailChimpProviderFactory : EntityServiceProviderFactory
   {
     /// <summary>
     /// Shared by every factory instance and loaded on the first GetService call.
@@ -32,7 +32,7 @@ namespace Devart.Data.MailChimp
     /// <returns>A new instance of an DbConnection.</returns>
     public override DbConnection CreateConnection()
     {
-      return new MailChimpConnection();
+      return new MailChimpConnection3();
     }
 
     /// <summary>
@@ -86,7 +86,7 @@ namespace Devart.Data.MailChimp
     protected override object GetService(Type serviceType)
     {
       if (entityService == null)
-        entityService = GetEntityService("MailChimp", "1.0.0.0");
+        entityService = GetEntityServices("MailChimp", "1.0.0.0");
       return entityService;
     }
 

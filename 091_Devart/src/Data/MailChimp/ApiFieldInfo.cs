@@ -82,7 +82,7 @@ namespace Devart.Data.MailChimp
 				// clear it.
 				if (value != 0)
 				{
-					base.Filterable = true;
+					base.IsSearchable = true;
 				}
 				supportedFilterOperation = value;
 			}
@@ -104,9 +104,9 @@ namespace Devart.Data.MailChimp
 
 		public ApiFieldInfo()
 		{
-			base.Nullable = true;
-			base.Filterable = false;
-			base.Sortable = false;
+			base.IsIndexed = true;
+			base.IsSearchable = false;
+			base.IsNullable = false;
 			CustomFieldLists = new List<string>();
 		}
 

@@ -10,9 +10,9 @@ namespace Devart.Data.MailChimp
 	/// Request description: URI, HTTP method, paging parameter names and the JSON member that holds
 	/// results.
 	/// </summary>
-	internal sealed class ApiRequestSettings : RequestBase
+	internal sealed class ApiRequestSettings : JsonPayloadWriter
 	{
-		private RequestUri uri;
+		private MailChimpDateFormat uri;
 
 		private bool singleResult;
 
@@ -30,7 +30,7 @@ namespace Devart.Data.MailChimp
 
 		private string retrieveResultName;
 
-		public RequestUri Uri
+		public MailChimpDateFormat Uri
 		{
 			get
 			{
@@ -126,11 +126,11 @@ namespace Devart.Data.MailChimp
 			}
 		}
 
-		public override string DateTimeFormat => "yyyy-MM-dd HH:mm:ss";
+		public override string GetDateTimeFormat() => "yyyy-MM-dd HH:mm:ss";
 
-		public override string DateFormat => "yyyy-MM-dd";
+		public override string GetDateFormat() => "yyyy-MM-dd";
 
-		public override string TimeFormat => "HH:mm:ss";
+		public override string GetTimeFormat() => "HH:mm:ss";
 
 		public string RetrieveResultName
 		{
@@ -150,13 +150,13 @@ namespace Devart.Data.MailChimp
 			// support on.
 			ApiPageParam = ":page";
 			ApiLimitParam = ":limit";
-			Uri = new RequestUri();
+			Uri = new MailChimpDateFormat();
 			RetrieveResultName = "data";
 			WebRequestMethod = A_0;
 			SupportLimit = true;
 		}
 
-		protected override string h4(object A_0, System.Data.DbType A_1, ColumnMetadata A_2)
+		protected override string ToJsonLiteral(object A_0, System.Data.DbType A_1, ColumnMetadata A_2)
 		{
 			if (A_2 != null && A_0 != null)
 			{
@@ -194,13 +194,13 @@ namespace Devart.Data.MailChimp
 					}
 				}
 			}
-			return base.h4(A_0, A_1, A_2);
+			return base.ToJsonLiteral(A_0, A_1, A_2);
 		}
 
 		/// <summary>
 		/// Default values: -1 for type 4, an empty array for type 9, an empty object for type 8.
 		/// </summary>
-		protected override object ji(ColumnMetadata A_0)
+		protected override object GetDefaultValue(ColumnMetadata A_0)
 		{
 			if (A_0 != null)
 			{
@@ -217,7 +217,7 @@ namespace Devart.Data.MailChimp
 					return new JObject();
 				}
 			}
-			return base.ji(A_0);
+			return base.GetDefaultValue(A_0);
 		}
 	}
 }

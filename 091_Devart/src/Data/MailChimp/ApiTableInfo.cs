@@ -48,6 +48,9 @@ namespace Devart.Data.MailChimp
 			}
 		}
 
+		// Set by the schema (MailChimpSchemaBuilder); this version's request builder does not read it.
+		internal bool UseParentFieldForSelect { get; set; }
+
 		internal bool IsVisible
 		{
 			get
@@ -160,7 +163,7 @@ namespace Devart.Data.MailChimp
 				{
 					return ((ApiFieldInfo)column).Name == current.DefaultValue;
 				});
-				current = (ApiTableInfo)Database.br5(current.ValueLabel);
+				current = (ApiTableInfo)Database.GetColumn(current.ValueLabel);
 				// Add throws if the same field shows up twice along the chain.
 				map.Add(field, current);
 			}

@@ -20,7 +20,7 @@ namespace Devart.Data.MailChimp
 
             protected override ExpressionBase CreateResult(SqlDelete dmlStatement, IParameterCollection context)
             {
-                return RequestFactory.CreateDmlRequest(DmlObject, dmlStatement, context);
+                return RequestFactory.CreateDmlRequest(TargetTable, dmlStatement, context);
             }
 
             protected override IDataRecordReader ReadResult(IParameterCollection context)
@@ -30,7 +30,7 @@ namespace Devart.Data.MailChimp
 
                     // A single API call removes one resource, so the result is always either 0 or
                     // 1 rows affected.
-                    Context.DeleteObject((ApiRequestSettings)Request, context);
+                    GetConnection().Submit((ApiRequestSettings)Result, context);
                 }
                 catch (MailChimpException ex)
                 {
@@ -39,10 +39,10 @@ namespace Devart.Data.MailChimp
                     if (ex.Message != "The requested resource could not be found.")
                         throw;
                     //The resource is already deleted or not found because of incorrect parameters
-                    return new RowsAffectedResult(0);
+                    return new ReaderRow(0);
                 }
 
-                return new RowsAffectedResult(1);
+                return new ReaderRow(1);
             }
         }
         #endregion

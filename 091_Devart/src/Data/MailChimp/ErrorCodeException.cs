@@ -1,6 +1,6 @@
 namespace Devart.Data.MailChimp
 {
-  internal class ErrorCodeException : IUriBuilder.DataException
+  internal class ErrorCodeException : ParameterCollection2.ParameterPlaceholder
   {
     private int errorOrdinal;
 

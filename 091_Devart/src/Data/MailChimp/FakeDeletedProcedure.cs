@@ -29,7 +29,7 @@ namespace Devart.Data.MailChimp
 
     protected override IDataReaderCore BuildCommand(Expressions.SqlStoredProcedure dmlStatement)
     {
-      return new FakeDeletedProcedureExecutor(Context, dmlStatement);
+      return new FakeDeletedProcedureExecutor(GetConnection(), dmlStatement);
     }
 
     #region Nested objects
@@ -65,18 +65,18 @@ namespace Devart.Data.MailChimp
         switch (_procName.ToLowerInvariant())
         {
           case GetFakeDeletedName:
-            string listName = (string)arguments.GetParameter(_parameters[0]).GetValue();
+            string listName = (string)arguments[_parameters[0]].Value;
             // The table has to have exactly one primary column, or Single throws.
-            ColumnMetadata keyColumn = _context.Schema.GetTable(listName).Fields.Single(x=>x.Primary);
+            ColumnMetadata keyColumn = _context.Parameters.GetColumn(listName).Fields.Single(x=>x.Primary);
           
             ColumnInfo keyValue = new ColumnInfo(keyColumn);
             ColumnInfoCollection selectList = new ColumnInfoCollection();
             selectList.Add(keyValue);
-            selectList.AsReadOnly();
+            selectList.Seal();
             
             // Returns an empty result with just the key column, so callers get the shape of the
             // table but no rows.
-            return new ValuesResult<int>(selectList, 0, new int[0]);
+            return new ArrayDataReader<int>(selectList, 0, new int[0]);
         }
         throw new InvalidOperationException(_procName);
       }

@@ -14,10 +14,10 @@ namespace Devart.Data.MailChimp
 
         protected override IDataReaderCore CreateSelectForStatement(Expressions.SqlInsert dmlStatement)
         {
-            return new InsertStatementExecutor(Context, dmlStatement);
+            return new InsertStatementExecutor(GetConnection(), dmlStatement);
         }
 
-        protected override bool SupportsLastInsertId
+        protected override bool TreatEmptyStringAsNull
         {
             get { return false; }
         }
@@ -34,7 +34,7 @@ namespace Devart.Data.MailChimp
 
             protected override ExpressionBase CreateResult(Expressions.SqlInsert dmlStatement, IParameterCollection context)
             {
-                return RequestFactory.CreateDmlRequest(DmlObject, dmlStatement, context);
+                return RequestFactory.CreateDmlRequest(TargetTable, dmlStatement, context);
             }
 
             private JToken Execute(ExpressionBase data, IParameterCollection propertyValues)
@@ -42,46 +42,46 @@ namespace Devart.Data.MailChimp
                 if (data is CompositeExpression)
                 {
                     CompositeExpression childRequest = data as CompositeExpression;
-                    JToken responseData = Execute(childRequest.GetParent(), propertyValues);
+                    JToken responseData = Execute(childRequest.Head, propertyValues);
 
                     // A node without column names passes nothing down, but its children still run.
-                    if(childRequest.GetColumnNames() != null)
-                        foreach (string propertyName in childRequest.GetColumnNames())
+                    if(childRequest.ColumnNames != null)
+                        foreach (string propertyName in childRequest.ColumnNames)
                         {
-                            ApiFieldInfo jsonPath = (ApiFieldInfo)DmlObject.GetTable(propertyName);
+                            ApiFieldInfo jsonPath = (ApiFieldInfo)TargetTable.GetTable(propertyName);
                             // The parameter is named after the field and its value is read from
                             // the response under the field's API name.
-                            propertyValues.GetParameter("@p_"+ jsonPath.Name).SetValue(responseData[jsonPath.ApiName]);
+                            propertyValues["@p_"+ jsonPath.Name].Value = responseData[jsonPath.ApiName];
                         }
 
-                    foreach (ExpressionBase childData in childRequest.GetChildren())
+                    foreach (ExpressionBase childData in childRequest.Operands)
                         Execute(childData, propertyValues);
 
                     // The parent's response is returned, not the children's, so the caller's
                     // reader shows the parent record.
                     return responseData;
                 }
-                return Context.Insert((ApiRequestSettings) data, propertyValues);
+                return GetConnection().SendQuery((ApiRequestSettings) data, propertyValues);
             }
 
             protected override IDataRecordReader ReadResult(IParameterCollection propertyValues)
             {
                 try
                 {
-                    JToken responceData = Execute(Request, propertyValues);
+                    JToken responceData = Execute(Result, propertyValues);
 
-                    if (AllowReader)
+                    if (HasResultTarget)
                     {
-                        if (DmlObject.Name == "ListMembers")
-                            return new SingleResultPager(Context, DmlObject, Handle(),
-                                (responceData is JObject) ? (JObject)responceData : new JObject(responceData));
+                        if (TargetTable.Name == "ListMembers")
+                            return new SingleResultPager(GetConnection(), TargetTable, ResultMapping,
+                                new JArray((responceData is JObject) ? (JObject)responceData : new JObject(responceData)));
                         else
-                            return new PagedDataReader(Context, DmlObject, Handle(),
-                                (responceData is JObject) ? (JObject)responceData : new JObject(responceData));
+                            return new PagedDataReader(GetConnection(), TargetTable, ResultMapping,
+                                new JArray((responceData is JObject) ? (JObject)responceData : new JObject(responceData)));
                     }
 
                     // Without a reader, one row is reported no matter how many child requests ran.
-                    return new RowsAffectedResult(1);
+                    return new ReaderRow(1);
                 }
                 catch(MailChimpException ex)
                 {

@@ -48,7 +48,7 @@ namespace Devart.Data.MailChimp
       // only fires on a real change.
       if ((object)DbConnection != (object)connection)
       {
-        OnConnectionChanging();
+        UnprepareParameters();
         DbConnection = connection;
       }
     }
@@ -86,16 +86,16 @@ namespace Devart.Data.MailChimp
     }
 
     /// <summary>
-    /// The cast to DataReader relies on CreateDataReader below always producing a DataReader.
+    /// The cast to MailChimpDataReader relies on CreateDataReader below always producing a MailChimpDataReader.
     /// </summary>
-    public DataReader OpenReader()
+    public MailChimpDataReader OpenReader()
     {
-      return (DataReader)ExecuteReader(CommandBehavior.Default);
+      return (MailChimpDataReader)ExecuteReader(CommandBehavior.Default);
     }
 
-    public DataReader OpenReader(CommandBehavior behavior)
+    public MailChimpDataReader OpenReader(CommandBehavior behavior)
     {
-      return (DataReader)ExecuteReader(behavior);
+      return (MailChimpDataReader)ExecuteReader(behavior);
     }
 
     public override string CommandText
@@ -119,16 +119,16 @@ namespace Devart.Data.MailChimp
 
     public MailChimpCommand Copy()
     {
-      return (MailChimpCommand)CreateCopy();
+      return (MailChimpCommand)CloneCommand();
     }
 
     /// <summary>
     /// Parameters are cloned one by one, so edits to the copy's parameters do not touch this
     /// command's collection.
     /// </summary>
-    protected override CommandBase CloneCommand()
+    protected override CommandBase CreateCopy()
     {
-      MailChimpCommand clone = (MailChimpCommand)base.CloneCommand();
+      MailChimpCommand clone = (MailChimpCommand)base.CreateCopy();
       // Skips the lazy collection when it was never created, so cloning does not allocate an empty
       // one.
       if (parameters != null)
@@ -141,7 +141,7 @@ namespace Devart.Data.MailChimp
 
     internal override ResultSetDataReaderBase CreateDataReader(IDataRecordReader result, CommandBehavior behavior)
     {
-      return new DataReader(this, result, behavior);
+      return new MailChimpDataReader(this, result, behavior);
     }
 
     /// <summary>

@@ -54,17 +54,17 @@ namespace Devart.Data.MailChimp
 			// Only POST, PUT and PATCH send a body; an empty body is sent as no stream.
 			if (A_0.WebRequestMethod == "POST" || A_0.WebRequestMethod == "PUT" || A_0.WebRequestMethod == "PATCH")
 			{
-				body = (string)A_0.bp8(A_1);
+				body = (string)A_0.GetValue(A_1);
 			}
 			if (!string.IsNullOrEmpty(body))
 			{
 				// The stream is disposed once the request completes.
 				using (Stream stream = ToMemoryStream(body))
 				{
-					return PerformRequest(string.Format(urlFormat, A_0.Uri.bp8(A_1)), A_0.WebRequestMethod, stream);
+					return PerformRequest(string.Format(urlFormat, A_0.Uri.GetValue(A_1)), A_0.WebRequestMethod, stream);
 				}
 			}
-			return PerformRequest(string.Format(urlFormat, A_0.Uri.bp8(A_1)), A_0.WebRequestMethod, null);
+			return PerformRequest(string.Format(urlFormat, A_0.Uri.GetValue(A_1)), A_0.WebRequestMethod, null);
 		}
 
 		public JToken SendRequest(ApiRequestSettings A_0, IParameterCollection A_1)

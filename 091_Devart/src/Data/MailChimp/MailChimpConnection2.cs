@@ -15,8 +15,8 @@ namespace Devart.Data.MailChimp
 
     static MailChimpConnection2()
     {
-      keys = ArgumentGuard.CreateKeyTable(true);
-      ConnectionOptions.RegisterSynonyms(keys);
+      keys = ConnectionHelper.a(true);
+      ConnectionOptions.RegisterKeywords(keys);
 
       keys.Add("api key", "api key");
       keys.Add("API Version", "API Version");
@@ -34,11 +34,11 @@ namespace Devart.Data.MailChimp
     /// <param name="connectionstring">Connection string to parse</param>
     public MailChimpConnection2(string connectionstring) : base(connectionstring, keys)
     {
-      apiKey = GetStr("api key", String.Empty);
+      apiKey = eik("api key", String.Empty);
 
       mergeFieldsDetectionBehavior = GetMergeFieldsDetectionBehavior("Merge Fields Detection Behavior", MergeFieldsDetectionBehavior.JoinCommon);
       apiVersion = GetAPIVersion("API Version", APIVersion.v2);
-      useMergeTagAsFieldName = GetBool("Use Merge Tag As Field Name", false);
+      useMergeTagAsFieldName = this.a("Use Merge Tag As Field Name", false);
     }
 
     public MailChimpConnection2(MailChimpConnection2 source) : base(source)
@@ -86,13 +86,13 @@ namespace Devart.Data.MailChimp
       return true;
     }
 
-    public override string ToString(bool dbExpertMode)
+    public override string ToSafeString(bool dbExpertMode)
     {
-      if (dbExpertMode && !IsEmpty)
+      if (dbExpertMode && !this.ao())
       {
         var connectionStringCopy = new MailChimpConnection2(this);
-        connectionStringCopy.SetHiddenProperties(ProxyOptions.ProxyPasswordToken);
-        return connectionStringCopy.InternalToString("API Key");
+        connectionStringCopy.c(ProxyOptions.j);
+        return connectionStringCopy.c("api key");
       }
       else
         return base.ToString();
@@ -109,11 +109,11 @@ namespace Devart.Data.MailChimp
 
     private MergeFieldsDetectionBehavior GetMergeFieldsDetectionBehavior(string value, MergeFieldsDetectionBehavior defaultValue)
     {
-      return MailChimpConnectionStringBuilder.ConvertToMergeFieldsDetectionBehavior(GetStr(value, MailChimpConnectionStringBuilder.MergeFieldsDetectionBehaviorToString(defaultValue)));
+      return MailChimpConnectionStringBuilder.ConvertToMergeFieldsDetectionBehavior(eik(value, MailChimpConnectionStringBuilder.MergeFieldsDetectionBehaviorToString(defaultValue)));
     }
     private APIVersion GetAPIVersion(string value, APIVersion defaultValue)
     {
-      return MailChimpConnectionStringBuilder.ConvertToAPIVersion(GetStr(value, MailChimpConnectionStringBuilder.APIVersionToString(defaultValue)));
+      return MailChimpConnectionStringBuilder.ConvertToAPIVersion(eik(value, MailChimpConnectionStringBuilder.APIVersionToString(defaultValue)));
     }
   }
 }

@@ -15,14 +15,14 @@ namespace Devart.Data.MailChimp
   [ToolboxItem(true)]
   [Designer("Devart.Data.MailChimp.Design.MailChimpConnectionDesigner, Devart.Data.MailChimp.Design")]
   [DesignerSerializer("Devart.Data.MailChimp.Design.MailChimpConnectionSerializer, Devart.Data.MailChimp.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-  internal class MailChimpConnection3 : ConnectionBase, IDbConnection, IDisposable, ICloneable
+  internal class MailChimpConnection3 : DataConnection, IDbConnection, IDisposable, ICloneable
   {
     #region Constructors
 
     /// <summary>
     /// Commands and provider services come from the factory passed to the base.
     /// </summary>
-    public MailChimpConnection3() : base((ConnectionProvider)MailChimpProviderFactory.Instance)
+    public MailChimpConnection3() : base(MailChimpProviderInfo.Instance)
     {
     }
 
@@ -83,7 +83,7 @@ namespace Devart.Data.MailChimp
 
     protected override DbProviderFactory DbProviderFactory
     {
-      get { return MailChimpProviders.Instance; }
+      get { return MailChimpProviderFactory.Instance; }
     }
     #endregion
   }

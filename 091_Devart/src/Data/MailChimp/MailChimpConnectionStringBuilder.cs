@@ -60,7 +60,7 @@ namespace Devart.Data.MailChimp
 			// The array holds the common keywords plus the four added here. Each index holds the
 			// display name used when the string is written back.
 			string[] tmpValidKeywords = new string[18 + 4];
-			Hashtable tmpKeywords = ArgumentGuard.CreateHashtable(true);
+			Hashtable tmpKeywords = ConnectionHelper.a(true);
 
 			AddCommonKeywords(tmpValidKeywords, tmpKeywords);
 
@@ -123,7 +123,7 @@ namespace Devart.Data.MailChimp
 			{
 				// The keyword entry is written before the field. If SetString throws, the field
 				// keeps its old value.
-				this.SetString("API Key", value);
+				this.SetValue("API Key", value);
 				this.apiKey = value;
 			}
 		}
@@ -221,7 +221,7 @@ namespace Devart.Data.MailChimp
 			switch (index)
 			{
 				case Keywords.APIKey:
-					this.APIKey = ValueConverter.ToText(value);
+					this.APIKey = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					return;
 
 				case Keywords.MergeFieldsDetectionBehavior:
@@ -233,7 +233,7 @@ namespace Devart.Data.MailChimp
 					return;
 
 				case Keywords.UseMergeTagAsFieldName:
-					this.UseMergeTagAsFieldName = ValueConverter.ToBoolean2(value);
+					this.UseMergeTagAsFieldName = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
 					return;
 
 				default:
@@ -303,7 +303,7 @@ namespace Devart.Data.MailChimp
 			if (value is MergeFieldsDetectionBehavior)
 				return (MergeFieldsDetectionBehavior)value;
 
-			switch (ValueConverter.ToText(value).ToLowerInvariant())
+			switch (Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value).ToLowerInvariant())
 			{
 				case "":
 				case "0":
@@ -346,7 +346,7 @@ namespace Devart.Data.MailChimp
 			if (value is APIVersion)
 				return (APIVersion)value;
 
-			switch (ValueConverter.ToText(value).ToLowerInvariant())
+			switch (Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value).ToLowerInvariant())
 			{
 				case "2":
 				case "2.0":

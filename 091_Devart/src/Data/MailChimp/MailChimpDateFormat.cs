@@ -2,7 +2,7 @@ using System;
 
 namespace Devart.Data.MailChimp
 {
-  internal class MailChimpDateFormat : FormatProviderBase
+  internal class MailChimpDateFormat : ParameterBase
   {
     public override string GetDateTimeFormat()
     {
@@ -21,11 +21,11 @@ namespace Devart.Data.MailChimp
     /// The value is split on '$' and the part at the exception's ordinal is returned; for example,
     /// "a$b$c" with ordinal 1 gives "b".
     /// </summary>
-    protected override string ExtractFormattedPart(IUriBuilder.DataException parameter, IParameterCollection parameters)
+    protected override string RenderPlaceholder(ParameterCollection2.ParameterPlaceholder parameter, IParameterCollection parameters)
     {
       if (parameter is ErrorCodeException)
       {
-        string parameterName = (parameter.Value != null) ? (string)parameter.Value : (string)parameters.FindParameter(parameter.Name).GetValue();
+        string parameterName = (parameter.GetValue() != null) ? (string)parameter.GetValue() : (string)parameters[parameter.GetPosition()].Value;
 
         // When the value is null or empty, it is an error rather than an empty part.
         if (string.IsNullOrEmpty(parameterName))
@@ -37,7 +37,7 @@ namespace Devart.Data.MailChimp
           throw new MailChimpException(String.Format("The property value '{0}' has not valid format.", parameterName), null);
         return substrings[((ErrorCodeException)parameter).GetErrorOrdinal()];
       }
-      return base.ExtractFormattedPart(parameter, parameters);
+      return base.RenderPlaceholder(parameter, parameters);
     }
   }
 }

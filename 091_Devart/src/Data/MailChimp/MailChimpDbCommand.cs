@@ -13,52 +13,52 @@ namespace Devart.Data.MailChimp
     {
     }
     protected override IDataReaderCore CreateSelectForStatement(SqlUpdate update) => new MailChimpUpdateExecutor(this, update);
-    protected override bool SupportsBatch => false;
+    protected override bool TreatEmptyStringAsNull => false;
     /// <summary>
     /// Key and update-required fields come first, followed by every mapped field of the table.
     /// </summary>
     protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider alias) => alias.Fields.OfType<ApiFieldInfo>()
-      .Where(f => f.Primary || f.RequiredForUpdate).ToList().Concat(((ApiTableInfo)alias).BuildFieldMap().Keys.ToArray()).ToList().ToArray();
+      .Where(f => f.IsPrimaryKey || f.RequiredForUpdate).ToList().Concat(((ApiTableInfo)alias).BuildFieldMap().Keys.ToArray()).ToList().ToArray();
 
     class MailChimpUpdateExecutor : KeyFilterBase
     {
-      internal MailChimpUpdateExecutor(MailChimpUpdateBuilder command, SqlUpdate update) : base(command.Connection, update)
+      internal MailChimpUpdateExecutor(MailChimpUpdateBuilder command, SqlUpdate update) : base(command.GetConnection(), update)
       {
       }
 
-      protected override ExpressionBase CreateResult(SqlUpdate sqlNode, IParameterCollection parameters) => RequestFactory.CreateDmlRequest(Alias, sqlNode, parameters);
+      protected override ExpressionBase CreateResult(SqlUpdate sqlNode, IParameterCollection parameters) => RequestFactory.CreateDmlRequest(TargetTable, sqlNode, parameters);
 
       protected override IDataRecordReader ReadResult(IParameterCollection parameters)
       {
         try
         {
-          var obj = ProcessChild(DataObject, parameters);
-          if (HasHandler)
+          var obj = ProcessChild(Result, parameters);
+          if (HasRowSource)
           {
-            if (Alias.Name == "ListMembers")
-              return new SingleResultPager(Connection, Alias, OutputFields, obj is JObject ? (JObject)obj : new JObject(obj));
+            if (TargetTable.Name == "ListMembers")
+              return new SingleResultPager(GetConnection(), TargetTable, ResultMapping, new JArray(obj is JObject ? (JObject)obj : new JObject(obj)));
             else
-              return new PagedDataReader(Connection, Alias, OutputFields, obj is JObject ? (JObject)obj : new JObject(obj));
+              return new PagedDataReader(GetConnection(), TargetTable, ResultMapping, new JArray(obj is JObject ? (JObject)obj : new JObject(obj)));
           }
           else
-            return new RowsAffectedResult(1);
+            return new ReaderRow(1);
         }
         catch (MailChimpException ex)
         {
           // Only "not found" counts as zero rows changed; every other service error propagates.
           if (ex.Message != "The requested resource could not be found.")
             throw;
-          return new RowsAffectedResult(0);
+          return new ReaderRow(0);
         }
       }
-      protected override IDataRecordReader ExecuteBatch(ApiRequest request)
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection request)
       {
         JObject obj = new JObject(); 
-        while (request.NextRecord())
+        while (request.IsReadOnly())
         {
           try
           {
-            JToken temp = ProcessChild(DataObject, request);
+            JToken temp = ProcessChild(Result, request);
             if (temp is JObject)
               foreach (JToken json in (IEnumerable<JToken>)temp)
                 obj.Add(json);
@@ -72,15 +72,15 @@ namespace Devart.Data.MailChimp
               throw;
           }
         }
-        if (HasHandler)
+        if (HasRowSource)
         {
-          if (Alias.Name == "ListMembers")
-            return new SingleResultPager(Connection, Alias, OutputFields, obj);
+          if (TargetTable.Name == "ListMembers")
+            return new SingleResultPager(GetConnection(), TargetTable, ResultMapping, new JArray(obj));
           else
-            return new PagedDataReader(Connection, Alias, OutputFields, obj);
+            return new PagedDataReader(GetConnection(), TargetTable, ResultMapping, new JArray(obj));
         }
         else
-          return new RowsAffectedResult(obj.Count);
+          return new ReaderRow(obj.Count);
       }
       JToken ProcessChild(ExpressionBase parameters, IParameterCollection data)
       {
@@ -89,29 +89,29 @@ namespace Devart.Data.MailChimp
         {
           CompositeExpression nested = (CompositeExpression)parameters;
           // The parent request runs first so its response can feed the child requests.
-          result = ProcessChild(nested.GetParent(), data);
+          result = ProcessChild(nested.Head, data);
 
-          if (nested.GetColumnNames() != null)
+          if (nested.ColumnNames != null)
           {
-            foreach (string link in nested.GetColumnNames())
+            foreach (string link in nested.ColumnNames)
             {
-              ApiFieldInfo nestedField = (ApiFieldInfo)Alias.FindField(link);
+              ApiFieldInfo nestedField = (ApiFieldInfo)((ApiTableInfo)TargetTable).FindField(link);
               // Copies a field from the parent's response into the matching "@p_" parameter before
               // the children run.
-              data["@p_" + nestedField.Name].SetValue(result[nestedField.ApiName]);
+              data["@p_" + nestedField.Name].Value = result[nestedField.ApiName];
             }
           }
 
-          foreach (ExpressionBase child in nested.GetChildren())
+          foreach (ExpressionBase child in nested.Operands)
             ProcessChild(child, data);
 
           return result;
         }
         else
         {
-          result = Connection.Serialize((ApiRequestSettings)parameters, data);
+          result = GetConnection().SendQuery((ApiRequestSettings)parameters, data);
           // An inactive template is reported as not found, so callers count it as no row changed.
-          if (Alias.Name == "Templates" && !(bool)result["active"])
+          if (TargetTable.Name == "Templates" && !(bool)result["active"])
           {
             throw new MailChimpException("The requested resource could not be found.", null);
           }

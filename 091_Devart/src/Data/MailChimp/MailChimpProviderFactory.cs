@@ -5,33 +5,33 @@ using Devart.Data.Rest;
 
 namespace Devart.Data.MailChimp
 {
-	internal class MailChimpProviderFactory : ProviderFactoryBase
+	internal class MailChimpProviderInfo : ProviderFactoryBase
 	{
 		/// <summary>
 		/// The single shared factory; the constructor is private.
 		/// </summary>
-		public static MailChimpProviderFactory Instance = new MailChimpProviderFactory();
+		public static MailChimpProviderInfo Instance = new MailChimpProviderInfo();
 
-		private MailChimpProviderFactory()
+		private MailChimpProviderInfo()
 		{
 		}
 
-		public override DbProviderFactory h5()
+		public override DbProviderFactory GetDbProviderFactory()
 		{
-			return MailChimpProviders.a;
+			return MailChimpProviderFactory.Instance;
 		}
 
-		internal override Devart.Common.k h6()
+		internal override Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger GetServiceProvider()
 		{
 			return MailChimpMonitor.GetInstance();
 		}
 
-		protected override Devart.Common.Devart.Data.SqlShim1294312.b h7(string A_0, Devart.Common.Devart.Data.SqlShim1294312.b A_1)
+		protected override Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions CreateConnectionCore(string A_0, Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions A_1)
 		{
 			return new MailChimpConnection2(A_0);
 		}
 
-		internal override IDataCommand CreateConnection(ConnectionOptions A_0)
+		internal override IDataCommand CreateRowAdapter(ConnectionOptions A_0)
 		{
 			MailChimpConnection2 options = (MailChimpConnection2)A_0;
 			// API version value 0 gets the V2 connection class; any other value gets the current
@@ -46,6 +46,6 @@ namespace Devart.Data.MailChimp
 		/// <summary>
 		/// Passed to the base type as the provider's name.
 		/// </summary>
-		protected override string ProviderName => "MailChimp";
+		protected override string GetProviderName() => "MailChimp";
 	}
 }

@@ -36,7 +36,7 @@ namespace Devart.Data.MailChimp
       {
         // The descriptor is kept so ExecuteSelect sends the same request that was built for this
         // select.
-        _command = RequestFactory.CreateSelectRequest(DmlObject, select, context);
+        _command = RequestFactory.CreateSelectRequest(TargetTable, select, context);
         return _command;
       }
 

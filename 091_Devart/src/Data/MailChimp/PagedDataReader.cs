@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.MailChimp
 {
-	internal partial class PagedDataReader : PagedReaderBase
+	internal partial class PagedDataReader : JsonDataReader
 	{
 		protected MailChimpConnection connection;
 
@@ -41,21 +41,21 @@ namespace Devart.Data.MailChimp
 			{
 				// A caller-supplied limit turns paging off: exactly one request is sent with that
 				// limit and offset.
-				if (A_4.gd(":customlimit"))
+				if (A_4.Contains(":customlimit"))
 				{
-					pageSize = (int)A_4.gb(":customlimit").bu7();
+					pageSize = (int)A_4[":customlimit"].Value;
 					customOffset = 0;
-					if (A_4.gd(":customoffset"))
+					if (A_4.Contains(":customoffset"))
 					{
-						customOffset = (int)A_4.gb(":customoffset").bu7();
+						customOffset = (int)A_4[":customoffset"].Value;
 					}
 					// With offset 2500, pageIndex becomes 2, but the offset sent is still 2500
 					// because it is positive.
 					pageIndex += customOffset / 1000;
 					isUnpaged = true;
 					// A zero offset falls back to pageIndex * pageSize, which is 0 here.
-					A_4.gb(A_3.ApiPageParam).bu8((customOffset > 0) ? customOffset : (pageIndex * pageSize));
-					A_4.gb(A_3.ApiLimitParam).bu8(pageSize);
+					A_4[A_3.ApiPageParam].Value = (customOffset > 0) ? customOffset : (pageIndex * pageSize);
+					A_4[A_3.ApiLimitParam].Value = pageSize;
 				}
 				else
 				{
@@ -68,7 +68,7 @@ namespace Devart.Data.MailChimp
 			}
 			// The first page is read eagerly, so constructing the reader already performs a
 			// request.
-			FetchNextPage();
+			LoadNextPage();
 		}
 
 		internal PagedDataReader(IApiConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, JArray A_3) : base(A_2, A_3.Count())
@@ -76,36 +76,36 @@ namespace Devart.Data.MailChimp
 			connection = (MailChimpConnection)A_0;
 			context = A_1;
 			isUnpaged = true;
-			etn = A_3;
-			etp = A_3.Count;
-			etq = -1;
+			_rows = A_3;
+			rowCount = A_3.Count;
+			position = -1;
 			pageIndex = 0;
-			etr = false;
+			hasMorePages = false;
 			isSingleResult = true;
 		}
 
-		protected override bool FetchNextPage()
+		protected override bool LoadNextPage()
 		{
 			// Offset and limit are rewritten before every request only when paging is on and the
 			// command declares the page parameter.
-			if (!isUnpaged && command.gd(settings.ApiPageParam))
+			if (!isUnpaged && command.Contains(settings.ApiPageParam))
 			{
-				command.gb(settings.ApiPageParam).bu8((customOffset > 0) ? customOffset : (pageIndex * pageSize));
-				command.gb(settings.ApiLimitParam).bu8(pageSize);
+				command[settings.ApiPageParam].Value = (customOffset > 0) ? customOffset : (pageIndex * pageSize);
+				command[settings.ApiLimitParam].Value = pageSize;
 			}
 			try
 			{
 				JToken response = connection.ExecuteRequest(settings, command);
-				etn = ExtractResultObject(response);
-				etr = etn != null && etn.Count > 0;
-				if (etr)
+				_rows = ExtractResultObject(response);
+				hasMorePages = _rows != null && _rows.Count > 0;
+				if (hasMorePages)
 				{
-					etp = etn.Count;
-					etq = -1;
+					rowCount = _rows.Count;
+					position = -1;
 					pageIndex++;
 					// A page shorter than pageSize is taken as the last one: 1000 rows asks for
 					// more, 999 does not.
-					etr = !isUnpaged && !(etp < pageSize);
+					hasMorePages = !isUnpaged && !(rowCount < pageSize);
 					return true;
 				}
 				return false;
@@ -116,8 +116,8 @@ namespace Devart.Data.MailChimp
 				// is on the exact message text.
 				if (exception.Message == "The requested resource could not be found." && settings.SingleResult)
 				{
-					etp = 0;
-					etr = false;
+					rowCount = 0;
+					hasMorePages = false;
 					return false;
 				}
 				throw;
@@ -148,19 +148,19 @@ namespace Devart.Data.MailChimp
 			return null;
 		}
 
-		protected override void ip(bool A_0)
+		protected override void DisposeCore(bool A_0)
 		{
 			connection = null;
-			base.ip(A_0);
+			base.DisposeCore(A_0);
 		}
 
 		public override string GetString(int i)
 		{
-			ColumnMetadata column = context.GetTable(bpu()[i].Name);
+			ColumnMetadata column = context.GetTable(Schema[i].Name);
 			// Fields of native type 1 have their string passed through an extra conversion.
 			if (column.NativeType == 1)
 			{
-				return a(column, base.GetString(i));
+				return ResolveEnumName(column, base.GetString(i));
 			}
 			return base.GetString(i);
 		}
@@ -171,7 +171,7 @@ namespace Devart.Data.MailChimp
 		/// </summary>
 		public override DateTime GetDateTime(int i)
 		{
-			JToken token = iq(i);
+			JToken token = GetToken(i);
 			if (token.Type == JTokenType.Date)
 			{
 				if (((JValue)token).Value is DateTimeOffset)

@@ -12,7 +12,7 @@ namespace Devart.Data.MailChimp
         /// Filtering to enabled interests can leave a page empty, so pages keep being fetched until
         /// one yields rows or the service runs out.
         /// </summary>
-        protected override bool FetchNextPage()
+        protected override bool LoadNextPage()
         {
             isUnpaged = this.settings.SingleResult;
             pageSize = 1000;
@@ -25,8 +25,8 @@ namespace Devart.Data.MailChimp
                     {
                         // The page parameter is set to an item offset; page 2 with size 1000 sends
                         // 2000.
-                        this.command.getApiRequestParameter(this.settings.ApiPageParam).setValue(pageIndex * pageSize);
-                        this.command.getApiRequestParameter(this.settings.ApiLimitParam).setValue(pageSize);
+                        this.command[this.settings.ApiPageParam].Value = pageIndex * pageSize;
+                        this.command[this.settings.ApiLimitParam].Value = pageSize;
                     }
 
                     JToken mainObj = this.connection.SendRequest(this.settings, this.command);
@@ -34,17 +34,17 @@ namespace Devart.Data.MailChimp
                     // count can be lower even when a full page was returned.
                     int count = base.ExtractResultObject(mainObj).Count;
 
-                    jsonObjects = ExtractResultObject(mainObj);
+                    _rows = ExtractResultObject(mainObj);
 
-                    hasNextPage = !(isUnpaged || count < pageSize);
+                    hasMorePages = !(isUnpaged || count < pageSize);
 
                     pageIndex++;
-                } while (jsonObjects.Count == 0 && hasNextPage);
+                } while (_rows.Count == 0 && hasMorePages);
 
-                if (jsonObjects.Count > 0)
+                if (_rows.Count > 0)
                 {
-                    jsonObjects_Count = jsonObjects.Count;
-                    jsonObjects_Current = -1;
+                    rowCount = _rows.Count;
+                    position = -1;
                     return true;
                 }
                 else
@@ -56,8 +56,8 @@ namespace Devart.Data.MailChimp
                 // instead of an exception.
                 if (ex.Message == "The requested resource could not be found." && this.settings.SingleResult)
                 {
-                    jsonObjects_Count = 0;
-                    hasNextPage = false;
+                    rowCount = 0;
+                    hasMorePages = false;
                     return false;
                 }
                 else
@@ -70,10 +70,10 @@ namespace Devart.Data.MailChimp
             //Parse results for MailChimp spec
             JArray result = new JArray();
             
-            var jsonObjects = base.ExtractResultObject(jsonResults);
-            if (jsonObjects != null)
+            var _rows = base.ExtractResultObject(jsonResults);
+            if (_rows != null)
             {
-                foreach (JToken listObj in jsonObjects)
+                foreach (JToken listObj in _rows)
                 {
                     JObject interestsGroups = listObj["interests"] as JObject;
                     if (interestsGroups != null)

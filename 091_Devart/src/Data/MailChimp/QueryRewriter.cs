@@ -27,19 +27,19 @@ namespace Devart.Data.MailChimp
             /// Fields already used in a comparison in the WHERE clause; a field may appear only
             /// once.
             /// </summary>
-            private List<FieldInfoBase> filtered;
+            private List<ColumnMetadata> filtered;
             /// <summary>
             /// Fields that may be combined with a primary-key filter, taken from the request's
             /// field map once a WHERE clause is present.
             /// </summary>
-            private List<FieldInfoBase> okToFilter;
+            private List<ColumnMetadata> okToFilter;
             private ApiTableInfo request;
 
             internal SelectRewriter(IColumnCollection schema)
             {
                 this.schema = schema;
-                this.filtered = new List<FieldInfoBase>();
-                this.okToFilter = new List<FieldInfoBase>();
+                this.filtered = new List<ColumnMetadata>();
+                this.okToFilter = new List<ColumnMetadata>();
             }
 
             /// <summary>
@@ -89,7 +89,7 @@ namespace Devart.Data.MailChimp
 
                 // The table name must resolve to a service request, because the later field checks
                 // look up sortable and filterable flags on it.
-                this.request = (ApiTableInfo)this.schema.GetProcedure(((SqlTable)select.From).Name);
+                this.request = (ApiTableInfo)this.schema.GetColumn(((SqlTable)select.From).Name);
 
                 for (int i = 0; i < statement.Columns.Count; i++)
                 {
@@ -242,7 +242,7 @@ namespace Devart.Data.MailChimp
                 SqlColumn sqlColumn = (SqlColumn)node.Argument;
                 // Sorting is allowed only on a field the request marks as sortable.
                 field = (ApiFieldInfo)this.request.GetTable(sqlColumn.Name);
-                if (!field.Sortable)
+                if (!field.IsNullable)
                     return null;
 
                 return this.Visit(node.Argument);
@@ -292,7 +292,7 @@ namespace Devart.Data.MailChimp
                                     {
                                         SqlColumn check = (SqlColumn)expr.Left;
                                         ApiFieldInfo param = (ApiFieldInfo)this.request.GetTable(check.Name);
-                                        if (!param.Filterable)
+                                        if (!param.IsSearchable)
                                             return null;
 
                                         // The operator must be one of equals, >=, > or <=, and the
@@ -315,7 +315,7 @@ namespace Devart.Data.MailChimp
                                         if (this.filtered.Any(IsPrimary) && !this.okToFilter.Contains(param))
                                             return null;
 
-                                        if (param.Primary && this.filtered.Any(this.NotOkToFilter))
+                                        if (param.IsPrimaryKey && this.filtered.Any(this.NotOkToFilter))
                                             return null;
 
                                         this.filtered.Add(param);
@@ -375,11 +375,11 @@ namespace Devart.Data.MailChimp
             {
                 return null;
             }
-            private static bool IsPrimary(FieldInfoBase field)
+            private static bool IsPrimary(ColumnMetadata field)
             {
                 return field.Primary;
             }
-            private bool NotOkToFilter(FieldInfoBase field)
+            private bool NotOkToFilter(ColumnMetadata field)
             {
                 return !this.okToFilter.Contains(field);
             }

@@ -62,21 +62,21 @@ namespace Devart.Data.MailChimp
             memberRequest.SingleResult = true;
             memberRequest.SupportLimit = false;
             memberRequest.RetrieveResultName = "members";
-            memberRequest.Uri.Append("lists/");
+            memberRequest.Uri.AppendText("lists/");
 
             // Parameters are referenced by their index in the command context and constants are
             // embedded by value; the second argument chooses which part of the value the slot
             // takes.
             if (sqlWhereColumn.Value.Type == SqlNodeType.Parameter)            
-              memberRequest.Uri.Add(new ErrorCodeException(parameters.IndexOf(((SqlParameter)sqlWhereColumn.Value).Name), 0));       
+              memberRequest.Uri.Register(new ErrorCodeException(parameters.IndexOf(((SqlParameter)sqlWhereColumn.Value).Name), 0));       
             else            
-              memberRequest.Uri.Add(new ErrorCodeException(((SqlConstant)sqlWhereColumn.Value).Value, 0));
+              memberRequest.Uri.Register(new ErrorCodeException(((SqlConstant)sqlWhereColumn.Value).Value, 0));
          
-            memberRequest.Uri.Append("/members?unique_email_id=");
+            memberRequest.Uri.AppendText("/members?unique_email_id=");
             if (sqlWhereColumn.Value.Type == SqlNodeType.Parameter)
-              memberRequest.Uri.Add(new ErrorCodeException(parameters.IndexOf(((SqlParameter)sqlWhereColumn.Value).Name), 1));
+              memberRequest.Uri.Register(new ErrorCodeException(parameters.IndexOf(((SqlParameter)sqlWhereColumn.Value).Name), 1));
             else
-              memberRequest.Uri.Add(new ErrorCodeException(((SqlConstant)sqlWhereColumn.Value).Value, 1));
+              memberRequest.Uri.Register(new ErrorCodeException(((SqlConstant)sqlWhereColumn.Value).Value, 1));
             request = memberRequest;
             return;           
           }
@@ -96,18 +96,18 @@ namespace Devart.Data.MailChimp
             interestRequest.SingleResult = true;
             interestRequest.SupportLimit = false;
             interestRequest.RetrieveResultName = "members";
-            interestRequest.Uri.Append("lists/");
+            interestRequest.Uri.AppendText("lists/");
 
             if (sqlWhereColumn.Value.Type == SqlNodeType.Parameter)            
-              interestRequest.Uri.Add(new ErrorCodeException(parameters.IndexOf(((SqlParameter)sqlWhereColumn.Value).Name), 0));       
+              interestRequest.Uri.Register(new ErrorCodeException(parameters.IndexOf(((SqlParameter)sqlWhereColumn.Value).Name), 0));       
             else            
-              interestRequest.Uri.Add(new ErrorCodeException(((SqlConstant)sqlWhereColumn.Value).Value, 0));
+              interestRequest.Uri.Register(new ErrorCodeException(((SqlConstant)sqlWhereColumn.Value).Value, 0));
          
-            interestRequest.Uri.Append("/members?unique_email_id=");
+            interestRequest.Uri.AppendText("/members?unique_email_id=");
             if (sqlWhereColumn.Value.Type == SqlNodeType.Parameter)
-              interestRequest.Uri.Add(new ErrorCodeException(parameters.IndexOf(((SqlParameter)sqlWhereColumn.Value).Name), 1));
+              interestRequest.Uri.Register(new ErrorCodeException(parameters.IndexOf(((SqlParameter)sqlWhereColumn.Value).Name), 1));
             else
-              interestRequest.Uri.Add(new ErrorCodeException(((SqlConstant)sqlWhereColumn.Value).Value, 1));
+              interestRequest.Uri.Register(new ErrorCodeException(((SqlConstant)sqlWhereColumn.Value).Value, 1));
             request = interestRequest;
             return;           
           }
@@ -127,13 +127,13 @@ namespace Devart.Data.MailChimp
           parameters.Add("@p_" + pairMappings.Key.Name, DbType.String, null);
           sqlWhereColumn = whereColumns.FirstOrDefault(a => table.GetTable(a.Column) == pairMappings.Key);
 
-          IUriBuilder nextRequest;
+          ParameterCollection2 nextRequest;
 
           // If the query already pins the parent key, no GET is needed. A small JSON object that
           // carries the value stands in for the lookup result.
           if (sqlWhereColumn != null)
           {
-            JsonObjectRequest jsonRequest = new JsonObjectRequest();
+            JsonPayloadWriter jsonRequest = new JsonPayloadWriter();
             AppendRequestBody(jsonRequest, sqlWhereColumn);
             nextRequest = jsonRequest;
           }
@@ -143,8 +143,8 @@ namespace Devart.Data.MailChimp
             getNextRequest.Object = pairMappings.Value.Name;            
             if (!string.IsNullOrEmpty(pairMappings.Value.ParentApiName))
             {
-              getNextRequest.Uri.Append(pairMappings.Value.ParentApiName);
-              getNextRequest.Uri.Append("/");
+              getNextRequest.Uri.AppendText(pairMappings.Value.ParentApiName);
+              getNextRequest.Uri.AppendText("/");
             }             
             getNextRequest.RetrieveResultName = pairMappings.Value.ReturnField;
 
@@ -155,25 +155,25 @@ namespace Devart.Data.MailChimp
             {
               if (child.Value.Value.Name != pairMappings.Value.ValueLabel || !pairMappings.Value.IsSelectable)
               {
-                getNextRequest.Uri.Append(child.Value.Value.TableApiName);
-                getNextRequest.Uri.Append("/");                  
+                getNextRequest.Uri.AppendText(child.Value.Value.TableApiName);
+                getNextRequest.Uri.AppendText("/");                  
               }
-              getNextRequest.Uri.Append(child.Key, null, null);
-              getNextRequest.Uri.Append("/");
+              getNextRequest.Uri.AddPlaceholder(child.Key, null, null);
+              getNextRequest.Uri.AppendText("/");
             }
 
-            getNextRequest.Uri.Append(pairMappings.Value.TableApiName);
+            getNextRequest.Uri.AppendText(pairMappings.Value.TableApiName);
 
             bool firstParam = true;
 
             if (pairMappings.Value.IsVisible)
             {
               firstParam = false;
-              getNextRequest.Uri.Append("?fields=");
+              getNextRequest.Uri.AppendText("?fields=");
               // The field list is cut down to the key used to address children. ListMembers is
               // addressed by EmailHash, not by its primary key, so it is special-cased here and
               // again in the main request.
-              getNextRequest.Uri.Append(DataHelper.UrlEncode(pairMappings.Value.ReturnField + "." + ((ApiFieldInfo)pairMappings.Value.Fields.First(a => (a.Primary && pairMappings.Value.Name != "ListMembers") || (pairMappings.Value.Name == "ListMembers" && a.Name == "EmailHash"))).ApiName));
+              getNextRequest.Uri.AppendText(DataUtilities.EscapeDataStringChunked(pairMappings.Value.ReturnField + "." + ((ApiFieldInfo)pairMappings.Value.Fields.First(a => (a.Primary && pairMappings.Value.Name != "ListMembers") || (pairMappings.Value.Name == "ListMembers" && a.Name == "EmailHash"))).ApiName));
             }
 
             // Both segment tables share one endpoint and differ only by the type filter. The
@@ -181,14 +181,14 @@ namespace Devart.Data.MailChimp
             if (pairMappings.Value.Name == "StaticSegments" || pairMappings.Value.Name == "SavedSegments")
             {
               if (firstParam)
-                getNextRequest.Uri.Append("?");
+                getNextRequest.Uri.AppendText("?");
               else
-                getNextRequest.Uri.Append("&");
+                getNextRequest.Uri.AppendText("&");
 
               if (pairMappings.Value.Name == "StaticSegments")
-                getNextRequest.Uri.Append("type=static");
+                getNextRequest.Uri.AppendText("type=static");
               else
-                getNextRequest.Uri.Append("type=saved");
+                getNextRequest.Uri.AppendText("type=saved");
 
               firstParam = false;
             }
@@ -213,10 +213,10 @@ namespace Devart.Data.MailChimp
             // column list names the value passed down, and the alias list excludes it together
             // with the keys already resolved.
             CompositeExpression multiRequest = new CompositeExpression(getRequest, (ExpressionBase)nextRequest);              
-            multiRequest.SetColumnNames(new string[] { pairMappings.Value.DefaultValue });
-            multiRequest.SetAliasNames(table.Fields.Where(a => a.Name != pairMappings.Value.DefaultValue && !indexedKeys.Values.Select(k => k.Key).Any(k => k == a)).Select(a => a.Name).ToArray());      
-            multiRequest.SetFlagThree(nextRequest is JsonObjectRequest);
-            multiRequest.SetFlagTwo(true);
+            multiRequest.ColumnNames = new string[] { pairMappings.Value.DefaultValue };
+            multiRequest.Aliases = table.Fields.Where(a => a.Name != pairMappings.Value.DefaultValue && !indexedKeys.Values.Select(k => k.Key).Any(k => k == a)).Select(a => a.Name).ToArray();      
+            multiRequest.IsStrict = nextRequest is JsonPayloadWriter;
+            multiRequest.IsOuter = true;
             getRequest = multiRequest;
           }
           else          
@@ -234,8 +234,8 @@ namespace Devart.Data.MailChimp
         mainRequest.RetrieveResultName = table.ReturnField;
         if (!string.IsNullOrEmpty(table.ParentApiName))
         {
-          mainRequest.Uri.Append(table.ParentApiName);
-          mainRequest.Uri.Append("/");
+          mainRequest.Uri.AppendText(table.ParentApiName);
+          mainRequest.Uri.AppendText("/");
         }
 
         // The main path repeats the parent segments. A parent's table segment is written only when
@@ -246,15 +246,15 @@ namespace Devart.Data.MailChimp
           ApiTableInfo nextTable = i + 1 < indexedKeys.Count ? indexedKeys.Values.ElementAt(i + 1).Value : table;
           if (!nextTable.IsSelectable)
           {
-            mainRequest.Uri.Append(indexedKeys.Values.ElementAt(i).Value.TableApiName);
-            mainRequest.Uri.Append("/");
+            mainRequest.Uri.AppendText(indexedKeys.Values.ElementAt(i).Value.TableApiName);
+            mainRequest.Uri.AppendText("/");
           }
-          mainRequest.Uri.Append(indexedKeys.Keys.ElementAt(i), null, null);
-          mainRequest.Uri.Append("/");
+          mainRequest.Uri.AddPlaceholder(indexedKeys.Keys.ElementAt(i), null, null);
+          mainRequest.Uri.AppendText("/");
           i++;
         }
 
-        mainRequest.Uri.Append(table.TableApiName);
+        mainRequest.Uri.AppendText(table.TableApiName);
 
         bool SupportFilter = false;
         bool UsesID = false;
@@ -277,19 +277,19 @@ namespace Devart.Data.MailChimp
             HasID = whereProp.Name == "Id";
           else
           {
-            HasID = whereProp.Primary;
-            UsesID = whereProp.Primary;
+            HasID = whereProp.IsPrimaryKey;
+            UsesID = whereProp.IsPrimaryKey;
           }
 
           if (HasID)
           {
             SupportFilter = true;
             mainRequest.SingleResult = true;  
-            mainRequest.Uri.Append("/");
+            mainRequest.Uri.AppendText("/");
             if (backProp.Value.Type == SqlNodeType.Parameter)                          
-              mainRequest.Uri.Append(parameters.IndexOf(((SqlParameter)backProp.Value).Name), whereProp, null);            
+              mainRequest.Uri.AddPlaceholder(parameters.IndexOf(((SqlParameter)backProp.Value).Name), whereProp, null);            
             else          
-              mainRequest.Uri.Append(((SqlConstant)backProp.Value).Value, whereProp.DbType, whereProp);            
+              mainRequest.Uri.AppendValue(((SqlConstant)backProp.Value).Value, whereProp.DbType, whereProp);            
             break;
           }          
         }
@@ -317,7 +317,7 @@ namespace Devart.Data.MailChimp
             if (selectProperties.Count() < 30)
             {
               UseQueryParameters = false;
-              mainRequest.Uri.Append("?fields=");
+              mainRequest.Uri.AppendText("?fields=");
 
               IEnumerable<string> filterPath = selectProperties.Select(a => table.ReturnField + "." + (a.IsComplexType ? a.ParentFieldName + "." + a.ApiName : a.ApiName));
               
@@ -325,21 +325,21 @@ namespace Devart.Data.MailChimp
               if (table.Name == "ListMembers")
                 filterPath = filterPath.Union(new string[] { "members.list_id" });
 
-              mainRequest.Uri.Append(DataHelper.UrlEncode(string.Join(",", filterPath)));               
+              mainRequest.Uri.AppendText(DataUtilities.EscapeDataStringChunked(string.Join(",", filterPath)));               
             }
           }     
 
           if (table.Name == "StaticSegments" || table.Name == "SavedSegments")
           {
             if (UseQueryParameters)            
-              mainRequest.Uri.Append("?");            
+              mainRequest.Uri.AppendText("?");            
             else
-              mainRequest.Uri.Append("&");
+              mainRequest.Uri.AppendText("&");
 
             if (table.Name == "StaticSegments")
-              mainRequest.Uri.Append("type=static");
+              mainRequest.Uri.AppendText("type=static");
             else
-              mainRequest.Uri.Append("type=saved");
+              mainRequest.Uri.AppendText("type=saved");
 
             UseQueryParameters = false;            
           }
@@ -369,13 +369,13 @@ namespace Devart.Data.MailChimp
               else if (backProp.Operator == BinaryOperation.LessThanOrEquals)
                 paramName = "before_" + paramName;
 
-              mainRequest.Uri.Append(UseQueryParameters ? "?" : "&");
-              mainRequest.Uri.Append(DataHelper.UrlEncode(paramName));
-              mainRequest.Uri.Append("=");
+              mainRequest.Uri.AppendText(UseQueryParameters ? "?" : "&");
+              mainRequest.Uri.AppendText(DataUtilities.EscapeDataStringChunked(paramName));
+              mainRequest.Uri.AppendText("=");
               if (backProp.Value.Type == SqlNodeType.Parameter)
-                mainRequest.Uri.Append(parameters.IndexOf(((SqlParameter)backProp.Value).Name), whereProp, null);
+                mainRequest.Uri.AddPlaceholder(parameters.IndexOf(((SqlParameter)backProp.Value).Name), whereProp, null);
               else
-                mainRequest.Uri.Append(((SqlConstant)backProp.Value).Value, whereProp.DbType, whereProp);
+                mainRequest.Uri.AppendValue(((SqlConstant)backProp.Value).Value, whereProp.DbType, whereProp);
               
               UseQueryParameters = false;              
             }                           
@@ -403,12 +403,12 @@ namespace Devart.Data.MailChimp
           // at all.
           if (sqlSelect.OrderBy != null && sqlSelect.OrderBy.Count == 1)
           {            
-            mainRequest.Uri.Append(UseQueryParameters ? "?" : "&");
-            mainRequest.Uri.Append("sort_field=");
-            mainRequest.Uri.Append(((ApiFieldInfo)table.GetTable(((SqlColumn)sqlSelect.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
-            mainRequest.Uri.Append("&");
-            mainRequest.Uri.Append("sort_dir=");
-            mainRequest.Uri.Append(sqlSelect.OrderBy[0].Ascending ? "asc" : "desc", DbType.String, null);              
+            mainRequest.Uri.AppendText(UseQueryParameters ? "?" : "&");
+            mainRequest.Uri.AppendText("sort_field=");
+            mainRequest.Uri.AppendValue(((ApiFieldInfo)table.GetTable(((SqlColumn)sqlSelect.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
+            mainRequest.Uri.AppendText("&");
+            mainRequest.Uri.AppendText("sort_dir=");
+            mainRequest.Uri.AppendValue(sqlSelect.OrderBy[0].Ascending ? "asc" : "desc", DbType.String, null);              
           }
         }
 
@@ -422,16 +422,16 @@ namespace Devart.Data.MailChimp
             ApiRequestSettings ContentRequest = new ApiRequestSettings("GET");
             ContentRequest.Object = table.Name;
             ContentRequest.SingleResult = true;
-            ContentRequest.Uri.Append("campaigns/");
+            ContentRequest.Uri.AppendText("campaigns/");
             parameters.Add("@p_Id", DbType.String, null);
-            ContentRequest.Uri.Append(parameters.IndexOf("@p_Id"), null, null);
-            ContentRequest.Uri.Append("/content");
+            ContentRequest.Uri.AddPlaceholder(parameters.IndexOf("@p_Id"), null, null);
+            ContentRequest.Uri.AppendText("/content");
 
             CompositeExpression campaignRequest = new CompositeExpression(mainRequest, ContentRequest);
-            campaignRequest.SetColumnNames(new string[] { "Id"});
-            campaignRequest.SetAliasNames(new string[] { "ContentText", "ContentHtml" });
-            campaignRequest.SetFlagOne(true);
-            campaignRequest.SetFlagTwo(true);
+            campaignRequest.ColumnNames = new string[] { "Id"};
+            campaignRequest.Aliases = new string[] { "ContentText", "ContentHtml" };
+            campaignRequest.IsNegated = true;
+            campaignRequest.IsOuter = true;
             this.request = campaignRequest;            
             return;
           }
@@ -443,10 +443,10 @@ namespace Devart.Data.MailChimp
         if (!string.IsNullOrEmpty(table.ValueLabel))
         {
           CompositeExpression multiRequest = new CompositeExpression(getRequest, mainRequest);
-          multiRequest.SetColumnNames(new string[] { table.DefaultValue });
-          multiRequest.SetAliasNames(table.Fields.Where(a => a.Name != table.DefaultValue && !indexedKeys.Values.Select(k => k.Key).Any(k => k == a)).Select(a => a.Name).ToArray());          
-          multiRequest.SetFlagThree(UsesID);
-          multiRequest.SetFlagTwo(true);
+          multiRequest.ColumnNames = new string[] { table.DefaultValue };
+          multiRequest.Aliases = table.Fields.Where(a => a.Name != table.DefaultValue && !indexedKeys.Values.Select(k => k.Key).Any(k => k == a)).Select(a => a.Name).ToArray();          
+          multiRequest.IsStrict = UsesID;
+          multiRequest.IsOuter = true;
           request = multiRequest;
           return;
         }
@@ -480,15 +480,15 @@ namespace Devart.Data.MailChimp
         parameters.Add(request.ApiPageParam, DbType.Int32, null);
         parameters.Add(request.ApiLimitParam, DbType.Int32, null);
         if (firstParam)        
-          request.Uri.Append("?");        
+          request.Uri.AppendText("?");        
         else
-          request.Uri.Append("&");
+          request.Uri.AppendText("&");
 
-        request.Uri.Append("count=");
-        request.Uri.Append(parameters.IndexOf(request.ApiLimitParam), null, null);
-        request.Uri.Append("&");
-        request.Uri.Append("offset=");
-        request.Uri.Append(parameters.IndexOf(request.ApiPageParam), null, null);
+        request.Uri.AppendText("count=");
+        request.Uri.AddPlaceholder(parameters.IndexOf(request.ApiLimitParam), null, null);
+        request.Uri.AppendText("&");
+        request.Uri.AppendText("offset=");
+        request.Uri.AddPlaceholder(parameters.IndexOf(request.ApiPageParam), null, null);
       }
 
       internal void CompileDmlStatement(SqlDmlStatement sqlDml)
@@ -515,7 +515,7 @@ namespace Devart.Data.MailChimp
         // of the list.
         foreach (ApiFieldInfo prop2 in table.Fields)
         {
-          if (prop2.HasDefault && !string.IsNullOrEmpty(prop2.DefaultValue))
+          if (prop2.IsForeignKey && !string.IsNullOrEmpty(prop2.DefaultValue))
           {
             if (!requestParameters.Any(a => a.Key == prop2))
               requestParameters.Insert(0, new KeyValuePair<ApiFieldInfo, SqlNode>(prop2, new SqlConstant(prop2.DefaultValue)));
@@ -529,9 +529,9 @@ namespace Devart.Data.MailChimp
           prop = new ApiFieldInfo();
           prop.Name = "static_segment";
           prop.ApiName = "static_segment";
-          ((FieldInfoBase)prop).DbType = DbType.String;
-          prop.NativeType = 9;
-          ((FieldInfoBase)prop).Parent = (ISchemaProvider)table;
+          prop.DbType = DbType.String;
+          prop.Ordinal = 9;
+          prop.Table = (ISchemaProvider)table;
           requestParameters.Insert(0, new KeyValuePair<ApiFieldInfo, SqlNode>(prop, new SqlConstant(new JObject())));
         }
 
@@ -544,20 +544,20 @@ namespace Devart.Data.MailChimp
             List<ApiRequestSettings> campaignRequestes = new List<ApiRequestSettings>();
             // A campaign insert can need two calls: a POST for the campaign fields and a PUT for
             // its content. The composite passes the new Id into the content call's "@p_Id".
-            if (requestParameters.Exists(a => a.Key.Primary == false && a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"))
+            if (requestParameters.Exists(a => a.Key.IsPrimaryKey == false && a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"))
             {
               var mainRequest = new ApiRequestSettings("POST");
-              mainRequest.Uri.Append("campaigns");
+              mainRequest.Uri.AppendText("campaigns");
               AppendGroupedValues(mainRequest, requestParameters.Where(a => a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"), parameters, false);              
               campaignRequestes.Add(mainRequest);
             }
             if (requestParameters.Exists(a => a.Key.Name == "ContentText" || a.Key.Name == "ContentHtml"))
             {
               var contentRequest = new ApiRequestSettings("PUT");
-              contentRequest.Uri.Append("campaigns/");               
+              contentRequest.Uri.AppendText("campaigns/");               
               parameters.Add("@p_Id", DbType.String, null);
-              contentRequest.Uri.Append(parameters.IndexOf("@p_Id"), null, null);
-              contentRequest.Uri.Append("/content");
+              contentRequest.Uri.AddPlaceholder(parameters.IndexOf("@p_Id"), null, null);
+              contentRequest.Uri.AppendText("/content");
               AppendGroupedValues(contentRequest, requestParameters.Where(a => a.Key.Name == "ContentText" || a.Key.Name == "ContentHtml"), parameters, true);              
               campaignRequestes.Add(contentRequest);              
             }
@@ -568,7 +568,7 @@ namespace Devart.Data.MailChimp
             else
             {
               CompositeExpression multiRequest = new CompositeExpression(campaignRequestes[0], campaignRequestes[1]);
-              multiRequest.SetColumnNames(new string[] {"Id" });              
+              multiRequest.ColumnNames = new string[] {"Id" };              
               this.request = multiRequest;
             }
             break;
@@ -580,17 +580,17 @@ namespace Devart.Data.MailChimp
             foreach (var pairMappings in requestMapping)
             {
               var conditionProp = requestParameters.FirstOrDefault(a => a.Key == pairMappings.Key);
-              campaginRequest.Uri.Append(pairMappings.Value.TableApiName);
-              campaginRequest.Uri.Append("/");
-              campaginRequest.Uri.Append(parameters.IndexOf(((SqlParameter)conditionProp.Value).Name), conditionProp.Key, null);                
-              campaginRequest.Uri.Append("/");
+              campaginRequest.Uri.AppendText(pairMappings.Value.TableApiName);
+              campaginRequest.Uri.AppendText("/");
+              campaginRequest.Uri.AddPlaceholder(parameters.IndexOf(((SqlParameter)conditionProp.Value).Name), conditionProp.Key, null);                
+              campaginRequest.Uri.AppendText("/");
             }
 
-            campaginRequest.Uri.Append(table.TableApiName);
+            campaginRequest.Uri.AppendText(table.TableApiName);
 
             // Primary and parent-key fields are left out of the body, since they appear only in
             // the path.
-            AppendGroupedValues(campaginRequest, requestParameters.Where(a => !a.Key.Primary && !requestMapping.Any(k => k.Key == a.Key)), parameters, false);
+            AppendGroupedValues(campaginRequest, requestParameters.Where(a => !a.Key.IsPrimaryKey && !requestMapping.Any(k => k.Key == a.Key)), parameters, false);
             break;
         }          
       } 
@@ -622,7 +622,7 @@ namespace Devart.Data.MailChimp
         if (table.Name == "ListMembers" || table.Name == "StaticSegmentMembers")        
           whereReqKeyWalue = requestParameters.First(a => a.Key.Name == "EmailHash");        
         else        
-          whereReqKeyWalue = requestParameters.First(a => a.Key.Primary);        
+          whereReqKeyWalue = requestParameters.First(a => a.Key.IsPrimaryKey);        
         
         ApiRequestSettings campaginRequest = new ApiRequestSettings("PATCH");
         request = campaginRequest;
@@ -631,22 +631,22 @@ namespace Devart.Data.MailChimp
         {
           case "campaigns":
             List<ApiRequestSettings> campaignRequestes = new List<ApiRequestSettings>();
-            if (requestParameters.Exists(a => a.Key.Primary == false && a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"))
+            if (requestParameters.Exists(a => a.Key.IsPrimaryKey == false && a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"))
             {
               var mainRequest = new ApiRequestSettings("PATCH");
-              mainRequest.Uri.Append("campaigns/");
+              mainRequest.Uri.AppendText("campaigns/");
               // The key must be a parameter here, because the cast to SqlParameter fails on a
               // constant condition.
-              mainRequest.Uri.Append(parameters.IndexOf(((SqlParameter)whereReqKeyWalue.Value).Name), whereReqKeyWalue.Key, null);              
-              AppendGroupedValues(mainRequest, requestParameters.Where(a => a.Key.Primary == false && a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"), parameters, false);              
+              mainRequest.Uri.AddPlaceholder(parameters.IndexOf(((SqlParameter)whereReqKeyWalue.Value).Name), whereReqKeyWalue.Key, null);              
+              AppendGroupedValues(mainRequest, requestParameters.Where(a => a.Key.IsPrimaryKey == false && a.Key.Name != "ContentText" && a.Key.Name != "ContentHtml"), parameters, false);              
               campaignRequestes.Add(mainRequest);
             }
             if (requestParameters.Exists(a => a.Key.Name == "ContentText" || a.Key.Name == "ContentHtml"))
             {
               var contentRequest = new ApiRequestSettings("PUT");
-              contentRequest.Uri.Append("campaigns/");
-              contentRequest.Uri.Append(parameters.IndexOf(((SqlParameter)whereReqKeyWalue.Value).Name), whereReqKeyWalue.Key, null);
-              contentRequest.Uri.Append("/content");
+              contentRequest.Uri.AppendText("campaigns/");
+              contentRequest.Uri.AddPlaceholder(parameters.IndexOf(((SqlParameter)whereReqKeyWalue.Value).Name), whereReqKeyWalue.Key, null);
+              contentRequest.Uri.AppendText("/content");
               AppendGroupedValues(contentRequest, requestParameters.Where(a => a.Key.Name == "ContentText" || a.Key.Name == "ContentHtml"), parameters, true);              
               campaignRequestes.Add(contentRequest);
             }
@@ -661,18 +661,18 @@ namespace Devart.Data.MailChimp
             foreach (var pairMappings in requestMapping)
             {
               var conditionProp = requestParameters.FirstOrDefault(a => a.Key == pairMappings.Key);
-              campaginRequest.Uri.Append(pairMappings.Value.TableApiName);
-              campaginRequest.Uri.Append("/");
-              campaginRequest.Uri.Append(parameters.IndexOf(((SqlParameter)conditionProp.Value).Name), conditionProp.Key, null);
-              campaginRequest.Uri.Append("/");
+              campaginRequest.Uri.AppendText(pairMappings.Value.TableApiName);
+              campaginRequest.Uri.AppendText("/");
+              campaginRequest.Uri.AddPlaceholder(parameters.IndexOf(((SqlParameter)conditionProp.Value).Name), conditionProp.Key, null);
+              campaginRequest.Uri.AppendText("/");
             }
 
-            campaginRequest.Uri.Append(table.TableApiName);
-            campaginRequest.Uri.Append("/");
-            campaginRequest.Uri.Append(parameters.IndexOf(((SqlParameter)whereReqKeyWalue.Value).Name), whereReqKeyWalue.Key, null);
+            campaginRequest.Uri.AppendText(table.TableApiName);
+            campaginRequest.Uri.AppendText("/");
+            campaginRequest.Uri.AddPlaceholder(parameters.IndexOf(((SqlParameter)whereReqKeyWalue.Value).Name), whereReqKeyWalue.Key, null);
 
             // EmailHash is kept out of the ListMembers body because it only addresses the member.
-            AppendGroupedValues(campaginRequest, requestParameters.Where(a => !a.Key.Primary && (table.Name != "ListMembers" || a.Key.Name != "EmailHash") && !requestMapping.Any(k => k.Key == a.Key)), parameters, true);
+            AppendGroupedValues(campaginRequest, requestParameters.Where(a => !a.Key.IsPrimaryKey && (table.Name != "ListMembers" || a.Key.Name != "EmailHash") && !requestMapping.Any(k => k.Key == a.Key)), parameters, true);
             break;
         }        
       }
@@ -684,78 +684,78 @@ namespace Devart.Data.MailChimp
         // Every delete condition must be a parameter. Its current text value is looked up by name
         // and later used as an index through IndexOf.
         foreach(var wherePorp in whereColumns)
-          requestParameters.Add(new KeyValuePair<ApiFieldInfo, string>((ApiFieldInfo)table.GetTable(wherePorp.Column), parameters.GetByName(((SqlParameter)wherePorp.Value).Name).GetValueAsText()));
+          requestParameters.Add(new KeyValuePair<ApiFieldInfo, string>((ApiFieldInfo)table.GetTable(wherePorp.Column), Convert.ToString(parameters[((SqlParameter)wherePorp.Value).Name].Value, System.Globalization.CultureInfo.InvariantCulture)));
   
         KeyValuePair<ApiFieldInfo, string> whereReqKeyValue;
         
         if (table.Name == "ListMembers" || table.Name == "StaticSegmentMembers")        
           whereReqKeyValue = requestParameters.First(a => a.Key.Name == "EmailHash");        
         else        
-          whereReqKeyValue = requestParameters.First(a => a.Key.Primary);        
+          whereReqKeyValue = requestParameters.First(a => a.Key.IsPrimaryKey);        
         
         ApiRequestSettings campaginRequest = new ApiRequestSettings("DELETE");
         foreach(var backProp in table.BuildFieldMap())
         {
           var reqParam = requestParameters.FirstOrDefault(a => a.Key == backProp.Key);
-          campaginRequest.Uri.Append(backProp.Value.TableApiName);
-          campaginRequest.Uri.Append("/");
-          campaginRequest.Uri.Append(parameters.IndexOf(reqParam.Value), reqParam.Key, null);
-          campaginRequest.Uri.Append("/");          
+          campaginRequest.Uri.AppendText(backProp.Value.TableApiName);
+          campaginRequest.Uri.AppendText("/");
+          campaginRequest.Uri.AddPlaceholder(parameters.IndexOf(reqParam.Value), reqParam.Key, null);
+          campaginRequest.Uri.AppendText("/");          
         }
 
-        campaginRequest.Uri.Append(table.TableApiName);        
-        campaginRequest.Uri.Append("/");
-        campaginRequest.Uri.Append(parameters.IndexOf(whereReqKeyValue.Value), whereReqKeyValue.Key, null);              
+        campaginRequest.Uri.AppendText(table.TableApiName);        
+        campaginRequest.Uri.AppendText("/");
+        campaginRequest.Uri.AddPlaceholder(parameters.IndexOf(whereReqKeyValue.Value), whereReqKeyValue.Key, null);              
         request = campaginRequest;
       }
 
-      internal static void AppendGroupedValues(ApiCommandBase uri, IEnumerable<KeyValuePair<ApiFieldInfo, SqlNode>> requestParameters, IParameterCollection parameters, bool json)
+      internal static void AppendGroupedValues(JsonPayloadWriter uri, IEnumerable<KeyValuePair<ApiFieldInfo, SqlNode>> requestParameters, IParameterCollection parameters, bool json)
       {
-        uri.OpeneBrace();
+        uri.WriteStartObject();
         // Fields are grouped by ParentFieldName. Ungrouped fields (an empty key) sort first and
         // are written flat, while each named group is written as a nested object under that name.
         foreach (var propPair in requestParameters.GroupBy(a => a.Key.ParentFieldName).OrderBy(a => a.Key))
         {
-          ApiCommandBase childUri = uri;              
+          JsonPayloadWriter childUri = uri;              
           if (!string.IsNullOrEmpty(propPair.Key) && propPair.Count() > 0)
           {
             childUri = new ApiRequestSettings("");
-            childUri.OpeneBrace();
+            childUri.WriteStartObject();
           }
           
           // Constants are written before parameters, and within each kind by descending
           // NativeType.
-          foreach (var prop in propPair.OrderBy(a => a.Value is SqlConstant ? 0 : 1).ThenByDescending(a => a.Key.NativeType))
+          foreach (var prop in propPair.OrderBy(a => a.Value is SqlConstant ? 0 : 1).ThenByDescending(a => a.Key.Ordinal))
           {    
             // In JSON mode, native types other than 0, 1 and 2 are written with an explicit quoted
             // key. A null constant of such a type is still emitted, while a null of other types is
             // left out.
-            bool StringifyMap = json && (prop.Key.NativeType != 0 && prop.Key.NativeType != 1 && prop.Key.NativeType != 2);
+            bool StringifyMap = json && (prop.Key.Ordinal != 0 && prop.Key.Ordinal != 1 && prop.Key.Ordinal != 2);
 
             if (prop.Value is SqlParameter)
             {
               if (StringifyMap)
               {
-                childUri.Quote(prop.Key.ApiName);
-                childUri.Append(parameters.IndexOf(((SqlParameter)prop.Value).Name), prop.Key, prop.Key.HasDefault ? prop.Key.DefaultValue : null);
+                childUri.WritePropertyName(prop.Key.ApiName);
+                childUri.AddPlaceholder(parameters.IndexOf(((SqlParameter)prop.Value).Name), prop.Key, prop.Key.IsForeignKey ? prop.Key.DefaultValue : null);
               }
               else
-                childUri.Append(parameters.IndexOf(((SqlParameter)prop.Value).Name), prop.Key, prop.Key.ApiName, prop.Key.HasDefault ? prop.Key.DefaultValue : null);
+                childUri.WriteFieldPlaceholder(parameters.IndexOf(((SqlParameter)prop.Value).Name), prop.Key, prop.Key.ApiName, prop.Key.IsForeignKey ? prop.Key.DefaultValue : null);
             }
             else
             {
               object value = ((SqlConstant)prop.Value).Value;
               if (value != null)
               {
-                childUri.Quote(prop.Key.ApiName);
-                childUri.Append(value, prop.Key.DbType, prop.Key);
+                childUri.WritePropertyName(prop.Key.ApiName);
+                childUri.WriteValue(value, prop.Key.DbType, prop.Key);
               }
               else 
               {
                 if (StringifyMap)
                 {
-                  childUri.Quote(prop.Key.ApiName);
-                  childUri.Append(value, DbType.String, null);
+                  childUri.WritePropertyName(prop.Key.ApiName);
+                  childUri.WriteValue(value, DbType.String, null);
                 }
               }
             }
@@ -763,11 +763,11 @@ namespace Devart.Data.MailChimp
 
           if (!string.IsNullOrEmpty(propPair.Key) && propPair.Count() > 0)
           {
-            childUri.CloseBrace();
-            uri.Append(propPair.Key, childUri, null);
+            childUri.WriteEndObject();
+            uri.WriteNestedRecord(propPair.Key, childUri, null);
           }            
         }
-        uri.CloseBrace();          
+        uri.WriteEndObject();          
       }
 
       /// <summary>
@@ -826,25 +826,25 @@ namespace Devart.Data.MailChimp
       /// The body is opened but not closed here; the object is keyed by the field's Name, not its
       /// ApiName.
       /// </summary>
-      private void AppendRequestBody(JsonObjectRequest request, CollectedCondition whereColumn)
+      private void AppendRequestBody(JsonPayloadWriter request, CollectedCondition whereColumn)
       {        
-        request.OpeneBrace();
+        request.WriteStartObject();
         ApiFieldInfo prop = (ApiFieldInfo)table.GetTable(whereColumn.Column);
         
         if (whereColumn.Value.Type == SqlNodeType.Parameter)        
-          request.Add(prop.Name, parameters.IndexOf(((SqlParameter)whereColumn.Value).Name), prop, null);        
+          request.WriteFieldPlaceholder(parameters.IndexOf(((SqlParameter)whereColumn.Value).Name), prop, prop.Name, null);        
         else        
-          request.Add(prop.Name, ((SqlConstant)whereColumn.Value).Value);
+          { request.WritePropertyName(prop.Name); request.WriteValue(((SqlConstant)whereColumn.Value).Value); }
       }
 
-      private void AppendRequestBody(ApiCommandBase uri, KeyValuePair<ApiFieldInfo, string> property)
+      private void AppendRequestBody(JsonPayloadWriter uri, KeyValuePair<ApiFieldInfo, string> property)
       {
-        uri.Append(parameters.IndexOf(property.Value), property.Key, null);
+        uri.AddPlaceholder(parameters.IndexOf(property.Value), property.Key, null);
       }
        
-      private void AppendRequestBody(ApiCommandBase uri, KeyValuePair<ApiFieldInfo, string> property, string parameterName)
+      private void AppendRequestBody(JsonPayloadWriter uri, KeyValuePair<ApiFieldInfo, string> property, string parameterName)
       {        
-        uri.Append(parameters.IndexOf(property.Value), property.Key, parameterName, null);
+        uri.WriteFieldPlaceholder(parameters.IndexOf(property.Value), property.Key, parameterName, null);
       }               
     }
   }

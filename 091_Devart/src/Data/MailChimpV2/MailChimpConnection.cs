@@ -259,13 +259,13 @@ namespace Devart.Data.MailChimpV2
 
     protected override DbException WrapException(Exception exception)
     {
-      if (exception is RestException2)
+      if (exception is RestResponseException)
       {
-        RestException2 restException = (RestException2)exception;
+        RestResponseException restException = (RestResponseException)exception;
         string message = restException.Message;
-        if (restException.GetErrorBody() != null)
+        if (restException.Response() != null)
         {
-          JToken error = restException.GetErrorBody()["error"];
+          JToken error = restException.Response()["error"];
           if (error != null && error.Type == JTokenType.String) message = (string)error;
         }
         Exception inner = null;
