@@ -9,7 +9,7 @@ namespace Devart.Data.MailChimpV2
   /// Reads API results one page at a time into the base record buffer; the first page is fetched in
   /// the constructor.
   /// </summary>
-  internal class PagedMailChimpReader : RecordReaderBase
+  internal class PagedMailChimpReader : JsonDataReader
   {
     private MailChimpConnection connection;
     private ISchemaProvider entity;
@@ -20,7 +20,7 @@ namespace Devart.Data.MailChimpV2
     private int offset;
     private bool singlePage;
 
-    internal PagedMailChimpReader(g A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, ApiRequestConfig A_3, IParameterCollection A_4)
+    internal PagedMailChimpReader(IMailChimpConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, ApiRequestConfig A_3, IParameterCollection A_4)
       : base(A_2, 0)
     {
       this.connection = (MailChimpConnection) A_0;
@@ -34,10 +34,10 @@ namespace Devart.Data.MailChimpV2
       {
         if (A_4.Contains(":customlimit"))
         {
-          this.pageSize = (int) A_4.GetByName(":customlimit").bu7();
+          this.pageSize = (int) A_4[":customlimit"].Value;
           this.offset = 0;
           if (A_4.Contains(":customoffset"))
-            this.offset = (int) A_4.GetByName(":customoffset").bu7();
+            this.offset = (int) A_4[":customoffset"].Value;
           // Turns the offset into a page number at 100 rows per page; for example offset 250 gives
           // page 2.
           this.pageIndex += this.offset / 100;
@@ -55,20 +55,20 @@ namespace Devart.Data.MailChimpV2
           this.offset = -1;
         }
       }
-      this.ReadNextPage();
+      this.LoadNextPage();
     }
 
-    protected override bool ReadNextPage()
+    protected override bool LoadNextPage()
     {
       if (this.config.SupportLimit && this.context.Contains(this.config.ApiPageParam))
       {
         // The v3 API takes a row offset; a positive custom offset wins, otherwise it is pageIndex
         // * pageSize, for example 2 * 100 = 200.
         if (this.config.IsAPIv3)
-          this.context.GetByName(this.config.ApiPageParam).bu8((object) (this.offset > 0 ? this.offset : this.pageIndex * this.pageSize));
+          this.context[this.config.ApiPageParam].Value = (this.offset > 0 ? this.offset : this.pageIndex * this.pageSize);
         else
-          this.context.GetByName(this.config.ApiPageParam).bu8((object) this.pageIndex);
-        this.context.GetByName(this.config.ApiLimitParam).bu8((object) this.pageSize);
+          this.context[this.config.ApiPageParam].Value = this.pageIndex;
+        this.context[this.config.ApiLimitParam].Value = this.pageSize;
       }
       try
       {
@@ -122,15 +122,15 @@ namespace Devart.Data.MailChimpV2
       return (JArray) null;
     }
 
-    protected override void Release(bool A_0)
+    protected override void DisposeCore(bool A_0)
     {
       this.connection = (MailChimpConnection) null;
-      base.Release(A_0);
+      base.DisposeCore(A_0);
     }
 
     public override string GetString(int i)
     {
-      ColumnMetadata tableField = this.entity.bsp(this.Schema[i].Name);
+      ColumnMetadata tableField = this.entity.GetTable(this.Schema[i].Name);
       // Native type 6 columns hold enum values and are returned as their display text.
       if (tableField.NativeType != (byte) 6)
         return base.GetString(i);

@@ -10,7 +10,7 @@ namespace Devart.Data.MailChimpV2
   /// Request settings for the service; the default page and limit parameter names and the "data"
   /// result property are set here.
   /// </summary>
-  internal sealed class ApiRequestConfig: RequestBase
+  internal sealed class ApiRequestConfig: JsonPayloadWriter
   {
     internal ApiRequestConfig()
     {
@@ -25,23 +25,23 @@ namespace Devart.Data.MailChimpV2
     public bool SupportLimit { get; set; }
     public string ApiPageParam { get; set; }
     public string ApiLimitParam { get; set; }
-    public override string DateTimeFormat
+    public override string GetDateTimeFormat()
     {
-      get { return "yyyy-MM-dd HH:mm:ss"; }
+      return "yyyy-MM-dd HH:mm:ss";
     }
 
-    public override string DateFormat
+    public override string GetDateFormat()
     {
-      get { return "yyyy-MM-dd"; }
+      return "yyyy-MM-dd";
     }
 
-    public override string TimeFormat
+    public override string GetTimeFormat()
     {
-      get { return "HH:mm:ss"; }
+      return "HH:mm:ss";
     }
     public string ReturningIdColumnName { get; set; }
 
-    public JsonObjectRequest StaticReturning { get; set; }
+    public JsonPayloadWriter StaticReturning { get; set; }
 
     public bool IsAPIv3 { get; set; }
 
@@ -51,7 +51,7 @@ namespace Devart.Data.MailChimpV2
     /// JSON-typed columns must hold a JSON object; anything that does not parse as one raises
     /// MailChimpException naming the property and table.
     /// </summary>
-    protected override string FormatParameterValue(object value, DbType type, ColumnMetadata columnSchema)
+    protected override string ToJsonLiteral(object value, DbType type, ColumnMetadata columnSchema)
     {
       if (columnSchema != null && value != null)
       {
@@ -87,7 +87,7 @@ namespace Devart.Data.MailChimpV2
           }.ToString();          
         }
       }
-      return base.FormatParameterValue(value, type, columnSchema);
+      return base.ToJsonLiteral(value, type, columnSchema);
     }
   }
 }

@@ -114,11 +114,11 @@ namespace Devart.Data.MailChimpV2
     /// A list without interest groups is treated as an empty result: reading stops instead of
     /// failing. The match is on the exact message text.
     /// </summary>
-    protected override bool ReadNextPage()
+    protected override bool LoadNextPage()
     {
       try
       {
-        return base.ReadNextPage();
+        return base.LoadNextPage();
       }
       catch (MailChimpException exception)
       {
@@ -139,11 +139,11 @@ namespace Devart.Data.MailChimpV2
     {
     }
 
-    protected override bool ReadNextPage()
+    protected override bool LoadNextPage()
     {
       try
       {
-        return base.ReadNextPage();
+        return base.LoadNextPage();
       }
       catch (MailChimpException exception)
       {
@@ -208,11 +208,11 @@ namespace Devart.Data.MailChimpV2
     {
     }
 
-    protected override bool ReadNextPage()
+    protected override bool LoadNextPage()
     {
       try
       {
-        return base.ReadNextPage();
+        return base.LoadNextPage();
       }
       catch (MailChimpException exception)
       {

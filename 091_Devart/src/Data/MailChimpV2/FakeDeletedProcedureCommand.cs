@@ -8,11 +8,11 @@ namespace Devart.Data.MailChimpV2
 {
   #region FakeDeletedProcedureCommand
 
-  internal sealed class FakeDeletedProcedureCommand: StoredProcedureExecutor<Release>
+  internal sealed class FakeDeletedProcedureCommand: StoredProcedureExecutor<IMailChimpConnection>
   {
     private const string FakeDeletedProcedureName = "getfakedeleted";
 
-    public FakeDeletedProcedureCommand(Release session, SqlStoredProcedure storedProcedure)
+    public FakeDeletedProcedureCommand(IMailChimpConnection session, SqlStoredProcedure storedProcedure)
       : base(session, storedProcedure)
     {
     }
@@ -20,7 +20,7 @@ namespace Devart.Data.MailChimpV2
     /// <summary>
     /// Only getfakedeleted is known, with one string parameter; any other name gives null.
     /// </summary>
-    protected override List<DbType> GetParameterDbTypes(string name)
+    protected override List<DbType> GetArgumentTypes(string name)
     {
       string sName = name.ToLowerInvariant();
       if (sName == "getfakedeleted")
@@ -41,13 +41,13 @@ namespace Devart.Data.MailChimpV2
     {
       private string _name;
       private string[] _argNames;
-      private Release _session;
+      private IMailChimpConnection _session;
 
       /// <summary>
       /// The procedure name is checked here, so an unsupported name fails when the command is
       /// built, not when it runs.
       /// </summary>
-      internal FakeDeletedProcedureExecutor(Release session, SqlStoredProcedure proc)
+      internal FakeDeletedProcedureExecutor(IMailChimpConnection session, SqlStoredProcedure proc)
       {
         _session = session;
         _name = proc.Name.ToLower();

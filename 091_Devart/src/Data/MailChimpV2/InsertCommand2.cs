@@ -12,14 +12,14 @@ namespace Devart.Data.MailChimpV2
   {
     internal InsertCommand2(MailChimpConnection connection, SqlInsert insert) : base(connection, insert) { }
 
-    protected override IDataReaderCore CreateExecutor(SqlInsert insert)
+    protected override IDataReaderCore CreateSelectForStatement(SqlInsert insert)
     {
       return new InsertExecutor(this.Connection, insert);
     }
 
-    protected override bool SupportsReturningRows()
+    protected override bool TreatEmptyStringAsNull
     {
-      return false;
+      get { return false; }
     }
 
     private sealed class InsertExecutor : InsertCommandBase<MailChimpConnection, ExpressionBase>.InsertStatementBase
@@ -28,12 +28,12 @@ namespace Devart.Data.MailChimpV2
 
       internal InsertExecutor(MailChimpConnection connection, SqlInsert insert) : base(connection, insert) { }
 
-      protected override ExpressionBase ExecuteInsert(SqlInsert insert, IParameterCollection context)
+      protected override ExpressionBase CreateResult(SqlInsert insert, IParameterCollection context)
       {
         return RequestFactory.BuildRequest(this.Table, insert, context);
       }
 
-      protected override IDataRecordReader ExecuteAndFetch(IParameterCollection context)
+      protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
         Prepare();
 

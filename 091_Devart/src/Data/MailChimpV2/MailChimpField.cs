@@ -1,6 +1,7 @@
 namespace Devart.Data.MailChimpV2
 {
   using System;
+  using Devart.Data.MailChimp;
   using System.Collections.Generic;
   using System.IO;
 

@@ -17,21 +17,21 @@ namespace Devart.Data.MailChimpV2
     private MailChimpConnection _connection;
     private MailChimpConnection2 _mailChimpConnection;
 
-    internal MailChimpSchemaBuilder(MailChimpConnection connection, ConnectionInfo connectionInfo, MailChimpConnection2 mailChimpConnection)
+    internal MailChimpSchemaBuilder(MailChimpConnection connection, INameMapper connectionInfo, MailChimpConnection2 mailChimpConnection)
       : base(connectionInfo)
     {
       _mailChimpConnection = mailChimpConnection;
       _connection = connection;
     }
 
-    protected override EntityDefinition CreateTable()
+    protected override EntityDefinition CreateDefinition()
     {
       return new Table(this);
     }
 
     internal Table GetTable(string nativeName)
     {
-      return (Table)GetNode(nativeName);
+      return (Table)AddObject(nativeName);
     }
     /// <summary>
     /// The Flag value is only set here. What it controls lies outside this class. Unlike AddTable,
@@ -39,7 +39,7 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     internal Table GetTableAndSetFlag(string nativeName, bool flag)
     {
-      Table table = (Table)GetNode(nativeName);
+      Table table = (Table)AddObject(nativeName);
       table.Flag = flag;
       return table;
     }
@@ -49,16 +49,16 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     internal Table AddTable(string nativeName, bool flag = false)
     {
-      Table table = (Table)GetNode(nativeName);
+      Table table = (Table)AddObject(nativeName);
       table.IsSelectable = true;
-      table.IsCreateable = false;
-      table.IsUpdateable = false;
+      table.IsInsertable = false;
+      table.IsUpdatable = false;
       table.IsDeletable = false;
       table.Flag = flag;
       return table;
     }
 
-    protected override void DefineTables()
+    protected override void PopulateObjects()
     {
       // Campaigns is only flagged. Its select and write permissions are left as they already are
       // on the node.
@@ -92,7 +92,7 @@ namespace Devart.Data.MailChimpV2
     /// A table name without a case here throws NotSupportedException. Images and Files share one
     /// column layout.
     /// </summary>
-    protected override void DefineTableColumns(EntityDefinition node)
+    protected override void PopulateObject(EntityDefinition node)
     {
       switch (node.Name)
       {
@@ -178,20 +178,20 @@ namespace Devart.Data.MailChimpV2
 
       // A folder id links templates, campaigns and A/B campaigns through their FolderId column.
       // Each detail here must match a GetMasterTable("Folders") call on the detail side.
-      ForeignKeyInfo detail = table.CreateDetail("Templates");
-      detail.AddColumn(folderId);
-      detail.DetailName = "Templates";
-      detail.MasterName = "FolderId";
+      ForeignKeyInfo detail = table.AddIndex("Templates");
+      detail.ReferencedTable = folderId;
+      detail.ParentColumn = "Templates";
+      detail.ReferencedColumn = "FolderId";
 
-      detail = table.CreateDetail("Campaigns");
-      detail.AddColumn(folderId);
-      detail.DetailName = "Campaigns";
-      detail.MasterName = "FolderId";
+      detail = table.AddIndex("Campaigns");
+      detail.ReferencedTable = folderId;
+      detail.ParentColumn = "Campaigns";
+      detail.ReferencedColumn = "FolderId";
 
-      detail = table.CreateDetail("ABTestingCampaigns");
-      detail.AddColumn(folderId);
-      detail.DetailName = "ABTestingCampaigns";
-      detail.MasterName = "FolderId";
+      detail = table.AddIndex("ABTestingCampaigns");
+      detail.ReferencedTable = folderId;
+      detail.ParentColumn = "ABTestingCampaigns";
+      detail.ReferencedColumn = "FolderId";
 
       MailChimpField col = this.MakeUpdateable(table, "Name", "name",
         MailChimpNativeType.String, FilterOperation.None, 100, true);
@@ -221,40 +221,40 @@ namespace Devart.Data.MailChimpV2
       MailChimpField campaignId = this.AddColumn(table, "Id", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
 
-      ForeignKeyInfo detail = table.CreateDetail("Conversations");
-      detail.AddColumn(campaignId);
-      detail.DetailName = "Conversations";
-      detail.MasterName = "CampaignId";
+      ForeignKeyInfo detail = table.AddIndex("Conversations");
+      detail.ReferencedTable = campaignId;
+      detail.ParentColumn = "Conversations";
+      detail.ReferencedColumn = "CampaignId";
 
-      detail = table.CreateDetail("SentTo");
-      detail.AddColumn(campaignId);
-      detail.DetailName = "SentTo";
-      detail.MasterName = "CampaignId";
+      detail = table.AddIndex("SentTo");
+      detail.ReferencedTable = campaignId;
+      detail.ParentColumn = "SentTo";
+      detail.ReferencedColumn = "CampaignId";
 
-      detail = table.CreateDetail("Opened");
-      detail.AddColumn(campaignId);
-      detail.DetailName = "Opened";
-      detail.MasterName = "CampaignId";
+      detail = table.AddIndex("Opened");
+      detail.ReferencedTable = campaignId;
+      detail.ParentColumn = "Opened";
+      detail.ReferencedColumn = "CampaignId";
 
-      detail = table.CreateDetail("NotOpened");
-      detail.AddColumn(campaignId);
-      detail.DetailName = "NotOpened";
-      detail.MasterName = "CampaignId";
+      detail = table.AddIndex("NotOpened");
+      detail.ReferencedTable = campaignId;
+      detail.ParentColumn = "NotOpened";
+      detail.ReferencedColumn = "CampaignId";
 
-      detail = table.CreateDetail("BounceMessages");
-      detail.AddColumn(campaignId);
-      detail.DetailName = "BounceMessages";
-      detail.MasterName = "CampaignId";
+      detail = table.AddIndex("BounceMessages");
+      detail.ReferencedTable = campaignId;
+      detail.ParentColumn = "BounceMessages";
+      detail.ReferencedColumn = "CampaignId";
 
-      detail = table.CreateDetail("Clicked");
-      detail.AddColumn(campaignId);
-      detail.DetailName = "Clicked";
-      detail.MasterName = "CampaignId";
+      detail = table.AddIndex("Clicked");
+      detail.ReferencedTable = campaignId;
+      detail.ParentColumn = "Clicked";
+      detail.ReferencedColumn = "CampaignId";
 
-      detail = table.CreateDetail("ClickedMembers");
-      detail.AddColumn(campaignId);
-      detail.DetailName = "ClickedMembers";
-      detail.MasterName = "CampaignId";
+      detail = table.AddIndex("ClickedMembers");
+      detail.ReferencedTable = campaignId;
+      detail.ParentColumn = "ClickedMembers";
+      detail.ReferencedColumn = "CampaignId";
 
       MailChimpField col = this.AddColumn(table, "WebId", "web_id",
        MailChimpNativeType.Long, FilterOperation.None, 100);
@@ -264,24 +264,24 @@ namespace Devart.Data.MailChimpV2
       col = this.MakeUpdateable(table, "ListId", "list_id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
       col.Nullable = true;
-      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "FolderId", "folder_id",
        MailChimpNativeType.Long, FilterOperation.Equal, 100, false);
-      masterTable = table.GetMasterTable("Folders");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Folders";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("Folders");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Folders";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "TemplateId", "template_id",
         MailChimpNativeType.Long, FilterOperation.None, 100, false);
-      masterTable = table.GetMasterTable("Templates");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Templates";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("Templates");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Templates";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "ParentId", "parent_id",
         MailChimpNativeType.String, FilterOperation.Equal, 100);
@@ -486,24 +486,24 @@ namespace Devart.Data.MailChimpV2
       col = this.AddColumn(table, "ListId", "list_id", "recipients",
        MailChimpNativeType.String, false, 100);
       col.Nullable = true;
-      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "FolderId", "folder_id", "settings",
        MailChimpNativeType.Long, false, 100);
-      masterTable = table.GetMasterTable("Folders");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Folders";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("Folders");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Folders";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "TemplateId", "template_id", "settings",
          MailChimpNativeType.Long, false, 100);
-      masterTable = table.GetMasterTable("Templates");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Templates";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("Templates");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Templates";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "UseConversation", "use_conversation", "settings",
         MailChimpNativeType.Boolean, true, 100);
@@ -563,25 +563,25 @@ namespace Devart.Data.MailChimpV2
       MailChimpField listMemberId = this.AddColumn(table, "Id", "leid",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
 
-      ForeignKeyInfo detail = table.CreateDetail("SentTo");
-      detail.AddColumn(listMemberId);
-      detail.DetailName = "SentTo";
-      detail.MasterName = "ListMemberId";
+      ForeignKeyInfo detail = table.AddIndex("SentTo");
+      detail.ReferencedTable = listMemberId;
+      detail.ParentColumn = "SentTo";
+      detail.ReferencedColumn = "ListMemberId";
 
-      detail = table.CreateDetail("Opened");
-      detail.AddColumn(listMemberId);
-      detail.DetailName = "Opened";
-      detail.MasterName = "ListMemberId";
+      detail = table.AddIndex("Opened");
+      detail.ReferencedTable = listMemberId;
+      detail.ParentColumn = "Opened";
+      detail.ReferencedColumn = "ListMemberId";
 
-      detail = table.CreateDetail("NotOpened");
-      detail.AddColumn(listMemberId);
-      detail.DetailName = "NotOpened";
-      detail.MasterName = "ListMemberId";
+      detail = table.AddIndex("NotOpened");
+      detail.ReferencedTable = listMemberId;
+      detail.ParentColumn = "NotOpened";
+      detail.ReferencedColumn = "ListMemberId";
 
-      detail = table.CreateDetail("BounceMessages");
-      detail.AddColumn(listMemberId);
-      detail.DetailName = "BounceMessages";
-      detail.MasterName = "ListMemberId";
+      detail = table.AddIndex("BounceMessages");
+      detail.ReferencedTable = listMemberId;
+      detail.ParentColumn = "BounceMessages";
+      detail.ReferencedColumn = "ListMemberId";
 
       MailChimpField col = this.MakeUpdateable(table, "Email", "email",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
@@ -594,10 +594,10 @@ namespace Devart.Data.MailChimpV2
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
       col.UniqueKeyName = "UK_" + table.Name;
 
-      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "EmailType", "email_type", MailChimpNativeType.Enum, FilterOperation.None, 10, false);
       col.EnumValues = new EnumValue[] {
@@ -950,10 +950,10 @@ namespace Devart.Data.MailChimpV2
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
       col.Required = true;
       col.Createable = true;
-      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "Tag", "tag",
         MailChimpNativeType.String, FilterOperation.None, 10, true);
@@ -1016,10 +1016,10 @@ namespace Devart.Data.MailChimpV2
 
       MailChimpField col = this.MakeUpdateable(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
-      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.MakeUpdateable(table, "Match", "match",
         MailChimpNativeType.Enum, FilterOperation.None, 10, true);
@@ -1046,10 +1046,10 @@ namespace Devart.Data.MailChimpV2
 
       MailChimpField col = this.MakeUpdateable(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
-      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       this.AddColumn(table, "MemberCount", "member_count",
         MailChimpNativeType.Long, FilterOperation.None, 100);
@@ -1066,17 +1066,17 @@ namespace Devart.Data.MailChimpV2
       MailChimpField id = this.AddColumn(table, "Id", "id",
         MailChimpNativeType.Long, FilterOperation.None, -1, true);
 
-      ForeignKeyInfo detail = table.CreateDetail("InterestGroups");
-      detail.AddColumn(id);
-      detail.DetailName = "InterestGroups";
-      detail.MasterName = "GroupingId";
+      ForeignKeyInfo detail = table.AddIndex("InterestGroups");
+      detail.ReferencedTable = id;
+      detail.ParentColumn = "InterestGroups";
+      detail.ReferencedColumn = "GroupingId";
 
       MailChimpField col = this.MakeUpdateable(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
-      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       this.MakeUpdateable(table, "Name", "name",
         MailChimpNativeType.String, FilterOperation.None, 100, true);
@@ -1102,10 +1102,10 @@ namespace Devart.Data.MailChimpV2
       groupingId.Primary = true;
       groupingId.Updateable = false;
 
-      ForeignKeyInfo masterTable = table.GetMasterTable("InterestGroupings");
-      masterTable.AddColumn(groupingId);
-      masterTable.DetailName = "InterestGroupings";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("InterestGroupings");
+      masterTable.ReferencedTable = groupingId;
+      masterTable.ParentColumn = "InterestGroupings";
+      masterTable.ReferencedColumn = "Id";
 
       MailChimpField name = this.MakeUpdateable(table, "Name", "name",
       MailChimpNativeType.String, FilterOperation.None, 100, true);
@@ -1114,10 +1114,10 @@ namespace Devart.Data.MailChimpV2
 
       MailChimpField col = this.MakeUpdateable(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
-      masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "Bit", "bit",
         MailChimpNativeType.String, FilterOperation.None, 100);
@@ -1132,65 +1132,65 @@ namespace Devart.Data.MailChimpV2
       MailChimpField listId = this.AddColumn(table, "Id", "id",
         MailChimpNativeType.String, FilterOperation.None, 100, true);
 
-      ForeignKeyInfo detail = table.CreateDetail("Campaigns");
-      detail.AddColumn(listId);
-      detail.DetailName = "Campaigns";
-      detail.MasterName = "ListId";
+      ForeignKeyInfo detail = table.AddIndex("Campaigns");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "Campaigns";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("ABTestingCampaigns");
-      detail.AddColumn(listId);
-      detail.DetailName = "ABTestingCampaigns";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("ABTestingCampaigns");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "ABTestingCampaigns";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("ListMembers");
-      detail.AddColumn(listId);
-      detail.DetailName = "ListMembers";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("ListMembers");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "ListMembers";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("SavedSegments");
-      detail.AddColumn(listId);
-      detail.DetailName = "SavedSegments";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("SavedSegments");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "SavedSegments";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("StaticSegments");
-      detail.AddColumn(listId);
-      detail.DetailName = "StaticSegments";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("StaticSegments");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "StaticSegments";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("InterestGroupings");
-      detail.AddColumn(listId);
-      detail.DetailName = "InterestGroupings";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("InterestGroupings");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "InterestGroupings";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("InterestGroups");
-      detail.AddColumn(listId);
-      detail.DetailName = "InterestGroups";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("InterestGroups");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "InterestGroups";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("Conversations");
-      detail.AddColumn(listId);
-      detail.DetailName = "Conversations";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("Conversations");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "Conversations";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("ListMergeFields");
-      detail.AddColumn(listId);
-      detail.DetailName = "ListMergeFields";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("ListMergeFields");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "ListMergeFields";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("Locations");
-      detail.AddColumn(listId);
-      detail.DetailName = "Locations";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("Locations");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "Locations";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("VIPs");
-      detail.AddColumn(listId);
-      detail.DetailName = "VIPs";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("VIPs");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "VIPs";
+      detail.ReferencedColumn = "ListId";
 
-      detail = table.CreateDetail("ClickedMembers");
-      detail.AddColumn(listId);
-      detail.DetailName = "ClickedMembers";
-      detail.MasterName = "ListId";
+      detail = table.AddIndex("ClickedMembers");
+      detail.ReferencedTable = listId;
+      detail.ParentColumn = "ClickedMembers";
+      detail.ReferencedColumn = "ListId";
 
       this.AddColumn(table, "Name", "name",
         MailChimpNativeType.String, FilterOperation.None, 100);
@@ -1257,15 +1257,15 @@ namespace Devart.Data.MailChimpV2
       MailChimpField templateId = AddColumn(table, "Id", "id",
         MailChimpNativeType.Long, FilterOperation.None, -1, true);
 
-      ForeignKeyInfo detail = table.CreateDetail("Campaigns");
-      detail.AddColumn(templateId);
-      detail.DetailName = "Campaigns";
-      detail.MasterName = "TemplateId";
+      ForeignKeyInfo detail = table.AddIndex("Campaigns");
+      detail.ReferencedTable = templateId;
+      detail.ParentColumn = "Campaigns";
+      detail.ReferencedColumn = "TemplateId";
 
-      detail = table.CreateDetail("ABTestingCampaigns");
-      detail.AddColumn(templateId);
-      detail.DetailName = "ABTestingCampaigns";
-      detail.MasterName = "TemplateId";
+      detail = table.AddIndex("ABTestingCampaigns");
+      detail.ReferencedTable = templateId;
+      detail.ParentColumn = "ABTestingCampaigns";
+      detail.ReferencedColumn = "TemplateId";
 
       this.MakeUpdateable(table, "Name", "name",
         MailChimpNativeType.String, FilterOperation.None, 50, true);
@@ -1284,10 +1284,10 @@ namespace Devart.Data.MailChimpV2
       col = this.AddColumn(table, "EditSource", "edit_source", MailChimpNativeType.Boolean, FilterOperation.None, 100);
       col = this.AddColumn(table, "FolderId", "folder_id",
         MailChimpNativeType.Long, FilterOperation.Equal, 100, false);
-      ForeignKeyInfo masterTable = table.GetMasterTable("Folders");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Folders";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Folders");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Folders";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "Html", "html", MailChimpNativeType.String, FilterOperation.None, int.MaxValue, false);
     }
@@ -1300,10 +1300,10 @@ namespace Devart.Data.MailChimpV2
       col.Nullable = false;
       col.Primary = true;
 
-      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "CountryCode", "cc",
         MailChimpNativeType.String, FilterOperation.None, 100);
@@ -1325,10 +1325,10 @@ namespace Devart.Data.MailChimpV2
         MailChimpNativeType.String, FilterOperation.Equal, 100);
       col.Nullable = false;
 
-      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "Type", "type",
         MailChimpNativeType.Enum, FilterOperation.None, 10);
@@ -1345,25 +1345,25 @@ namespace Devart.Data.MailChimpV2
     private void CreateConversations(Table table)
     {
       MailChimpField id = this.AddColumn(table, "Id", "unique_id", MailChimpNativeType.String, FilterOperation.None, 100, true);
-      ForeignKeyInfo detail = table.CreateDetail("ConversationMessages");
-      detail.AddColumn(id);
-      detail.DetailName = "ConversationMessages";
-      detail.MasterName = "ConversationId";
+      ForeignKeyInfo detail = table.AddIndex("ConversationMessages");
+      detail.ReferencedTable = id;
+      detail.ParentColumn = "ConversationMessages";
+      detail.ReferencedColumn = "ConversationId";
 
       this.AddColumn(table, "MessageCount", "message_count", MailChimpNativeType.Long, FilterOperation.None, 100);
       MailChimpField col = this.AddColumn(table, "CampaignId", "campaign_id",
         MailChimpNativeType.String, FilterOperation.Equal, 100);
-      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Campaigns";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Campaigns");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Campaigns";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "ListId", "list_id",
         MailChimpNativeType.String, FilterOperation.Equal, 100);
-      masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       this.AddColumn(table, "UnreadMessages", "unread_messages", MailChimpNativeType.Long, FilterOperation.None, 100);
       this.AddColumn(table, "FromLabel", "from_label", MailChimpNativeType.String, FilterOperation.None, 100);
@@ -1388,10 +1388,10 @@ namespace Devart.Data.MailChimpV2
       col.Nullable = false;
       col.SupportedFilterOperation = FilterOperation.Equal;
 
-      ForeignKeyInfo masterTable = table.GetMasterTable("Conversations");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Conversations";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Conversations");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Conversations";
+      masterTable.ReferencedColumn = "Id";
 
       this.AddColumn(table, "FromLabel", "from_label", MailChimpNativeType.String, FilterOperation.None, 100);
       this.AddColumn(table, "FromEmail", "from_email", MailChimpNativeType.String, FilterOperation.None, 100);
@@ -1407,10 +1407,10 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = this.AddColumn(table, "ListId", "list_id",
         MailChimpNativeType.String, FilterOperation.Equal, 100);
       col.Nullable = false;
-      ForeignKeyInfo masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       this.AddColumn(table, "ListName", "list_name", MailChimpNativeType.String, FilterOperation.None, 100);
       this.AddColumn(table, "Email", "email", MailChimpNativeType.String, FilterOperation.None, 100);
@@ -1438,10 +1438,10 @@ namespace Devart.Data.MailChimpV2
       // CampaignId reads the API field "id". Most report tables follow the same pattern.
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equal, 100);
       col.Nullable = false;
-      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Campaigns";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Campaigns");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Campaigns";
+      masterTable.ReferencedColumn = "Id";
 
       // The member email and leid come from the nested "member" object and are read-only.
       col = this.AddColumn(table,
@@ -1451,10 +1451,10 @@ namespace Devart.Data.MailChimpV2
       col = this.AddColumn(table,
         "ListMemberId", "leid", "member", MailChimpNativeType.String, true, 100);
       col.Nullable = true;
-      masterTable = table.GetMasterTable("ListMembers");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "ListMembers";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("ListMembers");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "ListMembers";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "Status", "status",
         MailChimpNativeType.Enum, FilterOperation.Equal, 100);
@@ -1480,10 +1480,10 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100);
       col.Nullable = false;
-      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Campaigns";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Campaigns");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Campaigns";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table,
         "Email", "email", "member", MailChimpNativeType.String, true, 100);
@@ -1493,10 +1493,10 @@ namespace Devart.Data.MailChimpV2
         "ListMemberId", "leid", "member", MailChimpNativeType.String, true, 100);
       col.Nullable = true;
 
-      masterTable = table.GetMasterTable("ListMembers");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "ListMembers";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("ListMembers");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "ListMembers";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "Opens", "opens", MailChimpNativeType.Long, FilterOperation.None, 100);
     }
@@ -1506,10 +1506,10 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100);
       col.Nullable = false;
-      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Campaigns";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Campaigns");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Campaigns";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "Email", "email", MailChimpNativeType.String,
         FilterOperation.None, 100, false);
@@ -1519,10 +1519,10 @@ namespace Devart.Data.MailChimpV2
         FilterOperation.None, 100, false);
       col.Nullable = true;
 
-      masterTable = table.GetMasterTable("ListMembers");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "ListMembers";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("ListMembers");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "ListMembers";
+      masterTable.ReferencedColumn = "Id";
     }
 
     private void CreateBounceMessages(Table table)
@@ -1530,10 +1530,10 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100);
       col.Nullable = false;
-      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Campaigns";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Campaigns");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Campaigns";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table,
         "Email", "email", "member", MailChimpNativeType.String, true, 100);
@@ -1543,10 +1543,10 @@ namespace Devart.Data.MailChimpV2
         "ListMemberId", "leid", "member", MailChimpNativeType.String, true, 100);
       col.Nullable = true;
 
-      masterTable = table.GetMasterTable("ListMembers");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "ListMembers";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("ListMembers");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "ListMembers";
+      masterTable.ReferencedColumn = "Id";
 
       // The bounce date filter supports only GreaterOrEqual.
       this.AddColumn(table, "Date", "date", MailChimpNativeType.Date,
@@ -1559,17 +1559,17 @@ namespace Devart.Data.MailChimpV2
       // LinkId is the key of Clicked and is inherited by ClickedMembers.
       MailChimpField linkId = this.AddColumn(table, "LinkId", "id", MailChimpNativeType.String,
         FilterOperation.None, 100, true);
-      ForeignKeyInfo detail = table.CreateDetail("ClickedMembers");
-      detail.AddColumn(linkId);
-      detail.DetailName = "ClickedMembers";
-      detail.MasterName = "LinkId";
+      ForeignKeyInfo detail = table.AddIndex("ClickedMembers");
+      detail.ReferencedTable = linkId;
+      detail.ParentColumn = "ClickedMembers";
+      detail.ReferencedColumn = "LinkId";
 
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100, false);
-      ForeignKeyInfo masterTable = table.GetMasterTable("Campaigns");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Campaigns";
-      masterTable.MasterName = "Id";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Campaigns");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Campaigns";
+      masterTable.ReferencedColumn = "Id";
 
       this.AddColumn(table, "Url", "url", MailChimpNativeType.String, FilterOperation.None, 255, false);
       this.AddColumn(table, "TotalClicks", "total_clicks", MailChimpNativeType.Long, FilterOperation.None, 100, false);
@@ -1584,10 +1584,10 @@ namespace Devart.Data.MailChimpV2
       // ClickedMembers is keyed by LinkId, which points back to its Clicked row.
       MailChimpField linkId = this.AddColumn(table, "LinkId", "id", MailChimpNativeType.String,
         FilterOperation.None, 100, true);
-      ForeignKeyInfo masterTable = table.GetMasterTable("Clicked");
-      masterTable.AddColumn(linkId);
-      masterTable.DetailName = "Clicked";
-      masterTable.MasterName = "LinkId";
+      ForeignKeyInfo masterTable = table.AddUniqueKey("Clicked");
+      masterTable.ReferencedTable = linkId;
+      masterTable.ParentColumn = "Clicked";
+      masterTable.ReferencedColumn = "LinkId";
 
       this.AddColumn(table, "Email", "email_address", MailChimpNativeType.String,
         FilterOperation.None, 100, true);
@@ -1595,17 +1595,17 @@ namespace Devart.Data.MailChimpV2
       // CampaignId reads the same API field "id" as LinkId. Each property keeps its own column.
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
        FilterOperation.Equal, 100, false);
-      masterTable = table.GetMasterTable("Campaigns");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Campaigns";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("Campaigns");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Campaigns";
+      masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "ListId", "list_id", MailChimpNativeType.String,
         FilterOperation.None, 100, false);
-      masterTable = table.GetMasterTable("Lists");
-      masterTable.AddColumn(col);
-      masterTable.DetailName = "Lists";
-      masterTable.MasterName = "Id";
+      masterTable = table.AddUniqueKey("Lists");
+      masterTable.ReferencedTable = col;
+      masterTable.ParentColumn = "Lists";
+      masterTable.ReferencedColumn = "Id";
 
       this.AddColumn(table, "TotalClicks", "clicks", MailChimpNativeType.Long,
         FilterOperation.None, 100, false);
@@ -1656,7 +1656,7 @@ namespace Devart.Data.MailChimpV2
       int length = 100, bool primaryKey = false)
     {
 
-      MailChimpField col = table.GetColumn(propertyName);
+      MailChimpField col = (MailChimpField)table.AddField(propertyName);
       col.ApiName = apiName;
 
       col.NativeType = (int)type;

@@ -12,26 +12,26 @@ namespace Devart.Data.MailChimpV2
   /// Update command for the email marketing tables; returned rows are never supported and some
   /// tables limit which fields can act as keys.
   /// </summary>
-  internal sealed class MailChimpUpdateCommand : UpdateCommand2<Release, ExpressionBase>
+  internal sealed class MailChimpUpdateCommand : UpdateCommand2<IMailChimpConnection, ExpressionBase>
   {
-    internal MailChimpUpdateCommand(Release session, SqlUpdate update)
+    internal MailChimpUpdateCommand(IMailChimpConnection session, SqlUpdate update)
       : base(session, update)
     {
     }
 
-    protected override IDataReaderCore CreateStatementExecutor(SqlUpdate updateNode)
+    protected override IDataReaderCore CreateSelectForStatement(SqlUpdate updateNode)
     {
       return new UpdateExecutor(this, updateNode);
     }
 
-    private sealed class UpdateExecutor : UpdateCommand2<Release, ExpressionBase>.KeyFilterBase
+    private sealed class UpdateExecutor : UpdateCommand2<IMailChimpConnection, ExpressionBase>.KeyFilterBase
     {
       internal UpdateExecutor(MailChimpUpdateCommand decoder, SqlUpdate update)
       : base(decoder.Session, update)
       {
       }
 
-      protected override ExpressionBase BuildUpdateRequest(SqlUpdate updateNode, IParameterCollection outputParameters)
+      protected override ExpressionBase CreateResult(SqlUpdate updateNode, IParameterCollection outputParameters)
       {
         return RequestFactory.BuildRequest(Table, (SqlDmlStatement)updateNode, outputParameters);      
       }
@@ -40,7 +40,7 @@ namespace Devart.Data.MailChimpV2
       /// Each call issues one request chain for one row, so it always reports exactly one row
       /// affected.
       /// </summary>
-      protected override IDataRecordReader ExecuteUpdate(IParameterCollection outputParameters)
+      protected override IDataRecordReader ReadResult(IParameterCollection outputParameters)
       {      
         // The check runs before any request, so nothing is sent when returned rows are asked for.
         if (Returning)
@@ -50,7 +50,7 @@ namespace Devart.Data.MailChimpV2
         return new RowsAffectedResult(1);
       }
 
-      protected override IDataRecordReader ExecuteBatchUpdate(BatchCommandContext outputParametersArray)
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection outputParametersArray)
       {
         if (Returning)
           throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", Table.Name));
@@ -121,7 +121,7 @@ namespace Devart.Data.MailChimpV2
     /// Folders limit key fields to the primary keys plus Type. The four list-scoped tables use the
     /// primary keys plus ListId. Table names are matched ignoring case.
     /// </summary>
-    protected override ColumnMetadata[] GetFieldsForTable(ISchemaProvider table)
+    protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table)
     {
       if (String.Equals(table.Name, "folders", StringComparison.InvariantCultureIgnoreCase))
         return table.Fields.Where(column => column.Primary || ((MailChimpField)column).Name == "Type").ToArray();

@@ -94,7 +94,7 @@ namespace Devart.Data.MailChimpV2
                     apiName = "created_before";
                 }
                 request.f(apiName);
-                this.WriteFilterValue((IParamWriter) request, filter);
+                this.WriteFilterValue((JsonPayloadWriter) request, filter);
               }
               // Every filter object ends with exact=true, including filters that only have date
               // bounds.
@@ -133,7 +133,7 @@ namespace Devart.Data.MailChimpV2
             // The folder Type comes from a filter if there is one. Otherwise two fixed rows are
             // produced, "campaign" and "template", so folders/list runs once for each type.
             FilterClause folderTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Type"));
-            JsonObjectRequest folderTypeSource = new JsonObjectRequest();
+            JsonPayloadWriter folderTypeSource = new JsonPayloadWriter();
             if (folderTypeFilter != null)
               this.SetFilterValue(folderTypeSource, folderTypeFilter);
             else
@@ -178,7 +178,7 @@ namespace Devart.Data.MailChimpV2
                     apiName = "sendtime_end";
                 }
                 request.f(apiName);
-                this.WriteFilterValue((IParamWriter) request, filter);
+                this.WriteFilterValue((JsonPayloadWriter) request, filter);
               }
               request.f("exact");
               request.b((object) true, DbType.Boolean, null);
@@ -341,7 +341,7 @@ namespace Devart.Data.MailChimpV2
             {
               string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
               request.f(apiName);
-              this.WriteFilterValue((IParamWriter) request, filter);
+              this.WriteFilterValue((JsonPayloadWriter) request, filter);
             }
             request.l();
             request.l();
@@ -381,7 +381,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase memberListSource;
             if (memberListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, memberListFilter);
               memberListSource = (ExpressionBase) listIdRequest;
             }
@@ -420,12 +420,12 @@ namespace Devart.Data.MailChimpV2
               if (memberIdFilter != null)
               {
                 memberInfoRequest.f("leid");
-                this.WriteFilterValue((IParamWriter) memberInfoRequest, memberIdFilter);
+                this.WriteFilterValue((JsonPayloadWriter) memberInfoRequest, memberIdFilter);
               }
               else
               {
                 memberInfoRequest.f("email");
-                this.WriteFilterValue((IParamWriter) memberInfoRequest, memberEmailFilter);
+                this.WriteFilterValue((JsonPayloadWriter) memberInfoRequest, memberEmailFilter);
               }
               memberInfoRequest.l();
               memberInfoRequest.m();
@@ -455,7 +455,7 @@ namespace Devart.Data.MailChimpV2
                 if (memberStatusFilter != null)
                 {
                   membersRequest.f("status");
-                  this.WriteFilterValue((IParamWriter) membersRequest, memberStatusFilter);
+                  this.WriteFilterValue((JsonPayloadWriter) membersRequest, memberStatusFilter);
                 }
                 else
                 {
@@ -486,7 +486,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase mergeFieldsSource;
             if (mergeFieldsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, mergeFieldsListFilter);
               mergeFieldsSource = (ExpressionBase) listIdRequest;
             }
@@ -514,7 +514,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase savedSegmentsSource;
             if (savedSegmentsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, savedSegmentsListFilter);
               savedSegmentsSource = (ExpressionBase) listIdRequest;
             }
@@ -542,7 +542,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase staticSegmentsSource;
             if (staticSegmentsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, staticSegmentsListFilter);
               staticSegmentsSource = (ExpressionBase) listIdRequest;
             }
@@ -571,7 +571,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase groupingsSource;
             if (groupingsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, groupingsListFilter);
               groupingsSource = (ExpressionBase) listIdRequest;
             }
@@ -600,7 +600,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase groupsSource;
             if (groupsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, groupsListFilter);
               groupsSource = (ExpressionBase) listIdRequest;
             }
@@ -626,7 +626,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase locationsSource;
             if (locationsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, locationsListFilter);
               locationsSource = (ExpressionBase) listIdRequest;
             }
@@ -650,7 +650,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase clientsSource;
             if (clientsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, clientsListFilter);
               clientsSource = (ExpressionBase) listIdRequest;
             }
@@ -683,7 +683,7 @@ namespace Devart.Data.MailChimpV2
             {
               string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
               request.f(apiName);
-              this.WriteFilterValue((IParamWriter) request, filter);
+              this.WriteFilterValue((JsonPayloadWriter) request, filter);
             }
             this.AddLimit(request, select.Limit);
             request.l();
@@ -698,7 +698,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase conversationSource;
             if (conversationFilter != null)
             {
-              JsonObjectRequest conversationIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter conversationIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(conversationIdRequest, conversationFilter);
               conversationSource = (ExpressionBase) conversationIdRequest;
             }
@@ -737,7 +737,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase sentToSource;
             if (sentToCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, sentToCampaignFilter);
               sentToSource = (ExpressionBase) campaignIdRequest;
             }
@@ -763,7 +763,7 @@ namespace Devart.Data.MailChimpV2
             if (sentToStatusFilter != null)
             {
               request.f("status");
-              this.WriteFilterValue((IParamWriter) request, sentToStatusFilter);
+              this.WriteFilterValue((JsonPayloadWriter) request, sentToStatusFilter);
             }
             // The report request pages with the default paging parameter names, separate from the
             // ":campaigns_" names of the campaign source.
@@ -786,7 +786,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase openedSource;
             if (openedCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, openedCampaignFilter);
               openedSource = (ExpressionBase) campaignIdRequest;
             }
@@ -826,7 +826,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase notOpenedSource;
             if (notOpenedCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, notOpenedCampaignFilter);
               notOpenedSource = (ExpressionBase) campaignIdRequest;
             }
@@ -866,7 +866,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase bounceSource;
             if (bounceCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, bounceCampaignFilter);
               bounceSource = (ExpressionBase) campaignIdRequest;
             }
@@ -893,7 +893,7 @@ namespace Devart.Data.MailChimpV2
             if (bounceDateFilter != null)
             {
               request.f("since");
-              this.WriteFilterValue((IParamWriter) request, bounceDateFilter);
+              this.WriteFilterValue((JsonPayloadWriter) request, bounceDateFilter);
             }
             this.AddPaging(request);
             request.l();
@@ -919,7 +919,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase clickedSource;
             if (clickedCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, clickedCampaignFilter);
               clickedSource = (ExpressionBase) campaignIdRequest;
             }
@@ -956,7 +956,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase clickedMembersSource;
             if (clickedMembersCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, clickedMembersCampaignFilter);
               clickedMembersSource = (ExpressionBase) campaignIdRequest;
             }
@@ -1045,12 +1045,12 @@ namespace Devart.Data.MailChimpV2
           if (listIdFilter != null)
           {
             request.f("list_id");
-            this.WriteFilterValue((IParamWriter) request, listIdFilter);
+            this.WriteFilterValue((JsonPayloadWriter) request, listIdFilter);
           }
           if (listNameFilter != null)
           {
             request.f("list_name");
-            this.WriteFilterValue((IParamWriter) request, listNameFilter);
+            this.WriteFilterValue((JsonPayloadWriter) request, listNameFilter);
           }
           request.f("exact");
           request.b((object) true, DbType.Boolean, null);
@@ -1184,7 +1184,7 @@ namespace Devart.Data.MailChimpV2
             request.ReturningIdColumnName = "id";
             request.f("type");
             // First throws when the column is absent, so a campaign insert must supply Type.
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
             request.f("options");
             request.j();
             // Analytics is wrapped as a nested object with a "google" key, not sent as a plain
@@ -1195,20 +1195,20 @@ namespace Devart.Data.MailChimpV2
               request.f(analytics.Key.ApiName);
               request.j();
               request.f("google");
-              this.WriteValue((IParamWriter) request, analytics);
+              this.WriteValue((JsonPayloadWriter) request, analytics);
               request.l();
             }
             // Complex types, the two content columns and analytics are left out of options.
             // Content is written under "content" below, and analytics was written above.
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.IsComplexType && !string.Equals(entry.Key.Name, "ContentText", StringComparison.OrdinalIgnoreCase) && !string.Equals(entry.Key.Name, "ContentHtml", StringComparison.OrdinalIgnoreCase) && entry.Key.ApiName != "analytics")))
-              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
             request.l();
             request.f("content");
             request.j();
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => string.Equals(entry.Key.Name, "ContentText", StringComparison.OrdinalIgnoreCase) || string.Equals(entry.Key.Name, "ContentHtml", StringComparison.OrdinalIgnoreCase))))
             {
               request.f(pair.Key.ApiName);
-              this.WriteValue((IParamWriter) request, pair);
+              this.WriteValue((JsonPayloadWriter) request, pair);
             }
             request.l();
             break;
@@ -1222,20 +1222,20 @@ namespace Devart.Data.MailChimpV2
               request.b((object) "campaign", DbType.String, null);
             }
             foreach (KeyValuePair<MailChimpField, string> pair in values)
-              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
             break;
           case "templates":
             request.MethodUrl = "templates/add";
             request.ReturningIdColumnName = "template_id";
             foreach (KeyValuePair<MailChimpField, string> pair in values)
-              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
             break;
           case "listmembers":
             request.MethodUrl = "lists/subscribe";
             request.ReturningIdColumnName = "leid";
             // A member insert needs ListId and Email; First throws on either one missing.
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("double_optin");
             // Members are added directly, without double opt-in, and update_existing=false leaves
             // existing subscribers alone.
@@ -1245,7 +1245,7 @@ namespace Devart.Data.MailChimpV2
             request.f("email");
             request.j();
             request.f("email");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email")));
             request.l();
             request.f("merge_vars");
             request.j();
@@ -1255,33 +1255,33 @@ namespace Devart.Data.MailChimpV2
               request.f("mc_location");
               request.j();
               foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "geo")))
-                this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+                this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
               request.l();
             }
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "merges")))
-              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
             // Some member columns have different names inside merge_vars. For example, ip_opt is
             // sent as optin_ip.
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "ip_opt")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "ip_opt"));
-              this.WriteNamedValue((IParamWriter) request, keyValuePair, "optin_ip");
+              this.WriteNamedValue((JsonPayloadWriter) request, keyValuePair, "optin_ip");
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "timestamp_opt")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "timestamp_opt"));
-              this.WriteNamedValue((IParamWriter) request, keyValuePair, "optin_time");
+              this.WriteNamedValue((JsonPayloadWriter) request, keyValuePair, "optin_time");
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "language")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "language"));
-              this.WriteNamedValue((IParamWriter) request, keyValuePair, "mc_language");
+              this.WriteNamedValue((JsonPayloadWriter) request, keyValuePair, "mc_language");
             }
             request.l();
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email_type")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email_type"));
-              this.WriteNamedValue((IParamWriter) request, keyValuePair, "email_type");
+              this.WriteNamedValue((JsonPayloadWriter) request, keyValuePair, "email_type");
             }
             // Without a Status column the insert returns only the leid.
             if (!values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.Name == "Status")))
@@ -1289,7 +1289,7 @@ namespace Devart.Data.MailChimpV2
             KeyValuePair<MailChimpField, string> memberStatusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
             // Status and ListId are returned as a fixed row together with the new leid, because
             // the subscribe call takes neither value back.
-            request.StaticReturning = new JsonObjectRequest();
+            request.StaticReturning = new JsonPayloadWriter();
             request.StaticReturning.a();
             request.StaticReturning.bp9((object) this.context.IndexOf(memberStatusPair.Value), memberStatusPair.Key, (object) null);
             KeyValuePair<MailChimpField, string> memberListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
@@ -1299,19 +1299,19 @@ namespace Devart.Data.MailChimpV2
             request.MethodUrl = "lists/segment-add";
             request.ReturningIdColumnName = "id";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("opts");
             request.j();
             request.f("type");
             request.b((object) "saved", DbType.String, null);
             request.f("name");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Name")));
             request.f("segment_opts");
             request.j();
             // Saved segments need both match and conditions at insert; First throws if either is
             // missing.
-            this.WriteNamedValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match")), "match");
-            this.WriteNamedValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "conditions")), "conditions");
+            this.WriteNamedValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match")), "match");
+            this.WriteNamedValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "conditions")), "conditions");
             request.l();
             request.l();
             break;
@@ -1319,23 +1319,23 @@ namespace Devart.Data.MailChimpV2
             request.MethodUrl = "lists/static-segment-add";
             request.ReturningIdColumnName = "id";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("name");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             break;
           case "interestgroupings":
             request.MethodUrl = "lists/interest-grouping-add";
             request.ReturningIdColumnName = "id";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("name");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             request.f("type");
             // The grouping type defaults to "checkboxes".
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "type")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type"));
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             else
               request.b((object) "checkboxes", DbType.String, null);
@@ -1348,44 +1348,44 @@ namespace Devart.Data.MailChimpV2
           case "interestgroups":
             // This call returns no id column, so ListId, the group name and grouping_id are
             // returned as a fixed row to identify the new group.
-            request.StaticReturning = new JsonObjectRequest();
+            request.StaticReturning = new JsonPayloadWriter();
             request.StaticReturning.a();
             request.MethodUrl = "lists/interest-group-add";
             request.f("id");
             KeyValuePair<MailChimpField, string> groupListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
-            this.WriteValue((IParamWriter) request, groupListPair);
+            this.WriteValue((JsonPayloadWriter) request, groupListPair);
             request.StaticReturning.bp9((object) this.context.IndexOf(groupListPair.Value), groupListPair.Key, (object) null);
             request.f("group_name");
             KeyValuePair<MailChimpField, string> groupNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
-            this.WriteValue((IParamWriter) request, groupNamePair);
+            this.WriteValue((JsonPayloadWriter) request, groupNamePair);
             request.StaticReturning.bp9((object) this.context.IndexOf(groupNamePair.Value), groupNamePair.Key, (object) null);
             request.f("grouping_id");
             KeyValuePair<MailChimpField, string> groupingIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id"));
-            this.WriteValue((IParamWriter) request, groupingIdPair);
+            this.WriteValue((JsonPayloadWriter) request, groupingIdPair);
             request.StaticReturning.bp9((object) this.context.IndexOf(groupingIdPair.Value), groupingIdPair.Key, (object) null);
             break;
           case "listmergefields":
             // ListId and Tag are returned as a fixed row. Together they key the merge field, since
             // the call returns no id.
-            request.StaticReturning = new JsonObjectRequest();
+            request.StaticReturning = new JsonPayloadWriter();
             request.StaticReturning.a();
             request.MethodUrl = "lists/merge-var-add";
             request.f("id");
             KeyValuePair<MailChimpField, string> mergeListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
-            this.WriteValue((IParamWriter) request, mergeListPair);
+            this.WriteValue((JsonPayloadWriter) request, mergeListPair);
             request.StaticReturning.bp9((object) this.context.IndexOf(mergeListPair.Value), mergeListPair.Key, (object) null);
             request.f("tag");
             KeyValuePair<MailChimpField, string> mergeTagPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag"));
-            this.WriteValue((IParamWriter) request, mergeTagPair);
+            this.WriteValue((JsonPayloadWriter) request, mergeTagPair);
             request.StaticReturning.bp9((object) this.context.IndexOf(mergeTagPair.Value), mergeTagPair.Key, (object) null);
             request.f("name");
             KeyValuePair<MailChimpField, string> mergeNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
-            this.WriteValue((IParamWriter) request, mergeNamePair);
+            this.WriteValue((JsonPayloadWriter) request, mergeNamePair);
             request.f("options");
             request.j();
             // Every remaining column is sent as an option.
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name != "ListId" && entry.Key.Name != "Tag" && entry.Key.Name != "Name")))
-              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
             request.l();
             break;
           default:
@@ -1432,7 +1432,7 @@ namespace Devart.Data.MailChimpV2
               optionsRequest.f("apikey");
               optionsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
               optionsRequest.f("cid");
-              this.WriteValue((IParamWriter) optionsRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+              this.WriteValue((JsonPayloadWriter) optionsRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
               optionsRequest.f("name");
               optionsRequest.b((object) "options", DbType.String, null);
               optionsRequest.f("value");
@@ -1442,7 +1442,7 @@ namespace Devart.Data.MailChimpV2
               foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary && !entry.Key.IsComplexType && entry.Key.Name != "ContentText" && entry.Key.Name != "ContentHtml")))
               {
                 optionsRequest.f(pair.Key.ApiName);
-                this.WriteValue((IParamWriter) optionsRequest, pair);
+                this.WriteValue((JsonPayloadWriter) optionsRequest, pair);
               }
               optionsRequest.l();
               optionsRequest.l();
@@ -1458,7 +1458,7 @@ namespace Devart.Data.MailChimpV2
               contentRequest.f("apikey");
               contentRequest.bp9(this.context.IndexOf(":apikey"), null, null);
               contentRequest.f("cid");
-              this.WriteValue((IParamWriter) contentRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+              this.WriteValue((JsonPayloadWriter) contentRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
               contentRequest.f("name");
               contentRequest.b((object) "content", DbType.String, null);
               contentRequest.f("value");
@@ -1468,7 +1468,7 @@ namespace Devart.Data.MailChimpV2
               foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary && entry.Key.Name == "ContentText" || entry.Key.Name == "ContentHtml")))
               {
                 contentRequest.f(pair.Key.ApiName);
-                this.WriteValue((IParamWriter) contentRequest, pair);
+                this.WriteValue((JsonPayloadWriter) contentRequest, pair);
               }
               contentRequest.l();
               contentRequest.l();
@@ -1490,18 +1490,18 @@ namespace Devart.Data.MailChimpV2
             request.MethodUrl = "folders/update";
             request.f("fid");
             // A folder update needs folder_id, name and type all present.
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
             request.f("name");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             request.f("type");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
             request.l();
             this.result = (ExpressionBase) request;
             break;
           case "templates":
             request.MethodUrl = "templates/update";
             request.f("template_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             request.f("values");
             request.j();
             // Every non-key column goes into "values", including WHERE parameters on non-key
@@ -1509,7 +1509,7 @@ namespace Devart.Data.MailChimpV2
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary)))
             {
               request.f(pair.Key.ApiName);
-              this.WriteValue((IParamWriter) request, pair);
+              this.WriteValue((JsonPayloadWriter) request, pair);
             }
             request.l();
             request.l();
@@ -1521,19 +1521,19 @@ namespace Devart.Data.MailChimpV2
             bool fCheckAnyFieldSet = true;
             request.MethodUrl = "lists/update-member";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("email");
             request.j();
             request.f("leid");
             // Members are identified by leid, which comes from the Id key in WHERE.
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
             request.l();
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email_type")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email_type"));
               request.f("email_type");
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             request.f("merge_vars");
             request.j();
@@ -1545,7 +1545,7 @@ namespace Devart.Data.MailChimpV2
               foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "geo")))
               {
                 request.f(pair.Key.ApiName);
-                this.WriteValue((IParamWriter) request, pair);
+                this.WriteValue((JsonPayloadWriter) request, pair);
               }
               request.l();
             }
@@ -1553,7 +1553,7 @@ namespace Devart.Data.MailChimpV2
             {
               fCheckAnyFieldSet = false;
               request.f(pair.Key.ApiName);
-              this.WriteValue((IParamWriter) request, pair);
+              this.WriteValue((JsonPayloadWriter) request, pair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email")))
             {
@@ -1562,28 +1562,28 @@ namespace Devart.Data.MailChimpV2
               // A changed Email is sent as "new-email"; the member itself is still identified by
               // leid.
               request.f("new-email");
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "ip_opt")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "ip_opt"));
               request.f("optin_ip");
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "timestamp_opt")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "timestamp_opt"));
               request.f("optin_time");
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "language")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "language"));
               request.f("mc_language");
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             request.l();
             request.l();
@@ -1593,7 +1593,7 @@ namespace Devart.Data.MailChimpV2
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.Name == "Status")))
             {
               KeyValuePair<MailChimpField, string> statusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
-              request.StaticReturning = new JsonObjectRequest();
+              request.StaticReturning = new JsonPayloadWriter();
               request.StaticReturning.a();
               request.StaticReturning.bp9((object) this.context.IndexOf(statusPair.Value), statusPair.Key, (object) null);
               KeyValuePair<MailChimpField, string> listIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
@@ -1609,9 +1609,9 @@ namespace Devart.Data.MailChimpV2
           case "savedsegments":
             request.MethodUrl = "lists/segment-update";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("seg_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             request.f("opts");
             request.j();
             // Name is optional in the update; without it the opts object holds only segment_opts.
@@ -1619,7 +1619,7 @@ namespace Devart.Data.MailChimpV2
             {
               KeyValuePair<MailChimpField, string> namePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
               request.f("name");
-              this.WriteValue((IParamWriter) request, namePair);
+              this.WriteValue((JsonPayloadWriter) request, namePair);
             }
             request.f("segment_opts");
             request.j();
@@ -1630,12 +1630,12 @@ namespace Devart.Data.MailChimpV2
             {
               KeyValuePair<MailChimpField, string> conditionsPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "conditions"));
               request.f("conditions");
-              this.WriteValue((IParamWriter) request, conditionsPair);
+              this.WriteValue((JsonPayloadWriter) request, conditionsPair);
               request.f("match");
               if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "match")))
               {
                 KeyValuePair<MailChimpField, string> matchPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match"));
-                this.WriteValue((IParamWriter) request, matchPair);
+                this.WriteValue((JsonPayloadWriter) request, matchPair);
               }
               else
                 request.b((object) "all", DbType.String, null);
@@ -1644,7 +1644,7 @@ namespace Devart.Data.MailChimpV2
             {
               request.f("match");
               KeyValuePair<MailChimpField, string> matchPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match"));
-              this.WriteValue((IParamWriter) request, matchPair);
+              this.WriteValue((JsonPayloadWriter) request, matchPair);
             }
             request.l();
             request.l();
@@ -1654,16 +1654,16 @@ namespace Devart.Data.MailChimpV2
           case "staticsegments":
             request.MethodUrl = "lists/segment-update";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("seg_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             request.f("opts");
             request.j();
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "name")))
             {
               request.f("name");
               KeyValuePair<MailChimpField, string> namePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
-              this.WriteValue((IParamWriter) request, namePair);
+              this.WriteValue((JsonPayloadWriter) request, namePair);
             }
             request.l();
             request.l();
@@ -1680,14 +1680,14 @@ namespace Devart.Data.MailChimpV2
               groupingRequest.f("apikey");
               groupingRequest.bp9(this.context.IndexOf(":apikey"), null, null);
               groupingRequest.f("grouping_id");
-              this.WriteValue((IParamWriter) groupingRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+              this.WriteValue((JsonPayloadWriter) groupingRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
               groupingRequest.f("name");
               // Each changed column needs its own interest-grouping-update call, which names one
               // property and its value. The form_field column maps to the property name "type";
               // Name is sent as "name".
               groupingRequest.b((object) (pair.Key.ApiName == "form_field" ? "type" : pair.Key.ApiName), DbType.String, null);
               groupingRequest.f("value");
-              this.WriteValue((IParamWriter) groupingRequest, pair);
+              this.WriteValue((JsonPayloadWriter) groupingRequest, pair);
               groupingRequest.l();
               groupingRequests.Add(groupingRequest);
             }
@@ -1705,28 +1705,28 @@ namespace Devart.Data.MailChimpV2
           case "interestgroups":
             request.MethodUrl = "lists/interest-group-update";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("grouping_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
             request.f("old_name");
             // The first Name pair comes from the WHERE clause, since filter values are added to
             // the list before SET values.
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             request.f("new_name");
             // The new name is the last Name pair and the old name is the first. This works because
             // the WHERE values go into the list before the SET values. For example, UPDATE
             // InterestGroups SET Name=@n WHERE Name=@o gives old_name from @o and new_name from
             // @n. If only one Name is present, both take the same parameter.
-            this.WriteValue((IParamWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             request.l();
             this.result = (ExpressionBase) request;
             break;
           case "listmergefields":
             request.MethodUrl = "lists/merge-var-update";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("tag");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
             request.f("options");
             request.j();
             // Every pair except ListId and Tag goes into options, including Name and any other
@@ -1734,7 +1734,7 @@ namespace Devart.Data.MailChimpV2
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name != "ListId" && entry.Key.Name != "Tag")))
             {
               request.f(pair.Key.ApiName);
-              this.WriteValue((IParamWriter) request, pair);
+              this.WriteValue((JsonPayloadWriter) request, pair);
             }
             // A count above one means Tag appears both in WHERE and in SET. The last pair is then
             // the SET value and goes into options as the new tag. The first pair, sent as the
@@ -1742,7 +1742,7 @@ namespace Devart.Data.MailChimpV2
             if (values.Count<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Tag")) > 1)
             {
               request.f("tag");
-              this.WriteValue((IParamWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
+              this.WriteValue((JsonPayloadWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
             }
             request.l();
             request.l();
@@ -1770,31 +1770,31 @@ namespace Devart.Data.MailChimpV2
           case "campaigns":
             request.MethodUrl = "campaigns/delete";
             request.f("cid");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "folders":
             request.MethodUrl = "folders/del";
             request.f("fid");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
             // Folder deletion needs the folder type as well as the id.
             request.f("type");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
             break;
           case "templates":
             request.MethodUrl = "templates/del";
             request.f("template_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "listmembers":
             // A member is deleted through unsubscribe with delete_member=true, and with no goodbye
             // or notification emails.
             request.MethodUrl = "lists/unsubscribe";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("email");
             request.j();
             request.f("leid");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
             request.l();
             request.f("delete_member");
             request.b((object) true, DbType.Boolean, null);
@@ -1806,39 +1806,39 @@ namespace Devart.Data.MailChimpV2
           case "savedsegments":
             request.MethodUrl = "lists/segment-del";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("seg_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "staticsegments":
             request.MethodUrl = "lists/static-segment-del";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("seg_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "interestgroupings":
             request.MethodUrl = "lists/interest-grouping-del";
             request.f("grouping_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "interestgroups":
             request.MethodUrl = "lists/interest-group-del";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("grouping_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
             request.f("group_name");
             // A group is deleted by its list, grouping and name, since groups have no id of their
             // own.
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             break;
           case "listmergefields":
             request.MethodUrl = "lists/merge-var-del";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("tag");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
             break;
           default:
             throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Delete operation.", (object) this.table.Name));
@@ -1882,7 +1882,7 @@ namespace Devart.Data.MailChimpV2
       /// A parameter value is written by its index in the context; a constant is written directly
       /// with the column's DbType.
       /// </summary>
-      private void WriteFilterValue(IParamWriter writer, FilterClause filter)
+      private void WriteFilterValue(JsonPayloadWriter writer, FilterClause filter)
       {
         ColumnMetadata field = (MailChimpField) this.table.GetTable(filter.Column);
         if (filter.Value.Type == SqlNodeType.Parameter)
@@ -1895,7 +1895,7 @@ namespace Devart.Data.MailChimpV2
       /// This produces a one-row source holding the filter's value under the column name, so a
       /// single key can drive a chained request.
       /// </summary>
-      private void SetFilterValue(JsonObjectRequest target, FilterClause filter)
+      private void SetFilterValue(JsonPayloadWriter target, FilterClause filter)
       {
         target.a();
         ColumnMetadata field = (MailChimpField) this.table.GetTable(filter.Column);
@@ -1908,12 +1908,12 @@ namespace Devart.Data.MailChimpV2
       /// <summary>
       /// The pair's Value is a parameter name, resolved to its index in the context.
       /// </summary>
-      private void WriteValue(IParamWriter writer, KeyValuePair<MailChimpField, string> pair)
+      private void WriteValue(JsonPayloadWriter writer, KeyValuePair<MailChimpField, string> pair)
       {
         writer.bp9(this.context.IndexOf(pair.Value), pair.Key, (object) null);
       }
 
-      private void WriteNamedValue(IParamWriter writer, KeyValuePair<MailChimpField, string> pair, string name)
+      private void WriteNamedValue(JsonPayloadWriter writer, KeyValuePair<MailChimpField, string> pair, string name)
       {
         writer.a(this.context.IndexOf(pair.Value), (ColumnMetadata) pair.Key, name, (object) null);
       }

@@ -76,7 +76,7 @@ namespace Devart.Data.MailChimpV2
           col = Visit(col) as SqlColumn;
           if (col == null)
             return null;
-          retval.AddColumn(col);
+          retval.ReferencedTable = col;
         }
 
         if (statement.Where != null)
