@@ -5,7 +5,7 @@ using System.Data;
 using System.Data.Common;
 using System.Drawing;
 using Devart.Data;
-using Devart.Common.Devart.Data.SqlShim1560838;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data.MailChimp
 {
@@ -16,7 +16,7 @@ namespace Devart.Data.MailChimp
   [DesignTimeVisible(true)]
   [ToolboxBitmap(typeof(MailChimpCommand), "Images.MailChimpCommand.bmp")]
   [DesignerSerializer("Devart.Data.MailChimp.Design.MailChimpCommandSerializer, Devart.Data.MailChimp.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-  internal class MailChimpCommand : ProviderCommand
+  internal class MailChimpCommand : CommandBase
   {
     private MailChimpParameterCollection parameters;
 
@@ -48,7 +48,7 @@ namespace Devart.Data.MailChimp
       // only fires on a real change.
       if ((object)DbConnection != (object)connection)
       {
-        OnConnectionChanging();
+        UnprepareParameters();
         DbConnection = connection;
       }
     }
@@ -86,16 +86,16 @@ namespace Devart.Data.MailChimp
     }
 
     /// <summary>
-    /// The cast to DataReader relies on CreateDataReader below always producing a DataReader.
+    /// The cast to MailChimpDataReader relies on CreateDataReader below always producing a MailChimpDataReader.
     /// </summary>
-    public DataReader OpenReader()
+    public MailChimpDataReader OpenReader()
     {
-      return (DataReader)ExecuteReader(CommandBehavior.Default);
+      return (MailChimpDataReader)ExecuteReader(CommandBehavior.Default);
     }
 
-    public DataReader OpenReader(CommandBehavior behavior)
+    public MailChimpDataReader OpenReader(CommandBehavior behavior)
     {
-      return (DataReader)ExecuteReader(behavior);
+      return (MailChimpDataReader)ExecuteReader(behavior);
     }
 
     public override string CommandText
@@ -119,16 +119,16 @@ namespace Devart.Data.MailChimp
 
     public MailChimpCommand Copy()
     {
-      return (MailChimpCommand)CreateCopy();
+      return (MailChimpCommand)CloneCommand();
     }
 
     /// <summary>
     /// Parameters are cloned one by one, so edits to the copy's parameters do not touch this
     /// command's collection.
     /// </summary>
-    protected override ProviderCommand CloneCommand()
+    protected override CommandBase CreateCopy()
     {
-      MailChimpCommand clone = (MailChimpCommand)base.CloneCommand();
+      MailChimpCommand clone = (MailChimpCommand)base.CreateCopy();
       // Skips the lazy collection when it was never created, so cloning does not allocate an empty
       // one.
       if (parameters != null)
@@ -139,16 +139,16 @@ namespace Devart.Data.MailChimp
       return clone;
     }
 
-    internal override MailChimpReaderBase CreateDataReader(ExecutionResult result, CommandBehavior behavior)
+    internal override ResultSetDataReaderBase CreateDataReader(IDataRecordReader result, CommandBehavior behavior)
     {
-      return new DataReader(this, result, behavior);
+      return new MailChimpDataReader(this, result, behavior);
     }
 
     /// <summary>
     /// Provider exceptions pass through unchanged; anything else is wrapped with its message kept
     /// and the original as inner exception.
     /// </summary>
-    protected override DbException WrapException(Exception exception)
+    protected override DbException ConvertException(Exception exception)
     {
       if (exception is MailChimpException)
         return (MailChimpException)exception;

@@ -9,18 +9,18 @@ namespace Devart.Data.MailChimpV2
   /// Reads API results one page at a time into the base record buffer; the first page is fetched in
   /// the constructor.
   /// </summary>
-  internal class PagedMailChimpReader : RecordReaderBase
+  internal class PagedMailChimpReader : JsonDataReader
   {
     private MailChimpConnection connection;
-    private EntityBase entity;
+    private ISchemaProvider entity;
     private ApiRequestConfig config;
-    private CommandContext context;
+    private IParameterCollection context;
     private int pageIndex;
     private int pageSize;
     private int offset;
     private bool singlePage;
 
-    internal PagedMailChimpReader(g A_0, EntityBase A_1, FieldCollection A_2, ApiRequestConfig A_3, CommandContext A_4)
+    internal PagedMailChimpReader(IMailChimpConnection A_0, ISchemaProvider A_1, ColumnInfoCollection A_2, ApiRequestConfig A_3, IParameterCollection A_4)
       : base(A_2, 0)
     {
       this.connection = (MailChimpConnection) A_0;
@@ -34,10 +34,10 @@ namespace Devart.Data.MailChimpV2
       {
         if (A_4.Contains(":customlimit"))
         {
-          this.pageSize = (int) A_4.GetByName(":customlimit").bu7();
+          this.pageSize = (int) A_4[":customlimit"].Value;
           this.offset = 0;
           if (A_4.Contains(":customoffset"))
-            this.offset = (int) A_4.GetByName(":customoffset").bu7();
+            this.offset = (int) A_4[":customoffset"].Value;
           // Turns the offset into a page number at 100 rows per page; for example offset 250 gives
           // page 2.
           this.pageIndex += this.offset / 100;
@@ -55,20 +55,20 @@ namespace Devart.Data.MailChimpV2
           this.offset = -1;
         }
       }
-      this.ReadNextPage();
+      this.LoadNextPage();
     }
 
-    protected override bool ReadNextPage()
+    protected override bool LoadNextPage()
     {
       if (this.config.SupportLimit && this.context.Contains(this.config.ApiPageParam))
       {
         // The v3 API takes a row offset; a positive custom offset wins, otherwise it is pageIndex
         // * pageSize, for example 2 * 100 = 200.
         if (this.config.IsAPIv3)
-          this.context.GetByName(this.config.ApiPageParam).bu8((object) (this.offset > 0 ? this.offset : this.pageIndex * this.pageSize));
+          this.context[this.config.ApiPageParam].Value = (this.offset > 0 ? this.offset : this.pageIndex * this.pageSize);
         else
-          this.context.GetByName(this.config.ApiPageParam).bu8((object) this.pageIndex);
-        this.context.GetByName(this.config.ApiLimitParam).bu8((object) this.pageSize);
+          this.context[this.config.ApiPageParam].Value = this.pageIndex;
+        this.context[this.config.ApiLimitParam].Value = this.pageSize;
       }
       try
       {
@@ -122,19 +122,19 @@ namespace Devart.Data.MailChimpV2
       return (JArray) null;
     }
 
-    protected override void Release(bool A_0)
+    protected override void DisposeCore(bool A_0)
     {
       this.connection = (MailChimpConnection) null;
-      base.Release(A_0);
+      base.DisposeCore(A_0);
     }
 
     public override string GetString(int i)
     {
-      ColumnBase tableField = this.entity.bsp(this.GetFields()[i].Name);
+      ColumnMetadata tableField = this.entity.GetTable(this.Schema[i].Name);
       // Native type 6 columns hold enum values and are returned as their display text.
       if (tableField.NativeType != (byte) 6)
         return base.GetString(i);
-      return this.GetEnumDisplayValue(tableField, base.GetString(i));
+      return this.ResolveEnumName(tableField, base.GetString(i));
     }
   }
 }

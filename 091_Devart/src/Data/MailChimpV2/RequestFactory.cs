@@ -14,14 +14,14 @@ namespace Devart.Data.MailChimpV2
   /// </summary>
   static class RequestFactory
   {
-    internal static CommandDescriptor BuildRequest(EntityBase entity, SqlSelect select, CommandContext context)
+    internal static ExpressionBase BuildRequest(ISchemaProvider entity, SqlSelect select, IParameterCollection context)
     {
       RequestBuilder builder = new RequestBuilder(entity, context);
       builder.BuildSelectRequest(select);
       return builder.Result();
     }
 
-    internal static CommandDescriptor BuildRequest(EntityBase entity, SqlDmlStatement statement, CommandContext context)
+    internal static ExpressionBase BuildRequest(ISchemaProvider entity, SqlDmlStatement statement, IParameterCollection context)
     {
       RequestBuilder builder = new RequestBuilder(entity, context);
       builder.BuildDmlRequest(statement);
@@ -34,19 +34,19 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     private sealed class RequestBuilder
     {
-      private CommandDescriptor result;
-      private CommandContext context;
-      private TableSchema table;
+      private ExpressionBase result;
+      private IParameterCollection context;
+      private EntityDefinition table;
       private List<FilterClause> filters;
 
-      internal CommandDescriptor Result()
+      internal ExpressionBase Result()
       {
         return this.result;
       }
 
-      internal RequestBuilder(EntityBase entity, CommandContext context)
+      internal RequestBuilder(ISchemaProvider entity, IParameterCollection context)
       {
-        this.table = (TableSchema) (object) entity;
+        this.table = (EntityDefinition) (object) entity;
         this.context = context;
         this.filters = new List<FilterClause>();
       }
@@ -71,7 +71,7 @@ namespace Devart.Data.MailChimpV2
               request.j();
               foreach (FilterClause filter in this.filters)
               {
-                string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+                string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
                 // Some list column names differ from the filter names that lists/list accepts, so
                 // they are renamed here. For example, the id column is sent as list_id.
                 if (apiName == "id")
@@ -94,7 +94,7 @@ namespace Devart.Data.MailChimpV2
                     apiName = "created_before";
                 }
                 request.f(apiName);
-                this.WriteFilterValue((IParamWriter) request, filter);
+                this.WriteFilterValue((JsonPayloadWriter) request, filter);
               }
               // Every filter object ends with exact=true, including filters that only have date
               // bounds.
@@ -106,7 +106,7 @@ namespace Devart.Data.MailChimpV2
             this.AddOrderBy(request, select.OrderBy, "sort_field");
             this.AddLimit(request, select.Limit);
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "files":
           case "images":
@@ -121,7 +121,7 @@ namespace Devart.Data.MailChimpV2
             this.AddOrderBy(request, select.OrderBy, "sort_by");
             request.l();
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "folders":
             // The folder type parameter is registered before the request refers to it by index.
@@ -132,13 +132,13 @@ namespace Devart.Data.MailChimpV2
             request.l();
             // The folder Type comes from a filter if there is one. Otherwise two fixed rows are
             // produced, "campaign" and "template", so folders/list runs once for each type.
-            FilterClause folderTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Type"));
-            JsonObjectRequest folderTypeSource = new JsonObjectRequest();
+            FilterClause folderTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Type"));
+            JsonPayloadWriter folderTypeSource = new JsonPayloadWriter();
             if (folderTypeFilter != null)
               this.SetFilterValue(folderTypeSource, folderTypeFilter);
             else
             {
-              ColumnBase folderTypeField = (MailChimpField) this.table.GetField("Type");
+              ColumnMetadata folderTypeField = (MailChimpField) this.table.GetTable("Type");
               folderTypeSource.a();
               folderTypeSource.a(folderTypeField.Name, (object) "campaign");
               folderTypeSource.a();
@@ -147,15 +147,15 @@ namespace Devart.Data.MailChimpV2
             // The first child produces Type rows and the second runs once per row. The Type value
             // is passed into the request through the parameter registered above, and it is
             // returned as a column next to the request's result columns.
-            CompositeNode folders = new CompositeNode((CommandDescriptor) folderTypeSource, (CommandDescriptor) request);
+            CompositeExpression folders = new CompositeExpression((ExpressionBase) folderTypeSource, (ExpressionBase) request);
             folders.SetColumnNames(new string[1]
             {
               "Type"
             });
             // Every column except Type is filled from the folders/list response; Type comes from
             // the source rows.
-            folders.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "Type")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) folders;
+            folders.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "Type")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) folders;
             break;
           case "campaigns":
             request.MethodUrl = "campaigns/list";
@@ -165,7 +165,7 @@ namespace Devart.Data.MailChimpV2
               request.j();
               foreach (FilterClause filter in this.filters)
               {
-                string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+                string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
                 if (apiName == "id")
                   apiName = "campaign_id";
                 // send_time becomes sendtime_start for >= and sendtime_end for <=. Other operators
@@ -178,7 +178,7 @@ namespace Devart.Data.MailChimpV2
                     apiName = "sendtime_end";
                 }
                 request.f(apiName);
-                this.WriteFilterValue((IParamWriter) request, filter);
+                this.WriteFilterValue((JsonPayloadWriter) request, filter);
               }
               request.f("exact");
               request.b((object) true, DbType.Boolean, null);
@@ -202,7 +202,7 @@ namespace Devart.Data.MailChimpV2
               contentRequest.l();
               // campaigns/content runs once for each campaign row, with the row's Id bound to
               // "@p_id". Its text and HTML are added to the row as ContentText and ContentHtml.
-              CompositeNode campaigns = new CompositeNode((CommandDescriptor) request, (CommandDescriptor) contentRequest);
+              CompositeExpression campaigns = new CompositeExpression((ExpressionBase) request, (ExpressionBase) contentRequest);
               campaigns.SetColumnNames(new string[1]
               {
                 "Id"
@@ -214,10 +214,10 @@ namespace Devart.Data.MailChimpV2
               });
               campaigns.SetFlagOne(true);
               campaigns.SetFlagTwo(true);
-              this.result = (CommandDescriptor) campaigns;
+              this.result = (ExpressionBase) campaigns;
               break;
             }
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "abtestingcampaigns":
             // The shared request is replaced because this table uses the version 3 interface. That
@@ -235,7 +235,7 @@ namespace Devart.Data.MailChimpV2
             {
               foreach (FilterClause filter in this.filters)
               {
-                string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+                string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
                 // Both the send_time and create_time bounds become since_ or before_ parameters in
                 // the same way as for version 2 campaigns.
                 if (apiName == "send_time")
@@ -255,7 +255,7 @@ namespace Devart.Data.MailChimpV2
                 request.Uri.n("&");
                 request.Uri.n(apiName);
                 request.Uri.n("=");
-                ColumnBase filterField = (MailChimpField) this.table.GetField(filter.Column);
+                ColumnMetadata filterField = (MailChimpField) this.table.GetTable(filter.Column);
                 // Filter values are written into the URI, either as a bound parameter or as a
                 // constant formatted by the column's DbType.
                 if (filter.Value.Type == SqlNodeType.Parameter)
@@ -271,18 +271,18 @@ namespace Devart.Data.MailChimpV2
             {
               request.Uri.n("&");
               request.Uri.n("sort_field=");
-              request.Uri.a((object) ((MailChimpField) this.table.GetField(((SqlColumn) select.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
+              request.Uri.a((object) ((MailChimpField) this.table.GetTable(((SqlColumn) select.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
               request.Uri.n("&");
               request.Uri.n("sort_dir=");
               request.Uri.a((object) (select.OrderBy[0].Ascending ? "asc" : "desc"), DbType.String, null);
             }
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "templates":
             request.MethodUrl = "templates/list";
             request.f("types");
             request.j();
-            FilterClause templateTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Type"));
+            FilterClause templateTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Type"));
             if (templateTypeFilter != null)
             {
               string templateType;
@@ -339,9 +339,9 @@ namespace Devart.Data.MailChimpV2
             // name.
             foreach (FilterClause filter in this.filters)
             {
-              string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+              string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
               request.f(apiName);
-              this.WriteFilterValue((IParamWriter) request, filter);
+              this.WriteFilterValue((JsonPayloadWriter) request, filter);
             }
             request.l();
             request.l();
@@ -360,7 +360,7 @@ namespace Devart.Data.MailChimpV2
               infoRequest.l();
               // This is the same chaining as for campaign content: the Id of each list row feeds
               // one info call, and its Html is added to the row.
-              CompositeNode templates = new CompositeNode((CommandDescriptor) request, (CommandDescriptor) infoRequest);
+              CompositeExpression templates = new CompositeExpression((ExpressionBase) request, (ExpressionBase) infoRequest);
               templates.SetColumnNames(new string[1]
               {
                 "Id"
@@ -371,37 +371,37 @@ namespace Devart.Data.MailChimpV2
               });
               templates.SetFlagOne(true);
               templates.SetFlagTwo(true);
-              this.result = (CommandDescriptor) templates;
+              this.result = (ExpressionBase) templates;
               break;
             }
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "listmembers":
-            FilterClause memberListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor memberListSource;
+            FilterClause memberListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase memberListSource;
             if (memberListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, memberListFilter);
-              memberListSource = (CommandDescriptor) listIdRequest;
+              memberListSource = (ExpressionBase) listIdRequest;
             }
             else
-              memberListSource = (CommandDescriptor) this.BuildListsRequest();
+              memberListSource = (ExpressionBase) this.BuildListsRequest();
             // The source supplies ListId values. Either it is the single filtered ListId, or every
             // list found by BuildListsRequest. Child requests are added later, depending on the
             // filters.
-            CompositeNode members = new CompositeNode(memberListSource);
+            CompositeExpression members = new CompositeExpression(memberListSource);
             members.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            members.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            members.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             // "@p_ListId" is filled from each ListId row of the source node and referenced by
             // every child request below. It must be registered before those requests look up its
             // index.
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            FilterClause memberIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Id"));
-            FilterClause memberEmailFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Email"));
+            FilterClause memberIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Id"));
+            FilterClause memberEmailFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Email"));
             // A filter on Id or Email switches to a single lists/member-info lookup instead of
             // listing members by status. Id takes precedence and is sent as leid; Email is used
             // only when there is no Id filter.
@@ -420,26 +420,26 @@ namespace Devart.Data.MailChimpV2
               if (memberIdFilter != null)
               {
                 memberInfoRequest.f("leid");
-                this.WriteFilterValue((IParamWriter) memberInfoRequest, memberIdFilter);
+                this.WriteFilterValue((JsonPayloadWriter) memberInfoRequest, memberIdFilter);
               }
               else
               {
                 memberInfoRequest.f("email");
-                this.WriteFilterValue((IParamWriter) memberInfoRequest, memberEmailFilter);
+                this.WriteFilterValue((JsonPayloadWriter) memberInfoRequest, memberEmailFilter);
               }
               memberInfoRequest.l();
               memberInfoRequest.m();
               memberInfoRequest.l();
               // The lookup request becomes the child that runs once for each ListId produced by
               // the list source.
-              members.GetChildren().Add((CommandDescriptor) memberInfoRequest);
+              members.GetChildren().Add((ExpressionBase) memberInfoRequest);
               // The flag records whether the lookup was keyed by Id (leid) rather than by Email.
               members.SetFlagThree(memberIdFilter != null);
               members.SetFlagTwo(true);
             }
             else
             {
-              FilterClause memberStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Status"));
+              FilterClause memberStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Status"));
               // One lists/members request is built per status, so all three member states are
               // read. With a Status filter the loop stops after its first pass, which leaves a
               // single request that carries the filter value instead of the loop's status.
@@ -455,7 +455,7 @@ namespace Devart.Data.MailChimpV2
                 if (memberStatusFilter != null)
                 {
                   membersRequest.f("status");
-                  this.WriteFilterValue((IParamWriter) membersRequest, memberStatusFilter);
+                  this.WriteFilterValue((JsonPayloadWriter) membersRequest, memberStatusFilter);
                 }
                 else
                 {
@@ -472,54 +472,54 @@ namespace Devart.Data.MailChimpV2
                 this.AddPaging(membersRequest);
                 membersRequest.l();
                 membersRequest.l();
-                members.GetChildren().Add((CommandDescriptor) membersRequest);
+                members.GetChildren().Add((ExpressionBase) membersRequest);
                 // With a Status filter, the first request already holds the filtered status.
                 // Stopping here keeps the same status from being fetched three times.
                 if (memberStatusFilter != null)
                   break;
               }
             }
-            this.result = (CommandDescriptor) members;
+            this.result = (ExpressionBase) members;
             break;
           case "listmergefields":
-            FilterClause mergeFieldsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor mergeFieldsSource;
+            FilterClause mergeFieldsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase mergeFieldsSource;
             if (mergeFieldsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, mergeFieldsListFilter);
-              mergeFieldsSource = (CommandDescriptor) listIdRequest;
+              mergeFieldsSource = (ExpressionBase) listIdRequest;
             }
             else
-              mergeFieldsSource = (CommandDescriptor) this.BuildListsRequest();
+              mergeFieldsSource = (ExpressionBase) this.BuildListsRequest();
             // This request runs once per ListId row. The ListId column is passed so the bound
             // value is converted with that column's type.
             request.MethodUrl = "lists/merge-vars";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_ListId"), this.table.GetField("ListId"), (object) null);
+            request.bp9(this.context.IndexOf("@p_ListId"), this.table.GetTable("ListId"), (object) null);
             request.l();
-            CompositeNode mergeFields = new CompositeNode(mergeFieldsSource, (CommandDescriptor) request);
+            CompositeExpression mergeFields = new CompositeExpression(mergeFieldsSource, (ExpressionBase) request);
             mergeFields.SetColumnNames(new string[1]
             {
               "ListId"
             });
             // ListId comes from the source rows, and every other column comes from the merge-vars
             // response. The same split applies to each table keyed by list below.
-            mergeFields.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) mergeFields;
+            mergeFields.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) mergeFields;
             break;
           case "savedsegments":
-            FilterClause savedSegmentsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor savedSegmentsSource;
+            FilterClause savedSegmentsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase savedSegmentsSource;
             if (savedSegmentsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, savedSegmentsListFilter);
-              savedSegmentsSource = (CommandDescriptor) listIdRequest;
+              savedSegmentsSource = (ExpressionBase) listIdRequest;
             }
             else
-              savedSegmentsSource = (CommandDescriptor) this.BuildListsRequest();
+              savedSegmentsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/segments";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
@@ -529,25 +529,25 @@ namespace Devart.Data.MailChimpV2
             // method.
             request.b((object) "saved", DbType.String, null);
             request.l();
-            CompositeNode savedSegments = new CompositeNode(savedSegmentsSource, (CommandDescriptor) request);
+            CompositeExpression savedSegments = new CompositeExpression(savedSegmentsSource, (ExpressionBase) request);
             savedSegments.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            savedSegments.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) savedSegments;
+            savedSegments.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) savedSegments;
             break;
           case "staticsegments":
-            FilterClause staticSegmentsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor staticSegmentsSource;
+            FilterClause staticSegmentsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase staticSegmentsSource;
             if (staticSegmentsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, staticSegmentsListFilter);
-              staticSegmentsSource = (CommandDescriptor) listIdRequest;
+              staticSegmentsSource = (ExpressionBase) listIdRequest;
             }
             else
-              staticSegmentsSource = (CommandDescriptor) this.BuildListsRequest();
+              staticSegmentsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/static-segments";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
@@ -558,25 +558,25 @@ namespace Devart.Data.MailChimpV2
             request.ApiPageParam = ":segments_page";
             this.AddPaging(request);
             request.l();
-            CompositeNode staticSegments = new CompositeNode(staticSegmentsSource, (CommandDescriptor) request);
+            CompositeExpression staticSegments = new CompositeExpression(staticSegmentsSource, (ExpressionBase) request);
             staticSegments.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            staticSegments.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) staticSegments;
+            staticSegments.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) staticSegments;
             break;
           case "interestgroupings":
-            FilterClause groupingsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor groupingsSource;
+            FilterClause groupingsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase groupingsSource;
             if (groupingsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, groupingsListFilter);
-              groupingsSource = (CommandDescriptor) listIdRequest;
+              groupingsSource = (ExpressionBase) listIdRequest;
             }
             else
-              groupingsSource = (CommandDescriptor) this.BuildListsRequest();
+              groupingsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/interest-groupings";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
@@ -587,25 +587,25 @@ namespace Devart.Data.MailChimpV2
             // the rows are mapped.
             request.b((object) false, DbType.Boolean, null);
             request.l();
-            CompositeNode groupings = new CompositeNode(groupingsSource, (CommandDescriptor) request);
+            CompositeExpression groupings = new CompositeExpression(groupingsSource, (ExpressionBase) request);
             groupings.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            groupings.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) groupings;
+            groupings.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) groupings;
             break;
           case "interestgroups":
-            FilterClause groupsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor groupsSource;
+            FilterClause groupsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase groupsSource;
             if (groupsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, groupsListFilter);
-              groupsSource = (CommandDescriptor) listIdRequest;
+              groupsSource = (ExpressionBase) listIdRequest;
             }
             else
-              groupsSource = (CommandDescriptor) this.BuildListsRequest();
+              groupsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/interest-groupings";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
@@ -613,67 +613,67 @@ namespace Devart.Data.MailChimpV2
             request.f("counts");
             request.b((object) true, DbType.Boolean, null);
             request.l();
-            CompositeNode groups = new CompositeNode(groupsSource, (CommandDescriptor) request);
+            CompositeExpression groups = new CompositeExpression(groupsSource, (ExpressionBase) request);
             groups.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            groups.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) groups;
+            groups.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) groups;
             break;
           case "locations":
-            FilterClause locationsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor locationsSource;
+            FilterClause locationsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase locationsSource;
             if (locationsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, locationsListFilter);
-              locationsSource = (CommandDescriptor) listIdRequest;
+              locationsSource = (ExpressionBase) listIdRequest;
             }
             else
-              locationsSource = (CommandDescriptor) this.BuildListsRequest();
+              locationsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/locations";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_ListId"), null, null);
             request.l();
-            CompositeNode locations = new CompositeNode(locationsSource, (CommandDescriptor) request);
+            CompositeExpression locations = new CompositeExpression(locationsSource, (ExpressionBase) request);
             locations.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            locations.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) locations;
+            locations.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) locations;
             break;
           case "clients":
-            FilterClause clientsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-            CommandDescriptor clientsSource;
+            FilterClause clientsListFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+            ExpressionBase clientsSource;
             if (clientsListFilter != null)
             {
-              JsonObjectRequest listIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(listIdRequest, clientsListFilter);
-              clientsSource = (CommandDescriptor) listIdRequest;
+              clientsSource = (ExpressionBase) listIdRequest;
             }
             else
-              clientsSource = (CommandDescriptor) this.BuildListsRequest();
+              clientsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/clients";
             request.f("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_ListId"), null, null);
             request.l();
-            CompositeNode clients = new CompositeNode(clientsSource, (CommandDescriptor) request);
+            CompositeExpression clients = new CompositeExpression(clientsSource, (ExpressionBase) request);
             clients.SetColumnNames(new string[1]
             {
               "ListId"
             });
-            clients.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ListId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) clients;
+            clients.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) clients;
             break;
           case "vips":
             // VIP members take no filters and no paging; only the apikey is sent.
             request.MethodUrl = "vip/members";
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "conversations":
             request.MethodUrl = "conversations/list";
@@ -681,26 +681,26 @@ namespace Devart.Data.MailChimpV2
             // operator.
             foreach (FilterClause filter in this.filters)
             {
-              string apiName = ((MailChimpField) this.table.GetField(filter.Column)).ApiName;
+              string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
               request.f(apiName);
-              this.WriteFilterValue((IParamWriter) request, filter);
+              this.WriteFilterValue((JsonPayloadWriter) request, filter);
             }
             this.AddLimit(request, select.Limit);
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "conversationmessages":
             request.MethodUrl = "conversations/messages";
             request.f("conversation_id");
             // Messages are fetched per conversation. The source is either the filtered
             // ConversationId or every conversation, read page by page.
-            FilterClause conversationFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ConversationId"));
-            CommandDescriptor conversationSource;
+            FilterClause conversationFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ConversationId"));
+            ExpressionBase conversationSource;
             if (conversationFilter != null)
             {
-              JsonObjectRequest conversationIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter conversationIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(conversationIdRequest, conversationFilter);
-              conversationSource = (CommandDescriptor) conversationIdRequest;
+              conversationSource = (ExpressionBase) conversationIdRequest;
             }
             else
             {
@@ -713,33 +713,33 @@ namespace Devart.Data.MailChimpV2
               conversationsRequest.ApiPageParam = ":conversation_page";
               this.AddPaging(conversationsRequest);
               conversationsRequest.l();
-              conversationSource = (CommandDescriptor) conversationsRequest;
+              conversationSource = (ExpressionBase) conversationsRequest;
             }
             // "@p_ConversationId" is filled from each source row. It must be registered before the
             // messages request writes its index.
             this.context.Add("@p_ConversationId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_ConversationId"), null, null);
             request.l();
-            CompositeNode messages = new CompositeNode(conversationSource, (CommandDescriptor) request);
+            CompositeExpression messages = new CompositeExpression(conversationSource, (ExpressionBase) request);
             messages.SetColumnNames(new string[1]
             {
               "ConversationId"
             });
-            messages.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "ConversationId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
-            this.result = (CommandDescriptor) messages;
+            messages.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ConversationId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            this.result = (ExpressionBase) messages;
             break;
           case "sentto":
             request.MethodUrl = "reports/sent-to";
             request.f("cid");
             // A CampaignId filter limits the report to one campaign. Without one, every campaign
             // is read with its own paging parameters and the report runs once per campaign.
-            FilterClause sentToCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor sentToSource;
+            FilterClause sentToCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase sentToSource;
             if (sentToCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, sentToCampaignFilter);
-              sentToSource = (CommandDescriptor) campaignIdRequest;
+              sentToSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -752,43 +752,43 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
               campaignsRequest.l();
-              sentToSource = (CommandDescriptor) campaignsRequest;
+              sentToSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
             request.f("opts");
             request.j();
             // A Status filter is sent inside opts as the report's status option.
-            FilterClause sentToStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Status"));
+            FilterClause sentToStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Status"));
             if (sentToStatusFilter != null)
             {
               request.f("status");
-              this.WriteFilterValue((IParamWriter) request, sentToStatusFilter);
+              this.WriteFilterValue((JsonPayloadWriter) request, sentToStatusFilter);
             }
             // The report request pages with the default paging parameter names, separate from the
             // ":campaigns_" names of the campaign source.
             this.AddPaging(request);
             request.l();
             request.l();
-            CompositeNode sentTo = new CompositeNode(sentToSource, (CommandDescriptor) request);
+            CompositeExpression sentTo = new CompositeExpression(sentToSource, (ExpressionBase) request);
             sentTo.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            sentTo.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            sentTo.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             sentTo.SetFlagTwo(true);
-            this.result = (CommandDescriptor) sentTo;
+            this.result = (ExpressionBase) sentTo;
             break;
           case "opened":
             request.MethodUrl = "reports/opened";
             request.f("cid");
-            FilterClause openedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor openedSource;
+            FilterClause openedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase openedSource;
             if (openedCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, openedCampaignFilter);
-              openedSource = (CommandDescriptor) campaignIdRequest;
+              openedSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -801,7 +801,7 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
               campaignsRequest.l();
-              openedSource = (CommandDescriptor) campaignsRequest;
+              openedSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
@@ -810,25 +810,25 @@ namespace Devart.Data.MailChimpV2
             this.AddPaging(request);
             request.l();
             request.l();
-            CompositeNode opened = new CompositeNode(openedSource, (CommandDescriptor) request);
+            CompositeExpression opened = new CompositeExpression(openedSource, (ExpressionBase) request);
             opened.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            opened.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            opened.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             opened.SetFlagTwo(true);
-            this.result = (CommandDescriptor) opened;
+            this.result = (ExpressionBase) opened;
             break;
           case "notopened":
             request.MethodUrl = "reports/not-opened";
             request.f("cid");
-            FilterClause notOpenedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor notOpenedSource;
+            FilterClause notOpenedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase notOpenedSource;
             if (notOpenedCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, notOpenedCampaignFilter);
-              notOpenedSource = (CommandDescriptor) campaignIdRequest;
+              notOpenedSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -841,7 +841,7 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
               campaignsRequest.l();
-              notOpenedSource = (CommandDescriptor) campaignsRequest;
+              notOpenedSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
@@ -850,25 +850,25 @@ namespace Devart.Data.MailChimpV2
             this.AddPaging(request);
             request.l();
             request.l();
-            CompositeNode notOpened = new CompositeNode(notOpenedSource, (CommandDescriptor) request);
+            CompositeExpression notOpened = new CompositeExpression(notOpenedSource, (ExpressionBase) request);
             notOpened.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            notOpened.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            notOpened.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             notOpened.SetFlagTwo(true);
-            this.result = (CommandDescriptor) notOpened;
+            this.result = (ExpressionBase) notOpened;
             break;
           case "bouncemessages":
             request.MethodUrl = "reports/bounce-messages";
             request.f("cid");
-            FilterClause bounceCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor bounceSource;
+            FilterClause bounceCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase bounceSource;
             if (bounceCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, bounceCampaignFilter);
-              bounceSource = (CommandDescriptor) campaignIdRequest;
+              bounceSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -881,7 +881,7 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
               campaignsRequest.l();
-              bounceSource = (CommandDescriptor) campaignsRequest;
+              bounceSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
@@ -889,23 +889,23 @@ namespace Devart.Data.MailChimpV2
             request.j();
             // A Date filter is sent as "since" whatever its operator, so any comparison acts as a
             // lower bound.
-            FilterClause bounceDateFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "Date"));
+            FilterClause bounceDateFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Date"));
             if (bounceDateFilter != null)
             {
               request.f("since");
-              this.WriteFilterValue((IParamWriter) request, bounceDateFilter);
+              this.WriteFilterValue((JsonPayloadWriter) request, bounceDateFilter);
             }
             this.AddPaging(request);
             request.l();
             request.l();
-            CompositeNode bounces = new CompositeNode(bounceSource, (CommandDescriptor) request);
+            CompositeExpression bounces = new CompositeExpression(bounceSource, (ExpressionBase) request);
             bounces.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            bounces.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            bounces.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             bounces.SetFlagTwo(true);
-            this.result = (CommandDescriptor) bounces;
+            this.result = (ExpressionBase) bounces;
             break;
           case "clicked":
             // The clicked report uses the version 3 interface. Its URI is built as
@@ -915,13 +915,13 @@ namespace Devart.Data.MailChimpV2
             request.IsAPIv3 = true;
             request.RetrieveResultName = "urls_clicked";
             request.Uri.n("/reports/");
-            FilterClause clickedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor clickedSource;
+            FilterClause clickedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase clickedSource;
             if (clickedCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, clickedCampaignFilter);
-              clickedSource = (CommandDescriptor) campaignIdRequest;
+              clickedSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -934,31 +934,31 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiPageParam = ":campaigns_page";
               // The bare "campaigns" path has no query yet, so paging starts with "?".
               this.AddUriPaging(campaignsRequest, true);
-              clickedSource = (CommandDescriptor) campaignsRequest;
+              clickedSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             request.Uri.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
             request.Uri.n("/click-details");
             this.AddUriPaging(request, true);
-            CompositeNode clicked = new CompositeNode(clickedSource, (CommandDescriptor) request);
+            CompositeExpression clicked = new CompositeExpression(clickedSource, (ExpressionBase) request);
             clicked.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            clicked.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            clicked.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             clicked.SetFlagTwo(true);
-            this.result = (CommandDescriptor) clicked;
+            this.result = (ExpressionBase) clicked;
             break;
           // There are three levels here: campaigns, then the clicked links of each campaign, then
           // the members who clicked each link. Each level feeds its key into the next URI.
           case "clickedmembers":
-            FilterClause clickedMembersCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "CampaignId"));
-            CommandDescriptor clickedMembersSource;
+            FilterClause clickedMembersCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
+            ExpressionBase clickedMembersSource;
             if (clickedMembersCampaignFilter != null)
             {
-              JsonObjectRequest campaignIdRequest = new JsonObjectRequest();
+              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
               this.SetFilterValue(campaignIdRequest, clickedMembersCampaignFilter);
-              clickedMembersSource = (CommandDescriptor) campaignIdRequest;
+              clickedMembersSource = (ExpressionBase) campaignIdRequest;
             }
             else
             {
@@ -970,7 +970,7 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.ApiLimitParam = ":campaigns_limit";
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddUriPaging(campaignsRequest, true);
-              clickedMembersSource = (CommandDescriptor) campaignsRequest;
+              clickedMembersSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
             // The links level has its own ":links_" paging names, so it can page independently of
@@ -985,12 +985,12 @@ namespace Devart.Data.MailChimpV2
             linksRequest.ApiLimitParam = ":links_limit";
             linksRequest.ApiPageParam = ":links_page";
             this.AddUriPaging(linksRequest, true);
-            CompositeNode links = new CompositeNode(clickedMembersSource, (CommandDescriptor) linksRequest);
+            CompositeExpression links = new CompositeExpression(clickedMembersSource, (ExpressionBase) linksRequest);
             links.SetColumnNames(new string[1]
             {
               "CampaignId"
             });
-            links.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            links.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             links.SetFlagTwo(true);
             // "@p_LinkId" is filled from each link row. "@p_CampaignId" is still bound from the
             // outer level.
@@ -1006,16 +1006,16 @@ namespace Devart.Data.MailChimpV2
             request.Uri.n("/members");
             this.AddUriPaging(request, true);
             // The links node is the source here, so each link row drives one members request.
-            CompositeNode clickedMembers = new CompositeNode((CommandDescriptor) links, (CommandDescriptor) request);
+            CompositeExpression clickedMembers = new CompositeExpression((ExpressionBase) links, (ExpressionBase) request);
             clickedMembers.SetColumnNames(new string[1]
             {
               "LinkId"
             });
             // CampaignId and LinkId come from the outer rows, so they are left out of the columns
             // read from the members response.
-            clickedMembers.SetAliasNames(this.table.Fields.Where<ColumnBase>((Func<ColumnBase, bool>) (column => column.Name != "CampaignId" && column.Name != "LinkId")).Select<ColumnBase, string>((Func<ColumnBase, string>) (column => column.Name)).ToArray<string>());
+            clickedMembers.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId" && column.Name != "LinkId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             clickedMembers.SetFlagTwo(true);
-            this.result = (CommandDescriptor) clickedMembers;
+            this.result = (ExpressionBase) clickedMembers;
             break;
           // An unknown table name throws, so each table the service supports needs its own case
           // here.
@@ -1036,8 +1036,8 @@ namespace Devart.Data.MailChimpV2
         request.j();
         request.f("apikey");
         request.bp9(this.context.IndexOf(":apikey"), null, null);
-        FilterClause listIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListId"));
-        FilterClause listNameFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetField(clause.Column).Name == "ListName"));
+        FilterClause listIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
+        FilterClause listNameFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListName"));
         if (listIdFilter != null || listNameFilter != null)
         {
           request.f("filters");
@@ -1045,12 +1045,12 @@ namespace Devart.Data.MailChimpV2
           if (listIdFilter != null)
           {
             request.f("list_id");
-            this.WriteFilterValue((IParamWriter) request, listIdFilter);
+            this.WriteFilterValue((JsonPayloadWriter) request, listIdFilter);
           }
           if (listNameFilter != null)
           {
             request.f("list_name");
-            this.WriteFilterValue((IParamWriter) request, listNameFilter);
+            this.WriteFilterValue((JsonPayloadWriter) request, listNameFilter);
           }
           request.f("exact");
           request.b((object) true, DbType.Boolean, null);
@@ -1074,7 +1074,7 @@ namespace Devart.Data.MailChimpV2
         if (orderBy == null || orderBy.Count != 1)
           return;
         request.f(sortFieldName);
-        request.b((object) ((MailChimpField) this.table.GetField(((SqlColumn) orderBy[0].Argument).Name)).ApiName, DbType.String, null);
+        request.b((object) ((MailChimpField) this.table.GetTable(((SqlColumn) orderBy[0].Argument).Name)).ApiName, DbType.String, null);
         request.f("sort_dir");
         request.b((object) (orderBy[0].Ascending ? "asc" : "desc"), DbType.String, null);
       }
@@ -1166,7 +1166,7 @@ namespace Devart.Data.MailChimpV2
         List<KeyValuePair<MailChimpField, string>> values = new List<KeyValuePair<MailChimpField, string>>();
         for (int index = 0; index < ((SqlUpdateStatementBase) statement).Columns.Count; ++index)
         {
-          MailChimpField field = (MailChimpField) this.table.GetField(((SqlUpdateStatementBase) statement).Columns[index].Name);
+          MailChimpField field = (MailChimpField) this.table.GetTable(((SqlUpdateStatementBase) statement).Columns[index].Name);
           // Inserted values must be parameters. Their names are kept so each field can be bound by
           // its index in the context.
           string name = ((SqlParameter) ((SqlUpdateStatementBase) statement).Values[index]).Name;
@@ -1184,7 +1184,7 @@ namespace Devart.Data.MailChimpV2
             request.ReturningIdColumnName = "id";
             request.f("type");
             // First throws when the column is absent, so a campaign insert must supply Type.
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
             request.f("options");
             request.j();
             // Analytics is wrapped as a nested object with a "google" key, not sent as a plain
@@ -1195,20 +1195,20 @@ namespace Devart.Data.MailChimpV2
               request.f(analytics.Key.ApiName);
               request.j();
               request.f("google");
-              this.WriteValue((IParamWriter) request, analytics);
+              this.WriteValue((JsonPayloadWriter) request, analytics);
               request.l();
             }
             // Complex types, the two content columns and analytics are left out of options.
             // Content is written under "content" below, and analytics was written above.
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.IsComplexType && !string.Equals(entry.Key.Name, "ContentText", StringComparison.OrdinalIgnoreCase) && !string.Equals(entry.Key.Name, "ContentHtml", StringComparison.OrdinalIgnoreCase) && entry.Key.ApiName != "analytics")))
-              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
             request.l();
             request.f("content");
             request.j();
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => string.Equals(entry.Key.Name, "ContentText", StringComparison.OrdinalIgnoreCase) || string.Equals(entry.Key.Name, "ContentHtml", StringComparison.OrdinalIgnoreCase))))
             {
               request.f(pair.Key.ApiName);
-              this.WriteValue((IParamWriter) request, pair);
+              this.WriteValue((JsonPayloadWriter) request, pair);
             }
             request.l();
             break;
@@ -1222,20 +1222,20 @@ namespace Devart.Data.MailChimpV2
               request.b((object) "campaign", DbType.String, null);
             }
             foreach (KeyValuePair<MailChimpField, string> pair in values)
-              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
             break;
           case "templates":
             request.MethodUrl = "templates/add";
             request.ReturningIdColumnName = "template_id";
             foreach (KeyValuePair<MailChimpField, string> pair in values)
-              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
             break;
           case "listmembers":
             request.MethodUrl = "lists/subscribe";
             request.ReturningIdColumnName = "leid";
             // A member insert needs ListId and Email; First throws on either one missing.
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("double_optin");
             // Members are added directly, without double opt-in, and update_existing=false leaves
             // existing subscribers alone.
@@ -1245,7 +1245,7 @@ namespace Devart.Data.MailChimpV2
             request.f("email");
             request.j();
             request.f("email");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email")));
             request.l();
             request.f("merge_vars");
             request.j();
@@ -1255,33 +1255,33 @@ namespace Devart.Data.MailChimpV2
               request.f("mc_location");
               request.j();
               foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "geo")))
-                this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+                this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
               request.l();
             }
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "merges")))
-              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
             // Some member columns have different names inside merge_vars. For example, ip_opt is
             // sent as optin_ip.
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "ip_opt")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "ip_opt"));
-              this.WriteNamedValue((IParamWriter) request, keyValuePair, "optin_ip");
+              this.WriteNamedValue((JsonPayloadWriter) request, keyValuePair, "optin_ip");
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "timestamp_opt")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "timestamp_opt"));
-              this.WriteNamedValue((IParamWriter) request, keyValuePair, "optin_time");
+              this.WriteNamedValue((JsonPayloadWriter) request, keyValuePair, "optin_time");
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "language")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "language"));
-              this.WriteNamedValue((IParamWriter) request, keyValuePair, "mc_language");
+              this.WriteNamedValue((JsonPayloadWriter) request, keyValuePair, "mc_language");
             }
             request.l();
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email_type")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email_type"));
-              this.WriteNamedValue((IParamWriter) request, keyValuePair, "email_type");
+              this.WriteNamedValue((JsonPayloadWriter) request, keyValuePair, "email_type");
             }
             // Without a Status column the insert returns only the leid.
             if (!values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.Name == "Status")))
@@ -1289,7 +1289,7 @@ namespace Devart.Data.MailChimpV2
             KeyValuePair<MailChimpField, string> memberStatusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
             // Status and ListId are returned as a fixed row together with the new leid, because
             // the subscribe call takes neither value back.
-            request.StaticReturning = new JsonObjectRequest();
+            request.StaticReturning = new JsonPayloadWriter();
             request.StaticReturning.a();
             request.StaticReturning.bp9((object) this.context.IndexOf(memberStatusPair.Value), memberStatusPair.Key, (object) null);
             KeyValuePair<MailChimpField, string> memberListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
@@ -1299,19 +1299,19 @@ namespace Devart.Data.MailChimpV2
             request.MethodUrl = "lists/segment-add";
             request.ReturningIdColumnName = "id";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("opts");
             request.j();
             request.f("type");
             request.b((object) "saved", DbType.String, null);
             request.f("name");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Name")));
             request.f("segment_opts");
             request.j();
             // Saved segments need both match and conditions at insert; First throws if either is
             // missing.
-            this.WriteNamedValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match")), "match");
-            this.WriteNamedValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "conditions")), "conditions");
+            this.WriteNamedValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match")), "match");
+            this.WriteNamedValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "conditions")), "conditions");
             request.l();
             request.l();
             break;
@@ -1319,23 +1319,23 @@ namespace Devart.Data.MailChimpV2
             request.MethodUrl = "lists/static-segment-add";
             request.ReturningIdColumnName = "id";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("name");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             break;
           case "interestgroupings":
             request.MethodUrl = "lists/interest-grouping-add";
             request.ReturningIdColumnName = "id";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("name");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             request.f("type");
             // The grouping type defaults to "checkboxes".
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "type")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type"));
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             else
               request.b((object) "checkboxes", DbType.String, null);
@@ -1348,51 +1348,51 @@ namespace Devart.Data.MailChimpV2
           case "interestgroups":
             // This call returns no id column, so ListId, the group name and grouping_id are
             // returned as a fixed row to identify the new group.
-            request.StaticReturning = new JsonObjectRequest();
+            request.StaticReturning = new JsonPayloadWriter();
             request.StaticReturning.a();
             request.MethodUrl = "lists/interest-group-add";
             request.f("id");
             KeyValuePair<MailChimpField, string> groupListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
-            this.WriteValue((IParamWriter) request, groupListPair);
+            this.WriteValue((JsonPayloadWriter) request, groupListPair);
             request.StaticReturning.bp9((object) this.context.IndexOf(groupListPair.Value), groupListPair.Key, (object) null);
             request.f("group_name");
             KeyValuePair<MailChimpField, string> groupNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
-            this.WriteValue((IParamWriter) request, groupNamePair);
+            this.WriteValue((JsonPayloadWriter) request, groupNamePair);
             request.StaticReturning.bp9((object) this.context.IndexOf(groupNamePair.Value), groupNamePair.Key, (object) null);
             request.f("grouping_id");
             KeyValuePair<MailChimpField, string> groupingIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id"));
-            this.WriteValue((IParamWriter) request, groupingIdPair);
+            this.WriteValue((JsonPayloadWriter) request, groupingIdPair);
             request.StaticReturning.bp9((object) this.context.IndexOf(groupingIdPair.Value), groupingIdPair.Key, (object) null);
             break;
           case "listmergefields":
             // ListId and Tag are returned as a fixed row. Together they key the merge field, since
             // the call returns no id.
-            request.StaticReturning = new JsonObjectRequest();
+            request.StaticReturning = new JsonPayloadWriter();
             request.StaticReturning.a();
             request.MethodUrl = "lists/merge-var-add";
             request.f("id");
             KeyValuePair<MailChimpField, string> mergeListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
-            this.WriteValue((IParamWriter) request, mergeListPair);
+            this.WriteValue((JsonPayloadWriter) request, mergeListPair);
             request.StaticReturning.bp9((object) this.context.IndexOf(mergeListPair.Value), mergeListPair.Key, (object) null);
             request.f("tag");
             KeyValuePair<MailChimpField, string> mergeTagPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag"));
-            this.WriteValue((IParamWriter) request, mergeTagPair);
+            this.WriteValue((JsonPayloadWriter) request, mergeTagPair);
             request.StaticReturning.bp9((object) this.context.IndexOf(mergeTagPair.Value), mergeTagPair.Key, (object) null);
             request.f("name");
             KeyValuePair<MailChimpField, string> mergeNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
-            this.WriteValue((IParamWriter) request, mergeNamePair);
+            this.WriteValue((JsonPayloadWriter) request, mergeNamePair);
             request.f("options");
             request.j();
             // Every remaining column is sent as an option.
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name != "ListId" && entry.Key.Name != "Tag" && entry.Key.Name != "Name")))
-              this.WriteNamedValue((IParamWriter) request, pair, pair.Key.ApiName);
+              this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
             request.l();
             break;
           default:
             throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Insert operation.", (object) this.table.Name));
         }
         request.l();
-        this.result = (CommandDescriptor) request;
+        this.result = (ExpressionBase) request;
       }
 
       internal void BuildUpdateRequest(SqlDmlStatement statement)
@@ -1404,12 +1404,12 @@ namespace Devart.Data.MailChimpV2
         // These pairs are added before the SET pairs, and the interest-group and merge-field
         // updates rely on that order to tell old values from new ones.
         foreach (FilterClause filter in this.filters.Where<FilterClause>((Func<FilterClause, bool>) (clause => clause.Value.Type == SqlNodeType.Parameter)))
-          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetField(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
+          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetTable(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
         // SET columns and values are matched by position. Each value must be a parameter, because
         // the cast rejects constants and expressions.
         for (int index = 0; index < ((SqlUpdateStatementBase) statement).Columns.Count; ++index)
         {
-          MailChimpField field = (MailChimpField) this.table.GetField(((SqlUpdateStatementBase) statement).Columns[index].Name);
+          MailChimpField field = (MailChimpField) this.table.GetTable(((SqlUpdateStatementBase) statement).Columns[index].Name);
           string name = ((SqlParameter) ((SqlUpdateStatementBase) statement).Values[index]).Name;
           values.Add(new KeyValuePair<MailChimpField, string>(field, name));
         }
@@ -1432,7 +1432,7 @@ namespace Devart.Data.MailChimpV2
               optionsRequest.f("apikey");
               optionsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
               optionsRequest.f("cid");
-              this.WriteValue((IParamWriter) optionsRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+              this.WriteValue((JsonPayloadWriter) optionsRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
               optionsRequest.f("name");
               optionsRequest.b((object) "options", DbType.String, null);
               optionsRequest.f("value");
@@ -1442,7 +1442,7 @@ namespace Devart.Data.MailChimpV2
               foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary && !entry.Key.IsComplexType && entry.Key.Name != "ContentText" && entry.Key.Name != "ContentHtml")))
               {
                 optionsRequest.f(pair.Key.ApiName);
-                this.WriteValue((IParamWriter) optionsRequest, pair);
+                this.WriteValue((JsonPayloadWriter) optionsRequest, pair);
               }
               optionsRequest.l();
               optionsRequest.l();
@@ -1458,7 +1458,7 @@ namespace Devart.Data.MailChimpV2
               contentRequest.f("apikey");
               contentRequest.bp9(this.context.IndexOf(":apikey"), null, null);
               contentRequest.f("cid");
-              this.WriteValue((IParamWriter) contentRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+              this.WriteValue((JsonPayloadWriter) contentRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
               contentRequest.f("name");
               contentRequest.b((object) "content", DbType.String, null);
               contentRequest.f("value");
@@ -1468,7 +1468,7 @@ namespace Devart.Data.MailChimpV2
               foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary && entry.Key.Name == "ContentText" || entry.Key.Name == "ContentHtml")))
               {
                 contentRequest.f(pair.Key.ApiName);
-                this.WriteValue((IParamWriter) contentRequest, pair);
+                this.WriteValue((JsonPayloadWriter) contentRequest, pair);
               }
               contentRequest.l();
               contentRequest.l();
@@ -1479,29 +1479,29 @@ namespace Devart.Data.MailChimpV2
             // non-key column must be set.
             if (campaignRequests.Count == 1)
             {
-              this.result = (CommandDescriptor) campaignRequests.First<ApiRequestConfig>();
+              this.result = (ExpressionBase) campaignRequests.First<ApiRequestConfig>();
               break;
             }
             // When both option fields and content fields change, two campaigns/update calls are
             // chained: options first, then content. The list can hold at most these two entries.
-            this.result = (CommandDescriptor) new CompositeNode((CommandDescriptor) campaignRequests[0], (CommandDescriptor) campaignRequests[1]);
+            this.result = (ExpressionBase) new CompositeExpression((ExpressionBase) campaignRequests[0], (ExpressionBase) campaignRequests[1]);
             break;
           case "folders":
             request.MethodUrl = "folders/update";
             request.f("fid");
             // A folder update needs folder_id, name and type all present.
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
             request.f("name");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             request.f("type");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "templates":
             request.MethodUrl = "templates/update";
             request.f("template_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             request.f("values");
             request.j();
             // Every non-key column goes into "values", including WHERE parameters on non-key
@@ -1509,11 +1509,11 @@ namespace Devart.Data.MailChimpV2
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary)))
             {
               request.f(pair.Key.ApiName);
-              this.WriteValue((IParamWriter) request, pair);
+              this.WriteValue((JsonPayloadWriter) request, pair);
             }
             request.l();
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "listmembers":
             // This starts as true and is cleared by every optional member field written below, so
@@ -1521,19 +1521,19 @@ namespace Devart.Data.MailChimpV2
             bool fCheckAnyFieldSet = true;
             request.MethodUrl = "lists/update-member";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("email");
             request.j();
             request.f("leid");
             // Members are identified by leid, which comes from the Id key in WHERE.
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
             request.l();
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email_type")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email_type"));
               request.f("email_type");
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             request.f("merge_vars");
             request.j();
@@ -1545,7 +1545,7 @@ namespace Devart.Data.MailChimpV2
               foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "geo")))
               {
                 request.f(pair.Key.ApiName);
-                this.WriteValue((IParamWriter) request, pair);
+                this.WriteValue((JsonPayloadWriter) request, pair);
               }
               request.l();
             }
@@ -1553,7 +1553,7 @@ namespace Devart.Data.MailChimpV2
             {
               fCheckAnyFieldSet = false;
               request.f(pair.Key.ApiName);
-              this.WriteValue((IParamWriter) request, pair);
+              this.WriteValue((JsonPayloadWriter) request, pair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email")))
             {
@@ -1562,28 +1562,28 @@ namespace Devart.Data.MailChimpV2
               // A changed Email is sent as "new-email"; the member itself is still identified by
               // leid.
               request.f("new-email");
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "ip_opt")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "ip_opt"));
               request.f("optin_ip");
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "timestamp_opt")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "timestamp_opt"));
               request.f("optin_time");
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "language")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "language"));
               request.f("mc_language");
-              this.WriteValue((IParamWriter) request, keyValuePair);
+              this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             request.l();
             request.l();
@@ -1593,7 +1593,7 @@ namespace Devart.Data.MailChimpV2
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.Name == "Status")))
             {
               KeyValuePair<MailChimpField, string> statusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
-              request.StaticReturning = new JsonObjectRequest();
+              request.StaticReturning = new JsonPayloadWriter();
               request.StaticReturning.a();
               request.StaticReturning.bp9((object) this.context.IndexOf(statusPair.Value), statusPair.Key, (object) null);
               KeyValuePair<MailChimpField, string> listIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
@@ -1604,14 +1604,14 @@ namespace Devart.Data.MailChimpV2
               // Status was written to the request. The returned row can then carry that fact.
               request.StaticReturning.a("IsEmpty", (object) fCheckAnyFieldSet);
             }
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "savedsegments":
             request.MethodUrl = "lists/segment-update";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("seg_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             request.f("opts");
             request.j();
             // Name is optional in the update; without it the opts object holds only segment_opts.
@@ -1619,7 +1619,7 @@ namespace Devart.Data.MailChimpV2
             {
               KeyValuePair<MailChimpField, string> namePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
               request.f("name");
-              this.WriteValue((IParamWriter) request, namePair);
+              this.WriteValue((JsonPayloadWriter) request, namePair);
             }
             request.f("segment_opts");
             request.j();
@@ -1630,12 +1630,12 @@ namespace Devart.Data.MailChimpV2
             {
               KeyValuePair<MailChimpField, string> conditionsPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "conditions"));
               request.f("conditions");
-              this.WriteValue((IParamWriter) request, conditionsPair);
+              this.WriteValue((JsonPayloadWriter) request, conditionsPair);
               request.f("match");
               if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "match")))
               {
                 KeyValuePair<MailChimpField, string> matchPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match"));
-                this.WriteValue((IParamWriter) request, matchPair);
+                this.WriteValue((JsonPayloadWriter) request, matchPair);
               }
               else
                 request.b((object) "all", DbType.String, null);
@@ -1644,30 +1644,30 @@ namespace Devart.Data.MailChimpV2
             {
               request.f("match");
               KeyValuePair<MailChimpField, string> matchPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match"));
-              this.WriteValue((IParamWriter) request, matchPair);
+              this.WriteValue((JsonPayloadWriter) request, matchPair);
             }
             request.l();
             request.l();
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "staticsegments":
             request.MethodUrl = "lists/segment-update";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("seg_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             request.f("opts");
             request.j();
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "name")))
             {
               request.f("name");
               KeyValuePair<MailChimpField, string> namePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
-              this.WriteValue((IParamWriter) request, namePair);
+              this.WriteValue((JsonPayloadWriter) request, namePair);
             }
             request.l();
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "interestgroupings":
             List<ApiRequestConfig> groupingRequests = new List<ApiRequestConfig>();
@@ -1680,14 +1680,14 @@ namespace Devart.Data.MailChimpV2
               groupingRequest.f("apikey");
               groupingRequest.bp9(this.context.IndexOf(":apikey"), null, null);
               groupingRequest.f("grouping_id");
-              this.WriteValue((IParamWriter) groupingRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+              this.WriteValue((JsonPayloadWriter) groupingRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
               groupingRequest.f("name");
               // Each changed column needs its own interest-grouping-update call, which names one
               // property and its value. The form_field column maps to the property name "type";
               // Name is sent as "name".
               groupingRequest.b((object) (pair.Key.ApiName == "form_field" ? "type" : pair.Key.ApiName), DbType.String, null);
               groupingRequest.f("value");
-              this.WriteValue((IParamWriter) groupingRequest, pair);
+              this.WriteValue((JsonPayloadWriter) groupingRequest, pair);
               groupingRequest.l();
               groupingRequests.Add(groupingRequest);
             }
@@ -1695,38 +1695,38 @@ namespace Devart.Data.MailChimpV2
             {
               // Only the first two requests are chained, which covers the case where both Name and
               // form_field change.
-              this.result = (CommandDescriptor) new CompositeNode((CommandDescriptor) groupingRequests[0], (CommandDescriptor) groupingRequests[1]);
+              this.result = (ExpressionBase) new CompositeExpression((ExpressionBase) groupingRequests[0], (ExpressionBase) groupingRequests[1]);
               break;
             }
             // At least one of Name or form_field must be set. An empty list makes this index
             // throw.
-            this.result = (CommandDescriptor) groupingRequests[0];
+            this.result = (ExpressionBase) groupingRequests[0];
             break;
           case "interestgroups":
             request.MethodUrl = "lists/interest-group-update";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("grouping_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
             request.f("old_name");
             // The first Name pair comes from the WHERE clause, since filter values are added to
             // the list before SET values.
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             request.f("new_name");
             // The new name is the last Name pair and the old name is the first. This works because
             // the WHERE values go into the list before the SET values. For example, UPDATE
             // InterestGroups SET Name=@n WHERE Name=@o gives old_name from @o and new_name from
             // @n. If only one Name is present, both take the same parameter.
-            this.WriteValue((IParamWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           case "listmergefields":
             request.MethodUrl = "lists/merge-var-update";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("tag");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
             request.f("options");
             request.j();
             // Every pair except ListId and Tag goes into options, including Name and any other
@@ -1734,7 +1734,7 @@ namespace Devart.Data.MailChimpV2
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name != "ListId" && entry.Key.Name != "Tag")))
             {
               request.f(pair.Key.ApiName);
-              this.WriteValue((IParamWriter) request, pair);
+              this.WriteValue((JsonPayloadWriter) request, pair);
             }
             // A count above one means Tag appears both in WHERE and in SET. The last pair is then
             // the SET value and goes into options as the new tag. The first pair, sent as the
@@ -1742,11 +1742,11 @@ namespace Devart.Data.MailChimpV2
             if (values.Count<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Tag")) > 1)
             {
               request.f("tag");
-              this.WriteValue((IParamWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
+              this.WriteValue((JsonPayloadWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
             }
             request.l();
             request.l();
-            this.result = (CommandDescriptor) request;
+            this.result = (ExpressionBase) request;
             break;
           default:
             throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Update operation.", (object) this.table.Name));
@@ -1759,7 +1759,7 @@ namespace Devart.Data.MailChimpV2
         this.AddFilterClauses(((SqlDelete) statement).Where);
         List<KeyValuePair<MailChimpField, string>> values = new List<KeyValuePair<MailChimpField, string>>();
         foreach (FilterClause filter in this.filters)
-          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetField(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
+          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetTable(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
         ApiRequestConfig request = new ApiRequestConfig();
         request.j();
         this.context.Add(":apikey", DbType.String, (object) null);
@@ -1770,31 +1770,31 @@ namespace Devart.Data.MailChimpV2
           case "campaigns":
             request.MethodUrl = "campaigns/delete";
             request.f("cid");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "folders":
             request.MethodUrl = "folders/del";
             request.f("fid");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
             // Folder deletion needs the folder type as well as the id.
             request.f("type");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
             break;
           case "templates":
             request.MethodUrl = "templates/del";
             request.f("template_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "listmembers":
             // A member is deleted through unsubscribe with delete_member=true, and with no goodbye
             // or notification emails.
             request.MethodUrl = "lists/unsubscribe";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("email");
             request.j();
             request.f("leid");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
             request.l();
             request.f("delete_member");
             request.b((object) true, DbType.Boolean, null);
@@ -1806,45 +1806,45 @@ namespace Devart.Data.MailChimpV2
           case "savedsegments":
             request.MethodUrl = "lists/segment-del";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("seg_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "staticsegments":
             request.MethodUrl = "lists/static-segment-del";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("seg_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "interestgroupings":
             request.MethodUrl = "lists/interest-grouping-del";
             request.f("grouping_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "interestgroups":
             request.MethodUrl = "lists/interest-group-del";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("grouping_id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
             request.f("group_name");
             // A group is deleted by its list, grouping and name, since groups have no id of their
             // own.
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             break;
           case "listmergefields":
             request.MethodUrl = "lists/merge-var-del";
             request.f("id");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
             request.f("tag");
-            this.WriteValue((IParamWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
+            this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
             break;
           default:
             throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Delete operation.", (object) this.table.Name));
         }
         request.l();
-        this.result = (CommandDescriptor) request;
+        this.result = (ExpressionBase) request;
       }
 
       /// <summary>
@@ -1882,9 +1882,9 @@ namespace Devart.Data.MailChimpV2
       /// A parameter value is written by its index in the context; a constant is written directly
       /// with the column's DbType.
       /// </summary>
-      private void WriteFilterValue(IParamWriter writer, FilterClause filter)
+      private void WriteFilterValue(JsonPayloadWriter writer, FilterClause filter)
       {
-        ColumnBase field = (MailChimpField) this.table.GetField(filter.Column);
+        ColumnMetadata field = (MailChimpField) this.table.GetTable(filter.Column);
         if (filter.Value.Type == SqlNodeType.Parameter)
           writer.bp9(this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
         else
@@ -1895,10 +1895,10 @@ namespace Devart.Data.MailChimpV2
       /// This produces a one-row source holding the filter's value under the column name, so a
       /// single key can drive a chained request.
       /// </summary>
-      private void SetFilterValue(JsonObjectRequest target, FilterClause filter)
+      private void SetFilterValue(JsonPayloadWriter target, FilterClause filter)
       {
         target.a();
-        ColumnBase field = (MailChimpField) this.table.GetField(filter.Column);
+        ColumnMetadata field = (MailChimpField) this.table.GetTable(filter.Column);
         if (filter.Value.Type == SqlNodeType.Parameter)
           target.a(field.Name, this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
         else
@@ -1908,14 +1908,14 @@ namespace Devart.Data.MailChimpV2
       /// <summary>
       /// The pair's Value is a parameter name, resolved to its index in the context.
       /// </summary>
-      private void WriteValue(IParamWriter writer, KeyValuePair<MailChimpField, string> pair)
+      private void WriteValue(JsonPayloadWriter writer, KeyValuePair<MailChimpField, string> pair)
       {
         writer.bp9(this.context.IndexOf(pair.Value), pair.Key, (object) null);
       }
 
-      private void WriteNamedValue(IParamWriter writer, KeyValuePair<MailChimpField, string> pair, string name)
+      private void WriteNamedValue(JsonPayloadWriter writer, KeyValuePair<MailChimpField, string> pair, string name)
       {
-        writer.a(this.context.IndexOf(pair.Value), (ColumnBase) pair.Key, name, (object) null);
+        writer.a(this.context.IndexOf(pair.Value), (ColumnMetadata) pair.Key, name, (object) null);
       }
 
       /// <summary>
