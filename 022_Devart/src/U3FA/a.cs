@@ -345,11 +345,11 @@ namespace U3FA
   internal sealed class WordUnderCursorContextHelper : ContextHelperBase
   {
     private readonly IZalbeLiaWindowHost windowHost;
-    private readonly D3Vk highlightTree;
+    private readonly ysxA.OsQn highlightTree;
     private long detectionStart;
 
     public WordUnderCursorContextHelper(IIocContainer services, IZalbeLiaController controller, IZalbeLiaWindowHost windowHost, IList<HighlightItem> highlights)
-      : base(services, controller)
+      : base(services)
     {
       this.windowHost = windowHost;
       // Without highlight items the tree stays null and is passed on as is to the detector state.
@@ -358,28 +358,28 @@ namespace U3FA
       // Builds a prefix tree over token-type sequences: each item is stored at the node reached by
       // following its Tokens, so items sharing leading tokens share a path. The root uses -1 as
       // its token value.
-      highlightTree = new D3Vk(-1);
+      highlightTree = new ysxA.OsQn(-1);
       foreach (HighlightItem highlightItem in highlights)
       {
-        D3Vk current = highlightTree;
+        ysxA.OsQn current = highlightTree;
         foreach (int num in highlightItem.Tokens)
         {
-          D3Vk child = current.E3V0(num);
+          ysxA.OsQn child = current.zsQ7(num);
           if (child == null)
           {
-            child = new D3Vk(num);
-            current.m3Vt(child);
+            child = new ysxA.OsQn(num);
+            current.GsQG(child);
           }
           current = child;
         }
-        current.M3V8().Add(highlightItem);
+        current.bssO().Add(highlightItem);
       }
     }
 
     /// <summary>
     /// Statement borders are needed to find paired keywords across the current statement.
     /// </summary>
-    public override bool IncludeStatementBorders
+    public bool IncludeStatementBorders
     {
       get
       {
@@ -394,7 +394,7 @@ namespace U3FA
       return position >= 0 && line.Length > position && !char.IsWhiteSpace(line, position);
     }
 
-    public override bool PreUpdateCheck(Point cursorPosition)
+    public bool PreUpdateCheck(Point cursorPosition)
     {
       string line = windowHost.GetLine(cursorPosition.Y);
       // Checks the characters on both sides of the cursor, so a cursor placed right after a word,
@@ -408,25 +408,25 @@ namespace U3FA
     {
       detectionStart = MiscUtils.StartTiming();
       Tracer.WriteInfoLine("Detecting word under cursor");
-      return new xevU(syntax, highlightTree);
+      return new ysxA.CaretWordState(syntax, highlightTree);
     }
 
-    public override ISyntaxContext CreateSyntaxContext(IContextDetectorState state, Point cursorPosition, out Point documentCursorPosition, bool resolveTableBoundaries)
+    protected override ISyntaxContext CreateSyntaxContext(IContextDetectorState state, Point cursorPosition, out Point documentCursorPosition)
     {
-      xevU wordState = (xevU) state;
+      ysxA.CaretWordState wordState = (ysxA.CaretWordState) state;
       WordUnderCursorContext context = null;
       documentCursorPosition = cursorPosition;
       // A quoted word yields a context only when its last character is the closing identifier
-      // quote; a word still being typed inside an open quote is ignored. DevQ() returning null
+      // quote; a word still being typed inside an open quote is ignored. GetToken() returning null
       // means no word was found, and the method returns null.
-      if (wordState.DevQ() != null && (!wordState.IsQuoted || wordState.Text[wordState.Text.Length - 1] == nameConverter.IdentQuoteEnd))
-        context = new WordUnderCursorContext(wordState.Text, wordState.IsQuoted, wordState.DevQ().Start, wordState.DevQ().End, wordState.lev4());
+      if (wordState.GetToken() != null && (!wordState.IsQuoted || wordState.Text[wordState.Text.Length - 1] == nameConverter.IdentQuoteEnd))
+        context = new WordUnderCursorContext(wordState.Text, wordState.IsQuoted, wordState.GetToken().Start, wordState.GetToken().End, wordState.GetHighlightItems());
       double ms = MiscUtils.FinishTiming(detectionStart);
       Tracer.WriteInfoLine("Word under cursor: '{0}'. Detection time: {1}", (object) wordState.Text, (object) ms);
       return context;
     }
 
-    public override bool NeedDetectCodeContext(ISyntaxContext syntaxContext)
+    public bool NeedDetectCodeContext(ISyntaxContext syntaxContext)
     {
       return false;
     }
@@ -448,7 +448,7 @@ namespace U3FA
     private ISchemaObjectNameConverter nameConverter;
     private Regex wordBoundaryRegex = new Regex("\\b");
 
-    public OccurrencesFinder(IZalbeLiaWindowHost host, ILanguageService languageService)
+    public OccurrencesFinder(IZalbeLiaWindowHost host, IDbLanguageService languageService)
       : base(host, languageService)
     {
       nameConverter = languageService.NameConverter;

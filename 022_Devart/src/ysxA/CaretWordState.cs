@@ -96,7 +96,7 @@ namespace ysxA
 			}
 		}
 
-		public bool Update(IToken token, RelativePosition position, SqlSyntaxSchema schema)
+		public bool Update(IToken token, RelativePosition position, System.Drawing.Point point)
 		{
 			this.AdvanceNode(token);
 			if (this.IsOnToken(position))

@@ -1,0 +1,24 @@
+using Devart.SytaTor;
+
+namespace U3FA
+{
+  /// <summary>
+  /// Base of the occurrence finders: it keeps the editor window host that they search (RebH), given with the
+  /// window's language service.
+  /// </summary>
+  internal abstract class iebm
+  {
+    private readonly IZalbeLiaWindowHost host;
+
+    protected iebm(IZalbeLiaWindowHost host, IDbLanguageService languageService)
+    {
+      this.host = host;
+    }
+
+    /// <summary>The window host whose text and code tree are searched.</summary>
+    protected IZalbeLiaWindowHost RebH()
+    {
+      return host;
+    }
+  }
+}
