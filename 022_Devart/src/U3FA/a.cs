@@ -419,7 +419,7 @@ namespace U3FA
       // A quoted word yields a context only when its last character is the closing identifier
       // quote; a word still being typed inside an open quote is ignored. GetToken() returning null
       // means no word was found, and the method returns null.
-      if (wordState.GetToken() != null && (!wordState.IsQuoted || wordState.Text[wordState.Text.Length - 1] == nameConverter.IdentQuoteEnd))
+      if (wordState.GetToken() != null && (!wordState.IsQuoted || wordState.Text.EndsWith(nameConverter.IdentQuoteEnd, StringComparison.Ordinal)))
         context = new WordUnderCursorContext(wordState.Text, wordState.IsQuoted, wordState.GetToken().Start, wordState.GetToken().End, wordState.GetHighlightItems());
       double ms = MiscUtils.FinishTiming(detectionStart);
       Tracer.WriteInfoLine("Word under cursor: '{0}'. Detection time: {1}", (object) wordState.Text, (object) ms);
@@ -566,7 +566,7 @@ namespace U3FA
       if (RebH().CodeSource != null)
       {
         ICodeSource codeSource = RebH().CodeSource;
-        ICodeNode node = codeSource.Tree.GetNode(cursorPosition);
+        ICodeNode node = (RebH().EditorSource as IDbEditorSource)?.Tree?.GetNode(cursorPosition);
         if (IsCursorOnToken(node, cursorPosition))
         {
           foreach (HighlightItem item in items.Where(candidateItem => MatchesTokens(node, candidateItem)))
