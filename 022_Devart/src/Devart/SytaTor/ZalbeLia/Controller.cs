@@ -133,7 +133,7 @@ namespace Devart.SytaTor.ZalbeLia
       /// Keeps the last allowed token seen at an Inside position; returns true only once the
       /// position is After, which ends the search.
       /// </summary>
-      public bool Update(IToken value, RelativePosition position)
+      public bool Update(IToken value, RelativePosition position, Point point)
       {
         if (position == RelativePosition.Inside && TypeAllowed(value.TokenInfo))
         {
@@ -193,7 +193,7 @@ namespace Devart.SytaTor.ZalbeLia
       string tokenText;
       bool quoted = false;
 
-      public bool Update(IToken value, RelativePosition position)
+      public bool Update(IToken value, RelativePosition position, Point point)
       {
         // Tokens at Start, Inside or End are inspected; a Leading token returns false to keep
         // scanning, and any other position returns true.
@@ -293,6 +293,11 @@ namespace Devart.SytaTor.ZalbeLia
       {
         get { return 0; }
       }
+      public int RealType => 0;
+      public TextSpan TextSpan => new TextSpan(point, point);
+      public bool IsEof => false;
+      public bool IsHidden => false;
+      public bool IsComplete => true;
 
       #endregion
     }
@@ -405,6 +410,7 @@ namespace Devart.SytaTor.ZalbeLia
         }
 
         public int ActiveNamePartIndex { get;private set;}
+        public bool PossibleFunction => false;
 
         public QuickInfoPromptType Type { get; private set; }
       }
@@ -569,7 +575,7 @@ namespace Devart.SytaTor.ZalbeLia
     }
 
     #region Static Members
-    private static readonly Comparer comparer = new Comparer();
+    private static readonly CodeRefactorItemComparer comparer = new CodeRefactorItemComparer();
     #endregion
 
     #endregion

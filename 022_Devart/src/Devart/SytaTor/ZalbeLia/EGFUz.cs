@@ -314,6 +314,9 @@ declType= DeclarationType.None;
 }return DeclarationType.ToDbObjectConstant(declType);
 } void OnScopesUpdated(string activeScope,IList<DeclarationUpdateInfo> scopesAffected) {ExpandRoutineAsync(fRoutineDesc);}
 #region Implementation of ICommandTarget
+// The expander handles ExpandRoutine by its name (below) and takes no registered handlers.
+public string ShortcutContext {get{return "TextEditor";}}
+public void RegisterCommandHandlers(string commandName,string commandGroup,CommandHandler invokeHandler,CommandHandler updateHandler) {throw new NotSupportedException();}
 /// <summary>
 /// The flag is reset on each invocation so a previous success does not suppress the not-found
 /// message.

@@ -600,7 +600,7 @@ namespace Devart.SytaTor.ZalbeLia
           return new NavigationController(container, host, environment, hostManager, layoutManager);
         case ZalbeLiaFeature.Highlight:
           // Highlight does not use the layout manager because it shows no popup window.
-          return new HighlightController(container, host, environment, hostManager);
+          return new Devart.SytaTor.ZalbeLia.Highlight.HighlightController(container, host, hostManager);
         case ZalbeLiaFeature.DataTypeCompletion:
           return new DataTypeController(container, host, environment, hostManager, layoutManager);
       }

@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Windows.Forms;
-using DevExpress.Data.Utils;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.ViewInfo;

@@ -65,6 +65,10 @@ namespace Devart.SytaTor.ZalbeLia.Internal
 
     public ImageResource? Overlay => this.overlay;
 
+    ImageResource ICompletionItem.Image => this.image ?? ImageResource.Empty;
+
+    ImageResource ICompletionItem.Overlay => this.overlay ?? ImageResource.Empty;
+
     /// <summary>
     /// Plain entries are not code items; subclasses override this.
     /// </summary>

@@ -1,4 +1,5 @@
 using Devart.SytaTor.DeclarationRepository;
+using Devart.Windows.Forms.Drawing;
 
 namespace Devart.SytaTor.ZalbeLia.MemberList
 {
@@ -22,5 +23,13 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
 		public int OverlayIndex { get { return -1; } }
 
 		public string Text { get { return ZalbeLiaSR.LoadingNotification; } }
+
+		// The loading row has no images, is inserted by no one and is never the best match.
+		public ImageResource Image { get { return ImageResource.Empty; } }
+		public ImageResource Overlay { get { return ImageResource.Empty; } }
+		public CompletionTextOptions Options { get { return default(CompletionTextOptions); } }
+		public bool IsFormattingAllowed { get { return false; } }
+		public bool CanSelectAsBestMatch { get { return false; } }
+		public bool IsCodeItem { get { return false; } }
 	}
 }
