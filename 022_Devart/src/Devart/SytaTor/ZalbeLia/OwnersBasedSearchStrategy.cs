@@ -66,7 +66,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
         return base.SearchInternal(scopes, loader);
     }
 
-    protected override SearchTreeBuilder CreateTreeBuilder(IList<IScope> scopes)
+    protected virtual SearchTreeBuilder CreateTreeBuilder(IList<IScope> scopes)
     {
         IList<IDeclaration> allOwners = ((currentLocalOwners != null) ? currentLocalOwners.GetAllOwners() : null);
         return Container.Resolve<SearchTreeBuilder>(Parameters.DefaultOwners, allOwners, IsLookingForMembers);

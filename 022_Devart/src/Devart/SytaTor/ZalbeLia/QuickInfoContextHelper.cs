@@ -25,7 +25,7 @@ namespace Devart.SytaTor.ZalbeLia
             return new IdentifiersStackState(sqlSyntaxSchema, () => new LookAheadComplexIdentifierState(sqlSyntaxSchema));
         }
 
-        public override ISyntaxContext CreateSyntaxContext(IContextDetectorState state, Point relativePoint, out Point cutOffset, bool cutToOffset)
+        protected override ISyntaxContext CreateSyntaxContext(IContextDetectorState state, Point relativePoint, out Point cutOffset)
         {
             // Only the innermost identifier state is used to build the context and the cut offset;
             // the state must come from CreateState, or the cast fails.
