@@ -395,8 +395,10 @@ namespace Devart.SytaTor.ZalbeLia
 			return 0;
 		}
 
-		public int Drop(IDataObject dataObject, int keyState, INode parentNode, INode node, out DragDropEffects effect)
+		public int Drop(IDataObject dataObject, int keyState, INode[] nodes, INode node, out DragDropEffects effect)
 		{
+			// The tree hands the target node; the dragged snippets are read from the data object.
+			INode parentNode = node == null ? null : node.ParentNode;
 			effect = DragDropEffects.None;
 
 			if (dataObject == null)
