@@ -16,6 +16,8 @@ namespace Devart.Shell.Debugger
     /// <summary>Raised after a debug session ended.</summary>
     event EventHandler AfterTerminate;
 
+    event EventHandler<DebugBreakEventArgs> Break;
+
     /// <summary>Whether a debug session runs.</summary>
     bool IsStarted();
 
@@ -36,5 +38,7 @@ namespace Devart.Shell.Debugger
 
     /// <summary>Lets the running session go on to the position in the document.</summary>
     void RunToCursor(Devart.SytaTor.IDebugDocument document, Point position);
+
+    DebugVariable GetVariable(string path, IStackFrame frame);
   }
 }

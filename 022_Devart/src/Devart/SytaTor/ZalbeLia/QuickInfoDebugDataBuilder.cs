@@ -46,7 +46,7 @@ namespace Devart.SytaTor.ZalbeLia
 			var debugger = ServiceManager.TryGetService<Shell.Debugger.IDebuggerService>();
 			if ( debugger is object && declaration is object && ( declaration.Type & mask ) != 0 )
 			{
-				var frame = ServiceManager.GetService<Shell.Debugger.ICallStackManager>().CurrentFrame;
+				var frame = ServiceManager.GetService<Integration.ICallStackManager>().CurrentFrame;
 				if ( frame is object )
 				{
 					var variable = declaration as ITypedDeclaration;
