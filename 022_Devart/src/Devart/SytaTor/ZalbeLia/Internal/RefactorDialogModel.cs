@@ -90,7 +90,7 @@ namespace Devart.SytaTor.ZalbeLia.Internal
 
     int GetRowCount();
 
-    TreeTableCell GetCell(object node, TreeTableColumn column);
+    TreeCellControl GetCell(object node, TreeTableColumn column);
 
     int GetCellWidth(object node, TreeTableColumn column);
 
