@@ -10,7 +10,7 @@ namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
 	/// </summary>
 	internal class ResizeTableInfo : TableCellInfo
 	{
-		public ResizeTableInfo(Point point, SDG4 row, WDTE column, int rowIndex, int columnIndex) : base(point, row, column, rowIndex, columnIndex)
+		public ResizeTableInfo(Point point, TreeTableRow row, TreeTableColumn column, int rowIndex, int columnIndex) : base(point, row, column, rowIndex, columnIndex)
 		{
 			// Read once at construction, so later width changes do not alter this value; a null
 			// column throws here.

@@ -10,14 +10,14 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common
 	internal class TableCellInfo
 	{
 		private Point location;
-		private readonly SDG4 row;
-		private readonly WDTE column;
+		private readonly TreeTableRow row;
+		private readonly Devart.SytaTor.ZalbeLia.Controls.TreeTableControl.TreeTableColumn column;
 		private readonly int rowIndex;
 		private readonly int columnIndex;
 		/// <summary>
 		/// The indexes are stored as given and are not checked against the row and column objects.
 		/// </summary>
-		public TableCellInfo(Point location, SDG4 row, WDTE column, int rowIndex, int columnIndex)
+		public TableCellInfo(Point location, TreeTableRow row, Devart.SytaTor.ZalbeLia.Controls.TreeTableControl.TreeTableColumn column, int rowIndex, int columnIndex)
 		{
 			this.location = location;
 			this.row = row;
@@ -31,12 +31,12 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common
 			get { return location; }
 		}
 
-		public SDG4 Row
+		public TreeTableRow Row
 		{
 			get { return row; }
 		}
 
-		public WDTE Column
+		public Devart.SytaTor.ZalbeLia.Controls.TreeTableControl.TreeTableColumn Column
 		{
 			get { return column; }
 		}
