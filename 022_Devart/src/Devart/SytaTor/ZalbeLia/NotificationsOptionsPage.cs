@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 namespace Devart.SytaTor.ZalbeLia
 {
     using System.Collections.Generic;

@@ -10,6 +10,7 @@ using Devart.Shell;
 using Devart.Shell.Controls;
 using Devart.Shell.Utils;
 
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 namespace Devart.SytaTor.ZalbeLia
 {
   /// <summary>

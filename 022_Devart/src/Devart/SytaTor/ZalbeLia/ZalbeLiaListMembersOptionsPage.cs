@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 #endregion
 
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 namespace Devart.SytaTor.ZalbeLia
 {
 	public class ZalbeLiaListMembersOptionsPage : BaseOptionsControl

@@ -6,6 +6,7 @@ using Devart.Shell;
 using Devart.Shell.Controls;
 using SD = System.Drawing;
 
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 namespace Devart.SytaTor.ZalbeLia
 {
 	/// <summary>
