@@ -142,5 +142,34 @@ namespace Tests
       Assert.Equal("@DEPT", native[1].ParameterName);
       Assert.Equal(11, native[1].Value);
     }
-  }
+      // Bind by name is the client's HostVarParameters key: with it on, ":name" host variables in a command text are
+    // parameters too, and reach the client by those names; with it off only "@name" markers are taken.
+    [Fact]
+    public void BindByNameDecidesWhetherHostVariablesReachTheClientAsParameters()
+    {
+      System.Reflection.Assembly studio = Mapper.Assembly;
+      Type connectionType = studio.GetType("Devart.Data.DB2.DB2Connection", true);
+      Type commandType = studio.GetType("Devart.Data.DB2.Db2Command", true);
+      Type runnerType = studio.GetType("Devart.Data.DB2.ScriptRunnerBase", true);
+      string[] NativeNames(string connectionString)
+      {
+        object connection = Activator.CreateInstance(connectionType, connectionString);
+        var command = (IDbCommand)Activator.CreateInstance(commandType);
+        commandType.GetMethod("SetDb2Connection").Invoke(command, new[] { connection });
+        commandType.GetProperty("ParameterCheck").SetValue(command, true, null);
+        commandType.GetMethod("SetCommandText").Invoke(command, new object[] { "UPDATE EMP SET SALARY = :SAL WHERE EMPNO = :ID AND WORKDEPT = @DEPT -- :NOTE" });
+        foreach (IDataParameter parameter in command.Parameters)
+          parameter.Value = parameter.ParameterName.Length;
+        object runner = Activator.CreateInstance(runnerType, command);
+        commandType.GetMethod("PrepareParameters", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(command, new[] { runner });
+        var native = (IBM.Data.DB2.DB2ParameterCollection)runnerType.GetMethod("GetNativeParameters").Invoke(runner, null);
+        var names = new System.Collections.Generic.List<string>();
+        foreach (IBM.Data.DB2.DB2Parameter parameter in native)
+          names.Add(parameter.ParameterName + "=" + parameter.Value);
+        return names.ToArray();
+      }
+      Assert.Equal(new[] { ":SAL=4", ":ID=3", "@DEPT=5" }, NativeNames("Server=db2.invalid:50000;Database=SAMPLE;HostVarParameters=true"));
+      Assert.Equal(new[] { "@DEPT=5" }, NativeNames("Server=db2.invalid:50000;Database=SAMPLE"));
+    }
+}
 }

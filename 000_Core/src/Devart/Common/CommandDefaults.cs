@@ -16,7 +16,7 @@ namespace Devart.Common
     public UpdateRowSource? UpdatedRowSource { get; set; }
 
     /// <summary>Copies the set values of defaults onto command; a null defaults changes nothing.</summary>
-    public static void Apply(CommandDefaults defaults, DBCommand command)
+    public static void Apply(CommandDefaults defaults, System.Data.Common.DbCommand command)
     {
       if (defaults == null || command == null)
       {

@@ -249,9 +249,9 @@ namespace Devart.Data.DB2
 
                             if (m_connection != null)
                             {
-                                // No DB2 connection option holds BindByName (DB2ConnectionOptions has no such
-                                // key), so '@' names are read as DB2's own markers.
-                                oracleMode = false;
+                                Db2ConnectionSettings opt = m_connection.ConnectionSettings;
+                                if (opt != null)
+                                    oracleMode = opt.BindByName;
                             }
 
                             // ':' is a marker only when the connection options have BindByName
@@ -780,6 +780,8 @@ namespace Devart.Data.DB2
         public void SetCommandText(string value)
         {
             base.CommandText = value;
+            if (ParameterCheck && CommandType == CommandType.Text)
+                ResolveParameters(value);
         }
 
         protected override DbConnection DbConnection
@@ -798,6 +800,7 @@ namespace Devart.Data.DB2
                 // flag blocks it on later connection changes.
                 if (m_connection != null && m_shouldSerializeCommandTimeout)
                 {
+                    CommandDefaults.Apply(m_connection.GetProvider().GetCommandDefaults(), this);
                     m_shouldSerializeCommandTimeout = false;
                 }
             }

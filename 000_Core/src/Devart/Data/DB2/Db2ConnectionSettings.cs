@@ -120,6 +120,15 @@ namespace Devart.Data.DB2
       return Get("Password", string.Empty);
     }
 
+    /// <summary>
+    /// Db2Command reads this as BindByName: with the client's "HostVarParameters" key on, ":name" host variables in a
+    /// command text are parameters as well as "@name" and "?".
+    /// </summary>
+    public bool BindByName
+    {
+      get { return a("HostVarParameters", false); }
+    }
+
     public int GetCommandTimeout()
     {
       return a("Default Command Timeout", 30);
