@@ -134,7 +134,7 @@ namespace Devart.Common
 
                 // Each name is matched only against its next case-insensitive duplicate; a third
                 // copy is caught when the loop reaches the second.
-                if (CommonHelpers.IsNullOrEmpty(name))
+                if (ConnectionHelper.IsNullOrEmpty(name))
                     namesToReplace.Add(new KeyValuePair<string,int>(name, i));
                 else
                     for (j = i + 1; j < length; j++)
@@ -155,7 +155,7 @@ namespace Devart.Common
                 string newName = newNameBase;
                 int i1 = 1;
                 // Empty names become "Column1", "Column2" and so on, skipping any already in use.
-                if (CommonHelpers.IsNullOrEmpty(newNameBase))
+                if (ConnectionHelper.IsNullOrEmpty(newNameBase))
                 {
                     newNameBase = "Column";
                     newName = "Column1";

@@ -6,6 +6,7 @@ using System.Globalization;
 using System.ComponentModel;
 
 using Devart.Common;
+using Devart.Data.MySql;
 
 namespace Devart.Data.DB2
 {
@@ -14,7 +15,7 @@ namespace Devart.Data.DB2
   /// </summary>
 	[DesignerAttribute("Devart.Data.DB2.Design.DB2CommandBuilderDesigner, Devart.Data.DB2.Design")]
   [LoaderDescription("DbCommandBuilder_Description")]
-  internal sealed class DB2CommandBuilder2 : QueryCommandBuilder
+  internal sealed class DB2CommandBuilder2 : MySqlCommandBuilderBase
 	{
 		/// <summary>
 		/// Sets up double-quote identifier quoting and registers the row-updating handler before
@@ -27,7 +28,7 @@ namespace Devart.Data.DB2
 			GC.SuppressFinalize(this);
 			base.QuotePrefix = "\"";
 			base.QuoteSuffix = "\"";
-			base.SetRowUpdatingHandler(false);
+			base.EnableOnlyDMLGeneration(false);
 		}
 
 		public DB2CommandBuilder2(DB2DataAdapter adapter) : this()
@@ -76,7 +77,7 @@ namespace Devart.Data.DB2
 		{
 			CommonHelpers.CheckNotNull(command, "command");
 
-			if (command.CommandType == CommandType.StoredProcedure || !command.IsPrepared())
+			if (command.CommandType == CommandType.StoredProcedure || !command.IsPrepared)
 			{
 				command.GetParameterCollection().Clear();
 				command.ApplyPendingState();
@@ -108,7 +109,8 @@ namespace Devart.Data.DB2
 
 		public Db2Command CreateSelectCommandForColumns(string[] columns, bool useColumnsForParameterNames)
 		{
-			return (Db2Command)base.BuildSelectCommand(columns, useColumnsForParameterNames);
+			// The base's select command is the adapter's own: the columns do not narrow it.
+			return (Db2Command)base.BuildSelectCommand(useColumnsForParameterNames);
 		}
 
 		public Db2Command CreateDeleteCommand()
@@ -165,7 +167,7 @@ namespace Devart.Data.DB2
 			return "@p" + parameterOrdinal.ToString(CultureInfo.InvariantCulture);
 		}
 
-    protected override string NormalizeParameterName(string parameterName)
+    protected string NormalizeParameterName(string parameterName)
     {
       // A name that already starts with '@' is returned unchanged, so "@a" does not become "@@a".
       // An empty name throws here, because index 0 does not exist.
@@ -173,7 +175,7 @@ namespace Devart.Data.DB2
       return "@" + parameterName;
     }
 
-		protected override bool IsDoubleQuote(string quotedIdentifier, bool isPrefix)
+		protected override bool IsQuoteCharacter(string quotedIdentifier, bool isPrefix)
 		{
 			return quotedIdentifier == "\"";
 		}
@@ -185,7 +187,7 @@ namespace Devart.Data.DB2
 			CommonHelpers.CheckNotNull(unquotedIdentifier, "unquotedIdentifier");
 
 			// With no prefix, no suffix or an empty identifier, the input is returned unquoted.
-			if (!CommonHelpers.IsNullOrEmpty(QuotePrefix) && !CommonHelpers.IsNullOrEmpty(QuoteSuffix) && !CommonHelpers.IsNullOrEmpty(unquotedIdentifier)) 
+			if (!ConnectionHelper.IsNullOrEmpty(QuotePrefix) && !ConnectionHelper.IsNullOrEmpty(QuoteSuffix) && !ConnectionHelper.IsNullOrEmpty(unquotedIdentifier)) 
 			{
 				StringBuilder StrB = new StringBuilder();
 				// Each dot-separated part is quoted on its own, so schema.table becomes
@@ -208,7 +210,7 @@ namespace Devart.Data.DB2
 					{
 						// Embedded double quotes are doubled before wrapping: ab"c becomes
 						// "ab""c".
-						if (AddBracketsToKeywords()) StrB.Append(QuotePrefix + parts[i].Replace("\"", "\"\"") + QuoteSuffix); 
+						if (QuoteIdentifiers) StrB.Append(QuotePrefix + parts[i].Replace("\"", "\"\"") + QuoteSuffix); 
 						else StrB.Append(parts[i]);
 					}
 				}
@@ -221,13 +223,13 @@ namespace Devart.Data.DB2
 		{
 			CommonHelpers.CheckNotNull(quotedIdentifier, "quotedIdentifier");
 
-			if (AddBracketsToKeywords()) 
+			if (QuoteIdentifiers) 
 			{
 				// When quoting is on, the input must be at least two characters long and wrapped
 				// in the prefix and suffix, or an ArgumentException is thrown.
 				if (!(quotedIdentifier.Length >= 2 && quotedIdentifier.StartsWith(QuotePrefix) && quotedIdentifier.EndsWith(QuoteSuffix)))
 				{
-          throw new ArgumentException(ResourceMessages.Value("IdentifierIsNotQuoted"));
+          throw new ArgumentException(ResourceMessages.GetString("IdentifierIsNotQuoted"));
 				}
 				// Strips the prefix and suffix and turns each doubled quote back into one, which
 				// reverses QuoteIdentifier for a single part.
@@ -252,44 +254,44 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		protected override void PrepareCommands(IDbCommand command, StatementType statementType)
+		protected override void ExecuteDefaultCommand(IDbCommand command, StatementType statementType)
 		{
-			PrepareCommands(command, null, false, statementType);
+			ExecuteCommandWithIdentity(command, null, false, statementType);
 		}
 
-		protected override void PrepareCommands(IDbCommand command, bool useColumnsForParameterNames, StatementType statementType)
+		protected override void ExecuteCommand(IDbCommand command, bool useColumnsForParameterNames, StatementType statementType)
 		{
-			PrepareCommands(command, null, useColumnsForParameterNames, statementType);
+			ExecuteCommandWithIdentity(command, null, useColumnsForParameterNames, statementType);
 		}
 
-		protected override void PrepareCommands(IDbCommand command, string[] serverGeneratedColumns, bool useColumnsForParameterNames, StatementType statementType)
+		protected override void ExecuteCommandWithIdentity(IDbCommand command, string[] serverGeneratedColumns, bool useColumnsForParameterNames, StatementType statementType)
 		{
 			// Scope optimization is switched off before any command text is produced.
-			SetScopeOptimizationDisabled(true);
+			SetCommandTimeout(true);
 			string serverCode = null;
 
 			// An identity-refresh query is added only for inserts, and only when the key load mode
 			// asks for the generated row.
-			if ((GetKeyLoadMode() & KeyLoadMode.InsertGetGeneratedRow) != 0)
+			if ((OptionSetCommand & SetCommand.Insert) != 0)
 			{
 				if (statementType == StatementType.Insert)
-					serverCode = GetServerRefreshingCode((DataTableMapping)null, (DataRow)null, useColumnsForParameterNames);
+					serverCode = AddInsertCommand((DataTableMapping)null, (DataRow)null, useColumnsForParameterNames);
 			}
 			if (serverCode == String.Empty || serverCode == null)
 			{
-				base.PrepareCommands(command, serverGeneratedColumns, useColumnsForParameterNames, statementType);
+				base.ExecuteCommandWithIdentity(command, serverGeneratedColumns, useColumnsForParameterNames, statementType);
 			}
 			else
 			{
 				// The refresh query is appended after a semicolon so both run as one batch, and
 				// the cached state is cleared so the changed text is not reused from the cache.
 				command.CommandText += ";" + serverCode;
-				cachedState = null;
+				_refreshState = null;
 			}
 		}
 
 		#region RefershRow
-		protected override string GetIdentitySql()
+		protected override string GetIdentityQuery()
 		{
 			// DB2 function that returns the identity value generated most recently in the session.
 			return "IDENTITY_VAL_LOCAL()";
@@ -302,18 +304,18 @@ namespace Devart.Data.DB2
 		{
 			// Records whether the caller supplied a command before the base handler runs, so a
 			// user-supplied command is never rebuilt.
-			bool custCommand = Args.TypedCommand() != null;
+			bool custCommand = Args.TypedCommand != null;
 
 			RowUpdatingHandler(Args);
 
 			// Only commands produced by the builder are rebuilt: updates when key load mode
 			// includes Update, and inserts when it includes InsertGetGeneratedRow.
-			if (!custCommand && Args.TypedCommand() != null 
-				&& ((Args.StatementType == StatementType.Update && (GetKeyLoadMode() & KeyLoadMode.Update) != 0) || 
-				(Args.StatementType == StatementType.Insert && (GetKeyLoadMode() & KeyLoadMode.InsertGetGeneratedRow) != 0)
+			if (!custCommand && Args.TypedCommand != null 
+				&& ((Args.StatementType == StatementType.Update && (OptionSetCommand & SetCommand.Update) != 0) || 
+				(Args.StatementType == StatementType.Insert && (OptionSetCommand & SetCommand.Insert) != 0)
 				))
 			{
-				PrepareCommands(Args.TypedCommand(), null, false, Args.StatementType);
+				ExecuteCommandWithIdentity(Args.TypedCommand, null, false, Args.StatementType);
 			}
 		}
 		#endregion
@@ -355,7 +357,7 @@ namespace Devart.Data.DB2
       DataAdapter = adapter;
     }
 
-		protected override char[] GetIdentifierQuoteChars()
+		protected override char[] GetQuoteCharacters()
 		{
 			return new char[1] { '\"' };
 		}
@@ -372,23 +374,23 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		public override string GetQuoteCharacterList()
+		public override string GetSchemaPartNames()
 		{
 			// With no table list this returns an empty string, which is also the value that clears
 			// the list in the setter.
-			if (ArrTablesToParse == null) return String.Empty;
-			return string.Join(";", ArrTablesToParse); 
+			if (schemaPartNames == null) return String.Empty;
+			return string.Join(";", schemaPartNames); 
 		}
 
-		public override void SetQuoteCharacterList(string value)
+		public override void SetSchemaPartNames(string value)
 		{
 			// The schema is refreshed only when the joined list actually changes.
-			if (GetQuoteCharacterList() != value)
+			if (GetSchemaPartNames() != value)
 			{
 				// Null or empty input clears the list; any other input is split on the identifier
 				// quote character.
-				if (CommonHelpers.IsNullOrEmpty(value)) ArrTablesToParse = null;
-				else ArrTablesToParse = CommonHelpers.Split(value, GetIdentifierQuoteChars());
+				if (ConnectionHelper.IsNullOrEmpty(value)) schemaPartNames = null;
+				else schemaPartNames = ConnectionHelper.Split(value, GetQuoteCharacters());
 
 				RefreshSchema();
 			}
@@ -396,32 +398,32 @@ namespace Devart.Data.DB2
 
     public string GetCatalogName()
     {
-      return ReadCatalogName();
+      return GetBaseTableName();
     }
 
     public void SetCatalogName(string value)
     {
-      WriteCatalogName(value);
+      SetBaseTableName(value);
     }
 
     public string GetSchemaName()
     {
-      return ReadSchemaName();
+      return GetBaseOwner();
     }
 
     public void SetSchemaName(string value)
     {
-      WriteSchemaName(value);
+      SetBaseOwner(value);
     }
 
-    public override string GetParameterMarkers()
+    public override string GetCatalogSeparator()
     {
-      return base.GetParameterMarkers();
+      return base.GetCatalogSeparator();
     }
 
-    public override void SetParameterMarkers(string value)
+    public override void SetCatalogSeparator(string value)
     {
-      base.SetParameterMarkers(value);
+      base.SetCatalogSeparator(value);
     }
     #endregion
   }

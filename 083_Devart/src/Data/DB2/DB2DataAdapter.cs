@@ -207,12 +207,14 @@ namespace Devart.Data.DB2 {
 				{
 					// A DB2DataSet receives a DB2DataTable, while a plain DataSet gets an ordinary
 					// table.
+#if DB2_DATATABLE // DB2DataSet and DB2DataTable stand on a data table base (DbDataTableBase) that no file holds yet.
 					if (dataSet is DB2DataSet)
 					{
             dataTable = new DB2DataTable(propName);
 			  		dataSet.Tables.Add(dataTable);
 					}
 					else
+#endif
 						dataTable = dataSet.Tables.Add(propName);
 				}
 				DataTable[] datasets = new DataTable[] { dataTable };
@@ -283,7 +285,7 @@ namespace Devart.Data.DB2 {
 
       // Duplicate reader names are made unique before mapping, so two columns with the same name
       // do not collide.
-      string[] safeFieldNames = DB2DataTable.MakeUniqueColumnNames(fieldNames);
+      string[] safeFieldNames = MakeUniqueColumnNames(fieldNames);
       for (int i = 0; i < count; i++)
       {
         string columnName = safeFieldNames[i];

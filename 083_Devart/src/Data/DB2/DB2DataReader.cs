@@ -25,6 +25,7 @@ namespace Devart.Data.DB2
 		private IBM.Data.DB2.DB2DataReader reader = null;
 		private bool closeOption = false;
 		private bool closed = false;
+		private bool returnProviderSpecificTypes;
 		private bool readStarted = false;
 		private bool hasCurrentRow = false;
 
@@ -619,6 +620,8 @@ namespace Devart.Data.DB2
 		{
 			try
 			{
+				if (returnProviderSpecificTypes)
+					return GetProviderSpecificValue(i);
 				return reader.GetValue(i);
 			}
 			catch (IBM.Data.DB2.DB2Exception e)
@@ -662,6 +665,12 @@ namespace Devart.Data.DB2
 			{
 				throw Db2BulkException.Wrap(e);
 			}
+		}
+
+		/// <summary>The adapter's ReturnProviderSpecificTypes for a fill: values are read as the provider's types.</summary>
+		internal void SetReturnProviderSpecificTypes(bool value)
+		{
+			returnProviderSpecificTypes = value;
 		}
 
 		public override System.Type GetProviderSpecificFieldType(int i)
