@@ -171,5 +171,48 @@ namespace Tests
       Assert.Equal(new[] { ":SAL=4", ":ID=3", "@DEPT=5" }, NativeNames("Server=db2.invalid:50000;Database=SAMPLE;HostVarParameters=true"));
       Assert.Equal(new[] { "@DEPT=5" }, NativeNames("Server=db2.invalid:50000;Database=SAMPLE"));
     }
+    // The command builder makes a table's INSERT, UPDATE and DELETE from the select command's schema table. No server can
+    // hand that table over here, so the test gives the builder its own, in the form the reader's GetSchemaTable has.
+    [Fact]
+    public void TheCommandBuilderMakesInsertUpdateAndDeleteForATable()
+    {
+      System.Reflection.Assembly studio = Mapper.Assembly;
+      Type db2Type = studio.GetType("Devart.Data.DB2.DB2Type", true);
+      var schema = new DataTable("SchemaTable");
+      foreach (string name in new[] { "ColumnName", "BaseColumnName", "BaseSchemaName", "BaseTableName" })
+        schema.Columns.Add(name, typeof(string));
+      foreach (string name in new[] { "ColumnOrdinal", "ColumnSize" })
+        schema.Columns.Add(name, typeof(int));
+      schema.Columns.Add("NumericPrecision", typeof(short));
+      schema.Columns.Add("NumericScale", typeof(short));
+      foreach (string name in new[] { "AllowDBNull", "IsKey", "IsUnique", "IsAutoIncrement", "IsRowVersion", "IsLong", "IsReadOnly", "IsExpression", "IsHidden" })
+        schema.Columns.Add(name, typeof(bool));
+      schema.Columns.Add("ProviderType", typeof(object));
+      schema.Columns.Add("DataType", typeof(Type));
+      schema.Rows.Add("EMPNO", "EMPNO", "HR", "EMPLOYEE", 0, 6, (short)255, (short)255, false, true, true, false, false, false, false, false, false, Enum.Parse(db2Type, "Char"), typeof(string));
+      schema.Rows.Add("SALARY", "SALARY", "HR", "EMPLOYEE", 1, 9, (short)9, (short)2, true, false, false, false, false, false, false, false, false, Enum.Parse(db2Type, "Decimal"), typeof(decimal));
+
+      var connection = Activator.CreateInstance(studio.GetType("Devart.Data.DB2.DB2Connection", true), "Server=db2.invalid:50000;Database=SAMPLE");
+      var adapter = (System.Data.Common.DbDataAdapter)Activator.CreateInstance(studio.GetType("Devart.Data.DB2.DB2DataAdapter", true), "SELECT EMPNO, SALARY FROM HR.EMPLOYEE", connection);
+      Type builderType = studio.GetType("Devart.Data.DB2.DB2CommandBuilder2", true);
+      var builder = (System.Data.Common.DbCommandBuilder)Activator.CreateInstance(builderType, adapter);
+      builderType.GetProperty("QuoteIdentifiers").SetValue(builder, true, null);
+      // What DbCommandBuilder keeps after it read the schema (BuildCache): its rows, the table and its source columns.
+      typeof(System.Data.Common.DbCommandBuilder).GetMethod("BuildInformation", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(builder, new object[] { schema });
+      typeof(System.Data.Common.DbCommandBuilder).GetField("_dbSchemaTable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(builder, schema);
+      typeof(System.Data.Common.DbCommandBuilder).GetField("_sourceColumnNames", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(builder, new[] { "EMPNO", "SALARY" });
+
+      IDbCommand insert = builder.GetInsertCommand(), update = builder.GetUpdateCommand(), delete = builder.GetDeleteCommand();
+      Assert.Equal("Db2Command", insert.GetType().Name);
+      Assert.Equal("INSERT INTO \"HR\".\"EMPLOYEE\" (\"EMPNO\", \"SALARY\") VALUES (@p1, @p2)", insert.CommandText);
+      Assert.StartsWith("UPDATE \"HR\".\"EMPLOYEE\" SET \"EMPNO\" = @p1, \"SALARY\" = @p2 WHERE ((\"EMPNO\" = @p3)", update.CommandText);
+      Assert.StartsWith("DELETE FROM \"HR\".\"EMPLOYEE\" WHERE ((\"EMPNO\" = @p1)", delete.CommandText);
+      var salary = (IDbDataParameter)insert.Parameters[1];
+      Assert.Equal("SALARY", salary.SourceColumn);
+      Assert.Equal(9, salary.Precision);
+      Assert.Equal(2, salary.Scale);
+      Assert.Equal(0, ((IDbDataParameter)insert.Parameters[0]).Precision);
+      Assert.Equal("Decimal", salary.GetType().GetMethod("GetDB2Type").Invoke(salary, null).ToString());
+    }
 }
 }
