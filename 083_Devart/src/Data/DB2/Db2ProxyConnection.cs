@@ -40,15 +40,7 @@ namespace Devart.Data.DB2
 				Db2ConnectionSettings settings = (Db2ConnectionSettings)options;
 				this.bkh = settings;
 				connectionString = options.ToString();
-				Db2ConnectionSettings cs = new Db2ConnectionSettings(settings);
-				cs.c("Min Pool Size");
-				cs.c("Max Pool Size");
-				if (!cs.gu() || cs.gv())
-					cs.a("Enlist", "false");
-				cs.c("Transaction Scope Local");
-				if (cs.gw())
-					cs.c("Validate Connection");
-				cs.c("Default Command Timeout");
+				Db2ConnectionSettings cs = ClientSettings(settings);
 
 				// Fails before the IBM client sees the string when cs.c() is null or empty.
 				if (string.IsNullOrEmpty(cs.c()))
@@ -428,10 +420,31 @@ namespace Devart.Data.DB2
 			}
 		}
 
-		/// <summary>Hands the owner's current connection string to the client again (Reopen calls it before Close/Open).</summary>
+		/// <summary>
+		/// Hands the owner's current settings (a database switched by ChangeDatabase among them) to the client again, so
+		/// that its connection reopens with them (Reopen calls it before Close/Open). An open client connection keeps its
+		/// string until it is closed.
+		/// </summary>
 		internal void UpdateConnectionString()
 		{
 			connectionString = this.GetOptions().ToString();
+			if (realConnection.State == ConnectionState.Closed)
+				realConnection.ConnectionString = ClientSettings(GetSettings()).ToString();
+		}
+
+		/// <summary>A copy of the settings without the provider's own keys (pool, enlisting, validation, command timeout): what the client is given.</summary>
+		private static Db2ConnectionSettings ClientSettings(Db2ConnectionSettings settings)
+		{
+			Db2ConnectionSettings cs = new Db2ConnectionSettings(settings);
+			cs.c("Min Pool Size");
+			cs.c("Max Pool Size");
+			if (!cs.gu() || cs.gv())
+				cs.a("Enlist", "false");
+			cs.c("Transaction Scope Local");
+			if (cs.gw())
+				cs.c("Validate Connection");
+			cs.c("Default Command Timeout");
+			return cs;
 		}
 
 		private void ReadServerVersion()
