@@ -214,5 +214,26 @@ namespace Tests
       Assert.Equal(0, ((IDbDataParameter)insert.Parameters[0]).Precision);
       Assert.Equal("Decimal", salary.GetType().GetMethod("GetDB2Type").Invoke(salary, null).ToString());
     }
+    // The loader keeps its columns (an unnamed one is named "ColumnN", names are found without regard to case); loading
+    // begins by opening the connection, so the client's refusal is handed on and the loader stays closed.
+    [Fact]
+    public void TheLoaderNamesItsColumnsAndHandsOnTheRefusalWhenLoadingBegins()
+    {
+      System.Reflection.Assembly studio = Mapper.Assembly;
+      var connection = (System.Data.Common.DbConnection)Activator.CreateInstance(studio.GetType("Devart.Data.DB2.DB2Connection", true), "Server=db2.invalid:50000;Database=SAMPLE");
+      Type loaderType = studio.GetType("Devart.Data.DB2.DB2Loader", true);
+      object loader = Activator.CreateInstance(loaderType, "EMPLOYEE", connection);
+      object columns = loaderType.GetProperty("Columns").GetValue(loader, null);
+      columns.GetType().GetMethod("AddColumn").Invoke(columns, new object[] { "EMPNO", typeof(string) });
+      columns.GetType().GetMethod("AddColumn").Invoke(columns, new object[] { "", typeof(decimal) });
+      Assert.Equal("Column1", columns.GetType().GetProperty("Item", new[] { typeof(int) }).GetValue(columns, new object[] { 1 }).ToString());
+      Assert.Equal(1, columns.GetType().GetMethod("IndexOfName").Invoke(columns, new object[] { "column1" }));
+
+      var error = Assert.Throws<TargetInvocationException>(() => loaderType.GetMethod("Initialize").Invoke(loader, null)).InnerException;
+      Assert.Equal("Devart.Data.DB2.Db2BulkException", error.GetType().FullName);
+      Assert.Contains("SQL30081N", error.Message);
+      Assert.Equal(ConnectionState.Closed, connection.State);
+      loaderType.GetProperty("UseTransaction").SetValue(loader, true, null);
+    }
 }
 }

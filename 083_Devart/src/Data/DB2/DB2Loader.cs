@@ -7,7 +7,7 @@ using System.Data.Common;
 using System.Globalization;
 using System.Reflection;
 using Devart.Common;
-using Devart.Common.Devart.Data266441;
+// using Devart.Common.Devart.Data266441; (083's SqlTokens/ValueConverter namespace: nothing of it is used here)
 using Devart.Data.DB2.Devart.Data.Utilities;
 using IBM.Data.DB2;
 
@@ -33,7 +33,7 @@ namespace Devart.Data.DB2
         /// </summary>
         private ArrayList cachedRows= new ArrayList();
         private int batchSize = 0;
-        private BulkCopyOptions copyOptions = BulkCopyOptions.Default;
+        private DB2BulkCopyOptions copyOptions = DB2BulkCopyOptions.Default;
         private int timeout = 0;
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Devart.Data.DB2
         /// <param name="table">The name of the table to load data in.</param>
         /// <param name="connection">The connection to use.</param>
         /// <param name="options">The load options to use.</param>
-        public DB2Loader(string table, DB2Connection connection, BulkCopyOptions options)
+        public DB2Loader(string table, DB2Connection connection, DB2BulkCopyOptions options)
         {
             this.TableName = table;
             this.Connection = connection;
@@ -156,7 +156,7 @@ namespace Devart.Data.DB2
 
         protected override string UnquoteName(string tableName)
         {
-            return Db2Helper.QuoteIdentifier(tableName);
+            return DB2Utils.QuoteIfNeed(tableName);
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace Devart.Data.DB2
         protected override LoaderColumnBase CreateColumn(string columnName, Type columnType)
         {
             // Column names are stored in quoted form.
-            return new DB2LoaderColumn(Db2Helper.QuoteIdentifier(columnName), columnType);
+            return new DB2LoaderColumn(DB2Utils.QuoteIfNeed(columnName), columnType);
         }
 
         protected override void WriteRows(DataRow[] dataRows, IDataReader reader, DataColumnCollection dataColumns, IColumnMappingCollection columnMappings)
@@ -224,7 +224,7 @@ namespace Devart.Data.DB2
             // The schema is read once and cached until TableName changes or ResetState runs.
             if (schemaTable == null)
             {
-                Db2Command command = Connection.CreateCommand();
+                Db2Command command = Connection.CreateDb2Command();
                 // TableDirect with SchemaOnly reads only the column layout of the named table, not
                 // its rows.
                 command.CommandType = CommandType.TableDirect;
@@ -283,7 +283,7 @@ namespace Devart.Data.DB2
             {
                 // DB2 errors, including those rethrown from the inner block, reach the caller
                 // wrapped in the bulk exception type.
-                throw Db2BulkException.CreateException(e);
+                throw Db2BulkException.Wrap(e);
             }
         }
 
@@ -302,7 +302,7 @@ namespace Devart.Data.DB2
             }
             catch (DB2Exception e)
             {
-                throw Db2BulkException.CreateException(e);
+                throw Db2BulkException.Wrap(e);
             }
         }
 
@@ -320,9 +320,9 @@ namespace Devart.Data.DB2
             {
                 // An existing transaction is reused unless it has become zombied, in which case a
                 // new one is started.
-                if (transaction == null || transaction.Zombied)
+                if (transaction == null || transaction.IsConnectionZombied())
                 {
-                    CommonHelpers.AssertConnectionOpen(Connection);
+                    ConnectionHelper.CheckOpen(Connection);
                     transaction = Connection.BeginTransaction();
                     // A new transaction drops the current bulk copy, so the next GetLoader builds
                     // a fresh one.
@@ -340,7 +340,7 @@ namespace Devart.Data.DB2
                 // The bulk copy is built from the connection string and the current options. The
                 // timeout is applied only here; later CommandTimeout changes go straight to the
                 // existing instance.
-                this.loader = new DB2BulkCopy(Connection.ConnectionOptions.ConnectionString, copyOptions);
+                this.loader = new DB2BulkCopy(Connection.ConnectionSettings.ToString(), copyOptions);
                 this.loader.BulkCopyTimeout = timeout;
             }
             loader = this.loader;
@@ -391,8 +391,8 @@ namespace Devart.Data.DB2
         /// <summary>
         /// Gets or sets a value that specifies how the server treat source data.
         /// </summary>
-        /// <value>A value that specifies how the server treat source data. The default is BulkCopyOptions.Default.</value>
-        public BulkCopyOptions Options
+        /// <value>A value that specifies how the server treat source data. The default is DB2BulkCopyOptions.Default.</value>
+        public DB2BulkCopyOptions Options
         {
             get { return this.copyOptions; }
             set { this.copyOptions = value; }
@@ -506,7 +506,7 @@ namespace Devart.Data.DB2
 
         protected override string QuoteName(string columnName)
         {
-            return Db2Helper.UnquoteIdentifier(columnName);
+            return DB2Utils.UnquoteIdentifier(columnName);
         }
 
         private class LoaderRow
@@ -537,7 +537,7 @@ namespace Devart.Data.DB2
             public LoaderRow(LoaderRow table)
             {
                 // The copy shares the source's DataTable rather than building a new one.
-                CommonHelpers.AssertNotNull(table.Table, "table");
+                CommonHelpers.CheckNotNull(table.Table, "table");
                 schemaTable = table.Table;
                 row = schemaTable.NewRow();
             }
@@ -587,7 +587,7 @@ namespace Devart.Data.DB2
                 {
                     // Schema rows are sorted by ordinal so the positions in the row match the
                     // table's column order. SetValue relies on these positions.
-                    table = Db2Helper.SortTable(table, SchemaTableColumn.ColumnOrdinal);
+                    table = DB2Utils.CreateSortedTable(table, SchemaTableColumn.ColumnOrdinal);
                     for (int i = 0; i < table.Rows.Count; i++)
                     {
                         DataRow schemaRow = table.Rows[i];
@@ -762,7 +762,7 @@ namespace Devart.Data.DB2
                         string str = (string)value;
                         // Type.GetType returns null for a name it cannot resolve. An empty string
                         // falls through to the base converter.
-                        if (!CommonHelpers.IsNullOrEmpty(str))
+                        if (!ConnectionHelper.IsNullOrEmpty(str))
                             return Type.GetType(str);
 
                         return base.ConvertFrom(context, culture, value);
@@ -820,6 +820,7 @@ namespace Devart.Data.DB2
 
 namespace Devart.Common
 {
+#if DB2_LOADER_COLUMNS // a second copy of Devart.Common.ColumnCollectionBase: 000_Core's ColumnCollectionBase is built and holds DB2LoaderColumns
     [ListBindable(false)]
     public class ColumnCollectionBase : CollectionBase, IList, ICollection, IEnumerable
     {
@@ -906,7 +907,7 @@ namespace Devart.Common
         {
             LoaderColumnBase loaderColumn = (LoaderColumnBase)value;
             // A column with no name is auto-named on insert.
-            if (CommonHelpers.IsNullOrEmpty(loaderColumn.Name))
+            if (ConnectionHelper.IsNullOrEmpty(loaderColumn.Name))
                 loaderColumn.Name = "Column" + this.GetNextColumnNumber();
         }
 
@@ -967,10 +968,12 @@ namespace Devart.Common
         }
     }
 
+#endif
+
     /// <summary>
     /// A class that represents the relation between a source column and database table column.
     /// </summary>
-    public class LoaderColumnBase : MarshalByRefObject
+    internal class LoaderColumnBase : ColumnBase
     {
         private int size;
         private int precision;
@@ -985,7 +988,7 @@ namespace Devart.Common
         {
             if (name == null)
                 throw new ArgumentNullException("name");
-            this.name = name;
+            ParameterName = name;
             this.size = size;
             this.precision = precision;
             this.ordinal = ordinal;
@@ -993,19 +996,19 @@ namespace Devart.Common
 
         public string Name
         {
-            get { return name; }
+            get { return ParameterName; }
             set
             {
                 if (this.name == null)
                     throw new ArgumentNullException("name");
-                this.name = value;
+                ParameterName = value;
             }
         }
 
         /// <summary>
         /// A maximum length of allocated value of the column.
         /// </summary>
-        public virtual int Size
+        public override int Size
         {
             get { return this.size; }
             set { this.size = value; }
