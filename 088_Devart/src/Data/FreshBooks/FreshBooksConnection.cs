@@ -45,7 +45,7 @@ namespace Devart.Data.FreshBooks {
 		/// </summary>
 		public JObject GetResource(DateUtcAdapter request, IParameterCollection command) {
 
-			string requestUri = string.Format("{0}/{1}", BaseUri, request.ToJson(command));
+			string requestUri = string.Format("{0}/{1}", ApiUri, request.GetValue(command));
 
 			JObject result = null;
 			if (!request.IsNullValue) {
@@ -74,26 +74,26 @@ namespace Devart.Data.FreshBooks {
 			List<int> result = new List<int>();
 
 			
-			TableDefinition table = (TableDefinition)Parameters.GetObject(tableName);
-			if (table.IsCacheable && table.HasColumn("State")) {
+			TableDefinition table = (TableDefinition)Parameters.GetColumn(tableName);
+			if (table.IsCacheable && table.HasTable("State")) {
 
 				// Single throws unless the table has exactly one primary column.
 				SqlSelect sqlTable = new SqlSelect() {
 					From = new SqlTable(tableName),
-					Columns = new List<SqlColumn>() { new SqlColumn() { Name = table.GetColumns().Single(c => c.Primary).Name }  },
+					Columns = new List<SqlColumn>() { new SqlColumn() { Name = table.Fields.Single(c => c.Primary).Name }  },
 					Where = new SqlBinary(BinaryOperation.And,
 							new SqlBinary(BinaryOperation.Equals, new SqlColumn() { Name = "State", TableName = tableName }, new SqlConstant() { Value = "Deleted", ValueType = SqlDataType.String }),
 							new SqlBinary(BinaryOperation.And,
-								new SqlBinary(includeFrom ? BinaryOperation.GreaterThanEqual : BinaryOperation.GreaterThan, new SqlColumn() { Name = "Updated", TableName = tableName }, new SqlConstant() { Value = dateFrom, ValueType = SqlDataType.DateTime }),
-								new SqlBinary(includeTo ? BinaryOperation.LessThanEqual : BinaryOperation.LessThan, new SqlColumn() { Name = "Updated", TableName = tableName }, new SqlConstant() { Value = dateTo, ValueType = SqlDataType.DateTime })))
+								new SqlBinary(includeFrom ? BinaryOperation.GreaterThanOrEquals : BinaryOperation.GreaterThan, new SqlColumn() { Name = "Updated", TableName = tableName }, new SqlConstant() { Value = dateFrom, ValueType = SqlDataType.DateTime }),
+								new SqlBinary(includeTo ? BinaryOperation.LessThanOrEquals : BinaryOperation.LessThan, new SqlColumn() { Name = "Updated", TableName = tableName }, new SqlConstant() { Value = dateTo, ValueType = SqlDataType.DateTime })))
 				};
 
 				// The nested flag for the select comes from whether the Updated column is
 				// filterable.
-				bool nested = table.GetColumn("Updated").Filterable;
+				bool nested = table.GetTable("Updated").Filterable;
 				SelectCommand2 cmd = new SelectCommand2(this, sqlTable, nested);
-				IDataRecordReader r = cmd.Execute(null, FetchMode.Buffered);
-				while(r.Read()) {
+				IDataRecordReader r = cmd.Read(null, FetchMode.Buffered);
+				while(r.NextResult()) {
 					// Column 0 is the primary key and is read as an Int32.
 					result.Add(r.GetInt32(0));
 				}
@@ -212,7 +212,7 @@ namespace Devart.Data.FreshBooks {
 		/// </summary>
 		protected override bool IsSessionLost(Exception ex) {
 			// Workaround for unauthorized request
-			if (ex is RestException && ((RestException)ex).StatusCode == HttpStatusCode.Unauthorized) {
+			if (ex is RestException && ((RestException)ex).StatusCode() == HttpStatusCode.Unauthorized) {
 				return true;
 			}
 
@@ -228,22 +228,22 @@ namespace Devart.Data.FreshBooks {
 			if (ex is FreshBooksException)
 				return (FreshBooksException)ex;
 
-			if (ex is RestException) {
-				var re = (RestException)ex;
+			if (ex is RestResponseException) {
+				var re = (RestResponseException)ex;
 				string message = re.Message;
 				string code = "0";
 
-				if (re.StatusCode == HttpStatusCode.Unauthorized) {
+				if (re.StatusCode() == HttpStatusCode.Unauthorized) {
 					message = "Authorization failed";
-					if (re.Response != null) {
-						string errorMesage = (string)re.Response["message"];
+					if (re.Response() != null) {
+						string errorMesage = (string)re.Response()["message"];
 						if (!string.IsNullOrEmpty(errorMesage))
 							message = string.Format("{0}: {1}", message, errorMesage);
 					}
-				} else if (re.StatusCode == HttpStatusCode.NotFound) {
+				} else if (re.StatusCode() == HttpStatusCode.NotFound) {
 					code = "404";
-				} else if (re.Response != null && re.Response is JObject) {
-					string serverMessage = ParseErrorMessage((JObject)re.Response, ref code);
+				} else if (re.Response() != null && re.Response() is JObject) {
+					string serverMessage = ParseErrorMessage((JObject)re.Response(), ref code);
 					if (!string.IsNullOrEmpty(serverMessage))
 						message = serverMessage;
 				}
@@ -278,7 +278,7 @@ namespace Devart.Data.FreshBooks {
 				throw new ArgumentNullException("RestClient");
 
 			// A cheap authenticated call. A 401 here surfaces as an authorization error.
-			JObject response = restClient.RequestObject("https://api.freshbooks.com/auth/api/v1/users/me", "GET", null, oAuthHeader);
+			JObject response = restClient.RequestObject(ApiUri + "/auth/api/v1/users/me", "GET", null, oAuthHeader);
 
 			ParseVersion(response, this.settings.AccountName);
 		}

@@ -20,12 +20,12 @@ namespace Devart.Data.FreshBooks
     /// </summary>
     protected override SqlSelect RewriteSelect(SqlSelect query)
     {
-      return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetModel(), query, false);
+      return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetMetadataSource(), query, false);
     }
 
     protected override SqlSelect RewriteTempSelect(SqlSelect query)
     {
-      return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetModel(), query, true);
+      return FreshBooksSelectRewriter.RewriteSelect((FreshBooksModel)this.GetMetadataSource(), query, true);
     }
 
     protected override IDataReaderCore BuildSelectCommand(SqlSelect query)
@@ -42,7 +42,7 @@ namespace Devart.Data.FreshBooks
 
       protected override DateUtcAdapter CreateResult(SqlSelect query, IParameterCollection command)
       {
-        return RestCommandFactory.CreateSelect((TableDefinition)this.GetTable(), query, command, (RequestContext)this.GetContext());
+        return RestCommandFactory.Select((TableDefinition)this.TargetTable, query, command, (RequestContext)this.GetConnection());
       }
 
       /// <summary>
@@ -51,10 +51,10 @@ namespace Devart.Data.FreshBooks
       protected override IDataRecordReader ReadResult(IParameterCollection command)
       {
         RestDataReader reader;
-        if (this.GetRequest().IsTimestamp)
-          reader = new ExtendedRestDataReader(this.GetRequest(), command, (TableDefinition)this.GetTable(), this.GetContext(), this.GetColumns());
+        if (this.Result.IsTimestamp)
+          reader = new ExtendedRestDataReader(this.Result, command, (TableDefinition)this.TargetTable, this.GetConnection(), this.ResultMapping);
         else
-          reader = new RestDataReader(this.GetRequest(), command, (TableDefinition)this.GetTable(), this.GetContext(), this.GetColumns());
+          reader = new RestDataReader(this.Result, command, (TableDefinition)this.TargetTable, this.GetConnection(), this.ResultMapping);
         // The reader is initialized before it is returned, so callers receive it ready to read.
         reader.Initialize();
         return reader;
