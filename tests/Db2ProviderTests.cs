@@ -142,5 +142,98 @@ namespace Tests
       Assert.Equal("@DEPT", native[1].ParameterName);
       Assert.Equal(11, native[1].Value);
     }
-  }
+      // Bind by name is the client's HostVarParameters key: with it on, ":name" host variables in a command text are
+    // parameters too, and reach the client by those names; with it off only "@name" markers are taken.
+    [Fact]
+    public void BindByNameDecidesWhetherHostVariablesReachTheClientAsParameters()
+    {
+      System.Reflection.Assembly studio = Mapper.Assembly;
+      Type connectionType = studio.GetType("Devart.Data.DB2.DB2Connection", true);
+      Type commandType = studio.GetType("Devart.Data.DB2.Db2Command", true);
+      Type runnerType = studio.GetType("Devart.Data.DB2.ScriptRunnerBase", true);
+      string[] NativeNames(string connectionString)
+      {
+        object connection = Activator.CreateInstance(connectionType, connectionString);
+        var command = (IDbCommand)Activator.CreateInstance(commandType);
+        commandType.GetMethod("SetDb2Connection").Invoke(command, new[] { connection });
+        commandType.GetProperty("ParameterCheck").SetValue(command, true, null);
+        commandType.GetMethod("SetCommandText").Invoke(command, new object[] { "UPDATE EMP SET SALARY = :SAL WHERE EMPNO = :ID AND WORKDEPT = @DEPT -- :NOTE" });
+        foreach (IDataParameter parameter in command.Parameters)
+          parameter.Value = parameter.ParameterName.Length;
+        object runner = Activator.CreateInstance(runnerType, command);
+        commandType.GetMethod("PrepareParameters", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(command, new[] { runner });
+        var native = (IBM.Data.DB2.DB2ParameterCollection)runnerType.GetMethod("GetNativeParameters").Invoke(runner, null);
+        var names = new System.Collections.Generic.List<string>();
+        foreach (IBM.Data.DB2.DB2Parameter parameter in native)
+          names.Add(parameter.ParameterName + "=" + parameter.Value);
+        return names.ToArray();
+      }
+      Assert.Equal(new[] { ":SAL=4", ":ID=3", "@DEPT=5" }, NativeNames("Server=db2.invalid:50000;Database=SAMPLE;HostVarParameters=true"));
+      Assert.Equal(new[] { "@DEPT=5" }, NativeNames("Server=db2.invalid:50000;Database=SAMPLE"));
+    }
+    // The command builder makes a table's INSERT, UPDATE and DELETE from the select command's schema table. No server can
+    // hand that table over here, so the test gives the builder its own, in the form the reader's GetSchemaTable has.
+    [Fact]
+    public void TheCommandBuilderMakesInsertUpdateAndDeleteForATable()
+    {
+      System.Reflection.Assembly studio = Mapper.Assembly;
+      Type db2Type = studio.GetType("Devart.Data.DB2.DB2Type", true);
+      var schema = new DataTable("SchemaTable");
+      foreach (string name in new[] { "ColumnName", "BaseColumnName", "BaseSchemaName", "BaseTableName" })
+        schema.Columns.Add(name, typeof(string));
+      foreach (string name in new[] { "ColumnOrdinal", "ColumnSize" })
+        schema.Columns.Add(name, typeof(int));
+      schema.Columns.Add("NumericPrecision", typeof(short));
+      schema.Columns.Add("NumericScale", typeof(short));
+      foreach (string name in new[] { "AllowDBNull", "IsKey", "IsUnique", "IsAutoIncrement", "IsRowVersion", "IsLong", "IsReadOnly", "IsExpression", "IsHidden" })
+        schema.Columns.Add(name, typeof(bool));
+      schema.Columns.Add("ProviderType", typeof(object));
+      schema.Columns.Add("DataType", typeof(Type));
+      schema.Rows.Add("EMPNO", "EMPNO", "HR", "EMPLOYEE", 0, 6, (short)255, (short)255, false, true, true, false, false, false, false, false, false, Enum.Parse(db2Type, "Char"), typeof(string));
+      schema.Rows.Add("SALARY", "SALARY", "HR", "EMPLOYEE", 1, 9, (short)9, (short)2, true, false, false, false, false, false, false, false, false, Enum.Parse(db2Type, "Decimal"), typeof(decimal));
+
+      var connection = Activator.CreateInstance(studio.GetType("Devart.Data.DB2.DB2Connection", true), "Server=db2.invalid:50000;Database=SAMPLE");
+      var adapter = (System.Data.Common.DbDataAdapter)Activator.CreateInstance(studio.GetType("Devart.Data.DB2.DB2DataAdapter", true), "SELECT EMPNO, SALARY FROM HR.EMPLOYEE", connection);
+      Type builderType = studio.GetType("Devart.Data.DB2.DB2CommandBuilder2", true);
+      var builder = (System.Data.Common.DbCommandBuilder)Activator.CreateInstance(builderType, adapter);
+      builderType.GetProperty("QuoteIdentifiers").SetValue(builder, true, null);
+      // What DbCommandBuilder keeps after it read the schema (BuildCache): its rows, the table and its source columns.
+      typeof(System.Data.Common.DbCommandBuilder).GetMethod("BuildInformation", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(builder, new object[] { schema });
+      typeof(System.Data.Common.DbCommandBuilder).GetField("_dbSchemaTable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(builder, schema);
+      typeof(System.Data.Common.DbCommandBuilder).GetField("_sourceColumnNames", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(builder, new[] { "EMPNO", "SALARY" });
+
+      IDbCommand insert = builder.GetInsertCommand(), update = builder.GetUpdateCommand(), delete = builder.GetDeleteCommand();
+      Assert.Equal("Db2Command", insert.GetType().Name);
+      Assert.Equal("INSERT INTO \"HR\".\"EMPLOYEE\" (\"EMPNO\", \"SALARY\") VALUES (@p1, @p2)", insert.CommandText);
+      Assert.StartsWith("UPDATE \"HR\".\"EMPLOYEE\" SET \"EMPNO\" = @p1, \"SALARY\" = @p2 WHERE ((\"EMPNO\" = @p3)", update.CommandText);
+      Assert.StartsWith("DELETE FROM \"HR\".\"EMPLOYEE\" WHERE ((\"EMPNO\" = @p1)", delete.CommandText);
+      var salary = (IDbDataParameter)insert.Parameters[1];
+      Assert.Equal("SALARY", salary.SourceColumn);
+      Assert.Equal(9, salary.Precision);
+      Assert.Equal(2, salary.Scale);
+      Assert.Equal(0, ((IDbDataParameter)insert.Parameters[0]).Precision);
+      Assert.Equal("Decimal", salary.GetType().GetMethod("GetDB2Type").Invoke(salary, null).ToString());
+    }
+    // The loader keeps its columns (an unnamed one is named "ColumnN", names are found without regard to case); loading
+    // begins by opening the connection, so the client's refusal is handed on and the loader stays closed.
+    [Fact]
+    public void TheLoaderNamesItsColumnsAndHandsOnTheRefusalWhenLoadingBegins()
+    {
+      System.Reflection.Assembly studio = Mapper.Assembly;
+      var connection = (System.Data.Common.DbConnection)Activator.CreateInstance(studio.GetType("Devart.Data.DB2.DB2Connection", true), "Server=db2.invalid:50000;Database=SAMPLE");
+      Type loaderType = studio.GetType("Devart.Data.DB2.DB2Loader", true);
+      object loader = Activator.CreateInstance(loaderType, "EMPLOYEE", connection);
+      object columns = loaderType.GetProperty("Columns").GetValue(loader, null);
+      columns.GetType().GetMethod("AddColumn").Invoke(columns, new object[] { "EMPNO", typeof(string) });
+      columns.GetType().GetMethod("AddColumn").Invoke(columns, new object[] { "", typeof(decimal) });
+      Assert.Equal("Column1", columns.GetType().GetProperty("Item", new[] { typeof(int) }).GetValue(columns, new object[] { 1 }).ToString());
+      Assert.Equal(1, columns.GetType().GetMethod("IndexOfName").Invoke(columns, new object[] { "column1" }));
+
+      var error = Assert.Throws<TargetInvocationException>(() => loaderType.GetMethod("Initialize").Invoke(loader, null)).InnerException;
+      Assert.Equal("Devart.Data.DB2.Db2BulkException", error.GetType().FullName);
+      Assert.Contains("SQL30081N", error.Message);
+      Assert.Equal(ConnectionState.Closed, connection.State);
+      loaderType.GetProperty("UseTransaction").SetValue(loader, true, null);
+    }
+}
 }
