@@ -17,7 +17,7 @@ namespace Devart.Shell
   /// </summary>
   [Export(typeof(IIocContainer))]
   [Service(typeof(IIocContainer), typeof(IIocContainerBuilder))]
-  internal class IocContainerService: IIocContainer, IIocContainerBuilder, ICacheable 
+  internal class IocContainerService: IIocContainer, IIocContainerBuilder, ICacheable, IIocContainerHierarchyItem 
   {
     #region fields
     private IocContainer root;

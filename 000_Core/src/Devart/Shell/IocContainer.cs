@@ -71,12 +71,21 @@ namespace Devart.Shell
       return new IocContainer(id, this);
     }
 
-    /// <summary>Adds a container built elsewhere as a child of this one.</summary>
+    /// <summary>
+    /// Takes in a container built elsewhere (the start's container of the modules' exported registrations): its
+    /// registrations become this one's and its children this one's children, so that this container's children are
+    /// the providers' containers (035's provider list reads them as such).
+    /// </summary>
     public void RegisterContainer(IocContainer container)
     {
       if (container == null)
         throw new ArgumentNullException("container");
-      this.AddChild(container);
+      lock (container.syncRoot)
+        lock (this.syncRoot)
+          foreach (KeyValuePair<RegistrationKey, Registration> entry in container.registrations.Where(p => !p.Value.IsNative))
+            this.registrations[entry.Key] = entry.Value;
+      foreach (IocContainer child in container.GetChilden().Cast<IocContainer>())
+        this.AddChild(child);
     }
 
     /// <summary>Registers this container as the IIocContainer and IIocContainerBuilder that components receive.</summary>

@@ -20,7 +20,6 @@ namespace Devart.Shell
     AnotherBackground,
     Application,
     Back,
-    BackColor,
     Background,
     Background16,
     BarBackColorMain,
@@ -181,7 +180,6 @@ namespace Devart.Shell
     NodeText,
     NonFocusedSelectionBackColor,
     NormalBackground,
-    NormalTextColor,
     OneCost,
     OneHandredPlusCost,
     OutlineBackColor,
@@ -309,6 +307,8 @@ namespace Devart.Shell
     Border = GridLinesColor,
     BackgroundDark = CommonControlBackColor,
     CaretMarkerColor = CommonHighlightColor,
-    ColorOfShapeInDocumentCategoriesOptionsPage = CommonControlTextColor
+    ColorOfShapeInDocumentCategoriesOptionsPage = CommonControlTextColor,
+    BackColor = CommonControlBackColor,
+    NormalTextColor = CommonControlTextColor
   }
 }

@@ -103,7 +103,8 @@ namespace Devart.SytaTor.SqlServer
 
             var commands = ServiceManager.Commands;
             commands.RegisterCommandGroup("Diagram", ModuleId); // the plan diagram's commands below; no other built module registers the group
-            ProviderUI.SetupUI(CommandGroup);
+            if (!ServiceManager.Modules.IsModuleRegistered(CommonModules.ObjectExplorerGuid)) // ProviderUI is 002's DatabaseProviderUI (the SQL Server one is in no file): base.SetupUI made its commands when the explorer is in
+                ProviderUI.SetupUI(CommandGroup);
 
             // The formatter command exists only when the AdvancedFormatting feature is registered;
             // its handler is registered under the same check.

@@ -1,0 +1,55 @@
+using System;
+using System.Runtime.InteropServices;
+using Devart.Shell;
+
+namespace Devart.SytaTor
+{
+  /// <summary>
+  /// The studio's database explorer module (CommonModules.ObjectExplorer), registered in Studio/registry; the
+  /// providers and the connection support turn their explorer parts on while it is registered. It gives the
+  /// explorer service (054's ExplorerService, one for the shell's container, where most callers resolve it,
+  /// and for the service list), the explorer tool window's control and the explorer's option group (035's
+  /// DbExplorerOptionGroup, where the explorer keeps its active connection), as 054's module does in Visual Studio.
+  /// </summary>
+  [Guid(CommonModules.ObjectExplorer)]
+  [IocRegistration]
+  public sealed class ObjectExplorerModule : IModule, IIocModuleRegistration, IOptionProvider
+  {
+    public void Register(IIocContainerBuilder builder)
+    {
+      ServiceManager.Container.RegisterSingletone<ExplorerService, IExplorerService>();
+    }
+
+    public void Attach()
+    {
+    }
+
+    public void Detach()
+    {
+    }
+
+    public void SetupUI()
+    {
+    }
+
+    public IToolWindowControl CreateToolWindowControl(Guid windowId)
+    {
+      return windowId == KnownGuids.IndiaGuid ? ((ExplorerService)ServiceManager.GetService<IExplorerService>()).GetToolWindowControl() : null;
+    }
+
+    public object GetService(Guid serviceId)
+    {
+      return serviceId == typeof(IExplorerService).GUID ? ServiceManager.Container.Resolve<IExplorerService>() : null;
+    }
+
+    public IOptionGroup CreateOptionGroup(string id)
+    {
+      return id == "DbExplorer" ? new DbExplorerOptionGroup() : null;
+    }
+
+    public IOptionPage CreateOptionPage(string id)
+    {
+      return null;
+    }
+  }
+}
