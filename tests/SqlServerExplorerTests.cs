@@ -17,7 +17,8 @@ namespace Tests
   // the tree runs up to the connection, to a server name of the test's own where nothing listens.
   public class SqlServerExplorerTests : IDisposable
   {
-    static readonly Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IModuleManager).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IUIShell).GUID };
+    static readonly Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IModuleManager).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IUIShell).GUID,
+      typeof(IWindowService).GUID, typeof(IOptionService).GUID, typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID };
     readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
     static readonly Guid SqlProviderId = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"); // 055 Constants.SqlProviderId
     readonly IIocContainer provider;
@@ -101,6 +102,46 @@ namespace Tests
       Assert.IsType<System.Data.SqlClient.SqlException>(error);
       Assert.False(support.IsOpen);
       Assert.Empty(hierarchy.GetChildren(null));
+    }
+    // The explorer window (issue 13) as the start joins it: the explorer module (000_Core ObjectExplorerModule, in
+    // Studio/registry) registers the explorer service in the shell's container and makes the window's control, 043's
+    // tree over the connection list (035), which shows the connection of the test's own; expanding its node reads
+    // the connection's tree, and the tree reports the unreachable server to the shell.
+    [Fact]
+    public void TheExplorerWindowShowsTheConnectionAndReportsTheUnreachableServerOnExpanding()
+    {
+      ServiceManager.AddService(typeof(IWindowService).GUID, new Mock<IWindowService>().Object);
+      ServiceManager.AddService(typeof(IOptionService).GUID, new Mock<IOptionService>().Object);
+      ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
+      var list = new DataConnectionService(false);
+      ServiceManager.AddService(typeof(IDataConnectionService).GUID, list);
+      IDataConnection connection = list.AddConnection(Connection());
+      Exception reported = null;
+      ExceptionHandler shellHandler = ServiceManager.HandleExceptionDelegate;
+      ServiceManager.HandleExceptionDelegate = (sender, e) => reported = e;
+      var module = new ObjectExplorerModule();
+      module.Register(null);
+      using (var control = (Control)module.CreateToolWindowControl(new Guid("FCED07FC-A915-41FC-921C-1CF036D5098E")))
+        try
+        {
+          var explorer = (IExplorerService)module.GetService(typeof(IExplorerService).GUID);
+          Assert.Same(explorer, ServiceManager.Container.Resolve<IExplorerService>());
+          Assert.Same(connection, Assert.Single(explorer.HierarchyWindow.SelectedNodes));
+
+          control.CreateControl();
+          explorer.HierarchyWindow.ExpandNode(connection);
+          for (int i = 0; i < 300 && reported == null; i++)
+          {
+            Application.DoEvents();
+            Thread.Sleep(100);
+          }
+          Assert.IsType<System.Data.SqlClient.SqlException>(reported);
+          Assert.False(connection.IsOpen);
+        }
+        finally
+        {
+          ServiceManager.HandleExceptionDelegate = shellHandler;
+        }
     }
     // The schema export's object page (001 SchemaExportWizard's "StructureHierarchy") starts at the wizard's
     // database: its folders, less those the backup's filter skips by object type; a folder reads its objects from the

@@ -34,7 +34,7 @@ namespace Devart.SytaTor
 
     public IToolWindowControl CreateToolWindowControl(Guid windowId)
     {
-      return windowId == KnownGuids.IndiaGuid ? ((ExplorerService)ServiceManager.GetService<IExplorerService>()).GetToolWindowControl() : null;
+      return windowId == KnownGuids.IndiaGuid ? ((ExplorerService)ServiceManager.Container.Resolve<IExplorerService>()).GetToolWindowControl() : null;
     }
 
     public object GetService(Guid serviceId)
