@@ -114,8 +114,8 @@ namespace Tests
       ServiceManager.AddService(typeof(IOptionService).GUID, new Mock<IOptionService>().Object);
       ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
       var list = new DataConnectionService(false);
-      ServiceManager.AddService(typeof(IDataConnectionService).GUID, list);
       IDataConnection connection = list.AddConnection(Connection());
+      ServiceManager.AddService(typeof(IDataConnectionService).GUID, list);
       Exception reported = null;
       ExceptionHandler shellHandler = ServiceManager.HandleExceptionDelegate;
       ServiceManager.HandleExceptionDelegate = (sender, e) => reported = e;
