@@ -37,7 +37,7 @@ namespace Devart.Data
         /// Placeholders are resolved here against one row of values when the collected template is
         /// rendered.
         /// </summary>
-        protected override string RenderNode(ParameterPlaceholder valuesObject, IParameterCollection values)
+        protected override string RenderPlaceholder(ParameterPlaceholder valuesObject, IParameterCollection values)
         {
             if (valuesObject is XmlElement2)
                 return RenderElement((XmlElement2)valuesObject, values, "");
@@ -48,9 +48,9 @@ namespace Devart.Data
             {
                 TypedElementValue tagToken = (TypedElementValue)valuesObject;
 
-                string valueFieldValue = FormatValue(values[tagToken.ValueOrdinal].FieldValue, tagToken.ValueDbType, tagToken.MetadataField);
-                string valueValue = FormatValue(tagToken.CustomValue, tagToken.ValueDbType, tagToken.MetadataField);
-                string valueObjectValue = FormatValue(values[valuesObject.SchemaIndex].FieldValue, valuesObject.MetadataField.DbType, valuesObject.MetadataField);
+                string valueFieldValue = FormatValue(values[tagToken.ValueOrdinal].Value, tagToken.ValueDbType, tagToken.GetMetadata());
+                string valueValue = FormatValue(tagToken.CustomValue, tagToken.ValueDbType, tagToken.GetMetadata());
+                string valueObjectValue = FormatValue(values[valuesObject.GetPosition()].Value, valuesObject.GetMetadata().DbType, valuesObject.GetMetadata());
 
                 // Without InvertMatch, the element renders from the row when the value at
                 // ValueOrdinal, formatted, equals the formatted CustomValue. If UseCustomValue is
@@ -67,12 +67,12 @@ namespace Devart.Data
                 // as nil or typed. Without WritesXsiType it is left out entirely.
                 if (tagToken.WritesXsiType)
                 {
-                    if ((tagToken.Value == null) || (tagToken.Value is DBNull))
+                    if ((tagToken.GetValue() == null) || (tagToken.GetValue() is DBNull))
                         return string.Format("<{0} xsi:nil=\"true\" />", tagToken.GetElementName());
                     else
                         return string.Format("<{0} xsi:type=\"{1}\">{2}</{0}>", tagToken.GetElementName(),
-                            GetXsdType(valuesObject.MetadataField), FormatValue(tagToken.Value,
-                            valuesObject.MetadataField.DbType, valuesObject.MetadataField));
+                            GetXsdType(valuesObject.GetMetadata()), FormatValue(tagToken.GetValue(),
+                            valuesObject.GetMetadata().DbType, valuesObject.GetMetadata()));
                 }
                 else
                     return "";
@@ -84,18 +84,18 @@ namespace Devart.Data
             // The embedded writer renders its own template against the same row, and its text is
             // inserted as it stands.
             if (valuesObject is EmbeddedWriterNode)
-                return ((EmbeddedWriterNode)valuesObject).GetWriter().CreateValuesString(values).ToString();
+                return ((EmbeddedWriterNode)valuesObject).GetWriter().GetValue(values).ToString();
 
             if (valuesObject is ColumnValueNode)
             {
                 // A null column leaves the element out. Any other value, DBNull included, goes on
                 // to formatting.
-                if (values[valuesObject.SchemaIndex].FieldValue == null)
+                if (values[valuesObject.GetPosition()].Value == null)
                     return "";
 
                 var token = ((ColumnValueNode)valuesObject);
 
-                string value = FormatValue(values[token.SchemaIndex].FieldValue, values[token.SchemaIndex].DataType, token.MetadataField);
+                string value = FormatValue(values[token.GetPosition()].Value, values[token.GetPosition()].DbType, token.GetMetadata());
                 // The indent is the recorded pad plus two, so the value sits one level inside the
                 // block that was open when it was added. The newline goes after the closing tag.
                 string part1 = string.Format("{3}<{0}>{1}</{0}>{2}", token.GetColumnName(),
@@ -111,22 +111,22 @@ namespace Devart.Data
             if (valuesObject is ElementGroup)
                 return ((ElementGroup)valuesObject).RenderGroup(values);
 
-            return base.RenderNode(valuesObject, values);
+            return base.RenderPlaceholder(valuesObject, values);
         }
 
         protected virtual string RenderValueElement(ElementValue valuesObject, IParameterCollection values)
         {
             // A null or DBNull row value falls back to the node's default Value. Only when both
             // are missing is an xsi:nil element written.
-            object fieldValue = values[valuesObject.SchemaIndex].FieldValue;
+            object fieldValue = values[valuesObject.GetPosition()].Value;
             if ((fieldValue == null) || (fieldValue is DBNull))
-                fieldValue = valuesObject.Value;
+                fieldValue = valuesObject.GetValue();
 
             if ((fieldValue == null) || (fieldValue is DBNull))
                 return string.Format("<{0} xsi:nil=\"true\" />", valuesObject.GetElementName());
             else
                 return string.Format("<{0} xsi:type=\"{1}\">{2}</{0}>", valuesObject.GetElementName(),
-                    GetXsdType(valuesObject.MetadataField), FormatValue(fieldValue, valuesObject.MetadataField.DbType, valuesObject.MetadataField));
+                    GetXsdType(valuesObject.GetMetadata()), FormatValue(fieldValue, valuesObject.GetMetadata().DbType, valuesObject.GetMetadata()));
         }
 
         /// <summary>
@@ -148,9 +148,9 @@ namespace Devart.Data
 
             foreach (ElementAttribute attr in valuesObject.Attributes)
             {
-                object fieldValue = values[attr.Index].FieldValue;
+                object fieldValue = values[attr.Index].Value;
                 if ((fieldValue == null) || (fieldValue is DBNull))
-                    fieldValue = valuesObject.Value;
+                    fieldValue = valuesObject.GetValue();
 
                 if (fieldValue != null)
                     builder.AppendFormat(" {0}=\"{1}\"", attr.Name, FormatValue(fieldValue, attr.MetadataField.DbType, attr.MetadataField));
@@ -164,7 +164,7 @@ namespace Devart.Data
             // The element self-closes only when it is not bound to a column and every child is
             // empty. A bound element always gets an open and a close tag, even when its value is
             // empty.
-            if ((valuesObject.SchemaIndex == -1) && (valuesObject.Nodes.Count(new Func<XmlElement2, bool>((tag => !IsEmptyElement(tag, values)))) == 0))
+            if ((valuesObject.GetPosition() == -1) && (valuesObject.Nodes.Count(new Func<XmlElement2, bool>((tag => !IsEmptyElement(tag, values)))) == 0))
             {
                 builder.AppendLine(" />");
                 return builder.ToString();
@@ -174,13 +174,13 @@ namespace Devart.Data
 
             // A bound element keeps its value inline with its tags. An unbound one starts a new
             // line for its children.
-            if (valuesObject.SchemaIndex >= 0)
+            if (valuesObject.GetPosition() >= 0)
             {
-                object fieldValue = values[valuesObject.SchemaIndex].FieldValue;
+                object fieldValue = values[valuesObject.GetPosition()].Value;
                 if ((fieldValue == null) || (fieldValue is DBNull))
-                    fieldValue = valuesObject.Value;
+                    fieldValue = valuesObject.GetValue();
 
-                builder.Append(FormatValue(fieldValue, valuesObject.MetadataField.DbType, valuesObject.MetadataField));
+                builder.Append(FormatValue(fieldValue, valuesObject.GetMetadata().DbType, valuesObject.GetMetadata()));
             }
             else
                 builder.Append(Environment.NewLine);
@@ -212,10 +212,10 @@ namespace Devart.Data
         /// </summary>
         protected virtual bool IsEmptyElement(XmlElement2 valuesObject, IParameterCollection values)
         {
-            if ((valuesObject.SchemaIndex != -1) && (values[valuesObject.SchemaIndex].FieldValue != null))
+            if ((valuesObject.GetPosition() != -1) && (values[valuesObject.GetPosition()].Value != null))
                 return false;
 
-            if (valuesObject.Attributes.Any(new Func<ElementAttribute, bool>((item => !(values[item.Index].FieldValue == null)))))
+            if (valuesObject.Attributes.Any(new Func<ElementAttribute, bool>((item => !(values[item.Index].Value == null)))))
                 return false;
 
             if (valuesObject.Nodes.Any(new Func<XmlElement2, bool>((item => !IsEmptyElement(item, values)))))
@@ -318,7 +318,7 @@ namespace Devart.Data
             _tagsListStack.Add(new KeyValuePair<string, WriterState>(tagName, _state));
             // Selecting a space for each slot of an n-element array gives n spaces of indent. For
             // example, _padLength 4 gives four spaces before "<".
-            Write(String.Join("", Enumerable.Select(new string[_padLength], (s) => (" ")).ToArray()) + "<" + tagName);
+            AppendText(String.Join("", Enumerable.Select(new string[_padLength], (s) => (" ")).ToArray()) + "<" + tagName);
         }
 
         public void EndTag()
@@ -336,15 +336,15 @@ namespace Devart.Data
                 // line up with its opening tag. Inline content closes on the same line.
                 if (_state == WriterState.ContentBlock)
                 {
-                    Write(String.Join("", Enumerable.Select(new string[_padLength], (s) => (" ")).ToArray()));
+                    AppendText(String.Join("", Enumerable.Select(new string[_padLength], (s) => (" ")).ToArray()));
                 }
 
                 // An empty tag never went through CloseTagHeader, so it ends as "/>" directly
                 // after its attributes.
                 if (_state == WriterState.EmptyTagOpen)
-                    Write(@"/>" + Environment.NewLine);
+                    AppendText(@"/>" + Environment.NewLine);
                 else
-                    Write(string.Format("</{0}>", item.Key) + Environment.NewLine);
+                    AppendText(string.Format("</{0}>", item.Key) + Environment.NewLine);
 
                 _state = item.Value;
                 _tagsListStack.RemoveAt(_tagsListStack.Count - 1);
@@ -365,10 +365,10 @@ namespace Devart.Data
             if ((_state != WriterState.BlockTagOpen) && (_state != WriterState.InlineTagOpen))
                 throw new InvalidOperationException("Can not close a tag header.");
 
-            Write(">");
+            AppendText(">");
             if (_state == WriterState.BlockTagOpen)
             {
-                Write(Environment.NewLine);
+                AppendText(Environment.NewLine);
                 _state = WriterState.ContentBlock;
             }
             else
@@ -380,10 +380,10 @@ namespace Devart.Data
             if ((_state != WriterState.BlockTagOpen) && (_state != WriterState.InlineTagOpen) && (_state != WriterState.EmptyTagOpen))
                 throw new InvalidOperationException("Can not add an attribute.");
 
-            Write(" ");
-            Write(name);
-            Write("=");
-            Write("\"" + FormatValue(value, dbType, field) + "\"");
+            AppendText(" ");
+            AppendText(name);
+            AppendText("=");
+            AppendText("\"" + FormatValue(value, dbType, field) + "\"");
         }
 
         public void WriteIntAttribute(string name, int value, ColumnMetadata field = null)
@@ -391,11 +391,11 @@ namespace Devart.Data
             if ((_state != WriterState.BlockTagOpen) && (_state != WriterState.InlineTagOpen) && (_state != WriterState.EmptyTagOpen))
                 throw new InvalidOperationException("Can not add an attribute.");
 
-            Write(" ");
-            Write(name);
-            Write("=\"");
-            base.WriteIntValue(value, field, null);
-            Write("\"");
+            AppendText(" ");
+            AppendText(name);
+            AppendText("=\"");
+            base.AddPlaceholder(value, field, null);
+            AppendText("\"");
         }
 
         public void WriteValue(object value, DbType dbType = DbType.String, ColumnMetadata field = null)
@@ -403,15 +403,15 @@ namespace Devart.Data
             if (_state != WriterState.InlineContent)
                 throw new InvalidOperationException("Can not add a tag value.");
 
-            Write(FormatValue(value, dbType, field));
+            AppendText(FormatValue(value, dbType, field));
         }
 
-        public override ParameterPlaceholder WriteIntValue(int attrIdx, ColumnMetadata field = null, object value = null)
+        public override ParameterPlaceholder AddPlaceholder(int attrIdx, ColumnMetadata field = null, object value = null)
         {
             if ((_state != WriterState.InlineContent) && (_state != WriterState.ContentBlock))
                 throw new InvalidOperationException("Can not add a tag value.");
 
-            return base.WriteIntValue(attrIdx, field, value);
+            return base.AddPlaceholder(attrIdx, field, value);
         }
 
         public void AddValueElement(int attrIdx, ColumnMetadata field, string valueTag = null, object defaultValue = null)
@@ -424,11 +424,11 @@ namespace Devart.Data
             var token = new ElementValue(attrIdx, field, defaultValue);
             token.SetElementName(string.IsNullOrEmpty(valueTag) ? field.Name : valueTag);
             
-            base.WriteValue(token);
+            Register(token);
 
             // Each value placeholder is followed by a newline, so a value that renders to "" still
             // leaves an empty line.
-            this.Write(Environment.NewLine);
+            this.AppendText(Environment.NewLine);
         }
 
         public TypedElementValue AddTypedValueElement(int attrIdx, ColumnMetadata field, string valueTag, object defaultValue = null)
@@ -439,18 +439,18 @@ namespace Devart.Data
             var token = new TypedElementValue(attrIdx, field, defaultValue);
             token.SetElementName(string.IsNullOrEmpty(valueTag) ? field.Name : valueTag);
             
-            base.WriteValue(token);
+            Register(token);
 
-            this.Write(Environment.NewLine);
+            this.AppendText(Environment.NewLine);
 
             return token;
         }
 
         public void AddEmbeddedWriter(ParameterCollection2 writer)
         {
-            base.WriteValue(new EmbeddedWriterNode(writer));
+            Register(new EmbeddedWriterNode(writer));
 
-            this.Write(Environment.NewLine);
+            this.AppendText(Environment.NewLine);
         }
 
         public void AddColumnValue(int attrIndex, ColumnMetadata field, string tagName)
@@ -460,7 +460,7 @@ namespace Devart.Data
 
             // The current indent is captured now, while the block is open, because rendering
             // happens later, when the indent has already changed. Negative pads are clamped to 0.
-            base.WriteValue(new ColumnValueNode(attrIndex, field, tagName, (_padLength < 0 ? 0 : _padLength)));
+            Register(new ColumnValueNode(attrIndex, field, tagName, (_padLength < 0 ? 0 : _padLength)));
         }
 
         public ElementGroup BeginGroup(string tagName)
@@ -472,7 +472,7 @@ namespace Devart.Data
             // nesting chain, so it writes its own trailing newline.
             ElementGroup token = new ElementGroup(this, tagName, (_padLength < 0 ? 2 : _padLength + 2), true);
 
-            base.WriteValue(token);
+            Register(token);
 
             return token;
         }
@@ -482,9 +482,9 @@ namespace Devart.Data
             if (_state != WriterState.ContentBlock)
                 throw new InvalidOperationException("Can not add a tag value.");
 
-            base.WriteValue(value);
+            Register(value);
 
-            this.Write(Environment.NewLine);
+            this.AppendText(Environment.NewLine);
         }
 
         /// <summary>
@@ -763,11 +763,11 @@ namespace Devart.Data
                     {
                         // A null column is skipped. A group whose items are all null and that has
                         // no text renders as "", so it is left out of the parent.
-                        if (values[item.SchemaIndex].FieldValue != null)
+                        if (values[item.GetPosition()].Value != null)
                         {
-                            string value1 = _writer.FormatValue(values[item.SchemaIndex].FieldValue, values[item.SchemaIndex].DataType, item.MetadataField);
+                            string value1 = _writer.FormatValue(values[item.GetPosition()].Value, values[item.GetPosition()].DbType, item.GetMetadata());
 
-                            builder.AppendLine(string.Format("{3}<{0} xsi:type=\"{1}\">{2}</{0}>", ((ColumnValueNode)item).GetColumnName(), _writer.GetXsdType(item.MetadataField), value1, String.Join("", Enumerable.Select(new string[((ColumnValueNode)item).GetIndent()], (s) => (" ")).ToArray())));
+                            builder.AppendLine(string.Format("{3}<{0} xsi:type=\"{1}\">{2}</{0}>", ((ColumnValueNode)item).GetColumnName(), _writer.GetXsdType(item.GetMetadata()), value1, String.Join("", Enumerable.Select(new string[((ColumnValueNode)item).GetIndent()], (s) => (" ")).ToArray())));
                         }
                     }
                     else
