@@ -50,7 +50,7 @@ namespace Devart.Data.FreshBooksClassic
         private int DeleteRow(IParameterCollection parameters)
         {
             // The row id is read from the parameters as a string and passed to the delete call.
-            string id = (string)this.Result.g0(parameters);
+            string id = (string)this.Result.GetValue(parameters);
 
             return this.GetConnection().h2(id);
         }

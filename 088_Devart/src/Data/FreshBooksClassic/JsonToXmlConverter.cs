@@ -19,13 +19,13 @@ namespace Devart.Data.FreshBooksClassic
         /// </summary>
         public JsonToXmlConverter()
         {
-            ResourcePath = "1";
-            ResourceType = "0";
-            XmlDateTimeFormat = "yyyy-MM-dd HH:mm:ss";
-            Xpath = "";
+            SetTrueText("1");
+            SetFalseText("0");
+            SetDateTimeFormat("yyyy-MM-dd HH:mm:ss");
+            SetNullText("");
             // Without an explicit zone, dates are converted from UTC to the machine's local zone.
             provider = TimeZoneInfo.Local;
-            TableRootElementName = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n";
+            AppendText("<?xml version=\"1.0\" encoding=\"utf-8\"?>\r\n");
             ColumnIndex = -1;
         }
 
@@ -77,7 +77,7 @@ namespace Devart.Data.FreshBooksClassic
                 else
                     value = TimeZoneInfo.ConvertTimeFromUtc((DateTime)value, provider);
 
-                return ((DateTime)value).ToString(XmlDateTimeFormat);
+                return ((DateTime)value).ToString(GetDateTimeFormat());
             }
             return base.FormatValue(value, paramType, descriptor);
         }

@@ -36,20 +36,20 @@ namespace Devart.Data.FreshBooksClassic {
       IEnumerable<KeyValuePair<XmlNodeInfo, int>> arrayColumns = from c in updateCacheList where c.Key.HasChildNames select c;
 
       JsonToXmlConverter xml = new JsonToXmlConverter();
-      xml.WriteStartElement("request", "");
+      xml.StartBlockElement("request", "");
 
       string method = string.Format("{0}.create", metadata.RowName);
       xml.WriteAttribute("method", method, DbType.String, null);
 
-      xml.CloseStartTag();
-      xml.WriteStartElement(metadata.RowName, "");
-      xml.CloseStartTag();
+      xml.CloseTagHeader();
+      xml.StartBlockElement(metadata.RowName, "");
+      xml.CloseTagHeader();
 
       WriteColumns(xml, node, parameters, nonArrayColumns);
       WriteNestedColumns(xml, node, parameters, arrayColumns, 0, false);
 
-      xml.WriteEndElement();
-      xml.WriteEndElement();
+      xml.EndTag();
+      xml.EndTag();
 
       return xml;
     }
@@ -62,25 +62,25 @@ namespace Devart.Data.FreshBooksClassic {
       XmlNodeInfo updatecolumn = null;
 
       JsonToXmlConverter xml = new JsonToXmlConverter();
-      xml.WriteStartElement("request", "");
+      xml.StartBlockElement("request", "");
 
       string method = string.Format("{0}.update", metadata.RowName);
       xml.WriteAttribute("method", method, DbType.String, null);
 
-      xml.CloseStartTag();
-      xml.WriteStartElement(metadata.RowName, "");
-      xml.CloseStartTag();
+      xml.CloseTagHeader();
+      xml.StartBlockElement(metadata.RowName, "");
+      xml.CloseTagHeader();
 
       Devart.Data.Expressions.SqlNode left = ((Devart.Data.Expressions.SqlBinary)node.Where).Left, right = ((Devart.Data.Expressions.SqlBinary)node.Where).Right;
 
       updatecolumn = (XmlNodeInfo)metadata.GetField(((Devart.Data.Expressions.SqlColumn)left).Name);
-      xml.WriteStartField(updatecolumn.ElementName, "");
-      xml.CloseStartTag();
+      xml.StartInlineElement(updatecolumn.ElementName, "");
+      xml.CloseTagHeader();
       int parameterOrdinal = parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)right).Name);
-      xml.WriteParameter(parameterOrdinal, null, null);
+      xml.AddPlaceholder(parameterOrdinal, null, null);
       // Records which parameter holds the id of the updated row.
       xml.SetIdColumnIndex(parameterOrdinal);
-      xml.WriteEndElement();
+      xml.EndTag();
 
       IEnumerable<KeyValuePair<XmlNodeInfo, int>> updateCacheList = node.Columns.Cast<Devart.Data.Expressions.SqlColumn>()
                                                 .Select((column, index) => new KeyValuePair<XmlNodeInfo, int>((XmlNodeInfo)metadata.GetField(column.Name), index));
@@ -91,8 +91,8 @@ namespace Devart.Data.FreshBooksClassic {
       WriteColumns(xml, node, parameters, nonArrayColumns);
       WriteNestedColumns(xml, node, parameters, arrayColumns, 0, true);
 
-      xml.WriteEndElement();
-      xml.WriteEndElement();
+      xml.EndTag();
+      xml.EndTag();
 
       return xml;
     }
@@ -106,37 +106,37 @@ namespace Devart.Data.FreshBooksClassic {
       XmlNodeInfo deletecolumn = null;
 
       JsonToXmlConverter xml = new JsonToXmlConverter();
-      xml.WriteStartElement("request", "");
+      xml.StartBlockElement("request", "");
 
       string method = string.Format("{0}.delete", metadata.RowName);
       xml.WriteAttribute("method", method, DbType.String, null);
-      xml.CloseStartTag();
+      xml.CloseTagHeader();
 
       Devart.Data.Expressions.SqlNode left = ((Devart.Data.Expressions.SqlBinary)node.Where).Left, right = ((Devart.Data.Expressions.SqlBinary)node.Where).Right;
       deletecolumn = (XmlNodeInfo)metadata.GetField(((Devart.Data.Expressions.SqlColumn)left).Name);
 
-      xml.WriteStartField(deletecolumn.ElementName, "");
-      xml.CloseStartTag();
+      xml.StartInlineElement(deletecolumn.ElementName, "");
+      xml.CloseTagHeader();
       int parameterOrdinal = parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)right).Name);
-      xml.WriteParameter(parameterOrdinal, deletecolumn, null);
-      xml.WriteEndElement();
+      xml.AddPlaceholder(parameterOrdinal, deletecolumn, null);
+      xml.EndTag();
 
-      xml.WriteEndElement();
+      xml.EndTag();
 
       return xml;
     }
 
     private static void WriteColumns(JsonToXmlConverter xml, Devart.Data.Expressions.SqlUpdateStatementBase node, IParameterCollection parameters, IEnumerable<KeyValuePair<XmlNodeInfo, int>> nonArrayColumns) {
       foreach (var column in nonArrayColumns) {
-        xml.WriteStartField(column.Key.ElementName, "");
-        xml.CloseStartTag();
+        xml.StartInlineElement(column.Key.ElementName, "");
+        xml.CloseTagHeader();
 
         if (column.Key.FieldType == 7)
-          xml.WriteJsonParameter(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, column.Key.LookupKey);
+          xml.AddArrayPlaceholder(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, column.Key.LookupKey);
         else
-          xml.WriteParameter(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, null);
+          xml.AddPlaceholder(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, null);
 
-        xml.WriteEndElement();
+        xml.EndTag();
       }
     }
 
@@ -152,12 +152,12 @@ namespace Devart.Data.FreshBooksClassic {
           JsonToXmlConverter.AutoBillWriter writer = new JsonToXmlConverter.AutoBillWriter(ignorePrimary);
           foreach (var column in grouping)
             writer.ColumnsByIndex.Add(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key);
-          xml.WriteFragment(writer);
+          xml.AddRenderable(writer);
           continue;
         }
 
-        xml.WriteStartElement(grouping.Key, "");
-        xml.CloseStartTag();
+        xml.StartBlockElement(grouping.Key, "");
+        xml.CloseTagHeader();
 
         // Columns whose path ends at this level are written here; longer paths are handled by the
         // recursive call.
@@ -165,17 +165,17 @@ namespace Devart.Data.FreshBooksClassic {
         var array = grouping.Where(column => column.Key.ChildNames.Length > level + 1);
 
         foreach(var column in nonarray) {
-          xml.WriteStartField(column.Key.ElementName, "");
-          xml.CloseStartTag();
+          xml.StartInlineElement(column.Key.ElementName, "");
+          xml.CloseTagHeader();
 
-          xml.WriteParameter(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, null);
+          xml.AddPlaceholder(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, null);
 
-          xml.WriteEndElement();
+          xml.EndTag();
         }
 
         if(array.Count() > 0) WriteNestedColumns(xml, node, parameters, array, level +1, ignorePrimary);
 
-        xml.WriteEndElement();
+        xml.EndTag();
       }
     }
     #endregion
@@ -227,31 +227,31 @@ namespace Devart.Data.FreshBooksClassic {
         Devart.Data.Expressions.SqlBinary subnode = FindPrimaryKeyFilter((Devart.Data.Expressions.SqlBinary)node.Where);
         if (subnode != null)
         {
-          xml.WriteStartElement("request", "");
+          xml.StartBlockElement("request", "");
           xml.WriteAttribute("method", string.Format("{0}.get", _cache.RowName), DbType.String, null);
 
-          xml.CloseStartTag();
+          xml.CloseTagHeader();
 
           XmlNodeInfo primarycolumn = (XmlNodeInfo)_cache.GetField(((Devart.Data.Expressions.SqlColumn)subnode.Left).Name);
-          xml.WriteStartField(primarycolumn.ElementName, "");
-          xml.CloseStartTag();
+          xml.StartInlineElement(primarycolumn.ElementName, "");
+          xml.CloseTagHeader();
 
           WriteOperand(subnode.Right, primarycolumn);
 
-          xml.WriteEndElement();
+          xml.EndTag();
         }
         else
         {
-          xml.WriteStartElement("request", "");
+          xml.StartBlockElement("request", "");
           xml.WriteAttribute("method", string.Format("{0}.list", _cache.RowName), DbType.String, null);
 
-          xml.CloseStartTag();
+          xml.CloseTagHeader();
           if (node.Where != null)
             WhereComplex((Devart.Data.Expressions.SqlBinary)node.Where);
 
           ListDefaultNodes(xml);
         }
-        xml.WriteEndElement();
+        xml.EndTag();
       }
 
       /// <summary>
@@ -266,23 +266,23 @@ namespace Devart.Data.FreshBooksClassic {
 
         if (parentIDSubNode != null)
         {
-          xml.WriteStartElement("request", "");
+          xml.StartBlockElement("request", "");
           xml.WriteAttribute("method", string.Format("{0}.get", parentcache.RowName), DbType.String, null);
-          xml.CloseStartTag();
+          xml.CloseTagHeader();
           XmlNodeInfo parentPrimaryColumn = (XmlNodeInfo)_cache.GetField(((Devart.Data.Expressions.SqlColumn)parentIDSubNode.Left).Name);
-          xml.WriteStartField(parentPrimaryColumn.ElementName, "");
-          xml.CloseStartTag();
+          xml.StartInlineElement(parentPrimaryColumn.ElementName, "");
+          xml.CloseTagHeader();
           WriteOperand(parentIDSubNode.Right, parentPrimaryColumn);
-          xml.WriteEndElement();
+          xml.EndTag();
 
           if (otherIDSubNode != null)
             SetFilterValue(xml, otherIDSubNode.Right);
         }
         else
         {
-          xml.WriteStartElement("request", "");
+          xml.StartBlockElement("request", "");
           xml.WriteAttribute("method", string.Format("{0}.list", parentcache.RowName), DbType.String, null);
-          xml.CloseStartTag();
+          xml.CloseTagHeader();
 
           if (otherIDSubNode != null)
             SetFilterValue(xml, otherIDSubNode.Right);
@@ -290,7 +290,7 @@ namespace Devart.Data.FreshBooksClassic {
           ListDefaultNodes(xml);
         }
 
-        xml.WriteEndElement();
+        xml.EndTag();
       }
 
       /// <summary>
@@ -298,16 +298,16 @@ namespace Devart.Data.FreshBooksClassic {
       /// it on each fetch.
       /// </summary>
       private void ListDefaultNodes(JsonToXmlConverter xml) {
-        xml.WriteStartField("per_page", "");
-        xml.CloseStartTag();
+        xml.StartInlineElement("per_page", "");
+        xml.CloseTagHeader();
         xml.WriteValue(100, DbType.String, null);
-        xml.WriteEndElement();
+        xml.EndTag();
 
         _parameters.AddParameter(":page", DbType.Int32, null);
-        xml.WriteStartField("page", "");
-        xml.CloseStartTag();
-        xml.WriteParameter(_parameters.GetParameterIndex(":page"), null, null);
-        xml.WriteEndElement();
+        xml.StartInlineElement("page", "");
+        xml.CloseTagHeader();
+        xml.AddPlaceholder(_parameters.GetParameterIndex(":page"), null, null);
+        xml.EndTag();
       }
 
       /// <summary>
@@ -327,26 +327,26 @@ namespace Devart.Data.FreshBooksClassic {
             if (node.Operation == Devart.Data.Expressions.BinaryOperation.Equals) {
               string name_from = name + "_from";
               name += "_to";
-              xml.WriteStartField(name_from, "");
-              xml.CloseStartTag();
+              xml.StartInlineElement(name_from, "");
+              xml.CloseTagHeader();
               WriteOperand(node.Right, column);
-              xml.WriteEndElement();
+              xml.EndTag();
             }
             else
               name = node.Operation == Devart.Data.Expressions.BinaryOperation.GreaterThanOrEquals ? name + "_from" : name + "_to";
           }
 
-          xml.WriteStartField(name, "");
-          xml.CloseStartTag();
+          xml.StartInlineElement(name, "");
+          xml.CloseTagHeader();
           WriteOperand(node.Right, column);
-          xml.WriteEndElement();
+          xml.EndTag();
         }
       }
 
       private void WriteOperand(Devart.Data.Expressions.SqlNode node, ColumnDefinition cache)
       {
         if (node.Type == Devart.Data.Expressions.SqlNodeType.Parameter)
-          xml.WriteParameter(_parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node).Name), cache, null);
+          xml.AddPlaceholder(_parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node).Name), cache, null);
         else
           xml.WriteValue(((Devart.Data.Expressions.SqlConstant)node).Value, cache.DbType, cache);
       }

@@ -95,9 +95,9 @@ namespace Devart.Data.FreshBooksClassic
 
         private string ValueForRequiredColumns(IParameterCollection parameters)
         {
-            string value = this.Result.a(parameters);
+            string value = this.Result.GetIdValue(parameters);
 
-            int result = this.GetConnection().h1((string)this.Result.g0(parameters), ((XmlTableInfo)this.TargetTable).RowName());
+            int result = this.GetConnection().h1((string)this.Result.GetValue(parameters), ((XmlTableInfo)this.TargetTable).RowName());
 
             // The value is returned only when h1 reports a nonzero result for this row.
             return result != 0 ? value : null;
