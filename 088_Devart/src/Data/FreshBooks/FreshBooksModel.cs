@@ -200,9 +200,9 @@ namespace Devart.Data.FreshBooks
 			table.IsPageable = true;
 			// This is a lookup table. Update, delete and query are all turned off, and the rows
 			// are only listed page by page.
-			table.AllowUpdate = false;
-			table.AllowDelete = false;
-			table.AllowQuery = false;
+			table.IsUpdatable = false;
+			table.IsDeletable = false;
+			table.IsSelectable = false;
 
 			SetupColumn(table, "Id", "id");
 			SetupColumn(table, "Category", "category", NativeType.String, 255);
@@ -316,9 +316,9 @@ namespace Devart.Data.FreshBooks
 			table.EntityName = "gateways";
 			table.ListName = "system/gateways";
 			table.IsPageable = true;
-			table.AllowUpdate = false;
-			table.AllowDelete = false;
-			table.AllowQuery = false;
+			table.IsUpdatable = false;
+			table.IsDeletable = false;
+			table.IsSelectable = false;
 
 			SetupColumn(table, "Id", "id");
 			SetupColumn(table, "GatewayName", "gateway_name", NativeType.String, 255);
@@ -638,9 +638,9 @@ namespace Devart.Data.FreshBooks
 			table.Endpoint = "system";
 			table.EntityName = "systems";
 			table.ListName = "systems/systems";
-			table.AllowUpdate = false;
-			table.AllowDelete = false;
-			table.AllowQuery = false;
+			table.IsUpdatable = false;
+			table.IsDeletable = false;
+			table.IsSelectable = false;
 			table.IsPageable = true;
 
 			SetupColumn(table, "Id", "id");
@@ -855,7 +855,7 @@ namespace Devart.Data.FreshBooks
 				// The relation name has the form "{table}s_{parent}{suffix}". For example,
 				// Expense.ClientId gives "Expenses_Client", and Invoice.Parent, which points back
 				// at Invoice, gives "Invoices_Invoice".
-				ForeignKeyDefinition relation = table.AddParentRelation(string.Format("{0}s_{1}{2}", table.Name, itable.Name, str2));
+				ForeignKeyDefinition relation = table.AddUniqueKey(string.Format("{0}s_{1}{2}", table.Name, itable.Name, str2));
 				relation.LocalField = parentColumn;
 				relation.ForeignTable = itable.Name;
 				// Every parent link targets the parent's "Id" column, so each referenced table
@@ -887,8 +887,8 @@ namespace Devart.Data.FreshBooks
 						str2 = "_" + column.Name;
 					// The child relation name has the form "{table}_{child}s{suffix}". For
 					// example, Client with Expense.ClientId gives "Client_Expenses".
-					ForeignKeyDefinition relation = table.AddChildRelation(string.Format("{0}_{1}s{2}", table.Name, itable.Name, str2));
-					relation.LocalField = table.GetField("Id");
+					ForeignKeyDefinition relation = table.AddIndex(string.Format("{0}_{1}s{2}", table.Name, itable.Name, str2));
+					relation.LocalField = table.GetTable("Id");
 					relation.ForeignTable = itable.Name;
 					relation.ForeignColumn = column.Name;
 				}

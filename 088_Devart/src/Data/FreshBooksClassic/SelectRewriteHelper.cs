@@ -149,7 +149,7 @@ namespace Devart.Data.FreshBooksClassic
             {
                 // Filterability is checked only inside WHERE. Computed columns are never passed
                 // through.
-                if (inFilter && !table.GetField(expr.Name).Filterable)
+                if (inFilter && !table.GetTable(expr.Name).Filterable)
                     return null;
                 if (expr.IsExpression)
                     return null;

@@ -28,7 +28,7 @@ namespace Devart.Data.FreshBooksClassic {
     internal static JsonToXmlConverter BuildInsert(XmlTableInfo metadata, Devart.Data.Expressions.SqlInsert node, IParameterCollection parameters) {
       // Pairs each inserted column's metadata with its position, which indexes node.Values.
       var updateCacheList = node.Columns.Cast<Devart.Data.Expressions.SqlColumn>()
-                            .Select((column, index) => new KeyValuePair<XmlNodeInfo, int>((XmlNodeInfo)metadata.GetField(column.Name), index));
+                            .Select((column, index) => new KeyValuePair<XmlNodeInfo, int>((XmlNodeInfo)metadata.GetTable(column.Name), index));
 
       // Columns with a ChildNames path are written inside nested elements; the others are written
       // directly under the row element.
@@ -73,17 +73,17 @@ namespace Devart.Data.FreshBooksClassic {
 
       Devart.Data.Expressions.SqlNode left = ((Devart.Data.Expressions.SqlBinary)node.Where).Left, right = ((Devart.Data.Expressions.SqlBinary)node.Where).Right;
 
-      updatecolumn = (XmlNodeInfo)metadata.GetField(((Devart.Data.Expressions.SqlColumn)left).Name);
+      updatecolumn = (XmlNodeInfo)metadata.GetTable(((Devart.Data.Expressions.SqlColumn)left).Name);
       xml.StartInlineElement(updatecolumn.ElementName, "");
       xml.CloseTagHeader();
-      int parameterOrdinal = parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)right).Name);
+      int parameterOrdinal = parameters.IndexOf(((Devart.Data.Expressions.SqlParameter)right).Name);
       xml.AddPlaceholder(parameterOrdinal, null, null);
       // Records which parameter holds the id of the updated row.
       xml.SetIdColumnIndex(parameterOrdinal);
       xml.EndTag();
 
       IEnumerable<KeyValuePair<XmlNodeInfo, int>> updateCacheList = node.Columns.Cast<Devart.Data.Expressions.SqlColumn>()
-                                                .Select((column, index) => new KeyValuePair<XmlNodeInfo, int>((XmlNodeInfo)metadata.GetField(column.Name), index));
+                                                .Select((column, index) => new KeyValuePair<XmlNodeInfo, int>((XmlNodeInfo)metadata.GetTable(column.Name), index));
 
       IEnumerable<KeyValuePair<XmlNodeInfo, int>> nonArrayColumns = from c in updateCacheList where !c.Key.HasChildNames select c;
       IEnumerable<KeyValuePair<XmlNodeInfo, int>> arrayColumns = from c in updateCacheList where c.Key.HasChildNames select c;
@@ -113,11 +113,11 @@ namespace Devart.Data.FreshBooksClassic {
       xml.CloseTagHeader();
 
       Devart.Data.Expressions.SqlNode left = ((Devart.Data.Expressions.SqlBinary)node.Where).Left, right = ((Devart.Data.Expressions.SqlBinary)node.Where).Right;
-      deletecolumn = (XmlNodeInfo)metadata.GetField(((Devart.Data.Expressions.SqlColumn)left).Name);
+      deletecolumn = (XmlNodeInfo)metadata.GetTable(((Devart.Data.Expressions.SqlColumn)left).Name);
 
       xml.StartInlineElement(deletecolumn.ElementName, "");
       xml.CloseTagHeader();
-      int parameterOrdinal = parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)right).Name);
+      int parameterOrdinal = parameters.IndexOf(((Devart.Data.Expressions.SqlParameter)right).Name);
       xml.AddPlaceholder(parameterOrdinal, deletecolumn, null);
       xml.EndTag();
 
@@ -132,9 +132,9 @@ namespace Devart.Data.FreshBooksClassic {
         xml.CloseTagHeader();
 
         if (column.Key.FieldType == 7)
-          xml.AddArrayPlaceholder(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, column.Key.LookupKey);
+          xml.AddArrayPlaceholder(parameters.IndexOf(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, column.Key.LookupKey);
         else
-          xml.AddPlaceholder(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, null);
+          xml.AddPlaceholder(parameters.IndexOf(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, null);
 
         xml.EndTag();
       }
@@ -151,7 +151,7 @@ namespace Devart.Data.FreshBooksClassic {
         if (grouping.Key == "autobill") {
           JsonToXmlConverter.AutoBillWriter writer = new JsonToXmlConverter.AutoBillWriter(ignorePrimary);
           foreach (var column in grouping)
-            writer.ColumnsByIndex.Add(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key);
+            writer.ColumnsByIndex.Add(parameters.IndexOf(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key);
           xml.AddRenderable(writer);
           continue;
         }
@@ -168,7 +168,7 @@ namespace Devart.Data.FreshBooksClassic {
           xml.StartInlineElement(column.Key.ElementName, "");
           xml.CloseTagHeader();
 
-          xml.AddPlaceholder(parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, null);
+          xml.AddPlaceholder(parameters.IndexOf(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, null);
 
           xml.EndTag();
         }
@@ -232,7 +232,7 @@ namespace Devart.Data.FreshBooksClassic {
 
           xml.CloseTagHeader();
 
-          XmlNodeInfo primarycolumn = (XmlNodeInfo)_cache.GetField(((Devart.Data.Expressions.SqlColumn)subnode.Left).Name);
+          XmlNodeInfo primarycolumn = (XmlNodeInfo)_cache.GetTable(((Devart.Data.Expressions.SqlColumn)subnode.Left).Name);
           xml.StartInlineElement(primarycolumn.ElementName, "");
           xml.CloseTagHeader();
 
@@ -269,7 +269,7 @@ namespace Devart.Data.FreshBooksClassic {
           xml.StartBlockElement("request", "");
           xml.WriteAttribute("method", string.Format("{0}.get", parentcache.RowName), DbType.String, null);
           xml.CloseTagHeader();
-          XmlNodeInfo parentPrimaryColumn = (XmlNodeInfo)_cache.GetField(((Devart.Data.Expressions.SqlColumn)parentIDSubNode.Left).Name);
+          XmlNodeInfo parentPrimaryColumn = (XmlNodeInfo)_cache.GetTable(((Devart.Data.Expressions.SqlColumn)parentIDSubNode.Left).Name);
           xml.StartInlineElement(parentPrimaryColumn.ElementName, "");
           xml.CloseTagHeader();
           WriteOperand(parentIDSubNode.Right, parentPrimaryColumn);
@@ -303,10 +303,10 @@ namespace Devart.Data.FreshBooksClassic {
         xml.WriteValue(100, DbType.String, null);
         xml.EndTag();
 
-        _parameters.AddParameter(":page", DbType.Int32, null);
+        _parameters.Add(":page", DbType.Int32, null);
         xml.StartInlineElement("page", "");
         xml.CloseTagHeader();
-        xml.AddPlaceholder(_parameters.GetParameterIndex(":page"), null, null);
+        xml.AddPlaceholder(_parameters.IndexOf(":page"), null, null);
         xml.EndTag();
       }
 
@@ -319,7 +319,7 @@ namespace Devart.Data.FreshBooksClassic {
           WhereComplex((Devart.Data.Expressions.SqlBinary)node.Left);
           WhereComplex((Devart.Data.Expressions.SqlBinary)node.Right);
         } else {
-          XmlNodeInfo column = (XmlNodeInfo)_cache.GetField(((Devart.Data.Expressions.SqlColumn)node.Left).Name);
+          XmlNodeInfo column = (XmlNodeInfo)_cache.GetTable(((Devart.Data.Expressions.SqlColumn)node.Left).Name);
           string name = column.ElementName;
           // Date filters map to range elements: equality writes both "_from" and "_to" with the
           // same value, ">=" writes "_from", and any other operator writes "_to".
@@ -346,7 +346,7 @@ namespace Devart.Data.FreshBooksClassic {
       private void WriteOperand(Devart.Data.Expressions.SqlNode node, ColumnDefinition cache)
       {
         if (node.Type == Devart.Data.Expressions.SqlNodeType.Parameter)
-          xml.AddPlaceholder(_parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node).Name), cache, null);
+          xml.AddPlaceholder(_parameters.IndexOf(((Devart.Data.Expressions.SqlParameter)node).Name), cache, null);
         else
           xml.WriteValue(((Devart.Data.Expressions.SqlConstant)node).Value, cache.DbType, cache);
       }
@@ -357,7 +357,7 @@ namespace Devart.Data.FreshBooksClassic {
           return null;
         if (node.Operation != Devart.Data.Expressions.BinaryOperation.Equals)
           return null;
-        if (!_cache.GetField(((Devart.Data.Expressions.SqlColumn)node.Left).Name).Primary)
+        if (!_cache.GetTable(((Devart.Data.Expressions.SqlColumn)node.Left).Name).Primary)
           return null;
 
         return node;
@@ -376,7 +376,7 @@ namespace Devart.Data.FreshBooksClassic {
         }
         else if (node.Operation == Devart.Data.Expressions.BinaryOperation.Equals)
         {
-          ColumnDefinition cache = _cache.GetField(((Devart.Data.Expressions.SqlColumn)node.Left).Name);
+          ColumnDefinition cache = _cache.GetTable(((Devart.Data.Expressions.SqlColumn)node.Left).Name);
 
           if (cache.Name != ColumnName)
             return null;
@@ -394,7 +394,7 @@ namespace Devart.Data.FreshBooksClassic {
       private void SetFilterValue(JsonToXmlConverter xml, Devart.Data.Expressions.SqlNode node)
       {
         if (node.Type == Devart.Data.Expressions.SqlNodeType.Parameter)
-          xml.ColumnIndex = _parameters.GetParameterIndex(((Devart.Data.Expressions.SqlParameter)node).Name);
+          xml.ColumnIndex = _parameters.IndexOf(((Devart.Data.Expressions.SqlParameter)node).Name);
         else
           xml.RootName = Convert.ToString(((Devart.Data.Expressions.SqlConstant)node).Value);
       }

@@ -143,7 +143,7 @@ namespace Devart.Data.FreshBooksClassic
 
       _FieldsCache = new Dictionary<int, XmlNodeInfo>(set.Count);
       for (int i = 0; i < set.Count; i++)
-        _FieldsCache.Add(i, (XmlNodeInfo)metadata.GetField(Schema[i].Name));
+        _FieldsCache.Add(i, (XmlNodeInfo)metadata.GetTable(Schema[i].Name));
 
       // Set before the converters are used, so every DateTime column except "Updated" converts
       // with the connection's zone.
@@ -170,7 +170,7 @@ namespace Devart.Data.FreshBooksClassic
 
       _FieldsCache = new Dictionary<int, XmlNodeInfo>(set.Count);
       for (int i = 0; i < set.Count; i++)
-        _FieldsCache.Add(i, (XmlNodeInfo)metadata.GetField(Schema[i].Name));
+        _FieldsCache.Add(i, (XmlNodeInfo)metadata.GetTable(Schema[i].Name));
     }
     #endregion
 

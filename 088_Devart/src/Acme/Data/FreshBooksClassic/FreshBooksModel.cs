@@ -207,9 +207,9 @@ namespace Devart.Data.FreshBooksClassic
             // Line tables are not updated, deleted or queried on their own; they travel inside
             // their parent's "lines" array through Lines.LookupKey. Prefix and TableName name that
             // container.
-            line.AllowUpdate = false;
-            line.AllowDelete = false;
-            line.AllowQuery = false;
+            line.IsUpdatable = false;
+            line.IsDeletable = false;
+            line.IsSelectable = false;
             line.IsAutoBill = true;
             line.Prefix = "Estimate";
             line.TableName = "lines";
@@ -263,9 +263,9 @@ namespace Devart.Data.FreshBooksClassic
         {
             var gateway = FindTable("Gateway");
             gateway.RowName = "gateway";
-            gateway.AllowUpdate = false;
-            gateway.AllowDelete = false;
-            gateway.AllowQuery = false;
+            gateway.IsUpdatable = false;
+            gateway.IsDeletable = false;
+            gateway.IsSelectable = false;
 
             CreateField(gateway, "Name", "name", NativeType.String, false, false, false);
             CreateField(gateway, "AutobillCapable", "autobill_capable", NativeType.Boolean, false, false, true);
@@ -328,9 +328,9 @@ namespace Devart.Data.FreshBooksClassic
         {
             var line = FindTable("InvoiceLine");
             line.RowName = "line";
-            line.AllowUpdate = false;
-            line.AllowDelete = false;
-            line.AllowQuery = false;
+            line.IsUpdatable = false;
+            line.IsDeletable = false;
+            line.IsSelectable = false;
             line.IsAutoBill = true;
             line.Prefix = "Invoice";
             line.TableName = "lines";
@@ -363,7 +363,7 @@ namespace Devart.Data.FreshBooksClassic
             var quantity = CreateField(item, "Quantity", "quantity", NativeType.Decimal, false, false, false);
             // Quantity defaults to "1" and Rate to "0"; HasDefaultValue is set again after
             // CreateField, where a nullable field would have left it false.
-            quantity.HasDefaultValue = true;
+            quantity.HasDefault = true;
             quantity.DefaultValue = "1";
             CreateField(item, "Folder", "folder", NativeType.String, false, true, true);
             CreateField(item, "Inventory", "inventory", NativeType.Decimal, false, false, false);
@@ -373,9 +373,9 @@ namespace Devart.Data.FreshBooksClassic
         {
             var language = FindTable("Language");
             language.RowName = "language";
-            language.AllowUpdate = false;
-            language.AllowDelete = false;
-            language.AllowQuery = false;
+            language.IsUpdatable = false;
+            language.IsDeletable = false;
+            language.IsSelectable = false;
 
             var code = CreateField(language, "Code", "code", NativeType.String, false, false, false, 10);
             // Language is keyed by Code, not by a CreateKeyField "Id", which is why the relation
@@ -420,7 +420,7 @@ namespace Devart.Data.FreshBooksClassic
             CreateField(project, "Name", "name", NativeType.String, true, false, false);
             CreateField(project, "Description", "description", NativeType.String, false, false, false);
             var rate = CreateField(project, "Rate", "rate", NativeType.Decimal, false, false, false);
-            rate.HasDefaultValue = true;
+            rate.HasDefault = true;
             rate.DefaultValue = "0";
             var billMethod = CreateField(project, "BillMethod", "bill_method", NativeType.String, true, false, false);
             SetAllowedValues(billMethod, "task-rate,flat-rate,project-rate,staff-rate");
@@ -487,15 +487,15 @@ namespace Devart.Data.FreshBooksClassic
             // Every autobill card field is flagged HasDefaultValue, so the nested autobill block
             // is only written when values are set.
             var gatewayName = CreateField(recurring, "Autobill_GatewayName", "autobill.gateway_name", NativeType.String, false, false, false);
-            gatewayName.HasDefaultValue = true;
+            gatewayName.HasDefault = true;
             var card_number = CreateField(recurring, "Autobill_Card_Number", "autobill.card.number", NativeType.String, false, false, false);
-            card_number.HasDefaultValue = true;
+            card_number.HasDefault = true;
             var card_name = CreateField(recurring, "Autobill_Card_Name", "autobill.card.name", NativeType.String, false, false, false);
-            card_name.HasDefaultValue = true;
+            card_name.HasDefault = true;
             var card_expiration_month = CreateField(recurring, "Autobill_Card_Expiration_Month", "autobill.card.expiration.month", NativeType.String, false, false, false);
-            card_expiration_month.HasDefaultValue = true;
+            card_expiration_month.HasDefault = true;
             var card_expiration_year = CreateField(recurring, "Autobill_Card_Expiration_Year", "autobill.card.expiration.year", NativeType.String, false, false, false);
-            card_expiration_year.HasDefaultValue = true;
+            card_expiration_year.HasDefault = true;
             var lines = CreateField(recurring, "Lines", "lines", NativeType.Array, false, false, false);
             lines.LookupKey = "RecurringLine";
         }
@@ -504,9 +504,9 @@ namespace Devart.Data.FreshBooksClassic
         {
             var line = FindTable("RecurringLine");
             line.RowName = "line";
-            line.AllowUpdate = false;
-            line.AllowDelete = false;
-            line.AllowQuery = false;
+            line.IsUpdatable = false;
+            line.IsDeletable = false;
+            line.IsSelectable = false;
             line.IsAutoBill = true;
             line.Prefix = "Recurring";
             line.TableName = "lines";
@@ -629,9 +629,9 @@ namespace Devart.Data.FreshBooksClassic
             var contact = ((XmlTableInfo)CreateObjectInstance());
             contact.Name = "Contact";
             contact.RowName = "contact";
-            contact.AllowUpdate = false;
-            contact.AllowDelete = false;
-            contact.AllowQuery = false;
+            contact.IsUpdatable = false;
+            contact.IsDeletable = false;
+            contact.IsSelectable = false;
 
             CreateKeyField(contact, "Id", "contact_id");
             CreateField(contact, "Email", "email", NativeType.String, true, false, false);
@@ -651,9 +651,9 @@ namespace Devart.Data.FreshBooksClassic
             XmlTableInfo line = (XmlTableInfo)CreateObjectInstance();
             line.Name = "Line";
             line.RowName = "line";
-            line.AllowUpdate = false;
-            line.AllowDelete = false;
-            line.AllowQuery = false;
+            line.IsUpdatable = false;
+            line.IsDeletable = false;
+            line.IsSelectable = false;
 
             // The generic Line has no key and no parent id, and all fields are editable, unlike
             // the read-only per-parent line tables.
@@ -734,7 +734,7 @@ namespace Devart.Data.FreshBooksClassic
             else
             {
                 col.Nullable = nullable;
-                col.HasDefaultValue = !nullable;
+                col.HasDefault = !nullable;
             }
             col.Filterable = filterable;
             col.IsComputed = false;
@@ -773,7 +773,7 @@ namespace Devart.Data.FreshBooksClassic
                 var reference = references.SingleOrDefault(other => other.ContainsField("Id") && ((XmlNodeInfo)other.GetField("Id")).ElementName == ((XmlNodeInfo)key).ElementName);
                 if (reference != null)
                 {
-                    var prop = obj.AddParentRelation(reference.Name);
+                    var prop = obj.AddUniqueKey(reference.Name);
                     prop.Column = key;
                     prop.RelatedTable = reference.Name;
                     prop.RelatedColumn = "Id";
@@ -785,8 +785,8 @@ namespace Devart.Data.FreshBooksClassic
             // here would find nothing.
             if (obj.Name == "Client" || obj.Name == "Invoice" || obj.Name == "Estimate")
             {
-                var prop = obj.AddParentRelation("Language");
-                prop.Column = obj.GetField("Language");
+                var prop = obj.AddUniqueKey("Language");
+                prop.Column = obj.GetTable("Language");
                 prop.RelatedTable = "Language";
                 prop.RelatedColumn = "Code";
             }
@@ -800,18 +800,18 @@ namespace Devart.Data.FreshBooksClassic
         {
             if (obj.Name == "Language")
             {
-                var prop = obj.AddChildRelation("Client");
-                prop.Column = obj.GetField("Code");
+                var prop = obj.AddIndex("Client");
+                prop.Column = obj.GetTable("Code");
                 prop.RelatedTable = "Client";
                 prop.RelatedColumn = "Language";
 
-                prop = obj.AddChildRelation("Invoice");
-                prop.Column = obj.GetField("Code");
+                prop = obj.AddIndex("Invoice");
+                prop.Column = obj.GetTable("Code");
                 prop.RelatedTable = "Invoice";
                 prop.RelatedColumn = "Language";
 
-                prop = obj.AddChildRelation("Estimate");
-                prop.Column = obj.GetField("Code");
+                prop = obj.AddIndex("Estimate");
+                prop.Column = obj.GetTable("Code");
                 prop.RelatedTable = "Estimate";
                 prop.RelatedColumn = "Language";
             }
@@ -831,7 +831,7 @@ namespace Devart.Data.FreshBooksClassic
 
                 foreach (var reference in refs)
                 {
-                    var prop = obj.AddChildRelation(reference.Name);
+                    var prop = obj.AddIndex(reference.Name);
                     prop.Column = key;
                     prop.RelatedTable = reference.Name;
                     prop.RelatedColumn = fkName;
