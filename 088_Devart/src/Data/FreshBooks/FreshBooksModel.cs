@@ -156,10 +156,10 @@ namespace Devart.Data.FreshBooks
 			// Setting AllowNull to true after the required setup lets this required name column
 			// accept null. It has to come after SetupColumn, because that call forces AllowNull to
 			// false.
-			column.AllowNull = true;
+			column.IsNullable = true;
 
 			column = SetupColumn(table, "LastName", "lname", NativeType.String, true, false, true, 50);
-			column.AllowNull = true;
+			column.IsNullable = true;
 
 			SetupColumn(table, "Username", "username", NativeType.String, 50);
 			SetupColumn(table, "DisplayName", "display_name", NativeType.String, false, true, true, 100);
@@ -455,8 +455,8 @@ namespace Devart.Data.FreshBooks
 			// This replaces the integer type set by the identity overload. The line Id is a string
 			// of up to 23 characters, while the numeric line number is carried separately in
 			// LineId.
-			column.NativeTypeCode = 1;
-			column.DataType = DbType.String;
+			column.Ordinal = 1;
+			column.DbType = DbType.String;
 			column.Size = 23;
 			column = SetupColumn(table, "LineId", "lineid", NativeType.Integer, false, true, false, true);
 			// The four flags are required, read-only, not nullable and filterable.
@@ -465,7 +465,7 @@ namespace Devart.Data.FreshBooks
 			column.TypeInfo.AddField(new FilterItem(FilterType.Equals, "invoiceid"));
 			// InvoiceId is required and read-only. It is given on insert, cannot be updated, and
 			// also serves as the filter and key that tie a line to its Invoice.
-			column.IsRequired = true;
+			column.IsNotNull = true;
 			column.IsKey = true;
 			column.DefaultValue = "Invoice";
 			SetupColumn(table, "Name", "name", NativeType.String, false, false, true);
@@ -547,7 +547,7 @@ namespace Devart.Data.FreshBooks
 			column = SetupColumn(table, "InvoiceId", "invoiceid", NativeType.Integer, true, false, false, true);
 			// The invoice link is required on write but may still be null. AllowNull has to be set
 			// after SetupColumn, because the required branch clears it.
-			column.AllowNull = true;
+			column.IsNullable = true;
 			column.TypeInfo.AddField(new FilterItem(FilterType.Equals, "invoiceid"));
 			column.DefaultValue = "Invoice";
 			column = SetupColumn(table, "Date", "date", NativeType.Date, true, false, false, true);
@@ -734,15 +734,15 @@ namespace Devart.Data.FreshBooks
 		{
 			ColumnDefinition column = (ColumnDefinition)table.AddField(name);
 			column.ColumnName = sourceName;
-			column.NativeTypeCode = 5;
-			column.DataType = GetColumnType(NativeType.Integer);
+			column.Ordinal = 5;
+			column.DbType = GetColumnType(NativeType.Integer);
 			column.IsIdentity = true;
 			column.IsGenerated = true;
-			column.IsInsertable = false;
+			column.IsFilterable = false;
 			column.IsUpdatable = false;
 			column.IsIgnored = false;
-			column.IsRequired = false;
-			column.AllowNull = false;
+			column.IsNotNull = false;
+			column.IsNullable = false;
 			column.IsFilterable = true;
 			return column;
 		}
@@ -802,21 +802,21 @@ namespace Devart.Data.FreshBooks
 				column.ColumnName = sourceName.Substring(sourceName.LastIndexOf('.') + 1);
 				column.ParentPath = sourceName.Substring(0, sourceName.LastIndexOf('.')).Split(new char[] { '.' });
 			}
-			column.NativeTypeCode = (int)sourceType;
-			column.DataType = GetColumnType(sourceType);
+			column.Ordinal = (int)sourceType;
+			column.DbType = GetColumnType(sourceType);
 			// A required read-only column stays insertable, so values such as
 			// InvoiceLine.InvoiceId can be sent on create but never changed afterwards.
-			column.IsInsertable = !readOnly || required;
+			column.IsFilterable = !readOnly || required;
 			column.IsUpdatable = !readOnly;
-			column.IsRequired = required;
+			column.IsNotNull = required;
 			// The required branch overwrites AllowNull with false. Callers that need a required
 			// column to accept null set AllowNull again after this call, as Staff.FirstName and
 			// Payment.InvoiceId do.
 			if (required)
-				column.AllowNull = false;
+				column.IsNullable = false;
 			else
 			{
-				column.AllowNull = nullable;
+				column.IsNullable = nullable;
 				column.IsOptional = !nullable;
 			}
 			column.IsFilterable = filterable;
@@ -826,9 +826,9 @@ namespace Devart.Data.FreshBooks
 			// A size of 0 on a string means the limit is unstated, and it becomes 255. Enum and
 			// Array columns also map to DbType.String, so an enum declared without a size ends up
 			// as 255 too.
-			if (column.Size == 0 && column.DataType == DbType.String)
+			if (column.Size == 0 && column.DbType == DbType.String)
 				column.Size = 255;
-			else if (column.DataType == DbType.Decimal)
+			else if (column.DbType == DbType.Decimal)
 			{
 				column.Precision = 18;
 				column.Scale = 4;

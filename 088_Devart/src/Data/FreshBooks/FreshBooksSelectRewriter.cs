@@ -169,7 +169,7 @@ namespace Devart.Data.FreshBooks
           return null;
         Devart.Data.ColumnDefinition column = (Devart.Data.ColumnDefinition)currentObj.GetTable(expr.Name);
         // GetField is assumed to find the column; no null check is made here.
-        if (isSearch && !column.Filterable)
+        if (isSearch && !column.IsSearchable)
           return null;
         if (isSearch)
           searchColumns.Add((ColumnDefinition)column);

@@ -131,7 +131,7 @@ namespace Devart.Data.FreshBooksClassic {
         xml.StartInlineElement(column.Key.ElementName, "");
         xml.CloseTagHeader();
 
-        if (column.Key.FieldType == 7)
+        if (column.Key.Ordinal == 7)
           xml.AddArrayPlaceholder(parameters.IndexOf(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, column.Key.LookupKey);
         else
           xml.AddPlaceholder(parameters.IndexOf(((Devart.Data.Expressions.SqlParameter)node.Values[column.Value]).Name), column.Key, null);

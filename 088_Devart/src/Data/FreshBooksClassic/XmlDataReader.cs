@@ -260,7 +260,7 @@ namespace Devart.Data.FreshBooksClassic
         XAttribute att = current.Attribute(XName.Get("currency"));
         value = att != null && !string.IsNullOrEmpty(att.Value) ? att.Value : null;
       }
-      else if (metadata.FieldType == 7)
+      else if (metadata.Ordinal == 7)
       {
         XElement element = current.Element(XName.Get(metadata.ElementName, xmlNamespace));
         value = GetElementJson(metadata, element);

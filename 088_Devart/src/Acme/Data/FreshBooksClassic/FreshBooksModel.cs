@@ -164,7 +164,7 @@ namespace Devart.Data.FreshBooksClassic
             estimate.RowName = "estimate";
             CreateKeyField(estimate, "Id", "estimate_id");
             var number = CreateField(estimate, "Number", "number", NativeType.String, false, false, false, false, 11);
-            number.Unique = true;
+            number.IsUnique = true;
             var clientId = CreateField(estimate, "ClientId", "client_id", NativeType.String, true, false, true, 11);
             clientId.IsCollection = true;
             var contacts = CreateField(estimate, "Contacts", "contacts", NativeType.Array, false, false, false);
@@ -281,7 +281,7 @@ namespace Devart.Data.FreshBooksClassic
             var contacts = CreateField(invoice, "Contacts", "contacts", NativeType.Array, false, false, false);
             contacts.LookupKey = "Contact";
             var number = CreateField(invoice, "Number", "number", NativeType.String, false, false, true, false, 11);
-            number.Unique = true;
+            number.IsUnique = true;
             CreateField(invoice, "Amount", "amount", NativeType.Decimal, false, true, false);
             CreateField(invoice, "CurrencyCode", "currency_code", NativeType.String, false, false, false, false);
             var language = CreateField(invoice, "Language", "language", NativeType.String, false, false, false, false, 10);
@@ -380,8 +380,8 @@ namespace Devart.Data.FreshBooksClassic
             var code = CreateField(language, "Code", "code", NativeType.String, false, false, false, 10);
             // Language is keyed by Code, not by a CreateKeyField "Id", which is why the relation
             // methods treat it separately.
-            code.PrimaryKey = true;
-            code.Nullable = false;
+            code.IsPrimaryKey = true;
+            code.IsNullable = false;
 
             CreateField(language, "Name", "name", NativeType.String, false, false, false);
         }
@@ -611,7 +611,7 @@ namespace Devart.Data.FreshBooksClassic
             var email = CreateField(contractor, "Email", "email", NativeType.String, true, false, false, 100);
             // Contractor emails must be unique; status can only be "invited" or "accepted" and is
             // read-only after insert.
-            email.Unique = true;
+            email.IsUnique = true;
             var status = CreateField(contractor, "Status", "status", NativeType.String, false, true, false, false);
             SetAllowedValues(status, "invited,accepted");
             CreateField(contractor, "Rate", "rate", NativeType.Decimal, false, false, false, false);
@@ -678,16 +678,16 @@ namespace Devart.Data.FreshBooksClassic
         {
             var col = (XmlNodeInfo)table.AddField(name);
             col.ElementName = elementName;
-            col.NativeTypeCode = 1;
+            col.Ordinal = 1;
             col.DbType = ToDbType(NativeType.String);
-            col.PrimaryKey = true;
-            col.Unique = true;
-            col.Insertable = false;
-            col.Updatable = false;
+            col.IsPrimaryKey = true;
+            col.IsUnique = true;
+            col.IsFilterable = false;
+            col.IsUpdatable = false;
             col.IsComputed = false;
-            col.Required = false;
-            col.Nullable = false;
-            col.Filterable = true;
+            col.IsNotNull = false;
+            col.IsNullable = false;
+            col.IsSearchable = true;
             col.Size = 11;
             col.IsCollection = true;
             return col;
@@ -722,21 +722,21 @@ namespace Devart.Data.FreshBooksClassic
                 col.ChildNames = elementName.Substring(0, elementName.LastIndexOf('.')).Split('.');
             }
 
-            col.NativeTypeCode = (int)nativeType;
+            col.Ordinal = (int)nativeType;
             col.DbType = ToDbType(nativeType);
             // A read-only field stays insertable when it is also required, so a required value can
             // be supplied on create but never changed afterwards.
-            col.Insertable = !readOnly || required;
-            col.Updatable = !readOnly;
-            col.Required = required;
+            col.IsFilterable = !readOnly || required;
+            col.IsUpdatable = !readOnly;
+            col.IsNotNull = required;
             if (required)
-                col.Nullable = false;
+                col.IsNullable = false;
             else
             {
-                col.Nullable = nullable;
+                col.IsNullable = nullable;
                 col.HasDefault = !nullable;
             }
-            col.Filterable = filterable;
+            col.IsSearchable = filterable;
             col.IsComputed = false;
             col.Size = size;
 
