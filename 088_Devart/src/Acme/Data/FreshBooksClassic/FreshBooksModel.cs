@@ -164,7 +164,7 @@ namespace Devart.Data.FreshBooksClassic
             estimate.RowName = "estimate";
             CreateKeyField(estimate, "Id", "estimate_id");
             var number = CreateField(estimate, "Number", "number", NativeType.String, false, false, false, false, 11);
-            number.Unique = true;
+            number.IsUnique = true;
             var clientId = CreateField(estimate, "ClientId", "client_id", NativeType.String, true, false, true, 11);
             clientId.IsCollection = true;
             var contacts = CreateField(estimate, "Contacts", "contacts", NativeType.Array, false, false, false);
@@ -207,9 +207,9 @@ namespace Devart.Data.FreshBooksClassic
             // Line tables are not updated, deleted or queried on their own; they travel inside
             // their parent's "lines" array through Lines.LookupKey. Prefix and TableName name that
             // container.
-            line.AllowUpdate = false;
-            line.AllowDelete = false;
-            line.AllowQuery = false;
+            line.IsUpdatable = false;
+            line.IsDeletable = false;
+            line.IsSelectable = false;
             line.IsAutoBill = true;
             line.Prefix = "Estimate";
             line.TableName = "lines";
@@ -263,9 +263,9 @@ namespace Devart.Data.FreshBooksClassic
         {
             var gateway = FindTable("Gateway");
             gateway.RowName = "gateway";
-            gateway.AllowUpdate = false;
-            gateway.AllowDelete = false;
-            gateway.AllowQuery = false;
+            gateway.IsUpdatable = false;
+            gateway.IsDeletable = false;
+            gateway.IsSelectable = false;
 
             CreateField(gateway, "Name", "name", NativeType.String, false, false, false);
             CreateField(gateway, "AutobillCapable", "autobill_capable", NativeType.Boolean, false, false, true);
@@ -281,7 +281,7 @@ namespace Devart.Data.FreshBooksClassic
             var contacts = CreateField(invoice, "Contacts", "contacts", NativeType.Array, false, false, false);
             contacts.LookupKey = "Contact";
             var number = CreateField(invoice, "Number", "number", NativeType.String, false, false, true, false, 11);
-            number.Unique = true;
+            number.IsUnique = true;
             CreateField(invoice, "Amount", "amount", NativeType.Decimal, false, true, false);
             CreateField(invoice, "CurrencyCode", "currency_code", NativeType.String, false, false, false, false);
             var language = CreateField(invoice, "Language", "language", NativeType.String, false, false, false, false, 10);
@@ -328,9 +328,9 @@ namespace Devart.Data.FreshBooksClassic
         {
             var line = FindTable("InvoiceLine");
             line.RowName = "line";
-            line.AllowUpdate = false;
-            line.AllowDelete = false;
-            line.AllowQuery = false;
+            line.IsUpdatable = false;
+            line.IsDeletable = false;
+            line.IsSelectable = false;
             line.IsAutoBill = true;
             line.Prefix = "Invoice";
             line.TableName = "lines";
@@ -363,7 +363,7 @@ namespace Devart.Data.FreshBooksClassic
             var quantity = CreateField(item, "Quantity", "quantity", NativeType.Decimal, false, false, false);
             // Quantity defaults to "1" and Rate to "0"; HasDefaultValue is set again after
             // CreateField, where a nullable field would have left it false.
-            quantity.HasDefaultValue = true;
+            quantity.HasDefault = true;
             quantity.DefaultValue = "1";
             CreateField(item, "Folder", "folder", NativeType.String, false, true, true);
             CreateField(item, "Inventory", "inventory", NativeType.Decimal, false, false, false);
@@ -373,15 +373,15 @@ namespace Devart.Data.FreshBooksClassic
         {
             var language = FindTable("Language");
             language.RowName = "language";
-            language.AllowUpdate = false;
-            language.AllowDelete = false;
-            language.AllowQuery = false;
+            language.IsUpdatable = false;
+            language.IsDeletable = false;
+            language.IsSelectable = false;
 
             var code = CreateField(language, "Code", "code", NativeType.String, false, false, false, 10);
             // Language is keyed by Code, not by a CreateKeyField "Id", which is why the relation
             // methods treat it separately.
-            code.PrimaryKey = true;
-            code.Nullable = false;
+            code.IsPrimaryKey = true;
+            code.IsNullable = false;
 
             CreateField(language, "Name", "name", NativeType.String, false, false, false);
         }
@@ -420,7 +420,7 @@ namespace Devart.Data.FreshBooksClassic
             CreateField(project, "Name", "name", NativeType.String, true, false, false);
             CreateField(project, "Description", "description", NativeType.String, false, false, false);
             var rate = CreateField(project, "Rate", "rate", NativeType.Decimal, false, false, false);
-            rate.HasDefaultValue = true;
+            rate.HasDefault = true;
             rate.DefaultValue = "0";
             var billMethod = CreateField(project, "BillMethod", "bill_method", NativeType.String, true, false, false);
             SetAllowedValues(billMethod, "task-rate,flat-rate,project-rate,staff-rate");
@@ -487,15 +487,15 @@ namespace Devart.Data.FreshBooksClassic
             // Every autobill card field is flagged HasDefaultValue, so the nested autobill block
             // is only written when values are set.
             var gatewayName = CreateField(recurring, "Autobill_GatewayName", "autobill.gateway_name", NativeType.String, false, false, false);
-            gatewayName.HasDefaultValue = true;
+            gatewayName.HasDefault = true;
             var card_number = CreateField(recurring, "Autobill_Card_Number", "autobill.card.number", NativeType.String, false, false, false);
-            card_number.HasDefaultValue = true;
+            card_number.HasDefault = true;
             var card_name = CreateField(recurring, "Autobill_Card_Name", "autobill.card.name", NativeType.String, false, false, false);
-            card_name.HasDefaultValue = true;
+            card_name.HasDefault = true;
             var card_expiration_month = CreateField(recurring, "Autobill_Card_Expiration_Month", "autobill.card.expiration.month", NativeType.String, false, false, false);
-            card_expiration_month.HasDefaultValue = true;
+            card_expiration_month.HasDefault = true;
             var card_expiration_year = CreateField(recurring, "Autobill_Card_Expiration_Year", "autobill.card.expiration.year", NativeType.String, false, false, false);
-            card_expiration_year.HasDefaultValue = true;
+            card_expiration_year.HasDefault = true;
             var lines = CreateField(recurring, "Lines", "lines", NativeType.Array, false, false, false);
             lines.LookupKey = "RecurringLine";
         }
@@ -504,9 +504,9 @@ namespace Devart.Data.FreshBooksClassic
         {
             var line = FindTable("RecurringLine");
             line.RowName = "line";
-            line.AllowUpdate = false;
-            line.AllowDelete = false;
-            line.AllowQuery = false;
+            line.IsUpdatable = false;
+            line.IsDeletable = false;
+            line.IsSelectable = false;
             line.IsAutoBill = true;
             line.Prefix = "Recurring";
             line.TableName = "lines";
@@ -611,7 +611,7 @@ namespace Devart.Data.FreshBooksClassic
             var email = CreateField(contractor, "Email", "email", NativeType.String, true, false, false, 100);
             // Contractor emails must be unique; status can only be "invited" or "accepted" and is
             // read-only after insert.
-            email.Unique = true;
+            email.IsUnique = true;
             var status = CreateField(contractor, "Status", "status", NativeType.String, false, true, false, false);
             SetAllowedValues(status, "invited,accepted");
             CreateField(contractor, "Rate", "rate", NativeType.Decimal, false, false, false, false);
@@ -629,9 +629,9 @@ namespace Devart.Data.FreshBooksClassic
             var contact = ((XmlTableInfo)CreateObjectInstance());
             contact.Name = "Contact";
             contact.RowName = "contact";
-            contact.AllowUpdate = false;
-            contact.AllowDelete = false;
-            contact.AllowQuery = false;
+            contact.IsUpdatable = false;
+            contact.IsDeletable = false;
+            contact.IsSelectable = false;
 
             CreateKeyField(contact, "Id", "contact_id");
             CreateField(contact, "Email", "email", NativeType.String, true, false, false);
@@ -651,9 +651,9 @@ namespace Devart.Data.FreshBooksClassic
             XmlTableInfo line = (XmlTableInfo)CreateObjectInstance();
             line.Name = "Line";
             line.RowName = "line";
-            line.AllowUpdate = false;
-            line.AllowDelete = false;
-            line.AllowQuery = false;
+            line.IsUpdatable = false;
+            line.IsDeletable = false;
+            line.IsSelectable = false;
 
             // The generic Line has no key and no parent id, and all fields are editable, unlike
             // the read-only per-parent line tables.
@@ -678,16 +678,16 @@ namespace Devart.Data.FreshBooksClassic
         {
             var col = (XmlNodeInfo)table.AddField(name);
             col.ElementName = elementName;
-            col.NativeTypeCode = 1;
+            col.Ordinal = 1;
             col.DbType = ToDbType(NativeType.String);
-            col.PrimaryKey = true;
-            col.Unique = true;
-            col.Insertable = false;
-            col.Updatable = false;
+            col.IsPrimaryKey = true;
+            col.IsUnique = true;
+            col.IsFilterable = false;
+            col.IsUpdatable = false;
             col.IsComputed = false;
-            col.Required = false;
-            col.Nullable = false;
-            col.Filterable = true;
+            col.IsNotNull = false;
+            col.IsNullable = false;
+            col.IsSearchable = true;
             col.Size = 11;
             col.IsCollection = true;
             return col;
@@ -722,21 +722,21 @@ namespace Devart.Data.FreshBooksClassic
                 col.ChildNames = elementName.Substring(0, elementName.LastIndexOf('.')).Split('.');
             }
 
-            col.NativeTypeCode = (int)nativeType;
+            col.Ordinal = (int)nativeType;
             col.DbType = ToDbType(nativeType);
             // A read-only field stays insertable when it is also required, so a required value can
             // be supplied on create but never changed afterwards.
-            col.Insertable = !readOnly || required;
-            col.Updatable = !readOnly;
-            col.Required = required;
+            col.IsFilterable = !readOnly || required;
+            col.IsUpdatable = !readOnly;
+            col.IsNotNull = required;
             if (required)
-                col.Nullable = false;
+                col.IsNullable = false;
             else
             {
-                col.Nullable = nullable;
-                col.HasDefaultValue = !nullable;
+                col.IsNullable = nullable;
+                col.HasDefault = !nullable;
             }
-            col.Filterable = filterable;
+            col.IsSearchable = filterable;
             col.IsComputed = false;
             col.Size = size;
 
@@ -773,7 +773,7 @@ namespace Devart.Data.FreshBooksClassic
                 var reference = references.SingleOrDefault(other => other.ContainsField("Id") && ((XmlNodeInfo)other.GetField("Id")).ElementName == ((XmlNodeInfo)key).ElementName);
                 if (reference != null)
                 {
-                    var prop = obj.AddParentRelation(reference.Name);
+                    var prop = obj.AddUniqueKey(reference.Name);
                     prop.Column = key;
                     prop.RelatedTable = reference.Name;
                     prop.RelatedColumn = "Id";
@@ -785,8 +785,8 @@ namespace Devart.Data.FreshBooksClassic
             // here would find nothing.
             if (obj.Name == "Client" || obj.Name == "Invoice" || obj.Name == "Estimate")
             {
-                var prop = obj.AddParentRelation("Language");
-                prop.Column = obj.GetField("Language");
+                var prop = obj.AddUniqueKey("Language");
+                prop.Column = obj.GetTable("Language");
                 prop.RelatedTable = "Language";
                 prop.RelatedColumn = "Code";
             }
@@ -800,18 +800,18 @@ namespace Devart.Data.FreshBooksClassic
         {
             if (obj.Name == "Language")
             {
-                var prop = obj.AddChildRelation("Client");
-                prop.Column = obj.GetField("Code");
+                var prop = obj.AddIndex("Client");
+                prop.Column = obj.GetTable("Code");
                 prop.RelatedTable = "Client";
                 prop.RelatedColumn = "Language";
 
-                prop = obj.AddChildRelation("Invoice");
-                prop.Column = obj.GetField("Code");
+                prop = obj.AddIndex("Invoice");
+                prop.Column = obj.GetTable("Code");
                 prop.RelatedTable = "Invoice";
                 prop.RelatedColumn = "Language";
 
-                prop = obj.AddChildRelation("Estimate");
-                prop.Column = obj.GetField("Code");
+                prop = obj.AddIndex("Estimate");
+                prop.Column = obj.GetTable("Code");
                 prop.RelatedTable = "Estimate";
                 prop.RelatedColumn = "Language";
             }
@@ -831,7 +831,7 @@ namespace Devart.Data.FreshBooksClassic
 
                 foreach (var reference in refs)
                 {
-                    var prop = obj.AddChildRelation(reference.Name);
+                    var prop = obj.AddIndex(reference.Name);
                     prop.Column = key;
                     prop.RelatedTable = reference.Name;
                     prop.RelatedColumn = fkName;
