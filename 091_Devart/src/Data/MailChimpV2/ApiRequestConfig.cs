@@ -16,11 +16,11 @@ namespace Devart.Data.MailChimpV2
     {
       ApiPageParam = ":page";
       ApiLimitParam = ":limit";
-      Uri = new Uri();
+      Uri = new MailChimpDateFormat();
       RetrieveResultName = "data";
     }
 
-    public Uri Uri { get; private set; }
+    public MailChimpDateFormat Uri { get; private set; }
     public string MethodUrl { get; set; }
     public bool SupportLimit { get; set; }
     public string ApiPageParam { get; set; }

@@ -79,17 +79,17 @@ namespace Devart.Data.MailChimpV2
     public JToken SendRequest(ApiRequestConfig request, IParameterCollection context)
     {
       context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
-      string body = (string)request.Render(context);
+      string body = (string)request.GetValue(context);
       if (!string.IsNullOrEmpty(body))
       {
         using (Stream utf8Stream = this.ToMemoryStream(body))
         {
-          return this.ExecuteRequest(string.Format(CultureInfo.InvariantCulture, this.urlFormat, (object)(request.IsAPIv3 ? "3.0/" + request.Uri.Render(context) : "2.0/" + request.MethodUrl)), "POST", utf8Stream);
+          return this.ExecuteRequest(string.Format(CultureInfo.InvariantCulture, this.urlFormat, (object)(request.IsAPIv3 ? "3.0/" + request.Uri.GetValue(context) : "2.0/" + request.MethodUrl)), "POST", utf8Stream);
         }
       }
       else
       {
-        return this.ExecuteRequest(string.Format(CultureInfo.InvariantCulture, this.urlFormat, (object)(request.IsAPIv3 ? "3.0/" + request.Uri.Render(context) : "2.0/" + request.MethodUrl)), "GET", (Stream)null);
+        return this.ExecuteRequest(string.Format(CultureInfo.InvariantCulture, this.urlFormat, (object)(request.IsAPIv3 ? "3.0/" + request.Uri.GetValue(context) : "2.0/" + request.MethodUrl)), "GET", (Stream)null);
       }
     }
 
@@ -160,23 +160,23 @@ namespace Devart.Data.MailChimpV2
     {
       ApiRequestConfig methodInfo = new ApiRequestConfig();
       methodInfo.MethodUrl = "lists/unsubscribe";
-      methodInfo.BeginObject();
-      methodInfo.WriteName("apikey");
-      methodInfo.WriteParameter(context.GetParameterValue(":apikey"), (DbType?)null, (int?)null);
-      methodInfo.WriteName("id");
+      methodInfo.WriteStartObject();
+      methodInfo.WritePropertyName("apikey");
+      methodInfo.WriteValue(context.GetParameterValue(":apikey"));
+      methodInfo.WritePropertyName("id");
       methodInfo.WriteValue(listId, DbType.String, (int?)null);
-      methodInfo.WriteName("email");
-      methodInfo.BeginObject();
-      methodInfo.WriteName("leid");
+      methodInfo.WritePropertyName("email");
+      methodInfo.WriteStartObject();
+      methodInfo.WritePropertyName("leid");
       methodInfo.WriteValue(memberId, DbType.String, (int?)null);
-      methodInfo.EndObject();
-      methodInfo.WriteName("delete_member");
+      methodInfo.WriteEndObject();
+      methodInfo.WritePropertyName("delete_member");
       methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
-      methodInfo.WriteName("send_goodbye");
+      methodInfo.WritePropertyName("send_goodbye");
       methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
-      methodInfo.WriteName("send_notify");
+      methodInfo.WritePropertyName("send_notify");
       methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
-      methodInfo.EndObject();
+      methodInfo.WriteEndObject();
       try
       {
         this.SendRequest(methodInfo, context);
@@ -195,21 +195,21 @@ namespace Devart.Data.MailChimpV2
     {
       ApiRequestConfig methodInfo = new ApiRequestConfig();
       methodInfo.MethodUrl = "lists/subscribe";
-      methodInfo.BeginObject();
-      methodInfo.WriteName("apikey");
-      methodInfo.WriteParameter(context.GetParameterValue(":apikey"), (DbType?)null, (int?)null);
-      methodInfo.WriteName("id");
+      methodInfo.WriteStartObject();
+      methodInfo.WritePropertyName("apikey");
+      methodInfo.WriteValue(context.GetParameterValue(":apikey"));
+      methodInfo.WritePropertyName("id");
       methodInfo.WriteValue(listId, DbType.String, (int?)null);
-      methodInfo.WriteName("double_optin");
+      methodInfo.WritePropertyName("double_optin");
       methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
-      methodInfo.WriteName("update_existing");
+      methodInfo.WritePropertyName("update_existing");
       methodInfo.WriteValue((object)true, DbType.Boolean, (int?)null);
-      methodInfo.WriteName("email");
-      methodInfo.BeginObject();
-      methodInfo.WriteName("leid");
+      methodInfo.WritePropertyName("email");
+      methodInfo.WriteStartObject();
+      methodInfo.WritePropertyName("leid");
       methodInfo.WriteValue(memberId, DbType.String, (int?)null);
-      methodInfo.EndObject();
-      methodInfo.EndObject();
+      methodInfo.WriteEndObject();
+      methodInfo.WriteEndObject();
       try
       {
         this.SendRequest(methodInfo, context);

@@ -18,9 +18,9 @@ namespace Devart.Data.MailChimpV2
 
     public MailChimpField()
     {
-      Nullable = true;
-      Filterable = false;
-      Sortable = false;
+      IsIndexed = true;
+      IsSearchable = false;
+      IsNullable = false;
       CustomFieldLists = new List<string>();
     }
 

@@ -200,12 +200,12 @@ namespace Devart.Data.MailChimpV2
         MailChimpNativeType.Enum, FilterOperation.Equal, 20, false);
       // The Default flag marks the value used when none is given. Exactly one value carries it in
       // this set.
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "Campaign", ApiValue = "campaign", Default = true},
-        new EnumValue { Name = "Autoresponder", ApiValue = "autoresponder"},
-        new EnumValue { Name = "Template", ApiValue = "template"}};
-      col.Nullable = false;
-      col.Updateable = false;
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "Campaign", Value = "campaign", Flag = true},
+        new NamedValue { Name = "Autoresponder", Value = "autoresponder"},
+        new NamedValue { Name = "Template", Value = "template"}};
+      col.IsIndexed = false;
+      col.IsUpdatable = false;
 
       this.AddColumn(table, "CreatedDate", "date_created",
         MailChimpNativeType.DateTime, FilterOperation.None, 100);
@@ -263,7 +263,7 @@ namespace Devart.Data.MailChimpV2
       // MakeUpdateable forced it false.
       col = this.MakeUpdateable(table, "ListId", "list_id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
-      col.Nullable = true;
+      col.IsIndexed = true;
       ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
       masterTable.ReferencedTable = col;
       masterTable.ParentColumn = "Lists";
@@ -291,45 +291,45 @@ namespace Devart.Data.MailChimpV2
 
       col = this.MakeUpdateable(table, "Subject", "subject",
         MailChimpNativeType.String, FilterOperation.Equal, 150, true);
-      col.Nullable = true;
+      col.IsIndexed = true;
 
       col = this.MakeUpdateable(table, "Type", "type",
         MailChimpNativeType.Enum, FilterOperation.Equal, 20, false);
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "Regular", ApiValue = "regular", Default = true},
-        new EnumValue { Name = "Plaintext", ApiValue = "plaintext"},
-        new EnumValue { Name = "Absplit", ApiValue = "absplit"},
-        new EnumValue { Name = "Rss", ApiValue = "rss"},
-        new EnumValue { Name = "Auto", ApiValue = "auto"}};
-      col.Updateable = false;
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "Regular", Value = "regular", Flag = true},
+        new NamedValue { Name = "Plaintext", Value = "plaintext"},
+        new NamedValue { Name = "Absplit", Value = "absplit"},
+        new NamedValue { Name = "Rss", Value = "rss"},
+        new NamedValue { Name = "Auto", Value = "auto"}};
+      col.IsUpdatable = false;
 
       col = this.AddColumn(table, "CreatedDate", "create_time",
         MailChimpNativeType.DateTime, FilterOperation.None, 100);
-      col.Sortable = true;
+      col.IsNullable = true;
       // Send time supports range filters: both bounds can be combined.
       col = this.AddColumn(table, "SendTime", "send_time", MailChimpNativeType.DateTime, FilterOperation.GreaterThan | FilterOperation.LessThan, 100);
       col = this.AddColumn(table, "EmailsSent", "emails_sent",
         MailChimpNativeType.Long, FilterOperation.None, 100);
       col = this.AddColumn(table, "Status", "status",
         MailChimpNativeType.Enum, FilterOperation.Equal, 10);
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "Save", ApiValue = "save", Default = true},
-         new EnumValue { Name = "Paused", ApiValue = "paused"},
-        new EnumValue { Name = "Schedule", ApiValue = "schedule"},
-        new EnumValue { Name = "Sending", ApiValue = "sending"},
-        new EnumValue { Name = "Sent", ApiValue = "sent"}};
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "Save", Value = "save", Flag = true},
+         new NamedValue { Name = "Paused", Value = "paused"},
+        new NamedValue { Name = "Schedule", Value = "schedule"},
+        new NamedValue { Name = "Sending", Value = "sending"},
+        new NamedValue { Name = "Sent", Value = "sent"}};
 
       col = this.MakeUpdateable(table, "FromName", "from_name",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
-      col.Nullable = true;
+      col.IsIndexed = true;
 
       col = this.MakeUpdateable(table, "FromEmail", "from_email",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
-      col.Nullable = true;
+      col.IsIndexed = true;
 
       col = this.MakeUpdateable(table, "ToName", "to_name",
         MailChimpNativeType.String, FilterOperation.None, 100, true);
-      col.Nullable = true;
+      col.IsIndexed = true;
 
       col = this.AddColumn(table, "ArchiveUrl", "archive_url",
         MailChimpNativeType.String, FilterOperation.None, 1000);
@@ -465,17 +465,17 @@ namespace Devart.Data.MailChimpV2
         MailChimpNativeType.DateTime, FilterOperation.GreaterThan | FilterOperation.LessThan, 100);
       col = this.AddColumn(table, "SendTime", "send_time", 
         MailChimpNativeType.DateTime, FilterOperation.GreaterThan | FilterOperation.LessThan, 100);
-      col.Sortable = true;
+      col.IsNullable = true;
       col = this.AddColumn(table, "EmailsSent", "emails_sent",
         MailChimpNativeType.Long, FilterOperation.None, 100);
       col = this.AddColumn(table, "Status", "status",
         MailChimpNativeType.Enum, FilterOperation.Equal, 10);
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "Save", ApiValue = "save", Default = true},
-         new EnumValue { Name = "Paused", ApiValue = "paused"},
-        new EnumValue { Name = "Schedule", ApiValue = "schedule"},
-        new EnumValue { Name = "Sending", ApiValue = "sending"},
-        new EnumValue { Name = "Sent", ApiValue = "sent"}};
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "Save", Value = "save", Flag = true},
+         new NamedValue { Name = "Paused", Value = "paused"},
+        new NamedValue { Name = "Schedule", Value = "schedule"},
+        new NamedValue { Name = "Sending", Value = "sending"},
+        new NamedValue { Name = "Sent", Value = "sent"}};
 
       col = this.AddColumn(table, "ArchiveUrl", "archive_url",
         MailChimpNativeType.String, FilterOperation.None, 1000);
@@ -485,7 +485,7 @@ namespace Devart.Data.MailChimpV2
       // The list id is read from the nested "recipients" object and is nullable.
       col = this.AddColumn(table, "ListId", "list_id", "recipients",
        MailChimpNativeType.String, false, 100);
-      col.Nullable = true;
+      col.IsIndexed = true;
       ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
       masterTable.ReferencedTable = col;
       masterTable.ParentColumn = "Lists";
@@ -600,18 +600,18 @@ namespace Devart.Data.MailChimpV2
       masterTable.ReferencedColumn = "Id";
 
       col = this.AddColumn(table, "EmailType", "email_type", MailChimpNativeType.Enum, FilterOperation.None, 10, false);
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "Html", ApiValue = "html", Default = true},
-        new EnumValue { Name = "Text", ApiValue = "text"}};
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "Html", Value = "html", Flag = true},
+        new NamedValue { Name = "Text", Value = "text"}};
 
 
       col = this.AddColumn(table, "Status", "status",
         MailChimpNativeType.Enum, FilterOperation.Equal, 20, false);
-      col.Updateable = false;
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "Subscribed", ApiValue = "subscribed", Default = true},
-         new EnumValue { Name = "Unsubscribed", ApiValue = "unsubscribed"},
-        new EnumValue { Name = "Cleaned", ApiValue = "cleaned"}};
+      col.IsUpdatable = false;
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "Subscribed", Value = "subscribed", Flag = true},
+         new NamedValue { Name = "Unsubscribed", Value = "unsubscribed"},
+        new NamedValue { Name = "Cleaned", Value = "cleaned"}};
 
       this.AddColumn(table, "CreatedDate", "timestamp",
         MailChimpNativeType.DateTime, FilterOperation.None, 100);
@@ -686,15 +686,15 @@ namespace Devart.Data.MailChimpV2
       // lists beyond that page are never seen.
       request.SupportLimit = true;
 
-      request.BeginCommand();
-      request.AppendName("apikey");
-      request.AppendParameter(C2SParameters.IndexOf(":apikey"), null, null);
+      request.WriteStartObject();
+      request.WritePropertyName("apikey");
+      request.AddPlaceholder(C2SParameters.IndexOf(":apikey"), null, null);
       request.MethodUrl = "lists/list";
-      request.AppendName("start");
-      request.AppendValue(0, DbType.Int32, null);
-      request.AppendName("limit");
-      request.AppendValue(100, DbType.Int32, null);
-      request.EndCommand();
+      request.WritePropertyName("start");
+      request.WriteValue(0, DbType.Int32, null);
+      request.WritePropertyName("limit");
+      request.WriteValue(100, DbType.Int32, null);
+      request.WriteEndObject();
 
       JToken result = _connection.SendRequest(request, C2SParameters);
       // Only the ids are kept, because the second call takes the whole array of list ids at once.
@@ -708,13 +708,13 @@ namespace Devart.Data.MailChimpV2
         return;
 
       request = new ApiRequestConfig();
-      request.BeginCommand();
-      request.AppendName("apikey");
-      request.AppendParameter(C2SParameters.IndexOf(":apikey"), null, null);
+      request.WriteStartObject();
+      request.WritePropertyName("apikey");
+      request.AddPlaceholder(C2SParameters.IndexOf(":apikey"), null, null);
       request.MethodUrl = "lists/merge-vars";
-      request.AppendName("id");
-      request.AppendValue(lists, DbType.Object, null);
-      request.EndCommand();
+      request.WritePropertyName("id");
+      request.WriteValue(lists, DbType.Object, null);
+      request.WriteEndObject();
 
       result = _connection.SendRequest(request, C2SParameters);
 
@@ -751,11 +751,11 @@ namespace Devart.Data.MailChimpV2
             field.Name = field.ApiName;
           else
             field.Name = (string)mergeField["name"];
-          field.Required = (bool)mergeField["req"];
+          field.IsAutoIncrement = (bool)mergeField["req"];
           // A missing or empty default becomes an empty string, never null. This lets the default
           // comparison across lists treat "absent" and "empty" as equal.
           field.DefaultValue = (mergeField["default"] != null && !String.IsNullOrEmpty((string)mergeField["default"])) ? (string)mergeField["default"] : string.Empty;
-          field.HasDefault = !String.IsNullOrEmpty(field.DefaultValue);
+          field.IsForeignKey = !String.IsNullOrEmpty(field.DefaultValue);
           MailChimpNativeType type = ParseMergeFieldType((string)mergeField["field_type"]);
           field.NativeType = (int)type;
           ((ColumnDefinition)field).DbType = ToDbType(type);
@@ -769,18 +769,18 @@ namespace Devart.Data.MailChimpV2
 
           if (type == MailChimpNativeType.Enum)
           {
-            field.Enum = true;
+            field.IsIdentity = true;
             // A radio or dropdown field is assumed to carry a "choices" array. Each choice becomes
             // an enum value with the same name and API value. The choice equal to the field
             // default (ordinal comparison) is marked as the default.
             JArray enumValues = (JArray)mergeField["choices"];
-            field.EnumValues = new NamedValue[enumValues.Count];
+            field.Columns = new NamedValue[enumValues.Count];
             for (int i = 0; i < enumValues.Count; i++)
-              field.EnumValues[i] = new EnumValue
+              field.Columns[i] = new NamedValue
               {
                 Name = (string)enumValues[i],
-                ApiValue = (string)enumValues[i],
-                Default = string.Equals((string)enumValues[i], field.DefaultValue)
+                Value = (string)enumValues[i],
+                Flag = string.Equals((string)enumValues[i], field.DefaultValue)
               };
           }
 
@@ -820,7 +820,7 @@ namespace Devart.Data.MailChimpV2
               bool betweenListsDiff =
                  !string.Equals(field.ApiName, nextField.ApiName, StringComparison.OrdinalIgnoreCase)
                    || !object.Equals(field.NativeType, nextField.NativeType)
-                   || !string.Equals(field.DefaultValue, nextField.DefaultValue) || (field.EnumValues == null || nextField.EnumValues == null ? field.EnumValues != nextField.EnumValues : !field.EnumValues.SequenceEqual(nextField.EnumValues));
+                   || !string.Equals(field.DefaultValue, nextField.DefaultValue) || (field.Columns == null || nextField.Columns == null ? field.Columns != nextField.Columns : !field.Columns.SequenceEqual(nextField.Columns));
 
               if (betweenListsDiff)
               {
@@ -831,7 +831,7 @@ namespace Devart.Data.MailChimpV2
               // A field that is required in one list and optional in another is dropped under
               // JoinCommon. Under JoinAll it is kept, and both copies become optional so that rows
               // from either list can be written.
-              if (field.Required != nextField.Required)
+              if (field.IsAutoIncrement != nextField.IsAutoIncrement)
               {
                 if (_mailChimpConnection.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinCommon)
                 {
@@ -839,7 +839,7 @@ namespace Devart.Data.MailChimpV2
                   break;
                 }
                 else
-                  field.Required = nextField.Required = false;
+                  field.IsAutoIncrement = nextField.IsAutoIncrement = false;
               }
             }
             else
@@ -853,7 +853,7 @@ namespace Devart.Data.MailChimpV2
                 break;
               }
               else
-                field.Required = false;
+                field.IsAutoIncrement = false;
             }
           }
 
@@ -869,14 +869,14 @@ namespace Devart.Data.MailChimpV2
               // the inner loop. It is made optional here. With a single list this also applies,
               // because index 0 is the last one.
               if (_mailChimpConnection.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinAll && i == allListFields.Count - 1)
-                field.Required = false;
+                field.IsAutoIncrement = false;
               allFields.Add(field);
             }
             else if (_mailChimpConnection.GetMergeFieldsBehavior() == MergeFieldsDetectionBehavior.JoinAll)
             {
               found.CustomFieldLists.AddRange(field.CustomFieldLists);
-              if (found.Required != field.Required)
-                found.Required = field.Required = false;
+              if (found.IsAutoIncrement != field.IsAutoIncrement)
+                found.IsAutoIncrement = field.IsAutoIncrement = false;
             }
           }
         }
@@ -898,14 +898,14 @@ namespace Devart.Data.MailChimpV2
           if (!allFields.Exists(f => string.Equals(f.ApiName, field.ApiName, StringComparison.OrdinalIgnoreCase) && !object.ReferenceEquals(f, field)))
           {
             MailChimpField column = this.AddColumn(table, field.Name, field.ApiName, "merges", (MailChimpNativeType)field.NativeType, false, field.Length);
-            column.Custom = true;
+            column.IsReadOnly = true;
             // Custom columns are never filterable. They are also created through the parent-field
             // overload with readOnly false, so they can be both created and updated.
-            column.Filterable = false;
-            column.Required = field.Required;
-            column.HasDefault = field.HasDefault;
+            column.IsSearchable = false;
+            column.IsAutoIncrement = field.IsAutoIncrement;
+            column.IsForeignKey = field.IsForeignKey;
             column.DefaultValue = field.DefaultValue;
-            column.EnumValues = field.EnumValues;
+            column.Columns = field.Columns;
             column.CustomFieldLists.AddRange(field.CustomFieldLists);
           }
     }
@@ -948,8 +948,8 @@ namespace Devart.Data.MailChimpV2
       // id, can be changed later.
       MailChimpField col = this.AddColumn(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
-      col.Required = true;
-      col.Createable = true;
+      col.IsAutoIncrement = true;
+      col.IsFilterable = true;
       ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
       masterTable.ReferencedTable = col;
       masterTable.ParentColumn = "Lists";
@@ -957,45 +957,45 @@ namespace Devart.Data.MailChimpV2
 
       col = this.AddColumn(table, "Tag", "tag",
         MailChimpNativeType.String, FilterOperation.None, 10, true);
-      col.Required = true;
-      col.Createable = true;
-      col.Updateable = true;
+      col.IsAutoIncrement = true;
+      col.IsFilterable = true;
+      col.IsUpdatable = true;
 
       this.MakeUpdateable(table, "Name", "name",
         MailChimpNativeType.String, FilterOperation.None, 100, true);
 
       col = this.AddColumn(table, "Type", "field_type",
         MailChimpNativeType.Enum, FilterOperation.Equal, 20, false);
-      col.Updateable = false;
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "Text", ApiValue = "text", Default = true},
-        new EnumValue { Name = "Number", ApiValue = "number"},
-        new EnumValue { Name = "Radio", ApiValue = "radio"},
-        new EnumValue { Name = "Dropdown", ApiValue = "dropdown"},
-        new EnumValue { Name = "Date", ApiValue = "date"},
-        new EnumValue { Name = "Address", ApiValue = "address"},
-        new EnumValue { Name = "Phone", ApiValue = "phone"},
-        new EnumValue { Name = "Url", ApiValue = "url"},
-        new EnumValue { Name = "Imageurl", ApiValue = "imageurl"},
-        new EnumValue { Name = "Zip", ApiValue = "zip"},
-        new EnumValue { Name = "Birthday", ApiValue = "birthday"}};
-      col.Nullable = false;
+      col.IsUpdatable = false;
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "Text", Value = "text", Flag = true},
+        new NamedValue { Name = "Number", Value = "number"},
+        new NamedValue { Name = "Radio", Value = "radio"},
+        new NamedValue { Name = "Dropdown", Value = "dropdown"},
+        new NamedValue { Name = "Date", Value = "date"},
+        new NamedValue { Name = "Address", Value = "address"},
+        new NamedValue { Name = "Phone", Value = "phone"},
+        new NamedValue { Name = "Url", Value = "url"},
+        new NamedValue { Name = "Imageurl", Value = "imageurl"},
+        new NamedValue { Name = "Zip", Value = "zip"},
+        new NamedValue { Name = "Birthday", Value = "birthday"}};
+      col.IsIndexed = false;
 
       col = this.AddColumn(table, "Required", "req",
         MailChimpNativeType.Boolean, FilterOperation.None, 100, false);
       // Boolean defaults are kept as the strings "true" and "false".
       col.DefaultValue = "false";
-      col.HasDefault = true;
+      col.IsForeignKey = true;
 
       col = this.AddColumn(table, "Show", "show",
         MailChimpNativeType.Boolean, FilterOperation.None, 100, false);
       col.DefaultValue = "true";
-      col.HasDefault = true;
+      col.IsForeignKey = true;
 
       col = this.AddColumn(table, "Public", "public",
         MailChimpNativeType.Boolean, FilterOperation.None, 100, false);
       col.DefaultValue = "true";
-      col.HasDefault = true;
+      col.IsForeignKey = true;
 
       this.AddColumn(table, "Default", "default",
         MailChimpNativeType.String, FilterOperation.None, 100, false);
@@ -1023,9 +1023,9 @@ namespace Devart.Data.MailChimpV2
 
       col = this.MakeUpdateable(table, "Match", "match",
         MailChimpNativeType.Enum, FilterOperation.None, 10, true);
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "All", ApiValue = "all", Default = true},
-        new EnumValue { Name = "Any", ApiValue = "any"}};
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "All", Value = "all", Flag = true},
+        new NamedValue { Name = "Any", Value = "any"}};
 
       this.MakeUpdateable(table, "Conditions", "conditions",
         MailChimpNativeType.String, FilterOperation.None, 8000, true);
@@ -1083,11 +1083,11 @@ namespace Devart.Data.MailChimpV2
       col = this.AddColumn(table, "Type", "form_field",
         MailChimpNativeType.Enum, FilterOperation.None, 20, false);
 
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "CheckBoxes", ApiValue = "checkboxes", Default = true},
-         new EnumValue { Name = "Hidden", ApiValue = "hidden"},
-        new EnumValue { Name = "DropDown", ApiValue = "dropdown"},
-        new EnumValue { Name = "Radio", ApiValue = "radio"}};
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "CheckBoxes", Value = "checkboxes", Flag = true},
+         new NamedValue { Name = "Hidden", Value = "hidden"},
+        new NamedValue { Name = "DropDown", Value = "dropdown"},
+        new NamedValue { Name = "Radio", Value = "radio"}};
 
       col = this.AddColumn(table, "GroupsCount", "groups_count",
         MailChimpNativeType.Long, FilterOperation.None, 100);
@@ -1099,8 +1099,8 @@ namespace Devart.Data.MailChimpV2
       // cannot be changed later.
       MailChimpField groupingId = this.MakeUpdateable(table, "GroupingId", "grouping_id",
         MailChimpNativeType.Long, FilterOperation.Equal, 100, true);
-      groupingId.Primary = true;
-      groupingId.Updateable = false;
+      groupingId.IsPrimaryKey = true;
+      groupingId.IsUpdatable = false;
 
       ForeignKeyInfo masterTable = table.AddUniqueKey("InterestGroupings");
       masterTable.ReferencedTable = groupingId;
@@ -1109,8 +1109,8 @@ namespace Devart.Data.MailChimpV2
 
       MailChimpField name = this.MakeUpdateable(table, "Name", "name",
       MailChimpNativeType.String, FilterOperation.None, 100, true);
-      name.Updateable = false;
-      name.Primary = true;
+      name.IsUpdatable = false;
+      name.IsPrimaryKey = true;
 
       MailChimpField col = this.MakeUpdateable(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
@@ -1196,10 +1196,10 @@ namespace Devart.Data.MailChimpV2
         MailChimpNativeType.String, FilterOperation.None, 100);
       MailChimpField col = this.AddColumn(table, "WebId", "web_id",
         MailChimpNativeType.Long, FilterOperation.None, 100);
-      col.Sortable = true;
+      col.IsNullable = true;
       col = this.AddColumn(table, "CreatedDate", "date_created",
         MailChimpNativeType.DateTime, FilterOperation.GreaterThan | FilterOperation.LessThan, 100);
-      col.Sortable = true;
+      col.IsNullable = true;
       this.AddColumn(table, "EmailTypeOption", "email_type_option",
         MailChimpNativeType.Boolean, FilterOperation.None, 100);
       this.AddColumn(table, "UseAwesomebar", "use_awesomebar",
@@ -1271,10 +1271,10 @@ namespace Devart.Data.MailChimpV2
         MailChimpNativeType.String, FilterOperation.None, 50, true);
       MailChimpField col = this.AddColumn(table, "Type", "type",
         MailChimpNativeType.Enum, FilterOperation.Equal, 10);
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "User", ApiValue = "user", Default = true},
-         new EnumValue { Name = "Gallery", ApiValue = "gallery"},
-        new EnumValue { Name = "Base", ApiValue = "base"}};
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "User", Value = "user", Flag = true},
+         new NamedValue { Name = "Gallery", Value = "gallery"},
+        new NamedValue { Name = "Base", Value = "base"}};
 
       col = this.AddColumn(table, "Layout", "layout", MailChimpNativeType.String, FilterOperation.None, 100);
       col = this.AddColumn(table, "Category", "category", MailChimpNativeType.String, FilterOperation.Equal, 100);
@@ -1297,8 +1297,8 @@ namespace Devart.Data.MailChimpV2
       // The list id and country code together form the key of a location row.
       MailChimpField col = this.AddColumn(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100);
-      col.Nullable = false;
-      col.Primary = true;
+      col.IsIndexed = false;
+      col.IsPrimaryKey = true;
 
       ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
       masterTable.ReferencedTable = col;
@@ -1307,8 +1307,8 @@ namespace Devart.Data.MailChimpV2
 
       col = this.AddColumn(table, "CountryCode", "cc",
         MailChimpNativeType.String, FilterOperation.None, 100);
-      col.Nullable = false;
-      col.Primary = true;
+      col.IsIndexed = false;
+      col.IsPrimaryKey = true;
 
 
       this.AddColumn(table, "Country", "country",
@@ -1323,7 +1323,7 @@ namespace Devart.Data.MailChimpV2
     {
       MailChimpField col = this.AddColumn(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
 
       ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
       masterTable.ReferencedTable = col;
@@ -1332,9 +1332,9 @@ namespace Devart.Data.MailChimpV2
 
       col = this.AddColumn(table, "Type", "type",
         MailChimpNativeType.Enum, FilterOperation.None, 10);
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "Desktop", ApiValue = "desktop", Default = true},
-         new EnumValue { Name = "Mobile", ApiValue = "mobile"}};
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "Desktop", Value = "desktop", Flag = true},
+         new NamedValue { Name = "Mobile", Value = "mobile"}};
 
       this.AddColumn(table, "Name", "client", MailChimpNativeType.String, FilterOperation.None, 100);
       this.AddColumn(table, "Icon", "icon", MailChimpNativeType.String, FilterOperation.None, 100);
@@ -1385,7 +1385,7 @@ namespace Devart.Data.MailChimpV2
       // The filter is set twice to Equal, which matches the value already passed in.
       MailChimpField col = this.AddColumn(table, "ConversationId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
       col.SupportedFilterOperation = FilterOperation.Equal;
 
       ForeignKeyInfo masterTable = table.AddUniqueKey("Conversations");
@@ -1406,7 +1406,7 @@ namespace Devart.Data.MailChimpV2
     {
       MailChimpField col = this.AddColumn(table, "ListId", "list_id",
         MailChimpNativeType.String, FilterOperation.Equal, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
       ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
       masterTable.ReferencedTable = col;
       masterTable.ParentColumn = "Lists";
@@ -1426,9 +1426,9 @@ namespace Devart.Data.MailChimpV2
         FilterOperation.Equal, -1, true);
       col = this.AddColumn(table, "Name", "name", MailChimpNativeType.String, FilterOperation.None, 100);
       col = this.AddColumn(table, "CreatedDate", "time", MailChimpNativeType.DateTime, FilterOperation.None, 100);
-      col.Sortable = true;
+      col.IsNullable = true;
       // Both CreatedDate and Size can be sorted.
-      col = this.AddColumn(table, "Size", "size", MailChimpNativeType.Long, FilterOperation.None, 100); col.Sortable = true;
+      col = this.AddColumn(table, "Size", "size", MailChimpNativeType.Long, FilterOperation.None, 100); col.IsNullable = true;
       col = this.AddColumn(table, "Full", "full", MailChimpNativeType.String, FilterOperation.None, 4000);
       col = this.AddColumn(table, "Thumbnail", "thumb", MailChimpNativeType.String, FilterOperation.None, 4000);
     }
@@ -1437,7 +1437,7 @@ namespace Devart.Data.MailChimpV2
     {
       // CampaignId reads the API field "id". Most report tables follow the same pattern.
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String, FilterOperation.Equal, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
       ForeignKeyInfo masterTable = table.AddUniqueKey("Campaigns");
       masterTable.ReferencedTable = col;
       masterTable.ParentColumn = "Campaigns";
@@ -1446,11 +1446,11 @@ namespace Devart.Data.MailChimpV2
       // The member email and leid come from the nested "member" object and are read-only.
       col = this.AddColumn(table,
         "Email", "email", "member", MailChimpNativeType.String, true, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
 
       col = this.AddColumn(table,
         "ListMemberId", "leid", "member", MailChimpNativeType.String, true, 100);
-      col.Nullable = true;
+      col.IsIndexed = true;
       masterTable = table.AddUniqueKey("ListMembers");
       masterTable.ReferencedTable = col;
       masterTable.ParentColumn = "ListMembers";
@@ -1458,19 +1458,19 @@ namespace Devart.Data.MailChimpV2
 
       col = this.AddColumn(table, "Status", "status",
         MailChimpNativeType.Enum, FilterOperation.Equal, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
       // No status value is marked as the default here.
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "Sent", ApiValue = "sent"},
-         new EnumValue { Name = "Hard", ApiValue = "hard"},
-        new EnumValue { Name = "Soft", ApiValue = "soft"}};
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "Sent", Value = "sent"},
+         new NamedValue { Name = "Hard", Value = "hard"},
+        new NamedValue { Name = "Soft", Value = "soft"}};
 
       col = this.AddColumn(table, "SplitGroup", "absplit_group",
         MailChimpNativeType.Enum, FilterOperation.None, 100);
-      col.EnumValues = new EnumValue[] {
-        new EnumValue { Name = "A", ApiValue = "a"},
-        new EnumValue { Name = "B", ApiValue = "b"},
-        new EnumValue { Name = "Winner", ApiValue = "winner"}};
+      col.Columns = new NamedValue[] {
+        new NamedValue { Name = "A", Value = "a"},
+        new NamedValue { Name = "B", Value = "b"},
+        new NamedValue { Name = "Winner", Value = "winner"}};
       this.AddColumn(table, "TimezoneGroup", "tz_group",
         MailChimpNativeType.String, FilterOperation.None, 100);
     }
@@ -1479,7 +1479,7 @@ namespace Devart.Data.MailChimpV2
     {
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
       ForeignKeyInfo masterTable = table.AddUniqueKey("Campaigns");
       masterTable.ReferencedTable = col;
       masterTable.ParentColumn = "Campaigns";
@@ -1487,11 +1487,11 @@ namespace Devart.Data.MailChimpV2
 
       col = this.AddColumn(table,
         "Email", "email", "member", MailChimpNativeType.String, true, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
 
       col = this.AddColumn(table,
         "ListMemberId", "leid", "member", MailChimpNativeType.String, true, 100);
-      col.Nullable = true;
+      col.IsIndexed = true;
 
       masterTable = table.AddUniqueKey("ListMembers");
       masterTable.ReferencedTable = col;
@@ -1505,7 +1505,7 @@ namespace Devart.Data.MailChimpV2
     {
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
       ForeignKeyInfo masterTable = table.AddUniqueKey("Campaigns");
       masterTable.ReferencedTable = col;
       masterTable.ParentColumn = "Campaigns";
@@ -1513,11 +1513,11 @@ namespace Devart.Data.MailChimpV2
 
       col = this.AddColumn(table, "Email", "email", MailChimpNativeType.String,
         FilterOperation.None, 100, false);
-      col.Nullable = false;
+      col.IsIndexed = false;
 
       col = this.AddColumn(table, "ListMemberId", "leid", MailChimpNativeType.String,
         FilterOperation.None, 100, false);
-      col.Nullable = true;
+      col.IsIndexed = true;
 
       masterTable = table.AddUniqueKey("ListMembers");
       masterTable.ReferencedTable = col;
@@ -1529,7 +1529,7 @@ namespace Devart.Data.MailChimpV2
     {
       MailChimpField col = this.AddColumn(table, "CampaignId", "id", MailChimpNativeType.String,
         FilterOperation.Equal, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
       ForeignKeyInfo masterTable = table.AddUniqueKey("Campaigns");
       masterTable.ReferencedTable = col;
       masterTable.ParentColumn = "Campaigns";
@@ -1537,11 +1537,11 @@ namespace Devart.Data.MailChimpV2
 
       col = this.AddColumn(table,
         "Email", "email", "member", MailChimpNativeType.String, true, 100);
-      col.Nullable = false;
+      col.IsIndexed = false;
 
       col = this.AddColumn(table,
         "ListMemberId", "leid", "member", MailChimpNativeType.String, true, 100);
-      col.Nullable = true;
+      col.IsIndexed = true;
 
       masterTable = table.AddUniqueKey("ListMembers");
       masterTable.ReferencedTable = col;
@@ -1623,9 +1623,9 @@ namespace Devart.Data.MailChimpV2
       int length = 100, bool updateable = true)
     {
       MailChimpField col = this.AddColumn(table, propertyName, apiName, type, filterOperation, length, false);
-      col.Required = true;
-      col.Nullable = false;
-      col.Updateable = updateable;
+      col.IsAutoIncrement = true;
+      col.IsIndexed = false;
+      col.IsUpdatable = updateable;
       return col;
     }
 
@@ -1640,8 +1640,8 @@ namespace Devart.Data.MailChimpV2
     {
       MailChimpField col = this.AddColumn(table, propertyName, apiName, type,
         filterOperation, length, false);
-      col.Createable = false;
-      col.Updateable = false;
+      col.IsFilterable = false;
+      col.IsUpdatable = false;
       return col;
     }
 
@@ -1662,14 +1662,14 @@ namespace Devart.Data.MailChimpV2
       col.NativeType = (int)type;
       ((ColumnDefinition)col).DbType = ToDbType(type);
 
-      col.Enum = (type == MailChimpNativeType.Enum);
+      col.IsIdentity = (type == MailChimpNativeType.Enum);
       // A primary key is always non-nullable and never writable through create or update.
       if (primaryKey)
       {
-        col.Primary = true;
-        col.Nullable = false;
-        col.Createable = false;
-        col.Updateable = false;
+        col.IsPrimaryKey = true;
+        col.IsIndexed = false;
+        col.IsFilterable = false;
+        col.IsUpdatable = false;
       }
 
       if (col.DbType == DbType.String)
@@ -1679,7 +1679,7 @@ namespace Devart.Data.MailChimpV2
       // combined, for example GreaterThan | LessThan for date ranges.
       if (filterOperation != 0)
       {
-        col.Filterable = true;
+        col.IsSearchable = true;
         col.SupportedFilterOperation = filterOperation;
       }
 
@@ -1697,8 +1697,8 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = this.AddColumn(table, propertyName, apiName, type,
          FilterOperation.None, length, false);
       col.ParentFieldName = parentName;
-      col.Createable = !readOnly;
-      col.Updateable = !readOnly;
+      col.IsFilterable = !readOnly;
+      col.IsUpdatable = !readOnly;
       return col;
     }
 

@@ -58,17 +58,17 @@ namespace Devart.Data.MailChimpV2
         // The apikey parameter is registered first, and every request refers to it by index.
         this.context.Add(":apikey", DbType.String, (object) null);
         ApiRequestConfig request = new ApiRequestConfig();
-        request.j();
-        request.f("apikey");
-        request.bp9(this.context.IndexOf(":apikey"), null, null);
+        request.WriteStartObject();
+        request.WritePropertyName("apikey");
+        request.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
         switch (this.table.Name.ToLowerInvariant())
         {
           case "lists":
             request.MethodUrl = "lists/list";
             if (this.filters.Count > 0)
             {
-              request.f("filters");
-              request.j();
+              request.WritePropertyName("filters");
+              request.WriteStartObject();
               foreach (FilterClause filter in this.filters)
               {
                 string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
@@ -93,43 +93,43 @@ namespace Devart.Data.MailChimpV2
                   else if (filter.Operator == BinaryOperation.LessThanOrEquals)
                     apiName = "created_before";
                 }
-                request.f(apiName);
+                request.WritePropertyName(apiName);
                 this.WriteFilterValue((JsonPayloadWriter) request, filter);
               }
               // Every filter object ends with exact=true, including filters that only have date
               // bounds.
-              request.f("exact");
-              request.b((object) true, DbType.Boolean, null);
-              request.l();
+              request.WritePropertyName("exact");
+              request.WriteValue((object) true, DbType.Boolean, null);
+              request.WriteEndObject();
             }
             // For lists, ORDER BY uses "sort_field". For files and images it uses "sort_by" below.
             this.AddOrderBy(request, select.OrderBy, "sort_field");
             this.AddLimit(request, select.Limit);
-            request.l();
+            request.WriteEndObject();
             this.result = (ExpressionBase) request;
             break;
           case "files":
           case "images":
             request.MethodUrl = "gallery/list";
-            request.f("opts");
-            request.j();
-            request.f("type");
+            request.WritePropertyName("opts");
+            request.WriteStartObject();
+            request.WritePropertyName("type");
             // The table name itself, "files" or "images", is the gallery type sent to
             // gallery/list.
-            request.b((object) this.table.Name.ToLowerInvariant(), DbType.String, null);
+            request.WriteValue((object) this.table.Name.ToLowerInvariant(), DbType.String, null);
             this.AddLimit(request, select.Limit);
             this.AddOrderBy(request, select.OrderBy, "sort_by");
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             this.result = (ExpressionBase) request;
             break;
           case "folders":
             // The folder type parameter is registered before the request refers to it by index.
             this.context.Add("@p_Type", DbType.String, (object) null);
             request.MethodUrl = "folders/list";
-            request.f("type");
-            request.bp9(this.context.IndexOf("@p_type"), null, null);
-            request.l();
+            request.WritePropertyName("type");
+            request.AddPlaceholder(this.context.IndexOf("@p_type"), null, null);
+            request.WriteEndObject();
             // The folder Type comes from a filter if there is one. Otherwise two fixed rows are
             // produced, "campaign" and "template", so folders/list runs once for each type.
             FilterClause folderTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Type"));
@@ -161,8 +161,8 @@ namespace Devart.Data.MailChimpV2
             request.MethodUrl = "campaigns/list";
             if (this.filters.Count > 0)
             {
-              request.f("filters");
-              request.j();
+              request.WritePropertyName("filters");
+              request.WriteStartObject();
               foreach (FilterClause filter in this.filters)
               {
                 string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
@@ -177,29 +177,29 @@ namespace Devart.Data.MailChimpV2
                   else if (filter.Operator == BinaryOperation.LessThanOrEquals)
                     apiName = "sendtime_end";
                 }
-                request.f(apiName);
+                request.WritePropertyName(apiName);
                 this.WriteFilterValue((JsonPayloadWriter) request, filter);
               }
-              request.f("exact");
-              request.b((object) true, DbType.Boolean, null);
-              request.l();
+              request.WritePropertyName("exact");
+              request.WriteValue((object) true, DbType.Boolean, null);
+              request.WriteEndObject();
             }
             this.AddLimit(request, select.Limit);
             this.AddOrderBy(request, select.OrderBy, "sort_field");
-            request.l();
+            request.WriteEndObject();
             // The per-campaign content call is added only when ContentHtml or ContentText is
             // selected, so plain campaign queries make a single list call.
             if (select.Columns.Any<SqlColumn>((Func<SqlColumn, bool>) (selected => string.Equals(selected.Name, "ContentHtml", StringComparison.InvariantCultureIgnoreCase) || string.Equals(selected.Name, "ContentText", StringComparison.InvariantCultureIgnoreCase))))
             {
               ApiRequestConfig contentRequest = new ApiRequestConfig();
               contentRequest.MethodUrl = "campaigns/content";
-              contentRequest.j();
-              contentRequest.f("apikey");
-              contentRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              contentRequest.WriteStartObject();
+              contentRequest.WritePropertyName("apikey");
+              contentRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
               this.context.Add("@p_id", DbType.String, (object) null);
-              contentRequest.f("cid");
-              contentRequest.bp9(this.context.IndexOf("@p_id"), null, null);
-              contentRequest.l();
+              contentRequest.WritePropertyName("cid");
+              contentRequest.AddPlaceholder(this.context.IndexOf("@p_id"), null, null);
+              contentRequest.WriteEndObject();
               // campaigns/content runs once for each campaign row, with the row's Id bound to
               // "@p_id". Its text and HTML are added to the row as ContentText and ContentHtml.
               CompositeExpression campaigns = new CompositeExpression((ExpressionBase) request, (ExpressionBase) contentRequest);
@@ -230,7 +230,7 @@ namespace Devart.Data.MailChimpV2
             // The query string already starts with "?type=variate". Every later parameter,
             // including paging, must therefore be joined with "&", which is why AddUriLimit is
             // called with false.
-            request.Uri.n("campaigns?type=variate");
+            request.Uri.AppendText("campaigns?type=variate");
             if (this.filters.Count > 0)
             {
               foreach (FilterClause filter in this.filters)
@@ -252,16 +252,16 @@ namespace Devart.Data.MailChimpV2
                   else if (filter.Operator == BinaryOperation.LessThanOrEquals)
                     apiName = "before_create_time";
                 }
-                request.Uri.n("&");
-                request.Uri.n(apiName);
-                request.Uri.n("=");
+                request.Uri.AppendText("&");
+                request.Uri.AppendText(apiName);
+                request.Uri.AppendText("=");
                 ColumnMetadata filterField = (MailChimpField) this.table.GetTable(filter.Column);
                 // Filter values are written into the URI, either as a bound parameter or as a
                 // constant formatted by the column's DbType.
                 if (filter.Value.Type == SqlNodeType.Parameter)
-                  request.Uri.bp9(this.context.IndexOf(((SqlParameter) filter.Value).Name), filterField, (object) null);
+                  request.Uri.AddPlaceholder(this.context.IndexOf(((SqlParameter) filter.Value).Name), filterField, (object) null);
                 else
-                  request.Uri.a(((SqlConstant) filter.Value).Value, filterField.DbType, filterField);
+                  request.Uri.AppendValue(((SqlConstant) filter.Value).Value, filterField.DbType, filterField);
               }
             }
             this.AddUriLimit(request, select.Limit, false);
@@ -269,19 +269,19 @@ namespace Devart.Data.MailChimpV2
             // the service's default order.
             if (select.OrderBy != null && select.OrderBy.Count == 1)
             {
-              request.Uri.n("&");
-              request.Uri.n("sort_field=");
-              request.Uri.a((object) ((MailChimpField) this.table.GetTable(((SqlColumn) select.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
-              request.Uri.n("&");
-              request.Uri.n("sort_dir=");
-              request.Uri.a((object) (select.OrderBy[0].Ascending ? "asc" : "desc"), DbType.String, null);
+              request.Uri.AppendText("&");
+              request.Uri.AppendText("sort_field=");
+              request.Uri.AppendValue((object) ((MailChimpField) this.table.GetTable(((SqlColumn) select.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
+              request.Uri.AppendText("&");
+              request.Uri.AppendText("sort_dir=");
+              request.Uri.AppendValue((object) (select.OrderBy[0].Ascending ? "asc" : "desc"), DbType.String, null);
             }
             this.result = (ExpressionBase) request;
             break;
           case "templates":
             request.MethodUrl = "templates/list";
-            request.f("types");
-            request.j();
+            request.WritePropertyName("types");
+            request.WriteStartObject();
             FilterClause templateTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Type"));
             if (templateTypeFilter != null)
             {
@@ -294,70 +294,70 @@ namespace Devart.Data.MailChimpV2
               // value other than "base" or "gallery" is treated as user templates.
               if (string.Equals(templateType, "base", StringComparison.InvariantCultureIgnoreCase))
               {
-                request.f("base");
-                request.b((object) true, DbType.Boolean, null);
-                request.f("user");
-                request.b((object) false, DbType.Boolean, null);
-                request.f("gallery");
-                request.b((object) false, DbType.Boolean, null);
+                request.WritePropertyName("base");
+                request.WriteValue((object) true, DbType.Boolean, null);
+                request.WritePropertyName("user");
+                request.WriteValue((object) false, DbType.Boolean, null);
+                request.WritePropertyName("gallery");
+                request.WriteValue((object) false, DbType.Boolean, null);
               }
               else if (string.Equals(templateType, "gallery", StringComparison.InvariantCultureIgnoreCase))
               {
-                request.f("gallery");
-                request.b((object) true, DbType.Boolean, null);
-                request.f("user");
-                request.b((object) false, DbType.Boolean, null);
+                request.WritePropertyName("gallery");
+                request.WriteValue((object) true, DbType.Boolean, null);
+                request.WritePropertyName("user");
+                request.WriteValue((object) false, DbType.Boolean, null);
               }
               else
               {
-                request.f("user");
-                request.b((object) true, DbType.Boolean, null);
-                request.f("gallery");
-                request.b((object) false, DbType.Boolean, null);
+                request.WritePropertyName("user");
+                request.WriteValue((object) true, DbType.Boolean, null);
+                request.WritePropertyName("gallery");
+                request.WriteValue((object) false, DbType.Boolean, null);
               }
             }
             else
             {
               // With no Type filter, user, gallery and base templates are all requested.
-              request.f("user");
-              request.b((object) true, DbType.Boolean, null);
-              request.f("gallery");
-              request.b((object) true, DbType.Boolean, null);
-              request.f("base");
-              request.b((object) true, DbType.Boolean, null);
+              request.WritePropertyName("user");
+              request.WriteValue((object) true, DbType.Boolean, null);
+              request.WritePropertyName("gallery");
+              request.WriteValue((object) true, DbType.Boolean, null);
+              request.WritePropertyName("base");
+              request.WriteValue((object) true, DbType.Boolean, null);
             }
-            request.l();
-            request.f("filters");
-            request.j();
+            request.WriteEndObject();
+            request.WritePropertyName("filters");
+            request.WriteStartObject();
             // Inactive and drag-and-drop templates are always included, so they are not silently
             // missing from results.
-            request.f("include_inactive");
-            request.b((object) true, DbType.Boolean, null);
-            request.f("include_drag_and_drop");
-            request.b((object) true, DbType.Boolean, null);
+            request.WritePropertyName("include_inactive");
+            request.WriteValue((object) true, DbType.Boolean, null);
+            request.WritePropertyName("include_drag_and_drop");
+            request.WriteValue((object) true, DbType.Boolean, null);
             // Every filter, including Type, is also copied into the filters object under its API
             // name.
             foreach (FilterClause filter in this.filters)
             {
               string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
-              request.f(apiName);
+              request.WritePropertyName(apiName);
               this.WriteFilterValue((JsonPayloadWriter) request, filter);
             }
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             // templates/info runs per template only when Html is selected, with each row's Id
             // passed as template_id.
             if (select.Columns.Any<SqlColumn>((Func<SqlColumn, bool>) (selected => string.Equals(selected.Name, "Html", StringComparison.InvariantCultureIgnoreCase))))
             {
               ApiRequestConfig infoRequest = new ApiRequestConfig();
               infoRequest.MethodUrl = "templates/info";
-              infoRequest.j();
-              infoRequest.f("apikey");
-              infoRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              infoRequest.WriteStartObject();
+              infoRequest.WritePropertyName("apikey");
+              infoRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
               this.context.Add("@p_id", DbType.String, (object) null);
-              infoRequest.f("template_id");
-              infoRequest.bp9(this.context.IndexOf("@p_id"), null, null);
-              infoRequest.l();
+              infoRequest.WritePropertyName("template_id");
+              infoRequest.AddPlaceholder(this.context.IndexOf("@p_id"), null, null);
+              infoRequest.WriteEndObject();
               // This is the same chaining as for campaign content: the Id of each list row feeds
               // one info call, and its Html is added to the row.
               CompositeExpression templates = new CompositeExpression((ExpressionBase) request, (ExpressionBase) infoRequest);
@@ -408,28 +408,28 @@ namespace Devart.Data.MailChimpV2
             if (memberIdFilter != null || memberEmailFilter != null)
             {
               ApiRequestConfig memberInfoRequest = new ApiRequestConfig();
-              memberInfoRequest.j();
-              memberInfoRequest.f("apikey");
-              memberInfoRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              memberInfoRequest.WriteStartObject();
+              memberInfoRequest.WritePropertyName("apikey");
+              memberInfoRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
               memberInfoRequest.MethodUrl = "lists/member-info";
-              memberInfoRequest.f("id");
-              memberInfoRequest.bp9(this.context.IndexOf("@p_ListId"), null, null);
-              memberInfoRequest.f("emails");
-              memberInfoRequest.k();
-              memberInfoRequest.j();
+              memberInfoRequest.WritePropertyName("id");
+              memberInfoRequest.AddPlaceholder(this.context.IndexOf("@p_ListId"), null, null);
+              memberInfoRequest.WritePropertyName("emails");
+              memberInfoRequest.WriteStartArray();
+              memberInfoRequest.WriteStartObject();
               if (memberIdFilter != null)
               {
-                memberInfoRequest.f("leid");
+                memberInfoRequest.WritePropertyName("leid");
                 this.WriteFilterValue((JsonPayloadWriter) memberInfoRequest, memberIdFilter);
               }
               else
               {
-                memberInfoRequest.f("email");
+                memberInfoRequest.WritePropertyName("email");
                 this.WriteFilterValue((JsonPayloadWriter) memberInfoRequest, memberEmailFilter);
               }
-              memberInfoRequest.l();
-              memberInfoRequest.m();
-              memberInfoRequest.l();
+              memberInfoRequest.WriteEndObject();
+              memberInfoRequest.WriteEndArray();
+              memberInfoRequest.WriteEndObject();
               // The lookup request becomes the child that runs once for each ListId produced by
               // the list source.
               members.GetChildren().Add((ExpressionBase) memberInfoRequest);
@@ -446,32 +446,32 @@ namespace Devart.Data.MailChimpV2
               foreach (string status in new string[3]{ "subscribed", "unsubscribed", "cleaned" })
               {
                 ApiRequestConfig membersRequest = new ApiRequestConfig();
-                membersRequest.j();
-                membersRequest.f("apikey");
-                membersRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+                membersRequest.WriteStartObject();
+                membersRequest.WritePropertyName("apikey");
+                membersRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
                 membersRequest.MethodUrl = "lists/members";
-                membersRequest.f("id");
-                membersRequest.bp9(this.context.IndexOf("@p_ListId"), null, null);
+                membersRequest.WritePropertyName("id");
+                membersRequest.AddPlaceholder(this.context.IndexOf("@p_ListId"), null, null);
                 if (memberStatusFilter != null)
                 {
-                  membersRequest.f("status");
+                  membersRequest.WritePropertyName("status");
                   this.WriteFilterValue((JsonPayloadWriter) membersRequest, memberStatusFilter);
                 }
                 else
                 {
-                  membersRequest.f("status");
-                  membersRequest.b((object) status, DbType.String, null);
+                  membersRequest.WritePropertyName("status");
+                  membersRequest.WriteValue((object) status, DbType.String, null);
                 }
-                membersRequest.f("opts");
-                membersRequest.j();
+                membersRequest.WritePropertyName("opts");
+                membersRequest.WriteStartObject();
                 // Each status request gets its own limit and page parameter names, such as
                 // ":subscribed_members_limit", so the three requests page independently in the
                 // shared context.
                 membersRequest.ApiLimitParam = string.Format(":{0}_members_limit", (object) status);
                 membersRequest.ApiPageParam = string.Format(":{0}_members_page", (object) status);
                 this.AddPaging(membersRequest);
-                membersRequest.l();
-                membersRequest.l();
+                membersRequest.WriteEndObject();
+                membersRequest.WriteEndObject();
                 members.GetChildren().Add((ExpressionBase) membersRequest);
                 // With a Status filter, the first request already holds the filtered status.
                 // Stopping here keeps the same status from being fetched three times.
@@ -495,10 +495,10 @@ namespace Devart.Data.MailChimpV2
             // This request runs once per ListId row. The ListId column is passed so the bound
             // value is converted with that column's type.
             request.MethodUrl = "lists/merge-vars";
-            request.f("id");
+            request.WritePropertyName("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_ListId"), this.table.GetTable("ListId"), (object) null);
-            request.l();
+            request.AddPlaceholder(this.context.IndexOf("@p_ListId"), this.table.GetTable("ListId"), (object) null);
+            request.WriteEndObject();
             CompositeExpression mergeFields = new CompositeExpression(mergeFieldsSource, (ExpressionBase) request);
             mergeFields.SetColumnNames(new string[1]
             {
@@ -521,14 +521,14 @@ namespace Devart.Data.MailChimpV2
             else
               savedSegmentsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/segments";
-            request.f("id");
+            request.WritePropertyName("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
-            request.f("type");
+            request.AddPlaceholder(this.context.IndexOf("@p_ListId"), null, null);
+            request.WritePropertyName("type");
             // Only saved segments are requested here; static segments have their own table and
             // method.
-            request.b((object) "saved", DbType.String, null);
-            request.l();
+            request.WriteValue((object) "saved", DbType.String, null);
+            request.WriteEndObject();
             CompositeExpression savedSegments = new CompositeExpression(savedSegmentsSource, (ExpressionBase) request);
             savedSegments.SetColumnNames(new string[1]
             {
@@ -549,15 +549,15 @@ namespace Devart.Data.MailChimpV2
             else
               staticSegmentsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/static-segments";
-            request.f("id");
+            request.WritePropertyName("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
+            request.AddPlaceholder(this.context.IndexOf("@p_ListId"), null, null);
             // Static segments page with their own parameter names, so the paging does not collide
             // with ":list_page" used by the list source.
             request.ApiLimitParam = ":segments_limit";
             request.ApiPageParam = ":segments_page";
             this.AddPaging(request);
-            request.l();
+            request.WriteEndObject();
             CompositeExpression staticSegments = new CompositeExpression(staticSegmentsSource, (ExpressionBase) request);
             staticSegments.SetColumnNames(new string[1]
             {
@@ -578,15 +578,15 @@ namespace Devart.Data.MailChimpV2
             else
               groupingsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/interest-groupings";
-            request.f("id");
+            request.WritePropertyName("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
-            request.f("counts");
+            request.AddPlaceholder(this.context.IndexOf("@p_ListId"), null, null);
+            request.WritePropertyName("counts");
             // Groupings are read with counts=false, while the interest groups table below calls
             // the same method with counts=true. The two tables differ only in that flag and in how
             // the rows are mapped.
-            request.b((object) false, DbType.Boolean, null);
-            request.l();
+            request.WriteValue((object) false, DbType.Boolean, null);
+            request.WriteEndObject();
             CompositeExpression groupings = new CompositeExpression(groupingsSource, (ExpressionBase) request);
             groupings.SetColumnNames(new string[1]
             {
@@ -607,12 +607,12 @@ namespace Devart.Data.MailChimpV2
             else
               groupsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/interest-groupings";
-            request.f("id");
+            request.WritePropertyName("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
-            request.f("counts");
-            request.b((object) true, DbType.Boolean, null);
-            request.l();
+            request.AddPlaceholder(this.context.IndexOf("@p_ListId"), null, null);
+            request.WritePropertyName("counts");
+            request.WriteValue((object) true, DbType.Boolean, null);
+            request.WriteEndObject();
             CompositeExpression groups = new CompositeExpression(groupsSource, (ExpressionBase) request);
             groups.SetColumnNames(new string[1]
             {
@@ -633,10 +633,10 @@ namespace Devart.Data.MailChimpV2
             else
               locationsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/locations";
-            request.f("id");
+            request.WritePropertyName("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
-            request.l();
+            request.AddPlaceholder(this.context.IndexOf("@p_ListId"), null, null);
+            request.WriteEndObject();
             CompositeExpression locations = new CompositeExpression(locationsSource, (ExpressionBase) request);
             locations.SetColumnNames(new string[1]
             {
@@ -657,10 +657,10 @@ namespace Devart.Data.MailChimpV2
             else
               clientsSource = (ExpressionBase) this.BuildListsRequest();
             request.MethodUrl = "lists/clients";
-            request.f("id");
+            request.WritePropertyName("id");
             this.context.Add("@p_ListId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_ListId"), null, null);
-            request.l();
+            request.AddPlaceholder(this.context.IndexOf("@p_ListId"), null, null);
+            request.WriteEndObject();
             CompositeExpression clients = new CompositeExpression(clientsSource, (ExpressionBase) request);
             clients.SetColumnNames(new string[1]
             {
@@ -672,7 +672,7 @@ namespace Devart.Data.MailChimpV2
           case "vips":
             // VIP members take no filters and no paging; only the apikey is sent.
             request.MethodUrl = "vip/members";
-            request.l();
+            request.WriteEndObject();
             this.result = (ExpressionBase) request;
             break;
           case "conversations":
@@ -682,16 +682,16 @@ namespace Devart.Data.MailChimpV2
             foreach (FilterClause filter in this.filters)
             {
               string apiName = ((MailChimpField) this.table.GetTable(filter.Column)).ApiName;
-              request.f(apiName);
+              request.WritePropertyName(apiName);
               this.WriteFilterValue((JsonPayloadWriter) request, filter);
             }
             this.AddLimit(request, select.Limit);
-            request.l();
+            request.WriteEndObject();
             this.result = (ExpressionBase) request;
             break;
           case "conversationmessages":
             request.MethodUrl = "conversations/messages";
-            request.f("conversation_id");
+            request.WritePropertyName("conversation_id");
             // Messages are fetched per conversation. The source is either the filtered
             // ConversationId or every conversation, read page by page.
             FilterClause conversationFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ConversationId"));
@@ -706,20 +706,20 @@ namespace Devart.Data.MailChimpV2
             {
               ApiRequestConfig conversationsRequest = new ApiRequestConfig();
               conversationsRequest.MethodUrl = "conversations/list";
-              conversationsRequest.j();
-              conversationsRequest.f("apikey");
-              conversationsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              conversationsRequest.WriteStartObject();
+              conversationsRequest.WritePropertyName("apikey");
+              conversationsRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
               conversationsRequest.ApiLimitParam = ":conversation_limit";
               conversationsRequest.ApiPageParam = ":conversation_page";
               this.AddPaging(conversationsRequest);
-              conversationsRequest.l();
+              conversationsRequest.WriteEndObject();
               conversationSource = (ExpressionBase) conversationsRequest;
             }
             // "@p_ConversationId" is filled from each source row. It must be registered before the
             // messages request writes its index.
             this.context.Add("@p_ConversationId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_ConversationId"), null, null);
-            request.l();
+            request.AddPlaceholder(this.context.IndexOf("@p_ConversationId"), null, null);
+            request.WriteEndObject();
             CompositeExpression messages = new CompositeExpression(conversationSource, (ExpressionBase) request);
             messages.SetColumnNames(new string[1]
             {
@@ -730,7 +730,7 @@ namespace Devart.Data.MailChimpV2
             break;
           case "sentto":
             request.MethodUrl = "reports/sent-to";
-            request.f("cid");
+            request.WritePropertyName("cid");
             // A CampaignId filter limits the report to one campaign. Without one, every campaign
             // is read with its own paging parameters and the report runs once per campaign.
             FilterClause sentToCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
@@ -745,31 +745,31 @@ namespace Devart.Data.MailChimpV2
             {
               ApiRequestConfig campaignsRequest = new ApiRequestConfig();
               campaignsRequest.MethodUrl = "campaigns/list";
-              campaignsRequest.j();
-              campaignsRequest.f("apikey");
-              campaignsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              campaignsRequest.WriteStartObject();
+              campaignsRequest.WritePropertyName("apikey");
+              campaignsRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
               campaignsRequest.ApiLimitParam = ":campaigns_limit";
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
-              campaignsRequest.l();
+              campaignsRequest.WriteEndObject();
               sentToSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
-            request.f("opts");
-            request.j();
+            request.AddPlaceholder(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.WritePropertyName("opts");
+            request.WriteStartObject();
             // A Status filter is sent inside opts as the report's status option.
             FilterClause sentToStatusFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Status"));
             if (sentToStatusFilter != null)
             {
-              request.f("status");
+              request.WritePropertyName("status");
               this.WriteFilterValue((JsonPayloadWriter) request, sentToStatusFilter);
             }
             // The report request pages with the default paging parameter names, separate from the
             // ":campaigns_" names of the campaign source.
             this.AddPaging(request);
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             CompositeExpression sentTo = new CompositeExpression(sentToSource, (ExpressionBase) request);
             sentTo.SetColumnNames(new string[1]
             {
@@ -781,7 +781,7 @@ namespace Devart.Data.MailChimpV2
             break;
           case "opened":
             request.MethodUrl = "reports/opened";
-            request.f("cid");
+            request.WritePropertyName("cid");
             FilterClause openedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
             ExpressionBase openedSource;
             if (openedCampaignFilter != null)
@@ -794,22 +794,22 @@ namespace Devart.Data.MailChimpV2
             {
               ApiRequestConfig campaignsRequest = new ApiRequestConfig();
               campaignsRequest.MethodUrl = "campaigns/list";
-              campaignsRequest.j();
-              campaignsRequest.f("apikey");
-              campaignsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              campaignsRequest.WriteStartObject();
+              campaignsRequest.WritePropertyName("apikey");
+              campaignsRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
               campaignsRequest.ApiLimitParam = ":campaigns_limit";
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
-              campaignsRequest.l();
+              campaignsRequest.WriteEndObject();
               openedSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
-            request.f("opts");
-            request.j();
+            request.AddPlaceholder(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.WritePropertyName("opts");
+            request.WriteStartObject();
             this.AddPaging(request);
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             CompositeExpression opened = new CompositeExpression(openedSource, (ExpressionBase) request);
             opened.SetColumnNames(new string[1]
             {
@@ -821,7 +821,7 @@ namespace Devart.Data.MailChimpV2
             break;
           case "notopened":
             request.MethodUrl = "reports/not-opened";
-            request.f("cid");
+            request.WritePropertyName("cid");
             FilterClause notOpenedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
             ExpressionBase notOpenedSource;
             if (notOpenedCampaignFilter != null)
@@ -834,22 +834,22 @@ namespace Devart.Data.MailChimpV2
             {
               ApiRequestConfig campaignsRequest = new ApiRequestConfig();
               campaignsRequest.MethodUrl = "campaigns/list";
-              campaignsRequest.j();
-              campaignsRequest.f("apikey");
-              campaignsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              campaignsRequest.WriteStartObject();
+              campaignsRequest.WritePropertyName("apikey");
+              campaignsRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
               campaignsRequest.ApiLimitParam = ":campaigns_limit";
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
-              campaignsRequest.l();
+              campaignsRequest.WriteEndObject();
               notOpenedSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
-            request.f("opts");
-            request.j();
+            request.AddPlaceholder(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.WritePropertyName("opts");
+            request.WriteStartObject();
             this.AddPaging(request);
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             CompositeExpression notOpened = new CompositeExpression(notOpenedSource, (ExpressionBase) request);
             notOpened.SetColumnNames(new string[1]
             {
@@ -861,7 +861,7 @@ namespace Devart.Data.MailChimpV2
             break;
           case "bouncemessages":
             request.MethodUrl = "reports/bounce-messages";
-            request.f("cid");
+            request.WritePropertyName("cid");
             FilterClause bounceCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
             ExpressionBase bounceSource;
             if (bounceCampaignFilter != null)
@@ -874,30 +874,30 @@ namespace Devart.Data.MailChimpV2
             {
               ApiRequestConfig campaignsRequest = new ApiRequestConfig();
               campaignsRequest.MethodUrl = "campaigns/list";
-              campaignsRequest.j();
-              campaignsRequest.f("apikey");
-              campaignsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
+              campaignsRequest.WriteStartObject();
+              campaignsRequest.WritePropertyName("apikey");
+              campaignsRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
               campaignsRequest.ApiLimitParam = ":campaigns_limit";
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddPaging(campaignsRequest);
-              campaignsRequest.l();
+              campaignsRequest.WriteEndObject();
               bounceSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
-            request.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
-            request.f("opts");
-            request.j();
+            request.AddPlaceholder(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.WritePropertyName("opts");
+            request.WriteStartObject();
             // A Date filter is sent as "since" whatever its operator, so any comparison acts as a
             // lower bound.
             FilterClause bounceDateFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Date"));
             if (bounceDateFilter != null)
             {
-              request.f("since");
+              request.WritePropertyName("since");
               this.WriteFilterValue((JsonPayloadWriter) request, bounceDateFilter);
             }
             this.AddPaging(request);
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             CompositeExpression bounces = new CompositeExpression(bounceSource, (ExpressionBase) request);
             bounces.SetColumnNames(new string[1]
             {
@@ -914,7 +914,7 @@ namespace Devart.Data.MailChimpV2
             request.MethodUrl = "Clicked";
             request.IsAPIv3 = true;
             request.RetrieveResultName = "urls_clicked";
-            request.Uri.n("/reports/");
+            request.Uri.AppendText("/reports/");
             FilterClause clickedCampaignFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "CampaignId"));
             ExpressionBase clickedSource;
             if (clickedCampaignFilter != null)
@@ -929,7 +929,7 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.MethodUrl = "Campaigns";
               campaignsRequest.RetrieveResultName = "campaigns";
               campaignsRequest.IsAPIv3 = true;
-              campaignsRequest.Uri.n("campaigns");
+              campaignsRequest.Uri.AppendText("campaigns");
               campaignsRequest.ApiLimitParam = ":campaigns_limit";
               campaignsRequest.ApiPageParam = ":campaigns_page";
               // The bare "campaigns" path has no query yet, so paging starts with "?".
@@ -937,8 +937,8 @@ namespace Devart.Data.MailChimpV2
               clickedSource = (ExpressionBase) campaignsRequest;
             }
             this.context.Add("@p_CampaignId", DbType.String, (object) null);
-            request.Uri.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
-            request.Uri.n("/click-details");
+            request.Uri.AddPlaceholder(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.Uri.AppendText("/click-details");
             this.AddUriPaging(request, true);
             CompositeExpression clicked = new CompositeExpression(clickedSource, (ExpressionBase) request);
             clicked.SetColumnNames(new string[1]
@@ -966,7 +966,7 @@ namespace Devart.Data.MailChimpV2
               campaignsRequest.MethodUrl = "Campaigns";
               campaignsRequest.RetrieveResultName = "campaigns";
               campaignsRequest.IsAPIv3 = true;
-              campaignsRequest.Uri.n("campaigns");
+              campaignsRequest.Uri.AppendText("campaigns");
               campaignsRequest.ApiLimitParam = ":campaigns_limit";
               campaignsRequest.ApiPageParam = ":campaigns_page";
               this.AddUriPaging(campaignsRequest, true);
@@ -979,9 +979,9 @@ namespace Devart.Data.MailChimpV2
             linksRequest.MethodUrl = "Clicked";
             linksRequest.IsAPIv3 = true;
             linksRequest.RetrieveResultName = "urls_clicked";
-            linksRequest.Uri.n("/reports/");
-            linksRequest.Uri.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
-            linksRequest.Uri.n("/click-details");
+            linksRequest.Uri.AppendText("/reports/");
+            linksRequest.Uri.AddPlaceholder(this.context.IndexOf("@p_CampaignId"), null, null);
+            linksRequest.Uri.AppendText("/click-details");
             linksRequest.ApiLimitParam = ":links_limit";
             linksRequest.ApiPageParam = ":links_page";
             this.AddUriPaging(linksRequest, true);
@@ -999,11 +999,11 @@ namespace Devart.Data.MailChimpV2
             request.MethodUrl = "ClickedMembers";
             request.IsAPIv3 = true;
             request.RetrieveResultName = "members";
-            request.Uri.n("/reports/");
-            request.Uri.bp9(this.context.IndexOf("@p_CampaignId"), null, null);
-            request.Uri.n("/click-details/");
-            request.Uri.bp9(this.context.IndexOf("@p_LinkId"), null, null);
-            request.Uri.n("/members");
+            request.Uri.AppendText("/reports/");
+            request.Uri.AddPlaceholder(this.context.IndexOf("@p_CampaignId"), null, null);
+            request.Uri.AppendText("/click-details/");
+            request.Uri.AddPlaceholder(this.context.IndexOf("@p_LinkId"), null, null);
+            request.Uri.AppendText("/members");
             this.AddUriPaging(request, true);
             // The links node is the source here, so each link row drives one members request.
             CompositeExpression clickedMembers = new CompositeExpression((ExpressionBase) links, (ExpressionBase) request);
@@ -1033,35 +1033,35 @@ namespace Devart.Data.MailChimpV2
       {
         ApiRequestConfig request = new ApiRequestConfig();
         request.MethodUrl = "lists/list";
-        request.j();
-        request.f("apikey");
-        request.bp9(this.context.IndexOf(":apikey"), null, null);
+        request.WriteStartObject();
+        request.WritePropertyName("apikey");
+        request.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
         FilterClause listIdFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListId"));
         FilterClause listNameFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "ListName"));
         if (listIdFilter != null || listNameFilter != null)
         {
-          request.f("filters");
-          request.j();
+          request.WritePropertyName("filters");
+          request.WriteStartObject();
           if (listIdFilter != null)
           {
-            request.f("list_id");
+            request.WritePropertyName("list_id");
             this.WriteFilterValue((JsonPayloadWriter) request, listIdFilter);
           }
           if (listNameFilter != null)
           {
-            request.f("list_name");
+            request.WritePropertyName("list_name");
             this.WriteFilterValue((JsonPayloadWriter) request, listNameFilter);
           }
-          request.f("exact");
-          request.b((object) true, DbType.Boolean, null);
-          request.l();
+          request.WritePropertyName("exact");
+          request.WriteValue((object) true, DbType.Boolean, null);
+          request.WriteEndObject();
         }
         // The list paging names are kept apart from the child's paging names, so both levels page
         // on their own.
         request.ApiLimitParam = ":list_limit";
         request.ApiPageParam = ":list_page";
         this.AddPaging(request);
-        request.l();
+        request.WriteEndObject();
         return request;
       }
 
@@ -1073,10 +1073,10 @@ namespace Devart.Data.MailChimpV2
       {
         if (orderBy == null || orderBy.Count != 1)
           return;
-        request.f(sortFieldName);
-        request.b((object) ((MailChimpField) this.table.GetTable(((SqlColumn) orderBy[0].Argument).Name)).ApiName, DbType.String, null);
-        request.f("sort_dir");
-        request.b((object) (orderBy[0].Ascending ? "asc" : "desc"), DbType.String, null);
+        request.WritePropertyName(sortFieldName);
+        request.WriteValue((object) ((MailChimpField) this.table.GetTable(((SqlColumn) orderBy[0].Argument).Name)).ApiName, DbType.String, null);
+        request.WritePropertyName("sort_dir");
+        request.WriteValue((object) (orderBy[0].Ascending ? "asc" : "desc"), DbType.String, null);
       }
 
       /// <summary>
@@ -1105,10 +1105,10 @@ namespace Devart.Data.MailChimpV2
         request.SupportLimit = true;
         this.context.Add(request.ApiPageParam, DbType.Int32, (object) null);
         this.context.Add(request.ApiLimitParam, DbType.Int32, (object) null);
-        request.f("start");
-        request.bp9(this.context.IndexOf(request.ApiPageParam), null, null);
-        request.f("limit");
-        request.bp9(this.context.IndexOf(request.ApiLimitParam), null, null);
+        request.WritePropertyName("start");
+        request.AddPlaceholder(this.context.IndexOf(request.ApiPageParam), null, null);
+        request.WritePropertyName("limit");
+        request.AddPlaceholder(this.context.IndexOf(request.ApiLimitParam), null, null);
       }
 
       /// <summary>
@@ -1135,15 +1135,15 @@ namespace Devart.Data.MailChimpV2
         // The first query parameter needs "?" and later ones need "&". For example, "campaigns"
         // becomes "campaigns?count=…&offset=…", while "campaigns?type=variate" gets "&count=…".
         if (isFirstParameter)
-          request.Uri.n("?");
+          request.Uri.AppendText("?");
         else
-          request.Uri.n("&");
+          request.Uri.AppendText("&");
         // The limit parameter fills count and the page parameter fills offset.
-        request.Uri.n("count=");
-        request.Uri.bp9(this.context.IndexOf(request.ApiLimitParam), null, null);
-        request.Uri.n("&");
-        request.Uri.n("offset=");
-        request.Uri.bp9(this.context.IndexOf(request.ApiPageParam), null, null);
+        request.Uri.AppendText("count=");
+        request.Uri.AddPlaceholder(this.context.IndexOf(request.ApiLimitParam), null, null);
+        request.Uri.AppendText("&");
+        request.Uri.AppendText("offset=");
+        request.Uri.AddPlaceholder(this.context.IndexOf(request.ApiPageParam), null, null);
       }
 
       /// <summary>
@@ -1173,44 +1173,44 @@ namespace Devart.Data.MailChimpV2
           values.Add(new KeyValuePair<MailChimpField, string>(field, name));
         }
         ApiRequestConfig request = new ApiRequestConfig();
-        request.j();
+        request.WriteStartObject();
         this.context.Add(":apikey", DbType.String, (object) null);
-        request.f("apikey");
-        request.bp9(this.context.IndexOf(":apikey"), null, null);
+        request.WritePropertyName("apikey");
+        request.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
         switch (this.table.Name.ToLowerInvariant())
         {
           case "campaigns":
             request.MethodUrl = "campaigns/create";
             request.ReturningIdColumnName = "id";
-            request.f("type");
+            request.WritePropertyName("type");
             // First throws when the column is absent, so a campaign insert must supply Type.
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
-            request.f("options");
-            request.j();
+            request.WritePropertyName("options");
+            request.WriteStartObject();
             // Analytics is wrapped as a nested object with a "google" key, not sent as a plain
             // option.
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "analytics")))
             {
               KeyValuePair<MailChimpField, string> analytics = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "analytics"));
-              request.f(analytics.Key.ApiName);
-              request.j();
-              request.f("google");
+              request.WritePropertyName(analytics.Key.ApiName);
+              request.WriteStartObject();
+              request.WritePropertyName("google");
               this.WriteValue((JsonPayloadWriter) request, analytics);
-              request.l();
+              request.WriteEndObject();
             }
             // Complex types, the two content columns and analytics are left out of options.
             // Content is written under "content" below, and analytics was written above.
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.IsComplexType && !string.Equals(entry.Key.Name, "ContentText", StringComparison.OrdinalIgnoreCase) && !string.Equals(entry.Key.Name, "ContentHtml", StringComparison.OrdinalIgnoreCase) && entry.Key.ApiName != "analytics")))
               this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
-            request.l();
-            request.f("content");
-            request.j();
+            request.WriteEndObject();
+            request.WritePropertyName("content");
+            request.WriteStartObject();
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => string.Equals(entry.Key.Name, "ContentText", StringComparison.OrdinalIgnoreCase) || string.Equals(entry.Key.Name, "ContentHtml", StringComparison.OrdinalIgnoreCase))))
             {
-              request.f(pair.Key.ApiName);
+              request.WritePropertyName(pair.Key.ApiName);
               this.WriteValue((JsonPayloadWriter) request, pair);
             }
-            request.l();
+            request.WriteEndObject();
             break;
           case "folders":
             request.MethodUrl = "folders/add";
@@ -1218,8 +1218,8 @@ namespace Devart.Data.MailChimpV2
             // A folder insert without a Type defaults to a campaign folder.
             if (!values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "type")))
             {
-              request.f("type");
-              request.b((object) "campaign", DbType.String, null);
+              request.WritePropertyName("type");
+              request.WriteValue((object) "campaign", DbType.String, null);
             }
             foreach (KeyValuePair<MailChimpField, string> pair in values)
               this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
@@ -1234,29 +1234,29 @@ namespace Devart.Data.MailChimpV2
             request.MethodUrl = "lists/subscribe";
             request.ReturningIdColumnName = "leid";
             // A member insert needs ListId and Email; First throws on either one missing.
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("double_optin");
+            request.WritePropertyName("double_optin");
             // Members are added directly, without double opt-in, and update_existing=false leaves
             // existing subscribers alone.
-            request.b((object) false, DbType.Boolean, null);
-            request.f("update_existing");
-            request.b((object) false, DbType.Boolean, null);
-            request.f("email");
-            request.j();
-            request.f("email");
+            request.WriteValue((object) false, DbType.Boolean, null);
+            request.WritePropertyName("update_existing");
+            request.WriteValue((object) false, DbType.Boolean, null);
+            request.WritePropertyName("email");
+            request.WriteStartObject();
+            request.WritePropertyName("email");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email")));
-            request.l();
-            request.f("merge_vars");
-            request.j();
+            request.WriteEndObject();
+            request.WritePropertyName("merge_vars");
+            request.WriteStartObject();
             // Location fields are grouped under mc_location inside merge_vars.
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ParentFieldName == "geo")))
             {
-              request.f("mc_location");
-              request.j();
+              request.WritePropertyName("mc_location");
+              request.WriteStartObject();
               foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "geo")))
                 this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
-              request.l();
+              request.WriteEndObject();
             }
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "merges")))
               this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
@@ -1277,7 +1277,7 @@ namespace Devart.Data.MailChimpV2
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "language"));
               this.WriteNamedValue((JsonPayloadWriter) request, keyValuePair, "mc_language");
             }
-            request.l();
+            request.WriteEndObject();
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email_type")))
             {
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email_type"));
@@ -1291,46 +1291,46 @@ namespace Devart.Data.MailChimpV2
             // the subscribe call takes neither value back.
             request.StaticReturning = new JsonPayloadWriter();
             request.StaticReturning.a();
-            request.StaticReturning.bp9((object) this.context.IndexOf(memberStatusPair.Value), memberStatusPair.Key, (object) null);
+            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(memberStatusPair.Value), memberStatusPair.Key, (object) null);
             KeyValuePair<MailChimpField, string> memberListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
-            request.StaticReturning.bp9((object) this.context.IndexOf(memberListPair.Value), memberListPair.Key, (object) null);
+            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(memberListPair.Value), memberListPair.Key, (object) null);
             break;
           case "savedsegments":
             request.MethodUrl = "lists/segment-add";
             request.ReturningIdColumnName = "id";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("opts");
-            request.j();
-            request.f("type");
-            request.b((object) "saved", DbType.String, null);
-            request.f("name");
+            request.WritePropertyName("opts");
+            request.WriteStartObject();
+            request.WritePropertyName("type");
+            request.WriteValue((object) "saved", DbType.String, null);
+            request.WritePropertyName("name");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Name")));
-            request.f("segment_opts");
-            request.j();
+            request.WritePropertyName("segment_opts");
+            request.WriteStartObject();
             // Saved segments need both match and conditions at insert; First throws if either is
             // missing.
             this.WriteNamedValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match")), "match");
             this.WriteNamedValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "conditions")), "conditions");
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             break;
           case "staticsegments":
             request.MethodUrl = "lists/static-segment-add";
             request.ReturningIdColumnName = "id";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("name");
+            request.WritePropertyName("name");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             break;
           case "interestgroupings":
             request.MethodUrl = "lists/interest-grouping-add";
             request.ReturningIdColumnName = "id";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("name");
+            request.WritePropertyName("name");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
-            request.f("type");
+            request.WritePropertyName("type");
             // The grouping type defaults to "checkboxes".
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "type")))
             {
@@ -1338,12 +1338,12 @@ namespace Devart.Data.MailChimpV2
               this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             else
-              request.b((object) "checkboxes", DbType.String, null);
+              request.WriteValue((object) "checkboxes", DbType.String, null);
             // The grouping is created with a single group named "New".
-            request.f("groups");
-            request.k();
-            request.b((object) "New", DbType.String, null);
-            request.m();
+            request.WritePropertyName("groups");
+            request.WriteStartArray();
+            request.WriteValue((object) "New", DbType.String, null);
+            request.WriteEndArray();
             break;
           case "interestgroups":
             // This call returns no id column, so ListId, the group name and grouping_id are
@@ -1351,18 +1351,18 @@ namespace Devart.Data.MailChimpV2
             request.StaticReturning = new JsonPayloadWriter();
             request.StaticReturning.a();
             request.MethodUrl = "lists/interest-group-add";
-            request.f("id");
+            request.WritePropertyName("id");
             KeyValuePair<MailChimpField, string> groupListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
             this.WriteValue((JsonPayloadWriter) request, groupListPair);
-            request.StaticReturning.bp9((object) this.context.IndexOf(groupListPair.Value), groupListPair.Key, (object) null);
-            request.f("group_name");
+            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(groupListPair.Value), groupListPair.Key, (object) null);
+            request.WritePropertyName("group_name");
             KeyValuePair<MailChimpField, string> groupNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
             this.WriteValue((JsonPayloadWriter) request, groupNamePair);
-            request.StaticReturning.bp9((object) this.context.IndexOf(groupNamePair.Value), groupNamePair.Key, (object) null);
-            request.f("grouping_id");
+            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(groupNamePair.Value), groupNamePair.Key, (object) null);
+            request.WritePropertyName("grouping_id");
             KeyValuePair<MailChimpField, string> groupingIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id"));
             this.WriteValue((JsonPayloadWriter) request, groupingIdPair);
-            request.StaticReturning.bp9((object) this.context.IndexOf(groupingIdPair.Value), groupingIdPair.Key, (object) null);
+            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(groupingIdPair.Value), groupingIdPair.Key, (object) null);
             break;
           case "listmergefields":
             // ListId and Tag are returned as a fixed row. Together they key the merge field, since
@@ -1370,28 +1370,28 @@ namespace Devart.Data.MailChimpV2
             request.StaticReturning = new JsonPayloadWriter();
             request.StaticReturning.a();
             request.MethodUrl = "lists/merge-var-add";
-            request.f("id");
+            request.WritePropertyName("id");
             KeyValuePair<MailChimpField, string> mergeListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
             this.WriteValue((JsonPayloadWriter) request, mergeListPair);
-            request.StaticReturning.bp9((object) this.context.IndexOf(mergeListPair.Value), mergeListPair.Key, (object) null);
-            request.f("tag");
+            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(mergeListPair.Value), mergeListPair.Key, (object) null);
+            request.WritePropertyName("tag");
             KeyValuePair<MailChimpField, string> mergeTagPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag"));
             this.WriteValue((JsonPayloadWriter) request, mergeTagPair);
-            request.StaticReturning.bp9((object) this.context.IndexOf(mergeTagPair.Value), mergeTagPair.Key, (object) null);
-            request.f("name");
+            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(mergeTagPair.Value), mergeTagPair.Key, (object) null);
+            request.WritePropertyName("name");
             KeyValuePair<MailChimpField, string> mergeNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
             this.WriteValue((JsonPayloadWriter) request, mergeNamePair);
-            request.f("options");
-            request.j();
+            request.WritePropertyName("options");
+            request.WriteStartObject();
             // Every remaining column is sent as an option.
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name != "ListId" && entry.Key.Name != "Tag" && entry.Key.Name != "Name")))
               this.WriteNamedValue((JsonPayloadWriter) request, pair, pair.Key.ApiName);
-            request.l();
+            request.WriteEndObject();
             break;
           default:
             throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Insert operation.", (object) this.table.Name));
         }
-        request.l();
+        request.WriteEndObject();
         this.result = (ExpressionBase) request;
       }
 
@@ -1414,38 +1414,38 @@ namespace Devart.Data.MailChimpV2
           values.Add(new KeyValuePair<MailChimpField, string>(field, name));
         }
         ApiRequestConfig request = new ApiRequestConfig();
-        request.j();
+        request.WriteStartObject();
         this.context.Add(":apikey", DbType.String, (object) null);
-        request.f("apikey");
-        request.bp9(this.context.IndexOf(":apikey"), null, null);
+        request.WritePropertyName("apikey");
+        request.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
         switch (this.table.Name.ToLowerInvariant())
         {
           case "campaigns":
             List<ApiRequestConfig> campaignRequests = new List<ApiRequestConfig>();
             // The options call is built only when some non-key column other than ContentText and
             // ContentHtml is set.
-            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => !entry.Key.Primary && entry.Key.Name != "ContentText" && entry.Key.Name != "ContentHtml")))
+            if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => !entry.Key.IsPrimaryKey && entry.Key.Name != "ContentText" && entry.Key.Name != "ContentHtml")))
             {
               ApiRequestConfig optionsRequest = new ApiRequestConfig();
               optionsRequest.MethodUrl = "campaigns/update";
-              optionsRequest.j();
-              optionsRequest.f("apikey");
-              optionsRequest.bp9(this.context.IndexOf(":apikey"), null, null);
-              optionsRequest.f("cid");
+              optionsRequest.WriteStartObject();
+              optionsRequest.WritePropertyName("apikey");
+              optionsRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
+              optionsRequest.WritePropertyName("cid");
               this.WriteValue((JsonPayloadWriter) optionsRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
-              optionsRequest.f("name");
-              optionsRequest.b((object) "options", DbType.String, null);
-              optionsRequest.f("value");
-              optionsRequest.j();
+              optionsRequest.WritePropertyName("name");
+              optionsRequest.WriteValue((object) "options", DbType.String, null);
+              optionsRequest.WritePropertyName("value");
+              optionsRequest.WriteStartObject();
               // Complex-type fields are left out of the options payload, even though they count
               // toward the check above.
-              foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary && !entry.Key.IsComplexType && entry.Key.Name != "ContentText" && entry.Key.Name != "ContentHtml")))
+              foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.IsPrimaryKey && !entry.Key.IsComplexType && entry.Key.Name != "ContentText" && entry.Key.Name != "ContentHtml")))
               {
-                optionsRequest.f(pair.Key.ApiName);
+                optionsRequest.WritePropertyName(pair.Key.ApiName);
                 this.WriteValue((JsonPayloadWriter) optionsRequest, pair);
               }
-              optionsRequest.l();
-              optionsRequest.l();
+              optionsRequest.WriteEndObject();
+              optionsRequest.WriteEndObject();
               campaignRequests.Add(optionsRequest);
             }
             // Content columns go through a separate update whose name is "content"; options and
@@ -1454,24 +1454,24 @@ namespace Devart.Data.MailChimpV2
             {
               ApiRequestConfig contentRequest = new ApiRequestConfig();
               contentRequest.MethodUrl = "campaigns/update";
-              contentRequest.j();
-              contentRequest.f("apikey");
-              contentRequest.bp9(this.context.IndexOf(":apikey"), null, null);
-              contentRequest.f("cid");
+              contentRequest.WriteStartObject();
+              contentRequest.WritePropertyName("apikey");
+              contentRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
+              contentRequest.WritePropertyName("cid");
               this.WriteValue((JsonPayloadWriter) contentRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
-              contentRequest.f("name");
-              contentRequest.b((object) "content", DbType.String, null);
-              contentRequest.f("value");
-              contentRequest.j();
+              contentRequest.WritePropertyName("name");
+              contentRequest.WriteValue((object) "content", DbType.String, null);
+              contentRequest.WritePropertyName("value");
+              contentRequest.WriteStartObject();
               // The grouping of && and || in this filter decides which content pairs are written.
               // Any change should keep the ContentText and ContentHtml selection intact.
-              foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary && entry.Key.Name == "ContentText" || entry.Key.Name == "ContentHtml")))
+              foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.IsPrimaryKey && entry.Key.Name == "ContentText" || entry.Key.Name == "ContentHtml")))
               {
-                contentRequest.f(pair.Key.ApiName);
+                contentRequest.WritePropertyName(pair.Key.ApiName);
                 this.WriteValue((JsonPayloadWriter) contentRequest, pair);
               }
-              contentRequest.l();
-              contentRequest.l();
+              contentRequest.WriteEndObject();
+              contentRequest.WriteEndObject();
               campaignRequests.Add(contentRequest);
             }
             // A single entry means only options or only content changed. If neither changed, the
@@ -1488,31 +1488,31 @@ namespace Devart.Data.MailChimpV2
             break;
           case "folders":
             request.MethodUrl = "folders/update";
-            request.f("fid");
+            request.WritePropertyName("fid");
             // A folder update needs folder_id, name and type all present.
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
-            request.f("name");
+            request.WritePropertyName("name");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
-            request.f("type");
+            request.WritePropertyName("type");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
-            request.l();
+            request.WriteEndObject();
             this.result = (ExpressionBase) request;
             break;
           case "templates":
             request.MethodUrl = "templates/update";
-            request.f("template_id");
+            request.WritePropertyName("template_id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
-            request.f("values");
-            request.j();
+            request.WritePropertyName("values");
+            request.WriteStartObject();
             // Every non-key column goes into "values", including WHERE parameters on non-key
             // columns.
-            foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.Primary)))
+            foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => !entry.Key.IsPrimaryKey)))
             {
-              request.f(pair.Key.ApiName);
+              request.WritePropertyName(pair.Key.ApiName);
               this.WriteValue((JsonPayloadWriter) request, pair);
             }
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             this.result = (ExpressionBase) request;
             break;
           case "listmembers":
@@ -1520,39 +1520,39 @@ namespace Devart.Data.MailChimpV2
             // it records whether the update carries anything besides keys and Status.
             bool fCheckAnyFieldSet = true;
             request.MethodUrl = "lists/update-member";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("email");
-            request.j();
-            request.f("leid");
+            request.WritePropertyName("email");
+            request.WriteStartObject();
+            request.WritePropertyName("leid");
             // Members are identified by leid, which comes from the Id key in WHERE.
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
-            request.l();
+            request.WriteEndObject();
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email_type")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email_type"));
-              request.f("email_type");
+              request.WritePropertyName("email_type");
               this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
-            request.f("merge_vars");
-            request.j();
+            request.WritePropertyName("merge_vars");
+            request.WriteStartObject();
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ParentFieldName == "geo")))
             {
               fCheckAnyFieldSet = false;
-              request.f("mc_location");
-              request.j();
+              request.WritePropertyName("mc_location");
+              request.WriteStartObject();
               foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "geo")))
               {
-                request.f(pair.Key.ApiName);
+                request.WritePropertyName(pair.Key.ApiName);
                 this.WriteValue((JsonPayloadWriter) request, pair);
               }
-              request.l();
+              request.WriteEndObject();
             }
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ParentFieldName == "merges")))
             {
               fCheckAnyFieldSet = false;
-              request.f(pair.Key.ApiName);
+              request.WritePropertyName(pair.Key.ApiName);
               this.WriteValue((JsonPayloadWriter) request, pair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "email")))
@@ -1561,32 +1561,32 @@ namespace Devart.Data.MailChimpV2
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "email"));
               // A changed Email is sent as "new-email"; the member itself is still identified by
               // leid.
-              request.f("new-email");
+              request.WritePropertyName("new-email");
               this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "ip_opt")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "ip_opt"));
-              request.f("optin_ip");
+              request.WritePropertyName("optin_ip");
               this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "timestamp_opt")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "timestamp_opt"));
-              request.f("optin_time");
+              request.WritePropertyName("optin_time");
               this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "language")))
             {
               fCheckAnyFieldSet = false;
               KeyValuePair<MailChimpField, string> keyValuePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "language"));
-              request.f("mc_language");
+              request.WritePropertyName("mc_language");
               this.WriteValue((JsonPayloadWriter) request, keyValuePair);
             }
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             // The Status, ListId and Id values are returned to the caller as a fixed row. The
             // service call does not take a status, so this is where the supplied status comes
             // back. ListId and Id must both be present, or First throws.
@@ -1595,11 +1595,11 @@ namespace Devart.Data.MailChimpV2
               KeyValuePair<MailChimpField, string> statusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
               request.StaticReturning = new JsonPayloadWriter();
               request.StaticReturning.a();
-              request.StaticReturning.bp9((object) this.context.IndexOf(statusPair.Value), statusPair.Key, (object) null);
+              request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(statusPair.Value), statusPair.Key, (object) null);
               KeyValuePair<MailChimpField, string> listIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
-              request.StaticReturning.bp9((object) this.context.IndexOf(listIdPair.Value), listIdPair.Key, (object) null);
+              request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(listIdPair.Value), listIdPair.Key, (object) null);
               KeyValuePair<MailChimpField, string> idPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Id"));
-              request.StaticReturning.bp9((object) this.context.IndexOf(idPair.Value), idPair.Key, (object) null);
+              request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(idPair.Value), idPair.Key, (object) null);
               // IsEmpty stays true only when no member field besides the identifying keys and
               // Status was written to the request. The returned row can then carry that fact.
               request.StaticReturning.a("IsEmpty", (object) fCheckAnyFieldSet);
@@ -1608,65 +1608,65 @@ namespace Devart.Data.MailChimpV2
             break;
           case "savedsegments":
             request.MethodUrl = "lists/segment-update";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("seg_id");
+            request.WritePropertyName("seg_id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
-            request.f("opts");
-            request.j();
+            request.WritePropertyName("opts");
+            request.WriteStartObject();
             // Name is optional in the update; without it the opts object holds only segment_opts.
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "name")))
             {
               KeyValuePair<MailChimpField, string> namePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
-              request.f("name");
+              request.WritePropertyName("name");
               this.WriteValue((JsonPayloadWriter) request, namePair);
             }
-            request.f("segment_opts");
-            request.j();
+            request.WritePropertyName("segment_opts");
+            request.WriteStartObject();
             // The conditions and match values go together. When conditions are given without
             // match, match defaults to "all". When match is given alone, it is sent without
             // conditions.
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "conditions")))
             {
               KeyValuePair<MailChimpField, string> conditionsPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "conditions"));
-              request.f("conditions");
+              request.WritePropertyName("conditions");
               this.WriteValue((JsonPayloadWriter) request, conditionsPair);
-              request.f("match");
+              request.WritePropertyName("match");
               if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "match")))
               {
                 KeyValuePair<MailChimpField, string> matchPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match"));
                 this.WriteValue((JsonPayloadWriter) request, matchPair);
               }
               else
-                request.b((object) "all", DbType.String, null);
+                request.WriteValue((object) "all", DbType.String, null);
             }
             else if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "match")))
             {
-              request.f("match");
+              request.WritePropertyName("match");
               KeyValuePair<MailChimpField, string> matchPair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "match"));
               this.WriteValue((JsonPayloadWriter) request, matchPair);
             }
-            request.l();
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
+            request.WriteEndObject();
             this.result = (ExpressionBase) request;
             break;
           case "staticsegments":
             request.MethodUrl = "lists/segment-update";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("seg_id");
+            request.WritePropertyName("seg_id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
-            request.f("opts");
-            request.j();
+            request.WritePropertyName("opts");
+            request.WriteStartObject();
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.ApiName == "name")))
             {
-              request.f("name");
+              request.WritePropertyName("name");
               KeyValuePair<MailChimpField, string> namePair = values.FirstOrDefault<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
               this.WriteValue((JsonPayloadWriter) request, namePair);
             }
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             this.result = (ExpressionBase) request;
             break;
           case "interestgroupings":
@@ -1676,19 +1676,19 @@ namespace Devart.Data.MailChimpV2
             {
               ApiRequestConfig groupingRequest = new ApiRequestConfig();
               groupingRequest.MethodUrl = "lists/interest-grouping-update";
-              groupingRequest.j();
-              groupingRequest.f("apikey");
-              groupingRequest.bp9(this.context.IndexOf(":apikey"), null, null);
-              groupingRequest.f("grouping_id");
+              groupingRequest.WriteStartObject();
+              groupingRequest.WritePropertyName("apikey");
+              groupingRequest.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
+              groupingRequest.WritePropertyName("grouping_id");
               this.WriteValue((JsonPayloadWriter) groupingRequest, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
-              groupingRequest.f("name");
+              groupingRequest.WritePropertyName("name");
               // Each changed column needs its own interest-grouping-update call, which names one
               // property and its value. The form_field column maps to the property name "type";
               // Name is sent as "name".
-              groupingRequest.b((object) (pair.Key.ApiName == "form_field" ? "type" : pair.Key.ApiName), DbType.String, null);
-              groupingRequest.f("value");
+              groupingRequest.WriteValue((object) (pair.Key.ApiName == "form_field" ? "type" : pair.Key.ApiName), DbType.String, null);
+              groupingRequest.WritePropertyName("value");
               this.WriteValue((JsonPayloadWriter) groupingRequest, pair);
-              groupingRequest.l();
+              groupingRequest.WriteEndObject();
               groupingRequests.Add(groupingRequest);
             }
             if (groupingRequests.Count > 1)
@@ -1704,36 +1704,36 @@ namespace Devart.Data.MailChimpV2
             break;
           case "interestgroups":
             request.MethodUrl = "lists/interest-group-update";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("grouping_id");
+            request.WritePropertyName("grouping_id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
-            request.f("old_name");
+            request.WritePropertyName("old_name");
             // The first Name pair comes from the WHERE clause, since filter values are added to
             // the list before SET values.
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
-            request.f("new_name");
+            request.WritePropertyName("new_name");
             // The new name is the last Name pair and the old name is the first. This works because
             // the WHERE values go into the list before the SET values. For example, UPDATE
             // InterestGroups SET Name=@n WHERE Name=@o gives old_name from @o and new_name from
             // @n. If only one Name is present, both take the same parameter.
             this.WriteValue((JsonPayloadWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
-            request.l();
+            request.WriteEndObject();
             this.result = (ExpressionBase) request;
             break;
           case "listmergefields":
             request.MethodUrl = "lists/merge-var-update";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("tag");
+            request.WritePropertyName("tag");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
-            request.f("options");
-            request.j();
+            request.WritePropertyName("options");
+            request.WriteStartObject();
             // Every pair except ListId and Tag goes into options, including Name and any other
             // WHERE values given as parameters.
             foreach (KeyValuePair<MailChimpField, string> pair in values.Where<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name != "ListId" && entry.Key.Name != "Tag")))
             {
-              request.f(pair.Key.ApiName);
+              request.WritePropertyName(pair.Key.ApiName);
               this.WriteValue((JsonPayloadWriter) request, pair);
             }
             // A count above one means Tag appears both in WHERE and in SET. The last pair is then
@@ -1741,11 +1741,11 @@ namespace Devart.Data.MailChimpV2
             // top-level tag, identifies the existing field.
             if (values.Count<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Tag")) > 1)
             {
-              request.f("tag");
+              request.WritePropertyName("tag");
               this.WriteValue((JsonPayloadWriter) request, values.Last<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
             }
-            request.l();
-            request.l();
+            request.WriteEndObject();
+            request.WriteEndObject();
             this.result = (ExpressionBase) request;
             break;
           default:
@@ -1761,89 +1761,89 @@ namespace Devart.Data.MailChimpV2
         foreach (FilterClause filter in this.filters)
           values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetTable(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
         ApiRequestConfig request = new ApiRequestConfig();
-        request.j();
+        request.WriteStartObject();
         this.context.Add(":apikey", DbType.String, (object) null);
-        request.f("apikey");
-        request.bp9(this.context.IndexOf(":apikey"), null, null);
+        request.WritePropertyName("apikey");
+        request.AddPlaceholder(this.context.IndexOf(":apikey"), null, null);
         switch (this.table.Name.ToLowerInvariant())
         {
           case "campaigns":
             request.MethodUrl = "campaigns/delete";
-            request.f("cid");
+            request.WritePropertyName("cid");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "folders":
             request.MethodUrl = "folders/del";
-            request.f("fid");
+            request.WritePropertyName("fid");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "folder_id")));
             // Folder deletion needs the folder type as well as the id.
-            request.f("type");
+            request.WritePropertyName("type");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "type")));
             break;
           case "templates":
             request.MethodUrl = "templates/del";
-            request.f("template_id");
+            request.WritePropertyName("template_id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "listmembers":
             // A member is deleted through unsubscribe with delete_member=true, and with no goodbye
             // or notification emails.
             request.MethodUrl = "lists/unsubscribe";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("email");
-            request.j();
-            request.f("leid");
+            request.WritePropertyName("email");
+            request.WriteStartObject();
+            request.WritePropertyName("leid");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "leid")));
-            request.l();
-            request.f("delete_member");
-            request.b((object) true, DbType.Boolean, null);
-            request.f("send_goodbye");
-            request.b((object) false, DbType.Boolean, null);
-            request.f("send_notify");
-            request.b((object) false, DbType.Boolean, null);
+            request.WriteEndObject();
+            request.WritePropertyName("delete_member");
+            request.WriteValue((object) true, DbType.Boolean, null);
+            request.WritePropertyName("send_goodbye");
+            request.WriteValue((object) false, DbType.Boolean, null);
+            request.WritePropertyName("send_notify");
+            request.WriteValue((object) false, DbType.Boolean, null);
             break;
           case "savedsegments":
             request.MethodUrl = "lists/segment-del";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("seg_id");
+            request.WritePropertyName("seg_id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "staticsegments":
             request.MethodUrl = "lists/static-segment-del";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("seg_id");
+            request.WritePropertyName("seg_id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "interestgroupings":
             request.MethodUrl = "lists/interest-grouping-del";
-            request.f("grouping_id");
+            request.WritePropertyName("grouping_id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "id")));
             break;
           case "interestgroups":
             request.MethodUrl = "lists/interest-group-del";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("grouping_id");
+            request.WritePropertyName("grouping_id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id")));
-            request.f("group_name");
+            request.WritePropertyName("group_name");
             // A group is deleted by its list, grouping and name, since groups have no id of their
             // own.
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name")));
             break;
           case "listmergefields":
             request.MethodUrl = "lists/merge-var-del";
-            request.f("id");
+            request.WritePropertyName("id");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId")));
-            request.f("tag");
+            request.WritePropertyName("tag");
             this.WriteValue((JsonPayloadWriter) request, values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag")));
             break;
           default:
             throw new NotSupportedException(string.Format("Object '{0}' doesn't support the Delete operation.", (object) this.table.Name));
         }
-        request.l();
+        request.WriteEndObject();
         this.result = (ExpressionBase) request;
       }
 
@@ -1886,7 +1886,7 @@ namespace Devart.Data.MailChimpV2
       {
         ColumnMetadata field = (MailChimpField) this.table.GetTable(filter.Column);
         if (filter.Value.Type == SqlNodeType.Parameter)
-          writer.bp9(this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
+          writer.AddPlaceholder(this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
         else
           writer.b(((SqlConstant) filter.Value).Value, field.DbType, field);
       }
@@ -1910,7 +1910,7 @@ namespace Devart.Data.MailChimpV2
       /// </summary>
       private void WriteValue(JsonPayloadWriter writer, KeyValuePair<MailChimpField, string> pair)
       {
-        writer.bp9(this.context.IndexOf(pair.Value), pair.Key, (object) null);
+        writer.AddPlaceholder(this.context.IndexOf(pair.Value), pair.Key, (object) null);
       }
 
       private void WriteNamedValue(JsonPayloadWriter writer, KeyValuePair<MailChimpField, string> pair, string name)

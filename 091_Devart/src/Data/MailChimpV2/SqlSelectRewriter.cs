@@ -204,7 +204,7 @@ namespace Devart.Data.MailChimpV2
         // The column is assumed to exist in the mapped table; the cast and Sortable check rely on
         // that.
         MailChimpField schema = (MailChimpField)_table.FindColumn(col.Name);
-        if (!schema.Sortable)
+        if (!schema.IsNullable)
           return null; 
         return Visit(node.Argument);
       }
@@ -245,7 +245,7 @@ namespace Devart.Data.MailChimpV2
                   SqlColumn col1 = (SqlColumn)expr.Left;
                   MailChimpField schema = (MailChimpField)_table.FindColumn(col1.Name);
 
-                  if (!schema.Filterable)
+                  if (!schema.IsSearchable)
                     return null;
                   // The operator must be =, >=, > or <= and must also be set in the field's
                   // supported-operation flags; any other combination is refused.
