@@ -164,18 +164,18 @@ namespace Devart.Data.MailChimpV2
       methodInfo.WritePropertyName("apikey");
       methodInfo.WriteValue(context.GetParameterValue(":apikey"));
       methodInfo.WritePropertyName("id");
-      methodInfo.WriteValue(listId, DbType.String, (int?)null);
+      methodInfo.WriteValue(listId, DbType.String);
       methodInfo.WritePropertyName("email");
       methodInfo.WriteStartObject();
       methodInfo.WritePropertyName("leid");
-      methodInfo.WriteValue(memberId, DbType.String, (int?)null);
+      methodInfo.WriteValue(memberId, DbType.String);
       methodInfo.WriteEndObject();
       methodInfo.WritePropertyName("delete_member");
-      methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
+      methodInfo.WriteValue((object)false, DbType.Boolean);
       methodInfo.WritePropertyName("send_goodbye");
-      methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
+      methodInfo.WriteValue((object)false, DbType.Boolean);
       methodInfo.WritePropertyName("send_notify");
-      methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
+      methodInfo.WriteValue((object)false, DbType.Boolean);
       methodInfo.WriteEndObject();
       try
       {
@@ -199,15 +199,15 @@ namespace Devart.Data.MailChimpV2
       methodInfo.WritePropertyName("apikey");
       methodInfo.WriteValue(context.GetParameterValue(":apikey"));
       methodInfo.WritePropertyName("id");
-      methodInfo.WriteValue(listId, DbType.String, (int?)null);
+      methodInfo.WriteValue(listId, DbType.String);
       methodInfo.WritePropertyName("double_optin");
-      methodInfo.WriteValue((object)false, DbType.Boolean, (int?)null);
+      methodInfo.WriteValue((object)false, DbType.Boolean);
       methodInfo.WritePropertyName("update_existing");
-      methodInfo.WriteValue((object)true, DbType.Boolean, (int?)null);
+      methodInfo.WriteValue((object)true, DbType.Boolean);
       methodInfo.WritePropertyName("email");
       methodInfo.WriteStartObject();
       methodInfo.WritePropertyName("leid");
-      methodInfo.WriteValue(memberId, DbType.String, (int?)null);
+      methodInfo.WriteValue(memberId, DbType.String);
       methodInfo.WriteEndObject();
       methodInfo.WriteEndObject();
       try

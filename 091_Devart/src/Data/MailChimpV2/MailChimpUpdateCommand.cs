@@ -75,10 +75,10 @@ namespace Devart.Data.MailChimpV2
           if (sqlStatementResult is CompositeExpression)
           {
             CompositeExpression statementManyResult = (CompositeExpression)sqlStatementResult;
-            JToken token = this.ProcessRecord(statementManyResult.GetParent(), inputParams);
-            if (statementManyResult.GetColumnNames() != null)
+            JToken token = this.ProcessRecord(statementManyResult.Head, inputParams);
+            if (statementManyResult.ColumnNames != null)
             {
-              foreach (string parameterName in statementManyResult.GetColumnNames())
+              foreach (string parameterName in statementManyResult.ColumnNames)
               {
                 MailChimpField column = (MailChimpField)Table.GetObjectMapping(parameterName);
                 // Each value comes from the reply's API name, but it is stored under the column
@@ -88,7 +88,7 @@ namespace Devart.Data.MailChimpV2
             }
 
             JToken childToken = null;
-            foreach (ExpressionBase childStatementResult in statementManyResult.GetChildren())
+            foreach (ExpressionBase childStatementResult in statementManyResult.Operands)
               childToken = this.ProcessRecord(childStatementResult, inputParams);
             // Only the last child's reply is returned; it is null if there are no children.
             return childToken;

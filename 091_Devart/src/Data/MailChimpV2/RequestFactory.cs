@@ -148,13 +148,13 @@ namespace Devart.Data.MailChimpV2
             // is passed into the request through the parameter registered above, and it is
             // returned as a column next to the request's result columns.
             CompositeExpression folders = new CompositeExpression((ExpressionBase) folderTypeSource, (ExpressionBase) request);
-            folders.SetColumnNames(new string[1]
+            folders.ColumnNames = (new string[1]
             {
               "Type"
             });
             // Every column except Type is filled from the folders/list response; Type comes from
             // the source rows.
-            folders.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "Type")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            folders.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "Type")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             this.result = (ExpressionBase) folders;
             break;
           case "campaigns":
@@ -203,17 +203,17 @@ namespace Devart.Data.MailChimpV2
               // campaigns/content runs once for each campaign row, with the row's Id bound to
               // "@p_id". Its text and HTML are added to the row as ContentText and ContentHtml.
               CompositeExpression campaigns = new CompositeExpression((ExpressionBase) request, (ExpressionBase) contentRequest);
-              campaigns.SetColumnNames(new string[1]
+              campaigns.ColumnNames = (new string[1]
               {
                 "Id"
               });
-              campaigns.SetAliasNames(new string[2]
+              campaigns.Aliases = (new string[2]
               {
                 "ContentText",
                 "ContentHtml"
               });
-              campaigns.SetFlagOne(true);
-              campaigns.SetFlagTwo(true);
+              campaigns.IsNegated = (true);
+              campaigns.IsOuter = (true);
               this.result = (ExpressionBase) campaigns;
               break;
             }
@@ -361,16 +361,16 @@ namespace Devart.Data.MailChimpV2
               // This is the same chaining as for campaign content: the Id of each list row feeds
               // one info call, and its Html is added to the row.
               CompositeExpression templates = new CompositeExpression((ExpressionBase) request, (ExpressionBase) infoRequest);
-              templates.SetColumnNames(new string[1]
+              templates.ColumnNames = (new string[1]
               {
                 "Id"
               });
-              templates.SetAliasNames(new string[1]
+              templates.Aliases = (new string[1]
               {
                 "Html"
               });
-              templates.SetFlagOne(true);
-              templates.SetFlagTwo(true);
+              templates.IsNegated = (true);
+              templates.IsOuter = (true);
               this.result = (ExpressionBase) templates;
               break;
             }
@@ -391,11 +391,11 @@ namespace Devart.Data.MailChimpV2
             // list found by BuildListsRequest. Child requests are added later, depending on the
             // filters.
             CompositeExpression members = new CompositeExpression(memberListSource);
-            members.SetColumnNames(new string[1]
+            members.ColumnNames = (new string[1]
             {
               "ListId"
             });
-            members.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            members.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             // "@p_ListId" is filled from each ListId row of the source node and referenced by
             // every child request below. It must be registered before those requests look up its
             // index.
@@ -432,10 +432,10 @@ namespace Devart.Data.MailChimpV2
               memberInfoRequest.WriteEndObject();
               // The lookup request becomes the child that runs once for each ListId produced by
               // the list source.
-              members.GetChildren().Add((ExpressionBase) memberInfoRequest);
+              members.Operands.Add((ExpressionBase) memberInfoRequest);
               // The flag records whether the lookup was keyed by Id (leid) rather than by Email.
-              members.SetFlagThree(memberIdFilter != null);
-              members.SetFlagTwo(true);
+              members.IsStrict = (memberIdFilter != null);
+              members.IsOuter = (true);
             }
             else
             {
@@ -472,7 +472,7 @@ namespace Devart.Data.MailChimpV2
                 this.AddPaging(membersRequest);
                 membersRequest.WriteEndObject();
                 membersRequest.WriteEndObject();
-                members.GetChildren().Add((ExpressionBase) membersRequest);
+                members.Operands.Add((ExpressionBase) membersRequest);
                 // With a Status filter, the first request already holds the filtered status.
                 // Stopping here keeps the same status from being fetched three times.
                 if (memberStatusFilter != null)
@@ -500,13 +500,13 @@ namespace Devart.Data.MailChimpV2
             request.AddPlaceholder(this.context.IndexOf("@p_ListId"), this.table.GetTable("ListId"), (object) null);
             request.WriteEndObject();
             CompositeExpression mergeFields = new CompositeExpression(mergeFieldsSource, (ExpressionBase) request);
-            mergeFields.SetColumnNames(new string[1]
+            mergeFields.ColumnNames = (new string[1]
             {
               "ListId"
             });
             // ListId comes from the source rows, and every other column comes from the merge-vars
             // response. The same split applies to each table keyed by list below.
-            mergeFields.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            mergeFields.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             this.result = (ExpressionBase) mergeFields;
             break;
           case "savedsegments":
@@ -530,11 +530,11 @@ namespace Devart.Data.MailChimpV2
             request.WriteValue((object) "saved", DbType.String, null);
             request.WriteEndObject();
             CompositeExpression savedSegments = new CompositeExpression(savedSegmentsSource, (ExpressionBase) request);
-            savedSegments.SetColumnNames(new string[1]
+            savedSegments.ColumnNames = (new string[1]
             {
               "ListId"
             });
-            savedSegments.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            savedSegments.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             this.result = (ExpressionBase) savedSegments;
             break;
           case "staticsegments":
@@ -559,11 +559,11 @@ namespace Devart.Data.MailChimpV2
             this.AddPaging(request);
             request.WriteEndObject();
             CompositeExpression staticSegments = new CompositeExpression(staticSegmentsSource, (ExpressionBase) request);
-            staticSegments.SetColumnNames(new string[1]
+            staticSegments.ColumnNames = (new string[1]
             {
               "ListId"
             });
-            staticSegments.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            staticSegments.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             this.result = (ExpressionBase) staticSegments;
             break;
           case "interestgroupings":
@@ -588,11 +588,11 @@ namespace Devart.Data.MailChimpV2
             request.WriteValue((object) false, DbType.Boolean, null);
             request.WriteEndObject();
             CompositeExpression groupings = new CompositeExpression(groupingsSource, (ExpressionBase) request);
-            groupings.SetColumnNames(new string[1]
+            groupings.ColumnNames = (new string[1]
             {
               "ListId"
             });
-            groupings.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            groupings.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             this.result = (ExpressionBase) groupings;
             break;
           case "interestgroups":
@@ -614,11 +614,11 @@ namespace Devart.Data.MailChimpV2
             request.WriteValue((object) true, DbType.Boolean, null);
             request.WriteEndObject();
             CompositeExpression groups = new CompositeExpression(groupsSource, (ExpressionBase) request);
-            groups.SetColumnNames(new string[1]
+            groups.ColumnNames = (new string[1]
             {
               "ListId"
             });
-            groups.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            groups.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             this.result = (ExpressionBase) groups;
             break;
           case "locations":
@@ -638,11 +638,11 @@ namespace Devart.Data.MailChimpV2
             request.AddPlaceholder(this.context.IndexOf("@p_ListId"), null, null);
             request.WriteEndObject();
             CompositeExpression locations = new CompositeExpression(locationsSource, (ExpressionBase) request);
-            locations.SetColumnNames(new string[1]
+            locations.ColumnNames = (new string[1]
             {
               "ListId"
             });
-            locations.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            locations.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             this.result = (ExpressionBase) locations;
             break;
           case "clients":
@@ -662,11 +662,11 @@ namespace Devart.Data.MailChimpV2
             request.AddPlaceholder(this.context.IndexOf("@p_ListId"), null, null);
             request.WriteEndObject();
             CompositeExpression clients = new CompositeExpression(clientsSource, (ExpressionBase) request);
-            clients.SetColumnNames(new string[1]
+            clients.ColumnNames = (new string[1]
             {
               "ListId"
             });
-            clients.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            clients.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ListId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             this.result = (ExpressionBase) clients;
             break;
           case "vips":
@@ -721,11 +721,11 @@ namespace Devart.Data.MailChimpV2
             request.AddPlaceholder(this.context.IndexOf("@p_ConversationId"), null, null);
             request.WriteEndObject();
             CompositeExpression messages = new CompositeExpression(conversationSource, (ExpressionBase) request);
-            messages.SetColumnNames(new string[1]
+            messages.ColumnNames = (new string[1]
             {
               "ConversationId"
             });
-            messages.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ConversationId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            messages.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "ConversationId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
             this.result = (ExpressionBase) messages;
             break;
           case "sentto":
@@ -771,12 +771,12 @@ namespace Devart.Data.MailChimpV2
             request.WriteEndObject();
             request.WriteEndObject();
             CompositeExpression sentTo = new CompositeExpression(sentToSource, (ExpressionBase) request);
-            sentTo.SetColumnNames(new string[1]
+            sentTo.ColumnNames = (new string[1]
             {
               "CampaignId"
             });
-            sentTo.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
-            sentTo.SetFlagTwo(true);
+            sentTo.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            sentTo.IsOuter = (true);
             this.result = (ExpressionBase) sentTo;
             break;
           case "opened":
@@ -811,12 +811,12 @@ namespace Devart.Data.MailChimpV2
             request.WriteEndObject();
             request.WriteEndObject();
             CompositeExpression opened = new CompositeExpression(openedSource, (ExpressionBase) request);
-            opened.SetColumnNames(new string[1]
+            opened.ColumnNames = (new string[1]
             {
               "CampaignId"
             });
-            opened.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
-            opened.SetFlagTwo(true);
+            opened.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            opened.IsOuter = (true);
             this.result = (ExpressionBase) opened;
             break;
           case "notopened":
@@ -851,12 +851,12 @@ namespace Devart.Data.MailChimpV2
             request.WriteEndObject();
             request.WriteEndObject();
             CompositeExpression notOpened = new CompositeExpression(notOpenedSource, (ExpressionBase) request);
-            notOpened.SetColumnNames(new string[1]
+            notOpened.ColumnNames = (new string[1]
             {
               "CampaignId"
             });
-            notOpened.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
-            notOpened.SetFlagTwo(true);
+            notOpened.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            notOpened.IsOuter = (true);
             this.result = (ExpressionBase) notOpened;
             break;
           case "bouncemessages":
@@ -899,12 +899,12 @@ namespace Devart.Data.MailChimpV2
             request.WriteEndObject();
             request.WriteEndObject();
             CompositeExpression bounces = new CompositeExpression(bounceSource, (ExpressionBase) request);
-            bounces.SetColumnNames(new string[1]
+            bounces.ColumnNames = (new string[1]
             {
               "CampaignId"
             });
-            bounces.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
-            bounces.SetFlagTwo(true);
+            bounces.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            bounces.IsOuter = (true);
             this.result = (ExpressionBase) bounces;
             break;
           case "clicked":
@@ -941,12 +941,12 @@ namespace Devart.Data.MailChimpV2
             request.Uri.AppendText("/click-details");
             this.AddUriPaging(request, true);
             CompositeExpression clicked = new CompositeExpression(clickedSource, (ExpressionBase) request);
-            clicked.SetColumnNames(new string[1]
+            clicked.ColumnNames = (new string[1]
             {
               "CampaignId"
             });
-            clicked.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
-            clicked.SetFlagTwo(true);
+            clicked.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            clicked.IsOuter = (true);
             this.result = (ExpressionBase) clicked;
             break;
           // There are three levels here: campaigns, then the clicked links of each campaign, then
@@ -986,12 +986,12 @@ namespace Devart.Data.MailChimpV2
             linksRequest.ApiPageParam = ":links_page";
             this.AddUriPaging(linksRequest, true);
             CompositeExpression links = new CompositeExpression(clickedMembersSource, (ExpressionBase) linksRequest);
-            links.SetColumnNames(new string[1]
+            links.ColumnNames = (new string[1]
             {
               "CampaignId"
             });
-            links.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
-            links.SetFlagTwo(true);
+            links.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            links.IsOuter = (true);
             // "@p_LinkId" is filled from each link row. "@p_CampaignId" is still bound from the
             // outer level.
             this.context.Add("@p_LinkId", DbType.String, (object) null);
@@ -1007,14 +1007,14 @@ namespace Devart.Data.MailChimpV2
             this.AddUriPaging(request, true);
             // The links node is the source here, so each link row drives one members request.
             CompositeExpression clickedMembers = new CompositeExpression((ExpressionBase) links, (ExpressionBase) request);
-            clickedMembers.SetColumnNames(new string[1]
+            clickedMembers.ColumnNames = (new string[1]
             {
               "LinkId"
             });
             // CampaignId and LinkId come from the outer rows, so they are left out of the columns
             // read from the members response.
-            clickedMembers.SetAliasNames(this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId" && column.Name != "LinkId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
-            clickedMembers.SetFlagTwo(true);
+            clickedMembers.Aliases = (this.table.Fields.Where<ColumnMetadata>((Func<ColumnMetadata, bool>) (column => column.Name != "CampaignId" && column.Name != "LinkId")).Select<ColumnMetadata, string>((Func<ColumnMetadata, string>) (column => column.Name)).ToArray<string>());
+            clickedMembers.IsOuter = (true);
             this.result = (ExpressionBase) clickedMembers;
             break;
           // An unknown table name throws, so each table the service supports needs its own case
@@ -1915,7 +1915,7 @@ namespace Devart.Data.MailChimpV2
 
       private void WriteNamedValue(JsonPayloadWriter writer, KeyValuePair<MailChimpField, string> pair, string name)
       {
-        writer.a(this.context.IndexOf(pair.Value), (ColumnMetadata) pair.Key, name, (object) null);
+        writer.WriteFieldPlaceholder(this.context.IndexOf(pair.Value), (ColumnMetadata) pair.Key, name, (object) null);
       }
 
       /// <summary>
