@@ -1,6 +1,8 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
+using Devart.Shell;
 using Devart.SytaTor;
 using Xunit;
 
@@ -83,6 +85,43 @@ namespace Tests
       Assert.Equal(0, scan.Invoke(colorizer, args));
       Assert.Equal(comment, ((short[])args[3])[0]);
       Assert.Equal(keyword, ((short[])args[3])[5]);
+    }
+
+    static object Call(object target, string method, params object[] args)
+    {
+      return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+        Array.ConvertAll(args, a => a.GetType()), null).Invoke(target, args);
+    }
+
+    // The SQL document's editor (077's code editor with the SQL Server language service's source, as
+    // ConnectedDocument.AddCodeEditorView sets it) loads a .sql file (SqlDocument.Load calls LoadFromFile) into
+    // its lines, which the source reads and the source's lexer colours.
+    [Fact]
+    public void TheSqlEditorLoadsASqlFileIntoItsLinesAndColoursThem()
+    {
+      typeof(TextCompareTests).GetMethod("Service", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); // the shared host services
+      var editor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.SQL);
+      editor.EditorSource = new Devart.SytaTor.SqlServer.SqlServerLanguageService().CreateSource();
+      string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sql");
+      File.WriteAllText(file, "SELECT name\r\nFROM shop -- x\r\nGO");
+      try
+      {
+        Assert.True(editor.LoadFromFile(file));
+        Assert.Equal(3, editor.LinesCount);
+        Assert.Equal("FROM shop -- x", editor.GetLine(1));
+        Assert.Equal("shop", editor.EditorSource.GetWord(new Point(6, 1)));
+
+        object source = Call(editor.GetType().GetProperty("SyntaxEdit", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor, null), "GetDocument");
+        Call(source, "ReparseRange", 0, 2);
+        object lines = Call(source, "GetDocument");
+        short[] first = (short[])Call(Call(lines, "GetItem", 0), "GetStyles"), second = (short[])Call(Call(lines, "GetItem", 1), "GetStyles");
+        Assert.True(first[0] > 0 && first[0] == first[5] && first[0] == second[0] && first[7] == 0);
+        Assert.True(second[10] > 0 && second[10] != second[0] && second[6] == 0);
+      }
+      finally
+      {
+        File.Delete(file);
+      }
     }
 }
 }

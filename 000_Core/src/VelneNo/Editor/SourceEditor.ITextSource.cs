@@ -22,6 +22,14 @@ namespace VelneNo.Editor
       get { return GetDocument() as ITextStrings; }
     }
 
+    /// <summary>Makes a line buffer of this source its own (SetDocument only copies lines): 077's CustomTextSource gives its CustomTextStrings.</summary>
+    protected void SetBuffer(IEditorSettings value)
+    {
+      buffer.RemoveListener(this);
+      buffer = value;
+      buffer.AddListener(this);
+    }
+
     IBookMarks ITextSource.BookMarks
     {
       get

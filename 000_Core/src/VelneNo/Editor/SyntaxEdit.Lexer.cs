@@ -1,4 +1,5 @@
 using VelneNo.Syntax;
+using VelneNo.Editor.TextSource;
 using VelneNo.Syntax.Lexer;
 
 namespace VelneNo.Editor
@@ -10,7 +11,7 @@ namespace VelneNo.Editor
 
     /// <summary>
     /// The lexer the text is coloured with; a lexer that is a syntax service (a highlighter)
-    /// becomes the source's, so the source reparses with it.
+    /// becomes the source's, so the source reparses with it; the edit hears of the change (077 hands the lexer its lines).
     /// </summary>
     public ILexer Lexer
     {
@@ -23,6 +24,7 @@ namespace VelneNo.Editor
         SourceEditor source = Source as SourceEditor;
         if (source != null)
           source.SetSyntaxService(value as SyntaxDefinition);
+        OnSourceStateChanged(NotifyState.SyntaxChanged, 0, 0);
         Invalidate();
       }
     }

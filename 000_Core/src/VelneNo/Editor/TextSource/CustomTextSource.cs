@@ -8,7 +8,7 @@ namespace VelneNo.Editor.TextSource
   {
     public CustomTextSource()
     {
-      SetDocument(CreateTextStrings(this));
+      SetBuffer((IEditorSettings)CreateTextStrings(this));
     }
 
     public virtual ITextStrings CreateTextStrings(ITextSource source)
