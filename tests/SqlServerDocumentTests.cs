@@ -94,8 +94,8 @@ namespace Tests
     }
 
     // The SQL document's editor (077's code editor with the SQL Server language service's source, as
-    // ConnectedDocument.AddCodeEditorView sets it) loads a .sql file (SqlDocument.Load calls LoadFromFile) into
-    // its lines, which the source reads and the source's lexer colours.
+    // ConnectedDocument.AddCodeEditorView sets it) loads a .sql file (SqlDocument.Load calls LoadFromFile) into its
+    // lines, which the source reads and the source's lexer colours.
     [Fact]
     public void TheSqlEditorLoadsASqlFileIntoItsLinesAndColoursThem()
     {
@@ -104,24 +104,29 @@ namespace Tests
       editor.EditorSource = new Devart.SytaTor.SqlServer.SqlServerLanguageService().CreateSource();
       string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sql");
       File.WriteAllText(file, "SELECT name\r\nFROM shop -- x\r\nGO");
-      try
-      {
-        Assert.True(editor.LoadFromFile(file));
-        Assert.Equal(3, editor.LinesCount);
-        Assert.Equal("FROM shop -- x", editor.GetLine(1));
-        Assert.Equal("shop", editor.EditorSource.GetWord(new Point(6, 1)));
+      var control = (System.Windows.Forms.Control)editor;
+      var edit = (System.Windows.Forms.Control)editor.GetType().GetProperty("SyntaxEdit", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor, null);
+      using (var form = new System.Windows.Forms.Form { Size = new Size(400, 200) }) // closed, it disposes the editor and its source
+        try
+        {
+          control.Dock = System.Windows.Forms.DockStyle.Fill;
+          form.Controls.Add(control);
+          form.Show();
+          Assert.True(editor.LoadFromFile(file));
+          Assert.Equal(3, editor.LinesCount);
+          Assert.Equal("FROM shop -- x", editor.GetLine(1));
+          Assert.Equal("shop", editor.EditorSource.GetWord(new Point(6, 1)));
 
-        object source = Call(editor.GetType().GetProperty("SyntaxEdit", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor, null), "GetDocument");
-        Call(source, "ReparseRange", 0, 2);
-        object lines = Call(source, "GetDocument");
-        short[] first = (short[])Call(Call(lines, "GetItem", 0), "GetStyles"), second = (short[])Call(Call(lines, "GetItem", 1), "GetStyles");
-        Assert.True(first[0] > 0 && first[0] == first[5] && first[0] == second[0] && first[7] == 0);
-        Assert.True(second[10] > 0 && second[10] != second[0] && second[6] == 0);
-      }
-      finally
-      {
-        File.Delete(file);
-      }
+          Call(Call(edit, "GetDocument"), "ParseToLine", 2); // as the display lines call it when they lay the lines out
+          object lines = Call(Call(edit, "GetDocument"), "GetDocument");
+          short[] first = (short[])Call(Call(lines, "GetItem", 0), "GetStyles"), second = (short[])Call(Call(lines, "GetItem", 1), "GetStyles");
+          Assert.True(first[0] > 0 && first[0] == first[5] && first[0] == second[0] && first[7] == 0);
+          Assert.True(second[10] > 0 && second[10] != second[0] && second[6] == 0);
+        }
+        finally
+        {
+          File.Delete(file);
+        }
     }
 }
 }

@@ -12,7 +12,7 @@ namespace Devart.SytaTor.SqlServer
   /// text through its lexer, reads words and statements from the editor's lines (split at GO lines)
   /// and keeps the server, repository and error provider that the document gives it.
   /// </summary>
-  internal class SqlServerSource : IDbSource, ICodeSource
+  internal class SqlServerSource : IDbSource, ICodeSource, IDisposable
   {
     private readonly SqlServerLanguageService languageService;
     private readonly SqlServerLexer lexer = new SqlServerLexer();
@@ -196,6 +196,14 @@ namespace Devart.SytaTor.SqlServer
     public void UnregisterTargetProvider(ISyntaxTargetProvider provider)
     {
       this.syntaxTargetProviders.Remove(provider);
+    }
+
+    /// <summary>The editor disposes its source when it closes: the source lets go of the editor's lines and the target providers.</summary>
+    public void Dispose()
+    {
+      this.lexer.SetStrings(null);
+      this.targetProviders.Clear();
+      this.syntaxTargetProviders.Clear();
     }
 
     private class ScriptContext : IScriptContext
