@@ -47,6 +47,16 @@ namespace Devart.Data.Oracle
 
     public string Password { get { return Text("Password"); } }
 
+    /// <summary>Seconds to wait for the listener (15 when the string leaves it out).</summary>
+    public int ConnectionTimeout
+    {
+      get
+      {
+        int seconds;
+        return int.TryParse(Text("Connection Timeout"), out seconds) ? seconds : 15;
+      }
+    }
+
     public string ClientId { get { return Text("Client Id"); } }
 
     public OracleConnectMode ConnectMode
