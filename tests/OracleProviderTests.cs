@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Data;
+using System.Data.Common;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -117,6 +119,55 @@ namespace Tests
       Assert.True(IsOpen(wire));
       Assert.Equal(2048, Wire.GetProperty("SessionDataUnit").GetValue(wire, null));
       Wire.GetMethod("Close").Invoke(wire, null);
+    }
+
+    [Fact]
+    public void TheConnectionReadsItsStringOpeningWithNoListenerIsOra12541AndACommandBindsByNameAndBuildsItsCall()
+    {
+      int port = FreePort();
+      var connection = (DbConnection)Activator.CreateInstance(Studio.GetType("Devart.Data.Oracle.OracleConnection", true),
+        "Server=127.0.0.1;Port=" + port + ";Service Name=XE;User Id=scott;Password=tiger;Connection Timeout=5");
+      Assert.Equal("127.0.0.1", connection.DataSource);
+      Assert.Equal("XE", connection.Database);
+      Assert.Equal(5, connection.ConnectionTimeout);
+      DbException refused = Assert.ThrowsAny<DbException>(() => connection.Open());
+      Assert.Equal(12541, refused.GetType().GetProperty("Code").GetValue(refused, null));
+      Assert.Equal(ConnectionState.Closed, connection.State);
+
+      // Binds outside literals and comments, each once, ":=" none; a bind without a parameter is ORA-01008.
+      DbCommand command = connection.CreateCommand();
+      command.CommandText = "begin :count := 0; select x into :\"Name\" from t where a = ':lit' and b = :dept and c = :dept; -- :gone\n end;";
+      foreach (string name in new[] { "dept", "Name" })
+      {
+        DbParameter parameter = command.CreateParameter();
+        parameter.ParameterName = name;
+        command.Parameters.Add(parameter);
+      }
+      MethodInfo bind = command.GetType().GetMethod("BindParameters", BindingFlags.NonPublic | BindingFlags.Instance);
+      var unbound = Assert.IsAssignableFrom<DbException>(Assert.Throws<TargetInvocationException>(() => bind.Invoke(command, null)).InnerException);
+      Assert.Equal(1008, unbound.GetType().GetProperty("Code").GetValue(unbound, null));
+      DbParameter count = command.CreateParameter();
+      count.ParameterName = ":COUNT";
+      count.Direction = ParameterDirection.Output;
+      command.Parameters.Add(count);
+      var bound = new System.Collections.Generic.List<string>();
+      foreach (DbParameter parameter in (IEnumerable)bind.Invoke(command, null))
+        bound.Add(parameter.ParameterName);
+      Assert.Equal(new[] { ":COUNT", "Name", "dept" }, bound);
+
+      // A stored procedure is called from an anonymous block, its return value first.
+      command.Parameters.Clear();
+      command.CommandType = CommandType.StoredProcedure;
+      command.CommandText = "pkg.total";
+      foreach (var pair in new[] { Tuple.Create("result", ParameterDirection.ReturnValue), Tuple.Create("dept", ParameterDirection.Input) })
+      {
+        DbParameter parameter = command.CreateParameter();
+        parameter.ParameterName = pair.Item1;
+        parameter.Direction = pair.Item2;
+        command.Parameters.Add(parameter);
+      }
+      Assert.Equal("begin :result := pkg.total(:dept); end;", command.GetType().GetProperty("ProcessedCommandText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(command, null));
+      Assert.Throws<InvalidOperationException>(() => command.ExecuteNonQuery());
     }
   }
 }
