@@ -134,10 +134,11 @@ namespace Tests
       Assert.Equal(12541, refused.GetType().GetProperty("Code").GetValue(refused, null));
       Assert.Equal(ConnectionState.Closed, connection.State);
 
-      // Binds outside literals and comments, each once, ":=" none; a bind without a parameter is ORA-01008.
+      // Binds outside literals and comments, each once, ":=" none; a bind without a parameter, or a parameter
+      // without a bind (an unquoted name is upper-cased), is ORA-01036.
       DbCommand command = connection.CreateCommand();
       command.CommandText = "begin :count := 0; select x into :\"Name\" from t where a = ':lit' and b = :dept and c = :dept; -- :gone\n end;";
-      foreach (string name in new[] { "dept", "Name" })
+      foreach (string name in new[] { "dept", "\"Name\"" })
       {
         DbParameter parameter = command.CreateParameter();
         parameter.ParameterName = name;
@@ -145,15 +146,18 @@ namespace Tests
       }
       MethodInfo bind = command.GetType().GetMethod("BindParameters", BindingFlags.NonPublic | BindingFlags.Instance);
       var unbound = Assert.IsAssignableFrom<DbException>(Assert.Throws<TargetInvocationException>(() => bind.Invoke(command, null)).InnerException);
-      Assert.Equal(1008, unbound.GetType().GetProperty("Code").GetValue(unbound, null));
+      Assert.Equal(1036, unbound.GetType().GetProperty("Code").GetValue(unbound, null));
       DbParameter count = command.CreateParameter();
-      count.ParameterName = ":COUNT";
-      count.Direction = ParameterDirection.Output;
+      count.ParameterName = "Name";
       command.Parameters.Add(count);
+      unbound = Assert.IsAssignableFrom<DbException>(Assert.Throws<TargetInvocationException>(() => bind.Invoke(command, null)).InnerException);
+      Assert.Equal(1036, unbound.GetType().GetProperty("Code").GetValue(unbound, null));
+      count.ParameterName = ":count";
+      count.Direction = ParameterDirection.Output;
       var bound = new System.Collections.Generic.List<string>();
       foreach (DbParameter parameter in (IEnumerable)bind.Invoke(command, null))
         bound.Add(parameter.ParameterName);
-      Assert.Equal(new[] { ":COUNT", "Name", "dept" }, bound);
+      Assert.Equal(new[] { ":count", "\"Name\"", "dept" }, bound);
 
       // A stored procedure is called from an anonymous block, its return value first.
       command.Parameters.Clear();

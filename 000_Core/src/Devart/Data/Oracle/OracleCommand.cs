@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
   /// Parameters, ExecuteNonQuery, ExecuteReader) on 000_Core's CommandBase. Its binds are found in the text as
   /// OracleStatement.Prepare finds them (":name" outside literals and comments, a quoted name keeps its case,
   /// others are upper-cased, none in a CREATE statement, ":=" is no bind) and each is bound by name to a
-  /// parameter, else ORA-01008; a stored procedure is called from an anonymous block. Running the statement is
+  /// parameter as OracleStatement.BindParameters binds it, else ORA-01036; a stored procedure is called from an anonymous block. Running the statement is
   /// OracleStatement's, on the session that is not built yet.
   /// </summary>
   internal class OracleCommand : Devart.Common.CommandBase, ICloneable
@@ -158,21 +158,30 @@ namespace Devart.Data.Oracle
       return name.StartsWith(":") ? name.Substring(1) : name;
     }
 
-    /// <summary>The parameter each bind of the text gets (by name without regard to case); a bind without one is ORA-01008.</summary>
+    /// <summary>
+    /// The parameter of each bind of the text, in the binds' order, as OracleStatement.BindParameters
+    /// matches them: a parameter's name without its colon, a quoted one without its quotes and others
+    /// upper-cased, must be a bind of the text, and every bind must get a parameter; else ORA-01036.
+    /// </summary>
     internal List<OracleParameter> BindParameters()
     {
-      List<OracleParameter> bound = new List<OracleParameter>();
-      foreach (string name in GetBindNames(ProcessedCommandText))
+      List<string> names = GetBindNames(ProcessedCommandText);
+      OracleParameter[] bound = new OracleParameter[names.Count];
+      foreach (OracleParameter parameter in parameters)
       {
-        OracleParameter match = null;
-        foreach (OracleParameter parameter in parameters)
-          if (string.Compare(NameOf(parameter), name, StringComparison.OrdinalIgnoreCase) == 0)
-            match = parameter;
-        if (match == null)
-          throw new OracleException(1008, ResourceLookup.GetString("ORA01008") + " " + name);
-        bound.Add(match);
+        string name = NameOf(parameter);
+        if (name.Length >= 2 && name[0] == '"' && name[name.Length - 1] == '"')
+          name = name.Substring(1, name.Length - 2);
+        else
+          name = name.ToUpper(CultureInfo.InvariantCulture);
+        int index = names.IndexOf(name);
+        if (index < 0)
+          throw new OracleException(1036, ResourceLookup.GetString("ORA01036"));
+        bound[index] = parameter;
       }
-      return bound;
+      if (Array.IndexOf(bound, null) >= 0)
+        throw new OracleException(1036, ResourceLookup.GetString("ORA01036"));
+      return new List<OracleParameter>(bound);
     }
 
     /// <summary>A parameter for each bind of the text that has none yet.</summary>
