@@ -5,7 +5,7 @@ using System.Xml.Linq;
 
 namespace Devart.Data.Rest
 {
-	internal sealed class ErrorResponseException : RestSharpException
+	internal sealed class ErrorResponseException : RestException
 	{
 		/// <summary>
 		/// This stays null when the exception is built by either of the first two constructors.

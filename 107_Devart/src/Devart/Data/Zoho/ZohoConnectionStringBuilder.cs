@@ -5,6 +5,7 @@ using System.Data.Common;
 
 using Devart.Common;
 using Devart.Data.SqlShim;
+using Devart.SSIS.Attributes;
 
 namespace Devart.Data.Zoho
 {
@@ -50,7 +51,7 @@ namespace Devart.Data.Zoho
       // Maps every accepted alias to its index; for example "wfTrigger", "TriggerWorkflow" and
       // "Trigger Workflow" all map to 21. Hashtable.Add throws on a duplicate key, so a repeated
       // alias makes the static constructor fail and the type unusable.
-      Hashtable keywordsList = KeywordsFactory.a(true);
+      Hashtable keywordsList = ConnectionHelper.a(true);
       AddCommonKeywords(validKeywordsList, keywordsList);
 
       validKeywordsList[Keywords.Domain] = "Domain";
@@ -278,31 +279,31 @@ namespace Devart.Data.Zoho
     protected override void SetAt(int index, string keyword, object value) {
       switch(index) {
         case Keywords.Domain:
-          Domain = ConvertToString(value);
+          Domain = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.Token:
-          SecurityToken = ConvertToString(value);
+          SecurityToken = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.ZohoTimeZone:
-          ZohoTimeZone = ConvertToString(value);
+          ZohoTimeZone = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.TriggerWorkflow:
-          TriggerWorkflow = ConvertToBoolean(value);
+          TriggerWorkflow = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
           break;
         case Keywords.UseDisplayNameForCustomTables:
-          UseDisplayNameForCustomTables = ConvertToBoolean(value);
+          UseDisplayNameForCustomTables = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
           break;
         case Keywords.APIVersion:
           APIVersion = ConvertToAPIVersion(value);
           break;
         case Keywords.ClientId:
-          ClientId = ConvertToString(value);
+          ClientId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.ClientSecret:
-          ClientSecret = ConvertToString(value);
+          ClientSecret = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.RefreshToken:
-          RefreshToken = ConvertToString(value);
+          RefreshToken = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         default:
           base.SetAt(index, keyword, value);
@@ -373,7 +374,7 @@ namespace Devart.Data.Zoho
       if (value is ZohoAPIVersion)
         return (ZohoAPIVersion)value;
 
-      switch (ConvertToString(value).ToLowerInvariant()) {
+      switch (Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value).ToLowerInvariant()) {
         case "1.0":
         case "1":
         case "v1.0":
