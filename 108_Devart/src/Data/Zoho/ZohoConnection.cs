@@ -20,11 +20,11 @@ namespace Devart.Data.Zoho
   /// Zoho implementation of the connection base: obtains an access token from a refresh token,
   /// builds statements for each SQL node type and runs REST requests through the base retry loop.
   /// </summary>
-  internal class ZohoConnection : ConnectionBase, ZohoCommand {
+  internal class ZohoConnection : ConnectionBase, IDataCommand {
 
     private ZohoSessionContext _connection;
-    private Devart.Data.Rest.HttpClient _httpClient;
-    private HttpHeadersDevart _httpHeaders;
+    private RestClient _httpClient;
+    private IRestRequestFilter _httpHeaders;
     private string _rootUri;
 
     public ZohoConnection(ZohoSessionContext connection)
@@ -44,7 +44,7 @@ namespace Devart.Data.Zoho
       this._rootUri = value;
     }
 
-    public override DataCommand CreateStatement(SqlNode node, bool nested = false) {
+    public override IDataReaderCore Execute(SqlNode node, bool nested = false) {
       switch (node.Type) {
         case SqlNodeType.Union:
           return new ZohoSelectEntityStatement(this, (SqlUnion)node, nested);
@@ -59,7 +59,7 @@ namespace Devart.Data.Zoho
         case SqlNodeType.StoredProcedure:
           return new ZohoStoredProcedure(this, (SqlStoredProcedure)node);
         default:
-          return base.CreateStatement(node, nested);
+          return base.Execute(node, nested);
       }
     }
 
@@ -67,7 +67,7 @@ namespace Devart.Data.Zoho
     /// Every credential is checked before any network call, so a missing value fails with a named
     /// message instead of a rejected token request.
     /// </summary>
-    protected override void Login() {
+    protected override void ResetConnection() {
       if (string.IsNullOrEmpty(_connection.RefreshToken()))
         throw new ZohoException("Refresh Token is invalid.");
       if (string.IsNullOrEmpty(_connection.ClientId()))
@@ -75,7 +75,7 @@ namespace Devart.Data.Zoho
       if (string.IsNullOrEmpty(_connection.ClientSecret()))
         throw new ZohoException("ClientSecret is invalid.");
 
-      _httpClient = new Devart.Data.Rest.HttpClient(_connection.SslOptions(), false, false);
+      _httpClient = new RestClient(_connection.CreateProxy(), false, false);
 
       // Only the last two characters of the configured domain pick the accounts host: "eu" gives
       // accounts.zoho.eu, "cn" gives accounts.zoho.com.cn, and anything else gives
@@ -87,7 +87,7 @@ namespace Devart.Data.Zoho
       // request.
       string url = string.Format("https://accounts.zoho.{0}/oauth/v2/token?refresh_token={1}&client_id={2}&client_secret={3}&grant_type=refresh_token", region, ZohoUrlEncoder.Encode(_connection.RefreshToken()), ZohoUrlEncoder.Encode(_connection.ClientId()), ZohoUrlEncoder.Encode(_connection.ClientSecret()));
 
-      JsonValue resultObject = _httpClient.Request(url, "POST", null, null, GetOptions().ConnectionTimeout());
+      JToken resultObject = _httpClient.RequestJsonObject(url, "POST", null, Options.ConnectionTimeout);
 
       // The token endpoint can report an error in the JSON body, so the "error" field is checked
       // before any token is read.
@@ -95,17 +95,17 @@ namespace Devart.Data.Zoho
         throw new ZohoException("An error occurred during login operation." +
           string.Format(" Error: {0}.", resultObject["error"]));
 
-      string accessToken = JsonValue.Cast<string>(resultObject["access_token"]);
+      string accessToken = (string)(resultObject["access_token"]);
 
       // Later requests are sent to the returned api_domain, with the resource path appended.
-      this.SetApiDomain(JsonValue.Cast<string>(resultObject["api_domain"]));
+      this.SetApiDomain((string)(resultObject["api_domain"]));
 
       // The header object throws if the token is null or empty, so a reply without access_token
       // fails the login here.
       _httpHeaders = new AccessTokenAuthorizer(accessToken);
     }
 
-    protected override void Logout() {
+    protected override void Disconnect() {
       _httpHeaders = null;
       _httpClient = null;
     }
@@ -146,7 +146,7 @@ namespace Devart.Data.Zoho
         commandBuilder.GetCommandParameter("page").Value = currentPage;
 
         try {
-          JsonValue raw = ExecuteRequest(request, commandBuilder);
+          JToken raw = ExecuteRequest(request, commandBuilder);
 
           currentPage++;
 
@@ -155,8 +155,8 @@ namespace Devart.Data.Zoho
           if (raw != null) {
             JArray recordIdObjects = (JArray)raw["data"];
 
-            foreach (JsonValue recordIdObject in recordIdObjects) {
-              list.Add(JsonValue.Cast<string>(recordIdObject["id"]));
+            foreach (JToken recordIdObject in recordIdObjects) {
+              list.Add((string)(recordIdObject["id"]));
             }
             // A full page of 200 may still be the last one, which costs one extra request that
             // returns fewer ids.
@@ -175,7 +175,7 @@ namespace Devart.Data.Zoho
       return list.ToArray();
     }
 
-    protected override CommandOptions CreateDataReader(SchemaSource source) {
+    protected override IColumnCollection CreateSession(INameMapper source) {
       return new ZohoSchemaLoader(this, source, _connection);
     }
 
@@ -183,7 +183,7 @@ namespace Devart.Data.Zoho
     /// Walks the whole InnerException chain, so a 401 wrapped in any number of exceptions still
     /// triggers a re-login.
     /// </summary>
-    protected override bool IsUnauthorized(Exception e) {
+    protected override bool IsSessionLost(Exception e) {
       if (e == null)
         return false;
 
@@ -195,28 +195,28 @@ namespace Devart.Data.Zoho
           return true;
       }
 
-      if (e is HttpRequestException && ((HttpRequestException)e).StatusCode() == HttpStatusCode.Unauthorized)
+      if (e is RestException && ((RestException)e).StatusCode() == HttpStatusCode.Unauthorized)
         return true;
 
-      return IsUnauthorized(e.InnerException);
+      return IsSessionLost(e.InnerException);
     }
 
-    protected override bool IsRetryable(Exception ex) {
-      if (base.IsRetryable(ex))
+    protected override bool IsTransientError(Exception ex) {
+      if (base.IsTransientError(ex))
         return true;
 
       // A 429 reply is matched on the message text and is retried with the same backoff as network
       // failures.
       return ex.Message.EndsWith("(429) Too Many Requests.");
     }
-    protected override DbException ConvertException(Exception x) {
-      if (x is ZohoHttpException) {
-        ZohoHttpException e = (ZohoHttpException)x;
+    protected override DbException WrapException(Exception x) {
+      if (x is RestResponseException) {
+        RestResponseException e = (RestResponseException)x;
 
         if (e.Response() != null) {
           // When the response carries a "message" field, it replaces the exception text and drops
           // the inner exception.
-          string message = JsonValue.Cast<string>(e.Response()["message"]);
+          string message = (string)(e.Response()["message"]);
 
           if (!string.IsNullOrEmpty(message))
             return new ZohoException(message);
@@ -232,17 +232,17 @@ namespace Devart.Data.Zoho
       }
       return new ZohoException(x.Message, x);
     }
-    private JsonValue ExecuteCommand(String uri, string method, System.IO.Stream inputStream, Dictionary<string, string> headers) {
+    private JToken ExecuteCommand(String uri, string method, System.IO.Stream inputStream, Dictionary<string, string> headers) {
 
       return ExecuteWithRetry(() => {
         // The lambda reads _httpHeaders when it runs, so a retry after re-login sends the new
         // token.
-        HttpWebResponse httpResponse = this._httpClient.Request(uri, method, inputStream, null, headers, this._httpHeaders, null, null, null, null);
-        return this._httpClient.GetResponse(httpResponse, true);
+        HttpWebResponse httpResponse = this._httpClient.SendRequest(uri, method, inputStream, null, headers, this._httpHeaders, null, null, null, null);
+        return this._httpClient.ParseResponseToken(httpResponse, true);
       });
     }
 
-    public JsonValue ExecuteRequest(ZohoJsonValueConverter zohoRequest, ColumnBinding requestData) {
+    public JToken ExecuteRequest(ZohoJsonValueConverter zohoRequest, IParameterCollection requestData) {
       string inputString = null;
 
       // Only POST, PUT and PATCH build a body. Other methods, and an empty body, are sent without
@@ -251,7 +251,7 @@ namespace Devart.Data.Zoho
         inputString = (string)zohoRequest.RequestBody(requestData);
 
       if (!string.IsNullOrEmpty(inputString)) {
-        using (Stream stream = this.CreateBodyStream(inputString)) {
+        using (Stream stream = this.ToMemoryStream(inputString)) {
           // The stream is disposed after ExecuteCommand returns, which includes all retries inside
           // it.
           return ExecuteCommand(this.GetApiDomain() + zohoRequest.RequestBuilder().ToString(requestData), zohoRequest.ResourceName(), stream, zohoRequest.Parameters());
@@ -261,9 +261,9 @@ namespace Devart.Data.Zoho
       }
     }
 
-    public JsonValue ExecuteInsert(ZohoJsonValueConverter zohoRequest, ColumnBinding requestData) {
+    public JToken ExecuteInsert(ZohoJsonValueConverter zohoRequest, IParameterCollection requestData) {
 
-      JsonValue result = ExecuteRequest(zohoRequest, requestData);
+      JToken result = ExecuteRequest(zohoRequest, requestData);
 
       string errorMessage = $"An error occurred while executing the insert operation for the object '{zohoRequest.FilterExpression()}'.";
 
@@ -273,9 +273,9 @@ namespace Devart.Data.Zoho
 
     }
 
-    public JsonValue ExecuteUpdate(ZohoJsonValueConverter zohoRequest, ColumnBinding requestData) {
+    public JToken ExecuteUpdate(ZohoJsonValueConverter zohoRequest, IParameterCollection requestData) {
 
-      JsonValue result = ExecuteRequest(zohoRequest, requestData);
+      JToken result = ExecuteRequest(zohoRequest, requestData);
 
       string errorMessage = $"An error occurred while executing the update operation for the object '{zohoRequest.FilterExpression()}'.";
 
@@ -285,9 +285,9 @@ namespace Devart.Data.Zoho
 
     }
 
-    public void ExecuteUpdateWithoutResult(ZohoJsonValueConverter zohoRequest, ColumnBinding requestData) {
+    public void ExecuteUpdateWithoutResult(ZohoJsonValueConverter zohoRequest, IParameterCollection requestData) {
 
-      JsonValue result = ExecuteRequest(zohoRequest, requestData);
+      JToken result = ExecuteRequest(zohoRequest, requestData);
 
       string errorMessage = $"An error occurred while executing the update operation for the object '{zohoRequest.FilterExpression()}'.";
 
@@ -298,14 +298,14 @@ namespace Devart.Data.Zoho
     /// Only the first entry of "data" is checked, so a request for several records reports only the
     /// first one's status.
     /// </summary>
-    private JsonValue CheckResult(JsonValue result, string errorMessage) {
+    private JToken CheckResult(JToken result, string errorMessage) {
       // A missing or empty "data" array counts as a failure, using the caller's generic message.
       if (result == null || !(result["data"] is JArray) || ((JArray)result["data"]).Count == 0)
         throw new ZohoException(errorMessage);
 
-      JsonValue recordObject = ((JArray)result["data"]).First<JsonValue>();
+      JToken recordObject = ((JArray)result["data"]).First<JToken>();
 
-      if (JsonValue.Cast<string>(recordObject["status"]) == "success")
+      if ((string)(recordObject["status"]) == "success")
         return recordObject["details"];
 
 
@@ -320,14 +320,14 @@ namespace Devart.Data.Zoho
 
     #endregion
 
-    protected override int ComputeConnectionHash(ConnectionOptions connection) {
+    protected override int GetRetryLimit(ConnectionOptions connection) {
       ZohoSessionContext zohoConnection = (ZohoSessionContext)connection;
 
       // Connections with the same refresh token hash alike, whatever their client settings.
       return zohoConnection.RefreshToken().GetHashCode();
     }
 
-    private class AccessTokenAuthorizer : HttpHeadersDevart {
+    private class AccessTokenAuthorizer : IRestRequestFilter {
       // Header string constants
       private const String AUTHORIZATION = "Authorization";
 
@@ -340,7 +340,7 @@ namespace Devart.Data.Zoho
         this._accessToken = accessToken;
       }
 
-      public void ApplyAuthorization(WebRequest webRequest) {
+      public void Apply(WebRequest webRequest) {
         // Zoho expects the "Zoho-oauthtoken" scheme rather than "Bearer".
         webRequest.Headers.Add(AUTHORIZATION, "Zoho-oauthtoken " + this._accessToken);
       }

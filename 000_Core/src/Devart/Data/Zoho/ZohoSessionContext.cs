@@ -1,0 +1,68 @@
+using System.Collections;
+using Devart.Common;
+
+namespace Devart.Data.Zoho
+{
+  /// <summary>
+  /// The Zoho connection's options, read from its connection string under the keywords of
+  /// ZohoConnectionStringBuilder (108's ZohoConnection signs in with the refresh token and client
+  /// credentials and chooses the accounts host from the domain).
+  /// </summary>
+  internal sealed class ZohoSessionContext : ConnectionOptions
+  {
+    private static readonly Hashtable keywords;
+
+    private readonly string domain;
+    private readonly string refreshToken;
+    private readonly string clientId;
+    private readonly string clientSecret;
+
+    static ZohoSessionContext()
+    {
+      keywords = ConnectionHelper.a(true);
+      ConnectionOptions.RegisterKeywords(keywords);
+      foreach (string name in new[] { "domain", "security token", "zoho time zone", "trigger workflow", "use display name for custom tables", "api version", "client id", "client secret", "refresh token" })
+      {
+        keywords.Add(name, name);
+        if (name.IndexOf(' ') > 0)
+          keywords.Add(name.Replace(" ", ""), name);
+      }
+    }
+
+    public ZohoSessionContext(string connectionString)
+      : base(connectionString, keywords)
+    {
+      domain = eik("domain", "crm.zoho.com");
+      refreshToken = eik("refresh token", "");
+      clientId = eik("client id", "");
+      clientSecret = eik("client secret", "");
+    }
+
+    private ZohoSessionContext(ZohoSessionContext other)
+      : base(other)
+    {
+      domain = other.domain;
+      refreshToken = other.refreshToken;
+      clientId = other.clientId;
+      clientSecret = other.clientSecret;
+    }
+
+    public string Domain() => domain;
+
+    public string RefreshToken() => refreshToken;
+
+    public string ClientId() => clientId;
+
+    public string ClientSecret() => clientSecret;
+
+    public override object Clone() => new ZohoSessionContext(this);
+
+    public override bool Equals(object obj)
+    {
+      ZohoSessionContext other = obj as ZohoSessionContext;
+      return other != null && base.Equals(obj) && domain == other.domain && refreshToken == other.refreshToken && clientId == other.clientId && clientSecret == other.clientSecret;
+    }
+
+    public override int GetHashCode() => base.GetHashCode() ^ domain.GetHashCode() ^ refreshToken.GetHashCode();
+  }
+}
