@@ -74,7 +74,7 @@ namespace Devart.Data
       }
 
       // The service is taken from a public static Instance field; the type must declare one.
-      ColumnInfo instance = type.GetField("Instance", BindingFlags.Static | BindingFlags.Public);
+      System.Reflection.FieldInfo instance = type.GetField("Instance", BindingFlags.Static | BindingFlags.Public);
       if (instance == null)
         throw new InvalidOperationException(string.Format(
           "{0} initialization failed: Could not load entity service instance.",

@@ -121,7 +121,7 @@ namespace Devart.SSIS
       // keeps its slot; duplicate keys in auth_result make ToDictionary throw.
       Dictionary<string, string> results = pos.Split(',').ToDictionary(k => k, k => "");
 
-      foreach (KeyValuePair<string, JsonToken2> item in Inflate2(httpResult))
+      foreach (KeyValuePair<string, JToken> item in Inflate2(httpResult))
       {
         if (results.ContainsKey(item.Key))
           results[item.Key] = item.Value.ToString();

@@ -36,7 +36,7 @@ namespace Devart.Data.FreshBooks {
 		public bool HasSettings() {
 			if (settings == null)
 				return false;
-			return settings.Pooling;
+			return settings.IncludeDeleted;
 		}
 
 		/// <summary>

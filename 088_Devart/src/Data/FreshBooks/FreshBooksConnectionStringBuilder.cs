@@ -487,13 +487,13 @@ namespace Devart.Data.FreshBooks
       switch (index)
       {
         case Keywords.Server:
-          Server = ValueConverter.ToString(value);
+          Server = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.AuthenticationToken:
-          AuthenticationToken = ValueConverter.ToString(value);
+          AuthenticationToken = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.FreshbooksTimeZone:
-          FreshbooksTimeZone = ValueConverter.ToString(value);
+          FreshbooksTimeZone = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.APIVersion:
           // Accepts the enum itself or text in any letter case. An unknown name throws
@@ -501,27 +501,27 @@ namespace Devart.Data.FreshBooks
           APIVersion = ConvertToAPIVersion(value);
           break;
         case Keywords.ClientId:
-          ClientId = ValueConverter.ToString(value);
+          ClientId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.ClientSecret:
-          ClientSecret = ValueConverter.ToString(value);
+          ClientSecret = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.AccessToken:
-          AccessToken = ValueConverter.ToString(value);
+          AccessToken = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.RefreshToken:
-          RefreshToken = ValueConverter.ToString(value);
+          RefreshToken = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.OAuthStorage:
-          OAuthStorage = ValueConverter.ToString(value);
+          OAuthStorage = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.CompanyName:
-          CompanyName = ValueConverter.ToString(value);
+          CompanyName = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.IncludeDeleted:
           // Text goes through ValueConverter.ToBoolean, so what counts as true depends on that
           // converter.
-          IncludeDeleted = ValueConverter.ToBoolean(value);
+          IncludeDeleted = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
           break;
         default:
           base.SetAt(index, keyword, value);
@@ -598,7 +598,7 @@ namespace Devart.Data.FreshBooks
 
       // Lowercased text is matched, e.g. "ALPHA" gives Alpha. An empty or missing value gives
       // Classic.
-      switch (ValueConverter.ToString(value).ToLowerInvariant())
+      switch (Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value).ToLowerInvariant())
       {                                   
         case "":
         case "classic":

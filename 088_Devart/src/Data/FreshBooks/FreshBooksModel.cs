@@ -156,10 +156,10 @@ namespace Devart.Data.FreshBooks
 			// Setting AllowNull to true after the required setup lets this required name column
 			// accept null. It has to come after SetupColumn, because that call forces AllowNull to
 			// false.
-			column.IsNullable = true;
+			column.IsIndexed = true;
 
 			column = SetupColumn(table, "LastName", "lname", NativeType.String, true, false, true, 50);
-			column.IsNullable = true;
+			column.IsIndexed = true;
 
 			SetupColumn(table, "Username", "username", NativeType.String, 50);
 			SetupColumn(table, "DisplayName", "display_name", NativeType.String, false, true, true, 100);
@@ -465,7 +465,7 @@ namespace Devart.Data.FreshBooks
 			column.TypeInfo.AddField(new FilterItem(FilterType.Equals, "invoiceid"));
 			// InvoiceId is required and read-only. It is given on insert, cannot be updated, and
 			// also serves as the filter and key that tie a line to its Invoice.
-			column.IsNotNull = true;
+			column.IsAutoIncrement = true;
 			column.IsKey = true;
 			column.DefaultValue = "Invoice";
 			SetupColumn(table, "Name", "name", NativeType.String, false, false, true);
@@ -547,7 +547,7 @@ namespace Devart.Data.FreshBooks
 			column = SetupColumn(table, "InvoiceId", "invoiceid", NativeType.Integer, true, false, false, true);
 			// The invoice link is required on write but may still be null. AllowNull has to be set
 			// after SetupColumn, because the required branch clears it.
-			column.IsNullable = true;
+			column.IsIndexed = true;
 			column.TypeInfo.AddField(new FilterItem(FilterType.Equals, "invoiceid"));
 			column.DefaultValue = "Invoice";
 			column = SetupColumn(table, "Date", "date", NativeType.Date, true, false, false, true);
@@ -736,14 +736,14 @@ namespace Devart.Data.FreshBooks
 			column.ColumnName = sourceName;
 			column.Ordinal = 5;
 			column.DbType = GetColumnType(NativeType.Integer);
-			column.IsIdentity = true;
-			column.IsGenerated = true;
+			column.IsPrimaryKey = true;
+			column.IsNotNull = true;
 			column.IsFilterable = false;
 			column.IsUpdatable = false;
-			column.IsIgnored = false;
-			column.IsNotNull = false;
-			column.IsNullable = false;
-			column.IsFilterable = true;
+			column.IsSystem = false;
+			column.IsAutoIncrement = false;
+			column.IsIndexed = false;
+			column.IsSearchable = true;
 			return column;
 		}
 
@@ -808,19 +808,19 @@ namespace Devart.Data.FreshBooks
 			// InvoiceLine.InvoiceId can be sent on create but never changed afterwards.
 			column.IsFilterable = !readOnly || required;
 			column.IsUpdatable = !readOnly;
-			column.IsNotNull = required;
+			column.IsAutoIncrement = required;
 			// The required branch overwrites AllowNull with false. Callers that need a required
 			// column to accept null set AllowNull again after this call, as Staff.FirstName and
 			// Payment.InvoiceId do.
 			if (required)
-				column.IsNullable = false;
+				column.IsIndexed = false;
 			else
 			{
-				column.IsNullable = nullable;
-				column.IsOptional = !nullable;
+				column.IsIndexed = nullable;
+				column.IsForeignKey = !nullable;
 			}
-			column.IsFilterable = filterable;
-			column.IsIgnored = false;
+			column.IsSearchable = filterable;
+			column.IsSystem = false;
 			column.Size = size;
 
 			// A size of 0 on a string means the limit is unstated, and it becomes 255. Enum and
@@ -844,29 +844,29 @@ namespace Devart.Data.FreshBooks
 			var parentColumns = table.Fields.Where(field => !string.IsNullOrEmpty(((ColumnDefinition)field).DefaultValue));
 			foreach (ColumnDefinition parentColumn in parentColumns)
 			{
-				ITable itable = model.GetObject(parentColumn.DefaultValue);
+				ISchemaProvider itable = model.GetColumn(parentColumn.DefaultValue);
 				string str2 = "";
 				// Item has two columns, Tax1 and Tax2, that both point at Tax. The field name is
 				// appended to keep their relation names apart: "Items_Tax_Tax1" and
 				// "Items_Tax_Tax2". Without the suffix both would be named "Items_Tax".
 				if ((table.Name == "Item") && (itable.Name == "Tax"))
-					str2 = "_" + parentColumn.FieldName;
+					str2 = "_" + parentColumn.Name;
 
 				// The relation name has the form "{table}s_{parent}{suffix}". For example,
 				// Expense.ClientId gives "Expenses_Client", and Invoice.Parent, which points back
 				// at Invoice, gives "Invoices_Invoice".
-				ForeignKeyDefinition relation = table.AddUniqueKey(string.Format("{0}s_{1}{2}", table.Name, itable.Name, str2));
-				relation.LocalField = parentColumn;
-				relation.ForeignTable = itable.Name;
+				ForeignKeyInfo relation = table.AddUniqueKey(string.Format("{0}s_{1}{2}", table.Name, itable.Name, str2));
+				relation.ReferencedTable = parentColumn;
+				relation.ParentColumn = itable.Name;
 				// Every parent link targets the parent's "Id" column, so each referenced table
 				// must define a column named "Id".
-				relation.ForeignColumn = "Id";
+				relation.ReferencedColumn = "Id";
 			}
 		}
 
 		private void SetupTableRelationsInverse(SchemaObjectCache model, EntityDefinition table)
 		{
-			foreach (ITable itable in model.GetAllObjects())
+			foreach (ISchemaProvider itable in model.GetNames())
 			{
 				// Self-references are skipped in this direction, so Invoice.Parent and
 				// ExpenseCategory.ParentId get a parent relation from SetupTableRelations but no
@@ -887,10 +887,10 @@ namespace Devart.Data.FreshBooks
 						str2 = "_" + column.Name;
 					// The child relation name has the form "{table}_{child}s{suffix}". For
 					// example, Client with Expense.ClientId gives "Client_Expenses".
-					ForeignKeyDefinition relation = table.AddIndex(string.Format("{0}_{1}s{2}", table.Name, itable.Name, str2));
-					relation.LocalField = table.GetTable("Id");
-					relation.ForeignTable = itable.Name;
-					relation.ForeignColumn = column.Name;
+					ForeignKeyInfo relation = table.AddIndex(string.Format("{0}_{1}s{2}", table.Name, itable.Name, str2));
+					relation.ReferencedTable = table.GetTable("Id");
+					relation.ParentColumn = itable.Name;
+					relation.ReferencedColumn = column.Name;
 				}
 			}
 		}
@@ -903,22 +903,22 @@ namespace Devart.Data.FreshBooks
 			var enumValues = enumInfo.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			if (enumValues.Length > 0)
 			{
-				EnumMapping[] values = new EnumMapping[enumValues.Length];
+				NamedValue[] values = new NamedValue[enumValues.Length];
 				for (int i = 0; i < enumValues.Length; i++)
 				{
 					// Each entry must contain '='. An entry without it has no second element, and
 					// the index into enumValue throws IndexOutOfRangeException.
 					var enumValue = enumValues[i].Split('=');
-					values[i] = new EnumMapping();
+					values[i] = new NamedValue();
 					// The text left of '=' is stored as SourceValue and the text right of it as
 					// Value. For example, "Active=0" gives SourceValue "Active" and Value "0", and
 					// "Auto Paid=auto-paid" gives "Auto Paid" and "auto-paid".
-					values[i].SourceValue = enumValue[0];
+					values[i].Name = enumValue[0];
 					values[i].Value = enumValue[1];
 				}
 				// DefinedValues is set only when at least one pair was parsed.
-				column.DefinedValues = true;
-				column.SetValues(values);
+				column.IsIdentity = true;
+				column.Columns = values;
 			}
 		}
 

@@ -151,12 +151,12 @@ namespace Devart.Data.FreshBooks
             return null;
 
           if (searchColumns.Count == 2)
-            if (!(searchColumns[0].GetSearchFilter() == "LineId" && searchColumns[1].IsKey) &&
-                !(searchColumns[1].GetSearchFilter() == "LineId" && searchColumns[0].IsKey))
+            if (!(searchColumns[0].Name == "LineId" && searchColumns[1].IsKey) &&
+                !(searchColumns[1].Name == "LineId" && searchColumns[0].IsKey))
               return null;
 
           if (searchColumns.Count == 1 &&
-              !searchColumns[0].SupportsSearchAndConcatenation() && !searchColumns[0].IsKey)
+              !searchColumns[0].IsSearchable && !searchColumns[0].IsKey)
             return null;
         }
         return node;
@@ -204,7 +204,7 @@ namespace Devart.Data.FreshBooks
             ColumnDefinition cEquals = (ColumnDefinition)currentObj.GetTable(((SqlColumn)left).Name);
             // Equality is also allowed when the field supports a range filter, for example as a
             // range from v to v, or supports search.
-            if (!cEquals.TypeInfo.Supports(FilterType.Equals) && !cEquals.TypeInfo.Supports(FilterType.Between) && !cEquals.SupportsSearchAndConcatenation())
+            if (!cEquals.TypeInfo.Supports(FilterType.Equals) && !cEquals.TypeInfo.Supports(FilterType.Between) && !cEquals.IsSearchable)
               return null;
             break;
 

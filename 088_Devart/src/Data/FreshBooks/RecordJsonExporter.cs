@@ -120,7 +120,7 @@ namespace Devart.Data.FreshBooks
             body.Add("lines", lines);
 
             var result = new JObject();
-            var endpoint = ((TableDefinition)table.Database().GetObject(table.IdField)).Endpoint;
+            var endpoint = ((TableDefinition)table.Database().GetColumn(table.IdField)).Endpoint;
             result.Add(endpoint, body);
 
             return result.ToString();
@@ -144,7 +144,7 @@ namespace Devart.Data.FreshBooks
                     foreach (var nestedProperty in nested)
                     {
                         var path = property.Key + "." + nestedProperty.Key;
-                        if (columnsByPath.ContainsKey(path) && columnsByPath[path].IsUpdatable())
+                        if (columnsByPath.ContainsKey(path) && columnsByPath[path].IsUpdatable)
                         {
                             filtered.Add(nestedProperty.Key, nestedProperty.Value);
                         }
@@ -159,7 +159,7 @@ namespace Devart.Data.FreshBooks
                     if (columnsByPath.ContainsKey(property.Key))
                     {
                         var column = columnsByPath[property.Key];
-                        if (column.IsUpdatable() || column.IsInsertable() || column.ColumnName == "lineid")
+                        if (column.IsUpdatable || column.IsFilterable || column.ColumnName == "lineid")
                         {
                             result.Add(property.Key, property.Value);
                         }

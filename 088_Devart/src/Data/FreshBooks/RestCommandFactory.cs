@@ -73,7 +73,7 @@ namespace Devart.Data.FreshBooks
         {
             CompositeIdColumn selectInsert = new CompositeIdColumn(apiInfo, cmdParams);
             BooleanAdapter query = new BooleanAdapter();
-            TableDefinition cApi = (TableDefinition)apiInfo.GetTypeMapper().GetAPI(apiInfo.IdField);
+            TableDefinition cApi = (TableDefinition)apiInfo.Database().GetColumn(apiInfo.IdField);
             IEnumerable<KeyValuePair<ColumnDefinition, int>> parameters = insert.Columns.Select((c, index) => new KeyValuePair<ColumnDefinition, int>((ColumnDefinition)apiInfo.GetTable(c.Name), index));
             
             // Single throws unless exactly one inserted column is the key. The key's value must be
@@ -193,7 +193,7 @@ namespace Devart.Data.FreshBooks
             BooleanAdapter query = new BooleanAdapter();
             SqlBinary where = (SqlBinary)update.Where;
             int query_id = provider.IndexOf(((SqlParameter)where.Right).Name);
-            TableDefinition cApi = (TableDefinition)apiInfo.GetTypeMapper().GetAPI(apiInfo.IdField);
+            TableDefinition cApi = (TableDefinition)apiInfo.Database().GetColumn(apiInfo.IdField);
 
             if (apiInfo.IsPageable)
             {
@@ -293,7 +293,7 @@ namespace Devart.Data.FreshBooks
                 query.Add("accounting/account/" + cmdParams.GetAccountId() + "/");
             }
 
-            TableDefinition cApi = (TableDefinition)apiInfo.GetTypeMapper().GetAPI(apiInfo.IdField);
+            TableDefinition cApi = (TableDefinition)apiInfo.Database().GetColumn(apiInfo.IdField);
             query.Add(cApi.ListName + "/");
             query.AddBooleanColumn(query_id, true);
             if (apiInfo.IsPageable)
@@ -361,7 +361,7 @@ namespace Devart.Data.FreshBooks
         {
             int index = provider.IndexOf(((SqlParameter)statement.Values[parameter.Value]).Name);
 
-            if (parameter.Key.Kind == ColumnKind.Enum)
+            if (parameter.Key.Ordinal == (int)NativeType.Enum)
                 generator.AddArrayPlaceholder(index, parameter.Key, parameter.Key.DisplayName);
             else
                 generator.AddPlaceholder(index, parameter.Key, null);
@@ -377,7 +377,7 @@ namespace Devart.Data.FreshBooks
             generator.Add((placeSymbol) ? "?" : "&");
             generator.Add("per_page=");
             generator.AddValue(100, DbType.String, null);
-            provider.IndexOf(":page", DbType.Int32, null);
+            if (!provider.Contains(":page")) provider.Add(":page", DbType.Int32, null);
             generator.Add("&page=");
             generator.AddPlaceholder(provider.IndexOf(":page"), null, null);
         }
@@ -475,7 +475,7 @@ namespace Devart.Data.FreshBooks
             private DateUtcAdapter BuildLinesUrl(SqlNode where)
             {
                 BooleanAdapter result = new BooleanAdapter();
-                TableDefinition parentTable = (TableDefinition)table.GetTypeMapper().GetAPI(table.IdField);
+                TableDefinition parentTable = (TableDefinition)table.Database().GetColumn(table.IdField);
                 // Conditions are matched on the column's Name, not its ColumnName. Only equalities
                 // count, and inside AND trees the left side is searched first.
                 SqlBinary idCondition = FindCondition(where as SqlBinary, "Id");
@@ -709,7 +709,7 @@ namespace Devart.Data.FreshBooks
 
                 if (condition.Operation == BinaryOperation.Equals)
                 {
-                    Devart.Data.ColumnDefinition column = table.GetTable(((SqlColumn)condition.Left).Name);
+                    Devart.Data.ColumnDefinition column = (Devart.Data.ColumnDefinition)table.GetTable(((SqlColumn)condition.Left).Name);
                     if (column.Name != columnName)
                         return null;
                     return condition;

@@ -132,7 +132,7 @@ namespace Devart.Data.FreshBooksClassic
 				case SqlNodeType.Insert: return new InsertExecutor(this, (SqlInsert)node);
 				case SqlNodeType.Update: return new UpdateExecutor(this, (SqlUpdate)node);
 				default:
-					return base.CreateCommand(node, flag);
+					return base.Execute(node, flag);
 			}
 		}
 

@@ -52,7 +52,7 @@ namespace Devart.Data.FreshBooksClassic
             // The row id is read from the parameters as a string and passed to the delete call.
             string id = (string)this.Result.GetValue(parameters);
 
-            return this.GetConnection().h2(id);
+            return this.GetConnection().SendAndCheckStatus(id);
         }
     }
   }

@@ -47,6 +47,8 @@ namespace Devart.Data.FreshBooksClassic
             }
         }
 
+        internal bool AllowZero { get; set; }
+
         internal bool IsCollection
         {
             get

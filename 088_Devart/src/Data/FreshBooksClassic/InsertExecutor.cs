@@ -53,7 +53,7 @@ namespace Devart.Data.FreshBooksClassic
         protected override IDataRecordReader ReadResult(IParameterCollection parameters)
         {
             // The value returned is the id that the service assigned to the new record.
-            string newId = this.GetConnection().h0((string)this.Result.GetValue(parameters));
+            string newId = this.GetConnection().SendAndReadValue((string)this.Result.GetValue(parameters));
 
             return this.Await<string>(newId);
         }

@@ -88,7 +88,7 @@ namespace Devart.Data.FreshBooksClassic
             // counts as empty here, because "as string" yields null.
             if (value is DBNull || String.IsNullOrEmpty(value as string))
                 return "";
-            XmlNodeInfo metadata = (XmlNodeInfo)column.Metadata;
+            XmlNodeInfo metadata = (XmlNodeInfo)column.GetMetadata();
             JArray item;
             try
             {
@@ -96,7 +96,7 @@ namespace Devart.Data.FreshBooksClassic
             }
             catch
             {
-                throw new FormatException(String.Format("The value of the column {0} has incorrect JSON format.", metadata.GetFreshBooksColumnName()));
+                throw new FormatException(String.Format("The value of the column {0} has incorrect JSON format.", metadata.Name));
             }
             // The value 16 is overwritten by TryParse and never read.
             int res = 16;
@@ -116,27 +116,27 @@ namespace Devart.Data.FreshBooksClassic
             XmlTableInfo tableMetadata;
             // Tables already loaded in the metadata are reused; otherwise the model resolves the
             // table by name.
-            if (meta.GetDatabaseObjectMetadata().Metadata.ContainsObject(meta.LookupKey))
-                tableMetadata = (XmlTableInfo)meta.GetDatabaseObjectMetadata().Metadata.GetObject(meta.LookupKey);
+            if (meta.Table.Metadata.Contains(meta.LookupKey))
+                tableMetadata = (XmlTableInfo)meta.Table.Metadata.GetColumn(meta.LookupKey);
             else
-                tableMetadata = ((FreshBooksModel)meta.GetDatabaseObjectMetadata().Metadata).GetTable(meta.LookupKey);
+                tableMetadata = ((FreshBooksModel)meta.Table.Metadata).GetTable(meta.LookupKey);
             // Every array element must be a JSON object, or the cast throws.
             foreach (JObject arrayNode in item)
             {
 
                 List<KeyValuePair<XmlNodeInfo, object>> arrayItems = new List<KeyValuePair<XmlNodeInfo, object>>();
                 foreach (XmlNodeInfo columnMetadata in tableMetadata.Fields)
-                    if (columnMetadata.GetFreshBooksColumnName() != "Order")
+                    if (columnMetadata.Name != "Order")
                     {
                         // Property names are matched ignoring case, so "Name" and "name" in the
                         // JSON both fill the same field.
-                        JsonToken2 val = arrayNode.GetValue(columnMetadata.GetFreshBooksColumnName(), StringComparison.CurrentCultureIgnoreCase);
+                        JToken val = arrayNode.GetValue(columnMetadata.Name, StringComparison.CurrentCultureIgnoreCase);
                         if (val != null)
                         {
                             string arrVal = null;
                             // Provider type 7 marks a nested array column, rendered recursively
                             // with its own lookup table; such a value must be a JSON array.
-                            if (columnMetadata.ProviderType == 7)
+                            if (columnMetadata.Ordinal == 7)
                                 arrVal = getChildArray(columnMetadata, (JArray)val);
                             else
                                 arrVal = base.FormatValue(((JValue)val).Value, columnMetadata.DbType, (ColumnDefinition)columnMetadata);

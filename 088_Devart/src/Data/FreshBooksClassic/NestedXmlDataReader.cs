@@ -30,7 +30,7 @@ namespace Devart.Data.FreshBooksClassic
       bool fetchAgain = true;
       while (fetchAgain)
       {
-        if (!base.FetchNextPage())
+        if (!base.HasMoreRows())
           break;
 
         RowsRead = 0;

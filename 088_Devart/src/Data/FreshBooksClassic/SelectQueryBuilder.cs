@@ -20,12 +20,12 @@ namespace Devart.Data.FreshBooksClassic
         /// </summary>
         protected override SqlSelect RewriteSelect(SqlSelect source)
         {
-            return SelectRewriteHelper.RewriteSelectWithFallback((FreshBooksModel)this.GetModel(), source, false);
+            return SelectRewriteHelper.RewriteSelectWithFallback((FreshBooksModel)this.GetMetadataSource(), source, false);
         }
 
         protected override SqlSelect RewriteTempSelect(SqlSelect source)
         {
-            return SelectRewriteHelper.RewriteSelectWithFallback((FreshBooksModel)this.GetModel(), source, true);
+            return SelectRewriteHelper.RewriteSelectWithFallback((FreshBooksModel)this.GetMetadataSource(), source, true);
         }
 
         protected override IDataReaderCore BuildSelectCommand(SqlSelect source)
@@ -52,8 +52,8 @@ namespace Devart.Data.FreshBooksClassic
                 // Auto-bill tables carry nested card data, so they need the nested reader; all
                 // other tables use the flat reader.
                 if (((XmlTableInfo)this.TargetTable).IsAutoBill)
-                    return new NestedXmlDataReader(this.CommandId, command, (XmlTableInfo)this.TargetTable, this.GetConnection(), this.CommandTimeout);
-                return new XmlDataReader(this.CommandId, command, (XmlTableInfo)this.TargetTable, this.GetConnection(), this.CommandTimeout);
+                    return new NestedXmlDataReader(this.Result, command, (XmlTableInfo)this.TargetTable, this.GetConnection(), this.ResultMapping);
+                return new XmlDataReader(this.Result, command, (XmlTableInfo)this.TargetTable, this.GetConnection(), this.ResultMapping);
             }
         }
 	}

@@ -104,7 +104,7 @@ namespace Devart.Data.FreshBooksClassic
 
                 // table must be set before the columns are visited, because VisitColumn reads it
                 // when checking filter fields.
-                this.table = (XmlTableInfo)options.GetObject(((SqlTable)result.From).Name);
+                this.table = (XmlTableInfo)options.GetColumn(((SqlTable)result.From).Name);
 
                 for (int i = 0; i < statement.Columns.Count; i++)
                 {

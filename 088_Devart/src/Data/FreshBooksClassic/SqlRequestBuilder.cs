@@ -260,7 +260,7 @@ namespace Devart.Data.FreshBooksClassic {
       /// </summary>
       private void Where(Devart.Data.Expressions.SqlNode node)
       {
-        XmlTableInfo parentcache = (XmlTableInfo)_cache.Database.GetObject(_cache.Prefix);
+        XmlTableInfo parentcache = (XmlTableInfo)_cache.Database.GetColumn(_cache.Prefix);
         Devart.Data.Expressions.SqlBinary otherIDSubNode = FindColumnFilter(node as Devart.Data.Expressions.SqlBinary, "Id");
         Devart.Data.Expressions.SqlBinary parentIDSubNode = FindColumnFilter(node as Devart.Data.Expressions.SqlBinary, parentcache.Name + "Id");
 
@@ -376,7 +376,7 @@ namespace Devart.Data.FreshBooksClassic {
         }
         else if (node.Operation == Devart.Data.Expressions.BinaryOperation.Equals)
         {
-          ColumnDefinition cache = _cache.GetTable(((Devart.Data.Expressions.SqlColumn)node.Left).Name);
+          ColumnDefinition cache = (ColumnDefinition)_cache.GetTable(((Devart.Data.Expressions.SqlColumn)node.Left).Name);
 
           if (cache.Name != ColumnName)
             return null;

@@ -97,7 +97,7 @@ namespace Devart.Data.FreshBooksClassic
         {
             string value = this.Result.GetIdValue(parameters);
 
-            int result = this.GetConnection().h1((string)this.Result.GetValue(parameters), ((XmlTableInfo)this.TargetTable).RowName());
+            int result = this.GetConnection().SendAndCheckStatusFor((string)this.Result.GetValue(parameters), ((XmlTableInfo)this.TargetTable).RowName);
 
             // The value is returned only when h1 reports a nonzero result for this row.
             return result != 0 ? value : null;

@@ -154,9 +154,9 @@ namespace Devart.Data.FreshBooksClassic
       if (!String.IsNullOrEmpty(request.RootName))
         filterValue = request.RootName;
       else if (request.ColumnIndex > -1)
-        filterValue = Convert.ToString(parameters.GetParameter(request.ColumnIndex).Value);
+        filterValue = Convert.ToString(parameters[request.ColumnIndex].Value);
 
-      FetchNextPage();
+      HasMoreRows();
     }
 
     /// <summary>
@@ -326,13 +326,13 @@ namespace Devart.Data.FreshBooksClassic
       XmlTableInfo metadata = null;
       // The lookup table is taken from the metadata if already registered, otherwise requested
       // from the model.
-      if (mc.Table.Metadata.ContainsObject(mc.LookupKey))
-        metadata = (XmlTableInfo)mc.Table.Metadata.GetObject(mc.LookupKey);
+      if (mc.Table.Metadata.Contains(mc.LookupKey))
+        metadata = (XmlTableInfo)mc.Table.Metadata.GetColumn(mc.LookupKey);
       else
         metadata = ((FreshBooksModel)mc.Table.Metadata).GetTable(mc.LookupKey);
 
       using (ElementDataReader reader = new ElementDataReader(metadata, element))
-      while (reader.Read())
+      while (reader.NextResult())
       {
         JObject o = new JObject();
         bool hasData = false;
@@ -359,7 +359,7 @@ namespace Devart.Data.FreshBooksClassic
     internal class ElementDataReader : XmlDataReader
     {
       internal ElementDataReader(XmlTableInfo metadata, XElement element) :
-        base(metadata, ColumnCollectionFactory.Create(metadata.Fields))
+        base(metadata, DataUtilities.BuildColumnDefinitions(metadata.Fields))
       {
         xmlNamespace = element.GetDefaultNamespace().NamespaceName;
         Rows = element.Elements().GetEnumerator();

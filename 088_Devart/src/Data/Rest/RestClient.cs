@@ -85,7 +85,7 @@ namespace Devart.Data.Rest {
 					request.ContentLength = requestStream.Length;
 
 					using (Stream stream = request.GetRequestStream()) {
-						StreamCopier.Copy(requestStream, stream);
+						requestStream.CopyStreamTo(stream);
 					}
 				} else {
 					// Requests without a body still send an explicit zero length.
@@ -105,7 +105,7 @@ namespace Devart.Data.Rest {
 
 					if (result.ContentType != null) {
 						if (result.ContentType.Contains("json") || result.ContentType.Contains("x-javascript")) {
-							string content = GetContent(result);
+							string content = ReadResponseText(result);
 							JToken error = ParseJson(content, false);
 							if (error == null && !string.IsNullOrEmpty(content))
 								errorMessage = content;
@@ -114,7 +114,7 @@ namespace Devart.Data.Rest {
 						}
 
 						if (result.ContentType.Contains("html") || result.ContentType.Contains("text/plain")) {
-							string content = GetContent(result);
+							string content = ReadResponseText(result);
 							if (!string.IsNullOrEmpty(content))
 								errorMessage = content;
 
@@ -122,7 +122,7 @@ namespace Devart.Data.Rest {
 						}
 
 						if (result.ContentType.Contains("xml")) {
-							XDocument xml = GetXml(result, true);
+							XDocument xml = LoadXmlResponse(result, true);
 							throw new RestException2(errorMessage, wex, result.StatusCode, xml);
 						}
 					}
@@ -139,7 +139,7 @@ namespace Devart.Data.Rest {
 		/// {"status":"ok"}, and other text gives {"status": text}.
 		/// </summary>
 		public JObject ReadObject(HttpWebResponse response, bool throwIfNull = true) {
-			string input = GetContent(response).Trim();
+			string input = ReadResponseText(response).Trim();
 
 			JObject result = ParseAs<JObject>(input, throwIfNull, (value) => JObject.Parse(value));
 			if (result == null && !throwIfNull) {
@@ -171,7 +171,7 @@ namespace Devart.Data.Rest {
 		}
 
 		private A ParseAs<A>(HttpWebResponse response, bool throwIfNull, Func<string, A> parseAuto) where A: JToken  {
-			string content = GetContent(response);
+			string content = ReadResponseText(response);
 			return ParseAs<A>(content, throwIfNull, parseAuto);
 		}
 

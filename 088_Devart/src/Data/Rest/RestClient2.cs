@@ -20,7 +20,7 @@ namespace Devart.Data.Rest
             // An empty or null content type defaults to XML in UTF-8.
             contentType = String.IsNullOrEmpty(contentType) ? "application/xml;charset=utf-8" : contentType;
 
-            HttpWebRequest httpWebRequest = this.a(url, method, contentType, "application/xml", headers, timeoutMs);
+            HttpWebRequest httpWebRequest = CreateRequest(url, method, contentType, "application/xml", headers, timeoutMs);
 
             if (authInfo != null)
                 authInfo.Apply(httpWebRequest);
@@ -37,7 +37,7 @@ namespace Devart.Data.Rest
    
                     using (Stream stream = httpWebRequest.GetRequestStream())
                     {
-                        StreamCopier.a(requestStream, stream);
+                        requestStream.CopyStreamTo(stream);
                     }
                 }
 
@@ -61,12 +61,12 @@ namespace Devart.Data.Rest
 
                         if (webResponse.ContentType != null && webResponse.ContentType.Contains("xml"))
                         {
-                            XDocument webResponseXml = this.d(webResponse, true);
+                            XDocument webResponseXml = LoadXmlResponse(webResponse, true);
                             throw new RestException2(messageText, webException, webResponse.StatusCode, webResponseXml);
                         }
                         else if (webResponse.ContentType != null && webResponse.ContentType.Contains("html"))
                         {
-                            string webResponseText = ((RestClientBase)this).a(webResponse);
+                            string webResponseText = ReadResponseText(webResponse);
                             if (!string.IsNullOrEmpty(webResponseText))
                                 messageText = webResponseText;
                             throw new RestException2(messageText, webException, webResponse.StatusCode, null);
@@ -86,14 +86,14 @@ namespace Devart.Data.Rest
         {
             HttpWebResponse response = SendWebRequest(url, method, requestStream, null, headers, authInfo, timeoutMs);
 
-            return this.d(response, true);
+            return LoadXmlResponse(response, true);
         }
 
         public XDocument GetXml(string url, string method, IRestRequestFilter authInfo = null, int? timeoutMs = null)
         {
             HttpWebResponse response = SendWebRequest(url, method, null, null, null, authInfo, timeoutMs);
 
-            return this.d(response, true);
+            return LoadXmlResponse(response, true);
         }
 
         public bool SendNoContent(string url, string method, IRestRequestFilter authInfo = null)

@@ -626,7 +626,7 @@ namespace Devart.Data.FreshBooksClassic
         {
             // Built straight from CreateObjectInstance, so it is not registered in the cache. Its
             // name is set by hand because AddObject is bypassed.
-            var contact = ((XmlTableInfo)CreateObjectInstance());
+            var contact = ((XmlTableInfo)CreateDefinition());
             contact.Name = "Contact";
             contact.RowName = "contact";
             contact.IsUpdatable = false;
@@ -648,7 +648,7 @@ namespace Devart.Data.FreshBooksClassic
 
         private void AddLineObject()
         {
-            XmlTableInfo line = (XmlTableInfo)CreateObjectInstance();
+            XmlTableInfo line = (XmlTableInfo)CreateDefinition();
             line.Name = "Line";
             line.RowName = "line";
             line.IsUpdatable = false;
@@ -760,7 +760,7 @@ namespace Devart.Data.FreshBooksClassic
         /// </summary>
         private void AddParentRelations(SchemaObjectCache cache, EntityDefinition obj)
         {
-            var references = cache.GetAllObjects().Where(other => other.Name != obj.Name);
+            var references = cache.GetNames().Where(other => other.Name != obj.Name);
             // Only names ending in "Id" are tried, so a field like
             // "GatewayTransaction_ReferenceId" is checked too but links only if some table's Id
             // uses element "reference_id".
@@ -770,13 +770,13 @@ namespace Devart.Data.FreshBooksClassic
                 // SingleOrDefault throws when two other tables share the same Id element name, so
                 // each key element name such as "line_id" must stay unique among tables built by
                 // this cache.
-                var reference = references.SingleOrDefault(other => other.ContainsField("Id") && ((XmlNodeInfo)other.GetField("Id")).ElementName == ((XmlNodeInfo)key).ElementName);
+                var reference = references.SingleOrDefault(other => other.HasTable("Id") && ((XmlNodeInfo)other.GetTable("Id")).ElementName == ((XmlNodeInfo)key).ElementName);
                 if (reference != null)
                 {
                     var prop = obj.AddUniqueKey(reference.Name);
-                    prop.Column = key;
-                    prop.RelatedTable = reference.Name;
-                    prop.RelatedColumn = "Id";
+                    prop.ReferencedTable = key;
+                    prop.ParentColumn = reference.Name;
+                    prop.ReferencedColumn = "Id";
                 }
             }
 
@@ -786,9 +786,9 @@ namespace Devart.Data.FreshBooksClassic
             if (obj.Name == "Client" || obj.Name == "Invoice" || obj.Name == "Estimate")
             {
                 var prop = obj.AddUniqueKey("Language");
-                prop.Column = obj.GetTable("Language");
-                prop.RelatedTable = "Language";
-                prop.RelatedColumn = "Code";
+                prop.ReferencedTable = obj.GetTable("Language");
+                prop.ParentColumn = "Language";
+                prop.ReferencedColumn = "Code";
             }
         }
 
@@ -801,19 +801,19 @@ namespace Devart.Data.FreshBooksClassic
             if (obj.Name == "Language")
             {
                 var prop = obj.AddIndex("Client");
-                prop.Column = obj.GetTable("Code");
-                prop.RelatedTable = "Client";
-                prop.RelatedColumn = "Language";
+                prop.ReferencedTable = obj.GetTable("Code");
+                prop.ParentColumn = "Client";
+                prop.ReferencedColumn = "Language";
 
                 prop = obj.AddIndex("Invoice");
-                prop.Column = obj.GetTable("Code");
-                prop.RelatedTable = "Invoice";
-                prop.RelatedColumn = "Language";
+                prop.ReferencedTable = obj.GetTable("Code");
+                prop.ParentColumn = "Invoice";
+                prop.ReferencedColumn = "Language";
 
                 prop = obj.AddIndex("Estimate");
-                prop.Column = obj.GetTable("Code");
-                prop.RelatedTable = "Estimate";
-                prop.RelatedColumn = "Language";
+                prop.ReferencedTable = obj.GetTable("Code");
+                prop.ParentColumn = "Estimate";
+                prop.ReferencedColumn = "Language";
             }
             else
             {
@@ -827,14 +827,14 @@ namespace Devart.Data.FreshBooksClassic
                 // and TimeEntry. This matches on field name, while parent links match on element
                 // name, so the two sets can differ.
                 var fkName = obj.Name + "Id";
-                var refs = cache.GetAllObjects().Where(other => other.Name != obj.Name && other.ContainsField(fkName));
+                var refs = cache.GetNames().Where(other => other.Name != obj.Name && other.HasTable(fkName));
 
                 foreach (var reference in refs)
                 {
                     var prop = obj.AddIndex(reference.Name);
-                    prop.Column = key;
-                    prop.RelatedTable = reference.Name;
-                    prop.RelatedColumn = fkName;
+                    prop.ReferencedTable = key;
+                    prop.ParentColumn = reference.Name;
+                    prop.ReferencedColumn = fkName;
                 }
             }
         }
@@ -846,16 +846,16 @@ namespace Devart.Data.FreshBooksClassic
             string[] values = list.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (values.Length > 0)
             {
-                var items = new VirtualListItem[values.Length];
+                var items = new NamedValue[values.Length];
                 for (int i = 0; i < values.Length; i++)
                 {
-                    items[i] = new VirtualListItem();
-                    items[i].Text = values[i];
+                    items[i] = new NamedValue();
+                    items[i].Name = values[i];
                     items[i].Value = values[i];
                 }
 
-                field.HasAllowedValues = true;
-                field.AllowedValues = items;
+                field.IsIdentity = true;
+                field.Columns = items;
             }
         }
 

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Devart.Shell;
+using FreshBooksService;
+using Xunit;
+
+namespace Tests
+{
+  // The FreshBooks provider (088, Devart.Data.FreshBooks, its JSON API: API Version=Alpha) as a caller uses it through
+  // ADO.NET, against the accounting service stand-in (stubs/FreshBooksService) on 127.0.0.1, named by the Server setting.
+  public class FreshBooksProviderTests : IDisposable
+  {
+    readonly int port = 19000 + new Random().Next(1000);
+    readonly AccountingService service;
+
+    public FreshBooksProviderTests()
+    {
+      service = new AccountingService(port, "acc1");
+      service.AddList("users/clients", "clients", "client");
+      service.Records("users/clients").Add(new Dictionary<string, object> { { "id", 1 }, { "email", "ann@example.com" }, { "organization", "Ann Ltd" }, { "vis_state", 0 } });
+      service.Records("users/clients").Add(new Dictionary<string, object> { { "id", 2 }, { "email", "bob@example.com" }, { "organization", "Bob Inc" }, { "vis_state", 0 } });
+    }
+
+    public void Dispose()
+    {
+      service.Dispose();
+    }
+
+    IDbConnection Connect()
+    {
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.FreshBooks.FreshBooksConnection2", true);
+      var connection = (IDbConnection)Activator.CreateInstance(type, "Server=http://127.0.0.1:" + port + ";API Version=Alpha;Access Token=t");
+      connection.Open();
+      return connection;
+    }
+
+    [Fact]
+    public void ListsItsTables()
+    {
+      using (var connection = (System.Data.Common.DbConnection)Connect())
+      {
+        DataTable tables = connection.GetSchema("Tables");
+        Assert.Contains(tables.Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "Client") >= 0);
+      }
+    }
+
+    [Fact]
+    public void SelectWithFilterReadsTheMatchingClient()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Id, Organization FROM Client WHERE Email = 'bob@example.com'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Bob Inc", reader.GetString(1));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
+    [Fact]
+    public void InsertUpdateAndDeleteChangeTheServiceRecords()
+    {
+      List<Dictionary<string, object>> clients = service.Records("users/clients");
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO Client (Email, Organization) VALUES ('cy@example.com', 'Cy Co')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Dictionary<string, object> cy = clients.Single(r => (string)r["email"] == "cy@example.com");
+        Assert.Equal(3L, Convert.ToInt64(cy["id"]));
+
+        command.CommandText = "UPDATE Client SET Organization = 'Cy Corp' WHERE Id = 3";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Cy Corp", cy["organization"]);
+
+        command.CommandText = "DELETE FROM Client WHERE Id = 1";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal(1, Convert.ToInt32(clients[0]["vis_state"]));
+      }
+    }
+  }
+}
