@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Xml.Linq;
 using Devart.Shell;
 using FreshBooksService;
 using Xunit;
@@ -21,6 +22,8 @@ namespace Tests
       service.AddList("users/clients", "clients", "client");
       service.Records("users/clients").Add(new Dictionary<string, object> { { "id", 1 }, { "email", "ann@example.com" }, { "organization", "Ann Ltd" }, { "vis_state", 0 } });
       service.Records("users/clients").Add(new Dictionary<string, object> { { "id", 2 }, { "email", "bob@example.com" }, { "organization", "Bob Inc" }, { "vis_state", 0 } });
+      service.Rows("client").Add(XElement.Parse("<client><client_id>1</client_id><email>ann@example.com</email><organization>Ann Ltd</organization></client>"));
+      service.Rows("client").Add(XElement.Parse("<client><client_id>2</client_id><email>bob@example.com</email><organization>Bob Inc</organization></client>"));
     }
 
     public void Dispose()
@@ -28,10 +31,10 @@ namespace Tests
       service.Dispose();
     }
 
-    IDbConnection Connect()
+    IDbConnection Connect(string api = "API Version=Alpha;Access Token=t")
     {
       Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.FreshBooks.FreshBooksConnection2", true);
-      var connection = (IDbConnection)Activator.CreateInstance(type, "Server=http://127.0.0.1:" + port + ";API Version=Alpha;Access Token=t");
+      var connection = (IDbConnection)Activator.CreateInstance(type, "Server=http://127.0.0.1:" + port + "/;" + api);
       connection.Open();
       return connection;
     }
@@ -81,6 +84,35 @@ namespace Tests
         command.CommandText = "DELETE FROM Client WHERE Id = 1";
         Assert.Equal(1, command.ExecuteNonQuery());
         Assert.Equal(1, Convert.ToInt32(clients[0]["vis_state"]));
+      }
+    }
+
+    // The classic XML API (the default API version) selects with a filter, inserts, updates and deletes.
+    [Fact]
+    public void ClassicApiSelectsInsertsUpdatesAndDeletes()
+    {
+      List<XElement> clients = service.Rows("client");
+      using (IDbConnection connection = Connect("Authentication Token=t"))
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Id, Organization FROM Client WHERE Email = 'bob@example.com'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Bob Inc", reader.GetString(1));
+          Assert.False(reader.Read());
+        }
+        command.CommandText = "INSERT INTO Client (Email, Organization) VALUES ('cy@example.com', 'Cy Co')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Cy Co", (string)clients.Single(r => (string)r.Element("client_id") == "3").Element("organization"));
+
+        command.CommandText = "UPDATE Client SET Organization = 'Cy Corp' WHERE Id = '3'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Cy Corp", (string)clients[2].Element("organization"));
+
+        command.CommandText = "DELETE FROM Client WHERE Id = '1'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal(new[] { "2", "3" }, clients.Select(r => (string)r.Element("client_id")));
       }
     }
   }

@@ -6,6 +6,10 @@
 // {entity: {fields}} (stored under the next id), PUT "{list}/{id}" (the fields merged into the record) and DELETE
 // "{list}/{id}". A list answers {"response": {"result": {list entity: [...], "page": p, "pages": n}}}, a record
 // {"response": {"result": {entity: {...}}}}, an error {"response": {"errors": [{"errno": n, "message": text}]}}.
+// The classic XML API (088 ClassicConnection, SqlRequestBuilder, XmlDataReader): POST "api/2.1/xml-in" with
+// <request method="row.list|get|create|update|delete">: a list answers one page of the rows whose elements equal the
+// request's filter elements (<rows page per_page pages total><row>...</row></rows>), get the row of the id element
+// "row_id", create the new id, update, delete and any other call (system.current) the status; an unknown id answers status "fail" with its error.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +17,7 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Web.Script.Serialization;
+using System.Xml.Linq;
 
 namespace FreshBooksService
 {
@@ -23,6 +28,8 @@ namespace FreshBooksService
     private readonly Dictionary<string, string[]> lists = new Dictionary<string, string[]>();
     private readonly Dictionary<string, List<Dictionary<string, object>>> records = new Dictionary<string, List<Dictionary<string, object>>>();
     private readonly JavaScriptSerializer json = new JavaScriptSerializer();
+    private readonly Dictionary<string, List<XElement>> rows = new Dictionary<string, List<XElement>>();
+    private static readonly XNamespace api = "http://www.freshbooks.com/api/";
 
     public AccountingService(int port, string accountId)
     {
@@ -45,6 +52,17 @@ namespace FreshBooksService
       return records[list];
     }
 
+    /// <summary>The rows of the classic API's kind ("client"), as the service holds them now: elements named by their fields.</summary>
+    public List<XElement> Rows(string row)
+    {
+      lock (rows)
+      {
+        if (!rows.ContainsKey(row))
+          rows[row] = new List<XElement>();
+        return rows[row];
+      }
+    }
+
     private void Serve()
     {
       while (listener.IsListening)
@@ -53,7 +71,7 @@ namespace FreshBooksService
         try { context = listener.GetContext(); }
         catch (Exception) { return; }
         string body;
-        try { body = Answer(context.Request, context.Response); }
+        try { body = context.Request.Url.AbsolutePath.Trim('/') == "api/2.1/xml-in" ? Classic(XElement.Load(context.Request.InputStream)) : Answer(context.Request, context.Response); }
         catch (Exception e) { context.Response.StatusCode = 400; body = Error(e.Message); }
         byte[] data = Encoding.UTF8.GetBytes(body);
         context.Response.ContentType = "application/json";
@@ -118,6 +136,47 @@ namespace FreshBooksService
       var found = rows.Where(r => search.All(s => s.Value.Contains(r.ContainsKey(s.Key) ? Text(r[s.Key]) : ""))).ToList();
       var result = new Dictionary<string, object> { { listEntity, found.Skip((page - 1) * perPage).Take(perPage).ToList() }, { "page", page }, { "pages", Math.Max(1, (found.Count + perPage - 1) / perPage) } };
       return json.Serialize(new { response = new { result } });
+    }
+
+    private string Classic(XElement request)
+    {
+      string[] method = ((string)request.Attribute("method")).Split('.');
+      List<XElement> list = Rows(method[0]);
+      string key = method[0] + "_id";
+      XElement answer = new XElement(api + "response", new XAttribute("status", "ok"));
+      lock (list)
+      {
+        string id = (string)request.Element(key) ?? (string)request.Element(method[0])?.Element(key);
+        XElement row = list.FirstOrDefault(r => (string)r.Element(key) == id);
+        if (id != null && row == null && method[1] != "create")
+          return new XElement(api + "response", new XAttribute("status", "fail"), new XElement(api + "error", method[0] + " not found."), new XElement(api + "code", "40010"), new XElement(api + "field", key)).ToString();
+        switch (method[1])
+        {
+          case "list":
+            var filters = request.Elements().Where(e => e.Name != "page" && e.Name != "per_page").ToList();
+            var found = list.Where(r => filters.All(f => (string)r.Element(f.Name) == f.Value)).ToList();
+            int perPage = (int?)request.Element("per_page") ?? 25, page = (int?)request.Element("page") ?? 1;
+            answer.Add(new XElement(api + method[0] + "s", new XAttribute("page", page), new XAttribute("per_page", perPage), new XAttribute("pages", Math.Max(1, (found.Count + perPage - 1) / perPage)), new XAttribute("total", found.Count),
+              found.Skip((page - 1) * perPage).Take(perPage).Select(r => new XElement(api + method[0], r.Elements().Select(e => new XElement(api + e.Name.LocalName, e.Value))))));
+            break;
+          case "get":
+            answer.Add(new XElement(api + method[0], row.Elements().Select(e => new XElement(api + e.Name.LocalName, e.Value))));
+            break;
+          case "create":
+            row = new XElement(method[0], new XElement(key, list.Select(r => (int)r.Element(key)).DefaultIfEmpty().Max() + 1));
+            list.Add(row);
+            answer.Add(new XElement(api + key, (string)row.Element(key)));
+            goto case "update";
+          case "update":
+            foreach (XElement field in request.Element(method[0]).Elements().Where(e => e.Name != key))
+              row.SetElementValue(field.Name, field.Value);
+            break;
+          case "delete":
+            list.Remove(row);
+            break;
+        }
+      }
+      return answer.ToString();
     }
 
     private string Result(string entity, Dictionary<string, object> record)

@@ -363,7 +363,7 @@ namespace Devart.Data.FreshBooksClassic
             var quantity = CreateField(item, "Quantity", "quantity", NativeType.Decimal, false, false, false);
             // Quantity defaults to "1" and Rate to "0"; HasDefaultValue is set again after
             // CreateField, where a nullable field would have left it false.
-            quantity.HasDefault = true;
+            quantity.IsForeignKey = true;
             quantity.DefaultValue = "1";
             CreateField(item, "Folder", "folder", NativeType.String, false, true, true);
             CreateField(item, "Inventory", "inventory", NativeType.Decimal, false, false, false);
@@ -381,7 +381,7 @@ namespace Devart.Data.FreshBooksClassic
             // Language is keyed by Code, not by a CreateKeyField "Id", which is why the relation
             // methods treat it separately.
             code.IsPrimaryKey = true;
-            code.IsNullable = false;
+            code.IsIndexed = false;
 
             CreateField(language, "Name", "name", NativeType.String, false, false, false);
         }
@@ -420,7 +420,7 @@ namespace Devart.Data.FreshBooksClassic
             CreateField(project, "Name", "name", NativeType.String, true, false, false);
             CreateField(project, "Description", "description", NativeType.String, false, false, false);
             var rate = CreateField(project, "Rate", "rate", NativeType.Decimal, false, false, false);
-            rate.HasDefault = true;
+            rate.IsForeignKey = true;
             rate.DefaultValue = "0";
             var billMethod = CreateField(project, "BillMethod", "bill_method", NativeType.String, true, false, false);
             SetAllowedValues(billMethod, "task-rate,flat-rate,project-rate,staff-rate");
@@ -487,15 +487,15 @@ namespace Devart.Data.FreshBooksClassic
             // Every autobill card field is flagged HasDefaultValue, so the nested autobill block
             // is only written when values are set.
             var gatewayName = CreateField(recurring, "Autobill_GatewayName", "autobill.gateway_name", NativeType.String, false, false, false);
-            gatewayName.HasDefault = true;
+            gatewayName.IsForeignKey = true;
             var card_number = CreateField(recurring, "Autobill_Card_Number", "autobill.card.number", NativeType.String, false, false, false);
-            card_number.HasDefault = true;
+            card_number.IsForeignKey = true;
             var card_name = CreateField(recurring, "Autobill_Card_Name", "autobill.card.name", NativeType.String, false, false, false);
-            card_name.HasDefault = true;
+            card_name.IsForeignKey = true;
             var card_expiration_month = CreateField(recurring, "Autobill_Card_Expiration_Month", "autobill.card.expiration.month", NativeType.String, false, false, false);
-            card_expiration_month.HasDefault = true;
+            card_expiration_month.IsForeignKey = true;
             var card_expiration_year = CreateField(recurring, "Autobill_Card_Expiration_Year", "autobill.card.expiration.year", NativeType.String, false, false, false);
-            card_expiration_year.HasDefault = true;
+            card_expiration_year.IsForeignKey = true;
             var lines = CreateField(recurring, "Lines", "lines", NativeType.Array, false, false, false);
             lines.LookupKey = "RecurringLine";
         }
@@ -685,8 +685,8 @@ namespace Devart.Data.FreshBooksClassic
             col.IsFilterable = false;
             col.IsUpdatable = false;
             col.IsComputed = false;
-            col.IsNotNull = false;
-            col.IsNullable = false;
+            col.IsAutoIncrement = false;
+            col.IsIndexed = false;
             col.IsSearchable = true;
             col.Size = 11;
             col.IsCollection = true;
@@ -728,13 +728,13 @@ namespace Devart.Data.FreshBooksClassic
             // be supplied on create but never changed afterwards.
             col.IsFilterable = !readOnly || required;
             col.IsUpdatable = !readOnly;
-            col.IsNotNull = required;
+            col.IsAutoIncrement = required;
             if (required)
-                col.IsNullable = false;
+                col.IsIndexed = false;
             else
             {
-                col.IsNullable = nullable;
-                col.HasDefault = !nullable;
+                col.IsIndexed = nullable;
+                col.IsForeignKey = !nullable;
             }
             col.IsSearchable = filterable;
             col.IsComputed = false;
