@@ -87,6 +87,27 @@ namespace Tests
       }
     }
 
+    [Fact]
+    public void LineIsWrittenIntoItsInvoiceAndReadBack()
+    {
+      service.AddList("invoices/invoices", "invoices", "invoice");
+      service.Records("invoices/invoices").Add(new Dictionary<string, object> { { "id", 5 }, { "vis_state", 0 } });
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO InvoiceLine (InvoiceId, Name) VALUES (5, 'Work')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        var line = (IDictionary<string, object>)((System.Collections.IList)service.Records("invoices/invoices")[0]["lines"])[0];
+        Assert.Equal("Work", line["name"]);
+        command.CommandText = "SELECT Name FROM InvoiceLine";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Work", reader.GetString(0));
+        }
+      }
+    }
+
     // The classic XML API (the default API version) selects with a filter, inserts, updates and deletes.
     [Fact]
     public void ClassicApiSelectsInsertsUpdatesAndDeletes()

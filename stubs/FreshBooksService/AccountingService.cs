@@ -2,7 +2,8 @@
 // 127.0.0.1 at the port it is given, the calls that the FreshBooks provider (088 FreshBooksConnection,
 // RestCommandFactory, 000_Core RestDataReader) makes: GET "auth/api/v1/users/me" (the signed-in user's business and
 // its account id), GET "accounting/account/{account}/{list}?search[field]=value&per_page=n&page=p" (one page of the
-// list's records whose fields equal the search values) and ".../{list}/{id}" (one record), POST "{list}" with
+// list's records whose fields equal the search values, the active ones unless vis_state is searched),
+// ".../{list}/{id}" (one record) and ".../{list}/{id}/lines" (its lines), POST "{list}" with
 // {entity: {fields}} (stored under the next id), PUT "{list}/{id}" (the fields merged into the record) and DELETE
 // "{list}/{id}". A list answers {"response": {"result": {list entity: [...], "page": p, "pages": n}}}, a record
 // {"response": {"result": {entity: {...}}}}, an error {"response": {"errors": [{"errno": n, "message": text}]}}.
@@ -93,6 +94,9 @@ namespace FreshBooksService
         return Error("The requested resource was not found.");
       }
       string id = path.Length > prefix.Length + list.Length ? path.Substring(prefix.Length + list.Length + 1) : null;
+      bool lines = id != null && id.EndsWith("/lines");
+      if (lines)
+        id = id.Substring(0, id.Length - 6);
       List<Dictionary<string, object>> rows = records[list];
       string entity = lists[list][1];
       lock (rows)
@@ -103,6 +107,8 @@ namespace FreshBooksService
           response.StatusCode = 404;
           return Error("The requested resource was not found.");
         }
+        if (lines)
+          return Result("lines", record.ContainsKey("lines") ? record["lines"] : new object[0]);
         if (request.HttpMethod == "GET" && id == null)
           return Page(rows, lists[list][0], request.QueryString);
         if (request.HttpMethod == "DELETE")
@@ -179,7 +185,7 @@ namespace FreshBooksService
       return answer.ToString();
     }
 
-    private string Result(string entity, Dictionary<string, object> record)
+    private string Result(string entity, object record)
     {
       return json.Serialize(new { response = new { result = new Dictionary<string, object> { { entity, record } } } });
     }
