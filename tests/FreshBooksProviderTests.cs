@@ -88,7 +88,7 @@ namespace Tests
     }
 
     [Fact]
-    public void LineIsWrittenIntoItsInvoiceAndReadBack()
+    public void LineIsWrittenIntoItsInvoiceReadUpdatedAndDeleted()
     {
       service.AddList("invoices/invoices", "invoices", "invoice");
       service.Records("invoices/invoices").Add(new Dictionary<string, object> { { "id", 5 }, { "vis_state", 0 } });
@@ -105,6 +105,12 @@ namespace Tests
           Assert.True(reader.Read());
           Assert.Equal("Work", reader.GetString(0));
         }
+        command.CommandText = "UPDATE InvoiceLine SET Name = 'Design' WHERE Id = '5-1'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Design", ((IDictionary<string, object>)((System.Collections.IList)service.Records("invoices/invoices")[0]["lines"])[0])["name"]);
+        command.CommandText = "DELETE FROM InvoiceLine WHERE Id = '5-1'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Empty((System.Collections.IList)service.Records("invoices/invoices")[0]["lines"]);
       }
     }
 

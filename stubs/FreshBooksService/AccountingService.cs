@@ -126,6 +126,11 @@ namespace FreshBooksService
           }
           foreach (KeyValuePair<string, object> field in fields.Where(f => f.Key != "id"))
             record[field.Key] = field.Value;
+          // The service numbers a record's lines: a line written without a lineid takes the next one.
+          var lineList = record.ContainsKey("lines") ? (record["lines"] as System.Collections.IEnumerable)?.Cast<Dictionary<string, object>>().ToList() : null;
+          foreach (Dictionary<string, object> line in lineList ?? new List<Dictionary<string, object>>())
+            if (!line.ContainsKey("lineid"))
+              line["lineid"] = lineList.Where(l => l.ContainsKey("lineid")).Select(l => Convert.ToInt32(l["lineid"])).DefaultIfEmpty().Max() + 1;
         }
         return Result(entity, record);
       }
