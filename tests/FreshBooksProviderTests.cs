@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Xml.Linq;
+using Devart.Shell;
+using FreshBooksService;
+using Xunit;
+
+namespace Tests
+{
+  // The FreshBooks provider (088, Devart.Data.FreshBooks, its JSON API: API Version=Alpha) as a caller uses it through
+  // ADO.NET, against the accounting service stand-in (stubs/FreshBooksService) on 127.0.0.1, named by the Server setting.
+  public class FreshBooksProviderTests : IDisposable
+  {
+    readonly int port = 19000 + new Random().Next(1000);
+    readonly AccountingService service;
+
+    public FreshBooksProviderTests()
+    {
+      service = new AccountingService(port, "acc1");
+      service.AddList("users/clients", "clients", "client");
+      service.Records("users/clients").Add(new Dictionary<string, object> { { "id", 1 }, { "email", "ann@example.com" }, { "organization", "Ann Ltd" }, { "vis_state", 0 } });
+      service.Records("users/clients").Add(new Dictionary<string, object> { { "id", 2 }, { "email", "bob@example.com" }, { "organization", "Bob Inc" }, { "vis_state", 0 } });
+      service.Rows("client").Add(XElement.Parse("<client><client_id>1</client_id><email>ann@example.com</email><organization>Ann Ltd</organization></client>"));
+      service.Rows("client").Add(XElement.Parse("<client><client_id>2</client_id><email>bob@example.com</email><organization>Bob Inc</organization></client>"));
+    }
+
+    public void Dispose()
+    {
+      service.Dispose();
+    }
+
+    IDbConnection Connect(string api = "API Version=Alpha;Access Token=t")
+    {
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.FreshBooks.FreshBooksConnection2", true);
+      var connection = (IDbConnection)Activator.CreateInstance(type, "Server=http://127.0.0.1:" + port + "/;" + api);
+      connection.Open();
+      return connection;
+    }
+
+    [Fact]
+    public void ListsItsTables()
+    {
+      using (var connection = (System.Data.Common.DbConnection)Connect())
+      {
+        DataTable tables = connection.GetSchema("Tables");
+        Assert.Contains(tables.Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "Client") >= 0);
+      }
+    }
+
+    [Fact]
+    public void SelectWithFilterReadsTheMatchingClient()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Id, Organization FROM Client WHERE Email = 'bob@example.com'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Bob Inc", reader.GetString(1));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
+    [Fact]
+    public void InsertUpdateAndDeleteChangeTheServiceRecords()
+    {
+      List<Dictionary<string, object>> clients = service.Records("users/clients");
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO Client (Email, Organization) VALUES ('cy@example.com', 'Cy Co')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Dictionary<string, object> cy = clients.Single(r => (string)r["email"] == "cy@example.com");
+        Assert.Equal(3L, Convert.ToInt64(cy["id"]));
+
+        command.CommandText = "UPDATE Client SET Organization = 'Cy Corp' WHERE Id = 3";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Cy Corp", cy["organization"]);
+
+        command.CommandText = "DELETE FROM Client WHERE Id = 1";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal(1, Convert.ToInt32(clients[0]["vis_state"]));
+      }
+    }
+
+    [Fact]
+    public void LineIsWrittenIntoItsInvoiceReadUpdatedAndDeleted()
+    {
+      service.AddList("invoices/invoices", "invoices", "invoice");
+      service.Records("invoices/invoices").Add(new Dictionary<string, object> { { "id", 5 }, { "vis_state", 0 } });
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO InvoiceLine (InvoiceId, Name) VALUES (5, 'Work')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        var line = (IDictionary<string, object>)((System.Collections.IList)service.Records("invoices/invoices")[0]["lines"])[0];
+        Assert.Equal("Work", line["name"]);
+        command.CommandText = "SELECT Name FROM InvoiceLine";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Work", reader.GetString(0));
+        }
+        command.CommandText = "UPDATE InvoiceLine SET Name = 'Design' WHERE Id = '5-1'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Design", ((IDictionary<string, object>)((System.Collections.IList)service.Records("invoices/invoices")[0]["lines"])[0])["name"]);
+        command.CommandText = "DELETE FROM InvoiceLine WHERE Id = '5-1'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Empty((System.Collections.IList)service.Records("invoices/invoices")[0]["lines"]);
+      }
+    }
+
+    // The classic XML API (the default API version) selects with a filter, inserts, updates and deletes.
+    [Fact]
+    public void ClassicApiSelectsInsertsUpdatesAndDeletes()
+    {
+      List<XElement> clients = service.Rows("client");
+      using (IDbConnection connection = Connect("Authentication Token=t"))
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Id, Organization FROM Client WHERE Email = 'bob@example.com'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Bob Inc", reader.GetString(1));
+          Assert.False(reader.Read());
+        }
+        command.CommandText = "INSERT INTO Client (Email, Organization) VALUES ('cy@example.com', 'Cy Co')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Cy Co", (string)clients.Single(r => (string)r.Element("client_id") == "3").Element("organization"));
+
+        command.CommandText = "UPDATE Client SET Organization = 'Cy Corp' WHERE Id = '3'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Cy Corp", (string)clients[2].Element("organization"));
+
+        command.CommandText = "DELETE FROM Client WHERE Id = '1'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal(new[] { "2", "3" }, clients.Select(r => (string)r.Element("client_id")));
+      }
+    }
+  }
+}
