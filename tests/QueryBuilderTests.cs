@@ -286,7 +286,7 @@ namespace Tests
       object names = new Names();
       object factory = new Fake((IMethodCallMessage call) =>
         call.MethodName != "CreateObject" ? null : (string)call.Args[0] == "LanguageService" ? language : (string)call.Args[0] == "SchemaObjectNameConverter" ? names
-        : (string)call.Args[0] == "Operators" ? new Operators() : null, typeof(IDatabaseProviderObjectFactory)).GetTransparentProxy();
+        : (string)call.Args[0] == "Operators" ? new Operators() : (string)call.Args[0] == "SqlGenerator" ? new Generator() : null, typeof(IDatabaseProviderObjectFactory)).GetTransparentProxy();
       return (IDataConnectionSupport)new Fake((IMethodCallMessage call) =>
         call.MethodName == "get_Factory" ? factory : call.MethodName != "CreateObjectByType" ? null : tables.ContainsKey((string)call.Args[0]) ? tables[(string)call.Args[0]]
         : (bool)call.Args[3] ? (object)new MessageException("No table " + call.Args[0]) : null, typeof(IDataConnectionSupport)).GetTransparentProxy();
@@ -345,6 +345,44 @@ namespace Tests
       Assert.Equal("SELECT Customers.Name, SUM(o.Total) AS Spent FROM Customers Left Outer Join Orders o ON Customers.Id = o.CustomerId"
         + " WHERE Customers.Country = 'DE' OR o.Total > 100 GROUP BY Customers.Name ORDER BY Spent Desc", Sql(statement));
       Assert.Throws<AnalyzerException>(() => read(SelectClauseType.WhereList, "Spent > 1"));
+    }
+
+    [Fact]
+    public void Actions_AddTwoTablesAJoinColumnsACriterionAndASort_IntoTheBuildersSqlText_WithUndoAndRedo()
+    {
+      QueryBuilderControl builder = new QueryBuilderControl(null) { ConnectionSupport = Connection() };
+      Func<ISelectStatementUndoUnit, HResult> run = action => action.Do(builder.UndoManager);
+      SelectStatement statement = builder.CurrentSelectStatement;
+      int changes = 0;
+      statement.Changed += (s, e) => changes++;
+
+      Assert.Equal(HResult.OK, run(new Devart.SytaTor.QueryBuilder.Action<IDbObject>(ActionType.Insert, null, DbObject<IDbTable>("Customers", null), builder)));
+      run(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.InsertTable, null, "Orders o", builder));
+      MultiOperation on = Operation("Equality", new Expression("Customers.Id"), new Expression("o.CustomerId"));
+      run(new Devart.SytaTor.QueryBuilder.Action<Expression>(ActionType.AddJoinWithoutCondition,
+        new JoinItem { LeftJoinItem = statement.FromList[0], RightJoinItem = statement.FromList[1], JoinType = JoinType.LeftJoin }, on, builder));
+      run(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SelectField, null, "Customers.Name", string.Empty, builder));
+      run(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SelectField, null, "o.Total", string.Empty, builder));
+      Assert.Equal(HResult.False, run(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.ChangeFilter, null, "", builder)));
+      run(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.ChangeFilter, null, "Country = 'DE'", builder));
+      Expression total = new Expression(null) { Reference = statement.SelectList[1].Reference, ParentExpression = statement.FromList[1] };
+      run(new Devart.SytaTor.QueryBuilder.Action<OrderType>(ActionType.SetOrderType, total, OrderType.Desc, string.Empty, builder));
+
+      string sql = "SELECT Customers.Name, o.Total FROM Customers Left Outer Join Orders o ON Customers.Id = o.CustomerId WHERE Customers.Country = 'DE'";
+      Assert.Equal(sql + " ORDER BY o.Total Desc", builder.GetStatementText(null));
+      Assert.Equal(7, changes);
+      builder.UndoManager.UndoTo(null);
+      builder.UndoManager.UndoTo(null);
+      Assert.Equal("SELECT Customers.Name, o.Total FROM Customers Left Outer Join Orders o ON Customers.Id = o.CustomerId", builder.GetStatementText(null));
+      builder.UndoManager.RedoTo(null);
+      builder.UndoManager.RedoTo(null);
+      Assert.Equal(sql + " ORDER BY o.Total Desc", builder.GetStatementText(null));
+      Assert.Throws<AnalyzerException>(() => run(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SelectField, null, "o.Phone", builder)));
+      Assert.Equal(2, statement.SelectList.Count);
+
+      Assert.False(builder.ParseText("SELECT FROM Orders"));
+      Assert.True(builder.ParseText("select Name from Customers c where Country = 'DE'"));
+      Assert.Equal("SELECT c.Name FROM Customers c WHERE c.Country = 'DE'", builder.GetStatementText(null));
     }
   }
 }

@@ -439,6 +439,12 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       subquery.Changed += OnSubqueryChanged;
     }
 
+    /// <summary>Tells of a change of the statement made by the action (an undo or redo of it as well).</summary>
+    public void OnChanged(Devart.Ole.UndoManager.IOleUndoUnit action)
+    {
+      OnSubqueryChanged(this, new StatementChangedEventArgs(action));
+    }
+
     private void OnSubqueryChanged(object sender, StatementChangedEventArgs e)
     {
       EventHandler<StatementChangedEventArgs> changed = Changed;

@@ -1,0 +1,241 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.Ole.UndoManager;
+using Devart.Shell;
+using Devart.SytaTor.LanguageService.StatementExpressions;
+
+namespace Devart.SytaTor.QueryBuilder
+{
+  /// <summary>
+  /// One change of the query builder's statement (no file held it; written from 004's callers, which make it with the
+  /// kind of change, the part of the statement it acts on, the value it puts there and the builder): a table added
+  /// (a database object or a name), a join of two tables on a condition, a column picked, a criterion added to WHERE,
+  /// a grouping, a sort order. Do makes the change on the builder's statement and hands it to the undo manager, whose
+  /// undo puts the statement's clauses back as they were (and its redo as they became). The other kinds of 004's
+  /// clause editors are not written yet: they raise NotSupportedException.
+  /// </summary>
+  public class Action<T> : ISelectStatementUndoUnit
+  {
+    private readonly QueryBuilderControl queryBuilder;
+    private readonly string description;
+    private SelectStatement statement;
+    private ClauseState before, after;
+
+    public Action(ActionType actionType, object target, T value, QueryBuilderControl queryBuilder)
+      : this(actionType, target, value, string.Empty, queryBuilder)
+    {
+    }
+
+    public Action(ActionType actionType, object target, T value, string description, QueryBuilderControl queryBuilder)
+    {
+      ActionType = actionType;
+      Target = target;
+      Value = value;
+      this.description = description;
+      this.queryBuilder = queryBuilder;
+    }
+
+    public ActionType ActionType { get; private set; }
+
+    public object Target { get; private set; }
+
+    public T Value { get; private set; }
+
+    public HResult Do(IOleUndoManager undoManager)
+    {
+      statement = queryBuilder.CurrentSelectStatement;
+      before = new ClauseState(statement);
+      try
+      {
+        if (!Apply())
+          return HResult.False;
+      }
+      catch
+      {
+        before.Restore();
+        throw;
+      }
+      after = new ClauseState(statement);
+      if (undoManager != null)
+        undoManager.Add(this);
+      queryBuilder.OnStatementChanged(statement, this);
+      return HResult.OK;
+    }
+
+    private bool Apply()
+    {
+      switch (ActionType)
+      {
+        case ActionType.Insert:
+        case ActionType.InsertTable:
+        case ActionType.AddTable:
+          IDbObject dbObject = Value as IDbObject;
+          statement.FromList.Add((FromListItem)Read(SelectClauseType.FromList, dbObject != null ? dbObject.Name : Value as string));
+          return true;
+        case ActionType.AddJoinWithoutCondition:
+          JoinItem join = (JoinItem)Target;
+          join.Condition = Value as Expression;
+          statement.JoinList.Add(join);
+          return true;
+        case ActionType.SelectField:
+        case ActionType.SetInSelectList:
+          statement.SelectList.Add((SelectListItem)Read(SelectClauseType.SelectList, Value as string));
+          return true;
+        case ActionType.ChangeFilter:
+        case ActionType.SetFilter:
+        case ActionType.AddFilter:
+          if (string.IsNullOrEmpty(Value as string))
+            return false;
+          Expression where = statement.WhereList;
+          SelectStatement.InsertExpression(ref where, Read(SelectClauseType.WhereList, Value as string), false);
+          statement.WhereList = where;
+          return true;
+        case ActionType.GroupByField:
+        case ActionType.AddGroupBy:
+          statement.GroupList.Add((GroupListItem)Read(SelectClauseType.GroupList, Value as string));
+          return true;
+        case ActionType.SetOrderType:
+        case ActionType.AddToOrder:
+          return SetOrder((Expression)Target, (OrderType)(object)Value);
+        default:
+          throw new NotSupportedException("The query builder action " + ActionType + " is not written yet");
+      }
+    }
+
+    private Expression Read(SelectClauseType clause, string text)
+    {
+      return queryBuilder.Analyzer.Analyze(statement, clause, text, null);
+    }
+
+    // The column that the target names: its reference and its FROM item, as the diagram's field hands them.
+    private bool SetOrder(Expression target, OrderType order)
+    {
+      GroupListItem item = statement.OrderList.FirstOrDefault(o => Reference(o) != null && Reference(o) == target.Reference);
+      if (order == OrderType.None)
+      {
+        if (item == null)
+          return false;
+        statement.OrderList.Remove(item);
+        return true;
+      }
+      if (item == null)
+      {
+        FromListItem from = (FromListItem)target.ParentExpression;
+        string column = statement.NameConverter.Validate(((IDbObject)target.Reference).Name, ValidateOptions.QuoteIfNeeded);
+        item = (GroupListItem)Read(SelectClauseType.OrderList, from.GetIdentifier(IdentifierOptions.MarkAliases | IdentifierOptions.OmitQuotation) + "." + column);
+        statement.OrderList.Add(item);
+      }
+      item.Order = order;
+      return true;
+    }
+
+    private static object Reference(Expression expression)
+    {
+      CompoundExpression compound = expression as CompoundExpression;
+      return expression.Reference ?? (compound != null && compound.Expression != null ? compound.Expression.Reference : null);
+    }
+
+    // Undo: the clauses as they were; the redo it leaves puts them back as the action made them.
+    void IOleUndoUnit.Do(IOleUndoManager undoManager)
+    {
+      before.Restore();
+      if (undoManager != null)
+        undoManager.Add(new Redo(this));
+      queryBuilder.OnStatementChanged(statement, this);
+    }
+
+    public int GetDescription(out string pBstr)
+    {
+      pBstr = string.IsNullOrEmpty(description) ? ActionType.ToString() : description;
+      return 0;
+    }
+
+    public void GetUnitType(out Guid pClsid, out int plID)
+    {
+      pClsid = Guid.Empty;
+      plID = (int)ActionType;
+    }
+
+    public void OnNextAdd()
+    {
+    }
+
+    private class Redo : IOleUndoUnit
+    {
+      private readonly Action<T> action;
+
+      public Redo(Action<T> action)
+      {
+        this.action = action;
+      }
+
+      public void Do(IOleUndoManager undoManager)
+      {
+        action.after.Restore();
+        if (undoManager != null)
+          undoManager.Add(action);
+        action.queryBuilder.OnStatementChanged(action.statement, action);
+      }
+
+      public int GetDescription(out string pBstr)
+      {
+        return action.GetDescription(out pBstr);
+      }
+
+      public void GetUnitType(out Guid pClsid, out int plID)
+      {
+        action.GetUnitType(out pClsid, out plID);
+      }
+
+      public void OnNextAdd()
+      {
+      }
+    }
+
+    // The items of a statement's clauses at one moment (with the sort order of each ORDER BY item).
+    private class ClauseState
+    {
+      private readonly SelectStatement statement;
+      private readonly SelectListItem[] select;
+      private readonly FromListItem[] from;
+      private readonly JoinItem[] joins;
+      private readonly Expression where, having;
+      private readonly GroupListItem[] groups, orders;
+      private readonly OrderType[] orderTypes;
+
+      public ClauseState(SelectStatement statement)
+      {
+        this.statement = statement;
+        select = statement.SelectList.ToArray();
+        from = statement.FromList.ToArray();
+        joins = statement.JoinList.ToArray();
+        where = statement.WhereList;
+        having = statement.HavingList;
+        groups = statement.GroupList.ToArray();
+        orders = statement.OrderList.ToArray();
+        orderTypes = orders.Select(o => o.Order).ToArray();
+      }
+
+      public void Restore()
+      {
+        Refill(statement.SelectList, select);
+        Refill(statement.FromList, from);
+        Refill(statement.JoinList, joins);
+        statement.WhereList = where;
+        statement.HavingList = having;
+        Refill(statement.GroupList, groups);
+        Refill(statement.OrderList, orders);
+        for (int i = 0; i < orders.Length; i++)
+          orders[i].Order = orderTypes[i];
+      }
+
+      private static void Refill<TItem>(IList<TItem> list, TItem[] items)
+      {
+        list.Clear();
+        foreach (TItem item in items)
+          list.Add(item);
+      }
+    }
+  }
+}
