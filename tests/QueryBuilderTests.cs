@@ -130,6 +130,12 @@ namespace Tests
 
     private static string Sql(SelectStatement statement)
     {
+      return Provided(() => new Generator().Generate(statement, false));
+    }
+
+    // Made while the provider service answers the generator's language service.
+    private static T Provided<T>(Func<T> make)
+    {
       object language = new Fake(typeof(IDbLanguageService), m => null).GetTransparentProxy();
       object provider = new Fake(typeof(IDatabaseProvider), m => m == "CreateObject" ? language : null).GetTransparentProxy();
       Guid id = typeof(IDatabaseProviderService).GUID;
@@ -137,7 +143,7 @@ namespace Tests
       ServiceManager.AddService(id, new Fake(typeof(IDatabaseProviderService), m => provider).GetTransparentProxy());
       try
       {
-        return new Generator().Generate(statement, false);
+        return make();
       }
       finally
       {
@@ -286,7 +292,7 @@ namespace Tests
       object names = new Names();
       object factory = new Fake((IMethodCallMessage call) =>
         call.MethodName != "CreateObject" ? null : (string)call.Args[0] == "LanguageService" ? language : (string)call.Args[0] == "SchemaObjectNameConverter" ? names
-        : (string)call.Args[0] == "Operators" ? new Operators() : (string)call.Args[0] == "SqlGenerator" ? new Generator() : null, typeof(IDatabaseProviderObjectFactory)).GetTransparentProxy();
+        : (string)call.Args[0] == "Operators" ? new Operators() : (string)call.Args[0] == "SqlGenerator" ? Provided(() => new Generator()) : null, typeof(IDatabaseProviderObjectFactory)).GetTransparentProxy();
       return (IDataConnectionSupport)new Fake((IMethodCallMessage call) =>
         call.MethodName == "get_Factory" ? factory : call.MethodName != "CreateObjectByType" ? null : tables.ContainsKey((string)call.Args[0]) ? tables[(string)call.Args[0]]
         : (bool)call.Args[3] ? (object)new MessageException("No table " + call.Args[0]) : null, typeof(IDataConnectionSupport)).GetTransparentProxy();
