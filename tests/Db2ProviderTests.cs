@@ -235,5 +235,32 @@ namespace Tests
       Assert.Equal(ConnectionState.Closed, connection.State);
       loaderType.GetProperty("UseTransaction").SetValue(loader, true, null);
     }
+    // The self-filling data table: a DB2 data set makes its tables as DB2DataTables; opening one runs its select through
+    // the DB2 adapter, so the client's refusal is handed on; rows of a reader of the test's own come in with their key,
+    // and a condition is added to a select as a subquery.
+    [Fact]
+    public void TheDataTableFillsFromAReaderWithItsKeyAndOpensThroughTheClient()
+    {
+      System.Reflection.Assembly studio = Mapper.Assembly;
+      var set = (DataSet)Activator.CreateInstance(studio.GetType("Devart.Data.DB2.DB2DataSet", true));
+      var table = (DataTable)set.GetType().GetMethod("CreateTable").Invoke(set, null);
+      Assert.Equal("DB2DataTable", table.GetType().Name);
+
+      table = (DataTable)Activator.CreateInstance(table.GetType(), "SELECT EMPNO, LASTNAME FROM EMPLOYEE", "Server=db2.invalid:50000;Database=SAMPLE");
+      var error = Assert.Throws<TargetInvocationException>(() => table.GetType().GetMethod("Open").Invoke(table, null)).InnerException;
+      Assert.Contains("SQL30081N", error.Message);
+
+      var source = new DataTable();
+      source.Columns.Add("EMPNO", typeof(string));
+      source.Columns.Add("LASTNAME", typeof(string));
+      source.PrimaryKey = new[] { source.Columns[0] };
+      source.Rows.Add("000010", "HAAS");
+      source.Rows.Add("000020", "THOMPSON");
+      MethodInfo Protected(string name) => table.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
+      Protected("FillTable").Invoke(table, new object[] { source.CreateDataReader() });
+      Assert.Equal(2, table.Rows.Count);
+      Assert.Equal("THOMPSON", table.Rows.Find("000020")["LASTNAME"]);
+      Assert.Equal("select * from (SELECT * FROM EMPLOYEE) a where EMPNO = @ID", Protected("AddWhereClause").Invoke(table, new object[] { "SELECT * FROM EMPLOYEE", "EMPNO = @ID" }));
+    }
 }
 }

@@ -108,7 +108,7 @@ namespace Devart.Common
         /// </summary>
         /// <param name="names">The list of names to transform.</param>
         /// <returns>The list of transformed unique names.</returns>
-        protected static string[] MakeUniqueColumnNames(ICollection<string> names)
+        protected internal static string[] MakeUniqueColumnNames(ICollection<string> names)
         {
             return MakeUniqueColumnNames(names, true);
         }

@@ -15,6 +15,11 @@ namespace Devart.Common
       return value == null || value.Trim().Length == 0;
     }
 
+    public static bool IsNullOrEmpty(string value)
+    {
+      return string.IsNullOrEmpty(value);
+    }
+
     /// <summary>A table keyed by strings, case ignored when asked.</summary>
     public static Hashtable CreateHashtable(bool ignoreCase)
     {

@@ -207,14 +207,12 @@ namespace Devart.Data.DB2 {
 				{
 					// A DB2DataSet receives a DB2DataTable, while a plain DataSet gets an ordinary
 					// table.
-#if DB2_DATATABLE // DB2DataSet and DB2DataTable stand on a data table base (DbDataTableBase) that no file holds yet.
 					if (dataSet is DB2DataSet)
 					{
             dataTable = new DB2DataTable(propName);
 			  		dataSet.Tables.Add(dataTable);
 					}
 					else
-#endif
 						dataTable = dataSet.Tables.Add(propName);
 				}
 				DataTable[] datasets = new DataTable[] { dataTable };

@@ -15,7 +15,7 @@ namespace Devart.Data.DB2
   /// types load only when a designer asks for them.
   /// </summary>
   [Designer("Devart.Data.DB2.Design.DB2DataSetDesigner, Devart.Data.DB2.Design")]
-  [ToolboxItem(typeof(DB2DataSetToolboxItem))]
+  [ToolboxItem(typeof(Db2DataSetComponent))]
   [DesignerSerializer("Devart.Data.DB2.Design.DB2DataSetSerializer, Devart.Data.DB2.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [DesignTimeVisible(true)]
   [LoaderDescription("DbDataSet_Description")]

@@ -74,9 +74,11 @@ namespace Devart.Data.DB2
     {
       base.OnFillReader(reader);
 
+#if READER_BOOKMARK // the reader's GetBookmark and the base's BookmarkValue are in no file
       // Only the first DB2DataReader filled sets the bookmark; later fills keep it.
       if (BookmarkValue == null && reader is DB2DataReader)
         BookmarkValue = ((DB2DataReader)reader).GetBookmark();
+#endif
     }
 
     private bool HasConnection()
@@ -109,6 +111,7 @@ namespace Devart.Data.DB2
     /// </summary>
     protected override string BuildFilteredQuery(string Sql, string whereCond)
     {
+#if DB2_SELECT_PARSER // the select parser is of another version (left out); the subquery form stands
       try
       {
         SelectStatementParser oldSql = SelectStatementParser.Parse(Sql, DbOptions.Default);
@@ -116,6 +119,7 @@ namespace Devart.Data.DB2
         return oldSql.ToString();
       }
       catch
+#endif
       {
         // If parsing fails the query is wrapped as a subquery aliased "a" and filtered outside it.
         return "select * from (" + Sql + ") a where " + whereCond;
@@ -210,6 +214,7 @@ namespace Devart.Data.DB2
       }
     }
 
+#if DB2_SELECT_PARSER
     private string GetTableDisplayName(QualifiedName name)
     {
       // A schema name of "." is treated as absent, and "Table" is used when both schema and table
@@ -224,6 +229,7 @@ namespace Devart.Data.DB2
           return "Table";
       }
     }
+#endif
 
     #endregion
 

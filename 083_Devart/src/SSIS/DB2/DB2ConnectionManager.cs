@@ -1,7 +1,7 @@
 using System;
 using Devart.Data.DB2;
 using Devart.SSIS.Common;
-using Devart.SSIS.Common.Attributes;
+using Devart.SSIS.Attributes;
 using System.ComponentModel;
 using System.Xml;
 using Microsoft.SqlServer.Dts.Runtime;
@@ -93,7 +93,7 @@ namespace Devart.SSIS.DB2
     /// <summary>
     /// Shared with DB2Source. Licence messages take the product name from this helper.
     /// </summary>
-    internal override ComponentHelper Helper
+    internal override ComponentHelperBase Helper
     {
       get { return Db2ComponentHelper.Instance; }
     }

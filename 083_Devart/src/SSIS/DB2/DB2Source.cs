@@ -20,7 +20,7 @@ namespace Devart.SSIS.DB2
     /// Returns the same shared helper instance as DB2ConnectionManager, so both components work
     /// with the same product details.
     /// </summary>
-    internal override ComponentHelper Helper
+    internal override ComponentHelperBase Helper
     {
       get { return Db2ComponentHelper.Instance; }
     }

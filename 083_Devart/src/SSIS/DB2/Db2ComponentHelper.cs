@@ -80,6 +80,7 @@ namespace Devart.SSIS.DB2
             return 30;
         }
 
+#if SSIS_DESIGNER // the DB2 query designer is left out, as 095's and 098's are
         public override Devart.SSIS.Common.Design.DesignerBase CreateDesigner(
             IServiceProvider serviceProvider,
             Microsoft.SqlServer.Dts.Pipeline.Wrapper.IDTSComponentMetaData100 metaData,
@@ -89,6 +90,7 @@ namespace Devart.SSIS.DB2
         {
             return new Devart.SSIS.DB2.Design.Db2Designer(serviceProvider, metaData, packageVariables, packageConnections, isSourceComponent);
         }
+#endif
 
         /// <summary>
         /// Retrieve DataTable from query or table.
