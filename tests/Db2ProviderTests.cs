@@ -262,5 +262,33 @@ namespace Tests
       Assert.Equal("THOMPSON", table.Rows.Find("000020")["LASTNAME"]);
       Assert.Equal("select * from (SELECT * FROM EMPLOYEE) a where EMPNO = @ID", Protected("AddWhereClause").Invoke(table, new object[] { "SELECT * FROM EMPLOYEE", "EMPNO = @ID" }));
     }
+    // The DB2 Integration Services source and connection manager in the host's hands (stubs/Microsoft.SqlServer.Dts):
+    // the manager keeps the password apart and validates, the source sets up its properties and validates its statement;
+    // the connection is refused without a licence.
+    [Fact]
+    public void TheDb2SourceAndConnectionManagerWorkForTheHost()
+    {
+      var manager = new Devart.SSIS.DB2.DB2ConnectionManager { ConnectionString = "Server=db2.invalid:50000;Database=SAMPLE;User ID=db2inst1;Password=pw" };
+      Assert.DoesNotContain("Password", manager.ConnectionString);
+      Assert.Equal("db2inst1", manager.User);
+      Assert.Equal(Microsoft.SqlServer.Dts.Runtime.DTSExecResult.Success, manager.Validate(null));
+      var document = new System.Xml.XmlDocument();
+      manager.SaveToXML(document, null);
+      Assert.Equal("pw", document.DocumentElement.SelectSingleNode("Password").InnerText);
+
+      var metaData = new Microsoft.SqlServer.Dts.Pipeline.Wrapper.ComponentMetaData100(new Devart.SSIS.DB2.DB2Source()) { Name = "DB2 Source" };
+      var fired = new System.Collections.Generic.List<string>();
+      metaData.Fired += (s, e) => fired.Add(e.Kind + ": " + e.Description);
+      var design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      Assert.Equal("Devart DB2", metaData.RuntimeConnectionCollection[0].Name);
+      Assert.Equal(30, metaData.CustomPropertyCollection["CommandTimeout"].Value);
+      metaData.RuntimeConnectionCollection[0].ConnectionManager = new Microsoft.SqlServer.Dts.Runtime.Package().Connections.Add("DevartDB2", manager);
+      design.Validate();
+      Assert.Equal("Error: The SQL statement is not specified.", fired[fired.Count - 1]);
+      design.SetComponentProperty("SelectStatement", "SELECT EMPNO FROM EMPLOYEE");
+      Exception refused = Assert.Throws<Exception>(() => design.AcquireConnections(null));
+      Assert.Contains("for DB2 is not installed", refused.Message);
+    }
 }
 }
