@@ -205,5 +205,41 @@ namespace Tests
         }
       }
     }
+
+    // Redshift (101) runs on the PostgreSQL connection: its connection manager keeps the password and the AWS keys apart,
+    // with the bucket and its region; its helper maps a query's columns on the local PostgreSQL; the source asks for its
+    // statement and is refused without a licence.
+    [Fact]
+    public void TheRedshiftComponentsWorkOnThePostgreSqlConnection()
+    {
+      var manager = new Devart.SSIS.Redshift.RedshiftConnectionManager { ConnectionString = PgConnectionString, S3Bucket = "stage", S3BucketRegion = Devart.Data.PostgreSql.AmazonS3BucketRegion.EU, AWSSecretKey = "key" };
+      Assert.DoesNotContain("Password", manager.ConnectionString);
+      var document = new XmlDocument();
+      manager.SaveToXML(document, null);
+      var loaded = new Devart.SSIS.Redshift.RedshiftConnectionManager();
+      loaded.LoadFromXML(document.DocumentElement, null);
+      Assert.Equal(Devart.Data.PostgreSql.AmazonS3BucketRegion.EU, loaded.S3BucketRegion);
+      Assert.Equal("key", loaded.AWSSecretKey);
+
+      object helper = Helper("Redshift.RedshiftComponent");
+      using (IDbConnection connection = Connect("PostgreSql.PgSqlConnection", PgConnectionString))
+      {
+        var schema = (DataTable)Call(helper, "GetQuerySchema", "SELECT 1::int AS id, 'x'::varchar(20) AS name", connection, false);
+        object[] args = { null, null, null, null, null, null, schema.Rows[1] };
+        Call(helper, "MapColumnMetadata", args);
+        Assert.Equal("name:DT_WSTR:20", args[0] + ":" + args[1] + ":" + args[2]);
+      }
+
+      var metaData = new ComponentMetaData100(new Devart.SSIS.Redshift.RedshiftSource()) { Name = "Redshift Source" };
+      metaData.Fired += (s, e) => fired.Add(e.Kind + ": " + e.Description);
+      CManagedComponentWrapper design = metaData.Instantiate();
+      design.ProvideComponentProperties();
+      Assert.Equal("Devart Redshift", metaData.RuntimeConnectionCollection[0].Name);
+      metaData.RuntimeConnectionCollection[0].ConnectionManager = new Package().Connections.Add("DevartRedshift", loaded);
+      Assert.Equal(DTSValidationStatus.VS_NEEDSNEWMETADATA, design.Validate());
+      Assert.Equal("Error: The SQL statement is not specified.", fired.Last());
+      Exception refused = Assert.Throws<Exception>(() => design.AcquireConnections(null));
+      Assert.Equal("An error occurred with the following error message: \"Devart SSIS Data Flow Components for Redshift is not installed.\"", refused.Message);
+    }
   }
 }

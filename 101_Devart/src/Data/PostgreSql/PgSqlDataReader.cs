@@ -1277,6 +1277,8 @@ namespace Devart.Data.PostgreSql
       return this.fields[i].GetString(data, offset, length);
     }
 
+    public string GetString(string name) => this.GetString(this.GetOrdinal(name));
+
     /// <exclude/>
     public override short GetInt16(int i)
     {

@@ -8,7 +8,9 @@ using System.Globalization;
 using Microsoft.SqlServer.Dts.Runtime.Wrapper;
 
 using Devart.Data.PostgreSql;
+#if SSIS_DESIGNER // the Redshift editors are left out, as 095's and 098's designers are
 using Devart.SSIS.Redshift.Design;
+#endif
 using Devart.SSIS.Common;
 using Devart.SSIS.Common.Design;
 
@@ -267,7 +269,7 @@ namespace Devart.SSIS.Redshift
     /// </summary>
     public static bool IsConnectionSqlState(PgSqlException exc)
     {
-      if (exc.GetSqlState() == cLoginFailedState || exc.GetSqlState() == cInvalidDatabaseState || exc.GetSqlState() == cObjectInUse)
+      if (exc.ErrorCode == cLoginFailedState || exc.ErrorCode == cInvalidDatabaseState || exc.ErrorCode == cObjectInUse)
         return true;
       return false;
     }
@@ -327,11 +329,13 @@ namespace Devart.SSIS.Redshift
       return new Icon(this.GetType().Assembly.GetManifestResourceStream(RedshiftComponent.ConnectionManagerIconPath));
     }
 
+#if SSIS_DESIGNER // its editor and ComponentDesignBase are left out
     public override ComponentDesignBase CreateDesignComponent(IServiceProvider serviceProvider, Microsoft.SqlServer.Dts.Pipeline.Wrapper.IDTSComponentMetaData100 metadata, Microsoft.SqlServer.Dts.Runtime.Variables variables, Microsoft.SqlServer.Dts.Runtime.Connections connections, bool forSource)
     {
       // The same editor type serves both source and destination; forSource tells it which one it
       // is editing.
       return (ComponentDesignBase) new RedshiftSourceEditor(serviceProvider, metadata, variables, connections, forSource);
     }
+#endif
   }
 }

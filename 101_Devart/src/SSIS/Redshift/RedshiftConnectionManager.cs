@@ -6,7 +6,9 @@ using System.Xml.Serialization;
 using Devart.Data.PostgreSql;
 using Devart.SSIS.Common;
 using Devart.SSIS.Attributes;
+#if SSIS_DESIGNER // the Redshift editors are left out
 using Devart.SSIS.Redshift.Design;
+#endif
 using Microsoft.SqlServer.Dts.Design;
 using Microsoft.SqlServer.Dts.Runtime;
 
@@ -197,7 +199,7 @@ namespace Devart.SSIS.Redshift
     }
 
     #region Protected and internal members
-    internal override ComponentHelper Helper
+    internal override ComponentHelperBase Helper
     {
       get { return RedshiftComponent.Instance; }
     }

@@ -21,7 +21,7 @@ namespace Devart.SSIS.Redshift
 	{
 		#region Properties
 
-		internal override Common.ComponentHelper Helper
+		internal override Common.ComponentHelperBase Helper
 		{
 			get { return RedshiftComponent.Instance; }
 		}

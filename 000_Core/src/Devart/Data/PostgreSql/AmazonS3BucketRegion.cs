@@ -1,7 +1,7 @@
 namespace Devart.Data.PostgreSql
 {
   /// <summary>The Amazon S3 region of the bucket that Redshift's bulk copy stages its files in (S3Storage maps each to the region's name).</summary>
-  internal enum AmazonS3BucketRegion
+  public enum AmazonS3BucketRegion
   {
     US,
     USE2,
