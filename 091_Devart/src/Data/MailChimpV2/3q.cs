@@ -73,18 +73,18 @@ namespace Devart.Data.MailChimpV2
       try
       {
         JToken response = this.connection.SendRequest(this.config, this.context);
-        this.etn = this.ExtractResults(response);
-        this.etr = this.etn != null && this.etn.Count > 0;
-        if (this.etr)
+        this._rows = this.ExtractResults(response);
+        this.hasMorePages = this._rows != null && this._rows.Count > 0;
+        if (this.hasMorePages)
         {
-          this.etp = this.etn.Count;
-          this.etq = -1;
+          this.rowCount = this._rows.Count;
+          this.position = -1;
           ++this.pageIndex;
           // A short page is taken as the last one, as is any single-page read.
-          this.etr = !this.singlePage && this.etp >= this.pageSize;
+          this.hasMorePages = !this.singlePage && this.rowCount >= this.pageSize;
           // Stops once the pages read reach the custom offset.
-          if (this.etr && !this.config.IsAPIv3 && this.offset > 0 && this.pageIndex * this.pageSize >= this.offset)
-            this.etr = false;
+          if (this.hasMorePages && !this.config.IsAPIv3 && this.offset > 0 && this.pageIndex * this.pageSize >= this.offset)
+            this.hasMorePages = false;
           return true;
         }
         return false;
@@ -95,8 +95,8 @@ namespace Devart.Data.MailChimpV2
         // rows.
         if (ex.Message.StartsWith("Invalid MailChimp List ID") || ex.Message.StartsWith("Conversation not found for that ID"))
         {
-          this.etp = 0;
-          this.etr = false;
+          this.rowCount = 0;
+          this.hasMorePages = false;
           return false;
         }
         throw;

@@ -41,7 +41,7 @@ namespace Devart.Data.MailChimpV2
     }
     public string ReturningIdColumnName { get; set; }
 
-    public JsonPayloadWriter StaticReturning { get; set; }
+    public StaticRowWriter StaticReturning { get; set; }
 
     public bool IsAPIv3 { get; set; }
 
@@ -55,7 +55,7 @@ namespace Devart.Data.MailChimpV2
     {
       if (columnSchema != null && value != null)
       {
-        if (columnSchema.NativeType == CommonNativeType.Json)
+        if (columnSchema.NativeType == (int)Devart.Data.MailChimp.MailChimpNativeType.Json)
         {
           if (value is JObject)
             return value.ToString();

@@ -8,7 +8,7 @@ namespace Devart.Data.MailChimpV2
 {
   internal class HtmlResultProcessor : PagedMailChimpReader
   {    
-    internal HtmlResultProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
+    internal HtmlResultProcessor(IMailChimpConnection command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -28,7 +28,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class ImageResultProcessor : PagedMailChimpReader
   {
-    internal ImageResultProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
+    internal ImageResultProcessor(IMailChimpConnection command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -75,7 +75,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class DefaultResultProcessor : PagedMailChimpReader
   {
-    internal DefaultResultProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
+    internal DefaultResultProcessor(IMailChimpConnection command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -83,7 +83,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class InterestGroupProcessor : PagedMailChimpReader
   {
-    internal InterestGroupProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
+    internal InterestGroupProcessor(IMailChimpConnection command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -124,7 +124,7 @@ namespace Devart.Data.MailChimpV2
       {
         if(string.Equals(exception.Message, "This list does not have interest groups enabled"))
         {
-          inProgress = false;
+          hasMorePages = false;
           return false;
         }
         throw;
@@ -134,7 +134,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class InterestGroupsOptionalProcessor : PagedMailChimpReader
   {
-    internal InterestGroupsOptionalProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
+    internal InterestGroupsOptionalProcessor(IMailChimpConnection command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -149,7 +149,7 @@ namespace Devart.Data.MailChimpV2
       {
         if (string.Equals(exception.Message, "This list does not have interest groups enabled"))
         {
-          inProgress = false;
+          hasMorePages = false;
           return false;
         }
         throw;
@@ -159,7 +159,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class DeviceImageProcessor : PagedMailChimpReader
   {
-    internal DeviceImageProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
+    internal DeviceImageProcessor(IMailChimpConnection command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -203,7 +203,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class CampaignOptionalProcessor : PagedMailChimpReader
   {
-    internal CampaignOptionalProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
+    internal CampaignOptionalProcessor(IMailChimpConnection command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -219,7 +219,7 @@ namespace Devart.Data.MailChimpV2
         // An unknown campaign id ends reading with no rows instead of failing.
         if (exception.Message.StartsWith("Invalid Campaign ID:"))
         {
-          inProgress = false;
+          hasMorePages = false;
           return false;
         }
         throw;
@@ -229,7 +229,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class MergeVarsProcessor : PagedMailChimpReader
   {
-    internal MergeVarsProcessor(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
+    internal MergeVarsProcessor(IMailChimpConnection command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -249,7 +249,7 @@ namespace Devart.Data.MailChimpV2
 
   internal class ListMemberRecordReader : PagedMailChimpReader
   {
-    internal ListMemberRecordReader(MailChimpCommand command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
+    internal ListMemberRecordReader(IMailChimpConnection command, ISchemaProvider contRes, ColumnInfoCollection res, ApiRequestConfig schema, IParameterCollection parameters)
       : base(command, contRes, res, schema, parameters)
     {
     }
@@ -261,7 +261,7 @@ namespace Devart.Data.MailChimpV2
     {
       if (String.Equals(Schema[i].Name, "CountryCode", StringComparison.OrdinalIgnoreCase))
       {
-        var jToken = GetJToken(i);
+        var jToken = GetToken(i);
         if (jToken != null && jToken.Type == JTokenType.String && string.IsNullOrEmpty((string)jToken))
           return string.Empty;
       }
@@ -277,7 +277,7 @@ namespace Devart.Data.MailChimpV2
       if(String.Equals(Schema[i].Name, "CountryCode", StringComparison.OrdinalIgnoreCase)) //CountryCode field may have "" value
         return false;
 
-      var jToken = GetJToken(i);
+      var jToken = GetToken(i);
       if (jToken != null)
         if (jToken.Type != JTokenType.Null && 
           jToken.Type != JTokenType.None &&

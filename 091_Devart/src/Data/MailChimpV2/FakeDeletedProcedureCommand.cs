@@ -34,7 +34,7 @@ namespace Devart.Data.MailChimpV2
 
     protected override IDataReaderCore BuildCommand(SqlStoredProcedure storedProcedure)
     {
-      return new FakeDeletedProcedureExecutor(Session, storedProcedure);
+      return new FakeDeletedProcedureExecutor(GetConnection(), storedProcedure);
     }
 
     private sealed class FakeDeletedProcedureExecutor : DbCommandBase
@@ -65,17 +65,17 @@ namespace Devart.Data.MailChimpV2
           case "getfakedeleted":
             // The first argument must be a string that names a table in the session's data buffer.
             string listId = (string)output[_argNames[0]].Value;
-            ISchemaProvider subTable = _session.DataBuffer.GetTable(listId);
+            ISchemaProvider subTable = _session.Parameters.GetColumn(listId);
             // Single throws unless the table has exactly one primary key column.
             ColumnMetadata primaryKeyColumn = subTable.Fields.Single(column => column.Primary);
             
             ColumnInfoCollection reader = new ColumnInfoCollection();
             reader.Add(new ColumnInfo(primaryKeyColumn));
-            reader.AsReadOnly();
+            reader.Seal();
 
             // No indexes, so the result has the key column's schema and zero rows.
             int[] indexes = new int[0];
-            return new ValuesResult<int>(reader, 0, indexes);
+            return new ArrayDataReader<int>(reader, 0, indexes);
           default:
             throw new InvalidOperationException(_name);
         }        

@@ -14,7 +14,7 @@ namespace Devart.Data.MailChimpV2
 
     protected override IDataReaderCore CreateSelectForStatement(SqlInsert insert)
     {
-      return new InsertExecutor(this.Connection, insert);
+      return new InsertExecutor(GetConnection(), insert);
     }
 
     protected override bool TreatEmptyStringAsNull
@@ -30,20 +30,20 @@ namespace Devart.Data.MailChimpV2
 
       protected override ExpressionBase CreateResult(SqlInsert insert, IParameterCollection context)
       {
-        return RequestFactory.BuildRequest(this.Table, insert, context);
+        return RequestFactory.BuildRequest(this.TargetTable, insert, context);
       }
 
       protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
         Prepare();
 
-        ApiRequestConfig requestConfig = (ApiRequestConfig)this.Request;
-        JToken retObj = this.Connection.RunInsert(requestConfig, context);
+        ApiRequestConfig requestConfig = (ApiRequestConfig)this.Result;
+        JToken retObj = GetConnection().SubscribeAndReturn(requestConfig, context);
 
-        if (IsReturningRequired)
+        if (HasResultTarget)
         {
           if (requestConfig.StaticReturning != null)
-            return new MailChimpResultReader(requestConfig.StaticReturning, this.Returning, context);
+            return new StaticResultReader(requestConfig.StaticReturning, this.ResultMapping, context);
 
           string id = null;
           if (!String.IsNullOrEmpty(requestConfig.ReturningIdColumnName))
@@ -51,30 +51,30 @@ namespace Devart.Data.MailChimpV2
           return ProcessId(id);
         }
         else
-          return new RowsAffectedResult(1);
+          return new ReaderRow(1);
       }
 
       private IDataRecordReader ProcessId(string val)
       {
-        if (this.Returning.Count == 1 && this.Returning[0].IsKey)
+        if (this.ResultMapping.Count == 1 && this.ResultMapping[0].IsKey)
         {
-          if (String.Equals(this.Table.Name, "campaigns", StringComparison.InvariantCultureIgnoreCase)
-            || String.Equals(this.Table.Name, "lists", StringComparison.InvariantCultureIgnoreCase)
-            || String.Equals(this.Table.Name, "listmembers", StringComparison.InvariantCultureIgnoreCase))
-            return new ValuesResult<string>(this.Returning, 1, new string[] { val });
+          if (String.Equals(this.TargetTable.Name, "campaigns", StringComparison.InvariantCultureIgnoreCase)
+            || String.Equals(this.TargetTable.Name, "lists", StringComparison.InvariantCultureIgnoreCase)
+            || String.Equals(this.TargetTable.Name, "listmembers", StringComparison.InvariantCultureIgnoreCase))
+            return new ArrayDataReader<string>(this.ResultMapping, 1, new string[] { val });
           else
-            return new ValuesResult<long>(this.Returning, 1, new long[] { Int64.Parse(val) });
+            return new ArrayDataReader<long>(this.ResultMapping, 1, new long[] { Int64.Parse(val) });
         }
         else
-          return ((Connection)this.Connection).SearchByPKs(this.CreateKeyValues<string>(val), true).Run(null, FetchMode.LastValue);
+          return new RecordWrapper(GetConnection().Execute(BuildLookupSelect(val), true).Read(null, FetchMode.Buffered), 1);
       }
 
       private void Prepare()
       {
-        if (IsReturningRequired)
+        if (HasResultTarget)
         {
-          if (!this.Returning.All(fIsKey) && !String.Equals(this.Table.Name, "campaigns", StringComparison.InvariantCultureIgnoreCase))
-            throw new NotSupportedException(String.Format("Returning operation is not supported for table '{0}'.", this.Table.Name));
+          if (!this.ResultMapping.All(fIsKey) && !String.Equals(this.TargetTable.Name, "campaigns", StringComparison.InvariantCultureIgnoreCase))
+            throw new NotSupportedException(String.Format("Returning operation is not supported for table '{0}'.", this.TargetTable.Name));
         }
       }
     }

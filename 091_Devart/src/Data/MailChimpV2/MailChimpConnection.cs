@@ -78,7 +78,7 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     public JToken SendRequest(ApiRequestConfig request, IParameterCollection context)
     {
-      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      context[":apikey"].Value = this.Client.GetApiKey();
       string body = (string)request.GetValue(context);
       if (!string.IsNullOrEmpty(body))
       {
@@ -100,7 +100,7 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     public JToken SubscribeAndReturn(ApiRequestConfig request, IParameterCollection context)
     {
-      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      context[":apikey"].Value = this.Client.GetApiKey();
       JToken response = this.SendRequest(request, context);
       if (request.MethodUrl == "lists/subscribe" && request.StaticReturning != null)
       {
@@ -121,7 +121,7 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     public JToken UpdateMember(ApiRequestConfig request, IParameterCollection context)
     {
-      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      context[":apikey"].Value = this.Client.GetApiKey();
       StaticResultReader reader = null;
       if (request.MethodUrl == "lists/update-member" && request.StaticReturning != null)
       {
@@ -162,7 +162,7 @@ namespace Devart.Data.MailChimpV2
       methodInfo.MethodUrl = "lists/unsubscribe";
       methodInfo.WriteStartObject();
       methodInfo.WritePropertyName("apikey");
-      methodInfo.WriteValue(context.GetParameterValue(":apikey"));
+      methodInfo.WriteValue(context[":apikey"].Value);
       methodInfo.WritePropertyName("id");
       methodInfo.WriteValue(listId, DbType.String);
       methodInfo.WritePropertyName("email");
@@ -197,7 +197,7 @@ namespace Devart.Data.MailChimpV2
       methodInfo.MethodUrl = "lists/subscribe";
       methodInfo.WriteStartObject();
       methodInfo.WritePropertyName("apikey");
-      methodInfo.WriteValue(context.GetParameterValue(":apikey"));
+      methodInfo.WriteValue(context[":apikey"].Value);
       methodInfo.WritePropertyName("id");
       methodInfo.WriteValue(listId, DbType.String);
       methodInfo.WritePropertyName("double_optin");
@@ -222,7 +222,7 @@ namespace Devart.Data.MailChimpV2
 
     public void ExecuteAndCheck(ApiRequestConfig request, IParameterCollection context)
     {
-      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      context[":apikey"].Value = this.Client.GetApiKey();
       JToken response = this.SendRequest(request, context);
       if (response["errors"] != null && response["errors"] is JArray && ((JArray)response["errors"])?.Count > 0) throw new MailChimpException(response["errors"].First()["error"].ToString(), (Exception)null);
     }

@@ -586,13 +586,13 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = this.MakeUpdateable(table, "Email", "email",
         MailChimpNativeType.String, FilterOperation.Equal, 100, true);
       // Email and ListId share one unique key name, so together they identify a member.
-      col.UniqueKeyName = "UK_" + table.Name;
+      col.KeyName = "UK_" + table.Name;
 
       // ListId reads the API field "id". Each table's own property name keeps this separate from
       // the member's "leid" key.
       col = this.MakeUpdateable(table, "ListId", "id",
         MailChimpNativeType.String, FilterOperation.Equal, 100, false);
-      col.UniqueKeyName = "UK_" + table.Name;
+      col.KeyName = "UK_" + table.Name;
 
       ForeignKeyInfo masterTable = table.AddUniqueKey("Lists");
       masterTable.ReferencedTable = col;
@@ -757,7 +757,7 @@ namespace Devart.Data.MailChimpV2
           field.DefaultValue = (mergeField["default"] != null && !String.IsNullOrEmpty((string)mergeField["default"])) ? (string)mergeField["default"] : string.Empty;
           field.IsForeignKey = !String.IsNullOrEmpty(field.DefaultValue);
           MailChimpNativeType type = ParseMergeFieldType((string)mergeField["field_type"]);
-          field.NativeType = (int)type;
+          field.Ordinal = (int)type;
           ((ColumnDefinition)field).DbType = ToDbType(type);
 
           // Lengths: enum gets 50, other strings 255. Json also maps to DbType.String, so it first
@@ -819,7 +819,7 @@ namespace Devart.Data.MailChimpV2
               // hold the same items in the same order.
               bool betweenListsDiff =
                  !string.Equals(field.ApiName, nextField.ApiName, StringComparison.OrdinalIgnoreCase)
-                   || !object.Equals(field.NativeType, nextField.NativeType)
+                   || !object.Equals(field.Ordinal, nextField.Ordinal)
                    || !string.Equals(field.DefaultValue, nextField.DefaultValue) || (field.Columns == null || nextField.Columns == null ? field.Columns != nextField.Columns : !field.Columns.SequenceEqual(nextField.Columns));
 
               if (betweenListsDiff)
@@ -897,7 +897,7 @@ namespace Devart.Data.MailChimpV2
         if (!skippedFields.Contains(field.Name, StringComparer.OrdinalIgnoreCase) && !table.HasTable(field.Name))
           if (!allFields.Exists(f => string.Equals(f.ApiName, field.ApiName, StringComparison.OrdinalIgnoreCase) && !object.ReferenceEquals(f, field)))
           {
-            MailChimpField column = this.AddColumn(table, field.Name, field.ApiName, "merges", (MailChimpNativeType)field.NativeType, false, field.Length);
+            MailChimpField column = this.AddColumn(table, field.Name, field.ApiName, "merges", (MailChimpNativeType)field.Ordinal, false, field.Length);
             column.IsReadOnly = true;
             // Custom columns are never filterable. They are also created through the parent-field
             // overload with readOnly false, so they can be both created and updated.
@@ -1659,7 +1659,7 @@ namespace Devart.Data.MailChimpV2
       MailChimpField col = (MailChimpField)table.AddField(propertyName);
       col.ApiName = apiName;
 
-      col.NativeType = (int)type;
+      col.Ordinal = (int)type;
       ((ColumnDefinition)col).DbType = ToDbType(type);
 
       col.IsIdentity = (type == MailChimpNativeType.Enum);

@@ -27,13 +27,13 @@ namespace Devart.Data.MailChimpV2
     private sealed class UpdateExecutor : UpdateCommand2<IMailChimpConnection, ExpressionBase>.KeyFilterBase
     {
       internal UpdateExecutor(MailChimpUpdateCommand decoder, SqlUpdate update)
-      : base(decoder.Session, update)
+      : base(decoder.GetConnection(), update)
       {
       }
 
       protected override ExpressionBase CreateResult(SqlUpdate updateNode, IParameterCollection outputParameters)
       {
-        return RequestFactory.BuildRequest(Table, (SqlDmlStatement)updateNode, outputParameters);      
+        return RequestFactory.BuildRequest(TargetTable, (SqlDmlStatement)updateNode, outputParameters);      
       }
 
       /// <summary>
@@ -43,27 +43,27 @@ namespace Devart.Data.MailChimpV2
       protected override IDataRecordReader ReadResult(IParameterCollection outputParameters)
       {      
         // The check runs before any request, so nothing is sent when returned rows are asked for.
-        if (Returning)
-          throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", Table.Name));      
+        if (HasRowSource)
+          throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", TargetTable.Name));      
 
-        ProcessRecord(SingleStatementResult, outputParameters);
-        return new RowsAffectedResult(1);
+        ProcessRecord(Result, outputParameters);
+        return new ReaderRow(1);
       }
 
       protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection outputParametersArray)
       {
-        if (Returning)
-          throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", Table.Name));
+        if (HasRowSource)
+          throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", TargetTable.Name));
         
         int recordsAffected = 0;
         // One request chain runs per parameter set; the count equals the number of sets walked,
         // and zero sets give zero rows.
-        while (outputParametersArray.MoveNext())
+        while (outputParametersArray.IsReadOnly())
         {
-          ProcessRecord(SingleStatementResult, outputParametersArray);
+          ProcessRecord(Result, outputParametersArray);
           ++recordsAffected;
         }
-        return new RowsAffectedResult(recordsAffected);
+        return new ReaderRow(recordsAffected);
       }
 
       private JToken ProcessRecord(ExpressionBase sqlStatementResult, IParameterCollection inputParams)
@@ -80,7 +80,7 @@ namespace Devart.Data.MailChimpV2
             {
               foreach (string parameterName in statementManyResult.ColumnNames)
               {
-                MailChimpField column = (MailChimpField)Table.GetObjectMapping(parameterName);
+                MailChimpField column = (MailChimpField)TargetTable.GetTable(parameterName);
                 // Each value comes from the reply's API name, but it is stored under the column
                 // name with the "@p_" prefix.
                 inputParams["@p_" + column.Name].Value = token[column.ApiName];
@@ -95,14 +95,14 @@ namespace Devart.Data.MailChimpV2
           }
           else
           {
-            return Session.Update((ApiRequestConfig)sqlStatementResult, inputParams);
+            return GetConnection().UpdateMember((ApiRequestConfig)sqlStatementResult, inputParams);
           }
         }
         catch (MailChimpException e)
         {
           // This one server message on ListMembers is shown as a clearer error, with the original
           // kept as the inner exception. Every other error is rethrown unchanged.
-          if (Table.Name == "ListMembers" && e.Message.StartsWith("The email address") && e.Message.EndsWith(" does not belong to this list"))
+          if (TargetTable.Name == "ListMembers" && e.Message.StartsWith("The email address") && e.Message.EndsWith(" does not belong to this list"))
             throw new MailChimpException("This operation is not allowed for unsubscribed list members.", e);
 
           throw;
@@ -131,7 +131,7 @@ namespace Devart.Data.MailChimpV2
         String.Equals(table.Name, "interestgroups", StringComparison.InvariantCultureIgnoreCase))
         return table.Fields.Where(column => column.Primary || ((MailChimpField)column).Name == "ListId").ToArray();
       else
-        return base.GetFieldsForTable(table);
+        return base.GetPrimaryKeyColumns(table);
     }
 
     #endregion Overridden methods

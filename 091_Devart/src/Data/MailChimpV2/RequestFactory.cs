@@ -133,7 +133,7 @@ namespace Devart.Data.MailChimpV2
             // The folder Type comes from a filter if there is one. Otherwise two fixed rows are
             // produced, "campaign" and "template", so folders/list runs once for each type.
             FilterClause folderTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Type"));
-            JsonPayloadWriter folderTypeSource = new JsonPayloadWriter();
+            StaticRowWriter folderTypeSource = new StaticRowWriter();
             if (folderTypeFilter != null)
               this.SetFilterValue(folderTypeSource, folderTypeFilter);
             else
@@ -287,7 +287,7 @@ namespace Devart.Data.MailChimpV2
             {
               string templateType;
               if (templateTypeFilter.Value.Type == SqlNodeType.Parameter)
-                templateType = this.context.GetByName(((SqlParameter) templateTypeFilter.Value).Name).bu7() as string;
+                templateType = this.context[((SqlParameter) templateTypeFilter.Value).Name].Value as string;
               else
                 templateType = ((SqlConstant) templateTypeFilter.Value).Value.ToString();
               // The template type filter chooses which of base, gallery and user are enabled. Any
@@ -381,7 +381,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase memberListSource;
             if (memberListFilter != null)
             {
-              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
+              StaticRowWriter listIdRequest = new StaticRowWriter();
               this.SetFilterValue(listIdRequest, memberListFilter);
               memberListSource = (ExpressionBase) listIdRequest;
             }
@@ -486,7 +486,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase mergeFieldsSource;
             if (mergeFieldsListFilter != null)
             {
-              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
+              StaticRowWriter listIdRequest = new StaticRowWriter();
               this.SetFilterValue(listIdRequest, mergeFieldsListFilter);
               mergeFieldsSource = (ExpressionBase) listIdRequest;
             }
@@ -514,7 +514,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase savedSegmentsSource;
             if (savedSegmentsListFilter != null)
             {
-              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
+              StaticRowWriter listIdRequest = new StaticRowWriter();
               this.SetFilterValue(listIdRequest, savedSegmentsListFilter);
               savedSegmentsSource = (ExpressionBase) listIdRequest;
             }
@@ -542,7 +542,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase staticSegmentsSource;
             if (staticSegmentsListFilter != null)
             {
-              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
+              StaticRowWriter listIdRequest = new StaticRowWriter();
               this.SetFilterValue(listIdRequest, staticSegmentsListFilter);
               staticSegmentsSource = (ExpressionBase) listIdRequest;
             }
@@ -571,7 +571,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase groupingsSource;
             if (groupingsListFilter != null)
             {
-              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
+              StaticRowWriter listIdRequest = new StaticRowWriter();
               this.SetFilterValue(listIdRequest, groupingsListFilter);
               groupingsSource = (ExpressionBase) listIdRequest;
             }
@@ -600,7 +600,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase groupsSource;
             if (groupsListFilter != null)
             {
-              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
+              StaticRowWriter listIdRequest = new StaticRowWriter();
               this.SetFilterValue(listIdRequest, groupsListFilter);
               groupsSource = (ExpressionBase) listIdRequest;
             }
@@ -626,7 +626,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase locationsSource;
             if (locationsListFilter != null)
             {
-              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
+              StaticRowWriter listIdRequest = new StaticRowWriter();
               this.SetFilterValue(listIdRequest, locationsListFilter);
               locationsSource = (ExpressionBase) listIdRequest;
             }
@@ -650,7 +650,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase clientsSource;
             if (clientsListFilter != null)
             {
-              JsonPayloadWriter listIdRequest = new JsonPayloadWriter();
+              StaticRowWriter listIdRequest = new StaticRowWriter();
               this.SetFilterValue(listIdRequest, clientsListFilter);
               clientsSource = (ExpressionBase) listIdRequest;
             }
@@ -698,7 +698,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase conversationSource;
             if (conversationFilter != null)
             {
-              JsonPayloadWriter conversationIdRequest = new JsonPayloadWriter();
+              StaticRowWriter conversationIdRequest = new StaticRowWriter();
               this.SetFilterValue(conversationIdRequest, conversationFilter);
               conversationSource = (ExpressionBase) conversationIdRequest;
             }
@@ -737,7 +737,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase sentToSource;
             if (sentToCampaignFilter != null)
             {
-              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
+              StaticRowWriter campaignIdRequest = new StaticRowWriter();
               this.SetFilterValue(campaignIdRequest, sentToCampaignFilter);
               sentToSource = (ExpressionBase) campaignIdRequest;
             }
@@ -786,7 +786,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase openedSource;
             if (openedCampaignFilter != null)
             {
-              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
+              StaticRowWriter campaignIdRequest = new StaticRowWriter();
               this.SetFilterValue(campaignIdRequest, openedCampaignFilter);
               openedSource = (ExpressionBase) campaignIdRequest;
             }
@@ -826,7 +826,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase notOpenedSource;
             if (notOpenedCampaignFilter != null)
             {
-              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
+              StaticRowWriter campaignIdRequest = new StaticRowWriter();
               this.SetFilterValue(campaignIdRequest, notOpenedCampaignFilter);
               notOpenedSource = (ExpressionBase) campaignIdRequest;
             }
@@ -866,7 +866,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase bounceSource;
             if (bounceCampaignFilter != null)
             {
-              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
+              StaticRowWriter campaignIdRequest = new StaticRowWriter();
               this.SetFilterValue(campaignIdRequest, bounceCampaignFilter);
               bounceSource = (ExpressionBase) campaignIdRequest;
             }
@@ -919,7 +919,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase clickedSource;
             if (clickedCampaignFilter != null)
             {
-              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
+              StaticRowWriter campaignIdRequest = new StaticRowWriter();
               this.SetFilterValue(campaignIdRequest, clickedCampaignFilter);
               clickedSource = (ExpressionBase) campaignIdRequest;
             }
@@ -956,7 +956,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase clickedMembersSource;
             if (clickedMembersCampaignFilter != null)
             {
-              JsonPayloadWriter campaignIdRequest = new JsonPayloadWriter();
+              StaticRowWriter campaignIdRequest = new StaticRowWriter();
               this.SetFilterValue(campaignIdRequest, clickedMembersCampaignFilter);
               clickedMembersSource = (ExpressionBase) campaignIdRequest;
             }
@@ -1289,11 +1289,11 @@ namespace Devart.Data.MailChimpV2
             KeyValuePair<MailChimpField, string> memberStatusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
             // Status and ListId are returned as a fixed row together with the new leid, because
             // the subscribe call takes neither value back.
-            request.StaticReturning = new JsonPayloadWriter();
+            request.StaticReturning = new StaticRowWriter();
             request.StaticReturning.a();
-            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(memberStatusPair.Value), memberStatusPair.Key, (object) null);
+            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(memberStatusPair.Value), memberStatusPair.Key);
             KeyValuePair<MailChimpField, string> memberListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
-            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(memberListPair.Value), memberListPair.Key, (object) null);
+            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(memberListPair.Value), memberListPair.Key);
             break;
           case "savedsegments":
             request.MethodUrl = "lists/segment-add";
@@ -1348,36 +1348,36 @@ namespace Devart.Data.MailChimpV2
           case "interestgroups":
             // This call returns no id column, so ListId, the group name and grouping_id are
             // returned as a fixed row to identify the new group.
-            request.StaticReturning = new JsonPayloadWriter();
+            request.StaticReturning = new StaticRowWriter();
             request.StaticReturning.a();
             request.MethodUrl = "lists/interest-group-add";
             request.WritePropertyName("id");
             KeyValuePair<MailChimpField, string> groupListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
             this.WriteValue((JsonPayloadWriter) request, groupListPair);
-            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(groupListPair.Value), groupListPair.Key, (object) null);
+            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(groupListPair.Value), groupListPair.Key);
             request.WritePropertyName("group_name");
             KeyValuePair<MailChimpField, string> groupNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
             this.WriteValue((JsonPayloadWriter) request, groupNamePair);
-            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(groupNamePair.Value), groupNamePair.Key, (object) null);
+            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(groupNamePair.Value), groupNamePair.Key);
             request.WritePropertyName("grouping_id");
             KeyValuePair<MailChimpField, string> groupingIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id"));
             this.WriteValue((JsonPayloadWriter) request, groupingIdPair);
-            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(groupingIdPair.Value), groupingIdPair.Key, (object) null);
+            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(groupingIdPair.Value), groupingIdPair.Key);
             break;
           case "listmergefields":
             // ListId and Tag are returned as a fixed row. Together they key the merge field, since
             // the call returns no id.
-            request.StaticReturning = new JsonPayloadWriter();
+            request.StaticReturning = new StaticRowWriter();
             request.StaticReturning.a();
             request.MethodUrl = "lists/merge-var-add";
             request.WritePropertyName("id");
             KeyValuePair<MailChimpField, string> mergeListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
             this.WriteValue((JsonPayloadWriter) request, mergeListPair);
-            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(mergeListPair.Value), mergeListPair.Key, (object) null);
+            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(mergeListPair.Value), mergeListPair.Key);
             request.WritePropertyName("tag");
             KeyValuePair<MailChimpField, string> mergeTagPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag"));
             this.WriteValue((JsonPayloadWriter) request, mergeTagPair);
-            request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(mergeTagPair.Value), mergeTagPair.Key, (object) null);
+            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(mergeTagPair.Value), mergeTagPair.Key);
             request.WritePropertyName("name");
             KeyValuePair<MailChimpField, string> mergeNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
             this.WriteValue((JsonPayloadWriter) request, mergeNamePair);
@@ -1404,7 +1404,7 @@ namespace Devart.Data.MailChimpV2
         // These pairs are added before the SET pairs, and the interest-group and merge-field
         // updates rely on that order to tell old values from new ones.
         foreach (FilterClause filter in this.filters.Where<FilterClause>((Func<FilterClause, bool>) (clause => clause.Value.Type == SqlNodeType.Parameter)))
-          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetTable(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
+          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetTable(filter.Column), this.context[((SqlParameter) filter.Value).Name].Name));
         // SET columns and values are matched by position. Each value must be a parameter, because
         // the cast rejects constants and expressions.
         for (int index = 0; index < ((SqlUpdateStatementBase) statement).Columns.Count; ++index)
@@ -1593,13 +1593,13 @@ namespace Devart.Data.MailChimpV2
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.Name == "Status")))
             {
               KeyValuePair<MailChimpField, string> statusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
-              request.StaticReturning = new JsonPayloadWriter();
+              request.StaticReturning = new StaticRowWriter();
               request.StaticReturning.a();
-              request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(statusPair.Value), statusPair.Key, (object) null);
+              request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(statusPair.Value), statusPair.Key);
               KeyValuePair<MailChimpField, string> listIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
-              request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(listIdPair.Value), listIdPair.Key, (object) null);
+              request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(listIdPair.Value), listIdPair.Key);
               KeyValuePair<MailChimpField, string> idPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Id"));
-              request.StaticReturning.AddPlaceholder((object) this.context.IndexOf(idPair.Value), idPair.Key, (object) null);
+              request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(idPair.Value), idPair.Key);
               // IsEmpty stays true only when no member field besides the identifying keys and
               // Status was written to the request. The returned row can then carry that fact.
               request.StaticReturning.a("IsEmpty", (object) fCheckAnyFieldSet);
@@ -1759,7 +1759,7 @@ namespace Devart.Data.MailChimpV2
         this.AddFilterClauses(((SqlDelete) statement).Where);
         List<KeyValuePair<MailChimpField, string>> values = new List<KeyValuePair<MailChimpField, string>>();
         foreach (FilterClause filter in this.filters)
-          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetTable(filter.Column), this.context.GetByName(((SqlParameter) filter.Value).Name).bu3()));
+          values.Add(new KeyValuePair<MailChimpField, string>((MailChimpField) this.table.GetTable(filter.Column), this.context[((SqlParameter) filter.Value).Name].Name));
         ApiRequestConfig request = new ApiRequestConfig();
         request.WriteStartObject();
         this.context.Add(":apikey", DbType.String, (object) null);
@@ -1888,14 +1888,14 @@ namespace Devart.Data.MailChimpV2
         if (filter.Value.Type == SqlNodeType.Parameter)
           writer.AddPlaceholder(this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
         else
-          writer.b(((SqlConstant) filter.Value).Value, field.DbType, field);
+          writer.WriteValue(((SqlConstant) filter.Value).Value, field.DbType, field);
       }
 
       /// <summary>
       /// This produces a one-row source holding the filter's value under the column name, so a
       /// single key can drive a chained request.
       /// </summary>
-      private void SetFilterValue(JsonPayloadWriter target, FilterClause filter)
+      private void SetFilterValue(StaticRowWriter target, FilterClause filter)
       {
         target.a();
         ColumnMetadata field = (MailChimpField) this.table.GetTable(filter.Column);

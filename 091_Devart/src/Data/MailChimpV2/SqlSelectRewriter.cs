@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Devart.Data.Expressions;
+using Devart.Data.MailChimp;
 
 namespace Devart.Data.MailChimpV2
 {
@@ -68,7 +69,7 @@ namespace Devart.Data.MailChimpV2
 
         // The table schema must be set before columns, WHERE or ORDER BY are visited, since those
         // visits look up fields in it.
-        _table = (EntityDefinition)_connection.GetMappedSchema(((SqlTable)retval.From).Name);
+        _table = (EntityDefinition)_connection.GetColumn(((SqlTable)retval.From).Name);
 
         for (int i = 0; i < statement.Columns.Count; i++)
         {
@@ -76,7 +77,7 @@ namespace Devart.Data.MailChimpV2
           col = Visit(col) as SqlColumn;
           if (col == null)
             return null;
-          retval.ReferencedTable = col;
+          retval.AddColumn(col);
         }
 
         if (statement.Where != null)
@@ -101,7 +102,7 @@ namespace Devart.Data.MailChimpV2
         if (statement.Limit != null)
         {
           // LIMIT is kept only when the table supports it.
-          if (!_table.CheckLimit())
+          if (!((Table)_table).CheckLimit())
             return null;
 
           retval.Limit = Visit(statement.Limit) as SqlLimit;
@@ -203,7 +204,7 @@ namespace Devart.Data.MailChimpV2
         SqlColumn col = (SqlColumn)node.Argument;
         // The column is assumed to exist in the mapped table; the cast and Sortable check rely on
         // that.
-        MailChimpField schema = (MailChimpField)_table.FindColumn(col.Name);
+        MailChimpField schema = (MailChimpField)_table.GetTable(col.Name);
         if (!schema.IsNullable)
           return null; 
         return Visit(node.Argument);
@@ -243,7 +244,7 @@ namespace Devart.Data.MailChimpV2
                 case SqlNodeType.Constant:                  
                 case SqlNodeType.Parameter:
                   SqlColumn col1 = (SqlColumn)expr.Left;
-                  MailChimpField schema = (MailChimpField)_table.FindColumn(col1.Name);
+                  MailChimpField schema = (MailChimpField)_table.GetTable(col1.Name);
 
                   if (!schema.IsSearchable)
                     return null;

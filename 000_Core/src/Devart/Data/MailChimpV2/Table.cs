@@ -2,7 +2,8 @@ namespace Devart.Data.MailChimpV2
 {
   /// <summary>
   /// A MailChimp (API 2.0) table as MailChimpSchemaBuilder creates and fills it: a table definition
-  /// with the flag the schema sets on it (AddTable, GetTableAndSetFlag).
+  /// with the flag the schema sets on it (AddTable, GetTableAndSetFlag): the tables that page their
+  /// results, so a LIMIT is sent to the service (CheckLimit).
   /// </summary>
   internal class Table : EntityDefinition
   {
@@ -12,5 +13,7 @@ namespace Devart.Data.MailChimpV2
     }
 
     internal bool Flag { get; set; }
+
+    internal bool CheckLimit() { return Flag; }
   }
 }
