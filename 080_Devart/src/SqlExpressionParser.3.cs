@@ -630,8 +630,8 @@ internal partial class SqlExpressionParser : SqlParserBase
     }
 
     /// <summary>
-    /// Parses a name of one or two parts: token 34, and optionally token 71 followed by a second
-    /// token 34. For example, an input of the form "a.b" yields a g object holding two parts, added
+    /// Parses a name of one or two parts: token 34 (or 35, quoted), and optionally token 71 followed by a second
+    /// such token. For example, an input of the form "a.b" yields a g object holding two parts, added
     /// in order.
     /// </summary>
     public Devart.Data.Internal.Parser.StringStack ParseQualifiedName()
@@ -642,7 +642,7 @@ internal partial class SqlExpressionParser : SqlParserBase
         try
         {
             t = this.cpa.bg4(1);
-            base.bof(this.cpa, 34, DfaStateCkm);
+            base.bof(this.cpa, this.cpa.LA(1) == 35 ? 35 : 34, DfaStateCkm);
             if (base.h)
             {
                 return result;
@@ -676,7 +676,7 @@ internal partial class SqlExpressionParser : SqlParserBase
                 }
                 // The second part's token is read before it is matched, the same way as the first.
                 t2 = this.cpa.bg4(1);
-                base.bof(this.cpa, 34, DfaStateCko);
+                base.bof(this.cpa, this.cpa.LA(1) == 35 ? 35 : 34, DfaStateCko);
                 if (base.h)
                 {
                     return result;

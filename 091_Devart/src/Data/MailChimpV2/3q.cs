@@ -9,7 +9,7 @@ namespace Devart.Data.MailChimpV2
   /// Reads API results one page at a time into the base record buffer; the first page is fetched in
   /// the constructor.
   /// </summary>
-  internal class PagedMailChimpReader : JsonDataReader
+  internal partial class PagedMailChimpReader : JsonDataReader
   {
     private MailChimpConnection connection;
     private ISchemaProvider entity;

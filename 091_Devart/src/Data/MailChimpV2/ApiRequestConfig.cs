@@ -41,7 +41,7 @@ namespace Devart.Data.MailChimpV2
     }
     public string ReturningIdColumnName { get; set; }
 
-    public StaticRowWriter StaticReturning { get; set; }
+    public RowBuffer StaticReturning { get; set; }
 
     public bool IsAPIv3 { get; set; }
 

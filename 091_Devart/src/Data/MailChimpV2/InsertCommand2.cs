@@ -43,7 +43,7 @@ namespace Devart.Data.MailChimpV2
         if (HasResultTarget)
         {
           if (requestConfig.StaticReturning != null)
-            return new StaticResultReader(requestConfig.StaticReturning, this.ResultMapping, context);
+            return new RowBufferReader(requestConfig.StaticReturning, this.ResultMapping, context);
 
           string id = null;
           if (!String.IsNullOrEmpty(requestConfig.ReturningIdColumnName))

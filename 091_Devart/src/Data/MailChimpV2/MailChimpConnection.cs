@@ -107,8 +107,8 @@ namespace Devart.Data.MailChimpV2
         ColumnInfoCollection fields = new ColumnInfoCollection();
         fields.Add(new ColumnInfo(this.Parameters.GetColumn("ListMembers").GetTable("Status")));
         fields.Add(new ColumnInfo(this.Parameters.GetColumn("ListMembers").GetTable("ListId")));
-        StaticResultReader reader = new StaticResultReader(request.StaticReturning, fields, context);
-        reader.IsLoaded();
+        RowBufferReader reader = new RowBufferReader(request.StaticReturning, fields, context);
+        reader.NextResult();
         if (!reader.IsDBNull(0) && reader.GetString(0) == "Unsubscribed") this.UnsubscribeMember(reader.GetString(1), (string)response[request.ReturningIdColumnName], context);
       }
       return response;
@@ -122,7 +122,7 @@ namespace Devart.Data.MailChimpV2
     public JToken UpdateMember(ApiRequestConfig request, IParameterCollection context)
     {
       context[":apikey"].Value = this.Client.GetApiKey();
-      StaticResultReader reader = null;
+      RowBufferReader reader = null;
       if (request.MethodUrl == "lists/update-member" && request.StaticReturning != null)
       {
         ColumnInfoCollection fields = new ColumnInfoCollection();
@@ -134,8 +134,8 @@ namespace Devart.Data.MailChimpV2
         isEmptyColumn.Name = "IsEmpty";
         isEmptyColumn.DbType = DbType.Boolean;
         returningFields.Add(isEmptyColumn);
-        reader = new StaticResultReader(request.StaticReturning, fields, context);
-        reader.IsLoaded();
+        reader = new RowBufferReader(request.StaticReturning, fields, context);
+        reader.NextResult();
         if (!reader.IsDBNull(0) && reader.GetString(0) == "Subscribed") this.SubscribeMember(reader.GetString(1), reader.GetString(2), context);
       }
 

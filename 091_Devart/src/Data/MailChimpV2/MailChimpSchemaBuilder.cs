@@ -44,16 +44,18 @@ namespace Devart.Data.MailChimpV2
       return table;
     }
     /// <summary>
-    /// Every table declared here is selectable but not creatable, updatable or deletable at the
-    /// table level. Column flags may still mark fields as writable.
+    /// Every table declared here is selectable and writable at the table level: its columns take
+    /// these flags as their defaults, and each column that cannot be written is marked so when it
+    /// is added; the commands check the table's flags before a write, whose request the
+    /// RequestFactory builds for the tables the service can write.
     /// </summary>
     internal Table AddTable(string nativeName, bool flag = false)
     {
       Table table = (Table)AddObject(nativeName);
       table.IsSelectable = true;
-      table.IsInsertable = false;
-      table.IsUpdatable = false;
-      table.IsDeletable = false;
+      table.IsInsertable = true;
+      table.IsUpdatable = true;
+      table.IsDeletable = true;
       table.Flag = flag;
       return table;
     }

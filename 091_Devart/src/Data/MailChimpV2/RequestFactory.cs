@@ -128,21 +128,22 @@ namespace Devart.Data.MailChimpV2
             this.context.Add("@p_Type", DbType.String, (object) null);
             request.MethodUrl = "folders/list";
             request.WritePropertyName("type");
-            request.AddPlaceholder(this.context.IndexOf("@p_type"), null, null);
+            // The Type rows hand out the enum's names; the column turns them back into the service's values.
+            request.AddPlaceholder(this.context.IndexOf("@p_type"), this.table.GetTable("Type"), null);
             request.WriteEndObject();
             // The folder Type comes from a filter if there is one. Otherwise two fixed rows are
             // produced, "campaign" and "template", so folders/list runs once for each type.
             FilterClause folderTypeFilter = this.filters.FirstOrDefault<FilterClause>((Func<FilterClause, bool>) (clause => this.table.GetTable(clause.Column).Name == "Type"));
-            StaticRowWriter folderTypeSource = new StaticRowWriter();
+            RowBuffer folderTypeSource = new RowBuffer();
             if (folderTypeFilter != null)
               this.SetFilterValue(folderTypeSource, folderTypeFilter);
             else
             {
               ColumnMetadata folderTypeField = (MailChimpField) this.table.GetTable("Type");
-              folderTypeSource.a();
-              folderTypeSource.a(folderTypeField.Name, (object) "campaign");
-              folderTypeSource.a();
-              folderTypeSource.a(folderTypeField.Name, (object) "template");
+              folderTypeSource.NewRow2();
+              folderTypeSource.SetValue(folderTypeField.Name, (object) "campaign");
+              folderTypeSource.NewRow2();
+              folderTypeSource.SetValue(folderTypeField.Name, (object) "template");
             }
             // The first child produces Type rows and the second runs once per row. The Type value
             // is passed into the request through the parameter registered above, and it is
@@ -381,7 +382,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase memberListSource;
             if (memberListFilter != null)
             {
-              StaticRowWriter listIdRequest = new StaticRowWriter();
+              RowBuffer listIdRequest = new RowBuffer();
               this.SetFilterValue(listIdRequest, memberListFilter);
               memberListSource = (ExpressionBase) listIdRequest;
             }
@@ -486,7 +487,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase mergeFieldsSource;
             if (mergeFieldsListFilter != null)
             {
-              StaticRowWriter listIdRequest = new StaticRowWriter();
+              RowBuffer listIdRequest = new RowBuffer();
               this.SetFilterValue(listIdRequest, mergeFieldsListFilter);
               mergeFieldsSource = (ExpressionBase) listIdRequest;
             }
@@ -514,7 +515,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase savedSegmentsSource;
             if (savedSegmentsListFilter != null)
             {
-              StaticRowWriter listIdRequest = new StaticRowWriter();
+              RowBuffer listIdRequest = new RowBuffer();
               this.SetFilterValue(listIdRequest, savedSegmentsListFilter);
               savedSegmentsSource = (ExpressionBase) listIdRequest;
             }
@@ -542,7 +543,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase staticSegmentsSource;
             if (staticSegmentsListFilter != null)
             {
-              StaticRowWriter listIdRequest = new StaticRowWriter();
+              RowBuffer listIdRequest = new RowBuffer();
               this.SetFilterValue(listIdRequest, staticSegmentsListFilter);
               staticSegmentsSource = (ExpressionBase) listIdRequest;
             }
@@ -571,7 +572,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase groupingsSource;
             if (groupingsListFilter != null)
             {
-              StaticRowWriter listIdRequest = new StaticRowWriter();
+              RowBuffer listIdRequest = new RowBuffer();
               this.SetFilterValue(listIdRequest, groupingsListFilter);
               groupingsSource = (ExpressionBase) listIdRequest;
             }
@@ -600,7 +601,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase groupsSource;
             if (groupsListFilter != null)
             {
-              StaticRowWriter listIdRequest = new StaticRowWriter();
+              RowBuffer listIdRequest = new RowBuffer();
               this.SetFilterValue(listIdRequest, groupsListFilter);
               groupsSource = (ExpressionBase) listIdRequest;
             }
@@ -626,7 +627,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase locationsSource;
             if (locationsListFilter != null)
             {
-              StaticRowWriter listIdRequest = new StaticRowWriter();
+              RowBuffer listIdRequest = new RowBuffer();
               this.SetFilterValue(listIdRequest, locationsListFilter);
               locationsSource = (ExpressionBase) listIdRequest;
             }
@@ -650,7 +651,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase clientsSource;
             if (clientsListFilter != null)
             {
-              StaticRowWriter listIdRequest = new StaticRowWriter();
+              RowBuffer listIdRequest = new RowBuffer();
               this.SetFilterValue(listIdRequest, clientsListFilter);
               clientsSource = (ExpressionBase) listIdRequest;
             }
@@ -698,7 +699,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase conversationSource;
             if (conversationFilter != null)
             {
-              StaticRowWriter conversationIdRequest = new StaticRowWriter();
+              RowBuffer conversationIdRequest = new RowBuffer();
               this.SetFilterValue(conversationIdRequest, conversationFilter);
               conversationSource = (ExpressionBase) conversationIdRequest;
             }
@@ -737,7 +738,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase sentToSource;
             if (sentToCampaignFilter != null)
             {
-              StaticRowWriter campaignIdRequest = new StaticRowWriter();
+              RowBuffer campaignIdRequest = new RowBuffer();
               this.SetFilterValue(campaignIdRequest, sentToCampaignFilter);
               sentToSource = (ExpressionBase) campaignIdRequest;
             }
@@ -786,7 +787,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase openedSource;
             if (openedCampaignFilter != null)
             {
-              StaticRowWriter campaignIdRequest = new StaticRowWriter();
+              RowBuffer campaignIdRequest = new RowBuffer();
               this.SetFilterValue(campaignIdRequest, openedCampaignFilter);
               openedSource = (ExpressionBase) campaignIdRequest;
             }
@@ -826,7 +827,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase notOpenedSource;
             if (notOpenedCampaignFilter != null)
             {
-              StaticRowWriter campaignIdRequest = new StaticRowWriter();
+              RowBuffer campaignIdRequest = new RowBuffer();
               this.SetFilterValue(campaignIdRequest, notOpenedCampaignFilter);
               notOpenedSource = (ExpressionBase) campaignIdRequest;
             }
@@ -866,7 +867,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase bounceSource;
             if (bounceCampaignFilter != null)
             {
-              StaticRowWriter campaignIdRequest = new StaticRowWriter();
+              RowBuffer campaignIdRequest = new RowBuffer();
               this.SetFilterValue(campaignIdRequest, bounceCampaignFilter);
               bounceSource = (ExpressionBase) campaignIdRequest;
             }
@@ -919,7 +920,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase clickedSource;
             if (clickedCampaignFilter != null)
             {
-              StaticRowWriter campaignIdRequest = new StaticRowWriter();
+              RowBuffer campaignIdRequest = new RowBuffer();
               this.SetFilterValue(campaignIdRequest, clickedCampaignFilter);
               clickedSource = (ExpressionBase) campaignIdRequest;
             }
@@ -956,7 +957,7 @@ namespace Devart.Data.MailChimpV2
             ExpressionBase clickedMembersSource;
             if (clickedMembersCampaignFilter != null)
             {
-              StaticRowWriter campaignIdRequest = new StaticRowWriter();
+              RowBuffer campaignIdRequest = new RowBuffer();
               this.SetFilterValue(campaignIdRequest, clickedMembersCampaignFilter);
               clickedMembersSource = (ExpressionBase) campaignIdRequest;
             }
@@ -1289,11 +1290,11 @@ namespace Devart.Data.MailChimpV2
             KeyValuePair<MailChimpField, string> memberStatusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
             // Status and ListId are returned as a fixed row together with the new leid, because
             // the subscribe call takes neither value back.
-            request.StaticReturning = new StaticRowWriter();
-            request.StaticReturning.a();
-            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(memberStatusPair.Value), memberStatusPair.Key);
+            request.StaticReturning = new RowBuffer();
+            request.StaticReturning.NewRow2();
+            request.StaticReturning.AddPlaceholder(this.context.IndexOf(memberStatusPair.Value), memberStatusPair.Key);
             KeyValuePair<MailChimpField, string> memberListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
-            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(memberListPair.Value), memberListPair.Key);
+            request.StaticReturning.AddPlaceholder(this.context.IndexOf(memberListPair.Value), memberListPair.Key);
             break;
           case "savedsegments":
             request.MethodUrl = "lists/segment-add";
@@ -1348,36 +1349,36 @@ namespace Devart.Data.MailChimpV2
           case "interestgroups":
             // This call returns no id column, so ListId, the group name and grouping_id are
             // returned as a fixed row to identify the new group.
-            request.StaticReturning = new StaticRowWriter();
-            request.StaticReturning.a();
+            request.StaticReturning = new RowBuffer();
+            request.StaticReturning.NewRow2();
             request.MethodUrl = "lists/interest-group-add";
             request.WritePropertyName("id");
             KeyValuePair<MailChimpField, string> groupListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
             this.WriteValue((JsonPayloadWriter) request, groupListPair);
-            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(groupListPair.Value), groupListPair.Key);
+            request.StaticReturning.AddPlaceholder(this.context.IndexOf(groupListPair.Value), groupListPair.Key);
             request.WritePropertyName("group_name");
             KeyValuePair<MailChimpField, string> groupNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
             this.WriteValue((JsonPayloadWriter) request, groupNamePair);
-            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(groupNamePair.Value), groupNamePair.Key);
+            request.StaticReturning.AddPlaceholder(this.context.IndexOf(groupNamePair.Value), groupNamePair.Key);
             request.WritePropertyName("grouping_id");
             KeyValuePair<MailChimpField, string> groupingIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "grouping_id"));
             this.WriteValue((JsonPayloadWriter) request, groupingIdPair);
-            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(groupingIdPair.Value), groupingIdPair.Key);
+            request.StaticReturning.AddPlaceholder(this.context.IndexOf(groupingIdPair.Value), groupingIdPair.Key);
             break;
           case "listmergefields":
             // ListId and Tag are returned as a fixed row. Together they key the merge field, since
             // the call returns no id.
-            request.StaticReturning = new StaticRowWriter();
-            request.StaticReturning.a();
+            request.StaticReturning = new RowBuffer();
+            request.StaticReturning.NewRow2();
             request.MethodUrl = "lists/merge-var-add";
             request.WritePropertyName("id");
             KeyValuePair<MailChimpField, string> mergeListPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
             this.WriteValue((JsonPayloadWriter) request, mergeListPair);
-            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(mergeListPair.Value), mergeListPair.Key);
+            request.StaticReturning.AddPlaceholder(this.context.IndexOf(mergeListPair.Value), mergeListPair.Key);
             request.WritePropertyName("tag");
             KeyValuePair<MailChimpField, string> mergeTagPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "tag"));
             this.WriteValue((JsonPayloadWriter) request, mergeTagPair);
-            request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(mergeTagPair.Value), mergeTagPair.Key);
+            request.StaticReturning.AddPlaceholder(this.context.IndexOf(mergeTagPair.Value), mergeTagPair.Key);
             request.WritePropertyName("name");
             KeyValuePair<MailChimpField, string> mergeNamePair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.ApiName == "name"));
             this.WriteValue((JsonPayloadWriter) request, mergeNamePair);
@@ -1593,16 +1594,16 @@ namespace Devart.Data.MailChimpV2
             if (values.Exists((Predicate<KeyValuePair<MailChimpField, string>>) (entry => entry.Key.Name == "Status")))
             {
               KeyValuePair<MailChimpField, string> statusPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Status"));
-              request.StaticReturning = new StaticRowWriter();
-              request.StaticReturning.a();
-              request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(statusPair.Value), statusPair.Key);
+              request.StaticReturning = new RowBuffer();
+              request.StaticReturning.NewRow2();
+              request.StaticReturning.AddPlaceholder(this.context.IndexOf(statusPair.Value), statusPair.Key);
               KeyValuePair<MailChimpField, string> listIdPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "ListId"));
-              request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(listIdPair.Value), listIdPair.Key);
+              request.StaticReturning.AddPlaceholder(this.context.IndexOf(listIdPair.Value), listIdPair.Key);
               KeyValuePair<MailChimpField, string> idPair = values.First<KeyValuePair<MailChimpField, string>>((Func<KeyValuePair<MailChimpField, string>, bool>) (entry => entry.Key.Name == "Id"));
-              request.StaticReturning.WriteFieldPlaceholder(this.context.IndexOf(idPair.Value), idPair.Key);
+              request.StaticReturning.AddPlaceholder(this.context.IndexOf(idPair.Value), idPair.Key);
               // IsEmpty stays true only when no member field besides the identifying keys and
               // Status was written to the request. The returned row can then carry that fact.
-              request.StaticReturning.a("IsEmpty", (object) fCheckAnyFieldSet);
+              request.StaticReturning.SetValue("IsEmpty", (object) fCheckAnyFieldSet);
             }
             this.result = (ExpressionBase) request;
             break;
@@ -1895,14 +1896,14 @@ namespace Devart.Data.MailChimpV2
       /// This produces a one-row source holding the filter's value under the column name, so a
       /// single key can drive a chained request.
       /// </summary>
-      private void SetFilterValue(StaticRowWriter target, FilterClause filter)
+      private void SetFilterValue(RowBuffer target, FilterClause filter)
       {
-        target.a();
+        target.NewRow2();
         ColumnMetadata field = (MailChimpField) this.table.GetTable(filter.Column);
         if (filter.Value.Type == SqlNodeType.Parameter)
-          target.a(field.Name, this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
+          target.AddNamedColumn(field.Name, this.context.IndexOf(((SqlParameter) filter.Value).Name), field, (object) null);
         else
-          target.a(field.Name, ((SqlConstant) filter.Value).Value);
+          target.SetValue(field.Name, ((SqlConstant) filter.Value).Value);
       }
 
       /// <summary>

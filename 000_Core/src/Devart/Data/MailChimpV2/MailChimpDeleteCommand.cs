@@ -1,3 +1,4 @@
+using System.Linq;
 using Devart.Data.Expressions;
 
 namespace Devart.Data.MailChimpV2
@@ -5,7 +6,9 @@ namespace Devart.Data.MailChimpV2
   /// <summary>
   /// The MailChimp (API 2.0) delete, which no file holds: the request RequestFactory builds for the
   /// row's keys (its parent request first when it has one) is sent and its reply checked for errors
-  /// (ExecuteAndCheck); one row a call.
+  /// (ExecuteAndCheck); one row a call. A row is found by the keys its request names, as
+  /// MailChimpUpdateCommand finds it: a folder by its id and Type, a list's member, segment or
+  /// group by its id and ListId.
   /// </summary>
   internal sealed class MailChimpDeleteCommand : DeleteBuilderBase<IMailChimpConnection, ExpressionBase>
   {
@@ -17,6 +20,16 @@ namespace Devart.Data.MailChimpV2
     protected override IDataReaderCore CreateSelectForStatement(SqlDelete delete)
     {
       return new DeleteExecutor(this, delete);
+    }
+
+    protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table)
+    {
+      string name = table.Name.ToLowerInvariant();
+      if (name == "folders")
+        return table.Fields.Where(column => column.Primary || column.Name == "Type").ToArray();
+      if (name == "listmembers" || name == "savedsegments" || name == "staticsegments" || name == "interestgroups")
+        return table.Fields.Where(column => column.Primary || column.Name == "ListId").ToArray();
+      return base.GetPrimaryKeyColumns(table);
     }
 
     private sealed class DeleteExecutor : TableResolver

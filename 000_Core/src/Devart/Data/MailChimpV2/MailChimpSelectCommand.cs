@@ -6,7 +6,7 @@ namespace Devart.Data.MailChimpV2
   /// The MailChimp (API 2.0) select, which no file holds: as the API 3.0 one, a SELECT or UNION
   /// becomes the service's requests (RequestFactory.BuildRequest, the part the service can run
   /// chosen by SqlSelectRewriter, the rest applied on the temporary table), read by the reader its
-  /// method needs; a fixed row set (StaticRowWriter) is read as it stands.
+  /// method needs.
   /// </summary>
   internal sealed class MailChimpSelectCommand : TempTableReaderBase<IMailChimpConnection, ExpressionBase>
   {
@@ -67,8 +67,6 @@ namespace Devart.Data.MailChimpV2
 
     protected override RecordReaderBase CreateDefaultReader(IMailChimpConnection connection, ISchemaProvider entity, ColumnInfoCollection fields, ExpressionBase command, IParameterCollection context)
     {
-      if (command is StaticRowWriter)
-        return new StaticResultReader((StaticRowWriter)command, fields, context);
       ApiRequestConfig request = (ApiRequestConfig)command;
       switch (request.MethodUrl)
       {

@@ -15,5 +15,11 @@ namespace Devart.Data.MailChimpV2
     internal bool Flag { get; set; }
 
     internal bool CheckLimit() { return Flag; }
+
+    // Its columns are MailChimpFields (the schema's AddColumn casts them), as ApiTableInfo's are ApiFieldInfos.
+    protected override ColumnDefinition CreateField()
+    {
+      return new MailChimpField();
+    }
   }
 }

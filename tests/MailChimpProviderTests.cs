@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Devart.Shell;
+using MailChimpService;
+using Xunit;
+
+namespace Tests
+{
+  // The MailChimp provider (091, Devart.Data.MailChimp, API 2.0 by default) as a caller uses it through ADO.NET, against
+  // the service stand-in (stubs/MailChimpService): its Proxy Host and Proxy Port settings send the requests for the API
+  // key's data centre to the stand-in on 127.0.0.1.
+  public class MailChimpProviderTests : IDisposable
+  {
+    readonly int port = 19000 + new Random().Next(1000);
+    readonly ChimpService service;
+
+    public MailChimpProviderTests()
+    {
+      service = new ChimpService(port, "0123abcd-us7");
+      service.AddFolder("News", "campaign");
+      service.AddFolder("Layouts", "template");
+    }
+
+    public void Dispose()
+    {
+      service.Dispose();
+    }
+
+    IDbConnection Connect()
+    {
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.MailChimp.MailChimpConnection3", true);
+      var connection = (IDbConnection)Activator.CreateInstance(type, "API Key=0123abcd-us7;Proxy Host=127.0.0.1;Proxy Port=" + port);
+      connection.Open();
+      return connection;
+    }
+
+    [Fact]
+    public void ListsTheServiceTables()
+    {
+      using (var connection = (System.Data.Common.DbConnection)Connect())
+      {
+        DataTable tables = connection.GetSchema("Tables");
+        Assert.Contains(tables.Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "Folders") >= 0);
+      }
+    }
+
+    [Fact]
+    public void SelectWithFilterReadsTheFoldersOfThatType()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Id, Name FROM Folders WHERE \"Type\" = 'template'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("Layouts", reader.GetString(1));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
+    [Fact]
+    public void InsertUpdateAndDeleteChangeTheFolders()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO Folders (Name, \"Type\") VALUES ('Sales', 'campaign')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Dictionary<string, object> sales = service.Folders.Single(f => (string)f["name"] == "Sales");
+        Assert.Equal(3, sales["folder_id"]);
+
+        command.CommandText = "UPDATE Folders SET Name = 'Offers' WHERE Id = 3 AND \"Type\" = 'campaign'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Offers", sales["name"]);
+
+        command.CommandText = "DELETE FROM Folders WHERE Id = 1 AND \"Type\" = 'campaign'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal(new[] { "Layouts", "Offers" }, service.Folders.Select(f => (string)f["name"]));
+      }
+    }
+  }
+}
