@@ -77,7 +77,7 @@ namespace Tests
         Assert.Equal(1, command.ExecuteNonQuery());
         Assert.Equal("Offers", sales["name"]);
 
-        command.CommandText = "DELETE FROM Folders WHERE Id = 1 AND \"Type\" = 'campaign'";
+        command.CommandText = "DELETE FROM Folders WHERE Name = 'News'";
         Assert.Equal(1, command.ExecuteNonQuery());
         Assert.Equal(new[] { "Layouts", "Offers" }, service.Folders.Select(f => (string)f["name"]));
       }

@@ -50,6 +50,15 @@ namespace Devart.Data.MailChimpV2
         return new ReaderRow(1);
       }
 
+      // A delete by other columns than the keys runs once for each row its lookup finds.
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection rows)
+      {
+        int deleted = 0;
+        for (; rows.IsReadOnly(); deleted++)
+          Send(Result, rows);
+        return new ReaderRow(deleted);
+      }
+
       private void Send(ExpressionBase request, IParameterCollection context)
       {
         CompositeExpression chain = request as CompositeExpression;
