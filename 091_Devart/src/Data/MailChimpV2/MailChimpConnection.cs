@@ -78,7 +78,7 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     public JToken SendRequest(ApiRequestConfig request, IParameterCollection context)
     {
-      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      context[":apikey"].Value = this.Client.GetApiKey();
       string body = (string)request.GetValue(context);
       if (!string.IsNullOrEmpty(body))
       {
@@ -100,15 +100,15 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     public JToken SubscribeAndReturn(ApiRequestConfig request, IParameterCollection context)
     {
-      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      context[":apikey"].Value = this.Client.GetApiKey();
       JToken response = this.SendRequest(request, context);
       if (request.MethodUrl == "lists/subscribe" && request.StaticReturning != null)
       {
         ColumnInfoCollection fields = new ColumnInfoCollection();
         fields.Add(new ColumnInfo(this.Parameters.GetColumn("ListMembers").GetTable("Status")));
         fields.Add(new ColumnInfo(this.Parameters.GetColumn("ListMembers").GetTable("ListId")));
-        StaticResultReader reader = new StaticResultReader(request.StaticReturning, fields, context);
-        reader.IsLoaded();
+        RowBufferReader reader = new RowBufferReader(request.StaticReturning, fields, context);
+        reader.NextResult();
         if (!reader.IsDBNull(0) && reader.GetString(0) == "Unsubscribed") this.UnsubscribeMember(reader.GetString(1), (string)response[request.ReturningIdColumnName], context);
       }
       return response;
@@ -121,8 +121,8 @@ namespace Devart.Data.MailChimpV2
     /// </summary>
     public JToken UpdateMember(ApiRequestConfig request, IParameterCollection context)
     {
-      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
-      StaticResultReader reader = null;
+      context[":apikey"].Value = this.Client.GetApiKey();
+      RowBufferReader reader = null;
       if (request.MethodUrl == "lists/update-member" && request.StaticReturning != null)
       {
         ColumnInfoCollection fields = new ColumnInfoCollection();
@@ -134,8 +134,8 @@ namespace Devart.Data.MailChimpV2
         isEmptyColumn.Name = "IsEmpty";
         isEmptyColumn.DbType = DbType.Boolean;
         returningFields.Add(isEmptyColumn);
-        reader = new StaticResultReader(request.StaticReturning, fields, context);
-        reader.IsLoaded();
+        reader = new RowBufferReader(request.StaticReturning, fields, context);
+        reader.NextResult();
         if (!reader.IsDBNull(0) && reader.GetString(0) == "Subscribed") this.SubscribeMember(reader.GetString(1), reader.GetString(2), context);
       }
 
@@ -162,7 +162,7 @@ namespace Devart.Data.MailChimpV2
       methodInfo.MethodUrl = "lists/unsubscribe";
       methodInfo.WriteStartObject();
       methodInfo.WritePropertyName("apikey");
-      methodInfo.WriteValue(context.GetParameterValue(":apikey"));
+      methodInfo.WriteValue(context[":apikey"].Value);
       methodInfo.WritePropertyName("id");
       methodInfo.WriteValue(listId, DbType.String);
       methodInfo.WritePropertyName("email");
@@ -197,7 +197,7 @@ namespace Devart.Data.MailChimpV2
       methodInfo.MethodUrl = "lists/subscribe";
       methodInfo.WriteStartObject();
       methodInfo.WritePropertyName("apikey");
-      methodInfo.WriteValue(context.GetParameterValue(":apikey"));
+      methodInfo.WriteValue(context[":apikey"].Value);
       methodInfo.WritePropertyName("id");
       methodInfo.WriteValue(listId, DbType.String);
       methodInfo.WritePropertyName("double_optin");
@@ -222,7 +222,7 @@ namespace Devart.Data.MailChimpV2
 
     public void ExecuteAndCheck(ApiRequestConfig request, IParameterCollection context)
     {
-      context.GetParameter(":apikey").SetValue(this.Client.GetApiKey());
+      context[":apikey"].Value = this.Client.GetApiKey();
       JToken response = this.SendRequest(request, context);
       if (response["errors"] != null && response["errors"] is JArray && ((JArray)response["errors"])?.Count > 0) throw new MailChimpException(response["errors"].First()["error"].ToString(), (Exception)null);
     }
