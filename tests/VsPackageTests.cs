@@ -211,5 +211,43 @@ namespace Tests
           ServiceManager.AddService(typeof(IShell).GUID, savedShell);
       }
     }
+
+    // The explorer's options page (054's) as the options dialog opens it from the studio's explorer module (registered in
+    // Studio/registry as "Database Explorer\General"): it loads the explorer's group, Apply writes it, closing without
+    // Apply ends the edit unapplied.
+    [Fact]
+    public void TheExplorersOptionsPageLoadsAndAppliesItsGroupAndDiscardsOnClose()
+    {
+      IOptionService before = ServiceManager.Options;
+      var module = new ObjectExplorerModule();
+      var group = module.CreateOptionGroup("DbExplorer");
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.StartEditGroup("DbExplorer")).Returns(group);
+      ServiceManager.RegisterService(typeof(IOptionService).GUID, id => options.Object);
+      try
+      {
+        Func<string, IOptionPage> open = name =>
+        {
+          var page = module.CreateOptionPage("DbExplorerGeneral");
+          page.LoadToControls();
+          var box = (DevExpress.XtraEditors.CheckEdit)((System.Windows.Forms.Control)page).Controls.Find(name, true).Single();
+          Assert.False(box.Checked);
+          box.Checked = true;
+          return page;
+        };
+        open("rbTableViewRetrieveData").ApplyChanges();
+        Assert.Equal("RetrieveData", group.GetValue("TableViewDefaultAction"));
+        Assert.Equal("OpenObjectEditor", group.GetValue("ProcedureFunctionDefaultAction"));
+        options.Verify(o => o.FinishEditGroup("DbExplorer", true), Times.Once());
+
+        open("chkShowColumnDetails").DiscardChanges();
+        options.Verify(o => o.FinishEditGroup("DbExplorer", false), Times.Once());
+        Assert.Equal(false, group.GetValue("ShowColumnDetails"));
+      }
+      finally
+      {
+        ServiceManager.RegisterService(typeof(IOptionService).GUID, id => before);
+      }
+    }
   }
 }

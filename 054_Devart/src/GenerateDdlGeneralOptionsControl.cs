@@ -5,7 +5,7 @@ using DevExpress.XtraEditors;
 using Devart.SytaTor;
 using Devart.Shell;
 using Devart.Shell.Controls;
-using Devart.Shell.Utils;
+using Devart.Shell.Utils; using Devart.Shell.Common.OptionGroup;
 using Devart.SytaTor.Utils;
 
 internal class GenerateDdlGeneralOptionsControl : BaseOptionsControl

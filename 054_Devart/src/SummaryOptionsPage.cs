@@ -6,7 +6,7 @@ using Devart.Shell;
 /// Options page whose content is the text editor formatting general page.
 /// </summary>
 [Guid("BAD82352-5459-4749-B26C-C3891534948A")]
-[OptionsPageControl(typeof(TextEditorFormattingGeneralOptionsPage))]
+[OptionsPageControl(typeof(TextEditorFormattingGeneralOptions))]
 internal class SummaryOptionsPage : VsDialogPage
 {
 }

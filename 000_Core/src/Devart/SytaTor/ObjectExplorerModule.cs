@@ -9,7 +9,8 @@ namespace Devart.SytaTor
   /// providers and the connection support turn their explorer parts on while it is registered. It gives the
   /// explorer service (054's ExplorerService, one for the shell's container, where most callers resolve it,
   /// and for the service list), the explorer tool window's control and the explorer's option group (035's
-  /// DbExplorerOptionGroup, where the explorer keeps its active connection), as 054's module does in Visual Studio.
+  /// DbExplorerOptionGroup, where the explorer keeps its active connection) with its options page (054's
+  /// DbExplorerGeneralOptions), as 054's module and package do in Visual Studio.
   /// </summary>
   [Guid(CommonModules.ObjectExplorer)]
   [IocRegistration]
@@ -49,7 +50,8 @@ namespace Devart.SytaTor
 
     public IOptionPage CreateOptionPage(string id)
     {
-      return null;
+      // The explorer's page of the options (054's, "DbExplorer\General" in Visual Studio's options).
+      return id == "DbExplorerGeneral" ? new DbExplorerGeneralOptions() : null;
     }
   }
 }

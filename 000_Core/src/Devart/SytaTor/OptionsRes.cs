@@ -3,7 +3,7 @@ namespace Devart.SytaTor
   /// <summary>
   /// Strings of the studio that no resource file holds: each property answers its own key, the same each time.
   /// </summary>
-  public static class OptionsRes
+  public static partial class OptionsRes
   {
     public static string TextEditorFormattingCaseOptions_lbBuiltInCaseText
     {

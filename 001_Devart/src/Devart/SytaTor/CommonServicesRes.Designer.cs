@@ -11,7 +11,7 @@ namespace Devart.SytaTor {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class CommonServicesRes {
+    internal partial class CommonServicesRes {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

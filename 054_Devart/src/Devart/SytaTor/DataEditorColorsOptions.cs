@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 
 using Devart.SytaTor.Utils;
+using Devart.Shell; using Devart.Shell.Controls; using Devart.Shell.Utils;
 using Devart.SytaTor.Vs;
 
 namespace Devart.SytaTor
@@ -125,7 +126,7 @@ namespace Devart.SytaTor
 		/// </summary>
 		protected override void AdjustControls()
 		{
-			if (ServiceManager.Shell.IdeType != "VS" || shadowApplyChanges)
+			if (ServiceManager.Shell.IdeType != IdeType.Microsoft_VisualStudio || shadowApplyChanges)
 				return;
 
 			Size size = DefaultPageSize;

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using Devart.SytaTor.Utils;
+using Devart.Shell; using Devart.Shell.Controls; using Devart.Shell.Utils;
 
 namespace Devart.SytaTor
 {
@@ -119,13 +120,14 @@ namespace Devart.SytaTor
 		/// while "-5", "" and "abc" fail. Any parse error is replaced by a single exception
 		/// carrying the SR.InvalidPageSize message.
 		/// </summary>
-		public override void ValidateControls()
+		public override bool ValidateControls()
 		{
 			try{
 				Convert.ToUInt32(edPageSize.Text);
 			} catch{
 				throw new Exception(SR.InvalidPageSize);
 			}
+			return true;
 		}
 
 		/// <summary>

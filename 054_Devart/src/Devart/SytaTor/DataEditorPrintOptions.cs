@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Devart.SytaTor.Vs;
 using Devart.SytaTor.Utils;
+using Devart.Shell; using Devart.Shell.Controls; using Devart.Shell.Utils;
 using System.Drawing;
 
 namespace Devart.SytaTor { public class DataEditorPrintOptions : BaseOptionsControl

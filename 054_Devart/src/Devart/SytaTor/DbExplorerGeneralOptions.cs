@@ -90,7 +90,7 @@ namespace Devart.SytaTor
         ServiceManager.Wait.Start();
         try
         {
-          Devart.Shell.Controls.HierarchyControl explorerWindow = ServiceManager.GetService<IExplorerService>().HierarchyWindow as Devart.Shell.Controls.HierarchyControl;
+          Devart.SytaTor.UI.Tree.HierarchyControl explorerWindow = ServiceManager.GetService<IExplorerService>().HierarchyWindow as Devart.SytaTor.UI.Tree.HierarchyControl;
           if (explorerWindow != null)
             explorerWindow.UpdateNodesText();
         }

@@ -138,7 +138,7 @@ namespace Devart.SytaTor
     #region Compare Options
 
     [Guid("9B6D4525-2EBC-4fbb-89F8-D704A1A869D5")]
-    [OptionsPageControl(typeof(SchemaComparisonGeneralOptions))]
+    [OptionsPageControl(typeof(SchemaComparerGeneralOptions))]
     public class SchemaComparerGeneralOptionPage : VsDialogPage
     { }
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Devart.SytaTor.Utils;
+using Devart.Shell; using Devart.Shell.Controls; using Devart.Shell.Utils;
 
 namespace Devart.SytaTor
 {
@@ -48,7 +49,7 @@ namespace Devart.SytaTor
             if (textCompareService != null)
             {
                 this.SuspendLayout(); // Temporarily suspend layout
-                ITextCompareEngine[] engines = textCompareService.Engines;
+                ITextCompareEngine[] engines = textCompareService.GetEngines();
                 // Buttons start at y = 35, below the "use comparer" label at y = 20, and stack
                 // with a 2 pixel gap; the custom panel is then moved just under the last one.
                 int top = 35;
@@ -79,7 +80,7 @@ namespace Devart.SytaTor
             {
                 pnCustom.Enabled = true;
             }
-            if (ServiceManager.Shell.IdeType == "VS")
+            if (ServiceManager.Shell.IdeType == IdeType.Microsoft_VisualStudio)
             {
                 this.SuspendLayout(); // Temporarily suspend layout
                 // Stretch the custom panel to the full page width.
@@ -134,7 +135,7 @@ namespace Devart.SytaTor
                 // If the stored id matches no engine, no button is checked and currentEngine stays
                 // null, so the custom fields are neither validated nor saved while the service
                 // exists.
-                currentEngine = textCompareService.GetEngine(options.ComparerEngineId);
+                currentEngine = Array.Find(textCompareService.GetEngines(), engine => engine.Id == options.ComparerEngineId);
                 if (currentEngine != null)
                 {
                     foreach (Control c in Controls)
@@ -151,7 +152,7 @@ namespace Devart.SytaTor
             }
         }
 
-        public override void ValidateControls()
+        public override bool ValidateControls()
         {
             // Only the custom fields are checked, and only when they are in use.
             if (textCompareService == null || IsCustomEngine(currentEngine))
@@ -169,6 +170,7 @@ namespace Devart.SytaTor
                     path.IndexOf("%file2%", StringComparison.OrdinalIgnoreCase) < 0)
                     throw new DbToolsException(SR.SchemaComparerInvalidCommandLineArgs);
             }
+            return true;
         }
 
         public override void ApplyChanges()
@@ -196,7 +198,7 @@ namespace Devart.SytaTor
         /// </summary>
         private static bool IsCustomEngine(ITextCompareEngine engine)
         {
-            return engine != null && engine.Capabilities == TextEngineCaps.ExecutableFile;
+            return engine != null && engine.Capabilities == TextEngineCaps.CommandLine;
         }
 
         #endregion
@@ -220,10 +222,10 @@ namespace Devart.SytaTor
             OpenFileDialog d = new OpenFileDialog();
             d.CheckFileExists = true;
             d.CheckPathExists = true;
-            string path, start;
+            string path = null, start = null;
             // Splits the current text into folder and file name so the dialog opens at the
             // existing choice.
-            FileUtils.DecomposePath(edComparerLocation.Text, out path, out start);
+            FileUtils.DecomposePath(edComparerLocation.Text, ref path, ref start);
             d.InitialDirectory = path;
             d.FileName = start;
             d.Filter = GlossaryRes.ExecutableFilesFilter;

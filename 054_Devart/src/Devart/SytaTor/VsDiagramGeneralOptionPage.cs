@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.Shell;
+using Devart.Shell.Controls;
 
 
 namespace Devart.SytaTor
@@ -93,6 +94,9 @@ namespace Devart.SytaTor
                     if (ctor != null)
                         control = (BaseOptionsControl)ctor.Invoke(null);
                 }
+                else if (attrs[0].ModuleId != null)
+                    // The page of a module, named by the module's id and the page's: the module makes it.
+                    control = (BaseOptionsControl)((Devart.Shell.IOptionProvider)Devart.Shell.ServiceManager.Modules.LoadModule(new Guid(attrs[0].ModuleId))).CreateOptionPage(attrs[0].PageId);
             }
         }
     }
@@ -113,6 +117,17 @@ namespace Devart.SytaTor
         public OptionsPageControlAttribute(Type controlType)
         {
             ControlType = controlType;
+        }
+
+        /// <summary>
+        /// The module that makes the page's control, and the page's id in that module.
+        /// </summary>
+        public string ModuleId, PageId;
+
+        public OptionsPageControlAttribute(string moduleId, string pageId)
+        {
+            ModuleId = moduleId;
+            PageId = pageId;
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Devart.Shell {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class DebuggerRes {
+    internal partial class DebuggerRes {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

@@ -18,6 +18,13 @@ namespace DevExpress.XtraEditors.Repository
     private bool readOnly;
     private BorderStyles borderStyle = BorderStyles.Default;
     private int updateCount;
+    private DevExpress.LookAndFeel.UserLookAndFeel lookAndFeel;
+
+    /// <summary>The editor's own look (a data editor's colour page sets its style); the stand-in draws none.</summary>
+    public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel
+    {
+      get { return lookAndFeel ?? (lookAndFeel = new DevExpress.LookAndFeel.UserLookAndFeel(this)); }
+    }
 
     public event EventHandler EditValueChanged;
 

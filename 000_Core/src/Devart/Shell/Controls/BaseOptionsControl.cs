@@ -32,6 +32,9 @@ namespace Devart.Shell.Controls
       tableLayoutPanel.Dock = DockStyle.Fill;
     }
 
+    /// <summary>The size of a page in the host's options dialog (420 wide, as the pages' layout reads it).</summary>
+    public static readonly System.Drawing.Size DefaultPageSize = new System.Drawing.Size(420, 290);
+
     public virtual string HelpKeyword
     {
       get { return string.Empty; }

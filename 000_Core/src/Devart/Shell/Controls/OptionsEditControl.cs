@@ -54,6 +54,13 @@ namespace Devart.Shell.Controls
       }
     }
 
+    /// <summary>Whether the grid shows its toolbar (sorting by category or name).</summary>
+    public bool ShowFilter
+    {
+      get { return grid.ToolbarVisible; }
+      set { grid.ToolbarVisible = value; }
+    }
+
     public bool ShowDefaultButtons
     {
       get { return visibleButtons != DefaultButtons.None; }

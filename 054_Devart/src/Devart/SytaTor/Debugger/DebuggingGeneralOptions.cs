@@ -118,7 +118,7 @@ namespace Devart.SytaTor.Debugger
             // rbAlwaysContinue
             // 
             this.rbAlwaysContinue.Properties.AutoWidth = true;
-            this.rbAlwaysContinue.Properties.CheckStyle = DevExpress.XtraEditors.Controls.CheckStyles.P;
+            this.rbAlwaysContinue.Properties.CheckStyle = DevExpress.XtraEditors.Controls.CheckStyles.Radio;
             this.rbAlwaysContinue.Properties.RadioGroupIndex = 0;
             this.rbAlwaysContinue.Location = new System.Drawing.Point(8, 69);
             this.rbAlwaysContinue.Name = "rbAlwaysContinue";
@@ -128,7 +128,7 @@ namespace Devart.SytaTor.Debugger
             // rbAlwaysRestart
             // 
             this.rbAlwaysRestart.Properties.AutoWidth = true;
-            this.rbAlwaysRestart.Properties.CheckStyle = DevExpress.XtraEditors.Controls.CheckStyles.P;
+            this.rbAlwaysRestart.Properties.CheckStyle = DevExpress.XtraEditors.Controls.CheckStyles.Radio;
             this.rbAlwaysRestart.Properties.RadioGroupIndex = 0;
             this.rbAlwaysRestart.Location = new System.Drawing.Point(8, 45);
             this.rbAlwaysRestart.Name = "rbAlwaysRestart";
@@ -138,7 +138,7 @@ namespace Devart.SytaTor.Debugger
             // rbWarnChanges
             // 
             this.rbWarnChanges.Properties.AutoWidth = true;
-            this.rbWarnChanges.Properties.CheckStyle = DevExpress.XtraEditors.Controls.CheckStyles.P;
+            this.rbWarnChanges.Properties.CheckStyle = DevExpress.XtraEditors.Controls.CheckStyles.Radio;
             this.rbWarnChanges.Properties.RadioGroupIndex = 0;
             this.rbWarnChanges.Location = new System.Drawing.Point(8, 21);
             this.rbWarnChanges.Name = "rbWarnChanges";
