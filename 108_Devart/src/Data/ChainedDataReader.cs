@@ -10,20 +10,20 @@ namespace Devart.Data
   /// filled from the parent's link columns. Fields not found in the current child result are read
   /// from the parent.
   /// </summary>
-  internal class ChainedDataReader : DataRecordBase
+  internal class ChainedDataReader : RecordReaderBase
   {
     public const string ParameterPrefix = "@p_";
-    private TableDefinition metadata;
-    private CommandOutput parentReader;
-    private DataCommand[] childCommands;
-    private ColumnBinding parameters;
-    private CommandOutput childReader;
+    private ISchemaProvider metadata;
+    private IDataRecordReader parentReader;
+    private IDataReaderCore[] childCommands;
+    private IParameterCollection parameters;
+    private IDataRecordReader childReader;
     private List<FieldDefinition> linkColumns;
     /// <summary>
     /// Maps an outer field index to the reader that holds it and to its ordinal there. Entries for
     /// child readers are repointed to each new child reader.
     /// </summary>
-    private Dictionary<int, KeyValuePair<CommandOutput, int>> ordinalMap;
+    private Dictionary<int, KeyValuePair<IDataRecordReader, int>> ordinalMap;
     private bool skipErrorResults;
     private bool skipEmptyResults;
     private bool breakAfterFirstResult;
@@ -32,7 +32,7 @@ namespace Devart.Data
     private int childIndex;
     #region Constructors
 
-    internal ChainedDataReader(TableDefinition metadata, ConnectionInfo baseMetadata, CommandOutput parent, string[] columnNames, DataCommand[] children, ColumnBinding procparams, bool skipErrorResults = false, bool skipEmptyResults = false, bool breakAfterFirstResult = false)
+    internal ChainedDataReader(ISchemaProvider metadata, ColumnInfoCollection baseMetadata, IDataRecordReader parent, string[] columnNames, IDataReaderCore[] children, IParameterCollection procparams, bool skipErrorResults = false, bool skipEmptyResults = false, bool breakAfterFirstResult = false)
       : base(baseMetadata, 0)
     {
       this.metadata = metadata;
@@ -42,17 +42,17 @@ namespace Devart.Data
       linkColumns = new List<FieldDefinition>();
       foreach (string columnName in columnNames)
       {
-        ConnectionInfo jasonMetadata = parent.GetFields();
+        ColumnInfoCollection jasonMetadata = parent.GetFields();
         // First throws if a link column name is not among the parent's fields, so a bad name fails
         // at construction time.
         FieldDefinition column = jasonMetadata.First(item => string.Equals(item.Name, columnName, StringComparison.InvariantCultureIgnoreCase));
         linkColumns.Add(column);
       }
-      ordinalMap = new Dictionary<int, KeyValuePair<CommandOutput, int>>();
+      ordinalMap = new Dictionary<int, KeyValuePair<IDataRecordReader, int>>();
       this.skipErrorResults = skipErrorResults;
       this.skipEmptyResults = skipEmptyResults;
       this.breakAfterFirstResult = breakAfterFirstResult;
-      // -1 means no parent row has been read yet, so the first AdvanceToNextRow moves the parent.
+      // -1 means no parent row has been read yet, so the first NextResult moves the parent.
       childIndex = -1;
     }
 
@@ -63,13 +63,13 @@ namespace Devart.Data
     /// Disposes the children, the parent and the current child reader, then drops the references so
     /// a second call does nothing.
     /// </summary>
-    protected override void ReleaseResources(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
       if (disposing)
       {
         if (childCommands != null)
         {
-          foreach (DataCommand child in childCommands)
+          foreach (IDataReaderCore child in childCommands)
             child.Dispose();
         }
         if (parentReader != null)
@@ -83,18 +83,18 @@ namespace Devart.Data
         ordinalMap = null;
       }
 
-      base.ReleaseResources(disposing);
+      base.DisposeCore(disposing);
     }
 
     #endregion
     #region IDataReader methods
 
-    public override bool IsExhausted
+    public override bool HasRows
     {
       get { return exhausted; }
     }
 
-    public override bool HasRows
+    public override bool IsClosed
     {
       get { return !exhausted; }
     }
@@ -104,7 +104,7 @@ namespace Devart.Data
     /// against the same parent row. After the last child, the parent moves on and parameters are
     /// rebound.
     /// </summary>
-    public override bool AdvanceToNextRow()
+    public override bool NextResult()
     {
       // Set once breakAfterFirstResult has taken a first row, so any later call ends the read.
       if (stopped)
@@ -116,7 +116,7 @@ namespace Devart.Data
       // Check current result of child procedure
       if (childReader != null)
       {
-        if (childReader.AdvanceToNextRow())
+        if (childReader.NextResult())
           return true;
         childReader.Dispose();
         childReader = null;
@@ -129,7 +129,7 @@ namespace Devart.Data
         if (childIndex == -1 || childIndex >= childCommands.Length)
         {
           childIndex = 0;
-          if (!parentReader.AdvanceToNextRow())
+          if (!parentReader.NextResult())
           {
             exhausted = true;
             return false;
@@ -142,24 +142,24 @@ namespace Devart.Data
         // call child procedure
         try
         {
-          childReader = childCommands[childIndex].CreateReader(parameters, CommandBehavior.a);
+          childReader = childCommands[childIndex].Read(parameters, FetchMode.Buffered);
           // ToList copies the entries because the dictionary is written to during the loop.
           // Parent-mapped entries stay as they are.
-          foreach (KeyValuePair<int, KeyValuePair<CommandOutput, int>> item in ordinalMap.ToList())
+          foreach (KeyValuePair<int, KeyValuePair<IDataRecordReader, int>> item in ordinalMap.ToList())
           {
             if (!object.ReferenceEquals(item.Value.Key, parentReader))
-              ordinalMap[item.Key] = new KeyValuePair<CommandOutput, int>(childReader, item.Value.Value);
+              ordinalMap[item.Key] = new KeyValuePair<IDataRecordReader, int>(childReader, item.Value.Value);
           }
           // If others results are not interested in, to avoid the exception at the following call to Read
-          if (breakAfterFirstResult && childReader.HasRows)
+          if (breakAfterFirstResult && childReader.IsClosed)
           {
             // Positions on the first row before stopping. The next call then returns false through
             // the stopped check.
-            childReader.AdvanceToNextRow();
+            childReader.NextResult();
             stopped = true;
             break;
           }
-          hasRows = (childReader != null && childReader.AdvanceToNextRow());
+          hasRows = (childReader != null && childReader.NextResult());
         }
         catch (Exception ex)
         {
@@ -193,7 +193,7 @@ namespace Devart.Data
     /// ordinal. The first lookup while a child reader exists is cached. With no child reader the
     /// call falls to the parent uncached.
     /// </summary>
-    private CommandOutput ResolveReader(ref int index)
+    private IDataRecordReader ResolveReader(ref int index)
     {
       int ordinal;
       if (!ordinalMap.ContainsKey(index))
@@ -203,16 +203,16 @@ namespace Devart.Data
           ordinal = index;
           if (childReader.TryGetOrdinal(!string.IsNullOrEmpty(GetFields()[index].Alias) ? GetFields()[index].Alias : GetFields()[index].Name, out ordinal))
           {
-            ordinalMap.Add(index, new KeyValuePair<CommandOutput, int>(this.childReader, ordinal));
+            ordinalMap.Add(index, new KeyValuePair<IDataRecordReader, int>(this.childReader, ordinal));
             index = ordinal;
             return childReader;
           }
-          ordinalMap.Add(index, new KeyValuePair<CommandOutput, int>(parentReader, index));
+          ordinalMap.Add(index, new KeyValuePair<IDataRecordReader, int>(parentReader, index));
           return parentReader;
         }
         return parentReader;
       }
-      KeyValuePair<CommandOutput, int> keyValue = ordinalMap[index];
+      KeyValuePair<IDataRecordReader, int> keyValue = ordinalMap[index];
       index = keyValue.Value;
       return keyValue.Key;
     }
@@ -297,8 +297,8 @@ namespace Devart.Data
     /// </summary>
     public override bool IsDBNull(int i)
     {
-      CommandOutput userData = ResolveReader(ref i);
-      if (userData.IsExhausted)
+      IDataRecordReader userData = ResolveReader(ref i);
+      if (userData.HasRows)
         return true;
       return userData.IsDBNull(i);
     }

@@ -8,12 +8,12 @@ namespace Devart.Data
   /// Turns DELETE into either a preview SELECT of every field or a delete. The delete may be fed by
   /// a key SELECT.
   /// </summary>
-  internal abstract class DeleteCommandBase<T0, T1> : ak<T0, SqlDelete> where T0: ba
+  internal abstract class DeleteCommandBase<T0, T1> : DmlStatementBuilder<T0, SqlDelete> where T0: IDataCommand
   {
     private bool isPreview;
-    private DataCommand deleteCommand;
-    private DataCommand selectCommand;
-    private ColumnBinding deleteParameters;
+    private IDataReaderCore deleteCommand;
+    private IDataReaderCore selectCommand;
+    private IParameterCollection deleteParameters;
     protected SqlDelete statement;
     internal DeleteCommandBase(T0 dataProvider, SqlDelete deletestm)
       : base(dataProvider, deletestm)
@@ -48,21 +48,21 @@ namespace Devart.Data
     /// In preview, rows are only selected. When a key select exists, its rows drive the delete.
     /// Otherwise the caller's parameters are merged into the delete parameters.
     /// </summary>
-    public override CommandOutput CreateReader(ColumnBinding parameters, CommandBehavior behavior)
+    public override IDataRecordReader Read(IParameterCollection parameters, FetchMode behavior)
     {
-      CommandOutput rr = null;
+      IDataRecordReader rr = null;
       if (selectCommand != null)
       {
         if (isPreview)
-          return new cs(selectCommand.CreateReader(parameters, behavior), -1);
-        using (CommandOutput ldr = selectCommand.CreateReader(parameters, behavior))
+          return new cs(selectCommand.Read(parameters, behavior), -1);
+        using (IDataRecordReader ldr = selectCommand.Read(parameters, behavior))
           rr = deleteCommand.bm3(new bw(ldr));
       }
       else
       {
         if (parameters != null && deleteParameters != null)
           deleteParameters.fq(parameters);
-        rr = deleteCommand.CreateReader(deleteParameters ?? parameters, behavior);
+        rr = deleteCommand.Read(deleteParameters ?? parameters, behavior);
       }
 
       return rr;
@@ -110,18 +110,18 @@ namespace Devart.Data
 
       SqlDelete sqlDelete = new SqlDelete();
       sqlDelete.Table = (SqlTable)delete.Table.Clone();
-      sqlDelete.Where = ak<T0, SqlDelete>.a(delete.Table, delete.Where, keyColumns, null, deleteParameters, out keySelect);
+      sqlDelete.Where = DmlStatementBuilder<T0, SqlDelete>.a(delete.Table, delete.Where, keyColumns, null, deleteParameters, out keySelect);
       return sqlDelete;
     }
-    protected abstract class DeleteBinding : a2<T0, T1, SqlDelete>
+    protected abstract class DeleteBinding : StatementExecutorBase<T0, T1, SqlDelete>
     {
       public DeleteBinding(T0 jSonProvider, SqlDelete stmt) : base(jSonProvider, stmt) { }
-      protected override TableDefinition ResolveTable(SqlDelete stmt)
+      protected override ISchemaProvider ResolveTable(SqlDelete stmt)
       {
         return this.h().bo7(stmt.Table.Name);
       }
 
-      protected override ConnectionInfo ResolveSource(TableDefinition table, SqlDelete stmt)
+      protected override ColumnInfoCollection BuildReturning(ISchemaProvider table, SqlDelete stmt)
       {
         return null;
       }

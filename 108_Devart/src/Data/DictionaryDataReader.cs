@@ -11,19 +11,19 @@ namespace Devart.Data
   /// Reader over a list of dictionaries keyed by field name. Fields that have enum options are
   /// translated to the option name.
   /// </summary>
-  internal class DictionaryDataReader : DataRecordBase
+  internal class DictionaryDataReader : RecordReaderBase
   {
     #region Fields
 
     private ax provider;
-    private ColumnBinding parameters;
+    private IParameterCollection parameters;
     private bool exhausted;
     List<Dictionary<String, System.Object>> rows;
     private int rowIndex;
     #endregion
     #region Constructors
 
-    internal DictionaryDataReader(ax dataProvider, ConnectionInfo metadata, ColumnBinding procparams)
+    internal DictionaryDataReader(ax dataProvider, ColumnInfoCollection metadata, IParameterCollection procparams)
       : base(metadata, 0)
     {
       provider = dataProvider;
@@ -34,20 +34,20 @@ namespace Devart.Data
     #endregion
     #region Dispose/Finalize
 
-    protected override void ReleaseResources(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
-      base.ReleaseResources(disposing);
+      base.DisposeCore(disposing);
     }
 
     #endregion
     #region Methods
 
-    public override bool IsExhausted
+    public override bool HasRows
     {
       get { return exhausted; }
     }
 
-    public override bool HasRows
+    public override bool IsClosed
     {
       get { return !exhausted; }
     }
@@ -56,7 +56,7 @@ namespace Devart.Data
     /// Rows are fetched lazily on the first call, and the index starts at -1. An empty list marks
     /// the reader exhausted at once.
     /// </summary>
-    public override bool AdvanceToNextRow()
+    public override bool NextResult()
     {
       if (exhausted)
         return false;

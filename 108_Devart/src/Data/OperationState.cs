@@ -1,6 +1,6 @@
 namespace Devart.Data
 {
-    internal sealed class OperationState : DataRecordBase
+    internal sealed class OperationState : RecordReaderBase
     {
         private int nativeType;
 
@@ -9,7 +9,7 @@ namespace Devart.Data
             this.nativeType = nativeType;
         }
 
-        internal OperationState(int nativeType, ConnectionInfo metadata) : base(metadata, nativeType)
+        internal OperationState(int nativeType, ColumnInfoCollection metadata) : base(metadata, nativeType)
         {
         }
     }

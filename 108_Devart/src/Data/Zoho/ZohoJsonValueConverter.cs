@@ -278,7 +278,7 @@ namespace Devart.Data.Zoho
 			}
 			else
 			{
-				TableDefinition metaObject = metaProperty.Owner.Metadata.GetObject(metaProperty.ArrayObject);
+				ISchemaProvider metaObject = metaProperty.Owner.Metadata.GetObject(metaProperty.ArrayObject);
 
 				foreach (JsonValue jToken in jsonValue)
 				{

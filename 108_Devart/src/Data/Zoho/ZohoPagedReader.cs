@@ -5,18 +5,18 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.Zoho
 {
-  internal partial class ZohoPagedReader : JsonRecordReader
+  internal partial class ZohoPagedReader : JsonDataReader
   {
     protected ZohoConnection RequestExecutor;
-    protected TableDefinition Table;
+    protected ISchemaProvider Table;
     private ColumnMetadata[] directives;
     protected ZohoJsonValueConverter Request;
-    protected ColumnBinding Parameters;
+    protected IParameterCollection Parameters;
     protected int PageNumber;
     protected int PageSize;
     protected bool PagingDisabled;
 
-    internal ZohoPagedReader(ZohoCommand command, TableDefinition table, ConnectionInfo fields, ZohoJsonValueConverter request, ColumnBinding parameters) : base(fields, 0)
+    internal ZohoPagedReader(ZohoCommand command, ISchemaProvider table, ColumnInfoCollection fields, ZohoJsonValueConverter request, IParameterCollection parameters) : base(fields, 0)
     {
       this.RequestExecutor = (ZohoConnection)command;
       this.Table = table;
@@ -46,10 +46,10 @@ namespace Devart.Data.Zoho
           this.PageSize = 200; // ZOHO API LIMIT
       }
       // The first page is loaded up front, so HasRows is already valid right after construction.
-      FetchNextPage();
+      LoadNextPage();
     }
 
-    protected override bool FetchNextPage()
+    protected override bool LoadNextPage()
     {
       if (!PagingDisabled && this.Parameters.Contains(this.Request.PageParameterName()))
       {
@@ -116,11 +116,11 @@ namespace Devart.Data.Zoho
       return null;
     }
 
-    protected override void ReleaseResources(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
       this.RequestExecutor = null;
       directives = null;
-      base.ReleaseResources(disposing);
+      base.DisposeCore(disposing);
     }
 
     public override string GetString(int i)
@@ -140,10 +140,10 @@ namespace Devart.Data.Zoho
       if (String.IsNullOrEmpty(column.ArrayObject) || int.TryParse(column.ArrayObject, out number))
         return array.ToString(Formatting.None);
 
-      TableDefinition nestedTable = column.GetConnection().Metadata.GetTable(column.ArrayObject);
+      ISchemaProvider nestedTable = column.GetConnection().Metadata.GetTable(column.ArrayObject);
       JArray result = new JArray();
       ZohoPagedReader reader = new ZohoPagedReader(null, nestedTable, FieldCollectionFactory.Create(nestedTable.Fields), array);
-      while (reader.AdvanceToNextRow())
+      while (reader.NextResult())
       {
         JObject item = new JObject();
         bool hasValues = false;

@@ -13,14 +13,14 @@ namespace Devart.Data.Zoho
   /// </summary>
   internal static class ZohoRequestBuilder
   {
-    internal static am BuildSelectRequest(TableDefinition table, SqlSelect select, ColumnBinding parameters)
+    internal static am BuildSelectRequest(ISchemaProvider table, SqlSelect select, IParameterCollection parameters)
     {
       RequestBuilder builder = new RequestBuilder(table, parameters);
       builder.BuildSelect(select);
       return builder.GetRequest();
     }
 
-    internal static am BuildDmlRequest(TableDefinition table, SqlDmlStatement statement, ColumnBinding parameters)
+    internal static am BuildDmlRequest(ISchemaProvider table, SqlDmlStatement statement, IParameterCollection parameters)
     {
       RequestBuilder builder = new RequestBuilder(table, parameters);
       builder.BuildDml(statement);
@@ -40,7 +40,7 @@ namespace Devart.Data.Zoho
       WriteValues(table, writer, fields, replaceNulls, null);
     }
 
-    private static void WriteValues(TableMetadata table, JsonValueConverterBase writer, IEnumerable<KeyValuePair<ColumnMetadata, SqlNode>> fields, bool replaceNulls, ColumnBinding parameters)
+    private static void WriteValues(TableMetadata table, JsonValueConverterBase writer, IEnumerable<KeyValuePair<ColumnMetadata, SqlNode>> fields, bool replaceNulls, IParameterCollection parameters)
     {
       writer.j();
 
@@ -149,11 +149,11 @@ namespace Devart.Data.Zoho
     internal sealed class RequestBuilder
     {
       private am request;
-      private ColumnBinding parameters;
+      private IParameterCollection parameters;
       private TableMetadata table;
       private List<FilterCondition> conditions = new List<FilterCondition>();
 
-      internal RequestBuilder(TableDefinition table, ColumnBinding parameters)
+      internal RequestBuilder(ISchemaProvider table, IParameterCollection parameters)
       {
         this.table = (TableMetadata)table;
         this.parameters = parameters;
@@ -391,7 +391,7 @@ namespace Devart.Data.Zoho
           request = mainRequest;
       }
 
-      void AddPaging(ZohoJsonValueConverter pagedRequest, SqlLimit limit, ColumnBinding parameters, bool firstQueryPart = false)
+      void AddPaging(ZohoJsonValueConverter pagedRequest, SqlLimit limit, IParameterCollection parameters, bool firstQueryPart = false)
       {
         AddPaging(pagedRequest, parameters, firstQueryPart);
         // The LIMIT count must be a SqlConstant, or the cast throws. A null count adds no
@@ -400,7 +400,7 @@ namespace Devart.Data.Zoho
           parameters.fo(":customlimit", DbType.Int32, Convert.ToInt32(((SqlConstant)limit.Count).Value));
       }
 
-      void AddPaging(ZohoJsonValueConverter pagedRequest, ColumnBinding parameters, bool firstQueryPart = false)
+      void AddPaging(ZohoJsonValueConverter pagedRequest, IParameterCollection parameters, bool firstQueryPart = false)
       {
         // Both paging parameters are registered before their indexes are written into the URL,
         // giving "?per_page={limit}&page={page}".
@@ -571,7 +571,7 @@ namespace Devart.Data.Zoho
         request = fluent;
       }
 
-      static void WriteCriteria(TableDefinition table, SqlBinary condition, ZohoJsonValueConverter criteriaRequest, ColumnBinding parameters)
+      static void WriteCriteria(ISchemaProvider table, SqlBinary condition, ZohoJsonValueConverter criteriaRequest, IParameterCollection parameters)
       {
         // A binary left side means an And/Or node, which is written as "(left and right)". For
         // example, A=1 AND B=2 gives "((A:equals:1)and(B:equals:2))".

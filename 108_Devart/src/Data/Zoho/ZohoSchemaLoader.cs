@@ -480,7 +480,7 @@ namespace Devart.Data.Zoho
 
 			// The reverse links from Users are added only when a Users table exists; its columns
 			// are built here if it has none yet, so its Id column is available.
-			if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Users"))
+			if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Users"))
 			{
 				TableMetadata usersTable = (TableMetadata)table.bpm().bo7("Users");
 
@@ -651,7 +651,7 @@ namespace Devart.Data.Zoho
 
 				// Links to optional modules are added only when those modules were loaded, since
 				// the target table may not exist in the schema.
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Cases"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
 					accountsRelation = table.j("Accounts_Cases");
 					accountsRelation.a(true);
@@ -660,7 +660,7 @@ namespace Devart.Data.Zoho
 					accountsRelation.c("Account");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Quotes"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
 				{
 					accountsRelation = table.j("Accounts_Quotes");
 					accountsRelation.a(true);
@@ -669,7 +669,7 @@ namespace Devart.Data.Zoho
 					accountsRelation.c("Account");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Invoices"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Invoices"))
 				{
 					accountsRelation = table.j("Accounts_Invoices");
 					accountsRelation.a(true);
@@ -678,7 +678,7 @@ namespace Devart.Data.Zoho
 					accountsRelation.c("Account");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "SalesOrders"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
 				{
 					accountsRelation = table.j("Accounts_SalesOrders");
 					accountsRelation.a(true);
@@ -696,7 +696,7 @@ namespace Devart.Data.Zoho
 				contactsRelation.b("Accounts");
 				contactsRelation.c("Id");
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Vendors"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Vendors"))
 				{
 					contactsRelation = table.i(tableName + "_Vendor");
 					contactsRelation.a(true);
@@ -726,7 +726,7 @@ namespace Devart.Data.Zoho
 				contactsRelation.b("Activities");
 				contactsRelation.c("Contact");
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Cases"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
 					contactsRelation = table.j("Contacts_Cases");
 					contactsRelation.a(true);
@@ -741,7 +741,7 @@ namespace Devart.Data.Zoho
 				contactsRelation.b("Deals");
 				contactsRelation.c("Contact");
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Quotes"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
 				{
 					contactsRelation = table.j("Contacts_Quotes");
 					contactsRelation.a(true);
@@ -750,7 +750,7 @@ namespace Devart.Data.Zoho
 					contactsRelation.c("Contact");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Invoices"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Invoices"))
 				{
 					contactsRelation = table.j("Contacts_Invoices");
 					contactsRelation.a(true);
@@ -759,7 +759,7 @@ namespace Devart.Data.Zoho
 					contactsRelation.c("Contact");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "SalesOrders"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
 				{
 					contactsRelation = table.j("Contacts_SalesOrders");
 					contactsRelation.a(true);
@@ -768,7 +768,7 @@ namespace Devart.Data.Zoho
 					contactsRelation.c("Contact");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "PurchaseOrders"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "PurchaseOrders"))
 				{
 					contactsRelation = table.j("Contacts_PurchaseOrders");
 					contactsRelation.a(true);
@@ -791,7 +791,7 @@ namespace Devart.Data.Zoho
 				dealsRelation.b("Contacts");
 				dealsRelation.c("Id");
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Cases"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
 					dealsRelation = table.j(tableName + "_Cases");
 					dealsRelation.a(true);
@@ -800,7 +800,7 @@ namespace Devart.Data.Zoho
 					dealsRelation.c("Potential");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Quotes"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
 				{
 					dealsRelation = table.j(tableName + "_Quotes");
 					dealsRelation.a(true);
@@ -809,7 +809,7 @@ namespace Devart.Data.Zoho
 					dealsRelation.c("Potential");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "SalesOrders"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
 				{
 					dealsRelation = table.j(tableName + "_SalesOrders");
 					dealsRelation.a(true);
@@ -862,7 +862,7 @@ namespace Devart.Data.Zoho
 				productsRelation.b("Vendors");
 				productsRelation.c("Id");
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "Cases"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
 					productsRelation = table.j(tableName + "_Cases");
 					productsRelation.a(true);
@@ -877,7 +877,7 @@ namespace Devart.Data.Zoho
 				productsRelation.b("Solutions");
 				productsRelation.c("Product");
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "InvoiceProductDetails"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "InvoiceProductDetails"))
 				{
 					productsRelation = table.j(tableName + "_InvoiceProductDetails");
 					productsRelation.a(true);
@@ -886,7 +886,7 @@ namespace Devart.Data.Zoho
 					productsRelation.c("Product");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "PurchaseOrderProductDetails"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "PurchaseOrderProductDetails"))
 				{
 					productsRelation = table.j(tableName + "_PurchaseOrderProductDetails");
 					productsRelation.a(true);
@@ -895,7 +895,7 @@ namespace Devart.Data.Zoho
 					productsRelation.c("Product");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "QuoteProductDetails"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "QuoteProductDetails"))
 				{
 					productsRelation = table.j(tableName + "_QuoteProductDetails");
 					productsRelation.a(true);
@@ -904,7 +904,7 @@ namespace Devart.Data.Zoho
 					productsRelation.c("Product");
 				}
 
-				if (table.bpm().bo6().Any<TableDefinition>(definition => definition.Name == "SalesOrderProductDetails"))
+				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrderProductDetails"))
 				{
 					productsRelation = table.j(tableName + "_SalesOrderProductDetails");
 					productsRelation.a(true);

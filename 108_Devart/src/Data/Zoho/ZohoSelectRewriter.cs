@@ -15,7 +15,7 @@ namespace Devart.Data.Zoho
     /// Returns null when any part of the query cannot be sent as it stands. The visitor holds
     /// per-query state, so a new one is made and disposed for each call.
     /// </summary>
-    internal static SqlSelect RewriteSelect(CommandOptions options, SqlSelect query)
+    internal static SqlSelect RewriteSelect(IColumnCollection options, SqlSelect query)
     {
       using (RemoteQueryVisitor visitor = new RemoteQueryVisitor(options))
       {
@@ -28,7 +28,7 @@ namespace Devart.Data.Zoho
     /// Drops grouping, DISTINCT, HAVING, LIMIT and ORDER BY so the service only has to filter.
     /// Those clauses have to be applied locally to the rows that come back.
     /// </summary>
-    internal static SqlSelect RewriteWithPartialFilter(CommandOptions options, SqlSelect query)
+    internal static SqlSelect RewriteWithPartialFilter(IColumnCollection options, SqlSelect query)
     {
       // The query is cloned so that clearing these clauses leaves the caller's query as it was.
       SqlSelect expr = (SqlSelect)query.Clone();
@@ -97,7 +97,7 @@ namespace Devart.Data.Zoho
     /// Always returns a query. If the filter cannot be run remotely, all rows are fetched with no
     /// WHERE and filtered locally.
     /// </summary>
-    internal static SqlSelect BuildRemoteSelect(CommandOptions options, SqlSelect query)
+    internal static SqlSelect BuildRemoteSelect(IColumnCollection options, SqlSelect query)
     {
       SqlSelect expr = (SqlSelect)query.Clone();
       expr.GroupBy = null;
@@ -166,7 +166,7 @@ namespace Devart.Data.Zoho
     private sealed class RemoteQueryVisitor : SqlRewriter
     {
 
-      private CommandOptions _options;
+      private IColumnCollection _options;
       private List<ColumnDescriptor> _filters;
       private List<ColumnDescriptor> _fullColumns;
       private TableMetadata _table;
@@ -176,7 +176,7 @@ namespace Devart.Data.Zoho
       /// </summary>
       private int _notDirectFlag;
 
-      internal RemoteQueryVisitor(CommandOptions options)
+      internal RemoteQueryVisitor(IColumnCollection options)
       {
         _options = options;
         _filters = new List<ColumnDescriptor>();

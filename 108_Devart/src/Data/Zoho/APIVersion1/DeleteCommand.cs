@@ -18,7 +18,7 @@ namespace Devart.Data.Zoho.APIVersion1
     {
     }
 
-    protected override DataCommand CreateFast(SqlDelete sqlDelete)
+    protected override IDataReaderCore CreateSelectForStatement(SqlDelete sqlDelete)
     {
       return new DeleteCommandExecution(this.Connection, sqlDelete);
     }
@@ -33,12 +33,12 @@ namespace Devart.Data.Zoho.APIVersion1
       {
       }
 
-      protected override XmlRowWriter GetCommand(SqlDelete s, ColumnBinding binding)
+      protected override XmlRowWriter GetCommand(SqlDelete s, IParameterCollection binding)
       {
         return new XmlRowWriter(Connection.GetSchemaCommand(), binding);
       }
 
-      protected override CommandOutput DoMainWithParam(ColumnBinding reader)
+      protected override IDataRecordReader DoMainWithParam(IParameterCollection reader)
       {
         // Column 0 of the bound row holds the record id passed to the delete call as a string.
         Connection.WriteDeleteRecords(((ModuleInfo)Table).ModuleName, (string)reader.GetColumn(0).GetValue());

@@ -12,7 +12,7 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// Exposes a "getdeleted" procedure taking a module name and an optional since-time, and
 	/// returns the ids of deleted records.
 	/// </summary>
-	internal sealed class GetDeletedProcedure : StoredProcedureFactory<ZohoProvider>
+	internal sealed class GetDeletedProcedure : StoredProcedureExecutor<ZohoProvider>
 	{
 		private const string GetDeletedName = "getdeleted";
 
@@ -24,7 +24,7 @@ namespace Devart.Data.Zoho.APIVersion1
 		/// The name is compared case-insensitively; any other procedure name gets null, meaning no
 		/// known parameter types.
 		/// </summary>
-		protected override List<DbType> GetParameterTypes(string procedureName)
+		protected override List<DbType> GetArgumentTypes(string procedureName)
 		{
 			string lowered = procedureName.ToLowerInvariant();
 			string name = lowered;
@@ -39,7 +39,7 @@ namespace Devart.Data.Zoho.APIVersion1
 			return null;
 		}
 
-		protected override DataCommand CreateCommand(SqlStoredProcedure procedure)
+		protected override IDataReaderCore BuildCommand(SqlStoredProcedure procedure)
 		{
 			return new GetDeletedProcedure.GetDeletedCommand(this.g(), procedure);
 		}
@@ -60,7 +60,7 @@ namespace Devart.Data.Zoho.APIVersion1
 				}
 			}
 
-			public override CommandOutput ExecuteDeleted(ColumnBinding parameters, CommandBehavior behavior)
+			public override IDataRecordReader ExecuteDeleted(IParameterCollection parameters, FetchMode behavior)
 			{
 				string lowered = this.procedureName.ToLowerInvariant();
 				string name = lowered;
@@ -76,11 +76,11 @@ namespace Devart.Data.Zoho.APIVersion1
 				{
 					since = new DateTime?(Convert.ToDateTime(parameters.fn(this.argumentNames[1]).br9()));
 				}
-				TableDefinition table = this.provider.a().bo7(moduleName);
+				ISchemaProvider table = this.provider.a().bo7(moduleName);
 				// Single throws unless the module has exactly one primary-key field.
 				ColumnDefinition primaryKey = table.Fields.Single((ColumnDefinition a) => a.Primary);
 				string[] deletedIds = this.provider.h7(moduleName, since);
-				ConnectionInfo columns = new ConnectionInfo();
+				ColumnInfoCollection columns = new ColumnInfoCollection();
 				// The result has one column, typed like the module's primary key, and each row
 				// holds one deleted id.
 				columns.Add(new FieldDefinition(primaryKey));

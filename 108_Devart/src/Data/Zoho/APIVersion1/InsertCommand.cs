@@ -18,7 +18,7 @@ namespace Devart.Data.Zoho.APIVersion1
     {
     }
 
-    protected override DataCommand CreateFast(SqlInsert sqlInsert)
+    protected override IDataReaderCore CreateSelectForStatement(SqlInsert sqlInsert)
     {
       return new InsertCommandExecution(this.Connection, sqlInsert);
     }
@@ -30,7 +30,7 @@ namespace Devart.Data.Zoho.APIVersion1
       {
       }
 
-      protected override XmlRowWriter GetCommand(SqlInsert s, ColumnBinding binding)
+      protected override XmlRowWriter GetCommand(SqlInsert s, IParameterCollection binding)
       {
         return new XmlRowWriter(Connection.GetSchemaCommand(), binding, Table, s as SqlUpdateStatementBase);
       }
@@ -39,7 +39,7 @@ namespace Devart.Data.Zoho.APIVersion1
       /// Serialises the bound row, creates one record in the module and stores the first returned
       /// id as the last inserted id.
       /// </summary>
-      protected override CommandOutput DoMainWithParam(ColumnBinding reader)
+      protected override IDataRecordReader DoMainWithParam(IParameterCollection reader)
       {
         string data = Command.WriteRow(reader);
         string[] ids = Connection.WriteCreateRecord(((ModuleInfo)Table).ModuleName, data);

@@ -11,7 +11,7 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// </summary>
 	internal class InvoiceProductDetails : RecordValueFilter
 	{
-    internal InvoiceProductDetails(string name, ZohoProvider connection, ConnectionInfo metaData)
+    internal InvoiceProductDetails(string name, ZohoProvider connection, ColumnInfoCollection metaData)
       : base("InvoiceProductDetails", name, connection, metaData)
 		{
 		}

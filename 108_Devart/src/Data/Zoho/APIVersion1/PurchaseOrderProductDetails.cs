@@ -11,7 +11,7 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// </summary>
 	internal class PurchaseOrderProductDetails : RecordValueFilter
 	{
-    internal PurchaseOrderProductDetails(string name, ZohoProvider connection, ConnectionInfo metaData)
+    internal PurchaseOrderProductDetails(string name, ZohoProvider connection, ColumnInfoCollection metaData)
       : base("PurchaseOrderProductDetails", name, connection, metaData)
 		{
 		}

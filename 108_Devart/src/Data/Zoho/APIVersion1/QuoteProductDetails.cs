@@ -10,7 +10,7 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// </summary>
 	internal class QuoteProductDetails : RecordValueFilter
 	{
-    internal QuoteProductDetails(string name, ZohoProvider connection, ConnectionInfo metaData)
+    internal QuoteProductDetails(string name, ZohoProvider connection, ColumnInfoCollection metaData)
       : base("QuoteProductDetails", name, connection, metaData)
 		{
 		}

@@ -4,10 +4,10 @@ namespace Devart.Data.Zoho.APIVersion1
 {
 	internal abstract class RecordValueFilter : ZohoDataReader
 	{
-		protected abstract string FieldLabel();
-		protected abstract string ExpectedValue();
+		protected abstract string FieldLabel { get; }
+		protected abstract string ExpectedValue { get; }
 
-		internal RecordValueFilter(string entitySetName, string resultName, ZohoProvider provider, ConnectionInfo connectionInfo) : base(entitySetName, resultName, provider, connectionInfo)
+		internal RecordValueFilter(string entitySetName, string resultName, ZohoProvider provider, ColumnInfoCollection connectionInfo) : base(entitySetName, resultName, provider, connectionInfo)
 		{
 		}
 
@@ -21,6 +21,6 @@ namespace Devart.Data.Zoho.APIVersion1
 		/// ExpectedValue() is called again for every record, so a subclass should return a stable
 		/// value.
 		/// </summary>
-		private bool FieldProcessor(JsonValue rec) => JsonValue.AsString(rec["val"]) == ExpectedValue();
+		private bool FieldProcessor(JsonValue rec) => JsonValue.AsString(rec["val"]) == ExpectedValue;
 	}
 }

@@ -11,7 +11,7 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// </summary>
 	internal class SalesOrderProductDetails : RecordValueFilter
 	{
-    internal SalesOrderProductDetails(string name, ZohoProvider connection, ConnectionInfo metaData)
+    internal SalesOrderProductDetails(string name, ZohoProvider connection, ColumnInfoCollection metaData)
       : base("SalesOrderProductDetails", name, connection, metaData)
 		{
 		}

@@ -16,7 +16,7 @@ namespace Devart.Data.Zoho.APIVersion1
     /// Returns null when any part of the statement is outside what the API accepts; the rewriter is
     /// disposed after one use.
     /// </summary>
-    internal static SqlSelect Rewrite(CommandOptions connection, SqlSelect statement)
+    internal static SqlSelect Rewrite(IColumnCollection connection, SqlSelect statement)
     {
       using (FilterRewriter rewriter = new FilterRewriter(connection))
         return (SqlSelect)statement.Accept(rewriter);
@@ -24,8 +24,8 @@ namespace Devart.Data.Zoho.APIVersion1
 
     private sealed class FilterRewriter : SqlRewriter
     {
-      private CommandOptions Connection;
-      private TableDefinition Info;
+      private IColumnCollection Connection;
+      private ISchemaProvider Info;
 
       /// <summary>
       /// Number of simple column comparisons accepted so far; capped at 5 when custom filters are
@@ -43,7 +43,7 @@ namespace Devart.Data.Zoho.APIVersion1
       /// </summary>
       private List<ColumnDefinition> CanUseKeyFilter;
 
-      internal FilterRewriter(CommandOptions connection)
+      internal FilterRewriter(IColumnCollection connection)
       {
         Connection = connection;
         Reset();

@@ -13,26 +13,26 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// <summary>
 	/// UPDATE command that posts rows as XML to a module.
 	/// </summary>
-	internal sealed class XmlUpdateCommand : cp<ZohoProvider, XmlRowWriter>
+	internal sealed class XmlUpdateCommand : UpdateCommand2<ZohoProvider, XmlRowWriter>
   {
     internal XmlUpdateCommand(ZohoProvider zohoProvider, SqlUpdate updateStmt)
       : base(zohoProvider, updateStmt) { }
 
-    protected override DataCommand CreateCommand(SqlUpdate statement)
+    protected override IDataReaderCore CreateSelectForStatement(SqlUpdate statement)
     {
       return new XmlBatchCommand(this.g(), statement);
     }
 
-    private sealed class XmlBatchCommand : cp<ZohoProvider, XmlRowWriter>.bud
+    private sealed class XmlBatchCommand : UpdateCommand2<ZohoProvider, XmlRowWriter>.bud
     {
       internal XmlBatchCommand(ZohoProvider provider, SqlUpdate statement) : base(provider, statement) { }
 
-      protected override XmlRowWriter CreateRowWriter(SqlUpdate statement, ColumnBinding parameters)
+      protected override XmlRowWriter CreateRowWriter(SqlUpdate statement, IParameterCollection parameters)
       {
         return new XmlRowWriter(g().h2(), parameters, d(), statement);
       }
 
-      protected override CommandOutput ExecuteRow(ColumnBinding parameters)
+      protected override IDataRecordReader ExecuteRow(IParameterCollection parameters)
       {
         string yml = f().WriteRow(parameters);
         string[] tag = g().h6(((ModuleInfo)d()).ModuleName, yml);
@@ -44,7 +44,7 @@ namespace Devart.Data.Zoho.APIVersion1
       /// Sends rows in chunks of at most 100. For example, 250 rows become three requests of 100,
       /// 100 and 50. Tags from every chunk are gathered into one result.
       /// </summary>
-      protected override CommandOutput ExecuteBatch(ZohoEntity rows)
+      protected override IDataRecordReader ExecuteBatch(ZohoEntity rows)
       {
         int count = 0;
         List<string> tagList = new List<string>();

@@ -15,21 +15,21 @@ namespace Devart.Data.Zoho.APIVersion1
   /// Writes update or insert rows as the module's XML field list. Values sit in CDATA and are not
   /// quoted.
   /// </summary>
-  internal sealed class XmlRowWriter : SqlValueFormatter
+  internal sealed class XmlRowWriter : SqlLiteralFormatter
   {
     private System.TimeZoneInfo timeZone;
     private string moduleName;
     private List<KeyValuePair<ColumnDefinition, string>> columns;
     private string idParameter;
 
-    internal XmlRowWriter(System.TimeZoneInfo timeZone, ColumnBinding
+    internal XmlRowWriter(System.TimeZoneInfo timeZone, IParameterCollection
 parameters)
       : base(parameters)
     {
       this.timeZone = timeZone;
     }
 
-    internal XmlRowWriter(System.TimeZoneInfo timeZone, ColumnBinding parameters, TableDefinition
+    internal XmlRowWriter(System.TimeZoneInfo timeZone, IParameterCollection parameters, ISchemaProvider
 table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
       : base(parameters)
     {
@@ -57,15 +57,15 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
       }
     }
 
-    internal override string IsoDateTimeFormat { get { return "yyyy-MM-dd HH:mm:ss"; } }
-    internal override string Quote { get { return string.Empty; } }
+    internal override string DateTimeFormat() { return "yyyy-MM-dd HH:mm:ss"; }
+    internal override string QuoteMark() { return string.Empty; }
 
-    internal string WriteRow(ColumnBinding row)
+    internal string WriteRow(IParameterCollection row)
     {
       return "<" + moduleName + ">" + WriteIndexedRow(row, 1) + "</" + moduleName + ">";
     }
 
-    internal string WriteIndexedRow(ColumnBinding row, int rowNumber)
+    internal string WriteIndexedRow(IParameterCollection row, int rowNumber)
     {
       ColumnInfo v = null;
 
@@ -127,10 +127,10 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
               sb.AppendLine(string.Format(@"      <product no=""{0}"">", i.ToString()));
               // Product properties are written only if the InvoiceProductDetails table has them
               // and they are non-null.
-              TableDefinition productDetailsTable = nm.Key.Parent.Metadata.bo7("InvoiceProductDetails");
+              ISchemaProvider productDetailsTable = nm.Key.Parent.Metadata.bo7("InvoiceProductDetails");
               foreach (JProperty prop in jObject.Properties())
                 if (productDetailsTable.bpq(prop.Name) && prop.Value != null)
-                  sb.AppendLine(string.Format(@"        <FL val=""{0}""><![CDATA[{1}]]></FL>", SecurityElement.Escape(prop.Name), ZohoNameEncoder.a(FormatUnquoted(productDetailsTable.bpr(prop.Name).DbType, prop.Value), false)));
+                  sb.AppendLine(string.Format(@"        <FL val=""{0}""><![CDATA[{1}]]></FL>", SecurityElement.Escape(prop.Name), ZohoNameEncoder.a(FormatLiteral(productDetailsTable.bpr(prop.Name).DbType, prop.Value), false)));
               sb.AppendLine(@"      </product>");
               i++;
             }
@@ -152,7 +152,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
             sb.AppendLine(string.Format(
             @"    <FL val=""{0}""><![CDATA[{1}]]></FL>"
             , SecurityElement.Escape(name)
-            , ZohoNameEncoder.a(FormatUnquoted(v.br6(), value), false)));
+            , ZohoNameEncoder.a(FormatLiteral(v.br6(), value), false)));
           }
         }
       }
@@ -171,7 +171,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
     /// DateTime and Time values are taken as UTC and shifted to the writer's time zone when one is
     /// set. Date values are never shifted.
     /// </summary>
-    internal override string FormatUnquoted(DbType dbType, object value)
+    internal override string FormatLiteral(DbType dbType, object value)
     {
       if (value == null)
         return string.Empty;
@@ -188,7 +188,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
             value = DateTime.Parse((string)value);
           if (timeZone != null)
             value = System.TimeZoneInfo.ConvertTimeFromUtc((DateTime)value, timeZone);
-          return ((DateTime)value).ToString(IsoDateTimeFormat);
+          return ((DateTime)value).ToString(DateTimeFormat());
         case DbType.Time:
           if (value is string)
             value = DateTime.Parse((string)value);
@@ -196,7 +196,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
             value = System.TimeZoneInfo.ConvertTimeFromUtc((DateTime)value, timeZone);
           return ((DateTime)value).ToString(TimeFormat);
         default:
-          return base.FormatUnquoted(dbType, value);
+          return base.FormatLiteral(dbType, value);
       }
     }
   }

@@ -9,12 +9,12 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// <summary>
 	/// Reader over paged JSON results, fetching 200 records per page starting at index 0.
 	/// </summary>
-	internal class ZohoDataReader : JsonRecordReader
+	internal class ZohoDataReader : JsonDataReader
 	{
-		protected override void ReleaseResources(bool disposing)
+		protected override void DisposeCore(bool disposing)
 		{
 			this.dataSource = null;
-			base.ReleaseResources(disposing);
+			base.DisposeCore(disposing);
 		}
 
 		/// <summary>
@@ -35,7 +35,7 @@ namespace Devart.Data.Zoho.APIVersion1
 			return dateTime;
 		}
 
-		internal ZohoDataReader(string requestUrl, string resourceName, ZohoProvider provider, ConnectionInfo columns) : base(columns, 0)
+		internal ZohoDataReader(string requestUrl, string resourceName, ZohoProvider provider, ColumnInfoCollection columns) : base(columns, 0)
 		{
 			this.dataSource = (ZohoConnectionOptions)provider;
 			this.requestUrl = requestUrl;
@@ -44,7 +44,7 @@ namespace Devart.Data.Zoho.APIVersion1
 			this.pageSize = 200;
 			// The first page is fetched during construction, so network errors surface from the
 			// constructor.
-			this.FetchNextPage();
+			this.LoadNextPage();
 		}
 
 		protected ZohoConnectionOptions dataSource;

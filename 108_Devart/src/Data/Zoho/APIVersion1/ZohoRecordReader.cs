@@ -7,18 +7,18 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// Reader that takes its options from the provider and loads the first page immediately in its
 	/// constructor.
 	/// </summary>
-	internal class ZohoRecordReader : JsonRecordReader
+	internal class ZohoRecordReader : JsonDataReader
 	{
-		protected override void ReleaseResources(bool disposing)
+		protected override void DisposeCore(bool disposing)
 		{
 			this.options = null;
-			base.ReleaseResources(disposing);
+			base.DisposeCore(disposing);
 		}
 
-		internal ZohoRecordReader(ZohoProvider provider, ConnectionInfo columns) : base(columns, 0)
+		internal ZohoRecordReader(ZohoProvider provider, ColumnInfoCollection columns) : base(columns, 0)
 		{
 			this.options = (ZohoConnectionOptions)provider;
-			this.FetchNextPage();
+			this.LoadNextPage();
 		}
 
 		private ZohoConnectionOptions options;

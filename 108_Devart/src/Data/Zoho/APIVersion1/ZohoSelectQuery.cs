@@ -35,7 +35,7 @@ namespace Devart.Data.Zoho.APIVersion1
 			return sqlSelect;
 		}
 
-		protected override DataCommand CreateSelectCommand(SqlSelect select)
+		protected override IDataReaderCore CreateSelectCommand(SqlSelect select)
 		{
 			return new ZohoSelectQuery.ZohoSelectCommand(this.g(), select);
 		}
@@ -54,7 +54,7 @@ namespace Devart.Data.Zoho.APIVersion1
 			{
 			}
 
-			protected override XmlRowWriter CreateResultSet(SqlSelect select, ColumnBinding parameters)
+			protected override XmlRowWriter CreateResultSet(SqlSelect select, IParameterCollection parameters)
 			{
 				XmlRowWriter writer = new XmlRowWriter(this.g().h2(), parameters);
 				// The address is built once per result set and may contain "{n}" placeholders for
@@ -63,7 +63,7 @@ namespace Devart.Data.Zoho.APIVersion1
 				return writer;
 			}
 
-			protected override CommandOutput ExecuteReader(ColumnBinding parameters)
+			protected override IDataRecordReader ExecuteReader(IParameterCollection parameters)
 			{
 				string text = this.requestUrl;
 				// Placeholders are filled only when parameters exist. Without parameters, any

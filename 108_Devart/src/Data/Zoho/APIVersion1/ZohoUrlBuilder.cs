@@ -13,7 +13,7 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// </summary>
 	internal static class ZohoUrlBuilder
 	{
-		internal static string BuildRequestUrl(string baseUrl, TableDefinition table, SqlSelect select, SqlValueFormatter formatter)
+		internal static string BuildRequestUrl(string baseUrl, ISchemaProvider table, SqlSelect select, SqlLiteralFormatter formatter)
 		{
 			string name;
 			if ((name = table.Name) != null)
@@ -204,14 +204,14 @@ namespace Devart.Data.Zoho.APIVersion1
 			return result;
 		}
 
-		private static string BuildSearchCondition(TableDefinition table, SqlNode condition, SqlValueFormatter formatter, out string extra)
+		private static string BuildSearchCondition(ISchemaProvider table, SqlNode condition, SqlLiteralFormatter formatter, out string extra)
 		{
 			StringBuilder stringBuilder = new StringBuilder();
 			ZohoUrlBuilder.AppendCondition(table, (SqlBinary)condition, formatter, stringBuilder, out extra);
 			return stringBuilder.ToString();
 		}
 
-		private static void AppendCondition(TableDefinition table, SqlBinary condition, SqlValueFormatter formatter, StringBuilder builder, out string extra)
+		private static void AppendCondition(ISchemaProvider table, SqlBinary condition, SqlLiteralFormatter formatter, StringBuilder builder, out string extra)
 		{
 			// extra is always null on return.
 			extra = null;
@@ -271,7 +271,7 @@ namespace Devart.Data.Zoho.APIVersion1
 		/// string, as for an empty binary value, a quoted empty literal is returned so the
 		/// condition is not left blank.
 		/// </summary>
-		private static string FormatConstant(SqlValueFormatter formatter, SqlConstant constant, ColumnDefinition field)
+		private static string FormatConstant(SqlLiteralFormatter formatter, SqlConstant constant, ColumnDefinition field)
 		{
 			if (constant.ValueType == SqlDataType.DateTime || constant.ValueType == SqlDataType.Time)
 			{
@@ -289,7 +289,7 @@ namespace Devart.Data.Zoho.APIVersion1
 			return text;
 		}
 
-		private static string JoinNames(string separator, ConnectionInfo columns)
+		private static string JoinNames(string separator, ColumnInfoCollection columns)
 		{
 			string[] array = new string[columns.Count];
 			int num = 0;
