@@ -8,7 +8,7 @@ using Devart.Data;
 
 namespace Devart.Data.Zoho
 {
-	internal sealed partial class ZohoSchemaLoader: ZohoSchemaBase
+	internal sealed partial class ZohoSchemaLoader: SchemaObjectCache
 	{
 		private ZohoConnection connection;
 
@@ -105,7 +105,7 @@ namespace Devart.Data.Zoho
 			this.connection = connection;
 		}
 
-		protected override TableDescriptor CreateEntity()
+		protected override EntityDefinition CreateDefinition()
 		{
 			return new TableMetadata(this);
 		}
@@ -133,7 +133,7 @@ namespace Devart.Data.Zoho
 			return table;
 		}
 
-		protected override void LoadModules()
+		protected override void PopulateObjects()
 		{
 			string[] excludedModules = new string[2]
 			{
@@ -287,7 +287,7 @@ namespace Devart.Data.Zoho
 			}
 		}
 
-		protected override void LoadModuleFields(TableDescriptor table)
+		protected override void PopulateObject(EntityDefinition table)
 		{
 			// Columns are loaded only once; a table that already has columns is left untouched,
 			// which also stops AddRelations from running twice.
@@ -459,7 +459,7 @@ namespace Devart.Data.Zoho
 		/// Adds the foreign key links to and from this table; a link is only a description here and
 		/// does not check that the referenced column exists.
 		/// </summary>
-		private void AddRelations(TableDescriptor table)
+		private void AddRelations(EntityDefinition table)
 		{
 			string tableName = table.bpd();
 			ZohoRelation relation = table.i(tableName + "_Users_Owner");

@@ -46,7 +46,7 @@ namespace Devart.Data.Zoho
       // works only for a single table, not joins or subqueries.
       if (expr.Where != null && query.From is SqlTable)
       {
-        TableDescriptor table = (TableDescriptor)options.GetTable(((SqlTable)query.From).Name);
+        EntityDefinition table = (EntityDefinition)options.GetTable(((SqlTable)query.From).Name);
 
         List<SqlBinary> filterStack = new List<SqlBinary>();
         // Comparisons under an OR at the top are skipped. A row that fails one branch may still

@@ -7,10 +7,10 @@ namespace Devart.Data.Zoho.APIVersion1
   /// <summary>
   /// Table metadata that also carries the module name used in requests.
   /// </summary>
-  internal sealed class ModuleInfo : TableDescriptor
+  internal sealed class ModuleInfo : EntityDefinition
   {
     private string moduleName;
-    public ModuleInfo(ZohoSchemaBase schema)
+    public ModuleInfo(SchemaObjectCache schema)
       : base(schema)
     {
     }
@@ -21,17 +21,17 @@ namespace Devart.Data.Zoho.APIVersion1
       set { moduleName = value; }
     }
 
-    public override void WriteState(System.IO.BinaryWriter writer)
+    public override void Write(System.IO.BinaryWriter writer)
     {
-      base.WriteState(writer);
+      base.Write(writer);
       // Null is written as empty because BinaryWriter.Write(string) throws on null. After a read,
       // such a name comes back as "".
       writer.Write(this.ModuleName ?? string.Empty);
     }
 
-    public override void ReadState(System.IO.BinaryReader reader)
+    public override void Read(System.IO.BinaryReader reader)
     {
-      base.ReadState(reader);
+      base.Read(reader);
       ModuleName = reader.ReadString();
     }
   }

@@ -10,12 +10,12 @@ using Newtonsoft.Json;
 
 namespace Devart.Data.Zoho.APIVersion1
 {
-  internal sealed partial class ZohoMetadataLoader : ZohoSchemaBase
+  internal sealed partial class ZohoMetadataLoader : SchemaObjectCache
   {
     /// <summary>
     /// The options are kept for later metadata requests. The owner is passed on to the base class.
     /// </summary>
-    internal ZohoMetadataLoader(ZohoConnectionOptions options, Devart.Data.e owner)
+    internal ZohoMetadataLoader(ZohoConnectionOptions options, INameMapper owner)
       : base(owner)
     {
       this.options = options;
@@ -24,7 +24,7 @@ namespace Devart.Data.Zoho.APIVersion1
     /// <summary>
     /// Each table this loader builds is a ModuleInfo bound to this loader.
     /// </summary>
-    protected override TableDescriptor CreateTableBuilder()
+    protected override EntityDefinition CreateDefinition()
     {
       return new ModuleInfo(this);
     }
@@ -33,7 +33,7 @@ namespace Devart.Data.Zoho.APIVersion1
     /// Accepts either a collection of fields or a single field and adds each one. A null value adds
     /// no columns and is not treated as an error.
     /// </summary>
-    private void AddFields(TableDescriptor table, JsonValue fields)
+    private void AddFields(EntityDefinition table, JsonValue fields)
     {
       if (fields == null)
         return;
@@ -54,7 +54,7 @@ namespace Devart.Data.Zoho.APIVersion1
     /// whose name matches no block below gets only that link. Each link takes the same four steps,
     /// and the column is looked up by name, so the named column must already exist on the table.
     /// </summary>
-    private void AddRelations(TableDescriptor table)
+    private void AddRelations(EntityDefinition table)
     {
       string tableName = table.bpd();
       ZohoRelation relation = table.i(tableName + "_Users");
@@ -660,7 +660,7 @@ namespace Devart.Data.Zoho.APIVersion1
     /// is linked to Products.PRODUCTID here, and the Products side of that join refers back to it
     /// by the same name. The numeric columns pass -1 because no size applies.
     /// </summary>
-    private void AddProductDetailColumns(TableDescriptor table)
+    private void AddProductDetailColumns(EntityDefinition table)
     {
       // The column is kept so the link below can be tied to it directly instead of being looked up
       // by name.
@@ -687,7 +687,7 @@ namespace Devart.Data.Zoho.APIVersion1
     /// every "&lt;name&gt;_Users" link points at it. Renaming it would break the link that
     /// AddRelations adds to each table.
     /// </summary>
-    private void AddUserColumns(TableDescriptor table)
+    private void AddUserColumns(EntityDefinition table)
     {
       this.AddColumn(table, "USERID", ZohoNativeType.Text, 50, false, false, false).g(true);
       this.AddColumn(table, "Name", ZohoNativeType.Text, 255, true, false, false);
@@ -715,7 +715,7 @@ namespace Devart.Data.Zoho.APIVersion1
     /// throws for an unmapped type, the column has already been created by name but is only partly
     /// set up.
     /// </summary>
-    private ColumnDescriptor AddColumn(TableDescriptor table, string name, ZohoNativeType nativeType, int size = -1, bool nullable = true, bool readOnly = false, bool autoIncrement = false)
+    private ColumnDescriptor AddColumn(EntityDefinition table, string name, ZohoNativeType nativeType, int size = -1, bool nullable = true, bool readOnly = false, bool autoIncrement = false)
     {
       ColumnDescriptor column = table.h(name);
       column.d((int)nativeType);
