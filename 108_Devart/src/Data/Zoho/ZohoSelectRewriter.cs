@@ -167,8 +167,8 @@ namespace Devart.Data.Zoho
     {
 
       private IColumnCollection _options;
-      private List<ColumnDescriptor> _filters;
-      private List<ColumnDescriptor> _fullColumns;
+      private List<ColumnDefinition> _filters;
+      private List<ColumnDefinition> _fullColumns;
       private TableMetadata _table;
       /// <summary>
       /// Nothing in this class ever raises this above zero, so the check that reads it never
@@ -179,8 +179,8 @@ namespace Devart.Data.Zoho
       internal RemoteQueryVisitor(IColumnCollection options)
       {
         _options = options;
-        _filters = new List<ColumnDescriptor>();
-        _fullColumns = new List<ColumnDescriptor>();
+        _filters = new List<ColumnDefinition>();
+        _fullColumns = new List<ColumnDefinition>();
       }
 
       internal void Reset()

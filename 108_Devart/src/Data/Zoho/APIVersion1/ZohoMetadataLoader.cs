@@ -664,7 +664,7 @@ namespace Devart.Data.Zoho.APIVersion1
     {
       // The column is kept so the link below can be tied to it directly instead of being looked up
       // by name.
-      ColumnDescriptor productId = this.AddColumn(table, "Product Id", ZohoNativeType.Text, 50, false, false, false);
+      ColumnDefinition productId = this.AddColumn(table, "Product Id", ZohoNativeType.Text, 50, false, false, false);
       ZohoRelation relation = table.i(table.bpd() + "_Products");
       relation.a((ColumnDefinition)productId);
       relation.b("Products");
@@ -715,9 +715,9 @@ namespace Devart.Data.Zoho.APIVersion1
     /// throws for an unmapped type, the column has already been created by name but is only partly
     /// set up.
     /// </summary>
-    private ColumnDescriptor AddColumn(EntityDefinition table, string name, ZohoNativeType nativeType, int size = -1, bool nullable = true, bool readOnly = false, bool autoIncrement = false)
+    private ColumnDefinition AddColumn(EntityDefinition table, string name, ZohoNativeType nativeType, int size = -1, bool nullable = true, bool readOnly = false, bool autoIncrement = false)
     {
-      ColumnDescriptor column = table.h(name);
+      ColumnDefinition column = table.h(name);
       column.d((int)nativeType);
       column.a(ZohoMetadataLoader.ToDbType(nativeType));
       column.a(size);
