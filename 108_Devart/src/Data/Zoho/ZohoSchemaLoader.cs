@@ -99,7 +99,7 @@ namespace Devart.Data.Zoho
 			{ "Cases", new Dictionary<string, string>(){ { "Status", "New" } } }
 		};
 
-		internal ZohoSchemaLoader(ZohoConnection connection, Devart.Data.e source, ZohoSessionContext sessionContext): base(source)
+		internal ZohoSchemaLoader(ZohoConnection connection, INameMapper source, ZohoSessionContext sessionContext): base(source)
 		{
 			this.sessionContext = sessionContext;
 			this.connection = connection;
@@ -315,7 +315,7 @@ namespace Devart.Data.Zoho
 						// column that links the line to its owning record's Id.
 						case "InvoiceProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
-							ColumnDescriptor invoiceColumn = this.AddColumn((TableMetadata)table, "Invoice", "invoice_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
+							ColumnDefinition invoiceColumn = this.AddColumn((TableMetadata)table, "Invoice", "invoice_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
 							ZohoRelation invoiceRelation = table.i(table.bpd() + "_Invoice");
 							invoiceRelation.a((ColumnDefinition)invoiceColumn);
 							invoiceRelation.b("Invoices");
@@ -323,7 +323,7 @@ namespace Devart.Data.Zoho
 							return;
 						case "PurchaseOrderProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
-							ColumnDescriptor purchaseOrderColumn = this.AddColumn((TableMetadata)table, "Purchase Order", "purchaseorder_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
+							ColumnDefinition purchaseOrderColumn = this.AddColumn((TableMetadata)table, "Purchase Order", "purchaseorder_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
 							ZohoRelation purchaseOrderRelation = table.i(table.bpd() + "_PurchaseOrder");
 							purchaseOrderRelation.a((ColumnDefinition)purchaseOrderColumn);
 							purchaseOrderRelation.b("PurchaseOrders");
@@ -331,7 +331,7 @@ namespace Devart.Data.Zoho
 							return;
 						case "QuoteProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
-							ColumnDescriptor quoteColumn = this.AddColumn((TableMetadata)table, "Quote", "quote_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
+							ColumnDefinition quoteColumn = this.AddColumn((TableMetadata)table, "Quote", "quote_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
 							ZohoRelation quoteRelation = table.i(table.bpd() + "_Quote");
 							quoteRelation.a((ColumnDefinition)quoteColumn);
 							quoteRelation.b("Quotes");
@@ -339,7 +339,7 @@ namespace Devart.Data.Zoho
 							return;
 						case "SalesOrderProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
-							ColumnDescriptor salesOrderColumn = this.AddColumn((TableMetadata)table, "Sales Order", "salesorder_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
+							ColumnDefinition salesOrderColumn = this.AddColumn((TableMetadata)table, "Sales Order", "salesorder_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
 							ZohoRelation salesOrderRelation = table.i(table.bpd() + "_SalesOrder");
 							salesOrderRelation.a((ColumnDefinition)salesOrderColumn);
 							salesOrderRelation.b("SalesOrders");
@@ -1292,7 +1292,7 @@ namespace Devart.Data.Zoho
 			ColumnMetadata column = table.f(name);
 			column.ApiName = apiName;
 			column.d((int)nativeType);
-			((ColumnDescriptor)column).a(ToDbType(nativeType));
+			((ColumnDefinition)column).a(ToDbType(nativeType));
 			column.s(nativeType == ZohoNativeType.PickList);
 			column.t(nativeType == ZohoNativeType.MultiselectPickList);
 
@@ -1309,7 +1309,7 @@ namespace Devart.Data.Zoho
 			// Size is applied only to string columns, so the 120 default on numeric, date and
 			// boolean columns has no effect.
 			if (column.bqg() == DbType.String)
-				((ColumnDescriptor)column).a(size);
+				((ColumnDefinition)column).a(size);
 
 			// FilterOperations.a means no filtering; any other value turns filtering on with that
 			// operation.
