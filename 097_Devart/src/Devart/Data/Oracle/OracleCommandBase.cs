@@ -188,7 +188,7 @@ namespace Devart.Data.Oracle
 
 		public abstract CursorState GetCursorState();
 
-		public abstract OciSqlInfo GetSqlInfo();
+		public abstract LexemKind GetSqlInfo();
 
 		public abstract OciNumberFormat GetNumberFormat();
 

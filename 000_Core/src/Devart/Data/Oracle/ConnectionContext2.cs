@@ -1,0 +1,89 @@
+using System;
+using Devart.Common;
+
+namespace Devart.Data.Oracle
+{
+  /// <summary>
+  /// The session base of the Oracle provider, which no file holds; written from its one subclass
+  /// OracleSession (its overrides, base(provider), base.Open, base.Close, base.GetStatement) and its
+  /// callers (OracleCommandBase: GetProvider; ValueSerializer: the statement of a type under a second name).
+  /// </summary>
+  internal abstract class ConnectionContext2
+  {
+    private readonly OracleProviderBase provider;
+    private LoginInfo loginInfo;
+    private ConnectionContext2 parent;
+
+    protected ConnectionContext2(OracleProviderBase provider)
+    {
+      this.provider = provider;
+    }
+
+    public OracleProviderBase GetProvider()
+    {
+      return provider;
+    }
+
+    public LoginInfo LoginInfo
+    {
+      get { return loginInfo; }
+    }
+
+    public ConnectionContext2 Parent
+    {
+      get { return parent; }
+    }
+
+    public virtual void Open(LoginInfo loginInfo, ConnectionContext2 context)
+    {
+      this.loginInfo = loginInfo;
+      this.parent = context;
+    }
+
+    public virtual void Close()
+    {
+    }
+
+    public abstract void Commit();
+
+    public abstract void Rollback();
+
+    public abstract void Cancel();
+
+    public abstract void ChangePassword(LoginInfo loginInfo, string newPassword);
+
+    public abstract ColumnInfo2[] DescribeObject(string name, int overload, OracleConnection connection);
+
+    public abstract DataReaderBase CreateReader(int kind, int bufferSize, Type dataType, OracleTypeInfo typeInfo);
+
+    protected abstract object CreateStatement(OracleTypeInfo typeInfo);
+
+    public virtual object GetStatement(OracleTypeInfo typeInfo)
+    {
+      return CreateStatement(typeInfo);
+    }
+
+    public object a(OracleTypeInfo typeInfo)
+    {
+      return GetStatement(typeInfo);
+    }
+
+    internal virtual void Detach(object statement)
+    {
+    }
+
+    public abstract bool IsClosed { get; }
+
+    public abstract int ConnectionTimeout { get; set; }
+
+    public abstract int CommandTimeout { get; set; }
+
+    public abstract int SessionId { get; set; }
+
+    public abstract string ServerVersion { get; }
+
+    public abstract bool SupportsTransactions { get; }
+
+    public abstract bool SupportsBatch { get; }
+  }
+}

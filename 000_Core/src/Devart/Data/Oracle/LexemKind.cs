@@ -1,0 +1,20 @@
+namespace Devart.Data.Oracle
+{
+  /// <summary>
+  /// The kind of a statement by its first word, which no file holds; written from OracleStatement.Prepare,
+  /// which sets it, and its execute, which sends it with the request.
+  /// </summary>
+  internal enum LexemKind
+  {
+    None,
+    Select,
+    Update,
+    Delete,
+    Insert,
+    Create,
+    Drop,
+    Alter,
+    Begin,
+    Block
+  }
+}
