@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle
 
 		private short cursorId;
 
-		private BindParameter[] parameters;
+		private ColumnInfo2[] parameters;
 
 		public BindRequest(short A_0, byte[] A_1, ConnectionContext A_2)
 			: base(A_2)
@@ -82,7 +82,7 @@ namespace Devart.Data.Oracle
 			{
 				this.PacketReader.a();
 			}
-			this.parameters = new BindParameter[(int)num];
+			this.parameters = new ColumnInfo2[(int)num];
 			for (int i = 0; i < num; i++)
 			{
 				// Each element is passed before it has been assigned, so the describer receives
@@ -147,7 +147,7 @@ namespace Devart.Data.Oracle
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public BindParameter[] Parameters()
+		public ColumnInfo2[] Parameters()
 		{
 			return this.parameters;
 		}

@@ -6,13 +6,13 @@ namespace Devart.Data.Oracle
 	/// </summary>
 	internal class ParameterDescribeMessage : ResponseMessage
 	{
-		private BindParameter parameter;
+		private ColumnInfo2 parameter;
 
 		private bool flag;
 
 		private int lobValue;
 
-		public ParameterDescribeMessage(ConnectionContext A_0, BindParameter A_1, bool A_2, int A_3)
+		public ParameterDescribeMessage(ConnectionContext A_0, ColumnInfo2 A_1, bool A_2, int A_3)
 			: base(A_0)
 		{
 			this.parameter = A_1;
@@ -249,7 +249,7 @@ namespace Devart.Data.Oracle
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public BindParameter Descriptor()
+		public ColumnInfo2 Descriptor()
 		{
 			return this.parameter;
 		}

@@ -6,7 +6,7 @@ namespace Devart.Data.Oracle
 	/// </summary>
 	internal class ProcedureRequest : ExecuteRequestBase
 	{
-		public ProcedureRequest(short A_0, cv A_1, bool A_2, uint A_3, byte[] A_4, BindParameter[] A_5, int[] A_6, byte[] A_7, Hashtable A_8, BindParameter[] A_9, byte[] A_10, Hashtable A_11, bool A_12, int A_13, ConnectionContext A_14)
+		public ProcedureRequest(short A_0, LexemKind A_1, bool A_2, uint A_3, byte[] A_4, ColumnInfo2[] A_5, int[] A_6, byte[] A_7, Hashtable A_8, ColumnInfo2[] A_9, byte[] A_10, Hashtable A_11, bool A_12, int A_13, ConnectionContext A_14)
 			: base(A_0, A_1, A_2, A_3, A_4, A_5, A_6, A_7, A_8, A_9, A_10, A_11, A_12, A_13, A_14)
 		{
 			base.a(94);

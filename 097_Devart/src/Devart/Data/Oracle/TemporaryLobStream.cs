@@ -32,7 +32,7 @@ namespace Devart.Data.Oracle
         using (IOciStatement statement = new OciStatement(command, false))
         {
           statement.Prepare("begin sys.dbms_lob.createtemporary(:1, false); end;");
-          BindParameter[] parameters = new BindParameter[1];
+          ColumnInfo2[] parameters = new ColumnInfo2[1];
           parameters[0].Name = "1";
           parameters[0].DataType = (byte) 112;
           parameters[0].Direction = (byte) 2;
