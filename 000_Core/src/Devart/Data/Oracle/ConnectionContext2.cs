@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using Devart.Common;
 
 namespace Devart.Data.Oracle
@@ -6,13 +7,15 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// The session base of the Oracle provider, which no file holds; written from its one subclass
   /// OracleSession (its overrides, base(provider), base.Open, base.Close, base.GetStatement) and its
-  /// callers (OracleCommandBase: GetProvider; ValueSerializer: the statement of a type under a second name).
+  /// callers (OracleCommandBase: GetProvider; a type's statement, made once a type and kept, is also
+  /// LookupType (Data) and a (ValueSerializer)).
   /// </summary>
   internal abstract class ConnectionContext2
   {
     private readonly OracleProviderBase provider;
     private LoginInfo loginInfo;
     private ConnectionContext2 parent;
+    private readonly Hashtable statements = new Hashtable();
 
     protected ConnectionContext2(OracleProviderBase provider)
     {
@@ -60,7 +63,18 @@ namespace Devart.Data.Oracle
 
     public virtual object GetStatement(OracleTypeInfo typeInfo)
     {
-      return CreateStatement(typeInfo);
+      lock (statements)
+      {
+        object statement = statements[typeInfo];
+        if (statement == null)
+          statements[typeInfo] = statement = CreateStatement(typeInfo);
+        return statement;
+      }
+    }
+
+    public object LookupType(OracleTypeInfo typeInfo)
+    {
+      return GetStatement(typeInfo);
     }
 
     public object a(OracleTypeInfo typeInfo)
