@@ -45,6 +45,8 @@ namespace Devart.Data.Oracle
 
     public abstract LexemKind GetStatementKind();
 
+    public abstract StatementType GetFunctionCode();
+
     public abstract int GetIterationCount();
 
     public abstract string GetErrorText();
@@ -112,6 +114,11 @@ namespace Devart.Data.Oracle
     public override LexemKind GetSqlInfo()
     {
       return GetStatementKind();
+    }
+
+    public override StatementType GetNumberFormat()
+    {
+      return GetFunctionCode();
     }
 
     public override string GetSqlText()

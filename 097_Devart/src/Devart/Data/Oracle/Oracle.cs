@@ -8,7 +8,7 @@ namespace Devart.Data.Oracle {
   /// object-typed parameters and fills dotted parameters from parent rows.
   /// </summary>
   internal class ObjectRowUpdatedEventArgs : RowUpdatedEventArgs {
-    public ObjectRowUpdatedEventArgs(DataRow row, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
+    public ObjectRowUpdatedEventArgs(DataRow row, IDbCommand command, System.Data.StatementType statementType, DataTableMapping tableMapping)
       :
       base(row, command, statementType, tableMapping) {
       // Both passes are skipped when either the command or the row is null, so the parameters keep
@@ -87,7 +87,7 @@ namespace Devart.Data.Oracle {
   }
 
   internal class OracleRowUpdatingEventArgs : RowUpdatingEventArgs {
-    public OracleRowUpdatingEventArgs(DataRow row, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
+    public OracleRowUpdatingEventArgs(DataRow row, IDbCommand command, System.Data.StatementType statementType, DataTableMapping tableMapping)
       : base(row, command, statementType, tableMapping) {
     }
 

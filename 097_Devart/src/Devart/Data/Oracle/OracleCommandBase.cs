@@ -190,7 +190,7 @@ namespace Devart.Data.Oracle
 
 		public abstract LexemKind GetSqlInfo();
 
-		public abstract OciNumberFormat GetNumberFormat();
+		public abstract StatementType GetNumberFormat();
 
 		public abstract int GetPrefetchSize();
 
