@@ -188,9 +188,9 @@ namespace Devart.Data.Oracle
 
 		public abstract CursorState GetCursorState();
 
-		public abstract OciSqlInfo GetSqlInfo();
+		public abstract LexemKind GetSqlInfo();
 
-		public abstract OciNumberFormat GetNumberFormat();
+		public abstract StatementType GetNumberFormat();
 
 		public abstract int GetPrefetchSize();
 
