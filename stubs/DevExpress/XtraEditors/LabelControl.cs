@@ -1,11 +1,13 @@
 // Stand-in for the DevExpress.XtraEditors LabelControl: a Label with appearance, auto-size modes, a line and simple HTML text with links,
 // an image beside the text (Appearance.Image, AppearanceHovered.Image under the pointer, placed by ImageAlignToText; its bounds in
-// ViewInfo) and a tool tip that GetToolTipInfo answers for the pointer's position.
+// ViewInfo) and a tool tip that GetToolTipInfo answers for the pointer's position. A subclass may make its own view info
+// (CreateViewInfo) and size itself on a text, font or auto-size change (LayoutChanged, AdjustSizeCore, RaiseSizeableChanged).
 using System;
 using System.Drawing;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using DevExpress.Utils;
+using DevExpress.XtraEditors.ViewInfo;
 
 namespace DevExpress.XtraEditors
 {
@@ -64,7 +66,8 @@ namespace DevExpress.XtraEditors
 
     public event HyperlinkClickEventHandler HyperlinkClick;
 
-    private readonly LabelControlViewInfo viewInfo = new LabelControlViewInfo();
+    private LabelControlViewInfo viewInfo;
+    private BaseStyleControl styleOwner;
     private ToolTip toolTipWindow;
     private string shownToolTip;
     private bool hovered;
@@ -78,7 +81,37 @@ namespace DevExpress.XtraEditors
 
     public LabelControlViewInfo ViewInfo
     {
-      get { return viewInfo; }
+      get { return viewInfo ?? (viewInfo = (LabelControlViewInfo)CreateViewInfo()); }
+    }
+
+    protected virtual BaseStyleControlViewInfo CreateViewInfo()
+    {
+      return new LabelControlViewInfo(this);
+    }
+
+    /// <summary>A view info is made for a styled control: the label stands as one through an owner that leads back to it.</summary>
+    public static implicit operator BaseStyleControl(LabelControl label)
+    {
+      return label == null ? null : label.styleOwner ?? (label.styleOwner = new LabelControlViewInfo.LabelOwner(label));
+    }
+
+    /// <summary>Raised when the label's auto-size mode changes.</summary>
+    protected virtual void RaiseSizeableChanged()
+    {
+      LayoutChanged(false);
+    }
+
+    /// <summary>Sizes an auto-sized label to its content; the stand-in's Label sizes itself.</summary>
+    protected virtual void AdjustSizeCore()
+    {
+    }
+
+    /// <summary>The label's content changed: its size too, unless the update is visual only.</summary>
+    protected virtual void LayoutChanged(bool isVisualUpdate)
+    {
+      if (!isVisualUpdate && autoSizeMode != LabelAutoSizeMode.None)
+        AdjustSizeCore();
+      Invalidate();
     }
 
     public string ToolTip { get; set; }
@@ -120,7 +153,7 @@ namespace DevExpress.XtraEditors
       Image image = CurrentImage;
       if (image == null)
       {
-        viewInfo.ImageBounds = Rectangle.Empty;
+        ViewInfo.ImageBounds = Rectangle.Empty;
         return;
       }
       Size text = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font);
@@ -141,7 +174,7 @@ namespace DevExpress.XtraEditors
         y = client.Bottom - size.Height;
       else
         y = align.EndsWith("Top") ? client.Top : align.EndsWith("Bottom") ? client.Bottom - size.Height : client.Top + (client.Height - size.Height) / 2;
-      viewInfo.ImageBounds = new Rectangle(new Point(x, y), size);
+      ViewInfo.ImageBounds = new Rectangle(new Point(x, y), size);
     }
 
     protected override void OnMouseEnter(EventArgs e)
@@ -195,6 +228,7 @@ namespace DevExpress.XtraEditors
         autoSizeMode = value;
         AutoSize = value == LabelAutoSizeMode.Default || value == LabelAutoSizeMode.Horizontal;
         FitHeight();
+        RaiseSizeableChanged();
       }
     }
 
@@ -281,6 +315,7 @@ namespace DevExpress.XtraEditors
     {
       base.OnTextChanged(e);
       FitHeight();
+      LayoutChanged(false);
     }
 
     protected override void OnSizeChanged(EventArgs e)
@@ -301,7 +336,7 @@ namespace DevExpress.XtraEditors
       }
       CalcImageBounds();
       if (CurrentImage != null)
-        e.Graphics.DrawImage(CurrentImage, viewInfo.ImageBounds);
+        e.Graphics.DrawImage(CurrentImage, ViewInfo.ImageBounds);
       if (lineVisible)
       {
         Size text = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font);
@@ -347,17 +382,85 @@ namespace DevExpress.XtraEditors
     }
   }
 
-  public class LabelControlViewInfo
-  {
-    public Rectangle ImageBounds { get; set; }
-  }
-
   public class HyperlinkLabelControl : LabelControl
   {
     public HyperlinkLabelControl()
     {
       AllowHtmlString = true;
       Cursor = Cursors.Hand;
+    }
+  }
+}
+
+namespace DevExpress.XtraEditors.ViewInfo
+{
+  /// <summary>What a styled control shows, worked out for its owner.</summary>
+  public class BaseStyleControlViewInfo
+  {
+    private readonly BaseStyleControl owner;
+
+    public BaseStyleControlViewInfo(BaseStyleControl owner)
+    {
+      this.owner = owner;
+    }
+
+    public BaseStyleControl Owner
+    {
+      get { return owner; }
+    }
+
+    /// <summary>Takes the owner's appearance for painting; the stand-in's controls apply it when it changes.</summary>
+    public virtual void UpdatePaintAppearance()
+    {
+    }
+  }
+
+  /// <summary>A label's view info: the image bounds and the size its text needs.</summary>
+  public class LabelControlViewInfo : BaseStyleControlViewInfo
+  {
+    public LabelControlViewInfo(BaseStyleControl owner)
+      : base(owner)
+    {
+    }
+
+    public Rectangle ImageBounds { get; set; }
+
+    public LabelControl OwnerControl
+    {
+      get { return Owner is LabelOwner labelOwner ? labelOwner.Label : null; }
+    }
+
+    public bool AllowHtmlString
+    {
+      get { return OwnerControl != null && OwnerControl.AllowHtmlString; }
+    }
+
+    /// <summary>The text's size in the owner's font (without its tags where HTML is allowed), wrapped at maxWidth in the vertical mode.</summary>
+    public SizeF CalcTextSize(string text, bool allowHtmlString, LabelAutoSizeMode autoSizeMode, int maxWidth)
+    {
+      string shown = allowHtmlString ? Regex.Replace(text ?? string.Empty, "<[^>]*>", string.Empty) : text ?? string.Empty;
+      Font font = OwnerControl != null ? OwnerControl.Font : Control.DefaultFont;
+      if (autoSizeMode == LabelAutoSizeMode.Vertical && maxWidth > 0)
+        return TextRenderer.MeasureText(shown, font, new Size(maxWidth, int.MaxValue), TextFormatFlags.WordBreak);
+      return TextRenderer.MeasureText(shown, font);
+    }
+
+    /// <summary>The label's size for a text size: the text rounded up, with the owner's padding.</summary>
+    public Size CalcContentSizeByTextSize(SizeF textSize)
+    {
+      Padding padding = OwnerControl != null ? OwnerControl.Padding : Padding.Empty;
+      return new Size((int)Math.Ceiling(textSize.Width) + padding.Horizontal, (int)Math.Ceiling(textSize.Height) + padding.Vertical);
+    }
+
+    /// <summary>The styled control that a label stands as for its view info.</summary>
+    internal sealed class LabelOwner : BaseStyleControl
+    {
+      public LabelOwner(LabelControl label)
+      {
+        Label = label;
+      }
+
+      public LabelControl Label { get; }
     }
   }
 }

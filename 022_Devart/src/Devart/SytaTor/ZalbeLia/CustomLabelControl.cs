@@ -52,7 +52,7 @@ namespace Devart.SytaTor.ZalbeLia
 
     protected override BaseStyleControlViewInfo CreateViewInfo()
     {
-      return (BaseStyleControlViewInfo) new CustomLabelControlViewInfo(this);
+      return (BaseStyleControlViewInfo) new AutoSizeLabelViewInfo(this);
     }
 
     protected override void OnTextChanged(EventArgs e)
@@ -86,7 +86,7 @@ namespace Devart.SytaTor.ZalbeLia
       if (this.sizeInvalidated)
       {
         this.ViewInfo.UpdatePaintAppearance();
-        this.cachedSize = ((CustomLabelControlViewInfo) this.ViewInfo).CalcBestSize();
+        this.cachedSize = ((AutoSizeLabelViewInfo) this.ViewInfo).CalcAutoSize();
         // A zero maximum means no limit on that axis. The minimum is applied after the maximum, so
         // it wins on conflict: best width 150, maximum 100, minimum 120 gives 120.
         if (this.MaximumSize.Width > 0)
