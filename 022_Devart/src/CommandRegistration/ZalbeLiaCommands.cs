@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Devart.Shell;
 using Devart.SytaTor;
+using Devart.SytaTor.ZalbeLia;
 
 namespace CommandRegistration
 {

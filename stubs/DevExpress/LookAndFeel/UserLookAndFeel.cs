@@ -38,6 +38,12 @@ namespace DevExpress.LookAndFeel
       Owner = owner;
     }
 
+    /// <summary>The look and feel in effect: the stand-in's look and feel inherits from no parent.</summary>
+    public UserLookAndFeel ActiveLookAndFeel
+    {
+      get { return this; }
+    }
+
     public static UserLookAndFeel Default
     {
       get { return defaultLookAndFeel ?? (defaultLookAndFeel = new UserLookAndFeel(null)); }
@@ -160,6 +166,12 @@ namespace DevExpress.LookAndFeel
 
   public static class LookAndFeelHelper
   {
+    /// <summary>A system colour under a look and feel: the stand-in draws with no skins, so the system colour itself.</summary>
+    public static System.Drawing.Color GetSystemColor(UserLookAndFeel lookAndFeel, System.Drawing.Color color)
+    {
+      return color;
+    }
+
     /// <summary>Tells the listeners of the default look and feel that it changed, so that they repaint.</summary>
     public static void ForceDefaultLookAndFeelChanged()
     {

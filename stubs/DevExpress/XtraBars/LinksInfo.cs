@@ -16,6 +16,23 @@ namespace DevExpress.XtraBars
       BeginGroup = beginGroup;
     }
 
+    /// <summary>A link whose own settings are named by userDefines (the paint style), as a designer writes it.</summary>
+    public LinkPersistInfo(BarLinkUserDefines userDefines, BarItem item, BarItemPaintStyle paintStyle)
+      : this(userDefines, item, null, false, false, true, 0, null, paintStyle)
+    {
+    }
+
+    public LinkPersistInfo(BarLinkUserDefines userDefines, BarItem item, string caption, bool beginGroup, bool mostRecentlyUsed, bool visible, int width, object imageIndex, BarItemPaintStyle paintStyle)
+      : this(item, beginGroup)
+    {
+      Visible = visible;
+      if ((userDefines & BarLinkUserDefines.PaintStyle) != 0)
+        PaintStyle = paintStyle;
+    }
+
+    /// <summary>The link's own paint style, where it has one.</summary>
+    public BarItemPaintStyle? PaintStyle { get; set; }
+
     public BarItem Item { get; set; }
 
     public bool BeginGroup { get; set; }
@@ -24,6 +41,17 @@ namespace DevExpress.XtraBars
     public bool Visible { get; set; } = true;
 
     public BarItemLink Link { get; internal set; }
+  }
+
+  /// <summary>Which of a link's settings are its own rather than its item's.</summary>
+  [Flags]
+  public enum BarLinkUserDefines
+  {
+    None = 0,
+    Caption = 1,
+    Glyph = 2,
+    PaintStyle = 4,
+    Width = 8
   }
 
   public class LinksInfo : Collection<LinkPersistInfo>
@@ -66,6 +94,8 @@ namespace DevExpress.XtraBars
         info.Link = links.Insert(Math.Min(i, links.Count), info.Item);
         info.Link.BeginGroup = info.BeginGroup;
         info.Link.Visible = info.Visible;
+        if (info.PaintStyle.HasValue)
+          info.Link.UserPaintStyle = info.PaintStyle.Value;
       }
     }
   }

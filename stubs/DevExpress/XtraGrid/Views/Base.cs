@@ -882,6 +882,11 @@ namespace DevExpress.XtraGrid.Views.Base
       return GetRow(focusedRowHandle);
     }
 
+    public DataRow GetFocusedDataRow()
+    {
+      return GetDataRow(focusedRowHandle);
+    }
+
     /// <summary>The value of a column in the row at an index of the data source.</summary>
     public object GetListSourceRowCellValue(int listSourceRowIndex, GridColumn column)
     {

@@ -260,6 +260,24 @@ namespace DevExpress.XtraGrid.Views.Grid
     private readonly AppearanceObject row = new AppearanceObject();
     private readonly AppearanceObject focusedRow = new AppearanceObject();
     private readonly AppearanceObject focusedCell = new AppearanceObject();
+    private readonly AppearanceObject groupRow = new AppearanceObject();
+    private readonly AppearanceObject groupButton = new AppearanceObject();
+    private readonly AppearanceObject selectedRow = new AppearanceObject();
+
+    public AppearanceObject GroupRow
+    {
+      get { return groupRow; }
+    }
+
+    public AppearanceObject GroupButton
+    {
+      get { return groupButton; }
+    }
+
+    public AppearanceObject SelectedRow
+    {
+      get { return selectedRow; }
+    }
 
     public AppearanceObject Row
     {

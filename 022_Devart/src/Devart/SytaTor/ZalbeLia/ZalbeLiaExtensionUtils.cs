@@ -13,6 +13,10 @@ using Devart.Shell.UI;
 using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
+using Devart.SytaTor.ZalbeLia.Core.Search;
+using Devart.SytaTor.ZalbeLia.Core.Analysis;
+using Devart.SytaTor.ZalbeLia.Core.Features.SmartTag;
 
 namespace Devart.SytaTor.ZalbeLia
 {
