@@ -1,5 +1,6 @@
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 namespace ColumnCompletion
 {
 	using System;

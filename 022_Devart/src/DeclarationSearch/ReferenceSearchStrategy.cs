@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
+using Devart;
 
 namespace DeclarationSearch
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 namespace KeywordOrdering;
 
 internal class SortedKeywordList : List<KeywordItem>

@@ -1,6 +1,8 @@
 namespace V8D4g0JU047nAWMpL1J
 {
     using Devart.SytaTor;
+    using Devart.Shell.Common;
+    using Devart;
     using Devart.SytaTor.DeclarationRepository;
     using Devart.SytaTor.ZalbeLia;
     using Devart.Shell;

@@ -57,7 +57,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Internal
 				// compare equal.
 				string text = this.nameConverter.ClearQuotes(context.Text);
 				int relType = context.Tokens.FirstOrDefault<int>();
-				if (string.IsNullOrEmpty(text) || !ZalbeLiaExtensionUtils.CanHighlightOccurrences(relType, this.syntaxSchema, this.dbEditorSource.ScriptState.AnsiQuotes))
+				if (string.IsNullOrEmpty(text) || !Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils.ZalbeLiaExtensionUtils.CanHighlightOccurrences(relType, this.syntaxSchema, this.dbEditorSource.ScriptState.AnsiQuotes))
 				{
 					yield break;
 				}
@@ -67,7 +67,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Internal
 					IToken currentToken = (IToken)tokenSource.CurrentToken;
 					// Comparison ignores case, so a differently cased spelling of the same name is
 					// highlighted too.
-					if (ZalbeLiaExtensionUtils.CanHighlightOccurrences(currentToken.RealType, this.syntaxSchema, this.dbEditorSource.ScriptState.AnsiQuotes) && text.Equals(this.nameConverter.ClearQuotes(((ICodeToken)currentToken).Text), StringComparison.InvariantCultureIgnoreCase))
+					if (Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils.ZalbeLiaExtensionUtils.CanHighlightOccurrences(currentToken.RealType, this.syntaxSchema, this.dbEditorSource.ScriptState.AnsiQuotes) && text.Equals(this.nameConverter.ClearQuotes(((ICodeToken)currentToken).Text), StringComparison.InvariantCultureIgnoreCase))
 					{
 						yield return new HighlightSpan(((ICodeToken)currentToken).TextSpan, HighlightIntensity.High, SpanPosition.WholeSpan, NavigationTarget.ToFrontEdge);
 					}

@@ -6,6 +6,7 @@ using Devart.Shell;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Threading.Tasks;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia
 {

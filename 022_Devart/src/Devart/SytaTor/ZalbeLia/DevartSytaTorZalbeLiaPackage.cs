@@ -11,6 +11,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.Shell.Common;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -11,6 +11,9 @@ using Devart.SytaTor.LanguageService;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia {
     /// <summary>

@@ -10,6 +10,7 @@ using Devart.Shell.Interfaces;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia {
     /// <summary>

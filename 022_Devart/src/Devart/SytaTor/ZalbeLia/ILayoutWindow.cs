@@ -16,7 +16,15 @@ namespace Devart.SytaTor.ZalbeLia
         /// <summary> Will show a standalone window. </summary>
         Popup,
         /// <summary> Will show a docked window. </summary>
-        Dockable
+        Dockable,
+        // What the popups of the completion ask of the layout, read as bits (ShowMode & TopMost).
+        Manual = 2,
+        TopMost = 4,
+        Overlapping = 8,
+        ChildSizeByParent = 16,
+        WithKeyboard = 32,
+        NonFocusable = 64,
+        ExactPositionShrink = 128
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Devart.Shell;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -42,6 +42,13 @@ namespace Devart.SytaTor.ZalbeLia
     /// </summary>
     public class TreeTable
     {
+        // Layout state that TreeTableControl fills in when it arranges the table.
+        internal int Level;
+        internal int ActualPosition;
+        internal int ActualWidth;
+        internal int PreferredWidth;
+        internal bool IsArranged;
+
         internal bool _isLayoutValid;
 
         internal int _xScrollPos;
@@ -174,6 +181,11 @@ namespace Devart.SytaTor.ZalbeLia
 
     public class TreeTableColumn
     {
+        // Computed by TreeTableControl's layout pass; MeasuredWidth is the content width its cells measured.
+        internal int ActualPosition;
+        internal int ActualWidth;
+        internal int MeasuredWidth;
+
         string _name;
 
         ColumnSizeType _sizeType;

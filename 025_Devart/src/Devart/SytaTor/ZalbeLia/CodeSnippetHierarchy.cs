@@ -11,6 +11,7 @@ using System.Collections;
 using Devart.Shell.Common.Utils;
 using System.Globalization;
 using Devart.SytaTor.UI.Hierarchy;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.ZalbeLia
 {

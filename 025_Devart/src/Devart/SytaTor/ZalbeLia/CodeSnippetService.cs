@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Win32;
 using Wintellect.PowerCollections;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -18,6 +18,7 @@ using Devart.Shell.LanguageService;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -19,6 +19,7 @@ using Devart.Shell.Controls;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.Utils;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 namespace Devart.SytaTor.ZalbeLia
 {

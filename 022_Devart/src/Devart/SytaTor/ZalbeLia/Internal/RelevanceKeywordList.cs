@@ -6,6 +6,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 namespace Devart.SytaTor.ZalbeLia.Internal
 {

@@ -4,6 +4,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Utils;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor
 {

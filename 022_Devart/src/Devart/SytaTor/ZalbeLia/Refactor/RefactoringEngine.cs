@@ -6,6 +6,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia.Internal;
 using Devart.Shell;
 using Devart.Shell.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor
 {

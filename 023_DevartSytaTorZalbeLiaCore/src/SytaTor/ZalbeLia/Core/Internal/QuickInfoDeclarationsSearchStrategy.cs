@@ -44,7 +44,7 @@ namespace SytaTor.ZalbeLia.Core.Internal
         public IList<IDeclaration> Search(IList<IScope> scopes, IIncompletesStorage unknownDecls)
         {
             var declarations = this.SearchInScopes(scopes, unknownDecls);
-            var owners = ServiceManager.GetService<IDeclarationRepository>().GetLocalOwnersCorrelated(this._syntaxContext, this._codeContext, this._environment);
+            var owners = Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils.ZalbeLiaExtensionUtils.GetLocalOwnersCorrelated(ServiceManager.GetService<IDeclarationRepository>(), this._syntaxContext, this._codeContext, this._environment);
             var comparer = this.Container.Resolve<IDeclarationsPriorityManager>().GetComparer(this._syntaxContext, this._codeContext, owners.Result, true);
             // Stable sort keeps the search order for declarations the comparer ranks equal.
             Algorithms.StableSortInPlace(declarations, comparer);
@@ -170,7 +170,7 @@ namespace SytaTor.ZalbeLia.Core.Internal
                             result = declaration;
                             break;
                         }
-                        else if (declaration is ICompositeDeclaration declParent && this.Parameters.CodeContext.GetFlag("DeclarationExpected"))
+                        else if (declaration is ICompositeDeclaration declParent && Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils.ZalbeLiaExtensionUtils.GetFlag(this.Parameters.CodeContext, "DeclarationExpected"))
                         {
                             result = this.FindQuickInfoDeclaration(declParent.Members.GetAllMembers(), unknownDecls);
                             if (result != null)
