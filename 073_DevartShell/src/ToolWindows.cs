@@ -17,5 +17,7 @@ namespace Devart.Shell {
     public readonly static Guid FindObjectResults = new Guid("{CCC0BF73-1F10-4D00-8406-F3172A75A6E0}");
     public readonly static Guid TestResults = new Guid("{4E2C7A1B-3F6D-4B8E-9A05-7C1D2E3F4A51}");
     public readonly static Guid TestManager = new Guid("{9B3D5F17-2A4C-4E6B-8D90-1F2E3D4C5B62}");
+    // The code snippets window (022's ZalbeLiaModule shows it); the id is the studio's own.
+    public readonly static Guid CodeSnippets = new Guid("{561F236F-250A-4BD9-9DA1-78F152584210}");
   }
 }
