@@ -68,6 +68,7 @@ namespace DevExpress.XtraEditors
 
     private LabelControlViewInfo viewInfo;
     private BaseStyleControl styleOwner;
+    private DevExpress.LookAndFeel.UserLookAndFeel lookAndFeel;
     private ToolTip toolTipWindow;
     private string shownToolTip;
     private bool hovered;
@@ -255,6 +256,15 @@ namespace DevExpress.XtraEditors
 
     public LabelLineOrientation LineOrientation { get; set; }
 
+    /// <summary>The colour of the line (LineVisible); empty draws it in the control's dark colour.</summary>
+    public Color LineColor { get; set; }
+
+    /// <summary>The label's look and feel, as an editor has it.</summary>
+    public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel
+    {
+      get { return lookAndFeel ?? (lookAndFeel = new DevExpress.LookAndFeel.UserLookAndFeel(this)); }
+    }
+
     public LineLocation LineLocation { get; set; }
 
     public ImageAlignToText ImageAlignToText { get; set; }
@@ -342,7 +352,8 @@ namespace DevExpress.XtraEditors
         Size text = TextRenderer.MeasureText(DisplayText ?? string.Empty, Font);
         int y = LineLocation == LineLocation.Bottom ? Height - 1 : LineLocation == LineLocation.Top ? 0 : Height / 2;
         int x = LineLocation == LineLocation.Bottom || LineLocation == LineLocation.Top ? 0 : Math.Min(Width, text.Width + 4);
-        e.Graphics.DrawLine(SystemPens.ControlDark, x, y, Width, y);
+        using (Pen pen = new Pen(LineColor.IsEmpty ? SystemColors.ControlDark : LineColor))
+          e.Graphics.DrawLine(pen, x, y, Width, y);
       }
     }
 
