@@ -40,6 +40,8 @@ namespace Devart.SytaTor.ZalbeLia
 
         int HorizontalOffset { get; }
 
+        bool AutoSize { get; }
+
         event EventHandler Shown;
         event EventHandler Resize;
 
