@@ -16,7 +16,15 @@ namespace Devart.SytaTor.ZalbeLia
         /// <summary> Will show a standalone window. </summary>
         Popup,
         /// <summary> Will show a docked window. </summary>
-        Dockable
+        Dockable,
+        // What the popups of the completion ask of the layout, read as bits (ShowMode & TopMost).
+        Manual = 2,
+        TopMost = 4,
+        Overlapping = 8,
+        ChildSizeByParent = 16,
+        WithKeyboard = 32,
+        NonFocusable = 64,
+        ExactPositionShrink = 128
     }
 
     /// <summary>
@@ -31,6 +39,8 @@ namespace Devart.SytaTor.ZalbeLia
         WindowShowMode ShowMode { get; set; }
 
         int HorizontalOffset { get; }
+
+        bool AutoSize { get; }
 
         event EventHandler Shown;
         event EventHandler Resize;
