@@ -3,7 +3,7 @@ using Devart.Data.Rest;
 
 namespace Devart.Data.Magento2
 {
-  internal class BearerTokenAuthenticator : Authenticator
+  internal class BearerTokenAuthenticator : IRestRequestFilter
   {
     private string accessToken;
     public string AccessToken { get => accessToken; set => accessToken = value; }
@@ -13,7 +13,7 @@ namespace Devart.Data.Magento2
       this.AccessToken = accessToken;
     }
 
-    public void ApplyAuthorization(WebRequest request)
+    public void Apply(WebRequest request)
     {
       if (!string.IsNullOrEmpty(AccessToken))
       {
