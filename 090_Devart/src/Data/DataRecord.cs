@@ -9,7 +9,7 @@ namespace Devart.Data
 	/// Provides methods to read a forward-only stream of data rows 
 	/// from a Magento data source.
 	/// </summary>
-	abstract internal class DataRecord : CommandResult, System.Data.IDataRecord, IDisposable
+	abstract internal class DataRecord : IDataRecordReader, System.Data.IDataRecord, IDisposable
 	{
 		/// <summary>
 		/// Set once by Dispose, so the Disposed event fires at most once even though Release runs

@@ -114,7 +114,7 @@ namespace Devart.Data
         /// Copies only name, type and value; the parameters are added in source order, so a name
         /// already present in the target can make Add throw.
         /// </summary>
-        internal static void CopyParameters(CommandContext source, CommandContext target)
+        internal static void CopyParameters(IParameterCollection source, IParameterCollection target)
         {
             foreach (IParameter p in source)
                 target.Add(p.Name, p.DbType, p.Value);
@@ -124,7 +124,7 @@ namespace Devart.Data
         /// Each parsed column is resolved against the table by name and keeps its alias; Complete
         /// is called once after all columns are added.
         /// </summary>
-        internal static ColumnList CreateColumnList(TableInfo table, List<SqlColumn> columns)
+        internal static ColumnList CreateColumnList(ISchemaProvider table, List<SqlColumn> columns)
         {
             ColumnList list = new ColumnList();
             for (int i = 0; i < columns.Count; i++)
@@ -140,7 +140,7 @@ namespace Devart.Data
             return list;
         }
 
-        internal static ColumnDescriptor CreateColumn(TableInfo table, SqlColumn column)
+        internal static ColumnDescriptor CreateColumn(ISchemaProvider table, SqlColumn column)
         {
             ColumnInfo coreColumn = table.GetField(column.Name);
             ColumnDescriptor fetchColumn = new ColumnDescriptor(coreColumn);

@@ -3,7 +3,7 @@ using System.IO;
 namespace Devart.Data {
 
   [System.Diagnostics.DebuggerDisplay("{Name} ({fields.Count} fields)")]
-  internal class DbObject : TableInfo, IDataObject {
+  internal class DbObject : ISchemaProvider, ISerializable {
     private bool fLoaded;
     private DataContext fOwner;
     protected readonly System.Collections.Generic.Dictionary<string, ColumnInfo> fieldMap;
@@ -136,7 +136,7 @@ namespace Devart.Data {
       }
     }
 
-    public Command Context
+    public IColumnCollection Context
     {
       get
       {

@@ -12,18 +12,18 @@ namespace Devart.Data
   {
     public const string ParameterPrefix = "@p_";
     
-    private TableInfo table;
-    private CommandResult parentReader;
-    private QueryExecutor[] variantQueries;
-    private CommandContext queryParameters;
-    private CommandResult variantReader;
+    private ISchemaProvider table;
+    private IDataRecordReader parentReader;
+    private IDataReaderCore[] variantQueries;
+    private IParameterCollection queryParameters;
+    private IDataRecordReader variantReader;
     private List<ColumnDescriptor> linkFields;
     /// <summary>
     /// Maps an ordinal of this record to the reader that serves it and the ordinal within that
     /// reader; entries pointing at a variant reader are retargeted whenever a new variant reader is
     /// opened.
     /// </summary>
-    private Dictionary<int, KeyValuePair<CommandResult, int>> ordinalMap;
+    private Dictionary<int, KeyValuePair<IDataRecordReader, int>> ordinalMap;
     private bool ignoreErrors;
     private bool mergeSequentially;
     private bool waitForFilledVariant;
@@ -31,8 +31,8 @@ namespace Devart.Data
     private bool finished;
     private int variantIndex;
 
-    internal FailoverDataReader(TableInfo competitor, ColumnList fields, CommandResult parentStream, string[] applicationFields, 
-      QueryExecutor[] variantQueries, CommandContext mainQueryParameters, bool throwIgnore = false, bool mergeSequentially = false, bool waitForFilledVariant = false) : 
+    internal FailoverDataReader(ISchemaProvider competitor, ColumnList fields, IDataRecordReader parentStream, string[] applicationFields, 
+      IDataReaderCore[] variantQueries, IParameterCollection mainQueryParameters, bool throwIgnore = false, bool mergeSequentially = false, bool waitForFilledVariant = false) : 
       base(fields, 0)
     {
       this.table = competitor;
@@ -42,7 +42,7 @@ namespace Devart.Data
       this.linkFields = new List<ColumnDescriptor>();
       foreach (var name in applicationFields)
         this.linkFields.Add(parentStream.GetFields().First(column => string.Equals(column.Name, name, StringComparison.InvariantCultureIgnoreCase)));
-      this.ordinalMap = new Dictionary<int, KeyValuePair<CommandResult, int>>();
+      this.ordinalMap = new Dictionary<int, KeyValuePair<IDataRecordReader, int>>();
       this.ignoreErrors = throwIgnore;
       this.mergeSequentially = mergeSequentially;
       this.waitForFilledVariant = waitForFilledVariant;
@@ -57,18 +57,18 @@ namespace Devart.Data
       {
         if (this.variantQueries != null)
         {
-          foreach (QueryExecutor variantQueryCmd in this.variantQueries)
+          foreach (IDataReaderCore variantQueryCmd in this.variantQueries)
             variantQueryCmd.Dispose();
         }
         if (this.parentReader != null)
           this.parentReader.Dispose();
         if (this.variantReader != null)
           this.variantReader.Dispose();
-        this.variantQueries = (QueryExecutor[]) null;
-        this.parentReader = (CommandResult) null;
-        this.variantReader = (CommandResult) null;
+        this.variantQueries = (IDataReaderCore[]) null;
+        this.parentReader = (IDataRecordReader) null;
+        this.variantReader = (IDataRecordReader) null;
         this.linkFields = (List<ColumnDescriptor>) null;
-        this.ordinalMap = (Dictionary<int, KeyValuePair<CommandResult, int>>) null;
+        this.ordinalMap = (Dictionary<int, KeyValuePair<IDataRecordReader, int>>) null;
       }
       base.Release(disposing);
     }
@@ -106,7 +106,7 @@ namespace Devart.Data
         if (this.variantReader.IsEditable())
           return true;
         this.variantReader.Dispose();
-        this.variantReader = (CommandResult) null;
+        this.variantReader = (IDataRecordReader) null;
       }
       bool flag1 = false;
       do
@@ -129,10 +129,10 @@ namespace Devart.Data
           this.variantReader = this.variantQueries[this.variantIndex].ik(this.queryParameters, ExecutionContext.a);
           // The map is copied with ToList before writing because assigning to a dictionary while
           // enumerating it throws.
-          foreach (KeyValuePair<int, KeyValuePair<CommandResult, int>> keyValuePair in this.ordinalMap.ToList<KeyValuePair<int, KeyValuePair<CommandResult, int>>>())
+          foreach (KeyValuePair<int, KeyValuePair<IDataRecordReader, int>> keyValuePair in this.ordinalMap.ToList<KeyValuePair<int, KeyValuePair<IDataRecordReader, int>>>())
           {
             if (!object.ReferenceEquals((object) keyValuePair.Value.Key, (object) this.parentReader))
-              this.ordinalMap[keyValuePair.Key] = new KeyValuePair<CommandResult, int>(this.variantReader, keyValuePair.Value.Value);
+              this.ordinalMap[keyValuePair.Key] = new KeyValuePair<IDataRecordReader, int>(this.variantReader, keyValuePair.Value.Value);
           }
           // With waitForFilledVariant, the first variant that reports rows is positioned on its
           // first row and becomes the last one used; stopped makes the next call report end of
@@ -154,7 +154,7 @@ namespace Devart.Data
           if (ex is SqlShimException && ((SqlShimException) ex).IsFatal)
             throw;
           else if (this.ignoreErrors)
-            this.variantReader = (CommandResult) null;
+            this.variantReader = (IDataRecordReader) null;
           else
             throw;
         }
@@ -174,7 +174,7 @@ namespace Devart.Data
     /// Resolves ordinal to the reader that owns the column and rewrites it to that reader's
     /// ordinal. Lookup uses the alias when set, otherwise the name.
     /// </summary>
-    private CommandResult ResolveSource(ref int ordinal)
+    private IDataRecordReader ResolveSource(ref int ordinal)
     {
       int num;
       if (!this.ordinalMap.ContainsKey(ordinal))
@@ -186,13 +186,13 @@ namespace Devart.Data
           num = ordinal;
           if (this.variantReader.TryGetOrdinal(!string.IsNullOrEmpty(this.GetFields()[ordinal].Alias) ? this.GetFields()[ordinal].Alias : this.GetFields()[ordinal].Name, out num))
           {
-            this.ordinalMap.Add(ordinal, new KeyValuePair<CommandResult, int>(this.variantReader, num));
+            this.ordinalMap.Add(ordinal, new KeyValuePair<IDataRecordReader, int>(this.variantReader, num));
             ordinal = num;
             return this.variantReader;
           }
           // A column missing from the variant reader is pinned to the parent permanently; the
           // retarget loop in IsEditable skips parent entries.
-          this.ordinalMap.Add(ordinal, new KeyValuePair<CommandResult, int>(this.parentReader, ordinal));
+          this.ordinalMap.Add(ordinal, new KeyValuePair<IDataRecordReader, int>(this.parentReader, ordinal));
           return this.parentReader;
         }
         return this.parentReader;
@@ -279,7 +279,7 @@ namespace Devart.Data
 
     public override bool IsDBNull(int i)
     {
-      CommandResult source = this.ResolveSource(ref i);
+      IDataRecordReader source = this.ResolveSource(ref i);
       // Once the source reader is past its last row, every column reads as null instead of reading
       // a stale or missing row.
       if (source.IsReadable())

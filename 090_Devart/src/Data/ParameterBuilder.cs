@@ -23,7 +23,7 @@ namespace Devart.Data
       return NameQuoter.Unquote(base.FormatParameterValue(value, dbType, column));
     }
 
-    protected override string TranslateExpression(MagentoRequestNode.BaseExpression expression, CommandContext context)
+    protected override string TranslateExpression(MagentoRequestNode.BaseExpression expression, IParameterCollection context)
     {
       // Expressions that can translate themselves produce their own text. All others fall back to
       // the base translation.
@@ -53,7 +53,7 @@ namespace Devart.Data
       {
       }
 
-      public abstract string Translate(CommandContext context);
+      public abstract string Translate(IParameterCollection context);
     }
     #endregion
   }

@@ -10,17 +10,17 @@ namespace Devart.Data
     {
         private ConnectionBase connection;
 
-        private TableInfo table;
+        private ISchemaProvider table;
 
         private ColumnCollectionBase executor;
 
         private DataReader parameters;
 
-        private CommandResult reader;
+        private IDataRecordReader reader;
 
         private bool closed;
 
-        internal ReaderCommand(ConnectionBase connection, TableInfo table, ColumnList columns, ColumnCollectionBase executor, DataReader parameters, int index = 0):
+        internal ReaderCommand(ConnectionBase connection, ISchemaProvider table, ColumnList columns, ColumnCollectionBase executor, DataReader parameters, int index = 0):
             base(columns, index)
         {
             this.connection = connection;

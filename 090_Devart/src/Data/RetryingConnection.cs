@@ -27,30 +27,30 @@ namespace Devart.Data
     private bool canRecreate = true;
     private string database;
     private string uniqueId;
-    private ConnectionKey connectionOptions;
+    private ConnectionOptions connectionOptions;
     private SessionHandle session;
-    private Command currentCommand;
+    private IColumnCollection currentCommand;
     private int commandTimeout = 60;
     private int maxRetries = 7;
 
     protected abstract void ResetConnection();
     protected abstract void CloseSession();
-    protected abstract Command CreateCommand(CommandArgs args);
-    protected abstract int GetServerVersion(ConnectionKey connectionOptions);
+    protected abstract IColumnCollection CreateCommand(INameMapper args);
+    protected abstract int GetServerVersion(ConnectionOptions connectionOptions);
     protected abstract bool IsConnectionLost(Exception ex);
     protected abstract DbException WrapException(Exception ex);
 
     /// <summary>
     /// Shared by every instance because the field is static.
     /// </summary>
-    protected static Command defaultFactory = new FakeCoreMetadata();
+    protected static IColumnCollection defaultFactory = new FakeCoreMetadata();
     #endregion
 
     /// <summary>
     /// instanceName must be non-empty. The retry limit is taken from the connection options here,
     /// so a later MaxRetries assignment overrides it.
     /// </summary>
-    internal RetryingConnection(ConnectionKey connectionOptions, string instanceName)
+    internal RetryingConnection(ConnectionOptions connectionOptions, string instanceName)
     {
       if (String.IsNullOrEmpty(instanceName))
         throw new ArgumentNullException(instanceName);
@@ -62,7 +62,7 @@ namespace Devart.Data
     }
 
     #region Properties
-    protected ConnectionKey Settings => connectionOptions;
+    protected ConnectionOptions Settings => connectionOptions;
 
     public Command CurrentCommand => currentCommand;
     public Command DefaultFactory => defaultFactory;
@@ -105,7 +105,7 @@ namespace Devart.Data
       try
       {
         ExecuteWithRetry<int>(false, Recreate);
-        CommandArgs args = MakeCoreConnection(connectionOptions.CoreConnectionKind);
+        INameMapper args = MakeCoreConnection(connectionOptions.CoreConnectionKind);
         currentCommand = CreateCommand(args);
         session = new SessionConnection(connectionOptions.SessionOptions, database, uniqueId);
       }
@@ -140,7 +140,7 @@ namespace Devart.Data
     /// Only custom and information-schema statements are handled; stored procedures and every other
     /// node type throw NotSupportedException.
     /// </summary>
-    public virtual QueryExecutor BuildStatement(SqlNode node, bool queryMultiple = false)
+    public virtual IDataReaderCore BuildStatement(SqlNode node, bool queryMultiple = false)
     {
       switch (node.Type)
       {
@@ -163,7 +163,7 @@ namespace Devart.Data
     /// <summary>
     /// Only the custom tag "local" is accepted; any other tag, including a null one, throws.
     /// </summary>
-    protected virtual QueryExecutor BuildCustomStatement(SqlCustomStatement node, string type)
+    protected virtual IDataReaderCore BuildCustomStatement(SqlCustomStatement node, string type)
     {
       if (type != "local")
         throw new NotSupportedException(string.Format("Unknown type of custom operation: '{0}'.", type));
@@ -318,7 +318,7 @@ namespace Devart.Data
     /// <summary>
     /// Determines connection core kind to use
     /// </summary>
-    private static CommandArgs MakeCoreConnection(string coreConnection)
+    private static INameMapper MakeCoreConnection(string coreConnection)
     {
       if (!String.IsNullOrEmpty(coreConnection))
       {

@@ -18,7 +18,7 @@ namespace Devart.Data
         private int _batchSize;
         protected bool resultsReady;
         protected List<LoadResult> resultList;
-        internal TableInfo targetTable;
+        internal ISchemaProvider targetTable;
 
         public BulkLoader()
             : this(String.Empty)
@@ -127,11 +127,11 @@ namespace Devart.Data
             return resultList.ToArray();
         }
 
-        internal void ValidateTableForMode(TableInfo table, LoaderMode mode)
+        internal void ValidateTableForMode(ISchemaProvider table, LoaderMode mode)
         {
             // A read-only connection rejects every mode, including ones the default branch would
             // let through.
-            if (((ConnectionKey)((DataConnection)Connection).Settings).ReadOnly)
+            if (((ConnectionOptions)((DataConnection)Connection).Settings).ReadOnly)
                 throw new InvalidOperationException(
                     Devart.Common.Devart.Data.SqlShim1319183.ResourceStrings.GetString("Loader_ReadonlySource"));
 

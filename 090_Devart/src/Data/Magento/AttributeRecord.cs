@@ -9,7 +9,7 @@ namespace Devart.Data.Magento
 {
   internal class AttributeRecord : XmlResponseHelper
   {
-    internal AttributeRecord(IConnection conn, TableInfo table, ColumnList fields, CommandContext context)
+    internal AttributeRecord(IDataCommand conn, ISchemaProvider table, ColumnList fields, IParameterCollection context)
       : base(conn, table, fields, null, context)
     { }
 

@@ -11,7 +11,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Magento
 {
-  internal sealed class MagentoConnection2 : ConnectionBase, IConnection, ICommandFactory, IDisposable
+  internal sealed class MagentoConnection2 : ConnectionBase, IDataCommand, ICommandFactory, IDisposable
   {
     public const string MagentoNamespace = "urn:Magento";
 
@@ -231,7 +231,7 @@ namespace Devart.Data.Magento
     /// The session id is set inside the retried delegate, so a retry after reconnecting sends the
     /// new session rather than the one that expired.
     /// </summary>
-    public XDocument SendRequest(MagentoXmlWriter request, CommandContext options)
+    public XDocument SendRequest(MagentoXmlWriter request, IParameterCollection options)
     {
       return ExecuteWithRetry<XDocument>(
           delegate
@@ -241,12 +241,12 @@ namespace Devart.Data.Magento
           });
     }
 
-    public XDocument Execute(MagentoXmlWriter request, CommandContext options)
+    public XDocument Execute(MagentoXmlWriter request, IParameterCollection options)
     {
       return SendRequest(request, options);
     }
 
-    public XDocument ExecuteRaw(MagentoXmlWriter request, CommandContext options)
+    public XDocument ExecuteRaw(MagentoXmlWriter request, IParameterCollection options)
     {
       return SendRequest(request, options);
     }
@@ -255,7 +255,7 @@ namespace Devart.Data.Magento
     /// Accepts "0", "1" or Boolean.Parse text. A fault message ending in "not exists." yields false
     /// instead of an exception.
     /// </summary>
-    public bool ExecuteBoolean(MagentoXmlWriter request, CommandContext options)
+    public bool ExecuteBoolean(MagentoXmlWriter request, IParameterCollection options)
     {
       try
       {
@@ -277,7 +277,7 @@ namespace Devart.Data.Magento
       }
     }
 
-    protected override Command CreateCommand(CommandArgs args)
+    protected override IColumnCollection CreateCommand(INameMapper args)
     {
       return new MagentoSchema(this, args);
     }
@@ -286,7 +286,7 @@ namespace Devart.Data.Magento
     /// Built from user, API key and, when present, domain. XOR means two settings with user and key
     /// swapped produce the same hash.
     /// </summary>
-    protected override int ComputeHash(ConnectionKey key)
+    protected override int ComputeHash(ConnectionOptions key)
     {
       MagentoConnectionSettings settings = (MagentoConnectionSettings)key;
       int hash = settings.User().GetHashCode();

@@ -8,7 +8,7 @@ namespace Devart.Data.Magento
   /// Connection-string settings for the store service. Keyword aliases are normalized through the
   /// case-insensitive key table into canonical names.
   /// </summary>
-  internal sealed class MagentoConnectionSettings : ConnectionKey
+  internal sealed class MagentoConnectionSettings : ConnectionOptions
   {
     static readonly Hashtable keys;
 

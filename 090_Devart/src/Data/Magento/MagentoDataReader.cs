@@ -7,7 +7,7 @@ namespace Devart.Data.Magento {
   /// </summary>
   internal sealed class MagentoDataReader : DataReaderBase {
 
-    internal MagentoDataReader(MagentoCommand command, CommandResult result, CommandBehavior behavior)
+    internal MagentoDataReader(MagentoCommand command, IDataRecordReader result, CommandBehavior behavior)
       : base(command, result, behavior)
     {
     }

@@ -14,13 +14,13 @@ namespace Devart.Data.Magento
 	/// </summary>
 	internal class MagentoDataReader2 : LoaderBase, IDataRecord
 	{
-    protected IConnection xmlSource;
-    private TableInfo table;
+    protected IDataCommand xmlSource;
+    private ISchemaProvider table;
     protected MagentoXmlWriter pathProvider;
-    protected CommandContext requestParameters;
+    protected IParameterCollection requestParameters;
     protected EntityColumn[] fields2;
 
-    internal MagentoDataReader2(IConnection connection, TableInfo table, ColumnList columns, MagentoXmlWriter pathProvider, CommandContext requestParameters)
+    internal MagentoDataReader2(IDataCommand connection, ISchemaProvider table, ColumnList columns, MagentoXmlWriter pathProvider, IParameterCollection requestParameters)
       : base(columns, 0)
     {
       xmlSource = connection;

@@ -10,9 +10,9 @@ using Devart.Data.Expressions;
 namespace Devart.Data.Magento
 {
   #region MagentoInsertStatement class
-  internal sealed class MagentoInsertStatement : InsertExecutorBase<IConnection, MagentoXmlWriter>
+  internal sealed class MagentoInsertStatement : InsertExecutorBase<IDataCommand, MagentoXmlWriter>
   {
-    internal MagentoInsertStatement(IConnection source, SqlInsert node)
+    internal MagentoInsertStatement(IDataCommand source, SqlInsert node)
       : base(source, node)
     {
     }
@@ -26,25 +26,25 @@ namespace Devart.Data.Magento
       get { return !string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase); }
     }
 
-    protected override QueryExecutor CreateInsertCursor(SqlInsert node)
+    protected override IDataReaderCore CreateInsertCursor(SqlInsert node)
     {
       return new MagentoInsertCursor(Connection, node);
     }
 
     #region MagentoInsertCursor class
-    private sealed class MagentoInsertCursor : InsertExecutorBase<IConnection, MagentoXmlWriter>.InsertCursorBase
+    private sealed class MagentoInsertCursor : InsertExecutorBase<IDataCommand, MagentoXmlWriter>.InsertCursorBase
     {
-      internal MagentoInsertCursor(IConnection source, SqlInsert node)
+      internal MagentoInsertCursor(IDataCommand source, SqlInsert node)
         : base(source, node)
       {
       }
 
-      protected override MagentoXmlWriter CreateOptions(SqlInsert node, CommandContext context)
+      protected override MagentoXmlWriter CreateOptions(SqlInsert node, IParameterCollection context)
       {
         return MagentoQueryBuilder.BuildDmlRequest(Table, node, context);
       }
 
-      protected override CommandResult ExecuteInsert(CommandContext context)
+      protected override IDataRecordReader ExecuteInsert(IParameterCollection context)
       {
         XDocument document = Connection.InsertData(Request, context);
         // Single() throws unless the response holds exactly one result element.

@@ -16,7 +16,7 @@ namespace Devart.Data.Magento
 		/// A select may yield a composite of a key source and an info request rather than a single
 		/// writer.
 		/// </summary>
-		internal static MagentoCommand2 BuildSelectRequest(TableInfo table, SqlSelect select, CommandContext context)
+		internal static MagentoCommand2 BuildSelectRequest(ISchemaProvider table, SqlSelect select, IParameterCollection context)
 		{
 			MagentoStatementBuilder builder = new MagentoStatementBuilder(table, context);
 			builder.BuildSelect(select);
@@ -27,7 +27,7 @@ namespace Devart.Data.Magento
 		/// Every DML branch builds a MagentoXmlWriter, so the cast holds. An unhandled statement
 		/// type passes null through.
 		/// </summary>
-		internal static MagentoXmlWriter BuildDmlRequest(TableInfo table, SqlDmlStatement statement, CommandContext context)
+		internal static MagentoXmlWriter BuildDmlRequest(ISchemaProvider table, SqlDmlStatement statement, IParameterCollection context)
 		{
 			MagentoStatementBuilder builder = new MagentoStatementBuilder(table, context);
 			builder.BuildDml(statement);
@@ -41,13 +41,13 @@ namespace Devart.Data.Magento
 		{
 			private MagentoCommand2 result;
 
-			private CommandContext context;
+			private IParameterCollection context;
 
 			private MagentoTable table;
 
 			private List<FilterCondition> conditions = new List<FilterCondition>();
 
-			internal MagentoStatementBuilder(TableInfo table, CommandContext context)
+			internal MagentoStatementBuilder(ISchemaProvider table, IParameterCollection context)
 			{
 				this.table = (MagentoTable)table;
 				this.context = context;

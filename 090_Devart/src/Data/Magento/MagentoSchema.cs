@@ -12,7 +12,7 @@ namespace Devart.Data.Magento
   {
     private MagentoConnection2 connection;
 
-    internal MagentoSchema(MagentoConnection2 connection, CommandArgs args)
+    internal MagentoSchema(MagentoConnection2 connection, INameMapper args)
       : base(args) {
       this.connection = connection;
     }
@@ -667,7 +667,7 @@ namespace Devart.Data.Magento
     /// </summary>
     private void AddParentRelation(SchemaEntity entity, string parentTable, string infix, string column, string parentColumn) {
       // The parent table must already be known to FindTable when this runs.
-      TableInfo parent = FindTable(parentTable);
+      ISchemaProvider parent = FindTable(parentTable);
       EntityRelation relation = entity.AddConstraint(string.Concat(entity.Name, infix, parent.Name));
       relation.Column = entity.GetField(column);
       relation.ReferencedTable = parent.Name;

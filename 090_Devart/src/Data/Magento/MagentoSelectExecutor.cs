@@ -4,16 +4,16 @@ namespace Devart.Data.Magento
 {
   #region MagentoSelectExecutor
 
-  internal sealed class MagentoSelectExecutor : QueryExecutorBase<IConnection, MagentoOptions>
+  internal sealed class MagentoSelectExecutor : QueryExecutorBase<IDataCommand, MagentoOptions>
   {
     #region Constructor
 
-    internal MagentoSelectExecutor(IConnection source, SqlUnion node, bool queryMultiple)
+    internal MagentoSelectExecutor(IDataCommand source, SqlUnion node, bool queryMultiple)
       : base(source, node, queryMultiple, null)
     {
     }
 
-    internal MagentoSelectExecutor(IConnection source, SqlSelect node, bool queryMultiple)
+    internal MagentoSelectExecutor(IDataCommand source, SqlSelect node, bool queryMultiple)
       : base(source, node, queryMultiple, null)
     {
     }
@@ -53,7 +53,7 @@ namespace Devart.Data.Magento
       return result;
     }
 
-    protected override QueryExecutor CreateCursor(SqlSelect sqlSelect)
+    protected override IDataReaderCore CreateCursor(SqlSelect sqlSelect)
     {
       return new MagentoSelectCursor(this, sqlSelect);
     }
@@ -62,7 +62,7 @@ namespace Devart.Data.Magento
     /// The reader type is chosen by table name: ProductAttributes and Categories get dedicated
     /// records, and every other table goes through EntityRecord.
     /// </summary>
-    protected override DataRecord CreateTableReader(IConnection source, TableInfo table, ColumnList columns, MagentoOptions options, CommandContext context)
+    protected override DataRecord CreateTableReader(IDataCommand source, ISchemaProvider table, ColumnList columns, MagentoOptions options, IParameterCollection context)
     {
       // The options object is assumed to be a MagentoXmlWriter; the cast throws if it is not.
       MagentoXmlWriter writer = (MagentoXmlWriter)(object)options;
@@ -79,12 +79,12 @@ namespace Devart.Data.Magento
     }
     #endregion
 
-    private sealed class MagentoSelectCursor : QueryExecutorBase<IConnection, MagentoOptions>.SelectCursorBase
+    private sealed class MagentoSelectCursor : QueryExecutorBase<IDataCommand, MagentoOptions>.SelectCursorBase
     {
       MagentoOptions options;
-      QueryExecutorBase<IConnection, MagentoOptions> executor;
+      QueryExecutorBase<IDataCommand, MagentoOptions> executor;
 
-      internal MagentoSelectCursor(QueryExecutorBase<IConnection, MagentoOptions> source, SqlSelect node)
+      internal MagentoSelectCursor(QueryExecutorBase<IDataCommand, MagentoOptions> source, SqlSelect node)
         : base(source.Connection, node)
       {
         this.executor = source;
@@ -94,13 +94,13 @@ namespace Devart.Data.Magento
       /// Options are stored so CreateResult can reuse the same request; CreateOptions must run
       /// first.
       /// </summary>
-      protected override MagentoOptions CreateOptions(SqlSelect sqlSelect, CommandContext context)
+      protected override MagentoOptions CreateOptions(SqlSelect sqlSelect, IParameterCollection context)
       {
         options = MagentoQueryBuilder.BuildSelectRequest(Table, sqlSelect, context);
         return options;
       }
 
-      protected override CommandResult CreateResult(CommandContext context)
+      protected override IDataRecordReader CreateResult(IParameterCollection context)
       {
         return executor.ExecuteSelect(Connection, Table, Columns, options, context);
       }

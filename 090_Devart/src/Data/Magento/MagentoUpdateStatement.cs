@@ -10,9 +10,9 @@ using Devart.Data.Expressions;
 namespace Devart.Data.Magento
 {
   #region MagentoUpdateStatement class
-  internal sealed class MagentoUpdateStatement : ModelCommandBase<IConnection, MagentoXmlWriter>
+  internal sealed class MagentoUpdateStatement : ModelCommandBase<IDataCommand, MagentoXmlWriter>
   {
-    internal MagentoUpdateStatement(IConnection source, SqlUpdate node)
+    internal MagentoUpdateStatement(IDataCommand source, SqlUpdate node)
       : base(source, node)
     {
     }
@@ -26,7 +26,7 @@ namespace Devart.Data.Magento
     /// CustomerAddresses filters on the key plus customer_id; Categories filters on the key plus
     /// the sort and menu fields.
     /// </summary>
-    protected override ColumnInfo[] GetFilteredFields(TableInfo table)
+    protected override ColumnInfo[] GetFilteredFields(ISchemaProvider table)
     {
       if (string.Equals(table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase))
         return table.Fields.Where(item => item.Primary || (item.Name == "customer_id")).ToArray();
@@ -37,20 +37,20 @@ namespace Devart.Data.Magento
       return base.GetFilteredFields(table);
     }
 
-    protected override QueryExecutor CreateUpdateCursor(SqlUpdate node)
+    protected override IDataReaderCore CreateUpdateCursor(SqlUpdate node)
     {
       return new MagentoUpdateCursor(Connection, node);
     }
 
     #region MagentoUpdateCursor class
-    private sealed class MagentoUpdateCursor : ModelCommandBase<IConnection, MagentoXmlWriter>.ExecutorBase
+    private sealed class MagentoUpdateCursor : ModelCommandBase<IDataCommand, MagentoXmlWriter>.ExecutorBase
     {
-      internal MagentoUpdateCursor(IConnection source, SqlUpdate node)
+      internal MagentoUpdateCursor(IDataCommand source, SqlUpdate node)
         : base(source, node)
       {
       }
 
-      protected override MagentoXmlWriter CreateOptions(SqlUpdate node, CommandContext context)
+      protected override MagentoXmlWriter CreateOptions(SqlUpdate node, IParameterCollection context)
       {
         return MagentoQueryBuilder.BuildDmlRequest(Table, node, context);
       }
@@ -60,7 +60,7 @@ namespace Devart.Data.Magento
       /// otherwise from the response's result element. For CustomerAddresses the full address is
       /// fetched back instead. Without identity, one affected row is reported.
       /// </summary>
-      protected override CommandResult ExecuteUpdate(CommandContext context)
+      protected override IDataRecordReader ExecuteUpdate(IParameterCollection context)
       {
         XDocument document = Connection.UpdateData(Request, context);
 
@@ -118,7 +118,7 @@ namespace Devart.Data.Magento
       /// without identity. For CustomerAddresses without a set key, the row count is the number of
       /// fetched address nodes, not the number of rows.
       /// </summary>
-      protected override CommandResult ExecuteBatchUpdate(DataReader reader)
+      protected override IDataRecordReader ExecuteBatchUpdate(DataReader reader)
       {
         List<string> results = new List<string>();
         List<XElement> resultNodes = new List<XElement>();

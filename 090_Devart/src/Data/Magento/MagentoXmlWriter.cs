@@ -36,7 +36,7 @@ namespace Devart.Data.Magento
       this.e();
     }
 
-    protected override string FormatElement(SoapWriter.XmlElementInfo element, CommandContext context)
+    protected override string FormatElement(SoapWriter.XmlElementInfo element, IParameterCollection context)
     {
       DbColumn column = (DbColumn) element.l();
       object obj = context.fm(element.k()).br3();

@@ -9,7 +9,7 @@ namespace Devart.Data.Magento
 {
   internal class ProductRecord : XmlResponseHelper
   {
-    internal ProductRecord(IConnection conn, TableInfo table, ColumnList fields, MagentoXmlWriter request, CommandContext context)
+    internal ProductRecord(IDataCommand conn, ISchemaProvider table, ColumnList fields, MagentoXmlWriter request, IParameterCollection context)
       : base(conn, table, fields, request, context)
     { }
 

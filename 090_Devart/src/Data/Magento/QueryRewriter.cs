@@ -17,7 +17,7 @@ namespace Devart.Data.Magento
         /// The rewriter is built for one call and disposed right after, so the used-column list and
         /// the cached table metadata never carry over into another query.
         /// </summary>
-        internal static SqlSelect Rewrite(Command connection, SqlSelect expr)
+        internal static SqlSelect Rewrite(IColumnCollection connection, SqlSelect expr)
         {
             using (SelectRewriter rewriter = new SelectRewriter(connection))
                 return (SqlSelect)expr.Accept(rewriter);
@@ -30,7 +30,7 @@ namespace Devart.Data.Magento
         /// </summary>
         private sealed class SelectRewriter : SqlRewriter
         {
-            private Command Connection;
+            private IColumnCollection Connection;
             private MagentoTable _metadata;
             /// <summary>
             /// Holds the display names of columns already used in a filter. A column may appear in
@@ -43,7 +43,7 @@ namespace Devart.Data.Magento
             /// </summary>
             private bool isIn;
 
-            internal SelectRewriter(Command connection)
+            internal SelectRewriter(IColumnCollection connection)
             {
                 this.Connection = connection;
                 _alreadyUsedColumns = new List<string>();

@@ -8,11 +8,11 @@ using Devart.Data.Magento;
 namespace Devart.Data.Magento
 {
   
-  internal sealed class ShipmentTrackDelete : DeleteCommandBase<IConnection, MagentoXmlWriter>
+  internal sealed class ShipmentTrackDelete : DeleteCommandBase<IDataCommand, MagentoXmlWriter>
   {
     private static Func<ColumnInfo, bool> trackKeyFilter;
 
-    internal ShipmentTrackDelete(IConnection connection, Devart.Data.Expressions.SqlDelete statement)
+    internal ShipmentTrackDelete(IDataCommand connection, Devart.Data.Expressions.SqlDelete statement)
       : base(connection, statement)
     {
     }
@@ -22,7 +22,7 @@ namespace Devart.Data.Magento
       return new ShipmentTrackDelete.ShipmentTrackRowDeleter(this.g(), statement);
     }
 
-    protected override ColumnInfo[] GetTableColumns(TableInfo table)
+    protected override ColumnInfo[] GetTableColumns(ISchemaProvider table)
     {
       // The table name is compared ignoring case, so any casing of SalesOrderShipmentTracks gets
       // the narrowed column list.
@@ -48,19 +48,19 @@ namespace Devart.Data.Magento
       return column.Primary || column.Name == "shipment_increment_id";
     }
 
-    private sealed class ShipmentTrackRowDeleter : DeleteCommandBase<IConnection, MagentoXmlWriter>.DeleteExecutorBase
+    private sealed class ShipmentTrackRowDeleter : DeleteCommandBase<IDataCommand, MagentoXmlWriter>.DeleteExecutorBase
     {
-      internal ShipmentTrackRowDeleter(IConnection connection, Devart.Data.Expressions.SqlDelete statement)
+      internal ShipmentTrackRowDeleter(IDataCommand connection, Devart.Data.Expressions.SqlDelete statement)
         : base(connection, statement)
       {
       }
 
-      protected override MagentoXmlWriter CreateStatement(Devart.Data.Expressions.SqlDelete statement, CommandContext context)
+      protected override MagentoXmlWriter CreateStatement(Devart.Data.Expressions.SqlDelete statement, IParameterCollection context)
       {
         return MagentoQueryBuilder.BuildDmlRequest(this.d(), (Devart.Data.Expressions.SqlDmlStatement) statement, context);
       }
 
-      protected override CommandResult DeleteSingle(CommandContext context)
+      protected override IDataRecordReader DeleteSingle(IParameterCollection context)
       {
         // Each row adds one to the count only when the delete call returns true, so the result is
         // either 0 or 1.
@@ -70,7 +70,7 @@ namespace Devart.Data.Magento
           return new CountResult(0);
       }
 
-      protected override CommandResult DeleteMultiple(DataReader reader)
+      protected override IDataRecordReader DeleteMultiple(DataReader reader)
       {
         int deleted = 0;
         // Rows are read until the reader is exhausted; if no rows are returned, the count is 0 and
@@ -131,11 +131,11 @@ namespace Devart.Data.Expressions
 }
 namespace Devart.Data.Magento
 {
-  internal sealed class FakeDeletedProcedure : ProcedureBinderBase<IConnection>
+  internal sealed class FakeDeletedProcedure : ProcedureBinderBase<IDataCommand>
   {
     private const string FakeDeletedName = "getfakedeleted";
 
-    public FakeDeletedProcedure(IConnection connection, Devart.Data.Expressions.SqlStoredProcedure procedure)
+    public FakeDeletedProcedure(IDataCommand connection, Devart.Data.Expressions.SqlStoredProcedure procedure)
       : base(connection, procedure)
     {
     }
@@ -165,11 +165,11 @@ namespace Devart.Data.Magento
     {
       private string procedureName;
       private string[] argumentNames;
-      private IConnection connection;
+      private IDataCommand connection;
       private static Func<Devart.Data.Expressions.SqlNode, string> parameterNameSelector;
       private static Func<ColumnInfo, bool> primaryColumnFilter;
 
-      internal FakeDeletedExecutor(IConnection connection, Devart.Data.Expressions.SqlStoredProcedure procedure)
+      internal FakeDeletedExecutor(IDataCommand connection, Devart.Data.Expressions.SqlStoredProcedure procedure)
       {
         this.connection = connection;
         this.procedureName = procedure.Name.ToLower();
@@ -188,7 +188,7 @@ namespace Devart.Data.Magento
           throw new NotSupportedException(string.Format("Stored procedure '{0}' clause is not supported.", (object) this.procedureName));
       }
 
-      public override CommandResult Execute(CommandContext context, ExecutionContext executionContext)
+      public override IDataRecordReader Execute(IParameterCollection context, ExecutionContext executionContext)
       {
         string lowered = this.procedureName.ToLowerInvariant();
         string key = lowered;

@@ -62,8 +62,8 @@ namespace Devart.Data.Magento
         {
             base.GetParameterInfo(parameter, out name, out typeName, out direction, out value);
             // Reports the provider DbType instead of the base type name; this assumes the
-            // parameter implements CommandContext.
-            typeName = ((CommandContext)parameter).DbType.ToString();
+            // parameter implements IParameterCollection.
+            typeName = ((IParameterCollection)parameter).DbType.ToString();
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Devart.Data.Magento2
       return new DeleteExecutor(this, node);
     }
 
-    protected override ColumnInfo[] GetDeleteColumns(TableInfo table)
+    protected override ColumnInfo[] GetDeleteColumns(ISchemaProvider table)
     {
       var idParams = table.Fields.OfType<ApiField>().Where(p => p.IsPrimaryKey || p.IsDetailPrimaryKey).ToList();
 
@@ -38,12 +38,12 @@ namespace Devart.Data.Magento2
       {
       }
 
-      protected override MagentoEntity ResolveStatement(SqlDelete node, CommandContext context)
+      protected override MagentoEntity ResolveStatement(SqlDelete node, IParameterCollection context)
       {
         return QueryFactory.TranslateDml(Table, node, context);
       }
 
-      protected override CommandResult ExecuteDelete(CommandContext context)
+      protected override IDataRecordReader ExecuteDelete(IParameterCollection context)
       {
         try
         {

@@ -66,7 +66,7 @@ namespace Devart.Data.Magento2
         }
       }
 
-      public override CommandResult Execute(CommandContext context, ExecutionContext executionContext)
+      public override IDataRecordReader Execute(IParameterCollection context, ExecutionContext executionContext)
       {
         switch (name.ToLowerInvariant())
         {

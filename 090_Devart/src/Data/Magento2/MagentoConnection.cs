@@ -46,7 +46,7 @@ namespace Devart.Data.Magento2
             get { return (MagentoConnectionSettings) this.Settings; }
         }
 
-        #region IConnection Members
+        #region IDataCommand Members
 
         /// <summary>
         /// Picks the executor for each statement kind; any other kind falls back to the base
@@ -77,7 +77,7 @@ namespace Devart.Data.Magento2
 
         #region IRestConnection Members
 
-        public JToken ExecuteRequest(MagentoRequestBuilder request, CommandContext parameters)
+        public JToken ExecuteRequest(MagentoRequestBuilder request, IParameterCollection parameters)
         {
             string s = null;
             // Only POST and PUT carry a body. An empty rendered body is sent as no body at all.
@@ -97,17 +97,17 @@ namespace Devart.Data.Magento2
                 return this.Send(baseUrl + request.GetFilters().Render(parameters), request.GetMethod(), null);
         }
 
-        public JToken ExecuteGet(MagentoRequestBuilder statement, CommandContext parameters)
+        public JToken ExecuteGet(MagentoRequestBuilder statement, IParameterCollection parameters)
         {
             return this.ExecuteRequest(statement, parameters);
         }
 
-        public JToken ExecutePut(MagentoRequestBuilder statement, CommandContext parameters)
+        public JToken ExecutePut(MagentoRequestBuilder statement, IParameterCollection parameters)
         {
             return this.ExecuteRequest(statement, parameters);
         }
 
-        public void SendRequestNoResult(MagentoRequestBuilder statement, CommandContext parameters)
+        public void SendRequestNoResult(MagentoRequestBuilder statement, IParameterCollection parameters)
         {
             this.ExecuteWithRetry<bool>(delegate
             {
@@ -219,7 +219,7 @@ namespace Devart.Data.Magento2
         /// The product and category attribute tables are loaded eagerly, before the schema is
         /// returned.
         /// </summary>
-        protected override Command CreateCommand(CommandArgs options)
+        protected override IColumnCollection CreateCommand(INameMapper options)
         {
             MagentoSchema dbCatalog = new MagentoSchema(this, options, this.Options);
 
@@ -245,7 +245,7 @@ namespace Devart.Data.Magento2
         /// Builds a combined hash of domain, user and password. A null user or password makes
         /// GetHashCode throw.
         /// </summary>
-        protected override int GetServerVersion(ConnectionKey options)
+        protected override int GetServerVersion(ConnectionOptions options)
         {
             MagentoConnectionSettings credentials = (MagentoConnectionSettings) options;
             int result = credentials.Domain.GetHashCode();

@@ -11,7 +11,7 @@ namespace Devart.Data.Magento2
       : base (context, statement)
     { }
 
-    protected override QueryExecutor CreateOperation(Devart.Data.Expressions.SqlInsert statement)
+    protected override IDataReaderCore CreateOperation(Devart.Data.Expressions.SqlInsert statement)
     {
       return new MagentoInsertExecutor(Context, statement);
     }
@@ -32,12 +32,12 @@ namespace Devart.Data.Magento2
         : base (context, statement)
       { }
 
-      protected override MagentoEntity CreateStatement(Devart.Data.Expressions.SqlInsert statement, Devart.Data.CommandContext sqlGenerator)
+      protected override MagentoEntity CreateStatement(Devart.Data.Expressions.SqlInsert statement, Devart.Data.IParameterCollection sqlGenerator)
       {
         return QueryFactory.TranslateDml(Table, (Devart.Data.Expressions.SqlDmlStatement)statement, sqlGenerator);
       }
 
-      protected override Devart.Data.CommandResult ExecuteInsert(Devart.Data.CommandContext sqlGenerator)
+      protected override Devart.Data.IDataRecordReader ExecuteInsert(Devart.Data.IParameterCollection sqlGenerator)
       {
         // Checked before any request is sent, so an unsupported table fails without inserting
         // anything.
@@ -86,7 +86,7 @@ namespace Devart.Data.Magento2
         }
       }
 
-      private JToken GetResult(MagentoEntity command, Devart.Data.CommandContext sqlGenerator)
+      private JToken GetResult(MagentoEntity command, Devart.Data.IParameterCollection sqlGenerator)
       {
         // The main command runs first. Its result fills the "@p_" parameters that the follow-up
         // commands read, so this order must hold.

@@ -17,13 +17,13 @@ namespace Devart.Data.Magento2
     protected StoreContext apiClient;
     protected EntityLink tableMetadata;
     protected MagentoRequestBuilder request;
-    protected Devart.Data.CommandContext queryParams;
+    protected Devart.Data.IParameterCollection queryParams;
     private int pageNumber;
     private int pageSize;
     private bool pagingDisabled;
     private bool hasExtendedInfo;
     
-    internal MagentoPagedReader(StoreContext client, TableInfo table, ColumnList fields, MagentoRequestBuilder requestBuilder, Devart.Data.CommandContext parameters)
+    internal MagentoPagedReader(StoreContext client, ISchemaProvider table, ColumnList fields, MagentoRequestBuilder requestBuilder, Devart.Data.IParameterCollection parameters)
       : base(fields, 0)
     {
       this.apiClient = client;
@@ -54,7 +54,7 @@ namespace Devart.Data.Magento2
     /// Wraps an already loaded array, such as a nested array value, with no requests and no further
     /// pages.
     /// </summary>
-    internal MagentoPagedReader(StoreContext client, TableInfo table, ColumnList fields, JArray items)
+    internal MagentoPagedReader(StoreContext client, ISchemaProvider table, ColumnList fields, JArray items)
       : base(fields, items.Count<JToken>())
     {
       this.apiClient = client;
@@ -160,7 +160,7 @@ namespace Devart.Data.Magento2
       // returned as compact JSON.
       if (string.IsNullOrEmpty(field.ArrayObject) || int.TryParse(field.ArrayObject, out number))
         return items.ToString(Formatting.None);
-      TableInfo metadata = field.bqe().Metadata.bo1(field.ArrayObject);
+      ISchemaProvider metadata = field.bqe().Metadata.bo1(field.ArrayObject);
       var jarray = new JArray();
       // Each array element is read through the metadata of ArrayObject, and only non-null
       // properties are kept; elements with none are omitted.

@@ -277,7 +277,7 @@ namespace Devart.Data.Magento2
       /// <summary>
       /// Returns null when no attribute produced an entry, so the caller can leave the key out.
       /// </summary>
-      public override string BuildJson(CommandContext parameters)
+      public override string BuildJson(IParameterCollection parameters)
       {
         JArray jarray = new JArray();
         foreach (KeyValuePair<SqlNode, ApiField> keyValuePair in this.GetAttributes())

@@ -16,7 +16,7 @@ namespace Devart.Data.Magento2
 		private MagentoConnection connection;
 		private MagentoConnectionSettings settings;
 
-		internal MagentoSchema(MagentoConnection connection, CommandArgs commandArgs, MagentoConnectionSettings settings) : base(commandArgs)
+		internal MagentoSchema(MagentoConnection connection, INameMapper commandArgs, MagentoConnectionSettings settings) : base(commandArgs)
 		{
 			this.settings = settings;
 			this.connection = connection;
@@ -633,7 +633,7 @@ namespace Devart.Data.Magento2
 				cmd.AddColumn(new Expressions.SqlColumn() { Name = field.Name });
 
 			var statement = connection.BuildStatement(cmd, true);
-			CommandResult reader = statement.Execute(new ParameterCollection(), ExecutionContext.Default);
+			IDataRecordReader reader = statement.Execute(new ParameterCollection(), ExecutionContext.Default);
 			while (reader.IsEditable())
 			{
 				// Hidden attributes are never turned into columns.

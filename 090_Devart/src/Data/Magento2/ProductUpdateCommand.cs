@@ -16,7 +16,7 @@ namespace Devart.Data.Magento2
     internal ProductUpdateCommand(StoreContext provider, SqlUpdate update) : base(provider, update) {
     }
 
-    protected override QueryExecutor CreateUpdateCommand(SqlUpdate statement) {
+    protected override IDataReaderCore CreateUpdateCommand(SqlUpdate statement) {
       return new ProductUpdateExecutor(this, statement);
     }
 
@@ -27,7 +27,7 @@ namespace Devart.Data.Magento2
       get { return false; }
     }
 
-    protected override ColumnInfo[] GetUpdatableFields(TableInfo table) {
+    protected override ColumnInfo[] GetUpdatableFields(ISchemaProvider table) {
       IEnumerable<ApiField> x = table.Fields.OfType<ApiField>();
       var res = new List<ApiField>(x.Where(IsUpdatable));
       // Key fields from the link chain are appended so that updates always carry the identifiers
@@ -45,11 +45,11 @@ namespace Devart.Data.Magento2
       internal ProductUpdateExecutor(ProductUpdateCommand command, SqlUpdate statement) : base(command.g(), statement) {
       }
 
-      protected override MagentoEntity CreateStatement(SqlUpdate statement, CommandContext context) {
+      protected override MagentoEntity CreateStatement(SqlUpdate statement, IParameterCollection context) {
         return QueryFactory.TranslateDml(d(), statement, context);
       }
 
-      protected override CommandResult ExecuteSingle(CommandContext context) {
+      protected override IDataRecordReader ExecuteSingle(IParameterCollection context) {
         try {
           JToken jToken = ExecuteRequest(f(), context);
           // For these entities the reply is a bare value; it is wrapped as {"id": value}, or
@@ -91,7 +91,7 @@ namespace Devart.Data.Magento2
       /// A row whose target is missing is skipped; the affected count is the number of JSON items
       /// collected, so an array reply adds one per element.
       /// </summary>
-      protected override CommandResult ExecuteBatch(DataReader reader) {
+      protected override IDataRecordReader ExecuteBatch(DataReader reader) {
         var array = new JArray();
         while (reader.boc()) {
           try {
@@ -125,7 +125,7 @@ namespace Devart.Data.Magento2
         return new MutationResult(array.Count);
       }
 
-      private JToken ExecuteRequest(MagentoEntity entity, CommandContext context) {
+      private JToken ExecuteRequest(MagentoEntity entity, IParameterCollection context) {
         if (entity is CompositeRequest) {
           var composite = (CompositeRequest)entity;
           var jToken = ExecuteRequest(composite.a(), context);

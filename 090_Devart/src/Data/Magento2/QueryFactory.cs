@@ -6,13 +6,13 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Magento2 {
 	internal static class QueryFactory {
-		internal static MagentoEntity TranslateSelect(TableInfo table, SqlSelect execQuery, CommandContext context) {
+		internal static MagentoEntity TranslateSelect(ISchemaProvider table, SqlSelect execQuery, IParameterCollection context) {
 			RequestTranslator serializer = new RequestTranslator(table, context);
 			serializer.BuildSelect(execQuery);
 			return serializer.TakeResult();
 		}
 
-		internal static MagentoEntity TranslateDml(TableInfo table, SqlDmlStatement execQuery, CommandContext context) {
+		internal static MagentoEntity TranslateDml(ISchemaProvider table, SqlDmlStatement execQuery, IParameterCollection context) {
 			RequestTranslator serializer = new RequestTranslator(table, context);
 			serializer.BuildDml(execQuery);
 			return serializer.TakeResult();
@@ -20,7 +20,7 @@ namespace Devart.Data.Magento2 {
 
 		private sealed class RequestTranslator {
 			private MagentoEntity result;
-			private CommandContext connection;
+			private IParameterCollection connection;
 			private EntityLink index;
 			private List<FilterCondition> conditions = new List<FilterCondition>();
 
@@ -63,7 +63,7 @@ namespace Devart.Data.Magento2 {
 				}
 			}
 
-			internal RequestTranslator(TableInfo table, CommandContext connection) {
+			internal RequestTranslator(ISchemaProvider table, IParameterCollection connection) {
 				index = (EntityLink)table;
 				this.connection = connection;
 			}
@@ -369,7 +369,7 @@ namespace Devart.Data.Magento2 {
 			/// SetPagination adds the page and size parameters and, when LIMIT is a constant, a
 			/// ":customlimit" value. A LIMIT given as a parameter would fail the SqlConstant cast.
 			/// </summary>
-			private void SetPagination(MagentoRequestBuilder me, SqlLimit limit, CommandContext connection, bool addFrom = false) {
+			private void SetPagination(MagentoRequestBuilder me, SqlLimit limit, IParameterCollection connection, bool addFrom = false) {
 				AddPaginationParameters(me, connection, addFrom);
 
 				if (limit != null && limit.Count != null)
@@ -381,7 +381,7 @@ namespace Devart.Data.Magento2 {
 			/// The name strings come from SetLimitParameter and SetPageParameter when those were
 			/// called.
 			/// </summary>
-			private void AddPaginationParameters(MagentoRequestBuilder me, CommandContext connection, bool addFrom = false) {
+			private void AddPaginationParameters(MagentoRequestBuilder me, IParameterCollection connection, bool addFrom = false) {
 				connection.Add(me.GetPageParameter(), DbType.Int32, null);
 				connection.Add(me.GetLimitParameter(), DbType.Int32, null);
 				if (addFrom)

@@ -7,12 +7,12 @@ namespace Devart.Data.Magento2
   internal sealed class SelectQueryBuilder : QueryExecutorBase<StoreContext, MagentoEntity>
   {
     internal SelectQueryBuilder(StoreContext command, SqlUnion batchSelect, bool streamingMode)
-      : base(command, batchSelect, streamingMode, (Command)null)
+      : base(command, batchSelect, streamingMode, (IColumnCollection)null)
     {
     }
 
     internal SelectQueryBuilder(StoreContext command, SqlSelect select, bool streamingMode)
-      : base(command, select, streamingMode, (Command)null)
+      : base(command, select, streamingMode, (IColumnCollection)null)
     {
     }
 
@@ -47,7 +47,7 @@ namespace Devart.Data.Magento2
       return new SelectExecutor(this, node);
     }
 
-    protected override DataRecord CreateItem(StoreContext command, TableInfo table, ParameterCollection values, MagentoEntity entity, CommandContext queryNode)
+    protected override DataRecord CreateItem(StoreContext command, ISchemaProvider table, ParameterCollection values, MagentoEntity entity, IParameterCollection queryNode)
     {
       MagentoRequestBuilder input = (MagentoRequestBuilder)entity;
 
@@ -93,13 +93,13 @@ namespace Devart.Data.Magento2
         this.owner = owner;
       }
 
-      protected override MagentoEntity ResolveEntity(SqlSelect select, CommandContext context)
+      protected override MagentoEntity ResolveEntity(SqlSelect select, IParameterCollection context)
       {
         this.entity = QueryFactory.TranslateSelect(Table, select, context);
         return this.entity;
       }
 
-      protected override CommandResult ProcessResult(CommandContext context)
+      protected override IDataRecordReader ProcessResult(IParameterCollection context)
       {
         return owner.CreateItem(Command, Table, Parameters, entity, context);
       }

@@ -10,7 +10,7 @@ namespace Devart.Data.Magento2
     /// Returns null when any part of the statement cannot be expressed as an API request; callers
     /// treat null as "not rewritable" rather than an error.
     /// </summary>
-    internal static SqlSelect RewriteSelect(Command command, SqlSelect select) {
+    internal static SqlSelect RewriteSelect(IColumnCollection command, SqlSelect select) {
       using (MagentoSelectVisitor visitor = new MagentoSelectVisitor(command))
         return (SqlSelect)select.Accept(visitor);
     }
@@ -21,7 +21,7 @@ namespace Devart.Data.Magento2
     /// </summary>
     private sealed class MagentoSelectVisitor : SqlRewriter
     {
-      private Command command;
+      private IColumnCollection command;
       private List<ColumnFilter> filters;
       private EntityLink entity;
       /// <summary>
@@ -38,7 +38,7 @@ namespace Devart.Data.Magento2
       /// </summary>
       private int level;
 
-      internal MagentoSelectVisitor(Command command) {
+      internal MagentoSelectVisitor(IColumnCollection command) {
         this.command = command;
         this.filters = new List<ColumnFilter>();
         this.orLevel = -1;
