@@ -125,9 +125,16 @@ namespace Tests
         Click(400, 301); // Environment > Restore Documents
         Click(522, 351); // the second document type (XML), checked by default: off
         Click(852, 617); // OK
+        Click(760, 101);
+        Click(787, 212);
+        Click(309, 344); // Database Explorer > General (a page that edits through its option group)
+        Click(400, 367);
+        Click(537, 395); // a table opens with its data
+        Click(852, 617); // OK
         Exit(studio);
       }
       Assert.Contains("<value name=\"RestorableFileTypes\"\ntype=\"string\">txt</value>", File.ReadAllText(options));
+      Assert.Contains(">RetrieveData<", File.ReadAllText(UserRegistry(Path.Combine("options", "dbexplorer"))));
 
       // Opened again after a restart, the page shows the stored types and stores them again on OK.
       using (Process studio = Start())

@@ -2,6 +2,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 
@@ -163,9 +164,31 @@ namespace DevExpress.XtraEditors
     protected override void OnClick(EventArgs e)
     {
       Form form = FindForm();
-      if (form != null && dialogResult != DialogResult.None)
-        form.DialogResult = dialogResult;
-      base.OnClick(e);
+      // Mono's form closes a modal dialog as soon as its DialogResult is set; on Windows it closes after the
+      // click's handlers, which may set the result back to None. The result is stored first here and the form
+      // told after the handlers, unless one of them closed or kept it.
+      FieldInfo stored = typeof(Form).GetField("dialog_result", BindingFlags.Instance | BindingFlags.NonPublic);
+      if (form == null || dialogResult == DialogResult.None || stored == null)
+      {
+        if (form != null && dialogResult != DialogResult.None)
+          form.DialogResult = dialogResult;
+        base.OnClick(e);
+        return;
+      }
+      bool closing = false;
+      CancelEventHandler seen = (sender, args) => closing = true;
+      stored.SetValue(form, dialogResult);
+      form.Closing += seen;
+      try
+      {
+        base.OnClick(e);
+      }
+      finally
+      {
+        form.Closing -= seen;
+      }
+      if (!closing && form.DialogResult != DialogResult.None)
+        form.DialogResult = form.DialogResult;
     }
 
     protected override void OnTextChanged(EventArgs e)
