@@ -19,6 +19,7 @@ using Wintellect.PowerCollections;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+#if OPERAND_ITEM_OTHER_VERSION // another version of RepositoryItemOperandEdit; RepositoryItemOperandEdit.cs holds the one its callers make
 	/// <summary>
 	/// Repository item for filter operands, with a popup for picking columns, functions and
 	/// operators, and an optional subquery button.
@@ -96,6 +97,7 @@ namespace Devart.SytaTor.QueryBuilder
 				fPopupContainer.SetAvailableColumns(availableColumns, generator);
 		}
 	}
+#endif
 
 	/// <summary>
 	/// Drop-down editor for one operand; arrow keys and left clicks jump between $…$ placeholders,

@@ -5,6 +5,7 @@ using DevExpress.XtraEditors;
 using System.Drawing;
 using Devart.Shell;
 using Devart.Shell.Helpers;
+using INode = DevExpress.LegacyFiltering.INode;
 
 namespace Devart.SytaTor.QueryBuilder
 {

@@ -2,6 +2,7 @@ using System;
 using Devart.Shell;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.Diagram;
+using Command = Devart.Diagram.Command;
 
 namespace Devart.SytaTor.QueryBuilder
 {

@@ -4,6 +4,7 @@ using Devart.SytaTor.Data;
 using Devart.SytaTor.Data.Interfaces;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.Diagram;
+using Command = Devart.Diagram.Command;
 
 namespace Devart.SytaTor.QueryBuilder
 {

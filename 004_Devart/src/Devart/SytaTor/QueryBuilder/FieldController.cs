@@ -5,6 +5,7 @@ using System.Drawing;
 using Devart.SytaTor.Diagramming;
 using System.Windows.Forms;
 using System.Globalization;
+using Command = Devart.Diagram.Command;
 
 namespace Devart.SytaTor.QueryBuilder
 {

@@ -3,6 +3,7 @@ using Devart.Shell;
 using Devart.SytaTor.Data.Interfaces;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.Diagram;
+using Command = Devart.Diagram.Command;
 
 namespace Devart.SytaTor.QueryBuilder
 {

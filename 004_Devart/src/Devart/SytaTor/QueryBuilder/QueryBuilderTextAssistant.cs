@@ -439,6 +439,7 @@ namespace Devart.SytaTor.QueryBuilder
         public float BorderWidth { get; protected set; }
     }
 
+#if NUMBERED_QUERY_BUILDER_IMAGES // another version of QueryBuilderImages; QueryBuilderImages.cs holds the named icons its callers read
     /// <summary>
     /// Static holder only; the private constructor prevents instances.
     /// </summary>
@@ -630,4 +631,5 @@ namespace Devart.SytaTor.QueryBuilder
             }
         }
     }
+#endif
 }

@@ -3,6 +3,7 @@ using Devart.Diagram;
 using Devart.Shell;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.StatementExpressions;
+using Command = Devart.Diagram.Command;
 
 namespace Devart.SytaTor.QueryBuilder
 {

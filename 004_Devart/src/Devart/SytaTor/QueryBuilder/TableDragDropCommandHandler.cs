@@ -4,6 +4,7 @@ using Devart.Diagram;
 using Devart.Shell;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.QueryBuilder.Controls;
+using Command = Devart.Diagram.Command;
 
 namespace Devart.SytaTor.QueryBuilder
 {

@@ -6,6 +6,7 @@ using System.Data;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System;
+using Command = Devart.Diagram.Command;
 
 namespace Devart.SytaTor.QueryBuilder
 {
