@@ -1,6 +1,8 @@
 using System.Windows.Forms;
 using Devart.Diagram;
 using DevExpress.XtraEditors;
+using HScrollBar = DevExpress.XtraEditors.HScrollBar;
+using IScrollBar = Devart.Diagram.IScrollBar;
 
 namespace yi;
 

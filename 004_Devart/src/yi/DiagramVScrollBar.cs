@@ -1,6 +1,8 @@
 using System.Windows.Forms;
 using Devart.Diagram;
 using DevExpress.XtraEditors;
+using VScrollBar = DevExpress.XtraEditors.VScrollBar;
+using IScrollBar = Devart.Diagram.IScrollBar;
 
 namespace yi;
 
