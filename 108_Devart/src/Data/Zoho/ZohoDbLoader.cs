@@ -196,7 +196,7 @@ namespace Devart.Data.Zoho
         post.JEndArray();
         post.JEndObject();
       }
-      JsonValue resp = conn.ExecuteRequest(post, null);
+      JToken resp = conn.ExecuteRequest(post, null);
       // Any reply without a non-empty "data" array counts as a failure of the whole batch, and no
       // per-record results are recorded for it.
       if (resp == null || !(resp["data"] is JArray) || ((JArray)resp["data"]).Count == 0)
@@ -205,7 +205,7 @@ namespace Devart.Data.Zoho
       JArray data = (JArray)resp["data"];
       for (int i = 0; i < data.Count; i++)
       {
-        JsonValue result = data[i];
+        JToken result = data[i];
         LoadResult sr = new LoadResult();
         if ((string)result["status"] == "success")
         {

@@ -280,7 +280,7 @@ namespace Devart.Data.Zoho
 			{
 				ISchemaProvider metaObject = metaProperty.Owner.Metadata.GetObject(metaProperty.ArrayObject);
 
-				foreach (JsonValue jToken in jsonValue)
+				foreach (JToken jToken in jsonValue)
 				{
 					if (!(jToken is JObject))
 						throw new ZohoException(string.Format("The value for property '{0}' of table '{1}' is not valid. The value must have a valid JSON array format.", metaProperty.Name, metaProperty.Owner.Name), null);

@@ -60,7 +60,7 @@ namespace Devart.Data.Zoho
       try
       {
         // The JSON array returned by the request holds the page's rows.
-        JsonValue jo = RequestExecutor.ExecuteRequest(this.Request, this.Parameters);
+        JToken jo = RequestExecutor.ExecuteRequest(this.Request, this.Parameters);
 
         this.json = ExtractRecords(jo);
         // An empty or missing array means there is nothing more to read.
@@ -95,7 +95,7 @@ namespace Devart.Data.Zoho
       }
     }
     
-    protected virtual JArray ExtractRecords(JsonValue jc)
+    protected virtual JArray ExtractRecords(JToken jc)
     {
       if (jc != null)
       {

@@ -142,34 +142,34 @@ namespace Devart.Data.Zoho
 			};
 			ZohoJsonValueConverter request = new ZohoJsonValueConverter("GET");
 			request.RequestBuilder().n("settings/modules");
-			JsonValue response = connection.ExecuteRequest(request, null);
+			JToken response = connection.ExecuteRequest(request, null);
 
 			// A null response leaves the service modules out, but the fixed tables below are still
 			// added, so the schema is never empty after this call.
 			if (response != null)
 			{
-				foreach (JsonValue module in (IEnumerable<JsonValue>)response["modules"])
+				foreach (JToken module in (IEnumerable<JToken>)response["modules"])
 				{
-					string moduleName = JsonValue.i(module["module_name"]);
+					string moduleName = (string)(module["module_name"]);
 
 					// A module is loaded only when the service marks it as API supported and it is
 					// not in the excluded list; unsupported modules are skipped silently rather
 					// than failing the whole load.
-					if (JsonValue.ak(module["api_supported"]) && !Enumerable.Contains<string>((IEnumerable<string>)excludedModules, moduleName))
+					if ((bool)(module["api_supported"]) && !Enumerable.Contains<string>((IEnumerable<string>)excludedModules, moduleName))
 					{
-						bool isCustom = string.Equals(JsonValue.i(module["generated_type"]), "custom");
+						bool isCustom = string.Equals((string)(module["generated_type"]), "custom");
 						// Custom modules are named by their plural label only when the connection
 						// setting read here is on; otherwise every module keeps its module_name,
 						// so table names stay stable across connections.
-						TableMetadata table = (TableMetadata)base.b(!(isCustom && connection.GetConnectionSettings().e()) ? moduleName : JsonValue.i(module["plural_label"]));
-						table.a(JsonValue.i(module["api_name"]));
+						TableMetadata table = (TableMetadata)base.b(!(isCustom && connection.GetConnectionSettings().e()) ? moduleName : (string)(module["plural_label"]));
+						table.a((string)(module["api_name"]));
 						table.i(isCustom);
 						// Attachments and Activities are never insertable, whatever the service
 						// reports in "creatable"; Activities is also never editable, so writes
 						// must go through Events, Tasks or Calls.
-						table.e(table.c() != "Attachments" && table.c() != "Activities" && JsonValue.ak(module["creatable"]));
-						table.f(table.c() != "Activities" && JsonValue.ak(module["editable"]));
-						table.g(JsonValue.ak(module["deletable"]));
+						table.e(table.c() != "Attachments" && table.c() != "Activities" && (bool)(module["creatable"]));
+						table.f(table.c() != "Activities" && (bool)(module["editable"]));
+						table.g((bool)(module["deletable"]));
 					}
 				}
 			}
@@ -294,7 +294,7 @@ namespace Devart.Data.Zoho
 			if (table.bpn().Count == 0)
 			{
 				ZohoJsonValueConverter request;
-				JsonValue response;
+				JToken response;
 
 				// Tables from the service modules skip the fixed layouts below and always go
 				// straight to the field request at the end.
@@ -422,7 +422,7 @@ namespace Devart.Data.Zoho
 			}
 		}
 
-		private void AddFieldColumns(TableMetadata table, JsonValue fields)
+		private void AddFieldColumns(TableMetadata table, JToken fields)
 		{
 			// Id is always added first, before any service field, so it keeps its name and a
 			// service field that is also called "Id" gets a numbered name instead.
@@ -433,7 +433,7 @@ namespace Devart.Data.Zoho
 			if (fields != null)
 				if (fields is Newtonsoft.Json.Linq.o)
 				{
-					foreach (Newtonsoft.Json.Linq.n field in (IEnumerable<JsonValue>)fields)
+					foreach (Newtonsoft.Json.Linq.n field in (IEnumerable<JToken>)fields)
 						this.AddFieldColumn(table, field);
 				}
 				else

@@ -15,12 +15,12 @@ namespace Devart.Data.Zoho.APIVersion1
 		/// The comparison is fixed to "Product Details" and ignores ExpectedValue(); string
 		/// equality here is ordinal and case-sensitive.
 		/// </summary>
-		private static bool FieldViewProcessor(JsonValue rec) => JsonValue.AsString(rec["val"]) == "Product Details";
+		private static bool FieldViewProcessor(JToken rec) => (string)(rec["val"]) == "Product Details";
 
 		/// <summary>
 		/// ExpectedValue() is called again for every record, so a subclass should return a stable
 		/// value.
 		/// </summary>
-		private bool FieldProcessor(JsonValue rec) => JsonValue.AsString(rec["val"]) == ExpectedValue;
+		private bool FieldProcessor(JToken rec) => (string)(rec["val"]) == ExpectedValue;
 	}
 }

@@ -33,7 +33,7 @@ namespace Devart.Data.Zoho.APIVersion1
     /// Accepts either a collection of fields or a single field and adds each one. A null value adds
     /// no columns and is not treated as an error.
     /// </summary>
-    private void AddFields(EntityDefinition table, JsonValue fields)
+    private void AddFields(EntityDefinition table, JToken fields)
     {
       if (fields == null)
         return;
@@ -41,7 +41,7 @@ namespace Devart.Data.Zoho.APIVersion1
       // be handled.
       if (fields is Newtonsoft.Json.Linq.o)
       {
-        foreach (Newtonsoft.Json.Linq.n field in (IEnumerable<JsonValue>)fields)
+        foreach (Newtonsoft.Json.Linq.n field in (IEnumerable<JToken>)fields)
           this.AddField(table, field);
       }
       else
