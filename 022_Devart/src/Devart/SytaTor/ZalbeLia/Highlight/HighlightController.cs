@@ -102,7 +102,7 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 		private bool IsActive() {
 			// Highlighting runs only in the default host mode and with at least one type enabled
 			// by the options.
-			return _hostManager.Mode == HostManagerMode.Default && _highlightTypes != HighlightType.None;
+			return _hostManager.Mode == CompletionMode.Default && _highlightTypes != HighlightType.None;
 		}
 
 		private bool IsHighlighting() {
@@ -137,11 +137,11 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 			  && _zalbeLiaOptions.EnableHighlightOccurences) {
 				// A single option turns on three types at once: references, syntax pairs and
 				// insert-value pairs.
-				_highlightTypes |= HighlightType.References | HighlightType.Syntax | HighlightType.InitCandidates;
+				_highlightTypes |= HighlightType.Occurrences | HighlightType.SyntaxPairs | HighlightType.InsertValues;
 			}
 
 			if (_textOptions.GetValue<bool>("BracketMatching")) {
-				_highlightTypes |= HighlightType.Brace;
+				_highlightTypes |= HighlightType.Brackets;
 			}
 
 			_navigationEnabled = _zalbeLiaOptions.EnableNavigation;
@@ -157,10 +157,10 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 				// Insert-value markers take the references colour and syntax markers take the
 				// brace colour, matching the colour choice in AddMarkers.
 				this._textHighlighter.GetMarkers("HighlightInsertValuesMarker").ForEach(delegate(IHighlightTextMarker marker) {
-					marker.UpdateFrom(highlightReferences);
+					((HighlightTextMarkerBase)marker).UpdateFrom(highlightReferences);
 				});
 				this._textHighlighter.GetMarkers("HighlightSyntaxMarker").ForEach(delegate(IHighlightTextMarker marker) {
-					marker.UpdateFrom(braceMatching);
+					((HighlightTextMarkerBase)marker).UpdateFrom(braceMatching);
 				});
 			}
 			finally {
@@ -260,20 +260,20 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 				case "ViewModelUpdated":
 					return this.OnViewModelUpdated((ViewModelUpdatedArgs)eventArgs);
 				case "GoToSyntaxPair":
-					GoToSyntaxPair(HighlightType.Syntax | HighlightType.InitCandidates | HighlightType.Brace, eventArgs);
+					GoToSyntaxPair(HighlightType.SyntaxPairs | HighlightType.InsertValues | HighlightType.Brackets, eventArgs);
 					return true;
 				case "GoToBrace":
-					GoToSyntaxPair(HighlightType.Brace, eventArgs);
+					GoToSyntaxPair(HighlightType.Brackets, eventArgs);
 					return true;
 				case "GoToBraceExtend":
 					// Taken before navigation, so the selection runs from the old caret to the
 					// pair, ordered start before end.
 					Point syntaxPairPoint = _host.CaretPosition;
-					GoToSyntaxPair(HighlightType.Brace, eventArgs);
+					GoToSyntaxPair(HighlightType.Brackets, eventArgs);
 					Point caretPoint = _host.CaretPosition;
 					_host.Selection = PointComparer.ComparePoints(syntaxPairPoint, caretPoint) < 0
-					  ? new TextSpan(syntaxPairPoint, caretPoint)
-					  : new TextSpan(caretPoint, syntaxPairPoint);
+					  ? new TextSpan(syntaxPairPoint, caretPoint).ToRect()
+					  : new TextSpan(caretPoint, syntaxPairPoint).ToRect();
 					return true;
 				default:
 					return false;
@@ -304,7 +304,7 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 			HighlightSpan highlightSpan = container.Fragments
 			  .SkipWhile(f => retrieveSkipped &= !f.ContainsPoint(caret))
 			  .Skip(1).FirstOrDefault() ?? container.Fragments.First();
-			_host.CaretPosition = highlightSpan.NavigateTo == NavigationTarget.End ? highlightSpan.End : highlightSpan.Start;
+			_host.CaretPosition = highlightSpan.NavigateTo == NavigationTarget.ToBackEdge ? highlightSpan.End : highlightSpan.Start;
 		}
 
 		/// <summary>
@@ -422,8 +422,8 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 					highlightIntensity = HighlightIntensity.Medium;
 			}
 
-			Color color = c.Type == HighlightType.Brace ? _braceColor : _referenceColor;
-			string markerType = c.Type == HighlightType.InitCandidates
+			Color color = c.Type == HighlightType.Brackets ? _braceColor : _referenceColor;
+			string markerType = c.Type == HighlightType.InsertValues
 			  ? INSERTVALUESSYNTAXMARKER
 			  : SYNTAXSPECIALSMARKER;
 			// One marker per part, since a single fragment can cover several separate text ranges.
@@ -507,7 +507,7 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 
 		private bool displaceMarker(IHighlightTextMarker marker, int deltaX, bool shift) {
 			if (shift) {
-				marker.Span = marker.Span.Shift(deltaX, 0);
+				((HighlightTextMarkerBase)marker).Span = marker.Span.Shift(deltaX, 0);
 				return true;
 			}
 
@@ -515,7 +515,7 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 			// The grown span must not be inverted and, unless empty, must not contain a comma
 			// outside parentheses. Otherwise the pairing would no longer match and the walk stops.
 			if (displacedSpan.Left <= displacedSpan.Right && (displacedSpan.IsEmpty || checkSpanDontCross(displacedSpan))) {
-				marker.Span = displacedSpan;
+				((HighlightTextMarkerBase)marker).Span = displacedSpan;
 				// Tracking the grown span keeps the caret move that follows from clearing the
 				// highlight.
 				_caretSpans.Add(new HighlightSpan(displacedSpan));

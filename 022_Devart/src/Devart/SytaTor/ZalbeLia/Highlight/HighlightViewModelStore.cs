@@ -43,12 +43,12 @@ namespace Devart.SytaTor.ZalbeLia.Highlight {
 		/// <param name="point">Point of navigation</param>
 		/// <param name="highlightType">Highlight types currently in use</param>
 		public void NarrowReferences(Point point, HighlightType highlightType) {
-			if (trees == null || ((int)highlightType & (int)HighlightType.References) == 0) // avoid checking for types mismatches when it's unnecessary
+			if (trees == null || ((int)highlightType & (int)HighlightType.Occurrences) == 0) // avoid checking for types mismatches when it's unnecessary
 				return;
 			// A span built from a point serves as the lookup key; the span comparer is expected to
 			// treat a fragment containing the point as equal.
 			HighlightSpan comparer = new HighlightSpan(point);
-			SortedDictionary<HighlightSpan, HighlightViewModel> tree = trees[GetTypeIndex(HighlightType.References)];
+			SortedDictionary<HighlightSpan, HighlightViewModel> tree = trees[GetTypeIndex(HighlightType.Occurrences)];
 			HighlightViewModel viewModel;
 
 			if (tree == null || !tree.TryGetValue(comparer, out viewModel))

@@ -127,7 +127,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 				return;
 
 			item.PerformRenaming = node.CheckState.IsOneOf(CheckState.Checked, CheckState.Indeterminate);
-			if (item.Address.Moniker.CompareMonikers(currentMoniker))
+			if (MiscUtils.CompareMonikers(item.Address.Moniker, currentMoniker))
 				toUpdateResultsList.Add(item);
 		}
 
@@ -174,7 +174,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
                 return;
 
             var moniker = currentContentProvidingItem.Moniker;
-            if (string.IsNullOrEmpty(moniker) || !moniker.IsFileDocument() || moniker.CompareMonikers(currentMoniker))
+            if (string.IsNullOrEmpty(moniker) || !MiscUtils.IsFileDocument(moniker) || MiscUtils.CompareMonikers(moniker, currentMoniker))
                 return;
 
             currentResult = null;

@@ -6,6 +6,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.Common;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia.Refactor.Rename.Models;
+using TextSpan = Devart.Shell.TextSpan;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor
 {

@@ -141,7 +141,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 		/// </summary>
 		private static string NormalizeMoniker(string moniker)
 		{
-			if (!moniker.IsFileDocument())
+			if (!MiscUtils.IsFileDocument(moniker))
 				return moniker;
 
 			return moniker.ToLower();
@@ -287,13 +287,13 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 
 			foreach (var subTask in rootNode)
 			{
-				if (moniker.CompareMonikers(subTask.Name))
+				if (MiscUtils.CompareMonikers(moniker, subTask.Name))
 					return subTask;
 			}
 
 			var url = moniker;
 			var docService = ServiceManager.Documents;
-			if (moniker.IsFileDocument())
+			if (MiscUtils.IsFileDocument(moniker))
 			{
 				var document = docService.FindDocument(moniker);
 				if (document != null)
