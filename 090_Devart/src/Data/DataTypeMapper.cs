@@ -124,13 +124,13 @@ namespace Devart.Data
         /// Each parsed column is resolved against the table by name and keeps its alias; Complete
         /// is called once after all columns are added.
         /// </summary>
-        internal static ColumnList CreateColumnList(ISchemaProvider table, List<SqlColumn> columns)
+        internal static ColumnInfoCollection CreateColumnList(ISchemaProvider table, List<SqlColumn> columns)
         {
-            ColumnList list = new ColumnList();
+            ColumnInfoCollection list = new ColumnInfoCollection();
             for (int i = 0; i < columns.Count; i++)
             {
-                ColumnInfo coreColumn = table.GetField(columns[i].Name);
-                ColumnDescriptor column = new ColumnDescriptor(coreColumn);
+                ColumnMetadata coreColumn = table.GetField(columns[i].Name);
+                ColumnInfo column = new ColumnInfo(coreColumn);
                 column.Alias = columns[i].Alias;
 
                 list.Add(column);
@@ -140,10 +140,10 @@ namespace Devart.Data
             return list;
         }
 
-        internal static ColumnDescriptor CreateColumn(ISchemaProvider table, SqlColumn column)
+        internal static ColumnInfo CreateColumn(ISchemaProvider table, SqlColumn column)
         {
-            ColumnInfo coreColumn = table.GetField(column.Name);
-            ColumnDescriptor fetchColumn = new ColumnDescriptor(coreColumn);
+            ColumnMetadata coreColumn = table.GetField(column.Name);
+            ColumnInfo fetchColumn = new ColumnInfo(coreColumn);
             fetchColumn.Alias = column.Alias;
 
             return fetchColumn;

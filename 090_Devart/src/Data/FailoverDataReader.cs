@@ -8,7 +8,7 @@ using System.Linq.Expressions;
 
 namespace Devart.Data
 {
-  internal class FailoverDataReader : DataRecord
+  internal class FailoverDataReader : RecordReaderBase
   {
     public const string ParameterPrefix = "@p_";
     
@@ -17,7 +17,7 @@ namespace Devart.Data
     private IDataReaderCore[] variantQueries;
     private IParameterCollection queryParameters;
     private IDataRecordReader variantReader;
-    private List<ColumnDescriptor> linkFields;
+    private List<ColumnInfo> linkFields;
     /// <summary>
     /// Maps an ordinal of this record to the reader that serves it and the ordinal within that
     /// reader; entries pointing at a variant reader are retargeted whenever a new variant reader is
@@ -31,7 +31,7 @@ namespace Devart.Data
     private bool finished;
     private int variantIndex;
 
-    internal FailoverDataReader(ISchemaProvider competitor, ColumnList fields, IDataRecordReader parentStream, string[] applicationFields, 
+    internal FailoverDataReader(ISchemaProvider competitor, ColumnInfoCollection fields, IDataRecordReader parentStream, string[] applicationFields, 
       IDataReaderCore[] variantQueries, IParameterCollection mainQueryParameters, bool throwIgnore = false, bool mergeSequentially = false, bool waitForFilledVariant = false) : 
       base(fields, 0)
     {
@@ -39,7 +39,7 @@ namespace Devart.Data
       this.queryParameters = mainQueryParameters;
       this.variantQueries = variantQueries;
       this.parentReader = parentStream;
-      this.linkFields = new List<ColumnDescriptor>();
+      this.linkFields = new List<ColumnInfo>();
       foreach (var name in applicationFields)
         this.linkFields.Add(parentStream.GetFields().First(column => string.Equals(column.Name, name, StringComparison.InvariantCultureIgnoreCase)));
       this.ordinalMap = new Dictionary<int, KeyValuePair<IDataRecordReader, int>>();
@@ -51,7 +51,7 @@ namespace Devart.Data
       this.variantIndex = -1;
     }
 
-    protected override void Release(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
       if (disposing)
       {
@@ -67,32 +67,32 @@ namespace Devart.Data
         this.variantQueries = (IDataReaderCore[]) null;
         this.parentReader = (IDataRecordReader) null;
         this.variantReader = (IDataRecordReader) null;
-        this.linkFields = (List<ColumnDescriptor>) null;
+        this.linkFields = (List<ColumnInfo>) null;
         this.ordinalMap = (Dictionary<int, KeyValuePair<IDataRecordReader, int>>) null;
       }
-      base.Release(disposing);
+      base.DisposeCore(disposing);
     }
 
     /// <summary>
     /// Reports the end of data only after IsEditable has exhausted the parent reader or was
     /// stopped.
     /// </summary>
-    public override bool IsReadable()
+    public override bool HasRows { get
     {
       return this.finished;
-    }
+    } }
 
-    public override bool IsUpdatable()
+    public override bool IsClosed { get
     {
       return !this.finished;
-    }
+    } }
 
     /// <summary>
     /// Advances to the next merged row. Rows from the current variant reader are returned first;
     /// once it is exhausted the next variant query runs, and after the last variant the parent
     /// reader moves on and the link parameters are rebound.
     /// </summary>
-    public override bool IsEditable()
+    public override bool NextResult()
     {
       // A stop set by waitForFilledVariant ends the whole read on the following call, even if the
       // parent has more rows.
@@ -103,7 +103,7 @@ namespace Devart.Data
       }
       if (this.variantReader != null)
       {
-        if (this.variantReader.IsEditable())
+        if (this.variantReader.NextResult())
           return true;
         this.variantReader.Dispose();
         this.variantReader = (IDataRecordReader) null;
@@ -116,12 +116,12 @@ namespace Devart.Data
         if (this.variantIndex == -1 || this.variantIndex >= this.variantQueries.Length)
         {
           this.variantIndex = 0;
-          if (!this.parentReader.IsEditable())
+          if (!this.parentReader.NextResult())
           {
             this.finished = true;
             return false;
           }
-          foreach (ColumnDescriptor field in this.linkFields)
+          foreach (ColumnInfo field in this.linkFields)
             this.queryParameters.fn("@p_" + field.Name).br4((object) this.parentReader.GetValue(this.parentReader.GetOrdinal(!string.IsNullOrEmpty(field.Alias) ? field.Alias : field.Name)));
         }
         try
@@ -137,15 +137,15 @@ namespace Devart.Data
           // With waitForFilledVariant, the first variant that reports rows is positioned on its
           // first row and becomes the last one used; stopped makes the next call report end of
           // data.
-          if (this.waitForFilledVariant && this.variantReader.IsUpdatable())
+          if (this.waitForFilledVariant && this.variantReader.IsClosed)
           {
-            this.variantReader.IsEditable();
+            this.variantReader.NextResult();
             this.stopped = true;
             break;
           }
           // flag1 is true when the variant produced no row, so the loop tries the next variant or
           // parent row instead of returning an empty row.
-          flag1 = this.variantReader != null ? !this.variantReader.IsEditable() : true;
+          flag1 = this.variantReader != null ? !this.variantReader.NextResult() : true;
         }
         catch (Exception ex)
         {
@@ -282,7 +282,7 @@ namespace Devart.Data
       IDataRecordReader source = this.ResolveSource(ref i);
       // Once the source reader is past its last row, every column reads as null instead of reading
       // a stale or missing row.
-      if (source.IsReadable())
+      if (source.HasRows)
         return true;
       return source.IsDBNull(i);
     }

@@ -11,7 +11,7 @@ namespace Devart.Data
   /// Base reader over XML row elements: each field is read as text, then converted by that column's
   /// converter.
   /// </summary>
-  internal abstract class LoaderBase : DataRecord
+  internal abstract class LoaderBase : RecordReaderBase
   {
     #region Fields
 
@@ -27,7 +27,7 @@ namespace Devart.Data
 
     #region Ctor
 
-    internal LoaderBase(ColumnList columns, int recordsAffected)
+    internal LoaderBase(ColumnInfoCollection columns, int recordsAffected)
       : base(columns, recordsAffected)
     {
       // This virtual call runs the derived override before the derived constructor body has run.
@@ -41,23 +41,23 @@ namespace Devart.Data
     /// <summary>
     /// True once any load has produced rows, even after they have all been read.
     /// </summary>
-    public override bool IsUpdatable()
+    public override bool IsClosed { get
     {
       return rowCount > 0;
-    }
+    } }
 
-    public override bool IsReadable()
+    public override bool HasRows { get
     {
       // Becomes true only after IsEditable has moved past the last row.
       return isEnded;
-    }
+    } }
 
     /// <summary>
     /// Acts as the reader's advance step. When the current rows run out and more can be loaded, one
     /// more document is requested. Once this returns false, it keeps returning false without
     /// touching the enumerator.
     /// </summary>
-    public override bool IsEditable()
+    public override bool NextResult()
     {
       if (isEnded)
         return false;

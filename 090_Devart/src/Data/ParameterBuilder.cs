@@ -11,12 +11,12 @@ namespace Devart.Data
 
     #region Methods
 
-    public void AddParameter(object value, DbType dbType = DbType.String, ColumnInfo column = null)
+    public void AddParameter(object value, DbType dbType = DbType.String, ColumnMetadata column = null)
     {
       Insert(FormatParameterValue(value, dbType, column));
     }
 
-    protected override string FormatParameterValue(object value, DbType dbType, ColumnInfo column)
+    protected override string FormatParameterValue(object value, DbType dbType, ColumnMetadata column)
     {
       // The base-formatted value is passed through NameQuoter.Unquote before AddParameter inserts
       // it.
@@ -49,7 +49,7 @@ namespace Devart.Data
       {
       }
 
-      public TranslatableExpression(int nextIndex, ColumnInfo column, object builder = null) : base (nextIndex, column, builder)
+      public TranslatableExpression(int nextIndex, ColumnMetadata column, object builder = null) : base (nextIndex, column, builder)
       {
       }
 

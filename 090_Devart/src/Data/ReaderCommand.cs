@@ -6,7 +6,7 @@ namespace Devart.Data
     /// Runs the executor once per row that the parameters source produces, and reads the row fields
     /// from the current inner result.
     /// </summary>
-    internal class ReaderCommand: DataRecord
+    internal class ReaderCommand: RecordReaderBase
     {
         private ConnectionBase connection;
 
@@ -20,7 +20,7 @@ namespace Devart.Data
 
         private bool closed;
 
-        internal ReaderCommand(ConnectionBase connection, ISchemaProvider table, ColumnList columns, ColumnCollectionBase executor, DataReader parameters, int index = 0):
+        internal ReaderCommand(ConnectionBase connection, ISchemaProvider table, ColumnInfoCollection columns, ColumnCollectionBase executor, DataReader parameters, int index = 0):
             base(columns, index)
         {
             this.connection = connection;
@@ -32,7 +32,7 @@ namespace Devart.Data
         /// <summary>
         /// The executor and the current inner result are owned here and disposed with this command.
         /// </summary>
-        protected override void Release(bool disposing)
+        protected override void DisposeCore(bool disposing)
         {
             if (disposing)
             {
@@ -44,14 +44,14 @@ namespace Devart.Data
                 this.executor = null;
                 this.reader = null;
             }
-            base.Release(disposing);
+            base.DisposeCore(disposing);
         }
 
         /// <summary>
         /// IsReadable is true only after every parameter row has been used up, and IsUpdatable is
         /// its inverse.
         /// </summary>
-        public override bool IsReadable
+        public override bool HasRows
         {
             get
             {
@@ -59,7 +59,7 @@ namespace Devart.Data
             }
         }
 
-        public override bool IsUpdatable
+        public override bool IsClosed
         {
             get
             {
@@ -71,7 +71,7 @@ namespace Devart.Data
         /// Skips over parameter rows whose execution returns no rows. Each earlier result is
         /// disposed before the next one is run, so at most one stays open at a time.
         /// </summary>
-        public override bool IsEditable()
+        public override bool NextResult()
         {
             do
             {
@@ -86,7 +86,7 @@ namespace Devart.Data
                 }
                 this.reader = this.executor.Execute(this.parameters, ExecutionContext.Default);
             }
-            while (!this.reader.IsEditable());
+            while (!this.reader.NextResult());
             
             return true;
         }

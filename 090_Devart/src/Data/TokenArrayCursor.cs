@@ -1,6 +1,6 @@
 namespace Devart.Data {
-    internal class TokenArrayCursor : JsonRowReader {
-        internal TokenArrayCursor(Newtonsoft.Json.Linq.JToken[] tokens, ColumnList columns, int startRow = 0) : base(columns, startRow) {
+    internal class TokenArrayCursor : JsonDataReader {
+        internal TokenArrayCursor(Newtonsoft.Json.Linq.JToken[] tokens, ColumnInfoCollection columns, int startRow = 0) : base(columns, startRow) {
             this.items = new Newtonsoft.Json.Linq.JArray((object[]) tokens);
             this.totalRows = tokens.Length;
             // Starts before the first row, so the first advance lands on index zero.
@@ -12,7 +12,7 @@ namespace Devart.Data {
         /// Rows are all held in memory, so a page exists only while there is at least one row;
         /// empty input yields none.
         /// </summary>
-        protected override bool FetchNextPage() {
+        protected override bool LoadNextPage() {
             return this.totalRows > 0;
         }
     }

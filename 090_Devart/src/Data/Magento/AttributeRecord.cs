@@ -9,7 +9,7 @@ namespace Devart.Data.Magento
 {
   internal class AttributeRecord : XmlResponseHelper
   {
-    internal AttributeRecord(IDataCommand conn, ISchemaProvider table, ColumnList fields, IParameterCollection context)
+    internal AttributeRecord(IDataCommand conn, ISchemaProvider table, ColumnInfoCollection fields, IParameterCollection context)
       : base(conn, table, fields, null, context)
     { }
 

@@ -13,7 +13,7 @@ namespace Devart.Data.Magento
   [Designer("Devart.Data.Magento.Design.MagentoCommandBuilderDesigner, Devart.Data.Magento.Design")]
   [ToolboxBitmap(typeof(MagentoCommandBuilder), "Images.MagentoCommandBuilder.bmp")]
   [LocalizedDescription("DbCommandBuilder_Description")]
-  internal class MagentoCommandBuilder : CommandBuilderBase
+  internal class MagentoCommandBuilder : QuotedCommandBuilderBase
   {
     public MagentoCommandBuilder()
     {
@@ -35,7 +35,7 @@ namespace Devart.Data.Magento
     /// </summary>
     public static void ApplyCommand(MagentoCommand command)
     {
-      CommandBuilderBase.PrepareCommand(command);
+      QuotedCommandBuilderBase.PrepareCommand(command);
     }
 
     public MagentoCommand GetInsertCommand()

@@ -20,7 +20,7 @@ namespace Devart.Data.Magento
     protected IParameterCollection requestParameters;
     protected EntityColumn[] fields2;
 
-    internal MagentoDataReader2(IDataCommand connection, ISchemaProvider table, ColumnList columns, MagentoXmlWriter pathProvider, IParameterCollection requestParameters)
+    internal MagentoDataReader2(IDataCommand connection, ISchemaProvider table, ColumnInfoCollection columns, MagentoXmlWriter pathProvider, IParameterCollection requestParameters)
       : base(columns, 0)
     {
       xmlSource = connection;
@@ -89,10 +89,10 @@ namespace Devart.Data.Magento
       return found;
     }
 
-    protected override void Release(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
       xmlSource = null;
-      base.Release(disposing);
+      base.DisposeCore(disposing);
     }
 
     protected override string ReadFieldValue(int ordinal)

@@ -55,7 +55,7 @@ namespace Devart.Data.Magento
         // given it explicitly.
         if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && IsIdentity && !IsPrimaryKeySet)
         {
-          ColumnList filter = new ColumnList();
+          ColumnInfoCollection filter = new ColumnInfoCollection();
           filter.Add("customer_id", "CustomerAddresses", "", DbType.String);
 
           ColumnBase getStringProcessor = new ColumnBase(Request.TypeInfo, filter, context);

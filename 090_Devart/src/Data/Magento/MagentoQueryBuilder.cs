@@ -1687,16 +1687,16 @@ namespace Devart.Data.Magento
 			/// </summary>
 			private bool IsCategoryCondition(FilterCondition condition)
 			{
-				ColumnInfo column = this.table.GetField(condition.Column);
+				ColumnMetadata column = this.table.GetField(condition.Column);
 				return column.Name == "category_id";
 			}
 
-			private static bool IsNotCategoryColumn(ColumnInfo column)
+			private static bool IsNotCategoryColumn(ColumnMetadata column)
 			{
 				return column.Name != "category_id";
 			}
 
-			private static string GetCategoryColumnName(ColumnInfo column)
+			private static string GetCategoryColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
@@ -1717,76 +1717,76 @@ namespace Devart.Data.Magento
 				return false;
 			}
 
-			private static bool IsNotProductColumn(ColumnInfo column)
+			private static bool IsNotProductColumn(ColumnMetadata column)
 			{
 				return column.Name != "product_id";
 			}
 
-			private static string GetProductColumnName(ColumnInfo column)
+			private static string GetProductColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
 
 			private bool IsCustomerCondition(FilterCondition condition)
 			{
-				ColumnInfo column = this.table.GetField(condition.Column);
+				ColumnMetadata column = this.table.GetField(condition.Column);
 				return column.Name == "customer_id";
 			}
 
-			private static bool IsNotCustomerColumn(ColumnInfo column)
+			private static bool IsNotCustomerColumn(ColumnMetadata column)
 			{
 				return column.Name != "customer_id";
 			}
 
-			private static string GetCustomerColumnName(ColumnInfo column)
+			private static string GetCustomerColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
 
 			private bool IsCountryCondition(FilterCondition condition)
 			{
-				ColumnInfo column = this.table.GetField(condition.Column);
+				ColumnMetadata column = this.table.GetField(condition.Column);
 				return column.Name == "country_id";
 			}
 
-			private static bool IsNotCountryColumn(ColumnInfo column)
+			private static bool IsNotCountryColumn(ColumnMetadata column)
 			{
 				return column.Name != "country_id";
 			}
 
-			private static string GetRegionColumnName(ColumnInfo column)
+			private static string GetRegionColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
 
 			private bool IsImageProductCondition(FilterCondition condition)
 			{
-				ColumnInfo column = this.table.GetField(condition.Column);
+				ColumnMetadata column = this.table.GetField(condition.Column);
 				return column.Name == "product_id";
 			}
 
-			private static bool IsNotImageProductColumn(ColumnInfo column)
+			private static bool IsNotImageProductColumn(ColumnMetadata column)
 			{
 				return column.Name != "product_id";
 			}
 
-			private static string GetImageColumnName(ColumnInfo column)
+			private static string GetImageColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
 
 			private bool IsStockProductCondition(FilterCondition condition)
 			{
-				ColumnInfo column = this.table.GetField(condition.Column);
+				ColumnMetadata column = this.table.GetField(condition.Column);
 				return column.Name == "product_id";
 			}
 
-			private static bool IsNotStockProductColumn(ColumnInfo column)
+			private static bool IsNotStockProductColumn(ColumnMetadata column)
 			{
 				return column.Name != "product_id";
 			}
 
-			private static string GetStockItemColumnName(ColumnInfo column)
+			private static string GetStockItemColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
@@ -1803,12 +1803,12 @@ namespace Devart.Data.Magento
 				return false;
 			}
 
-			private static bool IsNotOrderColumn(ColumnInfo column)
+			private static bool IsNotOrderColumn(ColumnMetadata column)
 			{
 				return column.Name != "increment_id";
 			}
 
-			private static string GetOrderColumnName(ColumnInfo column)
+			private static string GetOrderColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
@@ -1825,12 +1825,12 @@ namespace Devart.Data.Magento
 				return false;
 			}
 
-			private static bool IsNotOrderItemColumn(ColumnInfo column)
+			private static bool IsNotOrderItemColumn(ColumnMetadata column)
 			{
 				return column.Name != "order_increment_id";
 			}
 
-			private static string GetOrderItemColumnName(ColumnInfo column)
+			private static string GetOrderItemColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
@@ -1847,12 +1847,12 @@ namespace Devart.Data.Magento
 				return false;
 			}
 
-			private static bool IsNotInvoiceColumn(ColumnInfo column)
+			private static bool IsNotInvoiceColumn(ColumnMetadata column)
 			{
 				return column.Name != "increment_id";
 			}
 
-			private static string GetInvoiceColumnName(ColumnInfo column)
+			private static string GetInvoiceColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
@@ -1869,12 +1869,12 @@ namespace Devart.Data.Magento
 				return false;
 			}
 
-			private static bool IsNotInvoiceItemColumn(ColumnInfo column)
+			private static bool IsNotInvoiceItemColumn(ColumnMetadata column)
 			{
 				return column.Name != "invoice_increment_id";
 			}
 
-			private static string GetInvoiceItemColumnName(ColumnInfo column)
+			private static string GetInvoiceItemColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
@@ -1891,12 +1891,12 @@ namespace Devart.Data.Magento
 				return false;
 			}
 
-			private static bool IsNotCreditmemoItemColumn(ColumnInfo column)
+			private static bool IsNotCreditmemoItemColumn(ColumnMetadata column)
 			{
 				return column.Name != "creditmemo_increment_id";
 			}
 
-			private static string GetCreditmemoItemColumnName(ColumnInfo column)
+			private static string GetCreditmemoItemColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
@@ -1913,12 +1913,12 @@ namespace Devart.Data.Magento
 				return false;
 			}
 
-			private static bool IsNotShipmentColumn(ColumnInfo column)
+			private static bool IsNotShipmentColumn(ColumnMetadata column)
 			{
 				return column.Name != "increment_id";
 			}
 
-			private static string GetShipmentColumnName(ColumnInfo column)
+			private static string GetShipmentColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}
@@ -1935,12 +1935,12 @@ namespace Devart.Data.Magento
 				return false;
 			}
 
-			private static bool IsNotShipmentDetailColumn(ColumnInfo column)
+			private static bool IsNotShipmentDetailColumn(ColumnMetadata column)
 			{
 				return column.Name != "shipment_increment_id";
 			}
 
-			private static string GetShipmentDetailColumnName(ColumnInfo column)
+			private static string GetShipmentDetailColumnName(ColumnMetadata column)
 			{
 				return column.Name;
 			}

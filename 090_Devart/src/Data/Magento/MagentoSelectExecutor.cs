@@ -62,7 +62,7 @@ namespace Devart.Data.Magento
     /// The reader type is chosen by table name: ProductAttributes and Categories get dedicated
     /// records, and every other table goes through EntityRecord.
     /// </summary>
-    protected override DataRecord CreateTableReader(IDataCommand source, ISchemaProvider table, ColumnList columns, MagentoOptions options, IParameterCollection context)
+    protected override RecordReaderBase CreateTableReader(IDataCommand source, ISchemaProvider table, ColumnInfoCollection columns, MagentoOptions options, IParameterCollection context)
     {
       // The options object is assumed to be a MagentoXmlWriter; the cast throws if it is not.
       MagentoXmlWriter writer = (MagentoXmlWriter)(object)options;

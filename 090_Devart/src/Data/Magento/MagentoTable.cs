@@ -7,7 +7,7 @@ namespace Devart.Data.Magento {
   /// Table descriptor that adds catalog, schema, comment and key/index/unique column name lists to
   /// the base field map and binary form.
   /// </summary>
-  internal sealed class MagentoTable : DbObject {
+  internal sealed class MagentoTable : EntityDefinition {
     private string fCatalog;
     private string fSchema;
     private string fComment;
@@ -97,7 +97,7 @@ namespace Devart.Data.Magento {
       }
     }
 
-    protected override DbColumn CreateColumn()
+    protected override ColumnDefinition CreateField()
     {
       return new EntityColumn();
     }
@@ -107,19 +107,19 @@ namespace Devart.Data.Magento {
     ///</summary>
     public void RebuildFieldMap()
     {
-      System.Collections.Generic.Dictionary<string, ColumnInfo> fields = new System.Collections.Generic.Dictionary<string, ColumnInfo>();
-      System.Collections.Generic.ICollection<ColumnInfo> fs = Fields;
-      foreach (ColumnInfo fi in fs.Where(x => x.Primary)) fields.Add(fi.Name.ToUpper(), fi);
-      System.Collections.Generic.ICollection<ColumnInfo> fs2 = Fields;
-      foreach (ColumnInfo fi in fs2.Where(x => !x.Primary)) fields.Add(fi.Name.ToUpper(), fi);
+      System.Collections.Generic.Dictionary<string, ColumnMetadata> fields = new System.Collections.Generic.Dictionary<string, ColumnMetadata>();
+      System.Collections.Generic.ICollection<ColumnMetadata> fs = Fields;
+      foreach (ColumnMetadata fi in fs.Where(x => x.Primary)) fields.Add(fi.Name.ToUpper(), fi);
+      System.Collections.Generic.ICollection<ColumnMetadata> fs2 = Fields;
+      foreach (ColumnMetadata fi in fs2.Where(x => !x.Primary)) fields.Add(fi.Name.ToUpper(), fi);
       fieldMap.Clear();
-      foreach (System.Collections.Generic.KeyValuePair<string, ColumnInfo> pair in fields)
+      foreach (System.Collections.Generic.KeyValuePair<string, ColumnMetadata> pair in fields)
         fieldMap.Add(pair.Key, pair.Value);
     }
 
-    public override void WriteTo(BinaryWriter AWriter)
+    public override void Write(BinaryWriter AWriter)
     {
-      base.WriteTo(AWriter);
+      base.Write(AWriter);
       AWriter.Write(Catalog ?? string.Empty);
       AWriter.Write(Schema ?? string.Empty);
       AWriter.Write(Comment ?? string.Empty);
@@ -147,11 +147,11 @@ namespace Devart.Data.Magento {
       foreach (string st in UniqueColumns) AWriter.Write(st);
     }
 
-    public override void ReadFrom(BinaryReader AReader)
+    public override void Read(BinaryReader AReader)
     {
       // Reads must match WriteTo's order exactly: base data, three strings, then three counted
       // lists. Null strings were written as empty, so they come back as empty strings.
-      base.ReadFrom(AReader);
+      base.Read(AReader);
       Catalog = AReader.ReadString();
       Schema = AReader.ReadString();
       Comment = AReader.ReadString();

@@ -26,7 +26,7 @@ namespace Devart.Data.Magento
     /// CustomerAddresses filters on the key plus customer_id; Categories filters on the key plus
     /// the sort and menu fields.
     /// </summary>
-    protected override ColumnInfo[] GetFilteredFields(ISchemaProvider table)
+    protected override ColumnMetadata[] GetFilteredFields(ISchemaProvider table)
     {
       if (string.Equals(table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase))
         return table.Fields.Where(item => item.Primary || (item.Name == "customer_id")).ToArray();
@@ -69,7 +69,7 @@ namespace Devart.Data.Magento
           string actualId;
           if (Request.TypeInfo != null)
           {
-            ColumnList filter = new ColumnList();
+            ColumnInfoCollection filter = new ColumnInfoCollection();
             // Single() requires exactly one primary-key field in the table.
             var primaryColumnName = Table.Fields.Single(item => item.Primary);
 
@@ -129,7 +129,7 @@ namespace Devart.Data.Magento
           {
             if (Request.TypeInfo != null)
             {
-              ColumnList filter = new ColumnList();
+              ColumnInfoCollection filter = new ColumnInfoCollection();
               var primaryColumnName = Table.Fields.Single(item => item.Primary);
 
               filter.Add(primaryColumnName.Name, Table.Name, "", primaryColumnName.DbType);

@@ -27,10 +27,10 @@ namespace Devart.Data.Magento
     public void WriteSessionElement(string name, int value, string prefix = "q1")
     {
       this.b(name, prefix);
-      this.a(string.IsNullOrEmpty(prefix) ? "xmlns" : "xmlns:" + prefix, (object) "urn:Magento", DbType.String, (ColumnInfo) null);
+      this.a(string.IsNullOrEmpty(prefix) ? "xmlns" : "xmlns:" + prefix, (object) "urn:Magento", DbType.String, (ColumnMetadata) null);
       this.f();
       this.c("sessionId", "");
-      this.a("xsi:type", (object) "xsd:string", DbType.String, (ColumnInfo) null);
+      this.a("xsi:type", (object) "xsd:string", DbType.String, (ColumnMetadata) null);
       this.f();
       this.bm8(value, null, null);
       this.e();
@@ -38,7 +38,7 @@ namespace Devart.Data.Magento
 
     protected override string FormatElement(SoapWriter.XmlElementInfo element, IParameterCollection context)
     {
-      DbColumn column = (DbColumn) element.l();
+      ColumnDefinition column = (ColumnDefinition) element.l();
       object obj = context.fm(element.k()).br3();
       // When the context has no value, the element's own fallback is used.
       if (obj == null || obj is DBNull)

@@ -9,7 +9,7 @@ namespace Devart.Data.Magento
 {
   internal class ProductRecord : XmlResponseHelper
   {
-    internal ProductRecord(IDataCommand conn, ISchemaProvider table, ColumnList fields, MagentoXmlWriter request, IParameterCollection context)
+    internal ProductRecord(IDataCommand conn, ISchemaProvider table, ColumnInfoCollection fields, MagentoXmlWriter request, IParameterCollection context)
       : base(conn, table, fields, request, context)
     { }
 

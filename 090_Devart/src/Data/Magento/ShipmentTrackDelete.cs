@@ -10,7 +10,7 @@ namespace Devart.Data.Magento
   
   internal sealed class ShipmentTrackDelete : DeleteCommandBase<IDataCommand, MagentoXmlWriter>
   {
-    private static Func<ColumnInfo, bool> trackKeyFilter;
+    private static Func<ColumnMetadata, bool> trackKeyFilter;
 
     internal ShipmentTrackDelete(IDataCommand connection, Devart.Data.Expressions.SqlDelete statement)
       : base(connection, statement)
@@ -22,27 +22,27 @@ namespace Devart.Data.Magento
       return new ShipmentTrackDelete.ShipmentTrackRowDeleter(this.g(), statement);
     }
 
-    protected override ColumnInfo[] GetTableColumns(ISchemaProvider table)
+    protected override ColumnMetadata[] GetTableColumns(ISchemaProvider table)
     {
       // The table name is compared ignoring case, so any casing of SalesOrderShipmentTracks gets
       // the narrowed column list.
       if (string.Equals(table.Name, "SalesOrderShipmentTracks", StringComparison.InvariantCultureIgnoreCase))
       {
-        ICollection<ColumnInfo> fields = table.Fields;
+        ICollection<ColumnMetadata> fields = table.Fields;
         // The delegate is cached in a static field on first use; if two threads race here, each
         // builds an equal delegate and either one may be kept.
         if (trackKeyFilter == null)
-          trackKeyFilter = new Func<ColumnInfo, bool>(ShipmentTrackDelete.IsTrackKeyColumn);
-        Func<ColumnInfo, bool> filter = trackKeyFilter;
+          trackKeyFilter = new Func<ColumnMetadata, bool>(ShipmentTrackDelete.IsTrackKeyColumn);
+        Func<ColumnMetadata, bool> filter = trackKeyFilter;
         // For shipment tracks, only the primary key and shipment_increment_id columns are kept, so
         // the delete is keyed by both the record key and its shipment number.
-        return System.Linq.Enumerable.ToArray<ColumnInfo>(System.Linq.Enumerable.Where<ColumnInfo>((IEnumerable<ColumnInfo>) fields, filter));
+        return System.Linq.Enumerable.ToArray<ColumnMetadata>(System.Linq.Enumerable.Where<ColumnMetadata>((IEnumerable<ColumnMetadata>) fields, filter));
       }
       else
         return base.GetTableColumns(table);
     }
 
-    private static bool IsTrackKeyColumn(ColumnInfo column)
+    private static bool IsTrackKeyColumn(ColumnMetadata column)
     {
       // The shipment number column is matched by exact, case-sensitive name.
       return column.Primary || column.Name == "shipment_increment_id";
@@ -167,7 +167,7 @@ namespace Devart.Data.Magento
       private string[] argumentNames;
       private IDataCommand connection;
       private static Func<Devart.Data.Expressions.SqlNode, string> parameterNameSelector;
-      private static Func<ColumnInfo, bool> primaryColumnFilter;
+      private static Func<ColumnMetadata, bool> primaryColumnFilter;
 
       internal FakeDeletedExecutor(IDataCommand connection, Devart.Data.Expressions.SqlStoredProcedure procedure)
       {
@@ -197,15 +197,15 @@ namespace Devart.Data.Magento
           // Only the first argument is read, and its value is taken as the table name; the call
           // therefore needs at least one parameter argument.
           string tableName = (string) context.fn(this.argumentNames[0]).br3();
-          ICollection<ColumnInfo> fields = this.connection.a().bo1(tableName).Fields;
+          ICollection<ColumnMetadata> fields = this.connection.a().bo1(tableName).Fields;
           if (FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter == null)
-            FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter = new Func<ColumnInfo, bool>(FakeDeletedExecutor.IsPrimaryColumn);
-          Func<ColumnInfo, bool> func = FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter;
+            FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter = new Func<ColumnMetadata, bool>(FakeDeletedExecutor.IsPrimaryColumn);
+          Func<ColumnMetadata, bool> func = FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter;
           // Single throws when the table has no primary column or more than one, so this procedure
           // only works for tables with exactly one primary key column.
-          ColumnInfo keyColumn = System.Linq.Enumerable.Single<ColumnInfo>((IEnumerable<ColumnInfo>)fields, func);
-          ColumnList columns = new ColumnList();
-          columns.Add(new ColumnDescriptor(keyColumn));
+          ColumnMetadata keyColumn = System.Linq.Enumerable.Single<ColumnMetadata>((IEnumerable<ColumnMetadata>)fields, func);
+          ColumnInfoCollection columns = new ColumnInfoCollection();
+          columns.Add(new ColumnInfo(keyColumn));
           columns.b();
           // The result always has zero rows; the one key column only gives callers the shape of
           // the table's primary key.
@@ -229,7 +229,7 @@ namespace Devart.Data.Magento
         return ((Devart.Data.Expressions.SqlParameter) node).Name;
       }
 
-      private static bool IsPrimaryColumn(ColumnInfo column)
+      private static bool IsPrimaryColumn(ColumnMetadata column)
       {
         return column.Primary;
       }

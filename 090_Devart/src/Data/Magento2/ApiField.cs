@@ -6,7 +6,7 @@ namespace Devart.Data.Magento2
     /// Column metadata for an API-backed field; its binary layout follows the base column data and
     /// must be read back in the same order.
     /// </summary>
-    internal sealed class ApiField : DbColumn
+    internal sealed class ApiField : ColumnDefinition
     {
         public ApiField()
         {

@@ -17,7 +17,7 @@ namespace Devart.Data.Magento2
       return new DeleteExecutor(this, node);
     }
 
-    protected override ColumnInfo[] GetDeleteColumns(ISchemaProvider table)
+    protected override ColumnMetadata[] GetDeleteColumns(ISchemaProvider table)
     {
       var idParams = table.Fields.OfType<ApiField>().Where(p => p.IsPrimaryKey || p.IsDetailPrimaryKey).ToList();
 

@@ -8,7 +8,7 @@ namespace Devart.Data.Magento2
     /// Link between a parent and a child resource, possibly chained to further links by name. New
     /// links default to IsDefault true and resource "items".
     /// </summary>
-    internal sealed class EntityLink : DbObject
+    internal sealed class EntityLink : EntityDefinition
     {
         private bool isReadOnly;
         private bool isSortable;
@@ -83,9 +83,9 @@ namespace Devart.Data.Magento2
 
         internal void SetResultKind(string value) => this.resultKind = value;
 
-        internal ApiField GetField2(string _Name) => (ApiField)this.AddColumn(_Name);
+        internal ApiField GetField2(string _Name) => (ApiField)this.AddField(_Name);
 
-        protected override DbColumn CreateColumn() => new ApiField();
+        protected override ColumnDefinition CreateField() => new ApiField();
 
         /// <summary>
         /// Walks the NextLinkName chain from this link and maps each result-path field to the link
@@ -116,9 +116,9 @@ namespace Devart.Data.Magento2
             return swapValues;
         }
 
-        public override void WriteTo(BinaryWriter bw)
+        public override void Write(BinaryWriter bw)
         {
-            base.WriteTo(bw);
+            base.Write(bw);
 
             // Field order here must match ReadFrom exactly. Nulls are stored as empty strings, so
             // loaded names are never null.
@@ -138,9 +138,9 @@ namespace Devart.Data.Magento2
             bw.Write(this.GetIsDefault());
         }
 
-        public override void ReadFrom(BinaryReader br)
+        public override void Read(BinaryReader br)
         {
-            base.ReadFrom(br);
+            base.Read(br);
 
             this.SetParentFieldName(br.ReadString());
             this.SetChildFieldName(br.ReadString());

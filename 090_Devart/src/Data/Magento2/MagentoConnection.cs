@@ -15,7 +15,7 @@ namespace Devart.Data.Magento2
     /// Connection to the store REST API: it signs in once for a bearer token and routes each
     /// request through the retry wrapper.
     /// </summary>
-    internal class MagentoConnection: RetryingConnection, StoreContext, ConnectionBase, IDisposable
+    internal class MagentoConnection: ConnectionBase, StoreContext, IDataCommand, IDisposable
     {
         private string baseUrl;
         private RestClient client;
@@ -52,7 +52,7 @@ namespace Devart.Data.Magento2
         /// Picks the executor for each statement kind; any other kind falls back to the base
         /// connection.
         /// </summary>
-        public override ColumnCollectionBase BuildStatement(SqlNode query, bool detailsNeeded = false)
+        public override ColumnCollectionBase Execute(SqlNode query, bool detailsNeeded = false)
         {
             switch (query.Type)
             {
@@ -69,7 +69,7 @@ namespace Devart.Data.Magento2
                 case SqlNodeType.StoredProcedure:
                     return new FakeDeletedProcedure(this, (SqlStoredProcedure)query);
                 default:
-                    return base.BuildStatement(query, detailsNeeded);
+                    return base.Execute(query, detailsNeeded);
             }
         }
 
@@ -182,7 +182,7 @@ namespace Devart.Data.Magento2
             this.authenticator = new BearerTokenAuthenticator(token);
         }
 
-        protected override void CloseSession()
+        protected override void Disconnect()
         {
             this.authenticator = null;
             this.client = null;
@@ -192,7 +192,7 @@ namespace Devart.Data.Magento2
         /// Saves the token so that a pooled session can reuse it; this assumes the authenticator is
         /// a BearerTokenAuthenticator.
         /// </summary>
-        protected override Dictionary<string, string> GetOptions()
+        protected override Dictionary<string, string> GetHeaders()
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
             result["token"] = ((BearerTokenAuthenticator) this.authenticator).AccessToken;
@@ -203,7 +203,7 @@ namespace Devart.Data.Magento2
         /// Restores a session from a saved token without signing in again; returns false when no
         /// token was stored.
         /// </summary>
-        protected override bool TryApplyOptions(Dictionary<string, string> info)
+        protected override bool ValidateOptions(Dictionary<string, string> info)
         {
             string verToken;
             if (info.TryGetValue("token", out verToken))
@@ -219,14 +219,14 @@ namespace Devart.Data.Magento2
         /// The product and category attribute tables are loaded eagerly, before the schema is
         /// returned.
         /// </summary>
-        protected override IColumnCollection CreateCommand(INameMapper options)
+        protected override IColumnCollection CreateSession(INameMapper options)
         {
             MagentoSchema dbCatalog = new MagentoSchema(this, options, this.Options);
 
-            DbObject table = (DbObject) dbCatalog.FindTable("ProductAttributes");
+            EntityDefinition table = (EntityDefinition) dbCatalog.FindTable("ProductAttributes");
             table.EnsureLoaded();
 
-            table = (DbObject) dbCatalog.FindTable("CategoryAttributes");
+            table = (EntityDefinition) dbCatalog.FindTable("CategoryAttributes");
             table.EnsureLoaded();
 
             return dbCatalog;
@@ -236,7 +236,7 @@ namespace Devart.Data.Magento2
         /// No exception is treated as a lost connection here, so the base connection never
         /// reconnects because of one.
         /// </summary>
-        protected override bool IsConnectionLost(Exception exception)
+        protected override bool IsSessionLost(Exception exception)
         {
             return false;
         }
@@ -245,7 +245,7 @@ namespace Devart.Data.Magento2
         /// Builds a combined hash of domain, user and password. A null user or password makes
         /// GetHashCode throw.
         /// </summary>
-        protected override int GetServerVersion(ConnectionOptions options)
+        protected override int GetRetryLimit(ConnectionOptions options)
         {
             MagentoConnectionSettings credentials = (MagentoConnectionSettings) options;
             int result = credentials.Domain.GetHashCode();

@@ -12,7 +12,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.Magento2
 {
-  internal partial class MagentoPagedReader : JsonRowReader
+  internal partial class MagentoPagedReader : JsonDataReader
   {
     protected StoreContext apiClient;
     protected EntityLink tableMetadata;
@@ -23,7 +23,7 @@ namespace Devart.Data.Magento2
     private bool pagingDisabled;
     private bool hasExtendedInfo;
     
-    internal MagentoPagedReader(StoreContext client, ISchemaProvider table, ColumnList fields, MagentoRequestBuilder requestBuilder, Devart.Data.IParameterCollection parameters)
+    internal MagentoPagedReader(StoreContext client, ISchemaProvider table, ColumnInfoCollection fields, MagentoRequestBuilder requestBuilder, Devart.Data.IParameterCollection parameters)
       : base(fields, 0)
     {
       this.apiClient = client;
@@ -33,7 +33,7 @@ namespace Devart.Data.Magento2
       // A complete-set or unpaged request is read in one request without page parameters.
       this.pagingDisabled = requestBuilder.IsCompleteSet() || !requestBuilder.IsPaged();
       this.pageNumber = 1;
-      this.hasExtendedInfo = this.GetFields().Any<ColumnDescriptor>((Func<ColumnDescriptor, bool>)(field => ((ApiField) table.GetField(field.Name)).ExtendedInfoField));
+      this.hasExtendedInfo = this.GetFields().Any<ColumnInfo>((Func<ColumnInfo, bool>)(field => ((ApiField) table.GetField(field.Name)).ExtendedInfoField));
       if (!this.pagingDisabled)
       {
         // A custom limit is fetched as a single page of that size and paging stops after it.
@@ -47,14 +47,14 @@ namespace Devart.Data.Magento2
         else
           this.pageSize = 500;
       }
-      this.FetchNextPage();
+      this.LoadNextPage();
     }
 
     /// <summary>
     /// Wraps an already loaded array, such as a nested array value, with no requests and no further
     /// pages.
     /// </summary>
-    internal MagentoPagedReader(StoreContext client, ISchemaProvider table, ColumnList fields, JArray items)
+    internal MagentoPagedReader(StoreContext client, ISchemaProvider table, ColumnInfoCollection fields, JArray items)
       : base(fields, items.Count<JToken>())
     {
       this.apiClient = client;
@@ -67,7 +67,7 @@ namespace Devart.Data.Magento2
       this.hasMorePages = false;
     }
 
-    protected override bool FetchNextPage()
+    protected override bool LoadNextPage()
     {
       // Page parameters are set only when the request declares the page parameter, so requests
       // without paging are left unchanged.
@@ -130,15 +130,15 @@ namespace Devart.Data.Magento2
       return (JArray) null;
     }
     
-    protected override void Release(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
       this.apiClient = (StoreContext) null;
-      base.Release(disposing);
+      base.DisposeCore(disposing);
     }
 
     public override string GetString(int i)
     {
-      ColumnInfo property = this.tableMetadata.GetField(this.GetFields()[i].Name);
+      ColumnMetadata property = this.tableMetadata.GetField(this.GetFields()[i].Name);
       // Native types 1 and 2 hold arrays; their string form is rebuilt by FormatArrayValue.
       if (property.NativeType == 1 || property.NativeType == 2)
         return this.FormatArrayValue(property, base.GetString(i));
@@ -164,8 +164,8 @@ namespace Devart.Data.Magento2
       var jarray = new JArray();
       // Each array element is read through the metadata of ArrayObject, and only non-null
       // properties are kept; elements with none are omitted.
-      MagentoPagedReader reader = new MagentoPagedReader((StoreContext) null, metadata, NameQuoter.a((IEnumerable<ColumnInfo>) metadata.Fields), items);
-      while (reader.IsEditable())
+      MagentoPagedReader reader = new MagentoPagedReader((StoreContext) null, metadata, NameQuoter.a((IEnumerable<ColumnMetadata>) metadata.Fields), items);
+      while (reader.NextResult())
       {
         var jobject = new JObject();
         bool flag = false;

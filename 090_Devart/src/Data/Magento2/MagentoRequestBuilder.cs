@@ -109,7 +109,7 @@ namespace Devart.Data.Magento2
       return @"HH:mm:ss";
     }
 
-    protected override string FormatValue(object value, DbType dbType, ColumnInfo column)
+    protected override string FormatValue(object value, DbType dbType, ColumnMetadata column)
     {
       if (column != null && value != null)
       {
@@ -223,7 +223,7 @@ namespace Devart.Data.Magento2
     /// Static entry for attribute formatting; a throwaway builder is used because FormatValue is an
     /// instance override.
     /// </summary>
-    private static string FormatAttributeValue(object value, DbType dbType, ColumnInfo column)
+    private static string FormatAttributeValue(object value, DbType dbType, ColumnMetadata column)
     {
       MagentoRequestBuilder builder = new MagentoRequestBuilder("");
       return builder.FormatValue(value, dbType, column);
@@ -233,7 +233,7 @@ namespace Devart.Data.Magento2
     /// New JSON array and object columns start as empty JSON containers rather than the base
     /// default.
     /// </summary>
-    protected override object CreateDefaultValue(ColumnInfo column)
+    protected override object CreateDefaultValue(ColumnMetadata column)
     {
       if (column != null)
       {
@@ -303,7 +303,7 @@ namespace Devart.Data.Magento2
                 item.Add("value", (JToken) new JValue(string.Empty));
               }
               else
-                item = JObject.Parse("{ " + string.Format("\"attribute_code\": \"{0}\", \"value\": {1}", keyValuePair.Value.ApiName, MagentoRequestBuilder.FormatAttributeValue(obj, keyValuePair.Value.bqa(), (ColumnInfo) keyValuePair.Value)) + " }");
+                item = JObject.Parse("{ " + string.Format("\"attribute_code\": \"{0}\", \"value\": {1}", keyValuePair.Value.ApiName, MagentoRequestBuilder.FormatAttributeValue(obj, keyValuePair.Value.bqa(), (ColumnMetadata) keyValuePair.Value)) + " }");
               jarray.Add((JToken) item);
             }
           }

@@ -22,7 +22,7 @@ namespace Devart.Data.Magento2
 			this.connection = connection;
 		}
 
-		protected override DbObject CreateEntity()
+		protected override EntityDefinition CreateEntity()
 		{
 			return new EntityLink(this);
 		}
@@ -235,7 +235,7 @@ namespace Devart.Data.Magento2
 		/// and the cast to EntityLink relies on CreateEntity always producing one. Any name without
 		/// a case throws NotSupportedException.
 		/// </summary>
-		protected override void BuildEntity(DbObject tables)
+		protected override void BuildEntity(EntityDefinition tables)
 		{
 			switch (tables.Name())
 			{
@@ -623,18 +623,18 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterAttributes(EntityLink table, string attributeTable, bool extendedInfoOnly = false)
 		{
-			DbObject attributes = (DbObject)GetTable(attributeTable);
+			EntityDefinition attributes = (EntityDefinition)GetTable(attributeTable);
 			Expressions.SqlSelect cmd = new Expressions.SqlSelect();
 			cmd.From = new Expressions.SqlTable(attributeTable);
 			// Selects every column that attributeTable defines. The names read below (Visible,
 			// DefaultLabel, AttributeCode, Type, Unique, DefaultValue, BackendType, Required,
 			// Options) must exist there, or GetOrdinal fails.
-			foreach (ColumnInfo field in attributes.Fields())
+			foreach (ColumnMetadata field in attributes.Fields())
 				cmd.AddColumn(new Expressions.SqlColumn() { Name = field.Name });
 
-			var statement = connection.BuildStatement(cmd, true);
+			var statement = connection.Execute(cmd, true);
 			IDataRecordReader reader = statement.Execute(new ParameterCollection(), ExecutionContext.Default);
-			while (reader.IsEditable())
+			while (reader.NextResult())
 			{
 				// Hidden attributes are never turned into columns.
 				if (!reader.GetBoolean(reader.GetOrdinal("Visible")))

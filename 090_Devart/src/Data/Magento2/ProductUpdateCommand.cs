@@ -27,7 +27,7 @@ namespace Devart.Data.Magento2
       get { return false; }
     }
 
-    protected override ColumnInfo[] GetUpdatableFields(ISchemaProvider table) {
+    protected override ColumnMetadata[] GetUpdatableFields(ISchemaProvider table) {
       IEnumerable<ApiField> x = table.Fields.OfType<ApiField>();
       var res = new List<ApiField>(x.Where(IsUpdatable));
       // Key fields from the link chain are appended so that updates always carry the identifiers

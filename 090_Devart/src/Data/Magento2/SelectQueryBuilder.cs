@@ -47,7 +47,7 @@ namespace Devart.Data.Magento2
       return new SelectExecutor(this, node);
     }
 
-    protected override DataRecord CreateItem(StoreContext command, ISchemaProvider table, ParameterCollection values, MagentoEntity entity, IParameterCollection queryNode)
+    protected override RecordReaderBase CreateItem(StoreContext command, ISchemaProvider table, ParameterCollection values, MagentoEntity entity, IParameterCollection queryNode)
     {
       MagentoRequestBuilder input = (MagentoRequestBuilder)entity;
 
