@@ -12,7 +12,7 @@ namespace Devart.Data
 
         private ISchemaProvider table;
 
-        private ColumnCollectionBase executor;
+        private IDataReaderCore executor;
 
         private DataReader parameters;
 
@@ -20,7 +20,7 @@ namespace Devart.Data
 
         private bool closed;
 
-        internal ReaderCommand(ConnectionBase connection, ISchemaProvider table, ColumnInfoCollection columns, ColumnCollectionBase executor, DataReader parameters, int index = 0):
+        internal ReaderCommand(ConnectionBase connection, ISchemaProvider table, ColumnInfoCollection columns, IDataReaderCore executor, DataReader parameters, int index = 0):
             base(columns, index)
         {
             this.connection = connection;

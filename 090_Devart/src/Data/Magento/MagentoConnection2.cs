@@ -206,7 +206,7 @@ namespace Devart.Data.Magento
       return false;
     }
 
-    public override ColumnCollectionBase CreateStatement(SqlNode node, bool forCommandText = false)
+    public override IDataReaderCore CreateStatement(SqlNode node, bool forCommandText = false)
     {
       switch (node.Type)
       {

@@ -10,7 +10,7 @@ using Devart.Data.Expressions;
 namespace Devart.Data.Magento
 {
   #region MagentoInsertStatement class
-  internal sealed class MagentoInsertStatement : InsertExecutorBase<IDataCommand, MagentoXmlWriter>
+  internal sealed class MagentoInsertStatement : InsertCommandBase<IDataCommand, MagentoXmlWriter>
   {
     internal MagentoInsertStatement(IDataCommand source, SqlInsert node)
       : base(source, node)
@@ -21,30 +21,30 @@ namespace Devart.Data.Magento
     /// CustomerAddresses is non-standard because its writes return only an id, so the full row is
     /// fetched back afterwards.
     /// </summary>
-    protected override bool IsStandardTable
+    protected override bool SupportsReturning
     {
       get { return !string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase); }
     }
 
-    protected override IDataReaderCore CreateInsertCursor(SqlInsert node)
+    protected override IDataReaderCore CreateSelectForStatement(SqlInsert node)
     {
       return new MagentoInsertCursor(Connection, node);
     }
 
     #region MagentoInsertCursor class
-    private sealed class MagentoInsertCursor : InsertExecutorBase<IDataCommand, MagentoXmlWriter>.InsertCursorBase
+    private sealed class MagentoInsertCursor : InsertCommandBase<IDataCommand, MagentoXmlWriter>.InsertStatementBase
     {
       internal MagentoInsertCursor(IDataCommand source, SqlInsert node)
         : base(source, node)
       {
       }
 
-      protected override MagentoXmlWriter CreateOptions(SqlInsert node, IParameterCollection context)
+      protected override MagentoXmlWriter CreateResult(SqlInsert node, IParameterCollection context)
       {
         return MagentoQueryBuilder.BuildDmlRequest(Table, node, context);
       }
 
-      protected override IDataRecordReader ExecuteInsert(IParameterCollection context)
+      protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
         XDocument document = Connection.InsertData(Request, context);
         // Single() throws unless the response holds exactly one result element.

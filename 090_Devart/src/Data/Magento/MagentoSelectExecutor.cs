@@ -4,7 +4,7 @@ namespace Devart.Data.Magento
 {
   #region MagentoSelectExecutor
 
-  internal sealed class MagentoSelectExecutor : QueryExecutorBase<IDataCommand, MagentoOptions>
+  internal sealed class MagentoSelectExecutor : TempTableReaderBase<IDataCommand, MagentoOptions>
   {
     #region Constructor
 
@@ -31,7 +31,7 @@ namespace Devart.Data.Magento
     /// remaining filters intact. Otherwise all filtering, grouping, distinct and limit are removed
     /// too.
     /// </summary>
-    protected override SqlSelect StripFilters(SqlSelect sqlSelect)
+    protected override SqlSelect RewriteTempSelect(SqlSelect sqlSelect)
     {
       var result = (SqlSelect)sqlSelect.Clone();
 
@@ -53,7 +53,7 @@ namespace Devart.Data.Magento
       return result;
     }
 
-    protected override IDataReaderCore CreateCursor(SqlSelect sqlSelect)
+    protected override IDataReaderCore BuildSelectCommand(SqlSelect sqlSelect)
     {
       return new MagentoSelectCursor(this, sqlSelect);
     }
@@ -79,12 +79,12 @@ namespace Devart.Data.Magento
     }
     #endregion
 
-    private sealed class MagentoSelectCursor : QueryExecutorBase<IDataCommand, MagentoOptions>.SelectCursorBase
+    private sealed class MagentoSelectCursor : TempTableReaderBase<IDataCommand, MagentoOptions>.SelectSourceBase
     {
       MagentoOptions options;
-      QueryExecutorBase<IDataCommand, MagentoOptions> executor;
+      TempTableReaderBase<IDataCommand, MagentoOptions> executor;
 
-      internal MagentoSelectCursor(QueryExecutorBase<IDataCommand, MagentoOptions> source, SqlSelect node)
+      internal MagentoSelectCursor(TempTableReaderBase<IDataCommand, MagentoOptions> source, SqlSelect node)
         : base(source.Connection, node)
       {
         this.executor = source;
@@ -94,13 +94,13 @@ namespace Devart.Data.Magento
       /// Options are stored so CreateResult can reuse the same request; CreateOptions must run
       /// first.
       /// </summary>
-      protected override MagentoOptions CreateOptions(SqlSelect sqlSelect, IParameterCollection context)
+      protected override MagentoOptions CreateResult(SqlSelect sqlSelect, IParameterCollection context)
       {
         options = MagentoQueryBuilder.BuildSelectRequest(Table, sqlSelect, context);
         return options;
       }
 
-      protected override IDataRecordReader CreateResult(IParameterCollection context)
+      protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
         return executor.ExecuteSelect(Connection, Table, Columns, options, context);
       }

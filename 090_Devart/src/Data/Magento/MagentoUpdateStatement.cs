@@ -10,14 +10,14 @@ using Devart.Data.Expressions;
 namespace Devart.Data.Magento
 {
   #region MagentoUpdateStatement class
-  internal sealed class MagentoUpdateStatement : ModelCommandBase<IDataCommand, MagentoXmlWriter>
+  internal sealed class MagentoUpdateStatement : UpdateCommand2<IDataCommand, MagentoXmlWriter>
   {
     internal MagentoUpdateStatement(IDataCommand source, SqlUpdate node)
       : base(source, node)
     {
     }
 
-    protected override bool IsStandardTable
+    protected override bool SupportsReturning
     {
       get { return !string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase); }
     }
@@ -26,7 +26,7 @@ namespace Devart.Data.Magento
     /// CustomerAddresses filters on the key plus customer_id; Categories filters on the key plus
     /// the sort and menu fields.
     /// </summary>
-    protected override ColumnMetadata[] GetFilteredFields(ISchemaProvider table)
+    protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table)
     {
       if (string.Equals(table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase))
         return table.Fields.Where(item => item.Primary || (item.Name == "customer_id")).ToArray();
@@ -37,20 +37,20 @@ namespace Devart.Data.Magento
       return base.GetFilteredFields(table);
     }
 
-    protected override IDataReaderCore CreateUpdateCursor(SqlUpdate node)
+    protected override IDataReaderCore CreateSelectForStatement(SqlUpdate node)
     {
       return new MagentoUpdateCursor(Connection, node);
     }
 
     #region MagentoUpdateCursor class
-    private sealed class MagentoUpdateCursor : ModelCommandBase<IDataCommand, MagentoXmlWriter>.ExecutorBase
+    private sealed class MagentoUpdateCursor : UpdateCommand2<IDataCommand, MagentoXmlWriter>.KeyFilterBase
     {
       internal MagentoUpdateCursor(IDataCommand source, SqlUpdate node)
         : base(source, node)
       {
       }
 
-      protected override MagentoXmlWriter CreateOptions(SqlUpdate node, IParameterCollection context)
+      protected override MagentoXmlWriter CreateResult(SqlUpdate node, IParameterCollection context)
       {
         return MagentoQueryBuilder.BuildDmlRequest(Table, node, context);
       }
@@ -60,7 +60,7 @@ namespace Devart.Data.Magento
       /// otherwise from the response's result element. For CustomerAddresses the full address is
       /// fetched back instead. Without identity, one affected row is reported.
       /// </summary>
-      protected override IDataRecordReader ExecuteUpdate(IParameterCollection context)
+      protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
         XDocument document = Connection.UpdateData(Request, context);
 

@@ -8,7 +8,7 @@ using Devart.Data.Magento;
 namespace Devart.Data.Magento
 {
   
-  internal sealed class ShipmentTrackDelete : DeleteCommandBase<IDataCommand, MagentoXmlWriter>
+  internal sealed class ShipmentTrackDelete : DeleteBuilderBase<IDataCommand, MagentoXmlWriter>
   {
     private static Func<ColumnMetadata, bool> trackKeyFilter;
 
@@ -17,12 +17,12 @@ namespace Devart.Data.Magento
     {
     }
 
-    protected override ColumnCollectionBase CreateCommand(Devart.Data.Expressions.SqlDelete statement)
+    protected override IDataReaderCore CreateSelectForStatement(Devart.Data.Expressions.SqlDelete statement)
     {
       return new ShipmentTrackDelete.ShipmentTrackRowDeleter(this.g(), statement);
     }
 
-    protected override ColumnMetadata[] GetTableColumns(ISchemaProvider table)
+    protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table)
     {
       // The table name is compared ignoring case, so any casing of SalesOrderShipmentTracks gets
       // the narrowed column list.
@@ -48,19 +48,19 @@ namespace Devart.Data.Magento
       return column.Primary || column.Name == "shipment_increment_id";
     }
 
-    private sealed class ShipmentTrackRowDeleter : DeleteCommandBase<IDataCommand, MagentoXmlWriter>.DeleteExecutorBase
+    private sealed class ShipmentTrackRowDeleter : DeleteBuilderBase<IDataCommand, MagentoXmlWriter>.TableResolver
     {
       internal ShipmentTrackRowDeleter(IDataCommand connection, Devart.Data.Expressions.SqlDelete statement)
         : base(connection, statement)
       {
       }
 
-      protected override MagentoXmlWriter CreateStatement(Devart.Data.Expressions.SqlDelete statement, IParameterCollection context)
+      protected override MagentoXmlWriter CreateResult(Devart.Data.Expressions.SqlDelete statement, IParameterCollection context)
       {
         return MagentoQueryBuilder.BuildDmlRequest(this.d(), (Devart.Data.Expressions.SqlDmlStatement) statement, context);
       }
 
-      protected override IDataRecordReader DeleteSingle(IParameterCollection context)
+      protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
         // Each row adds one to the count only when the delete call returns true, so the result is
         // either 0 or 1.
@@ -131,7 +131,7 @@ namespace Devart.Data.Expressions
 }
 namespace Devart.Data.Magento
 {
-  internal sealed class FakeDeletedProcedure : ProcedureBinderBase<IDataCommand>
+  internal sealed class FakeDeletedProcedure : StoredProcedureExecutor<IDataCommand>
   {
     private const string FakeDeletedName = "getfakedeleted";
 
@@ -140,7 +140,7 @@ namespace Devart.Data.Magento
     {
     }
 
-    protected override System.Collections.Generic.List<System.Data.DbType> GetParameterTypes(string procedureName)
+    protected override System.Collections.Generic.List<System.Data.DbType> GetArgumentTypes(string procedureName)
     {
       string lowered = procedureName.ToLowerInvariant();
       string key = lowered;
@@ -156,7 +156,7 @@ namespace Devart.Data.Magento
         return null;
     }
 
-    protected override ColumnCollectionBase CreateExecutor(Devart.Data.Expressions.SqlStoredProcedure procedure)
+    protected override IDataReaderCore BuildCommand(Devart.Data.Expressions.SqlStoredProcedure procedure)
     {
       return new FakeDeletedProcedure.FakeDeletedExecutor(this.g(), procedure);
     }

@@ -41,9 +41,9 @@ namespace Devart.Data.Magento2
         /// </summary>
         internal bool IsComplexType => this.APIPath is { Length: > 0 };
 
-        public override void Serialize(BinaryWriter bw)
+        public override void Write(BinaryWriter bw)
         {
-            base.Serialize(bw);
+            base.Write(bw);
 
             // Null strings are written as empty ones, so after a round trip ApiName and
             // ArrayObject come back as empty strings, never null.
@@ -70,9 +70,9 @@ namespace Devart.Data.Magento2
             }
         }
 
-        public override void Deserialize(BinaryReader br)
+        public override void Read(BinaryReader br)
         {
-            base.Deserialize(br);
+            base.Read(br);
 
             this.ApiName = br.ReadString();
             this.RequiredForUpdate = br.ReadBoolean();

@@ -5,19 +5,19 @@ using Devart.Data.Magento;
 
 namespace Devart.Data.Magento2
 {
-  internal sealed class DeleteCommandBuilder : DeleteCommandBase<StoreContext, MagentoEntity>
+  internal sealed class DeleteCommandBuilder : DeleteBuilderBase<StoreContext, MagentoEntity>
   {
     internal DeleteCommandBuilder(StoreContext command, SqlDelete deleteNode)
       : base(command, deleteNode)
     {
     }
 
-    protected override ColumnCollectionBase CreateCommandBuilder(SqlDelete node)
+    protected override IDataReaderCore CreateSelectForStatement(SqlDelete node)
     {
       return new DeleteExecutor(this, node);
     }
 
-    protected override ColumnMetadata[] GetDeleteColumns(ISchemaProvider table)
+    protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table)
     {
       var idParams = table.Fields.OfType<ApiField>().Where(p => p.IsPrimaryKey || p.IsDetailPrimaryKey).ToList();
 
@@ -31,19 +31,19 @@ namespace Devart.Data.Magento2
       return idParams.ToArray();
     }
 
-    private sealed class DeleteExecutor : DeleteCommandBase<StoreContext, MagentoEntity>.DeleteExecutorBase
+    private sealed class DeleteExecutor : DeleteBuilderBase<StoreContext, MagentoEntity>.TableResolver
     {
       internal DeleteExecutor(DeleteCommandBuilder owner, SqlDelete node)
         : base(owner.Command, node)
       {
       }
 
-      protected override MagentoEntity ResolveStatement(SqlDelete node, IParameterCollection context)
+      protected override MagentoEntity CreateResult(SqlDelete node, IParameterCollection context)
       {
         return QueryFactory.TranslateDml(Table, node, context);
       }
 
-      protected override IDataRecordReader ExecuteDelete(IParameterCollection context)
+      protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
         try
         {

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace Devart.Data.Magento2
 {
-  internal sealed class FakeDeletedProcedure : ProcedureBinderBase<StoreContext>
+  internal sealed class FakeDeletedProcedure : StoredProcedureExecutor<StoreContext>
   {
     private const string GetFakeDeletedProc = "getfakedeleted";
 
@@ -17,7 +17,7 @@ namespace Devart.Data.Magento2
 
     #region Utility
 
-    protected override System.Collections.Generic.List<DbType> GetParameterTypes(string name)
+    protected override System.Collections.Generic.List<DbType> GetArgumentTypes(string name)
     {
       switch (name.ToLowerInvariant())
       {
@@ -36,7 +36,7 @@ namespace Devart.Data.Magento2
 
     #region Implementation
 
-    protected override ColumnCollectionBase CreateExecutor(SqlStoredProcedure node)
+    protected override IDataReaderCore BuildCommand(SqlStoredProcedure node)
     {
       return new FakeDeletedExecutor(this.Command, node);
     }

@@ -52,7 +52,7 @@ namespace Devart.Data.Magento2
         /// Picks the executor for each statement kind; any other kind falls back to the base
         /// connection.
         /// </summary>
-        public override ColumnCollectionBase Execute(SqlNode query, bool detailsNeeded = false)
+        public override IDataReaderCore Execute(SqlNode query, bool detailsNeeded = false)
         {
             switch (query.Type)
             {

@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.Magento2
 {
-  internal sealed class MagentoInsertCommand : InsertExecutorBase<StoreContext, MagentoEntity>
+  internal sealed class MagentoInsertCommand : InsertCommandBase<StoreContext, MagentoEntity>
   {
     internal MagentoInsertCommand(
       StoreContext context,
@@ -11,7 +11,7 @@ namespace Devart.Data.Magento2
       : base (context, statement)
     { }
 
-    protected override IDataReaderCore CreateOperation(Devart.Data.Expressions.SqlInsert statement)
+    protected override IDataReaderCore CreateSelectForStatement(Devart.Data.Expressions.SqlInsert statement)
     {
       return new MagentoInsertExecutor(Context, statement);
     }
@@ -24,7 +24,7 @@ namespace Devart.Data.Magento2
       }
     }
 
-    private sealed class MagentoInsertExecutor : InsertExecutorBase<StoreContext, MagentoEntity>.InsertCursorBase
+    private sealed class MagentoInsertExecutor : InsertCommandBase<StoreContext, MagentoEntity>.InsertStatementBase
     {
       internal MagentoInsertExecutor(
         StoreContext context,
@@ -32,12 +32,12 @@ namespace Devart.Data.Magento2
         : base (context, statement)
       { }
 
-      protected override MagentoEntity CreateStatement(Devart.Data.Expressions.SqlInsert statement, Devart.Data.IParameterCollection sqlGenerator)
+      protected override MagentoEntity CreateResult(Devart.Data.Expressions.SqlInsert statement, Devart.Data.IParameterCollection sqlGenerator)
       {
         return QueryFactory.TranslateDml(Table, (Devart.Data.Expressions.SqlDmlStatement)statement, sqlGenerator);
       }
 
-      protected override Devart.Data.IDataRecordReader ExecuteInsert(Devart.Data.IParameterCollection sqlGenerator)
+      protected override Devart.Data.IDataRecordReader ReadResult(Devart.Data.IParameterCollection sqlGenerator)
       {
         // Checked before any request is sent, so an unsupported table fails without inserting
         // anything.

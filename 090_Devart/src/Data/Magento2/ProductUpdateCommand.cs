@@ -11,23 +11,23 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.Magento2
 {
-  internal sealed class ProductUpdateCommand : ModelCommandBase<StoreContext, MagentoEntity>
+  internal sealed class ProductUpdateCommand : UpdateCommand2<StoreContext, MagentoEntity>
   {
     internal ProductUpdateCommand(StoreContext provider, SqlUpdate update) : base(provider, update) {
     }
 
-    protected override IDataReaderCore CreateUpdateCommand(SqlUpdate statement) {
+    protected override IDataReaderCore CreateSelectForStatement(SqlUpdate statement) {
       return new ProductUpdateExecutor(this, statement);
     }
 
     /// <summary>
     /// Each row is sent as its own request rather than as one batched call.
     /// </summary>
-    protected override bool IsBatchUpdate {
+    protected override bool SupportsReturning {
       get { return false; }
     }
 
-    protected override ColumnMetadata[] GetUpdatableFields(ISchemaProvider table) {
+    protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table) {
       IEnumerable<ApiField> x = table.Fields.OfType<ApiField>();
       var res = new List<ApiField>(x.Where(IsUpdatable));
       // Key fields from the link chain are appended so that updates always carry the identifiers
@@ -40,16 +40,16 @@ namespace Devart.Data.Magento2
       return (field.bps() || field.bp0() || field.RequiredForUpdate);
     }
 
-    private sealed class ProductUpdateExecutor : ModelCommandBase<StoreContext, MagentoEntity>.ExecutorBase
+    private sealed class ProductUpdateExecutor : UpdateCommand2<StoreContext, MagentoEntity>.KeyFilterBase
     {
       internal ProductUpdateExecutor(ProductUpdateCommand command, SqlUpdate statement) : base(command.g(), statement) {
       }
 
-      protected override MagentoEntity CreateStatement(SqlUpdate statement, IParameterCollection context) {
+      protected override MagentoEntity CreateResult(SqlUpdate statement, IParameterCollection context) {
         return QueryFactory.TranslateDml(d(), statement, context);
       }
 
-      protected override IDataRecordReader ExecuteSingle(IParameterCollection context) {
+      protected override IDataRecordReader ReadResult(IParameterCollection context) {
         try {
           JToken jToken = ExecuteRequest(f(), context);
           // For these entities the reply is a bare value; it is wrapped as {"id": value}, or

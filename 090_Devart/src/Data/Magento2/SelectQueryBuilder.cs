@@ -4,7 +4,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Magento2
 {
-  internal sealed class SelectQueryBuilder : QueryExecutorBase<StoreContext, MagentoEntity>
+  internal sealed class SelectQueryBuilder : TempTableReaderBase<StoreContext, MagentoEntity>
   {
     internal SelectQueryBuilder(StoreContext command, SqlUnion batchSelect, bool streamingMode)
       : base(command, batchSelect, streamingMode, (IColumnCollection)null)
@@ -16,12 +16,12 @@ namespace Devart.Data.Magento2
     {
     }
 
-    protected override SqlSelect BuildSelect(SqlSelect node)
+    protected override SqlSelect RewriteSelect(SqlSelect node)
     {
       return SqlSelectRewriter.RewriteSelect(Command.Session, node);
     }
 
-    protected override SqlSelect ReduceSelect(SqlSelect node)
+    protected override SqlSelect RewriteTempSelect(SqlSelect node)
     {
       SqlSelect clonedNode = (SqlSelect)node.Clone();
       if (clonedNode.OrderBy != null)
@@ -42,7 +42,7 @@ namespace Devart.Data.Magento2
       return clonedNode;
     }
 
-    protected override ColumnCollectionBase CreateReader(SqlSelect node)
+    protected override IDataReaderCore BuildSelectCommand(SqlSelect node)
     {
       return new SelectExecutor(this, node);
     }
@@ -82,24 +82,24 @@ namespace Devart.Data.Magento2
         return new MagentoPagedReader(command, table, values, input, queryNode);
     }
 
-    private sealed class SelectExecutor : QueryExecutorBase<StoreContext, MagentoEntity>.SelectCursorBase
+    private sealed class SelectExecutor : TempTableReaderBase<StoreContext, MagentoEntity>.SelectSourceBase
     {
-      private QueryExecutorBase<StoreContext, MagentoEntity> owner;
+      private TempTableReaderBase<StoreContext, MagentoEntity> owner;
       private MagentoEntity entity;
 
-      internal SelectExecutor(QueryExecutorBase<StoreContext, MagentoEntity> owner, SqlSelect select)
+      internal SelectExecutor(TempTableReaderBase<StoreContext, MagentoEntity> owner, SqlSelect select)
         : base(owner.Command, select)
       {
         this.owner = owner;
       }
 
-      protected override MagentoEntity ResolveEntity(SqlSelect select, IParameterCollection context)
+      protected override MagentoEntity CreateResult(SqlSelect select, IParameterCollection context)
       {
         this.entity = QueryFactory.TranslateSelect(Table, select, context);
         return this.entity;
       }
 
-      protected override IDataRecordReader ProcessResult(IParameterCollection context)
+      protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
         return owner.CreateItem(Command, Table, Parameters, entity, context);
       }
