@@ -77,6 +77,11 @@ namespace Devart.Data.Oracle
       return GetStatement(typeInfo);
     }
 
+    public CachedStatement a(byte[] typeId)
+    {
+      return ((OracleSession)this).GetOrAddStatement(typeId);
+    }
+
     public object a(OracleTypeInfo typeInfo)
     {
       return GetStatement(typeInfo);

@@ -62,6 +62,19 @@ namespace Devart.Data.Oracle
         registered[info.GetFullName()] = info;
     }
 
+    public static OracleTypeInfo FindByOid(byte[] oid)
+    {
+      lock (registered)
+        foreach (OracleTypeInfo info in registered.Values)
+          if (info.Oid != null && oid != null && System.Linq.Enumerable.SequenceEqual(info.Oid, oid))
+            return info;
+      return null;
+    }
+
+    public OracleDbType g() => DbType;
+
+    public ObjectAttributeCollection e() => Attributes;
+
     public static OracleTypeInfo Create(string schema, string typeName, OracleSession session)
     {
       OracleTypeInfo info = new OracleTypeInfo(schema, typeName);

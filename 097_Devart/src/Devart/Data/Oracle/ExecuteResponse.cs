@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
 
 		private ushort flags;
 
-		private ColorScheme.ColumnType columnType;
+		private RawStringDecoder.ColumnType columnType;
 
 		private byte[] cursor;
 
@@ -214,7 +214,7 @@ namespace Devart.Data.Oracle
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public ColorScheme.ColumnType ColumnType()
+		public RawStringDecoder.ColumnType ColumnType()
 		{
 			return this.columnType;
 		}
