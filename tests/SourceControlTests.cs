@@ -200,14 +200,16 @@ namespace Tests
       }
     }
 
-    // The studio's start (ShellBase) as far as the version control windows need it: config folder, UI thread, the features that a product's shell adds (VersionControl), MEF exports, images, IoC modules.
+    // The studio's start (ShellBase) as far as the version control windows need it: config folder, UI thread, the features that the product's shell (Program's ProductShell) adds, MEF exports, images, IoC modules.
     private static Assembly StartStudio(string configFolder)
     {
       ServiceManager.AddService(typeof(IShell).GUID, new ConfigFolderShell(configFolder).GetTransparentProxy());
       ServiceManager.SyncInvoke = new SynchronizeInvokeEx();
       Assembly studio = typeof(IMefService).Assembly;
       var features = Activator.CreateInstance(studio.GetType("Devart.Shell.FeaturesService", true), true);
-      ((IFeaturesContainer)features).AddFeature("VersionControl");
+      object shell = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(studio.GetType("Devart.Shell.Studio.ProductShell", true));
+      typeof(ShellBase).GetField("initParameters_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shell, new ShellInitParameters());
+      typeof(ShellBase).GetMethod("InitializeFeatures", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(shell, new[] { features });
       ServiceManager.AddService(typeof(IFeaturesService).GUID, features);
       var mef = (ICacheable)Activator.CreateInstance(studio.GetType("Devart.Shell.MefService", true), Path.Combine(Path.GetDirectoryName(studio.Location), "Studio.exe.config"));
       mef.SaveToCache(new MemoryStream());
