@@ -1,6 +1,7 @@
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils;
 namespace ColumnCompletion
 {
 	using System;

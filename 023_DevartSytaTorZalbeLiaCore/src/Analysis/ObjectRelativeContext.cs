@@ -22,6 +22,10 @@ namespace Devart.SytaTor.ZalbeLia.Core.Analysis
 
 		private bool                    isStartQuoteTyped;
 
+		private QuoteKind               startQuote;
+
+		private QuoteKind               endQuote;
+
 		private string                  filter                    = string.Empty;
 
 		private readonly bool           allowsAutoCommit          = true;
@@ -75,6 +79,12 @@ namespace Devart.SytaTor.ZalbeLia.Core.Analysis
 			}
 		}
 
+		public bool                     IsEndQuoteTyped => this.endQuote != QuoteKind.None && this.startQuote == this.endQuote;
+
+		public QuoteKind                StartQuote => this.startQuote;
+
+		public QuoteKind                EndQuote => this.endQuote;
+
 		public bool                     CanAutoCommit
 		{
 			get
@@ -101,8 +111,6 @@ namespace Devart.SytaTor.ZalbeLia.Core.Analysis
 			{
 				return string.Empty;
 			}
-			QuoteKind startQuote;
-			QuoteKind endQuote;
 			nameConverter.IsQuoted(token.Text, out startQuote, out endQuote);
 			this.IsStartQuoteTyped  = (startQuote != 0);
 			// With an opening quote but no matching closing quote only the first character is

@@ -6,6 +6,8 @@ namespace Devart.SytaTor.DeclarationRepository
     /// <summary>A data type as a declaration names it: its text, the type declaration it is looked up as, and its default value.</summary>
     public interface IDataTypeInfo
     {
+        string Name { get; }
+
         string DefaultValue { get; }
 
         /// <summary>The type's text, its words cased by the formatter when one is given.</summary>

@@ -7,6 +7,13 @@ namespace Devart.SytaTor.ZalbeLia
 
         bool IsStartQuoteTyped { get; }
 
+        /// <summary>Whether the name's closing quote, the same as its opening one, is typed.</summary>
+        bool IsEndQuoteTyped { get; }
+
+        QuoteKind StartQuote { get; }
+
+        QuoteKind EndQuote { get; }
+
         bool CanAutoCommit { get; }
     }
 }

@@ -12,6 +12,7 @@ using Wintellect.PowerCollections;
 using Devart.SytaTor.ZalbeLia.Core;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils;
 using Devart.Shell.Common;
 
 namespace Devart.SytaTor.ZalbeLia

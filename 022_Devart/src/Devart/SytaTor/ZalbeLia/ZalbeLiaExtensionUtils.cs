@@ -20,10 +20,12 @@ using Devart.SytaTor.ZalbeLia.Core.Features.SmartTag;
 
 namespace Devart.SytaTor.ZalbeLia
 {
+  namespace Core.Features.Common.Utils // the other half of 023's ZalbeLiaExtensionUtils: one class
+  {
   /// <summary>
   /// Represent extension methods 
   /// </summary>
-  public static class ZalbeLiaExtensionUtils
+  public static partial class ZalbeLiaExtensionUtils
   {
     #region Common
 
@@ -50,6 +52,7 @@ namespace Devart.SytaTor.ZalbeLia
       return actualIndex;
     }
 
+#if ZALBELIA_SYNTAX_ERROR_BOX // its one caller (j6 RenameController) is left out; the code source holds no HasSyntaxErrors
     /// <summary>
     /// Determines show sytax error box or not.
     /// </summary>
@@ -67,9 +70,11 @@ namespace Devart.SytaTor.ZalbeLia
       }
       return false;
     }
+#endif
 
     #endregion
 
+#if ZALBELIA_022_LOCAL_OWNERS // these members stand in 023's half of the class (Core.Features.Common.Utils), which is built
     #region Search declarations
 
     /// <summary>
@@ -213,6 +218,7 @@ namespace Devart.SytaTor.ZalbeLia
     }
 
     #endregion
+#endif
 
     #region Private Methods
 
@@ -235,6 +241,7 @@ namespace Devart.SytaTor.ZalbeLia
       return actualIndex;
     }
 
+#if ZALBELIA_PARAMETERS_SORTED // a second copy of ICompositeDeclaration.GetParameters(), which every instance call reaches; ParameterDeclaration holds no Index
     public static IList<IDeclaration> GetParameters(this ICompositeDeclaration composite)
     {
       // The stable sort keeps the member order for parameters that share the same Index.
@@ -244,6 +251,7 @@ namespace Devart.SytaTor.ZalbeLia
           (decl1, decl2) => ((ParameterDeclaration)decl1).Index - ((ParameterDeclaration)decl2).Index);
       return parameters;
     }
+#endif
 
     #endregion
 
@@ -313,6 +321,7 @@ namespace Devart.SytaTor.ZalbeLia
     }
 
     #endregion
+  }
   }
 
   /// <summary>
@@ -515,8 +524,8 @@ namespace Devart.SytaTor.ZalbeLia
           return new ObjectReferenceContext(contextType);
       }
 
-      // Unlisted contexts get an EmptyContext instead of null.
-      return new EmptyContext();
+      // Unlisted contexts get the default context (no declaration types) instead of null.
+      return new DefaultContext();
     }
 
     /// <summary>
@@ -560,9 +569,9 @@ namespace Devart.SytaTor.ZalbeLia
         case ZalbeLiaFeature.Navigation:
           return new QuickInfoContextHelper(container, controller);
         case ZalbeLiaFeature.ParameterInfo:
-          return new ParameterInfoContextHelper(container, controller);
+          return new Core.Features.ParameterInfo.ParameterInfoContextHelper(container);
         case ZalbeLiaFeature.SmartTag:
-          return new SmartTagContextHelper(container, controller);
+          return new SmartTagContextHelper(container);
       }
       // Features with no helper get null.
       return null;

@@ -19,6 +19,7 @@ namespace Devart.SytaTor.ZalbeLia
     {
         private string nextWord;
         private bool isStartQuoteTyped;
+        private QuoteKind startQuote, endQuote;
 
         private readonly bool canAutoCommit = true;
 
@@ -57,6 +58,12 @@ namespace Devart.SytaTor.ZalbeLia
             private set { isStartQuoteTyped = value; }
         }
 
+        public bool IsEndQuoteTyped => endQuote != QuoteKind.None && startQuote == endQuote;
+
+        public QuoteKind StartQuote => startQuote;
+
+        public QuoteKind EndQuote => endQuote;
+
         public bool CanAutoCommit
         {
             get { return canAutoCommit || IsStartQuoteTyped || SearchCriteria.Count > 0; }
@@ -72,7 +79,6 @@ namespace Devart.SytaTor.ZalbeLia
             {
                 return string.Empty;
             }
-            QuoteKind startQuote, endQuote;
             nameConverter.IsQuoted(token.Text, out startQuote, out endQuote);
             IsStartQuoteTyped = startQuote != 0;
             // With an opening quote but no matching closing quote, only the first character is

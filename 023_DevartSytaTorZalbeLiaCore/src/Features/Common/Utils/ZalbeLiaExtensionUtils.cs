@@ -14,7 +14,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils
     /// <summary>
     /// Contains helper methods.
     /// </summary>
-    public static class ZalbeLiaExtensionUtils
+    public static partial class ZalbeLiaExtensionUtils
     {
         /// <summary>
         /// Gets the local owners.
