@@ -7,6 +7,7 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.LanguageService;
 using Devart.Shell.Utils;
+using Tracer = Devart.Shell.Common.Tracer;
 using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia

@@ -94,7 +94,7 @@ namespace Devart.SytaTor.ZalbeLia
         {
             // Visible can lag behind the native window state, so the native visibility is also
             // checked once a handle exists.
-            return Visible || (IsHandleCreated && UnsafeNativeMethods.IsWindowVisible(Handle));
+            return Visible || (IsHandleCreated && UnsafeNativeMethods.IsWindowVisible(Handle) != 0);
         }
 
         protected IIocContainer GetIocContainer()

@@ -42,7 +42,7 @@ namespace Devart.SytaTor.ZalbeLia
         public override string HelpKeyword
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
-            get { return HelpKeywords.OptionsZalbeLiaNotifications; }
+            get { return U3FA.OptionsPageKeys.Notifications; }
         }
 
         public override bool CanResetPageDefaults

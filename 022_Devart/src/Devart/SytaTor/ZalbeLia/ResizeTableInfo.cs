@@ -8,7 +8,7 @@ namespace Devart.SytaTor.ZalbeLia {
 			: base(point, row, column, rowIndex, columnIndex) {
 			// The width is captured when dragging starts, so a resize can be measured or undone
 			// against it.
-			widthBeforeResize = column.Width;
+			widthBeforeResize = column.ActualWidth;
 		}
 
 		public int WidthBeforeResize {

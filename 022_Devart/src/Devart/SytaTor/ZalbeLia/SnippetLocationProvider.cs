@@ -86,8 +86,8 @@ namespace Devart.SytaTor.ZalbeLia
 			// all users.
 			return System.IO.Path.Combine(
 				Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
-				ServiceManager.Shell.ProductInfo.GetString("CompanyName"),
-				ServiceManager.Shell.ProductInfo.GetString("ConfigFolderName"),
+				ServiceManager.Shell.ProductInfo.GetString(ProductInfoString.CompanyName),
+				ServiceManager.Shell.ProductInfo.GetString(ProductInfoString.ConfigFolderName),
 				"Snippets");
 		}
 

@@ -312,7 +312,7 @@ namespace Devart.SytaTor.ZalbeLia
 
     public override string HelpKeyword
     {
-      get { return HelpKeywords.AliasGenerationOptions; }
+      get { return U3FA.OptionsPageKeys.Alias; }
     }
 
     public override bool CanResetPageDefaults

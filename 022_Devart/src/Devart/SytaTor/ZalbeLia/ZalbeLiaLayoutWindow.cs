@@ -72,7 +72,7 @@ namespace Devart.SytaTor.ZalbeLia
       // shown by other means does not stay on screen.
       if (msg.Msg == WM_WINDOWPOSCHANGED && !isShowing)
       {
-        if (Visible || UnsafeNativeMethods.IsWindowVisible(Handle))
+        if (Visible || UnsafeNativeMethods.IsWindowVisible(Handle) != 0)
         {
           HideWindow();
         }

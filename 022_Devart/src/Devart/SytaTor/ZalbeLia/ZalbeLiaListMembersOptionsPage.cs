@@ -305,7 +305,7 @@ namespace Devart.SytaTor.ZalbeLia
         
         public override string HelpKeyword
 	    {
-	        get { return HelpKeywords.LIST_SUGGESTIONS_OPTIONS_PAGE; }
+	        get { return U3FA.OptionsPageKeys.ListMembers; }
 	    }
 
         public override bool CanResetPageDefaults

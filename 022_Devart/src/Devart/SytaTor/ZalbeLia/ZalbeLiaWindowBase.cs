@@ -31,7 +31,7 @@ namespace Devart.SytaTor.ZalbeLia
 		/// This also asks the OS, so it can be true while the Visible property is still false.
 		/// </summary>
 		public bool VisibleWindow =>
-			Visible || (IsHandleCreated && Devart.Common.UnsafeNativeMethods.IsWindowVisible(Handle));
+			Visible || (IsHandleCreated && Devart.Common.UnsafeNativeMethods.IsWindowVisible(Handle) != 0);
 
 		#endregion Initialization.
 
