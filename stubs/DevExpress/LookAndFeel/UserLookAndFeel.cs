@@ -172,6 +172,12 @@ namespace DevExpress.LookAndFeel
       return color;
     }
 
+    /// <summary>The colours of a found text inside a cell: the stand-in draws with no skins, so the system's selection colours.</summary>
+    public static DevExpress.Utils.AppearanceDefault GetHighlightSearchAppearance(UserLookAndFeel lookAndFeel, bool focused)
+    {
+      return new DevExpress.Utils.AppearanceDefault(System.Drawing.SystemColors.HighlightText, System.Drawing.SystemColors.Highlight);
+    }
+
     /// <summary>Tells the listeners of the default look and feel that it changed, so that they repaint.</summary>
     public static void ForceDefaultLookAndFeelChanged()
     {

@@ -60,6 +60,9 @@ namespace DevExpress.XtraTreeList.Columns
 
     public SortOrder SortOrder { get; set; }
 
+    /// <summary>The column's place among the sorted columns; -1 when the nodes are not sorted by it.</summary>
+    public int SortIndex { get; set; } = -1;
+
     /// <summary>Whether the column sorts by its values, its display texts or a handler's order.</summary>
     public DevExpress.XtraGrid.ColumnSortMode SortMode { get; set; }
 

@@ -431,11 +431,57 @@ namespace DevExpress.XtraTreeList
     /// <summary>The text a node's cell shows: its value, as the GetNodeDisplayValue handlers change it.</summary>
     internal string GetNodeDisplayText(TreeListColumn column, TreeListNode node)
     {
-      if (GetNodeDisplayValue == null)
-        return node.GetDisplayText(column);
-      var e = new GetNodeDisplayValueEventArgs(column, node, node.GetDisplayText(column));
-      GetNodeDisplayValue(this, e);
-      return Convert.ToString(e.Value);
+      string text = node.GetDisplayText(column);
+      if (GetNodeDisplayValue != null)
+      {
+        var e = new GetNodeDisplayValueEventArgs(column, node, text);
+        GetNodeDisplayValue(this, e);
+        text = Convert.ToString(e.Value);
+      }
+      if (CustomColumnDisplayText == null)
+        return text;
+      var args = new CustomColumnDisplayTextEventArgs(column, node, node.GetValue(column), text);
+      CustomColumnDisplayText(this, args);
+      return args.DisplayText;
+    }
+
+    /// <summary>Raised for each cell's text: a handler may give the text itself.</summary>
+    public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+
+    /// <summary>Raised to compare two nodes by a sorted column whose sort mode is Custom.</summary>
+    public event CustomColumnSortEventHandler CustomColumnSort;
+
+    /// <summary>Builds the rows now, as a load that ended does.</summary>
+    public void ForceInitialize()
+    {
+      OnNodesChanged();
+    }
+
+    /// <summary>Repaints the nodes (their check states and texts).</summary>
+    public void InvalidateNodes()
+    {
+      Invalidate();
+    }
+
+    /// <summary>
+    /// Sorts each node's children by the column of sort index 0: by their display texts, or as the CustomColumnSort
+    /// handlers say where the column's sort mode is Custom.
+    /// </summary>
+    private void SortNodes(TreeListNodes owner, TreeListColumn column)
+    {
+      owner.Sort((a, b) =>
+      {
+        int result = string.Compare(GetNodeDisplayText(column, a), GetNodeDisplayText(column, b), StringComparison.CurrentCulture);
+        if (column.SortMode == DevExpress.XtraGrid.ColumnSortMode.Custom && CustomColumnSort != null)
+        {
+          var e = new CustomColumnSortEventArgs(column, a, b, result);
+          CustomColumnSort(this, e);
+          result = e.Result;
+        }
+        return column.SortOrder == SortOrder.Descending ? -result : result;
+      });
+      foreach (TreeListNode node in owner)
+        SortNodes(node.Nodes, column);
     }
 
     private const int CheckSize = 13;
@@ -1100,6 +1146,9 @@ namespace DevExpress.XtraTreeList
     {
       if (updateCount > 0)
         return;
+      TreeListColumn sorted = columns.Cast<TreeListColumn>().FirstOrDefault(c => c.SortIndex == 0);
+      if (sorted != null)
+        SortNodes(nodes, sorted);
       List<TreeListNode> rows = new List<TreeListNode>();
       CollectRows(nodes, rows);
       visibleRows = rows;

@@ -16,5 +16,8 @@ namespace Devart.Shell.LanguageService
 
     /// <summary>A new language source for a code editor of this language.</summary>
     IEditorSource CreateSource();
+
+    /// <summary>The rules of the language's object names (quoting, validation), as the rename dialogs use them.</summary>
+    Devart.SytaTor.ISchemaObjectNameConverter NameConverter { get; }
   }
 }

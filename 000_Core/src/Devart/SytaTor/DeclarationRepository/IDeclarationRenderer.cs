@@ -18,5 +18,8 @@ namespace Devart.SytaTor.DeclarationRepository
 
         /// <summary>A format string of the provider's, by its kind.</summary>
         string GetRenderString(DeclarationRenderString kind);
+
+        /// <summary>The image of a declaration kind, as the rename preview shows it beside the declaration.</summary>
+        int GetImageIndex(BitSet type);
     }
 }

@@ -3,14 +3,14 @@ namespace Devart.Shell.Common.Text
   /// <summary>
   /// A place in a document's text, as a find engine or a refactoring reports it: the document's
   /// moniker, the span (null where only offsets are known, as in a binary search) and the start
-  /// and end character offsets.
+  /// and end character offsets. A refactoring sets the offsets once the document is open in an editor.
   /// </summary>
   public class TextAddress : ITextAddress
   {
     private readonly string moniker;
     private readonly TextSpan textSpan;
-    private readonly int startOffset;
-    private readonly int endOffset;
+    private int startOffset;
+    private int endOffset;
 
     public TextAddress(string moniker, TextSpan textSpan, int startOffset, int endOffset)
     {
@@ -33,11 +33,13 @@ namespace Devart.Shell.Common.Text
     public int StartOffset
     {
       get { return startOffset; }
+      set { startOffset = value; }
     }
 
     public int EndOffset
     {
       get { return endOffset; }
+      set { endOffset = value; }
     }
 
     /// <summary>The number of characters from the start offset to the end offset.</summary>

@@ -12,6 +12,7 @@ using Devart.SytaTor.ZalbeLia.Refactor.Rename.Views;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
+using Devart.Shell.LanguageService;
 using DevExpress.XtraTreeList.Nodes;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor

@@ -78,8 +78,8 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
         ITextEditor editor = moniker.Window.ActiveView.Control as ITextEditor;
         if (editor == null)
         {
-          var support = moniker.Window.ActiveView.Control as ITextEditSupport;
-          editor = support == null ? null : support.Editor;
+          var support = moniker.Window.ActiveView.Control as Devart.SytaTor.DbObjects.IDbObjectEditorEx;
+          editor = support == null ? null : support.TextEditor;
         }
         if (editor != null)
         {

@@ -117,7 +117,7 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 			var doc = ServiceManager.Documents.FindDocument(moniker);
 			if (doc != null)
 			{
-				var documentPresentation = doc as IDocumentPresentation;
+				var documentPresentation = doc as IDocument;
 				if (documentPresentation != null)
 					return documentPresentation.ImageId;
 			}

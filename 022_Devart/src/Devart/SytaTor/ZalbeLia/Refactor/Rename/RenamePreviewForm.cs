@@ -22,6 +22,8 @@ using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
 using Microsoft.Win32;
 using NodeEventArgs = DevExpress.XtraTreeList.NodeEventArgs;
+using CustomColumnSortEventArgs = DevExpress.XtraTreeList.CustomColumnSortEventArgs;
+using CustomColumnDisplayTextEventArgs = DevExpress.XtraTreeList.CustomColumnDisplayTextEventArgs;
 using DevExpress.XtraGrid.Views.Base;
 using Devart.Shell.UI.XtraEditors;
 
@@ -334,12 +336,12 @@ namespace Devart.SytaTor.ZalbeLia.Refactor.Rename
         {
             // The preview is a read-only SQL editor hosted inside edPreview; the language service
             // supplies its source so highlighting works.
-            previewEditor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.Sql, null);
+            previewEditor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.Sql);
             previewEditor.ReadOnly = true;
             SetEditorProperty("AllowOutlining", true);
             SetEditorProperty("GutterVisible", true);
             SetEditorProperty("DrawLineModifiers", false);
-            languageService.CreateEditorSource(previewEditor);
+            previewEditor.EditorSource = languageService.CreateSource();
             ((IIdentifiedByMoniker)previewEditor.EditorSource).Moniker = "DEFE99AD-8116-4699-BEDA-A21C02AA76FC";
             previewEditor.KeyDown += PreviewEditorKeyDown;
 
@@ -599,8 +601,8 @@ namespace Devart.SytaTor.ZalbeLia.Refactor.Rename
             {
                 return 48;
             }
-            RefactorObjectNode objectNode = refactorNode as RefactorObjectNode;
-            if (objectNode != null && objectNode.GetNodeKind() == RefactorNodeKind.Folder)
+            DeclarationNode objectNode = refactorNode as DeclarationNode;
+            if (objectNode != null && objectNode.NodeType == RefactorNodeType.Category)
             {
                 return 32;
             }

@@ -55,13 +55,13 @@ namespace Devart.SytaTor.ZalbeLia.Refactor.Rename.Models
 		protected static ITextEditor GetTextEditor(string moniker, string docViewName = "Code")
 		{
 			var document = ServiceManager.Documents.FindDocument(moniker);
-			var documentView = document?.Window.Views.Find(docViewName);
+			var documentView = document?.Views.Find(docViewName);
 
 			if (!(documentView?.Control is ITextEditor textEditor))
 			{
-				if (!(documentView?.Control is ITextEditSupport textEditSupport))
+				if (!(documentView?.Control is Devart.SytaTor.DbObjects.IDbObjectEditorEx textEditSupport))
 					return null;
-				textEditor = textEditSupport.Editor;
+				textEditor = textEditSupport.TextEditor;
 			}
 			return textEditor;
 		}
