@@ -12,6 +12,8 @@ namespace Devart.SytaTor.ZalbeLia
     {
       // Binds IDefaultNameMap to DefaultNameMap in the container.
       builder.Register<DefaultNameMap, IDefaultNameMap>();
+      builder.Register<Refactor.RefactoringHelper, Refactor.IRefactoringHelper>();
+      builder.Register<Core.Features.Refactoring.RefactoringEngine, Core.Features.Refactoring.IRefactoringEngine>();
     }
   }
 }

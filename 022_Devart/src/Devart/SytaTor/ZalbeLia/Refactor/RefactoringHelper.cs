@@ -54,9 +54,9 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 			if (doc != null)
 			{
 				refactorAddress.DocumentView = doc.Window.ActiveView.Name;
-				refactorAddress.EditorFactoryId = doc.DocumentFactoryId;
+				refactorAddress.EditorFactoryId = doc.EditorFactoryId;
 
-				var editor = doc.Window.ActiveView.Control as ITextEditor ?? (doc.Window.ActiveView.Control as ITextEditSupport)?.Editor;
+				var editor = doc.Window.ActiveView.Control as ITextEditor ?? (doc.Window.ActiveView.Control as Devart.SytaTor.DbObjects.IDbObjectEditorEx)?.TextEditor;
 				if (editor != null)
 				{
 					var start = textSpan.Start;
@@ -76,9 +76,9 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 			{
 				var address = CreateAddress(viewModel.Path, location);
 
-				// Only the location equal to the declaration's own location is marked as
-				// Reference; all others become object references.
-				var type = !location.Equals(viewModel.Path.Location) ? RefactorItemType.TransactSqlObjectReference : RefactorItemType.Reference;
+				// Only the location equal to the declaration's own location is marked as the
+				// declaration; all others become references.
+				var type = !location.Equals(viewModel.Path.Location) ? RefactorItemType.Reference : RefactorItemType.Declaration;
 
 				yield return new CodeRefactorItem(type, viewModel.FullName, viewModel.Path.Type, location, address);
 			}
@@ -94,15 +94,15 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
 			{
 				var opt = ServiceManager.Options.GetOptionGroup("ZalbeLiaOptions") as ZalbeLiaOptionGroup;
 				// A missing or differently typed option group falls back to default validation.
-				var options = opt != null && opt.QuoteIdentifiers == QuoteCondition.UseQuote ? ValidateOptions.UseQuote : ValidateOptions.Default;
-				name = _nameConverter.Validate(newName, options, null);
+				var options = opt != null && opt.QuoteIdentifiers == QuoteCondition.Allways ? ValidateOptions.Quote : ValidateOptions.Default;
+				name = _nameConverter.Validate(newName, options);
 			}
 
 			return name;
 		}
 
 		private bool IsAllowedUnquotedKeywordRename(string text, BitSet type) => 
-			(type & DeclarationType.Aliases) != BitSet.Zero && _nameConverter.IsStringQuoted(text);
+			(type & DeclarationType.Aliases) != BitSet.Empty && _nameConverter.IsStringQuoted(text);
 
 		public virtual bool IsRenameAllowed(RefactoringViewModel viewModel)
 		{

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using Devart.Shell.Common;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common.Text;
@@ -92,6 +94,30 @@ namespace Devart.SytaTor.ZalbeLia.Refactor
             : this(RefactorItemType.Declaration, address)
         {
             Declaration = declaration;
+        }
+
+        /// <summary>An item of a rename found by path (022's RefactoringHelper): the declaration's full name and kind, and the place.</summary>
+        public CodeRefactorItem(RefactorItemType type, IList<string> fullName, BitSet declarationType, IScriptLocation location, ITextAddress address)
+            : this(type, address)
+        {
+            FullName = fullName;
+            DeclarationType = declarationType;
+            Location = location;
+        }
+
+        public IList<string> FullName
+        {
+            get; private set;
+        }
+
+        public BitSet DeclarationType
+        {
+            get; private set;
+        }
+
+        public IScriptLocation Location
+        {
+            get; private set;
         }
 
         public bool PerformRenaming
