@@ -44,6 +44,8 @@ namespace Devart.SytaTor
     HaveInvalidCharsQuoted = QuoteIfNeeded,
     /// <summary>An identifier is quoted where it needs it (third name of QuoteIfNeeded).</summary>
     IdentifierQuote = QuoteIfNeeded,
+    /// <summary>Letters of other alphabets may stand in a name unquoted (second name of SupportNonLatinSymbols).</summary>
+    UnicodeCommon = SupportNonLatinSymbols,
     AllowBrackets = 0x8000000,
     BareSyntax = 0x10000000,
     ForceQuote = 0x20000000,
