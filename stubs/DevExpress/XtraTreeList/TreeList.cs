@@ -464,14 +464,14 @@ namespace DevExpress.XtraTreeList
     }
 
     /// <summary>
-    /// Sorts each node's children by the column of sort index 0: by their display texts, or as the CustomColumnSort
+    /// Sorts each node's children by the column of sort index 0: by their values' texts, or as the CustomColumnSort
     /// handlers say where the column's sort mode is Custom.
     /// </summary>
     private void SortNodes(TreeListNodes owner, TreeListColumn column)
     {
       owner.Sort((a, b) =>
       {
-        int result = string.Compare(GetNodeDisplayText(column, a), GetNodeDisplayText(column, b), StringComparison.CurrentCulture);
+        int result = string.Compare(a.GetDisplayText(column), b.GetDisplayText(column), StringComparison.CurrentCulture);
         if (column.SortMode == DevExpress.XtraGrid.ColumnSortMode.Custom && CustomColumnSort != null)
         {
           var e = new CustomColumnSortEventArgs(column, a, b, result);
