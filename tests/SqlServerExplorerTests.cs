@@ -127,6 +127,7 @@ namespace Tests
           var explorer = (IExplorerService)module.GetService(typeof(IExplorerService).GUID);
           Assert.Same(explorer, ServiceManager.Container.Resolve<IExplorerService>());
           Assert.Same(connection, Assert.Single(explorer.HierarchyWindow.SelectedNodes));
+          Assert.Same(connection, explorer.CurrentConnection); // the tree's first selection is the explorer's connection
 
           control.CreateControl();
           explorer.HierarchyWindow.ExpandNode(connection);

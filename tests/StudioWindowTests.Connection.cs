@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using Xunit;
 
 namespace Tests
@@ -26,6 +27,20 @@ namespace Tests
         Assert.True(dark > 100, "no captions drawn under the main menu");
         Exit(studio);
       }
+    }
+
+    // View's fourth item (054's ShowExplorer, joined by 000_Core's ObjectExplorerModule after the shell's Output, Error
+    // List and Properties) opens the Database Explorer window, which the layout keeps shown.
+    [Fact]
+    public void ViewOpensTheDatabaseExplorer()
+    {
+      using (Process studio = Start())
+      {
+        Click(575, 101); // View
+        Click(600, 191); // the explorer
+        Exit(studio);
+      }
+      Assert.Contains("<property name=\"Visibility\">Visible</property>", Panel(File.ReadAllText(Settings("Layout.xml")), "Database Explorer"));
     }
   }
 }

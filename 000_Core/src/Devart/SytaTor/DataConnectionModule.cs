@@ -69,6 +69,9 @@ namespace Devart.SytaTor
       commands.RegisterCommandGroup("Summary", module);
       Vs.CommandRegistration.RegisterCommands();
       DataConnectionService.SetupUI();
+      // New Connection leads the Connection toolbar, as it stands beside the connection list and the transaction
+      // commands on the package's toolbar in Visual Studio (054 DynamicToolbar).
+      ServiceManager.CommandBars.AddBarControl(CommandBarControlType.Button, "NewConnection", "SytaTor", "Connection", 500, null);
     }
   }
 }

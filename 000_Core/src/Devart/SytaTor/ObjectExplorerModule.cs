@@ -29,8 +29,10 @@ namespace Devart.SytaTor
     {
     }
 
+    /// <summary>The View menu's place of the explorer's window, after the shell's Output, Error List and Properties.</summary>
     public void SetupUI()
     {
+      ServiceManager.CommandBars.AddBarControl(CommandBarControlType.Button, "ShowExplorer", "SytaTor", "CRViewMenu", 2040, null);
     }
 
     public IToolWindowControl CreateToolWindowControl(Guid windowId)
