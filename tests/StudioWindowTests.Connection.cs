@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -41,6 +42,23 @@ namespace Tests
         Exit(studio);
       }
       Assert.Contains("<property name=\"Visibility\">Visible</property>", Panel(File.ReadAllText(Settings("Layout.xml")), "Database Explorer"));
+    }
+
+    // New Connection, leading the Connection toolbar (054's NewConnection, joined by 000_Core's DataConnectionModule),
+    // opens 035's editor form with the SQL Server editor (037) without going to a server; Cancel closes it, no error.
+    [Fact]
+    public void NewConnectionOpensTheConnectionEditor()
+    {
+      using (Process studio = Start())
+      {
+        Click(230, 127); // New Connection
+        for (int i = 0; i < 20 && Xdotool("search --onlyvisible --name StudioConnectionEditorForm_this_Text") == ""; i++)
+          Thread.Sleep(1000);
+        Assert.NotEqual("", Xdotool("search --onlyvisible --name StudioConnectionEditorForm_this_Text"));
+        Click(843, 236); // Cancel
+        Assert.Equal("", Xdotool("search --onlyvisible --name ErrorReportForm"));
+        Exit(studio);
+      }
     }
   }
 }

@@ -149,6 +149,7 @@ namespace Devart.SytaTor
                         // attached before Start.
                         retriever.Completed += ScanCompleted;
                         retriever.Done += ScanDone;
+                        retriever.ServersCollectionChanged += (sender, e) => ServersCollectionChanged?.Invoke(sender, e);
 
                         activeRetrievers.Add(retriever);
                         retriever.Start(false);
@@ -225,7 +226,13 @@ namespace Devart.SytaTor
             // Removes the finished retriever from activeRetrievers.
             INetworkServersRetriever retriever = (INetworkServersRetriever)sender;
             activeRetrievers.RemoveAll(p => p.ProviderId == retriever.ProviderId);
+            ServersCollectionLoaded?.Invoke(sender, EventArgs.Empty);
         }
+
+        /// <summary>A scan's changes of a server group, and its end (000_Core ServerListService hands them to the editors).</summary>
+        internal static event ServersListChanged ServersCollectionChanged;
+
+        internal static event EventHandler ServersCollectionLoaded;
 
         private static void ScanCompleted(object sender, AsyncOperationEventArgs e)
         {

@@ -123,10 +123,11 @@ namespace Devart.Shell.Controls
       EnsureActiveItem();
     }
 
-    /// <summary>Chooses a value, filling the list first if it was not.</summary>
+    /// <summary>Chooses a value, filling the list first if it was not; no value needs no list (the database box of a
+    /// new connection does not go to a server that is not chosen yet).</summary>
     public virtual void SetValue(object value)
     {
-      if (!Initialized)
+      if (!Initialized && value != null && !"".Equals(value))
         InitializeObjects();
       SelectedItem = value;
     }

@@ -61,6 +61,7 @@ namespace Devart.SytaTor.SqlServer
             builder.Register<SqlTypesMap, IProviderTypesMap>();
             builder.Register<SqlRestore, Restore>();
             builder.Register<SqlNetworkServersRetriever, INetworkServersRetriever>();
+            builder.RegisterSingletone<ServerListService, IServerListProvider>(); // the connection editor's server list
 
             builder.Register<SqlCommandParametersControl, IParametersControl>();
             builder.Register<ConnectionsGridControl, ConnectionsGridControl>();
