@@ -1,5 +1,7 @@
 using System.Diagnostics;
 using System.Drawing;
+using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -24,6 +26,37 @@ namespace Tests
                 dark++;
         }
         Assert.True(dark > 100, "no captions drawn under the main menu");
+        Exit(studio);
+      }
+    }
+
+    // View's fourth item (054's ShowExplorer, joined by 000_Core's ObjectExplorerModule after the shell's Output, Error
+    // List and Properties) opens the Database Explorer window, which the layout keeps shown.
+    [Fact]
+    public void ViewOpensTheDatabaseExplorer()
+    {
+      using (Process studio = Start())
+      {
+        Click(575, 101); // View
+        Click(600, 191); // the explorer
+        Exit(studio);
+      }
+      Assert.Contains("<property name=\"Visibility\">Visible</property>", Panel(File.ReadAllText(Settings("Layout.xml")), "Database Explorer"));
+    }
+
+    // New Connection, leading the Connection toolbar (054's NewConnection, joined by 000_Core's DataConnectionModule),
+    // opens 035's editor form with the SQL Server editor (037) without going to a server; Cancel closes it, no error.
+    [Fact]
+    public void NewConnectionOpensTheConnectionEditor()
+    {
+      using (Process studio = Start())
+      {
+        Click(230, 127); // New Connection
+        for (int i = 0; i < 20 && Xdotool("search --onlyvisible --name StudioConnectionEditorForm_this_Text") == ""; i++)
+          Thread.Sleep(1000);
+        Assert.NotEqual("", Xdotool("search --onlyvisible --name StudioConnectionEditorForm_this_Text"));
+        Click(843, 236); // Cancel
+        Assert.Equal("", Xdotool("search --onlyvisible --name ErrorReportForm"));
         Exit(studio);
       }
     }
