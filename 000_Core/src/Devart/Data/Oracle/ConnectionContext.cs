@@ -27,6 +27,10 @@ namespace Devart.Data.Oracle
     private int connectTimeout;
     private int sessionDataUnit;
     private Encoding encoding = Encoding.ASCII;
+    private byte[] representation = { 0, 1, 1, 1 };
+    private int protocolVersion;
+    private byte sequence;
+    private DataPacket data;
 
     public bool IsOpen
     {
@@ -50,6 +54,8 @@ namespace Devart.Data.Oracle
       Close();
       dfo = 0;
       sessionDataUnit = 0;
+      data = null;
+      sequence = 0;
     }
 
     public void Close()
@@ -217,6 +223,62 @@ namespace Devart.Data.Oracle
     internal Encoding p()
     {
       return encoding;
+    }
+ 
+    /// <summary>
+    /// How integers go on the wire, by size (1, 2, 4, 8 bytes): bit 1 compressed (a length byte and
+    /// the significant bytes), bit 2 low byte first. OracleSession sets it before the handshake.
+    /// </summary>
+    internal byte[] d()
+    {
+      return representation;
+    }
+
+    public void SetNegotiationOptions(byte[] options)
+    {
+      Buffer.BlockCopy(options, 0, representation, 0, Math.Min(options.Length, representation.Length));
+    }
+
+    /// <summary>Short byte strings carry a length byte in this mode (the only one the wire speaks).</summary>
+    internal int j()
+    {
+      return 2;
+    }
+
+    /// <summary>The TTC version agreed in the handshake (OracleSession.SetProtocolVersion).</summary>
+    internal int t()
+    {
+      return protocolVersion;
+    }
+
+    public int TtcVersion()
+    {
+      return protocolVersion;
+    }
+
+    public void SetProtocolVersion(int version)
+    {
+      protocolVersion = version;
+    }
+
+    public Encoding GetEncoding()
+    {
+      return encoding;
+    }
+
+    /// <summary>The data packet that the session's requests write and their responses read.</summary>
+    internal DataPacket Data()
+    {
+      if (data == null)
+        data = new DataPacket(this);
+      return data;
+    }
+
+    /// <summary>The sequence number of the next function call (1 to 255, then 1 again).</summary>
+    internal byte NextSequence()
+    {
+      sequence = (byte)(sequence == 255 ? 1 : sequence + 1);
+      return sequence;
     }
   }
 }

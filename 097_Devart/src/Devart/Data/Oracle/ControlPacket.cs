@@ -3,7 +3,7 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Control packet type 64 with a fixed ten-byte length.
     /// </summary>
-    internal class ControlPacket : bn
+    internal class ControlPacket : DataPacket
     {
         public ControlPacket(ConnectionContext context) : base(context)
         {

@@ -6,12 +6,12 @@ namespace Devart.Data.Oracle
     /// </summary>
     internal class DataWriter
     {
-        private bn output;
+        private DataPacket output;
         private ConnectionContext connection;
         private byte[] buffer;
         private byte[] representation;
 
-        public DataWriter(ConnectionContext context, bn packet)
+        public DataWriter(ConnectionContext context, DataPacket packet)
         {
             output = packet;
             connection = context;
