@@ -31,6 +31,7 @@ namespace Devart.Data.Oracle
     private int protocolVersion;
     private byte sequence;
     private DataPacket data;
+    private Marshaller marshaller;
 
     public bool IsOpen
     {
@@ -55,6 +56,7 @@ namespace Devart.Data.Oracle
       dfo = 0;
       sessionDataUnit = 0;
       data = null;
+      marshaller = null;
       sequence = 0;
     }
 
@@ -272,6 +274,13 @@ namespace Devart.Data.Oracle
       if (data == null)
         data = new DataPacket(this);
       return data;
+    }
+
+    internal Marshaller Marshaller()
+    {
+      if (marshaller == null)
+        marshaller = new Marshaller(this);
+      return marshaller;
     }
 
     /// <summary>The sequence number of the next function call (1 to 255, then 1 again).</summary>

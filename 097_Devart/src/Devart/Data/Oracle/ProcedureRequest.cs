@@ -35,7 +35,7 @@ namespace Devart.Data.Oracle
 			// 32760.
 			if ((A_0 & 0x8000) != 0)
 			{
-				if (this.dqa == cv.b)
+				if (this.dqa == LexemKind.b)
 				{
 					this.PacketWriter.a(this.dqd);
 				}
@@ -86,8 +86,8 @@ namespace Devart.Data.Oracle
 			}
 			this.PacketWriter.b(this.dpz);
 			this.PacketWriter.b((A_0 & 0x1) == 0 ? 0 : 1);
-			// For cv.i and cv.j the row count is sent as 1 in place of dqd.
-			if (this.dqa != cv.i && this.dqa != cv.j)
+			// For LexemKind.i and LexemKind.j the row count is sent as 1 in place of dqd.
+			if (this.dqa != LexemKind.i && this.dqa != LexemKind.j)
 			{
 				this.PacketWriter.b((int)this.dqd);
 			}
@@ -96,7 +96,7 @@ namespace Devart.Data.Oracle
 				this.PacketWriter.b(1);
 			}
 			this.PacketWriter.c(5);
-			if (this.dqa == cv.b)
+			if (this.dqa == LexemKind.b)
 			{
 				this.PacketWriter.a(1u);
 				this.PacketWriter.a(0u);
