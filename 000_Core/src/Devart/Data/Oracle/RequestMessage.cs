@@ -17,7 +17,7 @@ namespace Devart.Data.Oracle
       get { return dqm; }
     }
 
-    protected void SetFunctionCode(int code)
+    public void SetFunctionCode(int code)
     {
       a(code);
     }
