@@ -14,13 +14,13 @@ namespace Devart.Data
 
         private IDataReaderCore executor;
 
-        private DataReader parameters;
+        private IReadOnlyParameterCollection parameters;
 
         private IDataRecordReader reader;
 
         private bool closed;
 
-        internal ReaderCommand(ConnectionBase connection, ISchemaProvider table, ColumnInfoCollection columns, IDataReaderCore executor, DataReader parameters, int index = 0):
+        internal ReaderCommand(ConnectionBase connection, ISchemaProvider table, ColumnInfoCollection columns, IDataReaderCore executor, IReadOnlyParameterCollection parameters, int index = 0):
             base(columns, index)
         {
             this.connection = connection;

@@ -35,7 +35,7 @@ namespace Devart.Data.Magento
     /// </summary>
     public static void ApplyCommand(MagentoCommand command)
     {
-      QuotedCommandBuilderBase.PrepareCommand(command);
+      QuotedCommandBuilderBase.RunWithParameterReset(command);
     }
 
     public MagentoCommand GetInsertCommand()

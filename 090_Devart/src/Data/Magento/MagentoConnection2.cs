@@ -11,7 +11,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Magento
 {
-  internal sealed class MagentoConnection2 : ConnectionBase, IDataCommand, ICommandFactory, IDisposable
+  internal sealed class MagentoConnection2 : ConnectionBase, IDataCommand, IDisposable
   {
     public const string MagentoNamespace = "urn:Magento";
 
@@ -33,7 +33,7 @@ namespace Devart.Data.Magento
         serverAddress = "http://" + serverAddress;
     }
 
-    protected override void Connect()
+    protected override void ResetConnection()
     {
       if (String.IsNullOrEmpty(sAPIKey))
         throw new ArgumentException("APIKey is empty.");
@@ -59,7 +59,7 @@ namespace Devart.Data.Magento
       proxy = null;
     }
 
-    protected override Dictionary<string, string> GetSessionState()
+    protected override Dictionary<string, string> GetHeaders()
     {
       Dictionary<string, string> parameters = new Dictionary<string, string>();
       parameters["sessionId"] = sesionID;
@@ -71,7 +71,7 @@ namespace Devart.Data.Magento
     /// On a miss, TryGetValue sets sesionID to null, so a failed restore also clears any current
     /// session.
     /// </summary>
-    protected override bool RestoreSession(Dictionary<string, string> parameters)
+    protected override bool ValidateOptions(Dictionary<string, string> parameters)
     {
       if (parameters.TryGetValue("sessionId", out sesionID))
         return true;
@@ -84,7 +84,7 @@ namespace Devart.Data.Magento
     /// plus the faultstring when the body is UTF-8 XML. Parse failures while reading that body are
     /// swallowed.
     /// </summary>
-    protected override System.Data.Common.DbException TranslateException(Exception e)
+    protected override System.Data.Common.DbException WrapException(Exception e)
     {
       if (e is MagentoResponseException && ((MagentoResponseException)e).ResponseDocument() != null)
       {
@@ -143,7 +143,7 @@ namespace Devart.Data.Magento
     /// A session counts as expired on a "Session expired." message, a faultstring containing
     /// "Reason: Expired.", or HTTP 401.
     /// </summary>
-    protected override bool IsSessionExpired(Exception e)
+    protected override bool IsSessionLost(Exception e)
     {
       if (e.Message.StartsWith("Session expired."))
         return true;
@@ -206,7 +206,7 @@ namespace Devart.Data.Magento
       return false;
     }
 
-    public override IDataReaderCore CreateStatement(SqlNode node, bool forCommandText = false)
+    public override IDataReaderCore Execute(SqlNode node, bool forCommandText = false)
     {
       switch (node.Type)
       {
@@ -223,7 +223,7 @@ namespace Devart.Data.Magento
         case SqlNodeType.StoredProcedure:
           return new FakeDeletedProcedure(this, (SqlStoredProcedure)node);
         default:
-          return base.CreateStatement(node, forCommandText);
+          return base.Execute(node, forCommandText);
       }
     }
 
@@ -277,7 +277,7 @@ namespace Devart.Data.Magento
       }
     }
 
-    protected override IColumnCollection CreateCommand(INameMapper args)
+    protected override IColumnCollection CreateSession(INameMapper args)
     {
       return new MagentoSchema(this, args);
     }
@@ -286,7 +286,7 @@ namespace Devart.Data.Magento
     /// Built from user, API key and, when present, domain. XOR means two settings with user and key
     /// swapped produce the same hash.
     /// </summary>
-    protected override int ComputeHash(ConnectionOptions key)
+    protected override int GetRetryLimit(ConnectionOptions key)
     {
       MagentoConnectionSettings settings = (MagentoConnectionSettings)key;
       int hash = settings.User().GetHashCode();

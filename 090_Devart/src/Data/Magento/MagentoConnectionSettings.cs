@@ -109,7 +109,7 @@ namespace Devart.Data.Magento
     /// Masking is done on a clone so this instance keeps its credentials. Both the password aliases
     /// and the api key are reset.
     /// </summary>
-    public override string ToDisplayString(bool hidePassword)
+    public override string ToSafeString(bool hidePassword)
     {
       if (hidePassword && !PasswordIsSet)
       {

@@ -16,7 +16,7 @@ namespace Devart.Data.Magento
 		/// A select may yield a composite of a key source and an info request rather than a single
 		/// writer.
 		/// </summary>
-		internal static MagentoCommand2 BuildSelectRequest(ISchemaProvider table, SqlSelect select, IParameterCollection context)
+		internal static ExpressionBase BuildSelectRequest(ISchemaProvider table, SqlSelect select, IParameterCollection context)
 		{
 			MagentoStatementBuilder builder = new MagentoStatementBuilder(table, context);
 			builder.BuildSelect(select);
@@ -39,7 +39,7 @@ namespace Devart.Data.Magento
 		/// </summary>
 		private sealed class MagentoStatementBuilder
 		{
-			private MagentoCommand2 result;
+			private ExpressionBase result;
 
 			private IParameterCollection context;
 
@@ -53,7 +53,7 @@ namespace Devart.Data.Magento
 				this.context = context;
 			}
 
-			internal MagentoCommand2 GetResult()
+			internal ExpressionBase GetResult()
 			{
 				return result;
 			}
@@ -119,7 +119,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "category_id" });
 						// Every table column except the key goes through b; the key column is
 						// passed on its own above.
@@ -173,7 +173,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "product_id" });
 						composite.b(table.Fields().Where(IsNotProductColumn).Select(GetProductColumnName).ToArray());
 						result = composite;
@@ -232,7 +232,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "customer_id" });
 						composite.b(table.Fields().Where(IsNotCustomerColumn).Select(GetCustomerColumnName).ToArray());
 						result = composite;
@@ -270,7 +270,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "country_id" });
 						composite.b(table.Fields().Where(IsNotCountryColumn).Select(GetRegionColumnName).ToArray());
 						result = composite;
@@ -315,7 +315,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "product_id" });
 						composite.b(table.Fields().Where(IsNotImageProductColumn).Select(GetImageColumnName).ToArray());
 						result = composite;
@@ -361,7 +361,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "product_id" });
 						composite.b(table.Fields().Where(IsNotStockProductColumn).Select(GetStockItemColumnName).ToArray());
 						result = composite;
@@ -432,7 +432,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "increment_id" });
 						composite.b(table.Fields().Where(IsNotOrderColumn).Select(GetOrderColumnName).ToArray());
 						result = composite;
@@ -478,7 +478,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "order_increment_id" });
 						composite.b(table.Fields().Where(IsNotOrderItemColumn).Select(GetOrderItemColumnName).ToArray());
 						result = composite;
@@ -525,7 +525,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "increment_id" });
 						composite.b(table.Fields().Where(IsNotInvoiceColumn).Select(GetInvoiceColumnName).ToArray());
 						result = composite;
@@ -571,7 +571,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "invoice_increment_id" });
 						composite.b(table.Fields().Where(IsNotInvoiceItemColumn).Select(GetInvoiceItemColumnName).ToArray());
 						result = composite;
@@ -638,7 +638,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "creditmemo_increment_id" });
 						composite.b(table.Fields().Where(IsNotCreditmemoItemColumn).Select(GetCreditmemoItemColumnName).ToArray());
 						result = composite;
@@ -685,7 +685,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "increment_id" });
 						composite.b(table.Fields().Where(IsNotShipmentColumn).Select(GetShipmentColumnName).ToArray());
 						result = composite;
@@ -735,7 +735,7 @@ namespace Devart.Data.Magento
 						infoWriter.e();
 						infoWriter.e();
 						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((MagentoCommand2)source, infoWriter);
+						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "shipment_increment_id" });
 						composite.b(table.Fields().Where(IsNotShipmentDetailColumn).Select(GetShipmentDetailColumnName).ToArray());
 						this.result = composite;

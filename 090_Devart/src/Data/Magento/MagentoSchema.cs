@@ -8,7 +8,7 @@ namespace Devart.Data.Magento
   /// <summary>
   /// Describes the Magento entities exposed as tables, their columns and relations.
   /// </summary>
-  internal sealed class MagentoSchema : MagentoSchemaBase
+  internal sealed class MagentoSchema : SchemaObjectCache
   {
     private MagentoConnection2 connection;
 
@@ -17,7 +17,7 @@ namespace Devart.Data.Magento
       this.connection = connection;
     }
 
-    protected override SchemaEntity CreateEntity() {
+    protected override EntityDefinition CreateDefinition() {
       return new MagentoTable(this);
     }
 
@@ -38,7 +38,7 @@ namespace Devart.Data.Magento
       return table;
     }
 
-    protected override void DefineEntities() {
+    protected override void PopulateObjects() {
       MagentoTable table = GetEntity("Categories");
       table.Name = "Categories";
       table.KeyColumns = new[] { "category_id" };
@@ -188,7 +188,7 @@ namespace Devart.Data.Magento
       table.IndexColumns = new[] { "shipment_id", "shipment_increment_id" };
     }
 
-    protected override void ConfigureEntityColumns(SchemaEntity entity) {
+    protected override void PopulateObject(EntityDefinition entity) {
       // First throws if the Catalog name is not a WSDL type, so every table's Catalog must name an
       // existing type.
       KeyValuePair<string, WsdlType> entityType = MagentoWsdl.Metadata.Types.First(t => t.Key == ((MagentoTable)entity).Catalog);
@@ -551,7 +551,7 @@ namespace Devart.Data.Magento
     /// SourceName, so renamed columns use their service name. Exactly one option in each list is
     /// the default.
     /// </summary>
-    private bool ConfigureEnumColumn(SchemaEntity entity, EntityColumn column) {
+    private bool ConfigureEnumColumn(EntityDefinition entity, EntityColumn column) {
       if (entity.Name == "Categories") {
         switch (column.SourceName) {
           case "custom_design":

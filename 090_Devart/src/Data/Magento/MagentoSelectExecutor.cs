@@ -4,7 +4,7 @@ namespace Devart.Data.Magento
 {
   #region MagentoSelectExecutor
 
-  internal sealed class MagentoSelectExecutor : TempTableReaderBase<IDataCommand, MagentoOptions>
+  internal sealed class MagentoSelectExecutor : TempTableReaderBase<IDataCommand, ExpressionBase>
   {
     #region Constructor
 
@@ -62,7 +62,7 @@ namespace Devart.Data.Magento
     /// The reader type is chosen by table name: ProductAttributes and Categories get dedicated
     /// records, and every other table goes through EntityRecord.
     /// </summary>
-    protected override RecordReaderBase CreateTableReader(IDataCommand source, ISchemaProvider table, ColumnInfoCollection columns, MagentoOptions options, IParameterCollection context)
+    protected override RecordReaderBase CreateDefaultReader(IDataCommand source, ISchemaProvider table, ColumnInfoCollection columns, ExpressionBase options, IParameterCollection context)
     {
       // The options object is assumed to be a MagentoXmlWriter; the cast throws if it is not.
       MagentoXmlWriter writer = (MagentoXmlWriter)(object)options;
@@ -79,12 +79,12 @@ namespace Devart.Data.Magento
     }
     #endregion
 
-    private sealed class MagentoSelectCursor : TempTableReaderBase<IDataCommand, MagentoOptions>.SelectSourceBase
+    private sealed class MagentoSelectCursor : TempTableReaderBase<IDataCommand, ExpressionBase>.SelectSourceBase
     {
-      MagentoOptions options;
-      TempTableReaderBase<IDataCommand, MagentoOptions> executor;
+      ExpressionBase options;
+      TempTableReaderBase<IDataCommand, ExpressionBase> executor;
 
-      internal MagentoSelectCursor(TempTableReaderBase<IDataCommand, MagentoOptions> source, SqlSelect node)
+      internal MagentoSelectCursor(TempTableReaderBase<IDataCommand, ExpressionBase> source, SqlSelect node)
         : base(source.Connection, node)
       {
         this.executor = source;
@@ -94,7 +94,7 @@ namespace Devart.Data.Magento
       /// Options are stored so CreateResult can reuse the same request; CreateOptions must run
       /// first.
       /// </summary>
-      protected override MagentoOptions CreateResult(SqlSelect sqlSelect, IParameterCollection context)
+      protected override ExpressionBase CreateResult(SqlSelect sqlSelect, IParameterCollection context)
       {
         options = MagentoQueryBuilder.BuildSelectRequest(Table, sqlSelect, context);
         return options;
@@ -102,7 +102,7 @@ namespace Devart.Data.Magento
 
       protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
-        return executor.ExecuteSelect(Connection, Table, Columns, options, context);
+        return executor.CreateReader(GetConnection(), TargetTable, ResultMapping, options, context);
       }
     }
   }

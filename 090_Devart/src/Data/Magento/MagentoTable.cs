@@ -15,7 +15,7 @@ namespace Devart.Data.Magento {
     private string[] fIndexColumns;
     private string[] fUniqueColumns;
 
-    internal MagentoTable(DataContext AConnection)
+    internal MagentoTable(SchemaObjectCache AConnection)
       : base(AConnection)
     {
       // Tables start non-sortable, overriding the base default of true; IndexColumns and

@@ -118,11 +118,11 @@ namespace Devart.Data.Magento
       /// without identity. For CustomerAddresses without a set key, the row count is the number of
       /// fetched address nodes, not the number of rows.
       /// </summary>
-      protected override IDataRecordReader ExecuteBatchUpdate(DataReader reader)
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection reader)
       {
         List<string> results = new List<string>();
         List<XElement> resultNodes = new List<XElement>();
-        while (reader.Next())
+        while (reader.IsReadOnly())
         {
           XDocument document = Connection.UpdateData(Request, reader);
           if (this.IsIdentity)

@@ -7,7 +7,7 @@ namespace Devart.Data.Magento
   /// <summary>
   /// SOAP writer for the Magento service, adding session elements and ArrayOfString encoding.
   /// </summary>
-  internal sealed class MagentoXmlWriter : SoapWriter
+  internal sealed class MagentoXmlWriter : TagXmlWriter
   {
     private bool useArrayEncoding;
     private string itemName;
@@ -36,7 +36,7 @@ namespace Devart.Data.Magento
       this.e();
     }
 
-    protected override string FormatElement(SoapWriter.XmlElementInfo element, IParameterCollection context)
+    protected override string RenderValueElement(TagXmlWriter.ElementValue element, IParameterCollection context)
     {
       ColumnDefinition column = (ColumnDefinition) element.l();
       object obj = context.fm(element.k()).br3();
@@ -157,25 +157,25 @@ namespace Devart.Data.Magento
       }
     }
 
-    public override string DateTimeFormat
+    public override string GetDateTimeFormat()
     {
-      get
+
       {
         return "yyyy-MM-ddTHH:mm:ssZ";
       }
     }
 
-    public override string DateFormat
+    public override string GetDateFormat()
     {
-      get
+
       {
         return "yyyy-MM-dd";
       }
     }
 
-    public override string TimeFormat
+    public override string GetTimeFormat()
     {
-      get
+
       {
         return "HH:mm:ssz";
       }

@@ -70,12 +70,12 @@ namespace Devart.Data.Magento
           return new CountResult(0);
       }
 
-      protected override IDataRecordReader DeleteMultiple(DataReader reader)
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection reader)
       {
         int deleted = 0;
         // Rows are read until the reader is exhausted; if no rows are returned, the count is 0 and
         // no delete is attempted.
-        while (reader.boc())
+        while (reader.IsReadOnly())
         {
           if (this.g().h2(this.f(), reader))
             ++deleted;
@@ -161,7 +161,7 @@ namespace Devart.Data.Magento
       return new FakeDeletedProcedure.FakeDeletedExecutor(this.g(), procedure);
     }
 
-    private sealed class FakeDeletedExecutor : ExecutorBase
+    private sealed class FakeDeletedExecutor : DbCommandBase
     {
       private string procedureName;
       private string[] argumentNames;
@@ -188,7 +188,7 @@ namespace Devart.Data.Magento
           throw new NotSupportedException(string.Format("Stored procedure '{0}' clause is not supported.", (object) this.procedureName));
       }
 
-      public override IDataRecordReader Execute(IParameterCollection context, ExecutionContext executionContext)
+      public override IDataRecordReader Read(IParameterCollection context, FetchMode executionContext)
       {
         string lowered = this.procedureName.ToLowerInvariant();
         string key = lowered;
@@ -216,7 +216,7 @@ namespace Devart.Data.Magento
           throw new InvalidOperationException(this.procedureName);
       }
 
-      protected override void Dispose(bool disposing)
+      protected override void ReleaseResources(bool disposing)
       {
         if (!disposing)
           return;

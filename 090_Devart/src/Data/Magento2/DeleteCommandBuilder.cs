@@ -5,7 +5,7 @@ using Devart.Data.Magento;
 
 namespace Devart.Data.Magento2
 {
-  internal sealed class DeleteCommandBuilder : DeleteBuilderBase<StoreContext, MagentoEntity>
+  internal sealed class DeleteCommandBuilder : DeleteBuilderBase<StoreContext, ExpressionBase>
   {
     internal DeleteCommandBuilder(StoreContext command, SqlDelete deleteNode)
       : base(command, deleteNode)
@@ -31,14 +31,14 @@ namespace Devart.Data.Magento2
       return idParams.ToArray();
     }
 
-    private sealed class DeleteExecutor : DeleteBuilderBase<StoreContext, MagentoEntity>.TableResolver
+    private sealed class DeleteExecutor : DeleteBuilderBase<StoreContext, ExpressionBase>.TableResolver
     {
       internal DeleteExecutor(DeleteCommandBuilder owner, SqlDelete node)
         : base(owner.Command, node)
       {
       }
 
-      protected override MagentoEntity CreateResult(SqlDelete node, IParameterCollection context)
+      protected override ExpressionBase CreateResult(SqlDelete node, IParameterCollection context)
       {
         return QueryFactory.TranslateDml(Table, node, context);
       }

@@ -24,7 +24,7 @@ namespace Devart.Data.Magento2
         private string resultName;
         private string resultKind;
 
-        public EntityLink(DataContext context)
+        public EntityLink(SchemaObjectCache context)
             : base(context)
         {
             this.SetIsDefault(true);

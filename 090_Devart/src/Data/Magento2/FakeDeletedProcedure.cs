@@ -43,7 +43,7 @@ namespace Devart.Data.Magento2
 
     #endregion
 
-    private sealed class FakeDeletedExecutor : ExecutorBase
+    private sealed class FakeDeletedExecutor : DbCommandBase
     {
       StoreContext command;
       string name;
@@ -66,7 +66,7 @@ namespace Devart.Data.Magento2
         }
       }
 
-      public override IDataRecordReader Execute(IParameterCollection context, ExecutionContext executionContext)
+      public override IDataRecordReader Read(IParameterCollection context, FetchMode executionContext)
       {
         switch (name.ToLowerInvariant())
         {
@@ -83,7 +83,7 @@ namespace Devart.Data.Magento2
         throw new InvalidOperationException(name);
       }
 
-      protected override void ReleaseOwner(bool disposing)
+      protected override void ReleaseResources(bool disposing)
       {
         if (disposing)
         {

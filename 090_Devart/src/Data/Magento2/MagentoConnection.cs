@@ -232,6 +232,11 @@ namespace Devart.Data.Magento2
             return dbCatalog;
         }
 
+        protected override DbException WrapException(Exception exception)
+        {
+            return exception as DbException ?? new MagentoException(exception.Message, exception);
+        }
+
         /// <summary>
         /// No exception is treated as a lost connection here, so the base connection never
         /// reconnects because of one.

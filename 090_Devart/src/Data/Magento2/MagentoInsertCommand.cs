@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.Magento2
 {
-  internal sealed class MagentoInsertCommand : InsertCommandBase<StoreContext, MagentoEntity>
+  internal sealed class MagentoInsertCommand : InsertCommandBase<StoreContext, ExpressionBase>
   {
     internal MagentoInsertCommand(
       StoreContext context,
@@ -24,7 +24,7 @@ namespace Devart.Data.Magento2
       }
     }
 
-    private sealed class MagentoInsertExecutor : InsertCommandBase<StoreContext, MagentoEntity>.InsertStatementBase
+    private sealed class MagentoInsertExecutor : InsertCommandBase<StoreContext, ExpressionBase>.InsertStatementBase
     {
       internal MagentoInsertExecutor(
         StoreContext context,
@@ -32,7 +32,7 @@ namespace Devart.Data.Magento2
         : base (context, statement)
       { }
 
-      protected override MagentoEntity CreateResult(Devart.Data.Expressions.SqlInsert statement, Devart.Data.IParameterCollection sqlGenerator)
+      protected override ExpressionBase CreateResult(Devart.Data.Expressions.SqlInsert statement, Devart.Data.IParameterCollection sqlGenerator)
       {
         return QueryFactory.TranslateDml(Table, (Devart.Data.Expressions.SqlDmlStatement)statement, sqlGenerator);
       }
@@ -86,7 +86,7 @@ namespace Devart.Data.Magento2
         }
       }
 
-      private JToken GetResult(MagentoEntity command, Devart.Data.IParameterCollection sqlGenerator)
+      private JToken GetResult(ExpressionBase command, Devart.Data.IParameterCollection sqlGenerator)
       {
         // The main command runs first. Its result fills the "@p_" parameters that the follow-up
         // commands read, so this order must hold.
@@ -104,7 +104,7 @@ namespace Devart.Data.Magento2
             }
           }
 
-          foreach (MagentoEntity commandSelect in select.NextCommand)
+          foreach (ExpressionBase commandSelect in select.NextCommand)
             GetResult(commandSelect, sqlGenerator);
 
           // Only the main command's result is returned. Follow-up results are discarded.

@@ -13,9 +13,9 @@ namespace Devart.Data.Magento2
   /// Builds write requests for the store web service: paging parameter names, date formats, and
   /// conversion of JSON, flag and enum-list values into request text.
   /// </summary>
-  internal sealed class MagentoRequestBuilder : IRequestWriter
+  internal sealed class MagentoRequestBuilder : JsonPayloadWriter
   {
-    private PathBuilder filters;
+    private ParameterBase filters;
     private bool completeSet;
     private bool paged;
     private string pageParameter;
@@ -29,17 +29,17 @@ namespace Devart.Data.Magento2
       // request.
       this.SetPageParameter(":page");
       this.SetLimitParameter(":limit");
-      this.SetFilters(new PathBuilder());
+      this.SetFilters(new ParameterBase());
       this.SetResourceName(resourceName);
       this.SetPaged(true);
     }
 
-    public PathBuilder GetFilters()
+    public ParameterBase GetFilters()
     {
       return this.filters;
     }
 
-    private void SetFilters(PathBuilder value)
+    private void SetFilters(ParameterBase value)
     {
       this.filters = value;
     }
@@ -94,22 +94,22 @@ namespace Devart.Data.Magento2
       this.resourceName = value;
     }
 
-    public override string DateTimeFormat()
+    public override string GetDateTimeFormat()
     {
       return @"yyyy-MM-dd HH:mm:ss";
     }
 
-    public override string DateFormat()
+    public override string GetDateFormat()
     {
       return @"yyyy-MM-dd";
     }
 
-    public override string TimeFormat()
+    public override string GetTimeFormat()
     {
       return @"HH:mm:ss";
     }
 
-    protected override string FormatValue(object value, DbType dbType, ColumnMetadata column)
+    protected override string ToJsonLiteral(object value, DbType dbType, ColumnMetadata column)
     {
       if (column != null && value != null)
       {
@@ -144,7 +144,7 @@ namespace Devart.Data.Magento2
         // Boolean columns with an integer backend are sent as "0" or "1" instead of true/false.
         if (dbType == DbType.Boolean && ((ApiField) column).IntBackendType)
         {
-          var boolean = (bool) this.b(value, dbType, column);
+          var boolean = (bool) this.CoerceValue(value, dbType, column);
           if (!boolean)
             return "0";
           else
@@ -216,7 +216,7 @@ namespace Devart.Data.Magento2
           return jarray.ToString();
         }
       }
-      return base.FormatValue(value, dbType, column);
+      return base.ToJsonLiteral(value, dbType, column);
     }
     
     /// <summary>
@@ -226,14 +226,14 @@ namespace Devart.Data.Magento2
     private static string FormatAttributeValue(object value, DbType dbType, ColumnMetadata column)
     {
       MagentoRequestBuilder builder = new MagentoRequestBuilder("");
-      return builder.FormatValue(value, dbType, column);
+      return builder.ToJsonLiteral(value, dbType, column);
     }
 
     /// <summary>
     /// New JSON array and object columns start as empty JSON containers rather than the base
     /// default.
     /// </summary>
-    protected override object CreateDefaultValue(ColumnMetadata column)
+    protected override object GetDefaultValue(ColumnMetadata column)
     {
       if (column != null)
       {
@@ -242,14 +242,14 @@ namespace Devart.Data.Magento2
         if (column.NativeType == 9)
           return new JObject();
       }
-      return base.CreateDefaultValue(column);
+      return base.GetDefaultValue(column);
     }
 
     /// <summary>
     /// Collects custom attribute values and writes them as a "custom_attributes" array of
     /// attribute_code/value objects.
     /// </summary>
-    internal class CustomAttributesBuilder : IRequestWriter.IAttributeGroup
+    internal class CustomAttributesBuilder : JsonPayloadWriter.DeferredPlaceholder
     {
       internal const string CustomAttributesKey = "custom_attributes";
       
@@ -259,7 +259,7 @@ namespace Devart.Data.Magento2
       public CustomAttributesBuilder(bool includeNulls)
         : base(-1)
       {
-        base.bof("custom_attributes");
+        base.QuotedName = "custom_attributes";
         this.includeNulls = includeNulls;
         this.SetAttributes(new Dictionary<SqlNode, ApiField>());
       }
@@ -277,7 +277,7 @@ namespace Devart.Data.Magento2
       /// <summary>
       /// Returns null when no attribute produced an entry, so the caller can leave the key out.
       /// </summary>
-      public override string BuildJson(IParameterCollection parameters)
+      public override string ResolveDeferred(IParameterCollection parameters)
       {
         JArray jarray = new JArray();
         foreach (KeyValuePair<SqlNode, ApiField> keyValuePair in this.GetAttributes())

@@ -11,7 +11,7 @@ namespace Devart.Data.Magento2
 	/// <summary>
 	/// Provides the schema information (tables, columns and relations) for the Magento 2 REST API entities.
 	/// </summary>
-	internal sealed class MagentoSchema : DataContext
+	internal sealed class MagentoSchema : SchemaObjectCache
 	{
 		private MagentoConnection connection;
 		private MagentoConnectionSettings settings;
@@ -22,7 +22,7 @@ namespace Devart.Data.Magento2
 			this.connection = connection;
 		}
 
-		protected override EntityDefinition CreateEntity()
+		protected override EntityDefinition CreateDefinition()
 		{
 			return new EntityLink(this);
 		}
@@ -72,7 +72,7 @@ namespace Devart.Data.Magento2
 		/// changes the table's insert/update/delete flags. Table names here must match the case
 		/// labels in BuildEntity, which throws for any name it does not know.
 		/// </summary>
-		protected override void DefineEntities()
+		protected override void PopulateObjects()
 		{
 			EntityLink table;
 
@@ -235,7 +235,7 @@ namespace Devart.Data.Magento2
 		/// and the cast to EntityLink relies on CreateEntity always producing one. Any name without
 		/// a case throws NotSupportedException.
 		/// </summary>
-		protected override void BuildEntity(EntityDefinition tables)
+		protected override void PopulateObject(EntityDefinition tables)
 		{
 			switch (tables.Name())
 			{

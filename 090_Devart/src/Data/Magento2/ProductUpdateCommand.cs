@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.Magento2
 {
-  internal sealed class ProductUpdateCommand : UpdateCommand2<StoreContext, MagentoEntity>
+  internal sealed class ProductUpdateCommand : UpdateCommand2<StoreContext, ExpressionBase>
   {
     internal ProductUpdateCommand(StoreContext provider, SqlUpdate update) : base(provider, update) {
     }
@@ -40,12 +40,12 @@ namespace Devart.Data.Magento2
       return (field.bps() || field.bp0() || field.RequiredForUpdate);
     }
 
-    private sealed class ProductUpdateExecutor : UpdateCommand2<StoreContext, MagentoEntity>.KeyFilterBase
+    private sealed class ProductUpdateExecutor : UpdateCommand2<StoreContext, ExpressionBase>.KeyFilterBase
     {
       internal ProductUpdateExecutor(ProductUpdateCommand command, SqlUpdate statement) : base(command.g(), statement) {
       }
 
-      protected override MagentoEntity CreateResult(SqlUpdate statement, IParameterCollection context) {
+      protected override ExpressionBase CreateResult(SqlUpdate statement, IParameterCollection context) {
         return QueryFactory.TranslateDml(d(), statement, context);
       }
 
@@ -91,9 +91,9 @@ namespace Devart.Data.Magento2
       /// A row whose target is missing is skipped; the affected count is the number of JSON items
       /// collected, so an array reply adds one per element.
       /// </summary>
-      protected override IDataRecordReader ExecuteBatch(DataReader reader) {
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection reader) {
         var array = new JArray();
-        while (reader.boc()) {
+        while (reader.IsReadOnly()) {
           try {
             JToken jToken = ExecuteRequest(f(), reader);
             if (d().Name == "ProductDownloadableLinks" || d().Name == "ProductDownloadableLinkSamples" || d().Name == "TaxClasses" 
@@ -125,7 +125,7 @@ namespace Devart.Data.Magento2
         return new MutationResult(array.Count);
       }
 
-      private JToken ExecuteRequest(MagentoEntity entity, IParameterCollection context) {
+      private JToken ExecuteRequest(ExpressionBase entity, IParameterCollection context) {
         if (entity is CompositeRequest) {
           var composite = (CompositeRequest)entity;
           var jToken = ExecuteRequest(composite.a(), context);

@@ -6,20 +6,20 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Magento2 {
 	internal static class QueryFactory {
-		internal static MagentoEntity TranslateSelect(ISchemaProvider table, SqlSelect execQuery, IParameterCollection context) {
+		internal static ExpressionBase TranslateSelect(ISchemaProvider table, SqlSelect execQuery, IParameterCollection context) {
 			RequestTranslator serializer = new RequestTranslator(table, context);
 			serializer.BuildSelect(execQuery);
 			return serializer.TakeResult();
 		}
 
-		internal static MagentoEntity TranslateDml(ISchemaProvider table, SqlDmlStatement execQuery, IParameterCollection context) {
+		internal static ExpressionBase TranslateDml(ISchemaProvider table, SqlDmlStatement execQuery, IParameterCollection context) {
 			RequestTranslator serializer = new RequestTranslator(table, context);
 			serializer.BuildDml(execQuery);
 			return serializer.TakeResult();
 		}
 
 		private sealed class RequestTranslator {
-			private MagentoEntity result;
+			private ExpressionBase result;
 			private IParameterCollection connection;
 			private EntityLink index;
 			private List<FilterCondition> conditions = new List<FilterCondition>();
@@ -68,7 +68,7 @@ namespace Devart.Data.Magento2 {
 				this.connection = connection;
 			}
 
-			internal MagentoEntity TakeResult() {
+			internal ExpressionBase TakeResult() {
 				return result;
 			}
 
@@ -152,7 +152,7 @@ namespace Devart.Data.Magento2 {
 					// the result path column carries the key into the child call, and the other
 					// non-key columns are conditional.
 					if (result != null) {
-						CompositeRequest mb = new CompositeRequest(result, (MagentoEntity)path);
+						CompositeRequest mb = new CompositeRequest(result, (ExpressionBase)path);
 						mb.SetKeys(new string[] { item.Value.GetResultPath() });
 						mb.SetConditionalKeys(index.Fields.Where(c => c.Name != item.Value.GetResultPath() && !dict_pp_keys.Values.Select(v => v.Key).Any(k => k == c)).Select(c => c.Name).ToArray());
 						mb.SetRecordStructure(path is ParameterCondition);
@@ -354,7 +354,7 @@ namespace Devart.Data.Magento2 {
 				// A table with a next-link name is fetched per parent record: the parent chain
 				// built above feeds the final request.
 				if (!string.IsNullOrEmpty(index.GetNextLinkName())) {
-					CompositeRequest mb = new CompositeRequest(result, (MagentoEntity)homepath);
+					CompositeRequest mb = new CompositeRequest(result, (ExpressionBase)homepath);
 					mb.SetKeys(new string[] { index.GetResultPath() });
 					mb.SetConditionalKeys(index.Fields.Where(c => c.Name != index.GetResultPath() && !dict_pp_keys.Values.Select(v => v.Key).Any(k => k == c)).Select(c => c.Name).ToArray());
 					mb.SetRecordStructure(accessKeyOnly);
@@ -532,7 +532,7 @@ namespace Devart.Data.Magento2 {
 				result = me;
 			}
 
-			private void SetSchemaValues(EntityLink index, IRequestWriter me, IEnumerable<KeyValuePair<ApiField, SqlNode>> column_values, bool allowDoubleQuotation = false) {
+			private void SetSchemaValues(EntityLink index, JsonPayloadWriter me, IEnumerable<KeyValuePair<ApiField, SqlNode>> column_values, bool allowDoubleQuotation = false) {
 				me.BeginObject();
 				if (!string.IsNullOrEmpty(index.GetResultName())) {
 					me.WriteName(index.GetResultName());
@@ -543,7 +543,7 @@ namespace Devart.Data.Magento2 {
 				// most two levels of nested objects. The "custom_attributes" group is written as
 				// an attribute list instead.
 				foreach (IGrouping<string, KeyValuePair<ApiField, SqlNode>> customAttributesGroup in column_values.GroupBy(OrderAttributesByName).OrderBy(OrderAttributesByName2)) {
-					IRequestWriter me_subrecord = me;
+					JsonPayloadWriter me_subrecord = me;
 					if (!string.IsNullOrEmpty(customAttributesGroup.Key) && customAttributesGroup.Count() > 0) {
 						if (customAttributesGroup.Key == "custom_attributes") {
 							MagentoRequestBuilder.CustomAttributesBuilder attrs = new MagentoRequestBuilder.CustomAttributesBuilder(allowDoubleQuotation);
@@ -559,7 +559,7 @@ namespace Devart.Data.Magento2 {
 					}
 
 					foreach (IGrouping<string, KeyValuePair<ApiField, SqlNode>> grp_attr_cat in customAttributesGroup.GroupBy(OrderAttributesByName1).OrderBy(OrderAttributesByName2)) {
-						IRequestWriter me_subrecord1 = me_subrecord;
+						JsonPayloadWriter me_subrecord1 = me_subrecord;
 						if (!string.IsNullOrEmpty(grp_attr_cat.Key) && grp_attr_cat.Count() > 0) {
 							me_subrecord1 = new MagentoRequestBuilder("");
 							me_subrecord1.BeginObject();

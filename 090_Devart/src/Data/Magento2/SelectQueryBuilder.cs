@@ -4,7 +4,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Magento2
 {
-  internal sealed class SelectQueryBuilder : TempTableReaderBase<StoreContext, MagentoEntity>
+  internal sealed class SelectQueryBuilder : TempTableReaderBase<StoreContext, ExpressionBase>
   {
     internal SelectQueryBuilder(StoreContext command, SqlUnion batchSelect, bool streamingMode)
       : base(command, batchSelect, streamingMode, (IColumnCollection)null)
@@ -47,7 +47,7 @@ namespace Devart.Data.Magento2
       return new SelectExecutor(this, node);
     }
 
-    protected override RecordReaderBase CreateItem(StoreContext command, ISchemaProvider table, ParameterCollection values, MagentoEntity entity, IParameterCollection queryNode)
+    protected override RecordReaderBase CreateDefaultReader(StoreContext command, ISchemaProvider table, ColumnInfoCollection values, ExpressionBase entity, IParameterCollection queryNode)
     {
       MagentoRequestBuilder input = (MagentoRequestBuilder)entity;
 
@@ -82,18 +82,18 @@ namespace Devart.Data.Magento2
         return new MagentoPagedReader(command, table, values, input, queryNode);
     }
 
-    private sealed class SelectExecutor : TempTableReaderBase<StoreContext, MagentoEntity>.SelectSourceBase
+    private sealed class SelectExecutor : TempTableReaderBase<StoreContext, ExpressionBase>.SelectSourceBase
     {
-      private TempTableReaderBase<StoreContext, MagentoEntity> owner;
-      private MagentoEntity entity;
+      private TempTableReaderBase<StoreContext, ExpressionBase> owner;
+      private ExpressionBase entity;
 
-      internal SelectExecutor(TempTableReaderBase<StoreContext, MagentoEntity> owner, SqlSelect select)
+      internal SelectExecutor(TempTableReaderBase<StoreContext, ExpressionBase> owner, SqlSelect select)
         : base(owner.Command, select)
       {
         this.owner = owner;
       }
 
-      protected override MagentoEntity CreateResult(SqlSelect select, IParameterCollection context)
+      protected override ExpressionBase CreateResult(SqlSelect select, IParameterCollection context)
       {
         this.entity = QueryFactory.TranslateSelect(Table, select, context);
         return this.entity;
@@ -101,7 +101,7 @@ namespace Devart.Data.Magento2
 
       protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
-        return owner.CreateItem(Command, Table, Parameters, entity, context);
+        return owner.CreateReader(GetConnection(), TargetTable, ResultMapping, entity, context);
       }
     }
   }
