@@ -8,7 +8,7 @@ namespace Devart.Data.Magento
 	/// <summary>
 	/// Represents a parameter to a <see cref="MagentoCommand"/>, and optionally, its mapping to <see cref="DataSet"/> columns.
 	/// </summary>
-	public sealed class MagentoParameter : SqlShimParameter
+	internal sealed class MagentoParameter : DbParameterBase
 	{
 		#region Constructors
 

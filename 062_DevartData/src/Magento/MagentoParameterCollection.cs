@@ -7,7 +7,7 @@ namespace Devart.Data.Magento
 	/// <summary>
 	/// Represents a collection of MagentoParameter objects that are associated with a <see cref="MagentoCommand"/> and their respective mappings to columns in a DataSet.
 	/// </summary>
-	public sealed class MagentoParameterCollection : SqlShimParameterCollection<MagentoParameter>
+	internal sealed class MagentoParameterCollection : ParameterCollection3<MagentoParameter>
 	{
 		/// <summary>
 		/// The parent command is fixed at construction.

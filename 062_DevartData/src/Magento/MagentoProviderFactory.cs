@@ -3,7 +3,7 @@ namespace Devart.Data.Magento
 	using System;
 	using System.Data.Common;
 
-	public class MagentoProviderFactory : SqlShimProviderFactory
+	internal class MagentoProviderFactory : EntityServiceProviderFactory
 	{
       public override DbConnection CreateConnection()
       {
@@ -37,7 +37,7 @@ namespace Devart.Data.Magento
       protected override object GetService(Type serviceType)
       {
         if (entityService == null)
-          entityService = GetEntityService("Magento", "1.0.0.0");
+          entityService = GetEntityServices("Magento", "1.0.0.0");
         return entityService;
       }
 

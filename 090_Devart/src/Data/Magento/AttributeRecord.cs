@@ -7,7 +7,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Magento
 {
-  internal class AttributeRecord : XmlResponseHelper
+  internal class AttributeRecord : MagentoDataReader2
   {
     internal AttributeRecord(IDataCommand conn, ISchemaProvider table, ColumnInfoCollection fields, IParameterCollection context)
       : base(conn, table, fields, null, context)
@@ -18,7 +18,7 @@ namespace Devart.Data.Magento
     /// for each distinct attribute id. It emits one row per set and attribute pair, tagged with
     /// that set's set_id.
     /// </summary>
-    protected override bool LoadAttributes()
+    protected override bool LoadDocument()
     {
       List<XElement> enumerator = new List<XElement>();
       Dictionary<string, List<string>> setAttributes = new Dictionary<string, List<string>>();

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace Devart.Data.Magento
 {
-  internal sealed class EntityColumn : PersistableBase
+  internal sealed class EntityColumn : ColumnDefinition
   {
     private string elementName;
     private string parentName;
@@ -53,18 +53,18 @@ namespace Devart.Data.Magento
 
     /// <summary>
     /// Nulls are written as empty strings, since BinaryWriter cannot write a null string. The write
-    /// order must match Deserialize.
+    /// order must match Read.
     /// </summary>
-    public override void Serialize(BinaryWriter writer)
+    public override void Write(BinaryWriter writer)
     {
-      base.Serialize(writer);
+      base.Write(writer);
       writer.Write(this.ElementName() == null ? String.Empty : this.ElementName());
       writer.Write(this.ParentName() == null ? String.Empty : this.ParentName());
     }
 
-    public override void Deserialize(BinaryReader reader)
+    public override void Read(BinaryReader reader)
     {
-      base.Deserialize(reader);
+      base.Read(reader);
       this.SetElementName(reader.ReadString());
       this.SetParentName(reader.ReadString());
     }    

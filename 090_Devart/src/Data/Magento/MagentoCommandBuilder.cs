@@ -114,23 +114,23 @@ namespace Devart.Data.Magento
     /// <summary>
     /// Stored as an array and shown as a semicolon-joined string, so "a;b" reads back as "a;b".
     /// </summary>
-    public override string ExcludedTables
+    public string ExcludedTables
     {
       get
       {
-        if (this.ddg == null)
+        if (this.schemaPartNames == null)
           return string.Empty;
-        return string.Join(";", this.ddg);
+        return string.Join(";", this.schemaPartNames);
       }
       set
       {
         // Setting the same text again returns early and avoids a needless schema refresh.
         if (this.ExcludedTables == value)
           return;
-        if (StringHelper.g(value))
-          this.ddg = (string[]) null;
+        if (string.IsNullOrEmpty(value))
+          this.schemaPartNames = (string[]) null;
         else
-          this.ddg = StringHelper.a(value, (char[]) null);
+          this.schemaPartNames = ConnectionHelper.Split(value, (char[]) null);
         // The cached schema must be rebuilt so commands generated later honour the new exclusion
         // list.
         this.RefreshSchema();

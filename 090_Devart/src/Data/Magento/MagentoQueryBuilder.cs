@@ -89,8 +89,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -136,8 +136,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -206,8 +206,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -246,8 +246,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -291,8 +291,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -327,8 +327,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -394,8 +394,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -444,8 +444,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -490,8 +490,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -537,8 +537,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -604,8 +604,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -650,8 +650,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -698,8 +698,8 @@ namespace Devart.Data.Magento
 						MagentoCommandSource source;
 						if (condition != null)
 						{
-							MagentoLookupCommand lookup;
-							lookup = new MagentoLookupCommand();
+							RowBuffer lookup;
+							lookup = new RowBuffer();
 							this.WriteLookup(lookup, condition);
 							source = lookup;
 						}
@@ -1003,7 +1003,7 @@ namespace Devart.Data.Magento
 						// customer_id must be inserted. It feeds both the TypeInfo lookup and the
 						// customerId element.
 						KeyValuePair<EntityColumn, string> keyValuePair8 = list.First(IsCustomerIdPair);
-						writer.TypeInfo = new MagentoLookupCommand();
+						writer.TypeInfo = new RowBuffer();
 						writer.TypeInfo.a();
 						writer.TypeInfo.bm8(this.context.IndexOf(keyValuePair8.Value), keyValuePair8.Key, null);
 						writer.c("customerId", "");
@@ -1108,7 +1108,7 @@ namespace Devart.Data.Magento
 				// WHERE pairs come first, so a bps() column named in the WHERE clause is picked
 				// before the same column in SET. First throws when no pair has bps() set.
 				keyValuePair = list.First(IsKeyPair);
-				writer.TypeInfo = new MagentoLookupCommand();
+				writer.TypeInfo = new RowBuffer();
 				writer.TypeInfo.a();
 				writer.TypeInfo.bm8(this.context.IndexOf(keyValuePair.Value), keyValuePair.Key, null);
 				string text = this.table.Name();
@@ -1385,7 +1385,7 @@ namespace Devart.Data.Magento
 			/// <summary>
 			/// Binds the pair's parameter by its context index, with no fallback value.
 			/// </summary>
-			private void WriteParameter(SoapWriterBase writer, KeyValuePair<EntityColumn, string> pair)
+			private void WriteParameter(TagXmlWriter writer, KeyValuePair<EntityColumn, string> pair)
 			{
 				writer.bm8(this.context.IndexOf(pair.Value), pair.Key, null);
 			}
@@ -1395,7 +1395,7 @@ namespace Devart.Data.Magento
 			/// gives one key per item. Parameters are bound by context index, and constants are
 			/// embedded as given.
 			/// </summary>
-			private void WriteLookup(MagentoLookupCommand lookup, FilterCondition condition)
+			private void WriteLookup(RowBuffer lookup, FilterCondition condition)
 			{
 				EntityColumn column = (EntityColumn)this.table.GetField(condition.Column);
 				foreach (SqlNode current in condition.Values)

@@ -562,7 +562,7 @@ namespace Devart.Data.Magento
           case "page_layout":
             column.NativeType = (int)MagentoNativeType.Enum;
             column.IsEnum = true;
-            column.Options = new ColumnOption[] {
+            column.Options = new NamedValue[] {
               CreateOption("None", "", true),
               CreateOption("Empty", "empty", false),
               CreateOption("OneColumn", "one_column", false),
@@ -585,7 +585,7 @@ namespace Devart.Data.Magento
           case "type":
             column.NativeType = (int)MagentoNativeType.Enum;
             column.IsEnum = true;
-            column.Options = new ColumnOption[] {
+            column.Options = new NamedValue[] {
               CreateOption("Simple", "simple", true),
               CreateOption("Grouped", "grouped", false),
               CreateOption("Configurable", "configurable", false),
@@ -599,7 +599,7 @@ namespace Devart.Data.Magento
             column.IsEnum = true;
             // Status values are the service's numeric codes kept as strings. "1" means enabled and
             // "2" means disabled.
-            column.Options = new ColumnOption[] {
+            column.Options = new NamedValue[] {
               CreateOption("Enabled", "1", true),
               CreateOption("Disabled", "2", false)
             };
@@ -608,7 +608,7 @@ namespace Devart.Data.Magento
             column.NativeType = (int)MagentoNativeType.Enum;
             column.IsEnum = true;
             // "4" is the default visibility and means shown in both catalog and search.
-            column.Options = new ColumnOption[] {
+            column.Options = new NamedValue[] {
               CreateOption("Not Visible Individually", "1", false),
               CreateOption("Catalog", "2", false),
               CreateOption("Search", "3", false),
@@ -625,7 +625,7 @@ namespace Devart.Data.Magento
         // Carrier codes are short, so the column is sized to 30 rather than the default string
         // size.
         column.Size = 30;
-        column.Options = new ColumnOption[] {
+        column.Options = new NamedValue[] {
           CreateOption("Custom", "custom", true),
           CreateOption("DHL", "dhl", false),
           CreateOption("Federal Express", "fedex", false),
@@ -638,8 +638,8 @@ namespace Devart.Data.Magento
       return false;
     }
 
-    private static ColumnOption[] CreateDesignOptions() {
-      return new ColumnOption[] {
+    private static NamedValue[] CreateDesignOptions() {
+      return new NamedValue[] {
         CreateOption("base/default", "base/default", true),
         CreateOption("default/blank", "default/blank", false),
         CreateOption("default/default", "default/default", false),
@@ -649,14 +649,14 @@ namespace Devart.Data.Magento
       };
     }
 
-    private static ColumnOption CreateOption(string name, string value, bool isDefault) {
-      ColumnOption option = new ColumnOption();
+    private static NamedValue CreateOption(string name, string value, bool isDefault) {
+      NamedValue option = new NamedValue();
       option.Name = name;
       option.Value = value;
       // IsDefault is only ever set to true, never cleared, so a new option relies on its initial
       // value.
       if (isDefault)
-        option.IsDefault = true;
+        option.Flag = true;
       return option;
     }
 
@@ -665,7 +665,7 @@ namespace Devart.Data.Magento
     /// Countries gives "SalesOrders_Shipping_Countries". The infix keeps two links to the same
     /// parent distinct.
     /// </summary>
-    private void AddParentRelation(SchemaEntity entity, string parentTable, string infix, string column, string parentColumn) {
+    private void AddParentRelation(EntityDefinition entity, string parentTable, string infix, string column, string parentColumn) {
       // The parent table must already be known to FindTable when this runs.
       ISchemaProvider parent = FindTable(parentTable);
       EntityRelation relation = entity.AddConstraint(string.Concat(entity.Name, infix, parent.Name));
@@ -678,14 +678,14 @@ namespace Devart.Data.Magento
     /// Links the single primary column of entity to childColumn in childTable. Single throws if the
     /// entity has zero or several primary fields.
     /// </summary>
-    private static void AddChildRelation(SchemaEntity entity, string childTable, string infix, string childColumn) {
+    private static void AddChildRelation(EntityDefinition entity, string childTable, string infix, string childColumn) {
       EntityRelation relation = entity.AddIndex(string.Concat(entity.Name, infix, childTable));
       relation.Column = entity.Fields.Single(c => c.Primary);
       relation.ReferencedTable = childTable;
       relation.ReferencedColumn = childColumn;
     }
 
-    private void AddRelations(SchemaEntity entity) {
+    private void AddRelations(EntityDefinition entity) {
       EntityRelation relation;
       // Table names are matched case-insensitively through their invariant lowercase form.
       switch (entity.Name.ToLowerInvariant()) {

@@ -12,7 +12,7 @@ namespace Devart.Data.Magento
     private bool useArrayEncoding;
     private string itemName;
     private string resultName;
-    private MagentoEntityRequest typeInfo;
+    private RowBuffer typeInfo;
 
     internal MagentoXmlWriter()
     {
@@ -145,7 +145,7 @@ namespace Devart.Data.Magento
       }
     }
 
-    public MagentoEntityRequest TypeInfo
+    public RowBuffer TypeInfo
     {
       get
       {

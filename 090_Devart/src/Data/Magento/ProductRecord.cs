@@ -7,7 +7,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Magento
 {
-  internal class ProductRecord : XmlResponseHelper
+  internal class ProductRecord : MagentoDataReader2
   {
     internal ProductRecord(IDataCommand conn, ISchemaProvider table, ColumnInfoCollection fields, MagentoXmlWriter request, IParameterCollection context)
       : base(conn, table, fields, request, context)
@@ -17,7 +17,7 @@ namespace Devart.Data.Magento
     /// Reads every element named after the request's ItemName, at any depth, into memory.
     /// totalCount accumulates across calls rather than being reset.
     /// </summary>
-    protected override IEnumerator<XElement> ReadItems(XDocument doc)
+    protected override IEnumerator<XElement> SelectElements(XDocument doc)
     {
       List<XElement> res = new List<XElement>();
       foreach (XElement el in doc.Descendants(XName.Get(request.ItemName)))

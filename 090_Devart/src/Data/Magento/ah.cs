@@ -15,21 +15,21 @@ namespace Devart.Data.Magento
     [global::System.ComponentModel.ToolboxItem(true)]
     [Devart.Common.Devart.Data.SqlShim1319183.LocalizedDescription("DbMonitor_Description")]
     [global::System.ComponentModel.Designer("Devart.Common.Design.DbMonitorDesigner, Devart.Data.Design")]
-    internal sealed class MagentoMonitor: Devart.Common.Devart.Data.SqlShim1319183.DbMonitorBase
+    internal sealed class MagentoMonitor: Devart.Common.Devart.Data.SqlShim1294312.PoolTracer
     {
         private static WeakReference activeMonitor;
 
         internal static MagentoMonitor GetActive()
         {
-            return (MagentoMonitor) StringHelper.GetTarget(activeMonitor);
+            return (MagentoMonitor) ConnectionHelper.GetWeakReferenceTarget(activeMonitor);
         }
 
         internal static void SetActive(MagentoMonitor monitor)
         {
-            StringHelper.SetTarget(ref activeMonitor, monitor);
+            ConnectionHelper.SetWeakReferenceTarget(ref activeMonitor, monitor);
         }
 
-        public override bool IsActive()
+        public override bool IsEnabled()
         {
             return GetActive() == this;
         }
@@ -44,16 +44,16 @@ namespace Devart.Data.Magento
             bool flag = (value == this);
             if (flag == enabled)
                 return;
-            this.SetActiveState(enabled);
+            this.SetActive(enabled);
             SetActive(enabled ? this : null);
         }
 
-        protected override string GetProductName()
+        protected override string GetDescription()
         {
             return "obleZa for Magento";
         }
 
-        protected override bool IsTraceEnabled()
+        protected override bool IsSupported()
         {
             return true;
         }
@@ -63,7 +63,7 @@ namespace Devart.Data.Magento
             base.GetParameterInfo(parameter, out name, out typeName, out direction, out value);
             // Reports the provider DbType instead of the base type name; this assumes the
             // parameter implements IParameterCollection.
-            typeName = ((IParameterCollection)parameter).DbType.ToString();
+            typeName = ((MagentoParameter)parameter).DbType.ToString();
         }
 
         /// <summary>
@@ -72,32 +72,32 @@ namespace Devart.Data.Magento
         /// </summary>
         internal static void Trace(MonitorTracePoint point, object value)
         {
-            MonitorBase.Trace(GetActive(), point, value);
+            Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.Trace(GetActive(), point, value);
         }
 
         internal static void TraceCommandDuration(MonitorTracePoint point, global::System.Data.IDbCommand command, string text, int duration)
         {
-            MonitorBase.TraceCommandDuration(GetActive(), point, command, text, duration);
+            Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.Trace(GetActive(), point, command, text, duration);
         }
 
         internal static void TraceCommand(MonitorTracePoint point, global::System.Data.IDbCommand command, string text)
         {
-            MonitorBase.TraceCommand(GetActive(), point, command, text);
+            Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.Trace(GetActive(), point, command, text);
         }
 
-        internal static void TraceError(Exception exception, TraceContext context)
+        internal static void TraceError(Exception exception, WrappedConnection context)
         {
-            MonitorBase.TraceError(GetActive(), exception, context);
+            Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.Trace(GetActive(), exception, (object)context);
         }
 
         internal static void TraceConnectionEvent(MonitorTracePoint point, MagentoConnection connection)
         {
-            MonitorBase.TraceConnectionEvent(GetActive(), point, connection);
+            Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.TraceConnection(GetActive(), point, (global::System.Data.IDbConnection)connection);
         }
 
         internal static void TraceConnection(MonitorTracePoint point, MagentoConnection connection)
         {
-            MonitorBase.TraceConnection(GetActive(), point, connection);
+            Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.Trace(GetActive(), point, (global::System.Data.IDbConnection)connection);
         }
     }
 }

@@ -684,7 +684,7 @@ namespace Devart.Data.Magento2 {
 				return false;
 			}
 
-			private static string GetOperator(BinaryOperation op, MagentoNativeType native_type) {
+			private static string GetOperator(BinaryOperation op, Magento.MagentoNativeType native_type) {
 				switch (op) {
 					case BinaryOperation.Equals:
 						return "eq";

@@ -22,7 +22,7 @@ namespace Devart.Data.Magento2
     private sealed class MagentoSelectVisitor : SqlRewriter
     {
       private IColumnCollection command;
-      private List<ColumnFilter> filters;
+      private List<ApiField> filters;
       private EntityLink entity;
       /// <summary>
       /// Set only while visiting the operand of NOT LIKE or NOT IN, and cleared right after.
@@ -40,7 +40,7 @@ namespace Devart.Data.Magento2
 
       internal MagentoSelectVisitor(IColumnCollection command) {
         this.command = command;
-        this.filters = new List<ColumnFilter>();
+        this.filters = new List<ApiField>();
         this.orLevel = -1;
         this.level = 1;
       }
