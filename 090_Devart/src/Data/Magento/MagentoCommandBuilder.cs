@@ -40,42 +40,42 @@ namespace Devart.Data.Magento
 
     public MagentoCommand GetInsertCommand()
     {
-      return (MagentoCommand) this.k();
+      return (MagentoCommand) this.GetInsertCommand();
     }
 
     public MagentoCommand GetInsertCommand(bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.f(useColumnsForParameterNames);
+      return (MagentoCommand) this.GetInsertCommand(useColumnsForParameterNames);
     }
 
     public MagentoCommand GetInsertCommand(string[] columnNames, bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.d(columnNames, useColumnsForParameterNames);
+      return (MagentoCommand) this.GetInsertCommand(columnNames, useColumnsForParameterNames);
     }
 
     public MagentoCommand GetUpdateCommand()
     {
-      return (MagentoCommand) this.m();
+      return (MagentoCommand) this.GetUpdateCommand();
     }
 
     public MagentoCommand GetUpdateCommand(bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.h(useColumnsForParameterNames);
+      return (MagentoCommand) this.GetUpdateCommand(useColumnsForParameterNames);
     }
 
     public MagentoCommand GetUpdateCommand(string[] columnNames, bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.f(columnNames, useColumnsForParameterNames);
+      return (MagentoCommand) this.GetUpdateCommand(columnNames, useColumnsForParameterNames);
     }
 
     public MagentoCommand GetDeleteCommand()
     {
-      return (MagentoCommand) this.n();
+      return (MagentoCommand) this.GetDeleteCommand();
     }
 
     public MagentoCommand GetDeleteCommand(bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.i(useColumnsForParameterNames);
+      return (MagentoCommand) this.GetDeleteCommand(useColumnsForParameterNames);
     }
 
     /// <summary>
@@ -84,19 +84,19 @@ namespace Devart.Data.Magento
     [EditorBrowsable(EditorBrowsableState.Never)]
     public MagentoCommand GetSelectCommand()
     {
-      return (MagentoCommand) this.l();
+      return (MagentoCommand) this.GetSelectCommand();
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public MagentoCommand GetSelectCommand(bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.g(useColumnsForParameterNames);
+      return (MagentoCommand) this.GetSelectCommand(useColumnsForParameterNames);
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public MagentoCommand GetDeleteCommand(string[] columnNames, bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.e(columnNames, useColumnsForParameterNames);
+      return (MagentoCommand) this.GetDeleteCommand(columnNames, useColumnsForParameterNames);
     }
 
     public string SettingsText

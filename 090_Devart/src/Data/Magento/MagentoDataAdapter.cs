@@ -152,29 +152,29 @@ namespace Devart.Data.Magento
     /// </summary>
     protected override RowUpdatingEventArgs CreateRowUpdatingEvent(DataRow dataRow, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
     {
-      return (RowUpdatingEventArgs) new MagentoRowUpdatingEventArgs(dataRow, command, statementType, tableMapping);
+      return (RowUpdatingEventArgs) new MagentoRowUpdatingArgs(dataRow, command, statementType, tableMapping);
     }
 
     protected override RowUpdatedEventArgs CreateRowUpdatedEvent(DataRow dataRow, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
     {
-      return (RowUpdatedEventArgs) new MagentoRowUpdatedEventArgs(dataRow, command, statementType, tableMapping);
+      return (RowUpdatedEventArgs) new MagentoRowUpdatedArgs(dataRow, command, statementType, tableMapping);
     }
 
     protected override void OnRowUpdating(RowUpdatingEventArgs value)
     {
       MagentoRowUpdatingEventHandler updatingEventHandler = (MagentoRowUpdatingEventHandler) this.Events[MagentoDataAdapter.EventRowUpdating];
       // Args of any other type are dropped without raising the event.
-      if (updatingEventHandler == null || !(value is MagentoRowUpdatingEventArgs))
+      if (updatingEventHandler == null || !(value is MagentoRowUpdatingArgs))
         return;
-      updatingEventHandler((object) this, (MagentoRowUpdatingEventArgs) value);
+      updatingEventHandler((object) this, (MagentoRowUpdatingArgs) value);
     }
 
     protected override void OnRowUpdated(RowUpdatedEventArgs value)
     {
       MagentoRowUpdatedEventHandler updatedEventHandler = (MagentoRowUpdatedEventHandler) this.Events[MagentoDataAdapter.EventRowUpdated];
-      if (updatedEventHandler == null || !(value is MagentoRowUpdatedEventArgs))
+      if (updatedEventHandler == null || !(value is MagentoRowUpdatedArgs))
         return;
-      updatedEventHandler((object) this, (MagentoRowUpdatedEventArgs) value);
+      updatedEventHandler((object) this, (MagentoRowUpdatedArgs) value);
     }
 
     public event MagentoRowUpdatingEventHandler RowUpdating

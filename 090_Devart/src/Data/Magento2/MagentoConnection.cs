@@ -90,11 +90,11 @@ namespace Devart.Data.Magento2
                 // retried delegate.
                 using (Stream data = this.ToStream(s))
                 {
-                    return this.Send(baseUrl + request.GetFilters().Render(parameters), request.GetMethod(), data);
+                    return this.Send(baseUrl + request.GetFilters().GetValue(parameters), request.GetMethod(), data);
                 }
             }
             else
-                return this.Send(baseUrl + request.GetFilters().Render(parameters), request.GetMethod(), null);
+                return this.Send(baseUrl + request.GetFilters().GetValue(parameters), request.GetMethod(), null);
         }
 
         public JToken ExecuteGet(MagentoRequestBuilder statement, IParameterCollection parameters)
@@ -111,7 +111,7 @@ namespace Devart.Data.Magento2
         {
             this.ExecuteWithRetry<bool>(delegate
             {
-                this.client.SendRequest(baseUrl + statement.GetFilters().Render(parameters), statement.GetMethod(), null, null, null, this.authenticator, null, null, null, null);
+                this.client.SendRequest(baseUrl + statement.GetFilters().GetValue(parameters), statement.GetMethod(), null, null, null, this.authenticator, null, null, null, null);
                 return true;
             });
         }

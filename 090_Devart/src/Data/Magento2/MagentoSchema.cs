@@ -533,32 +533,32 @@ namespace Devart.Data.Magento2
 			// Enabled is the default.
 			column = RegisterColumn(tables, "Status", "status", MagentoNativeType.Enum, 10, false);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Enabled", Value = "1", IsDefault = true },
-				new EnumOption { Label = "Disabled", Value = "2" }
+				new NamedValue { Name = "Enabled", Value = "1", Flag = true },
+				new NamedValue { Name = "Disabled", Value = "2" }
 			};
 			column = RegisterColumn(tables, "Visibility", "visibility", MagentoNativeType.Enum, 25, false);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Not Visible Individually", Value = "1" },
-				new EnumOption { Label = "Catalog", Value = "2" },
-				new EnumOption { Label = "Search", Value = "3" },
-				new EnumOption { Label = "Catalog,Search", Value = "4", IsDefault = true }
+				new NamedValue { Name = "Not Visible Individually", Value = "1" },
+				new NamedValue { Name = "Catalog", Value = "2" },
+				new NamedValue { Name = "Search", Value = "3" },
+				new NamedValue { Name = "Catalog,Search", Value = "4", Flag = true }
 			};
 			// Type stores the API code, and new products default to "simple" through both
 			// IsDefault and DefaultValue.
 			column = RegisterColumn(tables, "Type", "type_id", MagentoNativeType.Enum, 15, false);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Simple", Value = "simple", IsDefault = true },
-				new EnumOption { Label = "Grouped", Value = "grouped" },
-				new EnumOption { Label = "Configurable", Value = "configurable" },
-				new EnumOption { Label = "Virtual", Value = "virtual" },
-				new EnumOption { Label = "Bundle", Value = "bundle" },
-				new EnumOption { Label = "Downloadable", Value = "downloadable" }
+				new NamedValue { Name = "Simple", Value = "simple", Flag = true },
+				new NamedValue { Name = "Grouped", Value = "grouped" },
+				new NamedValue { Name = "Configurable", Value = "configurable" },
+				new NamedValue { Name = "Virtual", Value = "virtual" },
+				new NamedValue { Name = "Bundle", Value = "bundle" },
+				new NamedValue { Name = "Downloadable", Value = "downloadable" }
 			};
 			column.DefaultValue = "simple";
 			column.FillDdl = true;
@@ -581,11 +581,11 @@ namespace Devart.Data.Magento2
 			// overload, which always passes 100 on.
 			column = RegisterExtendedColumn(tables, "Backorders", "backorders", "extension_attributes.stock_item", MagentoNativeType.Enum, false, 35, false);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "NoBackorders", Value = "0", IsDefault = true },
-				new EnumOption { Label = "AllowQtyBelowZero", Value = "1" },
-				new EnumOption { Label = "AllowQtyBelowZeroAndNotifyCustomer", Value = "2" }
+				new NamedValue { Name = "NoBackorders", Value = "0", Flag = true },
+				new NamedValue { Name = "AllowQtyBelowZero", Value = "1" },
+				new NamedValue { Name = "AllowQtyBelowZeroAndNotifyCustomer", Value = "2" }
 			};
 			column = RegisterExtendedColumn(tables, "UseConfigBackorders", "use_config_backorders", "extension_attributes.stock_item", MagentoNativeType.Boolean, false, 100, false);
 			column = RegisterExtendedColumn(tables, "NotifyStockQuantity", "notify_stock_qty", "extension_attributes.stock_item", MagentoNativeType.Decimal, false, 100, false);
@@ -708,16 +708,16 @@ namespace Devart.Data.Magento2
 						if (!string.IsNullOrEmpty(options))
 						{
 							Newtonsoft.Json.Linq.JArray array = Newtonsoft.Json.Linq.JArray.Parse(options);
-							List<EnumOption> values = new List<EnumOption>();
+							List<NamedValue> values = new List<NamedValue>();
 							for (int i = 0;
 								i < array.Count;
 								i++)
 							{
 								string value = (string)array[i]["value"];
 								if (!string.IsNullOrEmpty(value))
-									values.Add(new EnumOption { Label = (string)array[i]["label"], Value = value, IsDefault = string.Equals((string)array[i]["value"], column.DefaultValue) });
+									values.Add(new NamedValue { Name = (string)array[i]["label"], Value = value, Flag = string.Equals((string)array[i]["value"], column.DefaultValue) });
 							}
-							column.EnumValues = values.ToArray();
+							column.Columns = values.ToArray();
 						}
 					}
 				}
@@ -794,11 +794,11 @@ namespace Devart.Data.Magento2
 			column = RegisterExtendedColumn(tables, "UseConfigMaxSaleQuantity", "use_config_max_sale_qty", "extension_attributes.stock_item", MagentoNativeType.Boolean, false, 100, false);
 			column = RegisterExtendedColumn(tables, "Backorders", "backorders", "extension_attributes.stock_item", MagentoNativeType.Enum, false, 35, false);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "NoBackorders", Value = "0", IsDefault = true },
-				new EnumOption { Label = "AllowQtyBelowZero", Value = "1" },
-				new EnumOption { Label = "AllowQtyBelowZeroAndNotifyCustomer", Value = "2" }
+				new NamedValue { Name = "NoBackorders", Value = "0", Flag = true },
+				new NamedValue { Name = "AllowQtyBelowZero", Value = "1" },
+				new NamedValue { Name = "AllowQtyBelowZeroAndNotifyCustomer", Value = "2" }
 			};
 			column = RegisterExtendedColumn(tables, "UseConfigBackorders", "use_config_backorders", "extension_attributes.stock_item", MagentoNativeType.Boolean, false, 100, false);
 			column = RegisterExtendedColumn(tables, "NotifyStockQuantity", "notify_stock_qty", "extension_attributes.stock_item", MagentoNativeType.Decimal, false, 100, false);
@@ -869,19 +869,19 @@ namespace Devart.Data.Magento2
 			column = RegisterRequiredColumn(tables, "Type", "frontend_input", MagentoNativeType.Enum, 20, false);
 			column.Nullable = true;
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Text", Value = "text", IsDefault = true },
-				new EnumOption { Label = "TextArea", Value = "textarea" },
-				new EnumOption { Label = "Date", Value = "date" },
-				new EnumOption { Label = "Boolean", Value = "boolean" },
-				new EnumOption { Label = "Select", Value = "select" },
-				new EnumOption { Label = "MultiSelect", Value = "multiselect" },
-				new EnumOption { Label = "Price", Value = "price" },
-				new EnumOption { Label = "MediaImage", Value = "media_image" },
-				new EnumOption { Label = "Image", Value = "image" },
-				new EnumOption { Label = "Tax", Value = "weee" },
-				new EnumOption { Label = "Gallery", Value = "gallery" }
+				new NamedValue { Name = "Text", Value = "text", Flag = true },
+				new NamedValue { Name = "TextArea", Value = "textarea" },
+				new NamedValue { Name = "Date", Value = "date" },
+				new NamedValue { Name = "Boolean", Value = "boolean" },
+				new NamedValue { Name = "Select", Value = "select" },
+				new NamedValue { Name = "MultiSelect", Value = "multiselect" },
+				new NamedValue { Name = "Price", Value = "price" },
+				new NamedValue { Name = "MediaImage", Value = "media_image" },
+				new NamedValue { Name = "Image", Value = "image" },
+				new NamedValue { Name = "Tax", Value = "weee" },
+				new NamedValue { Name = "Gallery", Value = "gallery" }
 			};
 			column = RegisterColumn(tables, "AttributeCode", "attribute_code", MagentoNativeType.String, 100);
 			column.RequiredForUpdate = true;
@@ -943,19 +943,19 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "DefaultLabel", "default_frontend_label", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "Type", "frontend_input", MagentoNativeType.Enum, 20);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Text", Value = "text", IsDefault = true },
-				new EnumOption { Label = "TextArea", Value = "textarea" },
-				new EnumOption { Label = "Date", Value = "date" },
-				new EnumOption { Label = "Boolean", Value = "boolean" },
-				new EnumOption { Label = "Select", Value = "select" },
-				new EnumOption { Label = "MultiSelect", Value = "multiselect" },
-				new EnumOption { Label = "Price", Value = "price" },
-				new EnumOption { Label = "MediaImage", Value = "media_image" },
-				new EnumOption { Label = "Image", Value = "image" },
-				new EnumOption { Label = "Tax", Value = "weee" },
-				new EnumOption { Label = "Gallery", Value = "gallery" }
+				new NamedValue { Name = "Text", Value = "text", Flag = true },
+				new NamedValue { Name = "TextArea", Value = "textarea" },
+				new NamedValue { Name = "Date", Value = "date" },
+				new NamedValue { Name = "Boolean", Value = "boolean" },
+				new NamedValue { Name = "Select", Value = "select" },
+				new NamedValue { Name = "MultiSelect", Value = "multiselect" },
+				new NamedValue { Name = "Price", Value = "price" },
+				new NamedValue { Name = "MediaImage", Value = "media_image" },
+				new NamedValue { Name = "Image", Value = "image" },
+				new NamedValue { Name = "Tax", Value = "weee" },
+				new NamedValue { Name = "Gallery", Value = "gallery" }
 			};
 			column = RegisterColumn(tables, "AttributeCode", "attribute_code", MagentoNativeType.String, 100);
 			column.IsUnique = true;
@@ -1030,12 +1030,12 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "ImageType", "type", "content", MagentoNativeType.Enum, false, 20);
 			column.Required = true;
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "jpg", Value = "image/jpg", IsDefault = true },
-				new EnumOption { Label = "jpeg", Value = "image/jpeg" },
-				new EnumOption { Label = "gif", Value = "image/gif" },
-				new EnumOption { Label = "png", Value = "image/png" }
+				new NamedValue { Name = "jpg", Value = "image/jpg", Flag = true },
+				new NamedValue { Name = "jpeg", Value = "image/jpeg" },
+				new NamedValue { Name = "gif", Value = "image/gif" },
+				new NamedValue { Name = "png", Value = "image/png" }
 			};
 			// ImageContent is the base64EncodedData field. The int.MaxValue size is ignored
 			// because Binary is not a string type.
@@ -1115,19 +1115,19 @@ namespace Devart.Data.Magento2
 			// carry the matching location.
 			column = RegisterRequiredColumn(tables, "LinkType", "link_type", MagentoNativeType.Enum, 10);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Url", Value = "url", IsDefault = true },
-				new EnumOption { Label = "File", Value = "file" }
+				new NamedValue { Name = "Url", Value = "url", Flag = true },
+				new NamedValue { Name = "File", Value = "file" }
 			};
 			column = RegisterColumn(tables, "LinkUrl", "link_url", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "LinkFile", "link_file", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "SampleType", "sample_type", MagentoNativeType.Enum, 10);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Url", Value = "url", IsDefault = true },
-				new EnumOption { Label = "File", Value = "file" }
+				new NamedValue { Name = "Url", Value = "url", Flag = true },
+				new NamedValue { Name = "File", Value = "file" }
 			};
 			column = RegisterColumn(tables, "SampleUrl", "sample_url", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "SampleFile", "sample_file", MagentoNativeType.String, 100);
@@ -1159,10 +1159,10 @@ namespace Devart.Data.Magento2
 			column.FillDdl = true;
 			column = RegisterRequiredColumn(tables, "SampleType", "sample_type", MagentoNativeType.Enum, 10);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Url", Value = "url", IsDefault = true },
-				new EnumOption { Label = "File", Value = "file" }
+				new NamedValue { Name = "Url", Value = "url", Flag = true },
+				new NamedValue { Name = "File", Value = "file" }
 			};
 			column = RegisterColumn(tables, "SampleUrl", "sample_url", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "SampleFile", "sample_file", MagentoNativeType.String, 100);
@@ -1206,19 +1206,19 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "Status", "status", MagentoNativeType.Enum, 10);
 			column.IdentityColumn = false;
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Enabled", Value = "1", IsDefault = true },
-				new EnumOption { Label = "Disabled", Value = "2" }
+				new NamedValue { Name = "Enabled", Value = "1", Flag = true },
+				new NamedValue { Name = "Disabled", Value = "2" }
 			};
 			column = RegisterColumn(tables, "Visibility", "visibility", MagentoNativeType.Enum, 25);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Not Visible Individually", Value = "1" },
-				new EnumOption { Label = "Catalog", Value = "2" },
-				new EnumOption { Label = "Search", Value = "3" },
-				new EnumOption { Label = "Catalog,Search", Value = "4", IsDefault = true }
+				new NamedValue { Name = "Not Visible Individually", Value = "1" },
+				new NamedValue { Name = "Catalog", Value = "2" },
+				new NamedValue { Name = "Search", Value = "3" },
+				new NamedValue { Name = "Catalog,Search", Value = "4", Flag = true }
 			};
 			column = RegisterNotWritableColumn(tables, "created_at", "created_at", MagentoNativeType.DateTime, 100);
 			column.IdentityColumn = false;
@@ -2139,13 +2139,13 @@ namespace Devart.Data.Magento2
 			// CarrierCode stores the API code ("custom", "dhl" and so on); custom is the default.
 			column = RegisterRequiredColumn(tables, "CarrierCode", "carrier_code", MagentoNativeType.Enum, 30);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Custom", Value = "custom", IsDefault = true },
-				new EnumOption { Label = "DHL", Value = "dhl" },
-				new EnumOption { Label = "Federal Express", Value = "fedex" },
-				new EnumOption { Label = "United Parcel Service", Value = "ups" },
-				new EnumOption { Label = "United States Postal Service", Value = "usps" }
+				new NamedValue { Name = "Custom", Value = "custom", Flag = true },
+				new NamedValue { Name = "DHL", Value = "dhl" },
+				new NamedValue { Name = "Federal Express", Value = "fedex" },
+				new NamedValue { Name = "United Parcel Service", Value = "ups" },
+				new NamedValue { Name = "United States Postal Service", Value = "usps" }
 			};
 			column.IdentityColumn = false;
 			column = RegisterRequiredColumn(tables, "TrackNumber", "track_number", MagentoNativeType.String);
@@ -2210,11 +2210,11 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "DateOfBirth", "dob", MagentoNativeType.Date);
 			column = RegisterColumn(tables, "Gender", "gender", MagentoNativeType.Enum, 15);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "Male", Value = "1" },
-				new EnumOption { Label = "Female", Value = "2" },
-				new EnumOption { Label = "Not Specified", Value = "3", IsDefault = true }
+				new NamedValue { Name = "Male", Value = "1" },
+				new NamedValue { Name = "Female", Value = "2" },
+				new NamedValue { Name = "Not Specified", Value = "3", Flag = true }
 			};
 			// The default is the label "Not Specified", while the stored option value is "3".
 			column.DefaultValue = "Not Specified";
@@ -2400,20 +2400,20 @@ namespace Devart.Data.Magento2
 			column.ArrayObject = "11";
 			column = RegisterColumn(tables, "CouponType", "coupon_type", MagentoNativeType.Enum, 40);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "NoCoupon", Value = "NO_COUPON", IsDefault = true },
-				new EnumOption { Label = "SpecificCoupon", Value = "SPECIFIC_COUPON" }
+				new NamedValue { Name = "NoCoupon", Value = "NO_COUPON", Flag = true },
+				new NamedValue { Name = "SpecificCoupon", Value = "SPECIFIC_COUPON" }
 			};
 			column = RegisterColumn(tables, "UseAutoGeneration", "use_auto_generation", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "SimpleAction", "simple_action", MagentoNativeType.Enum, 40);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "PercentOfProductPriceDiscount", Value = "by_percent", IsDefault = true },
-				new EnumOption { Label = "FixedAmountDiscount", Value = "by_fixed" },
-				new EnumOption { Label = "FixedAmountDiscountForCart", Value = "cart_fixed" },
-				new EnumOption { Label = "BuyXGetYFree", Value = "buy_x_get_y" }
+				new NamedValue { Name = "PercentOfProductPriceDiscount", Value = "by_percent", Flag = true },
+				new NamedValue { Name = "FixedAmountDiscount", Value = "by_fixed" },
+				new NamedValue { Name = "FixedAmountDiscountForCart", Value = "cart_fixed" },
+				new NamedValue { Name = "BuyXGetYFree", Value = "buy_x_get_y" }
 			};
 			column = RegisterColumn(tables, "DiscountAmount", "discount_amount", MagentoNativeType.Decimal);
 			column = RegisterColumn(tables, "DiscountQuantity", "discount_qty", MagentoNativeType.Decimal);
@@ -2425,11 +2425,11 @@ namespace Devart.Data.Magento2
 			// Stores "0", "1" or "2"; no free shipping is the default.
 			column = RegisterColumn(tables, "FreeShipping", "simple_free_shipping", MagentoNativeType.Enum, 30);
 			column.CreateMetaValues = true;
-			column.EnumValues = new EnumOption[]
+			column.Columns = new NamedValue[]
 			{
-				new EnumOption { Label = "No", Value = "0", IsDefault = true },
-				new EnumOption { Label = "ForMatchingItems", Value = "1" },
-				new EnumOption { Label = "ForShipmentWithMatchingItems", Value = "2" }
+				new NamedValue { Name = "No", Value = "0", Flag = true },
+				new NamedValue { Name = "ForMatchingItems", Value = "1" },
+				new NamedValue { Name = "ForShipmentWithMatchingItems", Value = "2" }
 			};
 			column = RegisterColumn(tables, "RSS", "is_rss", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "StopRulesProcessing", "stop_rules_processing", MagentoNativeType.Boolean);

@@ -100,24 +100,24 @@ namespace Devart.Data.Magento2 {
 					else {
 						MagentoRequestBuilder me = new MagentoRequestBuilder("GET");
 						if (!string.IsNullOrEmpty(item.Value.GetParentKeyName())) {
-							me.GetFilters().RawValue(item.Value.GetParentKeyName());
-							me.GetFilters().RawValue("/");
+							me.GetFilters().AppendText(item.Value.GetParentKeyName());
+							me.GetFilters().AppendText("/");
 						}
 						foreach (KeyValuePair<int, KeyValuePair<ApiField, EntityLink>> pp_item in dict_pp_keys) {
 							// The parent's resource segment is skipped only when this parent is
 							// the named next link and is required, so its key follows the previous
 							// segment directly.
 							if (pp_item.Value.Value.Name != item.Value.GetNextLinkName() || !item.Value.GetIsRequired()) {
-								me.GetFilters().RawValue((pp_item.Value.Value.GetParentResourceName() ?? pp_item.Value.Value.GetParentFieldName()));
-								me.GetFilters().RawValue("/");
+								me.GetFilters().AppendText((pp_item.Value.Value.GetParentResourceName() ?? pp_item.Value.Value.GetParentFieldName()));
+								me.GetFilters().AppendText("/");
 							}
-							me.GetFilters().Value(pp_item.Key, null, null);
-							me.GetFilters().RawValue("/");
+							me.GetFilters().AddPlaceholder(pp_item.Key, null, null);
+							me.GetFilters().AppendText("/");
 						}
-						me.GetFilters().RawValue(item.Value.GetParentFieldName());
+						me.GetFilters().AppendText(item.Value.GetParentFieldName());
 
 						if (item.Value.GetIsSortable())
-							me.GetFilters().RawValue("/search");
+							me.GetFilters().AppendText("/search");
 
 						// A field name that already holds '?' has a query string, so the next
 						// query piece must start with '&' instead.
@@ -125,21 +125,21 @@ namespace Devart.Data.Magento2 {
 
 						bool hasAccessKeyField = item.Value.GetIsDefault() && item.Value.Fields.Any(f => ((ApiField)f).AccessKeyField);
 						if (hasAccessKeyField) {
-							me.GetFilters().RawValue(addFrom ? "?" : "&");
+							me.GetFilters().AppendText(addFrom ? "?" : "&");
 							addFrom = false;
-							me.GetFilters().RawValue("fields=");
+							me.GetFilters().AppendText("fields=");
 							if (!string.IsNullOrEmpty(item.Value.GetResourceName()))
-								me.GetFilters().RawValue(string.Format("{0}[", item.Value.GetResourceName()));
+								me.GetFilters().AppendText(string.Format("{0}[", item.Value.GetResourceName()));
 
-							me.GetFilters().RawValue(NameQuoter.EncodeUrlParts(((ApiField)item.Value.Fields.First(f => ((ApiField)f).AccessKeyField)).ApiName));
+							me.GetFilters().AppendText(NameQuoter.EncodeUrlParts(((ApiField)item.Value.Fields.First(f => ((ApiField)f).AccessKeyField)).ApiName));
 							if (!string.IsNullOrEmpty(item.Value.GetResourceName()))
-								me.GetFilters().RawValue("]");
+								me.GetFilters().AppendText("]");
 						}
 
 						//...&searchCriteria[page_size]=@p_x&searchCriteria[currentPage]=@p_y
 						if (item.Value.GetIsReadOnly()) {
 							if (hasAccessKeyField)
-								me.GetFilters().RawValue(",total_count");
+								me.GetFilters().AppendText(",total_count");
 							me.SetLimitParameter(string.Format(":{0}_limit", item.Value.Name));
 							me.SetPageParameter(string.Format(":{0}_page", item.Value.Name));
 							AddPaginationParameters(me, connection, addFrom);
@@ -169,8 +169,8 @@ namespace Devart.Data.Magento2 {
 
 				MagentoRequestBuilder homepath = new MagentoRequestBuilder("GET");
 				if (!string.IsNullOrEmpty(index.GetParentKeyName())) {
-					homepath.GetFilters().RawValue(index.GetParentKeyName());
-					homepath.GetFilters().RawValue("/");
+					homepath.GetFilters().AppendText(index.GetParentKeyName());
+					homepath.GetFilters().AppendText("/");
 				}
 
 				int counter = 0;
@@ -179,13 +179,13 @@ namespace Devart.Data.Magento2 {
 					// written. The last parent looks ahead to the queried table itself.
 					EntityLink next = counter + 1 < dict_pp_keys.Count ? dict_pp_keys.Values.ToArray()[counter + 1].Value : index;
 					if (!next.GetIsRequired()) {
-						homepath.GetFilters().RawValue((dict_pp_keys.Values.ToArray()[counter].Value.GetParentResourceName()
+						homepath.GetFilters().AppendText((dict_pp_keys.Values.ToArray()[counter].Value.GetParentResourceName()
 							                          ?? dict_pp_keys.Values.ToArray()[counter].Value.GetParentFieldName()));
-						homepath.GetFilters().RawValue("/");
+						homepath.GetFilters().AppendText("/");
 					}
-					homepath.GetFilters().Value(dict_pp_keys.Keys.ToArray()[counter], null, null);
+					homepath.GetFilters().AddPlaceholder(dict_pp_keys.Keys.ToArray()[counter], null, null);
 					if (counter < dict_pp_keys.Count - 1 || !string.IsNullOrEmpty(index.GetParentFieldName()))
-						homepath.GetFilters().RawValue("/");
+						homepath.GetFilters().AppendText("/");
 					counter++;
 				}
 
@@ -204,27 +204,27 @@ namespace Devart.Data.Magento2 {
 							accessKeyOnly = true;
 							completed = true;
 							homepath.SetCompleteSet(true);
-							homepath.GetFilters().RawValue(index.GetParentResourceName() ?? index.GetParentFieldName());
-							homepath.GetFilters().RawValue("/");
+							homepath.GetFilters().AppendText(index.GetParentResourceName() ?? index.GetParentFieldName());
+							homepath.GetFilters().AppendText("/");
 							if (condition.Values[0].Type == SqlNodeType.Parameter)
-								homepath.GetFilters().Value(connection.IndexOf(((SqlParameter)condition.Values[0]).Name), access_key_column, null);
+								homepath.GetFilters().AddPlaceholder(connection.IndexOf(((SqlParameter)condition.Values[0]).Name), access_key_column, null);
 							else
-								homepath.GetFilters().StringValue(((SqlConstant)condition.Values[0]).Value, access_key_column.GetParameterType(), access_key_column);
+								homepath.GetFilters().AppendValue(((SqlConstant)condition.Values[0]).Value, access_key_column.GetParameterType(), access_key_column);
 							break;
 						}
 					}
 				}
 
 				if (!completed) {
-					homepath.GetFilters().RawValue(index.GetParentFieldName());
+					homepath.GetFilters().AppendText(index.GetParentFieldName());
 					if (index.GetIsSortable())
-						homepath.GetFilters().RawValue("/search");
+						homepath.GetFilters().AppendText("/search");
 
 					bool flag = !index.GetParentFieldName().Contains('?');
 
 					if (!string.IsNullOrEmpty(index.GetResultKind())) {
-						homepath.GetFilters().RawValue(flag ? "?" : "&");
-						homepath.GetFilters().RawValue(string.Format("fields=items[{0}],total_count", index.GetResultKind()));
+						homepath.GetFilters().AppendText(flag ? "?" : "&");
+						homepath.GetFilters().AppendText(string.Format("fields=items[{0}],total_count", index.GetResultKind()));
 						flag = false;
 					}
 					else {
@@ -240,11 +240,11 @@ namespace Devart.Data.Magento2 {
 						// The fields= list is written only under 20 columns; with 20 or more the
 						// response has no field restriction.
 						if (columns.Count() < 20 && index.GetIsDefault()) {
-							homepath.GetFilters().RawValue(flag ? "?" : "&");
-							homepath.GetFilters().RawValue("fields=");
+							homepath.GetFilters().AppendText(flag ? "?" : "&");
+							homepath.GetFilters().AppendText("fields=");
 
 							if (!string.IsNullOrEmpty(index.GetResourceName()))
-								homepath.GetFilters().RawValue(string.Format("{0}[", index.GetResourceName()));
+								homepath.GetFilters().AppendText(string.Format("{0}[", index.GetResourceName()));
 
 							flag = false;
 
@@ -260,15 +260,15 @@ namespace Devart.Data.Magento2 {
 								}
 								properties.Add(group.Key);
 							}
-							homepath.GetFilters().RawValue(NameQuoter.EncodeUrlParts(string.Join(",", properties.ToArray())));
+							homepath.GetFilters().AppendText(NameQuoter.EncodeUrlParts(string.Join(",", properties.ToArray())));
 
 							if (!string.IsNullOrEmpty(index.GetResourceName()))
-								homepath.GetFilters().RawValue("]");
+								homepath.GetFilters().AppendText("]");
 
 							// total_count is kept in the field list for paged tables so the reader
 							// can tell when to stop fetching pages.
 							if (index.GetIsReadOnly())
-								homepath.GetFilters().RawValue(",total_count");
+								homepath.GetFilters().AppendText(",total_count");
 						}
 					}
 
@@ -291,12 +291,12 @@ namespace Devart.Data.Magento2 {
 					int order_filter_index = 0;
 					if (sqlSelect.OrderBy != null) {
 						foreach (OrderItem item in sqlSelect.OrderBy) {
-							homepath.GetFilters().RawValue(flag ? "?" : "&");
-							homepath.GetFilters().RawValue(string.Format("searchCriteria[sortOrders][{0}][field]=", order_filter_index.ToString()));
-							homepath.GetFilters().StringValue(((ApiField)index.GetField(((SqlColumn)item.Argument).Name)).ApiName, DbType.String, null);
-							homepath.GetFilters().RawValue("&");
-							homepath.GetFilters().RawValue(string.Format("searchCriteria[sortOrders][{0}][direction]=", order_filter_index.ToString()));
-							homepath.GetFilters().StringValue(item.Ascending ? "ASC" : "DESC", DbType.String, null);
+							homepath.GetFilters().AppendText(flag ? "?" : "&");
+							homepath.GetFilters().AppendText(string.Format("searchCriteria[sortOrders][{0}][field]=", order_filter_index.ToString()));
+							homepath.GetFilters().AppendValue(((ApiField)index.GetField(((SqlColumn)item.Argument).Name)).ApiName, DbType.String, null);
+							homepath.GetFilters().AppendText("&");
+							homepath.GetFilters().AppendText(string.Format("searchCriteria[sortOrders][{0}][direction]=", order_filter_index.ToString()));
+							homepath.GetFilters().AppendValue(item.Ascending ? "ASC" : "DESC", DbType.String, null);
 							flag = false;
 							order_filter_index++;
 						}
@@ -321,25 +321,25 @@ namespace Devart.Data.Magento2 {
 							// Conditions on parent keys are already in the URL path and are not
 							// repeated as search filters, but the group number still goes up.
 							if (!path_keys.ContainsKey(column)) {
-								homepath.GetFilters().RawValue(flag ? "?" : "&");
+								homepath.GetFilters().AppendText(flag ? "?" : "&");
 								flag = false;
-								homepath.GetFilters().RawValue(string.Format("searchCriteria[filter_groups][{0}][filters][{1}][field]={2}", filter_group_index.ToString(), order_filter_index.ToString(), NameQuoter.EncodeUrlParts(propname)));
-								homepath.GetFilters().RawValue("&");
-								homepath.GetFilters().RawValue(string.Format("searchCriteria[filter_groups][{0}][filters][{1}][condition_type]={2}", filter_group_index.ToString(), order_filter_index.ToString(), item.Operator));
+								homepath.GetFilters().AppendText(string.Format("searchCriteria[filter_groups][{0}][filters][{1}][field]={2}", filter_group_index.ToString(), order_filter_index.ToString(), NameQuoter.EncodeUrlParts(propname)));
+								homepath.GetFilters().AppendText("&");
+								homepath.GetFilters().AppendText(string.Format("searchCriteria[filter_groups][{0}][filters][{1}][condition_type]={2}", filter_group_index.ToString(), order_filter_index.ToString(), item.Operator));
 								if (item.Values != null) {
-									homepath.GetFilters().RawValue("&");
-									homepath.GetFilters().RawValue(string.Format("searchCriteria[filter_groups][{0}][filters][{1}][value]=", filter_group_index.ToString(), order_filter_index.ToString()));
+									homepath.GetFilters().AppendText("&");
+									homepath.GetFilters().AppendText(string.Format("searchCriteria[filter_groups][{0}][filters][{1}][value]=", filter_group_index.ToString(), order_filter_index.ToString()));
 
 									bool useComma = false;
 									// IN values are joined with commas into one value, for example
 									// IN (1,2,3) becomes value=1,2,3.
 									foreach (SqlNode node in item.Values) {
 										if (useComma)
-											homepath.GetFilters().RawValue(",");
+											homepath.GetFilters().AppendText(",");
 										if (node.Type == SqlNodeType.Parameter)
-											homepath.GetFilters().Value(connection.IndexOf(((SqlParameter)node).Name), column, null);
+											homepath.GetFilters().AddPlaceholder(connection.IndexOf(((SqlParameter)node).Name), column, null);
 										else
-											homepath.GetFilters().StringValue(((SqlConstant)node).Value, column.GetParameterType(), column);
+											homepath.GetFilters().AppendValue(((SqlConstant)node).Value, column.GetParameterType(), column);
 										useComma = true;
 									}
 								}
@@ -385,13 +385,13 @@ namespace Devart.Data.Magento2 {
 				connection.Add(me.GetPageParameter(), DbType.Int32, null);
 				connection.Add(me.GetLimitParameter(), DbType.Int32, null);
 				if (addFrom)
-					me.GetFilters().RawValue("?");
-				else me.GetFilters().RawValue("&");
-				me.GetFilters().RawValue("searchCriteria[page_size]=");
-				me.GetFilters().Value(connection.IndexOf(me.GetLimitParameter()), null, null);
-				me.GetFilters().RawValue("&");
-				me.GetFilters().RawValue("searchCriteria[currentPage]=");
-				me.GetFilters().Value(connection.IndexOf(me.GetPageParameter()), null, null);
+					me.GetFilters().AppendText("?");
+				else me.GetFilters().AppendText("&");
+				me.GetFilters().AppendText("searchCriteria[page_size]=");
+				me.GetFilters().AddPlaceholder(connection.IndexOf(me.GetLimitParameter()), null, null);
+				me.GetFilters().AppendText("&");
+				me.GetFilters().AppendText("searchCriteria[currentPage]=");
+				me.GetFilters().AddPlaceholder(connection.IndexOf(me.GetPageParameter()), null, null);
 			}
 
 			internal void BuildDml(SqlDmlStatement sqlStatement) {
@@ -429,17 +429,17 @@ namespace Devart.Data.Magento2 {
 					// A parent key missing from the column list gives a default pair, and the cast
 					// of its null value then yields a null parameter name.
 					KeyValuePair<ApiField, SqlNode> value_key = values.FirstOrDefault(c => c.Key == item.Key);
-					me.GetFilters().RawValue((item.Value.GetChildFieldName() ?? item.Value.GetParentFieldName()));
-					me.GetFilters().RawValue("/");
-					me.GetFilters().Value(connection.IndexOf(((SqlParameter)value_key.Value).Name), value_key.Key, null);
-					me.GetFilters().RawValue("/");
+					me.GetFilters().AppendText((item.Value.GetChildFieldName() ?? item.Value.GetParentFieldName()));
+					me.GetFilters().AppendText("/");
+					me.GetFilters().AddPlaceholder(connection.IndexOf(((SqlParameter)value_key.Value).Name), value_key.Key, null);
+					me.GetFilters().AppendText("/");
 				}
 
 				string baseName = index.GetChildFieldName() ?? index.GetParentFieldName();
 				// The table name begins with a non-Latin letter, so the comparison must keep that
 				// exact character to match.
 				if (index.Name == "СonfigurableProductLinks") baseName = "child";
-				me.GetFilters().RawValue(baseName);
+				me.GetFilters().AppendText(baseName);
 
 				// Key parts and parent-path keys go into the body only when they have a DML body
 				// name. Other columns always go.
@@ -479,19 +479,19 @@ namespace Devart.Data.Magento2 {
 				Dictionary<ApiField, EntityLink> path_keys = index.ResolveLinkChain();
 				foreach (KeyValuePair<ApiField, EntityLink> item in path_keys) {
 					KeyValuePair<ApiField, SqlNode> value_key = values.FirstOrDefault(c => c.Key == item.Key);
-					me.GetFilters().RawValue((item.Value.GetChildFieldName() ?? item.Value.GetParentFieldName()));
-					me.GetFilters().RawValue("/");
-					me.GetFilters().Value(connection.IndexOf(((SqlParameter)value_key.Value).Name), value_key.Key, null);
-					me.GetFilters().RawValue("/");
+					me.GetFilters().AppendText((item.Value.GetChildFieldName() ?? item.Value.GetParentFieldName()));
+					me.GetFilters().AppendText("/");
+					me.GetFilters().AddPlaceholder(connection.IndexOf(((SqlParameter)value_key.Value).Name), value_key.Key, null);
+					me.GetFilters().AppendText("/");
 				}
 
-				me.GetFilters().RawValue((index.GetChildFieldName() ?? index.GetParentFieldName()));
+				me.GetFilters().AppendText((index.GetChildFieldName() ?? index.GetParentFieldName()));
 
 				// TaxRates and TaxRules take no id in the URL and send every value, keys included,
 				// in the body.
 				if (index.Name != "TaxRates" && index.Name != "TaxRules") {
-					me.GetFilters().RawValue("/");
-					me.GetFilters().Value(connection.IndexOf(((SqlParameter)id.Value).Name), id.Key, null);
+					me.GetFilters().AppendText("/");
+					me.GetFilters().AddPlaceholder(connection.IndexOf(((SqlParameter)id.Value).Name), id.Key, null);
 					SetSchemaValues(index, me, values.Where(c =>
 						(c.Key.IsKeyPart() && !c.Key.AccessKeyField && c.Key.RequiredForUpdate || !c.Key.IsKeyPart() && !c.Key.AccessKeyField)
 						&& !path_keys.Any(k => k.Key == c.Key)), true);
@@ -513,30 +513,30 @@ namespace Devart.Data.Magento2 {
 				// Downloadable links and samples are deleted under "products/" and skip the parent
 				// chain walk.
 				if (index.Name == "ProductDownloadableLinks" || index.Name == "ProductDownloadableLinkSamples") {
-					me.GetFilters().RawValue("products");
-					me.GetFilters().RawValue("/");
+					me.GetFilters().AppendText("products");
+					me.GetFilters().AppendText("/");
 				}
 				else {
 					Dictionary<ApiField, EntityLink> path_keys = index.ResolveLinkChain();
 					foreach (KeyValuePair<ApiField, EntityLink> item in path_keys) {
 						KeyValuePair<ApiField, string> key = values.FirstOrDefault(c => c.Key == item.Key);
-						me.GetFilters().RawValue((item.Value.GetChildFieldName() ?? item.Value.GetParentFieldName()));
-						me.GetFilters().RawValue("/");
-						me.GetFilters().Value(connection.IndexOf(key.Value), key.Key, null);
-						me.GetFilters().RawValue("/");
+						me.GetFilters().AppendText((item.Value.GetChildFieldName() ?? item.Value.GetParentFieldName()));
+						me.GetFilters().AppendText("/");
+						me.GetFilters().AddPlaceholder(connection.IndexOf(key.Value), key.Key, null);
+						me.GetFilters().AppendText("/");
 					}
 				}
-				me.GetFilters().RawValue((index.GetChildFieldName() ?? index.GetParentFieldName()));
-				me.GetFilters().RawValue("/");
-				me.GetFilters().Value(connection.IndexOf(p.Value), p.Key, null);
+				me.GetFilters().AppendText((index.GetChildFieldName() ?? index.GetParentFieldName()));
+				me.GetFilters().AppendText("/");
+				me.GetFilters().AddPlaceholder(connection.IndexOf(p.Value), p.Key, null);
 				result = me;
 			}
 
 			private void SetSchemaValues(EntityLink index, JsonPayloadWriter me, IEnumerable<KeyValuePair<ApiField, SqlNode>> column_values, bool allowDoubleQuotation = false) {
-				me.BeginObject();
+				me.WriteStartObject();
 				if (!string.IsNullOrEmpty(index.GetResultName())) {
-					me.WriteName(index.GetResultName());
-					me.BeginObject();
+					me.WritePropertyName(index.GetResultName());
+					me.WriteStartObject();
 				}
 
 				// Values are grouped by the first API path segment, then the second, giving at
@@ -549,12 +549,12 @@ namespace Devart.Data.Magento2 {
 							MagentoRequestBuilder.CustomAttributesBuilder attrs = new MagentoRequestBuilder.CustomAttributesBuilder(allowDoubleQuotation);
 							foreach (KeyValuePair<ApiField, SqlNode> item in customAttributesGroup)
 								attrs.GetAttributes().Add(item.Value, item.Key);
-							me.Record(attrs);
+							me.WriteDeferredPlaceholder(attrs);
 							continue;
 						}
 						else {
 							me_subrecord = new MagentoRequestBuilder("");
-							me_subrecord.BeginObject();
+							me_subrecord.WriteStartObject();
 						}
 					}
 
@@ -562,52 +562,52 @@ namespace Devart.Data.Magento2 {
 						JsonPayloadWriter me_subrecord1 = me_subrecord;
 						if (!string.IsNullOrEmpty(grp_attr_cat.Key) && grp_attr_cat.Count() > 0) {
 							me_subrecord1 = new MagentoRequestBuilder("");
-							me_subrecord1.BeginObject();
+							me_subrecord1.WriteStartObject();
 						}
 
 						// Within a group, constants come first, then arrays, then strings, then
 						// other types.
 						foreach (KeyValuePair<ApiField, SqlNode> item in grp_attr_cat.OrderBy(OrderAttributesByName0)) {
 							if (!string.IsNullOrEmpty(item.Key.ArrayObject)) {
-								me_subrecord1.WriteName(item.Key.ApiName);
-								me_subrecord1.ArrayValue(connection.IndexOf(((SqlParameter)item.Value).Name), item.Key, item.Key.ArrayObject);
+								me_subrecord1.WritePropertyName(item.Key.ApiName);
+								me_subrecord1.AddArrayPlaceholder(connection.IndexOf(((SqlParameter)item.Value).Name), item.Key, item.Key.ArrayObject);
 							}
 							else if (item.Value is SqlParameter) {
 								// On update, string parameters use Value with the column default,
 								// unlike NamedValue elsewhere.
 								if (allowDoubleQuotation && item.Key.GetParameterType() == DbType.String) {
-									me_subrecord1.WriteName(item.Key.DMLBodyName ?? item.Key.ApiName);
-									me_subrecord1.Value(connection.IndexOf(((SqlParameter)item.Value).Name), item.Key, item.Key.HasDefaultValue() ? item.Key.GetDefaultValue() : null);
+									me_subrecord1.WritePropertyName(item.Key.DMLBodyName ?? item.Key.ApiName);
+									me_subrecord1.AddPlaceholder(connection.IndexOf(((SqlParameter)item.Value).Name), item.Key, item.Key.HasDefaultValue() ? item.Key.GetDefaultValue() : null);
 								}
 								else
-									me_subrecord1.NamedValue(connection.IndexOf(((SqlParameter)item.Value).Name), item.Key, item.Key.DMLBodyName ?? item.Key.ApiName, item.Key.HasDefaultValue() ? item.Key.GetDefaultValue() : null);
+									me_subrecord1.WriteFieldPlaceholder(connection.IndexOf(((SqlParameter)item.Value).Name), item.Key, item.Key.DMLBodyName ?? item.Key.ApiName, item.Key.HasDefaultValue() ? item.Key.GetDefaultValue() : null);
 							}
 							else {
 								object value = ((SqlConstant)item.Value).Value;
 								if (value != null) {
-									me_subrecord1.WriteName(item.Key.DMLBodyName ?? item.Key.ApiName);
-									me_subrecord1.StringValue(value, item.Key.GetParameterType(), item.Key);
+									me_subrecord1.WritePropertyName(item.Key.DMLBodyName ?? item.Key.ApiName);
+									me_subrecord1.WriteValue(value, item.Key.GetParameterType(), item.Key);
 								}
 								else if (allowDoubleQuotation && item.Key.GetParameterType() == DbType.String) {
-									me_subrecord1.WriteName(item.Key.DMLBodyName ?? item.Key.ApiName);
-									me_subrecord1.StringValue(value, DbType.String, null);
+									me_subrecord1.WritePropertyName(item.Key.DMLBodyName ?? item.Key.ApiName);
+									me_subrecord1.WriteValue(value, DbType.String, null);
 								}
 							}
 						}
 						if (!string.IsNullOrEmpty(grp_attr_cat.Key) && grp_attr_cat.Count() > 0) {
-							me_subrecord1.EndObject();
-							me_subrecord.Record(grp_attr_cat.Key, me_subrecord1, null);
+							me_subrecord1.WriteEndObject();
+							me_subrecord.WriteNestedRecord(grp_attr_cat.Key, me_subrecord1, null);
 						}
 					}
 					if (!string.IsNullOrEmpty(customAttributesGroup.Key) && customAttributesGroup.Count() > 0) {
-						me_subrecord.EndObject();
-						me.Record(customAttributesGroup.Key, me_subrecord, null);
+						me_subrecord.WriteEndObject();
+						me.WriteNestedRecord(customAttributesGroup.Key, me_subrecord, null);
 					}
 				}
 
 				if (!string.IsNullOrEmpty(index.GetResultName()))
-					me.EndObject();
-				me.EndObject();
+					me.WriteEndObject();
+				me.WriteEndObject();
 			}
 
 			private void HandleCondition(SqlNode section) {

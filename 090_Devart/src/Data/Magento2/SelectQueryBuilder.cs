@@ -56,23 +56,23 @@ namespace Devart.Data.Magento2
         return new ProductMediaCommand(command, table, values, input, queryNode);
       }
 
-      if(input.GetFilters().GetSelectPath(queryNode).ToString().EndsWith("categories"))
+      if(input.GetFilters().GetValue(queryNode).ToString().EndsWith("categories"))
       {
         return new CategoryCommand(command, table, values, input, queryNode);
       }
 
-      if(!input.IsCompleteSet() && input.GetFilters().GetSelectPath(queryNode).ToString().EndsWith("customers/addresses"))
+      if(!input.IsCompleteSet() && input.GetFilters().GetValue(queryNode).ToString().EndsWith("customers/addresses"))
       {
         MagentoRequestBuilder inputMod = new MagentoRequestBuilder("GET");
-        inputMod.GetFilters().AppendLiteral("customers/search");
+        inputMod.GetFilters().AppendText("customers/search");
         queryNode.AddParameter(inputMod.GetPageParameter(), DbType.Int32, null);
         queryNode.AddParameter(inputMod.GetLimitParameter(), DbType.Int32, null);
-        inputMod.GetFilters().AppendLiteral("?");
-        inputMod.GetFilters().AppendLiteral("searchCriteria[page_size]=");
-        inputMod.GetFilters().AppendValue(queryNode._GetParameterValue(inputMod.GetLimitParameter()), null, null);
-        inputMod.GetFilters().AppendLiteral("&");
-        inputMod.GetFilters().AppendLiteral("searchCriteria[currentPage]=");
-        inputMod.GetFilters().AppendValue(queryNode._GetParameterValue(inputMod.GetPageParameter()), null, null);
+        inputMod.GetFilters().AppendText("?");
+        inputMod.GetFilters().AppendText("searchCriteria[page_size]=");
+        inputMod.GetFilters().AddPlaceholder(queryNode.IndexOf(inputMod.GetLimitParameter()), null, null);
+        inputMod.GetFilters().AppendText("&");
+        inputMod.GetFilters().AppendText("searchCriteria[currentPage]=");
+        inputMod.GetFilters().AddPlaceholder(queryNode.IndexOf(inputMod.GetPageParameter()), null, null);
         return new CustomerAddressCommand(command, table, values, inputMod, queryNode);
       }
 
