@@ -26,7 +26,7 @@ namespace Devart.Data.Magento
 
       MagentoXmlWriter cmdSetList = new MagentoXmlWriter();
       cmdSetList.WriteSessionElement("catalogProductAttributeSetList", context.GetParameterValue(":apiSessionId"), "q1");
-      cmdSetList.WriteEndElement();
+      cmdSetList.EndTag();
       XDocument doc = connection.SendRequest(cmdSetList, context);
 
       // Single throws if an item has no set_id or more than one. A repeated set_id in the response
@@ -44,8 +44,8 @@ namespace Devart.Data.Magento
         cmdAttributeList.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
         cmdAttributeList.WriteStringArray();
         cmdAttributeList.WriteValue(name, DbType.String, null);
-        cmdAttributeList.WriteEndElement();
-        cmdAttributeList.WriteEndElement();
+        cmdAttributeList.EndTag();
+        cmdAttributeList.EndTag();
         
         doc = connection.SendRequest(cmdAttributeList, context);
         foreach (XElement el in doc.Descendants(XName.Get("item")))
@@ -78,8 +78,8 @@ namespace Devart.Data.Magento
             cmdAttributeList.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
             cmdAttributeList.WriteStringArray();
             cmdAttributeList.WriteValue(attrId, DbType.String, null);
-            cmdAttributeList.WriteEndElement();
-            cmdAttributeList.WriteEndElement();
+            cmdAttributeList.EndTag();
+            cmdAttributeList.EndTag();
 
             doc = connection.SendRequest(cmdAttributeList, context);
             foreach (XElement el in doc.Descendants(XName.Get("result")))

@@ -69,8 +69,8 @@ namespace Devart.Data.Magento
           writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
           writer.CloseStartElement();
           writer.WriteValue(intResult, DbType.String, null);
-          writer.WriteEndElement();
-          writer.WriteEndElement();
+          writer.EndTag();
+          writer.EndTag();
 
           List<XElement> addresses = new List<XElement>();
           EntityRecord.CollectElements("info", Connection.CallCustomerAddressInfo(writer, context).Nodes(), addresses);

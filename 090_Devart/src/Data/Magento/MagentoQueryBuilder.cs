@@ -76,7 +76,7 @@ namespace Devart.Data.Magento
 						MagentoXmlWriter writer;
 						writer = new MagentoXmlWriter();
 						writer.WriteSessionElement("catalogProductAttributeSetList", context.IndexOf(":apiSessionId"), "q1");
-						writer.e();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -101,7 +101,7 @@ namespace Devart.Data.Magento
 							MagentoXmlWriter listWriter;
 							listWriter = new MagentoXmlWriter();
 							listWriter.WriteSessionElement("catalogCategoryTree", context.IndexOf(":apiSessionId"), "q1");
-							listWriter.e();
+							listWriter.EndTag();
 							source = listWriter;
 						}
 						// Each composite pairs a key source with a per-key info request. That
@@ -112,12 +112,12 @@ namespace Devart.Data.Magento
 						infoWriter = new MagentoXmlWriter();
 						infoWriter.ItemName = "info";
 						infoWriter.WriteSessionElement("catalogCategoryInfo", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("categoryId", "");
-						infoWriter.a("xsi:type", "xsd:int", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_category_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("categoryId", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_category_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "category_id" });
@@ -150,11 +150,11 @@ namespace Devart.Data.Magento
 							// count, so the #id1 reference always has a target.
 							if (conditions.Count > 0)
 							{
-								listWriter.d("filters", "");
-								listWriter.a("href", "#id1", DbType.String, null);
-								listWriter.e();
+								listWriter.StartEmptyElement("filters", "");
+								listWriter.WriteAttribute("href", "#id1", DbType.String, null);
+								listWriter.EndTag();
 							}
-							listWriter.e();
+							listWriter.EndTag();
 							if (conditions.Count > 0)
 							{
 								this.WriteFilters(listWriter);
@@ -166,12 +166,12 @@ namespace Devart.Data.Magento
 						infoWriter = new MagentoXmlWriter();
 						infoWriter.ItemName = "info";
 						infoWriter.WriteSessionElement("catalogProductInfo", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("productId", "");
-						infoWriter.a("xsi:type", "xsd:int", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_product_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("productId", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_product_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "product_id" });
@@ -186,11 +186,11 @@ namespace Devart.Data.Magento
 						writer.WriteSessionElement("customerCustomerList", context.IndexOf(":apiSessionId"), "q1");
 						if (conditions.Count > 0)
 						{
-							writer.d("filters", "");
-							writer.a("href", "#id1", DbType.String, null);
-							writer.e();
+							writer.StartEmptyElement("filters", "");
+							writer.WriteAttribute("href", "#id1", DbType.String, null);
+							writer.EndTag();
 						}
-						writer.e();
+						writer.EndTag();
 						if (conditions.Count > 0)
 						{
 							this.WriteFilters(writer);
@@ -218,19 +218,19 @@ namespace Devart.Data.Magento
 							MagentoXmlWriter listWriter;
 							listWriter = new MagentoXmlWriter();
 							listWriter.WriteSessionElement("customerCustomerList", context.IndexOf(":apiSessionId"), "q1");
-							listWriter.e();
+							listWriter.EndTag();
 							source = listWriter;
 						}
 						context.Add("@p_customer_id", DbType.String, null);
 						MagentoXmlWriter infoWriter;
 						infoWriter = new MagentoXmlWriter();
 						infoWriter.WriteSessionElement("customerAddressList", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("customerId", "");
-						infoWriter.a("xsi:type", "xsd:int", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_customer_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("customerId", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_customer_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "customer_id" });
@@ -256,19 +256,19 @@ namespace Devart.Data.Magento
 							MagentoXmlWriter listWriter;
 							listWriter = new MagentoXmlWriter();
 							listWriter.WriteSessionElement("directoryCountryList", context.IndexOf(":apiSessionId"), "q1");
-							listWriter.e();
+							listWriter.EndTag();
 							source = listWriter;
 						}
 						context.Add("@p_country_id", DbType.String, null);
 						MagentoXmlWriter infoWriter;
 						infoWriter = new MagentoXmlWriter();
 						infoWriter.WriteSessionElement("directoryRegionList", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("country", "");
-						infoWriter.a("xsi:type", "xsd:string", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_country_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("country", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_country_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "country_id" });
@@ -301,19 +301,19 @@ namespace Devart.Data.Magento
 							MagentoXmlWriter listWriter;
 							listWriter = new MagentoXmlWriter();
 							listWriter.WriteSessionElement("catalogProductList", context.IndexOf(":apiSessionId"), "q1");
-							listWriter.e();
+							listWriter.EndTag();
 							source = listWriter;
 						}
 						context.Add("@p_product_id", DbType.String, null);
 						MagentoXmlWriter infoWriter;
 						infoWriter = new MagentoXmlWriter();
 						infoWriter.WriteSessionElement("catalogProductAttributeMediaList", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("product", "");
-						infoWriter.a("xsi:type", "xsd:string", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_product_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("product", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_product_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "product_id" });
@@ -337,7 +337,7 @@ namespace Devart.Data.Magento
 							MagentoXmlWriter listWriter;
 							listWriter = new MagentoXmlWriter();
 							listWriter.WriteSessionElement("catalogProductList", context.IndexOf(":apiSessionId"), "q1");
-							listWriter.e();
+							listWriter.EndTag();
 							source = listWriter;
 						}
 						context.Add("@p_product_id", DbType.String, null);
@@ -346,20 +346,20 @@ namespace Devart.Data.Magento
 						infoWriter.WriteSessionElement("catalogInventoryStockItemList", context.IndexOf(":apiSessionId"), "q1");
 						// The product id goes in as the single Item of the products array
 						// referenced by href #id1, once per key.
-						infoWriter.d("products", "");
-						infoWriter.a("href", "#id1", DbType.String, null);
-						infoWriter.e();
-						infoWriter.e();
-						infoWriter.b("Array", "q2");
-						infoWriter.a("id", "id1", DbType.String, null);
-						infoWriter.a("q2:arrayType", string.Format("xsd:string[{0}]", conditions.Count), DbType.String, null);
-						infoWriter.a("xmlns:q2", "http://schemas.xmlsoap.org/soap/encoding/", DbType.String, null);
-						infoWriter.f();
-						infoWriter.c("Item", "");
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_product_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartEmptyElement("products", "");
+						infoWriter.WriteAttribute("href", "#id1", DbType.String, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
+						infoWriter.StartBlockElement("Array", "q2");
+						infoWriter.WriteAttribute("id", "id1", DbType.String, null);
+						infoWriter.WriteAttribute("q2:arrayType", string.Format("xsd:string[{0}]", conditions.Count), DbType.String, null);
+						infoWriter.WriteAttribute("xmlns:q2", "http://schemas.xmlsoap.org/soap/encoding/", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.StartInlineElement("Item", "");
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_product_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "product_id" });
@@ -372,7 +372,7 @@ namespace Devart.Data.Magento
 						MagentoXmlWriter writer;
 						writer = new MagentoXmlWriter();
 						writer.WriteSessionElement("customerGroupList", context.IndexOf(":apiSessionId"), "q1");
-						writer.e();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -381,7 +381,7 @@ namespace Devart.Data.Magento
 						MagentoXmlWriter writer;
 						writer = new MagentoXmlWriter();
 						writer.WriteSessionElement("directoryCountryList", context.IndexOf(":apiSessionId"), "q1");
-						writer.e();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -406,11 +406,11 @@ namespace Devart.Data.Magento
 							listWriter.WriteSessionElement("salesOrderList", context.IndexOf(":apiSessionId"), "q1");
 							if (conditions.Count > 0)
 							{
-								listWriter.d("filters", "");
-								listWriter.a("href", "#id1", DbType.String, null);
-								listWriter.e();
+								listWriter.StartEmptyElement("filters", "");
+								listWriter.WriteAttribute("href", "#id1", DbType.String, null);
+								listWriter.EndTag();
 							}
-							listWriter.e();
+							listWriter.EndTag();
 							if (conditions.Count > 0)
 							{
 								this.WriteFilters(listWriter);
@@ -425,12 +425,12 @@ namespace Devart.Data.Magento
 						// ItemName unset.
 						infoWriter.ItemName = "result";
 						infoWriter.WriteSessionElement("salesOrderInfo", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("orderIncrementId", "");
-						infoWriter.a("xsi:type", "xsd:string", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_increment_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("orderIncrementId", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_increment_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "increment_id" });
@@ -456,11 +456,11 @@ namespace Devart.Data.Magento
 							listWriter.WriteSessionElement("salesOrderList", context.IndexOf(":apiSessionId"), "q1");
 							if (conditions.Count > 0)
 							{
-								listWriter.d("filters", "");
-								listWriter.a("href", "#id1", DbType.String, null);
-								listWriter.e();
+								listWriter.StartEmptyElement("filters", "");
+								listWriter.WriteAttribute("href", "#id1", DbType.String, null);
+								listWriter.EndTag();
 							}
-							listWriter.e();
+							listWriter.EndTag();
 							if (conditions.Count > 0)
 							{
 								this.WriteFilters(listWriter);
@@ -471,12 +471,12 @@ namespace Devart.Data.Magento
 						MagentoXmlWriter infoWriter;
 						infoWriter = new MagentoXmlWriter();
 						infoWriter.WriteSessionElement("salesOrderInfo", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("orderIncrementId", "");
-						infoWriter.a("xsi:type", "xsd:string", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_order_increment_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("orderIncrementId", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_order_increment_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "order_increment_id" });
@@ -502,11 +502,11 @@ namespace Devart.Data.Magento
 							listWriter.WriteSessionElement("salesOrderInvoiceList", context.IndexOf(":apiSessionId"), "q1");
 							if (conditions.Count > 0)
 							{
-								listWriter.d("filters", "");
-								listWriter.a("href", "#id1", DbType.String, null);
-								listWriter.e();
+								listWriter.StartEmptyElement("filters", "");
+								listWriter.WriteAttribute("href", "#id1", DbType.String, null);
+								listWriter.EndTag();
 							}
-							listWriter.e();
+							listWriter.EndTag();
 							if (conditions.Count > 0)
 							{
 								this.WriteFilters(listWriter);
@@ -518,12 +518,12 @@ namespace Devart.Data.Magento
 						infoWriter = new MagentoXmlWriter();
 						infoWriter.ItemName = "result";
 						infoWriter.WriteSessionElement("salesOrderInvoiceInfo", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("invoiceIncrementId", "");
-						infoWriter.a("xsi:type", "xsd:int", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_increment_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("invoiceIncrementId", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_increment_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "increment_id" });
@@ -549,11 +549,11 @@ namespace Devart.Data.Magento
 							listWriter.WriteSessionElement("salesOrderInvoiceList", context.IndexOf(":apiSessionId"), "q1");
 							if (conditions.Count > 0)
 							{
-								listWriter.d("filters", "");
-								listWriter.a("href", "#id1", DbType.String, null);
-								listWriter.e();
+								listWriter.StartEmptyElement("filters", "");
+								listWriter.WriteAttribute("href", "#id1", DbType.String, null);
+								listWriter.EndTag();
 							}
-							listWriter.e();
+							listWriter.EndTag();
 							if (conditions.Count > 0)
 							{
 								this.WriteFilters(listWriter);
@@ -564,12 +564,12 @@ namespace Devart.Data.Magento
 						MagentoXmlWriter infoWriter;
 						infoWriter = new MagentoXmlWriter();
 						infoWriter.WriteSessionElement("salesOrderInvoiceInfo", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("invoiceIncrementId", "");
-						infoWriter.a("xsi:type", "xsd:int", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_invoice_increment_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("invoiceIncrementId", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_invoice_increment_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "invoice_increment_id" });
@@ -586,11 +586,11 @@ namespace Devart.Data.Magento
 						writer.WriteSessionElement("salesOrderCreditmemoList", context.IndexOf(":apiSessionId"), "q1");
 						if (conditions.Count > 0)
 						{
-							writer.d("filters", "");
-							writer.a("href", "#id1", DbType.String, null);
-							writer.e();
+							writer.StartEmptyElement("filters", "");
+							writer.WriteAttribute("href", "#id1", DbType.String, null);
+							writer.EndTag();
 						}
-						writer.e();
+						writer.EndTag();
 						if (conditions.Count > 0)
 						{
 							this.WriteFilters(writer);
@@ -616,11 +616,11 @@ namespace Devart.Data.Magento
 							listWriter.WriteSessionElement("salesOrderCreditmemoList", context.IndexOf(":apiSessionId"), "q1");
 							if (conditions.Count > 0)
 							{
-								listWriter.d("filters", "");
-								listWriter.a("href", "#id1", DbType.String, null);
-								listWriter.e();
+								listWriter.StartEmptyElement("filters", "");
+								listWriter.WriteAttribute("href", "#id1", DbType.String, null);
+								listWriter.EndTag();
 							}
-							listWriter.e();
+							listWriter.EndTag();
 							if (conditions.Count > 0)
 							{
 								this.WriteFilters(listWriter);
@@ -631,12 +631,12 @@ namespace Devart.Data.Magento
 						MagentoXmlWriter infoWriter;
 						infoWriter = new MagentoXmlWriter();
 						infoWriter.WriteSessionElement("salesOrderCreditmemoInfo", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("creditmemoIncrementId", "");
-						infoWriter.a("xsi:type", "xsd:int", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_creditmemo_increment_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("creditmemoIncrementId", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_creditmemo_increment_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "creditmemo_increment_id" });
@@ -662,11 +662,11 @@ namespace Devart.Data.Magento
 							listWriter.WriteSessionElement("salesOrderShipmentList", context.IndexOf(":apiSessionId"), "q1");
 							if (conditions.Count > 0)
 							{
-								listWriter.d("filters", "");
-								listWriter.a("href", "#id1", DbType.String, null);
-								listWriter.e();
+								listWriter.StartEmptyElement("filters", "");
+								listWriter.WriteAttribute("href", "#id1", DbType.String, null);
+								listWriter.EndTag();
 							}
-							listWriter.e();
+							listWriter.EndTag();
 							if (conditions.Count > 0)
 							{
 								this.WriteFilters(listWriter);
@@ -678,12 +678,12 @@ namespace Devart.Data.Magento
 						infoWriter = new MagentoXmlWriter();
 						infoWriter.ItemName = "result";
 						infoWriter.WriteSessionElement("salesOrderShipmentInfo", context.IndexOf(":apiSessionId"), "q1");
-						infoWriter.c("shipmentIncrementId", "");
-						infoWriter.a("xsi:type", "xsd:int", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_increment_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("shipmentIncrementId", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_increment_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "increment_id" });
@@ -710,11 +710,11 @@ namespace Devart.Data.Magento
 							listWriter.WriteSessionElement("salesOrderShipmentList", context.IndexOf(":apiSessionId"), "q1");
 							if (conditions.Count > 0)
 							{
-								listWriter.d("filters", "");
-								listWriter.a("href", "#id1", DbType.String, null);
-								listWriter.e();
+								listWriter.StartEmptyElement("filters", "");
+								listWriter.WriteAttribute("href", "#id1", DbType.String, null);
+								listWriter.EndTag();
 							}
-							listWriter.e();
+							listWriter.EndTag();
 							if (conditions.Count > 0)
 							{
 								this.WriteFilters(listWriter);
@@ -728,12 +728,12 @@ namespace Devart.Data.Magento
 						// Tracks and items share one request and key, and differ only in ItemName.
 						// It is chosen from the table name regardless of case.
 						infoWriter.ItemName = string.Equals(table.Name(), "SalesOrderShipmentTracks", StringComparison.OrdinalIgnoreCase) ? "tracks.item" : "items.item";
-						infoWriter.c("shipmentIncrementId", "");
-						infoWriter.a("xsi:type", "xsd:int", DbType.String, null);
-						infoWriter.f();
-						infoWriter.bm8(context.IndexOf("@p_shipment_increment_id"), null, null);
-						infoWriter.e();
-						infoWriter.e();
+						infoWriter.StartInlineElement("shipmentIncrementId", "");
+						infoWriter.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						infoWriter.CloseTagHeader();
+						infoWriter.AddPlaceholder(context.IndexOf("@p_shipment_increment_id"), null, null);
+						infoWriter.EndTag();
+						infoWriter.EndTag();
 						MagentoCompositeCommand composite;
 						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
 						composite.a(new string[] { "shipment_increment_id" });
@@ -800,110 +800,110 @@ namespace Devart.Data.Magento
 						writer = new MagentoXmlWriter();
 						writer.ResultName = "attribute_id";
 						writer.WriteSessionElement("catalogCategoryCreate", this.context.IndexOf(":apiSessionId"), "q1");
-						writer.c("parentId", "");
-						writer.a("xsi:type", "xsd:int", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("parentId", "");
+						writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						writer.CloseTagHeader();
 						// parent_id must be among the inserted columns; First throws otherwise.
 						this.WriteParameter(writer, list.First(IsParentIdPair));
-						writer.e();
-						writer.d("categoryData", "");
-						writer.a("href", "#id1", DbType.String, null);
-						writer.e();
-						writer.e();
-						writer.b("catalogCategoryEntityCreate", "q2");
-						writer.a("id", "id1", DbType.String, null);
-						writer.a("xsi:type", "q2:catalogCategoryEntityCreate", DbType.String, null);
-						writer.a("xmlns:q2", "urn:Magento", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartEmptyElement("categoryData", "");
+						writer.WriteAttribute("href", "#id1", DbType.String, null);
+						writer.EndTag();
+						writer.EndTag();
+						writer.StartBlockElement("catalogCategoryEntityCreate", "q2");
+						writer.WriteAttribute("id", "id1", DbType.String, null);
+						writer.WriteAttribute("xsi:type", "q2:catalogCategoryEntityCreate", DbType.String, null);
+						writer.WriteAttribute("xmlns:q2", "urn:Magento", DbType.String, null);
+						writer.CloseTagHeader();
 						// Leaves out the five columns written explicitly below, so none appears
 						// twice.
 						foreach (KeyValuePair<EntityColumn, string> current in list.Where(IsCategoryDataPair))
 						{
-							writer.a(this.context.IndexOf(current.Value), current.Key, current.Key.ElementName(), null);
+							writer.AddValueElement(this.context.IndexOf(current.Value), current.Key, current.Key.ElementName(), null);
 						}
-						writer.c("is_active", "");
-						writer.a("xsi:type", "xsd:boolean", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("is_active", "");
+						writer.WriteAttribute("xsi:type", "xsd:boolean", DbType.String, null);
+						writer.CloseTagHeader();
 						bool flag;
 						// is_active defaults to true when not inserted.
 						flag = list.Exists(IsActivePair);
 						if (flag)
 						{
 							KeyValuePair<EntityColumn, string> keyValuePair = list.First(IsActivePair2);
-							writer.bm8(this.context.IndexOf(keyValuePair.Value), keyValuePair.Key, 1);
+							writer.AddPlaceholder(this.context.IndexOf(keyValuePair.Value), keyValuePair.Key, 1);
 						}
 						else
 						{
 							((SoapWriterBase)writer).a(true, DbType.Boolean, null);
 						}
-						writer.e();
+						writer.EndTag();
 						string text3;
 						// An empty string is the fallback for default_sort_by and for the one-item
 						// available_sort_by array.
 						text3 = "";
-						writer.c("default_sort_by", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("default_sort_by", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						flag = list.Exists(IsDefaultSortPair);
 						if (flag)
 						{
 							KeyValuePair<EntityColumn, string> keyValuePair2 = list.First(IsDefaultSortPair2);
-							writer.bm8(this.context.IndexOf(keyValuePair2.Value), keyValuePair2.Key, text3);
+							writer.AddPlaceholder(this.context.IndexOf(keyValuePair2.Value), keyValuePair2.Key, text3);
 						}
 						else
 						{
 							((SoapWriterBase)writer).a(text3, DbType.String, null);
 						}
-						writer.e();
+						writer.EndTag();
 						// When available_sort_by is not supplied, a one-item array is sent holding
 						// the default_sort_by value, or the empty string.
 						flag = !list.Exists(IsAvailableSortPair);
 						if (flag)
 						{
-							writer.b("available_sort_by", "");
-							writer.a("SOAP-ENC:arrayType", "xsd:string[1]", DbType.String, null);
-							writer.a("xsi:type", "ns1:ArrayOfString", DbType.String, null);
-							writer.a("xmlns:ns1", "urn:Magento", DbType.String, null);
-							writer.a("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance", DbType.String, null);
-							writer.a("xmlns:SOAP-ENC", "http://schemas.xmlsoap.org/soap/encoding/", DbType.String, null);
-							writer.f();
-							writer.c("item", "");
-							writer.a("xsi:type", "xsd:string", DbType.String, null);
-							writer.f();
+							writer.StartBlockElement("available_sort_by", "");
+							writer.WriteAttribute("SOAP-ENC:arrayType", "xsd:string[1]", DbType.String, null);
+							writer.WriteAttribute("xsi:type", "ns1:ArrayOfString", DbType.String, null);
+							writer.WriteAttribute("xmlns:ns1", "urn:Magento", DbType.String, null);
+							writer.WriteAttribute("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance", DbType.String, null);
+							writer.WriteAttribute("xmlns:SOAP-ENC", "http://schemas.xmlsoap.org/soap/encoding/", DbType.String, null);
+							writer.CloseTagHeader();
+							writer.StartInlineElement("item", "");
+							writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+							writer.CloseTagHeader();
 							flag = list.Exists(IsDefaultSortItemPair);
 							if (flag)
 							{
 								KeyValuePair<EntityColumn, string> keyValuePair3 = list.First(IsDefaultSortItemPair2);
-								writer.bm8(this.context.IndexOf(keyValuePair3.Value), keyValuePair3.Key, text3);
+								writer.AddPlaceholder(this.context.IndexOf(keyValuePair3.Value), keyValuePair3.Key, text3);
 							}
 							else
 							{
 								((SoapWriterBase)writer).a(text3, DbType.String, null);
 							}
-							writer.e();
-							writer.e();
+							writer.EndTag();
+							writer.EndTag();
 						}
 						else
 						{
 							KeyValuePair<EntityColumn, string> keyValuePair4 = list.First(IsAvailableSortPair2);
-							writer.a(this.context.IndexOf(keyValuePair4.Value), keyValuePair4.Key, keyValuePair4.Key.ElementName(), "[\"\"]");
+							writer.AddValueElement(this.context.IndexOf(keyValuePair4.Value), keyValuePair4.Key, keyValuePair4.Key.ElementName(), "[\"\"]");
 						}
-						writer.c("include_in_menu", "");
-						writer.a("xsi:type", "xsd:boolean", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("include_in_menu", "");
+						writer.WriteAttribute("xsi:type", "xsd:boolean", DbType.String, null);
+						writer.CloseTagHeader();
 						// include_in_menu defaults to true when not inserted.
 						flag = list.Exists(IsIncludeInMenuPair);
 						if (flag)
 						{
 							KeyValuePair<EntityColumn, string> keyValuePair5 = list.First(IsIncludeInMenuPair2);
-							writer.bm8(this.context.IndexOf(keyValuePair5.Value), keyValuePair5.Key, 1);
+							writer.AddPlaceholder(this.context.IndexOf(keyValuePair5.Value), keyValuePair5.Key, 1);
 						}
 						else
 						{
 							((SoapWriterBase)writer).a(true, DbType.Boolean, null);
 						}
-						writer.e();
-						writer.e();
+						writer.EndTag();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -912,63 +912,63 @@ namespace Devart.Data.Magento
 						MagentoXmlWriter writer;
 						writer = new MagentoXmlWriter();
 						writer.WriteSessionElement("catalogProductCreate", this.context.IndexOf(":apiSessionId"), "q1");
-						writer.c("type", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("type", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						// type defaults to simple when not inserted.
 						bool flag = list.Exists(IsTypePair);
 						if (flag)
 						{
 							KeyValuePair<EntityColumn, string> keyValuePair6 = list.First(IsTypePair2);
-							writer.bm8(this.context.IndexOf(keyValuePair6.Value), keyValuePair6.Key, "simple");
+							writer.AddPlaceholder(this.context.IndexOf(keyValuePair6.Value), keyValuePair6.Key, "simple");
 						}
 						else
 						{
 							((SoapWriterBase)writer).a("simple", DbType.String, null);
 						}
-						writer.e();
-						writer.c("set", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartInlineElement("set", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						// set and sku must be among the inserted columns; First throws otherwise.
 						this.WriteParameter(writer, list.First(IsSetPair));
-						writer.e();
-						writer.c("sku", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartInlineElement("sku", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, list.First(IsSkuPair));
-						writer.e();
-						writer.d("productData", "");
-						writer.a("href", "#id1", DbType.String, null);
-						writer.e();
-						writer.e();
-						writer.b("catalogProductCreateEntity", "q2");
-						writer.a("id", "id1", DbType.String, null);
-						writer.a("xsi:type", "q2:catalogProductCreateEntity", DbType.String, null);
-						writer.a("xmlns:q2", "urn:Magento", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartEmptyElement("productData", "");
+						writer.WriteAttribute("href", "#id1", DbType.String, null);
+						writer.EndTag();
+						writer.EndTag();
+						writer.StartBlockElement("catalogProductCreateEntity", "q2");
+						writer.WriteAttribute("id", "id1", DbType.String, null);
+						writer.WriteAttribute("xsi:type", "q2:catalogProductCreateEntity", DbType.String, null);
+						writer.WriteAttribute("xmlns:q2", "urn:Magento", DbType.String, null);
+						writer.CloseTagHeader();
 						// Leaves out status, type, set and sku, which are written outside
 						// productData.
 						foreach (KeyValuePair<EntityColumn, string> current2 in list.Where(IsProductDataPair))
 						{
-							writer.a(this.context.IndexOf(current2.Value), current2.Key, current2.Key.ElementName(), null);
+							writer.AddValueElement(this.context.IndexOf(current2.Value), current2.Key, current2.Key.ElementName(), null);
 						}
-						writer.c("status", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("status", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						// status defaults to the string 1 when not inserted.
 						flag = list.Exists(IsStatusPair);
 						if (flag)
 						{
 							KeyValuePair<EntityColumn, string> keyValuePair7 = list.First(IsStatusPair2);
-							writer.bm8(this.context.IndexOf(keyValuePair7.Value), keyValuePair7.Key, "1");
+							writer.AddPlaceholder(this.context.IndexOf(keyValuePair7.Value), keyValuePair7.Key, "1");
 						}
 						else
 						{
 							((SoapWriterBase)writer).a("1", DbType.String, null);
 						}
-						writer.e();
-						writer.e();
+						writer.EndTag();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -977,21 +977,21 @@ namespace Devart.Data.Magento
 						MagentoXmlWriter writer;
 						writer = new MagentoXmlWriter();
 						writer.WriteSessionElement("customerCustomerCreate", this.context.IndexOf(":apiSessionId"), "q1");
-						writer.d("customerData", "");
-						writer.a("href", "#id1", DbType.String, null);
-						writer.e();
-						writer.e();
-						writer.b("customerCustomerEntityToCreate", "q2");
-						writer.a("id", "id1", DbType.String, null);
-						writer.a("xsi:type", "q2:customerCustomerEntityToCreate", DbType.String, null);
-						writer.a("xmlns:q2", "urn:Magento", DbType.String, null);
-						writer.f();
+						writer.StartEmptyElement("customerData", "");
+						writer.WriteAttribute("href", "#id1", DbType.String, null);
+						writer.EndTag();
+						writer.EndTag();
+						writer.StartBlockElement("customerCustomerEntityToCreate", "q2");
+						writer.WriteAttribute("id", "id1", DbType.String, null);
+						writer.WriteAttribute("xsi:type", "q2:customerCustomerEntityToCreate", DbType.String, null);
+						writer.WriteAttribute("xmlns:q2", "urn:Magento", DbType.String, null);
+						writer.CloseTagHeader();
 						// Every column whose bps() is false goes into customerData.
 						foreach (KeyValuePair<EntityColumn, string> current3 in list.Where(IsCustomerDataPair))
 						{
-							writer.a(this.context.IndexOf(current3.Value), current3.Key, current3.Key.ElementName(), null);
+							writer.AddValueElement(this.context.IndexOf(current3.Value), current3.Key, current3.Key.ElementName(), null);
 						}
-						writer.e();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -1004,27 +1004,27 @@ namespace Devart.Data.Magento
 						// customerId element.
 						KeyValuePair<EntityColumn, string> keyValuePair8 = list.First(IsCustomerIdPair);
 						writer.TypeInfo = new RowBuffer();
-						writer.TypeInfo.a();
-						writer.TypeInfo.bm8(this.context.IndexOf(keyValuePair8.Value), keyValuePair8.Key, null);
-						writer.c("customerId", "");
-						writer.a("xsi:type", "xsd:int", DbType.String, null);
-						writer.f();
+						writer.TypeInfo.NewRow2();
+						writer.TypeInfo.AddPlaceholder(this.context.IndexOf(keyValuePair8.Value), keyValuePair8.Key, null);
+						writer.StartInlineElement("customerId", "");
+						writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair8);
-						writer.e();
-						writer.d("addressData", "");
-						writer.a("href", "#id1", DbType.String, null);
-						writer.e();
-						writer.e();
-						writer.b("customerAddressEntityCreate", "q2");
-						writer.a("id", "id1", DbType.String, null);
-						writer.a("xsi:type", "q2:customerAddressEntityCreate", DbType.String, null);
-						writer.a("xmlns:q2", "urn:Magento", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartEmptyElement("addressData", "");
+						writer.WriteAttribute("href", "#id1", DbType.String, null);
+						writer.EndTag();
+						writer.EndTag();
+						writer.StartBlockElement("customerAddressEntityCreate", "q2");
+						writer.WriteAttribute("id", "id1", DbType.String, null);
+						writer.WriteAttribute("xsi:type", "q2:customerAddressEntityCreate", DbType.String, null);
+						writer.WriteAttribute("xmlns:q2", "urn:Magento", DbType.String, null);
+						writer.CloseTagHeader();
 						foreach (KeyValuePair<EntityColumn, string> current4 in list.Where(IsAddressDataPair))
 						{
-							writer.a(this.context.IndexOf(current4.Value), current4.Key, current4.Key.ElementName(), null);
+							writer.AddValueElement(this.context.IndexOf(current4.Value), current4.Key, current4.Key.ElementName(), null);
 						}
-						writer.e();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -1036,34 +1036,34 @@ namespace Devart.Data.Magento
 						// shipment_increment_id, carrier_code and number are required. title is
 						// optional, and its element is left out entirely when absent.
 						KeyValuePair<EntityColumn, string> keyValuePair9 = list.First(IsShipmentIncrementPair);
-						writer.c("shipmentIncrementId", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("shipmentIncrementId", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair9);
-						writer.e();
+						writer.EndTag();
 						keyValuePair9 = list.First(IsCarrierCodePair);
-						writer.c("carrier", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("carrier", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair9);
-						writer.e();
+						writer.EndTag();
 						keyValuePair9 = list.First(IsTrackNumberPair);
-						writer.c("trackNumber", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("trackNumber", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair9);
-						writer.e();
+						writer.EndTag();
 						bool flag = list.Exists(IsTitlePair);
 						if (flag)
 						{
 							keyValuePair9 = list.First(IsTitlePair2);
-							writer.c("title", "");
-							writer.a("xsi:type", "xsd:string", DbType.String, null);
-							writer.f();
+							writer.StartInlineElement("title", "");
+							writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+							writer.CloseTagHeader();
 							this.WriteParameter(writer, keyValuePair9);
-							writer.e();
+							writer.EndTag();
 						}
-						writer.e();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -1109,8 +1109,8 @@ namespace Devart.Data.Magento
 				// before the same column in SET. First throws when no pair has bps() set.
 				keyValuePair = list.First(IsKeyPair);
 				writer.TypeInfo = new RowBuffer();
-				writer.TypeInfo.a();
-				writer.TypeInfo.bm8(this.context.IndexOf(keyValuePair.Value), keyValuePair.Key, null);
+				writer.TypeInfo.NewRow2();
+				writer.TypeInfo.AddPlaceholder(this.context.IndexOf(keyValuePair.Value), keyValuePair.Key, null);
 				string text = this.table.Name();
 				string text2 = text.ToLowerInvariant();
 				switch (text2)
@@ -1118,23 +1118,23 @@ namespace Devart.Data.Magento
 					case "categories":
 					{
 						writer.WriteSessionElement("catalogCategoryUpdate", this.context.IndexOf(":apiSessionId"), "q1");
-						writer.c("categoryId", "");
-						writer.a("xsi:type", "xsd:int", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("categoryId", "");
+						writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair);
-						writer.e();
-						writer.d("categoryData", "");
-						writer.a("href", "#id1", DbType.String, null);
-						writer.e();
-						writer.e();
-						writer.b("catalogCategoryEntityCreate", "q2");
-						writer.a("id", "id1", DbType.String, null);
-						writer.a("xsi:type", "q2:catalogCategoryEntityCreate", DbType.String, null);
-						writer.a("xmlns:q2", "urn:Magento", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartEmptyElement("categoryData", "");
+						writer.WriteAttribute("href", "#id1", DbType.String, null);
+						writer.EndTag();
+						writer.EndTag();
+						writer.StartBlockElement("catalogCategoryEntityCreate", "q2");
+						writer.WriteAttribute("id", "id1", DbType.String, null);
+						writer.WriteAttribute("xsi:type", "q2:catalogCategoryEntityCreate", DbType.String, null);
+						writer.WriteAttribute("xmlns:q2", "urn:Magento", DbType.String, null);
+						writer.CloseTagHeader();
 						foreach (KeyValuePair<EntityColumn, string> current in list.Where(IsCategoryUpdateDataPair))
 						{
-							writer.a(this.context.IndexOf(current.Value), current.Key, current.Key.ElementName(), null);
+							writer.AddValueElement(this.context.IndexOf(current.Value), current.Key, current.Key.ElementName(), null);
 						}
 						// Last and Find pull from opposite ends of the list. When a column appears
 						// in both WHERE and SET, Last takes the SET value and Find takes the WHERE
@@ -1142,17 +1142,17 @@ namespace Devart.Data.Magento
 						// Last throws.
 						KeyValuePair<EntityColumn, string> keyValuePair2 = list.Last(IsAvailableSortUpdatePair);
 						SoapWriterBase.ValueBinding binding;
-						binding = writer.b(this.context.IndexOf(keyValuePair2.Value), keyValuePair2.Key, keyValuePair2.Key.ElementName(), "[\"\"]");
+						binding = writer.StartBlockElement(this.context.IndexOf(keyValuePair2.Value), keyValuePair2.Key, keyValuePair2.Key.ElementName(), "[\"\"]");
 						binding.a(this.context.IndexOf(list.Find(IsDefaultSortUpdatePair).Value));
 						binding.a(DbType.String);
 						binding.a((object)"position");
-						binding = writer.b(this.context.IndexOf(keyValuePair2.Value), keyValuePair2.Key, keyValuePair2.Key.ElementName(), "[\"\", \"position\", \"name\", \"price\", \"color\"]");
+						binding = writer.StartBlockElement(this.context.IndexOf(keyValuePair2.Value), keyValuePair2.Key, keyValuePair2.Key.ElementName(), "[\"\", \"position\", \"name\", \"price\", \"color\"]");
 						binding.a(this.context.IndexOf(list.Find(IsDefaultSortUpdatePair2).Value));
 						binding.a(DbType.String);
 						binding.a((object)"position");
 						binding.a(true);
 						KeyValuePair<EntityColumn, string> keyValuePair3 = list.Last(IsDefaultSortUpdatePair3);
-						binding = writer.b(this.context.IndexOf(keyValuePair3.Value), keyValuePair3.Key, keyValuePair3.Key.ElementName(), "");
+						binding = writer.StartBlockElement(this.context.IndexOf(keyValuePair3.Value), keyValuePair3.Key, keyValuePair3.Key.ElementName(), "");
 						binding.a(this.context.IndexOf(list.Find(IsAvailableSortUpdatePair2).Value));
 						binding.a(DbType.String);
 						binding.a((object)null);
@@ -1166,67 +1166,67 @@ namespace Devart.Data.Magento
 						if (list.Exists(IsNameUpdatePair) || list.Count(IsIncludeInMenuUpdatePair) > 1)
 						{
 							KeyValuePair<EntityColumn, string> keyValuePair4 = list.LastOrDefault(IsIncludeInMenuUpdatePair2);
-							writer.c("include_in_menu", "");
-							writer.a("xsi:type", "xsd:boolean", DbType.String, null);
-							writer.f();
-							writer.bm8(this.context.IndexOf(keyValuePair4.Value), keyValuePair4.Key, keyValuePair4.Key.ElementName());
-							writer.e();
+							writer.StartInlineElement("include_in_menu", "");
+							writer.WriteAttribute("xsi:type", "xsd:boolean", DbType.String, null);
+							writer.CloseTagHeader();
+							writer.AddPlaceholder(this.context.IndexOf(keyValuePair4.Value), keyValuePair4.Key, keyValuePair4.Key.ElementName());
+							writer.EndTag();
 						}
-						writer.e();
+						writer.EndTag();
 						return;
 					}
 					case "products":
 					{
 						writer.WriteSessionElement("catalogProductUpdate", this.context.IndexOf(":apiSessionId"), "q1");
-						writer.c("product", "");
-						writer.a("xsi:type", "xsd:int", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("product", "");
+						writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair);
-						writer.e();
-						writer.c("identifierType", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartInlineElement("identifierType", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						((SoapWriterBase)writer).a("ID", DbType.String, null);
-						writer.e();
-						writer.d("productData", "");
-						writer.a("href", "#id1", DbType.String, null);
-						writer.e();
-						writer.e();
-						writer.b("catalogProductCreateEntity", "q2");
-						writer.a("id", "id1", DbType.String, null);
-						writer.a("xsi:type", "q2:catalogProductCreateEntity", DbType.String, null);
-						writer.a("xmlns:q2", "urn:Magento", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartEmptyElement("productData", "");
+						writer.WriteAttribute("href", "#id1", DbType.String, null);
+						writer.EndTag();
+						writer.EndTag();
+						writer.StartBlockElement("catalogProductCreateEntity", "q2");
+						writer.WriteAttribute("id", "id1", DbType.String, null);
+						writer.WriteAttribute("xsi:type", "q2:catalogProductCreateEntity", DbType.String, null);
+						writer.WriteAttribute("xmlns:q2", "urn:Magento", DbType.String, null);
+						writer.CloseTagHeader();
 						foreach (KeyValuePair<EntityColumn, string> current2 in list.Where(IsProductUpdateDataPair))
 						{
-							writer.a(this.context.IndexOf(current2.Value), current2.Key, current2.Key.ElementName(), null);
+							writer.AddValueElement(this.context.IndexOf(current2.Value), current2.Key, current2.Key.ElementName(), null);
 						}
-						writer.e();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
 					case "customers":
 					{
 						writer.WriteSessionElement("customerCustomerUpdate", this.context.IndexOf(":apiSessionId"), "q1");
-						writer.c("customerId", "");
-						writer.a("xsi:type", "xsd:int", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("customerId", "");
+						writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair);
-						writer.e();
-						writer.d("customerData", "");
-						writer.a("href", "#id1", DbType.String, null);
-						writer.e();
-						writer.e();
-						writer.b("customerCustomerEntityToCreate", "q2");
-						writer.a("id", "id1", DbType.String, null);
-						writer.a("xsi:type", "q2:customerCustomerEntityToCreate", DbType.String, null);
-						writer.a("xmlns:q2", "urn:Magento", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartEmptyElement("customerData", "");
+						writer.WriteAttribute("href", "#id1", DbType.String, null);
+						writer.EndTag();
+						writer.EndTag();
+						writer.StartBlockElement("customerCustomerEntityToCreate", "q2");
+						writer.WriteAttribute("id", "id1", DbType.String, null);
+						writer.WriteAttribute("xsi:type", "q2:customerCustomerEntityToCreate", DbType.String, null);
+						writer.WriteAttribute("xmlns:q2", "urn:Magento", DbType.String, null);
+						writer.CloseTagHeader();
 						foreach (KeyValuePair<EntityColumn, string> current3 in list.Where(IsCustomerUpdateDataPair))
 						{
-							writer.a(this.context.IndexOf(current3.Value), current3.Key, current3.Key.ElementName(), null);
+							writer.AddValueElement(this.context.IndexOf(current3.Value), current3.Key, current3.Key.ElementName(), null);
 						}
-						writer.e();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -1237,27 +1237,27 @@ namespace Devart.Data.Magento
 						// Adds the customer_id parameter to the TypeInfo lookup created before the
 						// switch. customer_id must be among the WHERE or SET columns, or First
 						// throws.
-						writer.TypeInfo.bm8(this.context.IndexOf(keyValuePair5.Value), keyValuePair5.Key, null);
-						writer.c("addressId", "");
-						writer.a("xsi:type", "xsd:int", DbType.String, null);
-						writer.f();
+						writer.TypeInfo.AddPlaceholder(this.context.IndexOf(keyValuePair5.Value), keyValuePair5.Key, null);
+						writer.StartInlineElement("addressId", "");
+						writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						writer.CloseTagHeader();
 						// The address id comes from the first bps() pair, not from customer_id.
 						this.WriteParameter(writer, keyValuePair);
-						writer.e();
-						writer.d("addressData", "");
-						writer.a("href", "#id1", DbType.String, null);
-						writer.e();
-						writer.e();
-						writer.b("customerAddressEntityCreate", "q2");
-						writer.a("id", "id1", DbType.String, null);
-						writer.a("xsi:type", "q2:customerAddressEntityCreate", DbType.String, null);
-						writer.a("xmlns:q2", "urn:Magento", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartEmptyElement("addressData", "");
+						writer.WriteAttribute("href", "#id1", DbType.String, null);
+						writer.EndTag();
+						writer.EndTag();
+						writer.StartBlockElement("customerAddressEntityCreate", "q2");
+						writer.WriteAttribute("id", "id1", DbType.String, null);
+						writer.WriteAttribute("xsi:type", "q2:customerAddressEntityCreate", DbType.String, null);
+						writer.WriteAttribute("xmlns:q2", "urn:Magento", DbType.String, null);
+						writer.CloseTagHeader();
 						foreach (KeyValuePair<EntityColumn, string> current4 in list.Where(IsAddressUpdateDataPair))
 						{
-							writer.a(this.context.IndexOf(current4.Value), current4.Key, current4.Key.ElementName(), null);
+							writer.AddValueElement(this.context.IndexOf(current4.Value), current4.Key, current4.Key.ElementName(), null);
 						}
-						writer.e();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -1292,12 +1292,12 @@ namespace Devart.Data.Magento
 						// product, customer and address branches.
 						KeyValuePair<EntityColumn, string> keyValuePair = list.First(IsCategoryKeyPair);
 						writer.WriteSessionElement("catalogCategoryDelete", this.context.IndexOf(":apiSessionId"), "q1");
-						writer.c("categoryId", "");
-						writer.a("xsi:type", "xsd:int", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("categoryId", "");
+						writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair);
-						writer.e();
-						writer.e();
+						writer.EndTag();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -1307,17 +1307,17 @@ namespace Devart.Data.Magento
 						writer = new MagentoXmlWriter();
 						KeyValuePair<EntityColumn, string> keyValuePair2 = list.First(IsProductKeyPair);
 						writer.WriteSessionElement("catalogProductDelete", this.context.IndexOf(":apiSessionId"), "q1");
-						writer.c("product", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("product", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair2);
-						writer.e();
-						writer.c("identifierType", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.EndTag();
+						writer.StartInlineElement("identifierType", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						((SoapWriterBase)writer).a("ID", DbType.String, null);
-						writer.e();
-						writer.e();
+						writer.EndTag();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -1327,12 +1327,12 @@ namespace Devart.Data.Magento
 						writer = new MagentoXmlWriter();
 						KeyValuePair<EntityColumn, string> keyValuePair3 = list.First(IsCustomerKeyPair);
 						writer.WriteSessionElement("customerCustomerDelete", this.context.IndexOf(":apiSessionId"), "q1");
-						writer.c("customerId", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("customerId", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair3);
-						writer.e();
-						writer.e();
+						writer.EndTag();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -1343,12 +1343,12 @@ namespace Devart.Data.Magento
 						writer.ResultName = "info";
 						KeyValuePair<EntityColumn, string> keyValuePair4 = list.First(IsAddressKeyPair);
 						writer.WriteSessionElement("customerAddressDelete", this.context.IndexOf(":apiSessionId"), "q1");
-						writer.c("addressId", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("addressId", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair4);
-						writer.e();
-						writer.e();
+						writer.EndTag();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -1360,18 +1360,18 @@ namespace Devart.Data.Magento
 						// Both track_id and shipment_increment_id must be in the WHERE clause;
 						// First throws if either is missing.
 						KeyValuePair<EntityColumn, string> keyValuePair5 = list.First(IsTrackIdPair);
-						writer.c("trackId", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("trackId", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair5);
-						writer.e();
+						writer.EndTag();
 						keyValuePair5 = list.First(IsShipmentIncrementKeyPair);
-						writer.c("shipmentIncrementId", "");
-						writer.a("xsi:type", "xsd:string", DbType.String, null);
-						writer.f();
+						writer.StartInlineElement("shipmentIncrementId", "");
+						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+						writer.CloseTagHeader();
 						this.WriteParameter(writer, keyValuePair5);
-						writer.e();
-						writer.e();
+						writer.EndTag();
+						writer.EndTag();
 						this.result = writer;
 						return;
 					}
@@ -1387,7 +1387,7 @@ namespace Devart.Data.Magento
 			/// </summary>
 			private void WriteParameter(TagXmlWriter writer, KeyValuePair<EntityColumn, string> pair)
 			{
-				writer.bm8(this.context.IndexOf(pair.Value), pair.Key, null);
+				writer.AddPlaceholder(this.context.IndexOf(pair.Value), pair.Key, null);
 			}
 
 			/// <summary>
@@ -1400,14 +1400,14 @@ namespace Devart.Data.Magento
 				EntityColumn column = (EntityColumn)this.table.GetField(condition.Column);
 				foreach (SqlNode current in condition.Values)
 				{
-					lookup.a();
+					lookup.NewRow2();
 					if (current.Type == SqlNodeType.Parameter)
 					{
-						lookup.a(column.bpm(), this.context.IndexOf(((SqlParameter)current).Name), column, null);
+						lookup.AddNamedColumn(column.bpm(), this.context.IndexOf(((SqlParameter)current).Name), column, null);
 					}
 					else
 					{
-						lookup.a(column.bpm(), ((SqlConstant)current).Value);
+						lookup.SetValue(column.bpm(), ((SqlConstant)current).Value);
 					}
 				}
 			}
@@ -1578,23 +1578,23 @@ namespace Devart.Data.Magento
 				// This element carries id1, which the request body refers to as href #id1. It has
 				// to be written after the request element is closed, and only when the caller
 				// wrote that href.
-				writer.b("filters", "q2");
-				writer.a("id", "id1", DbType.String, null);
-				writer.a("xsi:type", "q2:filters", DbType.String, null);
-				writer.a("xmlns:q2", "urn:Magento", DbType.String, null);
-				writer.f();
-				writer.d("complex_filter", "");
-				writer.a("href", "#id2", DbType.String, null);
-				writer.e();
-				writer.e();
-				writer.b("Array", "q3");
-				writer.a("id", "id2", DbType.String, null);
+				writer.StartBlockElement("filters", "q2");
+				writer.WriteAttribute("id", "id1", DbType.String, null);
+				writer.WriteAttribute("xsi:type", "q2:filters", DbType.String, null);
+				writer.WriteAttribute("xmlns:q2", "urn:Magento", DbType.String, null);
+				writer.CloseTagHeader();
+				writer.StartEmptyElement("complex_filter", "");
+				writer.WriteAttribute("href", "#id2", DbType.String, null);
+				writer.EndTag();
+				writer.EndTag();
+				writer.StartBlockElement("Array", "q3");
+				writer.WriteAttribute("id", "id2", DbType.String, null);
 				// The declared array length is the condition count, which equals the number of
 				// Item references written below.
-				writer.a("q3:arrayType", string.Format("q4:complexFilter[{0}]", this.conditions.Count), DbType.String, null);
-				writer.a("xmlns:q3", "http://schemas.xmlsoap.org/soap/encoding/", DbType.String, null);
-				writer.a("xmlns:q4", "urn:Magento", DbType.String, null);
-				writer.f();
+				writer.WriteAttribute("q3:arrayType", string.Format("q4:complexFilter[{0}]", this.conditions.Count), DbType.String, null);
+				writer.WriteAttribute("xmlns:q3", "http://schemas.xmlsoap.org/soap/encoding/", DbType.String, null);
+				writer.WriteAttribute("xmlns:q4", "urn:Magento", DbType.String, null);
+				writer.CloseTagHeader();
 				// Filter ids are handed out in pairs. A condition's complexFilter takes id i and
 				// its associativeEntity takes id i+1. Numbering starts at 3 because id1 is the
 				// filters element and id2 is this array. With two conditions the Items point at
@@ -1602,12 +1602,12 @@ namespace Devart.Data.Magento
 				int i = 3;
 				foreach (FilterCondition current in this.conditions)
 				{
-					writer.d("Item", "");
-					writer.a("href", string.Format("#id{0}", i), DbType.String, null);
-					writer.e();
+					writer.StartEmptyElement("Item", "");
+					writer.WriteAttribute("href", string.Format("#id{0}", i), DbType.String, null);
+					writer.EndTag();
 					i += 2;
 				}
-				writer.e();
+				writer.EndTag();
 				// This restarts at 3 so each body gets the id its Item href was given above. Both
 				// loops must advance i by 2 per condition, in the same order, or the hrefs point
 				// at the wrong filter.
@@ -1618,14 +1618,14 @@ namespace Devart.Data.Magento
 					// Prefixes run two ahead of the id: q5 and q6 for the first condition, q7 and
 					// q8 for the next. They therefore never reuse q3 and q4, which are declared on
 					// the array.
-					writer.b("complexFilter", "q" + (i + 2));
-					writer.a("id", "id" + i, DbType.String, null);
-					writer.a("xsi:type", string.Format("q{0}:complexFilter", i + 2), DbType.String, null);
-					writer.a(string.Format("xmlns:q{0}", i + 2), "urn:Magento", DbType.String, null);
-					writer.f();
-					writer.c("key", "");
-					writer.a("xsi:type", "xsd:string", DbType.String, null);
-					writer.f();
+					writer.StartBlockElement("complexFilter", "q" + (i + 2));
+					writer.WriteAttribute("id", "id" + i, DbType.String, null);
+					writer.WriteAttribute("xsi:type", string.Format("q{0}:complexFilter", i + 2), DbType.String, null);
+					writer.WriteAttribute(string.Format("xmlns:q{0}", i + 2), "urn:Magento", DbType.String, null);
+					writer.CloseTagHeader();
+					writer.StartInlineElement("key", "");
+					writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+					writer.CloseTagHeader();
 					string value;
 					value = column.ElementName();
 					// Only for the invoice item table is the parent_id column sent under the key
@@ -1636,21 +1636,21 @@ namespace Devart.Data.Magento
 						value = "invoice_id";
 					}
 					((SoapWriterBase)writer).a(value, DbType.String, null);
-					writer.e();
-					writer.d("value", "");
-					writer.a("href", string.Format("#id{0}", i + 1), DbType.String, null);
-					writer.e();
-					writer.e();
-					writer.b("associativeEntity", "q" + (i + 3));
-					writer.a("id", "id" + (i + 1), DbType.String, null);
-					writer.a("xsi:type", string.Format("q{0}:associativeEntity", i + 3), DbType.String, null);
-					writer.a(string.Format("xmlns:q{0}", i + 3), "urn:Magento", DbType.String, null);
-					writer.f();
-					writer.c("key", "");
-					writer.a("xsi:type", "xsd:string", DbType.String, null);
-					writer.f();
+					writer.EndTag();
+					writer.StartEmptyElement("value", "");
+					writer.WriteAttribute("href", string.Format("#id{0}", i + 1), DbType.String, null);
+					writer.EndTag();
+					writer.EndTag();
+					writer.StartBlockElement("associativeEntity", "q" + (i + 3));
+					writer.WriteAttribute("id", "id" + (i + 1), DbType.String, null);
+					writer.WriteAttribute("xsi:type", string.Format("q{0}:associativeEntity", i + 3), DbType.String, null);
+					writer.WriteAttribute(string.Format("xmlns:q{0}", i + 3), "urn:Magento", DbType.String, null);
+					writer.CloseTagHeader();
+					writer.StartInlineElement("key", "");
+					writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+					writer.CloseTagHeader();
 					((SoapWriterBase)writer).a(current2.Operator, DbType.String, null);
-					writer.e();
+					writer.EndTag();
 					// Values is null for IS NULL and IS NOT NULL, which send the operator alone.
 					// An IN condition writes one value element per listed item under the same
 					// filter.
@@ -1660,23 +1660,23 @@ namespace Devart.Data.Magento
 						for (int i2 = 0; i2 < values.Length; i2++)
 						{
 							SqlNode sqlNode = values[i2];
-							writer.c("value", "");
-							writer.a("xsi:type", "xsd:string", DbType.String, null);
-							writer.f();
+							writer.StartInlineElement("value", "");
+							writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
+							writer.CloseTagHeader();
 							// Parameters are written as bindings resolved by context index.
 							// Constants are written directly with the column's own bqa() type.
 							if (sqlNode.Type == SqlNodeType.Parameter)
 							{
-								writer.bm8(this.context.IndexOf(((SqlParameter)sqlNode).Name), column, null);
+								writer.AddPlaceholder(this.context.IndexOf(((SqlParameter)sqlNode).Name), column, null);
 							}
 							else
 							{
 								((SoapWriterBase)writer).a(((SqlConstant)sqlNode).Value, column.bqa(), column);
 							}
-							writer.e();
+							writer.EndTag();
 						}
 					}
-					writer.e();
+					writer.EndTag();
 					i++;
 					i++;
 				}

@@ -93,8 +93,8 @@ namespace Devart.Data.Magento
               writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
               writer.CloseStartElement();
               writer.WriteValue(actualId, DbType.String, null);
-              writer.WriteEndElement();
-              writer.WriteEndElement();
+              writer.EndTag();
+              writer.EndTag();
 
               List<XElement> addresses = new List<XElement>();
               EntityRecord.CollectElements("info", Connection.CallCustomerAddressInfo(writer, context).Nodes(), addresses);
@@ -153,8 +153,8 @@ namespace Devart.Data.Magento
                 writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
                 writer.CloseStartElement();
                 writer.WriteValue(getStringProcessor.GetString(0), DbType.String, null);
-                writer.WriteEndElement();
-                writer.WriteEndElement();
+                writer.EndTag();
+                writer.EndTag();
 
                 List<XElement> productIdNodes = new List<XElement>();
                 EntityRecord.CollectElements("info", Connection.CallCustomerAddressInfo(writer, reader).Nodes(), productIdNodes);

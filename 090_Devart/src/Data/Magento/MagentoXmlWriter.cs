@@ -26,14 +26,14 @@ namespace Devart.Data.Magento
     /// </summary>
     public void WriteSessionElement(string name, int value, string prefix = "q1")
     {
-      this.b(name, prefix);
-      this.a(string.IsNullOrEmpty(prefix) ? "xmlns" : "xmlns:" + prefix, (object) "urn:Magento", DbType.String, (ColumnMetadata) null);
-      this.f();
-      this.c("sessionId", "");
-      this.a("xsi:type", (object) "xsd:string", DbType.String, (ColumnMetadata) null);
-      this.f();
-      this.bm8(value, null, null);
-      this.e();
+      this.StartBlockElement(name, prefix);
+      this.WriteAttribute(string.IsNullOrEmpty(prefix) ? "xmlns" : "xmlns:" + prefix, (object) "urn:Magento", DbType.String, (ColumnMetadata) null);
+      this.CloseTagHeader();
+      this.StartInlineElement("sessionId", "");
+      this.WriteAttribute("xsi:type", (object) "xsd:string", DbType.String, (ColumnMetadata) null);
+      this.CloseTagHeader();
+      this.AddPlaceholder(value, null, null);
+      this.EndTag();
     }
 
     protected override string RenderValueElement(TagXmlWriter.ElementValue element, IParameterCollection context)
