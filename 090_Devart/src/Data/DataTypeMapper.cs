@@ -129,7 +129,7 @@ namespace Devart.Data
             ColumnInfoCollection list = new ColumnInfoCollection();
             for (int i = 0; i < columns.Count; i++)
             {
-                ColumnMetadata coreColumn = table.GetField(columns[i].Name);
+                ColumnMetadata coreColumn = table.GetTable(columns[i].Name);
                 ColumnInfo column = new ColumnInfo(coreColumn);
                 column.Alias = columns[i].Alias;
 
@@ -142,7 +142,7 @@ namespace Devart.Data
 
         internal static ColumnInfo CreateColumn(ISchemaProvider table, SqlColumn column)
         {
-            ColumnMetadata coreColumn = table.GetField(column.Name);
+            ColumnMetadata coreColumn = table.GetTable(column.Name);
             ColumnInfo fetchColumn = new ColumnInfo(coreColumn);
             fetchColumn.Alias = column.Alias;
 

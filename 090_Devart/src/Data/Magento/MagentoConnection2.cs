@@ -25,9 +25,9 @@ namespace Devart.Data.Magento
     internal MagentoConnection2(MagentoConnectionSettings connectionmodel)
       : base(connectionmodel, "magento")
     {
-      userName = connectionmodel.User();
-      sAPIKey = connectionmodel.ApiKey();
-      serverAddress = connectionmodel.Domain();
+      userName = connectionmodel.User;
+      sAPIKey = connectionmodel.ApiKey;
+      serverAddress = connectionmodel.Domain;
       // A domain given without a scheme defaults to plain http.
       if (!serverAddress.StartsWith("https://", StringComparison.InvariantCultureIgnoreCase) && !serverAddress.StartsWith("http://", StringComparison.InvariantCultureIgnoreCase))
         serverAddress = "http://" + serverAddress;
@@ -41,7 +41,7 @@ namespace Devart.Data.Magento
       if (String.IsNullOrEmpty(userName))
         throw new ArgumentException("User is empty.");
 
-      this.proxy = this.Settings().GetWebProxy();
+      this.proxy = this.Options.CreateProxy();
       string template = @"    <q1:login xmlns:q1=""urn:Magento"">
       <username xsi:type=""xsd:string"">{0}</username>
       <apiKey xsi:type=""xsd:string"">{1}</apiKey>
@@ -49,7 +49,7 @@ namespace Devart.Data.Magento
 
       // User name and key are XML-escaped before being placed in the login body. The session id is
       // the single loginReturn value, and Single throws if it is absent or repeated.
-      XDocument doc = Execute("urn:Mage_Api_Model_Server_V2_HandlerAction", string.Format(template, SecurityElement.Escape(this.userName), SecurityElement.Escape(this.sAPIKey)), CommandTimeout(), false);
+      XDocument doc = Execute("urn:Mage_Api_Model_Server_V2_HandlerAction", string.Format(template, SecurityElement.Escape(this.userName), SecurityElement.Escape(this.sAPIKey)), CommandTimeout, false);
       sesionID = doc.Descendants(XName.Get("loginReturn")).Single().Value;
     }
 
@@ -86,10 +86,10 @@ namespace Devart.Data.Magento
     /// </summary>
     protected override System.Data.Common.DbException WrapException(Exception e)
     {
-      if (e is MagentoResponseException && ((MagentoResponseException)e).ResponseDocument() != null)
+      if (e is MagentoResponseException && ((MagentoResponseException)e).ResponseDocument != null)
       {
         MagentoResponseException se = (MagentoResponseException)e;
-        XElement fault = se.ResponseDocument().Descendants(XName.Get("Fault", "http://schemas.xmlsoap.org/soap/envelope/")).FirstOrDefault();
+        XElement fault = se.ResponseDocument.Descendants(XName.Get("Fault", "http://schemas.xmlsoap.org/soap/envelope/")).FirstOrDefault();
         string message = se.Message;
         if (fault != null)
           message = fault.Element("faultstring").Value;
@@ -148,10 +148,10 @@ namespace Devart.Data.Magento
       if (e.Message.StartsWith("Session expired."))
         return true;
       
-      if (e is MagentoResponseException && ((MagentoResponseException)e).ResponseDocument() != null)
+      if (e is MagentoResponseException && ((MagentoResponseException)e).ResponseDocument != null)
       {
         MagentoResponseException se = (MagentoResponseException)e;
-        XElement fault = se.ResponseDocument().Descendants(XName.Get("Fault", "http://schemas.xmlsoap.org/soap/envelope/")).FirstOrDefault();
+        XElement fault = se.ResponseDocument.Descendants(XName.Get("Fault", "http://schemas.xmlsoap.org/soap/envelope/")).FirstOrDefault();
         if (fault != null)
           return fault.Element("faultstring").Value.Contains("Reason: Expired.");
       }
@@ -236,8 +236,8 @@ namespace Devart.Data.Magento
       return ExecuteWithRetry<XDocument>(
           delegate
           {
-            options.GetParameter(":apiSessionId").SetValue(sesionID);
-            return Execute("urn:Mage_Api_Model_Server_V2_HandlerAction", (string)request.CreateRequest(options), CommandTimeout(), false);
+            options[":apiSessionId"].Value = sesionID;
+            return Execute("urn:Mage_Api_Model_Server_V2_HandlerAction", (string)request.GetValue(options), CommandTimeout, false);
           });
     }
 
@@ -289,10 +289,10 @@ namespace Devart.Data.Magento
     protected override int GetRetryLimit(ConnectionOptions key)
     {
       MagentoConnectionSettings settings = (MagentoConnectionSettings)key;
-      int hash = settings.User().GetHashCode();
-      hash ^= settings.ApiKey().GetHashCode();
-      if (settings.Domain() != null)
-        hash ^= settings.Domain().GetHashCode();
+      int hash = settings.User.GetHashCode();
+      hash ^= settings.ApiKey.GetHashCode();
+      if (settings.Domain != null)
+        hash ^= settings.Domain.GetHashCode();
       return hash;
     }
 

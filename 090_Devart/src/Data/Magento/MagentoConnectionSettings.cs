@@ -23,8 +23,8 @@ namespace Devart.Data.Magento
     #region Constructors
     static MagentoConnectionSettings()
     {
-      keys = StringHelper.CreateHashtable(true);
-      AddHashtableKeys(keys);
+      keys = ConnectionHelper.a(true);
+      RegisterKeywords(keys);
 
       // Several aliases map to one canonical key, so the constructor parses only the canonical
       // names.
@@ -48,10 +48,10 @@ namespace Devart.Data.Magento
     {
       // Missing keys default to empty strings, so these fields are never null and GetHashCode can
       // call them safely.
-      domain = ParseStringValue("domain", string.Empty);
-      userName = ParseStringValue("user", string.Empty);
-      apiKey = ParseStringValue("api key", string.Empty);
-      userPassword = ParseStringValue("password", string.Empty);
+      domain = eik("domain", string.Empty);
+      userName = eik("user", string.Empty);
+      apiKey = eik("api key", string.Empty);
+      userPassword = eik("password", string.Empty);
       // Parsed via its string form, so the default goes through the same string-to-version
       // conversion as a supplied value.
       version = ParseServiceVersionValue("Service Version", MagentoServiceVersion.Ver1);
@@ -111,12 +111,12 @@ namespace Devart.Data.Magento
     /// </summary>
     public override string ToSafeString(bool hidePassword)
     {
-      if (hidePassword && !PasswordIsSet)
+      if (hidePassword && !ao())
       {
         MagentoConnectionSettings clonedBuilder = new MagentoConnectionSettings(this);
-        clonedBuilder.ResetValue(DbConnectionStringKeywords.Password);
-        clonedBuilder.ResetValue("password");
-        return clonedBuilder.ResetValue("api key");
+        clonedBuilder.c("Password");
+        clonedBuilder.c("password");
+        return clonedBuilder.c("api key");
       }
       else
         return base.ToString();
@@ -150,7 +150,7 @@ namespace Devart.Data.Magento
 
     MagentoServiceVersion ParseServiceVersionValue(string keyWord, MagentoServiceVersion defaultValue)
     {
-      return MagentoConnectionStringBuilder.ConvertToMagentoServiceVersion(ParseStringValue(keyWord,
+      return MagentoConnectionStringBuilder.ConvertToMagentoServiceVersion(eik(keyWord,
         MagentoConnectionStringBuilder.MagentoServiceVersionToString(defaultValue)));
     }
 

@@ -52,7 +52,7 @@ namespace Devart.Data.Magento
     static MagentoConnectionStringBuilder()
     {
       string[] keywordTmp = new string[23];
-      Hashtable hashTmp = StringHelper.CreateHashtable(true);
+      Hashtable hashTmp = ConnectionHelper.a(true);
 
       SqlShimConnectionStringBuilder.AddCommonKeywords(keywordTmp, hashTmp);
 
@@ -112,7 +112,7 @@ namespace Devart.Data.Magento
       get { return domain; }
       set
       {
-        CheckPropertyIsClosed("Domain", value);
+        SetValue("Domain", value);
         domain = value;
       }
     }
@@ -126,7 +126,7 @@ namespace Devart.Data.Magento
       get { return user; }
       set
       {
-        CheckPropertyIsClosed("User", value);
+        SetValue("User", value);
         user = value;
       }
     }
@@ -141,7 +141,7 @@ namespace Devart.Data.Magento
       get { return password; }
       set
       {
-        CheckPropertyIsClosed("Password", value);
+        SetValue("Password", value);
         password = value;
       }
     }
@@ -155,7 +155,7 @@ namespace Devart.Data.Magento
         get { return apiKey; }
         set
         {
-            CheckPropertyIsClosed("API Key", value);
+            SetValue("API Key", value);
             apiKey = value;
         }
     }
@@ -170,7 +170,7 @@ namespace Devart.Data.Magento
         set
         {
             // Passed as int to the check, unlike the string properties.
-            CheckPropertyIsClosed("Service Version", (int)value);
+            SetValue("Service Version", (int)value);
             serviceVersion = value;
         }
     }
@@ -185,7 +185,7 @@ namespace Devart.Data.Magento
         return false;
       if (loginOnly)
       {
-        return APIKey==magentoConnectionString.APIKey && Password == magentoConnectionString.Password && ServiceVersion==magentoConnectionString.ServiceVersion && StringHelper.AreEqual(User, magentoConnectionString.User, true) && StringHelper.AreEqual(Domain, magentoConnectionString.Domain, true);
+        return APIKey==magentoConnectionString.APIKey && Password == magentoConnectionString.Password && ServiceVersion==magentoConnectionString.ServiceVersion && ConnectionHelper.c(User, magentoConnectionString.User, true) && ConnectionHelper.c(Domain, magentoConnectionString.Domain, true);
       }
       else
         return base.EquivalentTo(connectionStringBuilder);
@@ -215,16 +215,16 @@ namespace Devart.Data.Magento
       switch (index)
       {
         case Keywords.User:
-          User = ValueConverter.GetString(value);
+          User = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.Password:
-          Password = ValueConverter.GetString(value);
+          Password = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.APIKey:
-          APIKey = ValueConverter.GetString(value);
+          APIKey = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.Domain:
-          Domain = ValueConverter.GetString(value);
+          Domain = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.ServiceVersion:
           ServiceVersion = ConvertToMagentoServiceVersion(value);
@@ -284,7 +284,7 @@ namespace Devart.Data.Magento
       if (value is MagentoServiceVersion)
         return (MagentoServiceVersion)value;
 
-      string s = ValueConverter.GetString(value);
+      string s = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 
       switch (s.ToLowerInvariant())
       {

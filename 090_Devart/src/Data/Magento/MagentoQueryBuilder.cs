@@ -785,7 +785,7 @@ namespace Devart.Data.Magento
 				for (index = 0; index < insert.Columns.Count; index++)
 				{
 					EntityColumn item;
-					item = (EntityColumn)this.table.GetField(insert.Columns[index].Name);
+					item = (EntityColumn)this.table.GetTable(insert.Columns[index].Name);
 					string item2;
 					item2 = ((SqlParameter)insert.Values[index]).Name;
 					list.Add(new KeyValuePair<EntityColumn, string>(item, item2));
@@ -1085,7 +1085,7 @@ namespace Devart.Data.Magento
 				// be null here, so an update WHERE cannot contain IS NULL or IS NOT NULL.
 				foreach (FilterCondition condition in this.conditions.Where(HasParameterValue))
 				{
-					EntityColumn column = (EntityColumn)this.table.GetField(condition.Column);
+					EntityColumn column = (EntityColumn)this.table.GetTable(condition.Column);
 					// A WHERE pair holds the name produced by fn(...).brz() for its parameter,
 					// while a SET pair below holds the parameter name itself.
 					list.Add(new KeyValuePair<EntityColumn, string>(column, this.context.fn(((SqlParameter)condition.Values.First<SqlNode>()).Name).brz()));
@@ -1095,7 +1095,7 @@ namespace Devart.Data.Magento
 				for (index = 0; index < update.Columns.Count; index++)
 				{
 					EntityColumn item;
-					item = (EntityColumn)this.table.GetField(update.Columns[index].Name);
+					item = (EntityColumn)this.table.GetTable(update.Columns[index].Name);
 					string item2;
 					item2 = ((SqlParameter)update.Values[index]).Name;
 					list.Add(new KeyValuePair<EntityColumn, string>(item, item2));
@@ -1277,7 +1277,7 @@ namespace Devart.Data.Magento
 				// constant fails the cast to SqlParameter.
 				foreach (FilterCondition current in this.conditions)
 				{
-					EntityColumn column = (EntityColumn)this.table.GetField(current.Column);
+					EntityColumn column = (EntityColumn)this.table.GetTable(current.Column);
 					list.Add(new KeyValuePair<EntityColumn, string>(column, this.context.fn(((SqlParameter)current.Values.First<SqlNode>()).Name).brz()));
 				}
 				string text = this.table.Name();
@@ -1397,7 +1397,7 @@ namespace Devart.Data.Magento
 			/// </summary>
 			private void WriteLookup(RowBuffer lookup, FilterCondition condition)
 			{
-				EntityColumn column = (EntityColumn)this.table.GetField(condition.Column);
+				EntityColumn column = (EntityColumn)this.table.GetTable(condition.Column);
 				foreach (SqlNode current in condition.Values)
 				{
 					lookup.NewRow2();
@@ -1434,7 +1434,7 @@ namespace Devart.Data.Magento
 					// The left side must be a column, and the right side becomes the condition's
 					// single value. A comparison written with the constant on the left fails the
 					// cast.
-					column = (EntityColumn)this.table.GetField(((SqlColumn)sqlBinary.Left).Name);
+					column = (EntityColumn)this.table.GetTable(((SqlColumn)sqlBinary.Left).Name);
 					FilterCondition item;
 					// Conditions store the column's bpm() value, and every later reader resolves
 					// it again through GetField.
@@ -1453,7 +1453,7 @@ namespace Devart.Data.Magento
 						return;
 					}
 					EntityColumn column;
-					column = (EntityColumn)this.table.GetField(((SqlColumn)sqlUnary.Argument).Name);
+					column = (EntityColumn)this.table.GetTable(((SqlColumn)sqlUnary.Argument).Name);
 					FilterCondition item;
 					item = new FilterCondition(column.bpm(), GetUnaryOperator(sqlUnary.Operation));
 					this.conditions.Add(item);
@@ -1464,7 +1464,7 @@ namespace Devart.Data.Magento
 					SqlLike sqlLike;
 					sqlLike = (SqlLike)node;
 					EntityColumn column;
-					column = (EntityColumn)this.table.GetField(((SqlColumn)sqlLike.Argument).Name);
+					column = (EntityColumn)this.table.GetTable(((SqlColumn)sqlLike.Argument).Name);
 					string value;
 					value = (negate ? "nlike" : "like");
 					FilterCondition item;
@@ -1477,7 +1477,7 @@ namespace Devart.Data.Magento
 					SqlIn sqlIn;
 					sqlIn = (SqlIn)node;
 					EntityColumn column2;
-					column2 = (EntityColumn)this.table.GetField(((SqlColumn)sqlIn.Argument).Name);
+					column2 = (EntityColumn)this.table.GetTable(((SqlColumn)sqlIn.Argument).Name);
 					string operator2;
 					operator2 = (negate ? "nin" : "in");
 					FilterCondition condition;
@@ -1614,7 +1614,7 @@ namespace Devart.Data.Magento
 				i = 3;
 				foreach (FilterCondition current2 in this.conditions)
 				{
-					EntityColumn column = (EntityColumn)this.table.GetField(current2.Column);
+					EntityColumn column = (EntityColumn)this.table.GetTable(current2.Column);
 					// Prefixes run two ahead of the id: q5 and q6 for the first condition, q7 and
 					// q8 for the next. They therefore never reuse q3 and q4, which are declared on
 					// the array.
@@ -1687,7 +1687,7 @@ namespace Devart.Data.Magento
 			/// </summary>
 			private bool IsCategoryCondition(FilterCondition condition)
 			{
-				ColumnMetadata column = this.table.GetField(condition.Column);
+				ColumnMetadata column = this.table.GetTable(condition.Column);
 				return column.Name == "category_id";
 			}
 
@@ -1708,7 +1708,7 @@ namespace Devart.Data.Magento
 			private bool IsProductEqualsCondition(FilterCondition condition)
 			{
 				bool flag;
-				flag = this.table.GetField(condition.Column).Name == "product_id";
+				flag = this.table.GetTable(condition.Column).Name == "product_id";
 				bool flag2 = flag;
 				if (flag2)
 				{
@@ -1729,7 +1729,7 @@ namespace Devart.Data.Magento
 
 			private bool IsCustomerCondition(FilterCondition condition)
 			{
-				ColumnMetadata column = this.table.GetField(condition.Column);
+				ColumnMetadata column = this.table.GetTable(condition.Column);
 				return column.Name == "customer_id";
 			}
 
@@ -1745,7 +1745,7 @@ namespace Devart.Data.Magento
 
 			private bool IsCountryCondition(FilterCondition condition)
 			{
-				ColumnMetadata column = this.table.GetField(condition.Column);
+				ColumnMetadata column = this.table.GetTable(condition.Column);
 				return column.Name == "country_id";
 			}
 
@@ -1761,7 +1761,7 @@ namespace Devart.Data.Magento
 
 			private bool IsImageProductCondition(FilterCondition condition)
 			{
-				ColumnMetadata column = this.table.GetField(condition.Column);
+				ColumnMetadata column = this.table.GetTable(condition.Column);
 				return column.Name == "product_id";
 			}
 
@@ -1777,7 +1777,7 @@ namespace Devart.Data.Magento
 
 			private bool IsStockProductCondition(FilterCondition condition)
 			{
-				ColumnMetadata column = this.table.GetField(condition.Column);
+				ColumnMetadata column = this.table.GetTable(condition.Column);
 				return column.Name == "product_id";
 			}
 
@@ -1794,7 +1794,7 @@ namespace Devart.Data.Magento
 			private bool IsOrderEqualsCondition(FilterCondition condition)
 			{
 				bool flag;
-				flag = this.table.GetField(condition.Column).Name == "increment_id";
+				flag = this.table.GetTable(condition.Column).Name == "increment_id";
 				bool flag2 = flag;
 				if (flag2)
 				{
@@ -1816,7 +1816,7 @@ namespace Devart.Data.Magento
 			private bool IsOrderItemEqualsCondition(FilterCondition condition)
 			{
 				bool flag;
-				flag = (this.table.GetField(condition.Column)).Name == "order_increment_id";
+				flag = (this.table.GetTable(condition.Column)).Name == "order_increment_id";
 				bool flag2 = flag;
 				if (flag2)
 				{
@@ -1838,7 +1838,7 @@ namespace Devart.Data.Magento
 			private bool IsInvoiceEqualsCondition(FilterCondition condition)
 			{
 				bool flag;
-				flag = (this.table.GetField(condition.Column)).Name == "increment_id";
+				flag = (this.table.GetTable(condition.Column)).Name == "increment_id";
 				bool flag2 = flag;
 				if (flag2)
 				{
@@ -1860,7 +1860,7 @@ namespace Devart.Data.Magento
 			private bool IsInvoiceItemEqualsCondition(FilterCondition condition)
 			{
 				bool flag;
-				flag = this.table.GetField(condition.Column).Name == "invoice_increment_id";
+				flag = this.table.GetTable(condition.Column).Name == "invoice_increment_id";
 				bool flag2 = flag;
 				if (flag2)
 				{
@@ -1882,7 +1882,7 @@ namespace Devart.Data.Magento
 			private bool IsCreditmemoItemEqualsCondition(FilterCondition condition)
 			{
 				bool flag;
-				flag = (this.table.GetField(condition.Column)).Name == "creditmemo_increment_id";
+				flag = (this.table.GetTable(condition.Column)).Name == "creditmemo_increment_id";
 				bool flag2 = flag;
 				if (flag2)
 				{
@@ -1904,7 +1904,7 @@ namespace Devart.Data.Magento
 			private bool IsShipmentEqualsCondition(FilterCondition condition)
 			{
 				bool flag;
-				flag = (this.table.GetField(condition.Column)).Name == "increment_id";
+				flag = (this.table.GetTable(condition.Column)).Name == "increment_id";
 				bool flag2 = flag;
 				if (flag2)
 				{
@@ -1926,7 +1926,7 @@ namespace Devart.Data.Magento
 			private bool IsShipmentDetailEqualsCondition(FilterCondition condition)
 			{
 				bool flag;
-				flag = (this.table.GetField(condition.Column)).Name == "shipment_increment_id";
+				flag = (this.table.GetTable(condition.Column)).Name == "shipment_increment_id";
 				bool flag2 = flag;
 				if (flag2)
 				{

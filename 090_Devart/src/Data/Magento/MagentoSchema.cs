@@ -197,7 +197,7 @@ namespace Devart.Data.Magento
       // These tables get one extra column that their entity type lacks. It is added after the WSDL
       // columns, and it identifies the parent.
       if (entity.Name == "Regions") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("country_id");
+        EntityColumn column = (EntityColumn)entity.AddField("country_id");
         column.SourceName = "country_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -205,7 +205,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "ProductImages") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("product_id");
+        EntityColumn column = (EntityColumn)entity.AddField("product_id");
         column.SourceName = "product_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -213,7 +213,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "CustomerAddresses") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("customer_id");
+        EntityColumn column = (EntityColumn)entity.AddField("customer_id");
         column.SourceName = "customer_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -223,7 +223,7 @@ namespace Devart.Data.Magento
         column.Updatable = false;
       }
       else if (entity.Name == "SalesOrderInvoiceItems") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("invoice_increment_id");
+        EntityColumn column = (EntityColumn)entity.AddField("invoice_increment_id");
         // The value comes from the parent's increment_id, exposed under a parent-specific column
         // name.
         column.SourceName = "increment_id";
@@ -233,7 +233,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "SalesOrderItems") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("order_increment_id");
+        EntityColumn column = (EntityColumn)entity.AddField("order_increment_id");
         column.SourceName = "increment_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -241,7 +241,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "SalesOrderCreditMemoItems") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("creditmemo_increment_id");
+        EntityColumn column = (EntityColumn)entity.AddField("creditmemo_increment_id");
         column.SourceName = "increment_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -249,7 +249,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "SalesOrderShipmentItems") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("shipment_increment_id");
+        EntityColumn column = (EntityColumn)entity.AddField("shipment_increment_id");
         column.SourceName = "increment_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -257,7 +257,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "SalesOrderShipmentTracks") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("shipment_increment_id");
+        EntityColumn column = (EntityColumn)entity.AddField("shipment_increment_id");
         column.Required = true;
         column.SourceName = "increment_id";
         column.NativeType = (int)MagentoNativeType.String;
@@ -266,7 +266,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "ProductAttributes") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("set_id");
+        EntityColumn column = (EntityColumn)entity.AddField("set_id");
         column.SourceName = "set_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -277,7 +277,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "Categories") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("include_in_menu");
+        EntityColumn column = (EntityColumn)entity.AddField("include_in_menu");
         column.SourceName = "include_in_menu";
         column.NativeType = (int)MagentoNativeType.Boolean;
         column.DbType = ToDbType(MagentoNativeType.Boolean);
@@ -669,7 +669,7 @@ namespace Devart.Data.Magento
       // The parent table must already be known to FindTable when this runs.
       ISchemaProvider parent = FindTable(parentTable);
       EntityRelation relation = entity.AddConstraint(string.Concat(entity.Name, infix, parent.Name));
-      relation.Column = entity.GetField(column);
+      relation.Column = entity.GetTable(column);
       relation.ReferencedTable = parent.Name;
       relation.ReferencedColumn = parentColumn;
     }
@@ -764,7 +764,7 @@ namespace Devart.Data.Magento
           // Credit memos join on order_id explicitly, through an index built by hand rather than
           // by AddChildRelation, which always uses the primary column.
           relation = entity.AddIndex(string.Concat(entity.Name, "_SalesOrderCreditMemos"));
-          relation.Column = entity.GetField("order_id");
+          relation.Column = entity.GetTable("order_id");
           relation.ReferencedTable = "SalesOrderCreditMemos";
           relation.ReferencedColumn = "order_id";
           AddChildRelation(entity, "SalesOrderShipments", "_", "order_id");
@@ -784,7 +784,7 @@ namespace Devart.Data.Magento
           AddChildRelation(entity, "SalesOrderInvoiceItems", "_", "invoice_id");
           // The invoice link to credit memos is built by hand on invoice_id in the same way.
           relation = entity.AddIndex(string.Concat(entity.Name, "_SalesOrderCreditMemos"));
-          relation.Column = entity.GetField("invoice_id");
+          relation.Column = entity.GetTable("invoice_id");
           relation.ReferencedTable = "SalesOrderCreditMemos";
           relation.ReferencedColumn = "invoice_id";
           return;

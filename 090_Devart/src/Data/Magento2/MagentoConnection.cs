@@ -19,7 +19,7 @@ namespace Devart.Data.Magento2
     {
         private string baseUrl;
         private RestClient client;
-        private Authenticator authenticator;
+        private IRestRequestFilter authenticator;
         private string domain;
 
         public MagentoConnection(MagentoConnectionSettings options) :
@@ -43,7 +43,7 @@ namespace Devart.Data.Magento2
 
         internal MagentoConnectionSettings Options
         {
-            get { return (MagentoConnectionSettings) this.Settings; }
+            get { return (MagentoConnectionSettings) base.Options; }
         }
 
         #region IDataCommand Members
@@ -63,7 +63,7 @@ namespace Devart.Data.Magento2
                 case SqlNodeType.Delete:
                     return new DeleteCommandBuilder(this, (SqlDelete)query);
                 case SqlNodeType.Insert:
-                    return new InsertCommand2(this, (SqlInsert)query);
+                    return new MagentoInsertCommand(this, (SqlInsert)query);
                 case SqlNodeType.Update:
                     return new ProductUpdateCommand(this, (SqlUpdate)query);
                 case SqlNodeType.StoredProcedure:
@@ -81,20 +81,20 @@ namespace Devart.Data.Magento2
         {
             string s = null;
             // Only POST and PUT carry a body. An empty rendered body is sent as no body at all.
-            if (request.GetMethod() == "POST" || request.GetMethod() == "PUT")
-                s = (string)request.Render(parameters);
+            if (request.GetResourceName() == "POST" || request.GetResourceName() == "PUT")
+                s = (string)request.GetValue(parameters);
 
             if (!string.IsNullOrEmpty(s))
             {
                 // The stream is disposed after Send returns, so it must be consumed inside the
                 // retried delegate.
-                using (Stream data = this.ToStream(s))
+                using (Stream data = this.ToMemoryStream(s))
                 {
-                    return this.Send(baseUrl + request.GetFilters().GetValue(parameters), request.GetMethod(), data);
+                    return this.Send(baseUrl + request.GetFilters().GetValue(parameters), request.GetResourceName(), data);
                 }
             }
             else
-                return this.Send(baseUrl + request.GetFilters().GetValue(parameters), request.GetMethod(), null);
+                return this.Send(baseUrl + request.GetFilters().GetValue(parameters), request.GetResourceName(), null);
         }
 
         public JToken ExecuteGet(MagentoRequestBuilder statement, IParameterCollection parameters)
@@ -111,7 +111,7 @@ namespace Devart.Data.Magento2
         {
             this.ExecuteWithRetry<bool>(delegate
             {
-                this.client.SendRequest(baseUrl + statement.GetFilters().GetValue(parameters), statement.GetMethod(), null, null, null, this.authenticator, null, null, null, null);
+                this.client.SendRequest(baseUrl + statement.GetFilters().GetValue(parameters), statement.GetResourceName(), null, null, null, this.authenticator, null, null, null, null);
                 return true;
             });
         }
@@ -125,7 +125,7 @@ namespace Devart.Data.Magento2
                 JToken jtoken;
                 try
                 {
-                    jtoken = this.client.ParseTokenText(text3, false);
+                    jtoken = this.client.ParseJsonToken(text3, false);
                     // A response that is not JSON but is non-empty is returned as a raw string
                     // token; a parse failure becomes a MagentoException that carries the body
                     // text.
@@ -159,14 +159,14 @@ namespace Devart.Data.Magento2
             if (string.IsNullOrEmpty(this.Options.Password))
                 throw new RestResponseException("Password cannot be empty.");
 
-            this.client = new RestClient(this.Options.Proxy, false, false);
+            this.client = new RestClient(this.Options.CreateProxy(), false, false);
 
             string token = string.Empty;
             JObject data = new JObject();
             data.Add("username", this.Options.User);
             data.Add("password", this.Options.Password);
 
-            using (Stream stream = this.ToStream(data.ToString()))
+            using (Stream stream = this.ToMemoryStream(data.ToString()))
             {
                 HttpWebResponse webResponse = this.client.SendRequest(baseUrl + "integration/admin/token", "POST", 
                     stream, "application/json", null, null, new int?(this.Options.ConnectionTimeout), null, null, null);
@@ -208,7 +208,7 @@ namespace Devart.Data.Magento2
             string verToken;
             if (info.TryGetValue("token", out verToken))
             {
-                this.client = new RestClient(this.Options.Proxy, false, false);
+                this.client = new RestClient(this.Options.CreateProxy(), false, false);
                 this.authenticator = new BearerTokenAuthenticator(verToken);
                 return true;
             }
@@ -223,10 +223,10 @@ namespace Devart.Data.Magento2
         {
             MagentoSchema dbCatalog = new MagentoSchema(this, options, this.Options);
 
-            EntityDefinition table = (EntityDefinition) dbCatalog.FindTable("ProductAttributes");
+            EntityDefinition table = (EntityDefinition) dbCatalog.GetColumn("ProductAttributes");
             table.EnsureLoaded();
 
-            table = (EntityDefinition) dbCatalog.FindTable("CategoryAttributes");
+            table = (EntityDefinition) dbCatalog.GetColumn("CategoryAttributes");
             table.EnsureLoaded();
 
             return dbCatalog;

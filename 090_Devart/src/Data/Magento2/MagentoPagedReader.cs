@@ -33,7 +33,7 @@ namespace Devart.Data.Magento2
       // A complete-set or unpaged request is read in one request without page parameters.
       this.pagingDisabled = requestBuilder.IsCompleteSet() || !requestBuilder.IsPaged();
       this.pageNumber = 1;
-      this.hasExtendedInfo = this.GetFields().Any<ColumnInfo>((Func<ColumnInfo, bool>)(field => ((ApiField) table.GetField(field.Name)).ExtendedInfoField));
+      this.hasExtendedInfo = this.GetFields().Any<ColumnInfo>((Func<ColumnInfo, bool>)(field => ((ApiField) table.GetTable(field.Name)).ExtendedInfoField));
       if (!this.pagingDisabled)
       {
         // A custom limit is fetched as a single page of that size and paging stops after it.
@@ -138,7 +138,7 @@ namespace Devart.Data.Magento2
 
     public override string GetString(int i)
     {
-      ColumnMetadata property = this.tableMetadata.GetField(this.GetFields()[i].Name);
+      ColumnMetadata property = this.tableMetadata.GetTable(this.GetFields()[i].Name);
       // Native types 1 and 2 hold arrays; their string form is rebuilt by FormatArrayValue.
       if (property.NativeType == 1 || property.NativeType == 2)
         return this.FormatArrayValue(property, base.GetString(i));

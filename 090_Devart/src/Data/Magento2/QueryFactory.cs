@@ -86,11 +86,11 @@ namespace Devart.Data.Magento2 {
 					// Only the first condition on this parent key is used. When found, the parent
 					// step becomes a single parameter or constant rather than a GET that lists
 					// every parent.
-					FilterCondition primery_key_equal = conditions.FirstOrDefault(c => index.GetField(c.Column) == item.Key);
+					FilterCondition primery_key_equal = conditions.FirstOrDefault(c => index.GetTable(c.Column) == item.Key);
 					if (primery_key_equal != null) {
 						ParameterCondition pk_expr = new ParameterCondition();
 						pk_expr.Initialize();
-						ApiField pk_column = (ApiField)index.GetField(primery_key_equal.Column);
+						ApiField pk_column = (ApiField)index.GetTable(primery_key_equal.Column);
 						if (primery_key_equal.Values[0].Type == SqlNodeType.Parameter)
 							pk_expr.SetParameter(pk_column.Name, connection.IndexOf(((SqlParameter)primery_key_equal.Values[0]).Name), pk_column, null);
 						else
@@ -196,10 +196,10 @@ namespace Devart.Data.Magento2 {
 				// access-key condition wins; the rest of the filters, sorting and paging are then
 				// skipped.
 				if (!index.GetIsReadOnly() || conditions.Count == 1 && conditions[0].Operator == "eq" &&
-					((ApiField)index.GetField(conditions[0].Column)).AccessKeyField) {
+					((ApiField)index.GetTable(conditions[0].Column)).AccessKeyField) {
 
 					foreach (FilterCondition condition in conditions) {
-						ApiField access_key_column = (ApiField)index.GetField(condition.Column);
+						ApiField access_key_column = (ApiField)index.GetTable(condition.Column);
 						if (access_key_column.AccessKeyField) {
 							accessKeyOnly = true;
 							completed = true;
@@ -293,7 +293,7 @@ namespace Devart.Data.Magento2 {
 						foreach (OrderItem item in sqlSelect.OrderBy) {
 							homepath.GetFilters().AppendText(flag ? "?" : "&");
 							homepath.GetFilters().AppendText(string.Format("searchCriteria[sortOrders][{0}][field]=", order_filter_index.ToString()));
-							homepath.GetFilters().AppendValue(((ApiField)index.GetField(((SqlColumn)item.Argument).Name)).ApiName, DbType.String, null);
+							homepath.GetFilters().AppendValue(((ApiField)index.GetTable(((SqlColumn)item.Argument).Name)).ApiName, DbType.String, null);
 							homepath.GetFilters().AppendText("&");
 							homepath.GetFilters().AppendText(string.Format("searchCriteria[sortOrders][{0}][direction]=", order_filter_index.ToString()));
 							homepath.GetFilters().AppendValue(item.Ascending ? "ASC" : "DESC", DbType.String, null);
@@ -310,7 +310,7 @@ namespace Devart.Data.Magento2 {
 					foreach (IGrouping<int, FilterCondition> items in conditions.OrderBy(c => c.FilterGroupIndex).GroupBy(c => c.FilterGroupIndex)) {
 						order_filter_index = 0;
 						foreach (FilterCondition item in items) {
-							ApiField column = (ApiField)index.GetField(item.Column);
+							ApiField column = (ApiField)index.GetTable(item.Column);
 							string propname = column.ApiName;
 							// The API filters on "entity_id" rather than "id" for every table
 							// except CustomerGroups.
@@ -406,7 +406,7 @@ namespace Devart.Data.Magento2 {
 			internal void BuildInsert(SqlDmlStatement sqlStatement) {
 				List<KeyValuePair<ApiField, SqlNode>> values = new List<KeyValuePair<ApiField, SqlNode>>();
 				for (int i = 0; i < ((SqlUpdateStatementBase)sqlStatement).Columns.Count; i++) {
-					ApiField column = (ApiField)index.GetField(((SqlUpdateStatementBase)sqlStatement).Columns[i].Name);
+					ApiField column = (ApiField)index.GetTable(((SqlUpdateStatementBase)sqlStatement).Columns[i].Name);
 					// Every inserted value must be a SQL parameter; the cast throws on a literal.
 					values.Add(new KeyValuePair<ApiField, SqlNode>(column, (SqlNode)(SqlParameter)((SqlUpdateStatementBase)sqlStatement).Values[i]));
 				}
@@ -453,7 +453,7 @@ namespace Devart.Data.Magento2 {
 			internal void BuildUpdate(SqlDmlStatement sqlStatement) {
 				List<KeyValuePair<ApiField, SqlNode>> values = new List<KeyValuePair<ApiField, SqlNode>>();
 				for (int i = 0; i < ((SqlUpdateStatementBase)sqlStatement).Columns.Count; i++) {
-					ApiField column = (ApiField)index.GetField(((SqlUpdateStatementBase)sqlStatement).Columns[i].Name);
+					ApiField column = (ApiField)index.GetTable(((SqlUpdateStatementBase)sqlStatement).Columns[i].Name);
 					values.Add(new KeyValuePair<ApiField, SqlNode>(column, (SqlNode)(SqlParameter)((SqlUpdateStatementBase)sqlStatement).Values[i]));
 				}
 
@@ -461,7 +461,7 @@ namespace Devart.Data.Magento2 {
 				// Only WHERE conditions with a parameter or constant are added, and only for
 				// columns not already in SET, so a SET value overrides the WHERE one.
 				foreach (FilterCondition condition in conditions.Where(c => c.Values[0].Type == SqlNodeType.Parameter || c.Values[0].Type == SqlNodeType.Constant)) {
-					ApiField column = (ApiField)index.GetField(condition.Column);
+					ApiField column = (ApiField)index.GetTable(condition.Column);
 					if (!values.Any(c => c.Key == column))
 						values.Add(new KeyValuePair<ApiField, SqlNode>(column, condition.Values[0]));
 				}
@@ -504,7 +504,7 @@ namespace Devart.Data.Magento2 {
 				HandleCondition(((SqlDelete)sqlStatement).Where);
 				List<KeyValuePair<ApiField, string>> values = new List<KeyValuePair<ApiField, string>>();
 				foreach (FilterCondition condition in this.conditions)
-					values.Add(new KeyValuePair<ApiField, string>((ApiField)index.GetField(condition.Column), connection.GetParameter(((SqlParameter)condition.Values[0]).Name).GetParameterName()));
+					values.Add(new KeyValuePair<ApiField, string>((ApiField)index.GetTable(condition.Column), connection.GetParameter(((SqlParameter)condition.Values[0]).Name).GetParameterName()));
 				// DELETE needs every WHERE value to be a parameter; the access-key column is
 				// chosen over other key parts.
 				KeyValuePair<ApiField, string> p = values.Any(c => c.Key.AccessKeyField) ? values.First(c => c.Key.AccessKeyField) : values.First(c => c.Key.IsKeyPart());
@@ -634,7 +634,7 @@ namespace Devart.Data.Magento2 {
 				}
 				else if (section.Type == SqlNodeType.Binary) {
 					SqlBinary eq = (SqlBinary)section;
-					ApiField property = (ApiField)index.GetField(((SqlColumn)eq.Left).Name);
+					ApiField property = (ApiField)index.GetTable(((SqlColumn)eq.Left).Name);
 					FilterCondition condition = new FilterCondition(property.GetPropertyName(), GetOperator(eq.Operation, (MagentoNativeType)property.GetNativeType()), eq.Right);
 					condition.FilterGroupIndex = filter_group;
 					conditions.Add(condition);
@@ -648,7 +648,7 @@ namespace Devart.Data.Magento2 {
 						HandleCondition(un.Argument, filter_group, internal_group, true);
 					}
 					else {
-						ApiField property = (ApiField)index.GetField(((SqlColumn)un.Argument).Name);
+						ApiField property = (ApiField)index.GetTable(((SqlColumn)un.Argument).Name);
 						FilterCondition condition = new FilterCondition(property.GetPropertyName(), GetOperator(un.Operation));
 						condition.FilterGroupIndex = filter_group;
 						conditions.Add(condition);
@@ -656,14 +656,14 @@ namespace Devart.Data.Magento2 {
 				}
 				else if (section.Type == SqlNodeType.Like) {
 					SqlLike like = (SqlLike)section;
-					ApiField property = (ApiField)index.GetField(((SqlColumn)like.Argument).Name);
+					ApiField property = (ApiField)index.GetTable(((SqlColumn)like.Argument).Name);
 					FilterCondition condition = new FilterCondition(property.GetPropertyName(), neg ? "nlike" : "like", like.Pattern);
 					condition.FilterGroupIndex = filter_group;
 					conditions.Add(condition);
 				}
 				else if (section.Type == SqlNodeType.In) {
 					SqlIn sqin = (SqlIn)section;
-					ApiField property = (ApiField)index.GetField(((SqlColumn)sqin.Argument).Name);
+					ApiField property = (ApiField)index.GetTable(((SqlColumn)sqin.Argument).Name);
 					FilterCondition condition = new FilterCondition(property.GetPropertyName(), neg ? "nin" : "in");
 					condition.FilterGroupIndex = filter_group;
 					condition.Values = sqin.Expressions.ToArray();
@@ -728,7 +728,7 @@ namespace Devart.Data.Magento2 {
 				}
 			}
 
-			private ApiField GetColumn(SqlColumn column) => (ApiField)index.GetField(column.Name);
+			private ApiField GetColumn(SqlColumn column) => (ApiField)index.GetTable(column.Name);
 			private static string GetMagentoPath(ApiField c) {
 				if (!c.IsComplexType)
 					return "";

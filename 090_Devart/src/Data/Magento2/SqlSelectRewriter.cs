@@ -199,7 +199,7 @@ namespace Devart.Data.Magento2
         var columnArg = (SqlColumn) node.Argument;
 
         // Sorting is allowed only on fields whose bpv() check passes.
-        var m = (ApiField) entity.GetField(columnArg.Name);
+        var m = (ApiField) entity.GetTable(columnArg.Name);
         if (!m.bpv())
           return null;
 
@@ -269,7 +269,7 @@ namespace Devart.Data.Magento2
               case SqlNodeType.Parameter:
                 var columnArg = (SqlColumn) expr.Left;
 
-                var m = (ApiField) entity.GetField(columnArg.Name);
+                var m = (ApiField) entity.GetTable(columnArg.Name);
                 if (!m.bpw())
                   return null;
                 if (m.OnlyEqualFilterSupports && expr.Operation != BinaryOperation.Equals)
@@ -364,7 +364,7 @@ namespace Devart.Data.Magento2
               case SqlNodeType.Column:
                 var columnArg = (SqlColumn) expr.Argument;
 
-                var m = (ApiField) entity.GetField(columnArg.Name);
+                var m = (ApiField) entity.GetTable(columnArg.Name);
                 if (!m.bpw())
                   return null;
 
@@ -411,7 +411,7 @@ namespace Devart.Data.Magento2
         if (expr.Pattern.Type != SqlNodeType.Constant)
           return null;
 
-        var m = (ApiField) entity.GetField(((SqlColumn) expr.Argument).Name);
+        var m = (ApiField) entity.GetTable(((SqlColumn) expr.Argument).Name);
 
         // Fields for which bp4() is true cannot take a LIKE filter.
         if (m.bp4())
@@ -459,7 +459,7 @@ namespace Devart.Data.Magento2
         if (expr.IsSubquery || expr.Expressions == null || expr.Expressions.Count == 0 || expr.Argument == null)
           return null;
 
-        var m = (ApiField) entity.GetField(((SqlColumn) expr.Argument).Name);
+        var m = (ApiField) entity.GetTable(((SqlColumn) expr.Argument).Name);
         if (!m.bpw())
           return null;
         if (m.OnlyEqualFilterSupports)
