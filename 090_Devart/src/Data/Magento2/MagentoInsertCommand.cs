@@ -111,7 +111,7 @@ namespace Devart.Data.Magento2
           return item;
         }
 
-        return Context.Executor((MagentoRequestBuilder)command, sqlGenerator);
+        return GetConnection().ExecuteRequest((MagentoRequestBuilder)command, sqlGenerator);
       }
 
       private void ValidateReturning()

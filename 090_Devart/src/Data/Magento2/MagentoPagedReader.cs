@@ -78,7 +78,7 @@ namespace Devart.Data.Magento2
       }
       try
       {
-        JToken jsonDoc = this.apiClient.hj(this.request, this.queryParams);
+        JToken jsonDoc = this.apiClient.ExecuteGet(this.request, this.queryParams);
         this.rows = this.ExtractItems(jsonDoc);
         this.hasMorePages = this.rows != null && this.rows.Count > 0;
         if (this.hasMorePages)

@@ -139,7 +139,7 @@ namespace Devart.Data.Magento2
             ExecuteRequest(expr, context);
           return jToken;
         }
-        return g().hl((MagentoRequestBuilder) entity, context);
+        return GetConnection().ExecutePut((MagentoRequestBuilder) entity, context);
       }
     }
   }

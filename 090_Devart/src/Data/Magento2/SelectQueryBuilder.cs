@@ -18,7 +18,7 @@ namespace Devart.Data.Magento2
 
     protected override SqlSelect RewriteSelect(SqlSelect node)
     {
-      return SqlSelectRewriter.RewriteSelect(Command.Session, node);
+      return SqlSelectRewriter.RewriteSelect(GetConnection().Parameters, node);
     }
 
     protected override SqlSelect RewriteTempSelect(SqlSelect node)
@@ -27,7 +27,7 @@ namespace Devart.Data.Magento2
       if (clonedNode.OrderBy != null)
       {
         clonedNode.OrderBy = null;
-        SqlSelect countSelect2 = SqlSelectRewriter.RewriteSelect(Command.Session, clonedNode);
+        SqlSelect countSelect2 = SqlSelectRewriter.RewriteSelect(GetConnection().Parameters, clonedNode);
         if (countSelect2 != null)
           return countSelect2;
       }
@@ -65,8 +65,8 @@ namespace Devart.Data.Magento2
       {
         MagentoRequestBuilder inputMod = new MagentoRequestBuilder("GET");
         inputMod.GetFilters().AppendText("customers/search");
-        queryNode.AddParameter(inputMod.GetPageParameter(), DbType.Int32, null);
-        queryNode.AddParameter(inputMod.GetLimitParameter(), DbType.Int32, null);
+        queryNode.Add(inputMod.GetPageParameter(), DbType.Int32, null);
+        queryNode.Add(inputMod.GetLimitParameter(), DbType.Int32, null);
         inputMod.GetFilters().AppendText("?");
         inputMod.GetFilters().AppendText("searchCriteria[page_size]=");
         inputMod.GetFilters().AddPlaceholder(queryNode.IndexOf(inputMod.GetLimitParameter()), null, null);
@@ -88,14 +88,14 @@ namespace Devart.Data.Magento2
       private ExpressionBase entity;
 
       internal SelectExecutor(TempTableReaderBase<StoreContext, ExpressionBase> owner, SqlSelect select)
-        : base(owner.Command, select)
+        : base(owner.GetConnection(), select)
       {
         this.owner = owner;
       }
 
       protected override ExpressionBase CreateResult(SqlSelect select, IParameterCollection context)
       {
-        this.entity = QueryFactory.TranslateSelect(Table, select, context);
+        this.entity = QueryFactory.TranslateSelect(TargetTable, select, context);
         return this.entity;
       }
 
