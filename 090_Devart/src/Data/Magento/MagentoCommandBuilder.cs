@@ -35,47 +35,47 @@ namespace Devart.Data.Magento
     /// </summary>
     public static void ApplyCommand(MagentoCommand command)
     {
-      QuotedCommandBuilderBase.PrepareCommand(command);
+      QuotedCommandBuilderBase.RunWithParameterReset(command);
     }
 
     public MagentoCommand GetInsertCommand()
     {
-      return (MagentoCommand) this.k();
+      return (MagentoCommand) this.GetInsertCommand();
     }
 
     public MagentoCommand GetInsertCommand(bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.f(useColumnsForParameterNames);
+      return (MagentoCommand) this.GetInsertCommand(useColumnsForParameterNames);
     }
 
     public MagentoCommand GetInsertCommand(string[] columnNames, bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.d(columnNames, useColumnsForParameterNames);
+      return (MagentoCommand) this.GetInsertCommand(columnNames, useColumnsForParameterNames);
     }
 
     public MagentoCommand GetUpdateCommand()
     {
-      return (MagentoCommand) this.m();
+      return (MagentoCommand) this.GetUpdateCommand();
     }
 
     public MagentoCommand GetUpdateCommand(bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.h(useColumnsForParameterNames);
+      return (MagentoCommand) this.GetUpdateCommand(useColumnsForParameterNames);
     }
 
     public MagentoCommand GetUpdateCommand(string[] columnNames, bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.f(columnNames, useColumnsForParameterNames);
+      return (MagentoCommand) this.GetUpdateCommand(columnNames, useColumnsForParameterNames);
     }
 
     public MagentoCommand GetDeleteCommand()
     {
-      return (MagentoCommand) this.n();
+      return (MagentoCommand) this.GetDeleteCommand();
     }
 
     public MagentoCommand GetDeleteCommand(bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.i(useColumnsForParameterNames);
+      return (MagentoCommand) this.GetDeleteCommand(useColumnsForParameterNames);
     }
 
     /// <summary>
@@ -84,19 +84,19 @@ namespace Devart.Data.Magento
     [EditorBrowsable(EditorBrowsableState.Never)]
     public MagentoCommand GetSelectCommand()
     {
-      return (MagentoCommand) this.l();
+      return (MagentoCommand) this.GetSelectCommand();
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public MagentoCommand GetSelectCommand(bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.g(useColumnsForParameterNames);
+      return (MagentoCommand) this.GetSelectCommand(useColumnsForParameterNames);
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public MagentoCommand GetDeleteCommand(string[] columnNames, bool useColumnsForParameterNames)
     {
-      return (MagentoCommand) this.e(columnNames, useColumnsForParameterNames);
+      return (MagentoCommand) this.GetDeleteCommand(columnNames, useColumnsForParameterNames);
     }
 
     public string SettingsText
@@ -114,23 +114,23 @@ namespace Devart.Data.Magento
     /// <summary>
     /// Stored as an array and shown as a semicolon-joined string, so "a;b" reads back as "a;b".
     /// </summary>
-    public override string ExcludedTables
+    public string ExcludedTables
     {
       get
       {
-        if (this.ddg == null)
+        if (this.schemaPartNames == null)
           return string.Empty;
-        return string.Join(";", this.ddg);
+        return string.Join(";", this.schemaPartNames);
       }
       set
       {
         // Setting the same text again returns early and avoids a needless schema refresh.
         if (this.ExcludedTables == value)
           return;
-        if (StringHelper.g(value))
-          this.ddg = (string[]) null;
+        if (string.IsNullOrEmpty(value))
+          this.schemaPartNames = (string[]) null;
         else
-          this.ddg = StringHelper.a(value, (char[]) null);
+          this.schemaPartNames = ConnectionHelper.Split(value, (char[]) null);
         // The cached schema must be rebuilt so commands generated later honour the new exclusion
         // list.
         this.RefreshSchema();

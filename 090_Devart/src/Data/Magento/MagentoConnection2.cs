@@ -11,7 +11,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Magento
 {
-  internal sealed class MagentoConnection2 : ConnectionBase, IDataCommand, ICommandFactory, IDisposable
+  internal sealed class MagentoConnection2 : ConnectionBase, IDataCommand, IDisposable
   {
     public const string MagentoNamespace = "urn:Magento";
 
@@ -25,15 +25,15 @@ namespace Devart.Data.Magento
     internal MagentoConnection2(MagentoConnectionSettings connectionmodel)
       : base(connectionmodel, "magento")
     {
-      userName = connectionmodel.User();
-      sAPIKey = connectionmodel.ApiKey();
-      serverAddress = connectionmodel.Domain();
+      userName = connectionmodel.User;
+      sAPIKey = connectionmodel.ApiKey;
+      serverAddress = connectionmodel.Domain;
       // A domain given without a scheme defaults to plain http.
       if (!serverAddress.StartsWith("https://", StringComparison.InvariantCultureIgnoreCase) && !serverAddress.StartsWith("http://", StringComparison.InvariantCultureIgnoreCase))
         serverAddress = "http://" + serverAddress;
     }
 
-    protected override void Connect()
+    protected override void ResetConnection()
     {
       if (String.IsNullOrEmpty(sAPIKey))
         throw new ArgumentException("APIKey is empty.");
@@ -41,7 +41,7 @@ namespace Devart.Data.Magento
       if (String.IsNullOrEmpty(userName))
         throw new ArgumentException("User is empty.");
 
-      this.proxy = this.Settings().GetWebProxy();
+      this.proxy = this.Options.CreateProxy();
       string template = @"    <q1:login xmlns:q1=""urn:Magento"">
       <username xsi:type=""xsd:string"">{0}</username>
       <apiKey xsi:type=""xsd:string"">{1}</apiKey>
@@ -49,7 +49,7 @@ namespace Devart.Data.Magento
 
       // User name and key are XML-escaped before being placed in the login body. The session id is
       // the single loginReturn value, and Single throws if it is absent or repeated.
-      XDocument doc = Execute("urn:Mage_Api_Model_Server_V2_HandlerAction", string.Format(template, SecurityElement.Escape(this.userName), SecurityElement.Escape(this.sAPIKey)), CommandTimeout(), false);
+      XDocument doc = Execute("urn:Mage_Api_Model_Server_V2_HandlerAction", string.Format(template, SecurityElement.Escape(this.userName), SecurityElement.Escape(this.sAPIKey)), CommandTimeout, false);
       sesionID = doc.Descendants(XName.Get("loginReturn")).Single().Value;
     }
 
@@ -59,7 +59,7 @@ namespace Devart.Data.Magento
       proxy = null;
     }
 
-    protected override Dictionary<string, string> GetSessionState()
+    protected override Dictionary<string, string> GetHeaders()
     {
       Dictionary<string, string> parameters = new Dictionary<string, string>();
       parameters["sessionId"] = sesionID;
@@ -71,7 +71,7 @@ namespace Devart.Data.Magento
     /// On a miss, TryGetValue sets sesionID to null, so a failed restore also clears any current
     /// session.
     /// </summary>
-    protected override bool RestoreSession(Dictionary<string, string> parameters)
+    protected override bool ValidateOptions(Dictionary<string, string> parameters)
     {
       if (parameters.TryGetValue("sessionId", out sesionID))
         return true;
@@ -84,12 +84,12 @@ namespace Devart.Data.Magento
     /// plus the faultstring when the body is UTF-8 XML. Parse failures while reading that body are
     /// swallowed.
     /// </summary>
-    protected override System.Data.Common.DbException TranslateException(Exception e)
+    protected override System.Data.Common.DbException WrapException(Exception e)
     {
-      if (e is MagentoResponseException && ((MagentoResponseException)e).ResponseDocument() != null)
+      if (e is MagentoResponseException && ((MagentoResponseException)e).ResponseDocument != null)
       {
         MagentoResponseException se = (MagentoResponseException)e;
-        XElement fault = se.ResponseDocument().Descendants(XName.Get("Fault", "http://schemas.xmlsoap.org/soap/envelope/")).FirstOrDefault();
+        XElement fault = se.ResponseDocument.Descendants(XName.Get("Fault", "http://schemas.xmlsoap.org/soap/envelope/")).FirstOrDefault();
         string message = se.Message;
         if (fault != null)
           message = fault.Element("faultstring").Value;
@@ -143,15 +143,15 @@ namespace Devart.Data.Magento
     /// A session counts as expired on a "Session expired." message, a faultstring containing
     /// "Reason: Expired.", or HTTP 401.
     /// </summary>
-    protected override bool IsSessionExpired(Exception e)
+    protected override bool IsSessionLost(Exception e)
     {
       if (e.Message.StartsWith("Session expired."))
         return true;
       
-      if (e is MagentoResponseException && ((MagentoResponseException)e).ResponseDocument() != null)
+      if (e is MagentoResponseException && ((MagentoResponseException)e).ResponseDocument != null)
       {
         MagentoResponseException se = (MagentoResponseException)e;
-        XElement fault = se.ResponseDocument().Descendants(XName.Get("Fault", "http://schemas.xmlsoap.org/soap/envelope/")).FirstOrDefault();
+        XElement fault = se.ResponseDocument.Descendants(XName.Get("Fault", "http://schemas.xmlsoap.org/soap/envelope/")).FirstOrDefault();
         if (fault != null)
           return fault.Element("faultstring").Value.Contains("Reason: Expired.");
       }
@@ -206,7 +206,7 @@ namespace Devart.Data.Magento
       return false;
     }
 
-    public override IDataReaderCore CreateStatement(SqlNode node, bool forCommandText = false)
+    public override IDataReaderCore Execute(SqlNode node, bool forCommandText = false)
     {
       switch (node.Type)
       {
@@ -223,7 +223,7 @@ namespace Devart.Data.Magento
         case SqlNodeType.StoredProcedure:
           return new FakeDeletedProcedure(this, (SqlStoredProcedure)node);
         default:
-          return base.CreateStatement(node, forCommandText);
+          return base.Execute(node, forCommandText);
       }
     }
 
@@ -236,8 +236,8 @@ namespace Devart.Data.Magento
       return ExecuteWithRetry<XDocument>(
           delegate
           {
-            options.GetParameter(":apiSessionId").SetValue(sesionID);
-            return Execute("urn:Mage_Api_Model_Server_V2_HandlerAction", (string)request.CreateRequest(options), CommandTimeout(), false);
+            options[":apiSessionId"].Value = sesionID;
+            return Execute("urn:Mage_Api_Model_Server_V2_HandlerAction", (string)request.GetValue(options), CommandTimeout, false);
           });
     }
 
@@ -277,7 +277,7 @@ namespace Devart.Data.Magento
       }
     }
 
-    protected override IColumnCollection CreateCommand(INameMapper args)
+    protected override IColumnCollection CreateSession(INameMapper args)
     {
       return new MagentoSchema(this, args);
     }
@@ -286,13 +286,13 @@ namespace Devart.Data.Magento
     /// Built from user, API key and, when present, domain. XOR means two settings with user and key
     /// swapped produce the same hash.
     /// </summary>
-    protected override int ComputeHash(ConnectionOptions key)
+    protected override int GetRetryLimit(ConnectionOptions key)
     {
       MagentoConnectionSettings settings = (MagentoConnectionSettings)key;
-      int hash = settings.User().GetHashCode();
-      hash ^= settings.ApiKey().GetHashCode();
-      if (settings.Domain() != null)
-        hash ^= settings.Domain().GetHashCode();
+      int hash = settings.User.GetHashCode();
+      hash ^= settings.ApiKey.GetHashCode();
+      if (settings.Domain != null)
+        hash ^= settings.Domain.GetHashCode();
       return hash;
     }
 

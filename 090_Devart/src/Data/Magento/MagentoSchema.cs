@@ -8,7 +8,7 @@ namespace Devart.Data.Magento
   /// <summary>
   /// Describes the Magento entities exposed as tables, their columns and relations.
   /// </summary>
-  internal sealed class MagentoSchema : MagentoSchemaBase
+  internal sealed class MagentoSchema : SchemaObjectCache
   {
     private MagentoConnection2 connection;
 
@@ -17,7 +17,7 @@ namespace Devart.Data.Magento
       this.connection = connection;
     }
 
-    protected override SchemaEntity CreateEntity() {
+    protected override EntityDefinition CreateDefinition() {
       return new MagentoTable(this);
     }
 
@@ -38,7 +38,7 @@ namespace Devart.Data.Magento
       return table;
     }
 
-    protected override void DefineEntities() {
+    protected override void PopulateObjects() {
       MagentoTable table = GetEntity("Categories");
       table.Name = "Categories";
       table.KeyColumns = new[] { "category_id" };
@@ -188,7 +188,7 @@ namespace Devart.Data.Magento
       table.IndexColumns = new[] { "shipment_id", "shipment_increment_id" };
     }
 
-    protected override void ConfigureEntityColumns(SchemaEntity entity) {
+    protected override void PopulateObject(EntityDefinition entity) {
       // First throws if the Catalog name is not a WSDL type, so every table's Catalog must name an
       // existing type.
       KeyValuePair<string, WsdlType> entityType = MagentoWsdl.Metadata.Types.First(t => t.Key == ((MagentoTable)entity).Catalog);
@@ -197,7 +197,7 @@ namespace Devart.Data.Magento
       // These tables get one extra column that their entity type lacks. It is added after the WSDL
       // columns, and it identifies the parent.
       if (entity.Name == "Regions") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("country_id");
+        EntityColumn column = (EntityColumn)entity.AddField("country_id");
         column.SourceName = "country_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -205,7 +205,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "ProductImages") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("product_id");
+        EntityColumn column = (EntityColumn)entity.AddField("product_id");
         column.SourceName = "product_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -213,7 +213,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "CustomerAddresses") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("customer_id");
+        EntityColumn column = (EntityColumn)entity.AddField("customer_id");
         column.SourceName = "customer_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -223,7 +223,7 @@ namespace Devart.Data.Magento
         column.Updatable = false;
       }
       else if (entity.Name == "SalesOrderInvoiceItems") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("invoice_increment_id");
+        EntityColumn column = (EntityColumn)entity.AddField("invoice_increment_id");
         // The value comes from the parent's increment_id, exposed under a parent-specific column
         // name.
         column.SourceName = "increment_id";
@@ -233,7 +233,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "SalesOrderItems") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("order_increment_id");
+        EntityColumn column = (EntityColumn)entity.AddField("order_increment_id");
         column.SourceName = "increment_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -241,7 +241,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "SalesOrderCreditMemoItems") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("creditmemo_increment_id");
+        EntityColumn column = (EntityColumn)entity.AddField("creditmemo_increment_id");
         column.SourceName = "increment_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -249,7 +249,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "SalesOrderShipmentItems") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("shipment_increment_id");
+        EntityColumn column = (EntityColumn)entity.AddField("shipment_increment_id");
         column.SourceName = "increment_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -257,7 +257,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "SalesOrderShipmentTracks") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("shipment_increment_id");
+        EntityColumn column = (EntityColumn)entity.AddField("shipment_increment_id");
         column.Required = true;
         column.SourceName = "increment_id";
         column.NativeType = (int)MagentoNativeType.String;
@@ -266,7 +266,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "ProductAttributes") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("set_id");
+        EntityColumn column = (EntityColumn)entity.AddField("set_id");
         column.SourceName = "set_id";
         column.NativeType = (int)MagentoNativeType.String;
         column.DbType = ToDbType(MagentoNativeType.String);
@@ -277,7 +277,7 @@ namespace Devart.Data.Magento
         column.Nullable = false;
       }
       else if (entity.Name == "Categories") {
-        EntityColumn column = (EntityColumn)entity.AddColumn("include_in_menu");
+        EntityColumn column = (EntityColumn)entity.AddField("include_in_menu");
         column.SourceName = "include_in_menu";
         column.NativeType = (int)MagentoNativeType.Boolean;
         column.DbType = ToDbType(MagentoNativeType.Boolean);
@@ -551,7 +551,7 @@ namespace Devart.Data.Magento
     /// SourceName, so renamed columns use their service name. Exactly one option in each list is
     /// the default.
     /// </summary>
-    private bool ConfigureEnumColumn(SchemaEntity entity, EntityColumn column) {
+    private bool ConfigureEnumColumn(EntityDefinition entity, EntityColumn column) {
       if (entity.Name == "Categories") {
         switch (column.SourceName) {
           case "custom_design":
@@ -562,7 +562,7 @@ namespace Devart.Data.Magento
           case "page_layout":
             column.NativeType = (int)MagentoNativeType.Enum;
             column.IsEnum = true;
-            column.Options = new ColumnOption[] {
+            column.Options = new NamedValue[] {
               CreateOption("None", "", true),
               CreateOption("Empty", "empty", false),
               CreateOption("OneColumn", "one_column", false),
@@ -585,7 +585,7 @@ namespace Devart.Data.Magento
           case "type":
             column.NativeType = (int)MagentoNativeType.Enum;
             column.IsEnum = true;
-            column.Options = new ColumnOption[] {
+            column.Options = new NamedValue[] {
               CreateOption("Simple", "simple", true),
               CreateOption("Grouped", "grouped", false),
               CreateOption("Configurable", "configurable", false),
@@ -599,7 +599,7 @@ namespace Devart.Data.Magento
             column.IsEnum = true;
             // Status values are the service's numeric codes kept as strings. "1" means enabled and
             // "2" means disabled.
-            column.Options = new ColumnOption[] {
+            column.Options = new NamedValue[] {
               CreateOption("Enabled", "1", true),
               CreateOption("Disabled", "2", false)
             };
@@ -608,7 +608,7 @@ namespace Devart.Data.Magento
             column.NativeType = (int)MagentoNativeType.Enum;
             column.IsEnum = true;
             // "4" is the default visibility and means shown in both catalog and search.
-            column.Options = new ColumnOption[] {
+            column.Options = new NamedValue[] {
               CreateOption("Not Visible Individually", "1", false),
               CreateOption("Catalog", "2", false),
               CreateOption("Search", "3", false),
@@ -625,7 +625,7 @@ namespace Devart.Data.Magento
         // Carrier codes are short, so the column is sized to 30 rather than the default string
         // size.
         column.Size = 30;
-        column.Options = new ColumnOption[] {
+        column.Options = new NamedValue[] {
           CreateOption("Custom", "custom", true),
           CreateOption("DHL", "dhl", false),
           CreateOption("Federal Express", "fedex", false),
@@ -638,8 +638,8 @@ namespace Devart.Data.Magento
       return false;
     }
 
-    private static ColumnOption[] CreateDesignOptions() {
-      return new ColumnOption[] {
+    private static NamedValue[] CreateDesignOptions() {
+      return new NamedValue[] {
         CreateOption("base/default", "base/default", true),
         CreateOption("default/blank", "default/blank", false),
         CreateOption("default/default", "default/default", false),
@@ -649,14 +649,14 @@ namespace Devart.Data.Magento
       };
     }
 
-    private static ColumnOption CreateOption(string name, string value, bool isDefault) {
-      ColumnOption option = new ColumnOption();
+    private static NamedValue CreateOption(string name, string value, bool isDefault) {
+      NamedValue option = new NamedValue();
       option.Name = name;
       option.Value = value;
       // IsDefault is only ever set to true, never cleared, so a new option relies on its initial
       // value.
       if (isDefault)
-        option.IsDefault = true;
+        option.Flag = true;
       return option;
     }
 
@@ -665,11 +665,11 @@ namespace Devart.Data.Magento
     /// Countries gives "SalesOrders_Shipping_Countries". The infix keeps two links to the same
     /// parent distinct.
     /// </summary>
-    private void AddParentRelation(SchemaEntity entity, string parentTable, string infix, string column, string parentColumn) {
+    private void AddParentRelation(EntityDefinition entity, string parentTable, string infix, string column, string parentColumn) {
       // The parent table must already be known to FindTable when this runs.
       ISchemaProvider parent = FindTable(parentTable);
       EntityRelation relation = entity.AddConstraint(string.Concat(entity.Name, infix, parent.Name));
-      relation.Column = entity.GetField(column);
+      relation.Column = entity.GetTable(column);
       relation.ReferencedTable = parent.Name;
       relation.ReferencedColumn = parentColumn;
     }
@@ -678,14 +678,14 @@ namespace Devart.Data.Magento
     /// Links the single primary column of entity to childColumn in childTable. Single throws if the
     /// entity has zero or several primary fields.
     /// </summary>
-    private static void AddChildRelation(SchemaEntity entity, string childTable, string infix, string childColumn) {
+    private static void AddChildRelation(EntityDefinition entity, string childTable, string infix, string childColumn) {
       EntityRelation relation = entity.AddIndex(string.Concat(entity.Name, infix, childTable));
       relation.Column = entity.Fields.Single(c => c.Primary);
       relation.ReferencedTable = childTable;
       relation.ReferencedColumn = childColumn;
     }
 
-    private void AddRelations(SchemaEntity entity) {
+    private void AddRelations(EntityDefinition entity) {
       EntityRelation relation;
       // Table names are matched case-insensitively through their invariant lowercase form.
       switch (entity.Name.ToLowerInvariant()) {
@@ -764,7 +764,7 @@ namespace Devart.Data.Magento
           // Credit memos join on order_id explicitly, through an index built by hand rather than
           // by AddChildRelation, which always uses the primary column.
           relation = entity.AddIndex(string.Concat(entity.Name, "_SalesOrderCreditMemos"));
-          relation.Column = entity.GetField("order_id");
+          relation.Column = entity.GetTable("order_id");
           relation.ReferencedTable = "SalesOrderCreditMemos";
           relation.ReferencedColumn = "order_id";
           AddChildRelation(entity, "SalesOrderShipments", "_", "order_id");
@@ -784,7 +784,7 @@ namespace Devart.Data.Magento
           AddChildRelation(entity, "SalesOrderInvoiceItems", "_", "invoice_id");
           // The invoice link to credit memos is built by hand on invoice_id in the same way.
           relation = entity.AddIndex(string.Concat(entity.Name, "_SalesOrderCreditMemos"));
-          relation.Column = entity.GetField("invoice_id");
+          relation.Column = entity.GetTable("invoice_id");
           relation.ReferencedTable = "SalesOrderCreditMemos";
           relation.ReferencedColumn = "invoice_id";
           return;

@@ -93,8 +93,8 @@ namespace Devart.Data.Magento
               writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
               writer.CloseStartElement();
               writer.WriteValue(actualId, DbType.String, null);
-              writer.WriteEndElement();
-              writer.WriteEndElement();
+              writer.EndTag();
+              writer.EndTag();
 
               List<XElement> addresses = new List<XElement>();
               EntityRecord.CollectElements("info", Connection.CallCustomerAddressInfo(writer, context).Nodes(), addresses);
@@ -118,11 +118,11 @@ namespace Devart.Data.Magento
       /// without identity. For CustomerAddresses without a set key, the row count is the number of
       /// fetched address nodes, not the number of rows.
       /// </summary>
-      protected override IDataRecordReader ExecuteBatchUpdate(DataReader reader)
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection reader)
       {
         List<string> results = new List<string>();
         List<XElement> resultNodes = new List<XElement>();
-        while (reader.Next())
+        while (reader.IsReadOnly())
         {
           XDocument document = Connection.UpdateData(Request, reader);
           if (this.IsIdentity)
@@ -153,8 +153,8 @@ namespace Devart.Data.Magento
                 writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
                 writer.CloseStartElement();
                 writer.WriteValue(getStringProcessor.GetString(0), DbType.String, null);
-                writer.WriteEndElement();
-                writer.WriteEndElement();
+                writer.EndTag();
+                writer.EndTag();
 
                 List<XElement> productIdNodes = new List<XElement>();
                 EntityRecord.CollectElements("info", Connection.CallCustomerAddressInfo(writer, reader).Nodes(), productIdNodes);

@@ -7,12 +7,12 @@ namespace Devart.Data.Magento
   /// <summary>
   /// SOAP writer for the Magento service, adding session elements and ArrayOfString encoding.
   /// </summary>
-  internal sealed class MagentoXmlWriter : SoapWriter
+  internal sealed class MagentoXmlWriter : TagXmlWriter
   {
     private bool useArrayEncoding;
     private string itemName;
     private string resultName;
-    private MagentoEntityRequest typeInfo;
+    private RowBuffer typeInfo;
 
     internal MagentoXmlWriter()
     {
@@ -26,17 +26,17 @@ namespace Devart.Data.Magento
     /// </summary>
     public void WriteSessionElement(string name, int value, string prefix = "q1")
     {
-      this.b(name, prefix);
-      this.a(string.IsNullOrEmpty(prefix) ? "xmlns" : "xmlns:" + prefix, (object) "urn:Magento", DbType.String, (ColumnMetadata) null);
-      this.f();
-      this.c("sessionId", "");
-      this.a("xsi:type", (object) "xsd:string", DbType.String, (ColumnMetadata) null);
-      this.f();
-      this.bm8(value, null, null);
-      this.e();
+      this.StartBlockElement(name, prefix);
+      this.WriteAttribute(string.IsNullOrEmpty(prefix) ? "xmlns" : "xmlns:" + prefix, (object) "urn:Magento", DbType.String, (ColumnMetadata) null);
+      this.CloseTagHeader();
+      this.StartInlineElement("sessionId", "");
+      this.WriteAttribute("xsi:type", (object) "xsd:string", DbType.String, (ColumnMetadata) null);
+      this.CloseTagHeader();
+      this.AddPlaceholder(value, null, null);
+      this.EndTag();
     }
 
-    protected override string FormatElement(SoapWriter.XmlElementInfo element, IParameterCollection context)
+    protected override string RenderValueElement(TagXmlWriter.ElementValue element, IParameterCollection context)
     {
       ColumnDefinition column = (ColumnDefinition) element.l();
       object obj = context.fm(element.k()).br3();
@@ -145,7 +145,7 @@ namespace Devart.Data.Magento
       }
     }
 
-    public MagentoEntityRequest TypeInfo
+    public RowBuffer TypeInfo
     {
       get
       {
@@ -157,25 +157,25 @@ namespace Devart.Data.Magento
       }
     }
 
-    public override string DateTimeFormat
+    public override string GetDateTimeFormat()
     {
-      get
+
       {
         return "yyyy-MM-ddTHH:mm:ssZ";
       }
     }
 
-    public override string DateFormat
+    public override string GetDateFormat()
     {
-      get
+
       {
         return "yyyy-MM-dd";
       }
     }
 
-    public override string TimeFormat
+    public override string GetTimeFormat()
     {
-      get
+
       {
         return "HH:mm:ssz";
       }

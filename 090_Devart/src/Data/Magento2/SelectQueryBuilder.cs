@@ -4,7 +4,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Magento2
 {
-  internal sealed class SelectQueryBuilder : TempTableReaderBase<StoreContext, MagentoEntity>
+  internal sealed class SelectQueryBuilder : TempTableReaderBase<StoreContext, ExpressionBase>
   {
     internal SelectQueryBuilder(StoreContext command, SqlUnion batchSelect, bool streamingMode)
       : base(command, batchSelect, streamingMode, (IColumnCollection)null)
@@ -18,7 +18,7 @@ namespace Devart.Data.Magento2
 
     protected override SqlSelect RewriteSelect(SqlSelect node)
     {
-      return SqlSelectRewriter.RewriteSelect(Command.Session, node);
+      return SqlSelectRewriter.RewriteSelect(GetConnection().Parameters, node);
     }
 
     protected override SqlSelect RewriteTempSelect(SqlSelect node)
@@ -27,7 +27,7 @@ namespace Devart.Data.Magento2
       if (clonedNode.OrderBy != null)
       {
         clonedNode.OrderBy = null;
-        SqlSelect countSelect2 = SqlSelectRewriter.RewriteSelect(Command.Session, clonedNode);
+        SqlSelect countSelect2 = SqlSelectRewriter.RewriteSelect(GetConnection().Parameters, clonedNode);
         if (countSelect2 != null)
           return countSelect2;
       }
@@ -47,7 +47,7 @@ namespace Devart.Data.Magento2
       return new SelectExecutor(this, node);
     }
 
-    protected override RecordReaderBase CreateItem(StoreContext command, ISchemaProvider table, ParameterCollection values, MagentoEntity entity, IParameterCollection queryNode)
+    protected override RecordReaderBase CreateDefaultReader(StoreContext command, ISchemaProvider table, ColumnInfoCollection values, ExpressionBase entity, IParameterCollection queryNode)
     {
       MagentoRequestBuilder input = (MagentoRequestBuilder)entity;
 
@@ -56,23 +56,23 @@ namespace Devart.Data.Magento2
         return new ProductMediaCommand(command, table, values, input, queryNode);
       }
 
-      if(input.GetFilters().GetSelectPath(queryNode).ToString().EndsWith("categories"))
+      if(input.GetFilters().GetValue(queryNode).ToString().EndsWith("categories"))
       {
         return new CategoryCommand(command, table, values, input, queryNode);
       }
 
-      if(!input.IsCompleteSet() && input.GetFilters().GetSelectPath(queryNode).ToString().EndsWith("customers/addresses"))
+      if(!input.IsCompleteSet() && input.GetFilters().GetValue(queryNode).ToString().EndsWith("customers/addresses"))
       {
         MagentoRequestBuilder inputMod = new MagentoRequestBuilder("GET");
-        inputMod.GetFilters().AppendLiteral("customers/search");
-        queryNode.AddParameter(inputMod.GetPageParameter(), DbType.Int32, null);
-        queryNode.AddParameter(inputMod.GetLimitParameter(), DbType.Int32, null);
-        inputMod.GetFilters().AppendLiteral("?");
-        inputMod.GetFilters().AppendLiteral("searchCriteria[page_size]=");
-        inputMod.GetFilters().AppendValue(queryNode._GetParameterValue(inputMod.GetLimitParameter()), null, null);
-        inputMod.GetFilters().AppendLiteral("&");
-        inputMod.GetFilters().AppendLiteral("searchCriteria[currentPage]=");
-        inputMod.GetFilters().AppendValue(queryNode._GetParameterValue(inputMod.GetPageParameter()), null, null);
+        inputMod.GetFilters().AppendText("customers/search");
+        queryNode.Add(inputMod.GetPageParameter(), DbType.Int32, null);
+        queryNode.Add(inputMod.GetLimitParameter(), DbType.Int32, null);
+        inputMod.GetFilters().AppendText("?");
+        inputMod.GetFilters().AppendText("searchCriteria[page_size]=");
+        inputMod.GetFilters().AddPlaceholder(queryNode.IndexOf(inputMod.GetLimitParameter()), null, null);
+        inputMod.GetFilters().AppendText("&");
+        inputMod.GetFilters().AppendText("searchCriteria[currentPage]=");
+        inputMod.GetFilters().AddPlaceholder(queryNode.IndexOf(inputMod.GetPageParameter()), null, null);
         return new CustomerAddressCommand(command, table, values, inputMod, queryNode);
       }
 
@@ -82,26 +82,26 @@ namespace Devart.Data.Magento2
         return new MagentoPagedReader(command, table, values, input, queryNode);
     }
 
-    private sealed class SelectExecutor : TempTableReaderBase<StoreContext, MagentoEntity>.SelectSourceBase
+    private sealed class SelectExecutor : TempTableReaderBase<StoreContext, ExpressionBase>.SelectSourceBase
     {
-      private TempTableReaderBase<StoreContext, MagentoEntity> owner;
-      private MagentoEntity entity;
+      private TempTableReaderBase<StoreContext, ExpressionBase> owner;
+      private ExpressionBase entity;
 
-      internal SelectExecutor(TempTableReaderBase<StoreContext, MagentoEntity> owner, SqlSelect select)
-        : base(owner.Command, select)
+      internal SelectExecutor(TempTableReaderBase<StoreContext, ExpressionBase> owner, SqlSelect select)
+        : base(owner.GetConnection(), select)
       {
         this.owner = owner;
       }
 
-      protected override MagentoEntity CreateResult(SqlSelect select, IParameterCollection context)
+      protected override ExpressionBase CreateResult(SqlSelect select, IParameterCollection context)
       {
-        this.entity = QueryFactory.TranslateSelect(Table, select, context);
+        this.entity = QueryFactory.TranslateSelect(TargetTable, select, context);
         return this.entity;
       }
 
       protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
-        return owner.CreateItem(Command, Table, Parameters, entity, context);
+        return owner.CreateReader(GetConnection(), TargetTable, ResultMapping, entity, context);
       }
     }
   }
