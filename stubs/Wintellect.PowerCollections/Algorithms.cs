@@ -179,5 +179,34 @@ namespace Wintellect.PowerCollections
           return true;
       return false;
     }
+    /// <summary>The indexes of the items that match, in order, read lazily.</summary>
+    public static IEnumerable<int> FindIndicesWhere<T>(IList<T> list, Predicate<T> predicate)
+    {
+      for (int i = 0; i < list.Count; i++)
+        if (predicate(list[i]))
+          yield return i;
+    }
+
+    /// <summary>The greatest item by comparison (the first of equal ones); the collection must not be empty.</summary>
+    public static T Maximum<T>(IEnumerable<T> collection, Comparison<T> comparison)
+    {
+      using (IEnumerator<T> items = collection.GetEnumerator())
+      {
+        if (!items.MoveNext())
+          throw new ArgumentException("The collection is empty.", "collection");
+        T maximum = items.Current;
+        while (items.MoveNext())
+          if (comparison(items.Current, maximum) > 0)
+            maximum = items.Current;
+        return maximum;
+      }
+    }
+
+    /// <summary>Runs the action on each item, in order.</summary>
+    public static void ForEach<T>(IEnumerable<T> collection, Action<T> action)
+    {
+      foreach (T item in collection)
+        action(item);
+    }
   }
 }

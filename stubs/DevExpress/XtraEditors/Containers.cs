@@ -1,10 +1,11 @@
-// Stand-in for the DevExpress.XtraEditors forms and containers (XtraForm, XtraUserControl, PanelControl, GroupControl, XtraPanel, XtraScrollableControl, SplitContainerControl).
+// Stand-in for the DevExpress.XtraEditors forms and containers (XtraForm, XtraUserControl (with its DPI scale helper), PanelControl, GroupControl, XtraPanel, XtraScrollableControl, SplitContainerControl).
 using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.LookAndFeel;
 using DevExpress.Utils;
+using DevExpress.Utils.DPI;
 using DevExpress.XtraEditors.Controls;
 
 namespace DevExpress.XtraEditors
@@ -135,6 +136,14 @@ namespace DevExpress.XtraEditors
     {
       get { return lookAndFeel; }
     }
+
+    /// <summary>Scales sizes given at 96 DPI to the DPI of this control's screen.</summary>
+    public ScaleHelper ScaleDPI
+    {
+      get { return scaleDPI ?? (scaleDPI = ScaleHelper.CreateScaleHelperByDPI(this)); }
+    }
+
+    private ScaleHelper scaleDPI;
   }
 
   public class PanelControl : Panel, ISupportInitialize

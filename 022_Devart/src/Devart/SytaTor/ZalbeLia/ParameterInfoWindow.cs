@@ -17,7 +17,7 @@ using DevExpress.XtraEditors;
 
 namespace Devart.SytaTor.ZalbeLia
 {
-	internal class ParameterInfoWindow : ZalbeLiaWindow
+	internal class ParameterInfoWindow : LayoutWindow
 	{
 		private ParameterInfoViewModel viewModel;
 		private int functionIndex;
@@ -177,7 +177,10 @@ namespace Devart.SytaTor.ZalbeLia
 				var oldModel = (ParameterInfoViewModel)state;
 				var oldData = oldModel.UpdateInfo;
 
-				if (ServiceManager.GetService<IDeclarationRepository>().LoadUp(oldData.IncompleteInfo).IsEmpty)
+				var repository = ServiceManager.GetService<IDeclarationRepository>();
+				var version = repository.Version;
+				repository.LoadUp(oldData.IncompleteInfo).Wait();
+				if (repository.Version == version)
 				{
 					oldData.IncompleteInfo = IncompletesStorage.Empty;
 					return oldModel;
@@ -250,9 +253,9 @@ namespace Devart.SytaTor.ZalbeLia
 			functionCounter.Visible = false;
 			lbFunctionDeclaration.Appearance.Image = image;
 
-			RenderLabel(lbFunctionDeclaration, message, 0.7);
-			RenderLabel(lbFunctionDescription, string.Empty, 0.7);
-			RenderLabel(lbParameterDescription, string.Empty, 0.7);
+			SetLabelText(lbFunctionDeclaration, message, 0.7);
+			SetLabelText(lbFunctionDescription, string.Empty, 0.7);
+			SetLabelText(lbParameterDescription, string.Empty, 0.7);
 		}
 
 		private void Render(bool showCounter)
@@ -264,9 +267,9 @@ namespace Devart.SytaTor.ZalbeLia
 			lbFunctionDeclaration.Appearance.Image = null;
 
 			var function = Functions[functionIndex];
-			RenderLabel(lbFunctionDeclaration, _ParameterInfoContentGenerator.GetDeclarationText(function, ParameterIndex), 0.7);
-			RenderLabel(lbFunctionDescription, function.Description, 0.7);
-			RenderLabel(lbParameterDescription, _ParameterInfoContentGenerator.GetParameterDescription(function, ParameterIndex), 0.7);
+			SetLabelText(lbFunctionDeclaration, _ParameterInfoContentGenerator.GetDeclarationText(function, ParameterIndex), 0.7);
+			SetLabelText(lbFunctionDescription, function.Description, 0.7);
+			SetLabelText(lbParameterDescription, _ParameterInfoContentGenerator.GetParameterDescription(function, ParameterIndex), 0.7);
 		}
 
 		private void IndicatorLoading()

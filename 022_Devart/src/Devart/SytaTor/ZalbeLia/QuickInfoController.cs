@@ -38,7 +38,7 @@ namespace Devart.SytaTor.ZalbeLia
                 quickInfoWindow = new QuickInfoWindow(container, host);
 
             quickInfoWindow.Font = Options.GetValue("Font") as Font;
-            quickInfoWindow.ModelUpdated += quickInfoWindow_ModelUpdated;
+            quickInfoWindow.ViewModelChanged += quickInfoWindow_ModelUpdated;
             // Milliseconds; GetDelayFromOptions returns false, so this fixed value is used instead
             // of the options value.
             updateContextDelay = 200;
@@ -171,7 +171,7 @@ namespace Devart.SytaTor.ZalbeLia
         /// <inheritdoc/>
         protected override void OnTextOptionsChanged()
         {
-            quickInfoWindow.UpdateFormatting();
+            quickInfoWindow.UpdateVisualStyle();
         }
 
         private bool IsCaretInToolTipRange(Point caretPosition)
@@ -213,7 +213,7 @@ namespace Devart.SytaTor.ZalbeLia
 
             // The second argument is passed as true because this request comes from an explicit
             // command.
-            quickInfoWindow.ShowToolTip(hostManager.UpdateViewModelAsync<QuickInfoViewModel>(this, host.CaretPosition), true);
+            quickInfoWindow.UpdateModelAsync(hostManager.UpdateViewModelAsync<QuickInfoViewModel>(this, host.CaretPosition), true);
         }
 
         private void UpdateHints(QuickInfoViewModel model)
@@ -227,7 +227,7 @@ namespace Devart.SytaTor.ZalbeLia
                 return;
 
             _viewModelInvalidated = false;
-            quickInfoWindow.UpdateViewModel(model);
+            quickInfoWindow.SetModel(model);
             ShowWindow();
         }
 
@@ -299,7 +299,7 @@ namespace Devart.SytaTor.ZalbeLia
             // Refreshes the shown tooltip when the debugger breaks, as values shown in it may have
             // changed.
             if (quickInfoWindow.Visible && _model != null)
-                quickInfoWindow.UpdateViewModel(_model);
+                quickInfoWindow.SetModel(_model);
         }
     }
 }

@@ -165,10 +165,12 @@ namespace Devart.SytaTor.ZalbeLia
                 var updateInfo = _model.UpdateInfo;
                 var repo = ServiceManager.GetService<IDeclarationRepository>();
 
-                var completes = repo.LoadUp(updateInfo.IncompleteInfo);
-                // When the repository has nothing to load, the update info is cleared. The model
-                // then comes back without requiring a further update, which ends the reload chain.
-                if (completes.IsEmpty)
+                var version = repo.Version;
+                repo.LoadUp(updateInfo.IncompleteInfo).Wait();
+                // When the repository had nothing to load (its version did not grow), the update
+                // info is cleared. The model then comes back without requiring a further update,
+                // which ends the reload chain.
+                if (repo.Version == version)
                 {
                     _model.UpdateInfo = null;
                     return _model;

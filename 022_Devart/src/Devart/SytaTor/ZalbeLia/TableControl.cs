@@ -233,7 +233,7 @@ namespace Devart.SytaTor.ZalbeLia
 			}
 		}
 
-		public static Image CombineDeclarationImage(ImageResource image, ImageResource overlay, ScaleHelper scaleHelper)
+		public static Image CombineDeclarationImage(ImageResource? image, ImageResource? overlay, ScaleHelper scaleHelper)
 		{
 			// Without a background image there is nothing to draw, so the overlay is ignored too.
 			var backgroundImage = image?.GetBitmap(scaleHelper.ScaleHorizontal, scaleHelper.ScaleVertical);

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using Devart.Shell;
 using Devart.Shell.Drawing;
 
 namespace Devart.Windows.Forms.Drawing
@@ -30,6 +31,24 @@ namespace Devart.Windows.Forms.Drawing
     public bool IsEmpty
     {
       get { return key == 0; }
+    }
+
+    /// <summary>The image's size before scaling (the list's images are 16x16).</summary>
+    public Size Size
+    {
+      get { return Size_16x16; }
+    }
+
+    /// <summary>
+    /// The image of the image repository's shared list at its size scaled by the given functions (to a
+    /// screen's DPI); null for Empty, or when there is no repository or no image at the index.
+    /// </summary>
+    public Bitmap GetBitmap(Func<int, int> scaleWidth, Func<int, int> scaleHeight)
+    {
+      IImageRepository repository = IsEmpty ? null : ServiceManager.TryGetService<IImageRepository>();
+      if (repository == null || Index >= repository.ImageList.Images.Count)
+        return null;
+      return new Bitmap(repository.ImageList.Images[Index], scaleWidth(Size.Width), scaleHeight(Size.Height));
     }
 
     public static implicit operator ImageResource(ImageDescriptor descriptor)

@@ -37,6 +37,15 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo
 
 		public Point DispayStart { get; set; }
 
+		/// <summary>The text the tooltip tells of; the pointer leaving it hides the tooltip.</summary>
+		public Devart.Shell.TextSpan Span { get; set; }
+
+		/// <summary>Shows the loading animation in the caption even when no update is required.</summary>
+		public bool ForceLoading { get; set; }
+
+		/// <summary>How to build the model again when it was made from incomplete results (null when complete).</summary>
+		public QuickInfoUpdateInfo UpdateInfo { get; set; }
+
 		public bool IsEmpty
 		{
 			get { return !IsIncomplete && string.IsNullOrEmpty(Caption) && string.IsNullOrEmpty(Description) && (DataTable == null || DataTable.Count == 0); }
