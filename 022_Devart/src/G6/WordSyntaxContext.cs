@@ -9,9 +9,9 @@ namespace G6
 	/// </summary>
 	internal class WordSyntaxContext : SyntaxContext
 	{
-		public WordSyntaxContext(string word, Point start, Point end) : base(new List<string>
+		public WordSyntaxContext(string word, Point start, Point end) : base(new List<CriteriaInfo>
 		{
-			word
+			new CriteriaInfo(word)
 		}, end)
 		{
 			base.Start = start;
