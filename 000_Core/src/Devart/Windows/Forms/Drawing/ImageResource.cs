@@ -48,7 +48,8 @@ namespace Devart.Windows.Forms.Drawing
       IImageRepository repository = IsEmpty ? null : ServiceManager.TryGetService<IImageRepository>();
       if (repository == null || Index >= repository.ImageList.Images.Count)
         return null;
-      return new Bitmap(repository.ImageList.Images[Index], scaleWidth(Size.Width), scaleHeight(Size.Height));
+      using (Image image = repository.ImageList.Images[Index])
+        return new Bitmap(image, scaleWidth(Size.Width), scaleHeight(Size.Height));
     }
 
     public static implicit operator ImageResource(ImageDescriptor descriptor)
