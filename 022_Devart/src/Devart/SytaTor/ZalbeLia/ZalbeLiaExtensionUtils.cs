@@ -567,7 +567,7 @@ namespace Devart.SytaTor.ZalbeLia
           return new DataTypeContextHelper(container, controller, (IZalbeLiaWindowHost) args[0]);
         case ZalbeLiaFeature.QuickInfo:
         case ZalbeLiaFeature.Navigation:
-          return new QuickInfoContextHelper(container, controller);
+          return new Core.Features.QuickInfo.QuickInfoContextHelper(container);
         case ZalbeLiaFeature.ParameterInfo:
           return new Core.Features.ParameterInfo.ParameterInfoContextHelper(container);
         case ZalbeLiaFeature.SmartTag:
