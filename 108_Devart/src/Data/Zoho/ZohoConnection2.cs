@@ -17,7 +17,7 @@ namespace Devart.Data.Zoho
   [ToolboxItem(true)]
   [Designer("Devart.Data.Zoho.Design.ZohoConnectionDesigner, Devart.Data.Zoho.Design")]
   [DesignerSerializer("Devart.Data.Zoho.Design.ZohoConnectionSerializer, Devart.Data.Zoho.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-  internal class ZohoConnection2 : ZohoConnectionBase, IDbConnection, IDisposable, ICloneable
+  internal class ZohoConnection2 : DataConnection, IDbConnection, IDisposable, ICloneable
   {
     /// <summary>
     /// Constructs the ZohoConnection2 instance.
@@ -87,8 +87,8 @@ namespace Devart.Data.Zoho
     {
       if (State != ConnectionState.Open)
         throw new InvalidOperationException(Devart.Common.ResourceStrings.GetString("ConnMustOpen"));
-      if (this.Session.CurrentAPIVersion is ZohoProvider)
-        ((ZohoProvider)this.Session.CurrentAPIVersion).Validate();
+      if (OpenConnection().GetInnerConnection() is ZohoProvider)
+        ((ZohoProvider)OpenConnection().GetInnerConnection()).Validate();
     }
   }
 }

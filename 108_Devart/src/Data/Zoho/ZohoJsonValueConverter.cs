@@ -7,7 +7,7 @@ namespace Devart.Data.Zoho
 	using Newtonsoft.Json;
 	using Newtonsoft.Json.Linq;
 
-	internal sealed class ZohoJsonValueConverter : JsonValueConverterBase
+	internal sealed class ZohoJsonValueConverter : JsonPayloadWriter
 	{
 		private ZohoValueFormatter requestBuilder;
 		private bool useAlternateFormat;
@@ -135,28 +135,19 @@ namespace Devart.Data.Zoho
 			}
 		}
 
-		public override string GetDateTimeFormat
+		public override string GetDateTimeFormat()
 		{
-			get
-			{
-				return "yyyy-MM-ddTHH:mm:ssZ";
-			}
+			return "yyyy-MM-ddTHH:mm:ssZ";
 		}
 
-		public override string GetDateFormat
+		public override string GetDateFormat()
 		{
-			get
-			{
-				return "yyyy-MM-dd";
-			}
+			return "yyyy-MM-dd";
 		}
 
-		public override string GetTimeFormat
+		public override string GetTimeFormat()
 		{
-			get
-			{
-				return "HH:mm:ss";
-			}
+			return "HH:mm:ss";
 		}
 
 		public string RootKeyName
@@ -172,7 +163,7 @@ namespace Devart.Data.Zoho
 			}
 		}
 
-		protected override string FormatValue(object val, DbType destDbType, ColumnDefinition metaCol)
+		protected override string ToJsonLiteral(object val, DbType destDbType, ColumnMetadata metaCol)
 		{
 			if (metaCol != null && val != null)
 			{
@@ -227,10 +218,10 @@ namespace Devart.Data.Zoho
 				}
 			}
 
-			return base.FormatValue(val, destDbType, metaCol);
+			return base.ToJsonLiteral(val, destDbType, metaCol);
 		}
 
-		protected override object GetNewValue(ColumnDefinition metaCol)
+		protected override object GetDefaultValue(ColumnMetadata metaCol)
 		{
 			if (metaCol != null)
 			{
@@ -244,12 +235,12 @@ namespace Devart.Data.Zoho
 			return null;
 		}
 
-		protected override string TransformCustomValue(RowReaderContainer.ResultRow row, object value)
+		protected override string RenderArray(ParameterCollection2.FieldReference row, object value)
 		{
 			if (value is DBNull || string.IsNullOrEmpty(value as string))
 				return "[]";
 
-			ColumnMetadata metaProperty = (ColumnMetadata)row.Column;
+			ColumnMetadata metaProperty = row.GetMetadata();
 			JArray jsonValue;
 
 			try

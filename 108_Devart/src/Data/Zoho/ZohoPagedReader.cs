@@ -16,7 +16,7 @@ namespace Devart.Data.Zoho
     protected int PageSize;
     protected bool PagingDisabled;
 
-    internal ZohoPagedReader(ZohoCommand command, ISchemaProvider table, ColumnInfoCollection fields, ZohoJsonValueConverter request, IParameterCollection parameters) : base(fields, 0)
+    internal ZohoPagedReader(IDataCommand command, ISchemaProvider table, ColumnInfoCollection fields, ZohoJsonValueConverter request, IParameterCollection parameters) : base(fields, 0)
     {
       this.RequestExecutor = (ZohoConnection)command;
       this.Table = table;

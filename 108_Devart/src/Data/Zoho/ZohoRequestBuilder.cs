@@ -31,7 +31,7 @@ namespace Devart.Data.Zoho
     /// Public entry point for writing a plain value map. It wraps every value in a SqlConstant, so
     /// the parameter binding can be null here.
     /// </summary>
-    public static void WriteValues(TableMetadata table, JsonValueConverterBase writer, Dictionary<ColumnMetadata, object> values, bool replaceNulls)
+    public static void WriteValues(TableMetadata table, JsonPayloadWriter writer, Dictionary<ColumnMetadata, object> values, bool replaceNulls)
     {
       List<KeyValuePair<ColumnMetadata, SqlNode>> fields = new List<KeyValuePair<ColumnMetadata, SqlNode>>();
       foreach (KeyValuePair<ColumnMetadata, object> pair in values)
@@ -40,7 +40,7 @@ namespace Devart.Data.Zoho
       WriteValues(table, writer, fields, replaceNulls, null);
     }
 
-    private static void WriteValues(TableMetadata table, JsonValueConverterBase writer, IEnumerable<KeyValuePair<ColumnMetadata, SqlNode>> fields, bool replaceNulls, IParameterCollection parameters)
+    private static void WriteValues(TableMetadata table, JsonPayloadWriter writer, IEnumerable<KeyValuePair<ColumnMetadata, SqlNode>> fields, bool replaceNulls, IParameterCollection parameters)
     {
       writer.j();
 
@@ -50,7 +50,7 @@ namespace Devart.Data.Zoho
       var groups = fields.GroupBy(kvp => kvp.Key.IsComplexType ? kvp.Key.APIPath[0] : "").OrderBy(g => g.Key);
       foreach (var mainGroup in groups)
       {
-        JsonValueConverterBase mainWriter = writer;
+        JsonPayloadWriter mainWriter = writer;
         // A non-empty group key means a nested object. It is built in its own converter and then
         // attached to the parent under the group key.
         if (!string.IsNullOrEmpty(mainGroup.Key) && mainGroup.Count() > 0)
@@ -64,7 +64,7 @@ namespace Devart.Data.Zoho
         var subGroups = mainGroup.GroupBy(kvp => kvp.Key.IsComplexType && kvp.Key.APIPath.Length > 1 ? kvp.Key.APIPath[1] : "").OrderBy(g => g.Key);
         foreach (var subGroup in subGroups)
         {
-          JsonValueConverterBase subWriter = mainWriter;
+          JsonPayloadWriter subWriter = mainWriter;
           if (!string.IsNullOrEmpty(subGroup.Key) && subGroup.Count() > 0)
           {
             subWriter = new ZohoJsonValueConverter("");
@@ -175,7 +175,7 @@ namespace Devart.Data.Zoho
         am lastRequest = null;
         // entityByIndex is keyed by the index of the "@p_" parameter registered for each parent.
         // The path loop below relies on its entries being enumerated in the order they were added.
-        Dictionary<ColumnMetadata, TableMetadata> entityByKey = table.i();
+        Dictionary<ColumnMetadata, TableMetadata> entityByKey = table.ParentTables();
 
         Dictionary<int, KeyValuePair<ColumnMetadata, TableMetadata>> entityByIndex = new Dictionary<int, KeyValuePair<ColumnMetadata, TableMetadata>>();
 
@@ -210,9 +210,9 @@ namespace Devart.Data.Zoho
             // out only when both checks on the current entry match.
             foreach (KeyValuePair<int, KeyValuePair<ColumnMetadata, TableMetadata>> parent in entityByIndex)
             {
-              if (parent.Value.Value.bpd() != entry.Value.f() || !entry.Value.e())
+              if (parent.Value.Value.bpd() != entry.Value.ParentModule || !entry.Value.e())
               {
-                listRequest.RequestBuilder().n(parent.Value.Value.c());
+                listRequest.RequestBuilder().n(parent.Value.Value.ApiName);
                 listRequest.RequestBuilder().n("/");
               }
 
@@ -220,7 +220,7 @@ namespace Devart.Data.Zoho
               listRequest.RequestBuilder().n("/");
             }
 
-            listRequest.RequestBuilder().n(entry.Value.c());
+            listRequest.RequestBuilder().n(entry.Value.ApiName);
             bool firstQueryPart = true;
             // When b() holds, only the id field is requested, so a later paging separator becomes
             // "&".
@@ -248,8 +248,8 @@ namespace Devart.Data.Zoho
           if (lastRequest != null)
           {
             bg union = new bg(lastRequest, entryRequest);
-            union.a(new string[] { entry.Value.g() });
-            union.b(table.bpn().Where(col => col.Name != entry.Value.g() && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray());
+            union.a(new string[] { entry.Value.ParentColumn });
+            union.b(table.bpn().Where(col => col.Name != entry.Value.ParentColumn && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray());
             union.c(entryRequest is ax);
             union.b(true);
             lastRequest = union;
@@ -284,7 +284,7 @@ namespace Devart.Data.Zoho
           mainRequest.RequestBuilder().n("/");
         }
 
-        mainRequest.RequestBuilder().n(table.c());
+        mainRequest.RequestBuilder().n(table.ApiName);
 
         IEnumerable<FilterCondition> ownConditions = conditions.Where(filter => !entityByKey.ContainsKey((ColumnMetadata)table.bpr(filter.Column)));
 
@@ -366,7 +366,7 @@ namespace Devart.Data.Zoho
           // Tables without f() also honour the SQL LIMIT. Tables with f() page without it.
           if (table.a())
           {
-            if (string.IsNullOrEmpty(table.f()))
+            if (string.IsNullOrEmpty(table.ParentModule))
               AddPaging(mainRequest, select.Limit, parameters, flag_isFirstQuery);
             else
               AddPaging(mainRequest, parameters, flag_isFirstQuery);
@@ -378,11 +378,11 @@ namespace Devart.Data.Zoho
 
         // A table with f() is joined to the parent chain built above. Otherwise the main request
         // stands alone, and any parent requests built above are not used.
-        if (!string.IsNullOrEmpty(table.f()))
+        if (!string.IsNullOrEmpty(table.ParentModule))
         {
           bg union = new bg(lastRequest, mainRequest);
-          union.a(new string[] { table.g() });
-          union.b(table.bpn().Where(col => col.Name != table.g() && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray());
+          union.a(new string[] { table.ParentColumn });
+          union.b(table.bpn().Where(col => col.Name != table.ParentColumn && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray());
           union.c(flagFirstQueryPart);
           union.b(true);
           request = union;
@@ -461,19 +461,19 @@ namespace Devart.Data.Zoho
         var fluent = postRequest;
         request = fluent;
 
-        Dictionary<ColumnMetadata, TableMetadata> entityByKey = table.i();
+        Dictionary<ColumnMetadata, TableMetadata> entityByKey = table.ParentTables();
         // Each parent key must be among the supplied values as a parameter. Otherwise the default
         // pair's null Value fails at .Name.
         foreach (KeyValuePair<ColumnMetadata, TableMetadata> entry in entityByKey)
         {
           KeyValuePair<ColumnMetadata, SqlNode> parentField = fields.FirstOrDefault(pair => pair.Key == entry.Key);
-          fluent.RequestBuilder().n(entry.Value.c());
+          fluent.RequestBuilder().n(entry.Value.ApiName);
           fluent.RequestBuilder().n("/");
           fluent.RequestBuilder().bnc(parameters.fr(((SqlParameter)parentField.Value).Name), parentField.Key, null);
           fluent.RequestBuilder().n("/");
         }
 
-        fluent.RequestBuilder().n(table.c());
+        fluent.RequestBuilder().n(table.ApiName);
         fluent.j();
         fluent.f("data");
         fluent.k();
@@ -513,17 +513,17 @@ namespace Devart.Data.Zoho
         var fluent = putRequest;
         request = fluent;
 
-        Dictionary<ColumnMetadata, TableMetadata> dicti = table.i();
+        Dictionary<ColumnMetadata, TableMetadata> dicti = table.ParentTables();
         foreach (var entry in dicti)
         {
           KeyValuePair<ColumnMetadata, SqlNode> pair2 = fields.FirstOrDefault(filter => filter.Key == entry.Key);
-          fluent.RequestBuilder().n(entry.Value.c());
+          fluent.RequestBuilder().n(entry.Value.ApiName);
           fluent.RequestBuilder().n("/");
           fluent.RequestBuilder().bnc(parameters.fr(((SqlParameter)pair2.Value).Name), pair2.Key, null);
           fluent.RequestBuilder().n("/");
         }
 
-        fluent.RequestBuilder().n(table.c());
+        fluent.RequestBuilder().n(table.ApiName);
         fluent.RequestBuilder().n("/");
         fluent.RequestBuilder().bnc(parameters.fr(((SqlParameter)pair.Value).Name), pair.Key, null);
 
@@ -559,13 +559,13 @@ namespace Devart.Data.Zoho
         foreach (var entry in table.i())
         {
           KeyValuePair<ColumnMetadata, string> field2 = fields.FirstOrDefault(filter => filter.Key == entry.Key);
-          fluent.RequestBuilder().n(entry.Value.c());
+          fluent.RequestBuilder().n(entry.Value.ApiName);
           fluent.RequestBuilder().n("/");
           fluent.RequestBuilder().bnc(parameters.fr(field2.Value), field2.Key, null);
           fluent.RequestBuilder().n("/");
         }
 
-        fluent.RequestBuilder().n(table.c());
+        fluent.RequestBuilder().n(table.ApiName);
         fluent.RequestBuilder().n("/");
         fluent.RequestBuilder().bnc(parameters.fr(field.Value), field.Key, null);
         request = fluent;

@@ -114,9 +114,9 @@ namespace Devart.Data.Zoho
 		{
 			TableMetadata table = (TableMetadata)base.b(name);
 
-			table.a(apiName);
-			table.c(parentModule);
-			table.d(parentColumn);
+			table.ApiName = apiName;
+			table.ParentModule = parentModule;
+			table.ParentColumn = parentColumn;
 			return table;
 		}
 
@@ -124,12 +124,12 @@ namespace Devart.Data.Zoho
 		{
 			TableMetadata table = (TableMetadata)base.b(name);
 			table.d(true);
-			table.e(false);
-			table.f(false);
-			table.g(false);
-			table.a(apiName);
-			table.c(parentModule);
-			table.d(parentColumn);
+			table.IsInsertable = false;
+			table.IsUpdatable = false;
+			table.IsDeletable = false;
+			table.ApiName = apiName;
+			table.ParentModule = parentModule;
+			table.ParentColumn = parentColumn;
 			return table;
 		}
 
@@ -162,14 +162,14 @@ namespace Devart.Data.Zoho
 						// setting read here is on; otherwise every module keeps its module_name,
 						// so table names stay stable across connections.
 						TableMetadata table = (TableMetadata)base.b(!(isCustom && connection.GetConnectionSettings().e()) ? moduleName : (string)(module["plural_label"]));
-						table.a((string)(module["api_name"]));
-						table.i(isCustom);
+						table.ApiName = (string)(module["api_name"]);
+						table.IsCustom = isCustom;
 						// Attachments and Activities are never insertable, whatever the service
 						// reports in "creatable"; Activities is also never editable, so writes
 						// must go through Events, Tasks or Calls.
-						table.e(table.c() != "Attachments" && table.c() != "Activities" && (bool)(module["creatable"]));
-						table.f(table.c() != "Activities" && (bool)(module["editable"]));
-						table.g((bool)(module["deletable"]));
+						table.IsInsertable = table.ApiName != "Attachments" && table.ApiName != "Activities" && (bool)(module["creatable"]);
+						table.IsUpdatable = table.ApiName != "Activities" && (bool)(module["editable"]);
+						table.IsDeletable = (bool)(module["deletable"]);
 					}
 				}
 			}
@@ -411,7 +411,7 @@ namespace Devart.Data.Zoho
 				request = new ZohoJsonValueConverter("GET");
 				// The module API name is URL-encoded because custom module names may hold
 				// characters that are not valid in a query string.
-				request.RequestBuilder().n("settings/fields?module=" + ZohoUrlEncoder.c(((TableMetadata)table).c()));
+				request.RequestBuilder().n("settings/fields?module=" + ZohoUrlEncoder.c(((TableMetadata)table).ApiName));
 				response = connection.ExecuteRequest(request, null);
 
 				if (response != null)
@@ -556,10 +556,10 @@ namespace Devart.Data.Zoho
 			{
 				// A per-module Attachments or Notes table links its "Parent" to the parent module
 				// stored on the table when it was created.
-				ZohoRelation ownerRelation = table.i(tableName + "_" + ((TableMetadata)table).f());
+				ZohoRelation ownerRelation = table.i(tableName + "_" + ((TableMetadata)table).ParentModule);
 				ownerRelation.a(true);
 				ownerRelation.a(table.bpr("Parent"));
-				ownerRelation.b(((TableMetadata)table).f());
+				ownerRelation.b(((TableMetadata)table).ParentModule);
 				ownerRelation.c("Id");
 			}
 

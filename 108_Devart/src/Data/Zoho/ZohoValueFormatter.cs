@@ -8,7 +8,7 @@ namespace Devart.Data.Zoho
   /// Formats literal values for Zoho requests, using ISO-like date and time patterns with a literal
   /// Z suffix.
   /// </summary>
-  internal class ZohoValueFormatter : ZohoStatementLiteralNode {
+  internal class ZohoValueFormatter : ParameterBase {
 
     public ZohoValueFormatter()
       : base() {
@@ -26,7 +26,7 @@ namespace Devart.Data.Zoho
       return "HH:mm:ss";
     }
 
-    protected override string FormatValue(object value, DbType type, ColumnDefinition entity) {
+    protected override string FormatValue(object value, DbType type, ColumnMetadata entity) {
       // "." is used as the decimal separator regardless of the region.
       if (value != null && type == DbType.Double) {
         // The pattern always keeps one decimal place and up to 17 in total. For example, 5 becomes

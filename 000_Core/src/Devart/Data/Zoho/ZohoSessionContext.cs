@@ -16,6 +16,8 @@ namespace Devart.Data.Zoho
     private readonly string refreshToken;
     private readonly string clientId;
     private readonly string clientSecret;
+    private readonly string securityToken;
+    private readonly string timeZoneId;
 
     static ZohoSessionContext()
     {
@@ -36,6 +38,8 @@ namespace Devart.Data.Zoho
       refreshToken = eik("refresh token", "");
       clientId = eik("client id", "");
       clientSecret = eik("client secret", "");
+      securityToken = eik("security token", "");
+      timeZoneId = eik("zoho time zone", "");
     }
 
     private ZohoSessionContext(ZohoSessionContext other)
@@ -45,6 +49,8 @@ namespace Devart.Data.Zoho
       refreshToken = other.refreshToken;
       clientId = other.clientId;
       clientSecret = other.clientSecret;
+      securityToken = other.securityToken;
+      timeZoneId = other.timeZoneId;
     }
 
     public string Domain() => domain;
@@ -55,12 +61,16 @@ namespace Devart.Data.Zoho
 
     public string ClientSecret() => clientSecret;
 
+    public string SecurityToken() => securityToken;
+
+    public string TimeZoneId() => timeZoneId;
+
     public override object Clone() => new ZohoSessionContext(this);
 
     public override bool Equals(object obj)
     {
       ZohoSessionContext other = obj as ZohoSessionContext;
-      return other != null && base.Equals(obj) && domain == other.domain && refreshToken == other.refreshToken && clientId == other.clientId && clientSecret == other.clientSecret;
+      return other != null && base.Equals(obj) && domain == other.domain && refreshToken == other.refreshToken && clientId == other.clientId && clientSecret == other.clientSecret && securityToken == other.securityToken && timeZoneId == other.timeZoneId;
     }
 
     public override int GetHashCode() => base.GetHashCode() ^ domain.GetHashCode() ^ refreshToken.GetHashCode();

@@ -11,7 +11,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Zoho.APIVersion1
 {
-  internal sealed class DeleteCommand : DeleteCommandBase<ZohoProvider, XmlRowWriter>
+  internal sealed class DeleteCommand : DeleteBuilderBase<ZohoProvider, XmlRowWriter>
   {
     internal DeleteCommand(ZohoProvider connection, SqlDelete sqlDelete)
       : base(connection, sqlDelete)
@@ -20,29 +20,29 @@ namespace Devart.Data.Zoho.APIVersion1
 
     protected override IDataReaderCore CreateSelectForStatement(SqlDelete sqlDelete)
     {
-      return new DeleteCommandExecution(this.Connection, sqlDelete);
+      return new DeleteCommandExecution(this.GetConnection(), sqlDelete);
     }
 
     /// <summary>
     /// Sends one delete request per input row and reports one affected row each time.
     /// </summary>
-    private sealed class DeleteCommandExecution : DeleteExecutionBase
+    private sealed class DeleteCommandExecution : DeleteBuilderBase<ZohoProvider, XmlRowWriter>.TableResolver
     {
       internal DeleteCommandExecution(ZohoProvider connection, SqlDelete sqlDelete)
         : base(connection, sqlDelete)
       {
       }
 
-      protected override XmlRowWriter GetCommand(SqlDelete s, IParameterCollection binding)
+      protected override XmlRowWriter CreateResult(SqlDelete s, IParameterCollection binding)
       {
-        return new XmlRowWriter(Connection.GetSchemaCommand(), binding);
+        return new XmlRowWriter(GetConnection().TimeZone, binding);
       }
 
-      protected override IDataRecordReader DoMainWithParam(IParameterCollection reader)
+      protected override IDataRecordReader ReadResult(IParameterCollection reader)
       {
         // Column 0 of the bound row holds the record id passed to the delete call as a string.
-        Connection.WriteDeleteRecords(((ModuleInfo)Table).ModuleName, (string)reader.GetColumn(0).GetValue());
-        return new AffectedRows(1);
+        GetConnection().WriteDeleteRecords(((ModuleInfo)TargetTable).ModuleName, (string)reader.GetColumn(0).GetValue());
+        return new ReaderRow(1);
       }
     }
   }

@@ -41,10 +41,10 @@ namespace Devart.Data.Zoho.APIVersion1
 
 		protected override IDataReaderCore BuildCommand(SqlStoredProcedure procedure)
 		{
-			return new GetDeletedProcedure.GetDeletedCommand(this.g(), procedure);
+			return new GetDeletedProcedure.GetDeletedCommand(this.GetConnection(), procedure);
 		}
 
-		private sealed class GetDeletedCommand : StoredProcedureCommand
+		private sealed class GetDeletedCommand : DbCommandBase
 		{
 			internal GetDeletedCommand(ZohoProvider provider, SqlStoredProcedure procedure)
 			{
@@ -60,7 +60,7 @@ namespace Devart.Data.Zoho.APIVersion1
 				}
 			}
 
-			public override IDataRecordReader ExecuteDeleted(IParameterCollection parameters, FetchMode behavior)
+			public override IDataRecordReader Read(IParameterCollection parameters, FetchMode behavior)
 			{
 				string lowered = this.procedureName.ToLowerInvariant();
 				string name = lowered;
@@ -68,27 +68,27 @@ namespace Devart.Data.Zoho.APIVersion1
 				{
 					throw new InvalidOperationException(this.procedureName);
 				}
-				string moduleName = (string)parameters.fn(this.argumentNames[0]).br9();
+				string moduleName = (string)parameters[this.argumentNames[0]].Value;
 				DateTime? since = default(DateTime?);
 				// A null since-time is passed through as no lower bound. DBNull is not treated as
 				// null here.
-				if (parameters.fn(this.argumentNames[1]).br9() != null)
+				if (parameters[this.argumentNames[1]].Value != null)
 				{
-					since = new DateTime?(Convert.ToDateTime(parameters.fn(this.argumentNames[1]).br9()));
+					since = new DateTime?(Convert.ToDateTime(parameters[this.argumentNames[1]].Value));
 				}
-				ISchemaProvider table = this.provider.a().bo7(moduleName);
+				ISchemaProvider table = this.provider.Parameters.GetColumn(moduleName);
 				// Single throws unless the module has exactly one primary-key field.
-				ColumnDefinition primaryKey = table.Fields.Single((ColumnDefinition a) => a.Primary);
-				string[] deletedIds = this.provider.h7(moduleName, since);
+				ColumnMetadata primaryKey = table.Fields.Single((ColumnMetadata a) => a.Primary);
+				string[] deletedIds = this.provider.GetDeletedIds(moduleName, since);
 				ColumnInfoCollection columns = new ColumnInfoCollection();
 				// The result has one column, typed like the module's primary key, and each row
 				// holds one deleted id.
-				columns.Add(new FieldDefinition(primaryKey));
-				columns.b();
-				return new ValueListReader<string>(columns, 0, deletedIds);
+				columns.Add(new ColumnInfo(primaryKey));
+				columns.Seal();
+				return new ArrayDataReader<string>(columns, 0, deletedIds);
 			}
 
-			protected override void ReleaseCommand(bool disposing)
+			protected override void ReleaseResources(bool disposing)
 			{
 				if (disposing)
 				{

@@ -20,30 +20,30 @@ namespace Devart.Data.Zoho.APIVersion1
 
     protected override IDataReaderCore CreateSelectForStatement(SqlInsert sqlInsert)
     {
-      return new InsertCommandExecution(this.Connection, sqlInsert);
+      return new InsertCommandExecution(this.GetConnection(), sqlInsert);
     }
 
-    private sealed class InsertCommandExecution : InsertExecutionBase
+    private sealed class InsertCommandExecution : InsertCommandBase<ZohoProvider, XmlRowWriter>.InsertStatementBase
     {
       internal InsertCommandExecution(ZohoProvider connection, SqlInsert sqlInsert)
         : base(connection, sqlInsert)
       {
       }
 
-      protected override XmlRowWriter GetCommand(SqlInsert s, IParameterCollection binding)
+      protected override XmlRowWriter CreateResult(SqlInsert s, IParameterCollection binding)
       {
-        return new XmlRowWriter(Connection.GetSchemaCommand(), binding, Table, s as SqlUpdateStatementBase);
+        return new XmlRowWriter(GetConnection().TimeZone, binding, TargetTable, s as SqlUpdateStatementBase);
       }
 
       /// <summary>
       /// Serialises the bound row, creates one record in the module and stores the first returned
       /// id as the last inserted id.
       /// </summary>
-      protected override IDataRecordReader DoMainWithParam(IParameterCollection reader)
+      protected override IDataRecordReader ReadResult(IParameterCollection reader)
       {
-        string data = Command.WriteRow(reader);
-        string[] ids = Connection.WriteCreateRecord(((ModuleInfo)Table).ModuleName, data);
-        return SetLastInsertedId(ids.First());
+        string data = Result.WriteRow(reader);
+        string[] ids = GetConnection().WriteCreateRecord(((ModuleInfo)TargetTable).ModuleName, data);
+        return Await(ids.First());
       }
     }
   }

@@ -1,6 +1,5 @@
 using System;
 using Devart.Data.Expressions;
-using Type = Devart.Data.Expressions.Type;
 
 namespace Devart.Data.Zoho.APIVersion1
 {

@@ -28,9 +28,9 @@ namespace Devart.Data.Zoho.APIVersion1
 				return Convert.ToDateTime(this.hl(i));
 			}
 			DateTime dateTime = Convert.ToDateTime(this.hl(i));
-			if (this.dataSource.ekq != null)
+			if (this.dataSource.TimeZone != null)
 			{
-				dateTime = TimeZoneInfo.ConvertTimeToUtc(dateTime, this.dataSource.ekq);
+				dateTime = TimeZoneInfo.ConvertTimeToUtc(dateTime, this.dataSource.TimeZone);
 			}
 			return dateTime;
 		}
