@@ -13,7 +13,7 @@ namespace Devart.Data.Zoho
   [DesignTimeVisible(true)]
   [ToolboxBitmap(typeof(ZohoConnection2), "Images.ZohoConnection.bmp")]
   [TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design")]
-  [Devart.Common.Category("ZohoConnection_Description")]
+  [Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescription("ZohoConnection_Description")]
   [ToolboxItem(true)]
   [Designer("Devart.Data.Zoho.Design.ZohoConnectionDesigner, Devart.Data.Zoho.Design")]
   [DesignerSerializer("Devart.Data.Zoho.Design.ZohoConnectionSerializer, Devart.Data.Zoho.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]

@@ -13,14 +13,14 @@ namespace Devart.Data.Zoho
   /// </summary>
   internal static class ZohoRequestBuilder
   {
-    internal static am BuildSelectRequest(ISchemaProvider table, SqlSelect select, IParameterCollection parameters)
+    internal static ExpressionBase BuildSelectRequest(ISchemaProvider table, SqlSelect select, IParameterCollection parameters)
     {
       RequestBuilder builder = new RequestBuilder(table, parameters);
       builder.BuildSelect(select);
       return builder.GetRequest();
     }
 
-    internal static am BuildDmlRequest(ISchemaProvider table, SqlDmlStatement statement, IParameterCollection parameters)
+    internal static ExpressionBase BuildDmlRequest(ISchemaProvider table, SqlDmlStatement statement, IParameterCollection parameters)
     {
       RequestBuilder builder = new RequestBuilder(table, parameters);
       builder.BuildDml(statement);
@@ -148,7 +148,7 @@ namespace Devart.Data.Zoho
     /// </summary>
     internal sealed class RequestBuilder
     {
-      private am request;
+      private ExpressionBase request;
       private IParameterCollection parameters;
       private TableMetadata table;
       private List<FilterCondition> conditions = new List<FilterCondition>();
@@ -159,7 +159,7 @@ namespace Devart.Data.Zoho
         this.parameters = parameters;
       }
 
-      internal am GetRequest()
+      internal ExpressionBase GetRequest()
         => request;
 
       /// <summary>
@@ -172,7 +172,7 @@ namespace Devart.Data.Zoho
         if (select.Where != null)
           CollectConditions(select.Where);
 
-        am lastRequest = null;
+        ExpressionBase lastRequest = null;
         // entityByIndex is keyed by the index of the "@p_" parameter registered for each parent.
         // The path loop below relies on its entries being enumerated in the order they were added.
         Dictionary<ColumnMetadata, TableMetadata> entityByKey = table.ParentTables();
@@ -188,10 +188,10 @@ namespace Devart.Data.Zoho
           // list request.
           FilterCondition condition = conditions.FirstOrDefault(filter => table.bpr(filter.Column) == entry.Key);
 
-          RowReaderContainer entryRequest;
+          ParameterCollection2 entryRequest;
           if (condition != null)
           {
-            ax filterRequest = new ax();
+            RowBuffer filterRequest = new RowBuffer();
             WriteFilter(filterRequest, condition);
             entryRequest = filterRequest;
           }
@@ -247,11 +247,11 @@ namespace Devart.Data.Zoho
           // second list.
           if (lastRequest != null)
           {
-            bg union = new bg(lastRequest, entryRequest);
-            union.a(new string[] { entry.Value.ParentColumn });
-            union.b(table.bpn().Where(col => col.Name != entry.Value.ParentColumn && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray());
-            union.c(entryRequest is ax);
-            union.b(true);
+            CompositeExpression union = new CompositeExpression(lastRequest, entryRequest);
+            union.ColumnNames = new string[] { entry.Value.ParentColumn };
+            union.Aliases = table.bpn().Where(col => col.Name != entry.Value.ParentColumn && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray();
+            union.IsStrict = entryRequest is RowBuffer;
+            union.IsOuter = true;
             lastRequest = union;
           }
           else
@@ -380,11 +380,11 @@ namespace Devart.Data.Zoho
         // stands alone, and any parent requests built above are not used.
         if (!string.IsNullOrEmpty(table.ParentModule))
         {
-          bg union = new bg(lastRequest, mainRequest);
-          union.a(new string[] { table.ParentColumn });
-          union.b(table.bpn().Where(col => col.Name != table.ParentColumn && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray());
-          union.c(flagFirstQueryPart);
-          union.b(true);
+          CompositeExpression union = new CompositeExpression(lastRequest, mainRequest);
+          union.ColumnNames = new string[] { table.ParentColumn };
+          union.Aliases = table.bpn().Where(col => col.Name != table.ParentColumn && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray();
+          union.IsStrict = flagFirstQueryPart;
+          union.IsOuter = true;
           request = union;
         }
         else
@@ -657,20 +657,20 @@ namespace Devart.Data.Zoho
         return false;
       }
 
-      private void WriteFilter(ax filterRequest, FilterCondition condition)
+      private void WriteFilter(RowBuffer filterRequest, FilterCondition condition)
       {
-        filterRequest.a();
+        filterRequest.NewRow2();
         ColumnDefinition column = (ColumnMetadata)table.bpr(condition.Column);
 
         if (condition.Value.Type == SqlNodeType.Parameter)
         {
           // A parameter value is resolved by index when the request runs. A constant is passed
           // directly.
-          filterRequest.a(column.Name, parameters.fr(((SqlParameter)condition.Value).Name), column, null);
+          filterRequest.AddNamedColumn(column.Name, parameters.fr(((SqlParameter)condition.Value).Name), column, null);
           return;
         }
 
-        filterRequest.a(column.Name, ((SqlConstant)condition.Value).Value);
+        filterRequest.SetValue(column.Name, ((SqlConstant)condition.Value).Value);
       }
 
       /// <summary>

@@ -316,34 +316,34 @@ namespace Devart.Data.Zoho
 						case "InvoiceProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
 							ColumnDefinition invoiceColumn = this.AddColumn((TableMetadata)table, "Invoice", "invoice_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
-							ZohoRelation invoiceRelation = table.i(table.bpd() + "_Invoice");
-							invoiceRelation.a((ColumnDefinition)invoiceColumn);
-							invoiceRelation.b("Invoices");
-							invoiceRelation.c("Id");
+							ForeignKeyInfo invoiceRelation = table.AddUniqueKey(table.bpd() + "_Invoice");
+							invoiceRelation.ReferencedTable = (ColumnDefinition)invoiceColumn;
+							invoiceRelation.ParentColumn = "Invoices";
+							invoiceRelation.ReferencedColumn = "Id";
 							return;
 						case "PurchaseOrderProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
 							ColumnDefinition purchaseOrderColumn = this.AddColumn((TableMetadata)table, "Purchase Order", "purchaseorder_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
-							ZohoRelation purchaseOrderRelation = table.i(table.bpd() + "_PurchaseOrder");
-							purchaseOrderRelation.a((ColumnDefinition)purchaseOrderColumn);
-							purchaseOrderRelation.b("PurchaseOrders");
-							purchaseOrderRelation.c("Id");
+							ForeignKeyInfo purchaseOrderRelation = table.AddUniqueKey(table.bpd() + "_PurchaseOrder");
+							purchaseOrderRelation.ReferencedTable = (ColumnDefinition)purchaseOrderColumn;
+							purchaseOrderRelation.ParentColumn = "PurchaseOrders";
+							purchaseOrderRelation.ReferencedColumn = "Id";
 							return;
 						case "QuoteProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
 							ColumnDefinition quoteColumn = this.AddColumn((TableMetadata)table, "Quote", "quote_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
-							ZohoRelation quoteRelation = table.i(table.bpd() + "_Quote");
-							quoteRelation.a((ColumnDefinition)quoteColumn);
-							quoteRelation.b("Quotes");
-							quoteRelation.c("Id");
+							ForeignKeyInfo quoteRelation = table.AddUniqueKey(table.bpd() + "_Quote");
+							quoteRelation.ReferencedTable = (ColumnDefinition)quoteColumn;
+							quoteRelation.ParentColumn = "Quotes";
+							quoteRelation.ReferencedColumn = "Id";
 							return;
 						case "SalesOrderProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
 							ColumnDefinition salesOrderColumn = this.AddColumn((TableMetadata)table, "Sales Order", "salesorder_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
-							ZohoRelation salesOrderRelation = table.i(table.bpd() + "_SalesOrder");
-							salesOrderRelation.a((ColumnDefinition)salesOrderColumn);
-							salesOrderRelation.b("SalesOrders");
-							salesOrderRelation.c("Id");
+							ForeignKeyInfo salesOrderRelation = table.AddUniqueKey(table.bpd() + "_SalesOrder");
+							salesOrderRelation.ReferencedTable = (ColumnDefinition)salesOrderColumn;
+							salesOrderRelation.ParentColumn = "SalesOrders";
+							salesOrderRelation.ReferencedColumn = "Id";
 							return;
 						case "<>Tags":
 							this.AddTagColumns((TableMetadata)table);
@@ -462,21 +462,21 @@ namespace Devart.Data.Zoho
 		private void AddRelations(EntityDefinition table)
 		{
 			string tableName = table.bpd();
-			ZohoRelation relation = table.i(tableName + "_Users_Owner");
-			relation.a(true);
-			relation.a(table.bpr("Owner"));
-			relation.b("Users");
-			relation.c("Id");
-			relation = table.i(tableName + "_Users_CreatedBy");
-			relation.a(true);
-			relation.a(table.bpr("Created By"));
-			relation.b("Users");
-			relation.c("Id");
-			relation = table.i(tableName + "_Users_ModifiedBy");
-			relation.a(true);
-			relation.a(table.bpr("Modified By"));
-			relation.b("Users");
-			relation.c("Id");
+			ForeignKeyInfo relation = table.AddUniqueKey(tableName + "_Users_Owner");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = table.bpr("Owner");
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Id";
+			relation = table.AddUniqueKey(tableName + "_Users_CreatedBy");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = table.bpr("Created By");
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Id";
+			relation = table.AddUniqueKey(tableName + "_Users_ModifiedBy");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = table.bpr("Modified By");
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Id";
 
 			// The reverse links from Users are added only when a Users table exists; its columns
 			// are built here if it has none yet, so its Id column is available.
@@ -490,20 +490,20 @@ namespace Devart.Data.Zoho
 						this.AddUserColumns(usersTable);
 
 					relation = usersTable.j("Users_" + table.bpd() + "_Owner");
-					relation.a(true);
-					relation.a(usersTable.bpr("Id"));
-					relation.b(table.bpd());
-					relation.c("Owner");
+					relation.CascadeUpdate = true;
+					relation.ReferencedTable = usersTable.bpr("Id");
+					relation.ParentColumn = table.bpd();
+					relation.ReferencedColumn = "Owner";
 					relation = usersTable.j("Users_" + table.bpd() + "_ModifiedBy");
-					relation.a(true);
-					relation.a(usersTable.bpr("Id"));
-					relation.b(table.bpd());
-					relation.c("Modified By");
+					relation.CascadeUpdate = true;
+					relation.ReferencedTable = usersTable.bpr("Id");
+					relation.ParentColumn = table.bpd();
+					relation.ReferencedColumn = "Modified By";
 					relation = usersTable.j("Users_" + table.bpd() + "_CreatedBy");
-					relation.a(true);
-					relation.a(usersTable.bpr("Id"));
-					relation.b(table.bpd());
-					relation.c("Created By");
+					relation.CascadeUpdate = true;
+					relation.ReferencedTable = usersTable.bpr("Id");
+					relation.ParentColumn = table.bpd();
+					relation.ReferencedColumn = "Created By";
 				}
 			}
 
@@ -513,28 +513,28 @@ namespace Devart.Data.Zoho
 			// own per-module ones, all joined on "Parent".
 			if (Enumerable.Contains<string>((IEnumerable<string>)moduleSingularNames.Keys, tableName))
 			{
-				ZohoRelation attachmentsRelation = table.j(tableName + "_Attachments");
-				attachmentsRelation.a(true);
-				attachmentsRelation.a(idColumn);
-				attachmentsRelation.b("Attachments");
-				attachmentsRelation.c("Parent");
-				ZohoRelation notesRelation = table.j(tableName + "_Notes");
-				notesRelation.a(true);
-				notesRelation.a(idColumn);
-				notesRelation.b("Notes");
-				notesRelation.c("Parent");
+				ForeignKeyInfo attachmentsRelation = table.AddIndex(tableName + "_Attachments");
+				attachmentsRelation.CascadeUpdate = true;
+				attachmentsRelation.ReferencedTable = idColumn;
+				attachmentsRelation.ParentColumn = "Attachments";
+				attachmentsRelation.ReferencedColumn = "Parent";
+				ForeignKeyInfo notesRelation = table.AddIndex(tableName + "_Notes");
+				notesRelation.CascadeUpdate = true;
+				notesRelation.ReferencedTable = idColumn;
+				notesRelation.ParentColumn = "Notes";
+				notesRelation.ReferencedColumn = "Parent";
 				// For "Deals" the names built here are "Deals_DealAttachments" and
 				// "Deals_DealNotes".
-				attachmentsRelation = table.j(tableName + "_" + moduleSingularNames[tableName] + "Attachments");
-				attachmentsRelation.a(true);
-				attachmentsRelation.a(idColumn);
-				attachmentsRelation.b(moduleSingularNames[tableName] + "Attachments");
-				attachmentsRelation.c("Parent");
-				notesRelation = table.j(tableName + "_" + moduleSingularNames[tableName] + "Notes");
-				notesRelation.a(true);
-				notesRelation.a(idColumn);
-				notesRelation.b(moduleSingularNames[tableName] + "Notes");
-				notesRelation.c("Parent");
+				attachmentsRelation = table.AddIndex(tableName + "_" + moduleSingularNames[tableName] + "Attachments");
+				attachmentsRelation.CascadeUpdate = true;
+				attachmentsRelation.ReferencedTable = idColumn;
+				attachmentsRelation.ParentColumn = moduleSingularNames[tableName] + "Attachments";
+				attachmentsRelation.ReferencedColumn = "Parent";
+				notesRelation = table.AddIndex(tableName + "_" + moduleSingularNames[tableName] + "Notes");
+				notesRelation.CascadeUpdate = true;
+				notesRelation.ReferencedTable = idColumn;
+				notesRelation.ParentColumn = moduleSingularNames[tableName] + "Notes";
+				notesRelation.ReferencedColumn = "Parent";
 			}
 
 			// The shared Attachments and Notes tables link their "Parent" column to every known
@@ -544,11 +544,11 @@ namespace Devart.Data.Zoho
 				foreach (string moduleName in moduleSingularNames.Keys)
 					if (this.bo8(moduleName))
 					{
-						ZohoRelation parentRelation = table.i(tableName + "_" + moduleName);
-						parentRelation.a(true);
-						parentRelation.a(table.bpr("Parent"));
-						parentRelation.b(moduleName);
-						parentRelation.c("Id");
+						ForeignKeyInfo parentRelation = table.AddUniqueKey(tableName + "_" + moduleName);
+						parentRelation.CascadeUpdate = true;
+						parentRelation.ReferencedTable = table.bpr("Parent");
+						parentRelation.ParentColumn = moduleName;
+						parentRelation.ReferencedColumn = "Id";
 					}
 			}
 
@@ -556,11 +556,11 @@ namespace Devart.Data.Zoho
 			{
 				// A per-module Attachments or Notes table links its "Parent" to the parent module
 				// stored on the table when it was created.
-				ZohoRelation ownerRelation = table.i(tableName + "_" + ((TableMetadata)table).ParentModule);
-				ownerRelation.a(true);
-				ownerRelation.a(table.bpr("Parent"));
-				ownerRelation.b(((TableMetadata)table).ParentModule);
-				ownerRelation.c("Id");
+				ForeignKeyInfo ownerRelation = table.AddUniqueKey(tableName + "_" + ((TableMetadata)table).ParentModule);
+				ownerRelation.CascadeUpdate = true;
+				ownerRelation.ReferencedTable = table.bpr("Parent");
+				ownerRelation.ParentColumn = ((TableMetadata)table).ParentModule;
+				ownerRelation.ReferencedColumn = "Id";
 			}
 
 			string[] relatedModules = new string[12]
@@ -583,460 +583,460 @@ namespace Devart.Data.Zoho
 			// polymorphic "RelatedTo" column.
 			if (Enumerable.Contains<string>((IEnumerable<string>)relatedModules, tableName))
 			{
-				ZohoRelation activityRelation = table.j(tableName + "_Events");
-				activityRelation.a(true);
-				activityRelation.a(idColumn);
-				activityRelation.b("Events");
-				activityRelation.c("RelatedTo");
-				activityRelation = table.j(tableName + "_Tasks");
-				activityRelation.a(true);
-				activityRelation.a(idColumn);
-				activityRelation.b("Tasks");
-				activityRelation.c("RelatedTo");
-				activityRelation = table.j(tableName + "_Calls");
-				activityRelation.a(true);
-				activityRelation.a(idColumn);
-				activityRelation.b("Calls");
-				activityRelation.c("RelatedTo");
-				activityRelation = table.j(tableName + "_Activities");
-				activityRelation.a(true);
-				activityRelation.a(idColumn);
-				activityRelation.b("Activities");
-				activityRelation.c("RelatedTo");
+				ForeignKeyInfo activityRelation = table.AddIndex(tableName + "_Events");
+				activityRelation.CascadeUpdate = true;
+				activityRelation.ReferencedTable = idColumn;
+				activityRelation.ParentColumn = "Events";
+				activityRelation.ReferencedColumn = "RelatedTo";
+				activityRelation = table.AddIndex(tableName + "_Tasks");
+				activityRelation.CascadeUpdate = true;
+				activityRelation.ReferencedTable = idColumn;
+				activityRelation.ParentColumn = "Tasks";
+				activityRelation.ReferencedColumn = "RelatedTo";
+				activityRelation = table.AddIndex(tableName + "_Calls");
+				activityRelation.CascadeUpdate = true;
+				activityRelation.ReferencedTable = idColumn;
+				activityRelation.ParentColumn = "Calls";
+				activityRelation.ReferencedColumn = "RelatedTo";
+				activityRelation = table.AddIndex(tableName + "_Activities");
+				activityRelation.CascadeUpdate = true;
+				activityRelation.ReferencedTable = idColumn;
+				activityRelation.ParentColumn = "Activities";
+				activityRelation.ReferencedColumn = "RelatedTo";
 			}
 
 			// For activity tables the same "RelatedTo" column gets one link per loaded related
 			// module, so several links share one source column.
 			if (tableName == "Events" || tableName == "Tasks" || tableName == "Calls" || tableName == "Activities")
 			{
-				ZohoRelation relatedToRelation = table.i(tableName + "_Contact");
-				relatedToRelation.a(true);
-				relatedToRelation.a(table.bpr("Contact"));
-				relatedToRelation.b("Contacts");
-				relatedToRelation.c("Id");
+				ForeignKeyInfo relatedToRelation = table.AddUniqueKey(tableName + "_Contact");
+				relatedToRelation.CascadeUpdate = true;
+				relatedToRelation.ReferencedTable = table.bpr("Contact");
+				relatedToRelation.ParentColumn = "Contacts";
+				relatedToRelation.ReferencedColumn = "Id";
 
 				foreach (string relatedModule in relatedModules)
 					if (this.bo8(relatedModule))
 					{
-						relatedToRelation = table.i(tableName + "_" + relatedModule);
-						relatedToRelation.a(true);
-						relatedToRelation.a(table.bpr("RelatedTo"));
-						relatedToRelation.b(relatedModule);
-						relatedToRelation.c("Id");
+						relatedToRelation = table.AddUniqueKey(tableName + "_" + relatedModule);
+						relatedToRelation.CascadeUpdate = true;
+						relatedToRelation.ReferencedTable = table.bpr("RelatedTo");
+						relatedToRelation.ParentColumn = relatedModule;
+						relatedToRelation.ReferencedColumn = "Id";
 					}
 			}
 
 			if (tableName == "Accounts")
 			{
-				ZohoRelation accountsRelation = table.i(tableName + "_ParentAccount");
-				accountsRelation.a(true);
-				accountsRelation.a(table.bpr("Parent Account"));
-				accountsRelation.b("Accounts");
-				accountsRelation.c("Id");
-				accountsRelation = table.j("Accounts_Deals");
-				accountsRelation.a(true);
-				accountsRelation.a(idColumn);
-				accountsRelation.b("Deals");
-				accountsRelation.c("Account");
-				accountsRelation = table.j("Accounts_Contacts");
-				accountsRelation.a(true);
-				accountsRelation.a(idColumn);
-				accountsRelation.b("Contacts");
-				accountsRelation.c("Account");
-				accountsRelation = table.j("Accounts_ParentAccounts");
-				accountsRelation.a(true);
-				accountsRelation.a(idColumn);
-				accountsRelation.b("Accounts");
-				accountsRelation.c("Parent Account");
+				ForeignKeyInfo accountsRelation = table.AddUniqueKey(tableName + "_ParentAccount");
+				accountsRelation.CascadeUpdate = true;
+				accountsRelation.ReferencedTable = table.bpr("Parent Account");
+				accountsRelation.ParentColumn = "Accounts";
+				accountsRelation.ReferencedColumn = "Id";
+				accountsRelation = table.AddIndex("Accounts_Deals");
+				accountsRelation.CascadeUpdate = true;
+				accountsRelation.ReferencedTable = idColumn;
+				accountsRelation.ParentColumn = "Deals";
+				accountsRelation.ReferencedColumn = "Account";
+				accountsRelation = table.AddIndex("Accounts_Contacts");
+				accountsRelation.CascadeUpdate = true;
+				accountsRelation.ReferencedTable = idColumn;
+				accountsRelation.ParentColumn = "Contacts";
+				accountsRelation.ReferencedColumn = "Account";
+				accountsRelation = table.AddIndex("Accounts_ParentAccounts");
+				accountsRelation.CascadeUpdate = true;
+				accountsRelation.ReferencedTable = idColumn;
+				accountsRelation.ParentColumn = "Accounts";
+				accountsRelation.ReferencedColumn = "Parent Account";
 
 				// Links to optional modules are added only when those modules were loaded, since
 				// the target table may not exist in the schema.
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
-					accountsRelation = table.j("Accounts_Cases");
-					accountsRelation.a(true);
-					accountsRelation.a(idColumn);
-					accountsRelation.b("Cases");
-					accountsRelation.c("Account");
+					accountsRelation = table.AddIndex("Accounts_Cases");
+					accountsRelation.CascadeUpdate = true;
+					accountsRelation.ReferencedTable = idColumn;
+					accountsRelation.ParentColumn = "Cases";
+					accountsRelation.ReferencedColumn = "Account";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
 				{
-					accountsRelation = table.j("Accounts_Quotes");
-					accountsRelation.a(true);
-					accountsRelation.a(idColumn);
-					accountsRelation.b("Quotes");
-					accountsRelation.c("Account");
+					accountsRelation = table.AddIndex("Accounts_Quotes");
+					accountsRelation.CascadeUpdate = true;
+					accountsRelation.ReferencedTable = idColumn;
+					accountsRelation.ParentColumn = "Quotes";
+					accountsRelation.ReferencedColumn = "Account";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Invoices"))
 				{
-					accountsRelation = table.j("Accounts_Invoices");
-					accountsRelation.a(true);
-					accountsRelation.a(idColumn);
-					accountsRelation.b("Invoices");
-					accountsRelation.c("Account");
+					accountsRelation = table.AddIndex("Accounts_Invoices");
+					accountsRelation.CascadeUpdate = true;
+					accountsRelation.ReferencedTable = idColumn;
+					accountsRelation.ParentColumn = "Invoices";
+					accountsRelation.ReferencedColumn = "Account";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
 				{
-					accountsRelation = table.j("Accounts_SalesOrders");
-					accountsRelation.a(true);
-					accountsRelation.a(idColumn);
-					accountsRelation.b("SalesOrders");
-					accountsRelation.c("Account");
+					accountsRelation = table.AddIndex("Accounts_SalesOrders");
+					accountsRelation.CascadeUpdate = true;
+					accountsRelation.ReferencedTable = idColumn;
+					accountsRelation.ParentColumn = "SalesOrders";
+					accountsRelation.ReferencedColumn = "Account";
 				}
 			}
 
 			if (tableName == "Contacts")
 			{
-				ZohoRelation contactsRelation = table.i(tableName + "_Account");
-				contactsRelation.a(true);
-				contactsRelation.a(table.bpr("Account"));
-				contactsRelation.b("Accounts");
-				contactsRelation.c("Id");
+				ForeignKeyInfo contactsRelation = table.AddUniqueKey(tableName + "_Account");
+				contactsRelation.CascadeUpdate = true;
+				contactsRelation.ReferencedTable = table.bpr("Account");
+				contactsRelation.ParentColumn = "Accounts";
+				contactsRelation.ReferencedColumn = "Id";
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Vendors"))
 				{
-					contactsRelation = table.i(tableName + "_Vendor");
-					contactsRelation.a(true);
-					contactsRelation.a(table.bpr("Vendor"));
-					contactsRelation.b("Vendors");
-					contactsRelation.c("Id");
+					contactsRelation = table.AddUniqueKey(tableName + "_Vendor");
+					contactsRelation.CascadeUpdate = true;
+					contactsRelation.ReferencedTable = table.bpr("Vendor");
+					contactsRelation.ParentColumn = "Vendors";
+					contactsRelation.ReferencedColumn = "Id";
 				}
 
-				contactsRelation = table.j("Contacts_Events_Contact");
-				contactsRelation.a(true);
-				contactsRelation.a(idColumn);
-				contactsRelation.b("Events");
-				contactsRelation.c("Contact");
-				contactsRelation = table.j("Contacts_Tasks_Contact");
-				contactsRelation.a(true);
-				contactsRelation.a(idColumn);
-				contactsRelation.b("Tasks");
-				contactsRelation.c("Contact");
-				contactsRelation = table.j("Contacts_Calls_Contact");
-				contactsRelation.a(true);
-				contactsRelation.a(idColumn);
-				contactsRelation.b("Calls");
-				contactsRelation.c("Contact");
-				contactsRelation = table.j("Contacts_Activities_Contact");
-				contactsRelation.a(true);
-				contactsRelation.a(idColumn);
-				contactsRelation.b("Activities");
-				contactsRelation.c("Contact");
+				contactsRelation = table.AddIndex("Contacts_Events_Contact");
+				contactsRelation.CascadeUpdate = true;
+				contactsRelation.ReferencedTable = idColumn;
+				contactsRelation.ParentColumn = "Events";
+				contactsRelation.ReferencedColumn = "Contact";
+				contactsRelation = table.AddIndex("Contacts_Tasks_Contact");
+				contactsRelation.CascadeUpdate = true;
+				contactsRelation.ReferencedTable = idColumn;
+				contactsRelation.ParentColumn = "Tasks";
+				contactsRelation.ReferencedColumn = "Contact";
+				contactsRelation = table.AddIndex("Contacts_Calls_Contact");
+				contactsRelation.CascadeUpdate = true;
+				contactsRelation.ReferencedTable = idColumn;
+				contactsRelation.ParentColumn = "Calls";
+				contactsRelation.ReferencedColumn = "Contact";
+				contactsRelation = table.AddIndex("Contacts_Activities_Contact");
+				contactsRelation.CascadeUpdate = true;
+				contactsRelation.ReferencedTable = idColumn;
+				contactsRelation.ParentColumn = "Activities";
+				contactsRelation.ReferencedColumn = "Contact";
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
-					contactsRelation = table.j("Contacts_Cases");
-					contactsRelation.a(true);
-					contactsRelation.a(idColumn);
-					contactsRelation.b("Cases");
-					contactsRelation.c("RelatedTo");
+					contactsRelation = table.AddIndex("Contacts_Cases");
+					contactsRelation.CascadeUpdate = true;
+					contactsRelation.ReferencedTable = idColumn;
+					contactsRelation.ParentColumn = "Cases";
+					contactsRelation.ReferencedColumn = "RelatedTo";
 				}
 
-				contactsRelation = table.j("Contacts_Deals");
-				contactsRelation.a(true);
-				contactsRelation.a(idColumn);
-				contactsRelation.b("Deals");
-				contactsRelation.c("Contact");
+				contactsRelation = table.AddIndex("Contacts_Deals");
+				contactsRelation.CascadeUpdate = true;
+				contactsRelation.ReferencedTable = idColumn;
+				contactsRelation.ParentColumn = "Deals";
+				contactsRelation.ReferencedColumn = "Contact";
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
 				{
-					contactsRelation = table.j("Contacts_Quotes");
-					contactsRelation.a(true);
-					contactsRelation.a(idColumn);
-					contactsRelation.b("Quotes");
-					contactsRelation.c("Contact");
+					contactsRelation = table.AddIndex("Contacts_Quotes");
+					contactsRelation.CascadeUpdate = true;
+					contactsRelation.ReferencedTable = idColumn;
+					contactsRelation.ParentColumn = "Quotes";
+					contactsRelation.ReferencedColumn = "Contact";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Invoices"))
 				{
-					contactsRelation = table.j("Contacts_Invoices");
-					contactsRelation.a(true);
-					contactsRelation.a(idColumn);
-					contactsRelation.b("Invoices");
-					contactsRelation.c("Contact");
+					contactsRelation = table.AddIndex("Contacts_Invoices");
+					contactsRelation.CascadeUpdate = true;
+					contactsRelation.ReferencedTable = idColumn;
+					contactsRelation.ParentColumn = "Invoices";
+					contactsRelation.ReferencedColumn = "Contact";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
 				{
-					contactsRelation = table.j("Contacts_SalesOrders");
-					contactsRelation.a(true);
-					contactsRelation.a(idColumn);
-					contactsRelation.b("SalesOrders");
-					contactsRelation.c("Contact");
+					contactsRelation = table.AddIndex("Contacts_SalesOrders");
+					contactsRelation.CascadeUpdate = true;
+					contactsRelation.ReferencedTable = idColumn;
+					contactsRelation.ParentColumn = "SalesOrders";
+					contactsRelation.ReferencedColumn = "Contact";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "PurchaseOrders"))
 				{
-					contactsRelation = table.j("Contacts_PurchaseOrders");
-					contactsRelation.a(true);
-					contactsRelation.a(idColumn);
-					contactsRelation.b("PurchaseOrders");
-					contactsRelation.c("Contact");
+					contactsRelation = table.AddIndex("Contacts_PurchaseOrders");
+					contactsRelation.CascadeUpdate = true;
+					contactsRelation.ReferencedTable = idColumn;
+					contactsRelation.ParentColumn = "PurchaseOrders";
+					contactsRelation.ReferencedColumn = "Contact";
 				}
 			}
 
 			if (tableName == "Deals")
 			{
-				ZohoRelation dealsRelation = table.i(tableName + "_Account");
-				dealsRelation.a(true);
-				dealsRelation.a(table.bpr("Account"));
-				dealsRelation.b("Accounts");
-				dealsRelation.c("Id");
-				dealsRelation = table.i(tableName + "_Contact");
-				dealsRelation.a(true);
-				dealsRelation.a(table.bpr("Contact"));
-				dealsRelation.b("Contacts");
-				dealsRelation.c("Id");
+				ForeignKeyInfo dealsRelation = table.AddUniqueKey(tableName + "_Account");
+				dealsRelation.CascadeUpdate = true;
+				dealsRelation.ReferencedTable = table.bpr("Account");
+				dealsRelation.ParentColumn = "Accounts";
+				dealsRelation.ReferencedColumn = "Id";
+				dealsRelation = table.AddUniqueKey(tableName + "_Contact");
+				dealsRelation.CascadeUpdate = true;
+				dealsRelation.ReferencedTable = table.bpr("Contact");
+				dealsRelation.ParentColumn = "Contacts";
+				dealsRelation.ReferencedColumn = "Id";
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
-					dealsRelation = table.j(tableName + "_Cases");
-					dealsRelation.a(true);
-					dealsRelation.a(idColumn);
-					dealsRelation.b("Cases");
-					dealsRelation.c("Potential");
+					dealsRelation = table.AddIndex(tableName + "_Cases");
+					dealsRelation.CascadeUpdate = true;
+					dealsRelation.ReferencedTable = idColumn;
+					dealsRelation.ParentColumn = "Cases";
+					dealsRelation.ReferencedColumn = "Potential";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
 				{
-					dealsRelation = table.j(tableName + "_Quotes");
-					dealsRelation.a(true);
-					dealsRelation.a(idColumn);
-					dealsRelation.b("Quotes");
-					dealsRelation.c("Potential");
+					dealsRelation = table.AddIndex(tableName + "_Quotes");
+					dealsRelation.CascadeUpdate = true;
+					dealsRelation.ReferencedTable = idColumn;
+					dealsRelation.ParentColumn = "Quotes";
+					dealsRelation.ReferencedColumn = "Potential";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
 				{
-					dealsRelation = table.j(tableName + "_SalesOrders");
-					dealsRelation.a(true);
-					dealsRelation.a(idColumn);
-					dealsRelation.b("SalesOrders");
-					dealsRelation.c("Potential");
+					dealsRelation = table.AddIndex(tableName + "_SalesOrders");
+					dealsRelation.CascadeUpdate = true;
+					dealsRelation.ReferencedTable = idColumn;
+					dealsRelation.ParentColumn = "SalesOrders";
+					dealsRelation.ReferencedColumn = "Potential";
 				}
 			}
 
 			if (tableName == "Cases")
 			{
-				ZohoRelation casesRelation = table.i(tableName + "_Account");
-				casesRelation.a(true);
-				casesRelation.a(table.bpr("Account"));
-				casesRelation.b("Accounts");
-				casesRelation.c("Id");
-				casesRelation = table.i(tableName + "_Product");
-				casesRelation.a(true);
-				casesRelation.a(table.bpr("Product"));
-				casesRelation.b("Products");
-				casesRelation.c("Id");
+				ForeignKeyInfo casesRelation = table.AddUniqueKey(tableName + "_Account");
+				casesRelation.CascadeUpdate = true;
+				casesRelation.ReferencedTable = table.bpr("Account");
+				casesRelation.ParentColumn = "Accounts";
+				casesRelation.ReferencedColumn = "Id";
+				casesRelation = table.AddUniqueKey(tableName + "_Product");
+				casesRelation.CascadeUpdate = true;
+				casesRelation.ReferencedTable = table.bpr("Product");
+				casesRelation.ParentColumn = "Products";
+				casesRelation.ReferencedColumn = "Id";
 				// In Cases the contact link uses the "RelatedTo" column rather than a column named
 				// "Contact".
-				casesRelation = table.i(tableName + "_Contact");
-				casesRelation.a(true);
-				casesRelation.a(table.bpr("RelatedTo"));
-				casesRelation.b("Contacts");
-				casesRelation.c("Id");
-				casesRelation = table.i(tableName + "_Deal");
-				casesRelation.a(true);
-				casesRelation.a(table.bpr("Potential"));
-				casesRelation.b("Deals");
-				casesRelation.c("Id");
+				casesRelation = table.AddUniqueKey(tableName + "_Contact");
+				casesRelation.CascadeUpdate = true;
+				casesRelation.ReferencedTable = table.bpr("RelatedTo");
+				casesRelation.ParentColumn = "Contacts";
+				casesRelation.ReferencedColumn = "Id";
+				casesRelation = table.AddUniqueKey(tableName + "_Deal");
+				casesRelation.CascadeUpdate = true;
+				casesRelation.ReferencedTable = table.bpr("Potential");
+				casesRelation.ParentColumn = "Deals";
+				casesRelation.ReferencedColumn = "Id";
 			}
 
 			if (tableName == "Solutions")
 			{
-				ZohoRelation solutionsRelation = table.i(tableName + "_Product");
-				solutionsRelation.a(true);
-				solutionsRelation.a(table.bpr("Product"));
-				solutionsRelation.b("Products");
-				solutionsRelation.c("Id");
+				ForeignKeyInfo solutionsRelation = table.AddUniqueKey(tableName + "_Product");
+				solutionsRelation.CascadeUpdate = true;
+				solutionsRelation.ReferencedTable = table.bpr("Product");
+				solutionsRelation.ParentColumn = "Products";
+				solutionsRelation.ReferencedColumn = "Id";
 			}
 
 			if (tableName == "Products")
 			{
-				ZohoRelation productsRelation = table.i(tableName + "_Vendor");
-				productsRelation.a(true);
-				productsRelation.a(table.bpr("Vendor"));
-				productsRelation.b("Vendors");
-				productsRelation.c("Id");
+				ForeignKeyInfo productsRelation = table.AddUniqueKey(tableName + "_Vendor");
+				productsRelation.CascadeUpdate = true;
+				productsRelation.ReferencedTable = table.bpr("Vendor");
+				productsRelation.ParentColumn = "Vendors";
+				productsRelation.ReferencedColumn = "Id";
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
-					productsRelation = table.j(tableName + "_Cases");
-					productsRelation.a(true);
-					productsRelation.a(idColumn);
-					productsRelation.b("Cases");
-					productsRelation.c("Product");
+					productsRelation = table.AddIndex(tableName + "_Cases");
+					productsRelation.CascadeUpdate = true;
+					productsRelation.ReferencedTable = idColumn;
+					productsRelation.ParentColumn = "Cases";
+					productsRelation.ReferencedColumn = "Product";
 				}
 
-				productsRelation = table.j(tableName + "_Solutions");
-				productsRelation.a(true);
-				productsRelation.a(idColumn);
-				productsRelation.b("Solutions");
-				productsRelation.c("Product");
+				productsRelation = table.AddIndex(tableName + "_Solutions");
+				productsRelation.CascadeUpdate = true;
+				productsRelation.ReferencedTable = idColumn;
+				productsRelation.ParentColumn = "Solutions";
+				productsRelation.ReferencedColumn = "Product";
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "InvoiceProductDetails"))
 				{
-					productsRelation = table.j(tableName + "_InvoiceProductDetails");
-					productsRelation.a(true);
-					productsRelation.a(idColumn);
-					productsRelation.b("InvoiceProductDetails");
-					productsRelation.c("Product");
+					productsRelation = table.AddIndex(tableName + "_InvoiceProductDetails");
+					productsRelation.CascadeUpdate = true;
+					productsRelation.ReferencedTable = idColumn;
+					productsRelation.ParentColumn = "InvoiceProductDetails";
+					productsRelation.ReferencedColumn = "Product";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "PurchaseOrderProductDetails"))
 				{
-					productsRelation = table.j(tableName + "_PurchaseOrderProductDetails");
-					productsRelation.a(true);
-					productsRelation.a(idColumn);
-					productsRelation.b("PurchaseOrderProductDetails");
-					productsRelation.c("Product");
+					productsRelation = table.AddIndex(tableName + "_PurchaseOrderProductDetails");
+					productsRelation.CascadeUpdate = true;
+					productsRelation.ReferencedTable = idColumn;
+					productsRelation.ParentColumn = "PurchaseOrderProductDetails";
+					productsRelation.ReferencedColumn = "Product";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "QuoteProductDetails"))
 				{
-					productsRelation = table.j(tableName + "_QuoteProductDetails");
-					productsRelation.a(true);
-					productsRelation.a(idColumn);
-					productsRelation.b("QuoteProductDetails");
-					productsRelation.c("Product");
+					productsRelation = table.AddIndex(tableName + "_QuoteProductDetails");
+					productsRelation.CascadeUpdate = true;
+					productsRelation.ReferencedTable = idColumn;
+					productsRelation.ParentColumn = "QuoteProductDetails";
+					productsRelation.ReferencedColumn = "Product";
 				}
 
 				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrderProductDetails"))
 				{
-					productsRelation = table.j(tableName + "_SalesOrderProductDetails");
-					productsRelation.a(true);
-					productsRelation.a(idColumn);
-					productsRelation.b("SalesOrderProductDetails");
-					productsRelation.c("Product");
+					productsRelation = table.AddIndex(tableName + "_SalesOrderProductDetails");
+					productsRelation.CascadeUpdate = true;
+					productsRelation.ReferencedTable = idColumn;
+					productsRelation.ParentColumn = "SalesOrderProductDetails";
+					productsRelation.ReferencedColumn = "Product";
 				}
 			}
 
 			if (tableName == "Quotes")
 			{
-				ZohoRelation quotesRelation = table.i(tableName + "_Account");
-				quotesRelation.a(true);
-				quotesRelation.a(table.bpr("Account"));
-				quotesRelation.b("Accounts");
-				quotesRelation.c("Id");
-				quotesRelation = table.i(tableName + "_Contact");
-				quotesRelation.a(true);
-				quotesRelation.a(table.bpr("Contact"));
-				quotesRelation.b("Contacts");
-				quotesRelation.c("Id");
-				quotesRelation = table.i(tableName + "_Deal");
-				quotesRelation.a(true);
-				quotesRelation.a(table.bpr("Potential"));
-				quotesRelation.b("Deals");
-				quotesRelation.c("Id");
-				quotesRelation = table.j(tableName + "_SalesOrders");
-				quotesRelation.a(true);
-				quotesRelation.a(idColumn);
-				quotesRelation.b("SalesOrders");
-				quotesRelation.c("Quote");
-				quotesRelation = table.j(tableName + "_QuoteProductDetails");
-				quotesRelation.a(true);
-				quotesRelation.a(idColumn);
-				quotesRelation.b("QuoteProductDetails");
-				quotesRelation.c("Quote");
+				ForeignKeyInfo quotesRelation = table.AddUniqueKey(tableName + "_Account");
+				quotesRelation.CascadeUpdate = true;
+				quotesRelation.ReferencedTable = table.bpr("Account");
+				quotesRelation.ParentColumn = "Accounts";
+				quotesRelation.ReferencedColumn = "Id";
+				quotesRelation = table.AddUniqueKey(tableName + "_Contact");
+				quotesRelation.CascadeUpdate = true;
+				quotesRelation.ReferencedTable = table.bpr("Contact");
+				quotesRelation.ParentColumn = "Contacts";
+				quotesRelation.ReferencedColumn = "Id";
+				quotesRelation = table.AddUniqueKey(tableName + "_Deal");
+				quotesRelation.CascadeUpdate = true;
+				quotesRelation.ReferencedTable = table.bpr("Potential");
+				quotesRelation.ParentColumn = "Deals";
+				quotesRelation.ReferencedColumn = "Id";
+				quotesRelation = table.AddIndex(tableName + "_SalesOrders");
+				quotesRelation.CascadeUpdate = true;
+				quotesRelation.ReferencedTable = idColumn;
+				quotesRelation.ParentColumn = "SalesOrders";
+				quotesRelation.ReferencedColumn = "Quote";
+				quotesRelation = table.AddIndex(tableName + "_QuoteProductDetails");
+				quotesRelation.CascadeUpdate = true;
+				quotesRelation.ReferencedTable = idColumn;
+				quotesRelation.ParentColumn = "QuoteProductDetails";
+				quotesRelation.ReferencedColumn = "Quote";
 			}
 
 			if (tableName == "Invoices")
 			{
-				ZohoRelation invoicesRelation = table.i(tableName + "_Account");
-				invoicesRelation.a(true);
-				invoicesRelation.a(table.bpr("Account"));
-				invoicesRelation.b("Accounts");
-				invoicesRelation.c("Id");
-				invoicesRelation = table.i(tableName + "_Contact");
-				invoicesRelation.a(true);
-				invoicesRelation.a(table.bpr("Contact"));
-				invoicesRelation.b("Contacts");
-				invoicesRelation.c("Id");
-				invoicesRelation = table.i(tableName + "_SalesOrder");
-				invoicesRelation.a(true);
-				invoicesRelation.a(table.bpr("Sales Order"));
-				invoicesRelation.b("SalesOrders");
-				invoicesRelation.c("Id");
-				invoicesRelation = table.j(tableName + "_InvoiceProductDetails");
-				invoicesRelation.a(true);
-				invoicesRelation.a(idColumn);
-				invoicesRelation.b("InvoiceProductDetails");
-				invoicesRelation.c("Invoice");
+				ForeignKeyInfo invoicesRelation = table.AddUniqueKey(tableName + "_Account");
+				invoicesRelation.CascadeUpdate = true;
+				invoicesRelation.ReferencedTable = table.bpr("Account");
+				invoicesRelation.ParentColumn = "Accounts";
+				invoicesRelation.ReferencedColumn = "Id";
+				invoicesRelation = table.AddUniqueKey(tableName + "_Contact");
+				invoicesRelation.CascadeUpdate = true;
+				invoicesRelation.ReferencedTable = table.bpr("Contact");
+				invoicesRelation.ParentColumn = "Contacts";
+				invoicesRelation.ReferencedColumn = "Id";
+				invoicesRelation = table.AddUniqueKey(tableName + "_SalesOrder");
+				invoicesRelation.CascadeUpdate = true;
+				invoicesRelation.ReferencedTable = table.bpr("Sales Order");
+				invoicesRelation.ParentColumn = "SalesOrders";
+				invoicesRelation.ReferencedColumn = "Id";
+				invoicesRelation = table.AddIndex(tableName + "_InvoiceProductDetails");
+				invoicesRelation.CascadeUpdate = true;
+				invoicesRelation.ReferencedTable = idColumn;
+				invoicesRelation.ParentColumn = "InvoiceProductDetails";
+				invoicesRelation.ReferencedColumn = "Invoice";
 			}
 
 			if (tableName == "SalesOrders")
 			{
-				ZohoRelation salesOrdersRelation = table.i(tableName + "_Account");
-				salesOrdersRelation.a(true);
-				salesOrdersRelation.a(table.bpr("Account"));
-				salesOrdersRelation.b("Accounts");
-				salesOrdersRelation.c("Id");
-				salesOrdersRelation = table.i(tableName + "_Contact");
-				salesOrdersRelation.a(true);
-				salesOrdersRelation.a(table.bpr("Contact"));
-				salesOrdersRelation.b("Contacts");
-				salesOrdersRelation.c("Id");
-				salesOrdersRelation = table.i(tableName + "_Quote");
-				salesOrdersRelation.a(true);
-				salesOrdersRelation.a(table.bpr("Quote"));
-				salesOrdersRelation.b("Quotes");
-				salesOrdersRelation.c("Id");
-				salesOrdersRelation = table.i(tableName + "_Deal");
-				salesOrdersRelation.a(true);
-				salesOrdersRelation.a(table.bpr("Potential"));
-				salesOrdersRelation.b("Deals");
-				salesOrdersRelation.c("Id");
-				salesOrdersRelation = table.j(tableName + "_Invoices");
-				salesOrdersRelation.a(true);
-				salesOrdersRelation.a(idColumn);
-				salesOrdersRelation.b("Invoices");
-				salesOrdersRelation.c("Sales Order");
-				salesOrdersRelation = table.j(tableName + "_SalesOrderProductDetails");
-				salesOrdersRelation.a(true);
-				salesOrdersRelation.a(idColumn);
-				salesOrdersRelation.b("SalesOrderProductDetails");
-				salesOrdersRelation.c("Sales Order");
+				ForeignKeyInfo salesOrdersRelation = table.AddUniqueKey(tableName + "_Account");
+				salesOrdersRelation.CascadeUpdate = true;
+				salesOrdersRelation.ReferencedTable = table.bpr("Account");
+				salesOrdersRelation.ParentColumn = "Accounts";
+				salesOrdersRelation.ReferencedColumn = "Id";
+				salesOrdersRelation = table.AddUniqueKey(tableName + "_Contact");
+				salesOrdersRelation.CascadeUpdate = true;
+				salesOrdersRelation.ReferencedTable = table.bpr("Contact");
+				salesOrdersRelation.ParentColumn = "Contacts";
+				salesOrdersRelation.ReferencedColumn = "Id";
+				salesOrdersRelation = table.AddUniqueKey(tableName + "_Quote");
+				salesOrdersRelation.CascadeUpdate = true;
+				salesOrdersRelation.ReferencedTable = table.bpr("Quote");
+				salesOrdersRelation.ParentColumn = "Quotes";
+				salesOrdersRelation.ReferencedColumn = "Id";
+				salesOrdersRelation = table.AddUniqueKey(tableName + "_Deal");
+				salesOrdersRelation.CascadeUpdate = true;
+				salesOrdersRelation.ReferencedTable = table.bpr("Potential");
+				salesOrdersRelation.ParentColumn = "Deals";
+				salesOrdersRelation.ReferencedColumn = "Id";
+				salesOrdersRelation = table.AddIndex(tableName + "_Invoices");
+				salesOrdersRelation.CascadeUpdate = true;
+				salesOrdersRelation.ReferencedTable = idColumn;
+				salesOrdersRelation.ParentColumn = "Invoices";
+				salesOrdersRelation.ReferencedColumn = "Sales Order";
+				salesOrdersRelation = table.AddIndex(tableName + "_SalesOrderProductDetails");
+				salesOrdersRelation.CascadeUpdate = true;
+				salesOrdersRelation.ReferencedTable = idColumn;
+				salesOrdersRelation.ParentColumn = "SalesOrderProductDetails";
+				salesOrdersRelation.ReferencedColumn = "Sales Order";
 			}
 
 			if (tableName == "PurchaseOrders")
 			{
-				ZohoRelation purchaseOrdersRelation = table.i(tableName + "_Contact");
-				purchaseOrdersRelation.a(true);
-				purchaseOrdersRelation.a(table.bpr("Contact"));
-				purchaseOrdersRelation.b("Contacts");
-				purchaseOrdersRelation.c("Id");
-				purchaseOrdersRelation = table.i(tableName + "_Vendor");
-				purchaseOrdersRelation.a(true);
-				purchaseOrdersRelation.a(table.bpr("Vendor"));
-				purchaseOrdersRelation.b("Vendors");
-				purchaseOrdersRelation.c("Id");
-				purchaseOrdersRelation = table.j(tableName + "_PurchaseOrderProductDetails");
-				purchaseOrdersRelation.a(true);
-				purchaseOrdersRelation.a(idColumn);
-				purchaseOrdersRelation.b("PurchaseOrderProductDetails");
-				purchaseOrdersRelation.c("Purchase Order");
+				ForeignKeyInfo purchaseOrdersRelation = table.AddUniqueKey(tableName + "_Contact");
+				purchaseOrdersRelation.CascadeUpdate = true;
+				purchaseOrdersRelation.ReferencedTable = table.bpr("Contact");
+				purchaseOrdersRelation.ParentColumn = "Contacts";
+				purchaseOrdersRelation.ReferencedColumn = "Id";
+				purchaseOrdersRelation = table.AddUniqueKey(tableName + "_Vendor");
+				purchaseOrdersRelation.CascadeUpdate = true;
+				purchaseOrdersRelation.ReferencedTable = table.bpr("Vendor");
+				purchaseOrdersRelation.ParentColumn = "Vendors";
+				purchaseOrdersRelation.ReferencedColumn = "Id";
+				purchaseOrdersRelation = table.AddIndex(tableName + "_PurchaseOrderProductDetails");
+				purchaseOrdersRelation.CascadeUpdate = true;
+				purchaseOrdersRelation.ReferencedTable = idColumn;
+				purchaseOrdersRelation.ParentColumn = "PurchaseOrderProductDetails";
+				purchaseOrdersRelation.ReferencedColumn = "Purchase Order";
 			}
 
 			if (tableName == "Vendors")
 			{
-				ZohoRelation vendorsRelation = table.j(tableName + "_Products");
-				vendorsRelation.a(true);
-				vendorsRelation.a(idColumn);
-				vendorsRelation.b("Products");
-				vendorsRelation.c("Vendor");
-				vendorsRelation = table.j(tableName + "_Contacts");
-				vendorsRelation.a(true);
-				vendorsRelation.a(idColumn);
-				vendorsRelation.b("Contacts");
-				vendorsRelation.c("Vendor");
-				vendorsRelation = table.j(tableName + "_PurchaseOrders");
-				vendorsRelation.a(true);
-				vendorsRelation.a(idColumn);
-				vendorsRelation.b("PurchaseOrders");
-				vendorsRelation.c("Vendor");
+				ForeignKeyInfo vendorsRelation = table.AddIndex(tableName + "_Products");
+				vendorsRelation.CascadeUpdate = true;
+				vendorsRelation.ReferencedTable = idColumn;
+				vendorsRelation.ParentColumn = "Products";
+				vendorsRelation.ReferencedColumn = "Vendor";
+				vendorsRelation = table.AddIndex(tableName + "_Contacts");
+				vendorsRelation.CascadeUpdate = true;
+				vendorsRelation.ReferencedTable = idColumn;
+				vendorsRelation.ParentColumn = "Contacts";
+				vendorsRelation.ReferencedColumn = "Vendor";
+				vendorsRelation = table.AddIndex(tableName + "_PurchaseOrders");
+				vendorsRelation.CascadeUpdate = true;
+				vendorsRelation.ReferencedTable = idColumn;
+				vendorsRelation.ParentColumn = "PurchaseOrders";
+				vendorsRelation.ReferencedColumn = "Vendor";
 			}
 		}
 
@@ -1085,48 +1085,48 @@ namespace Devart.Data.Zoho
 			this.AddNestedColumn(table, "Modified By Name", "name", "Modified_By", ZohoNativeType.Text, 120, true, false);
 			ColumnMetadata createdByColumn = this.AddNestedColumn(table, "Created By", "id", "created_by", ZohoNativeType.LongInteger, 120, false, false);
 			this.AddNestedColumn(table, "Created By Name", "name", "created_by", ZohoNativeType.Text, 120, true, false);
-			ZohoRelation relation = table.i("Users_Users_CreatedBy");
-			relation.a(true);
-			relation.a((ColumnDefinition)createdByColumn);
-			relation.b("Users");
-			relation.c("Id");
-			relation = table.i("Users_Users_ModifiedBy");
-			relation.a(true);
-			relation.a((ColumnDefinition)modifiedByColumn);
-			relation.b("Users");
-			relation.c("Id");
-			relation = table.i("Users_Role");
-			relation.a(true);
-			relation.a((ColumnDefinition)roleColumn);
-			relation.b("Roles");
-			relation.c("Id");
-			relation = table.i("Users_Profile");
-			relation.a(true);
-			relation.a((ColumnDefinition)profileColumn);
-			relation.b("Profiles");
-			relation.c("Id");
+			ForeignKeyInfo relation = table.AddUniqueKey("Users_Users_CreatedBy");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)createdByColumn;
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Id";
+			relation = table.AddUniqueKey("Users_Users_ModifiedBy");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)modifiedByColumn;
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Id";
+			relation = table.AddUniqueKey("Users_Role");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)roleColumn;
+			relation.ParentColumn = "Roles";
+			relation.ReferencedColumn = "Id";
+			relation = table.AddUniqueKey("Users_Profile");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)profileColumn;
+			relation.ParentColumn = "Profiles";
+			relation.ReferencedColumn = "Id";
 			// Users links to itself twice: once from its audit columns to Users.Id, and once from
 			// Id back to other users' audit columns.
-			relation = table.j("Users_User_ModifiedBy");
-			relation.a(true);
-			relation.a((ColumnDefinition)idColumn);
-			relation.b("Users");
-			relation.c("Modified By");
-			relation = table.j("Users_User_CreatedBy");
-			relation.a(true);
-			relation.a((ColumnDefinition)idColumn);
-			relation.b("Users");
-			relation.c("Created By");
-			relation = table.j("Users_Profiles_ModifiedBy");
-			relation.a(true);
-			relation.a((ColumnDefinition)idColumn);
-			relation.b("Profiles");
-			relation.c("Modified By");
-			relation = table.j("Users_Profiles_CreatedBy");
-			relation.a(true);
-			relation.a((ColumnDefinition)idColumn);
-			relation.b("Profiles");
-			relation.c("Created By");
+			relation = table.AddIndex("Users_User_ModifiedBy");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)idColumn;
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Modified By";
+			relation = table.AddIndex("Users_User_CreatedBy");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)idColumn;
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Created By";
+			relation = table.AddIndex("Users_Profiles_ModifiedBy");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)idColumn;
+			relation.ParentColumn = "Profiles";
+			relation.ReferencedColumn = "Modified By";
+			relation = table.AddIndex("Users_Profiles_CreatedBy");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)idColumn;
+			relation.ParentColumn = "Profiles";
+			relation.ReferencedColumn = "Created By";
 		}
 
 		private void AddRoleColumns(TableMetadata table)
@@ -1138,21 +1138,21 @@ namespace Devart.Data.Zoho
 			// ReportingTo makes Roles a self-referencing tree, linked in both directions.
 			ColumnMetadata reportingToColumn = this.AddNestedColumn(table, "ReportingTo", "id", "reporting_to", ZohoNativeType.LongInteger, 120, false, false);
 			this.AddNestedColumn(table, "ReportingTo Name", "name", "reporting_to", ZohoNativeType.Text, 120, true, false);
-			ZohoRelation relation = table.i("Roles_Role");
-			relation.a(true);
-			relation.a((ColumnDefinition)reportingToColumn);
-			relation.b("Roles");
-			relation.c("Id");
-			relation = table.j("Roles_Roles");
-			relation.a(true);
-			relation.a((ColumnDefinition)idColumn);
-			relation.b("Roles");
-			relation.c("ReportingTo");
-			relation = table.j("Roles_Users");
-			relation.a(true);
-			relation.a((ColumnDefinition)idColumn);
-			relation.b("Users");
-			relation.c("Role");
+			ForeignKeyInfo relation = table.AddUniqueKey("Roles_Role");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)reportingToColumn;
+			relation.ParentColumn = "Roles";
+			relation.ReferencedColumn = "Id";
+			relation = table.AddIndex("Roles_Roles");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)idColumn;
+			relation.ParentColumn = "Roles";
+			relation.ReferencedColumn = "ReportingTo";
+			relation = table.AddIndex("Roles_Users");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)idColumn;
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Role";
 		}
 
 		private void AddProfileColumns(TableMetadata table)
@@ -1167,21 +1167,21 @@ namespace Devart.Data.Zoho
 			this.AddNestedColumn(table, "Modified By Name", "name", "modified_by", ZohoNativeType.Text, 120, true, false);
 			ColumnMetadata createdByColumn = this.AddNestedColumn(table, "Created By To", "id", "created_by", ZohoNativeType.LongInteger, 120, false, false);
 			this.AddNestedColumn(table, "Created By Name", "name", "created_by", ZohoNativeType.Text, 120, true, false);
-			ZohoRelation relation = table.i("Profiles_User_ModifiedBy");
-			relation.a(true);
-			relation.a((ColumnDefinition)modifiedByColumn);
-			relation.b("Users");
-			relation.c("Id");
-			relation = table.i("Profiles_User_Createdby");
-			relation.a(true);
-			relation.a((ColumnDefinition)createdByColumn);
-			relation.b("Users");
-			relation.c("Id");
-			relation = table.j("Profiles_Users");
-			relation.a(true);
-			relation.a((ColumnDefinition)idColumn);
-			relation.b("Users");
-			relation.c("Profile");
+			ForeignKeyInfo relation = table.AddUniqueKey("Profiles_User_ModifiedBy");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)modifiedByColumn;
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Id";
+			relation = table.AddUniqueKey("Profiles_User_Createdby");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)createdByColumn;
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Id";
+			relation = table.AddIndex("Profiles_Users");
+			relation.CascadeUpdate = true;
+			relation.ReferencedTable = (ColumnDefinition)idColumn;
+			relation.ParentColumn = "Users";
+			relation.ReferencedColumn = "Profile";
 		}
 
 		private void AddTagColumns(TableMetadata table)
@@ -1230,10 +1230,10 @@ namespace Devart.Data.Zoho
 			ColumnMetadata productColumn = this.AddNestedColumn(table, "Product", "id", "product", ZohoNativeType.LongInteger, 120, false, false);
 			// The product link is added without the flag the other links set, so it differs from
 			// the links made in AddRelations.
-			ZohoRelation relation = table.i(table.bpd() + "_Product");
-			relation.a((ColumnDefinition)productColumn);
-			relation.b("Products");
-			relation.c("Id");
+			ForeignKeyInfo relation = table.AddUniqueKey(table.bpd() + "_Product");
+			relation.ReferencedTable = (ColumnDefinition)productColumn;
+			relation.ParentColumn = "Products";
+			relation.ReferencedColumn = "Id";
 			this.AddNestedColumn(table, "Product Name", "name", "product", ZohoNativeType.Text, 120, false, false);
 			this.AddNestedColumn(table, "Product Code", "Product_Code", "product", ZohoNativeType.Text, 120, false, false);
 			this.AddColumn(table, "Product Description", "product_description", ZohoNativeType.Text, 255, FilterOperations.a, false);

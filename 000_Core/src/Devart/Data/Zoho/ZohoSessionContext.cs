@@ -18,6 +18,7 @@ namespace Devart.Data.Zoho
     private readonly string clientSecret;
     private readonly string securityToken;
     private readonly string timeZoneId;
+    private readonly ZohoAPIVersion apiVersion;
 
     static ZohoSessionContext()
     {
@@ -40,6 +41,7 @@ namespace Devart.Data.Zoho
       clientSecret = eik("client secret", "");
       securityToken = eik("security token", "");
       timeZoneId = eik("zoho time zone", "");
+      apiVersion = ZohoConnectionStringBuilder.ConvertToAPIVersion(eik("api version", "1"));
     }
 
     private ZohoSessionContext(ZohoSessionContext other)
@@ -51,6 +53,7 @@ namespace Devart.Data.Zoho
       clientSecret = other.clientSecret;
       securityToken = other.securityToken;
       timeZoneId = other.timeZoneId;
+      apiVersion = other.apiVersion;
     }
 
     public string Domain() => domain;
@@ -65,12 +68,15 @@ namespace Devart.Data.Zoho
 
     public string TimeZoneId() => timeZoneId;
 
+    /// <summary>The API the connection speaks: v1 (the default) or v2.</summary>
+    public ZohoAPIVersion ApiVersion() => apiVersion;
+
     public override object Clone() => new ZohoSessionContext(this);
 
     public override bool Equals(object obj)
     {
       ZohoSessionContext other = obj as ZohoSessionContext;
-      return other != null && base.Equals(obj) && domain == other.domain && refreshToken == other.refreshToken && clientId == other.clientId && clientSecret == other.clientSecret && securityToken == other.securityToken && timeZoneId == other.timeZoneId;
+      return other != null && base.Equals(obj) && domain == other.domain && refreshToken == other.refreshToken && clientId == other.clientId && clientSecret == other.clientSecret && securityToken == other.securityToken && timeZoneId == other.timeZoneId && apiVersion == other.apiVersion;
     }
 
     public override int GetHashCode() => base.GetHashCode() ^ domain.GetHashCode() ^ refreshToken.GetHashCode();

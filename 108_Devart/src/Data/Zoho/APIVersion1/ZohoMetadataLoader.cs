@@ -57,601 +57,601 @@ namespace Devart.Data.Zoho.APIVersion1
     private void AddRelations(EntityDefinition table)
     {
       string tableName = table.bpd();
-      ZohoRelation relation = table.i(tableName + "_Users");
-      relation.a(true);
-      relation.a(table.bpr("SMOWNERID"));
-      relation.b("Users");
-      relation.c("USERID");
+      ForeignKeyInfo relation = table.AddUniqueKey(tableName + "_Users");
+      relation.CascadeUpdate = true;
+      relation.ReferencedTable = table.bpr("SMOWNERID");
+      relation.ParentColumn = "Users";
+      relation.ReferencedColumn = "USERID";
       if (tableName == "Leads")
       {
         // Events, Tasks and Calls refer back to many modules through one shared RELATEDTOID
         // column. So every module's links to these three use RELATEDTOID on the far side and the
         // module's own key on this side.
-        relation = table.j("Leads_Events");
-        relation.a(true);
-        relation.a(table.bpr("LEADID"));
-        relation.b("Events");
-        relation.c("RELATEDTOID");
-        relation = table.j("Leads_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("LEADID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j("Leads_Calls");
-        relation.a(true);
-        relation.a(table.bpr("LEADID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
+        relation = table.AddIndex("Leads_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("LEADID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex("Leads_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("LEADID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex("Leads_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("LEADID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
       }
       if (tableName == "Accounts")
       {
         // Accounts points to itself twice: ParentAccount goes from PARENTACCOUNTID to ACCOUNTID,
         // and ChildAccounts (further down) goes the other way. The two must keep their columns
         // mirrored.
-        relation = table.i(tableName + "_ParentAccount");
-        relation.a(true);
-        relation.a(table.bpr("PARENTACCOUNTID"));
-        relation.b("Accounts");
-        relation.c("ACCOUNTID");
-        relation = table.j("Accounts_Events");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Events");
-        relation.c("RELATEDTOID");
-        relation = table.j("Accounts_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j("Accounts_Calls");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
-        relation = table.j("Accounts_Contacts");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Contacts");
-        relation.c("ACCOUNTID");
-        relation = table.j("Accounts_Potentials");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Potentials");
-        relation.c("ACCOUNTID");
-        relation = table.j("Accounts_ChildAccounts");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Accounts");
-        relation.c("PARENTACCOUNTID");
+        relation = table.AddUniqueKey(tableName + "_ParentAccount");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PARENTACCOUNTID");
+        relation.ParentColumn = "Accounts";
+        relation.ReferencedColumn = "ACCOUNTID";
+        relation = table.AddIndex("Accounts_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex("Accounts_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex("Accounts_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex("Accounts_Contacts");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Contacts";
+        relation.ReferencedColumn = "ACCOUNTID";
+        relation = table.AddIndex("Accounts_Potentials");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Potentials";
+        relation.ReferencedColumn = "ACCOUNTID";
+        relation = table.AddIndex("Accounts_ChildAccounts");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Accounts";
+        relation.ReferencedColumn = "PARENTACCOUNTID";
         // Links to modules that may be absent are added only when a table with exactly that Name
         // is in the set from table.bpm().bo6(). Without the check a link would point at a table
         // that does not exist. The same test guards every optional module below.
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Cases"))
         {
-          relation = table.j("Accounts_Cases");
-          relation.a(true);
-          relation.a(table.bpr("ACCOUNTID"));
-          relation.b("Cases");
-          relation.c("ACCOUNTID");
+          relation = table.AddIndex("Accounts_Cases");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("ACCOUNTID");
+          relation.ParentColumn = "Cases";
+          relation.ReferencedColumn = "ACCOUNTID";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Quotes"))
         {
-          relation = table.j("Accounts_Quotes");
-          relation.a(true);
-          relation.a(table.bpr("ACCOUNTID"));
-          relation.b("Quotes");
-          relation.c("ACCOUNTID");
+          relation = table.AddIndex("Accounts_Quotes");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("ACCOUNTID");
+          relation.ParentColumn = "Quotes";
+          relation.ReferencedColumn = "ACCOUNTID";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Invoices"))
         {
-          relation = table.j("Accounts_Invoices");
-          relation.a(true);
-          relation.a(table.bpr("ACCOUNTID"));
-          relation.b("Invoices");
-          relation.c("ACCOUNTID");
+          relation = table.AddIndex("Accounts_Invoices");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("ACCOUNTID");
+          relation.ParentColumn = "Invoices";
+          relation.ReferencedColumn = "ACCOUNTID";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "SalesOrders"))
         {
-          relation = table.j("Accounts_SalesOrders");
-          relation.a(true);
-          relation.a(table.bpr("ACCOUNTID"));
-          relation.b("SalesOrders");
-          relation.c("ACCOUNTID");
+          relation = table.AddIndex("Accounts_SalesOrders");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("ACCOUNTID");
+          relation.ParentColumn = "SalesOrders";
+          relation.ReferencedColumn = "ACCOUNTID";
         }
       }
       if (tableName == "Contacts")
       {
-        relation = table.i(tableName + "_Account");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Accounts");
-        relation.c("ACCOUNTID");
+        relation = table.AddUniqueKey(tableName + "_Account");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Accounts";
+        relation.ReferencedColumn = "ACCOUNTID";
         // Vendors is optional, so the Contacts-to-Vendors link is guarded like the optional
         // modules.
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Vendors"))
         {
-          relation = table.i(tableName + "_Vendor");
-          relation.a(true);
-          relation.a(table.bpr("VENDORID"));
-          relation.b("Vendors");
-          relation.c("VENDORID");
+          relation = table.AddUniqueKey(tableName + "_Vendor");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("VENDORID");
+          relation.ParentColumn = "Vendors";
+          relation.ReferencedColumn = "VENDORID";
         }
-        relation = table.j("Contacts_Events");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Events");
-        relation.c("RELATEDTOID");
-        relation = table.j("Contacts_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j("Contacts_Calls");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
-        relation = table.j("Contacts_Calls");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Calls");
-        relation.c("CONTACTID");
-        relation = table.j("Contacts_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Tasks");
-        relation.c("CONTACTID");
-        relation = table.j("Contacts_Potentials");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Potentials");
-        relation.c("CONTACTID");
+        relation = table.AddIndex("Contacts_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex("Contacts_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex("Contacts_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex("Contacts_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "CONTACTID";
+        relation = table.AddIndex("Contacts_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "CONTACTID";
+        relation = table.AddIndex("Contacts_Potentials");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Potentials";
+        relation.ReferencedColumn = "CONTACTID";
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Cases"))
         {
-          relation = table.j("Contacts_Cases");
-          relation.a(true);
-          relation.a(table.bpr("CONTACTID"));
-          relation.b("Cases");
+          relation = table.AddIndex("Contacts_Cases");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("CONTACTID");
+          relation.ParentColumn = "Cases";
           // On Cases the contact column is WHOID, not CONTACTID. This matches the Cases_Contact
           // link, which starts from WHOID.
-          relation.c("WHOID");
+          relation.ReferencedColumn = "WHOID";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Quotes"))
         {
-          relation = table.j("Contacts_Quotes");
-          relation.a(true);
-          relation.a(table.bpr("CONTACTID"));
-          relation.b("Quotes");
-          relation.c("CONTACTID");
+          relation = table.AddIndex("Contacts_Quotes");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("CONTACTID");
+          relation.ParentColumn = "Quotes";
+          relation.ReferencedColumn = "CONTACTID";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Invoices"))
         {
-          relation = table.j("Contacts_Invoices");
-          relation.a(true);
-          relation.a(table.bpr("CONTACTID"));
-          relation.b("Invoices");
-          relation.c("CONTACTID");
+          relation = table.AddIndex("Contacts_Invoices");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("CONTACTID");
+          relation.ParentColumn = "Invoices";
+          relation.ReferencedColumn = "CONTACTID";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "SalesOrders"))
         {
-          relation = table.j("Contacts_SalesOrders");
-          relation.a(true);
-          relation.a(table.bpr("CONTACTID"));
-          relation.b("SalesOrders");
-          relation.c("CONTACTID");
+          relation = table.AddIndex("Contacts_SalesOrders");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("CONTACTID");
+          relation.ParentColumn = "SalesOrders";
+          relation.ReferencedColumn = "CONTACTID";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "PurchaseOrders"))
         {
-          relation = table.j("Contacts_PurchaseOrders");
-          relation.a(true);
-          relation.a(table.bpr("CONTACTID"));
-          relation.b("PurchaseOrders");
-          relation.c("CONTACTID");
+          relation = table.AddIndex("Contacts_PurchaseOrders");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("CONTACTID");
+          relation.ParentColumn = "PurchaseOrders";
+          relation.ReferencedColumn = "CONTACTID";
         }
       }
       if (tableName == "Potentials")
       {
-        relation = table.i(tableName + "_Account");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Accounts");
-        relation.c("ACCOUNTID");
-        relation = table.i(tableName + "_Contact");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Contacts");
-        relation.c("CONTACTID");
+        relation = table.AddUniqueKey(tableName + "_Account");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Accounts";
+        relation.ReferencedColumn = "ACCOUNTID";
+        relation = table.AddUniqueKey(tableName + "_Contact");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Contacts";
+        relation.ReferencedColumn = "CONTACTID";
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Campaigns"))
         {
-          relation = table.i(tableName + "_Campaign");
-          relation.a(true);
-          relation.a(table.bpr("CAMPAIGNID"));
-          relation.b("Campaigns");
-          relation.c("CAMPAIGNID");
+          relation = table.AddUniqueKey(tableName + "_Campaign");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("CAMPAIGNID");
+          relation.ParentColumn = "Campaigns";
+          relation.ReferencedColumn = "CAMPAIGNID";
         }
-        relation = table.j("Potentials_Events");
-        relation.a(true);
-        relation.a(table.bpr("POTENTIALID"));
-        relation.b("Events");
-        relation.c("POTENTIALID");
-        relation = table.j("Potentials_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("POTENTIALID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j("Potentials_Calls");
-        relation.a(true);
-        relation.a(table.bpr("POTENTIALID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
+        relation = table.AddIndex("Potentials_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "POTENTIALID";
+        relation = table.AddIndex("Potentials_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex("Potentials_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Cases"))
         {
-          relation = table.j("Potentials_Cases");
-          relation.a(true);
-          relation.a(table.bpr("POTENTIALID"));
-          relation.b("Cases");
-          relation.c("POTENTIALID");
+          relation = table.AddIndex("Potentials_Cases");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("POTENTIALID");
+          relation.ParentColumn = "Cases";
+          relation.ReferencedColumn = "POTENTIALID";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Quotes"))
         {
-          relation = table.j("Potentials_Quotes");
-          relation.a(true);
-          relation.a(table.bpr("POTENTIALID"));
-          relation.b("Quotes");
-          relation.c("POTENTIALID");
+          relation = table.AddIndex("Potentials_Quotes");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("POTENTIALID");
+          relation.ParentColumn = "Quotes";
+          relation.ReferencedColumn = "POTENTIALID";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "SalesOrders"))
         {
-          relation = table.j("Potentials_SalesOrders");
-          relation.a(true);
-          relation.a(table.bpr("POTENTIALID"));
-          relation.b("SalesOrders");
-          relation.c("POTENTIALID");
+          relation = table.AddIndex("Potentials_SalesOrders");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("POTENTIALID");
+          relation.ParentColumn = "SalesOrders";
+          relation.ReferencedColumn = "POTENTIALID";
         }
       }
       // Tasks and Calls get the same single link to Contacts. The name comes from tableName, so
       // each ends up with its own "<name>_Contact".
       if (tableName == "Tasks" || tableName == "Calls")
       {
-        relation = table.i(tableName + "_Contact");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Contacts");
-        relation.c("CONTACTID");
+        relation = table.AddUniqueKey(tableName + "_Contact");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Contacts";
+        relation.ReferencedColumn = "CONTACTID";
       }
       if (tableName == "Campaigns")
       {
-        relation = table.j(tableName + "_Events");
-        relation.a(true);
-        relation.a(table.bpr("CAMPAIGNID"));
-        relation.b("Events");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("CAMPAIGNID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Calls");
-        relation.a(true);
-        relation.a(table.bpr("CAMPAIGNID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Potentials");
-        relation.a(true);
-        relation.a(table.bpr("CAMPAIGNID"));
-        relation.b("Potentials");
-        relation.c("CAMPAIGNID");
+        relation = table.AddIndex(tableName + "_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CAMPAIGNID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CAMPAIGNID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CAMPAIGNID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Potentials");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CAMPAIGNID");
+        relation.ParentColumn = "Potentials";
+        relation.ReferencedColumn = "CAMPAIGNID";
       }
       if (tableName == "Cases")
       {
-        relation = table.i(tableName + "_Account");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Accounts");
-        relation.c("ACCOUNTID");
-        relation = table.i(tableName + "_Product");
-        relation.a(true);
-        relation.a(table.bpr("PRODUCTID"));
-        relation.b("Products");
-        relation.c("PRODUCTID");
-        relation = table.i(tableName + "_Potential");
-        relation.a(true);
-        relation.a(table.bpr("POTENTIALID"));
-        relation.b("Potentials");
-        relation.c("POTENTIALID");
-        relation = table.i(tableName + "_Contact");
-        relation.a(true);
-        relation.a(table.bpr("WHOID"));
-        relation.b("Contacts");
-        relation.c("CONTACTID");
-        relation = table.j(tableName + "_Events");
-        relation.a(true);
-        relation.a(table.bpr("CASEID"));
-        relation.b("Events");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("CASEID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Calls");
-        relation.a(true);
-        relation.a(table.bpr("CASEID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
+        relation = table.AddUniqueKey(tableName + "_Account");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Accounts";
+        relation.ReferencedColumn = "ACCOUNTID";
+        relation = table.AddUniqueKey(tableName + "_Product");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ParentColumn = "Products";
+        relation.ReferencedColumn = "PRODUCTID";
+        relation = table.AddUniqueKey(tableName + "_Potential");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ParentColumn = "Potentials";
+        relation.ReferencedColumn = "POTENTIALID";
+        relation = table.AddUniqueKey(tableName + "_Contact");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("WHOID");
+        relation.ParentColumn = "Contacts";
+        relation.ReferencedColumn = "CONTACTID";
+        relation = table.AddIndex(tableName + "_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CASEID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CASEID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CASEID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
       }
       if (tableName == "Solutions")
       {
-        relation = table.i(tableName + "_Product");
-        relation.a(true);
-        relation.a(table.bpr("PRODUCTID"));
-        relation.b("Products");
-        relation.c("PRODUCTID");
+        relation = table.AddUniqueKey(tableName + "_Product");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ParentColumn = "Products";
+        relation.ReferencedColumn = "PRODUCTID";
       }
       if (tableName == "Products")
       {
-        relation = table.i(tableName + "_Vendor");
-        relation.a(true);
-        relation.a(table.bpr("VENDORID"));
-        relation.b("Vendors");
-        relation.c("VENDORID");
-        relation = table.j(tableName + "_Events");
-        relation.a(true);
-        relation.a(table.bpr("PRODUCTID"));
-        relation.b("Events");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("PRODUCTID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Calls");
-        relation.a(true);
-        relation.a(table.bpr("PRODUCTID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Cases");
-        relation.a(true);
-        relation.a(table.bpr("PRODUCTID"));
-        relation.b("Cases");
-        relation.c("PRODUCTID");
-        relation = table.j(tableName + "_Solutions");
-        relation.a(true);
-        relation.a(table.bpr("PRODUCTID"));
-        relation.b("Solutions");
-        relation.c("PRODUCTID");
+        relation = table.AddUniqueKey(tableName + "_Vendor");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("VENDORID");
+        relation.ParentColumn = "Vendors";
+        relation.ReferencedColumn = "VENDORID";
+        relation = table.AddIndex(tableName + "_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Cases");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ParentColumn = "Cases";
+        relation.ReferencedColumn = "PRODUCTID";
+        relation = table.AddIndex(tableName + "_Solutions");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ParentColumn = "Solutions";
+        relation.ReferencedColumn = "PRODUCTID";
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "InvoiceProductDetails"))
         {
-          relation = table.j(tableName + "_InvoiceProductDetails");
-          relation.a(true);
-          relation.a(table.bpr("PRODUCTID"));
-          relation.b("InvoiceProductDetails");
+          relation = table.AddIndex(tableName + "_InvoiceProductDetails");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("PRODUCTID");
+          relation.ParentColumn = "InvoiceProductDetails";
           // The target column is "Product Id", with a space, because the detail tables get their
           // columns from AddProductDetailColumns rather than from the service's own field names.
           // This string must match the name created there.
-          relation.c("Product Id");
+          relation.ReferencedColumn = "Product Id";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "PurchaseOrderProductDetails"))
         {
-          relation = table.j(tableName + "_PurchaseOrderProductDetails");
-          relation.a(true);
-          relation.a(table.bpr("PRODUCTID"));
-          relation.b("PurchaseOrderProductDetails");
-          relation.c("Product Id");
+          relation = table.AddIndex(tableName + "_PurchaseOrderProductDetails");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("PRODUCTID");
+          relation.ParentColumn = "PurchaseOrderProductDetails";
+          relation.ReferencedColumn = "Product Id";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "QuoteProductDetails"))
         {
-          relation = table.j(tableName + "_QuoteProductDetails");
-          relation.a(true);
-          relation.a(table.bpr("PRODUCTID"));
-          relation.b("QuoteProductDetails");
-          relation.c("Product Id");
+          relation = table.AddIndex(tableName + "_QuoteProductDetails");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("PRODUCTID");
+          relation.ParentColumn = "QuoteProductDetails";
+          relation.ReferencedColumn = "Product Id";
         }
         if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "SalesOrderProductDetails"))
         {
-          relation = table.j(tableName + "_SalesOrderProductDetails");
-          relation.a(true);
-          relation.a(table.bpr("PRODUCTID"));
-          relation.b("SalesOrderProductDetails");
-          relation.c("Product Id");
+          relation = table.AddIndex(tableName + "_SalesOrderProductDetails");
+          relation.CascadeUpdate = true;
+          relation.ReferencedTable = table.bpr("PRODUCTID");
+          relation.ParentColumn = "SalesOrderProductDetails";
+          relation.ReferencedColumn = "Product Id";
         }
       }
       if (tableName == "Quotes")
       {
-        relation = table.i(tableName + "_Account");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Accounts");
-        relation.c("ACCOUNTID");
-        relation = table.i(tableName + "_Potential");
-        relation.a(true);
-        relation.a(table.bpr("POTENTIALID"));
-        relation.b("Potentials");
-        relation.c("POTENTIALID");
-        relation = table.i(tableName + "_Contact");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Contacts");
-        relation.c("CONTACTID");
-        relation = table.j(tableName + "_Events");
-        relation.a(true);
-        relation.a(table.bpr("QUOTEID"));
-        relation.b("Events");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("QUOTEID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Calls");
-        relation.a(true);
-        relation.a(table.bpr("QUOTEID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_SalesOrders");
-        relation.a(true);
-        relation.a(table.bpr("QUOTEID"));
-        relation.b("SalesOrders");
-        relation.c("QUOTEID");
-        relation = table.j(tableName + "_QuoteProductDetails");
-        relation.a(true);
-        relation.a(table.bpr("QUOTEID"));
-        relation.b("QuoteProductDetails");
-        relation.c("QUOTEID");
+        relation = table.AddUniqueKey(tableName + "_Account");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Accounts";
+        relation.ReferencedColumn = "ACCOUNTID";
+        relation = table.AddUniqueKey(tableName + "_Potential");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ParentColumn = "Potentials";
+        relation.ReferencedColumn = "POTENTIALID";
+        relation = table.AddUniqueKey(tableName + "_Contact");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Contacts";
+        relation.ReferencedColumn = "CONTACTID";
+        relation = table.AddIndex(tableName + "_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_SalesOrders");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ParentColumn = "SalesOrders";
+        relation.ReferencedColumn = "QUOTEID";
+        relation = table.AddIndex(tableName + "_QuoteProductDetails");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ParentColumn = "QuoteProductDetails";
+        relation.ReferencedColumn = "QUOTEID";
       }
       if (tableName == "Invoices")
       {
-        relation = table.i(tableName + "_Account");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Accounts");
-        relation.c("ACCOUNTID");
-        relation = table.i(tableName + "_Contact");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Contacts");
-        relation.c("CONTACTID");
-        relation = table.i(tableName + "_SalesOrder");
-        relation.a(true);
-        relation.a(table.bpr("SALESORDERID"));
-        relation.b("SalesOrders");
-        relation.c("SALESORDERID");
-        relation = table.j(tableName + "_Events");
-        relation.a(true);
-        relation.a(table.bpr("INVOICEID"));
-        relation.b("Events");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("INVOICEID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Calls");
-        relation.a(true);
-        relation.a(table.bpr("INVOICEID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_InvoiceProductDetails");
-        relation.a(true);
-        relation.a(table.bpr("INVOICEID"));
-        relation.b("InvoiceProductDetails");
-        relation.c("INVOICEID");
+        relation = table.AddUniqueKey(tableName + "_Account");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Accounts";
+        relation.ReferencedColumn = "ACCOUNTID";
+        relation = table.AddUniqueKey(tableName + "_Contact");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Contacts";
+        relation.ReferencedColumn = "CONTACTID";
+        relation = table.AddUniqueKey(tableName + "_SalesOrder");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ParentColumn = "SalesOrders";
+        relation.ReferencedColumn = "SALESORDERID";
+        relation = table.AddIndex(tableName + "_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("INVOICEID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("INVOICEID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("INVOICEID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_InvoiceProductDetails");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("INVOICEID");
+        relation.ParentColumn = "InvoiceProductDetails";
+        relation.ReferencedColumn = "INVOICEID";
       }
       if (tableName == "SalesOrders")
       {
-        relation = table.i(tableName + "_Account");
-        relation.a(true);
-        relation.a(table.bpr("ACCOUNTID"));
-        relation.b("Accounts");
-        relation.c("ACCOUNTID");
-        relation = table.i(tableName + "_Contact");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Contacts");
-        relation.c("CONTACTID");
-        relation = table.i(tableName + "_Potential");
-        relation.a(true);
-        relation.a(table.bpr("POTENTIALID"));
-        relation.b("Potentials");
-        relation.c("POTENTIALID");
-        relation = table.i(tableName + "_Quote");
-        relation.a(true);
-        relation.a(table.bpr("QUOTEID"));
-        relation.b("Quotes");
-        relation.c("QUOTEID");
-        relation = table.j(tableName + "_Events");
-        relation.a(true);
-        relation.a(table.bpr("SALESORDERID"));
-        relation.b("Events");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("SALESORDERID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Calls");
-        relation.a(true);
-        relation.a(table.bpr("SALESORDERID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Invoices");
-        relation.a(true);
-        relation.a(table.bpr("SALESORDERID"));
-        relation.b("Invoices");
-        relation.c("SALESORDERID");
-        relation = table.j(tableName + "_SalesOrderProductDetails");
-        relation.a(true);
-        relation.a(table.bpr("SALESORDERID"));
-        relation.b("SalesOrderProductDetails");
-        relation.c("SALESORDERID");
+        relation = table.AddUniqueKey(tableName + "_Account");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ParentColumn = "Accounts";
+        relation.ReferencedColumn = "ACCOUNTID";
+        relation = table.AddUniqueKey(tableName + "_Contact");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Contacts";
+        relation.ReferencedColumn = "CONTACTID";
+        relation = table.AddUniqueKey(tableName + "_Potential");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ParentColumn = "Potentials";
+        relation.ReferencedColumn = "POTENTIALID";
+        relation = table.AddUniqueKey(tableName + "_Quote");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ParentColumn = "Quotes";
+        relation.ReferencedColumn = "QUOTEID";
+        relation = table.AddIndex(tableName + "_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Invoices");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ParentColumn = "Invoices";
+        relation.ReferencedColumn = "SALESORDERID";
+        relation = table.AddIndex(tableName + "_SalesOrderProductDetails");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ParentColumn = "SalesOrderProductDetails";
+        relation.ReferencedColumn = "SALESORDERID";
       }
       if (tableName == "PurchaseOrders")
       {
-        relation = table.i(tableName + "_Contact");
-        relation.a(true);
-        relation.a(table.bpr("CONTACTID"));
-        relation.b("Contacts");
-        relation.c("CONTACTID");
-        relation = table.i(tableName + "_Vendor");
-        relation.a(true);
-        relation.a(table.bpr("VENDORID"));
-        relation.b("Vendors");
-        relation.c("VENDORID");
-        relation = table.j(tableName + "_Events");
-        relation.a(true);
-        relation.a(table.bpr("PURCHASEORDERID"));
-        relation.b("Events");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Tasks");
-        relation.a(true);
-        relation.a(table.bpr("PURCHASEORDERID"));
-        relation.b("Tasks");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_Calls");
-        relation.a(true);
-        relation.a(table.bpr("PURCHASEORDERID"));
-        relation.b("Calls");
-        relation.c("RELATEDTOID");
-        relation = table.j(tableName + "_PurchaseOrderProductDetails");
-        relation.a(true);
-        relation.a(table.bpr("PURCHASEORDERID"));
-        relation.b("PurchaseOrderProductDetails");
-        relation.c("PURCHASEORDERID");
+        relation = table.AddUniqueKey(tableName + "_Contact");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ParentColumn = "Contacts";
+        relation.ReferencedColumn = "CONTACTID";
+        relation = table.AddUniqueKey(tableName + "_Vendor");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("VENDORID");
+        relation.ParentColumn = "Vendors";
+        relation.ReferencedColumn = "VENDORID";
+        relation = table.AddIndex(tableName + "_Events");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PURCHASEORDERID");
+        relation.ParentColumn = "Events";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Tasks");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PURCHASEORDERID");
+        relation.ParentColumn = "Tasks";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_Calls");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PURCHASEORDERID");
+        relation.ParentColumn = "Calls";
+        relation.ReferencedColumn = "RELATEDTOID";
+        relation = table.AddIndex(tableName + "_PurchaseOrderProductDetails");
+        relation.CascadeUpdate = true;
+        relation.ReferencedTable = table.bpr("PURCHASEORDERID");
+        relation.ParentColumn = "PurchaseOrderProductDetails";
+        relation.ReferencedColumn = "PURCHASEORDERID";
       }
       // Vendors is the last case and returns early for every other table, so any new table block
       // must go above this line or it will never run.
       if (!(tableName == "Vendors"))
         return;
-      relation = table.j(tableName + "_Events");
-      relation.a(true);
-      relation.a(table.bpr("VENDORID"));
-      relation.b("Events");
-      relation.c("RELATEDTOID");
-      relation = table.j(tableName + "_Tasks");
-      relation.a(true);
-      relation.a(table.bpr("VENDORID"));
-      relation.b("Tasks");
-      relation.c("RELATEDTOID");
-      relation = table.j(tableName + "_Calls");
-      relation.a(true);
-      relation.a(table.bpr("VENDORID"));
-      relation.b("Calls");
-      relation.c("RELATEDTOID");
-      relation = table.j(tableName + "_Products");
-      relation.a(true);
-      relation.a(table.bpr("VENDORID"));
-      relation.b("Products");
-      relation.c("VENDORID");
-      relation = table.j(tableName + "_Contacts");
-      relation.a(true);
-      relation.a(table.bpr("VENDORID"));
-      relation.b("Contacts");
-      relation.c("VENDORID");
-      relation = table.j(tableName + "_PurchaseOrders");
-      relation.a(true);
-      relation.a(table.bpr("VENDORID"));
-      relation.b("PurchaseOrders");
-      relation.c("VENDORID");
+      relation = table.AddIndex(tableName + "_Events");
+      relation.CascadeUpdate = true;
+      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ParentColumn = "Events";
+      relation.ReferencedColumn = "RELATEDTOID";
+      relation = table.AddIndex(tableName + "_Tasks");
+      relation.CascadeUpdate = true;
+      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ParentColumn = "Tasks";
+      relation.ReferencedColumn = "RELATEDTOID";
+      relation = table.AddIndex(tableName + "_Calls");
+      relation.CascadeUpdate = true;
+      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ParentColumn = "Calls";
+      relation.ReferencedColumn = "RELATEDTOID";
+      relation = table.AddIndex(tableName + "_Products");
+      relation.CascadeUpdate = true;
+      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ParentColumn = "Products";
+      relation.ReferencedColumn = "VENDORID";
+      relation = table.AddIndex(tableName + "_Contacts");
+      relation.CascadeUpdate = true;
+      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ParentColumn = "Contacts";
+      relation.ReferencedColumn = "VENDORID";
+      relation = table.AddIndex(tableName + "_PurchaseOrders");
+      relation.CascadeUpdate = true;
+      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ParentColumn = "PurchaseOrders";
+      relation.ReferencedColumn = "VENDORID";
     }
 
     /// <summary>
@@ -665,10 +665,10 @@ namespace Devart.Data.Zoho.APIVersion1
       // The column is kept so the link below can be tied to it directly instead of being looked up
       // by name.
       ColumnDefinition productId = this.AddColumn(table, "Product Id", ZohoNativeType.Text, 50, false, false, false);
-      ZohoRelation relation = table.i(table.bpd() + "_Products");
-      relation.a((ColumnDefinition)productId);
-      relation.b("Products");
-      relation.c("PRODUCTID");
+      ForeignKeyInfo relation = table.AddUniqueKey(table.bpd() + "_Products");
+      relation.ReferencedTable = (ColumnDefinition)productId;
+      relation.ParentColumn = "Products";
+      relation.ReferencedColumn = "PRODUCTID";
       this.AddColumn(table, "Product Name", ZohoNativeType.Text, 255, false, false, false);
       this.AddColumn(table, "Product Description", ZohoNativeType.Text, 255, true, false, false);
       this.AddColumn(table, "List Price", ZohoNativeType.Double, -1, true, false, false);
