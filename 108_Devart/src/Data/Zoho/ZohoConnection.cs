@@ -125,17 +125,17 @@ namespace Devart.Data.Zoho
       commandBuilder.AddCommandParameter("page", DbType.Int32, null);
 
       ZohoJsonValueConverter request = new ZohoJsonValueConverter("GET");
-      request.RequestBuilder().Append(model.UriPath());
-      request.RequestBuilder().Append("/deleted?per_page=");
-      request.RequestBuilder().Append(200.ToString());
-      request.RequestBuilder().Append("&");
-      request.RequestBuilder().Append("page=");
-      request.RequestBuilder().Append(commandBuilder.GetTokenParameter("page"), null, null);
+      request.RequestBuilder.AppendText(model.UriPath());
+      request.RequestBuilder.AppendText("/deleted?per_page=");
+      request.RequestBuilder.AppendText(200.ToString());
+      request.RequestBuilder.AppendText("&");
+      request.RequestBuilder.AppendText("page=");
+      request.RequestBuilder.AddPlaceholder(commandBuilder.GetTokenParameter("page"), null, null);
 
       // The header is only sent when a lower bound is given. With no bound, all deleted ids are
       // requested.
       if (modifiedSince != null)
-        request.Parameters().Add("If-Modified-Since", modifiedSince.Value.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture));
+        request.Parameters.Add("If-Modified-Since", modifiedSince.Value.ToString("yyyy-MM-ddTHH:mm:ssZ", CultureInfo.InvariantCulture));
 
       int currentPage = 1;
 
@@ -247,17 +247,17 @@ namespace Devart.Data.Zoho
 
       // Only POST, PUT and PATCH build a body. Other methods, and an empty body, are sent without
       // a stream.
-      if (zohoRequest.ResourceName() == "POST" || zohoRequest.ResourceName() == "PUT" || zohoRequest.ResourceName() == "PATCH")
+      if (zohoRequest.ResourceName == "POST" || zohoRequest.ResourceName == "PUT" || zohoRequest.ResourceName == "PATCH")
         inputString = (string)zohoRequest.RequestBody(requestData);
 
       if (!string.IsNullOrEmpty(inputString)) {
         using (Stream stream = this.ToMemoryStream(inputString)) {
           // The stream is disposed after ExecuteCommand returns, which includes all retries inside
           // it.
-          return ExecuteCommand(this.GetApiDomain() + zohoRequest.RequestBuilder().ToString(requestData), zohoRequest.ResourceName(), stream, zohoRequest.Parameters());
+          return ExecuteCommand(this.GetApiDomain() + zohoRequest.RequestBuilder.GetValue(requestData), zohoRequest.ResourceName, stream, zohoRequest.Parameters);
         }
       } else {
-        return ExecuteCommand(this.GetApiDomain() + zohoRequest.RequestBuilder().ToString(requestData), zohoRequest.ResourceName(), null, zohoRequest.Parameters());
+        return ExecuteCommand(this.GetApiDomain() + zohoRequest.RequestBuilder.GetValue(requestData), zohoRequest.ResourceName, null, zohoRequest.Parameters);
       }
     }
 
@@ -265,7 +265,7 @@ namespace Devart.Data.Zoho
 
       JToken result = ExecuteRequest(zohoRequest, requestData);
 
-      string errorMessage = $"An error occurred while executing the insert operation for the object '{zohoRequest.FilterExpression()}'.";
+      string errorMessage = $"An error occurred while executing the insert operation for the object '{zohoRequest.FilterExpression}'.";
 
       result = CheckResult(result, errorMessage);
 
@@ -277,7 +277,7 @@ namespace Devart.Data.Zoho
 
       JToken result = ExecuteRequest(zohoRequest, requestData);
 
-      string errorMessage = $"An error occurred while executing the update operation for the object '{zohoRequest.FilterExpression()}'.";
+      string errorMessage = $"An error occurred while executing the update operation for the object '{zohoRequest.FilterExpression}'.";
 
       result = CheckResult(result, errorMessage);
 
@@ -289,7 +289,7 @@ namespace Devart.Data.Zoho
 
       JToken result = ExecuteRequest(zohoRequest, requestData);
 
-      string errorMessage = $"An error occurred while executing the update operation for the object '{zohoRequest.FilterExpression()}'.";
+      string errorMessage = $"An error occurred while executing the update operation for the object '{zohoRequest.FilterExpression}'.";
 
       CheckResult(result, errorMessage);
     }

@@ -22,7 +22,7 @@ namespace Devart.Data.Zoho
 		internal ZohoJsonValueConverter(string resourceName)
 		{
 			this.RequestBuilder = new ZohoValueFormatter();
-			this.RequestBuilder.Initialize("");
+			this.RequestBuilder.AppendText("");
 			this.PageParameterName = ":page";
 			this.LimitParameterName = ":limit";
 			this.RootKeyName = "data";

@@ -28,19 +28,19 @@ namespace Devart.Data.Zoho
       this.Parameters = parameters;
       // Paging applies only to single-result requests in the normal format; otherwise one request
       // returns everything.
-      PagingDisabled = request.UseAlternateFormat() || !request.IsSingleResult();
+      PagingDisabled = request.UseAlternateFormat || !request.IsSingleResult;
       this.PageNumber = 1;
 
       if (!PagingDisabled)
       {
-        parameters.GetValue(request.PageParameterName()).SetValue(this.PageNumber);
+        parameters.GetValue(request.PageParameterName).SetValue(this.PageNumber);
         if (parameters.Contains(":customlimit"))
         {
           // An explicit :customlimit fetches a single page of that size and turns further paging
           // off.
           this.PageSize = (int)parameters.GetValue(":customlimit").GetValue();
           PagingDisabled = true;
-          parameters.GetValue(request.LimitParameterName()).SetValue(this.PageSize);
+          parameters.GetValue(request.LimitParameterName).SetValue(this.PageSize);
         }
         else
           this.PageSize = 200; // ZOHO API LIMIT
@@ -51,10 +51,10 @@ namespace Devart.Data.Zoho
 
     protected override bool LoadNextPage()
     {
-      if (!PagingDisabled && this.Parameters.Contains(this.Request.PageParameterName()))
+      if (!PagingDisabled && this.Parameters.Contains(this.Request.PageParameterName))
       {
-        this.Parameters.GetValue(this.Request.PageParameterName()).SetValue(this.PageNumber);
-        this.Parameters.GetValue(this.Request.LimitParameterName()).SetValue(this.PageSize);
+        this.Parameters.GetValue(this.Request.PageParameterName).SetValue(this.PageNumber);
+        this.Parameters.GetValue(this.Request.LimitParameterName).SetValue(this.PageSize);
       }
 
       try
@@ -84,7 +84,7 @@ namespace Devart.Data.Zoho
       {
         // In the alternate format a "not found" response is treated as an empty result rather than
         // an error.
-        if (ex.Message == "The requested resource could not be found." && this.Request.UseAlternateFormat())
+        if (ex.Message == "The requested resource could not be found." && this.Request.UseAlternateFormat)
         {
           this.RowCount = 0;
           this.HasMorePages = false;
@@ -103,9 +103,9 @@ namespace Devart.Data.Zoho
         // object wrapped as a one-row array.
         if (jc is JArray)
           return (JArray)jc;
-        else if (jc[this.Request.RootKeyName()] is JArray)
-          return (JArray)jc[this.Request.RootKeyName()];
-        else if (jc is JObject && this.Request.UseAlternateFormat())
+        else if (jc[this.Request.RootKeyName] is JArray)
+          return (JArray)jc[this.Request.RootKeyName];
+        else if (jc is JObject && this.Request.UseAlternateFormat)
         {
           var ar = new JArray();
           ar.Add(jc);

@@ -186,7 +186,7 @@ namespace Devart.Data.Zoho
           parameters.fo("@p_" + entry.Key.bps(), DbType.String, null);
           // A WHERE condition on a parent key turns that level into a filter request instead of a
           // list request.
-          FilterCondition condition = conditions.FirstOrDefault(filter => table.bpr(filter.Column) == entry.Key);
+          FilterCondition condition = conditions.FirstOrDefault(filter => table.GetTable(filter.Column) == entry.Key);
 
           ParameterCollection2 entryRequest;
           if (condition != null)
@@ -198,11 +198,11 @@ namespace Devart.Data.Zoho
           else
           {
             ZohoJsonValueConverter listRequest = new ZohoJsonValueConverter("GET");
-            listRequest.d(entry.Value.bpd());
+            listRequest.d(entry.Value.Name);
             if (!string.IsNullOrEmpty(entry.Value.d()))
             {
-              listRequest.RequestBuilder().n(entry.Value.d());
-              listRequest.RequestBuilder().n("/");
+              listRequest.RequestBuilder.AppendText(entry.Value.d());
+              listRequest.RequestBuilder.AppendText("/");
             }
 
             listRequest.e(entry.Value.h());
@@ -210,30 +210,30 @@ namespace Devart.Data.Zoho
             // out only when both checks on the current entry match.
             foreach (KeyValuePair<int, KeyValuePair<ColumnMetadata, TableMetadata>> parent in entityByIndex)
             {
-              if (parent.Value.Value.bpd() != entry.Value.ParentModule || !entry.Value.e())
+              if (parent.Value.Value.Name != entry.Value.ParentModule || !entry.Value.e())
               {
-                listRequest.RequestBuilder().n(parent.Value.Value.ApiName);
-                listRequest.RequestBuilder().n("/");
+                listRequest.RequestBuilder.AppendText(parent.Value.Value.ApiName);
+                listRequest.RequestBuilder.AppendText("/");
               }
 
-              listRequest.RequestBuilder().bnc(parent.Key, null, null);
-              listRequest.RequestBuilder().n("/");
+              listRequest.RequestBuilder.AddPlaceholder(parent.Key, null, null);
+              listRequest.RequestBuilder.AppendText("/");
             }
 
-            listRequest.RequestBuilder().n(entry.Value.ApiName);
+            listRequest.RequestBuilder.AppendText(entry.Value.ApiName);
             bool firstQueryPart = true;
             // When b() holds, only the id field is requested, so a later paging separator becomes
             // "&".
             if (entry.Value.b())
             {
               firstQueryPart = false;
-              listRequest.RequestBuilder().n("?fields=id");
+              listRequest.RequestBuilder.AppendText("?fields=id");
             }
 
             if (entry.Value.a())
             {
-              listRequest.b(string.Format(":{0}_limit", entry.Value.bpd()));
-              listRequest.a(string.Format(":{0}_page", entry.Value.bpd()));
+              listRequest.b(string.Format(":{0}_limit", entry.Value.Name));
+              listRequest.a(string.Format(":{0}_page", entry.Value.Name));
               AddPaging(listRequest, parameters, firstQueryPart);
             }
             else
@@ -249,7 +249,7 @@ namespace Devart.Data.Zoho
           {
             CompositeExpression union = new CompositeExpression(lastRequest, entryRequest);
             union.ColumnNames = new string[] { entry.Value.ParentColumn };
-            union.Aliases = table.bpn().Where(col => col.Name != entry.Value.ParentColumn && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray();
+            union.Aliases = table.Fields.Where(col => col.Name != entry.Value.ParentColumn && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray();
             union.IsStrict = entryRequest is RowBuffer;
             union.IsOuter = true;
             lastRequest = union;
@@ -261,12 +261,12 @@ namespace Devart.Data.Zoho
         }
 
         var mainRequest = new ZohoJsonValueConverter("GET");
-        mainRequest.d(table.bpd());
+        mainRequest.d(table.Name);
         mainRequest.e(table.h());
         if (!string.IsNullOrEmpty(table.d()))
         {
-          mainRequest.RequestBuilder().n(table.d());
-          mainRequest.RequestBuilder().n("/");
+          mainRequest.RequestBuilder.AppendText(table.d());
+          mainRequest.RequestBuilder.AppendText("/");
         }
 
         for (int i = 0; i < entityByIndex.Count; i++)
@@ -276,17 +276,17 @@ namespace Devart.Data.Zoho
           TableMetadata next = i + 1 < entityByIndex.Count ? entityByIndex.Values.ToArray()[i + 1].Value : table;
           if (!next.e())
           {
-            mainRequest.RequestBuilder().n(entityByIndex.Values.ToArray()[i].Value.c());
-            mainRequest.RequestBuilder().n("/");
+            mainRequest.RequestBuilder.AppendText(entityByIndex.Values.ToArray()[i].Value.c());
+            mainRequest.RequestBuilder.AppendText("/");
           }
 
-          mainRequest.RequestBuilder().bnc(entityByIndex.Keys.ToArray()[i], null, null);
-          mainRequest.RequestBuilder().n("/");
+          mainRequest.RequestBuilder.AddPlaceholder(entityByIndex.Keys.ToArray()[i], null, null);
+          mainRequest.RequestBuilder.AppendText("/");
         }
 
-        mainRequest.RequestBuilder().n(table.ApiName);
+        mainRequest.RequestBuilder.AppendText(table.ApiName);
 
-        IEnumerable<FilterCondition> ownConditions = conditions.Where(filter => !entityByKey.ContainsKey((ColumnMetadata)table.bpr(filter.Column)));
+        IEnumerable<FilterCondition> ownConditions = conditions.Where(filter => !entityByKey.ContainsKey((ColumnMetadata)table.GetTable(filter.Column)));
 
         bool hasWhere = false;
         bool flagFirstQueryPart = false;
@@ -295,17 +295,17 @@ namespace Devart.Data.Zoho
         if (ownConditions.Count() == 1)
         {
           FilterCondition keyCondition = ownConditions.First();
-          ColumnMetadata keyColumn = (ColumnMetadata)table.bpr(ownConditions.First().Column);
+          ColumnMetadata keyColumn = (ColumnMetadata)table.GetTable(ownConditions.First().Column);
           if (keyColumn.bpy())
           {
             hasWhere = true;
             flagFirstQueryPart = true;
             mainRequest.a(true);
-            mainRequest.RequestBuilder().n("/");
+            mainRequest.RequestBuilder.AppendText("/");
             if (keyCondition.Value.Type == SqlNodeType.Parameter)
-              mainRequest.RequestBuilder().bnc(parameters.fr(((SqlParameter)keyCondition.Value).Name), keyColumn, null);
+              mainRequest.RequestBuilder.AddPlaceholder(parameters.fr(((SqlParameter)keyCondition.Value).Name), keyColumn, null);
             else
-              mainRequest.RequestBuilder().a(((SqlConstant)keyCondition.Value).Value, keyColumn.bqg(), keyColumn);
+              mainRequest.RequestBuilder.AppendValue(((SqlConstant)keyCondition.Value).Value, keyColumn.bqg(), keyColumn);
           }
         }
 
@@ -315,34 +315,34 @@ namespace Devart.Data.Zoho
           // Any own condition switches to the search endpoint. The criteria are written from the
           // whole WHERE, so WHERE must be a SqlBinary, and parent-key comparisons inside it are
           // written too.
-          if (conditions.Exists(filter => !entityByKey.ContainsKey((ColumnMetadata)table.bpr(filter.Column))))
+          if (conditions.Exists(filter => !entityByKey.ContainsKey((ColumnMetadata)table.GetTable(filter.Column))))
           {
-            mainRequest.RequestBuilder().n("/search");
+            mainRequest.RequestBuilder.AppendText("/search");
             // The flag is always true at this point, so the query string starts with "?".
-            mainRequest.RequestBuilder().n(flag_isFirstQuery ? "?" : "&");
+            mainRequest.RequestBuilder.AppendText(flag_isFirstQuery ? "?" : "&");
             flag_isFirstQuery = false;
-            mainRequest.RequestBuilder().n("criteria=");
+            mainRequest.RequestBuilder.AppendText("criteria=");
             WriteCriteria(table, (SqlBinary)select.Where, mainRequest, parameters);
           }
           else if (select.OrderBy != null && select.OrderBy.Count == 1)
           {
-            mainRequest.RequestBuilder().n(flag_isFirstQuery ? "?" : "&");
-            mainRequest.RequestBuilder().n("sort_by=");
-            mainRequest.RequestBuilder().a(((ColumnMetadata)table.bpr(((SqlColumn)select.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
-            mainRequest.RequestBuilder().n("&");
-            mainRequest.RequestBuilder().n("sort_order=");
-            mainRequest.RequestBuilder().a(select.OrderBy[0].Ascending ? "asc" : "desc", DbType.String, null);
+            mainRequest.RequestBuilder.AppendText(flag_isFirstQuery ? "?" : "&");
+            mainRequest.RequestBuilder.AppendText("sort_by=");
+            mainRequest.RequestBuilder.AppendValue(((ColumnMetadata)table.GetTable(((SqlColumn)select.OrderBy[0].Argument).Name)).ApiName, DbType.String, null);
+            mainRequest.RequestBuilder.AppendText("&");
+            mainRequest.RequestBuilder.AppendText("sort_order=");
+            mainRequest.RequestBuilder.AppendValue(select.OrderBy[0].Ascending ? "asc" : "desc", DbType.String, null);
             flag_isFirstQuery = false;
           }
 
           if (table.b())
           {
-            IEnumerable<ColumnMetadata> dis = select.Columns.Select(c => (ColumnMetadata)table.bpr(c.Name)).Where(c => !entityByKey.Keys.Contains(c)).Distinct();
+            IEnumerable<ColumnMetadata> dis = select.Columns.Select(c => (ColumnMetadata)table.GetTable(c.Name)).Where(c => !entityByKey.Keys.Contains(c)).Distinct();
             // A fields list is sent only when fewer columns than the table has are selected and
             // every selected column can be in fields. Complex columns contribute their top-level
             // name, which can repeat. For example, selecting Name and Address.City gives
             // "fields=Name,Address".
-            if (dis.Count() != table.bpn().Count)
+            if (dis.Count() != table.Fields.Count)
             {
               if (!dis.Any(col => !col.CanBeInFields))
               {
@@ -354,9 +354,9 @@ namespace Devart.Data.Zoho
                 }
                 if (!string.IsNullOrEmpty(t1))
                 {
-                  mainRequest.RequestBuilder().n(flag_isFirstQuery ? "?" : "&");
-                  mainRequest.RequestBuilder().n("fields=");
-                  mainRequest.RequestBuilder().n(t1);
+                  mainRequest.RequestBuilder.AppendText(flag_isFirstQuery ? "?" : "&");
+                  mainRequest.RequestBuilder.AppendText("fields=");
+                  mainRequest.RequestBuilder.AppendText(t1);
                   flag_isFirstQuery = false;
                 }
               }
@@ -382,7 +382,7 @@ namespace Devart.Data.Zoho
         {
           CompositeExpression union = new CompositeExpression(lastRequest, mainRequest);
           union.ColumnNames = new string[] { table.ParentColumn };
-          union.Aliases = table.bpn().Where(col => col.Name != table.ParentColumn && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray();
+          union.Aliases = table.Fields.Where(col => col.Name != table.ParentColumn && !entityByIndex.Values.Select(item => item.Key).Any(key => col == key)).Select(col => col.Name).ToArray();
           union.IsStrict = flagFirstQueryPart;
           union.IsOuter = true;
           request = union;
@@ -404,18 +404,18 @@ namespace Devart.Data.Zoho
       {
         // Both paging parameters are registered before their indexes are written into the URL,
         // giving "?per_page={limit}&page={page}".
-        parameters.fo(pagedRequest.PageParameterName(), DbType.Int32, null);
-        parameters.fo(pagedRequest.LimitParameterName(), DbType.Int32, null);
+        parameters.fo(pagedRequest.PageParameterName, DbType.Int32, null);
+        parameters.fo(pagedRequest.LimitParameterName, DbType.Int32, null);
 
         if (firstQueryPart)
-          pagedRequest.RequestBuilder().n("?");
+          pagedRequest.RequestBuilder.AppendText("?");
         else
-          pagedRequest.RequestBuilder().n("&");
-        pagedRequest.RequestBuilder().n("per_page=");
-        pagedRequest.RequestBuilder().bnc(parameters.fr(pagedRequest.LimitParameterName()), null, null);
-        pagedRequest.RequestBuilder().n("&");
-        pagedRequest.RequestBuilder().n("page=");
-        pagedRequest.RequestBuilder().bnc(parameters.fr(pagedRequest.PageParameterName()), null, null);
+          pagedRequest.RequestBuilder.AppendText("&");
+        pagedRequest.RequestBuilder.AppendText("per_page=");
+        pagedRequest.RequestBuilder.AddPlaceholder(parameters.fr(pagedRequest.LimitParameterName), null, null);
+        pagedRequest.RequestBuilder.AppendText("&");
+        pagedRequest.RequestBuilder.AppendText("page=");
+        pagedRequest.RequestBuilder.AddPlaceholder(parameters.fr(pagedRequest.PageParameterName), null, null);
       }
 
       internal void BuildDml(SqlDmlStatement statement)
@@ -436,12 +436,12 @@ namespace Devart.Data.Zoho
         List<KeyValuePair<ColumnMetadata, SqlNode>> fields = new List<KeyValuePair<ColumnMetadata, SqlNode>>();
         for (int i = 0; i < ((SqlUpdateStatementBase)statement).Columns.Count; i++)
         {
-          ColumnMetadata column = (ColumnMetadata)table.bpr(((SqlUpdateStatementBase)statement).Columns[i].Name);
+          ColumnMetadata column = (ColumnMetadata)table.GetTable(((SqlUpdateStatementBase)statement).Columns[i].Name);
 
           fields.Add(new KeyValuePair<ColumnMetadata, SqlNode>(column, (SqlParameter)((SqlUpdateStatementBase)statement).Values[i]));
         }
 
-        foreach (ColumnDefinition col in table.bpn())
+        foreach (ColumnDefinition col in table.Fields)
         {
           // Columns that have a non-empty bqi default and were not supplied get it as a constant,
           // inserted at the front.
@@ -456,7 +456,7 @@ namespace Devart.Data.Zoho
         }
 
         ZohoJsonValueConverter postRequest = new ZohoJsonValueConverter("POST");
-        postRequest.d(table.bpd());
+        postRequest.d(table.Name);
 
         var fluent = postRequest;
         request = fluent;
@@ -467,13 +467,13 @@ namespace Devart.Data.Zoho
         foreach (KeyValuePair<ColumnMetadata, TableMetadata> entry in entityByKey)
         {
           KeyValuePair<ColumnMetadata, SqlNode> parentField = fields.FirstOrDefault(pair => pair.Key == entry.Key);
-          fluent.RequestBuilder().n(entry.Value.ApiName);
-          fluent.RequestBuilder().n("/");
-          fluent.RequestBuilder().bnc(parameters.fr(((SqlParameter)parentField.Value).Name), parentField.Key, null);
-          fluent.RequestBuilder().n("/");
+          fluent.RequestBuilder.AppendText(entry.Value.ApiName);
+          fluent.RequestBuilder.AppendText("/");
+          fluent.RequestBuilder.AddPlaceholder(parameters.fr(((SqlParameter)parentField.Value).Name), parentField.Key, null);
+          fluent.RequestBuilder.AppendText("/");
         }
 
-        fluent.RequestBuilder().n(table.ApiName);
+        fluent.RequestBuilder.AppendText(table.ApiName);
         fluent.j();
         fluent.f("data");
         fluent.k();
@@ -489,7 +489,7 @@ namespace Devart.Data.Zoho
         List<KeyValuePair<ColumnMetadata, SqlNode>> fields = new List<KeyValuePair<ColumnMetadata, SqlNode>>();
         for (int i = 0; i < ((SqlUpdateStatementBase)statement).Columns.Count; i++)
         {
-          ColumnMetadata column = (ColumnMetadata)table.bpr(((SqlUpdateStatementBase)statement).Columns[i].Name);
+          ColumnMetadata column = (ColumnMetadata)table.GetTable(((SqlUpdateStatementBase)statement).Columns[i].Name);
 
           fields.Add(new KeyValuePair<ColumnMetadata, SqlNode>(column, (SqlParameter)((SqlUpdateStatementBase)statement).Values[i]));
         }
@@ -499,7 +499,7 @@ namespace Devart.Data.Zoho
         // already set, so that the key column can be found.
         foreach (FilterCondition condition in conditions.Where(filter => filter.Value.Type == SqlNodeType.Parameter || filter.Value.Type == SqlNodeType.Constant))
         {
-          ColumnMetadata column = (ColumnMetadata)table.bpr(condition.Column);
+          ColumnMetadata column = (ColumnMetadata)table.GetTable(condition.Column);
           if (!fields.Any(f => f.Key == column))
             fields.Add(new KeyValuePair<ColumnMetadata, SqlNode>(column, condition.Value));
         }
@@ -509,7 +509,7 @@ namespace Devart.Data.Zoho
         KeyValuePair<ColumnMetadata, SqlNode> pair = fields.First(fp => fp.Key.bpy());
 
         ZohoJsonValueConverter putRequest = new ZohoJsonValueConverter("PUT");
-        putRequest.d(table.bpd());
+        putRequest.d(table.Name);
         var fluent = putRequest;
         request = fluent;
 
@@ -517,15 +517,15 @@ namespace Devart.Data.Zoho
         foreach (var entry in dicti)
         {
           KeyValuePair<ColumnMetadata, SqlNode> pair2 = fields.FirstOrDefault(filter => filter.Key == entry.Key);
-          fluent.RequestBuilder().n(entry.Value.ApiName);
-          fluent.RequestBuilder().n("/");
-          fluent.RequestBuilder().bnc(parameters.fr(((SqlParameter)pair2.Value).Name), pair2.Key, null);
-          fluent.RequestBuilder().n("/");
+          fluent.RequestBuilder.AppendText(entry.Value.ApiName);
+          fluent.RequestBuilder.AppendText("/");
+          fluent.RequestBuilder.AddPlaceholder(parameters.fr(((SqlParameter)pair2.Value).Name), pair2.Key, null);
+          fluent.RequestBuilder.AppendText("/");
         }
 
-        fluent.RequestBuilder().n(table.ApiName);
-        fluent.RequestBuilder().n("/");
-        fluent.RequestBuilder().bnc(parameters.fr(((SqlParameter)pair.Value).Name), pair.Key, null);
+        fluent.RequestBuilder.AppendText(table.ApiName);
+        fluent.RequestBuilder.AppendText("/");
+        fluent.RequestBuilder.AddPlaceholder(parameters.fr(((SqlParameter)pair.Value).Name), pair.Key, null);
 
         fluent.j();
         fluent.f("data");
@@ -545,7 +545,7 @@ namespace Devart.Data.Zoho
         List<KeyValuePair<ColumnMetadata, string>> fields = new List<KeyValuePair<ColumnMetadata, string>>();
         foreach (FilterCondition condition in conditions)
         {
-          fields.Add(new KeyValuePair<ColumnMetadata, string>((ColumnMetadata)table.bpr(condition.Column), parameters.fn(((SqlParameter)condition.Value).Name).br5()));
+          fields.Add(new KeyValuePair<ColumnMetadata, string>((ColumnMetadata)table.GetTable(condition.Column), parameters.fn(((SqlParameter)condition.Value).Name).br5()));
         }
 
         // Throws when the WHERE has no key column. The request has no body, only
@@ -553,21 +553,21 @@ namespace Devart.Data.Zoho
         KeyValuePair<ColumnMetadata, string> field = fields.First(f => f.Key.bpy());
 
         ZohoJsonValueConverter deleteRequest = new ZohoJsonValueConverter("DELETE");
-        deleteRequest.d(table.bpd());
+        deleteRequest.d(table.Name);
         var fluent = deleteRequest;
 
         foreach (var entry in table.i())
         {
           KeyValuePair<ColumnMetadata, string> field2 = fields.FirstOrDefault(filter => filter.Key == entry.Key);
-          fluent.RequestBuilder().n(entry.Value.ApiName);
-          fluent.RequestBuilder().n("/");
-          fluent.RequestBuilder().bnc(parameters.fr(field2.Value), field2.Key, null);
-          fluent.RequestBuilder().n("/");
+          fluent.RequestBuilder.AppendText(entry.Value.ApiName);
+          fluent.RequestBuilder.AppendText("/");
+          fluent.RequestBuilder.AddPlaceholder(parameters.fr(field2.Value), field2.Key, null);
+          fluent.RequestBuilder.AppendText("/");
         }
 
-        fluent.RequestBuilder().n(table.ApiName);
-        fluent.RequestBuilder().n("/");
-        fluent.RequestBuilder().bnc(parameters.fr(field.Value), field.Key, null);
+        fluent.RequestBuilder.AppendText(table.ApiName);
+        fluent.RequestBuilder.AppendText("/");
+        fluent.RequestBuilder.AddPlaceholder(parameters.fr(field.Value), field.Key, null);
         request = fluent;
       }
 
@@ -577,29 +577,29 @@ namespace Devart.Data.Zoho
         // example, A=1 AND B=2 gives "((A:equals:1)and(B:equals:2))".
         if (condition.Left.Type == SqlNodeType.Binary)
         {
-          criteriaRequest.RequestBuilder().n("(");
+          criteriaRequest.RequestBuilder.AppendText("(");
           WriteCriteria(table, (SqlBinary)condition.Left, criteriaRequest, parameters);
-          criteriaRequest.RequestBuilder().n(condition.Operation == BinaryOperation.Or ? "or" : "and");
+          criteriaRequest.RequestBuilder.AppendText(condition.Operation == BinaryOperation.Or ? "or" : "and");
           WriteCriteria(table, (SqlBinary)condition.Right, criteriaRequest, parameters);
-          criteriaRequest.RequestBuilder().n(")");
+          criteriaRequest.RequestBuilder.AppendText(")");
         }
         else if (condition.Left.Type == default(SqlNodeType))
         {
           SqlColumn sqlColumn = (SqlColumn)condition.Left;
-          ColumnMetadata column = (ColumnMetadata)table.bpr(sqlColumn.Name);
+          ColumnMetadata column = (ColumnMetadata)table.GetTable(sqlColumn.Name);
 
-          criteriaRequest.RequestBuilder().n("(");
+          criteriaRequest.RequestBuilder.AppendText("(");
           // The API name is passed through ZohoNameEncoder.d before it goes into the criteria
           // text.
-          criteriaRequest.RequestBuilder().n(ZohoNameEncoder.d(column.ApiName));
-          criteriaRequest.RequestBuilder().n(":");
-          criteriaRequest.RequestBuilder().n(GetCriteriaOperator(condition.Operation));
-          criteriaRequest.RequestBuilder().n(":");
+          criteriaRequest.RequestBuilder.AppendText(ZohoNameEncoder.d(column.ApiName));
+          criteriaRequest.RequestBuilder.AppendText(":");
+          criteriaRequest.RequestBuilder.AppendText(GetCriteriaOperator(condition.Operation));
+          criteriaRequest.RequestBuilder.AppendText(":");
           if (condition.Right.Type == SqlNodeType.Parameter)
-            criteriaRequest.RequestBuilder().bnc(parameters.fr(((SqlParameter)condition.Right).Name), column, null);
+            criteriaRequest.RequestBuilder.AddPlaceholder(parameters.fr(((SqlParameter)condition.Right).Name), column, null);
           else
-            criteriaRequest.RequestBuilder().a(((SqlConstant)condition.Right).Value, column.bqg(), column);
-          criteriaRequest.RequestBuilder().n(")");
+            criteriaRequest.RequestBuilder.AppendValue(((SqlConstant)condition.Right).Value, column.bqg(), column);
+          criteriaRequest.RequestBuilder.AppendText(")");
         }
       }
 
@@ -660,7 +660,7 @@ namespace Devart.Data.Zoho
       private void WriteFilter(RowBuffer filterRequest, FilterCondition condition)
       {
         filterRequest.NewRow2();
-        ColumnDefinition column = (ColumnMetadata)table.bpr(condition.Column);
+        ColumnDefinition column = (ColumnMetadata)table.GetTable(condition.Column);
 
         if (condition.Value.Type == SqlNodeType.Parameter)
         {

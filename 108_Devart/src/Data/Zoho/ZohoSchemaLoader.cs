@@ -141,7 +141,7 @@ namespace Devart.Data.Zoho
 				"Visits"
 			};
 			ZohoJsonValueConverter request = new ZohoJsonValueConverter("GET");
-			request.RequestBuilder().n("settings/modules");
+			request.RequestBuilder.AppendText("settings/modules");
 			JToken response = connection.ExecuteRequest(request, null);
 
 			// A null response leaves the service modules out, but the fixed tables below are still
@@ -176,7 +176,7 @@ namespace Devart.Data.Zoho
 
 			// Users, Roles and Profiles are added only when the module list did not already supply
 			// them, so a service-reported table of the same name is never replaced.
-			if (!this.bo8("Users"))
+			if (!this.Contains("Users"))
 			{
 				TableMetadata table = (TableMetadata)base.c("Users");
 				table.a("users");
@@ -185,7 +185,7 @@ namespace Devart.Data.Zoho
 				table.e("users");
 			}
 
-			if (!this.bo8("Roles"))
+			if (!this.Contains("Roles"))
 			{
 				TableMetadata table = (TableMetadata)base.c("Roles");
 				table.a("roles");
@@ -197,7 +197,7 @@ namespace Devart.Data.Zoho
 				table.b("settings");
 			}
 
-			if (!this.bo8("Profiles"))
+			if (!this.Contains("Profiles"))
 			{
 				TableMetadata table = (TableMetadata)base.c("Profiles");
 				table.a("profiles");
@@ -209,31 +209,31 @@ namespace Devart.Data.Zoho
 
 			// The "<>" tables hold nested values such as tags, participants and line items; the
 			// prefix keeps their names from clashing with a module name.
-			if (!this.bo8("<>Tags"))
+			if (!this.Contains("<>Tags"))
 			{
 				TableMetadata table = (TableMetadata)base.c("<>Tags");
 				table.j(true);
 			}
 
-			if (!this.bo8("<>Participants"))
+			if (!this.Contains("<>Participants"))
 			{
 				TableMetadata table = (TableMetadata)base.c("<>Participants");
 				table.j(true);
 			}
 
-			if (!this.bo8("<>Comments"))
+			if (!this.Contains("<>Comments"))
 			{
 				TableMetadata table = (TableMetadata)base.c("<>Comments");
 				table.j(true);
 			}
 
-			if (!this.bo8("<>PricingDetails"))
+			if (!this.Contains("<>PricingDetails"))
 			{
 				TableMetadata table = (TableMetadata)base.c("<>PricingDetails");
 				table.j(true);
 			}
 
-			if (!this.bo8("<>ProductDetails"))
+			if (!this.Contains("<>ProductDetails"))
 			{
 				TableMetadata table = (TableMetadata)base.c("<>ProductDetails");
 				table.j(true);
@@ -241,14 +241,14 @@ namespace Devart.Data.Zoho
 
 			// Each product detail table is created only when its owning module exists, because its
 			// link column points at that module's Id.
-			if (this.bo8("Invoices"))
+			if (this.Contains("Invoices"))
 			{
 				TableMetadata table = (TableMetadata)base.c("InvoiceProductDetails");
 				table.a("Invoices");
 				table.h(false);
 			}
 
-			if (this.bo8("PurchaseOrders"))
+			if (this.Contains("PurchaseOrders"))
 			{
 				TableMetadata table = (TableMetadata)base.c("PurchaseOrderProductDetails");
 				// The API names here use underscores (for example "Purchase_Orders") while the
@@ -257,14 +257,14 @@ namespace Devart.Data.Zoho
 				table.h(false);
 			}
 
-			if (this.bo8("Quotes"))
+			if (this.Contains("Quotes"))
 			{
 				TableMetadata table = (TableMetadata)base.c("QuoteProductDetails");
 				table.a("Quotes");
 				table.h(false);
 			}
 
-			if (this.bo8("SalesOrders"))
+			if (this.Contains("SalesOrders"))
 			{
 				TableMetadata table = (TableMetadata)base.c("SalesOrderProductDetails");
 				table.a("Sales_Orders");
@@ -275,7 +275,7 @@ namespace Devart.Data.Zoho
 			// added, filtered by the parent record through the "Parent" column.
 			foreach (KeyValuePair<string, string> entry in moduleSingularNames)
 			{
-				if (!this.bo8(entry.Key))
+				if (!this.Contains(entry.Key))
 					continue;
 
 				// The singular name builds the table name, so "Accounts" yields
@@ -291,7 +291,7 @@ namespace Devart.Data.Zoho
 		{
 			// Columns are loaded only once; a table that already has columns is left untouched,
 			// which also stops AddRelations from running twice.
-			if (table.bpn().Count == 0)
+			if (table.Fields.Count == 0)
 			{
 				ZohoJsonValueConverter request;
 				JToken response;
@@ -300,7 +300,7 @@ namespace Devart.Data.Zoho
 				// straight to the field request at the end.
 				if (!table.bpk())
 				{
-					switch (table.bpd())
+					switch (table.Name)
 					{
 						case "Users":
 							this.AddUserColumns((TableMetadata)table);
@@ -316,7 +316,7 @@ namespace Devart.Data.Zoho
 						case "InvoiceProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
 							ColumnDefinition invoiceColumn = this.AddColumn((TableMetadata)table, "Invoice", "invoice_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
-							ForeignKeyInfo invoiceRelation = table.AddUniqueKey(table.bpd() + "_Invoice");
+							ForeignKeyInfo invoiceRelation = table.AddUniqueKey(table.Name + "_Invoice");
 							invoiceRelation.ReferencedTable = (ColumnDefinition)invoiceColumn;
 							invoiceRelation.ParentColumn = "Invoices";
 							invoiceRelation.ReferencedColumn = "Id";
@@ -324,7 +324,7 @@ namespace Devart.Data.Zoho
 						case "PurchaseOrderProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
 							ColumnDefinition purchaseOrderColumn = this.AddColumn((TableMetadata)table, "Purchase Order", "purchaseorder_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
-							ForeignKeyInfo purchaseOrderRelation = table.AddUniqueKey(table.bpd() + "_PurchaseOrder");
+							ForeignKeyInfo purchaseOrderRelation = table.AddUniqueKey(table.Name + "_PurchaseOrder");
 							purchaseOrderRelation.ReferencedTable = (ColumnDefinition)purchaseOrderColumn;
 							purchaseOrderRelation.ParentColumn = "PurchaseOrders";
 							purchaseOrderRelation.ReferencedColumn = "Id";
@@ -332,7 +332,7 @@ namespace Devart.Data.Zoho
 						case "QuoteProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
 							ColumnDefinition quoteColumn = this.AddColumn((TableMetadata)table, "Quote", "quote_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
-							ForeignKeyInfo quoteRelation = table.AddUniqueKey(table.bpd() + "_Quote");
+							ForeignKeyInfo quoteRelation = table.AddUniqueKey(table.Name + "_Quote");
 							quoteRelation.ReferencedTable = (ColumnDefinition)quoteColumn;
 							quoteRelation.ParentColumn = "Quotes";
 							quoteRelation.ReferencedColumn = "Id";
@@ -340,7 +340,7 @@ namespace Devart.Data.Zoho
 						case "SalesOrderProductDetails":
 							this.AddProductDetailColumns((TableMetadata)table);
 							ColumnDefinition salesOrderColumn = this.AddColumn((TableMetadata)table, "Sales Order", "salesorder_id", ZohoNativeType.LongInteger, 120, FilterOperations.a, false);
-							ForeignKeyInfo salesOrderRelation = table.AddUniqueKey(table.bpd() + "_SalesOrder");
+							ForeignKeyInfo salesOrderRelation = table.AddUniqueKey(table.Name + "_SalesOrder");
 							salesOrderRelation.ReferencedTable = (ColumnDefinition)salesOrderColumn;
 							salesOrderRelation.ParentColumn = "SalesOrders";
 							salesOrderRelation.ReferencedColumn = "Id";
@@ -365,14 +365,14 @@ namespace Devart.Data.Zoho
 					// Per-module Attachments and Notes tables reuse the field list of the shared
 					// Attachments or Notes module; the bare "Attachments" and "Notes" tables are
 					// excluded because they load their own fields below.
-					if ((table.bpd().EndsWith("Attachments") && table.bpd() != "Attachments") || (table.bpd().EndsWith("Notes") && table.bpd() != "Notes"))
+					if ((table.Name.EndsWith("Attachments") && table.Name != "Attachments") || (table.Name.EndsWith("Notes") && table.Name != "Notes"))
 					{
 						request = new ZohoJsonValueConverter("GET");
 
-						if (table.bpd().EndsWith("Attachments"))
-							request.RequestBuilder().n("settings/fields?module=Attachments");
+						if (table.Name.EndsWith("Attachments"))
+							request.RequestBuilder.AppendText("settings/fields?module=Attachments");
 						else
-							request.RequestBuilder().n("settings/fields?module=Notes");
+							request.RequestBuilder.AppendText("settings/fields?module=Notes");
 
 						response = connection.ExecuteRequest(request, null);
 
@@ -385,7 +385,7 @@ namespace Devart.Data.Zoho
 							// Only "Parent" stays filterable, mapped to the "id" key with no
 							// nested path, so every query against these tables is scoped by the
 							// parent record; all other columns lose filtering.
-							foreach (ColumnMetadata column in table.bpn())
+							foreach (ColumnMetadata column in table.Fields)
 							{
 								if (column.bps() == "Parent")
 								{
@@ -411,7 +411,7 @@ namespace Devart.Data.Zoho
 				request = new ZohoJsonValueConverter("GET");
 				// The module API name is URL-encoded because custom module names may hold
 				// characters that are not valid in a query string.
-				request.RequestBuilder().n("settings/fields?module=" + ZohoUrlEncoder.c(((TableMetadata)table).ApiName));
+				request.RequestBuilder.AppendText("settings/fields?module=" + ZohoUrlEncoder.c(((TableMetadata)table).ApiName));
 				response = connection.ExecuteRequest(request, null);
 
 				if (response != null)
@@ -461,53 +461,53 @@ namespace Devart.Data.Zoho
 		/// </summary>
 		private void AddRelations(EntityDefinition table)
 		{
-			string tableName = table.bpd();
+			string tableName = table.Name;
 			ForeignKeyInfo relation = table.AddUniqueKey(tableName + "_Users_Owner");
 			relation.CascadeUpdate = true;
-			relation.ReferencedTable = table.bpr("Owner");
+			relation.ReferencedTable = table.GetTable("Owner");
 			relation.ParentColumn = "Users";
 			relation.ReferencedColumn = "Id";
 			relation = table.AddUniqueKey(tableName + "_Users_CreatedBy");
 			relation.CascadeUpdate = true;
-			relation.ReferencedTable = table.bpr("Created By");
+			relation.ReferencedTable = table.GetTable("Created By");
 			relation.ParentColumn = "Users";
 			relation.ReferencedColumn = "Id";
 			relation = table.AddUniqueKey(tableName + "_Users_ModifiedBy");
 			relation.CascadeUpdate = true;
-			relation.ReferencedTable = table.bpr("Modified By");
+			relation.ReferencedTable = table.GetTable("Modified By");
 			relation.ParentColumn = "Users";
 			relation.ReferencedColumn = "Id";
 
 			// The reverse links from Users are added only when a Users table exists; its columns
 			// are built here if it has none yet, so its Id column is available.
-			if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Users"))
+			if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Users"))
 			{
-				TableMetadata usersTable = (TableMetadata)table.bpm().bo7("Users");
+				TableMetadata usersTable = (TableMetadata)table.Database.GetColumn("Users");
 
 				if (!usersTable.bpk())
 				{
-					if (usersTable.bpn().Count == 0)
+					if (usersTable.Fields.Count == 0)
 						this.AddUserColumns(usersTable);
 
-					relation = usersTable.j("Users_" + table.bpd() + "_Owner");
+					relation = usersTable.j("Users_" + table.Name + "_Owner");
 					relation.CascadeUpdate = true;
-					relation.ReferencedTable = usersTable.bpr("Id");
-					relation.ParentColumn = table.bpd();
+					relation.ReferencedTable = usersTable.GetTable("Id");
+					relation.ParentColumn = table.Name;
 					relation.ReferencedColumn = "Owner";
-					relation = usersTable.j("Users_" + table.bpd() + "_ModifiedBy");
+					relation = usersTable.j("Users_" + table.Name + "_ModifiedBy");
 					relation.CascadeUpdate = true;
-					relation.ReferencedTable = usersTable.bpr("Id");
-					relation.ParentColumn = table.bpd();
+					relation.ReferencedTable = usersTable.GetTable("Id");
+					relation.ParentColumn = table.Name;
 					relation.ReferencedColumn = "Modified By";
-					relation = usersTable.j("Users_" + table.bpd() + "_CreatedBy");
+					relation = usersTable.j("Users_" + table.Name + "_CreatedBy");
 					relation.CascadeUpdate = true;
-					relation.ReferencedTable = usersTable.bpr("Id");
-					relation.ParentColumn = table.bpd();
+					relation.ReferencedTable = usersTable.GetTable("Id");
+					relation.ParentColumn = table.Name;
 					relation.ReferencedColumn = "Created By";
 				}
 			}
 
-			ColumnDefinition idColumn = table.bpr("Id");
+			ColumnDefinition idColumn = table.GetTable("Id");
 
 			// Known modules get links to both the shared Attachments and Notes tables and their
 			// own per-module ones, all joined on "Parent".
@@ -542,23 +542,23 @@ namespace Devart.Data.Zoho
 			if (tableName == "Attachments" || tableName == "Notes")
 			{
 				foreach (string moduleName in moduleSingularNames.Keys)
-					if (this.bo8(moduleName))
+					if (this.Contains(moduleName))
 					{
 						ForeignKeyInfo parentRelation = table.AddUniqueKey(tableName + "_" + moduleName);
 						parentRelation.CascadeUpdate = true;
-						parentRelation.ReferencedTable = table.bpr("Parent");
+						parentRelation.ReferencedTable = table.GetTable("Parent");
 						parentRelation.ParentColumn = moduleName;
 						parentRelation.ReferencedColumn = "Id";
 					}
 			}
 
-			if ((table.bpd().EndsWith("Attachments") && table.bpd() != "Attachments") || (table.bpd().EndsWith("Notes") && table.bpd() != "Notes"))
+			if ((table.Name.EndsWith("Attachments") && table.Name != "Attachments") || (table.Name.EndsWith("Notes") && table.Name != "Notes"))
 			{
 				// A per-module Attachments or Notes table links its "Parent" to the parent module
 				// stored on the table when it was created.
 				ForeignKeyInfo ownerRelation = table.AddUniqueKey(tableName + "_" + ((TableMetadata)table).ParentModule);
 				ownerRelation.CascadeUpdate = true;
-				ownerRelation.ReferencedTable = table.bpr("Parent");
+				ownerRelation.ReferencedTable = table.GetTable("Parent");
 				ownerRelation.ParentColumn = ((TableMetadata)table).ParentModule;
 				ownerRelation.ReferencedColumn = "Id";
 			}
@@ -611,16 +611,16 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo relatedToRelation = table.AddUniqueKey(tableName + "_Contact");
 				relatedToRelation.CascadeUpdate = true;
-				relatedToRelation.ReferencedTable = table.bpr("Contact");
+				relatedToRelation.ReferencedTable = table.GetTable("Contact");
 				relatedToRelation.ParentColumn = "Contacts";
 				relatedToRelation.ReferencedColumn = "Id";
 
 				foreach (string relatedModule in relatedModules)
-					if (this.bo8(relatedModule))
+					if (this.Contains(relatedModule))
 					{
 						relatedToRelation = table.AddUniqueKey(tableName + "_" + relatedModule);
 						relatedToRelation.CascadeUpdate = true;
-						relatedToRelation.ReferencedTable = table.bpr("RelatedTo");
+						relatedToRelation.ReferencedTable = table.GetTable("RelatedTo");
 						relatedToRelation.ParentColumn = relatedModule;
 						relatedToRelation.ReferencedColumn = "Id";
 					}
@@ -630,7 +630,7 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo accountsRelation = table.AddUniqueKey(tableName + "_ParentAccount");
 				accountsRelation.CascadeUpdate = true;
-				accountsRelation.ReferencedTable = table.bpr("Parent Account");
+				accountsRelation.ReferencedTable = table.GetTable("Parent Account");
 				accountsRelation.ParentColumn = "Accounts";
 				accountsRelation.ReferencedColumn = "Id";
 				accountsRelation = table.AddIndex("Accounts_Deals");
@@ -651,7 +651,7 @@ namespace Devart.Data.Zoho
 
 				// Links to optional modules are added only when those modules were loaded, since
 				// the target table may not exist in the schema.
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
 					accountsRelation = table.AddIndex("Accounts_Cases");
 					accountsRelation.CascadeUpdate = true;
@@ -660,7 +660,7 @@ namespace Devart.Data.Zoho
 					accountsRelation.ReferencedColumn = "Account";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
 				{
 					accountsRelation = table.AddIndex("Accounts_Quotes");
 					accountsRelation.CascadeUpdate = true;
@@ -669,7 +669,7 @@ namespace Devart.Data.Zoho
 					accountsRelation.ReferencedColumn = "Account";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Invoices"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Invoices"))
 				{
 					accountsRelation = table.AddIndex("Accounts_Invoices");
 					accountsRelation.CascadeUpdate = true;
@@ -678,7 +678,7 @@ namespace Devart.Data.Zoho
 					accountsRelation.ReferencedColumn = "Account";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
 				{
 					accountsRelation = table.AddIndex("Accounts_SalesOrders");
 					accountsRelation.CascadeUpdate = true;
@@ -692,15 +692,15 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo contactsRelation = table.AddUniqueKey(tableName + "_Account");
 				contactsRelation.CascadeUpdate = true;
-				contactsRelation.ReferencedTable = table.bpr("Account");
+				contactsRelation.ReferencedTable = table.GetTable("Account");
 				contactsRelation.ParentColumn = "Accounts";
 				contactsRelation.ReferencedColumn = "Id";
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Vendors"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Vendors"))
 				{
 					contactsRelation = table.AddUniqueKey(tableName + "_Vendor");
 					contactsRelation.CascadeUpdate = true;
-					contactsRelation.ReferencedTable = table.bpr("Vendor");
+					contactsRelation.ReferencedTable = table.GetTable("Vendor");
 					contactsRelation.ParentColumn = "Vendors";
 					contactsRelation.ReferencedColumn = "Id";
 				}
@@ -726,7 +726,7 @@ namespace Devart.Data.Zoho
 				contactsRelation.ParentColumn = "Activities";
 				contactsRelation.ReferencedColumn = "Contact";
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
 					contactsRelation = table.AddIndex("Contacts_Cases");
 					contactsRelation.CascadeUpdate = true;
@@ -741,7 +741,7 @@ namespace Devart.Data.Zoho
 				contactsRelation.ParentColumn = "Deals";
 				contactsRelation.ReferencedColumn = "Contact";
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
 				{
 					contactsRelation = table.AddIndex("Contacts_Quotes");
 					contactsRelation.CascadeUpdate = true;
@@ -750,7 +750,7 @@ namespace Devart.Data.Zoho
 					contactsRelation.ReferencedColumn = "Contact";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Invoices"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Invoices"))
 				{
 					contactsRelation = table.AddIndex("Contacts_Invoices");
 					contactsRelation.CascadeUpdate = true;
@@ -759,7 +759,7 @@ namespace Devart.Data.Zoho
 					contactsRelation.ReferencedColumn = "Contact";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
 				{
 					contactsRelation = table.AddIndex("Contacts_SalesOrders");
 					contactsRelation.CascadeUpdate = true;
@@ -768,7 +768,7 @@ namespace Devart.Data.Zoho
 					contactsRelation.ReferencedColumn = "Contact";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "PurchaseOrders"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "PurchaseOrders"))
 				{
 					contactsRelation = table.AddIndex("Contacts_PurchaseOrders");
 					contactsRelation.CascadeUpdate = true;
@@ -782,16 +782,16 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo dealsRelation = table.AddUniqueKey(tableName + "_Account");
 				dealsRelation.CascadeUpdate = true;
-				dealsRelation.ReferencedTable = table.bpr("Account");
+				dealsRelation.ReferencedTable = table.GetTable("Account");
 				dealsRelation.ParentColumn = "Accounts";
 				dealsRelation.ReferencedColumn = "Id";
 				dealsRelation = table.AddUniqueKey(tableName + "_Contact");
 				dealsRelation.CascadeUpdate = true;
-				dealsRelation.ReferencedTable = table.bpr("Contact");
+				dealsRelation.ReferencedTable = table.GetTable("Contact");
 				dealsRelation.ParentColumn = "Contacts";
 				dealsRelation.ReferencedColumn = "Id";
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
 					dealsRelation = table.AddIndex(tableName + "_Cases");
 					dealsRelation.CascadeUpdate = true;
@@ -800,7 +800,7 @@ namespace Devart.Data.Zoho
 					dealsRelation.ReferencedColumn = "Potential";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Quotes"))
 				{
 					dealsRelation = table.AddIndex(tableName + "_Quotes");
 					dealsRelation.CascadeUpdate = true;
@@ -809,7 +809,7 @@ namespace Devart.Data.Zoho
 					dealsRelation.ReferencedColumn = "Potential";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "SalesOrders"))
 				{
 					dealsRelation = table.AddIndex(tableName + "_SalesOrders");
 					dealsRelation.CascadeUpdate = true;
@@ -823,24 +823,24 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo casesRelation = table.AddUniqueKey(tableName + "_Account");
 				casesRelation.CascadeUpdate = true;
-				casesRelation.ReferencedTable = table.bpr("Account");
+				casesRelation.ReferencedTable = table.GetTable("Account");
 				casesRelation.ParentColumn = "Accounts";
 				casesRelation.ReferencedColumn = "Id";
 				casesRelation = table.AddUniqueKey(tableName + "_Product");
 				casesRelation.CascadeUpdate = true;
-				casesRelation.ReferencedTable = table.bpr("Product");
+				casesRelation.ReferencedTable = table.GetTable("Product");
 				casesRelation.ParentColumn = "Products";
 				casesRelation.ReferencedColumn = "Id";
 				// In Cases the contact link uses the "RelatedTo" column rather than a column named
 				// "Contact".
 				casesRelation = table.AddUniqueKey(tableName + "_Contact");
 				casesRelation.CascadeUpdate = true;
-				casesRelation.ReferencedTable = table.bpr("RelatedTo");
+				casesRelation.ReferencedTable = table.GetTable("RelatedTo");
 				casesRelation.ParentColumn = "Contacts";
 				casesRelation.ReferencedColumn = "Id";
 				casesRelation = table.AddUniqueKey(tableName + "_Deal");
 				casesRelation.CascadeUpdate = true;
-				casesRelation.ReferencedTable = table.bpr("Potential");
+				casesRelation.ReferencedTable = table.GetTable("Potential");
 				casesRelation.ParentColumn = "Deals";
 				casesRelation.ReferencedColumn = "Id";
 			}
@@ -849,7 +849,7 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo solutionsRelation = table.AddUniqueKey(tableName + "_Product");
 				solutionsRelation.CascadeUpdate = true;
-				solutionsRelation.ReferencedTable = table.bpr("Product");
+				solutionsRelation.ReferencedTable = table.GetTable("Product");
 				solutionsRelation.ParentColumn = "Products";
 				solutionsRelation.ReferencedColumn = "Id";
 			}
@@ -858,11 +858,11 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo productsRelation = table.AddUniqueKey(tableName + "_Vendor");
 				productsRelation.CascadeUpdate = true;
-				productsRelation.ReferencedTable = table.bpr("Vendor");
+				productsRelation.ReferencedTable = table.GetTable("Vendor");
 				productsRelation.ParentColumn = "Vendors";
 				productsRelation.ReferencedColumn = "Id";
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "Cases"))
 				{
 					productsRelation = table.AddIndex(tableName + "_Cases");
 					productsRelation.CascadeUpdate = true;
@@ -877,7 +877,7 @@ namespace Devart.Data.Zoho
 				productsRelation.ParentColumn = "Solutions";
 				productsRelation.ReferencedColumn = "Product";
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "InvoiceProductDetails"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "InvoiceProductDetails"))
 				{
 					productsRelation = table.AddIndex(tableName + "_InvoiceProductDetails");
 					productsRelation.CascadeUpdate = true;
@@ -886,7 +886,7 @@ namespace Devart.Data.Zoho
 					productsRelation.ReferencedColumn = "Product";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "PurchaseOrderProductDetails"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "PurchaseOrderProductDetails"))
 				{
 					productsRelation = table.AddIndex(tableName + "_PurchaseOrderProductDetails");
 					productsRelation.CascadeUpdate = true;
@@ -895,7 +895,7 @@ namespace Devart.Data.Zoho
 					productsRelation.ReferencedColumn = "Product";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "QuoteProductDetails"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "QuoteProductDetails"))
 				{
 					productsRelation = table.AddIndex(tableName + "_QuoteProductDetails");
 					productsRelation.CascadeUpdate = true;
@@ -904,7 +904,7 @@ namespace Devart.Data.Zoho
 					productsRelation.ReferencedColumn = "Product";
 				}
 
-				if (table.bpm().bo6().Any<ISchemaProvider>(definition => definition.Name == "SalesOrderProductDetails"))
+				if (table.Database.GetNames().Any<ISchemaProvider>(definition => definition.Name == "SalesOrderProductDetails"))
 				{
 					productsRelation = table.AddIndex(tableName + "_SalesOrderProductDetails");
 					productsRelation.CascadeUpdate = true;
@@ -918,17 +918,17 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo quotesRelation = table.AddUniqueKey(tableName + "_Account");
 				quotesRelation.CascadeUpdate = true;
-				quotesRelation.ReferencedTable = table.bpr("Account");
+				quotesRelation.ReferencedTable = table.GetTable("Account");
 				quotesRelation.ParentColumn = "Accounts";
 				quotesRelation.ReferencedColumn = "Id";
 				quotesRelation = table.AddUniqueKey(tableName + "_Contact");
 				quotesRelation.CascadeUpdate = true;
-				quotesRelation.ReferencedTable = table.bpr("Contact");
+				quotesRelation.ReferencedTable = table.GetTable("Contact");
 				quotesRelation.ParentColumn = "Contacts";
 				quotesRelation.ReferencedColumn = "Id";
 				quotesRelation = table.AddUniqueKey(tableName + "_Deal");
 				quotesRelation.CascadeUpdate = true;
-				quotesRelation.ReferencedTable = table.bpr("Potential");
+				quotesRelation.ReferencedTable = table.GetTable("Potential");
 				quotesRelation.ParentColumn = "Deals";
 				quotesRelation.ReferencedColumn = "Id";
 				quotesRelation = table.AddIndex(tableName + "_SalesOrders");
@@ -947,17 +947,17 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo invoicesRelation = table.AddUniqueKey(tableName + "_Account");
 				invoicesRelation.CascadeUpdate = true;
-				invoicesRelation.ReferencedTable = table.bpr("Account");
+				invoicesRelation.ReferencedTable = table.GetTable("Account");
 				invoicesRelation.ParentColumn = "Accounts";
 				invoicesRelation.ReferencedColumn = "Id";
 				invoicesRelation = table.AddUniqueKey(tableName + "_Contact");
 				invoicesRelation.CascadeUpdate = true;
-				invoicesRelation.ReferencedTable = table.bpr("Contact");
+				invoicesRelation.ReferencedTable = table.GetTable("Contact");
 				invoicesRelation.ParentColumn = "Contacts";
 				invoicesRelation.ReferencedColumn = "Id";
 				invoicesRelation = table.AddUniqueKey(tableName + "_SalesOrder");
 				invoicesRelation.CascadeUpdate = true;
-				invoicesRelation.ReferencedTable = table.bpr("Sales Order");
+				invoicesRelation.ReferencedTable = table.GetTable("Sales Order");
 				invoicesRelation.ParentColumn = "SalesOrders";
 				invoicesRelation.ReferencedColumn = "Id";
 				invoicesRelation = table.AddIndex(tableName + "_InvoiceProductDetails");
@@ -971,22 +971,22 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo salesOrdersRelation = table.AddUniqueKey(tableName + "_Account");
 				salesOrdersRelation.CascadeUpdate = true;
-				salesOrdersRelation.ReferencedTable = table.bpr("Account");
+				salesOrdersRelation.ReferencedTable = table.GetTable("Account");
 				salesOrdersRelation.ParentColumn = "Accounts";
 				salesOrdersRelation.ReferencedColumn = "Id";
 				salesOrdersRelation = table.AddUniqueKey(tableName + "_Contact");
 				salesOrdersRelation.CascadeUpdate = true;
-				salesOrdersRelation.ReferencedTable = table.bpr("Contact");
+				salesOrdersRelation.ReferencedTable = table.GetTable("Contact");
 				salesOrdersRelation.ParentColumn = "Contacts";
 				salesOrdersRelation.ReferencedColumn = "Id";
 				salesOrdersRelation = table.AddUniqueKey(tableName + "_Quote");
 				salesOrdersRelation.CascadeUpdate = true;
-				salesOrdersRelation.ReferencedTable = table.bpr("Quote");
+				salesOrdersRelation.ReferencedTable = table.GetTable("Quote");
 				salesOrdersRelation.ParentColumn = "Quotes";
 				salesOrdersRelation.ReferencedColumn = "Id";
 				salesOrdersRelation = table.AddUniqueKey(tableName + "_Deal");
 				salesOrdersRelation.CascadeUpdate = true;
-				salesOrdersRelation.ReferencedTable = table.bpr("Potential");
+				salesOrdersRelation.ReferencedTable = table.GetTable("Potential");
 				salesOrdersRelation.ParentColumn = "Deals";
 				salesOrdersRelation.ReferencedColumn = "Id";
 				salesOrdersRelation = table.AddIndex(tableName + "_Invoices");
@@ -1005,12 +1005,12 @@ namespace Devart.Data.Zoho
 			{
 				ForeignKeyInfo purchaseOrdersRelation = table.AddUniqueKey(tableName + "_Contact");
 				purchaseOrdersRelation.CascadeUpdate = true;
-				purchaseOrdersRelation.ReferencedTable = table.bpr("Contact");
+				purchaseOrdersRelation.ReferencedTable = table.GetTable("Contact");
 				purchaseOrdersRelation.ParentColumn = "Contacts";
 				purchaseOrdersRelation.ReferencedColumn = "Id";
 				purchaseOrdersRelation = table.AddUniqueKey(tableName + "_Vendor");
 				purchaseOrdersRelation.CascadeUpdate = true;
-				purchaseOrdersRelation.ReferencedTable = table.bpr("Vendor");
+				purchaseOrdersRelation.ReferencedTable = table.GetTable("Vendor");
 				purchaseOrdersRelation.ParentColumn = "Vendors";
 				purchaseOrdersRelation.ReferencedColumn = "Id";
 				purchaseOrdersRelation = table.AddIndex(tableName + "_PurchaseOrderProductDetails");
@@ -1230,7 +1230,7 @@ namespace Devart.Data.Zoho
 			ColumnMetadata productColumn = this.AddNestedColumn(table, "Product", "id", "product", ZohoNativeType.LongInteger, 120, false, false);
 			// The product link is added without the flag the other links set, so it differs from
 			// the links made in AddRelations.
-			ForeignKeyInfo relation = table.AddUniqueKey(table.bpd() + "_Product");
+			ForeignKeyInfo relation = table.AddUniqueKey(table.Name + "_Product");
 			relation.ReferencedTable = (ColumnDefinition)productColumn;
 			relation.ParentColumn = "Products";
 			relation.ReferencedColumn = "Id";

@@ -51,7 +51,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
 
       for (int i = 0; i < statement.Columns.Count; ++i)
       {
-        ColumnDefinition key = table.bpr(statement.Columns[i].Name);
+        ColumnDefinition key = table.GetTable(statement.Columns[i].Name);
         string val = ((SqlParameter)statement.Values[i]).Name;
         this.columns.Add(new KeyValuePair<ColumnDefinition, string>(key, val));
       }
@@ -127,10 +127,10 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
               sb.AppendLine(string.Format(@"      <product no=""{0}"">", i.ToString()));
               // Product properties are written only if the InvoiceProductDetails table has them
               // and they are non-null.
-              ISchemaProvider productDetailsTable = nm.Key.Parent.Metadata.bo7("InvoiceProductDetails");
+              ISchemaProvider productDetailsTable = nm.Key.Parent.Metadata.GetColumn("InvoiceProductDetails");
               foreach (JProperty prop in jObject.Properties())
                 if (productDetailsTable.bpq(prop.Name) && prop.Value != null)
-                  sb.AppendLine(string.Format(@"        <FL val=""{0}""><![CDATA[{1}]]></FL>", SecurityElement.Escape(prop.Name), ZohoNameEncoder.a(FormatLiteral(productDetailsTable.bpr(prop.Name).DbType, prop.Value), false)));
+                  sb.AppendLine(string.Format(@"        <FL val=""{0}""><![CDATA[{1}]]></FL>", SecurityElement.Escape(prop.Name), ZohoNameEncoder.a(FormatLiteral(productDetailsTable.GetTable(prop.Name).DbType, prop.Value), false)));
               sb.AppendLine(@"      </product>");
               i++;
             }

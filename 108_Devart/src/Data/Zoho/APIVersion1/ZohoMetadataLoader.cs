@@ -56,10 +56,10 @@ namespace Devart.Data.Zoho.APIVersion1
     /// </summary>
     private void AddRelations(EntityDefinition table)
     {
-      string tableName = table.bpd();
+      string tableName = table.Name;
       ForeignKeyInfo relation = table.AddUniqueKey(tableName + "_Users");
       relation.CascadeUpdate = true;
-      relation.ReferencedTable = table.bpr("SMOWNERID");
+      relation.ReferencedTable = table.GetTable("SMOWNERID");
       relation.ParentColumn = "Users";
       relation.ReferencedColumn = "USERID";
       if (tableName == "Leads")
@@ -69,17 +69,17 @@ namespace Devart.Data.Zoho.APIVersion1
         // module's own key on this side.
         relation = table.AddIndex("Leads_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("LEADID");
+        relation.ReferencedTable = table.GetTable("LEADID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex("Leads_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("LEADID");
+        relation.ReferencedTable = table.GetTable("LEADID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex("Leads_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("LEADID");
+        relation.ReferencedTable = table.GetTable("LEADID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
       }
@@ -90,71 +90,71 @@ namespace Devart.Data.Zoho.APIVersion1
         // mirrored.
         relation = table.AddUniqueKey(tableName + "_ParentAccount");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PARENTACCOUNTID");
+        relation.ReferencedTable = table.GetTable("PARENTACCOUNTID");
         relation.ParentColumn = "Accounts";
         relation.ReferencedColumn = "ACCOUNTID";
         relation = table.AddIndex("Accounts_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex("Accounts_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex("Accounts_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex("Accounts_Contacts");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Contacts";
         relation.ReferencedColumn = "ACCOUNTID";
         relation = table.AddIndex("Accounts_Potentials");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Potentials";
         relation.ReferencedColumn = "ACCOUNTID";
         relation = table.AddIndex("Accounts_ChildAccounts");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Accounts";
         relation.ReferencedColumn = "PARENTACCOUNTID";
         // Links to modules that may be absent are added only when a table with exactly that Name
-        // is in the set from table.bpm().bo6(). Without the check a link would point at a table
+        // is in the set from table.Database.GetNames(). Without the check a link would point at a table
         // that does not exist. The same test guards every optional module below.
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Cases"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "Cases"))
         {
           relation = table.AddIndex("Accounts_Cases");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("ACCOUNTID");
+          relation.ReferencedTable = table.GetTable("ACCOUNTID");
           relation.ParentColumn = "Cases";
           relation.ReferencedColumn = "ACCOUNTID";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Quotes"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "Quotes"))
         {
           relation = table.AddIndex("Accounts_Quotes");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("ACCOUNTID");
+          relation.ReferencedTable = table.GetTable("ACCOUNTID");
           relation.ParentColumn = "Quotes";
           relation.ReferencedColumn = "ACCOUNTID";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Invoices"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "Invoices"))
         {
           relation = table.AddIndex("Accounts_Invoices");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("ACCOUNTID");
+          relation.ReferencedTable = table.GetTable("ACCOUNTID");
           relation.ParentColumn = "Invoices";
           relation.ReferencedColumn = "ACCOUNTID";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "SalesOrders"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "SalesOrders"))
         {
           relation = table.AddIndex("Accounts_SalesOrders");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("ACCOUNTID");
+          relation.ReferencedTable = table.GetTable("ACCOUNTID");
           relation.ParentColumn = "SalesOrders";
           relation.ReferencedColumn = "ACCOUNTID";
         }
@@ -163,88 +163,88 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddUniqueKey(tableName + "_Account");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Accounts";
         relation.ReferencedColumn = "ACCOUNTID";
         // Vendors is optional, so the Contacts-to-Vendors link is guarded like the optional
         // modules.
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Vendors"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "Vendors"))
         {
           relation = table.AddUniqueKey(tableName + "_Vendor");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("VENDORID");
+          relation.ReferencedTable = table.GetTable("VENDORID");
           relation.ParentColumn = "Vendors";
           relation.ReferencedColumn = "VENDORID";
         }
         relation = table.AddIndex("Contacts_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex("Contacts_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex("Contacts_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex("Contacts_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "CONTACTID";
         relation = table.AddIndex("Contacts_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "CONTACTID";
         relation = table.AddIndex("Contacts_Potentials");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Potentials";
         relation.ReferencedColumn = "CONTACTID";
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Cases"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "Cases"))
         {
           relation = table.AddIndex("Contacts_Cases");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("CONTACTID");
+          relation.ReferencedTable = table.GetTable("CONTACTID");
           relation.ParentColumn = "Cases";
           // On Cases the contact column is WHOID, not CONTACTID. This matches the Cases_Contact
           // link, which starts from WHOID.
           relation.ReferencedColumn = "WHOID";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Quotes"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "Quotes"))
         {
           relation = table.AddIndex("Contacts_Quotes");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("CONTACTID");
+          relation.ReferencedTable = table.GetTable("CONTACTID");
           relation.ParentColumn = "Quotes";
           relation.ReferencedColumn = "CONTACTID";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Invoices"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "Invoices"))
         {
           relation = table.AddIndex("Contacts_Invoices");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("CONTACTID");
+          relation.ReferencedTable = table.GetTable("CONTACTID");
           relation.ParentColumn = "Invoices";
           relation.ReferencedColumn = "CONTACTID";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "SalesOrders"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "SalesOrders"))
         {
           relation = table.AddIndex("Contacts_SalesOrders");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("CONTACTID");
+          relation.ReferencedTable = table.GetTable("CONTACTID");
           relation.ParentColumn = "SalesOrders";
           relation.ReferencedColumn = "CONTACTID";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "PurchaseOrders"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "PurchaseOrders"))
         {
           relation = table.AddIndex("Contacts_PurchaseOrders");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("CONTACTID");
+          relation.ReferencedTable = table.GetTable("CONTACTID");
           relation.ParentColumn = "PurchaseOrders";
           relation.ReferencedColumn = "CONTACTID";
         }
@@ -253,58 +253,58 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddUniqueKey(tableName + "_Account");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Accounts";
         relation.ReferencedColumn = "ACCOUNTID";
         relation = table.AddUniqueKey(tableName + "_Contact");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Contacts";
         relation.ReferencedColumn = "CONTACTID";
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Campaigns"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "Campaigns"))
         {
           relation = table.AddUniqueKey(tableName + "_Campaign");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("CAMPAIGNID");
+          relation.ReferencedTable = table.GetTable("CAMPAIGNID");
           relation.ParentColumn = "Campaigns";
           relation.ReferencedColumn = "CAMPAIGNID";
         }
         relation = table.AddIndex("Potentials_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ReferencedTable = table.GetTable("POTENTIALID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "POTENTIALID";
         relation = table.AddIndex("Potentials_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ReferencedTable = table.GetTable("POTENTIALID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex("Potentials_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ReferencedTable = table.GetTable("POTENTIALID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Cases"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "Cases"))
         {
           relation = table.AddIndex("Potentials_Cases");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("POTENTIALID");
+          relation.ReferencedTable = table.GetTable("POTENTIALID");
           relation.ParentColumn = "Cases";
           relation.ReferencedColumn = "POTENTIALID";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "Quotes"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "Quotes"))
         {
           relation = table.AddIndex("Potentials_Quotes");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("POTENTIALID");
+          relation.ReferencedTable = table.GetTable("POTENTIALID");
           relation.ParentColumn = "Quotes";
           relation.ReferencedColumn = "POTENTIALID";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "SalesOrders"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "SalesOrders"))
         {
           relation = table.AddIndex("Potentials_SalesOrders");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("POTENTIALID");
+          relation.ReferencedTable = table.GetTable("POTENTIALID");
           relation.ParentColumn = "SalesOrders";
           relation.ReferencedColumn = "POTENTIALID";
         }
@@ -315,7 +315,7 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddUniqueKey(tableName + "_Contact");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Contacts";
         relation.ReferencedColumn = "CONTACTID";
       }
@@ -323,22 +323,22 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddIndex(tableName + "_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CAMPAIGNID");
+        relation.ReferencedTable = table.GetTable("CAMPAIGNID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CAMPAIGNID");
+        relation.ReferencedTable = table.GetTable("CAMPAIGNID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CAMPAIGNID");
+        relation.ReferencedTable = table.GetTable("CAMPAIGNID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Potentials");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CAMPAIGNID");
+        relation.ReferencedTable = table.GetTable("CAMPAIGNID");
         relation.ParentColumn = "Potentials";
         relation.ReferencedColumn = "CAMPAIGNID";
       }
@@ -346,37 +346,37 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddUniqueKey(tableName + "_Account");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Accounts";
         relation.ReferencedColumn = "ACCOUNTID";
         relation = table.AddUniqueKey(tableName + "_Product");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ReferencedTable = table.GetTable("PRODUCTID");
         relation.ParentColumn = "Products";
         relation.ReferencedColumn = "PRODUCTID";
         relation = table.AddUniqueKey(tableName + "_Potential");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ReferencedTable = table.GetTable("POTENTIALID");
         relation.ParentColumn = "Potentials";
         relation.ReferencedColumn = "POTENTIALID";
         relation = table.AddUniqueKey(tableName + "_Contact");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("WHOID");
+        relation.ReferencedTable = table.GetTable("WHOID");
         relation.ParentColumn = "Contacts";
         relation.ReferencedColumn = "CONTACTID";
         relation = table.AddIndex(tableName + "_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CASEID");
+        relation.ReferencedTable = table.GetTable("CASEID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CASEID");
+        relation.ReferencedTable = table.GetTable("CASEID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CASEID");
+        relation.ReferencedTable = table.GetTable("CASEID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
       }
@@ -384,7 +384,7 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddUniqueKey(tableName + "_Product");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ReferencedTable = table.GetTable("PRODUCTID");
         relation.ParentColumn = "Products";
         relation.ReferencedColumn = "PRODUCTID";
       }
@@ -392,66 +392,66 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddUniqueKey(tableName + "_Vendor");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("VENDORID");
+        relation.ReferencedTable = table.GetTable("VENDORID");
         relation.ParentColumn = "Vendors";
         relation.ReferencedColumn = "VENDORID";
         relation = table.AddIndex(tableName + "_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ReferencedTable = table.GetTable("PRODUCTID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ReferencedTable = table.GetTable("PRODUCTID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ReferencedTable = table.GetTable("PRODUCTID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Cases");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ReferencedTable = table.GetTable("PRODUCTID");
         relation.ParentColumn = "Cases";
         relation.ReferencedColumn = "PRODUCTID";
         relation = table.AddIndex(tableName + "_Solutions");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PRODUCTID");
+        relation.ReferencedTable = table.GetTable("PRODUCTID");
         relation.ParentColumn = "Solutions";
         relation.ReferencedColumn = "PRODUCTID";
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "InvoiceProductDetails"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "InvoiceProductDetails"))
         {
           relation = table.AddIndex(tableName + "_InvoiceProductDetails");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("PRODUCTID");
+          relation.ReferencedTable = table.GetTable("PRODUCTID");
           relation.ParentColumn = "InvoiceProductDetails";
           // The target column is "Product Id", with a space, because the detail tables get their
           // columns from AddProductDetailColumns rather than from the service's own field names.
           // This string must match the name created there.
           relation.ReferencedColumn = "Product Id";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "PurchaseOrderProductDetails"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "PurchaseOrderProductDetails"))
         {
           relation = table.AddIndex(tableName + "_PurchaseOrderProductDetails");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("PRODUCTID");
+          relation.ReferencedTable = table.GetTable("PRODUCTID");
           relation.ParentColumn = "PurchaseOrderProductDetails";
           relation.ReferencedColumn = "Product Id";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "QuoteProductDetails"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "QuoteProductDetails"))
         {
           relation = table.AddIndex(tableName + "_QuoteProductDetails");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("PRODUCTID");
+          relation.ReferencedTable = table.GetTable("PRODUCTID");
           relation.ParentColumn = "QuoteProductDetails";
           relation.ReferencedColumn = "Product Id";
         }
-        if (System.Linq.Enumerable.Any(table.bpm().bo6(), t => t.Name == "SalesOrderProductDetails"))
+        if (System.Linq.Enumerable.Any(table.Database.GetNames(), t => t.Name == "SalesOrderProductDetails"))
         {
           relation = table.AddIndex(tableName + "_SalesOrderProductDetails");
           relation.CascadeUpdate = true;
-          relation.ReferencedTable = table.bpr("PRODUCTID");
+          relation.ReferencedTable = table.GetTable("PRODUCTID");
           relation.ParentColumn = "SalesOrderProductDetails";
           relation.ReferencedColumn = "Product Id";
         }
@@ -460,42 +460,42 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddUniqueKey(tableName + "_Account");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Accounts";
         relation.ReferencedColumn = "ACCOUNTID";
         relation = table.AddUniqueKey(tableName + "_Potential");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ReferencedTable = table.GetTable("POTENTIALID");
         relation.ParentColumn = "Potentials";
         relation.ReferencedColumn = "POTENTIALID";
         relation = table.AddUniqueKey(tableName + "_Contact");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Contacts";
         relation.ReferencedColumn = "CONTACTID";
         relation = table.AddIndex(tableName + "_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ReferencedTable = table.GetTable("QUOTEID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ReferencedTable = table.GetTable("QUOTEID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ReferencedTable = table.GetTable("QUOTEID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_SalesOrders");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ReferencedTable = table.GetTable("QUOTEID");
         relation.ParentColumn = "SalesOrders";
         relation.ReferencedColumn = "QUOTEID";
         relation = table.AddIndex(tableName + "_QuoteProductDetails");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ReferencedTable = table.GetTable("QUOTEID");
         relation.ParentColumn = "QuoteProductDetails";
         relation.ReferencedColumn = "QUOTEID";
       }
@@ -503,37 +503,37 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddUniqueKey(tableName + "_Account");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Accounts";
         relation.ReferencedColumn = "ACCOUNTID";
         relation = table.AddUniqueKey(tableName + "_Contact");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Contacts";
         relation.ReferencedColumn = "CONTACTID";
         relation = table.AddUniqueKey(tableName + "_SalesOrder");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ReferencedTable = table.GetTable("SALESORDERID");
         relation.ParentColumn = "SalesOrders";
         relation.ReferencedColumn = "SALESORDERID";
         relation = table.AddIndex(tableName + "_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("INVOICEID");
+        relation.ReferencedTable = table.GetTable("INVOICEID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("INVOICEID");
+        relation.ReferencedTable = table.GetTable("INVOICEID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("INVOICEID");
+        relation.ReferencedTable = table.GetTable("INVOICEID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_InvoiceProductDetails");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("INVOICEID");
+        relation.ReferencedTable = table.GetTable("INVOICEID");
         relation.ParentColumn = "InvoiceProductDetails";
         relation.ReferencedColumn = "INVOICEID";
       }
@@ -541,47 +541,47 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddUniqueKey(tableName + "_Account");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("ACCOUNTID");
+        relation.ReferencedTable = table.GetTable("ACCOUNTID");
         relation.ParentColumn = "Accounts";
         relation.ReferencedColumn = "ACCOUNTID";
         relation = table.AddUniqueKey(tableName + "_Contact");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Contacts";
         relation.ReferencedColumn = "CONTACTID";
         relation = table.AddUniqueKey(tableName + "_Potential");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("POTENTIALID");
+        relation.ReferencedTable = table.GetTable("POTENTIALID");
         relation.ParentColumn = "Potentials";
         relation.ReferencedColumn = "POTENTIALID";
         relation = table.AddUniqueKey(tableName + "_Quote");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("QUOTEID");
+        relation.ReferencedTable = table.GetTable("QUOTEID");
         relation.ParentColumn = "Quotes";
         relation.ReferencedColumn = "QUOTEID";
         relation = table.AddIndex(tableName + "_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ReferencedTable = table.GetTable("SALESORDERID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ReferencedTable = table.GetTable("SALESORDERID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ReferencedTable = table.GetTable("SALESORDERID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Invoices");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ReferencedTable = table.GetTable("SALESORDERID");
         relation.ParentColumn = "Invoices";
         relation.ReferencedColumn = "SALESORDERID";
         relation = table.AddIndex(tableName + "_SalesOrderProductDetails");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("SALESORDERID");
+        relation.ReferencedTable = table.GetTable("SALESORDERID");
         relation.ParentColumn = "SalesOrderProductDetails";
         relation.ReferencedColumn = "SALESORDERID";
       }
@@ -589,32 +589,32 @@ namespace Devart.Data.Zoho.APIVersion1
       {
         relation = table.AddUniqueKey(tableName + "_Contact");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("CONTACTID");
+        relation.ReferencedTable = table.GetTable("CONTACTID");
         relation.ParentColumn = "Contacts";
         relation.ReferencedColumn = "CONTACTID";
         relation = table.AddUniqueKey(tableName + "_Vendor");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("VENDORID");
+        relation.ReferencedTable = table.GetTable("VENDORID");
         relation.ParentColumn = "Vendors";
         relation.ReferencedColumn = "VENDORID";
         relation = table.AddIndex(tableName + "_Events");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PURCHASEORDERID");
+        relation.ReferencedTable = table.GetTable("PURCHASEORDERID");
         relation.ParentColumn = "Events";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Tasks");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PURCHASEORDERID");
+        relation.ReferencedTable = table.GetTable("PURCHASEORDERID");
         relation.ParentColumn = "Tasks";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_Calls");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PURCHASEORDERID");
+        relation.ReferencedTable = table.GetTable("PURCHASEORDERID");
         relation.ParentColumn = "Calls";
         relation.ReferencedColumn = "RELATEDTOID";
         relation = table.AddIndex(tableName + "_PurchaseOrderProductDetails");
         relation.CascadeUpdate = true;
-        relation.ReferencedTable = table.bpr("PURCHASEORDERID");
+        relation.ReferencedTable = table.GetTable("PURCHASEORDERID");
         relation.ParentColumn = "PurchaseOrderProductDetails";
         relation.ReferencedColumn = "PURCHASEORDERID";
       }
@@ -624,32 +624,32 @@ namespace Devart.Data.Zoho.APIVersion1
         return;
       relation = table.AddIndex(tableName + "_Events");
       relation.CascadeUpdate = true;
-      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ReferencedTable = table.GetTable("VENDORID");
       relation.ParentColumn = "Events";
       relation.ReferencedColumn = "RELATEDTOID";
       relation = table.AddIndex(tableName + "_Tasks");
       relation.CascadeUpdate = true;
-      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ReferencedTable = table.GetTable("VENDORID");
       relation.ParentColumn = "Tasks";
       relation.ReferencedColumn = "RELATEDTOID";
       relation = table.AddIndex(tableName + "_Calls");
       relation.CascadeUpdate = true;
-      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ReferencedTable = table.GetTable("VENDORID");
       relation.ParentColumn = "Calls";
       relation.ReferencedColumn = "RELATEDTOID";
       relation = table.AddIndex(tableName + "_Products");
       relation.CascadeUpdate = true;
-      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ReferencedTable = table.GetTable("VENDORID");
       relation.ParentColumn = "Products";
       relation.ReferencedColumn = "VENDORID";
       relation = table.AddIndex(tableName + "_Contacts");
       relation.CascadeUpdate = true;
-      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ReferencedTable = table.GetTable("VENDORID");
       relation.ParentColumn = "Contacts";
       relation.ReferencedColumn = "VENDORID";
       relation = table.AddIndex(tableName + "_PurchaseOrders");
       relation.CascadeUpdate = true;
-      relation.ReferencedTable = table.bpr("VENDORID");
+      relation.ReferencedTable = table.GetTable("VENDORID");
       relation.ParentColumn = "PurchaseOrders";
       relation.ReferencedColumn = "VENDORID";
     }
@@ -665,7 +665,7 @@ namespace Devart.Data.Zoho.APIVersion1
       // The column is kept so the link below can be tied to it directly instead of being looked up
       // by name.
       ColumnDefinition productId = this.AddColumn(table, "Product Id", ZohoNativeType.Text, 50, false, false, false);
-      ForeignKeyInfo relation = table.AddUniqueKey(table.bpd() + "_Products");
+      ForeignKeyInfo relation = table.AddUniqueKey(table.Name + "_Products");
       relation.ReferencedTable = (ColumnDefinition)productId;
       relation.ParentColumn = "Products";
       relation.ReferencedColumn = "PRODUCTID";

@@ -72,7 +72,7 @@ namespace Devart.Data.Zoho.APIVersion1
 				{
 					text = string.Format(text, this.Result.BuildValues(parameters));
 				}
-				return this.GetConnection().ExecuteSelect(((ModuleInfo)this.TargetTable).ModuleName(), text, this.ResultMapping);
+				return this.GetConnection().ExecuteSelect(((ModuleInfo)this.TargetTable).ModuleName, text, this.ResultMapping);
 			}
 
 			private string requestUrl;

@@ -42,7 +42,7 @@ namespace Devart.Data.Zoho.APIVersion1
 					return "";
 				}
 			}
-			string moduleName = ((ModuleInfo)table).ModuleName();
+			string moduleName = ((ModuleInfo)table).ModuleName;
 			string result = null;
 			string searchCondition = null;
 			string recordId = null;
@@ -51,7 +51,7 @@ namespace Devart.Data.Zoho.APIVersion1
 			if (select.Where != null)
 			{
 				SqlBinary sqlBinary = (SqlBinary)select.Where;
-				if (sqlBinary.Left.Type == SqlNodeType.Column && table.bpr(((SqlColumn)sqlBinary.Left).Name).Primary)
+				if (sqlBinary.Left.Type == SqlNodeType.Column && table.GetTable(((SqlColumn)sqlBinary.Left).Name).Primary)
 				{
 					if (sqlBinary.Right.Type == SqlNodeType.Parameter)
 					{
@@ -62,7 +62,7 @@ namespace Devart.Data.Zoho.APIVersion1
 					}
 					else
 					{
-						recordId = ZohoUrlBuilder.FormatConstant(formatter, (SqlConstant)sqlBinary.Right, table.bpr(((SqlColumn)sqlBinary.Left).Name));
+						recordId = ZohoUrlBuilder.FormatConstant(formatter, (SqlConstant)sqlBinary.Right, table.GetTable(((SqlColumn)sqlBinary.Left).Name));
 					}
 				}
 				else
@@ -83,7 +83,7 @@ namespace Devart.Data.Zoho.APIVersion1
 				string columnNames = "";
 				for (int i = 0; i < select.Columns.Count; i++)
 				{
-					ColumnDefinition field = table.bpr(select.Columns[i].Name);
+					ColumnDefinition field = table.GetTable(select.Columns[i].Name);
 					if (!selectedFields.Contains(field))
 					{
 						selectedFields.Add(field);
@@ -230,7 +230,7 @@ namespace Devart.Data.Zoho.APIVersion1
 			if (condition.Left.Type == SqlNodeType.Column)
 			{
 				SqlColumn sqlColumn = (SqlColumn)condition.Left;
-				ColumnDefinition field = table.bpr(sqlColumn.Name);
+				ColumnDefinition field = table.GetTable(sqlColumn.Name);
 				string text = "";
 				if (condition.Right.Type == SqlNodeType.Parameter)
 				{
