@@ -33,14 +33,14 @@ namespace Devart.Data.Zoho
 
       if (!PagingDisabled)
       {
-        parameters.GetValue(request.PageParameterName).SetValue(this.PageNumber);
+        parameters[request.PageParameterName].Value = this.PageNumber;
         if (parameters.Contains(":customlimit"))
         {
           // An explicit :customlimit fetches a single page of that size and turns further paging
           // off.
-          this.PageSize = (int)parameters.GetValue(":customlimit").GetValue();
+          this.PageSize = (int)parameters[":customlimit"].Value;
           PagingDisabled = true;
-          parameters.GetValue(request.LimitParameterName).SetValue(this.PageSize);
+          parameters[request.LimitParameterName].Value = this.PageSize;
         }
         else
           this.PageSize = 200; // ZOHO API LIMIT
@@ -53,8 +53,8 @@ namespace Devart.Data.Zoho
     {
       if (!PagingDisabled && this.Parameters.Contains(this.Request.PageParameterName))
       {
-        this.Parameters.GetValue(this.Request.PageParameterName).SetValue(this.PageNumber);
-        this.Parameters.GetValue(this.Request.LimitParameterName).SetValue(this.PageSize);
+        this.Parameters[this.Request.PageParameterName].Value = this.PageNumber;
+        this.Parameters[this.Request.LimitParameterName].Value = this.PageSize;
       }
 
       try

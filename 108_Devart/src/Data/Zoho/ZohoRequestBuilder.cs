@@ -85,7 +85,7 @@ namespace Devart.Data.Zoho
               if (field.Value is SqlParameter)
               {
                 subWriter.f(field.Key.ApiName);
-                subWriter.boi(parameters.fr(((SqlParameter)field.Value).Name), field.Key, field.Key.ArrayObject);
+                subWriter.boi(parameters.IndexOf(((SqlParameter)field.Value).Name), field.Key, field.Key.ArrayObject);
               }
               else
               {
@@ -102,10 +102,10 @@ namespace Devart.Data.Zoho
               if (writeEmpty)
               {
                 subWriter.f(field.Key.ApiName);
-                subWriter.bnc(parameters.fr(((SqlParameter)field.Value).Name), field.Key, field.Key.bp0() ? field.Key.bqi() : null);
+                subWriter.bnc(parameters.IndexOf(((SqlParameter)field.Value).Name), field.Key, field.Key.bp0() ? field.Key.bqi() : null);
               }
               else
-                subWriter.a(parameters.fr(((SqlParameter)field.Value).Name), field.Key, field.Key.ApiName, field.Key.bp0() ? field.Key.bqi() : null);
+                subWriter.a(parameters.IndexOf(((SqlParameter)field.Value).Name), field.Key, field.Key.ApiName, field.Key.bp0() ? field.Key.bqi() : null);
             }
             else
             {
@@ -183,7 +183,7 @@ namespace Devart.Data.Zoho
         {
           // The parent-key parameter must be registered before fr can resolve its index further
           // down.
-          parameters.fo("@p_" + entry.Key.bps(), DbType.String, null);
+          parameters.Add("@p_" + entry.Key.bps(), DbType.String, null);
           // A WHERE condition on a parent key turns that level into a filter request instead of a
           // list request.
           FilterCondition condition = conditions.FirstOrDefault(filter => table.GetTable(filter.Column) == entry.Key);
@@ -257,7 +257,7 @@ namespace Devart.Data.Zoho
           else
             lastRequest = entryRequest;
 
-          entityByIndex.Add(parameters.fr("@p_" + entry.Key.bps()), entry);
+          entityByIndex.Add(parameters.IndexOf("@p_" + entry.Key.bps()), entry);
         }
 
         var mainRequest = new ZohoJsonValueConverter("GET");
@@ -303,7 +303,7 @@ namespace Devart.Data.Zoho
             mainRequest.a(true);
             mainRequest.RequestBuilder.AppendText("/");
             if (keyCondition.Value.Type == SqlNodeType.Parameter)
-              mainRequest.RequestBuilder.AddPlaceholder(parameters.fr(((SqlParameter)keyCondition.Value).Name), keyColumn, null);
+              mainRequest.RequestBuilder.AddPlaceholder(parameters.IndexOf(((SqlParameter)keyCondition.Value).Name), keyColumn, null);
             else
               mainRequest.RequestBuilder.AppendValue(((SqlConstant)keyCondition.Value).Value, keyColumn.bqg(), keyColumn);
           }
@@ -397,25 +397,25 @@ namespace Devart.Data.Zoho
         // The LIMIT count must be a SqlConstant, or the cast throws. A null count adds no
         // ":customlimit".
         if (limit != null && limit.Count != null)
-          parameters.fo(":customlimit", DbType.Int32, Convert.ToInt32(((SqlConstant)limit.Count).Value));
+          parameters.Add(":customlimit", DbType.Int32, Convert.ToInt32(((SqlConstant)limit.Count).Value));
       }
 
       void AddPaging(ZohoJsonValueConverter pagedRequest, IParameterCollection parameters, bool firstQueryPart = false)
       {
         // Both paging parameters are registered before their indexes are written into the URL,
         // giving "?per_page={limit}&page={page}".
-        parameters.fo(pagedRequest.PageParameterName, DbType.Int32, null);
-        parameters.fo(pagedRequest.LimitParameterName, DbType.Int32, null);
+        parameters.Add(pagedRequest.PageParameterName, DbType.Int32, null);
+        parameters.Add(pagedRequest.LimitParameterName, DbType.Int32, null);
 
         if (firstQueryPart)
           pagedRequest.RequestBuilder.AppendText("?");
         else
           pagedRequest.RequestBuilder.AppendText("&");
         pagedRequest.RequestBuilder.AppendText("per_page=");
-        pagedRequest.RequestBuilder.AddPlaceholder(parameters.fr(pagedRequest.LimitParameterName), null, null);
+        pagedRequest.RequestBuilder.AddPlaceholder(parameters.IndexOf(pagedRequest.LimitParameterName), null, null);
         pagedRequest.RequestBuilder.AppendText("&");
         pagedRequest.RequestBuilder.AppendText("page=");
-        pagedRequest.RequestBuilder.AddPlaceholder(parameters.fr(pagedRequest.PageParameterName), null, null);
+        pagedRequest.RequestBuilder.AddPlaceholder(parameters.IndexOf(pagedRequest.PageParameterName), null, null);
       }
 
       internal void BuildDml(SqlDmlStatement statement)
@@ -469,7 +469,7 @@ namespace Devart.Data.Zoho
           KeyValuePair<ColumnMetadata, SqlNode> parentField = fields.FirstOrDefault(pair => pair.Key == entry.Key);
           fluent.RequestBuilder.AppendText(entry.Value.ApiName);
           fluent.RequestBuilder.AppendText("/");
-          fluent.RequestBuilder.AddPlaceholder(parameters.fr(((SqlParameter)parentField.Value).Name), parentField.Key, null);
+          fluent.RequestBuilder.AddPlaceholder(parameters.IndexOf(((SqlParameter)parentField.Value).Name), parentField.Key, null);
           fluent.RequestBuilder.AppendText("/");
         }
 
@@ -519,13 +519,13 @@ namespace Devart.Data.Zoho
           KeyValuePair<ColumnMetadata, SqlNode> pair2 = fields.FirstOrDefault(filter => filter.Key == entry.Key);
           fluent.RequestBuilder.AppendText(entry.Value.ApiName);
           fluent.RequestBuilder.AppendText("/");
-          fluent.RequestBuilder.AddPlaceholder(parameters.fr(((SqlParameter)pair2.Value).Name), pair2.Key, null);
+          fluent.RequestBuilder.AddPlaceholder(parameters.IndexOf(((SqlParameter)pair2.Value).Name), pair2.Key, null);
           fluent.RequestBuilder.AppendText("/");
         }
 
         fluent.RequestBuilder.AppendText(table.ApiName);
         fluent.RequestBuilder.AppendText("/");
-        fluent.RequestBuilder.AddPlaceholder(parameters.fr(((SqlParameter)pair.Value).Name), pair.Key, null);
+        fluent.RequestBuilder.AddPlaceholder(parameters.IndexOf(((SqlParameter)pair.Value).Name), pair.Key, null);
 
         fluent.j();
         fluent.f("data");
@@ -545,7 +545,7 @@ namespace Devart.Data.Zoho
         List<KeyValuePair<ColumnMetadata, string>> fields = new List<KeyValuePair<ColumnMetadata, string>>();
         foreach (FilterCondition condition in conditions)
         {
-          fields.Add(new KeyValuePair<ColumnMetadata, string>((ColumnMetadata)table.GetTable(condition.Column), parameters.fn(((SqlParameter)condition.Value).Name).br5()));
+          fields.Add(new KeyValuePair<ColumnMetadata, string>((ColumnMetadata)table.GetTable(condition.Column), parameters[((SqlParameter)condition.Value).Name].Name));
         }
 
         // Throws when the WHERE has no key column. The request has no body, only
@@ -561,13 +561,13 @@ namespace Devart.Data.Zoho
           KeyValuePair<ColumnMetadata, string> field2 = fields.FirstOrDefault(filter => filter.Key == entry.Key);
           fluent.RequestBuilder.AppendText(entry.Value.ApiName);
           fluent.RequestBuilder.AppendText("/");
-          fluent.RequestBuilder.AddPlaceholder(parameters.fr(field2.Value), field2.Key, null);
+          fluent.RequestBuilder.AddPlaceholder(parameters.IndexOf(field2.Value), field2.Key, null);
           fluent.RequestBuilder.AppendText("/");
         }
 
         fluent.RequestBuilder.AppendText(table.ApiName);
         fluent.RequestBuilder.AppendText("/");
-        fluent.RequestBuilder.AddPlaceholder(parameters.fr(field.Value), field.Key, null);
+        fluent.RequestBuilder.AddPlaceholder(parameters.IndexOf(field.Value), field.Key, null);
         request = fluent;
       }
 
@@ -596,7 +596,7 @@ namespace Devart.Data.Zoho
           criteriaRequest.RequestBuilder.AppendText(GetCriteriaOperator(condition.Operation));
           criteriaRequest.RequestBuilder.AppendText(":");
           if (condition.Right.Type == SqlNodeType.Parameter)
-            criteriaRequest.RequestBuilder.AddPlaceholder(parameters.fr(((SqlParameter)condition.Right).Name), column, null);
+            criteriaRequest.RequestBuilder.AddPlaceholder(parameters.IndexOf(((SqlParameter)condition.Right).Name), column, null);
           else
             criteriaRequest.RequestBuilder.AppendValue(((SqlConstant)condition.Right).Value, column.bqg(), column);
           criteriaRequest.RequestBuilder.AppendText(")");
@@ -666,7 +666,7 @@ namespace Devart.Data.Zoho
         {
           // A parameter value is resolved by index when the request runs. A constant is passed
           // directly.
-          filterRequest.AddNamedColumn(column.Name, parameters.fr(((SqlParameter)condition.Value).Name), column, null);
+          filterRequest.AddNamedColumn(column.Name, parameters.IndexOf(((SqlParameter)condition.Value).Name), column, null);
           return;
         }
 

@@ -41,7 +41,7 @@ namespace Devart.Data.Zoho.APIVersion1
       protected override IDataRecordReader ReadResult(IParameterCollection reader)
       {
         // Column 0 of the bound row holds the record id passed to the delete call as a string.
-        GetConnection().WriteDeleteRecords(((ModuleInfo)TargetTable).ModuleName, (string)reader.GetColumn(0).GetValue());
+        GetConnection().WriteDeleteRecords(((ModuleInfo)TargetTable).ModuleName, (string)reader[0].Value);
         return new ReaderRow(1);
       }
     }

@@ -43,7 +43,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
         // For UPDATE, the WHERE must be a binary comparison whose right side is a parameter. That
         // parameter holds the record Id, and other shapes fail the casts.
         string key = ((SqlParameter)((SqlBinary)((SqlUpdate)statement).Where).Right).Name;
-        this.idParameter = parameters.fn(key).br5();
+        this.idParameter = parameters[key].Name;
       }
 
       moduleName = ((ModuleInfo)table).ModuleName;
@@ -78,14 +78,14 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
         sb.AppendLine(string.Format(
             @"    <FL val=""{0}"">{1}</FL>"
             , "Id"
-            , ZohoNameEncoder.a((string)row.fn(this.idParameter).br9(), false)));
+            , ZohoNameEncoder.a((string)row[this.idParameter].Value, false)));
 
       bool hasProductDetails = false;
       foreach (KeyValuePair<ColumnDefinition, string> nm in this.columns)
       {
         string name = nm.Key.Name;
 
-        v = row.fn(nm.Value);
+        v = row[nm.Value];
 
         object value = v.br9();
 
@@ -102,7 +102,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
           // other module gives SEID.
           if ((moduleName == "Calls" || moduleName == "Tasks" || moduleName == "Events") && name == "RELATEDTOID" && this.columns.Exists(x => x.Key.Name == "SEMODULE"))
           {
-            object mod = row.fn(this.columns.First(x => x.Key.Name == "SEMODULE").Value).br9();
+            object mod = row[this.columns.First(x => x.Key.Name == "SEMODULE").Value].Value;
             if (Object.Equals(mod, "Contacts"))
               name = "CONTACTID";
             else
