@@ -112,7 +112,7 @@ namespace Devart.Data.Zoho
 
 		internal TableMetadata AddModule(string name, string apiName, string parentModule = null, string parentColumn = null)
 		{
-			TableMetadata table = (TableMetadata)base.b(name);
+			TableMetadata table = (TableMetadata)base.AddObject(name);
 
 			table.ApiName = apiName;
 			table.ParentModule = parentModule;
@@ -122,7 +122,7 @@ namespace Devart.Data.Zoho
 
 		internal TableMetadata AddReadOnlyModule(string name, string apiName, string parentModule = null, string parentColumn = null)
 		{
-			TableMetadata table = (TableMetadata)base.b(name);
+			TableMetadata table = (TableMetadata)base.AddObject(name);
 			table.d(true);
 			table.IsInsertable = false;
 			table.IsUpdatable = false;
@@ -161,7 +161,7 @@ namespace Devart.Data.Zoho
 						// Custom modules are named by their plural label only when the connection
 						// setting read here is on; otherwise every module keeps its module_name,
 						// so table names stay stable across connections.
-						TableMetadata table = (TableMetadata)base.b(!(isCustom && connection.GetConnectionSettings().e()) ? moduleName : (string)(module["plural_label"]));
+						TableMetadata table = (TableMetadata)base.AddObject(!(isCustom && connection.GetConnectionSettings().e()) ? moduleName : (string)(module["plural_label"]));
 						table.ApiName = (string)(module["api_name"]);
 						table.IsCustom = isCustom;
 						// Attachments and Activities are never insertable, whatever the service
@@ -178,7 +178,7 @@ namespace Devart.Data.Zoho
 			// them, so a service-reported table of the same name is never replaced.
 			if (!this.Contains("Users"))
 			{
-				TableMetadata table = (TableMetadata)base.c("Users");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("Users");
 				table.a("users");
 				table.b(false);
 				table.a(false);
@@ -187,7 +187,7 @@ namespace Devart.Data.Zoho
 
 			if (!this.Contains("Roles"))
 			{
-				TableMetadata table = (TableMetadata)base.c("Roles");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("Roles");
 				table.a("roles");
 				table.b(false);
 				table.a(false);
@@ -199,7 +199,7 @@ namespace Devart.Data.Zoho
 
 			if (!this.Contains("Profiles"))
 			{
-				TableMetadata table = (TableMetadata)base.c("Profiles");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("Profiles");
 				table.a("profiles");
 				table.b(false);
 				table.a(false);
@@ -211,31 +211,31 @@ namespace Devart.Data.Zoho
 			// prefix keeps their names from clashing with a module name.
 			if (!this.Contains("<>Tags"))
 			{
-				TableMetadata table = (TableMetadata)base.c("<>Tags");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("<>Tags");
 				table.j(true);
 			}
 
 			if (!this.Contains("<>Participants"))
 			{
-				TableMetadata table = (TableMetadata)base.c("<>Participants");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("<>Participants");
 				table.j(true);
 			}
 
 			if (!this.Contains("<>Comments"))
 			{
-				TableMetadata table = (TableMetadata)base.c("<>Comments");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("<>Comments");
 				table.j(true);
 			}
 
 			if (!this.Contains("<>PricingDetails"))
 			{
-				TableMetadata table = (TableMetadata)base.c("<>PricingDetails");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("<>PricingDetails");
 				table.j(true);
 			}
 
 			if (!this.Contains("<>ProductDetails"))
 			{
-				TableMetadata table = (TableMetadata)base.c("<>ProductDetails");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("<>ProductDetails");
 				table.j(true);
 			}
 
@@ -243,14 +243,14 @@ namespace Devart.Data.Zoho
 			// link column points at that module's Id.
 			if (this.Contains("Invoices"))
 			{
-				TableMetadata table = (TableMetadata)base.c("InvoiceProductDetails");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("InvoiceProductDetails");
 				table.a("Invoices");
 				table.h(false);
 			}
 
 			if (this.Contains("PurchaseOrders"))
 			{
-				TableMetadata table = (TableMetadata)base.c("PurchaseOrderProductDetails");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("PurchaseOrderProductDetails");
 				// The API names here use underscores (for example "Purchase_Orders") while the
 				// table names do not; both spellings are needed and must not be unified.
 				table.a("Purchase_Orders");
@@ -259,14 +259,14 @@ namespace Devart.Data.Zoho
 
 			if (this.Contains("Quotes"))
 			{
-				TableMetadata table = (TableMetadata)base.c("QuoteProductDetails");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("QuoteProductDetails");
 				table.a("Quotes");
 				table.h(false);
 			}
 
 			if (this.Contains("SalesOrders"))
 			{
-				TableMetadata table = (TableMetadata)base.c("SalesOrderProductDetails");
+				TableMetadata table = (TableMetadata)base.AddDefaultObject("SalesOrderProductDetails");
 				table.a("Sales_Orders");
 				table.h(false);
 			}

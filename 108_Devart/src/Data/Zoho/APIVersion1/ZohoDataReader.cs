@@ -9,7 +9,7 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// <summary>
 	/// Reader over paged JSON results, fetching 200 records per page starting at index 0.
 	/// </summary>
-	internal class ZohoDataReader : JsonDataReader
+	internal partial class ZohoDataReader : JsonDataReader
 	{
 		protected override void DisposeCore(bool disposing)
 		{

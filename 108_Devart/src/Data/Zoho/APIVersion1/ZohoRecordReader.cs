@@ -7,7 +7,7 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// Reader that takes its options from the provider and loads the first page immediately in its
 	/// constructor.
 	/// </summary>
-	internal class ZohoRecordReader : JsonDataReader
+	internal partial class ZohoRecordReader : JsonDataReader
 	{
 		protected override void DisposeCore(bool disposing)
 		{

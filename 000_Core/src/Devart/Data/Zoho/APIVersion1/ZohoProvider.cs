@@ -114,7 +114,13 @@ namespace Devart.Data.Zoho.APIVersion1
     /// </summary>
     internal JToken Send(string pathAndQuery)
     {
-      string url = BaseUrl + pathAndQuery + "&authtoken=" + Uri.EscapeDataString(options.SecurityToken());
+      return Request(BaseUrl + pathAndQuery);
+    }
+
+    /// <summary>Sends a request to a whole address (a select's, built on BaseUrl) with the token added.</summary>
+    public JToken Request(string address)
+    {
+      string url = address + "&authtoken=" + Uri.EscapeDataString(options.SecurityToken());
       JToken answer = ExecuteWithRetry(() => (JToken)client.RequestJsonObject(url, "POST", null, Options.ConnectionTimeout));
       JToken error = answer["response"]?["error"];
       if (error != null)
