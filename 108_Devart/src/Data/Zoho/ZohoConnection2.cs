@@ -13,11 +13,11 @@ namespace Devart.Data.Zoho
   [DesignTimeVisible(true)]
   [ToolboxBitmap(typeof(ZohoConnection2), "Images.ZohoConnection.bmp")]
   [TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design")]
-  [Devart.Common.Category("ZohoConnection_Description")]
+  [Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescription("ZohoConnection_Description")]
   [ToolboxItem(true)]
   [Designer("Devart.Data.Zoho.Design.ZohoConnectionDesigner, Devart.Data.Zoho.Design")]
   [DesignerSerializer("Devart.Data.Zoho.Design.ZohoConnectionSerializer, Devart.Data.Zoho.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-  internal class ZohoConnection2 : ZohoConnectionBase, IDbConnection, IDisposable, ICloneable
+  internal class ZohoConnection2 : DataConnection, IDbConnection, IDisposable, ICloneable
   {
     /// <summary>
     /// Constructs the ZohoConnection2 instance.
@@ -87,8 +87,8 @@ namespace Devart.Data.Zoho
     {
       if (State != ConnectionState.Open)
         throw new InvalidOperationException(Devart.Common.ResourceStrings.GetString("ConnMustOpen"));
-      if (this.Session.CurrentAPIVersion is ZohoProvider)
-        ((ZohoProvider)this.Session.CurrentAPIVersion).Validate();
+      if (OpenConnection().GetInnerConnection() is ZohoProvider)
+        ((ZohoProvider)OpenConnection().GetInnerConnection()).Validate();
     }
   }
 }

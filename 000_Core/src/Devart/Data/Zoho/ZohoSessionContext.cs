@@ -16,6 +16,9 @@ namespace Devart.Data.Zoho
     private readonly string refreshToken;
     private readonly string clientId;
     private readonly string clientSecret;
+    private readonly string securityToken;
+    private readonly string timeZoneId;
+    private readonly ZohoAPIVersion apiVersion;
 
     static ZohoSessionContext()
     {
@@ -36,6 +39,9 @@ namespace Devart.Data.Zoho
       refreshToken = eik("refresh token", "");
       clientId = eik("client id", "");
       clientSecret = eik("client secret", "");
+      securityToken = eik("security token", "");
+      timeZoneId = eik("zoho time zone", "");
+      apiVersion = ZohoConnectionStringBuilder.ConvertToAPIVersion(eik("api version", "1"));
     }
 
     private ZohoSessionContext(ZohoSessionContext other)
@@ -45,6 +51,9 @@ namespace Devart.Data.Zoho
       refreshToken = other.refreshToken;
       clientId = other.clientId;
       clientSecret = other.clientSecret;
+      securityToken = other.securityToken;
+      timeZoneId = other.timeZoneId;
+      apiVersion = other.apiVersion;
     }
 
     public string Domain() => domain;
@@ -55,12 +64,19 @@ namespace Devart.Data.Zoho
 
     public string ClientSecret() => clientSecret;
 
+    public string SecurityToken() => securityToken;
+
+    public string TimeZoneId() => timeZoneId;
+
+    /// <summary>The API the connection speaks: v1 (the default) or v2.</summary>
+    public ZohoAPIVersion ApiVersion() => apiVersion;
+
     public override object Clone() => new ZohoSessionContext(this);
 
     public override bool Equals(object obj)
     {
       ZohoSessionContext other = obj as ZohoSessionContext;
-      return other != null && base.Equals(obj) && domain == other.domain && refreshToken == other.refreshToken && clientId == other.clientId && clientSecret == other.clientSecret;
+      return other != null && base.Equals(obj) && domain == other.domain && refreshToken == other.refreshToken && clientId == other.clientId && clientSecret == other.clientSecret && securityToken == other.securityToken && timeZoneId == other.timeZoneId && apiVersion == other.apiVersion;
     }
 
     public override int GetHashCode() => base.GetHashCode() ^ domain.GetHashCode() ^ refreshToken.GetHashCode();

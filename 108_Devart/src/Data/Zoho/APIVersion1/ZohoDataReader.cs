@@ -9,7 +9,7 @@ namespace Devart.Data.Zoho.APIVersion1
 	/// <summary>
 	/// Reader over paged JSON results, fetching 200 records per page starting at index 0.
 	/// </summary>
-	internal class ZohoDataReader : JsonDataReader
+	internal partial class ZohoDataReader : JsonDataReader
 	{
 		protected override void DisposeCore(bool disposing)
 		{
@@ -28,9 +28,9 @@ namespace Devart.Data.Zoho.APIVersion1
 				return Convert.ToDateTime(this.hl(i));
 			}
 			DateTime dateTime = Convert.ToDateTime(this.hl(i));
-			if (this.dataSource.ekq != null)
+			if (this.dataSource.TimeZone != null)
 			{
-				dateTime = TimeZoneInfo.ConvertTimeToUtc(dateTime, this.dataSource.ekq);
+				dateTime = TimeZoneInfo.ConvertTimeToUtc(dateTime, this.dataSource.TimeZone);
 			}
 			return dateTime;
 		}
