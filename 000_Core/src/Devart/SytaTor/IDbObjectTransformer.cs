@@ -9,5 +9,8 @@ namespace Devart.SytaTor
   {
     /// <summary>Fills the object from the model.</summary>
     void ToDbObjectFromModel(IIocContainer container, DbObject dbObject, IDbObjectModel model);
+
+    /// <summary>The repository's uid of a database object (020's history of chosen objects looks its model up by it).</summary>
+    string GenerateUid(IIocContainer container, IDbObject dbObject);
   }
 }

@@ -12,7 +12,7 @@ namespace App.ErrorHandling
     /// Collects script errors into an error provider and tracks whether any counted category was
     /// seen since the last reset.
     /// </summary>
-    internal class ErrorHandler : IErrorHandler
+    internal class ErrorHandler : Devart.SytaTor.Repository.IErrorHandler
     {
         private IErrorProvider errorProvider;
 

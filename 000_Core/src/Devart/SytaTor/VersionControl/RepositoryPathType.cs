@@ -28,6 +28,7 @@ namespace Devart.SytaTor.VersionControl
     Versioned = ServerSpecificCharacter,
     DepotRemote = Depot,
     Name = Server,
-    LocalOrRepository = Server
+    LocalOrRepository = Server,
+    File = Server
   }
 }

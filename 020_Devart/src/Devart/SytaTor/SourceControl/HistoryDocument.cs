@@ -20,7 +20,9 @@ using Devart.SytaTor.Compare;
 using Devart.SytaTor.VersionControl;
 using Devart.Shell;
 using Devart.Shell.Controls;
+#if SCHEMA_COMPARE
 using MetadataFactories;
+#endif
 using VersionControlHelp;
 
 namespace Devart.SytaTor.SourceControl
@@ -132,6 +134,8 @@ namespace Devart.SytaTor.SourceControl
                 set { document = value; }
             }
 
+            public IDocumentView DocumentView { get; set; }
+
             public bool HasDataToSerialize
             {
                 get
@@ -209,7 +213,9 @@ namespace Devart.SytaTor.SourceControl
             public HistoryPanel()
             {
                 #region обработчики событий
+#if SCHEMA_COMPARE
                 this.gvRevisions.PopupMenuShowing += this.gvRevisions_PopupMenuShowing;
+#endif
                 #endregion
             }
 
@@ -234,33 +240,32 @@ namespace Devart.SytaTor.SourceControl
                 // building a new one in the background task.
                 if (this.repository != null)
                 {
-                    this.repository.Dispose();
+                    ((IDisposable)this.repository).Dispose();
                     this.repository = null;
                 }
 
                 this.container = ServiceManager.GetContainer(link.Provider);
 
                 this.repositoryInfo = link.RepositoryInfo;
-                this.support = ((IDataConnectionLink)link).CreateDataConnection();
+                this.support = link.GetConnection();
 
-                var language = this.container.ResolveLanguage();
-                var languageServiceId = language.Id.ToString();
-
+#if SCHEMA_COMPARE // the catalog's name and collation serve the schema compare alone
                 var catalog = (IDatabase)support.CreateObjectByType(link.Database, true, true, true, null, new[] { "Database" });
 
                 this.CurrentCatalogName = catalog.Name;
                 this.CollationName = catalog.CollationName;
+#endif
 
                 // An empty, null or Database-level selection skips the repository scan and
                 // initializes with a one-element array holding a single null entry, not with an
                 // empty list.
                 if (dbObjects == null || dbObjects.Count() == 0 || dbObjects.FirstOrDefault(dbObject => dbObject.ObjectType == "Database") != null)
                 {
-                    base.Initialize(this.repositoryInfo, new string[1], languageServiceId);
+                    base.Initialize(this.container, this.repositoryInfo, new string[1]);
                     return;
                 }
 
-                this.wcGetRevisions.Visible = true;
+                this.wcGetRevisions = Devart.Windows.Forms.Utils.WaitOverlayControl.Show(this);
 
                 var files = new List<string>();
                 var getFilesTask = new Task(
@@ -323,7 +328,7 @@ namespace Devart.SytaTor.SourceControl
                     {
                         if (!this.IsDisposed)
                         {
-                            this.wcGetRevisions.Visible = false;
+                            Devart.Windows.Forms.Utils.WaitOverlayControl.Close(ref this.wcGetRevisions);
                         }
 
                         // When the panel was disposed, Dispose cancels this source, so this throws
@@ -332,7 +337,7 @@ namespace Devart.SytaTor.SourceControl
                         // is read here only after that task has finished.
                         cancellationSource.Token.ThrowIfCancellationRequested();
 
-                        this.Initialize(this.repositoryInfo, files, languageServiceId);
+                        this.Initialize(this.container, this.repositoryInfo, files);
                     }, TaskScheduler.FromCurrentSynchronizationContext());
 
                 getFilesTask.Start();
@@ -362,6 +367,7 @@ namespace Devart.SytaTor.SourceControl
                 }
             }
 
+#if SCHEMA_COMPARE // comparing two revisions as schemas needs 020/021's schema compare (MetadataProviderFactory, ISchemaComparison), not in yet
             #region обработчики событий
 
             private void gvRevisions_PopupMenuShowing(object sender, PopupMenuShowingEventArgs e)
@@ -441,6 +447,7 @@ namespace Devart.SytaTor.SourceControl
             }
 
             #endregion private methods
+#endif
             #endregion
         }
 
@@ -547,6 +554,7 @@ namespace Devart.SytaTor.SourceControl
             this.control = new HistoryDocumentControl { Padding = new Padding(8), Document = this };
             var doc = new Shell.Common.Document.DocumentView("Design", string.Empty, "SourceControl", "SourceControl", -1);
             doc.Control = this.control;
+            this.control.DocumentView = doc;
             this.RegisterView(doc);
         }
 
