@@ -260,8 +260,10 @@ namespace Tests
     // The revision history dialog (053, registered by 052 in the studio's module container) lists the linked repository's
     // revisions; two selected revisions show their changed script, older on the left, newer on the right, in the
     // text compare's view (042's service, as TextComparerModule gives it).
-    [Fact]
-    public void HistoryDialogComparesTwoRevisionsOfAScriptInTheCompareView()
+    [Theory]
+    [InlineData("dialog")]
+    [InlineData("document")] // 020's history document (its HistoryPanel on 052's HistoryView), on a database link to the repository
+    public void HistoryDialogComparesTwoRevisionsOfAScriptInTheCompareView(string host)
     {
       File.WriteAllText(Path.Combine(scripts, "tables.sql"), "CREATE TABLE t (id int, name text);\n");
       Git(scripts, "commit", "-q", "-a", "-m", "second", "--date=2030-01-01T00:00:00");
@@ -269,7 +271,7 @@ namespace Tests
       AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
       try
       {
-        domain.SetData("folders", new[] { root, remote, scripts });
+        domain.SetData("folders", new[] { root, remote, scripts, host });
         domain.DoCallBack(CompareFromHistory);
       }
       finally
@@ -286,11 +288,28 @@ namespace Tests
       ServiceManager.AddService(typeof(ITextCompareService).GUID, compare);
       // The client manager loads 051's module (through the played module manager), whose start runs the trial check: the test begins behind it.
       studio.GetType("TrialChecks", true).GetMethod("Check", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-      using (var form = (Devart.SytaTor.VersionControl.Controls.RevisionHistoryForm)ServiceManager.Container.GetChilden().First(c => c.IsRegistered<IRevisionHistoryForm>()).Resolve<IRevisionHistoryForm>())
+      IIocContainer module = ServiceManager.Container.GetChilden().First(c => c.IsRegistered<IRevisionHistoryForm>());
+      var repository = new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] };
+      using (var form = folders[3] == "dialog" ? (System.Windows.Forms.Form)module.Resolve<IRevisionHistoryForm>() : new System.Windows.Forms.Form())
       {
-        form.Initialize(new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] }, null);
+        object view;
+        if (form is Devart.SytaTor.VersionControl.Controls.RevisionHistoryForm dialog)
+        {
+          dialog.Initialize(repository, null);
+          view = Field(form, "historyView");
+        }
+        else
+        {
+          ServiceManager.AddService(typeof(IErrorListService).GUID, new Moq.Mock<IErrorListService>().Object); // the shell's error list, which the document reports to
+          var link = new Moq.Mock<Devart.SytaTor.SourceControl.IDatabaseToVersionControlLink>();
+          link.SetupGet(l => l.Provider).Returns(module.Id);
+          link.SetupGet(l => l.RepositoryInfo).Returns(repository);
+          var document = new Devart.SytaTor.SourceControl.HistoryDocument("history");
+          document.Initialize(link.Object, null);
+          view = Field(Field(document, "control"), "history");
+          form.Controls.Add((System.Windows.Forms.Control)Field(document, "control"));
+        }
         form.Show();
-        object view = Field(form, "historyView");
         var revisions = (DevExpress.XtraGrid.Views.Grid.GridView)Field(view, "gvRevisions");
         Pump(() => revisions.DataRowCount == 2);
         revisions.ClearSelection();
@@ -304,8 +323,12 @@ namespace Tests
       }
     }
 
-    private static object Field(object target, string name) =>
-      target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    private static object Field(object target, string name)
+    {
+      for (Type type = target.GetType(); ; type = type.BaseType)
+        if (type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic) is FieldInfo field)
+          return field.GetValue(target);
+    }
 
     private static void Pump(Func<bool> done)
     {
@@ -321,7 +344,7 @@ namespace Tests
     private static void Invoke(object target, string method, params object[] arguments) =>
       target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).Invoke(target, arguments);
 
-    // The shell as far as the service asks it: its config folder (other members answer null).
+    // The shell as far as the service asks it: its config folder (other members answer null or zero).
     private class ConfigFolderShell : RealProxy
     {
       private readonly string folder;
@@ -329,7 +352,8 @@ namespace Tests
       public override IMessage Invoke(IMessage msg)
       {
         var call = (IMethodCallMessage)msg;
-        return new ReturnMessage(call.MethodName == "get_ConfigFolder" ? folder : null, null, 0, call.LogicalCallContext, call);
+        Type type = ((MethodInfo)call.MethodBase).ReturnType;
+        return new ReturnMessage(call.MethodName == "get_ConfigFolder" ? folder : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null, null, 0, call.LogicalCallContext, call);
       }
     }
 

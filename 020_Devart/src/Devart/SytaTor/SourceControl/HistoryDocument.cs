@@ -261,7 +261,7 @@ namespace Devart.SytaTor.SourceControl
                 // empty list.
                 if (dbObjects == null || dbObjects.Count() == 0 || dbObjects.FirstOrDefault(dbObject => dbObject.ObjectType == "Database") != null)
                 {
-                    base.Initialize(this.container, this.repositoryInfo, new string[1]);
+                    base.Initialize(this.container, this.repositoryInfo); // 052's view asks for the whole repository with no files (053's took one empty path)
                     return;
                 }
 
