@@ -71,11 +71,11 @@ namespace ComplexIdentifiers
                     return false;
                 }
 
-                this.Tokens.Clear();
+                this.ClearTokens();
             }
 
             // fix for: "INSERT TOP 1 INTO suppr|" and "SELECT * FROM ([type_name|"
-            if (position == RelativePosition.AfterFound || position == RelativePosition.BeforeFound)
+            if (position == RelativePosition.OnTokenStart || position == RelativePosition.BeforeToken)
             {
                 // A position at or next to the found token pins the current reading, so any later
                 // reset stops the scan.
@@ -97,7 +97,7 @@ namespace ComplexIdentifiers
         protected override bool UpdateFilter(bool tokenFound, RelativePosition position)
         {
             // AfterFound counts as an update even when the base class reports none.
-            bool filterUpdated = base.UpdateFilter(tokenFound, position) || position == RelativePosition.AfterFound;
+            bool filterUpdated = base.UpdateFilter(tokenFound, position) || position == RelativePosition.OnTokenStart;
 
             if (filterUpdated)
             {
@@ -117,7 +117,7 @@ namespace ComplexIdentifiers
         protected override bool CanAddToken(IToken token, RelativePosition position)
         {
             // Bug 1933. Identifier starts with numbers are not supported.
-            return !this.IsNumber(token) && base.CanAddToken(token, position);
+            return !Devart.SytaTor.LanguageService.TokenInfo.IsNumber(token.Type) && base.CanAddToken(token, position);
         }
     }
 }

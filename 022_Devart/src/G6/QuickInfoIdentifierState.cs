@@ -42,9 +42,9 @@ namespace G6
 				{
 					return false;
 				}
-				base.Tokens.Clear();
+				base.ClearTokens();
 			}
-			if (position == RelativePosition.Before || position == RelativePosition.Previous)
+			if (position == RelativePosition.BeforeToken || position == RelativePosition.OnTokenStart)
 			{
 				this.caretReached = true;
 			}
@@ -56,7 +56,7 @@ namespace G6
 		{
 			// The non-short-circuit & evaluates base.UpdateFilter for its side effects even when
 			// added is false.
-			if ((base.UpdateFilter(added, position) || position == RelativePosition.Previous) & added)
+			if ((base.UpdateFilter(added, position) || position == RelativePosition.OnTokenStart) & added)
 			{
 				this.filterIndex = base.Tokens.Count - 1;
 				this.caretReached = true;
@@ -68,7 +68,7 @@ namespace G6
 		{
 			// Number tokens are refused, but an asterisk is always accepted so "schema.*" can be
 			// handled later.
-			return !base.IsNumber(token) && base.CanAddToken(token, position) || this.syntaxSchema.IsAsterisk(token);
+			return !TokenInfo.IsNumber(token.Type) && base.CanAddToken(token, position) || this.syntaxSchema.IsAsterisk(token);
 		}
 
 		private bool caretReached;

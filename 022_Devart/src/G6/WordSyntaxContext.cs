@@ -9,10 +9,10 @@ namespace G6
 	/// </summary>
 	internal class WordSyntaxContext : SyntaxContext
 	{
-		public WordSyntaxContext(string word, Point start, Point end) : base(new List<string>
+		public WordSyntaxContext(string word, Point start, Point end) : base(end, new List<string>
 		{
 			word
-		}, end)
+		})
 		{
 			base.Start = start;
 		}

@@ -146,7 +146,7 @@ namespace Devart.SytaTor.ZalbeLia
 			// Signifier characters are skipped when formatting on a delimiter is on.
 			if (!options.GetValue<bool>("AutoFormatSingleWord") ||
 				(options.GetValue<bool>("FormatOnDelimiter") &&
-				(m_wordSyntaxSchema.GetIsSignifier(ch, 16) || m_wordSyntaxSchema.GetIsSignifier(ch, 21))))
+				(m_wordSyntaxSchema.GetIsSignifier(ch.ToString(), 16) || m_wordSyntaxSchema.GetIsSignifier(ch.ToString(), 21))))
 				return false;
 
 			var position = host.CaretPosition;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
@@ -113,7 +114,7 @@ namespace Devart.SytaTor.ZalbeLia
     /// The text after the dot becomes the single search criterion, and Start is set to contextStart
     /// rather than the end point.
     /// </summary>
-    public DotContext(string dotText, Point contextStart, Point end) : base(new List<string> { dotText }, end)
+    public DotContext(string dotText, Point contextStart, Point end) : base(end, new List<string> { dotText })
     {
       Start = contextStart;
     }
@@ -135,11 +136,11 @@ namespace Devart.SytaTor.ZalbeLia
       /// </summary>
       public bool Update(IToken value, RelativePosition position, Point point)
       {
-        if (position == RelativePosition.Inside && TypeAllowed(value.TokenInfo))
+        if (position == RelativePosition.OnToken && TypeAllowed(value.TokenInfo))
         {
           token = value;
         }
-        return position == RelativePosition.After;
+        return position == RelativePosition.AfterToken;
       }
 
       public void UpdateOnWhitespace(IToken value, RelativePosition position) { }
@@ -216,14 +217,14 @@ namespace Devart.SytaTor.ZalbeLia
             return false;
           }
         }
-        else if (position == RelativePosition.Leading)
+        else if (position == RelativePosition.BeforeToken)
           return false;
         return true;
       }
 
       private bool ReadyToSearch(RelativePosition position)
       {
-        return position == RelativePosition.Start || position == RelativePosition.Inside || position == RelativePosition.End;
+        return position == RelativePosition.OnTokenStart || position == RelativePosition.OnToken || position == RelativePosition.OnTokenEnd;
       }
 
       private bool IsAllowed(int type, out bool isQuoted)
@@ -335,9 +336,9 @@ namespace Devart.SytaTor.ZalbeLia
       {
         if (dotFound)
               return false;
-            Tokens.Clear();
+            ClearTokens();
       }
-      if(position == RelativePosition.Leading || position == RelativePosition.Start)
+      if(position == RelativePosition.BeforeToken || position == RelativePosition.OnTokenStart)
       {
         dotFound = true;
       }
@@ -353,7 +354,7 @@ namespace Devart.SytaTor.ZalbeLia
     {
       // On a finished filter update, or at the Start position when done, periodIndex points at the
       // last collected token.
-      if ((base.UpdateFilter(done, position) || position == RelativePosition.Start) && done)
+      if ((base.UpdateFilter(done, position) || position == RelativePosition.OnTokenStart) && done)
             {
                 periodIndex = Tokens.Count - 1;
                 dotFound = true;
@@ -364,7 +365,7 @@ namespace Devart.SytaTor.ZalbeLia
     protected override bool CanAddToken(IToken token, RelativePosition position)
         {
     // Numbers are rejected, but an asterisk is always accepted even when the base would refuse it.
-    return (!IsNumber(token) && base.CanAddToken(token, position)) || syntaxSchema.IsAsterisk(token);
+    return (!TokenInfo.IsNumber(token.Type) && base.CanAddToken(token, position)) || syntaxSchema.IsAsterisk(token);
       }
     }
 
@@ -380,7 +381,7 @@ namespace Devart.SytaTor.ZalbeLia
           // Without a dot there is nothing to describe, so the context keeps its defaults.
           if(!detectorState.IsFilterExists)
             return;
-          IList<IToken> tokens = detectorState.Tokens;
+          IList<IToken> tokens = detectorState.Tokens.Select(t => t.Item1).ToList();
           IToken periodToken = tokens[detectorState.GetPeriodIndex()];
           IToken lastToken = tokens[tokens.Count - 1];
           Type = QuickInfoPromptType.Schema;
@@ -405,7 +406,7 @@ namespace Devart.SytaTor.ZalbeLia
             {
               text = text.Substring(0, text.Length - 1);
             }
-            SearchCriteria.Add(text);
+            SearchCriteria.Add(new CriteriaInfo(text));
           }
         }
 
@@ -426,7 +427,7 @@ namespace Devart.SytaTor.ZalbeLia
 
         private void Prepare(ComplexIdentifierStateBase detectorState, SqlSyntaxSchema syntaxSchema, ISchemaObjectNameConverter nameConverter)
         {
-          IList<IToken> tokens = detectorState.Tokens;
+          IList<IToken> tokens = detectorState.Tokens.Select(t => t.Item1).ToList();
           // Only a dotted name ending in an asterisk sets AllowedType to 1; the parts before the
           // asterisk become criteria and Start moves to the first token.
           if (detectorState.IsFilterExists && syntaxSchema.IsAsterisk(tokens[tokens.Count - 1]))
@@ -434,7 +435,7 @@ namespace Devart.SytaTor.ZalbeLia
             AllowedType = 1;
                     for(int i = 0 ; i < (tokens.Count - 1); i++)
                     {
-                        SearchCriteria.Add(nameConverter.ClearQuotes(tokens[i].Text));
+                        SearchCriteria.Add(new CriteriaInfo(nameConverter.ClearQuotes(tokens[i].Text)));
                     }
                     Start = tokens[0].Start;
                 }

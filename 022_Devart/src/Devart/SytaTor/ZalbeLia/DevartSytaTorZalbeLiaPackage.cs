@@ -6,6 +6,7 @@ using System.Text;
 using Devart.Shell;
 using Devart.Shell.Utils;
 using ServiceManager = Devart.Shell.ServiceManager;
+using CommonHelpKeywords = Devart.Shell.Common.CommonHelpKeywords;
 
 using Devart.SytaTor.DeclarationRepository;
 using Wintellect.PowerCollections;

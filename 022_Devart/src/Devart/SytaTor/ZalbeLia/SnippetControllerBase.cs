@@ -379,8 +379,8 @@ namespace Devart.SytaTor.ZalbeLia
 			{
 				return;
 			}
-			bool flag = e.Value.Name == "NavigableSnippetMarker";
-			bool flag2 = e.Value.Name == "DependentSnippetMarker";
+			bool flag = e.Value.Group == "NavigableSnippetMarker";
+			bool flag2 = e.Value.Group == "DependentSnippetMarker";
 			if (!(flag || flag2))
 			{
 				return;
@@ -432,7 +432,7 @@ namespace Devart.SytaTor.ZalbeLia
 					EditedMarker = null;
 				}
 			}
-			catch (SourceChangedException)
+			catch (Devart.SytaTor.LanguageService.SourceChangedException)
 			{
 				EndEditingMode();
 			}
@@ -482,7 +482,7 @@ namespace Devart.SytaTor.ZalbeLia
 				// With no snippetData the version passed is -1.
 				host.MultiReplace(spans, snippetData?.GetActiveTextBufferVersion() ?? (-1));
 			}
-			catch (SourceChangedException)
+			catch (Devart.SytaTor.LanguageService.SourceChangedException)
 			{
 			}
 			finally
@@ -574,7 +574,7 @@ namespace Devart.SytaTor.ZalbeLia
 			if (editableMarker2 != null && needSelect)
 			{
 				host.CaretPosition = editableMarker2.Span.End;
-				host.Selection = editableMarker2.Span;
+				host.Selection = editableMarker2.Span.ToRect();
 			}
 		}
 

@@ -1127,7 +1127,7 @@ namespace Devart.SytaTor.ZalbeLia
                     // GetColumnRowBounds may advance the index past spanned columns; it is reset
                     // before the border is drawn and copied back to skip them.
                     args.ClipRectangle = GetColumnRowBounds(ref lastColumnIndex, rowIndex, BoundsKind.Content);
-                    args.IsMouseOver = _currentCellHitInfo != null && _currentCellHitInfo.InternalRowIndex == rowIndex &&
+                    args.IsMouseOver = _currentCellHitInfo != null && _currentCellHitInfo.RowIndex == rowIndex &&
                                        _currentCellHitInfo.ColumnIndex == columnIndex;
 
                     var control = _view.GetControl(row.Item, column);
@@ -1415,7 +1415,7 @@ namespace Devart.SytaTor.ZalbeLia
         {
             if (DoubleClickOnItem != null)
             {
-                var args = new TreeTableDoubleClickArgs(hitInfo.HitPoint, hitInfo.Row, hitInfo.Column, hitInfo.InternalRowIndex, hitInfo.ColumnIndex);
+                var args = new TreeTableDoubleClickArgs(hitInfo.Location, hitInfo.Row, hitInfo.Column, hitInfo.RowIndex, hitInfo.ColumnIndex);
                 DoubleClickOnItem(this, args);
             }
         }
@@ -1583,7 +1583,7 @@ namespace Devart.SytaTor.ZalbeLia
         private int GetColumnStaticSize(Graphics graphics, TreeCellArgs args)
         {
             var column = args.Column;
-            if (column.SizeType == ColumnSizeType.Absolute && column.Width.WidthType == WidthValueType.Absolute)
+            if (column.SizeType == ColumnSizeType.Absolute && column.Width.WidthType == WidthValueType.Pixel)
                 return column.Width.Value + column.LeftPadding + column.RightPadding;
 
             var control = _view.GetControl(args.Row.Item, args.Column);
@@ -2202,7 +2202,7 @@ namespace Devart.SytaTor.ZalbeLia
                 {
                     var row = hitInfo.Row;
                     var column = hitInfo.Column;
-                    int rowIndex = hitInfo.InternalRowIndex;
+                    int rowIndex = hitInfo.RowIndex;
 
                     var control = _view.GetControl(row.Item, column);
 
@@ -2244,7 +2244,7 @@ namespace Devart.SytaTor.ZalbeLia
             {
                 var row = hitInfo.Row;
                 var column = hitInfo.Column;
-                int rowIndex = hitInfo.InternalRowIndex;
+                int rowIndex = hitInfo.RowIndex;
 
                 var control = _view.GetControl(row.Item, column);
 
@@ -2276,12 +2276,12 @@ namespace Devart.SytaTor.ZalbeLia
                 TreeTableColumn resizingColumn = _currentResizeInfo.Column;
                 TreeTable resizingTable = GetTable(_currentResizeInfo.Row);
 
-                int xDispacement = e.X - _currentResizeInfo.HitPoint.X;
+                int xDispacement = e.X - _currentResizeInfo.Point.X;
 
                 TreeCellArgs args = new TreeCellArgs(this)
                                         {
                                             Column = _currentResizeInfo.Column,
-                                            InternalRowIndex = _currentResizeInfo.InternalRowIndex,
+                                            InternalRowIndex = _currentResizeInfo.RowIndex,
                                             Row = _currentResizeInfo.Row
                                         };
 
