@@ -29,7 +29,7 @@ namespace Devart.SytaTor.ZalbeLia
 		{
 			// The marker list is read again on every access, so the index can fall out of range
 			// when markers are removed. CurrentNavigableSnippetMarker then returns null.
-			get { return TextHighlighter.GetMarkers(nameof(NavigableSnippetMarker)) ?? new List<IHighlightTextMarker>(0); }
+			get { return TextHighlighter.GetMarkers("NavigableSnippetMarker") ?? new List<IHighlightTextMarker>(0); }
 		}
 		public ISnippetMarker CurrentNavigableSnippetMarker
 		{

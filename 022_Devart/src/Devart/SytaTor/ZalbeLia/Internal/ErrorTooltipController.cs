@@ -22,7 +22,7 @@ namespace Devart.SytaTor.ZalbeLia.Internal
     private TextSpan errorSpan;
 
     public ErrorTooltipController(IIocContainer container, IZalbeLiaErrorsHost errorsHost, IZalbeLiaEnvironmentDescriptor environment, IHostManager hostManager, LayoutManager layoutManager)
-      : base(container, errorsHost, environment, hostManager, layoutManager)
+      : base(container, (IZalbeLiaWindowHost)errorsHost, environment, hostManager, layoutManager)
     {
       this.errorWindow = new ErrorInfoWindow(container, errorsHost)
       {
