@@ -287,7 +287,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
         IExtendedScope extendedScope = scope as IExtendedScope;
         if (extendedScope == null)
         {
-            return CollectionUtils.GetEmptyEnumerable<IDeclaration>();
+            return System.Linq.Enumerable.Empty<IDeclaration>();
         }
         return extendedScope.GetLinkedDeclarations();
     }
@@ -359,14 +359,14 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
                 // zero.
                 if (hasReferences)
                 {
-                    string text = ((BaseReferenceDeclaration)referenceDeclaration).ReferenceText;
+                    string text = ((IDeclarationReference)referenceDeclaration).ReferenceText;
                     if (!string.IsNullOrEmpty(text))
                     {
                         if (!referenceCounts.TryGetValue(text, out var remaining))
                         {
                             if (CheckReferencedDeclaration(referenceDeclaration, loader))
                             {
-                                result.Add(((BaseReferenceDeclaration)referenceDeclaration).ReferencedDeclaration);
+                                result.Add(((IDeclarationReference)referenceDeclaration).ReferencedDeclaration);
                             }
                         }
                         else if ((remaining = --remaining) <= 0)
@@ -381,7 +381,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
                 }
                 else if (CheckReferencedDeclaration(referenceDeclaration, loader))
                 {
-                    result.Add(((BaseReferenceDeclaration)referenceDeclaration).ReferencedDeclaration);
+                    result.Add(((IDeclarationReference)referenceDeclaration).ReferencedDeclaration);
                 }
             }
         }
@@ -395,9 +395,9 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
 
     protected virtual bool CheckReferencedDeclaration(ReferenceDeclaration referencedDeclaration, IIncompletesStorage loader)
     {
-        if (Resolver.Resolve((IDeclaration)referencedDeclaration, Parameters.DefaultOwners, false, loader) && ((BaseReferenceDeclaration)referencedDeclaration).ReferencedDeclaration != null)
+        if (Resolver.Resolve((IDeclaration)referencedDeclaration, Parameters.DefaultOwners, false, loader) && ((IDeclarationReference)referencedDeclaration).ReferencedDeclaration != null)
         {
-            return ResolveDeclaration(((BaseReferenceDeclaration)referencedDeclaration).ReferencedDeclaration, loader);
+            return ResolveDeclaration(((IDeclarationReference)referencedDeclaration).ReferencedDeclaration, loader);
         }
         return false;
     }
@@ -478,7 +478,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
         /// <summary>
         /// An empty span at the cursor position, used only as a binary search probe.
         /// </summary>
-        public PositionScope(Point position) : base(default(ScriptScopeType), new ScriptLocation(string.Empty, new Devart.Shell.TextSpan(position, position), Guid.Empty))
+        public PositionScope(Point position) : base(default(ScriptScopeType), new Devart.SytaTor.ScriptSupport.ScriptLocation(string.Empty, new Devart.Shell.TextSpan(position, position), Guid.Empty))
         {
         }
     }
