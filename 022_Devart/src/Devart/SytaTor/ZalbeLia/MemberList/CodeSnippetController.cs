@@ -9,6 +9,7 @@ using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.SytaTor.ZalbeLia.MemberList;
 using Devart.Shell;
 using Devart.Shell.LanguageService;
+using TokenInfo = Devart.SytaTor.LanguageService.TokenInfo;
 
 namespace Devart.SytaTor.ZalbeLia.MemberList
 {
