@@ -88,7 +88,7 @@ namespace ColumnCompletion
 			// Returns null when there are neither outer owners nor levels.
 			if (this.localOwners != null || this.Levels.Count > 0)
 			{
-				localOwners = new LocalOwners(this.localOwners);
+				localOwners = (LocalOwners)this.localOwners.Clone();
 				for (int i = 0; i < this.Levels.Count; i++)
 				{
 					// Levels are registered as local owners so columns can be qualified by their
