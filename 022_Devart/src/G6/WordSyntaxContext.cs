@@ -9,10 +9,10 @@ namespace G6
 	/// </summary>
 	internal class WordSyntaxContext : SyntaxContext
 	{
-		public WordSyntaxContext(string word, Point start, Point end) : base(new List<CriteriaInfo>
+		public WordSyntaxContext(string word, Point start, Point end) : base(end, new List<string>
 		{
-			new CriteriaInfo(word)
-		}, end)
+			word
+		})
 		{
 			base.Start = start;
 		}
