@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using Devart.Diagram;
+using Devart.SytaTor.Diagram.Shapes;
 
 namespace Devart.SytaTor.Diagramming
 {

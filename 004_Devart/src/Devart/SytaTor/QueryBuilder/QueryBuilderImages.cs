@@ -1,6 +1,7 @@
 using System.Drawing;
 using Devart.SytaTor.Diagramming;
 using Devart.Shell;
+using Devart.SytaTor.Diagram.Shapes;
 
 namespace Devart.SytaTor.QueryBuilder
 {
