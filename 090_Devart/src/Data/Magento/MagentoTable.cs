@@ -25,6 +25,19 @@ namespace Devart.Data.Magento {
       UniqueColumns = null;
     }
 
+    // The schema's names for EntityDefinition's flags, in the order both declare them (the
+    // constructors' defaults agree): Insertable, Updatable, Deletable, Searchable and Sortable are
+    // IsSelectable, IsUpdatable, IsInsertable, IsDeletable and IsSortable.
+    internal bool Insertable { get { return IsSelectable; } set { IsSelectable = value; } }
+
+    internal bool Updatable { get { return IsUpdatable; } set { IsUpdatable = value; } }
+
+    internal bool Deletable { get { return IsInsertable; } set { IsInsertable = value; } }
+
+    internal bool Searchable { get { return IsDeletable; } set { IsDeletable = value; } }
+
+    internal bool Sortable { get { return IsSortable; } set { IsSortable = value; } }
+
     internal string Catalog
     {
       get

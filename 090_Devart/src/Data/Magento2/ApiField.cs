@@ -1,5 +1,6 @@
 namespace Devart.Data.Magento2
 {
+    using System.Data;
     using System.IO;
 
     /// <summary>
@@ -17,6 +18,64 @@ namespace Devart.Data.Magento2
             AccessKeyField = false;
             ExtendedInfoField = false;
         }
+
+        // The schema's names for ColumnDefinition's flags, each the one ColumnMetadata reads
+        // (ColumnDefinition.Metadata.cs). ReadOnlyColumn and WriteOnlyColumn take the table's
+        // Updatable and Deletable (ISchemaProvider's Createable and Updateable), as AddField's p
+        // and q do; SqlSelectRewriter's filter check (bpw) reads IdentityColumn and its sort
+        // check (bpv) UseDatabaseSchema; FillDdl is set where a default exists.
+        public bool Required { get => IsAutoIncrement; set => IsAutoIncrement = value; }
+
+        public bool ReadOnly { get => IsReadOnly; set => IsReadOnly = value; }
+
+        public bool Nullable { get => IsIndexed; set => IsIndexed = value; }
+
+        public bool IsKey { get => IsPrimaryKey; set => IsPrimaryKey = value; }
+
+        public bool FillDdl { get => IsForeignKey; set => IsForeignKey = value; }
+
+        public bool UseDatabaseSchema { get => IsNullable; set => IsNullable = value; }
+
+        public bool IdentityColumn { get => IsSearchable; set => IsSearchable = value; }
+
+        public bool ReadOnlyColumn { get => IsFilterable; set => IsFilterable = value; }
+
+        public bool WriteOnlyColumn { get => IsUpdatable; set => IsUpdatable = value; }
+
+        // Set with the enum values (Columns), as Bigcommerce's metadata sets IsIdentity.
+        public bool CreateMetaValues { get => IsIdentity; set => IsIdentity = value; }
+
+        public bool AllowMultiValuedEnum { get => IsExported; set => IsExported = value; }
+
+        public string Caption => Name;
+
+        public int MagentoType { get => Ordinal; set => Ordinal = value; }
+
+        public DbType DataType { get => DbType; set => DbType = value; }
+
+        internal bool IsKeyPart() => IsKey;
+
+        internal bool bpv() => UseDatabaseSchema;
+
+        internal bool bpw() => IdentityColumn;
+
+        internal bool HasDefaultValue() => FillDdl;
+
+        internal string GetDefaultValue() => DefaultValue;
+
+        internal string GetPropertyName() => Name;
+
+        internal string GetParameterName() => Name;
+
+        internal string bpm() => Name;
+
+        internal DbType GetParameterType() => DbType;
+
+        internal DbType bqa() => DbType;
+
+        internal int GetNativeType() => Ordinal;
+
+        internal ISchemaProvider bqe() => Table;
 
         public string ApiName { get; set; }
 

@@ -85,6 +85,28 @@ namespace Devart.Data.Magento2
 
         internal ApiField GetField2(string _Name) => (ApiField)this.AddField(_Name);
 
+        // EntityDefinition's flags under the schema's names, in the order both declare them:
+        // Insertable, Updatable, Deletable and Searchable are IsSelectable, IsUpdatable,
+        // IsInsertable and IsDeletable (a read-only link clears the last three, as Bigcommerce's
+        // read-only tables do).
+        internal bool Insertable() => this.IsSelectable;
+
+        internal void Insertable(bool value) => this.IsSelectable = value;
+
+        internal bool Updatable() => this.IsUpdatable;
+
+        internal void Updatable(bool value) => this.IsUpdatable = value;
+
+        internal bool Deletable() => this.IsInsertable;
+
+        internal void Deletable(bool value) => this.IsInsertable = value;
+
+        internal bool Searchable() => this.IsDeletable;
+
+        internal void Searchable(bool value) => this.IsDeletable = value;
+
+        internal IColumnCollection Context() => this.Database;
+
         protected override ColumnDefinition CreateField() => new ApiField();
 
         /// <summary>

@@ -376,16 +376,16 @@ namespace Devart.Data.Magento2
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.Integer, -1, true);
 			column.IdentityColumn = true;
 
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			fk = tables.AddIndex("Categories");
-			fk.AddColumn(column);
-			fk.Table = "Categories";
-			fk.AddRelevantColumn("ParentId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Categories";
+			fk.ReferencedColumn = "ParentId";
 			fk = tables.AddIndex("CategoryProducts");
-			fk.AddColumn(column);
-			fk.Table = "CategoryProducts";
-			fk.AddRelevantColumn("CategoryId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CategoryProducts";
+			fk.ReferencedColumn = "CategoryId";
 
 			// Name is required on insert and, with RequiredForUpdate, must also be present on
 			// update.
@@ -406,10 +406,10 @@ namespace Devart.Data.Magento2
 			column.DefaultValue = "1";
 			column.FillDdl = true;
 
-			fk = tables.AddConstraint("Categories");
-			fk.AddColumn(column);
-			fk.Table = "Categories";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Categories");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Categories";
+			fk.ReferencedColumn = "Id";
 			
 			column = RegisterExtendedColumn(tables, "Include in Navigation Menu", "include_in_menu", MagentoNativeType.Boolean, 100, false);
 			column = RegisterExtendedColumn(tables, "Available Product Listing Sort By", "available_sort_by", MagentoNativeType.JsonArray, 100, false);
@@ -440,35 +440,35 @@ namespace Devart.Data.Magento2
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = false;
 
-			DbIndex fk;
+			ForeignKeyInfo fk;
 			fk = tables.AddIndex("InventoryStockItems_Id");
-			fk.AddColumn(column);
-			fk.Table = "InventoryStockItems";
-			fk.AddRelevantColumn("ProductId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "InventoryStockItems";
+			fk.ReferencedColumn = "ProductId";
 			fk = tables.AddIndex("ConfigurableProducts_Id");
-			fk.AddColumn(column);
-			fk.Table = "ConfigurableProducts";
-			fk.AddRelevantColumn("Id");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ConfigurableProducts";
+			fk.ReferencedColumn = "Id";
 			fk = tables.AddIndex("ConfigurableProductOptions_ProductId");
-			fk.AddColumn(column);
-			fk.Table = "ConfigurableProductOptions";
-			fk.AddRelevantColumn("ProductId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ConfigurableProductOptions";
+			fk.ReferencedColumn = "ProductId";
 			fk = tables.AddIndex("SalesOrderItems_Id");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderItems";
-			fk.AddRelevantColumn("ProductId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderItems";
+			fk.ReferencedColumn = "ProductId";
 			fk = tables.AddIndex("SalesOrderInvoiceItems_Id");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderInvoiceItems";
-			fk.AddRelevantColumn("ProductId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderInvoiceItems";
+			fk.ReferencedColumn = "ProductId";
 			fk = tables.AddIndex("SalesOrderCreditMemoItems_Id");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderCreditMemoItems";
-			fk.AddRelevantColumn("ProductId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderCreditMemoItems";
+			fk.ReferencedColumn = "ProductId";
 			fk = tables.AddIndex("SalesOrderShipmentItems_Id");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipmentItems";
-			fk.AddRelevantColumn("ProductId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipmentItems";
+			fk.ReferencedColumn = "ProductId";
 
 			// Sku is unique, non-nullable and the access key. Every Sku-based relation below
 			// (stock, media, category links, downloadable items, order document items,
@@ -481,53 +481,53 @@ namespace Devart.Data.Magento2
 
 			column.AccessKeyField = true;
 			fk = tables.AddIndex("InventoryStockItems_Sky");
-			fk.AddColumn(column);
-			fk.Table = "InventoryStockItems";
-			fk.AddRelevantColumn("ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "InventoryStockItems";
+			fk.ReferencedColumn = "ProductSku";
 			fk = tables.AddIndex("ProductMedias");
-			fk.AddColumn(column);
-			fk.Table = "ProductMedias";
-			fk.AddRelevantColumn("ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ProductMedias";
+			fk.ReferencedColumn = "ProductSku";
 			fk = tables.AddIndex("CategoryProducts");
-			fk.AddColumn(column);
-			fk.Table = "CategoryProducts";
-			fk.AddRelevantColumn("ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CategoryProducts";
+			fk.ReferencedColumn = "ProductSku";
 			fk = tables.AddIndex("ProductDownloadableLinks");
-			fk.AddColumn(column);
-			fk.Table = "ProductDownloadableLinks";
-			fk.AddRelevantColumn("ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ProductDownloadableLinks";
+			fk.ReferencedColumn = "ProductSku";
 			fk = tables.AddIndex("ProductDownloadableLinkSamples");
-			fk.AddColumn(column);
-			fk.Table = "ProductDownloadableLinkSamples";
-			fk.AddRelevantColumn("ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ProductDownloadableLinkSamples";
+			fk.ReferencedColumn = "ProductSku";
 			fk = tables.AddIndex("SalesOrderItems_Sky");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderItems";
-			fk.AddRelevantColumn("ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderItems";
+			fk.ReferencedColumn = "ProductSku";
 			fk = tables.AddIndex("SalesOrderInvoiceItems_Sky");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderInvoiceItems";
-			fk.AddRelevantColumn("ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderInvoiceItems";
+			fk.ReferencedColumn = "ProductSku";
 			fk = tables.AddIndex("SalesOrderCreditMemoItems_Sky");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderCreditMemoItems";
-			fk.AddRelevantColumn("ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderCreditMemoItems";
+			fk.ReferencedColumn = "ProductSku";
 			fk = tables.AddIndex("SalesOrderShipmentItems_Sky");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipmentItems";
-			fk.AddRelevantColumn("ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipmentItems";
+			fk.ReferencedColumn = "ProductSku";
 			fk = tables.AddIndex("ConfigurableProductLinks_ChildSku");
-			fk.AddColumn(column);
-			fk.Table = "ConfigurableProductLinks";
-			fk.AddRelevantColumn("ChildSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ConfigurableProductLinks";
+			fk.ReferencedColumn = "ChildSku";
 
 			column = RegisterRequiredColumn(tables, "Name", "name", MagentoNativeType.String, 100);
 			// AttributeSetId is required and constrained to ProductAttributeSets.Id.
 			column = RegisterRequiredColumn(tables, "AttributeSetId", "attribute_set_id", MagentoNativeType.Integer, 100);
-			fk = tables.AddConstraint("ProductAttributeSets");
-			fk.AddColumn(column);
-			fk.Table = "ProductAttributeSets";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("ProductAttributeSets");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ProductAttributeSets";
+			fk.ReferencedColumn = "Id";
 			column = RegisterRequiredColumn(tables, "Price", "price", MagentoNativeType.Decimal, 100);
 			// Enum values are stored as the API codes ("1", "2"); the labels are only for display.
 			// Enabled is the default.
@@ -770,19 +770,19 @@ namespace Devart.Data.Magento2
 			column = RegisterExtendedColumn(tables, "StockId", "stock_id", "extension_attributes.stock_item", MagentoNativeType.Integer, false, 100, false);
 			column = RegisterColumn(tables, "ProductId", "id", MagentoNativeType.Integer, 100, false);
 			column.AccessKeyField = false;
-			DbIndex fk;
-			fk = tables.AddConstraint("Products_Id");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Id");
+			ForeignKeyInfo fk;
+			fk = tables.AddUniqueKey("Products_Id");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Id";
 			// ProductSku is the access key for this table, matching Products, where Sku rather
 			// than Id is access-keyed.
 			column = RegisterColumn(tables, "ProductSku", "sku", MagentoNativeType.String, 100, false);
 			column.AccessKeyField = true;
-			fk = tables.AddConstraint("Products_SKU");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Sku");
+			fk = tables.AddUniqueKey("Products_SKU");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Sku";
 			column = RegisterExtendedColumn(tables, "Quantity", "qty", "extension_attributes.stock_item", MagentoNativeType.Decimal, false, 100, false);
 			column = RegisterExtendedColumn(tables, "InStock", "is_in_stock", "extension_attributes.stock_item", MagentoNativeType.Boolean, false, 100, false);
 			column = RegisterExtendedColumn(tables, "QuantityUsesDecimals", "is_qty_decimal", "extension_attributes.stock_item", MagentoNativeType.Boolean, false, 100, false);
@@ -823,19 +823,19 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterProductAttributeSetsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "attribute_set_id", MagentoNativeType.Integer, -1, true);
 			column.IdentityColumn = false;
 			column.AccessKeyField = false;
 			fk = tables.AddIndex("Products");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("AttributeSetId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "AttributeSetId";
 			fk = tables.AddIndex("ProductAttributeSetAttributes");
-			fk.AddColumn(column);
-			fk.Table = "ProductAttributeSetAttributes";
-			fk.AddRelevantColumn("AttributeSetId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ProductAttributeSetAttributes";
+			fk.ReferencedColumn = "AttributeSetId";
 			column = RegisterColumn(tables, "Name", "attribute_set_name", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "SortOrder", "sort_order", MagentoNativeType.Integer, 100);
 			column = RegisterColumn(tables, "EntityTypeId", "entity_type_id", MagentoNativeType.Integer, 100);
@@ -850,16 +850,16 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterProductAttributesColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			// Id is required for updates, but AttributeCode, not Id, is the access key.
 			ApiField column = RegisterColumn(tables, "Id", "attribute_id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = false;
 			column.RequiredForUpdate = true;
 			fk = tables.AddIndex("ConfigurableProductOptions_AttributeId");
-			fk.AddColumn(column);
-			fk.Table = "ConfigurableProductOptions";
-			fk.AddRelevantColumn("AttributeId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ConfigurableProductOptions";
+			fk.ReferencedColumn = "AttributeId";
 			column = RegisterRequiredColumn(tables, "DefaultLabel", "default_frontend_label", MagentoNativeType.String, 100);
 			column.Nullable = true;
 			column.IdentityColumn = false;
@@ -929,17 +929,17 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterProductAttributeSetAttributesColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "attribute_id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = false;
 			column = RegisterColumn(tables, "AttributeSetId", "attribute_set_id", MagentoNativeType.Integer, -1, true);
 			column.IdentityColumn = true;
 			column.AccessKeyField = false;
-			fk = tables.AddConstraint("ProductAttributeSets");
-			fk.AddColumn(column);
-			fk.Table = "ProductAttributeSets";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("ProductAttributeSets");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ProductAttributeSets";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "DefaultLabel", "default_frontend_label", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "Type", "frontend_input", MagentoNativeType.Enum, 20);
 			column.CreateMetaValues = true;
@@ -978,16 +978,16 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterProductAttributeSetGroupsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 						
 			ApiField column = RegisterColumn(tables, "Id", "attribute_group_id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = false;
 			column = RegisterColumn(tables, "Name", "attribute_group_name", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "AttributeSetId", "attribute_set_id", MagentoNativeType.Integer, 100);
-			fk = tables.AddConstraint("ProductAttributeSets");
-			fk.AddColumn(column);
-			fk.Table = "ProductAttributeSets";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("ProductAttributeSets");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ProductAttributeSets";
+			fk.ReferencedColumn = "Id";
 		}
 		#endregion
 		#region Product Medias
@@ -998,7 +998,7 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterProductMediasColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = true;
@@ -1009,10 +1009,10 @@ namespace Devart.Data.Magento2
 			column.Required = true;
 			column.WriteOnlyColumn = false;
 			column.IdentityColumn = true;
-			fk = tables.AddConstraint("Products");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Sku");
+			fk = tables.AddUniqueKey("Products");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Sku";
 			column = RegisterColumn(tables, "MediaType", "media_type", MagentoNativeType.String, 100);
 			column.DefaultValue = "image";
 			column.FillDdl = true;
@@ -1058,11 +1058,11 @@ namespace Devart.Data.Magento2
 			column.Required = true;
 			column.AccessKeyField = true;
 
-			DbIndex fk;
-			fk = tables.AddConstraint("Products");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Sku");
+			ForeignKeyInfo fk;
+			fk = tables.AddUniqueKey("Products");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Sku";
 			// The read name "id" is the category id of the link row, sent back as category_id.
 			column = RegisterColumn(tables, "CategoryId", "id", MagentoNativeType.Integer, -1, true);
 			column.DMLBodyName = "category_id";
@@ -1070,10 +1070,10 @@ namespace Devart.Data.Magento2
 			column.Required = true;
 			column.IdentityColumn = true;
 			column.AccessKeyField = false;
-			fk = tables.AddConstraint("Categories");
-			fk.AddColumn(column);
-			fk.Table = "Categories";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Categories");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Categories";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Position", "position", MagentoNativeType.Integer, 100);
 		}
 		#endregion
@@ -1091,11 +1091,11 @@ namespace Devart.Data.Magento2
 			column = RegisterRequiredColumn(tables, "ProductSku", "sku", MagentoNativeType.String, 100);
 			column.WriteOnlyColumn = false;
 			column.IdentityColumn = true;
-			DbIndex fk;
-			fk = tables.AddConstraint("Products");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Sku");
+			ForeignKeyInfo fk;
+			fk = tables.AddUniqueKey("Products");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Sku";
 			column = RegisterRequiredColumn(tables, "Title", "title", MagentoNativeType.String, 100);
 			column.RequiredForUpdate = true;
 			column = RegisterColumn(tables, "Shareable", "is_shareable", MagentoNativeType.Boolean, 100);
@@ -1146,11 +1146,11 @@ namespace Devart.Data.Magento2
 			column = RegisterRequiredColumn(tables, "ProductSku", "sku", MagentoNativeType.String, 100);
 			column.WriteOnlyColumn = false;
 			column.IdentityColumn = true;
-			DbIndex fk;
-			fk = tables.AddConstraint("Products");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Sku");
+			ForeignKeyInfo fk;
+			fk = tables.AddUniqueKey("Products");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Sku";
 			column = RegisterRequiredColumn(tables, "Title", "title", MagentoNativeType.String, 100);
 			column.RequiredForUpdate = true;
 			column = RegisterColumn(tables, "SortOrder", "sort_order", MagentoNativeType.Integer, 100);
@@ -1180,11 +1180,11 @@ namespace Devart.Data.Magento2
 			// lines reset that flag on non-key columns.
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = false;
-			DbIndex fk;
-			fk = tables.AddConstraint("Products_Id");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Id");
+			ForeignKeyInfo fk;
+			fk = tables.AddUniqueKey("Products_Id");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Id";
 
 			column = RegisterColumn(tables, "Sku", "sku", MagentoNativeType.String, 100);
 			column.Nullable = false;
@@ -1192,13 +1192,13 @@ namespace Devart.Data.Magento2
 			column.AccessKeyField = true;
 			column.IdentityColumn = false;
 			fk = tables.AddIndex("ConfigurableProductLinks_ParentSku");
-			fk.AddColumn(column);
-			fk.Table = "ConfigurableProductLinks";
-			fk.AddRelevantColumn("ParentSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ConfigurableProductLinks";
+			fk.ReferencedColumn = "ParentSku";
 			fk = tables.AddIndex("ConfigurableProductOptions_ProductSku");
-			fk.AddColumn(column);
-			fk.Table = "ConfigurableProductOptions";
-			fk.AddRelevantColumn("ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ConfigurableProductOptions";
+			fk.ReferencedColumn = "ProductSku";
 			column = RegisterColumn(tables, "Name", "name", MagentoNativeType.String, 100);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "Price", "price", MagentoNativeType.Decimal, 100);
@@ -1234,29 +1234,29 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterConfigurableProductOptionsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.Integer, -1, true);
 			column.IdentityColumn = true;
 			column = RegisterRequiredColumn(tables, "ProductSku", "sku", MagentoNativeType.String, 100);
 			column.IdentityColumn = true;
 			column.ReadOnlyGetColumn = true;
-			fk = tables.AddConstraint("ConfigurableProductOptions_ProductSku");
-			fk.AddColumn(column);
-			fk.Table = "ConfigurableProducts";
-			fk.AddRelevantColumn("Sku");
+			fk = tables.AddUniqueKey("ConfigurableProductOptions_ProductSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ConfigurableProducts";
+			fk.ReferencedColumn = "Sku";
 			column = RegisterNotWritableColumn(tables, "ProductId", "product_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("ConfigurableProductOptions_ProductId");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("ConfigurableProductOptions_ProductId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Id";
 			
 			// AttributeId is constrained to a table named "Attributes". That name must match a
 			// registered table for the relation to resolve.
 			column = RegisterRequiredColumn(tables, "AttributeId", "attribute_id", MagentoNativeType.Integer, 100);
-			fk = tables.AddConstraint("ConfigurableProductOptions_AttributeId");
-			fk.AddColumn(column);
-			fk.Table = "Attributes";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("ConfigurableProductOptions_AttributeId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Attributes";
+			fk.ReferencedColumn = "Id";
 			column = RegisterRequiredColumn(tables, "Label", "label", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "Position", "position", MagentoNativeType.Integer, 100);
 			// Values holds the option's value list as JSON and is required on insert, yet marked
@@ -1274,25 +1274,25 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterConfigurableProductLinksColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 			ApiField column = RegisterRequiredColumn(tables, "ParentSku", "sku", MagentoNativeType.String, 100);
 			column.IsKey = true;
 			column.WriteOnlyColumn = false;
 			column.IdentityColumn = true;
-			fk = tables.AddConstraint("ConfigurableProductLinks_ParentSku");
-			fk.AddColumn(column);
-			fk.Table = "ConfigurableProducts";
-			fk.AddRelevantColumn("Sku");
+			fk = tables.AddUniqueKey("ConfigurableProductLinks_ParentSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "ConfigurableProducts";
+			fk.ReferencedColumn = "Sku";
 			column = RegisterRequiredColumn(tables, "ChildSku", "sku", MagentoNativeType.String, 100);
 			column.DMLBodyName = "childSku";
 			column.IsKey = true;
 			column.WriteOnlyColumn = false;
 			column.IdentityColumn = false;
 			column.AccessKeyField = true;
-			fk = tables.AddConstraint("ConfigurableProductLinks_ChildSku");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Sku");
+			fk = tables.AddUniqueKey("ConfigurableProductLinks_ChildSku");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Sku";
 		}
 		#endregion
 		/// <summary>
@@ -1427,38 +1427,38 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterSalesOrdersColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			fk = tables.AddIndex("SalesOrderComments");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderComments";
-			fk.AddRelevantColumn("SalesOrderId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderComments";
+			fk.ReferencedColumn = "SalesOrderId";
 			fk = tables.AddIndex("SalesOrderItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderItems";
-			fk.AddRelevantColumn("SalesOrderId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderItems";
+			fk.ReferencedColumn = "SalesOrderId";
 			fk = tables.AddIndex("SalesOrderInvoices");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderInvoices";
-			fk.AddRelevantColumn("SalesOrderId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderInvoices";
+			fk.ReferencedColumn = "SalesOrderId";
 			fk = tables.AddIndex("SalesOrderCreditMemos");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderCreditMemos";
-			fk.AddRelevantColumn("SalesOrderId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderCreditMemos";
+			fk.ReferencedColumn = "SalesOrderId";
 			fk = tables.AddIndex("SalesOrderShipments");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipments";
-			fk.AddRelevantColumn("SalesOrderId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipments";
+			fk.ReferencedColumn = "SalesOrderId";
 			fk = tables.AddIndex("SalesOrderShipmentTracks");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipmentTracks";
-			fk.AddRelevantColumn("SalesOrderId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipmentTracks";
+			fk.ReferencedColumn = "SalesOrderId";
 			column = RegisterColumn(tables, "CustomerId", "customer_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("Customers");
-			fk.AddColumn(column);
-			fk.Table = "Customers";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Customers");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Customers";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "CustomerIsGuest", "customer_is_guest", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "CustomerComment", "customer_note", MagentoNativeType.String);
 			column = RegisterColumn(tables, "NotifyCustomer", "is_customer_notified", MagentoNativeType.Boolean);
@@ -1511,10 +1511,10 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "BillingAddressSuffix", "suffix", "billing_address", MagentoNativeType.String);
 			column = RegisterColumn(tables, "BillingAddressCompany", "company", "billing_address", MagentoNativeType.String);
 			column = RegisterColumn(tables, "BillingAddressCountryId", "country_id", "billing_address", MagentoNativeType.String, false, 10);
-			fk = tables.AddConstraint("Countries");
-			fk.AddColumn(column);
-			fk.Table = "Countries";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Countries");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Countries";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "BillingAddressRegionCode", "region_code", "billing_address", MagentoNativeType.String);
 			column = RegisterColumn(tables, "BillingAddressRegion", "region", "billing_address", MagentoNativeType.String);
 			column = RegisterColumn(tables, "BillingAddressCity", "city", "billing_address", MagentoNativeType.String);
@@ -1539,15 +1539,15 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterSalesOrderCommentsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "SalesOrderId", "entity_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrders");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Comment", "comment", MagentoNativeType.String, 1000);
 			column = RegisterColumn(tables, "Status", "status", MagentoNativeType.String, 20);
 			column = RegisterColumn(tables, "NotifyCustomer", "is_customer_notified", MagentoNativeType.Boolean);
@@ -1564,37 +1564,37 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterSalesOrderItemsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "item_id", MagentoNativeType.Integer, -1, true);
 			fk = tables.AddIndex("SalesOrderInvoiceItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderInvoiceItems";
-			fk.AddRelevantColumn("SalesOrderItemId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderInvoiceItems";
+			fk.ReferencedColumn = "SalesOrderItemId";
 			fk = tables.AddIndex("SalesOrderCreditMemoItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderCreditMemoItems";
-			fk.AddRelevantColumn("SalesOrderItemId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderCreditMemoItems";
+			fk.ReferencedColumn = "SalesOrderItemId";
 			fk = tables.AddIndex("SalesOrderShipmentItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipmentItems";
-			fk.AddRelevantColumn("SalesOrderItemId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipmentItems";
+			fk.ReferencedColumn = "SalesOrderItemId";
 			column = RegisterColumn(tables, "SalesOrderId", "order_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrders");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Name", "name", MagentoNativeType.String);
 			column = RegisterColumn(tables, "ProductSku", "sku", MagentoNativeType.String);
-			fk = tables.AddConstraint("Products_Sky");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Sku");
+			fk = tables.AddUniqueKey("Products_Sky");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Sku";
 			column = RegisterColumn(tables, "ProductId", "product_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("Products_Id");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Products_Id");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "ProductType", "product_type", MagentoNativeType.String, 50);
 			column = RegisterColumn(tables, "FreeShipping", "free_shipping", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "QuantityUsesDecimals", "is_qty_decimal", MagentoNativeType.Boolean);
@@ -1658,22 +1658,22 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterSalesOrderInvoicesColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			fk = tables.AddIndex("SalesOrderInvoiceComments");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderInvoiceComments";
-			fk.AddRelevantColumn("InvoiceId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderInvoiceComments";
+			fk.ReferencedColumn = "InvoiceId";
 			fk = tables.AddIndex("SalesOrderInvoiceItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderInvoiceItems";
-			fk.AddRelevantColumn("InvoiceId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderInvoiceItems";
+			fk.ReferencedColumn = "InvoiceId";
 			column = RegisterColumn(tables, "SalesOrderId", "order_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrders");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "State", "state", MagentoNativeType.String, 20);
 			column = RegisterColumn(tables, "TotalQuantity", "total_qty", MagentoNativeType.Decimal);
 			column = RegisterColumn(tables, "GrandTotal", "grand_total", MagentoNativeType.Decimal);
@@ -1685,15 +1685,15 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "EmailSent", "email_sent", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "CanVoidFlag", "can_void_flag", MagentoNativeType.Integer);
 			column = RegisterColumn(tables, "BillingAddressId", "billing_address_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("CustomerAddresses_BillingAddress");
-			fk.AddColumn(column);
-			fk.Table = "CustomerAddresses";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("CustomerAddresses_BillingAddress");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerAddresses";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "ShippingAddressId", "shipping_address_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("CustomerAddresses_ShippingAddress");
-			fk.AddColumn(column);
-			fk.Table = "CustomerAddresses";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("CustomerAddresses_ShippingAddress");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerAddresses";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "ShippingAmount", "shipping_amount", MagentoNativeType.Decimal);
 			column = RegisterColumn(tables, "ShippingIncludingTax", "shipping_incl_tax", MagentoNativeType.Decimal);
 			column = RegisterColumn(tables, "ShippingTaxAmount", "shipping_tax_amount", MagentoNativeType.Decimal);
@@ -1723,15 +1723,15 @@ namespace Devart.Data.Magento2
 		
 		private void RegisterSalesOrderInvoiceCommentsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "InvoiceId", "entity_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("SalesOrderInvoices");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderInvoices";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrderInvoices");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderInvoices";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Comment", "comment", MagentoNativeType.String, 1000);
 			column = RegisterColumn(tables, "NotifyCustomer", "is_customer_notified", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "VisibleOnStoreFront", "is_customer_notified", MagentoNativeType.Boolean);
@@ -1747,7 +1747,7 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterSalesOrderInvoiceItemsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = false;
@@ -1755,30 +1755,30 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "InvoiceId", "parent_id", MagentoNativeType.Integer, -1);
 			column.AccessKeyField = true;
 			column.IdentityColumn = true;
-			fk = tables.AddConstraint("SalesOrderInvoices");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderInvoices";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrderInvoices");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderInvoices";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Name", "name", MagentoNativeType.String);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "ProductSku", "sku", MagentoNativeType.String);
 			column.IdentityColumn = false;
-			fk = tables.AddConstraint("Products_Sky");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Sku");
+			fk = tables.AddUniqueKey("Products_Sky");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Sku";
 			column = RegisterColumn(tables, "ProductId", "product_id", MagentoNativeType.Integer, -1);
 			column.IdentityColumn = false;
-			fk = tables.AddConstraint("Products_Id");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Products_Id");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "SalesOrderItemId", "order_item_id", MagentoNativeType.Integer, -1);
 			column.IdentityColumn = false;
-			fk = tables.AddConstraint("SalesOrderItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderItems";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrderItems");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderItems";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Description", "description", MagentoNativeType.String);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "Quantity", "qty", MagentoNativeType.Decimal);
@@ -1821,22 +1821,22 @@ namespace Devart.Data.Magento2
 		
 		private void RegisterSalesOrderCreditMemosColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			fk = tables.AddIndex("SalesOrderCreditMemoComments");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderCreditMemoComments";
-			fk.AddRelevantColumn("CreditMemoId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderCreditMemoComments";
+			fk.ReferencedColumn = "CreditMemoId";
 			fk = tables.AddIndex("SalesOrderCreditMemoItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderCreditMemoItems";
-			fk.AddRelevantColumn("CreditMemoId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderCreditMemoItems";
+			fk.ReferencedColumn = "CreditMemoId";
 			column = RegisterColumn(tables, "SalesOrderId", "order_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrders");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "State", "state", MagentoNativeType.String, 20);
 			column = RegisterColumn(tables, "Adjustment", "adjustment", MagentoNativeType.Decimal);
 			column = RegisterColumn(tables, "AdjustmentNegative", "adjustment_negative", MagentoNativeType.Decimal);
@@ -1849,15 +1849,15 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "TaxAmount", "tax_amount", MagentoNativeType.Decimal);
 			column = RegisterColumn(tables, "EmailSent", "email_sent", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "BillingAddressId", "billing_address_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("CustomerAddresses_BillingAddress");
-			fk.AddColumn(column);
-			fk.Table = "CustomerAddresses";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("CustomerAddresses_BillingAddress");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerAddresses";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "ShippingAddressId", "shipping_address_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("CustomerAddresses_ShippingAddress");
-			fk.AddColumn(column);
-			fk.Table = "CustomerAddresses";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("CustomerAddresses_ShippingAddress");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerAddresses";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "ShippingAmount", "shipping_amount", MagentoNativeType.Decimal);
 			column = RegisterColumn(tables, "ShippingIncludingTax", "shipping_incl_tax", MagentoNativeType.Decimal);
 			column = RegisterColumn(tables, "ShippingTaxAmount", "shipping_tax_amount", MagentoNativeType.Decimal);
@@ -1890,15 +1890,15 @@ namespace Devart.Data.Magento2
 		
 		private void RegisterSalesOrderCreditMemoCommentsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "CreditMemoId", "entity_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("SalesOrderCreditMemos");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderCreditMemos";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrderCreditMemos");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderCreditMemos";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Comment", "comment", MagentoNativeType.String, 1000);
 			column = RegisterColumn(tables, "NotifyCustomer", "is_customer_notified", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "VisibleOnStoreFront", "is_customer_notified", MagentoNativeType.Boolean);
@@ -1913,7 +1913,7 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterSalesOrderCreditMemoItemsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = false;
@@ -1921,30 +1921,30 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "CreditMemoId", "parent_id", MagentoNativeType.Integer, -1);
 			column.AccessKeyField = true;
 			column.IdentityColumn = true;
-			fk = tables.AddConstraint("SalesOrderCreditMemos");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderCreditMemos";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrderCreditMemos");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderCreditMemos";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Name", "name", MagentoNativeType.String);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "ProductSku", "sku", MagentoNativeType.String);
 			column.IdentityColumn = false;
-			fk = tables.AddConstraint("Products_Sky");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Sku");
+			fk = tables.AddUniqueKey("Products_Sky");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Sku";
 			column = RegisterColumn(tables, "ProductId", "product_id", MagentoNativeType.Integer, -1);
 			column.IdentityColumn = false;
-			fk = tables.AddConstraint("Products_Id");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Products_Id");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "SalesOrderItemId", "order_item_id", MagentoNativeType.Integer, -1);
 			column.IdentityColumn = false;
-			fk = tables.AddConstraint("SalesOrderItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderItems";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrderItems");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderItems";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Description", "description", MagentoNativeType.String);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "Quantity", "qty", MagentoNativeType.Decimal);
@@ -2006,43 +2006,43 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterSalesOrderShipmentsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			fk = tables.AddIndex("SalesOrderShipmentComments");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipmentComments";
-			fk.AddRelevantColumn("ShipmentId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipmentComments";
+			fk.ReferencedColumn = "ShipmentId";
 			fk = tables.AddIndex("SalesOrderShipmentItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipmentItems";
-			fk.AddRelevantColumn("ShipmentId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipmentItems";
+			fk.ReferencedColumn = "ShipmentId";
 			fk = tables.AddIndex("SalesOrderShipmentTracks");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipmentTracks";
-			fk.AddRelevantColumn("ShipmentId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipmentTracks";
+			fk.ReferencedColumn = "ShipmentId";
 			column = RegisterColumn(tables, "SalesOrderId", "order_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrders");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "CustomerId", "customer_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("Customers");
-			fk.AddColumn(column);
-			fk.Table = "Customers";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Customers");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Customers";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "EmailSent", "email_sent", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "TotalQuantity", "total_qty", MagentoNativeType.Decimal);
 			column = RegisterColumn(tables, "BillingAddressId", "billing_address_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("CustomerAddresses_BillingAddress");
-			fk.AddColumn(column);
-			fk.Table = "CustomerAddresses";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("CustomerAddresses_BillingAddress");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerAddresses";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "ShippingAddressId", "shipping_address_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("CustomerAddresses_ShippingAddress");
-			fk.AddColumn(column);
-			fk.Table = "CustomerAddresses";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("CustomerAddresses_ShippingAddress");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerAddresses";
+			fk.ReferencedColumn = "Id";
 			column = RegisterNotWritableColumn(tables, "created_at", "created_at", MagentoNativeType.DateTime);
 			column = RegisterNotWritableColumn(tables, "updated_at", "updated_at", MagentoNativeType.DateTime);
 		}
@@ -2051,15 +2051,15 @@ namespace Devart.Data.Magento2
 		
 		private void RegisterSalesOrderShipmentCommentsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "ShipmentId", "entity_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("SalesOrderShipments");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipments";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrderShipments");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipments";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Comment", "comment", MagentoNativeType.String, 1000);
 			column = RegisterColumn(tables, "NotifyCustomer", "is_customer_notified", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "VisibleOnStoreFront", "is_customer_notified", MagentoNativeType.Boolean);
@@ -2071,7 +2071,7 @@ namespace Devart.Data.Magento2
 		
 		private void RegisterSalesOrderShipmentItemsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = false;
@@ -2079,30 +2079,30 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "ShipmentId", "parent_id", MagentoNativeType.Integer, -1);
 			column.AccessKeyField = true;
 			column.IdentityColumn = true;
-			fk = tables.AddConstraint("SalesOrderShipments");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipments";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrderShipments");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipments";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Name", "name", MagentoNativeType.String);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "ProductSku", "sku", MagentoNativeType.String);
 			column.IdentityColumn = false;
-			fk = tables.AddConstraint("Products_Sky");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Sku");
+			fk = tables.AddUniqueKey("Products_Sky");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Sku";
 			column = RegisterColumn(tables, "ProductId", "product_id", MagentoNativeType.Integer, -1);
 			column.IdentityColumn = false;
-			fk = tables.AddConstraint("Products_Id");
-			fk.AddColumn(column);
-			fk.Table = "Products";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Products_Id");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Products";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "SalesOrderItemId", "order_item_id", MagentoNativeType.Integer, -1);
 			column.IdentityColumn = false;
-			fk = tables.AddConstraint("SalesOrderItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderItems";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrderItems");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderItems";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Description", "description", MagentoNativeType.String);
 			column.IdentityColumn = false;
 			column = RegisterColumn(tables, "Quantity", "qty", MagentoNativeType.Decimal);
@@ -2122,7 +2122,7 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterSalesOrderShipmentTracksColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "entity_id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = false;
@@ -2130,10 +2130,10 @@ namespace Devart.Data.Magento2
 			column = RegisterRequiredColumn(tables, "ShipmentId", "parent_id", MagentoNativeType.Integer, -1);
 			column.AccessKeyField = true;
 			column.IdentityColumn = true;
-			fk = tables.AddConstraint("SalesOrderShipments");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipments";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrderShipments");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipments";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Title", "title", MagentoNativeType.String);
 			column.IdentityColumn = false;
 			// CarrierCode stores the API code ("custom", "dhl" and so on); custom is the default.
@@ -2158,10 +2158,10 @@ namespace Devart.Data.Magento2
 			column.IdentityColumn = false;
 			column = RegisterRequiredColumn(tables, "SalesOrderId", "order_id", MagentoNativeType.Integer, -1);
 			column.IdentityColumn = false;
-			fk = tables.AddConstraint("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrders");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "Id";
 			column = RegisterNotWritableColumn(tables, "created_at", "created_at", MagentoNativeType.DateTime);
 			column.IdentityColumn = false;
 			column = RegisterNotWritableColumn(tables, "updated_at", "created_at", MagentoNativeType.DateTime);
@@ -2178,25 +2178,25 @@ namespace Devart.Data.Magento2
 		private void RegisterCustomersColumn(EntityLink tables)
 		{
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.Integer, -1, true);
-			DbIndex fk;
+			ForeignKeyInfo fk;
 			fk = tables.AddIndex("CustomerAddresses");
-			fk.AddColumn(column);
-			fk.Table = "CustomerAddresses";
-			fk.AddRelevantColumn("CustomerId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerAddresses";
+			fk.ReferencedColumn = "CustomerId";
 			fk = tables.AddIndex("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("CustomerId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "CustomerId";
 			fk = tables.AddIndex("SalesOrderShipments");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipments";
-			fk.AddRelevantColumn("CustomerId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipments";
+			fk.ReferencedColumn = "CustomerId";
 			column = RegisterColumn(tables, "CustomerGroupId", "group_id", MagentoNativeType.Integer, -1);
 			column.RequiredForUpdate = true;
-			fk = tables.AddConstraint("CustomerGroups");
-			fk.AddColumn(column);
-			fk.Table = "CustomerGroups";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("CustomerGroups");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerGroups";
+			fk.ReferencedColumn = "Id";
 
 			column = RegisterRequiredColumn(tables, "Email", "email", MagentoNativeType.String);
 			column.RequiredForUpdate = true;
@@ -2222,15 +2222,15 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "TaxVAT", "taxvat", MagentoNativeType.String);
 			column = RegisterColumn(tables, "DisableAutoGroupChange", "disable_auto_group_change", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "DefaultBillingAddress", "default_billing", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("CustomerAddresses_BillingAddress");
-			fk.AddColumn(column);
-			fk.Table = "CustomerAddresses";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("CustomerAddresses_BillingAddress");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerAddresses";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "DefaultShippingAddress", "default_shipping", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("CustomerAddresses_ShippingAddress");
-			fk.AddColumn(column);
-			fk.Table = "CustomerAddresses";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("CustomerAddresses_ShippingAddress");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerAddresses";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "SendWelcomeEmailFrom", "created_in", MagentoNativeType.String);
 			// WebsiteId defaults to "1" and must be present on update.
 			column = RegisterColumn(tables, "WebsiteId", "website_id", MagentoNativeType.Integer);
@@ -2252,11 +2252,11 @@ namespace Devart.Data.Magento2
 		{
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.Integer, -1, true);
 			column.AccessKeyField = false;
-			DbIndex fk;
+			ForeignKeyInfo fk;
 			fk = tables.AddIndex("Customers");
-			fk.AddColumn(column);
-			fk.Table = "Customers";
-			fk.AddRelevantColumn("CustomerGroupId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Customers";
+			fk.ReferencedColumn = "CustomerGroupId";
 			column = RegisterRequiredColumn(tables, "Name", "code", MagentoNativeType.String);
 			column.RequiredForUpdate = true;
 			column = RegisterColumn(tables, "TaxClassId", "tax_class_id", MagentoNativeType.Integer);
@@ -2272,48 +2272,48 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterCustomerAddressesColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.Integer, -1, true);
 			column.IdentityColumn = true;
 			column.AccessKeyField = true;
 			fk = tables.AddIndex("Customers_BillingAddress");
-			fk.AddColumn(column);
-			fk.Table = "Customers";
-			fk.AddRelevantColumn("DefaultBillingAddress");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Customers";
+			fk.ReferencedColumn = "DefaultBillingAddress";
 			fk = tables.AddIndex("Customers_ShippingAddress");
-			fk.AddColumn(column);
-			fk.Table = "Customers";
-			fk.AddRelevantColumn("DefaultShippingAddress");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Customers";
+			fk.ReferencedColumn = "DefaultShippingAddress";
 			fk = tables.AddIndex("SalesOrderInvoices_BillingAddress");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderInvoices";
-			fk.AddRelevantColumn("BillingAddressId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderInvoices";
+			fk.ReferencedColumn = "BillingAddressId";
 			fk = tables.AddIndex("SalesOrderInvoices_ShippingAddress");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderInvoices";
-			fk.AddRelevantColumn("ShippingAddressId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderInvoices";
+			fk.ReferencedColumn = "ShippingAddressId";
 			fk = tables.AddIndex("SalesOrderCreditMemos_BillingAddress");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderCreditMemos";
-			fk.AddRelevantColumn("BillingAddressId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderCreditMemos";
+			fk.ReferencedColumn = "BillingAddressId";
 			fk = tables.AddIndex("SalesOrderCreditMemos_ShippingAddress");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderCreditMemos";
-			fk.AddRelevantColumn("ShippingAddressId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderCreditMemos";
+			fk.ReferencedColumn = "ShippingAddressId";
 			fk = tables.AddIndex("SalesOrderShipments_BillingAddress");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipments";
-			fk.AddRelevantColumn("BillingAddressId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipments";
+			fk.ReferencedColumn = "BillingAddressId";
 			fk = tables.AddIndex("SalesOrderShipments_ShippingAddress");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderShipments";
-			fk.AddRelevantColumn("ShippingAddressId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderShipments";
+			fk.ReferencedColumn = "ShippingAddressId";
 			column = RegisterColumn(tables, "CustomerId", "customer_id", MagentoNativeType.Integer, -1);
-			fk = tables.AddConstraint("Customers");
-			fk.AddColumn(column);
-			fk.Table = "Customers";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Customers");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Customers";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "Prefix", "prefix", MagentoNativeType.String);
 			column = RegisterColumn(tables, "FirstName", "firstname", MagentoNativeType.String);
 			column = RegisterColumn(tables, "MiddleName", "middlename", MagentoNativeType.String);
@@ -2321,10 +2321,10 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "Suffix", "suffix", MagentoNativeType.String);
 			column = RegisterColumn(tables, "Company", "company", MagentoNativeType.String);
 			column = RegisterColumn(tables, "CountryId", "country_id", MagentoNativeType.String, 10);
-			fk = tables.AddConstraint("Countries");
-			fk.AddColumn(column);
-			fk.Table = "Countries";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Countries");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Countries";
+			fk.ReferencedColumn = "Id";
 			// Region id, code and name are read from the nested "region" object.
 			column = RegisterColumn(tables, "RegionId", "region_id", "region", MagentoNativeType.Integer);
 			column = RegisterColumn(tables, "RegionCode", "region_code", "region", MagentoNativeType.String);
@@ -2350,22 +2350,22 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterCountriesColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.String, 10, true);
 			column.IdentityColumn = true;
 			fk = tables.AddIndex("CustomerAddresses");
-			fk.AddColumn(column);
-			fk.Table = "CustomerAddresses";
-			fk.AddRelevantColumn("CountryId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CustomerAddresses";
+			fk.ReferencedColumn = "CountryId";
 			fk = tables.AddIndex("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("BillingAddressCountryId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "BillingAddressCountryId";
 			fk = tables.AddIndex("TaxRates");
-			fk.AddColumn(column);
-			fk.Table = "TaxRates";
-			fk.AddRelevantColumn("CountryId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "TaxRates";
+			fk.ReferencedColumn = "CountryId";
 			column = RegisterColumn(tables, "TwoLetterAbbreviation", "two_letter_abbreviation", MagentoNativeType.String, 2);
 			column = RegisterColumn(tables, "ThreeLetterAbbreviation", "three_letter_abbreviation", MagentoNativeType.String, 3);
 			column = RegisterColumn(tables, "LocaleName", "full_name_locale", MagentoNativeType.String);
@@ -2380,13 +2380,13 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterSalesRulesColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "rule_id", MagentoNativeType.Integer, -1, true);
 			fk = tables.AddIndex("Coupons");
-			fk.AddColumn(column);
-			fk.Table = "Coupons";
-			fk.AddRelevantColumn("RuleId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Coupons";
+			fk.ReferencedColumn = "RuleId";
 			column = RegisterRequiredColumn(tables, "Name", "name", MagentoNativeType.String);
 			column = RegisterColumn(tables, "Description", "description", MagentoNativeType.String, 500);
 			column = RegisterColumn(tables, "Active", "is_active", MagentoNativeType.Boolean);
@@ -2452,11 +2452,11 @@ namespace Devart.Data.Magento2
 		{
 			ApiField column = RegisterColumn(tables, "Id", "coupon_id", MagentoNativeType.Integer, -1, true);
 			column = RegisterRequiredColumn(tables, "RuleId", "rule_id", MagentoNativeType.Integer, -1);
-			DbIndex fk;
-			fk = tables.AddConstraint("SalesRules");
-			fk.AddColumn(column);
-			fk.Table = "SalesRules";
-			fk.AddRelevantColumn("Id");
+			ForeignKeyInfo fk;
+			fk = tables.AddUniqueKey("SalesRules");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesRules";
+			fk.ReferencedColumn = "Id";
 			column = RegisterRequiredColumn(tables, "Code", "code", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "Type", "type", MagentoNativeType.Integer);
 			column.WriteOnlyColumn = false;
@@ -2479,39 +2479,39 @@ namespace Devart.Data.Magento2
 		{
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.String, 10, true);
 			column.AccessKeyField = false;
-			DbIndex fk;
+			ForeignKeyInfo fk;
 			fk = tables.AddIndex("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("CartId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "CartId";
 			fk = tables.AddIndex("CartItems");
-			fk.AddColumn(column);
-			fk.Table = "CartItems";
-			fk.AddRelevantColumn("CartId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "CartItems";
+			fk.ReferencedColumn = "CartId";
 			column = RegisterColumn(tables, "Active", "is_active", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "Virtual", "is_active", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "ItemsCount", "items_count", MagentoNativeType.Integer);
 			column = RegisterColumn(tables, "ItemsQuantity", "items_qty", MagentoNativeType.Decimal);
 			// The customer id is read from the nested "customer" object.
 			column = RegisterColumn(tables, "CustomerId", "id", "customer", MagentoNativeType.Integer);
-			fk = tables.AddConstraint("Customers");
-			fk.AddColumn(column);
-			fk.Table = "Customers";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Customers");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Customers";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "CustomerIsGuest", "customer_is_guest", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "NotifyCustomer", "customer_note_notify", MagentoNativeType.Boolean);
 			column = RegisterColumn(tables, "CustomerComment", "customer_note", MagentoNativeType.String);
 			column = RegisterColumn(tables, "TaxClassId", "customer_tax_class_id", MagentoNativeType.Integer);
 			column = RegisterColumn(tables, "OriginalOrderId", "orig_order_id", MagentoNativeType.Integer);
-			fk = tables.AddConstraint("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrders");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "ReservedOrderId", "reserved_order_id", MagentoNativeType.Integer);
-			fk = tables.AddConstraint("SalesOrders");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrders";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("SalesOrders");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrders";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "BillingAddressEmail", "email", "billing_address", MagentoNativeType.String);
 			column = RegisterColumn(tables, "BillingAddressPrefix", "prefix", "billing_address", MagentoNativeType.String);
 			column = RegisterColumn(tables, "BillingAddressFirstName", "firstname", "billing_address", MagentoNativeType.String);
@@ -2520,10 +2520,10 @@ namespace Devart.Data.Magento2
 			column = RegisterColumn(tables, "BillingAddressSuffix", "suffix", "billing_address", MagentoNativeType.String);
 			column = RegisterColumn(tables, "BillingAddressCompany", "company", "billing_address", MagentoNativeType.String);
 			column = RegisterColumn(tables, "BillingAddressCountryId", "country_id", "billing_address", MagentoNativeType.String, false, 10);
-			fk = tables.AddConstraint("Countries");
-			fk.AddColumn(column);
-			fk.Table = "Countries";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Countries");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Countries";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "BillingAddressRegionCode", "region_code", "billing_address", MagentoNativeType.String);
 			column = RegisterColumn(tables, "BillingAddressRegion", "region", "billing_address", MagentoNativeType.String);
 			column = RegisterColumn(tables, "BillingAddressCity", "city", "billing_address", MagentoNativeType.String);
@@ -2552,20 +2552,20 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterCartItemsColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.String, 10, true);
 			column.IdentityColumn = true;
 			fk = tables.AddIndex("SalesOrderItems");
-			fk.AddColumn(column);
-			fk.Table = "SalesOrderItems";
-			fk.AddRelevantColumn("CartItemId");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "SalesOrderItems";
+			fk.ReferencedColumn = "CartItemId";
 			column = RegisterColumn(tables, "CartId", "id", MagentoNativeType.Integer, -1);
 			column.IdentityColumn = true;
-			fk = tables.AddConstraint("Carts");
-			fk.AddColumn(column);
-			fk.Table = "Carts";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Carts");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Carts";
+			fk.ReferencedColumn = "Id";
 			column = RegisterNotWritableColumn(tables, "created_at", "created_at", MagentoNativeType.DateTime);
 			column = RegisterNotWritableColumn(tables, "updated_at", "updated_at", MagentoNativeType.DateTime);
 		}
@@ -2579,7 +2579,7 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterTaxRatesColumn(EntityLink tables)
 		{
-			DbIndex fk;
+			ForeignKeyInfo fk;
 
 			ApiField column = RegisterColumn(tables, "Id", "id", MagentoNativeType.Integer, -1, true);
 			column = RegisterRequiredColumn(tables, "Name", "code", MagentoNativeType.String);
@@ -2588,10 +2588,10 @@ namespace Devart.Data.Magento2
 			column.RequiredForUpdate = true;
 			column = RegisterRequiredColumn(tables, "CountryId", "tax_country_id", MagentoNativeType.String, 10);
 			column.RequiredForUpdate = true;
-			fk = tables.AddConstraint("Countries");
-			fk.AddColumn(column);
-			fk.Table = "Countries";
-			fk.AddRelevantColumn("Id");
+			fk = tables.AddUniqueKey("Countries");
+			fk.ReferencedTable = column;
+			fk.ParentColumn = "Countries";
+			fk.ReferencedColumn = "Id";
 			column = RegisterColumn(tables, "RegionName", "region_name", MagentoNativeType.String);
 			column = RegisterRequiredColumn(tables, "Postcode", "tax_postcode", MagentoNativeType.String);
 			column.RequiredForUpdate = true;
