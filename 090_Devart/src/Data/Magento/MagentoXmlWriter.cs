@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Devart.Data.Magento2;
 
 namespace Devart.Data.Magento
 {

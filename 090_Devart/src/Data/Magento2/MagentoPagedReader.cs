@@ -33,7 +33,7 @@ namespace Devart.Data.Magento2
       // A complete-set or unpaged request is read in one request without page parameters.
       this.pagingDisabled = requestBuilder.IsCompleteSet() || !requestBuilder.IsPaged();
       this.pageNumber = 1;
-      this.hasExtendedInfo = this.GetFields().Any<ColumnInfo>((Func<ColumnInfo, bool>)(field => ((ApiField) table.GetTable(field.Name)).ExtendedInfoField));
+      this.hasExtendedInfo = this.Schema.Any<ColumnInfo>((Func<ColumnInfo, bool>)(field => ((ApiField) table.GetTable(field.Name)).ExtendedInfoField));
       if (!this.pagingDisabled)
       {
         // A custom limit is fetched as a single page of that size and paging stops after it.
@@ -60,9 +60,9 @@ namespace Devart.Data.Magento2
       this.apiClient = client;
       this.tableMetadata = (EntityLink) table;
       this.pagingDisabled = true;
-      this.rows = items;
-      this.totalRows = items.Count;
-      this.rowIndex = -1;
+      this._rows = items;
+      this.rowCount = items.Count;
+      this.position = -1;
       this.pageNumber = 1;
       this.hasMorePages = false;
     }
@@ -79,12 +79,12 @@ namespace Devart.Data.Magento2
       try
       {
         JToken jsonDoc = this.apiClient.ExecuteGet(this.request, this.queryParams);
-        this.rows = this.ExtractItems(jsonDoc);
-        this.hasMorePages = this.rows != null && this.rows.Count > 0;
+        this._rows = this.ExtractItems(jsonDoc);
+        this.hasMorePages = this._rows != null && this._rows.Count > 0;
         if (this.hasMorePages)
         {
-          this.totalRows = this.rows.Count;
-          this.rowIndex = -1;
+          this.rowCount = this._rows.Count;
+          this.position = -1;
           // More pages remain while total_count exceeds the rows covered so far. Example:
           // total_count 1200 with page size 500 gives pages 1, 2, 3; after page 3, 1200 > 1500 is
           // false.
@@ -99,7 +99,7 @@ namespace Devart.Data.Magento2
         // For a complete-set request, a missing entity gives an empty result instead of an error.
         if (this.request.IsCompleteSet() && (ex.Message.StartsWith("No such entity") || ex.Message.EndsWith(" doesn't exist")))
         {
-          this.totalRows = 0;
+          this.rowCount = 0;
           this.hasMorePages = false;
           return false;
         }
@@ -138,17 +138,17 @@ namespace Devart.Data.Magento2
 
     public override string GetString(int i)
     {
-      ColumnMetadata property = this.tableMetadata.GetTable(this.GetFields()[i].Name);
+      ColumnMetadata property = this.tableMetadata.GetTable(this.Schema[i].Name);
       // Native types 1 and 2 hold arrays; their string form is rebuilt by FormatArrayValue.
-      if (property.NativeType == 1 || property.NativeType == 2)
-        return this.FormatArrayValue(property, base.GetString(i));
+      if ((property.NativeType == 1 || property.NativeType == 2) && this.GetToken(i) is JArray items)
+        return this.FormatArrayValue((ApiField)property, items);
       return base.GetString(i);
     }
 
     public override DateTime GetDateTime(int i)
     {
       DateTime dateTime = base.GetDateTime(i);
-      if (this.GetFields()[i].DbType == DbType.Date)
+      if (this.Schema[i].DbType == DbType.Date)
         return dateTime.Date;
       return dateTime;
     }
@@ -164,7 +164,7 @@ namespace Devart.Data.Magento2
       var jarray = new JArray();
       // Each array element is read through the metadata of ArrayObject, and only non-null
       // properties are kept; elements with none are omitted.
-      MagentoPagedReader reader = new MagentoPagedReader((StoreContext) null, metadata, NameQuoter.a((IEnumerable<ColumnMetadata>) metadata.Fields), items);
+      MagentoPagedReader reader = new MagentoPagedReader((StoreContext) null, metadata, DataUtilities.BuildColumnDefinitions(metadata.Fields), items);
       while (reader.NextResult())
       {
         var jobject = new JObject();
