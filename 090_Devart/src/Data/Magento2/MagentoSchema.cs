@@ -35,7 +35,7 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		internal EntityLink AddEntity(string describeName, string path, string arrayObj, string keyField = null, string keyRequest = null)
 		{
-			EntityLink table = (EntityLink)RegisterTable(describeName);
+			EntityLink table = (EntityLink)AddObject(describeName);
 			table.SetParentFieldName(path);
 			table.SetChildFieldName(path);
 			table.SetParentResourceName(path);
@@ -54,7 +54,7 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		internal EntityLink AddEntity(string describeName, string path, string arrayObj = null, string keyRequest = null)
 		{
-			EntityLink table = (EntityLink)RegisterTable(describeName);
+			EntityLink table = (EntityLink)AddObject(describeName);
 			table.Insertable(true);
 			table.Updatable(false);
 			table.Deletable(false);
@@ -623,7 +623,7 @@ namespace Devart.Data.Magento2
 		/// </summary>
 		private void RegisterAttributes(EntityLink table, string attributeTable, bool extendedInfoOnly = false)
 		{
-			EntityDefinition attributes = (EntityDefinition)GetTable(attributeTable);
+			EntityDefinition attributes = (EntityDefinition)GetColumn(attributeTable);
 			Expressions.SqlSelect cmd = new Expressions.SqlSelect();
 			cmd.From = new Expressions.SqlTable(attributeTable);
 			// Selects every column that attributeTable defines. The names read below (Visible,
@@ -633,7 +633,7 @@ namespace Devart.Data.Magento2
 				cmd.AddColumn(new Expressions.SqlColumn() { Name = field.Name });
 
 			var statement = connection.Execute(cmd, true);
-			IDataRecordReader reader = statement.Execute(new ParameterCollection(), ExecutionContext.Default);
+			IDataRecordReader reader = statement.Read(new ParameterCollection(), FetchMode.Buffered);
 			while (reader.NextResult())
 			{
 				// Hidden attributes are never turned into columns.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Devart.Data.Expressions;
+using Devart.Data.Magento;
 
 namespace Devart.Data.Magento2 {
 	internal static class QueryFactory {
