@@ -110,7 +110,7 @@ namespace Devart.Data.Magento
           return CreateValueResult(new string[] { actualId });
         }
 
-        return new CountResult(1);
+        return new ReaderRow(1);
       }
 
       /// <summary>
@@ -179,7 +179,7 @@ namespace Devart.Data.Magento
 
           return CreateValueResult(results.ToArray());
         }
-        return new CountResult(results.Count);
+        return new ReaderRow(results.Count);
       }
     }
     #endregion

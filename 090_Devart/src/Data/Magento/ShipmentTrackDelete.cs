@@ -65,9 +65,9 @@ namespace Devart.Data.Magento
         // Each row adds one to the count only when the delete call returns true, so the result is
         // either 0 or 1.
         if (this.g().h2(this.f(), context))
-          return new CountResult(1);
+          return new ReaderRow(1);
         else
-          return new CountResult(0);
+          return new ReaderRow(0);
       }
 
       protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection reader)
@@ -80,7 +80,7 @@ namespace Devart.Data.Magento
           if (this.g().h2(this.f(), reader))
             ++deleted;
         }
-        return new CountResult(deleted);
+        return new ReaderRow(deleted);
       }
     }
   }

@@ -34,20 +34,20 @@ namespace Devart.Data.Magento2
     private sealed class DeleteExecutor : DeleteBuilderBase<StoreContext, ExpressionBase>.TableResolver
     {
       internal DeleteExecutor(DeleteCommandBuilder owner, SqlDelete node)
-        : base(owner.Command, node)
+        : base(owner.GetConnection(), node)
       {
       }
 
       protected override ExpressionBase CreateResult(SqlDelete node, IParameterCollection context)
       {
-        return QueryFactory.TranslateDml(Table, node, context);
+        return QueryFactory.TranslateDml(TargetTable, node, context);
       }
 
       protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
         try
         {
-          Command.ExecuteRequest((MagentoRequestBuilder)Entity, context);
+          GetConnection().ExecuteRequest((MagentoRequestBuilder)Result, context);
         }
         catch (MagentoException ex)
         {
@@ -55,15 +55,15 @@ namespace Devart.Data.Magento2
             || ex.Message.EndsWith(" doesn't exist")
             || ex.Message.EndsWith("Category does not contain specified product")
             || ex.Message.EndsWith("There is no downloadable sample with provided ID.")
-            || (Table.Name == "SalesOrderShipmentTracks" && ex.Message.StartsWith("Server internal error. See details in report api"));
+            || (TargetTable.Name == "SalesOrderShipmentTracks" && ex.Message.StartsWith("Server internal error. See details in report api"));
 
           if (!alreadyMissing)
             throw;
 
-          return new MutationResult(0);
+          return new ReaderRow(0);
         }
 
-        return new MutationResult(1);
+        return new ReaderRow(1);
       }
     }
   }

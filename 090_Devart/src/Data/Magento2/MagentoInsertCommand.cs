@@ -13,7 +13,7 @@ namespace Devart.Data.Magento2
 
     protected override IDataReaderCore CreateSelectForStatement(Devart.Data.Expressions.SqlInsert statement)
     {
-      return new MagentoInsertExecutor(Context, statement);
+      return new MagentoInsertExecutor(GetConnection(), statement);
     }
 
     protected override bool SupportsReturning
@@ -34,7 +34,7 @@ namespace Devart.Data.Magento2
 
       protected override ExpressionBase CreateResult(Devart.Data.Expressions.SqlInsert statement, Devart.Data.IParameterCollection sqlGenerator)
       {
-        return QueryFactory.TranslateDml(Table, (Devart.Data.Expressions.SqlDmlStatement)statement, sqlGenerator);
+        return QueryFactory.TranslateDml(TargetTable, (Devart.Data.Expressions.SqlDmlStatement)statement, sqlGenerator);
       }
 
       protected override Devart.Data.IDataRecordReader ReadResult(Devart.Data.IParameterCollection sqlGenerator)
@@ -45,20 +45,20 @@ namespace Devart.Data.Magento2
 
         try
         {
-          JToken item = this.GetResult(CommandExec, sqlGenerator);
+          JToken item = this.GetResult(Result, sqlGenerator);
 
-          if (IsReturn)
+          if (HasResultTarget)
           {
             // The service result for these tables is wrapped in an object so the reader sees a
             // named column. For example, a TaxClasses result of 5 becomes {"class_id": 5}.
-            if (Table.Name == "ProductDownloadableLinks" ||
-                Table.Name == "ProductDownloadableLinkSamples" ||
-                Table.Name == "TaxClasses" ||
-                Table.Name == "ProductMedias" ||
-                Table.Name == "СonfigurableProductOptions")
+            if (TargetTable.Name == "ProductDownloadableLinks" ||
+                TargetTable.Name == "ProductDownloadableLinkSamples" ||
+                TargetTable.Name == "TaxClasses" ||
+                TargetTable.Name == "ProductMedias" ||
+                TargetTable.Name == "ConfigurableProductOptions")
             {
               JObject customItem = new JObject();
-              customItem.Add(Table.Name == "TaxClasses" ? "class_id" : "id", item);
+              customItem.Add(TargetTable.Name == "TaxClasses" ? "class_id" : "id", item);
               item = customItem;
             }
 
@@ -70,10 +70,10 @@ namespace Devart.Data.Magento2
               items.Add(item);
             }
 
-            return new MagentoPagedReader(Context, Table, Parameters, items);
+            return new MagentoPagedReader(GetConnection(), TargetTable, ResultMapping, items);
           }
           else
-            return new MutationResult(1);
+            return new ReaderRow(1);
         }
         catch (Devart.Data.Magento.MagentoException ex)
         {
@@ -99,7 +99,7 @@ namespace Devart.Data.Magento2
           {
             foreach (string parameterName in select.Parameters)
             {
-              ApiField column = (ApiField)Table.ColumnByName(parameterName);
+              ApiField column = (ApiField)TargetTable.ColumnByName(parameterName);
               sqlGenerator.AddParameter("@p_" + column.GetParameterName()).SetValue(item[column.ApiName]);
             }
           }
@@ -116,11 +116,11 @@ namespace Devart.Data.Magento2
 
       private void ValidateReturning()
       {
-        if (IsReturn)
+        if (HasResultTarget)
         {
           // Unlike the table check on returned results, this name match ignores case.
-          if (string.Equals(Table.Name, "CategoryProducts", StringComparison.InvariantCultureIgnoreCase) || string.Equals(Table.Name, "СonfigurableProductLinks", StringComparison.InvariantCultureIgnoreCase))
-            throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", Table.Name));
+          if (string.Equals(TargetTable.Name, "CategoryProducts", StringComparison.InvariantCultureIgnoreCase) || string.Equals(TargetTable.Name, "ConfigurableProductLinks", StringComparison.InvariantCultureIgnoreCase))
+            throw new NotSupportedException(string.Format("Returning operation is not supported for table '{0}'.", TargetTable.Name));
         }
       }
     }

@@ -69,7 +69,7 @@ namespace Devart.Data.Magento2
 
             return new MagentoPagedReader(g(), d(), e(), file);
           }
-          return new MutationResult(1);
+          return new ReaderRow(1);
         }
         catch (MagentoException ex) {
           // These server messages mean the target row is absent, so the update reports 0 affected
@@ -83,7 +83,7 @@ namespace Devart.Data.Magento2
               || !ex.Message.StartsWith("No such entity with " + ((ApiField) d().Fields.First(x => x.Primary)).ApiName))
               throw;
           }
-          return new MutationResult(0);
+          return new ReaderRow(0);
         }
       }
 
@@ -97,7 +97,7 @@ namespace Devart.Data.Magento2
           try {
             JToken jToken = ExecuteRequest(f(), reader);
             if (d().Name == "ProductDownloadableLinks" || d().Name == "ProductDownloadableLinkSamples" || d().Name == "TaxClasses" 
-              || d().Name == "ProductMedias" || d().Name == "СonfigurableProductOptions") {
+              || d().Name == "ProductMedias" || d().Name == "ConfigurableProductOptions") {
               var json = new JObject();
               json.Add(d().Name == "TaxClasses" ? "class_id" : "id", jToken);
               jToken = json;
@@ -122,7 +122,7 @@ namespace Devart.Data.Magento2
 
         if (b())
           return new MagentoPagedReader(g(), d(), e(), array);
-        return new MutationResult(array.Count);
+        return new ReaderRow(array.Count);
       }
 
       private JToken ExecuteRequest(ExpressionBase entity, IParameterCollection context) {

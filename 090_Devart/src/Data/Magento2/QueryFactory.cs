@@ -439,7 +439,7 @@ namespace Devart.Data.Magento2 {
 				string baseName = index.GetChildFieldName() ?? index.GetParentFieldName();
 				// The table name begins with a non-Latin letter, so the comparison must keep that
 				// exact character to match.
-				if (index.Name == "СonfigurableProductLinks") baseName = "child";
+				if (index.Name == "ConfigurableProductLinks") baseName = "child";
 				me.GetFilters().AppendText(baseName);
 
 				// Key parts and parent-path keys go into the body only when they have a DML body
