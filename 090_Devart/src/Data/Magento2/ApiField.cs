@@ -59,6 +59,10 @@ namespace Devart.Data.Magento2
 
         internal bool bpw() => IdentityColumn;
 
+        // ColumnMetadata.RequiredDMLKey: the SOAP query builder splits key from data pairs on it
+        // as TableLoader does on RequiredDMLKey.
+        internal bool bps() => HasDefault;
+
         internal bool HasDefaultValue() => FillDdl;
 
         internal string GetDefaultValue() => DefaultValue;

@@ -99,7 +99,7 @@ namespace Devart.Data.Magento2
           {
             foreach (string parameterName in select.Parameters)
             {
-              ApiField column = (ApiField)TargetTable.ColumnByName(parameterName);
+              ApiField column = (ApiField)((EntityDefinition)TargetTable).GetTable(parameterName);
               sqlGenerator.AddParameter("@p_" + column.GetParameterName()).SetValue(item[column.ApiName]);
             }
           }

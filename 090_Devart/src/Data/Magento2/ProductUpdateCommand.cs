@@ -42,24 +42,24 @@ namespace Devart.Data.Magento2
 
     private sealed class ProductUpdateExecutor : UpdateCommand2<StoreContext, ExpressionBase>.KeyFilterBase
     {
-      internal ProductUpdateExecutor(ProductUpdateCommand command, SqlUpdate statement) : base(command.g(), statement) {
+      internal ProductUpdateExecutor(ProductUpdateCommand command, SqlUpdate statement) : base(command.GetConnection(), statement) {
       }
 
       protected override ExpressionBase CreateResult(SqlUpdate statement, IParameterCollection context) {
-        return QueryFactory.TranslateDml(d(), statement, context);
+        return QueryFactory.TranslateDml(TargetTable, statement, context);
       }
 
       protected override IDataRecordReader ReadResult(IParameterCollection context) {
         try {
-          JToken jToken = ExecuteRequest(f(), context);
+          JToken jToken = ExecuteRequest(Result, context);
           // For these entities the reply is a bare value; it is wrapped as {"id": value}, or
           // {"class_id": value} for TaxClasses, so it can be read as a row.
-          if (d().Name == "ProductDownloadableLinks" || d().Name == "ProductDownloadableLinkSamples" || d().Name == "TaxClasses") {
+          if (TargetTable.Name == "ProductDownloadableLinks" || TargetTable.Name == "ProductDownloadableLinkSamples" || TargetTable.Name == "TaxClasses") {
             var json = new JObject();
-            json.Add(d().Name == "TaxClasses" ? "class_id" : "id", jToken);
+            json.Add(TargetTable.Name == "TaxClasses" ? "class_id" : "id", jToken);
             jToken = json;
           }
-          if (b()) {
+          if (HasRowSource) {
             JArray file;
             if (!(jToken is JArray)) {
               file = new JArray();
@@ -67,7 +67,7 @@ namespace Devart.Data.Magento2
             } else
               file = (JArray) jToken;
 
-            return new MagentoPagedReader(g(), d(), e(), file);
+            return new MagentoPagedReader(GetConnection(), TargetTable, ResultMapping, file);
           }
           return new ReaderRow(1);
         }
@@ -79,8 +79,8 @@ namespace Devart.Data.Magento2
             && !ex.Message.EndsWith("There is no downloadable sample with provided ID.")) {
             // "No such entity with <key>" is treated as not found only when the entity has exactly
             // one primary field whose API name matches the message.
-            if (d().Fields.Count(x => x.Primary) != 1
-              || !ex.Message.StartsWith("No such entity with " + ((ApiField) d().Fields.First(x => x.Primary)).ApiName))
+            if (TargetTable.Fields.Count(x => x.Primary) != 1
+              || !ex.Message.StartsWith("No such entity with " + ((ApiField) TargetTable.Fields.First(x => x.Primary)).ApiName))
               throw;
           }
           return new ReaderRow(0);
@@ -95,11 +95,11 @@ namespace Devart.Data.Magento2
         var array = new JArray();
         while (reader.IsReadOnly()) {
           try {
-            JToken jToken = ExecuteRequest(f(), reader);
-            if (d().Name == "ProductDownloadableLinks" || d().Name == "ProductDownloadableLinkSamples" || d().Name == "TaxClasses" 
-              || d().Name == "ProductMedias" || d().Name == "ConfigurableProductOptions") {
+            JToken jToken = ExecuteRequest(Result, reader);
+            if (TargetTable.Name == "ProductDownloadableLinks" || TargetTable.Name == "ProductDownloadableLinkSamples" || TargetTable.Name == "TaxClasses" 
+              || TargetTable.Name == "ProductMedias" || TargetTable.Name == "ConfigurableProductOptions") {
               var json = new JObject();
-              json.Add(d().Name == "TaxClasses" ? "class_id" : "id", jToken);
+              json.Add(TargetTable.Name == "TaxClasses" ? "class_id" : "id", jToken);
               jToken = json;
             }
             if (jToken is JArray) {
@@ -113,15 +113,15 @@ namespace Devart.Data.Magento2
             if (!ex.Message.EndsWith(" doesn't exist") 
               && !ex.Message.EndsWith("Category does not contain specified product")
               && !ex.Message.EndsWith("There is no downloadable sample with provided ID.")) {
-              if (d().Fields.Count(x => x.Primary) != 1
-                || !ex.Message.StartsWith("No such entity with " + ((ApiField) d().Fields.First(x => x.Primary)).ApiName))
+              if (TargetTable.Fields.Count(x => x.Primary) != 1
+                || !ex.Message.StartsWith("No such entity with " + ((ApiField) TargetTable.Fields.First(x => x.Primary)).ApiName))
                 throw;
             }
           }
         }
 
-        if (b())
-          return new MagentoPagedReader(g(), d(), e(), array);
+        if (HasRowSource)
+          return new MagentoPagedReader(GetConnection(), TargetTable, ResultMapping, array);
         return new ReaderRow(array.Count);
       }
 
@@ -131,7 +131,7 @@ namespace Devart.Data.Magento2
           var jToken = ExecuteRequest(composite.a(), context);
           if (composite.c() != null) {
             foreach (var text in composite.c()) {
-              ApiField field = (ApiField) d().GetField(text);
+              ApiField field = (ApiField) ((EntityDefinition)TargetTable).GetTable(text);
               context.fn("@p_" + field.bpm()).br4(jToken[field.ApiName]);
             }
           }
