@@ -19,6 +19,27 @@ namespace Devart.Data.Magento
 
     #region Public members
 
+    // ColumnDefinition's flags under the schema's names, the ones ColumnMetadata reads
+    // (ColumnDefinition.Metadata.cs), as the REST schema's ApiField names them; bpm and bps are
+    // the name and RequiredDMLKey getters its query builder calls.
+    internal bool Nullable { get { return IsIndexed; } set { IsIndexed = value; } }
+
+    internal bool Required { get { return IsAutoIncrement; } set { IsAutoIncrement = value; } }
+
+    internal bool IsKey { get { return IsPrimaryKey; } set { IsPrimaryKey = value; } }
+
+    internal int NativeType { get { return Ordinal; } set { Ordinal = value; } }
+
+    internal string bpm()
+    {
+      return Name;
+    }
+
+    internal bool bps()
+    {
+      return HasDefault;
+    }
+
     internal string ElementName()
     {
       return elementName;
