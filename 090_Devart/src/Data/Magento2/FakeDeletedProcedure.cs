@@ -71,7 +71,7 @@ namespace Devart.Data.Magento2
         switch (name.ToLowerInvariant())
         {
           case GetFakeDeletedProc:
-            string tableName = (string)context.GetParameter(argumentNames[0]).Value;
+            string tableName = (string)context.fn(argumentNames[0]).Value;
             var field = command.Session.ResolveRESTTable(tableName).Fields.Single(x => x.Primary);
             ParameterCollection info = new ParameterCollection();
             FieldParameter col = new FieldParameter(field);

@@ -100,7 +100,7 @@ namespace Devart.Data.Magento2
             foreach (string parameterName in select.Parameters)
             {
               ApiField column = (ApiField)((EntityDefinition)TargetTable).GetTable(parameterName);
-              sqlGenerator.AddParameter("@p_" + column.GetParameterName()).SetValue(item[column.ApiName]);
+              sqlGenerator.fn("@p_" + column.GetParameterName()).br4(item[column.ApiName]);
             }
           }
 

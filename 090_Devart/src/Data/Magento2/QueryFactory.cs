@@ -505,7 +505,7 @@ namespace Devart.Data.Magento2 {
 				HandleCondition(((SqlDelete)sqlStatement).Where);
 				List<KeyValuePair<ApiField, string>> values = new List<KeyValuePair<ApiField, string>>();
 				foreach (FilterCondition condition in this.conditions)
-					values.Add(new KeyValuePair<ApiField, string>((ApiField)index.GetTable(condition.Column), connection.GetParameter(((SqlParameter)condition.Values[0]).Name).GetParameterName()));
+					values.Add(new KeyValuePair<ApiField, string>((ApiField)index.GetTable(condition.Column), connection.fn(((SqlParameter)condition.Values[0]).Name).GetParameterName()));
 				// DELETE needs every WHERE value to be a parameter; the access-key column is
 				// chosen over other key parts.
 				KeyValuePair<ApiField, string> p = values.Any(c => c.Key.AccessKeyField) ? values.First(c => c.Key.AccessKeyField) : values.First(c => c.Key.IsKeyPart());
