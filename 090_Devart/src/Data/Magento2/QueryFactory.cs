@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Devart.Data.Expressions;
+using Devart.Data.Magento;
 
 namespace Devart.Data.Magento2 {
 	internal static class QueryFactory {
@@ -438,7 +439,7 @@ namespace Devart.Data.Magento2 {
 				string baseName = index.GetChildFieldName() ?? index.GetParentFieldName();
 				// The table name begins with a non-Latin letter, so the comparison must keep that
 				// exact character to match.
-				if (index.Name == "СonfigurableProductLinks") baseName = "child";
+				if (index.Name == "ConfigurableProductLinks") baseName = "child";
 				me.GetFilters().AppendText(baseName);
 
 				// Key parts and parent-path keys go into the body only when they have a DML body
@@ -504,7 +505,7 @@ namespace Devart.Data.Magento2 {
 				HandleCondition(((SqlDelete)sqlStatement).Where);
 				List<KeyValuePair<ApiField, string>> values = new List<KeyValuePair<ApiField, string>>();
 				foreach (FilterCondition condition in this.conditions)
-					values.Add(new KeyValuePair<ApiField, string>((ApiField)index.GetTable(condition.Column), connection.GetParameter(((SqlParameter)condition.Values[0]).Name).GetParameterName()));
+					values.Add(new KeyValuePair<ApiField, string>((ApiField)index.GetTable(condition.Column), connection.fn(((SqlParameter)condition.Values[0]).Name).GetParameterName()));
 				// DELETE needs every WHERE value to be a parameter; the access-key column is
 				// chosen over other key parts.
 				KeyValuePair<ApiField, string> p = values.Any(c => c.Key.AccessKeyField) ? values.First(c => c.Key.AccessKeyField) : values.First(c => c.Key.IsKeyPart());
