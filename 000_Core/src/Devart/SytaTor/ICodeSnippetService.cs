@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 namespace Devart.SytaTor
 {
     /// <summary>
@@ -5,5 +8,8 @@ namespace Devart.SytaTor
     /// </summary>
     public interface ICodeSnippetService
     {
+        IList<ICodeFragment> GetSnippets(Guid providerId);
+
+        IList<ICodeFragment> FindSnippet(Guid providerId, string shortcut);
     }
 }

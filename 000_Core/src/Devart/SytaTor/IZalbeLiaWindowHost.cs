@@ -9,7 +9,7 @@ namespace Devart.SytaTor
   /// The editor window that the code completion works in (002's ZalbeLiaWindowHostAdapter for the
   /// studio's code editor). Positions are (column, line) points.
   /// </summary>
-  public interface IZalbeLiaWindowHost
+  public interface IZalbeLiaWindowHost : System.Windows.Forms.IWin32Window
   {
     /// <summary>The language source of the hosted editor's text (an IDbEditorSource in a SQL editor).</summary>
     Devart.Shell.LanguageService.IEditorSource EditorSource { get; }
@@ -19,7 +19,7 @@ namespace Devart.SytaTor
     /// <summary>Whether the window is the active editor.</summary>
     bool IsActive { get; }
 
-    IntPtr Handle { get; }
+    new IntPtr Handle { get; }
 
     ZalbeLiaHostType HostType { get; }
 
@@ -52,6 +52,10 @@ namespace Devart.SytaTor
     Point OffsetToLineColumn(int offset);
 
     Point ScreenToText(int x, int y);
+
+    Point TextToScreen(int x, int y);
+
+    int GetLineHeight();
 
     bool IsTextVisible(int x, int y);
 

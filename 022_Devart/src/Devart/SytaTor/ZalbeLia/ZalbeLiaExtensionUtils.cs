@@ -559,9 +559,11 @@ namespace Devart.SytaTor.ZalbeLia
       switch (controller.Feature)
       {
         case ZalbeLiaFeature.MemberList:
-          return new MemberListContextHelper(container, controller);
+          ContextHelperCreationSettings settings = new ContextHelperCreationSettings();
+          controller.FillSettings(settings);
+          return new Core.Features.MemberList.MemberListContextHelper(container, settings.IsSelectionExists);
         case ZalbeLiaFeature.Highlight:
-          return new SimpleHighlightContextHelper(container, controller, (IZalbeLiaWindowHost) args[0], (IList<HighlightItem>) args[1]);
+          return new U3FA.WordUnderCursorContextHelper(container, controller, (IZalbeLiaWindowHost) args[0], (IList<Core.Features.Highlight.HighlightItem>) args[1]);
         case ZalbeLiaFeature.DataTypeCompletion:
         case ZalbeLiaFeature.Snippet:
           return new DataTypeContextHelper(container, controller, (IZalbeLiaWindowHost) args[0]);

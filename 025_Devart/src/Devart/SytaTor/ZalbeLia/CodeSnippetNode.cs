@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Xml;
+using XmlDocument = System.Xml.XmlDocument;
 using Devart.Shell;
 using Devart.Shell.Common;
 using FileItem = Devart.SytaTor.UI.FindReplace.FileItem;

@@ -182,7 +182,7 @@ namespace Devart.SytaTor.ZalbeLia
 		/// </summary>
 		private void InitializePreviewEditor()
 		{
-			previewEditor = ServiceManager.TextEditors.CreateEditor(TextEditorType.Code);
+			previewEditor = (ICodeEditor)ServiceManager.TextEditors.CreateEditor(TextEditorType.Code);
 			previewEditor.ReadOnly = true;
 			previewEditor.SetProperty("AllowUndo", false);
 			previewEditor.SetProperty("AllowOutlining", false);

@@ -7,6 +7,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using IFileSystemObject = Devart.SytaTor.UI.Hierarchy.IFileSystemObject;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Views.Base;
@@ -790,7 +791,7 @@ namespace Devart.SytaTor.ZalbeLia
 					dir = Path.Combine(dir, parts[i]);
 					if (!Directory.Exists(parts[i]))
 					{
-						if (!FileUtils.CreateFolder(dir, true))
+						if (!Devart.Shell.Utils.FileUtils.CreateFolder(dir, true))
 							break;
 					}
 				}
@@ -1227,12 +1228,12 @@ namespace Devart.SytaTor.ZalbeLia
 		private void miShare_ItemClick(object sender, ItemClickEventArgs e)
 		{
 			// The temporary file is deleted as soon as the mail call returns.
-			var snippetPath = FileUtils.GetUniqueFileName(Path.Combine(FileUtils.TemporaryFolder, "ToDevart"), ".snippet");
-			this.EnsureDirExists(FileUtils.TemporaryFolder);
+			var snippetPath = FileUtils.GetUniqueFileName(Path.Combine(FileUtils.GetTempFolderPath(true), "ToDevart"), ".snippet");
+			this.EnsureDirExists(FileUtils.GetTempFolderPath(true));
 			var snippetStr = SerializeSnippet(CurrentSnippet ?? this.GetTempSnippet(), this.CurrentHierarchy.ToString());
 			File.WriteAllText(snippetPath, snippetStr);
 			var subject = string.Format("{0} snippet suggestion", ServiceManager.Shell.ProductInfo.GetString(ProductInfoString.Name));
-			SendMail.Send("support@vendor.example", "Devart", string.Empty, subject, string.Empty, snippetPath, IntPtr.Zero);
+			Devart.Shell.ErrorReport.SendMail.Send("support@vendor.example", "Devart", string.Empty, subject, string.Empty, snippetPath, IntPtr.Zero);
 			File.Delete(snippetPath);
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 
 using Devart.Common;
 using Devart.SytaTor;
@@ -28,7 +29,7 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
     public CodeSnippetController(Shell.IIocContainer container, IZalbeLiaWindowHost windowHost, IZalbeLiaEnvironmentDescriptor environment, IHostManager hostManager, LayoutManager layoutManager)
       : base(container, windowHost, environment, hostManager, layoutManager)
     {
-      (Window as SmartTagCompletionWindow).DisplayHeaderText(ZalbeLiaSR.SmartTagWindow_lbText_InsertSnippet);
+      (Window as Devart.SytaTor.ZalbeLia.UI.Snippets.SnippetWindow).Text = ZalbeLiaSR.SmartTagWindow_lbText_InsertSnippet;
 
       this.snippetGenerator = container.Resolve<SnippetGenerator>();
     }
@@ -189,7 +190,7 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
       }
       CodeSnippet snippet = ((CodeSnippet)args.CodeFragment);
       CreateSnippetData(snippet, host.TextHighlighter);
-      InsertSnippet(args.Span.Start, args.Span.End);
+      InsertSnippet(args.Position, args.Position);
 
       args.Handled = true;
       return true;
@@ -210,7 +211,7 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
       {
         // The lookup is exact by shortcut within the current provider; a match stores the snippet
         // data for a later insert.
-        ICodeFragment fragment = ServiceManager.GetService<ICodeSnippetService>().FindSnippet(environment.FactoryId, word);
+        ICodeFragment fragment = ServiceManager.GetService<ICodeSnippetService>().FindSnippet(environment.FactoryId, word)?.FirstOrDefault();
         if (fragment != null)
         {
           CreateSnippetData((CodeSnippet)fragment, host.TextHighlighter);
@@ -335,9 +336,9 @@ namespace Devart.SytaTor.ZalbeLia.MemberList
     string GetFilterWord()
     {
       ICodeToken token = GetPrevToken(host.CaretPosition);
-      if (token != null && token.TextSpan.End == host.CaretPosition && !TokenInfo.IsComment(token.Type) && !TokenInfo.IsString(token.Type))
+      if (token != null && token.TextSpan.End == host.CaretPosition && !Devart.SytaTor.LanguageService.TokenInfo.IsComment(token.Type) && !Devart.SytaTor.LanguageService.TokenInfo.IsString(token.Type))
       {
-        return host.GetTextInRange(token.TextSpan.Start, token.TextSpan.End, bufferVersion);
+        return host.GetTextInRange(token.TextSpan.Start, token.TextSpan.End);
       }
 
       return null;
