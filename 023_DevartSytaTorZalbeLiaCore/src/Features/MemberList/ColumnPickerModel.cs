@@ -96,6 +96,11 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.MemberList
 			this.environment = environment;
 		}
 
+		public bool IsItemsPicked
+		{
+			get { return addedColumns.Count > 0; }
+		}
+
 		public bool IsOwnersAppended
 		{
 			get { return addedOwners.Count > 0; }

@@ -168,7 +168,7 @@ namespace Devart.SytaTor.ZalbeLia
 		{
 			CodeSnippetCollection parent = (CodeSnippetCollection)node.ParentNode;
 			// The event names the previous sibling, or null when the node is first.
-			int idx = parent.IndexOf(node) - 1;
+			int idx = ((System.Collections.IList)parent).IndexOf(node) - 1;
 			NodeAddedEventArgs e = new NodeAddedEventArgs(this, parent, idx < 0 ? null : (INode)parent[idx], node);
 			base.OnNodeAdded(e);
 		}

@@ -98,7 +98,7 @@ namespace Devart.SytaTor.ZalbeLia
 		private void ShowLanguageSelector()
 		{
 			RepositoryItemComboBox reppo = new RepositoryItemComboBox();
-			reppo.TextEditStyle = TextEditStyles.DisableTextEditor;
+			reppo.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
 			reppo.Items.AddRange(hierarchies);
 			barManager.Items.Add(cbLanguageSelector);
 			barManager.RepositoryItems.Add(reppo);
@@ -349,7 +349,7 @@ namespace Devart.SytaTor.ZalbeLia
 						this.InsertSnippet(snippetNode.Snippet);
 						// This runs after the insert, between SuspendLayout and ResumeLayout, so
 						// the scroll bars match the inserted text.
-						previewEditor.SetProperty("ScrollBars", Devart.Shell.ScrollBars.Both | Devart.Shell.ScrollBars.Vertical);
+						previewEditor.SetProperty("ScrollBars", System.Windows.Forms.ScrollBars.Both | System.Windows.Forms.ScrollBars.Vertical);
 						editorControl.ResumeLayout();
 						editorControl.Visible = true;
 						previewEditor.CaretPosition = Point.Empty;
