@@ -11,7 +11,7 @@ namespace Devart.SytaTor.ZalbeLia
 
         private List<IHierarchyCommandTarget> commandTargets = new List<IHierarchyCommandTarget>();
 
-        private CodeSnippetPopupProvider()
+        private CodeSnippetPopupProvider() : base(typeof(CodeSnippetHierarchy))
         {
         }
 
