@@ -30,7 +30,7 @@ namespace Devart.Data.Oracle
 			System.Collections.Generic.List<Devart.Data.Oracle.ColumnDefinition> unsupported = new System.Collections.Generic.List<Devart.Data.Oracle.ColumnDefinition>();
 			foreach (Devart.Data.Oracle.ColumnDefinition column in this.Columns)
 			{
-				if (!this.IsColumnSupported(column))
+				if (!this.IsSupportedColumn(column))
 				{
 					unsupported.Add(column);
 				}
@@ -74,7 +74,7 @@ namespace Devart.Data.Oracle
 		}
 		public void SetNull(int index, Devart.Data.Oracle.LoaderColumnCollection columns)
 		{
-			this.SetColumnValue2(index, null, columns);
+			this.SetValue(index, null, columns);
 		}
 		/// <summary>
 		/// Progress is counted per Flush call, after the pending rows are flushed.
@@ -119,16 +119,16 @@ namespace Devart.Data.Oracle
 				return (Devart.Data.Oracle.NotifyHandler)this.Events[Devart.Data.Oracle.OracleDbLoader.NotifyHandlerKey];
 			}
 		}
-		abstract protected bool IsColumnSupported(Devart.Data.Oracle.ColumnDefinition column);
-		abstract public void SetColumnValue(int index, int value, Devart.Data.Oracle.LoaderColumnCollection columns);
-		abstract public void SetColumnValue(int index, double value, Devart.Data.Oracle.LoaderColumnCollection columns);
-		abstract public void SetColumnValue(int index, Devart.Data.Oracle.LoaderNumericValue value, Devart.Data.Oracle.LoaderColumnCollection columns);
-		abstract public void SetColumnValue(int index, string value, Devart.Data.Oracle.LoaderColumnCollection columns);
-		abstract public void SetColumnValue(int index, System.DateTime value, Devart.Data.Oracle.LoaderColumnCollection columns);
-		abstract public void SetColumnValue(int index, Devart.Data.Oracle.LoaderDateValue value, Devart.Data.Oracle.LoaderColumnCollection columns);
-		abstract public void SetColumnValue(int index, object value, Devart.Data.Oracle.LoaderColumnCollection columns);
-		abstract public void SetColumnValue(int index, Devart.Data.Oracle.LoaderStringValue value, Devart.Data.Oracle.LoaderColumnCollection columns);
-		abstract public void SetColumnValue2(int index, object value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract protected bool IsSupportedColumn(Devart.Data.Oracle.ColumnDefinition column);
+		abstract public void SetInt32Value(int index, int value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract public void SetDoubleValue(int index, double value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract public void SetNumberValue(int index, Devart.Data.Oracle.LoaderNumericValue value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract public void SetStringValue(int index, string value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract public void SetDateTimeValue(int index, System.DateTime value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract public void SetTimeStampValue(int index, Devart.Data.Oracle.LoaderDateValue value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract public void SetIntervalValue(int index, object value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract public void SetObjectValue(int index, Devart.Data.Oracle.LoaderStringValue value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract public void SetValue(int index, object value, Devart.Data.Oracle.LoaderColumnCollection columns);
 		abstract protected void FlushPending();
 		/// <summary>
 		/// Constraint switching is skipped entirely when option j is set.

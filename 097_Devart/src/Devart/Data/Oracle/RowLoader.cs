@@ -6,7 +6,7 @@ namespace Devart.Data.Oracle
 {
 	/// <summary>
 	/// Base for loaders that bind rows into a batch and send it when full. HasPendingRows is set by
-	/// SetColumnValue2 and cleared by CompleteRow.
+	/// SetValue and cleared by CompleteRow.
 	/// </summary>
 	internal abstract class RowLoader : ILoaderStrategy
 	{
@@ -133,41 +133,41 @@ namespace Devart.Data.Oracle
 		abstract protected bool IsBatchFull { get; }
 		abstract protected void SetValue(int index, object value);
 		/// <summary>
-		/// Every typed overload boxes its value into SetColumnValue2.
+		/// Every typed overload boxes its value into SetValue.
 		/// </summary>
-		public override void SetColumnValue(int index, int value, LoaderColumnCollection columns)
+		public override void SetInt32Value(int index, int value, LoaderColumnCollection columns)
 		{
-			this.SetColumnValue2(index, value, columns);
+			this.SetValue(index, value, columns);
 		}
-		public override void SetColumnValue(int index, double value, LoaderColumnCollection columns)
+		public override void SetDoubleValue(int index, double value, LoaderColumnCollection columns)
 		{
-			this.SetColumnValue2(index, value, columns);
+			this.SetValue(index, value, columns);
 		}
-		public override void SetColumnValue(int index, Devart.Data.Oracle.LoaderNumericValue value, LoaderColumnCollection columns)
+		public override void SetNumberValue(int index, Devart.Data.Oracle.LoaderNumericValue value, LoaderColumnCollection columns)
 		{
-			this.SetColumnValue2(index, value, columns);
+			this.SetValue(index, value, columns);
 		}
-		public override void SetColumnValue(int index, string value, LoaderColumnCollection columns)
+		public override void SetStringValue(int index, string value, LoaderColumnCollection columns)
 		{
-			this.SetColumnValue2(index, value, columns);
+			this.SetValue(index, value, columns);
 		}
-		public override void SetColumnValue(int index, System.DateTime value, LoaderColumnCollection columns)
+		public override void SetDateTimeValue(int index, System.DateTime value, LoaderColumnCollection columns)
 		{
-			this.SetColumnValue2(index, value, columns);
+			this.SetValue(index, value, columns);
 		}
-		public override void SetColumnValue(int index, Devart.Data.Oracle.LoaderDateValue value, LoaderColumnCollection columns)
+		public override void SetTimeStampValue(int index, Devart.Data.Oracle.LoaderDateValue value, LoaderColumnCollection columns)
 		{
-			this.SetColumnValue2(index, value, columns);
+			this.SetValue(index, value, columns);
 		}
-		public override void SetColumnValue(int index, object value, LoaderColumnCollection columns)
+		public override void SetIntervalValue(int index, object value, LoaderColumnCollection columns)
 		{
-			this.SetColumnValue2(index, value, columns);
+			this.SetValue(index, value, columns);
 		}
-		public override void SetColumnValue(int index, Devart.Data.Oracle.LoaderStringValue value, LoaderColumnCollection columns)
+		public override void SetObjectValue(int index, Devart.Data.Oracle.LoaderStringValue value, LoaderColumnCollection columns)
 		{
-			this.SetColumnValue2(index, value, columns);
+			this.SetValue(index, value, columns);
 		}
-		public override void SetColumnValue2(int index, object value, LoaderColumnCollection columns)
+		public override void SetValue(int index, object value, LoaderColumnCollection columns)
 		{
 			if (index > columns.Count)
 			{
@@ -180,7 +180,7 @@ namespace Devart.Data.Oracle
 		public override void Reset()
 		{
 		}
-		protected override bool IsColumnSupported(Devart.Data.Oracle.ColumnDefinition column)
+		protected override bool IsSupportedColumn(Devart.Data.Oracle.ColumnDefinition column)
 		{
 			return true;
 		}
