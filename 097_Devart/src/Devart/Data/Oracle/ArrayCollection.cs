@@ -276,12 +276,12 @@ namespace Devart.Data.Oracle
 		{
 		}
 
-		public object GetAttribute(ObjectAttribute attribute)
+		public object GetAt(ObjectAttribute attribute)
 		{
-			return ComplexValue.a(GetAttributeValue(attribute), attribute);
+			return ComplexValue.a(GetField(attribute), attribute);
 		}
 
-		public void SetAttribute(ObjectAttribute attribute, object value)
+		public void SetAt(ObjectAttribute attribute, object value)
 		{
 			WriteAttributeValue(value, attribute);
 		}
@@ -317,7 +317,7 @@ namespace Devart.Data.Oracle
 			return dsu.dcy;
 		}
 
-        public object GetAttributeValue(ObjectAttribute attribute)
+        public object GetField(ObjectAttribute attribute)
         {
             var obj = this.attributeValues[attribute];
             if (obj == null)
@@ -333,7 +333,7 @@ namespace Devart.Data.Oracle
 
 		public object GetAttributeByName(string sql)
 		{
-			return GetAttributeValue(GetAttributeMap().a(sql));
+			return GetField(GetAttributeMap().a(sql));
 		}
 
 		protected internal override void NotifyParentStatus(bool exists, object child)
