@@ -127,10 +127,10 @@ namespace Devart.Data.Oracle
         /// a read in any branch shifts every later column. At the end the current row becomes
         /// lastRow and currentRow advances.
         /// </summary>
-        public override void ReadRowValues()
+        public override void Read()
         {
             int count;
-            base.ReadRowValues();
+            base.Read();
             int prevValueOffset = 0;
             int prevIndicatorOffset = 0;
             int prevLengthOffset = 0;
@@ -1014,7 +1014,7 @@ namespace Devart.Data.Oracle
         /// written. LOBs up to s() bytes are written inline. Longer ones are sent after all other
         /// values, in a second pass.
         /// </summary>
-        public override void WriteParameterValues()
+        public override void Write()
         {
             int count;
             base.dqo.a((byte)7);
