@@ -12,7 +12,7 @@ namespace Devart.SytaTor.Security {
   /// Manager for the sytaTor Security window. 
   /// </summary>
   public abstract class SecurityManager : ISecurityManager, ICommandTarget, IShortcutContextProvider {
-    private DbSecurityManagerControl securityControl;
+    private DbSecurityManager securityControl;
     private Guid ToolWindowId { get; set; }
 
     /// <summary>
@@ -56,7 +56,8 @@ namespace Devart.SytaTor.Security {
     }
 
     public void FindObjectCollection(IDbObjectCollection collection) {
-      SecurityControl.FindObjectCollection(collection);
+      // The built control (001's DbSecurityManager) finds objects only: the collection's owner is found.
+      SecurityControl.FindObject(collection.OwnerObject);
     }
 
     public IDbSecurityObject GetSecurityObject(IDataConnectionSupport connection) {
@@ -77,7 +78,7 @@ namespace Devart.SytaTor.Security {
     /// The control is created lazily by finding and showing the tool window on first access. Any
     /// member that touches SecurityControl may therefore make the window visible.
     /// </summary>
-    private DbSecurityManagerControl SecurityControl
+    private DbSecurityManager SecurityControl
     {
       get
       {
@@ -86,16 +87,20 @@ namespace Devart.SytaTor.Security {
         }
         IToolWindow window = ServiceManager.Windows.FindToolWindow(ToolWindowId);
         window.Show();
-        // The window's hosted control is assumed to be a DbSecurityManagerControl, and the cast
+        // The window's hosted control is assumed to be a DbSecurityManager, and the cast
         // throws otherwise. The instance is cached, so later accesses do not show the window
         // again.
-        securityControl = (DbSecurityManagerControl)window.HostedControl;
+        securityControl = (DbSecurityManager)window.HostedControl;
         return securityControl;
       }
     } 
 
     #region ICommandTarget Members
 
+
+    public void RegisterCommandHandlers(string commandName, string commandGroup, CommandHandler invokeHandler, CommandHandler updateHandler) {
+      ((ToolWindowControl)SecurityControl).RegisterCommandHandlers(commandName, commandGroup, invokeHandler, updateHandler);
+    }
 
     public CommandStatus UpdateCommand(ICommand command, object instance) {
       // Commands are forwarded to the hosted control, which lets the manager itself be passed as a

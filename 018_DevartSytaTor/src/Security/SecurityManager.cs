@@ -1,4 +1,3 @@
-using Devart.Data.Core;
 using Devart.SytaTor;
 using Devart.Shell;
 using Devart.Shell.Core;
@@ -13,7 +12,6 @@ using Devart.Shell.IoC;
 using Devart.Shell.ApplicationObjects;
 using Devart.Shell.Controls;
 using Devart.SytaTor.Events.SecurityManagerEvents;
-using Devart.Shell.Actions;
 
 namespace Devart.SytaTor.Security {
   /// <summary>
@@ -85,7 +83,7 @@ namespace Devart.SytaTor.Security {
       base.RegisterCommands(commands);
       commands.AddGroup(CommandGroup);
       commands.Add("Security", this.CommandGroup, "Database", SR.ToolsSecurityManagerCmdText, SR.ToolsSecurityManagerCmdTooltip, 918);
-      commands.Add("FindInSecurity", "SytaTor", "Database", DbStringsRes.FindInSecurityManager, DbStringsRes.FindInSecurityManager, 918, CommandBehaviour.Transient);
+      // FindInSecurity (group SytaTor) is added at the start by 054's CommandRegistration, with its image and behaviour.
       commands.Add("ObjectPrivileges", "SytaTor", "Database", DbStringsRes.Privileges, DbStringsRes.Privileges, 918);
       // The event is mapped to the concrete module type, so a ShowSecurityManagerEvent can find
       // this module before anyone has subscribed.
@@ -104,7 +102,7 @@ namespace Devart.SytaTor.Security {
 
       // An explicit connection in the event wins. Otherwise the current connection is used, and if
       // neither exists nothing further happens.
-      IDataConnectionSupport connection = args.Connection ?? DataConnectionUtils.GetCurrentConnection()?.ConnectionSupport;
+      IDataConnectionSupport connection = args.Connection ?? SytaTorUtils.GetCurrentConnection()?.ConnectionSupport;
 
       if (connection != null) {
         ISecurityManager manager = ServiceManager.GetContainer(connection.Provider).Resolve<ISecurityManager>();

@@ -10,7 +10,7 @@ namespace Devart.Shell.Integration.Interfaces
   public interface ICommandsIntegration
   {
     /// <summary>Adds a command of the name to the group.</summary>
-    ICommand Add(string commandName, string commandGroup, string category, string displayText, string toolTipText, int imageId, CommandBehaviour behavior);
+    ICommand Add(string commandName, string commandGroup, string category, string displayText, string toolTipText, int imageId, CommandBehaviour behavior = CommandBehaviour.None);
 
     /// <summary>Adds a command group owned by the registering module.</summary>
     void AddGroup(string commandGroup);

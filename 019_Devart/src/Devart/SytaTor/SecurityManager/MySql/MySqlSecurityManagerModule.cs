@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Devart.SytaTor.Security;
 using Devart.Shell;
+using Devart.Shell.Common;
 
 namespace Devart.SytaTor.SecurityManager.MySql
 {

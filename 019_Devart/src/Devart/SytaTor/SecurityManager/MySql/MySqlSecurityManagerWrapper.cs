@@ -1,4 +1,5 @@
 using Devart.SytaTor.Security;
+using Devart.Shell;
 
 namespace Devart.SytaTor.SecurityManager.MySql
 {
