@@ -163,7 +163,7 @@ namespace Devart.Data.Zoho
 			}
 		}
 
-		protected override string ToJsonLiteral(object val, DbType destDbType, ColumnMetadata metaCol)
+		protected override string ToJsonLiteral(object val, DbType destDbType, Devart.Data.ColumnMetadata metaCol)
 		{
 			if (metaCol != null && val != null)
 			{
@@ -221,7 +221,7 @@ namespace Devart.Data.Zoho
 			return base.ToJsonLiteral(val, destDbType, metaCol);
 		}
 
-		protected override object GetDefaultValue(ColumnMetadata metaCol)
+		protected override object GetDefaultValue(Devart.Data.ColumnMetadata metaCol)
 		{
 			if (metaCol != null)
 			{

@@ -77,7 +77,7 @@ namespace Devart.Data.Zoho
           {
             // Boolean and Lookup fields never get an empty value written for a null, even when
             // replaceNulls is set.
-            bool writeEmpty = replaceNulls && field.Key.bqh() != ZohoType.Boolean && !(field.Key.bqh() == ZohoType.Lookup);
+            bool writeEmpty = replaceNulls && field.Key.bqh() != ZohoNativeType.Boolean && !(field.Key.bqh() == ZohoNativeType.Lookup);
             if (!string.IsNullOrEmpty(field.Key.ArrayObject))
             {
               // A constant null array value is skipped entirely. A parameter is always written and

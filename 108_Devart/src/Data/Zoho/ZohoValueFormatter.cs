@@ -26,7 +26,7 @@ namespace Devart.Data.Zoho
       return "HH:mm:ss";
     }
 
-    protected override string FormatValue(object value, DbType type, ColumnMetadata entity) {
+    protected override string FormatValue(object value, DbType type, Devart.Data.ColumnMetadata entity) {
       // "." is used as the decimal separator regardless of the region.
       if (value != null && type == DbType.Double) {
         // The pattern always keeps one decimal place and up to 17 in total. For example, 5 becomes

@@ -44,6 +44,17 @@ namespace Devart.Data.Zoho
       set { isCustom = value; }
     }
 
+    protected override ColumnDefinition CreateField()
+    {
+      return new ColumnMetadata();
+    }
+
+    /// <summary>The field of that name, added when the table has none yet.</summary>
+    internal ColumnMetadata f(string name)
+    {
+      return (ColumnMetadata)(HasTable(name) ? GetTable(name) : AddField(name));
+    }
+
     /// <summary>The module's path under the API root (its API name).</summary>
     internal string UriPath()
     {
