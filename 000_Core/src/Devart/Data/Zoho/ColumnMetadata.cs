@@ -52,6 +52,10 @@ namespace Devart.Data.Zoho
 
     internal bool bpy() { return IsPrimaryKey; }
 
+    internal new bool IsSortable() { return ((Devart.Data.ColumnMetadata)this).Sortable; }
+
+    internal new bool IsFilterable() { return ((Devart.Data.ColumnMetadata)this).Filterable; }
+
     internal bool IsPicklist() { return isPicklist; }
 
     internal bool IsMultiPicklist() { return isMultiPicklist; }
@@ -72,7 +76,7 @@ namespace Devart.Data.Zoho
     internal void k(bool value) { IsSearchable = value; }
 
     // ColumnMetadata.Createable
-    internal void m(bool value) { IsFilterable = value; }
+    internal void m(bool value) { base.IsFilterable = value; }
 
     // ColumnMetadata.Updateable
     internal void n(bool value) { IsUpdatable = value; }

@@ -14,6 +14,11 @@ namespace Devart.Data.Zoho
     private string parentModule;
     private string parentColumn;
     private bool isCustom;
+    private string collectionName;
+    private string pathPrefix;
+    private string responseKey = "data";
+    private bool fieldsListed = true;
+    private bool paged = true;
 
     public TableMetadata(SchemaObjectCache schema)
       : base(schema)
@@ -55,6 +60,40 @@ namespace Devart.Data.Zoho
       return (ColumnMetadata)(HasTable(name) ? GetTable(name) : AddField(name));
     }
 
+    internal bool bpq(string name) { return HasTable(name); }
+
+    internal ColumnMetadata GetColumn(string name) { return (ColumnMetadata)GetTable(name); }
+
+    /// <summary>A link from another table to this one (the reverse of that table's unique key).</summary>
+    internal ForeignKeyInfo j(string name) { return AddIndex(name); }
+
+    /// <summary>The name under which a child table's path names this table (Users: "users").</summary>
+    internal void a(string name) { collectionName = name; }
+
+    internal string c() { return collectionName ?? ApiName; }
+
+    /// <summary>The path before the table's own (Roles and Profiles: "settings").</summary>
+    internal void b(string prefix) { pathPrefix = prefix; }
+
+    internal string d() { return pathPrefix; }
+
+    /// <summary>The key of the answer's record list ("data" for modules, "users" for Users).</summary>
+    internal void e(string key) { responseKey = key; }
+
+    internal string h() { return responseKey; }
+
+    /// <summary>Whether a select names its columns in the request's "fields" list.</summary>
+    internal void b(bool value) { fieldsListed = value; }
+
+    internal bool b() { return fieldsListed; }
+
+    /// <summary>Whether a select reads the table page by page (Users: not paged).</summary>
+    internal void a(bool value) { paged = value; }
+
+    internal bool a() { return paged; }
+
+    internal bool IsUsePaging() { return paged; }
+
     /// <summary>The module's path under the API root (its API name).</summary>
     internal string UriPath()
     {
@@ -71,7 +110,7 @@ namespace Devart.Data.Zoho
         return new Dictionary<ColumnMetadata, TableMetadata>();
       TableMetadata parent = (TableMetadata)Database.GetColumn(ParentModule);
       Dictionary<ColumnMetadata, TableMetadata> chain = parent.ParentTables();
-      chain.Add(GetTable(ParentColumn), parent);
+      chain.Add(GetColumn(ParentColumn), parent);
       return chain;
     }
 
@@ -82,6 +121,11 @@ namespace Devart.Data.Zoho
       writer.Write(ParentModule ?? string.Empty);
       writer.Write(ParentColumn ?? string.Empty);
       writer.Write(IsCustom);
+      writer.Write(collectionName ?? string.Empty);
+      writer.Write(pathPrefix ?? string.Empty);
+      writer.Write(responseKey);
+      writer.Write(fieldsListed);
+      writer.Write(paged);
     }
 
     public override void Read(BinaryReader reader)
@@ -91,6 +135,13 @@ namespace Devart.Data.Zoho
       ParentModule = reader.ReadString();
       ParentColumn = reader.ReadString();
       IsCustom = reader.ReadBoolean();
+      collectionName = reader.ReadString();
+      if (collectionName.Length == 0)
+        collectionName = null;
+      pathPrefix = reader.ReadString();
+      responseKey = reader.ReadString();
+      fieldsListed = reader.ReadBoolean();
+      paged = reader.ReadBoolean();
     }
   }
 }
