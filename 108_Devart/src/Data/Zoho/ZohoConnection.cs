@@ -85,7 +85,7 @@ namespace Devart.Data.Zoho
 
       // Each credential is URL-encoded because it travels in the query string of the token
       // request.
-      string url = string.Format("https://accounts.zoho.{0}/oauth/v2/token?refresh_token={1}&client_id={2}&client_secret={3}&grant_type=refresh_token", region, ZohoUrlEncoder.Encode(_connection.RefreshToken()), ZohoUrlEncoder.Encode(_connection.ClientId()), ZohoUrlEncoder.Encode(_connection.ClientSecret()));
+      string url = string.Format("https://accounts.zoho.{0}/oauth/v2/token?refresh_token={1}&client_id={2}&client_secret={3}&grant_type=refresh_token", region, DataUtilities.EscapeDataStringChunked(_connection.RefreshToken()), DataUtilities.EscapeDataStringChunked(_connection.ClientId()), DataUtilities.EscapeDataStringChunked(_connection.ClientSecret()));
 
       JToken resultObject = _httpClient.RequestJsonObject(url, "POST", null, Options.ConnectionTimeout);
 

@@ -589,9 +589,9 @@ namespace Devart.Data.Zoho
           ColumnMetadata column = (ColumnMetadata)table.GetTable(sqlColumn.Name);
 
           criteriaRequest.RequestBuilder.AppendText("(");
-          // The API name is passed through ZohoNameEncoder.d before it goes into the criteria
+          // The API name is passed through DataUtilities.EscapeDataStringChunked before it goes into the criteria
           // text.
-          criteriaRequest.RequestBuilder.AppendText(ZohoNameEncoder.d(column.ApiName));
+          criteriaRequest.RequestBuilder.AppendText(DataUtilities.EscapeDataStringChunked(column.ApiName));
           criteriaRequest.RequestBuilder.AppendText(":");
           criteriaRequest.RequestBuilder.AppendText(GetCriteriaOperator(condition.Operation));
           criteriaRequest.RequestBuilder.AppendText(":");

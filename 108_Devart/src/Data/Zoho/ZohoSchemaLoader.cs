@@ -411,7 +411,7 @@ namespace Devart.Data.Zoho
 				request = new ZohoJsonValueConverter("GET");
 				// The module API name is URL-encoded because custom module names may hold
 				// characters that are not valid in a query string.
-				request.RequestBuilder.AppendText("settings/fields?module=" + ZohoUrlEncoder.c(((TableMetadata)table).ApiName));
+				request.RequestBuilder.AppendText("settings/fields?module=" + DataUtilities.EscapeDataStringChunked(((TableMetadata)table).ApiName));
 				response = connection.ExecuteRequest(request, null);
 
 				if (response != null)

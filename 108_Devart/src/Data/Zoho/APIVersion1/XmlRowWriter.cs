@@ -78,7 +78,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
         sb.AppendLine(string.Format(
             @"    <FL val=""{0}"">{1}</FL>"
             , "Id"
-            , ZohoNameEncoder.a((string)row[this.idParameter].Value, false)));
+            , DataUtilities.ToXmlSafeString((string)row[this.idParameter].Value, false)));
 
       bool hasProductDetails = false;
       foreach (KeyValuePair<ColumnDefinition, string> nm in this.columns)
@@ -130,7 +130,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
               ISchemaProvider productDetailsTable = nm.Key.Parent.Metadata.GetColumn("InvoiceProductDetails");
               foreach (JProperty prop in jObject.Properties())
                 if (productDetailsTable.bpq(prop.Name) && prop.Value != null)
-                  sb.AppendLine(string.Format(@"        <FL val=""{0}""><![CDATA[{1}]]></FL>", SecurityElement.Escape(prop.Name), ZohoNameEncoder.a(FormatLiteral(productDetailsTable.GetTable(prop.Name).DbType, prop.Value), false)));
+                  sb.AppendLine(string.Format(@"        <FL val=""{0}""><![CDATA[{1}]]></FL>", SecurityElement.Escape(prop.Name), DataUtilities.ToXmlSafeString(FormatLiteral(productDetailsTable.GetTable(prop.Name).DbType, prop.Value), false)));
               sb.AppendLine(@"      </product>");
               i++;
             }
@@ -152,7 +152,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
             sb.AppendLine(string.Format(
             @"    <FL val=""{0}""><![CDATA[{1}]]></FL>"
             , SecurityElement.Escape(name)
-            , ZohoNameEncoder.a(FormatLiteral(v.br6(), value), false)));
+            , DataUtilities.ToXmlSafeString(FormatLiteral(v.br6(), value), false)));
           }
         }
       }

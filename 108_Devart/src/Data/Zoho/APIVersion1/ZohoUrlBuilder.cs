@@ -162,7 +162,7 @@ namespace Devart.Data.Zoho.APIVersion1
 				// When every field is selected, the request asks for All rather than a list.
 				if (!string.IsNullOrEmpty(columnNames) && table.Fields.Count != selectedFields.Count && columnNames != "All")
 				{
-					selectColumns = string.Format("&selectColumns={0}({1})", ZohoNameEncoder.d(moduleName), ZohoNameEncoder.d(columnNames));
+					selectColumns = string.Format("&selectColumns={0}({1})", DataUtilities.EscapeDataStringChunked(moduleName), DataUtilities.EscapeDataStringChunked(columnNames));
 				}
 				else
 				{
@@ -183,14 +183,14 @@ namespace Devart.Data.Zoho.APIVersion1
 			// searches.
 			if (!string.IsNullOrEmpty(recordId))
 			{
-				result = string.Format("{0}/crm/private/json/{1}/getRecordById?scope=crmapi&id={2}", baseUrl, ZohoNameEncoder.d(moduleName), recordId) + selectColumns;
+				result = string.Format("{0}/crm/private/json/{1}/getRecordById?scope=crmapi&id={2}", baseUrl, DataUtilities.EscapeDataStringChunked(moduleName), recordId) + selectColumns;
 			}
 			else if (string.IsNullOrEmpty(searchCondition))
 			{
-				result = string.Format("{0}/crm/private/json/{1}/getRecords?scope=crmapi", baseUrl, ZohoNameEncoder.d(moduleName)) + selectColumns;
+				result = string.Format("{0}/crm/private/json/{1}/getRecords?scope=crmapi", baseUrl, DataUtilities.EscapeDataStringChunked(moduleName)) + selectColumns;
 				if (!string.IsNullOrEmpty(sortColumn))
 				{
-					result = result + "&sortColumnString=" + ZohoNameEncoder.d(sortColumn);
+					result = result + "&sortColumnString=" + DataUtilities.EscapeDataStringChunked(sortColumn);
 				}
 				if (!string.IsNullOrEmpty(sortOrder))
 				{
@@ -199,7 +199,7 @@ namespace Devart.Data.Zoho.APIVersion1
 			}
 			else
 			{
-				result = string.Format("{0}/crm/private/json/{1}/getSearchRecords?scope=crmapi&searchCondition={2}", baseUrl, ZohoNameEncoder.d(moduleName), searchCondition) + selectColumns;
+				result = string.Format("{0}/crm/private/json/{1}/getSearchRecords?scope=crmapi&searchCondition={2}", baseUrl, DataUtilities.EscapeDataStringChunked(moduleName), searchCondition) + selectColumns;
 			}
 			return result;
 		}
