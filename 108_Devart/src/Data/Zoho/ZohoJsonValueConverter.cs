@@ -269,7 +269,7 @@ namespace Devart.Data.Zoho
 			}
 			else
 			{
-				ISchemaProvider metaObject = metaProperty.Owner.Metadata.GetObject(metaProperty.ArrayObject);
+				ISchemaProvider metaObject = metaProperty.Owner.Database.GetColumn(metaProperty.ArrayObject);
 
 				foreach (JToken jToken in jsonValue)
 				{

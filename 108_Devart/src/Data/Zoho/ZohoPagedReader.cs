@@ -23,7 +23,7 @@ namespace Devart.Data.Zoho
 
       // Column metadata is looked up once per field, by field name, and is parallel to the field
       // ordinals.
-      this.directives = GetFields().Select(x => (ColumnMetadata)table.GetColumn(x.Name)).ToArray();
+      this.directives = GetFields().Select(x => (ColumnMetadata)table.GetTable(x.Name)).ToArray();
       this.Request = request;
       this.Parameters = parameters;
       // Paging applies only to single-result requests in the normal format; otherwise one request
@@ -140,7 +140,7 @@ namespace Devart.Data.Zoho
       if (String.IsNullOrEmpty(column.ArrayObject) || int.TryParse(column.ArrayObject, out number))
         return array.ToString(Formatting.None);
 
-      ISchemaProvider nestedTable = column.GetConnection().Metadata.GetTable(column.ArrayObject);
+      ISchemaProvider nestedTable = column.Owner.Database.GetColumn(column.ArrayObject);
       JArray result = new JArray();
       ZohoPagedReader reader = new ZohoPagedReader(null, nestedTable, FieldCollectionFactory.Create(nestedTable.Fields), array);
       while (reader.NextResult())

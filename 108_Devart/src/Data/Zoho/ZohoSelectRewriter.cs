@@ -46,7 +46,7 @@ namespace Devart.Data.Zoho
       // works only for a single table, not joins or subqueries.
       if (expr.Where != null && query.From is SqlTable)
       {
-        EntityDefinition table = (EntityDefinition)options.GetTable(((SqlTable)query.From).Name);
+        EntityDefinition table = (EntityDefinition)options.GetColumn(((SqlTable)query.From).Name);
 
         List<SqlBinary> filterStack = new List<SqlBinary>();
         // Comparisons under an OR at the top are skipped. A row that fails one branch may still
@@ -56,9 +56,9 @@ namespace Devart.Data.Zoho
         List<SqlBinary> conditions = new List<SqlBinary>();
         // A column with no table name is taken to belong to the FROM table. Columns qualified with
         // another table's name are left out.
-        foreach (SqlBinary cond in filterStack.Where(f => f.Left is SqlColumn && (string.IsNullOrEmpty(((SqlColumn)f.Left).TableName) || options.GetTable(((SqlColumn)f.Left).TableName).Name == table.GetName())))
+        foreach (SqlBinary cond in filterStack.Where(f => f.Left is SqlColumn && (string.IsNullOrEmpty(((SqlColumn)f.Left).TableName) || options.GetColumn(((SqlColumn)f.Left).TableName).Name == table.Name)))
         {
-          ColumnMetadata column = (ColumnMetadata)table.GetColumn(((SqlColumn)cond.Left).Name);
+          ColumnMetadata column = (ColumnMetadata)table.GetTable(((SqlColumn)cond.Left).Name);
           // Only = and >= are picked here, and only if the column's metadata supports that
           // operation. This is the same rule the visitor applies.
           if ((cond.Operation == BinaryOperation.Equals && (column.SupportedFilterOperation & FilterOperations.Equals) == FilterOperations.Equals) ||
@@ -213,7 +213,7 @@ namespace Devart.Data.Zoho
         if (target.From == null) return null;
         // _table must be set before columns, WHERE or ORDER BY are visited, because those visits
         // look up column metadata on it.
-        _table = (TableMetadata)_options.GetTable(((SqlTable)target.From).Name);
+        _table = (TableMetadata)_options.GetColumn(((SqlTable)target.From).Name);
 
         for (int i = 0; i < statement.Columns.Count; i++)
         {

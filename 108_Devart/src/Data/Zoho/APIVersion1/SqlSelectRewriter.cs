@@ -164,7 +164,7 @@ namespace Devart.Data.Zoho.APIVersion1
 
         SqlColumn column = (SqlColumn)node.Argument;
 
-        ColumnDefinition field = Info.GetField(column.Name);
+        Devart.Data.ColumnMetadata field = Info.GetTable(column.Name);
         // Sorting is pushed down only for fields the table metadata marks as sortable.
         if (!field.Sortable)
           return null;
@@ -257,7 +257,7 @@ namespace Devart.Data.Zoho.APIVersion1
                 }
 
                 SqlColumn column = (SqlColumn)expr.Left;
-                ColumnDefinition field = Info.GetField(column.Name);
+                Devart.Data.ColumnMetadata field = Info.GetTable(column.Name);
 
                 if (!field.Filterable)
                   return null;
@@ -365,7 +365,7 @@ namespace Devart.Data.Zoho.APIVersion1
         var column = Visit(expr.Argument) as SqlColumn;
         if (column == null)
           return null;
-        ColumnDefinition field = Info.GetField(column.Name);
+        Devart.Data.ColumnMetadata field = Info.GetTable(column.Name);
         if (!field.Filterable)
           return null;
         // Primary keys take only a single equality, never a list.
