@@ -77,7 +77,7 @@ namespace Devart.Data.Zoho
           {
             // Boolean and Lookup fields never get an empty value written for a null, even when
             // replaceNulls is set.
-            bool writeEmpty = replaceNulls && field.Key.bqh() != ZohoType.Boolean && !(field.Key.bqh() == ZohoType.Lookup);
+            bool writeEmpty = replaceNulls && field.Key.bqh() != ZohoNativeType.Boolean && !(field.Key.bqh() == ZohoNativeType.Lookup);
             if (!string.IsNullOrEmpty(field.Key.ArrayObject))
             {
               // A constant null array value is skipped entirely. A parameter is always written and
@@ -589,9 +589,9 @@ namespace Devart.Data.Zoho
           ColumnMetadata column = (ColumnMetadata)table.GetTable(sqlColumn.Name);
 
           criteriaRequest.RequestBuilder.AppendText("(");
-          // The API name is passed through ZohoNameEncoder.d before it goes into the criteria
+          // The API name is passed through DataUtilities.EscapeDataStringChunked before it goes into the criteria
           // text.
-          criteriaRequest.RequestBuilder.AppendText(ZohoNameEncoder.d(column.ApiName));
+          criteriaRequest.RequestBuilder.AppendText(DataUtilities.EscapeDataStringChunked(column.ApiName));
           criteriaRequest.RequestBuilder.AppendText(":");
           criteriaRequest.RequestBuilder.AppendText(GetCriteriaOperator(condition.Operation));
           criteriaRequest.RequestBuilder.AppendText(":");
