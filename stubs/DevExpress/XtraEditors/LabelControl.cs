@@ -16,7 +16,8 @@ namespace DevExpress.XtraEditors
     Default,
     None,
     Horizontal,
-    Vertical
+    Vertical,
+    SelfOwnerBounds // 022's options pages' headings: measured in the bounds their owner gives (not AutoSize)
   }
 
   public enum LabelLineOrientation

@@ -3,7 +3,7 @@ namespace Devart.Shell
   /// <summary>
   /// Ids of the shell's own images in the image repository that callers pass as int (see
   /// Devart.Shell.Resources.ShellImages for the first ones of the shell's strip 1): the images of
-  /// the document categories page and of the text and XML documents.
+  /// the document categories page, of the text and XML documents, and the information sign.
   /// </summary>
   public static class ImageIndex
   {
@@ -18,5 +18,8 @@ namespace Devart.Shell
     public const int TextFormatFile = 109;
 
     public const int XmlFile = 110;
+
+    /// <summary>The information sign of the error list's messages (070's ErrorListControl).</summary>
+    public const int InformationTriangle2Messages = 22;
   }
 }

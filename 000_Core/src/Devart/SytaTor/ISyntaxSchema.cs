@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
+using Devart.SytaTor.ZalbeLia;
 
 namespace Devart.SytaTor
 {
@@ -18,6 +19,9 @@ namespace Devart.SytaTor
     IEnumerable<int> GetTokenSet(TokenSetKind kind);
 
     bool IsKeyword(int type);
+
+    /// <summary>The categories of a token type (a built-in function's keyword, a data type...), on the server given or any.</summary>
+    TokenCategory GetTokenCategories(int type, IServerInformation serverInformation = null);
 
     /// <summary>True for a name token; keywordsAllowed takes unreserved keywords as names too; ansiQuotes reads double-quoted text as a name.</summary>
     bool IsIdentifier(int type, bool keywordsAllowed, bool ansiQuotes = false);

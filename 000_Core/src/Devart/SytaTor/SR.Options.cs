@@ -3,6 +3,16 @@ namespace Devart.SytaTor
 {
   internal static partial class SR
   {
+    public static string ZalbeLiaAliasOptionsPage_ExcludeNames
+    {
+      get { return "ZalbeLiaAliasOptionsPage_ExcludeNames"; }
+    }
+
+    public static string ZalbeLiaAliasOptionsPage_ExcludeNamePrefixes
+    {
+      get { return "ZalbeLiaAliasOptionsPage_ExcludeNamePrefixes"; }
+    }
+
     public static string BrowseForComparerToolTip
     {
       get { return "BrowseForComparerToolTip"; }

@@ -26,5 +26,8 @@ namespace Devart.SytaTor.ZalbeLia
     bool DrawBackground { get; }
 
     bool DrawBorder { get; }
+
+    /// <summary>Takes the marker's colours from a colour of the current scheme (when the options change).</summary>
+    void UpdateFrom(Devart.Shell.Common.ColoredElement element);
   }
 }

@@ -69,6 +69,25 @@ namespace Devart.SytaTor.ZalbeLia
         UpdateUI();
     }
 
+    public event EventHandler<Devart.Shell.EventArgs<IHighlightTextMarker>> MarkerRemoved;
+
+    public event EventHandler<Devart.Shell.EventArgs<IHighlightTextMarker>> MarkerIncreased;
+
+    public void Remove(IHighlightTextMarker marker)
+    {
+      List<IHighlightTextMarker> list;
+      if (!markers.TryGetValue(marker.Group, out list) || !list.Remove(marker))
+        return;
+      MarkerRemoved?.Invoke(this, new Devart.Shell.EventArgs<IHighlightTextMarker>(marker));
+      UpdateUI();
+    }
+
+    /// <summary>Tells that a marker's span grew with text typed at its end; the editor's highlighter calls it.</summary>
+    protected void OnMarkerIncreased(IHighlightTextMarker marker)
+    {
+      MarkerIncreased?.Invoke(this, new Devart.Shell.EventArgs<IHighlightTextMarker>(marker));
+    }
+
     /// <summary>The markers of a group, or null when it has none.</summary>
     public List<IHighlightTextMarker> GetMarkers(string group)
     {

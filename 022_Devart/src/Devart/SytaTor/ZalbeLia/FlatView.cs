@@ -14,6 +14,7 @@ using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 using Devart.SytaTor.CodeDom;
+using Devart.Windows.Forms.Drawing;
 
 namespace Devart.SytaTor.ZalbeLia {
     /// <summary>
@@ -128,7 +129,7 @@ namespace Devart.SytaTor.ZalbeLia {
             TextElement selectedStyle = (TextElement)textElements["SelectedLine"];
             // Selection recolouring is off when the SelectedLine style does not enable its
             // foreground colour.
-            selectionDisabled = (selectedStyle.EnabledControls & EnabledControls.ForeColor) == 0;
+            selectionDisabled = (selectedStyle.EnabledControls & TextElementControls.ForeColorArray) == 0;
             return selectedStyle.ForeColor;
         }
 
@@ -356,7 +357,10 @@ namespace Devart.SytaTor.ZalbeLia {
             if (completionItem == null) {
                 return null;
             } else {
-                return imageRepository.GetImage(completionItem.ImageIndex, completionItem.OverlayIndex);
+                // The item's image and overlay are indexes in the image list (as the quick info's rows draw them).
+                Bitmap image = completionItem.Image.GetBitmap(WinUtils.Scale, WinUtils.Scale);
+                Bitmap overlay = completionItem.Overlay.GetBitmap(WinUtils.Scale, WinUtils.Scale);
+                return image != null && overlay != null ? image.AddOverlay(overlay, Devart.Windows.Forms.Drawing.OverlayPosition.BottomRight) : image;
             }
         }
 

@@ -152,7 +152,7 @@ namespace Devart.SytaTor.ZalbeLia
 
         public override bool CanResetPageDefaults => true;
 
-        public override string HelpKeyword => HelpService.CodeCompletionOptionPage;
+        public override string HelpKeyword => U3FA.OptionsPageKeys.General;
 
         public override string OptionGroupId
         {

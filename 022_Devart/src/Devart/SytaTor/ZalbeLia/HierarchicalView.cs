@@ -151,7 +151,7 @@ namespace Devart.SytaTor.ZalbeLia {
             } else {
                 // Children are only the table-source members of a composite declaration. The
                 // result is cast directly to IList.
-                return (IList)declaration.GetMembers(DeclarationType.TableSourceMembers);
+                return (IList)declaration.Members.GetMembersByMask(DeclarationType.TableSourceMembers);
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Devart.Shell;
+using Devart.Shell.Drawing;
 using Devart.Windows.Forms;
 using Devart.Windows.Forms.Drawing;
 using Devart.Windows.Forms.XtraEditors;
@@ -116,7 +117,7 @@ namespace Devart.SytaTor.ZalbeLia
 			lbIgnoreDatabase = new DLabelControl { Name = "lbIgnoreDatabase", Text = ZalbeLiaRes.SuggestionsOptionPage_lbNoteIgnoreDatabase_Text, Enabled = false };
 			// The note label's text is kept out of options search.
 			searchExclusions.Add("lbIgnoreDatabase");
-			lbIgnoreDatabase.Image = (ImageResource)new ImageDescriptor(22);
+			lbIgnoreDatabase.Image = ((ImageResource)new ImageDescriptor(22)).GetBitmap(Devart.Shell.Common.Utils.WinUtils.Scale, Devart.Shell.Common.Utils.WinUtils.Scale);
 			pane.Controls.Add(lbIgnoreDatabase.Stick(AnchorStyles.Top).Indent(AnchorStyles.Left, 2), 0, 2);
 
 			chkIgnoreDatabases.CheckedChanged += HandleChkIgnoreDatabasesCheckedChanged;
@@ -173,7 +174,7 @@ namespace Devart.SytaTor.ZalbeLia
 
 		public override string HelpKeyword
 		{
-			get { return ControlId.SuggestionsOptionsPage; }
+			get { return U3FA.OptionsPageKeys.General; }
 		}
 
 		public override IEnumerable<string> PageOptions

@@ -58,7 +58,7 @@ namespace Devart.SytaTor.ZalbeLia
       this.cbExcludeNames = new DevExpress.XtraEditors.CheckEdit();
       this.gcExcludeNames = new Devart.Shell.Controls.CustomGridControl();
       this.gvExcludeNames = new DevExpress.XtraGrid.Views.Grid.GridView();
-      this.splitContainer1 = new Devart.Shell.Controls.SplitContainerWithLayoutFix();
+      this.splitContainer1 = new SplitContainer();
       this.cbExcludeNamePrefixes = new DevExpress.XtraEditors.CheckEdit();
       this.gcExcludeNamePrefixes = new Devart.Shell.Controls.CustomGridControl();
       this.gvExcludeNamePrefixes = new DevExpress.XtraGrid.Views.Grid.GridView();
@@ -462,8 +462,11 @@ namespace Devart.SytaTor.ZalbeLia
       // last typed value.
       CloseEdit();
 
-      CreateList(dtExcludeNames, ref group.ExcludeNames);
-      CreateList(dtExcludeNamePrefixes, ref group.ExcludeNamePrefixes);
+      List<string> names = null, prefixes = null;
+      CreateList(dtExcludeNames, ref names);
+      CreateList(dtExcludeNamePrefixes, ref prefixes);
+      group.ExcludeNames = names;
+      group.ExcludeNamePrefixes = prefixes;
 
       ServiceManager.Options.FinishEditGroup(groupId, true);
     }

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.CompilerServices;
+using Devart.Shell;
 
 namespace Devart.SytaTor.ZalbeLia
 {

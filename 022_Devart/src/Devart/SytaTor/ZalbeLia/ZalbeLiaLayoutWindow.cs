@@ -20,6 +20,8 @@ namespace Devart.SytaTor.ZalbeLia
     private const int WS_CHILD = 0x40000000;
     private const int WM_WINDOWPOSCHANGED = 0x0047;
     private const int WM_CHANGEUISTATE = 0x0127;
+    private const int WS_EX_APPWINDOW = 0x00040000;
+    private const int WS_EX_NOACTIVATE = 0x08000000;
 
     protected ZalbeLiaLayoutWindow()
     {
@@ -40,10 +42,10 @@ namespace Devart.SytaTor.ZalbeLia
         // Assigning rather than combining drops every default frame style, leaving a bare child
         // window with no caption or border.
         cp.Style = WS_CHILD;
-        cp.ExStyle &= ~(int) NativeWindows.WS_EX_APPWINDOW;
+        cp.ExStyle &= ~WS_EX_APPWINDOW;
         // WS_EX_NOACTIVATE keeps the editor focused when the popup is clicked or shown, and
         // clearing WS_EX_APPWINDOW keeps it off the taskbar.
-        cp.ExStyle |= NativeWindows.WS_EX_NOACTIVATE;
+        cp.ExStyle |= WS_EX_NOACTIVATE;
 
         cp.X = Location.X;
         cp.Y = Location.Y;
@@ -126,7 +128,7 @@ namespace Devart.SytaTor.ZalbeLia
         isShowing = true;
 
         // Reading Value forces the accessible object to be built before the first Show.
-        if (MiscUtils.AccessibilityCustomizationAllowed)
+        if (AccessibilitySettings.IsInUIAutotestMode())
         {
           var acc = accessibleObject.Value;
         }

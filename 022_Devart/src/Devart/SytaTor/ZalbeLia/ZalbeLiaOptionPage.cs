@@ -606,7 +606,7 @@ namespace Devart.SytaTor.ZalbeLia
 
 			cbSmartRefresh.Visible = zalbeLiaGroup.IsDetectServerChangesSupported;
 			lbRefreshNote.Appearance.ImageList = ServiceManager.Images.ImageList;
-			lbRefreshNote.Appearance.ImageIndex = ServiceManager.Images.GetImageIndex(TextEditor.Interfaces.ImageIndex.InformationTriangle2Messages);
+			lbRefreshNote.Appearance.ImageIndex = ServiceManager.Images.GetImageIndex(Devart.Shell.ImageIndex.InformationTriangle2Messages);
 			lbRefreshNote.ImageAlignToText = DevExpress.XtraEditors.ImageAlignToText.LeftCenter;
 			lbRefreshNote.Appearance.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
 			lbRefreshNote.Text = zalbeLiaGroup.DetectServerChangesRestriction;

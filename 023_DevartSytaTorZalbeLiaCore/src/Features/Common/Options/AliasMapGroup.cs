@@ -135,13 +135,13 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Options
             return excludeNames ?? new List<string>();
         }
 
-        private void UpgradeExcludeNames(List<string> excludeNames)
+        internal void UpgradeExcludeNames(List<string> excludeNames)
         {
             foreach (string name in excludeNames)
                 Actions.Add(new AliasAction { Condition = string.Format("<{0}>", name), Type = AliasActionType.NoAlias });
         }
 
-        private void UpgradeExcludePrefixes(List<string> excludePrefixes)
+        internal void UpgradeExcludePrefixes(List<string> excludePrefixes)
         {
             foreach (string name in excludePrefixes)
                 Actions.Add(new AliasAction

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Drawing;
 using Devart.Shell;
 using Devart.Shell.Common.OptionGroup;
@@ -198,6 +200,25 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Options
         [Persistent]
         public bool EnableNavigation;
 
+        [DefaultValue(true)]
+        [Persistent]
+        public bool EnableNotifications;
+
+        /// <summary>
+        /// Seconds (022's notifications page); its spin editor starts at 10.
+        /// </summary>
+        [DefaultValue(10)]
+        [Persistent]
+        public int NotificationsMinTime;
+
+        /// <summary>
+        /// Whether the server tells its changes, so that a smart refresh can be offered (022's
+        /// options page hides it otherwise); a server's own group overrides these two.
+        /// </summary>
+        public virtual bool IsDetectServerChangesSupported => false;
+
+        public virtual string DetectServerChangesRestriction => string.Empty;
+
         [Persistent]
         public AliasMapGroup AliasMap { get; set; }
 
@@ -217,6 +238,53 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Options
         [TypeConverter(typeof(SizeConverter))]
         [Browsable(false)]
         public Size MemberListSize;
+
+        /// <summary>
+        /// 022's alias page edits the older exclude lists: they stand in AliasMap as its rules, in
+        /// the form AliasMapGroup.LoadOld upgrades them to (a name as "&lt;name&gt;" with no
+        /// alias, a prefix as "&lt;prefix*&gt;" aliased "&lt;[prefix]1&gt;"). A switch that is
+        /// off takes its list's rules out when the list is set (the page sets the switches first).
+        /// </summary>
+        [DefaultValue(true)]
+        public bool UseExcludeNamesList = true;
+
+        [DefaultValue(true)]
+        public bool UseExcludeNamePrefixesList = true;
+
+        public List<string> ExcludeNames
+        {
+            get { return AliasMap.Actions.Where(IsExcludedName).Select(a => a.Condition.Substring(1, a.Condition.Length - 2)).ToList(); }
+            set
+            {
+                AliasMap.Actions.RemoveAll(IsExcludedName);
+                if (UseExcludeNamesList && value != null)
+                    AliasMap.UpgradeExcludeNames(value);
+            }
+        }
+
+        public List<string> ExcludeNamePrefixes
+        {
+            get { return AliasMap.Actions.Where(IsExcludedPrefix).Select(a => a.Condition.Substring(1, a.Condition.Length - 3)).ToList(); }
+            set
+            {
+                AliasMap.Actions.RemoveAll(IsExcludedPrefix);
+                if (UseExcludeNamePrefixesList && value != null)
+                    AliasMap.UpgradeExcludePrefixes(value);
+            }
+        }
+
+        private static bool IsExcludedName(AliasAction action)
+        {
+            string c = action.Condition;
+            return action.Type == AliasActionType.NoAlias && c != null && c.Length > 2 && c[0] == '<' && c.EndsWith(">") && !c.EndsWith("*>");
+        }
+
+        private static bool IsExcludedPrefix(AliasAction action)
+        {
+            string c = action.Condition;
+            return action.Type == AliasActionType.Custom && c != null && c.Length > 3 && c[0] == '<' && c.EndsWith("*>")
+                && action.Alias == string.Format("<[{0}]1>", c.Substring(1, c.Length - 3));
+        }
 
         /// <summary>
         /// Loads the option group from the specified storage.

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia {
     /// <summary>
@@ -13,6 +14,8 @@ namespace Devart.SytaTor.ZalbeLia {
         private Color selectionForeColor;
         private Font font;
         private bool HasSelectionEffect;
+        private ICodeFormatter formatter;
+        private string textCaseOption;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ColorizedLabelControl(Color selectionForeColor, Font font) : this(font) {
@@ -26,6 +29,24 @@ namespace Devart.SytaTor.ZalbeLia {
             this.HasSelectionEffect = false;
         }
 
+        /// <summary>
+        /// The fragments are shown in the case that the formatter's option names (022's views:
+        /// "TextCase_DataType"); an empty option leaves them as they are.
+        /// </summary>
+        public ColorizedLabelControl(Color selectionForeColor, Font font, ICodeFormatter formatter, string textCaseOption) : this(selectionForeColor, font) {
+            this.formatter = formatter;
+            this.textCaseOption = textCaseOption;
+        }
+
+        public ColorizedLabelControl(Font font, ICodeFormatter formatter, string textCaseOption) : this(font) {
+            this.formatter = formatter;
+            this.textCaseOption = textCaseOption;
+        }
+
+        private string ApplyCase(string text) {
+            return formatter == null || string.IsNullOrEmpty(textCaseOption) || string.IsNullOrEmpty(text) ? text : formatter.FormatWord(text, textCaseOption);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private TextColor[] GetColoredText(TreeCellArgs cellArgs) {
             return cellArgs.Control.View.GetValue<TextColor[]>(cellArgs.Row.Item, cellArgs.Column);
@@ -37,7 +58,7 @@ namespace Devart.SytaTor.ZalbeLia {
             TextColor[] textColors = GetColoredText(cellArgs);
             // The cell value must be a non-null TextColor array, otherwise this loop throws.
             for (int i = 0; i < textColors.Length; i++) {
-                sb.Append(textColors[i].Text);
+                sb.Append(ApplyCase(textColors[i].Text));
             }
             return sb.ToString();
         }
@@ -72,11 +93,11 @@ namespace Devart.SytaTor.ZalbeLia {
                 return;
             }
             foreach(var part in GetColoredText(args)) {
-                PaintUtils.DrawString(args.Graphics, part.Text, font, labelRectangle, part.ForeColor, TextFormatFlags.EndEllipsis);
+                PaintUtils.DrawString(args.Graphics, ApplyCase(part.Text), font, labelRectangle, part.ForeColor, TextFormatFlags.EndEllipsis);
                 // Each fragment is measured on its own and the rectangle moves right by that
                 // width. Fragment widths can add up to slightly more or less than the width of the
                 // joined text, which is what MeasureWidth reports.
-                int partWidth = GetPlainTextSize(args.Graphics, part.Text).Width;
+                int partWidth = GetPlainTextSize(args.Graphics, ApplyCase(part.Text)).Width;
                 labelRectangle = new Rectangle(labelRectangle.X + partWidth, labelRectangle.Y, labelRectangle.Width - partWidth, labelRectangle.Height);
             }
         }

@@ -2,6 +2,7 @@ namespace Devart.SytaTor.ZalbeLia
 {
     using System.Windows.Forms;
     using System.Drawing;
+    using Devart.SytaTor.CodeDom;
 
     /// <summary>
     /// Text cell with fixed colors and font. It uses the selection color only while the row is
@@ -12,12 +13,25 @@ namespace Devart.SytaTor.ZalbeLia
         private Color foreColor;
         private Color selectionForeColor;
         private Font font;
+        private ICodeFormatter formatter;
+        private string textCaseOption;
 
         public TreeLabelControl(Color foreColor, Color selectionForeColor, Font font)
         {
             this.foreColor = foreColor;
             this.selectionForeColor = selectionForeColor;
             this.font = font;
+        }
+
+        /// <summary>
+        /// The text is shown in the case that the formatter's option names (022's views:
+        /// "TextCase_Keyword", ...); an empty option leaves it as it is.
+        /// </summary>
+        public TreeLabelControl(Color foreColor, Color selectionForeColor, Font font, ICodeFormatter formatter, string textCaseOption)
+            : this(foreColor, selectionForeColor, font)
+        {
+            this.formatter = formatter;
+            this.textCaseOption = textCaseOption;
         }
 
         private Size MeasureString(Graphics g, string text)
@@ -27,7 +41,8 @@ namespace Devart.SytaTor.ZalbeLia
         
         private string GetText(TreeCellArgs a)
         {
-            return (string)a.Control.View.GetValue<string>(a.Row.Item, a.Column);
+            string text = (string)a.Control.View.GetValue<string>(a.Row.Item, a.Column);
+            return formatter == null || string.IsNullOrEmpty(textCaseOption) || string.IsNullOrEmpty(text) ? text : formatter.FormatWord(text, textCaseOption);
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Devart.SytaTor.ZalbeLia.Controls.TreeTableControl
 		{
 			// Read once at construction, so later width changes do not alter this value; a null
 			// column throws here.
-			WidthBeforeResize = column.oDk4();
+			WidthBeforeResize = column.CurrentWidth;
 		}
 		public int WidthBeforeResize { get; }
 	}

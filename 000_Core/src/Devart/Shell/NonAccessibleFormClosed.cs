@@ -1,0 +1,14 @@
+namespace Devart.Shell
+{
+  /// <summary>
+  /// Published by a popup form that takes no focus when it is hidden or closed; the sender is its
+  /// accessible object. Built with 022 only.
+  /// </summary>
+  public class NonAccessibleFormClosed : CompositePresentationEvent<NonAccessibleFormVisibilityChangedEventArgs>
+  {
+    public void Publish(object sender, NonAccessibleFormVisibilityChangedEventArgs e)
+    {
+      Publish(e);
+    }
+  }
+}
