@@ -98,5 +98,23 @@ namespace Tests
       Assert.Equal(new[] { "current date", "distinct" }, keywords.Select(k => k.Text).ToArray());
       Assert.Same(keywords, context.Keywords);
     }
+
+    [Fact]
+    public void AliasPageExcludeListsStandAsAliasMapRules()
+    {
+      // 022's alias page sets its two switches, then its two lists, on the option group
+      var group = new ZalbeLiaOptionGroup(new Mock<IIocContainer>().Object);
+      group.ExcludeNames = new List<string> { "sysobjects" };
+      group.ExcludeNamePrefixes = new List<string> { "tbl" };
+      Assert.Equal(new[] { "<sysobjects>", "<tbl*>" }, group.AliasMap.Actions.Select(a => a.Condition).ToArray());
+      Assert.Equal(new[] { AliasActionType.NoAlias, AliasActionType.Custom }, group.AliasMap.Actions.Select(a => a.Type).ToArray());
+      Assert.Equal("<[tbl]1>", group.AliasMap.Actions[1].Alias);
+
+      // a switch turned off takes its list's rules out, the other list stays
+      group.UseExcludeNamesList = false;
+      group.ExcludeNames = new List<string> { "sysobjects" };
+      Assert.Empty(group.ExcludeNames);
+      Assert.Equal(new[] { "tbl" }, group.ExcludeNamePrefixes.ToArray());
+    }
   }
 }
