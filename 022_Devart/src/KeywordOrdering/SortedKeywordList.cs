@@ -24,7 +24,7 @@ internal class SortedKeywordList : List<KeywordItem>
     public SortedKeywordList(IZalbeLiaFactory factory, IComparer<int> tokensPriorityComparer)
     {
         this.tokensPriorityComparer = tokensPriorityComparer;
-        keywordComparer = factory.CreateObject(ZalbeLiaObjectType.Comparer) as KeywordComparer;
+        keywordComparer = (factory as ZalbeLiaFactory)?.CreateObject(ZalbeLiaObjectType.KeywordComparer) as KeywordComparer;
         sortByRelevance = (factory.Options as ZalbeLiaOptionGroup).SortKeywordsByRelevance;
     }
 

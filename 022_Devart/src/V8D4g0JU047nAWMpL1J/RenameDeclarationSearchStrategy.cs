@@ -148,9 +148,9 @@ namespace V8D4g0JU047nAWMpL1J
             {
                 // Members are grouped by BitSet key; every group is scanned and the first match
                 // ends both loops.
-                foreach (KeyValuePair<BitSet, IList<IDeclaration>> decl in cd.Members)
+                foreach (var decl in cd.Members.GroupByType())
                 {
-                    foreach (var m in decl.Value)
+                    foreach (var m in decl.Item2)
                     {
                         if (this.parentDeclarations.Count > i)
                         {

@@ -69,6 +69,8 @@ namespace Devart.SytaTor
     /// <summary>The name may hold several parts (database.schema.name), each validated.</summary>
     CompositeNameValidate = 0x800000000000,
     /// <summary>A server name before the database is dropped.</summary>
-    SkipServerName = 0x1000000000000
+    SkipServerName = 0x1000000000000,
+    /// <summary>The name is checked as the server of the connection takes it (a snippet's database name).</summary>
+    ServerValidation = 0x2000000000000
   }
 }

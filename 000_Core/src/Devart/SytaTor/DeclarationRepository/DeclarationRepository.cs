@@ -39,6 +39,15 @@ namespace Devart.SytaTor.DeclarationRepository
             }
         }
 
+        public void Clear()
+        {
+            lock (scopes)
+            {
+                scopes.Clear();
+                version++;
+            }
+        }
+
         public IRepositorySearchResult<T> GetDeclarations<T>(IDeclarationSearchStrategy<T> strategy, IEnumerable<string> scopeMonikers)
         {
             List<IScope> found;

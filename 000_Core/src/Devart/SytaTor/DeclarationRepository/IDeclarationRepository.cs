@@ -18,5 +18,8 @@ namespace Devart.SytaTor.DeclarationRepository
 
         /// <summary>Loads what the storage asks for; the version grows when anything was loaded.</summary>
         Task LoadUp(IIncompletesStorage incompletes);
+
+        /// <summary>Drops all scopes, so that they are read anew (the completion's Refresh command).</summary>
+        void Clear();
     }
 }

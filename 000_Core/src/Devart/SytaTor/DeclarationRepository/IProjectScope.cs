@@ -4,5 +4,8 @@ namespace Devart.SytaTor.DeclarationRepository
     public interface IProjectScope : IScriptScope
     {
         IScriptScope GetScriptScope(string scriptMoniker);
+
+        /// <summary>The moniker of the project's active script (022's owners search starts in it).</summary>
+        string ActiveScriptMoniker { get; }
     }
 }

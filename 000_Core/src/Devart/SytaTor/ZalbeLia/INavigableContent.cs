@@ -5,5 +5,7 @@ namespace Devart.SytaTor.ZalbeLia
     /// </summary>
     public interface INavigableContent
     {
+        /// <summary>Tells the content the snippet marker it is attached to (null: detached).</summary>
+        void SetMarker(HighlightTextMarkerBase marker);
     }
 }

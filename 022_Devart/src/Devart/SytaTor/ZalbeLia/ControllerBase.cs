@@ -190,8 +190,8 @@ namespace Devart.SytaTor.ZalbeLia
         }
         
         /// <summary>
-        /// Replaces the range, then moves the caret to start plus offset, resolved against the
-        /// given buffer version. Example: start at offset 40 and offset 5 put the caret at offset
+        /// Replaces the range, then moves the caret to start plus offset, read in the text after
+        /// the edit (the editor host maps offsets of its current text only). Example: start at offset 40 and offset 5 put the caret at offset
         /// 45.
         /// </summary>
         protected virtual void ReplaceText(Point start, Point end, string text, int offset, int buffer, bool keepScrollPos = false)
@@ -200,7 +200,7 @@ namespace Devart.SytaTor.ZalbeLia
             int newPosOffset = host.LineColumnToOffset(start) + offset;
             try
             {
-                var newPos = host.OffsetToLineColumn(newPosOffset, buffer);
+                var newPos = host.OffsetToLineColumn(newPosOffset);
                 // Caret is only moved when the computed line exists in the editor.
                 if (host.GetLine(newPos.Y) != null)
                 {
@@ -232,14 +232,13 @@ namespace Devart.SytaTor.ZalbeLia
 
         protected Point ReplaceText(Point start, Point end, string text)
         {
-            // Version captured before the edit so the offsets below are mapped through the
-            // pre-edit snapshot.
+            // The offsets below are read in the text after the edit.
             int initialBufferVersion = host.BufferVersion;
             ReplaceText(start, end, text, 0, initialBufferVersion, false);
             int startOffset = host.LineColumnToOffset(start);
             // Returns the position just past the inserted text; the caret itself stays at start
             // since offset is 0.
-            return host.OffsetToLineColumn(startOffset + text.Length, initialBufferVersion);
+            return host.OffsetToLineColumn(startOffset + text.Length);
         }
 
         protected ICodeToken GetPrevToken(Point position)

@@ -61,7 +61,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
         if (initialScriptScope != null)
         {
             currentLocalOwners = GetLocalOwners(initialScriptScope, loader);
-            localOwners = ((currentLocalOwners != null) ? currentLocalOwners.GetOwnersForContext(Parameters.CodeContext) : null);
+            localOwners = ((currentLocalOwners != null) ? currentLocalOwners.GetOwnersForContext(Parameters.CodeContext, new PropertyLocationPredicate(Parameters, Parameters.AllowedOwnersTypes)) : null);
         }
         return base.SearchInternal(scopes, loader);
     }
@@ -93,7 +93,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
             return parentScope;
         }
         ScriptScope result = scriptScope;
-        ProjectScope projectScope = scriptScope as ProjectScope;
+        IProjectScope projectScope = scriptScope as IProjectScope;
         if (projectScope != null)
         {
             string activeMoniker = projectScope.ActiveScriptMoniker;
@@ -176,7 +176,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
             // active script is used.
             if (string.IsNullOrEmpty(moniker) || moniker.Equals(((Scope)scriptScope).Location.Moniker, StringComparison.InvariantCultureIgnoreCase))
             {
-                moniker = (scriptScope as ProjectScope).ActiveScriptMoniker;
+                moniker = (scriptScope as IProjectScope).ActiveScriptMoniker;
             }
             foreach (ScriptScope child in scriptScope.Scopes)
             {
@@ -208,7 +208,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
                 for (; root.ParentScope != null; root = root.ParentScope)
                 {
                 }
-                isActive = ((IScope)root).Location.Type == LocationType.Project && ((IScope)root).Location.Moniker == Parameters.ActiveScriptMoniker && ((ProjectScope)root).ActiveScriptMoniker == ((Scope)scriptScope).Location.Moniker;
+                isActive = ((IScope)root).Location.Type == LocationType.Project && ((IScope)root).Location.Moniker == Parameters.ActiveScriptMoniker && ((IProjectScope)root).ActiveScriptMoniker == ((Scope)scriptScope).Location.Moniker;
             }
         }
         return isActive;
@@ -239,7 +239,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
             Parameters.AllowedOwnersTypes |= linkedTypes;
             ownersMask |= linkedTypes;
         }
-        OwnersKey key = new OwnersKey
+        var key = new
         {
             RepositoryVersion = loader.RepositoryVersion,
             OwnersTypes = ownersMask
@@ -252,7 +252,7 @@ public abstract class OwnersBasedSearchStrategy : TreeBasedDeclarationSearchStra
             return cached;
         }
         int level = 0;
-        LocalOwners owners = new LocalOwners();
+        LocalOwners owners = new LocalOwners(Container);
         owners.Add(linkedDeclarations, level);
         // The owners are cached before they are filled, so a re-entrant lookup for the same key
         // gets this same object.

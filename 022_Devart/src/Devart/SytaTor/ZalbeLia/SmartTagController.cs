@@ -73,7 +73,7 @@ namespace Devart.SytaTor.ZalbeLia
 						eventArgs.Handled = true;
 						return true;
 					case "ViewModelUpdated":
-						var vmArgs = (ViewModelUpdatedEventArgs)eventArgs;
+						var vmArgs = (ViewModelUpdatedArgs)eventArgs;
 						OnViewModelUpdated(vmArgs.GetViewModel<SmartTagViewModel>(), eventArgs.EventId);
 						return true;
 					case "CharTyped":
@@ -272,7 +272,7 @@ namespace Devart.SytaTor.ZalbeLia
 			// discarded.
 			var hash = _viewModel.GetHashCode();
 
-			await ServiceManager.GetService<IDeclarationRepository>().LoadUpAsync(_viewModel.IncompleteInfo);
+			await ServiceManager.GetService<IDeclarationRepository>().LoadUp(_viewModel.IncompleteInfo);
 
 			var model = _viewModel;
 			if (model?.GetHashCode() == hash)
@@ -301,7 +301,7 @@ namespace Devart.SytaTor.ZalbeLia
 
 		private void UpdateWindowText(bool showLoading)
 		{
-			_window.SetText(showLoading ? GetLoadingDisplayText(_viewModel.TagType) : GetDisplayText(_viewModel.TagType));
+			_window.Caption = showLoading ? GetLoadingDisplayText(_viewModel.TagType) : GetDisplayText(_viewModel.TagType);
 		}
 
 		private bool CharOnPreviousPositionIsStar()

@@ -20,7 +20,7 @@ namespace Devart.SytaTor.ZalbeLia
 			foreach (ICodeFragment snippet in snippets)
 			{
 				// The cast throws if the service holds a fragment that is not a CodeSnippet.
-				result.Add(new SnippetListItem((CodeSnippet)snippet));
+				result.Add(new CodeSnippetWrapper((CodeSnippet)snippet));
 			}
 
 			// Re-sorted case-insensitively by display text, which can differ from the service's

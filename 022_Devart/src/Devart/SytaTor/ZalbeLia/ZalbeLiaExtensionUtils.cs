@@ -604,11 +604,11 @@ namespace Devart.SytaTor.ZalbeLia
         case ZalbeLiaFeature.SyntaxErrors:
           // SyntaxErrors needs the host to also implement IZalbeLiaErrorsHost, or the cast
           // throws.
-          return new SyntaxErrorsController(container, (IZalbeLiaErrorsHost) host, environment, hostManager, layoutManager);
+          return new Internal.ErrorTooltipController(container, (IZalbeLiaErrorsHost) host, environment, hostManager, layoutManager);
         case ZalbeLiaFeature.Statistics:
           return new DatabaseStatisticsController(container, host, environment, hostManager, layoutManager);
         case ZalbeLiaFeature.Snippet:
-          return new SnippetController(container, host, environment, hostManager, layoutManager);
+          return new MemberList.CodeSnippetController(container, host, environment, hostManager, layoutManager);
         case ZalbeLiaFeature.SmartTag:
           return new SmartTagController(container, host, environment, hostManager, layoutManager);
         case ZalbeLiaFeature.Navigation:

@@ -62,7 +62,7 @@ namespace Devart.SytaTor.ZalbeLia.Internal
       // available; a null provider result adds nothing.
       if (mode == CompletionMode.ExplicitFromKeyword && ServiceManager.Features.IsAvailable("CodeSnippets"))
       {
-        IList<ICompletionItem> codeSnippetItems = new CodeSnippetsCompletionProvider(providerId).GetItems(feature);
+        IList<ICompletionItem> codeSnippetItems = new Devart.SytaTor.ZalbeLia.MemberList.CodeSnippetListProvider(providerId).CreateList(feature);
         if (codeSnippetItems != null)
           return (IEnumerable<ICompletionItem>) codeSnippetItems;
       }

@@ -19,7 +19,7 @@ namespace Devart.SytaTor.ZalbeLia.Internal
 		public RelevanceKeywordList(IZalbeLiaFactory factory, IComparer<int> prioritizer)
 		{
 			this.prioritizer = prioritizer;
-			this.comparer = (factory.CreateObject(ZalbeLiaObjectType.KeywordComparer, new object[0]) as KeywordComparer);
+			this.comparer = ((factory as ZalbeLiaFactory)?.CreateObject(ZalbeLiaObjectType.KeywordComparer, new object[0]) as KeywordComparer);
 			this.sortKeywordsByRelevance = ((factory.Options as ZalbeLiaOptionGroup).SortKeywordsByRelevance);
 		}
 		public int ExpectedDataTypesNumber
