@@ -58,9 +58,9 @@ namespace Devart.SytaTor.ZalbeLia.Internal
 
     private static IEnumerable<ICompletionItem> GetCodeSnippetItems(Guid providerId, CompletionMode mode, ZalbeLiaFeature feature)
     {
-      // Snippets appear only for ExplicitFromKeyword completion while the CodeSnippets feature is
+      // Snippets appear only in default completion mode while the CodeSnippets feature is
       // available; a null provider result adds nothing.
-      if (mode == CompletionMode.ExplicitFromKeyword && ServiceManager.Features.IsAvailable("CodeSnippets"))
+      if (mode == CompletionMode.Default && ServiceManager.Features.IsAvailable("CodeSnippets"))
       {
         IList<ICompletionItem> codeSnippetItems = new Devart.SytaTor.ZalbeLia.MemberList.CodeSnippetListProvider(providerId).CreateList(feature);
         if (codeSnippetItems != null)
