@@ -248,7 +248,7 @@ namespace Devart.Data.Zoho
       // Only POST, PUT and PATCH build a body. Other methods, and an empty body, are sent without
       // a stream.
       if (zohoRequest.ResourceName == "POST" || zohoRequest.ResourceName == "PUT" || zohoRequest.ResourceName == "PATCH")
-        inputString = (string)zohoRequest.RequestBody(requestData);
+        inputString = (string)zohoRequest.GetValue(requestData);
 
       if (!string.IsNullOrEmpty(inputString)) {
         using (Stream stream = this.ToMemoryStream(inputString)) {

@@ -86,7 +86,7 @@ namespace Devart.Data.Zoho
     public void ValidateSession()
     {
       if (State != ConnectionState.Open)
-        throw new InvalidOperationException(Devart.Common.ResourceStrings.GetString("ConnMustOpen"));
+        throw new InvalidOperationException(Devart.Common.Devart.Data.SqlShim1294312.ResourceMessages.GetString("ConnMustOpen"));
       if (OpenConnection().GetInnerConnection() is ZohoProvider)
         ((ZohoProvider)OpenConnection().GetInnerConnection()).Validate();
     }

@@ -240,7 +240,7 @@ namespace Devart.Data.Zoho
 			if (value is DBNull || string.IsNullOrEmpty(value as string))
 				return "[]";
 
-			ColumnMetadata metaProperty = row.GetMetadata();
+			ColumnMetadata metaProperty = (ColumnMetadata)row.GetMetadata();
 			JArray jsonValue;
 
 			try

@@ -23,7 +23,7 @@ namespace Devart.Data.Zoho
 
       // Column metadata is looked up once per field, by field name, and is parallel to the field
       // ordinals.
-      this.directives = GetFields().Select(x => (ColumnMetadata)table.GetTable(x.Name)).ToArray();
+      this.directives = Schema.Select(x => (ColumnMetadata)table.GetTable(x.Name)).ToArray();
       this.Request = request;
       this.Parameters = parameters;
       // Paging applies only to single-result requests in the normal format; otherwise one request
@@ -62,18 +62,18 @@ namespace Devart.Data.Zoho
         // The JSON array returned by the request holds the page's rows.
         JToken jo = RequestExecutor.ExecuteRequest(this.Request, this.Parameters);
 
-        this.json = ExtractRecords(jo);
+        this._rows = ExtractRecords(jo);
         // An empty or missing array means there is nothing more to read.
-        this.HasMorePages = this.json != null && this.json.Count > 0;
-        if (this.HasMorePages)
+        this.hasMorePages = this._rows != null && this._rows.Count > 0;
+        if (this.hasMorePages)
         {
-          this.RowCount = this.json.Count;
-          this.RowIndex = -1;
+          this.rowCount = this._rows.Count;
+          this.position = -1;
           this.PageNumber++;
 
           // A full page, one with RowCount equal to PageSize, means another page may exist; with a
           // size of 200, a page of 150 rows is the last one.
-          this.HasMorePages = (!PagingDisabled && !(this.RowCount < this.PageSize));
+          this.hasMorePages = (!PagingDisabled && !(this.rowCount < this.PageSize));
 
           return true;
         }
@@ -86,8 +86,8 @@ namespace Devart.Data.Zoho
         // an error.
         if (ex.Message == "The requested resource could not be found." && this.Request.UseAlternateFormat)
         {
-          this.RowCount = 0;
-          this.HasMorePages = false;
+          this.rowCount = 0;
+          this.hasMorePages = false;
           return false;
         }
         else
@@ -142,7 +142,7 @@ namespace Devart.Data.Zoho
 
       ISchemaProvider nestedTable = column.Owner.Database.GetColumn(column.ArrayObject);
       JArray result = new JArray();
-      ZohoPagedReader reader = new ZohoPagedReader(null, nestedTable, FieldCollectionFactory.Create(nestedTable.Fields), array);
+      ZohoPagedReader reader = new ZohoPagedReader(null, nestedTable, DataUtilities.BuildColumnDefinitions(nestedTable.Fields), array);
       while (reader.NextResult())
       {
         JObject item = new JObject();

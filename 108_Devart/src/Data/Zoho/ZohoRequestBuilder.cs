@@ -42,7 +42,7 @@ namespace Devart.Data.Zoho
 
     private static void WriteValues(TableMetadata table, JsonPayloadWriter writer, IEnumerable<KeyValuePair<ColumnMetadata, SqlNode>> fields, bool replaceNulls, IParameterCollection parameters)
     {
-      writer.j();
+      writer.WriteStartObject();
 
       // Complex-type fields are grouped by the first segment of their API path, and all other
       // fields share the "" group. Ordinal ordering puts "" first, so flat fields are written
@@ -56,7 +56,7 @@ namespace Devart.Data.Zoho
         if (!string.IsNullOrEmpty(mainGroup.Key) && mainGroup.Count() > 0)
         {
           mainWriter = new ZohoJsonValueConverter("");
-          mainWriter.j();
+          mainWriter.WriteStartObject();
         }
 
         // The second path segment adds one more level of nesting, so the nesting is at most two
@@ -68,7 +68,7 @@ namespace Devart.Data.Zoho
           if (!string.IsNullOrEmpty(subGroup.Key) && subGroup.Count() > 0)
           {
             subWriter = new ZohoJsonValueConverter("");
-            subWriter.j();
+            subWriter.WriteStartObject();
           }
 
           // Write order within a group is constants first (0), then array-object fields (1), then
@@ -84,16 +84,16 @@ namespace Devart.Data.Zoho
               // its value is resolved when the request runs.
               if (field.Value is SqlParameter)
               {
-                subWriter.f(field.Key.ApiName);
-                subWriter.boi(parameters.IndexOf(((SqlParameter)field.Value).Name), field.Key, field.Key.ArrayObject);
+                subWriter.WritePropertyName(field.Key.ApiName);
+                subWriter.AddArrayPlaceholder(parameters.IndexOf(((SqlParameter)field.Value).Name), field.Key, field.Key.ArrayObject);
               }
               else
               {
                 object value = ((SqlConstant)field.Value).Value;
                 if (value != null)
                 {
-                  subWriter.f(field.Key.ApiName);
-                  subWriter.b(value, field.Key.bqg(), field.Key);
+                  subWriter.WritePropertyName(field.Key.ApiName);
+                  subWriter.WriteValue(value, field.Key.bqg(), field.Key);
                 }
               }
             }
@@ -101,24 +101,24 @@ namespace Devart.Data.Zoho
             {
               if (writeEmpty)
               {
-                subWriter.f(field.Key.ApiName);
-                subWriter.bnc(parameters.IndexOf(((SqlParameter)field.Value).Name), field.Key, field.Key.bp0() ? field.Key.bqi() : null);
+                subWriter.WritePropertyName(field.Key.ApiName);
+                subWriter.AddPlaceholder(parameters.IndexOf(((SqlParameter)field.Value).Name), field.Key, field.Key.bp0() ? field.Key.bqi() : null);
               }
               else
-                subWriter.a(parameters.IndexOf(((SqlParameter)field.Value).Name), field.Key, field.Key.ApiName, field.Key.bp0() ? field.Key.bqi() : null);
+                subWriter.WriteFieldPlaceholder(parameters.IndexOf(((SqlParameter)field.Value).Name), field.Key, field.Key.ApiName, field.Key.bp0() ? field.Key.bqi() : null);
             }
             else
             {
               object value = ((SqlConstant)field.Value).Value;
               if (value != null)
               {
-                subWriter.f(field.Key.ApiName);
-                subWriter.b(value, field.Key.bqg(), field.Key);
+                subWriter.WritePropertyName(field.Key.ApiName);
+                subWriter.WriteValue(value, field.Key.bqg(), field.Key);
               }
               else if (writeEmpty)
               {
-                subWriter.f(field.Key.ApiName);
-                subWriter.b(value, DbType.String, null);
+                subWriter.WritePropertyName(field.Key.ApiName);
+                subWriter.WriteValue(value, DbType.String, null);
               }
             }
           }
@@ -126,20 +126,20 @@ namespace Devart.Data.Zoho
           // Close the nested converter before attaching it, so that its JSON is complete.
           if (!string.IsNullOrEmpty(subGroup.Key) && subGroup.Count() > 0)
           {
-            subWriter.l();
-            mainWriter.a(subGroup.Key, subWriter, null);
+            subWriter.WriteEndObject();
+            mainWriter.WriteNestedRecord(subGroup.Key, subWriter, null);
           }
         }
 
         if (!string.IsNullOrEmpty(mainGroup.Key) && mainGroup.Count() > 0)
         {
-          mainWriter.l();
+          mainWriter.WriteEndObject();
           // "null" is passed only when replaceNulls is set, which is the update path.
-          writer.a(mainGroup.Key, mainWriter, replaceNulls ? "null" : null);
+          writer.WriteNestedRecord(mainGroup.Key, mainWriter, replaceNulls ? "null" : null);
         }
       }
 
-      writer.l();
+      writer.WriteEndObject();
     }
 
     /// <summary>
@@ -198,14 +198,14 @@ namespace Devart.Data.Zoho
           else
           {
             ZohoJsonValueConverter listRequest = new ZohoJsonValueConverter("GET");
-            listRequest.d(entry.Value.Name);
+            listRequest.FilterExpression = entry.Value.Name;
             if (!string.IsNullOrEmpty(entry.Value.d()))
             {
               listRequest.RequestBuilder.AppendText(entry.Value.d());
               listRequest.RequestBuilder.AppendText("/");
             }
 
-            listRequest.e(entry.Value.h());
+            listRequest.RootKeyName = entry.Value.h();
             // Every parent collected so far becomes a path segment. Its collection name is left
             // out only when both checks on the current entry match.
             foreach (KeyValuePair<int, KeyValuePair<ColumnMetadata, TableMetadata>> parent in entityByIndex)
@@ -232,12 +232,12 @@ namespace Devart.Data.Zoho
 
             if (entry.Value.a())
             {
-              listRequest.b(string.Format(":{0}_limit", entry.Value.Name));
-              listRequest.a(string.Format(":{0}_page", entry.Value.Name));
+              listRequest.LimitParameterName = string.Format(":{0}_limit", entry.Value.Name);
+              listRequest.PageParameterName = string.Format(":{0}_page", entry.Value.Name);
               AddPaging(listRequest, parameters, firstQueryPart);
             }
             else
-              listRequest.b(false);
+              listRequest.IsSingleResult = false;
 
             entryRequest = listRequest;
           }
@@ -261,8 +261,8 @@ namespace Devart.Data.Zoho
         }
 
         var mainRequest = new ZohoJsonValueConverter("GET");
-        mainRequest.d(table.Name);
-        mainRequest.e(table.h());
+        mainRequest.FilterExpression = table.Name;
+        mainRequest.RootKeyName = table.h();
         if (!string.IsNullOrEmpty(table.d()))
         {
           mainRequest.RequestBuilder.AppendText(table.d());
@@ -300,7 +300,7 @@ namespace Devart.Data.Zoho
           {
             hasWhere = true;
             flagFirstQueryPart = true;
-            mainRequest.a(true);
+            mainRequest.UseAlternateFormat = true;
             mainRequest.RequestBuilder.AppendText("/");
             if (keyCondition.Value.Type == SqlNodeType.Parameter)
               mainRequest.RequestBuilder.AddPlaceholder(parameters.IndexOf(((SqlParameter)keyCondition.Value).Name), keyColumn, null);
@@ -373,7 +373,7 @@ namespace Devart.Data.Zoho
             flag_isFirstQuery = false;
           }
           else
-            mainRequest.b(false);
+            mainRequest.IsSingleResult = false;
         }
 
         // A table with f() is joined to the parent chain built above. Otherwise the main request
@@ -456,7 +456,7 @@ namespace Devart.Data.Zoho
         }
 
         ZohoJsonValueConverter postRequest = new ZohoJsonValueConverter("POST");
-        postRequest.d(table.Name);
+        postRequest.FilterExpression = table.Name;
 
         var fluent = postRequest;
         request = fluent;
@@ -474,14 +474,14 @@ namespace Devart.Data.Zoho
         }
 
         fluent.RequestBuilder.AppendText(table.ApiName);
-        fluent.j();
-        fluent.f("data");
-        fluent.k();
+        fluent.WriteStartObject();
+        fluent.WritePropertyName("data");
+        fluent.WriteStartArray();
         // Key columns and parent keys go only into the path, never the body. The body is {"data":[
         // {...} ]}.
         WriteValues(table, fluent, fields.Where(pair => !pair.Key.bpy() && !entityByKey.Any(parent => parent.Key == pair.Key)), false, parameters);
-        fluent.m();
-        fluent.l();
+        fluent.WriteEndArray();
+        fluent.WriteEndObject();
       }
 
       internal void BuildUpdate(SqlDmlStatement statement)
@@ -509,7 +509,7 @@ namespace Devart.Data.Zoho
         KeyValuePair<ColumnMetadata, SqlNode> pair = fields.First(fp => fp.Key.bpy());
 
         ZohoJsonValueConverter putRequest = new ZohoJsonValueConverter("PUT");
-        putRequest.d(table.Name);
+        putRequest.FilterExpression = table.Name;
         var fluent = putRequest;
         request = fluent;
 
@@ -527,14 +527,14 @@ namespace Devart.Data.Zoho
         fluent.RequestBuilder.AppendText("/");
         fluent.RequestBuilder.AddPlaceholder(parameters.IndexOf(((SqlParameter)pair.Value).Name), pair.Key, null);
 
-        fluent.j();
-        fluent.f("data");
-        fluent.k();
+        fluent.WriteStartObject();
+        fluent.WritePropertyName("data");
+        fluent.WriteStartArray();
         // Updates write with replaceNulls, so null parameters clear the field on the server
         // instead of being omitted.
         WriteValues(table, fluent, fields, true, parameters);
-        fluent.m();
-        fluent.l();
+        fluent.WriteEndArray();
+        fluent.WriteEndObject();
       }
 
       internal void BuildDelete(SqlDmlStatement statement)
@@ -553,10 +553,10 @@ namespace Devart.Data.Zoho
         KeyValuePair<ColumnMetadata, string> field = fields.First(f => f.Key.bpy());
 
         ZohoJsonValueConverter deleteRequest = new ZohoJsonValueConverter("DELETE");
-        deleteRequest.d(table.Name);
+        deleteRequest.FilterExpression = table.Name;
         var fluent = deleteRequest;
 
-        foreach (var entry in table.i())
+        foreach (var entry in table.ParentTables())
         {
           KeyValuePair<ColumnMetadata, string> field2 = fields.FirstOrDefault(filter => filter.Key == entry.Key);
           fluent.RequestBuilder.AppendText(entry.Value.ApiName);

@@ -298,7 +298,7 @@ namespace Devart.Data.Zoho
 
 				// Tables from the service modules skip the fixed layouts below and always go
 				// straight to the field request at the end.
-				if (!table.bpk())
+				if (!((TableMetadata)table).bpk())
 				{
 					switch (table.Name)
 					{
@@ -431,13 +431,13 @@ namespace Devart.Data.Zoho
 			// The service may return one field object or an array of them; both shapes are
 			// handled, and a null list leaves only the Id column.
 			if (fields != null)
-				if (fields is Newtonsoft.Json.Linq.o)
+				if (fields is JArray)
 				{
-					foreach (Newtonsoft.Json.Linq.n field in (IEnumerable<JToken>)fields)
+					foreach (JObject field in (IEnumerable<JToken>)fields)
 						this.AddFieldColumn(table, field);
 				}
 				else
-					this.AddFieldColumn(table, (Newtonsoft.Json.Linq.n)fields);
+					this.AddFieldColumn(table, (JObject)fields);
 		}
 
 		/// <summary>

@@ -227,7 +227,7 @@ namespace Devart.Data.Zoho
         {
           // These sort columns are recorded before WHERE is visited. VisitBinary uses them to
           // allow such a column only as the first filter.
-          _fullColumns.AddRange(_table.GetSortColumns().Keys.ToArray());
+          _fullColumns.AddRange(_table.ParentTables().Keys.ToArray());
           target.Where = Visit(statement.Where);
           if (target.Where == null) return null;
         }
@@ -236,7 +236,7 @@ namespace Devart.Data.Zoho
         {
           // The service accepts one sort key, and only when there is no WHERE and the table has no
           // special method.
-          if (target.Where != null || statement.OrderBy.Count != 1 || !string.IsNullOrEmpty(_table.GetMethod())) return null;
+          if (target.Where != null || statement.OrderBy.Count != 1 || !string.IsNullOrEmpty(_table.d())) return null;
           OrderItem orderItem = statement.OrderBy[0];
           SqlNode orderExpr = Visit(orderItem);
           if (orderExpr == null) return null;
@@ -246,7 +246,7 @@ namespace Devart.Data.Zoho
         if (statement.Limit != null)
         {
           // LIMIT is sent only for tables that use paging and have no special method.
-          if (!_table.IsUsePaging() || !String.IsNullOrEmpty(_table.GetMethod())) return null;
+          if (!_table.IsUsePaging() || !String.IsNullOrEmpty(_table.d())) return null;
           target.Limit = Visit(statement.Limit) as SqlLimit;
           if (target.Limit == null) return null;
         }

@@ -14,7 +14,9 @@ namespace Devart.Data.Zoho
     private string parentModule;
     private string parentColumn;
     private bool isCustom;
-    private string collectionName;
+    private bool readOnlyView;
+    private bool nestedValues;
+    private bool ownRequest = true;
     private string pathPrefix;
     private string responseKey = "data";
     private bool fieldsListed = true;
@@ -67,10 +69,25 @@ namespace Devart.Data.Zoho
     /// <summary>A link from another table to this one (the reverse of that table's unique key).</summary>
     internal ForeignKeyInfo j(string name) { return AddIndex(name); }
 
-    /// <summary>The name under which a child table's path names this table (Users: "users").</summary>
-    internal void a(string name) { collectionName = name; }
+    /// <summary>The path name of a table the loader adds itself (Users: "users"; a product detail table: its module's).</summary>
+    internal void a(string name) { ApiName = name; }
 
-    internal string c() { return collectionName ?? ApiName; }
+    internal string c() { return ApiName; }
+
+    /// <summary>Whether a child path leaves out this table's parent's name: no table of the loader does.</summary>
+    internal bool e() { return false; }
+
+    /// <summary>A custom module is never read with the loader's fixed layouts, whatever its name.</summary>
+    internal bool bpk() { return IsCustom; }
+
+    /// <summary>Set on the read-only Attachments and Notes tables of a module's records.</summary>
+    internal void d(bool value) { readOnlyView = value; }
+
+    /// <summary>Set on the "&lt;&gt;" tables, which hold values nested in another table's records.</summary>
+    internal void j(bool value) { nestedValues = value; }
+
+    /// <summary>Cleared on the product detail tables, whose rows come inside their module's records.</summary>
+    internal void h(bool value) { ownRequest = value; }
 
     /// <summary>The path before the table's own (Roles and Profiles: "settings").</summary>
     internal void b(string prefix) { pathPrefix = prefix; }
@@ -121,7 +138,9 @@ namespace Devart.Data.Zoho
       writer.Write(ParentModule ?? string.Empty);
       writer.Write(ParentColumn ?? string.Empty);
       writer.Write(IsCustom);
-      writer.Write(collectionName ?? string.Empty);
+      writer.Write(readOnlyView);
+      writer.Write(nestedValues);
+      writer.Write(ownRequest);
       writer.Write(pathPrefix ?? string.Empty);
       writer.Write(responseKey);
       writer.Write(fieldsListed);
@@ -135,9 +154,9 @@ namespace Devart.Data.Zoho
       ParentModule = reader.ReadString();
       ParentColumn = reader.ReadString();
       IsCustom = reader.ReadBoolean();
-      collectionName = reader.ReadString();
-      if (collectionName.Length == 0)
-        collectionName = null;
+      readOnlyView = reader.ReadBoolean();
+      nestedValues = reader.ReadBoolean();
+      ownRequest = reader.ReadBoolean();
       pathPrefix = reader.ReadString();
       responseKey = reader.ReadString();
       fieldsListed = reader.ReadBoolean();

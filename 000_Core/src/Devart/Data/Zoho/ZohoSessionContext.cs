@@ -19,6 +19,7 @@ namespace Devart.Data.Zoho
     private readonly string securityToken;
     private readonly string timeZoneId;
     private readonly ZohoAPIVersion apiVersion;
+    private readonly bool useDisplayName;
 
     static ZohoSessionContext()
     {
@@ -42,6 +43,7 @@ namespace Devart.Data.Zoho
       securityToken = eik("security token", "");
       timeZoneId = eik("zoho time zone", "");
       apiVersion = ZohoConnectionStringBuilder.ConvertToAPIVersion(eik("api version", "1"));
+      useDisplayName = this.a("use display name for custom tables", false);
     }
 
     private ZohoSessionContext(ZohoSessionContext other)
@@ -54,6 +56,7 @@ namespace Devart.Data.Zoho
       securityToken = other.securityToken;
       timeZoneId = other.timeZoneId;
       apiVersion = other.apiVersion;
+      useDisplayName = other.useDisplayName;
     }
 
     public string Domain() => domain;
@@ -71,12 +74,15 @@ namespace Devart.Data.Zoho
     /// <summary>The API the connection speaks: v1 (the default) or v2.</summary>
     public ZohoAPIVersion ApiVersion() => apiVersion;
 
+    /// <summary>Whether a custom module's table is named by its plural label (Use Display Name For Custom Tables).</summary>
+    public bool e() => useDisplayName;
+
     public override object Clone() => new ZohoSessionContext(this);
 
     public override bool Equals(object obj)
     {
       ZohoSessionContext other = obj as ZohoSessionContext;
-      return other != null && base.Equals(obj) && domain == other.domain && refreshToken == other.refreshToken && clientId == other.clientId && clientSecret == other.clientSecret && securityToken == other.securityToken && timeZoneId == other.timeZoneId && apiVersion == other.apiVersion;
+      return other != null && base.Equals(obj) && domain == other.domain && refreshToken == other.refreshToken && clientId == other.clientId && clientSecret == other.clientSecret && securityToken == other.securityToken && timeZoneId == other.timeZoneId && apiVersion == other.apiVersion && useDisplayName == other.useDisplayName;
     }
 
     public override int GetHashCode() => base.GetHashCode() ^ domain.GetHashCode() ^ refreshToken.GetHashCode();

@@ -23,11 +23,11 @@ namespace Devart.Data.Zoho.APIVersion1
 		/// </summary>
 		public override DateTime GetDateTime(int i)
 		{
-			if (this.GetFields()[i].DbType == DbType.Date)
+			if (this.Schema[i].DbType == DbType.Date)
 			{
-				return Convert.ToDateTime(this.hl(i));
+				return Convert.ToDateTime(this.GetToken(i));
 			}
-			DateTime dateTime = Convert.ToDateTime(this.hl(i));
+			DateTime dateTime = Convert.ToDateTime(this.GetToken(i));
 			if (this.dataSource.TimeZone != null)
 			{
 				dateTime = TimeZoneInfo.ConvertTimeToUtc(dateTime, this.dataSource.TimeZone);
