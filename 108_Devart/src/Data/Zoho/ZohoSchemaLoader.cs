@@ -507,7 +507,7 @@ namespace Devart.Data.Zoho
 				}
 			}
 
-			ColumnDefinition idColumn = table.GetTable("Id");
+			ColumnDefinition idColumn = (ColumnDefinition)table.GetTable("Id");
 
 			// Known modules get links to both the shared Attachments and Notes tables and their
 			// own per-module ones, all joined on "Parent".
