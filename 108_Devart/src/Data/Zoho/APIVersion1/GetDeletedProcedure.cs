@@ -78,7 +78,7 @@ namespace Devart.Data.Zoho.APIVersion1
 				}
 				ISchemaProvider table = this.provider.Parameters.GetColumn(moduleName);
 				// Single throws unless the module has exactly one primary-key field.
-				ColumnMetadata primaryKey = table.Fields.Single((ColumnMetadata a) => a.Primary);
+				Devart.Data.ColumnMetadata primaryKey = table.Fields.Single((Devart.Data.ColumnMetadata a) => a.Primary);
 				string[] deletedIds = this.provider.GetDeletedIds(moduleName, since);
 				ColumnInfoCollection columns = new ColumnInfoCollection();
 				// The result has one column, typed like the module's primary key, and each row

@@ -41,7 +41,7 @@ namespace Devart.Data.Zoho.APIVersion1
       /// Fields already filtered on; used to keep primary-key filters alone and to forbid the same
       /// key twice.
       /// </summary>
-      private List<ColumnDefinition> CanUseKeyFilter;
+      private List<Devart.Data.ColumnMetadata> CanUseKeyFilter;
 
       internal FilterRewriter(IColumnCollection connection)
       {
@@ -54,7 +54,7 @@ namespace Devart.Data.Zoho.APIVersion1
         Info = null;
         FilterCount = 0;
         CanUseCustomFilter = false;
-        CanUseKeyFilter = new List<ColumnDefinition>();
+        CanUseKeyFilter = new List<Devart.Data.ColumnMetadata>();
       }
 
       #region IDisposable Members
@@ -96,7 +96,7 @@ namespace Devart.Data.Zoho.APIVersion1
 
         // Must run before the columns and WHERE are visited, because the field checks below read
         // Info.
-        Info = Connection.GetAPIInfo(((SqlTable)result.From).Name);
+        Info = Connection.GetColumn(((SqlTable)result.From).Name);
 
         for (int i = 0; i < statement.Columns.Count; i++)
         {

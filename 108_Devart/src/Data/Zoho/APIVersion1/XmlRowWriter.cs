@@ -51,7 +51,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
 
       for (int i = 0; i < statement.Columns.Count; ++i)
       {
-        ColumnDefinition key = table.GetTable(statement.Columns[i].Name);
+        ColumnDefinition key = (ColumnDefinition)table.GetTable(statement.Columns[i].Name);
         string val = ((SqlParameter)statement.Values[i]).Name;
         this.columns.Add(new KeyValuePair<ColumnDefinition, string>(key, val));
       }
@@ -67,7 +67,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
 
     internal string WriteIndexedRow(IParameterCollection row, int rowNumber)
     {
-      ColumnInfo v = null;
+      IParameter v = null;
 
       StringBuilder sb = new StringBuilder();
 
@@ -87,7 +87,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
 
         v = row[nm.Value];
 
-        object value = v.br9();
+        object value = v.Value;
 
         if (value == null)
         {
@@ -127,9 +127,9 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
               sb.AppendLine(string.Format(@"      <product no=""{0}"">", i.ToString()));
               // Product properties are written only if the InvoiceProductDetails table has them
               // and they are non-null.
-              ISchemaProvider productDetailsTable = nm.Key.Parent.Metadata.GetColumn("InvoiceProductDetails");
+              ISchemaProvider productDetailsTable = nm.Key.Table.Metadata.GetColumn("InvoiceProductDetails");
               foreach (JProperty prop in jObject.Properties())
-                if (productDetailsTable.bpq(prop.Name) && prop.Value != null)
+                if (productDetailsTable.HasTable(prop.Name) && prop.Value != null)
                   sb.AppendLine(string.Format(@"        <FL val=""{0}""><![CDATA[{1}]]></FL>", SecurityElement.Escape(prop.Name), DataUtilities.ToXmlSafeString(FormatLiteral(productDetailsTable.GetTable(prop.Name).DbType, prop.Value), false)));
               sb.AppendLine(@"      </product>");
               i++;
@@ -141,7 +141,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
           {
             // For values split by ';', spaces around each item are trimmed. For example, "a ; b"
             // becomes "a;b".
-            if (value != null && nm.Key.NativeType == 13)
+            if (value != null && nm.Key.Ordinal == 13)
             {
               string[] arr = value.ToString().Split(new char[] { ';' });
               if (arr.Length > 1)
@@ -152,7 +152,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
             sb.AppendLine(string.Format(
             @"    <FL val=""{0}""><![CDATA[{1}]]></FL>"
             , SecurityElement.Escape(name)
-            , DataUtilities.ToXmlSafeString(FormatLiteral(v.br6(), value), false)));
+            , DataUtilities.ToXmlSafeString(FormatLiteral(v.DbType, value), false)));
           }
         }
       }
@@ -181,7 +181,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
         case DbType.Date:
           if (value is string)
             value = DateTime.Parse((string)value);
-          return ((DateTime)value).ToString(DateFormat);
+          return ((DateTime)value).ToString(DateFormat());
         case DbType.DateTime:
         case DbType.DateTime2:
           if (value is string)
@@ -194,7 +194,7 @@ table, Devart.Data.Expressions.SqlUpdateStatementBase statement)
             value = DateTime.Parse((string)value);
           if (timeZone != null)
             value = System.TimeZoneInfo.ConvertTimeFromUtc((DateTime)value, timeZone);
-          return ((DateTime)value).ToString(TimeFormat);
+          return ((DateTime)value).ToString(TimeFormat());
         default:
           return base.FormatLiteral(dbType, value);
       }

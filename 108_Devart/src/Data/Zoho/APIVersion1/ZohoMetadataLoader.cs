@@ -689,7 +689,7 @@ namespace Devart.Data.Zoho.APIVersion1
     /// </summary>
     private void AddUserColumns(EntityDefinition table)
     {
-      this.AddColumn(table, "USERID", ZohoNativeType.Text, 50, false, false, false).g(true);
+      this.AddColumn(table, "USERID", ZohoNativeType.Text, 50, false, false, false).IsPrimaryKey = true;
       this.AddColumn(table, "Name", ZohoNativeType.Text, 255, true, false, false);
       this.AddColumn(table, "Email", ZohoNativeType.Email, 255, true, false, false);
       this.AddColumn(table, "Role", ZohoNativeType.Text, 50, true, false, false);
@@ -717,13 +717,13 @@ namespace Devart.Data.Zoho.APIVersion1
     /// </summary>
     private ColumnDefinition AddColumn(EntityDefinition table, string name, ZohoNativeType nativeType, int size = -1, bool nullable = true, bool readOnly = false, bool autoIncrement = false)
     {
-      ColumnDefinition column = table.h(name);
-      column.d((int)nativeType);
+      ColumnDefinition column = table.HasTable(name) ? (ColumnDefinition)table.GetTable(name) : table.AddField(name);
+      column.Ordinal = (int)nativeType;
       column.a(ZohoMetadataLoader.ToDbType(nativeType));
       column.a(size);
-      column.f(nullable);
-      column.j(readOnly);
-      column.k(autoIncrement);
+      column.IsIndexed = nullable;
+      column.IsNotNull = readOnly;
+      column.IsAutoIncrement = autoIncrement;
       return column;
     }
 

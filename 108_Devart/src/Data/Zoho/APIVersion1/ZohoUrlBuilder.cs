@@ -62,7 +62,7 @@ namespace Devart.Data.Zoho.APIVersion1
 					}
 					else
 					{
-						recordId = ZohoUrlBuilder.FormatConstant(formatter, (SqlConstant)sqlBinary.Right, table.GetTable(((SqlColumn)sqlBinary.Left).Name));
+						recordId = ZohoUrlBuilder.FormatConstant(formatter, (SqlConstant)sqlBinary.Right, (ColumnDefinition)table.GetTable(((SqlColumn)sqlBinary.Left).Name));
 					}
 				}
 				else
@@ -83,7 +83,7 @@ namespace Devart.Data.Zoho.APIVersion1
 				string columnNames = "";
 				for (int i = 0; i < select.Columns.Count; i++)
 				{
-					ColumnDefinition field = table.GetTable(select.Columns[i].Name);
+					ColumnDefinition field = (ColumnDefinition)table.GetTable(select.Columns[i].Name);
 					if (!selectedFields.Contains(field))
 					{
 						selectedFields.Add(field);
@@ -104,7 +104,7 @@ namespace Devart.Data.Zoho.APIVersion1
 						}
 						// For lookup id fields the matching display-name column is also requested,
 						// e.g. ACCOUNTID adds "Account Name".
-						if (!field.Primary)
+						if (!field.IsPrimaryKey)
 						{
 							if (field.Name.Equals("ACCOUNTID", StringComparison.InvariantCultureIgnoreCase))
 							{
@@ -230,7 +230,7 @@ namespace Devart.Data.Zoho.APIVersion1
 			if (condition.Left.Type == SqlNodeType.Column)
 			{
 				SqlColumn sqlColumn = (SqlColumn)condition.Left;
-				ColumnDefinition field = table.GetTable(sqlColumn.Name);
+				ColumnDefinition field = (ColumnDefinition)table.GetTable(sqlColumn.Name);
 				string text = "";
 				if (condition.Right.Type == SqlNodeType.Parameter)
 				{
@@ -275,13 +275,13 @@ namespace Devart.Data.Zoho.APIVersion1
 		{
 			if (constant.ValueType == SqlDataType.DateTime || constant.ValueType == SqlDataType.Time)
 			{
-				return formatter.FormatUnquoted(DbType.DateTime, (DateTime)constant.Value);
+				return formatter.FormatLiteral(DbType.DateTime, (DateTime)constant.Value);
 			}
 			if (constant.ValueType == SqlDataType.Date)
 			{
-				return formatter.FormatUnquoted(DbType.Date, (DateTime)constant.Value);
+				return formatter.FormatLiteral(DbType.Date, (DateTime)constant.Value);
 			}
-			string text = formatter.FormatUnquoted(field.DbType, constant.Value);
+			string text = formatter.FormatLiteral(field.DbType, constant.Value);
 			if (string.IsNullOrEmpty(text))
 			{
 				return "''";
@@ -293,7 +293,7 @@ namespace Devart.Data.Zoho.APIVersion1
 		{
 			string[] array = new string[columns.Count];
 			int num = 0;
-			foreach (FieldDefinition column in columns)
+			foreach (ColumnInfo column in columns)
 			{
 				if (column != null)
 				{
