@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.Data.Common;
+using System.Linq;
 using Devart.Shell;
 using Xunit;
+using ZohoService;
 
 namespace Tests
 {
@@ -30,6 +34,36 @@ namespace Tests
       Assert.Equal("127.0.0.1:8080", copy.GetType().GetProperty("Domain").GetValue(copy));
       Assert.Equal("v2", Version(Builder("API Version=ver2.0")));
       Assert.ThrowsAny<Exception>(() => Builder("API Version=3"));
+    }
+
+    // API 1 (the default) against the CRM stand-in (stubs/ZohoService), named by the Domain setting.
+    [Fact]
+    public void ConnectsListsModulesAndSelectsWithAFilter()
+    {
+      int port = 20000 + new Random().Next(1000);
+      using (var service = new CrmService(port, "tok"))
+      {
+        service.AddModule("Leads", new[] { "Lead Owner", "OwnerLookup", "false" }, new[] { "Last Name", "Text", "true" }, new[] { "Company", "Text", "false" }, new[] { "Email", "Email", "false" });
+        service.Records("Leads").Add(new Dictionary<string, string> { { "LEADID", "1" }, { "Last Name", "Ann" }, { "Company", "Ann Ltd" }, { "Email", "ann@example.com" } });
+        service.Records("Leads").Add(new Dictionary<string, string> { { "LEADID", "2" }, { "Last Name", "Bob" }, { "Company", "Bob Inc" }, { "Email", "bob@example.com" } });
+        Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Zoho.ZohoConnection2", true);
+        using (var connection = (DbConnection)Activator.CreateInstance(type, "Domain=http://127.0.0.1:" + port + ";Security Token=tok"))
+        {
+          connection.Open();
+          Assert.Contains(connection.GetSchema("Tables").Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "Leads") >= 0);
+          using (DbCommand command = connection.CreateCommand())
+          {
+            command.CommandText = "SELECT LEADID, Company FROM Leads WHERE Email = 'bob@example.com'";
+            using (DbDataReader reader = command.ExecuteReader())
+            {
+              Assert.True(reader.Read());
+              Assert.Equal("2", reader.GetString(0));
+              Assert.Equal("Bob Inc", reader.GetString(1));
+              Assert.False(reader.Read());
+            }
+          }
+        }
+      }
     }
   }
 }

@@ -39,13 +39,13 @@ namespace Devart.Data.Zoho.APIVersion1
         return;
       // The service may send one field on its own instead of a list of one, so both shapes have to
       // be handled.
-      if (fields is Newtonsoft.Json.Linq.o)
+      if (fields is JArray)
       {
-        foreach (Newtonsoft.Json.Linq.n field in (IEnumerable<JToken>)fields)
+        foreach (JObject field in (IEnumerable<JToken>)fields)
           this.AddField(table, field);
       }
       else
-        this.AddField(table, (Newtonsoft.Json.Linq.n)fields);
+        this.AddField(table, (JObject)fields);
     }
 
     /// <summary>
