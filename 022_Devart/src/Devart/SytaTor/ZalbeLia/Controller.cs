@@ -136,7 +136,7 @@ namespace Devart.SytaTor.ZalbeLia
       /// </summary>
       public bool Update(IToken value, RelativePosition position, Point point)
       {
-        if (position == RelativePosition.OnToken && TypeAllowed(value.TokenInfo))
+        if (position == RelativePosition.OnToken && TypeAllowed(value.TokenInfo()))
         {
           token = value;
         }
@@ -202,13 +202,13 @@ namespace Devart.SytaTor.ZalbeLia
         {
           // Both checks run left to right, so quoted is set by IsAllowed even when the token is
           // accepted through IsIdentifier.
-          if(IsAllowed(value.TokenInfo, out quoted) || IsIdentifier(value, schema))
+          if(IsAllowed(value.TokenInfo(schema), out quoted) || IsIdentifier(value, schema))
           {
             token = value;
             tokenText = value.Text;
             return false;
           }
-          else if(value.TokenInfo == 6)
+          else if(value.TokenInfo() == 6)
           {
             token = value;
             // For token type 6 the last character of the text is dropped; this assumes the text is
@@ -248,7 +248,7 @@ namespace Devart.SytaTor.ZalbeLia
       private bool IsIdentifier(IToken token, Devart.SytaTor.ISyntaxSchema schema)
       {
         // A type 7 token counts as an identifier only when its type is not reserved in the schema.
-        return token.TokenInfo == 7 && !((SqlSyntaxSchema)schema).IsReserved(token.Type);
+        return token.TokenInfo(schema) == 7 && !((SqlSyntaxSchema)schema).IsReserved(token.Type);
       }
 
       public void UpdateOnWhitespace(IToken value, RelativePosition position)
@@ -402,7 +402,7 @@ namespace Devart.SytaTor.ZalbeLia
             string text = converter.ClearQuotes(token.Text);
             // Token type 6 has its last character dropped after quotes are cleared, the same rule
             // SyntaxTokenSearcher uses.
-            if(token.TokenInfo == 6)
+            if(token.TokenInfo() == 6)
             {
               text = text.Substring(0, text.Length - 1);
             }

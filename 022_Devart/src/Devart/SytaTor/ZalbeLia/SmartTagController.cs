@@ -102,10 +102,11 @@ namespace Devart.SytaTor.ZalbeLia
 			DeclarationPath path;
 			EntireContext context;
 
-			var item = a?.Item as SmartTagCompletionItem;
+			// The member list's declaration item carries the path of the declaration it inserted.
+			var item = a?.Item as Internal.DeclarationCompletionItem;
 			if (item != null)
 			{
-				path = item.GetDeclarationPath();
+				path = item.GetPath();
 				context = a.ViewModel.ContextInfo.Context;
 			}
 			else if (_viewModel != null)
