@@ -77,5 +77,11 @@ namespace Devart.SytaTor
     void FinishCompoundAction();
 
     void InsertSnippet(ICodeFragment snippet);
+
+    /// <summary>The editor's own events (typed characters, caret moves, undo, paste...), which its completion handles.</summary>
+    event EventHandler<ZalbeLiaEventArgs> ZalbeLiaEvent;
+
+    /// <summary>Whether the editor raises that event itself (then the window messages do not raise it again).</summary>
+    bool IsHostRaiseEvent(string eventId);
   }
 }

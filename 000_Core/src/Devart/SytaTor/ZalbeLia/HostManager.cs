@@ -51,6 +51,13 @@ namespace Devart.SytaTor.ZalbeLia
         if (feature != ZalbeLiaFeature.SyntaxErrors || host is IZalbeLiaErrorsHost)
           GetController(feature);
       }
+      host.ZalbeLiaEvent += OnHostEvent;
+    }
+
+    /// <summary>The editor's own events go to the controllers as the window's other events do.</summary>
+    private void OnHostEvent(object sender, ZalbeLiaEventArgs args)
+    {
+      DoEvent(args);
     }
 
     public IZalbeLiaWindowHost Host { get; }
@@ -192,6 +199,7 @@ namespace Devart.SytaTor.ZalbeLia
       if (disposed)
         return;
       disposed = true;
+      Host.ZalbeLiaEvent -= OnHostEvent;
       foreach (CancellationTokenSource cancellation in updates.Values)
         cancellation.Cancel();
       updates.Clear();
