@@ -49,9 +49,10 @@ namespace Devart.Diagram
     public class MouseLeaveCommand : Command { }
     public class SetViewPortCommand : Command { public PointD Location { get; set; } }
 
-    public abstract class ControllerCommandHandler
+    /// <summary>Takes a controller's commands of the kinds it names (SupportedCommands); by default it runs the operation that it makes for a command.</summary>
+    public abstract class CommandHandler
     {
-        protected ControllerCommandHandler(Controller controller, ControllerService controllerService)
+        protected CommandHandler(Controller controller, ControllerService controllerService)
         {
             Controller = controller;
             ControllerService = controllerService;
@@ -59,15 +60,49 @@ namespace Devart.Diagram
 
         public Controller Controller { get; }
         public ControllerService ControllerService { get; }
-        public abstract Type CommandType { get; }
-        public abstract bool Execute(Command command);
+        public virtual Type[] SupportedCommands() { return Type.EmptyTypes; }
+        public virtual Type[] SupportedActions() { return Type.EmptyTypes; }
+        public virtual bool IsCommandSupported(Command command) { return SupportedCommands().Any(t => t.IsInstanceOfType(command)); }
+        protected virtual Operation CreateOperation(Command command) { return null; }
+
+        public virtual bool Execute(Command command)
+        {
+            Operation operation = CreateOperation(command);
+            if (operation == null)
+                return false;
+            operation.Run();
+            return true;
+        }
+
         public virtual void DisplayResponse(Command command) { }
         public virtual void EraseResponse(Command command) { }
     }
 
-    public class CommandHandlerCollection : List<ControllerCommandHandler>
+    /// <summary>A handler of one kind of command.</summary>
+    public abstract class ControllerCommandHandler : CommandHandler
     {
-        public void RemoveAll<T>() where T : Command { RemoveAll(h => typeof(T).IsAssignableFrom(h.CommandType)); }
+        protected ControllerCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
+
+        public abstract Type CommandType { get; }
+        public override Type[] SupportedCommands() { return new[] { CommandType }; }
+        public abstract override bool Execute(Command command);
+    }
+
+    /// <summary>A change of a model that a command handler makes (Execute) and that can be taken back (Undo).</summary>
+    public abstract class Operation
+    {
+        protected Operation(IModel model) { Model = model; }
+
+        public IModel Model { get; }
+        public abstract string Name { get; }
+        protected virtual void Execute() { }
+        protected virtual void Undo() { }
+        internal void Run() { Execute(); }
+    }
+
+    public class CommandHandlerCollection : List<CommandHandler>
+    {
+        public void RemoveAll<T>() where T : Command { RemoveAll(h => h.SupportedCommands().Any(t => typeof(T).IsAssignableFrom(t))); }
     }
 
     public enum Response { None, Select, Focus }
@@ -224,27 +259,27 @@ namespace Devart.Diagram
         public void DisplayResponse(Command command)
         {
             foreach (var handler in CommandHandlers.ToArray())
-                if (handler.CommandType.IsInstanceOfType(command))
+                if (handler.IsCommandSupported(command))
                     handler.DisplayResponse(command);
         }
 
         public void EraseResponse(Command command)
         {
             foreach (var handler in CommandHandlers.ToArray())
-                if (handler.CommandType.IsInstanceOfType(command))
+                if (handler.IsCommandSupported(command))
                     handler.EraseResponse(command);
         }
 
         public bool IsCommandTypeSupported(Type commandType)
         {
-            return CommandHandlers.Any(h => h.CommandType.IsAssignableFrom(commandType));
+            return CommandHandlers.Any(h => h.SupportedCommands().Any(t => t.IsAssignableFrom(commandType)));
         }
 
         public virtual bool Execute(Command command)
         {
             bool done = false;
             foreach (var handler in CommandHandlers.ToArray())
-                if (handler.CommandType.IsInstanceOfType(command))
+                if (handler.IsCommandSupported(command))
                     done |= handler.Execute(command);
             return done;
         }
@@ -412,6 +447,7 @@ namespace Devart.Diagram
 
         public Diagram Diagram { get; }
         public ViewService ViewService => Diagram.ViewService;
+        public ModelService ModelService => Diagram.ModelService;
         public SelectionService SelectionService { get; }
         public InteractionService InteractionService { get; }
         public LayoutService LayoutService { get; }

@@ -1,6 +1,7 @@
 // Stand-in for the Devart.Diagram engine's interaction: producers that take the mouse (selection, panning), the view port (place and zoom), keyboard handlers and the actions a diagram offers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -256,6 +257,32 @@ namespace Devart.Diagram
         protected abstract bool InternalExecute();
 
         public bool Execute() { return Enabled && InternalExecute(); }
+    }
+
+    /// <summary>An action that gives one command (GetAggregateCommand) to each selected controller that takes it.</summary>
+    public abstract class AggregateAction : Action
+    {
+        protected AggregateAction(ControllerService controllerService) : base(controllerService) { }
+
+        protected abstract Command GetAggregateCommand();
+
+        public override bool Enabled
+        {
+            get
+            {
+                Type commandType = GetAggregateCommand().GetType();
+                return controllerService.SelectionService.Selection.Any(c => c.IsCommandTypeSupported(commandType));
+            }
+        }
+
+        protected override bool InternalExecute()
+        {
+            Command command = GetAggregateCommand();
+            bool done = false;
+            foreach (Controller controller in controllerService.SelectionService.Selection.ToList())
+                done |= controller.Execute(command);
+            return done;
+        }
     }
 
     public class ActionCollection : List<Type> { }

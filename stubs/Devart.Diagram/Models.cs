@@ -211,7 +211,8 @@ namespace Devart.Diagram
         public static IEnumerable<T> Concat<T>(this T[] a, T[] b) { foreach (var x in a) yield return x; foreach (var x in b) yield return x; }
     }
 
-    public class ModelService
+    /// <summary>Holds the diagram's root model and the services that its models and controllers ask for.</summary>
+    public class ModelService : ServiceProviderBase
     {
         private IRootModel rootModel;
         public event EventHandler RootModelChanged;

@@ -6,12 +6,20 @@ using System.Drawing.Drawing2D;
 
 namespace Devart.Diagram
 {
+    /// <summary>What a shape paints on: the Graphics that the view has moved and scaled.</summary>
+    public interface ICanvas
+    {
+        Graphics UsedGraphics { get; }
+    }
+
     /// <summary>Draws in world coordinates on a Graphics that the view has moved and scaled.</summary>
-    public class GdiCanvas
+    public class GdiCanvas : ICanvas
     {
         public GdiCanvas(Graphics graphics) { Graphics = graphics; }
 
         public Graphics Graphics { get; }
+
+        public Graphics UsedGraphics => Graphics;
 
         public void DrawLines(Pen pen, PointD[] points)
         {

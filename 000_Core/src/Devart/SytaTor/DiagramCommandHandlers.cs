@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using Devart.Diagram;
 using Devart.Shell;
+using CommandHandler = Devart.Shell.CommandHandler;
 
 namespace Devart.SytaTor
 {

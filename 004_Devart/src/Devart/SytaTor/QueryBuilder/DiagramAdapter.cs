@@ -11,6 +11,7 @@ using Devart.Common;
 using Devart.Diagram;
 using Devart.Ole.UndoManager;
 using Devart.Shell;
+using CommandHandler = Devart.Shell.CommandHandler;
 using Devart.Shell.TextEditor.Interfaces;
 using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Forms;
 using Devart.Shell;
+using CommandHandler = Devart.Shell.CommandHandler;
 using Devart.Shell.Common;
 using Devart.Diagram;
 using Devart.SytaTor.Utils;

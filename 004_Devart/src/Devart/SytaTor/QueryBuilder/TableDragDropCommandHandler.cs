@@ -5,6 +5,7 @@ using Devart.Shell;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.QueryBuilder.Controls;
 using Command = Devart.Diagram.Command;
+using CommandHandler = Devart.Diagram.CommandHandler;
 
 namespace Devart.SytaTor.QueryBuilder
 {
