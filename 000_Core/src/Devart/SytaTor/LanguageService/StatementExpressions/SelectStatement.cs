@@ -11,7 +11,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
   /// joins between the FROM list's items, WHERE, GROUP BY, HAVING and ORDER BY. A statement held by
   /// another node is a subquery.
   /// </summary>
-  public class SelectStatement : Expression
+  public class SelectStatement : StatementBase
   {
     public SelectStatement(IDbLanguageService languageService, Expression parent)
     {
@@ -114,12 +114,6 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       }
       return groups;
     }
-
-    /// <summary>The operators of the statement's language (null: the provider's are asked for).</summary>
-    public Operators Operators { get; set; }
-
-    /// <summary>The provider's rules for names, by which the analysis compares them.</summary>
-    public SchemaObjectNameConverter NameConverter { get; set; }
 
     /// <summary>The longest alias the server takes (0: no limit).</summary>
     public int MaxAliasLength { get; set; }
