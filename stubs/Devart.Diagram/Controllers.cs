@@ -100,6 +100,35 @@ namespace Devart.Diagram
         internal void Run() { Execute(); }
     }
 
+    /// <summary>A controller whose size follows its children: the handlers that add or remove a child ask it to update.</summary>
+    public interface IAutoSizeController
+    {
+        void UpdateSize(Controller controller);
+    }
+
+    /// <summary>A controller that holds ports for links (IsFinalPortHost: links end at it, not at a parent).</summary>
+    public interface IPortHostController
+    {
+        bool IsFinalPortHost();
+    }
+
+    /// <summary>The controller of a shape's text edited in place.</summary>
+    public interface IInlineEditorController
+    {
+    }
+
+    /// <summary>A controller whose text can be edited in place, through the controller that it names.</summary>
+    public interface IInlineEditableController
+    {
+        IInlineEditorController GetInlineEditorController();
+    }
+
+    /// <summary>A controller that names the keyboard handler (a KeyboardHandler type) that takes its keys.</summary>
+    public interface IKeyboardHandlerController
+    {
+        Type GetKeyboardHandlerType();
+    }
+
     public class CommandHandlerCollection : List<CommandHandler>
     {
         public void RemoveAll<T>() where T : Command { RemoveAll(h => h.SupportedCommands().Any(t => typeof(T).IsAssignableFrom(t))); }
