@@ -82,6 +82,7 @@ namespace Devart.Diagram
         public bool Visible { get; set; } = true;
         public string HintText { get; set; }
         public IShape ParentShape { get; set; }
+        public HighlightState HighlightState { get; set; }
 
         public PointD GetWorldLocation() { return ParentShape == null ? Location : ParentShape.GetWorldLocation() + Location; }
         public PointD ToWorldPoint(PointD point) { return point.IsEmpty ? point : GetWorldLocation() + point; }
@@ -128,6 +129,63 @@ namespace Devart.Diagram
             if (!string.IsNullOrEmpty(Text))
                 canvas.DrawString(Text, Font, ForeColor, r, StringFormat.GenericDefault);
         }
+    }
+
+    /// <summary>
+    /// How a shape is highlighted: not, under the mouse, or through its handle. The engine's versions name the same
+    /// three states differently (the query builder's shapes use each set), so each name stands here.
+    /// </summary>
+    public enum HighlightState
+    {
+        None = 0,
+        Unhighlight = None,
+        Control = 1,
+        Hover = Control,
+        Highlight = Control,
+        Highlighted = Control,
+        Handle = 2,
+        Called = Handle,
+        HighlightContext = Handle
+    }
+
+    /// <summary>A shape that answers the mouse (check boxes, buttons): it paints itself by its HighlightState.</summary>
+    public abstract class InteractionShape : ShapeBase
+    {
+        protected InteractionShape(ViewService service, Controller controller) : base(service, controller) { }
+    }
+
+    /// <summary>A line of text that can end in an ellipsis where it does not fit.</summary>
+    public class LabelShape : TextShape
+    {
+        public LabelShape(ViewService service, Controller controller) : base(service, controller) { }
+
+        public bool EnableEllipsis { get; set; }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            if (!EnableEllipsis)
+            {
+                base.Paint(canvas);
+                return;
+            }
+            var r = WorldBounds;
+            canvas.FillRectangle(BackColor, r);
+            if (!string.IsNullOrEmpty(Text))
+                using (var format = new StringFormat(StringFormatFlags.NoWrap) { Trimming = StringTrimming.EllipsisCharacter })
+                    canvas.DrawString(Text, Font, ForeColor, r, format);
+        }
+    }
+
+    /// <summary>A box that holds other shapes (a table's header, its collapse bands).</summary>
+    public class PanelShape : RectangleShape
+    {
+        public PanelShape(ViewService service, Controller controller) : base(service, controller) { }
+    }
+
+    /// <summary>An image drawn on what is under it (no back colour).</summary>
+    public class TransparentImageShape : RectangleShape
+    {
+        public TransparentImageShape(ViewService service, Controller controller) : base(service, controller) { BackColor = Color.Transparent; }
     }
 
     /// <summary>A line from OutPoint through the bend points to InPoint (world points).</summary>
