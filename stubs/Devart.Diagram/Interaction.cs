@@ -136,6 +136,22 @@ namespace Devart.Diagram
         internal void MouseUp(DiagramMouseEventArgs e) { ActiveProducer?.MouseUp(e); }
     }
 
+    /// <summary>A view's top left point and scale, kept to show the same part again (Empty: none kept).</summary>
+    public struct ViewBookmark
+    {
+        public static readonly ViewBookmark Empty = new ViewBookmark();
+
+        public ViewBookmark(PointD location, double scale)
+        {
+            Location = location;
+            Scale = scale;
+        }
+
+        public PointD Location { get; }
+        public double Scale { get; }
+        public bool IsEmpty => Location.IsEmpty;
+    }
+
     /// <summary>The part of the world the control shows: its top left point and its scale.</summary>
     public class ViewPortService
     {

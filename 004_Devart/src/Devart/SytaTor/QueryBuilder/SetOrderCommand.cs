@@ -1,4 +1,5 @@
 using Devart.Diagram;
+using Devart.SytaTor.LanguageService.StatementExpressions;
 
 namespace Devart.SytaTor.QueryBuilder
 {
