@@ -30,6 +30,9 @@ namespace DevExpress.Data.Filtering
     /// <summary>Evaluates the criteria; getValue answers the value of a field of the row.</summary>
     public abstract object Evaluate(Func<string, object> getValue);
 
+    /// <summary>Hands the operator to the visitor's Visit of its kind (the operands of a row: to IClientCriteriaVisitor).</summary>
+    public abstract T Accept<T>(ICriteriaVisitor<T> visitor);
+
     public bool Fit(Func<string, object> getValue)
     {
       object result = Evaluate(getValue);
@@ -58,6 +61,11 @@ namespace DevExpress.Data.Filtering
 
     public string PropertyName { get; private set; }
 
+    public override T Accept<T>(ICriteriaVisitor<T> visitor)
+    {
+      return ((IClientCriteriaVisitor<T>)visitor).Visit(this);
+    }
+
     public override object Evaluate(Func<string, object> getValue)
     {
       return getValue(PropertyName);
@@ -77,6 +85,11 @@ namespace DevExpress.Data.Filtering
     }
 
     public object Value { get; private set; }
+
+    public override T Accept<T>(ICriteriaVisitor<T> visitor)
+    {
+      return visitor.Visit(this);
+    }
 
     public override object Evaluate(Func<string, object> getValue)
     {
@@ -120,6 +133,11 @@ namespace DevExpress.Data.Filtering
     public CriteriaOperator RightOperand { get; private set; }
 
     public BinaryOperatorType OperatorType { get; private set; }
+
+    public override T Accept<T>(ICriteriaVisitor<T> visitor)
+    {
+      return visitor.Visit(this);
+    }
 
     public override object Evaluate(Func<string, object> getValue)
     {
@@ -200,14 +218,12 @@ namespace DevExpress.Data.Filtering
     }
   }
 
-  public class UnaryNotOperator : CriteriaOperator
+  public class UnaryNotOperator : UnaryOperator
   {
     public UnaryNotOperator(CriteriaOperator operand)
+      : base(UnaryOperatorType.Not, operand)
     {
-      Operand = operand;
     }
-
-    public CriteriaOperator Operand { get; private set; }
 
     public override object Evaluate(Func<string, object> getValue)
     {
@@ -235,6 +251,11 @@ namespace DevExpress.Data.Filtering
     }
 
     public GroupOperatorType OperatorType { get; private set; }
+
+    public override T Accept<T>(ICriteriaVisitor<T> visitor)
+    {
+      return visitor.Visit(this);
+    }
 
     public List<CriteriaOperator> Operands
     {
