@@ -353,6 +353,26 @@ namespace Devart.Diagram
         }
     }
 
+    /// <summary>The controller of a button drawn on the diagram (no model of its own): OnClick raises Click.</summary>
+    public abstract class ButtonControllerBase : Controller
+    {
+        protected ButtonControllerBase(ControllerService controllerService) : base(controllerService, null) { }
+
+        public event EventHandler Click;
+
+        protected virtual void OnClick(EventArgs e) { Click?.Invoke(this, e); }
+    }
+
+    /// <summary>A controller whose shape shows its children in a scrolled area at least AutoScrollMinSize large.</summary>
+    public class ScrollContainerController : Controller
+    {
+        public ScrollContainerController(ControllerService controllerService) : base(controllerService, null) { }
+
+        public ScrollContainerController(ControllerService controllerService, IModel model) : base(controllerService, model) { }
+
+        public SizeD AutoScrollMinSize { get; set; }
+    }
+
     public class LinkController : Controller
     {
         public LinkController(ControllerService controllerService, IModel model) : base(controllerService, model) { }
