@@ -263,6 +263,7 @@ namespace Tests
     [Theory]
     [InlineData("dialog")]
     [InlineData("document")] // 020's history document (its HistoryPanel on 052's HistoryView), on a database link to the repository
+    [InlineData("command")] // the same document, opened by 020's module on its Changes History command through its document factory
     public void HistoryDialogComparesTwoRevisionsOfAScriptInTheCompareView(string host)
     {
       File.WriteAllText(Path.Combine(scripts, "tables.sql"), "CREATE TABLE t (id int, name text);\n");
@@ -304,8 +305,10 @@ namespace Tests
           var link = new Moq.Mock<Devart.SytaTor.SourceControl.IDatabaseToVersionControlLink>();
           link.SetupGet(l => l.Provider).Returns(module.Id);
           link.SetupGet(l => l.RepositoryInfo).Returns(repository);
-          var document = new Devart.SytaTor.SourceControl.HistoryDocument("history");
-          document.Initialize(link.Object, null);
+          link.SetupGet(l => l.Database).Returns("shop");
+          var document = folders[3] == "document" ? new Devart.SytaTor.SourceControl.HistoryDocument("history") : FromHistoryCommand(studio, link.Object);
+          if (folders[3] == "document")
+            document.Initialize(link.Object, null);
           view = Field(Field(document, "control"), "history");
           form.Controls.Add((System.Windows.Forms.Control)Field(document, "control"));
         }
@@ -321,6 +324,25 @@ namespace Tests
         // The second row was picked before the first pick's list came: the changed script is listed once.
         Assert.Equal(1, ((DevExpress.XtraGrid.Views.Grid.GridView)Field(view, "gvRevisionItems")).DataRowCount);
       }
+    }
+
+    // The module's Changes History command on a link: the shell's documents and windows (stood in) make the document
+    // through the module's registered factory and give it a window; the document comes back initialized on the link.
+    private static Devart.SytaTor.SourceControl.HistoryDocument FromHistoryCommand(Assembly studio, Devart.SytaTor.SourceControl.IDatabaseToVersionControlLink link)
+    {
+      var factory = (IDocumentFactory)Activator.CreateInstance(studio.GetType("Devart.SytaTor.SourceControl.SourceControlDocumentFactory", true), true);
+      var documents = new Moq.Mock<IDocumentService>();
+      IDocument created = null;
+      documents.Setup(d => d.CreateDocument(Moq.It.IsAny<string>(), "Design", factory.GetType().GUID, true, Moq.It.IsAny<System.Text.Encoding>(), null, null))
+        .Returns((string moniker, string view, Guid id, bool createNew, System.Text.Encoding encoding, IHierarchy hierarchy, INode item) => created = factory.CreateDocument(moniker, ref view, createNew, encoding, hierarchy, item, null));
+      var windows = new Moq.Mock<IWindowService>();
+      windows.Setup(w => w.CreateDocumentWindow(Moq.It.IsAny<IDocument>())).Returns(new Moq.Mock<IDocumentWindow>().Object);
+      ServiceManager.AddService(typeof(IDocumentService).GUID, documents.Object);
+      ServiceManager.AddService(typeof(IWindowService).GUID, windows.Object);
+      object module = Activator.CreateInstance(studio.GetType("Devart.SytaTor.SourceControl.SourceControlModule", true), true);
+      Invoke(module, "ChangesHistory_Invoke", null, default(CommandStatus), link);
+      Assert.Equal("History: shop", created.Name);
+      return (Devart.SytaTor.SourceControl.HistoryDocument)created;
     }
 
     private static object Field(object target, string name)

@@ -15,6 +15,11 @@ namespace Devart.SytaTor
     {
     }
 
+    public CategoryInfoAttribute(string category, Type resource, string captionKey, int imageIndex)
+      : this(category, resource, captionKey, null, imageIndex, 0)
+    {
+    }
+
     public CategoryInfoAttribute(string category, Type resource, string captionKey, string descriptionKey, int imageIndex, int order)
     {
       Category = category;

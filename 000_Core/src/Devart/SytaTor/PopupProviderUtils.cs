@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using Devart.Shell;
+using Devart.SytaTor.SourceControl;
 
 namespace Devart.SytaTor
 {
@@ -54,6 +56,23 @@ namespace Devart.SytaTor
           return database;
       }
       return null;
+    }
+
+    /// <summary>
+    /// The source control link of the database an object belongs to (020's SourceControlService.FindLinkForDbObject);
+    /// null when the service is not registered or the database is not linked.
+    /// </summary>
+    public static IDatabaseToVersionControlLink GetLinkToVersionControl(IDbObject dbObject)
+    {
+      if (dbObject == null || !ServiceManager.Container.IsRegistered<ISourceControlService>())
+        return null;
+      return ServiceManager.Container.Resolve<ISourceControlService>().FindLinkForDbObject(dbObject);
+    }
+
+    /// <summary>The link of the chosen objects: that of the first of them.</summary>
+    public static IDatabaseToVersionControlLink GetLinkToVersionControl(List<IDbObject> dbObjects)
+    {
+      return dbObjects == null || dbObjects.Count == 0 ? null : GetLinkToVersionControl(dbObjects[0]);
     }
 
     private static IDataConnectionSupport GetOwnConnectionSupport(object obj)

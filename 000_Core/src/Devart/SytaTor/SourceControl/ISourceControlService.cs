@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Devart.SytaTor.SourceControl
 {
   /// <summary>
@@ -6,5 +8,12 @@ namespace Devart.SytaTor.SourceControl
   /// </summary>
   public interface ISourceControlService
   {
+    IEnumerable<IDatabaseToVersionControlLink> Links { get; }
+
+    void AddLink(IDatabaseToVersionControlLink link);
+
+    void RemoveLink(IDatabaseToVersionControlLink link);
+
+    IDatabaseToVersionControlLink FindLinkForDbObject(IDbObject dbObject);
   }
 }

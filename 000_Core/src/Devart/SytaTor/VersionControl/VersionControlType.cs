@@ -14,6 +14,8 @@ namespace Devart.SytaTor.VersionControl
     Git,
     Mercurial,
     CommandLine,
+    Conversation,
+    ScriptsArchive,
     Subversion = Svn,
     TFS = Tfs,
     TeamFoundationServer = Tfs,

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.SourceControl
 	[DocumentFactoryExtension(Extension = "scd")]
 	[Guid("A2B2BBDC-EA75-4843-B862-C0BF1EB855AB")]
 	[DocumentFactory("A2B2BBDC-EA75-4843-B862-C0BF1EB855AB", Feature = "SourceControl")]
-	internal sealed class DocumentFactory : IDocumentFactory
+	internal sealed class SourceControlDocumentFactory : IDocumentFactory
 	{
 		#region Methods
 
@@ -25,11 +25,14 @@ namespace Devart.SytaTor.SourceControl
 				return null;
 			}
 
+#if SOURCE_CONTROL_DOCUMENT
 			if (moniker.StartsWith("Source Control"))
 			{
 				return typeof(SourceControlDocument);
 			}
-			else if (moniker.StartsWith("History"))
+			else
+#endif
+			if (moniker.StartsWith("History"))
 			{
 				return typeof(HistoryDocument);
 			}
@@ -62,6 +65,7 @@ namespace Devart.SytaTor.SourceControl
 			IDocument result = null;
 			try
 			{
+#if SOURCE_CONTROL_DOCUMENT
 				if (moniker.StartsWith("Source Control"))
 				{
 					result = new SourceControlDocument(moniker);
@@ -71,7 +75,9 @@ namespace Devart.SytaTor.SourceControl
 						result.Load(moniker);
 					}
 				}
-				else if (moniker.StartsWith("History"))
+				else
+#endif
+				if (moniker.StartsWith("History"))
 				{
 					result = new HistoryDocument(moniker);
 					result.EditorFactoryId = GetType().GUID;

@@ -9,19 +9,22 @@ namespace Devart.SytaTor.SourceControl
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Forms;
+#if BACKGROUND_TASKS
     using BackgroundTasks;
+#endif
 
     /// <summary>
     /// Module that registers the source-control commands, document factory, error handler and
     /// option providers, and reuses documents looked up by moniker.
     /// </summary>
-    public abstract class SourceControlModule : CommandTargetHelper, IModule, IOptionProvider
+    [System.Runtime.InteropServices.Guid("34BD8EB2-686C-481D-8573-1B6BCCF7CD74")]
+    public class SourceControlModule : CommandTargetHelper, IModule, IOptionProvider
     {
-        private SourceControlErrorHandler errorHandler;
+        private SourceControlShellExceptionHandler errorHandler;
 
         public SourceControlModule()
         {
-            this.errorHandler = new SourceControlErrorHandler();
+            this.errorHandler = new SourceControlShellExceptionHandler();
         }
 
         /// <summary>
@@ -31,7 +34,9 @@ namespace Devart.SytaTor.SourceControl
         /// </summary>
         public void Attach()
         {
+#if BACKGROUND_TASKS
             ServiceBootstrapper.StartWorkerThread();
+#endif
             ServiceManager.Modules.LoadModule(new Guid("C6FF565A-796B-4463-B8C5-266769FED4B0"));
             this.RegisterCommandHandlers();
             ServiceManager.GetService<IErrorReportService>().AddErrorHandler(this.errorHandler);
@@ -124,6 +129,7 @@ namespace Devart.SytaTor.SourceControl
             return null;
         }
 
+#if LINK_WIZARD
         private void LinkDatabase_Invoke(ICommand command, ref CommandStatus status, object instance)
         {
             IDatabase database = instance as IDatabase;
@@ -137,7 +143,7 @@ namespace Devart.SytaTor.SourceControl
                     connectionSupport = currentConnection.ConnectionSupport;                
             }
 
-            LinkDatabaseWizard wizard = new LinkDatabaseWizard(connectionSupport);
+            LinkWizard wizard = new LinkWizard(connectionSupport);
             if (database != null)
                 wizard.ViewModel.Database = database.Name;
             wizard.SetProperty("InitialObject", database);
@@ -158,6 +164,8 @@ namespace Devart.SytaTor.SourceControl
                 service.RemoveLink(link);
             }
         }
+
+#endif
 
         private void ChangesHistory_Update(ICommand command, ref CommandStatus status, object instance)
         {
@@ -198,6 +206,7 @@ namespace Devart.SytaTor.SourceControl
             this.OpenOrCreateHistoryDocument(link, dbObjects);
         }
 
+#if SOURCE_CONTROL_DOCUMENT
         internal void CommitChanges_Invoke(ICommand command, ref CommandStatus status, object instance)
         {
             ILaysenseInfo info = ServiceManager.Shell.ProductInfo as ILaysenseInfo;
@@ -275,6 +284,8 @@ namespace Devart.SytaTor.SourceControl
             return d;
         }
 
+#endif
+
         HistoryDocument OpenOrCreateHistoryDocument(IDatabaseToVersionControlLink link, List<IDbObject> dbObjects)
         {
             bool isNewDocument = false;
@@ -322,18 +333,22 @@ namespace Devart.SytaTor.SourceControl
 
         public void SetupUI()
         {
-            UiSetupHelper.SetupUI(base.GetType().GUID);
+            SourceControlUI.SetupUI(base.GetType().GUID);
         }
 
         private void RegisterCommandHandlers()
         {
+#if LINK_WIZARD
             base.RegisterCommandHandlers("LinkDatabase", "SourceControl", new CommandHandler(this.LinkDatabase_Invoke), null);
             base.RegisterCommandHandlers("LinkDatabaseMenu", "SourceControl", new CommandHandler(this.LinkDatabase_Invoke), null);
             base.RegisterCommandHandlers("UnlinkDatabase", "SourceControl", new CommandHandler(this.UnlinkDatabase_Invoke), null);
+#endif
             base.RegisterCommandHandlers("ChangesHistory", "SourceControl", new CommandHandler(this.ChangesHistory_Invoke), new CommandHandler(this.ChangesHistory_Update));
+#if SOURCE_CONTROL_DOCUMENT
             base.RegisterCommandHandlers("NewSourceControlDocument", "SourceControl", new CommandHandler(this.NewSourceControlDocument_Invoke), null);
             base.RegisterCommandHandlers("CommitChanges", "SourceControl", new CommandHandler(this.CommitChanges_Invoke), new CommandHandler(this.CommitChanges_Update));
             base.RegisterCommandHandlers("GetLatestChanges", "SourceControl", new CommandHandler(this.GetLatestChanges_Invoke), new CommandHandler(this.GetLatestChanges_Update));
+#endif
         }
 
         public void Detach()
@@ -355,8 +370,10 @@ namespace Devart.SytaTor.SourceControl
         public IOptionPage CreateOptionPage(string id)
         {
             // Only "SourceControlGeneralPage" is supported; other ids throw.
+#if SOURCE_CONTROL_DOCUMENT
             if (id == "SourceControlGeneralPage")
                 return new SourceControlOptionsPage();
+#endif
             throw new ArgumentException(id);
         }
     } 

@@ -4,10 +4,9 @@ using System.Text;
 using System.Windows.Forms;
 using Devart.Shell;
 using Devart.SytaTor.Repository;
-using Devart.SytaTor.Server;
 using Devart.SytaTor.Studio;
 using Devart.Shell.Common;
-using Devart.Shell.Copy;
+using IErrorHandler = Devart.Shell.IErrorHandler;
 
 namespace Devart.SytaTor.SourceControl
 {
@@ -86,9 +85,9 @@ namespace Devart.SytaTor.SourceControl
 			{
 				// GetAboutInfo() is used as the format string with no arguments, so any braces in
 				// link text will make AppendFormat throw FormatException.
-				text.AppendFormat(CultureInfo.InvariantCulture, link.GetAboutInfo(),
+				text.AppendFormat(CultureInfo.InvariantCulture, ((IAboutInfo)link).GetAboutInfo(),
 					new object[] { }).AppendFormat(CultureInfo.InvariantCulture, ", Repository info:'{0}'",
-						new object[] { link.RepositoryInfo.GetAboutInfo()}).AppendLine();
+						new object[] { ((IAboutInfo)link.RepositoryInfo).GetAboutInfo()}).AppendLine();
 			}
 		}
 		#endregion
