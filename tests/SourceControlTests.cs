@@ -173,6 +173,12 @@ namespace Tests
       Assert.Same(service, ServiceManager.Container.Resolve<IVersionControlService>());
       service.AddRepository(new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] });
       Assert.Throws<InvalidOperationException>(() => service.AddRepository(new GitRepositoryInfo { Name = "Shop Scripts" }));
+      // 020's source control service keeps the databases' links to repositories, saved in sclinks.xml.
+      var link = (Devart.SytaTor.SourceControl.IDatabaseToVersionControlLink)Activator.CreateInstance(studio.GetType("Devart.SytaTor.SourceControl.DatabaseToVersionControlLink", true), true);
+      link.Database = "shop";
+      link.RepositoryInfo = new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] };
+      link.UpdateConnection("Data Source=localhost;Initial Catalog=shop", "local", Guid.NewGuid());
+      ServiceManager.Container.Resolve<Devart.SytaTor.SourceControl.ISourceControlService>().AddLink(link);
 
       // The next start reads the registrations from the UI cache.
       containers = (ICacheable)Activator.CreateInstance(containerService, true);
@@ -181,6 +187,8 @@ namespace Tests
       containers.LoadFromCache(cache);
       var read = (GitRepositoryInfo)ServiceManager.Container.Resolve<IVersionControlService>().FindRepository("SHOP SCRIPTS");
       Assert.Equal(new[] { folders[1], folders[2] }, new[] { read.ServerUri, read.LocalFolder });
+      var again = ServiceManager.Container.Resolve<Devart.SytaTor.SourceControl.ISourceControlService>().Links.Single();
+      Assert.Equal(new[] { link.Id.ToString(), "shop", "local", link.Provider.ToString(), folders[1] }, new[] { again.Id.ToString(), again.Database, again.ConnectionName, again.Provider.ToString(), ((GitRepositoryInfo)again.RepositoryInfo).ServerUri });
     }
 
     // The New Repository command (051) opens the repository dialog (053's RepositoryEditorForm, registered by 052);

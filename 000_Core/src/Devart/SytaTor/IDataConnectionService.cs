@@ -23,6 +23,8 @@ namespace Devart.SytaTor
 
     event EventHandler<ConnectionsCancelEventArgs> ConnectionRemoving;
 
+    event EventHandler<Devart.SytaTor.SourceControl.ConnectionRenamedEventArgs> ConnectionRenamed;
+
     event ConnectionEventHandler ConnectionRemoved;
 
     IDataConnection FindConnection(Guid provider, string connectionString, string name);

@@ -75,5 +75,25 @@ namespace Devart.SytaTor
     {
       get { return "Option_SourceFolderRootCaption"; }
     }
+
+    public static string DeleteLinksWithConnectionQuestion
+    {
+      get { return "DeleteLinksWithConnectionQuestion"; }
+    }
+
+    public static string LeaveButtonText
+    {
+      get { return "LeaveButtonText"; }
+    }
+
+    public static string Option_LinkFolderPathCaption
+    {
+      get { return "Option_LinkFolderPathCaption"; }
+    }
+
+    public static string Option_SourceFolderPathCaption
+    {
+      get { return "Option_SourceFolderPathCaption"; }
+    }
   }
 }

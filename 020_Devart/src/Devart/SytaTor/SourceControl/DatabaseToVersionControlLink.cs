@@ -63,7 +63,7 @@ namespace Devart.SytaTor.SourceControl
 				// No open connection matched, so a detached connection is built from the provider
 				// Guid. This connection has no DataConnection.
 				IDatabaseProviderService providerService = ServiceManager.GetService<IDatabaseProviderService>();
-				IProvider provider = providerService[_provider];
+				IDatabaseProvider provider = providerService[_provider];
 				_connection = (IDataConnectionSupport)provider.CreateObject("DataConnectionSupport");
 				_connection.ConnectionString = ConnectionString;
 			}

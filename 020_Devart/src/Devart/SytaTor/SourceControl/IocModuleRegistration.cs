@@ -2,6 +2,7 @@ using Devart.Shell;
 
 namespace Devart.SytaTor.SourceControl
 {
+    [IocRegistration]
     public class IocModuleRegistration : IIocModuleRegistration
     {
         /// <summary>

@@ -6,6 +6,7 @@ namespace Devart.SytaTor.SourceControl
 	using System.Diagnostics;
 
 	using Devart.Shell;
+	using Devart.Shell.Common.OptionGroup;
 	using Devart.Shell.Controls;
 	
 	using Devart.SytaTor;
@@ -77,6 +78,9 @@ namespace Devart.SytaTor.SourceControl
         /// </summary>
         /// <value>An <see cref="ISchemaComparisonOptions"/> that represents options.</value>
         public ISchemaComparisonOptions SchemaComparisonOptions { get; protected set; }
+
+        /// <summary>Whether the link's folders are temporary ones (a DevOps workflow's link).</summary>
+        public bool IsTempFolderUsed { get; set; }
 
 		/// <summary>
 		/// This flag is not persistent and has no attribute, so only code in this assembly decides

@@ -250,6 +250,7 @@ namespace Devart.SytaTor.SourceControl
             var positions = new List<IDocument>();
             foreach (object o in ServiceManager.Documents)
             {
+#if SOURCE_CONTROL_DOCUMENT
                 var scDoc = o as SourceControlDocument;
                 if (scDoc != null)
                 {
@@ -259,6 +260,7 @@ namespace Devart.SytaTor.SourceControl
                         positions.Add(scDoc);
                 }
                 else
+#endif
                 {
                     var historyDoc = o as HistoryDocument;
                     if (historyDoc != null)
@@ -359,12 +361,16 @@ namespace Devart.SytaTor.SourceControl
                     // the moniker is built from the link and changes once the connection name is
                     // updated.
                     string docMoniker = SourceControlModule.GenerateSourceControlDocumentMoniker(link);
+#if SOURCE_CONTROL_DOCUMENT
                     var doc = (SourceControlDocument)documentService.FindDocument(docMoniker);
+#endif
                     // Only the name and provider change here. The connection string stays the
                     // same.
                     link.UpdateConnection(link.ConnectionString, e.Connection.Name, e.Connection.Provider);
+#if SOURCE_CONTROL_DOCUMENT
                     if (doc != null)
                         doc.SetMoniker(SourceControlModule.GenerateSourceControlDocumentMoniker(link));
+#endif
                 }
 
                 Save();
