@@ -3,6 +3,7 @@ namespace ComparisonSessions
 	#region Using Directives
 
 	using System.Collections.Generic;
+	using Devart.SytaTor.SourceControl;
     using Devart.SytaTor.Compare;
 	using ComparisonStates;
 	using ComparisonTasks;

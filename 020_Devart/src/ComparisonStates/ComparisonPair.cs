@@ -3,6 +3,7 @@
 namespace ComparisonStates
 {
 	using Devart.SytaTor;
+	using Devart.SytaTor.Comparison.Data;
 	using Devart.SytaTor.Compare;
 	
 	

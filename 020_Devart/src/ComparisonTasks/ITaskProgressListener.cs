@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Devart.SytaTor.SourceControl;
 using TaskProgressModel;
 
 namespace ComparisonTasks

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Devart.SytaTor.Comparison.Data;
 using System.Linq;
 using System.Runtime.CompilerServices;
 

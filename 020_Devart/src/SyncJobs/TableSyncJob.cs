@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
+using Devart.SytaTor.SourceControl;
 using System.Collections.Generic;
 using Devart.SytaTor;
 using TaskProgressModel;

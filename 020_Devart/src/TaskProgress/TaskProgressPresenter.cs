@@ -1,4 +1,5 @@
 using System;
+using Devart.SytaTor.SourceControl;
 using System.Linq;
 using System.Drawing;
 using Devart.SytaTor.Controls;

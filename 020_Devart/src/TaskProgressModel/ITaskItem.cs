@@ -1,4 +1,5 @@
 using System;
+using Devart.SytaTor.SourceControl;
 using Devart.SytaTor.Controls;
 
 namespace TaskProgressModel

@@ -1,4 +1,5 @@
 using System;
+using Devart.SytaTor.SourceControl;
 using System.Runtime.CompilerServices;
 using Devart.SytaTor;
 using Devart.SytaTor.Data.Interfaces;

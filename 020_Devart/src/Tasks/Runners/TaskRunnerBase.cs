@@ -1,4 +1,5 @@
 using System;
+using Devart.SytaTor.SourceControl;
 using System.Collections.Generic;
 using Devart.SytaTor.Controls;
 using Devart.Shell.Common;

@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using Devart.SytaTor.Comparison.Data;
 using Devart.SytaTor;
 using Devart.SytaTor.Compare;
 
