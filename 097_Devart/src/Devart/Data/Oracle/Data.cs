@@ -52,13 +52,13 @@ namespace Devart.Data.Oracle
         case 4:
         case 2:
           {
-            LoaderNumericValue number;
-            if (value is LoaderNumericValue)
-              number = (LoaderNumericValue)value;
+            OracleNumber number;
+            if (value is OracleNumber)
+              number = (OracleNumber)value;
             else if (value is string || value is OracleIntervalText)
-              number = LoaderNumericValue.Parse(OracleParameter.ValueToString(value));
+              number = OracleNumber.Parse(OracleParameter.ValueToString(value));
             else
-              number = new LoaderNumericValue(Convert.ToDecimal(value));
+              number = new OracleNumber(Convert.ToDecimal(value));
             result = number.ToBytes();
             break;
           }
@@ -66,8 +66,8 @@ namespace Devart.Data.Oracle
           {
             float floatValue;
             
-            if(value is LoaderNumericValue)
-              floatValue = (float)LoaderNumericValue.ToSingle((LoaderNumericValue)value);
+            if(value is OracleNumber)
+              floatValue = (float)OracleNumber.ToSingle((OracleNumber)value);
             else
               floatValue = Convert.ToSingle(value);
 
@@ -79,8 +79,8 @@ namespace Devart.Data.Oracle
           {
             double doubleValue;
 
-            if (value is LoaderNumericValue)
-              doubleValue = (double)LoaderNumericValue.ToDouble((LoaderNumericValue)value);
+            if (value is OracleNumber)
+              doubleValue = (double)OracleNumber.ToDouble((OracleNumber)value);
             else
               doubleValue = Convert.ToDouble(value);
 
@@ -93,9 +93,9 @@ namespace Devart.Data.Oracle
             OracleDateValue date;
             if (value is OracleDateValue)
               date = (OracleDateValue)value;
-            else if (value is LoaderDateValue)
+            else if (value is OracleTimeStampValue)
             {
-              LoaderDateValue source = (LoaderDateValue)value;
+              OracleTimeStampValue source = (OracleTimeStampValue)value;
               date = new OracleDateValue(source.ToDateTime());
             }
             else if (value is string || value is OracleIntervalText)
@@ -135,9 +135,9 @@ namespace Devart.Data.Oracle
         case 188: //TimeStampTZ
         case 232: //TimeStampLTZ
           {
-            LoaderDateValue timeStamp;
-            if (value is LoaderDateValue)
-              timeStamp = (LoaderDateValue)value;
+            OracleTimeStampValue timeStamp;
+            if (value is OracleTimeStampValue)
+              timeStamp = (OracleTimeStampValue)value;
             else
             {
               OracleDbType dbType;
@@ -157,11 +157,11 @@ namespace Devart.Data.Oracle
                   break;
               }
               if (value is OracleDateValue)
-                timeStamp = new LoaderDateValue(((OracleDateValue)value).ToDateTime(), dbType);
+                timeStamp = new OracleTimeStampValue(((OracleDateValue)value).ToDateTime(), dbType);
               else if (value is string || value is OracleIntervalText)
-                timeStamp = LoaderDateValue.Parse(OracleParameter.ValueToString(value), dbType);
+                timeStamp = OracleTimeStampValue.Parse(OracleParameter.ValueToString(value), dbType);
               else
-                timeStamp = new LoaderDateValue(Convert.ToDateTime(value), dbType);
+                timeStamp = new OracleTimeStampValue(Convert.ToDateTime(value), dbType);
             }
             // The buffer is sized before writing, and WriteTimeStamp relies on GetTimeStampLength
             // giving the same length.
@@ -192,7 +192,7 @@ namespace Devart.Data.Oracle
             else if (value is string || value is OracleIntervalText)
               yearMonth = DateTimeValue.Parse(OracleParameter.ValueToString(value));
             else if (value.GetType() == typeof(double) || value.GetType() == typeof(float) ||
-             value.GetType() == typeof(decimal) || value.GetType() == typeof(LoaderNumericValue))
+             value.GetType() == typeof(decimal) || value.GetType() == typeof(OracleNumber))
               yearMonth = new DateTimeValue(Convert.ToDouble(value));
             else
               yearMonth = new DateTimeValue(Convert.ToInt64(value));
@@ -230,7 +230,7 @@ namespace Devart.Data.Oracle
         case 4:
         case 2:
           {
-            return new LoaderNumericValue(data, false);
+            return new OracleNumber(data, false);
           }
         case 100: //Float
           {
@@ -294,7 +294,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public static byte GetTimeStampLength(LoaderDateValue timeStamp, int oracleType)
+    public static byte GetTimeStampLength(OracleTimeStampValue timeStamp, int oracleType)
     {
       // TZ values always take 13 bytes because the zone bytes sit at 11 and 12 after the
       // fractional part. Other timestamps drop the 4 nanosecond bytes when they are zero, leaving
@@ -308,7 +308,7 @@ namespace Devart.Data.Oracle
         return 7;
     }
 
-    public static void WriteTimeStamp(byte[] buffer, int offset, LoaderDateValue timeStamp, int oracleType, bool keepLocalTime)
+    public static void WriteTimeStamp(byte[] buffer, int offset, OracleTimeStampValue timeStamp, int oracleType, bool keepLocalTime)
     {
       short year = (short)timeStamp.GetYear();
       byte month = (byte)timeStamp.GetMonth();
@@ -322,7 +322,7 @@ namespace Devart.Data.Oracle
       if (oracleType == 232)
       {
         TimeSpan localOffset = timeStamp.GetOffset();
-        LoaderDateValue.AdjustTime(ref year, ref month, ref day, ref hour, ref minute, -localOffset, true);
+        OracleTimeStampValue.AdjustTime(ref year, ref month, ref day, ref hour, ref minute, -localOffset, true);
       }
       else if (oracleType == 188)
       {
@@ -334,7 +334,7 @@ namespace Devart.Data.Oracle
         // beside it. With support, the local time is kept, and an offset-only zone is flagged with
         // 0x40 so the reader knows not to de-bias it.
         if (!keepLocalTime)
-          LoaderDateValue.AdjustTime(ref year, ref month, ref day, ref hour, ref minute, -zoneOffset, true);
+          OracleTimeStampValue.AdjustTime(ref year, ref month, ref day, ref hour, ref minute, -zoneOffset, true);
         else
         {
           if (timeStamp.RegionId < 0)
@@ -345,7 +345,7 @@ namespace Devart.Data.Oracle
         // the biased hour/minute pair.
         if (timeStamp.RegionId >= 0)
         {
-          int region = LoaderDateValue.EncodeRegion(timeStamp.RegionId);
+          int region = OracleTimeStampValue.EncodeRegion(timeStamp.RegionId);
           buffer[offset + 11] = (byte)region;
           buffer[offset + 12] = (byte)(region >> 8);
         }
@@ -380,7 +380,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public static LoaderDateValue ReadTimeStamp(byte[] buffer, int offset, int length, OracleDbType dbType)
+    public static OracleTimeStampValue ReadTimeStamp(byte[] buffer, int offset, int length, OracleDbType dbType)
     {
       short year = (short)((buffer[offset] - 100) * 100 + 
         (buffer[offset + 1] - 100));
@@ -420,7 +420,7 @@ namespace Devart.Data.Oracle
         // region code. A valid region clears the hour/minute offset so it is not applied twice.
         if (zoneHours >= 80)
         {
-          region = LoaderDateValue.DecodeRegion((int)EndianConverter.ReadUInt16(buffer, offset + 11));
+          region = OracleTimeStampValue.DecodeRegion((int)EndianConverter.ReadUInt16(buffer, offset + 11));
           if (region >= 0)
             zoneHours = zoneMinutes = 0;
         }
@@ -434,18 +434,18 @@ namespace Devart.Data.Oracle
       if (dbType == OracleDbType.TimeStampLTZ)
       {
         TimeSpan localOffset = -TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-        LoaderDateValue.AdjustTime(ref year, ref month, ref day, ref hour, ref minute, localOffset, false);
+        OracleTimeStampValue.AdjustTime(ref year, ref month, ref day, ref hour, ref minute, localOffset, false);
       }
       else if (dbType == OracleDbType.TimeStampTZ)
       {
         // The wire time is UTC. A region or a nonzero offset moves it back to local time, and a
         // zero offset skips the adjustment.
         if (region != -1)
-          LoaderDateValue.AdjustTime(ref year, ref month, ref day, ref hour, ref minute, region, false);
+          OracleTimeStampValue.AdjustTime(ref year, ref month, ref day, ref hour, ref minute, region, false);
         else if (zoneHours != 0 || zoneMinutes != 0)
         {
           TimeSpan zoneOffset = new TimeSpan(-zoneHours, -zoneMinutes, 0);
-          LoaderDateValue.AdjustTime(ref year, ref month, ref day, ref hour, ref minute, zoneOffset, false);
+          OracleTimeStampValue.AdjustTime(ref year, ref month, ref day, ref hour, ref minute, zoneOffset, false);
         }
       }
 
@@ -453,11 +453,11 @@ namespace Devart.Data.Oracle
       // year may be negative down to -4712.
       if (year < -4712 || year > 9999 || month < 1 || month > 12 || day < 1 || day > 31 || 
         hour < 0 || hour > 23 || minute < 0 || minute > 59 || second < 0 || second > 59)
-        return LoaderDateValue.NullValue;
+        return OracleTimeStampValue.NullValue;
 
       try
       {
-        return new LoaderDateValue(year, month, day, hour, minute, second, nanosecond, zoneHours, zoneMinutes, region, dbType);
+        return new OracleTimeStampValue(year, month, day, hour, minute, second, nanosecond, zoneHours, zoneMinutes, region, dbType);
       }
       catch (ArgumentException ex)
       {

@@ -122,10 +122,10 @@ namespace Devart.Data.Oracle
 		abstract protected bool IsSupportedColumn(Devart.Data.Oracle.ColumnDefinition column);
 		abstract public void SetInt32Value(int index, int value, Devart.Data.Oracle.LoaderColumnCollection columns);
 		abstract public void SetDoubleValue(int index, double value, Devart.Data.Oracle.LoaderColumnCollection columns);
-		abstract public void SetNumberValue(int index, Devart.Data.Oracle.LoaderNumericValue value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract public void SetNumberValue(int index, Devart.Data.Oracle.OracleNumber value, Devart.Data.Oracle.LoaderColumnCollection columns);
 		abstract public void SetStringValue(int index, string value, Devart.Data.Oracle.LoaderColumnCollection columns);
 		abstract public void SetDateTimeValue(int index, System.DateTime value, Devart.Data.Oracle.LoaderColumnCollection columns);
-		abstract public void SetTimeStampValue(int index, Devart.Data.Oracle.LoaderDateValue value, Devart.Data.Oracle.LoaderColumnCollection columns);
+		abstract public void SetTimeStampValue(int index, Devart.Data.Oracle.OracleTimeStampValue value, Devart.Data.Oracle.LoaderColumnCollection columns);
 		abstract public void SetIntervalValue(int index, object value, Devart.Data.Oracle.LoaderColumnCollection columns);
 		abstract public void SetObjectValue(int index, Devart.Data.Oracle.LoaderStringValue value, Devart.Data.Oracle.LoaderColumnCollection columns);
 		abstract public void SetValue(int index, object value, Devart.Data.Oracle.LoaderColumnCollection columns);

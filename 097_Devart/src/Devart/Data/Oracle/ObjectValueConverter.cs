@@ -16,16 +16,16 @@ namespace Devart.Data.Oracle
 	internal class ObjectValueConverter : DataReaderBase
 	{
 		/// <summary>
-		/// Supplied through SetObjectBuffer and never created here. Every method that calls
+		/// Supplied through SetOutputValues and never created here. Every method that calls
 		/// EnsureObjectBuffer throws ArgumentNullException until it has been set.
 		/// </summary>
 		private Hashtable objectBuffer;
-		public ObjectValueConverter(OracleSession A_0, int A_1, int A_2, Type A_3, ColumnInfo A_4)
+		public ObjectValueConverter(OracleSession A_0, int A_1, int A_2, Type A_3, OracleTypeInfo A_4)
 			: base(A_0, A_1, A_2, A_3, A_0.i().kw() ? Encoding.Unicode : A_0.WireStream.p(), A_4)
 		{
 		}
 
-		public override OracleTimeStampValue ReadLengthPrefixedValue(byte[] A_0, int A_1, int A_2)
+		public override OracleTimeStampValue GetOracleTimeStamp(byte[] A_0, int A_1, int A_2)
 		{
 			switch (this.d())
 			{
@@ -43,19 +43,19 @@ namespace Devart.Data.Oracle
 				default:
 					break;
 			}
-			return base.ReadLengthPrefixedValue(A_0, A_1, A_2);
+			return base.GetOracleTimeStamp(A_0, A_1, A_2);
 		}
 
-		public override DecimalValue ReadDescriptorValue(byte[] A_0, int A_1, int A_2)
+		public override DecimalValue GetOracleIntervalYm(byte[] A_0, int A_1, int A_2)
 		{
 			if (this.d() == 190)
 			{
 				return OracleBinaryConverter.ReadTimeSpan(A_0, A_1);
 			}
-			return base.ReadDescriptorValue(A_0, A_1, A_2);
+			return base.GetOracleIntervalYm(A_0, A_1, A_2);
 		}
 
-		public override DateTimeValue ReadSpecialValue(byte[] A_0, int A_1, int A_2)
+		public override DateTimeValue GetOracleIntervalDs(byte[] A_0, int A_1, int A_2)
 		{
 			try
 			{
@@ -64,7 +64,7 @@ namespace Devart.Data.Oracle
 				{
 					return OracleBinaryConverter.ReadIntervalYM(A_0, A_1);
 				}
-				return base.ReadSpecialValue(A_0, A_1, A_2);
+				return base.GetOracleIntervalDs(A_0, A_1, A_2);
 			}
 			catch
 			{
@@ -72,7 +72,7 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public override ConvertedValue ReadRawValue(byte[] A_0, int A_1, bool A_2, bool A_3)
+		public override ConvertedValue GetOracleLob(byte[] A_0, int A_1, bool A_2, bool A_3)
 		{
 			try
 			{
@@ -106,7 +106,7 @@ namespace Devart.Data.Oracle
 							return new OracleLobLocator(this.g(), lobType, locatorBytes, bufferedBytes, this.f());
 						}
 					default:
-						return base.ReadRawValue(A_0, A_1, A_2, A_3);
+						return base.GetOracleLob(A_0, A_1, A_2, A_3);
 				}
 			}
 			catch
@@ -117,7 +117,7 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public override IOciStatement ReadIntegerValue(byte[] A_0, int A_1, bool A_2)
+		public override IOciStatement GetOracleString(byte[] A_0, int A_1, bool A_2)
 		{
 			// A handle of zero, stored as two zero bytes, produces a statement with no cursor
 			// attached.
@@ -187,7 +187,7 @@ namespace Devart.Data.Oracle
 							}
 							OracleTimeStampValue timeStamp = (OracleTimeStampValue)A_2;
 							// The length byte is written before the payload, matching the layout
-							// that ReadLengthPrefixedValue expects.
+							// that GetOracleTimeStamp expects.
 							A_0[A_1] = OracleBinaryConverter.GetTimeStampLength(timeStamp, this.d());
 							OracleBinaryConverter.WriteTimeStamp(A_0, A_1 + 1, timeStamp, this.d(), ((OracleSession)this.g()).WireStream.v());
 							break;
@@ -224,7 +224,7 @@ namespace Devart.Data.Oracle
 							}
 							OracleStatement statement = (OracleStatement)A_2;
 							// Handle zero is written as two zero bytes, the marker that
-							// ReadIntegerValue treats as "no cursor".
+							// GetOracleString treats as "no cursor".
 							if (statement.GetHandleId() == 0)
 							{
 								A_0[A_1] = 0;
@@ -323,7 +323,7 @@ namespace Devart.Data.Oracle
 			return value;
 		}
 
-		public override char ReadChar(byte[] A_0, int A_1, int A_2)
+		public override char GetChar(byte[] A_0, int A_1, int A_2)
 		{
 			DbType dbType = this.brw;
 			switch (dbType)
@@ -348,11 +348,11 @@ namespace Devart.Data.Oracle
 					}
 
 				default:
-					return base.ReadChar(A_0, A_1, A_2);
+					return base.GetChar(A_0, A_1, A_2);
 			}
 		}
 
-		public override byte[] ReadBytes(byte[] A_0, int A_1, int A_2)
+		public override byte[] GetBytes(byte[] A_0, int A_1, int A_2)
 		{
 			DbType dbType = this.brw;
 			switch (dbType)
@@ -374,31 +374,31 @@ namespace Devart.Data.Oracle
 					}
 
 				default:
-					return base.ReadBytes(A_0, A_1, A_2);
+					return base.GetBytes(A_0, A_1, A_2);
 			}
 		}
 
-		public override IObjectValue ReadObjectInstance(byte[] A_0, int A_1, bool A_2, IObjectValue A_3)
+		public override IObjectValue GetOracleObject(byte[] A_0, int A_1, bool A_2, IObjectValue A_3)
 		{
 			OracleDbType oracleDbType = this.c();
 			if (oracleDbType == OracleDbType.Object)
 			{
 				return (IObjectValue)this.ReadBufferedObject(A_0, A_1, A_2);
 			}
-			return base.ReadObjectInstance(A_0, A_1, A_2, A_3);
+			return base.GetOracleObject(A_0, A_1, A_2, A_3);
 		}
 
-		public override NodeFlags ReadArrayValue(byte[] A_0, int A_1, bool A_2, NodeFlags A_3)
+		public override NodeFlags GetOracleCollection(byte[] A_0, int A_1, bool A_2, NodeFlags A_3)
 		{
 			OracleDbType oracleDbType = this.c();
 			if (oracleDbType == OracleDbType.Array || oracleDbType == OracleDbType.Table)
 			{
 				return (NodeFlags)this.ReadBufferedObject(A_0, A_1, A_2);
 			}
-			return base.ReadArrayValue(A_0, A_1, A_2, A_3);
+			return base.GetOracleCollection(A_0, A_1, A_2, A_3);
 		}
 
-		public override global::OracleXmlValue ReadXmlValue(byte[] A_0, int A_1, bool A_2, global::OracleXmlValue A_3)
+		public override global::OracleXmlValue GetOracleXml(byte[] A_0, int A_1, bool A_2, global::OracleXmlValue A_3)
 		{
 			OracleDbType oracleDbType = this.c();
 			if (oracleDbType == OracleDbType.Xml)
@@ -416,17 +416,17 @@ namespace Devart.Data.Oracle
 				}
 				return value;
 			}
-			return base.ReadXmlValue(A_0, A_1, A_2, A_3);
+			return base.GetOracleXml(A_0, A_1, A_2, A_3);
 		}
 
-		public override AnyDataValueBase ReadAnyDataValue(byte[] A_0, int A_1, bool A_2, AnyDataValueBase A_3)
+		public override AnyDataValueBase GetOracleAnyData(byte[] A_0, int A_1, bool A_2, AnyDataValueBase A_3)
 		{
 			OracleDbType oracleDbType = this.c();
 			if (oracleDbType == OracleDbType.AnyData)
 			{
 				return (de)this.ReadBufferedObject(A_0, A_1, A_2);
 			}
-			return base.ReadAnyDataValue(A_0, A_1, A_2, A_3);
+			return base.GetOracleAnyData(A_0, A_1, A_2, A_3);
 		}
 
 		private object ReadBufferedObject(byte[] A_0, int A_1, bool A_2)
@@ -458,7 +458,7 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		public override LobHandle ReadLobLocator(byte[] A_0, int A_1, bool A_2, LobHandle A_3)
+		public override LobHandle GetOracleRef(byte[] A_0, int A_1, bool A_2, LobHandle A_3)
 		{
 			if (this.d() == 110)
 			{
@@ -472,7 +472,7 @@ namespace Devart.Data.Oracle
 				// wrapped for later dereferencing in this session.
 				return new RefDereferencer(locatorBytes, this.i(), (OracleSession)this.g());
 			}
-			return base.ReadLobLocator(A_0, A_1, A_2, A_3);
+			return base.GetOracleRef(A_0, A_1, A_2, A_3);
 		}
 
 		private void EnsureObjectBuffer()
@@ -484,7 +484,7 @@ namespace Devart.Data.Oracle
 		}
 
 		[SpecialName]
-		public override void SetObjectBuffer(Hashtable A_0)
+		public override void SetOutputValues(Hashtable A_0)
 		{
 			this.objectBuffer = A_0;
 		}

@@ -63,7 +63,7 @@ namespace Devart.Data.Oracle
 
         #region constructor
 
-        public OciNativeValueReader(OciCommand command, int i, int rowmult, Type _AccessorType, ColumnInfo _typeInfo) :
+        public OciNativeValueReader(OciCommand command, int i, int rowmult, Type _AccessorType, OracleTypeInfo _typeInfo) :
             base(command, i, rowmult, _AccessorType, command.GetSession().GetEncoding(), _typeInfo)
         {
             this.lenv = command.GetSession().GetEnvironmentHandle();
@@ -371,7 +371,7 @@ namespace Devart.Data.Oracle
             return base.GetOracleCollection(ba, start, nochain, previous);
         }
 
-        public override OracleXmlValue GetOracleXml(byte[] ba, int start, bool nochain, OracleXmlValue previous)
+        public override global::OracleXmlValue GetOracleXml(byte[] ba, int start, bool nochain, global::OracleXmlValue previous)
         {
             if (this.ProviderType == OracleDbType.Xml)
                 return (OracleXmlValue)ComplexObjectSwitch(ba, start, nochain, (XmlTypeValue)previous);

@@ -289,9 +289,9 @@ namespace Devart.Data.Oracle
 			return Parse(value);
 		}
 
-		public static OracleBoolean FromOracleNumber(LoaderNumericValue value)
+		public static OracleBoolean FromOracleNumber(OracleNumber value)
 		{
-			return new OracleBoolean(LoaderNumericValue.NotEquals(value, LoaderNumericValue.FromInt32(0)));
+			return new OracleBoolean(OracleNumber.NotEquals(value, OracleNumber.FromInt32(0)));
 		}
 
 		public static OracleBoolean FromByte(byte value)

@@ -444,13 +444,13 @@ namespace Devart.Data.Oracle
 			this.core.SetDoubleValue(columnIndex, value, this.GetColumns());
 		}
 
-		public void SetValue(string columnName, LoaderNumericValue value)
+		public void SetValue(string columnName, OracleNumber value)
 		{
 			int num = this.IndexOfColumn(columnName);
 			this.SetValue(num, value);
 		}
 
-		public void SetValue(int columnIndex, LoaderNumericValue value)
+		public void SetValue(int columnIndex, OracleNumber value)
 		{
 			this.ConnectionMustBeOpenAndTableSpecified();
 			this.core.SetNumberValue(columnIndex, value, this.GetColumns());
@@ -480,13 +480,13 @@ namespace Devart.Data.Oracle
 			this.core.SetDateTimeValue(columnIndex, value, this.GetColumns());
 		}
 
-		public void SetValue(string columnName, LoaderDateValue value)
+		public void SetValue(string columnName, OracleTimeStampValue value)
 		{
 			int num = this.IndexOfColumn(columnName);
 			this.SetValue(num, value);
 		}
 
-		public void SetValue(int columnIndex, LoaderDateValue value)
+		public void SetValue(int columnIndex, OracleTimeStampValue value)
 		{
 			this.ConnectionMustBeOpenAndTableSpecified();
 			this.core.SetTimeStampValue(columnIndex, value, this.GetColumns());

@@ -706,7 +706,7 @@ namespace Devart.Data.Oracle
           SetDoubleValue(index, Convert.ToDouble(value), columns);
           break;
         case OracleDbType.Number:
-          LoaderNumericValue number = new LoaderNumericValue(value);
+          OracleNumber number = new OracleNumber(value);
           SetNumberValue(index, number, columns);
           break;
         default:
@@ -734,7 +734,7 @@ namespace Devart.Data.Oracle
           SetColumnEntry(index, EndianConverter.GetBytes(value), 8, currentRow, columns.GetColumn(index).scale, columns.ColumnArray);
           break;
         case OracleDbType.Number:
-          LoaderNumericValue number = new LoaderNumericValue(value);
+          OracleNumber number = new OracleNumber(value);
           SetNumberValue(index, number, columns);
           break;
         default:
@@ -742,7 +742,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public override void SetNumberValue(int index, LoaderNumericValue value, LoaderColumnCollection columns)
+    public override void SetNumberValue(int index, OracleNumber value, LoaderColumnCollection columns)
     {
       if (index > columns.Count)
         throw new System.IndexOutOfRangeException(String.Format(ResourceLookup.GetString("ColumnWithIndexDoesNotExist"), index));
@@ -755,12 +755,12 @@ namespace Devart.Data.Oracle
           SetStringValue(index, value.ToString(), columns);
           break;
         case OracleDbType.Integer:
-          SetInt32Value(index, LoaderNumericValue.ToInt32(value), columns);
+          SetInt32Value(index, OracleNumber.ToInt32(value), columns);
           break;
         case OracleDbType.Double:
         case OracleDbType.Float:
           {
-            double number = LoaderNumericValue.ToDouble(value);
+            double number = OracleNumber.ToDouble(value);
             SetDoubleValue(index, number, columns);
             break;
           }
@@ -836,7 +836,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    public override void SetTimeStampValue(int index, LoaderDateValue value, LoaderColumnCollection columns)
+    public override void SetTimeStampValue(int index, OracleTimeStampValue value, LoaderColumnCollection columns)
     {
       if (index > columns.Count)
         throw new System.IndexOutOfRangeException(String.Format(ResourceLookup.GetString("ColumnWithIndexDoesNotExist"), index));
@@ -945,13 +945,13 @@ namespace Devart.Data.Oracle
           SetDateTimeValue(index, dateTime, columns);
           break;
         case OracleDbType.Number:
-          LoaderNumericValue number = (LoaderNumericValue) OracleIdentifierUtils.ConvertValue(value, OracleDbType.Number, false);
+          OracleNumber number = (OracleNumber) OracleIdentifierUtils.ConvertValue(value, OracleDbType.Number, false);
           SetNumberValue(index, number, columns);
           break;
         case OracleDbType.TimeStamp:
         case OracleDbType.TimeStampLTZ:
         case OracleDbType.TimeStampTZ:
-          LoaderDateValue timeStamp = (LoaderDateValue) OracleIdentifierUtils.ConvertValue(value, columns.GetColumn(index).DbType, false);
+          OracleTimeStampValue timeStamp = (OracleTimeStampValue) OracleIdentifierUtils.ConvertValue(value, columns.GetColumn(index).DbType, false);
           SetTimeStampValue(index, timeStamp, columns);
           break;
         case OracleDbType.IntervalDS:

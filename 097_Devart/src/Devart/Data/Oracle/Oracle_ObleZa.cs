@@ -462,7 +462,7 @@ namespace Devart.Data.Oracle
                         return new OracleIntervalText(str);
 
                     case OracleDbType.Number:
-                        return LoaderNumericValue.b(str);
+                        return OracleNumber.b(str);
 
                     case OracleDbType.TimeStamp:
                     case OracleDbType.TimeStampLTZ:
@@ -478,7 +478,7 @@ namespace Devart.Data.Oracle
                                 OracleDbType t = typeArray[i];
                                 try
                                 {
-                                    return LoaderDateValue.a(str, t);
+                                    return OracleTimeStampValue.a(str, t);
                                 }
                                 catch
                                 {
@@ -486,7 +486,7 @@ namespace Devart.Data.Oracle
                             }
                             // When every attempt fails, this repeats the time zone parse outside
                             // any try block so its exception reaches the caller.
-                            return LoaderDateValue.a(str, OracleDbType.TimeStampTZ);
+                            return OracleTimeStampValue.a(str, OracleDbType.TimeStampTZ);
                         }
                         return er.b(str);
 

@@ -143,7 +143,7 @@ namespace Devart.Data.Oracle
 		{
 			this.SetValue(index, value, columns);
 		}
-		public override void SetNumberValue(int index, Devart.Data.Oracle.LoaderNumericValue value, LoaderColumnCollection columns)
+		public override void SetNumberValue(int index, Devart.Data.Oracle.OracleNumber value, LoaderColumnCollection columns)
 		{
 			this.SetValue(index, value, columns);
 		}
@@ -155,7 +155,7 @@ namespace Devart.Data.Oracle
 		{
 			this.SetValue(index, value, columns);
 		}
-		public override void SetTimeStampValue(int index, Devart.Data.Oracle.LoaderDateValue value, LoaderColumnCollection columns)
+		public override void SetTimeStampValue(int index, Devart.Data.Oracle.OracleTimeStampValue value, LoaderColumnCollection columns)
 		{
 			this.SetValue(index, value, columns);
 		}

@@ -311,20 +311,20 @@ namespace Devart.Data.Oracle
         cm.ExecuteBatch(typeInfo.GetAttributes().Count);
 
         DataReaderBase dec = connection.CreateReader(5, 0, typeof(string));
-        dec.Prepare(dic);
+        dec.SetOutputValues(dic);
 
         for (int i = 0; i < typeInfo.GetAttributes().Count; i++)
         {
           ObjectAttribute attr = typeInfo.GetAttributes().GetAttribute(i);
-          attr.Name = dec.ReadString(data, i * rs + cgs[0].ValueOffset, 30);
+          attr.Name = dec.GetString(data, i * rs + cgs[0].ValueOffset, 30);
 
           switch (attr.Ordinal)
           {
           case 58:
           case 108:
           case 110:
-            string owner = dec.ReadString(data, i * rs + cgs[1].ValueOffset, 30);
-            string typeName = dec.ReadString(data, i * rs + cgs[2].ValueOffset, 30);
+            string owner = dec.GetString(data, i * rs + cgs[1].ValueOffset, 30);
+            string typeName = dec.GetString(data, i * rs + cgs[2].ValueOffset, 30);
 
             OracleTypeInfo attrType = OracleTypeInfo.Lookup(owner, typeName, connection);
             attr.ObjectType = attrType;
@@ -341,7 +341,7 @@ namespace Devart.Data.Oracle
 
           case 112:
             {
-              string cs = dec.ReadString(data, i * rs + cgs[3].ValueOffset, 30);
+              string cs = dec.GetString(data, i * rs + cgs[3].ValueOffset, 30);
 
               // Support of NCHAR_CS attribute for strings.
               if (cs == "NCHAR_CS") 
@@ -397,10 +397,10 @@ namespace Devart.Data.Oracle
         cm.Execute(1, BindTarget.ItemParams);
 
         DataReaderBase dec = connection.CreateReader(5, 0, typeof(string));
-        dec.Prepare(dic);
+        dec.SetOutputValues(dic);
 
-        string owner = dec.ReadString(data, cg[0].ValueOffset, 30);
-        string name = dec.ReadString(data, cg[1].ValueOffset, 30);
+        string owner = dec.GetString(data, cg[0].ValueOffset, 30);
+        string name = dec.GetString(data, cg[1].ValueOffset, 30);
 
         OracleTypeInfo elementType = OracleTypeInfo.Lookup(owner, name, connection);
         typeInfo.ElementType.ObjectType = elementType;
@@ -477,10 +477,10 @@ namespace Devart.Data.Oracle
 
         DataReaderBase reader = conn.CreateReader(5, 0, typeof(string));
 
-        reader.Prepare(dic);
+        reader.SetOutputValues(dic);
 
-        owner = reader.ReadString(data, cgs[0].ValueOffset, 30);
-        name = reader.ReadString(data, cgs[1].ValueOffset, 30);
+        owner = reader.GetString(data, cgs[0].ValueOffset, 30);
+        name = reader.GetString(data, cgs[1].ValueOffset, 30);
       }
     }
 
