@@ -229,7 +229,7 @@ namespace Devart.Common
     }
 
     /// <summary>Sends the changed rows to the database through the adapter's commands.</summary>
-    public int Update()
+    public virtual int Update()
     {
       EvaluateStatement();
       if (insertCommand != null)

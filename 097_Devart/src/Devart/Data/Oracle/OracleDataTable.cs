@@ -213,7 +213,7 @@ namespace Devart.Data.Oracle
     /// Table mappings on the previous adapter are cleared before it is replaced. The row events are
     /// routed through this table's own event list.
     /// </summary>
-    protected override void InitializeAdapters()
+    protected override void CreateDataCommand()
     {
       if (InternalTableAdapter != null)
         InternalTableAdapter.TableMappings.Clear();
@@ -231,7 +231,7 @@ namespace Devart.Data.Oracle
       adapter.RowUpdating += new ValueReadHandler(this.UpdatingRow);
       adapter.RowUpdated += new ValueWrittenHandler(this.UpdatedRow);
 
-      base.InitializeAdapters();
+      base.CreateDataCommand();
     }
 
     private void UpdatedRow(object sender, ObjectRowUpdatedEventArgs e)
@@ -286,7 +286,7 @@ namespace Devart.Data.Oracle
     /// With required set, a missing schema is an error; otherwise the table keeps its current
     /// columns. A reader of another provider falls back to the adapter's FillSchema.
     /// </summary>
-    protected override void FillSchemaFromTable(bool required)
+    protected override void FillSchema(bool required)
     {
       DataTable schemaTable = ReadSchemaTable();
       if (schemaTable == null)
@@ -509,7 +509,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    protected override void ReadColumnValue(DataRow row, int columnIndex, IDataReader reader, int sourceIndex)
+    protected override void SetColumnValue(DataRow row, int columnIndex, IDataReader reader, int sourceIndex)
     {
       OracleDataReader r = (OracleDataReader)reader;
       OracleDbType dbType = r.GetOracleDbType(sourceIndex);
@@ -535,13 +535,13 @@ namespace Devart.Data.Oracle
     }
 
     /// <summary>
-    /// In expanded mode every reader field goes through ReadColumnValue, including unmapped ones
+    /// In expanded mode every reader field goes through SetColumnValue, including unmapped ones
     /// with index -1, so that object fields can still fill their dotted columns.
     /// </summary>
-    protected override void LoadRow(DataRow row)
+    protected override void FillRowValues(DataRow row)
     {
       if (this.flatMode || !this.expandObjects)
-        base.LoadRow(row);
+        base.FillRowValues(row);
       else
       {
         int count = this.Reader.FieldCount;
@@ -552,7 +552,7 @@ namespace Devart.Data.Oracle
           if (col != null)
             colIndex = (int)col;
 
-          ReadColumnValue(row, colIndex, this.Reader, index);
+          SetColumnValue(row, colIndex, this.Reader, index);
         }
       }
     }
@@ -644,10 +644,10 @@ namespace Devart.Data.Oracle
     /// A first accessor that names no column is handed to the base class. A column with no type
     /// info yields an empty property collection.
     /// </summary>
-    protected override PropertyDescriptorCollection BuildItemProperties(PropertyDescriptor[] accessors)
+    protected override PropertyDescriptorCollection GetPropertiesFromSchemaTable(PropertyDescriptor[] accessors)
     {
       if (accessors == null || accessors.Length == 0 || Columns.IndexOf(accessors[0].Name) < 0)
-        return base.BuildItemProperties(accessors);
+        return base.GetPropertiesFromSchemaTable(accessors);
 
       PropertyDescriptorCollection collection = new PropertyDescriptorCollection(null);
       PropertyDescriptor accessor = accessors[0];
@@ -668,14 +668,14 @@ namespace Devart.Data.Oracle
     }
     internal object GetColumnValueForListFromDb(object value, Type listType, IEditableObject editableObject, PropertyDescriptor propertyDescriptor)
     {
-      return this.CreateBindingValue(value, listType, editableObject, propertyDescriptor);
+      return this.GetRealValueForExpandableObject(value, listType, editableObject, propertyDescriptor);
     }
 
     /// <summary>
     /// For a fallback descriptor the part of the name after the first dot is read as an attribute
     /// of the object. For example, "ADDR.CITY" reads attribute "CITY".
     /// </summary>
-    protected override object CreateBindingValue(object value, Type listType, IEditableObject editableObject, PropertyDescriptor propertyDescriptor)
+    protected override object GetRealValueForExpandableObject(object value, Type listType, IEditableObject editableObject, PropertyDescriptor propertyDescriptor)
     {
       if (propertyDescriptor is FallbackPropertyDescriptor)
       {
@@ -703,7 +703,7 @@ namespace Devart.Data.Oracle
         return new ObjectPropertyDescriptor((LoaderStringValue)value, field, editableObject, propertyDescriptor);
 
       else
-        return base.CreateBindingValue(value, listType, editableObject, propertyDescriptor);
+        return base.GetRealValueForExpandableObject(value, listType, editableObject, propertyDescriptor);
     }
 
     protected override object UnwrapBindingValue(object value, Type listType, IEditableObject editableObject, PropertyDescriptor propertyDescriptor)
@@ -721,7 +721,7 @@ namespace Devart.Data.Oracle
         return base.UnwrapBindingValue(value, listType, editableObject, propertyDescriptor);
     }
 
-    protected override Type MapBindingType(Type type)
+    protected override Type GetTypeForExpandableProperty(Type type)
     {
       if (type == typeof(OracleNestedTable))
         return typeof(NestedTablePropertyDescriptor);
@@ -763,7 +763,7 @@ namespace Devart.Data.Oracle
     /// A connection that was closed is opened here, and CloseConnection hands its closing to the
     /// reader, which the finally block always closes.
     /// </summary>
-    protected override int ExecuteAndFill(DbCommand command, int mode, int totalRecords)
+    protected override int Fill(DbCommand command, int mode, int totalRecords)
     {
       CommandBehavior mode2 = LoadOption;
       if (command.Connection != null && command.Connection.State == ConnectionState.Closed)
@@ -819,7 +819,7 @@ namespace Devart.Data.Oracle
     /// Without expansion an object column is shown as its dotted attributes instead of itself. With
     /// expansion the object column is hidden, because its fields exist as real columns.
     /// </summary>
-    protected override void AddColumnProperties(PropertyDescriptorCollection columns, DataColumn sourceColumnInfo)
+    protected override void CopySchemaTable(PropertyDescriptorCollection columns, DataColumn sourceColumnInfo)
     {
       if (!flatMode && !this.expandObjects)
       {
@@ -833,7 +833,7 @@ namespace Devart.Data.Oracle
       if (!flatMode && this.expandObjects && sourceColumnInfo.DataType == typeof(LoaderStringValue))
         return;
 
-      base.AddColumnProperties(columns, sourceColumnInfo);
+      base.CopySchemaTable(columns, sourceColumnInfo);
     }
 
     /// <summary>
@@ -1013,7 +1013,7 @@ namespace Devart.Data.Oracle
 
     /// <summary>
     /// Before the command builder exists the value is kept in the field; afterwards the builder
-    /// holds it. The setter writes both, so the value carries over when InitializeAdapters creates
+    /// holds it. The setter writes both, so the value carries over when CreateDataCommand creates
     /// the builder.
     /// </summary>
     [DefaultValue(false)]
