@@ -45,7 +45,7 @@ namespace Devart.Common
       set { size = value; }
     }
 
-    public int Precision
+    public virtual int Precision
     {
       get { return precision; }
       set { precision = value; }

@@ -12,7 +12,7 @@ namespace Devart.Data.Oracle
     /// Converts this column definition for display and editing in designers and property grids.
     /// </summary>
     [TypeConverter(typeof(ColumnDefinitionConverter))]
-    internal class ColumnDefinition : ILoaderColumn
+    internal class ColumnDefinition : ColumnBase
     {
         #region 实例字段
         private LoaderColumnCollection _columnMetadata;

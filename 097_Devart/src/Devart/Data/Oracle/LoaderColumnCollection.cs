@@ -7,7 +7,7 @@ using Devart.Common;
 namespace Devart.Data.Oracle
 {
 	[ListBindable(false)]
-	internal class LoaderColumnCollection : LoaderColumnCollectionBase
+	internal class LoaderColumnCollection : ColumnCollectionBase
 	{
 		internal IntPtr handle;
 		internal int count;

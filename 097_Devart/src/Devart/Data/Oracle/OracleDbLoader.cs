@@ -158,12 +158,12 @@ namespace Devart.Data.Oracle
 			this.batchSize = value;
 		}
 
-		protected override string EncodeName(string name)
+		protected override string QuoteColumnName(string name)
 		{
 			return OracleIdentifierUtils.QuoteIdentifier(name);
 		}
 
-		protected override string DecodeName(string name)
+		protected override string UnquoteColumnName(string name)
 		{
 			return OracleIdentifierUtils.UnquoteIdentifier(name);
 		}
@@ -204,7 +204,7 @@ namespace Devart.Data.Oracle
 			{
 				if (disposing)
 				{
-					this.CloseLoader();
+					this.CloseCommand();
 				}
 			}
 			catch
@@ -272,12 +272,12 @@ namespace Devart.Data.Oracle
 		/// <summary>
 		/// This throws NullReferenceException if the strategy has not been chosen yet.
 		/// </summary>
-		public override void FinishLoad()
+		public override void ExecuteRow()
 		{
 			this.core.End();
 		}
 
-		public override void CloseLoader()
+		public override void CloseCommand()
 		{
 			// CheckConnection runs even when no load was started. The core is completed only once,
 			// because the flag is cleared before CompleteLoad.
@@ -301,7 +301,7 @@ namespace Devart.Data.Oracle
 		/// Order matters here. The table and connection are validated, and the connection must be
 		/// open, before the schema query runs against it.
 		/// </summary>
-		public override void InitializeLoader()
+		public override void LoadSchema()
 		{
 			this.TableUninitialized();
 			this.ConnectionMustBeSpecified();
@@ -407,15 +407,15 @@ namespace Devart.Data.Oracle
 			}
 		}
 
-		protected override LoaderColumnCollectionBase CreateColumnCollection()
+		protected override ColumnCollectionBase CreateColumnCollection()
 		{
 			return new LoaderColumnCollection();
 		}
 
-		protected override ILoaderColumn CreateColumn(string name, Type type)
+		protected override ColumnBase CreateColumn(string name, Type type)
 		{
 			// The column name is stored quoted, and its Oracle type is derived from the .NET type.
-			return new ColumnDefinition(this.EncodeName(name), OracleIdentifierUtils.ToOracleDbType(type));
+			return new ColumnDefinition(this.QuoteColumnName(name), OracleIdentifierUtils.ToOracleDbType(type));
 		}
 
 		public void SetValue(string columnName, int value)
