@@ -1,7 +1,9 @@
 using Devart.Data.Oracle;
 using Devart.SSIS.Common;
 using Devart.SSIS.Common.Design;
+#if SSIS_DESIGNER
 using Devart.SSIS.Oracle.Design;
+#endif
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -18,7 +20,7 @@ namespace Devart.SSIS.Oracle
 	/// quoting, column type mapping, table listing and retryable errors. A single shared instance
 	/// is exposed through Instance.
 	/// </summary>
-	internal class OracleComponent : ComponentBase
+	internal class OracleComponent : ComponentHelper
 	{
 		public static OracleComponent Instance = new OracleComponent();
 
@@ -52,46 +54,48 @@ namespace Devart.SSIS.Oracle
 		public const string BufferSizeDescription = "The size of data packet loaded to the server.";
 
 		[SpecialName]
-		public override string GetComponentCaption()
+		public override string GetShortName()
 		{
 			return "Oracle";
 		}
 
 		[SpecialName]
-		public override string GetProviderDisplayName()
+		public override string GetConnectionName()
 		{
 			return "Devart Oracle";
 		}
 
 		[SpecialName]
-		public override string GetConnectionTag()
+		public override string GetCreationName()
 		{
 			return "DevartOracle";
 		}
 
 		[SpecialName]
-		public override string GetConnectionCaption()
+		public override string GetConnectionDescription()
 		{
 			return "Devart Oracle Connection Manager";
 		}
 
 		[SpecialName]
-		public override int GetComponentLevel()
+		public override int GetTimeoutSeconds()
 		{
 			return 30;
 		}
 
-		public override ComponentDesignEditor CreateDesignEditor(IServiceProvider aProvider, Microsoft.SqlServer.Dts.Pipeline.Wrapper.IDTSComponentMetaData100 component, Microsoft.SqlServer.Dts.Runtime.Variables aVariables, Microsoft.SqlServer.Dts.Runtime.Connections aConnections, bool isServer)
+#if SSIS_DESIGNER
+		public override Devart.SSIS.Common.Design.DesignerBase CreateDesigner(IServiceProvider aProvider, Microsoft.SqlServer.Dts.Pipeline.Wrapper.IDTSComponentMetaData100 component, Microsoft.SqlServer.Dts.Runtime.Variables aVariables, Microsoft.SqlServer.Dts.Runtime.Connections aConnections, bool isServer)
 		{
 			return new OracleConnectionDesignEditor(aProvider, component, aVariables, aConnections, isServer);
 		}
+#endif
 
 		/// <summary>
 		/// When isTableName is true, aTable is passed as a bare table name (TableDirect); otherwise
 		/// it is run as SQL text. SchemaOnly means no rows are fetched, and KeyInfo adds key
 		/// columns to the schema table.
 		/// </summary>
-		public override DataTable GetTableSchema(string aTable, IDbConnection aConnection, bool isTableName)
+		public override DataTable GetQuerySchema(string aTable, IDbConnection aConnection, bool isTableName)
 		{
 			DataTable dataTable = null;
 			// The connection must be an OracleConnection, or the cast throws InvalidCastException.
@@ -244,7 +248,7 @@ namespace Devart.SSIS.Oracle
 		}
 
 		[SpecialName]
-		public override string GetComponentPrefix()
+		public override string GetComponentName()
 		{
 			return "SSISOracle";
 		}
@@ -256,19 +260,19 @@ namespace Devart.SSIS.Oracle
 		}
 
 		[SpecialName]
-		public override string GetProductName()
+		public override string GetComponentGroupName()
 		{
 			return "Devart SSIS 2008 Data Flow Components";
 		}
 
 		[SpecialName]
-		public override string GetProductVersion()
+		public override string GetComponentVersion()
 		{
 			return "1.9.810.0";
 		}
 
 		[SpecialName]
-		public override string GetComponentName()
+		public override string GetProductName()
 		{
 			return OracleComponent.ComponentCaption;
 		}
@@ -278,7 +282,7 @@ namespace Devart.SSIS.Oracle
 			return new System.Drawing.Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Oracle.Images.Lookup.ico"));
 		}
 
-		public override System.Drawing.Icon GetComponentIcon()
+		public override System.Drawing.Icon GetConnectionIcon()
 		{
 			return new System.Drawing.Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream("Devart.SSIS.Oracle.Images.oracleconnmgr.ico"));
 		}
@@ -287,12 +291,12 @@ namespace Devart.SSIS.Oracle
 		{
 		}
 
-		public override string EncodeIdentifier(string identificator)
+		public override string QuoteName(string identificator)
 		{
 			return OracleIdentifierUtils.QuoteIdentifier(identificator);
 		}
 
-		public override string DecodeIdentifier(string quotedIdentificator)
+		public override string UnquoteName(string quotedIdentificator)
 		{
 			return OracleIdentifierUtils.UnquoteIdentifier(quotedIdentificator);
 		}
@@ -302,7 +306,7 @@ namespace Devart.SSIS.Oracle
 		/// sorted by owner and then name. Any failure, or a connection that is not an
 		/// OracleConnection, yields an empty array instead of an exception.
 		/// </summary>
-		public override string[] GetTableNames(IDbConnection connection)
+		public override string[] GetObjectNames(IDbConnection connection)
 		{
 			List<string> tableNames = new List<string>();
 			try

@@ -98,7 +98,7 @@ namespace Devart.SSIS.Oracle
       set { UpdateProperty("Direct", value); }
     }
 
-    internal override ComponentBase Helper { get { return OracleComponent.Instance; } }
+    internal override ComponentHelperBase Helper { get { return OracleComponent.Instance; } }
 
     protected override string PersisitElement
     {
