@@ -8,7 +8,7 @@ using System.ComponentModel;
 using System.Data;
 using Microsoft.SqlServer.Dts.Design;
 using Devart.SSIS.Common;
-using Devart.SSIS.Common.Attributes;
+using Devart.SSIS.Attributes;
 
 namespace Devart.SSIS.Oracle
 {

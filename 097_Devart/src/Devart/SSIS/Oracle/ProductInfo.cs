@@ -1,5 +1,5 @@
 using Devart.SSIS.Common;
-using Devart.SSIS.Common.Attributes;
+using Devart.SSIS.Attributes;
 using System;
 
 namespace Devart.SSIS.Oracle
