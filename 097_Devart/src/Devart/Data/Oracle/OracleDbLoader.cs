@@ -274,18 +274,18 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		public override void ExecuteRow()
 		{
-			this.core.End();
+			this.core.Flush();
 		}
 
 		public override void CloseCommand()
 		{
 			// CheckConnection runs even when no load was started. The core is completed only once,
-			// because the flag is cleared before CompleteLoad.
+			// because the flag is cleared before Commit.
 			this.CheckConnection();
 			if (base.IsCoreStarted)
 			{
 				base.IsCoreStarted = false;
-				this.core.CompleteLoad();
+				this.core.Commit();
 			}
 		}
 

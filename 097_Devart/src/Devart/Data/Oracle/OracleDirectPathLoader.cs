@@ -11,8 +11,8 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// Direct-path load strategy: describes target columns on an OCI direct-path context, copies each
   /// row's values into a pinned managed buffer, and streams full batches to the server. Instances
-  /// are single-use between PrepareLoad and FreeHandles; the native handles are released only in
-  /// FreeHandles.
+  /// are single-use between PrepareLoad and Abort; the native handles are released only in
+  /// Abort.
   /// </summary>
   internal class OracleDirectPathLoader : ILoaderStrategy
   {
@@ -216,7 +216,7 @@ namespace Devart.Data.Oracle
       Check(client.GetApi().OCIAttrSet(contextHandle, OciHandleTypes.OCI_HTYPE_DIRPATH_CTX, ref bufferSize, 0, OciAttributeTypes.OCI_ATTR_BUF_SIZE, errorHandle));
 
       // If preparation fails, the context is freed here because prepared is still false and
-      // FreeHandles would skip it.
+      // Abort would skip it.
       try
       {
         Check(client.GetApi().OCIDirPathPrepare(contextHandle, GetConnection().GetServiceContext(), errorHandle));
@@ -252,7 +252,7 @@ namespace Devart.Data.Oracle
       }
 
       // The buffer is pinned for the whole load because OCI receives raw addresses into it. It is
-      // unpinned in FreeHandles.
+      // unpinned in Abort.
       buffer = new byte[rowCapacity * rowSize];
       bufferHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
 
@@ -444,7 +444,7 @@ namespace Devart.Data.Oracle
     /// to the error handler; if it is ignored, loading continues, otherwise the session is ended
     /// and the error is rethrown.
     /// </summary>
-    protected override void HandleLoadError()
+    protected override void FlushPending()
     {
       try
       {
@@ -578,7 +578,7 @@ namespace Devart.Data.Oracle
     /// Flushes any partial batch and then releases all handles. When there is a partial batch,
     /// rowCount is set to the number of rows actually written.
     /// </summary>
-    public override void CompleteLoad()
+    public override void Commit()
     {
       if (this.currentRow != 0 || this.streamedRows != this.rowCount)
       {
@@ -587,14 +587,14 @@ namespace Devart.Data.Oracle
         while (this.streamedRows != this.rowCount)
           this.LoadRows();
       }
-      FreeHandles();
+      Abort();
     }
 
     /// <summary>
     /// Finishing the load commits the direct-path data, so it runs before the handles are freed.
     /// The pinned buffer is released only after OCI no longer holds addresses into it.
     /// </summary>
-    protected override void FreeHandles()
+    protected override void Abort()
     {
       if (prepared)
       {
