@@ -8,7 +8,7 @@ using System.ComponentModel;
 using System.Data;
 using Microsoft.SqlServer.Dts.Design;
 using Devart.SSIS.Common;
-using Devart.SSIS.Common.Attributes;
+using Devart.SSIS.Attributes;
 
 namespace Devart.SSIS.Oracle
 {
@@ -98,7 +98,7 @@ namespace Devart.SSIS.Oracle
       set { UpdateProperty("Direct", value); }
     }
 
-    internal override ComponentBase Helper { get { return OracleComponent.Instance; } }
+    internal override ComponentHelperBase Helper { get { return OracleComponent.Instance; } }
 
     protected override string PersisitElement
     {
