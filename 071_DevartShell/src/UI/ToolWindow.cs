@@ -299,9 +299,12 @@ namespace Devart.Shell.UI
       get
       {
         var source = this.HostedControl as IPropertyBrowserItemsSource;
-        return source?.SelectedObjects;
+        return source != null ? source.SelectedObjects : this.SelectedObject;
       }
     }
+
+    /// <summary>The object the hosted control selected, when it is no items source itself.</summary>
+    public object SelectedObject { get; set; }
 
     #endregion Properties
 

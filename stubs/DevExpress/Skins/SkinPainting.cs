@@ -5,6 +5,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Windows.Forms;
 using DevExpress.Utils.Drawing;
 
 namespace DevExpress.Skins
@@ -73,6 +74,10 @@ namespace DevExpress.Skins
 
   public class SkinElementInfo : ObjectInfoArgs
   {
+    public SkinElementInfo(SkinElement element) : this(element, Rectangle.Empty)
+    {
+    }
+
     public SkinElementInfo(SkinElement element, Rectangle bounds)
     {
       Element = element;
@@ -83,8 +88,10 @@ namespace DevExpress.Skins
 
     public int ImageIndex { get; set; }
 
-    /// <summary>The back colour drawn when the element has no picture (empty: the element's own).</summary>
+    /// <summary>The back colour drawn when the element has no picture (empty: BackAppearance's, else the element's own).</summary>
     public Color BackColor { get; set; }
+
+    public DevExpress.Utils.AppearanceObject BackAppearance { get; set; }
   }
 
   public class SkinElementPainter : ObjectPainter
@@ -99,6 +106,26 @@ namespace DevExpress.Skins
       return info.Element.ContentMargins.Deflate(e.Bounds);
     }
 
+    /// <summary>The smallest bounds the element is drawn in: a frame of its picture, without one the system's check box size.</summary>
+    public override Rectangle CalcObjectMinBounds(ObjectInfoArgs e)
+    {
+      SkinElementInfo info = e as SkinElementInfo;
+      if (info == null || info.Element == null)
+        return base.CalcObjectMinBounds(e);
+      SkinImage image = info.Element.Image;
+      return new Rectangle(e.Bounds.Location, image.Image != null ? image.GetImageBounds(0).Size : SystemInformation.MenuCheckSize);
+    }
+
+    /// <summary>The picture's frame of a state: normal 0, hot 1, pressed 2, disabled 3 (a picture's first group of frames).</summary>
+    public int CalcDefaultImageIndex(SkinImage image, ObjectState state)
+    {
+      if ((state & ObjectState.Disabled) != 0)
+        return 3;
+      if ((state & ObjectState.Pressed) != 0)
+        return 2;
+      return (state & ObjectState.Hot) != 0 ? 1 : 0;
+    }
+
     public override void DrawObject(ObjectInfoArgs e)
     {
       SkinElementInfo info = e as SkinElementInfo;
@@ -110,7 +137,8 @@ namespace DevExpress.Skins
         DrawImageStretchTile(info, image.SizingMargins, image.Image, image.GetImageBounds(info.ImageIndex), e.Bounds, image.Stretch);
         return;
       }
-      Color back = info.BackColor.IsEmpty ? info.Element.Color.BackColor : info.BackColor;
+      Color back = !info.BackColor.IsEmpty ? info.BackColor
+        : info.BackAppearance != null && !info.BackAppearance.BackColor.IsEmpty ? info.BackAppearance.BackColor : info.Element.Color.BackColor;
       e.Cache.FillRectangle(back, e.Bounds);
       Rectangle r = e.Bounds;
       Graphics g = e.Cache.Graphics;

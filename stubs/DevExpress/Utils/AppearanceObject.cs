@@ -118,6 +118,9 @@ namespace DevExpress.Utils
       Name = name;
     }
 
+    /// <summary>The appearance of a control's face: the system's control colours.</summary>
+    public static AppearanceObject ControlAppearance { get; } = new AppearanceObject { BackColor = SystemColors.Control, ForeColor = SystemColors.ControlText };
+
     public static Font DefaultFont
     {
       get { return defaultFont; }

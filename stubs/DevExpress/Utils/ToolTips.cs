@@ -400,6 +400,12 @@ namespace DevExpress.Utils
       IconType = iconType;
     }
 
+    public ToolTipControlInfo(object obj, string text, string title, bool immediateToolTip, ToolTipIconType iconType)
+      : this(obj, text, title, iconType)
+    {
+      ImmediateToolTip = immediateToolTip;
+    }
+
     /// <summary>Shows the hint at once, without the controller's delay.</summary>
     public bool ImmediateToolTip { get; set; }
 

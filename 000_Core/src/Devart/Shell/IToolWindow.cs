@@ -25,5 +25,8 @@ namespace Devart.Shell
     bool Tabbed { get; set; }
 
     WindowVisibility Visibility { get; set; }
+
+    /// <summary>The object that the hosted control selected, shown in the property browser.</summary>
+    object SelectedObject { get; set; }
   }
 }

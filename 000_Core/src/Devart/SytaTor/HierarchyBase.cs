@@ -13,13 +13,14 @@ namespace Devart.SytaTor
   /// and kept until the node is refreshed; a refresh keeps the nodes whose objects are the same (IsSameObject)
   /// and hands them the new object (ChangeNodeObject). A kind that holds its own nodes answers GetNodes itself.
   /// </summary>
-  public abstract class HierarchyBase : IHierarchy
+  public abstract class HierarchyBase : IHierarchy, IPropertyProvider
   {
     private static readonly object RootKey = new object();
     private readonly Dictionary<object, IList> loaded = new Dictionary<object, IList>();
     private readonly ImageList images;
     private readonly bool asynchronous;
     private int refreshing;
+    private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 
     protected HierarchyBase()
     {
@@ -43,6 +44,23 @@ namespace Devart.SytaTor
     }
 
     public IHierarchyWindow HierarchyWindow { get; set; }
+
+    /// <summary>The hierarchy's settings by name (AllowProperties ...): a name that was set is supported.</summary>
+    public bool IsPropertySupported(string propertyName)
+    {
+      return properties.ContainsKey(propertyName);
+    }
+
+    public object GetProperty(string propertyName)
+    {
+      object value;
+      return properties.TryGetValue(propertyName, out value) ? value : null;
+    }
+
+    public void SetProperty(string propertyName, object value)
+    {
+      properties[propertyName] = value;
+    }
 
     public virtual bool IsRefreshing
     {

@@ -44,6 +44,8 @@ namespace Devart.SytaTor
     HaveInvalidCharsQuoted = QuoteIfNeeded,
     /// <summary>An identifier is quoted where it needs it (third name of QuoteIfNeeded).</summary>
     IdentifierQuote = QuoteIfNeeded,
+    /// <summary>Only what the name needs is changed: it is quoted where it must be (fourth name of QuoteIfNeeded).</summary>
+    Minor = QuoteIfNeeded,
     /// <summary>Letters of other alphabets may stand in a name unquoted (second name of SupportNonLatinSymbols).</summary>
     UnicodeCommon = SupportNonLatinSymbols,
     AllowBrackets = 0x8000000,

@@ -2,7 +2,7 @@ namespace Devart.SytaTor
 {
   /// <summary>
   /// The code completion's form and option page strings that its windows read from Devart.SytaTor (the
-  /// snippet manager, the literal editor, the rename forms, the option pages), whose resources were not
+  /// snippet manager and window, the literal editor, the rename forms, the option pages), whose resources were not
   /// shipped: each property answers its own key, the same each time.
   /// </summary>
   internal static class ZalbeLiaRes
@@ -155,6 +155,41 @@ namespace Devart.SytaTor
     internal static string ZalbeLiaOptionPage_ohTestOptions_Text
     {
       get { return "ZalbeLiaOptionPage_ohTestOptions_Text"; }
+    }
+
+    internal static string CodeSnippetsControl_lblPreview_Text
+    {
+      get { return "CodeSnippetsControl_lblPreview_Text"; }
+    }
+
+    internal static string CodeSnippetsControl_btRefresh_Hint
+    {
+      get { return "CodeSnippetsControl_btRefresh_Hint"; }
+    }
+
+    internal static string CodeSnippetsControl_btDelete_Hint
+    {
+      get { return "CodeSnippetsControl_btDelete_Hint"; }
+    }
+
+    internal static string CodeSnippetsControl_btNewFolder_Hint
+    {
+      get { return "CodeSnippetsControl_btNewFolder_Hint"; }
+    }
+
+    internal static string CodeSnippetsControl_btPreview_Hint
+    {
+      get { return "CodeSnippetsControl_btPreview_Hint"; }
+    }
+
+    internal static string CodeSnippetsControl_btSnippetManager_Hint
+    {
+      get { return "CodeSnippetsControl_btSnippetManager_Hint"; }
+    }
+
+    internal static string CodeSnippetsControl_cbLanguageSelector_Hint
+    {
+      get { return "CodeSnippetsControl_cbLanguageSelector_Hint"; }
     }
   }
 }

@@ -227,5 +227,26 @@ namespace DevExpress.Utils.Drawing
     {
       return e.Bounds;
     }
+
+    /// <summary>The smallest bounds the painter draws the object in, measured with the graphics given.</summary>
+    public static Rectangle CalcObjectMinBounds(Graphics graphics, ObjectPainter painter, ObjectInfoArgs e)
+    {
+      GraphicsCache saved = e.Cache;
+      if (graphics != null && saved == null)
+        e.Cache = new GraphicsCache(graphics);
+      try
+      {
+        return painter == null ? Rectangle.Empty : painter.CalcObjectMinBounds(e);
+      }
+      finally
+      {
+        e.Cache = saved;
+      }
+    }
+
+    public virtual Rectangle CalcObjectMinBounds(ObjectInfoArgs e)
+    {
+      return new Rectangle(e.Bounds.Location, Size.Empty);
+    }
   }
 }

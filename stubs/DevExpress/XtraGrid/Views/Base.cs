@@ -334,6 +334,12 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public string Name { get; set; }
 
+    /// <summary>Gives the focus to the view's grid control.</summary>
+    public bool Focus()
+    {
+      return gridControl != null && gridControl.Focus();
+    }
+
     public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
 
     public GridControl GridControl

@@ -109,8 +109,17 @@ namespace DevExpress.XtraGrid.Views.Grid
     Bottom
   }
 
+  /// <summary>How group rows are drawn (this view draws no group rows).</summary>
+  public enum GroupDrawMode
+  {
+    Default,
+    Standard
+  }
+
   public class GridOptionsView
   {
+    public GroupDrawMode GroupDrawMode { get; set; }
+
     public bool ShowFooter { get; set; }
 
     /// <summary>Whether lines are drawn between the columns.</summary>
@@ -181,6 +190,9 @@ namespace DevExpress.XtraGrid.Views.Grid
     public DefaultBoolean AllowDeleteRows { get; set; } = DefaultBoolean.Default;
 
     public bool AllowFixedGroups { get; set; }
+
+    /// <summary>Whether group rows come expanded (this view draws no group rows: every row is shown).</summary>
+    public bool AutoExpandAllGroups { get; set; }
 
     public bool AutoSelectAllInEditor { get; set; } = true;
 

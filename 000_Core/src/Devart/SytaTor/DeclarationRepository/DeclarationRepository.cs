@@ -61,6 +61,15 @@ namespace Devart.SytaTor.DeclarationRepository
                 return scopeMoniker != null && scopes.TryGetValue(scopeMoniker, out scope) ? scope.Location : null;
         }
 
+        public void AddScope(string scopeMoniker, IScopeProvider provider, bool inBackground)
+        {
+            Action add = () => SetScope(scopeMoniker, provider.GetScope(scopeMoniker));
+            if (inBackground)
+                Task.Run(add);
+            else
+                add();
+        }
+
         public Task LoadUp(IIncompletesStorage incompletes)
         {
             return Task.Run(() =>

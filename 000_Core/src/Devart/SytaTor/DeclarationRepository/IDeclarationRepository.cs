@@ -16,6 +16,9 @@ namespace Devart.SytaTor.DeclarationRepository
 
         ILocation GetScopeLocation(string scopeMoniker);
 
+        /// <summary>Adds the scope that the provider gives for the moniker, on a worker task when inBackground.</summary>
+        void AddScope(string scopeMoniker, IScopeProvider provider, bool inBackground);
+
         /// <summary>Loads what the storage asks for; the version grows when anything was loaded.</summary>
         Task LoadUp(IIncompletesStorage incompletes);
     }

@@ -46,7 +46,7 @@ namespace Devart.SytaTor.ZalbeLia
 
 		public void UpdateHasNodesFlag()
 		{
-			HasNodes = (InnerList.Count > 0);
+			// FolderItem.HasNodes counts InnerList itself, so the flag is always current.
 		}
 
 		private void CheckNodeRemove(List<INode> nodeList, List<INode> nodesToRemove, INode node, CodeSnippetHierarchy hierarchy)
@@ -125,7 +125,7 @@ namespace Devart.SytaTor.ZalbeLia
 		public void AddNode(INode node)
 		{
 			node.ParentNode = this;
-			node.ParentHierarchy = ParentHierarchy;
+			if (node is FolderItem) ((FolderItem)node).ParentHierarchy = ParentHierarchy; else ((Devart.SytaTor.UI.Hierarchy.Node)node).ParentHierarchy = ParentHierarchy;
 			AddNodes(new List<INode> { node }, node is CodeSnippetCollection, (CodeSnippetHierarchy)ParentHierarchy);
 			UpdateHasNodesFlag();
 		}

@@ -390,8 +390,8 @@ namespace Devart.SytaTor.ZalbeLia
 			IDocument document = ServiceManager.Documents.ActiveDocument;
 			ICodeEditor codeEditor = document != null ? document.Window.ActiveView.Control as ICodeEditor : null;
 
-			if (codeEditor != null && codeEditor.Source != null)
-				hierarchy = FindHierarchy(codeEditor.Source.Language.Id);
+			if (codeEditor != null && codeEditor.Source is IDbSource)
+				hierarchy = FindHierarchy(((IDbSource)codeEditor.Source).GetLanguageId(new Point(-1, -1)));
 
 			return hierarchy ?? hierarchies[0];
 		}

@@ -23,13 +23,15 @@ namespace Devart.SytaTor.ZalbeLia
 		public Guid FactoryId => this.factoryId;
 		public string ActiveScope => null;
 		public IList<string> LegalScopes => this.legalScopes;
+		// The preview editor has no connection.
+		public SytaTor.IDataConnectionSupport ConnectionSupport => null;
 
 		/// <summary>
 		/// Always maps the database type to the fixed owner "database_name", whatever the position.
 		/// </summary>
 		public SytaTor.IDefaultNameMap GetDefaultOwners(Point position)
 		{
-			DefaultNameMap dnMap = new DefaultNameMap();
+			Core.Features.DefaultNameMap dnMap = new Core.Features.DefaultNameMap(ServiceManager.GetContainer(this.factoryId));
 			dnMap.Add(SytaTor.DeclarationRepository.DeclarationType.Database, "database_name");
 			return dnMap;
 		}

@@ -1606,7 +1606,7 @@ namespace Devart.SytaTor.ZalbeLia
 			hierarchyControl.Size = new System.Drawing.Size(249, 490);
 			hierarchyControl.TabIndex = 3;
 			hierarchyControl.SelectionChanged += new System.EventHandler(hierarchyControl_SelectionChanged);
-			hierarchyControl.BeforeChangeSelection += new System.ComponentModel.CancelEventHandler(hierarchyControl_BeforeChangeSelection);
+			hierarchyControl.BeforeNodeSelected += (tc, e) => hierarchyControl_BeforeChangeSelection(tc, e);
 			// 
 			// tlpInnerTitleContainer
 			// 

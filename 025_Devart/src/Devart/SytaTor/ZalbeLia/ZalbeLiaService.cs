@@ -129,7 +129,7 @@ namespace Devart.SytaTor.ZalbeLia
     public void LoadBuiltInDeclarations(IIocContainer container)
     {
       IDeclarationRepository repository = ServiceManager.GetService<IDeclarationRepository>();
-      string dbLanguageKey = container.ResolveDbLanguage().Id.ToString();
+      string dbLanguageKey = ((ILanguageService)container.ResolveDbLanguage()).Id.ToString();
 
       if (repository == null || loadingScopes.Contains(dbLanguageKey) || repository.GetScopeLocation(dbLanguageKey) != null)
       {

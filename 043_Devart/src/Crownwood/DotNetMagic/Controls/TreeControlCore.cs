@@ -111,7 +111,8 @@ namespace Crownwood.DotNetMagic.Controls
     {
         None,
         Single,
-        Multiple
+        Multiple,
+        SelectCurrent
     }
 
     public enum TreeBorderStyle

@@ -76,6 +76,10 @@ namespace Devart.Shell.Common.Utils
     /// <summary>The user may resize the dialog.</summary>
     Resize = 0x4000000,
     /// <summary>The user may maximize the dialog.</summary>
-    Maximize = 0x8000000
+    Maximize = 0x8000000,
+    /// <summary>The user may resize the dialog (second name of Resize).</summary>
+    AllowSizing = Resize,
+    /// <summary>The size the user gives the dialog is kept (third name of Size).</summary>
+    AllowChangeSize = Size
   }
 }

@@ -15,6 +15,7 @@ namespace Devart.SytaTor.UI.FindReplace
         private Devart.Shell.Common.FileItem item;
         private DateTime modificationTime;
         protected string dataFormat = "CF_FILESYSTEM_OBJECT";
+        protected string confirmDropText;
 
         public FileItem( string filePath, int iconIndex )
           : base( null )
