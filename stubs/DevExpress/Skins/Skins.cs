@@ -1,7 +1,9 @@
-// Stand-in for the DevExpress.Skins skin registry: named skins whose colours come from the system colours, and the form skin switch.
+// Stand-in for the DevExpress.Skins skin registry: named skins whose colours come from the system colours, and the form skin switch;
+// the check box and the grid's plus-minus elements get pictures drawn with the system's look (ControlPaint).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Windows.Forms;
 using DevExpress.LookAndFeel;
 
 namespace DevExpress.Skins
@@ -192,7 +194,21 @@ namespace DevExpress.Skins
 
     public static Skin GetSkin(UserLookAndFeel lookAndFeel)
     {
-      return SkinManager.GetSkin((lookAndFeel ?? UserLookAndFeel.Default).ActiveSkinName + "/Grid");
+      Skin skin = SkinManager.GetSkin((lookAndFeel ?? UserLookAndFeel.Default).ActiveSkinName + "/Grid");
+      SkinImage plusMinus = skin[SkinPlusMinus].Image;
+      if (plusMinus.Image == null)
+      {
+        // Frame 0 is a collapsed node's plus, frame 1 an expanded node's minus.
+        plusMinus.ImageCount = 2;
+        plusMinus.Image = SkinManager.DrawFrames(9, 2, (g, r, i) =>
+        {
+          g.DrawRectangle(SystemPens.ControlDark, r.X, r.Y, r.Width - 1, r.Height - 1);
+          g.DrawLine(SystemPens.ControlText, r.X + 2, r.Y + 4, r.Right - 3, r.Y + 4);
+          if (i == 0)
+            g.DrawLine(SystemPens.ControlText, r.X + 4, r.Y + 2, r.X + 4, r.Bottom - 3);
+        });
+      }
+      return skin;
     }
   }
 
@@ -218,6 +234,20 @@ namespace DevExpress.Skins
       Skin skin = SkinManager.GetSkin((lookAndFeel ?? UserLookAndFeel.Default).ActiveSkinName + "/Editors");
       if (skin.Colors[SkinHyperlinkTextColor].IsEmpty)
         skin.Colors[SkinHyperlinkTextColor] = SystemColors.HotTrack;
+      SkinImage check = skin[SkinCheckBox].Image;
+      if (check.Image == null)
+      {
+        // The normal, hot, pressed and disabled box: unchecked (frames 0-3), checked (4-7), indeterminate (8-11).
+        check.ImageCount = 12;
+        check.Image = SkinManager.DrawFrames(13, 12, (g, r, i) =>
+        {
+          ButtonState state = (i % 4 == 2 ? ButtonState.Pushed : i % 4 == 3 ? ButtonState.Inactive : ButtonState.Normal) | (i >= 4 ? ButtonState.Checked : ButtonState.Normal);
+          if (i >= 8)
+            ControlPaint.DrawMixedCheckBox(g, r, state);
+          else
+            ControlPaint.DrawCheckBox(g, r, state);
+        });
+      }
       return skin;
     }
   }
@@ -236,6 +266,16 @@ namespace DevExpress.Skins
   public static class SkinManager
   {
     private static readonly Dictionary<string, Skin> skins = new Dictionary<string, Skin>();
+
+    /// <summary>A picture of square frames stacked top to bottom, each drawn by draw (graphics, bounds, frame).</summary>
+    internal static Bitmap DrawFrames(int size, int count, Action<Graphics, Rectangle, int> draw)
+    {
+      Bitmap bitmap = new Bitmap(size, size * count);
+      using (Graphics g = Graphics.FromImage(bitmap))
+        for (int i = 0; i < count; i++)
+          draw(g, new Rectangle(0, i * size, size, size), i);
+      return bitmap;
+    }
     private static bool allowFormSkins;
 
     public static bool AllowFormSkins
