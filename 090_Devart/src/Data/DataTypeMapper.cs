@@ -136,7 +136,7 @@ namespace Devart.Data
                 list.Add(column);
             }
 
-            list.Complete();
+            list.Seal();
             return list;
         }
 

@@ -80,7 +80,7 @@ namespace Devart.Data
     {
       converters = new ValueConverter[FieldCount];
       for (int i = 0; i < FieldCount; i++)
-        converters[i] = ConverterRegistry.GetConverter(GetFields()[i].DbType);
+        converters[i] = ConverterRegistry.GetConverter(Schema[i].DbType);
     }
 
     #endregion
@@ -157,12 +157,12 @@ namespace Devart.Data
 
     public override string GetString(int i)
     {
-      return converters[i].ToStringValue(ReadFieldValue(i));
+      return converters[i].ToText(ReadFieldValue(i));
     }
 
     public override object GetValue(int i)
     {
-      return converters[i].Convert(ReadFieldValue(i));
+      return converters[i].ConvertValue(ReadFieldValue(i));
     }
 
     /// <summary>

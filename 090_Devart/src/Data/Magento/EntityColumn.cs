@@ -21,7 +21,8 @@ namespace Devart.Data.Magento
 
     // ColumnDefinition's flags under the schema's names, the ones ColumnMetadata reads
     // (ColumnDefinition.Metadata.cs), as the REST schema's ApiField names them; bpm and bps are
-    // the name and RequiredDMLKey getters its query builder calls.
+    // the name and primary key getters its query builder calls (the getters follow
+    // ColumnDefinition's declaration order, see ApiField).
     internal bool Nullable { get { return IsIndexed; } set { IsIndexed = value; } }
 
     internal bool Required { get { return IsAutoIncrement; } set { IsAutoIncrement = value; } }
@@ -37,7 +38,7 @@ namespace Devart.Data.Magento
 
     internal bool bps()
     {
-      return HasDefault;
+      return IsPrimaryKey;
     }
 
     internal string ElementName()

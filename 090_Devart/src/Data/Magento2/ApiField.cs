@@ -12,9 +12,9 @@ namespace Devart.Data.Magento2
         public ApiField()
         {
             this.i(true);
-            this.n(false);
+            IdentityColumn = false;
             OnlyEqualFilterSupports = false;
-            this.m(false);
+            UseDatabaseSchema = false;
             AccessKeyField = false;
             ExtendedInfoField = false;
         }
@@ -59,9 +59,22 @@ namespace Devart.Data.Magento2
 
         internal bool bpw() => IdentityColumn;
 
-        // ColumnMetadata.RequiredDMLKey: the SOAP query builder splits key from data pairs on it
-        // as TableLoader does on RequiredDMLKey.
-        internal bool bps() => HasDefault;
+        // The getters are named in ColumnDefinition's declaration order (bpv and bpw are
+        // IsNullable and IsSearchable, as the setters m and n are): bps is IsPrimaryKey, bp0
+        // HasDefault, bp4 IsIdentity, bqb Ordinal. The update keys are Primary, RequiredDMLKey
+        // and RequiredForUpdate, and LIKE is not sent for enum columns.
+        internal bool bps() => IsKey;
+
+        internal bool bp0() => ReadOnlyGetColumn;
+
+        internal bool bp4() => CreateMetaValues;
+
+        internal Magento.MagentoNativeType bqb() => (Magento.MagentoNativeType)MagentoType;
+
+        // ColumnMetadata.RequiredDMLKey, set on the skus that a row is found by.
+        public bool ReadOnlyGetColumn { get => HasDefault; set => HasDefault = value; }
+
+        internal bool IsDetailPrimaryKey => ReadOnlyGetColumn;
 
         internal bool HasDefaultValue() => FillDdl;
 

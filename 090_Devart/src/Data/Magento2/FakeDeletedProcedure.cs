@@ -38,7 +38,7 @@ namespace Devart.Data.Magento2
 
     protected override IDataReaderCore BuildCommand(SqlStoredProcedure node)
     {
-      return new FakeDeletedExecutor(this.Command, node);
+      return new FakeDeletedExecutor(this.GetConnection(), node);
     }
 
     #endregion
@@ -72,13 +72,13 @@ namespace Devart.Data.Magento2
         {
           case GetFakeDeletedProc:
             string tableName = (string)context.fn(argumentNames[0]).Value;
-            var field = command.Session.ResolveRESTTable(tableName).Fields.Single(x => x.Primary);
-            ParameterCollection info = new ParameterCollection();
-            FieldParameter col = new FieldParameter(field);
+            var field = command.Parameters.GetColumn(tableName).Fields.Single(x => x.Primary);
+            ColumnInfoCollection info = new ColumnInfoCollection();
+            ColumnInfo col = new ColumnInfo(field);
             info.Add(col);
-            info.SetKeyInfo();
+            info.Seal();
             int[] resultSets = new int[0];
-            return new ValueResult<int>(info, 0, resultSets);
+            return new ArrayDataReader<int>(info, 0, resultSets);
         }
         throw new InvalidOperationException(name);
       }

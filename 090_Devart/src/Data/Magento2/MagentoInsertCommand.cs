@@ -90,21 +90,21 @@ namespace Devart.Data.Magento2
       {
         // The main command runs first. Its result fills the "@p_" parameters that the follow-up
         // commands read, so this order must hold.
-        if (command is CompositeRequest)
+        if (command is CompositeExpression)
         {
-          CompositeRequest select = (CompositeRequest)command;
-          JToken item = GetResult(select.Command, sqlGenerator);
+          CompositeExpression select = (CompositeExpression)command;
+          JToken item = GetResult(select.Head, sqlGenerator);
 
-          if (select.Parameters != null)
+          if (select.ColumnNames != null)
           {
-            foreach (string parameterName in select.Parameters)
+            foreach (string parameterName in select.ColumnNames)
             {
               ApiField column = (ApiField)((EntityDefinition)TargetTable).GetTable(parameterName);
               sqlGenerator.fn("@p_" + column.GetParameterName()).br4(item[column.ApiName]);
             }
           }
 
-          foreach (ExpressionBase commandSelect in select.NextCommand)
+          foreach (ExpressionBase commandSelect in select.Operands)
             GetResult(commandSelect, sqlGenerator);
 
           // Only the main command's result is returned. Follow-up results are discarded.

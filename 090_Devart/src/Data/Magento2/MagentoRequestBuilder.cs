@@ -296,7 +296,7 @@ namespace Devart.Data.Magento2
               {
                 // Nulls are never sent for read-only, non-writable or integer-backed attributes;
                 // other nulls become an empty string value.
-                if (keyValuePair.Value.bqb() == ApiField.WriteCode.ReadOnly || keyValuePair.Value.bqb() == ApiField.WriteCode.None || keyValuePair.Value.IntBackendType)
+                if (keyValuePair.Value.bqb() == MagentoNativeType.String || keyValuePair.Value.bqb() == MagentoNativeType.JsonObject || keyValuePair.Value.IntBackendType)
                   continue;
                 item = new JObject();
                 item.Add("attribute_code", (JToken) keyValuePair.Value.ApiName);

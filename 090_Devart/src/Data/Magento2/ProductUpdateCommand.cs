@@ -126,16 +126,16 @@ namespace Devart.Data.Magento2
       }
 
       private JToken ExecuteRequest(ExpressionBase entity, IParameterCollection context) {
-        if (entity is CompositeRequest) {
-          var composite = (CompositeRequest)entity;
-          var jToken = ExecuteRequest(composite.a(), context);
-          if (composite.c() != null) {
-            foreach (var text in composite.c()) {
+        if (entity is CompositeExpression) {
+          var composite = (CompositeExpression)entity;
+          var jToken = ExecuteRequest(composite.Head, context);
+          if (composite.ColumnNames != null) {
+            foreach (var text in composite.ColumnNames) {
               ApiField field = (ApiField) ((EntityDefinition)TargetTable).GetTable(text);
               context.fn("@p_" + field.bpm()).br4(jToken[field.ApiName]);
             }
           }
-          foreach (var expr in composite.b())
+          foreach (var expr in composite.Operands)
             ExecuteRequest(expr, context);
           return jToken;
         }

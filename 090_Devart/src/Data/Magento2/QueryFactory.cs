@@ -77,7 +77,7 @@ namespace Devart.Data.Magento2 {
 				if (sqlSelect.Where != null)
 					HandleCondition(sqlSelect.Where);
 
-				RequestElement path = null;
+				ParameterCollection2 path = null;
 
 				Dictionary<ApiField, EntityLink> path_keys = index.ResolveLinkChain();
 				Dictionary<int, KeyValuePair<ApiField, EntityLink>> dict_pp_keys = new Dictionary<int, KeyValuePair<ApiField, EntityLink>>();
@@ -89,11 +89,11 @@ namespace Devart.Data.Magento2 {
 					// every parent.
 					FilterCondition primery_key_equal = conditions.FirstOrDefault(c => index.GetTable(c.Column) == item.Key);
 					if (primery_key_equal != null) {
-						ParameterCondition pk_expr = new ParameterCondition();
-						pk_expr.Initialize();
+						RowBuffer pk_expr = new RowBuffer();
+						pk_expr.NewRow2();
 						ApiField pk_column = (ApiField)index.GetTable(primery_key_equal.Column);
 						if (primery_key_equal.Values[0].Type == SqlNodeType.Parameter)
-							pk_expr.SetParameter(pk_column.Name, connection.IndexOf(((SqlParameter)primery_key_equal.Values[0]).Name), pk_column, null);
+							pk_expr.AddNamedColumn(pk_column.Name, connection.IndexOf(((SqlParameter)primery_key_equal.Values[0]).Name), pk_column, null);
 						else
 							pk_expr.SetValue(pk_column.Name, ((SqlConstant)primery_key_equal.Values[0]).Value);
 						path = pk_expr;
@@ -132,7 +132,7 @@ namespace Devart.Data.Magento2 {
 							if (!string.IsNullOrEmpty(item.Value.GetResourceName()))
 								me.GetFilters().AppendText(string.Format("{0}[", item.Value.GetResourceName()));
 
-							me.GetFilters().AppendText(NameQuoter.EncodeUrlParts(((ApiField)item.Value.Fields.First(f => ((ApiField)f).AccessKeyField)).ApiName));
+							me.GetFilters().AppendText(DataUtilities.EscapeDataStringChunked(((ApiField)item.Value.Fields.First(f => ((ApiField)f).AccessKeyField)).ApiName));
 							if (!string.IsNullOrEmpty(item.Value.GetResourceName()))
 								me.GetFilters().AppendText("]");
 						}
@@ -153,11 +153,11 @@ namespace Devart.Data.Magento2 {
 					// the result path column carries the key into the child call, and the other
 					// non-key columns are conditional.
 					if (result != null) {
-						CompositeRequest mb = new CompositeRequest(result, (ExpressionBase)path);
-						mb.SetKeys(new string[] { item.Value.GetResultPath() });
-						mb.SetConditionalKeys(index.Fields.Where(c => c.Name != item.Value.GetResultPath() && !dict_pp_keys.Values.Select(v => v.Key).Any(k => k == c)).Select(c => c.Name).ToArray());
-						mb.SetRecordStructure(path is ParameterCondition);
-						mb.SetIsPPSingleColumnAccessKeySupported(true);
+						CompositeExpression mb = new CompositeExpression(result, (ExpressionBase)path);
+						mb.ColumnNames = new string[] { item.Value.GetResultPath() };
+						mb.Aliases = index.Fields.Where(c => c.Name != item.Value.GetResultPath() && !dict_pp_keys.Values.Select(v => v.Key).Any(k => k == c)).Select(c => c.Name).ToArray();
+						mb.IsStrict = path is RowBuffer;
+						mb.IsOuter = true;
 						result = mb;
 					}
 					else
@@ -261,7 +261,7 @@ namespace Devart.Data.Magento2 {
 								}
 								properties.Add(group.Key);
 							}
-							homepath.GetFilters().AppendText(NameQuoter.EncodeUrlParts(string.Join(",", properties.ToArray())));
+							homepath.GetFilters().AppendText(DataUtilities.EscapeDataStringChunked(string.Join(",", properties.ToArray())));
 
 							if (!string.IsNullOrEmpty(index.GetResourceName()))
 								homepath.GetFilters().AppendText("]");
@@ -324,7 +324,7 @@ namespace Devart.Data.Magento2 {
 							if (!path_keys.ContainsKey(column)) {
 								homepath.GetFilters().AppendText(flag ? "?" : "&");
 								flag = false;
-								homepath.GetFilters().AppendText(string.Format("searchCriteria[filter_groups][{0}][filters][{1}][field]={2}", filter_group_index.ToString(), order_filter_index.ToString(), NameQuoter.EncodeUrlParts(propname)));
+								homepath.GetFilters().AppendText(string.Format("searchCriteria[filter_groups][{0}][filters][{1}][field]={2}", filter_group_index.ToString(), order_filter_index.ToString(), DataUtilities.EscapeDataStringChunked(propname)));
 								homepath.GetFilters().AppendText("&");
 								homepath.GetFilters().AppendText(string.Format("searchCriteria[filter_groups][{0}][filters][{1}][condition_type]={2}", filter_group_index.ToString(), order_filter_index.ToString(), item.Operator));
 								if (item.Values != null) {
@@ -355,11 +355,11 @@ namespace Devart.Data.Magento2 {
 				// A table with a next-link name is fetched per parent record: the parent chain
 				// built above feeds the final request.
 				if (!string.IsNullOrEmpty(index.GetNextLinkName())) {
-					CompositeRequest mb = new CompositeRequest(result, (ExpressionBase)homepath);
-					mb.SetKeys(new string[] { index.GetResultPath() });
-					mb.SetConditionalKeys(index.Fields.Where(c => c.Name != index.GetResultPath() && !dict_pp_keys.Values.Select(v => v.Key).Any(k => k == c)).Select(c => c.Name).ToArray());
-					mb.SetRecordStructure(accessKeyOnly);
-					mb.SetIsPPSingleColumnAccessKeySupported(true);
+					CompositeExpression mb = new CompositeExpression(result, (ExpressionBase)homepath);
+					mb.ColumnNames = new string[] { index.GetResultPath() };
+					mb.Aliases = index.Fields.Where(c => c.Name != index.GetResultPath() && !dict_pp_keys.Values.Select(v => v.Key).Any(k => k == c)).Select(c => c.Name).ToArray();
+					mb.IsStrict = accessKeyOnly;
+					mb.IsOuter = true;
 					result = mb;
 				}
 				else
@@ -505,7 +505,7 @@ namespace Devart.Data.Magento2 {
 				HandleCondition(((SqlDelete)sqlStatement).Where);
 				List<KeyValuePair<ApiField, string>> values = new List<KeyValuePair<ApiField, string>>();
 				foreach (FilterCondition condition in this.conditions)
-					values.Add(new KeyValuePair<ApiField, string>((ApiField)index.GetTable(condition.Column), connection.fn(((SqlParameter)condition.Values[0]).Name).GetParameterName()));
+					values.Add(new KeyValuePair<ApiField, string>((ApiField)index.GetTable(condition.Column), connection.fn(((SqlParameter)condition.Values[0]).Name).Name));
 				// DELETE needs every WHERE value to be a parameter; the access-key column is
 				// chosen over other key parts.
 				KeyValuePair<ApiField, string> p = values.Any(c => c.Key.AccessKeyField) ? values.First(c => c.Key.AccessKeyField) : values.First(c => c.Key.IsKeyPart());
