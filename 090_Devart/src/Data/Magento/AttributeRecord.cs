@@ -25,9 +25,9 @@ namespace Devart.Data.Magento
       List<string> setNames = new List<string>();
 
       MagentoXmlWriter cmdSetList = new MagentoXmlWriter();
-      cmdSetList.WriteSessionElement("catalogProductAttributeSetList", context.GetParameterValue(":apiSessionId"), "q1");
+      cmdSetList.WriteSessionElement("catalogProductAttributeSetList", requestParameters.IndexOf(":apiSessionId"), "q1");
       cmdSetList.EndTag();
-      XDocument doc = connection.SendRequest(cmdSetList, context);
+      XDocument doc = ((MagentoConnection2)xmlSource).SendRequest(cmdSetList, requestParameters);
 
       // Single throws if an item has no set_id or more than one. A repeated set_id in the response
       // makes the Add below throw.
@@ -39,15 +39,15 @@ namespace Devart.Data.Magento
         setAttributes.Add(name, new List<string>());
 
         MagentoXmlWriter cmdAttributeList = new MagentoXmlWriter();
-        cmdAttributeList.WriteSessionElement("catalogProductAttributeList", context.GetParameterValue(":apiSessionId"), "q1");
-        cmdAttributeList.WriteEntry("setId", "");
+        cmdAttributeList.WriteSessionElement("catalogProductAttributeList", requestParameters.IndexOf(":apiSessionId"), "q1");
+        cmdAttributeList.StartInlineElement("setId", "");
         cmdAttributeList.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
-        cmdAttributeList.WriteStringArray();
+        cmdAttributeList.CloseTagHeader();
         cmdAttributeList.WriteValue(name, DbType.String, null);
         cmdAttributeList.EndTag();
         cmdAttributeList.EndTag();
         
-        doc = connection.SendRequest(cmdAttributeList, context);
+        doc = ((MagentoConnection2)xmlSource).SendRequest(cmdAttributeList, requestParameters);
         foreach (XElement el in doc.Descendants(XName.Get("item")))
         {
           string attrId = el.Descendants(XName.Get("attribute_id")).Single().Value;
@@ -73,15 +73,15 @@ namespace Devart.Data.Magento
           else
           {
             MagentoXmlWriter cmdAttributeList = new MagentoXmlWriter();
-            cmdAttributeList.WriteSessionElement("catalogProductAttributeInfo", context.GetParameterValue(":apiSessionId"), "q1");
-            cmdAttributeList.WriteEntry("attribute", "");
+            cmdAttributeList.WriteSessionElement("catalogProductAttributeInfo", requestParameters.IndexOf(":apiSessionId"), "q1");
+            cmdAttributeList.StartInlineElement("attribute", "");
             cmdAttributeList.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
-            cmdAttributeList.WriteStringArray();
+            cmdAttributeList.CloseTagHeader();
             cmdAttributeList.WriteValue(attrId, DbType.String, null);
             cmdAttributeList.EndTag();
             cmdAttributeList.EndTag();
 
-            doc = connection.SendRequest(cmdAttributeList, context);
+            doc = ((MagentoConnection2)xmlSource).SendRequest(cmdAttributeList, requestParameters);
             foreach (XElement el in doc.Descendants(XName.Get("result")))
             {
               // The cache copy is taken before set_id is appended, so cached entries stay free of
@@ -96,11 +96,11 @@ namespace Devart.Data.Magento
         }
       }
 
-      totalCount += enumerator.Count;
-      this.enumerator = enumerator.GetEnumerator();
-      // Because totalCount accumulates, a later call can return true even when this call found no
+      rowCount += enumerator.Count;
+      this.rows = enumerator.GetEnumerator();
+      // Because rowCount accumulates, a later call can return true even when this call found no
       // rows.
-      return totalCount > 0;
+      return rowCount > 0;
     }
   }
 }

@@ -31,6 +31,36 @@ namespace Devart.Data.Magento
 
     internal int NativeType { get { return Ordinal; } set { Ordinal = value; } }
 
+    // The element read and written (062's SOAP field calls it ApiName), and the flags as that
+    // field sets them: Createable, Updateable, Filterable (cleared for arrays and the password),
+    // HasDefault (the boolean columns), the enum flag and values (IsIdentity and Columns, as
+    // ApiField's) and UniqueKeyName.
+    internal string SourceName { get { return elementName; } set { elementName = value; } }
+
+    internal bool Insertable { get { return IsFilterable; } set { IsFilterable = value; } }
+
+    internal bool Updatable { get { return IsUpdatable; } set { IsUpdatable = value; } }
+
+    internal bool Selectable { get { return IsSearchable; } set { IsSearchable = value; } }
+
+    internal bool IsBoolean { get { return IsForeignKey; } set { IsForeignKey = value; } }
+
+    internal bool IsEnum { get { return IsIdentity; } set { IsIdentity = value; } }
+
+    internal EnumValueInfo[] Options { get { return Columns; } set { Columns = value; } }
+
+    internal string UniqueConstraint { get { return KeyName; } set { KeyName = value; } }
+
+    internal System.Data.DbType bqa()
+    {
+      return DbType;
+    }
+
+    internal int bqb()
+    {
+      return Ordinal;
+    }
+
     internal string bpm()
     {
       return Name;

@@ -103,11 +103,11 @@ namespace Devart.Data.Magento
     {
       get
       {
-        return this.q();
+        return this.QuotePrefix;
       }
       set
       {
-        this.e(value);
+        this.QuotePrefix = value;
       }
     }
 
@@ -141,11 +141,11 @@ namespace Devart.Data.Magento
     {
       get
       {
-        return this.r();
+        return this.QuoteSuffix;
       }
       set
       {
-        this.f(value);
+        this.QuoteSuffix = value;
       }
     }
 
@@ -175,9 +175,14 @@ namespace Devart.Data.Magento
       // The cast means any adapter given here must be a MagentoDataAdapter, or an
       // InvalidCastException follows.
       if (adapter == this.DataAdapter)
-        ((MagentoDataAdapter) adapter).RowUpdating -= new MagentoRowUpdatingEventHandler(this.a);
+        ((MagentoDataAdapter) adapter).RowUpdating -= new MagentoRowUpdatingEventHandler(this.OnRowUpdating);
       else
-        ((MagentoDataAdapter) adapter).RowUpdating += new MagentoRowUpdatingEventHandler(this.a);
+        ((MagentoDataAdapter) adapter).RowUpdating += new MagentoRowUpdatingEventHandler(this.OnRowUpdating);
+    }
+
+    private void OnRowUpdating(object sender, MagentoRowUpdatingArgs e)
+    {
+      RowUpdatingHandler(e);
     }
 
     public MagentoDataAdapter AssociatedAdapter

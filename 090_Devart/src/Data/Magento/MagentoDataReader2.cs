@@ -31,7 +31,7 @@ namespace Devart.Data.Magento
       // ordinal.
       fields2 = new EntityColumn[columns.Count];
       for (int i = 0; i < columns.Count; i++)
-        fields2[i] = (EntityColumn)table.GetColumn(GetFields()[i].Name);
+        fields2[i] = (EntityColumn)table.GetTable(Schema[i].Name);
       // The first request is sent from the constructor, so creating the reader already performs a
       // request.
       LoadDocument();
@@ -39,7 +39,7 @@ namespace Devart.Data.Magento
 
     protected override bool LoadDocument()
     {
-      XDocument response = xmlSource.PerformRequest(pathProvider, requestParameters);
+      XDocument response = ((MagentoConnection2)xmlSource).SendRequest(pathProvider, requestParameters);
       rows = SelectElements(response);
       // rowCount is cumulative across loads, so this stays true once any earlier load produced
       // rows.
@@ -110,14 +110,14 @@ namespace Devart.Data.Magento
       // A missing or empty element reads as "false" for booleans and as null for other types.
       if (el == null || el.IsEmpty)
       {
-        if (map.ProviderType == DbType.Boolean)
+        if (map.DbType == DbType.Boolean)
           return "false";
         return null;
       }
 
       // Zero items read as null and one item as its raw text. Several items read as a quoted
       // bracketed list, for example ["x","y"].
-      if (map.CollectionType == MagentoCollectionType.Array)
+      if (map.NativeType == (int)MagentoNativeType.ArrayOfString)
       {
         List<string> items = new List<string>();
         foreach (XElement item in el.Elements(XName.Get("item")))
@@ -131,14 +131,14 @@ namespace Devart.Data.Magento
       }
 
       string val = el.Value;
-      if (map.CollectionType == MagentoCollectionType.Enum)
+      if (map.NativeType == (int)MagentoNativeType.Enum)
         return ResolveEnumName(map, val);
       return val;
     }
 
     /// <summary>
     /// Runs from the base constructor before this constructor assigns its fields, so it may use
-    /// only GetFields().
+    /// only Schema.
     /// </summary>
     protected override void InitConverters()
     {
@@ -147,10 +147,10 @@ namespace Devart.Data.Magento
       converters = new ValueConverter[FieldCount];
       for (int i = 0; i < FieldCount; i++)
       {
-        if (GetFields()[i].DbType == DbType.Boolean)
+        if (Schema[i].DbType == DbType.Boolean)
           converters[i] = booleanConverter;
         else
-          converters[i] = ConverterRegistry.GetConverter(GetFields()[i].DbType);
+          converters[i] = ConverterRegistry.GetConverter(Schema[i].DbType);
       }
     }
   }

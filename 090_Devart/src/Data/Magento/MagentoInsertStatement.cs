@@ -28,7 +28,7 @@ namespace Devart.Data.Magento
 
     protected override IDataReaderCore CreateSelectForStatement(SqlInsert node)
     {
-      return new MagentoInsertCursor(Connection, node);
+      return new MagentoInsertCursor(GetConnection(), node);
     }
 
     #region MagentoInsertCursor class
@@ -41,46 +41,46 @@ namespace Devart.Data.Magento
 
       protected override MagentoXmlWriter CreateResult(SqlInsert node, IParameterCollection context)
       {
-        return MagentoQueryBuilder.BuildDmlRequest(Table, node, context);
+        return MagentoQueryBuilder.BuildDmlRequest(TargetTable, node, context);
       }
 
       protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
-        XDocument document = Connection.InsertData(Request, context);
+        XDocument document = ((MagentoConnection2)GetConnection()).Execute(Result, context);
         // Single() throws unless the response holds exactly one result element.
-        string intResult = document.Descendants(XName.Get(Request.ResultName)).Single().Value;
+        string intResult = document.Descendants(XName.Get(Result.ResultName)).Single().Value;
 
         // For a generated address id, re-read the saved address so output columns reflect server
         // values. customer_id is taken from the request, since the info call's result is then
         // given it explicitly.
-        if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && IsIdentity && !IsPrimaryKeySet)
+        if (string.Equals(TargetTable.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && HasResultTarget && !IsResultEnabled)
         {
           ColumnInfoCollection filter = new ColumnInfoCollection();
-          filter.Add("customer_id", "CustomerAddresses", "", DbType.String);
+          filter.AddColumn("customer_id", "CustomerAddresses", "", DbType.String);
 
-          ColumnBase getStringProcessor = new ColumnBase(Request.TypeInfo, filter, context);
-          getStringProcessor.ProcessStringData();
+          RowBufferReader getStringProcessor = new RowBufferReader(Result.TypeInfo, filter, context);
+          getStringProcessor.NextResult();
           string actualId = getStringProcessor.GetString(0);
 
           MagentoXmlWriter writer = new MagentoXmlWriter();
           writer.ItemName = "info";
-          writer.WriteSessionElement("customerAddressInfo", context.GetParameterIndex(":apiSessionId"), "q1");
-          writer.WriteStartElement("addressId", "");
+          writer.WriteSessionElement("customerAddressInfo", context.IndexOf(":apiSessionId"), "q1");
+          writer.StartInlineElement("addressId", "");
           writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
-          writer.CloseStartElement();
+          writer.CloseTagHeader();
           writer.WriteValue(intResult, DbType.String, null);
           writer.EndTag();
           writer.EndTag();
 
           List<XElement> addresses = new List<XElement>();
-          EntityRecord.CollectElements("info", Connection.CallCustomerAddressInfo(writer, context).Nodes(), addresses);
+          MagentoDataReader2.FindElements("info", ((MagentoConnection2)GetConnection()).ExecuteRaw(writer, context).Nodes(), addresses);
           foreach (XElement address in addresses)
             address.Add(new XElement("customer_id", actualId));
 
-          return new SetResult(new LoaderColumnCollection(Table, addresses, Columns), 1);
+          return new RecordWrapper(new LoaderColumnCollection(TargetTable, addresses, ResultMapping), 1);
         }
 
-        return CreateValueResult(intResult);
+        return Await(intResult);
       }
     }
     #endregion

@@ -86,7 +86,7 @@ namespace Devart.Data.Magento
 						// the first is used. Any operator on category_id takes this path, not only
 						// equality.
 						FilterCondition condition = conditions.FirstOrDefault(IsCategoryCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -105,7 +105,7 @@ namespace Devart.Data.Magento
 							source = listWriter;
 						}
 						// Each composite pairs a key source with a per-key info request. That
-						// request is bound to @p_ plus the column name passed to composite.a, and
+						// request is bound to @p_ plus the column name in composite.ColumnNames, and
 						// every table here follows that naming.
 						context.Add("@p_category_id", DbType.String, null);
 						MagentoXmlWriter infoWriter;
@@ -118,12 +118,12 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_category_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "category_id" });
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "category_id" };
 						// Every table column except the key goes through b; the key column is
 						// passed on its own above.
-						composite.b(table.Fields().Where(IsNotCategoryColumn).Select(GetCategoryColumnName).ToArray());
+						composite.Aliases = table.Fields().Where(IsNotCategoryColumn).Select(GetCategoryColumnName).ToArray();
 						result = composite;
 						return;
 					}
@@ -133,7 +133,7 @@ namespace Devart.Data.Magento
 						// equality conditions are present. With one, the ids come from the
 						// condition values, and no list call or filter is sent.
 						FilterCondition condition = conditions.SingleOrDefault(IsProductEqualsCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -172,10 +172,10 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_product_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "product_id" });
-						composite.b(table.Fields().Where(IsNotProductColumn).Select(GetProductColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "product_id" };
+						composite.Aliases = table.Fields().Where(IsNotProductColumn).Select(GetProductColumnName).ToArray();
 						result = composite;
 						return;
 					}
@@ -203,7 +203,7 @@ namespace Devart.Data.Magento
 						// Any operator on customer_id selects the lookup path. More than one
 						// customer_id condition makes SingleOrDefault throw.
 						FilterCondition condition = conditions.SingleOrDefault(IsCustomerCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -231,10 +231,10 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_customer_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "customer_id" });
-						composite.b(table.Fields().Where(IsNotCustomerColumn).Select(GetCustomerColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "customer_id" };
+						composite.Aliases = table.Fields().Where(IsNotCustomerColumn).Select(GetCustomerColumnName).ToArray();
 						result = composite;
 						return;
 					}
@@ -243,7 +243,7 @@ namespace Devart.Data.Magento
 						// Any operator on country_id selects the lookup path. Otherwise regions
 						// are requested for every listed country.
 						FilterCondition condition = conditions.SingleOrDefault(IsCountryCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -269,10 +269,10 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_country_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "country_id" });
-						composite.b(table.Fields().Where(IsNotCountryColumn).Select(GetRegionColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "country_id" };
+						composite.Aliases = table.Fields().Where(IsNotCountryColumn).Select(GetRegionColumnName).ToArray();
 						result = composite;
 						return;
 					}
@@ -288,7 +288,7 @@ namespace Devart.Data.Magento
 						// Any operator on product_id selects the lookup path. Conditions on other
 						// columns are not sent for images or stock items.
 						FilterCondition condition = conditions.SingleOrDefault(IsImageProductCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -314,17 +314,17 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_product_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "product_id" });
-						composite.b(table.Fields().Where(IsNotImageProductColumn).Select(GetImageColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "product_id" };
+						composite.Aliases = table.Fields().Where(IsNotImageProductColumn).Select(GetImageColumnName).ToArray();
 						result = composite;
 						return;
 					}
 					case "inventorystockitems":
 					{
 						FilterCondition condition = conditions.SingleOrDefault(IsStockProductCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -360,10 +360,10 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_product_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "product_id" });
-						composite.b(table.Fields().Where(IsNotStockProductColumn).Select(GetStockItemColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "product_id" };
+						composite.Aliases = table.Fields().Where(IsNotStockProductColumn).Select(GetStockItemColumnName).ToArray();
 						result = composite;
 						return;
 					}
@@ -391,7 +391,7 @@ namespace Devart.Data.Magento
 						// condition set, including other comparisons on increment_id, is sent to
 						// salesOrderList as filters.
 						FilterCondition condition = conditions.SingleOrDefault(IsOrderEqualsCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -431,17 +431,17 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_increment_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "increment_id" });
-						composite.b(table.Fields().Where(IsNotOrderColumn).Select(GetOrderColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "increment_id" };
+						composite.Aliases = table.Fields().Where(IsNotOrderColumn).Select(GetOrderColumnName).ToArray();
 						result = composite;
 						return;
 					}
 					case "salesorderitems":
 					{
 						FilterCondition condition = conditions.SingleOrDefault(IsOrderItemEqualsCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -477,17 +477,17 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_order_increment_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "order_increment_id" });
-						composite.b(table.Fields().Where(IsNotOrderItemColumn).Select(GetOrderItemColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "order_increment_id" };
+						composite.Aliases = table.Fields().Where(IsNotOrderItemColumn).Select(GetOrderItemColumnName).ToArray();
 						result = composite;
 						return;
 					}
 					case "salesorderinvoices":
 					{
 						FilterCondition condition = conditions.SingleOrDefault(IsInvoiceEqualsCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -524,17 +524,17 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_increment_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "increment_id" });
-						composite.b(table.Fields().Where(IsNotInvoiceColumn).Select(GetInvoiceColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "increment_id" };
+						composite.Aliases = table.Fields().Where(IsNotInvoiceColumn).Select(GetInvoiceColumnName).ToArray();
 						result = composite;
 						return;
 					}
 					case "salesorderinvoiceitems":
 					{
 						FilterCondition condition = conditions.SingleOrDefault(IsInvoiceItemEqualsCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -570,10 +570,10 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_invoice_increment_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "invoice_increment_id" });
-						composite.b(table.Fields().Where(IsNotInvoiceItemColumn).Select(GetInvoiceItemColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "invoice_increment_id" };
+						composite.Aliases = table.Fields().Where(IsNotInvoiceItemColumn).Select(GetInvoiceItemColumnName).ToArray();
 						result = composite;
 						return;
 					}
@@ -601,7 +601,7 @@ namespace Devart.Data.Magento
 					case "salesordercreditmemoitems":
 					{
 						FilterCondition condition = conditions.SingleOrDefault(IsCreditmemoItemEqualsCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -637,17 +637,17 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_creditmemo_increment_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "creditmemo_increment_id" });
-						composite.b(table.Fields().Where(IsNotCreditmemoItemColumn).Select(GetCreditmemoItemColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "creditmemo_increment_id" };
+						composite.Aliases = table.Fields().Where(IsNotCreditmemoItemColumn).Select(GetCreditmemoItemColumnName).ToArray();
 						result = composite;
 						return;
 					}
 					case "salesordershipments":
 					{
 						FilterCondition condition = conditions.SingleOrDefault(IsShipmentEqualsCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -684,10 +684,10 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_increment_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "increment_id" });
-						composite.b(table.Fields().Where(IsNotShipmentColumn).Select(GetShipmentColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "increment_id" };
+						composite.Aliases = table.Fields().Where(IsNotShipmentColumn).Select(GetShipmentColumnName).ToArray();
 						result = composite;
 						return;
 					}
@@ -695,7 +695,7 @@ namespace Devart.Data.Magento
 					case "salesordershipmentitems":
 					{
 						FilterCondition condition = conditions.SingleOrDefault(IsShipmentDetailEqualsCondition);
-						MagentoCommandSource source;
+						ParameterCollection2 source;
 						if (condition != null)
 						{
 							RowBuffer lookup;
@@ -734,10 +734,10 @@ namespace Devart.Data.Magento
 						infoWriter.AddPlaceholder(context.IndexOf("@p_shipment_increment_id"), null, null);
 						infoWriter.EndTag();
 						infoWriter.EndTag();
-						MagentoCompositeCommand composite;
-						composite = new MagentoCompositeCommand((ExpressionBase)source, infoWriter);
-						composite.a(new string[] { "shipment_increment_id" });
-						composite.b(table.Fields().Where(IsNotShipmentDetailColumn).Select(GetShipmentDetailColumnName).ToArray());
+						CompositeExpression composite;
+						composite = new CompositeExpression((ExpressionBase)source, infoWriter);
+						composite.ColumnNames = new string[] { "shipment_increment_id" };
+						composite.Aliases = table.Fields().Where(IsNotShipmentDetailColumn).Select(GetShipmentDetailColumnName).ToArray();
 						this.result = composite;
 						return;
 					}
@@ -834,7 +834,7 @@ namespace Devart.Data.Magento
 						}
 						else
 						{
-							((SoapWriterBase)writer).a(true, DbType.Boolean, null);
+							((TagXmlWriter)writer).WriteValue(true, DbType.Boolean, null);
 						}
 						writer.EndTag();
 						string text3;
@@ -852,7 +852,7 @@ namespace Devart.Data.Magento
 						}
 						else
 						{
-							((SoapWriterBase)writer).a(text3, DbType.String, null);
+							((TagXmlWriter)writer).WriteValue(text3, DbType.String, null);
 						}
 						writer.EndTag();
 						// When available_sort_by is not supplied, a one-item array is sent holding
@@ -878,7 +878,7 @@ namespace Devart.Data.Magento
 							}
 							else
 							{
-								((SoapWriterBase)writer).a(text3, DbType.String, null);
+								((TagXmlWriter)writer).WriteValue(text3, DbType.String, null);
 							}
 							writer.EndTag();
 							writer.EndTag();
@@ -900,7 +900,7 @@ namespace Devart.Data.Magento
 						}
 						else
 						{
-							((SoapWriterBase)writer).a(true, DbType.Boolean, null);
+							((TagXmlWriter)writer).WriteValue(true, DbType.Boolean, null);
 						}
 						writer.EndTag();
 						writer.EndTag();
@@ -924,7 +924,7 @@ namespace Devart.Data.Magento
 						}
 						else
 						{
-							((SoapWriterBase)writer).a("simple", DbType.String, null);
+							((TagXmlWriter)writer).WriteValue("simple", DbType.String, null);
 						}
 						writer.EndTag();
 						writer.StartInlineElement("set", "");
@@ -965,7 +965,7 @@ namespace Devart.Data.Magento
 						}
 						else
 						{
-							((SoapWriterBase)writer).a("1", DbType.String, null);
+							((TagXmlWriter)writer).WriteValue("1", DbType.String, null);
 						}
 						writer.EndTag();
 						writer.EndTag();
@@ -1088,7 +1088,7 @@ namespace Devart.Data.Magento
 					EntityColumn column = (EntityColumn)this.table.GetTable(condition.Column);
 					// A WHERE pair holds the name produced by fn(...).brz() for its parameter,
 					// while a SET pair below holds the parameter name itself.
-					list.Add(new KeyValuePair<EntityColumn, string>(column, this.context.fn(((SqlParameter)condition.Values.First<SqlNode>()).Name).brz()));
+					list.Add(new KeyValuePair<EntityColumn, string>(column, this.context[((SqlParameter)condition.Values.First<SqlNode>()).Name].Name));
 				}
 				SqlUpdateStatementBase update = (SqlUpdateStatementBase)statement;
 				int index;
@@ -1141,25 +1141,25 @@ namespace Devart.Data.Magento
 						// value. available_sort_by and default_sort_by must appear somewhere, or
 						// Last throws.
 						KeyValuePair<EntityColumn, string> keyValuePair2 = list.Last(IsAvailableSortUpdatePair);
-						SoapWriterBase.ValueBinding binding;
-						binding = writer.StartBlockElement(this.context.IndexOf(keyValuePair2.Value), keyValuePair2.Key, keyValuePair2.Key.ElementName(), "[\"\"]");
-						binding.a(this.context.IndexOf(list.Find(IsDefaultSortUpdatePair).Value));
-						binding.a(DbType.String);
-						binding.a((object)"position");
-						binding = writer.StartBlockElement(this.context.IndexOf(keyValuePair2.Value), keyValuePair2.Key, keyValuePair2.Key.ElementName(), "[\"\", \"position\", \"name\", \"price\", \"color\"]");
-						binding.a(this.context.IndexOf(list.Find(IsDefaultSortUpdatePair2).Value));
-						binding.a(DbType.String);
-						binding.a((object)"position");
-						binding.a(true);
+						TagXmlWriter.TypedElementValue binding;
+						binding = writer.AddTypedValueElement(this.context.IndexOf(keyValuePair2.Value), keyValuePair2.Key, keyValuePair2.Key.ElementName(), "[\"\"]");
+						binding.ValueOrdinal = this.context.IndexOf(list.Find(IsDefaultSortUpdatePair).Value);
+						binding.ValueDbType = DbType.String;
+						binding.CustomValue = "position";
+						binding = writer.AddTypedValueElement(this.context.IndexOf(keyValuePair2.Value), keyValuePair2.Key, keyValuePair2.Key.ElementName(), "[\"\", \"position\", \"name\", \"price\", \"color\"]");
+						binding.ValueOrdinal = this.context.IndexOf(list.Find(IsDefaultSortUpdatePair2).Value);
+						binding.ValueDbType = DbType.String;
+						binding.CustomValue = "position";
+						binding.InvertMatch = true;
 						KeyValuePair<EntityColumn, string> keyValuePair3 = list.Last(IsDefaultSortUpdatePair3);
-						binding = writer.StartBlockElement(this.context.IndexOf(keyValuePair3.Value), keyValuePair3.Key, keyValuePair3.Key.ElementName(), "");
-						binding.a(this.context.IndexOf(list.Find(IsAvailableSortUpdatePair2).Value));
-						binding.a(DbType.String);
-						binding.a((object)null);
-						binding.b((object)"position");
-						binding.c(true);
-						binding.a(true);
-						binding.b(true);
+						binding = writer.AddTypedValueElement(this.context.IndexOf(keyValuePair3.Value), keyValuePair3.Key, keyValuePair3.Key.ElementName(), "");
+						binding.ValueOrdinal = this.context.IndexOf(list.Find(IsAvailableSortUpdatePair2).Value);
+						binding.ValueDbType = DbType.String;
+						binding.CustomValue = null;
+						binding.CompareValue = "position";
+						binding.UseCustomValue = true;
+						binding.InvertMatch = true;
+						binding.WritesXsiType = true;
 						// include_in_menu is written when name is among the columns, or when
 						// include_in_menu appears more than once (in both WHERE and SET).
 						// LastOrDefault then takes the later pair.
@@ -1186,7 +1186,7 @@ namespace Devart.Data.Magento
 						writer.StartInlineElement("identifierType", "");
 						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
 						writer.CloseTagHeader();
-						((SoapWriterBase)writer).a("ID", DbType.String, null);
+						((TagXmlWriter)writer).WriteValue("ID", DbType.String, null);
 						writer.EndTag();
 						writer.StartEmptyElement("productData", "");
 						writer.WriteAttribute("href", "#id1", DbType.String, null);
@@ -1278,7 +1278,7 @@ namespace Devart.Data.Magento
 				foreach (FilterCondition current in this.conditions)
 				{
 					EntityColumn column = (EntityColumn)this.table.GetTable(current.Column);
-					list.Add(new KeyValuePair<EntityColumn, string>(column, this.context.fn(((SqlParameter)current.Values.First<SqlNode>()).Name).brz()));
+					list.Add(new KeyValuePair<EntityColumn, string>(column, this.context[((SqlParameter)current.Values.First<SqlNode>()).Name].Name));
 				}
 				string text = this.table.Name();
 				string text2 = text.ToLowerInvariant();
@@ -1315,7 +1315,7 @@ namespace Devart.Data.Magento
 						writer.StartInlineElement("identifierType", "");
 						writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
 						writer.CloseTagHeader();
-						((SoapWriterBase)writer).a("ID", DbType.String, null);
+						((TagXmlWriter)writer).WriteValue("ID", DbType.String, null);
 						writer.EndTag();
 						writer.EndTag();
 						this.result = writer;
@@ -1635,7 +1635,7 @@ namespace Devart.Data.Magento
 					{
 						value = "invoice_id";
 					}
-					((SoapWriterBase)writer).a(value, DbType.String, null);
+					((TagXmlWriter)writer).WriteValue(value, DbType.String, null);
 					writer.EndTag();
 					writer.StartEmptyElement("value", "");
 					writer.WriteAttribute("href", string.Format("#id{0}", i + 1), DbType.String, null);
@@ -1649,7 +1649,7 @@ namespace Devart.Data.Magento
 					writer.StartInlineElement("key", "");
 					writer.WriteAttribute("xsi:type", "xsd:string", DbType.String, null);
 					writer.CloseTagHeader();
-					((SoapWriterBase)writer).a(current2.Operator, DbType.String, null);
+					((TagXmlWriter)writer).WriteValue(current2.Operator, DbType.String, null);
 					writer.EndTag();
 					// Values is null for IS NULL and IS NOT NULL, which send the operator alone.
 					// An IN condition writes one value element per listed item under the same
@@ -1671,7 +1671,7 @@ namespace Devart.Data.Magento
 							}
 							else
 							{
-								((SoapWriterBase)writer).a(((SqlConstant)sqlNode).Value, column.bqa(), column);
+								((TagXmlWriter)writer).WriteValue(((SqlConstant)sqlNode).Value, column.bqa(), column);
 							}
 							writer.EndTag();
 						}

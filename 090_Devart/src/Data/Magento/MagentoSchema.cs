@@ -22,7 +22,7 @@ namespace Devart.Data.Magento
     }
 
     internal MagentoTable GetEntity(string name) {
-      return (MagentoTable)GetOrAddEntity(name);
+      return (MagentoTable)AddObject(name);
     }
 
     /// <summary>
@@ -30,7 +30,7 @@ namespace Devart.Data.Magento
     /// searchable, while Insertable is left set to true.
     /// </summary>
     internal MagentoTable GetReadOnlyEntity(string name) {
-      MagentoTable table = (MagentoTable)GetOrAddEntity(name);
+      MagentoTable table = (MagentoTable)AddObject(name);
       table.Insertable = true;
       table.Updatable = false;
       table.Deletable = false;
@@ -365,7 +365,7 @@ namespace Devart.Data.Magento
         if (name == "date_created")
           name = "created_at";
 
-        EntityColumn column = (EntityColumn)table.AddColumn(prefix + name);
+        EntityColumn column = (EntityColumn)table.AddField(prefix + name);
         column.SourceName = member.Name;
 
         // An enum mapping wins over every type rule below it. The chain that follows is order
@@ -444,7 +444,7 @@ namespace Devart.Data.Magento
         // Nested columns only record their parent member. None of the insert, update or required
         // rules below apply to them.
         if (!isRoot) {
-          column.ParentName = parentName;
+          column.SetParentName(parentName);
           continue;
         }
 
@@ -666,11 +666,11 @@ namespace Devart.Data.Magento
     /// parent distinct.
     /// </summary>
     private void AddParentRelation(EntityDefinition entity, string parentTable, string infix, string column, string parentColumn) {
-      // The parent table must already be known to FindTable when this runs.
-      ISchemaProvider parent = FindTable(parentTable);
-      EntityRelation relation = entity.AddConstraint(string.Concat(entity.Name, infix, parent.Name));
-      relation.Column = entity.GetTable(column);
-      relation.ReferencedTable = parent.Name;
+      // The parent table must already be known to GetColumn when this runs.
+      ISchemaProvider parent = GetColumn(parentTable);
+      ForeignKeyInfo relation = entity.AddUniqueKey(string.Concat(entity.Name, infix, parent.Name));
+      relation.ReferencedTable = entity.GetTable(column);
+      relation.ParentColumn = parent.Name;
       relation.ReferencedColumn = parentColumn;
     }
 
@@ -679,14 +679,14 @@ namespace Devart.Data.Magento
     /// entity has zero or several primary fields.
     /// </summary>
     private static void AddChildRelation(EntityDefinition entity, string childTable, string infix, string childColumn) {
-      EntityRelation relation = entity.AddIndex(string.Concat(entity.Name, infix, childTable));
-      relation.Column = entity.Fields.Single(c => c.Primary);
-      relation.ReferencedTable = childTable;
+      ForeignKeyInfo relation = entity.AddIndex(string.Concat(entity.Name, infix, childTable));
+      relation.ReferencedTable = entity.Fields.Single(c => c.Primary);
+      relation.ParentColumn = childTable;
       relation.ReferencedColumn = childColumn;
     }
 
     private void AddRelations(EntityDefinition entity) {
-      EntityRelation relation;
+      ForeignKeyInfo relation;
       // Table names are matched case-insensitively through their invariant lowercase form.
       switch (entity.Name.ToLowerInvariant()) {
         case "customers":
@@ -764,8 +764,8 @@ namespace Devart.Data.Magento
           // Credit memos join on order_id explicitly, through an index built by hand rather than
           // by AddChildRelation, which always uses the primary column.
           relation = entity.AddIndex(string.Concat(entity.Name, "_SalesOrderCreditMemos"));
-          relation.Column = entity.GetTable("order_id");
-          relation.ReferencedTable = "SalesOrderCreditMemos";
+          relation.ReferencedTable = entity.GetTable("order_id");
+          relation.ParentColumn = "SalesOrderCreditMemos";
           relation.ReferencedColumn = "order_id";
           AddChildRelation(entity, "SalesOrderShipments", "_", "order_id");
           return;
@@ -784,8 +784,8 @@ namespace Devart.Data.Magento
           AddChildRelation(entity, "SalesOrderInvoiceItems", "_", "invoice_id");
           // The invoice link to credit memos is built by hand on invoice_id in the same way.
           relation = entity.AddIndex(string.Concat(entity.Name, "_SalesOrderCreditMemos"));
-          relation.Column = entity.GetTable("invoice_id");
-          relation.ReferencedTable = "SalesOrderCreditMemos";
+          relation.ReferencedTable = entity.GetTable("invoice_id");
+          relation.ParentColumn = "SalesOrderCreditMemos";
           relation.ReferencedColumn = "invoice_id";
           return;
 

@@ -23,7 +23,7 @@ namespace Devart.Data.Magento
     #region Abstract members  implementation
     protected override SqlSelect RewriteSelect(SqlSelect sqlSelect)
     {
-      return QueryRewriter.Rewrite(OwnerCommand, sqlSelect);
+      return QueryRewriter.Rewrite(GetConnection().Parameters, sqlSelect);
     }
 
     /// <summary>
@@ -39,7 +39,7 @@ namespace Devart.Data.Magento
       {
         result.OrderBy = null;
 
-        var resultWithoutOrdering = QueryRewriter.Rewrite(OwnerCommand, result);
+        var resultWithoutOrdering = QueryRewriter.Rewrite(GetConnection().Parameters, result);
         if (resultWithoutOrdering != null)
           return resultWithoutOrdering;
       }
@@ -60,7 +60,7 @@ namespace Devart.Data.Magento
 
     /// <summary>
     /// The reader type is chosen by table name: ProductAttributes and Categories get dedicated
-    /// records, and every other table goes through EntityRecord.
+    /// records, and every other table goes through MagentoDataReader2.
     /// </summary>
     protected override RecordReaderBase CreateDefaultReader(IDataCommand source, ISchemaProvider table, ColumnInfoCollection columns, ExpressionBase options, IParameterCollection context)
     {
@@ -75,7 +75,7 @@ namespace Devart.Data.Magento
       if (table.Name == "Categories")
         return new ProductRecord(source, table, columns, writer, context);
 
-      return new EntityRecord(source, table, columns, writer, context);
+      return new MagentoDataReader2(source, table, columns, writer, context);
     }
     #endregion
 
@@ -85,7 +85,7 @@ namespace Devart.Data.Magento
       TempTableReaderBase<IDataCommand, ExpressionBase> executor;
 
       internal MagentoSelectCursor(TempTableReaderBase<IDataCommand, ExpressionBase> source, SqlSelect node)
-        : base(source.Connection, node)
+        : base(source.GetConnection(), node)
       {
         this.executor = source;
       }
@@ -96,7 +96,7 @@ namespace Devart.Data.Magento
       /// </summary>
       protected override ExpressionBase CreateResult(SqlSelect sqlSelect, IParameterCollection context)
       {
-        options = MagentoQueryBuilder.BuildSelectRequest(Table, sqlSelect, context);
+        options = MagentoQueryBuilder.BuildSelectRequest(TargetTable, sqlSelect, context);
         return options;
       }
 

@@ -125,9 +125,9 @@ namespace Devart.Data.Magento {
       foreach (ColumnMetadata fi in fs.Where(x => x.Primary)) fields.Add(fi.Name.ToUpper(), fi);
       System.Collections.Generic.ICollection<ColumnMetadata> fs2 = Fields;
       foreach (ColumnMetadata fi in fs2.Where(x => !x.Primary)) fields.Add(fi.Name.ToUpper(), fi);
-      fieldMap.Clear();
+      base.fields.Clear();
       foreach (System.Collections.Generic.KeyValuePair<string, ColumnMetadata> pair in fields)
-        fieldMap.Add(pair.Key, pair.Value);
+        base.fields.Add(pair.Key, pair.Value);
     }
 
     public override void Write(BinaryWriter AWriter)

@@ -34,12 +34,12 @@ namespace Devart.Data.Magento
       {
         return table.Fields.Where(item => item.Primary || (item.Name == "default_sort_by") || (item.Name == "available_sort_by") || (item.Name == "include_in_menu")).ToArray();
       }
-      return base.GetFilteredFields(table);
+      return base.GetPrimaryKeyColumns(table);
     }
 
     protected override IDataReaderCore CreateSelectForStatement(SqlUpdate node)
     {
-      return new MagentoUpdateCursor(Connection, node);
+      return new MagentoUpdateCursor(GetConnection(), node);
     }
 
     #region MagentoUpdateCursor class
@@ -52,7 +52,7 @@ namespace Devart.Data.Magento
 
       protected override MagentoXmlWriter CreateResult(SqlUpdate node, IParameterCollection context)
       {
-        return MagentoQueryBuilder.BuildDmlRequest(Table, node, context);
+        return MagentoQueryBuilder.BuildDmlRequest(TargetTable, node, context);
       }
 
       /// <summary>
@@ -62,52 +62,52 @@ namespace Devart.Data.Magento
       /// </summary>
       protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
-        XDocument document = Connection.UpdateData(Request, context);
+        XDocument document = ((MagentoConnection2)GetConnection()).Execute(Result, context);
 
-        if (this.IsIdentity)
+        if (HasRowSource)
         {
           string actualId;
-          if (Request.TypeInfo != null)
+          if (Result.TypeInfo != null)
           {
             ColumnInfoCollection filter = new ColumnInfoCollection();
             // Single() requires exactly one primary-key field in the table.
-            var primaryColumnName = Table.Fields.Single(item => item.Primary);
+            var primaryColumnName = TargetTable.Fields.Single(item => item.Primary);
 
-            filter.Add(primaryColumnName.Name, Table.Name, "", primaryColumnName.DbType);
-            if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase))
-              filter.Add("customer_id", "CustomerAddresses", "", DbType.String);
+            filter.AddColumn(primaryColumnName.Name, TargetTable.Name, "", primaryColumnName.DbType);
+            if (string.Equals(TargetTable.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase))
+              filter.AddColumn("customer_id", "CustomerAddresses", "", DbType.String);
 
-            ColumnBase getStringProcessor = new ColumnBase(Request.TypeInfo, filter, context);
-            getStringProcessor.ProcessStringData();
+            RowBufferReader getStringProcessor = new RowBufferReader(Result.TypeInfo, filter, context);
+            getStringProcessor.NextResult();
             actualId = getStringProcessor.GetString(0);
 
-            if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && !IsPrimaryKeySet)
+            if (string.Equals(TargetTable.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && !HasFilter)
             {
               // Index 1 exists only because customer_id was added to the filter for this table.
               string customerId = getStringProcessor.GetString(1);
               #region Get CustomerAddress data
               MagentoXmlWriter writer = new MagentoXmlWriter();
               writer.ItemName = "info";
-              writer.WriteSessionElement("customerAddressInfo", context.GetParameterIndex(":apiSessionId"), "q1");
-              writer.WriteStartElement("addressId", "");
+              writer.WriteSessionElement("customerAddressInfo", context.IndexOf(":apiSessionId"), "q1");
+              writer.StartInlineElement("addressId", "");
               writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
-              writer.CloseStartElement();
+              writer.CloseTagHeader();
               writer.WriteValue(actualId, DbType.String, null);
               writer.EndTag();
               writer.EndTag();
 
               List<XElement> addresses = new List<XElement>();
-              EntityRecord.CollectElements("info", Connection.CallCustomerAddressInfo(writer, context).Nodes(), addresses);
+              MagentoDataReader2.FindElements("info", ((MagentoConnection2)GetConnection()).ExecuteRaw(writer, context).Nodes(), addresses);
               foreach (XElement address in addresses)
                 address.Add(new XElement("customer_id", customerId));
-              return new SetResult(new LoaderColumnCollection(Table, addresses, Columns), 1);
+              return new RecordWrapper(new LoaderColumnCollection(TargetTable, addresses, ResultMapping), 1);
               #endregion
             }
           }
           else
-            actualId = document.Descendants(XName.Get(Request.ResultName)).Single().Value;
+            actualId = document.Descendants(XName.Get(Result.ResultName)).Single().Value;
 
-          return CreateValueResult(new string[] { actualId });
+          return BuildReader(new string[] { actualId });
         }
 
         return new ReaderRow(1);
@@ -124,40 +124,40 @@ namespace Devart.Data.Magento
         List<XElement> resultNodes = new List<XElement>();
         while (reader.IsReadOnly())
         {
-          XDocument document = Connection.UpdateData(Request, reader);
-          if (this.IsIdentity)
+          XDocument document = ((MagentoConnection2)GetConnection()).Execute(Result, reader);
+          if (HasRowSource)
           {
-            if (Request.TypeInfo != null)
+            if (Result.TypeInfo != null)
             {
               ColumnInfoCollection filter = new ColumnInfoCollection();
-              var primaryColumnName = Table.Fields.Single(item => item.Primary);
+              var primaryColumnName = TargetTable.Fields.Single(item => item.Primary);
 
-              filter.Add(primaryColumnName.Name, Table.Name, "", primaryColumnName.DbType);
+              filter.AddColumn(primaryColumnName.Name, TargetTable.Name, "", primaryColumnName.DbType);
 
-              if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase))
-                filter.Add("customer_id", "CustomerAddresses", "", DbType.String);
+              if (string.Equals(TargetTable.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase))
+                filter.AddColumn("customer_id", "CustomerAddresses", "", DbType.String);
 
-              ColumnBase getStringProcessor = new ColumnBase(Request.TypeInfo, filter, reader);
+              RowBufferReader getStringProcessor = new RowBufferReader(Result.TypeInfo, filter, reader);
 
-              getStringProcessor.ProcessStringData();
+              getStringProcessor.NextResult();
               results.Add(getStringProcessor.GetString(0));
-              if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && !this.IsPrimaryKeySet)
+              if (string.Equals(TargetTable.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && !HasFilter)
               {
                 string customerId = getStringProcessor.GetString(1);
 
                 #region Get CustomerAddress data
                 MagentoXmlWriter writer = new MagentoXmlWriter();
                 writer.ItemName = "info";
-                writer.WriteSessionElement("customerAddressInfo", reader.GetParameterIndex(":apiSessionId"), "q1");
-                writer.WriteStartElement("addressId", "");
+                writer.WriteSessionElement("customerAddressInfo", reader.IndexOf(":apiSessionId"), "q1");
+                writer.StartInlineElement("addressId", "");
                 writer.WriteAttribute("xsi:type", "xsd:int", DbType.String, null);
-                writer.CloseStartElement();
+                writer.CloseTagHeader();
                 writer.WriteValue(getStringProcessor.GetString(0), DbType.String, null);
                 writer.EndTag();
                 writer.EndTag();
 
                 List<XElement> productIdNodes = new List<XElement>();
-                EntityRecord.CollectElements("info", Connection.CallCustomerAddressInfo(writer, reader).Nodes(), productIdNodes);
+                MagentoDataReader2.FindElements("info", ((MagentoConnection2)GetConnection()).ExecuteRaw(writer, reader).Nodes(), productIdNodes);
 
                 foreach (XElement address in productIdNodes)
                   address.Add(new XElement("customer_id", customerId));
@@ -167,17 +167,17 @@ namespace Devart.Data.Magento
               }
             }
             else
-              results.Add(document.Descendants(XName.Get(Request.ResultName)).Single().Value);
+              results.Add(document.Descendants(XName.Get(Result.ResultName)).Single().Value);
           }
           else
             results.Add("");
         }
-        if (this.IsIdentity)
+        if (HasRowSource)
         {
-          if (string.Equals(Table.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && !this.IsPrimaryKeySet)
-            return new SetResult(new LoaderColumnCollection(Table, resultNodes, Columns), resultNodes.Count);
+          if (string.Equals(TargetTable.Name, "CustomerAddresses", StringComparison.InvariantCultureIgnoreCase) && !HasFilter)
+            return new RecordWrapper(new LoaderColumnCollection(TargetTable, resultNodes, ResultMapping), resultNodes.Count);
 
-          return CreateValueResult(results.ToArray());
+          return BuildReader(results.ToArray());
         }
         return new ReaderRow(results.Count);
       }

@@ -39,23 +39,23 @@ namespace Devart.Data.Magento
 
     protected override string RenderValueElement(TagXmlWriter.ElementValue element, IParameterCollection context)
     {
-      ColumnDefinition column = (ColumnDefinition) element.l();
-      object obj = context.fm(element.k()).br3();
+      ColumnDefinition column = (ColumnDefinition) element.GetMetadata();
+      object obj = context[element.GetPosition()].Value;
       // When the context has no value, the element's own fallback is used.
       if (obj == null || obj is DBNull)
-        obj = element.m();
+        obj = element.GetValue();
       if (obj == null || obj is DBNull)
       {
         if (this.UseArrayEncoding)
         {
           // Column type 8 is sent as a string array, so a missing value becomes an empty array
           // with length 0.
-          if (column.bqb() == 8)
-            return string.Format("<{0} SOAP-ENC:arrayType=\"xsd:string[0]\" xsi:type=\"ns1:ArrayOfString\" xmlns:ns1=\"urn:Magento\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:SOAP-ENC=\"http://schemas.xmlsoap.org/soap/encoding/\">\r\n</{0}>", (object) element.h());
-          return string.Format("<{0} xsi:type=\"xsd:string\" />", (object) element.h());
+          if (column.Ordinal == 8)
+            return string.Format("<{0} SOAP-ENC:arrayType=\"xsd:string[0]\" xsi:type=\"ns1:ArrayOfString\" xmlns:ns1=\"urn:Magento\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:SOAP-ENC=\"http://schemas.xmlsoap.org/soap/encoding/\">\r\n</{0}>", (object) element.GetElementName());
+          return string.Format("<{0} xsi:type=\"xsd:string\" />", (object) element.GetElementName());
         }
       }
-      else if (column.bqb() == 8)
+      else if (column.Ordinal == 8)
       {
         List<string> stringList = new List<string>();
         string str1 = string.Empty;
@@ -101,13 +101,13 @@ namespace Devart.Data.Magento
           stringList.Add(str1);
         }
         System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-        stringBuilder.AppendLine(string.Format("<{0} SOAP-ENC:arrayType=\"xsd:string[{1}]\" xsi:type=\"ns1:ArrayOfString\" xmlns:ns1=\"urn:Magento\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:SOAP-ENC=\"http://schemas.xmlsoap.org/soap/encoding/\">", (object) element.h(), (object) stringList.Count));
+        stringBuilder.AppendLine(string.Format("<{0} SOAP-ENC:arrayType=\"xsd:string[{1}]\" xsi:type=\"ns1:ArrayOfString\" xmlns:ns1=\"urn:Magento\" xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:SOAP-ENC=\"http://schemas.xmlsoap.org/soap/encoding/\">", (object) element.GetElementName(), (object) stringList.Count));
         foreach (string item in stringList)
           stringBuilder.AppendLine(string.Format("  <item xsi:type=\"xsd:string\">{0}</item>", (object) System.Security.SecurityElement.Escape(item)));
-        stringBuilder.AppendLine(string.Format("</{0}>", (object) element.h()));
+        stringBuilder.AppendLine(string.Format("</{0}>", (object) element.GetElementName()));
         return stringBuilder.ToString();
       }
-      return base.FormatElement(element, context);
+      return base.RenderValueElement(element, context);
     }
 
     public bool UseArrayEncoding

@@ -15,14 +15,14 @@ namespace Devart.Data.Magento
 
     /// <summary>
     /// Reads every element named after the request's ItemName, at any depth, into memory.
-    /// totalCount accumulates across calls rather than being reset.
+    /// rowCount accumulates across calls rather than being reset.
     /// </summary>
     protected override IEnumerator<XElement> SelectElements(XDocument doc)
     {
       List<XElement> res = new List<XElement>();
-      foreach (XElement el in doc.Descendants(XName.Get(request.ItemName)))
+      foreach (XElement el in doc.Descendants(XName.Get(pathProvider.ItemName)))
         res.Add(el);
-      totalCount += res.Count;
+      rowCount += res.Count;
 
       return res.GetEnumerator() as IEnumerator<XElement>;
     }
@@ -34,11 +34,11 @@ namespace Devart.Data.Magento
     /// </summary>
     public override bool IsDBNull(int i)
     {
-      string val = GetFieldValueString(i);
-      EntityColumn field = fields[i];
-      if (field.GetColumnName() == "default_sort_by" && String.Equals(val, "position"))
+      string val = ReadFieldValue(i);
+      EntityColumn field = fields2[i];
+      if (field.Name == "default_sort_by" && String.Equals(val, "position"))
       {
-        XElement row = enumerator.Current;
+        XElement row = rows.Current;
         var res = row.Element(XName.Get("available_sort_by"));
         if (res == null || res.IsEmpty || res.Elements(XName.Get("item")).Count() == 0)
           return true;

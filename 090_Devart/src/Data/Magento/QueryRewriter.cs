@@ -92,7 +92,7 @@ namespace Devart.Data.Magento
                 if (result.From == null) return null;
                 // The cast assumes that this connection's metadata for a table is always a
                 // MagentoTable.
-                _metadata = (MagentoTable)this.Connection.GetMetadata(((SqlTable)result.From).Name);
+                _metadata = (MagentoTable)this.Connection.GetColumn(((SqlTable)result.From).Name);
 
                 for (int i = 0; i < statement.Columns.Count; i++)
                 {
@@ -108,7 +108,7 @@ namespace Devart.Data.Magento
                 {
                     // A table without a key accepts no filter at all, even though an unfiltered
                     // select from it is still allowed.
-                    if (!_metadata.HasKey()) return null;
+                    if (!_metadata.Searchable) return null;
 
                     result.Where = Visit(statement.Where);
                     if (result.Where == null) return null;
@@ -238,28 +238,28 @@ namespace Devart.Data.Magento
 
                                 // Every filtered column must exist in the metadata, since the
                                 // result of GetColumn is dereferenced right away.
-                                EntityColumn metadata = (EntityColumn)_metadata.GetColumn(column.Name);
+                                EntityColumn metadata = (EntityColumn)_metadata.GetTable(column.Name);
                                 // This duplicate check comes before the array and index checks, so
                                 // a column counts as used even when a later check rejects it.
-                                if (!_alreadyUsedColumns.Contains(metadata.DiaplayName)) _alreadyUsedColumns.Add(metadata.DiaplayName);
+                                if (!_alreadyUsedColumns.Contains(metadata.Name)) _alreadyUsedColumns.Add(metadata.Name);
                                 else return null;
 
-                                if (metadata.IsArray())
+                                if (metadata.HasParent())
                                     return null;
 
                                 // When the table lists index columns, the column must be one of
                                 // them or a unique column. When the index list is null, any column
                                 // passes this step.
-                                if (_metadata.IndexColumns() != null && !_metadata.IndexColumns().Any(name =>
+                                if (_metadata.IndexColumns != null && !_metadata.IndexColumns.Any(name =>
                                     string.Equals(name, column.Name, StringComparison.InvariantCultureIgnoreCase)))
                                 {
-                                    if (_metadata.UniqueColumns() == null || !_metadata.UniqueColumns().Any(name =>
+                                    if (_metadata.UniqueColumns == null || !_metadata.UniqueColumns.Any(name =>
                                         string.Equals(name, column.Name, StringComparison.InvariantCultureIgnoreCase)))
                                         return null;
                                 }
                                 // A unique column may only be compared with equals. For example,
                                 // id = 5 passes, while id > 5 returns null.
-                                if (_metadata.UniqueColumns() != null && _metadata.UniqueColumns().Any(name =>
+                                if (_metadata.UniqueColumns != null && _metadata.UniqueColumns.Any(name =>
                                     string.Equals(name, column.Name, StringComparison.InvariantCultureIgnoreCase)) && expr.Operation != BinaryOperation.Equals)
                                     return null;
 
@@ -332,14 +332,14 @@ namespace Devart.Data.Magento
                 // an array, and in the index list when that list exists.
                 if (expr.Argument.Type == SqlNodeType.Column)
                 {
-                    EntityColumn metadata = (EntityColumn)_metadata.GetColumn(((SqlColumn)expr.Argument).Name);
-                    if (!_alreadyUsedColumns.Contains(metadata.DiaplayName)) _alreadyUsedColumns.Add(metadata.DiaplayName);
+                    EntityColumn metadata = (EntityColumn)_metadata.GetTable(((SqlColumn)expr.Argument).Name);
+                    if (!_alreadyUsedColumns.Contains(metadata.Name)) _alreadyUsedColumns.Add(metadata.Name);
                     else return null;
 
-                    if (metadata.IsArray())
+                    if (metadata.HasParent())
                         return null;
 
-                    if (_metadata.IndexColumns() != null && !_metadata.IndexColumns().Any(name =>
+                    if (_metadata.IndexColumns != null && !_metadata.IndexColumns.Any(name =>
                         string.Equals(name, ((SqlColumn)expr.Argument).Name, StringComparison.InvariantCultureIgnoreCase)))
                         return null;
 
@@ -369,14 +369,14 @@ namespace Devart.Data.Magento
                 if (expr.Pattern.Type != SqlNodeType.Constant)
                     return null;
 
-                EntityColumn metadata = (EntityColumn)_metadata.GetColumn(((SqlColumn)expr.Argument).Name);
-                if (!_alreadyUsedColumns.Contains(metadata.DiaplayName)) _alreadyUsedColumns.Add(metadata.DiaplayName);
+                EntityColumn metadata = (EntityColumn)_metadata.GetTable(((SqlColumn)expr.Argument).Name);
+                if (!_alreadyUsedColumns.Contains(metadata.Name)) _alreadyUsedColumns.Add(metadata.Name);
                 else return null;
 
-                if (metadata.IsArray())
+                if (metadata.HasParent())
                     return null;
 
-                if (_metadata.IndexColumns() != null && !_metadata.IndexColumns().Any(name =>
+                if (_metadata.IndexColumns != null && !_metadata.IndexColumns.Any(name =>
                     string.Equals(name, ((SqlColumn)expr.Argument).Name, StringComparison.InvariantCultureIgnoreCase)))
                     return null;
 
@@ -405,14 +405,14 @@ namespace Devart.Data.Magento
 
                 // Cast without a type check. An IN argument that is not a column throws here
                 // instead of returning null.
-                EntityColumn metadata = (EntityColumn)_metadata.GetColumn(((SqlColumn)expr.Argument).Name);
-                if (!_alreadyUsedColumns.Contains(metadata.DiaplayName)) _alreadyUsedColumns.Add(metadata.DiaplayName);
+                EntityColumn metadata = (EntityColumn)_metadata.GetTable(((SqlColumn)expr.Argument).Name);
+                if (!_alreadyUsedColumns.Contains(metadata.Name)) _alreadyUsedColumns.Add(metadata.Name);
                 else return null;
 
-                if (metadata.IsArray())
+                if (metadata.HasParent())
                     return null;
 
-                if (_metadata.IndexColumns() != null && !_metadata.IndexColumns().Any(name =>
+                if (_metadata.IndexColumns != null && !_metadata.IndexColumns.Any(name =>
                     string.Equals(name, ((SqlColumn)expr.Argument).Name, StringComparison.InvariantCultureIgnoreCase)))
                     return null;
 

@@ -19,7 +19,7 @@ namespace Devart.Data.Magento
 
     protected override IDataReaderCore CreateSelectForStatement(Devart.Data.Expressions.SqlDelete statement)
     {
-      return new ShipmentTrackDelete.ShipmentTrackRowDeleter(this.g(), statement);
+      return new ShipmentTrackDelete.ShipmentTrackRowDeleter(this.GetConnection(), statement);
     }
 
     protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table)
@@ -39,7 +39,7 @@ namespace Devart.Data.Magento
         return System.Linq.Enumerable.ToArray<ColumnMetadata>(System.Linq.Enumerable.Where<ColumnMetadata>((IEnumerable<ColumnMetadata>) fields, filter));
       }
       else
-        return base.GetTableColumns(table);
+        return base.GetPrimaryKeyColumns(table);
     }
 
     private static bool IsTrackKeyColumn(ColumnMetadata column)
@@ -57,14 +57,14 @@ namespace Devart.Data.Magento
 
       protected override MagentoXmlWriter CreateResult(Devart.Data.Expressions.SqlDelete statement, IParameterCollection context)
       {
-        return MagentoQueryBuilder.BuildDmlRequest(this.d(), (Devart.Data.Expressions.SqlDmlStatement) statement, context);
+        return MagentoQueryBuilder.BuildDmlRequest(this.TargetTable, (Devart.Data.Expressions.SqlDmlStatement) statement, context);
       }
 
       protected override IDataRecordReader ReadResult(IParameterCollection context)
       {
         // Each row adds one to the count only when the delete call returns true, so the result is
         // either 0 or 1.
-        if (this.g().h2(this.f(), context))
+        if (((MagentoConnection2)this.GetConnection()).ExecuteBoolean(this.Result, context))
           return new ReaderRow(1);
         else
           return new ReaderRow(0);
@@ -77,7 +77,7 @@ namespace Devart.Data.Magento
         // no delete is attempted.
         while (reader.IsReadOnly())
         {
-          if (this.g().h2(this.f(), reader))
+          if (((MagentoConnection2)this.GetConnection()).ExecuteBoolean(this.Result, reader))
             ++deleted;
         }
         return new ReaderRow(deleted);
@@ -158,7 +158,7 @@ namespace Devart.Data.Magento
 
     protected override IDataReaderCore BuildCommand(Devart.Data.Expressions.SqlStoredProcedure procedure)
     {
-      return new FakeDeletedProcedure.FakeDeletedExecutor(this.g(), procedure);
+      return new FakeDeletedProcedure.FakeDeletedExecutor(this.GetConnection(), procedure);
     }
 
     private sealed class FakeDeletedExecutor : DbCommandBase
@@ -196,8 +196,8 @@ namespace Devart.Data.Magento
         {
           // Only the first argument is read, and its value is taken as the table name; the call
           // therefore needs at least one parameter argument.
-          string tableName = (string) context.fn(this.argumentNames[0]).br3();
-          ICollection<ColumnMetadata> fields = this.connection.a().bo1(tableName).Fields;
+          string tableName = (string) context[this.argumentNames[0]].Value;
+          ICollection<ColumnMetadata> fields = this.connection.Parameters.GetColumn(tableName).Fields;
           if (FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter == null)
             FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter = new Func<ColumnMetadata, bool>(FakeDeletedExecutor.IsPrimaryColumn);
           Func<ColumnMetadata, bool> func = FakeDeletedProcedure.FakeDeletedExecutor.primaryColumnFilter;
@@ -206,11 +206,11 @@ namespace Devart.Data.Magento
           ColumnMetadata keyColumn = System.Linq.Enumerable.Single<ColumnMetadata>((IEnumerable<ColumnMetadata>)fields, func);
           ColumnInfoCollection columns = new ColumnInfoCollection();
           columns.Add(new ColumnInfo(keyColumn));
-          columns.b();
+          columns.Seal();
           // The result always has zero rows; the one key column only gives callers the shape of
           // the table's primary key.
           int[] values = new int[0];
-          return new ValueResult<int>(columns, 0, values);
+          return new ArrayDataReader<int>(columns, 0, values);
         }
         else
           throw new InvalidOperationException(this.procedureName);
