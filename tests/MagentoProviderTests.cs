@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Devart.Shell;
 using MagentoService;
 using Xunit;
@@ -27,14 +28,51 @@ namespace Tests
       store.Dispose();
     }
 
+    IDbConnection Connect()
+    {
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Magento.MagentoConnection", true);
+      var connection = (IDbConnection)Activator.CreateInstance(type, "Domain=http://127.0.0.1:" + port + ";User=admin;Password=secret1;Service Version=2");
+      connection.Open();
+      return connection;
+    }
+
+    [Fact]
+    public void ForeignKeysNameTheirTables()
+    {
+      using (var connection = (System.Data.Common.DbConnection)Connect())
+      {
+        DataTable keys = connection.GetSchema("ForeignKeys");
+        Assert.Contains(keys.Rows.Cast<DataRow>(), row => (string)row["Table"] == "Customers" && (string)row["ReferencedTable"] == "CustomerGroups");
+      }
+    }
+
+    [Fact]
+    public void InsertUpdateAndDeleteChangeTheCustomerGroups()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO CustomerGroups (Name, TaxClassId) VALUES ('Retail', 3)";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Dictionary<string, object> retail = store.Records("customerGroups").Single(r => (string)r["code"] == "Retail");
+        Assert.Equal(3, retail["id"]);
+
+        command.CommandText = "UPDATE CustomerGroups SET Name = 'Shops' WHERE Id = 3";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Shops", retail["code"]);
+
+        command.CommandText = "DELETE FROM CustomerGroups WHERE Id = 1";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal(new[] { "Wholesale", "Shops" }, store.Records("customerGroups").Select(r => (string)r["code"]));
+      }
+    }
+
     [Fact]
     public void SelectWithFilterReadsTheMatchingCustomerGroup()
     {
-      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Magento.MagentoConnection", true);
-      using (var connection = (IDbConnection)Activator.CreateInstance(type, "Domain=http://127.0.0.1:" + port + ";User=admin;Password=secret1;Service Version=2"))
+      using (IDbConnection connection = Connect())
       using (IDbCommand command = connection.CreateCommand())
       {
-        connection.Open();
         command.CommandText = "SELECT Id, Name, TaxClassName FROM CustomerGroups WHERE Name = 'Wholesale'";
         using (IDataReader reader = command.ExecuteReader())
         {

@@ -1250,12 +1250,12 @@ namespace Devart.Data.Magento2
 			fk.ParentColumn = "Products";
 			fk.ReferencedColumn = "Id";
 			
-			// AttributeId is constrained to a table named "Attributes". That name must match a
-			// registered table for the relation to resolve.
+			// AttributeId is constrained to the attribute table, ProductAttributes (its Id is
+			// attribute_id); the name must match a registered table for the relation to resolve.
 			column = RegisterRequiredColumn(tables, "AttributeId", "attribute_id", MagentoNativeType.Integer, 100);
 			fk = tables.AddUniqueKey("ConfigurableProductOptions_AttributeId");
 			fk.ReferencedTable = column;
-			fk.ParentColumn = "Attributes";
+			fk.ParentColumn = "ProductAttributes";
 			fk.ReferencedColumn = "Id";
 			column = RegisterRequiredColumn(tables, "Label", "label", MagentoNativeType.String, 100);
 			column = RegisterColumn(tables, "Position", "position", MagentoNativeType.Integer, 100);
