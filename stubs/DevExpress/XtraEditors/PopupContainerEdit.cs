@@ -160,7 +160,8 @@ namespace DevExpress.XtraEditors.Popup
   {
     None,
     Glyph,
-    Caption
+    Caption,
+    OkCancel
   }
 
   /// <summary>

@@ -17,5 +17,7 @@ namespace Devart.Shell
     event DesignerEventHandler DesignerClosing;
 
     void RegisterFormDesigner(IDesignerHost designerHost);
+
+    void OnComponentChanged(ComponentChangedEventArgs e);
   }
 }

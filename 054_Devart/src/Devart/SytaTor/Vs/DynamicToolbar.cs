@@ -34,7 +34,7 @@ namespace Devart.SytaTor.Vs
 			Guid cMDGIDGStandard = VSConstants.VSStd2K;
 			// All package-specific commands below use this set; an id taken out of it and paired
 			// with another guid would name an unrelated command.
-			Guid cMDGIDVSDBMain = dct.cMDGIDGStandard;
+			Guid cMDGIDVSDBMain = GuidList.guidDbToolsCmdSet;
 
 			#region Standart Editor
 			#region Diagram
