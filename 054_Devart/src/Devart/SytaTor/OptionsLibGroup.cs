@@ -1,6 +1,8 @@
 using System.ComponentModel;
 using Devart.Shell;
 using Devart.Shell.Utils;
+using OptionGroup = Devart.Shell.Common.OptionGroup.OptionGroup;
+using PersistentAttribute = Devart.Shell.Common.OptionGroup.PersistentAttribute;
 using Microsoft.Win32;
 
 namespace Devart.SytaTor
