@@ -249,5 +249,51 @@ namespace Tests
         ServiceManager.RegisterService(typeof(IOptionService).GUID, id => before);
       }
     }
+
+    // View > Other Windows > Data Source (054's command on the studio's connection module) activates the Data Source
+    // window the module makes: it shows the data source control of the active document's view, its empty text else.
+    [Fact]
+    public void TheDataSourceWindowShowsTheActiveViewsDataSourceControl()
+    {
+      var dataSourceWindow = new Guid("BA220613-7F54-47FD-8AA0-BCAE606AC35D");
+      var types = new[] { typeof(IWindowService), typeof(IDocumentService), typeof(IHelpService) };
+      var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      try
+      {
+        var documents = new Mock<IDocumentService>();
+        var windows = new Mock<IWindowService>();
+        windows.Setup(w => w.GetEnumerator()).Returns(() => new List<IWindow>().GetEnumerator());
+        ServiceManager.AddService(typeof(IDocumentService).GUID, documents.Object);
+        ServiceManager.AddService(typeof(IWindowService).GUID, windows.Object);
+        ServiceManager.AddService(typeof(IHelpService).GUID, new Mock<IHelpService> { DefaultValue = DefaultValue.Mock }.Object);
+        var module = new DataConnectionModule();
+        module.Attach();
+        var window = (System.Windows.Forms.Control)module.CreateToolWindowControl(dataSourceWindow);
+        var toolWindow = new Mock<IToolWindow>();
+        windows.Setup(w => w.FindToolWindow(dataSourceWindow)).Returns(toolWindow.Object);
+        var command = new Mock<ICommand>();
+        command.SetupGet(c => c.Name).Returns("ShowDataSource");
+        command.SetupGet(c => c.Group).Returns("SytaTor");
+        Assert.Equal(CommandStatus.StatusHandled, module.InvokeCommand(command.Object, null));
+        toolWindow.Verify(w => w.Activate());
+
+        var empty = window.Controls.Cast<System.Windows.Forms.Control>().Single();
+        Assert.Equal(CommonServicesSR.EmptyDataSource, empty.Text);
+        var view = new Mock<IDocumentViewControl>().As<IDataSourceControlProvider>();
+        var dataSource = new System.Windows.Forms.Panel();
+        view.SetupGet(v => v.DataSourceControl).Returns(dataSource);
+        var document = new Mock<IDocument>();
+        document.SetupGet(d => d.Window.ActiveView.Control).Returns((IDocumentViewControl)view.Object);
+        documents.Raise(d => d.DocumentActivated += null, document.Object);
+        Assert.Equal(new[] { empty, dataSource }, window.Controls.Cast<System.Windows.Forms.Control>());
+        documents.Raise(d => d.DocumentClosed += null, document.Object);
+        Assert.Equal(new[] { empty }, window.Controls.Cast<System.Windows.Forms.Control>());
+      }
+      finally
+      {
+        foreach (var service in saved.Where(service => service.Value != null))
+          ServiceManager.AddService(service.Key.GUID, service.Value);
+      }
+    }
   }
 }

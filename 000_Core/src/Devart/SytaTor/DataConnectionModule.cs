@@ -15,7 +15,8 @@ namespace Devart.SytaTor
   /// the studio's list of 054's VS-only DatabaseProviderRegistry. It makes the "Document" option
   /// group (035's DocumentOptionGroup), as 054's module does, which the provider modules read.
   /// The module's Find Object lines come along: 054's CommandRegistration (its commands and their
-  /// handlers, Find Object among them) and the search and results windows (032) that Find Object opens.
+  /// handlers, Find Object among them) and the search and results windows (032) that Find Object opens, and
+  /// the Data Source window (054) that View > Other Windows > Data Source shows.
   /// </summary>
   [Guid("57599B5D-BDB0-4871-807A-BA4790C5C8FB")]
   public sealed class DataConnectionModule : CommandTargetHelper, IModule, IOptionProvider
@@ -36,6 +37,8 @@ namespace Devart.SytaTor
         return new FindObjectControl();
       else if (windowId == KnownGuids.KiloGuid)
         return new FindObjectResultsControl();
+      else if (windowId == KnownGuids.NovemberGuid)
+        return new DataSourceToolWindow();
       return null;
     }
 

@@ -89,8 +89,9 @@ namespace Devart.SytaTor
 				Controls.Remove(activeControl);
 			activeControl = null;
 
-			if (Window != null)
-				Window.SelectedObject = null;
+			// The selection is cleared where the host's tool window is a selection container (Visual Studio's).
+			if (Window is ISelectedObjectsContainer)
+				((ISelectedObjectsContainer)Window).SelectedObject = null;
 			// Each time the document changes, the help keyword of the previous document is
 			// removed.
 			if (HelpContext != null)
