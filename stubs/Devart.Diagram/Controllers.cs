@@ -343,7 +343,7 @@ namespace Devart.Diagram
             ControllerService.ViewService.DrawService.Update();
         }
 
-        protected virtual void ModelChanged(object sender, EventArgs e) { Refresh(); }
+        protected virtual void ModelChanged(object sender, ModelChangeEventArgs e) { Refresh(); }
 
         protected virtual void ModelDeleting(object sender, EventArgs e)
         {

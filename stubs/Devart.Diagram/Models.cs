@@ -14,22 +14,46 @@ namespace Devart.Diagram
     {
         IModel Parent { get; set; }
         event EventHandler Deleting;
-        event EventHandler Changed;
+        event ModelChangeEventHandler Changed;
         void RaiseDeleting();
     }
+
+    /// <summary>One property of a model that has changed, by name.</summary>
+    public class ModelChange
+    {
+        public ModelChange(string propertyName) { PropertyName = propertyName; }
+        public string PropertyName { get; }
+    }
+
+    /// <summary>The properties that one change of a model touched.</summary>
+    public class ModelChangeCollection : List<ModelChange>
+    {
+        public ModelChange GetChange(string propertyName) { return Find(c => c.PropertyName == propertyName); }
+    }
+
+    public class ModelChangeEventArgs : EventArgs
+    {
+        public ModelChangeEventArgs(ModelChangeCollection changes) { Changes = changes; }
+        public ModelChangeCollection Changes { get; }
+    }
+
+    public delegate void ModelChangeEventHandler(object sender, ModelChangeEventArgs e);
 
     public abstract class ModelBase : IModel
     {
         public IModel Parent { get; set; }
         public event EventHandler Deleting;
-        public event EventHandler Changed;
+        public event ModelChangeEventHandler Changed;
         public void RaiseDeleting() { Deleting?.Invoke(this, EventArgs.Empty); }
-        protected virtual void OnChanged()
+        protected virtual void OnChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             var root = Parent as RootModel;
             if (root != null && root.IsUpdating)
                 return;
-            Changed?.Invoke(this, EventArgs.Empty);
+            var changes = new ModelChangeCollection();
+            if (propertyName != null)
+                changes.Add(new ModelChange(propertyName));
+            Changed?.Invoke(this, new ModelChangeEventArgs(changes));
         }
     }
 

@@ -32,6 +32,7 @@ using Devart.Shell.UI.Commands;
 using DbStringsRes = Devart.SytaTor.Diagramming.Properties.Resources;
 using Devart.SytaTor.Base;
 using Action = Devart.Diagram.Action;
+using AutoRouteLayout = Devart.SytaTor.QueryBuilder.QueryOrthoLayout;
 
 namespace Devart.SytaTor.QueryBuilder
 {
