@@ -2,12 +2,10 @@ namespace DevExpress.LegacyFiltering {
     using System.Windows.Forms;
     using DevExpress.Data;
     using DevExpress.Data.Access;
-    using DevExpress.Data.Browsing;
     using DevExpress.Data.Filtering;
     using DevExpress.Data.Filtering.Helpers;
     using DevExpress.Utils;
     using DevExpress.Utils.Drawing;
-    using DevExpress.Utils.Extensions;
     using DevExpress.Utils.Localization;
     using DevExpress.XtraEditors.Drawing;
     using DevExpress.XtraEditors.Filtering;

@@ -64,7 +64,7 @@ namespace DevExpress.LegacyFiltering
 	#region IClauseNode
 	public interface IClauseNode : INode {
         OperandProperty FirstOperand { get; }
-        ClauseType Operation { get; }
+        ClauseType Operation { get; set; }
         System.Collections.Generic.IList<CriteriaOperator> AdditionalOperands { get; }
         int LastElementIndex { get; }
 	}

@@ -15,7 +15,6 @@ namespace DevExpress.LegacyFiltering {
     using DevExpress.XtraEditors.Popup;
     using DevExpress.Utils;
     using DevExpress.Utils.Frames;
-    using DevExpress.Utils.Extensions;
     using DevExpress.Utils.Paint;
     using System.Windows.Forms;
     using DevExpress.Utils.Drawing;

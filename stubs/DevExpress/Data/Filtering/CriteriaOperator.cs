@@ -79,6 +79,11 @@ namespace DevExpress.Data.Filtering
 
   public class OperandValue : CriteriaOperator
   {
+    public OperandValue()
+      : this(null)
+    {
+    }
+
     public OperandValue(object value)
     {
       Value = value;
