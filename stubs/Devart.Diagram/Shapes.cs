@@ -62,7 +62,7 @@ namespace Devart.Diagram
         bool Visible { get; set; }
         PointD GetWorldLocation();
         bool HitTest(PointD worldPoint);
-        void Paint(GdiCanvas canvas);
+        void Paint(ICanvas canvas);
     }
 
     public abstract class ShapeBase : IShape
@@ -77,8 +77,26 @@ namespace Devart.Diagram
 
         public Controller Controller { get; }
         public DrawService DrawService => viewService.DrawService;
-        public PointD Location { get; set; } = new PointD(0, 0);
-        public SizeD Size { get; set; }
+        private PointD location = new PointD(0, 0);
+        private SizeD size;
+
+        public PointD Location
+        {
+            get { return location; }
+            set { var old = location; location = value; OnLocationChanged(old); }
+        }
+
+        public SizeD Size
+        {
+            get { return size; }
+            set { var old = size; size = value; OnSizeChanged(old); }
+        }
+
+        protected virtual void OnLocationChanged(PointD oldLocation) { }
+        protected virtual void OnSizeChanged(SizeD oldSize) { }
+
+        /// <summary>The region the shape's painting is kept inside; null for its bounds.</summary>
+        public virtual Region GetClipRegion() { return null; }
         public bool Visible { get; set; } = true;
         public string HintText { get; set; }
         public IShape ParentShape { get; set; }
@@ -88,7 +106,13 @@ namespace Devart.Diagram
         public PointD ToWorldPoint(PointD point) { return point.IsEmpty ? point : GetWorldLocation() + point; }
         public RectangleD WorldBounds => new RectangleD(GetWorldLocation(), Size);
         public virtual bool HitTest(PointD worldPoint) { return Visible && WorldBounds.Contains(worldPoint); }
-        public abstract void Paint(GdiCanvas canvas);
+
+        /// <summary>
+        /// The engine's versions paint on the canvas interface (ICanvas) or on the GDI canvas: the view paints through
+        /// Paint(ICanvas), which paints on the GDI canvas, where the stand-in's shapes draw, unless a shape paints there itself.
+        /// </summary>
+        public virtual void Paint(ICanvas canvas) { Paint(canvas as GdiCanvas ?? new GdiCanvas(canvas.UsedGraphics)); }
+        public virtual void Paint(GdiCanvas canvas) { }
     }
 
     /// <summary>A box with an optional image above its text.</summary>
@@ -106,7 +130,9 @@ namespace Devart.Diagram
         public override void Paint(GdiCanvas canvas)
         {
             var r = WorldBounds;
-            canvas.FillRectangle(BackColor, r);
+            if (BackColor.A != 0)
+                using (var brush = new SolidBrush(BackColor))
+                    InternalPaint(canvas, brush, null);
             if (Image != null)
                 canvas.DrawImage(Image, r);
             if (!string.IsNullOrEmpty(Text))
@@ -114,7 +140,17 @@ namespace Devart.Diagram
                     canvas.DrawString(Text, Font, ForeColor, r, format);
             if (!BorderColor.IsEmpty)
                 using (var pen = new Pen(BorderColor))
-                    canvas.DrawRectangle(pen, r);
+                    InternalPaint(canvas, null, pen);
+        }
+
+        /// <summary>Fills the shape with the brush and draws its outline with the pen (either may be null).</summary>
+        protected virtual void InternalPaint(ICanvas canvas, Brush brush, Pen pen)
+        {
+            var f = WorldBounds.ToRectangleF();
+            if (brush != null)
+                canvas.UsedGraphics.FillRectangle(brush, f);
+            if (pen != null)
+                canvas.UsedGraphics.DrawRectangle(pen, f.X, f.Y, f.Width, f.Height);
         }
     }
 
