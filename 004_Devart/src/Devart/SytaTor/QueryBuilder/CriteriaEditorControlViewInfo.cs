@@ -9,6 +9,7 @@ using INode = DevExpress.LegacyFiltering.INode;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+    using ClauseType = DevExpress.LegacyFiltering.ClauseType;
     /// <summary>
     /// View info for the criteria editor that takes operator names and clause images from the
     /// current statement's SQL dialect instead of the built-in filter texts.

@@ -16,6 +16,7 @@ using Devart.SytaTor.LanguageService;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+	using ClauseType = DevExpress.LegacyFiltering.ClauseType;
 	/// <summary>
 	/// Criteria node for a join condition; new conditions start as an equality comparison, and
 	/// comparison operators may carry extra operands.

@@ -5,6 +5,7 @@ using Devart.SytaTor.LanguageService.StatementExpressions;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+    using ClauseType = DevExpress.LegacyFiltering.ClauseType;
     public class WhereClauseNode : CriteriaClauseNode
     {
         public WhereClauseNode()

@@ -3,6 +3,7 @@ using DevExpress.LegacyFiltering;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+    using ClauseType = DevExpress.LegacyFiltering.ClauseType;
     public class WhereFilterColumnCollection : DataColumnInfoFilterColumnCollection
     {
         public WhereFilterColumnCollection(object dataSource)
