@@ -36,6 +36,51 @@ namespace Tests
       Assert.ThrowsAny<Exception>(() => Builder("API Version=3"));
     }
 
+    // API 1 (the default) connected to the CRM stand-in (stubs/ZohoService), named by the Domain setting.
+    static DbConnection Open(CrmService service, int port)
+    {
+      service.AddModule("Leads", new[] { "Lead Owner", "OwnerLookup", "false" }, new[] { "Last Name", "Text", "true" }, new[] { "Company", "Text", "false" }, new[] { "Email", "Email", "false" });
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Zoho.ZohoConnection2", true);
+      var connection = (DbConnection)Activator.CreateInstance(type, "Domain=http://127.0.0.1:" + port + ";Security Token=tok");
+      connection.Open();
+      return connection;
+    }
+
+    static int Execute(DbConnection connection, string sql)
+    {
+      using (DbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = sql;
+        return command.ExecuteNonQuery();
+      }
+    }
+
+    [Fact]
+    public void InsertsUpdatesAndDeletesLeads()
+    {
+      int port = 20000 + new Random().Next(1000);
+      using (var service = new CrmService(port, "tok"))
+      using (DbConnection connection = Open(service, port))
+      {
+        Assert.Equal(1, Execute(connection, "INSERT INTO Leads (\"Last Name\", Company) VALUES ('Cy', 'Cy Co')"));
+        Dictionary<string, string> lead = service.Records("Leads").Single();
+        Assert.Equal("Cy Co", lead["Company"]);
+        Assert.Equal(1, Execute(connection, "UPDATE Leads SET Company = 'Cy Ltd' WHERE LEADID = '" + lead["LEADID"] + "'"));
+        Assert.Equal("Cy Ltd", service.Records("Leads").Single()["Company"]);
+        Assert.Equal(1, Execute(connection, "DELETE FROM Leads WHERE LEADID = '" + lead["LEADID"] + "'"));
+        Assert.Empty(service.Records("Leads"));
+        using (DbCommand command = connection.CreateCommand())
+        {
+          command.CommandText = "CALL getdeleted('Leads', NULL)";
+          using (DbDataReader reader = command.ExecuteReader())
+          {
+            Assert.True(reader.Read());
+            Assert.Equal(lead["LEADID"], reader.GetValue(0).ToString());
+          }
+        }
+      }
+    }
+
     // API 1 (the default) against the CRM stand-in (stubs/ZohoService), named by the Domain setting.
     [Fact]
     public void ConnectsListsModulesAndSelectsWithAFilter()
@@ -43,13 +88,10 @@ namespace Tests
       int port = 20000 + new Random().Next(1000);
       using (var service = new CrmService(port, "tok"))
       {
-        service.AddModule("Leads", new[] { "Lead Owner", "OwnerLookup", "false" }, new[] { "Last Name", "Text", "true" }, new[] { "Company", "Text", "false" }, new[] { "Email", "Email", "false" });
-        service.Records("Leads").Add(new Dictionary<string, string> { { "LEADID", "1" }, { "Last Name", "Ann" }, { "Company", "Ann Ltd" }, { "Email", "ann@example.com" } });
-        service.Records("Leads").Add(new Dictionary<string, string> { { "LEADID", "2" }, { "Last Name", "Bob" }, { "Company", "Bob Inc" }, { "Email", "bob@example.com" } });
-        Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Zoho.ZohoConnection2", true);
-        using (var connection = (DbConnection)Activator.CreateInstance(type, "Domain=http://127.0.0.1:" + port + ";Security Token=tok"))
+        using (DbConnection connection = Open(service, port))
         {
-          connection.Open();
+          service.Records("Leads").Add(new Dictionary<string, string> { { "LEADID", "1" }, { "Last Name", "Ann" }, { "Company", "Ann Ltd" }, { "Email", "ann@example.com" } });
+          service.Records("Leads").Add(new Dictionary<string, string> { { "LEADID", "2" }, { "Last Name", "Bob" }, { "Company", "Bob Inc" }, { "Email", "bob@example.com" } });
           Assert.Contains(connection.GetSchema("Tables").Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "Leads") >= 0);
           using (DbCommand command = connection.CreateCommand())
           {

@@ -5,14 +5,18 @@
 // "{module}/getRecords" and "{module}/getSearchRecords?searchCondition=(Field|op|value)" (the records from fromIndex
 // to toIndex, 1-based, whose field compares so with the value; AND/OR of such conditions in brackets). A list answers
 // {"response": {"result": {module: {"row": [{"no": n, "FL": [{"val": field, "content": value}]}]}}}}, no records
-// {"response": {"nodata": {...}}}, a wrong token or unknown call {"response": {"error": {"code", "message"}}}.
+// {"response": {"nodata": {...}}}, a wrong token or unknown call {"response": {"error": {"code", "message"}}}. Writes:
+// "{module}/insertRecords", "updateRecords" (xmlData, version 4), "deleteRecords" (id) and "getDeletedRecordIds".
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
 using System.Web.Script.Serialization;
+using System.Xml;
+using System.Xml.Linq;
 
 namespace ZohoService
 {
@@ -22,7 +26,9 @@ namespace ZohoService
     private readonly string token;
     private readonly Dictionary<string, string[][]> fields = new Dictionary<string, string[][]>();
     private readonly Dictionary<string, List<Dictionary<string, string>>> records = new Dictionary<string, List<Dictionary<string, string>>>();
+    private readonly Dictionary<string, List<string>> deleted = new Dictionary<string, List<string>>();
     private readonly JavaScriptSerializer json = new JavaScriptSerializer();
+    private int lastId = 1000;
 
     public CrmService(int port, string token)
     {
@@ -37,6 +43,7 @@ namespace ZohoService
     {
       fields[module] = moduleFields;
       records[module] = new List<Dictionary<string, string>>();
+      deleted[module] = new List<string>();
     }
 
     /// <summary>The records of a module, by field name (its id under "{MODULE}ID"), as the service holds them now.</summary>
@@ -76,6 +83,12 @@ namespace ZohoService
         throw new InvalidOperationException("Unknown module " + module);
       if (call == "getFields")
         return FieldsAnswer(module);
+      if (call == "insertRecords" || call == "updateRecords" || call == "deleteRecords")
+        lock (records[module])
+          return Write(module, call, request.QueryString["id"], request.QueryString["xmlData"]);
+      if (call == "getDeletedRecordIds")
+        lock (records[module])
+          return json.Serialize(new { response = new { result = new { DeletedIDs = string.Join(",", deleted[module]) } } });
       if (call != "getRecords" && call != "getSearchRecords")
         throw new InvalidOperationException("Unknown call " + call);
       List<Dictionary<string, string>> found;
@@ -94,6 +107,44 @@ namespace ZohoService
     {
       var section = new { name = "Information", dv = "Information", FL = fields[module].Select(f => new { label = f[0], dv = f[0], type = f[1], req = f[2], isreadonly = "false", maxlength = "255" }).ToArray() };
       return json.Serialize(new Dictionary<string, object> { { module, new { section = new[] { section } } } });
+    }
+
+    /// <summary>
+    /// insertRecords adds each row of xmlData ("<Module><row no="n"><FL val="field">value</FL>...</row></Module>") under
+    /// a new id; updateRecords sets the fields of the record that each row's "Id" field names (xsi:nil clears one);
+    /// deleteRecords removes the record with the given id and keeps the id for getDeletedRecordIds. Each row written is
+    /// answered with its record's "Id" and time, under "row" (version 4) as the service does.
+    /// </summary>
+    private string Write(string module, string call, string id, string xmlData)
+    {
+      string idField = module.Substring(0, module.Length - 1).ToUpperInvariant() + "ID";
+      if (call == "deleteRecords")
+      {
+        if (records[module].RemoveAll(r => r[idField] == id) == 0)
+          throw new InvalidOperationException("Invalid Id " + id);
+        deleted[module].Add(id);
+        return json.Serialize(new { response = new { result = new { code = "5000", message = "Record Id(s) : " + id + ",Record(s) deleted successfully" } } });
+      }
+      var names = new XmlNamespaceManager(new NameTable());
+      names.AddNamespace("xsi", "http://www.w3.org/2001/XMLSchema-instance");
+      XElement root;
+      using (XmlReader reader = XmlReader.Create(new StringReader(xmlData), null, new XmlParserContext(null, names, null, XmlSpace.None)))
+        root = XElement.Load(reader);
+      var answered = new List<object>();
+      foreach (XElement row in root.Elements("row"))
+      {
+        Dictionary<string, string> record;
+        var values = row.Elements("FL").ToDictionary(f => (string)f.Attribute("val"), f => f.Attribute(XNamespace.Get(names.LookupNamespace("xsi")) + "nil") != null ? null : f.Value);
+        if (call == "insertRecords")
+          records[module].Add(record = new Dictionary<string, string> { { idField, (++lastId).ToString() } });
+        else if ((record = records[module].FirstOrDefault(r => values.ContainsKey("Id") && r[idField] == values["Id"])) == null)
+          throw new InvalidOperationException("Invalid Id " + (values.ContainsKey("Id") ? values["Id"] : ""));
+        foreach (var value in values.Where(v => v.Key != "Id"))
+          if (value.Value == null) record.Remove(value.Key); else record[value.Key] = value.Value;
+        var details = new[] { new { val = "Id", content = record[idField] }, new { val = "Modified Time", content = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") } };
+        answered.Add(new { no = (string)row.Attribute("no"), success = new { code = call == "insertRecords" ? "2000" : "2001", details = new { FL = details } } });
+      }
+      return json.Serialize(new { response = new { uri = "/crm/private/json/" + module + "/" + call, result = new { row = answered } } });
     }
 
     /// <summary>A condition "(Field|op|value)", or "(c1ANDc2)"/"(c1ORc2)" of such, on a record.</summary>
