@@ -107,5 +107,41 @@ namespace Tests
         }
       }
     }
+
+    // API 2 against its stand-in (stubs/ZohoService CrmServiceV2), reached through the Proxy Host and Proxy Port settings.
+    [Fact]
+    public void Api2SignsInSelectsWithAFilterInsertsUpdatesAndDeletes()
+    {
+      int port = 21000 + new Random().Next(1000);
+      using (var service = new CrmServiceV2(port, "refresh", "client", "secret"))
+      {
+        service.AddModule("Leads", new[] { "Owner", "ownerlookup" }, new[] { "Created_By", "ownerlookup" }, new[] { "Modified_By", "ownerlookup" }, new[] { "Last_Name", "text" }, new[] { "Company", "text" }, new[] { "Email", "email" });
+        service.Records("Leads").Add(new Dictionary<string, object> { { "id", "11" }, { "Last_Name", "Ann" }, { "Company", "Ann Ltd" }, { "Email", "ann@example.com" } });
+        service.Records("Leads").Add(new Dictionary<string, object> { { "id", "12" }, { "Last_Name", "Bob" }, { "Company", "Bob Inc" }, { "Email", "bob@example.com" } });
+        Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Zoho.ZohoConnection2", true);
+        using (var connection = (DbConnection)Activator.CreateInstance(type, "API Version=2;Refresh Token=refresh;Client Id=client;Client Secret=secret;Proxy Host=127.0.0.1;Proxy Port=" + port))
+        {
+          connection.Open();
+          using (DbCommand command = connection.CreateCommand())
+          {
+            command.CommandText = "SELECT Id, Company FROM Leads WHERE Email = 'bob@example.com'";
+            using (DbDataReader reader = command.ExecuteReader())
+            {
+              Assert.True(reader.Read());
+              Assert.Equal("12", reader.GetValue(0).ToString());
+              Assert.Equal("Bob Inc", reader.GetString(1));
+              Assert.False(reader.Read());
+            }
+          }
+          Assert.Equal(1, Execute(connection, "INSERT INTO Leads (\"Last Name\", Company) VALUES ('Cy', 'Cy Co')"));
+          string id = (string)service.Records("Leads").Last()["id"];
+          Assert.Equal("Cy Co", service.Records("Leads").Last()["Company"]);
+          Assert.Equal(1, Execute(connection, "UPDATE Leads SET Company = 'Cy Ltd' WHERE Id = " + id));
+          Assert.Equal("Cy Ltd", service.Records("Leads").Last()["Company"]);
+          Assert.Equal(1, Execute(connection, "DELETE FROM Leads WHERE Id = " + id));
+          Assert.Equal(2, service.Records("Leads").Count);
+        }
+      }
+    }
   }
 }

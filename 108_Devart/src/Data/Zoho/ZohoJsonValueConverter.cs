@@ -22,7 +22,9 @@ namespace Devart.Data.Zoho
 		internal ZohoJsonValueConverter(string resourceName)
 		{
 			this.RequestBuilder = new ZohoValueFormatter();
-			this.RequestBuilder.AppendText("");
+			// Every request path is taken under the API's root on the api_domain the sign-in answers
+			// (a bare host such as https://www.zohoapis.com).
+			this.RequestBuilder.AppendText("/crm/v2/");
 			this.PageParameterName = ":page";
 			this.LimitParameterName = ":limit";
 			this.RootKeyName = "data";
