@@ -140,6 +140,15 @@ namespace Tests
           Assert.Equal("Cy Ltd", service.Records("Leads").Last()["Company"]);
           Assert.Equal(1, Execute(connection, "DELETE FROM Leads WHERE Id = " + id));
           Assert.Equal(2, service.Records("Leads").Count);
+          using (DbCommand command = connection.CreateCommand())
+          {
+            command.CommandText = "CALL getdeleted('Leads', NULL)";
+            using (DbDataReader reader = command.ExecuteReader())
+            {
+              Assert.True(reader.Read());
+              Assert.Equal(id, reader.GetValue(0).ToString());
+            }
+          }
         }
       }
     }

@@ -8,7 +8,7 @@
 // "settings/modules", "settings/fields?module=", "{module}" and "{module}/search?criteria=(Field:equals:value)" (and/or of
 // such) with "per_page"/"page" (204 and no body when nothing is found), POST "{module}" (each record of "data" stored under
 // a new "id"), PUT "{module}" or "{module}/{id}" (the fields of the records named by id) and DELETE "{module}?ids=" or
-// "{module}/{id}"; each write answers {"data": [{"code": "SUCCESS", "details": {"id"}, "status": "success"}]}.
+// "{module}/{id}" (the ids kept for "{module}/deleted"); each write answers {"data": [{"code": "SUCCESS", "details": {"id"}, "status": "success"}]}.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -27,12 +27,14 @@ namespace ZohoService
   public sealed class CrmServiceV2 : IDisposable
   {
     private readonly TcpListener listener;
+    private readonly List<TcpClient> clients = new List<TcpClient>();
     private readonly string refreshToken, clientId, clientSecret;
     private readonly string accessToken = Guid.NewGuid().ToString("N");
     private readonly X509Certificate2 certificate;
     private readonly string trustFile;
     private readonly Dictionary<string, string[][]> fields = new Dictionary<string, string[][]>();
     private readonly Dictionary<string, List<Dictionary<string, object>>> records = new Dictionary<string, List<Dictionary<string, object>>>();
+    private readonly Dictionary<string, List<string>> deleted = new Dictionary<string, List<string>>();
     private readonly JavaScriptSerializer json = new JavaScriptSerializer();
     private long lastId = 4000000000000;
 
@@ -67,6 +69,7 @@ namespace ZohoService
     {
       fields[module] = moduleFields;
       records[module] = new List<Dictionary<string, object>>();
+      deleted[module] = new List<string>();
     }
 
     /// <summary>The records of a module by field API name (its id under "id"); lock the list to read it while serving.</summary>
@@ -94,6 +97,8 @@ namespace ZohoService
         TcpClient client;
         try { client = listener.AcceptTcpClient(); }
         catch (Exception) { return; }
+        lock (clients)
+          clients.Add(client);
         new Thread(() => Serve(client)) { IsBackground = true }.Start();
       }
     }
@@ -132,7 +137,7 @@ namespace ZohoService
             tls.Flush();
           }
         }
-        catch (IOException) { }
+        catch (Exception) { }
       }
     }
 
@@ -157,6 +162,13 @@ namespace ZohoService
       List<Dictionary<string, object>> list = records[path[0]];
       lock (list)
       {
+        if (method == "GET" && path.Length > 1 && path[1] == "deleted")
+        {
+          var page = deleted[path[0]].Skip((int.Parse(query["page"]) - 1) * int.Parse(query["per_page"])).Take(int.Parse(query["per_page"])).ToList();
+          if (page.Count == 0)
+            status = 204;
+          return page.Count == 0 ? null : json.Serialize(new { data = page.Select(id => new { id, type = "recycle" }), info = new { count = page.Count, more_records = false } });
+        }
         if (method == "GET")
         {
           var found = list.Where(r => path.Length == 1 || path[1] != "search" || Matches(r, query["criteria"])).ToList();
@@ -196,9 +208,12 @@ namespace ZohoService
       }
     }
 
-    private static bool Removed(List<Dictionary<string, object>> list, string id)
+    private bool Removed(List<Dictionary<string, object>> list, string id)
     {
-      return list.RemoveAll(r => (string)r["id"] == id) > 0;
+      if (list.RemoveAll(r => (string)r["id"] == id) == 0)
+        return false;
+      deleted[records.First(m => m.Value == list).Key].Add(id);
+      return true;
     }
 
     private static object Success(string message, string id)
@@ -267,9 +282,12 @@ namespace ZohoService
       stream.Write(data, 0, data.Length);
     }
 
+    /// <summary>Stops listening and closes the tunnels still open, so that no serving thread outlives the stand-in.</summary>
     public void Dispose()
     {
       listener.Stop();
+      lock (clients)
+        clients.ForEach(c => c.Close());
       if (trustFile != null)
         File.Delete(trustFile);
     }
