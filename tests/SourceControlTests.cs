@@ -265,6 +265,61 @@ namespace Tests
       Assert.Equal(folders[1], linked.ServerUri);
     }
 
+    // 020's Link command on a database: the link wizard opens on its link page with the database's name and the stored
+    // repositories to choose from; going on with no repository chosen is refused with its message.
+    [Fact]
+    public void LinkCommandOpensTheLinkWizardOnTheStoredRepositories()
+    {
+      AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        domain.SetData("folders", new[] { root, remote, scripts });
+        domain.DoCallBack(LinkWizardFromTheCommand);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+    }
+
+    private static void LinkWizardFromTheCommand()
+    {
+      var folders = (string[])AppDomain.CurrentDomain.GetData("folders");
+      Assembly studio = StartStudio(folders[0]);
+      studio.GetType("TrialChecks", true).GetMethod("Check", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+      ServiceManager.AddService(typeof(Devart.SytaTor.IDataConnectionService).GUID, new Moq.Mock<Devart.SytaTor.IDataConnectionService>().Object);
+      var style = new Moq.Mock<IVisualStyleService>();
+      style.Setup(v => v.GetColor(Moq.It.IsAny<SkinColors>())).Returns(System.Drawing.Color.White);
+      ServiceManager.AddService(typeof(IVisualStyleService).GUID, style.Object);
+      // The product's image strips were not shipped: the page's glyphs (1006, 1821, 2701...) come from blank strips of our own.
+      foreach (int strip in new[] { 10, 18, 27 })
+        ((Devart.Shell.Utils.ImageRepository)ServiceManager.Images).AddImageStrip(new System.Drawing.Bitmap(1600, 16), strip, System.Drawing.Color.Fuchsia);
+      ServiceManager.Container.Resolve<IVersionControlService>().AddRepository(new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] });
+      var database = new Moq.Mock<Devart.SytaTor.IDatabase>();
+      database.SetupGet(d => d.Name).Returns("shop");
+      string[] seen = null;
+      Exception refused = null;
+      EventHandler look = null;
+      look = (sender, e) =>
+      {
+        var form = System.Windows.Forms.Application.OpenForms.OfType<Devart.Shell.Wizards.WizardForm>().FirstOrDefault();
+        if (form == null)
+          return;
+        System.Windows.Forms.Application.Idle -= look;
+        var wizard = (Devart.Shell.Wizards.Wizard)Field(form, "wizard");
+        object model = wizard.GetType().GetProperty("ViewModel").GetValue(wizard);
+        var repositories = (Devart.SytaTor.VersionControl.ViewModels.RepositoryManagerViewModel)model.GetType().GetProperty("RepositoryManagerViewModel").GetValue(model);
+        seen = new[] { wizard.CurrentPage.GetType().Name, (string)model.GetType().GetProperty("Database").GetValue(model), string.Join(",", repositories.RepositoryViewModels.Select(r => r.Name)) };
+        refused = Record.Exception(() => wizard.NextPage());
+        form.Close();
+      };
+      System.Windows.Forms.Application.Idle += look;
+      object module = Activator.CreateInstance(studio.GetType("Devart.SytaTor.SourceControl.SourceControlModule", true), true);
+      Invoke(module, "LinkDatabase_Invoke", null, default(CommandStatus), database.Object);
+      Assert.Equal(new[] { "LinkPage", "shop", "shop scripts" }, seen);
+      Assert.Equal("ErrorNoRepositorySelected", Assert.IsType<MessageException>(refused).Message);
+    }
+
     // The revision history dialog (053, registered by 052 in the studio's module container) lists the linked repository's
     // revisions; two selected revisions show their changed script, older on the left, newer on the right, in the
     // text compare's view (042's service, as TextComparerModule gives it).

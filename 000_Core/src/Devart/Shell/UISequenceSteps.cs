@@ -47,6 +47,11 @@ namespace Devart.Shell
     End = Final,
     Results = Final,
 
+    /// <summary>The names 020's link wizard gives its link (the last page filled in), progress and finish pages.</summary>
+    LinkPage = LastUserPageForImmediateExeution,
+    ProgressPage = Progress,
+    FinishPage = Final,
+
     /// <summary>The last page before the wizard generates its script and runs it: the run starts from it.</summary>
     AboveGenerate = 2048 | Execute,
 

@@ -29,6 +29,10 @@ namespace Devart.Shell
     Abort = ExecutionCanceled,
 
     /// <summary>The run failed (a second name of ExecutionFailed).</summary>
-    Failure = ExecutionFailed
+    Failure = ExecutionFailed,
+
+    /// <summary>The names 020's link wizard gives a failed and a canceled run.</summary>
+    ExceptionOccurred = ExecutionFailed,
+    AbortedByUser = ExecutionCanceled
   }
 }

@@ -5,6 +5,11 @@ namespace Devart.SytaTor
   /// </summary>
   public static partial class VersionControlSR
   {
+    public static string SelectDatabaseToLink
+    {
+      get { return "SelectDatabaseToLink"; }
+    }
+
     public static string CannotConnectTo
     {
       get { return "CannotConnectTo"; }

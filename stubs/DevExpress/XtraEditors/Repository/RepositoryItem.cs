@@ -398,6 +398,9 @@ namespace DevExpress.XtraEditors.Repository
 
     public bool ValidateOnEnterKey { get; set; }
 
+    /// <summary>Whether a tooltip shows the editor's text when it is cut off (the stand-in draws no tooltip).</summary>
+    public DefaultBoolean ShowToolTipForTrimmedText { get; set; }
+
     public bool HideSelection { get; set; } = true;
 
     public bool UseSystemPasswordChar { get; set; }

@@ -18,6 +18,12 @@ namespace Devart.Shell.Common
       return control.DataBindings.Add(Path(controlProperty.Body), model, Path(modelProperty.Body), true, DataSourceUpdateMode.OnPropertyChanged);
     }
 
+    /// <summary>Binds the control's property to the data member of the data source, formatted, updated as given.</summary>
+    public static Binding Bind(this Control control, string propertyName, object dataSource, string dataMember, DataSourceUpdateMode updateMode)
+    {
+      return control.DataBindings.Add(propertyName, dataSource, dataMember, true, updateMode);
+    }
+
     /// <summary>The name of the property (or field) that the lambda reads.</summary>
     public static string Name<T>(Expression<Func<T>> property)
     {

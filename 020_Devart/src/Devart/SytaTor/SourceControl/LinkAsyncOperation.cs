@@ -34,7 +34,7 @@ namespace Devart.SytaTor.SourceControl
             {
                 // Failure to get a client is rethrown as a LinkException; nothing needs releasing
                 // yet.
-                client = clientManager.GetClient(repositoryInfo, false);
+                client = clientManager.GetClient(repositoryInfo);
             }
             catch (VersionControlException e)
             {

@@ -123,7 +123,7 @@ namespace Devart.SytaTor.SourceControl
             switch (propertyName)
             {
                 case "ProgressType":
-                    return ProgressType.Marquee;
+                    return ProgressType.Simple;
                 case "RepeatTextVisible":
                     return true;
                 case "RepeatText":
@@ -212,9 +212,9 @@ namespace Devart.SytaTor.SourceControl
 
         protected override void RegisterPages()
         {
-            this.RegisterPage(typeof(LinkPage), "LinkPageId", SourceControlSR.LinkWizard_LinkPage_Caption, SourceControlSR.LinkWizard_LinkPage_Description, VersionControlHelpKeywords.LinkWizardLinkPage);
-            this.RegisterPage(typeof(ProgressPage), "PageProgress", SourceControlSR.LinkWizard_ProgressPage_Caption, Devart.SytaTor.SR.ProgressPage_Description, VersionControlHelpKeywords.LinkWizardProgressPage);
-            this.RegisterPage(typeof(FinishPage), "PageFinish", SourceControlSR.LinkWizard_FinishPage_Caption, SourceControlSR.LinkWizard_FinishPage_Description, VersionControlHelpKeywords.LinkWizardFinishPage);
+            this.RegisterPage(typeof(LinkPage), "LinkPageId", SourceControlSR.LinkWizard_LinkPage_Caption, SourceControlSR.LinkWizard_LinkPage_Description, VersionControlHelp.VersionControlHelpKeywords.LinkWizardLinkPageName);
+            this.RegisterPage(typeof(ProgressPage), "PageProgress", SourceControlSR.LinkWizard_ProgressPage_Caption, Devart.SytaTor.SR.ProgressPage_Description, VersionControlHelp.VersionControlHelpKeywords.LinkWizardProgressPageName);
+            this.RegisterPage(typeof(FinishPage), "PageFinish", SourceControlSR.LinkWizard_FinishPage_Caption, SourceControlSR.LinkWizard_FinishPage_Description, VersionControlHelp.VersionControlHelpKeywords.LinkWizardFinishPageName);
         }
 
         protected override bool CanShowPage(bool forward, string currentPageId, string candidateId)

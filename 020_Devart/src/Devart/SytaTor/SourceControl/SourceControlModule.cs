@@ -129,7 +129,6 @@ namespace Devart.SytaTor.SourceControl
             return null;
         }
 
-#if LINK_WIZARD
         private void LinkDatabase_Invoke(ICommand command, ref CommandStatus status, object instance)
         {
             IDatabase database = instance as IDatabase;
@@ -150,6 +149,7 @@ namespace Devart.SytaTor.SourceControl
             wizard.Execute();
         }
 
+#if UNLINK_DIALOG
         private void UnlinkDatabase_Invoke(ICommand command, ref CommandStatus status, object instance)
         {
             // The cast throws if instance is not an IDatabase, and Guard throws if the database
@@ -338,9 +338,9 @@ namespace Devart.SytaTor.SourceControl
 
         private void RegisterCommandHandlers()
         {
-#if LINK_WIZARD
             base.RegisterCommandHandlers("LinkDatabase", "SourceControl", new CommandHandler(this.LinkDatabase_Invoke), null);
             base.RegisterCommandHandlers("LinkDatabaseMenu", "SourceControl", new CommandHandler(this.LinkDatabase_Invoke), null);
+#if UNLINK_DIALOG
             base.RegisterCommandHandlers("UnlinkDatabase", "SourceControl", new CommandHandler(this.UnlinkDatabase_Invoke), null);
 #endif
             base.RegisterCommandHandlers("ChangesHistory", "SourceControl", new CommandHandler(this.ChangesHistory_Invoke), new CommandHandler(this.ChangesHistory_Update));

@@ -63,6 +63,24 @@ namespace Devart.SytaTor.VersionControl
         }
 
         /// <summary>
+        /// Checks that the repository answers (a client of its system connects to it). When it does
+        /// not, the error is shown over the owner and OperationCanceledException keeps the wizard
+        /// on its page.
+        /// </summary>
+        public static void ValidateRepositoryInfo(IRepositoryInfo repositoryInfo, IWin32Window owner)
+        {
+            try
+            {
+                VersionControlUtils.TestConnection(repositoryInfo, System.Threading.CancellationToken.None);
+            }
+            catch (VersionControlException e)
+            {
+                ServiceManager.Messages.ShowError(owner, e);
+                throw new OperationCanceledException(e.Message, e);
+            }
+        }
+
+        /// <summary>
         /// Returns the shared image list index of the icon for a version control type, all tinted
         /// with the same skin color; an unlisted type throws ArgumentException.
         /// </summary>

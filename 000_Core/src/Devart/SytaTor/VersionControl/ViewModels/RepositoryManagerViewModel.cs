@@ -14,7 +14,7 @@ namespace Devart.SytaTor.VersionControl.ViewModels
   /// dialog, the repository selector and the link wizard). New and Edit run the studio's "NewRepository" and
   /// "EditRepository" commands.
   /// </summary>
-  public class RepositoryManagerViewModel : ViewModelBase
+  public class RepositoryManagerViewModel : ViewModelBase, IDisposable
   {
     private readonly IVersionControlService service;
     private RepositoryViewModel repositoryViewModel;
@@ -125,6 +125,12 @@ namespace Devart.SytaTor.VersionControl.ViewModels
       FillViewModels();
       repositoryViewModel = FindViewModel(selected);
       OnPropertyChanged("RepositoryViewModels", "RepositoryViewModel", "RepositoryInfoString", "CanEditRepository");
+    }
+
+    /// <summary>Stops following the service's repository list.</summary>
+    public void Dispose()
+    {
+      service.RepositoriesChanged -= Service_RepositoriesChanged;
     }
 
     private void Service_RepositoriesChanged(object sender, NotifyCollectionChangedEventArgs e)
