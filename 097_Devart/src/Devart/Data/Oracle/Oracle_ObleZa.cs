@@ -141,6 +141,7 @@ namespace Devart.Data.Oracle
         }
     }
 
+#if ORACLE_SCRIPT // the script's statement and parameter descriptions on Devart.Common's obfuscated cl, ck and x, which no file holds; only the left-out OracleScript uses them
     /// <summary>
     /// This is a typed view over the untyped list held by the base class. Every member forwards to
     /// base.List, so the base's ordering and duplicate rules apply unchanged.
@@ -331,6 +332,7 @@ namespace Devart.Data.Oracle
         public ih DataType =>
             this.dataType;
     }
+#endif
 
     /// <summary>
     /// One network address from a connect descriptor. Port is kept as text exactly as it was read,

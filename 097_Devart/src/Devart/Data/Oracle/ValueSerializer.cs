@@ -10,8 +10,8 @@ namespace Devart.Data.Oracle
     {
         protected CachedStatement descriptor;
         protected OracleConnection context;
-        protected hx writer;
-        protected hw reader;
+        protected ByteWriter writer;
+        protected ByteReader reader;
         public const byte NullMarker = 255;
         public const byte LongLengthMarker = 254;
         public const byte NullObjectMarker = 253;
@@ -39,12 +39,12 @@ namespace Devart.Data.Oracle
 
         public byte[] Serialize(object value)
         {
-            var target = new hx();
+            var target = new ByteWriter();
             this.SerializeTo(value, target);
             return target.b();
         }
 
-        public void SerializeTo(object value, hx target)
+        public void SerializeTo(object value, ByteWriter target)
         {
             writer = target;
             this.WriteValue(value);
@@ -56,11 +56,11 @@ namespace Devart.Data.Oracle
             {
                 return null;
             }
-            var source = new hw(image);
+            var source = new ByteReader(image);
             return this.DeserializeFrom(source);
         }
 
-        public object DeserializeFrom(hw source)
+        public object DeserializeFrom(ByteReader source)
         {
             reader = source;
             // The top bit of the first byte marks a populated image; otherwise ReadEmpty decides
