@@ -14,7 +14,7 @@ namespace Devart.Data.Oracle
 {
   [DesignerSerializer("Devart.Data.Oracle.Design.OracleDataTableSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [Designer("Devart.Data.Oracle.Design.OracleDataTableDesigner, Devart.Data.Oracle.Design")]
-  [Devart.Common.Description("DbDataTable_Description")]
+  [ResourceDescription("DbDataTable_Description")]
   [DesignTimeVisible(true)]
   [ToolboxItem(true)]
 

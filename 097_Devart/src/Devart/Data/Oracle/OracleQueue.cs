@@ -13,7 +13,7 @@ namespace Devart.Data.Oracle
   [ToolboxItem(true)]
   [DesignerSerializer("Devart.Data.Oracle.Design.OracleQueueAdminSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [DesignTimeVisible(true)]
-  [Devart.Common.LocalizedDescription("QueueAdmin_Description")]
+  [ResourceDescription("QueueAdmin_Description")]
   [Designer("Devart.Data.Oracle.Design.OracleQueueAdminDesigner, Devart.Data.Oracle.Design")]
   internal class OracleQueue : Component, ISupportInitialize
   {

@@ -5,7 +5,7 @@ namespace Devart.Data.Oracle
 {
   internal class TypeDescriptor
   {
-    public ObjectName Source;
+    public ObjectName2 Source;
     public int Position;
     public List<NameGroup> Groups;
     public Dictionary<string, List<NameGroup>> GroupsByName;
@@ -18,7 +18,7 @@ namespace Devart.Data.Oracle
     /// character becomes dbLink, and the Name of source is rewritten to the text between the first
     /// quote and the one before @. Without @ or with a null name, dbLink is empty.
     /// </summary>
-    public TypeDescriptor(ObjectName source)
+    public TypeDescriptor(ObjectName2 source)
     {
       this.Source = source;
       string text = source.Name;
