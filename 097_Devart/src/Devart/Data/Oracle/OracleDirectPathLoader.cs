@@ -41,7 +41,7 @@ namespace Devart.Data.Oracle
 
     public override void PrepareLoad()
     {
-      BeginSession();
+      DisableConstraints();
 
       StartLoading();
       string objectName = null;
@@ -78,7 +78,7 @@ namespace Devart.Data.Oracle
 
       byte[] partitionBytes;
       // A non-empty table name from the loader is also sent as the sub-name of the target, and the
-      // same test decides whether BeginSession and EndSession run.
+      // same test decides whether DisableConstraints and EnableConstraints run.
       if (!string.IsNullOrEmpty(GetLoader().GetTableName()))
       {
         partitionBytes = encoding.GetBytes(GetLoader().GetTableName());
@@ -469,7 +469,7 @@ namespace Devart.Data.Oracle
             return;
         }
 
-        EndSession();
+        EnableConstraints();
         StopLoading();
 
         throw;
@@ -613,7 +613,7 @@ namespace Devart.Data.Oracle
         bufferHandle.Free();
 
         prepared = false;
-        EndSession();
+        EnableConstraints();
         StopLoading();
         if (nativeBuffer != null)
         {
@@ -642,16 +642,16 @@ namespace Devart.Data.Oracle
       }
     }
 
-    protected override void BeginSession()
+    protected override void DisableConstraints()
     {
       if (!string.IsNullOrEmpty(GetLoader().GetTableName()))
-        base.BeginSession();
+        base.DisableConstraints();
     }
 
-    protected override void EndSession()
+    protected override void EnableConstraints()
     {
       if (!string.IsNullOrEmpty(GetLoader().GetTableName()))
-        base.EndSession();
+        base.EnableConstraints();
     }
 
     protected override bool IsSupportedColumn(ColumnDefinition column)
