@@ -159,7 +159,7 @@ namespace Devart.Data.Oracle
     /// SchemaOnly mode and closes that reader afterwards. It returns null when there is no select
     /// command or connection.
     /// </summary>
-    protected override DataTable ReadSchemaTable()
+    protected virtual DataTable ReadSchemaTable()
     {
       if (SchemaTable == null)
       {
@@ -586,7 +586,7 @@ namespace Devart.Data.Oracle
     /// Before an added or modified row is written, it swaps DBNull in object, array and nested
     /// table columns for empty typed values. A column without a known type stays DBNull.
     /// </summary>
-    protected override void InitializeNullObjects(DataRow row)
+    protected virtual void InitializeNullObjects(DataRow row)
     {
       if (flatMode)
         return;
@@ -626,7 +626,7 @@ namespace Devart.Data.Oracle
     /// Clears expanded object values again after an update, so the dotted field columns remain the
     /// only copy of the data in the row.
     /// </summary>
-    protected override void ResetObjectValues(DataRow row)
+    protected virtual void ResetObjectValues(DataRow row)
     {
       if (!flatMode && this.expandObjects)
       {
@@ -1128,7 +1128,8 @@ namespace Devart.Data.Oracle
     {
     }
 
-    protected override bool IsNestedTable()
+    // A nested table has no element limit (a VARRAY's is its type's), so a new item is always allowed.
+    protected override bool CanAddNew()
     {
       return true;
     }
@@ -1182,7 +1183,7 @@ namespace Devart.Data.Oracle
   [Serializable]
   [ToolboxItemFilter("Devart.Data.Oracle.OracleDataSet", ToolboxItemFilterType.Allow)]
   [ToolboxItem(typeof(OracleDataSetInfo))]
-  internal class OracleDataSetInfo : AdoNetDataSetProvider
+  internal class OracleDataSetInfo : DbDataSetToolboxItem
   {
     public OracleDataSetInfo() : base(typeof(OracleDataSet)){}
 
@@ -1197,22 +1198,22 @@ namespace Devart.Data.Oracle
       Bitmap = bitmap;
     }
 
-    protected override string ProviderName
+    protected override string BaseToolboxItemName
     {
       get { return "Oracle"; }
     }
 
-    protected override string Description
+    protected override string BaseToolboxItemWebName
     {
       get { return "obleZa for Oracle"; }
     }
 
-    protected override string RegistryKey
+    protected override string BaseToolboxItemBaseKey
     {
       get { return "Software\\Devart\\obleZa\\Oracle"; }
     }
 
-    protected override DataSet CreateDataSet()
+    protected override DataSet GetInstance()
     {
       return new OracleDataSet();
     }
@@ -1225,7 +1226,7 @@ namespace Devart.Data.Oracle
   [DesignerSerializer("Devart.Data.Oracle.Design.OracleDataSetSerializer, Devart.Data.Oracle.Design",
               "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
 
-  internal class OracleDataSet : AdoNetDataSet
+  internal class OracleDataSet : DbDataSet
   {
     bool serializeConnection;
 

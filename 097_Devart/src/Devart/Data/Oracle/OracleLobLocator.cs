@@ -1191,7 +1191,7 @@ namespace Devart.Data.Oracle
         /// the charset, 14 the form, and content starts at 15. For example, 20 content bytes give a
         /// 35-byte image.
         /// </summary>
-        public static byte[] BuildLocator(a2 reader, int maxLength, short type)
+        public static byte[] BuildLocator(PacketReader reader, int maxLength, short type)
         {
             uint dataLength = reader.e();
             uint chunkSize = reader.e();
