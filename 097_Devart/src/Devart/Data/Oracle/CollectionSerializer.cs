@@ -13,13 +13,13 @@ namespace Devart.Data.Oracle
         protected override void WriteValue(object value)
         {
             var array = this.ToArray(value);
-            var start = (int) writer.a();
+            var start = (int) writer.GetPosition();
             this.WriteCount(array.Count);
             for (var i = 0; i < array.Count; i++)
             {
                 if (array[i] == null || array[i] == (object) System.DBNull.Value)
                 {
-                    writer.a((byte) 255);
+                    writer.WriteByte((byte) 255);
                 }
                 else
                 {
@@ -28,7 +28,7 @@ namespace Devart.Data.Oracle
             }
             // The total size is patched into the header two bytes after the start once all
             // elements are written.
-            WriteLengthFixup(start + 2, (int) writer.a() - start);
+            WriteLengthFixup(start + 2, (int) writer.GetPosition() - start);
         }
 
         protected override object ReadValue()
@@ -55,7 +55,7 @@ namespace Devart.Data.Oracle
         /// </summary>
         private bool ReadCollectionHeader()
         {
-            var flags = reader.a();
+            var flags = reader.ReadByte();
             bool hasElements;
             if ((flags & 8) != 0)
             {
@@ -69,18 +69,18 @@ namespace Devart.Data.Oracle
             {
                 throw new OracleException(17001, "Image is not a collection image");
             }
-            reader.a();
+            reader.ReadByte();
             ReadLength();
             var size = ReadLength();
-            reader.a();
+            reader.ReadByte();
             // Skips the rest of the header; size counts the byte already read.
-            reader.a(size - 1);
+            reader.ReadBytes(size - 1);
             return hasElements;
         }
 
         private void ReadElements(OracleArray array)
         {
-            reader.a();
+            reader.ReadByte();
             int count = this.ReadLength();
             var attribute = array.a().dde;
             for (var i = 0; i < count; i++)
@@ -106,12 +106,12 @@ namespace Devart.Data.Oracle
 
         private void WriteCollectionHeader(int marker, int count)
         {
-            writer.a((byte) 136);
-            writer.a((byte) 1);
+            writer.WriteByte((byte) 136);
+            writer.WriteByte((byte) 1);
             this.WriteLength(marker);
-            writer.a((byte) 1);
-            writer.a((byte) 1);
-            writer.a((byte) 0);
+            writer.WriteByte((byte) 1);
+            writer.WriteByte((byte) 1);
+            writer.WriteByte((byte) 0);
             this.WriteLength(count);
         }
     }

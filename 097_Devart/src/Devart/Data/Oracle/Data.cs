@@ -754,7 +754,7 @@ namespace Devart.Data.Oracle
 
       this.WriteLength2(data.Length);
 
-      writer.Write(data);
+      writer.WriteBytes(data);
     }
 
     protected override object ReadValue()
@@ -779,8 +779,8 @@ namespace Devart.Data.Oracle
     /// </summary>
     protected void WriteLength2(int length)
     {
-      writer.Write((byte)133);
-      writer.Write((byte)1);
+      writer.WriteByte((byte)133);
+      writer.WriteByte((byte)1);
       length += 2;
 
       if (length + 1 <= 245)

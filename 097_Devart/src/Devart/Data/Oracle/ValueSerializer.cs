@@ -41,7 +41,7 @@ namespace Devart.Data.Oracle
         {
             var target = new ByteWriter();
             this.SerializeTo(value, target);
-            return target.b();
+            return target.ToByteArray();
         }
 
         public void SerializeTo(object value, ByteWriter target)
@@ -65,7 +65,7 @@ namespace Devart.Data.Oracle
             reader = source;
             // The top bit of the first byte marks a populated image; otherwise ReadEmpty decides
             // the result.
-            if ((source.b() & 128) != 0)
+            if ((source.PeekByte() & 128) != 0)
             {
                 return this.ReadValue();
             }
@@ -74,13 +74,13 @@ namespace Devart.Data.Oracle
 
         protected virtual void WriteValue(object value)
         {
-            var start = (int) writer.a();
+            var start = (int) writer.GetPosition();
             this.WriteBool(this.HasTypeHeader());
             this.WriteTypeHeader();
             this.WriteObject(this.ToObjectValue(value), 0);
             // The header is written with a placeholder length and patched once the body size is
             // known.
-            WriteLengthFixup(start + 2, (int) writer.a() - start);
+            WriteLengthFixup(start + 2, (int) writer.GetPosition() - start);
         }
 
         private void WriteTypeHeader()
@@ -106,8 +106,8 @@ namespace Devart.Data.Oracle
                     }
                 }
                 this.WriteLength(size);
-                writer.a(flags);
-                writer.a(descriptor.f());
+                writer.WriteByte(flags);
+                writer.WriteBytes(descriptor.f());
                 if (descriptor.g() > 1)
                 {
                     this.WriteLength(descriptor.g());
@@ -136,12 +136,12 @@ namespace Devart.Data.Oracle
                 {
                     if (depth > 0)
                     {
-                        writer.a((byte) 252);
-                        writer.a((byte) depth);
+                        writer.WriteByte((byte) 252);
+                        writer.WriteByte((byte) depth);
                     }
                     else
                     {
-                        writer.a((byte) 253);
+                        writer.WriteByte((byte) 253);
                     }
                 }
                 else
@@ -157,11 +157,11 @@ namespace Devart.Data.Oracle
                 {
                     if (attribute.b() == OracleDbType.Object && !attribute.m)
                     {
-                        writer.a((byte) 253);
+                        writer.WriteByte((byte) 253);
                     }
                     else
                     {
-                        writer.a((byte) 255);
+                        writer.WriteByte((byte) 255);
                     }
                 }
                 else if (attribute.b() == OracleDbType.Object && !attribute.m)
@@ -220,16 +220,16 @@ namespace Devart.Data.Oracle
             {
                 var nested = ((CachedStatement) ((ConnectionContext2) descriptor.d()).a(attribute.e())).a(context);
                 this.WriteLength(246);
-                var start = (int) writer.a();
+                var start = (int) writer.GetPosition();
                 nested.SerializeTo(value, writer);
                 // The fixup offset is start - 5, which points at the 254 marker WriteLength(246)
                 // wrote, so the patch rewrites the marker and its four-byte size.
-                WriteLengthFixup(start - 5, (int) writer.a() - start);
+                WriteLengthFixup(start - 5, (int) writer.GetPosition() - start);
                 return;
             }
             var bytes = OracleBinaryConverter.SerializeValue(value, attribute.ddx, attribute.i.f() == 2, descriptor.d());
             this.WriteLength(bytes.Length);
-            writer.a(bytes);
+            writer.WriteBytes(bytes);
         }
 
         protected virtual object ReadEmpty()
@@ -239,8 +239,8 @@ namespace Devart.Data.Oracle
 
         protected virtual object ReadValue()
         {
-            var flags = reader.a();
-            reader.a();
+            var flags = reader.ReadByte();
+            reader.ReadByte();
             ReadLength();
             CachedStatement statement;
             if ((flags & 4) == 0)
@@ -263,15 +263,15 @@ namespace Devart.Data.Oracle
         protected CachedStatement ReadDescriptor()
         {
             var size = ReadLength();
-            var start = reader.e();
+            var start = reader.GetPosition();
             // Only a descriptor with bit 4 set and bit 8 clear carries a 16-byte type id;
             // otherwise the descriptor is skipped and the current one used.
-            if ((reader.a() & 12) == 4)
+            if ((reader.ReadByte() & 12) == 4)
             {
-                var id = reader.a(16);
+                var id = reader.ReadBytes(16);
                 return descriptor.d().a(id);
             }
-            reader.a(start + size);
+            reader.SetPosition(start + size);
             return descriptor;
         }
 
@@ -330,7 +330,7 @@ namespace Devart.Data.Oracle
 
         protected LoaderStringValue ReadStructure(OracleTypeInfo typeInfo)
         {
-            byte marker = reader.a();
+            byte marker = reader.ReadByte();
             if (marker == 253)
             {
                 return null;
@@ -338,7 +338,7 @@ namespace Devart.Data.Oracle
             byte depth = 0;
             if (marker == 252)
             {
-                depth = reader.a();
+                depth = reader.ReadByte();
             }
             return this.ReadNestedStructure(typeInfo, marker, depth);
         }
@@ -369,7 +369,7 @@ namespace Devart.Data.Oracle
             }
             else
             {
-                reader.a(reader.e() - 1);
+                reader.SetPosition(reader.GetPosition() - 1);
                 value = this.ReadTyped(attribute);
             }
             result.SetAt(attribute, value);
@@ -405,11 +405,11 @@ namespace Devart.Data.Oracle
         /// </summary>
         protected void WriteLengthFixup(int offset, int size)
         {
-            var current = writer.a();
-            writer.a((long) offset);
-            writer.a((byte) 254);
-            writer.a(size);
-            writer.a(current);
+            var current = writer.GetPosition();
+            writer.SetPosition((long) offset);
+            writer.WriteByte((byte) 254);
+            writer.WriteInt32(size);
+            writer.SetPosition(current);
         }
 
         protected void WriteBool(bool value)
@@ -421,13 +421,13 @@ namespace Devart.Data.Oracle
         {
             if (value)
             {
-                writer.a((byte) 128);
+                writer.WriteByte((byte) 128);
             }
             else
             {
-                writer.a((byte) 132);
+                writer.WriteByte((byte) 132);
             }
-            writer.a((byte) 1);
+            writer.WriteByte((byte) 1);
             this.WriteLength(number);
         }
 
@@ -438,16 +438,16 @@ namespace Devart.Data.Oracle
         {
             if (size <= 245)
             {
-                writer.a((byte) size);
+                writer.WriteByte((byte) size);
                 return;
             }
-            writer.a((byte) 254);
-            writer.a(size);
+            writer.WriteByte((byte) 254);
+            writer.WriteInt32(size);
         }
 
         protected int ReadLength()
         {
-            int size = reader.a();
+            int size = reader.ReadByte();
             if (size > 245)
             {
                 if (size == 255)
@@ -455,23 +455,23 @@ namespace Devart.Data.Oracle
                     return -1;
                 }
                 // Any lead byte from 246 to 254 is followed by an integer length, not only 254.
-                return reader.d();
+                return reader.ReadInt32();
             }
             return size;
         }
 
         protected byte[] ReadBytes()
         {
-            int size = reader.a();
+            int size = reader.ReadByte();
             if (size == 255)
             {
                 return null;
             }
             if (size > 245)
             {
-                size = reader.d();
+                size = reader.ReadInt32();
             }
-            return reader.a(size);
+            return reader.ReadBytes(size);
         }
     }
 }
