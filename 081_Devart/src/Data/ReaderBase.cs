@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.Common;
 using System.Collections.Generic;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1285591;
+using Devart.Common.Devart.Data.SqlShim1294312;
 using System.Linq;
 
 namespace Devart.Data

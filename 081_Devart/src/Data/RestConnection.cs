@@ -32,14 +32,14 @@ namespace Devart.Data
     private string sessionId = null;
     private ConnectionInfo settings = null;
     private SqlExecutor executor = null;
-    private SchemaSource schemaSource = null;
+    private IColumnCollection schemaSource = null;
 
     
 
     #endregion
 
     #region Protected Fields
-    protected static SchemaSource providerFactory = new DefaultProviderFactory();
+    protected static IColumnCollection providerFactory = new DefaultProviderFactory();
     #endregion
 
     
@@ -47,7 +47,7 @@ namespace Devart.Data
     #region Abstracts Method Declarations
     protected abstract void ResetSession();
     protected abstract void Disconnect();
-    protected abstract SchemaSource CreateProvider(CommandContext context);
+    protected abstract IColumnCollection CreateProvider(CommandContext context);
     protected abstract int GetMaxRetries(ConnectionInfo info);
     protected abstract bool IsSessionExpired(Exception exception);
     protected abstract System.Data.Common.DbException WrapException(Exception exception);
@@ -85,12 +85,12 @@ namespace Devart.Data
       return this.settings;
     }
 
-    public SchemaSource ConnectionInfo
+    public IColumnCollection ConnectionInfo
     {
       get { return this.schemaSource; }
     }
 
-    public SchemaSource Provider
+    public IColumnCollection Provider
     {
       get { return RestConnection.providerFactory; }
     }

@@ -14,11 +14,11 @@ namespace Devart.Data
 
         private class ParameterRewriter : SqlRewriter
         {
-            private ConnectionContext parameters;
+            private IParameterCollection parameters;
             private bool utcDatetime;
             private int pos;
 
-            internal ParameterRewriter(ConnectionContext parameters, bool utcDatetime)
+            internal ParameterRewriter(IParameterCollection parameters, bool utcDatetime)
             {
                 this.parameters = parameters;
                 this.utcDatetime = utcDatetime;
@@ -33,7 +33,7 @@ namespace Devart.Data
                     expr2.Name = "?" + (pos + 1).ToString();
                     if (this.parameters != null && this.parameters.Count > pos)
                     {
-                        expr2.DataType = this.parameters.GetAt(pos).GetDataType();
+                        expr2.DataType = this.parameters[pos].SqlDataType;
                     }
                     else
                     { throw new System.InvalidOperationException(string.Format("A parameter with name '{0}' is missing in parameter collection.", expr2.Name)); }
@@ -41,7 +41,7 @@ namespace Devart.Data
                 else
                 {
                     if (this.parameters != null && this.parameters.Count > 0 && this.parameters.Contains(expr2.Name))
-                    { expr2.DataType = this.parameters.GetByName(expr2.Name).GetDataType(); }
+                    { expr2.DataType = this.parameters[expr2.Name].SqlDataType; }
                     else
                     { throw new System.InvalidOperationException(string.Format("A parameter with name '{0}' is missing in parameter collection.", expr2.Name)); }
                 }
@@ -167,7 +167,7 @@ namespace Devart.Data
 
         private static readonly object _syncRoot = new object();
 
-        internal static SqlNode Rewrite(SqlNode node, ConnectionContext parameters, bool utcDatetime)
+        internal static SqlNode Rewrite(SqlNode node, IParameterCollection parameters, bool utcDatetime)
         {
             using (ParameterRewriter rewriter = new ParameterRewriter(parameters, utcDatetime))
             {
@@ -235,7 +235,7 @@ namespace Devart.Data
         /// <summary>
         /// Returns null when the statement references no table.
         /// </summary>
-        internal static SchemaObject[] ResolveTables(SchemaSource source, SqlNode statement)
+        internal static SchemaObject[] ResolveTables(IColumnCollection source, SqlNode statement)
         {
             var names = CollectTableNames(statement);
             return names == null ? null : names.Select(n => source.GetTableFromSchema(n)).ToArray();

@@ -149,7 +149,7 @@ namespace Devart.Data
 			this.SetKindFlag(TableKind.OptionH, A_0);
 		}
 
-		public SchemaSource Connection()
+		public IColumnCollection Connection()
 		{
 			return this.lookup;
 		}
@@ -312,7 +312,7 @@ namespace Devart.Data
 				{
 					return;
 				}
-				using (LockExtensions.AcquireWriteLock(this.lookup.GetLock()))
+				using (ReaderWriterLockExtensions.WriteLock(this.lookup.GetLock()))
 				{
 					if (!this.isLoaded)
 					{

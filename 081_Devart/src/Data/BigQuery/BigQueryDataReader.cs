@@ -12,7 +12,7 @@ namespace Devart.Data.BigQuery
         protected CommandExecutor owner;
         protected TableInfo rowSource;
         protected BigQueryRequest request;
-        protected ConnectionContext parameters;
+        protected IParameterCollection parameters;
         protected string projectName = string.Empty;
         protected string datasetName = string.Empty;
 
@@ -24,7 +24,7 @@ namespace Devart.Data.BigQuery
         {
             this.owner = owner;
             this.request = request;
-            parameters = new ParameterCollection2();
+            parameters = new ParameterCollection();
             Execute();
         }
 

@@ -6,7 +6,7 @@ using Devart.Common;
 using Devart.Data;
 using vw = Devart.Data.BigQuery;
 
-using Devart.Common.Devart.Data.SqlShim1285591;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data.BigQuery
 {

@@ -2,7 +2,7 @@ using System.ComponentModel;
 
 using Devart.Data;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1285591;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 using vw = Devart.Data.BigQuery;
 

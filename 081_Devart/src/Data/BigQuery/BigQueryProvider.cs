@@ -1,11 +1,11 @@
 namespace Devart.Data.BigQuery
 {
 	using Devart.Common;
-	using Devart.Common.Devart.Data.SqlShim1285591;
+	using ShimConnectionOptions = Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions;
 	using Devart.Data;
 	using System.Data.Common;
 
-	internal class BigQueryProvider : ProviderServicesBase
+	internal class BigQueryProvider : ProviderFactoryBase
 	{
 		/// <summary>
 		/// Single shared instance; the private constructor stops any others being made.
@@ -16,12 +16,12 @@ namespace Devart.Data.BigQuery
 		{
 		}
 
-		public override DbProviderFactory GetProviderFactory()
+		public override DbProviderFactory GetDbProviderFactory()
 		{
 			return BigQueryProviderFactory.Instance;
 		}
 
-		internal override SyntaxProvider GetSyntaxProvider()
+		internal override Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger GetServiceProvider()
 		{
 			return BigQuerySyntax.GetInstance();
 		}
@@ -29,12 +29,12 @@ namespace Devart.Data.BigQuery
 		/// <summary>
 		/// Settings come from the string alone; the second options argument is not used.
 		/// </summary>
-		protected override ConnectionOptionsBase CreateConnectionOptions(string A_0, ConnectionOptionsBase A_1)
+		protected override ShimConnectionOptions CreateConnectionCore(string A_0, ShimConnectionOptions A_1)
 		{
 			return new ConnectionSettings(A_0);
 		}
 
-		internal override BigQueryCommandBuilder CreateCommandBuilder(ConnectionInfo A_0)
+		internal override IDataCommand CreateRowAdapter(ConnectionOptions A_0)
 		{
 			// Throws InvalidCastException unless the options were made by CreateConnectionOptions
 			// above.
@@ -45,7 +45,7 @@ namespace Devart.Data.BigQuery
 		/// Replaces the base ProviderSchemaReader with the BigQuery schema provider under the same
 		/// provider name.
 		/// </summary>
-		protected override SchemaProviderBase CreateSchemaProvider(ProviderHost A_0)
+		protected override ConnectionOwner CreateProviderServices(Devart.Common.Devart.Data.SqlShim1294312.PooledConnection A_0)
 		{
 			return new BigQuerySchemaProvider(this.GetProviderName());
 		}

@@ -9,14 +9,14 @@ namespace Devart.Data.BigQuery
     using System.Data.Common;
     using System.Globalization;
     using System.Linq;
-    using Devart.Common.Devart.Data.SqlShim1285591;
+    using Devart.Common.Devart.Data.SqlShim1294312;
 
     /// <summary>
     /// This class builds every schema collection as a fresh DataTable with invariant culture.
     /// Nothing is cached between calls, so each request reflects the schema source's current
     /// objects.
     /// </summary>
-    internal class BigQuerySchemaProvider : SchemaProviderBase
+    internal class BigQuerySchemaProvider : ConnectionOwner
     {
         private string productName;
 
@@ -28,13 +28,13 @@ namespace Devart.Data.BigQuery
             this.productName = productName;
         }
 
-        public override DataTable GetSchema(DbConnection connection, ProviderHost host, string collectionName, string[] restrictions)
+        public override DataTable GetSchemaTable(DbConnection connection, PooledConnection host, string collectionName, string[] restrictions)
         {
             // The host must be a ProviderConnectionAdapter, or this cast throws
             // InvalidCastException. The schema source is fetched before the collection name is
             // checked, so even requests for the static collections need a live context.
-            ConnectionContext odbcConnection = ((ProviderConnectionAdapter) host).GetContext();
-            SchemaSource sqlService = odbcConnection.GetSchemaSource();
+            IDataCommand odbcConnection = ((WrappedConnection) host).GetInnerConnection();
+            IColumnCollection sqlService = odbcConnection.Parameters;
             // A null or empty collection name returns the list of collections, the same as asking
             // for "MetaDataCollections".
             if (string.IsNullOrEmpty(collectionName))
@@ -241,7 +241,7 @@ namespace Devart.Data.BigQuery
             return table;
         }
 
-        public DataTable GetTables(string[] restrictions, SchemaSource schemaSource)
+        public DataTable GetTables(string[] restrictions, IColumnCollection schemaSource)
         {
             DataTable table = new DataTable("Tables");
             table.Locale = CultureInfo.InvariantCulture;
@@ -291,7 +291,7 @@ namespace Devart.Data.BigQuery
             return table;
         }
 
-        public DataTable GetColumns(string[] restrictions, SchemaSource schemaSource, bool testMode = false)
+        public DataTable GetColumns(string[] restrictions, IColumnCollection schemaSource, bool testMode = false)
         {
             DataTable table = new DataTable("Columns");
             table.Locale = CultureInfo.InvariantCulture;
@@ -406,7 +406,7 @@ namespace Devart.Data.BigQuery
         /// This returns only the column layout, with no rows, for any restrictions. Callers always
         /// get an empty but well-formed table.
         /// </summary>
-        private DataTable GetChildRelations(string[] restrictions, SchemaSource schemaSource)
+        private DataTable GetChildRelations(string[] restrictions, IColumnCollection schemaSource)
         {
             DataTable table = new DataTable("ChildRelations");
             table.Locale = CultureInfo.InvariantCulture;
@@ -425,7 +425,7 @@ namespace Devart.Data.BigQuery
         /// <summary>
         /// This is the same as child relations: the same columns and always no rows.
         /// </summary>
-        private DataTable GetParentRelations(string[] restrictions, SchemaSource schemaSource)
+        private DataTable GetParentRelations(string[] restrictions, IColumnCollection schemaSource)
         {
             DataTable table = new DataTable("ParentRelations");
             table.Locale = CultureInfo.InvariantCulture;
@@ -441,7 +441,7 @@ namespace Devart.Data.BigQuery
             return table;
         }
 
-        private DataTable GetEnums(string[] restrictions, SchemaSource schemaSource)
+        private DataTable GetEnums(string[] restrictions, IColumnCollection schemaSource)
         {
             DataTable table = new DataTable("Enums");
             table.Locale = CultureInfo.InvariantCulture;
@@ -488,12 +488,12 @@ namespace Devart.Data.BigQuery
             return table;
         }
 
-        public DataTable GetIndexes(string[] restrictions, SchemaSource schemaSource)
+        public DataTable GetIndexes(string[] restrictions, IColumnCollection schemaSource)
         {
             return this.GetIndexTable("Indexes", restrictions, false, schemaSource);
         }
 
-        public DataTable GetIndexColumns(string[] restrictions, SchemaSource schemaSource)
+        public DataTable GetIndexColumns(string[] restrictions, IColumnCollection schemaSource)
         {
             return this.GetIndexTable("IndexColumns", restrictions, true, schemaSource);
         }
@@ -503,7 +503,7 @@ namespace Devart.Data.BigQuery
         /// includeColumns, neither flag column is added, so the two kinds differ only by
         /// Constraint.
         /// </summary>
-        private DataTable GetIndexTable(string tableName, string[] restrictions, bool includeColumns, SchemaSource schemaSource)
+        private DataTable GetIndexTable(string tableName, string[] restrictions, bool includeColumns, IColumnCollection schemaSource)
         {
             DataTable table = this.CreateKeyTable(tableName, includeColumns);
             if (!includeColumns)
@@ -548,24 +548,24 @@ namespace Devart.Data.BigQuery
             return table;
         }
 
-        public DataTable GetPrimaryKeys(string[] restrictions, SchemaSource schemaSource)
+        public DataTable GetPrimaryKeys(string[] restrictions, IColumnCollection schemaSource)
         {
             return this.GetPrimaryKeyTable("PrimaryKeys", restrictions, false, schemaSource);
         }
 
-        public DataTable GetPrimaryKeyColumns(string[] restrictions, SchemaSource schemaSource)
+        public DataTable GetPrimaryKeyColumns(string[] restrictions, IColumnCollection schemaSource)
         {
             return this.GetPrimaryKeyTable("PrimaryKeyColumns", restrictions, true, schemaSource);
         }
 
-        private DataTable GetPrimaryKeyTable(string tableName, string[] restrictions, bool includeColumns, SchemaSource schemaSource)
+        private DataTable GetPrimaryKeyTable(string tableName, string[] restrictions, bool includeColumns, IColumnCollection schemaSource)
         {
             DataTable table = this.CreateKeyTable(tableName, includeColumns);
             this.FillPrimaryKeys(restrictions, includeColumns, table, schemaSource);
             return table;
         }
 
-        private void FillPrimaryKeys(string[] restrictions, bool includeColumns, DataTable table, SchemaSource schemaSource)
+        private void FillPrimaryKeys(string[] restrictions, bool includeColumns, DataTable table, IColumnCollection schemaSource)
         {
             // The Fill methods start and end load mode themselves. GetIndexTable calls two of them
             // in a row on the same table, and each pair stays balanced.
@@ -614,24 +614,24 @@ namespace Devart.Data.BigQuery
             table.EndLoadData();
         }
 
-        public DataTable GetUniqueKeys(string[] restrictions, SchemaSource schemaSource)
+        public DataTable GetUniqueKeys(string[] restrictions, IColumnCollection schemaSource)
         {
             return this.GetUniqueKeyTable("UniqueKeys", restrictions, false, schemaSource);
         }
 
-        public DataTable GetUniqueKeyColumns(string[] restrictions, SchemaSource schemaSource)
+        public DataTable GetUniqueKeyColumns(string[] restrictions, IColumnCollection schemaSource)
         {
             return this.GetUniqueKeyTable("UniqueKeyColumns", restrictions, true, schemaSource);
         }
 
-        private DataTable GetUniqueKeyTable(string tableName, string[] restrictions, bool includeColumns, SchemaSource schemaSource)
+        private DataTable GetUniqueKeyTable(string tableName, string[] restrictions, bool includeColumns, IColumnCollection schemaSource)
         {
             DataTable table = this.CreateKeyTable(tableName, includeColumns);
             this.FillUniqueKeys(restrictions, includeColumns, table, schemaSource);
             return table;
         }
 
-        private void FillUniqueKeys(string[] restrictions, bool includeColumns, DataTable table, SchemaSource schemaSource)
+        private void FillUniqueKeys(string[] restrictions, bool includeColumns, DataTable table, IColumnCollection schemaSource)
         {
             table.BeginLoadData();
             var source = from t in schemaSource.GetObjects().Where(j => (!j.Hidden)).OfType<BigQueryTable>() select t;

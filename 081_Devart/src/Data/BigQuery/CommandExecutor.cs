@@ -71,7 +71,7 @@ namespace Devart.Data.BigQuery
       throw new System.NotSupportedException(string.Format("Statement type '{0}' is not supported.", node.Type));
     }
 
-    public JToken ExecuteRequest(BigQueryRequest request, Devart.Data.ConnectionContext context)
+    public JToken ExecuteRequest(BigQueryRequest request, Devart.Data.IParameterCollection context)
     {
       string text = (string)request.bmm(context);
       // The body stream is disposed once the request returns.
@@ -134,7 +134,7 @@ namespace Devart.Data.BigQuery
       return false;
     }
 
-    protected override Devart.Data.SchemaSource CreateOperation(Devart.Data.CommandContext context)
+    protected override Devart.Data.IColumnCollection CreateOperation(Devart.Data.CommandContext context)
     {
       return new ColumnGroupLookup(this, context, Options);
     }

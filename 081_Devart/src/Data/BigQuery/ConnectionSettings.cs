@@ -1,14 +1,13 @@
 namespace Devart.Data.BigQuery
 {
 	using Devart.Common;
-	using Devart.Common.Devart.Data.SqlShim1285591;
 	using Devart.Data;
 	using System;
 	using System.Data;
 	using System.Data.Common;
 	using System.Resources;
 
-	internal sealed class ConnectionSettings : ConnectionInfo
+	internal sealed class ConnectionSettings : ConnectionOptions
 	{
 		/// <summary>
 		/// Maps each accepted spelling to one canonical keyword. For example "clientid" and "client
@@ -34,8 +33,8 @@ namespace Devart.Data.BigQuery
 
 		static ConnectionSettings()
 		{
-			ConnectionSettings.keywords = KeywordTable.Create(true);
-			ConnectionInfo.AddKeywords(ConnectionSettings.keywords);
+			ConnectionSettings.keywords = ConnectionHelper.a(true);
+			ConnectionOptions.RegisterKeywords(ConnectionSettings.keywords);
 			ConnectionSettings.keywords.Add("refresh token", "refresh token");
 			ConnectionSettings.keywords.Add("refreshtoken", "refresh token");
 			ConnectionSettings.keywords.Add("client id", "client id");
@@ -60,14 +59,14 @@ namespace Devart.Data.BigQuery
 		{
 			// Unset values get defaults: empty credentials, project and dataset, legacy SQL off,
 			// key column "Id", bucket "default".
-			this.refreshToken = this.GetString("refresh token", "");
-			this.clientId = this.GetString("client id", "");
-			this.clientSecret = this.GetString("client secret", "");
-			this.projectId = this.GetString("Project Id", "");
-			this.dataSetId = this.GetString("DataSet Id", "");
-			this.useLegacySql = this.GetBoolean("Use Legacy SQL", false);
-			this.primaryKeyColumn = this.GetString("Primary Key Column", "Id");
-			this.defaultBucket = this.GetString("default cloud storage bucket", "default");
+			this.refreshToken = this.eik("refresh token", "");
+			this.clientId = this.eik("client id", "");
+			this.clientSecret = this.eik("client secret", "");
+			this.projectId = this.eik("Project Id", "");
+			this.dataSetId = this.eik("DataSet Id", "");
+			this.useLegacySql = this.a("Use Legacy SQL", false);
+			this.primaryKeyColumn = this.eik("Primary Key Column", "Id");
+			this.defaultBucket = this.eik("default cloud storage bucket", "default");
 		}
 
 		/// <summary>
@@ -131,19 +130,19 @@ namespace Devart.Data.BigQuery
 			return this.defaultBucket;
 		}
 
-		public override string GetConnectionString(bool A_0)
+		public override string ToSafeString(bool A_0)
 		{
 			string result;
 			// Secrets are stripped from a copy so this instance keeps its credentials. Password,
 			// refresh token, client id and client secret are removed, while project, dataset and
 			// the other settings stay.
-			if (A_0 && !this.GetPersistSecurityInfo())
+			if (A_0 && !this.ao())
 			{
 				ConnectionSettings copy = new ConnectionSettings(this);
-				copy.RemoveValue(ConnectionKeywords.PasswordKey);
-				copy.RemoveValue("refresh token");
-				copy.RemoveValue("client id");
-				result = copy.RemoveValue("client secret");
+				copy.c(ProxyOptions.j);
+				copy.c("refresh token");
+				copy.c("client id");
+				result = copy.c("client secret");
 			}
 			else
 			{

@@ -18,15 +18,15 @@ namespace Devart.Data.BigQuery
 	/// memory from the connection's metadata, rather than sending them to the warehouse.
 	/// </summary>
 	internal class InformationSchemaBuilder<T> : SchemaQueryBuilder<T, string>
-		where T : ConnectionContext
+		where T : IDataCommand
 	{
 		#region Constructors
 
-		internal InformationSchemaBuilder(T services, SqlSelect statement) : base(services, statement, false, services.GetSchemaSource())
+		internal InformationSchemaBuilder(T services, SqlSelect statement) : base(services, statement, false, services.Parameters)
 		{
 		}
 
-		internal InformationSchemaBuilder(T services, SqlUnion statement) : base(services, statement, false, services.GetSchemaSource())
+		internal InformationSchemaBuilder(T services, SqlUnion statement) : base(services, statement, false, services.Parameters)
 		{
 		}			
 
@@ -48,7 +48,7 @@ namespace Devart.Data.BigQuery
 			var services = CurrentServices();
 			// The rewriter keeps per-statement state, the current table and the columns already
 			// filtered, so a fresh instance is made for each statement and released afterwards.
-			using (var rewriter = new FilterPushdownRewriter(services.GetSchemaSource()))
+			using (var rewriter = new FilterPushdownRewriter(services.Parameters))
 			{
 			    return (SqlSelect)sourceStatement.Accept(rewriter);
 			}
@@ -112,7 +112,7 @@ namespace Devart.Data.BigQuery
 			protected override SchemaObject ResolveTable(SqlSelect s)
 			{
 				SqlTable table = (SqlTable)s.From;
-				return this.CurrentServices().GetSchemaSource().FindTableByName(table.Name);
+				return this.CurrentServices().Parameters.GetColumn(table.Name);
 			}
 
 			/// <summary>
@@ -599,11 +599,11 @@ namespace Devart.Data.BigQuery
 		/// </summary>
 		private sealed class FilterPushdownRewriter : SqlRewriter
 		{
-			private SchemaSource schemaSource;
+			private IColumnCollection schemaSource;
 			private SchemaObject currentTable;
 			private System.Collections.Generic.List<string> columnsForFilter;
 
-			internal FilterPushdownRewriter(SchemaSource schemaSource)
+			internal FilterPushdownRewriter(IColumnCollection schemaSource)
 			{
 				this.schemaSource = schemaSource;
 				this.columnsForFilter = new System.Collections.Generic.List<string>();

@@ -11,7 +11,7 @@ namespace Devart.Data.BigQuery
         /// Initializes a new instance of the <b>BigQueryConnection</b> class.
         /// </summary>
         public BigQueryConnection()
-            : base(BigQueryDriver.Instance)
+            : base(BigQueryProvider.Instance)
         {
         }
 
@@ -108,7 +108,7 @@ namespace Devart.Data.BigQuery
         public void CheckLicense()
         {
             if (this.State != ConnectionState.Open)
-                throw new InvalidOperationException(Devart.Common.Devart.Data.SqlShim1286305.Strings.GetString("ConnMustOpen"));
+                throw new InvalidOperationException(Devart.Common.Devart.Data.SqlShim1294312.ResourceMessages.GetString("ConnMustOpen"));
 
             ((SqlShimConnection)this.InternalConnection.Connection).CheckLicense();
         }

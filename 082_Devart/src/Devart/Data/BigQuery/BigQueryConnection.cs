@@ -8,6 +8,7 @@ using System.Drawing;
 
 using Devart.Common;
 using Devart.Data;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data.BigQuery
 {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Data.Common;
 
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1286305;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data.BigQuery
 {
