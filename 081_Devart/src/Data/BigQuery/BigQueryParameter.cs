@@ -13,7 +13,7 @@ namespace Devart.Data.BigQuery
   /// <summary>
   /// This class cannot be inherited.
   /// </summary>
-  internal sealed class BigQueryParameter : DataParameter
+  internal sealed class BigQueryParameter : DbParameterBase
   {
     /// <summary>
     /// Starts with no explicit type; -1 marks "unset" so the type is inferred from Value.
@@ -30,8 +30,8 @@ namespace Devart.Data.BigQuery
         return (BigQueryType)m_eDbType;
       
       // With no explicit type and no usable value, String is the fallback.
-      if (!Devart.Common.i.b(Value))
-        return ah.a(TypeMapper.a(Value.GetType()));
+      if (!ConnectionHelper.IsNullOrDbNull(Value))
+        return BigQueryTypeNames.FromClrType(Value.GetType());
       else
         return BigQueryType.String;
     }
@@ -44,10 +44,10 @@ namespace Devart.Data.BigQuery
     #region inherited methods and properties
     public override DbType DbType
     {
-      get { return ah.a(GetBigQueryType()); }
+      get { return BigQueryTypeNames.ToDbType(GetBigQueryType()); }
       // Setting DbType stores the mapped BigQuery type, so the getter then reports the explicit
       // mapping instead of inferring.
-      set { m_eDbType = (int)ah.a(value); }
+      set { m_eDbType = (int)BigQueryTypeNames.FromDbType(value); }
     }
     #endregion
 

@@ -13,7 +13,7 @@ namespace Devart.Data.BigQuery
   /// </summary>
 
   [ListBindable(false)]
-  internal sealed class BigQueryParameterCollection: ParameterCollection<BigQueryParameter>
+  internal sealed class BigQueryParameterCollection: ParameterCollection3<BigQueryParameter>
   {
     /// <summary>
     /// Binds the collection to its owning command, which the base collection reports back through

@@ -5,7 +5,7 @@ namespace Devart.Data.BigQuery
 	using Devart.Data;
 	using System.Data.Common;
 
-	internal class BigQueryProvider : ProviderFactoryBase
+	internal class BigQueryProvider : Devart.Data.ProviderFactoryBase
 	{
 		/// <summary>
 		/// Single shared instance; the private constructor stops any others being made.
@@ -34,7 +34,7 @@ namespace Devart.Data.BigQuery
 			return new ConnectionSettings(A_0);
 		}
 
-		internal override IDataCommand CreateRowAdapter(ConnectionOptions A_0)
+		internal override IDataCommand CreateRowAdapter(Devart.Data.ConnectionOptions A_0)
 		{
 			// Throws InvalidCastException unless the options were made by CreateConnectionOptions
 			// above.
@@ -45,7 +45,7 @@ namespace Devart.Data.BigQuery
 		/// Replaces the base ProviderSchemaReader with the BigQuery schema provider under the same
 		/// provider name.
 		/// </summary>
-		protected override ConnectionOwner CreateProviderServices(Devart.Common.Devart.Data.SqlShim1294312.PooledConnection A_0)
+		protected override Devart.Common.Devart.Data.SqlShim1294312.ConnectionOwner CreateProviderServices(Devart.Common.Devart.Data.SqlShim1294312.PooledConnection A_0)
 		{
 			return new BigQuerySchemaProvider(this.GetProviderName());
 		}

@@ -16,7 +16,7 @@ namespace Devart.Data.BigQuery
     /// Nothing is cached between calls, so each request reflects the schema source's current
     /// objects.
     /// </summary>
-    internal class BigQuerySchemaProvider : ConnectionOwner
+    internal class BigQuerySchemaProvider : Devart.Common.Devart.Data.SqlShim1294312.ConnectionOwner
     {
         private string productName;
 

@@ -7,7 +7,7 @@ namespace Devart.Data.BigQuery
 	using System.Data.Common;
 	using System.Resources;
 
-	internal sealed class ConnectionSettings : ConnectionOptions
+	internal sealed class ConnectionSettings : Devart.Data.ConnectionOptions
 	{
 		/// <summary>
 		/// Maps each accepted spelling to one canonical keyword. For example "clientid" and "client
@@ -34,7 +34,7 @@ namespace Devart.Data.BigQuery
 		static ConnectionSettings()
 		{
 			ConnectionSettings.keywords = ConnectionHelper.a(true);
-			ConnectionOptions.RegisterKeywords(ConnectionSettings.keywords);
+			Devart.Data.ConnectionOptions.RegisterKeywords(ConnectionSettings.keywords);
 			ConnectionSettings.keywords.Add("refresh token", "refresh token");
 			ConnectionSettings.keywords.Add("refreshtoken", "refresh token");
 			ConnectionSettings.keywords.Add("client id", "client id");

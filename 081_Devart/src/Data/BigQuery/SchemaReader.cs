@@ -6,14 +6,14 @@ using System.Linq;
 
 namespace Devart.Data.BigQuery
 {
-  internal sealed class SchemaReader : ReaderBase
+  internal sealed class SchemaReader : ResultSetDataReaderBase
   {
-    internal SchemaReader(BigQueryCommand command, Devart.Data.w resultSet, CommandBehavior behavior)
+    internal SchemaReader(BigQueryCommand command, Devart.Data.IDataRecordReader resultSet, CommandBehavior behavior)
       : 
       base(command, resultSet, behavior)
     {
     }
-    protected override Type MapDbTypeToClrType(DbType dbType)
+    protected override Type GetClrType(DbType dbType)
     {
       if (dbType == DbType.Time)
       {
@@ -21,25 +21,25 @@ namespace Devart.Data.BigQuery
       }
       else
       {
-        return base.MapDbTypeToClrType(dbType);
+        return base.GetClrType(dbType);
       }
     }
-    protected override void PopulateSchemaTable(DataTable table)
+    protected override void FillSchemaTable(DataTable table)
     {
-      base.PopulateSchemaTable(table);
+      base.FillSchemaTable(table);
       SqlNode statement = null;
-      Devart.Data.Internal.Parser.e lexer;
-      SqlParserTables parser;
+      Devart.Data.Internal.Parser.BlockAwareLexer lexer;
+      Devart.Data.Internal.Parser.SqlParserBase parser;
       try
       {
-        lexer = new Devart.Data.Internal.Parser.e();
-        parser = new SqlParserTables(lexer);
+        lexer = new Devart.Data.Internal.Parser.BlockAwareLexer();
+        parser = new global::SqlExpressionParser(lexer);
         // Backticks become double quotes so the shared parser can read quoted names. On a parse
         // failure the base schema is kept unchanged.
-        lexer.b(commandText.Replace('`', '"'));
-        if (parser.a(false))
+        lexer.SetFullText(commandText.Replace('`', '"'));
+        if (parser.Parse(false))
         {
-          statement = parser.f1();
+          statement = parser.GetSqlNode();
         }
       }
       catch (Exception)
