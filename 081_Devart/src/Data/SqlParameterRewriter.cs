@@ -235,7 +235,7 @@ namespace Devart.Data
         /// <summary>
         /// Returns null when the statement references no table.
         /// </summary>
-        internal static SchemaObject[] ResolveTables(IColumnCollection source, SqlNode statement)
+        internal static EntityDefinition[] ResolveTables(IColumnCollection source, SqlNode statement)
         {
             var names = CollectTableNames(statement);
             return names == null ? null : names.Select(n => source.GetTableFromSchema(n)).ToArray();

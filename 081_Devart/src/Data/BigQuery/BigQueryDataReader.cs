@@ -7,10 +7,10 @@ using Newtonsoft.Json;
 
 namespace Devart.Data.BigQuery
 {
-    partial class BigQueryDataReader : QCrystalBasedDataReader
+    partial class BigQueryDataReader : JsonDataReader
     {
         protected CommandExecutor owner;
-        protected TableInfo rowSource;
+        protected ISchemaProvider rowSource;
         protected BigQueryRequest request;
         protected IParameterCollection parameters;
         protected string projectName = string.Empty;
@@ -20,7 +20,7 @@ namespace Devart.Data.BigQuery
         /// The request is executed as soon as the reader is constructed.
         /// </summary>
         internal BigQueryDataReader(CommandExecutor owner, BigQueryRequest request)
-            : base(new QCrystal(), 0)
+            : base(new ColumnInfoCollection(), 0)
         {
             this.owner = owner;
             this.request = request;
@@ -32,7 +32,7 @@ namespace Devart.Data.BigQuery
         /// Reads rows that were already fetched, such as the elements of a repeated value. No new
         /// portion is fetched, and reading starts before the first row.
         /// </summary>
-        internal BigQueryDataReader(CommandExecutor owner, TableInfo rowSource, QCrystal crystal, JArray response)
+        internal BigQueryDataReader(CommandExecutor owner, ISchemaProvider rowSource, ColumnInfoCollection crystal, JArray response)
             : base(crystal, response.Count())
         {
             this.owner = owner;

@@ -3,9 +3,9 @@ namespace Devart.Data.BigQuery
 	/// <summary>
 	/// Lookup that creates and finds column groups by name and reports batch support.
 	/// </summary>
-	internal sealed class ColumnGroupLookup : LookupBase
+	internal sealed class ColumnGroupLookup : SchemaObjectCache
 	{
-		internal ColumnGroupLookup(CommandExecutor executor, Devart.Data.g dataAdapter, ConnectionSettings settings) : base(dataAdapter)
+		internal ColumnGroupLookup(CommandExecutor executor, INameMapper dataAdapter, ConnectionSettings settings) : base(dataAdapter)
 		{
 			this.executor = executor;
 			this.settings = settings;
@@ -16,23 +16,23 @@ namespace Devart.Data.BigQuery
 			get { return true; }
 		}
 
-		protected override ColumnNode2 CreateRow()
+		protected override EntityDefinition CreateDefinition()
 		{
-			return new t(this);
+			return new EntityDefinition(this);
 		}
 
-		internal t FindGroup(string name)
+		internal EntityDefinition FindGroup(string name)
 		{
-			return (t)c(name);
+			return (EntityDefinition)c(name);
 		}
 
 		/// <summary>
 		/// Fetches the named group and sets its four state flags, the first to true and the rest to
 		/// false, before returning it.
 		/// </summary>
-		internal t GetFreshGroup(string name)
+		internal EntityDefinition GetFreshGroup(string name)
 		{
-			var result = (t)c(name);
+			var result = (EntityDefinition)c(name);
 			result.a(true);
 			
 			result.b(false);

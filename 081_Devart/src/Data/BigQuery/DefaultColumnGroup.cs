@@ -5,7 +5,7 @@ namespace Devart.Data.BigQuery
   /// <summary>
   /// Column group with no owner, used to hold nested child columns.
   /// </summary>
-  internal sealed class DefaultColumnGroup : t
+  internal sealed class DefaultColumnGroup : EntityDefinition
   {
     public DefaultColumnGroup() 
 			: base(null)

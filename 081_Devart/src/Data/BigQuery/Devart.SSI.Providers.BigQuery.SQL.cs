@@ -109,7 +109,7 @@ namespace Devart.Data.BigQuery
 
 			#region SqlHandler overrides
 
-			protected override SchemaObject ResolveTable(SqlSelect s)
+			protected override EntityDefinition ResolveTable(SqlSelect s)
 			{
 				SqlTable table = (SqlTable)s.From;
 				return this.CurrentServices().Parameters.GetColumn(table.Name);
@@ -570,7 +570,7 @@ namespace Devart.Data.BigQuery
 			/// table name is resolved against that table in the same metadata. Complete is called
 			/// only after all mappings have been added.
 			/// </summary>
-			protected override ColumnMappingList BuildColumns(SchemaObject table, SqlSelect select)
+			protected override ColumnMappingList BuildColumns(EntityDefinition table, SqlSelect select)
 			{
 				ColumnMappingList result = new ColumnMappingList();
 				for (int i = 0; i < select.Columns.Count; i++)
@@ -600,7 +600,7 @@ namespace Devart.Data.BigQuery
 		private sealed class FilterPushdownRewriter : SqlRewriter
 		{
 			private IColumnCollection schemaSource;
-			private SchemaObject currentTable;
+			private EntityDefinition currentTable;
 			private System.Collections.Generic.List<string> columnsForFilter;
 
 			internal FilterPushdownRewriter(IColumnCollection schemaSource)

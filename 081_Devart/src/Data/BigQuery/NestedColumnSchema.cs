@@ -7,12 +7,12 @@ namespace Devart.Data.BigQuery
   /// Holds a column together with its nested-field metadata and child columns, serialized after the
   /// base column record.
   /// </summary>
-  internal sealed class NestedColumnSchema : ColumnSchema
+  internal sealed class NestedColumnSchema : ColumnDefinition
   {
     private string[] fieldNames;
     private int[] fieldOrdinals;
     private bool isRepeated;
-    private t subColumns;
+    private EntityDefinition subColumns;
 
     public NestedColumnSchema()
     {
@@ -47,7 +47,7 @@ namespace Devart.Data.BigQuery
       set { isRepeated = value; }
     }
 
-    internal t SubColumns
+    internal EntityDefinition SubColumns
     {
       get { return subColumns; }
       set { subColumns = value; }
