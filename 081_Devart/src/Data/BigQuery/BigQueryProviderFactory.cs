@@ -10,7 +10,7 @@ namespace Devart.Data.BigQuery
   /// <summary>
   /// Creates the provider's connection, command, parameter and adapter objects.
   /// </summary>
-  class BigQueryProviderFactory : cj
+  class BigQueryProviderFactory : EntityServiceProviderFactory
   {
     /// <summary>
     /// Creates a new instance of a BigQueryConnection.
@@ -78,7 +78,7 @@ namespace Devart.Data.BigQuery
       if (service == null)
       {
         string s = "BigQuery"; string s1 = "1.0.0.0";
-        service = cj.a(s, s1);
+        service = GetEntityServices(s, s1);
       }
 
       return service;

@@ -13,7 +13,7 @@ using Devart.Data;
 
 namespace Devart.Data.BigQuery
 {
-  internal class CommandExecutor : RestConnection
+  internal partial class CommandExecutor : ConnectionBase
   {
     private class AccessTokenAuthenticator : IRestAuthenticator
     {
@@ -58,15 +58,15 @@ namespace Devart.Data.BigQuery
       get { return (ConnectionSettings)this.d(); }
     }
 
-    public override Devart.Data.BigQueryCommand BuildStatement(SqlNode node, bool option = false)
+    public override IDataReaderCore Execute(SqlNode node, bool option = false)
     {
       switch (node.Type)
       {
         case SqlNodeType.InformationSchema:
           SqlInformationSchemaStatement statement = (SqlInformationSchemaStatement)node;
           if (statement.Statement.Type == SqlNodeType.Union)
-            return new InformationSchemaBuilder<BigQueryCommandBuilder>(this, (SqlUnion)statement.Statement);
-          return new InformationSchemaBuilder<BigQueryCommandBuilder>(this, (SqlSelect)statement.Statement);
+            return new InformationSchemaBuilder<IDataCommand>(this, (SqlUnion)statement.Statement);
+          return new InformationSchemaBuilder<IDataCommand>(this, (SqlSelect)statement.Statement);
       }
       throw new System.NotSupportedException(string.Format("Statement type '{0}' is not supported.", node.Type));
     }
@@ -112,21 +112,21 @@ namespace Devart.Data.BigQuery
       }
     }
 
-    protected override void ResetState()
+    protected override void ResetConnection()
     {
       // Cleared so the client and authenticator are rebuilt on the next connect.
       authenticator = null;
       restClient = null;
     }
 
-    protected override Dictionary<string, string> SaveState()
+    protected override Dictionary<string, string> GetHeaders()
     {
       Dictionary<string, string> dictionary = new Dictionary<string, string>();
       dictionary["accessToken"] = accessToken;
       return dictionary;
     }
 
-    protected override bool RestoreState(Dictionary<string, string> state)
+    protected override bool ValidateOptions(Dictionary<string, string> state)
     {
       // Only the access token is kept. State without it reports failure.
       if (state.TryGetValue("accessToken", out accessToken))
@@ -134,12 +134,12 @@ namespace Devart.Data.BigQuery
       return false;
     }
 
-    protected override Devart.Data.IColumnCollection CreateOperation(Devart.Data.CommandContext context)
+    protected override Devart.Data.IColumnCollection CreateSession(Devart.Data.INameMapper context)
     {
       return new ColumnGroupLookup(this, context, Options);
     }
 
-    protected override bool IsUnauthorizedError(Exception exception)
+    protected override bool IsSessionLost(Exception exception)
     {
       if (exception == null)
         return false;
@@ -153,12 +153,12 @@ namespace Devart.Data.BigQuery
       if (exception is RestRequestException && ((RestRequestException)exception).b() == HttpStatusCode.Unauthorized)
         return true;
       // Walks the InnerException chain until a 401 is found or the chain ends in null.
-      return IsUnauthorizedError(exception.InnerException);
+      return IsSessionLost(exception.InnerException);
     }
 
-    protected override bool IsRateLimitError(Exception exception)
+    protected override bool IsTransientError(Exception exception)
     {
-      bool flag = base.IsRateLimitError(exception);
+      bool flag = base.IsTransientError(exception);
       if (!flag && exception is RestResponseException)
       {
         RestResponseException responseException = (RestResponseException)exception;
@@ -172,7 +172,7 @@ namespace Devart.Data.BigQuery
       return flag;
     }
 
-    protected override int ComputeHash(Devart.Data.ConnectionInfo info)
+    protected override int GetRetryLimit(Devart.Data.ConnectionOptions info)
     {
       ConnectionSettings settings = (ConnectionSettings)info;
       // Same three credentials give the same hash. Each value must be non-null here, or

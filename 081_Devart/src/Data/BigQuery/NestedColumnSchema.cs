@@ -53,9 +53,9 @@ namespace Devart.Data.BigQuery
       set { subColumns = value; }
     }
 
-    public override void SaveTo(BinaryWriter bw)
+    public override void Write(BinaryWriter bw)
     {
-      base.SaveTo(bw);
+      base.Write(bw);
 
       bw.Write(IsRepeated);
 
@@ -99,9 +99,9 @@ namespace Devart.Data.BigQuery
         column.SaveTo(bw);
     }
 
-    public override void LoadFrom(BinaryReader br)
+    public override void Read(BinaryReader br)
     {
-      base.LoadFrom(br);
+      base.Read(br);
 
       IsRepeated = br.ReadBoolean();
 
