@@ -15,7 +15,7 @@ namespace Devart.Data.BigQuery
 {
   internal partial class CommandExecutor : ConnectionBase
   {
-    private class AccessTokenAuthenticator : IRestAuthenticator
+    private class AccessTokenAuthenticator : IRestRequestFilter
     {
       private const string AuthorizationHeader = "Authorization";
 
@@ -29,7 +29,7 @@ namespace Devart.Data.BigQuery
         accessToken = token;
       }
 
-      public void Authenticate(System.Net.WebRequest request)
+      public void Apply(System.Net.WebRequest request)
       {
         request.Headers.Add("Authorization", "Bearer " + accessToken);
       }
@@ -39,7 +39,7 @@ namespace Devart.Data.BigQuery
 
     private RestClient restClient;
 
-    private IRestAuthenticator authenticator;
+    private IRestRequestFilter authenticator;
 
     private string accessToken;
 
@@ -150,7 +150,7 @@ namespace Devart.Data.BigQuery
         if (httpWebResponse.StatusCode == HttpStatusCode.Unauthorized)
           return true;
       }
-      if (exception is RestRequestException && ((RestRequestException)exception).b() == HttpStatusCode.Unauthorized)
+      if (exception is RestException && ((RestException)exception).StatusCode() == HttpStatusCode.Unauthorized)
         return true;
       // Walks the InnerException chain until a 401 is found or the chain ends in null.
       return IsSessionLost(exception.InnerException);
@@ -254,7 +254,7 @@ namespace Devart.Data.BigQuery
         {
           this.a<bool>(fn);
         }
-        catch (RestRequestException ex)
+        catch (RestException ex)
         {
           // A retry can only resume if the stream can be moved back to the offset the server
           // reports.
@@ -286,7 +286,7 @@ namespace Devart.Data.BigQuery
     /// Only server-side 5xx statuses are transient, or a cancel or timeout that got no response.
     /// Errors not wrapping a WebException never are.
     /// </summary>
-    private bool IsTransientError(RestRequestException exception)
+    private bool IsTransientError(RestException exception)
     {
       WebException ex = exception.InnerException as WebException;
       if (ex == null)
@@ -317,7 +317,7 @@ namespace Devart.Data.BigQuery
       {
         this.a<bool>(action);
       }
-      catch (RestRequestException ex)
+      catch (RestException ex)
       {
         WebException ex2 = ex.InnerException as WebException;
         if (ex2 != null && ex2.Response != null)
