@@ -2,7 +2,7 @@ using System.ComponentModel;
 
 using Devart.Data;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1285591;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 using vw = Devart.Data.BigQuery;
 
@@ -13,7 +13,7 @@ namespace Devart.Data.BigQuery
   /// </summary>
 
   [ListBindable(false)]
-  internal sealed class BigQueryParameterCollection: ParameterCollection<BigQueryParameter>
+  internal sealed class BigQueryParameterCollection: ParameterCollection3<BigQueryParameter>
   {
     /// <summary>
     /// Binds the collection to its owning command, which the base collection reports back through

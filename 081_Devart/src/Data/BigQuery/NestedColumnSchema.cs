@@ -7,12 +7,12 @@ namespace Devart.Data.BigQuery
   /// Holds a column together with its nested-field metadata and child columns, serialized after the
   /// base column record.
   /// </summary>
-  internal sealed class NestedColumnSchema : ColumnSchema
+  internal sealed class NestedColumnSchema : ColumnDefinition
   {
     private string[] fieldNames;
     private int[] fieldOrdinals;
     private bool isRepeated;
-    private t subColumns;
+    private EntityDefinition subColumns;
 
     public NestedColumnSchema()
     {
@@ -47,15 +47,15 @@ namespace Devart.Data.BigQuery
       set { isRepeated = value; }
     }
 
-    internal t SubColumns
+    internal EntityDefinition SubColumns
     {
       get { return subColumns; }
       set { subColumns = value; }
     }
 
-    public override void SaveTo(BinaryWriter bw)
+    public override void Write(BinaryWriter bw)
     {
-      base.SaveTo(bw);
+      base.Write(bw);
 
       bw.Write(IsRepeated);
 
@@ -99,9 +99,9 @@ namespace Devart.Data.BigQuery
         column.SaveTo(bw);
     }
 
-    public override void LoadFrom(BinaryReader br)
+    public override void Read(BinaryReader br)
     {
-      base.LoadFrom(br);
+      base.Read(br);
 
       IsRepeated = br.ReadBoolean();
 
