@@ -107,7 +107,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Navigation
                 return this.BuildNavigationPath(this.FindSubqueryColumn(subquery, declaration.Name, this.environment.GetDefaultOwners(position)), position, toDeclaration);
             }
 
-            IDataConnectionSupport connectionSupport = declaration.Location?.FindConnectionSupport();
+            IDataConnectionSupport connectionSupport = (declaration.Location as IServerLocation)?.Connection;
             if (connectionSupport == null)
             {
                 return null;
@@ -149,11 +149,11 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Navigation
                 declaration = parent;
             }
 
-            // Database chain: root marker, then the serialized connection, then one object path
+            // Database chain: root marker, then the connection (the navigator takes it as is), then one object path
             // per level.
             NavigationPath root = new NavigationPath("NavigationRoot.ServerDbObject")
             {
-                NextPath = new NavigationPath(connectionSupport.DataConnectionModel.SerializeToXmlString(true))
+                NextPath = new NavigationPath(connectionSupport)
             };
             NavigationPath current = root.NextPath;
             while (paths.Count > 0)
@@ -303,8 +303,7 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Navigation
         {
             return new NavigationPath(dbObjectType)
             {
-                NextPath = new NavigationPath(name),
-                PathType = "PathObjectType"
+                NextPath = new NavigationPath(name)
             };
         }
     }

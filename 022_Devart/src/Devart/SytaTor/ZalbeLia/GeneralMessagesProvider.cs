@@ -16,12 +16,20 @@ namespace Devart.SytaTor.ZalbeLia {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public GeneralMessagesProvider() {
             providers.Add(ZalbeLiaHostType.Native, new NativeMessagesProvider());
-            providers.Add(ZalbeLiaHostType.Olap, new WpfMessagesProvider());
+        }
+
+        // The WPF provider is made when the first WPF (Olap) host comes, in its own method, so
+        // that WPF's assemblies are loaded only on a host that has them.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static IMessagesProvider CreateWpfMessagesProvider() {
+            return new WpfMessagesProvider();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AddHost(IHostManager hostManager) {
             ZalbeLiaHostType hostType = hostManager.Host.HostType;
+            if (hostType == ZalbeLiaHostType.Olap && !providers.ContainsKey(hostType))
+                providers.Add(hostType, CreateWpfMessagesProvider());
             providers[hostType].AddHost(hostManager);
         }
 
