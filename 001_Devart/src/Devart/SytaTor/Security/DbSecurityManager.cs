@@ -681,11 +681,21 @@ namespace Devart.SytaTor.Security
       return result;
     }
 
+    /// <summary>The editor of principals of the type: the provider's editor factory makes it, unless a manager makes its own.</summary>
+    protected virtual IDbSecurityEditor CreateSecurityEditor(string objectType)
+    {
+      return ((IDbObjectEditorFactory)ConnectionSupport.Factory.CreateObject("ObjectEditorFactory")).CreateSecurityEditor(objectType, this);
+    }
+
+    protected virtual IDbObjectCollectionViewer CreateCollectionViewer(string objectType)
+    {
+      return ((IDbObjectEditorFactory)ConnectionSupport.Factory.CreateObject("ObjectEditorFactory")).CreateCollectionViewer(objectType);
+    }
+
     [MethodImpl(MethodImplOptions.NoInlining)]
     private UserControl CreateEditorControl(string type)
     {
-      IDbObjectEditorFactory factory = (IDbObjectEditorFactory)ConnectionSupport.Factory.CreateObject("ObjectEditorFactory");
-      IDbSecurityEditor editor = factory.CreateSecurityEditor(type, this);
+      IDbSecurityEditor editor = CreateSecurityEditor(type);
       editor.DbObjectChanged += new EventHandler(this.CurrentEditorControl_DbObjectChanged);
       editor.ActiveEditorPageChanged += new EventHandler(SecurityManager_GotFocus);
       return (UserControl)editor;
@@ -694,8 +704,7 @@ namespace Devart.SytaTor.Security
     [MethodImpl(MethodImplOptions.NoInlining)]
     private UserControl CreateViewerControl(string type)
     {
-      IDbObjectEditorFactory factory = (IDbObjectEditorFactory)ConnectionSupport.Factory.CreateObject("ObjectEditorFactory");
-      IDbObjectCollectionViewer viewer = factory.CreateCollectionViewer(type);
+      IDbObjectCollectionViewer viewer = CreateCollectionViewer(type);
       viewer.SelectionChanged += new EventHandler(viewer_SelectedObjectChanged);
       viewer.ObjectSelected += new EventHandler(viewer_ObjectSelected);
       return (UserControl)viewer;

@@ -13,11 +13,14 @@ using Devart.SytaTor.Common.MySql;
 using Devart.SytaTor.Compare;
 using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.MySql;
+#if SNAPSHOT_SERIALIZERS
 using Devart.SytaTor.Snapshot;
+#endif
 using Devart.SytaTor.Utils;
 using Devart.Shell;
 using Devart.Shell.Common.Document;
 using Devart.Windows.Forms.XtraBars;
+using Devart.Shell.UI.XtraBars;
 
 namespace Devart.SytaTor.Security.MySql
 {
@@ -26,7 +29,7 @@ namespace Devart.SytaTor.Security.MySql
   /// </summary>
   [ToolWindow(Id = "74861448-8EBF-4F36-964E-9D5C287B437F", Name = "SecurityManager",
     Resource = typeof(DbStringsRes), ImageId = 918, Feature = "SecurityManager")]
-  internal class MySqlSecurityManagerControl : DbSecurityManagerControl
+  internal class MySqlSecurityManagerControl : DbSecurityManager
   {
     private DBarCheckItem btGroupByHost;
     private DBarButtonItem btCreateUser;
@@ -112,7 +115,7 @@ namespace Devart.SytaTor.Security.MySql
             });
         }
 
-        return new MySqlUser(IocContainer, userId, host, ConnectionSupport, ConnectionSupport.ServerInformation);
+        return new MySqlUser(Container, userId, host, ConnectionSupport, ConnectionSupport.ServerInformation);
       }
     }
 
@@ -180,11 +183,11 @@ namespace Devart.SytaTor.Security.MySql
 
     private MySqlRole CreateNewRole()
     {
-      MySqlRole role = (MySqlRole)GetSecurityObject().CreateDbObject("DatabaseRole");
+      MySqlRole role = (MySqlRole)hierarchyControl.Hierarchy.SecurityObject.CreateDbObject("DatabaseRole");
 
       // On servers of type MySql a new role is returned with no host. On other server types it
       // takes the host of a single selected role-host node.
-      if ((MySqlServerType)((IPropertyProvider)((DbObject)GetSecurityObject()).ServerInformation).GetProperty("MySqlServerType") == MySqlServerType.MySql)
+      if ((MySqlServerType)((IPropertyProvider)((DbObject)hierarchyControl.Hierarchy.SecurityObject).ServerInformation).GetProperty("MySqlServerType") == MySqlServerType.MySql)
         return role;
 
       // A host is taken only when exactly one node is selected; with zero or several selected, the
@@ -201,7 +204,7 @@ namespace Devart.SytaTor.Security.MySql
 
     private MySqlUser CreateNewUser()
     {
-      MySqlUser user = (MySqlUser)GetSecurityObject().CreateDbObject("User");
+      MySqlUser user = (MySqlUser)hierarchyControl.Hierarchy.SecurityObject.CreateDbObject("User");
 
       // The new user's host is taken from the first of these that applies: the user open in the
       // editor, then the first MySqlUser in an open group, then a single selected host node.
@@ -230,7 +233,7 @@ namespace Devart.SytaTor.Security.MySql
 
     protected override void UpdateDetailLabelTextInternal(bool designMode)
     {
-      if (Mode == DbSecurityManagerModes.EditUser)
+      if (Mode == DbSecurityManagerModes.EditingObject)
       {
         IDbPrincipal owner = (CurrentEditorControl != null) ? CurrentEditorControl.DbObjectEditor.GetDbObject() as IDbPrincipal : null;
         if (owner != null)
@@ -352,6 +355,7 @@ namespace Devart.SytaTor.Security.MySql
       AddNewObject("DatabaseRole");
     }
 
+#if SNAPSHOT_SERIALIZERS // 001's DbSecurityManager has no SaveObject to override, and no file holds the snapshot serializers
     protected override void SaveObject()
     {
       var control = CurrentEditorControl;
@@ -453,6 +457,8 @@ namespace Devart.SytaTor.Security.MySql
 
     }
 
+#endif
+
     protected override void Dispose(bool disposing)
     {
       // Only the designer container is disposed here; everything else is left to the base class.
@@ -472,7 +478,7 @@ namespace Devart.SytaTor.Security.MySql
       this.components = new System.ComponentModel.Container();
       this.btCreateUser = new Devart.Windows.Forms.XtraBars.DBarButtonItem();
       this.btCreateRole = new Devart.Windows.Forms.XtraBars.DBarButtonItem();
-      this.btGroupByHost = new Devart.Windows.Forms.XtraBars.DBarCheckItem();
+      this.btGroupByHost = new DBarCheckItem();
       this.BarManager.BeginUpdate();
       this.SuspendLayout();
       this.BarManager.Items.Add(this.btGroupByHost);
