@@ -2,7 +2,6 @@ using Devart.SytaTor;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.Shell;
-using Devart.Shell.UI.Forms.Options;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -135,13 +134,13 @@ namespace yi
 
 		private readonly Devart.Windows.Forms.XtraEditors.DCheckEdit rbQuoteIfRequired;
 
-		private readonly Devart.Windows.Forms.DTableLayoutPanel tlpQualification;
+		private readonly Devart.SytaTor.DTableLayoutPanel tlpQualification;
 
 		public QueryBuilderAdvancedOptionPage()
 		{
 			this.syntaxSchema = ServiceManager.GetService<ILanguageService>().SyntaxSchema;
 			base.Name = "QueryBuilderAdvancedOptions";
-			Devart.Windows.Forms.DTableLayoutPanel dtableLayoutPanel = new Devart.Windows.Forms.DTableLayoutPanel
+			Devart.SytaTor.DTableLayoutPanel dtableLayoutPanel = new Devart.SytaTor.DTableLayoutPanel
 			{
 				Name = "tlpPage",
 				Padding = new Padding(4, 0, 0, 0)
@@ -158,7 +157,7 @@ namespace yi
 			};
 			// The panel starts disabled and is enabled only by the CheckedChanged handler at the
 			// end of the constructor, which mirrors chkQualifyColumnName.Checked.
-			this.tlpQualification = new Devart.Windows.Forms.DTableLayoutPanel
+			this.tlpQualification = new Devart.SytaTor.DTableLayoutPanel
 			{
 				Name = "tlpQualification",
 				Enabled = false
@@ -227,7 +226,7 @@ namespace yi
 			ValueTuple<string, string> valueTuple3 = this.QuotationTexts();
 			string quoteIfRequiredText = valueTuple3.Item1;
 			string quoteIdentifiersText = valueTuple3.Item2;
-			Devart.Windows.Forms.DTableLayoutPanel dtableLayoutPanel3 = new Devart.Windows.Forms.DTableLayoutPanel
+			Devart.SytaTor.DTableLayoutPanel dtableLayoutPanel3 = new Devart.SytaTor.DTableLayoutPanel
 			{
 				Name = "tlpQuotations"
 			};
