@@ -1,7 +1,6 @@
 using Devart.SytaTor;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Shell.Common.Registry;
 using Devart.Shell.UI;
 using System.Runtime.CompilerServices;
 
