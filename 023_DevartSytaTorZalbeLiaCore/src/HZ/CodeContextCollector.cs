@@ -40,7 +40,7 @@ namespace HZ
 
 		private bool supportsClauseComplete;
 
-		private SqlParser parser;
+		private ISqlParser parser;
 
 		private readonly ICodeContextsFactory contextsFactory;
 
@@ -91,7 +91,7 @@ namespace HZ
 			this.phraseCompletion = ServiceManager.Features.IsAvailable("PhraseCompletion");
 		}
 
-		private SqlParser GetParser(ISqlScriptState scriptState)
+		private ISqlParser GetParser(ISqlScriptState scriptState)
 		{
 			IServerInformation serverInformation = ((IDbEditorSource)this.host.EditorSource).ServerInformation;
 			// When the script's parser id differs from the server's, a clone with the script's id
@@ -112,7 +112,7 @@ namespace HZ
 			if (this.parser == null || this.parser.LanguageName != text || text != null && text != this.parser.ScriptState.InjectionLanguage || serverInformation != null && this.parser.ServerInformation != serverInformation)
 			{
 				ILanguageService service = ServiceManager.GetService<ILanguageService>();
-				this.parser = ((text != null) ? ((SqlParser)service.Resolve<IInjectionParser>(serverInformation, text, new object[1])) : ((SqlParser)service.Resolve<ISqlParser>(serverInformation, new object[1])));
+				this.parser = ((text != null) ? service.Resolve<IInjectionParser>(serverInformation, text, new object[1]) : service.Resolve<ISqlParser>(serverInformation, new object[1]));
 			}
 			return this.parser;
 		}
@@ -129,7 +129,7 @@ namespace HZ
 			ContextFrame frame = ((frames != null) ? frames.LastOrDefault<ContextFrame>() : null);
 			Devart.SytaTor.ZalbeLia.CodeContexts value = ((frame != null) ? frame.GetContext() : CodeContexts.None);
 
-			ICodeContext codeContext = this.contextsFactory.CreateContext(value, this.parser.LanguageName);
+			CodeContext codeContext = (CodeContext)this.contextsFactory.CreateContext(value, this.parser.LanguageName);
 			// The last frame is the innermost, non-transparent context. The transparent frames
 			// popped before it are added as outer contexts.
 			if ((frames != null ? frames.Count : 0) > 1)
@@ -199,7 +199,7 @@ namespace HZ
 			this.caretPosition = position;
 			this.stopExpected = false;
 			this.completionEnabled = true;
-			SqlParser sqlParser = this.GetParser(scriptState);
+			ISqlParser sqlParser = this.GetParser(scriptState);
 			sqlParser.ScriptState.AnsiQuotes = scriptState.AnsiQuotes;
 			sqlParser.TokenStream = tokens;
 			ParseOptions parseOptions = ParseOptions.Default;
@@ -237,7 +237,7 @@ namespace HZ
 			IComparer<int> result = null;
 			if (range != null)
 			{
-				result = this.container.Resolve<Uqj>().nq1(range.GetKind());
+				result = this.container.Resolve<Devart.SytaTor.ZalbeLia.Core.Analysis.TokenSetOrder>().GetComparer(range.GetKind());
 			}
 			return result;
 		}
@@ -354,7 +354,7 @@ namespace HZ
 				{
 					array[i] = this.codeFormatter.FormatWordCase(this.syntaxSchema.GetTokenText(phrase[i]).Trim(new char[] { '\'' }), textCase);
 				}
-				return new YZk(phrase[0], array, this.syntaxSchema.GetTokenCategories(phrase[0], (IServerInformation)null));
+				return new MultiKeywordItem(phrase[0], array, this.syntaxSchema.GetTokenCategories(phrase[0], (IServerInformation)null));
 			}
 			string text = this.codeFormatter.FormatWordCase(this.syntaxSchema.GetTokenText(phrase[0]).Trim(new char[] { '\'' }), textCase);
 			return new KeywordItem(phrase[0], text, this.syntaxSchema.GetTokenCategories(phrase[0], this.parser.ServerInformation));
@@ -496,7 +496,7 @@ namespace HZ
 			int closingToken = this.contextStack.Peek().GetClosingToken();
 			// A closing token of 0 means the frame can be popped unconditionally. Otherwise it
 			// pops only when that token is next in the stream.
-			bool canPop = closingToken == 0 || ((IIntStream)((Parser)this.parser).TokenStream).LA(1) == closingToken;
+			bool canPop = closingToken == 0 || ((IIntStream)this.parser.TokenStream).LA(1) == closingToken;
 			if (canPop)
 			{
 				this.contextStack.Pop();
@@ -513,7 +513,7 @@ namespace HZ
 					// Without a depth, one frame is popped, but only while input remains. At end
 					// of input (LA(1) == -1) the frame is kept so it can still supply the caret
 					// context.
-					if (((IIntStream)((Parser)this.parser).TokenStream).LA(1) != -1)
+					if (((IIntStream)this.parser.TokenStream).LA(1) != -1)
 					{
 						this.TryPopFrame();
 						return;
@@ -1114,7 +1114,7 @@ namespace HZ
 
 			public int IndexOfToken(int token)
 			{
-				return this.tokens.IndexOf((int t) => t == token);
+				return Array.IndexOf(this.tokens, token);
 			}
 
 			public int[] GetPrefix(int length)

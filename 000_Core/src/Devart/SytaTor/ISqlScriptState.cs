@@ -14,5 +14,8 @@ namespace Devart.SytaTor
 
     /// <summary>The language of the text at the position when it is another language's text inside the script (null: the script's own).</summary>
     string InjectionLanguage { get; }
+
+    /// <summary>The id of the server's parser that reads the script at the position.</summary>
+    int ParserId { get; }
   }
 }

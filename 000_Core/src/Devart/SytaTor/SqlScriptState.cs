@@ -11,5 +11,7 @@ namespace Devart.SytaTor
     public bool AnsiQuotes { get; set; }
 
     public string InjectionLanguage { get; set; }
+
+    public int ParserId { get; set; }
   }
 }

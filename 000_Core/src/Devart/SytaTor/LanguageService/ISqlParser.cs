@@ -5,6 +5,20 @@ namespace Devart.SytaTor.LanguageService
     {
         void AddActionTarget(ISyntaxActionTarget target);
 
+        void RemoveActionTarget(ISyntaxActionTarget target);
+
         void Parse(ISqlScriptState scriptState);
+
+        void Parse(ISqlScriptState scriptState, ParseOptions options);
+
+        /// <summary>The tokens the next parse reads.</summary>
+        Devart.SytaTor.ZalbeLia.ITokenStreamEx TokenStream { get; set; }
+
+        ISqlScriptState ScriptState { get; }
+
+        IServerInformation ServerInformation { get; }
+
+        /// <summary>The injected language this parser reads (null: the server's SQL).</summary>
+        string LanguageName { get; }
     }
 }

@@ -4,6 +4,8 @@ namespace Devart.SytaTor.LanguageService
     public enum ParseRequest
     {
         /// <summary>A full parse raising the syntax actions (the script object builder's request).</summary>
-        Syntax
+        Syntax,
+        /// <summary>A parse from the start rule that the code completion gives, raising its actions up to the caret.</summary>
+        IntellisenseRuleStart
     }
 }

@@ -28,6 +28,9 @@ namespace Devart.SytaTor.LanguageService
 
     public abstract int LeftParenthesisToken { get; }
 
+    /// <summary>The text of a token type as the grammar names it (a keyword in quotes).</summary>
+    public abstract string GetTokenText(int type);
+
     public abstract TokenCategory GetTokenCategories(int type, IServerInformation serverInformation = null);
 
     public abstract bool IsReserved(int type, IServerInformation serverInformation = null);

@@ -1,9 +1,9 @@
 namespace Devart.SytaTor.ZalbeLia
 {
     /// <summary>
-    /// The code completion engine's ISyntaxActionTargetEx, as its callers use it.
+    /// The code completion engine's ISyntaxActionTargetEx, as its callers use it: a target that the parser hands its actions to.
     /// </summary>
-    public interface ISyntaxActionTargetEx
+    public interface ISyntaxActionTargetEx : Devart.SytaTor.LanguageService.ISyntaxActionTarget
     {
     }
 }

@@ -138,6 +138,15 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.Common.Utils
         }
 
         /// <summary>
+        /// Adds an outer context's declaration kinds (and owner kinds) to the code context, so that what
+        /// the outer context accepts is accepted at the caret too.
+        /// </summary>
+        public static void Extend(this CodeContext codeContext, ICodeContext outerContext)
+        {
+            codeContext.AddType(outerContext.TypeFilter, outerContext.OwnersTypeFilter, outerContext.LocalOwnersFilter, outerContext.LocalOwnersMask, null);
+        }
+
+        /// <summary>
         /// Gets the type of the smart tag.
         /// </summary>
         /// <param name="codeContext">The code context.</param>
