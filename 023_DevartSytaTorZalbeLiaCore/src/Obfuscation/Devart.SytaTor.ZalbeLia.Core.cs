@@ -189,6 +189,7 @@ namespace Devart.SytaTor.ZalbeLia.Core
     {
       builder.RegisterSingletone<FGuM, FGuM>();
       builder.RegisterSingletone<SyntaxSchemaWrapper, SyntaxSchemaWrapper>();
+      builder.RegisterSingletone<Analysis.TokenSetOrder, Analysis.TokenSetOrder>();
     }
   }
 }
