@@ -12,6 +12,7 @@ using System.Net;
 using System.Collections.ObjectModel;
 using Devart.Data.Expressions;
 
+#if SUGAR_COPIES // second copies of Devart.Common.ObjectName2 and ObjectNameCollection (080_Devart/src/Devart/Common is built)
 namespace Devart.Common
 {
   #region ObjectName2
@@ -317,6 +318,7 @@ namespace Devart.Common
   }
   #endregion
 }
+#endif
 
 namespace Devart.Common.Devart.Data.SQLite1123496
 {
@@ -530,6 +532,7 @@ namespace Devart.Data.Sugar
   #endregion
 }
 
+#if SUGAR_COPIES // another version of 080's ColumnInfoCollection (built), which the Sugar reader and commands use
 namespace Devart.Data
 {
   internal sealed class ColumnList : Collection<ColumnInfo2>
@@ -588,6 +591,7 @@ namespace Devart.Data
 		}
   }
 }
+#endif
 
 namespace Devart.Data.Sugar
 {

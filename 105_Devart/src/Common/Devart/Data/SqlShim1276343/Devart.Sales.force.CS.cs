@@ -565,6 +565,7 @@ namespace Devart.Data.Sugar
     }
 }
 
+#if SUGAR_COPIES // second copies of 080's OrderItem, SqlUnary and SqlLike (080_Devart/src/Devart/Data/Expressions is built)
 namespace Devart.Data.Expressions
 {
     internal sealed class OrderItem : SqlNode
@@ -690,7 +691,9 @@ namespace Devart.Data.Expressions
         }
     }
 }
+#endif
 
+#if SUGAR_COPIES // another version of 080's SchemaObjectCache and EntityDefinition (built): SugarSchemaBuilder stands on those
 namespace Devart.Data
 {
     internal abstract class SchemaObjectStore : DataContext
@@ -1273,3 +1276,4 @@ namespace Devart.Data
         }
     }
 }
+#endif
