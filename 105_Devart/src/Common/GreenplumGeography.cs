@@ -434,15 +434,15 @@ namespace Devart.Common.Devart.Data.SQLite1123496
 namespace Devart.Data.Sugar
 {
   #region SugarDataReader2
-	internal class SugarDataReader2 : ResultReaderBase 
+	internal partial class SugarDataReader2 : JsonDataReader 
 	{
 		private SugarConnection connection;
 		private string api_url;
 		private int offset;
 		private int pageSize;
-		private TableInfo table;
+		private ISchemaProvider table;
 
-		internal SugarDataReader2(string url, ISugarConnection module, TableInfo md, ColumnList cols) : base(cols, 0)
+		internal SugarDataReader2(string url, ISugarConnection module, ISchemaProvider md, ColumnInfoCollection cols) : base(cols, 0)
 		{
 			this.connection = (SugarConnection)module;
 			this.api_url = url;
@@ -451,81 +451,81 @@ namespace Devart.Data.Sugar
 			pageSize = 500;
 			offset = 0;
 
-			im();
+			Initialize();
 		}
 
 		#region overridden
-		protected override void il(bool disposing)
+		protected override void DisposeCore(bool disposing)
 		{
 			connection = null;
-			base.il(disposing);
+			base.DisposeCore(disposing);
 		}
 
 		public override string GetString(int i)
 		{
-      var method = table.bo7(bl9()[i].Name);
+      var method = table.GetTable(Schema[i].Name);
       // Fields of native type 14 hold JSON arrays: a single item is returned bare, while several
       // are returned as "[{a},{b}]".
       if (method.NativeType == 14)
       {
         var items = new List<string>();
-        foreach (Newtonsoft.Json.Linq.f item in (Newtonsoft.Json.Linq.o)this.a(i))
+        foreach (Newtonsoft.Json.Linq.JToken item in (Newtonsoft.Json.Linq.JArray)this.GetToken(i))
         {
-          items.Add(this.a(method, item.ToString()));
+          items.Add(this.ResolveEnumName(method, item.ToString()));
         }
         if (items.Count == 1)
           return items[0];
 				return "[" + string.Join(",", items.ToArray().Select(s => "{" + s + "}")) + "]";
       }
       if (method.NativeType == 13 || method.NativeType == 15) { 
-        return this.a(method, this.a(i).ToString());
+        return this.ResolveEnumName(method, this.GetToken(i).ToString());
       }
       // An e-mail array becomes "address,invalid,opt_out" entries separated by ';', with each flag
       // written as 1 or 0.
-      if (bl9()[i].Name == "email" && this.a(i).Type == Newtonsoft.Json.Linq.JTokenType.Array)
+      if (Schema[i].Name == "email" && this.GetToken(i).Type == Newtonsoft.Json.Linq.JTokenType.Array)
       {
-        return this.FormatEmails((Newtonsoft.Json.Linq.o)this.a(i));
+        return this.FormatEmails((Newtonsoft.Json.Linq.JArray)this.GetToken(i));
       }
 
-			if (bl9()[i].Name == "team_name" && this.a(i).Type == Newtonsoft.Json.Linq.JTokenType.Array)
+			if (Schema[i].Name == "team_name" && this.GetToken(i).Type == Newtonsoft.Json.Linq.JTokenType.Array)
 			{
-				return this.JoinIds((Newtonsoft.Json.Linq.o)this.a(i));
+				return this.JoinIds((Newtonsoft.Json.Linq.JArray)this.GetToken(i));
 			}
 
 			return base.GetString(i);
     }
 
-    private string FormatEmails(Newtonsoft.Json.Linq.o j) {
+    private string FormatEmails(Newtonsoft.Json.Linq.JArray j) {
       string s = "";
-      foreach (Newtonsoft.Json.Linq.f item in j)
-        if (!Newtonsoft.Json.Linq.f.ak(item["primary_address"])) {
+      foreach (Newtonsoft.Json.Linq.JToken item in j)
+        if (!(bool)item["primary_address"]) {
           if (!string.IsNullOrEmpty(s))
             s += ";";
-          s += string.Format("{0},{1},{2}", Newtonsoft.Json.Linq.f.i(item["email_address"]), Newtonsoft.Json.Linq.f.ak(item["invalid_email"])? "1" : "0", Newtonsoft.Json.Linq.f.ak(item["opt_out"])? "1" : "0");
+          s += string.Format("{0},{1},{2}", (string)item["email_address"], (bool)item["invalid_email"]? "1" : "0", (bool)item["opt_out"]? "1" : "0");
         }
       return s;
     }
 
-    private string JoinIds(Newtonsoft.Json.Linq.o j)
+    private string JoinIds(Newtonsoft.Json.Linq.JArray j)
 		{
 			string s = "";
-			foreach (Newtonsoft.Json.Linq.f item in j)
+			foreach (Newtonsoft.Json.Linq.JToken item in j)
 			{
 				if (!string.IsNullOrEmpty(s))
 					s += ",";
 				// The ids are joined with ',' and no spaces, e.g. "1,2"; an empty array gives an
 				// empty string.
-				s += Newtonsoft.Json.Linq.f.i(item["id"]);
+				s += (string)item["id"];
 			}
       return s;
 		}
 
-		private Newtonsoft.Json.Linq.n LoadPage(int offset, int limit)
+		private Newtonsoft.Json.Linq.JObject LoadPage(int offset, int limit)
 		{
 			// Offset and limit are appended with '&', so api_url must already contain a query
 			// string.
 			var p = api_url + string.Format("&offset={0}&max_num={1}", offset, limit);
-			return (Newtonsoft.Json.Linq.n)connection.GetResource(p);
+			return (Newtonsoft.Json.Linq.JObject)connection.GetResource(p);
 		}
 		#endregion
 	}
@@ -618,45 +618,45 @@ namespace Devart.Data.Sugar
     #region overriden methods
     public string GetAccessToken()
     {
-      return a<string>(e);
+      return ExecuteWithRetry<string>(GetCurrentUserId);
     }
 	#endregion
 
 	#region api methods
 
-	public SugarDataReader2 CreateReader(string url, TableInfo meta, ColumnList cols)
+	public IDataRecordReader CreateReader(string url, ISchemaProvider meta, ColumnInfoCollection cols)
 	{
       return new SugarDataReader2(url, this, meta, cols);
     }
 
-    public Newtonsoft.Json.Linq.k GetResource(string url)
+    public Newtonsoft.Json.Linq.JToken GetResource(string url)
     {
-      return a<Newtonsoft.Json.Linq.k>(() => {
+      return ExecuteWithRetry<Newtonsoft.Json.Linq.JToken>(() => {
 
 				var headers = new Dictionary<string, string>();
 				// Every request carries the token held in memory; RestoreState fills it in and
 				// SaveState persists it.
 				headers.Add("OAuth-Token", this.token);
 				var res = client.SendRequest(this.RestUrl + url, "GET", null, null, headers, null,
-				   d(), null, null, null);
-				return client.ParseTokenFromResponse(res, false);
+				   CommandTimeout, null, null, null);
+				return client.ParseResponseToken(res, false);
 			});
 
     }
 
     public string GetText(string table, string sql)
     {
-      return a(table, sql, null);
+      return SaveRecord(table, sql, null);
     }
 
     public string GetTextAt(string table, string idtype, string sql)
     {
-      return a(table, sql, idtype.ToString());
+      return SaveRecord(table, sql, idtype.ToString());
     }
 
     public int CheckExists(string table, string sql)
     {
-      var value = a(table, sql);
+      var value = DeleteRecord(table, sql);
       // Returns 0 when the lookup yields null and 1 otherwise, not a count of records.
       if (value == null)
         return 0;
@@ -665,24 +665,24 @@ namespace Devart.Data.Sugar
 
     internal Newtonsoft.Json.Linq.o PostBulk(string payload)
     {
-      return a<Newtonsoft.Json.Linq.o>(() => {
+      return ExecuteWithRetry<Newtonsoft.Json.Linq.o>(() => {
 
 				var headers = new Dictionary<string, string>();
 				headers.Add("OAuth-Token", this.token);
-				using (Stream stream = c(payload))
+				using (Stream stream = ToMemoryStream(payload))
 				{
 					// Bulk posts use the default command timeout, while GetResource uses the value
 					// from d().
 					var res = client.SendRequest(this.RestUrl + "/bulk", "POST", stream, "application/json;charset=\"utf-8\"", headers, null,
-					   options.GetDefaultCommandTimeout(), null, null, null);
-					return client.ParseArray(res, true);
+					   options.DefaultCommandTimeout, null, null, null);
+					return client.ParseJsonArray(res, true);
 				}
 			});
     }
 		#endregion
 
 		#region class impliment
-		public override QueryStatement CreateStatement(SqlNode node, bool bs = false)
+		public override IDataReaderCore Execute(SqlNode node, bool bs = false)
     {
       switch (node.Type)
 			{
@@ -699,50 +699,50 @@ namespace Devart.Data.Sugar
 				case SqlNodeType.StoredProcedure:
 				  return new GetUserIdProcedureCommand(this, (SqlStoredProcedure)node);
 			}
-			return base.CreateStatement(node, bs);
+			return base.Execute(node, bs);
 		}
 
-		protected override void ResetClient()
+		protected override void Disconnect()
 		{
 			client = null;
 		}
 
-    protected override Dictionary<string, string> SaveState()
+    protected override Dictionary<string, string> GetHeaders()
     {
       var dic = new Dictionary<string, string>();
       dic["token"] = this.token;
       return dic;
     }
 
-		protected override bool RestoreState(Dictionary<string, string> dic)
+		protected override bool ValidateOptions(Dictionary<string, string> dic)
     {
       // State is restored only when a token was saved; a new REST client is then built with the
       // configured proxy.
       if (dic.TryGetValue("token", out token))
 			{
-        var handler = options.CreateWebProxy();
+        var handler = options.CreateProxy();
         client = new Devart.Data.Rest.RestClient(handler, false, false);
         return true;
       }
 			return false;
 		}
 
-		protected override DataContext CreateSession(CommandContext connection)
+		protected override IColumnCollection CreateSession(INameMapper connection)
 		{
 			return new SugarSchemaBuilder(this, connection);
 		}
 
-		protected override bool IsTokenExpired(System.Exception exception)
+		protected override bool IsSessionLost(System.Exception exception)
 		{
-			if (exception is Devart.Data.Rest.RestException)
+			if (exception is Devart.Data.Rest.RestResponseException)
 			{
-        var httpError = ((Devart.Data.Rest.RestException)exception).b();
-        var error_message = ((Devart.Data.Rest.RestException)exception).a();
+        var httpError = ((Devart.Data.Rest.RestResponseException)exception).StatusCode();
+        var error_message = ((Devart.Data.Rest.RestResponseException)exception).Response();
         // Only a 401 response carrying one of these two exact messages counts as an expired token,
         // so any other 401 is passed on as an ordinary error.
         if (httpError == HttpStatusCode.Unauthorized && error_message != null) {
-          return (Newtonsoft.Json.Linq.f.i(error_message["error_message"]) == "The access token provided is invalid." ||
-          Newtonsoft.Json.Linq.f.i(error_message["error_message"]) == "The access token provided has expired.");
+          return ((string)error_message["error_message"] == "The access token provided is invalid." ||
+          (string)error_message["error_message"] == "The access token provided has expired.");
         }
         return false;
 			}
@@ -751,16 +751,16 @@ namespace Devart.Data.Sugar
 
 		protected override DbException WrapException(System.Exception exception)
 		{
-			if (exception is Devart.Data.Rest.RestException)
+			if (exception is Devart.Data.Rest.RestResponseException)
 			{
-        Devart.Data.Rest.RestException webError = (Devart.Data.Rest.RestException)exception;
+        Devart.Data.Rest.RestResponseException webError = (Devart.Data.Rest.RestResponseException)exception;
         string message = webError.Message;
-        if (webError.a() != null)
+        if (webError.Response() != null)
         {
-          var errorToken = webError.a()["error_message"];
+          var errorToken = webError.Response()["error_message"];
           // The server's error_message replaces the exception text only when it is a string.
           if (errorToken != null && errorToken.Type == Newtonsoft.Json.Linq.JTokenType.String)
-            message = Newtonsoft.Json.Linq.f.i(errorToken);
+            message = (string)errorToken;
         }
 				// For REST errors, the REST exception's own InnerException is wrapped rather than
 				// the REST exception itself.
@@ -769,7 +769,7 @@ namespace Devart.Data.Sugar
 			return new SugarException(exception.Message, exception);
 		}
 
-		protected override int ComputeHash(ConnectionOptions key)
+		protected override int GetRetryLimit(ConnectionOptions key)
 		{
 			var connectionKey = (RestConnectionOptions)key;
 			// The server, user id and password are combined with XOR, so the same credentials

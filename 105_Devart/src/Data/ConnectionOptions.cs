@@ -3,7 +3,7 @@ using System.Collections;
 using System.Text;
 using System.Net;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1276343;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data
 {

@@ -3,7 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Data.Common;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1276343;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data
 {

@@ -10,7 +10,7 @@ namespace Devart.Data.Sugar
   /// Serves the single procedure "getuserid". Names are compared after lowercasing, so any casing
   /// of the name is accepted.
   /// </summary>
-  internal sealed class GetUserIdProcedureCommand : SugarProcedureCommandBase<ISugarConnection>
+  internal sealed class GetUserIdProcedureCommand : StoredProcedureExecutor<ISugarConnection>
   {
     private const string GetUserIdProcedure = "getuserid";
 
@@ -26,13 +26,13 @@ namespace Devart.Data.Sugar
     /// <summary>
     /// Returns null for any other name, which means no parameter types are known for it.
     /// </summary>
-    protected override List<DbType> GetProcedureParameterDbTypes(string name)
+    protected override List<DbType> GetArgumentTypes(string name)
     {
       string en = name.ToLower();
       switch (en)
       {
         case GetUserIdProcedure:
-          return INSTANCE_DBTYPES;
+          return DefaultDbTypes;
       }
 
       return null;
@@ -40,18 +40,18 @@ namespace Devart.Data.Sugar
 
     #region Command Creation
 
-    protected override QueryStatement CreateCommand(Expressions.SqlStoredProcedure criteria)
+    protected override IDataReaderCore BuildCommand(Expressions.SqlStoredProcedure criteria)
     {
       return new GetUserIdProcedureExecutor(GetConnection(), criteria);
     }
 
     #region GetUserIdProcedureExecutor
 
-    private sealed class GetUserIdProcedureExecutor : CommandBase
+    private sealed class GetUserIdProcedureExecutor : DbCommandBase
     {
       private string procedureName;
       private ISugarConnection connection;
-      private ColumnList columns;
+      private ColumnInfoCollection columns;
 
       /// <summary>
       /// An unknown procedure name fails at construction, before any request is sent. The result
@@ -63,9 +63,9 @@ namespace Devart.Data.Sugar
         procedureName = criteria.Name.ToLower();
         if (procedureName == GetUserIdProcedure)
         {
-          columns = new ColumnList();
+          columns = new ColumnInfoCollection();
           columns.AddColumn("Id", null, null, DbType.String);
-          columns.MakeReadOnly();
+          columns.Seal();
           return;
         }
 
@@ -75,21 +75,21 @@ namespace Devart.Data.Sugar
       /// <summary>
       /// The result always holds exactly one row, with the value the connection returns.
       /// </summary>
-      public override ConnectionContext Execute(IParameterSource parameters, CommandBehavior2 behavior)
+      public override IDataRecordReader Read(IParameterCollection parameters, FetchMode behavior)
       {
         switch (procedureName)
         {
           case GetUserIdProcedure:
             {
               string userId = connection.GetAccessToken();
-              return new SugarSelectResult<string>(columns, 0, new string[] { userId });
+              return new ArrayDataReader<string>(columns, 0, new string[] { userId });
             }
         }
 
         throw new InvalidOperationException(procedureName);
       }
 
-      protected override void ReleaseState(bool disposing)
+      protected override void ReleaseResources(bool disposing)
       {
         if (disposing)
           connection = null;

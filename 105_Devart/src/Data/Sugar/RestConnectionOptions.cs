@@ -22,11 +22,11 @@ namespace Devart.Data.Sugar
     private bool _ignoreCertUnt;
     private bool _ignoreCertMis;
 
-    private static readonly System.Collections.Hashtable validKeyNames = ArgumentGuard.CreateHashtable(true);
+    private static readonly System.Collections.Hashtable validKeyNames = ConnectionHelper.a(true);
 
     static RestConnectionOptions()
     {
-      ConnectionOptions.RegisterKeywordAliases(validKeyNames);
+      ConnectionOptions.RegisterKeywords(validKeyNames);
       validKeyNames.Add(KEY_Server, KEY_Server);
       validKeyNames.Add(KEY_Server_Alt, KEY_Server);
       validKeyNames.Add(KEY_UserId, KEY_UserId);
@@ -44,11 +44,11 @@ namespace Devart.Data.Sugar
     public RestConnectionOptions(string connectionString)
       : base(connectionString, validKeyNames)
     {
-      server = UrlHelper.AppendPathToUrl(GetString(KEY_Server, ""), "rest/v10");
-      user_id = GetString(KEY_UserId, "");
-      password = GetString(KEY_Password, "");
-      _ignoreCertUnt = this.GetBool("ignore certificate untrusted", false);
-      _ignoreCertMis = this.GetBool("ignore certificate name mismatch", false);
+      server = DataUtilities.NormalizeBaseUrl(eik(KEY_Server, ""), "rest/v10");
+      user_id = eik(KEY_UserId, "");
+      password = eik(KEY_Password, "");
+      _ignoreCertUnt = this.a("ignore certificate untrusted", false);
+      _ignoreCertMis = this.a("ignore certificate name mismatch", false);
     }
 
     public RestConnectionOptions(RestConnectionOptions csb)
@@ -90,13 +90,14 @@ namespace Devart.Data.Sugar
         _ignoreCertMis == csb._ignoreCertMis;
     }
 
-    public override string ToMaskedConnectionString(bool setNew)
+    public override string ToSafeString(bool setNew)
     {
-      if (setNew && !PersistsSecurityInfo())
+      if (setNew && !this.ao())
       {
         RestConnectionOptions csb = new RestConnectionOptions(this);
-        csb.MaskKey(ProxyOptions.ipkProxyPassword);
-        return csb.MaskKey("Password");
+        csb.c(ProxyOptions.j);
+        csb.c("Password");
+        return csb.ToString();
       }
       return base.ToString();
     }

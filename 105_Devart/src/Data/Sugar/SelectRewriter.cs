@@ -12,7 +12,7 @@ namespace Devart.Data.Sugar
 		/// Returns a select the service can run itself, or null. With groupExtraction set, the
 		/// filter may be dropped to push at least the column list.
 		/// </summary>
-		internal static SqlSelect Rewrite(DataContext m, SqlSelect stmt, bool groupExtraction)
+		internal static SqlSelect Rewrite(IColumnCollection m, SqlSelect stmt, bool groupExtraction)
 		{
 			if (!groupExtraction)
 			{
@@ -52,11 +52,11 @@ namespace Devart.Data.Sugar
 		}
 		private sealed class FilterSqlRewriter : SqlRewriter
 		{
-			private DataContext m;
-			private TableInfo table;
+			private IColumnCollection m;
+			private ISchemaProvider table;
 			private bool containsOrFilter;
 
-			internal FilterSqlRewriter(DataContext m)
+			internal FilterSqlRewriter(IColumnCollection m)
 			{
 				this.m = m;
 			}
@@ -94,7 +94,7 @@ namespace Devart.Data.Sugar
 				if (select.From == null)
 					return null;
 
-				table = m.GetObject(((SqlTable)select.From).Name);
+				table = m.GetColumn(((SqlTable)select.From).Name);
 
 				// Tables that do not accept filters on the service side cannot be pushed down.
 				if (!table.Filtrable)
@@ -206,7 +206,7 @@ namespace Devart.Data.Sugar
 						break;
 
 					case SqlNodeType.Column:
-						if (!this.table.GetColumnInfo(((SqlColumn)expr.Left).Name).Filterable)
+						if (!this.table.GetTable(((SqlColumn)expr.Left).Name).Filterable)
 							return null;
 						switch (rightNodeType)
 						{
@@ -219,7 +219,7 @@ namespace Devart.Data.Sugar
 								if (containsOrFilter)
 								{
 									SqlColumn exprLeft = (SqlColumn)expr.Left;
-									ColumnInfo columnInfo = table.GetColumnInfo(exprLeft.Name);
+									ColumnMetadata columnInfo = table.GetTable(exprLeft.Name);
 									// Under OR, comparisons on primary columns and non-integral
 									// decimal constants are not pushed. For example, 5.0 is
 									// pushed, 5.5 is not, and a value that cannot be parsed as a
@@ -318,7 +318,7 @@ namespace Devart.Data.Sugar
 				if (column == null || column.IsExpression)
 					return null;
 
-				ColumnInfo columnInfo = this.table.GetColumnInfo(column.Name);
+				ColumnMetadata columnInfo = this.table.GetTable(column.Name);
 
 				// Columns of these native types are excluded from LIKE push-down.
 				if (!columnInfo.Filterable || columnInfo.NativeType == 13 || columnInfo.NativeType == 14 || columnInfo.NativeType == 15)
@@ -344,7 +344,7 @@ namespace Devart.Data.Sugar
 				{
 					// A bare unary wrapper is pushed only around an IN list. For other unary
 					// operations, only a filterable column operand is pushed.
-					case UnaryOperation.None:
+					case (UnaryOperation)(-1): // None, a bare wrapper of another version of the node; 080's parser makes none
 						switch (expr.Argument.Type)
 						{
 							case SqlNodeType.In:
@@ -359,7 +359,7 @@ namespace Devart.Data.Sugar
 					default:
 						if (expr.Argument.Type == SqlNodeType.Column)
 						{
-							if (!this.table.GetColumnInfo(((SqlColumn)expr.Argument).Name).Filterable)
+							if (!this.table.GetTable(((SqlColumn)expr.Argument).Name).Filterable)
 								return null;
 
 							operand = Visit(expr.Argument);
@@ -387,7 +387,7 @@ namespace Devart.Data.Sugar
 				if (column == null)
 					return null;
 
-				if (!this.table.GetColumnInfo(column.Name).Filterable)
+				if (!this.table.GetTable(column.Name).Filterable)
 					return null;
 
 				List<SqlNode> lst = new List<SqlNode>(expr.Expressions.Count);

@@ -2,30 +2,30 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Sugar
 {
-  internal sealed class SqlSelectQuery : TempTableSelectCommand<ISugarConnection, UpdateJsonBuilder>
+  internal sealed class SqlSelectQuery : TempTableReaderBase<ISugarConnection, UpdateJsonBuilder>
   {
     internal SqlSelectQuery(ISugarConnection c, SqlUnion q, bool scalarType)
-      : base(c, q, scalarType, (DataContext)null) { }
+      : base(c, q, scalarType, (IColumnCollection)null) { }
 
     internal SqlSelectQuery(ISugarConnection c, SqlSelect select, bool scalarType)
-      : base(c, select, scalarType, (DataContext)null) { }
+      : base(c, select, scalarType, (IColumnCollection)null) { }
 
-    protected override SqlSelect TryPushDownSelect(SqlSelect select)
+    protected override SqlSelect RewriteSelect(SqlSelect select)
     {
-      return SelectRewriter.Rewrite(this.DataSource(), select, false);
+      return SelectRewriter.Rewrite(this.GetMetadataSource(), select, false);
     }
 
-    protected override SqlSelect RewriteForTempTable(SqlSelect select)
+    protected override SqlSelect RewriteTempSelect(SqlSelect select)
     {
-      return SelectRewriter.Rewrite(this.DataSource(), select, true);
+      return SelectRewriter.Rewrite(this.GetMetadataSource(), select, true);
     }
 
-    protected override QueryStatement CreateDirectCommand(SqlSelect select)
+    protected override IDataReaderCore BuildSelectCommand(SqlSelect select)
     {
-      return new SqlSelectQuery.SelectExecutor(this.Context(), select);
+      return new SqlSelectQuery.SelectExecutor(this.GetConnection(), select);
     }
 
-    private sealed class SelectExecutor : TempTableSelectCommand<ISugarConnection, UpdateJsonBuilder>.SelectColumnMapper
+    private sealed class SelectExecutor : TempTableReaderBase<ISugarConnection, UpdateJsonBuilder>.SelectSourceBase
     {
       string query;
 
@@ -33,22 +33,22 @@ namespace Devart.Data.Sugar
         : base(c, select)
       { }
 
-      protected override UpdateJsonBuilder CreateOutput(SqlSelect select, IParameterSource parameters)
+      protected override UpdateJsonBuilder CreateResult(SqlSelect select, IParameterCollection parameters)
       {
         UpdateJsonBuilder output = new UpdateJsonBuilder(parameters);
-        this.query = RestQueryBuilder.BuildQuery(this.Table(), select, output);
+        this.query = RestQueryBuilder.BuildQuery(this.TargetTable, select, output);
         return output;
       }
 
-      protected override ConnectionContext CreateQuery(IParameterSource parameters)
+      protected override IDataRecordReader ReadResult(IParameterCollection parameters)
       {
         string text = this.query;
-        if (parameters.GetCount() > 0)
+        if (parameters.Count > 0)
         {
-          object[] args = ((ParameterFormatter)this.Output()).GetValues(parameters);
+          object[] args = ((SqlLiteralFormatter)this.Result).BuildValues(parameters);
           text = string.Format(text, args);
         }
-        return this.Context().CreateCommand(text, this.Table(), this.Statement());
+        return this.GetConnection().CreateReader(text, this.TargetTable, this.ResultMapping);
       }
     }
   }

@@ -7,7 +7,7 @@ using System.Drawing;
 using Devart.Data.Sugar;
 using Devart.Data;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1276343;
+using Devart.Common.Devart.Data.SqlShim1294312;
 namespace Devart.Data.Sugar
 {
 #region Connection
@@ -18,7 +18,7 @@ namespace Devart.Data.Sugar
 	[TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design")]
 	[DesignerSerializer("Devart.Data.Sugar.Design.SugarCommandSerializer, Devart.Data.Sugar.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
 	[LocalizedDescription("DbCommand_Description")]
-	internal class SugarCommand : DbCommandBase
+	internal partial class SugarCommand : CommandBase
 	{
 		private SugarParameterCollection _params;
 
@@ -113,7 +113,7 @@ namespace Devart.Data.Sugar
 			return NewParameter();
 		}
 
-		protected override void ClearParameterCollection()
+		protected override void ClearParameters()
 		{
 			// Guarded so that clearing does not create an empty collection just to empty it.
 			if (_params != null)
@@ -177,12 +177,12 @@ namespace Devart.Data.Sugar
 		/// <returns>This method returns a cloned <see cref="Devart.Data.Sugar.SugarCommand"/> object.</returns>
 		public new SugarCommand Clone()
 		{
-			return (SugarCommand)_Clone();
+			return (SugarCommand)CloneCommand();
 		}
 
-		protected override DbCommandBase CloneCommand()
+		protected override CommandBase CreateCopy()
 		{
-			SugarCommand cloneCommand = (SugarCommand)base.CloneCommand();
+			SugarCommand cloneCommand = (SugarCommand)base.CreateCopy();
 			// Checked against the field rather than GetParameters() so cloning a command without
 			// parameters does not create a collection.
 			if (_params != null)
@@ -197,12 +197,12 @@ namespace Devart.Data.Sugar
 
 
 		#region Implementation of DbCommand
-		internal override CommandReaderBase CreateDataReaderInstance(ConnectionContext connection, CommandBehavior behavior)
+		internal override ResultSetDataReaderBase CreateDataReader(IDataRecordReader connection, CommandBehavior behavior)
 		{
 			return new SugarDataReader(this, connection, behavior);
 		}
 
-		protected override DbException WrapDbException(Exception exception)
+		protected override DbException ConvertException(Exception exception)
 		{
 			// A SugarException is returned as is so it is not wrapped twice; any other exception
 			// keeps its message and becomes the inner exception.

@@ -18,7 +18,7 @@ namespace Devart.Data.Sugar
 	[ToolboxBitmap(typeof(SugarConnection2), "Images.SugarConnection.bmp")]
 	[DesignerSerializer("Devart.Data.Sugar.Design.SugarConnectionSerializer, Devart.Data.Sugar.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
 	[LocalizedDescription("SugarConnection_Description")]
-	internal class SugarConnection2 : SqlShimConnection, IDbConnection, ICloneable
+	internal class SugarConnection2 : DataConnection, IDbConnection, ICloneable
 	{
 		public SugarConnection2() : base(SugarDriver.Instance)
 		{

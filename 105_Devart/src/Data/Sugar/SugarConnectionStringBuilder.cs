@@ -4,7 +4,7 @@ using System.Data.Common;
 using Devart.Common;
 using Devart.SSIS;
 using Devart.SSIS.Attributes;
-using ValueConverter = Devart.Common.Devart.Data.SqlShim1276343.ValueConverter;
+using ValueConverter = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter;
 
 namespace Devart.Data.Sugar
 {
@@ -38,7 +38,7 @@ namespace Devart.Data.Sugar
 		{
 			string[] tmpValidKeywords = new string[23];
 			// Case-insensitive, so "host", "HOST" and "Host" all resolve to Server.
-			Hashtable tmpKeywords = ArgumentGuard.CreateIgnoreCaseHashtable(true);
+			Hashtable tmpKeywords = ConnectionHelper.a(true);
 			SqlShimConnectionStringBuilder.AddCommonKeywords(tmpValidKeywords, tmpKeywords);
 
 			// validKeywords holds the canonical name written back into the connection string; the
@@ -101,7 +101,7 @@ namespace Devart.Data.Sugar
 			get { return server; }
 			set
 			{
-				Validate("Server", value);
+				SetValue("Server", value);
 				server = value;
 			}
 		}
@@ -113,20 +113,20 @@ namespace Devart.Data.Sugar
 			get { return userId; }
 			set
 			{
-				Validate("User Id", value);
+				SetValue("User Id", value);
 				userId = value;
 			}
 		}
 
 
-		[DisplayName("Password"), Category("Login"), global::Devart.Common.Devart.Data.SqlShim1276343.LocalizedDescription("DbConnection_Password")]
+		[DisplayName("Password"), Category("Login"), global::Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescription("DbConnection_Password")]
 		[RefreshProperties(RefreshProperties.All), PasswordPropertyText(true)]
 		public string Password
 		{
 			get { return password; }
 			set
 			{
-				Validate("Password", value);
+				SetValue("Password", value);
 				password = value;
 			}
 		}
@@ -138,7 +138,7 @@ namespace Devart.Data.Sugar
 			get { return ignoreCertificateUntrusted; }
 			set
 			{
-				Validate("Ignore Certificate Untrusted", value);
+				SetValue("Ignore Certificate Untrusted", value);
 				ignoreCertificateUntrusted = value;
 			}
 		}
@@ -150,7 +150,7 @@ namespace Devart.Data.Sugar
 			get { return ignoreCertificateNameMismatch; }
 			set
 			{
-				Validate("Ignore Certificate Name Mismatch", value);
+				SetValue("Ignore Certificate Name Mismatch", value);
 				ignoreCertificateNameMismatch = value;
 			}
 		}
@@ -171,8 +171,8 @@ namespace Devart.Data.Sugar
 			{
 				return
 					Password == builder.Password &&
-					ArgumentGuard.Like(UserId, builder.UserId, true) &&
-					ArgumentGuard.Like(Server, builder.Server, true) &&
+					ConnectionHelper.AreEqual(UserId, builder.UserId, true) &&
+					ConnectionHelper.AreEqual(Server, builder.Server, true) &&
 					IgnoreCertificateUntrusted == builder.IgnoreCertificateUntrusted &&
 					IgnoreCertificateNameMismatch == builder.IgnoreCertificateNameMismatch;
 			}
@@ -210,19 +210,19 @@ namespace Devart.Data.Sugar
 			switch (index)
 			{
 				case Keywords.Server:
-					Server = ValueConverter.ConvertToString(value);
+					Server = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 				case Keywords.UserId:
-					UserId = ValueConverter.ConvertToString(value);
+					UserId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 				case Keywords.Password:
-					Password = ValueConverter.ConvertToString(value);
+					Password = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
 					break;
 				case Keywords.IgnoreUntrusted:
-					IgnoreCertificateUntrusted = ValueConverter.ConvertToBoolean(value);
+					IgnoreCertificateUntrusted = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
 					break;
 				case Keywords.IgnoreNameMismatch:
-					IgnoreCertificateNameMismatch = ValueConverter.ConvertToBoolean(value);
+					IgnoreCertificateNameMismatch = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
 					break;
 				default:
 					base.SetAt(index, keyword, value); break;

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.ComponentModel.Design.Serialization;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1276343;
+using Devart.Common.Devart.Data.SqlShim1294312;
 using Devart.Data;
 
 namespace Devart.Data.Sugar

@@ -5,7 +5,7 @@ namespace Devart.Data.Sugar
   /// <summary>
   /// Turns each DELETE row into one connection call keyed by the row id.
   /// </summary>
-  internal sealed class SugarDeleteCommand : SugarCommandBase<ISugarConnection, UpdateJsonBuilder>
+  internal sealed class SugarDeleteCommand : DeleteBuilderBase<ISugarConnection, UpdateJsonBuilder>
   {
     #region Constructors
 
@@ -18,14 +18,14 @@ namespace Devart.Data.Sugar
 
     #region Command Creation
 
-    protected override QueryStatement CreateCommand(Expressions.SqlDelete sqlDelete)
+    protected override IDataReaderCore CreateSelectForStatement(Expressions.SqlDelete sqlDelete)
     {
       return new DeleteExecutor(GetConnection(), sqlDelete);
     }
 
     #region DeleteExecutor
 
-    private sealed class DeleteExecutor : SugarCommandBase<ISugarConnection, UpdateJsonBuilder>.DmlExecutor
+    private sealed class DeleteExecutor : DeleteBuilderBase<ISugarConnection, UpdateJsonBuilder>.TableResolver
     {
       #region Constructors
 
@@ -36,37 +36,37 @@ namespace Devart.Data.Sugar
 
       #endregion
 
-      protected override UpdateJsonBuilder CreateJsonBuilder(Expressions.SqlDelete sqlDelete, IParameterSource parameters)
+      protected override UpdateJsonBuilder CreateResult(Expressions.SqlDelete sqlDelete, IParameterCollection parameters)
       {
         return new UpdateJsonBuilder(parameters);
       }
 
-      protected override ConnectionContext CreateSingleDmlExecutor(IParameterSource parameters)
+      protected override IDataRecordReader ReadResult(IParameterCollection parameters)
       {
         // The first parameter must hold the row id. A null value there throws when it is converted
         // to a string.
-        string rowId = parameters.GetItem(0).GetValue().ToString();
-        int count = GetConnection().CheckExists(GetTable().Name, rowId);
+        string rowId = parameters[0].Value.ToString();
+        int count = GetConnection().CheckExists(TargetTable.Name, rowId);
 
-        return new NoRowsResult(count);
+        return new ReaderRow(count);
       }
 
       /// <summary>
       /// Each cursor row is sent on its own. The affected count is the sum of the per-row counts
       /// from the connection, so zero rows give a count of 0.
       /// </summary>
-      protected override ConnectionContext CreateBatchDmlExecutor(IParameterCursor cursor)
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection cursor)
       {
         int count = 0;
 
-        while (cursor.Read())
+        while (cursor.IsReadOnly())
         {
-          string rowId = cursor.GetItem(0).GetValue().ToString();
+          string rowId = cursor[0].Value.ToString();
 
-          count += GetConnection().CheckExists(GetTable().Name, rowId);
+          count += GetConnection().CheckExists(TargetTable.Name, rowId);
         }
 
-        return new NoRowsResult(count);
+        return new ReaderRow(count);
       }
     }
 

@@ -5,7 +5,7 @@ namespace Devart.Data.Sugar
   /// <summary>
   /// Turns an INSERT into a JSON body sent to the service.
   /// </summary>
-  internal sealed class SugarInsertCommand : SugarInsertCommandBase<ISugarConnection, UpdateJsonBuilder>
+  internal sealed class SugarInsertCommand : InsertCommandBase<ISugarConnection, UpdateJsonBuilder>
   {
     #region Constructors
 
@@ -18,7 +18,7 @@ namespace Devart.Data.Sugar
 
     #region Command Creation
 
-    protected override QueryStatement CreateCommand(Expressions.SqlInsert sqlInsert)
+    protected override IDataReaderCore CreateSelectForStatement(Expressions.SqlInsert sqlInsert)
     {
       return new InsertExecutor(GetConnection(), sqlInsert);
     }
@@ -27,7 +27,7 @@ namespace Devart.Data.Sugar
     /// Reporting this command as non-DML lets it return a result set, which carries the new
     /// record's id.
     /// </summary>
-    protected override bool IsDml
+    protected override bool SupportsReturning
     {
       get
       {
@@ -37,7 +37,7 @@ namespace Devart.Data.Sugar
 
     #region InsertExecutor
 
-    private sealed class InsertExecutor : SugarInsertCommandBase<ISugarConnection, UpdateJsonBuilder>.DmlExecutor
+    private sealed class InsertExecutor : InsertCommandBase<ISugarConnection, UpdateJsonBuilder>.InsertStatementBase
     {
       #region Constructors
 
@@ -48,21 +48,21 @@ namespace Devart.Data.Sugar
 
       #endregion
 
-      protected override UpdateJsonBuilder CreateJsonBuilder(Expressions.SqlInsert sqlInsert, IParameterSource parameters)
+      protected override UpdateJsonBuilder CreateResult(Expressions.SqlInsert sqlInsert, IParameterCollection parameters)
       {
-        return new UpdateJsonBuilder(parameters, GetTable(), sqlInsert);
+        return new UpdateJsonBuilder(parameters, TargetTable, sqlInsert);
       }
 
-      protected override ConnectionContext CreateSingleDmlExecutor(IParameterSource parameters)
+      protected override IDataRecordReader ReadResult(IParameterCollection parameters)
       {
         string id;
         // The id produced by the builder is replaced by the one the connection returns. That id is
         // what the caller receives.
-        string json = GetJsonBuilder().BuildJson(parameters, out id);
+        string json = Result.BuildJson(parameters, out id);
 
-        id = GetConnection().GetText(GetTable().Name, json);
+        id = GetConnection().GetText(TargetTable.Name, json);
 
-        return CreateResult<string>(id);
+        return Await<string>(id);
       }
     }
 

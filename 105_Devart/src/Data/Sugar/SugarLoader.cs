@@ -1,4 +1,4 @@
-using Devart.Common.Devart.Data.SqlShim1276343;
+using Devart.Common.Devart.Data.SqlShim1294312;
 using Devart.Data;
 using Devart.Data.Sugar;
 using Devart.SSIS.Common;
@@ -96,7 +96,7 @@ namespace Devart.Data.Sugar
       if (this.Mode == LoaderMode.Update || this.Mode == LoaderMode.Delete)
       {
         // SingleOrDefault throws if more than one field is marked primary.
-        ColumnInfo primaryColumn = dataTable.Fields.SingleOrDefault(i => i.Primary);
+        ColumnMetadata primaryColumn = dataTable.Fields.SingleOrDefault(i => i.Primary);
 
         if (primaryColumn == null || !Fields.Contains(primaryColumn.Name))
           throw new InvalidOperationException("Id field is required to update, and delete operations."); 

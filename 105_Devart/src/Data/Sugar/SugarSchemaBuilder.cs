@@ -17,13 +17,13 @@ namespace Devart.Data.Sugar
   /// <summary>
   /// Builds the table, column and link schema from the service's module and relationship metadata.
   /// </summary>
-  internal sealed class SugarSchemaBuilder : SchemaObjectStore
+  internal sealed partial class SugarSchemaBuilder : SchemaObjectCache
   {
     private SugarConnection connection;
 
     #region  SugarSchemaBuilder
 
-    internal SugarSchemaBuilder(SugarConnection connection, CommandContext context)
+    internal SugarSchemaBuilder(SugarConnection connection, INameMapper context)
       : base(context)
     {
       this.connection = connection;
@@ -174,12 +174,9 @@ namespace Devart.Data.Sugar
     /// Object names are compared case-sensitively, which matches the case-sensitive lookups in the
     /// tables above.
     /// </summary>
-    protected internal override bool IsCaseSensitive
+    protected internal override bool IsCaseSensitive()
     {
-      get
-      {
-        return true;
-      }
+      return true;
     }
 
     /// <summary>
@@ -204,27 +201,27 @@ namespace Devart.Data.Sugar
     /// an empty object or array, or a token that is neither, gives null; otherwise it gives the
     /// options. Options with an empty member name are dropped.
     /// </summary>
-    private KeyValue[] GetEnum(string module, string optionsName)
+    private NamedValue[] GetEnum(string module, string optionsName)
     {
       JToken value = connection.GetResource(string.Format("/{0}/enum/{1}", module, optionsName));
       if (value == null)
-        return new KeyValue[0];
-      List<KeyValue> r = null;
+        return new NamedValue[0];
+      List<NamedValue> r = null;
 
       // In object form, each property name is the stored key and its value is the display member.
       if (value is JObject)
       {
         if (((JObject)value).Count > 0)
         {
-          r = new List<KeyValue>();
+          r = new List<NamedValue>();
 
           IEnumerable<JProperty> enums = ((JObject)value).Properties();
           foreach (JProperty prop in enums)
           {
-            SugarEnumOption ev = new SugarEnumOption();
-            ev.SetMember((string)prop.Value);
-            ev.SetSugarName(prop.Name);
-            if (!string.IsNullOrEmpty(ev.GetMemberName()))
+            NamedValue ev = new NamedValue();
+            ev.Name = (string)prop.Value;
+            ev.Value = prop.Name;
+            if (!string.IsNullOrEmpty(ev.Name))
               r.Add(ev);
           }
         }
@@ -233,7 +230,7 @@ namespace Devart.Data.Sugar
       {
         if (((JArray)value).Count > 0)
         {
-          r = new List<KeyValue>();
+          r = new List<NamedValue>();
 
           int i = 0;
           // In array form, an object entry contributes only its first property. A scalar entry
@@ -246,22 +243,22 @@ namespace Devart.Data.Sugar
               {
                 JProperty prop = ((JObject)it).Properties().First();
 
-                SugarEnumOption ev = new SugarEnumOption();
-                ev.SetMember((string)prop.Value);
-                ev.SetSugarName(prop.Name);
-                if (!string.IsNullOrEmpty(ev.GetMemberName()))
+                NamedValue ev = new NamedValue();
+                ev.Name = (string)prop.Value;
+                ev.Value = prop.Name;
+                if (!string.IsNullOrEmpty(ev.Name))
                   r.Add(ev);
               }
             }
             else
             {
-              SugarEnumOption ev = new SugarEnumOption();
-              ev.SetMember((string)it);
-              ev.SetSugarName(i.ToString());
+              NamedValue ev = new NamedValue();
+              ev.Name = (string)it;
+              ev.Value = i.ToString();
               // The counter advances only for scalar entries. For example, in [ {..}, "A", "B" ]
               // the keys are "0" for "A" and "1" for "B".
               i++;
-              if (!string.IsNullOrEmpty(ev.GetMemberName()))
+              if (!string.IsNullOrEmpty(ev.Name))
                 r.Add(ev);
             }
           }
@@ -278,7 +275,7 @@ namespace Devart.Data.Sugar
     /// Adds links in a set order: incoming one-to-many links, then outgoing ones, then fixed links
     /// for named modules that the relationship metadata does not describe.
     /// </summary>
-    private void SetLinks(SchemaTable sugarType, JObject obj)
+    private void SetLinks(EntityDefinition sugarType, JObject obj)
     {
       SetLinksOneToMany(sugarType, obj);
 
@@ -286,62 +283,62 @@ namespace Devart.Data.Sugar
 
       // For these modules the audit user fields are linked to Users.id, but only when the field is
       // present.
-      if ((sugarType.GetName() == "WorkFlow" || sugarType.GetName() == "TaxRates" || sugarType.GetName() == "Roles" || sugarType.GetName() == "ContractTypes" || sugarType.GetName() == "ACLRoles"))
+      if ((sugarType.Name == "WorkFlow" || sugarType.Name == "TaxRates" || sugarType.Name == "Roles" || sugarType.Name == "ContractTypes" || sugarType.Name == "ACLRoles"))
       {
-        if (sugarType.HasField("modified_user_id"))
+        if (sugarType.HasTable("modified_user_id"))
         {
-          ColumnInfo src = sugarType.GetField("modified_user_id");
-          SugarRelationship link = sugarType.AddKeyItem(string.Format("{0}_{1}_{2}", sugarType.GetName().ToString(), "users", "modified_user_id"));
-          link.SetSrcField(src);
-          link.SetDstSugarType("Users");
-          link.SetDstFieldName("id");
+          ColumnMetadata src = sugarType.GetTable("modified_user_id");
+          ForeignKeyInfo link = sugarType.AddUniqueKey(string.Format("{0}_{1}_{2}", sugarType.Name.ToString(), "users", "modified_user_id"));
+          link.ReferencedTable = src;
+          link.ParentColumn = "Users";
+          link.ReferencedColumn = "id";
         }
 
-        if (sugarType.HasField("created_by"))
+        if (sugarType.HasTable("created_by"))
         {
-          ColumnInfo src = sugarType.GetField("created_by");
-          SugarRelationship link = sugarType.AddKeyItem(string.Format("{0}_{1}_{2}", sugarType.GetName().ToString(), "users", "created_by"));
-          link.SetSrcField(src);
-          link.SetDstSugarType("Users");
-          link.SetDstFieldName("id");
+          ColumnMetadata src = sugarType.GetTable("created_by");
+          ForeignKeyInfo link = sugarType.AddUniqueKey(string.Format("{0}_{1}_{2}", sugarType.Name.ToString(), "users", "created_by"));
+          link.ReferencedTable = src;
+          link.ParentColumn = "Users";
+          link.ReferencedColumn = "id";
         }
       }
 
       // Trackers fields are fetched without a presence check, so both user_id and team_id are
       // expected to exist.
-      if (sugarType.GetName() == "Trackers")
+      if (sugarType.Name == "Trackers")
       {
-        ColumnInfo id = sugarType.GetField("user_id");
-        SugarRelationship link = sugarType.AddKeyItem(string.Format("{0}_{1}_{2}", sugarType.GetName().ToString(), "users", "user_id"));
-        link.SetSrcField(id);
-        link.SetDstSugarType("Users");
-        link.SetDstFieldName("id");
+        ColumnMetadata id = sugarType.GetTable("user_id");
+        ForeignKeyInfo link = sugarType.AddUniqueKey(string.Format("{0}_{1}_{2}", sugarType.Name.ToString(), "users", "user_id"));
+        link.ReferencedTable = id;
+        link.ParentColumn = "Users";
+        link.ReferencedColumn = "id";
 
-        id = sugarType.GetField("team_id");
-        link = sugarType.AddKeyItem(string.Format("{0}_{1}_{2}", sugarType.GetName().ToString(), "teams", "team_id"));
-        link.SetSrcField(id);
-        link.SetDstSugarType("Teams");
-        link.SetDstFieldName("id");
+        id = sugarType.GetTable("team_id");
+        link = sugarType.AddUniqueKey(string.Format("{0}_{1}_{2}", sugarType.Name.ToString(), "teams", "team_id"));
+        link.ReferencedTable = id;
+        link.ParentColumn = "Teams";
+        link.ReferencedColumn = "id";
       }
 
       // Accounts and Contacts register the same name, "accounts_contacts", from both sides: as a
       // relation on Accounts and as a key on Contacts.
-      if (sugarType.GetName() == "Accounts")
+      if (sugarType.Name == "Accounts")
       {
-        ColumnInfo id = sugarType.GetField("id");
-        SugarRelationship link = sugarType.AddRelationItem("accounts_contacts");
-        link.SetSrcField(id);
-        link.SetDstSugarType("Contacts");
-        link.SetDstFieldName("account_id");
+        ColumnMetadata id = sugarType.GetTable("id");
+        ForeignKeyInfo link = sugarType.AddIndex("accounts_contacts");
+        link.ReferencedTable = id;
+        link.ParentColumn = "Contacts";
+        link.ReferencedColumn = "account_id";
       }
 
-      if (sugarType.GetName() == "Contacts")
+      if (sugarType.Name == "Contacts")
       {
-        ColumnInfo account_id = sugarType.GetField("account_id");
-        SugarRelationship link = sugarType.AddKeyItem("accounts_contacts");
-        link.SetSrcField(account_id);
-        link.SetDstSugarType("Accounts");
-        link.SetDstFieldName("id");
+        ColumnMetadata account_id = sugarType.GetTable("account_id");
+        ForeignKeyInfo link = sugarType.AddUniqueKey("accounts_contacts");
+        link.ReferencedTable = account_id;
+        link.ParentColumn = "Accounts";
+        link.ReferencedColumn = "id";
       }
     }
 
@@ -349,41 +346,41 @@ namespace Devart.Data.Sugar
     /// Adds key links where this module is the many side and the other module's key is its id.
     /// Links are made only to modules that exist in the schema.
     /// </summary>
-    private void SetLinksOneToMany(SchemaTable sugarType, JObject obj)
+    private void SetLinksOneToMany(EntityDefinition sugarType, JObject obj)
     {
-      ColumnInfo id = null;
+      ColumnMetadata id = null;
       // "_hash" is not a relationship entry, so it is excluded before its fields are read.
       JProperty[] oneToManys = obj.Properties().Where(o =>
                   o.Name != "_hash"
                   && (string)o.Value["relationship_type"] == "one-to-many"
-                  && (string)o.Value["rhs_module"] == sugarType.GetName()
+                  && (string)o.Value["rhs_module"] == sugarType.Name
                   && (string)o.Value["lhs_key"] == "id"
                   ).ToArray();
 
       foreach (JProperty tok in oneToManys)
       {
-        if (ContainsObject((string)tok.Value["lhs_module"]))
+        if (Contains((string)tok.Value["lhs_module"]))
         {
           string name = (string)tok.Value["name"];
           // Two relationships take a source field other than the reported rhs_key: Quotes uses id
           // for taxrate_quotes, and Opportunities uses account_id for accounts_opportunities.
-          if (sugarType.GetName() == "Quotes" && name == "taxrate_quotes")
-            id = sugarType.GetField("id");
-          else if (sugarType.GetName() == "Opportunities" && name == "accounts_opportunities")
-            id = sugarType.GetField("account_id");
+          if (sugarType.Name == "Quotes" && name == "taxrate_quotes")
+            id = sugarType.GetTable("id");
+          else if (sugarType.Name == "Opportunities" && name == "accounts_opportunities")
+            id = sugarType.GetTable("account_id");
           else
-            id = sugarType.GetField((string)tok.Value["rhs_key"]);
+            id = sugarType.GetTable((string)tok.Value["rhs_key"]);
 
           // CampaignLog.target_id can point at several modules, so it never gets a single key
           // link.
-          if (sugarType.GetName() == "CampaignLog" && id.Name == "target_id")
+          if (sugarType.Name == "CampaignLog" && id.Name == "target_id")
             continue;
 
-          SugarRelationship link = sugarType.AddKeyItem((string)tok.Value["name"]);
-          link.SetName(name);
-          link.SetSrcField(id);
-          link.SetDstSugarType((string)tok.Value["lhs_module"]);
-          link.SetDstFieldName((string)tok.Value["lhs_key"]);
+          ForeignKeyInfo link = sugarType.AddUniqueKey((string)tok.Value["name"]);
+          link.Suffix = name;
+          link.ReferencedTable = id;
+          link.ParentColumn = (string)tok.Value["lhs_module"];
+          link.ReferencedColumn = (string)tok.Value["lhs_key"];
         }
       }
 
@@ -394,23 +391,23 @@ namespace Devart.Data.Sugar
                  o.Name != "_hash"
                   && (string)o.Value["relationship_type"] == "many-to-many"
                   && (string)o.Value["true_relationship_type"] == "one-to-many"
-                  && (string)o.Value["rhs_module"] == sugarType.GetName()
+                  && (string)o.Value["rhs_module"] == sugarType.Name
                   && (string)o.Value["lhs_key"] == "id"
                   ).ToArray();
 
       foreach (JProperty tok in oneToManys)
       {
-        if (ContainsObject((string)tok.Value["lhs_module"]) && sugarType.HasField((string)tok.Value["join_key_lhs"]))
+        if (Contains((string)tok.Value["lhs_module"]) && sugarType.HasTable((string)tok.Value["join_key_lhs"]))
         {
-          id = sugarType.GetField((string)tok.Value["join_key_lhs"]);
-          if (sugarType.GetName() == "CampaignLog" && id.Name == "target_id")
+          id = sugarType.GetTable((string)tok.Value["join_key_lhs"]);
+          if (sugarType.Name == "CampaignLog" && id.Name == "target_id")
             continue;
 
-          SugarRelationship link = sugarType.AddKeyItem((string)tok.Value["name"]);
-          link.SetName((string)tok.Value["name"]);
-          link.SetSrcField(id);
-          link.SetDstSugarType((string)tok.Value["lhs_module"]);
-          link.SetDstFieldName((string)tok.Value["lhs_key"]);
+          ForeignKeyInfo link = sugarType.AddUniqueKey((string)tok.Value["name"]);
+          link.Suffix = (string)tok.Value["name"];
+          link.ReferencedTable = id;
+          link.ParentColumn = (string)tok.Value["lhs_module"];
+          link.ReferencedColumn = (string)tok.Value["lhs_key"];
         }
       }
     }
@@ -420,34 +417,34 @@ namespace Devart.Data.Sugar
     /// modules that exist in the schema. CampaignLog.target_id is skipped for the same reason as
     /// above.
     /// </summary>
-    private void SetLinksOneToManyFromModule(SchemaTable sugarType, JObject obj)
+    private void SetLinksOneToManyFromModule(EntityDefinition sugarType, JObject obj)
     {
-      ColumnInfo id = null;
+      ColumnMetadata id = null;
       JProperty[] oneToManys = obj.Properties().Where(o =>
                   o.Name != "_hash"
                   && (string)o.Value["relationship_type"] == "one-to-many"
-                  && (string)o.Value["lhs_module"] == sugarType.GetName()
+                  && (string)o.Value["lhs_module"] == sugarType.Name
                   && (string)o.Value["lhs_key"] == "id"
                   ).ToArray();
 
       foreach (JProperty tok in oneToManys)
       {
-        if (!ContainsObject((string)tok.Value["rhs_module"]))
+        if (!Contains((string)tok.Value["rhs_module"]))
           continue;
 
         if (!((string)tok.Value["rhs_module"] == "CampaignLog" && (string)tok.Value["rhs_key"] == "target_id"))
         {
-          id = sugarType.GetField((string)tok.Value["lhs_key"]);
+          id = sugarType.GetTable((string)tok.Value["lhs_key"]);
 
-          SugarRelationship link = sugarType.AddRelationItem((string)tok.Value["name"]);
+          ForeignKeyInfo link = sugarType.AddIndex((string)tok.Value["name"]);
           string name = (string)tok.Value["name"];
 
-          link.SetName(name);
-          link.SetSrcField(id);
-          link.SetDstSugarType((string)tok.Value["rhs_module"]);
+          link.Suffix = name;
+          link.ReferencedTable = id;
+          link.ParentColumn = (string)tok.Value["rhs_module"];
           // For accounts_opportunities the target field is account_id, matching the key link that
           // Opportunities adds on its side.
-          link.SetDstFieldName(sugarType.GetName() == "Accounts" && name == "accounts_opportunities" ? ("account_id") : (string)tok.Value["rhs_key"]);
+          link.ReferencedColumn = sugarType.Name == "Accounts" && name == "accounts_opportunities" ? ("account_id") : (string)tok.Value["rhs_key"];
         }
       }
     }

@@ -11,7 +11,7 @@ namespace Devart.Data.Sugar
   /// <summary>
   /// Turns an UPDATE into one JSON body per row, each addressed by the id the builder extracts.
   /// </summary>
-  internal sealed class SugarUpdateCommand : SugarUpdateCommandBase<ISugarConnection, UpdateJsonBuilder>
+  internal sealed class SugarUpdateCommand : UpdateCommand2<ISugarConnection, UpdateJsonBuilder>
   {
     #region Constructors
 
@@ -24,7 +24,7 @@ namespace Devart.Data.Sugar
 
     #region Command Creation
 
-    protected override QueryStatement CreateCommand(Expressions.SqlUpdate sqlUpdate)
+    protected override IDataReaderCore CreateSelectForStatement(Expressions.SqlUpdate sqlUpdate)
     {
       return new UpdateExecutor(GetConnection(), sqlUpdate);
     }
@@ -32,7 +32,7 @@ namespace Devart.Data.Sugar
     /// <summary>
     /// Reporting this command as non-DML lets it return the ids of the updated records as rows.
     /// </summary>
-    protected override bool IsDml
+    protected override bool SupportsReturning
     {
       get
       {
@@ -42,7 +42,7 @@ namespace Devart.Data.Sugar
 
     #region UpdateExecutor
 
-    private sealed class UpdateExecutor : SugarUpdateCommandBase<ISugarConnection, UpdateJsonBuilder>.DmlExecutor
+    private sealed class UpdateExecutor : UpdateCommand2<ISugarConnection, UpdateJsonBuilder>.KeyFilterBase
     {
       #region Constructors
 
@@ -53,40 +53,40 @@ namespace Devart.Data.Sugar
 
       #endregion
 
-      protected override UpdateJsonBuilder CreateJsonBuilder(Expressions.SqlUpdate sqlUpdate, IParameterSource parameters)
+      protected override UpdateJsonBuilder CreateResult(Expressions.SqlUpdate sqlUpdate, IParameterCollection parameters)
       {
-        return new UpdateJsonBuilder(parameters, GetTable(), sqlUpdate);
+        return new UpdateJsonBuilder(parameters, TargetTable, sqlUpdate);
       }
 
-      protected override ConnectionContext CreateSingleDmlExecutor(IParameterSource parameters)
+      protected override IDataRecordReader ReadResult(IParameterCollection parameters)
       {
         string id;
-        string json = GetJsonBuilder().BuildJson(parameters, out id);
+        string json = Result.BuildJson(parameters, out id);
 
-        string[] ids = new string[] { GetConnection().GetTextAt(GetTable().Name, id, json) };
+        string[] ids = new string[] { GetConnection().GetTextAt(TargetTable.Name, id, json) };
 
-        return CreateResult<string>(ids);
+        return BuildReader<string>(ids);
       }
 
       /// <summary>
       /// Rows are sent one at a time. Ids are collected in cursor order, so the result rows line up
       /// with the input rows.
       /// </summary>
-      protected override ConnectionContext CreateBatchDmlExecutor(IParameterCursor cursor)
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection cursor)
       {
         List<string> ids = new List<string>();
 
         string id;
         string json;
 
-        while (cursor.Read())
+        while (cursor.IsReadOnly())
         {
-          json = GetJsonBuilder().BuildJson((IParameterSource)cursor, out id);
-          id = GetConnection().GetTextAt(GetTable().Name, id, json);
+          json = Result.BuildJson((IParameterCollection)cursor, out id);
+          id = GetConnection().GetTextAt(TargetTable.Name, id, json);
           ids.Add(id);
         }
 
-        return CreateResult<string>(ids.ToArray());
+        return BuildReader<string>(ids.ToArray());
       }
     }
 

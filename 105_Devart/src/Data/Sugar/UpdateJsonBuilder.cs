@@ -14,19 +14,19 @@ namespace Devart.Data.Sugar
   /// counts as an update only when the constructor captured an owner parameter from its WHERE
   /// clause.
   /// </summary>
-  internal sealed class UpdateJsonBuilder : ParameterFormatter
+  internal sealed class UpdateJsonBuilder : SqlLiteralFormatter
   {
     private string _module;
-    private List<KeyValuePair<ColumnInfo, string>> _parameters;
+    private List<KeyValuePair<ColumnMetadata, string>> _parameters;
 
     private string _ownerParameter;
 
-    internal UpdateJsonBuilder(IParameterSource parameters)
+    internal UpdateJsonBuilder(IParameterCollection parameters)
       : base(parameters)
     {
     }
     
-    internal UpdateJsonBuilder(IParameterSource parameters, TableInfo table, SqlUpdateStatementBase stmt)
+    internal UpdateJsonBuilder(IParameterCollection parameters, ISchemaProvider table, SqlUpdateStatementBase stmt)
       : base(parameters)
     {
       if (stmt == null)
@@ -38,46 +38,46 @@ namespace Devart.Data.Sugar
         // shape throws InvalidCastException.
         string ownerParamName = ((SqlParameter)((SqlBinary)((SqlUpdate)stmt).Where).Right).Name;
 
-        _ownerParameter = parameters.GetCommandParameter(ownerParamName).Name;
+        _ownerParameter = parameters[ownerParamName].Name;
       }
 
       _module = table.Name;
 
-      _parameters = new List<KeyValuePair<ColumnInfo, string>>();
+      _parameters = new List<KeyValuePair<ColumnMetadata, string>>();
 
       // Columns and Values are paired by index, and each value must be a SqlParameter node.
       for (int i = 0; i < stmt.Columns.Count; i++)
       {
-        ColumnInfo column = table.GetField(stmt.Columns[i].Name);
+        ColumnMetadata column = table.GetTable(stmt.Columns[i].Name);
         string parameter = ((SqlParameter)stmt.Values[i]).Name;
 
-        _parameters.Add(new KeyValuePair<ColumnInfo, string>(column, parameter));
+        _parameters.Add(new KeyValuePair<ColumnMetadata, string>(column, parameter));
       }
     }
 
-    internal override string GetQuote()
+    internal override string QuoteMark()
     {
       return "\"";
     }
-    internal override string GetEscapedQuote()
+    internal override string EscapedQuoteMark()
     {
       return "\\\"";
     }
 
-    internal override string GetDateTimeFormat()
+    internal override string DateTimeFormat()
     {
       return "MM/dd/yyyy HH:mm:ssZ";
     }
-    internal override string GetDateFormat()
+    internal override string DateFormat()
     {
       return "yyyy-MM-dd";
     }
 
-    internal string BuildJson(IParameterSource parameters, out string type)
+    internal string BuildJson(IParameterCollection parameters, out string type)
     {
       JObject jsObject = new JObject();
       JArray emailsObj = null;
-      ColumnInfo fld = null;
+      ColumnMetadata fld = null;
       object value = null;
 
       // On insert, columns whose parameter is null are left out. On update they are still sent,
@@ -85,16 +85,16 @@ namespace Devart.Data.Sugar
       bool isInsert = (_ownerParameter == null);
 
       if (!isInsert)
-        type = parameters.GetCommandParameter(_ownerParameter).Value != null
-          ? parameters.GetCommandParameter(_ownerParameter).Value.ToString()
+        type = parameters[_ownerParameter].Value != null
+          ? parameters[_ownerParameter].Value.ToString()
           : "";
       else
         type = "";
 
-      foreach (KeyValuePair<ColumnInfo, string> item in _parameters)
+      foreach (KeyValuePair<ColumnMetadata, string> item in _parameters)
       {
         fld = item.Key;
-        value = parameters.GetCommandParameter(item.Value).Value;
+        value = parameters[item.Value].Value;
 
         if (value != null || !isInsert)
         {
@@ -129,11 +129,11 @@ namespace Devart.Data.Sugar
             // FirstOrDefault on a KeyValuePair list returns a pair with a null Key when nothing
             // matches, so a missing flag column means false.
             email.Add("invalid_email", new JValue(_parameters.FirstOrDefault(pr => pr.Key.Name == "invalid_email").Key != null
-              ? Convert.ToBoolean(parameters.GetCommandParameter(_parameters.FirstOrDefault(pr => pr.Key.Name == "invalid_email").Value).Value)
+              ? Convert.ToBoolean(parameters[_parameters.FirstOrDefault(pr => pr.Key.Name == "invalid_email").Value].Value)
               : false));
 
             email.Add("opt_out", new JValue(_parameters.FirstOrDefault(pr => pr.Key.Name == "email_opt_out").Key != null
-              ? Convert.ToBoolean(parameters.GetCommandParameter(_parameters.FirstOrDefault(pr => pr.Key.Name == "email_opt_out").Value).Value)
+              ? Convert.ToBoolean(parameters[_parameters.FirstOrDefault(pr => pr.Key.Name == "email_opt_out").Value].Value)
               : false));
 
             emailsObj.Add(email);
@@ -283,7 +283,7 @@ namespace Devart.Data.Sugar
     /// converted to UTC first. The "Z" in the pattern is literal and is appended whatever the
     /// DateTime's Kind is.
     /// </summary>
-    internal static string FormatValue(ColumnInfo field, object value)
+    internal static string FormatValue(ColumnMetadata field, object value)
     {
       if (value == null)
         return "";
@@ -344,7 +344,7 @@ namespace Devart.Data.Sugar
     /// Null gives an empty string. Strings get their double quotes backslash-escaped before URL
     /// escaping, and other types are URL-escaped after base formatting.
     /// </summary>
-    internal override string FormatValueForDbType(DbType dbType, object val)
+    internal override string FormatLiteral(DbType dbType, object val)
     {
       if (val == null)
         return string.Empty;
@@ -355,9 +355,9 @@ namespace Devart.Data.Sugar
         case DbType.String:
         case DbType.AnsiStringFixedLength:
         case DbType.StringFixedLength:
-          return UrlHelper.Escape(val.ToString().Replace(GetQuote(), GetEscapedQuote()));
+          return DataUtilities.EscapeDataStringChunked(val.ToString().Replace(QuoteMark(), EscapedQuoteMark()));
         default:
-          return UrlHelper.Escape(base.FormatValueForDbType(dbType, val));
+          return DataUtilities.EscapeDataStringChunked(base.FormatLiteral(dbType, val));
       }
     }
   }

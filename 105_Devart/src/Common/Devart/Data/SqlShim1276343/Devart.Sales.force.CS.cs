@@ -15,6 +15,7 @@ using Devart.Data;
 using Devart.Data.Expressions;
 using Devart.Data.Sugar;
 
+#if SUGAR_COPIES // another version of 080's SqlShim1294312 ValueConverter (ToBool/ToInt/ToText = ConvertToBoolean/ConvertToInt32/ConvertToString, built), which the Sugar builder calls
 namespace Devart.Common.Devart.Data.SqlShim1276343
 {
     internal sealed class ValueConverter
@@ -73,6 +74,7 @@ namespace Devart.Common.Devart.Data.SqlShim1276343
         }
     }
 }
+#endif
 
 namespace Devart.Data.Sugar
 {
@@ -118,6 +120,7 @@ namespace Devart.Data.Sugar
     }
 }
 
+#if SUGAR_COPIES // another version of the shim's DictionaryPropertyDescriptor; only the left-out 105 SqlShimConnectionStringBuilder calls it (080's builder is built)
 namespace Devart.Common.Devart.Data.SqlShim1276343
 {
     internal class DictionaryPropertyDescriptor : PropertyDescriptor
@@ -241,12 +244,13 @@ namespace Devart.Common.Devart.Data.SqlShim1276343
         }
     }
 }
+#endif
 
 namespace Devart.Data.Sugar
 {
     internal static class RestQueryBuilder
     {
-        internal static string BuildQuery(TableInfo table, SqlSelect sqlSelectQuery, ParameterFormatter parameterFormatter)
+        internal static string BuildQuery(ISchemaProvider table, SqlSelect sqlSelectQuery, SqlLiteralFormatter parameterFormatter)
         {
             QueryStringWriter context = new QueryStringWriter(parameterFormatter, table);
             context.WriteSelect(sqlSelectQuery);
@@ -259,11 +263,11 @@ namespace Devart.Data.Sugar
             private const int MultiChoiceFieldType = 15;
 
             StringBuilder sql;
-            ParameterFormatter parameterFormatter;
-            TableInfo table;
+            SqlLiteralFormatter parameterFormatter;
+            ISchemaProvider table;
             bool IncludeDeletedFlag;
             
-            internal QueryStringWriter(ParameterFormatter parameterFormatter, TableInfo table)
+            internal QueryStringWriter(SqlLiteralFormatter parameterFormatter, ISchemaProvider table)
             {
                 this.sql = new StringBuilder();
                 this.parameterFormatter = parameterFormatter;
@@ -286,7 +290,7 @@ namespace Devart.Data.Sugar
                 StringBuilder sbFields = new StringBuilder();
                 for (int i = 0; i < sqlSelectQuery.Columns.Count; i++)
                 {
-                    sbFields.Append(table.GetField(sqlSelectQuery.Columns[i].Name).Name);
+                    sbFields.Append(table.GetTable(sqlSelectQuery.Columns[i].Name).Name);
                     if (i < sqlSelectQuery.Columns.Count - 1)
                         sbFields.Append(",");
                 }
@@ -297,7 +301,7 @@ namespace Devart.Data.Sugar
                 if (sbFields.Length < 300 || (sbFields.Length < 800 && sqlSelectQuery.Where == null))
                 {
                     sql.Append(mark + "fields=");
-                    sql.Append(UrlHelper.Encode(sbFields.ToString()));
+                    sql.Append(DataUtilities.EscapeDataStringChunked(sbFields.ToString()));
                     mark = "&";
                 }
 
@@ -308,7 +312,7 @@ namespace Devart.Data.Sugar
                     // those markers become %7B%3C%3D and %3D%3E%7D, and this turns them back into
                     // plain braces so the formatter's token stays recognizable in the final
                     // string.
-                    sql.Append(UrlHelper.Encode(GetFilter(sqlSelectQuery.Where)).Replace("%7B%3C%3D", "{").Replace("%3D%3E%7D", "}"));
+                    sql.Append(DataUtilities.EscapeDataStringChunked(GetFilter(sqlSelectQuery.Where)).Replace("%7B%3C%3D", "{").Replace("%3D%3E%7D", "}"));
                     // The deleted flag is set while the filter is translated, so it can only be
                     // read after GetFilter has run in the line above.
                     if (IncludeDeletedFlag)
@@ -323,15 +327,15 @@ namespace Devart.Data.Sugar
 
                     for (int i = 0; i < sqlSelectQuery.OrderBy.Count; i++)
                     {
-                        sbOrder.Append(table.GetField(((SqlColumn)sqlSelectQuery.OrderBy[i].Argument).Name).Name + ":" + ((sqlSelectQuery.OrderBy[i].Ascending) ? "ASC" : "DESC"));
+                        sbOrder.Append(table.GetTable(((SqlColumn)sqlSelectQuery.OrderBy[i].Argument).Name).Name + ":" + ((sqlSelectQuery.OrderBy[i].Ascending) ? "ASC" : "DESC"));
                         if (i < sqlSelectQuery.OrderBy.Count - 1)
                         sbOrder.Append(",");
                     }
 
-                    sql.Append(UrlHelper.Encode(sbOrder.ToString()));
+                    sql.Append(DataUtilities.EscapeDataStringChunked(sbOrder.ToString()));
                     mark = "&";
                 }
-                else if (table.HasField("id"))
+                else if (table.HasTable("id"))
                 {
                     sql.Append(mark + "order_by=id");
                     mark = "&";
@@ -368,7 +372,7 @@ namespace Devart.Data.Sugar
                     SqlBinary binary = (SqlBinary)where;
                     JObject jBinary = new JObject();
                     jBinary.Add(ConvertBinaryOperationToJson(binary.Operation), GetValue(binary.Right, (SqlColumn)binary.Left));
-                    ColumnInfo objectContext = table.GetField(((SqlColumn)binary.Left).Name);
+                    ColumnMetadata objectContext = table.GetTable(((SqlColumn)binary.Left).Name);
                     filter.Add(objectContext.Name, jBinary);
 
                     // A filter on a Boolean field named deleted with = or <> also adds
@@ -387,20 +391,20 @@ namespace Devart.Data.Sugar
                         JObject j = new JObject();
                         // $is_null and $not_null take an empty string as their operand value.
                         j.Add("$is_null", new JValue(""));
-                        filter.Add(table.GetField(((SqlColumn)unary.Argument).Name).Name, j);
+                        filter.Add(table.GetTable(((SqlColumn)unary.Argument).Name).Name, j);
                     }
                     else if (unary.Operation == UnaryOperation.IsNotNull)
                     {
                         JObject j = new JObject();
                         j.Add("$not_null", new JValue(""));
-                        filter.Add(table.GetField(((SqlColumn)unary.Argument).Name).Name, j);
+                        filter.Add(table.GetTable(((SqlColumn)unary.Argument).Name).Name, j);
                     }
                     else if (unary.Operation == UnaryOperation.Not)
                     {
                         // NOT is only handled when its argument is an IN node; it is emitted as
                         // $not_in.
                         SqlIn pNot = (SqlIn)unary.Argument;
-                        filter.Add(table.GetField(((SqlColumn)pNot.Argument).Name).Name, GetValueIn(pNot, true));
+                        filter.Add(table.GetTable(((SqlColumn)pNot.Argument).Name).Name, GetValueIn(pNot, true));
                     }
                 }
 
@@ -430,13 +434,13 @@ namespace Devart.Data.Sugar
                     else
                         j.Add("$equals", new JValue(str));
 
-                    filter.Add(table.GetField(((SqlColumn)pLike.Argument).Name).Name, j);
+                    filter.Add(table.GetTable(((SqlColumn)pLike.Argument).Name).Name, j);
                 }
 
                 if (where.Type == SqlNodeType.In)
                 {
                     SqlIn pIn = (SqlIn)where;
-                    filter.Add(table.GetField(((SqlColumn)pIn.Argument).Name).Name, GetValueIn(pIn));
+                    filter.Add(table.GetTable(((SqlColumn)pIn.Argument).Name).Name, GetValueIn(pIn));
                 }
                 
                 return filter;
@@ -463,7 +467,7 @@ namespace Devart.Data.Sugar
             /// </summary>
             private JToken GetValue(SqlNode mask, SqlColumn column)
             {
-                ColumnInfo objectContext = table.HasField(column.Name) ? table.GetField(column.Name) : null;
+                ColumnMetadata objectContext = table.HasTable(column.Name) ? table.GetTable(column.Name) : null;
 
                 if (mask.Type == SqlNodeType.Parameter)
                 {
@@ -471,7 +475,7 @@ namespace Devart.Data.Sugar
                     // The markers let WriteSelect find the token after URL encoding and restore
                     // the braces; the token itself comes from parameterFormatter and is not
                     // encoded separately.
-                    string val = "{<=" + parameterFormatter.GetValueToken(name) + "=>}";
+                    string val = "{<=" + parameterFormatter.GetColumnIndex(name) + "=>}";
                     return new JValue(val);
                 }
                 else if (mask.Type == SqlNodeType.Null)
@@ -485,7 +489,7 @@ namespace Devart.Data.Sugar
                 }
             }
 
-            private static object GetConstantValue(SqlConstant constant, ColumnInfo objectContext)
+            private static object GetConstantValue(SqlConstant constant, ColumnMetadata objectContext)
             {
                 // For choice and multi-choice fields, the display name in the constant is mapped
                 // to its stored value; surrounding quotes and spaces are removed first. A name

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Linq.Expressions;
 using System.Resources;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1276343;
+using Devart.Common.Devart.Data.SqlShim1294312;
 namespace Devart.Common.Devart.Data.SqlShim1276343
 {
     internal class SchemaProvider
