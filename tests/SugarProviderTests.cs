@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Devart.Shell;
+using SugarService;
+using Xunit;
+
+namespace Tests
+{
+  // The Sugar provider (105, Devart.Data.Sugar) as a caller uses it through ADO.NET, against the CRM service
+  // stand-in (stubs/SugarService) on 127.0.0.1, named by the Server setting.
+  public class SugarProviderTests : IDisposable
+  {
+    readonly int port = 21000 + new Random().Next(1000);
+    readonly CrmService service;
+
+    public SugarProviderTests()
+    {
+      service = new CrmService(port, "admin", "secret");
+      service.AddModule("Accounts", "id", "id", "name", "name", "industry", "varchar");
+      service.Records("Accounts").Add(new Dictionary<string, object> { { "id", "a1" }, { "name", "Alpha" }, { "industry", "Energy" } });
+      service.Records("Accounts").Add(new Dictionary<string, object> { { "id", "b2" }, { "name", "Beta" }, { "industry", "Retail" } });
+    }
+
+    public void Dispose()
+    {
+      service.Dispose();
+    }
+
+    IDbConnection Connect(string password = "secret")
+    {
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.Sugar.SugarConnection2", true);
+      var connection = (IDbConnection)Activator.CreateInstance(type, "Server=http://127.0.0.1:" + port + "/;User Id=admin;Password=" + password);
+      connection.Open();
+      return connection;
+    }
+
+    [Fact]
+    public void ListsItsTablesAndRefusesAWrongPassword()
+    {
+      using (var connection = (System.Data.Common.DbConnection)Connect())
+      {
+        DataTable tables = connection.GetSchema("Tables");
+        Assert.Contains(tables.Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "Accounts") >= 0);
+      }
+      Exception refused = Assert.ThrowsAny<Exception>(() => Connect("wrong"));
+      Assert.Contains("valid username and password", refused.Message);
+    }
+
+    [Fact]
+    public void SelectWithFilterReadsTheMatchingAccount()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT id, name, industry FROM Accounts WHERE name = 'Beta'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("b2", reader.GetString(0));
+          Assert.Equal("Retail", reader.GetString(2));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
+    [Fact]
+    public void InsertUpdateAndDeleteChangeTheServiceRecords()
+    {
+      List<Dictionary<string, object>> accounts = service.Records("Accounts");
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO Accounts (name, industry) VALUES ('Gamma', 'Energy')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Dictionary<string, object> gamma = accounts.Single(r => (string)r["name"] == "Gamma");
+
+        command.CommandText = "UPDATE Accounts SET industry = 'Retail' WHERE id = '" + gamma["id"] + "'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Retail", gamma["industry"]);
+
+        command.CommandText = "DELETE FROM Accounts WHERE id = 'a1'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.DoesNotContain(accounts, r => (string)r["id"] == "a1");
+      }
+    }
+  }
+}
