@@ -40,11 +40,13 @@ namespace Devart.Common
 
     protected DbDataTable()
     {
+      TableNewRow += delegate(object sender, DataTableNewRowEventArgs e) { InitializeObjectColumns(e.Row); };
     }
 
     protected DbDataTable(SerializationInfo info, StreamingContext context)
       : base(info, context)
     {
+      TableNewRow += delegate(object sender, DataTableNewRowEventArgs e) { InitializeObjectColumns(e.Row); };
     }
 
     internal DbConnection GetConnection()
@@ -289,6 +291,7 @@ namespace Devart.Common
         if (FColumnOrdinals == null || Columns.Count == 0)
           MapColumns(reader);
         FillSchema(false);
+        LoadColumnTypes((FillCommandBehavior & CommandBehavior.KeyInfo) != 0);
         int count = 0;
         BeginLoadData();
         try
@@ -363,6 +366,29 @@ namespace Devart.Common
       }
     }
 
+    /// <summary>After the schema is read: the provider reads its columns' own types (none in the base).</summary>
+    protected virtual void LoadColumnTypes(bool keyInfoAvailable)
+    {
+    }
+
+    /// <summary>A new row: a value that stands for an object (IsObjectValueType) is made a value of its own (CreateObjectValue).</summary>
+    protected virtual void InitializeObjectColumns(DataRow row)
+    {
+      foreach (DataColumn column in Columns)
+        if (IsObjectValueType(row[column]))
+          row[column] = CreateObjectValue(row[column], column);
+    }
+
+    protected virtual bool IsObjectValueType(object value)
+    {
+      return false;
+    }
+
+    protected virtual object CreateObjectValue(object value, DataColumn column)
+    {
+      return value;
+    }
+
     protected virtual void BeforeLoadRow(DataRow row)
     {
     }
@@ -383,6 +409,12 @@ namespace Devart.Common
     }
 
     protected virtual object GetRealValueForExpandableObject(object value, Type pdType, IEditableObject editableObject, PropertyDescriptor parentProperty)
+    {
+      return value;
+    }
+
+    /// <summary>The value to store back from a bound property's value (the inverse of GetRealValueForExpandableObject).</summary>
+    protected virtual object UnwrapBindingValue(object value, Type pdType, IEditableObject editableObject, PropertyDescriptor parentProperty)
     {
       return value;
     }

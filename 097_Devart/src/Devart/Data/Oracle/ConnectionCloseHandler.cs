@@ -3,13 +3,13 @@ using Devart.Common;
 namespace Devart.Data.Oracle
 {
 	/// <summary>
-	/// Closes an OracleConnection when operation 101 arrives.
+	/// Closes an OracleConnection when operation 101 arrives (a subscriber registered under key 101).
 	/// </summary>
-	internal class ConnectionCloseHandler : OperationHandler
+	internal class ConnectionCloseHandler : WeakSubscriberList
 	{
 		internal const int CloseOperation = 101;
 
-		protected override bool HandleOperation(int id, object target, int operation, object argument)
+		protected override bool HandleNotification(int id, object target, int operation, object argument)
 		{
 			if (operation == ConnectionCloseHandler.CloseOperation)
 			{
@@ -17,7 +17,7 @@ namespace Devart.Data.Oracle
 				// False is returned after closing; other operations go to the base handler.
 				return false;
 			}
-			return base.HandleOperation(id, target, operation, argument);
+			return base.HandleNotification(id, target, operation, argument);
 		}
 	}
 }

@@ -201,7 +201,7 @@ namespace Devart.Data.Oracle
       return this.SchemaTable;
     }
 
-    protected override string BuildQualifiedName(string schema, string name)
+    protected virtual string BuildQualifiedName(string schema, string name)
     {
       OracleNameBuilder builder = OracleNameBuilder.Create(schema, Devart.Common.QuotedIdentifier.OracleDefaultValue);
       builder.AppendName(name);
@@ -1063,7 +1063,7 @@ namespace Devart.Data.Oracle
       get { return (OracleCommandBuilder)CommandBuilder; }
     }
 
-    protected override void ReleaseRowValue(object value)
+    protected virtual void ReleaseRowValue(object value)
     {
       base.OnRowUpdated(value);
     }
