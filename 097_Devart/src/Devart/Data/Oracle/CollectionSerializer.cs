@@ -96,7 +96,11 @@ namespace Devart.Data.Oracle
             {
                 return (OracleArray) value;
             }
+#if OCI // an OCI mode collection (its layer is in no file; nothing opens that mode)
             return (OracleArray) (object) ((IConnectionBound) value).a(context).b();
+#else
+            return (OracleArray) value;
+#endif
         }
 
         private void WriteCount(int count)

@@ -875,7 +875,7 @@ namespace Devart.Data.Oracle
       }
     }
 
-    internal object GetColumnValueForDbFromListType(BindableCollection collection, object value, PropertyDescriptor propertyDescriptor)
+    internal object GetColumnValueForDbFromListType(DataRowView collection, object value, PropertyDescriptor propertyDescriptor)
     {
       return this.GetColumnValueForDbFromListTypeimpl(collection, value, propertyDescriptor);
     }
@@ -1092,7 +1092,10 @@ namespace Devart.Data.Oracle
     #endregion
   }
 
-  internal class OracleNestedTable : OracleArray, IConnectionBound
+  internal class OracleNestedTable : OracleArray
+#if OCI // the OCI mode's collection (on the OCI layer, which no file holds; nothing opens that mode)
+    , IConnectionBound
+#endif
   {
     // Methods
     public OracleNestedTable(OracleTypeInfo field) : base(field)
@@ -1104,12 +1107,14 @@ namespace Devart.Data.Oracle
       get { return emptyTable; }
     }
 
+#if OCI
     BorderStyleFlags IConnectionBound.Create(OracleConnection connection)
     {
       BorderStyleFlags base2 = new ISyntaxNodeList(MetaData, connection);
       this.FillCollection(connection, base2);
       return base2;
     }
+#endif
 
     protected override OracleArray CreateEmptyCopy()
     {
