@@ -180,7 +180,7 @@ namespace Devart.Data.Oracle
                     // "data" at ac.
                     if (this.readElementCount || (column.ab > 0))
                     {
-                        elementCount = base.dqn.f();
+                        elementCount = base.PacketReader.f();
                         if (column.ac != 0)
                         {
                             Buffer.BlockCopy(EndianConverter.a(elementCount), 0, this.data, column.ac, 4);
@@ -278,9 +278,9 @@ namespace Devart.Data.Oracle
                                                 // before the data, unless the trailer is skipped.
                                                 if (!this.skipTrailer && (column.c == 0x18) && (base.dqm.t() <= 7) && (i != 0))
                                                 {
-                                                    base.dqn.a();
+                                                    base.PacketReader.a();
                                                 }
-                                                filled += base.dqn.a(chunk.g(), filled, available, ref state, ref state2);
+                                                filled += base.PacketReader.a(chunk.g(), filled, available, ref state, ref state2);
                                                 if (filled > 0)
                                                 {
                                                     chunk.b(0);
@@ -294,7 +294,7 @@ namespace Devart.Data.Oracle
                                                 {
                                                     if ((chunk.g().Length - filled) > 0)
                                                     {
-                                                        pending = base.dqn.a(this.scratch, 0, 0x100, ref state, ref state2);
+                                                        pending = base.PacketReader.a(this.scratch, 0, 0x100, ref state, ref state2);
                                                         pendingOffset = chunk.g().Length - filled;
                                                         Buffer.BlockCopy(this.scratch, 0, chunk.g(), filled, pendingOffset);
                                                         pending -= pendingOffset;
@@ -342,10 +342,10 @@ namespace Devart.Data.Oracle
                                             }
                                         }
                                         // The indicator is read only after all the data.
-                                        indicator = base.dqn.d();
+                                        indicator = base.PacketReader.d();
                                         if (this.extendedFormat && this.skipTrailer)
                                         {
-                                            base.dqn.d();
+                                            base.PacketReader.d();
                                         }
                                         chunk.b((int)indicator);
                                         break;
@@ -376,7 +376,7 @@ namespace Devart.Data.Oracle
                                         // id of 0 means null, and the stored length is 1 or 2
                                         // depending on the high byte.
                                         this.ReadCursorDescription(this.data, valueOffset);
-                                        short cursorId = base.dqn.d();
+                                        short cursorId = base.PacketReader.d();
                                         this.data[valueOffset] = (byte)cursorId;
                                         this.data[valueOffset + 1] = (byte)(cursorId >> 8);
                                         if (cursorId == 0)
@@ -395,7 +395,7 @@ namespace Devart.Data.Oracle
                                         // big-endian bytes, and is stored reversed to
                                         // low-byte-first. A zero value of length 1 or 2 means
                                         // null. Any other shape raises ORA-01000.
-                                        length = base.dqn.a(this.scratch, 0, 0x100);
+                                        length = base.PacketReader.a(this.scratch, 0, 0x100);
                                         if (this.scratch[0] == 1)
                                         {
                                             this.data[valueOffset] = this.scratch[1];
@@ -421,15 +421,15 @@ namespace Devart.Data.Oracle
                                     // is only kept when the value was not already judged null.
                                     if (indicator == 0)
                                     {
-                                        indicator = base.dqn.d();
+                                        indicator = base.PacketReader.d();
                                     }
                                     else
                                     {
-                                        base.dqn.d();
+                                        base.PacketReader.d();
                                     }
                                     if (this.extendedFormat && this.skipTrailer)
                                     {
-                                        base.dqn.d();
+                                        base.PacketReader.d();
                                     }
                                     break;
 
@@ -451,12 +451,12 @@ namespace Devart.Data.Oracle
                                         }
                                         this.objectValues[valueOffset] = this.objectValues[prevValueOffset];
                                     }
-                                    else if ((base.dqm.t() >= 6) && (base.dqn.e() == 0))
+                                    else if ((base.dqm.t() >= 6) && (base.PacketReader.e() == 0))
                                     {
-                                        indicator = base.dqn.d();
+                                        indicator = base.PacketReader.d();
                                         if (this.extendedFormat && this.skipTrailer)
                                         {
-                                            base.dqn.d();
+                                            base.PacketReader.d();
                                         }
                                         if (column.o >= 0)
                                         {
@@ -472,17 +472,17 @@ namespace Devart.Data.Oracle
                                         // the stream.
                                         if ((base.dqm.t() >= 11) && (this.descriptorFlags > 0))
                                         {
-                                            this.objectValues[valueOffset] = OracleLobLocator.BuildLocator(base.dqn, this.descriptorFlags, column.c);
+                                            this.objectValues[valueOffset] = OracleLobLocator.BuildLocator(base.PacketReader, this.descriptorFlags, column.c);
                                         }
                                         // Layout in "data": 2-byte type, 2-byte length, then up to
                                         // 256 locator bytes starting at offset +4.
-                                        length = base.dqn.a(this.data, valueOffset + 4, 0x100);
+                                        length = base.PacketReader.a(this.data, valueOffset + 4, 0x100);
                                         Buffer.BlockCopy(EndianConverter.a(column.c), 0, this.data, valueOffset, 2);
                                         Buffer.BlockCopy(EndianConverter.a(length), 0, this.data, valueOffset + 2, 2);
-                                        indicator = base.dqn.d();
+                                        indicator = base.PacketReader.d();
                                         if (this.extendedFormat && this.skipTrailer)
                                         {
-                                            base.dqn.d();
+                                            base.PacketReader.d();
                                         }
                                     }
                                     break;
@@ -497,19 +497,19 @@ namespace Devart.Data.Oracle
                                         // The three j() reads and the c() reads are skipped fields
                                         // around the size. The content is only read when the size
                                         // is above zero.
-                                        base.dqn.j();
-                                        base.dqn.j();
-                                        base.dqn.j();
-                                        base.dqn.c();
-                                        uint size = base.dqn.e();
-                                        base.dqn.c();
-                                        byte[] content = (size > 0) ? base.dqn.i() : null;
+                                        base.PacketReader.j();
+                                        base.PacketReader.j();
+                                        base.PacketReader.j();
+                                        base.PacketReader.c();
+                                        uint size = base.PacketReader.e();
+                                        base.PacketReader.c();
+                                        byte[] content = (size > 0) ? base.PacketReader.i() : null;
                                         this.objectValues[valueOffset] = content;
                                         length = 0;
-                                        base.dqn.d();
+                                        base.PacketReader.d();
                                         if (this.extendedFormat && this.skipTrailer)
                                         {
-                                            base.dqn.d();
+                                            base.PacketReader.d();
                                         }
                                         // Type 0x6C and type 110 are never marked null, even when
                                         // the content is null.
@@ -523,13 +523,13 @@ namespace Devart.Data.Oracle
                                             this.objectValues[valueOffset] = this.objectValues[prevValueOffset];
                                             break;
                                         }
-                                        byte[] content = base.dqn.i();
+                                        byte[] content = base.PacketReader.i();
                                         this.objectValues[valueOffset] = content;
                                         length = 0;
-                                        base.dqn.d();
+                                        base.PacketReader.d();
                                         if (this.extendedFormat && this.skipTrailer)
                                         {
-                                            base.dqn.d();
+                                            base.PacketReader.d();
                                         }
                                         indicator = 0;
                                         break;
@@ -549,10 +549,10 @@ namespace Devart.Data.Oracle
                                         }
                                         if (!repeat)
                                         {
-                                            indicator = base.dqn.d();
+                                            indicator = base.PacketReader.d();
                                             if (this.extendedFormat && this.skipTrailer)
                                             {
-                                                base.dqn.d();
+                                                base.PacketReader.d();
                                             }
                                             // An empty non-repeated value counts as null unless
                                             // the indicator is 0xC21, which is treated as not
@@ -624,7 +624,7 @@ namespace Devart.Data.Oracle
                             this.objectValues[valueOffset] = this.objectValues[prevValueOffset];
                             break;
                         }
-                        byte[] raw = base.dqn.i();
+                        byte[] raw = base.PacketReader.i();
                         length = (raw != null) ? raw.Length : 0;
                         // Character types are decoded with the national encoding when h is 2,
                         // otherwise with UTF-8 or the default encoding. The text is cut to d
@@ -672,20 +672,20 @@ namespace Devart.Data.Oracle
                         {
                             if ((column.c == 0x68) || (column.c == 0xd0))
                             {
-                                byte[] raw = base.dqn.p();
+                                byte[] raw = base.PacketReader.p();
                                 if ((raw != null) && (raw.Length != 0))
                                 {
                                     text = RawStringDecoder.a(raw, raw.Length);
                                 }
                             }
-                            else if (base.dqn.a() > 0)
+                            else if (base.PacketReader.a() > 0)
                             {
-                                text = RawStringDecoder.a(base.dqn.o());
+                                text = RawStringDecoder.a(base.PacketReader.o());
                             }
                         }
                         else
                         {
-                            byte[] raw = base.dqn.i();
+                            byte[] raw = base.PacketReader.i();
                             if (raw != null)
                             {
                                 text = DefaultEncodingProvider.a().GetString(raw, 0, raw.Length);
@@ -705,7 +705,7 @@ namespace Devart.Data.Oracle
                         // A number is read into scratch and stored as a little-endian integer of
                         // the column width n (8, 4, 2 or 1 bytes). A zero length leaves the slot
                         // untouched.
-                        length = base.dqn.a(this.scratch, 0, 0x100);
+                        length = base.PacketReader.a(this.scratch, 0, 0x100);
                         if (length <= 0)
                         {
                             break;
@@ -779,7 +779,7 @@ namespace Devart.Data.Oracle
                         }
                         // Unsigned types only reject a negative sign. Same ushort truncation for
                         // widths below 4.
-                        length = base.dqn.a(this.scratch, 0, 0x100);
+                        length = base.PacketReader.a(this.scratch, 0, 0x100);
                         if (length > 0)
                         {
                             int sign;
@@ -839,7 +839,7 @@ namespace Devart.Data.Oracle
                         Buffer.BlockCopy(this.data, prevValueOffset, this.data, valueOffset, 8);
                         break;
                     }
-                    length = base.dqn.a(this.scratch, 0, 0x100);
+                    length = base.PacketReader.a(this.scratch, 0, 0x100);
                     if (length > 0)
                     {
                         Buffer.BlockCopy(EndianConverter.a(NumberFormatter.a(this.scratch, 0, length)), 0, this.data, valueOffset, 8);
@@ -859,7 +859,7 @@ namespace Devart.Data.Oracle
                         Buffer.BlockCopy(this.data, prevValueOffset, this.data, valueOffset, length + 1);
                         break;
                     }
-                    length = base.dqn.a(this.data, valueOffset + 1, 0x100);
+                    length = base.PacketReader.a(this.data, valueOffset + 1, 0x100);
                     if (length <= 0)
                     {
                         break;
@@ -873,7 +873,7 @@ namespace Devart.Data.Oracle
                         Buffer.BlockCopy(this.data, prevValueOffset, this.data, valueOffset, 4);
                         break;
                     }
-                    length = base.dqn.a(this.scratch, 0, 0x100);
+                    length = base.PacketReader.a(this.scratch, 0, 0x100);
                     if (length > 0)
                     {
                         Buffer.BlockCopy(EndianConverter.a(OracleBinaryConverter.ReadBinaryFloat(this.scratch, 0)), 0, this.data, valueOffset, 4);
@@ -886,7 +886,7 @@ namespace Devart.Data.Oracle
                         Buffer.BlockCopy(this.data, prevValueOffset, this.data, valueOffset, 8);
                         break;
                     }
-                    length = base.dqn.a(this.scratch, 0, 0x100);
+                    length = base.PacketReader.a(this.scratch, 0, 0x100);
                     if (length > 0)
                     {
                         Buffer.BlockCopy(EndianConverter.a(OracleBinaryConverter.ReadBinaryDouble(this.scratch, 0)), 0, this.data, valueOffset, 8);
@@ -900,7 +900,7 @@ namespace Devart.Data.Oracle
                         this.CopyPrevious(column, valueOffset, prevValueOffset, prevLengthOffset, length);
                         break;
                     }
-                    length = base.dqn.a(this.data, valueOffset, 0x100);
+                    length = base.PacketReader.a(this.data, valueOffset, 0x100);
                     break;
 
                 case 0x9c:
@@ -909,7 +909,7 @@ namespace Devart.Data.Oracle
                         this.CopyPrevious(column, valueOffset, prevValueOffset, prevLengthOffset, length);
                         break;
                     }
-                    length = base.dqn.a(this.data, valueOffset, 0x100);
+                    length = base.PacketReader.a(this.data, valueOffset, 0x100);
                     if (length > 0)
                     {
                         // Two excess-100 century and year bytes become one 16-bit year. For
@@ -931,7 +931,7 @@ namespace Devart.Data.Oracle
                             this.CopyPrevious(column, valueOffset, prevValueOffset, prevLengthOffset, length);
                             break;
                         }
-                        byte[] raw = base.dqn.i();
+                        byte[] raw = base.PacketReader.i();
                         length = (raw != null) ? raw.Length : 0;
                         // Raw values are truncated to the column width n.
                         if (length >= column.n)
@@ -954,44 +954,44 @@ namespace Devart.Data.Oracle
         /// </summary>
         private void ReadCursorDescription(byte[] A_0, int A_1)
         {
-            base.dqn.b();
-            base.dqn.c();
-            short columnCount = base.dqn.d();
+            base.PacketReader.b();
+            base.PacketReader.c();
+            short columnCount = base.PacketReader.d();
             if (columnCount > 0)
             {
-                base.dqn.b();
+                base.PacketReader.b();
                 for (short i = 0; i < columnCount; i = (short)(i + 1))
                 {
                     // Each column's describe record is consumed by a ParameterDescribeMessage
                     // whose result is discarded.
                     new ParameterDescribeMessage(base.dqm, default(ColumnInfo2), true, this.descriptorFlags).Read();
-                    base.dqn.a();
-                    base.dqn.a();
-                    base.dqn.k();
-                    base.dqn.j();
-                    base.dqn.j();
+                    base.PacketReader.a();
+                    base.PacketReader.a();
+                    base.PacketReader.k();
+                    base.PacketReader.j();
+                    base.PacketReader.j();
                     if (base.dqm.t() >= 9)
                     {
-                        base.dqn.c();
+                        base.PacketReader.c();
                         if (base.dqm.t() >= 12)
                         {
-                            base.dqn.e();
+                            base.PacketReader.e();
                         }
                     }
                 }
             }
-            base.dqn.j();
+            base.PacketReader.j();
             if (base.dqm.t() >= 9)
             {
-                base.dqn.f();
-                base.dqn.f();
+                base.PacketReader.f();
+                base.PacketReader.f();
                 if (base.dqm.t() >= 10)
                 {
-                    base.dqn.f();
-                    base.dqn.f();
+                    base.PacketReader.f();
+                    base.PacketReader.f();
                     if (base.dqm.t() >= 11)
                     {
-                        base.dqn.j();
+                        base.PacketReader.j();
                     }
                 }
             }
