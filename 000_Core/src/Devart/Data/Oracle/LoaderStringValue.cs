@@ -9,7 +9,7 @@ namespace Devart.Data.Oracle
   /// the property descriptors read and set its attributes by name). Its attributes' values are kept by
   /// attribute; an attribute not set reads as DBNull. The name is the loader's, the one its callers use.
   /// </summary>
-  internal sealed class LoaderStringValue : IObjectValue
+  internal sealed class LoaderStringValue : IObjectValue, BindHandle
   {
     public static readonly LoaderStringValue Empty = new LoaderStringValue(null);
 

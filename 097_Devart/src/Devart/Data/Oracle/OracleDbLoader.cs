@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle
 {
 	[DbLoaderDescription("DbLoader_Description")]
 	[Designer("Devart.Data.Oracle.Design.OracleLoaderDesigner, Devart.Data.Oracle.Design"), DesignerSerializer("Devart.Data.Oracle.Design.OracleLoaderSerializer, Devart.Data.Oracle.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
-	internal class OracleDbLoader : OracleLoaderBase
+	internal partial class OracleDbLoader : OracleLoaderBase
 	{
 		private ILoaderStrategy core;
 

@@ -55,7 +55,7 @@ namespace Devart.Data.Oracle
 		public override DbCommandBuilder CreateCommandBuilder()
 		{
 			OracleCommandBuilder commandBuilder = new OracleCommandBuilder();
-			commandBuilder.QuoteIdentifier = true;
+			commandBuilder.QuoteIdentifiers = true;
 			return commandBuilder;
 		}
 
