@@ -9,17 +9,6 @@ using System.Text;
 namespace Devart.Common
 {
   /// <summary>
-  /// What a dump holds: the objects' definitions, the tables' rows, or both.
-  /// </summary>
-  [Flags]
-  internal enum DumpMode
-  {
-    Schema = 1,
-    Data = 2,
-    All = Schema | Data
-  }
-
-  /// <summary>
   /// A provider's dump component (SQLiteDump derives from it): writes a database (or the tables of
   /// TablesList, or one query's rows) as a SQL script to a string, file or writer, and runs such a
   /// script back on the connection. The provider writes the script itself (DumpToWriter,

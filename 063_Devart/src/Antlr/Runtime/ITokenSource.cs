@@ -18,7 +18,7 @@ namespace Antlr.Runtime
      *  </remarks>
      */
     [ComVisible(true)]
-	public interface ITokenSource
+	internal interface ITokenSource
     {
         /// <summary>
         /// Returns the next token; at end of input the token type is EOF.
