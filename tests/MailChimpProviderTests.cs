@@ -28,10 +28,10 @@ namespace Tests
       service.Dispose();
     }
 
-    IDbConnection Connect()
+    IDbConnection Connect(string settings = "")
     {
       Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.MailChimp.MailChimpConnection3", true);
-      var connection = (IDbConnection)Activator.CreateInstance(type, "API Key=0123abcd-us7;Proxy Host=127.0.0.1;Proxy Port=" + port);
+      var connection = (IDbConnection)Activator.CreateInstance(type, "API Key=0123abcd-us7;Proxy Host=127.0.0.1;Proxy Port=" + port + settings);
       connection.Open();
       return connection;
     }
@@ -80,6 +80,31 @@ namespace Tests
         command.CommandText = "DELETE FROM Folders WHERE Name = 'News'";
         Assert.Equal(1, command.ExecuteNonQuery());
         Assert.Equal(new[] { "Layouts", "Offers" }, service.Folders.Select(f => (string)f["name"]));
+      }
+    }
+
+    // API 3.0: the campaign folders read with a filter (applied on the rows read), inserted, renamed and deleted.
+    [Fact]
+    public void ApiVersion3ReadsAndChangesTheCampaignFolders()
+    {
+      using (IDbConnection connection = Connect(";API Version=v3"))
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Id, Name FROM CampaignFolders WHERE Name = 'News'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("1", reader.GetString(0));
+          Assert.False(reader.Read());
+        }
+        command.CommandText = "INSERT INTO CampaignFolders (Name) VALUES ('Sales')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        command.CommandText = "UPDATE CampaignFolders SET Name = 'Offers' WHERE Id = '3'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Offers", service.Folders.Single(f => (int)f["folder_id"] == 3)["name"]);
+        command.CommandText = "DELETE FROM CampaignFolders WHERE Id = '1'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.DoesNotContain(service.Folders, f => (string)f["name"] == "News");
       }
     }
   }

@@ -1,4 +1,4 @@
-// Stand-in for the MailChimp service (API 2.0): a web proxy on 127.0.0.1 at the port it is given, which the provider
+// Stand-in for the MailChimp service (API 2.0 and 3.0): a web proxy on 127.0.0.1 at the port it is given, which the provider
 // (091 MailChimpV2.MailChimpConnection) reaches through its Proxy Host and Proxy Port settings. The provider asks for
 // "https://{data centre}.api.mailchimp.com/2.0/{method}" (the data centre is the API key's part after its last "-"): the
 // proxy takes the tunnel (CONNECT) itself and speaks TLS with a certificate made for "*.api.mailchimp.com" when it starts
@@ -7,6 +7,9 @@
 // (the key check), "folders/list" (the folders of a "type", campaign or template), "folders/add" (name, type: stored
 // under the next folder_id, answered with it), "folders/update" (fid, name, type) and "folders/del" (fid, type). A wrong
 // key or an unknown folder is answered as the service does, status 500 with {"status":"error","code","name","error"}.
+// API 3.0 (091 MailChimp.MailChimpConnection, "API Version=v3") asks for "https://{data centre}.api.mailchimp.com/3.0/..."
+// in the same tunnel: the key check (GET "/3.0/"), and the campaign folders (the folders of type campaign) as REST:
+// GET, POST, PATCH and DELETE on "campaign-folders[/{id}]"; see Answer3.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -111,9 +114,11 @@ namespace MailChimpService
               read += tls.Read(body, read, body.Length - read);
             int status = 200;
             string path = line.Split(' ')[1];
-            string answer = Answer(path.Substring(path.IndexOf("/2.0/") + 5), Encoding.UTF8.GetString(body), ref status);
+            string answer = path.Contains("/3.0/")
+              ? Answer3(headers.ContainsKey("x-http-method-override") ? headers["x-http-method-override"] : line.Split(' ')[0], path.Substring(path.IndexOf("/3.0/") + 5), headers, Encoding.UTF8.GetString(body), ref status)
+              : Answer(path.Substring(path.IndexOf("/2.0/") + 5), Encoding.UTF8.GetString(body), ref status);
             byte[] data = Encoding.UTF8.GetBytes(answer);
-            Write(tls, "HTTP/1.1 " + status + (status == 200 ? " OK" : " Internal Server Error") + "\r\nContent-Type: application/json\r\nContent-Length: " + data.Length + "\r\n\r\n");
+            Write(tls, "HTTP/1.1 " + status + (status == 200 ? " OK" : status == 204 ? " No Content" : status == 404 ? " Not Found" : status == 401 ? " Unauthorized" : " Internal Server Error") + "\r\nContent-Type: application/json\r\nContent-Length: " + data.Length + "\r\n\r\n");
             tls.Write(data, 0, data.Length);
             tls.Flush();
           }
@@ -151,6 +156,50 @@ namespace MailChimpService
         }
       }
       return Error(ref status, -32601, "ServerError_MethodUnknown", "Method " + method + " is not exported by this server");
+    }
+
+    // API 3.0: REST on "campaign-folders" (a folder is {id, name, count}), signed with "Authorization: apikey <key>"; a
+    // PATCH may come as a POST with X-HTTP-Method-Override. Errors are {"title","status","detail"} with the HTTP status.
+    private string Answer3(string verb, string path, Dictionary<string, string> headers, string body, ref int status)
+    {
+      if (!headers.ContainsKey("authorization") || headers["authorization"] != "apikey " + apiKey)
+        return Error3(ref status, 401, "API Key Invalid", "Your API key may be invalid, or you've attempted to access the wrong datacenter.");
+      string[] parts = path.Split('?')[0].Trim('/').Split('/');
+      if (parts[0].Length == 0)
+        return "{\"account_name\":\"Stand-in\"}";
+      if (parts[0] != "campaign-folders")
+        return Error3(ref status, 404, "Resource Not Found", "The requested resource could not be found.");
+      Dictionary<string, object> call = body.Length == 0 ? new Dictionary<string, object>() : json.Deserialize<Dictionary<string, object>>(body);
+      lock (folders)
+      {
+        List<Dictionary<string, object>> campaignFolders = folders.Where(f => (string)f["type"] == "campaign").ToList();
+        Func<Dictionary<string, object>, object> shown = f => new Dictionary<string, object> { { "id", Convert.ToString(f["folder_id"]) }, { "name", f["name"] }, { "count", 0 } };
+        if (parts.Length == 1 && verb == "GET")
+          return json.Serialize(new Dictionary<string, object> { { "folders", campaignFolders.Select(shown).ToList() }, { "total_items", campaignFolders.Count } });
+        if (parts.Length == 1 && verb == "POST")
+        {
+          AddFolder((string)call["name"], "campaign");
+          return json.Serialize(shown(folders.Last()));
+        }
+        Dictionary<string, object> folder = campaignFolders.FirstOrDefault(f => Convert.ToString(f["folder_id"]) == parts[1]);
+        if (folder == null)
+          return Error3(ref status, 404, "Resource Not Found", "The requested resource could not be found.");
+        if (verb == "DELETE")
+        {
+          folders.Remove(folder);
+          status = 204;
+          return "";
+        }
+        if (verb == "PATCH" && call.ContainsKey("name"))
+          folder["name"] = call["name"];
+        return json.Serialize(shown(folder));
+      }
+    }
+
+    private string Error3(ref int status, int code, string title, string detail)
+    {
+      status = code;
+      return json.Serialize(new Dictionary<string, object> { { "title", title }, { "status", code }, { "detail", detail } });
     }
 
     private string Error(ref int status, int code, string name, string message)

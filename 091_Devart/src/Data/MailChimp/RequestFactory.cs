@@ -681,10 +681,10 @@ namespace Devart.Data.MailChimp
       {
         CollectConditions(((SqlDelete)sqlDml).Where);
         List<KeyValuePair<ApiFieldInfo, string>> requestParameters = new List<KeyValuePair<ApiFieldInfo, string>>();
-        // Every delete condition must be a parameter. Its current text value is looked up by name
-        // and later used as an index through IndexOf.
+        // Every delete condition must be a parameter; its name is later turned into an index
+        // through IndexOf.
         foreach(var wherePorp in whereColumns)
-          requestParameters.Add(new KeyValuePair<ApiFieldInfo, string>((ApiFieldInfo)table.GetTable(wherePorp.Column), Convert.ToString(parameters[((SqlParameter)wherePorp.Value).Name].Value, System.Globalization.CultureInfo.InvariantCulture)));
+          requestParameters.Add(new KeyValuePair<ApiFieldInfo, string>((ApiFieldInfo)table.GetTable(wherePorp.Column), ((SqlParameter)wherePorp.Value).Name));
   
         KeyValuePair<ApiFieldInfo, string> whereReqKeyValue;
         
