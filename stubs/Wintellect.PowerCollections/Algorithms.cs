@@ -187,6 +187,12 @@ namespace Wintellect.PowerCollections
           yield return i;
     }
 
+    /// <summary>The greatest item by its own order (the first of equal ones); the collection must not be empty.</summary>
+    public static T Maximum<T>(IEnumerable<T> collection) where T : IComparable<T>
+    {
+      return Maximum(collection, (x, y) => x.CompareTo(y));
+    }
+
     /// <summary>The greatest item by comparison (the first of equal ones); the collection must not be empty.</summary>
     public static T Maximum<T>(IEnumerable<T> collection, Comparison<T> comparison)
     {

@@ -4,5 +4,8 @@ namespace Devart.SytaTor
     public interface IFilterableItem
     {
         string[] FilterParts { get; }
+
+        /// <summary>Whether the item may be selected as the best match of the text typed.</summary>
+        bool CanSelectAsBestMatch { get; }
     }
 }

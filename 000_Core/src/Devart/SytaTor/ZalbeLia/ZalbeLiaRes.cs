@@ -12,6 +12,16 @@ namespace Devart.SytaTor.ZalbeLia
       get { return "AliasOptionsPage_noAlias"; }
     }
 
+    internal static string MemberListWindow_lbNotification_Text
+    {
+      get { return "MemberListWindow_lbNotification_Text"; }
+    }
+
+    internal static string MemberListWindow_slComparisonLink_Text
+    {
+      get { return "MemberListWindow_slComparisonLink_Text"; }
+    }
+
     internal static string CodeSnippetsControl_lblPreview_Text
     {
       get { return "CodeSnippetsControl_lblPreview_Text"; }

@@ -236,6 +236,11 @@ namespace Devart.SytaTor.ZalbeLia
       get { return "LoadingNotification"; }
     }
 
+    internal static string NoSuggestionsNotification
+    {
+      get { return "NoSuggestionsNotification"; }
+    }
+
     internal static string NavigatingToSyntaxPair
     {
       get { return "NavigatingToSyntaxPair"; }

@@ -50,6 +50,13 @@ namespace Devart.SytaTor.ZalbeLia {
             this.container = container;
         }
 
+        // Set while nothing is typed (or whitespace commits): a table source's children are then all shown, not filtered.
+        private bool showAllChildren;
+
+        public void SetShowAllChildren(bool value) {
+            showAllChildren = value;
+        }
+
         public void SetCheckboxBehaviour(bool checkOnSpace) {
             // Turning Space off leaves Insert as the only toggle key.
             checkBoxControl.CheckKey = checkOnSpace ? Keys.Space : Keys.None;
@@ -197,7 +204,7 @@ namespace Devart.SytaTor.ZalbeLia {
         [NoInterface]
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public override bool NeedFilterChildren(object item) {
-            if (!showActiveTableMembers) {
+            if (!showActiveTableMembers || showAllChildren) {
                 return base.NeedFilterChildren(item);
             }
             return IsTableSource(item);

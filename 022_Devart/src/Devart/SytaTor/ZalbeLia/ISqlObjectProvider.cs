@@ -28,7 +28,9 @@ namespace Devart.SytaTor.ZalbeLia
 		ContainsIgnoredSymbols = 0x20,
 		FullMatch = 0x40,
 		PartialMatch = 0x80,
-		LowPriority = 0x100
+		LowPriority = 0x100,
+		// The whole name typed from its first letter (the names filter's match of the full text).
+		FullMatchLowerFirst = FullMatch | StartEntry
 	}
 	
 	public interface ISqlObjectProvider

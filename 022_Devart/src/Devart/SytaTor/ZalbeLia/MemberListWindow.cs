@@ -12,10 +12,11 @@ using Devart.Shell.Common;
 using Devart.Shell.Common.Utils;
 using gp;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 namespace Devart.SytaTor.ZalbeLia
 {
-	internal class MemberListWindow : PopupFormBase
+	internal class MemberListWindow : ZalbeLiaLayoutWindow
 	{
 		/// <summary>
 		/// Shared by every instance, so the last size a popup had when hidden is the size the next
@@ -27,7 +28,7 @@ namespace Devart.SytaTor.ZalbeLia
 
 		private IDeclarationRenderer renderer;
 
-		private Dictionary<ListViewKind, AbstractView> views;
+		private Dictionary<ListViewKind, FlatView> views;
 
 		private ListViewKind listViewKind;
 
@@ -92,7 +93,7 @@ namespace Devart.SytaTor.ZalbeLia
 		/// Views are created lazily because CreateViews calls RefreshVisualStyle, which needs the
 		/// controls and the visual style service to be ready.
 		/// </summary>
-		private Dictionary<ListViewKind, AbstractView> Views
+		private Dictionary<ListViewKind, FlatView> Views
 		{
 			get
 			{
@@ -111,7 +112,7 @@ namespace Devart.SytaTor.ZalbeLia
 		/// </summary>
 		private void CreateViews()
 		{
-			views = new Dictionary<ListViewKind, AbstractView>();
+			views = new Dictionary<ListViewKind, FlatView>();
 			views[ListViewKind.FlatView] = new FlatView(iocContainer, Font);
 			views[ListViewKind.HierarchicalView] = new HierarchicalView(iocContainer, Font, false, false, false);
 			views[ListViewKind.ExpandedView] = new HierarchicalView(iocContainer, Font, false, true, false);
@@ -141,9 +142,9 @@ namespace Devart.SytaTor.ZalbeLia
 				base.Font = value;
 				if (views != null)
 				{
-					foreach (KeyValuePair<ListViewKind, AbstractView> pair in views)
+					foreach (KeyValuePair<ListViewKind, FlatView> pair in views)
 					{
-						pair.Value.SetFont(value);
+						pair.Value.TextFont = value;
 					}
 				}
 			}
@@ -170,7 +171,7 @@ namespace Devart.SytaTor.ZalbeLia
 		{
 			get
 			{
-				int num = currentView.GetTextOffset(lbSuggestionBox);
+				int num = currentView.GetNamesPosition(lbSuggestionBox);
 				int num2 = 0;
 				if (num > 0)
 				{
@@ -232,7 +233,7 @@ namespace Devart.SytaTor.ZalbeLia
 			}
 		}
 
-		private AbstractView currentView
+		private FlatView currentView
 		{
 			get
 			{
@@ -446,9 +447,9 @@ namespace Devart.SytaTor.ZalbeLia
 					borderPen = new Pen(color);
 				}
 				borderPen.Color = color;
-				foreach (KeyValuePair<ListViewKind, AbstractView> pair in Views)
+				foreach (KeyValuePair<ListViewKind, FlatView> pair in Views)
 				{
-					pair.Value.UpdateVisualStyle();
+					pair.Value.UpdateColorSchema();
 				}
 			}
 			catch (Exception ex)
@@ -519,7 +520,7 @@ namespace Devart.SytaTor.ZalbeLia
 				if (lbSuggestionBox.GetProperty<CheckState>(treeTableRow2, "TreeCheckBoxProperty", CheckState.Unchecked) != checkStateValue)
 				{
 					ColumnDeclaration columnDeclaration = treeTableRow2.Item as ColumnDeclaration;
-					if (columnDeclaration == null || !columnDeclaration.IsSystem)
+					if (columnDeclaration == null || !columnDeclaration.IsSystemColumn())
 					{
 						treeTableRow2.SetProperty("TreeCheckBoxProperty", checkStateValue);
 						list.Add((ICompletionItem)treeTableRow2.Item);

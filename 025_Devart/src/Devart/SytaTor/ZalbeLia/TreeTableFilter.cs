@@ -1,5 +1,6 @@
 using System;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 namespace Devart.SytaTor.ZalbeLia
 {
