@@ -14,6 +14,13 @@ namespace Devart.SytaTor.ZalbeLia
       builder.Register<DefaultNameMap, IDefaultNameMap>();
       builder.Register<Refactor.RefactoringHelper, Refactor.IRefactoringHelper>();
       builder.Register<Core.Features.Refactoring.RefactoringEngine, Core.Features.Refactoring.IRefactoringEngine>();
+      // The view model providers of a window's controllers, by the names ZalbeLiaControllersViewModelProvider asks for.
+      builder.Register<Core.Features.SmartTag.SmartTagViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("SmartTagViewModelProvider");
+      builder.Register<Core.Features.Navigation.NavigationViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("NavigationViewModelProvider");
+      builder.Register<Core.Features.ParameterInfo.ParameterInfoViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("ParameterInfoViewModelProvider");
+      builder.Register<Core.Features.MemberList.MemberListViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("MemberListViewModelProvider");
+      builder.Register<Core.Features.Highlight.HighlightViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("HighlightViewModelProvider");
+      builder.Register<Core.Features.AutoFormat.AutoFormatViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("AutoFormatViewModelProvider");
     }
   }
 }
