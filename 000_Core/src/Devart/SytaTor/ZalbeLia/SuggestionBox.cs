@@ -24,17 +24,20 @@ namespace Devart.SytaTor.ZalbeLia
       EnterPressed += (s, e) => AcceptItem?.Invoke(this, e);
       DoubleClickOnItem += (s, e) => { if (e.Row != null) ItemInserting?.Invoke(this, new TreeViewHandlerEventArgs(e.Row)); };
       SelectedIndexChanged += (s, e) => SelectionChanged?.Invoke(this, e);
-      FiltrationFinished += (s, e) => AfterTreeTableChanged?.Invoke(this, EventArgs.Empty);
+      FiltrationFinished += (s, e) => { itemsPending = false; AfterTreeTableChanged?.Invoke(this, EventArgs.Empty); };
     }
 
     public event EventHandler<FilterEventArgs> Filtering { add { FiltrationFinished += value; } remove { FiltrationFinished -= value; } }
     public event EventHandler<TreeCancelEventArgs> NodeExpanding { add { BeforeExpand += value; } remove { BeforeExpand -= value; } }
     public event EventHandler<TreeCancelEventArgs> NodeCollapsing { add { BeforeCollapse += value; } remove { BeforeCollapse -= value; } }
 
+    // Items set between BeginUpdate and EndUpdate become rows (filtered) only at EndUpdate; till then they count as rows.
+    private bool itemsPending;
+
     public IList Items
     {
       get { return DataSource; }
-      set { DataSource = value; AfterTreeTableChanged?.Invoke(this, EventArgs.Empty); }
+      set { itemsPending = true; DataSource = value; AfterTreeTableChanged?.Invoke(this, EventArgs.Empty); }
     }
 
     public int Count { get { return VisibleItemsCount; } }
@@ -48,7 +51,7 @@ namespace Devart.SytaTor.ZalbeLia
     public bool ShowRoot { get; set; }
     public bool FullRowSelect { get; set; }
 
-    public bool HasRows() { return VisibleItemsCount > 0; }
+    public bool HasRows() { return VisibleItemsCount > 0 || (itemsPending && IsDataSourceValid); }
     public int GetSelectedCount() { return SelectedItem == null ? 0 : 1; }
     public int GetRowHeight() { return GetFullRowHeight(); }
     public void SetFilterText(string text) { DoFiltering(text); }

@@ -64,11 +64,13 @@ namespace Devart.SytaTor.ZalbeLia
 					return window.Visible || Options.EnableAutoListMembers ? 200 : 0;
 				case "Enter":
 				case "Tab":
+					// Only an active selection (the best match of the text typed, or one moved to) is inserted.
+					return window.Visible && window.SelectedItemIsComplex ? 300 : 0;
 				case "UpArrow":
 				case "DownArrow":
 				case "PageUp":
 				case "PageDown":
-					return window.Visible && window.SelectedItem != null ? 300 : 0;
+					return window.Visible ? 300 : 0;
 			}
 			return base.InnerPreviewEvent(eventArgs);
 		}
