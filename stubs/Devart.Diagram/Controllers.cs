@@ -131,6 +131,9 @@ namespace Devart.Diagram
 
     public class CommandHandlerCollection : List<CommandHandler>
     {
+        /// <summary>The handlers that take commands of the given type.</summary>
+        public List<CommandHandler> GetHandlers(Type commandType) { return FindAll(h => h.SupportedCommands().Any(t => t.IsAssignableFrom(commandType))); }
+
         public void RemoveAll<T>() where T : Command { RemoveAll(h => h.SupportedCommands().Any(t => typeof(T).IsAssignableFrom(t))); }
     }
 
@@ -207,6 +210,41 @@ namespace Devart.Diagram
         public override bool Execute(Command command)
         {
             ControllerService.Diagram.ModelService.RootModel.RemoveChild(Controller.Model, true);
+            return true;
+        }
+    }
+
+    /// <summary>Puts a model under the controller's model (Undoable: the add is a step of its own, not one made while the diagram is filled).</summary>
+    public class AddChildCommand : Command
+    {
+        public AddChildCommand(IModel child, bool undoable)
+        {
+            Child = child;
+            Undoable = undoable;
+        }
+
+        public IModel Child { get; }
+        public bool Undoable { get; }
+    }
+
+    /// <summary>Adds the command's child to the controller's model: a root takes it as its child, another model that holds children into its list.</summary>
+    public class AddChildCommandHandler : ControllerCommandHandler
+    {
+        public AddChildCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
+        public override Type CommandType => typeof(AddChildCommand);
+
+        public override bool Execute(Command command)
+        {
+            IModel child = ((AddChildCommand)command).Child;
+            if (Controller.Model is IRootModel root)
+                root.AddChild(child);
+            else if (Controller.Model is ITreeItem<IModel> holder)
+            {
+                holder.Children.Add(child);
+                child.Parent = Controller.Model;
+            }
+            else
+                return false;
             return true;
         }
     }
@@ -424,6 +462,12 @@ namespace Devart.Diagram
 
         protected override IShape CreateShape() { return new RootShape(ControllerService.ViewService, this); }
         protected override void FillShape(IShape shapeToFill) { }
+
+        protected override void RegisterCommandHandlers()
+        {
+            base.RegisterCommandHandlers();
+            CommandHandlers.Add(new AddChildCommandHandler(this, ControllerService));
+        }
 
         public override RectangleD WorkArea
         {

@@ -32,8 +32,12 @@ namespace Devart.SytaTor.QueryBuilder
 
     public override bool Execute(Command command)
     {
-      if (!IsRequired)
-        return false;
+      return IsRequired && InternalExecute(command);
+    }
+
+    /// <summary>Does the command's change (by default the statement action that CreateStatementAction makes).</summary>
+    protected virtual bool InternalExecute(Command command)
+    {
       ISelectStatementUndoUnit action = CreateStatementAction(command);
       if (action == null)
         return false;
