@@ -137,7 +137,7 @@ namespace Devart.Diagram
         public void RemoveAll<T>() where T : Command { RemoveAll(h => h.SupportedCommands().Any(t => typeof(T).IsAssignableFrom(t))); }
     }
 
-    public enum Response { None, Select, Focus }
+    public enum Response { None, Select, Focus, Hover }
 
     /// <summary>A handler that shows a response shape (selection or focus frame) on a layer of the view.</summary>
     public abstract class ResponseCommandHandlerBase<TCommand> : ControllerCommandHandler where TCommand : Command
@@ -227,7 +227,7 @@ namespace Devart.Diagram
         public bool Undoable { get; }
     }
 
-    /// <summary>Adds the command's child to the controller's model: a root takes it as its child, another model that holds children into its list.</summary>
+    /// <summary>Adds the command's child to the controller's model: a root or a model that holds models takes it as its child, another holder into its list.</summary>
     public class AddChildCommandHandler : ControllerCommandHandler
     {
         public AddChildCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
@@ -238,6 +238,8 @@ namespace Devart.Diagram
             IModel child = ((AddChildCommand)command).Child;
             if (Controller.Model is IRootModel root)
                 root.AddChild(child);
+            else if (Controller.Model is Model model)
+                model.AddChild(child);
             else if (Controller.Model is ITreeItem<IModel> holder)
             {
                 holder.Children.Add(child);

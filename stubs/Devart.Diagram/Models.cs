@@ -22,7 +22,15 @@ namespace Devart.Diagram
     public class ModelChange
     {
         public ModelChange(string propertyName) { PropertyName = propertyName; }
+        public ModelChange(string propertyName, object oldValue, object newValue) : this(propertyName)
+        {
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
         public string PropertyName { get; }
+        public object OldValue { get; }
+        public object NewValue { get; }
     }
 
     /// <summary>The properties that one change of a model touched.</summary>
@@ -45,6 +53,7 @@ namespace Devart.Diagram
         public event EventHandler Deleting;
         public event ModelChangeEventHandler Changed;
         public void RaiseDeleting() { Deleting?.Invoke(this, EventArgs.Empty); }
+        protected void RaiseChanged(ModelChangeCollection changes) { Changed?.Invoke(this, new ModelChangeEventArgs(changes)); }
         protected virtual void OnChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
         {
             var root = Parent as RootModel;
@@ -96,6 +105,53 @@ namespace Devart.Diagram
         public RectangleD Bounds => new RectangleD(location, size);
         public LinkModel[] InLinks => inLinks.ToArray();
         public LinkModel[] OutLinks => outLinks.ToArray();
+
+        private ModelChangeCollection pendingChanges;
+        private int updateCount;
+
+        /// <summary>Starts a change of the model (the property's old and new value): the changes made until the last EndUpdate are told as one.</summary>
+        public void BeginUpdate(ModelChange change)
+        {
+            if (updateCount++ == 0)
+                pendingChanges = new ModelChangeCollection();
+            if (change != null)
+                pendingChanges.Add(change);
+        }
+
+        public void EndUpdate()
+        {
+            if (updateCount > 0 && --updateCount == 0)
+                RaiseChanged(pendingChanges);
+        }
+    }
+
+    /// <summary>A placed model that holds models of its own (the rows of a box): a child added is told as a change of its Children.</summary>
+    public class Model : LinkableModelBase, ITreeItem<IModel>
+    {
+        private readonly List<IModel> children = new List<IModel>();
+
+        public IList<IModel> Children => children;
+
+        public virtual void AddChild(IModel child)
+        {
+            if (child == null)
+                throw new ArgumentNullException(nameof(child));
+            BeginUpdate(new ModelChange("Children"));
+            child.Parent = this;
+            children.Add(child);
+            EndUpdate();
+        }
+
+        public virtual void RemoveChild(IModel child)
+        {
+            if (!children.Contains(child))
+                return;
+            BeginUpdate(new ModelChange("Children"));
+            child.RaiseDeleting();
+            children.Remove(child);
+            child.Parent = null;
+            EndUpdate();
+        }
     }
 
     /// <summary>A link from OutModel to InModel.</summary>

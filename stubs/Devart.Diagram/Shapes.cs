@@ -190,6 +190,74 @@ namespace Devart.Diagram
         protected InteractionShape(ViewService service, Controller controller) : base(service, controller) { }
     }
 
+    /// <summary>A shape made for a controller, or as a response of the kind it names (a selection or focus frame, a hover mark).</summary>
+    public class Shape : ShapeBase
+    {
+        public Shape(ViewService service, Response response, Controller controller) : base(service, controller) { Response = response; }
+
+        public Response Response { get; }
+    }
+
+    /// <summary>A panel with rounded corners (CornerRadius), filled and outlined along its path (ShapePath).</summary>
+    public class RoundRectPanelShape : Shape
+    {
+        public RoundRectPanelShape(ViewService service, Response response, Controller controller) : base(service, response, controller) { }
+
+        public Dimension CornerRadius { get; set; } = new Dimension(4);
+        public Color Color { get; set; } = Color.Transparent;
+        public Pen Pen { get; set; }
+
+        /// <summary>The panel's outline in world coordinates.</summary>
+        public GraphicsPath ShapePath
+        {
+            get
+            {
+                RectangleF r = WorldBounds.ToRectangleF();
+                float d = Math.Min(2 * (float)CornerRadius.ToPixels(), Math.Min(r.Width, r.Height));
+                var path = new GraphicsPath();
+                if (d <= 0)
+                {
+                    path.AddRectangle(r);
+                    return path;
+                }
+                path.AddArc(r.X, r.Y, d, d, 180, 90);
+                path.AddArc(r.Right - d, r.Y, d, d, 270, 90);
+                path.AddArc(r.Right - d, r.Bottom - d, d, d, 0, 90);
+                path.AddArc(r.X, r.Bottom - d, d, d, 90, 90);
+                path.CloseFigure();
+                return path;
+            }
+        }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            if (!Visible)
+                return;
+            using (var brush = Color.A == 0 ? null : new SolidBrush(Color))
+                InternalPaint(canvas, brush, Pen);
+        }
+
+        /// <summary>Fills the panel's path with the brush and draws it with the pen (either may be null).</summary>
+        protected virtual void InternalPaint(GdiCanvas canvas, Brush paintBrush, Pen paintPen)
+        {
+            using (GraphicsPath path = ShapePath)
+            {
+                if (paintBrush != null)
+                    canvas.UsedGraphics.FillPath(paintBrush, path);
+                if (paintPen != null)
+                    canvas.UsedGraphics.DrawPath(paintPen, path);
+            }
+        }
+    }
+
+    /// <summary>The shape of a scroll container: a box that clips its children to its bounds.</summary>
+    public class ScrollContainerShape : RectangleShape
+    {
+        public ScrollContainerShape(ViewService service, Controller controller) : base(service, controller) { }
+
+        public override Region GetClipRegion() { return new Region(WorldBounds.ToRectangleF()); }
+    }
+
     /// <summary>A line of text that can end in an ellipsis where it does not fit.</summary>
     public class LabelShape : TextShape
     {

@@ -1,0 +1,74 @@
+// Stand-in for the Devart.Diagram engine's buttons drawn on a diagram (a background, then a glyph, by the button's highlight) and its collapse buttons, which fold and unfold the box of the model that they belong to.
+using System;
+using System.Drawing;
+
+namespace Devart.Diagram
+{
+    /// <summary>A model whose box can be folded to its fixed part (the caption, FixedHeight high).</summary>
+    public interface ICollapsableModel : IModel
+    {
+        bool IsCollapsed { get; set; }
+        Dimension FixedHeight { get; set; }
+    }
+
+    /// <summary>
+    /// A button shape: its background, then its glyph, in its bounds. The engine's versions draw on the canvas interface
+    /// or on the GDI canvas; the ICanvas overloads draw through the GdiCanvas ones unless a button draws there itself.
+    /// </summary>
+    public abstract class ButtonShapeBase : InteractionShape
+    {
+        protected ButtonShapeBase(ViewService service, Controller controller) : base(service, controller) { }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            if (!Visible)
+                return;
+            RectangleF bounds = WorldBounds.ToRectangleF();
+            DrawBackground((ICanvas)canvas, bounds.Location, bounds.Size);
+            DrawGlyph((ICanvas)canvas, bounds.Location, bounds.Size);
+        }
+
+        protected virtual void DrawBackground(ICanvas canvas, PointF drawLocation, SizeF drawSize) { DrawBackground(canvas as GdiCanvas ?? new GdiCanvas(canvas.UsedGraphics), drawLocation, drawSize); }
+        protected virtual void DrawGlyph(ICanvas canvas, PointF drawLocation, SizeF drawSize) { DrawGlyph(canvas as GdiCanvas ?? new GdiCanvas(canvas.UsedGraphics), drawLocation, drawSize); }
+        protected virtual void DrawBackground(GdiCanvas canvas, PointF drawLocation, SizeF drawSize) { }
+        protected virtual void DrawGlyph(GdiCanvas canvas, PointF drawLocation, SizeF drawSize) { }
+    }
+
+    /// <summary>A button that shows whether its box is folded (IsCollapsed).</summary>
+    public class CollapseButtonShape : ButtonShapeBase
+    {
+        public CollapseButtonShape(ViewService service, Controller controller) : base(service, controller) { }
+
+        public bool IsCollapsed { get; set; }
+    }
+
+    /// <summary>The controller of a collapse button: a click folds or unfolds the model of the controller that it belongs to.</summary>
+    public class CollapseButtonController : ButtonControllerBase
+    {
+        public CollapseButtonController(ControllerService controllerService, Controller collapsableController) : base(controllerService)
+        {
+            CollapsableController = collapsableController;
+        }
+
+        public Controller CollapsableController { get; }
+
+        protected override IShape CreateShape() { return new CollapseButtonShape(ControllerService.ViewService, this); }
+
+        protected override void OnClick(EventArgs e)
+        {
+            if (CollapsableController.Model is ICollapsableModel model)
+            {
+                model.IsCollapsed = !model.IsCollapsed;
+                if (Shape is CollapseButtonShape button)
+                    button.IsCollapsed = model.IsCollapsed;
+            }
+            base.OnClick(e);
+        }
+    }
+
+    /// <summary>A collapse button drawn as a cross (a smaller button of the same kind).</summary>
+    public class CollapseCrossController : CollapseButtonController
+    {
+        public CollapseCrossController(ControllerService controllerService, Controller collapsableController) : base(controllerService, collapsableController) { }
+    }
+}
