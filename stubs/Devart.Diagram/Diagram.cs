@@ -293,8 +293,14 @@ namespace Devart.Diagram
 
 namespace Devart.Diagram.Overview
 {
-    /// <summary>A small picture of the whole diagram in the view's corner, with the visible part framed; hidden while the whole diagram fits the view.</summary>
-    public class AutoHideableOverviewAddIn : IAddIn
+    /// <summary>A small picture of the whole diagram in the view's corner, hidden while the whole diagram fits the view.</summary>
+    public class AutoHideableOverviewAddIn : OverviewAddIn
+    {
+        protected override bool IsWanted(bool diagramFits) { return !diagramFits; }
+    }
+
+    /// <summary>A small picture of the whole diagram in the view's corner, with the visible part framed, shown while there is a diagram to show.</summary>
+    public class OverviewAddIn : IAddIn
     {
         private Diagram diagram;
         private OverviewControl control;
@@ -327,12 +333,16 @@ namespace Devart.Diagram.Overview
             var area = diagram.ControllerService.RootController?.WorkArea ?? RectangleD.Empty;
             double scale = diagram.ControllerService.InteractionService.ViewPortService.Scale;
             bool fits = area.IsEmpty || (area.Width * scale <= host.Width && area.Height * scale <= host.Height);
+            bool shown = !area.IsEmpty && IsWanted(fits);
             control.Location = new Point(Math.Max(0, host.Width - control.Width - 4), Math.Max(0, host.Height - control.Height - 4));
-            if (control.Visible == fits)
-                control.Visible = !fits;
-            if (!fits)
+            if (control.Visible != shown)
+                control.Visible = shown;
+            if (shown)
                 control.Invalidate();
         }
+
+        /// <summary>Whether the overview is to be shown (diagramFits: the whole diagram fits the view).</summary>
+        protected virtual bool IsWanted(bool diagramFits) { return true; }
 
         private class OverviewControl : Control
         {

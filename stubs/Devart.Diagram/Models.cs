@@ -49,7 +49,7 @@ namespace Devart.Diagram
 
     public abstract class ModelBase : IModel
     {
-        public IModel Parent { get; set; }
+        public virtual IModel Parent { get; set; }
         public event EventHandler Deleting;
         public event ModelChangeEventHandler Changed;
         public void RaiseDeleting() { Deleting?.Invoke(this, EventArgs.Empty); }
@@ -175,6 +175,9 @@ namespace Devart.Diagram
 
         public Port OutPort { get; set; }
         public Port InPort { get; set; }
+
+        /// <summary>Whether the link may stand without its ends' models (a link that may not goes with them).</summary>
+        public virtual bool AllowIndepenedent => true;
 
         public LinkableModelBase OutModel
         {

@@ -60,13 +60,15 @@ namespace Devart.Diagram
         PointD Location { get; set; }
         SizeD Size { get; set; }
         bool Visible { get; set; }
+        string HintText { get; set; }
         PointD GetWorldLocation();
         bool HitTest(PointD worldPoint);
         void Paint(ICanvas canvas);
     }
 
-    public abstract class ShapeBase : IShape
+    public abstract class ShapeBase : IShape, ITreeItem<IShape>
     {
+        private List<IShape> children;
         protected readonly ViewService viewService;
 
         protected ShapeBase(ViewService service, Controller controller)
@@ -111,7 +113,25 @@ namespace Devart.Diagram
         /// The engine's versions paint on the canvas interface (ICanvas) or on the GDI canvas: the view paints through
         /// Paint(ICanvas), which paints on the GDI canvas, where the stand-in's shapes draw, unless a shape paints there itself.
         /// </summary>
-        public virtual void Paint(ICanvas canvas) { Paint(canvas as GdiCanvas ?? new GdiCanvas(canvas.UsedGraphics)); }
+        public virtual void Paint(ICanvas canvas)
+        {
+            Paint(canvas as GdiCanvas ?? new GdiCanvas(canvas.UsedGraphics));
+            if (children != null)
+                foreach (IShape child in children)
+                    if (child.Visible)
+                        child.Paint(canvas);
+        }
+
+        /// <summary>The shapes placed in this one (their locations are relative to it), painted after it.</summary>
+        public IList<IShape> Children => children ?? (children = new List<IShape>());
+
+        public void AddChild(IShape child)
+        {
+            if (child is ShapeBase shape)
+                shape.ParentShape = this;
+            Children.Add(child);
+        }
+
         public virtual void Paint(GdiCanvas canvas) { }
     }
 
@@ -368,6 +388,31 @@ namespace Devart.Diagram
                     pen.DashStyle = DashStyle.Dot;
                 var r = WorldBounds;
                 canvas.DrawRectangle(pen, new RectangleD(r.Left - 2, r.Top - 2, r.Width + 4, r.Height + 4));
+            }
+        }
+    }
+
+    /// <summary>A dotted focus frame with rounded corners around the controller's shape.</summary>
+    public class RoundRectFocusResponse : FrameResponse
+    {
+        public RoundRectFocusResponse(ViewService service, Controller controller) : base(service, Response.Focus, controller) { }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            var r = WorldBounds;
+            var frame = new RectangleF((float)r.Left - 2, (float)r.Top - 2, (float)r.Width + 4, (float)r.Height + 4);
+            float d = Math.Min(8f, Math.Min(frame.Width, frame.Height));
+            using (var pen = new Pen(viewService.Palette.SelectionColor) { DashStyle = DashStyle.Dot })
+            using (var path = new GraphicsPath())
+            {
+                if (d <= 0)
+                    return;
+                path.AddArc(frame.X, frame.Y, d, d, 180, 90);
+                path.AddArc(frame.Right - d, frame.Y, d, d, 270, 90);
+                path.AddArc(frame.Right - d, frame.Bottom - d, d, d, 0, 90);
+                path.AddArc(frame.X, frame.Bottom - d, d, d, 90, 90);
+                path.CloseFigure();
+                canvas.UsedGraphics.DrawPath(pen, path);
             }
         }
     }

@@ -12,7 +12,7 @@ namespace Devart.SytaTor.QueryBuilder
     public class JoinLinkModel : LinkModel
     {
         private JoinType joiiType;
-        private QueryDiagram.DiagramAdapter dmlDiag;
+        private DiagramAdapter dmlDiag;
 
         public JoinLinkModel() : this(null, null, null, null) { }
 
@@ -22,7 +22,7 @@ namespace Devart.SytaTor.QueryBuilder
         /// Only this constructor takes the adapter directly; the others get it when a parent is
         /// set.
         /// </summary>
-        internal JoinLinkModel(ILinkableModel outModel, ILinkableModel inModel, QueryDiagram.DiagramAdapter diagramAdapter) : this(outModel, null, inModel, null)
+        internal JoinLinkModel(ILinkableModel outModel, ILinkableModel inModel, DiagramAdapter diagramAdapter) : this(outModel, null, inModel, null)
         {
             dmlDiag = diagramAdapter;
         }

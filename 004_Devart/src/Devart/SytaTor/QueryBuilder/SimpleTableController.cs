@@ -6,6 +6,7 @@ using Devart.Data.Utils;
 using Devart.SytaTor.CommonCodeEditor.Options;
 using Devart.SytaTor.Diagram;
 using Devart.SytaTor.Diagram.Shapes;
+using Devart.SytaTor.Diagramming;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.SytaTor.Resources.SytaTorQueryBuilder;
@@ -202,7 +203,7 @@ namespace Devart.SytaTor.QueryBuilder
 				((Devart.Diagram.Shape)this.tableTypeNameShape).Cursor = DiagramCursors.SizeAll;
 				((Devart.Diagram.Shape)this.tableTypeNameShape).EndUpdate();
 			}
-			this.collapseButton = new CollapseButton(base.ControllerService, this);
+			this.collapseButton = new Devart.SytaTor.Diagramming.CollapseButtonController(base.ControllerService, this);
 			((Devart.Diagram.Controller)this.collapseButton).Shape.BeginUpdate();
 			((Devart.Diagram.Controller)this.collapseButton).Shape.VisibilityMode = Devart.Diagram.VisibilityMode.TOP;
 			((Devart.Diagram.Controller)this.collapseButton).Shape.Location = new PointD(fixedShape.Size.Width - new Dimension(17.0), new Dimension((double)(this.GetTheme().UseCaption ? 6 : 2)));
@@ -473,7 +474,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 		private ImageProviderShape imageShape;
 
-		private CollapseButton collapseButton;
+		private Devart.SytaTor.Diagramming.CollapseButtonController collapseButton;
 
 		private SQEditButtonController passInsideButton;
 
