@@ -319,6 +319,25 @@ namespace Devart.Diagram
             }
         }
 
+        /// <summary>The handler that takes the mouse for the command (a link being drawn from here, say); none by default.</summary>
+        public virtual InteractionHandler GetInteractionHandler(Command command) { return null; }
+
+        /// <summary>The controllers that Tab moves through inside this one: those of its model's children (withSubChildren: theirs too).</summary>
+        public virtual Controller[] GetTabList(bool withSubChildren)
+        {
+            var list = new List<Controller>();
+            if (Model == null)
+                return list.ToArray();
+            foreach (var c in ControllerService.Controllers)
+                if (c != this && c.Model != null && c.Model.Parent == Model)
+                {
+                    list.Add(c);
+                    if (withSubChildren)
+                        list.AddRange(c.GetTabList(true));
+                }
+            return list.ToArray();
+        }
+
         public virtual bool CanSelect(SelectFlags selectFlags) { return true; }
         public virtual bool CanFocus() { return true; }
 
