@@ -131,10 +131,13 @@ namespace Devart.Diagram
 
     public class CommandHandlerCollection : List<CommandHandler>
     {
+        /// <summary>The handlers that take commands of the given type.</summary>
+        public List<CommandHandler> GetHandlers(Type commandType) { return FindAll(h => h.SupportedCommands().Any(t => t.IsAssignableFrom(commandType))); }
+
         public void RemoveAll<T>() where T : Command { RemoveAll(h => h.SupportedCommands().Any(t => typeof(T).IsAssignableFrom(t))); }
     }
 
-    public enum Response { None, Select, Focus }
+    public enum Response { None, Select, Focus, Hover }
 
     /// <summary>A handler that shows a response shape (selection or focus frame) on a layer of the view.</summary>
     public abstract class ResponseCommandHandlerBase<TCommand> : ControllerCommandHandler where TCommand : Command
@@ -211,6 +214,43 @@ namespace Devart.Diagram
         }
     }
 
+    /// <summary>Puts a model under the controller's model (Undoable: the add is a step of its own, not one made while the diagram is filled).</summary>
+    public class AddChildCommand : Command
+    {
+        public AddChildCommand(IModel child, bool undoable)
+        {
+            Child = child;
+            Undoable = undoable;
+        }
+
+        public IModel Child { get; }
+        public bool Undoable { get; }
+    }
+
+    /// <summary>Adds the command's child to the controller's model: a root or a model that holds models takes it as its child, another holder into its list.</summary>
+    public class AddChildCommandHandler : ControllerCommandHandler
+    {
+        public AddChildCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
+        public override Type CommandType => typeof(AddChildCommand);
+
+        public override bool Execute(Command command)
+        {
+            IModel child = ((AddChildCommand)command).Child;
+            if (Controller.Model is IRootModel root)
+                root.AddChild(child);
+            else if (Controller.Model is Model model)
+                model.AddChild(child);
+            else if (Controller.Model is ITreeItem<IModel> holder)
+            {
+                holder.Children.Add(child);
+                child.Parent = Controller.Model;
+            }
+            else
+                return false;
+            return true;
+        }
+    }
+
     public class MoveCommandHandler : ControllerCommandHandler
     {
         public MoveCommandHandler(Controller controller, ControllerService controllerService) : base(controller, controllerService) { }
@@ -277,6 +317,25 @@ namespace Devart.Diagram
                 shapeToFill.Location = linkable.Location;
                 shapeToFill.Size = linkable.Size;
             }
+        }
+
+        /// <summary>The handler that takes the mouse for the command (a link being drawn from here, say); none by default.</summary>
+        public virtual InteractionHandler GetInteractionHandler(Command command) { return null; }
+
+        /// <summary>The controllers that Tab moves through inside this one: those of its model's children (withSubChildren: theirs too).</summary>
+        public virtual Controller[] GetTabList(bool withSubChildren)
+        {
+            var list = new List<Controller>();
+            if (Model == null)
+                return list.ToArray();
+            foreach (var c in ControllerService.Controllers)
+                if (c != this && c.Model != null && c.Model.Parent == Model)
+                {
+                    list.Add(c);
+                    if (withSubChildren)
+                        list.AddRange(c.GetTabList(true));
+                }
+            return list.ToArray();
         }
 
         public virtual bool CanSelect(SelectFlags selectFlags) { return true; }
@@ -424,6 +483,12 @@ namespace Devart.Diagram
 
         protected override IShape CreateShape() { return new RootShape(ControllerService.ViewService, this); }
         protected override void FillShape(IShape shapeToFill) { }
+
+        protected override void RegisterCommandHandlers()
+        {
+            base.RegisterCommandHandlers();
+            CommandHandlers.Add(new AddChildCommandHandler(this, ControllerService));
+        }
 
         public override RectangleD WorkArea
         {

@@ -60,13 +60,15 @@ namespace Devart.Diagram
         PointD Location { get; set; }
         SizeD Size { get; set; }
         bool Visible { get; set; }
+        string HintText { get; set; }
         PointD GetWorldLocation();
         bool HitTest(PointD worldPoint);
         void Paint(ICanvas canvas);
     }
 
-    public abstract class ShapeBase : IShape
+    public abstract class ShapeBase : IShape, ITreeItem<IShape>
     {
+        private List<IShape> children;
         protected readonly ViewService viewService;
 
         protected ShapeBase(ViewService service, Controller controller)
@@ -111,7 +113,25 @@ namespace Devart.Diagram
         /// The engine's versions paint on the canvas interface (ICanvas) or on the GDI canvas: the view paints through
         /// Paint(ICanvas), which paints on the GDI canvas, where the stand-in's shapes draw, unless a shape paints there itself.
         /// </summary>
-        public virtual void Paint(ICanvas canvas) { Paint(canvas as GdiCanvas ?? new GdiCanvas(canvas.UsedGraphics)); }
+        public virtual void Paint(ICanvas canvas)
+        {
+            Paint(canvas as GdiCanvas ?? new GdiCanvas(canvas.UsedGraphics));
+            if (children != null)
+                foreach (IShape child in children)
+                    if (child.Visible)
+                        child.Paint(canvas);
+        }
+
+        /// <summary>The shapes placed in this one (their locations are relative to it), painted after it.</summary>
+        public IList<IShape> Children => children ?? (children = new List<IShape>());
+
+        public void AddChild(IShape child)
+        {
+            if (child is ShapeBase shape)
+                shape.ParentShape = this;
+            Children.Add(child);
+        }
+
         public virtual void Paint(GdiCanvas canvas) { }
     }
 
@@ -188,6 +208,74 @@ namespace Devart.Diagram
     public abstract class InteractionShape : ShapeBase
     {
         protected InteractionShape(ViewService service, Controller controller) : base(service, controller) { }
+    }
+
+    /// <summary>A shape made for a controller, or as a response of the kind it names (a selection or focus frame, a hover mark).</summary>
+    public class Shape : ShapeBase
+    {
+        public Shape(ViewService service, Response response, Controller controller) : base(service, controller) { Response = response; }
+
+        public Response Response { get; }
+    }
+
+    /// <summary>A panel with rounded corners (CornerRadius), filled and outlined along its path (ShapePath).</summary>
+    public class RoundRectPanelShape : Shape
+    {
+        public RoundRectPanelShape(ViewService service, Response response, Controller controller) : base(service, response, controller) { }
+
+        public Dimension CornerRadius { get; set; } = new Dimension(4);
+        public Color Color { get; set; } = Color.Transparent;
+        public Pen Pen { get; set; }
+
+        /// <summary>The panel's outline in world coordinates.</summary>
+        public GraphicsPath ShapePath
+        {
+            get
+            {
+                RectangleF r = WorldBounds.ToRectangleF();
+                float d = Math.Min(2 * (float)CornerRadius.ToPixels(), Math.Min(r.Width, r.Height));
+                var path = new GraphicsPath();
+                if (d <= 0)
+                {
+                    path.AddRectangle(r);
+                    return path;
+                }
+                path.AddArc(r.X, r.Y, d, d, 180, 90);
+                path.AddArc(r.Right - d, r.Y, d, d, 270, 90);
+                path.AddArc(r.Right - d, r.Bottom - d, d, d, 0, 90);
+                path.AddArc(r.X, r.Bottom - d, d, d, 90, 90);
+                path.CloseFigure();
+                return path;
+            }
+        }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            if (!Visible)
+                return;
+            using (var brush = Color.A == 0 ? null : new SolidBrush(Color))
+                InternalPaint(canvas, brush, Pen);
+        }
+
+        /// <summary>Fills the panel's path with the brush and draws it with the pen (either may be null).</summary>
+        protected virtual void InternalPaint(GdiCanvas canvas, Brush paintBrush, Pen paintPen)
+        {
+            using (GraphicsPath path = ShapePath)
+            {
+                if (paintBrush != null)
+                    canvas.UsedGraphics.FillPath(paintBrush, path);
+                if (paintPen != null)
+                    canvas.UsedGraphics.DrawPath(paintPen, path);
+            }
+        }
+    }
+
+    /// <summary>The shape of a scroll container: a box that clips its children to its bounds.</summary>
+    public class ScrollContainerShape : RectangleShape
+    {
+        public ScrollContainerShape(ViewService service, Controller controller) : base(service, controller) { }
+
+        public override Region GetClipRegion() { return new Region(WorldBounds.ToRectangleF()); }
     }
 
     /// <summary>A line of text that can end in an ellipsis where it does not fit.</summary>
@@ -300,6 +388,31 @@ namespace Devart.Diagram
                     pen.DashStyle = DashStyle.Dot;
                 var r = WorldBounds;
                 canvas.DrawRectangle(pen, new RectangleD(r.Left - 2, r.Top - 2, r.Width + 4, r.Height + 4));
+            }
+        }
+    }
+
+    /// <summary>A dotted focus frame with rounded corners around the controller's shape.</summary>
+    public class RoundRectFocusResponse : FrameResponse
+    {
+        public RoundRectFocusResponse(ViewService service, Controller controller) : base(service, Response.Focus, controller) { }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            var r = WorldBounds;
+            var frame = new RectangleF((float)r.Left - 2, (float)r.Top - 2, (float)r.Width + 4, (float)r.Height + 4);
+            float d = Math.Min(8f, Math.Min(frame.Width, frame.Height));
+            using (var pen = new Pen(viewService.Palette.SelectionColor) { DashStyle = DashStyle.Dot })
+            using (var path = new GraphicsPath())
+            {
+                if (d <= 0)
+                    return;
+                path.AddArc(frame.X, frame.Y, d, d, 180, 90);
+                path.AddArc(frame.Right - d, frame.Y, d, d, 270, 90);
+                path.AddArc(frame.Right - d, frame.Bottom - d, d, d, 0, 90);
+                path.AddArc(frame.X, frame.Bottom - d, d, d, 90, 90);
+                path.CloseFigure();
+                canvas.UsedGraphics.DrawPath(pen, path);
             }
         }
     }
