@@ -6,7 +6,7 @@ namespace Devart.Data.QuickBooks
   /// Per-column metadata with the flags the rewriter checks: Filterable for WHERE columns, Sortable
   /// for ORDER BY, and Primary, which blocks LIKE.
   /// </summary>
-  internal sealed class ColumnInfo : ColumnInfoBase
+  internal sealed class ColumnInfo : EntityDefinition
   {
     private bool FFilterable;
     private bool FSortable;
@@ -14,7 +14,7 @@ namespace Devart.Data.QuickBooks
     private string FSqlName;
     private bool FPrimary;
 
-    internal ColumnInfo(TableDefinition connection)
+    internal ColumnInfo(SchemaObjectCache connection)
       : base(connection)
     {
     }
@@ -49,7 +49,7 @@ namespace Devart.Data.QuickBooks
       set { FPrimary = value; }
     }
 
-    protected override ColumnBase CreateDescriptor()
+    protected override ColumnDefinition CreateField()
     {
       return new ApiField();
     }

@@ -1,6 +1,6 @@
 namespace Devart.Data.QuickBooks
 {
-  internal sealed class ApiField : ColumnBase
+  internal sealed class ApiField : ColumnDefinition
   {
     private string _ApiName;
     private string _ParentFieldName;

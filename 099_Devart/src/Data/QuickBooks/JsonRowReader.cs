@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.QuickBooks
 {
-  internal partial class JsonRowReader : JsonReaderBase
+  internal partial class JsonRowReader : JsonDataReader
   {
     private QuickBooksConnection _connection;
     private JsonValueNode _statement;
@@ -18,7 +18,7 @@ namespace Devart.Data.QuickBooks
     private bool _meta;
     private ColumnInfo _mainMetadata;
 
-    internal JsonRowReader(QuickBooksStatement statement, CompiledQuery paramNameProvider, ColumnInfo metadata, QuickBooksConnection connection, ColumnCollection select)
+    internal JsonRowReader(QuickBooksStatement statement, CompiledQuery paramNameProvider, ColumnInfo metadata, QuickBooksConnection connection, ColumnInfoCollection select)
       : base(select, -1)
     {
       _connection = connection;
@@ -51,18 +51,18 @@ namespace Devart.Data.QuickBooks
       {
         _metadataMember = new Dictionary<int, ApiField>(select.Count);
         for (int i = 0; i < select.Count; i++)
-          _metadataMember.Add(i, (ApiField)metadata.GetField(SelectedColumns[i].Name));
+          _metadataMember.Add(i, (ApiField)metadata.GetTable(Schema[i].Name));
       }
 
       // The first page is fetched eagerly, so building the reader already issues a request.
-      FetchNextPage();
+      LoadNextPage();
     }
 
     /// <summary>
     /// This constructor makes no request and keeps no connection; it serves readers fed from
     /// in-memory JSON, such as array items.
     /// </summary>
-    internal JsonRowReader(ColumnInfo metadata, ColumnCollection select)
+    internal JsonRowReader(ColumnInfo metadata, ColumnInfoCollection select)
       : base(select, -1)
     {
       Table = metadata;
@@ -74,7 +74,7 @@ namespace Devart.Data.QuickBooks
 
       _metadataMember = new Dictionary<int, ApiField>(select.Count);
       for (int i = 0; i < select.Count; i++)
-        _metadataMember.Add(i, (ApiField)metadata.GetField(SelectedColumns[i].Name));
+        _metadataMember.Add(i, (ApiField)metadata.GetTable(Schema[i].Name));
     }
 
     protected ColumnInfo Table
@@ -89,18 +89,18 @@ namespace Devart.Data.QuickBooks
       }
     }
 
-    protected override void ReleaseResources(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
       _connection = null;
       _metadataMember = null;
       _statement = null;
-      base.ReleaseResources(disposing);
+      base.DisposeCore(disposing);
     }
 
     protected virtual JArray GetColumnValue(JToken value)
     {
       if (value != null)
-        return (JArray)value[Table.Entity];
+        return (JArray)value[Table.Name];
       return null;
     }
 
@@ -121,7 +121,7 @@ namespace Devart.Data.QuickBooks
 
     protected bool IsFieldBinary(int i)
     {
-      return _metadataMember[i].DbType == DataType.Array;
+      return _metadataMember[i].Ordinal == (int)NativeType.Array;
     }
 
     /// <summary>
@@ -139,8 +139,8 @@ namespace Devart.Data.QuickBooks
         return array.ToString();
 
       ColumnInfo subMetadata = null;
-      if (metadata.StructMetadata.Metadata.Contains(metadata.ArrayObject))
-        subMetadata = (ColumnInfo)metadata.StructMetadata.Metadata.Find(metadata.ArrayObject);
+      if (metadata.Table.Metadata.Contains(metadata.ArrayObject))
+        subMetadata = (ColumnInfo)metadata.Table.Metadata.GetColumn(metadata.ArrayObject);
       else
         return null;
 
@@ -149,7 +149,7 @@ namespace Devart.Data.QuickBooks
       foreach (JObject token in array)
       {
         ArrayItemReader reader = new ArrayItemReader(subMetadata, token);
-        reader.Read();
+        reader.NextResult();
         JObject subObj = new JObject();
         bool isOb = false;
         for (int i = 0; i < reader.FieldCount; i ++)

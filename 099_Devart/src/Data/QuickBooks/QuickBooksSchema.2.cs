@@ -2,7 +2,7 @@ using System;
 
 namespace Devart.Data.QuickBooks
 {
-  internal sealed partial class QuickBooksSchema : TableDefinition
+  internal sealed partial class QuickBooksSchema : SchemaObjectCache
   {
     /// <summary>
     /// This method fills the Vendor entity. String columns carry their maximum length as the last
@@ -11,7 +11,7 @@ namespace Devart.Data.QuickBooks
     private void BuildVendorTable()
     {
       ColumnInfo ba = this.FindEntity("Vendor");
-      ba.Filterable(true);
+      ba.Filterable = true;
       this.AddIdFields(ba, true);
       this.AddMetaDataFields(ba);
       this.AddActiveField(ba);
@@ -22,7 +22,7 @@ namespace Devart.Data.QuickBooks
       this.AddNativeFieldWithUpdate(ba, "Suffix", NativeType.String, false, false, false, false, 10);
       this.AddNativeField(ba, "CompanyName", NativeType.String, false, 50);
       ApiField bb = this.AddNativeField(ba, "DisplayName", NativeType.String, true, 100);
-      bb.h(true);
+      bb.IsAutoIncrement = true;
       this.AddNativeField(ba, "PrintOnCheckName", NativeType.String, false, 110);
       // Mapped column names join the parent and child with an underscore. For example, parent
       // "PrimaryPhone" and child "FreeFormNumber" give "PrimaryPhone_FreeFormNumber". Here the
@@ -116,18 +116,18 @@ namespace Devart.Data.QuickBooks
     private void BuildBillLineItemTable()
     {
       ColumnInfo ba = this.FindEntity("BillLineItem");
-      ba.e(false);
-      ba.f(false);
-      ba.g(false);
-      ba.Sortable(true);
-      ba.Caption("Bill");
+      ba.IsUpdatable = false;
+      ba.IsInsertable = false;
+      ba.IsDeletable = false;
+      ba.Sortable = true;
+      ba.Caption = "Bill";
       // Both line item tables set the SQL name "Line", which is the name of the array column on
       // their parent. The caption carries the parent entity name.
-      ba.SqlName("Line");
+      ba.SqlName = "Line";
       // The line item table passes false here, while the top-level tables Vendor, Bill,
       // BillPayment and CreditMemo pass true.
       this.AddIdFields(ba, false);
-      ApiField bb = ba.bpa("Id");
+      ApiField bb = (ApiField)ba.GetTable("Id");
       bb.a(73);
       // BillId and LineId use the same 36-character size as the Id columns of the top-level
       // tables. The bb values from these two calls are not read afterwards.
@@ -227,14 +227,14 @@ namespace Devart.Data.QuickBooks
     private void BuildBillPaymentLineItemTable()
     {
       ColumnInfo ba = this.FindEntity("BillPaymentLineItem");
-      ba.e(false);
-      ba.f(false);
-      ba.g(false);
-      ba.Sortable(true);
-      ba.Caption("BillPayment");
+      ba.IsUpdatable = false;
+      ba.IsInsertable = false;
+      ba.IsDeletable = false;
+      ba.Sortable = true;
+      ba.Caption = "BillPayment";
       // The SQL name "Line" matches the array column built in BuildBillPaymentTable. The caption
       // carries the parent entity name "BillPayment".
-      ba.SqlName("Line");
+      ba.SqlName = "Line";
       this.AddNativeFieldWithUpdate(ba, "BillPaymentId", NativeType.String, false, true, true, false, 36);
       this.AddNativeFieldWithUpdate(ba, "Amount", NativeType.Double, false, false, false, false, 0);
       ApiField bb = this.BuildMappedField(ba, "LinkedTxn", "LinkedTxn", "", "", NativeType.Array, false, false, false, false, 0);

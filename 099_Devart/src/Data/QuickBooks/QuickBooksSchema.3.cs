@@ -6,7 +6,7 @@ namespace Devart.Data.QuickBooks
 {
 	#region QuickBooksSchema
 
-	internal sealed partial class QuickBooksSchema : TableDefinition
+	internal sealed partial class QuickBooksSchema : SchemaObjectCache
 	{
 		#region CreditMemoLineItem table
 		/// <summary>
@@ -20,9 +20,9 @@ namespace Devart.Data.QuickBooks
 			// Line tables turn off PrimaryKey, Identity and StoreInLog, and the parent builders
 			// here never set them. Each line builder repeats the same four settings, so keep them
 			// alike.
-			table.PrimaryKey = false;
-			table.Identity = false;
-			table.StoreInLog = false;
+			table.IsUpdatable = false;
+			table.IsInsertable = false;
+			table.IsDeletable = false;
 			table.Sortable = true;
 			// Caption names the parent table. SqlName is "Line" for every line table, the same
 			// name as the parent's array column. Only the entity name given to FindEntity tells
@@ -35,7 +35,7 @@ namespace Devart.Data.QuickBooks
 			ApiField field;
 			// This lookup needs AddIdFields above to have created "Id". If the field found is not
 			// an ApiField, the as cast yields null and the next line throws.
-			field = table.FindField("Id") as ApiField;
+			field = table.GetTable("Id") as ApiField;
 			field.Length = 73;
 			// Each line row carries the id of its credit memo in this column. Both it and LineId
 			// get a length of 36.
@@ -156,15 +156,15 @@ namespace Devart.Data.QuickBooks
 		private void BuildDepositLineItemTable()
 		{
 			ColumnInfo table = FindEntity("DepositLineItem");
-			table.PrimaryKey = false;
-			table.Identity = false;
-			table.StoreInLog = false;
+			table.IsUpdatable = false;
+			table.IsInsertable = false;
+			table.IsDeletable = false;
 			table.Sortable = true;
 			table.Caption = "Deposit";
 			table.SqlName = "Line";
 			AddIdFields(table, false);
 			ApiField field;
-			field = table.FindField("Id") as ApiField;
+			field = table.GetTable("Id") as ApiField;
 			// The Id lookup above depends on AddIdFields in the same way as in the credit memo
 			// line table.
 			field.Length = 73;
@@ -296,9 +296,9 @@ namespace Devart.Data.QuickBooks
 		private void BuildEstimateLineItemTable()
 		{
 			ColumnInfo table = FindEntity("EstimateLineItem");
-			table.PrimaryKey = false;
-			table.Identity = false;
-			table.StoreInLog = false;
+			table.IsUpdatable = false;
+			table.IsInsertable = false;
+			table.IsDeletable = false;
 			table.Sortable = true;
 			table.Caption = "Estimate";
 			table.SqlName = "Line";
@@ -306,7 +306,7 @@ namespace Devart.Data.QuickBooks
 			ApiField field;
 			// The Id lookup depends on AddIdFields having run just above. A null from the as cast
 			// would throw on the next line.
-			field = table.FindField("Id") as ApiField;
+			field = table.GetTable("Id") as ApiField;
 			field.Length = 73;
 			field = AddNativeFieldWithUpdate(table, "EstimateId", NativeType.String, false, true, true, false, 36);
 			field = AddNativeFieldWithUpdate(table, "LineId", NativeType.String, false, true, false, false, 36);

@@ -5,7 +5,7 @@ namespace Devart.Data.QuickBooks
   /// <summary>
   /// DataMapping class.
   /// </summary>
-  internal sealed partial class QuickBooksSchema : TableDefinition
+  internal sealed partial class QuickBooksSchema : SchemaObjectCache
   {
     /// <summary>
     /// Invoice
@@ -148,9 +148,9 @@ namespace Devart.Data.QuickBooks
       // Line items are marked neither editable nor deletable on their own. All three line-item
       // entities share the SQL name "Line", and each Caption names the parent entity, so these
       // settings should change together across Invoice, JournalEntry and Payment line items.
-      aObject.IsSimpleName = false;
-      aObject.Editable = false;
-      aObject.Deleteable = false;
+      aObject.IsUpdatable = false;
+      aObject.IsInsertable = false;
+      aObject.IsDeletable = false;
       aObject.Sortable = true;
       aObject.Caption = "Invoice";
       aObject.SqlName = "Line";
@@ -160,7 +160,7 @@ namespace Devart.Data.QuickBooks
       // stay ahead of that assignment.
       AddIdFields(aObject, false);
 
-      ((ColumnBase)aObject.GetField("Id")).Source = PropSource.AddNew;
+      ((ColumnDefinition)aObject.GetTable("Id")).Length = 73;
 
       // Parent key of the line item: a 36-character String like LineId and the address Ids, with
       // the second and third flags set.
@@ -265,9 +265,9 @@ namespace Devart.Data.QuickBooks
     private void DefineJournalEntryLineItemSchema()
     {
       ColumnInfo aObject = FindEntity("JournalEntryLineItem");
-      aObject.IsSimpleName = false;
-      aObject.Editable = false;
-      aObject.Deleteable = false;
+      aObject.IsUpdatable = false;
+      aObject.IsInsertable = false;
+      aObject.IsDeletable = false;
       aObject.Sortable = true;
       aObject.Caption = "JournalEntry";
       aObject.SqlName = "Line";
@@ -276,7 +276,7 @@ namespace Devart.Data.QuickBooks
       // source, so this call must come first.
       AddIdFields(aObject, false);
 
-      ((ColumnBase)aObject.GetField("Id")).Source = PropSource.AddNew;
+      ((ColumnDefinition)aObject.GetTable("Id")).Length = 73;
 
       // Parent key of the journal line, declared with the same flags and length as InvoiceId.
       AddNativeFieldWithUpdate(aObject, "JournalEntryId", NativeType.String, false, true, true, false, 36);
@@ -383,9 +383,9 @@ namespace Devart.Data.QuickBooks
     private void DefinePaymentLineItemSchema()
     {
       ColumnInfo aObject = FindEntity("PaymentLineItem");
-      aObject.IsSimpleName = false;
-      aObject.Editable = false;
-      aObject.Deleteable = false;
+      aObject.IsUpdatable = false;
+      aObject.IsInsertable = false;
+      aObject.IsDeletable = false;
       aObject.Sortable = true;
       aObject.Caption = "Payment";
       aObject.SqlName = "Line";

@@ -1,6 +1,6 @@
 namespace Devart.Data.QuickBooks
 {
-  internal sealed partial class QuickBooksSchema : TableDefinition
+  internal sealed partial class QuickBooksSchema : SchemaObjectCache
   {
     /// <summary>
     /// Columns of the lines nested in a Purchase. The entity is exposed as its own table. Rows can
@@ -12,20 +12,20 @@ namespace Devart.Data.QuickBooks
       // FindEntity resolves by name, so this string must match the name the entity was registered
       // under.
       ColumnInfo table = FindEntity("PurchaseLineItem");
-      table.Insertable(false);
-      table.Updatable(false);
-      table.Deletable(false);
-      table.Sortable(true);
+      table.IsUpdatable = false;
+      table.IsInsertable = false;
+      table.IsDeletable = false;
+      table.Sortable = true;
       // Caption names the parent entity. SqlName is Line, the same SQL name the purchase-order
       // line table uses, so the two tables are told apart by entity name and not by SqlName.
-      table.Caption("Purchase");
-      table.SqlName("Line");
+      table.Caption = "Purchase";
+      table.SqlName = "Line";
       // AddIdFields gets false here, while the parent entities pass true. The Id field it produced
       // is then looked up and given a fixed flag value. The lookup only finds Id after AddIdFields
       // has run, so these lines must stay in this order.
       AddIdFields(table, false);
-      ApiField field = (ApiField)table.GetField("Id");
-      field.SetFlags(73);
+      ApiField field = (ApiField)table.GetTable("Id");
+      field.Length = 73;
       // Key of the parent purchase, a 36-character string like Id. Its flags differ from LineId's
       // only in the third flag.
       field = AddNativeFieldWithUpdate(table, "PurchaseId", NativeType.String, false, true, true, false, 36);
@@ -190,17 +190,17 @@ namespace Devart.Data.QuickBooks
     {
       // PurchaseOrder's Line column refers to this entity by this exact name through ArrayObject.
       ColumnInfo table = FindEntity("PurchaseOrderLineItem");
-      table.Insertable(false);
-      table.Updatable(false);
-      table.Deletable(false);
-      table.Sortable(true);
-      table.Caption("PurchaseOrder");
-      table.SqlName("Line");
+      table.IsUpdatable = false;
+      table.IsInsertable = false;
+      table.IsDeletable = false;
+      table.Sortable = true;
+      table.Caption = "PurchaseOrder";
+      table.SqlName = "Line";
       // Same Id handling as PurchaseLineItem. The Id field is looked up only after AddIdFields and
       // is given the same fixed flags.
       AddIdFields(table, false);
-      ApiField field = (ApiField)table.GetField("Id");
-      field.SetFlags(73);
+      ApiField field = (ApiField)table.GetTable("Id");
+      field.Length = 73;
       field = AddNativeFieldWithUpdate(table, "PurchaseOrderId", NativeType.String, false, true, true, false, 36);
       field = AddNativeFieldWithUpdate(table, "LineId", NativeType.String, false, true, false, false, 36);
       AddNativeFieldWithUpdate(table, "LineNum", NativeType.Double, false, false, false, false, 0);

@@ -5,7 +5,7 @@ using Devart.Common;
 namespace Devart.Data.QuickBooks
 {
 #region QuickBooksSchema
-	internal sealed partial class QuickBooksSchema : TableDefinition
+	internal sealed partial class QuickBooksSchema : SchemaObjectCache
 	{
 		// Methods
 
@@ -18,22 +18,22 @@ namespace Devart.Data.QuickBooks
 			// These entity switches are set before any column is added, as in
 			// DefineSalesReceiptLineItem. The top-level entities below (SalesReceipt,
 			// TimeActivity, VendorCredit) do not call them.
-			e.UseMarkers(false);
-			e.UseField(false);
-			e.IsRowset(false);
-			e.Sortable(true);
-			e.Caption("RefundReceipt");
+			e.IsUpdatable = false;
+			e.IsInsertable = false;
+			e.IsDeletable = false;
+			e.Sortable = true;
+			e.Caption = "RefundReceipt";
 			// Both line-item entities share the SQL name "Line", which is also the name of the
 			// array column on the parent. Caption carries the parent entity name.
-			e.SqlName("Line");
+			e.SqlName = "Line";
 			// Line items pass false here, where SalesReceipt, TimeActivity and VendorCredit pass
 			// true.
 			this.AddIdFields(e, false);
 			// The lookup must come after AddIdFields, which creates the Id column, and the cast
 			// requires that column to be an ApiField. SetDescLength then overrides its length with
 			// 0x49, which is 73 characters.
-			ApiField col = (ApiField)e.FindColumn("Id");
-			col.SetDescLength(0x49);
+			ApiField col = (ApiField)e.GetTable("Id");
+			col.Length = 0x49;
 
 			// The parent receipt id is 0x24 = 36 characters wide, the same as LineId and the
 			// address Id columns. It has the second and third flags set, while LineId has only the
@@ -222,17 +222,17 @@ namespace Devart.Data.QuickBooks
 		private void DefineSalesReceiptLineItem()
 		{
 			ColumnInfo e = FindEntity("SalesReceiptLineItem");
-			e.UseMarkers(false);
-			e.UseField(false);
-			e.IsRowset(false);
-			e.Sortable(true);
-			e.Caption("SalesReceipt");
-			e.SqlName("Line");
+			e.IsUpdatable = false;
+			e.IsInsertable = false;
+			e.IsDeletable = false;
+			e.Sortable = true;
+			e.Caption = "SalesReceipt";
+			e.SqlName = "Line";
 			this.AddIdFields(e, false);
-			ApiField col = (ApiField)e.FindColumn("Id");
+			ApiField col = (ApiField)e.GetTable("Id");
 			// This overrides the length AddIdFields gave the Id column with 73 characters. The
 			// FindColumn lookup only works after AddIdFields has run.
-			col.SetDescLength(0x49);
+			col.Length = 0x49;
 
 			// The parent id has the second and third flags set, while LineId below has only the
 			// second.

@@ -2,7 +2,7 @@ using System;
 
 namespace Devart.Data.QuickBooks
 {
-	internal sealed partial class QuickBooksSchema : TableDefinition
+	internal sealed partial class QuickBooksSchema : SchemaObjectCache
 	{
 		/// <summary>
 		/// Defines the VendorCredit line rows: caption "VendorCredit" and SQL name "Line". Unlike
@@ -12,9 +12,9 @@ namespace Devart.Data.QuickBooks
 		private void DefineVendorCreditLineItem()
 		{
 			ColumnInfo table = FindEntity("VendorCreditLineItem");
-			table.IsTypeMapping = false;
-			table.IsView = false;
-			table.IsProcedure = false;
+			table.IsUpdatable = false;
+			table.IsInsertable = false;
+			table.IsDeletable = false;
 			table.Sortable = true;
 			table.Caption = "VendorCredit";
 			table.SqlName = "Line";
@@ -24,10 +24,10 @@ namespace Devart.Data.QuickBooks
 			// The explicit cast throws InvalidCastException if the found column is not an
 			// ApiField. If FindByName returns null, the cast still succeeds and the next line
 			// throws NullReferenceException.
-			column = (ApiField)table.FindByName("Id");
+			column = (ApiField)table.GetTable("Id");
 			// This overrides the stored length of the Id column only. The columns added below are
 			// unaffected.
-			column.StoreLength = 73;
+			column.Length = 73;
 			// VendorCreditId is the only column in this method with the third flag set. Otherwise
 			// it matches LineId, and both are 36 characters wide.
 			column = AddNativeFieldWithUpdate(table, "VendorCreditId", NativeType.String, false, true, true, false, 36);
@@ -162,9 +162,9 @@ namespace Devart.Data.QuickBooks
 		private void DefineCompanyInfo()
 		{
 			ColumnInfo table = FindEntity("CompanyInfo");
-			table.IsTypeMapping = false;
-			table.IsView = false;
-			table.IsProcedure = false;
+			table.IsUpdatable = false;
+			table.IsInsertable = false;
+			table.IsDeletable = false;
 			AddIdFields(table, true);
 			AddMetaDataFields(table);
 
@@ -240,9 +240,9 @@ namespace Devart.Data.QuickBooks
 		private void DefinePreferences()
 		{
 			ColumnInfo table = FindEntity("Preferences");
-			table.IsTypeMapping = false;
-			table.IsView = false;
-			table.IsProcedure = false;
+			table.IsUpdatable = false;
+			table.IsInsertable = false;
+			table.IsDeletable = false;
 			AddIdFields(table, true);
 			AddMetaDataFields(table);
 
@@ -307,10 +307,10 @@ namespace Devart.Data.QuickBooks
 		private void DefineLinkedTxn()
 		{
 			ColumnInfo table = FindEntity("LinkedTxn");
-			table.IsTypeMapping = false;
-			table.IsView = false;
-			table.IsProcedure = false;
-			table.IsComplexType = true;
+			table.IsUpdatable = false;
+			table.IsInsertable = false;
+			table.IsDeletable = false;
+			table.IsIndexed = true;
 			BuildMappedField(table, "TxnId", "*", String.Empty, String.Empty, NativeType.String, false, true, false, false, 36);
 			// The enum width is 0, while DetailType uses 50. The allowed-value list on the next
 			// line is its only constraint shown here.
@@ -329,10 +329,10 @@ namespace Devart.Data.QuickBooks
 		private void DefineTaxLine()
 		{
 			ColumnInfo table = FindEntity("TaxLine");
-			table.IsTypeMapping = false;
-			table.IsView = false;
-			table.IsProcedure = false;
-			table.IsComplexType = true;
+			table.IsUpdatable = false;
+			table.IsInsertable = false;
+			table.IsDeletable = false;
+			table.IsIndexed = true;
 			BuildMappedField(table, "TxnId", "*", String.Empty, String.Empty, NativeType.String, false, true, false, false, 36);
 			// Amount and DetailType use the same helper, flags and widths as in
 			// VendorCreditLineItem.
@@ -357,10 +357,10 @@ namespace Devart.Data.QuickBooks
 		private void DefineBudgetDetail()
 		{
 			ColumnInfo table = FindEntity("BudgetDetail");
-			table.IsTypeMapping = false;
-			table.IsView = false;
-			table.IsProcedure = false;
-			table.IsComplexType = true;
+			table.IsUpdatable = false;
+			table.IsInsertable = false;
+			table.IsDeletable = false;
+			table.IsIndexed = true;
 			AddNativeFieldWithUpdate(table, "BudgetDate", NativeType.Date, false, true, false, false, 0);
 			AddNativeFieldWithUpdate(table, "Amount", NativeType.Double, false, true, false, false, 0);
 			// Four references, from AccountRef to DepartmentRef, each give an Id/Name pair. The
@@ -382,10 +382,10 @@ namespace Devart.Data.QuickBooks
 		private void DefineAttachableRef()
 		{
 			ColumnInfo table = FindEntity("AttachableRef");
-			table.IsTypeMapping = false;
-			table.IsView = false;
-			table.IsProcedure = false;
-			table.IsComplexType = true;
+			table.IsUpdatable = false;
+			table.IsInsertable = false;
+			table.IsDeletable = false;
+			table.IsIndexed = true;
 			// The entity an attachment points to is mapped as the usual value/name pair on
 			// EntityRef.
 			BuildMappedField(table, "EntityRefId", "*", "EntityRef", "value", NativeType.Reference, false, true, false, false, 0);

@@ -5,10 +5,10 @@ namespace Devart.Data.QuickBooks
   using System;
   using Devart.Data;
 
-  internal sealed partial class QuickBooksSchema : TableDefinition
+  internal sealed partial class QuickBooksSchema : SchemaObjectCache
   {
     private QuickBooksConnection connection;
-    private static Func<Devart.Data.ColumnInfo, bool> parentRefFilter;
+    private static Func<ColumnMetadata, bool> parentRefFilter;
 
     /// <summary>
     /// Keeps the connection for this schema; the base constructor receives null.
@@ -21,9 +21,9 @@ namespace Devart.Data.QuickBooks
 
     /// <summary>
     /// Every entity made here is a ColumnInfo, which FindEntity and ConfigureEntity cast to.
-    /// Returning any other ColumnInfoBase type would make those casts throw InvalidCastException.
+    /// Returning any other EntityDefinition type would make those casts throw InvalidCastException.
     /// </summary>
-    protected override ColumnInfoBase CreateEntity()
+    protected override EntityDefinition CreateDefinition()
     {
       return new ColumnInfo(this);
     }
@@ -34,7 +34,7 @@ namespace Devart.Data.QuickBooks
     /// </summary>
     internal ColumnInfo FindEntity(string name)
     {
-      return (ColumnInfo)CreateObject(name);
+      return (ColumnInfo)AddObject(name);
     }
 
     /// <summary>
@@ -42,7 +42,7 @@ namespace Devart.Data.QuickBooks
     /// as BuildBudget's array element "BudgetDetail". Those strings must agree with the names used
     /// by the builders listed here.
     /// </summary>
-    protected override void BuildSchema()
+    protected override void PopulateObjects()
     {
       BuildAccount();
       BuildBudget();
@@ -99,7 +99,7 @@ namespace Devart.Data.QuickBooks
     /// Custom fields need the ColumnInfo cast, while the two reference-linking steps take the base
     /// type. The cast holds only for entities created by CreateEntity.
     /// </summary>
-    protected override void ConfigureEntity(ColumnInfoBase entity)
+    protected override void PopulateObject(EntityDefinition entity)
     {
       AddCustomFields((ColumnInfo)entity);
       LinkLineItemReferences(this, entity);
@@ -114,7 +114,7 @@ namespace Devart.Data.QuickBooks
     private void BuildAccount()
     {
       ColumnInfo metaTable = FindEntity("Account");
-      metaTable.Filterable(true);
+      metaTable.Filterable = true;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);
@@ -124,7 +124,7 @@ namespace Devart.Data.QuickBooks
       ApiField col_ = AddNativeFieldWithUpdate(metaTable, "Name", NativeType.String, true, false, true, true, 100);
       col_.RequiredForUpdate = true;
       col_ = AddNativeFieldWithUpdate(metaTable, "SubAccount", NativeType.Boolean, false, true, true, false, 0);
-      col_.ReadOnly(false);
+      col_.IsReadOnly = false;
       // ParentRefId and ParentRefName read the "value" and "name" properties of the same ParentRef
       // object. Every reference in this file is exposed as such an Id/Name pair.
       AddMappedFieldFlagged(metaTable, "ParentRefId", "*", "ParentRef", "value", NativeType.Reference, false, false, 0);
@@ -135,18 +135,18 @@ namespace Devart.Data.QuickBooks
       // SetAllowedValues takes one comma-separated string. These values are the only ones offered
       // for this Enum column.
       SetAllowedValues(col_, "Asset,Equity,Expense,Liability,Revenue");
-      col_.Updatable(true);
+      col_.IsUpdatable = true;
       col_ = AddNativeFieldWithUpdate(metaTable, "AccountType", NativeType.Enum, false, false, true, false, 50);
       // After creation, ReadOnly(false) and Updatable(true) override the read-only and update
       // flags of AccountType. Moving them above the helper call would apply them to Classification
       // instead.
       SetAllowedValues(col_, "Bank, Other Current Asset,Fixed Asset,Other Asset,Accounts Receivable,Equity,Expense,OtherExpense,CostOfGoodsSold,Accounts Payable,CreditCard,LongTermLiability,OtherCurrentLiability,Income,OtherIncom");
-      col_.ReadOnly(false);
-      col_.Updatable(true);
+      col_.IsReadOnly = false;
+      col_.IsUpdatable = true;
       // AccountSubType is made with AddNativeField and only afterwards switched to updatable.
       col_ = AddNativeField(metaTable, "AccountSubType", NativeType.Enum, false, 255);
       SetAllowedValues(col_, "CashOnHand,Checking,MoneyMarket,RentsHeldInTrust,Savings,TrustAccounts,AllowanceForBadDebts,DevelopmentCosts,EmployeeCashAdvances,OtherCurrentAssets,Inventory,Investment_MortgageRealEstateLoans,\r\nInvestment_Other,Investment_TaxExemptSecurities,Investment_USGovernmentObligations,LoansToOfficers,LoansToStockholders,PrepaidExpenses,Retainage,UndepositedFun,AccumulatedDepletion,AccumulatedDepreciation,\r\nDepletableAssets,FurnitureAndFixtures,Land,LeaseholdImprovements,OtherFixedAssets,AccumulatedAmortization,Buildings,IntangibleAssets,MachineryAndEquipment,Vehicles,LeaseBuyout,OtherLongTermAssets,SecurityDeposits,\r\nAccumulatedAmortizationOfOtherAssets,Goodwill,Licenses,OrganizationalCosts,AccountsReceivable,OpeningBalanceEquity,PartnersEquity,RetainedEarnings,AccumulatedAdjustment,OwnersEquity,PaidInCapitalOrSurplus,PartnerContributions,\r\nPartnerDistributions,PreferredStock,CommonStock,TreasuryStock,AdvertisingPromotional,BadDebts,BankCharges,CharitableContributions,Entertainment,EntertainmentMeals,EquipmentRental,GlobalTaxExpense,Insurance,InterestPaid,\r\nLegalProfessionalFees,OfficeGeneralAdministrativeExpenses,OtherMiscellaneousServiceCost,PromotionalMeals,RentOrLeaseOfBuildings,RepairMaintenance,ShippingFreightDelivery,SuppliesMaterials,Travel,TravelMeals,Utilities,\r\nAuto,CostOfLabor,DuesSubscriptions,PayrollExpenses,TaxesPaid,Depreciation,ExchangeGainOrLoss,OtherMiscellaneousExpense,PenaltiesSettlements,Amortization,EquipmentRentalCos,OtherCostsOfServiceCos,ShippingFreightDeliveryCos,\r\nSuppliesMaterialsCogs,CostOfLaborCos,AccountsPayable,CreditCard,NotesPayable,OtherLongTermLiabilities,ShareholderNotesPayable,DirectDepositPayable,LineOfCredit,LoanPayable,GlobalTaxPayable,GlobalTaxSuspense,OtherCurrentLiabilities,\r\nPayrollClearing,PayrollTaxPayable,PrepaidExpensesPayable,RentsInTrustLiability,TrustAccountsLiabilities,FederalIncomeTaxPayable,InsurancePayable,SalesTaxPayable,StateLocalIncomeTaxPayable,NonProfitIncome,OtherPrimaryIncome,\r\nSalesOfProductIncome,ServiceFeeIncome,DiscountsRefundsGiven,DividendIncome,InterestEarned,OtherInvestmentIncome,OtherMiscellaneousIncome,TaxExemptInterest");
-      col_.Updatable(true);
+      col_.IsUpdatable = true;
       AddNativeFieldWithUpdate(metaTable, "AcctNum", NativeType.String, false, false, false, false, 20);
       AddNativeFieldWithUpdate(metaTable, "OpeningBalance", NativeType.Double, false, false, false, false, 0);
       AddNativeField(metaTable, "OpeningBalanceDate", NativeType.Date, false, 0);
@@ -163,9 +163,9 @@ namespace Devart.Data.QuickBooks
     private void BuildBudget()
     {
       ColumnInfo metaTable = FindEntity("Budget");
-      metaTable.Insertable(false);
-      metaTable.Updatable(false);
-      metaTable.Deletable(false);
+      metaTable.IsUpdatable = false;
+      metaTable.IsInsertable = false;
+      metaTable.IsDeletable = false;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);
@@ -188,8 +188,8 @@ namespace Devart.Data.QuickBooks
     private void BuildClass()
     {
       ColumnInfo metaTable = FindEntity("Class");
-      metaTable.Filterable(true);
-      metaTable.Deletable(false);
+      metaTable.Filterable = true;
+      metaTable.IsDeletable = false;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);
@@ -207,8 +207,8 @@ namespace Devart.Data.QuickBooks
     private void BuildCompanyCurrency()
     {
       ColumnInfo metaTable = FindEntity("CompanyCurrency");
-      metaTable.Filterable(true);
-      metaTable.Deletable(false);
+      metaTable.Filterable = true;
+      metaTable.IsDeletable = false;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);
@@ -223,7 +223,7 @@ namespace Devart.Data.QuickBooks
     private void BuildCustomer()
     {
       ColumnInfo metaTable = FindEntity("Customer");
-      metaTable.Filterable(true);
+      metaTable.Filterable = true;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);
@@ -235,7 +235,7 @@ namespace Devart.Data.QuickBooks
       AddNativeFieldFlagged(metaTable, "FullyQualifiedName", NativeType.String, false, true, 1000);
       AddNativeFieldFlagged(metaTable, "CompanyName", NativeType.String, false, false, 50);
       ApiField col_ = AddNativeFieldFlagged(metaTable, "DisplayName", NativeType.String, true, false, 100);
-      col_.RequiredForInsert(true);
+      col_.IsAutoIncrement = true;
       AddNativeFieldFlagged(metaTable, "PrintOnCheckName", NativeType.String, false, false, 110);
       // Nested properties appear as flat columns named Object_Property. For example,
       // PrimaryPhone.FreeFormNumber becomes PrimaryPhone_FreeFormNumber, limited to 21 characters.
@@ -248,7 +248,7 @@ namespace Devart.Data.QuickBooks
       BuildMappedField(metaTable, "DefaultTaxcodeRefId", "DefaultTaxcodeRef", "DefaultTaxcodeRef", "value", NativeType.Reference, false, true, false, false, 0);
       BuildMappedField(metaTable, "DefaultTaxcodeRefName", "DefaultTaxcodeRef", "DefaultTaxcodeRef", "name", NativeType.Attr, false, true, false, false, 0);
       col_ = AddNativeFieldWithUpdate(metaTable, "Taxable", NativeType.Boolean, false, false, false, false, 0);
-      col_.ReadOnly(false);
+      col_.IsReadOnly = false;
       // Each address is spread over thirteen columns, from BillAddr_Id (36 characters) to
       // BillAddr_Long. The ShipAddr block below mirrors it.
       BuildMappedField(metaTable, "BillAddr_Id", "*", "BillAddr", "Id", NativeType.String, false, true, false, false, 36);
@@ -290,14 +290,14 @@ namespace Devart.Data.QuickBooks
       // Balance and BalanceWithJobs are created through the flagged helper and then have
       // ReadOnly(false) applied.
       col_ = AddNativeFieldFlagged(metaTable, "Balance", NativeType.Double, false, true, 0);
-      col_.ReadOnly(false);
+      col_.IsReadOnly = false;
       // OpenBalanceDate is kept out of queries and marked write-only, so it is only sent, never
       // read back.
       col_ = BuildMappedField(metaTable, "OpenBalanceDate", "*", "", "", NativeType.Date, false, true, false, false, 0);
-      col_.Queryable(false);
-      col_.WriteOnly(true);
+      col_.IsSearchable = false;
+      col_.IsSystem = true;
       col_ = AddNativeFieldFlagged(metaTable, "BalanceWithJobs", NativeType.Double, false, true, 0);
-      col_.ReadOnly(false);
+      col_.IsReadOnly = false;
       BuildMappedField(metaTable, "CurrencyRefId", "*", "CurrencyRef", "value", NativeType.Reference, false, false, false, false, 0);
       BuildMappedField(metaTable, "CurrencyRefName", "*", "CurrencyRef", "name", NativeType.Attr, false, true, false, false, 0);
       col_ = AddNativeFieldWithUpdate(metaTable, "PreferredDeliveryMethod", NativeType.Enum, false, false, false, false, 50);
@@ -308,7 +308,7 @@ namespace Devart.Data.QuickBooks
     private void BuildDepartment()
     {
       ColumnInfo metaTable = FindEntity("Department");
-      metaTable.Filterable(true);
+      metaTable.Filterable = true;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);
@@ -316,7 +316,7 @@ namespace Devart.Data.QuickBooks
       col_.RequiredForUpdate = true;
       BuildMappedField(metaTable, "SubDepartment", "*", "", "", NativeType.Boolean, false, true, false, false, 0);
       col_ = BuildMappedField(metaTable, "ParentRefId", "ParentRef", "ParentRef", "value", NativeType.Reference, false, false, false, false, 0);
-      col_.Updatable(true);
+      col_.IsUpdatable = true;
       BuildMappedField(metaTable, "ParentRefName", "ParentRef", "ParentRef", "Name", NativeType.Attr, false, true, false, false, 0);
       AddNativeFieldFlagged(metaTable, "FullyQualifiedName", NativeType.String, false, true, 1000);
     }
@@ -328,29 +328,29 @@ namespace Devart.Data.QuickBooks
     private void BuildEmployee()
     {
       ColumnInfo metaTable = FindEntity("Employee");
-      metaTable.Filterable(true);
+      metaTable.Filterable = true;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);
       AddNativeFieldWithUpdate(metaTable, "Organization", NativeType.Boolean, false, false, false, false, 0);
       ApiField col_ = AddNativeFieldWithUpdate(metaTable, "Title", NativeType.String, false, false, false, false, 15);
-      col_.Queryable(false);
+      col_.IsSearchable = false;
       col_ = AddNativeField(metaTable, "GivenName", NativeType.String, false, 25);
-      col_.Queryable(false);
+      col_.IsSearchable = false;
       col_ = AddNativeField(metaTable, "MiddleName", NativeType.String, false, 25);
-      col_.Queryable(false);
+      col_.IsSearchable = false;
       col_ = AddNativeField(metaTable, "FamilyName", NativeType.String, false, 25);
-      col_.Queryable(false);
+      col_.IsSearchable = false;
       col_ = AddNativeFieldWithUpdate(metaTable, "Suffix", NativeType.String, false, false, false, false, 10);
-      col_.Queryable(false);
+      col_.IsSearchable = false;
       // DisplayName is created through the flagged helper and then made writable and updatable,
       // while staying out of queries.
       col_ = AddNativeFieldFlagged(metaTable, "DisplayName", NativeType.String, false, false, 100);
-      col_.Queryable(false);
-      col_.ReadOnly(false);
-      col_.Updatable(true);
+      col_.IsSearchable = false;
+      col_.IsReadOnly = false;
+      col_.IsUpdatable = true;
       col_ = AddNativeField(metaTable, "PrintOnCheckName", NativeType.String, false, 110);
-      col_.Queryable(false);
+      col_.IsSearchable = false;
       BuildMappedField(metaTable, "PrimaryPhone_FreeFormNumber", "PrimaryPhone", "PrimaryPhone", "FreeFormNumber", NativeType.String, false, false, false, false, 21);
       BuildMappedField(metaTable, "Mobile_FreeFormNumber", "Mobile", "Mobile", "FreeFormNumber", NativeType.String, false, false, false, false, 21);
       BuildMappedField(metaTable, "PrimaryEmailAddr_Address", "PrimaryEmailAddr", "PrimaryEmailAddr", "Address", NativeType.String, false, false, false, false, 100);
@@ -364,13 +364,13 @@ namespace Devart.Data.QuickBooks
       BuildMappedField(metaTable, "PrimaryAddr_Line5", "*", "PrimaryAddr", "Line5", NativeType.String, false, false, false, false, 2000);
       // City and PostalCode are the address columns made updatable with an empty-string default.
       col_ = BuildMappedField(metaTable, "PrimaryAddr_City", "*", "PrimaryAddr", "City", NativeType.String, false, false, false, false, 255);
-      col_.Updatable(true);
-      col_.DefaultValue("");
+      col_.IsUpdatable = true;
+      col_.DefaultValue = "";
       BuildMappedField(metaTable, "PrimaryAddr_Country", "*", "PrimaryAddr", "Country", NativeType.String, false, false, false, false, 255);
       col_ = BuildMappedField(metaTable, "PrimaryAddr_CountrySubDivisionCode", "*", "PrimaryAddr", "CountrySubDivisionCode", NativeType.String, false, false, false, false, 255);
       col_ = BuildMappedField(metaTable, "PrimaryAddr_PostalCode", "*", "PrimaryAddr", "PostalCode", NativeType.String, false, false, false, false, 31);
-      col_.Updatable(true);
-      col_.DefaultValue("");
+      col_.IsUpdatable = true;
+      col_.DefaultValue = "";
       BuildMappedField(metaTable, "PrimaryAddr_Note", "*", "PrimaryAddr", "Note", NativeType.String, false, false, false, false, 2000);
       BuildMappedField(metaTable, "PrimaryAddr_Lat", "*", "PrimaryAddr", "Lat", NativeType.String, false, false, false, false, 100);
       BuildMappedField(metaTable, "PrimaryAddr_Long", "*", "PrimaryAddr", "Long", NativeType.String, false, false, false, false, 100);
@@ -379,13 +379,13 @@ namespace Devart.Data.QuickBooks
       // The three dates BirthDate, HiredDate and ReleasedDate are not queryable. Gender stays
       // queryable and is limited to two values.
       col_ = AddNativeFieldWithUpdate(metaTable, "BirthDate", NativeType.Date, false, false, false, false, 0);
-      col_.Queryable(false);
+      col_.IsSearchable = false;
       col_ = AddNativeFieldWithUpdate(metaTable, "Gender", NativeType.Enum, false, false, false, false, 50);
       SetAllowedValues(col_, "Male,Female");
       col_ = AddNativeFieldWithUpdate(metaTable, "HiredDate", NativeType.Date, false, false, false, false, 0);
-      col_.Queryable(false);
+      col_.IsSearchable = false;
       col_ = AddNativeFieldWithUpdate(metaTable, "ReleasedDate", NativeType.Date, false, false, false, false, 0);
-      col_.Queryable(false);
+      col_.IsSearchable = false;
     }
 
     /// <summary>
@@ -394,8 +394,8 @@ namespace Devart.Data.QuickBooks
     private void BuildItem()
     {
       ColumnInfo metaTable = FindEntity("Item");
-      metaTable.Filterable(true);
-      metaTable.Primary(true);
+      metaTable.Filterable = true;
+      metaTable.Primary = true;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);
@@ -403,7 +403,7 @@ namespace Devart.Data.QuickBooks
       AddNativeFieldWithUpdate(metaTable, "Description", NativeType.String, false, false, false, false, 4000);
       BuildMappedField(metaTable, "SubItem", "*", "", "", NativeType.Boolean, false, false, false, false, 0);
       ApiField col_ = BuildMappedField(metaTable, "ParentRefId", "ParentRef", "ParentRef", "value", NativeType.Reference, false, false, false, false, 0);
-      col_.Updatable(true);
+      col_.IsUpdatable = true;
       BuildMappedField(metaTable, "ParentRefName", "ParentRef", "ParentRef", "name", NativeType.Attr, false, true, false, false, 0);
       AddNativeFieldWithUpdate(metaTable, "Level", NativeType.Integer, false, true, false, false, 0);
       AddNativeFieldFlagged(metaTable, "FullyQualifiedName", NativeType.String, false, true, 1000);
@@ -431,7 +431,7 @@ namespace Devart.Data.QuickBooks
       BuildMappedField(metaTable, "PurchaseTaxCodeRefName", "PurchaseTaxCodeRef", "PurchaseTaxCodeRef", "name", NativeType.Attr, false, true, false, false, 0);
       // InvStartDate is excluded from queries.
       col_ = AddNativeFieldWithUpdate(metaTable, "InvStartDate", NativeType.Date, false, false, false, false, 0);
-      col_.Queryable(false);
+      col_.IsSearchable = false;
       // Sku has no nested object or property and is created through the flagged mapped helper.
       AddMappedFieldFlagged(metaTable, "Sku", "*", "", "", NativeType.String, false, false, 100);
     }
@@ -443,7 +443,7 @@ namespace Devart.Data.QuickBooks
     private void BuildPaymentMethod()
     {
       ColumnInfo metaTable = FindEntity("PaymentMethod");
-      metaTable.Filterable(true);
+      metaTable.Filterable = true;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);
@@ -458,8 +458,8 @@ namespace Devart.Data.QuickBooks
     private void BuildTaxAgency()
     {
       ColumnInfo metaTable = FindEntity("TaxAgency");
-      metaTable.Updatable(false);
-      metaTable.Deletable(false);
+      metaTable.IsInsertable = false;
+      metaTable.IsDeletable = false;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       BuildMappedField(metaTable, "DisplayName", "*", "", "", NativeType.String, true, false, false, false, 100);
@@ -474,19 +474,19 @@ namespace Devart.Data.QuickBooks
     private void BuildTaxCode()
     {
       ColumnInfo metaTable = FindEntity("TaxCode");
-      metaTable.Filterable(true);
-      metaTable.Insertable(false);
-      metaTable.Updatable(false);
-      metaTable.Deletable(false);
+      metaTable.Filterable = true;
+      metaTable.IsUpdatable = false;
+      metaTable.IsInsertable = false;
+      metaTable.IsDeletable = false;
       AddIdFields(metaTable, true);
       // The lookup depends on AddIdFields having already created SyncToken, so it must stay after
       // that call. The result is cast to ApiField before it is locked as read-only.
       ApiField col_ = (ApiField)metaTable.GetColumn("SyncToken");
-      col_.ReadOnly(true);
+      col_.IsReadOnly = true;
       AddMetaDataFields(metaTable);
       // AddActiveField returns the column it adds, which is locked as read-only here.
       col_ = AddActiveField(metaTable);
-      col_.ReadOnly(true);
+      col_.IsReadOnly = true;
       AddNativeField(metaTable, "Name", NativeType.String, true, 100);
       AddNativeField(metaTable, "Description", NativeType.String, false, 100);
       AddNativeFieldWithUpdate(metaTable, "Taxable", NativeType.Boolean, false, true, false, false, 0);
@@ -499,10 +499,10 @@ namespace Devart.Data.QuickBooks
     private void BuildTaxRate()
     {
       ColumnInfo metaTable = FindEntity("TaxRate");
-      metaTable.Filterable(true);
-      metaTable.Insertable(false);
-      metaTable.Updatable(false);
-      metaTable.Deletable(false);
+      metaTable.Filterable = true;
+      metaTable.IsUpdatable = false;
+      metaTable.IsInsertable = false;
+      metaTable.IsDeletable = false;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);
@@ -524,7 +524,7 @@ namespace Devart.Data.QuickBooks
     private void BuildTerm()
     {
       ColumnInfo metaTable = FindEntity("Term");
-      metaTable.Filterable(true);
+      metaTable.Filterable = true;
       AddIdFields(metaTable, true);
       AddMetaDataFields(metaTable);
       AddActiveField(metaTable);

@@ -4,126 +4,126 @@ using System.Linq;
 
 namespace Devart.Data.QuickBooks
 {
-  internal sealed partial class QuickBooksSchema : ObjectCache
+  internal sealed partial class QuickBooksSchema : SchemaObjectCache
   {
     /// <summary>
     /// Id is the key, read only, 36 characters long; SyncToken is added unless the caller turns it
     /// off.
     /// </summary>
-    private void AddIdField(SchemaObject schemaObject, bool addSyncToken = true)
+    private void AddIdFields(EntityDefinition schemaObject, bool addSyncToken = true)
     {
-      ApiField schemaField = (ApiField)schemaObject.CreateField("Id");
+      ApiField schemaField = (ApiField)schemaObject.AddField("Id");
       schemaField.ApiName = "Id";
-      schemaField.NativeType = (int)NativeType.String;
-      schemaField.DBType = (GetNativeType(NativeType.String));
-      schemaField.IsKey = (true);
+      schemaField.Ordinal = (int)NativeType.String;
+      schemaField.DbType = (GetNativeType(NativeType.String));
+      schemaField.IsPrimaryKey = (true);
       schemaField.IsUnique = (true);
-      schemaField.CanBeEmpty = (false);
-      schemaField.IsWritable = (false);
+      schemaField.IsFilterable = (false);
+      schemaField.IsUpdatable = (false);
       schemaField.Length = (36);
-      schemaField.SetDefaultExpression("0");
+      schemaField.DefaultValue = "0";
       if (addSyncToken)
       {
-        schemaField = (ApiField)schemaObject.CreateField("SyncToken");
+        schemaField = (ApiField)schemaObject.AddField("SyncToken");
         schemaField.ApiName = "SyncToken";
-        schemaField.NativeType = (int)NativeType.String;
-        schemaField.DBType = (GetNativeType(NativeType.String));
-        schemaField.AllowNull = (false);
-        schemaField.CanFilter = (false);
-        schemaField.CanOrder = (false);
-        schemaField.CanBeEmpty = (false);
-        schemaField.IsWritable = (false);
+        schemaField.Ordinal = (int)NativeType.String;
+        schemaField.DbType = (GetNativeType(NativeType.String));
+        schemaField.IsIndexed = (false);
+        schemaField.IsSearchable = (false);
+        schemaField.IsNullable = (false);
+        schemaField.IsFilterable = (false);
+        schemaField.IsUpdatable = (false);
         schemaField.Length = (20);
-        schemaField.SetDefaultExpression("0");
+        schemaField.DefaultValue = "0";
       }
     }
 
-    private void AddMetadataFields(SchemaObject schemaObject)
+    private void AddMetaDataFields(EntityDefinition schemaObject)
     {
-      ApiField schemaField = (ApiField)schemaObject.CreateField("MetaData_CreateTime");
+      ApiField schemaField = (ApiField)schemaObject.AddField("MetaData_CreateTime");
       schemaField.ApiName = "MetaData.CreateTime";
       schemaField.ParentFieldName = "MetaData";
       schemaField.ChildFieldName = "CreateTime";
       schemaField.ParentNodes = new []{"MetaData"};
-      schemaField.NativeType = (int)NativeType.Datetime;
-      schemaField.DBType = (GetNativeType(NativeType.Datetime));
-      schemaField.CanBeEmpty = (false);
-      schemaField.IsWritable = (false);
+      schemaField.Ordinal = (int)NativeType.Datetime;
+      schemaField.DbType = (GetNativeType(NativeType.Datetime));
+      schemaField.IsFilterable = (false);
+      schemaField.IsUpdatable = (false);
  
-      schemaField = (ApiField)schemaObject.CreateField("MetaData_LastUpdatedTime");
+      schemaField = (ApiField)schemaObject.AddField("MetaData_LastUpdatedTime");
       // LastUpdatedTime gets ApiName "*" rather than a dotted path like CreateTime.
       schemaField.ApiName = "*";
       schemaField.ParentFieldName = "MetaData";
       schemaField.ChildFieldName = "LastUpdatedTime";
       schemaField.ParentNodes = new []{"MetaData"};
-      schemaField.NativeType = (int)NativeType.Datetime;
-      schemaField.DBType = (GetNativeType(NativeType.Datetime));
-      schemaField.CanBeEmpty = (false);
-      schemaField.IsWritable = (false);
+      schemaField.Ordinal = (int)NativeType.Datetime;
+      schemaField.DbType = (GetNativeType(NativeType.Datetime));
+      schemaField.IsFilterable = (false);
+      schemaField.IsUpdatable = (false);
     }
 
-    private ApiField AddActiveField(SchemaObject schemaObject)
+    private ApiField AddActiveField(EntityDefinition schemaObject)
     {
-      ApiField schemaField = (ApiField)schemaObject.CreateField("Active");
+      ApiField schemaField = (ApiField)schemaObject.AddField("Active");
       schemaField.ApiName = "Active";
-      schemaField.NativeType = (int)NativeType.Boolean;
-      schemaField.DBType = (GetNativeType(NativeType.Boolean));
-      schemaField.CanBeEmpty = (false);
-      schemaField.IsWritable = (true);
-      schemaField.AllowNull = (false);
-      schemaField.Expression = (false);
-      schemaField.CanOrder = (true);
-      schemaField.CanFilter = (false);
+      schemaField.Ordinal = (int)NativeType.Boolean;
+      schemaField.DbType = (GetNativeType(NativeType.Boolean));
+      schemaField.IsFilterable = (false);
+      schemaField.IsUpdatable = (true);
+      schemaField.IsIndexed = (false);
+      schemaField.IsNotNull = (false);
+      schemaField.IsNullable = (true);
+      schemaField.IsSearchable = (false);
       return schemaField;
     }
 
-    private ApiField AddNonEmptySimpleStringField(SchemaObject schemaObject, string name, NativeType type, bool allowNull, int length = 0)
+    private ApiField AddNativeField(EntityDefinition schemaObject, string name, NativeType type, bool allowNull, int length = 0)
     {
-      return AddField(schemaObject, name, type, allowNull, false, length);
+      return AddNativeFieldFlagged(schemaObject, name, type, allowNull, false, length);
     }
 
-    private ApiField AddField(SchemaObject schemaObject, string name, NativeType type, bool allowNull, bool arrayField, int length = 0)
+    private ApiField AddNativeFieldFlagged(EntityDefinition schemaObject, string name, NativeType type, bool allowNull, bool arrayField, int length = 0)
     {
-      return AddField(schemaObject, name, type, allowNull, arrayField, true, true, length);
+      return AddNativeFieldWithUpdate(schemaObject, name, type, allowNull, arrayField, true, true, length);
     }
 
-    private ApiField AddField(SchemaObject schemaObject, string name, NativeType type, bool allowNull, bool arrayField, bool canOrder, bool canFilter, int length = 0)
+    private ApiField AddNativeFieldWithUpdate(EntityDefinition schemaObject, string name, NativeType type, bool allowNull, bool arrayField, bool canOrder, bool canFilter, int length = 0)
     {
-      return AddField(schemaObject, name, name, "", "", type, allowNull, arrayField, canOrder, canFilter, length);
+      return BuildMappedField(schemaObject, name, name, "", "", type, allowNull, arrayField, canOrder, canFilter, length);
     }
 
-    private ApiField AddField(SchemaObject schemaObject, string name, string apiName, string parentFieldName, string childFieldName, NativeType type, bool allowNull, int length = 0)
+    private ApiField AddMappedField(EntityDefinition schemaObject, string name, string apiName, string parentFieldName, string childFieldName, NativeType type, bool allowNull, int length = 0)
     {
-      return AddField(schemaObject, name, apiName, parentFieldName, childFieldName, type, allowNull, false, length);
+      return AddMappedFieldFlagged(schemaObject, name, apiName, parentFieldName, childFieldName, type, allowNull, false, length);
     }
     
-    private ApiField AddField(SchemaObject schemaObject, string name, string apiName, string parentFieldName, string childFieldName, NativeType type, bool allowNull, bool arrayField, int length = 0)
+    private ApiField AddMappedFieldFlagged(EntityDefinition schemaObject, string name, string apiName, string parentFieldName, string childFieldName, NativeType type, bool allowNull, bool arrayField, int length = 0)
     {
-      return AddField(schemaObject, name, apiName, parentFieldName, childFieldName, type, allowNull, arrayField, true, true, length);
+      return BuildMappedField(schemaObject, name, apiName, parentFieldName, childFieldName, type, allowNull, arrayField, true, true, length);
     }
     
-    private ApiField AddField(SchemaObject schemaObject, string name, string apiName, string parentFieldName, string childFieldName, NativeType type, bool allowNull, bool arrayField, bool canOrder, bool canFilter, int length = 0)
+    private ApiField BuildMappedField(EntityDefinition schemaObject, string name, string apiName, string parentFieldName, string childFieldName, NativeType type, bool allowNull, bool arrayField, bool canOrder, bool canFilter, int length = 0)
     {
-      ApiField schemaField = (ApiField)schemaObject.CreateField(name);
+      ApiField schemaField = (ApiField)schemaObject.AddField(name);
       schemaField.ApiName = apiName;
       schemaField.ParentFieldName = parentFieldName;
       schemaField.ChildFieldName = childFieldName;
       if (!string.IsNullOrEmpty(parentFieldName))
         schemaField.ParentNodes = parentFieldName.Split('.');
-      schemaField.NativeType = (int)type;
-      schemaField.DBType = GetNativeType(type);
-      schemaField.AllowNull = allowNull;
+      schemaField.Ordinal = (int)type;
+      schemaField.DbType = GetNativeType(type);
+      schemaField.IsIndexed = allowNull;
       // Expression is worked out from CanUpdate and IsLongField as they are at this point, before
       // the type and length are set below.
-      schemaField.Expression = !schemaField.CanUpdate && !schemaField.IsLongField;
+      schemaField.IsNotNull = !schemaField.IsUpdatable && !schemaField.IsLongField;
       // Array fields are read only and may be empty only when nulls are allowed.
-      schemaField.CanBeEmpty = !arrayField || allowNull;
-      schemaField.IsWritable = !arrayField;
-      schemaField.CanOrder = canOrder;
-      schemaField.CanFilter = canFilter;
+      schemaField.IsFilterable = !arrayField || allowNull;
+      schemaField.IsUpdatable = !arrayField;
+      schemaField.IsNullable = canOrder;
+      schemaField.IsSearchable = canFilter;
       schemaField.Length = length;
       // Decimals get precision 22 and scale 4, which leaves 18 digits before the point.
-      if (schemaField.GetDbType() == DbType.Decimal)
+      if (schemaField.DbType == DbType.Decimal)
       {
         schemaField.Scale = 4;
         schemaField.Precision = 22;
@@ -131,24 +131,24 @@ namespace Devart.Data.QuickBooks
       // A zero length is filled with a default only for references (36) and attributes (100);
       // other types keep 0.
       if (schemaField.Length == 0)
-        if (schemaField.NativeType == (int)NativeType.Reference)
+        if (schemaField.Ordinal == (int)NativeType.Reference)
           schemaField.Length = 36;
-        else if (schemaField.NativeType == (int)NativeType.Attr)
+        else if (schemaField.Ordinal == (int)NativeType.Attr)
           schemaField.Length = 100;
 
       return schemaField;
     }
 
-    private void ProcessReferenceFields(QuickBooksSchema schemaCache, SchemaObject schemaObject)
+    private void LinkObjectReferences(QuickBooksSchema schemaCache, EntityDefinition schemaObject)
     {
-      Devart.Data.ColumnInfo schemaField;
-      DataObject referencedObject;
+      ColumnMetadata schemaField;
+      ISchemaProvider referencedObject;
       string relatedTableName = "";
       // For a line item table such as "InvoiceLineItem", the parent link column is "InvoiceId".
       if (schemaObject.Name.EndsWith("LineItem"))
         relatedTableName = schemaObject.Name.Substring(0, schemaObject.Name.IndexOf("LineItem")) + "Id";
       else relatedTableName = "";
-      foreach (Devart.Data.ColumnInfo psField in schemaObject.Fields)
+      foreach (ColumnMetadata psField in schemaObject.Fields)
       {
         // Only top-level reference columns ending in "RefId" (no "_" in the name) or the line item
         // parent column become references.
@@ -203,11 +203,11 @@ namespace Devart.Data.QuickBooks
           }
           // GetObject throws if the mapped table is not in the cache, so every name that reaches
           // this line must exist as a table.
-          referencedObject = schemaCache.GetObject(refObjectName);
-          var sc = schemaObject.CreateReference(objectname);
-          sc.AddField(schemaField);
-          sc.ReferencedTable = referencedObject.Name;
-          sc.ReferencedField = "Id";
+          referencedObject = schemaCache.GetColumn(refObjectName);
+          var sc = schemaObject.AddUniqueKey(objectname);
+          sc.ReferencedTable = schemaField;
+          sc.ParentColumn = referencedObject.Name;
+          sc.ReferencedColumn = "Id";
         }
       }
     }
@@ -216,13 +216,13 @@ namespace Devart.Data.QuickBooks
     /// Adds a reverse link to every table that points at this one, including this table itself
     /// through ParentRefId.
     /// </summary>
-    private void ProcessInverseReferenceFields(ObjectCache schemaCache, SchemaObject schemaObject)
+    private void LinkLineItemReferences(SchemaObjectCache schemaCache, EntityDefinition schemaObject)
     {
-      Devart.Data.ColumnInfo[] fields = null;
+      ColumnMetadata[] fields = null;
       string referenceName = schemaObject.Name + "RefId";
       string relatedTableName = "";
 
-      foreach (DataObject so in schemaCache.AllObjects())
+      foreach (ISchemaProvider so in schemaCache.GetNames())
       {
         if (so.Name == schemaObject.Name)
         {
@@ -258,66 +258,66 @@ namespace Devart.Data.QuickBooks
           {
             // One inverse reference is created for each matching column, so a table that points
             // here twice gets two.
-            var sc = schemaObject.CreateInverseReference(so.Name);
-            sc.AddField(schemaObject.FindField("Id"));
-            sc.ReferencedTable = so.Name;
-            sc.ReferencedField = field.Name;
+            var sc = schemaObject.AddIndex(so.Name);
+            sc.ReferencedTable = schemaObject.GetTable("Id");
+            sc.ParentColumn = so.Name;
+            sc.ReferencedColumn = field.Name;
           }
         }
       }
     }
 
-    private void AddCustomFields(SchemaObject so)
+    private void AddCustomFields(EntityDefinition so)
     {
       if (so.Name == "Invoice" || so.Name == "SalesReceipt" || so.Name == "RefundReceipt" || so.Name == "CreditMemo" || so.Name == "Estimate")
       {
-        foreach (Preferences.CustomFieldDefinition field in edn.GetPreferences().SalesCustomFields())
+        foreach (Preferences.CustomFieldDefinition field in connection.GetPreferences().SalesCustomFields())
         {
           // The column name carries the definition id, which keeps names distinct when two custom
           // fields share a label.
-          var schemaField = AddField(so, "SalesCustom" + field.Id + "_" + field.Name, NativeType.String, false, false, 0);
+          var schemaField = AddNativeFieldFlagged(so, "SalesCustom" + field.Id + "_" + field.Name, NativeType.String, false, false, 0);
           schemaField.ApiName = field.Name;
           schemaField.IsCustomField = true;
           schemaField.CustomFieldId = field.Id;
           schemaField.Length = 31;
-          schemaField.CanOrder = false;
-          schemaField.CanInsert = false;
-          schemaField.CanFilter = false;
+          schemaField.IsNullable = false;
+          schemaField.IsFilterable = false;
+          schemaField.IsSearchable = false;
         }
       }
       else if (so.Name == "PurchaseOrder")
       {
-        foreach (Preferences.CustomFieldDefinition field in edn.GetPreferences().PurchaseCustomFields())
+        foreach (Preferences.CustomFieldDefinition field in connection.GetPreferences().PurchaseCustomFields())
         {
-          var schemaField = AddField(so, "PurchaseCustom" + field.Id + "_" + field.Name, NativeType.String, false, false, 0);
+          var schemaField = AddNativeFieldFlagged(so, "PurchaseCustom" + field.Id + "_" + field.Name, NativeType.String, false, false, 0);
           schemaField.ApiName = field.Name;
           schemaField.IsCustomField = true;
           schemaField.CustomFieldId = field.Id;
           schemaField.Length = 31;
-          schemaField.CanOrder = false;
-          schemaField.CanInsert = false;
-          schemaField.CanFilter = false;
+          schemaField.IsNullable = false;
+          schemaField.IsFilterable = false;
+          schemaField.IsSearchable = false;
         }
       }
     }
 
-    private void AddArrayField(ColumnBase column, string fields)
+    private void SetAllowedValues(ColumnDefinition column, string fields)
     {
       // Empty entries are dropped, so "a,,b" yields two items and an empty string leaves the
       // column unchanged.
       string[] fieldsArray = fields.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
       if (fieldsArray.Length > 0)
       {
-        ChoiceItem[] qpField = new ChoiceItem[fieldsArray.Length];
+        NamedValue[] qpField = new NamedValue[fieldsArray.Length];
         for (int j = 0; j < fieldsArray.Length; j++)
         {
-          qpField[j] = new ChoiceItem();
+          qpField[j] = new NamedValue();
           qpField[j].Name = fieldsArray[j];
-          qpField[j].ApiName = fieldsArray[j];
+          qpField[j].Value = fieldsArray[j];
         }
 
-        column.IsArray = true;
-        column.ArrayFields = qpField;
+        column.IsIdentity = true;
+        column.Columns = qpField;
       }
     }
 
@@ -358,7 +358,7 @@ namespace Devart.Data.QuickBooks
     /// </summary>
     /// <param name="field"><b>Field</b> class object.</param>
     /// <returns>True if the field has reference type and can be related; otherwise false.</returns>
-    private static bool IsRelatedField(Devart.Data.ColumnInfo field)
+    private static bool IsRelatedField(ColumnMetadata field)
     {
       // Only ParentRefId counts as a self reference.
       if (field.NativeType == (int)NativeType.Reference)

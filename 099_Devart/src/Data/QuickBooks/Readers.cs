@@ -17,6 +17,8 @@ namespace Devart.Data.QuickBooks
   }
 }
 
+// A second copy of 080's ColumnInfoCollection (MakeReadOnly = Seal), which is built: kept out here.
+#if QUICKBOOKS_COLUMN_COLLECTION
 namespace Devart.Data
 {
   internal sealed class ColumnCollection : Collection<SelectedColumn>
@@ -83,3 +85,4 @@ namespace Devart.Data
     public static readonly ColumnCollection Empty = new ColumnCollection().MakeReadOnly();
   }
 }
+#endif
