@@ -4,7 +4,7 @@ using Devart.Data.Expressions;
 namespace Devart.Data.QuickBooks
 {
   /// <exclude/>
-  internal sealed class QuickBooksSelectBuilder : SelectBuilderBase<IQueryHost, QuickBooksStatement>
+  internal sealed class QuickBooksSelectBuilder : TempTableReaderBase<IQueryHost, QuickBooksStatement>
   {
     /// <summary>
     /// Both constructors pass null as the last base argument and forward the unquoted-identifier
@@ -20,15 +20,15 @@ namespace Devart.Data.QuickBooks
     /// AddActiveFilter knows whether to widen the filter. A null rewrite result is returned as is
     /// and skips that check.
     /// </summary>
-    protected override SqlSelect PrepareSelect(SqlSelect select)
+    protected override SqlSelect RewriteSelect(SqlSelect select)
     {
-      SqlSelect optSelect = QuickBooksSelectRewriter.RewriteSelect(MetadataSource, select, false);
+      SqlSelect optSelect = QuickBooksSelectRewriter.RewriteSelect(GetMetadataSource(), select, false);
       if (optSelect == null)
         return null;
 
       // Only tables whose metadata is marked Filterable are scanned for Active; for other tables
       // the flag keeps its earlier value.
-      if (((ColumnInfo)MetadataSource.Find(((SqlTable)select.From).Name)).Filterable)
+      if (((ColumnInfo)GetMetadataSource().GetColumn(((SqlTable)select.From).Name)).Filterable)
         _activePing = CheckSelectorWhere(select.Where);
       return optSelect;
     }
@@ -38,9 +38,9 @@ namespace Devart.Data.QuickBooks
     /// false)", so rows of both states are requested. Any other rewritten condition is dropped in
     /// that case.
     /// </summary>
-    protected override SqlSelect AddActiveFilter(SqlSelect select)
+    protected override SqlSelect RewriteTempSelect(SqlSelect select)
     {
-      SqlSelect changedSelect = QuickBooksSelectRewriter.RewriteSelect(MetadataSource, select, true);
+      SqlSelect changedSelect = QuickBooksSelectRewriter.RewriteSelect(GetMetadataSource(), select, true);
       if (_activePing)
       {
         SqlColumn sqlColumn = new SqlColumn();
@@ -100,12 +100,12 @@ namespace Devart.Data.QuickBooks
       return false;
     }
 
-    protected override CommandBase CreatePagedQuery(SqlSelect select)
+    protected override IDataReaderCore BuildSelectCommand(SqlSelect select)
     {
-      return new PagedQuery(Host, select);
+      return new PagedQuery(GetConnection(), select);
     }
 
-    private sealed class PagedQuery : SelectBuilderBase<IQueryHost, QuickBooksStatement>.SelectStepBase
+    private sealed class PagedQuery : TempTableReaderBase<IQueryHost, QuickBooksStatement>.SelectSourceBase
     {
       internal PagedQuery(IQueryHost host, SqlSelect select)
         : base(host, select)
@@ -122,26 +122,26 @@ namespace Devart.Data.QuickBooks
       /// Copies the offset and limit out of the compiled parameters at build time so
       /// CreateRowReader can write them back before the reader starts.
       /// </summary>
-      protected override QuickBooksStatement ExecuteSelect(SqlSelect expr, CompiledQuery paramNameProvider)
+      protected override QuickBooksStatement CreateResult(SqlSelect expr, IParameterCollection paramNameProvider)
       {
-        QuickBooksStatement result = QuickBooksSqlBuilder.BuildSelectCommand((ColumnInfo)Metadata, expr, paramNameProvider);
+        QuickBooksStatement result = QuickBooksSqlBuilder.BuildSelectCommand((ColumnInfo)TargetTable, expr, paramNameProvider);
         if (paramNameProvider.Contains(":offset"))
           _offset = (int)paramNameProvider[":offset"].Value;
         if (paramNameProvider.Contains(":limit"))
           _limit = (int)paramNameProvider[":limit"].Value;
         return result;
       }
-      protected override DataResult CreateRowReader(CompiledQuery paramNameProvider)
+      protected override IDataRecordReader ReadResult(IParameterCollection paramNameProvider)
       {
         if (paramNameProvider.Contains(":offset"))
           paramNameProvider[":offset"].Value = _offset;
         if (paramNameProvider.Contains(":limit"))
           paramNameProvider[":limit"].Value = _limit;
         // Sortable tables get ChangedRowReader; all others get the plain JsonRowReader.
-        if (((ColumnInfo)Metadata).Sortable)
-          return new ChangedRowReader(Statement, paramNameProvider, (ColumnInfo)Metadata, (QuickBooksConnection)Host, Columns);
+        if (((ColumnInfo)TargetTable).Sortable)
+          return new ChangedRowReader(Result, paramNameProvider, (ColumnInfo)TargetTable, (QuickBooksConnection)GetConnection(), ResultMapping);
         else
-          return new JsonRowReader(Statement, paramNameProvider, (ColumnInfo)Metadata, (QuickBooksConnection)Host, Columns);
+          return new JsonRowReader(Result, paramNameProvider, (ColumnInfo)TargetTable, (QuickBooksConnection)GetConnection(), ResultMapping);
       }
     }
   }

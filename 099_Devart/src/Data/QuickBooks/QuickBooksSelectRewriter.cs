@@ -11,7 +11,7 @@ namespace Devart.Data.QuickBooks
     /// simpleDml set, a WHERE the rewriter rejects is dropped and the read is tried again
     /// unfiltered.
     /// </summary>
-    internal static SqlSelect RewriteSelect(MetadataSource connection, SqlSelect source, bool simpleDml)
+    internal static SqlSelect RewriteSelect(IColumnCollection connection, SqlSelect source, bool simpleDml)
     {
       if (!simpleDml)
       {
@@ -56,7 +56,7 @@ namespace Devart.Data.QuickBooks
     /// </summary>
     private sealed class FilteredSelectRewriter : SqlRewriter
     {
-      private MetadataSource FConnection;
+      private IColumnCollection FConnection;
       private ColumnInfo FTableInfo;
       private bool hasAggregate;
       private bool isFilter;
@@ -67,7 +67,7 @@ namespace Devart.Data.QuickBooks
       /// </summary>
       private int FAndCount;
 
-      internal FilteredSelectRewriter(MetadataSource connection)
+      internal FilteredSelectRewriter(IColumnCollection connection)
       {
         FConnection = connection;
       }
@@ -109,7 +109,7 @@ namespace Devart.Data.QuickBooks
           return (SqlNode)null;
         // The table metadata is loaded before columns and filters are visited, since those methods
         // look up per-column flags in it.
-        this.FTableInfo = (ColumnInfo)this.FConnection.GetObject(((SqlTable)result.From).Name);
+        this.FTableInfo = (ColumnInfo)this.FConnection.GetColumn(((SqlTable)result.From).Name);
         for (int i = 0; i < statement.Columns.Count; ++i)
         {
           SqlColumn column = statement.Columns[i];
@@ -178,14 +178,14 @@ namespace Devart.Data.QuickBooks
         sqlColumn.ColumnType = expr.ColumnType;
         if (this.isFilter)
         {
-          Devart.Data.ColumnInfo column = FTableInfo.GetColumn(expr.Name);
+          ColumnMetadata column = FTableInfo.GetTable(expr.Name);
           // The Active column is flagged here so that VisitSelect can reject it when the filter
           // also uses AND.
           if (column.Name == "Active")
             this.hasActiveColumn = true;
           if (!column.Filterable)
             return (SqlNode)null;
-          if (column.NativeType == NativeType.Object)
+          if (column.NativeType == (int)NativeType.Array)
             return (SqlNode)null;
         }
         if (expr.IsExpression)
@@ -219,7 +219,7 @@ namespace Devart.Data.QuickBooks
       {
         if (node.Argument.Type != SqlNodeType.Column)
           return (SqlNode)null;
-        if (!this.FTableInfo.GetColumn(((SqlColumn)node.Argument).Name).Sortable)
+        if (!this.FTableInfo.GetTable(((SqlColumn)node.Argument).Name).Sortable)
           return (SqlNode)null;
         OrderItem orderItem = new OrderItem(this.Visit(node.Argument), node.Ascending);
         if (orderItem.Argument == null)
@@ -248,7 +248,7 @@ namespace Devart.Data.QuickBooks
         // it is not allowed on a primary column.
         if (expr.Argument.Type != SqlNodeType.Column || expr.Pattern.Type != SqlNodeType.Constant && expr.Pattern.Type != SqlNodeType.Parameter || expr.Escape != null)
           return (SqlNode)null;
-        if (this.FTableInfo.GetColumn(((SqlColumn)expr.Argument).Name).Primary)
+        if (this.FTableInfo.GetTable(((SqlColumn)expr.Argument).Name).Primary)
           return (SqlNode)null;
         SqlLike sqlLike = (SqlLike)base.VisitLike(expr);
         if (sqlLike.Argument == null || sqlLike.Pattern == null)
@@ -305,7 +305,7 @@ namespace Devart.Data.QuickBooks
               return (SqlNode)null;
             // Active <> c becomes (Active IN (true, false)) AND Active = !c; for example, Active
             // <> true turns into Active = false. The constant node is changed in place.
-            if (binaryOperation == BinaryOperation.NotEquals && this.FTableInfo.GetColumn(((SqlColumn)left).Name).Name == "Active" && right.Type == SqlNodeType.Constant)
+            if (binaryOperation == BinaryOperation.NotEquals && this.FTableInfo.GetTable(((SqlColumn)left).Name).Name == "Active" && right.Type == SqlNodeType.Constant)
             {
               SqlIn sqlIn = new SqlIn();
               sqlIn.Argument = left;
@@ -321,7 +321,7 @@ namespace Devart.Data.QuickBooks
               right = (SqlNode)sqlBinary;
               binaryOperation = BinaryOperation.And;
             }
-            else if (this.FTableInfo.GetColumn(((SqlColumn)left).Name).NativeType == NativeType.String && this.FTableInfo.GetColumn(((SqlColumn)left).Name).Nullable)
+            else if (this.FTableInfo.GetTable(((SqlColumn)left).Name).NativeType == (int)NativeType.String && this.FTableInfo.GetTable(((SqlColumn)left).Name).Nullable)
             {
               // A comparison on a nullable string column becomes (col op value) AND col IS NOT
               // NULL.
@@ -338,9 +338,9 @@ namespace Devart.Data.QuickBooks
             {
               // Apart from the two rewrites above, <> is kept only on string columns, and range
               // operators are rejected on boolean columns.
-              if (binaryOperation == BinaryOperation.NotEquals && this.FTableInfo.GetColumn(((SqlColumn)left).Name).DbType != System.Data.DbType.String)
+              if (binaryOperation == BinaryOperation.NotEquals && this.FTableInfo.GetTable(((SqlColumn)left).Name).DbType != System.Data.DbType.String)
                 return (SqlNode)null;
-              if ((binaryOperation == BinaryOperation.LessThan || binaryOperation == BinaryOperation.LessThanOrEquals || (binaryOperation == BinaryOperation.GreaterThan || binaryOperation == BinaryOperation.GreaterThanOrEquals)) && this.FTableInfo.GetColumn(((SqlColumn)left).Name).DbType == System.Data.DbType.Boolean)
+              if ((binaryOperation == BinaryOperation.LessThan || binaryOperation == BinaryOperation.LessThanOrEquals || (binaryOperation == BinaryOperation.GreaterThan || binaryOperation == BinaryOperation.GreaterThanOrEquals)) && this.FTableInfo.GetTable(((SqlColumn)left).Name).DbType == System.Data.DbType.Boolean)
                 return (SqlNode)null;
             }
             break;
@@ -364,8 +364,8 @@ namespace Devart.Data.QuickBooks
         SqlUnary sqlUnary = (SqlUnary)base.VisitUnary(expr);
         if (sqlUnary.Argument == null)
           return (SqlNode)null;
-        Devart.Data.ColumnInfo column = this.FTableInfo.GetColumn(((SqlColumn)sqlUnary.Argument).Name);
-        if (column.DbType != System.Data.DbType.String || column.NativeType == NativeType.Char)
+        ColumnMetadata column = this.FTableInfo.GetTable(((SqlColumn)sqlUnary.Argument).Name);
+        if (column.DbType != System.Data.DbType.String || column.NativeType == (int)NativeType.Attr)
           return (SqlNode)null;
         return (SqlNode)sqlUnary;
       }

@@ -10,29 +10,29 @@ namespace Devart.Data.QuickBooks
   /// Update command for the accounting service. The service needs SyncToken, certain required
   /// fields and some related fields in every update.
   /// </summary>
-  internal sealed class QuickBooksUpdateCommand : SqlUpdateCommandBase<IQueryHost, QuickBooksStatement>
+  internal sealed class QuickBooksUpdateCommand : UpdateCommand2<IQueryHost, QuickBooksStatement>
   {
-    private sealed class PreviewUpdateExecutor : SqlUpdateCommandBase<IQueryHost, QuickBooksStatement>.ReturningUpdateBuilder
+    private sealed class PreviewUpdateExecutor : UpdateCommand2<IQueryHost, QuickBooksStatement>.KeyFilterBase
     {
       internal PreviewUpdateExecutor(IQueryHost host, SqlUpdate statement)
         : base(host, statement)
       {
       }
 
-      protected override QuickBooksStatement CreateCommand(SqlUpdate statement, CompiledQuery parameters)
+      protected override QuickBooksStatement CreateResult(SqlUpdate statement, IParameterCollection parameters)
       {
-        return QuickBooksSqlBuilder.BuildUpdateCommand((ColumnInfo) this.d(), statement, parameters);
+        return QuickBooksSqlBuilder.BuildUpdateCommand((ColumnInfo) this.TargetTable, statement, parameters);
       }
 
       /// <summary>
       /// Single-row case: the value read through the parameters and the table's primary field are
       /// passed to the host, and the string it returns is used as the only key.
       /// </summary>
-      protected override DataResult BuildSingleRowResult(CompiledQuery parameters)
+      protected override IDataRecordReader ReadResult(IParameterCollection parameters)
       {
-        string name = (string) this.f().g3(parameters);
-        string query = this.g().ib(this.d().Name, name, ((ColumnInfo) this.d()).Primary);
-        return this.CreateResult(new string[1]
+        string name = (string) this.Result.g3(parameters);
+        string query = this.GetConnection().ib(this.TargetTable.Name, name, ((ColumnInfo) this.TargetTable).Primary);
+        return this.BuildReader(new string[1]
         {
           query
         });
@@ -42,10 +42,10 @@ namespace Devart.Data.QuickBooks
       /// Runs the updates and collects one name per row. The first row that reports failure throws
       /// with its name, so no partial result is returned.
       /// </summary>
-      protected override DataResult BuildResultWithErrors(RowSource rows)
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection rows)
       {
-        QbCommandExecutor executor = new QbCommandExecutor(this.g(), this.d(), true);
-        List<NamedFlag> results = executor.a(this.f(), rows, "update");
+        QbCommandExecutor executor = new QbCommandExecutor(this.GetConnection(), this.TargetTable, true);
+        List<NamedFlag> results = executor.a(this.Result, rows, "update");
         string[] keys = new string[results.Count];
         for (int index = 0; index < results.Count; index++)
         {
@@ -55,7 +55,7 @@ namespace Devart.Data.QuickBooks
           keys[index] = results[index].Name;
         }
 
-        return this.CreateResult(keys);
+        return this.BuildReader(keys);
       }
     }
 
@@ -67,24 +67,24 @@ namespace Devart.Data.QuickBooks
     /// <summary>
     /// Empty strings count as values here, so they pass the non-null check.
     /// </summary>
-    protected sealed override bool TreatsEmptyStringAsNull
+    protected sealed override bool TreatEmptyStringAsNull
     {
       get { return false; }
     }
 
-    protected override ai CreateUpdateExecutor(SqlUpdate statement)
+    protected override IDataReaderCore CreateSelectForStatement(SqlUpdate statement)
     {
-      return new QuickBooksUpdateCommand.PreviewUpdateExecutor(this.g(), statement);
+      return new QuickBooksUpdateCommand.PreviewUpdateExecutor(this.GetConnection(), statement);
     }
 
     /// <summary>
     /// SyncToken is always added to the key fields, along with every field flagged as required for
     /// update; bpa must find SyncToken on the table.
     /// </summary>
-    protected override Devart.Data.ColumnInfo[] GetUpdateFields(DataObject table)
+    protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table)
     {
-      List<Devart.Data.ColumnInfo> fields = new List<Devart.Data.ColumnInfo>(base.GetUpdateFields(table));
-      fields.Add(table.bpa((string) "SyncToken"));
+      List<ColumnMetadata> fields = new List<ColumnMetadata>(base.GetPrimaryKeyColumns(table));
+      fields.Add(table.GetTable((string) "SyncToken"));
       fields.AddRange(table.Fields.Where(field => ((ApiField) field).RequiredForUpdate));
       return fields.ToArray();
     }
@@ -95,37 +95,37 @@ namespace Devart.Data.QuickBooks
     /// a pair. TimeActivity sends both the employee and the vendor reference. Transfer always sends
     /// both accounts and the amount.
     /// </summary>
-    protected override List<Devart.Data.ColumnInfo> GetConditionalFields(DataObject table, SqlDmlStatement statement)
+    protected override List<ColumnMetadata> GetAdditionalColumns(ISchemaProvider table, SqlDmlStatement statement)
     {
-      List<Devart.Data.ColumnInfo> fields = null;
+      List<ColumnMetadata> fields = null;
       if (table.Name == "Employee" && ((SqlUpdate)(object)statement).Columns.Find(column => column.Name.StartsWith("PrimaryAddr", StringComparison.InvariantCultureIgnoreCase)) != null)
       {
-        fields = new List<Devart.Data.ColumnInfo>();
+        fields = new List<ColumnMetadata>();
         fields.AddRange(table.Fields.Where(field => ((ApiField) field).ParentFieldName == (string) "PrimaryAddr"));
       }
       else if (table.Name == "Bill")
       {
-        fields = new List<Devart.Data.ColumnInfo>();
-        fields.Add(table.bpa((string) "VendorRefId"));
+        fields = new List<ColumnMetadata>();
+        fields.Add(table.GetTable((string) "VendorRefId"));
       }
       else if (table.Name == "Item" && ((SqlUpdate)(object)statement).Columns.Find(column => column.Name.Equals("SubItem", StringComparison.InvariantCultureIgnoreCase) || column.Name.Equals("ParentRefId", StringComparison.InvariantCultureIgnoreCase)) != null)
       {
-        fields = new List<Devart.Data.ColumnInfo>();
-        fields.Add(table.bpa((string) "SubItem"));
-        fields.Add(table.bpa((string) "ParentRefId"));
+        fields = new List<ColumnMetadata>();
+        fields.Add(table.GetTable((string) "SubItem"));
+        fields.Add(table.GetTable((string) "ParentRefId"));
       }
       else if (table.Name == "TimeActivity" && ((SqlUpdate)(object)statement).Columns.Find(column => column.Name.Equals("NameOf", StringComparison.InvariantCultureIgnoreCase) || column.Name.Equals("EmployeeRefId", StringComparison.InvariantCultureIgnoreCase) || column.Name.Equals("VendorRefId", StringComparison.InvariantCultureIgnoreCase)) != null)
       {
-        fields = new List<Devart.Data.ColumnInfo>();
-        fields.Add(table.bpa((string) "EmployeeRefId"));
-        fields.Add(table.bpa((string) "VendorRefId"));
+        fields = new List<ColumnMetadata>();
+        fields.Add(table.GetTable((string) "EmployeeRefId"));
+        fields.Add(table.GetTable((string) "VendorRefId"));
       }
       else if (table.Name == "Transfer")
       {
-        fields = new List<Devart.Data.ColumnInfo>();
-        fields.Add(table.bpa((string) "FromAccountRefId"));
-        fields.Add(table.bpa((string) "ToAccountRefId"));
-        fields.Add(table.bpa((string) "Amount"));
+        fields = new List<ColumnMetadata>();
+        fields.Add(table.GetTable((string) "FromAccountRefId"));
+        fields.Add(table.GetTable((string) "ToAccountRefId"));
+        fields.Add(table.GetTable((string) "Amount"));
       }
       return fields;
     }
