@@ -7,8 +7,8 @@ namespace Devart.Data.QuickBooks
   internal partial class JsonRowReader : JsonDataReader
   {
     private QuickBooksConnection _connection;
-    private JsonValueNode _statement;
-    private CompiledQuery _paramNameProvider;
+    private ParameterBase _statement;
+    private IParameterCollection _paramNameProvider;
     private int _offset;
     private int _limit;
     private int _totalLimit;
@@ -18,11 +18,11 @@ namespace Devart.Data.QuickBooks
     private bool _meta;
     private ColumnInfo _mainMetadata;
 
-    internal JsonRowReader(QuickBooksStatement statement, CompiledQuery paramNameProvider, ColumnInfo metadata, QuickBooksConnection connection, ColumnInfoCollection select)
+    internal JsonRowReader(ParameterCollection2 statement, IParameterCollection paramNameProvider, ColumnInfo metadata, QuickBooksConnection connection, ColumnInfoCollection select)
       : base(select, -1)
     {
       _connection = connection;
-      _statement = (JsonValueNode)statement;
+      _statement = (ParameterBase)statement;
       _paramNameProvider = paramNameProvider;
       Table = metadata;
       _totalLimit = -1;

@@ -12,12 +12,12 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.QuickBooks
 {
-    internal partial class QuickBooksConnection : ConnectionBase, IQueryHost, IConnectionContext, IDisposable
+    internal partial class QuickBooksConnection : ConnectionBase, IQueryHost, IDataCommand, IDisposable
   {
     #region Fields
     
     private QuickBooksConnectionStringBuilder2 _connection;
-    private OAuthCredentials _Rest;
+    private IRestRequestFilter _Rest;
     private RestClient _HTTPRequest;
     private Preferences _Preferences;
     private string _RestService = "https://quickbooks.api.intuit.com/v3";
@@ -57,14 +57,14 @@ namespace Devart.Data.QuickBooks
       // share one; param is placed before minorversion and must carry its own leading "&" because
       // it is appended as is.
       string requestUri = string.Format("{0}/company/{1}/{2}?requestid={3}{4}{5}", 
-        this._RestService, this._connection.CompanyId(), operation.ToLower(), GuidString, param, s_minor);
+        this._RestService, this._connection.CompanyId, operation.ToLower(), GuidString, param, s_minor);
       JToken jResp = null;
       try
       {
         stream.Write(bytes, 0, bytes.Length);
         // The stream must be rewound after writing, or the request would send an empty body.
         stream.Position = 0;
-        jResp = Request(() => this._HTTPRequest.Request(requestUri, "POST",  
+        jResp = ExecuteWithRetry(() => (JToken)this._HTTPRequest.RequestJsonObject(requestUri, "POST",  
           stream, "application/json;charset=\"utf-8\"", this._Rest));
         // Only single operations are checked here; batch responses are checked per item by
         // ParseBatch instead.
@@ -92,13 +92,13 @@ namespace Devart.Data.QuickBooks
 
       // Unlike Post, the operation name is not part of the path here and no extra param is
       // appended.
-      string requestUri = string.Format("{0}/company/{1}/batch?requestid={2}{3}", this._RestService, this._connection.CompanyId(), GuidString, s_minor);
+      string requestUri = string.Format("{0}/company/{1}/batch?requestid={2}{3}", this._RestService, this._connection.CompanyId, GuidString, s_minor);
       JToken jResp = null;
       try
       {
         stream.Write(bytes, 0, bytes.Length);
         stream.Position = 0;
-        jResp = Request(() => this._HTTPRequest.Request(requestUri, "POST",  
+        jResp = ExecuteWithRetry(() => (JToken)this._HTTPRequest.RequestJsonObject(requestUri, "POST",  
           stream, "application/json;charset=\"utf-8\"", this._Rest));
       }
       finally
@@ -109,7 +109,7 @@ namespace Devart.Data.QuickBooks
       return ParseBatch(jResp, operation, isVersion2);
     }
     
-    public override ISqlCommand CreateDmlCommand(SqlNode node, bool throwOnUnsupportedStatement = false)
+    public override IDataReaderCore Execute(SqlNode node, bool throwOnUnsupportedStatement = false)
     {
       switch (node.Type)
       {
@@ -126,7 +126,7 @@ namespace Devart.Data.QuickBooks
         case SqlNodeType.StoredProcedure:
           return new StoredProcedureCommand(this, (SqlStoredProcedure) node);
       }
-      return base.CreateDmlCommand(node, throwOnUnsupportedStatement);
+      return base.Execute(node, throwOnUnsupportedStatement);
     }
 
     #region Provider's members
@@ -134,14 +134,14 @@ namespace Devart.Data.QuickBooks
     /// <summary>
     /// The EstablishConnection method.
     /// </summary>
-    protected override void EstablishConnection()
+    protected override void ResetConnection()
     {
         // Credentials and the client are created on every open, and the endpoint is chosen before
         // LoadPreferences because the preferences call uses it.
-        this._Rest = new OAuthAuthorizer(this._connection.AccessToken(),
-          this._connection.AccessTokenSecret(), this._connection.ConsumerKey(), this._connection.ConsumerSecret());
-        this._HTTPRequest = new RestClient(this._connection.Timeout(), false, false);
-        if (this._connection.UseSandbox())
+        this._Rest = new OAuthAuthorizer(this._connection.AccessToken,
+          this._connection.AccessTokenSecret, this._connection.ConsumerKey, this._connection.ConsumerSecret);
+        this._HTTPRequest = new RestClient(this._connection.CreateProxy(), false, false);
+        if (this._connection.UseSandbox)
           this._RestService = "https://sandbox-quickbooks.api.intuit.com/v3";
         else this._RestService = "https://quickbooks.api.intuit.com/v3";
         // Preferences must be loaded here because AddCustomFields reads them when the schema is
@@ -152,13 +152,13 @@ namespace Devart.Data.QuickBooks
     /// <summary>
     /// The CloseConnection method.
     /// </summary>
-    protected override void CloseConnection()
+    protected override void Disconnect()
     {
       this._Rest = null;
       this._HTTPRequest = null;
     }
 
-    protected override MetadataSource CreateSchemaCache(IMetadataStorage storage)
+    protected override IColumnCollection CreateSession(INameMapper storage)
     {
       return new QuickBooksSchema(this);
     }
@@ -168,17 +168,17 @@ namespace Devart.Data.QuickBooks
     /// </summary>
     /// <param name="dataSource"><b>DataSource</b> class object.</param>
     /// <returns>Hash code of specified <b>DataSource</b> class object.</returns>
-    protected override int CalcDSHash(ConnectionState dataSource)
+    protected override int GetRetryLimit(ConnectionOptions dataSource)
     {
       QuickBooksConnectionStringBuilder2 ds = (QuickBooksConnectionStringBuilder2)dataSource;
 
       // The hash XORs the five credential values, so two sources with the same company and keys
       // share one cache entry.
-      int dsKey = (ds.CompanyId()).GetHashCode() ^
-        (ds.AccessToken()).GetHashCode() ^
-        (ds.AccessTokenSecret()).GetHashCode() ^
-        (ds.ConsumerKey()).GetHashCode() ^
-        (ds.ConsumerSecret()).GetHashCode();
+      int dsKey = (ds.CompanyId).GetHashCode() ^
+        (ds.AccessToken).GetHashCode() ^
+        (ds.AccessTokenSecret).GetHashCode() ^
+        (ds.ConsumerKey).GetHashCode() ^
+        (ds.ConsumerSecret).GetHashCode();
       return dsKey;
     }
 
@@ -187,7 +187,7 @@ namespace Devart.Data.QuickBooks
     /// </summary>
     /// <param name="ex">An <b>Exception</b> object.</param>
     /// <returns>True if the provider can handle the exception; otherwise false.</returns>
-    protected override bool CanHandleLeaveTransaction(Exception ex)
+    protected override bool IsSessionLost(Exception ex)
     {
       return false;
     }
@@ -199,22 +199,22 @@ namespace Devart.Data.QuickBooks
     /// <returns>The wrapper exception.</returns>
     protected override DbException WrapException(Exception ex)
     {
-      var respEx = ex as RestJsonException;
+      var respEx = ex as RestResponseException;
       if (respEx != null)
       {
         // A JSON fault body goes through CheckResponse, which may throw its own error; if it
         // returns, control falls through to the checks below.
-        if (respEx.ErrorData != null)
-          CheckResponse((JToken)respEx.ErrorData);
+        if (respEx.Response() != null)
+          CheckResponse((JToken)respEx.Response());
         else
           return new QuickBooksException(respEx.Message, respEx.InnerException);
       }
 
-      var httpEx = ex as RestResponseException;
+      var httpEx = ex as RestException2;
       if (httpEx != null)
       {
         // A 401 keeps the plain message because its body is not parsed as a fault list.
-        if (httpEx.Status == HttpStatusCode.Unauthorized)
+        if (httpEx.StatusCode() == HttpStatusCode.Unauthorized)
           return new QuickBooksException(ex.Message, ex.InnerException);
 
         string msgType;
@@ -232,9 +232,9 @@ namespace Devart.Data.QuickBooks
     /// </summary>
     /// <param name="ex">E <b>Exception</b> class object.</param>
     /// <returns>True if the query must be repeated after some waiting.</returns>
-    protected override bool ShouldWait(Exception ex)
+    protected override bool IsTransientError(Exception ex)
     {
-      RestResponseException httpEx = ex as RestResponseException;
+      RestException2 httpEx = ex as RestException2;
       if (httpEx != null)
       {
         string msgType;
@@ -253,25 +253,25 @@ namespace Devart.Data.QuickBooks
           }
         }
       }
-      return base.ShouldWait(ex);
+      return base.IsTransientError(ex);
     }
 
     /// <summary>
     /// Reads the fault type and the errors from the response XML.
     /// </summary>
-    private FaultList GetErrorList(RestResponseException httpEx, out string msgType)
+    private FaultList GetErrorList(RestException2 httpEx, out string msgType)
     {
       // Stays "Unexpected" when the body has no IntuitResponse/Fault element or that element has
       // no type attribute.
       msgType = "Unexpected";
       FaultList messages = new FaultList();
-      if (httpEx.ResponseXml != null)
+      if (httpEx.ResponseDocument != null)
       {
         // Element lookups use the root's default namespace, so the XML must declare one
         // consistently.
-        XNamespace ns = httpEx.ResponseXml.Root.GetDefaultNamespace().NamespaceName;
+        XNamespace ns = httpEx.ResponseDocument.Root.GetDefaultNamespace().NamespaceName;
 
-        XElement fault = httpEx.ResponseXml.Element(XName.Get("IntuitResponse", ns.NamespaceName));
+        XElement fault = httpEx.ResponseDocument.Element(XName.Get("IntuitResponse", ns.NamespaceName));
         if (fault != null)
         {
           fault = fault.Element(XName.Get("Fault", ns.NamespaceName));
@@ -316,9 +316,9 @@ namespace Devart.Data.QuickBooks
     {
       // This GET goes through the client directly, not through Request, so it has no retry
       // wrapper.
-      string requestUri = _RestService + string.Format("/company/{0}/preferences", this._connection.CompanyId());
+      string requestUri = _RestService + string.Format("/company/{0}/preferences", this._connection.CompanyId);
 
-      JToken jResp = this._HTTPRequest.Request(requestUri, "GET", null, this._Rest);
+      JToken jResp = this._HTTPRequest.RequestJsonToken(requestUri, "GET", null, this._Rest);
       _Preferences = Preferences.FromJson(jResp);
 
       return _Preferences;

@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.Common;
 using System.Drawing;
 using Devart.Common;
+using Devart.SSIS.Attributes;
 
 namespace Devart.Data.QuickBooks
 {
@@ -16,12 +17,12 @@ namespace Devart.Data.QuickBooks
   [TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design")]
   [DesignTimeVisible(true)]
   [ToolboxItem(true)]
-  internal class QuickBooksConnection2 : BaseConnection, IDbConnection, ICloneable
+  internal class QuickBooksConnection2 : DataConnection, IDbConnection, ICloneable
   {
     /// <summary>
     /// Starts from the default connection options; the connection string is applied afterwards.
     /// </summary>
-    public QuickBooksConnection2() : base((ConnectionOptions)ConnectionOptionsProvider.Default)
+    public QuickBooksConnection2() : base(QuickBooksConnectionFactory.Instance)
     {
     }
     public QuickBooksConnection2(string connectionString) : this()
@@ -32,11 +33,11 @@ namespace Devart.Data.QuickBooks
     /// <summary>
     /// Used by Clone; copying the state is left to the base.
     /// </summary>
-    internal QuickBooksConnection2(QuickBooksConnection2 original) : base((BaseConnection)original)
+    internal QuickBooksConnection2(QuickBooksConnection2 original) : base((DataConnection)original)
     {
     }
 
-    public string ConnectionString
+    public override string ConnectionString
     {
       get { return base.ConnectionString; }
       set

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using Devart.Common;
+using Devart.SSIS.Attributes;
 using Devart.Common.Devart.Data.SqlShim1296743;
 
 namespace Devart.Data.QuickBooks

@@ -7,7 +7,7 @@ namespace Devart.Data.QuickBooks
   /// Reads the service's connection settings: the company, the OAuth token pair, the consumer pair
   /// and a sandbox switch. Missing keys default to empty strings and false.
   /// </summary>
-  internal sealed class QuickBooksConnectionStringBuilder2 : s
+  internal sealed class QuickBooksConnectionStringBuilder2 : ConnectionOptions
   {
     private static readonly Hashtable synonyms;
     private string companyId;
@@ -20,11 +20,11 @@ namespace Devart.Data.QuickBooks
     public QuickBooksConnectionStringBuilder2(string connectionString)
       : base(connectionString, QuickBooksConnectionStringBuilder2.synonyms)
     {
-      companyId = this.ebk("company id", (string) "");
-      accessToken = this.ebk("access token", (string) "");
-      accessTokenSecret = this.ebk("access token secret", (string) "");
-      consumerKey = this.ebk("consumer key", (string) "");
-      consumerSecret = this.ebk("consumer secret", (string) "");
+      companyId = this.eik("company id", (string) "");
+      accessToken = this.eik("access token", (string) "");
+      accessTokenSecret = this.eik("access token secret", (string) "");
+      consumerKey = this.eik("consumer key", (string) "");
+      consumerSecret = this.eik("consumer secret", (string) "");
       this.useSandbox = this.a("sandbox", false);
     }
 
@@ -33,7 +33,7 @@ namespace Devart.Data.QuickBooks
     /// source.
     /// </summary>
     public QuickBooksConnectionStringBuilder2(QuickBooksConnectionStringBuilder2 source)
-      : base((s) source)
+      : base((ConnectionOptions) source)
     {
       companyId = source.companyId;
       accessToken = source.accessToken;
@@ -92,9 +92,9 @@ namespace Devart.Data.QuickBooks
     /// <summary>
     /// When passwords are excluded, a copy is cleaned so the original builder stays unchanged.
     /// </summary>
-    public override string ToDisplayString(bool excludePassword)
+    public override string ToSafeString(bool excludePassword)
     {
-      if (excludePassword && !this.am())
+      if (excludePassword && !this.ao())
       {
         QuickBooksConnectionStringBuilder2 builder = new QuickBooksConnectionStringBuilder2(this);
         builder.c(Common.bu.j);
@@ -119,8 +119,8 @@ namespace Devart.Data.QuickBooks
     /// </summary>
     static QuickBooksConnectionStringBuilder2()
     {
-      synonyms = Common.CommonUtilities.a(true);
-      s.a(synonyms);
+      synonyms = Common.ConnectionHelper.a(true);
+      ConnectionOptions.RegisterKeywords(synonyms);
       synonyms.Add((object) "company id", (object) "company id");
       synonyms.Add((object) "companyid", (object) "company id");
       synonyms.Add((object) "access token", (object) "access token");

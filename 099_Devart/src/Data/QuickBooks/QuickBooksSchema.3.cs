@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Devart.Data.QuickBooks.Design;
 
 namespace Devart.Data.QuickBooks
 {

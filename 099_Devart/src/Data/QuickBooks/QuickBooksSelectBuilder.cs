@@ -4,7 +4,7 @@ using Devart.Data.Expressions;
 namespace Devart.Data.QuickBooks
 {
   /// <exclude/>
-  internal sealed class QuickBooksSelectBuilder : TempTableReaderBase<IQueryHost, QuickBooksStatement>
+  internal sealed class QuickBooksSelectBuilder : TempTableReaderBase<IQueryHost, ParameterCollection2>
   {
     /// <summary>
     /// Both constructors pass null as the last base argument and forward the unquoted-identifier
@@ -105,7 +105,7 @@ namespace Devart.Data.QuickBooks
       return new PagedQuery(GetConnection(), select);
     }
 
-    private sealed class PagedQuery : TempTableReaderBase<IQueryHost, QuickBooksStatement>.SelectSourceBase
+    private sealed class PagedQuery : TempTableReaderBase<IQueryHost, ParameterCollection2>.SelectSourceBase
     {
       internal PagedQuery(IQueryHost host, SqlSelect select)
         : base(host, select)
@@ -122,9 +122,9 @@ namespace Devart.Data.QuickBooks
       /// Copies the offset and limit out of the compiled parameters at build time so
       /// CreateRowReader can write them back before the reader starts.
       /// </summary>
-      protected override QuickBooksStatement CreateResult(SqlSelect expr, IParameterCollection paramNameProvider)
+      protected override ParameterCollection2 CreateResult(SqlSelect expr, IParameterCollection paramNameProvider)
       {
-        QuickBooksStatement result = QuickBooksSqlBuilder.BuildSelectCommand((ColumnInfo)TargetTable, expr, paramNameProvider);
+        ParameterCollection2 result = QuickBooksSqlBuilder.BuildSelectCommand((ColumnInfo)TargetTable, expr, paramNameProvider);
         if (paramNameProvider.Contains(":offset"))
           _offset = (int)paramNameProvider[":offset"].Value;
         if (paramNameProvider.Contains(":limit"))

@@ -13,33 +13,33 @@ namespace Devart.Data.QuickBooks
     internal static class QuickBooksSqlBuilder
     {
         /// <summary>
-        /// Builds the query text for one SELECT. An instance writes into its own SqlTextWriter, so
+        /// Builds the query text for one SELECT. An instance writes into its own ParameterBase, so
         /// use one instance per statement.
         /// </summary>
         private class SelectSqlBuilder
         {
-            private SqlTextWriter sq;
+            private ParameterBase sq;
 
             private ColumnInfo meta;
-            private CompiledQuery con;
+            private IParameterCollection con;
 
-            internal SelectSqlBuilder(CompiledQuery connection, ColumnInfo _meta)
+            internal SelectSqlBuilder(IParameterCollection connection, ColumnInfo _meta)
             {
-                sq = new SqlTextWriter();
+                sq = new ParameterBase();
                 meta = _meta;
                 con = connection;
             }
 
-            internal CommandResult GetResult() => sq;
+            internal ParameterCollection2 GetResult() => sq;
 
             internal void WriteSelect(SqlSelect source)
             {
                 // When the entity is not sortable, the statement's columns, WHERE and ORDER BY are
                 // ignored and every field is selected by the entity caption. Paging is still
                 // appended below.
-                if (!meta.Sortable())
+                if (!meta.Sortable)
                 {
-                    sq.Sql("SELECT ");
+                    sq.AppendText("SELECT ");
                     string colSql = "";
                     for (int i = 0; i < source.Columns.Count; i++)
                     {
@@ -68,31 +68,31 @@ namespace Devart.Data.QuickBooks
                             colSql += colName;
                         }
                     }
-                    sq.Sql(colSql);
+                    sq.AppendText(colSql);
                     string queryName = ((SqlTable)source.From).Name;
-                    sq.Sql(" FROM " + queryName);
+                    sq.AppendText(" FROM " + queryName);
                     if (source.Where != null)
                     {
-                        sq.Sql(" WHERE ");
+                        sq.AppendText(" WHERE ");
                         ProcessPredicate(source.Where, sq);
                     }
                     if (source.OrderBy != null && source.OrderBy.Count > 0)
                     {
-                        sq.Sql(" ORDER BY ");
+                        sq.AppendText(" ORDER BY ");
                         for (int i = 0; i < source.OrderBy.Count; i++)
                         {
                             // Only plain column references may appear in ORDER BY. The cast throws
                             // for expressions. isSelect is false, so nested fields are written in
                             // their dotted form.
-                            sq.Sql(GetFieldName(meta, ((SqlColumn)source.OrderBy[i].Argument).Name, false) + " " + (source.OrderBy[i].Ascending ? "ASC" : "DESC"));
+                            sq.AppendText(GetFieldName(meta, ((SqlColumn)source.OrderBy[i].Argument).Name, false) + " " + (source.OrderBy[i].Ascending ? "ASC" : "DESC"));
                             if (i < source.OrderBy.Count - 1)
-                                sq.Sql(",");
+                                sq.AppendText(",");
                         }
                     }
                 }
                 else
                 {
-                    sq.Sql("SELECT * FROM " + meta.Caption());
+                    sq.AppendText("SELECT * FROM " + meta.Caption);
                 }
 
                 // -1 in either parameter means no STARTPOSITION or MAXRESULTS value was given.
@@ -109,28 +109,28 @@ namespace Devart.Data.QuickBooks
                         offset = int.Parse(((SqlConstant)source.Limit.Offset).Value.ToString());
                     }
                 }
-                // Parameters are added by fixed name, so one CompiledQuery can hold only one
+                // Parameters are added by fixed name, so one IParameterCollection can hold only one
                 // SELECT built this way.
-                con.AddParameter(":offset", DbType.Int32, offset);
-                con.AddParameter(":limit", DbType.Int32, limit);
-                sq.Sql(" STARTPOSITION ");
-                sq.Param(con.GetParameterByName(":offset"), null, null);
-                sq.Sql(" MAXRESULTS ");
-                sq.Param(con.GetParameterByName(":limit"), null, null);
+                con.Add(":offset", DbType.Int32, offset);
+                con.Add(":limit", DbType.Int32, limit);
+                sq.AppendText(" STARTPOSITION ");
+                sq.AddPlaceholder(con.IndexOf(":offset"), null, null);
+                sq.AppendText(" MAXRESULTS ");
+                sq.AddPlaceholder(con.IndexOf(":limit"), null, null);
                 // The writer is told the primary key of the entity being read.
-                sq.Container(meta.Primary());
+                sq.Container(meta.Primary);
             }
 
             /// <summary>
             /// Writes a WHERE tree. AND is the only logical connective handled. A binary OR reaches
             /// the Binary branch and fails, either on the column cast or in ConvertToString.
             /// </summary>
-            private void ProcessPredicate(SqlNode node, SqlTextWriter command)
+            private void ProcessPredicate(SqlNode node, ParameterBase command)
             {
                 if (IsLogical(node))
                 {
                     ProcessPredicate(((SqlBinary)node).Left, command);
-                    command.Sql(" AND ");
+                    command.AppendText(" AND ");
                     ProcessPredicate(((SqlBinary)node).Right, command);
                 }
                 else
@@ -139,13 +139,13 @@ namespace Devart.Data.QuickBooks
                     var subNode = (SqlUnary)node;
                     // IS NULL and IS NOT NULL become comparisons with a quoted space. For example,
                     // "Memo IS NULL" is written as Memo=' '.
-                    command.Sql(GetFieldName(meta, ((SqlColumn)subNode.Argument).Name));
+                    command.AppendText(GetFieldName(meta, ((SqlColumn)subNode.Argument).Name));
                     if (subNode.Operation == UnaryOperation.IsNull)
-                        command.Sql(ConvertToString(BinaryOperation.Equals));
+                        command.AppendText(ConvertToString(BinaryOperation.Equals));
                     else if (subNode.Operation == UnaryOperation.IsNotNull)
-                        command.Sql(ConvertToString(BinaryOperation.NotEquals));
+                        command.AppendText(ConvertToString(BinaryOperation.NotEquals));
                     else
-                        throw new InvalidOperationException(string.Format("Unsupported UnaryOperation '{0}'.", subNode.Operation)); command.Sql("' '");
+                        throw new InvalidOperationException(string.Format("Unsupported UnaryOperation '{0}'.", subNode.Operation)); command.AppendText("' '");
                 }
                 else
                 if (node.Type == SqlNodeType.Binary)
@@ -153,7 +153,7 @@ namespace Devart.Data.QuickBooks
                     var binaryNode = (SqlBinary)node;
                     // Comparisons need the column on the left and a parameter or constant on the
                     // right. "5 < Amount" throws on the cast.
-                    command.Sql(GetFieldName(meta, ((SqlColumn)binaryNode.Left).Name) + ConvertToString(binaryNode.Operation));
+                    command.AppendText(GetFieldName(meta, ((SqlColumn)binaryNode.Left).Name) + ConvertToString(binaryNode.Operation));
                     ProcessPredicate(binaryNode.Right, (SqlColumn)binaryNode.Left, command);
 
                 }
@@ -161,23 +161,23 @@ namespace Devart.Data.QuickBooks
                 if (node.Type == SqlNodeType.Like)
                 {
                     SqlLike sqlLike = (SqlLike)node;
-                    command.Sql(GetFieldName(meta, ((SqlColumn)sqlLike.Argument).Name) + " LIKE ");
+                    command.AppendText(GetFieldName(meta, ((SqlColumn)sqlLike.Argument).Name) + " LIKE ");
                     ProcessPredicate(sqlLike.Pattern, (SqlColumn)sqlLike.Argument, command);
                 }
                 else if (node.Type == SqlNodeType.In)
                 {
                     SqlIn sqlIn = (SqlIn)node;
-                    command.Sql(GetFieldName(meta, ((SqlColumn)sqlIn.Argument).Name) + " IN (");
+                    command.AppendText(GetFieldName(meta, ((SqlColumn)sqlIn.Argument).Name) + " IN (");
                     for (int i = 0; i < sqlIn.Expressions.Count; i++)
                     {
                         if (i > 0)
-                            command.Sql(",");
+                            command.AppendText(",");
                         // Each IN element is formatted with the metadata of the tested column, so
                         // literals get that column's type and quoting.
                         ProcessPredicate(sqlIn.Expressions[i], (SqlColumn)sqlIn.Argument, command);
                     }
 
-                    command.Sql(")");
+                    command.AppendText(")");
                 }
             }
 
@@ -221,21 +221,21 @@ namespace Devart.Data.QuickBooks
             /// Writes one right-hand operand using the metadata of the column it is compared with.
             /// Anything that is not a parameter must be a SqlConstant, or the cast throws.
             /// </summary>
-            private void ProcessPredicate(SqlNode node, SqlColumn col, SqlTextWriter command)
+            private void ProcessPredicate(SqlNode node, SqlColumn col, ParameterBase command)
             {
-                var meta = this.meta.GetField(col.Name);
+                var meta = this.meta.GetTable(col.Name);
                 if (node.Type == SqlNodeType.Parameter)
                 {
-                    command.Param(con.GetParameterByName(((SqlParameter)node).Name), meta, null);
+                    command.AddPlaceholder(con.IndexOf(((SqlParameter)node).Name), meta, null);
                 }
                 else
                 {
-                    command.Const(((SqlConstant)node).Value, meta.DbType, meta);
+                    command.AppendValue(((SqlConstant)node).Value, meta.DbType, meta);
                 }
             }
         }
 
-        internal static CommandResult BuildSelectCommand(ColumnInfo metadata, SqlSelect source, CompiledQuery con)
+        internal static ParameterCollection2 BuildSelectCommand(ColumnInfo metadata, SqlSelect source, IParameterCollection con)
         {
             SelectSqlBuilder sc = new SelectSqlBuilder(con, metadata);
             sc.WriteSelect(source);
@@ -249,7 +249,7 @@ namespace Devart.Data.QuickBooks
         /// </summary>
         private static string GetFieldName(ColumnInfo metadata, string clmName, bool isSelect = false)
         {
-            var curMetadata = (ApiField)metadata.GetField(clmName);
+            var curMetadata = (ApiField)metadata.GetTable(clmName);
             if (isSelect)
             {
                 if (curMetadata.IsCustomField)
@@ -259,13 +259,13 @@ namespace Devart.Data.QuickBooks
             // A nested field is written as Parent.Child. Type code 7 uses only the parent name.
             if (curMetadata.IsComplexType)
             {
-                if (curMetadata.DataType() == 7)
+                if (curMetadata.Ordinal == 7)
                     return curMetadata.ParentFieldName;
                 return curMetadata.ParentFieldName + "." + curMetadata.ChildFieldName;
             }
             // "*" as an API name stands in for the field's own service name.
             if (curMetadata.ApiName == "*")
-                return curMetadata.QuickBooksName();
+                return curMetadata.Name;
             else
                 return curMetadata.ApiName;
         }
@@ -276,30 +276,30 @@ namespace Devart.Data.QuickBooks
         /// </summary>
         private class TranslatorInsert
         {
-            private CommandWriter sq;
+            private JsonPayloadWriter sq;
 
             private ColumnInfo meta;
-            private CompiledQuery con;
+            private IParameterCollection con;
 
-            internal TranslatorInsert(CompiledQuery connection, ColumnInfo _meta)
+            internal TranslatorInsert(IParameterCollection connection, ColumnInfo _meta)
             {
                 meta = _meta;
                 con = connection;
             }
 
-            internal CommandResult Command => sq;
+            internal ParameterCollection2 Command => sq;
 
             internal void TranslateUpd(SqlUpdate source)
             {
                 QuickBooksValueConverter writer = new QuickBooksValueConverter();
                 sq = writer;
-                writer.BeginCommand();
+                writer.WriteStartObject();
                 // Writes sparse=true, so the service changes only the fields sent. The WHERE pairs
                 // go next, so the key fields precede the changed values.
-                writer.Sql("sparse");
-                writer.Attr("true", DbType.String, null);
+                writer.WritePropertyName("sparse");
+                writer.WriteValue("true", DbType.String, null);
                 TranslatePr(writer, source.Where);
-                IEnumerable<KeyValuePair<ApiField, int>> columns = source.Columns.Select((c, i) => new KeyValuePair<ApiField, int>((ApiField)meta.GetField(c.Name), i));
+                IEnumerable<KeyValuePair<ApiField, int>> columns = source.Columns.Select((c, i) => new KeyValuePair<ApiField, int>((ApiField)meta.GetTable(c.Name), i));
                 // Spec must run before the grouping queries, because it narrows columns by ref.
                 // Those queries are lazy and read the narrowed sequence.
                 IEnumerable<KeyValuePair<ApiField, int>> sp = Spec(meta, source, ref columns);
@@ -315,15 +315,15 @@ namespace Devart.Data.QuickBooks
                 TranslateUpdateComplex(writer, source, cl, 0);
                 TranslateUpdateCustom(writer, source, cust);
                 TranslateUpdateSpecial(meta, writer, source, sp);
-                writer.EndCommand();
+                writer.WriteEndObject();
             }
 
             internal void TranslateInsert(SqlInsert source)
             {
                 QuickBooksValueConverter writer = new QuickBooksValueConverter();
                 sq = writer;
-                writer.BeginCommand();
-                IEnumerable<KeyValuePair<ApiField, int>> columns = source.Columns.Select((c, i) => new KeyValuePair<ApiField, int>((ApiField)meta.GetField(c.Name), i));
+                writer.WriteStartObject();
+                IEnumerable<KeyValuePair<ApiField, int>> columns = source.Columns.Select((c, i) => new KeyValuePair<ApiField, int>((ApiField)meta.GetTable(c.Name), i));
                 IEnumerable<KeyValuePair<ApiField, int>> sp = Spec(meta, source, ref columns);
                 IEnumerable<KeyValuePair<ApiField, int>> fl = columns
                     .Where(p => !p.Key.IsComplexType && !p.Key.IsCustomField);
@@ -335,7 +335,7 @@ namespace Devart.Data.QuickBooks
                 TranslateUpdateComplex(writer, source, cl, 0);
                 TranslateUpdateCustom(writer, source, cust);
                 TranslateUpdateSpecial(meta, writer, source, sp);
-                writer.EndCommand();
+                writer.WriteEndObject();
             }
 
             /// <summary>
@@ -345,32 +345,32 @@ namespace Devart.Data.QuickBooks
             /// </summary>
             internal void TranslateDelete(SqlDelete source)
             {
-                sq = new CommandWriter();
-                sq.BeginCommand();
+                sq = new JsonPayloadWriter();
+                sq.WriteStartObject();
                 TranslatePr(sq, source.Where);
-                bool filterable = meta.Filterable();
+                bool filterable = meta.Filterable;
                 if (meta.Name != "TimeActivity" && meta.Name != "Attachable")
                 {
                     if (!filterable)
                     {
-                        sq.Sql("Line");
-                        sq.Obj();
-                        sq.BeginCommand();
-                        sq.Sql("Id");
-                        sq.Attr("1", DbType.String, null);
-                        sq.EndCommand();
-                        sq.EndObj();
+                        sq.WritePropertyName("Line");
+                        sq.WriteStartArray();
+                        sq.WriteStartObject();
+                        sq.WritePropertyName("Id");
+                        sq.WriteValue("1", DbType.String, null);
+                        sq.WriteEndObject();
+                        sq.WriteEndArray();
                     }
                     else
                     {
-                        sq.Sql("sparse");
-                        sq.Attr("true", DbType.String, null);
-                        sq.Sql("Active");
-                        sq.Attr("false", DbType.String, null);
+                        sq.WritePropertyName("sparse");
+                        sq.WriteValue("true", DbType.String, null);
+                        sq.WritePropertyName("Active");
+                        sq.WriteValue("false", DbType.String, null);
                     }
                 }
 
-                sq.EndCommand();
+                sq.WriteEndObject();
             }
 
             /// <summary>
@@ -384,11 +384,11 @@ namespace Devart.Data.QuickBooks
                     return;
                 foreach (var col in fields)
                 {
-                    command.Sql(col.Key.QuickBooksName());
-                    if (col.Key.DataType() == 9)
-                        command.Def(con.GetParameterByName(((SqlParameter)update.Values[col.Value]).Name), col.Key, col.Key.ArrayObject);
+                    command.WritePropertyName(col.Key.Name);
+                    if (col.Key.Ordinal == 9)
+                        command.AddArrayPlaceholder(con.IndexOf(((SqlParameter)update.Values[col.Value]).Name), col.Key, col.Key.ArrayObject);
                     else
-                        command.Param(con.GetParameterByName(((SqlParameter)update.Values[col.Value]).Name), col.Key, null);
+                        command.AddPlaceholder(con.IndexOf(((SqlParameter)update.Values[col.Value]).Name), col.Key, null);
                 }
             }
 
@@ -401,17 +401,17 @@ namespace Devart.Data.QuickBooks
             {
                 foreach (var grp in fields.GroupBy(p => p.Key.ParentNodes[lvl]))
                 {
-                    command.Sql(grp.Key);
-                    command.BeginCommand();
+                    command.WritePropertyName(grp.Key);
+                    command.WriteStartObject();
                     IEnumerable<KeyValuePair<ApiField, int>> cfields = grp.Where(p => p.Key.ParentNodes.Length == lvl + 1);
                     IEnumerable<KeyValuePair<ApiField, int>> cs = grp.Where(p => p.Key.ParentNodes.Length > lvl + 1);
                     foreach (var col in cfields)
                     {
-                        command.Sql(col.Key.ChildFieldName);
-                        if (col.Key.DataType() == 9)
-                            command.Def(con.GetParameterByName(((SqlParameter)update.Values[col.Value]).Name), col.Key, col.Key.ArrayObject);
+                        command.WritePropertyName(col.Key.ChildFieldName);
+                        if (col.Key.Ordinal == 9)
+                            command.AddArrayPlaceholder(con.IndexOf(((SqlParameter)update.Values[col.Value]).Name), col.Key, col.Key.ArrayObject);
                         else
-                            command.Param(con.GetParameterByName(((SqlParameter)update.Values[col.Value]).Name), col.Key, null);
+                            command.AddPlaceholder(con.IndexOf(((SqlParameter)update.Values[col.Value]).Name), col.Key, null);
                     }
 
                     // Recursion stops once no field in the group has a parent deeper than this
@@ -421,7 +421,7 @@ namespace Devart.Data.QuickBooks
                         TranslateUpdateComplex(command, update, cs, lvl + 1);
                     }
 
-                    command.EndCommand();
+                    command.WriteEndObject();
                 }
             }
 
@@ -431,23 +431,23 @@ namespace Devart.Data.QuickBooks
             /// </summary>
             private void TranslateUpdateCustom(QuickBooksValueConverter command, SqlUpdateStatementBase update, IEnumerable<KeyValuePair<ApiField, int>> fields)
             {
-                command.Sql("CustomField");
-                command.Obj();
+                command.WritePropertyName("CustomField");
+                command.WriteStartArray();
                 foreach (var col in fields)
                 {
-                    command.BeginCommand();
-                    command.Sql("DefinitionId");
-                    command.Attr(col.Key.CustomFieldId, DbType.String, null);
-                    command.Sql("Name");
-                    command.Attr(col.Key.ApiName, DbType.String, null);
-                    command.Sql("Type");
-                    command.Attr("StringType", DbType.String, null);
-                    command.Sql("StringValue");
-                    command.Param(con.GetParameterByName(((SqlParameter)update.Values[col.Value]).Name), col.Key, null);
-                    command.EndCommand();
+                    command.WriteStartObject();
+                    command.WritePropertyName("DefinitionId");
+                    command.WriteValue(col.Key.CustomFieldId, DbType.String, null);
+                    command.WritePropertyName("Name");
+                    command.WriteValue(col.Key.ApiName, DbType.String, null);
+                    command.WritePropertyName("Type");
+                    command.WriteValue("StringType", DbType.String, null);
+                    command.WritePropertyName("StringValue");
+                    command.AddPlaceholder(con.IndexOf(((SqlParameter)update.Values[col.Value]).Name), col.Key, null);
+                    command.WriteEndObject();
                 }
 
-                command.EndObj();
+                command.WriteEndArray();
             }
 
             /// <summary>
@@ -464,8 +464,8 @@ namespace Devart.Data.QuickBooks
                     {
                         // SubItem and ParentRefId are kept together because the parent reference
                         // is written according to the SubItem value.
-                        spec = columns.Where(p => p.Key.QuickBooksName() == "SubItem" || p.Key.QuickBooksName() == "ParentRefId");
-                        columns = columns.Where(p => p.Key.QuickBooksName() != "SubItem" && p.Key.QuickBooksName() != "ParentRefId");
+                        spec = columns.Where(p => p.Key.Name == "SubItem" || p.Key.Name == "ParentRefId");
+                        columns = columns.Where(p => p.Key.Name != "SubItem" && p.Key.Name != "ParentRefId");
                     }
                 }
 
@@ -475,8 +475,8 @@ namespace Devart.Data.QuickBooks
                     {
                         // NameOf chooses whether the employee reference or the vendor reference
                         // applies, so all three are taken out together.
-                        spec = columns.Where(p => p.Key.QuickBooksName() == "NameOf" || p.Key.QuickBooksName() == "EmployeeRefId" || p.Key.QuickBooksName() == "VendorRefId");
-                        columns = columns.Where(p => p.Key.QuickBooksName() != "NameOf" && p.Key.QuickBooksName() != "EmployeeRefId" && p.Key.QuickBooksName() != "VendorRefId");
+                        spec = columns.Where(p => p.Key.Name == "NameOf" || p.Key.Name == "EmployeeRefId" || p.Key.Name == "VendorRefId");
+                        columns = columns.Where(p => p.Key.Name != "NameOf" && p.Key.Name != "EmployeeRefId" && p.Key.Name != "VendorRefId");
                     }
                 }
 
@@ -484,8 +484,8 @@ namespace Devart.Data.QuickBooks
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("ParentRefId", StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        spec = columns.Where(p => p.Key.QuickBooksName() == "ParentRefId");
-                        columns = columns.Where(p => p.Key.QuickBooksName() != "ParentRefId");
+                        spec = columns.Where(p => p.Key.Name == "ParentRefId");
+                        columns = columns.Where(p => p.Key.Name != "ParentRefId");
                     }
                 }
 
@@ -493,8 +493,8 @@ namespace Devart.Data.QuickBooks
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("ParentRefId", StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        spec = columns.Where(p => p.Key.QuickBooksName() == "ParentRefId");
-                        columns = columns.Where(p => p.Key.QuickBooksName() != "ParentRefId");
+                        spec = columns.Where(p => p.Key.Name == "ParentRefId");
+                        columns = columns.Where(p => p.Key.Name != "ParentRefId");
                     }
                 }
 
@@ -516,14 +516,14 @@ namespace Devart.Data.QuickBooks
                         // is null and the next line throws. SubItem must be set together with
                         // ParentRefId. The same holds for NameOf with both the employee and vendor
                         // references.
-                        var tmp_subItem = spec.FirstOrDefault(p => p.Key.QuickBooksName() == "SubItem");
-                        var tmp_parentRef = spec.FirstOrDefault(p => p.Key.QuickBooksName() == "ParentRefId");
-                        command.Sql(tmp_subItem.Key.QuickBooksName());
-                        var typeSql = command.Param(con.GetParameterByName(((SqlParameter)update.Values[tmp_subItem.Value]).Name), tmp_subItem.Key, null);
+                        var tmp_subItem = spec.FirstOrDefault(p => p.Key.Name == "SubItem");
+                        var tmp_parentRef = spec.FirstOrDefault(p => p.Key.Name == "ParentRefId");
+                        command.WritePropertyName(tmp_subItem.Key.Name);
+                        var typeSql = command.AddPlaceholder(con.IndexOf(((SqlParameter)update.Values[tmp_subItem.Value]).Name), tmp_subItem.Key, null);
                         // The parent reference is emitted as {"value":...} based on the type
                         // produced for SubItem, with true as the argument that enables it.
-                        var parent = command.QuickBooksObj(con.GetParameterByName(((SqlParameter)update.Values[tmp_parentRef.Value]).Name), (Devart.Data.ColumnInfo)tmp_parentRef.Key, tmp_parentRef.Key.ParentNodes[0], typeSql.QuickBooksObjName(), System.Data.DbType.Boolean, true);
-                        parent.Sql("{\"value\":");
+                        var parent = command.QuickBooksObj(con.IndexOf(((SqlParameter)update.Values[tmp_parentRef.Value]).Name), (ColumnMetadata)tmp_parentRef.Key, tmp_parentRef.Key.ParentNodes[0], typeSql.QuickBooksObjName(), System.Data.DbType.Boolean, true);
+                        parent.WritePropertyName("{\"value\":");
                         parent.EndSpec("}");
                     }
                 }
@@ -532,18 +532,18 @@ namespace Devart.Data.QuickBooks
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("NameOf", StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        var nameOf = spec.FirstOrDefault(p => p.Key.QuickBooksName() == "NameOf");
-                        var employeeRef = spec.FirstOrDefault(p => p.Key.QuickBooksName() == "EmployeeRefId");
-                        var vendorRef = spec.FirstOrDefault(p => p.Key.QuickBooksName() == "VendorRefId");
-                        command.Sql(nameOf.Key.QuickBooksName());
-                        var typeSql = command.Param(con.GetParameterByName(((SqlParameter)update.Values[nameOf.Value]).Name), nameOf.Key, null);
+                        var nameOf = spec.FirstOrDefault(p => p.Key.Name == "NameOf");
+                        var employeeRef = spec.FirstOrDefault(p => p.Key.Name == "EmployeeRefId");
+                        var vendorRef = spec.FirstOrDefault(p => p.Key.Name == "VendorRefId");
+                        command.WritePropertyName(nameOf.Key.Name);
+                        var typeSql = command.AddPlaceholder(con.IndexOf(((SqlParameter)update.Values[nameOf.Value]).Name), nameOf.Key, null);
                         // Both references are written. The "Employee" or "Vendor" argument ties
                         // each one to the matching NameOf value.
-                        var employee = command.QuickBooksObj(con.GetParameterByName(((SqlParameter)update.Values[employeeRef.Value]).Name), (Devart.Data.ColumnInfo)employeeRef.Key, employeeRef.Key.ParentNodes[0], typeSql.QuickBooksObjName(), System.Data.DbType.String, "Employee");
-                        employee.Sql("{\"value\":");
+                        var employee = command.QuickBooksObj(con.IndexOf(((SqlParameter)update.Values[employeeRef.Value]).Name), (ColumnMetadata)employeeRef.Key, employeeRef.Key.ParentNodes[0], typeSql.QuickBooksObjName(), System.Data.DbType.String, "Employee");
+                        employee.WritePropertyName("{\"value\":");
                         employee.EndSpec("}");
-                        var vendor = command.QuickBooksObj(con.GetParameterByName(((SqlParameter)update.Values[vendorRef.Value]).Name), (Devart.Data.ColumnInfo)vendorRef.Key, vendorRef.Key.ParentNodes[0], typeSql.QuickBooksObjName(), System.Data.DbType.String, "Vendor");
-                        vendor.Sql("{\"value\":");
+                        var vendor = command.QuickBooksObj(con.IndexOf(((SqlParameter)update.Values[vendorRef.Value]).Name), (ColumnMetadata)vendorRef.Key, vendorRef.Key.ParentNodes[0], typeSql.QuickBooksObjName(), System.Data.DbType.String, "Vendor");
+                        vendor.WritePropertyName("{\"value\":");
                         vendor.EndSpec("}");
                     }
                 }
@@ -552,11 +552,11 @@ namespace Devart.Data.QuickBooks
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("ParentRefId", StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        var parent = spec.FirstOrDefault(p => p.Key.QuickBooksName() == "ParentRefId");
+                        var parent = spec.FirstOrDefault(p => p.Key.Name == "ParentRefId");
                         // Customer and Department parents are written through ParentRefFormatter
                         // rather than as a plain field.
-                        var QBparent = new QuickBooksValueConverter.ParentRefFormatter(con.GetParameterByName(((SqlParameter)update.Values[parent.Value]).Name), parent.Key);
-                        command.Spec(QBparent);
+                        var QBparent = new QuickBooksValueConverter.ParentRefFormatter(con.IndexOf(((SqlParameter)update.Values[parent.Value]).Name), parent.Key);
+                        command.WriteComputedPlaceholder(QBparent);
                     }
                 }
 
@@ -564,9 +564,9 @@ namespace Devart.Data.QuickBooks
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("ParentRefId", StringComparison.InvariantCultureIgnoreCase)))
                     {
-                        var parent = spec.FirstOrDefault(p => p.Key.QuickBooksName() == "ParentRefId");
-                        var QBparent = new QuickBooksValueConverter.ParentRefFormatter(con.GetParameterByName(((SqlParameter)update.Values[parent.Value]).Name), parent.Key);
-                        command.Spec(QBparent);
+                        var parent = spec.FirstOrDefault(p => p.Key.Name == "ParentRefId");
+                        var QBparent = new QuickBooksValueConverter.ParentRefFormatter(con.IndexOf(((SqlParameter)update.Values[parent.Value]).Name), parent.Key);
+                        command.WriteComputedPlaceholder(QBparent);
                     }
                 }
             }
@@ -576,7 +576,7 @@ namespace Devart.Data.QuickBooks
             /// parameter" are handled, and the comparison operator is not checked. The cast fails
             /// if node is null, so an UPDATE or DELETE without a WHERE throws.
             /// </summary>
-            internal void TranslatePr(CommandWriter command, SqlNode node)
+            internal void TranslatePr(JsonPayloadWriter command, SqlNode node)
             {
                 SqlNode left = ((SqlBinary)node).Left;
                 SqlNode right = ((SqlBinary)node).Right;
@@ -587,13 +587,13 @@ namespace Devart.Data.QuickBooks
                 }
                 else
                 {
-                    command.Sql(meta.GetField(((SqlColumn)left).Name).Name);
-                    command.Param(con.GetParameterByName(((SqlParameter)right).Name), null, null);
+                    command.WritePropertyName(meta.GetTable(((SqlColumn)left).Name).Name);
+                    command.AddPlaceholder(con.IndexOf(((SqlParameter)right).Name), null, null);
                 }
             }
         }
 
-        internal static CommandResult BuildUpdateCommand(ColumnInfo metadata, SqlUpdate source, CompiledQuery con)
+        internal static ParameterCollection2 BuildUpdateCommand(ColumnInfo metadata, SqlUpdate source, IParameterCollection con)
         {
             TranslatorInsert sc = new TranslatorInsert(con, metadata);
             sc.TranslateUpd(source);
@@ -602,7 +602,7 @@ namespace Devart.Data.QuickBooks
             return sc.Command;
         }
 
-        internal static CommandResult BuildInsertCommand(ColumnInfo metadata, SqlInsert source, CompiledQuery con)
+        internal static ParameterCollection2 BuildInsertCommand(ColumnInfo metadata, SqlInsert source, IParameterCollection con)
         {
             TranslatorInsert sc = new TranslatorInsert(con, metadata);
             sc.TranslateInsert(source);
@@ -610,7 +610,7 @@ namespace Devart.Data.QuickBooks
             return sc.Command;
         }
 
-        internal static CommandResult BuildDeleteCommand(DataObject metadata, SqlDelete source, CompiledQuery con)
+        internal static ParameterCollection2 BuildDeleteCommand(ISchemaProvider metadata, SqlDelete source, IParameterCollection con)
         {
             TranslatorInsert sc = new TranslatorInsert(con, (ColumnInfo)metadata);
             sc.TranslateDelete(source);

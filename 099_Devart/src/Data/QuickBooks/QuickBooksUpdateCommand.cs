@@ -10,16 +10,16 @@ namespace Devart.Data.QuickBooks
   /// Update command for the accounting service. The service needs SyncToken, certain required
   /// fields and some related fields in every update.
   /// </summary>
-  internal sealed class QuickBooksUpdateCommand : UpdateCommand2<IQueryHost, QuickBooksStatement>
+  internal sealed class QuickBooksUpdateCommand : UpdateCommand2<IQueryHost, ParameterCollection2>
   {
-    private sealed class PreviewUpdateExecutor : UpdateCommand2<IQueryHost, QuickBooksStatement>.KeyFilterBase
+    private sealed class PreviewUpdateExecutor : UpdateCommand2<IQueryHost, ParameterCollection2>.KeyFilterBase
     {
       internal PreviewUpdateExecutor(IQueryHost host, SqlUpdate statement)
         : base(host, statement)
       {
       }
 
-      protected override QuickBooksStatement CreateResult(SqlUpdate statement, IParameterCollection parameters)
+      protected override ParameterCollection2 CreateResult(SqlUpdate statement, IParameterCollection parameters)
       {
         return QuickBooksSqlBuilder.BuildUpdateCommand((ColumnInfo) this.TargetTable, statement, parameters);
       }
@@ -30,7 +30,7 @@ namespace Devart.Data.QuickBooks
       /// </summary>
       protected override IDataRecordReader ReadResult(IParameterCollection parameters)
       {
-        string name = (string) this.Result.g3(parameters);
+        string name = (string)this.Result.GetValue(parameters);
         string query = this.GetConnection().ib(this.TargetTable.Name, name, ((ColumnInfo) this.TargetTable).Primary);
         return this.BuildReader(new string[1]
         {

@@ -7,10 +7,10 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.QuickBooks
 {
-  internal partial class QuickBooksValueConverter : CommandWriter
+  internal partial class QuickBooksValueConverter : JsonPayloadWriter
   {
     
-    protected override object GetDefaultValue(ColumnInfo dataColumn)
+    protected override object GetDefaultValue(ColumnMetadata dataColumn)
     {
       if (dataColumn == null)
         return null;
@@ -32,14 +32,14 @@ namespace Devart.Data.QuickBooks
       return null;
     }
 
-    protected override string ConvertJsonValue(CommandResult.ColumnRef nameHelper, object fieldValue)
+    protected override string RenderArray(FieldReference nameHelper, object fieldValue)
     {
       // DBNull, null, non-string and empty values all become an empty JSON array before parsing.
       if (fieldValue is DBNull || string.IsNullOrEmpty(fieldValue as string))
         return "[]";
 
       JObject result = null;
-      var comlexParamNameHelper = (ApiField)nameHelper.Clone();
+      var comlexParamNameHelper = (ApiField)nameHelper.GetMetadata();
       JObject jsonObject;
       try
       {
@@ -48,7 +48,7 @@ namespace Devart.Data.QuickBooks
       catch
       {
         // Any parse failure is reported as a FormatException naming the indexed column.
-        throw new FormatException(string.Format("The value of the column {0} has incorrect JSON format.", comlexParamNameHelper.GetIndexedName()));
+        throw new FormatException(string.Format("The value of the column {0} has incorrect JSON format.", comlexParamNameHelper.Name));
       }
             
       var nativeType = 16; // DbType.String
@@ -58,7 +58,7 @@ namespace Devart.Data.QuickBooks
       {
         result = new JObject();
         foreach (var pair in jsonObject)
-          result.Add(new JProperty(pair.Key, GetJsonValue(pair.Value.Value<string>(), (DbType) nativeType, (ColumnInfo)comlexParamNameHelper)));
+          result.Add(new JProperty(pair.Key, GetJsonValue(pair.Value.Value<string>(), (DbType) nativeType, (ColumnMetadata)comlexParamNameHelper)));
       }
       else
         result = ConvertKeyValue(comlexParamNameHelper, jsonObject);
@@ -92,17 +92,17 @@ namespace Devart.Data.QuickBooks
 
     #region Inner classes
 
-    internal class ParentRefFormatter : CommandWriter.ConverterBase
+    internal class ParentRefFormatter : JsonPayloadWriter.ComputedPlaceholder
     {
-      public ParentRefFormatter(int index, ColumnInfo dataColumn) : base (index, dataColumn)
+      public ParentRefFormatter(int index, ColumnMetadata dataColumn) : base (index, dataColumn)
       {}
 
-      public override string GetExtraFields(CompiledQuery query)
+      public override string ResolveJson(IParameterCollection query)
       {
         // An empty or non-string parameter means no parent.
-        var value = query.GetParameter(this.ParameterIndex).GetCurrentValue() as string;
+        var value = query[this.GetPosition()].Value as string;
 
-        if (this.Column.Parent.Name == "Customer")
+        if (this.GetMetadata().Parent.Name == "Customer")
         {
           // Customers mark themselves as jobs whenever a parent is set, so Job and ParentRef are
           // written together.
@@ -111,7 +111,7 @@ namespace Devart.Data.QuickBooks
           else
             return @"""Job"": true, ""ParentRef"":{ ""value"": " + JsonConvert.ToString(value) + @" }";
         }
-        else if (this.Column.Parent.Name == "Department")
+        else if (this.GetMetadata().Parent.Name == "Department")
         {
           // Departments send an explicit null ParentRef to clear the parent; other entities add no
           // extra fields.
