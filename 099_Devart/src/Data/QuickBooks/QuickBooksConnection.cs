@@ -123,8 +123,10 @@ namespace Devart.Data.QuickBooks
           return new InsertCommand(this, (SqlInsert) node);
         case SqlNodeType.Update:
           return new QuickBooksUpdateCommand(this, (SqlUpdate) node);
+#if QUICKBOOKS_STORED_PROCEDURES
         case SqlNodeType.StoredProcedure:
           return new StoredProcedureCommand(this, (SqlStoredProcedure) node);
+#endif
       }
       return base.Execute(node, throwOnUnsupportedStatement);
     }

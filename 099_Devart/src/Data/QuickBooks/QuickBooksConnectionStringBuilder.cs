@@ -36,7 +36,7 @@ namespace Devart.Data.QuickBooks
       // A size of 24 leaves room for the common keywords at indexes 0 to 17 plus the six added
       // here at 18 to 23.
       string[] tmpValidKeywords = new string[24];
-      Hashtable hash = CommonUtilities.CreateHashtable(true);
+      Hashtable hash = CommonHelpers.CreateHashtable(true);
       AddCommonKeywords(tmpValidKeywords, hash);
       tmpValidKeywords[18] = "Company Id";
       tmpValidKeywords[19] = "Access Token";
@@ -96,7 +96,7 @@ namespace Devart.Data.QuickBooks
       set
       {
         // The base can refuse the change here by throwing, before the field is updated.
-        CanChangeProperty("Company Id", value);
+        SetValue("Company Id", value);
         companyId = value;
       }
     }
@@ -112,7 +112,7 @@ namespace Devart.Data.QuickBooks
       get { return accessToken; }
       set
       {
-        CanChangeProperty("Access Token", value);
+        SetValue("Access Token", value);
         accessToken = value;
       }
     }
@@ -129,7 +129,7 @@ namespace Devart.Data.QuickBooks
       get { return accessTokenSecret; }
       set
       {
-        CanChangeProperty("Access Token Secret", value);
+        SetValue("Access Token Secret", value);
         accessTokenSecret = value;
       }
     }
@@ -146,7 +146,7 @@ namespace Devart.Data.QuickBooks
       get { return consumerKey; }
       set
       {
-        CanChangeProperty("Consumer Key", value);
+        SetValue("Consumer Key", value);
         consumerKey = value;
       }
     }
@@ -163,7 +163,7 @@ namespace Devart.Data.QuickBooks
       get { return consumerSecret; }
       set
       {
-        CanChangeProperty("Consumer Secret", value);
+        SetValue("Consumer Secret", value);
         consumerSecret = value;
       }
     }
@@ -180,7 +180,7 @@ namespace Devart.Data.QuickBooks
       get { return sandbox; }
       set
       {
-        CanChangeValue("Sandbox", value);
+        SetValue("Sandbox", value);
         sandbox = value;
       }
     }
@@ -200,10 +200,10 @@ namespace Devart.Data.QuickBooks
       if (loginOnly)
       {
         return (this.CompanyId == builder.CompanyId) &&
-          CommonUtilities.StringEquals(this.AccessToken, builder.AccessToken, true) &&
-          CommonUtilities.StringEquals(this.AccessTokenSecret, builder.AccessTokenSecret, true) &&
-          CommonUtilities.StringEquals(this.ConsumerKey, builder.ConsumerKey, true) &&
-          CommonUtilities.StringEquals(this.ConsumerSecret, builder.ConsumerSecret, true) &&
+          CommonHelpers.StringEquals(this.AccessToken, builder.AccessToken, true) &&
+          CommonHelpers.StringEquals(this.AccessTokenSecret, builder.AccessTokenSecret, true) &&
+          CommonHelpers.StringEquals(this.ConsumerKey, builder.ConsumerKey, true) &&
+          CommonHelpers.StringEquals(this.ConsumerSecret, builder.ConsumerSecret, true) &&
           (this.Sandbox == builder.Sandbox);
       }
 
@@ -245,22 +245,22 @@ namespace Devart.Data.QuickBooks
         case Keywords.CompanyId:
           // The conversions run before the property setter, so a value that cannot be converted
           // throws before the property check.
-          CompanyId = ValueConverter.ConvertToString(value);
+          CompanyId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.AccessToken:
-          AccessToken = ValueConverter.ConvertToString(value);
+          AccessToken = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.AccessTokenSecret:
-          AccessTokenSecret = ValueConverter.ConvertToString(value);
+          AccessTokenSecret = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.ConsumerKey:
-          ConsumerKey = ValueConverter.ConvertToString(value);
+          ConsumerKey = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.ConsumerSecret:
-          ConsumerSecret = ValueConverter.ConvertToString(value);
+          ConsumerSecret = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.Sandbox:
-          Sandbox = ValueConverter.ConvertToBoolean(value);
+          Sandbox = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
           break;
         default:
           base.SetAt(index, keyword, value);

@@ -102,7 +102,7 @@ namespace Devart.Data.QuickBooks
       ApiField gtc = AddNativeFieldWithUpdate(aObject, "GlobalTaxCalculation", NativeType.Enum, false, false, false, false, 50);
       // Only this GlobalTaxCalculation sets AddEnumToDisplayName. The Purchase one has the same
       // three allowed values but leaves it unset.
-      SetAllowedValues(gtc, "TaxExcluded,TaxInclusive,NotApplicable");gtc.AddEnumToDisplayName = true;
+      SetAllowedValues(gtc, "TaxExcluded,TaxInclusive,NotApplicable");gtc.IsExported = true;
 
       BuildMappedField(aObject, "ShipMethodRefId", "ShipMethodRef", "ShipMethodRef", "value", NativeType.Reference, false, false, false, false, 0);
       BuildMappedField(aObject, "ShipMethodRefName", "ShipMethodRef", "ShipMethodRef", "name", NativeType.Attr, false, true, false, false, 0);

@@ -301,11 +301,11 @@ namespace Devart.Data.QuickBooks
 			// EmployeeRefId and VendorRefId both pass "*" where the other references of this
 			// entity pass their reference name. Both are also marked with SetPropertyColumn(true),
 			// so keep them alike when changing either one.
-			col.SetPropertyColumn(true);
+			col.IsComputed = true;
 			BuildMappedField(e, "EmployeeRefName", "*", "EmployeeRef", "name", NativeType.Attr, false, true, false, false, 0);
 
 			col = BuildMappedField(e, "VendorRefId", "*", "VendorRef", "value", NativeType.Reference, false, false, false, false, 0);
-			col.SetPropertyColumn(true);
+			col.IsComputed = true;
 			BuildMappedField(e, "VendorRefName", "*", "VendorRef", "name", NativeType.Attr, false, true, false, false, 0);
 			BuildMappedField(e, "CustomerRefId", "CustomerRef", "CustomerRef", "value", NativeType.Reference, false, false, false, false, 0);
 			BuildMappedField(e, "CustomerRefName", "CustomerRef", "CustomerRef", "name", NativeType.Attr, false, true, false, false, 0);

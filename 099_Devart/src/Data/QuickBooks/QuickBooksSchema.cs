@@ -481,7 +481,7 @@ namespace Devart.Data.QuickBooks
       AddIdFields(metaTable, true);
       // The lookup depends on AddIdFields having already created SyncToken, so it must stay after
       // that call. The result is cast to ApiField before it is locked as read-only.
-      ApiField col_ = (ApiField)metaTable.GetColumn("SyncToken");
+      ApiField col_ = (ApiField)metaTable.GetTable("SyncToken");
       col_.IsReadOnly = true;
       AddMetaDataFields(metaTable);
       // AddActiveField returns the column it adds, which is locked as read-only here.

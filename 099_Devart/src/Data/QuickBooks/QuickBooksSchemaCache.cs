@@ -115,7 +115,7 @@ namespace Devart.Data.QuickBooks
       schemaField.IsIndexed = allowNull;
       // Expression is worked out from CanUpdate and IsLongField as they are at this point, before
       // the type and length are set below.
-      schemaField.IsNotNull = !schemaField.IsUpdatable && !schemaField.IsLongField;
+      schemaField.IsNotNull = !schemaField.IsUpdatable && !schemaField.IsEditable;
       // Array fields are read only and may be empty only when nulls are allowed.
       schemaField.IsFilterable = !arrayField || allowNull;
       schemaField.IsUpdatable = !arrayField;

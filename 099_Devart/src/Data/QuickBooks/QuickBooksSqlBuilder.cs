@@ -118,7 +118,9 @@ namespace Devart.Data.QuickBooks
                 sq.AppendText(" MAXRESULTS ");
                 sq.AddPlaceholder(con.IndexOf(":limit"), null, null);
                 // The writer is told the primary key of the entity being read.
+#if QUICKBOOKS_WRITER_CONTAINER
                 sq.Container(meta.Primary);
+#endif
             }
 
             /// <summary>
@@ -458,7 +460,7 @@ namespace Devart.Data.QuickBooks
             private IEnumerable<KeyValuePair<ApiField, int>> Spec(ColumnInfo m, SqlUpdateStatementBase update, ref IEnumerable<KeyValuePair<ApiField, int>> columns)
             {
                 IEnumerable<KeyValuePair<ApiField, int>> spec = null;
-                if (m.EntityName() == "Item")
+                if (m.Name == "Item")
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("SubItem", StringComparison.InvariantCultureIgnoreCase)))
                     {
@@ -469,7 +471,7 @@ namespace Devart.Data.QuickBooks
                     }
                 }
 
-                if (m.EntityName() == "TimeActivity")
+                if (m.Name == "TimeActivity")
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("NameOf", StringComparison.InvariantCultureIgnoreCase)))
                     {
@@ -480,7 +482,7 @@ namespace Devart.Data.QuickBooks
                     }
                 }
 
-                if (m.EntityName() == "Customer")
+                if (m.Name == "Customer")
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("ParentRefId", StringComparison.InvariantCultureIgnoreCase)))
                     {
@@ -489,7 +491,7 @@ namespace Devart.Data.QuickBooks
                     }
                 }
 
-                if (m.EntityName() == "Department")
+                if (m.Name == "Department")
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("ParentRefId", StringComparison.InvariantCultureIgnoreCase)))
                     {
@@ -508,7 +510,7 @@ namespace Devart.Data.QuickBooks
             {
                 if (spec == null)
                     return;
-                if (m.EntityName() == "Item")
+                if (m.Name == "Item")
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("SubItem", StringComparison.InvariantCultureIgnoreCase)))
                     {
@@ -522,13 +524,13 @@ namespace Devart.Data.QuickBooks
                         var typeSql = command.AddPlaceholder(con.IndexOf(((SqlParameter)update.Values[tmp_subItem.Value]).Name), tmp_subItem.Key, null);
                         // The parent reference is emitted as {"value":...} based on the type
                         // produced for SubItem, with true as the argument that enables it.
-                        var parent = command.QuickBooksObj(con.IndexOf(((SqlParameter)update.Values[tmp_parentRef.Value]).Name), (ColumnMetadata)tmp_parentRef.Key, tmp_parentRef.Key.ParentNodes[0], typeSql.QuickBooksObjName(), System.Data.DbType.Boolean, true);
-                        parent.WritePropertyName("{\"value\":");
-                        parent.EndSpec("}");
+                        var parent = command.AddDependentFieldPlaceholderTyped(con.IndexOf(((SqlParameter)update.Values[tmp_parentRef.Value]).Name), (ColumnMetadata)tmp_parentRef.Key, tmp_parentRef.Key.ParentNodes[0], typeSql.GetPosition(), System.Data.DbType.Boolean, true);
+                        parent.BeforeValue = "{\"value\":";
+                        parent.AfterValue = "}";
                     }
                 }
 
-                if (m.EntityName() == "TimeActivity")
+                if (m.Name == "TimeActivity")
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("NameOf", StringComparison.InvariantCultureIgnoreCase)))
                     {
@@ -539,16 +541,16 @@ namespace Devart.Data.QuickBooks
                         var typeSql = command.AddPlaceholder(con.IndexOf(((SqlParameter)update.Values[nameOf.Value]).Name), nameOf.Key, null);
                         // Both references are written. The "Employee" or "Vendor" argument ties
                         // each one to the matching NameOf value.
-                        var employee = command.QuickBooksObj(con.IndexOf(((SqlParameter)update.Values[employeeRef.Value]).Name), (ColumnMetadata)employeeRef.Key, employeeRef.Key.ParentNodes[0], typeSql.QuickBooksObjName(), System.Data.DbType.String, "Employee");
-                        employee.WritePropertyName("{\"value\":");
-                        employee.EndSpec("}");
-                        var vendor = command.QuickBooksObj(con.IndexOf(((SqlParameter)update.Values[vendorRef.Value]).Name), (ColumnMetadata)vendorRef.Key, vendorRef.Key.ParentNodes[0], typeSql.QuickBooksObjName(), System.Data.DbType.String, "Vendor");
-                        vendor.WritePropertyName("{\"value\":");
-                        vendor.EndSpec("}");
+                        var employee = command.AddDependentFieldPlaceholderTyped(con.IndexOf(((SqlParameter)update.Values[employeeRef.Value]).Name), (ColumnMetadata)employeeRef.Key, employeeRef.Key.ParentNodes[0], typeSql.GetPosition(), System.Data.DbType.String, "Employee");
+                        employee.BeforeValue = "{\"value\":";
+                        employee.AfterValue = "}";
+                        var vendor = command.AddDependentFieldPlaceholderTyped(con.IndexOf(((SqlParameter)update.Values[vendorRef.Value]).Name), (ColumnMetadata)vendorRef.Key, vendorRef.Key.ParentNodes[0], typeSql.GetPosition(), System.Data.DbType.String, "Vendor");
+                        vendor.BeforeValue = "{\"value\":";
+                        vendor.AfterValue = "}";
                     }
                 }
 
-                if (m.EntityName() == "Customer")
+                if (m.Name == "Customer")
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("ParentRefId", StringComparison.InvariantCultureIgnoreCase)))
                     {
@@ -560,7 +562,7 @@ namespace Devart.Data.QuickBooks
                     }
                 }
 
-                if (m.EntityName() == "Department")
+                if (m.Name == "Department")
                 {
                     if (update.Columns.Exists(c => c.Name.Equals("ParentRefId", StringComparison.InvariantCultureIgnoreCase)))
                     {

@@ -6,7 +6,8 @@ namespace Devart.Data.QuickBooks
 {
   /// <summary>
   /// The half of 099's JsonRowReader that no file holds, written from its fields and callers: the
-  /// pages of a query read from the service (STARTPOSITION and MAXRESULTS moved on a page at a
+  /// pages of a query read from the service (a line table's query reads its parent entity, named by
+  /// its Caption) (STARTPOSITION and MAXRESULTS moved on a page at a
   /// time, at most _totalLimit rows), and each row handed out under the selected columns' names
   /// (a nested field through its parent nodes, an array through its element table, a custom field
   /// by its definition id, a count from the answer's totalCount).
@@ -30,7 +31,7 @@ namespace Devart.Data.QuickBooks
         rowCount = 1;
         return true;
       }
-      _rows = (response == null ? null : response[Table.Name] as JArray) ?? new JArray();
+      _rows = (response == null ? null : response[Table.Sortable ? Table.Caption : Table.Name] as JArray) ?? new JArray();
       rowCount = _rows.Count;
       _offset += rowCount;
       if (_totalLimit > 0)

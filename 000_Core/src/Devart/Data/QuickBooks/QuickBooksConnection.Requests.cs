@@ -30,6 +30,13 @@ namespace Devart.Data.QuickBooks
       return response["QueryResponse"];
     }
 
+    public string Delete(string operation, string body, bool isList, bool isMinorVersion)
+    {
+      JToken response = Post(operation, body, isMinorVersion, isList ? null : "&operation=delete");
+      JToken entity = response == null ? null : response[operation];
+      return entity == null ? null : (string)entity["Id"];
+    }
+
     /// <summary>Throws the service's fault, when the answer is one.</summary>
     private static void CheckResponse(JToken response)
     {
