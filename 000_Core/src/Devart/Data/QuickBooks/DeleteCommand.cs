@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Devart.Data.Expressions;
 
 namespace Devart.Data.QuickBooks
@@ -5,13 +6,19 @@ namespace Devart.Data.QuickBooks
   /// <summary>
   /// DELETE on a QuickBooks table (099 QuickBooksConnection.Execute makes it), on 080's
   /// DeleteBuilderBase as the other providers' deletes: each row's body (QuickBooksSqlBuilder's
-  /// delete request: the key and sync token, made inactive for a list table) is posted once a row.
+  /// delete request: the key and SyncToken, made inactive for a list table) is posted once a row.
   /// </summary>
   internal sealed class DeleteCommand : DeleteBuilderBase<IQueryHost, ParameterCollection2>
   {
     internal DeleteCommand(IQueryHost connection, SqlDelete delete)
       : base(connection, delete)
     {
+    }
+
+    /// <summary>The service deletes an entity by its key and its SyncToken, as the update command sends them.</summary>
+    protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table)
+    {
+      return new List<ColumnMetadata>(base.GetPrimaryKeyColumns(table)) { table.GetTable("SyncToken") }.ToArray();
     }
 
     protected override IDataReaderCore CreateSelectForStatement(SqlDelete delete)

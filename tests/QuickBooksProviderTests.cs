@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using Devart.Shell;
+using QuickBooksService;
+using Xunit;
+
+namespace Tests
+{
+  // The QuickBooks provider (099, Devart.Data.QuickBooks) as a caller uses it through ADO.NET, against the service
+  // stand-in (stubs/QuickBooksService): its Proxy Host and Proxy Port settings send the requests for the service's host to
+  // the stand-in on 127.0.0.1.
+  public class QuickBooksProviderTests : IDisposable
+  {
+    readonly int port = 20000 + new Random().Next(1000);
+    readonly AccountingService service;
+
+    public QuickBooksProviderTests()
+    {
+      service = new AccountingService(port, "4620816365", "ck-1", "at-1");
+      service.Add("Customer", new Dictionary<string, object> { { "DisplayName", "Acme" }, { "CompanyName", "Acme Inc" } });
+      service.Add("Customer", new Dictionary<string, object> { { "DisplayName", "Brook" }, { "CompanyName", "Brook Ltd" } });
+    }
+
+    public void Dispose()
+    {
+      service.Dispose();
+    }
+
+    IDbConnection Connect()
+    {
+      Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.QuickBooks.QuickBooksConnection2", true);
+      var connection = (IDbConnection)Activator.CreateInstance(type, "Company Id=4620816365;Access Token=at-1;Access Token Secret=ats;Consumer Key=ck-1;Consumer Secret=cs;Proxy Host=127.0.0.1;Proxy Port=" + port);
+      connection.Open();
+      return connection;
+    }
+
+    [Fact]
+    public void ListsTheServiceTables()
+    {
+      using (var connection = (System.Data.Common.DbConnection)Connect())
+      {
+        DataTable tables = connection.GetSchema("Tables");
+        Assert.Contains(tables.Rows.Cast<DataRow>(), row => Array.IndexOf(row.ItemArray, "Customer") >= 0);
+      }
+    }
+
+    [Fact]
+    public void SelectWithFilterReadsThatCustomer()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT Id, CompanyName FROM Customer WHERE DisplayName = 'Brook'";
+        using (IDataReader reader = command.ExecuteReader())
+        {
+          Assert.True(reader.Read());
+          Assert.Equal("2", reader.GetString(0));
+          Assert.Equal("Brook Ltd", reader.GetString(1));
+          Assert.False(reader.Read());
+        }
+      }
+    }
+
+    [Fact]
+    public void InsertUpdateAndDeleteChangeTheCustomers()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO Customer (DisplayName, CompanyName) VALUES ('Cole', 'Cole & Sons')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Dictionary<string, object> cole = service.Entities("Customer").Single(c => (string)c["DisplayName"] == "Cole");
+        Assert.Equal("Cole & Sons", cole["CompanyName"]);
+
+        command.CommandText = "UPDATE Customer SET CompanyName = 'Cole Ltd' WHERE Id = '" + cole["Id"] + "'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Cole Ltd", service.Entities("Customer").Single(c => (string)c["DisplayName"] == "Cole")["CompanyName"]);
+
+        command.CommandText = "DELETE FROM Customer WHERE DisplayName = 'Acme'";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.False(Convert.ToBoolean(service.Entities("Customer").Single(c => (string)c["DisplayName"] == "Acme")["Active"]));
+      }
+    }
+  }
+}
