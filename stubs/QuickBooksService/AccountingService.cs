@@ -5,7 +5,7 @@
 // user's Mono trust store and takes out again on Dispose. Each call must carry an OAuth 1.0 header with the consumer key
 // and access token it was given, and name its company. The answers, from entities kept in memory by kind: "preferences";
 // "query?query=SELECT ... FROM {kind} [WHERE field op value AND ...] STARTPOSITION n MAXRESULTS m" (=, !=, <, >, <=, >=,
-// IN and LIKE on the entity's own properties; only active entities unless Active is named; COUNT(*) gives totalCount);
+// IN and LIKE on the entity's own properties, a string value in single quotes, numbers and booleans bare; only active entities unless Active is named; COUNT(*) gives totalCount);
 // a POST to "{kind}" creates (no Id), changes (its Id and SyncToken; sparse keeps the other properties) or, with
 // "operation=delete", removes an entity, and answers it; "batch" runs BatchItemRequest's items one by one. A failed
 // call is answered as the service does, status 400 with {"Fault":{"Error":[{"Message","Detail","code"}],"type"}}.
@@ -231,7 +231,9 @@ namespace QuickBooksService
         if (!test.Success)
           throw new FaultException(400, "4000", "Error parsing query: " + condition);
         string field = test.Groups[1].Value, op = test.Groups[2].Value.ToUpperInvariant();
-        List<string> values = Regex.Matches(test.Groups[3].Value, @"'((?:[^'\\]|\\.)*)'|([\w.-]+)").Cast<Match>().Select(m => m.Groups[1].Success ? m.Groups[1].Value.Replace("\\'", "'") : m.Groups[2].Value).ToList();
+        List<string> values = Regex.Matches(test.Groups[3].Value, @"'((?:[^'\\]|\\.)*)'|\b(true|false|-?[\d.]+)\b").Cast<Match>().Select(m => m.Groups[1].Success ? m.Groups[1].Value.Replace("\\'", "'") : m.Groups[2].Value).ToList();
+        if (values.Count == 0)
+          throw new FaultException(400, "4000", "Error parsing query: " + condition);
         rows = rows.Where(e => Matches(e.ContainsKey(field) ? Convert.ToString(e[field], System.Globalization.CultureInfo.InvariantCulture) : null, op, values)).ToList();
       }
       List<Dictionary<string, object>> all = rows.ToList();

@@ -26,6 +26,8 @@ namespace Devart.Data.QuickBooks
             internal SelectSqlBuilder(IParameterCollection connection, ColumnInfo _meta)
             {
                 sq = new ParameterBase();
+                // The service's query language takes string values in single quotes.
+                sq.SetStringFormat("'{0}'");
                 meta = _meta;
                 con = connection;
             }
