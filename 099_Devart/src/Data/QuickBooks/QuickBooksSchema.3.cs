@@ -16,7 +16,7 @@ namespace Devart.Data.QuickBooks
 		private void BuildCreditMemoLineItemTable()
 		{
 			ColumnInfo table = FindEntity("CreditMemoLineItem");
-			// Line tables turn off PrimaryKey, Identity and StoreInLog, and the parent builders
+			// Line tables turn off insert, update and delete, and the parent builders
 			// here never set them. Each line builder repeats the same four settings, so keep them
 			// alike.
 			table.IsUpdatable = false;

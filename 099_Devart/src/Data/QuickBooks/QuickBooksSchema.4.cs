@@ -100,7 +100,7 @@ namespace Devart.Data.QuickBooks
       
       // GlobalTaxCalculation
       ApiField gtc = AddNativeFieldWithUpdate(aObject, "GlobalTaxCalculation", NativeType.Enum, false, false, false, false, 50);
-      // Only this GlobalTaxCalculation sets AddEnumToDisplayName. The Purchase one has the same
+      // Only this GlobalTaxCalculation sets this flag (IsExported). The Purchase one has the same
       // three allowed values but leaves it unset.
       SetAllowedValues(gtc, "TaxExcluded,TaxInclusive,NotApplicable");gtc.IsExported = true;
 
@@ -156,7 +156,7 @@ namespace Devart.Data.QuickBooks
       aObject.SqlName = "Line";
 
       // Line items pass false to AddIdFields where top-level entities pass true. The Id field
-      // created here is then read back and given Source PropSource.AddNew, so this call has to
+      // created here is then read back and given its length of 73, so this call has to
       // stay ahead of that assignment.
       AddIdFields(aObject, false);
 

@@ -30,7 +30,7 @@ namespace Devart.Data.QuickBooks
 			// true.
 			this.AddIdFields(e, false);
 			// The lookup must come after AddIdFields, which creates the Id column, and the cast
-			// requires that column to be an ApiField. SetDescLength then overrides its length with
+			// requires that column to be an ApiField. The next line then overrides its length with
 			// 0x49, which is 73 characters.
 			ApiField col = (ApiField)e.GetTable("Id");
 			col.Length = 0x49;
@@ -299,7 +299,7 @@ namespace Devart.Data.QuickBooks
 
 			col = BuildMappedField(e, "EmployeeRefId", "*", "EmployeeRef", "value", NativeType.Reference, false, false, false, false, 0);
 			// EmployeeRefId and VendorRefId both pass "*" where the other references of this
-			// entity pass their reference name. Both are also marked with SetPropertyColumn(true),
+			// entity pass their reference name. Both are also marked with IsComputed,
 			// so keep them alike when changing either one.
 			col.IsComputed = true;
 			BuildMappedField(e, "EmployeeRefName", "*", "EmployeeRef", "name", NativeType.Attr, false, true, false, false, 0);

@@ -22,7 +22,7 @@ namespace Devart.Data.QuickBooks
 
 			ApiField column;
 			// The explicit cast throws InvalidCastException if the found column is not an
-			// ApiField. If FindByName returns null, the cast still succeeds and the next line
+			// ApiField. If GetTable returns null, the cast still succeeds and the next line
 			// throws NullReferenceException.
 			column = (ApiField)table.GetTable("Id");
 			// This overrides the stored length of the Id column only. The columns added below are

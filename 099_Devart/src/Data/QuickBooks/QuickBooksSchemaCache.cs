@@ -113,7 +113,7 @@ namespace Devart.Data.QuickBooks
       schemaField.Ordinal = (int)type;
       schemaField.DbType = GetNativeType(type);
       schemaField.IsIndexed = allowNull;
-      // Expression is worked out from CanUpdate and IsLongField as they are at this point, before
+      // IsNotNull (Computed) is worked out from IsUpdatable and IsEditable as they are at this point, before
       // the type and length are set below.
       schemaField.IsNotNull = !schemaField.IsUpdatable && !schemaField.IsEditable;
       // Array fields are read only and may be empty only when nulls are allowed.

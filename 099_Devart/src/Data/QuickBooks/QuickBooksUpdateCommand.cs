@@ -79,7 +79,7 @@ namespace Devart.Data.QuickBooks
 
     /// <summary>
     /// SyncToken is always added to the key fields, along with every field flagged as required for
-    /// update; bpa must find SyncToken on the table.
+    /// update; GetTable must find SyncToken on the table.
     /// </summary>
     protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table)
     {
