@@ -37,10 +37,10 @@ namespace Devart.Data.BigQuery
         {
             this.owner = owner;
             this.rowSource = rowSource;
-            this.response = response;
+            _rows = response;
             rowCount = response.Count;
-            currentRow = -1;
-            fetchNewPortion = false;
+            position = -1;
+            hasMorePages = false;
         }
 
         /// <summary>
@@ -54,10 +54,10 @@ namespace Devart.Data.BigQuery
             return null;
         }
 
-        protected override void ReleaseHandles(bool disposing)
+        protected override void DisposeCore(bool disposing)
         {            
             this.owner = null;
-            base.ReleaseHandles(disposing);
+            base.DisposeCore(disposing);
         }
 
         /// <summary>
@@ -65,11 +65,11 @@ namespace Devart.Data.BigQuery
         /// For example, ordinals {2, 0} read f[2].v, then f[0].v of that. Returns null when a level
         /// has no values or an empty "f".
         /// </summary>
-        protected override JToken GetJsonValue(int ordinal)
+        protected override JToken GetToken(int ordinal)
         {
-            QCrystalField field = GetSchema()[ordinal];
-            NestedColumnSchema column = (NestedColumnSchema)rowSource.FindColumn(field.Name);
-            JToken value = rowToken;
+            ColumnInfo field = Schema[ordinal];
+            NestedColumnSchema column = (NestedColumnSchema)rowSource.GetTable(field.Name);
+            JToken value = _result;
 
             foreach (int i in column.FieldOrdinals)
             {
@@ -96,13 +96,13 @@ namespace Devart.Data.BigQuery
             object value = base.GetValue(i);
 
             // Binary columns arrive as base64 strings.
-            if (value is string && GetSchema()[i].DbType == DbType.Binary)
+            if (value is string && Schema[i].DbType == DbType.Binary)
             {
                 return System.Convert.FromBase64String((string)value);
             }
 
             // Time columns are returned as the TimeSpan time of day, which matches GetFieldType.
-            if (GetSchema()[i].DbType == DbType.Time)
+            if (Schema[i].DbType == DbType.Time)
                 return ((DateTime)value).TimeOfDay;
 
             return value;
@@ -110,14 +110,14 @@ namespace Devart.Data.BigQuery
 
         public override DateTime GetDateTime(int i)
         {
-            QCrystalField field = GetSchema()[i];
-            NestedColumnSchema column = (NestedColumnSchema)rowSource.FindColumn(field.Name);
+            ColumnInfo field = Schema[i];
+            NestedColumnSchema column = (NestedColumnSchema)rowSource.GetTable(field.Name);
 
             // Columns with OrdinalPosition 5 hold seconds since the Unix epoch as text, possibly
             // with a fraction. For example, "1.5" gives the epoch plus 1.5 seconds, in UTC.
-            if (column.OrdinalPosition == 5)
+            if (column.Ordinal == 5)
             {
-                JToken value = GetJsonValue(i);
+                JToken value = GetToken(i);
                 double sec = double.Parse((string)value, NumberStyles.Float, CultureInfo.InvariantCulture);
 
                 return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(sec);
@@ -128,7 +128,7 @@ namespace Devart.Data.BigQuery
 
         public override Type GetFieldType(int i)
         {
-            if (GetSchema()[i].DbType == DbType.Time)
+            if (Schema[i].DbType == DbType.Time)
                 return typeof(TimeSpan);
 
             return base.GetFieldType(i);
@@ -143,7 +143,7 @@ namespace Devart.Data.BigQuery
         {
             JArray jsonArray = new JArray();
 
-            if (column.OrdinalPosition != 9)
+            if (column.Ordinal != 9)
             {
                 JArray respArray = new JArray();
                 
@@ -157,13 +157,13 @@ namespace Devart.Data.BigQuery
                 }
 
                 DefaultColumnGroup group = new DefaultColumnGroup();
-                NestedColumnSchema arrColumn = group.AddColumn(column.Name);
+                NestedColumnSchema arrColumn = (NestedColumnSchema)group.AddField(column.Name);
                 arrColumn.FieldOrdinals = new int[1];
-                arrColumn.OrdinalPosition = column.OrdinalPosition;
-                arrColumn.DbType = BigQueryTypeNames.ToDbType((BigQueryType)column.OrdinalPosition);
+                arrColumn.Ordinal = column.Ordinal;
+                arrColumn.DbType = BigQueryTypeNames.ToDbType((BigQueryType)column.Ordinal);
 
-                BigQueryDataReader innerReader = new BigQueryDataReader(null, (TableInfo)group, SqlEscaper.BuildCrystal(group.GetColumns()), respArray);
-                while (innerReader.FetchNext())
+                BigQueryDataReader innerReader = new BigQueryDataReader(null, group, DataUtilities.BuildColumnDefinitions(group.Fields), respArray);
+                while (innerReader.NextResult())
                     if (!innerReader.IsDBNull(0))
                         jsonArray.Add(innerReader.GetValue(0));
                     else
@@ -182,9 +182,9 @@ namespace Devart.Data.BigQuery
                     if (value["v"] != null)
                         respArray.Add(value["v"]);
                 
-                BigQueryDataReader innerReader = new BigQueryDataReader(null, column.SubColumns, SqlEscaper.BuildCrystal(column.SubColumns.GetColumns()), respArray);
+                BigQueryDataReader innerReader = new BigQueryDataReader(null, column.SubColumns, DataUtilities.BuildColumnDefinitions(column.SubColumns.Fields), respArray);
 
-                while (innerReader.FetchNext())
+                while (innerReader.NextResult())
                 {
                     JObject innerObject = new JObject();
                     bool isNotNull = false;

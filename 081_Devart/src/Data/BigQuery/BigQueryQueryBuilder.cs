@@ -14,9 +14,9 @@ namespace Devart.Data.BigQuery
             BigQueryRequest request = new BigQueryRequest();
 
             request.HttpMethod = "POST";
-            request.Builder.SetAddress("/projects/" + settings.GetProjectId() + "/queries");
+            request.Builder.AppendText("/projects/" + settings.GetProjectId() + "/queries");
 
-            request.BeginObject();
+            request.WriteStartObject();
 
             request.WritePropertyName("kind");
             request.WriteValue("bigquery#queryRequest", DbType.String, null);
@@ -29,12 +29,12 @@ namespace Devart.Data.BigQuery
             if (!string.IsNullOrEmpty(settings.GetDataSetId()))
             {
                 request.WritePropertyName("defaultDataset");
-                request.BeginObject();
+                request.WriteStartObject();
                 request.WritePropertyName("projectId");
                 request.WriteValue(settings.GetProjectId(), DbType.String, null);
                 request.WritePropertyName("datasetId");
                 request.WriteValue(settings.GetDataSetId(), DbType.String, null);
-                request.EndObject();
+                request.WriteEndObject();
             }
 
             request.WritePropertyName("timeoutMs");
@@ -53,25 +53,25 @@ namespace Devart.Data.BigQuery
             if (parameters.Count > 0)
             {
                 request.WritePropertyName("queryParameters");
-                request.BeginArray();
+                request.WriteStartArray();
 
                 foreach (BigQueryParameter parameter in parameters)
                 {
-                    request.BeginObject();
+                    request.WriteStartObject();
                     request.WritePropertyName("name");
                     // The leading '@' is stripped, so "@id" is sent as "id".
                     request.WriteValue(parameter.ParameterName.TrimStart('@'), DbType.String, null);
                     request.WritePropertyName("parameterType");
-                    request.BeginObject();
+                    request.WriteStartObject();
                     request.WritePropertyName("type");
                     // Boolean parameters are written as "BOOL". Every other type takes its name
                     // from BigQueryTypeNames.
                     request.WriteValue(parameter.GetBigQueryType() == BigQueryType.Boolean
                         ? "BOOL"
                         : BigQueryTypeNames.GetTypeName(parameter.GetBigQueryType()), DbType.String, null);
-                    request.EndObject();
+                    request.WriteEndObject();
                     request.WritePropertyName("parameterValue");
-                    request.BeginObject();
+                    request.WriteStartObject();
                     // A null or DBNull value produces an empty parameterValue object with no
                     // "value" property.
                     if (parameter.Value != null && !(parameter.Value is DBNull))
@@ -79,14 +79,14 @@ namespace Devart.Data.BigQuery
                         request.WritePropertyName("value");
                         request.WriteValue(parameter.Value, parameter.DbType, null);                        
                     }
-                    request.EndObject();
-                    request.EndObject();
+                    request.WriteEndObject();
+                    request.WriteEndObject();
                 }
 
-                request.EndArray();
+                request.WriteEndArray();
             }
 
-            request.EndObject();
+            request.WriteEndObject();
             return request;
         }
     }

@@ -1,8 +1,8 @@
 namespace Devart.Data.BigQuery
 {
-    class BigQueryRequest : BqJsonRequestBuilder
+    class BigQueryRequest : JsonPayloadWriter
     {
-        private HttpRequest request;
+        private ParameterBase request;
         private string httpMethod;
 
         internal BigQueryRequest()
@@ -13,13 +13,13 @@ namespace Devart.Data.BigQuery
         internal BigQueryRequest(string url)
             : base()            
         {
-            this.Builder = new HttpRequest();
-            this.Builder.SetAddress(url);
+            this.Builder = new ParameterBase();
+            this.Builder.AppendText(url);
             // New requests default to GET. Query requests switch this to POST.
             this.HttpMethod = "GET";
         }
 
-        public HttpRequest Builder
+        public ParameterBase Builder
         {
             get { return this.request; }
             private set { this.request = value; }
@@ -34,25 +34,25 @@ namespace Devart.Data.BigQuery
         /// <summary>
         /// None of these date and time formats carries fractional seconds or a time zone offset.
         /// </summary>
-        public override string DateTimeFormat
+        public override string GetDateTimeFormat()
         {
-            get { return "yyyy-MM-dd HH:mm:ss"; }
+            return "yyyy-MM-dd HH:mm:ss";
         }
 
-        public override string DateFormat
+        public override string GetDateFormat()
         {
-            get { return "yyyy-MM-dd"; }
+            return "yyyy-MM-dd";
         }
 
-        public override string TimeFormat
+        public override string GetTimeFormat()
         {
-            get { return "HH:mm:ss"; }
+            return "HH:mm:ss";
         }
 
         /// <summary>
         /// No column is ever given a client read-only value.
         /// </summary>
-        protected override object GetClientReadonlyValue(Devart.Data.ColumnInfo parameter)
+        protected override object GetDefaultValue(ColumnMetadata parameter)
         {
             return null;
         }

@@ -3,7 +3,7 @@ namespace Devart.Data.BigQuery
 	/// <summary>
 	/// Lookup that creates and finds column groups by name and reports batch support.
 	/// </summary>
-	internal sealed class ColumnGroupLookup : SchemaObjectCache
+	internal sealed partial class ColumnGroupLookup : SchemaObjectCache
 	{
 		internal ColumnGroupLookup(CommandExecutor executor, INameMapper dataAdapter, ConnectionSettings settings) : base(dataAdapter)
 		{
@@ -11,19 +11,19 @@ namespace Devart.Data.BigQuery
 			this.settings = settings;
 		}
 
-		protected internal override bool SupportsBatch
+		protected internal override bool IsCaseSensitive()
 		{
-			get { return true; }
+			return true;
 		}
 
 		protected override EntityDefinition CreateDefinition()
 		{
-			return new EntityDefinition(this);
+			return new BigQueryTable(this);
 		}
 
 		internal EntityDefinition FindGroup(string name)
 		{
-			return (EntityDefinition)c(name);
+			return (EntityDefinition)GetColumn(name);
 		}
 
 		/// <summary>
@@ -32,14 +32,14 @@ namespace Devart.Data.BigQuery
 		/// </summary>
 		internal EntityDefinition GetFreshGroup(string name)
 		{
-			var result = (EntityDefinition)c(name);
-			result.a(true);
+			var result = (EntityDefinition)GetColumn(name);
+			result.IsSelectable(true);
 			
-			result.b(false);
+			result.IsUpdatable(false);
 			
-			result.c(false);
+			result.IsInsertable(false);
 			
-			result.d(false);
+			result.IsDeletable(false);
 
 			return result;
 		}

@@ -5,22 +5,22 @@ namespace Devart.Data.BigQuery
   /// <summary>
   /// Column group with no owner, used to hold nested child columns.
   /// </summary>
-  internal sealed class DefaultColumnGroup : EntityDefinition
+  internal sealed class DefaultColumnGroup : BigQueryTable
   {
     public DefaultColumnGroup() 
 			: base(null)
     {
     }
 
-    public ICollection<ColumnInfo> ColumnValues()
+    public ICollection<ColumnMetadata> ColumnValues()
     {
-      return ebb.Values;
+      return fields.Values;
     }
 
     /// <summary>
     /// Intentionally empty: this group has nothing to reset.
     /// </summary>
-    internal override void Reset()
+    internal override void EnsureLoaded()
     {
     }
   }

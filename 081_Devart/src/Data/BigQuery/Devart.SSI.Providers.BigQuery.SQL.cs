@@ -17,16 +17,16 @@ namespace Devart.Data.BigQuery
 	/// Serves metadata queries against the SYS_* information schema objects by building rows in
 	/// memory from the connection's metadata, rather than sending them to the warehouse.
 	/// </summary>
-	internal class InformationSchemaBuilder<T> : SchemaQueryBuilder<T, string>
+	internal class InformationSchemaBuilder<T> : TempTableReaderBase<T, string>
 		where T : IDataCommand
 	{
 		#region Constructors
 
-		internal InformationSchemaBuilder(T services, SqlSelect statement) : base(services, statement, false, services.Parameters)
+		internal InformationSchemaBuilder(T services, SqlSelect statement) : base(services, statement, false, services.Connection)
 		{
 		}
 
-		internal InformationSchemaBuilder(T services, SqlUnion statement) : base(services, statement, false, services.Parameters)
+		internal InformationSchemaBuilder(T services, SqlUnion statement) : base(services, statement, false, services.Connection)
 		{
 		}			
 
@@ -34,9 +34,9 @@ namespace Devart.Data.BigQuery
 
 		#region SqlStatement Construction Routine Overrides
 
-		protected override QueryRowSource CreateRowSource(SqlSelect statement)
+		protected override IDataReaderCore BuildSelectCommand(SqlSelect statement)
 		{
-			return new SchemaRowSource(CurrentServices(), statement);
+			return new SchemaRowSource(GetConnection(), statement);
 		}
 
 		/// <summary>
@@ -45,10 +45,10 @@ namespace Devart.Data.BigQuery
 		/// </summary>
 		protected override SqlSelect RewriteSelect(SqlSelect sourceStatement)
 		{
-			var services = CurrentServices();
+			var services = GetConnection();
 			// The rewriter keeps per-statement state, the current table and the columns already
 			// filtered, so a fresh instance is made for each statement and released afterwards.
-			using (var rewriter = new FilterPushdownRewriter(services.Parameters))
+			using (var rewriter = new FilterPushdownRewriter(services.Connection))
 			{
 			    return (SqlSelect)sourceStatement.Accept(rewriter);
 			}
@@ -58,7 +58,7 @@ namespace Devart.Data.BigQuery
 		/// Works on a clone so the caller's statement keeps its ORDER BY, WHERE and LIMIT; only the
 		/// copy is stripped down to its bare column list and source.
 		/// </summary>
-		protected override SqlSelect StripSelectModifiers(SqlSelect select)
+		protected override SqlSelect RewriteTempSelect(SqlSelect select)
 		{
 			SqlSelect countStatement = (SqlSelect)select.Clone();
 			countStatement.OrderBy = null;
@@ -78,7 +78,7 @@ namespace Devart.Data.BigQuery
 		/// Produces the rows for one SYS_* object. PrepareFilters must run before BuildRows,
 		/// because BuildRows reads the filter dictionary that PrepareFilters creates.
 		/// </summary>
-		protected class SchemaRowSource : SqlHandler<T, string, SqlSelect>
+		protected class SchemaRowSource : StatementExecutorBase<T, string, SqlSelect>
 		{
 			/// <summary>
 			/// An unrecognised CONSTRAINT_TYPE value leaves the type at ConstraintTypeAny, so every
@@ -109,10 +109,10 @@ namespace Devart.Data.BigQuery
 
 			#region SqlHandler overrides
 
-			protected override EntityDefinition ResolveTable(SqlSelect s)
+			protected override ISchemaProvider ResolveTable(SqlSelect s)
 			{
 				SqlTable table = (SqlTable)s.From;
-				return this.CurrentServices().Parameters.GetColumn(table.Name);
+				return this.GetConnection().Connection.GetColumn(table.Name);
 			}
 
 			/// <summary>
@@ -120,13 +120,13 @@ namespace Devart.Data.BigQuery
 			/// carry over. Keys ignore case, so "table_name" and "TABLE_NAME" match the same
 			/// filter.
 			/// </summary>
-			protected override string PrepareFilters(SqlSelect select, FormatContext context)
+			protected override string CreateResult(SqlSelect select, IParameterCollection context)
 			{
 				this._filters = new System.Collections.Generic.Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 				if (select.Where != null)
 					this.CollectEqualityFilters(select.Where);
 
-				return this.GetTargetTable().Name;
+				return this.TargetTable.Name;
 			}
 
 			/// <summary>
@@ -134,14 +134,14 @@ namespace Devart.Data.BigQuery
 			/// context and constants are taken as they are. All later comparisons are therefore
 			/// string comparisons.
 			/// </summary>
-			protected override RowSet BuildRows(FormatContext context)
+			protected override IDataRecordReader ReadResult(IParameterCollection context)
 			{
 				System.Collections.Generic.Dictionary<string, string> specialParametersResult = new System.Collections.Generic.Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
                 foreach (var kvp in _filters)
                 {
                     if (((SqlNode)kvp.Value).Type == SqlNodeType.Parameter)
-                        specialParametersResult.Add(kvp.Key, context.GetParameter(((SqlParameter)kvp.Value).Name).GetValue().ToString());
+                        specialParametersResult.Add(kvp.Key, context[((SqlParameter)kvp.Value).Name].Value.ToString());
                     else
                         specialParametersResult.Add(kvp.Key, ((SqlConstant)kvp.Value).Value.ToString());
                 }
@@ -151,17 +151,17 @@ namespace Devart.Data.BigQuery
 
 			#endregion
 
-			private RowSet BuildQueryParameters(System.Collections.Generic.Dictionary<string, string> parameters)
+			private IDataRecordReader BuildQueryParameters(System.Collections.Generic.Dictionary<string, string> parameters)
 			{
-				switch (this.GetTargetTable().Name)
+				switch (this.TargetTable.Name)
 				{
 					// Each branch starts from non-hidden metadata entries. OfType drops any entry
-					// that is not a TableSchema.
+					// that is not a BigQueryTable.
 					case "SYS_TABLES":
 						{
-							IEnumerable<TableSchema> resultTable = this.CurrentServices().GetMetadata().GetTables()
+							IEnumerable<BigQueryTable> resultTable = this.GetConnection().Parameters.GetNames()
 								.Where(t => !t.Hidden)
-								.OfType<TableSchema>();
+								.OfType<BigQueryTable>();
 
 							string tableCatalog;
 							if (parameters.TryGetValue("TABLE_CATALOG", out tableCatalog))
@@ -181,15 +181,15 @@ namespace Devart.Data.BigQuery
 							string tableType;
 							if (parameters.TryGetValue("TABLE_TYPE", out tableType))
 								resultTable = resultTable.Where(table => (tableType.Equals("VIEW")) ?
-									(!table.IsCreateable() && !table.IsUpdateable() && !table.IsRemoveable()) : (table.IsCreateable() && table.IsUpdateable() && table.IsRemoveable()));
+									(!table.IsUpdatable && !table.IsInsertable && !table.IsDeletable) : (table.IsUpdatable && table.IsInsertable && table.IsDeletable));
 
-							return new JsonRowSet(this.CreateRow(resultTable.ToArray()), this.GetResultInfo(), 0);
+							return new JsonTokenArrayCursor(this.CreateRow(resultTable.ToArray()), this.ResultMapping, 0);
 						}
 					case "SYS_COLUMNS":
 						{
-							IEnumerable<TableSchema> columnTables = this.CurrentServices().GetMetadata().GetTables()
+							IEnumerable<BigQueryTable> columnTables = this.GetConnection().Parameters.GetNames()
 								.Where(t => !t.Hidden)
-								.OfType<TableSchema>();
+								.OfType<BigQueryTable>();
 
 							string tableCatalog;
 							if (parameters.TryGetValue("TABLE_CATALOG", out tableCatalog))
@@ -203,7 +203,7 @@ namespace Devart.Data.BigQuery
 							if (parameters.TryGetValue("TABLE_NAME", out tableName))
 								columnTables = columnTables.Where(table => table.Table == tableName);
 
-							IEnumerable<ColumnInfo> resultColumn = columnTables.SelectMany(table => table.GetColumns());
+							IEnumerable<ColumnMetadata> resultColumn = columnTables.SelectMany(table => table.Fields);
 
 							string columnName;
 							// Uses a case-sensitive ordinal comparison, unlike the
@@ -211,13 +211,13 @@ namespace Devart.Data.BigQuery
 							if (parameters.TryGetValue("COLUMN_NAME", out columnName))
 								resultColumn = resultColumn.Where(column => string.Equals(column.Name, columnName));
 
-							return new JsonRowSet(this.CreateRow(resultColumn.ToArray()), this.GetResultInfo(), 0);
+							return new JsonTokenArrayCursor(this.CreateRow(resultColumn.ToArray()), this.ResultMapping, 0);
 						}
 					case "SYS_TABLE_CONSTRAINTS":
 						{
-							IEnumerable<TableSchema> tables = this.CurrentServices().GetMetadata().GetTables()
+							IEnumerable<BigQueryTable> tables = this.GetConnection().Parameters.GetNames()
 								.Where(t => !t.Hidden)
-								.OfType<TableSchema>();
+								.OfType<BigQueryTable>();
 
 							string tableCatalog;
 							if (parameters.TryGetValue("TABLE_CATALOG", out tableCatalog))
@@ -260,13 +260,13 @@ namespace Devart.Data.BigQuery
 									constraint_type = ConstraintTypeForeignKey;
 							}
 
-							return new JsonRowSet(this.CreateRowForPrimaryAndUniqueKeys(tables.ToArray(), constraint_name, constraint_type), this.GetResultInfo(), 0);
+							return new JsonTokenArrayCursor(this.CreateRowForPrimaryAndUniqueKeys(tables.ToArray(), constraint_name, constraint_type), this.ResultMapping, 0);
 						}
 					case "SYS_KEY_COLUMN_USAGE":
 						{
-							IEnumerable<TableSchema> _tables = this.CurrentServices().GetMetadata().GetTables()
+							IEnumerable<BigQueryTable> _tables = this.GetConnection().Parameters.GetNames()
 								.Where(t => !t.Hidden)
-								.OfType<TableSchema>();
+								.OfType<BigQueryTable>();
 
 							string tableCatalog;
 							if (parameters.TryGetValue("TABLE_CATALOG", out tableCatalog))
@@ -292,59 +292,59 @@ namespace Devart.Data.BigQuery
 							var _constraint_name = "";
 							if (parameters.TryGetValue("CONSTRAINT_NAME", out value))
 								_constraint_name = value;
-							return new JsonRowSet(this.CreateRowForKeyColumnUsage(_tables.ToArray(), _constraint_name), this.GetResultInfo(), 0);
+							return new JsonTokenArrayCursor(this.CreateRowForKeyColumnUsage(_tables.ToArray(), _constraint_name), this.ResultMapping, 0);
 						}
 					case "SYS_REFERENTIAL_CONSTRAINTS":
 						// Always returns an empty row set with the normal result shape.
-						return new JsonRowSet(new Newtonsoft.Json.Linq.JObject[0], this.GetResultInfo(), 0);
+						return new JsonTokenArrayCursor(new Newtonsoft.Json.Linq.n[0], this.ResultMapping, 0);
 					default:
 						// Any SYS_* object not listed above fails the whole query rather than
 						// returning no rows.
-						throw new InvalidOperationException(string.Format("Unsupported information schema object '{0}'.", this.GetTargetTable().Name));
+						throw new InvalidOperationException(string.Format("Unsupported information schema object '{0}'.", this.TargetTable.Name));
 				}
 			}
 
-			private Newtonsoft.Json.Linq.JObject[] CreateRow(TableSchema[] tables)
+			private Newtonsoft.Json.Linq.n[] CreateRow(BigQueryTable[] tables)
 			{
-				System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject> list = new System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject>();
+				System.Collections.Generic.List<Newtonsoft.Json.Linq.n> list = new System.Collections.Generic.List<Newtonsoft.Json.Linq.n>();
 				int index = 0;
 				for (index = 0; index < tables.Length; index++)
 				{
 					var table = tables[index];
-					Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject();
+					Newtonsoft.Json.Linq.n data = new Newtonsoft.Json.Linq.n();
 					data.Add("TABLE_CATALOG", Newtonsoft.Json.Linq.JToken.FromObject(table.Project));
 					data.Add("TABLE_SCHEMA", Newtonsoft.Json.Linq.JToken.FromObject(table.DataSet));
 					data.Add("TABLE_NAME", Newtonsoft.Json.Linq.JToken.FromObject(table.Table));
 					// TABLE_TYPE is always reported as "TABLE", whatever the TABLE_TYPE filter
 					// selected.
 					data.Add("TABLE_TYPE", Newtonsoft.Json.Linq.JToken.FromObject("TABLE"));
-					data.Add("CUSTOM", Newtonsoft.Json.Linq.JToken.FromObject(table.IsCustom()));
-					data.Add("CAN_QUERY", Newtonsoft.Json.Linq.JToken.FromObject(table.IsQueryable()));
+					data.Add("CUSTOM", Newtonsoft.Json.Linq.JToken.FromObject(table.IsHidden));
+					data.Add("CAN_QUERY", Newtonsoft.Json.Linq.JToken.FromObject(table.IsSortable));
 					// Bit flags: create = 1, update = 2, delete = 4. For example, a table that can
 					// be created and removed but not updated gets 5.
 					int ops = 0;
-					if (table.IsCreateable())
+					if (table.IsUpdatable)
 						ops |= 1;
-					if (table.IsUpdateable())
+					if (table.IsInsertable)
 						ops |= 2;
-					if (table.IsRemoveable())
+					if (table.IsDeletable)
 						ops |= 4;
 					data.Add("ALLOWED_OPERATIONS", Newtonsoft.Json.Linq.JToken.FromObject(ops));
-					data.Add("API_NAME", Newtonsoft.Json.Linq.JToken.FromObject(table.GetApiName()));
+					data.Add("API_NAME", Newtonsoft.Json.Linq.JToken.FromObject(table.Name));
 					list.Add(data);
 				}
 				return list.ToArray();
 			}
 
-			private Newtonsoft.Json.Linq.JObject[] CreateRow(ColumnInfo[] columns)
+			private Newtonsoft.Json.Linq.n[] CreateRow(ColumnMetadata[] columns)
 			{
-				System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject> list = new System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject>();
+				System.Collections.Generic.List<Newtonsoft.Json.Linq.n> list = new System.Collections.Generic.List<Newtonsoft.Json.Linq.n>();
 
 				for (int index = 0; index < columns.Length; index++)
 				{
-					ColumnInfo column = columns[index];
-					TableSchema parent = (TableSchema)column.Parent;
-					Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject();
+					ColumnMetadata column = columns[index];
+					BigQueryTable parent = (BigQueryTable)column.Parent;
+					Newtonsoft.Json.Linq.n data = new Newtonsoft.Json.Linq.n();
 					data.Add("TABLE_CATALOG", Newtonsoft.Json.Linq.JToken.FromObject(parent.Project));
 					data.Add("TABLE_SCHEMA", Newtonsoft.Json.Linq.JToken.FromObject(parent.DataSet));
 					data.Add("TABLE_NAME", Newtonsoft.Json.Linq.JToken.FromObject(parent.Table));
@@ -363,7 +363,7 @@ namespace Devart.Data.BigQuery
 						ordinal++;
 					}
 					data.Add("IS_NULLABLE", Newtonsoft.Json.Linq.JToken.FromObject(column.Nullable ? "YES" : "NO"));
-					data.Add("DATA_TYPE", Newtonsoft.Json.Linq.JToken.FromObject(TypeMapper.GetDbTypeName(column.DbType)));
+					data.Add("DATA_TYPE", Newtonsoft.Json.Linq.JToken.FromObject(DbTypeMapper.c(column.DbType)));
 					data.Add("DB_TYPE", Newtonsoft.Json.Linq.JToken.FromObject((int)column.DbType));
 					data.Add("NATIVE_TYPE", Newtonsoft.Json.Linq.JToken.FromObject(column.NativeType));
 					data.Add("CHARACTER_MAXIMUM_LENGTH", Newtonsoft.Json.Linq.JToken.FromObject(column.Length));
@@ -391,9 +391,9 @@ namespace Devart.Data.BigQuery
 				return list.ToArray();
 			}
 
-			private Newtonsoft.Json.Linq.JObject[] CreateRowForPrimaryAndUniqueKeys(TableSchema[] tables, string constraint_name, int constraint_type)
+			private Newtonsoft.Json.Linq.n[] CreateRowForPrimaryAndUniqueKeys(BigQueryTable[] tables, string constraint_name, int constraint_type)
 			{
-				System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject> list = new System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject>();
+				System.Collections.Generic.List<Newtonsoft.Json.Linq.n> list = new System.Collections.Generic.List<Newtonsoft.Json.Linq.n>();
 				for (int index = 0; index < tables.Length; index++)
 				{
 					var table = tables[index];
@@ -402,19 +402,19 @@ namespace Devart.Data.BigQuery
 					if (constraint_type != ConstraintTypeAny && constraint_type != ConstraintTypePrimaryKey && constraint_type != ConstraintTypeUniqueKey)
 						continue;
 
-					IEnumerable<ColumnInfo> source;
+					IEnumerable<ColumnMetadata> source;
 					if (constraint_type == ConstraintTypePrimaryKey)
-						source = table.GetColumns().Where(column => column.Primary);
+						source = table.Fields.Where(column => column.Primary);
 					else if (constraint_type == ConstraintTypeUniqueKey)
-						source = table.GetColumns().Where(column => column.Unique);
+						source = table.Fields.Where(column => column.Unique);
 					else
-						source = table.GetColumns().Where(column => column.Primary || column.Unique);
+						source = table.Fields.Where(column => column.Primary || column.Unique);
 
 					// A constraint name replaces the type-based selection rather than narrowing
 					// it: every column carrying that UniqueKeyName is taken, whatever its Primary
 					// or Unique flags.
 					if (!string.IsNullOrEmpty(constraint_name))
-						source = table.GetColumns().Where(column => string.Equals(column.UniqueKeyName, constraint_name));
+						source = table.Fields.Where(column => string.Equals(column.UniqueKeyName, constraint_name));
 
 					// Columns are grouped by UniqueKeyName, so one constraint row is produced per
 					// key name and not per column.
@@ -422,7 +422,7 @@ namespace Devart.Data.BigQuery
 							   group column by column.UniqueKeyName;
 					foreach (var key in keys)
 					{
-						Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject();
+						Newtonsoft.Json.Linq.n data = new Newtonsoft.Json.Linq.n();
 						data.Add("CONSTRAINT_CATALOG", Newtonsoft.Json.Linq.JToken.FromObject(table.Project));
 						data.Add("CONSTRAINT_SCHEMA", Newtonsoft.Json.Linq.JToken.FromObject(table.DataSet));
 						data.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.JToken.FromObject(key.Key));
@@ -442,14 +442,14 @@ namespace Devart.Data.BigQuery
 				// owning table, which is read from key_column.Object.
 				if (constraint_type == ConstraintTypeAny || constraint_type == ConstraintTypeForeignKey)
 				{
-					IEnumerable<ConstraintBase> foreignKeys = tables.SelectMany(table => table.GetOutgoingKeys());
+					IEnumerable<IKey> foreignKeys = tables.SelectMany(table => table.UniqueKeys);
 					if (!string.IsNullOrEmpty(constraint_name))
 						foreignKeys = foreignKeys.Where(key_column => string.Equals(key_column.ForeignKeyName, constraint_name));
 
 					foreach (var key_column in foreignKeys)
 					{
-						TableSchema owner = (TableSchema)key_column.Object;
-						Newtonsoft.Json.Linq.JObject data2 = new Newtonsoft.Json.Linq.JObject();
+						BigQueryTable owner = (BigQueryTable)key_column.Object;
+						Newtonsoft.Json.Linq.n data2 = new Newtonsoft.Json.Linq.n();
 						data2.Add("CONSTRAINT_CATALOG", Newtonsoft.Json.Linq.JToken.FromObject(owner.Project));
 						data2.Add("CONSTRAINT_SCHEMA", Newtonsoft.Json.Linq.JToken.FromObject(owner.DataSet));
 						data2.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.JToken.FromObject(key_column.ForeignKeyName));
@@ -470,20 +470,20 @@ namespace Devart.Data.BigQuery
 			/// restarts at 1 for each UniqueKeyName group and follows the table's column order.
 			/// There is no constraint-type filter here.
 			/// </summary>
-			private Newtonsoft.Json.Linq.JObject[] CreateRowForKeyColumnUsage(TableSchema[] tables, string constraint_name)
+			private Newtonsoft.Json.Linq.n[] CreateRowForKeyColumnUsage(BigQueryTable[] tables, string constraint_name)
 			{
-				System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject> list = new System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject>();
+				System.Collections.Generic.List<Newtonsoft.Json.Linq.n> list = new System.Collections.Generic.List<Newtonsoft.Json.Linq.n>();
 				int index = 0;
-				TableSchema table;
+				BigQueryTable table;
 				int ordinal;
 				for (index = 0; index < tables.Length; index++)
 				{
 					table = tables[index];
-					IEnumerable<ColumnInfo> source = table.GetColumns().Where(column => column.Primary || column.Unique);
+					IEnumerable<ColumnMetadata> source = table.Fields.Where(column => column.Primary || column.Unique);
 					// As with the constraint rows, a constraint name replaces the Primary/Unique
 					// selection instead of narrowing it.
 					if (!string.IsNullOrEmpty(constraint_name))
-						source = table.GetColumns().Where(column => string.Equals(column.UniqueKeyName, constraint_name));
+						source = table.Fields.Where(column => string.Equals(column.UniqueKeyName, constraint_name));
 
 					var keys2 = from column in source
 								group column by column.UniqueKeyName;
@@ -492,7 +492,7 @@ namespace Devart.Data.BigQuery
 						ordinal = 1;
 						foreach (var key_column_contraint in key)
 						{
-							Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject();
+							Newtonsoft.Json.Linq.n data = new Newtonsoft.Json.Linq.n();
 							data.Add("CONSTRAINT_CATALOG", Newtonsoft.Json.Linq.JToken.FromObject(table.Project));
 							data.Add("CONSTRAINT_SCHEMA", Newtonsoft.Json.Linq.JToken.FromObject(table.DataSet));
 							data.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.JToken.FromObject(key.Key));
@@ -507,7 +507,7 @@ namespace Devart.Data.BigQuery
 					}
 				}
 
-				IEnumerable<ConstraintBase> foreignKeys = tables.SelectMany(t => t.GetOutgoingKeys());
+				IEnumerable<IKey> foreignKeys = tables.SelectMany(t => t.UniqueKeys);
 				if (!string.IsNullOrEmpty(constraint_name))
 					foreignKeys = foreignKeys.Where(key_column => string.Equals(key_column.ForeignKeyName, constraint_name));
 
@@ -515,8 +515,8 @@ namespace Devart.Data.BigQuery
 				// always 1.
 				foreach (var key_column in foreignKeys)
 				{
-					TableSchema owner = (TableSchema)key_column.Object;
-					Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject();
+					BigQueryTable owner = (BigQueryTable)key_column.Object;
+					Newtonsoft.Json.Linq.n data = new Newtonsoft.Json.Linq.n();
 					data.Add("CONSTRAINT_CATALOG", Newtonsoft.Json.Linq.JToken.FromObject(owner.Project));
 					data.Add("CONSTRAINT_SCHEMA", Newtonsoft.Json.Linq.JToken.FromObject(owner.DataSet));
 					data.Add("CONSTRAINT_NAME", Newtonsoft.Json.Linq.JToken.FromObject(key_column.ForeignKeyName));
@@ -570,21 +570,21 @@ namespace Devart.Data.BigQuery
 			/// table name is resolved against that table in the same metadata. Complete is called
 			/// only after all mappings have been added.
 			/// </summary>
-			protected override ColumnMappingList BuildColumns(EntityDefinition table, SqlSelect select)
+			protected override ColumnInfoCollection BuildReturning(ISchemaProvider table, SqlSelect select)
 			{
-				ColumnMappingList result = new ColumnMappingList();
+				ColumnInfoCollection result = new ColumnInfoCollection();
 				for (int i = 0; i < select.Columns.Count; i++)
 				{
 					if (select.Columns[i].IsExpression)
 						continue;
-					ColumnMapping mapping;
+					ColumnInfo mapping;
 					if (select.Columns[i].TableName == table.Name)
-						mapping = ColumnMappingFactory.Create(table, select.Columns[i]);
+						mapping = TypeMapper.BuildResultColumn(table, select.Columns[i]);
 					else
-						mapping = ColumnMappingFactory.Create(table.Metadata.FindTableByName(select.Columns[i].TableName), select.Columns[i]);
+						mapping = TypeMapper.BuildResultColumn(table.Metadata.GetColumn(select.Columns[i].TableName), select.Columns[i]);
 					result.Add(mapping);
 				}
-				result.Complete();
+				result.Seal();
 				return result;
 			}
 		}
@@ -600,7 +600,7 @@ namespace Devart.Data.BigQuery
 		private sealed class FilterPushdownRewriter : SqlRewriter
 		{
 			private IColumnCollection schemaSource;
-			private EntityDefinition currentTable;
+			private ISchemaProvider currentTable;
 			private System.Collections.Generic.List<string> columnsForFilter;
 
 			internal FilterPushdownRewriter(IColumnCollection schemaSource)
@@ -654,7 +654,7 @@ namespace Devart.Data.BigQuery
 
 				// Must be set before the columns and WHERE are visited, because VisitBinary looks
 				// filter columns up in this table.
-				this.currentTable = this.schemaSource.FindTableByName(((SqlTable)result.From).Name);
+				this.currentTable = this.schemaSource.GetColumn(((SqlTable)result.From).Name);
 
 				for (int i = 0; i < statement.Columns.Count; i++)
 				{
@@ -744,7 +744,7 @@ namespace Devart.Data.BigQuery
 							case SqlNodeType.Constant:
 							case SqlNodeType.Parameter:
 								SqlColumn sColumn = (SqlColumn)expr.Left;
-								ColumnInfo column = this.currentTable.FindColumnByName(sColumn.Name);
+								ColumnMetadata column = this.currentTable.GetTable(sColumn.Name);
 								// The same column filtered twice rejects the statement, so a query
 								// such as TABLE_NAME = 'a' OR TABLE_NAME = 'b' is not served here.
 								if (columnsForFilter.Contains(column.Name))
