@@ -45,7 +45,7 @@ namespace Devart.Data.BigQuery
     /// <returns>A BigQueryDataAdapter object.</returns>
     public override DbDataAdapter CreateDataAdapter()
     {
-      return new m();
+      return new BigQueryDataAdapter();
     }
 
     /// <summary>
@@ -63,7 +63,7 @@ namespace Devart.Data.BigQuery
     /// <returns>A BigQueryCommandBuilder object</returns>
     public override DbCommandBuilder CreateCommandBuilder()
     {
-      return new ac();
+      return new BigQueryCommandBuilder();
     }
 
     /// <summary>

@@ -68,7 +68,7 @@ namespace Devart.Data.BigQuery
                     // from BigQueryTypeNames.
                     request.WriteValue(parameter.GetBigQueryType() == BigQueryType.Boolean
                         ? "BOOL"
-                        : BigQueryTypeNames.GetTypeName(parameter.GetBigQueryType()), DbType.String, null);
+                        : BigQueryTypeNames.ToBigQueryName(parameter.GetBigQueryType()), DbType.String, null);
                     request.WriteEndObject();
                     request.WritePropertyName("parameterValue");
                     request.WriteStartObject();

@@ -92,7 +92,7 @@ namespace Devart.Data.BigQuery
             }
             // Any name not matched above, with or without the test prefix, throws. The message
             // shows the name as given, not lowercased.
-            throw new ArgumentException(ResourceStrings.Format("RequestedCollectionNotDefined", collectionName));
+            throw new ArgumentException(Devart.Common.Devart.Data.SqlShim1294312.ResourceMessages.GetString("RequestedCollectionNotDefined", collectionName));
         }
 
         public DataTable GetMetaDataCollections()
@@ -144,9 +144,9 @@ namespace Devart.Data.BigQuery
             DataRow row = table.NewRow();
             row["DataSourceProductName"] = this.productName;
             row["DataSourceProductVersion"] = connection.ServerVersion;
-            // The connection must be a SqlShimConnection for this cast to succeed. The plain
+            // The connection must be a DataConnection for this cast to succeed. The plain
             // ServerVersion above works with any DbConnection.
-            row["DataSourceProductVersionNormalized"] = ((SqlShimConnection) connection).GetServerInfo().GetNormalizedVersion();
+            row["DataSourceProductVersionNormalized"] = ((DataConnection) connection).OpenConnection().GetVersionString();
             row["ParameterMarkerFormat"] = "{0}";
             row["ParameterMarkerPattern"] = @"@[\p{Lo}\p{Lu}\p{Ll}\p{Lm}_@#][\p{Lo}\p{Lu}\p{Ll}\p{Lm}\p{Nd}\uff3f_@#\$]*(?=\s+|$)";
             // 0xff is 255 characters.
@@ -180,7 +180,7 @@ namespace Devart.Data.BigQuery
             table.Locale = CultureInfo.InvariantCulture;
             table.Columns.Add("ReservedWord", typeof(string));
             table.BeginLoadData();
-            foreach (string str in BigQueryReservedWords.GetWords())
+            foreach (string str in DataUtilities.GetReservedKeywords())
             {
                 DataRow row = table.NewRow();
                 row[0] = str;
@@ -206,12 +206,12 @@ namespace Devart.Data.BigQuery
             foreach (DbType type in values)
             {
                 DataRow row = table.NewRow();
-                string str = TypeMapper.GetTypeName(type);
+                string str = DbTypeMapper.ToString(type);
                 row["TypeName"] = str;
                 row["ProviderDbType"] = (int) type;
                 // Time is always reported as TimeSpan, whatever TypeMapper gives for it. Every
                 // other DbType takes its CLR type from the mapper.
-                row["DataType"] = (type == DbType.Time) ? typeof(TimeSpan) : TypeMapper.GetClrType(type);
+                row["DataType"] = (type == DbType.Time) ? typeof(TimeSpan) : DbTypeMapper.ToSystemType(type);
                 row["IsConcurrencyType"] = false;
                 table.Rows.Add(row);
             }
@@ -256,7 +256,7 @@ namespace Devart.Data.BigQuery
             table.BeginLoadData();
             // Hidden objects and anything that is not a BigQueryTable are dropped before any
             // restriction is applied.
-            var enumerable = from t in schemaSource.GetObjects().Where(j => !j.Hidden).OfType<BigQueryTable>() select t;
+            var enumerable = from t in schemaSource.GetNames().Where(j => !j.Hidden).OfType<BigQueryTable>() select t;
             // A null array, an array too short, or a null or empty entry each mean that
             // restriction is not applied. Matches use ==, so they are ordinal and case-sensitive.
             // A "%" pattern is compared literally, not as a wildcard.
@@ -276,11 +276,11 @@ namespace Devart.Data.BigQuery
                 DataRow row = table.NewRow();
                 row["DataSet"] = sqlTable.DataSet;
                 row["Name"] = sqlTable.Table;
-                row["Createable"] = sqlTable.GetCreateable();
-                row["Updateable"] = sqlTable.GetUpdateable();
-                row["Deletable"] = sqlTable.GetDeletable();
-                row["Queryable"] = sqlTable.GetQueryable();
-                row["Custom"] = sqlTable.GetCustom();
+                row["Createable"] = sqlTable.IsUpdatable;
+                row["Updateable"] = sqlTable.IsInsertable;
+                row["Deletable"] = sqlTable.IsDeletable;
+                row["Queryable"] = sqlTable.IsSortable;
+                row["Custom"] = sqlTable.IsHidden;
                 // Schema repeats the dataset name, so the dataset can also be found under the
                 // usual ADO.NET column name.
                 row["Schema"] = sqlTable.DataSet;
@@ -327,7 +327,7 @@ namespace Devart.Data.BigQuery
             table.BeginLoadData();
             // Objects are sorted by Name before columns are taken, which fixes the order in which
             // tables appear. Column order within a table is whatever GetColumns returns.
-            var enumerable = from j in schemaSource.GetObjects() where !j.Hidden select j into o orderby o.Name select o;
+            var enumerable = from j in schemaSource.GetNames() where !j.Hidden select j into o orderby o.Name select o;
             var enumerable2 = from t in enumerable.OfType<BigQueryTable>() select t;
             if (((restrictions != null) && (restrictions.Length > 0)) && !string.IsNullOrEmpty(restrictions[0]))
             {
@@ -337,7 +337,7 @@ namespace Devart.Data.BigQuery
             {
                 enumerable2 = from o in enumerable2 where o.Table == restrictions[1] select o;
             }
-            var enumerable3 = from u in enumerable2 from c in u.GetColumns() select c;
+            var enumerable3 = from u in enumerable2 from c in u.Fields select c;
             if (((restrictions != null) && (restrictions.Length > 2)) && !string.IsNullOrEmpty(restrictions[2]))
             {
                 // The column filter is applied after the table filters. An empty third restriction
@@ -354,14 +354,14 @@ namespace Devart.Data.BigQuery
                     // only the columns left after the column-name filter, so a request restricted
                     // to one column always gets Position 0.
                     int num = 0;
-                    foreach (ColumnInfo column in grouping)
+                    foreach (ColumnMetadata column in grouping)
                     {
                         DataRow row = table.NewRow();
                         row["DataSet"] = ((BigQueryTable) column.Parent).DataSet;
                         row["Table"] = ((BigQueryTable) column.Parent).Table;
                         row["Name"] = column.Name;
                         row["Position"] = num++;
-                        row["DataType"] = TypeMapper.GetTypeName(column.DbType);
+                        row["DataType"] = DbTypeMapper.ToString(column.DbType);
                         row[SchemaTableColumn.ProviderType] = column.DbType;
                         row["NativeProviderType"] = column.NativeType;
                         row["Length"] = column.Length;
@@ -450,7 +450,7 @@ namespace Devart.Data.BigQuery
             table.Columns.Add("Value", typeof(string));
             table.Columns.Add("IsDefault", typeof(bool));
             table.BeginLoadData();
-            var enumerable = from t in schemaSource.GetObjects().Where(j => !j.Hidden).OfType<BigQueryTable>() select t;
+            var enumerable = from t in schemaSource.GetNames().Where(j => !j.Hidden).OfType<BigQueryTable>() select t;
             if (((restrictions != null) && (restrictions.Length > 0)) && !string.IsNullOrEmpty(restrictions[0]))
             {
                 enumerable = from o in enumerable where o.DataSet == restrictions[0] select o;
@@ -459,18 +459,18 @@ namespace Devart.Data.BigQuery
             {
                 enumerable = from o in enumerable where o.Table == restrictions[1] select o;
             }
-            var enumerable2 = from u in enumerable from c in u.GetColumns() select c;
+            var enumerable2 = from u in enumerable from c in u.Fields select c;
             if (((restrictions != null) && (restrictions.Length > 2)) && !string.IsNullOrEmpty(restrictions[2]))
             {
                 enumerable2 = from c in enumerable2 where c.Name == restrictions[2] select c;
             }
             // Columns with null EnumValues add no rows, so a table without enums gives an empty
             // result, not an error.
-            foreach (ColumnInfo column in enumerable2)
+            foreach (ColumnMetadata column in enumerable2)
             {
                 if (column.EnumValues != null)
                 {
-                    foreach (EnumValue n in column.EnumValues)
+                    foreach (EnumValueInfo n in column.EnumValues)
                     {
                         DataRow row = table.NewRow();
                         row["Column"] = column.Name;
@@ -478,7 +478,7 @@ namespace Devart.Data.BigQuery
                         // value in Value.
                         row["Name"] = string.Empty;
                         row["Value"] = n.Name;
-                        row["IsDefault"] = n.IsDefault;
+                        row["IsDefault"] = ((NamedValue)n).Flag;
                         table.Rows.Add(row);
                     }
                 }
@@ -570,7 +570,7 @@ namespace Devart.Data.BigQuery
             // The Fill methods start and end load mode themselves. GetIndexTable calls two of them
             // in a row on the same table, and each pair stays balanced.
             table.BeginLoadData();
-            var enumerable = from t in schemaSource.GetObjects().Where(j => (!j.Hidden)).OfType<BigQueryTable>() select t;
+            var enumerable = from t in schemaSource.GetNames().Where(j => (!j.Hidden)).OfType<BigQueryTable>() select t;
             if (((restrictions != null) && (restrictions.Length > 0)) && !string.IsNullOrEmpty(restrictions[0]))
             {
                 enumerable = from o in enumerable where o.DataSet == restrictions[0] select o;
@@ -582,12 +582,12 @@ namespace Devart.Data.BigQuery
             // Only columns with Primary set are listed here. The third restriction is matched
             // against UniqueKeyName, the key name, not the column name, unlike in Columns and
             // Enums.
-            var enumerable2 = from u in enumerable from c in u.GetColumns() where c.Primary select c;
+            var enumerable2 = from u in enumerable from c in u.Fields where c.Primary select c;
             if (((restrictions != null) && (restrictions.Length > 2)) && !string.IsNullOrEmpty(restrictions[2]))
             {
                 enumerable2 = from n in enumerable2 where n.UniqueKeyName == restrictions[2] select n;
             }
-            foreach (ColumnInfo column in enumerable2)
+            foreach (ColumnMetadata column in enumerable2)
             {
                 DataRow row = table.NewRow();
                 row["DataSet"] = ((BigQueryTable) column.Parent).DataSet;
@@ -634,7 +634,7 @@ namespace Devart.Data.BigQuery
         private void FillUniqueKeys(string[] restrictions, bool includeColumns, DataTable table, IColumnCollection schemaSource)
         {
             table.BeginLoadData();
-            var source = from t in schemaSource.GetObjects().Where(j => (!j.Hidden)).OfType<BigQueryTable>() select t;
+            var source = from t in schemaSource.GetNames().Where(j => (!j.Hidden)).OfType<BigQueryTable>() select t;
             if (((restrictions != null) && (restrictions.Length > 0)) && !string.IsNullOrEmpty(restrictions[0]))
             {
                 source = from o in source where o.DataSet == restrictions[0] select o;
@@ -646,20 +646,20 @@ namespace Devart.Data.BigQuery
             // Primary columns are left out, so a column flagged Primary never appears as a unique
             // key here, even if it has a UniqueKeyName. Columns with a null or empty key name are
             // dropped.
-            var enumerable2 = (from u in source from c in u.GetColumns() select c).Where<ColumnInfo>(c => !c.Primary && !string.IsNullOrEmpty(c.UniqueKeyName));
+            var enumerable2 = (from u in source from c in u.Fields select c).Where<ColumnMetadata>(c => !c.Primary && !string.IsNullOrEmpty(c.UniqueKeyName));
             if (((restrictions != null) && (restrictions.Length > 2)) && !string.IsNullOrEmpty(restrictions[2]))
             {
                 enumerable2 = from b in enumerable2 where b.UniqueKeyName == restrictions[2] select b;
             }
             // Columns are grouped by table name and key name, so each unique key yields one group.
             // A composite key's columns are numbered 0, 1, 2 in the order GetColumns returns them.
-            var enumerable3 = from o in enumerable2 group o by new { TableName = o.Parent.Name, KeyName = o.UniqueKeyName } into i select new { i.Key.TableName, i.Key.KeyName, Fields = i.ToList<ColumnInfo>() };
+            var enumerable3 = from o in enumerable2 group o by new { TableName = o.Parent.Name, KeyName = o.UniqueKeyName } into i select new { i.Key.TableName, i.Key.KeyName, Fields = i.ToList<ColumnMetadata>() };
             if (includeColumns)
             {
                 foreach (var type in enumerable3)
                 {
                     int num = 0;
-                    foreach (ColumnInfo column in type.Fields)
+                    foreach (ColumnMetadata column in type.Fields)
                     {
                         DataRow row = table.NewRow();
                         row["DataSet"] = ((BigQueryTable) column.Parent).DataSet;
@@ -679,8 +679,8 @@ namespace Devart.Data.BigQuery
                     DataRow row2 = table.NewRow();
                     // First() cannot throw here, because GroupBy never yields an empty group.
                     // Dataset and table come from the first column of the key.
-                    row2["DataSet"] = ((BigQueryTable) type2.Fields.First<ColumnInfo>().Parent).DataSet;
-                    row2["Table"] = ((BigQueryTable) type2.Fields.First<ColumnInfo>().Parent).Table;
+                    row2["DataSet"] = ((BigQueryTable) type2.Fields.First<ColumnMetadata>().Parent).DataSet;
+                    row2["Table"] = ((BigQueryTable) type2.Fields.First<ColumnMetadata>().Parent).Table;
                     row2["Name"] = type2.KeyName;
                     table.Rows.Add(row2);
                 }

@@ -45,7 +45,7 @@ namespace Devart.Data.BigQuery
 
     static CommandExecutor()
     {
-      RestConnection.j = new ConnectionFactory();
+      defaultFactory = new SystemSchemaProvider();
     }
 
     public CommandExecutor(ConnectionSettings settings)
@@ -55,7 +55,7 @@ namespace Devart.Data.BigQuery
 
     public new ConnectionSettings Options
     {
-      get { return (ConnectionSettings)this.d(); }
+      get { return (ConnectionSettings)base.Options; }
     }
 
     public override IDataReaderCore Execute(SqlNode node, bool option = false)
@@ -73,12 +73,12 @@ namespace Devart.Data.BigQuery
 
     public JToken ExecuteRequest(BigQueryRequest request, Devart.Data.IParameterCollection context)
     {
-      string text = (string)request.bmm(context);
+      string text = (string)request.GetValue(context);
       // The body stream is disposed once the request returns.
       if (!string.IsNullOrEmpty(text))
-        using (Stream stream = b(text))
-          return ExecuteJsonRequest((string)request.Builder.bmm(context), request.HttpMethod, stream);
-      return ExecuteJsonRequest((string)request.Builder.bmm(context), request.HttpMethod, null);
+        using (Stream stream = ToMemoryStream(text))
+          return ExecuteJsonRequest((string)request.Builder.GetValue(context), request.HttpMethod, stream);
+      return ExecuteJsonRequest((string)request.Builder.GetValue(context), request.HttpMethod, null);
     }
 
     internal JToken ExecuteJsonRequest(string url, string method, Stream body)
@@ -88,17 +88,17 @@ namespace Devart.Data.BigQuery
           Dictionary<string, string> dictionary = new Dictionary<string, string>();
           dictionary.Add("GData-Version", "3.0");
           // A content type is sent only when there is a body.
-          HttpWebResponse httpWebResponse = restClient.g7(url, method, body, (body != null) ? "application/json; charset=UTF-8" : null, dictionary, authenticator, new int?(bn2()), default(int?), default(int?), null);
-          return restClient.elo(httpWebResponse, true);
+          HttpWebResponse httpWebResponse = Client.SendRequest(url, method, body, (body != null) ? "application/json; charset=UTF-8" : null, dictionary, authenticator, new int?(CommandTimeout), default(int?), default(int?), null);
+          return restClient.ParseResponseToken(httpWebResponse, true);
         };
-      return this.a<JToken>(fn);
+      return this.ExecuteWithRetry<JToken>(fn);
     }
 
     public void CheckResourceExists()
     {
       try
       {
-        a(() => GetDataSets());
+        ExecuteWithRetry(() => GetDataSets());
       }
       catch (BigQueryException ex)
       {
@@ -136,6 +136,7 @@ namespace Devart.Data.BigQuery
 
     protected override Devart.Data.IColumnCollection CreateSession(Devart.Data.INameMapper context)
     {
+      CheckResourceExists();
       return new ColumnGroupLookup(this, context, Options);
     }
 
@@ -162,11 +163,11 @@ namespace Devart.Data.BigQuery
       if (!flag && exception is RestResponseException)
       {
         RestResponseException responseException = (RestResponseException)exception;
-        if (responseException.a() != null)
+        if (responseException.Response() != null)
         {
-          JToken jToken = responseException.a()["error"];
+          JToken jToken = responseException.Response()["error"];
           if (jToken != null && jToken.Type == JTokenType.Object)
-            flag = JToken.i(jToken["message"]).StartsWith("Exceeded rate limits:");
+            flag = ((string)jToken["message"]).StartsWith("Exceeded rate limits:");
         }
       }
       return flag;
@@ -188,12 +189,12 @@ namespace Devart.Data.BigQuery
       System.Func<bool> fo = () =>
         {
           string uriString = string.Format("https://www.googleapis.com/storage/v1/b/{0}", System.Uri.EscapeUriString(bucketName));
-          restClient.g7(uriString, "GET", null, null, null, authenticator);
+          Client.SendRequest(uriString, "GET", null, null, null, authenticator);
           return true;
         };
       try
       {
-        this.a<bool>(fo);
+        this.ExecuteWithRetry<bool>(fo);
       }
       catch (Exception ex)
       {
@@ -209,10 +210,10 @@ namespace Devart.Data.BigQuery
       System.Func<bool> fn = () =>
         {
           string uriString = string.Format("https://www.googleapis.com/storage/v1/b/{0}/o/{1}", System.Uri.EscapeUriString(bucketName), System.Uri.EscapeUriString(objectName));
-          restClient.g7(uriString, "DELETE", null, null, null, authenticator);
+          Client.SendRequest(uriString, "DELETE", null, null, null, authenticator);
           return true;
         };
-      this.a<bool>(fn);
+      this.ExecuteWithRetry<bool>(fn);
     }
 
     public void UploadObject(Stream content, string objectName, string bucketName, string contentType = null)
@@ -234,11 +235,11 @@ namespace Devart.Data.BigQuery
             Dictionary<string, string> sessionHeaders = new Dictionary<string, string>();
             sessionHeaders.Add("X-Upload-Content-Type", contentType);
             sessionHeaders.Add("X-Upload-Content-Length", num.ToString());
-            HttpWebResponse httpWebResponse = restClient.g7(uriString, method, memoryStream, "application/json;charset=\"utf-8\"", sessionHeaders, authenticator);
+            HttpWebResponse httpWebResponse = Client.SendRequest(uriString, method, memoryStream, "application/json;charset=\"utf-8\"", sessionHeaders, authenticator);
             text = httpWebResponse.Headers["Location"];
             return true;
           };
-        this.a<bool>(action);
+        this.ExecuteWithRetry<bool>(action);
       }
       Dictionary<string, string> dictionary = new Dictionary<string, string>();
       long num2 = 0L;
@@ -246,13 +247,13 @@ namespace Devart.Data.BigQuery
       {
         System.Func<bool> fn = () =>
           {
-            HttpWebResponse httpWebResponse = restClient.g7(text, "PUT", content, contentType, dictionary, authenticator);
-            restClient.elo(httpWebResponse, true);
+            HttpWebResponse httpWebResponse = Client.SendRequest(text, "PUT", content, contentType, dictionary, authenticator);
+            restClient.ParseResponseToken(httpWebResponse, true);
             return true;
           };
         try
         {
-          this.a<bool>(fn);
+          this.ExecuteWithRetry<bool>(fn);
         }
         catch (RestException ex)
         {
@@ -309,13 +310,13 @@ namespace Devart.Data.BigQuery
       string range = null;
       System.Func<bool> action = () =>
         {
-          HttpWebResponse httpWebResponse = restClient.g7(location, "PUT", null, null, headers, authenticator);
+          HttpWebResponse httpWebResponse = Client.SendRequest(location, "PUT", null, null, headers, authenticator);
           range = httpWebResponse.Headers["Range"];
           return true;
         };
       try
       {
-        this.a<bool>(action);
+        this.ExecuteWithRetry<bool>(action);
       }
       catch (RestException ex)
       {
@@ -354,8 +355,8 @@ namespace Devart.Data.BigQuery
         url = url + "/" + this.Options.GetDataSetId();
       Dictionary<string, string> dictionary = new Dictionary<string, string>();
       dictionary.Add("GData-Version", "3.0");
-      HttpWebResponse httpWebResponse = restClient.g7(url, "GET", null, null, dictionary, authenticator, new int?(this.Options.n()));
-      return restClient.elo(httpWebResponse, true);
+      HttpWebResponse httpWebResponse = Client.SendRequest(url, "GET", null, null, dictionary, authenticator, new int?(this.Options.ConnectionTimeout));
+      return restClient.ParseResponseToken(httpWebResponse, true);
     }
   }
 

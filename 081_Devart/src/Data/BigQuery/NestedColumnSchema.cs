@@ -93,10 +93,10 @@ namespace Devart.Data.BigQuery
         return ;
       }
 
-      bw.Write(SubColumns.bo7().Count);
+      bw.Write(SubColumns.Fields.Count);
 
-      foreach (ColumnInfo column in SubColumns.bo7())
-        column.SaveTo(bw);
+      foreach (ColumnDefinition column in SubColumns.Fields)
+        column.Write(bw);
     }
 
     public override void Read(BinaryReader br)
@@ -137,9 +137,9 @@ namespace Devart.Data.BigQuery
         {
           NestedColumnSchema column = new NestedColumnSchema();
 
-          column.LoadFrom(br);
+          column.Read(br);
 
-          SubColumns.bo7().Add(column);
+          ((DefaultColumnGroup)SubColumns).AddColumn(column);
         }
       }
     }

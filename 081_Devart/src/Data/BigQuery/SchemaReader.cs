@@ -82,17 +82,17 @@ namespace Devart.Data.BigQuery
             string[] nameParts = source.Name.Split('.');
             if (nameParts.Length > 1)
             {
-              row[SchemaTableColumn.BaseSchemaName] = SqlEscaper.e(nameParts[0]);
-              row[SchemaTableColumn.BaseTableName] = SqlEscaper.e(nameParts[1]);
+              row[SchemaTableColumn.BaseSchemaName] = nameParts[0];
+              row[SchemaTableColumn.BaseTableName] = nameParts[1];
             }
             else
             {
-              if (!string.IsNullOrEmpty(((ConnectionSettings)connection.j()).e()))
+              if (!string.IsNullOrEmpty(((ConnectionSettings)connection.GetOptions()).GetDataSetId()))
               {
-                row[SchemaTableColumn.BaseSchemaName] = SqlEscaper.e(((ConnectionSettings)connection.j()).e());
+                row[SchemaTableColumn.BaseSchemaName] = ((ConnectionSettings)connection.GetOptions()).GetDataSetId();
               }
 
-              row[SchemaTableColumn.BaseTableName] = SqlEscaper.e(nameParts[0]);
+              row[SchemaTableColumn.BaseTableName] = nameParts[0];
             }
           }
         }

@@ -26,6 +26,13 @@ namespace Devart.Data.BigQuery
       return DataSet + "." + Table;
     }
 
+    /// <summary>Adds a column read back from the cache (NestedColumnSchema.Read) under its own name.</summary>
+    internal void AddColumn(ColumnDefinition column)
+    {
+      column.a(this);
+      fields.Add(column.Name.ToUpper(), column);
+    }
+
     protected override ColumnDefinition CreateField()
     {
       return new NestedColumnSchema();

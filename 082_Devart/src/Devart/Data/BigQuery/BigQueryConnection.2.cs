@@ -56,13 +56,13 @@ namespace Devart.Data.BigQuery
 
         /// <summary>
         /// The connection timeout is reused as the command timeout when the options are of type
-        /// SqlShimConnectionOptions.
+        /// ConnectionOptions.
         /// </summary>
         protected override System.Data.Common.DbCommand CreateDbCommand()
         {
             BigQueryCommand command = (BigQueryCommand)base.CreateDbCommand();
 
-            SqlShimConnectionOptions options = Options as SqlShimConnectionOptions;
+            ConnectionOptions options = GetOptions() as ConnectionOptions;
             if (options != null)
                 command.CommandTimeout = options.ConnectionTimeout;
 
@@ -110,7 +110,7 @@ namespace Devart.Data.BigQuery
             if (this.State != ConnectionState.Open)
                 throw new InvalidOperationException(Devart.Common.Devart.Data.SqlShim1294312.ResourceMessages.GetString("ConnMustOpen"));
 
-            ((SqlShimConnection)this.InternalConnection.Connection).CheckLicense();
+            ((CommandExecutor)this.OpenConnection().GetInnerConnection()).CheckLicense();
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Devart.Data.BigQuery
 
 			// Keyword lookup is assumed to ignore case. Each spelling is added as a separate alias
 			// that points to the same index.
-			Hashtable tmpKeywords = KeywordTable.Create(true);
+			Hashtable tmpKeywords = ConnectionHelper.a(true);
 			AddCommonKeywords(tmpValidKeywords, tmpKeywords);
             // validKeywords holds the canonical name that is written back into the connection
             // string for each index.

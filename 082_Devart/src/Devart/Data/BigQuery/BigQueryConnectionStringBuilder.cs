@@ -54,9 +54,9 @@ namespace Devart.Data.BigQuery
             get { return refreshToken; }
             set
             {
-                // CheckIsConnectionStringEditable runs before the field is assigned, so if it
+                // SetValue runs before the field is assigned, so if it
                 // throws the stored value stays the same.
-                CheckIsConnectionStringEditable("Refresh Token", value);
+                SetValue("Refresh Token", value);
                 refreshToken = value;
             }
         }
@@ -74,7 +74,7 @@ namespace Devart.Data.BigQuery
             get { return clientId; }
             set
             {
-                CheckIsConnectionStringEditable("Client Id", value);
+                SetValue("Client Id", value);
                 clientId = value;
             }
         }
@@ -92,7 +92,7 @@ namespace Devart.Data.BigQuery
             get { return clientSecret; }
             set
             {
-                CheckIsConnectionStringEditable("Client Secret", value);
+                SetValue("Client Secret", value);
                 clientSecret = value;
             }
         }
@@ -109,7 +109,7 @@ namespace Devart.Data.BigQuery
             get { return projectId; }
             set
             {
-                CheckIsConnectionStringEditable("Project Id", value);
+                SetValue("Project Id", value);
                 projectId = value;
             }
         }
@@ -126,7 +126,7 @@ namespace Devart.Data.BigQuery
             get { return dataSetId; }
             set
             {
-                CheckIsConnectionStringEditable("DataSet Id", value);
+                SetValue("DataSet Id", value);
                 dataSetId = value;
             }
         }
@@ -144,9 +144,8 @@ namespace Devart.Data.BigQuery
             get { return useLegacySQL; }
             set
             {
-                // Unlike the string properties, this one writes through PutBoolValue instead of
-                // CheckIsConnectionStringEditable.
-                base.PutBoolValue("Use Legacy SQL", value);
+                // Like the string properties, this one writes through SetValue.
+                SetValue("Use Legacy SQL", value);
                 useLegacySQL = value;
             }
         }
@@ -164,7 +163,7 @@ namespace Devart.Data.BigQuery
             get { return primaryKeyColumn; }
             set
             {
-                CheckIsConnectionStringEditable("Primary Key Column", value);
+                SetValue("Primary Key Column", value);
                 primaryKeyColumn = value;
             }
         }
@@ -181,7 +180,7 @@ namespace Devart.Data.BigQuery
             get { return defaultCloudStorageBucket; }
             set
             {
-                CheckIsConnectionStringEditable("Default Cloud Storage Bucket", value);
+                SetValue("Default Cloud Storage Bucket", value);
                 defaultCloudStorageBucket = value;
             }
         }
@@ -241,35 +240,35 @@ namespace Devart.Data.BigQuery
             switch (index)
             {
                 case Keywords.RefreshToken:
-                    RefreshToken = ValueConverter.ToString(value);
+                    RefreshToken = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
 
                 case Keywords.ClientId:
-                    ClientId = ValueConverter.ToString(value);
+                    ClientId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
 
                 case Keywords.ClientSecret:
-                    ClientSecret = ValueConverter.ToString(value);
+                    ClientSecret = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
 
                 case Keywords.ProjectId:
-                    ProjectId = ValueConverter.ToString(value);
+                    ProjectId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
 
                 case Keywords.DataSetId:
-                    DataSetId = ValueConverter.ToString(value);
+                    DataSetId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
 
                 case Keywords.UseLegacySQL:
-                    UseLegacySQL = ValueConverter.ToBoolean(value);
+                    UseLegacySQL = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
                     break;
 
                 case Keywords.PrimaryKeyColumn:
-                    PrimaryKeyColumn = ValueConverter.ToString(value);
+                    PrimaryKeyColumn = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
 
                 case Keywords.DefaultCloudStorageBucket:
-                    DefaultCloudStorageBucket = ValueConverter.ToString(value);
+                    DefaultCloudStorageBucket = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
 
                 default:
