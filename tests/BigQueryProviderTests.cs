@@ -50,6 +50,23 @@ namespace Tests
     }
 
     [Fact]
+    public void InformationSchemaListsTheColumnsOfATable()
+    {
+      using (DbConnection connection = Connect())
+      using (DbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT COLUMN_NAME FROM SYS_COLUMNS WHERE TABLE_NAME = 'people'";
+        using (DbDataReader reader = command.ExecuteReader())
+        {
+          var names = new System.Collections.Generic.List<string>();
+          while (reader.Read())
+            names.Add(reader.GetString(0));
+          Assert.Equal(new[] { "id", "name", "age" }, names);
+        }
+      }
+    }
+
+    [Fact]
     public void SelectWithFilterReadsTheMatchingRowsPageByPage()
     {
       using (DbConnection connection = Connect())

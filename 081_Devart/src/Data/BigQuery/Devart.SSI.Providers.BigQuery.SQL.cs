@@ -370,7 +370,7 @@ namespace Devart.Data.BigQuery
 					data.Add("NUMERIC_PRECISION", Newtonsoft.Json.Linq.JToken.FromObject(column.Precision));
 					data.Add("NUMERIC_SCALE", Newtonsoft.Json.Linq.JToken.FromObject(column.Scale));
 					data.Add("HAS_DEFAULT", Newtonsoft.Json.Linq.JToken.FromObject(column.HasDefault));
-					data.Add("COLUMN_DEFAULT", Newtonsoft.Json.Linq.JToken.FromObject(column.DefaultValue));
+					data.Add("COLUMN_DEFAULT", Newtonsoft.Json.Linq.JValue.CreateString(column.DefaultValue));
 					data.Add("IS_COMPUTED", Newtonsoft.Json.Linq.JToken.FromObject(column.Computed));
 					// A primary-key column counts as unique only when it is the table's sole
 					// primary column. With a two-column primary key, each column reports false
