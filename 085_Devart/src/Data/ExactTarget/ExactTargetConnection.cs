@@ -13,7 +13,7 @@ using System.Threading;
 
 namespace Devart.Data.ExactTarget
 {
-	internal sealed class ExactTargetConnection : ProviderBase, IExactTargetConnection, IConnection, IDisposable
+	internal sealed class ExactTargetConnection : ConnectionBase, IExactTargetConnection, IDataCommand, IDisposable
 	{
 		/// <summary>
 		/// Namespace used for every request root and for all result element lookups below.
@@ -32,7 +32,7 @@ namespace Devart.Data.ExactTarget
 		{
 			get
 			{
-				return ((IExactTargetSettings)base.Settings).DataSource;
+				return ((IExactTargetSettings)base.Options).DataSource;
 			}
 		}
 
@@ -43,9 +43,9 @@ namespace Devart.Data.ExactTarget
 		/// <summary>
 		/// Only token sign-in keeps session state; password sign-in has nothing here to clear.
 		/// </summary>
-		protected override void ClearCredentials()
+		protected override void ResetConnection()
 		{
-			if (((IExactTargetSettings)base.Settings).AuthenticationType == AuthenticationType.AppCenterClient)
+			if (((IExactTargetSettings)base.Options).AuthenticationType == AuthenticationType.AppCenterClient)
 			{
 				accessToken = string.Empty;
 				RefreshKey = string.Empty;
@@ -55,9 +55,9 @@ namespace Devart.Data.ExactTarget
 			}
 		}
 
-		protected override Dictionary<string, string> GetCredentialValues()
+		protected override Dictionary<string, string> GetHeaders()
 		{
-			if (((IExactTargetSettings)base.Settings).AuthenticationType == AuthenticationType.AppCenterClient)
+			if (((IExactTargetSettings)base.Options).AuthenticationType == AuthenticationType.AppCenterClient)
 			{
 				Dictionary<string, string> dictionary = new Dictionary<string, string>();
 				dictionary["accessToken"] = this.accessToken;
@@ -66,12 +66,12 @@ namespace Devart.Data.ExactTarget
 				dictionary["webServiceUri"] = ((this.webServiceUri != null) ? this.webServiceUri.OriginalString : null);
 				return dictionary;
 			}
-			return base.GetCredentialValues();
+			return base.GetHeaders();
 		}
 
-		protected override bool SetCredentialValues(Dictionary<string, string> values)
+		protected override bool ValidateOptions(Dictionary<string, string> values)
 		{
-			if (((IExactTargetSettings)base.Settings).AuthenticationType == AuthenticationType.AppCenterClient)
+			if (((IExactTargetSettings)base.Options).AuthenticationType == AuthenticationType.AppCenterClient)
 			{
 				string text;
 				// All four keys must be present, or nothing is restored and false is returned; the
@@ -84,10 +84,10 @@ namespace Devart.Data.ExactTarget
 				}
 				return false;
 			}
-			return base.SetCredentialValues(values);
+			return base.ValidateOptions(values);
 		}
 
-		protected override DbException TranslateException(Exception exception)
+		protected override DbException WrapException(Exception exception)
 		{
 			WebException ex = exception as WebException;
 			if (ex != null)
@@ -131,9 +131,9 @@ namespace Devart.Data.ExactTarget
 			return new ExactTargetException(exception.Message, exception);
 		}
 
-		protected override bool IsTokenExpired(Exception exception)
+		protected override bool IsSessionLost(Exception exception)
 		{
-			if (((IExactTargetSettings)base.Settings).AuthenticationType == AuthenticationType.AppCenterClient)
+			if (((IExactTargetSettings)base.Options).AuthenticationType == AuthenticationType.AppCenterClient)
 			{
 				WebException ex = exception as WebException;
 				if (ex != null && ex.Response is HttpWebResponse)
@@ -180,7 +180,7 @@ namespace Devart.Data.ExactTarget
 			return false;
 		}
 
-		public override DateTimeConstants CreateNodeCommand(Expressions.SqlNode node, bool isNested = false)
+		public override IDataReaderCore Execute(Expressions.SqlNode node, bool isNested = false)
 		{
 			switch (node.Type)
 			{
@@ -197,7 +197,7 @@ namespace Devart.Data.ExactTarget
 			case Expressions.SqlNodeType.StoredProcedure:
 				return new StoredProcedureCommand(this, (Expressions.SqlStoredProcedure)node);
 			default:
-				return base.CreateNodeCommand(node, isNested);
+				return base.Execute(node, isNested);
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace Devart.Data.ExactTarget
 			return this.SendEnvelope(request, new RowBuffer(), false);
 		}
 
-		public XDocument SendEnvelope(XmlPropertyFormatter request, IParameterMap parameters, bool skipStatusCheck = false)
+		public XDocument SendEnvelope(XmlPropertyFormatter request, IParameterCollection parameters, bool skipStatusCheck = false)
 		{
 			return this.ExecuteRequest(request.Action, (string)request.FormatBody(parameters), skipStatusCheck);
 		}
@@ -261,13 +261,13 @@ namespace Devart.Data.ExactTarget
 			return this.ExecuteRequest(request.Action, (string)request.FormatBody(new RowBuffer()), skipStatusCheck);
 		}
 
-		public SoapResult ExecuteSingle(IRequestContext context, XmlPropertyFormatter request, IParameterMap parameters)
+		public DbCommandBase ExecuteSingle(IRequestContext context, XmlPropertyFormatter request, IParameterCollection parameters)
 		{
 			List<ExactTargetClient> list = new List<ExactTargetClient>();
 			if (request.Classification != null)
 			{
 				ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
-				ColumnCollection columns = new ColumnCollection();
+				ColumnInfoCollection columns = new ColumnInfoCollection();
 				ExactTargetColumn[] array2 = array;
 				for (int i = 0; i < array2.Length; i++)
 				{
@@ -280,16 +280,16 @@ namespace Devart.Data.ExactTarget
 			}
 			// A single request yields one result; First throws if the response holds no Results
 			// element.
-			return this.ParseResults(context, request, this.SendEnvelope(request, parameters, true), list).First<SoapResult>();
+			return this.ParseResults(context, request, this.SendEnvelope(request, parameters, true), list).First<DbCommandBase>();
 		}
 
 		/// <summary>
 		/// Sends rows in groups of 200 per request, each wrapped in an "&lt;Action&gt;Request"
 		/// element; results come back in row order.
 		/// </summary>
-		public List<SoapResult> ExecuteBatched(IRequestContext context, XmlPropertyFormatter request, IRowReader reader)
+		public List<DbCommandBase> ExecuteBatched(IRequestContext context, XmlPropertyFormatter request, IReadOnlyParameterCollection reader)
 		{
-			List<SoapResult> list = new List<SoapResult>();
+			List<DbCommandBase> list = new List<DbCommandBase>();
 			int num = 0;
 			StringBuilder stringBuilder = new StringBuilder();
 			ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
@@ -303,7 +303,7 @@ namespace Devart.Data.ExactTarget
 				// belongs to.
 				if (request.Classification != null)
 				{
-					ColumnCollection columns = new ColumnCollection();
+					ColumnInfoCollection columns = new ColumnInfoCollection();
 					ExactTargetColumn[] array2 = array;
 					for (int i = 0; i < array2.Length; i++)
 					{
@@ -339,9 +339,9 @@ namespace Devart.Data.ExactTarget
 		/// Pairs each Results element with the record at the same index; this depends on the
 		/// service answering in request order.
 		/// </summary>
-		private List<SoapResult> ParseResults(IRequestContext context, XmlPropertyFormatter request, XDocument response, List<ExactTargetClient> records)
+		private List<DbCommandBase> ParseResults(IRequestContext context, XmlPropertyFormatter request, XDocument response, List<ExactTargetClient> records)
 		{
-			List<SoapResult> list = new List<SoapResult>();
+			List<DbCommandBase> list = new List<DbCommandBase>();
 			ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
 			int num = 0;
 			foreach (XElement xelement in response.Descendants(XName.Get("Results", "http://exacttarget.com/wsdl/partnerAPI")))
@@ -405,7 +405,7 @@ namespace Devart.Data.ExactTarget
 							text += ". Probably a List with the same CustomerKey already exists.";
 						}
 					}
-					list.Add(new SoapResult(text));
+					list.Add(new DbCommandBase(text));
 				}
 				else
 				{
@@ -465,7 +465,7 @@ namespace Devart.Data.ExactTarget
 							array2[l] = "0";
 						}
 					}
-					list.Add(new SoapResult(array2));
+					list.Add(new DbCommandBase(array2));
 				}
 				num++;
 			}
@@ -479,16 +479,16 @@ namespace Devart.Data.ExactTarget
 			return base.ExecuteWithRetry<XDocument>(() => this.SendSoapRequest(soapAction, body, skipStatusCheck));
 		}
 
-		protected override ConnectionInfo CreateCommandExecutor(SelectCommand command)
+		protected override IColumnCollection CreateSession(INameMapper command)
 		{
-			return new MetadataLoader(this, command, (IExactTargetSettings)base.Settings);
+			return new MetadataLoader(this, command, (IExactTargetSettings)base.Options);
 		}
 
 		/// <summary>
 		/// XOR of the sign-in fields; settings that differ only in field order can share a hash, so
 		/// the hash alone does not prove equality.
 		/// </summary>
-		protected override int ComputeSettingsHash(ISettingsSource source)
+		protected override int GetRetryLimit(ConnectionOptions source)
 		{
 			IExactTargetSettings settings = (IExactTargetSettings)source;
 			int num = settings.AuthenticationType.GetHashCode();
@@ -518,7 +518,7 @@ namespace Devart.Data.ExactTarget
 
 		private XDocument SendSoapRequest(string soapAction, string body, bool skipStatusCheck = false)
 		{
-			IExactTargetSettings settings = (IExactTargetSettings)base.Settings;
+			IExactTargetSettings settings = (IExactTargetSettings)base.Options;
 			string text;
 			if (settings.AuthenticationType == AuthenticationType.AppCenterClient)
 			{
@@ -555,7 +555,7 @@ namespace Devart.Data.ExactTarget
 			httpWebRequest.Timeout = ((base.CommandTimeout > 0) ? (base.CommandTimeout * 1000) : -1);
 			httpWebRequest.ReadWriteTimeout = ((base.CommandTimeout > 0) ? (base.CommandTimeout * 1000) : -1);
 			httpWebRequest.ContentType = "text/xml;charset=\"utf-8\"";
-			IExactTargetSettings settings = (IExactTargetSettings)base.Settings;
+			IExactTargetSettings settings = (IExactTargetSettings)base.Options;
 			if (settings.AuthenticationType == AuthenticationType.AppCenterClient)
 			{
 				httpWebRequest.Headers.Add("oAuthToken", this.legacyAuthToken);

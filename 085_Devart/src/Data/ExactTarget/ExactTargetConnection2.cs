@@ -6,7 +6,7 @@ using System.Data.Common;
 using System.Drawing;
 
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1282718;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data.ExactTarget
 {
@@ -16,8 +16,8 @@ namespace Devart.Data.ExactTarget
   [DesignerSerializer("Devart.Data.ExactTarget.Design.ExactTargetConnectionSerializer, Devart.Data.ExactTarget.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [Designer("Devart.Data.ExactTarget.Design.ExactTargetConnectionDesigner, Devart.Data.ExactTarget.Design")]
   [ToolboxBitmap(typeof(ExactTargetConnection2), "Images.ExactTargetConnection.bmp")]
-  [ConnectionDescription("ExactTargetConnection_Description")]
-  internal sealed class ExactTargetConnection2 : ConnectionBase, ICloneable
+  [LocalizedDescription("ExactTargetConnection_Description")]
+  internal sealed class ExactTargetConnection2 : DataConnection, ICloneable
   {
     #region Constructors
 
@@ -106,7 +106,7 @@ namespace Devart.Data.ExactTarget
       if (State != ConnectionState.Open)
         throw new InvalidOperationException(ResourceMessages.GetString("ConnMustOpen"));
 
-      ((ExactTargetConnection)GetInternalConnection().GetConnection()).DescribeLists();
+      ((ExactTargetConnection)OpenConnection().GetInnerConnection()).DescribeLists();
     }
   }
 }

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Data.Common;
 using System.ComponentModel;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1282718;
+using Devart.Common.Devart.Data.SqlShim1294312;
 
 namespace Devart.Data.ExactTarget
 {

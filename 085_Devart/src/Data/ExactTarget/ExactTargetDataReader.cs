@@ -16,17 +16,17 @@ namespace Devart.Data.ExactTarget
         private const string PartnerApiNamespace = "http://exacttarget.com/wsdl/partnerAPI";
 
         ExactTargetConnection connection;
-        DeleteCommand table;
+        ISchemaProvider table;
         string requestId;
         XmlPropertyFormatter request;
-        IParameterMap parameters;
+        IParameterCollection parameters;
         int curCount;
         DateTime maxValue;
         #endregion
 
         #region Constructors
 
-        internal ExactTargetDataReader(ExactTargetConnection Connection, DeleteCommand Table, ColumnCollection viewColumns, XmlPropertyFormatter Request, IParameterMap Parameters) : base(viewColumns, 0)
+        internal ExactTargetDataReader(ExactTargetConnection Connection, ISchemaProvider Table, ColumnInfoCollection viewColumns, XmlPropertyFormatter Request, IParameterCollection Parameters) : base(viewColumns, 0)
         {
             this.connection = Connection;
             this.table = Table;

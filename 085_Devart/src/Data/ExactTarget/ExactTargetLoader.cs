@@ -10,7 +10,7 @@ using System.Windows.Forms;
 using Devart.Data;
 using Devart.Data.Design;
 using Devart.Data.ExactTarget;
-using Devart.Common.Devart.Data.SqlShim1282718;
+using Devart.Common.Devart.Data.SqlShim1294312;
 using Devart.Data.Expressions;
 
 namespace Devart.Data.ExactTarget
@@ -177,7 +177,7 @@ namespace Devart.Data.ExactTarget
             sqlInsert.AddValue(parameter);
             _paramNames.Add(i, parameter.Name);
           }
-          IParameterMap generator = SqlScopeFactory.CreateDMLGenerator(sqlInsert);
+          IParameterCollection generator = SqlScopeFactory.CreateDMLGenerator(sqlInsert);
           _exactTargetDMLBulk = ExactTargetRequestBuilder.BuildDmlRequest(_meta, sqlInsert, generator, true);
           _dmlBulkValues = new RowSource(generator, _paramNames);
           break;
@@ -378,14 +378,14 @@ namespace Devart.Data.ExactTarget
     /// Presents the buffered rows to the DML generator: each Advance copies the next row's values
     /// into the matching named parameters.
     /// </summary>
-    internal sealed class RowSource : RowBuffer, IRowReader, IParameterMap, IEnumerable<RowItem>, IEnumerable
+    internal sealed class RowSource : RowBuffer, IReadOnlyParameterCollection, IParameterCollection, IEnumerable<IParameter>, IEnumerable
     {
       private Dictionary<object, object[]> _rows;
       private IEnumerator<KeyValuePair<object, object[]>> _enumerator;
       private Dictionary<int, string> _paramNames;
       private int _position;
 
-      internal RowSource(IParameterMap parameters, Dictionary<int, string> paramNames)
+      internal RowSource(IParameterCollection parameters, Dictionary<int, string> paramNames)
       {
         _position = 0;
         _paramNames = paramNames;

@@ -1,5 +1,7 @@
 using System.Data.Common;
 using Devart.Common;
+using Devart.Common.Devart.Data.SqlShim1294312;
+using ShimConnectionOptions = Devart.Common.Devart.Data.SqlShim1294312.ConnectionOptions;
 
 #if EXTERNAL
 namespace Devart.Data.ExactTarget
@@ -7,31 +9,31 @@ namespace Devart.Data.ExactTarget
 namespace Devart.Data.ExactTarget
 #endif
 {
-  internal sealed class ExactTargetProvider : ProviderBase2
+  internal sealed class ExactTargetProvider : ProviderBase
   {
     internal static readonly ExactTargetProvider Instance = new ExactTargetProvider();
 
     private ExactTargetProvider() {
     }
 
-    internal override IConnection CreateConnection(ISettingsSource settings) {
+    internal override IDataCommand CreateRowAdapter(ConnectionOptions settings) {
       return new ExactTargetConnection((IExactTargetSettings)settings);
     }
 
-    protected override ConnectionOptionsBase CreateConnectionBuilder(string connectionString, ConnectionOptionsBase options) {
+    protected override ShimConnectionOptions CreateConnectionCore(string connectionString, ShimConnectionOptions options) {
       return new IExactTargetSettings(connectionString);
     }
 
-    internal override MetadataProviderBase GetSchemaProvider {
-      get { return ExactTargetSchemaProvider.Create(); }
+    internal override MonitorLogger GetServiceProvider() {
+      return ExactTargetSchemaProvider.Create();
     }
 
-    public override DbProviderFactory GetProviderFactory {
-      get { return ExactTargetProviderFactory.Instance; }
+    public override DbProviderFactory GetDbProviderFactory() {
+      return ExactTargetProviderFactory.Instance;
     }
 
-    protected override string GetProviderName {
-      get { return "ExactTarget"; }
+    protected override string GetProviderName() {
+      return "ExactTarget";
     }
   }
 }

@@ -15,14 +15,14 @@ namespace Devart.Data.ExactTarget
     {
         public const string PartnerApiNamespace = "http://exacttarget.com/wsdl/partnerAPI";
         
-        internal static XmlPropertyFormatter BuildRetrieveRequest(DeleteCommand command, Expressions.SqlSelect select, IParameterMap parameters, string clientIds)
+        internal static XmlPropertyFormatter BuildRetrieveRequest(ISchemaProvider command, Expressions.SqlSelect select, IParameterCollection parameters, string clientIds)
         {
             RequestWriter writer = new RequestWriter(command, parameters);
             writer.WriteSelect(select, clientIds);
             return writer.GetResult();
         }
 
-        internal static XmlPropertyFormatter BuildDmlRequest(DeleteCommand command, SqlDmlStatement statement, IParameterMap parameters, bool objectsOnly = false)
+        internal static XmlPropertyFormatter BuildDmlRequest(ISchemaProvider command, SqlDmlStatement statement, IParameterCollection parameters, bool objectsOnly = false)
         {
             RequestWriter writer = new RequestWriter(command, parameters);
             writer.WriteDml(statement, objectsOnly);
@@ -32,11 +32,11 @@ namespace Devart.Data.ExactTarget
         sealed class RequestWriter
         {
             XmlPropertyFormatter request;
-            IParameterMap parameters;
+            IParameterCollection parameters;
 
             i objectInfo;
 
-            internal RequestWriter(DeleteCommand command, IParameterMap parameters)
+            internal RequestWriter(ISchemaProvider command, IParameterCollection parameters)
             {
                 this.objectInfo = (i)command;
                 this.parameters = parameters;

@@ -3,7 +3,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.ExactTarget
 {
-    internal sealed class ExactTargetSelectQuery : TempTableQueryBase<ExactTargetClient, XmlPropertyFormatter>
+    internal sealed class ExactTargetSelectQuery : TempTableReaderBase<ExactTargetClient, XmlPropertyFormatter>
     {
         internal ExactTargetSelectQuery(ExactTargetClient connection, SqlSelect selectStatement, bool allowNativeQuery)
 			: base(connection, selectStatement, allowNativeQuery, null)
@@ -49,13 +49,13 @@ namespace Devart.Data.ExactTarget
         /// The result must be an XmlPropertyFormatter here; any other ResultBase type makes the
         /// cast throw InvalidCastException.
         /// </summary>
-        protected override RecordReaderBase CreateResult(ExactTargetClient connection, DeleteCommand table, ColumnCollection columns, ResultBase result, IParameterMap parameters)
+        protected override RecordReaderBase CreateResult(ExactTargetClient connection, ISchemaProvider table, ColumnInfoCollection columns, ResultBase result, IParameterCollection parameters)
         {
             XmlPropertyFormatter request = (XmlPropertyFormatter)result;
             return new ExactTargetDataReader(connection, table, columns, request, parameters);
         }
 
-		protected override DateTimeConstants CreateCursor(SqlSelect statement)
+		protected override IDataReaderCore CreateCursor(SqlSelect statement)
         {
             return new QueryCursor(this, statement);
         }
@@ -64,12 +64,12 @@ namespace Devart.Data.ExactTarget
         /// Native command for one rewritten SELECT: builds the retrieve request and opens a reader
         /// over it.
         /// </summary>
-        private sealed class QueryCursor : TempTableQueryBase<ExactTargetClient, XmlPropertyFormatter>.ColumnMapperBase
+        private sealed class QueryCursor : TempTableReaderBase<ExactTargetClient, XmlPropertyFormatter>.ColumnMapperBase
         {
             private XmlPropertyFormatter request;
-            private TempTableQueryBase<ExactTargetClient, XmlPropertyFormatter> owner;
+            private TempTableReaderBase<ExactTargetClient, XmlPropertyFormatter> owner;
 
-            internal QueryCursor(TempTableQueryBase<ExactTargetClient, XmlPropertyFormatter> owner, SqlSelect sqlSelect)
+            internal QueryCursor(TempTableReaderBase<ExactTargetClient, XmlPropertyFormatter> owner, SqlSelect sqlSelect)
                 : base(owner.ExactTargetQueryFactory, sqlSelect)
             {
                 this.owner = owner;
@@ -79,13 +79,13 @@ namespace Devart.Data.ExactTarget
             /// Keeps the built request in a field because CreateCommand later passes it to the
             /// reader; CreateCommand must therefore run after this method.
             /// </summary>
-            protected override XmlPropertyFormatter CreateResult(SqlSelect statement, IParameterMap parameters)
+            protected override XmlPropertyFormatter CreateResult(SqlSelect statement, IParameterCollection parameters)
             {
                 request = ExactTargetRequestBuilder.BuildRetrieveRequest(this.Input, statement, parameters, ((ExactTargetConnection)this.ExactTargetQueryFactory).DataSourceName);
                 return request;
             }
 
-            protected override DataRecordBase CreateCommand(IParameterMap parameters)
+            protected override IDataRecordReader CreateCommand(IParameterCollection parameters)
             {
                 return owner.CreateReader(this.ExactTargetQueryFactory, this.Input, this.Parameters, (ResultBase)request, parameters);
             }

@@ -10,13 +10,13 @@ namespace Devart.Data.ExactTarget
 namespace Devart.Data.ExactTarget
 #endif
 {
-  internal sealed class ExactTargetUpdateCommand : UpdateCommandBase<ExactTargetConnection, XmlPropertyFormatter>
+  internal sealed class ExactTargetUpdateCommand : UpdateCommand2<ExactTargetConnection, XmlPropertyFormatter>
   {
     internal ExactTargetUpdateCommand(ExactTargetConnection connection, Expressions.SqlUpdate node)
       : base(connection, node) {
     }
 
-    protected override DateTimeConstants CreateUpdateCommand(Expressions.SqlUpdate node) {
+    protected override IDataReaderCore CreateUpdateCommand(Expressions.SqlUpdate node) {
       return new UpdateResultBuilder(Connection, node);
     }
 
@@ -24,7 +24,7 @@ namespace Devart.Data.ExactTarget
       get { return Table.Custom; }
     }
 
-    protected override ColumnMetadata[] SelectFilteredColumns(DeleteCommand table) {
+    protected override ColumnMetadata[] SelectFilteredColumns(ISchemaProvider table) {
       if (String.Equals(table.Name, "SendClassification", StringComparison.InvariantCultureIgnoreCase))
         return table.Fields.Where(
           delegate(ColumnMetadata cur) {
@@ -55,13 +55,13 @@ namespace Devart.Data.ExactTarget
         : base(connection, update) {
       }
 
-      protected override XmlPropertyFormatter CreateResult(Expressions.SqlUpdate node, IParameterMap parameters) {
+      protected override XmlPropertyFormatter CreateResult(Expressions.SqlUpdate node, IParameterCollection parameters) {
         _batchRequest = ExactTargetRequestBuilder.BuildDmlRequest(Input, node, parameters, true);
         return ExactTargetRequestBuilder.BuildDmlRequest(Input, node, parameters, false);
       }
 
-      protected override DataRecordBase CreateCommand(IParameterMap parameters) {
-        SoapResult res = Connection.ExecuteSingle((IRequestContext)Input, Result, parameters);
+      protected override IDataRecordReader CreateCommand(IParameterCollection parameters) {
+        DbCommandBase res = Connection.ExecuteSingle((IRequestContext)Input, Result, parameters);
         if (!res.Success) {
           if (res.Message.Contains("the UpdateCommand affected 0 of the expected 1 records"))
             return new ExecutionResult(0);
@@ -89,10 +89,10 @@ namespace Devart.Data.ExactTarget
         }
       }
 
-      protected override DataRecordBase CreateWrapper(IRowReader reader) {
-        List<SoapResult> res = Connection.ExecuteBatched((IRequestContext)Input, _batchRequest, reader);
+      protected override IDataRecordReader CreateWrapper(IReadOnlyParameterCollection reader) {
+        List<DbCommandBase> res = Connection.ExecuteBatched((IRequestContext)Input, _batchRequest, reader);
 
-        List<SoapResult> results = res;
+        List<DbCommandBase> results = res;
         int successCount = results.Count(cur => cur.Success);
         if (res.Count == 1 && successCount == 0)
           throw new ExactTargetException(res.First().Message);
@@ -105,7 +105,7 @@ namespace Devart.Data.ExactTarget
 
             Newtonsoft.Json.Linq.JObject[] values = new Newtonsoft.Json.Linq.JObject[successCount];
             int index = 0;
-            foreach (SoapResult result in res.Where(cur => cur.Success)) {
+            foreach (DbCommandBase result in res.Where(cur => cur.Success)) {
               Newtonsoft.Json.Linq.JObject value = new Newtonsoft.Json.Linq.JObject();
               foreach (ColumnInfo column in Parameters)
                 value.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(result.Results[indexByField[Input.GetColumn(column.Name)]]));

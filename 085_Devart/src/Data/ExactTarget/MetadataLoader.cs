@@ -9,11 +9,11 @@ using Devart.Data;
 namespace Devart.Data.ExactTarget
 {
 
-  internal sealed class MetadataLoader : IdentifierPolicy
+  internal sealed class MetadataLoader : SchemaObjectCache
   {
     private static readonly XNamespace enterpriseNs = "http://exacttarget.com/wsdl/partnerAPI";
 
-    internal MetadataLoader(ExactTargetConnection connection, SelectCommand command, IExactTargetSettings settings)
+    internal MetadataLoader(ExactTargetConnection connection, INameMapper command, IExactTargetSettings settings)
       : base (command)
     {
       this._settings = settings;
@@ -23,7 +23,7 @@ namespace Devart.Data.ExactTarget
     /// <summary>
     /// Creates the table definition.
     /// </summary>
-    protected override ObjectDefinition CreateDefinition()
+    protected override EntityDefinition CreateDefinition()
     {
       return new ExactTargetTable(this);
     }
@@ -96,7 +96,7 @@ namespace Devart.Data.ExactTarget
         // the metadata is ignored.
         if (!(objectsNames.Contains(wsdlComplexType.Name) || retriveOnlyObjectsNames.Contains(wsdlComplexType.Name))) continue;
 
-        ObjectDefinition table = MakeTable(wsdlComplexType.Name);
+        EntityDefinition table = MakeTable(wsdlComplexType.Name);
         table.EnhancedModel = wsdlComplexType.Name;
         table.HasLazyColumns = false;
         table.StrictParsing = true;
@@ -221,7 +221,7 @@ namespace Devart.Data.ExactTarget
     /// Loads the columns of the table.
     /// </summary>
     /// <param name="table">The table.</param>
-    override protected void LoadDefinition(ObjectDefinition table)
+    override protected void LoadDefinition(EntityDefinition table)
     {
       // Standard objects are described from the Describe response plus the WSDL. Special tables
       // are described by retrieving their DataExtensionField rows.
@@ -231,7 +231,7 @@ namespace Devart.Data.ExactTarget
         LoadStandardTable(table);
     }
 
-    private void LoadStandardTable(ObjectDefinition table)
+    private void LoadStandardTable(EntityDefinition table)
     {
       ExactTargetTable crmTable = (ExactTargetTable)table;
 
@@ -276,7 +276,7 @@ namespace Devart.Data.ExactTarget
       mandatoryFields.Add("EmailSendDefinition", new String[] { "IsMultipart" });
 
       XDocument descResult = _connection.BuildDescribeRequest(new String[] { crmTable.EnhancedModel });
-      foreach (var obj in descResult.Descendants(enterpriseNs + "ObjectDefinition"))
+      foreach (var obj in descResult.Descendants(enterpriseNs + "EntityDefinition"))
       {
         String enhancedModel = obj.Element(enterpriseNs + "ObjectType").Value;
         if (crmTable.EnhancedModel == enhancedModel)
@@ -630,7 +630,7 @@ namespace Devart.Data.ExactTarget
       }
     }
 
-    private void LoadSpecialTable(ObjectDefinition table)
+    private void LoadSpecialTable(EntityDefinition table)
     {
       ExactTargetTable crmTable = (ExactTargetTable)table;
 

@@ -9,7 +9,7 @@ namespace Devart.Data.ExactTarget
     /// </summary>
     static class SelectRewriter
     {
-        internal static SqlSelect Rewrite(ConnectionInfo context, SqlSelect statement)
+        internal static SqlSelect Rewrite(IColumnCollection context, SqlSelect statement)
         {
             using (TableRewriter processor = new TableRewriter(context))
             {
@@ -19,10 +19,10 @@ namespace Devart.Data.ExactTarget
 
         private sealed class TableRewriter : SqlRewriter
         {
-            ConnectionInfo context;
-            DeleteCommand table;
+            IColumnCollection context;
+            ISchemaProvider table;
 
-            internal TableRewriter(ConnectionInfo context)
+            internal TableRewriter(IColumnCollection context)
             {
                 this.context = context;
             }

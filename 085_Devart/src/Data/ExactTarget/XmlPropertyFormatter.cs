@@ -48,7 +48,7 @@ namespace Devart.Data.ExactTarget
         /// True only when no item in any nested filter has a value to send. A DBNull or null value
         /// counts as empty, except for flag-3 fields during "Update", which are always sent.
         /// </summary>
-        public bool HasNoPendingValues(IParameterMap option)
+        public bool HasNoPendingValues(IParameterCollection option)
         {
             foreach (KeyValuePair<int, List<XmlNode2.Node>> valuePair in this.FilterItemList)
             {
@@ -92,7 +92,7 @@ namespace Devart.Data.ExactTarget
             return base.FormatValue(value, type, field);
         }
 
-        protected override string FormatProperty(XmlNode2.Node filterItem, IParameterMap option)
+        protected override string FormatProperty(XmlNode2.Node filterItem, IParameterCollection option)
         {
             if (filterItem is PropertyNode)
             {
