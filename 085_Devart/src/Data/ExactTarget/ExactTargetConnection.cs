@@ -261,7 +261,7 @@ namespace Devart.Data.ExactTarget
 			return this.ExecuteRequest(request.Action, (string)request.FormatBody(new RowBuffer()), skipStatusCheck);
 		}
 
-		public DbCommandBase ExecuteSingle(IRequestContext context, XmlPropertyFormatter request, IParameterCollection parameters)
+		public SoapResult ExecuteSingle(IRequestContext context, XmlPropertyFormatter request, IParameterCollection parameters)
 		{
 			List<ExactTargetClient> list = new List<ExactTargetClient>();
 			if (request.Classification != null)
@@ -280,16 +280,16 @@ namespace Devart.Data.ExactTarget
 			}
 			// A single request yields one result; First throws if the response holds no Results
 			// element.
-			return this.ParseResults(context, request, this.SendEnvelope(request, parameters, true), list).First<DbCommandBase>();
+			return this.ParseResults(context, request, this.SendEnvelope(request, parameters, true), list).First<SoapResult>();
 		}
 
 		/// <summary>
 		/// Sends rows in groups of 200 per request, each wrapped in an "&lt;Action&gt;Request"
 		/// element; results come back in row order.
 		/// </summary>
-		public List<DbCommandBase> ExecuteBatched(IRequestContext context, XmlPropertyFormatter request, IReadOnlyParameterCollection reader)
+		public List<SoapResult> ExecuteBatched(IRequestContext context, XmlPropertyFormatter request, IReadOnlyParameterCollection reader)
 		{
-			List<DbCommandBase> list = new List<DbCommandBase>();
+			List<SoapResult> list = new List<SoapResult>();
 			int num = 0;
 			StringBuilder stringBuilder = new StringBuilder();
 			ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
@@ -339,9 +339,9 @@ namespace Devart.Data.ExactTarget
 		/// Pairs each Results element with the record at the same index; this depends on the
 		/// service answering in request order.
 		/// </summary>
-		private List<DbCommandBase> ParseResults(IRequestContext context, XmlPropertyFormatter request, XDocument response, List<ExactTargetClient> records)
+		private List<SoapResult> ParseResults(IRequestContext context, XmlPropertyFormatter request, XDocument response, List<ExactTargetClient> records)
 		{
-			List<DbCommandBase> list = new List<DbCommandBase>();
+			List<SoapResult> list = new List<SoapResult>();
 			ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
 			int num = 0;
 			foreach (XElement xelement in response.Descendants(XName.Get("Results", "http://exacttarget.com/wsdl/partnerAPI")))
@@ -405,7 +405,7 @@ namespace Devart.Data.ExactTarget
 							text += ". Probably a List with the same CustomerKey already exists.";
 						}
 					}
-					list.Add(new DbCommandBase(text));
+					list.Add(new SoapResult(text));
 				}
 				else
 				{
@@ -465,7 +465,7 @@ namespace Devart.Data.ExactTarget
 							array2[l] = "0";
 						}
 					}
-					list.Add(new DbCommandBase(array2));
+					list.Add(new SoapResult(array2));
 				}
 				num++;
 			}

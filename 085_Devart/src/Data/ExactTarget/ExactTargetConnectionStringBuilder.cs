@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.ComponentModel;
 using Devart.Common;
 using Devart.Common.Devart.Data.SqlShim1294312;
+using Devart.SSIS.Attributes;
 
 namespace Devart.Data.ExactTarget
 {
@@ -52,7 +53,7 @@ namespace Devart.Data.ExactTarget
         [RefreshProperties(RefreshProperties.All)]
         [Category("Login")]
         [DisplayName("User")]
-        [ConnectionDescription("ExactTargetConnectionString_User")]
+        [ResDescription("ExactTargetConnectionString_User")]
         public string User
         {
             get { return user; }
@@ -69,7 +70,7 @@ namespace Devart.Data.ExactTarget
         [Category("Login")]
         [DisplayName("Password")]
         [PasswordPropertyText(true)]
-        [ConnectionDescription("ExactTargetConnectionString_Password")]
+        [ResDescription("ExactTargetConnectionString_Password")]
         public string Password
         {
             get { return password; }
@@ -83,7 +84,7 @@ namespace Devart.Data.ExactTarget
         [RefreshProperties(RefreshProperties.All)]
         [Category("Login")]
         [DisplayName("Url")]
-        [ConnectionDescription("ExactTargetConnectionString_Url")]
+        [ResDescription("ExactTargetConnectionString_Url")]
         public string Url
         {
             get { return url; }
@@ -97,7 +98,7 @@ namespace Devart.Data.ExactTarget
         [RefreshProperties(RefreshProperties.All)]
         [Category("Login")]
         [DisplayName("Authentication Type")]
-        [ConnectionDescription("ExactTargetConnectionString_AuthenticationType")]
+        [ResDescription("ExactTargetConnectionString_AuthenticationType")]
         public AuthenticationType AuthenticationType
         {
             get { return authenticationType; }
@@ -109,7 +110,7 @@ namespace Devart.Data.ExactTarget
         [RefreshProperties(RefreshProperties.All)]
         [Category("Login")]
         [DisplayName("AppClient Id")]
-        [ConnectionDescription("ExactTargetConnectionString_AppClientId")]
+        [ResDescription("ExactTargetConnectionString_AppClientId")]
         public string AppClientId
         {
             get { return appClientId; }
@@ -124,7 +125,7 @@ namespace Devart.Data.ExactTarget
         [Category("Login")]
         [DisplayName("AppClient Secret")]
         [PasswordPropertyText(true)]
-        [ConnectionDescription("ExactTargetConnectionString_AppClientSecret")]
+        [ResDescription("ExactTargetConnectionString_AppClientSecret")]
         public string AppClientSecret
         {
             get { return appClientSecret; }
@@ -139,7 +140,7 @@ namespace Devart.Data.ExactTarget
         [Category("Login")]
         [DisplayName("AppSandbox")]
         [DefaultValue(false)]
-        [ConnectionDescription("ExactTargetConnectionString_AppSandbox")]
+        [ResDescription("ExactTargetConnectionString_AppSandbox")]
         public bool AppSandbox
         {
             get { return appSandbox; }
@@ -156,7 +157,7 @@ namespace Devart.Data.ExactTarget
         [Category("Behavior")]
         [DisplayName("Support Extension Objects")]
         [DefaultValue(true)]
-        [ConnectionDescription("ExactTargetConnectionString_SupportExtensionObjects")]
+        [ResDescription("ExactTargetConnectionString_SupportExtensionObjects")]
         public bool SupportExtensionObjects
         {
             get { return supportExtensionObjects; }
@@ -170,7 +171,7 @@ namespace Devart.Data.ExactTarget
         [RefreshProperties(RefreshProperties.All)]
         [Category("Behavior")]
         [DisplayName("ClientIDs")]
-        [ConnectionDescription("ExactTargetConnectionString_ClientIDs")]
+        [ResDescription("ExactTargetConnectionString_ClientIDs")]
         [DefaultValue("")]
         public string ClientIDs
         {
@@ -337,7 +338,7 @@ namespace Devart.Data.ExactTarget
         /// With loginOnly, only the credentials for the current authentication type are compared; a
         /// builder of another type is never equivalent.
         /// </summary>
-        public override bool EquivalentTo(IConnectionStringBuilder connectionStringBuilder, bool loginOnly)
+        public override bool EquivalentTo(ConnectionStringBuilderBase connectionStringBuilder, bool loginOnly)
         {
             ExactTargetConnectionStringBuilder src = connectionStringBuilder as ExactTargetConnectionStringBuilder;
             if (src == null)

@@ -3,7 +3,7 @@ using System.Data.Common;
 
 namespace Devart.Data.ExactTarget
 {
-    class ExactTargetProviderFactory : ProviderFactoryBase
+    class ExactTargetProviderFactory : EntityServiceProviderFactory
     {
         public override DbConnection CreateConnection()
         {
@@ -43,7 +43,7 @@ namespace Devart.Data.ExactTarget
             {
                 string metadataAssembly = "ExactTarget";
                 string metadataVersion = "1.0.0.0";
-                _metadata = CreateMetadata(metadataAssembly, metadataVersion);
+                _metadata = GetEntityServices(metadataAssembly, metadataVersion);
             }
             return _metadata;
         }

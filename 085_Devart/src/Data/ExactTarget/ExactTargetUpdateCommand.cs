@@ -61,7 +61,7 @@ namespace Devart.Data.ExactTarget
       }
 
       protected override IDataRecordReader CreateCommand(IParameterCollection parameters) {
-        DbCommandBase res = Connection.ExecuteSingle((IRequestContext)Input, Result, parameters);
+        SoapResult res = Connection.ExecuteSingle((IRequestContext)Input, Result, parameters);
         if (!res.Success) {
           if (res.Message.Contains("the UpdateCommand affected 0 of the expected 1 records"))
             return new ExecutionResult(0);
@@ -90,9 +90,9 @@ namespace Devart.Data.ExactTarget
       }
 
       protected override IDataRecordReader CreateWrapper(IReadOnlyParameterCollection reader) {
-        List<DbCommandBase> res = Connection.ExecuteBatched((IRequestContext)Input, _batchRequest, reader);
+        List<SoapResult> res = Connection.ExecuteBatched((IRequestContext)Input, _batchRequest, reader);
 
-        List<DbCommandBase> results = res;
+        List<SoapResult> results = res;
         int successCount = results.Count(cur => cur.Success);
         if (res.Count == 1 && successCount == 0)
           throw new ExactTargetException(res.First().Message);
@@ -105,7 +105,7 @@ namespace Devart.Data.ExactTarget
 
             Newtonsoft.Json.Linq.JObject[] values = new Newtonsoft.Json.Linq.JObject[successCount];
             int index = 0;
-            foreach (DbCommandBase result in res.Where(cur => cur.Success)) {
+            foreach (SoapResult result in res.Where(cur => cur.Success)) {
               Newtonsoft.Json.Linq.JObject value = new Newtonsoft.Json.Linq.JObject();
               foreach (ColumnInfo column in Parameters)
                 value.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(result.Results[indexByField[Input.GetColumn(column.Name)]]));

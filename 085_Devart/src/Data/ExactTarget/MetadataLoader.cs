@@ -31,7 +31,7 @@ namespace Devart.Data.ExactTarget
     /// <summary>
     /// Registers the available objects.
     /// </summary>
-    override protected void LoadDefinitions()
+    override protected void PopulateObjects()
     {
       List<String> objectsNames = new List<String>();
       objectsNames.Add("ContentArea");
@@ -221,7 +221,7 @@ namespace Devart.Data.ExactTarget
     /// Loads the columns of the table.
     /// </summary>
     /// <param name="table">The table.</param>
-    override protected void LoadDefinition(EntityDefinition table)
+    override protected void PopulateObject(EntityDefinition table)
     {
       // Standard objects are described from the Describe response plus the WSDL. Special tables
       // are described by retrieving their DataExtensionField rows.
