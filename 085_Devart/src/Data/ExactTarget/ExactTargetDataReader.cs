@@ -9,7 +9,7 @@ namespace Devart.Data.ExactTarget
     /// Reads one service batch at a time and follows continuation requests. Every value is returned
     /// as a string, and dates are shifted by the session lifetime.
     /// </summary>
-    sealed class ExactTargetDataReader : BatchedDataReader
+    sealed class ExactTargetDataReader : RowReaderBase
     {
         #region Fields
 
@@ -35,8 +35,8 @@ namespace Devart.Data.ExactTarget
             this.parameters = Parameters;
             // The first batch is fetched while the reader is being built, so request errors
             // surface from the constructor.
-            if (!LoadBatch())
-                IsEnd = true;
+            if (!HasMoreRows())
+                EndOfData = true;
             // Upper bound that keeps adding SessionLifetime to a parsed date from overflowing
             // DateTime.
             maxValue = DateTime.MaxValue.Subtract(ExactTargetConnection.SessionLifetime);
@@ -49,7 +49,7 @@ namespace Devart.Data.ExactTarget
         /// An empty request id means this is the first call; later calls continue the previous
         /// request by its id.
         /// </summary>
-        protected override bool LoadBatch()
+        protected override bool HasMoreRows()
         {
             XDocument response;
             if (String.IsNullOrEmpty(this.requestId))
@@ -61,7 +61,7 @@ namespace Devart.Data.ExactTarget
         }
         #endregion
 
-        public override bool ReadNext()
+        protected override bool ReadNextRow()
         {
             // Ordinal acts as the row limit; reading stops after that many rows, whatever the
             // service would still return.
@@ -69,7 +69,7 @@ namespace Devart.Data.ExactTarget
                 if (this.curCount >= this.request.Ordinal.Value)
                     return false;
             this.curCount++;
-            return base.ReadNext();
+            return base.ReadNextRow();
         }
 
         private static XName PartnerName(string localName)
@@ -79,7 +79,7 @@ namespace Devart.Data.ExactTarget
 
         private bool GetResult(XDocument response)
         {
-            this.hasRows = false;
+            this.CanFetchMore = false;
             string overallStatus = response.Descendants(PartnerName("OverallStatus")).Single().Value;
             // OK and MoreDataAvailable are the only successful statuses. An invalid-enumeration
             // error is treated as an empty result, and anything else throws.
@@ -87,8 +87,8 @@ namespace Devart.Data.ExactTarget
             {
                 if (overallStatus.StartsWith("Error: Invalid enumeration value", StringComparison.InvariantCulture))
                 {
-                    this.hasRows = false;
-                    this.recordsAffected = 0;
+                    this.CanFetchMore = false;
+                    this.RowsRead = 0;
                     return false;
                 }
                 else
@@ -99,26 +99,26 @@ namespace Devart.Data.ExactTarget
             requestId = response.Descendants(PartnerName("RequestID")).Single().Value;
             var results = response.Descendants(PartnerName("Results"));
             int newRows = results.Count();
-            this.recordsAffected += newRows;
-            this.enumerator = results.GetEnumerator();
+            this.RowsRead += newRows;
+            this.Rows = results.GetEnumerator();
             // Another batch is requested only when the service reports more data and the row limit
             // has not yet been reached.
             if (overallStatus == "MoreDataAvailable")
-                this.hasRows = !this.request.Ordinal.HasValue || this.recordsAffected < this.request.Ordinal.Value;
+                this.CanFetchMore = !this.request.Ordinal.HasValue || this.RowsRead < this.request.Ordinal.Value;
             return newRows > 0;
         }
 
-        protected override void ReleaseResources(bool disposing)
+        protected override void DisposeCore(bool disposing)
         {
             if (disposing)
                 this.connection = null;
-            base.ReleaseResources(disposing);
+            base.DisposeCore(disposing);
         }
 
-        protected override string GetStringValue(int i)
+        protected override string GetRawValue(int i)
         {
-            ColumnMetadata column = (ColumnMetadata)this.table.GetColumn(GetFields()[i].Name);
-            XElement element = enumerator.Current;
+            ColumnMetadata column = (ColumnMetadata)this.table.GetColumn(Schema[i].Name);
+            XElement element = Rows.Current;
             XElement value = null;
 
             // Custom objects keep fields under Properties/Property, other objects under

@@ -3,24 +3,24 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.ExactTarget
 {
-    internal sealed class ExactTargetSelectQuery : TempTableReaderBase<ExactTargetClient, XmlPropertyFormatter>
+    internal sealed class ExactTargetSelectQuery : TempTableReaderBase<IExactTargetConnection, XmlPropertyFormatter>
     {
-        internal ExactTargetSelectQuery(ExactTargetClient connection, SqlSelect selectStatement, bool allowNativeQuery)
+        internal ExactTargetSelectQuery(IExactTargetConnection connection, SqlSelect selectStatement, bool allowNativeQuery)
 			: base(connection, selectStatement, allowNativeQuery, null)
         {
         }
 
-		internal ExactTargetSelectQuery(ExactTargetClient connection, SqlUnion unionStatement, bool allowNativeQuery)
+		internal ExactTargetSelectQuery(IExactTargetConnection connection, SqlUnion unionStatement, bool allowNativeQuery)
 			: base(connection, unionStatement, allowNativeQuery, null)
         {
         }
 
         protected override SqlSelect RewriteSelect(SqlSelect statement)
         {
-            return SelectRewriter.Rewrite(this.GetSettings, statement);
+            return SelectRewriter.Rewrite(this.GetMetadataSource(), statement);
         }
 
-        protected override SqlSelect StripToProjection(SqlSelect statement)
+        protected override SqlSelect RewriteTempSelect(SqlSelect statement)
         {
             // Works on a clone so the caller's statement keeps its ORDER BY, WHERE and other
             // clauses.
@@ -31,7 +31,7 @@ namespace Devart.Data.ExactTarget
             if (stmt.OrderBy != null)
             {
                 stmt.OrderBy = null;
-                SqlSelect newStatement = SelectRewriter.Rewrite(this.GetSettings, stmt);
+                SqlSelect newStatement = SelectRewriter.Rewrite(this.GetMetadataSource(), stmt);
                 if (newStatement != null)
                     return newStatement;
             }
@@ -46,16 +46,16 @@ namespace Devart.Data.ExactTarget
         }
 
         /// <summary>
-        /// The result must be an XmlPropertyFormatter here; any other ResultBase type makes the
+        /// The result must be an XmlPropertyFormatter here; any other ExpressionBase type makes the
         /// cast throw InvalidCastException.
         /// </summary>
-        protected override RecordReaderBase CreateResult(ExactTargetClient connection, ISchemaProvider table, ColumnInfoCollection columns, ResultBase result, IParameterCollection parameters)
+        protected override RecordReaderBase CreateDefaultReader(IExactTargetConnection connection, ISchemaProvider table, ColumnInfoCollection columns, ExpressionBase result, IParameterCollection parameters)
         {
             XmlPropertyFormatter request = (XmlPropertyFormatter)result;
             return new ExactTargetDataReader(connection, table, columns, request, parameters);
         }
 
-		protected override IDataReaderCore CreateCursor(SqlSelect statement)
+		protected override IDataReaderCore BuildSelectCommand(SqlSelect statement)
         {
             return new QueryCursor(this, statement);
         }
@@ -64,13 +64,13 @@ namespace Devart.Data.ExactTarget
         /// Native command for one rewritten SELECT: builds the retrieve request and opens a reader
         /// over it.
         /// </summary>
-        private sealed class QueryCursor : TempTableReaderBase<ExactTargetClient, XmlPropertyFormatter>.ColumnMapperBase
+        private sealed class QueryCursor : TempTableReaderBase<IExactTargetConnection, XmlPropertyFormatter>.SelectSourceBase
         {
             private XmlPropertyFormatter request;
-            private TempTableReaderBase<ExactTargetClient, XmlPropertyFormatter> owner;
+            private TempTableReaderBase<IExactTargetConnection, XmlPropertyFormatter> owner;
 
-            internal QueryCursor(TempTableReaderBase<ExactTargetClient, XmlPropertyFormatter> owner, SqlSelect sqlSelect)
-                : base(owner.ExactTargetQueryFactory, sqlSelect)
+            internal QueryCursor(TempTableReaderBase<IExactTargetConnection, XmlPropertyFormatter> owner, SqlSelect sqlSelect)
+                : base(owner.GetConnection(), sqlSelect)
             {
                 this.owner = owner;
             }
@@ -81,13 +81,13 @@ namespace Devart.Data.ExactTarget
             /// </summary>
             protected override XmlPropertyFormatter CreateResult(SqlSelect statement, IParameterCollection parameters)
             {
-                request = ExactTargetRequestBuilder.BuildRetrieveRequest(this.Input, statement, parameters, ((ExactTargetConnection)this.ExactTargetQueryFactory).DataSourceName);
+                request = ExactTargetRequestBuilder.BuildRetrieveRequest(this.TargetTable, statement, parameters, ((ExactTargetConnection)this.GetConnection()).DataSourceName);
                 return request;
             }
 
-            protected override IDataRecordReader CreateCommand(IParameterCollection parameters)
+            protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
-                return owner.CreateReader(this.ExactTargetQueryFactory, this.Input, this.Parameters, (ResultBase)request, parameters);
+                return owner.CreateReader(this.GetConnection(), this.TargetTable, this.ResultMapping, (ExpressionBase)request, parameters);
             }
         }
     }

@@ -16,15 +16,15 @@ namespace Devart.Data.ExactTarget
       : base(connection, node) {
     }
 
-    protected override IDataReaderCore CreateUpdateCommand(Expressions.SqlUpdate node) {
-      return new UpdateResultBuilder(Connection, node);
+    protected override IDataReaderCore CreateSelectForStatement(Expressions.SqlUpdate node) {
+      return new UpdateResultBuilder(GetConnection(), node);
     }
 
-    protected override bool IsCustom {
+    protected override bool TreatEmptyStringAsNull {
       get { return Table.Custom; }
     }
 
-    protected override ColumnMetadata[] SelectFilteredColumns(ISchemaProvider table) {
+    protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider table) {
       if (String.Equals(table.Name, "SendClassification", StringComparison.InvariantCultureIgnoreCase))
         return table.Fields.Where(
           delegate(ColumnMetadata cur) {
@@ -44,10 +44,10 @@ namespace Devart.Data.ExactTarget
             return cur.Primary || cur.Name == "Client_ID";
           }).ToArray();
       else
-        return base.SelectFilteredColumns(table);
+        return base.GetPrimaryKeyColumns(table);
     }
 
-    private sealed class UpdateResultBuilder : UpdateRequestBase
+    private sealed class UpdateResultBuilder : KeyFilterBase
     {
       private XmlPropertyFormatter _batchRequest;
 
@@ -56,70 +56,70 @@ namespace Devart.Data.ExactTarget
       }
 
       protected override XmlPropertyFormatter CreateResult(Expressions.SqlUpdate node, IParameterCollection parameters) {
-        _batchRequest = ExactTargetRequestBuilder.BuildDmlRequest(Input, node, parameters, true);
-        return ExactTargetRequestBuilder.BuildDmlRequest(Input, node, parameters, false);
+        _batchRequest = ExactTargetRequestBuilder.BuildDmlRequest(TargetTable, node, parameters, true);
+        return ExactTargetRequestBuilder.BuildDmlRequest(TargetTable, node, parameters, false);
       }
 
-      protected override IDataRecordReader CreateCommand(IParameterCollection parameters) {
-        SoapResult res = Connection.ExecuteSingle((IRequestContext)Input, Result, parameters);
+      protected override IDataRecordReader ReadResult(IParameterCollection parameters) {
+        SoapResult res = GetConnection().ExecuteSingle((IRequestContext)TargetTable, Result, parameters);
         if (!res.Success) {
           if (res.Message.Contains("the UpdateCommand affected 0 of the expected 1 records"))
-            return new ExecutionResult(0);
+            return new ReaderRow(0);
           else
             throw new ExactTargetException(res.Message);
         }
 
-        if (HasWhere) {
-          if (IsBatch) {
+        if (HasRowSource) {
+          if (HasFilter) {
             Newtonsoft.Json.Linq.JObject values = new Newtonsoft.Json.Linq.JObject();
 
             Dictionary<ColumnMetadata, int> indexByField = new Dictionary<ColumnMetadata, int>();
-            foreach (ColumnMetadata field in Input.Fields.Where(f => f.Primary))
+            foreach (ColumnMetadata field in TargetTable.Fields.Where(f => f.Primary))
               indexByField.Add(field, indexByField.Count);
 
-            foreach (ColumnInfo column in Parameters)
-              values.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(res.Results[indexByField[Input.GetColumn(column.Name)]]));
+            foreach (ColumnInfo column in ResultMapping)
+              values.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(res.Results[indexByField[TargetTable.GetColumn(column.Name)]]));
 
-            return new WithCacheReaderResult(new Newtonsoft.Json.Linq.JObject[] { values }, Parameters, 1);
+            return new WithCacheReaderResult(new Newtonsoft.Json.Linq.JObject[] { values }, ResultMapping, 1);
           } else {
-            return CreateResult(new string[] { res.Results.First() });
+            return BuildReader(new string[] { res.Results.First() });
           }
         } else {
-          return new ExecutionResult(1);
+          return new ReaderRow(1);
         }
       }
 
-      protected override IDataRecordReader CreateWrapper(IReadOnlyParameterCollection reader) {
-        List<SoapResult> res = Connection.ExecuteBatched((IRequestContext)Input, _batchRequest, reader);
+      protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection reader) {
+        List<SoapResult> res = GetConnection().ExecuteBatched((IRequestContext)TargetTable, _batchRequest, reader);
 
         List<SoapResult> results = res;
         int successCount = results.Count(cur => cur.Success);
         if (res.Count == 1 && successCount == 0)
           throw new ExactTargetException(res.First().Message);
 
-        if (HasWhere) {
-          if (IsBatch) {
+        if (HasRowSource) {
+          if (HasFilter) {
             Dictionary<ColumnMetadata, int> indexByField = new Dictionary<ColumnMetadata, int>();
-            foreach (ColumnMetadata field in Input.Fields.Where(f => f.Primary))
+            foreach (ColumnMetadata field in TargetTable.Fields.Where(f => f.Primary))
               indexByField.Add(field, indexByField.Count);
 
             Newtonsoft.Json.Linq.JObject[] values = new Newtonsoft.Json.Linq.JObject[successCount];
             int index = 0;
             foreach (SoapResult result in res.Where(cur => cur.Success)) {
               Newtonsoft.Json.Linq.JObject value = new Newtonsoft.Json.Linq.JObject();
-              foreach (ColumnInfo column in Parameters)
-                value.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(result.Results[indexByField[Input.GetColumn(column.Name)]]));
+              foreach (ColumnInfo column in ResultMapping)
+                value.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(result.Results[indexByField[TargetTable.GetColumn(column.Name)]]));
 
               values[index] = value;
               ++index;
             }
 
-            return new WithCacheReaderResult(values, Parameters, successCount);
+            return new WithCacheReaderResult(values, ResultMapping, successCount);
           } else {
-            return CreateResult(results.Where(cur => cur.Success).Select(cur => cur.Results.First()).ToArray());
+            return BuildReader(results.Where(cur => cur.Success).Select(cur => cur.Results.First()).ToArray());
           }
         } else {
-          return new ExecutionResult(successCount);
+          return new ReaderRow(successCount);
         }
       }
     }
