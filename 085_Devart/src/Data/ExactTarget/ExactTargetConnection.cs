@@ -43,7 +43,7 @@ namespace Devart.Data.ExactTarget
 		/// <summary>
 		/// Only token sign-in keeps session state; password sign-in has nothing here to clear.
 		/// </summary>
-		protected override void ResetConnection()
+		protected override void Disconnect()
 		{
 			if (((IExactTargetSettings)base.Options).AuthenticationType == AuthenticationType.AppCenterClient)
 			{
