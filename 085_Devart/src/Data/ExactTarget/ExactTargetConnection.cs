@@ -13,7 +13,7 @@ using System.Threading;
 
 namespace Devart.Data.ExactTarget
 {
-	internal sealed class ExactTargetConnection : ConnectionBase, IExactTargetConnection, IDataCommand, IDisposable
+	internal sealed partial class ExactTargetConnection : ConnectionBase, IExactTargetConnection, IDataCommand, IDisposable
 	{
 		/// <summary>
 		/// Namespace used for every request root and for all result element lookups below.
@@ -263,7 +263,7 @@ namespace Devart.Data.ExactTarget
 
 		public SoapResult ExecuteSingle(IRequestContext context, XmlPropertyFormatter request, IParameterCollection parameters)
 		{
-			List<ExactTargetClient> list = new List<ExactTargetClient>();
+			List<RowBufferReader> list = new List<RowBufferReader>();
 			if (request.Classification != null)
 			{
 				ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
@@ -274,8 +274,8 @@ namespace Devart.Data.ExactTarget
 					ExactTargetColumn keyColumn = array2[i];
 					columns.AddColumn(keyColumn.ApiName, context.GetObjectName(), "", DbType.String);
 				}
-				ExactTargetClient record = new ExactTargetClient(request.Classification, columns, parameters);
-				record.Load();
+				RowBufferReader record = new RowBufferReader(request.Classification, columns, parameters);
+				record.NextResult();
 				list.Add(record);
 			}
 			// A single request yields one result; First throws if the response holds no Results
@@ -293,7 +293,7 @@ namespace Devart.Data.ExactTarget
 			int num = 0;
 			StringBuilder stringBuilder = new StringBuilder();
 			ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
-			List<ExactTargetClient> list2 = new List<ExactTargetClient>();
+			List<RowBufferReader> list2 = new List<RowBufferReader>();
 			stringBuilder.AppendLine(string.Format("    <{0}Request xmlns=\"{1}\">", request.Action, "http://exacttarget.com/wsdl/partnerAPI"));
 			while (reader.MoveNext())
 			{
@@ -310,8 +310,8 @@ namespace Devart.Data.ExactTarget
 						ExactTargetColumn keyColumn = array2[i];
 						columns.AddColumn(keyColumn.ApiName, context.GetObjectName(), "", DbType.String);
 					}
-					ExactTargetClient record = new ExactTargetClient(request.Classification, columns, reader);
-					record.Load();
+					RowBufferReader record = new RowBufferReader(request.Classification, columns, reader);
+					record.NextResult();
 					list2.Add(record);
 				}
 				// Example: 450 rows go out as 200, 200 and a final 50.
@@ -321,7 +321,7 @@ namespace Devart.Data.ExactTarget
 					list.AddRange(this.ParseResults(context, request, this.ExecuteRequest(request.Action, stringBuilder.ToString(), true), list2));
 					stringBuilder = new StringBuilder();
 					stringBuilder.AppendLine(string.Format("    <{0}Request xmlns=\"{1}\">", request.Action, "http://exacttarget.com/wsdl/partnerAPI"));
-					list2 = new List<ExactTargetClient>();
+					list2 = new List<RowBufferReader>();
 					num = 0;
 				}
 			}
@@ -339,7 +339,7 @@ namespace Devart.Data.ExactTarget
 		/// Pairs each Results element with the record at the same index; this depends on the
 		/// service answering in request order.
 		/// </summary>
-		private List<SoapResult> ParseResults(IRequestContext context, XmlPropertyFormatter request, XDocument response, List<ExactTargetClient> records)
+		private List<SoapResult> ParseResults(IRequestContext context, XmlPropertyFormatter request, XDocument response, List<RowBufferReader> records)
 		{
 			List<SoapResult> list = new List<SoapResult>();
 			ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();

@@ -581,7 +581,7 @@ namespace Devart.Data.ExactTarget
                         statement.Type == SqlNodeType.Delete)
                     {
                         if (writer.Classification() == null)
-                            writer.Classification(new ExportFormat());
+                            writer.Classification(new RowBuffer());
                         writer.Classification().a();
                         foreach (var primaryColumn in this.objectInfo.bo5().Where(c => c.Primary))
                         {
@@ -693,7 +693,7 @@ namespace Devart.Data.ExactTarget
                     if (statement.Type == SqlNodeType.Update ||
                         statement.Type == SqlNodeType.Delete)
                     {
-                        writer.Classification(new ExportFormat());
+                        writer.Classification(new RowBuffer());
                         writer.Classification().a();
                         foreach (var primaryColumn in this.objectInfo.bo5().Where(c => c.Primary))
                         {

@@ -6,7 +6,7 @@ using Devart.Data;
 
 namespace Devart.Data.ExactTarget
 {
-    internal sealed class XmlPropertyFormatter : FormatterBase
+    internal sealed class XmlPropertyFormatter : TagXmlWriter
     {
         /// <summary>
         /// Values earlier than 1900-01-01 plus SessionLifetime would fall before 1900-01-01 once
@@ -16,7 +16,7 @@ namespace Devart.Data.ExactTarget
             new System.DateTime(1900, 1, 1).Add(ExactTargetConnection.SessionLifetime);
 
         private string action;
-        private ExportFormat classification;
+        private RowBuffer classification;
         private int? ordinal;
 
         internal XmlPropertyFormatter()
@@ -32,7 +32,7 @@ namespace Devart.Data.ExactTarget
             }
         }
 
-        public ExportFormat Classification
+        public RowBuffer Classification
         {
             get { return classification; }
             set { classification = value; }
@@ -50,9 +50,9 @@ namespace Devart.Data.ExactTarget
         /// </summary>
         public bool HasNoPendingValues(IParameterCollection option)
         {
-            foreach (KeyValuePair<int, List<XmlNode2.Node>> valuePair in this.FilterItemList)
+            foreach (KeyValuePair<int, List<ParameterPlaceholder>> valuePair in this.FilterItemList)
             {
-                foreach (XmlNode2.Node item in valuePair.Value)
+                foreach (ParameterPlaceholder item in valuePair.Value)
                 {
                     if (item is FilterNode && !((XmlPropertyFormatter)((FilterNode)item).Converter).HasNoPendingValues(option))
                         return false;
@@ -92,7 +92,7 @@ namespace Devart.Data.ExactTarget
             return base.FormatValue(value, type, field);
         }
 
-        protected override string FormatProperty(XmlNode2.Node filterItem, IParameterCollection option)
+        protected override string RenderPlaceholder(ParameterPlaceholder filterItem, IParameterCollection option)
         {
             if (filterItem is PropertyNode)
             {
@@ -113,7 +113,7 @@ namespace Devart.Data.ExactTarget
                         return propertyStrBuilder.ToString();
                     }
 
-                    return string.Format("<{0} xsi:type=\"{1}\">{2}</{0}>", item.XmlName, base.GetXmlType(item.Parameter), FormatValue(value, item.Parameter.DbType, item.Parameter));
+                    return string.Format("<{0} xsi:type=\"{1}\">{2}</{0}>", item.XmlName, base.GetXsdType(item.Parameter), FormatValue(value, item.Parameter.DbType, item.Parameter));
                 }
 
                 // On Update an empty custom attribute is sent with an empty Value so that the
@@ -148,20 +148,20 @@ namespace Devart.Data.ExactTarget
                 else return converter.ConvertToInternal(option).ToString();
             }
 
-            return base.FormatProperty(filterItem, option);
+            return base.RenderPlaceholder(filterItem, option);
         }
 
-        public override string DateFormat
+        public override string GetDateFormat()
         {
-            get { return "yyyy-MM-ddTHH:mm:ss"; }
+            return "yyyy-MM-ddTHH:mm:ss";
         }
-        public override string DateTimeFormat
+        public override string GetDateTimeFormat()
         {
-            get { return "yyyy-MM-ddTHH:mm:ss"; }
+            return "yyyy-MM-ddTHH:mm:ss";
         }
-        public override string TimeFormat
+        public override string GetTimeFormat()
         {
-            get { return "HH:mm:ssZ"; }
+            return "HH:mm:ssZ";
         }
     }
 }
