@@ -214,51 +214,51 @@ namespace Devart.Data.ExactTarget
 		{
 			XmlPropertyFormatter request = new XmlPropertyFormatter();
 			request.Action = "Describe";
-			request.BeginElement("DefinitionRequestMsg", "");
+			request.StartBlockElement("DefinitionRequestMsg", "");
 			request.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", DbType.String, null);
-			request.CloseStartTag();
-			request.BeginElement("DescribeRequests", "");
-			request.CloseStartTag();
+			request.CloseTagHeader();
+			request.StartBlockElement("DescribeRequests", "");
+			request.CloseTagHeader();
 			string[] array = objectTypes;
 			for (int i = 0; i < array.Length; i++)
 			{
 				string objectType = array[i];
-				request.BeginElement("ObjectDefinitionRequest", "");
-				request.CloseStartTag();
-				request.BeginValueElement("ObjectType", "");
-				request.CloseStartTag();
-				((FormatterBase)request).WriteValue(objectType, DbType.String, null);
-				request.EndElement();
-				request.EndElement();
+				request.StartBlockElement("ObjectDefinitionRequest", "");
+				request.CloseTagHeader();
+				request.StartInlineElement("ObjectType", "");
+				request.CloseTagHeader();
+				request.WriteValue(objectType, DbType.String, null);
+				request.EndTag();
+				request.EndTag();
 			}
-			request.EndElement();
-			request.EndElement();
+			request.EndTag();
+			request.EndTag();
 			// The result is discarded by DescribeLists, so that call only checks the request goes
 			// through.
-			return this.SendEnvelope(request, new RowBuffer(), false);
+			return this.SendEnvelope(request, new ParameterCollection(), false);
 		}
 
 		public XDocument SendEnvelope(XmlPropertyFormatter request, IParameterCollection parameters, bool skipStatusCheck = false)
 		{
-			return this.ExecuteRequest(request.Action, (string)request.FormatBody(parameters), skipStatusCheck);
+			return this.ExecuteRequest(request.Action, (string)request.GetValue(parameters), skipStatusCheck);
 		}
 
 		public XDocument RetrieveContinuation(string requestId, bool skipStatusCheck = false)
 		{
 			XmlPropertyFormatter request = new XmlPropertyFormatter();
 			request.Action = "Retrieve";
-			request.BeginElement("RetrieveRequestMsg", "");
+			request.StartBlockElement("RetrieveRequestMsg", "");
 			request.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", DbType.String, null);
-			request.CloseStartTag();
-			request.BeginElement("RetrieveRequest", "");
-			request.CloseStartTag();
-			request.BeginValueElement("ContinueRequest", "");
-			request.CloseStartTag();
-			((FormatterBase)request).WriteValue(requestId, DbType.String, null);
-			request.EndElement();
-			request.EndElement();
-			request.EndElement();
-			return this.ExecuteRequest(request.Action, (string)request.FormatBody(new RowBuffer()), skipStatusCheck);
+			request.CloseTagHeader();
+			request.StartBlockElement("RetrieveRequest", "");
+			request.CloseTagHeader();
+			request.StartInlineElement("ContinueRequest", "");
+			request.CloseTagHeader();
+			request.WriteValue(requestId, DbType.String, null);
+			request.EndTag();
+			request.EndTag();
+			request.EndTag();
+			return this.ExecuteRequest(request.Action, (string)request.GetValue(new ParameterCollection()), skipStatusCheck);
 		}
 
 		public SoapResult ExecuteSingle(IRequestContext context, XmlPropertyFormatter request, IParameterCollection parameters)
@@ -295,10 +295,10 @@ namespace Devart.Data.ExactTarget
 			ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
 			List<RowBufferReader> list2 = new List<RowBufferReader>();
 			stringBuilder.AppendLine(string.Format("    <{0}Request xmlns=\"{1}\">", request.Action, "http://exacttarget.com/wsdl/partnerAPI"));
-			while (reader.MoveNext())
+			while (reader.IsReadOnly())
 			{
 				num++;
-				stringBuilder.AppendLine((string)request.FormatBody(reader));
+				stringBuilder.AppendLine((string)request.GetValue(reader));
 				// Key values are captured per row so a failed result can name the record it
 				// belongs to.
 				if (request.Classification != null)

@@ -61,7 +61,7 @@ namespace Devart.Data.ExactTarget
             {
                 // CheckKeyword runs before the field is set, so it can reject a value before it
                 // takes effect.
-                CheckKeyword("User", value);
+                SetValue("User", value);
                 user = value;
             }
         }
@@ -76,7 +76,7 @@ namespace Devart.Data.ExactTarget
             get { return password; }
             set 
             {
-                CheckKeyword("Password", value);
+                SetValue("Password", value);
                 password = value;
             }
         }
@@ -90,7 +90,7 @@ namespace Devart.Data.ExactTarget
             get { return url; }
             set 
             {
-                CheckKeyword("Url", value);
+                SetValue("Url", value);
                 url = value;
             }
         }
@@ -103,7 +103,7 @@ namespace Devart.Data.ExactTarget
         {
             get { return authenticationType; }
             set { 
-                CheckKeyword("Authentication Type", (int)value);
+                SetValue("Authentication Type", (int)value);
                 authenticationType = value; }
         }
 
@@ -116,7 +116,7 @@ namespace Devart.Data.ExactTarget
             get { return appClientId; }
             set 
             {
-                CheckKeyword("AppClient Id", value);
+                SetValue("AppClient Id", value);
                 appClientId = value;
             }
         }
@@ -131,7 +131,7 @@ namespace Devart.Data.ExactTarget
             get { return appClientSecret; }
             set 
             {
-                CheckKeyword("AppClient Secret", value);
+                SetValue("AppClient Secret", value);
                 appClientSecret = value;
             }
         }
@@ -148,7 +148,7 @@ namespace Devart.Data.ExactTarget
             {
                 // The key checked here is "App Sandbox", while the canonical name in validKeywords
                 // is "AppSandbox"; both strings are registered aliases.
-                CheckKeyword("App Sandbox", value);
+                SetValue("App Sandbox", value);
                 appSandbox = value;
             }
         }
@@ -163,7 +163,7 @@ namespace Devart.Data.ExactTarget
             get { return supportExtensionObjects; }
             set 
             {
-                CheckKeyword("Support Extension Objects", value);
+                SetValue("Support Extension Objects", value);
                 supportExtensionObjects = value;
             }
         }
@@ -178,7 +178,7 @@ namespace Devart.Data.ExactTarget
             get { return clientIDs; }
             set
             {
-                CheckKeyword("ClientIDs", value);
+                SetValue("ClientIDs", value);
                 clientIDs = value;
             }
         }
@@ -205,7 +205,7 @@ namespace Devart.Data.ExactTarget
                 return (AuthenticationType)value;
 
             // Any other text, such as "2", throws ArgumentException.
-            switch (Convertor.ToString(value).ToLowerInvariant())
+            switch (Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value).ToLowerInvariant())
             {
                 case "":
                 case "0":
@@ -259,32 +259,32 @@ namespace Devart.Data.ExactTarget
             switch (index)
             {
                 case Keywords.User:
-                    User = Convertor.ToString(value);
+                    User = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 case Keywords.Password:
-                    Password = Convertor.ToString(value);
+                    Password = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 case Keywords.Url:
-                    Url = Convertor.ToString(value);
+                    Url = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 case Keywords.AuthenticationType:
                     AuthenticationType = ConvertToAuthenticationType(value);
                     break;
 
                 case Keywords.AppClientId:
-                    AppClientId = Convertor.ToString(value);
+                    AppClientId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 case Keywords.AppClientSecret:
-                    AppClientSecret = Convertor.ToString(value);
+                    AppClientSecret = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 case Keywords.AppSandbox:
-                    AppSandbox = Convertor.ToBoolean(value);
+                    AppSandbox = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
                     break;
                 case Keywords.SupportExtensionObjects:
-                    SupportExtensionObjects = Convertor.ToBoolean(value);
+                    SupportExtensionObjects = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
                     break;
                 case Keywords.ClientIDs:
-                    ClientIDs = Convertor.ToString(value);
+                    ClientIDs = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 default:
                     base.SetAt(index, keyword, value);
@@ -355,7 +355,7 @@ namespace Devart.Data.ExactTarget
                         // Url is compared through StringEquals with true as the third argument,
                         // while user and password use ordinal equality.
                         return Password == src.Password && User == src.User
-                            && Devart.Common.KeywordsBuilder.StringEquals(Url, src.Url, true);
+                            && ConnectionHelper.c(Url, src.Url, true);
 
                     case AuthenticationType.AppCenterClient:
                         return
@@ -381,7 +381,7 @@ namespace Devart.Data.ExactTarget
         {
             // keywords
             validKeywords = new string[27];
-            keywords = Devart.Common.KeywordsBuilder.Build(true);
+            keywords = ConnectionHelper.a(true);
             AddCommonKeywords(validKeywords, keywords);
 
             validKeywords[Keywords.User] = "User";

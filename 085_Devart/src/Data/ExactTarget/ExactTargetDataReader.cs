@@ -117,7 +117,7 @@ namespace Devart.Data.ExactTarget
 
         protected override string GetRawValue(int i)
         {
-            ColumnMetadata column = (ColumnMetadata)this.table.GetColumn(Schema[i].Name);
+            ColumnMetadata column = (ColumnMetadata)this.table.GetTable(Schema[i].Name);
             XElement element = Rows.Current;
             XElement value = null;
 

@@ -52,7 +52,7 @@ namespace Devart.Data.ExactTarget
         protected override RecordReaderBase CreateDefaultReader(IExactTargetConnection connection, ISchemaProvider table, ColumnInfoCollection columns, ExpressionBase result, IParameterCollection parameters)
         {
             XmlPropertyFormatter request = (XmlPropertyFormatter)result;
-            return new ExactTargetDataReader(connection, table, columns, request, parameters);
+            return new ExactTargetDataReader((ExactTargetConnection)connection, table, columns, request, parameters);
         }
 
 		protected override IDataReaderCore BuildSelectCommand(SqlSelect statement)

@@ -78,7 +78,7 @@ namespace Devart.Data.ExactTarget
               indexByField.Add(field, indexByField.Count);
 
             foreach (ColumnInfo column in ResultMapping)
-              values.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(res.Results[indexByField[TargetTable.GetColumn(column.Name)]]));
+              values.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(res.Results[indexByField[TargetTable.GetTable(column.Name)]]));
 
             return new WithCacheReaderResult(new Newtonsoft.Json.Linq.JObject[] { values }, ResultMapping, 1);
           } else {
@@ -108,7 +108,7 @@ namespace Devart.Data.ExactTarget
             foreach (SoapResult result in res.Where(cur => cur.Success)) {
               Newtonsoft.Json.Linq.JObject value = new Newtonsoft.Json.Linq.JObject();
               foreach (ColumnInfo column in ResultMapping)
-                value.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(result.Results[indexByField[TargetTable.GetColumn(column.Name)]]));
+                value.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(result.Results[indexByField[TargetTable.GetTable(column.Name)]]));
 
               values[index] = value;
               ++index;

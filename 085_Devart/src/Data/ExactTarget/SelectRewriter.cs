@@ -60,7 +60,7 @@ namespace Devart.Data.ExactTarget
                     return null;
                 // The table metadata must be set before columns and WHERE are visited, because the
                 // filter checks read column flags from it.
-                this.table = this.context.GetTable(((SqlTable)select.From).Name);
+                this.table = this.context.GetColumn(((SqlTable)select.From).Name);
 
                 for (int i = 0; i < statement.Columns.Count; i++)
                 {
@@ -193,7 +193,7 @@ namespace Devart.Data.ExactTarget
                             case SqlNodeType.Parameter:
                                 {
                                     SqlColumn column = (SqlColumn)expr.Left;
-                                    ColumnMetadata tableColumn = (ColumnMetadata)this.table.GetColumn(column.Name);
+                                    ColumnMetadata tableColumn = (ColumnMetadata)this.table.GetTable(column.Name);
                                     if (!tableColumn.Filterable)
                                         return null;
                                     // Type 6 columns are refused for equality; the code accepts
@@ -265,7 +265,7 @@ namespace Devart.Data.ExactTarget
                     default:
                         if (expr.Argument.Type != SqlNodeType.Column)
                             return null;
-                        ColumnMetadata tableColumn = (ColumnMetadata)this.table.GetColumn(((SqlColumn)expr.Argument).Name);
+                        ColumnMetadata tableColumn = (ColumnMetadata)this.table.GetTable(((SqlColumn)expr.Argument).Name);
                         if (!tableColumn.Filterable)
                             return null;
                         SqlNode argument = (SqlNode)Visit(expr.Argument);
@@ -288,7 +288,7 @@ namespace Devart.Data.ExactTarget
             {
                 if (expr.Argument.Type != SqlNodeType.Column)
                     return null;
-                ColumnMetadata tableColumn = (ColumnMetadata)this.table.GetColumn(((SqlColumn)expr.Argument).Name);
+                ColumnMetadata tableColumn = (ColumnMetadata)this.table.GetTable(((SqlColumn)expr.Argument).Name);
                 if (!tableColumn.Filterable)
                     return null;
 
@@ -319,7 +319,7 @@ namespace Devart.Data.ExactTarget
                 if (sqlColumn == null)
                     return null;
 
-                ColumnMetadata tableColumn = (ColumnMetadata)this.table.GetColumn(sqlColumn.Name);
+                ColumnMetadata tableColumn = (ColumnMetadata)this.table.GetTable(sqlColumn.Name);
                 if (!tableColumn.Filterable)
                     return null;
 
@@ -349,7 +349,7 @@ namespace Devart.Data.ExactTarget
                     expressions.Add(node);
                 }
                 
-                return new SqlIn(sqlColumn, expressions);
+                return new SqlIn(sqlColumn, expressions, null);
             }            
             #endregion
         }
