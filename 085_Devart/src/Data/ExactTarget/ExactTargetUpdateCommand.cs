@@ -71,7 +71,7 @@ namespace Devart.Data.ExactTarget
 
         if (HasRowSource) {
           if (HasFilter) {
-            Newtonsoft.Json.Linq.JObject values = new Newtonsoft.Json.Linq.JObject();
+            Newtonsoft.Json.Linq.n values = new Newtonsoft.Json.Linq.n();
 
             Dictionary<ColumnMetadata, int> indexByField = new Dictionary<ColumnMetadata, int>();
             foreach (ColumnMetadata field in TargetTable.Fields.Where(f => f.Primary))
@@ -80,7 +80,7 @@ namespace Devart.Data.ExactTarget
             foreach (ColumnInfo column in ResultMapping)
               values.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(res.Results[indexByField[TargetTable.GetTable(column.Name)]]));
 
-            return new WithCacheReaderResult(new Newtonsoft.Json.Linq.JObject[] { values }, ResultMapping, 1);
+            return new JsonTokenArrayCursor(new Newtonsoft.Json.Linq.n[] { values }, ResultMapping, 1);
           } else {
             return BuildReader(new string[] { res.Results.First() });
           }
@@ -103,10 +103,10 @@ namespace Devart.Data.ExactTarget
             foreach (ColumnMetadata field in TargetTable.Fields.Where(f => f.Primary))
               indexByField.Add(field, indexByField.Count);
 
-            Newtonsoft.Json.Linq.JObject[] values = new Newtonsoft.Json.Linq.JObject[successCount];
+            Newtonsoft.Json.Linq.n[] values = new Newtonsoft.Json.Linq.n[successCount];
             int index = 0;
             foreach (SoapResult result in res.Where(cur => cur.Success)) {
-              Newtonsoft.Json.Linq.JObject value = new Newtonsoft.Json.Linq.JObject();
+              Newtonsoft.Json.Linq.n value = new Newtonsoft.Json.Linq.n();
               foreach (ColumnInfo column in ResultMapping)
                 value.Add(column.Name, Newtonsoft.Json.Linq.JToken.FromObject(result.Results[indexByField[TargetTable.GetTable(column.Name)]]));
 
@@ -114,7 +114,7 @@ namespace Devart.Data.ExactTarget
               ++index;
             }
 
-            return new WithCacheReaderResult(values, ResultMapping, successCount);
+            return new JsonTokenArrayCursor(values, ResultMapping, successCount);
           } else {
             return BuildReader(results.Where(cur => cur.Success).Select(cur => cur.Results.First()).ToArray());
           }

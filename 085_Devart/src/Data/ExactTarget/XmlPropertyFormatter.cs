@@ -50,16 +50,16 @@ namespace Devart.Data.ExactTarget
         /// </summary>
         public bool HasNoPendingValues(IParameterCollection option)
         {
-            foreach (KeyValuePair<int, List<ParameterPlaceholder>> valuePair in this.FilterItemList)
+            foreach (KeyValuePair<int, List<ParameterPlaceholder>> valuePair in this.placeholdersByOffset)
             {
                 foreach (ParameterPlaceholder item in valuePair.Value)
                 {
-                    if (item is FilterNode && !((XmlPropertyFormatter)((FilterNode)item).Converter).HasNoPendingValues(option))
+                    if (item is EmbeddedWriterNode && !((XmlPropertyFormatter)((EmbeddedWriterNode)item).GetWriter()).HasNoPendingValues(option))
                         return false;
                     if (item != null)
                     {
-                        object value = option[item.ParameterIndex].Value;
-                        ColumnMetadata field = (ColumnMetadata)item.Field;
+                        object value = option[item.GetPosition()].Value;
+                        ColumnMetadata field = item.GetMetadata();
                         // && binds tighter than ||, so this reads (flag 3 and Update) or (a
                         // non-null value).
                         if (field.GetFlag() == 3 && this.Action == "Update" || (value != null && !(value is DBNull)))
@@ -94,11 +94,11 @@ namespace Devart.Data.ExactTarget
 
         protected override string RenderPlaceholder(ParameterPlaceholder filterItem, IParameterCollection option)
         {
-            if (filterItem is PropertyNode)
+            if (filterItem is ElementValue)
             {
-                PropertyNode item = (PropertyNode)filterItem;
-                ColumnMetadata field = (ColumnMetadata)item.Field;
-                object value = option[item.ParameterIndex].Value;
+                ElementValue item = (ElementValue)filterItem;
+                ColumnMetadata field = item.GetMetadata();
+                object value = option[item.GetPosition()].Value;
                 if (value != null && !(value is DBNull))
                 {
                     // Custom attributes go out as a Name/Value Property element; built-in fields
@@ -108,12 +108,12 @@ namespace Devart.Data.ExactTarget
                         StringBuilder propertyStrBuilder = new StringBuilder();
                         propertyStrBuilder.AppendLine("      <Property>");
                         propertyStrBuilder.AppendLine(string.Format("        <Name>{0}</Name>", field.Name));
-                        propertyStrBuilder.AppendLine(string.Format("        <Value>{0}</Value>", FormatValue(value, item.Parameter.DbType, item.Parameter)));
+                        propertyStrBuilder.AppendLine(string.Format("        <Value>{0}</Value>", FormatValue(value, item.GetMetadata().DbType, item.GetMetadata())));
                         propertyStrBuilder.Append("      </Property>");
                         return propertyStrBuilder.ToString();
                     }
 
-                    return string.Format("<{0} xsi:type=\"{1}\">{2}</{0}>", item.XmlName, base.GetXsdType(item.Parameter), FormatValue(value, item.Parameter.DbType, item.Parameter));
+                    return string.Format("<{0} xsi:type=\"{1}\">{2}</{0}>", item.GetElementName(), base.GetXsdType(item.GetMetadata()), FormatValue(value, item.GetMetadata().DbType, item.GetMetadata()));
                 }
 
                 // On Update an empty custom attribute is sent with an empty Value so that the
@@ -132,20 +132,20 @@ namespace Devart.Data.ExactTarget
                 // The pair PartnerKey with attribute name SendClassification is the one exception.
                 if (field.GetFlag() == 3 && this.Action == "Update")
                     if (field.Name != "PartnerKey" || field.Attributes.Name != "SendClassification")
-                        return string.Format("<{0} xsi:type=\"string\"> </{0}>", item.XmlName);
+                        return string.Format("<{0} xsi:type=\"string\"> </{0}>", item.GetElementName());
 
                 return "";
             }
-            else if (filterItem is FilterNode)
+            else if (filterItem is EmbeddedWriterNode)
             {
-                FilterNode item = (FilterNode)filterItem;
-                XmlPropertyFormatter converter = (XmlPropertyFormatter)item.Converter;
+                EmbeddedWriterNode item = (EmbeddedWriterNode)filterItem;
+                XmlPropertyFormatter converter = (XmlPropertyFormatter)item.GetWriter();
 
                 // A nested filter whose values are all empty is left out entirely rather than sent
                 // as an empty element.
                 if (converter.HasNoPendingValues(option))
                     return "";
-                else return converter.ConvertToInternal(option).ToString();
+                else return converter.GetValue(option).ToString();
             }
 
             return base.RenderPlaceholder(filterItem, option);
