@@ -13,7 +13,7 @@ using System.Threading;
 
 namespace Devart.Data.ExactTarget
 {
-	internal sealed class ExactTargetConnection : ProviderBase, IExactTargetConnection, IConnection, IDisposable
+	internal sealed partial class ExactTargetConnection : ConnectionBase, IExactTargetConnection, IDataCommand, IDisposable
 	{
 		/// <summary>
 		/// Namespace used for every request root and for all result element lookups below.
@@ -32,7 +32,7 @@ namespace Devart.Data.ExactTarget
 		{
 			get
 			{
-				return ((IExactTargetSettings)base.Settings).DataSource;
+				return ((IExactTargetSettings)base.Options).DataSource;
 			}
 		}
 
@@ -43,9 +43,9 @@ namespace Devart.Data.ExactTarget
 		/// <summary>
 		/// Only token sign-in keeps session state; password sign-in has nothing here to clear.
 		/// </summary>
-		protected override void ClearCredentials()
+		protected override void Disconnect()
 		{
-			if (((IExactTargetSettings)base.Settings).AuthenticationType == AuthenticationType.AppCenterClient)
+			if (((IExactTargetSettings)base.Options).AuthenticationType == AuthenticationType.AppCenterClient)
 			{
 				accessToken = string.Empty;
 				RefreshKey = string.Empty;
@@ -55,9 +55,9 @@ namespace Devart.Data.ExactTarget
 			}
 		}
 
-		protected override Dictionary<string, string> GetCredentialValues()
+		protected override Dictionary<string, string> GetHeaders()
 		{
-			if (((IExactTargetSettings)base.Settings).AuthenticationType == AuthenticationType.AppCenterClient)
+			if (((IExactTargetSettings)base.Options).AuthenticationType == AuthenticationType.AppCenterClient)
 			{
 				Dictionary<string, string> dictionary = new Dictionary<string, string>();
 				dictionary["accessToken"] = this.accessToken;
@@ -66,12 +66,12 @@ namespace Devart.Data.ExactTarget
 				dictionary["webServiceUri"] = ((this.webServiceUri != null) ? this.webServiceUri.OriginalString : null);
 				return dictionary;
 			}
-			return base.GetCredentialValues();
+			return base.GetHeaders();
 		}
 
-		protected override bool SetCredentialValues(Dictionary<string, string> values)
+		protected override bool ValidateOptions(Dictionary<string, string> values)
 		{
-			if (((IExactTargetSettings)base.Settings).AuthenticationType == AuthenticationType.AppCenterClient)
+			if (((IExactTargetSettings)base.Options).AuthenticationType == AuthenticationType.AppCenterClient)
 			{
 				string text;
 				// All four keys must be present, or nothing is restored and false is returned; the
@@ -84,10 +84,10 @@ namespace Devart.Data.ExactTarget
 				}
 				return false;
 			}
-			return base.SetCredentialValues(values);
+			return base.ValidateOptions(values);
 		}
 
-		protected override DbException TranslateException(Exception exception)
+		protected override DbException WrapException(Exception exception)
 		{
 			WebException ex = exception as WebException;
 			if (ex != null)
@@ -131,9 +131,9 @@ namespace Devart.Data.ExactTarget
 			return new ExactTargetException(exception.Message, exception);
 		}
 
-		protected override bool IsTokenExpired(Exception exception)
+		protected override bool IsSessionLost(Exception exception)
 		{
-			if (((IExactTargetSettings)base.Settings).AuthenticationType == AuthenticationType.AppCenterClient)
+			if (((IExactTargetSettings)base.Options).AuthenticationType == AuthenticationType.AppCenterClient)
 			{
 				WebException ex = exception as WebException;
 				if (ex != null && ex.Response is HttpWebResponse)
@@ -180,7 +180,7 @@ namespace Devart.Data.ExactTarget
 			return false;
 		}
 
-		public override DateTimeConstants CreateNodeCommand(Expressions.SqlNode node, bool isNested = false)
+		public override IDataReaderCore Execute(Expressions.SqlNode node, bool isNested = false)
 		{
 			switch (node.Type)
 			{
@@ -197,7 +197,7 @@ namespace Devart.Data.ExactTarget
 			case Expressions.SqlNodeType.StoredProcedure:
 				return new StoredProcedureCommand(this, (Expressions.SqlStoredProcedure)node);
 			default:
-				return base.CreateNodeCommand(node, isNested);
+				return base.Execute(node, isNested);
 			}
 		}
 
@@ -214,68 +214,68 @@ namespace Devart.Data.ExactTarget
 		{
 			XmlPropertyFormatter request = new XmlPropertyFormatter();
 			request.Action = "Describe";
-			request.BeginElement("DefinitionRequestMsg", "");
+			request.StartBlockElement("DefinitionRequestMsg", "");
 			request.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", DbType.String, null);
-			request.CloseStartTag();
-			request.BeginElement("DescribeRequests", "");
-			request.CloseStartTag();
+			request.CloseTagHeader();
+			request.StartBlockElement("DescribeRequests", "");
+			request.CloseTagHeader();
 			string[] array = objectTypes;
 			for (int i = 0; i < array.Length; i++)
 			{
 				string objectType = array[i];
-				request.BeginElement("ObjectDefinitionRequest", "");
-				request.CloseStartTag();
-				request.BeginValueElement("ObjectType", "");
-				request.CloseStartTag();
-				((FormatterBase)request).WriteValue(objectType, DbType.String, null);
-				request.EndElement();
-				request.EndElement();
+				request.StartBlockElement("ObjectDefinitionRequest", "");
+				request.CloseTagHeader();
+				request.StartInlineElement("ObjectType", "");
+				request.CloseTagHeader();
+				request.WriteValue(objectType, DbType.String, null);
+				request.EndTag();
+				request.EndTag();
 			}
-			request.EndElement();
-			request.EndElement();
+			request.EndTag();
+			request.EndTag();
 			// The result is discarded by DescribeLists, so that call only checks the request goes
 			// through.
-			return this.SendEnvelope(request, new RowBuffer(), false);
+			return this.SendEnvelope(request, new ParameterCollection(), false);
 		}
 
-		public XDocument SendEnvelope(XmlPropertyFormatter request, IParameterMap parameters, bool skipStatusCheck = false)
+		public XDocument SendEnvelope(XmlPropertyFormatter request, IParameterCollection parameters, bool skipStatusCheck = false)
 		{
-			return this.ExecuteRequest(request.Action, (string)request.FormatBody(parameters), skipStatusCheck);
+			return this.ExecuteRequest(request.Action, (string)request.GetValue(parameters), skipStatusCheck);
 		}
 
 		public XDocument RetrieveContinuation(string requestId, bool skipStatusCheck = false)
 		{
 			XmlPropertyFormatter request = new XmlPropertyFormatter();
 			request.Action = "Retrieve";
-			request.BeginElement("RetrieveRequestMsg", "");
+			request.StartBlockElement("RetrieveRequestMsg", "");
 			request.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", DbType.String, null);
-			request.CloseStartTag();
-			request.BeginElement("RetrieveRequest", "");
-			request.CloseStartTag();
-			request.BeginValueElement("ContinueRequest", "");
-			request.CloseStartTag();
-			((FormatterBase)request).WriteValue(requestId, DbType.String, null);
-			request.EndElement();
-			request.EndElement();
-			request.EndElement();
-			return this.ExecuteRequest(request.Action, (string)request.FormatBody(new RowBuffer()), skipStatusCheck);
+			request.CloseTagHeader();
+			request.StartBlockElement("RetrieveRequest", "");
+			request.CloseTagHeader();
+			request.StartInlineElement("ContinueRequest", "");
+			request.CloseTagHeader();
+			request.WriteValue(requestId, DbType.String, null);
+			request.EndTag();
+			request.EndTag();
+			request.EndTag();
+			return this.ExecuteRequest(request.Action, (string)request.GetValue(new ParameterCollection()), skipStatusCheck);
 		}
 
-		public SoapResult ExecuteSingle(IRequestContext context, XmlPropertyFormatter request, IParameterMap parameters)
+		public SoapResult ExecuteSingle(IRequestContext context, XmlPropertyFormatter request, IParameterCollection parameters)
 		{
-			List<ExactTargetClient> list = new List<ExactTargetClient>();
+			List<RowBufferReader> list = new List<RowBufferReader>();
 			if (request.Classification != null)
 			{
 				ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
-				ColumnCollection columns = new ColumnCollection();
+				ColumnInfoCollection columns = new ColumnInfoCollection();
 				ExactTargetColumn[] array2 = array;
 				for (int i = 0; i < array2.Length; i++)
 				{
 					ExactTargetColumn keyColumn = array2[i];
 					columns.AddColumn(keyColumn.ApiName, context.GetObjectName(), "", DbType.String);
 				}
-				ExactTargetClient record = new ExactTargetClient(request.Classification, columns, parameters);
-				record.Load();
+				RowBufferReader record = new RowBufferReader(request.Classification, columns, parameters);
+				record.NextResult();
 				list.Add(record);
 			}
 			// A single request yields one result; First throws if the response holds no Results
@@ -287,31 +287,31 @@ namespace Devart.Data.ExactTarget
 		/// Sends rows in groups of 200 per request, each wrapped in an "&lt;Action&gt;Request"
 		/// element; results come back in row order.
 		/// </summary>
-		public List<SoapResult> ExecuteBatched(IRequestContext context, XmlPropertyFormatter request, IRowReader reader)
+		public List<SoapResult> ExecuteBatched(IRequestContext context, XmlPropertyFormatter request, IReadOnlyParameterCollection reader)
 		{
 			List<SoapResult> list = new List<SoapResult>();
 			int num = 0;
 			StringBuilder stringBuilder = new StringBuilder();
 			ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
-			List<ExactTargetClient> list2 = new List<ExactTargetClient>();
+			List<RowBufferReader> list2 = new List<RowBufferReader>();
 			stringBuilder.AppendLine(string.Format("    <{0}Request xmlns=\"{1}\">", request.Action, "http://exacttarget.com/wsdl/partnerAPI"));
-			while (reader.MoveNext())
+			while (reader.IsReadOnly())
 			{
 				num++;
-				stringBuilder.AppendLine((string)request.FormatBody(reader));
+				stringBuilder.AppendLine((string)request.GetValue(reader));
 				// Key values are captured per row so a failed result can name the record it
 				// belongs to.
 				if (request.Classification != null)
 				{
-					ColumnCollection columns = new ColumnCollection();
+					ColumnInfoCollection columns = new ColumnInfoCollection();
 					ExactTargetColumn[] array2 = array;
 					for (int i = 0; i < array2.Length; i++)
 					{
 						ExactTargetColumn keyColumn = array2[i];
 						columns.AddColumn(keyColumn.ApiName, context.GetObjectName(), "", DbType.String);
 					}
-					ExactTargetClient record = new ExactTargetClient(request.Classification, columns, reader);
-					record.Load();
+					RowBufferReader record = new RowBufferReader(request.Classification, columns, reader);
+					record.NextResult();
 					list2.Add(record);
 				}
 				// Example: 450 rows go out as 200, 200 and a final 50.
@@ -321,7 +321,7 @@ namespace Devart.Data.ExactTarget
 					list.AddRange(this.ParseResults(context, request, this.ExecuteRequest(request.Action, stringBuilder.ToString(), true), list2));
 					stringBuilder = new StringBuilder();
 					stringBuilder.AppendLine(string.Format("    <{0}Request xmlns=\"{1}\">", request.Action, "http://exacttarget.com/wsdl/partnerAPI"));
-					list2 = new List<ExactTargetClient>();
+					list2 = new List<RowBufferReader>();
 					num = 0;
 				}
 			}
@@ -339,7 +339,7 @@ namespace Devart.Data.ExactTarget
 		/// Pairs each Results element with the record at the same index; this depends on the
 		/// service answering in request order.
 		/// </summary>
-		private List<SoapResult> ParseResults(IRequestContext context, XmlPropertyFormatter request, XDocument response, List<ExactTargetClient> records)
+		private List<SoapResult> ParseResults(IRequestContext context, XmlPropertyFormatter request, XDocument response, List<RowBufferReader> records)
 		{
 			List<SoapResult> list = new List<SoapResult>();
 			ExactTargetColumn[] array = context.GetColumns().Where((ColumnMetadata column) => column.Primary).OfType<ExactTargetColumn>().ToArray<ExactTargetColumn>();
@@ -479,16 +479,16 @@ namespace Devart.Data.ExactTarget
 			return base.ExecuteWithRetry<XDocument>(() => this.SendSoapRequest(soapAction, body, skipStatusCheck));
 		}
 
-		protected override ConnectionInfo CreateCommandExecutor(SelectCommand command)
+		protected override IColumnCollection CreateSession(INameMapper command)
 		{
-			return new MetadataLoader(this, command, (IExactTargetSettings)base.Settings);
+			return new MetadataLoader(this, command, (IExactTargetSettings)base.Options);
 		}
 
 		/// <summary>
 		/// XOR of the sign-in fields; settings that differ only in field order can share a hash, so
 		/// the hash alone does not prove equality.
 		/// </summary>
-		protected override int ComputeSettingsHash(ISettingsSource source)
+		protected override int GetRetryLimit(ConnectionOptions source)
 		{
 			IExactTargetSettings settings = (IExactTargetSettings)source;
 			int num = settings.AuthenticationType.GetHashCode();
@@ -518,7 +518,7 @@ namespace Devart.Data.ExactTarget
 
 		private XDocument SendSoapRequest(string soapAction, string body, bool skipStatusCheck = false)
 		{
-			IExactTargetSettings settings = (IExactTargetSettings)base.Settings;
+			IExactTargetSettings settings = (IExactTargetSettings)base.Options;
 			string text;
 			if (settings.AuthenticationType == AuthenticationType.AppCenterClient)
 			{
@@ -555,7 +555,7 @@ namespace Devart.Data.ExactTarget
 			httpWebRequest.Timeout = ((base.CommandTimeout > 0) ? (base.CommandTimeout * 1000) : -1);
 			httpWebRequest.ReadWriteTimeout = ((base.CommandTimeout > 0) ? (base.CommandTimeout * 1000) : -1);
 			httpWebRequest.ContentType = "text/xml;charset=\"utf-8\"";
-			IExactTargetSettings settings = (IExactTargetSettings)base.Settings;
+			IExactTargetSettings settings = (IExactTargetSettings)base.Options;
 			if (settings.AuthenticationType == AuthenticationType.AppCenterClient)
 			{
 				httpWebRequest.Headers.Add("oAuthToken", this.legacyAuthToken);

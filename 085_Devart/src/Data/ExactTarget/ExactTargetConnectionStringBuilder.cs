@@ -3,7 +3,8 @@ using System.Collections;
 using System.Data.Common;
 using System.ComponentModel;
 using Devart.Common;
-using Devart.Common.Devart.Data.SqlShim1282718;
+using Devart.Common.Devart.Data.SqlShim1294312;
+using Devart.SSIS.Attributes;
 
 namespace Devart.Data.ExactTarget
 {
@@ -52,7 +53,7 @@ namespace Devart.Data.ExactTarget
         [RefreshProperties(RefreshProperties.All)]
         [Category("Login")]
         [DisplayName("User")]
-        [ConnectionDescription("ExactTargetConnectionString_User")]
+        [ResDescription("ExactTargetConnectionString_User")]
         public string User
         {
             get { return user; }
@@ -60,7 +61,7 @@ namespace Devart.Data.ExactTarget
             {
                 // CheckKeyword runs before the field is set, so it can reject a value before it
                 // takes effect.
-                CheckKeyword("User", value);
+                SetValue("User", value);
                 user = value;
             }
         }
@@ -69,13 +70,13 @@ namespace Devart.Data.ExactTarget
         [Category("Login")]
         [DisplayName("Password")]
         [PasswordPropertyText(true)]
-        [ConnectionDescription("ExactTargetConnectionString_Password")]
+        [ResDescription("ExactTargetConnectionString_Password")]
         public string Password
         {
             get { return password; }
             set 
             {
-                CheckKeyword("Password", value);
+                SetValue("Password", value);
                 password = value;
             }
         }
@@ -83,13 +84,13 @@ namespace Devart.Data.ExactTarget
         [RefreshProperties(RefreshProperties.All)]
         [Category("Login")]
         [DisplayName("Url")]
-        [ConnectionDescription("ExactTargetConnectionString_Url")]
+        [ResDescription("ExactTargetConnectionString_Url")]
         public string Url
         {
             get { return url; }
             set 
             {
-                CheckKeyword("Url", value);
+                SetValue("Url", value);
                 url = value;
             }
         }
@@ -97,25 +98,25 @@ namespace Devart.Data.ExactTarget
         [RefreshProperties(RefreshProperties.All)]
         [Category("Login")]
         [DisplayName("Authentication Type")]
-        [ConnectionDescription("ExactTargetConnectionString_AuthenticationType")]
+        [ResDescription("ExactTargetConnectionString_AuthenticationType")]
         public AuthenticationType AuthenticationType
         {
             get { return authenticationType; }
             set { 
-                CheckKeyword("Authentication Type", (int)value);
+                SetValue("Authentication Type", (int)value);
                 authenticationType = value; }
         }
 
         [RefreshProperties(RefreshProperties.All)]
         [Category("Login")]
         [DisplayName("AppClient Id")]
-        [ConnectionDescription("ExactTargetConnectionString_AppClientId")]
+        [ResDescription("ExactTargetConnectionString_AppClientId")]
         public string AppClientId
         {
             get { return appClientId; }
             set 
             {
-                CheckKeyword("AppClient Id", value);
+                SetValue("AppClient Id", value);
                 appClientId = value;
             }
         }
@@ -124,13 +125,13 @@ namespace Devart.Data.ExactTarget
         [Category("Login")]
         [DisplayName("AppClient Secret")]
         [PasswordPropertyText(true)]
-        [ConnectionDescription("ExactTargetConnectionString_AppClientSecret")]
+        [ResDescription("ExactTargetConnectionString_AppClientSecret")]
         public string AppClientSecret
         {
             get { return appClientSecret; }
             set 
             {
-                CheckKeyword("AppClient Secret", value);
+                SetValue("AppClient Secret", value);
                 appClientSecret = value;
             }
         }
@@ -139,7 +140,7 @@ namespace Devart.Data.ExactTarget
         [Category("Login")]
         [DisplayName("AppSandbox")]
         [DefaultValue(false)]
-        [ConnectionDescription("ExactTargetConnectionString_AppSandbox")]
+        [ResDescription("ExactTargetConnectionString_AppSandbox")]
         public bool AppSandbox
         {
             get { return appSandbox; }
@@ -147,7 +148,7 @@ namespace Devart.Data.ExactTarget
             {
                 // The key checked here is "App Sandbox", while the canonical name in validKeywords
                 // is "AppSandbox"; both strings are registered aliases.
-                CheckKeyword("App Sandbox", value);
+                SetValue("App Sandbox", value);
                 appSandbox = value;
             }
         }
@@ -156,13 +157,13 @@ namespace Devart.Data.ExactTarget
         [Category("Behavior")]
         [DisplayName("Support Extension Objects")]
         [DefaultValue(true)]
-        [ConnectionDescription("ExactTargetConnectionString_SupportExtensionObjects")]
+        [ResDescription("ExactTargetConnectionString_SupportExtensionObjects")]
         public bool SupportExtensionObjects
         {
             get { return supportExtensionObjects; }
             set 
             {
-                CheckKeyword("Support Extension Objects", value);
+                SetValue("Support Extension Objects", value);
                 supportExtensionObjects = value;
             }
         }
@@ -170,14 +171,14 @@ namespace Devart.Data.ExactTarget
         [RefreshProperties(RefreshProperties.All)]
         [Category("Behavior")]
         [DisplayName("ClientIDs")]
-        [ConnectionDescription("ExactTargetConnectionString_ClientIDs")]
+        [ResDescription("ExactTargetConnectionString_ClientIDs")]
         [DefaultValue("")]
         public string ClientIDs
         {
             get { return clientIDs; }
             set
             {
-                CheckKeyword("ClientIDs", value);
+                SetValue("ClientIDs", value);
                 clientIDs = value;
             }
         }
@@ -204,7 +205,7 @@ namespace Devart.Data.ExactTarget
                 return (AuthenticationType)value;
 
             // Any other text, such as "2", throws ArgumentException.
-            switch (Convertor.ToString(value).ToLowerInvariant())
+            switch (Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value).ToLowerInvariant())
             {
                 case "":
                 case "0":
@@ -258,32 +259,32 @@ namespace Devart.Data.ExactTarget
             switch (index)
             {
                 case Keywords.User:
-                    User = Convertor.ToString(value);
+                    User = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 case Keywords.Password:
-                    Password = Convertor.ToString(value);
+                    Password = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 case Keywords.Url:
-                    Url = Convertor.ToString(value);
+                    Url = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 case Keywords.AuthenticationType:
                     AuthenticationType = ConvertToAuthenticationType(value);
                     break;
 
                 case Keywords.AppClientId:
-                    AppClientId = Convertor.ToString(value);
+                    AppClientId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 case Keywords.AppClientSecret:
-                    AppClientSecret = Convertor.ToString(value);
+                    AppClientSecret = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 case Keywords.AppSandbox:
-                    AppSandbox = Convertor.ToBoolean(value);
+                    AppSandbox = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
                     break;
                 case Keywords.SupportExtensionObjects:
-                    SupportExtensionObjects = Convertor.ToBoolean(value);
+                    SupportExtensionObjects = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
                     break;
                 case Keywords.ClientIDs:
-                    ClientIDs = Convertor.ToString(value);
+                    ClientIDs = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
                     break;
                 default:
                     base.SetAt(index, keyword, value);
@@ -337,7 +338,7 @@ namespace Devart.Data.ExactTarget
         /// With loginOnly, only the credentials for the current authentication type are compared; a
         /// builder of another type is never equivalent.
         /// </summary>
-        public override bool EquivalentTo(IConnectionStringBuilder connectionStringBuilder, bool loginOnly)
+        public override bool EquivalentTo(ConnectionStringBuilderBase connectionStringBuilder, bool loginOnly)
         {
             ExactTargetConnectionStringBuilder src = connectionStringBuilder as ExactTargetConnectionStringBuilder;
             if (src == null)
@@ -354,7 +355,7 @@ namespace Devart.Data.ExactTarget
                         // Url is compared through StringEquals with true as the third argument,
                         // while user and password use ordinal equality.
                         return Password == src.Password && User == src.User
-                            && Devart.Common.KeywordsBuilder.StringEquals(Url, src.Url, true);
+                            && ConnectionHelper.c(Url, src.Url, true);
 
                     case AuthenticationType.AppCenterClient:
                         return
@@ -380,7 +381,7 @@ namespace Devart.Data.ExactTarget
         {
             // keywords
             validKeywords = new string[27];
-            keywords = Devart.Common.KeywordsBuilder.Build(true);
+            keywords = ConnectionHelper.a(true);
             AddCommonKeywords(validKeywords, keywords);
 
             validKeywords[Keywords.User] = "User";

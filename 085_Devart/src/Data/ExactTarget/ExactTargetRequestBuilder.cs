@@ -15,14 +15,14 @@ namespace Devart.Data.ExactTarget
     {
         public const string PartnerApiNamespace = "http://exacttarget.com/wsdl/partnerAPI";
         
-        internal static XmlPropertyFormatter BuildRetrieveRequest(DeleteCommand command, Expressions.SqlSelect select, IParameterMap parameters, string clientIds)
+        internal static XmlPropertyFormatter BuildRetrieveRequest(ISchemaProvider command, Expressions.SqlSelect select, IParameterCollection parameters, string clientIds)
         {
             RequestWriter writer = new RequestWriter(command, parameters);
             writer.WriteSelect(select, clientIds);
             return writer.GetResult();
         }
 
-        internal static XmlPropertyFormatter BuildDmlRequest(DeleteCommand command, SqlDmlStatement statement, IParameterMap parameters, bool objectsOnly = false)
+        internal static XmlPropertyFormatter BuildDmlRequest(ISchemaProvider command, SqlDmlStatement statement, IParameterCollection parameters, bool objectsOnly = false)
         {
             RequestWriter writer = new RequestWriter(command, parameters);
             writer.WriteDml(statement, objectsOnly);
@@ -32,11 +32,11 @@ namespace Devart.Data.ExactTarget
         sealed class RequestWriter
         {
             XmlPropertyFormatter request;
-            IParameterMap parameters;
+            IParameterCollection parameters;
 
             i objectInfo;
 
-            internal RequestWriter(DeleteCommand command, IParameterMap parameters)
+            internal RequestWriter(ISchemaProvider command, IParameterCollection parameters)
             {
                 this.objectInfo = (i)command;
                 this.parameters = parameters;
@@ -581,7 +581,7 @@ namespace Devart.Data.ExactTarget
                         statement.Type == SqlNodeType.Delete)
                     {
                         if (writer.Classification() == null)
-                            writer.Classification(new ExportFormat());
+                            writer.Classification(new RowBuffer());
                         writer.Classification().a();
                         foreach (var primaryColumn in this.objectInfo.bo5().Where(c => c.Primary))
                         {
@@ -693,7 +693,7 @@ namespace Devart.Data.ExactTarget
                     if (statement.Type == SqlNodeType.Update ||
                         statement.Type == SqlNodeType.Delete)
                     {
-                        writer.Classification(new ExportFormat());
+                        writer.Classification(new RowBuffer());
                         writer.Classification().a();
                         foreach (var primaryColumn in this.objectInfo.bo5().Where(c => c.Primary))
                         {

@@ -6,7 +6,7 @@ using Devart.Data;
 
 namespace Devart.Data.ExactTarget
 {
-    internal sealed class XmlPropertyFormatter : FormatterBase
+    internal sealed class XmlPropertyFormatter : TagXmlWriter
     {
         /// <summary>
         /// Values earlier than 1900-01-01 plus SessionLifetime would fall before 1900-01-01 once
@@ -16,7 +16,7 @@ namespace Devart.Data.ExactTarget
             new System.DateTime(1900, 1, 1).Add(ExactTargetConnection.SessionLifetime);
 
         private string action;
-        private ExportFormat classification;
+        private RowBuffer classification;
         private int? ordinal;
 
         internal XmlPropertyFormatter()
@@ -32,7 +32,7 @@ namespace Devart.Data.ExactTarget
             }
         }
 
-        public ExportFormat Classification
+        public RowBuffer Classification
         {
             get { return classification; }
             set { classification = value; }
@@ -48,18 +48,18 @@ namespace Devart.Data.ExactTarget
         /// True only when no item in any nested filter has a value to send. A DBNull or null value
         /// counts as empty, except for flag-3 fields during "Update", which are always sent.
         /// </summary>
-        public bool HasNoPendingValues(IParameterMap option)
+        public bool HasNoPendingValues(IParameterCollection option)
         {
-            foreach (KeyValuePair<int, List<XmlNode2.Node>> valuePair in this.FilterItemList)
+            foreach (KeyValuePair<int, List<ParameterPlaceholder>> valuePair in this.placeholdersByOffset)
             {
-                foreach (XmlNode2.Node item in valuePair.Value)
+                foreach (ParameterPlaceholder item in valuePair.Value)
                 {
-                    if (item is FilterNode && !((XmlPropertyFormatter)((FilterNode)item).Converter).HasNoPendingValues(option))
+                    if (item is EmbeddedWriterNode && !((XmlPropertyFormatter)((EmbeddedWriterNode)item).GetWriter()).HasNoPendingValues(option))
                         return false;
                     if (item != null)
                     {
-                        object value = option[item.ParameterIndex].Value;
-                        ColumnMetadata field = (ColumnMetadata)item.Field;
+                        object value = option[item.GetPosition()].Value;
+                        ColumnMetadata field = item.GetMetadata();
                         // && binds tighter than ||, so this reads (flag 3 and Update) or (a
                         // non-null value).
                         if (field.GetFlag() == 3 && this.Action == "Update" || (value != null && !(value is DBNull)))
@@ -92,13 +92,13 @@ namespace Devart.Data.ExactTarget
             return base.FormatValue(value, type, field);
         }
 
-        protected override string FormatProperty(XmlNode2.Node filterItem, IParameterMap option)
+        protected override string RenderPlaceholder(ParameterPlaceholder filterItem, IParameterCollection option)
         {
-            if (filterItem is PropertyNode)
+            if (filterItem is ElementValue)
             {
-                PropertyNode item = (PropertyNode)filterItem;
-                ColumnMetadata field = (ColumnMetadata)item.Field;
-                object value = option[item.ParameterIndex].Value;
+                ElementValue item = (ElementValue)filterItem;
+                ColumnMetadata field = item.GetMetadata();
+                object value = option[item.GetPosition()].Value;
                 if (value != null && !(value is DBNull))
                 {
                     // Custom attributes go out as a Name/Value Property element; built-in fields
@@ -108,12 +108,12 @@ namespace Devart.Data.ExactTarget
                         StringBuilder propertyStrBuilder = new StringBuilder();
                         propertyStrBuilder.AppendLine("      <Property>");
                         propertyStrBuilder.AppendLine(string.Format("        <Name>{0}</Name>", field.Name));
-                        propertyStrBuilder.AppendLine(string.Format("        <Value>{0}</Value>", FormatValue(value, item.Parameter.DbType, item.Parameter)));
+                        propertyStrBuilder.AppendLine(string.Format("        <Value>{0}</Value>", FormatValue(value, item.GetMetadata().DbType, item.GetMetadata())));
                         propertyStrBuilder.Append("      </Property>");
                         return propertyStrBuilder.ToString();
                     }
 
-                    return string.Format("<{0} xsi:type=\"{1}\">{2}</{0}>", item.XmlName, base.GetXmlType(item.Parameter), FormatValue(value, item.Parameter.DbType, item.Parameter));
+                    return string.Format("<{0} xsi:type=\"{1}\">{2}</{0}>", item.GetElementName(), base.GetXsdType(item.GetMetadata()), FormatValue(value, item.GetMetadata().DbType, item.GetMetadata()));
                 }
 
                 // On Update an empty custom attribute is sent with an empty Value so that the
@@ -132,36 +132,36 @@ namespace Devart.Data.ExactTarget
                 // The pair PartnerKey with attribute name SendClassification is the one exception.
                 if (field.GetFlag() == 3 && this.Action == "Update")
                     if (field.Name != "PartnerKey" || field.Attributes.Name != "SendClassification")
-                        return string.Format("<{0} xsi:type=\"string\"> </{0}>", item.XmlName);
+                        return string.Format("<{0} xsi:type=\"string\"> </{0}>", item.GetElementName());
 
                 return "";
             }
-            else if (filterItem is FilterNode)
+            else if (filterItem is EmbeddedWriterNode)
             {
-                FilterNode item = (FilterNode)filterItem;
-                XmlPropertyFormatter converter = (XmlPropertyFormatter)item.Converter;
+                EmbeddedWriterNode item = (EmbeddedWriterNode)filterItem;
+                XmlPropertyFormatter converter = (XmlPropertyFormatter)item.GetWriter();
 
                 // A nested filter whose values are all empty is left out entirely rather than sent
                 // as an empty element.
                 if (converter.HasNoPendingValues(option))
                     return "";
-                else return converter.ConvertToInternal(option).ToString();
+                else return converter.GetValue(option).ToString();
             }
 
-            return base.FormatProperty(filterItem, option);
+            return base.RenderPlaceholder(filterItem, option);
         }
 
-        public override string DateFormat
+        public override string GetDateFormat()
         {
-            get { return "yyyy-MM-ddTHH:mm:ss"; }
+            return "yyyy-MM-ddTHH:mm:ss";
         }
-        public override string DateTimeFormat
+        public override string GetDateTimeFormat()
         {
-            get { return "yyyy-MM-ddTHH:mm:ss"; }
+            return "yyyy-MM-ddTHH:mm:ss";
         }
-        public override string TimeFormat
+        public override string GetTimeFormat()
         {
-            get { return "HH:mm:ssZ"; }
+            return "HH:mm:ssZ";
         }
     }
 }
