@@ -5,7 +5,7 @@ namespace Devart.Data.QuickBooks
   /// <summary>
   /// DataMapping class.
   /// </summary>
-  internal sealed partial class QuickBooksSchema : TableDefinition
+  internal sealed partial class QuickBooksSchema : SchemaObjectCache
   {
     /// <summary>
     /// Invoice
@@ -100,9 +100,9 @@ namespace Devart.Data.QuickBooks
       
       // GlobalTaxCalculation
       ApiField gtc = AddNativeFieldWithUpdate(aObject, "GlobalTaxCalculation", NativeType.Enum, false, false, false, false, 50);
-      // Only this GlobalTaxCalculation sets AddEnumToDisplayName. The Purchase one has the same
+      // Only this GlobalTaxCalculation sets this flag (IsExported). The Purchase one has the same
       // three allowed values but leaves it unset.
-      SetAllowedValues(gtc, "TaxExcluded,TaxInclusive,NotApplicable");gtc.AddEnumToDisplayName = true;
+      SetAllowedValues(gtc, "TaxExcluded,TaxInclusive,NotApplicable");gtc.IsExported = true;
 
       BuildMappedField(aObject, "ShipMethodRefId", "ShipMethodRef", "ShipMethodRef", "value", NativeType.Reference, false, false, false, false, 0);
       BuildMappedField(aObject, "ShipMethodRefName", "ShipMethodRef", "ShipMethodRef", "name", NativeType.Attr, false, true, false, false, 0);
@@ -148,19 +148,19 @@ namespace Devart.Data.QuickBooks
       // Line items are marked neither editable nor deletable on their own. All three line-item
       // entities share the SQL name "Line", and each Caption names the parent entity, so these
       // settings should change together across Invoice, JournalEntry and Payment line items.
-      aObject.IsSimpleName = false;
-      aObject.Editable = false;
-      aObject.Deleteable = false;
+      aObject.IsUpdatable = false;
+      aObject.IsInsertable = false;
+      aObject.IsDeletable = false;
       aObject.Sortable = true;
       aObject.Caption = "Invoice";
       aObject.SqlName = "Line";
 
       // Line items pass false to AddIdFields where top-level entities pass true. The Id field
-      // created here is then read back and given Source PropSource.AddNew, so this call has to
+      // created here is then read back and given its length of 73, so this call has to
       // stay ahead of that assignment.
       AddIdFields(aObject, false);
 
-      ((ColumnBase)aObject.GetField("Id")).Source = PropSource.AddNew;
+      ((ColumnDefinition)aObject.GetTable("Id")).Length = 73;
 
       // Parent key of the line item: a 36-character String like LineId and the address Ids, with
       // the second and third flags set.
@@ -265,9 +265,9 @@ namespace Devart.Data.QuickBooks
     private void DefineJournalEntryLineItemSchema()
     {
       ColumnInfo aObject = FindEntity("JournalEntryLineItem");
-      aObject.IsSimpleName = false;
-      aObject.Editable = false;
-      aObject.Deleteable = false;
+      aObject.IsUpdatable = false;
+      aObject.IsInsertable = false;
+      aObject.IsDeletable = false;
       aObject.Sortable = true;
       aObject.Caption = "JournalEntry";
       aObject.SqlName = "Line";
@@ -276,7 +276,7 @@ namespace Devart.Data.QuickBooks
       // source, so this call must come first.
       AddIdFields(aObject, false);
 
-      ((ColumnBase)aObject.GetField("Id")).Source = PropSource.AddNew;
+      ((ColumnDefinition)aObject.GetTable("Id")).Length = 73;
 
       // Parent key of the journal line, declared with the same flags and length as InvoiceId.
       AddNativeFieldWithUpdate(aObject, "JournalEntryId", NativeType.String, false, true, true, false, 36);
@@ -383,9 +383,9 @@ namespace Devart.Data.QuickBooks
     private void DefinePaymentLineItemSchema()
     {
       ColumnInfo aObject = FindEntity("PaymentLineItem");
-      aObject.IsSimpleName = false;
-      aObject.Editable = false;
-      aObject.Deleteable = false;
+      aObject.IsUpdatable = false;
+      aObject.IsInsertable = false;
+      aObject.IsDeletable = false;
       aObject.Sortable = true;
       aObject.Caption = "Payment";
       aObject.SqlName = "Line";
