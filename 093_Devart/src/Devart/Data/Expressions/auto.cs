@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+#if MARKETO_COPIES // second copies of 080's SqlLike, SqlJoin, OrderItem, SqlCase, SqlCast, SqlNull, SqlCoreFunction and the DDL nodes (080_Devart/src/Devart/Data/Expressions is built)
 namespace Devart.Data.Expressions
 {
 internal sealed class SqlLike : SqlNode
@@ -347,6 +348,7 @@ internal sealed class SqlRefreshTable : SqlNode
 }
 
 }
+#endif
 
 namespace Devart.Data
 {

@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace Devart.Data.Marketo
 {
   // Represents a reader that provides fast access to the Marketo data in CSV format.
-  internal sealed class MarketoDataReader : DataRecordBase
+  internal sealed class MarketoDataReader2 : DataRecordBase
   {
     #region Nested classes
 
@@ -168,7 +168,7 @@ namespace Devart.Data.Marketo
     /// Builds the export request and clamps the creation-date window to the range from
     /// dataStore.MinDate to the current UTC time.
     /// </summary>
-    internal MarketoDataReader(IMarketoClient dataStore, QueryContext viewManager,
+    internal MarketoDataReader2(IMarketoClient dataStore, QueryContext viewManager,
       DateRangeReader metaView, ColumnBindingList command, ParameterSet excludeColumn) :
       base(command, 0)
     {

@@ -182,6 +182,7 @@ namespace Devart.Data.Rest
         }
     }
 
+#if MARKETO_COPIES // second copy of Devart.Data.Rest.StreamExtensions (080_Devart/src/Devart/Data/Rest/StreamExtensions.cs is built)
     internal static class StreamExtensions
     {
         public static void CopyTo(this Stream fromStream, Stream toStream)
@@ -194,6 +195,7 @@ namespace Devart.Data.Rest
                 toStream.Write(buffer, 0, count);
         }
     }
+#endif
 }
 
 namespace Devart.Data.Marketo
@@ -463,6 +465,7 @@ namespace Devart.Data.Marketo
     }
 }
 
+#if MARKETO_COPIES // second copy of Devart.Data.Expressions.SqlStoredProcedure (080_Devart/src/Devart/Data/Expressions is built)
 namespace Devart.Data.Expressions
 {
     using Devart.Data;
@@ -512,6 +515,7 @@ namespace Devart.Data.Expressions
         }
     }
 }
+#endif
 
 namespace Devart.Data.Marketo
 {
@@ -859,7 +863,7 @@ namespace Devart.Data.Marketo
                 if (this.Request is LimitedGetRequest)
                     return (BaseRecord)new ActivityReader(this.Context, (LimitedGetRequest)this.Request, this.Columns, parameters);
                 if (this.Request is DateRangeReader)
-                    return (BaseRecord)new MarketoDataReader(this.Context, this.Entity, (DateRangeReader)this.Request, this.Columns, parameters);
+                    return (BaseRecord)new MarketoDataReader2(this.Context, this.Entity, (DateRangeReader)this.Request, this.Columns, parameters);
                 return this.owner.CreateReader(this.owner.Context, this.Entity, this.Columns, this.Request, parameters);
             }
 
@@ -881,6 +885,7 @@ namespace Devart.Data.Marketo
         }
     }
 }
+#if MARKETO_COPIES // second copy of Devart.Data.Expressions.SqlInsert (080_Devart/src/Devart/Data/Expressions is built)
 namespace Devart.Data.Expressions
 {
     using System.Collections.Generic;
@@ -921,6 +926,7 @@ namespace Devart.Data.Expressions
         }
     }
 }
+#endif
 
 namespace Devart.Data.Marketo
 {
@@ -1042,6 +1048,7 @@ namespace Devart.Data.Marketo
     }
 }
 
+#if MARKETO_COPIES // second copy of Devart.Data.Expressions.SqlUpdate (080_Devart/src/Devart/Data/Expressions is built)
 namespace Devart.Data.Expressions
 {
     using System.Collections.Generic;
@@ -1086,3 +1093,4 @@ namespace Devart.Data.Expressions
         }
     }
 }
+#endif
