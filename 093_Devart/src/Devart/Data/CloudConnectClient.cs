@@ -11,7 +11,7 @@ namespace Devart.Data
   /// Reads and writes text stored under a metadata key at one fixed endpoint. The key travels in a
   /// header, not in the URL.
   /// </summary>
-  internal sealed class CloudConnectClient : MetadataStorage
+  internal sealed class CloudConnectClient : INameMapper
   {
     private readonly string varg_m_Uri;
 

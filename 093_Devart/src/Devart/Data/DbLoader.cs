@@ -15,10 +15,10 @@ namespace Devart.Data
   /// </summary>
   internal class DbLoader : DbLoaderBase
   {
-    internal Dictionary<int, FieldDefinition> columnsByIndex;
-    internal FieldDefinition[] keyColumns;
-    internal BaseCommand dbMetadata;
-    internal Dictionary<FieldDefinition, object> pendingValues;
+    internal Dictionary<int, ColumnMetadata> columnsByIndex;
+    internal ColumnMetadata[] keyColumns;
+    internal IDataCommand dbMetadata;
+    internal Dictionary<ColumnMetadata, object> pendingValues;
 
     private string[] keyFields;
 
@@ -36,7 +36,7 @@ namespace Devart.Data
       : base(connectionString, connection)
     {
       SetPackageSize(1);
-      pendingValues = new Dictionary<FieldDefinition, object>();
+      pendingValues = new Dictionary<ColumnMetadata, object>();
     }
     #endregion
 
@@ -99,7 +99,7 @@ namespace Devart.Data
         GetFields();
 
       // Maps each column position to its schema field. AddValue looks fields up by this index.
-      columnsByIndex = new Dictionary<int, FieldDefinition>(Columns.Count);
+      columnsByIndex = new Dictionary<int, ColumnMetadata>(Columns.Count);
       for (int i = 0; i < Columns.Count; i++)
         columnsByIndex.Add(i, loaderTable.FindField(Columns.GetColumn(i).Name));
 
@@ -193,7 +193,7 @@ namespace Devart.Data
         BatchResult associatedRowStatus;
         StringBuilder builder = new StringBuilder();
         string error = null;
-        FieldDefinition pk = null;
+        ColumnMetadata pk = null;
         bool returning = false;
         // RETURNING is used only with a single key column, so the scalar returned is that key's
         // value.
@@ -204,7 +204,7 @@ namespace Devart.Data
             returning = true;
         }
 
-        IEnumerable<KeyValuePair<FieldDefinition, object>> fields = null, keys = null;
+        IEnumerable<KeyValuePair<ColumnMetadata, object>> fields = null, keys = null;
 
 
         // Fields take @p0..@p(n-1) and keys continue from n. For an update with 2 fields and 1
@@ -269,7 +269,7 @@ namespace Devart.Data
             // enumeration order.
             if (fields != null)
 
-              foreach (KeyValuePair<FieldDefinition, object> paramter in fields)
+              foreach (KeyValuePair<ColumnMetadata, object> paramter in fields)
               {
                 DbParameter param = command.CreateParameter();
                 param.ParameterName = string.Format("p{0}", i++);
@@ -279,7 +279,7 @@ namespace Devart.Data
               }
 
             if (keys != null)
-              foreach (KeyValuePair<FieldDefinition, object> paramter in keys)
+              foreach (KeyValuePair<ColumnMetadata, object> paramter in keys)
               {
                 DbParameter param = command.CreateParameter();
                 param.ParameterName = string.Format("p{0}", i++);
@@ -340,7 +340,7 @@ namespace Devart.Data
 
         // The buffer is replaced after every attempt, successful or not, so the next row starts
         // empty.
-        pendingValues = new Dictionary<FieldDefinition, object>();
+        pendingValues = new Dictionary<ColumnMetadata, object>();
       }
     }
     #endregion

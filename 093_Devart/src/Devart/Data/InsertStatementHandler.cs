@@ -7,12 +7,12 @@ using Devart.Data.Expressions;
 namespace Devart.Data
 {
   // Performs INSERT operation for a given object.
-  internal abstract class InsertStatementHandler<Tc, Ts> : CommandBuilderBase<Tc, SqlInsert> where Tc : BaseCommand
+  internal abstract class InsertStatementHandler<Tc, Ts> : CommandBuilderBase<Tc, SqlInsert> where Tc : IDataCommand
   {
     private DynamicSelectData dynamicSelectData;
     private DynamicSelectData returningSelectData;
-    private ColumnBindingList returningColumns;
-    private ParameterSet resultMap;
+    private ColumnInfoCollection returningColumns;
+    private IParameterCollection resultMap;
 
     internal InsertStatementHandler(Tc command, SqlInsert native)
       : base(command, native)
@@ -48,13 +48,13 @@ namespace Devart.Data
     /// Literal values in the statement were turned into generated parameters in resultMap. User
     /// parameters are bound into that map so both sets travel together.
     /// </summary>
-    public override BaseRecord Execute(ParameterSet parameters, CommandBehavior2 behavior)
+    public override IDataRecordReader Execute(IParameterCollection parameters, FetchMode behavior)
     {
       // Case with user's parameters.
       if (resultMap != null && parameters != null)
         resultMap.BindValues(parameters);
 
-      BaseRecord result = dynamicSelectData.Execute(resultMap ?? parameters, behavior);
+      IDataRecordReader result = dynamicSelectData.Execute(resultMap ?? parameters, behavior);
 
       // With RETURNING, the insert result is buffered and then joined with a follow-up select for
       // the returned columns.
@@ -75,7 +75,7 @@ namespace Devart.Data
         throw new System.InvalidOperationException(string.Format("Table '{0}' does not support INSERT statement.", ExecutionObject.Name));
 
       // Checks run before anything is built: RETURNING first, then the given values.
-      List<FieldDefinition> remaining = GetRequiredFields(ExecutionObject, native);
+      List<ColumnMetadata> remaining = GetRequiredFields(ExecutionObject, native);
       if (native.HasReturning)
         ValidateReturning(ExecutionObject, native.Returning);
       ValidateFieldValues(ExecutionObject, native.Columns, native.Values, true);
@@ -87,7 +87,7 @@ namespace Devart.Data
         returningSelectData = Command.BuildDetailSelect(dynamicNative, true);
     }
 
-    private SqlInsert PrepareInternalInsert(SqlInsert native, List<FieldDefinition> remaining, ref SqlSelect dynamicNative)
+    private SqlInsert PrepareInternalInsert(SqlInsert native, List<ColumnMetadata> remaining, ref SqlSelect dynamicNative)
     {
       SqlInsert prepared = new SqlInsert();
 
@@ -116,7 +116,7 @@ namespace Devart.Data
 
       if (remaining != null)
       {
-        foreach (FieldDefinition field in remaining)
+        foreach (ColumnMetadata field in remaining)
           prepared.AddColumn(new SqlColumn { Name = field.Name, TableName = field.Parent.Name, ColumnType = SqlDataType.Unknown });
       }
 
@@ -165,7 +165,7 @@ namespace Devart.Data
         // Numbering for defaults carries on after the user values. With 3 values, the first
         // default becomes prefix3.
         int i = native.Values.Count;
-        foreach (FieldDefinition field in remaining)
+        foreach (ColumnMetadata field in remaining)
         {
           var name = parameterPrefix + i.ToString();
           DbType dbType = field.DbType;
@@ -203,13 +203,13 @@ namespace Devart.Data
       /// If every RETURNING column is a key, the known key is returned directly. Otherwise the row
       /// is fetched again by key, and with no RETURNING an affected-count row of 1 is returned.
       /// </summary>
-      protected virtual BaseRecord WaitForResult<TKey>(TKey key)
+      protected virtual IDataRecordReader WaitForResult<TKey>(TKey key)
       {
         if (HasOutputColumns)
         {
           if (IsReturning)
             return new ArrayDataReader<TKey>(Columns, 1, new TKey[] { key });
-          return new AffectedRowsReader(Context.BuildDetailSelect(BuildReturningSelect(key), true).Execute(null, CommandBehavior2.Default), 1);
+          return new AffectedRowsReader(Context.BuildDetailSelect(BuildReturningSelect(key), true).Execute(null, FetchMode.Default), 1);
         }
         return new KeyedRow(1);
       }
@@ -218,7 +218,7 @@ namespace Devart.Data
       {
         SqlSelect select = (SqlSelect)statement.Returning.Clone();
         // First throws when the table has no primary field.
-        FieldDefinition keyField = TargetTable.Fields.First(field => field.Primary);
+        ColumnMetadata keyField = TargetTable.Fields.First(field => field.Primary);
         select.Where = new SqlBinary
         {
           Operation = BinaryOperation.Equals,
@@ -228,16 +228,16 @@ namespace Devart.Data
         return select;
       }
 
-      protected override QueryContext ResolveTable(SqlInsert native)
+      protected override ISchemaProvider ResolveTable(SqlInsert native)
       {
         return QueryInfo.FindTable(native.Table.Name);
       }
 
-      protected override ColumnBindingList ResolveColumns(QueryContext table, SqlInsert native)
+      protected override ColumnInfoCollection ResolveColumns(ISchemaProvider table, SqlInsert native)
       {
         if (native.HasReturning)
         {
-          ColumnBindingList columns = SqlTypeMapper.BuildColumnList(table, native.Returning.Columns);
+          ColumnInfoCollection columns = SqlTypeMapper.BuildColumnList(table, native.Returning.Columns);
           // IsReturning is true only when every returned column is a key column, which also holds
           // for an empty list.
           IsReturning = columns.All(column => column.IsKey);

@@ -57,7 +57,7 @@ namespace Devart.Data
 		/// Null and DBNull values become EmptyValueText, which is an empty string here, so they are
 		/// written as "" rather than JSON null; subclasses can override this.
 		/// </summary>
-		protected override string FormatValue(object a_value, DbType a_type, FieldDefinition a_attr)
+		protected override string FormatValue(object a_value, DbType a_type, ColumnMetadata a_attr)
 		{
 			a_value = ConvertValue(a_value, a_type, a_attr);
 			if ((a_value == null) || (a_value is DBNull))
@@ -65,12 +65,12 @@ namespace Devart.Data
 			return JsonConvert.ToString(a_value);
 		}
 
-		protected virtual object EmptyValueText(FieldDefinition a_attr)
+		protected virtual object EmptyValueText(ColumnMetadata a_attr)
 		{
 			return String.Empty;
 		}
 
-		protected object ConvertValue(object a_value, DbType a_type, FieldDefinition a_attr)
+		protected object ConvertValue(object a_value, DbType a_type, ColumnMetadata a_attr)
 		{
 			if ((a_value != null) && !(a_value is DBNull))
 			{
@@ -183,7 +183,7 @@ namespace Devart.Data
 			return a_value;
 		}
 
-		protected override string FormatPlaceholder(Placeholder a_placeholder, ParameterSet a_params)
+		protected override string FormatPlaceholder(Placeholder a_placeholder, IParameterCollection a_params)
 		{
 			DependentFieldPlaceholder dependent = a_placeholder as DependentFieldPlaceholder;
 			if (dependent != null)
@@ -362,7 +362,7 @@ namespace Devart.Data
 			AppendText(":");
 		}
 
-		public void WriteValue(object a_value, DbType a_type = DbType.String, FieldDefinition a_attr = null)
+		public void WriteValue(object a_value, DbType a_type = DbType.String, ColumnMetadata a_attr = null)
 		{
 			if ((m_curr.State != WriterState.PropertyNameWritten) && (m_curr.State != WriterState.ArrayOpen) && (m_curr.State != WriterState.ArrayValue))
 				throw new InvalidOperationException("Can not add value name.");
@@ -375,7 +375,7 @@ namespace Devart.Data
 			AppendText(FormatValue(a_value, a_type, a_attr));
 		}
 
-		public override Placeholder AddPlaceholder(int a_index, FieldDefinition a_attr = null, object a_value = null)
+		public override Placeholder AddPlaceholder(int a_index, ColumnMetadata a_attr = null, object a_value = null)
 		{
 			if ((m_curr.State != WriterState.PropertyNameWritten) && (m_curr.State != WriterState.ArrayOpen) && (m_curr.State != WriterState.ArrayValue))
 				throw new InvalidOperationException("Can not add placeholder name.");
@@ -388,7 +388,7 @@ namespace Devart.Data
 			return base.AddPlaceholder(a_index, a_attr, a_value);
 		}
 
-		public override Placeholder AddArrayPlaceholder(int a_index, FieldDefinition a_attr, string a_columnname)
+		public override Placeholder AddArrayPlaceholder(int a_index, ColumnMetadata a_attr, string a_columnname)
 		{
 			if ((m_curr.State != WriterState.PropertyNameWritten) && (m_curr.State != WriterState.ArrayOpen) && (m_curr.State != WriterState.ArrayValue))
 				throw new InvalidOperationException("Can not add placeholder name.");
@@ -414,7 +414,7 @@ namespace Devart.Data
 			PlaceholderTemplated(a_placeholder);
 		}
 
-		public void WriteNullableCustomProperty(int a_word, FieldDefinition a_offset, string a_tag, string a_tagKey, string a_valueKey)
+		public void WriteNullableCustomProperty(int a_word, ColumnMetadata a_offset, string a_tag, string a_tagKey, string a_valueKey)
 		{
 			// A nullable custom property can only be written as an array element, and it leaves
 			// the scope in ArrayValue.
@@ -458,7 +458,7 @@ namespace Devart.Data
 			PlaceholderTemplated(rowitem);
 		}
 
-		public void WriteRecordField(int a_word, FieldDefinition a_offset, string a_field = null, object a_value = null)
+		public void WriteRecordField(int a_word, ColumnMetadata a_offset, string a_field = null, object a_value = null)
 		{
 			if ((m_curr.State != WriterState.ObjectOpen) && (m_curr.State != WriterState.ObjectValue))
 				throw new InvalidOperationException("Can not add recordplaceholder.");
@@ -474,10 +474,10 @@ namespace Devart.Data
 		/// </summary>
 		public DependentFieldPlaceholder AddDependentField(
 			int a_word,
-			FieldDefinition a_offset,
+			ColumnMetadata a_offset,
 			string a_field,
 			int a_value_word,
-			FieldDefinition a_value_attr,
+			ColumnMetadata a_value_attr,
 			object a_value)
 		{
 			if ((m_curr.State != WriterState.ObjectOpen) && (m_curr.State != WriterState.ObjectValue))
@@ -495,7 +495,7 @@ namespace Devart.Data
 
 		public DependentFieldPlaceholder AddDependentFieldOfType(
 			int a_word,
-			FieldDefinition a_offset,
+			ColumnMetadata a_offset,
 			string a_field,
 			int a_value_word,
 			DbType a_value_type,
@@ -571,12 +571,12 @@ namespace Devart.Data
 			{
 			}
 
-			public ValuePlaceholder(int a_word, FieldDefinition a_offset)
+			public ValuePlaceholder(int a_word, ColumnMetadata a_offset)
 				: base(a_word, a_offset, null)
 			{
 			}
 
-			public ValuePlaceholder(int a_word, FieldDefinition a_offset, object a_value)
+			public ValuePlaceholder(int a_word, ColumnMetadata a_offset, object a_value)
 				: base(a_word, a_offset, a_value)
 			{
 			}
@@ -658,7 +658,7 @@ namespace Devart.Data
 		/// </summary>
 		internal abstract class RawJsonPlaceholder : ValuePlaceholder
 		{
-			public abstract string BuildText(ParameterSet a_params);
+			public abstract string BuildText(IParameterCollection a_params);
 
 			public RawJsonPlaceholder()
 				: this(-1)
@@ -670,7 +670,7 @@ namespace Devart.Data
 			{
 			}
 
-			public RawJsonPlaceholder(int a_word, FieldDefinition a_offset)
+			public RawJsonPlaceholder(int a_word, ColumnMetadata a_offset)
 				: base(a_word, a_offset)
 			{
 			}
@@ -688,14 +688,14 @@ namespace Devart.Data
 
 		internal abstract class ConditionalPlaceholder : ValuePlaceholder
 		{
-			public abstract string BuildConditionalText(ParameterSet a_params);
+			public abstract string BuildConditionalText(IParameterCollection a_params);
 
 			public ConditionalPlaceholder()
 				: base(-1)
 			{
 			}
 
-			public ConditionalPlaceholder(int a_word, FieldDefinition a_offset)
+			public ConditionalPlaceholder(int a_word, ColumnMetadata a_offset)
 				: base(a_word, a_offset)
 			{
 			}
@@ -708,7 +708,7 @@ namespace Devart.Data
 			private string m_tagKey;
 			private string m_valueKey;
 
-			public NullableCustomPropertyPlaceholder(JsonTemplateWriter a_writer, int a_word, FieldDefinition a_offset, string a_tag, string a_tagKey, string a_valueKey)
+			public NullableCustomPropertyPlaceholder(JsonTemplateWriter a_writer, int a_word, ColumnMetadata a_offset, string a_tag, string a_tagKey, string a_valueKey)
 				: base(a_word, a_offset)
 			{
 				m_tag = a_tag;
@@ -717,7 +717,7 @@ namespace Devart.Data
 				m_writer = a_writer;
 			}
 
-			public override string BuildConditionalText(ParameterSet a_params)
+			public override string BuildConditionalText(IParameterCollection a_params)
 			{
 				object value = a_params.GetParameter(Position).Value;
 				// Null or empty input returns null, and FormatPlaceholder then drops this array
@@ -743,10 +743,10 @@ namespace Devart.Data
 		{
 			private int m_fieldIndex;
 			private DbType m_fieldDbType;
-			private FieldDefinition m_fieldMetadata;
+			private ColumnMetadata m_fieldMetadata;
 			private object m_fieldValue;
 
-			public DependentFieldPlaceholder(int a_word, FieldDefinition a_offset)
+			public DependentFieldPlaceholder(int a_word, ColumnMetadata a_offset)
 				: base(a_word, a_offset)
 			{
 			}
@@ -771,12 +771,12 @@ namespace Devart.Data
 				m_fieldDbType = a_value;
 			}
 
-			public FieldDefinition FieldMetadata()
+			public ColumnMetadata FieldMetadata()
 			{
 				return m_fieldMetadata;
 			}
 
-			public void SetFieldMetadata(FieldDefinition a_value)
+			public void SetFieldMetadata(ColumnMetadata a_value)
 			{
 				m_fieldMetadata = a_value;
 			}
@@ -824,7 +824,7 @@ namespace Devart.Data
 				m_defaultText = a_value;
 			}
 
-			public override string BuildText(ParameterSet a_params)
+			public override string BuildText(IParameterCollection a_params)
 			{
 				string text = (string)Writer().Render(a_params);
 				// The rendered object counts as empty when only whitespace is left after trimming

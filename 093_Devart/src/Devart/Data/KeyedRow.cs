@@ -5,7 +5,7 @@ namespace Devart.Data
   /// <summary>
   /// A data record sized by a column count, built either bare or over column bindings.
   /// </summary>
-  internal sealed class KeyedRow : DataRecordBase
+  internal sealed class KeyedRow : RecordReaderBase
   {
     private int count;
 
@@ -15,7 +15,7 @@ namespace Devart.Data
       this.count = count;
     }
 
-    internal KeyedRow(int count, ColumnBindingList columns)
+    internal KeyedRow(int count, ColumnInfoCollection columns)
       : base(columns, count)
     {
     }

@@ -9,19 +9,19 @@ namespace Devart.Data
 	/// </summary>
 	internal class ParameterFormatter : ValueFormatterBase
 	{
-		public void FormatValue2(object value, DbType dbType = DbType.String, FieldDefinition field = null)
+		public void FormatValue2(object value, DbType dbType = DbType.String, ColumnMetadata field = null)
 		{
 			this.AppendText(FormatValue(value, dbType, field));
 		}
 
-		protected override string FormatValue(object value, DbType dbType, FieldDefinition field)
+		protected override string FormatValue(object value, DbType dbType, ColumnMetadata field)
 		{
 			// Every value from the base formatter is passed through StringQuoter.Quote, so the
 			// returned text is always the quoted form.
 			return StringQuoter.Quote(base.FormatValue(value, dbType, field));
 		}
 
-		protected override string FormatPlaceholder(Placeholder placeholder, ParameterSet parameters)
+		protected override string FormatPlaceholder(Placeholder placeholder, IParameterCollection parameters)
 		{
 			// Expression rules build their own text from the whole parameter set and bypass the
 			// base placeholder formatting.
@@ -33,7 +33,7 @@ namespace Devart.Data
 
 		internal abstract class ExpressionRule : ValueFormatterBase.Placeholder
 		{
-			public abstract string Render(ParameterSet parameters);
+			public abstract string Render(IParameterCollection parameters);
 
 			/// <summary>
 			/// An index of -1 is passed when no parameter position is given.
@@ -48,7 +48,7 @@ namespace Devart.Data
 			{
 			}
 
-			public ExpressionRule(int index, FieldDefinition field, object value = null)
+			public ExpressionRule(int index, ColumnMetadata field, object value = null)
 				: base(index, field, value)
 			{
 			}

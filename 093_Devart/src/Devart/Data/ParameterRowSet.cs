@@ -32,7 +32,7 @@ namespace Devart.Data
       this.currentRow.Add(name, value);
     }
 
-    public override ValueFormatterBase.Placeholder AddPlaceholder(int position, FieldDefinition field = null, object value = null)
+    public override ValueFormatterBase.Placeholder AddPlaceholder(int position, ColumnMetadata field = null, object value = null)
     {
       if (this.currentRow == null)
       {
@@ -42,7 +42,7 @@ namespace Devart.Data
       return this.AddCell(field.Name, position, field, value);
     }
 
-    public ValueFormatterBase.Placeholder AddCell(string name, int position, FieldDefinition field = null, object value = null)
+    public ValueFormatterBase.Placeholder AddCell(string name, int position, ColumnMetadata field = null, object value = null)
     {
       if (this.currentRow == null)
       {
@@ -66,7 +66,7 @@ namespace Devart.Data
     /// Produces a fresh list on every call, replacing each placeholder with the value of the
     /// parameter at its position; literal cells are copied as they are.
     /// </summary>
-    public override object Render(ParameterSet parameters)
+    public override object Render(IParameterCollection parameters)
     {
       List<Dictionary<string, object>> lst = new List<Dictionary<string, object>>();
       foreach (Dictionary<string, object> d in this.rows)

@@ -4,9 +4,9 @@ namespace Devart.Data
 	/// Registry and session are captured at construction. A null registry falls back to
 	/// command.a().
 	/// </summary>
-	internal abstract class ProviderReaderBase<TCommand> : DataReaderBase where TCommand : BaseCommand
+	internal abstract class ProviderReaderBase<TCommand> : DbCommandBase where TCommand : IDataCommand
 	{
-		internal ProviderReaderBase(TCommand command, ObjectRegistry registry = null)
+		internal ProviderReaderBase(TCommand command, IColumnCollection registry = null)
 		{
 			this.registry = registry == null ? command.a() : registry;
 			this.session = command.c();
@@ -19,7 +19,7 @@ namespace Devart.Data
 			return this.command;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
-		internal ObjectRegistry QueryInfo()
+		internal IColumnCollection QueryInfo()
 		{
 			return this.registry;
 		}
@@ -41,7 +41,7 @@ namespace Devart.Data
 			}
 		}
 		private TCommand command;
-		private ObjectRegistry registry;
+		private IColumnCollection registry;
 		private Session session;
 	}
 }

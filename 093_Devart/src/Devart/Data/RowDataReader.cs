@@ -14,16 +14,16 @@ namespace Devart.Data
   /// <summary>
   /// Forward-only reader over the rows a ParameterRowSet renders.
   /// </summary>
-  internal class RowDataReader : DataRecordBase
+  internal class RowDataReader : RecordReaderBase
   {
-    internal RowDataReader(ParameterRowSet dt, ColumnBindingList props, ParameterSet addInfo) : base(props, 0)
+    internal RowDataReader(ParameterRowSet dt, ColumnInfoCollection props, IParameterCollection addInfo) : base(props, 0)
     {
       this.rowSet = dt;
       this.parameters = addInfo;
       this.index = -1;
     }
     private ParameterRowSet rowSet;
-    private ParameterSet parameters;
+    private IParameterCollection parameters;
     private bool finished;
     private List<Dictionary<string, object>> rows;
     private int index;

@@ -3,22 +3,22 @@ using Devart.Data.Expressions;
 namespace Devart.Data
 {
   internal abstract class StatementHandler<TCommand, TContext, TStatement> : ProviderReaderBase<TCommand>
-    where TCommand : BaseCommand
+    where TCommand : IDataCommand
     where TStatement : SqlNode
   {
-    private ParameterSet boundParameters;
+    private IParameterCollection boundParameters;
     protected TStatement statement;
-    private QueryContext targetTable;
-    private ColumnBindingList columns;
+    private ISchemaProvider targetTable;
+    private ColumnInfoCollection columns;
     private TContext context2;
 
-    protected abstract QueryContext ResolveTable(TStatement native);
+    protected abstract ISchemaProvider ResolveTable(TStatement native);
 
-    protected abstract ColumnBindingList ResolveColumns(QueryContext table, TStatement native);
+    protected abstract ColumnInfoCollection ResolveColumns(ISchemaProvider table, TStatement native);
 
-    protected abstract TContext CreateContext(TStatement native, ParameterSet parameters);
+    protected abstract TContext CreateContext(TStatement native, IParameterCollection parameters);
 
-    protected abstract BaseRecord RunWith(ParameterSet parameters);
+    protected abstract IDataRecordReader RunWith(IParameterCollection parameters);
 
     /// <summary>
     /// The steps depend on each other in this order: the table is resolved first, then columns for
@@ -35,13 +35,13 @@ namespace Devart.Data
       Context2 = CreateContext(native, boundParameters);
     }
 
-    public QueryContext TargetTable
+    public ISchemaProvider TargetTable
     {
       get { return targetTable; }
       private set { targetTable = value; }
     }
 
-    public ColumnBindingList Columns
+    public ColumnInfoCollection Columns
     {
       get { return columns; }
       private set { columns = value; }
@@ -53,10 +53,10 @@ namespace Devart.Data
       private set { context2 = value; }
     }
 
-    public sealed override BaseRecord Execute(ParameterSet parameters, CommandBehavior2 behavior)
+    public sealed override IDataRecordReader Execute(IParameterCollection parameters, FetchMode behavior)
     {
       // SchemaOnly returns just the column layout, with no call to the service.
-      if (behavior == CommandBehavior2.SchemaOnly)
+      if (behavior == FetchMode.SchemaOnly)
         return new KeyedRow(0, Columns);
       // Caller values are bound into the collected set, so parameters not supplied keep their
       // previous values.
@@ -65,7 +65,7 @@ namespace Devart.Data
       return RunWith(boundParameters);
     }
 
-    public sealed override BaseRecord ExecuteAll(IParameterBatch batch)
+    public sealed override IDataRecordReader ExecuteAll(IParameterBatch batch)
     {
       // Each batch row is bound into a copy of the statement parameters before execution.
       return ChainParameters(new ParameterBuffer(batch, boundParameters));
@@ -81,12 +81,12 @@ namespace Devart.Data
       }
     }
 
-    protected virtual BaseRecord ChainParameters(IParameterBatch batch)
+    protected virtual IDataRecordReader ChainParameters(IParameterBatch batch)
     {
       return base.ExecuteAll(batch);
     }
 
-    private sealed class ParameterBuffer : ParameterCollection, IParameterBatch, ParameterSet
+    private sealed class ParameterBuffer : ParameterCollection, IParameterBatch, IParameterCollection
     {
       private IParameterBatch source;
 
@@ -94,7 +94,7 @@ namespace Devart.Data
       /// Parameters are copied up front, and each Advance rebinds the values of the current batch
       /// row.
       /// </summary>
-      public ParameterBuffer(IParameterBatch source, ParameterSet parameters)
+      public ParameterBuffer(IParameterBatch source, IParameterCollection parameters)
       {
         this.source = source;
         foreach (Parameter2 parameter in parameters)

@@ -8,14 +8,14 @@ namespace Devart.Data
 	/// Checks a procedure call against its declared parameter types, then hands it to an inner
 	/// command.
 	/// </summary>
-	internal abstract class StoredProcedureReader<TCommand> : ProviderReaderBase<TCommand> where TCommand : BaseCommand
+	internal abstract class StoredProcedureReader<TCommand> : ProviderReaderBase<TCommand> where TCommand : IDataCommand
 	{
 		internal StoredProcedureReader(TCommand command, SqlStoredProcedure procedure) : base(command, null)
 		{
 			this.Initialize(procedure);
 		}
 
-		public override BaseRecord Execute(ParameterSet parameters, CommandBehavior behavior)
+		public override IDataRecordReader Execute(IParameterCollection parameters, CommandBehavior behavior)
 		{
 			// Caller values are bound into the private set, which also holds the literal
 			// arguments. Without literals, the caller's set is passed through.
@@ -94,7 +94,7 @@ namespace Devart.Data
 			this.innerCommand = this.CreateInnerRequest(target);
 		}
 
-		private ParameterSet parameters;
+		private IParameterCollection parameters;
 		private IDataCommand innerCommand;
 		protected static readonly List<DbType> EmptyDbTypes = new List<DbType>();
 	}

@@ -49,14 +49,14 @@ namespace Devart.Data
 			queryText += arg;
 		}
 
-		public virtual Placeholder AddPlaceholder(int index, FieldDefinition mdField = null, object value = null)
+		public virtual Placeholder AddPlaceholder(int index, ColumnMetadata mdField = null, object value = null)
 		{
 			var placeholder = new Placeholder(index, mdField, value);
 			RegisterPlaceholder(placeholder);
 			return placeholder;
 		}
 
-		public virtual Placeholder AddArrayPlaceholder(int index, FieldDefinition mdField, string propertyName)
+		public virtual Placeholder AddArrayPlaceholder(int index, ColumnMetadata mdField, string propertyName)
 		{
 			var placeholder = new ArrayPlaceholder(index, mdField, propertyName);
 			RegisterPlaceholder(placeholder);
@@ -76,7 +76,7 @@ namespace Devart.Data
 			segmentsByPosition[queryText.Length].Add(placeholder);
 		}
 
-		public virtual object Render(ParameterSet parameters)
+		public virtual object Render(IParameterCollection parameters)
 		{
 			StringBuilder sqlText = new StringBuilder();
 			int start = 0;
@@ -103,7 +103,7 @@ namespace Devart.Data
 			return sqlText.ToString();
 		}
 
-		protected virtual string FormatPlaceholder(Placeholder placeholder, ParameterSet parameters)
+		protected virtual string FormatPlaceholder(Placeholder placeholder, IParameterCollection parameters)
 		{
 			// A null parameter value falls back to the default stored in the placeholder; DBNull
 			// does not fall back and is printed as NullText.
@@ -117,7 +117,7 @@ namespace Devart.Data
 			return FormatValue(value, parameters.GetParameter(placeholder.Position).DbType, placeholder.Descriptor);
 		}
 
-		protected virtual string FormatValue(object value, DbType paramType, FieldDefinition pipeField)
+		protected virtual string FormatValue(object value, DbType paramType, ColumnMetadata pipeField)
 		{
 			if (value == null || value is DBNull)
 				return NullText;
@@ -238,7 +238,7 @@ namespace Devart.Data
 		public class Placeholder
 		{
 			private int position;
-			private FieldDefinition descriptor;
+			private ColumnMetadata descriptor;
 			private Object value;
 
 			public Placeholder(int position)
@@ -246,7 +246,7 @@ namespace Devart.Data
 				this.Position = position;
 			}
 
-			public Placeholder(int position, FieldDefinition descriptor, Object value = null)
+			public Placeholder(int position, ColumnMetadata descriptor, Object value = null)
 				: this(position)
 			{
 				this.Descriptor = descriptor;
@@ -259,7 +259,7 @@ namespace Devart.Data
 				private set { position = value; }
 			}
 
-			public FieldDefinition Descriptor
+			public ColumnMetadata Descriptor
 			{
 				get { return this.descriptor; }
 				private set { this.descriptor = value; }
@@ -276,7 +276,7 @@ namespace Devart.Data
 		{
 			private string fieldName;
 
-			public ArrayPlaceholder(int position, FieldDefinition mdField, string fieldName)
+			public ArrayPlaceholder(int position, ColumnMetadata mdField, string fieldName)
 				: base(position, mdField, null)
 			{
 				// An array placeholder needs a field descriptor, unlike a plain placeholder.

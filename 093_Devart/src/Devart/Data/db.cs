@@ -113,7 +113,7 @@ namespace Devart.Data
       }
     }
 
-    internal static void CopyParameters(ParameterSet source, ParameterSet target)
+    internal static void CopyParameters(IParameterCollection source, IParameterCollection target)
     {
       foreach (Parameter2 item in source)
         target.n(item.Name, item.DbType, item.Value);
@@ -122,13 +122,13 @@ namespace Devart.Data
     /// <summary>
     /// Bindings are added in the order of the columns list, and each keeps its column's alias.
     /// </summary>
-    internal static ColumnBindingList BuildColumnList(QueryContext context, List<SqlColumn> columns)
+    internal static ColumnInfoCollection BuildColumnList(ISchemaProvider context, List<SqlColumn> columns)
     {
-      ColumnBindingList SpecialUpdateQuery = new ColumnBindingList();
+      ColumnInfoCollection SpecialUpdateQuery = new ColumnInfoCollection();
       int index = 0;
       while (index < columns.Count)
       {
-        FieldDefinition field = context.bpn(columns[index].Name);
+        ColumnMetadata field = context.bpn(columns[index].Name);
         ColumnBinding binding = new ColumnBinding(field);
         binding.Alias = columns[index].Alias;
         SpecialUpdateQuery.Add(binding);
@@ -138,9 +138,9 @@ namespace Devart.Data
       return SpecialUpdateQuery;
     }
 
-    internal static ColumnBinding BuildColumn(QueryContext context, SqlColumn column)
+    internal static ColumnBinding BuildColumn(ISchemaProvider context, SqlColumn column)
     {
-      FieldDefinition field = context.bpn(column.Name);
+      ColumnMetadata field = context.bpn(column.Name);
       ColumnBinding binding = new ColumnBinding(field);
       binding.Alias = column.Alias;
       return binding;
@@ -171,16 +171,16 @@ namespace Devart.Data.Marketo
     /// Reads the value of the first key column, which must be bound to a SqlParameter; a literal
     /// key makes the cast yield null and the Name access throw. The value must convert to Int32.
     /// </summary>
-    public int GetRowId(ParameterSet parameters)
+    public int GetRowId(IParameterCollection parameters)
     {
       KeyValuePair<SqlColumn, SqlNode> keyColumn = columnValues.KeyColumns.First();
       string parameterName = (keyColumn.Value as SqlParameter).Name;
       return Convert.ToInt32(parameters.m(parameterName).Value);
     }
 
-    public static bool TryCreate(out TextBuilderBase query, MarketoObject obj, SqlUpdate update, ParameterSet parameters)
+    public static bool TryCreate(out TextBuilderBase query, MarketoObject obj, SqlUpdate update, IParameterCollection parameters)
     {
-      IEnumerable<MarketoField> fields = obj.GetFields().Cast<MarketoField>();
+      IEnumerable<MarketoFieldMetadata> fields = obj.GetFields().Cast<MarketoFieldMetadata>();
       // Only objects with at least one field whose SpecialUpdateQuery is not Cardinality.a take
       // this path; otherwise the caller gets false and a null query.
       if (fields.Where(field => field.SpecialUpdateQuery != Cardinality.a).Any())
@@ -197,7 +197,7 @@ namespace Devart.Data.Marketo
       return false;
     }
 
-    public MarketoUpdateQuery(MarketoObject obj, SqlUpdate update, ParameterSet parameters)
+    public MarketoUpdateQuery(MarketoObject obj, SqlUpdate update, IParameterCollection parameters)
     {
       columnValues = new ColumnValueCollector(obj, update);
 

@@ -352,14 +352,14 @@ internal sealed class SqlRefreshTable : SqlNode
 
 namespace Devart.Data
 {
-internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TOwner, Devart.Data.Expressions.SqlUpdate> where TOwner : BaseCommand
+internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TOwner, Devart.Data.Expressions.SqlUpdate> where TOwner : IDataCommand
 {
     private bool isPreview;
     private ag updateCommand;
     private ag selectCommand;
     private ag returningCommand;
-    private ColumnBindingList returningColumns;
-    private ParameterSet parameters;
+    private ColumnInfoCollection returningColumns;
+    private IParameterCollection parameters;
     internal UpdateCommandBase(TOwner owner, Devart.Data.Expressions.SqlUpdate update)
       : base(owner, update)
     {
@@ -384,9 +384,9 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         }
         base.Dispose(disposing);
     }
-    public override BaseRecord ExecuteReader(ParameterSet parameterValues, CommandBehavior2 behavior)
+    public override IDataRecordReader ExecuteReader(IParameterCollection parameterValues, FetchMode behavior)
     {
-        BaseRecord result = null;
+        IDataRecordReader result = null;
         if (this.selectCommand != null)
         {
             if (this.isPreview)
@@ -394,7 +394,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             // The key rows are buffered and the bound parameter values are copied into them. The
             // update then runs once per buffered row, and expression results reach the update
             // through the columns aliased to parameter names.
-            using (BaseRecord keys = this.selectCommand.Execute(parameterValues, behavior))
+            using (IDataRecordReader keys = this.selectCommand.Execute(parameterValues, behavior))
             {
                 BufferedReader buffered = new BufferedReader(keys);
                 if (this.parameters != null)
@@ -427,8 +427,8 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
     {
         this.Validate(update);
         this.ConvertConstants(update);
-        FieldDefinition[] keyFields = ij(this.a());
-        List<FieldDefinition> extraFields = ik(this.a(), update);
+        ColumnMetadata[] keyFields = ij(this.a());
+        List<ColumnMetadata> extraFields = ik(this.a(), update);
         // The assignment also stores the preview flag. In preview mode only a SELECT is built and
         // no update command exists, so ExecuteReader must return the select result without running
         // an update.
@@ -440,7 +440,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
                 select.Where = (Devart.Data.Expressions.SqlNode)update.Where.Clone();
             for (int i = 0; i < keyFields.Length; i++)
             {
-                FieldDefinition field = keyFields[i];
+                ColumnMetadata field = keyFields[i];
                 select.AddColumn(new Devart.Data.Expressions.SqlColumn
                 {
                     Name = field.Name,
@@ -494,7 +494,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         {
             Devart.Data.Expressions.SqlColumn column = update.Columns[count];
             Devart.Data.Expressions.SqlNode sqlNode = update.Values[count];
-            FieldDefinition field = this.a().bpn(column.Name);
+            ColumnMetadata field = this.a().bpn(column.Name);
             // A column with neither flag is reported as read-only. A column with only h set is
             // reported as not updatable.
             if ((field.Flags & Devart.Data.ColumnFlags.i) != Devart.Data.ColumnFlags.i && (field.Flags & Devart.Data.ColumnFlags.h) != Devart.Data.ColumnFlags.h)
@@ -517,7 +517,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             }
         }
     }
-    private Devart.Data.Expressions.SqlUpdate BuildUpdate(Devart.Data.Expressions.SqlUpdate update, FieldDefinition[] keyFields, List<FieldDefinition> extraFields, out Devart.Data.Expressions.SqlSelect keySelect, ref Devart.Data.Expressions.SqlSelect returningSelect)
+    private Devart.Data.Expressions.SqlUpdate BuildUpdate(Devart.Data.Expressions.SqlUpdate update, ColumnMetadata[] keyFields, List<ColumnMetadata> extraFields, out Devart.Data.Expressions.SqlSelect keySelect, ref Devart.Data.Expressions.SqlSelect returningSelect)
     {
         var result = new Devart.Data.Expressions.SqlUpdate();
         result.Table = (Devart.Data.Expressions.SqlTable)update.Table.Clone();
@@ -538,7 +538,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         }
         if (extraFields != null)
         {
-            foreach (FieldDefinition field in extraFields)
+            foreach (ColumnMetadata field in extraFields)
                 result.AddColumn(new Devart.Data.Expressions.SqlColumn
                 {
                     Name = field.Name,
@@ -582,14 +582,14 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
                     hasExpressions = true;
             }
         }
-        Dictionary<string, FieldDefinition> extraParameters = null;
+        Dictionary<string, ColumnMetadata> extraParameters = null;
         if (extraFields != null)
         {
             // Extra parameters are numbered after the value indexes so names stay distinct. With 3
             // values, the first extra field gets index 3.
             int parameterIndex = update.Values.Count;
-            extraParameters = new Dictionary<string, FieldDefinition>();
-            foreach (FieldDefinition field in extraFields)
+            extraParameters = new Dictionary<string, ColumnMetadata>();
+            foreach (ColumnMetadata field in extraFields)
             {
                 string parameterName = prefix + parameterIndex.ToString();
                 System.Data.DbType dbType = field.DbType;
@@ -640,7 +640,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
                 this.ConvertConstant((Devart.Data.Expressions.SqlConstant)update.Values[count], this.a().bpn(update.Columns[count].Name));
         }
     }
-    private void ConvertConstant(Devart.Data.Expressions.SqlConstant constant, FieldDefinition field)
+    private void ConvertConstant(Devart.Data.Expressions.SqlConstant constant, ColumnMetadata field)
     {
         // Only constants whose type differs from the column's mapped type are touched.
         var dataType = SqlTypeMapper.ToSqlDataType(field.DbType);
@@ -731,7 +731,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             this.simpleKey = value;
         }
 
-        protected virtual BaseRecord CreateReader<TKey>(TKey[] keys)
+        protected virtual IDataRecordReader CreateReader<TKey>(TKey[] keys)
         {
             if (this.HasWhereClause())
             {
@@ -740,7 +740,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
                 // With no keys, an empty reader is returned instead of a query with an empty
                 // filter.
                 if (keys.Length > 0)
-                    return new cs(this.g().hc(this.BuildKeySelect<TKey>(keys), true).Execute(null, CommandBehavior2.a), keys.Length);
+                    return new cs(this.g().hc(this.BuildKeySelect<TKey>(keys), true).Execute(null, FetchMode.a), keys.Length);
                 return new KeyedRow(keys.Length, this.Columns());
             }
             return new KeyedRow(keys.Length);
@@ -751,7 +751,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             Devart.Data.Expressions.SqlSelect select = (Devart.Data.Expressions.SqlSelect)this.statement.Returning.Clone();
             // First throws when the table has no primary field. Only the first primary field is
             // used to filter.
-            FieldDefinition keyColumn = this.TargetTable().Fields.First(field => field.Primary);
+            ColumnMetadata keyColumn = this.TargetTable().Fields.First(field => field.Primary);
             // One key gives an equality test with the constant on the left. Several keys give an
             // IN list.
             if (keys.Length == 1)
@@ -780,16 +780,16 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             return select;
         }
 
-        protected override QueryContext ResolveTable(Devart.Data.Expressions.SqlUpdate update)
+        protected override ISchemaProvider ResolveTable(Devart.Data.Expressions.SqlUpdate update)
         {
             return this.h().bo3(update.Table.Name);
         }
 
-        protected override ColumnBindingList ResolveColumns(QueryContext context, Devart.Data.Expressions.SqlUpdate update)
+        protected override ColumnInfoCollection ResolveColumns(ISchemaProvider context, Devart.Data.Expressions.SqlUpdate update)
         {
             if (update.HasReturning)
             {
-                ColumnBindingList columns = SqlTypeMapper.BuildColumnList(context, update.Returning.Columns);
+                ColumnInfoCollection columns = SqlTypeMapper.BuildColumnList(context, update.Returning.Columns);
                 // All returns true for an empty list, so returning no columns also counts as a
                 // simple key.
                 this.SetSimpleKey(columns.All(column => column.IsKey));

@@ -58,7 +58,7 @@ namespace Devart.Data.Marketo
 			{
 				SqlColumn column = node.Columns[i];
 				SqlNode value = node.Values[i];
-				MarketoField f = descr.FindField(column.Name);
+				MarketoFieldMetadata f = descr.FindField(column.Name);
 
 				// A virtual foreign-key field goes only to VirtualColumns, even if it would also
 				// qualify as a key.
@@ -76,7 +76,7 @@ namespace Devart.Data.Marketo
 			this.VirtualColumns(new Dictionary<SqlColumn, SqlNode>());
 			this.RequiredColumns(new Dictionary<SqlColumn, SqlNode>());
 		}
-		public SqlNode FindNodeIgnoreCase(Devart.Data.FieldDefinition property)
+		public SqlNode FindNodeIgnoreCase(Devart.Data.ColumnMetadata property)
 		{
 			if (property == null) return null;
 			// SingleOrDefault throws if two key columns match by name regardless of case, for
@@ -89,14 +89,14 @@ namespace Devart.Data.Marketo
 		/// True only when every requested field name appears among key or virtual columns;
 		/// duplicate requested names make Count differ and return false.
 		/// </summary>
-		public bool ContainsAllFields(IEnumerable<MarketoField> properties)
+		public bool ContainsAllFields(IEnumerable<MarketoFieldMetadata> properties)
 		{
 			return this.AllColumns()
 				.Select(prop => prop.Key.Name)
 				.Intersect(properties.Select(prop => prop.bpo()))
 				.Count() == properties.Count();
 		}
-		public SqlNode FindNodeExact(Devart.Data.FieldDefinition property)
+		public SqlNode FindNodeExact(Devart.Data.ColumnMetadata property)
 		{
 			if (property == null) return null;
 			// Unlike FindNodeIgnoreCase, this matches case-sensitively, searches only virtual
@@ -128,7 +128,7 @@ namespace Devart.Data.Marketo
 						if (binary.Right.Type == SqlNodeType.Parameter || binary.Right.Type == SqlNodeType.Constant)
 						{
 							SqlColumn column = binary.Left as SqlColumn;
-							MarketoField f = this.descriptor.FindField(column.Name);
+							MarketoFieldMetadata f = this.descriptor.FindField(column.Name);
 
 							// A column repeated in the filter throws from Dictionary.Add, since
 							// each column node is a key.

@@ -11,7 +11,7 @@ using Devart.Data.Marketo.Types;
 
 namespace Devart.Data.Marketo
 {
-    internal abstract partial class CommandBase : RecordSetReader
+    internal abstract partial class CommandBase : JsonDataReader
     {
         private MarketoObject _tableApi;
         private MarketoObjectStore _api;
@@ -24,8 +24,8 @@ namespace Devart.Data.Marketo
         private string _lastUrl;
         private byte[] _lastBytes ;
         
-        private MarketoField[] _Columns;
-        protected MarketoField[] GetColumns()
+        private MarketoFieldMetadata[] _Columns;
+        protected MarketoFieldMetadata[] GetColumns()
         {
             return _Columns;
         }
@@ -35,10 +35,10 @@ namespace Devart.Data.Marketo
         /// was fetched for, and -1 means nothing has been fetched yet. LoadPageRecord and GetData
         /// share both fields.
         /// </summary>
-        private JsonContainerNode items;
+        private JContainer items;
         private int loadedPageIndex =-1;
 
-        public CommandBase(IMarketoClient conection, MarketoObject api, Devart.Data.ColumnBindingList list, int bufferSize)
+        public CommandBase(IMarketoClient conection, MarketoObject api, Devart.Data.ColumnInfoCollection list, int bufferSize)
             : base(list, bufferSize)
         {
             _api = api.GetContext();
@@ -58,22 +58,22 @@ namespace Devart.Data.Marketo
         /// Plain columns get a reparsed copy of the array, or null for null input. Structured
         /// columns are merged using the object definition named by StructureType.
         /// </summary>
-        private JsonNode GetSourceColumn(JsonArray sourceValue, MarketoField column)
+        private JToken GetSourceColumn(JArray sourceValue, MarketoFieldMetadata column)
         {
             if (string.IsNullOrEmpty(column.StructureType))
             {
-                return sourceValue != null ? JsonNode.Parse(sourceValue.ToString()) : null;
+                return sourceValue != null ? JToken.Parse(sourceValue.ToString()) : null;
             }
 
             MarketoObject structureTable = _api.GetObject2(column.StructureType);
             return JsonStructureMerger.MergeStructureIfPresent(sourceValue, structureTable);
         }
 
-        private JsonNode GetEmptySourceColumn(JsonNode srcValue)
+        private JToken GetEmptySourceColumn(JToken srcValue)
         {
             if (srcValue == null)
-                return JsonNode.Parse(string.Empty); 
-            return JsonNode.Parse(srcValue.ToString());
+                return JToken.Parse(string.Empty); 
+            return JToken.Parse(srcValue.ToString());
         }
 
         public override DateTime GetDateTime(int i)
@@ -103,7 +103,7 @@ namespace Devart.Data.Marketo
             }
         }
 
-        protected JsonObjectNode LoadPageRecord(MarketoObject api, int pageIndex)
+        protected JObject LoadPageRecord(MarketoObject api, int pageIndex)
         {
             // A request is sent only when the index differs from the cached one. Repeated calls
             // with the same index return the cached items.
@@ -116,12 +116,12 @@ namespace Devart.Data.Marketo
                 {                    
                     // Only the first element of Result is kept. If it is not an object, items
                     // becomes null and null is returned.
-                    items = response.Result[0] as JsonObjectNode;
-                    return (JsonObjectNode)items;
+                    items = response.Result[0] as JObject;
+                    return (JObject)items;
                 }                
             }
             else
-            if (loadedPageIndex==pageIndex) return (JsonObjectNode)items;
+            if (loadedPageIndex==pageIndex) return (JObject)items;
             
             return null;
         }
@@ -131,14 +131,14 @@ namespace Devart.Data.Marketo
         /// Other tables answer with an array, only its first element is read, and an empty array
         /// gives null.
         /// </summary>
-        private JsonNode GetStructureValue(JsonContainerNode jObj, string columnName) 
+        private JToken GetStructureValue(JContainer jObj, string columnName) 
         {
-            JsonNode value = null;
+            JToken value = null;
             switch (_tableApi.Name) {
                 case "DraftSnippets":
                 case "ApprovedSnippets":
                 case "Snippets":
-                    value = ((JsonNode) jObj).SelectToken(columnName);
+                    value = ((JToken) jObj).SelectToken(columnName);
                     break;
                 default:
                     if (jObj.Count > 0) value = jObj[0].SelectToken(columnName);
@@ -152,10 +152,10 @@ namespace Devart.Data.Marketo
         /// and a missing or other value gives STATIC. Consecutive rows with the same key value
         /// reuse items without a new request. A table with no key field always yields null.
         /// </summary>
-        private JsonNode GetData(string columnName)
+        private JToken GetData(string columnName)
         {
-            MarketoField keyField = _tableApi.FindKeyField();
-            JsonNode statusToken = ((JsonNode) _currentRow).SelectToken("status");
+            MarketoFieldMetadata keyField = _tableApi.FindKeyField();
+            JToken statusToken = ((JToken) _currentRow).SelectToken("status");
             Visibility visibility = Visibility.STATIC;
             if (statusToken != null)
             {
@@ -194,11 +194,11 @@ namespace Devart.Data.Marketo
 
         public override bool IsDBNull(int i)
         {
-            MarketoField col = GetColumns()[i];
+            MarketoFieldMetadata col = GetColumns()[i];
             // Other read modes build the full value, which for Binary downloads the content.
             if (col.ContentReadMode == ContentReadMode.Default)
             {
-                JsonNode data = GetJsonToken(i);
+                JToken data = GetJsonToken(i);
                 if (data == null || data.Type == JTokenType.Null || data.Type == JTokenType.None || data.Type == JTokenType.Undefined)
                     return true;
                 return false;
@@ -210,14 +210,14 @@ namespace Devart.Data.Marketo
 
         public override object GetValue(int i)
         {
-            MarketoField column = GetColumns()[i];
+            MarketoFieldMetadata column = GetColumns()[i];
             switch (column.ContentReadMode)
             {
                 case ContentReadMode.Binary:
                     {
                         // Binary content comes from the row's "url" property. A missing or empty
                         // URL throws instead of reading as null.
-                        JsonNode urlToken = ((JsonNode) _currentRow).SelectToken("url");
+                        JToken urlToken = ((JToken) _currentRow).SelectToken("url");
                         string url = null;
                         if (urlToken != null)
                             url = urlToken.CreateConvertIterator<string>();
@@ -234,7 +234,7 @@ namespace Devart.Data.Marketo
 
         public override string GetString(int i)
         {
-            MarketoField column = GetColumns()[i];
+            MarketoFieldMetadata column = GetColumns()[i];
            
             string str = GetStringValue(i);
             if (str == null) return null;
@@ -249,7 +249,7 @@ namespace Devart.Data.Marketo
 
         private string GetStringValue(int i)
         {
-            MarketoField pColumn = GetColumns()[i];
+            MarketoFieldMetadata pColumn = GetColumns()[i];
             
             switch (pColumn.ContentReadMode)
             {
@@ -257,7 +257,7 @@ namespace Devart.Data.Marketo
                     // Binary content is returned as Base64, e.g. bytes 1, 2, 3 become "AQID".
                     return Convert.ToBase64String((byte[])GetValue(i));
             }
-            JsonNode data = GetJsonToken(i);
+            JToken data = GetJsonToken(i);
             if (data == null || data.Type == JTokenType.Null || data.Type == JTokenType.None || data.Type == JTokenType.Undefined)
                 return null;
 
@@ -266,10 +266,10 @@ namespace Devart.Data.Marketo
             return Convert.ToString(data);
         }
 
-        protected override  JsonNode GetJsonToken(int i)
+        protected override  JToken GetJsonToken(int i)
         {
-            MarketoField pColumn= GetColumns()[i];
-            JsonNode fieldData = GetData(pColumn);
+            MarketoFieldMetadata pColumn= GetColumns()[i];
+            JToken fieldData = GetData(pColumn);
             return fieldData;
         }
         public override int GetInt32(int i)
@@ -280,7 +280,7 @@ namespace Devart.Data.Marketo
                 // Landing page content sizes arrive as strings such as "300px", which become 300.
                 // Other tables and non-string tokens go straight to Convert.ToInt32.
                 if (_tableApi.Name == "DraftLandingPageContents" || _tableApi.Name == "ApprovedLandingPageContents")
-                    return Convert.ToInt32(JsonNode.ToStringValue(p).Replace("px", ""));
+                    return Convert.ToInt32(JToken.ToStringValue(p).Replace("px", ""));
             }
             return Convert.ToInt32(p);
         }
@@ -290,7 +290,7 @@ namespace Devart.Data.Marketo
         /// Builds "VFK_" + object name + "_" + ApiName, e.g. object "Snippets" and ApiName "id"
         /// give "VFK_Snippets_id".
         /// </summary>
-        public static string GetVirtualFieldKey (MarketoField pColumn)
+        public static string GetVirtualFieldKey (MarketoFieldMetadata pColumn)
         {
             return "VFK_" + pColumn.GetObjectName() + "_" +
                                       pColumn.ApiName;

@@ -21,20 +21,20 @@ namespace Devart.Data.Marketo
         return MarketoBatchMode.a;
       }
     }
-    public bool HasParameterValue(Devart.Data.ParameterSet parameters)
+    public bool HasParameterValue(Devart.Data.IParameterCollection parameters)
     {
       object v = parameters.m(this.b.Name).Value;
       // DBNull counts as unset, the same as null.
       return (v != null) && (v != DBNull.Value);
     }
-    public override Stream GetRequestStream(Devart.Data.ParameterSet parameters)
+    public override Stream GetRequestStream(Devart.Data.IParameterCollection parameters)
     {
       string v = eqs.Render(parameters) as string;
       // The rendered string may start with '?', which suits a query string but not a form body, so
       // it is removed before the UTF-8 bytes are sent.
       return new MemoryStream(RequestBody.Utf8.GetBytes(v.TrimStart(new char[] { '?' })));
     }
-    public ContentUpdateCommand(MarketoObject marketoObject, Devart.Data.Expressions.SqlUpdate update, Devart.Data.ParameterSet parameters, bool isHtml)
+    public ContentUpdateCommand(MarketoObject marketoObject, Devart.Data.Expressions.SqlUpdate update, Devart.Data.IParameterCollection parameters, bool isHtml)
       : base(marketoObject, update, parameters, MarketoUpdateMode.c)
     {
       string type = isHtml ? "HTML" : "Text";

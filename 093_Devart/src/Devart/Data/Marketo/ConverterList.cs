@@ -31,13 +31,13 @@ namespace Devart.Data.Marketo
 	internal class DraftStatusReader : MarketoPagedReader
 
 	{
-        private MarketoField _props;
+        private MarketoFieldMetadata _props;
 
-        private MarketoField _list;
+        private MarketoFieldMetadata _list;
 
         private MarketoPagedReader _addHandler;
 
-        public DraftStatusReader(IMarketoClient client, PagedGetRequest request, ParameterSet sourceParameters, ColumnBindingList columns)
+        public DraftStatusReader(IMarketoClient client, PagedGetRequest request, IParameterCollection sourceParameters, ColumnInfoCollection columns)
             : base(client, request, sourceParameters, columns)
 
         {
@@ -75,7 +75,7 @@ namespace Devart.Data.Marketo
 
 	{
 
-		private BaseRecord _request;
+		private IDataRecordReader _request;
 
 		private LimitedGetRequest _experssion;
 
@@ -86,7 +86,7 @@ namespace Devart.Data.Marketo
 
 		#region Constructor and cursor
 
-		public ActivityReader(IMarketoClient client, LimitedGetRequest request, ColumnBindingList columns, ParameterSet parameters):
+		public ActivityReader(IMarketoClient client, LimitedGetRequest request, ColumnInfoCollection columns, IParameterCollection parameters):
 
 			base(client, request.GetTargetObject(), columns, 0)
 
@@ -107,7 +107,7 @@ namespace Devart.Data.Marketo
 		}
 
 
-		BaseRecord CreateRequest(IMarketoClient client)
+		IDataRecordReader CreateRequest(IMarketoClient client)
 
 		{
 
@@ -138,7 +138,7 @@ namespace Devart.Data.Marketo
 
 			result.Where = new SqlBinary(BinaryOperation.And, greaterCond, isNeededType);
 
-            return new SelectCommand(client, result, true).Execute(null, CommandBehavior2.Default);
+            return new SelectCommand(client, result, true).Execute(null, FetchMode.Default);
         }
 
 		#endregion Constructor and cursor
@@ -665,7 +665,7 @@ namespace Devart.Data.Marketo
 
 			{
 
-				int keyparams = tableSource.GetFields().Cast<MarketoField>().Where(IsFK).Count();
+				int keyparams = tableSource.GetFields().Cast<MarketoFieldMetadata>().Where(IsFK).Count();
                 if (askedTime != keyparams)
                 {
 
@@ -692,7 +692,7 @@ namespace Devart.Data.Marketo
 		}
 
 
-        MarketoField GetAttribute(SqlColumn column)
+        MarketoFieldMetadata GetAttribute(SqlColumn column)
         {
             // Caches the last object looked up to avoid repeat store lookups for the same table.
             if (lastTableSource == null || lastTableSource.Name != column.TableName)
@@ -1138,7 +1138,7 @@ namespace Devart.Data.Marketo
 
         #region MarketoSpecificFilters
 
-        static bool IsFK(MarketoField column)
+        static bool IsFK(MarketoFieldMetadata column)
         {
             return column.VirtualFK;
         }

@@ -26,7 +26,7 @@ namespace Devart.Data.Marketo
 		/// Both range row sets are rendered with the same parameters before the base rendering; the
 		/// rendered results are discarded here.
 		/// </summary>
-		public override object Render(Devart.Data.ParameterSet row)
+		public override object Render(Devart.Data.IParameterCollection row)
 		{
 			this.StartRange().Render(row);
 			this.EndRange().Render(row);
@@ -40,7 +40,7 @@ namespace Devart.Data.Marketo
 		/// </summary>
 		public DateTime GetStartCreatedAt()
 		{
-			Devart.Data.ColumnBindingList w = new Devart.Data.ColumnBindingList();
+			Devart.Data.ColumnInfoCollection w = new Devart.Data.ColumnInfoCollection();
 			w.Add(new Devart.Data.ColumnBinding(this.f().FindField("Created At")));
 			using (RowDataReader reader = new RowDataReader(this.StartRange(), w, new ParameterCollection()))
 			{
@@ -53,7 +53,7 @@ namespace Devart.Data.Marketo
 		/// </summary>
 		public DateTime GetEndCreatedAt()
 		{
-			Devart.Data.ColumnBindingList w = new Devart.Data.ColumnBindingList();
+			Devart.Data.ColumnInfoCollection w = new Devart.Data.ColumnInfoCollection();
 			w.Add(new Devart.Data.ColumnBinding(this.f().FindField("Created At")));
 			using (RowDataReader reader = new RowDataReader(this.EndRange(), w, new ParameterCollection()))
 			{

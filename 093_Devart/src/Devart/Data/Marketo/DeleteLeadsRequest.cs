@@ -29,7 +29,7 @@ namespace Devart.Data.Marketo
 
 		public override string GetMethodName() { return ColumnPairWrapper.b; }
 
-		public DeleteLeadsRequest(MarketoObject descr, SqlDelete node, ParameterSet row)
+		public DeleteLeadsRequest(MarketoObject descr, SqlDelete node, IParameterCollection row)
 			: base(descr)
 		{
 			ColumnValueCollector mf = new ColumnValueCollector(descr, node);
@@ -42,7 +42,7 @@ namespace Devart.Data.Marketo
 			if (descr.FieldKind() == AccessMode.d)
 				foreach (var prop in mf.KeyColumns())
 				{
-					MarketoField p = this.f().FindField(prop.Key.Name);
+					MarketoFieldMetadata p = this.f().FindField(prop.Key.Name);
 					SqlNode sqlNode = prop.Value;
 					this.e().AppendNamedValue(p.ApiName, String.Empty);
 					this.e().AppendNode(sqlNode, p, row);
@@ -62,7 +62,7 @@ namespace Devart.Data.Marketo
 		{
 			builder.Append("]}");
 		}
-		private void AppendItem(StringBuilder builder, ParameterSet row)
+		private void AppendItem(StringBuilder builder, IParameterCollection row)
 		{
 			object value;
 
@@ -78,7 +78,7 @@ namespace Devart.Data.Marketo
 				builder.AppendFormat("{{\"id\": {0}}}", value);
 		}
 
-		public override Stream GetRequestStream(ParameterSet row)
+		public override Stream GetRequestStream(IParameterCollection row)
 		{
 			body = new StringBuilder();
 			this.AppendHeader(body);

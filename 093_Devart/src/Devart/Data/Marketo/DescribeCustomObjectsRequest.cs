@@ -17,7 +17,7 @@ namespace Devart.Data.Marketo
 	internal class PagedGetRequest : ColumnPairWrapper
 	{
 		private MarketoObjectStore _context;
-		private ParameterSet _parameters;
+		private IParameterCollection _parameters;
 		private SqlNode _offsetNode;
 		private SqlNode _countNode;
 		private int _requestedCount;
@@ -38,7 +38,7 @@ namespace Devart.Data.Marketo
 		public PagedGetRequest(MarketoObject objectInfo) 
 			: base(objectInfo)
 		{
-			var pagedFields = objectInfo.GetFields().Cast<MarketoField>();
+			var pagedFields = objectInfo.GetFields().Cast<MarketoFieldMetadata>();
 			if (pagedFields.Any(field => field.PageTokenParam))
 				SourceNode = new SqlConstant(new DateTime(1, 1, 1), SqlDataType.Date);	
 			_context = objectInfo.GetContext();
@@ -51,7 +51,7 @@ namespace Devart.Data.Marketo
 		/// Builds an ID-filtered request from up to Priority rows of the reader, taking the ID from
 		/// column 0. hasMore is true only when the cap was reached, because rows may remain unread.
 		/// </summary>
-		public PagedGetRequest(MarketoObject objectInfo, BaseRecord reader, out bool hasRows, out bool hasMore, List<SqlColumn> columns = null)
+		public PagedGetRequest(MarketoObject objectInfo, IDataRecordReader reader, out bool hasRows, out bool hasMore, List<SqlColumn> columns = null)
 			: base(objectInfo)
 		{
 			_context = objectInfo.GetContext();
@@ -105,7 +105,7 @@ namespace Devart.Data.Marketo
 		/// Renders the stored query and then appends nextPageToken, offset and the size parameter
 		/// in that order.
 		/// </summary>
-		public string BuildQueryString(ParameterSet parameters)
+		public string BuildQueryString(IParameterCollection parameters)
 		{
 			StringBuilder strings = new StringBuilder();
 			// Render sets HasParameters on the shared builder. The flag is restored afterwards so
@@ -150,7 +150,7 @@ namespace Devart.Data.Marketo
 			return strings.ToString();
 		}
 		
-		private int GetNodeValue(SqlNode node, ParameterSet parameters)
+		private int GetNodeValue(SqlNode node, IParameterCollection parameters)
 		{
 			switch (node.Type)
 			{
@@ -168,7 +168,7 @@ namespace Devart.Data.Marketo
 		}
 
 		/// <returns>-1 when no limit is requested, otherwise the requested record count</returns>
-		public int ResolvePagingCount(ParameterSet parameters)
+		public int ResolvePagingCount(IParameterCollection parameters)
 		{
 			_requestedCount = -1;
 			if (_countNode != null)
@@ -191,7 +191,7 @@ namespace Devart.Data.Marketo
 		/// Filters and limits are taken from the parsed SELECT. Parameter values are read later, at
 		/// render time.
 		/// </summary>
-		public PagedGetRequest(MarketoObjectStore store, SqlSelect select, ParameterSet parameters) : this(ResolveObject(store, select))
+		public PagedGetRequest(MarketoObjectStore store, SqlSelect select, IParameterCollection parameters) : this(ResolveObject(store, select))
 		{
 			_parameters = parameters;
 			ColumnValueCollector collector = new ColumnValueCollector(GetObject(), select);
@@ -203,7 +203,7 @@ namespace Devart.Data.Marketo
 					// LeadChanges takes its field list from the Leads object, so
 					// FilterQueryBuilder skips adding fields for it.
 					MarketoObject leads = store.GetObject2("Leads");
-					var apiNames = leads.GetFields().Cast<MarketoField>().Select(field => field.ApiName);
+					var apiNames = leads.GetFields().Cast<MarketoFieldMetadata>().Select(field => field.ApiName);
 					string fields = string.Join(",", apiNames.ToArray());
 					GetUriBuilder().AppendNamedValue("fields", fields);
 					break;
@@ -242,7 +242,7 @@ namespace Devart.Data.Marketo
 		/// A field with no FilterName uses the generic filterType/filterValues pair. Otherwise its
 		/// own name carries the values, joined by commas.
 		/// </summary>
-		private void AppendFilter(MarketoField field, IEnumerable<SqlNode> exprs, ParameterSet parameters)
+		private void AppendFilter(MarketoFieldMetadata field, IEnumerable<SqlNode> exprs, IParameterCollection parameters)
 		{
 			if (string.IsNullOrEmpty(field.FilterName))
 			{
@@ -271,7 +271,7 @@ namespace Devart.Data.Marketo
 		private void AppendIn(SqlIn inn)
 		{
 			SqlColumn left = inn.Argument as SqlColumn;
-			MarketoField field = GetObject().FindField(left.Name);
+			MarketoFieldMetadata field = GetObject().FindField(left.Name);
 			AppendFilter(field, inn.Expressions, _parameters);
 		}
 
@@ -351,7 +351,7 @@ namespace Devart.Data.Marketo
 			AppendText(".json");
 		}
 
-		public void AppendParameter(SqlParameter node, ChildColumn column, ParameterSet parameters)
+		public void AppendParameter(SqlParameter node, ChildColumn column, IParameterCollection parameters)
 		{
 			int index = parameters.IndexOf(node.Name);
 			AddPlaceholder(index, column, null);
@@ -363,7 +363,7 @@ namespace Devart.Data.Marketo
 			AppendText(parameterValue);
 		}
 
-		public void AppendNode(SqlNode node, ChildColumn column, ParameterSet parameters)
+		public void AppendNode(SqlNode node, ChildColumn column, IParameterCollection parameters)
 		{
 			switch (node.Type)
 			{
@@ -386,7 +386,7 @@ namespace Devart.Data.Marketo
 			AppendText(value);
 		}
 
-		public void AddNamedParameter(int parameterIndex, string name, FieldDefinition field)
+		public void AddNamedParameter(int parameterIndex, string name, ColumnMetadata field)
 		{
 			NamedFieldParameter namedParameter = new NamedFieldParameter(parameterIndex, name, field);
 
@@ -420,13 +420,13 @@ namespace Devart.Data.Marketo
 			HasParameters = true;
 		}
 
-		protected override string FormatValue(object value, DbType dbType, FieldDefinition field)
+		protected override string FormatValue(object value, DbType dbType, ColumnMetadata field)
 		{
 			// Only string fields with a ParentName that are not FlatSend get double quotes, and
-			// null becomes "". The cast assumes that the field is a MarketoField.
+			// null becomes "". The cast assumes that the field is a MarketoFieldMetadata.
 			if (QuoteStrings && field != null)
 			{
-				MarketoField marketoField = field as MarketoField;
+				MarketoFieldMetadata marketoField = field as MarketoFieldMetadata;
 				if (!string.IsNullOrEmpty(marketoField.ParentName) && !marketoField.FlatSend && marketoField.GetDbType() == DbType.String)
 					return "\"" + (value ?? string.Empty) + "\"";
 			}
@@ -434,7 +434,7 @@ namespace Devart.Data.Marketo
 			return base.FormatValue(value, dbType, field);
 		}
 		
-		protected override string FormatPlaceholder(ValueFormatterBase.Placeholder placeholder, ParameterSet parameters)
+		protected override string FormatPlaceholder(ValueFormatterBase.Placeholder placeholder, IParameterCollection parameters)
 		{
 			NamedFieldParameter namedParameter = placeholder as NamedFieldParameter;
 			if (namedParameter != null)
@@ -470,7 +470,7 @@ namespace Devart.Data.Marketo
 		{
 			private string _parameterName;
 
-			public NamedFieldParameter(int parameterIndex, string parameterName, FieldDefinition field)
+			public NamedFieldParameter(int parameterIndex, string parameterName, ColumnMetadata field)
 				: base(parameterIndex, field, null)
 			{
 				ParameterName = parameterName;

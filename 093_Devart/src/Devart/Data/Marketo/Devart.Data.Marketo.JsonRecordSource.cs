@@ -8,8 +8,8 @@ namespace Devart.Data.Marketo
     /// </summary>
     internal class JsonRecordSource : CommandBase
     {
-        public JsonRecordSource(IMarketoClient client, MarketoObject marketoObject, JsonArray records, ColumnBindingList columns, bool countRows)
-            : base(client, marketoObject, columns ?? new ColumnBindingList(), records.Count<JsonNode>())
+        public JsonRecordSource(IMarketoClient client, MarketoObject marketoObject, JArray records, ColumnInfoCollection columns, bool countRows)
+            : base(client, marketoObject, columns ?? new ColumnInfoCollection(), records.Count<JToken>())
         {
             // Without a DefaultValue the records are used as given.
             if (string.IsNullOrEmpty(marketoObject.DefaultValue))
@@ -20,17 +20,17 @@ namespace Devart.Data.Marketo
             {
                 // Only the first record is read. Its child named by DefaultValue becomes the item
                 // list, and a missing child gives an empty list.
-                JsonNode first = records[0];
-                JsonNode nested = first.GetChild(marketoObject.DefaultValue);
-                items = nested == null ? new JsonArray() : nested as JsonArray;
+                JToken first = records[0];
+                JToken nested = first.GetChild(marketoObject.DefaultValue);
+                items = nested == null ? new JArray() : nested as JArray;
             }
             else
             {
-                items = new JsonArray();
+                items = new JArray();
             }
 
             // rowCount stays 0 unless countRows is set.
-            rowCount = countRows ? items.Count<JsonNode>() : 0;
+            rowCount = countRows ? items.Count<JToken>() : 0;
             rowIndex = -1;
             hasNextPage = false;
         }

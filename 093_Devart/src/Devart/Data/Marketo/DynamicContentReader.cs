@@ -5,7 +5,7 @@ namespace Devart.Data.Marketo
 {
   internal class DynamicContentReader : MarketoPagedReader
   {
-    public DynamicContentReader(IMarketoClient client, PagedGetRequest request, ParameterSet parameters, ColumnBindingList columns)
+    public DynamicContentReader(IMarketoClient client, PagedGetRequest request, IParameterCollection parameters, ColumnInfoCollection columns)
       : base(client, request, parameters, columns)
     {
     }

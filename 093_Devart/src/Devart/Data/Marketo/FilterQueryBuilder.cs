@@ -9,7 +9,7 @@ namespace Devart.Data.Marketo
 {
 	internal class FilterQueryBuilder : MarketoUriBuilder
 	{
-		public FilterQueryBuilder(MarketoObject objectInfo, ColumnValueCollector collector, SqlSelect select, ParameterSet parameters)
+		public FilterQueryBuilder(MarketoObject objectInfo, ColumnValueCollector collector, SqlSelect select, IParameterCollection parameters)
 			: base(objectInfo, collector, select, parameters)
 		{
 			// A content-only builder omits fields, except for Leads, which always lists its
@@ -33,7 +33,7 @@ namespace Devart.Data.Marketo
 					if (!parameters.Any(parameter => parameter.Name == statusParameterName))
 						parameters.Add(statusParameterName, DbType.String, null);
 					int parameterIndex = parameters.IndexOf(statusParameterName);
-					MarketoField statusField = objectInfo.FindField("Status");
+					MarketoFieldMetadata statusField = objectInfo.FindField("Status");
 					AddNamedParameter(parameterIndex, statusField.ApiName, statusField);
 					break;
 				case Visibility.Approved:
@@ -52,13 +52,13 @@ namespace Devart.Data.Marketo
 			// Fields are listed only when the SELECT takes a subset of columns or the object is
 			// Hidden or IsSystem; otherwise the service's default field set is used. Column names
 			// must resolve through FindField.
-			if (columns.Count() != objectInfo.GetFields().Cast<FieldDefinition>().Count() || objectInfo.Hidden || objectInfo.IsSystem)
+			if (columns.Count() != objectInfo.GetFields().Cast<ColumnMetadata>().Count() || objectInfo.Hidden || objectInfo.IsSystem)
 			{
 				StringBuilder fields = new StringBuilder();
 				bool hasFields = false;
 				foreach (SqlColumn column in columns)
 				{
-					MarketoField field = objectInfo.FindField(column.Name);
+					MarketoFieldMetadata field = objectInfo.FindField(column.Name);
 					// VirtualFK fields and fields read as content are not requested from the
 					// service.
 					if (!field.VirtualFK && field.ContentReadMode == ContentReadMode.None)

@@ -26,7 +26,7 @@ namespace Devart.Data.Marketo
 			private set { mode = value; }
 		}
 
-		protected override string FormatValue(object value, DbType dbType, FieldDefinition field)
+		protected override string FormatValue(object value, DbType dbType, ColumnMetadata field)
 		{
 			// Null and DBNull become an empty string instead of going to the base formatter.
 			if (value == null || value == DBNull.Value)
@@ -44,7 +44,7 @@ namespace Devart.Data.Marketo
 			if (value is DBNull || string.IsNullOrEmpty(value as string))
 				return null;
 
-			MarketoField marketoField = placeholder.Descriptor as MarketoField;
+			MarketoFieldMetadata marketoField = placeholder.Descriptor as MarketoFieldMetadata;
 			JObject resultJsonSqlField = null;
 			try
 			{
@@ -64,7 +64,7 @@ namespace Devart.Data.Marketo
 			catch (Exception)
 			{
 				// Any failure while parsing or merging, including a placeholder whose descriptor
-				// is not a MarketoField, is reported as a format error.
+				// is not a MarketoFieldMetadata, is reported as a format error.
 				throw new FormatException(string.Format(Strings.ExcJsonFormat, marketoField.GetName()));
 			}
 

@@ -24,7 +24,7 @@ namespace Devart.Data.Marketo
 			return "GET";
 		}
 
-		public PagedGetRequest CreateRequest(BaseRecord record, out bool firstFlag, out bool secondFlag)
+		public PagedGetRequest CreateRequest(IDataRecordReader record, out bool firstFlag, out bool secondFlag)
 		{
 			return new PagedGetRequest(this.f(), record, out firstFlag, out secondFlag, this.columns);
 		}
@@ -32,7 +32,7 @@ namespace Devart.Data.Marketo
 		/// <summary>
 		/// Returns -1 when the select had no LIMIT.
 		/// </summary>
-		public int GetLimit(ParameterSet parameters)
+		public int GetLimit(IParameterCollection parameters)
 		{
 			if (this.limit != null)
 				return this.GetNodeValue(this.limit, parameters);
@@ -43,7 +43,7 @@ namespace Devart.Data.Marketo
 		/// A constant LIMIT is parsed from its string form. A parameter must hold a boxed int,
 		/// since it is unboxed directly. Other node kinds throw.
 		/// </summary>
-		private int GetNodeValue(SqlNode node, ParameterSet parameters)
+		private int GetNodeValue(SqlNode node, IParameterCollection parameters)
 		{
 			SqlNodeType nodeType = node.Type;
 			if (nodeType == SqlNodeType.Constant)

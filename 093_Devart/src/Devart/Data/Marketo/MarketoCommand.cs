@@ -206,7 +206,7 @@ namespace Devart.Data.Marketo
       return command;
     }
 
-    internal override CustomDbDataReader CreateDataReader(BaseRecord record, CommandBehavior behavior)
+    internal override CustomDbDataReader CreateDataReader(IDataRecordReader record, CommandBehavior behavior)
     {
       return new MarketoDataReader2(this, record, behavior);
     }

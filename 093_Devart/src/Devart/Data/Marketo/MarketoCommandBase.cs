@@ -11,9 +11,9 @@ namespace Devart.Data.Marketo
   /// </summary>
   internal abstract class MarketoCommandBase : RequestBody
   {
-    private ParameterSet fParameters;
+    private IParameterCollection fParameters;
     private ColumnValueCollector fColumnsSelect;
-    protected List<KeyValuePair<MarketoField, SqlNode>> columnValues;
+    protected List<KeyValuePair<MarketoFieldMetadata, SqlNode>> columnValues;
     private JsonMode fMode;
 
     public abstract MarketoBatchMode ResultMode { get; }
@@ -29,35 +29,35 @@ namespace Devart.Data.Marketo
     public MarketoCommandBase(
       MarketoObject command,
       SqlUpdate statement,
-      ParameterSet parameters,
+      IParameterCollection parameters,
       MarketoUpdateMode updateMode)
       : base(command)
     {
       this.fParameters = parameters;
       this.Mode = JsonMode.Empty;
-      this.columnValues = new List<KeyValuePair<MarketoField, SqlNode>>();
+      this.columnValues = new List<KeyValuePair<MarketoFieldMetadata, SqlNode>>();
       // Columns and Values are read by the same index, so the statement must hold one value per
       // column.
       for (int index = 0; index < statement.Columns.Count; ++index)
       {
         // FindField may yield null for unknown columns; the null key is stored as it comes.
-        MarketoField fieldMetadata = this.Meta.FindField(statement.Columns[index].Name);
+        MarketoFieldMetadata fieldMetadata = this.Meta.FindField(statement.Columns[index].Name);
         SqlNode sqlNode = statement.Values[index];
-        this.columnValues.Add(new KeyValuePair<MarketoField, SqlNode>(fieldMetadata, sqlNode));
+        this.columnValues.Add(new KeyValuePair<MarketoFieldMetadata, SqlNode>(fieldMetadata, sqlNode));
       }
       this.fColumnsSelect = new ColumnValueCollector(this.Meta, statement);
       foreach (KeyValuePair<SqlColumn, SqlNode> keyValuePair in this.fColumnsSelect.AllColumns())
       {
-        MarketoField fieldMetadata = this.Meta.FindField(keyValuePair.Key.Name);
-        this.columnValues.Add(new KeyValuePair<MarketoField, SqlNode>(fieldMetadata, keyValuePair.Value));
+        MarketoFieldMetadata fieldMetadata = this.Meta.FindField(keyValuePair.Key.Name);
+        this.columnValues.Add(new KeyValuePair<MarketoFieldMetadata, SqlNode>(fieldMetadata, keyValuePair.Value));
       }
       // Required columns are added only when not already present, compared by field reference, so
       // an explicit value is kept.
       foreach (KeyValuePair<SqlColumn, SqlNode> keyValuePair in this.fColumnsSelect.RequiredColumns())
       {
-        MarketoField col = this.Meta.FindField(keyValuePair.Key.Name);
-        if (!Enumerable.Any<KeyValuePair<MarketoField, SqlNode>>((IEnumerable<KeyValuePair<MarketoField, SqlNode>>) this.columnValues, (Func<KeyValuePair<MarketoField, SqlNode>, bool>) (c => (object) c.Key == (object) col)))
-          this.columnValues.Add(new KeyValuePair<MarketoField, SqlNode>(col, keyValuePair.Value));
+        MarketoFieldMetadata col = this.Meta.FindField(keyValuePair.Key.Name);
+        if (!Enumerable.Any<KeyValuePair<MarketoFieldMetadata, SqlNode>>((IEnumerable<KeyValuePair<MarketoFieldMetadata, SqlNode>>) this.columnValues, (Func<KeyValuePair<MarketoFieldMetadata, SqlNode>, bool>) (c => (object) c.Key == (object) col)))
+          this.columnValues.Add(new KeyValuePair<MarketoFieldMetadata, SqlNode>(col, keyValuePair.Value));
       }
       this.SetParameters(new MarketoUriBuilder(command, this.fColumnsSelect, statement, parameters, updateMode));
       // Only the update path quotes string parameters.
@@ -67,19 +67,19 @@ namespace Devart.Data.Marketo
     public MarketoCommandBase(
       MarketoObject command,
       SqlInsert statement,
-      ParameterSet parameters,
+      IParameterCollection parameters,
       bool isUpsert)
       : base(command)
     {
       this.fParameters = parameters;
       // Insert and upsert differ only in mode; update requests start in Empty mode.
       this.Mode = isUpsert ? JsonMode.Upsert : JsonMode.InsertOnly;
-      this.columnValues = new List<KeyValuePair<MarketoField, SqlNode>>();
+      this.columnValues = new List<KeyValuePair<MarketoFieldMetadata, SqlNode>>();
       for (int index = 0; index < statement.Columns.Count; ++index)
       {
-        MarketoField fieldMetadata = this.Meta.FindField(statement.Columns[index].Name);
+        MarketoFieldMetadata fieldMetadata = this.Meta.FindField(statement.Columns[index].Name);
         SqlNode sqlNode = statement.Values[index];
-        this.columnValues.Add(new KeyValuePair<MarketoField, SqlNode>(fieldMetadata, sqlNode));
+        this.columnValues.Add(new KeyValuePair<MarketoFieldMetadata, SqlNode>(fieldMetadata, sqlNode));
       }
       this.fColumnsSelect = new ColumnValueCollector(this.Meta, statement);
       this.SetParameters(new MarketoUriBuilder(command, this.fColumnsSelect, statement, parameters));

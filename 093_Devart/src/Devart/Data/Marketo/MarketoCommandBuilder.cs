@@ -26,7 +26,7 @@ namespace Devart.Data.Marketo
 
     [Designer("Devart.Data.Marketo.Design.MarketoCommandBuilderDesigner, Devart.Data.Marketo.Design")]
 
-    class MarketoCommandBuilder : CommandBuilderBase
+    class MarketoCommandBuilder : QuotedCommandBuilderBase
 
     {
 
@@ -70,7 +70,7 @@ namespace Devart.Data.Marketo
 
         {
 
-            CommandBuilderBase.PrepareCommand(command);
+            QuotedCommandBuilderBase.RunWithParameterReset(command);
 
         }
 

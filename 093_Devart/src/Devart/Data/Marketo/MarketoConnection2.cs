@@ -19,7 +19,7 @@ namespace Devart.Data.Marketo
 	/// goes through DoRateLimitAction, so throttling and the base class retry logic apply to all of
 	/// them.
 	/// </summary>
-	internal sealed class MarketoConnection2 : RequestExecutor, IMarketoClient
+	internal sealed class MarketoConnection2 : ConnectionBase, IMarketoClient
 	{
 		internal MarketoConnection2(MarketoConnectionOptions connectionString) : base(connectionString, ProviderName)
 		{
@@ -58,7 +58,7 @@ namespace Devart.Data.Marketo
 		private static readonly string loginUrlFormat = "/oauth/token?grant_type=client_credentials&client_id={0}&client_secret={1}";
 		private static readonly string describeUrlFormat = "/{0}/describe.json";
 
-		protected override ObjectRegistry CreateReader(MetadataStorage storage)
+		protected override IColumnCollection CreateReader(INameMapper storage)
 		{
 			return new MarketoObjectStore(this, storage);
 		}
@@ -288,7 +288,7 @@ namespace Devart.Data.Marketo
 		}
 
 		#region Rest API
-		public MarketoResponse FetchPage(PagedGetRequest cmd, ParameterSet parameters)
+		public MarketoResponse FetchPage(PagedGetRequest cmd, IParameterCollection parameters)
 		{
 			// The paging token is derived from the since date only on the first page, when no
 			// NextPageToken is set yet. Later pages reuse the token the previous response stored
@@ -356,7 +356,7 @@ namespace Devart.Data.Marketo
 			}
 		}
 
-		public JArray CreateBulkExport(MarketoCommandBase cmd, ParameterSet parameters)
+		public JArray CreateBulkExport(MarketoCommandBase cmd, IParameterCollection parameters)
 		{
 			JArray resp = null;
 			using (Stream mrStr = cmd.GetRequestStream(parameters))
@@ -375,7 +375,7 @@ namespace Devart.Data.Marketo
 			return resp;
 		}
 
-		public IEnumerable<MarketoResult> ReadExportResults(RequestBody cmd, ParameterSet parameters)
+		public IEnumerable<MarketoResult> ReadExportResults(RequestBody cmd, IParameterCollection parameters)
 		{
 			IEnumerable<MarketoResult> results = null;
 			using (Stream mrStr = cmd.GetRequestStream(parameters))

@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace Devart.Data.Marketo
 {
   // Represents a reader that provides fast access to the Marketo data in CSV format.
-  internal sealed class MarketoDataReader2 : DataRecordBase
+  internal sealed class MarketoDataReader2 : RecordReaderBase
   {
     #region Nested classes
 
@@ -168,8 +168,8 @@ namespace Devart.Data.Marketo
     /// Builds the export request and clamps the creation-date window to the range from
     /// dataStore.MinDate to the current UTC time.
     /// </summary>
-    internal MarketoDataReader2(IMarketoClient dataStore, QueryContext viewManager,
-      DateRangeReader metaView, ColumnBindingList command, ParameterSet excludeColumn) :
+    internal MarketoDataReader2(IMarketoClient dataStore, ISchemaProvider viewManager,
+      DateRangeReader metaView, ColumnInfoCollection command, IParameterCollection excludeColumn) :
       base(command, 0)
     {
       this.dataStore = dataStore;
@@ -211,7 +211,7 @@ namespace Devart.Data.Marketo
 
       foreach (ColumnBinding column in Fields())
       {
-        MarketoField mktColumn = (MarketoField)viewManager.GetColumn(column.Name);
+        MarketoFieldMetadata mktColumn = (MarketoFieldMetadata)viewManager.GetColumn(column.Name);
         fields.Add(new JValue(mktColumn.ApiName));
         // JObject.Add throws on a repeated API name, so two columns that map to the same API field
         // fail here.
@@ -342,7 +342,7 @@ namespace Devart.Data.Marketo
     private DateRangeReader view;
     private DateTime fromDate;
     private DateTime toDate;
-    private QueryContext viewManager;
+    private ISchemaProvider viewManager;
     private JObject jsonDataSource;
   }
 }

@@ -18,12 +18,12 @@ namespace Devart.Data.Marketo
 		{
 		}
 
-		protected override FieldDefinition[] GetDeletableFields(QueryContext context)
+		protected override ColumnMetadata[] GetDeletableFields(ISchemaProvider context)
 		{
-			return context.Fields.Cast<MarketoField>().Where((MarketoField field) => field.bpu() || field.VirtualFK || field.bp2()).ToArray();
+			return context.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => field.bpu() || field.VirtualFK || field.bp2()).ToArray();
 		}
 
-		protected override List<FieldDefinition> GetDmlFields(QueryContext context, SqlDmlStatement statement)
+		protected override List<ColumnMetadata> GetDmlFields(ISchemaProvider context, SqlDmlStatement statement)
 		{
 			return base.GetDmlFields(context, statement);
 		}
@@ -40,7 +40,7 @@ namespace Devart.Data.Marketo
 			{
 			}
 
-			private BaseRecord CountAffected(IEnumerable<MarketoResult> results)
+			private IDataRecordReader CountAffected(IEnumerable<MarketoResult> results)
 			{
 				// How a result counts as deleted depends on the access mode: in mode a, a non-zero
 				// id marks a deletion; in every other mode, anything not skipped counts.
@@ -52,13 +52,13 @@ namespace Devart.Data.Marketo
 				return new KeyedRow(Enumerable.Count(Enumerable.Where(results, (MarketoResult result) => result.status != ResultStatus.skipped)));
 			}
 
-			protected override BaseRecord Execute(ParameterSet parameters)
+			protected override IDataRecordReader Execute(IParameterCollection parameters)
 			{
 				IEnumerable<MarketoResult> results = base.g().hg(base.f(), parameters);
 				return this.CountAffected(results);
 			}
 
-			protected override BaseRecord ReadDeleteResults(Devart.Data.p parameters)
+			protected override IDataRecordReader ReadDeleteResults(Devart.Data.p parameters)
 			{
 				// Only delete-by commands send all parameter sets in one call; other commands go
 				// through the base per-set handling.
@@ -70,7 +70,7 @@ namespace Devart.Data.Marketo
 				return base.ReadDeleteResults(parameters);
 			}
 
-			protected override DeleteLeadsRequest CreateDeleteCommand(SqlDelete delete, ParameterSet parameters)
+			protected override DeleteLeadsRequest CreateDeleteCommand(SqlDelete delete, IParameterCollection parameters)
 			{
 				MarketoObject marketoObject = base.h().bo3(delete.Table.Name) as MarketoObject;
 				return new DeleteLeadsRequest(marketoObject, delete, parameters);

@@ -32,7 +32,7 @@ namespace Devart.Data.Marketo
         /// </summary>
         private bool hasValues;
         private bool useBatch;
-        private KeyValuePair<int, MarketoField>[] columns;
+        private KeyValuePair<int, MarketoFieldMetadata>[] columns;
 
         #region : SERVICE MEMBERS
 
@@ -46,7 +46,7 @@ namespace Devart.Data.Marketo
             get { return Connection.Session.Client as IMarketoClient; }
         }
 
-        private KeyValuePair<int, MarketoField>[] Columns
+        private KeyValuePair<int, MarketoFieldMetadata>[] Columns
         {
             get { return columns; }
             set { columns = value; }
@@ -55,7 +55,7 @@ namespace Devart.Data.Marketo
         private void BuildColumns()
         {
             Columns = columnsByIndex
-                .Select(p => new KeyValuePair<int, MarketoField>(p.Key, (MarketoField)p.Value))
+                .Select(p => new KeyValuePair<int, MarketoFieldMetadata>(p.Key, (MarketoFieldMetadata)p.Value))
                 .ToArray();
         }
 

@@ -11,7 +11,7 @@ namespace Devart.Data.Marketo
 	/// Most getters trigger field loading first, so reading a property can take the cache write
 	/// lock and call SaveObject.
 	/// </summary>
-	internal sealed class MarketoObject : ObjectDefinition
+	internal sealed class MarketoObject : EntityDefinition
 	{
 		private string _sourceName;
 		private string _sourceKey;
@@ -212,7 +212,7 @@ namespace Devart.Data.Marketo
 
 		#region ctor
 		
-		internal MarketoObject(ObjectCacheBase objectCache) : base(objectCache)
+		internal MarketoObject(SchemaObjectCache objectCache) : base(objectCache)
 		{
 		    this.Category = LoadMode.Default;
 		    this.Access = Visibility.Default;
@@ -223,30 +223,30 @@ namespace Devart.Data.Marketo
 		
 		#endregion
 
-		#region ObjectDefinition overrides
+		#region EntityDefinition overrides
 		
 		protected override ColumnField CreateField()
 		{
-            return new MarketoField();
+            return new MarketoFieldMetadata();
 		}
 		#endregion
 
-		public MarketoField FindKeyField()
+		public MarketoFieldMetadata FindKeyField()
 		{
 			// Returns the first primary-key or unique field in dictionary enumeration order, or
 			// null when none exist; the enumeration runs twice.
-			IEnumerable<MarketoField> keyFields = GetFields().Cast<MarketoField>().Where(f => f.IsPrimaryKey || f.IsUnique);
+			IEnumerable<MarketoFieldMetadata> keyFields = GetFields().Cast<MarketoFieldMetadata>().Where(f => f.IsPrimaryKey || f.IsUnique);
 			if (keyFields.Count() == 0)
 				return null;
 
 			return keyFields.First();
 		}
 
-		public IEnumerable<MarketoField> GetFieldsByRelatedObject(string relatedFkObject)
+		public IEnumerable<MarketoFieldMetadata> GetFieldsByRelatedObject(string relatedFkObject)
 		{
 			// Compares with ordinal, case-sensitive string equality; passing null selects fields
 			// whose RelatedFkObject is null.
-			return GetFields().Cast<MarketoField>().Where(f => f.RelatedFkObject == relatedFkObject);
+			return GetFields().Cast<MarketoFieldMetadata>().Where(f => f.RelatedFkObject == relatedFkObject);
 		}
 
 		/// <summary>
@@ -325,11 +325,11 @@ namespace Devart.Data.Marketo
                 writer.Write(0);
 		}
 
-		public MarketoField FindField(string fieldName)
+		public MarketoFieldMetadata FindField(string fieldName)
 		{
 			// GetField throws when the field is missing, so this never returns null for an absent
-			// name, only for a field that is not a MarketoField.
-			return GetField(fieldName) as MarketoField;
+			// name, only for a field that is not a MarketoFieldMetadata.
+			return GetField(fieldName) as MarketoFieldMetadata;
 		}
 
 		public MarketoObjectStore GetContext()

@@ -2,7 +2,7 @@ namespace Devart.Data.Marketo
 {
   internal class SimpleResultReader : MarketoPagedReader
   {
-    public SimpleResultReader(IMarketoClient client, PagedGetRequest request, ParameterSet parameters, ColumnBindingList columns)
+    public SimpleResultReader(IMarketoClient client, PagedGetRequest request, IParameterCollection parameters, ColumnInfoCollection columns)
       : base(client, request, parameters, columns)
     {
     }
@@ -10,7 +10,7 @@ namespace Devart.Data.Marketo
 
   internal class CompositeKeyReader : MarketoPagedReader
   {
-    public CompositeKeyReader(IMarketoClient client, PagedGetRequest request, ParameterSet parameters, ColumnBindingList columns)
+    public CompositeKeyReader(IMarketoClient client, PagedGetRequest request, IParameterCollection parameters, ColumnInfoCollection columns)
       : base(client, request, parameters, columns)
     {
     }

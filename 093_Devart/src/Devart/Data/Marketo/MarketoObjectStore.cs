@@ -8,21 +8,21 @@ using System.Linq;
 namespace Devart.Data.Marketo
 {
     /// <summary>
-    /// Object cache for the service: standard objects come from ObjectRegistry, custom objects from
+    /// Object cache for the service: standard objects come from IColumnCollection, custom objects from
     /// the connection, and fields load lazily per object.
     /// </summary>
-    internal sealed class MarketoObjectStore : ObjectCacheBase
+    internal sealed class MarketoObjectStore : SchemaObjectCache
     {
         private MarketoConnection2 connection;
 
         private Dictionary<string, CustomObjMeta> customObjects;
 
-        internal MarketoObjectStore(MarketoConnection2 connection, MetadataStorage storage) : base(storage)
+        internal MarketoObjectStore(MarketoConnection2 connection, INameMapper storage) : base(storage)
         {
             this.connection = connection;
         }
 
-        protected override ObjectDefinition CreateObjectInstance()
+        protected override EntityDefinition CreateObjectInstance()
         {
             return new MarketoObject(this);
         }
@@ -38,10 +38,10 @@ namespace Devart.Data.Marketo
         /// </summary>
         protected override void LoadObjects()
         {
-            foreach (string name in ObjectRegistry.eef)
+            foreach (string name in IColumnCollection.eef)
             {
-                ObjectDefinition record = this.AddObject(name);
-                ObjectRegistry.bn((MarketoObject)record);
+                EntityDefinition record = this.AddObject(name);
+                IColumnCollection.bn((MarketoObject)record);
             }
 
             // Any failure while listing custom objects is swallowed, so the cache still holds the
@@ -83,14 +83,14 @@ namespace Devart.Data.Marketo
             {
                 if (description.rest is object)
                 {
-                    MarketoField field;
+                    MarketoFieldMetadata field;
                     if (obj.HasField(description.displayName))
                     {
                         field = obj.FindField(description.displayName);
                     }
                     else
                     {
-                        field = (MarketoField)obj.AddField(description.displayName);
+                        field = (MarketoFieldMetadata)obj.AddField(description.displayName);
                     }
 
                     field.ApiName = description.rest.name;
@@ -169,7 +169,7 @@ namespace Devart.Data.Marketo
             {
                 foreach (CustomObjFields fieldMeta in meta.fields)
                 {
-                    var field = obj.AddField(fieldMeta.displayName) as MarketoField;
+                    var field = obj.AddField(fieldMeta.displayName) as MarketoFieldMetadata;
                     field.ApiName = fieldMeta.name;
                     // Unlike ApplyDescription, an unknown data type throws here.
                     MarketoNativeType nativeType = (MarketoNativeType)Enum.Parse(typeof(MarketoNativeType), fieldMeta.dataType, true);
@@ -232,7 +232,7 @@ namespace Devart.Data.Marketo
         /// Hidden objects first get metadata from the list cache; the category switch that follows
         /// may load and apply more metadata.
         /// </summary>
-        protected override void LoadObject(ObjectDefinition definition)
+        protected override void LoadObject(EntityDefinition definition)
         {
             var obj = (MarketoObject)definition;
             if (obj.Hidden())
@@ -245,7 +245,7 @@ namespace Devart.Data.Marketo
             }
             else
             {
-                ObjectRegistry.bm(obj);
+                IColumnCollection.bm(obj);
             }
 
             switch (obj.Category())
@@ -278,18 +278,18 @@ namespace Devart.Data.Marketo
                     }
             }
 
-            ObjectRegistry.a6(obj);
+            IColumnCollection.a6(obj);
             switch (obj.Name())
             {
                 case "Leads":
                     {
-                        ObjectRegistry.a8(obj);
+                        IColumnCollection.a8(obj);
                         break;
                     }
 
                 case "OpportunityRoles":
                     {
-                        ObjectRegistry.a7(obj);
+                        IColumnCollection.a7(obj);
                         break;
                     }
             }

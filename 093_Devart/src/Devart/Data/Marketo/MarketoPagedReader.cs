@@ -10,14 +10,14 @@ namespace Devart.Data.Marketo
   {
     private IMarketoClient client;
     private PagedGetRequest request;
-    protected ParameterSet parameters;
+    protected IParameterCollection parameters;
     private int remainingRecordCount;
 
     /// <summary>
     /// Reads a service object page by page. A negative count from ResolvePagingCount means no
     /// limit; otherwise it caps the total rows returned over all pages.
     /// </summary>
-    public MarketoPagedReader(IMarketoClient client, PagedGetRequest request, ParameterSet parameters, ColumnBindingList columns)
+    public MarketoPagedReader(IMarketoClient client, PagedGetRequest request, IParameterCollection parameters, ColumnInfoCollection columns)
       : base(client, request.Object, columns, 0)
     {
       this.client = client;
@@ -43,13 +43,13 @@ namespace Devart.Data.Marketo
       if (request.Object.HasLabel)
       {
         MarketoObject table = client.Metadata.GetTable(request.Object.Label);
-        MarketoField keyField = table.FindKeyField();
-        IEnumerable<KeyValuePair<string, MarketoField>> relatedFields = request.Object.GetFieldsByRelatedObject(table.Name)
-          .Select(field => new KeyValuePair<string, MarketoField>(GetColumnName(field), field));
+        MarketoFieldMetadata keyField = table.FindKeyField();
+        IEnumerable<KeyValuePair<string, MarketoFieldMetadata>> relatedFields = request.Object.GetFieldsByRelatedObject(table.Name)
+          .Select(field => new KeyValuePair<string, MarketoFieldMetadata>(GetColumnName(field), field));
 
         JArray data = new JArray();
         // Single throws unless exactly one field of the table has this ApiName.
-        MarketoField objectColumn = table.GetFields().Cast<MarketoField>()
+        MarketoFieldMetadata objectColumn = table.GetFields().Cast<MarketoFieldMetadata>()
           .Where(field => field.ApiName == request.Object.Description)
           .Single();
         foreach (JToken item in response.Result)
@@ -69,7 +69,7 @@ namespace Devart.Data.Marketo
             continue;
           foreach (JToken record in collection)
           {
-            foreach (KeyValuePair<string, MarketoField> pair in relatedFields)
+            foreach (KeyValuePair<string, MarketoFieldMetadata> pair in relatedFields)
               record[pair.Key] = value[pair.Value.ApiName];
             data.Add(record);
           }

@@ -9,7 +9,7 @@ namespace Devart.Data.Marketo
     /// Cardinality.h maps to MarketoInsertQuery; b and c share MarketoStandardQuery; d and e share
     /// a batch query in mode b. Any other value throws.
     /// </summary>
-    public static MarketoCommandBase CreateInsertQuery(Cardinality cardinality, MarketoObject obj, SqlInsert insert, ParameterSet parameters)
+    public static MarketoCommandBase CreateInsertQuery(Cardinality cardinality, MarketoObject obj, SqlInsert insert, IParameterCollection parameters)
     {
       switch (cardinality)
       {
@@ -33,7 +33,7 @@ namespace Devart.Data.Marketo
     /// any other value throw, so a group key must never reach this method unless it has its own
     /// case.
     /// </summary>
-    public static MarketoCommandBase CreateUpdateQuery(Cardinality cardinality, MarketoObject obj, SqlUpdate update, ParameterSet parameters)
+    public static MarketoCommandBase CreateUpdateQuery(Cardinality cardinality, MarketoObject obj, SqlUpdate update, IParameterCollection parameters)
     {
       switch (cardinality)
       {

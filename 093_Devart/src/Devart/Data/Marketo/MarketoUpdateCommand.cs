@@ -19,33 +19,33 @@ namespace Devart.Data.Marketo
 		{
 		}
 
-		protected override FieldDefinition[] GetUpdatableFields(QueryContext context)
+		protected override ColumnMetadata[] GetUpdatableFields(ISchemaProvider context)
 		{
 			// A field is updatable when any one of these four tests holds; RequiredForUpdate lets
 			// a field through even if the other tests would exclude it.
-			return context.Fields.Cast<MarketoField>().Where((MarketoField field) => field.bpu() || field.VirtualFK || field.bp2() || field.RequiredForUpdate).ToArray();
+			return context.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => field.bpu() || field.VirtualFK || field.bp2() || field.RequiredForUpdate).ToArray();
 		}
 
 		/// <summary>
 		/// Returns the sibling fields that share a ParentName with any column in the SET list but
 		/// are not themselves in that list, so a grouped value is sent whole.
 		/// </summary>
-		private IEnumerable<MarketoField> GetDependentFields(MarketoObject marketoObject, SqlUpdate update)
+		private IEnumerable<MarketoFieldMetadata> GetDependentFields(MarketoObject marketoObject, SqlUpdate update)
 		{
 			IEnumerable<string> allowedColumns = update.Columns.Select((SqlColumn column) => column.Name);
 			// Fields with no ParentName never form a group, so a SET column without a parent adds
 			// nothing.
-			IEnumerable<string> parentNames = marketoObject.GetFields().Cast<MarketoField>().Where((MarketoField field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.bpo())).Select((MarketoField field) => field.ParentName).Distinct();
+			IEnumerable<string> parentNames = marketoObject.GetFields().Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.bpo())).Select((MarketoFieldMetadata field) => field.ParentName).Distinct();
 			// Columns already in the SET list are excluded here, which keeps each field from
 			// appearing twice.
-			return marketoObject.GetFields().Cast<MarketoField>().Where((MarketoField field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.bpo()));
+			return marketoObject.GetFields().Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.bpo()));
 		}
 
 		/// <summary>
 		/// Adds fields that some tables always need alongside the update; every other table falls
 		/// back to the base list.
 		/// </summary>
-		protected override List<FieldDefinition> GetTableSpecificFields(QueryContext context, SqlDmlStatement statement)
+		protected override List<ColumnMetadata> GetTableSpecificFields(ISchemaProvider context, SqlDmlStatement statement)
 		{
 			MarketoObject marketoObject = context as MarketoObject;
 			string name;
@@ -56,14 +56,14 @@ namespace Devart.Data.Marketo
 				case "Files":
 					// If the table has no MimeType field, FindField's result goes into the list as
 					// it is.
-					return new List<FieldDefinition>
+					return new List<ColumnMetadata>
 					{
 						marketoObject.FindField("MimeType")
 					};
 				case "Emails":
-					return this.GetDependentFields(marketoObject, statement as SqlUpdate).OfType<FieldDefinition>().ToList();
+					return this.GetDependentFields(marketoObject, statement as SqlUpdate).OfType<ColumnMetadata>().ToList();
 				case "DraftEmailContents":
-					return new List<FieldDefinition>
+					return new List<ColumnMetadata>
 					{
 						marketoObject.FindField("ContentType")
 					};
@@ -89,14 +89,14 @@ namespace Devart.Data.Marketo
 			{
 			}
 
-			private BaseRecord ExecuteJson(ParameterSet parameters)
+			private IDataRecordReader ExecuteJson(IParameterCollection parameters)
 			{
 				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
 				JObject result = base.g().hf(command, parameters);
 				return new an(base.g(), command.f(), result, base.Columns(), base.HasWhereClause());
 			}
 
-			private BaseRecord ReadResults(IEnumerable<MarketoResult> results)
+			private IDataRecordReader ReadResults(IEnumerable<MarketoResult> results)
 			{
 				// A single skipped result is raised as an exception with the service's message and
 				// code; with several results, skipped ones are only filtered out.
@@ -121,7 +121,7 @@ namespace Devart.Data.Marketo
 			/// Runs every sub-command in order and returns one row id for the whole composite
 			/// update; a ResultMode other than a or b is passed over silently.
 			/// </summary>
-			private int ExecuteUpdateQuery(MarketoUpdateQuery query, ParameterSet parameters)
+			private int ExecuteUpdateQuery(MarketoUpdateQuery query, IParameterCollection parameters)
 			{
 				foreach (MarketoCommandBase command in query.Queries())
 				{
@@ -141,7 +141,7 @@ namespace Devart.Data.Marketo
 				return query.GetRowId(parameters);
 			}
 
-			protected override BaseRecord RunWith(ParameterSet parameters)
+			protected override IDataRecordReader RunWith(IParameterCollection parameters)
 			{
 				// Null checks run before any request is sent, so a rejected value never reaches
 				// the service.
@@ -211,7 +211,7 @@ namespace Devart.Data.Marketo
 				return jObject;
 			}
 
-			protected override BaseRecord ChainParameters(Devart.Data.p parameters)
+			protected override IDataRecordReader ChainParameters(Devart.Data.p parameters)
 			{
 				if (base.Context2() is MarketoBatchQuery || base.Context2() is MarketoStandardQuery)
 				{
@@ -251,7 +251,7 @@ namespace Devart.Data.Marketo
 				}
 			}
 
-			protected override TextBuilderBase CreateContext(SqlUpdate update, ParameterSet parameters)
+			protected override TextBuilderBase CreateContext(SqlUpdate update, IParameterCollection parameters)
 			{
 				MarketoObject marketoObject = base.TargetTable() as MarketoObject;
 				TextBuilderBase result;

@@ -13,20 +13,20 @@ namespace Devart.Data.Marketo
 	internal class MarketoUriBuilder : QueryStringBuilder
 	{
 		private MarketoObject entity;
-		private IEnumerable<KeyValuePair<MarketoField, SqlNode>> parentFilter;
+		private IEnumerable<KeyValuePair<MarketoFieldMetadata, SqlNode>> parentFilter;
 		private bool contentOnly;
 
 		public bool ContentOnly { get { return contentOnly; } set { contentOnly = value; } }
 
 		public void WriteContentElement() { AppendText("content"); }
 
-		public MarketoUriBuilder(MarketoObject entity, ColumnValueCollector wrapper, SqlDelete sqlDelete, ParameterSet parameters)
+		public MarketoUriBuilder(MarketoObject entity, ColumnValueCollector wrapper, SqlDelete sqlDelete, IParameterCollection parameters)
 		{
 			this.entity = entity;
 
 			AppendPathSeparator();
 
-			MarketoField mdPrimaryColumn = entity.FindKeyField();
+			MarketoFieldMetadata mdPrimaryColumn = entity.FindKeyField();
 			SqlNode nameParameter = null;
 			// Only single-record entities are deleted by id; otherwise the path falls back to the
 			// collection name.
@@ -69,7 +69,7 @@ namespace Devart.Data.Marketo
 			AppendJsonSuffix();
 		}
 
-		public MarketoUriBuilder(MarketoObject entity, ColumnValueCollector wrapper, SqlSelect sqlSelect, ParameterSet parameters)
+		public MarketoUriBuilder(MarketoObject entity, ColumnValueCollector wrapper, SqlSelect sqlSelect, IParameterCollection parameters)
 		{
 			this.entity = entity;
 
@@ -77,12 +77,12 @@ namespace Devart.Data.Marketo
 
 			MarketoObject parentEntity = null;
 			SqlNode parentFkNameParameter = null;
-			MarketoField parentFk = null;
+			MarketoFieldMetadata parentFk = null;
 			if (entity.HasLabel)
 			{
 				parentEntity = entity.GetContext().FindObject(entity.Label);
 				// First throws when the labelled entity has no field related to its parent.
-				parentFk = System.Linq.Enumerable.First<MarketoField>(entity.GetFieldsByRelatedObject(parentEntity.Name));
+				parentFk = System.Linq.Enumerable.First<MarketoFieldMetadata>(entity.GetFieldsByRelatedObject(parentEntity.Name));
 				parentFkNameParameter = wrapper.FindNodeExact(parentFk);
 			}
 			else
@@ -100,7 +100,7 @@ namespace Devart.Data.Marketo
 			AppendParentFilter(parameters);
 		}
 
-		public MarketoUriBuilder(MarketoObject entity, ColumnValueCollector wrapper, SqlInsert sqlInsert, ParameterSet parameters)
+		public MarketoUriBuilder(MarketoObject entity, ColumnValueCollector wrapper, SqlInsert sqlInsert, IParameterCollection parameters)
 		{
 			this.entity = entity;
 
@@ -112,13 +112,13 @@ namespace Devart.Data.Marketo
 			AppendJsonSuffix();
 		}
 
-		public MarketoUriBuilder(MarketoObject entity, ColumnValueCollector wrapper, SqlUpdate sqlUpdate, ParameterSet parameters, MarketoUpdateMode queryType)
+		public MarketoUriBuilder(MarketoObject entity, ColumnValueCollector wrapper, SqlUpdate sqlUpdate, IParameterCollection parameters, MarketoUpdateMode queryType)
 		{
 			this.entity = entity;
 
 			AppendPathSeparator();
 
-			MarketoField mdPrimaryColumn = entity.FindKeyField();
+			MarketoFieldMetadata mdPrimaryColumn = entity.FindKeyField();
 			SqlNode nameParameter = null;
 			if (mdPrimaryColumn != null)
 				nameParameter = wrapper.FindNodeIgnoreCase(mdPrimaryColumn);
@@ -143,7 +143,7 @@ namespace Devart.Data.Marketo
 			AppendJsonSuffix();
 		}
 
-		private void CreateParentUri(MarketoObject entity, MarketoField parentFk, SqlNode parentFkParameter, ParameterSet parameters)
+		private void CreateParentUri(MarketoObject entity, MarketoFieldMetadata parentFk, SqlNode parentFkParameter, IParameterCollection parameters)
 		{
 			// An id segment is only written when its value was supplied, the entity is visible and
 			// synced, and the field is a primary or foreign key; otherwise the collection name is
@@ -159,7 +159,7 @@ namespace Devart.Data.Marketo
 			AppendText(entity.SourceName);
 		}
 
-		private void AddSubUriPathWithId(MarketoObject entity, MarketoField mdPrimaryColumn, SqlNode nameParameter, ParameterSet parameters)
+		private void AddSubUriPathWithId(MarketoObject entity, MarketoFieldMetadata mdPrimaryColumn, SqlNode nameParameter, IParameterCollection parameters)
 		{
 			// Without a supplied key value or a SourceKey the path names the whole collection
 			// instead of one record.
@@ -174,11 +174,11 @@ namespace Devart.Data.Marketo
 			AppendText(entity.SourceName);
 		}
 
-		private void AppendParentFilter(ParameterSet parameters)
+		private void AppendParentFilter(IParameterCollection parameters)
 		{
 			if (parentFilter != null)
 			{
-				foreach (KeyValuePair<MarketoField, SqlNode> pair in parentFilter)
+				foreach (KeyValuePair<MarketoFieldMetadata, SqlNode> pair in parentFilter)
 				{
 					AppendNamedValue(pair.Key.FilterName, string.Empty);
 					AppendNode(pair.Value, pair.Key, parameters);
@@ -186,7 +186,7 @@ namespace Devart.Data.Marketo
 			}
 		}
 
-		private void AddWhereClauseIfNeed(MarketoObject entity, ColumnValueCollector wrapper, ParameterSet parameters)
+		private void AddWhereClauseIfNeed(MarketoObject entity, ColumnValueCollector wrapper, IParameterCollection parameters)
 		{
 			if (entity.Hidden)
 			{
@@ -196,7 +196,7 @@ namespace Devart.Data.Marketo
 
 			if (!string.IsNullOrEmpty(entity.ParentName))
 			{
-				IEnumerable<MarketoField> parentFields = entity.GetFieldsByRelatedObject(entity.ParentName);
+				IEnumerable<MarketoFieldMetadata> parentFields = entity.GetFieldsByRelatedObject(entity.ParentName);
 				// Every field linking to the parent must have a value, since the parent id is part
 				// of the path.
 				if (!wrapper.ContainsAllFields(parentFields))
@@ -207,12 +207,12 @@ namespace Devart.Data.Marketo
 				this.parentFilter = parentFields
 					.Where(field => !string.IsNullOrEmpty(field.FilterName))
 					.Select(field => new { Key = field, Value = wrapper.FindNodeExact(field) })
-					.Select(pair => new KeyValuePair<MarketoField, SqlNode>(pair.Key, pair.Value));
+					.Select(pair => new KeyValuePair<MarketoFieldMetadata, SqlNode>(pair.Key, pair.Value));
 				MarketoObject parentEntity = entity.GetContext().FindObject(entity.ParentName);
 				AppendText(parentEntity.SourceKey);
 				AppendPathSeparator();
 				// The first parent field supplies the id written into the parent path segment.
-				MarketoField parentFk = System.Linq.Enumerable.First<MarketoField>(parentFields);
+				MarketoFieldMetadata parentFk = System.Linq.Enumerable.First<MarketoFieldMetadata>(parentFields);
 				SqlNode parentFkParameter = wrapper.FindNodeExact(parentFk);
 				AppendNode(parentFkParameter, parentFk, parameters);
 				AppendPathSeparator();

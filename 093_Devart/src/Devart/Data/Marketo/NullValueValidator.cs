@@ -7,7 +7,7 @@ namespace Devart.Data.Marketo
   internal class NullValueValidator
   {
     private List<SqlNode> vals;
-    private MarketoField[] dataFieldInfos;
+    private MarketoFieldMetadata[] dataFieldInfos;
     private MarketoObject dataSchemaObject;
 
     public NullValueValidator(MarketoObject dataObject, SqlUpdate native)
@@ -26,14 +26,14 @@ namespace Devart.Data.Marketo
     /// </summary>
     private void Init(MarketoObject dataObject, List<SqlColumn> fields, List<SqlNode> values)
     {
-      dataFieldInfos = new MarketoField[fields.Count];
+      dataFieldInfos = new MarketoFieldMetadata[fields.Count];
       vals = values;
       dataSchemaObject = dataObject;
       for (int i = 0; i < fields.Count; ++i)
         dataFieldInfos[i] = dataObject.FindField(fields[i].Name);
     }
 
-    public void ValidateNotNull(ParameterSet parameters)
+    public void ValidateNotNull(IParameterCollection parameters)
     {
       for (var i = 0; i < dataFieldInfos.Length; i++)
       {
@@ -64,13 +64,13 @@ namespace Devart.Data.Marketo
       }
     }
 
-    public static void Validate(MarketoObject dataObject, SqlUpdate native, ParameterSet parameters)
+    public static void Validate(MarketoObject dataObject, SqlUpdate native, IParameterCollection parameters)
     {
       var data = new NullValueValidator(dataObject, native);
       data.ValidateNotNull(parameters);
     }
 
-    public static void Validate(MarketoObject dataObject, SqlInsert native, ParameterSet parameters)
+    public static void Validate(MarketoObject dataObject, SqlInsert native, IParameterCollection parameters)
     {
       var data = new NullValueValidator(dataObject, native);
       data.ValidateNotNull(parameters);

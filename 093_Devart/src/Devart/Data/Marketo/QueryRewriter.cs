@@ -14,7 +14,7 @@ namespace Devart.Data.Marketo
 	/// </summary>
 	internal static class QueryRewriter
 	{
-		public static TextBuilderBase Rewrite(MarketoObjectStore store, SqlSelect select, bool useDateRange, ParameterSet parameters)
+		public static TextBuilderBase Rewrite(MarketoObjectStore store, SqlSelect select, bool useDateRange, IParameterCollection parameters)
 		{
 			// Only a plain table source is handled; the as-cast yields null for any other source.
 			SqlTable table = select.From as SqlTable;
@@ -60,7 +60,7 @@ namespace Devart.Data.Marketo
 			return false;
 		}
 
-		private static SqlNode AddEqualityCondition(SqlNode where, MarketoField field, SqlNode value, ParameterSet parameters)
+		private static SqlNode AddEqualityCondition(SqlNode where, MarketoFieldMetadata field, SqlNode value, IParameterCollection parameters)
 		{
 			// The key match is ANDed onto the existing filter, so the caller's predicates still
 			// apply.
@@ -70,7 +70,7 @@ namespace Devart.Data.Marketo
 			return condition;
 		}
 
-		private static TextBuilderBase RewriteRelated(MarketoObjectStore store, SqlSelect select, ParameterSet parameters)
+		private static TextBuilderBase RewriteRelated(MarketoObjectStore store, SqlSelect select, IParameterCollection parameters)
 		{
 			SqlTable table = select.From as SqlTable;
 			MarketoObject entity = store.GetObject2(table.Name);
@@ -78,7 +78,7 @@ namespace Devart.Data.Marketo
 				return new PagedGetRequest(store, select, parameters);
 			ColumnValueCollector collector = new ColumnValueCollector(entity, select);
 			MarketoObject parent = store.GetObject2(entity.ParentName());
-			MarketoField[] keyFields = entity.GetFieldsByRelatedObject(parent.Name()).ToArray<MarketoField>();
+			MarketoFieldMetadata[] keyFields = entity.GetFieldsByRelatedObject(parent.Name()).ToArray<MarketoFieldMetadata>();
 			SqlSelect childSelect = select.Clone() as SqlSelect;
 			string[] parameterNames = new string[keyFields.Count()];
 			for (int i = 0; i < keyFields.Length; i++)
@@ -101,7 +101,7 @@ namespace Devart.Data.Marketo
 				rows.NewRow2();
 				for (int i = 0; i < keyFields.Length; i++)
 				{
-					SqlNode value = collector.FindNodeExact((FieldDefinition)keyFields[i]);
+					SqlNode value = collector.FindNodeExact((ColumnMetadata)keyFields[i]);
 					// Constants are copied into the row, and parameters are referenced by their
 					// index in the set. Any other node kind leaves that key unset.
 					switch (value.Type)
@@ -128,13 +128,13 @@ namespace Devart.Data.Marketo
 				child = new PagedGetRequest(store, childSelect, parameters);
 			}
 			// Fields flagged VirtualFK are left out of the key columns.
-			IEnumerable<string> columnNames = entity.GetFields().Cast<MarketoField>().Where((MarketoField field) => !field.VirtualFK).Select((MarketoField field) => field.bpo());
-			bool isKeyed = entity.FindKeyField() != null && collector.ContainsAllFields(new MarketoField[] { entity.FindKeyField() });
+			IEnumerable<string> columnNames = entity.GetFields().Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !field.VirtualFK).Select((MarketoFieldMetadata field) => field.bpo());
+			bool isKeyed = entity.FindKeyField() != null && collector.ContainsAllFields(new MarketoFieldMetadata[] { entity.FindKeyField() });
 			// These three objects are picked by table name, compared case-sensitively, not by
 			// object metadata.
 			bool requiresIdFilter = (table.Name == "Tokens" || table.Name == "ApprovedLandingPageContents" || table.Name == "DraftLandingPageContents");
 			CompositeQuery query = new CompositeQuery(primary, child);
-			query.SelectColumns(keyFields.Select((MarketoField field) => field.bpo()).ToArray());
+			query.SelectColumns(keyFields.Select((MarketoFieldMetadata field) => field.bpo()).ToArray());
 			query.KeyColumns(columnNames.ToArray());
 			query.RequiresIdFilter(requiresIdFilter);
 			// Keyed only when the object is synced and the filter covers its key field.
@@ -142,7 +142,7 @@ namespace Devart.Data.Marketo
 			return query;
 		}
 
-		private static TextBuilderBase RewriteActivities(MarketoObjectStore store, SqlSelect select, ParameterSet parameters)
+		private static TextBuilderBase RewriteActivities(MarketoObjectStore store, SqlSelect select, IParameterCollection parameters)
 		{
 			PagedGetRequest typesRequest = CreateIdRequest(store.GetObject2("ActivityTypes"), parameters);
 			SqlTable table = select.From as SqlTable;
@@ -155,14 +155,14 @@ namespace Devart.Data.Marketo
 			PagedGetRequest activityRequest = new PagedGetRequest(store, activitySelect, parameters);
 			CompositeQuery query = new CompositeQuery(typesRequest, activityRequest);
 			query.SelectColumns(new string[] { "Id" });
-			query.KeyColumns(entity.GetFields().Select((FieldDefinition field) => field.Name).ToArray());
+			query.KeyColumns(entity.GetFields().Select((ColumnMetadata field) => field.Name).ToArray());
 			return query;
 		}
 
 		/// <summary>
 		/// Builds an unfiltered SELECT Id on the object, used to list parent or type Ids.
 		/// </summary>
-		private static PagedGetRequest CreateIdRequest(MarketoObject entity, ParameterSet parameters)
+		private static PagedGetRequest CreateIdRequest(MarketoObject entity, IParameterCollection parameters)
 		{
 			SqlSelect select = new SqlSelect();
 			select.From = new SqlTable(entity.Name());
@@ -175,7 +175,7 @@ namespace Devart.Data.Marketo
 		/// creation-date range. With no WHERE clause a limited GET is used; anything else takes the
 		/// parent-key path.
 		/// </summary>
-		private static TextBuilderBase RewriteLeads(MarketoObjectStore store, SqlSelect select, bool useDateRange, ParameterSet parameters)
+		private static TextBuilderBase RewriteLeads(MarketoObjectStore store, SqlSelect select, bool useDateRange, IParameterCollection parameters)
 		{
 			List<ConditionInfo> conditions = new List<ConditionInfo>();
 			MarketoObject leads = store.GetObject2("Leads");
@@ -281,19 +281,19 @@ namespace Devart.Data.Marketo
 			{
 			}
 
-			public ConditionInfo(MarketoField column, BinaryOperation operation)
+			public ConditionInfo(MarketoFieldMetadata column, BinaryOperation operation)
 			{
 				this.Column(column);
 				this.Operation(operation);
 			}
 
 			[System.Runtime.CompilerServices.SpecialName]
-			public MarketoField Column()
+			public MarketoFieldMetadata Column()
 			{
 				return this.column;
 			}
 			[System.Runtime.CompilerServices.SpecialName]
-			public void Column(MarketoField value)
+			public void Column(MarketoFieldMetadata value)
 			{
 				this.column = value;
 			}
@@ -317,7 +317,7 @@ namespace Devart.Data.Marketo
 			{
 				this.value = value;
 			}
-			private MarketoField column;
+			private MarketoFieldMetadata column;
 			private BinaryOperation operation;
 			private SqlNode value;
 		}

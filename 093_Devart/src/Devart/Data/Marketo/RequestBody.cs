@@ -11,7 +11,7 @@ namespace Devart.Data.Marketo
 		protected static System.Text.Encoding Utf8 =  System.Text.Encoding.UTF8;
 
 		public abstract string GetMethodName();
-		public abstract Stream GetRequestStream(ParameterSet row);
+		public abstract Stream GetRequestStream(IParameterCollection row);
 		/// <summary>
 		/// length receives the number of rows written into the stream.
 		/// </summary>

@@ -13,7 +13,7 @@ namespace Devart.Data.Marketo
     private Dictionary<int, string> parameterNames;
     private int rowIndex;
 
-    internal ResultSetReader(ParameterSet parameters, Dictionary<int, string> parameterNames)
+    internal ResultSetReader(IParameterCollection parameters, Dictionary<int, string> parameterNames)
     {
       rowIndex = 0;
       this.parameterNames = parameterNames;

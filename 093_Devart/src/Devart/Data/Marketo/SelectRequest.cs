@@ -10,14 +10,14 @@ namespace Devart.Data.Marketo
     /// Builds the path /SourceName/&lt;key&gt; and then the JSON suffix. The key value is taken
     /// from the statement's node for the object's key field.
     /// </summary>
-    public SelectRequest(MarketoObject marketoObject, SqlSelect stmt, ParameterSet parameters) : base(marketoObject)
+    public SelectRequest(MarketoObject marketoObject, SqlSelect stmt, IParameterCollection parameters) : base(marketoObject)
     {
       ColumnValueCollector collector = new ColumnValueCollector(marketoObject, stmt);
-      MarketoField keyField = marketoObject.FindKeyField();
+      MarketoFieldMetadata keyField = marketoObject.FindKeyField();
       GetBuilder().AppendPathSeparator();
       GetBuilder().Append(marketoObject.SourceName);
       GetBuilder().AppendPathSeparator();
-      GetBuilder().AppendNode(collector.FindNodeIgnoreCase((FieldDefinition)keyField), (ChildColumn)keyField, parameters);
+      GetBuilder().AppendNode(collector.FindNodeIgnoreCase((ColumnMetadata)keyField), (ChildColumn)keyField, parameters);
       GetBuilder().AppendJsonSuffix();
     }
 

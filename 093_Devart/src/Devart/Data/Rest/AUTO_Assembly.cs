@@ -559,7 +559,7 @@ namespace Devart.Data.Marketo
             return (IDataCommand)new DeletedLeadsProcedure.DeletedLeadsExecutor(this.Context, queryExpression);
         }
 
-        private sealed class DeletedLeadsExecutor : DataReaderBase
+        private sealed class DeletedLeadsExecutor : DbCommandBase
         {
             private string storedProcedureName;
             private string[] storedProcedureArgNames;
@@ -583,10 +583,10 @@ namespace Devart.Data.Marketo
             /// returns the ids in a one-column reader typed as the Leads primary key. Single throws
             /// unless Leads has exactly one primary field.
             /// </summary>
-            private BaseRecord ExecuteGetFakedDeleted(DateTime fromDate)
+            private IDataRecordReader ExecuteGetFakedDeleted(DateTime fromDate)
             {
-                FieldDefinition sqlAttribute = this.connection.ToDataReader().GetObject2("Leads").GetFields().Single<FieldDefinition>((Func<FieldDefinition, bool>)(a => a.Primary));
-                ColumnBindingList columns = new ColumnBindingList();
+                ColumnMetadata sqlAttribute = this.connection.ToDataReader().GetObject2("Leads").GetFields().Single<ColumnMetadata>((Func<ColumnMetadata, bool>)(a => a.Primary));
+                ColumnInfoCollection columns = new ColumnInfoCollection();
                 columns.Add(new ColumnBinding(sqlAttribute));
                 columns.EndLoadData();
                 SqlSelect sqlSelect = new SqlSelect();
@@ -612,7 +612,7 @@ namespace Devart.Data.Marketo
                     }
                 };
                 SelectCommand selectCommand = new SelectCommand(this.connection, sqlSelect, true);
-                BaseRecord dataReader = selectCommand.Execute(null, CommandBehavior2.Default);
+                IDataRecordReader dataReader = selectCommand.Execute(null, FetchMode.Default);
                 List<int> list = new List<int>();
                 // The first column of every row must read as Int32.
                 while (dataReader.CanAdvance())
@@ -624,10 +624,10 @@ namespace Devart.Data.Marketo
             /// Returns no rows, only the entity's primary key column, so callers still get the
             /// expected schema. Single throws unless the entity has exactly one primary field.
             /// </summary>
-            private BaseRecord ExecuteGetDeleted(string entityName)
+            private IDataRecordReader ExecuteGetDeleted(string entityName)
             {
-                FieldDefinition sqlAttribute = this.connection.ToDataReader().GetObject2(entityName).GetFields().Single<FieldDefinition>((Func<FieldDefinition, bool>)(a => a.Primary));
-                ColumnBindingList columns = new ColumnBindingList();
+                ColumnMetadata sqlAttribute = this.connection.ToDataReader().GetObject2(entityName).GetFields().Single<ColumnMetadata>((Func<ColumnMetadata, bool>)(a => a.Primary));
+                ColumnInfoCollection columns = new ColumnInfoCollection();
                 columns.Add(new ColumnBinding(sqlAttribute));
                 columns.EndLoadData();
                 return new ArrayDataReader<int>(columns, 0, new int[0]);
@@ -638,7 +638,7 @@ namespace Devart.Data.Marketo
             /// only for the entity named exactly "Leads" and gives an empty list for any other
             /// entity.
             /// </summary>
-            public override BaseRecord Execute(ParameterSet parameters, CommandBehavior2 behavior)
+            public override IDataRecordReader Execute(IParameterCollection parameters, FetchMode behavior)
             {
                 string lowerInvariant = this.storedProcedureName.ToLowerInvariant();
                 if (lowerInvariant == "getfakedeleted")
@@ -682,7 +682,7 @@ namespace Devart.Data.Marketo
     internal sealed class SelectCommand : MarketoRecordSet<IMarketoClient, TextBuilderBase>
     {
         public SelectCommand(IMarketoClient connection, SqlSelect queryExpression, bool scalar)
-          : base(connection, (SqlNode)queryExpression, scalar, (ObjectRegistry)null)
+          : base(connection, (SqlNode)queryExpression, scalar, (IColumnCollection)null)
         {
         }
 
@@ -695,7 +695,7 @@ namespace Devart.Data.Marketo
         /// request must be a PagedGetRequest, or the next line throws. Draft access is checked
         /// first, so a draft Folders or ListMembers entity still gets the draft reader.
         /// </summary>
-        protected override DataRecordBase CreateDataReader(IMarketoClient connection, QueryContext context, ColumnBindingList columns, TextBuilderBase request, ParameterSet parameters)
+        protected override RecordReaderBase CreateDataReader(IMarketoClient connection, ISchemaProvider context, ColumnInfoCollection columns, TextBuilderBase request, IParameterCollection parameters)
         {
             PagedGetRequest pagedRequest = request as PagedGetRequest;
             if (pagedRequest.Entity.Access == Visibility.Draft)
@@ -746,11 +746,11 @@ namespace Devart.Data.Marketo
                         List<SqlBinary> sqlBinaryList = new List<SqlBinary>();
                         if (!SelectCommand.CollectBinaryConditions(queryExpression.Where, sqlBinaryList))
                             return (SqlSelect)null;
-                        using (IEnumerator<MarketoField> enumerator = ((IEnumerable)entity.GetFields()).Cast<MarketoField>().GetEnumerator())
+                        using (IEnumerator<MarketoFieldMetadata> enumerator = ((IEnumerable)entity.GetFields()).Cast<MarketoFieldMetadata>().GetEnumerator())
                         {
                             while (enumerator.MoveNext())
                             {
-                                MarketoField current = enumerator.Current;
+                                MarketoFieldMetadata current = enumerator.Current;
                                 if (current.IsReadOnly())
                                 {
                                     SqlBinary sqlBinary = sqlBinaryList.FirstOrDefault<SqlBinary>((Func<SqlBinary, bool>)(b =>
@@ -838,7 +838,7 @@ namespace Devart.Data.Marketo
                 this.owner = owner;
             }
 
-            protected override BaseRecord ExecuteQuery(ParameterSet parameters)
+            protected override IDataRecordReader ExecuteQuery(IParameterCollection parameters)
             {
                 // A missing WHERE is rejected only when the entity has read-only fields. The
                 // message lists their quoted target names, comma-separated.
@@ -846,7 +846,7 @@ namespace Devart.Data.Marketo
                 {
                     StringBuilder sb = new StringBuilder();
 
-                    foreach (MarketoField at in ((IEnumerable)this.Entity.Fields).Cast<MarketoField>()
+                    foreach (MarketoFieldMetadata at in ((IEnumerable)this.Entity.Fields).Cast<MarketoFieldMetadata>()
                                                         .Where(attr => attr.IsReadOnly()))
                     {
                         if (sb.Length > 0)
@@ -861,13 +861,13 @@ namespace Devart.Data.Marketo
                 // LimitedGetRequest is tested before DateRangeReader, and any other request goes
                 // to the owner's reader choice.
                 if (this.Request is LimitedGetRequest)
-                    return (BaseRecord)new ActivityReader(this.Context, (LimitedGetRequest)this.Request, this.Columns, parameters);
+                    return (IDataRecordReader)new ActivityReader(this.Context, (LimitedGetRequest)this.Request, this.Columns, parameters);
                 if (this.Request is DateRangeReader)
-                    return (BaseRecord)new MarketoDataReader2(this.Context, this.Entity, (DateRangeReader)this.Request, this.Columns, parameters);
+                    return (IDataRecordReader)new MarketoDataReader2(this.Context, this.Entity, (DateRangeReader)this.Request, this.Columns, parameters);
                 return this.owner.CreateReader(this.owner.Context, this.Entity, this.Columns, this.Request, parameters);
             }
 
-            protected override TextBuilderBase CreateRequestResult(SqlSelect queryExpression, ParameterSet parameters)
+            protected override TextBuilderBase CreateRequestResult(SqlSelect queryExpression, IParameterCollection parameters)
             {
                 // The context must be a MarketoConnection2, and its UseBulkExtract option is
                 // passed to the rewriter.
@@ -968,7 +968,7 @@ namespace Devart.Data.Marketo
             {
             }
 
-            protected override BaseRecord RunWith(ParameterSet parameters)
+            protected override IDataRecordReader RunWith(IParameterCollection parameters)
             {
                 // Null checks run before any request is sent.
                 NullValueValidator.Validate((MarketoObject)this.Entity, query, parameters);
@@ -989,9 +989,9 @@ namespace Devart.Data.Marketo
             /// throws. After-update commands run only when their parameter values were supplied.
             /// Other entities return the service's JSON array as rows.
             /// </summary>
-            private BaseRecord ExecuteLeadSync(ParameterSet parameters)
+            private IDataRecordReader ExecuteLeadSync(IParameterCollection parameters)
             {
-                JsonArray jobject = this.Context.CreateBulkExport(this.Request, parameters);
+                JArray jobject = this.Context.CreateBulkExport(this.Request, parameters);
                 string lowerInvariant = this.Request.Entity.Name;
                 if (lowerInvariant != null && lowerInvariant == "Snippets")
                 {
@@ -1004,13 +1004,13 @@ namespace Devart.Data.Marketo
                         if (afterUpdate.HasParameterValue(parameters))
                             this.Context.ReadExportResults(afterUpdate, parameters);
                     }
-                    return (BaseRecord)this.ExecuteInsert<int>(n);
+                    return (IDataRecordReader)this.ExecuteInsert<int>(n);
                 }
                 else
-                    return (BaseRecord)new JsonRecordSource(this.Context, this.Request.Entity, jobject, this.Columns, this.ScopeLock);
+                    return (IDataRecordReader)new JsonRecordSource(this.Context, this.Request.Entity, jobject, this.Columns, this.ScopeLock);
             }
 
-            private BaseRecord ExecuteInsert(ParameterSet parameters)
+            private IDataRecordReader ExecuteInsert(IParameterCollection parameters)
             {
                 // Exactly one result is expected, and Single throws on zero or several. A skipped
                 // result must carry exactly one reason, whose message and code go into the
@@ -1020,21 +1020,21 @@ namespace Devart.Data.Marketo
                     throw new MarketoException(((IEnumerable<Error>)marketoResult.reasons).Single<Error>().message, ((IEnumerable<Error>)marketoResult.reasons).Single<Error>().code);
                 // Entities with a GUID field return the GUID as the key instead of the numeric id.
                 if (this.Request.Entity.HasGuidField())
-                    return (BaseRecord)this.ExecuteInsert<string>(marketoResult.marketoGUID);
+                    return (IDataRecordReader)this.ExecuteInsert<string>(marketoResult.marketoGUID);
                 if (this.Entity.Name == "ListMembers")
                 {
                     // The composite key pairs whichever parameter differs from the returned id
                     // with that id. For parameters (5, 42), a returned id of 5 gives
                     // ComposeKey(42, 5), and a returned id of 42 gives ComposeKey(5, 42).
                     if (Convert.ToInt32(parameters.GetParameter(0).Value) == marketoResult.id)
-                        return (BaseRecord)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters.GetParameter(1).Value), marketoResult.id));
+                        return (IDataRecordReader)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters.GetParameter(1).Value), marketoResult.id));
                     else
-                        return (BaseRecord)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters.GetParameter(0).Value), marketoResult.id));
+                        return (IDataRecordReader)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters.GetParameter(0).Value), marketoResult.id));
                 }
-                return (BaseRecord)this.ExecuteInsert<int>(marketoResult.id);
+                return (IDataRecordReader)this.ExecuteInsert<int>(marketoResult.id);
             }
 
-            protected override MarketoCommandBase CreateContext(SqlInsert queryExpression, ParameterSet parameters)
+            protected override MarketoCommandBase CreateContext(SqlInsert queryExpression, IParameterCollection parameters)
             {
                 MarketoObject designTimeEntity = (MarketoObject)this.Entity;
                 string tableName = queryExpression.Table.Name;
