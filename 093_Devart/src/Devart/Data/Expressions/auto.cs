@@ -352,7 +352,8 @@ internal sealed class SqlRefreshTable : SqlNode
 
 namespace Devart.Data
 {
-internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TOwner, Devart.Data.Expressions.SqlUpdate> where TOwner : IDataCommand
+#if MARKETO_COPIES // another version of 080's UpdateCommand2 (080_Devart/src/Devart/Data/UpdateCommand2.cs is built; its KeyedSelectBuilder is KeyFilterBase): MarketoUpdateCommand stands on UpdateCommand2
+internal abstract class UpdateCommand2<TOwner, TItem> : DmlStatementBuilder<TOwner, Devart.Data.Expressions.SqlUpdate> where TOwner : IDataCommand
 {
     private bool isPreview;
     private ag updateCommand;
@@ -489,7 +490,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         if ((this.a().Flags & Devart.Data.ObjectFlags.e) != Devart.Data.ObjectFlags.e)
             throw new InvalidOperationException(string.Format("Table '{0}' does not support UPDATE statement.", this.a().Name));
         if (update.HasReturning)
-            CommandBuilderBase<TOwner, Devart.Data.Expressions.SqlUpdate>.a(this.a(), update.Returning);
+            DmlStatementBuilder<TOwner, Devart.Data.Expressions.SqlUpdate>.a(this.a(), update.Returning);
         for (int count = 0; count < update.Columns.Count; ++count)
         {
             Devart.Data.Expressions.SqlColumn column = update.Columns[count];
@@ -602,7 +603,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             this.parameters = ParameterCollector.Collect(update) ?? new ParameterCollection();
         // The WHERE is rebuilt from the keys and extra parameters. keySelect comes back from this
         // helper and may be null.
-        result.Where = CommandBuilderBase<TOwner, Devart.Data.Expressions.SqlUpdate>.a(update.Table, update.Where, keyFields, extraParameters, this.parameters, out keySelect);
+        result.Where = DmlStatementBuilder<TOwner, Devart.Data.Expressions.SqlUpdate>.a(update.Table, update.Where, keyFields, extraParameters, this.parameters, out keySelect);
         if (hasExpressions)
         {
             // Expression values need a row source, so a key select over the original table and
@@ -656,11 +657,11 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
                 case Devart.Data.Expressions.SqlDataType.DateTime:
                 case Devart.Data.Expressions.SqlDataType.Time:
                 case Devart.Data.Expressions.SqlDataType.Date:
-                    constant.Value = UpdateCommandBase<TOwner, TItem>.ToDateTime(constant.Value);
+                    constant.Value = UpdateCommand2<TOwner, TItem>.ToDateTime(constant.Value);
                     constant.ValueType = dataType;
                     return;
                 case Devart.Data.Expressions.SqlDataType.Boolean:
-                    constant.Value = UpdateCommandBase<TOwner, TItem>.ToBoolean(constant.Value);
+                    constant.Value = UpdateCommand2<TOwner, TItem>.ToBoolean(constant.Value);
                     constant.ValueType = dataType;
                     return;
                 // Only the type tag changes here. The stored value itself is not converted.
@@ -694,11 +695,11 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         }
         return value;
     }
-    protected abstract class KeyedSelectBuilder : StatementHandler<TOwner, TItem, Devart.Data.Expressions.SqlUpdate>
+    protected abstract class KeyFilterBase : StatementExecutorBase<TOwner, TItem, Devart.Data.Expressions.SqlUpdate>
     {
         private string[] keyNames;
         private bool simpleKey;
-        public KeyedSelectBuilder(TOwner owner, Devart.Data.Expressions.SqlUpdate update)
+        public KeyFilterBase(TOwner owner, Devart.Data.Expressions.SqlUpdate update)
           : base(owner, update)
         {
             // Runs in the constructor, so the update's WHERE must already be in key-filter form
@@ -824,8 +825,9 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         }
     }
 }
+#endif
 
-internal sealed class TypedParameter : Parameter2
+internal sealed class TypedParameter : IParameter
 {
     private System.Data.DbType dbType;
     private string name;

@@ -50,7 +50,7 @@ namespace Devart.Data.Marketo
             ParameterCollection parameters = new ParameterCollection();
 
             // Copies the parameters so the draft value does not leak into the caller's set.
-            foreach (Parameter2 p in sourceParameters)
+            foreach (IParameter p in sourceParameters)
                 parameters.AddParameter(p.Name, p.DbType, p.Value);
 
             // Throws if no @p_status parameter exists in the source set.

@@ -8,7 +8,7 @@ namespace Devart.Data.Marketo
   /// <summary>
   /// Adds a bearer Authorization header when a token is set.
   /// </summary>
-  internal class MarketoAuthorizer : RequestAuthorizer
+  internal class MarketoAuthorizer : IRestRequestFilter
   {
     private string accessToken;
 
@@ -21,7 +21,7 @@ namespace Devart.Data.Marketo
       this.SetAccessToken(string.Empty);
     }
 
-    public void Authorize(WebRequest request)
+    public void Apply(WebRequest request)
     {
       // With an empty token no header is added, so the request goes out unauthenticated.
       if (!string.IsNullOrEmpty(this.AccessToken))

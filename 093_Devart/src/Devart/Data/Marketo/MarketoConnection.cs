@@ -16,7 +16,7 @@ namespace Devart.Data.Marketo
   DesignerSerializer("Devart.Data.Marketo.Design.MarketoConnectionSerializer, Devart.Data.Marketo.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design"),
   TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design")]
   [LocalizedDescription("MarketoConnection_Description")]
-  internal sealed class MarketoConnection : SqlShimConnection, ICloneable
+  internal sealed class MarketoConnection : DataConnection, ICloneable
   {
     public MarketoConnection()
       : base((MarketoConnectionOptions)MarketoConnectionOptionsFactory.a)

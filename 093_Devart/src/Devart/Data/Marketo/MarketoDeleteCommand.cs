@@ -11,7 +11,7 @@ namespace Devart.Data.Marketo
 	/// Delete command for the marketing service; it reports a count of deleted records rather than
 	/// their ids.
 	/// </summary>
-	internal class MarketoDeleteCommand : ConnectionContext<IMarketoClient, DeleteLeadsRequest>
+	internal class MarketoDeleteCommand : DeleteBuilderBase<IMarketoClient, DeleteLeadsRequest>
 	{
 		public MarketoDeleteCommand(IMarketoClient client, SqlDelete delete)
 			: base(client, delete)
@@ -33,7 +33,7 @@ namespace Devart.Data.Marketo
 			return new DeleteResultReader(g(), delete);
 		}
 
-		private class DeleteResultReader : ConnectionContext<IMarketoClient, DeleteLeadsRequest>.bvl
+		private class DeleteResultReader : DeleteBuilderBase<IMarketoClient, DeleteLeadsRequest>.TableResolver
 		{
 			public DeleteResultReader(IMarketoClient client, SqlDelete delete)
 				: base(client, delete)

@@ -8,7 +8,7 @@ using System.Linq;
 namespace Devart.Data.Marketo
 {
     /// <summary>
-    /// Object cache for the service: standard objects come from IColumnCollection, custom objects from
+    /// Object cache for the service: standard objects come from EntityMetadataCatalog, custom objects from
     /// the connection, and fields load lazily per object.
     /// </summary>
     internal sealed class MarketoObjectStore : SchemaObjectCache
@@ -38,10 +38,10 @@ namespace Devart.Data.Marketo
         /// </summary>
         protected override void LoadObjects()
         {
-            foreach (string name in IColumnCollection.eef)
+            foreach (string name in EntityMetadataCatalog.AllEntityNames)
             {
                 EntityDefinition record = this.AddObject(name);
-                IColumnCollection.bn((MarketoObject)record);
+                EntityMetadataCatalog.DefineEntitySchema((MarketoObject)record);
             }
 
             // Any failure while listing custom objects is swallowed, so the cache still holds the
@@ -245,7 +245,7 @@ namespace Devart.Data.Marketo
             }
             else
             {
-                IColumnCollection.bm(obj);
+                EntityMetadataCatalog.DefineEntityIndexes(obj);
             }
 
             switch (obj.Category())
@@ -278,18 +278,18 @@ namespace Devart.Data.Marketo
                     }
             }
 
-            IColumnCollection.a6(obj);
+            EntityMetadataCatalog.RestrictFieldsToAllowedNames(obj);
             switch (obj.Name())
             {
                 case "Leads":
                     {
-                        IColumnCollection.a8(obj);
+                        EntityMetadataCatalog.ApplyLeadAttributeRules(obj);
                         break;
                     }
 
                 case "OpportunityRoles":
                     {
-                        IColumnCollection.a7(obj);
+                        EntityMetadataCatalog.ApplyOpportunityRoleRules(obj);
                         break;
                     }
             }

@@ -12,7 +12,7 @@ namespace Devart.Data.Marketo
 	/// Update command for the marketing service: decides which fields an update may send and
 	/// returns a reader that runs the request and reports changed record ids.
 	/// </summary>
-	internal class MarketoUpdateCommand : UpdateCommandBase<IMarketoClient, TextBuilderBase>
+	internal class MarketoUpdateCommand : UpdateCommand2<IMarketoClient, TextBuilderBase>
 	{
 		public MarketoUpdateCommand(IMarketoClient client, SqlUpdate update)
 			: base(client, update)
@@ -82,7 +82,7 @@ namespace Devart.Data.Marketo
 			return new UpdateResultReader(g(), update);
 		}
 
-		private class UpdateResultReader : UpdateCommandBase<IMarketoClient, TextBuilderBase>.KeyedSelectBuilder
+		private class UpdateResultReader : UpdateCommand2<IMarketoClient, TextBuilderBase>.KeyFilterBase
 		{
 			public UpdateResultReader(IMarketoClient client, SqlUpdate update)
 				: base(client, update)

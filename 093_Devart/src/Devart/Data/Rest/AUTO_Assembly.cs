@@ -21,7 +21,7 @@ namespace Devart.Data.Rest
         private static RemoteCertificateValidationCallback validate;
         private const string UserAgent = "Devart";
 
-        public abstract HttpWebResponse SendRequest(string uri, string method = "GET", Stream stream = null, string accept = null, Dictionary<string, string> headers = null, RequestAuthorizer loader = null, int? timeout = new int?(), int? connectTimeout = new int?(), int? readWriteTimeout = new int?(), string contentType = null);
+        public abstract HttpWebResponse SendRequest(string uri, string method = "GET", Stream stream = null, string accept = null, Dictionary<string, string> headers = null, IRestRequestFilter loader = null, int? timeout = new int?(), int? connectTimeout = new int?(), int? readWriteTimeout = new int?(), string contentType = null);
         static HttpClientBase()
         {
             // Runs once per AppDomain and adds this check to the process-wide callback. It
@@ -527,7 +527,7 @@ namespace Devart.Data.Marketo
     using System.Linq;
     using System.Text;
 
-    internal class DeletedLeadsProcedure : StoredProcedureReader<IMarketoClient>
+    internal class DeletedLeadsProcedure : StoredProcedureExecutor<IMarketoClient>
     {
         private const string GetFakeDeleted = "getfakedeleted";
         private const string GetDeleted = "getdeleted";
@@ -679,7 +679,7 @@ namespace Devart.Data.Marketo
     using System.Linq;
     using System.Text;
 
-    internal sealed class SelectCommand : MarketoRecordSet<IMarketoClient, TextBuilderBase>
+    internal sealed class SelectCommand : TempTableReaderBase<IMarketoClient, TextBuilderBase>
     {
         public SelectCommand(IMarketoClient connection, SqlSelect queryExpression, bool scalar)
           : base(connection, (SqlNode)queryExpression, scalar, (IColumnCollection)null)
@@ -828,7 +828,7 @@ namespace Devart.Data.Marketo
             return entity.Hidden;
         }
 
-        private sealed class SelectExecutor : DecompositionProviderBase
+        private sealed class SelectExecutor : SelectSourceBase
         {
             private SelectCommand owner;
 
@@ -938,7 +938,7 @@ namespace Devart.Data.Marketo
     using System.Collections.Generic;
     using System.Linq;
 
-    internal class InsertCommand : InsertStatementHandler<IMarketoClient, MarketoCommandBase>
+    internal class InsertCommand : InsertCommandBase<IMarketoClient, MarketoCommandBase>
     {
         public InsertCommand(IMarketoClient connection, SqlInsert queryExpression)
           : base(connection, queryExpression)
@@ -961,7 +961,7 @@ namespace Devart.Data.Marketo
             return (IDataCommand)new InsertCommand.InsertExecutor(this.Context, queryExpression);
         }
 
-        private class InsertExecutor : ReturningHandler
+        private class InsertExecutor : InsertStatementBase
         {
             public InsertExecutor(IMarketoClient connection, SqlInsert queryExpression)
               : base(connection, queryExpression)

@@ -27,7 +27,7 @@ namespace Devart.Data.Rest
       string dataType = null,
       int? timeout = null)
     {
-      HttpWebResponse response = this.SendRequest(url, method, (Stream) null, dataType, (Dictionary<string, string>) null, (RequestAuthorizer) null, timeout, new int?(), new int?(), (string) null);
+      HttpWebResponse response = this.SendRequest(url, method, (Stream) null, dataType, (Dictionary<string, string>) null, (IRestRequestFilter) null, timeout, new int?(), new int?(), (string) null);
       return this.ReadJsonObject(response);
     }
 
@@ -35,7 +35,7 @@ namespace Devart.Data.Rest
       string url,
       string method,
       string data,
-      RequestAuthorizer authentication = null)
+      IRestRequestFilter authentication = null)
     {
       HttpWebResponse response = this.SendRequest(url, method, (Stream) null, data, (Dictionary<string, string>) null, authentication, new int?(), new int?(), new int?(), (string) null);
       // Non-OK replies return a status object instead of throwing on unparsable text.
@@ -46,7 +46,7 @@ namespace Devart.Data.Rest
       string url,
       string method,
       string data,
-      RequestAuthorizer authentication = null)
+      IRestRequestFilter authentication = null)
     {
       using (HttpWebResponse response = this.SendRequest(url, method, (Stream) null, data, (Dictionary<string, string>) null, authentication, new int?(), new int?(), new int?(), (string) null))
       {
@@ -62,7 +62,7 @@ namespace Devart.Data.Rest
       string method,
       Stream postData,
       string dataType = null,
-      RequestAuthorizer authentication = null,
+      IRestRequestFilter authentication = null,
       int? timeout = null)
     {
       HttpWebResponse response = this.SendRequest(url, method, postData, dataType, (Dictionary<string, string>) null, authentication, timeout, new int?(), new int?(), (string) null);
@@ -76,7 +76,7 @@ namespace Devart.Data.Rest
       string dataType = null,
       int? timeout = null)
     {
-      HttpWebResponse response = this.SendRequest(url, method, (Stream) null, dataType, headers, (RequestAuthorizer) null, timeout, new int?(), new int?(), (string) null);
+      HttpWebResponse response = this.SendRequest(url, method, (Stream) null, dataType, headers, (IRestRequestFilter) null, timeout, new int?(), new int?(), (string) null);
       return this.ReadJsonObject(response);
     }
 
@@ -88,7 +88,7 @@ namespace Devart.Data.Rest
       string dataType = null,
       int? timeout = null)
     {
-      HttpWebResponse response = this.SendRequest(url, method, postData, dataType, headers, (RequestAuthorizer) null, timeout, new int?(), new int?(), (string) null);
+      HttpWebResponse response = this.SendRequest(url, method, postData, dataType, headers, (IRestRequestFilter) null, timeout, new int?(), new int?(), (string) null);
       return this.ReadJsonObject(response);
     }
 
@@ -98,7 +98,7 @@ namespace Devart.Data.Rest
       Stream postData = null,
       string contentType = null,
       Dictionary<string, string> headers = null,
-      RequestAuthorizer authentication = null,
+      IRestRequestFilter authentication = null,
       int? timeout = null,
       int? startBytes = null,
       int? endBytes = null,
@@ -112,7 +112,7 @@ namespace Devart.Data.Rest
       if (startBytes.HasValue && endBytes.HasValue)
         requestWebObject.AddRange(startBytes.Value, endBytes.Value);
       if (authentication != null)
-        authentication.Authorize((WebRequest) requestWebObject);
+        authentication.Apply((WebRequest) requestWebObject);
       try
       {
         if (postData != null)
