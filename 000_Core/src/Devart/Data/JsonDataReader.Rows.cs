@@ -23,7 +23,7 @@ namespace Devart.Data
     /// source field (ColumnInfo.Name; the alias is only the result's name); null when the row
     /// lacks it or there is no current row.
     /// </summary>
-    protected JToken GetToken(int i)
+    protected virtual JToken GetToken(int i)
     {
       if (_result == null)
         return null;

@@ -6,43 +6,43 @@ namespace Devart.Data
 	/// Plan made of a primary source and branches. In the rewriter, SelectColumns holds the key or
 	/// Id columns taken from the primary, and KeyColumns holds the target object's output columns.
 	/// </summary>
-	internal sealed class CompositeQuery : TextBuilderBase
+	internal sealed class CompositeQuery : ExpressionBase
 	{
 		/// <summary>
 		/// Branches starts empty, never null.
 		/// </summary>
-		internal CompositeQuery(TextBuilderBase primary)
+		internal CompositeQuery(ExpressionBase primary)
 		{
 			this.Primary(primary);
-			this.Branches(new List<TextBuilderBase>());
+			this.Branches(new List<ExpressionBase>());
 		}
 
 		/// <summary>
 		/// Shorthand for a plan with one branch; more can be added through Branches().
 		/// </summary>
-		internal CompositeQuery(TextBuilderBase primary, TextBuilderBase branch)
+		internal CompositeQuery(ExpressionBase primary, ExpressionBase branch)
 			: this(primary)
 		{
 			this.Branches().Add(branch);
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public TextBuilderBase Primary()
+		public ExpressionBase Primary()
 		{
 			return this.primary;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
-		private void Primary(TextBuilderBase value)
+		private void Primary(ExpressionBase value)
 		{
 			this.primary = value;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
-		public List<TextBuilderBase> Branches()
+		public List<ExpressionBase> Branches()
 		{
 			return this.branches;
 		}
 		[System.Runtime.CompilerServices.SpecialName]
-		private void Branches(List<TextBuilderBase> value)
+		private void Branches(List<ExpressionBase> value)
 		{
 			this.branches = value;
 		}
@@ -96,8 +96,8 @@ namespace Devart.Data
 		{
 			this.isKeyed = value;
 		}
-		private TextBuilderBase primary;
-		private List<TextBuilderBase> branches;
+		private ExpressionBase primary;
+		private List<ExpressionBase> branches;
 		private string[] selectColumns;
 		private string[] keyColumns;
 		private bool isMultiValued;

@@ -28,26 +28,26 @@ namespace Devart.Data
     private List<Dictionary<string, object>> rows;
     private int index;
 
-    protected override void Dispose3(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
-      base.Dispose3(disposing);
+      base.DisposeCore(disposing);
     }
 
     /// <summary>
     /// Readability and exhaustion come only from the finished flag: IsReadable is true only after
     /// reading has ended.
     /// </summary>
-    public override bool IsReadable()
-    {
+    public override bool HasRows
+    { get {
       return this.finished;
-    }
+    } }
 
-    public override bool IsExhausted()
-    {
+    public override bool IsClosed
+    { get {
       return !this.finished;
-    }
+    } }
 
-    public override bool CanAdvance()
+    public override bool NextResult()
     {
       if (this.finished)
         return false;

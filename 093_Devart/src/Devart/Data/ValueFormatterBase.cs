@@ -11,7 +11,7 @@ namespace Devart.Data
 	/// Collects literal text and placeholders keyed by the text length at which each was
 	/// registered, then splices formatted parameter values back in at those offsets when rendered.
 	/// </summary>
-	internal abstract class ValueFormatterBase : TextBuilderBase, IParamFormatter
+	internal abstract class ValueFormatterBase : ExpressionBase, IParamFormatter
 	{
 		private string stringFormat;
 		private string nullText;

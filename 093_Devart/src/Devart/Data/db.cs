@@ -161,7 +161,7 @@ namespace Devart.Data
 
 namespace Devart.Data.Marketo
 {
-  internal class MarketoUpdateQuery : TextBuilderBase
+  internal class MarketoUpdateQuery : ExpressionBase
   {
     private ColumnValueCollector columnValues;
 
@@ -178,7 +178,7 @@ namespace Devart.Data.Marketo
       return Convert.ToInt32(parameters.m(parameterName).Value);
     }
 
-    public static bool TryCreate(out TextBuilderBase query, MarketoObject obj, SqlUpdate update, IParameterCollection parameters)
+    public static bool TryCreate(out ExpressionBase query, MarketoObject obj, SqlUpdate update, IParameterCollection parameters)
     {
       IEnumerable<MarketoFieldMetadata> fields = obj.GetFields().Cast<MarketoFieldMetadata>();
       // Only objects with at least one field whose SpecialUpdateQuery is not Cardinality.a take

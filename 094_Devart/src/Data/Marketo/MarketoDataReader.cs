@@ -3,11 +3,11 @@ using System.Data;
 namespace Devart.Data.Marketo
 {
   /// <summary>
-  /// All reading behaviour comes from DataReaderBase. This type only ties it to MarketoCommand.
+  /// All reading behaviour comes from ResultSetDataReaderBase. This type only ties it to MarketoCommand.
   /// </summary>
-  internal sealed class MarketoDataReader : DataReaderBase
+  internal sealed class MarketoDataReader2 : ResultSetDataReaderBase
   {
-    internal MarketoDataReader(MarketoCommand command, IConnectionContext context, CommandBehavior behavior)
+    internal MarketoDataReader2(MarketoCommand command, IDataRecordReader context, CommandBehavior behavior)
       : base(command, context, behavior)
     {
     }

@@ -11,7 +11,7 @@ using Devart.Data.Marketo.Types;
 
 namespace Devart.Data.Marketo
 {
-    internal abstract partial class CommandBase : JsonDataReader
+    internal abstract partial class MarketoJsonReader : JsonDataReader
     {
         private MarketoObject _tableApi;
         private MarketoObjectStore _api;
@@ -38,7 +38,7 @@ namespace Devart.Data.Marketo
         private JContainer items;
         private int loadedPageIndex =-1;
 
-        public CommandBase(IMarketoClient conection, MarketoObject api, Devart.Data.ColumnInfoCollection list, int bufferSize)
+        public MarketoJsonReader(IMarketoClient conection, MarketoObject api, Devart.Data.ColumnInfoCollection list, int bufferSize)
             : base(list, bufferSize)
         {
             _api = api.GetContext();
@@ -78,7 +78,7 @@ namespace Devart.Data.Marketo
 
         public override DateTime GetDateTime(int i)
         {
-            var data = GetJsonToken(i);
+            var data = GetToken(i);
             var str = data.CreateConvertIterator<string>(); 
             // Accepts an ISO form with a trailing zone, month-first with time, or date only.
             // AdjustToUniversal returns offset-bearing values in UTC. Any other shape throws
@@ -155,7 +155,7 @@ namespace Devart.Data.Marketo
         private JToken GetData(string columnName)
         {
             MarketoFieldMetadata keyField = _tableApi.FindKeyField();
-            JToken statusToken = ((JToken) _currentRow).SelectToken("status");
+            JToken statusToken = ((JToken) _result).SelectToken("status");
             Visibility visibility = Visibility.STATIC;
             if (statusToken != null)
             {
@@ -198,7 +198,7 @@ namespace Devart.Data.Marketo
             // Other read modes build the full value, which for Binary downloads the content.
             if (col.ContentReadMode == ContentReadMode.Default)
             {
-                JToken data = GetJsonToken(i);
+                JToken data = GetToken(i);
                 if (data == null || data.Type == JTokenType.Null || data.Type == JTokenType.None || data.Type == JTokenType.Undefined)
                     return true;
                 return false;
@@ -217,7 +217,7 @@ namespace Devart.Data.Marketo
                     {
                         // Binary content comes from the row's "url" property. A missing or empty
                         // URL throws instead of reading as null.
-                        JToken urlToken = ((JToken) _currentRow).SelectToken("url");
+                        JToken urlToken = ((JToken) _result).SelectToken("url");
                         string url = null;
                         if (urlToken != null)
                             url = urlToken.CreateConvertIterator<string>();
@@ -257,7 +257,7 @@ namespace Devart.Data.Marketo
                     // Binary content is returned as Base64, e.g. bytes 1, 2, 3 become "AQID".
                     return Convert.ToBase64String((byte[])GetValue(i));
             }
-            JToken data = GetJsonToken(i);
+            JToken data = GetToken(i);
             if (data == null || data.Type == JTokenType.Null || data.Type == JTokenType.None || data.Type == JTokenType.Undefined)
                 return null;
 
@@ -266,7 +266,7 @@ namespace Devart.Data.Marketo
             return Convert.ToString(data);
         }
 
-        protected override  JToken GetJsonToken(int i)
+        protected override  JToken GetToken(int i)
         {
             MarketoFieldMetadata pColumn= GetColumns()[i];
             JToken fieldData = GetData(pColumn);
@@ -274,7 +274,7 @@ namespace Devart.Data.Marketo
         }
         public override int GetInt32(int i)
         {
-            var p = GetJsonToken(i);
+            var p = GetToken(i);
             if (p != null && p.Type == JTokenType.String)
             {
                 // Landing page content sizes arrive as strings such as "300px", which become 300.

@@ -71,7 +71,7 @@ namespace Devart.Data.Marketo
 	/// <summary>
 	/// Reads activities page by page, stopping once the requested limit is used up.
 	/// </summary>
-	internal class ActivityReader : CommandBase 
+	internal class ActivityReader : MarketoJsonReader 
 
 	{
 
@@ -143,7 +143,7 @@ namespace Devart.Data.Marketo
 
 		#endregion Constructor and cursor
 		
-        protected override bool FetchPage()
+        protected override bool LoadNextPage()
         {
 
 			bool directCursor;

@@ -44,7 +44,7 @@ namespace Devart.Data.Marketo
 			w.Add(new Devart.Data.ColumnBinding(this.f().FindField("Created At")));
 			using (RowDataReader reader = new RowDataReader(this.StartRange(), w, new ParameterCollection()))
 			{
-				reader.CanAdvance();
+				reader.NextResult();
 				return reader.GetDateTime(0);
 			}
 		}
@@ -57,7 +57,7 @@ namespace Devart.Data.Marketo
 			w.Add(new Devart.Data.ColumnBinding(this.f().FindField("Created At")));
 			using (RowDataReader reader = new RowDataReader(this.EndRange(), w, new ParameterCollection()))
 			{
-				reader.CanAdvance();
+				reader.NextResult();
 				return reader.GetDateTime(0);
 			}
 		}

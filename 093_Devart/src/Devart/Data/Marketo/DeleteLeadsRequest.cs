@@ -87,7 +87,7 @@ namespace Devart.Data.Marketo
 			return new MemoryStream(Utf8.GetBytes(body.ToString()));
 		}
 
-		public override Stream GetBatchStream(Devart.Data.p pp, out int length)
+		public override Stream GetBatchStream(IReadOnlyParameterCollection pp, out int length)
 		{
 			body = new StringBuilder();
 			length = 0;

@@ -6,7 +6,7 @@ namespace Devart.Data.Marketo
     /// <summary>
     /// Serves records already in hand as one page. No further pages are ever fetched.
     /// </summary>
-    internal class JsonRecordSource : CommandBase
+    internal class JsonRecordSource : MarketoJsonReader
     {
         public JsonRecordSource(IMarketoClient client, MarketoObject marketoObject, JArray records, ColumnInfoCollection columns, bool countRows)
             : base(client, marketoObject, columns ?? new ColumnInfoCollection(), records.Count<JToken>())
@@ -31,14 +31,14 @@ namespace Devart.Data.Marketo
 
             // rowCount stays 0 unless countRows is set.
             rowCount = countRows ? items.Count<JToken>() : 0;
-            rowIndex = -1;
-            hasNextPage = false;
+            position = -1;
+            hasMorePages = false;
         }
 
         /// <summary>
         /// All data arrives through the constructor.
         /// </summary>
-        protected override bool TryLoadNextPage()
+        protected override bool LoadNextPage()
         {
             return false;
         }

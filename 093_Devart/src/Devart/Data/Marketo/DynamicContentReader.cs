@@ -14,7 +14,7 @@ namespace Devart.Data.Marketo
     /// The _dynamicContentId column comes from the record's "value" property and only when that is
     /// an integer. Any other type gives null.
     /// </summary>
-    protected override JToken GetRowAt(int index)
+    protected override JToken GetToken(int index)
     {
       string columnName = Fields[index].ApiName;
       if (string.Equals("_dynamicContentId", columnName))
@@ -25,7 +25,7 @@ namespace Devart.Data.Marketo
         return null;
       }
       else
-        return base.GetRowAt(index);
+        return base.GetToken(index);
     }
   }
 }

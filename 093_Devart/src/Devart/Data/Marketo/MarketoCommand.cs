@@ -21,7 +21,7 @@ namespace Devart.Data.Marketo
   [DesignerSerializer("Devart.Data.Marketo.Design.MarketoCommandSerializer, Devart.Data.Marketo.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
   [Designer("Devart.Data.Marketo.Design.MarketoCommandDesigner, Devart.Data.Marketo.Design")]
   [TypeConverter("Devart.Common.Design.ParentTypeConverter, Devart.Data.Design")]
-  internal class MarketoCommand: DbCommandBase
+  internal class MarketoCommand: CommandBase
   {
     private MarketoParameterCollection parameterCollection;
 
@@ -192,7 +192,7 @@ namespace Devart.Data.Marketo
       return (MarketoCommand)Clone();
     }
 
-    protected override DbCommandBase CloneCore()
+    protected override CommandBase CreateCopy()
     {
       MarketoCommand command = (MarketoCommand)base.CloneCore();
 
@@ -206,12 +206,12 @@ namespace Devart.Data.Marketo
       return command;
     }
 
-    internal override CustomDbDataReader CreateDataReader(IDataRecordReader record, CommandBehavior behavior)
+    internal override ResultSetDataReaderBase CreateDataReader(IDataRecordReader record, CommandBehavior behavior)
     {
       return new MarketoDataReader2(this, record, behavior);
     }
 
-    protected override DbException WrapException(Exception e)
+    protected override DbException ConvertException(Exception e)
     {
       // A MarketoException is returned as it is, so callers never get it double-wrapped. Any other
       // exception is wrapped with its message kept and the original attached as the inner

@@ -58,14 +58,14 @@ namespace Devart.Data.Marketo
 		private static readonly string loginUrlFormat = "/oauth/token?grant_type=client_credentials&client_id={0}&client_secret={1}";
 		private static readonly string describeUrlFormat = "/{0}/describe.json";
 
-		protected override IColumnCollection CreateReader(INameMapper storage)
+		protected override IColumnCollection CreateSession(INameMapper storage)
 		{
 			return new MarketoObjectStore(this, storage);
 		}
 
 		internal MarketoConnectionOptions ToConnectionOptions()
 		{
-			return (MarketoConnectionOptions)this.Connection();
+			return (MarketoConnectionOptions)this.Options;
 		}
 
 		private IEnumerable<T> GetODataObjects<T>(MarketoObject desc)
@@ -120,9 +120,9 @@ namespace Devart.Data.Marketo
 			});
 		}
 
-		protected override Dictionary<string, string> GetExtraHeaders()
+		protected override Dictionary<string, string> GetHeaders()
 		{
-			// These values let CanRetryWithHeaders rebuild the session, including the current
+			// These values let ValidateOptions rebuild the session, including the current
 			// token, without logging in again.
 			var props = new Dictionary<string, string> {
 				{ "Client Id", _clientId },
@@ -140,7 +140,7 @@ namespace Devart.Data.Marketo
 		/// it returns false and leaves the fields unchanged. Int32.Parse throws on a non-numeric
 		/// limit.
 		/// </summary>
-		protected override bool CanRetryWithHeaders(Dictionary<string, string> props)
+		protected override bool ValidateOptions(Dictionary<string, string> props)
 		{
 			if (props.ContainsKey("Client Id") && props.ContainsKey("Client secret") && props.ContainsKey("Domain") &&
 				props.ContainsKey("LimitWindow") && props.ContainsKey("LimitCount") &&
@@ -195,7 +195,7 @@ namespace Devart.Data.Marketo
 			}
 		}
 
-		protected override void ReleaseResources()
+		protected override void Disconnect()
 		{
 			// Clears the token so a released connection cannot reuse the old session.
 			this._accessToken.SetAccessToken(string.Empty);
@@ -205,7 +205,7 @@ namespace Devart.Data.Marketo
         /// Only server-busy and concurrency-limit errors are retried as plain failures; all other
         /// Marketo errors are final.
         /// </summary>
-        protected override bool IsRetryableException(Exception ex)
+        protected override bool IsSessionLost(Exception ex)
         {
             MarketoException mex = ex as MarketoException;
             if (mex != null && mex.MarketoErrors != null)
@@ -227,7 +227,7 @@ namespace Devart.Data.Marketo
         /// Exceptions that already carry Marketo error codes are passed through unchanged, keeping
         /// the codes. Anything else is wrapped with its message and inner exception.
         /// </summary>
-        protected override DbException ConvertException(Exception ex)
+        protected override DbException WrapException(Exception ex)
         {
             MarketoException mex = (ex as MarketoException);
             if (mex != null && mex.MarketoErrors != null)
@@ -253,7 +253,7 @@ namespace Devart.Data.Marketo
 		#endregion
 
 		#region Common
-		protected override int GetMaxRetries(ConnectionOptions options)
+		protected override int GetRetryLimit(ConnectionOptions options)
 		{
 			MarketoConnectionOptions opts = (MarketoConnectionOptions)options;
 			return opts.GetHashCode();
@@ -262,7 +262,7 @@ namespace Devart.Data.Marketo
 
 		#region NodeHandling
 
-		public override ICommandHandler TranslateStatement(SqlNode expNode, bool resetColCase = false)
+		public override IDataReaderCore Execute(SqlNode expNode, bool resetColCase = false)
 		{
 			switch (expNode.Type)
 			{
@@ -284,7 +284,7 @@ namespace Devart.Data.Marketo
 
 		public MarketoObjectStore ToDataReader()
 		{
-			return this.Reader() as MarketoObjectStore;
+			return this.Parameters as MarketoObjectStore;
 		}
 
 		#region Rest API
@@ -326,7 +326,7 @@ namespace Devart.Data.Marketo
 			{
 				return DoRateLimitAction(() => {
 					MarketoResponse resp = null;
-					using (Stream mrStr = ToStream(reqUri.Query))
+					using (Stream mrStr = ToMemoryStream(reqUri.Query))
 					{
 						using (HttpWebResponse response = _http.SendRequest(
 							string.Format("{0}://{1}{2}?_method=GET", reqUri.Scheme, reqUri.Host, reqUri.LocalPath),
@@ -422,7 +422,7 @@ namespace Devart.Data.Marketo
 		public string FetchText(string relativeUrl, string body)
 		{
 			string exportId = "";
-			using (Stream mrStr = ToStream(body))
+			using (Stream mrStr = ToMemoryStream(body))
 			{
 				string reqUrl = _bulkApiEndpoint + relativeUrl;
 				DoRateLimitAction(() => {
@@ -602,7 +602,7 @@ namespace Devart.Data.Marketo
 		/// An expired token counts as transient, so the base class can reconnect and repeat the
 		/// call.
 		/// </summary>
-		protected override bool IsTransientWebError(Exception ex)
+		protected override bool IsTransientError(Exception ex)
 		{
 			var mex = ex as MarketoException;
 			if (mex != null && mex.MarketoErrors != null)
@@ -617,7 +617,7 @@ namespace Devart.Data.Marketo
 							break;
 					}
 			}
-			return base.IsTransientWebError(ex);
+			return base.IsTransientError(ex);
 		}
 		#endregion
 
@@ -636,7 +636,7 @@ namespace Devart.Data.Marketo
 					action();
 					return 0;
 				};
-				Execute(withAction);
+				ExecuteWithRetry(withAction);
 			}
 			finally
 			{
@@ -653,7 +653,7 @@ namespace Devart.Data.Marketo
 			_rateLimit.Throttle();
 			try
 			{
-				return Execute(action);
+				return ExecuteWithRetry(action);
 			}
 			finally
 			{

@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace Devart.Data.Marketo
 {
   // Represents a reader that provides fast access to the Marketo data in CSV format.
-  internal sealed class MarketoDataReader2 : RecordReaderBase
+  internal sealed class MarketoDataReader : RecordReaderBase
   {
     #region Nested classes
 
@@ -168,7 +168,7 @@ namespace Devart.Data.Marketo
     /// Builds the export request and clamps the creation-date window to the range from
     /// dataStore.MinDate to the current UTC time.
     /// </summary>
-    internal MarketoDataReader2(IMarketoClient dataStore, ISchemaProvider viewManager,
+    internal MarketoDataReader(IMarketoClient dataStore, ISchemaProvider viewManager,
       DateRangeReader metaView, ColumnInfoCollection command, IParameterCollection excludeColumn) :
       base(command, 0)
     {
@@ -219,7 +219,7 @@ namespace Devart.Data.Marketo
       }
     }
 
-    protected override void Dispose3(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
       if (disposing)
       {
@@ -232,18 +232,18 @@ namespace Devart.Data.Marketo
           csvReader = null;
         }
       }
-      base.Dispose3(disposing);
+      base.DisposeCore(disposing);
     }
 
-    public override bool IsExhausted()
-    {
+    public override bool IsClosed
+    { get {
       return csvReader != null;
-    }
+    } }
 
-    public override bool IsReadable()
-    {
+    public override bool HasRows
+    { get {
       return eof;
-    }
+    } }
 
     public override bool GetBoolean(int i)
     {

@@ -18,17 +18,17 @@ namespace Devart.Data.Marketo
 		{
 		}
 
-		protected override ColumnMetadata[] GetDeletableFields(ISchemaProvider context)
+		protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider context)
 		{
 			return context.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => field.bpu() || field.VirtualFK || field.bp2()).ToArray();
 		}
 
-		protected override List<ColumnMetadata> GetDmlFields(ISchemaProvider context, SqlDmlStatement statement)
+		protected override List<ColumnMetadata> GetAdditionalColumns(ISchemaProvider context, SqlDmlStatement statement)
 		{
-			return base.GetDmlFields(context, statement);
+			return base.GetAdditionalColumns(context, statement);
 		}
 
-		protected override Devart.Data.ag CreateDeleteReader(SqlDelete delete)
+		protected override IDataReaderCore CreateSelectForStatement(SqlDelete delete)
 		{
 			return new DeleteResultReader(g(), delete);
 		}
@@ -52,13 +52,13 @@ namespace Devart.Data.Marketo
 				return new KeyedRow(Enumerable.Count(Enumerable.Where(results, (MarketoResult result) => result.status != ResultStatus.skipped)));
 			}
 
-			protected override IDataRecordReader Execute(IParameterCollection parameters)
+			protected override IDataRecordReader ReadResult(IParameterCollection parameters)
 			{
 				IEnumerable<MarketoResult> results = base.g().hg(base.f(), parameters);
 				return this.CountAffected(results);
 			}
 
-			protected override IDataRecordReader ReadDeleteResults(Devart.Data.p parameters)
+			protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection parameters)
 			{
 				// Only delete-by commands send all parameter sets in one call; other commands go
 				// through the base per-set handling.
@@ -70,7 +70,7 @@ namespace Devart.Data.Marketo
 				return base.ReadDeleteResults(parameters);
 			}
 
-			protected override DeleteLeadsRequest CreateDeleteCommand(SqlDelete delete, IParameterCollection parameters)
+			protected override DeleteLeadsRequest CreateResult(SqlDelete delete, IParameterCollection parameters)
 			{
 				MarketoObject marketoObject = base.h().bo3(delete.Table.Name) as MarketoObject;
 				return new DeleteLeadsRequest(marketoObject, delete, parameters);

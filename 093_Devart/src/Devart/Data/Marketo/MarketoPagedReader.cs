@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Devart.Data.Marketo
 {
-  internal partial class MarketoPagedReader : CommandBase
+  internal partial class MarketoPagedReader : MarketoJsonReader
   {
     private IMarketoClient client;
     private PagedGetRequest request;
@@ -35,7 +35,7 @@ namespace Devart.Data.Marketo
       get { return myRecord; }
     }
 
-    protected override bool ReadPage()
+    protected override bool LoadNextPage()
     {
       MarketoResponse response = client.GetObject(request, parameters);
       // For a labelled object, each result item holds a nested collection named by Description.

@@ -12,14 +12,14 @@ namespace Devart.Data.Marketo
 	/// Update command for the marketing service: decides which fields an update may send and
 	/// returns a reader that runs the request and reports changed record ids.
 	/// </summary>
-	internal class MarketoUpdateCommand : UpdateCommand2<IMarketoClient, TextBuilderBase>
+	internal class MarketoUpdateCommand : UpdateCommand2<IMarketoClient, ExpressionBase>
 	{
 		public MarketoUpdateCommand(IMarketoClient client, SqlUpdate update)
 			: base(client, update)
 		{
 		}
 
-		protected override ColumnMetadata[] GetUpdatableFields(ISchemaProvider context)
+		protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider context)
 		{
 			// A field is updatable when any one of these four tests holds; RequiredForUpdate lets
 			// a field through even if the other tests would exclude it.
@@ -45,7 +45,7 @@ namespace Devart.Data.Marketo
 		/// Adds fields that some tables always need alongside the update; every other table falls
 		/// back to the base list.
 		/// </summary>
-		protected override List<ColumnMetadata> GetTableSpecificFields(ISchemaProvider context, SqlDmlStatement statement)
+		protected override List<ColumnMetadata> GetAdditionalColumns(ISchemaProvider context, SqlDmlStatement statement)
 		{
 			MarketoObject marketoObject = context as MarketoObject;
 			string name;
@@ -69,7 +69,7 @@ namespace Devart.Data.Marketo
 					};
 				}
 			}
-			return base.GetTableSpecificFields(context, statement);
+			return base.GetAdditionalColumns(context, statement);
 		}
 
 		protected override bool IsProgramsTable()
@@ -77,12 +77,12 @@ namespace Devart.Data.Marketo
 			return a().Name == "Programs";
 		}
 
-		protected override Devart.Data.ag CreateResultReader(SqlUpdate update)
+		protected override IDataReaderCore CreateSelectForStatement(SqlUpdate update)
 		{
 			return new UpdateResultReader(g(), update);
 		}
 
-		private class UpdateResultReader : UpdateCommand2<IMarketoClient, TextBuilderBase>.KeyFilterBase
+		private class UpdateResultReader : UpdateCommand2<IMarketoClient, ExpressionBase>.KeyFilterBase
 		{
 			public UpdateResultReader(IMarketoClient client, SqlUpdate update)
 				: base(client, update)
@@ -141,7 +141,7 @@ namespace Devart.Data.Marketo
 				return query.GetRowId(parameters);
 			}
 
-			protected override IDataRecordReader RunWith(IParameterCollection parameters)
+			protected override IDataRecordReader ReadResult(IParameterCollection parameters)
 			{
 				// Null checks run before any request is sent, so a rejected value never reaches
 				// the service.
@@ -175,7 +175,7 @@ namespace Devart.Data.Marketo
 			/// Sends one request per parameter set and concatenates all results; each set is
 			/// checked for nulls just before its request.
 			/// </summary>
-			private IEnumerable<MarketoResult> ExecuteBatch(MarketoCommandBase command, Devart.Data.p parameters)
+			private IEnumerable<MarketoResult> ExecuteBatch(MarketoCommandBase command, IReadOnlyParameterCollection parameters)
 			{
 				List<MarketoResult> list = new List<MarketoResult>();
 				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
@@ -195,7 +195,7 @@ namespace Devart.Data.Marketo
 			/// Merges the top-level properties of every response into one object; JObject.Add
 			/// throws if a later response repeats a property name.
 			/// </summary>
-			private JObject ExecuteBatchJson(MarketoCommandBase command, Devart.Data.p parameters)
+			private JObject ExecuteBatchJson(MarketoCommandBase command, IReadOnlyParameterCollection parameters)
 			{
 				JObject jObject = new JObject();
 				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
@@ -211,7 +211,7 @@ namespace Devart.Data.Marketo
 				return jObject;
 			}
 
-			protected override IDataRecordReader ChainParameters(Devart.Data.p parameters)
+			protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection parameters)
 			{
 				if (base.Context2() is MarketoBatchQuery || base.Context2() is MarketoStandardQuery)
 				{
@@ -251,10 +251,10 @@ namespace Devart.Data.Marketo
 				}
 			}
 
-			protected override TextBuilderBase CreateContext(SqlUpdate update, IParameterCollection parameters)
+			protected override ExpressionBase CreateResult(SqlUpdate update, IParameterCollection parameters)
 			{
 				MarketoObject marketoObject = base.TargetTable() as MarketoObject;
-				TextBuilderBase result;
+				ExpressionBase result;
 				// The composite update query takes priority; the factory is used only when it
 				// declines.
 				if (MarketoUpdateQuery.TryCreate(out result, marketoObject, update, parameters))

@@ -14,7 +14,7 @@ namespace Devart.Data.Marketo
 	/// </summary>
 	internal static class QueryRewriter
 	{
-		public static TextBuilderBase Rewrite(MarketoObjectStore store, SqlSelect select, bool useDateRange, IParameterCollection parameters)
+		public static ExpressionBase Rewrite(MarketoObjectStore store, SqlSelect select, bool useDateRange, IParameterCollection parameters)
 		{
 			// Only a plain table source is handled; the as-cast yields null for any other source.
 			SqlTable table = select.From as SqlTable;
@@ -70,7 +70,7 @@ namespace Devart.Data.Marketo
 			return condition;
 		}
 
-		private static TextBuilderBase RewriteRelated(MarketoObjectStore store, SqlSelect select, IParameterCollection parameters)
+		private static ExpressionBase RewriteRelated(MarketoObjectStore store, SqlSelect select, IParameterCollection parameters)
 		{
 			SqlTable table = select.From as SqlTable;
 			MarketoObject entity = store.GetObject2(table.Name);
@@ -91,7 +91,7 @@ namespace Devart.Data.Marketo
 				parameterNames[i] = parameterName;
 				childSelect.Where = AddEqualityCondition(childSelect.Where, keyFields[i], new SqlParameter(parameterName, SqlDataType.Unknown), parameters);
 			}
-			TextBuilderBase primary = null;
+			ExpressionBase primary = null;
 			ValueFormatterBase child = null;
 			// When the WHERE clause already fixes every key field, those values form one row and
 			// the original select is used unchanged. The parent is not requested.
@@ -142,7 +142,7 @@ namespace Devart.Data.Marketo
 			return query;
 		}
 
-		private static TextBuilderBase RewriteActivities(MarketoObjectStore store, SqlSelect select, IParameterCollection parameters)
+		private static ExpressionBase RewriteActivities(MarketoObjectStore store, SqlSelect select, IParameterCollection parameters)
 		{
 			PagedGetRequest typesRequest = CreateIdRequest(store.GetObject2("ActivityTypes"), parameters);
 			SqlTable table = select.From as SqlTable;
@@ -175,7 +175,7 @@ namespace Devart.Data.Marketo
 		/// creation-date range. With no WHERE clause a limited GET is used; anything else takes the
 		/// parent-key path.
 		/// </summary>
-		private static TextBuilderBase RewriteLeads(MarketoObjectStore store, SqlSelect select, bool useDateRange, IParameterCollection parameters)
+		private static ExpressionBase RewriteLeads(MarketoObjectStore store, SqlSelect select, bool useDateRange, IParameterCollection parameters)
 		{
 			List<ConditionInfo> conditions = new List<ConditionInfo>();
 			MarketoObject leads = store.GetObject2("Leads");

@@ -15,7 +15,7 @@ namespace Devart.Data.Marketo
 		/// <summary>
 		/// length receives the number of rows written into the stream.
 		/// </summary>
-		public abstract Stream GetBatchStream(Devart.Data.p pp, out int length);
+		public abstract Stream GetBatchStream(IReadOnlyParameterCollection pp, out int length);
 
 		public RequestBody(MarketoObject descr)
 			: base(descr)

@@ -541,7 +541,7 @@ namespace Devart.Data.Marketo
         /// Names match case-insensitively. getfakedeleted takes an entity name; getdeleted takes an
         /// entity name and a start date. Any other name gives null.
         /// </summary>
-        protected override List<DbType> GetParameterTypes(string procedure)
+        protected override List<DbType> GetArgumentTypes(string procedure)
         {
             string str = procedure.ToLowerInvariant();
             if (str != null)
@@ -554,9 +554,9 @@ namespace Devart.Data.Marketo
             return (List<DbType>)null;
         }
 
-        protected override IDataCommand CreateInnerRequest(SqlStoredProcedure queryExpression)
+        protected override IDataReaderCore BuildCommand(SqlStoredProcedure queryExpression)
         {
-            return (IDataCommand)new DeletedLeadsProcedure.DeletedLeadsExecutor(this.Context, queryExpression);
+            return (IDataReaderCore)new DeletedLeadsProcedure.DeletedLeadsExecutor(this.Context, queryExpression);
         }
 
         private sealed class DeletedLeadsExecutor : DbCommandBase
@@ -615,7 +615,7 @@ namespace Devart.Data.Marketo
                 IDataRecordReader dataReader = selectCommand.Execute(null, FetchMode.Default);
                 List<int> list = new List<int>();
                 // The first column of every row must read as Int32.
-                while (dataReader.CanAdvance())
+                while (dataReader.NextResult())
                     list.Add(dataReader.GetInt32(0));
                 return new ArrayDataReader<int>(columns, 0, list.ToArray());
             }
@@ -638,7 +638,7 @@ namespace Devart.Data.Marketo
             /// only for the entity named exactly "Leads" and gives an empty list for any other
             /// entity.
             /// </summary>
-            public override IDataRecordReader Execute(IParameterCollection parameters, FetchMode behavior)
+            public override IDataRecordReader Read(IParameterCollection parameters, FetchMode behavior)
             {
                 string lowerInvariant = this.storedProcedureName.ToLowerInvariant();
                 if (lowerInvariant == "getfakedeleted")
@@ -657,7 +657,7 @@ namespace Devart.Data.Marketo
                 throw new InvalidOperationException(this.storedProcedureName);
             }
 
-            protected override void Dispose2(bool disposing)
+            protected override void ReleaseResources(bool disposing)
             {
                 // Only explicit disposal drops the client reference.
                 if (!disposing)
@@ -679,23 +679,23 @@ namespace Devart.Data.Marketo
     using System.Linq;
     using System.Text;
 
-    internal sealed class SelectCommand : TempTableReaderBase<IMarketoClient, TextBuilderBase>
+    internal sealed class SelectCommand : TempTableReaderBase<IMarketoClient, ExpressionBase>
     {
         public SelectCommand(IMarketoClient connection, SqlSelect queryExpression, bool scalar)
           : base(connection, (SqlNode)queryExpression, scalar, (IColumnCollection)null)
         {
         }
 
-        protected override IDataCommand CreateSelectReader(SqlSelect queryExpression)
+        protected override IDataReaderCore BuildSelectCommand(SqlSelect queryExpression)
         {
-            return (IDataCommand)new SelectCommand.SelectExecutor(this, queryExpression);
+            return (IDataReaderCore)new SelectCommand.SelectExecutor(this, queryExpression);
         }
 
         /// <summary>
         /// request must be a PagedGetRequest, or the next line throws. Draft access is checked
         /// first, so a draft Folders or ListMembers entity still gets the draft reader.
         /// </summary>
-        protected override RecordReaderBase CreateDataReader(IMarketoClient connection, ISchemaProvider context, ColumnInfoCollection columns, TextBuilderBase request, IParameterCollection parameters)
+        protected override RecordReaderBase CreateDefaultReader(IMarketoClient connection, ISchemaProvider context, ColumnInfoCollection columns, ExpressionBase request, IParameterCollection parameters)
         {
             PagedGetRequest pagedRequest = request as PagedGetRequest;
             if (pagedRequest.Entity.Access == Visibility.Draft)
@@ -721,7 +721,7 @@ namespace Devart.Data.Marketo
             }
         }
 
-        protected override SqlSelect RewriteSelectForRemote(SqlSelect queryExpression)
+        protected override SqlSelect RewriteTempSelect(SqlSelect queryExpression)
         {
             using (InClauseRewriter setupSqlTree = new InClauseRewriter(this.Context.ToDataReader()))
                 return queryExpression.Accept((SqlRewriter)setupSqlTree) as SqlSelect;
@@ -733,7 +733,7 @@ namespace Devart.Data.Marketo
         /// field, in entity field order, that one condition targets wins, and the WHERE becomes
         /// that single condition, dropping the rest. Null means no such rewrite.
         /// </summary>
-        protected override SqlSelect RewriteSelectByFilter(SqlSelect queryExpression)
+        protected override SqlSelect TransformSelect(SqlSelect queryExpression)
         {
             using (InClauseRewriter setupSqlTree = new InClauseRewriter(this.Context.ToDataReader()))
             {
@@ -838,7 +838,7 @@ namespace Devart.Data.Marketo
                 this.owner = owner;
             }
 
-            protected override IDataRecordReader ExecuteQuery(IParameterCollection parameters)
+            protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
                 // A missing WHERE is rejected only when the entity has read-only fields. The
                 // message lists their quoted target names, comma-separated.
@@ -863,11 +863,11 @@ namespace Devart.Data.Marketo
                 if (this.Request is LimitedGetRequest)
                     return (IDataRecordReader)new ActivityReader(this.Context, (LimitedGetRequest)this.Request, this.Columns, parameters);
                 if (this.Request is DateRangeReader)
-                    return (IDataRecordReader)new MarketoDataReader2(this.Context, this.Entity, (DateRangeReader)this.Request, this.Columns, parameters);
+                    return (IDataRecordReader)new MarketoDataReader(this.Context, this.Entity, (DateRangeReader)this.Request, this.Columns, parameters);
                 return this.owner.CreateReader(this.owner.Context, this.Entity, this.Columns, this.Request, parameters);
             }
 
-            protected override TextBuilderBase CreateRequestResult(SqlSelect queryExpression, IParameterCollection parameters)
+            protected override ExpressionBase CreateResult(SqlSelect queryExpression, IParameterCollection parameters)
             {
                 // The context must be a MarketoConnection2, and its UseBulkExtract option is
                 // passed to the rewriter.
@@ -948,7 +948,7 @@ namespace Devart.Data.Marketo
         /// <summary>
         /// Inserts report no result set.
         /// </summary>
-        protected override bool ReturnsResult
+        protected override bool SupportsReturning
         {
             get
             {
@@ -956,9 +956,9 @@ namespace Devart.Data.Marketo
             }
         }
 
-        protected override IDataCommand CreateInsertExecutor(SqlInsert queryExpression)
+        protected override IDataReaderCore CreateSelectForStatement(SqlInsert queryExpression)
         {
-            return (IDataCommand)new InsertCommand.InsertExecutor(this.Context, queryExpression);
+            return (IDataReaderCore)new InsertCommand.InsertExecutor(this.Context, queryExpression);
         }
 
         private class InsertExecutor : InsertStatementBase
@@ -968,7 +968,7 @@ namespace Devart.Data.Marketo
             {
             }
 
-            protected override IDataRecordReader RunWith(IParameterCollection parameters)
+            protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
                 // Null checks run before any request is sent.
                 NullValueValidator.Validate((MarketoObject)this.Entity, query, parameters);
@@ -1034,7 +1034,7 @@ namespace Devart.Data.Marketo
                 return (IDataRecordReader)this.ExecuteInsert<int>(marketoResult.id);
             }
 
-            protected override MarketoCommandBase CreateContext(SqlInsert queryExpression, IParameterCollection parameters)
+            protected override MarketoCommandBase CreateResult(SqlInsert queryExpression, IParameterCollection parameters)
             {
                 MarketoObject designTimeEntity = (MarketoObject)this.Entity;
                 string tableName = queryExpression.Table.Name;
