@@ -4,10 +4,10 @@ using System.IO;
 namespace Devart.Data.Marketo
 {
   /// <summary>
-  /// Binary layout is the base SchemaItemBase record followed by the Marketo fields, in the order
-  /// WriteTo writes them.
+  /// Binary layout is the base ColumnDefinition record followed by the Marketo fields, in the order
+  /// Write writes them.
   /// </summary>
-  internal sealed class MarketoFieldMetadata : FieldBase
+  internal sealed class MarketoFieldMetadata : ColumnDefinition
   {
     public string ApiName { get; set; }
     public string ApiInsertName { get; set; }
@@ -28,7 +28,7 @@ namespace Devart.Data.Marketo
     /// Stored in the base class's integer native-type slot, so it is saved and loaded by the base
     /// serializer.
     /// </summary>
-    public MarketoNativeType NativeType { get { return (MarketoNativeType)base.get_NativeType(); } set { base.set_NativeType((int) value); } }
+    public MarketoNativeType NativeType { get { return (MarketoNativeType)base.Ordinal; } set { base.Ordinal = (int) value; } }
     public bool PageTokenParam { get; set; }
     public string FilterName { get; internal set; }
     public ContentReadMode ContentReadMode { get; internal set; }
@@ -45,20 +45,20 @@ namespace Devart.Data.Marketo
     }
 
     /// <summary>
-    /// Must read in exactly the order WriteTo writes, base record first; any change to one side
+    /// Must read in exactly the order Write writes, base record first; any change to one side
     /// needs the same change to the other.
     /// </summary>
-    public override void ReadFrom(BinaryReader br)
+    public override void Read(BinaryReader br)
     {
-      base.ReadFrom(br);
-      ApiName = ReadString(br);
-      ApiInsertName = ReadString(br);
-      ApiUpdateName = ReadString(br);
-      ParentName = ReadString(br);
-      StructureType = ReadString(br);
-      RelatedFkObject = ReadString(br);
+      base.Read(br);
+      ApiName = br.ReadString();
+      ApiInsertName = br.ReadString();
+      ApiUpdateName = br.ReadString();
+      ParentName = br.ReadString();
+      StructureType = br.ReadString();
+      RelatedFkObject = br.ReadString();
       PageTokenParam = br.ReadBoolean();
-      FilterName = ReadString(br);
+      FilterName = br.ReadString();
       ContentReadMode = (ContentReadMode)br.ReadInt32();
       SpecialUpdateQuery = (SpecialUpdateQueryType)br.ReadInt32();
       RequiredForUpdate = br.ReadBoolean();
@@ -69,9 +69,9 @@ namespace Devart.Data.Marketo
     /// Null strings are written as empty strings, so after a save and load null and empty cannot be
     /// told apart.
     /// </summary>
-    public override void WriteTo(BinaryWriter bw)
+    public override void Write(BinaryWriter bw)
     {
-      base.WriteTo(bw);
+      base.Write(bw);
       bw.Write(ApiName ?? string.Empty);
       bw.Write(ApiInsertName ?? string.Empty);
       bw.Write(ApiUpdateName ?? string.Empty);

@@ -74,7 +74,7 @@ namespace Devart.Data.Marketo
 			return DoRateLimitAction(() => {
 				using (HttpWebResponse response = _http.SendRequest(requestUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					MarketoResponse myResp = HandleResponse(json, desc);
 					return myResp.GetResult<T>();
 				}
@@ -99,7 +99,7 @@ namespace Devart.Data.Marketo
 			return DoRateLimitAction(() => {
 				using (HttpWebResponse response = _http.SendRequest(requestUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					MarketoResponse myResp = HandleResponse(json, desc);
 					return myResp.GetResult<CustomObjMeta>();
 				}
@@ -113,7 +113,7 @@ namespace Devart.Data.Marketo
 			return DoRateLimitAction(() => {
 				using (HttpWebResponse response = _http.SendRequest(requestUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					MarketoResponse myResp = HandleResponse(json);
 					return myResp.GetResult<CustomObjMeta>();
 				}
@@ -181,7 +181,7 @@ namespace Devart.Data.Marketo
 				string loginRelUrl = _identityEndpoint + String.Format(loginUrlFormat, _clientId, _clientSecret);
 				using (HttpWebResponse response = _http.SendRequest(loginRelUrl, "GET", null, null, null, null, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					// HandleResponse throws on a failed login, so the token is set only from a
 					// successful reply.
 					HandleResponse(json);
@@ -332,7 +332,7 @@ namespace Devart.Data.Marketo
 							string.Format("{0}://{1}{2}?_method=GET", reqUri.Scheme, reqUri.Host, reqUri.LocalPath),
 							"POST", mrStr, "application/x-www-form-urlencoded;charset=\"utf-8\"", null, _accessToken, null, null, null, null))
 						{
-							JObject json = _http.ReadJsonObject(response, true);
+							JObject json = _http.ParseJsonObject(response, true);
 							resp = HandleResponse(json, cmd.Metadata());
 							cmd.NextPageToken = resp.NextPageToken;
 						}
@@ -347,7 +347,7 @@ namespace Devart.Data.Marketo
 					MarketoResponse resp = null;
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 					{
-						JObject json = _http.ReadJsonObject(response, true);
+						JObject json = _http.ParseJsonObject(response, true);
 						resp = HandleResponse(json, cmd.Metadata());
 						cmd.NextPageToken = resp.NextPageToken;
 					}
@@ -365,7 +365,7 @@ namespace Devart.Data.Marketo
 				DoRateLimitAction(() => {
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, "POST", mrStr, null, null, _accessToken, null, null, null, null))
 					{
-						JObject json = _http.ReadJsonObject(response, true);
+						JObject json = _http.ParseJsonObject(response, true);
 						MarketoResponse mktResp = HandleResponse(json);
 						resp = mktResp.Result;
 						}
@@ -384,7 +384,7 @@ namespace Devart.Data.Marketo
 				DoRateLimitAction(() => {
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, cmd.GetHttpMethod(), mrStr, cmd.GetMethodName(), null, _accessToken, null, null, null, null))
 					{
-						JObject json = _http.ReadJsonObject(response, true);
+						JObject json = _http.ParseJsonObject(response, true);
 						results = HandleResponse(json, cmd.Metadata()).GetResult<MarketoResult>();
 					}
 				});
@@ -410,7 +410,7 @@ namespace Devart.Data.Marketo
 					DoRateLimitAction(() => {
 						using (HttpWebResponse response = _http.SendRequest(reqUrl, cmd.GetHttpMethod(), batch, cmd.GetMethodName(), null, _accessToken, null, null, null, null))
 						{
-							JObject json = _http.ReadJsonObject(response, true);
+							JObject json = _http.ParseJsonObject(response, true);
 							results.AddRange(HandleResponse(json, cmd.Metadata()).GetResult<MarketoResult>());
 						}
 					});
@@ -428,7 +428,7 @@ namespace Devart.Data.Marketo
 				DoRateLimitAction(() => {
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, "POST", mrStr, null, null, _accessToken, null, null, null, null))
 					{
-						JObject json = _http.ReadJsonObject(response, true);
+						JObject json = _http.ParseJsonObject(response, true);
 						MarketoResponse mktResp = HandleResponse(json);
 						// Reads exportId from the first result item. First() throws if the result
 						// array is empty.
@@ -446,7 +446,7 @@ namespace Devart.Data.Marketo
 				DoRateLimitAction(() => {
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, "POST", null, null, null, _accessToken, null, null, null, null))
 					{
-						JObject json = _http.ReadJsonObject(response, true);
+						JObject json = _http.ParseJsonObject(response, true);
 						MarketoResponse mktResp = HandleResponse(json);
 						// Only the exact status "Queued" counts as queued.
 						queueable = mktResp.Result.First()["status"].Value<string>() == "Queued";
@@ -468,7 +468,7 @@ namespace Devart.Data.Marketo
 			DoRateLimitAction(() => {
 				using (HttpWebResponse response = _http.SendRequest(reqUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					MarketoResponse mktResp = HandleResponse(json);
 					finished = mktResp.Result.First()["status"].Value<string>() == "Completed";
 					if (finished)
@@ -565,7 +565,7 @@ namespace Devart.Data.Marketo
 			MarketoResponse response = DoRateLimitAction(() => {
 				using (HttpWebResponse httpResp = _http.SendRequest(reqUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(httpResp, true);
+					JObject json = _http.ParseJsonObject(httpResp, true);
 					return HandleResponse(json);
 				}
 			});
@@ -591,7 +591,7 @@ namespace Devart.Data.Marketo
 			return DoRateLimitAction(()=> {
 				using (HttpWebResponse response = _http.SendRequest(reqUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					MarketoResponse resp = HandleResponse(json);
 					return (resp.Success) ? resp.NextPageToken : null;
 				}
