@@ -3,7 +3,7 @@ using Antlr.Runtime;
 using Devart.Data.Expressions;
 using Devart.Data.Internal.Parser;
 
-internal partial class SqlStatementParser : ExpressionParserBase {
+internal partial class SqlStatementParser : ExpressionParser {
 
     public void ParsePredicate() {
         // While backtracking, a leading token 44 followed by 63, 64 or 60 makes the rule return at
@@ -357,7 +357,7 @@ internal partial class SqlStatementParser : ExpressionParserBase {
                 }
                 // The operator text is built before NULL is matched. The Unary node is raised only
                 // after NULL has been matched.
-                if (Backtracking == 0) op = ExpressionParserBase.FormatText("", new object[] { "is", notToken });
+                if (Backtracking == 0) op = ExpressionParser.FormatText("", new object[] { "is", notToken });
                 PushFollow(IsNullSet);
                 ParseNullLiteral2();
                 TrackFollow(-1, IsNullSet);

@@ -2,7 +2,7 @@ using Antlr.Runtime;
 using Devart.Data.Expressions;
 using Devart.Data.Internal.Parser;
 
-internal partial class SqlStatementParser : ExpressionParserBase
+internal partial class SqlStatementParser : ExpressionParser
 {
     /// <summary>
     /// Chooses between ParsePrimary (alternative 1) and ParsePrimaryExpression (alternative 2) by

@@ -4,7 +4,7 @@ using Antlr.Runtime;
 using Devart.Data.Expressions;
 using Devart.Data.Internal.Parser;
 
-internal partial class SqlStatementParser : ExpressionParserBase
+internal partial class SqlStatementParser : ExpressionParser
 {
     public String ParseName()
     {
@@ -1048,9 +1048,9 @@ internal partial class SqlStatementParser : ExpressionParserBase
             if (base.h)
                 return result;
             // The parts are joined with ", " inside parentheses. For example, 10 and 2 give "(10,
-            // 2)". When units2 is null, how it is joined is left to ExpressionParserBase.a.
+            // 2)". When units2 is null, how it is joined is left to ExpressionParser.a.
             if (cov == 0)
-                result = "(" + ExpressionParserBase.a(", ", new object[] { units, units2 }) + ")";
+                result = "(" + ExpressionParser.a(", ", new object[] { units, units2 }) + ")";
         }
         catch (RecognitionError e)
         {
@@ -1502,7 +1502,7 @@ internal partial class SqlStatementParser : ExpressionParserBase
             if (base.h)
                 return result;
             if (cov == 0)
-                result = "(" + ExpressionParserBase.a(", ", new object[] { units, units2 }) + ")";
+                result = "(" + ExpressionParser.a(", ", new object[] { units, units2 }) + ")";
         }
         catch (RecognitionError e)
         {

@@ -2,7 +2,7 @@ using Antlr.Runtime;
 using Devart.Data.Expressions;
 using Devart.Data.Internal.Parser;
 
-internal partial class SqlStatementParser : ExpressionParserBase
+internal partial class SqlStatementParser : ExpressionParser
 {
 	/// <summary>
 	/// Parses token 219, then 68, one or more conditions separated by 95, then 69. An empty list
@@ -726,7 +726,7 @@ internal partial class SqlStatementParser : ExpressionParserBase
 						// The text is joined only outside backtracking, because the captured text
 						// is produced only then.
 						if (Backtracking == 0)
-							text = ExpressionParserBase.JoinWith(" ", new object[] { text, "with", "ties" });
+							text = ExpressionParser.JoinWith(" ", new object[] { text, "with", "ties" });
 					}
 					break;
 			}

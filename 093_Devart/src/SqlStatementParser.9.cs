@@ -4,7 +4,7 @@ using Devart.Data.Expressions;
 using Devart.Data.Internal.Parser;
 
 
-internal partial class SqlStatementParser : Devart.Data.Internal.Parser.ExpressionParserBase
+internal partial class SqlStatementParser : global::ExpressionParser
 {
 	/// <summary>
 	/// Parses token 243 and a column list, then an optional part that starts with 151 (a source

@@ -2,7 +2,7 @@ using Antlr.Runtime;
 using Devart.Data.Expressions;
 using Devart.Data.Internal.Parser;
 
-internal partial class SqlStatementParser : ExpressionParserBase
+internal partial class SqlStatementParser : ExpressionParser
 {
     public string ParseSignToken()
     {
@@ -1005,7 +1005,7 @@ internal partial class SqlStatementParser : ExpressionParserBase
                     // the space before the identifier. Without arguments, only the type token text
                     // is returned.
                     if (!string.IsNullOrEmpty(identifier))
-                        result = ExpressionParserBase.JoinText(string.Empty, new object[] { GetText(typeToken), " (", qualifierToken, " ", identifier, ")" });
+                        result = ExpressionParser.JoinText(string.Empty, new object[] { GetText(typeToken), " (", qualifierToken, " ", identifier, ")" });
                     else
                         result = GetText(typeToken);
                 }

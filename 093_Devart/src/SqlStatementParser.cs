@@ -1,7 +1,7 @@
 using Antlr.Runtime;
 using Devart.Data.Internal.Parser;
 
-internal partial class SqlStatementParser : ExpressionParserBase
+internal partial class SqlStatementParser : ExpressionParser
 {
 	/// <summary>
 	/// Token kind values are plain ints compared against the lookahead token type. Renumbering any
