@@ -259,7 +259,7 @@ namespace Devart.Data.Marketo
 					case SqlNodeType.Constant:
 					case SqlNodeType.Parameter:
 						if (!first) GetUriBuilder().AppendText(",");
-						GetUriBuilder().AppendNode(expr, (ChildColumn)field, parameters);
+						GetUriBuilder().AppendNode(expr, (ColumnDefinition)field, parameters);
 						first = false;
 						break;
 					default:
@@ -351,19 +351,19 @@ namespace Devart.Data.Marketo
 			AppendText(".json");
 		}
 
-		public void AppendParameter(SqlParameter node, ChildColumn column, IParameterCollection parameters)
+		public void AppendParameter(SqlParameter node, ColumnDefinition column, IParameterCollection parameters)
 		{
 			int index = parameters.IndexOf(node.Name);
 			AddPlaceholder(index, column, null);
 		}
 
-		public void AppendConstant(SqlConstant node, ChildColumn column)
+		public void AppendConstant(SqlConstant node, ColumnDefinition column)
 		{
 			string parameterValue = FormatValue(node.Value, column.GetDbType(), column);
 			AppendText(parameterValue);
 		}
 
-		public void AppendNode(SqlNode node, ChildColumn column, IParameterCollection parameters)
+		public void AppendNode(SqlNode node, ColumnDefinition column, IParameterCollection parameters)
 		{
 			switch (node.Type)
 			{

@@ -19,7 +19,7 @@ namespace Devart.Data.Marketo
 		/// </summary>
 		public JsonMode NullMode { get; private set; }
 
-		public void AppendParameter(SqlParameter a_sqlparam, ChildColumn a_column, IParameterCollection a_fields)
+		public void AppendParameter(SqlParameter a_sqlparam, ColumnDefinition a_column, IParameterCollection a_fields)
 		{
 			int word = a_fields.IndexOf(a_sqlparam.Name);
 			AddPlaceholder(word, a_column, null);
@@ -30,7 +30,7 @@ namespace Devart.Data.Marketo
 			AppendText(a_sqlconst.Value.ToString());
 		}
 
-		public void AppendNode(SqlNode a_node, ChildColumn a_column, IParameterCollection a_fields)
+		public void AppendNode(SqlNode a_node, ColumnDefinition a_column, IParameterCollection a_fields)
 		{
 			switch (a_node.Type)
 			{

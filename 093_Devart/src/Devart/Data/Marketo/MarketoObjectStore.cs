@@ -106,7 +106,7 @@ namespace Devart.Data.Marketo
                         nativeType = MarketoNativeType.String;
                     }
 
-                    ((ChildColumn)field).a(ToDbType(nativeType));
+                    ((ColumnDefinition)field).a(ToDbType(nativeType));
                     field.i(field.bpo().ToLower() == "id");
                     field.e(false);
                     field.f(false);
@@ -126,11 +126,11 @@ namespace Devart.Data.Marketo
                     // default to 2000.
                     if (description.length > 0)
                     {
-                        ((ChildColumn)field).a(description.length);
+                        ((ColumnDefinition)field).a(description.length);
                     }
                     else if (field.bqc() == DbType.String)
                     {
-                        ((ChildColumn)field).a(2000);
+                        ((ColumnDefinition)field).a(2000);
                     }
 
                     // On Leads, when the option f() is set, only createdAt and id get flag m;
@@ -173,7 +173,7 @@ namespace Devart.Data.Marketo
                     field.ApiName = fieldMeta.name;
                     // Unlike ApplyDescription, an unknown data type throws here.
                     MarketoNativeType nativeType = (MarketoNativeType)Enum.Parse(typeof(MarketoNativeType), fieldMeta.dataType, true);
-                    ((ChildColumn)field).a(ToDbType(nativeType));
+                    ((ColumnDefinition)field).a(ToDbType(nativeType));
                     switch (nativeType)
                     {
                         case MarketoNativeType.String:
@@ -182,13 +182,13 @@ namespace Devart.Data.Marketo
                         case MarketoNativeType.Url:
                             {
                                 int? length = fieldMeta.length;
-                                ((ChildColumn)field).a(length.HasValue ? length.GetValueOrDefault() : 0);
+                                ((ColumnDefinition)field).a(length.HasValue ? length.GetValueOrDefault() : 0);
                                 break;
                             }
 
                         default:
                             {
-                                ((ChildColumn)field).a(-1);
+                                ((ColumnDefinition)field).a(-1);
                                 break;
                             }
                     }

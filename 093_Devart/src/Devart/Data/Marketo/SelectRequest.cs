@@ -17,7 +17,7 @@ namespace Devart.Data.Marketo
       GetBuilder().AppendPathSeparator();
       GetBuilder().Append(marketoObject.SourceName);
       GetBuilder().AppendPathSeparator();
-      GetBuilder().AppendNode(collector.FindNodeIgnoreCase((ColumnMetadata)keyField), (ChildColumn)keyField, parameters);
+      GetBuilder().AppendNode(collector.FindNodeIgnoreCase((ColumnMetadata)keyField), (ColumnDefinition)keyField, parameters);
       GetBuilder().AppendJsonSuffix();
     }
 
