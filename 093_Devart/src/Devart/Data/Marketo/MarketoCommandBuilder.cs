@@ -22,7 +22,7 @@ namespace Devart.Data.Marketo
     /// </summary>
     [ToolboxBitmap(typeof(MarketoCommandBuilder), "Images.MarketoCommandBuilder.bmp")]
 
-    [ResourceDescription("DbCommandBuilder_Description")]
+    [LocalizedDescription("DbCommandBuilder_Description")]
 
     [Designer("Devart.Data.Marketo.Design.MarketoCommandBuilderDesigner, Devart.Data.Marketo.Design")]
 
