@@ -14,40 +14,40 @@ namespace Devart.Data
   /// <summary>
   /// Forward-only reader over the rows a ParameterRowSet renders.
   /// </summary>
-  internal class RowDataReader : DataRecordBase
+  internal class RowDataReader : RecordReaderBase
   {
-    internal RowDataReader(ParameterRowSet dt, ColumnBindingList props, ParameterSet addInfo) : base(props, 0)
+    internal RowDataReader(ParameterRowSet dt, ColumnInfoCollection props, IParameterCollection addInfo) : base(props, 0)
     {
       this.rowSet = dt;
       this.parameters = addInfo;
       this.index = -1;
     }
     private ParameterRowSet rowSet;
-    private ParameterSet parameters;
+    private IParameterCollection parameters;
     private bool finished;
     private List<Dictionary<string, object>> rows;
     private int index;
 
-    protected override void Dispose3(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
-      base.Dispose3(disposing);
+      base.DisposeCore(disposing);
     }
 
     /// <summary>
     /// Readability and exhaustion come only from the finished flag: IsReadable is true only after
     /// reading has ended.
     /// </summary>
-    public override bool IsReadable()
-    {
+    public override bool HasRows
+    { get {
       return this.finished;
-    }
+    } }
 
-    public override bool IsExhausted()
-    {
+    public override bool IsClosed
+    { get {
       return !this.finished;
-    }
+    } }
 
-    public override bool CanAdvance()
+    public override bool NextResult()
     {
       if (this.finished)
         return false;

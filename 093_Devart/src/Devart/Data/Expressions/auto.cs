@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+#if MARKETO_COPIES // second copies of 080's SqlLike, SqlJoin, OrderItem, SqlCase, SqlCast, SqlNull, SqlCoreFunction and the DDL nodes (080_Devart/src/Devart/Data/Expressions is built)
 namespace Devart.Data.Expressions
 {
 internal sealed class SqlLike : SqlNode
@@ -347,17 +348,19 @@ internal sealed class SqlRefreshTable : SqlNode
 }
 
 }
+#endif
 
 namespace Devart.Data
 {
-internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TOwner, Devart.Data.Expressions.SqlUpdate> where TOwner : BaseCommand
+#if MARKETO_COPIES // another version of 080's UpdateCommand2 (080_Devart/src/Devart/Data/UpdateCommand2.cs is built; its KeyedSelectBuilder is KeyFilterBase): MarketoUpdateCommand stands on UpdateCommand2
+internal abstract class UpdateCommand2<TOwner, TItem> : DmlStatementBuilder<TOwner, Devart.Data.Expressions.SqlUpdate> where TOwner : IDataCommand
 {
     private bool isPreview;
     private ag updateCommand;
     private ag selectCommand;
     private ag returningCommand;
-    private ColumnBindingList returningColumns;
-    private ParameterSet parameters;
+    private ColumnInfoCollection returningColumns;
+    private IParameterCollection parameters;
     internal UpdateCommandBase(TOwner owner, Devart.Data.Expressions.SqlUpdate update)
       : base(owner, update)
     {
@@ -382,9 +385,9 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         }
         base.Dispose(disposing);
     }
-    public override BaseRecord ExecuteReader(ParameterSet parameterValues, CommandBehavior2 behavior)
+    public override IDataRecordReader ExecuteReader(IParameterCollection parameterValues, FetchMode behavior)
     {
-        BaseRecord result = null;
+        IDataRecordReader result = null;
         if (this.selectCommand != null)
         {
             if (this.isPreview)
@@ -392,7 +395,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             // The key rows are buffered and the bound parameter values are copied into them. The
             // update then runs once per buffered row, and expression results reach the update
             // through the columns aliased to parameter names.
-            using (BaseRecord keys = this.selectCommand.Execute(parameterValues, behavior))
+            using (IDataRecordReader keys = this.selectCommand.Execute(parameterValues, behavior))
             {
                 BufferedReader buffered = new BufferedReader(keys);
                 if (this.parameters != null)
@@ -425,8 +428,8 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
     {
         this.Validate(update);
         this.ConvertConstants(update);
-        FieldDefinition[] keyFields = ij(this.a());
-        List<FieldDefinition> extraFields = ik(this.a(), update);
+        ColumnMetadata[] keyFields = ij(this.a());
+        List<ColumnMetadata> extraFields = ik(this.a(), update);
         // The assignment also stores the preview flag. In preview mode only a SELECT is built and
         // no update command exists, so ExecuteReader must return the select result without running
         // an update.
@@ -438,7 +441,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
                 select.Where = (Devart.Data.Expressions.SqlNode)update.Where.Clone();
             for (int i = 0; i < keyFields.Length; i++)
             {
-                FieldDefinition field = keyFields[i];
+                ColumnMetadata field = keyFields[i];
                 select.AddColumn(new Devart.Data.Expressions.SqlColumn
                 {
                     Name = field.Name,
@@ -487,12 +490,12 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         if ((this.a().Flags & Devart.Data.ObjectFlags.e) != Devart.Data.ObjectFlags.e)
             throw new InvalidOperationException(string.Format("Table '{0}' does not support UPDATE statement.", this.a().Name));
         if (update.HasReturning)
-            CommandBuilderBase<TOwner, Devart.Data.Expressions.SqlUpdate>.a(this.a(), update.Returning);
+            DmlStatementBuilder<TOwner, Devart.Data.Expressions.SqlUpdate>.a(this.a(), update.Returning);
         for (int count = 0; count < update.Columns.Count; ++count)
         {
             Devart.Data.Expressions.SqlColumn column = update.Columns[count];
             Devart.Data.Expressions.SqlNode sqlNode = update.Values[count];
-            FieldDefinition field = this.a().bpn(column.Name);
+            ColumnMetadata field = this.a().bpn(column.Name);
             // A column with neither flag is reported as read-only. A column with only h set is
             // reported as not updatable.
             if ((field.Flags & Devart.Data.ColumnFlags.i) != Devart.Data.ColumnFlags.i && (field.Flags & Devart.Data.ColumnFlags.h) != Devart.Data.ColumnFlags.h)
@@ -515,7 +518,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             }
         }
     }
-    private Devart.Data.Expressions.SqlUpdate BuildUpdate(Devart.Data.Expressions.SqlUpdate update, FieldDefinition[] keyFields, List<FieldDefinition> extraFields, out Devart.Data.Expressions.SqlSelect keySelect, ref Devart.Data.Expressions.SqlSelect returningSelect)
+    private Devart.Data.Expressions.SqlUpdate BuildUpdate(Devart.Data.Expressions.SqlUpdate update, ColumnMetadata[] keyFields, List<ColumnMetadata> extraFields, out Devart.Data.Expressions.SqlSelect keySelect, ref Devart.Data.Expressions.SqlSelect returningSelect)
     {
         var result = new Devart.Data.Expressions.SqlUpdate();
         result.Table = (Devart.Data.Expressions.SqlTable)update.Table.Clone();
@@ -536,7 +539,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         }
         if (extraFields != null)
         {
-            foreach (FieldDefinition field in extraFields)
+            foreach (ColumnMetadata field in extraFields)
                 result.AddColumn(new Devart.Data.Expressions.SqlColumn
                 {
                     Name = field.Name,
@@ -580,14 +583,14 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
                     hasExpressions = true;
             }
         }
-        Dictionary<string, FieldDefinition> extraParameters = null;
+        Dictionary<string, ColumnMetadata> extraParameters = null;
         if (extraFields != null)
         {
             // Extra parameters are numbered after the value indexes so names stay distinct. With 3
             // values, the first extra field gets index 3.
             int parameterIndex = update.Values.Count;
-            extraParameters = new Dictionary<string, FieldDefinition>();
-            foreach (FieldDefinition field in extraFields)
+            extraParameters = new Dictionary<string, ColumnMetadata>();
+            foreach (ColumnMetadata field in extraFields)
             {
                 string parameterName = prefix + parameterIndex.ToString();
                 System.Data.DbType dbType = field.DbType;
@@ -600,7 +603,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             this.parameters = ParameterCollector.Collect(update) ?? new ParameterCollection();
         // The WHERE is rebuilt from the keys and extra parameters. keySelect comes back from this
         // helper and may be null.
-        result.Where = CommandBuilderBase<TOwner, Devart.Data.Expressions.SqlUpdate>.a(update.Table, update.Where, keyFields, extraParameters, this.parameters, out keySelect);
+        result.Where = DmlStatementBuilder<TOwner, Devart.Data.Expressions.SqlUpdate>.a(update.Table, update.Where, keyFields, extraParameters, this.parameters, out keySelect);
         if (hasExpressions)
         {
             // Expression values need a row source, so a key select over the original table and
@@ -638,7 +641,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
                 this.ConvertConstant((Devart.Data.Expressions.SqlConstant)update.Values[count], this.a().bpn(update.Columns[count].Name));
         }
     }
-    private void ConvertConstant(Devart.Data.Expressions.SqlConstant constant, FieldDefinition field)
+    private void ConvertConstant(Devart.Data.Expressions.SqlConstant constant, ColumnMetadata field)
     {
         // Only constants whose type differs from the column's mapped type are touched.
         var dataType = SqlTypeMapper.ToSqlDataType(field.DbType);
@@ -654,11 +657,11 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
                 case Devart.Data.Expressions.SqlDataType.DateTime:
                 case Devart.Data.Expressions.SqlDataType.Time:
                 case Devart.Data.Expressions.SqlDataType.Date:
-                    constant.Value = UpdateCommandBase<TOwner, TItem>.ToDateTime(constant.Value);
+                    constant.Value = UpdateCommand2<TOwner, TItem>.ToDateTime(constant.Value);
                     constant.ValueType = dataType;
                     return;
                 case Devart.Data.Expressions.SqlDataType.Boolean:
-                    constant.Value = UpdateCommandBase<TOwner, TItem>.ToBoolean(constant.Value);
+                    constant.Value = UpdateCommand2<TOwner, TItem>.ToBoolean(constant.Value);
                     constant.ValueType = dataType;
                     return;
                 // Only the type tag changes here. The stored value itself is not converted.
@@ -692,11 +695,11 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         }
         return value;
     }
-    protected abstract class KeyedSelectBuilder : StatementHandler<TOwner, TItem, Devart.Data.Expressions.SqlUpdate>
+    protected abstract class KeyFilterBase : StatementExecutorBase<TOwner, TItem, Devart.Data.Expressions.SqlUpdate>
     {
         private string[] keyNames;
         private bool simpleKey;
-        public KeyedSelectBuilder(TOwner owner, Devart.Data.Expressions.SqlUpdate update)
+        public KeyFilterBase(TOwner owner, Devart.Data.Expressions.SqlUpdate update)
           : base(owner, update)
         {
             // Runs in the constructor, so the update's WHERE must already be in key-filter form
@@ -729,7 +732,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             this.simpleKey = value;
         }
 
-        protected virtual BaseRecord CreateReader<TKey>(TKey[] keys)
+        protected virtual IDataRecordReader CreateReader<TKey>(TKey[] keys)
         {
             if (this.HasWhereClause())
             {
@@ -738,7 +741,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
                 // With no keys, an empty reader is returned instead of a query with an empty
                 // filter.
                 if (keys.Length > 0)
-                    return new cs(this.g().hc(this.BuildKeySelect<TKey>(keys), true).Execute(null, CommandBehavior2.a), keys.Length);
+                    return new cs(this.g().hc(this.BuildKeySelect<TKey>(keys), true).Execute(null, FetchMode.a), keys.Length);
                 return new KeyedRow(keys.Length, this.Columns());
             }
             return new KeyedRow(keys.Length);
@@ -749,7 +752,7 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             Devart.Data.Expressions.SqlSelect select = (Devart.Data.Expressions.SqlSelect)this.statement.Returning.Clone();
             // First throws when the table has no primary field. Only the first primary field is
             // used to filter.
-            FieldDefinition keyColumn = this.TargetTable().Fields.First(field => field.Primary);
+            ColumnMetadata keyColumn = this.TargetTable().Fields.First(field => field.Primary);
             // One key gives an equality test with the constant on the left. Several keys give an
             // IN list.
             if (keys.Length == 1)
@@ -778,16 +781,16 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
             return select;
         }
 
-        protected override QueryContext ResolveTable(Devart.Data.Expressions.SqlUpdate update)
+        protected override ISchemaProvider ResolveTable(Devart.Data.Expressions.SqlUpdate update)
         {
             return this.h().bo3(update.Table.Name);
         }
 
-        protected override ColumnBindingList ResolveColumns(QueryContext context, Devart.Data.Expressions.SqlUpdate update)
+        protected override ColumnInfoCollection ResolveColumns(ISchemaProvider context, Devart.Data.Expressions.SqlUpdate update)
         {
             if (update.HasReturning)
             {
-                ColumnBindingList columns = SqlTypeMapper.BuildColumnList(context, update.Returning.Columns);
+                ColumnInfoCollection columns = SqlTypeMapper.BuildColumnList(context, update.Returning.Columns);
                 // All returns true for an empty list, so returning no columns also counts as a
                 // simple key.
                 this.SetSimpleKey(columns.All(column => column.IsKey));
@@ -822,8 +825,9 @@ internal abstract class UpdateCommandBase<TOwner, TItem> : CommandBuilderBase<TO
         }
     }
 }
+#endif
 
-internal sealed class TypedParameter : Parameter2
+internal sealed class TypedParameter : IParameter
 {
     private System.Data.DbType dbType;
     private string name;

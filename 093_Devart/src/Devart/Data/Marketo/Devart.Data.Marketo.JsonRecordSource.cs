@@ -6,10 +6,10 @@ namespace Devart.Data.Marketo
     /// <summary>
     /// Serves records already in hand as one page. No further pages are ever fetched.
     /// </summary>
-    internal class JsonRecordSource : CommandBase
+    internal class JsonRecordSource : MarketoJsonReader
     {
-        public JsonRecordSource(IMarketoClient client, MarketoObject marketoObject, JsonArray records, ColumnBindingList columns, bool countRows)
-            : base(client, marketoObject, columns ?? new ColumnBindingList(), records.Count<JsonNode>())
+        public JsonRecordSource(IMarketoClient client, MarketoObject marketoObject, JArray records, ColumnInfoCollection columns, bool countRows)
+            : base(client, marketoObject, columns ?? new ColumnInfoCollection(), records.Count<JToken>())
         {
             // Without a DefaultValue the records are used as given.
             if (string.IsNullOrEmpty(marketoObject.DefaultValue))
@@ -20,25 +20,25 @@ namespace Devart.Data.Marketo
             {
                 // Only the first record is read. Its child named by DefaultValue becomes the item
                 // list, and a missing child gives an empty list.
-                JsonNode first = records[0];
-                JsonNode nested = first.GetChild(marketoObject.DefaultValue);
-                items = nested == null ? new JsonArray() : nested as JsonArray;
+                JToken first = records[0];
+                JToken nested = first.GetChild(marketoObject.DefaultValue);
+                items = nested == null ? new JArray() : nested as JArray;
             }
             else
             {
-                items = new JsonArray();
+                items = new JArray();
             }
 
             // rowCount stays 0 unless countRows is set.
-            rowCount = countRows ? items.Count<JsonNode>() : 0;
-            rowIndex = -1;
-            hasNextPage = false;
+            rowCount = countRows ? items.Count<JToken>() : 0;
+            position = -1;
+            hasMorePages = false;
         }
 
         /// <summary>
         /// All data arrives through the constructor.
         /// </summary>
-        protected override bool TryLoadNextPage()
+        protected override bool LoadNextPage()
         {
             return false;
         }

@@ -22,11 +22,11 @@ namespace Devart.Data.Marketo
     /// </summary>
     [ToolboxBitmap(typeof(MarketoCommandBuilder), "Images.MarketoCommandBuilder.bmp")]
 
-    [ResourceDescription("DbCommandBuilder_Description")]
+    [LocalizedDescription("DbCommandBuilder_Description")]
 
     [Designer("Devart.Data.Marketo.Design.MarketoCommandBuilderDesigner, Devart.Data.Marketo.Design")]
 
-    class MarketoCommandBuilder : CommandBuilderBase
+    class MarketoCommandBuilder : QuotedCommandBuilderBase
 
     {
 
@@ -70,7 +70,7 @@ namespace Devart.Data.Marketo
 
         {
 
-            CommandBuilderBase.PrepareCommand(command);
+            QuotedCommandBuilderBase.RunWithParameterReset(command);
 
         }
 

@@ -19,7 +19,7 @@ namespace Devart.Data.Marketo
 	/// goes through DoRateLimitAction, so throttling and the base class retry logic apply to all of
 	/// them.
 	/// </summary>
-	internal sealed class MarketoConnection2 : RequestExecutor, IMarketoClient
+	internal sealed class MarketoConnection2 : ConnectionBase, IMarketoClient
 	{
 		internal MarketoConnection2(MarketoConnectionOptions connectionString) : base(connectionString, ProviderName)
 		{
@@ -58,14 +58,14 @@ namespace Devart.Data.Marketo
 		private static readonly string loginUrlFormat = "/oauth/token?grant_type=client_credentials&client_id={0}&client_secret={1}";
 		private static readonly string describeUrlFormat = "/{0}/describe.json";
 
-		protected override ObjectRegistry CreateReader(MetadataStorage storage)
+		protected override IColumnCollection CreateSession(INameMapper storage)
 		{
 			return new MarketoObjectStore(this, storage);
 		}
 
 		internal MarketoConnectionOptions ToConnectionOptions()
 		{
-			return (MarketoConnectionOptions)this.Connection();
+			return (MarketoConnectionOptions)this.Options;
 		}
 
 		private IEnumerable<T> GetODataObjects<T>(MarketoObject desc)
@@ -74,7 +74,7 @@ namespace Devart.Data.Marketo
 			return DoRateLimitAction(() => {
 				using (HttpWebResponse response = _http.SendRequest(requestUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					MarketoResponse myResp = HandleResponse(json, desc);
 					return myResp.GetResult<T>();
 				}
@@ -99,7 +99,7 @@ namespace Devart.Data.Marketo
 			return DoRateLimitAction(() => {
 				using (HttpWebResponse response = _http.SendRequest(requestUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					MarketoResponse myResp = HandleResponse(json, desc);
 					return myResp.GetResult<CustomObjMeta>();
 				}
@@ -113,16 +113,16 @@ namespace Devart.Data.Marketo
 			return DoRateLimitAction(() => {
 				using (HttpWebResponse response = _http.SendRequest(requestUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					MarketoResponse myResp = HandleResponse(json);
 					return myResp.GetResult<CustomObjMeta>();
 				}
 			});
 		}
 
-		protected override Dictionary<string, string> GetExtraHeaders()
+		protected override Dictionary<string, string> GetHeaders()
 		{
-			// These values let CanRetryWithHeaders rebuild the session, including the current
+			// These values let ValidateOptions rebuild the session, including the current
 			// token, without logging in again.
 			var props = new Dictionary<string, string> {
 				{ "Client Id", _clientId },
@@ -140,7 +140,7 @@ namespace Devart.Data.Marketo
 		/// it returns false and leaves the fields unchanged. Int32.Parse throws on a non-numeric
 		/// limit.
 		/// </summary>
-		protected override bool CanRetryWithHeaders(Dictionary<string, string> props)
+		protected override bool ValidateOptions(Dictionary<string, string> props)
 		{
 			if (props.ContainsKey("Client Id") && props.ContainsKey("Client secret") && props.ContainsKey("Domain") &&
 				props.ContainsKey("LimitWindow") && props.ContainsKey("LimitCount") &&
@@ -181,7 +181,7 @@ namespace Devart.Data.Marketo
 				string loginRelUrl = _identityEndpoint + String.Format(loginUrlFormat, _clientId, _clientSecret);
 				using (HttpWebResponse response = _http.SendRequest(loginRelUrl, "GET", null, null, null, null, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					// HandleResponse throws on a failed login, so the token is set only from a
 					// successful reply.
 					HandleResponse(json);
@@ -195,7 +195,7 @@ namespace Devart.Data.Marketo
 			}
 		}
 
-		protected override void ReleaseResources()
+		protected override void Disconnect()
 		{
 			// Clears the token so a released connection cannot reuse the old session.
 			this._accessToken.SetAccessToken(string.Empty);
@@ -205,7 +205,7 @@ namespace Devart.Data.Marketo
         /// Only server-busy and concurrency-limit errors are retried as plain failures; all other
         /// Marketo errors are final.
         /// </summary>
-        protected override bool IsRetryableException(Exception ex)
+        protected override bool IsSessionLost(Exception ex)
         {
             MarketoException mex = ex as MarketoException;
             if (mex != null && mex.MarketoErrors != null)
@@ -227,7 +227,7 @@ namespace Devart.Data.Marketo
         /// Exceptions that already carry Marketo error codes are passed through unchanged, keeping
         /// the codes. Anything else is wrapped with its message and inner exception.
         /// </summary>
-        protected override DbException ConvertException(Exception ex)
+        protected override DbException WrapException(Exception ex)
         {
             MarketoException mex = (ex as MarketoException);
             if (mex != null && mex.MarketoErrors != null)
@@ -253,7 +253,7 @@ namespace Devart.Data.Marketo
 		#endregion
 
 		#region Common
-		protected override int GetMaxRetries(ConnectionOptions options)
+		protected override int GetRetryLimit(ConnectionOptions options)
 		{
 			MarketoConnectionOptions opts = (MarketoConnectionOptions)options;
 			return opts.GetHashCode();
@@ -262,7 +262,7 @@ namespace Devart.Data.Marketo
 
 		#region NodeHandling
 
-		public override ICommandHandler TranslateStatement(SqlNode expNode, bool resetColCase = false)
+		public override IDataReaderCore Execute(SqlNode expNode, bool resetColCase = false)
 		{
 			switch (expNode.Type)
 			{
@@ -284,11 +284,11 @@ namespace Devart.Data.Marketo
 
 		public MarketoObjectStore ToDataReader()
 		{
-			return this.Reader() as MarketoObjectStore;
+			return this.Parameters as MarketoObjectStore;
 		}
 
 		#region Rest API
-		public MarketoResponse FetchPage(PagedGetRequest cmd, ParameterSet parameters)
+		public MarketoResponse FetchPage(PagedGetRequest cmd, IParameterCollection parameters)
 		{
 			// The paging token is derived from the since date only on the first page, when no
 			// NextPageToken is set yet. Later pages reuse the token the previous response stored
@@ -326,13 +326,13 @@ namespace Devart.Data.Marketo
 			{
 				return DoRateLimitAction(() => {
 					MarketoResponse resp = null;
-					using (Stream mrStr = ToStream(reqUri.Query))
+					using (Stream mrStr = ToMemoryStream(reqUri.Query))
 					{
 						using (HttpWebResponse response = _http.SendRequest(
 							string.Format("{0}://{1}{2}?_method=GET", reqUri.Scheme, reqUri.Host, reqUri.LocalPath),
 							"POST", mrStr, "application/x-www-form-urlencoded;charset=\"utf-8\"", null, _accessToken, null, null, null, null))
 						{
-							JObject json = _http.ReadJsonObject(response, true);
+							JObject json = _http.ParseJsonObject(response, true);
 							resp = HandleResponse(json, cmd.Metadata());
 							cmd.NextPageToken = resp.NextPageToken;
 						}
@@ -347,7 +347,7 @@ namespace Devart.Data.Marketo
 					MarketoResponse resp = null;
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 					{
-						JObject json = _http.ReadJsonObject(response, true);
+						JObject json = _http.ParseJsonObject(response, true);
 						resp = HandleResponse(json, cmd.Metadata());
 						cmd.NextPageToken = resp.NextPageToken;
 					}
@@ -356,7 +356,7 @@ namespace Devart.Data.Marketo
 			}
 		}
 
-		public JArray CreateBulkExport(MarketoCommandBase cmd, ParameterSet parameters)
+		public JArray CreateBulkExport(MarketoCommandBase cmd, IParameterCollection parameters)
 		{
 			JArray resp = null;
 			using (Stream mrStr = cmd.GetRequestStream(parameters))
@@ -365,7 +365,7 @@ namespace Devart.Data.Marketo
 				DoRateLimitAction(() => {
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, "POST", mrStr, null, null, _accessToken, null, null, null, null))
 					{
-						JObject json = _http.ReadJsonObject(response, true);
+						JObject json = _http.ParseJsonObject(response, true);
 						MarketoResponse mktResp = HandleResponse(json);
 						resp = mktResp.Result;
 						}
@@ -375,7 +375,7 @@ namespace Devart.Data.Marketo
 			return resp;
 		}
 
-		public IEnumerable<MarketoResult> ReadExportResults(RequestBody cmd, ParameterSet parameters)
+		public IEnumerable<MarketoResult> ReadExportResults(RequestBody cmd, IParameterCollection parameters)
 		{
 			IEnumerable<MarketoResult> results = null;
 			using (Stream mrStr = cmd.GetRequestStream(parameters))
@@ -384,7 +384,7 @@ namespace Devart.Data.Marketo
 				DoRateLimitAction(() => {
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, cmd.GetHttpMethod(), mrStr, cmd.GetMethodName(), null, _accessToken, null, null, null, null))
 					{
-						JObject json = _http.ReadJsonObject(response, true);
+						JObject json = _http.ParseJsonObject(response, true);
 						results = HandleResponse(json, cmd.Metadata()).GetResult<MarketoResult>();
 					}
 				});
@@ -410,7 +410,7 @@ namespace Devart.Data.Marketo
 					DoRateLimitAction(() => {
 						using (HttpWebResponse response = _http.SendRequest(reqUrl, cmd.GetHttpMethod(), batch, cmd.GetMethodName(), null, _accessToken, null, null, null, null))
 						{
-							JObject json = _http.ReadJsonObject(response, true);
+							JObject json = _http.ParseJsonObject(response, true);
 							results.AddRange(HandleResponse(json, cmd.Metadata()).GetResult<MarketoResult>());
 						}
 					});
@@ -422,13 +422,13 @@ namespace Devart.Data.Marketo
 		public string FetchText(string relativeUrl, string body)
 		{
 			string exportId = "";
-			using (Stream mrStr = ToStream(body))
+			using (Stream mrStr = ToMemoryStream(body))
 			{
 				string reqUrl = _bulkApiEndpoint + relativeUrl;
 				DoRateLimitAction(() => {
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, "POST", mrStr, null, null, _accessToken, null, null, null, null))
 					{
-						JObject json = _http.ReadJsonObject(response, true);
+						JObject json = _http.ParseJsonObject(response, true);
 						MarketoResponse mktResp = HandleResponse(json);
 						// Reads exportId from the first result item. First() throws if the result
 						// array is empty.
@@ -446,7 +446,7 @@ namespace Devart.Data.Marketo
 				DoRateLimitAction(() => {
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, "POST", null, null, null, _accessToken, null, null, null, null))
 					{
-						JObject json = _http.ReadJsonObject(response, true);
+						JObject json = _http.ParseJsonObject(response, true);
 						MarketoResponse mktResp = HandleResponse(json);
 						// Only the exact status "Queued" counts as queued.
 						queueable = mktResp.Result.First()["status"].Value<string>() == "Queued";
@@ -468,7 +468,7 @@ namespace Devart.Data.Marketo
 			DoRateLimitAction(() => {
 				using (HttpWebResponse response = _http.SendRequest(reqUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					MarketoResponse mktResp = HandleResponse(json);
 					finished = mktResp.Result.First()["status"].Value<string>() == "Completed";
 					if (finished)
@@ -565,7 +565,7 @@ namespace Devart.Data.Marketo
 			MarketoResponse response = DoRateLimitAction(() => {
 				using (HttpWebResponse httpResp = _http.SendRequest(reqUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(httpResp, true);
+					JObject json = _http.ParseJsonObject(httpResp, true);
 					return HandleResponse(json);
 				}
 			});
@@ -591,7 +591,7 @@ namespace Devart.Data.Marketo
 			return DoRateLimitAction(()=> {
 				using (HttpWebResponse response = _http.SendRequest(reqUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
-					JObject json = _http.ReadJsonObject(response, true);
+					JObject json = _http.ParseJsonObject(response, true);
 					MarketoResponse resp = HandleResponse(json);
 					return (resp.Success) ? resp.NextPageToken : null;
 				}
@@ -602,7 +602,7 @@ namespace Devart.Data.Marketo
 		/// An expired token counts as transient, so the base class can reconnect and repeat the
 		/// call.
 		/// </summary>
-		protected override bool IsTransientWebError(Exception ex)
+		protected override bool IsTransientError(Exception ex)
 		{
 			var mex = ex as MarketoException;
 			if (mex != null && mex.MarketoErrors != null)
@@ -617,7 +617,7 @@ namespace Devart.Data.Marketo
 							break;
 					}
 			}
-			return base.IsTransientWebError(ex);
+			return base.IsTransientError(ex);
 		}
 		#endregion
 
@@ -636,7 +636,7 @@ namespace Devart.Data.Marketo
 					action();
 					return 0;
 				};
-				Execute(withAction);
+				ExecuteWithRetry(withAction);
 			}
 			finally
 			{
@@ -653,7 +653,7 @@ namespace Devart.Data.Marketo
 			_rateLimit.Throttle();
 			try
 			{
-				return Execute(action);
+				return ExecuteWithRetry(action);
 			}
 			finally
 			{

@@ -8,21 +8,21 @@ using System.Linq;
 namespace Devart.Data.Marketo
 {
     /// <summary>
-    /// Object cache for the service: standard objects come from ObjectRegistry, custom objects from
+    /// Object cache for the service: standard objects come from EntityMetadataCatalog, custom objects from
     /// the connection, and fields load lazily per object.
     /// </summary>
-    internal sealed class MarketoObjectStore : ObjectCacheBase
+    internal sealed class MarketoObjectStore : SchemaObjectCache
     {
         private MarketoConnection2 connection;
 
         private Dictionary<string, CustomObjMeta> customObjects;
 
-        internal MarketoObjectStore(MarketoConnection2 connection, MetadataStorage storage) : base(storage)
+        internal MarketoObjectStore(MarketoConnection2 connection, INameMapper storage) : base(storage)
         {
             this.connection = connection;
         }
 
-        protected override ObjectDefinition CreateObjectInstance()
+        protected override EntityDefinition CreateObjectInstance()
         {
             return new MarketoObject(this);
         }
@@ -38,10 +38,10 @@ namespace Devart.Data.Marketo
         /// </summary>
         protected override void LoadObjects()
         {
-            foreach (string name in ObjectRegistry.eef)
+            foreach (string name in EntityMetadataCatalog.AllEntityNames)
             {
-                ObjectDefinition record = this.AddObject(name);
-                ObjectRegistry.bn((MarketoObject)record);
+                EntityDefinition record = this.AddObject(name);
+                EntityMetadataCatalog.DefineEntitySchema((MarketoObject)record);
             }
 
             // Any failure while listing custom objects is swallowed, so the cache still holds the
@@ -83,14 +83,14 @@ namespace Devart.Data.Marketo
             {
                 if (description.rest is object)
                 {
-                    MarketoField field;
+                    MarketoFieldMetadata field;
                     if (obj.HasField(description.displayName))
                     {
                         field = obj.FindField(description.displayName);
                     }
                     else
                     {
-                        field = (MarketoField)obj.AddField(description.displayName);
+                        field = (MarketoFieldMetadata)obj.AddField(description.displayName);
                     }
 
                     field.ApiName = description.rest.name;
@@ -106,7 +106,7 @@ namespace Devart.Data.Marketo
                         nativeType = MarketoNativeType.String;
                     }
 
-                    ((ChildColumn)field).a(ToDbType(nativeType));
+                    ((ColumnDefinition)field).a(ToDbType(nativeType));
                     field.i(field.bpo().ToLower() == "id");
                     field.e(false);
                     field.f(false);
@@ -126,11 +126,11 @@ namespace Devart.Data.Marketo
                     // default to 2000.
                     if (description.length > 0)
                     {
-                        ((ChildColumn)field).a(description.length);
+                        ((ColumnDefinition)field).a(description.length);
                     }
                     else if (field.bqc() == DbType.String)
                     {
-                        ((ChildColumn)field).a(2000);
+                        ((ColumnDefinition)field).a(2000);
                     }
 
                     // On Leads, when the option f() is set, only createdAt and id get flag m;
@@ -169,11 +169,11 @@ namespace Devart.Data.Marketo
             {
                 foreach (CustomObjFields fieldMeta in meta.fields)
                 {
-                    var field = obj.AddField(fieldMeta.displayName) as MarketoField;
+                    var field = obj.AddField(fieldMeta.displayName) as MarketoFieldMetadata;
                     field.ApiName = fieldMeta.name;
                     // Unlike ApplyDescription, an unknown data type throws here.
                     MarketoNativeType nativeType = (MarketoNativeType)Enum.Parse(typeof(MarketoNativeType), fieldMeta.dataType, true);
-                    ((ChildColumn)field).a(ToDbType(nativeType));
+                    ((ColumnDefinition)field).a(ToDbType(nativeType));
                     switch (nativeType)
                     {
                         case MarketoNativeType.String:
@@ -182,13 +182,13 @@ namespace Devart.Data.Marketo
                         case MarketoNativeType.Url:
                             {
                                 int? length = fieldMeta.length;
-                                ((ChildColumn)field).a(length.HasValue ? length.GetValueOrDefault() : 0);
+                                ((ColumnDefinition)field).a(length.HasValue ? length.GetValueOrDefault() : 0);
                                 break;
                             }
 
                         default:
                             {
-                                ((ChildColumn)field).a(-1);
+                                ((ColumnDefinition)field).a(-1);
                                 break;
                             }
                     }
@@ -232,7 +232,7 @@ namespace Devart.Data.Marketo
         /// Hidden objects first get metadata from the list cache; the category switch that follows
         /// may load and apply more metadata.
         /// </summary>
-        protected override void LoadObject(ObjectDefinition definition)
+        protected override void LoadObject(EntityDefinition definition)
         {
             var obj = (MarketoObject)definition;
             if (obj.Hidden())
@@ -245,7 +245,7 @@ namespace Devart.Data.Marketo
             }
             else
             {
-                ObjectRegistry.bm(obj);
+                EntityMetadataCatalog.DefineEntityIndexes(obj);
             }
 
             switch (obj.Category())
@@ -278,18 +278,18 @@ namespace Devart.Data.Marketo
                     }
             }
 
-            ObjectRegistry.a6(obj);
+            EntityMetadataCatalog.RestrictFieldsToAllowedNames(obj);
             switch (obj.Name())
             {
                 case "Leads":
                     {
-                        ObjectRegistry.a8(obj);
+                        EntityMetadataCatalog.ApplyLeadAttributeRules(obj);
                         break;
                     }
 
                 case "OpportunityRoles":
                     {
-                        ObjectRegistry.a7(obj);
+                        EntityMetadataCatalog.ApplyOpportunityRoleRules(obj);
                         break;
                     }
             }

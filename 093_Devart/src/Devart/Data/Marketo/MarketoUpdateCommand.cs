@@ -12,40 +12,40 @@ namespace Devart.Data.Marketo
 	/// Update command for the marketing service: decides which fields an update may send and
 	/// returns a reader that runs the request and reports changed record ids.
 	/// </summary>
-	internal class MarketoUpdateCommand : UpdateCommandBase<IMarketoClient, TextBuilderBase>
+	internal class MarketoUpdateCommand : UpdateCommand2<IMarketoClient, ExpressionBase>
 	{
 		public MarketoUpdateCommand(IMarketoClient client, SqlUpdate update)
 			: base(client, update)
 		{
 		}
 
-		protected override FieldDefinition[] GetUpdatableFields(QueryContext context)
+		protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider context)
 		{
 			// A field is updatable when any one of these four tests holds; RequiredForUpdate lets
 			// a field through even if the other tests would exclude it.
-			return context.Fields.Cast<MarketoField>().Where((MarketoField field) => field.bpu() || field.VirtualFK || field.bp2() || field.RequiredForUpdate).ToArray();
+			return context.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => field.bpu() || field.VirtualFK || field.bp2() || field.RequiredForUpdate).ToArray();
 		}
 
 		/// <summary>
 		/// Returns the sibling fields that share a ParentName with any column in the SET list but
 		/// are not themselves in that list, so a grouped value is sent whole.
 		/// </summary>
-		private IEnumerable<MarketoField> GetDependentFields(MarketoObject marketoObject, SqlUpdate update)
+		private IEnumerable<MarketoFieldMetadata> GetDependentFields(MarketoObject marketoObject, SqlUpdate update)
 		{
 			IEnumerable<string> allowedColumns = update.Columns.Select((SqlColumn column) => column.Name);
 			// Fields with no ParentName never form a group, so a SET column without a parent adds
 			// nothing.
-			IEnumerable<string> parentNames = marketoObject.GetFields().Cast<MarketoField>().Where((MarketoField field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.bpo())).Select((MarketoField field) => field.ParentName).Distinct();
+			IEnumerable<string> parentNames = marketoObject.GetFields().Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.bpo())).Select((MarketoFieldMetadata field) => field.ParentName).Distinct();
 			// Columns already in the SET list are excluded here, which keeps each field from
 			// appearing twice.
-			return marketoObject.GetFields().Cast<MarketoField>().Where((MarketoField field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.bpo()));
+			return marketoObject.GetFields().Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.bpo()));
 		}
 
 		/// <summary>
 		/// Adds fields that some tables always need alongside the update; every other table falls
 		/// back to the base list.
 		/// </summary>
-		protected override List<FieldDefinition> GetTableSpecificFields(QueryContext context, SqlDmlStatement statement)
+		protected override List<ColumnMetadata> GetAdditionalColumns(ISchemaProvider context, SqlDmlStatement statement)
 		{
 			MarketoObject marketoObject = context as MarketoObject;
 			string name;
@@ -56,20 +56,20 @@ namespace Devart.Data.Marketo
 				case "Files":
 					// If the table has no MimeType field, FindField's result goes into the list as
 					// it is.
-					return new List<FieldDefinition>
+					return new List<ColumnMetadata>
 					{
 						marketoObject.FindField("MimeType")
 					};
 				case "Emails":
-					return this.GetDependentFields(marketoObject, statement as SqlUpdate).OfType<FieldDefinition>().ToList();
+					return this.GetDependentFields(marketoObject, statement as SqlUpdate).OfType<ColumnMetadata>().ToList();
 				case "DraftEmailContents":
-					return new List<FieldDefinition>
+					return new List<ColumnMetadata>
 					{
 						marketoObject.FindField("ContentType")
 					};
 				}
 			}
-			return base.GetTableSpecificFields(context, statement);
+			return base.GetAdditionalColumns(context, statement);
 		}
 
 		protected override bool IsProgramsTable()
@@ -77,26 +77,26 @@ namespace Devart.Data.Marketo
 			return a().Name == "Programs";
 		}
 
-		protected override Devart.Data.ag CreateResultReader(SqlUpdate update)
+		protected override IDataReaderCore CreateSelectForStatement(SqlUpdate update)
 		{
 			return new UpdateResultReader(g(), update);
 		}
 
-		private class UpdateResultReader : UpdateCommandBase<IMarketoClient, TextBuilderBase>.KeyedSelectBuilder
+		private class UpdateResultReader : UpdateCommand2<IMarketoClient, ExpressionBase>.KeyFilterBase
 		{
 			public UpdateResultReader(IMarketoClient client, SqlUpdate update)
 				: base(client, update)
 			{
 			}
 
-			private BaseRecord ExecuteJson(ParameterSet parameters)
+			private IDataRecordReader ExecuteJson(IParameterCollection parameters)
 			{
 				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
 				JObject result = base.g().hf(command, parameters);
 				return new an(base.g(), command.f(), result, base.Columns(), base.HasWhereClause());
 			}
 
-			private BaseRecord ReadResults(IEnumerable<MarketoResult> results)
+			private IDataRecordReader ReadResults(IEnumerable<MarketoResult> results)
 			{
 				// A single skipped result is raised as an exception with the service's message and
 				// code; with several results, skipped ones are only filtered out.
@@ -121,7 +121,7 @@ namespace Devart.Data.Marketo
 			/// Runs every sub-command in order and returns one row id for the whole composite
 			/// update; a ResultMode other than a or b is passed over silently.
 			/// </summary>
-			private int ExecuteUpdateQuery(MarketoUpdateQuery query, ParameterSet parameters)
+			private int ExecuteUpdateQuery(MarketoUpdateQuery query, IParameterCollection parameters)
 			{
 				foreach (MarketoCommandBase command in query.Queries())
 				{
@@ -141,7 +141,7 @@ namespace Devart.Data.Marketo
 				return query.GetRowId(parameters);
 			}
 
-			protected override BaseRecord RunWith(ParameterSet parameters)
+			protected override IDataRecordReader ReadResult(IParameterCollection parameters)
 			{
 				// Null checks run before any request is sent, so a rejected value never reaches
 				// the service.
@@ -175,7 +175,7 @@ namespace Devart.Data.Marketo
 			/// Sends one request per parameter set and concatenates all results; each set is
 			/// checked for nulls just before its request.
 			/// </summary>
-			private IEnumerable<MarketoResult> ExecuteBatch(MarketoCommandBase command, Devart.Data.p parameters)
+			private IEnumerable<MarketoResult> ExecuteBatch(MarketoCommandBase command, IReadOnlyParameterCollection parameters)
 			{
 				List<MarketoResult> list = new List<MarketoResult>();
 				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
@@ -195,7 +195,7 @@ namespace Devart.Data.Marketo
 			/// Merges the top-level properties of every response into one object; JObject.Add
 			/// throws if a later response repeats a property name.
 			/// </summary>
-			private JObject ExecuteBatchJson(MarketoCommandBase command, Devart.Data.p parameters)
+			private JObject ExecuteBatchJson(MarketoCommandBase command, IReadOnlyParameterCollection parameters)
 			{
 				JObject jObject = new JObject();
 				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
@@ -211,7 +211,7 @@ namespace Devart.Data.Marketo
 				return jObject;
 			}
 
-			protected override BaseRecord ChainParameters(Devart.Data.p parameters)
+			protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection parameters)
 			{
 				if (base.Context2() is MarketoBatchQuery || base.Context2() is MarketoStandardQuery)
 				{
@@ -251,10 +251,10 @@ namespace Devart.Data.Marketo
 				}
 			}
 
-			protected override TextBuilderBase CreateContext(SqlUpdate update, ParameterSet parameters)
+			protected override ExpressionBase CreateResult(SqlUpdate update, IParameterCollection parameters)
 			{
 				MarketoObject marketoObject = base.TargetTable() as MarketoObject;
-				TextBuilderBase result;
+				ExpressionBase result;
 				// The composite update query takes priority; the factory is used only when it
 				// declines.
 				if (MarketoUpdateQuery.TryCreate(out result, marketoObject, update, parameters))

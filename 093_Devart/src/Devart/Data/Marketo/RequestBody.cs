@@ -11,11 +11,11 @@ namespace Devart.Data.Marketo
 		protected static System.Text.Encoding Utf8 =  System.Text.Encoding.UTF8;
 
 		public abstract string GetMethodName();
-		public abstract Stream GetRequestStream(ParameterSet row);
+		public abstract Stream GetRequestStream(IParameterCollection row);
 		/// <summary>
 		/// length receives the number of rows written into the stream.
 		/// </summary>
-		public abstract Stream GetBatchStream(Devart.Data.p pp, out int length);
+		public abstract Stream GetBatchStream(IReadOnlyParameterCollection pp, out int length);
 
 		public RequestBody(MarketoObject descr)
 			: base(descr)

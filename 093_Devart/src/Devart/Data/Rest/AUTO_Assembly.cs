@@ -21,7 +21,7 @@ namespace Devart.Data.Rest
         private static RemoteCertificateValidationCallback validate;
         private const string UserAgent = "Devart";
 
-        public abstract HttpWebResponse SendRequest(string uri, string method = "GET", Stream stream = null, string accept = null, Dictionary<string, string> headers = null, RequestAuthorizer loader = null, int? timeout = new int?(), int? connectTimeout = new int?(), int? readWriteTimeout = new int?(), string contentType = null);
+        public abstract HttpWebResponse SendRequest(string uri, string method = "GET", Stream stream = null, string accept = null, Dictionary<string, string> headers = null, IRestRequestFilter loader = null, int? timeout = new int?(), int? connectTimeout = new int?(), int? readWriteTimeout = new int?(), string contentType = null);
         static HttpClientBase()
         {
             // Runs once per AppDomain and adds this check to the process-wide callback. It
@@ -182,6 +182,7 @@ namespace Devart.Data.Rest
         }
     }
 
+#if MARKETO_COPIES // second copy of Devart.Data.Rest.StreamExtensions (080_Devart/src/Devart/Data/Rest/StreamExtensions.cs is built)
     internal static class StreamExtensions
     {
         public static void CopyTo(this Stream fromStream, Stream toStream)
@@ -194,6 +195,7 @@ namespace Devart.Data.Rest
                 toStream.Write(buffer, 0, count);
         }
     }
+#endif
 }
 
 namespace Devart.Data.Marketo
@@ -463,6 +465,7 @@ namespace Devart.Data.Marketo
     }
 }
 
+#if MARKETO_COPIES // second copy of Devart.Data.Expressions.SqlStoredProcedure (080_Devart/src/Devart/Data/Expressions is built)
 namespace Devart.Data.Expressions
 {
     using Devart.Data;
@@ -512,6 +515,7 @@ namespace Devart.Data.Expressions
         }
     }
 }
+#endif
 
 namespace Devart.Data.Marketo
 {
@@ -523,7 +527,7 @@ namespace Devart.Data.Marketo
     using System.Linq;
     using System.Text;
 
-    internal class DeletedLeadsProcedure : StoredProcedureReader<IMarketoClient>
+    internal class DeletedLeadsProcedure : StoredProcedureExecutor<IMarketoClient>
     {
         private const string GetFakeDeleted = "getfakedeleted";
         private const string GetDeleted = "getdeleted";
@@ -537,7 +541,7 @@ namespace Devart.Data.Marketo
         /// Names match case-insensitively. getfakedeleted takes an entity name; getdeleted takes an
         /// entity name and a start date. Any other name gives null.
         /// </summary>
-        protected override List<DbType> GetParameterTypes(string procedure)
+        protected override List<DbType> GetArgumentTypes(string procedure)
         {
             string str = procedure.ToLowerInvariant();
             if (str != null)
@@ -550,12 +554,12 @@ namespace Devart.Data.Marketo
             return (List<DbType>)null;
         }
 
-        protected override IDataCommand CreateInnerRequest(SqlStoredProcedure queryExpression)
+        protected override IDataReaderCore BuildCommand(SqlStoredProcedure queryExpression)
         {
-            return (IDataCommand)new DeletedLeadsProcedure.DeletedLeadsExecutor(this.Context, queryExpression);
+            return (IDataReaderCore)new DeletedLeadsProcedure.DeletedLeadsExecutor(this.Context, queryExpression);
         }
 
-        private sealed class DeletedLeadsExecutor : DataReaderBase
+        private sealed class DeletedLeadsExecutor : DbCommandBase
         {
             private string storedProcedureName;
             private string[] storedProcedureArgNames;
@@ -579,10 +583,10 @@ namespace Devart.Data.Marketo
             /// returns the ids in a one-column reader typed as the Leads primary key. Single throws
             /// unless Leads has exactly one primary field.
             /// </summary>
-            private BaseRecord ExecuteGetFakedDeleted(DateTime fromDate)
+            private IDataRecordReader ExecuteGetFakedDeleted(DateTime fromDate)
             {
-                FieldDefinition sqlAttribute = this.connection.ToDataReader().GetObject2("Leads").GetFields().Single<FieldDefinition>((Func<FieldDefinition, bool>)(a => a.Primary));
-                ColumnBindingList columns = new ColumnBindingList();
+                ColumnMetadata sqlAttribute = this.connection.ToDataReader().GetObject2("Leads").GetFields().Single<ColumnMetadata>((Func<ColumnMetadata, bool>)(a => a.Primary));
+                ColumnInfoCollection columns = new ColumnInfoCollection();
                 columns.Add(new ColumnBinding(sqlAttribute));
                 columns.EndLoadData();
                 SqlSelect sqlSelect = new SqlSelect();
@@ -608,10 +612,10 @@ namespace Devart.Data.Marketo
                     }
                 };
                 SelectCommand selectCommand = new SelectCommand(this.connection, sqlSelect, true);
-                BaseRecord dataReader = selectCommand.Execute(null, CommandBehavior2.Default);
+                IDataRecordReader dataReader = selectCommand.Execute(null, FetchMode.Default);
                 List<int> list = new List<int>();
                 // The first column of every row must read as Int32.
-                while (dataReader.CanAdvance())
+                while (dataReader.NextResult())
                     list.Add(dataReader.GetInt32(0));
                 return new ArrayDataReader<int>(columns, 0, list.ToArray());
             }
@@ -620,10 +624,10 @@ namespace Devart.Data.Marketo
             /// Returns no rows, only the entity's primary key column, so callers still get the
             /// expected schema. Single throws unless the entity has exactly one primary field.
             /// </summary>
-            private BaseRecord ExecuteGetDeleted(string entityName)
+            private IDataRecordReader ExecuteGetDeleted(string entityName)
             {
-                FieldDefinition sqlAttribute = this.connection.ToDataReader().GetObject2(entityName).GetFields().Single<FieldDefinition>((Func<FieldDefinition, bool>)(a => a.Primary));
-                ColumnBindingList columns = new ColumnBindingList();
+                ColumnMetadata sqlAttribute = this.connection.ToDataReader().GetObject2(entityName).GetFields().Single<ColumnMetadata>((Func<ColumnMetadata, bool>)(a => a.Primary));
+                ColumnInfoCollection columns = new ColumnInfoCollection();
                 columns.Add(new ColumnBinding(sqlAttribute));
                 columns.EndLoadData();
                 return new ArrayDataReader<int>(columns, 0, new int[0]);
@@ -634,7 +638,7 @@ namespace Devart.Data.Marketo
             /// only for the entity named exactly "Leads" and gives an empty list for any other
             /// entity.
             /// </summary>
-            public override BaseRecord Execute(ParameterSet parameters, CommandBehavior2 behavior)
+            public override IDataRecordReader Read(IParameterCollection parameters, FetchMode behavior)
             {
                 string lowerInvariant = this.storedProcedureName.ToLowerInvariant();
                 if (lowerInvariant == "getfakedeleted")
@@ -653,7 +657,7 @@ namespace Devart.Data.Marketo
                 throw new InvalidOperationException(this.storedProcedureName);
             }
 
-            protected override void Dispose2(bool disposing)
+            protected override void ReleaseResources(bool disposing)
             {
                 // Only explicit disposal drops the client reference.
                 if (!disposing)
@@ -675,23 +679,23 @@ namespace Devart.Data.Marketo
     using System.Linq;
     using System.Text;
 
-    internal sealed class SelectCommand : MarketoRecordSet<IMarketoClient, TextBuilderBase>
+    internal sealed class SelectCommand : TempTableReaderBase<IMarketoClient, ExpressionBase>
     {
         public SelectCommand(IMarketoClient connection, SqlSelect queryExpression, bool scalar)
-          : base(connection, (SqlNode)queryExpression, scalar, (ObjectRegistry)null)
+          : base(connection, (SqlNode)queryExpression, scalar, (IColumnCollection)null)
         {
         }
 
-        protected override IDataCommand CreateSelectReader(SqlSelect queryExpression)
+        protected override IDataReaderCore BuildSelectCommand(SqlSelect queryExpression)
         {
-            return (IDataCommand)new SelectCommand.SelectExecutor(this, queryExpression);
+            return (IDataReaderCore)new SelectCommand.SelectExecutor(this, queryExpression);
         }
 
         /// <summary>
         /// request must be a PagedGetRequest, or the next line throws. Draft access is checked
         /// first, so a draft Folders or ListMembers entity still gets the draft reader.
         /// </summary>
-        protected override DataRecordBase CreateDataReader(IMarketoClient connection, QueryContext context, ColumnBindingList columns, TextBuilderBase request, ParameterSet parameters)
+        protected override RecordReaderBase CreateDefaultReader(IMarketoClient connection, ISchemaProvider context, ColumnInfoCollection columns, ExpressionBase request, IParameterCollection parameters)
         {
             PagedGetRequest pagedRequest = request as PagedGetRequest;
             if (pagedRequest.Entity.Access == Visibility.Draft)
@@ -717,7 +721,7 @@ namespace Devart.Data.Marketo
             }
         }
 
-        protected override SqlSelect RewriteSelectForRemote(SqlSelect queryExpression)
+        protected override SqlSelect RewriteTempSelect(SqlSelect queryExpression)
         {
             using (InClauseRewriter setupSqlTree = new InClauseRewriter(this.Context.ToDataReader()))
                 return queryExpression.Accept((SqlRewriter)setupSqlTree) as SqlSelect;
@@ -729,7 +733,7 @@ namespace Devart.Data.Marketo
         /// field, in entity field order, that one condition targets wins, and the WHERE becomes
         /// that single condition, dropping the rest. Null means no such rewrite.
         /// </summary>
-        protected override SqlSelect RewriteSelectByFilter(SqlSelect queryExpression)
+        protected override SqlSelect TransformSelect(SqlSelect queryExpression)
         {
             using (InClauseRewriter setupSqlTree = new InClauseRewriter(this.Context.ToDataReader()))
             {
@@ -742,11 +746,11 @@ namespace Devart.Data.Marketo
                         List<SqlBinary> sqlBinaryList = new List<SqlBinary>();
                         if (!SelectCommand.CollectBinaryConditions(queryExpression.Where, sqlBinaryList))
                             return (SqlSelect)null;
-                        using (IEnumerator<MarketoField> enumerator = ((IEnumerable)entity.GetFields()).Cast<MarketoField>().GetEnumerator())
+                        using (IEnumerator<MarketoFieldMetadata> enumerator = ((IEnumerable)entity.GetFields()).Cast<MarketoFieldMetadata>().GetEnumerator())
                         {
                             while (enumerator.MoveNext())
                             {
-                                MarketoField current = enumerator.Current;
+                                MarketoFieldMetadata current = enumerator.Current;
                                 if (current.IsReadOnly())
                                 {
                                     SqlBinary sqlBinary = sqlBinaryList.FirstOrDefault<SqlBinary>((Func<SqlBinary, bool>)(b =>
@@ -824,7 +828,7 @@ namespace Devart.Data.Marketo
             return entity.Hidden;
         }
 
-        private sealed class SelectExecutor : DecompositionProviderBase
+        private sealed class SelectExecutor : SelectSourceBase
         {
             private SelectCommand owner;
 
@@ -834,7 +838,7 @@ namespace Devart.Data.Marketo
                 this.owner = owner;
             }
 
-            protected override BaseRecord ExecuteQuery(ParameterSet parameters)
+            protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
                 // A missing WHERE is rejected only when the entity has read-only fields. The
                 // message lists their quoted target names, comma-separated.
@@ -842,7 +846,7 @@ namespace Devart.Data.Marketo
                 {
                     StringBuilder sb = new StringBuilder();
 
-                    foreach (MarketoField at in ((IEnumerable)this.Entity.Fields).Cast<MarketoField>()
+                    foreach (MarketoFieldMetadata at in ((IEnumerable)this.Entity.Fields).Cast<MarketoFieldMetadata>()
                                                         .Where(attr => attr.IsReadOnly()))
                     {
                         if (sb.Length > 0)
@@ -857,13 +861,13 @@ namespace Devart.Data.Marketo
                 // LimitedGetRequest is tested before DateRangeReader, and any other request goes
                 // to the owner's reader choice.
                 if (this.Request is LimitedGetRequest)
-                    return (BaseRecord)new ActivityReader(this.Context, (LimitedGetRequest)this.Request, this.Columns, parameters);
+                    return (IDataRecordReader)new ActivityReader(this.Context, (LimitedGetRequest)this.Request, this.Columns, parameters);
                 if (this.Request is DateRangeReader)
-                    return (BaseRecord)new MarketoDataReader(this.Context, this.Entity, (DateRangeReader)this.Request, this.Columns, parameters);
+                    return (IDataRecordReader)new MarketoDataReader(this.Context, this.Entity, (DateRangeReader)this.Request, this.Columns, parameters);
                 return this.owner.CreateReader(this.owner.Context, this.Entity, this.Columns, this.Request, parameters);
             }
 
-            protected override TextBuilderBase CreateRequestResult(SqlSelect queryExpression, ParameterSet parameters)
+            protected override ExpressionBase CreateResult(SqlSelect queryExpression, IParameterCollection parameters)
             {
                 // The context must be a MarketoConnection2, and its UseBulkExtract option is
                 // passed to the rewriter.
@@ -881,6 +885,7 @@ namespace Devart.Data.Marketo
         }
     }
 }
+#if MARKETO_COPIES // second copy of Devart.Data.Expressions.SqlInsert (080_Devart/src/Devart/Data/Expressions is built)
 namespace Devart.Data.Expressions
 {
     using System.Collections.Generic;
@@ -921,6 +926,7 @@ namespace Devart.Data.Expressions
         }
     }
 }
+#endif
 
 namespace Devart.Data.Marketo
 {
@@ -932,7 +938,7 @@ namespace Devart.Data.Marketo
     using System.Collections.Generic;
     using System.Linq;
 
-    internal class InsertCommand : InsertStatementHandler<IMarketoClient, MarketoCommandBase>
+    internal class InsertCommand : InsertCommandBase<IMarketoClient, MarketoCommandBase>
     {
         public InsertCommand(IMarketoClient connection, SqlInsert queryExpression)
           : base(connection, queryExpression)
@@ -942,7 +948,7 @@ namespace Devart.Data.Marketo
         /// <summary>
         /// Inserts report no result set.
         /// </summary>
-        protected override bool ReturnsResult
+        protected override bool SupportsReturning
         {
             get
             {
@@ -950,19 +956,19 @@ namespace Devart.Data.Marketo
             }
         }
 
-        protected override IDataCommand CreateInsertExecutor(SqlInsert queryExpression)
+        protected override IDataReaderCore CreateSelectForStatement(SqlInsert queryExpression)
         {
-            return (IDataCommand)new InsertCommand.InsertExecutor(this.Context, queryExpression);
+            return (IDataReaderCore)new InsertCommand.InsertExecutor(this.Context, queryExpression);
         }
 
-        private class InsertExecutor : ReturningHandler
+        private class InsertExecutor : InsertStatementBase
         {
             public InsertExecutor(IMarketoClient connection, SqlInsert queryExpression)
               : base(connection, queryExpression)
             {
             }
 
-            protected override BaseRecord RunWith(ParameterSet parameters)
+            protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
                 // Null checks run before any request is sent.
                 NullValueValidator.Validate((MarketoObject)this.Entity, query, parameters);
@@ -983,9 +989,9 @@ namespace Devart.Data.Marketo
             /// throws. After-update commands run only when their parameter values were supplied.
             /// Other entities return the service's JSON array as rows.
             /// </summary>
-            private BaseRecord ExecuteLeadSync(ParameterSet parameters)
+            private IDataRecordReader ExecuteLeadSync(IParameterCollection parameters)
             {
-                JsonArray jobject = this.Context.CreateBulkExport(this.Request, parameters);
+                JArray jobject = this.Context.CreateBulkExport(this.Request, parameters);
                 string lowerInvariant = this.Request.Entity.Name;
                 if (lowerInvariant != null && lowerInvariant == "Snippets")
                 {
@@ -998,13 +1004,13 @@ namespace Devart.Data.Marketo
                         if (afterUpdate.HasParameterValue(parameters))
                             this.Context.ReadExportResults(afterUpdate, parameters);
                     }
-                    return (BaseRecord)this.ExecuteInsert<int>(n);
+                    return (IDataRecordReader)this.ExecuteInsert<int>(n);
                 }
                 else
-                    return (BaseRecord)new JsonRecordSource(this.Context, this.Request.Entity, jobject, this.Columns, this.ScopeLock);
+                    return (IDataRecordReader)new JsonRecordSource(this.Context, this.Request.Entity, jobject, this.Columns, this.ScopeLock);
             }
 
-            private BaseRecord ExecuteInsert(ParameterSet parameters)
+            private IDataRecordReader ExecuteInsert(IParameterCollection parameters)
             {
                 // Exactly one result is expected, and Single throws on zero or several. A skipped
                 // result must carry exactly one reason, whose message and code go into the
@@ -1014,21 +1020,21 @@ namespace Devart.Data.Marketo
                     throw new MarketoException(((IEnumerable<Error>)marketoResult.reasons).Single<Error>().message, ((IEnumerable<Error>)marketoResult.reasons).Single<Error>().code);
                 // Entities with a GUID field return the GUID as the key instead of the numeric id.
                 if (this.Request.Entity.HasGuidField())
-                    return (BaseRecord)this.ExecuteInsert<string>(marketoResult.marketoGUID);
+                    return (IDataRecordReader)this.ExecuteInsert<string>(marketoResult.marketoGUID);
                 if (this.Entity.Name == "ListMembers")
                 {
                     // The composite key pairs whichever parameter differs from the returned id
                     // with that id. For parameters (5, 42), a returned id of 5 gives
                     // ComposeKey(42, 5), and a returned id of 42 gives ComposeKey(5, 42).
                     if (Convert.ToInt32(parameters.GetParameter(0).Value) == marketoResult.id)
-                        return (BaseRecord)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters.GetParameter(1).Value), marketoResult.id));
+                        return (IDataRecordReader)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters.GetParameter(1).Value), marketoResult.id));
                     else
-                        return (BaseRecord)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters.GetParameter(0).Value), marketoResult.id));
+                        return (IDataRecordReader)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters.GetParameter(0).Value), marketoResult.id));
                 }
-                return (BaseRecord)this.ExecuteInsert<int>(marketoResult.id);
+                return (IDataRecordReader)this.ExecuteInsert<int>(marketoResult.id);
             }
 
-            protected override MarketoCommandBase CreateContext(SqlInsert queryExpression, ParameterSet parameters)
+            protected override MarketoCommandBase CreateResult(SqlInsert queryExpression, IParameterCollection parameters)
             {
                 MarketoObject designTimeEntity = (MarketoObject)this.Entity;
                 string tableName = queryExpression.Table.Name;
@@ -1042,6 +1048,7 @@ namespace Devart.Data.Marketo
     }
 }
 
+#if MARKETO_COPIES // second copy of Devart.Data.Expressions.SqlUpdate (080_Devart/src/Devart/Data/Expressions is built)
 namespace Devart.Data.Expressions
 {
     using System.Collections.Generic;
@@ -1086,3 +1093,4 @@ namespace Devart.Data.Expressions
         }
     }
 }
+#endif
