@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
 using Devart.SytaTor;
-using Devart.SytaTor.Vs.Common;
 using Devart.SytaTor.Vs;
 using Devart.SytaTor.Utils;
 
@@ -12,9 +11,9 @@ using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager;
 using Microsoft.VisualStudio.TextManager.Interop;
-using IVsSqlEditorFactory = Microsoft.VisualStudio.TextManager.Interop.IVsEditorFactory;
+using IVsSqlEditorFactory = Microsoft.VisualStudio.Shell.Interop.IVsEditorFactory;
 
-namespace Devart.SytaTor.Vs
+namespace Devart.Shell.Vs
 {
 	public class VsServiceProvider : IVsServiceProvider
 	{
