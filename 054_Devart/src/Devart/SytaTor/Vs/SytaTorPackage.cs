@@ -20,23 +20,23 @@ namespace Devart.SytaTor.Vs
     // The package class registers every option page and tool window through attributes, and it
     // also forwards commands and user settings into the shell started in InitializeShell.
     [PackageRegistration(UseManagedResourcesOnly = true)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.DbExplorerGeneralOptionPage), "DbExplorer", "General", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.DataEditorGeneralOptionPage), "DataEditor", "General", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.DbExplorerGeneralOptionPage), "DbExplorer", "General", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.DataEditorGeneralOptionPage), "DataEditor", "General", -1, -1, false)]
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.CodeSnippetsPane))]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.EnvSqlDocumentsOptionsPage), "Documents", "SQL documents", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.GenerateDdlGeneralOptionPage), "GenerateDDL", "General", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.EnvSqlDocumentsOptionsPage), "Documents", "SQL documents", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.GenerateDdlGeneralOptionPage), "GenerateDDL", "General", -1, -1, false)]
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.VRManagerWindowPane))]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.EnvGeneralOptionPage), "", "General", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.EnvGeneralOptionPage), "", "General", -1, -1, false)]
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.DbExplorerPane))]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.DataEditorColorsOptionPage), "DataEditor", "Colors", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.DataEditorPrintOptionPage), "DataEditor", "Printing", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.EnvDbObjectDocumentsOptionsPage), "Documents", "Object editors", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.QueryBuilderGeneralOptionPage), "QueryBuilder", "General", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.DataEditorColorsOptionPage), "DataEditor", "Colors", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.DataEditorPrintOptionPage), "DataEditor", "Printing", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.EnvDbObjectDocumentsOptionsPage), "Documents", "Object editors", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.QueryBuilderGeneralOptionPage), "QueryBuilder", "General", -1, -1, false)]
     [Guid("39E9E59C-8300-4C33-8891-EC7769533530")]
     [ProvideOptionPage(typeof(global::SummaryOptionsPage), "TextEditor", "Formatting", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.MasterDetailOptionsPrint), "MasterDetail", "Print", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.DataEditorFormatOptionPage), "DataEditor", "Formatting", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.EnvOutputOptionPage), "", "Output", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.MasterDetailOptionsPrint), "MasterDetail", "Print", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.DataEditorFormatOptionPage), "DataEditor", "Formatting", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.EnvOutputOptionPage), "", "Output", -1, -1, false)]
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.DbDataWindowPane))]
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.DataViewerPane))]
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.FindObjectsPane))]
@@ -49,11 +49,11 @@ namespace Devart.SytaTor.Vs
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.DataSourcePane))]
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.ScriptPreviewPane))]
     [ProvideToolWindow(typeof(global::Devart.SytaTor.Vs.DiagramOverviewPane))]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.DebuggingGeneralOptionPage), "Debugging", "General", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.SchemaComparerGeneralOptionPage), "SchemaComparison", "General", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.DataComparerGeneralOptionPage), "DataComparison", "General", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.MasterDetailOptionsPage), "MasterDetail", "Page", -1, -1, false)]
-    [ProvideOptionPage(typeof(global::Devart.SytaTor.Vs.TextAdvancedOptionPage), "TextEditor", "Advanced", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.DebuggingGeneralOptionPage), "Debugging", "General", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.SchemaComparerGeneralOptionPage), "SchemaComparison", "General", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.DataComparerGeneralOptionPage), "DataComparison", "General", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.MasterDetailOptionsPage), "MasterDetail", "Page", -1, -1, false)]
+    [ProvideOptionPage(typeof(global::Devart.SytaTor.TextAdvancedOptionPage), "TextEditor", "Advanced", -1, -1, false)]
     public sealed partial class SytaTorPackage : Package,
         IVsUserData,
         Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget,
@@ -245,6 +245,12 @@ namespace Devart.SytaTor.Vs
         public int GetData(ref Guid riidKey, out object pvtData)
         {
             pvtData = null;
+            return unchecked((int)0x80070057);
+        }
+
+        // Nor is any data taken: E_INVALIDARG, as GetData answers.
+        public int SetData(ref Guid riidKey, object vtData)
+        {
             return unchecked((int)0x80070057);
         }
 
