@@ -104,7 +104,7 @@ namespace Devart.Shell.Vs {
             // editor works on a file that exists on disk.
             if (createEmpty && doc is IPersistFileFormat) {
                 (doc as IPersistFileFormat).Save((doc as IPersistFileFormat).FileName, 0, false);
-                VsHelper.ReloadDocument(doc, true);
+                doc.Reload((doc as IPersistFileFormat).FileName);
             }
             // A document that already has a window is not given a second one.
             if (doc.Window != null) {
@@ -155,13 +155,13 @@ namespace Devart.Shell.Vs {
             if (silent)
                 return true;
 
-            using (global::EncodingPickerDialog ff = new global::EncodingPickerDialog()) {
-                ff.SetEncoding(encoding);
-                ff.SetFilePath(filePath);
+            using (Devart.Shell.Forms.ChooseFileEncodingDialog ff = new Devart.Shell.Forms.ChooseFileEncodingDialog()) {
+                ff.Encoding = encoding;
+                ff.Path = filePath;
                 DialogResult res = ff.ShowDialog(ServiceManager.Windows.DialogOwner);
                 switch (res) {
                     case System.Windows.Forms.DialogResult.OK:
-                        encoding = ff.GetEncoding();
+                        encoding = ff.Encoding;
                         break;
                     case System.Windows.Forms.DialogResult.Cancel:
                         return false;
