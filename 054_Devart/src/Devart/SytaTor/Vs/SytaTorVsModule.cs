@@ -9,9 +9,8 @@ using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 
 using Devart.Shell;
-using Devart.Shell.Data;
+using Devart.Shell.Common;
 using Devart.Shell.Utils;
-using Devart.SytaTor.Data.Interfaces;
 using MsResources = Microsoft.VisualStudio.Shell.Interop.__VSFPROPID;
 
 using Devart.Shell.Vs;
@@ -145,6 +144,12 @@ namespace Devart.SytaTor.Vs
         /// <summary>
         /// Unknown ids return null.
         /// </summary>
+        // The package's pages name their controls (OptionsPageControl by type): no page is made here.
+        public IOptionPage CreateOptionPage(string id)
+        {
+            return null;
+        }
+
         public IOptionGroup CreateOptionGroup(string id)
         {
             switch (id)
