@@ -178,7 +178,7 @@ internal class ConnectionListHandlers
 			updateConnectionList = true;
 			IDataConnection connection = (IDataConnection)e.NewNode;
 			IConnectable connectable;
-			IWindowService windows = ServiceManager.Windows;
+			List<IWindow> windows = new List<IWindow>(ServiceManager.Windows);
 			for (int i = 0; i < windows.Count; i++)
 			{
 				if (windows[i] == null)
@@ -233,7 +233,7 @@ internal class ConnectionListHandlers
 			if (((DataConnection)connection).IsConnectionSupportCreated)
 			{
 				IConnectable connectable;
-				IWindowService windows = ServiceManager.Windows;
+				List<IWindow> windows = new List<IWindow>(ServiceManager.Windows);
 				for (int i = 0; i < windows.Count; i++)
 				{
 					connectable = null;

@@ -196,7 +196,7 @@ class MarkerTypeInfo : IVsPackageDefinedTextMarkerType, IVsMergeableUIItem, IVsC
 
     public int GetVisualStyle(out uint pdwVisualFlags)
     {
-        pdwVisualFlags = (uint)(MARKERVISUALFLAGS.MV_BORDER);
+        pdwVisualFlags = (uint)(MARKERVISUAL.MV_BORDER);
         return VSConstants.S_OK;
     }
 
