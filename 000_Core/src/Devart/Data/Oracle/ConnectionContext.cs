@@ -32,6 +32,16 @@ namespace Devart.Data.Oracle
     private byte sequence;
     private DataPacket data;
     private Marshaller marshaller;
+    private ushort sessionCharset;
+    private ushort serverCharset;
+    private ushort nationalCharset;
+    private ushort serverProtocolLevel;
+    private byte serverFlags;
+    private bool charsetConversion;
+    private bool capabilityMismatch;
+    private int maxStringSize;
+    private int timeout;
+    private int streamState;
 
     public bool IsOpen
     {
@@ -221,10 +231,13 @@ namespace Devart.Data.Oracle
       return NetProtocol.MaxPacketSize;
     }
 
-    /// <summary>The encoding of the listener's texts (descriptors, refusals, redirects).</summary>
+    /// <summary>
+    /// The session's text encoding: the listener's texts (descriptors, refusals, redirects) before
+    /// the handshake names the server's charset, then the session charset's (SessionId).
+    /// </summary>
     internal Encoding p()
     {
-      return encoding;
+      return serverCharset == 0 ? encoding : EncodingOf(sessionCharset);
     }
  
     /// <summary>
@@ -265,7 +278,7 @@ namespace Devart.Data.Oracle
 
     public Encoding GetEncoding()
     {
-      return encoding;
+      return p();
     }
 
     /// <summary>The data packet that the session's requests write and their responses read.</summary>
@@ -288,6 +301,138 @@ namespace Devart.Data.Oracle
     {
       sequence = (byte)(sequence == 255 ? 1 : sequence + 1);
       return sequence;
+    }
+
+    // The session state that OracleSession sets in the handshake. Charsets are the server's
+    // numbers: SessionId is the charset the client speaks, ClientProtocolLevel (under the
+    // callers' other name) the server's database charset, and conversion is on while they differ.
+
+    /// <summary>No default client charset: the handshake then takes the server's (a UTF8 one by its level).</summary>
+    public static ushort GetDefaultSessionId()
+    {
+      return 0;
+    }
+
+    public ushort SessionId
+    {
+      get { return sessionCharset; }
+    }
+
+    public void SetSessionId(ushort charset)
+    {
+      sessionCharset = charset;
+    }
+
+    /// <summary>The server's database charset (the handshake's).</summary>
+    public ushort ClientProtocolLevel
+    {
+      get { return serverCharset; }
+    }
+
+    public void SetServerCharset(int charset)
+    {
+      serverCharset = (ushort)charset;
+    }
+
+    public void SetNationalCharset(int charset)
+    {
+      nationalCharset = (ushort)charset;
+    }
+
+    /// <summary>The server's release as a number (7230 ... 18000).</summary>
+    public ushort ServerProtocolLevel
+    {
+      get { return serverProtocolLevel; }
+    }
+
+    public void SetServerProtocolLevel(int level)
+    {
+      serverProtocolLevel = (ushort)level;
+    }
+
+    public void SetServerFlags(byte flags)
+    {
+      serverFlags = flags;
+    }
+
+    public int ProtocolVersion
+    {
+      get { return protocolVersion; }
+    }
+
+    public void SetCharsetConversion(bool on)
+    {
+      charsetConversion = on;
+    }
+
+    public void SetMaxStringSize(int size)
+    {
+      maxStringSize = size;
+    }
+
+    public void SetCapabilityMismatch(bool mismatch)
+    {
+      capabilityMismatch = mismatch;
+    }
+
+    /// <summary>Seconds a call waits for the server; 0 waits without end.</summary>
+    public void SetTimeout(int seconds)
+    {
+      timeout = seconds;
+      if (tcp != null)
+        tcp.ReceiveTimeout = seconds * 1000;
+    }
+
+    /// <summary>Interrupts the call in progress: a break marker, which the server answers with its own.</summary>
+    public void SendBreak(int seconds)
+    {
+      SetTimeout(seconds);
+      byte[] marker = { 0, HeaderLength + 3, 0, 0, NetProtocol.TnsPacketType12, 0, 0, 0, 1, 0, 1 };
+      a(marker, marker.Length);
+    }
+
+    // The statement's names for the same state.
+    public ushort GetServerVersionNumeric() { return serverProtocolLevel; }
+    public ushort ServerVersion() { return serverProtocolLevel; }
+    public int GetIOType() { return serverProtocolLevel / 1000; }
+    public ushort GetServerOraCharSetID() { return serverCharset; }
+    public ushort GetBindOraCharSetID() { return sessionCharset; }
+    public ushort GetDACharSet() { return nationalCharset; }
+    public Encoding GetOraEncoding() { return p(); }
+    public Encoding GetNationalEncoding() { return l(); }
+    public int GetBufSize() { return sessionDataUnit; }
+
+    // The readers' and writers' names for the same state.
+    internal DataPacket h() { return Data(); }
+    internal ushort k() { return sessionCharset; }
+    internal ushort o() { return serverCharset; }
+    internal ushort r() { return serverProtocolLevel; }
+    internal int s() { return maxStringSize; }
+
+    /// <summary>National text (charset form 2): UTF16 or UTF8 by the national charset.</summary>
+    internal Encoding l()
+    {
+      return EncodingOf(nationalCharset == 0 ? (ushort)2000 : nationalCharset);
+    }
+
+    /// <summary>The state a large-object call saves, clears and restores.</summary>
+    internal int x() { return streamState; }
+    internal void d(int state) { streamState = state; }
+
+    /// <summary>The framework's encoding of a server charset number.</summary>
+    internal static Encoding EncodingOf(ushort charset)
+    {
+      switch (charset)
+      {
+        case 1: return Encoding.ASCII;
+        case 31: return Encoding.GetEncoding(28591);
+        case 170: return Encoding.GetEncoding(1250);
+        case 171: return Encoding.GetEncoding(1251);
+        case 178: return Encoding.GetEncoding(1252);
+        case 1000:
+        case 2000: return Encoding.BigEndianUnicode;
+        default: return Encoding.UTF8;
+      }
     }
   }
 }

@@ -420,7 +420,7 @@ namespace Devart.Data.Oracle
         // region code. A valid region clears the hour/minute offset so it is not applied twice.
         if (zoneHours >= 80)
         {
-          region = OracleTimeStampValue.DecodeRegion((int)EndianConverter.ReadUInt16(buffer, offset + 11));
+          region = OracleTimeStampValue.DecodeRegion((int)EndianBitConverter.ToUInt16(buffer, offset + 11));
           if (region >= 0)
             zoneHours = zoneMinutes = 0;
         }

@@ -183,7 +183,7 @@ namespace Devart.Data.Oracle
                         elementCount = base.PacketReader.f();
                         if (column.ac != 0)
                         {
-                            Buffer.BlockCopy(EndianConverter.a(elementCount), 0, this.data, column.ac, 4);
+                            Buffer.BlockCopy(EndianBitConverter.GetBytes(elementCount), 0, this.data, column.ac, 4);
                         }
                     }
                     else
@@ -460,7 +460,7 @@ namespace Devart.Data.Oracle
                                         }
                                         if (column.o >= 0)
                                         {
-                                            Buffer.BlockCopy(EndianConverter.a(indicator), 0, this.data, indicatorOffset, 2);
+                                            Buffer.BlockCopy(EndianBitConverter.GetBytes(indicator), 0, this.data, indicatorOffset, 2);
                                         }
                                         element = (ushort)(element + 1);
                                         continue;
@@ -477,8 +477,8 @@ namespace Devart.Data.Oracle
                                         // Layout in "data": 2-byte type, 2-byte length, then up to
                                         // 256 locator bytes starting at offset +4.
                                         length = base.PacketReader.a(this.data, valueOffset + 4, 0x100);
-                                        Buffer.BlockCopy(EndianConverter.a(column.c), 0, this.data, valueOffset, 2);
-                                        Buffer.BlockCopy(EndianConverter.a(length), 0, this.data, valueOffset + 2, 2);
+                                        Buffer.BlockCopy(EndianBitConverter.GetBytes(column.c), 0, this.data, valueOffset, 2);
+                                        Buffer.BlockCopy(EndianBitConverter.GetBytes(length), 0, this.data, valueOffset + 2, 2);
                                         indicator = base.PacketReader.d();
                                         if (this.extendedFormat && this.skipTrailer)
                                         {
@@ -842,7 +842,7 @@ namespace Devart.Data.Oracle
                     length = base.PacketReader.a(this.scratch, 0, 0x100);
                     if (length > 0)
                     {
-                        Buffer.BlockCopy(EndianConverter.a(NumberFormatter.a(this.scratch, 0, length)), 0, this.data, valueOffset, 8);
+                        Buffer.BlockCopy(EndianBitConverter.GetBytes(NumberFormatter.a(this.scratch, 0, length)), 0, this.data, valueOffset, 8);
                     }
                     break;
 
@@ -876,7 +876,7 @@ namespace Devart.Data.Oracle
                     length = base.PacketReader.a(this.scratch, 0, 0x100);
                     if (length > 0)
                     {
-                        Buffer.BlockCopy(EndianConverter.a(OracleBinaryConverter.ReadBinaryFloat(this.scratch, 0)), 0, this.data, valueOffset, 4);
+                        Buffer.BlockCopy(EndianBitConverter.GetBytes(OracleBinaryConverter.ReadBinaryFloat(this.scratch, 0)), 0, this.data, valueOffset, 4);
                     }
                     break;
 
@@ -889,7 +889,7 @@ namespace Devart.Data.Oracle
                     length = base.PacketReader.a(this.scratch, 0, 0x100);
                     if (length > 0)
                     {
-                        Buffer.BlockCopy(EndianConverter.a(OracleBinaryConverter.ReadBinaryDouble(this.scratch, 0)), 0, this.data, valueOffset, 8);
+                        Buffer.BlockCopy(EndianBitConverter.GetBytes(OracleBinaryConverter.ReadBinaryDouble(this.scratch, 0)), 0, this.data, valueOffset, 8);
                     }
                     break;
 
@@ -1139,7 +1139,7 @@ namespace Devart.Data.Oracle
                                             }
                                             // The result is ignored. The length comes from the
                                             // encoded string instead.
-                                            EndianConverter.h(this.data, lengthOffset);
+                                            EndianBitConverter.ToInt16(this.data, lengthOffset);
                                         }
                                         Encoding encoding = (column.h == 2) ? base.dqm.l() : base.dqm.p();
                                         string s = (string)this.objectValues[valueOffset];
@@ -1170,7 +1170,7 @@ namespace Devart.Data.Oracle
                                     }
                                     else if (column.n < 4)
                                     {
-                                        short value = EndianConverter.h(this.data, valueOffset);
+                                        short value = EndianBitConverter.ToInt16(this.data, valueOffset);
                                         if (value >= 0)
                                         {
                                             length = NumberFormatter.a((uint)value, buffer, 0, true);
@@ -1182,7 +1182,7 @@ namespace Devart.Data.Oracle
                                     }
                                     else if (column.n < 8)
                                     {
-                                        int value = EndianConverter.g(this.data, valueOffset);
+                                        int value = EndianBitConverter.ToInt32(this.data, valueOffset);
                                         if (value > 0)
                                         {
                                             length = NumberFormatter.a((uint)value, buffer, 0, true);
@@ -1202,7 +1202,7 @@ namespace Devart.Data.Oracle
                                     }
                                     else
                                     {
-                                        long value = EndianConverter.f(this.data, valueOffset);
+                                        long value = EndianBitConverter.ToInt64(this.data, valueOffset);
                                         if (value > 0L)
                                         {
                                             length = NumberFormatter.a((ulong)value, buffer, 0, true);
@@ -1227,21 +1227,21 @@ namespace Devart.Data.Oracle
                                     }
                                     else if (column.n < 4)
                                     {
-                                        length = NumberFormatter.a((uint)EndianConverter.c(this.data, valueOffset), buffer, 0, true);
+                                        length = NumberFormatter.a((uint)EndianBitConverter.ToUInt16(this.data, valueOffset), buffer, 0, true);
                                     }
                                     else if (column.n < 8)
                                     {
-                                        length = NumberFormatter.a(EndianConverter.b(this.data, valueOffset), buffer, 0, true);
+                                        length = NumberFormatter.a(EndianBitConverter.ToUInt32(this.data, valueOffset), buffer, 0, true);
                                     }
                                     else
                                     {
-                                        length = NumberFormatter.a(EndianConverter.a(this.data, valueOffset), buffer, 0, true);
+                                        length = NumberFormatter.a(EndianBitConverter.ToUInt64(this.data, valueOffset), buffer, 0, true);
                                     }
                                     break;
 
                                 case 4:
                                     buffer = this.scratch;
-                                    length = NumberFormatter.a(EndianConverter.i(this.data, valueOffset), buffer, 0);
+                                    length = NumberFormatter.a(EndianBitConverter.ToDouble(this.data, valueOffset), buffer, 0);
                                     break;
 
                                 case 6:
@@ -1251,13 +1251,13 @@ namespace Devart.Data.Oracle
                                     break;
 
                                 case 0x15:
-                                    OracleBinaryConverter.WriteBinaryFloat(this.scratch, 0, EndianConverter.e(this.data, valueOffset));
+                                    OracleBinaryConverter.WriteBinaryFloat(this.scratch, 0, EndianBitConverter.ToSingle(this.data, valueOffset));
                                     buffer = this.scratch;
                                     length = 4;
                                     break;
 
                                 case 0x16:
-                                    OracleBinaryConverter.WriteBinaryDouble(this.scratch, 0, EndianConverter.i(this.data, valueOffset));
+                                    OracleBinaryConverter.WriteBinaryDouble(this.scratch, 0, EndianBitConverter.ToDouble(this.data, valueOffset));
                                     buffer = this.scratch;
                                     length = 8;
                                     break;
@@ -1265,7 +1265,7 @@ namespace Devart.Data.Oracle
                                 case 0x70:
                                 case 0x71:
                                 case 0x72:
-                                    length = EndianConverter.h(this.data, valueOffset + 2);
+                                    length = EndianBitConverter.ToInt16(this.data, valueOffset + 2);
                                     if (length == 0)
                                     {
                                         buffer = null;
@@ -1354,7 +1354,7 @@ namespace Devart.Data.Oracle
                                         {
                                             lengthOffset = column.p + (element * column.s);
                                         }
-                                        length = EndianConverter.h(this.data, lengthOffset);
+                                        length = EndianBitConverter.ToInt16(this.data, lengthOffset);
                                     }
                                     else
                                     {

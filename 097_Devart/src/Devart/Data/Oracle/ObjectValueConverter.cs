@@ -88,8 +88,8 @@ namespace Devart.Data.Oracle
 							// at A_1+2, then the locator bytes from A_1+4. WriteValue writes the
 							// same layout. For example, with a length of 40 the field ends at
 							// A_1+44.
-							short lobType = EndianConverter.h(A_0, A_1);
-							int length = EndianConverter.h(A_0, A_1 + 2);
+							short lobType = EndianBitConverter.ToInt16(A_0, A_1);
+							int length = EndianBitConverter.ToInt16(A_0, A_1 + 2);
 							byte[] locatorBytes = new byte[length];
 							Buffer.BlockCopy(A_0, A_1 + 4, locatorBytes, 0, length);
 							byte[] bufferedBytes;
@@ -261,11 +261,11 @@ namespace Devart.Data.Oracle
 								return;
 							}
 							OracleLobLocator locator = (OracleLobLocator)A_2;
-							Buffer.BlockCopy(EndianConverter.a(locator.GetOracleType()), 0, A_0, A_1, 2);
+							Buffer.BlockCopy(EndianBitConverter.GetBytes(locator.GetOracleType()), 0, A_0, A_1, 2);
 							byte[] locatorBytes = locator.LoadLocator();
 							// Only two bytes hold the length, so a locator is expected to fit
 							// within that many bytes.
-							Buffer.BlockCopy(EndianConverter.a(locatorBytes.Length), 0, A_0, A_1 + 2, 2);
+							Buffer.BlockCopy(EndianBitConverter.GetBytes(locatorBytes.Length), 0, A_0, A_1 + 2, 2);
 							Buffer.BlockCopy(locator.LoadLocator(), 0, A_0, A_1 + 4, locatorBytes.Length);
 							return;
 						}

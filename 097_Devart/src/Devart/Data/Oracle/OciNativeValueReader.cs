@@ -319,7 +319,7 @@ namespace Devart.Data.Oracle
                 case SqltBDouble:
                 case SqltIBDouble:
                     {
-                        double real = EndianConverter.ReadDouble(ba, start);
+                        double real = EndianBitConverter.ToDouble(ba, start);
                         // 22 bytes is the size of the native NUMBER buffer that OCINumberFromReal
                         // and OCINumberFromInt fill.
                         byte[] number = new byte[22];
@@ -329,7 +329,7 @@ namespace Devart.Data.Oracle
                 case SqltBFloat:
                 case SqltIBFloat:
                     {
-                        float real = EndianConverter.ReadSingle(ba, start);
+                        float real = EndianBitConverter.ToSingle(ba, start);
                         byte[] number = new byte[22];
                         Check(ocidrv.OCINumberFromReal(lerrh, ref real, Marshal.SizeOf(typeof(float)), number));
                         return new OracleNumber(number);
@@ -337,7 +337,7 @@ namespace Devart.Data.Oracle
                 case SqltInt:
                 case 246:
                     {
-                        int integer = EndianConverter.ReadInt32(ba, start);
+                        int integer = EndianBitConverter.ToInt32(ba, start);
                         byte[] number = new byte[22];
                         // The 2 passed here is the sign flag for OCINumberFromInt. The interval
                         // writers further down pass 0 instead.

@@ -699,7 +699,7 @@ namespace Devart.Data.Oracle
           break;
         case OracleDbType.Integer:
           // Integer columns were described with a width of 4, which matches this fixed length.
-          SetColumnEntry(index, EndianConverter.GetBytes(value), 4, currentRow, columns.GetColumn(index).scale, columns.ColumnArray);
+          SetColumnEntry(index, EndianBitConverter.GetBytes(value), 4, currentRow, columns.GetColumn(index).scale, columns.ColumnArray);
           break;
         case OracleDbType.Double:
         case OracleDbType.Float:
@@ -731,7 +731,7 @@ namespace Devart.Data.Oracle
           break;
         case OracleDbType.Double:
         case OracleDbType.Float:
-          SetColumnEntry(index, EndianConverter.GetBytes(value), 8, currentRow, columns.GetColumn(index).scale, columns.ColumnArray);
+          SetColumnEntry(index, EndianBitConverter.GetBytes(value), 8, currentRow, columns.GetColumn(index).scale, columns.ColumnArray);
           break;
         case OracleDbType.Number:
           OracleNumber number = new OracleNumber(value);

@@ -207,7 +207,7 @@ namespace Devart.Data.Oracle
             // round trip is needed.
             if (cachedData != null)
             {
-                return EndianConverter.b(cachedData, 4);
+                return EndianBitConverter.ToUInt32(cachedData, 4);
             }
             lock (connectionContext)
             {
@@ -356,14 +356,14 @@ namespace Devart.Data.Oracle
                 byte[] data = null;
                 // The cached image is used when it carries content past its 15-byte header or
                 // records a length of zero; otherwise the data is fetched from the server.
-                if ((cachedData != null) && ((cachedData.Length > 15) || (EndianConverter.b(cachedData, 4) == 0)))
+                if ((cachedData != null) && ((cachedData.Length > 15) || (EndianBitConverter.ToUInt32(cachedData, 4) == 0)))
                 {
-                    readCount = EndianConverter.g(cachedData, 4);
+                    readCount = EndianBitConverter.ToInt32(cachedData, 4);
                     if (lobType == 112)
                     {
                         // Bytes 12-13 hold the charset and byte 14 the form, as written by
                         // BuildLocator.
-                        ushort charset = EndianConverter.c(cachedData, 12);
+                        ushort charset = EndianBitConverter.ToUInt16(cachedData, 12);
                         byte form = cachedData[14];
                         if ((charset == 1000) || (form == 2))
                         {
@@ -445,11 +445,11 @@ namespace Devart.Data.Oracle
             Encoding encoding;
             // Same cached-image test as ReadFromServer; binary content in the cache is decoded
             // with the client encoding.
-            if ((cachedData != null) && ((cachedData.Length > 15) || (EndianConverter.b(cachedData, 4) == 0)))
+            if ((cachedData != null) && ((cachedData.Length > 15) || (EndianBitConverter.ToUInt32(cachedData, 4) == 0)))
             {
                 if (lobType == 112)
                 {
-                    ushort charset = EndianConverter.c(cachedData, 12);
+                    ushort charset = EndianBitConverter.ToUInt16(cachedData, 12);
                     byte form = cachedData[14];
                     if ((charset == 1000) || (form == 2))
                     {
@@ -711,13 +711,13 @@ namespace Devart.Data.Oracle
                 binds[1].o = 0x132;
                 binds[1].m = 0x134;
                 binds[1].n = 4;
-                Buffer.BlockCopy(EndianConverter.a(amount), 0, data, binds[1].m, 4);
+                Buffer.BlockCopy(EndianBitConverter.GetBytes(amount), 0, data, binds[1].m, 4);
                 binds[2].dqk = "3";
                 binds[2].c = 3;
                 binds[2].o = 0x138;
                 binds[2].m = 0x13a;
                 binds[2].n = 4;
-                Buffer.BlockCopy(EndianConverter.a(offset), 0, data, binds[2].m, 4);
+                Buffer.BlockCopy(EndianBitConverter.GetBytes(offset), 0, data, binds[2].m, 4);
                 statement.BindParameters(binds, data, null);
                 statement.Execute(1, BindTarget.a);
             }
@@ -727,11 +727,11 @@ namespace Devart.Data.Oracle
             }
             // The bound locator comes back at its bind offset as a two-byte type, a two-byte
             // length and then the bytes.
-            lobType = EndianConverter.h(data, binds[0].m);
-            int length = EndianConverter.h(data, binds[0].m + 2);
+            lobType = EndianBitConverter.ToInt16(data, binds[0].m);
+            int length = EndianBitConverter.ToInt16(data, binds[0].m + 2);
             locator = new byte[length];
             Buffer.BlockCopy(data, binds[0].m + 4, locator, 0, length);
-            amount = EndianConverter.g(data, binds[1].m);
+            amount = EndianBitConverter.ToInt32(data, binds[1].m);
             return amount;
         }
 
@@ -761,13 +761,13 @@ namespace Devart.Data.Oracle
                 binds[1].o = 0x132;
                 binds[1].m = 0x134;
                 binds[1].n = 4;
-                Buffer.BlockCopy(EndianConverter.a(newLength), 0, data, binds[1].m, 4);
+                Buffer.BlockCopy(EndianBitConverter.GetBytes(newLength), 0, data, binds[1].m, 4);
                 statement.BindParameters(binds, data, null);
                 statement.Execute(1, BindTarget.a);
                 // The locator is read back here and again after finally; both reads take the same
                 // bytes from data.
                 int position = binds[0].m;
-                int length = EndianConverter.h(data, position + 2);
+                int length = EndianBitConverter.ToInt16(data, position + 2);
                 locator = new byte[length];
                 Buffer.BlockCopy(data, position + 4, locator, 0, length);
             }
@@ -775,8 +775,8 @@ namespace Devart.Data.Oracle
             {
                 statement.ReleaseState();
             }
-            lobType = EndianConverter.h(data, binds[0].m);
-            int finalLength = EndianConverter.h(data, binds[0].m + 2);
+            lobType = EndianBitConverter.ToInt16(data, binds[0].m);
+            int finalLength = EndianBitConverter.ToInt16(data, binds[0].m + 2);
             locator = new byte[finalLength];
             Buffer.BlockCopy(data, binds[0].m + 4, locator, 0, finalLength);
         }
@@ -815,7 +815,7 @@ namespace Devart.Data.Oracle
             {
                 statement.ReleaseState();
             }
-            return (EndianConverter.g(data, binds[0].m) == 0);
+            return (EndianBitConverter.ToInt32(data, binds[0].m) == 0);
         }
 
         /// <summary>
@@ -842,7 +842,7 @@ namespace Devart.Data.Oracle
                 statement.BindParameters(binds, data, null);
                 statement.Execute(1, BindTarget.a);
                 int position = binds[0].m;
-                int length = EndianConverter.h(data, position + 2);
+                int length = EndianBitConverter.ToInt16(data, position + 2);
                 locator = new byte[length];
                 Buffer.BlockCopy(data, position + 4, locator, 0, length);
                 return;
@@ -992,7 +992,7 @@ namespace Devart.Data.Oracle
             {
                 statement.ReleaseState();
             }
-            return (EndianConverter.g(data, binds[0].m) != 0);
+            return (EndianBitConverter.ToInt32(data, binds[0].m) != 0);
         }
 
         public override bool IsFixedSize()
@@ -1030,7 +1030,7 @@ namespace Devart.Data.Oracle
             {
                 statement.ReleaseState();
             }
-            return (EndianConverter.g(data, binds[0].m) != 0);
+            return (EndianBitConverter.ToInt32(data, binds[0].m) != 0);
         }
 
         public override bool FileExists()
@@ -1063,7 +1063,7 @@ namespace Devart.Data.Oracle
             {
                 statement.ReleaseState();
             }
-            return (EndianConverter.g(data, binds[0].m) != 0);
+            return (EndianBitConverter.ToInt32(data, binds[0].m) != 0);
         }
 
         public override int ChunkSize()
@@ -1071,7 +1071,7 @@ namespace Devart.Data.Oracle
             // Bytes 8-11 of the cached image hold the chunk size recorded at prefetch time.
             if (cachedData != null)
             {
-                return EndianConverter.g(cachedData, 8);
+                return EndianBitConverter.ToInt32(cachedData, 8);
             }
             ColumnInfo2[] binds = new ColumnInfo2[2];
             byte[] data = new byte[400];
@@ -1097,7 +1097,7 @@ namespace Devart.Data.Oracle
             {
                 statement.ReleaseState();
             }
-            return EndianConverter.g(data, binds[0].m);
+            return EndianBitConverter.ToInt32(data, binds[0].m);
         }
 
         /// <summary>
@@ -1174,7 +1174,7 @@ namespace Devart.Data.Oracle
                 statement.BindParameters(binds, data, values);
                 statement.Execute(1, BindTarget.a);
                 int position = binds[0].m;
-                int length = EndianConverter.h(data, position + 2);
+                int length = EndianBitConverter.ToInt16(data, position + 2);
                 locator = new byte[length];
                 Buffer.BlockCopy(data, position + 4, locator, 0, length);
             }
@@ -1229,10 +1229,10 @@ namespace Devart.Data.Oracle
                 totalLength += content.Length;
             }
             byte[] result = new byte[totalLength];
-            Buffer.BlockCopy(EndianConverter.a(totalLength), 0, result, 0, 4);
-            Buffer.BlockCopy(EndianConverter.a(dataLength), 0, result, 4, 4);
-            Buffer.BlockCopy(EndianConverter.a(chunkSize), 0, result, 8, 4);
-            Buffer.BlockCopy(EndianConverter.a(charset), 0, result, 12, 2);
+            Buffer.BlockCopy(EndianBitConverter.GetBytes(totalLength), 0, result, 0, 4);
+            Buffer.BlockCopy(EndianBitConverter.GetBytes(dataLength), 0, result, 4, 4);
+            Buffer.BlockCopy(EndianBitConverter.GetBytes(chunkSize), 0, result, 8, 4);
+            Buffer.BlockCopy(EndianBitConverter.GetBytes(charset), 0, result, 12, 2);
             result[14] = form;
             if (content != null)
             {

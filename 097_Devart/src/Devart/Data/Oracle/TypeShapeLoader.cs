@@ -191,13 +191,13 @@ namespace Devart.Data.Oracle
 
         // A non-zero return means the type was not found, reported as 4043 with the requested full
         // name.
-        if (EndianConverter.ReadInt32(data, cg[0].ValueOffset) != 0)
+        if (EndianBitConverter.ToInt32(data, cg[0].ValueOffset) != 0)
           throw new OracleException(4043, String.Format(ResourceLookup.GetString("ObjectDoesNotExist"), typeInfo.GetFullName()));
 
         typeOid = new byte[16];
         Array.Copy(data, cg[3].ValueOffset, typeOid, 0, typeOid.Length);
 
-        typeVersion = EndianConverter.ReadInt32(data, cg[4].ValueOffset);
+        typeVersion = EndianBitConverter.ToInt32(data, cg[4].ValueOffset);
 
         // Only the type-code stream is decoded. The attribute-info chunk is not read.
         byte[] extra = str16_input.GetBytes();
