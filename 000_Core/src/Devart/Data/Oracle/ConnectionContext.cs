@@ -404,8 +404,9 @@ namespace Devart.Data.Oracle
 
     // The readers' and writers' names for the same state.
     internal DataPacket h() { return Data(); }
-    internal ushort k() { return sessionCharset; }
+    internal ushort k() { return nationalCharset; }
     internal ushort o() { return serverCharset; }
+    internal ushort m() { return sessionCharset; }
     internal ushort r() { return serverProtocolLevel; }
     internal int s() { return maxStringSize; }
 

@@ -101,6 +101,12 @@ namespace Devart.Data.Oracle
 
     public abstract string ServerVersion { get; }
 
+    /// <summary>The server's release with each number in two digits ("08.01.07..."), as the large objects compare it.</summary>
+    public string j()
+    {
+      return OracleIdentifierUtils.FormatVersion(ServerVersion);
+    }
+
     public abstract bool SupportsTransactions { get; }
 
     public abstract bool SupportsBatch { get; }

@@ -16,6 +16,9 @@ namespace Devart.Data.Oracle
 
     public ConnectionContext2 GetSession() => Session;
 
+    /// <summary>The session, under the locator's name.</summary>
+    internal ConnectionContext2 h() => Session;
+
     public abstract void ReleaseResources();
     public abstract int ReadBytes(int offset, byte[] buffer, int bufferOffset, int count);
     public abstract string ReadString();

@@ -75,6 +75,9 @@ namespace Devart.Data.Oracle
 
     public ObjectAttributeCollection e() => Attributes;
 
+    /// <summary>A collection type's element, under the property descriptors' name.</summary>
+    public ObjectAttribute dde => ElementType;
+
     public static OracleTypeInfo Create(string schema, string typeName, OracleSession session)
     {
       OracleTypeInfo info = new OracleTypeInfo(schema, typeName);

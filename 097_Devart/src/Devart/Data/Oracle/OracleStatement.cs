@@ -65,7 +65,7 @@ namespace Devart.Data.Oracle
       }
       finally
       {
-        descr = null;
+        columns = null;
         parameterNames = null;
         parameterStatement = null;
         sqlParams = null;
@@ -269,7 +269,7 @@ namespace Devart.Data.Oracle
       base.Prepare(aSql);
 
       descriptors = null;
-      descr = null;
+      columns = null;
       parameterNames = new List<KeyValuePair<string, string>>();
       parameterStatement = new List<KeyValuePair<int, bool>>();
       state = CursorState.AssignedSql;
@@ -509,15 +509,15 @@ namespace Devart.Data.Oracle
     }
 
     /// <summary>
-    /// Matches each supplied descriptor to a parsed bind by name and builds descr with one slot per
+    /// Matches each supplied descriptor to a parsed bind by name and builds columns with one slot per
     /// occurrence. Raises ORA-01036 if Prepare has not run, if a name is unknown, or if some
     /// occurrence is left without a descriptor.
     /// </summary>
     public override void BindParameters(ColumnInfo2[] aDescr, byte [] aIndicators, Hashtable aToTable)
     {
-      descr = null;
-      paramsType = aIndicators;
-      paramsObj = aToTable;
+      columns = null;
+      buffer = aIndicators;
+      metadata = aToTable;
 
       if (parameterNames == null || parameterStatement == null)
         throw new OracleException(1036, ResourceLookup.GetString("ORA01036"));
@@ -525,7 +525,7 @@ namespace Devart.Data.Oracle
       if (aDescr != null)
       {
         int j = 0;
-        descr = new ColumnInfo2[parameterStatement.Count];
+        columns = new ColumnInfo2[parameterStatement.Count];
 
         for (int i1 = 0; i1 < aDescr.Length; i1++)
         {
@@ -602,17 +602,17 @@ namespace Devart.Data.Oracle
                       break;
                     }
                 }
-                descr[i] = rec;
+                columns[i] = rec;
               }
               else
-                descr[i].DataType = 0;
+                columns[i].DataType = 0;
               j++;
             }
           }
         }
         // j counts every occurrence that received a descriptor. Fewer than the number of
         // occurrences means some bind was never supplied.
-        if (j < descr.Length)
+        if (j < columns.Length)
           throw new OracleException(1036, ResourceLookup.GetString("ORA01036"));
       }
     }
@@ -786,11 +786,11 @@ namespace Devart.Data.Oracle
         bool executeMode = !IsOracle8OrNewer;
 
         // patch for correct buffer size (for bindings)
-        if (descr != null)
+        if (columns != null)
         {
-          for (int i = 0; i < descr.Length; i++)
+          for (int i = 0; i < columns.Length; i++)
           {
-            ColumnInfo2 bDescr = descr[i];
+            ColumnInfo2 bDescr = columns[i];
             if (bDescr.TypeMode > 0)
               executeMode = true;
 
@@ -813,9 +813,9 @@ namespace Devart.Data.Oracle
                     int alen = bDescr.LengthOffset + j * bDescr.LengthSize;
                     // Sizing only applies when there is no length array or the row's two length
                     // bytes are both zero.
-                    if (bDescr.LengthOffset < 0 || paramsType[alen] == 0 && paramsType[alen+1]==0)
+                    if (bDescr.LengthOffset < 0 || buffer[alen] == 0 && buffer[alen+1]==0)
                     {
-                      string s = (string)paramsObj[ind];
+                      string s = (string)metadata[ind];
 
                       if (s != null)
                       {
@@ -857,12 +857,12 @@ namespace Devart.Data.Oracle
                       }
                       else if (NetProtocol.GetDefaultByteCount(da.GetServerOraCharSetID()) > 1 && da.IsTerminator() && bDescr.TypeMode == 0)
                       {
-                        if (bDescr.LengthOffset > 0 && paramsType[alen]==0 && paramsType[alen+1] == 0 && (bufferSize > 2000))
+                        if (bDescr.LengthOffset > 0 && buffer[alen]==0 && buffer[alen+1] == 0 && (bufferSize > 2000))
                           bufferSize = 2000;
                       }
                     }
                   }
-                  descr[i].Size = bufferSize;
+                  columns[i].Size = bufferSize;
                   break;
                 }
               default:
@@ -913,7 +913,7 @@ namespace Devart.Data.Oracle
 
             if (!(round is ProcedureRequest))
             {
-              request = new ProcedureRequest(cursor.Ordinal, sqlKind, isReturning, requestMode, sqlMemory, descr, sqlParams, paramsType, paramsObj,
+              request = new ProcedureRequest(cursor.Ordinal, sqlKind, isReturning, requestMode, sqlMemory, columns, sqlParams, buffer, metadata,
                                                   null, this.outParamsType, this.outParamsObj, false, queryBufSize, da);
               round = request;
             }
@@ -921,10 +921,10 @@ namespace Devart.Data.Oracle
             {
               round.SetMode(requestMode);
               round.SetSQL(sqlMemory);
-              round.SetParams(descr);
+              round.SetParams(columns);
               round.SetOutDescriptors(null);
-              round.SetParamsType(paramsType);
-              round.SetParamsObj(paramsObj);
+              round.SetParamsType(buffer);
+              round.SetParamsObj(metadata);
               round.SetOutParamsType(outParamsType);
               round.SetOutParamsObj(outParamsObj);
               round.SetDefaultBuff(false);
@@ -967,7 +967,7 @@ namespace Devart.Data.Oracle
 
           if (round == null)
           {
-            request = new ExecuteRequestBase(cursor.Ordinal, sqlKind, isReturning, mode, sqlMemory, descr, sqlParams, paramsType, paramsObj,
+            request = new ExecuteRequestBase(cursor.Ordinal, sqlKind, isReturning, mode, sqlMemory, columns, sqlParams, buffer, metadata,
                                                   this.descriptors, this.outParamsType, this.outParamsObj, false, queryBufSize, da);
             round = request;
           }
@@ -975,10 +975,10 @@ namespace Devart.Data.Oracle
           {
             round.SetMode(mode);
             round.SetSQL(sqlMemory);
-            round.SetParams(descr);
+            round.SetParams(columns);
             round.SetOutDescriptors(descriptors);
-            round.SetParamsType(paramsType);
-            round.SetParamsObj(paramsObj);
+            round.SetParamsType(buffer);
+            round.SetParamsObj(metadata);
             round.SetOutParamsType(outParamsType);
             round.SetOutParamsObj(outParamsObj);
             round.SetDefaultBuff(false);
@@ -1076,10 +1076,10 @@ namespace Devart.Data.Oracle
         if (round == null)
         {
           if ((sqlKind == LexemKind.Select) && IsServer8i)
-            request = new ProcedureRequest(cursor.Ordinal, sqlKind, isReturning, 64u, null, null, null, paramsType, paramsObj, 
+            request = new ProcedureRequest(cursor.Ordinal, sqlKind, isReturning, 64u, null, null, null, buffer, metadata, 
                                                 this.descriptors, this.outParamsType, this.outParamsObj, true, queryBufSize, da);
           else
-            request = new ExecuteRequestBase(cursor.Ordinal, sqlKind, isReturning, 64u, null, null, null, paramsType, paramsObj, 
+            request = new ExecuteRequestBase(cursor.Ordinal, sqlKind, isReturning, 64u, null, null, null, buffer, metadata, 
                                                 this.descriptors, this.outParamsType, this.outParamsObj, true, queryBufSize, da);
 
           round = request;
@@ -1090,8 +1090,8 @@ namespace Devart.Data.Oracle
           round.SetSQL(null);
           round.SetParams(null);
           round.SetOutDescriptors(descriptors);
-          round.SetParamsType(paramsType);
-          round.SetParamsObj(paramsObj);
+          round.SetParamsType(buffer);
+          round.SetParamsObj(metadata);
           round.SetOutParamsType(outParamsType);
           round.SetOutParamsObj(outParamsObj);
           round.SetDefaultBuff(true);
