@@ -99,7 +99,7 @@ namespace Devart.Data.Oracle
                         counter = collected.Length;
                     }
                 }
-                base.dqo.a((byte)0xfe);
+                base.PacketWriter.a((byte)0xfe);
                 int srcOffset = 0;
                 do
                 {
@@ -110,14 +110,14 @@ namespace Devart.Data.Oracle
                     {
                         b = (byte)counter;
                     }
-                    base.dqo.a(b);
+                    base.PacketWriter.a(b);
                     base.dqm.h().a(collected, srcOffset, (int)b);
                     srcOffset += b;
                     counter -= b;
                 }
                 while (counter != 0);
             }
-            base.dqo.a((sbyte)0);
+            base.PacketWriter.a((sbyte)0);
             return collected;
         }
 
@@ -1017,7 +1017,7 @@ namespace Devart.Data.Oracle
         public override void Write()
         {
             int count;
-            base.dqo.a((byte)7);
+            base.PacketWriter.a((byte)7);
             if (this.rowMask != null)
             {
                 count = this.rowMask.Length;
@@ -1036,7 +1036,7 @@ namespace Devart.Data.Oracle
                     // elements.
                     if (column.aa > 0)
                     {
-                        base.dqo.b(column.ab);
+                        base.PacketWriter.b(column.ab);
                         elementCount = column.aa;
                     }
                     else if (column.c == 0)
@@ -1083,7 +1083,7 @@ namespace Devart.Data.Oracle
                                     buffer = new byte[] { 2, this.data[valueOffset + 1], this.data[valueOffset] };
                                 }
                                 length = buffer.Length;
-                                base.dqo.a(buffer, offset, length);
+                                base.PacketWriter.a(buffer, offset, length);
                                 continue;
 
                             case 8:
@@ -1100,15 +1100,15 @@ namespace Devart.Data.Oracle
                                     int size = (content == null) ? 0 : content.Length;
                                     // Three empty values, a 0, the size and a 1 precede the
                                     // content. An empty content sends size 0 and no bytes.
-                                    base.dqo.e(null);
-                                    base.dqo.e(null);
-                                    base.dqo.e(null);
-                                    base.dqo.a((ushort)0);
-                                    base.dqo.a((uint)size);
-                                    base.dqo.a((ushort)1);
+                                    base.PacketWriter.e(null);
+                                    base.PacketWriter.e(null);
+                                    base.PacketWriter.e(null);
+                                    base.PacketWriter.a((ushort)0);
+                                    base.PacketWriter.a((uint)size);
+                                    base.PacketWriter.a((ushort)1);
                                     if (size > 0)
                                     {
-                                        base.dqo.a(content, 0, size);
+                                        base.PacketWriter.a(content, 0, size);
                                     }
                                     continue;
                                 }
@@ -1281,7 +1281,7 @@ namespace Devart.Data.Oracle
                                     // the first two big-endian bytes at offset plus 2 and sent
                                     // first. For bytes 0x00 0x28, that gives 40 + 2 = 42.
                                     length = (this.data[offset] * 256) + this.data[offset + 1] + 2;
-                                    base.dqo.a((uint)length);
+                                    base.PacketWriter.a((uint)length);
                                     break;
 
                                 case 0x6e:
@@ -1369,7 +1369,7 @@ namespace Devart.Data.Oracle
                         {
                             buffer = null;
                         }
-                        base.dqo.a(buffer, offset, length);
+                        base.PacketWriter.a(buffer, offset, length);
                     }
                 }
             }

@@ -984,9 +984,9 @@ namespace Devart.Data.Oracle
                         throw;
                 }
 
-                if (describer.Column == null)
+                if (describer.Column() == null)
                     throw new OracleException(4043, string.Format(ResourceLookup.GetString("ObjectDoesNotExist"), name));
-                found = describer.Column;
+                found = describer.Column();
 
                 // With no second dot, the member name starts after the first dot.
                 if (secondDot == -1) secondDot = firstDot;
@@ -1003,7 +1003,7 @@ namespace Devart.Data.Oracle
                         resolved = true;
                         if (found.NestedType == null || secondDot == -1) break;
 
-                        List<ColumnInfo> members = found.NestedType.Children;
+                        List<ColumnInfo> members = found.NestedType.Columns;
                         string memberName = name.Substring(secondDot + 1, name.Length - secondDot - 1);
                         if (memberName.Length > 2 && memberName[0] == '\"' && memberName[memberName.Length-1]=='\"')
                             memberName = memberName.Substring(1, memberName.Length-2);
@@ -1054,7 +1054,7 @@ namespace Devart.Data.Oracle
             ColumnInfo2 parameter = new ColumnInfo2();
             if (procedure.NestedType != null)
             {
-                List<ColumnInfo> arguments = procedure.NestedType.Children;
+                List<ColumnInfo> arguments = procedure.NestedType.Columns;
                 List<ColumnInfo> nestedArguments = null;
                 int parameterCount = 0;
                 int index = 0;
@@ -1132,7 +1132,7 @@ namespace Devart.Data.Oracle
                                 if (argument.NestedType == null)
                                     throw new OracleOperationException("Cannot describe stored procedure arguments.");
 
-                                nestedArguments = argument.NestedType.Children;
+                                nestedArguments = argument.NestedType.Columns;
                                 continue;
 
                             case 0xFA:
@@ -1146,7 +1146,7 @@ namespace Devart.Data.Oracle
                                     break;
 
                                 // Expand into plain list
-                                List<ColumnInfo> fields = argument.NestedType.Children;
+                                List<ColumnInfo> fields = argument.NestedType.Columns;
                                 for (int fieldIndex = 0; fieldIndex < fields.Count; fieldIndex++)
                                 {
                                     ColumnInfo field = fields[fieldIndex];
