@@ -1274,7 +1274,7 @@ namespace Devart.SytaTor
                 DocumentView documentView = (DocumentView)view;
                 if (view.Name == "Design")
                 {
-                    CreateQueryBuilder();
+                    CreateQueryBuilder(view);
                     documentView.Control = this.queryBuilder as IDocumentViewControl;
                 }
 
@@ -1529,12 +1529,12 @@ namespace Devart.SytaTor
                 throw new MessageException(SR.CannotChangeConnectionForNonEmptyQB);
         }
 
-        private void CreateQueryBuilder()
+        private void CreateQueryBuilder(IDocumentView view)
         {
             if (queryBuilder == null)
             {
                 IQueryBuilderService queryBuilderService = ServiceManager.GetService<IQueryBuilderService>();
-                this.queryBuilder = queryBuilderService.CreateQueryBuilder();
+                this.queryBuilder = queryBuilderService.CreateQueryBuilder(view);
                 ((IDocumentViewControl)this.queryBuilder).Document = this;
                 ((UndoManager)this.DiagramUndoManager).Changed += this.queryBuilder_ContentChanged;
                 ((UndoManager)this.DiagramUndoManager).CleanStateChanged += this.queryBuilder_CleanStateChanged;

@@ -14,7 +14,7 @@ namespace Devart.SytaTor
     /// <summary>Builds a new query and inserts it at the caret.</summary>
     void InsertQuery(IDataConnectionSupport connectionSupport, ICodeEditor editor);
 
-    /// <summary>Makes the query builder view (the visual designer) of a SQL document.</summary>
-    IQueryBuilder CreateQueryBuilder();
+    /// <summary>Makes the query builder view (the visual designer) of a SQL document, bound to the given document view.</summary>
+    IQueryBuilder CreateQueryBuilder(IDocumentView view);
   }
 }

@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using Devart.Diagram;
-using Devart.Diagram.Text;
 
 namespace Devart.SytaTor.Diagramming
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Devart.Shell;
 using Devart.SytaTor.Data;
-using Devart.SytaTor.Data.Interfaces;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.Diagram;
 using Command = Devart.Diagram.Command;

@@ -19,18 +19,9 @@ using Devart.Shell.Controls;
 using Devart.SytaTor.Controls;
 using Devart.SytaTor.Diagramming;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.LanguageService.Services;
 using Devart.SytaTor.LanguageService.StatementExpressions;
-using Devart.SytaTor.QueryBuilder.Commands;
-using Devart.SytaTor.QueryBuilder.Properties;
 using Devart.SytaTor.UI.Common;
-using Devart.SytaTor.UI.Controls;
-using Devart.Data.Objects;
 using Devart.SytaTor.Utils;
-using Devart.Shell.CommandHandlers;
-using Devart.Shell.UI.Commands;
-using DbStringsRes = Devart.SytaTor.Diagramming.Properties.Resources;
-using Devart.SytaTor.Base;
 using Action = Devart.Diagram.Action;
 using AutoRouteLayout = Devart.SytaTor.QueryBuilder.QueryOrthoLayout;
 

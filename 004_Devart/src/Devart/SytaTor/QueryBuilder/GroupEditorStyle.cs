@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Devart.Common.QueryBuilder;
 
 namespace Devart.SytaTor.QueryBuilder
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using Devart.Common.QueryBuilder;
 
 namespace Devart.SytaTor.QueryBuilder
 {

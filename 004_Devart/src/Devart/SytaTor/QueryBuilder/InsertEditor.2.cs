@@ -6,13 +6,11 @@ using System.Windows.Forms;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.Shell;
-using Devart.Shell.Services;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
-using StringValidationErrors = Devart.SytaTor.LanguageService.StatementExpressions.StringValidationErrors;
 
 namespace Devart.SytaTor.QueryBuilder
 {

@@ -1,6 +1,5 @@
 using System;
 using Devart.Shell;
-using Devart.SytaTor.Data.Interfaces;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.Diagram;
 using Command = Devart.Diagram.Command;

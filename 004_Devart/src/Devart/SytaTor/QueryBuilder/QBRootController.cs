@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Devart.Diagram;
 
-using Devart.SytaTor.Diagram.Actions;
 
 namespace Devart.SytaTor.QueryBuilder
 {

@@ -814,7 +814,7 @@ namespace Devart.SytaTor.QueryBuilder
         /// <summary>
         /// This form only routes commands to its panes and does not accept handler registration.
         /// </summary>
-        void ICommandTarget.RegisterCommandHandler(string commandGroup, string commandName, CommandHandler handler, CommandHandler commandPredicate)
+        void ICommandTarget.RegisterCommandHandlers(string commandGroup, string commandName, CommandHandler handler, CommandHandler commandPredicate)
         {
             throw new InvalidOperationException();
         }

@@ -3,9 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Devart.Diagram;
 
-using Devart.SytaTor.Diagram.Controllers;
 using Devart.SytaTor.Diagram.Shapes;
-using Devart.SytaTor.QueryBuilder.Diagram.Shapes;
 using Devart.Shell.Common.Utils;
 
 

@@ -2,22 +2,16 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Devart.Common;
-using Devart.Data.Utils;
-using Devart.SytaTor.CommonCodeEditor.Options;
 using Devart.SytaTor.Diagram;
 using Devart.SytaTor.Diagram.Shapes;
 using Devart.SytaTor.Diagramming;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.StatementExpressions;
-using Devart.SytaTor.Resources.SytaTorQueryBuilder;
 using Devart.Diagram;
 using Devart.Shell;
-using Devart.Shell.Common.UI.KeyboardControl;
 using Devart.Shell.Common.Utils;
-using Devart.Shell.Language;
 using Devart.Shell.Resources;
 using Devart.Shell.UI;
-using Devart.UI.Grid;
 
 namespace Devart.SytaTor.QueryBuilder
 {

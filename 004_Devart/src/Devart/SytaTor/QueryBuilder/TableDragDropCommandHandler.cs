@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Devart.Diagram;
 using Devart.Shell;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.QueryBuilder.Controls;
 using Command = Devart.Diagram.Command;
 using CommandHandler = Devart.Diagram.CommandHandler;
 

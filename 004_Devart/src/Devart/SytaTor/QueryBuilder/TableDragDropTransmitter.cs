@@ -1,7 +1,6 @@
 using Devart.Diagram;
 using Devart.Shell;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.QueryBuilder.Controls;
 using System.Data;
 using System.Collections.Generic;
 using System.Windows.Forms;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Devart.SytaTor.DbObjects;
-using Devart.SytaTor.DbObjects.StatementEnumerator;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell;

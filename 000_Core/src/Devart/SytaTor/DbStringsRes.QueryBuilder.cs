@@ -1,0 +1,17 @@
+namespace Devart.SytaTor
+{
+  /// <summary>The query builder's strings (its diagram's commands compare field names with AllColumns).</summary>
+  public static partial class DbStringsRes
+  {
+    /// <summary>The name of a table's all-columns field: the asterisk, as the select list's column sources name it.</summary>
+    public static string AllColumns
+    {
+      get { return "*"; }
+    }
+
+    public static string PropertiesCaption
+    {
+      get { return "PropertiesCaption"; }
+    }
+  }
+}
