@@ -75,6 +75,23 @@ namespace DevExpress.XtraEditors
     {
       ClosePopup();
     }
+
+    /// <summary>A mouse press on the editor while its popup is open: the base closes the popup without taking its value.</summary>
+    protected virtual void OnMouseDownClosePopup()
+    {
+      CancelPopup();
+    }
+
+    internal void MouseDownClosePopup()
+    {
+      OnMouseDownClosePopup();
+    }
+
+    /// <summary>Whether the popup closes for the reason; the base closes for every reason.</summary>
+    protected virtual bool IsAcceptCloseMode(PopupCloseMode closeMode)
+    {
+      return true;
+    }
   }
 
   public class ComboBoxEdit : PopupBaseEdit

@@ -94,7 +94,8 @@ namespace DevExpress.XtraEditors
 
     private void ClosePopup(bool accept)
     {
-      if (!popupOpen)
+      PopupCloseMode closeMode = accept ? PopupCloseMode.Normal : PopupCloseMode.Cancel;
+      if (!popupOpen || !IsAcceptCloseMode(closeMode))
         return;
       PopupContainerForm form = (PopupContainerForm)PopupForm;
       object value = EditValue;
@@ -105,6 +106,7 @@ namespace DevExpress.XtraEditors
         value = query.Value;
       }
       CloseUpEventArgs args = new CloseUpEventArgs(value, accept);
+      args.CloseMode = closeMode;
       popupOpen = false;
       form.HidePopupForm();
       if (Properties.PopupControl != null)
@@ -177,10 +179,10 @@ namespace DevExpress.XtraEditors.Popup
 
     public PopupContainerForm(PopupContainerEdit ownerEdit) : base(ownerEdit)
     {
-      OkButton = new SimpleButton();
+      OkButton = CreateSimpleButton();
       OkButton.Text = "OK";
       OkButton.Click += delegate { OwnerEdit.ClosePopup(); };
-      CloseButton = new SimpleButton();
+      CloseButton = CreateSimpleButton();
       CloseButton.Text = "Close";
       CloseButton.Click += delegate { OwnerEdit.CancelPopup(); };
       buttonPanel = new Panel();
@@ -204,6 +206,24 @@ namespace DevExpress.XtraEditors.Popup
     public SimpleButton OkButton { get; private set; }
 
     public SimpleButton CloseButton { get; private set; }
+
+    /// <summary>Makes the form's OK and Close buttons.</summary>
+    protected virtual SimpleButton CreateSimpleButton()
+    {
+      return new SimpleButton();
+    }
+
+    /// <summary>The smallest size the popup opens at (the editor's PopupFormMinSize).</summary>
+    protected virtual System.Drawing.Size MinFormSize
+    {
+      get { return OwnerEdit.Properties.PopupFormMinSize; }
+    }
+
+    /// <summary>The layout of the form: a plain one keeps the buttons' row as it is; a blob view info places the size bar and the Close button.</summary>
+    protected virtual PopupBaseFormViewInfo CreateViewInfo()
+    {
+      return new PopupBaseFormViewInfo(this);
+    }
 
     /// <summary>The value the editor takes when the popup is closed with OK.</summary>
     public virtual object ResultValue
@@ -239,10 +259,19 @@ namespace DevExpress.XtraEditors.Popup
         popupControl.BringToFront();
       }
       popupControl.Visible = true;
-      int width = Math.Max(Math.Max(popupControl.Width, OwnerEdit.Width), MinimumSize.Width);
+      System.Drawing.Size minSize = MinFormSize;
+      int width = Math.Max(Math.Max(Math.Max(popupControl.Width, OwnerEdit.Width), MinimumSize.Width), minSize.Width);
       int height = popupControl.Height + (fShowOkButton || fCloseButtonStyle != BlobCloseButtonStyle.None ? buttonPanel.Height : 0);
-      Size = new System.Drawing.Size(width, Math.Max(height, MinimumSize.Height));
+      Size = new System.Drawing.Size(width, Math.Max(Math.Max(height, MinimumSize.Height), minSize.Height));
       SetupButtons();
+      CustomBlobPopupFormViewInfo blob = CreateViewInfo() as CustomBlobPopupFormViewInfo;
+      if (blob != null)
+      {
+        blob.CalcViewInfo(new System.Drawing.Rectangle(System.Drawing.Point.Empty, Size));
+        buttonPanel.Dock = blob.IsTopSizeBar ? DockStyle.Top : DockStyle.Bottom;
+        buttonPanel.Height = blob.SizeBarRect.Height;
+        CloseButton.Location = new System.Drawing.Point(blob.CloseButtonRect.X, blob.CloseButtonRect.Y - blob.SizeBarRect.Y);
+      }
       Visible = true;
       if (dropDown == null)
       {
@@ -253,6 +282,15 @@ namespace DevExpress.XtraEditors.Popup
         dropDown = new ToolStripDropDown();
         dropDown.Padding = Padding.Empty;
         dropDown.Items.Add(host);
+        dropDown.Closing += delegate(object sender, ToolStripDropDownClosingEventArgs e)
+        {
+          // A press on the editor itself is the editor's to handle (OnMouseDownClosePopup).
+          if (e.CloseReason == ToolStripDropDownCloseReason.AppClicked && OwnerEdit.RectangleToScreen(OwnerEdit.ClientRectangle).Contains(Control.MousePosition))
+          {
+            e.Cancel = true;
+            OwnerEdit.BeginInvoke(new MethodInvoker(OwnerEdit.MouseDownClosePopup));
+          }
+        };
         dropDown.Closed += delegate { if (OwnerEdit.IsPopupOpen) OwnerEdit.CancelPopup(); };
       }
       ((ToolStripControlHost)dropDown.Items[0]).Size = Size;

@@ -24,6 +24,11 @@ namespace DevExpress.XtraEditors
       inner.TextChanged += delegate { OnInnerTextChanged(); };
       HookInner(inner);
       inner.MouseUp += OnInnerMouseUp;
+      if (inner is TextBox)
+      {
+        inner.KeyDown += delegate(object sender, KeyEventArgs e) { OnEditorKeyDown(e); };
+        inner.MouseDown += OnMaskBox_MouseDown;
+      }
       Controls.Add(inner);
       BackColor = SystemColors.Window;
       Padding = new Padding(1);
@@ -82,9 +87,46 @@ namespace DevExpress.XtraEditors
 
     protected virtual Control CreateInnerControl()
     {
-      TextBox box = new TextBox();
+      TextBox box = new MaskTextBox(this);
       box.BorderStyle = System.Windows.Forms.BorderStyle.None;
       return box;
+    }
+
+    /// <summary>A key pressed in the text box, after the editor's KeyDown handlers (the editor's own keys; the base has none).</summary>
+    protected virtual void OnEditorKeyDown(KeyEventArgs e)
+    {
+    }
+
+    /// <summary>A mouse button pressed in the text box.</summary>
+    protected virtual void OnMaskBox_MouseDown(object sender, MouseEventArgs e)
+    {
+    }
+
+    /// <summary>Each message of the editor's own text box; the base lets the text box handle it.</summary>
+    protected virtual void OnMaskBoxWndProc(ref Message msg)
+    {
+      ((MaskTextBox)inner).BaseWndProc(ref msg);
+    }
+
+    /// <summary>The text box of a text edit: its messages go through the editor's OnMaskBoxWndProc.</summary>
+    private sealed class MaskTextBox : TextBox
+    {
+      private readonly TextEdit owner;
+
+      public MaskTextBox(TextEdit owner)
+      {
+        this.owner = owner;
+      }
+
+      protected override void WndProc(ref Message m)
+      {
+        owner.OnMaskBoxWndProc(ref m);
+      }
+
+      internal void BaseWndProc(ref Message m)
+      {
+        base.WndProc(ref m);
+      }
     }
 
     public TextBox MaskBox

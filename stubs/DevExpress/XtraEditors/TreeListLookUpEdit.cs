@@ -203,12 +203,6 @@ namespace DevExpress.XtraEditors
       }
     }
 
-    /// <summary>Whether the drop-down closes for the reason; the base closes for every reason.</summary>
-    protected virtual bool IsAcceptCloseMode(PopupCloseMode closeMode)
-    {
-      return true;
-    }
-
     /// <summary>Focuses the row at the index in the drop-down (the first row the search text matches).</summary>
     protected virtual void FindUpdatePopupSelectedItem(int itemIndex)
     {

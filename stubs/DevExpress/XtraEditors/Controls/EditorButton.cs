@@ -223,6 +223,18 @@ namespace DevExpress.XtraEditors.Controls
 
   public delegate void CloseUpEventHandler(object sender, CloseUpEventArgs e);
 
+  public class ClosedEventArgs : EventArgs
+  {
+    public ClosedEventArgs(PopupCloseMode closeMode)
+    {
+      CloseMode = closeMode;
+    }
+
+    public PopupCloseMode CloseMode { get; private set; }
+  }
+
+  public delegate void ClosedEventHandler(object sender, ClosedEventArgs e);
+
   public class ChangingEventArgs : System.ComponentModel.CancelEventArgs
   {
     public ChangingEventArgs(object oldValue, object newValue)

@@ -20,6 +20,89 @@ namespace DevExpress.XtraEditors.Popup
     public PopupBaseEdit OwnerEdit { get; private set; }
   }
 
+  /// <summary>The layout of a popup form: its bounds and the content area inside them.</summary>
+  public class PopupBaseFormViewInfo
+  {
+    protected System.Drawing.Rectangle fContentRect;
+
+    public PopupBaseFormViewInfo(PopupBaseForm form)
+    {
+      Form = form;
+    }
+
+    public PopupBaseForm Form { get; private set; }
+
+    public System.Drawing.Rectangle Bounds { get; private set; }
+
+    public System.Drawing.Rectangle ContentRect
+    {
+      get { return fContentRect; }
+    }
+
+    public void CalcViewInfo(System.Drawing.Rectangle bounds)
+    {
+      Bounds = bounds;
+      CalcContentRect(bounds);
+    }
+
+    protected virtual void CalcContentRect(System.Drawing.Rectangle r)
+    {
+      fContentRect = r;
+    }
+
+    /// <summary>A length in pixels at the screen's scale (the stand-in draws at 96 dpi).</summary>
+    protected int ScaleInteger(int value)
+    {
+      return value;
+    }
+  }
+
+  /// <summary>
+  /// The layout of a popup with a size bar (at the bottom, or at the top where IsTopSizeBar) holding the Close button
+  /// at its right and the size grip at its left where IsLeftSizeGrip.
+  /// </summary>
+  public class CustomBlobPopupFormViewInfo : PopupBaseFormViewInfo
+  {
+    protected System.Drawing.Rectangle fCloseButtonRect;
+
+    public CustomBlobPopupFormViewInfo(PopupBaseForm form) : base(form)
+    {
+    }
+
+    public virtual bool IsTopSizeBar { get; set; }
+
+    public bool IsLeftSizeGrip { get; set; }
+
+    public System.Drawing.Rectangle SizeBarRect { get; set; }
+
+    public System.Drawing.Rectangle SizeGripRect { get; set; }
+
+    public System.Drawing.Rectangle CloseButtonRect
+    {
+      get { return fCloseButtonRect; }
+    }
+
+    public System.Drawing.Size CloseButtonSize
+    {
+      get
+      {
+        PopupContainerForm form = Form as PopupContainerForm;
+        return form == null ? System.Drawing.Size.Empty : form.CloseButton.Size;
+      }
+    }
+
+    protected override void CalcContentRect(System.Drawing.Rectangle r)
+    {
+      base.CalcContentRect(r);
+      int barHeight = CloseButtonSize.Height + ScaleInteger(6);
+      int barY = IsTopSizeBar ? r.Y : r.Bottom - barHeight;
+      SizeBarRect = new System.Drawing.Rectangle(r.X, barY, r.Width, barHeight);
+      SizeGripRect = new System.Drawing.Rectangle(IsLeftSizeGrip ? r.X : r.Right - barHeight, barY, barHeight, barHeight);
+      fContentRect = new System.Drawing.Rectangle(r.X, IsTopSizeBar ? r.Y + barHeight : r.Y, r.Width, r.Height - barHeight);
+      fCloseButtonRect = new System.Drawing.Rectangle(r.Right - ScaleInteger(3) - CloseButtonSize.Width, barY + ScaleInteger(3), CloseButtonSize.Width, CloseButtonSize.Height);
+    }
+  }
+
   public class PopupListBoxForm : PopupBaseForm
   {
     private readonly PopupListBox listBox = new PopupListBox();

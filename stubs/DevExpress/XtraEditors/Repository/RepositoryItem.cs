@@ -530,6 +530,9 @@ namespace DevExpress.XtraEditors.Repository
 
     public event EventHandler Popup;
 
+    /// <summary>Raised after CloseUp, once the popup is closed, with the way it was closed.</summary>
+    public event ClosedEventHandler Closed;
+
     public RepositoryItemPopupBase()
     {
       ShowDropDown = ShowDropDown.SingleClick;
@@ -560,6 +563,8 @@ namespace DevExpress.XtraEditors.Repository
     {
       if (CloseUp != null)
         CloseUp(sender, e);
+      if (Closed != null)
+        Closed(sender, new ClosedEventArgs(e.CloseMode));
     }
 
     protected internal virtual void RaiseQueryPopUp(object sender, CancelEventArgs e)

@@ -17,7 +17,7 @@ namespace Devart.SytaTor.QueryBuilder
 	/// Grid for INSERT ... SELECT that adds an "Insert to" column pairing each select list item
 	/// with a target column of the insert.
 	/// </summary>
-	internal class InsertResultsEditor : SelectListEditor
+	internal class InsertResultsEditor : SelectionEditor
 	{
 		DataColumn colTargetColumnName;
 		GridColumn gcColumnName;

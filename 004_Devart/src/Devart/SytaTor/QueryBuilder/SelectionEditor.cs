@@ -883,6 +883,11 @@ namespace Devart.SytaTor.QueryBuilder
 				get { return String.Empty; }
 			}
 
+			public string AliasName
+			{
+				get { return String.Empty; }
+			}
+
 			public string Identifier
 			{
 				[MethodImpl(MethodImplOptions.NoInlining)]

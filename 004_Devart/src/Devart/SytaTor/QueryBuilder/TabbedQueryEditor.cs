@@ -16,7 +16,7 @@ namespace Devart.SytaTor.QueryBuilder
   {
     #region Designer Code
 
-    private Devart.Shell.Controls.TabControl tabControl;
+    private Devart.Windows.Forms.XtraTab.DXtraTabControl tabControl;
     private DevExpress.XtraTab.XtraTabPage tpSelection;
     private DevExpress.XtraTab.XtraTabPage tpWhere;
     private DevExpress.XtraTab.XtraTabPage tpJoins;
@@ -361,7 +361,7 @@ namespace Devart.SytaTor.QueryBuilder
     #region private void InitializeComponent()
     private void InitializeComponent()
     {
-      tabControl = new Devart.Shell.Controls.TabControl();
+      tabControl = new Devart.Windows.Forms.XtraTab.DXtraTabControl();
       tpSelection = new DevExpress.XtraTab.XtraTabPage();
       tpJoins = new DevExpress.XtraTab.XtraTabPage();
       tpWhere = new DevExpress.XtraTab.XtraTabPage();

@@ -1,6 +1,7 @@
 using Devart.Diagram;
 using Devart.Shell;
 using Devart.SytaTor.LanguageService;
+using Devart.SytaTor.LanguageService.StatementExpressions;
 using System.Data;
 using System.Collections.Generic;
 using System.Windows.Forms;

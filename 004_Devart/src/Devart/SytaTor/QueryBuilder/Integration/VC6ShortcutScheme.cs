@@ -1,4 +1,5 @@
 using Devart.SytaTor;
+using Devart.Shell;
 using Devart.Shell.Core;
 using System.Runtime.CompilerServices;
 
