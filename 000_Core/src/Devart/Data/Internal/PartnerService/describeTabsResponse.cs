@@ -1,0 +1,15 @@
+// The partner service's reply message (generated-proxy form, as the other message contracts of 103 PartnerService): its headers and body, as SoapClient fills and reads them.
+namespace Devart.Data.Internal.PartnerService
+{
+	using System.ServiceModel;
+
+	[MessageContract(WrapperName = "describeTabsResponse", WrapperNamespace = "urn:partner.soap.sforce.com", IsWrapped = true)]
+	public class describeTabsResponse
+	{
+		[MessageHeader(Namespace = "urn:partner.soap.sforce.com")]
+		public LimitInfo[] LimitInfoHeader;
+
+		[MessageBodyMember(Namespace = "urn:partner.soap.sforce.com", Order = 0)]
+		public DescribeTabSetResult[] result;
+	}
+}

@@ -1,0 +1,15 @@
+// The partner service's request message (generated-proxy form, as the other message contracts of 103 PartnerService): its headers and body, as SoapClient fills and reads them.
+namespace Devart.Data.Internal.PartnerService
+{
+	using System.ServiceModel;
+
+	[MessageContract(WrapperName = "logout", WrapperNamespace = "urn:partner.soap.sforce.com", IsWrapped = true)]
+	public class logoutRequest
+	{
+		[MessageHeader(Namespace = "urn:partner.soap.sforce.com")]
+		public SessionHeader SessionHeader;
+
+		[MessageHeader(Namespace = "urn:partner.soap.sforce.com")]
+		public CallOptions CallOptions;
+	}
+}

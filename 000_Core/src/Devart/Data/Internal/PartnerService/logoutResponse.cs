@@ -1,0 +1,12 @@
+// The partner service's reply message (generated-proxy form, as the other message contracts of 103 PartnerService): its headers and body, as SoapClient fills and reads them.
+namespace Devart.Data.Internal.PartnerService
+{
+	using System.ServiceModel;
+
+	[MessageContract(WrapperName = "logoutResponse", WrapperNamespace = "urn:partner.soap.sforce.com", IsWrapped = true)]
+	public class logoutResponse
+	{
+		[MessageHeader(Namespace = "urn:partner.soap.sforce.com")]
+		public LimitInfo[] LimitInfoHeader;
+	}
+}
