@@ -7,19 +7,19 @@ namespace Devart.Data
   internal abstract class RecordBase : NativeDataReader, IDataRecord, IDisposable
   {
     public RecordBase()
-      : this(ConnectionContext.Empty, 0)
+      : this(ColumnInfoCollection.Empty, 0)
     {
     }
 
     public RecordBase(int recordsAffected)
-      : this(ConnectionContext.Empty, recordsAffected)
+      : this(ColumnInfoCollection.Empty, recordsAffected)
     {
     }
 
     /// <summary>
     /// The exception names "fields" rather than the parameter name.
     /// </summary>
-    public RecordBase(ConnectionContext fieldList, int recordsAffected)
+    public RecordBase(ColumnInfoCollection fieldList, int recordsAffected)
     {
       if (fieldList == null)
         throw new ArgumentNullException("fields");
@@ -28,7 +28,7 @@ namespace Devart.Data
       BuildOrdinalMap(fieldList);
     }
 
-    protected virtual void BuildOrdinalMap(ConnectionContext fieldList)
+    protected virtual void BuildOrdinalMap(ColumnInfoCollection fieldList)
     {
       this.fieldList = fieldList;
 
@@ -83,13 +83,13 @@ namespace Devart.Data
 
     #region internal
     bool disposed;
-    ConnectionContext fieldList;
+    ColumnInfoCollection fieldList;
     Dictionary<string, int> nameOrdinalMap;
     int recordsAffected;
     EventHandler Disposed;
 
     public int GetCurrentRow() { return recordsAffected; }
-    public ConnectionContext GetFieldList() { return this.fieldList; }
+    public ColumnInfoCollection GetFieldList() { return this.fieldList; }
 
     public virtual bool IsExhausted { get { return true; } }
     public virtual bool HasRows { get { return false; } }

@@ -25,7 +25,7 @@ namespace Devart.Data {
         private int length;
         private string defaultValue;
         private int ordinal;
-        private TableMetadata table;
+        private ISchemaProvider table;
         private ColumnOptionBase[] options;
         /// <summary>
         /// A new column is creatable, updatable, filterable, sortable and defaultable, and all
@@ -266,11 +266,11 @@ namespace Devart.Data {
             this.ordinal = value;
         }
 
-        public TableMetadata GetTable() {
+        public ISchemaProvider GetTable() {
             return this.table;
         }
 
-        public void SetTable(TableMetadata value) {
+        public void SetTable(ISchemaProvider value) {
             this.table = value;
         }
 

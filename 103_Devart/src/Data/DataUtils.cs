@@ -143,9 +143,9 @@ namespace Devart.Data
       column.Table = field.Parent.Name;
     }
 
-    internal static ConnectionContext BuildColumnSchema(IEnumerable<FieldInfo> fields)
+    internal static ColumnInfoCollection BuildColumnSchema(IEnumerable<FieldInfo> fields)
     {
-      ConnectionContext columns = new ConnectionContext();
+      ColumnInfoCollection columns = new ColumnInfoCollection();
       foreach (FieldInfo field in fields)
         columns.Add(new ColumnSchema2(field));
       // Complete is called only after every column has been added.

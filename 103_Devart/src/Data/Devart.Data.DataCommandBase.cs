@@ -19,7 +19,7 @@ namespace Devart.Data
 		internal const int DefaultCommandTimeout = 60;
 
 		private Connection2 connection;
-		private ParameterSet parameterSet;
+		private IParameterCollection parameterSet;
 		private SqlTokenizer tokenizer;
 		private SqlParser parser;
 		private bool commandTimeoutSet;
@@ -52,7 +52,7 @@ namespace Devart.Data
 		#endregion
 
 		#region Abstract
-		internal abstract DataReaderBase CreateReader(CommandResult result, CommandBehavior behavior);
+		internal abstract DataReaderBase CreateReader(IDataRecordReader result, CommandBehavior behavior);
 
 		protected abstract DbException WrapException(Exception exception);
 		#endregion
@@ -135,7 +135,7 @@ namespace Devart.Data
 		#endregion
 
 		#region Execution
-		internal virtual VirtualDbCommand CreateExecution(SchemaInfo schema, SqlNode node, bool readOnly)
+		internal virtual VirtualDbCommand CreateExecution(IDataCommand schema, SqlNode node, bool readOnly)
 		{
 			return schema.CreateExecution(node, readOnly);
 		}
@@ -180,7 +180,7 @@ namespace Devart.Data
 			try
 			{
 				DbParameterCollection parameters = Parameters;
-				parameterSet = new ParameterInfoBuilder();
+				parameterSet = new ParameterCollection();
 				if (parameters != null && parameters.Count > 0)
 				{
 					for (int i = 0; i < parameters.Count; i++)
@@ -271,10 +271,10 @@ namespace Devart.Data
 					}
 				}
 				MonitorBase.TraceCommand(connection.GetProvider().GetMonitorContext(), MonitorTracePoint.BeforeEvent, (IDbCommand)this, ActualCommandText, -1);
-				CommandSchemaMode mode = CommandSchemaMode.Default;
+				FetchMode mode = FetchMode.Default;
 				if ((behavior & CommandBehavior.SchemaOnly) != 0)
-					mode = CommandSchemaMode.SchemaOnly;
-				CommandResult result = command.Execute(parameterSet, mode);
+					mode = FetchMode.Streaming;
+				IDataRecordReader result = command.Execute(parameterSet, mode);
 				DataReaderBase reader = CreateReader(result, behavior);
 				MonitorBase.TraceCommand(connection.GetProvider().GetMonitorContext(), MonitorTracePoint.AfterEvent, (IDbCommand)this, ActualCommandText, -1);
 				return reader;

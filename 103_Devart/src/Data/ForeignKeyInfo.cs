@@ -9,7 +9,7 @@ namespace Devart.Data
 	{
 		private string suffix;
 
-		private TableMetadata parentTable;
+		private ISchemaProvider parentTable;
 
 		private FieldInfo parentColumn;
 
@@ -35,7 +35,7 @@ namespace Devart.Data
 			}
 		}
 
-		public TableMetadata ParentTable
+		public ISchemaProvider ParentTable
 		{
 			get
 			{

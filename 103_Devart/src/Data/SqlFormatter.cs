@@ -88,7 +88,7 @@ namespace Devart.Data
       this.placeholdersByPosition[sqlText.Length].Add(placeholder);
     }
 
-    public virtual object Render(ParameterSet parameters)
+    public virtual object Render(IParameterCollection parameters)
     {
       var cmd = new StringBuilder();
 
@@ -112,7 +112,7 @@ namespace Devart.Data
       return cmd.ToString();
     }
 
-    protected virtual string RenderPlaceholder(FormatPlaceholder item, ParameterSet parameters)
+    protected virtual string RenderPlaceholder(FormatPlaceholder item, IParameterCollection parameters)
     {
       // A null global value falls back to the value stored on the placeholder. DBNull does not
       // fall back.

@@ -11,7 +11,7 @@ namespace Devart.Data {
     /// because every key is stored upper-cased.
     /// </summary>
     [DebuggerDisplay("{Name} ({fields.Count} fields)")]
-    internal class TableSchema : TableMetadata, ISchemaSerializable {
+    internal class TableSchema : ISchemaProvider, ISchemaSerializable {
         private bool isLoaded;
         private DatabaseSchema database;
         protected readonly Dictionary<string, FieldInfo> fieldsByName;

@@ -20,7 +20,7 @@ internal sealed class BulkQueryReader : RecordBase
   private BulkQueryReader.CsvResultReader csvReader;
   private ColumnConverter[] converters;
 
-  internal BulkQueryReader(ISalesforceClient client, ConnectionContext context, string objectName, string query)
+  internal BulkQueryReader(ISalesforceClient client, ColumnInfoCollection context, string objectName, string query)
     : base(context, 0)
   {
     this.client = client;

@@ -25,7 +25,7 @@ namespace Devart.Data.Salesforce
     private ColumnConverter[] converters;
     private Dictionary<string, object> values;
 
-    internal BulkQueryReader2(ISalesforceClient connection, ConnectionContext initCommand, string objectName, string query)
+    internal BulkQueryReader2(ISalesforceClient connection, ColumnInfoCollection initCommand, string objectName, string query)
       : base(initCommand, 0)
     {
       this.connection = connection;

@@ -15,7 +15,7 @@ namespace Devart.Data.Salesforce
   {
     #region medhods
 
-    internal static SqlCommandBase BuildQuery(TableMetadata metadata, SqlSelect expr, ParameterSet options)
+    internal static SqlCommandBase BuildQuery(ISchemaProvider metadata, SqlSelect expr, IParameterCollection options)
     {
       // The name match is exact and case-sensitive, so any other spelling takes the general path
       // below.
@@ -36,7 +36,7 @@ namespace Devart.Data.Salesforce
       }
     }
 
-    internal static SqlCommandBase BuildDocumentLinkQuery(TableMetadata metadata, SqlSelect expr, ParameterSet options)
+    internal static SqlCommandBase BuildDocumentLinkQuery(ISchemaProvider metadata, SqlSelect expr, IParameterCollection options)
     {
       if (expr.Where != null )
       {
@@ -104,13 +104,13 @@ namespace Devart.Data.Salesforce
     private sealed class SqlTextWriter : SqlVisitor
     {
       private QueryBuilder _result;
-      private ParameterSet _options;
-      private TableMetadata _metaContent;
+      private IParameterCollection _options;
+      private ISchemaProvider _metaContent;
 
       /// <summary>
       /// One writer builds exactly one QueryBuilder, and GetBuilder returns that same instance.
       /// </summary>
-      internal SqlTextWriter(TableMetadata metazaContent, ParameterSet options)
+      internal SqlTextWriter(ISchemaProvider metazaContent, IParameterCollection options)
       {
         _result = new QueryBuilder();
         _options = options;

@@ -257,7 +257,7 @@ namespace Devart.Data.Salesforce
 			return (cmd);
 		}
 
-		internal override DataReaderBase CreateReader(CommandResult result, CommandBehavior behavior)
+		internal override DataReaderBase CreateReader(IDataRecordReader result, CommandBehavior behavior)
 		{
 			return new SalesforceDataReader(this, result, behavior);
 		}
@@ -266,7 +266,7 @@ namespace Devart.Data.Salesforce
 		/// Passes the Salesforce-specific flags to the client's query builder instead of the
 		/// schema's generic execution.
 		/// </summary>
-		internal override VirtualDbCommand CreateExecution(SchemaInfo schema, SqlNode node, bool readOnly)
+		internal override VirtualDbCommand CreateExecution(IDataCommand schema, SqlNode node, bool readOnly)
 		{
 			return ((ISalesforceClient)schema).BuildQuery(node, readOnly, _includeDeleted, _optimizeQuery, _bulkQuery, _apiMode);
 		}

@@ -13,14 +13,14 @@ namespace Devart.Data.Salesforce
     internal const int MinBatchSize = 5000;
     internal const string LastIdParameter = ":lastId";
     internal const string LimitParameter = ":limit";
-    private ParameterSet parameters;
+    private IParameterCollection parameters;
     private bool isForwardOnly;
     private QueryBuilder queryBuilder;
     private string lastId;
     private int fetchedCount;
 
-    internal PagedQueryReader(ISalesforceClient connection, ConnectionContext initCommand, string[] tableNames,
-      ParameterSet parameters, QueryResult result, QueryBuilder executeProvider,
+    internal PagedQueryReader(ISalesforceClient connection, ColumnInfoCollection initCommand, string[] tableNames,
+      IParameterCollection parameters, QueryResult result, QueryBuilder executeProvider,
       bool isForwardOnly)
       : base(connection, initCommand, tableNames, result)
     {
@@ -83,7 +83,7 @@ namespace Devart.Data.Salesforce
     /// <param name="queryBuilder">Query text builder</param>
     /// <param name="forwardOnly">Forward only</param>
     /// <param name="parameters">Command parameters</param>
-    internal static QueryResult QueryWithRetry(ISalesforceClient connection, QueryBuilder queryBuilder, bool forwardOnly, ParameterSet parameters)
+    internal static QueryResult QueryWithRetry(ISalesforceClient connection, QueryBuilder queryBuilder, bool forwardOnly, IParameterCollection parameters)
     {
       // The page size starts at the current ":limit" and the parameter is updated as it shrinks,
       // so later pages keep the smaller size.

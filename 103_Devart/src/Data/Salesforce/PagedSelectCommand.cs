@@ -56,7 +56,7 @@ namespace Devart.Data.Salesforce
         /// A non-queryable table is accepted only when its name is "Name"; PagedSelectCommand then
         /// rejects that same name when it is built.
         /// </summary>
-        protected override bool IsFieldSupported(TableMetadata table)
+        protected override bool IsFieldSupported(ISchemaProvider table)
         {
             if (!table.Queryable)
                 return "Name".Equals(table.Name);
@@ -64,7 +64,7 @@ namespace Devart.Data.Salesforce
             return true;
         }
 
-        protected override RecordBase CreateResultReader(ISalesforceClient connection, TableMetadata th, ConnectionContext columns, SqlCommandBase parameter, ParameterSet parameters)
+        protected override RecordBase CreateResultReader(ISalesforceClient connection, ISchemaProvider th, ColumnInfoCollection columns, SqlCommandBase parameter, IParameterCollection parameters)
         {
             SoqlQuery soql = (SoqlQuery)parameter;
             string query = (string)soql.Generate(parameters);
@@ -72,7 +72,7 @@ namespace Devart.Data.Salesforce
 
             // When the generated query selects only Id, the reader is given a single string Id
             // column instead of the described columns.
-            ConnectionContext row = !soql.SelectsIdOnly ? columns : CreatePseudoColumns();
+            ColumnInfoCollection row = !soql.SelectsIdOnly ? columns : CreatePseudoColumns();
 
             return new SalesforceDataReader(this.Handler, row, soql.Limit, q);
         }
@@ -87,9 +87,9 @@ namespace Devart.Data.Salesforce
 
         #region #Utilities
 
-        private ConnectionContext CreatePseudoColumns()
+        private ColumnInfoCollection CreatePseudoColumns()
         {
-            ConnectionContext columns = new ConnectionContext();
+            ColumnInfoCollection columns = new ColumnInfoCollection();
             columns.Add(new ColumnSchema2() { Name = "Id", DbType = DbType.String });
             return columns;
         }
@@ -116,7 +116,7 @@ namespace Devart.Data.Salesforce
             }
 
 
-            protected override SqlCommandBase PrepareQuery(SqlSelect select, ParameterSet parameters)
+            protected override SqlCommandBase PrepareQuery(SqlSelect select, IParameterCollection parameters)
             {
                 // Both flags are recomputed on every prepare, so a reused executor follows the
                 // latest select.
@@ -166,7 +166,7 @@ namespace Devart.Data.Salesforce
                 return ContentDocumentLinkQueries.BuildQuery(this.From, select, parameters);
             }
 
-            protected override ExecutionResult CreateResult(ParameterSet parameters)
+            protected override ExecutionResult CreateResult(IParameterCollection parameters)
             {
                 try
                 {
@@ -189,9 +189,9 @@ namespace Devart.Data.Salesforce
                 }
             }
 
-            protected override ConnectionContext DescribeFields(TableMetadata th, SqlSelect select)
+            protected override ColumnInfoCollection DescribeFields(ISchemaProvider th, SqlSelect select)
             {
-                ConnectionContext columns = new ConnectionContext();
+                ColumnInfoCollection columns = new ColumnInfoCollection();
 
                 for (int i = 0; i < select.Columns.Count; i++)
                 {
@@ -232,7 +232,7 @@ namespace Devart.Data.Salesforce
                     }
                     else
                     {
-                        TableMetadata handler = Handler.GetTableInternal(column.TableName);
+                        ISchemaProvider handler = Handler.GetTableInternal(column.TableName);
                         FieldInfo src = handler.GetColumnInternal(column.Name);
                         ColumnSchema2 dst = new ColumnSchema2(src);
                         dst.Alias = column.Alias;
@@ -249,7 +249,7 @@ namespace Devart.Data.Salesforce
             /// Id paging is allowed only when the user gave no limit, order or grouping, since it
             /// adds its own limit and order by Id; ContentDocumentLink is always excluded.
             /// </summary>
-            private static bool IsExecuteLast(SqlSelect select, TableMetadata th)
+            private static bool IsExecuteLast(SqlSelect select, ISchemaProvider th)
             {
                 if (select.Limit != null)
                     return false;
@@ -283,7 +283,7 @@ namespace Devart.Data.Salesforce
                             SqlColumn column = (SqlColumn)aggregate.Argument;
                             if (!column.IsStar)
                             {
-                                TableMetadata table = description.GetTableInternal(column.TableName);
+                                ISchemaProvider table = description.GetTableInternal(column.TableName);
                                 FieldInfo handler = table.GetColumnInternal(column.Name);
                                 return handler.DbType;
                             }

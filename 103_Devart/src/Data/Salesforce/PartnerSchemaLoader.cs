@@ -32,7 +32,7 @@ namespace Devart.Data.Salesforce
     /// </summary>
     public EnumFieldInfo[] GetMetadataTypes(string tabSetName)
     {
-      TableMetadata table = GetTable(tabSetName);
+      ISchemaProvider table = GetTable(tabSetName);
 
       List<EnumFieldInfo> result = new List<EnumFieldInfo>();
 

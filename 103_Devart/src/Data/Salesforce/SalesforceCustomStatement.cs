@@ -31,7 +31,7 @@ namespace Devart.Data.Salesforce
             _connection = null;
         }
 
-        public override ExecutionResult Execute(ParameterSet parameters, CommandSchemaMode mode)
+        public override ExecutionResult Execute(IParameterCollection parameters, FetchMode mode)
         {
             QueryResult q = null;
             if (_protocol)

@@ -11,11 +11,11 @@ namespace Devart.Data.Salesforce {
     /// client's query locator.
     /// </summary>
     internal class SalesforceDataReader : RecordBase, IDataRecord {
-        internal SalesforceDataReader(ISalesforceClient client, ConnectionContext context, string[] ownerAliases, QueryResult result)
+        internal SalesforceDataReader(ISalesforceClient client, ColumnInfoCollection context, string[] ownerAliases, QueryResult result)
             : this(client, context, ownerAliases, result, 0) {
         }
 
-        internal SalesforceDataReader(ISalesforceClient client, ConnectionContext context, string[] ownerAliases, QueryResult result, int offset)
+        internal SalesforceDataReader(ISalesforceClient client, ColumnInfoCollection context, string[] ownerAliases, QueryResult result, int offset)
             : base(context, offset) {
             this.client = client;
             this.result = result;

@@ -22,7 +22,7 @@ namespace Devart.Data.Salesforce
             {
             }
 
-            protected override ConstraintBase PrepareQuery(SqlDelete command, ParameterSet parameters)
+            protected override ConstraintBase PrepareQuery(SqlDelete command, IParameterCollection parameters)
             {
                 return new ConstraintBase(parameters);
             }
@@ -30,7 +30,7 @@ namespace Devart.Data.Salesforce
             /// <summary>
             /// A single-row call reads only parameter 0, which is taken as the record id.
             /// </summary>
-            protected override ExecutionResult CreateResult(ParameterSet parameters)
+            protected override ExecutionResult CreateResult(IParameterCollection parameters)
             {
                 string params0 = (string)parameters.GetParameter(0).Value;
                 string[] ids = new string[1];
@@ -42,7 +42,7 @@ namespace Devart.Data.Salesforce
             /// <summary>
             /// Ids are sent in groups of 200; the count returned by each call is summed.
             /// </summary>
-            protected override ExecutionResult ExecuteEnumerable(ParameterBatch generator)
+            protected override ExecutionResult ExecuteEnumerable(IReadOnlyParameterCollection generator)
             {
                 const int BATCH_SIZE = 200;
                 int total = 0;

@@ -60,7 +60,7 @@ namespace Devart.Data.Salesforce
             {
             }
 
-            protected override ConstraintBase PrepareQuery(SqlInsert command, ParameterSet parameters)
+            protected override ConstraintBase PrepareQuery(SqlInsert command, IParameterCollection parameters)
             {
                 objs = new sObject[1];
 
@@ -72,7 +72,7 @@ namespace Devart.Data.Salesforce
                 return new ConstraintBase(parameters, GetTable(), command);
             }
 
-            protected override ExecutionResult CreateResult(ParameterSet parameters)
+            protected override ExecutionResult CreateResult(IParameterCollection parameters)
             {
                 objs[0] = Command.Generate(parameters);
 

@@ -47,7 +47,7 @@ namespace Devart.Data.Salesforce
             private string _cmd;
             private string[] _propertyNames;
             private ISalesforceClient _connection;
-            private ConnectionContext _row;
+            private ColumnInfoCollection _row;
 
             /// <summary>
             /// Arguments must all be SqlParameter nodes; their names are used later to read values
@@ -70,7 +70,7 @@ namespace Devart.Data.Salesforce
                     case GETUPDATED:
                     case GETDELETED:
                     case GETUSERID:
-                        _row = new ConnectionContext();
+                        _row = new ColumnInfoCollection();
                         _row.DefineColumn("Id", null, null, DbType.String);
                         _row.DefineColumnComplete();
                         break;
@@ -79,7 +79,7 @@ namespace Devart.Data.Salesforce
                 }
             }
 
-            public override ExecutionResult Execute(ParameterSet parameters, CommandSchemaMode mode)
+            public override ExecutionResult Execute(IParameterCollection parameters, FetchMode mode)
             {
                 switch (_cmd)
                 {

@@ -55,7 +55,7 @@ namespace Devart.Data.Salesforce
                 id = this.ParameterNames[0];
             }
 
-            protected override ConstraintBase PrepareQuery(SqlUpdate command, ParameterSet parameters)
+            protected override ConstraintBase PrepareQuery(SqlUpdate command, IParameterCollection parameters)
             {
                 if (HasReturningList())
                     _dbName = string.Join(",", GetColumns().Select(p => p.Name).Distinct().ToArray());
@@ -63,7 +63,7 @@ namespace Devart.Data.Salesforce
                 return new ConstraintBase(parameters, GetTable(), command);
             }
 
-            protected override ExecutionResult CreateResult(ParameterSet parameters)
+            protected override ExecutionResult CreateResult(IParameterCollection parameters)
             {
                 sObject obj = Command.Generate(parameters);
                 // The id is set after Generate so that the record is addressed by the id
@@ -74,7 +74,7 @@ namespace Devart.Data.Salesforce
                 return Executed(affectedRecords.Length, affectedRecords);
             }
 
-            protected override ExecutionResult ExecuteEnumerable(ParameterBatch generator)
+            protected override ExecutionResult ExecuteEnumerable(IReadOnlyParameterCollection generator)
             {
                 // Records are sent in groups of 200. A full batch reuses the same array, and each
                 // slot is refilled before the next send.

@@ -8,7 +8,7 @@ namespace Devart.Data.Salesforce
 	/// </summary>
 	internal static class SelectAnalyzer
 	{
-		internal static bool IsSimpleSelect(SqlSelect select, TableMetadata tableName)
+		internal static bool IsSimpleSelect(SqlSelect select, ISchemaProvider tableName)
 		{
 			// This table is always treated as not simple, whatever the query.
 			if ("ContentDocumentLink".Equals(tableName.Name))
@@ -26,9 +26,9 @@ namespace Devart.Data.Salesforce
 		{
 			private bool _isSimpleQuery;
 			private int _queriesCount;
-			private TableMetadata _tableName;
+			private ISchemaProvider _tableName;
 
-			internal SimpleSelectVisitor(TableMetadata tableName)
+			internal SimpleSelectVisitor(ISchemaProvider tableName)
 			{
 				_isSimpleQuery = true;
 				this._tableName = tableName;

@@ -217,9 +217,9 @@ namespace Devart.Data.Salesforce
       /// </summary>
       private ConstraintBase GetRelation(string tableName1, string columnName1, string tableName2, string columnName2)
       {
-        TableMetadata entity1 = this.connection.GetEntityMetadata(tableName1);
+        ISchemaProvider entity1 = this.connection.GetEntityMetadata(tableName1);
         FieldInfo field11 = entity1.GetFieldMetadata(columnName1);
-        TableMetadata entity2 = this.connection.GetEntityMetadata(tableName2);
+        ISchemaProvider entity2 = this.connection.GetEntityMetadata(tableName2);
         FieldInfo field22 = entity2.GetFieldMetadata(columnName2);
 
         foreach (ConstraintBase relation in entity1.ParentRelations)

@@ -23,9 +23,9 @@ namespace Devart.Data.Salesforce
     /// One schema entry per binding, in binding order, so field ordinals match the indexes into
     /// readerIndex.
     /// </summary>
-    private static ConnectionContext CreateFieldList(ColumnBinding[] columns)
+    private static ColumnInfoCollection CreateFieldList(ColumnBinding[] columns)
     {
-      ConnectionContext list = new ConnectionContext();
+      ColumnInfoCollection list = new ColumnInfoCollection();
       for (int i = 0; i < columns.Length; i++)
         list.Add(new ColumnSchema2() { Name = columns[i].ColumnName });
       return list.GetCopy();
