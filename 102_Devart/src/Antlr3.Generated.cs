@@ -70,7 +70,7 @@ internal partial class SqlParserTables : Devart.Data.Internal.Parser.ParserBase
     /// Unlike the static tables, this field belongs to one parser instance. Two instances never see
     /// each other's value, but one instance used from several threads shares it.
     /// </summary>
-    protected SqlParserTables.LexerState CurrentState;
+    protected SqlParserTables.ParserState CurrentState;
     #endregion
 
     #region DFA tables

@@ -6,7 +6,7 @@ namespace Devart.Data.Salesforce
   using System.Data.Common;
 
   using Devart.Common;
-  using Devart.Common.Devart.Data.SqlShim1535219;
+  using Devart.Common.Devart.Data.SqlShim1294312;
 
   internal class SalesforceConnectionStringBuilder: SqlShimConnectionStringBuilder
   {
@@ -231,7 +231,7 @@ namespace Devart.Data.Salesforce
     }
 
     [RefreshProperties(RefreshProperties.All)]
-    [SRDescription("DbConnection_Password")]
+    [LocalizedDescription("DbConnection_Password")]
     [DisplayName("Password")]
     [PasswordPropertyText(true)]
     [Category("Login")]
@@ -555,7 +555,7 @@ namespace Devart.Data.Salesforce
     /// options such as BatchSize differ; otherwise the full comparison in the base class decides.
     /// Anything that is not a SalesforceConnectionStringBuilder never matches.
     /// </summary>
-    public override bool EquivalentTo(CommonConnectionStringBuilder connectionStringBuilder, bool loginOnly)
+    public override bool EquivalentTo(ConnectionStringBuilderBase connectionStringBuilder, bool loginOnly)
     {
       SalesforceConnectionStringBuilder builder = connectionStringBuilder as SalesforceConnectionStringBuilder;
       if (builder == null)
