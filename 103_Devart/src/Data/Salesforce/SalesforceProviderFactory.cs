@@ -7,7 +7,7 @@ namespace Devart.Data.Salesforce
 	/// Shared through Instance. Each Create method returns a new Salesforce-specific object, never
 	/// a cached one.
 	/// </summary>
-	internal sealed class SalesforceProviderFactory : ProviderFactoryBase
+	internal sealed class SalesforceProviderFactory : EntityServiceProviderFactory
 	{
 		public override DbConnection CreateConnection()
 		{
@@ -41,7 +41,7 @@ namespace Devart.Data.Salesforce
 			{
 				string text = "Salesforce";
 				string text2 = "2.4.419.0";
-				SalesforceProviderFactory.service = ProviderFactoryBase.a(text, text2);
+				SalesforceProviderFactory.service = GetEntityServices(text, text2);
 			}
 			return SalesforceProviderFactory.service;
 		}
