@@ -19,7 +19,7 @@ namespace Devart.Data.Salesforce
 	/// Schema lookup and disposal are inherited, so every client must also release its connection
 	/// resources through Dispose.
 	/// </summary>
-	internal interface ISalesforceClient : SchemaInfo, IDisposable
+	internal interface ISalesforceClient : IDataCommand, IDisposable
 	{
 		ag BuildQuery(SqlNode node, bool flag1, bool flag2, bool flag3, bool flag4, string text);
 

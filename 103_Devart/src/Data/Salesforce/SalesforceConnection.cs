@@ -23,7 +23,7 @@ namespace Devart.Data.Salesforce
     /// Speaks to the service through the SOAP partner API for records and metadata, and through the
     /// XML bulk API over plain HTTP for jobs and batches; both use the same session.
     /// </summary>
-    internal class SalesforceConnection : MsDataConnection, ISalesforceClient, SchemaInfo, IDisposable
+    internal class SalesforceConnection : MsDataConnection, ISalesforceClient, IDataCommand, IDisposable
     {
         #region consnts and locals
 

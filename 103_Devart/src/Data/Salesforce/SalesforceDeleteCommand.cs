@@ -4,25 +4,25 @@ using Devart.Data.Internal.PartnerService;
 
 namespace Devart.Data.Salesforce
 {
-    internal sealed class SalesforceDeleteCommand : DeleteCommandBase<ISalesforceClient, ConstraintBase>
+    internal sealed class SalesforceDeleteCommand : DeleteBuilderBase<ISalesforceClient, ConstraintBase>
     {
         internal SalesforceDeleteCommand(ISalesforceClient connection, SqlDelete command)
             : base(connection, command)
         {
         }
 
-        protected override CommandExecutor Generate(SqlDelete command)
+        protected override IDataReaderCore CreateSelectForStatement(SqlDelete command)
         {
             return new DeleteExecutor(Connection, command);
         }
 
-        private sealed class DeleteExecutor : DeleteCommandBase<ISalesforceClient, ConstraintBase>.DeleteExecutorBase
+        private sealed class DeleteExecutor : DeleteBuilderBase<ISalesforceClient, ConstraintBase>.TableResolver
         {
             internal DeleteExecutor(ISalesforceClient connection, SqlDelete command) : base(connection, command)
             {
             }
 
-            protected override ConstraintBase PrepareQuery(SqlDelete command, IParameterCollection parameters)
+            protected override ConstraintBase CreateResult(SqlDelete command, IParameterCollection parameters)
             {
                 return new ConstraintBase(parameters);
             }
@@ -30,7 +30,7 @@ namespace Devart.Data.Salesforce
             /// <summary>
             /// A single-row call reads only parameter 0, which is taken as the record id.
             /// </summary>
-            protected override ExecutionResult CreateResult(IParameterCollection parameters)
+            protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
                 string params0 = (string)parameters.GetParameter(0).Value;
                 string[] ids = new string[1];
@@ -42,7 +42,7 @@ namespace Devart.Data.Salesforce
             /// <summary>
             /// Ids are sent in groups of 200; the count returned by each call is summed.
             /// </summary>
-            protected override ExecutionResult ExecuteEnumerable(IReadOnlyParameterCollection generator)
+            protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection generator)
             {
                 const int BATCH_SIZE = 200;
                 int total = 0;

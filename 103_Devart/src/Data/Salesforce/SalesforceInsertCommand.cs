@@ -19,7 +19,7 @@ namespace Devart.Data.Salesforce
                 _generator.SetExternalIdField(dbName);
         }
 
-        protected override bool ModifyResult
+        protected override bool SupportsReturning
         {
             get { return false; }
         }
@@ -34,13 +34,13 @@ namespace Devart.Data.Salesforce
             return false;
         }
 
-        protected override CommandExecutor Generate(SqlInsert command)
+        protected override IDataReaderCore CreateSelectForStatement(SqlInsert command)
         {
             _generator = new InsertExecutor(Connection, command);
             return _generator;
         }
 
-        private sealed class InsertExecutor : InsertCommandBase<ISalesforceClient, ConstraintBase>.InsertExecutorBase
+        private sealed class InsertExecutor : InsertCommandBase<ISalesforceClient, ConstraintBase>.InsertStatementBase
         {
             private sObject[] objs;
             private string _dbName;
@@ -60,7 +60,7 @@ namespace Devart.Data.Salesforce
             {
             }
 
-            protected override ConstraintBase PrepareQuery(SqlInsert command, IParameterCollection parameters)
+            protected override ConstraintBase CreateResult(SqlInsert command, IParameterCollection parameters)
             {
                 objs = new sObject[1];
 
@@ -72,7 +72,7 @@ namespace Devart.Data.Salesforce
                 return new ConstraintBase(parameters, GetTable(), command);
             }
 
-            protected override ExecutionResult CreateResult(IParameterCollection parameters)
+            protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
                 objs[0] = Command.Generate(parameters);
 

@@ -7,7 +7,7 @@ using Devart.Data.Internal.PartnerService;
 
 namespace Devart.Data.Salesforce
 {
-    internal sealed class SalesforceUpdateCommand : UpdateCommandBase<ISalesforceClient, ConstraintBase>
+    internal sealed class SalesforceUpdateCommand : UpdateCommand2<ISalesforceClient, ConstraintBase>
     {
         private UpdateExecutor _generator;
 
@@ -21,18 +21,18 @@ namespace Devart.Data.Salesforce
                 _generator.SetExternalIdField(dbName);
         }
 
-        protected override CommandExecutor Generate(SqlUpdate command)
+        protected override IDataReaderCore CreateSelectForStatement(SqlUpdate command)
         {
             _generator = new UpdateExecutor(Connection, command);
             return _generator;
         }
 
-        protected override bool ModifyResult
+        protected override bool SupportsReturning
         {
             get { return false; }
         }
 
-        private sealed class UpdateExecutor : UpdateCommandBase<ISalesforceClient, ConstraintBase>.UpdateExecutorBase
+        private sealed class UpdateExecutor : UpdateCommand2<ISalesforceClient, ConstraintBase>.KeyFilterBase
         {
             private string id;
             private string _dbName;
@@ -55,7 +55,7 @@ namespace Devart.Data.Salesforce
                 id = this.ParameterNames[0];
             }
 
-            protected override ConstraintBase PrepareQuery(SqlUpdate command, IParameterCollection parameters)
+            protected override ConstraintBase CreateResult(SqlUpdate command, IParameterCollection parameters)
             {
                 if (HasReturningList())
                     _dbName = string.Join(",", GetColumns().Select(p => p.Name).Distinct().ToArray());
@@ -63,7 +63,7 @@ namespace Devart.Data.Salesforce
                 return new ConstraintBase(parameters, GetTable(), command);
             }
 
-            protected override ExecutionResult CreateResult(IParameterCollection parameters)
+            protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
                 sObject obj = Command.Generate(parameters);
                 // The id is set after Generate so that the record is addressed by the id
@@ -74,7 +74,7 @@ namespace Devart.Data.Salesforce
                 return Executed(affectedRecords.Length, affectedRecords);
             }
 
-            protected override ExecutionResult ExecuteEnumerable(IReadOnlyParameterCollection generator)
+            protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection generator)
             {
                 // Records are sent in groups of 200. A full batch reuses the same array, and each
                 // slot is refilled before the next send.
@@ -129,7 +129,7 @@ namespace Devart.Data.Salesforce
             /// With no returning list or no ids, only the count is returned; an empty _dbName
             /// returns the ids without a second query.
             /// </summary>
-            private ExecutionResult Executed(int affectedRecords, string[] records)
+            private IDataRecordReader Executed(int affectedRecords, string[] records)
             {
                 if (HasReturningList() && records != null && records.Length > 0)
                 {
