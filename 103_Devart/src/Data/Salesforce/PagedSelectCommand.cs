@@ -11,7 +11,7 @@ namespace Devart.Data.Salesforce
     /// Select command over the service that picks, per query, between a bulk read, id-keyed paging
     /// and a single query with continuation.
     /// </summary>
-    internal sealed class SalesforceSelectCommand : SelectCommandBase<ISalesforceClient, SqlCommandBase>
+    internal sealed class SalesforceSelectCommand : TempTableReaderBase<ISalesforceClient, SqlCommandBase>
     {
         private readonly bool _protocol;
         private readonly bool _batchQuery;
@@ -37,17 +37,17 @@ namespace Devart.Data.Salesforce
             _includeFieldNames = includeFieldNames;
         }
 
-        protected override SqlSelect BuildSelect(SqlSelect select)
+        protected override SqlSelect RewriteSelect(SqlSelect select)
         {
             return SelectRewriter.RewriteSelect(HandlerSchema, select, false);
         }
 
-        protected override SqlSelect BuildSelectCounted(SqlSelect select)
+        protected override SqlSelect RewriteTempSelect(SqlSelect select)
         {
             return SelectRewriter.RewriteSelect(HandlerSchema, select, true);
         }
 
-        protected override CommandExecutor CreateReader(SqlSelect select)
+        protected override IDataReaderCore BuildSelectCommand(SqlSelect select)
         {
             return new PagedSelectCommand(this, select);
         }
@@ -56,7 +56,7 @@ namespace Devart.Data.Salesforce
         /// A non-queryable table is accepted only when its name is "Name"; PagedSelectCommand then
         /// rejects that same name when it is built.
         /// </summary>
-        protected override bool IsFieldSupported(ISchemaProvider table)
+        protected override bool CanQueryTable(ISchemaProvider table)
         {
             if (!table.Queryable)
                 return "Name".Equals(table.Name);
@@ -64,7 +64,7 @@ namespace Devart.Data.Salesforce
             return true;
         }
 
-        protected override RecordBase CreateResultReader(ISalesforceClient connection, ISchemaProvider th, ColumnInfoCollection columns, SqlCommandBase parameter, IParameterCollection parameters)
+        protected override RecordBase CreateDefaultReader(ISalesforceClient connection, ISchemaProvider th, ColumnInfoCollection columns, SqlCommandBase parameter, IParameterCollection parameters)
         {
             SoqlQuery soql = (SoqlQuery)parameter;
             string query = (string)soql.Generate(parameters);
@@ -98,7 +98,7 @@ namespace Devart.Data.Salesforce
         /// Executor for one select. PrepareQuery must run before CreateResult, because it sets
         /// _simpleSelect, _executeLast and the two paging queries.
         /// </summary>
-        private sealed class PagedSelectCommand : SelectCommandBase<ISalesforceClient, SqlCommandBase>.SelectExecutorBase
+        private sealed class PagedSelectCommand : TempTableReaderBase<ISalesforceClient, SqlCommandBase>.SelectSourceBase
         {
             private readonly SalesforceSelectCommand _parent;
 
@@ -116,7 +116,7 @@ namespace Devart.Data.Salesforce
             }
 
 
-            protected override SqlCommandBase PrepareQuery(SqlSelect select, IParameterCollection parameters)
+            protected override SqlCommandBase CreateResult(SqlSelect select, IParameterCollection parameters)
             {
                 // Both flags are recomputed on every prepare, so a reused executor follows the
                 // latest select.
@@ -166,7 +166,7 @@ namespace Devart.Data.Salesforce
                 return ContentDocumentLinkQueries.BuildQuery(this.From, select, parameters);
             }
 
-            protected override ExecutionResult CreateResult(IParameterCollection parameters)
+            protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
                 try
                 {
@@ -189,7 +189,7 @@ namespace Devart.Data.Salesforce
                 }
             }
 
-            protected override ColumnInfoCollection DescribeFields(ISchemaProvider th, SqlSelect select)
+            protected override ColumnInfoCollection BuildReturning(ISchemaProvider th, SqlSelect select)
             {
                 ColumnInfoCollection columns = new ColumnInfoCollection();
 

@@ -6,7 +6,7 @@ using Devart.Data.Expressions;
 
 namespace Devart.Data.Salesforce
 {
-    internal sealed class SalesforceStoredProcedure : StoredProcedureCommandBase<ISalesforceClient>
+    internal sealed class SalesforceStoredProcedure : StoredProcedureExecutor<ISalesforceClient>
     {
         public SalesforceStoredProcedure(ISalesforceClient connection, SqlStoredProcedure cmdText) : base(connection, cmdText)
         {
@@ -20,7 +20,7 @@ namespace Devart.Data.Salesforce
         /// getupdated and getdeleted take one string and two DateTime arguments; getuserid takes
         /// none. Any other name returns null.
         /// </summary>
-        protected override List<DbType> GetResultTypes(string cmdText)
+        protected override List<DbType> GetArgumentTypes(string cmdText)
         {
             switch (cmdText.ToLower())
             {
@@ -37,12 +37,12 @@ namespace Devart.Data.Salesforce
             return null;
         }
 
-        protected override CommandExecutor CreateExecutor(SqlStoredProcedure command)
+        protected override IDataReaderCore BuildCommand(SqlStoredProcedure command)
         {
             return new StoredProcedureExecutor(Connection, command);
         }
 
-        private sealed class StoredProcedureExecutor : StatementExecutor
+        private sealed class StoredProcedureExecutor : DbCommandBase
         {
             private string _cmd;
             private string[] _propertyNames;
@@ -79,7 +79,7 @@ namespace Devart.Data.Salesforce
                 }
             }
 
-            public override ExecutionResult Execute(IParameterCollection parameters, FetchMode mode)
+            public override IDataRecordReader Read(IParameterCollection parameters, FetchMode mode)
             {
                 switch (_cmd)
                 {
@@ -114,7 +114,7 @@ namespace Devart.Data.Salesforce
                 throw new InvalidOperationException(_cmd);
             }
 
-            protected override void Release(bool disposing)
+            protected override void ReleaseResources(bool disposing)
             {
                 if (disposing)
                     _connection = null;
