@@ -34,11 +34,11 @@ namespace Devart.Data.ExactTarget
             XmlPropertyFormatter request;
             IParameterCollection parameters;
 
-            i objectInfo;
+            ExactTargetTable objectInfo;
 
             internal RequestWriter(ISchemaProvider command, IParameterCollection parameters)
             {
-                this.objectInfo = (i)command;
+                this.objectInfo = (ExactTargetTable)command;
                 this.parameters = parameters;
             }
 
@@ -86,11 +86,11 @@ namespace Devart.Data.ExactTarget
                     this.request.d();
                 }
 
-                var properties = new List<j>();
+                var properties = new List<ExactTargetColumn>();
                 bool hasAttributes = false;
                 foreach (SqlColumn selectColumn in select.Columns)
                 {
-                    var column = (j)this.objectInfo.bo9(selectColumn.Name);
+                    var column = (ExactTargetColumn)this.objectInfo.bo9(selectColumn.Name);
                     // Outside data extensions, columns for which bpd() is true are not written as
                     // Properties. They only set hasAttributes, and the primary column is requested
                     // instead below.
@@ -110,7 +110,7 @@ namespace Devart.Data.ExactTarget
                     // Attribute columns are not requested individually; the primary column is
                     // requested in their place. First throws if the object has no primary column,
                     // so an object with attribute columns must define one.
-                    var primaryColumn = (j)this.objectInfo.bo5().First(c => c.Primary);
+                    var primaryColumn = (ExactTargetColumn)this.objectInfo.bo5().First(c => c.Primary);
                     properties.Add(primaryColumn);
 
                     this.request.c("Properties", "");
@@ -124,7 +124,7 @@ namespace Devart.Data.ExactTarget
                 // exists, nothing is added.
                 if (properties.Count == 0 || properties.All(c => c.bpg())) 
                 {
-                    var extraColumn = (j)this.objectInfo.bo5().FirstOrDefault(c => !c.Primary && (this.objectInfo.bo2() || !c.Custom));
+                    var extraColumn = (ExactTargetColumn)this.objectInfo.bo5().FirstOrDefault(c => !c.Primary && (this.objectInfo.bo2() || !c.Custom));
                     if (extraColumn != null)
                     {
                         this.request.c("Properties", "");
@@ -218,13 +218,13 @@ namespace Devart.Data.ExactTarget
                 else if (condition.Type == SqlNodeType.Binary)
                 {
                     var binary = (SqlBinary)condition;
-                    var column = (j)this.objectInfo.bo9(((SqlColumn)binary.Left).Name);
+                    var column = (ExactTargetColumn)this.objectInfo.bo9(((SqlColumn)binary.Left).Name);
                     this.WriteSimpleFilter(writer, column, GetSimpleOperator(binary.Operation), binary.Right);
                 }
                 else if (condition.Type == SqlNodeType.Unary)
                 {
                     var unary = (SqlUnary)condition;
-                    var column = (j)this.objectInfo.bo9(((SqlColumn)unary.Argument).Name);
+                    var column = (ExactTargetColumn)this.objectInfo.bo9(((SqlColumn)unary.Argument).Name);
                     // isNull and isNotNull take no value, so a null array is passed and no Value
                     // element is written.
                     this.WriteSimpleFilter(writer, column, GetSimpleOperator(unary.Operation), null);
@@ -232,13 +232,13 @@ namespace Devart.Data.ExactTarget
                 else if (condition.Type == SqlNodeType.Like)
                 {
                     var like = (SqlLike)condition;
-                    var column = (j)this.objectInfo.bo9(((SqlColumn)like.Argument).Name);
+                    var column = (ExactTargetColumn)this.objectInfo.bo9(((SqlColumn)like.Argument).Name);
                     this.WriteSimpleFilter(writer, column, "like", like.Pattern);
                 }
                 else if (condition.Type == SqlNodeType.In)
                 {
                     var inCondition = (SqlIn)condition;
-                    var column = (j)this.objectInfo.bo9(((SqlColumn)inCondition.Argument).Name);
+                    var column = (ExactTargetColumn)this.objectInfo.bo9(((SqlColumn)inCondition.Argument).Name);
                     // Every IN list item is written as its own Value element under one IN
                     // operator.
                     this.WriteSimpleFilter(writer, column, "IN", inCondition.Expressions.ToArray());
@@ -246,7 +246,7 @@ namespace Devart.Data.ExactTarget
                 else if (condition.Type == SqlNodeType.Between)
                 {
                     var between = (SqlBetween)condition;
-                    var column = (j)this.objectInfo.bo9(((SqlColumn)between.Argument).Name);
+                    var column = (ExactTargetColumn)this.objectInfo.bo9(((SqlColumn)between.Argument).Name);
                     // BETWEEN writes two Value elements, begin first and then end; that order must
                     // be kept.
                     this.WriteSimpleFilter(writer, column, "between", between.Begin, between.End);
@@ -255,7 +255,7 @@ namespace Devart.Data.ExactTarget
                     throw new InvalidOperationException(string.Format("Invalid Condition: '{0}'", condition.Type.ToString()));
             }
 
-            void WriteSimpleFilter(XmlPropertyFormatter writer, j column, string simpleOperator, params SqlNode[] values)
+            void WriteSimpleFilter(XmlPropertyFormatter writer, ExactTargetColumn column, string simpleOperator, params SqlNode[] values)
             {
                 writer.c("Property", "");
                 writer.e();
@@ -415,14 +415,14 @@ namespace Devart.Data.ExactTarget
                     writer.a("xsi:type", "Subscriber", System.Data.DbType.String);
                     writer.e();
 
-                    var values = new List<KeyValuePair<j, string>>();
+                    var values = new List<KeyValuePair<ExactTargetColumn, string>>();
                     for (int index = 0; index < ((SqlUpdateStatementBase)statement).Columns.Count; index++)
                     {
-                        var column = (j)this.objectInfo.bo9(((SqlUpdateStatementBase)statement).Columns[index].Name);
+                        var column = (ExactTargetColumn)this.objectInfo.bo9(((SqlUpdateStatementBase)statement).Columns[index].Name);
                         // Every inserted value must be a parameter. A literal here fails on the
                         // SqlParameter cast.
                         var parameterName = ((SqlParameter)((SqlUpdateStatementBase)statement).Values[index]).Name;
-                        values.Add(new KeyValuePair<j, string>(column, parameterName));
+                        values.Add(new KeyValuePair<ExactTargetColumn, string>(column, parameterName));
                     }
                     // List_ID goes into the Lists element rather than onto the subscriber. A
                     // "Subscriber_" prefix is stripped from property names; for example,
@@ -492,7 +492,7 @@ namespace Devart.Data.ExactTarget
                     writer.a("xsi:type", "Subscriber", System.Data.DbType.String);
                     writer.e();
 
-                    var keys = new List<KeyValuePair<j, SqlNode>>();
+                    var keys = new List<KeyValuePair<ExactTargetColumn, SqlNode>>();
                     this.CollectConditions(((SqlDelete)statement).Where, ref keys);
 
                     var subscriberKey = keys.First(k => k.Key.bpa() == "Subscriber_ID");
@@ -548,22 +548,22 @@ namespace Devart.Data.ExactTarget
             /// </summary>
             private void WriteObject(XmlPropertyFormatter writer, SqlDmlStatement statement)
             {
-                var properties = new List<KeyValuePair<j, SqlNode>>();
-                var attributes = new List<KeyValuePair<j, SqlNode>>();
+                var properties = new List<KeyValuePair<ExactTargetColumn, SqlNode>>();
+                var attributes = new List<KeyValuePair<ExactTargetColumn, SqlNode>>();
                 if (statement.Type != SqlNodeType.Delete)
                     for (int index = 0; index < ((SqlUpdateStatementBase)statement).Columns.Count; index++)
                     {
-                        var column = (j)this.objectInfo.bo9(((SqlUpdateStatementBase)statement).Columns[index].Name);
+                        var column = (ExactTargetColumn)this.objectInfo.bo9(((SqlUpdateStatementBase)statement).Columns[index].Name);
                         // SET and VALUES items must be parameters; a constant fails on this cast.
                         var value = (SqlParameter)((SqlUpdateStatementBase)statement).Values[index];
                         if (!column.bpd())
-                            properties.Add(new KeyValuePair<j, SqlNode>(column, value));
+                            properties.Add(new KeyValuePair<ExactTargetColumn, SqlNode>(column, value));
                         else
-                            attributes.Add(new KeyValuePair<j, SqlNode>(column, value));
+                            attributes.Add(new KeyValuePair<ExactTargetColumn, SqlNode>(column, value));
                     }
 
 
-                var keys = new List<KeyValuePair<j, SqlNode>>();
+                var keys = new List<KeyValuePair<ExactTargetColumn, SqlNode>>();
                 if (statement.Type == SqlNodeType.Update)
                     this.CollectConditions(((SqlUpdate)statement).Where, ref keys);
                 else if (statement.Type == SqlNodeType.Delete)
@@ -592,7 +592,7 @@ namespace Devart.Data.ExactTarget
                                 writer.Classification().a(primaryColumn.Name, ((SqlConstant)key.Value).Value);
                         }
                     }
-                var complexProperties = new Dictionary<string, List<KeyValuePair<j, SqlNode>>>();
+                var complexProperties = new Dictionary<string, List<KeyValuePair<ExactTargetColumn, SqlNode>>>();
                 // Union removes only pairs equal in both key and value. A column that appears in
                 // both WHERE and SET with different values is written twice.
                 foreach (var property in keys.Union(properties))
@@ -611,7 +611,7 @@ namespace Devart.Data.ExactTarget
                         // with deeper nesting are skipped silently.
                         var parentField = column.ParentFields[0];
                         if (!complexProperties.ContainsKey(parentField))
-                            complexProperties.Add(parentField, new List<KeyValuePair<j, SqlNode>>());
+                            complexProperties.Add(parentField, new List<KeyValuePair<ExactTargetColumn, SqlNode>>());
                         complexProperties[parentField].Add(property);
                     }
                 }
@@ -662,17 +662,17 @@ namespace Devart.Data.ExactTarget
             /// </summary>
             private void WriteDataExtensionObject(XmlPropertyFormatter writer, SqlDmlStatement statement)
             {
-                var properties = new List<KeyValuePair<j, SqlNode>>();
+                var properties = new List<KeyValuePair<ExactTargetColumn, SqlNode>>();
                 if (statement.Type != SqlNodeType.Delete)
                     for (int index = 0; index < ((SqlUpdateStatementBase)statement).Columns.Count; index++)
                     {
-                        var column = (j)this.objectInfo.bo9(((SqlUpdateStatementBase)statement).Columns[index].Name);
+                        var column = (ExactTargetColumn)this.objectInfo.bo9(((SqlUpdateStatementBase)statement).Columns[index].Name);
                         var value = (SqlParameter)((SqlUpdateStatementBase)statement).Values[index];
-                        properties.Add(new KeyValuePair<j, SqlNode>(column, value));
+                        properties.Add(new KeyValuePair<ExactTargetColumn, SqlNode>(column, value));
                     }
 
 
-                var keys = new List<KeyValuePair<j, SqlNode>>();
+                var keys = new List<KeyValuePair<ExactTargetColumn, SqlNode>>();
                 if (statement.Type == SqlNodeType.Update)
                     this.CollectConditions(((SqlUpdate)statement).Where, ref keys);
                 else if (statement.Type == SqlNodeType.Delete)
@@ -769,7 +769,7 @@ namespace Devart.Data.ExactTarget
                 writer.d();
             }
 
-            private string GetPropertyPath(j column)
+            private string GetPropertyPath(ExactTargetColumn column)
             {
                 if (column.IsComplexType)
                     return string.Join(".", column.ParentFields) + "." + column.ApiName;
@@ -782,7 +782,7 @@ namespace Devart.Data.ExactTarget
             /// into (column, value) pairs. The operator is not kept, so "&lt;" is treated like "=".
             /// A null condition fails on the first dereference.
             /// </summary>
-            internal void CollectConditions(SqlNode condition, ref List<KeyValuePair<j, SqlNode>> conditions)
+            internal void CollectConditions(SqlNode condition, ref List<KeyValuePair<ExactTargetColumn, SqlNode>> conditions)
             {
                 if (IsLogical(condition))
                 {
@@ -792,7 +792,7 @@ namespace Devart.Data.ExactTarget
                 else if (condition.Type == SqlNodeType.Binary)
                 {
                     var binary = (SqlBinary)condition;
-                    conditions.Add(new KeyValuePair<j, SqlNode>((j)this.objectInfo.bo9(((SqlColumn)binary.Left).Name), binary.Right));
+                    conditions.Add(new KeyValuePair<ExactTargetColumn, SqlNode>((ExactTargetColumn)this.objectInfo.bo9(((SqlColumn)binary.Left).Name), binary.Right));
                 }
                 else
                     throw new InvalidOperationException(string.Format("Invalid Condition: '{0}'", condition.Type.ToString()));

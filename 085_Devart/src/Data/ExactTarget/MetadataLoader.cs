@@ -96,7 +96,7 @@ namespace Devart.Data.ExactTarget
         // the metadata is ignored.
         if (!(objectsNames.Contains(wsdlComplexType.Name) || retriveOnlyObjectsNames.Contains(wsdlComplexType.Name))) continue;
 
-        EntityDefinition table = MakeTable(wsdlComplexType.Name);
+        ExactTargetTable table = (ExactTargetTable)AddObject(wsdlComplexType.Name);
         table.EnhancedModel = wsdlComplexType.Name;
         table.HasLazyColumns = false;
         table.StrictParsing = true;
@@ -202,9 +202,9 @@ namespace Devart.Data.ExactTarget
           // Data extensions with an empty name, a name starting with "_", or a name already used
           // by a table are not exposed. A name clashing with a standard object therefore never
           // replaces it.
-          if (!String.IsNullOrEmpty(Name) && !Name.StartsWith("_") && !TableNameExists(Name))
+          if (!String.IsNullOrEmpty(Name) && !Name.StartsWith("_") && !Contains(Name))
           {
-            ExactTargetTable folderTable = (ExactTargetTable)MakeTable(Name);
+            ExactTargetTable folderTable = (ExactTargetTable)AddObject(Name);
             folderTable.EnhancedModel = Name;
             // Columns of a data extension are not read here. They load on demand through
             // LoadDefinition, which sends these tables to LoadSpecialTable using the CustomerKey
@@ -378,7 +378,7 @@ namespace Devart.Data.ExactTarget
             // "SendClassification_SenderProfile_ObjectID", ApiName "ObjectID", and ParentFields
             // {"SendClassification", "SenderProfile"}. That is spl.Length - 1 = 2 parents, used to
             // rebuild the nesting.
-            ExactTargetMetaColumn objColumn = (ExactTargetMetaColumn)crmTable.MakeColumn(fieldName.Replace(".", "_"));
+            ExactTargetColumn objColumn = (ExactTargetColumn)crmTable.MakeColumn(fieldName.Replace(".", "_"));
             if (fieldName.Contains("."))
             {
               String[] spl = fieldName.Split('.');
@@ -506,10 +506,10 @@ namespace Devart.Data.ExactTarget
               // Enum members come from the WSDL enum in declared order, with the same text for the
               // display name and the original name.
               objColumn.OmitEnumType = true;
-              objColumn.Values = new EnumValue[((WsdlEnum)t).Values.Count];
+              objColumn.Values = new EnumValueInfo[((WsdlEnum)t).Values.Count];
 
               for (Int32 i = 0; i < ((WsdlEnum)t).Values.Count; i++)
-                objColumn.Values[i] = new PicklistEntry() { Name = ((WsdlEnum)t).Values[i], OriginalName = ((WsdlEnum)t).Values[i] };
+                objColumn.Values[i] = new NamedValue() { Name = ((WsdlEnum)t).Values[i], Value = ((WsdlEnum)t).Values[i] };
             }
           }
 
@@ -549,7 +549,7 @@ namespace Devart.Data.ExactTarget
                   continue;
               }
 
-              ExactTargetMetaColumn objColumn = (ExactTargetMetaColumn)crmTable.MakeColumn(fieldName);
+              ExactTargetColumn objColumn = (ExactTargetColumn)crmTable.MakeColumn(fieldName);
               objColumn.IsUserDefinedProperty = true;
               objColumn.Filterable = false;
               objColumn.ApiName = fieldName;
@@ -591,16 +591,16 @@ namespace Devart.Data.ExactTarget
                 objColumn.NativeType = 10;
                 objColumn.OmitEnumType = true;
 
-                List<EnumValue> values = new List<EnumValue>();
+                List<EnumValueInfo> values = new List<EnumValueInfo>();
                 foreach (var xPickValue in CurrentProperty.Descendants(enterpriseNs + "PicklistItem"))
                 {
-                  PicklistEntry value = new PicklistEntry();
+                  NamedValue value = new NamedValue();
                   value.Name = xPickValue.Element(enterpriseNs + "Label").Value;
-                  value.OriginalName = xPickValue.Element(enterpriseNs + "Value").Value;
+                  value.Value = xPickValue.Element(enterpriseNs + "Value").Value;
 
                   var xIsDefaultValue = xPickValue.Element(enterpriseNs + "IsDefaultValue");
                   if (xIsDefaultValue != null)
-                    value.IsDefaultValue = Boolean.Parse(xIsDefaultValue.Value);
+                    value.Flag = Boolean.Parse(xIsDefaultValue.Value);
 
                   values.Add(value);
                 }
@@ -615,7 +615,7 @@ namespace Devart.Data.ExactTarget
         // required, so inserts may leave it empty.
         if (!crmTable.Columns.Any(_ => _.Primary) && crmTable.ColumnExists("ObjectID"))
         {
-          var id = (ExactTargetMetaColumn)crmTable.GetColumn("ObjectID");
+          var id = (ExactTargetColumn)crmTable.GetColumn("ObjectID");
           if (id != null)
           {
             id.IsKey = true;
@@ -673,14 +673,14 @@ namespace Devart.Data.ExactTarget
 
         // Ordering is rebuilt for each page, so columns are sorted by Ordinal within a page only.
         // Pages are appended in arrival order.
-        Dictionary<Int32, ExactTargetMetaColumn> ordering = new Dictionary<Int32, ExactTargetMetaColumn>();
+        Dictionary<Int32, ExactTargetColumn> ordering = new Dictionary<Int32, ExactTargetColumn>();
         foreach (XElement obj in response.Descendants(enterpriseNs + "Results"))
         {
           String ApiName = obj.Element(enterpriseNs + "Name").Value;
           ExactTargetNativeType exactTargetDataType = GetDataType(obj.Element(enterpriseNs + "FieldType").Value);
           Int32 Order = Int32.Parse(obj.Element(enterpriseNs + "Ordinal").Value);
 
-          ExactTargetMetaColumn objColumn = new ExactTargetMetaColumn();
+          ExactTargetColumn objColumn = new ExactTargetColumn();
           objColumn.Name = ApiName;
           objColumn.ApiName = ApiName;
           objColumn.NativeType = (Int32)exactTargetDataType;
@@ -751,7 +751,7 @@ namespace Devart.Data.ExactTarget
         // the attributes collected above.
         foreach (var pair in from s in ordering orderby s.Key select s)
         {
-          ExactTargetMetaColumn objColumn = (ExactTargetMetaColumn)crmTable.MakeColumn(pair.Value.Name);
+          ExactTargetColumn objColumn = (ExactTargetColumn)crmTable.MakeColumn(pair.Value.Name);
           objColumn.IsUserDefinedProperty = true;
           objColumn.Filterable = true;
           objColumn.ReadOnly = false;
