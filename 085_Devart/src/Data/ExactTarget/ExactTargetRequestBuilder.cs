@@ -47,43 +47,43 @@ namespace Devart.Data.ExactTarget
             internal void WriteSelect(Expressions.SqlSelect select, string clientIds)
             {
                 this.request = new XmlPropertyFormatter();
-                this.request.Action("Retrieve");
-                this.request.b("RetrieveRequestMsg", "");
+                this.request.Action = "Retrieve";
+                this.request.StartBlockElement("RetrieveRequestMsg", "");
                 
-                this.request.a("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String);
-                this.request.e();
+                this.request.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String);
+                this.request.CloseTagHeader();
 
-                this.request.b("RetrieveRequest", "");
-                this.request.e();
+                this.request.StartBlockElement("RetrieveRequest", "");
+                this.request.CloseTagHeader();
 
-                this.request.c("ObjectType", "");
-                this.request.e();
-                ((FormatterBase)this.request).a(this.objectInfo.bo2() ? string.Format("DataExtensionObject[{0}]", this.objectInfo.bov()) : this.objectInfo.bov(), System.Data.DbType.String);
-                this.request.d();
+                this.request.StartInlineElement("ObjectType", "");
+                this.request.CloseTagHeader();
+                this.request.WriteValue(this.objectInfo.bo2() ? string.Format("DataExtensionObject[{0}]", this.objectInfo.bov()) : this.objectInfo.bov(), System.Data.DbType.String);
+                this.request.EndTag();
 
                 // A null or empty clientIds leaves out both ClientIDs and QueryAllAccounts. A
                 // comma-separated list gives one ID per entry, taken as written, with no trimming;
                 // for example, "1, 2" yields "1" and " 2".
                 if (!string.IsNullOrEmpty(clientIds))
                 {
-                    this.request.b("ClientIDs", "");
-                    this.request.e();
+                    this.request.StartBlockElement("ClientIDs", "");
+                    this.request.CloseTagHeader();
 
                     foreach (string clientId in clientIds.Split(','))
                     {
-                        this.request.c("ID", "");
-                        this.request.e();
-                        ((FormatterBase)this.request).a(clientId, System.Data.DbType.String);
-                        this.request.d();
+                        this.request.StartInlineElement("ID", "");
+                        this.request.CloseTagHeader();
+                        this.request.WriteValue(clientId, System.Data.DbType.String);
+                        this.request.EndTag();
                     }
-                    this.request.d();
+                    this.request.EndTag();
 
                     // QueryAllAccounts is sent only together with ClientIDs, so the scope widens
                     // only when explicit accounts are named.
-                    this.request.c("QueryAllAccounts", "");
-                    this.request.e();
-                    ((FormatterBase)this.request).a(true, System.Data.DbType.Boolean);
-                    this.request.d();
+                    this.request.StartInlineElement("QueryAllAccounts", "");
+                    this.request.CloseTagHeader();
+                    this.request.WriteValue(true, System.Data.DbType.Boolean);
+                    this.request.EndTag();
                 }
 
                 var properties = new List<ExactTargetColumn>();
@@ -99,10 +99,10 @@ namespace Devart.Data.ExactTarget
                     else
                     {
                         properties.Add(column);
-                        this.request.c("Properties", "");
-                        this.request.e();
-                        ((FormatterBase)this.request).a(column.IsComplexType ? string.Join(".", column.ParentFields) + "." + column.ApiName : column.ApiName, System.Data.DbType.String);
-                        this.request.d();
+                        this.request.StartInlineElement("Properties", "");
+                        this.request.CloseTagHeader();
+                        this.request.WriteValue(column.IsComplexType ? string.Join(".", column.ParentFields) + "." + column.ApiName : column.ApiName, System.Data.DbType.String);
+                        this.request.EndTag();
                     }
                 }
                 if (hasAttributes)
@@ -113,10 +113,10 @@ namespace Devart.Data.ExactTarget
                     var primaryColumn = (ExactTargetColumn)this.objectInfo.bo5().First(c => c.Primary);
                     properties.Add(primaryColumn);
 
-                    this.request.c("Properties", "");
-                    this.request.e();
-                    ((FormatterBase)this.request).a(primaryColumn.IsComplexType ? string.Join(".", primaryColumn.ParentFields) + "." + primaryColumn.ApiName : primaryColumn.ApiName, System.Data.DbType.String);
-                    this.request.d();
+                    this.request.StartInlineElement("Properties", "");
+                    this.request.CloseTagHeader();
+                    this.request.WriteValue(primaryColumn.IsComplexType ? string.Join(".", primaryColumn.ParentFields) + "." + primaryColumn.ApiName : primaryColumn.ApiName, System.Data.DbType.String);
+                    this.request.EndTag();
                 }
                 // A retrieve must carry at least one requested property. When nothing was added,
                 // or every added column satisfies bpg(), one further non-primary column is
@@ -127,10 +127,10 @@ namespace Devart.Data.ExactTarget
                     var extraColumn = (ExactTargetColumn)this.objectInfo.bo5().FirstOrDefault(c => !c.Primary && (this.objectInfo.bo2() || !c.Custom));
                     if (extraColumn != null)
                     {
-                        this.request.c("Properties", "");
-                        this.request.e();
-                        ((FormatterBase)this.request).a(extraColumn.IsComplexType ? string.Join(".", extraColumn.ParentFields) + "." + extraColumn.ApiName : extraColumn.ApiName, System.Data.DbType.String);
-                        this.request.d();
+                        this.request.StartInlineElement("Properties", "");
+                        this.request.CloseTagHeader();
+                        this.request.WriteValue(extraColumn.IsComplexType ? string.Join(".", extraColumn.ParentFields) + "." + extraColumn.ApiName : extraColumn.ApiName, System.Data.DbType.String);
+                        this.request.EndTag();
                     }
                 }
 
@@ -160,13 +160,13 @@ namespace Devart.Data.ExactTarget
 
                 // These two closes end RetrieveRequest and then RetrieveRequestMsg, which were
                 // opened above. The open and close calls must stay balanced.
-                this.request.d();
-                this.request.d();
+                this.request.EndTag();
+                this.request.EndTag();
                 
                 // Only a constant LIMIT is carried over, through Ordinal. A parameterised or
                 // computed limit is ignored here, so the request is not limited.
                 if (select.Limit != null && select.Limit.Count is SqlConstant)
-                    this.request.Ordinal(Convert.ToInt32(((SqlConstant)select.Limit.Count).Value));
+                    this.request.Ordinal = Convert.ToInt32(((SqlConstant)select.Limit.Count).Value);
             }
 
             /// <summary>
@@ -175,17 +175,17 @@ namespace Devart.Data.ExactTarget
             /// </summary>
             internal void WriteFilter(XmlPropertyFormatter writer, SqlNode condition)
             {
-                writer.b("Filter", "");
+                writer.StartBlockElement("Filter", "");
                 if (!IsLogical(condition))
-                    writer.a("xsi:type", "SimpleFilterPart", System.Data.DbType.String);
+                    writer.WriteAttribute("xsi:type", "SimpleFilterPart", System.Data.DbType.String);
                 else
-                    writer.a("xsi:type", "ComplexFilterPart", System.Data.DbType.String);
-                writer.e();
+                    writer.WriteAttribute("xsi:type", "ComplexFilterPart", System.Data.DbType.String);
+                writer.CloseTagHeader();
 
 
                 this.WriteCondition(writer, condition);
 
-                writer.d();
+                writer.EndTag();
             }
 
             /// <summary>
@@ -198,22 +198,22 @@ namespace Devart.Data.ExactTarget
             {
                 if (IsLogical(condition))
                 {
-                    writer.c("LogicalOperator", "");
-                    writer.e();
-                    ((FormatterBase)writer).a(GetLogicalOperator(((SqlBinary)condition).Operation), System.Data.DbType.String);
-                    writer.d();
+                    writer.StartInlineElement("LogicalOperator", "");
+                    writer.CloseTagHeader();
+                    writer.WriteValue(GetLogicalOperator(((SqlBinary)condition).Operation), System.Data.DbType.String);
+                    writer.EndTag();
 
-                    writer.b("LeftOperand", "");
-                    writer.a("xsi:type", IsLogical(((SqlBinary)condition).Left) ? "ComplexFilterPart" : "SimpleFilterPart", System.Data.DbType.String);
-                    writer.e();
+                    writer.StartBlockElement("LeftOperand", "");
+                    writer.WriteAttribute("xsi:type", IsLogical(((SqlBinary)condition).Left) ? "ComplexFilterPart" : "SimpleFilterPart", System.Data.DbType.String);
+                    writer.CloseTagHeader();
                     this.WriteCondition(writer, ((SqlBinary)condition).Left);
-                    writer.d();
+                    writer.EndTag();
 
-                    writer.b("RightOperand", "");
-                    writer.a("xsi:type", IsLogical(((SqlBinary)condition).Right) ? "ComplexFilterPart" : "SimpleFilterPart", System.Data.DbType.String);
-                    writer.e();
+                    writer.StartBlockElement("RightOperand", "");
+                    writer.WriteAttribute("xsi:type", IsLogical(((SqlBinary)condition).Right) ? "ComplexFilterPart" : "SimpleFilterPart", System.Data.DbType.String);
+                    writer.CloseTagHeader();
                     this.WriteCondition(writer, ((SqlBinary)condition).Right);
-                    writer.d();
+                    writer.EndTag();
                 }
                 else if (condition.Type == SqlNodeType.Binary)
                 {
@@ -257,33 +257,33 @@ namespace Devart.Data.ExactTarget
 
             void WriteSimpleFilter(XmlPropertyFormatter writer, ExactTargetColumn column, string simpleOperator, params SqlNode[] values)
             {
-                writer.c("Property", "");
-                writer.e();
-                ((FormatterBase)writer).a(this.GetPropertyPath(column), System.Data.DbType.String);
-                writer.d();
+                writer.StartInlineElement("Property", "");
+                writer.CloseTagHeader();
+                writer.WriteValue(this.GetPropertyPath(column), System.Data.DbType.String);
+                writer.EndTag();
 
-                writer.c("SimpleOperator", "");
-                writer.e();
-                ((FormatterBase)writer).a(simpleOperator, System.Data.DbType.String);
-                writer.d();
+                writer.StartInlineElement("SimpleOperator", "");
+                writer.CloseTagHeader();
+                writer.WriteValue(simpleOperator, System.Data.DbType.String);
+                writer.EndTag();
 
                 if (values != null)
                     foreach (SqlNode value in values)
                     {
-                        writer.c("Value", "");
-                        writer.e();
+                        writer.StartInlineElement("Value", "");
+                        writer.CloseTagHeader();
                         // A parameter is resolved by name through the parameter map. A NULL
                         // literal is written as an explicit null typed by the column. Any other
                         // node is assumed to be a SqlConstant, and other node types fail on the
                         // cast.
                         if (value.Type == SqlNodeType.Parameter)
-                            writer.bms(this.parameters.g(((SqlParameter)value).Name), column);
+                            writer.AddPlaceholder(this.parameters.IndexOf(((SqlParameter)value).Name), column);
                         else
                             if (value.Type == SqlNodeType.Null)
-                                ((FormatterBase)writer).a(null, column.bpy(), column);
+                                writer.WriteValue(null, column.bpy(), column);
                             else
-                                writer.a(((SqlConstant)value).Value, column.bpy(), column);
-                        writer.d();
+                                writer.WriteValue(((SqlConstant)value).Value, column.bpy(), column);
+                        writer.EndTag();
                     }
             }
 
@@ -357,7 +357,7 @@ namespace Devart.Data.ExactTarget
                 if (objectsOnly)
                 {
                     this.request = new XmlPropertyFormatter();
-                    this.request.Action(statement.Type == SqlNodeType.Insert ? "Create" : (statement.Type == SqlNodeType.Update ? "Update" : "Delete"));
+                    this.request.Action = statement.Type == SqlNodeType.Insert ? "Create" : (statement.Type == SqlNodeType.Update ? "Update" : "Delete");
                     if (this.objectInfo.bo2())
                         this.WriteDataExtensionObject(this.request, statement);
                     else
@@ -377,43 +377,43 @@ namespace Devart.Data.ExactTarget
             private XmlPropertyFormatter BuildCreateRequest(SqlDmlStatement statement)
             {
                 XmlPropertyFormatter writer = new XmlPropertyFormatter();
-                writer.Action("Create");
-                writer.b("CreateRequest", "");
-                writer.a("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String);
-                writer.e();
+                writer.Action = "Create";
+                writer.StartBlockElement("CreateRequest", "");
+                writer.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String);
+                writer.CloseTagHeader();
 
                 // Inserting into SubscriberList sends a Subscriber create with SaveAction
                 // UpdateOnly for every property ("*"). The subscriber must already exist; it is
                 // only attached to the list.
                 if (this.objectInfo.bov() == "SubscriberList")
                 {
-                    writer.b("Options", "");
-                    writer.e();
+                    writer.StartBlockElement("Options", "");
+                    writer.CloseTagHeader();
 
-                    writer.b("SaveOptions", "");
-                    writer.e();
+                    writer.StartBlockElement("SaveOptions", "");
+                    writer.CloseTagHeader();
 
-                    writer.b("SaveOption", "");
-                    writer.e();
+                    writer.StartBlockElement("SaveOption", "");
+                    writer.CloseTagHeader();
 
-                    writer.c("PropertyName", "");
-                    writer.e();
-                    ((FormatterBase)writer).a("*", System.Data.DbType.String);
-                    writer.d();
+                    writer.StartInlineElement("PropertyName", "");
+                    writer.CloseTagHeader();
+                    writer.WriteValue("*", System.Data.DbType.String);
+                    writer.EndTag();
 
-                    writer.c("SaveAction", "");
-                    writer.e();
-                    ((FormatterBase)writer).a("UpdateOnly", System.Data.DbType.String);
-                    writer.d();
+                    writer.StartInlineElement("SaveAction", "");
+                    writer.CloseTagHeader();
+                    writer.WriteValue("UpdateOnly", System.Data.DbType.String);
+                    writer.EndTag();
 
-                    writer.d();
-                    writer.d();
-                    writer.d();
+                    writer.EndTag();
+                    writer.EndTag();
+                    writer.EndTag();
 
-                    writer.b("Objects", "");
+                    writer.StartBlockElement("Objects", "");
 
-                    writer.a("xsi:type", "Subscriber", System.Data.DbType.String);
-                    writer.e();
+                    writer.WriteAttribute("xsi:type", "Subscriber", System.Data.DbType.String);
+                    writer.CloseTagHeader();
 
                     var values = new List<KeyValuePair<ExactTargetColumn, string>>();
                     for (int index = 0; index < ((SqlUpdateStatementBase)statement).Columns.Count; index++)
@@ -427,22 +427,22 @@ namespace Devart.Data.ExactTarget
                     // List_ID goes into the Lists element rather than onto the subscriber. A
                     // "Subscriber_" prefix is stripped from property names; for example,
                     // Subscriber_EmailAddress is written as EmailAddress.
-                    foreach (var pair in values.Where(v => v.Key.bpa() != "List_ID"))
-                        writer.a(this.parameters.g(pair.Value), pair.Key, pair.Key.bpa().StartsWith("Subscriber_") ? pair.Key.bpa().Substring("Subscriber_".Length) : pair.Key.bpa());
+                    foreach (var pair in values.Where(v => v.Key.Name != "List_ID"))
+                        writer.AddValueElement(this.parameters.IndexOf(pair.Value), pair.Key, pair.Key.Name.StartsWith("Subscriber_") ? pair.Key.Name.Substring("Subscriber_".Length) : pair.Key.Name);
 
-                    writer.b("Lists", "");
-                    writer.e();
+                    writer.StartBlockElement("Lists", "");
+                    writer.CloseTagHeader();
 
                     // First throws if the insert gives no List_ID column, so List_ID is required.
-                    var listValue = values.First(v => v.Key.bpa() == "List_ID");
+                    var listValue = values.First(v => v.Key.Name == "List_ID");
 
-                    writer.c("ID", "");
-                    writer.e();
-                    writer.bms(this.parameters.g(listValue.Value), listValue.Key);
-                    writer.d();
-                    writer.d();
+                    writer.StartInlineElement("ID", "");
+                    writer.CloseTagHeader();
+                    writer.AddPlaceholder(this.parameters.IndexOf(listValue.Value), listValue.Key);
+                    writer.EndTag();
+                    writer.EndTag();
 
-                    writer.d();
+                    writer.EndTag();
                 }
                 else
                 {
@@ -451,7 +451,7 @@ namespace Devart.Data.ExactTarget
                     else
                         this.WriteObject(writer, statement);
                 }
-                writer.d();
+                writer.EndTag();
 
                 return writer;
             }
@@ -459,15 +459,15 @@ namespace Devart.Data.ExactTarget
             private XmlPropertyFormatter BuildUpdateRequest(SqlDmlStatement statement)
             {
                 XmlPropertyFormatter writer = new XmlPropertyFormatter();
-                writer.Action("Update");
-                writer.b("UpdateRequest", "");
-                writer.a("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String);
-                writer.e();
+                writer.Action = "Update";
+                writer.StartBlockElement("UpdateRequest", "");
+                writer.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String);
+                writer.CloseTagHeader();
                 if (this.objectInfo.bo2())
                     this.WriteDataExtensionObject(writer, statement);
                 else
                     this.WriteObject(writer, statement);
-                writer.d();
+                writer.EndTag();
 
                 return writer;
             }
@@ -480,62 +480,62 @@ namespace Devart.Data.ExactTarget
                 if (this.objectInfo.bov() == "SubscriberList")
                 {
                     var writer = new XmlPropertyFormatter();
-                    writer.Action("Update");
-                    writer.b("UpdateRequest", "");
-                    writer.a("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String);
-                    writer.e();
+                    writer.Action = "Update";
+                    writer.StartBlockElement("UpdateRequest", "");
+                    writer.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String);
+                    writer.CloseTagHeader();
 
-                    writer.d("Options", "");
-                    writer.d();
+                    writer.StartEmptyElement("Options", "");
+                    writer.EndTag();
 
-                    writer.b("Objects", "");
-                    writer.a("xsi:type", "Subscriber", System.Data.DbType.String);
-                    writer.e();
+                    writer.StartBlockElement("Objects", "");
+                    writer.WriteAttribute("xsi:type", "Subscriber", System.Data.DbType.String);
+                    writer.CloseTagHeader();
 
                     var keys = new List<KeyValuePair<ExactTargetColumn, SqlNode>>();
                     this.CollectConditions(((SqlDelete)statement).Where, ref keys);
 
-                    var subscriberKey = keys.First(k => k.Key.bpa() == "Subscriber_ID");
+                    var subscriberKey = keys.First(k => k.Key.Name == "Subscriber_ID");
 
-                    writer.c("ID", "");
-                    writer.e();
-                    writer.bms(this.parameters.g(((SqlParameter)subscriberKey.Value).Name), subscriberKey.Key);
-                    writer.d();
+                    writer.StartInlineElement("ID", "");
+                    writer.CloseTagHeader();
+                    writer.AddPlaceholder(this.parameters.IndexOf(((SqlParameter)subscriberKey.Value).Name), subscriberKey.Key);
+                    writer.EndTag();
 
-                    writer.b("Lists", "");
-                    writer.e();
+                    writer.StartBlockElement("Lists", "");
+                    writer.CloseTagHeader();
 
-                    var listKey = keys.First(k => k.Key.bpa() == "List_ID");
+                    var listKey = keys.First(k => k.Key.Name == "List_ID");
 
-                    writer.c("ID", "");
-                    writer.e();
-                    writer.bms(this.parameters.g(((SqlParameter)listKey.Value).Name), listKey.Key);
-                    writer.d();
+                    writer.StartInlineElement("ID", "");
+                    writer.CloseTagHeader();
+                    writer.AddPlaceholder(this.parameters.IndexOf(((SqlParameter)listKey.Value).Name), listKey.Key);
+                    writer.EndTag();
 
-                    writer.c("Action", "");
-                    writer.e();
-                    ((FormatterBase)writer).a("delete", System.Data.DbType.String);
-                    writer.d();
+                    writer.StartInlineElement("Action", "");
+                    writer.CloseTagHeader();
+                    writer.WriteValue("delete", System.Data.DbType.String);
+                    writer.EndTag();
 
-                    writer.d();
+                    writer.EndTag();
 
-                    writer.d();
+                    writer.EndTag();
 
-                    writer.d();
+                    writer.EndTag();
                     return writer;
                 }
                 else
                 {
                     var writer = new XmlPropertyFormatter();
-                    writer.Action("Delete");
-                    writer.b("DeleteRequest", "");
-                    writer.a("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String);
-                    writer.e();
+                    writer.Action = "Delete";
+                    writer.StartBlockElement("DeleteRequest", "");
+                    writer.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String);
+                    writer.CloseTagHeader();
                     if (this.objectInfo.bo2())
                         this.WriteDataExtensionObject(writer, statement);
                     else
                         this.WriteObject(writer, statement);
-                    writer.d();
+                    writer.EndTag();
 
                     return writer;
                 }
@@ -570,26 +570,26 @@ namespace Devart.Data.ExactTarget
                     this.CollectConditions(((SqlDelete)statement).Where, ref keys);
 
                 
-                writer.b("Objects", "");
-                writer.a("xsi:type", this.objectInfo.bov(), System.Data.DbType.String);
-                writer.e();
+                writer.StartBlockElement("Objects", "");
+                writer.WriteAttribute("xsi:type", this.objectInfo.bov(), System.Data.DbType.String);
+                writer.CloseTagHeader();
                 // For update and delete, the primary-key values go into the Classification. Each
                 // primary column must appear in WHERE: if it is missing, FirstOrDefault returns a
                 // default pair whose null Value throws.
-                if (writer.Classification() == null)
+                if (writer.Classification == null)
                     if (statement.Type == SqlNodeType.Update ||
                         statement.Type == SqlNodeType.Delete)
                     {
-                        if (writer.Classification() == null)
-                            writer.Classification(new RowBuffer());
-                        writer.Classification().a();
+                        if (writer.Classification == null)
+                            writer.Classification = new RowBuffer();
+                        writer.Classification.NewRow2();
                         foreach (var primaryColumn in this.objectInfo.bo5().Where(c => c.Primary))
                         {
                             var key = keys.FirstOrDefault(k => object.ReferenceEquals(k.Key, primaryColumn));
                             if (key.Value.Type == SqlNodeType.Parameter)
-                                writer.Classification().bms(this.parameters.g(((SqlParameter)key.Value).Name), primaryColumn);
+                                writer.Classification.AddPlaceholder(this.parameters.IndexOf(((SqlParameter)key.Value).Name), primaryColumn);
                             else
-                                writer.Classification().a(primaryColumn.Name, ((SqlConstant)key.Value).Value);
+                                writer.Classification.SetValue(primaryColumn.Name, ((SqlConstant)key.Value).Value);
                         }
                     }
                 var complexProperties = new Dictionary<string, List<KeyValuePair<ExactTargetColumn, SqlNode>>>();
@@ -601,9 +601,9 @@ namespace Devart.Data.ExactTarget
                     if (!column.IsComplexType)
                     {
                         if (property.Value.Type == SqlNodeType.Parameter)
-                            writer.a(this.parameters.g(((SqlParameter)property.Value).Name), property.Key, property.Key.ApiName);
+                            writer.AddValueElement(this.parameters.IndexOf(((SqlParameter)property.Value).Name), property.Key, property.Key.ApiName);
                         else
-                            writer.a(((SqlConstant)property.Value).Value, property.Key.bpy(), property.Key);
+                            writer.WriteValue(((SqlConstant)property.Value).Value, property.Key.bpy(), property.Key);
                     }
                     else if (column.ParentFields.Length == 1)
                     {
@@ -621,38 +621,38 @@ namespace Devart.Data.ExactTarget
                     var nestedWriter = new XmlPropertyFormatter();
                     // The nested writer copies the action name from the outer writer, so value
                     // formatting follows the same operation.
-                    nestedWriter.Action(writer.Action());
-                    nestedWriter.b(group.Key, "");
-                    nestedWriter.e();
+                    nestedWriter.Action = writer.Action;
+                    nestedWriter.StartBlockElement(group.Key, "");
+                    nestedWriter.CloseTagHeader();
                     foreach (var property in group.Value)
                         if (property.Value.Type == SqlNodeType.Parameter)
-                            nestedWriter.a(this.parameters.g(((SqlParameter)property.Value).Name), property.Key, property.Key.ApiName);
+                            nestedWriter.AddValueElement(this.parameters.IndexOf(((SqlParameter)property.Value).Name), property.Key, property.Key.ApiName);
                         else
-                            nestedWriter.a(((SqlConstant)property.Value).Value, property.Key.bpy(), property.Key);
-                    nestedWriter.d();
-                    ((FormatterBase)writer).a(nestedWriter);
+                            nestedWriter.WriteValue(((SqlConstant)property.Value).Value, property.Key.bpy(), property.Key);
+                    nestedWriter.EndTag();
+                    writer.WriteValue(nestedWriter);
                 }
                 
                 foreach (var attribute in attributes)
                 {
-                    writer.b("Attributes", "");
-                    writer.e();
-                    writer.c("Name", "");
-                    writer.e();
-                    ((FormatterBase)writer).a(attribute.Key.bpa(), System.Data.DbType.String);
-                    writer.d();
+                    writer.StartBlockElement("Attributes", "");
+                    writer.CloseTagHeader();
+                    writer.StartInlineElement("Name", "");
+                    writer.CloseTagHeader();
+                    writer.WriteValue(attribute.Key.Name, System.Data.DbType.String);
+                    writer.EndTag();
 
-                    writer.c("Value", "");
-                    writer.e();
+                    writer.StartInlineElement("Value", "");
+                    writer.CloseTagHeader();
                     if (attribute.Value.Type == SqlNodeType.Parameter)
-                        writer.bms(this.parameters.g(((SqlParameter)attribute.Value).Name), attribute.Key);
+                        writer.AddPlaceholder(this.parameters.IndexOf(((SqlParameter)attribute.Value).Name), attribute.Key);
                     else
-                        writer.a(((SqlConstant)attribute.Value).Value, attribute.Key.bpy(), attribute.Key);
-                    writer.d();
+                        writer.WriteValue(((SqlConstant)attribute.Value).Value, attribute.Key.bpy(), attribute.Key);
+                    writer.EndTag();
 
-                    writer.d();
+                    writer.EndTag();
                 }
-                writer.d();
+                writer.EndTag();
             }
 
             /// <summary>
@@ -678,64 +678,64 @@ namespace Devart.Data.ExactTarget
                 else if (statement.Type == SqlNodeType.Delete)
                     this.CollectConditions(((SqlDelete)statement).Where, ref keys);
                 
-                writer.b("Objects", "");
-                writer.a("xsi:type", "DataExtensionObject", System.Data.DbType.String);
-                writer.e();
+                writer.StartBlockElement("Objects", "");
+                writer.WriteAttribute("xsi:type", "DataExtensionObject", System.Data.DbType.String);
+                writer.CloseTagHeader();
 
-                writer.c("CustomerKey", "");
-                writer.e();
-                ((FormatterBase)writer).a(this.objectInfo.a(), System.Data.DbType.String);
-                writer.d();
+                writer.StartInlineElement("CustomerKey", "");
+                writer.CloseTagHeader();
+                writer.WriteValue(this.objectInfo.a(), System.Data.DbType.String);
+                writer.EndTag();
 
                 // Unlike WriteObject, the Classification is replaced on every update or delete.
                 // Each primary column still has to appear in WHERE.
-                if (writer.Classification() == null)
+                if (writer.Classification == null)
                     if (statement.Type == SqlNodeType.Update ||
                         statement.Type == SqlNodeType.Delete)
                     {
-                        writer.Classification(new RowBuffer());
-                        writer.Classification().a();
+                        writer.Classification = new RowBuffer();
+                        writer.Classification.NewRow2();
                         foreach (var primaryColumn in this.objectInfo.bo5().Where(c => c.Primary))
                         {
                             var key = keys.FirstOrDefault(k => object.ReferenceEquals(k.Key, primaryColumn));
                             if (key.Value.Type == SqlNodeType.Parameter)
-                                writer.Classification().bms(this.parameters.g(((SqlParameter)key.Value).Name), primaryColumn);
+                                writer.Classification.AddPlaceholder(this.parameters.IndexOf(((SqlParameter)key.Value).Name), primaryColumn);
                             else
-                                writer.Classification().a(primaryColumn.Name, ((SqlConstant)key.Value).Value);
+                                writer.Classification.SetValue(primaryColumn.Name, ((SqlConstant)key.Value).Value);
                         }
                     }
 
                 if (keys.Count > 0)
                 {
-                    writer.b("Keys", "");
-                    writer.e();
+                    writer.StartBlockElement("Keys", "");
+                    writer.CloseTagHeader();
                     foreach (var key in keys)
                     {
-                        writer.b("Key", "");
-                        writer.e();
+                        writer.StartBlockElement("Key", "");
+                        writer.CloseTagHeader();
 
-                        writer.c("Name", "");
-                        writer.e();
-                        ((FormatterBase)writer).a(key.Key.bpa(), System.Data.DbType.String);
-                        writer.d();
+                        writer.StartInlineElement("Name", "");
+                        writer.CloseTagHeader();
+                        writer.WriteValue(key.Key.Name, System.Data.DbType.String);
+                        writer.EndTag();
 
-                        writer.c("Value", "");
-                        writer.e();
+                        writer.StartInlineElement("Value", "");
+                        writer.CloseTagHeader();
                         if (key.Value.Type == SqlNodeType.Parameter)
-                            writer.bms(this.parameters.g(((SqlParameter)key.Value).Name), key.Key);
+                            writer.AddPlaceholder(this.parameters.IndexOf(((SqlParameter)key.Value).Name), key.Key);
                         else
-                            writer.a(((SqlConstant)key.Value).Value, key.Key.bpy(), key.Key);
-                        writer.d();
+                            writer.WriteValue(((SqlConstant)key.Value).Value, key.Key.bpy(), key.Key);
+                        writer.EndTag();
 
-                        writer.d();
+                        writer.EndTag();
                     }
-                    writer.d();
+                    writer.EndTag();
                 }
 
                 if (properties.Count > 0)
                 {
-                    writer.b("Properties", "");
-                    writer.e();
+                    writer.StartBlockElement("Properties", "");
+                    writer.CloseTagHeader();
 
                     foreach (var property in properties)
                     {
@@ -744,29 +744,29 @@ namespace Devart.Data.ExactTarget
                         // branch is not reached, because the cast above already requires
                         // parameters.
                         if (property.Value.Type == SqlNodeType.Parameter)
-                            writer.a(this.parameters.g(((SqlParameter)property.Value).Name), property.Key);
+                            writer.AddValueElement(this.parameters.IndexOf(((SqlParameter)property.Value).Name), property.Key);
                         else
                         {
-                            writer.b("Property", "");
-                            writer.e();
+                            writer.StartBlockElement("Property", "");
+                            writer.CloseTagHeader();
 
-                            writer.c("Name", "");
-                            writer.e();
-                            ((FormatterBase)writer).a(property.Key.bpa(), System.Data.DbType.String);
-                            writer.d();
+                            writer.StartInlineElement("Name", "");
+                            writer.CloseTagHeader();
+                            writer.WriteValue(property.Key.Name, System.Data.DbType.String);
+                            writer.EndTag();
 
-                            writer.c("Value", "");
-                            writer.e();
-                            writer.a(((SqlConstant)property.Value).Value, property.Key.bpy(), property.Key);
-                            writer.d();
+                            writer.StartInlineElement("Value", "");
+                            writer.CloseTagHeader();
+                            writer.WriteValue(((SqlConstant)property.Value).Value, property.Key.bpy(), property.Key);
+                            writer.EndTag();
 
-                            writer.d();
+                            writer.EndTag();
                         }
                     }
-                    writer.d();
+                    writer.EndTag();
                 }
 
-                writer.d();
+                writer.EndTag();
             }
 
             private string GetPropertyPath(ExactTargetColumn column)
