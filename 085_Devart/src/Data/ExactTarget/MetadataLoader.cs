@@ -130,21 +130,21 @@ namespace Devart.Data.ExactTarget
 
     private static void AppendValue(XmlPropertyFormatter request, String name, Object value, System.Data.DbType dbType)
     {
-      request.WriteStartValueElement(name, "");
-      request.CloseStartTag();
+      request.StartInlineElement(name, "");
+      request.CloseTagHeader();
       request.WriteValue(value, dbType, null);
-      request.WriteEndElement();
+      request.EndTag();
     }
 
     private XmlPropertyFormatter CreateRetrieveRequest(String objectType)
     {
       XmlPropertyFormatter request = new XmlPropertyFormatter();
       request.Action = "Retrieve";
-      request.WriteStartElement("RetrieveRequestMsg", "");
+      request.StartBlockElement("RetrieveRequestMsg", "");
       request.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String, null);
-      request.CloseStartTag();
-      request.WriteStartElement("RetrieveRequest", "");
-      request.CloseStartTag();
+      request.CloseTagHeader();
+      request.StartBlockElement("RetrieveRequest", "");
+      request.CloseTagHeader();
       AppendValue(request, "ObjectType", objectType, System.Data.DbType.String);
 
       // DataSourceName is treated as a comma-separated list of client IDs. For example, "101,202"
@@ -152,11 +152,11 @@ namespace Devart.Data.ExactTarget
       // Parts are not trimmed, so "101, 202" sends " 202".
       if (!String.IsNullOrEmpty(_connection.DataSourceName))
       {
-        request.WriteStartElement("ClientIDs", "");
-        request.CloseStartTag();
+        request.StartBlockElement("ClientIDs", "");
+        request.CloseTagHeader();
         foreach (var clientId in _connection.DataSourceName.Split(','))
           AppendValue(request, "ID", clientId, System.Data.DbType.String);
-        request.WriteEndElement();
+        request.EndTag();
         AppendValue(request, "QueryAllAccounts", true, System.Data.DbType.Boolean);
       }
 
@@ -170,8 +170,8 @@ namespace Devart.Data.ExactTarget
       AppendValue(retrieveRequest1, "Properties", "Name", System.Data.DbType.String);
       // These two closes end the RetrieveRequest and RetrieveRequestMsg elements that
       // CreateRetrieveRequest left open, after the Properties were appended.
-      retrieveRequest1.WriteEndElement();
-      retrieveRequest1.WriteEndElement();
+      retrieveRequest1.EndTag();
+      retrieveRequest1.EndTag();
 
       Boolean repeat = true;
       String requestId = String.Empty;
@@ -180,7 +180,7 @@ namespace Devart.Data.ExactTarget
         XDocument response1;
         // The first page is sent as a full request. Later pages are fetched by continuation using
         // the RequestID of the previous response.
-        if (String.IsNullOrEmpty(requestId)) response1 = _connection.SendEnvelope(retrieveRequest1, new RowBuffer(), true);
+        if (String.IsNullOrEmpty(requestId)) response1 = _connection.SendEnvelope(retrieveRequest1, new ParameterCollection(), true);
         else response1 = _connection.RetrieveContinuation(requestId, true);
 
         // Single() throws when the response has no OverallStatus element or has more than one, so
@@ -225,7 +225,7 @@ namespace Devart.Data.ExactTarget
     {
       // Standard objects are described from the Describe response plus the WSDL. Special tables
       // are described by retrieving their DataExtensionField rows.
-      if (table.IsSpecialTable())
+      if (((ExactTargetTable)table).IsSpecialTable())
         LoadSpecialTable(table);
       else
         LoadStandardTable(table);
@@ -645,23 +645,23 @@ namespace Devart.Data.ExactTarget
       AppendValue(description, "Properties", "MaxLength", System.Data.DbType.String);
       AppendValue(description, "Properties", "Scale", System.Data.DbType.String);
       AppendValue(description, "Properties", "DefaultValue", System.Data.DbType.String);
-      description.WriteStartElement("Filter", "");
+      description.StartBlockElement("Filter", "");
       description.WriteAttribute("xsi:type", "SimpleFilterPart", System.Data.DbType.String, null);
-      description.CloseStartTag();
+      description.CloseTagHeader();
       AppendValue(description, "Property", "DataExtension.CustomerKey", System.Data.DbType.String);
       AppendValue(description, "SimpleOperator", "equals", System.Data.DbType.String);
       AppendValue(description, "Value", crmTable.CustomerKey, System.Data.DbType.String);
       // These three closes end Filter, RetrieveRequest and RetrieveRequestMsg, in that order.
-      description.WriteEndElement();
-      description.WriteEndElement();
-      description.WriteEndElement();
+      description.EndTag();
+      description.EndTag();
+      description.EndTag();
 
       Boolean repeat = true;
       String requestId = String.Empty;
       while (repeat)
       {
         XDocument response;
-        if (String.IsNullOrEmpty(requestId)) response = _connection.SendEnvelope(description, new RowBuffer(), true);
+        if (String.IsNullOrEmpty(requestId)) response = _connection.SendEnvelope(description, new ParameterCollection(), true);
         else response = _connection.RetrieveContinuation(requestId, true);
 
         String overallStatus = response.Descendants(enterpriseNs + "OverallStatus").Single().Value;

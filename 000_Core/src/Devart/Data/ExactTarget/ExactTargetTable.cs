@@ -57,9 +57,9 @@ namespace Devart.Data.ExactTarget
     }
 
     /// <summary>A reference to this object's column from another object's column.</summary>
-    internal void AddReference(string relatedObject, string relatedColumn, string column)
+    internal void AddReference(string relatedObject, string relatedColumn, string column, string name = null)
     {
-      ForeignKeyInfo relation = AddIndex(String.Concat(Name, "_", relatedObject, "_", relatedColumn));
+      ForeignKeyInfo relation = AddIndex(name ?? String.Concat(Name, "_", relatedObject, "_", relatedColumn));
       relation.ReferencedTable = GetTable(column);
       relation.ParentColumn = relatedObject;
       relation.ReferencedColumn = relatedColumn;
