@@ -117,13 +117,13 @@ namespace Devart.Data.ExactTarget
 
         protected override string GetRawValue(int i)
         {
-            ColumnMetadata column = (ColumnMetadata)this.table.GetTable(Schema[i].Name);
+            ExactTargetColumn column = (ExactTargetColumn)this.table.GetTable(Schema[i].Name);
             XElement element = Rows.Current;
             XElement value = null;
 
             // Custom objects keep fields under Properties/Property, other objects under
             // Attributes; both are matched by name against ApiName.
-            if (column.IsFieldsCollection)
+            if (column.IsUserDefinedProperty)
             {
                 if (table.Custom)
                 {// Definition: Objects/Properties/Property

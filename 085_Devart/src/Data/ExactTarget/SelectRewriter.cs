@@ -198,7 +198,7 @@ namespace Devart.Data.ExactTarget
                                         return null;
                                     // Type 6 columns are refused for equality; the code accepts
                                     // other comparisons on them.
-                                    if (tableColumn.ExactTargetType == 6 && expr.Operation == BinaryOperation.Equals)
+                                    if (tableColumn.NativeType == 6 && expr.Operation == BinaryOperation.Equals)
                                         return null;
                                     // Ordering comparisons are refused on case-insensitive
                                     // columns; equality is still allowed.
@@ -337,7 +337,7 @@ namespace Devart.Data.ExactTarget
                 }
 
                 // Lists of two or more values are refused on multi-value or encoded columns.
-                if (tableColumn.MultiValue || tableColumn.Encoded)
+                if (tableColumn.MultiEnum || tableColumn.Encoded)
                     return null;
 
                 List<SqlNode> expressions = new List<SqlNode>(expr.Expressions.Count);

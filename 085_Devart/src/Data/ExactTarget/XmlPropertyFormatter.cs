@@ -62,7 +62,7 @@ namespace Devart.Data.ExactTarget
                         ColumnMetadata field = item.GetMetadata();
                         // && binds tighter than ||, so this reads (flag 3 and Update) or (a
                         // non-null value).
-                        if (field.GetFlag() == 3 && this.Action == "Update" || (value != null && !(value is DBNull)))
+                        if (field.ProviderFlags == 3 && this.Action == "Update" || (value != null && !(value is DBNull)))
                             return false;
                     }
                 }
@@ -103,7 +103,7 @@ namespace Devart.Data.ExactTarget
                 {
                     // Custom attributes go out as a Name/Value Property element; built-in fields
                     // use their own XML element with an xsi:type.
-                    if (field.Attributes.Custom)
+                    if (field.Parent.Custom)
                     {
                         StringBuilder propertyStrBuilder = new StringBuilder();
                         propertyStrBuilder.AppendLine("      <Property>");
@@ -118,7 +118,7 @@ namespace Devart.Data.ExactTarget
 
                 // On Update an empty custom attribute is sent with an empty Value so that the
                 // value is cleared; on other actions it is left out.
-                if (field.Attributes.Custom && this.Action == "Update")
+                if (field.Parent.Custom && this.Action == "Update")
                 {
                     StringBuilder propertyStrBuilder = new StringBuilder();
                     propertyStrBuilder.AppendLine("      <Property>");
@@ -130,8 +130,8 @@ namespace Devart.Data.ExactTarget
 
                 // Flag-3 fields on Update are sent as a single space instead of being left out.
                 // The pair PartnerKey with attribute name SendClassification is the one exception.
-                if (field.GetFlag() == 3 && this.Action == "Update")
-                    if (field.Name != "PartnerKey" || field.Attributes.Name != "SendClassification")
+                if (field.ProviderFlags == 3 && this.Action == "Update")
+                    if (field.Name != "PartnerKey" || field.Parent.Name != "SendClassification")
                         return string.Format("<{0} xsi:type=\"string\"> </{0}>", item.GetElementName());
 
                 return "";
