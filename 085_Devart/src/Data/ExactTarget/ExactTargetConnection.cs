@@ -193,7 +193,7 @@ namespace Devart.Data.ExactTarget
 			case Expressions.SqlNodeType.Update:
 				return new ExactTargetUpdateCommand(this, (Expressions.SqlUpdate)node);
 			case Expressions.SqlNodeType.Delete:
-				return new DeleteCommand(this, (Expressions.SqlDelete)node);
+				return new ExactTargetDeleteCommand(this, (Expressions.SqlDelete)node);
 			case Expressions.SqlNodeType.StoredProcedure:
 				return new StoredProcedureCommand(this, (Expressions.SqlStoredProcedure)node);
 			default:
