@@ -195,7 +195,7 @@ namespace Devart.Data.ExactTarget
 			case Expressions.SqlNodeType.Delete:
 				return new ExactTargetDeleteCommand(this, (Expressions.SqlDelete)node);
 			case Expressions.SqlNodeType.StoredProcedure:
-				return new StoredProcedureCommand(this, (Expressions.SqlStoredProcedure)node);
+				return new ExactTargetProcedureCommand(this, (Expressions.SqlStoredProcedure)node);
 			default:
 				return base.Execute(node, isNested);
 			}
