@@ -193,9 +193,9 @@ namespace Devart.Data.ExactTarget
 			case Expressions.SqlNodeType.Update:
 				return new ExactTargetUpdateCommand(this, (Expressions.SqlUpdate)node);
 			case Expressions.SqlNodeType.Delete:
-				return new DeleteCommand(this, (Expressions.SqlDelete)node);
+				return new ExactTargetDeleteCommand(this, (Expressions.SqlDelete)node);
 			case Expressions.SqlNodeType.StoredProcedure:
-				return new StoredProcedureCommand(this, (Expressions.SqlStoredProcedure)node);
+				return new ExactTargetProcedureCommand(this, (Expressions.SqlStoredProcedure)node);
 			default:
 				return base.Execute(node, isNested);
 			}

@@ -96,7 +96,7 @@ namespace Devart.Data.ExactTarget
         // the metadata is ignored.
         if (!(objectsNames.Contains(wsdlComplexType.Name) || retriveOnlyObjectsNames.Contains(wsdlComplexType.Name))) continue;
 
-        EntityDefinition table = MakeTable(wsdlComplexType.Name);
+        ExactTargetTable table = (ExactTargetTable)AddObject(wsdlComplexType.Name);
         table.EnhancedModel = wsdlComplexType.Name;
         table.HasLazyColumns = false;
         table.StrictParsing = true;
@@ -130,21 +130,21 @@ namespace Devart.Data.ExactTarget
 
     private static void AppendValue(XmlPropertyFormatter request, String name, Object value, System.Data.DbType dbType)
     {
-      request.WriteStartValueElement(name, "");
-      request.CloseStartTag();
+      request.StartInlineElement(name, "");
+      request.CloseTagHeader();
       request.WriteValue(value, dbType, null);
-      request.WriteEndElement();
+      request.EndTag();
     }
 
     private XmlPropertyFormatter CreateRetrieveRequest(String objectType)
     {
       XmlPropertyFormatter request = new XmlPropertyFormatter();
       request.Action = "Retrieve";
-      request.WriteStartElement("RetrieveRequestMsg", "");
+      request.StartBlockElement("RetrieveRequestMsg", "");
       request.WriteAttribute("xmlns", "http://exacttarget.com/wsdl/partnerAPI", System.Data.DbType.String, null);
-      request.CloseStartTag();
-      request.WriteStartElement("RetrieveRequest", "");
-      request.CloseStartTag();
+      request.CloseTagHeader();
+      request.StartBlockElement("RetrieveRequest", "");
+      request.CloseTagHeader();
       AppendValue(request, "ObjectType", objectType, System.Data.DbType.String);
 
       // DataSourceName is treated as a comma-separated list of client IDs. For example, "101,202"
@@ -152,11 +152,11 @@ namespace Devart.Data.ExactTarget
       // Parts are not trimmed, so "101, 202" sends " 202".
       if (!String.IsNullOrEmpty(_connection.DataSourceName))
       {
-        request.WriteStartElement("ClientIDs", "");
-        request.CloseStartTag();
+        request.StartBlockElement("ClientIDs", "");
+        request.CloseTagHeader();
         foreach (var clientId in _connection.DataSourceName.Split(','))
           AppendValue(request, "ID", clientId, System.Data.DbType.String);
-        request.WriteEndElement();
+        request.EndTag();
         AppendValue(request, "QueryAllAccounts", true, System.Data.DbType.Boolean);
       }
 
@@ -170,8 +170,8 @@ namespace Devart.Data.ExactTarget
       AppendValue(retrieveRequest1, "Properties", "Name", System.Data.DbType.String);
       // These two closes end the RetrieveRequest and RetrieveRequestMsg elements that
       // CreateRetrieveRequest left open, after the Properties were appended.
-      retrieveRequest1.WriteEndElement();
-      retrieveRequest1.WriteEndElement();
+      retrieveRequest1.EndTag();
+      retrieveRequest1.EndTag();
 
       Boolean repeat = true;
       String requestId = String.Empty;
@@ -180,7 +180,7 @@ namespace Devart.Data.ExactTarget
         XDocument response1;
         // The first page is sent as a full request. Later pages are fetched by continuation using
         // the RequestID of the previous response.
-        if (String.IsNullOrEmpty(requestId)) response1 = _connection.SendEnvelope(retrieveRequest1, new RowBuffer(), true);
+        if (String.IsNullOrEmpty(requestId)) response1 = _connection.SendEnvelope(retrieveRequest1, new ParameterCollection(), true);
         else response1 = _connection.RetrieveContinuation(requestId, true);
 
         // Single() throws when the response has no OverallStatus element or has more than one, so
@@ -202,9 +202,9 @@ namespace Devart.Data.ExactTarget
           // Data extensions with an empty name, a name starting with "_", or a name already used
           // by a table are not exposed. A name clashing with a standard object therefore never
           // replaces it.
-          if (!String.IsNullOrEmpty(Name) && !Name.StartsWith("_") && !TableNameExists(Name))
+          if (!String.IsNullOrEmpty(Name) && !Name.StartsWith("_") && !Contains(Name))
           {
-            ExactTargetTable folderTable = (ExactTargetTable)MakeTable(Name);
+            ExactTargetTable folderTable = (ExactTargetTable)AddObject(Name);
             folderTable.EnhancedModel = Name;
             // Columns of a data extension are not read here. They load on demand through
             // LoadDefinition, which sends these tables to LoadSpecialTable using the CustomerKey
@@ -225,7 +225,7 @@ namespace Devart.Data.ExactTarget
     {
       // Standard objects are described from the Describe response plus the WSDL. Special tables
       // are described by retrieving their DataExtensionField rows.
-      if (table.IsSpecialTable())
+      if (((ExactTargetTable)table).IsSpecialTable())
         LoadSpecialTable(table);
       else
         LoadStandardTable(table);
@@ -378,7 +378,7 @@ namespace Devart.Data.ExactTarget
             // "SendClassification_SenderProfile_ObjectID", ApiName "ObjectID", and ParentFields
             // {"SendClassification", "SenderProfile"}. That is spl.Length - 1 = 2 parents, used to
             // rebuild the nesting.
-            ExactTargetMetaColumn objColumn = (ExactTargetMetaColumn)crmTable.MakeColumn(fieldName.Replace(".", "_"));
+            ExactTargetColumn objColumn = (ExactTargetColumn)crmTable.MakeColumn(fieldName.Replace(".", "_"));
             if (fieldName.Contains("."))
             {
               String[] spl = fieldName.Split('.');
@@ -506,10 +506,10 @@ namespace Devart.Data.ExactTarget
               // Enum members come from the WSDL enum in declared order, with the same text for the
               // display name and the original name.
               objColumn.OmitEnumType = true;
-              objColumn.Values = new EnumValue[((WsdlEnum)t).Values.Count];
+              objColumn.Values = new EnumValueInfo[((WsdlEnum)t).Values.Count];
 
               for (Int32 i = 0; i < ((WsdlEnum)t).Values.Count; i++)
-                objColumn.Values[i] = new PicklistEntry() { Name = ((WsdlEnum)t).Values[i], OriginalName = ((WsdlEnum)t).Values[i] };
+                objColumn.Values[i] = new NamedValue() { Name = ((WsdlEnum)t).Values[i], Value = ((WsdlEnum)t).Values[i] };
             }
           }
 
@@ -549,7 +549,7 @@ namespace Devart.Data.ExactTarget
                   continue;
               }
 
-              ExactTargetMetaColumn objColumn = (ExactTargetMetaColumn)crmTable.MakeColumn(fieldName);
+              ExactTargetColumn objColumn = (ExactTargetColumn)crmTable.MakeColumn(fieldName);
               objColumn.IsUserDefinedProperty = true;
               objColumn.Filterable = false;
               objColumn.ApiName = fieldName;
@@ -591,16 +591,16 @@ namespace Devart.Data.ExactTarget
                 objColumn.NativeType = 10;
                 objColumn.OmitEnumType = true;
 
-                List<EnumValue> values = new List<EnumValue>();
+                List<EnumValueInfo> values = new List<EnumValueInfo>();
                 foreach (var xPickValue in CurrentProperty.Descendants(enterpriseNs + "PicklistItem"))
                 {
-                  PicklistEntry value = new PicklistEntry();
+                  NamedValue value = new NamedValue();
                   value.Name = xPickValue.Element(enterpriseNs + "Label").Value;
-                  value.OriginalName = xPickValue.Element(enterpriseNs + "Value").Value;
+                  value.Value = xPickValue.Element(enterpriseNs + "Value").Value;
 
                   var xIsDefaultValue = xPickValue.Element(enterpriseNs + "IsDefaultValue");
                   if (xIsDefaultValue != null)
-                    value.IsDefaultValue = Boolean.Parse(xIsDefaultValue.Value);
+                    value.Flag = Boolean.Parse(xIsDefaultValue.Value);
 
                   values.Add(value);
                 }
@@ -615,7 +615,7 @@ namespace Devart.Data.ExactTarget
         // required, so inserts may leave it empty.
         if (!crmTable.Columns.Any(_ => _.Primary) && crmTable.ColumnExists("ObjectID"))
         {
-          var id = (ExactTargetMetaColumn)crmTable.GetColumn("ObjectID");
+          var id = (ExactTargetColumn)crmTable.GetColumn("ObjectID");
           if (id != null)
           {
             id.IsKey = true;
@@ -645,23 +645,23 @@ namespace Devart.Data.ExactTarget
       AppendValue(description, "Properties", "MaxLength", System.Data.DbType.String);
       AppendValue(description, "Properties", "Scale", System.Data.DbType.String);
       AppendValue(description, "Properties", "DefaultValue", System.Data.DbType.String);
-      description.WriteStartElement("Filter", "");
+      description.StartBlockElement("Filter", "");
       description.WriteAttribute("xsi:type", "SimpleFilterPart", System.Data.DbType.String, null);
-      description.CloseStartTag();
+      description.CloseTagHeader();
       AppendValue(description, "Property", "DataExtension.CustomerKey", System.Data.DbType.String);
       AppendValue(description, "SimpleOperator", "equals", System.Data.DbType.String);
       AppendValue(description, "Value", crmTable.CustomerKey, System.Data.DbType.String);
       // These three closes end Filter, RetrieveRequest and RetrieveRequestMsg, in that order.
-      description.WriteEndElement();
-      description.WriteEndElement();
-      description.WriteEndElement();
+      description.EndTag();
+      description.EndTag();
+      description.EndTag();
 
       Boolean repeat = true;
       String requestId = String.Empty;
       while (repeat)
       {
         XDocument response;
-        if (String.IsNullOrEmpty(requestId)) response = _connection.SendEnvelope(description, new RowBuffer(), true);
+        if (String.IsNullOrEmpty(requestId)) response = _connection.SendEnvelope(description, new ParameterCollection(), true);
         else response = _connection.RetrieveContinuation(requestId, true);
 
         String overallStatus = response.Descendants(enterpriseNs + "OverallStatus").Single().Value;
@@ -673,14 +673,14 @@ namespace Devart.Data.ExactTarget
 
         // Ordering is rebuilt for each page, so columns are sorted by Ordinal within a page only.
         // Pages are appended in arrival order.
-        Dictionary<Int32, ExactTargetMetaColumn> ordering = new Dictionary<Int32, ExactTargetMetaColumn>();
+        Dictionary<Int32, ExactTargetColumn> ordering = new Dictionary<Int32, ExactTargetColumn>();
         foreach (XElement obj in response.Descendants(enterpriseNs + "Results"))
         {
           String ApiName = obj.Element(enterpriseNs + "Name").Value;
           ExactTargetNativeType exactTargetDataType = GetDataType(obj.Element(enterpriseNs + "FieldType").Value);
           Int32 Order = Int32.Parse(obj.Element(enterpriseNs + "Ordinal").Value);
 
-          ExactTargetMetaColumn objColumn = new ExactTargetMetaColumn();
+          ExactTargetColumn objColumn = new ExactTargetColumn();
           objColumn.Name = ApiName;
           objColumn.ApiName = ApiName;
           objColumn.NativeType = (Int32)exactTargetDataType;
@@ -751,7 +751,7 @@ namespace Devart.Data.ExactTarget
         // the attributes collected above.
         foreach (var pair in from s in ordering orderby s.Key select s)
         {
-          ExactTargetMetaColumn objColumn = (ExactTargetMetaColumn)crmTable.MakeColumn(pair.Value.Name);
+          ExactTargetColumn objColumn = (ExactTargetColumn)crmTable.MakeColumn(pair.Value.Name);
           objColumn.IsUserDefinedProperty = true;
           objColumn.Filterable = true;
           objColumn.ReadOnly = false;
