@@ -482,16 +482,16 @@ namespace yi
 	/// </summary>
 	internal class QueryBuilderTabPage : DevExpress.XtraTab.XtraTabPage
 	{
-		public bWL Content
+		public Devart.SytaTor.QueryBuilder.StatementEditor Content
 		{
 			get
 			{
-				// Returns null when the page is empty or its first control is not a bWL.
+				// Returns null when the page is empty or its first control is not a StatementEditor.
 				bool flag = base.Controls.Count > 0;
-				bWL result;
+				Devart.SytaTor.QueryBuilder.StatementEditor result;
 				if (flag)
 				{
-					result = (base.Controls[0] as bWL);
+					result = (base.Controls[0] as Devart.SytaTor.QueryBuilder.StatementEditor);
 				}
 				else
 				{

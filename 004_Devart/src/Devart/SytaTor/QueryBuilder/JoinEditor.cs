@@ -16,7 +16,7 @@ namespace Devart.SytaTor.QueryBuilder
     /// <summary>
     /// Hosts a JoinEditorControl that fills the whole area and relays its operand edit events.
     /// </summary>
-    public class JoinEditor : StatementEditor, AkRO.kkBB
+    public class JoinEditor : StatementEditor, IOperandEditNofifications
     {
         private JoinEditorControl joinEditorControl;
 
