@@ -81,7 +81,7 @@ namespace Devart.Data.Marketo
 
     protected override DbProviderFactory DbProviderFactory
     {
-      get { return bf.a; }
+      get { return MarketoProviderFactory.Instance; }
     }
   }
 }
