@@ -144,7 +144,7 @@ internal partial class SqlStatementParser : ExpressionParser {
     public SqlNode ParseColumnOrParameter() {
         SqlNode result = null;
         ParsedToken parameter = null;
-        Devart.Data.Internal.Parser.g objectName = null;
+        Devart.Data.Internal.Parser.StringStack objectName = null;
         try {
             try {
                 int alternative = 2;
@@ -218,8 +218,8 @@ internal partial class SqlStatementParser : ExpressionParser {
     /// most two parts. For example, a 34-71-34 sequence gives a result holding two texts in source
     /// order.
     /// </summary>
-    public Devart.Data.Internal.Parser.g ParseObjectName() {
-        Devart.Data.Internal.Parser.g result = null;
+    public Devart.Data.Internal.Parser.StringStack ParseObjectName() {
+        Devart.Data.Internal.Parser.StringStack result = null;
         ParsedToken first = null;
         ParsedToken second = null;
         try {
@@ -242,9 +242,9 @@ internal partial class SqlStatementParser : ExpressionParser {
                 }
                 if (cov == 0) {
                     // The result is built only when cov is 0, so callers receive null otherwise.
-                    result = new Devart.Data.Internal.Parser.g();
-                    if (first != null) result.a(first.bgy());
-                    if (second != null) result.a(second.bgy());
+                    result = new Devart.Data.Internal.Parser.StringStack();
+                    if (first != null) result.Add(first.bgy());
+                    if (second != null) result.Add(second.bgy());
                 }
             } catch (RecognitionError exception) {
                 bi1(exception);

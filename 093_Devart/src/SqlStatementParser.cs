@@ -67,7 +67,7 @@ internal partial class SqlStatementParser : ExpressionParser
 	/// instance and not readonly, so a subclass or initializer may replace it before parsing
 	/// starts.
 	/// </summary>
-	protected AlternativeDecider Decider;
+	protected Dfa Decider;
 
 	/// <summary>
 	/// Transition rows for the lookahead automaton, kept as short to halve their size. A state or
