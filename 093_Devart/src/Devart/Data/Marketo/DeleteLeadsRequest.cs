@@ -94,7 +94,7 @@ namespace Devart.Data.Marketo
 			this.AppendHeader(body);
 			// Stops when the source is exhausted or Priority() items are written; with Priority()
 			// 300, the 301st row waits for the next batch.
-			while (pp.im())
+			while (pp.IsReadOnly())
 			{
 				if (length > 0)
 					body.Append(',');

@@ -396,7 +396,7 @@ namespace Devart.Data.Marketo
 		/// Sends batches until GetBatchStream reports zero rows. Results from all batches are
 		/// collected in send order. A failing batch throws and drops the results gathered so far.
 		/// </summary>
-		public IEnumerable<MarketoResult> ReadAllResults(RequestBody cmd, ParameterBatch parameters)
+		public IEnumerable<MarketoResult> ReadAllResults(RequestBody cmd, IReadOnlyParameterCollection parameters)
 		{
 			var results = new List<MarketoResult>();
 			string reqUrl = _apiEndpoint + (cmd.UrlFormatter().Render(parameters) as string);

@@ -179,7 +179,7 @@ namespace Devart.Data.Marketo
 			{
 				List<MarketoResult> list = new List<MarketoResult>();
 				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
-				while (parameters.im())
+				while (parameters.IsReadOnly())
 				{
 					validator.ValidateNotNull(parameters);
 					IEnumerable<MarketoResult> enumerable = base.g().hg(command, parameters);
@@ -199,7 +199,7 @@ namespace Devart.Data.Marketo
 			{
 				JObject jObject = new JObject();
 				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
-				while (parameters.im())
+				while (parameters.IsReadOnly())
 				{
 					validator.ValidateNotNull(parameters);
 					JObject jObject2 = base.g().hf(command, parameters);
@@ -237,7 +237,7 @@ namespace Devart.Data.Marketo
 					{
 						List<int> list = new List<int>();
 						NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
-						while (parameters.im())
+						while (parameters.IsReadOnly())
 						{
 							validator.ValidateNotNull(parameters);
 							int num = this.ExecuteUpdateQuery(base.Context2() as MarketoUpdateQuery, parameters);

@@ -7,7 +7,7 @@ namespace Devart.Data.Marketo
   /// <summary>
   /// Holds its own copy of the parameters and fills their values from one row at a time.
   /// </summary>
-  internal class ResultSetReader : ParameterCollection, IRowValueSink
+  internal class ResultSetReader : ParameterCollection, IReadOnlyParameterCollection
   {
     private IEnumerator<object[]> rows;
     private Dictionary<int, string> parameterNames;
@@ -26,13 +26,13 @@ namespace Devart.Data.Marketo
       rows = source.GetEnumerator();
     }
 
-    public bool ReadNext()
+    public bool IsReadOnly()
     {
       if (rows.MoveNext())
       {
         object[] values = rows.Current;
         // Only positions listed in parameterNames are assigned. Other parameters keep their
-        // previous values. SetRows must be called before ReadNext.
+        // previous values. SetRows must be called before IsReadOnly.
         for (int i = 0; i < values.Length; i++)
           if (parameterNames.ContainsKey(i))
             GetParameter(parameterNames[i]).Value = values[i];
