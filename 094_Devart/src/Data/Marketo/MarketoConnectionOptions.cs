@@ -9,7 +9,7 @@ namespace Devart.Data.Marketo
 	/// Settings are parsed once from the connection string and have private setters, so an instance
 	/// changes only through the base class.
 	/// </summary>
-	internal sealed class MarketoConnectionOptions : ConnectionOptionsBase
+	internal sealed class MarketoConnectionOptions : ConnectionOptions
 	{
     internal const string ClientIdLabel = "Client Id";
     internal const string ClientIdKey = "ClientId";
@@ -103,7 +103,7 @@ namespace Devart.Data.Marketo
 		}
 
     /// <summary>
-    /// Copies every parsed value. Clone and ToMaskedString rely on this.
+    /// Copies every parsed value. Clone and ToSafeString rely on this.
     /// </summary>
     public MarketoConnectionOptions(MarketoConnectionOptions options)
       : base(options)
@@ -139,7 +139,7 @@ namespace Devart.Data.Marketo
 		/// When masking, the password, client id and client secret are removed from a copy, so this
 		/// instance keeps them. Otherwise the full string, secret included, is returned.
 		/// </summary>
-		public override string ToMaskedString(bool hidePassword)
+		public override string ToSafeString(bool hidePassword)
 		{
 			if (hidePassword && !UsePassword)
 			{
