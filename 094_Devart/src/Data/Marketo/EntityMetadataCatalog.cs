@@ -247,16 +247,16 @@ namespace Devart.Data.Marketo
     /// entity is part of the name, one column can point at several entities, as Folders' Parent_Id
     /// does with "Folders_Folders_Id" and "Folders_Programs_Id".
     /// </summary>
-    private static RelationDefinition AddRelation(MarketoFieldMetadata field, string relatedEntity, string relatedField, bool relationFlag = false)
+    private static ForeignKeyInfo AddRelation(MarketoFieldMetadata field, string relatedEntity, string relatedField, bool relationFlag = false)
     {
       // If Table is not an EntityDefinition, the cast yields null and the name lookup on the next
       // line throws NullReferenceException.
       EntityDefinition entity = field.Table as EntityDefinition;
       string relationName = string.Concat(entity.bo9(), "_", relatedEntity, "_", relatedField.Replace(" ", string.Empty));
-      RelationDefinition relation = entity.k(relationName);
-      relation.a(field);
-      relation.b(relatedEntity);
-      relation.c(relatedField);
+      ForeignKeyInfo relation = entity.AddUniqueKey(relationName);
+      relation.ReferencedTable = field;
+      relation.ParentColumn = relatedEntity;
+      relation.ReferencedColumn = relatedField;
       relation.b(relationFlag);
       return relation;
     }
@@ -267,14 +267,14 @@ namespace Devart.Data.Marketo
     /// to FolderId and Type to Folder_Type), and both are built with the name
     /// "Folders_FolderContents".
     /// </summary>
-    private static RelationDefinition AddChildRelation(MarketoFieldMetadata field, string childEntity, string childField, bool relationFlag = false)
+    private static ForeignKeyInfo AddChildRelation(MarketoFieldMetadata field, string childEntity, string childField, bool relationFlag = false)
     {
       EntityDefinition entity = field.Table as EntityDefinition;
       string relationName = entity.bo9() + "_" + childEntity;
-      RelationDefinition relation = entity.l(relationName);
-      relation.a(field);
-      relation.b(childEntity);
-      relation.c(childField);
+      ForeignKeyInfo relation = entity.AddIndex(relationName);
+      relation.ReferencedTable = field;
+      relation.ParentColumn = childEntity;
+      relation.ReferencedColumn = childField;
       relation.b(relationFlag);
       return relation;
     }
