@@ -33,6 +33,8 @@ namespace Devart.Shell
       this.parent = parent;
       if (parent != null)
         parent.AddChild(this);
+      if (parent != null)
+        this.SetDefaultNativeContainer(); // a component of a child container gets that container, not the root
     }
 
     #region Hierarchy
