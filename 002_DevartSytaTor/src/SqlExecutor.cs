@@ -21,7 +21,7 @@ using Devart.SytaTor.Utils;
 using SqlStatementStatus = Devart.SytaTor.Data.SqlStatementStatus;
 namespace Devart.SytaTor
 {
-  public class SqlExecutor : AsyncUIOperation, ISqlExecutor
+  public class SqlExecutor : AsyncUIOperation, ISqlExecutor, IDisposable
   {
     private const string PropertyProvider_UnknownProperty = "Unknown property name \"{0}\".";
 

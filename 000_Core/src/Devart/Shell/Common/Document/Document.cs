@@ -304,6 +304,8 @@ namespace Devart.Shell.Common.Document
 
     private void OnViewControlChanged(object sender, EventArgs e)
     {
+      if (!this.Modified && ((IDocumentViewControl)sender).Modified)
+        this.SetModified(true); // an edit in a view (the SQL document's editor) modifies the document
       this.OnStateChanged();
     }
 
