@@ -8,6 +8,7 @@ using Devart.Shell.Utils;
 using Devart.Shell.Vs;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
+using eF;
 
 /// <summary>
 /// Forwards only the editor, VS standard 97 and VSStd2K command groups to the shell command
@@ -327,6 +328,16 @@ internal class ZalbeLiaHostHelper : ZalbeLiaWindowHostHelper, IZalbeLiaWindowMul
         CreateAdapter(scopeProvider);
     }
 
+    public bool IsHosted
+    {
+        get { return adapter != null; }
+    }
+
+    public void RemoveAdapterHelpers()
+    {
+        Dispose();
+    }
+
     /// <summary>
     /// Removes the pending EditorInitialized handler so a pane initialized after disposal does not
     /// create an adapter.
@@ -346,6 +357,7 @@ internal class ZalbeLiaHostHelper : ZalbeLiaWindowHostHelper, IZalbeLiaWindowMul
     }
 }
 
+#if DE_EDITOR_COPIES // copies of eF/SqlEditorSettings.cs and eF/VsZalbeLiaWindowHost.cs (eF's are the ones built; ZalbeLiaHostHelper takes eF's through its using)
 /// <summary>
 /// Line-state numbers that NativeEditorSettings works with: 2 and 3 are the quoted-identifier
 /// states, and the values in the prohibited list are the states that list excludes.
@@ -512,6 +524,9 @@ internal class VsZalbeLiaWindowHost : ZalbeLiaWindowHost
 	}
 }
 
+#endif
+
+#if DE_VIEW_COMMANDS // another copy of 039's global DocumentViewCommands (built; the same handlers as ActivateView and UpdateViewCommandStatus)
 internal class DocumentViewCommands
 {
 	public static void ActivateDocumentView(ICommand command, ref CommandStatus status)
@@ -556,6 +571,7 @@ internal class DocumentViewCommands
         status = CommandStatus.Default;
 	}
 }
+#endif
 
 internal class DatabaseProviderRegistry : DatabaseProviderList
 {
