@@ -1,5 +1,6 @@
 using System;
 
+namespace Devart.SytaTor.Vs {
 internal sealed class ProductInfo : ProductInfoBase
 {
 	#region Singleton
@@ -43,4 +44,5 @@ internal sealed class ProductInfo : ProductInfoBase
 	}
 
 	#endregion Constructor
+}
 }

@@ -112,7 +112,7 @@ namespace Devart.SytaTor.Vs
         {
             VsInitParameters initParams = new VsInitParameters((Microsoft.VisualStudio.OLE.Interop.IServiceProvider) GetService(typeof(Microsoft.VisualStudio.OLE.Interop.IServiceProvider)));
             ProductInfo.Initialize(initParams.IdeVersion);
-            initParams.SetProductInfo(ProductInfo.Instance());
+            initParams.SetProductInfo(ProductInfo.Instance);
             initParams.UserSettingsFolder = "SytaTorFusion";
             string shellName = "Visual Studio";
             // The shell name is appended under the IDE registry root, so that "...\\Root" becomes
