@@ -130,11 +130,11 @@ namespace Devart.SytaTor.Vs {
 		}
 
 		private static void DocumentViewExecute(ICommand command, ref CommandStatus status, object parameter) {
-			DocumentViewCommands.ActivateDocumentView(command, ref status);
+			DocumentViewCommands.ActivateView(command, ref status);
 		}
 
 		private static void DocumentViewQueryStatus(ICommand command, ref CommandStatus status, object parameter) {
-			DocumentViewCommands.UpdateDocumentViewStatus(command, ref status);
+			DocumentViewCommands.UpdateViewCommandStatus(command, ref status);
 		}
 
 		private static void NewSqlExecute(ICommand command, ref CommandStatus status, object parameter) {
