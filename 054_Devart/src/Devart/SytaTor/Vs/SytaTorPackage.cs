@@ -146,7 +146,7 @@ namespace Devart.SytaTor.Vs
             ps_vs.ProfferService(ref guid, this, out cookie);
 
             TextMarkerProvider markerProvider = new TextMarkerProvider((Microsoft.VisualStudio.OLE.Interop.IServiceProvider)GetService(typeof(Microsoft.VisualStudio.OLE.Interop.IServiceProvider)));
-            ((IServiceContainer)this).AddService(typeof(TextMarkerProvider), markerProvider);
+            ((System.ComponentModel.Design.IServiceContainer)this).AddService(typeof(TextMarkerProvider), markerProvider);
             // The same provider instance is registered under the same GUID with both the package
             // container and the shell service manager.
             Devart.Shell.ServiceManager.AddService(guid, markerProvider);
