@@ -4,6 +4,7 @@ using Devart.Shell;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace FoDi
 {

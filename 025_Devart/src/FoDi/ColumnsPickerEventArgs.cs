@@ -1,6 +1,7 @@
 using System.Drawing;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace FoDi
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 
 namespace FoDi
 {

@@ -1,6 +1,7 @@
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.LanguageService;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace FoDi
 {

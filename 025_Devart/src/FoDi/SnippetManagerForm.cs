@@ -23,6 +23,7 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace FoDi
 {

@@ -9,6 +9,7 @@ using Devart.SytaTor.LanguageService;
 using System.Drawing;
 using Wintellect.PowerCollections;
 using System.Linq;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -4,6 +4,8 @@ using System.Drawing;
 using Devart.Shell.Common;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace Devart.SytaTor.ZalbeLia
 {

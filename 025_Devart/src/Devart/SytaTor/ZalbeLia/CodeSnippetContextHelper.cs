@@ -1,6 +1,7 @@
 using System.Drawing;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -4,6 +4,7 @@ using System.Text;
 using Devart.SytaTor.Resources;
 using Devart.Shell;
 using System.Drawing;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace Devart.SytaTor.ZalbeLia
 {

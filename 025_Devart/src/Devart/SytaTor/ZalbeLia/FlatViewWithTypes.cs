@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace Devart.SytaTor.ZalbeLia
 {

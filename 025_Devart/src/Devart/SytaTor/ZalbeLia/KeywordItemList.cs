@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Wintellect.PowerCollections;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace Devart.SytaTor.ZalbeLia
 {

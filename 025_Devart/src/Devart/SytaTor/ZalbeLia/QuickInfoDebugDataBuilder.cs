@@ -6,6 +6,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Debugger;
+using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
 using Color = System.Drawing.Color;
 
 namespace Devart.SytaTor.ZalbeLia

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia
 {

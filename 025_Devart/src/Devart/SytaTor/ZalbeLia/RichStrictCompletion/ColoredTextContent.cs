@@ -3,6 +3,7 @@ using System.Text;
 using System.Windows.Forms;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace Devart.SytaTor.ZalbeLia.RichStrictCompletion
 {
