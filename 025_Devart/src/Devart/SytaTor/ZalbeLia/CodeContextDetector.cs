@@ -10,6 +10,7 @@ using System.Drawing;
 using Wintellect.PowerCollections;
 using System.Linq;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -1,3 +1,5 @@
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+
 namespace Devart.SytaTor.ZalbeLia
 {
 	/// <summary>

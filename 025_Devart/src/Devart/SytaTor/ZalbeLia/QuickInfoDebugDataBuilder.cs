@@ -7,6 +7,7 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Debugger;
 using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
+using Devart.SytaTor.CodeDom;
 using Color = System.Drawing.Color;
 
 namespace Devart.SytaTor.ZalbeLia

@@ -44,7 +44,7 @@ namespace Devart.SytaTor.ZalbeLia.Integration
         }
         public override string HelpKeyword
         {
-            get { return HelpKeywords.fast_code_shortcuts_ssms_titlesandtabs; }
+            get { return Devart.SytaTor.HelpKeywords.fast_code_shortcuts_ssms_titlesandtabs; }
         }
         public override string OptionGroupId
         {

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia.RichStrictCompletion
 {
