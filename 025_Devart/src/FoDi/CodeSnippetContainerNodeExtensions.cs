@@ -4,7 +4,6 @@ using Devart.Shell;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace FoDi
 {

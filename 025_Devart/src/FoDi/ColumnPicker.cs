@@ -5,8 +5,6 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
-using Devart.SytaTor.ZalbeLia.Core;
-using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
 
 namespace FoDi
 {

@@ -2,7 +2,6 @@ using System.Drawing;
 using Devart.Shell;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace FoDi
 {

@@ -1,7 +1,6 @@
 using System.Drawing;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
-using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace FoDi
 {

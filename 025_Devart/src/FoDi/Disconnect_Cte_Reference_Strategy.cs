@@ -3,7 +3,6 @@ using System.Threading;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
-using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace FoDi
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
-using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace FoDi
 {

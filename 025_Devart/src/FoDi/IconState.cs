@@ -4,8 +4,6 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.Shell.LanguageService;
-using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
-using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 
 namespace FoDi
 {

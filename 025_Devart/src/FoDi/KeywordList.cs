@@ -5,7 +5,6 @@ using Devart.SytaTor.ZalbeLia;
 using System.Collections.Generic;
 using System.Collections;
 using Wintellect.PowerCollections;
-using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace FoDi
 {

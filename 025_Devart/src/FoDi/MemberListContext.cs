@@ -7,7 +7,6 @@ using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell.LanguageService;
-using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace FoDi
 {

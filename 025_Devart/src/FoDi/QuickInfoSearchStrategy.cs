@@ -12,7 +12,6 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.TaskProcessing;
 using Devart.SytaTor.ZalbeLia.Services;
 using Wintellect.PowerCollections;
-using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace FoDi
 {

@@ -2,7 +2,6 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
-using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace FoDi
 {

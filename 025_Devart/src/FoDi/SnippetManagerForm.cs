@@ -23,7 +23,6 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
-using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace FoDi
 {

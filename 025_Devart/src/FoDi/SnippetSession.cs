@@ -5,7 +5,6 @@ using System.Linq;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace FoDi
 {

@@ -7,8 +7,6 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using System.Threading;
 using Devart.SytaTor.ZalbeLia.Services;
-using Devart.SytaTor.ZalbeLia.Core;
-using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace FoDi
 {

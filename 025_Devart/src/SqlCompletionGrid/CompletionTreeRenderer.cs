@@ -7,7 +7,6 @@ using Devart.Shell.Common;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
-using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace SqlCompletionGrid
 {

@@ -25,7 +25,6 @@ using Devart.Shell.Controls;
 using Devart.Shell.Controls.GridHelpers;
 using Devart.Shell.Controls.GridHelpers.Columns;
 using Devart.SytaTor;
-using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 
 namespace Devart.SytaTor.ZalbeLia

@@ -9,8 +9,6 @@ using Devart.SytaTor.LanguageService;
 using System.Drawing;
 using Wintellect.PowerCollections;
 using System.Linq;
-using Devart.SytaTor.ZalbeLia.Core.Features.Common;
-using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -4,8 +4,6 @@ using System.Drawing;
 using Devart.Shell.Common;
 using Devart.Shell.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
-using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
-using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace Devart.SytaTor.ZalbeLia
 {

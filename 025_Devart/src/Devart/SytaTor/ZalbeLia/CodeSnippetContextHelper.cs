@@ -1,7 +1,6 @@
 using System.Drawing;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
-using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Devart.Shell;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia
 {

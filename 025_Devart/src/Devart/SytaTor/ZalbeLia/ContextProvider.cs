@@ -13,7 +13,6 @@ using Devart.SytaTor.ZalbeLia.SyntaxContexts.Enums;
 using Devart.Shell.Common;
 using Devart.Shell.Threading;
 using System.Threading.Tasks.Schedulers;
-using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 using TokenTools = Devart.SytaTor.LanguageService.TokenTools;
 
 namespace Devart.SytaTor.ZalbeLia

@@ -4,7 +4,6 @@ using System.Text;
 using Devart.SytaTor.Resources;
 using Devart.Shell;
 using System.Drawing;
-using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
-using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -13,7 +13,6 @@ using Devart.Shell.Controls;
 using Devart.Shell;
 using Devart.SytaTor.Interfaces;
 using Devart.Shell.Common.Utils;
-using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 
 namespace Devart.SytaTor.ZalbeLia
 {

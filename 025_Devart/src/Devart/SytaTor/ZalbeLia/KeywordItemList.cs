@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Wintellect.PowerCollections;
-using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace Devart.SytaTor.ZalbeLia
 {

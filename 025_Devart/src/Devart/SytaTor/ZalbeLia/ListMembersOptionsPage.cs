@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Devart.Shell;
 using Devart.Shell.Controls;
 using Devart.SytaTor;
-using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -5,7 +5,6 @@ using Devart.Common;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -3,7 +3,6 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.Shell.LanguageService;
 using System.Drawing;
-using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -6,8 +6,6 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.Debugger;
-using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
-using Devart.SytaTor.CodeDom;
 using Color = System.Drawing.Color;
 
 namespace Devart.SytaTor.ZalbeLia

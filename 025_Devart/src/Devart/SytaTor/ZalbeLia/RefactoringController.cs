@@ -10,8 +10,6 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Refactor;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
-using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
-using Devart.SytaTor.ZalbeLia.Core.Features.Refactoring;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -13,8 +13,6 @@ using Devart.Shell;
 using Devart.Shell.Common;
 
 using Wintellect.PowerCollections;
-using Devart.SytaTor.ZalbeLia.Core;
-using Devart.SytaTor.ZalbeLia.Core.Search;
 using IParserContext = Devart.SytaTor.DeclarationRepository.IParserContext;
 
 #endregion Using Directives

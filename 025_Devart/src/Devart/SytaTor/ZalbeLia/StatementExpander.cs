@@ -6,7 +6,6 @@ using Devart.Shell;
 using Devart.Shell.Common;
 using Devart.Shell.LanguageService;
 using System.Collections.Generic;
-using Devart.SytaTor.ZalbeLia.Core.Search;
 #pragma warning disable 618
 namespace Devart.SytaTor.ZalbeLia {
 	using System;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 namespace Devart.SytaTor.ZalbeLia
 {

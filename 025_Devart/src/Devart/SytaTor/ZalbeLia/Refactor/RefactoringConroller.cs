@@ -10,8 +10,6 @@ using Diag = Devart.Shell.Diagnostics;
 using System.Windows.Forms;
 using Devart.Shell.Common.Utils;
 using Devart.SytaTor.LanguageService;
-using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
-using Devart.SytaTor.ZalbeLia.Core.Features.Refactoring;
 
 
 namespace Devart.SytaTor.ZalbeLia.Refactor

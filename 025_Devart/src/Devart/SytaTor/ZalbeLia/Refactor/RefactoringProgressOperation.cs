@@ -3,7 +3,6 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell;
 using System.Windows.Forms;
-using Devart.SytaTor.ZalbeLia.Core.Features.Refactoring;
 
 namespace Devart.SytaTor.ZalbeLia.Refactor
 {

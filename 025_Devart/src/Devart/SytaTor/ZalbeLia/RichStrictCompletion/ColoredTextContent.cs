@@ -3,8 +3,6 @@ using System.Text;
 using System.Windows.Forms;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
-using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
-using Devart.SytaTor.CodeDom;
 
 namespace Devart.SytaTor.ZalbeLia.RichStrictCompletion
 {
