@@ -202,7 +202,7 @@ namespace Devart.Data.ExactTarget
                                         return null;
                                     // Ordering comparisons are refused on case-insensitive
                                     // columns; equality is still allowed.
-                                    if (tableColumn.CaseInsensitive)
+                                    if (((ExactTargetColumn)tableColumn).CaseInsensitive)
                                         if (expr.Operation == BinaryOperation.GreaterThan ||
                                             expr.Operation == BinaryOperation.GreaterThanOrEquals ||
                                             expr.Operation == BinaryOperation.LessThan ||
@@ -337,7 +337,7 @@ namespace Devart.Data.ExactTarget
                 }
 
                 // Lists of two or more values are refused on multi-value or encoded columns.
-                if (tableColumn.MultiEnum || tableColumn.Encoded)
+                if (tableColumn.MultiEnum || ((ExactTargetColumn)tableColumn).Encoded)
                     return null;
 
                 List<SqlNode> expressions = new List<SqlNode>(expr.Expressions.Count);

@@ -38,6 +38,13 @@ namespace Devart.Data.ExactTarget
 
     internal bool OmitEnumType { get { return IsIdentity; } set { IsIdentity = value; } }
 
+    // The select rewriter's name for the enum flag: IsIdentity is the column's Encoded bit, and the
+    // loader sets it (OmitEnumType) on the columns that list their enum values.
+    internal bool Encoded { get { return OmitEnumType; } }
+
+    // Read by the select rewriter (ordering comparisons stay local); nothing of the provider sets it.
+    internal bool CaseInsensitive { get; set; }
+
     internal int NativeType { get { return Ordinal; } set { Ordinal = value; } }
 
     internal EnumValueInfo[] Values { get { return Columns; } set { Columns = value; } }
