@@ -276,7 +276,7 @@ namespace Devart.Data.ExactTarget
       mandatoryFields.Add("EmailSendDefinition", new String[] { "IsMultipart" });
 
       XDocument descResult = _connection.BuildDescribeRequest(new String[] { crmTable.EnhancedModel });
-      foreach (var obj in descResult.Descendants(enterpriseNs + "EntityDefinition"))
+      foreach (var obj in descResult.Descendants(enterpriseNs + "ObjectDefinition"))
       {
         String enhancedModel = obj.Element(enterpriseNs + "ObjectType").Value;
         if (crmTable.EnhancedModel == enhancedModel)
