@@ -28,10 +28,10 @@ namespace Tests
       service.Dispose();
     }
 
-    IDbConnection Connect()
+    IDbConnection Connect(string password = "secret1")
     {
       Type type = typeof(IOptionGroup).Assembly.GetType("Devart.Data.ExactTarget.ExactTargetConnection2", true);
-      var connection = (IDbConnection)Activator.CreateInstance(type, "User=admin;Password=secret1;Url=http://127.0.0.1:" + port + "/Service.asmx");
+      var connection = (IDbConnection)Activator.CreateInstance(type, "User=admin;Password=" + password + ";Url=http://127.0.0.1:" + port + "/Service.asmx");
       connection.Open();
       return connection;
     }
@@ -43,6 +43,18 @@ namespace Tests
       {
         DataTable tables = connection.GetSchema("Tables");
         Assert.Contains(tables.Rows.Cast<DataRow>(), row => row.ItemArray.Contains("Subscriber"));
+      }
+    }
+
+    [Fact]
+    public void AWrongPasswordGivesTheServiceFault()
+    {
+      using (IDbConnection connection = Connect("wrong"))
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "SELECT ID FROM Subscriber";
+        Exception error = Record.Exception(() => command.ExecuteReader().Dispose());
+        Assert.Contains("Login Failed", error.Message);
       }
     }
 
