@@ -13,7 +13,7 @@ namespace AlterSchemaSecurableContexts
             DeclarationType.TableValuedFunction | DeclarationType.Procedure | DeclarationType.UserDataType | DeclarationType.UserTableType | 
             DeclarationType.ClrDataType | DeclarationType.XmlSchemaCollection | DeclarationType.Synonym | DeclarationType.Schema;
 		
-		public DatabaseObjectsContext(string name)
+		public DatabaseObjectsContext(CodeContexts name)
 			: base(name, types, DeclarationType.Database)
 		{
 		}

@@ -5,6 +5,8 @@ using Devart.Shell.LanguageService;
 
 using CallStackDetection;
 using ParameterInfoDetection;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace ContextDetection
 {

@@ -1,6 +1,7 @@
 using System.Runtime.CompilerServices;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace CursorDefaults
 {
@@ -10,7 +11,7 @@ namespace CursorDefaults
 	internal class ObjectDefaultValueContext : DefaultValueContext
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public ObjectDefaultValueContext(string name)
+		public ObjectDefaultValueContext(CodeContexts name)
 			: base(name)
 		{
 			base.AddType(DeclarationType.Column | DeclarationType.Cursor | DeclarationType.CursorVariable | DeclarationType.CursorParameter | DeclarationType.Table | DeclarationType.View | DeclarationType.TableValuedFunction | DeclarationType.ClrDataType);

@@ -3,7 +3,7 @@ using Devart.Shell;
 
 namespace IgnoredDatabases
 {
-	internal class IgnoreSystemDatabasesGroup: Devart.SytaTor.ZalbeLia.IgnoreDatabasesGroup
+	internal class IgnoreSystemDatabasesGroup: Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.IgnoreDatabasesGroup
 	{
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IgnoreSystemDatabasesGroup(IIocContainer container)

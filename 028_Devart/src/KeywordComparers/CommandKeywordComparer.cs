@@ -1,5 +1,7 @@
 using System;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace KeywordComparers
 {

@@ -5,7 +5,7 @@ using Devart.Shell.LanguageService;
 
 namespace KeywordPriorities
 {
-	internal class SqlKeywordsPriorityManager : Devart.SytaTor.ZalbeLia.KeywordsPriorityManager
+	internal class SqlKeywordsPriorityManager : Devart.SytaTor.ZalbeLia.Core.Features.MemberList.KeywordsPriorityManager
 	{
 		public SqlKeywordsPriorityManager()
 		{

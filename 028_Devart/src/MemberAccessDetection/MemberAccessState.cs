@@ -1,7 +1,10 @@
 using Devart.SytaTor.DeclarationRepository;
+using Devart.Shell;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace MemberAccessDetection
 {

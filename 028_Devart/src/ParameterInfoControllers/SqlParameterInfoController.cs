@@ -6,6 +6,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.SqlServer;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace ParameterInfoControllers
 {

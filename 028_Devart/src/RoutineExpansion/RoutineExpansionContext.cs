@@ -1,6 +1,7 @@
 using Devart.Shell.Common;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace RoutineExpansion
 {

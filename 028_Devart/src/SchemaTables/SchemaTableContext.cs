@@ -1,6 +1,7 @@
 using System.Runtime.CompilerServices;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace SchemaTables
 {
@@ -10,7 +11,7 @@ namespace SchemaTables
 	internal class SchemaTableContext : TableContext
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public SchemaTableContext(string name)
+		public SchemaTableContext(CodeContexts name)
 			: base(name)
 		{
 			base.AddType(DeclarationType.Schema);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace SelectListAssignments
 {
@@ -28,7 +29,7 @@ namespace SelectListAssignments
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public EqualsSelectListContext(string name)
+		public EqualsSelectListContext(CodeContexts name)
 			: base(name)
 		{
 		}

@@ -1,6 +1,7 @@
 using System.Runtime.CompilerServices;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace SingleValueContexts
 {
@@ -10,7 +11,7 @@ namespace SingleValueContexts
 	internal class SystemVariableExpressionContext : ExpressionContext
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public SystemVariableExpressionContext(string name)
+		public SystemVariableExpressionContext(CodeContexts name)
 			: base(name)
 		{
 			base.AddType(DeclarationType.Schema | DeclarationType.SystemVariable);

@@ -17,6 +17,9 @@ using Devart.Shell.LanguageService;
 
 using SqlDmlOptionGroup = Devart.SytaTor.ZalbeLia.SqlServer.SqlServerCompleteOptionGroup;
 using Devart.SytaTor.ZalbeLia.SqlServer;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
+using Devart.SytaTor.ZalbeLia.Core.Features.SmartTag;
 
 namespace SmartTagGeneration
 {

@@ -10,7 +10,7 @@ namespace TableValuedFunctions
 	internal class TableValuedFunctionExpressionContext : SingleValueContexts.SystemVariableExpressionContext
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public TableValuedFunctionExpressionContext(string name)
+		public TableValuedFunctionExpressionContext(CodeContexts name)
 			: base(name)
 		{
 			base.AddType(DeclarationType.TableValuedFunction);

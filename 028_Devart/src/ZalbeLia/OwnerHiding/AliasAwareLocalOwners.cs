@@ -5,15 +5,18 @@ namespace ZalbeLia.OwnerHiding {
 
   using Devart.SytaTor.DeclarationRepository;
   using Devart.SytaTor.ZalbeLia;
+  using Devart.SytaTor;
+  using Devart.SytaTor.ZalbeLia.Core.Contexts;
+  using Devart.SytaTor.ZalbeLia.Core.Search;
 
-  internal class AliasAwareLocalOwners : Devart.SytaTor.ZalbeLia.LocalOwners {
+  internal class AliasAwareLocalOwners : Devart.SytaTor.ZalbeLia.Core.LocalOwners {
     private IList<IDeclaration> scopeOwnersToHide;
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    public AliasAwareLocalOwners() { }
+    public AliasAwareLocalOwners(Devart.Shell.IIocContainer container) : base(container) { }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    private AliasAwareLocalOwners(Devart.SytaTor.ZalbeLia.LocalOwners d)
+    private AliasAwareLocalOwners(Devart.SytaTor.ZalbeLia.Core.LocalOwners d)
       : base(d) { }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -39,7 +42,7 @@ namespace ZalbeLia.OwnerHiding {
           // Only a parent of Schema type whose name differs from the default schema, ignoring
           // case, is added, and never twice.
           if (f != null && f.Type ==
- DeclarationType.Schema && !f.Name.Equals(d.DefaultOwners[DeclarationType.Schema], StringComparison.InvariantCultureIgnoreCase)
+ DeclarationType.Schema && !f.Name.Equals(d.DefaultOwners.GetCurrentOwner(DeclarationType.Schema), StringComparison.InvariantCultureIgnoreCase)
  && !Contains(f)) {
             Add(f, 0);
           }
