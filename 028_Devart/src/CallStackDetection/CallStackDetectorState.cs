@@ -2,7 +2,6 @@ using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia;
 
 using CallStackItems;
-using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace CallStackDetection
 {

@@ -5,8 +5,6 @@ using Devart.Shell.LanguageService;
 
 using CallStackDetection;
 using ParameterInfoDetection;
-using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
-using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace ContextDetection
 {

@@ -5,7 +5,6 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace ExecStatements
 {

@@ -6,7 +6,6 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.SqlServer;
 using Devart.Shell;
-using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace ParameterInfoControllers
 {

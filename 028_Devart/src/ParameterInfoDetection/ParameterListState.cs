@@ -10,7 +10,6 @@ using Devart.SytaTor.ZalbeLia;
 using Devart.Shell.LanguageService;
 
 using MemberAccessDetection;
-using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace ParameterInfoDetection
 {

@@ -2,7 +2,6 @@ using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.ZalbeLia;
-using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
 
 namespace QuickInfoControllers
 {

@@ -17,9 +17,6 @@ using Devart.Shell.LanguageService;
 
 using SqlDmlOptionGroup = Devart.SytaTor.ZalbeLia.SqlServer.SqlServerCompleteOptionGroup;
 using Devart.SytaTor.ZalbeLia.SqlServer;
-using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
-using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
-using Devart.SytaTor.ZalbeLia.Core.Features.SmartTag;
 
 namespace SmartTagGeneration
 {

@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
-using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace TableColumnContexts
 {

@@ -8,9 +8,6 @@ using Devart.SytaTor.ZalbeLia.Refactor;
 using Devart.Shell;
 using Devart.Shell.Common;
 using TableSourceCompletion;
-using Devart.SytaTor.ZalbeLia.Core.Contexts;
-using Devart.SytaTor.ZalbeLia.Core.Features.Common;
-using Devart.SytaTor.ZalbeLia.Core.Features.Refactoring;
 
 namespace VariableRefactoring
 {

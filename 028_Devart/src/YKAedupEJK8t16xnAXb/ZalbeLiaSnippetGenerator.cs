@@ -7,7 +7,6 @@ using Devart.Data.SqlServer;
 using NameClass = Devart.SytaTor.ZalbeLiaSR;
 
 using Devart.SytaTor.ZalbeLia.SqlServer;
-using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace YKAedupEJK8t16xnAXb
 {
