@@ -1,5 +1,6 @@
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace SchemaContexts
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {

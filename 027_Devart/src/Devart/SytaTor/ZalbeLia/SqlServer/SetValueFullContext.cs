@@ -5,6 +5,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     using Devart.SytaTor.DeclarationRepository;
     using Devart.SytaTor.ZalbeLia;
     using Devart.Shell.Common;
+    using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
     using static Devart.SytaTor.DeclarationRepository.DeclarationType;
 

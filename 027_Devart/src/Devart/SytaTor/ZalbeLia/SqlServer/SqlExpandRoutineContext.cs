@@ -1,4 +1,5 @@
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {

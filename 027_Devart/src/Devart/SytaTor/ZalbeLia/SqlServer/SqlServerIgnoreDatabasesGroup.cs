@@ -1,6 +1,7 @@
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Devart.Shell.Common.OptionGroup;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {

@@ -1,4 +1,5 @@
 using System;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {

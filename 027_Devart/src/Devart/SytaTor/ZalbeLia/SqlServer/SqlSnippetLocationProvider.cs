@@ -9,7 +9,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     /// </summary>
     internal sealed class SqlSnippetLocationProvider : SnippetLocationProvider
     {
-        public override Guid ProviderId => Devart.SytaTor.Constants.SqlProviderId;
+        public override Guid ProviderId => Devart.Shell.Constants.SqlProviderId;
 
         protected override string ProviderName => "SqlServer";
     }

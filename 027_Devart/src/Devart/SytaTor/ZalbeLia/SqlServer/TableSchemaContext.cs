@@ -2,6 +2,7 @@ using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {

@@ -1,6 +1,7 @@
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
