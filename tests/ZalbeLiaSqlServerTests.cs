@@ -1,0 +1,48 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Xunit;
+
+namespace Tests
+{
+  /// <summary>
+  /// The SQL Server half of the code completion (027): its contexts' candidate kinds and the order
+  /// of its keywords in the member list.
+  /// </summary>
+  public class ZalbeLiaSqlServerTests
+  {
+    private static object Create(string name, params object[] args) =>
+      Activator.CreateInstance(typeof(CodeContext).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer." + name), args);
+
+    [Fact]
+    public void TableNamesAreOfferedWithSchemasAsQualifiers()
+    {
+      // select * from |
+      var context = (CodeContext)Create("TableSchemaContext", CodeContexts.TableSource);
+
+      Assert.True(context.TypeFilter.Contains(DeclarationType.Table | DeclarationType.Database | DeclarationType.Schema));
+      Assert.False(new TableContext(CodeContexts.TableSource).TypeFilter.Contains(DeclarationType.Schema));
+    }
+
+    [Fact]
+    public void KeywordsComeBeforeCommandsEachInTextOrder()
+    {
+      var keywords = new List<KeywordItem>
+      {
+        new KeywordItem(1, "SELECT", TokenCategory.Command),
+        new KeywordItem(2, "where", TokenCategory.Keyword),
+        new KeywordItem(3, "DELETE", TokenCategory.Command),
+        new KeywordItem(4, "as", TokenCategory.Keyword),
+      };
+
+      // The member list sorts its keywords with the provider's comparer (SortedKeywordList).
+      keywords.Sort((IComparer<KeywordItem>)Create("SqlServerKeywordComparer"));
+
+      Assert.Equal(new[] { "as", "where", "DELETE", "SELECT" }, keywords.Select(k => k.Text).ToArray());
+    }
+  }
+}
