@@ -113,6 +113,20 @@ namespace Tests
     }
 
     [Fact]
+    public void GetLatestBringsAnotherUsersCommitIntoTheScriptsFolder()
+    {
+      string other = Path.Combine(root, "other");
+      Git(root, "clone", "-q", remote, other);
+      File.WriteAllText(Path.Combine(other, "views.sql"), "CREATE VIEW v AS SELECT 1;\n");
+      Git(other, "add", "views.sql");
+      Git(other, "-c", "user.name=Other", "-c", "user.email=o@example.org", "commit", "-q", "-m", "theirs");
+      Git(other, "push", "-q");
+      using (IVersionControlClient client = Connect())
+        Assert.Equal(new[] { "views.sql" }, client.CheckOut());
+      Assert.Equal("CREATE VIEW v AS SELECT 1;\n", File.ReadAllText(Path.Combine(scripts, "views.sql")));
+    }
+
+    [Fact]
     public void ScriptMissingFromTheRepositoryIsReportedAsNotFound()
     {
       using (IVersionControlClient client = Connect())
