@@ -8,7 +8,7 @@ namespace Devart.SytaTor.SourceControl {
 	/// <summary>
 	/// Records whether a serious error occurred and forwards errors to an optional provider.
 	/// </summary>
-	internal class SourceControlErrorTarget : IErrorHandler {
+	internal class SourceControlErrorTarget : Devart.SytaTor.Repository.IErrorHandler {
 		private IErrorProvider errorProvider;
 		private Boolean hasErrors;
 		private CancellationToken cancellationToken;
