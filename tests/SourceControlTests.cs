@@ -334,6 +334,64 @@ namespace Tests
       Assert.Equal("ErrorNoRepositorySelected", Assert.IsType<MessageException>(refused).Message);
     }
 
+    // 020's get latest and commit steps (CheckoutAlgorithmItem, CheckinAlgorithmItem), registered as its source control
+    // document registers them and run as its AlgorithmUtils runs them, on a database's link to the repository: each
+    // takes its client from the studio's client manager.
+    [Fact]
+    public void SourceControlStepsGetLatestThenCommitOnTheLinkedRepository()
+    {
+      string other = Path.Combine(root, "other");
+      Git(root, "clone", "-q", remote, other);
+      File.WriteAllText(Path.Combine(other, "procs.sql"), "CREATE PROCEDURE p AS SELECT 1;\n");
+      Git(other, "add", "procs.sql");
+      Git(other, "-c", "user.name=Other", "-c", "user.email=o@example.org", "commit", "-q", "-m", "theirs");
+      Git(other, "push", "-q");
+      File.WriteAllText(Path.Combine(scripts, "views.sql"), "CREATE VIEW v AS SELECT 1;\n");
+      AppDomain domain = AppDomain.CreateDomain("studio", null, AppDomain.CurrentDomain.SetupInformation);
+      try
+      {
+        domain.SetData("folders", new[] { root, remote, scripts });
+        domain.DoCallBack(GetLatestThenCommit);
+      }
+      finally
+      {
+        AppDomain.Unload(domain);
+      }
+      Assert.True(File.Exists(Path.Combine(scripts, "procs.sql")));
+      Assert.Equal("views", Git(remote, "log", "-1", "--format=%s").Trim());
+      Assert.Equal(new[] { "procs.sql", "tables.sql", "views.sql" }, Git(remote, "ls-tree", "--name-only", "HEAD").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
+    }
+
+    private static void GetLatestThenCommit()
+    {
+      var folders = (string[])AppDomain.CurrentDomain.GetData("folders");
+      Assembly studio = StartStudio(folders[0]);
+      studio.GetType("TrialChecks", true).GetMethod("Check", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+      Type Part(string name) => studio.GetType("Devart.SytaTor.SourceControl." + name, true);
+      var link = (Devart.SytaTor.SourceControl.IDatabaseToVersionControlLink)Activator.CreateInstance(Part("DatabaseToVersionControlLink"), true);
+      link.RepositoryInfo = new GitRepositoryInfo { Name = "shop scripts", ServerUri = folders[1], LocalFolder = folders[2] };
+      object model = Activator.CreateInstance(Part("SourceControlModel"));
+      Part("SourceControlModel").GetProperty("Link").SetValue(model, link);
+      object properties = Activator.CreateInstance(Part("SourceControlProperties"), ServiceManager.Container, model);
+      object steps = Part("SourceControlProperties").GetProperty("AlgorithmItems").GetValue(properties);
+      object Run(string kind, string type, Action<object> prepare)
+      {
+        object itemType = Enum.Parse(Part("AlgorithmItemType"), kind);
+        steps.GetType().GetMethod("Register").Invoke(steps, new[] { itemType, Part(type), 1 });
+        object step = steps.GetType().GetMethod("LockAlgorithmItem").Invoke(steps, new[] { itemType });
+        prepare(step);
+        object info = Activator.CreateInstance(Part("TaskInfo"), itemType, Enum.Parse(Part("DataSourceType"), "SourceFolder"), Enum.Parse(Part("DataSourceType"), "None"));
+        step.GetType().GetMethod("Execute").Invoke(step, new[] { System.Threading.CancellationToken.None, info });
+        return step;
+      }
+      Run("Checkout", "CheckoutAlgorithmItem", step => { });
+      Run("Checkin", "CheckinAlgorithmItem", step =>
+      {
+        step.GetType().GetProperty("RevisionItems").SetValue(step, new IRevisionItem[] { new RevisionItemStub(ChangeType.Added, "views.sql") });
+        step.GetType().GetProperty("Comment").SetValue(step, "views");
+      });
+    }
+
     // The revision history dialog (053, registered by 052 in the studio's module container) lists the linked repository's
     // revisions; two selected revisions show their changed script, older on the left, newer on the right, in the
     // text compare's view (042's service, as TextComparerModule gives it).

@@ -106,12 +106,12 @@ namespace Devart.SytaTor.SourceControl
 				Tracer.WriteInfoLine("{0} is started", UIUtils.TaskInfoToString(taskInfo));
 				ExecuteInternal(cancellationToken);
 				Tracer.WriteInfoLine("{0} is done", UIUtils.TaskInfoToString(taskInfo));
-				OnProgress(TaskState.Done);
+				OnProgress(TaskState.Completed);
 				}
 			catch (Exception ex)
 				{
 				Tracer.WriteInfoLine("{0} is failed with {1}", UIUtils.TaskInfoToString(taskInfo), ex.Message);
-				OnProgress(TaskState.Error, ex);
+				OnProgress(TaskState.Failed, ex);
 				throw;
 				}
 			}

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Devart.SytaTor.SourceControl.Commands;
-using Devart.SytaTor.SourceControl.Commands.UI;
 using Devart.SytaTor.Utils;
 
 namespace Devart.SytaTor.SourceControl

@@ -43,14 +43,14 @@ namespace Devart.SytaTor.SourceControl
             var clientManager = ServiceManager.Container.Resolve<IVersionControlClientManager>();
             // The client comes from the shared manager and is always returned in the finally block
             // below.
-            var client = clientManager.GetClient(this.SourceControlModel.Link.RepositoryInfo, false);
+            var client = clientManager.GetClient(this.SourceControlModel.Link.RepositoryInfo);
             try
             {
                 foreach (var revisionItem in this.RevisionItems)
                 {
                     // Only added files are deleted by hand; the version control revert below
                     // handles all other change types.
-                    if (revisionItem.ChangeType == ChangeType.AddFile)
+                    if (revisionItem.ChangeType == ChangeType.Added)
                     {
                         try
                         {
