@@ -71,4 +71,49 @@ namespace Devart.Diagram
     {
         public CollapseCrossController(ControllerService controllerService, Controller collapsableController) : base(controllerService, collapsableController) { }
     }
+    /// <summary>
+    /// The controller of a box that folds to its fixed part: its shape is an outer shape holding the fixed part (the
+    /// caption, FixedHeight high) and below it the collapsed part (the children's area), which is hidden while the
+    /// model is collapsed.
+    /// </summary>
+    public abstract class CollapsableControllerBase : Controller
+    {
+        protected CollapsableControllerBase(ControllerService controllerService, IModel model) : base(controllerService, model) { }
+
+        public IShape FixedShape { get; private set; }
+        public IShape CollapsedShape { get; private set; }
+
+        protected virtual IShape CreateOuterShape() { return new PanelShape(ControllerService.ViewService, this); }
+
+        protected abstract void PopulateInnerShapes(IShape outerShape, IShape fixedShape, IShape collapsedShape);
+
+        /// <summary>Places a child controller's shape in the collapsed part.</summary>
+        protected virtual void AddChildShape(Controller childController)
+        {
+            ((ShapeBase)CollapsedShape).AddChild(childController.Shape);
+        }
+
+        protected override IShape CreateShape()
+        {
+            IShape outer = CreateOuterShape();
+            FixedShape = new PanelShape(ControllerService.ViewService, this);
+            CollapsedShape = new PanelShape(ControllerService.ViewService, this);
+            ((ShapeBase)outer).AddChild(FixedShape);
+            ((ShapeBase)outer).AddChild(CollapsedShape);
+            PopulateInnerShapes(outer, FixedShape, CollapsedShape);
+            return outer;
+        }
+
+        /// <summary>Sizes the fixed part to FixedHeight and the collapsed part to the rest, hidden while collapsed.</summary>
+        protected override void FillShape(IShape shapeToFill)
+        {
+            base.FillShape(shapeToFill);
+            if (FixedShape == null || !(Model is ICollapsableModel model))
+                return;
+            FixedShape.Size = new SizeD(shapeToFill.Size.Width, model.FixedHeight);
+            CollapsedShape.Location = new PointD(Dimension.Empty, model.FixedHeight);
+            CollapsedShape.Size = new SizeD(shapeToFill.Size.Width, new Dimension(Math.Max(0, shapeToFill.Size.HeightValue - model.FixedHeight.ToPixels()), MeasurementUnits.PixelUnit));
+            CollapsedShape.Visible = !model.IsCollapsed;
+        }
+    }
 }

@@ -331,4 +331,34 @@ namespace Devart.Diagram
             return action;
         }
     }
+    /// <summary>Takes the mouse while a link is drawn or its end is moved: finds the model under the mouse that the link would end at.</summary>
+    public class LinkInteractionHandler : InteractionHandler
+    {
+        public LinkInteractionHandler(Controller controller, ControllerService controllerService, LinkCommand linkCommand, bool allowSelfLink, bool linkToModels)
+            : base(controller, controllerService)
+        {
+            LinkCommand = linkCommand;
+            AllowSelfLink = allowSelfLink;
+            LinkToModels = linkToModels;
+        }
+
+        public LinkCommand LinkCommand { get; }
+        /// <summary>Whether a link may end at the model it starts from.</summary>
+        public bool AllowSelfLink { get; }
+        /// <summary>Whether the link ends at a model (its first port) rather than at a free point.</summary>
+        public bool LinkToModels { get; }
+
+        /// <summary>
+        /// The linkable model under the mouse and its port; true when the link may end there
+        /// (false for no model, or for the link's own start when self links are not allowed).
+        /// </summary>
+        protected virtual bool ProcessMouseEventArgs(DiagramMouseEventArgs e, out ILinkableModel targetModel, out Port targetPort)
+        {
+            targetModel = ControllerService.HitTest(e.Point)?.Model as ILinkableModel;
+            targetPort = targetModel != null && targetModel.Ports.Count > 0 ? targetModel.Ports[0] : null;
+            if (targetModel == null || !LinkToModels)
+                return false;
+            return AllowSelfLink || targetModel != LinkCommand?.OutModel;
+        }
+    }
 }

@@ -324,6 +324,10 @@ namespace Devart.Diagram
         public PointD InPoint { get; set; }
         public PointD[] BendPoints { get; set; } = new PointD[0];
         public Response State { get; set; }
+        /// <summary>Markers drawn at the line's in end, out end and middle.</summary>
+        public PathDecoration InDecoration { get; set; }
+        public PathDecoration OutDecoration { get; set; }
+        public PathDecoration CenterDecoration { get; set; }
 
         public PointD[] GetPoints()
         {
@@ -359,7 +363,25 @@ namespace Devart.Diagram
         {
             if (OutPoint.IsEmpty && InPoint.IsEmpty)
                 return;
-            canvas.DrawLines(Pen, GetPoints());
+            var points = GetPoints();
+            canvas.DrawLines(Pen, points);
+            if (OutDecoration != null)
+                OutDecoration.DrawAtPoint(canvas, points[0].ToPointF(), Angle(points[1], points[0]));
+            if (InDecoration != null)
+                InDecoration.DrawAtPoint(canvas, points[points.Length - 1].ToPointF(), Angle(points[points.Length - 2], points[points.Length - 1]));
+            if (CenterDecoration != null)
+            {
+                // The middle of the middle segment.
+                int i = points.Length / 2;
+                PointD a = points[i - 1], b = points[i];
+                CenterDecoration.DrawAtPoint(canvas, new PointF((float)(a.XValue + b.XValue) / 2, (float)(a.YValue + b.YValue) / 2), Angle(a, b));
+            }
+        }
+
+        /// <summary>The direction from a to b in degrees.</summary>
+        private static float Angle(PointD a, PointD b)
+        {
+            return (float)(Math.Atan2(b.YValue - a.YValue, b.XValue - a.XValue) * 180 / Math.PI);
         }
     }
 

@@ -40,6 +40,7 @@ namespace Devart.Diagram
         public MeasurementUnit Unit => unit ?? MeasurementUnits.PixelUnit;
         public double ToPixels() { return Value * Unit.PixelsPerUnit; }
         public Dimension ConvertToUnit(MeasurementUnit target) { return new Dimension(ToPixels() / target.PixelsPerUnit, target); }
+        public static readonly Dimension Empty = new Dimension(0);
         public float ToFloat(MeasureConverter converter) { return converter == null ? (float)ToPixels() : converter.ToPixels(this); }
         public bool Equals(Dimension other) { return ToPixels() == other.ToPixels(); }
         public override bool Equals(object obj) { return obj is Dimension d && Equals(d); }
@@ -82,6 +83,7 @@ namespace Devart.Diagram
         public double WidthValue => Width.ToPixels();
         public double HeightValue => Height.ToPixels();
         public bool IsEmpty => WidthValue == 0 && HeightValue == 0;
+        public System.Drawing.SizeF ToSizeF(MeasureConverter converter) { return new System.Drawing.SizeF(Width.ToFloat(converter), Height.ToFloat(converter)); }
         public override string ToString() { return WidthValue.ToString(CultureInfo.InvariantCulture) + "x" + HeightValue.ToString(CultureInfo.InvariantCulture); }
     }
 

@@ -19,10 +19,10 @@ namespace Devart.SytaTor.QueryBuilder
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		private VkDd GetLinkTheme()
+		private LinkTheme GetLinkTheme()
 		{
 			return ControllerService.ViewService.GetService<IDiagramTheme>().
-				GetElement(ckDY.ekD3) as VkDd;
+				GetElement(DiagramThemeApplier.LinkTypeName) as LinkTheme;
 		}
 
 		protected override void RegisterCommandHandlers()
@@ -75,14 +75,14 @@ namespace Devart.SytaTor.QueryBuilder
 					// own pen untouched.
 					shape.CenterDecoration.Pen = (System.Drawing.Pen)shape.Pen.Clone();
 					shape.CenterDecoration.Pen.LineJoin = System.Drawing.Drawing2D.LineJoin.Round;
-					shape.CenterDecoration.Brush = ControllerService.ViewService.Palette.GetSolidBrush(this.GetLinkTheme().QkDG());
+					shape.CenterDecoration.Brush = ControllerService.ViewService.Palette.GetSolidBrush(this.GetLinkTheme().LineColor);
 				}
 
 				if (shape.InDecoration == null)
 				{
 					shape.InDecoration = new ArrowDecoration(ControllerService.ViewService);
 					shape.InDecoration.Pen = (System.Drawing.Pen)shape.Pen.Clone();
-					shape.InDecoration.Brush = ControllerService.ViewService.Palette.GetSolidBrush(this.GetLinkTheme().XkDk());
+					shape.InDecoration.Brush = ControllerService.ViewService.Palette.GetSolidBrush(this.GetLinkTheme().ArrowColor);
 				}
 				// The hint text is cleared only once both ends of the link are attached.
 				if (model.InModel != null && model.OutModel != null)
@@ -91,9 +91,9 @@ namespace Devart.SytaTor.QueryBuilder
 		}
 		protected override Devart.Diagram.IShape CreateShape()
 		{
-			pkDm shape = new pkDm(ControllerService.ViewService, this);
+			JoinLinkShape shape = new JoinLinkShape(ControllerService.ViewService, this);
 			shape.Pen = ControllerService.ViewService.Palette.CenteredPen;
-			shape.VkDn(new EventHandler<kkD4>(OnHintRequested));
+			shape.HintRequested += new EventHandler<JoinLinkShapeEventArgs>(OnHintRequested);
 			return shape;
 		}
 
@@ -101,7 +101,7 @@ namespace Devart.SytaTor.QueryBuilder
 		/// The hint is read from the model each time it is requested, so it always shows the
 		/// current condition and join type.
 		/// </summary>
-		private void OnHintRequested(object sender, kkD4 e)
+		private void OnHintRequested(object sender, JoinLinkShapeEventArgs e)
 		{
 			JoinLinkModel model = (JoinLinkModel)Model;
 			e.Hint = model.JoinConditionAndType;
