@@ -124,6 +124,41 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       get { return SelectList.Any(item => item.ExpressionType == ExpressionType.AsteriskReference || IsGlobalMultiIdentifier(item)); }
     }
 
+    /// <summary>Whether the statement selects nothing from nothing (no select list and no FROM items).</summary>
+    public bool IsEmpty
+    {
+      get { return SelectList.Count == 0 && FromList.Count == 0; }
+    }
+
+    /// <summary>
+    /// The FROM item whose column the expression names: the item whose links hold the expression or, for a select,
+    /// group or function item, the one of the first column inside it; null where none does.
+    /// </summary>
+    public FromListItem FindFromListItem(Expression expression)
+    {
+      if (expression == null)
+        return null;
+      foreach (FromListItem item in FromList)
+        if (item.Links.Contains(expression))
+          return item;
+      foreach (Expression part in expression.GetParts())
+      {
+        FromListItem item = part == null ? null : FindFromListItem(part);
+        if (item != null)
+          return item;
+      }
+      return null;
+    }
+
+    /// <summary>The select item that a group or order item names: its reference, else the select item of the same expression.</summary>
+    public SelectListItem FindSelectListItem(GroupListItem item)
+    {
+      SelectListItem select = item.Reference as SelectListItem;
+      if (select != null && SelectList.Contains(select))
+        return select;
+      return item.Expression == null ? null : SelectList.FirstOrDefault(s => s.Expression != null && s.Expression.IsEqual(item.Expression));
+    }
+
     /// <summary>A change of the statement's model (or of a subquery it subscribed to).</summary>
     public event EventHandler<StatementChangedEventArgs> Changed;
 
