@@ -179,9 +179,9 @@ namespace Devart.Data
     /// Returns the display name of the picklist entry whose value matches, ignoring case; with no
     /// match or no entry list, returns the trimmed, unquoted text itself.
     /// </summary>
-    protected string ResolveEnumValue(FieldInfo describe, string value)
+    protected string ResolveEnumValue(ColumnMetadata describe, string value)
     {
-      ColumnOptionBase mappedValue = null;
+      EnumValueInfo mappedValue = null;
       // Removes surrounding whitespace, then any leading and trailing double quotes; e.g. "
       // \"Hot\" " becomes "Hot".
       string objValue = value == null ? null : value.ToString().Trim().TrimStart('"').TrimEnd('"');

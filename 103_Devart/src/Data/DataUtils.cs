@@ -123,7 +123,7 @@ namespace Devart.Data
       }
     }
 
-    internal static void CopyColumnSchema(FieldInfo field, ColumnSchema2 column)
+    internal static void CopyColumnSchema(ColumnMetadata field, ColumnInfo column)
     {
       column.Name = field.Name;
       column.Alias = field.Name;
@@ -143,11 +143,11 @@ namespace Devart.Data
       column.Table = field.Parent.Name;
     }
 
-    internal static ColumnInfoCollection BuildColumnSchema(IEnumerable<FieldInfo> fields)
+    internal static ColumnInfoCollection BuildColumnSchema(IEnumerable<ColumnMetadata> fields)
     {
       ColumnInfoCollection columns = new ColumnInfoCollection();
-      foreach (FieldInfo field in fields)
-        columns.Add(new ColumnSchema2(field));
+      foreach (ColumnMetadata field in fields)
+        columns.Add(new ColumnInfo(field));
       // Complete is called only after every column has been added.
       columns.Complete();
       return columns;

@@ -62,7 +62,7 @@ namespace Devart.Data
       sqlText += cmdPart;
     }
 
-    public virtual FormatPlaceholder AddPlaceholder(int parameterIndex, FieldInfo mdField = null, object value = null)
+    public virtual FormatPlaceholder AddPlaceholder(int parameterIndex, ColumnMetadata mdField = null, object value = null)
     {
       FormatPlaceholder placeholder = new FormatPlaceholder(parameterIndex, mdField, value);
 
@@ -70,7 +70,7 @@ namespace Devart.Data
       return placeholder;
     }
 
-    public virtual FormatPlaceholder AddArrayPlaceholder(int parameterIndex, FieldInfo mdField, string table)
+    public virtual FormatPlaceholder AddArrayPlaceholder(int parameterIndex, ColumnMetadata mdField, string table)
     {
       ArrayPlaceholder placeholder = new ArrayPlaceholder(parameterIndex, mdField, table);
 
@@ -131,7 +131,7 @@ namespace Devart.Data
       throw new NotSupportedException("Array placeholder is not supported.");
     }
 
-    protected virtual string FormatValue(object value, DbType valueType, FieldInfo metaField)
+    protected virtual string FormatValue(object value, DbType valueType, ColumnMetadata metaField)
     {
       object val = value;
 
@@ -142,7 +142,7 @@ namespace Devart.Data
       // first, then values, case-insensitively. An unmatched input passes through unchanged.
       if ((metaField != null) && (val != null) && !(val is DBNull) && (metaField.EnumValues!=null && metaField.EnumValues.Length >0))
       {
-        ColumnOptionBase ev = metaField.EnumValues.FirstOrDefault(i => string.Equals(i.Name, val.ToString(), StringComparison.InvariantCultureIgnoreCase));
+        EnumValueInfo ev = metaField.EnumValues.FirstOrDefault(i => string.Equals(i.Name, val.ToString(), StringComparison.InvariantCultureIgnoreCase));
         if (ev== null)
           ev = metaField.EnumValues.FirstOrDefault(i => string.Equals(i.Value, val.ToString(), StringComparison.InvariantCultureIgnoreCase));
 
@@ -244,7 +244,7 @@ namespace Devart.Data
     public class FormatPlaceholder
     {
       private int _parameterIndex;
-      FieldInfo _mdField;
+      ColumnMetadata _mdField;
       object _value;
 
       public FormatPlaceholder(int parameterIndex)
@@ -252,7 +252,7 @@ namespace Devart.Data
         this.Index = parameterIndex;
       }
 
-      public FormatPlaceholder(int parameterIndex, FieldInfo mdField, object value = null)  :this(parameterIndex)
+      public FormatPlaceholder(int parameterIndex, ColumnMetadata mdField, object value = null)  :this(parameterIndex)
       {
         this.Field = mdField;
         this.Value = value;
@@ -260,7 +260,7 @@ namespace Devart.Data
 
       public int Index { get { return _parameterIndex; } private set { _parameterIndex = value; } }
 
-      public FieldInfo Field { get { return _mdField; } private set { _mdField = value; } }
+      public ColumnMetadata Field { get { return _mdField; } private set { _mdField = value; } }
 
       public object Value { get { return _value; } private set { _value = value; } }
     }
@@ -269,7 +269,7 @@ namespace Devart.Data
     {
       private string _table;
 
-      public ArrayPlaceholder(int parameterIndex, FieldInfo mdField, string table) : base(parameterIndex, mdField, null)
+      public ArrayPlaceholder(int parameterIndex, ColumnMetadata mdField, string table) : base(parameterIndex, mdField, null)
       {
         // An array placeholder always needs field metadata.
         if (mdField == null)

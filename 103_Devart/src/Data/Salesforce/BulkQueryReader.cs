@@ -249,7 +249,7 @@ internal sealed class BulkQueryReader : RecordBase
     this.converters = new ColumnConverter[this.GetFieldList().Count];
     for (int index = 0; index < this.GetFieldList().Count; ++index)
     {
-      ColumnSchema2 column = this.GetFieldList()[index];
+      ColumnInfo column = this.GetFieldList()[index];
       this.converters[index] = ColumnTypeMapper.GetConverter(column.DbType);
     }
   }

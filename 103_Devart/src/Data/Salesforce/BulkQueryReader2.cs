@@ -229,7 +229,7 @@ namespace Devart.Data.Salesforce
 
       // Values left from the previous record are cleared to null so a field absent from this
       // record does not keep a stale value.
-      foreach (ColumnSchema2 qc in this.GetFieldList())
+      foreach (ColumnInfo qc in this.GetFieldList())
       {
         if (this.values.ContainsKey(qc.Name))
           this.values[qc.Name] = null;
@@ -296,7 +296,7 @@ namespace Devart.Data.Salesforce
       this.converters = new ColumnConverter[GetFieldList().Count];
       for (int k = 0; k < GetFieldList().Count; k++)
       {
-        ColumnSchema2 column = GetFieldList()[k];
+        ColumnInfo column = GetFieldList()[k];
         this.converters[k] = ColumnTypeMapper.GetConverter(column.DbType);
       }
     }

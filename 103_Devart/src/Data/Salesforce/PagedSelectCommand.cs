@@ -90,7 +90,7 @@ namespace Devart.Data.Salesforce
         private ColumnInfoCollection CreatePseudoColumns()
         {
             ColumnInfoCollection columns = new ColumnInfoCollection();
-            columns.Add(new ColumnSchema2() { Name = "Id", DbType = DbType.String });
+            columns.Add(new ColumnInfo() { Name = "Id", DbType = DbType.String });
             return columns;
         }
 
@@ -199,7 +199,7 @@ namespace Devart.Data.Salesforce
 
                     if (column.IsExpression)
                     {
-                        ColumnSchema2 value = new ColumnSchema2();
+                        ColumnInfo value = new ColumnInfo();
                         value.IsExpression = true;
                         value.IsReadOnly = true;
 
@@ -232,9 +232,9 @@ namespace Devart.Data.Salesforce
                     }
                     else
                     {
-                        ISchemaProvider handler = Handler.GetTableInternal(column.TableName);
-                        FieldInfo src = handler.GetColumnInternal(column.Name);
-                        ColumnSchema2 dst = new ColumnSchema2(src);
+                        ISchemaProvider handler = Handler.GetColumn(column.TableName);
+                        ColumnMetadata src = handler.GetTable(column.Name);
+                        ColumnInfo dst = new ColumnInfo(src);
                         dst.Alias = column.Alias;
                         columns.Add(dst);
                     }
@@ -266,7 +266,7 @@ namespace Devart.Data.Salesforce
                 return true;
             }
 
-            private static DbType GetAggregateResultType(DataContext description, SqlAggregateFunction aggregate)
+            private static DbType GetAggregateResultType(IColumnCollection description, SqlAggregateFunction aggregate)
             {
                 switch (aggregate.AggregationType)
                 {
@@ -283,8 +283,8 @@ namespace Devart.Data.Salesforce
                             SqlColumn column = (SqlColumn)aggregate.Argument;
                             if (!column.IsStar)
                             {
-                                ISchemaProvider table = description.GetTableInternal(column.TableName);
-                                FieldInfo handler = table.GetColumnInternal(column.Name);
+                                ISchemaProvider table = description.GetColumn(column.TableName);
+                                ColumnMetadata handler = table.GetTable(column.Name);
                                 return handler.DbType;
                             }
                         }

@@ -15,9 +15,9 @@ namespace Devart.Data.Salesforce
   /// Builds the schema model from DescribeGlobal and per-object describe calls against the partner
   /// API.
   /// </summary>
-  internal sealed class PartnerSchemaLoader : DatabaseSchema, IMetadataProvider
+  internal sealed class PartnerSchemaLoader : SchemaObjectCache, IMetadataProvider
   {
-    internal PartnerSchemaLoader(ISalesforceClient serviceAgent, DataConnection connection, bool fetchCustomFields)
+    internal PartnerSchemaLoader(ISalesforceClient serviceAgent, INameMapper connection, bool fetchCustomFields)
       : base(connection)
     {
       // When false, the audit columns listed in customFields are skipped while mapping fields.
@@ -32,11 +32,11 @@ namespace Devart.Data.Salesforce
     /// </summary>
     public EnumFieldInfo[] GetMetadataTypes(string tabSetName)
     {
-      ISchemaProvider table = GetTable(tabSetName);
+      ISchemaProvider table = GetColumn(tabSetName);
 
       List<EnumFieldInfo> result = new List<EnumFieldInfo>();
 
-      foreach (Devart.Data.FieldInfo field in table.Fields)
+      foreach (ColumnMetadata field in table.Fields)
       {
         if (field.EnumValues.Length > 0)
           result.Add(new EnumFieldInfo { Name = field.Name, IsMultiPicklist = field.NativeType == 2, IsCombobox = field.NativeType != 1 && field.NativeType != 2, Values = Map(field.EnumValues) });
@@ -49,19 +49,19 @@ namespace Devart.Data.Salesforce
     /// Registers every object returned by DescribeGlobal. Columns are loaded later, per object,
     /// through LoadColumns.
     /// </summary>
-    protected override void LoadTables()
+    protected override void PopulateObjects()
     {
       DescribeGlobalResult mdGlobal = agent.DescribeGlobal();
       foreach (DescribeGlobalSObjectResult objectResult in mdGlobal.sobjects)
       {
-        TableSchema currentMapObject = AddObject(objectResult.name);
+        EntityDefinition currentMapObject = AddObject(objectResult.name);
         // Each capability setter takes the describe flag listed just above its own in the result;
         // keep this pairing when adding flags, since consumers read the setters by name.
-        currentMapObject.SetSearchable(objectResult.custom);
-        currentMapObject.SetCreatable(objectResult.queryable);
-        currentMapObject.SetUpdatable(objectResult.createable);
-        currentMapObject.SetDeletable(objectResult.updateable);
-        currentMapObject.SetQueryable(objectResult.deletable);
+        currentMapObject.IsHidden = objectResult.custom;
+        currentMapObject.IsSelectable = objectResult.queryable;
+        currentMapObject.IsUpdatable = objectResult.createable;
+        currentMapObject.IsInsertable = objectResult.updateable;
+        currentMapObject.IsDeletable = objectResult.deletable;
       }
     }
 
@@ -69,9 +69,9 @@ namespace Devart.Data.Salesforce
     /// Fields must be mapped before relationships, because MapTables looks up the already created
     /// "Id" column as the parent column.
     /// </summary>
-    protected override void LoadColumns(TableSchema dbObject)
+    protected override void PopulateObject(EntityDefinition dbObject)
     {
-      DescribeSObjectResult mdTable = agent.DescribeObject(dbObject.GetName());
+      DescribeSObjectResult mdTable = agent.DescribeObject(dbObject.Name);
       MapFields(dbObject, mdTable);
       MapTables(dbObject, mdTable);
     }
@@ -80,13 +80,13 @@ namespace Devart.Data.Salesforce
     /// Converts column options to key/value entries, always marked enabled. An empty input gives an
     /// empty array.
     /// </summary>
-    private KeyValueOptions[] Map(Devart.Data.ColumnOptionBase[] values)
+    private KeyValueOptions[] Map(EnumValueInfo[] values)
     {
       KeyValueOptions[] result = new KeyValueOptions[values.Length];
       for (int i = 0; i < result.Length; i++)
       {
         result[i] = new KeyValueOptions {
-             Key = values[i].Name, Value = values[i].Value, IsDefault = values[i].IsDefault, IsEnabled = true 
+             Key = values[i].Name, Value = values[i].Value, IsDefault = ((NamedValue)values[i]).Flag, IsEnabled = true 
         };
       }
       return result;
@@ -97,80 +97,80 @@ namespace Devart.Data.Salesforce
     /// apart, and SetIsNullable combines the values already stored, so the order of these calls
     /// matters.
     /// </summary>
-    private void MapFields(TableSchema dbObject, DescribeSObjectResult mdTable)
+    private void MapFields(EntityDefinition dbObject, DescribeSObjectResult mdTable)
     {
 
-      bool isSite = ("Site").Equals(dbObject.GetName());
+      bool isSite = ("Site").Equals(dbObject.Name);
       foreach (Devart.Data.Internal.PartnerService.Field mdField in mdTable.fields)
       {
         // Names are compared upper-cased, matching the upper-case entries in customFields.
         if (!fetchCustomFields && customFields.Contains(mdField.name.ToUpper()))
           continue;
 
-        ColumnSchema dbObjField = dbObject.CreateColumn(mdField.name);
-        dbObjField.SetName(mdField.name);
-        dbObjField.SetDefaultValue(mdField.defaultValueFormula);
+        ColumnDefinition dbObjField = dbObject.AddField(mdField.name);
+        dbObjField.Name = mdField.name;
+        dbObjField.DefaultValue = mdField.defaultValueFormula;
         // Length holds the numeric value of the field type enum, not a character count.
-        dbObjField.SetLength((int)mdField.type);
-        dbObjField.SetDbType(MapType(mdField.type));
-        dbObjField.SetIsGroupable(mdField.defaultedOnCreate);
+        dbObjField.Ordinal = (int)mdField.type;
+        dbObjField.DbType = MapType(mdField.type);
+        dbObjField.IsForeignKey = mdField.defaultedOnCreate;
         // The audit columns are flagged computed even when the service does not mark them
         // calculated.
-        dbObjField.SetIsComputed(mdField.calculated | mdField.name.ToUpper() == "LASTMODIFIEDBYID" || mdField.name.ToUpper() == "LASTMODIFIEDDATE" || mdField.name.ToUpper() == "SYSTEMMODSTAMP");
-        dbObjField.SetIsIdentity(mdField.custom);
-        dbObjField.SetIsForeign(mdField.nillable);
-        dbObjField.SetIsUnique(mdField.unique);
-        dbObjField.SetIsPrimaryKey(mdField.type == fieldType.id);
-        dbObjField.SetSize(mdField.length);
-        dbObjField.SetPrecision(mdField.precision);
-        dbObjField.SetScale(mdField.scale);
+        dbObjField.IsNotNull = mdField.calculated | mdField.name.ToUpper() == "LASTMODIFIEDBYID" || mdField.name.ToUpper() == "LASTMODIFIEDDATE" || mdField.name.ToUpper() == "SYSTEMMODSTAMP";
+        dbObjField.IsReadOnly = mdField.custom;
+        dbObjField.IsIndexed = mdField.nillable;
+        dbObjField.IsUnique = mdField.unique;
+        dbObjField.IsPrimaryKey = mdField.type == fieldType.id;
+        dbObjField.Length = mdField.length;
+        dbObjField.Precision = mdField.precision;
+        dbObjField.Scale = mdField.scale;
         // Ordinal carries the packed bit flags from MapFieldAttributes, not a column position.
-        dbObjField.SetOrdinal((int) MapFieldAttributes(mdField));
-        dbObjField.SetIsFilterable(mdField.createable);
-        dbObjField.SetIsSortable(mdField.updateable);
-        dbObjField.SetIsCreatable(mdField.sortable);
-        dbObjField.SetIsUpdatable(mdField.filterable);
-        dbObjField.SetIsDefaultable(mdField.groupable);
+        dbObjField.Size = (int) MapFieldAttributes(mdField);
+        dbObjField.IsFilterable = mdField.createable;
+        dbObjField.IsUpdatable = mdField.updateable;
+        dbObjField.IsNullable = mdField.sortable;
+        dbObjField.IsSearchable = mdField.filterable;
+        dbObjField.IsSortable = mdField.groupable;
         // Derived from the values set above; moving it earlier would read defaults instead.
-        dbObjField.SetIsNullable(dbObjField.GetIsFilterable() && !dbObjField.GetIsForeign() && !dbObjField.GetIsComputed() && !dbObjField.GetIsGroupable());
+        dbObjField.IsAutoIncrement = dbObjField.IsFilterable && !dbObjField.IsIndexed && !dbObjField.IsNotNull && !dbObjField.IsForeignKey;
         // These two Site counters are exposed as Double instead of the Int32 that MapType gives
         // int fields.
         if (isSite && mdField.type == fieldType.@int)
         {
-          if ("DailyBandwidthUsed".Equals(dbObjField.GetName()) || "DailyRequestTimeUsed".Equals(dbObjField.GetName()))
-            dbObjField.SetDbType(DbType.Double);
+          if ("DailyBandwidthUsed".Equals(dbObjField.Name) || "DailyRequestTimeUsed".Equals(dbObjField.Name))
+            dbObjField.DbType = DbType.Double;
         }
-        if (dbObject.GetName() == "EntityDefinition" && (dbObjField.GetName() == "PluralLabel" || dbObjField.GetName() == "Label" || dbObjField.GetName() == "MasterLabel"))
+        if (dbObject.Name == "EntityDefinition" && (dbObjField.Name == "PluralLabel" || dbObjField.Name == "Label" || dbObjField.Name == "MasterLabel"))
         {
-          dbObjField.SetSize(255);
+          dbObjField.Length = 255;
         }
-        if (dbObject.GetName() == "Publisher" && dbObjField.GetName() == "DurableId")
-          dbObjField.SetIsPrimaryKey(true);
-        if (dbObject.GetName() == "Order" && dbObjField.GetName() == "AccountId")
-          dbObjField.SetIsNullable(true);
+        if (dbObject.Name == "Publisher" && dbObjField.Name == "DurableId")
+          dbObjField.IsPrimaryKey = true;
+        if (dbObject.Name == "Order" && dbObjField.Name == "AccountId")
+          dbObjField.IsAutoIncrement = true;
 
         if (mdField.type == fieldType.multipicklist ||
           mdField.type == fieldType.picklist || mdField.type == fieldType.combobox)
         {
           // Picklist columns are at least 255 long; for example, a reported length of 40 becomes
           // 255, and 1000 stays 1000.
-          dbObjField.SetSize(Math.Max(255, dbObjField.GetSize()));
+          dbObjField.Length = Math.Max(255, dbObjField.Length);
           // Options are set only when the service returns values; otherwise the column keeps none.
           if (mdField.picklistValues != null)
           {
-            dbObjField.SetIsEncrypted(mdField.type != fieldType.multipicklist);
-            dbObjField.SetIsExternalId(mdField.type == fieldType.multipicklist);
+            dbObjField.IsIdentity = mdField.type != fieldType.multipicklist;
+            dbObjField.IsExported = mdField.type == fieldType.multipicklist;
             // Array length equals the picklist count, so each slot i is filled by the loop.
-            dbObjField.SetOptions(new Devart.Data.ColumnOptionBase[mdField.picklistValues.Length]);
+            dbObjField.Columns = new EnumValueInfo[mdField.picklistValues.Length];
             for (int i = 0; i < mdField.picklistValues.Length; i++)
             {
               PicklistEntry enumKeyValuePair = mdField.picklistValues[i];
-              ColumnOption field = new ColumnOption();
+              NamedValue field = new NamedValue();
               // The picklist value serves as both option name and value; labels are not used.
-              field.SetName(enumKeyValuePair.value);
-              field.SetValue(enumKeyValuePair.value);
-              field.SetIsDefault(enumKeyValuePair.defaultValue);
-              dbObjField.GetOptions()[i] = field;
+              field.Name = enumKeyValuePair.value;
+              field.Value = enumKeyValuePair.value;
+              field.Flag = enumKeyValuePair.defaultValue;
+              dbObjField.Columns[i] = field;
             }
           }
         }
@@ -182,17 +182,17 @@ namespace Devart.Data.Salesforce
             if (mdField.referenceTo != null && mdField.referenceTo.Length > 0)
             {
               // References without a relationship name or target list produce no key.
-              ForeignKeyInfo dbTable = dbObject.AddIndex(mdField.relationshipName);
-              dbTable.Suffix(mdField.relationshipName);
-              dbTable.IsDeferred(mdField.namePointing);
-              dbTable.IsEnforced(true);
-              dbTable.ParentColumn(dbObjField);
+              ForeignKeyInfo dbTable = dbObject.AddUniqueKey(mdField.relationshipName);
+              dbTable.Suffix = mdField.relationshipName;
+              dbTable.CascadeUpdate = mdField.namePointing;
+              dbTable.CascadeDelete = true;
+              dbTable.ReferencedTable = dbObjField;
               // Polymorphic (namePointing) references point to "Name" and keep every target in
               // ColumnNames; otherwise the first target is used.
-              dbTable.RelatedTable(dbTable.IsDeferred() ? "Name" : mdField.referenceTo[0]);
-              dbTable.RelatedColumn("Id");
-              if (dbTable.IsDeferred())
-                dbTable.ColumnNames(mdField.referenceTo);
+              dbTable.ParentColumn = dbTable.CascadeUpdate ? "Name" : mdField.referenceTo[0];
+              dbTable.ReferencedColumn = "Id";
+              if (dbTable.CascadeUpdate)
+                dbTable.KeyColumns = mdField.referenceTo;
             }
           }
         }
@@ -203,7 +203,7 @@ namespace Devart.Data.Salesforce
     /// Adds a key per named child relationship; unnamed ones are skipped. A null or empty list adds
     /// nothing.
     /// </summary>
-    private void MapTables(TableSchema dbObject, DescribeSObjectResult mdTable)
+    private void MapTables(EntityDefinition dbObject, DescribeSObjectResult mdTable)
     {
       if (mdTable.childRelationships != null && mdTable.childRelationships.Length > 0)
       {
@@ -211,13 +211,13 @@ namespace Devart.Data.Salesforce
         {
           if (!string.IsNullOrEmpty(mdRelation.relationshipName))
           {
-            ForeignKeyInfo relChild = dbObject.AddForeignKey(mdRelation.relationshipName);
-            relChild.Suffix(mdRelation.relationshipName);
+            ForeignKeyInfo relChild = dbObject.AddIndex(mdRelation.relationshipName);
+            relChild.Suffix = mdRelation.relationshipName;
             // Relies on the "Id" column created by MapFields.
-            relChild.ParentColumn(dbObject.GetField("Id"));
-            relChild.IsEnforced(mdRelation.cascadeDelete);
-            relChild.RelatedTable(mdRelation.childSObject);
-            relChild.RelatedColumn(mdRelation.field);
+            relChild.ReferencedTable = dbObject.GetTable("Id");
+            relChild.CascadeDelete = mdRelation.cascadeDelete;
+            relChild.ParentColumn = mdRelation.childSObject;
+            relChild.ReferencedColumn = mdRelation.field;
           }
         }
       }

@@ -1284,7 +1284,7 @@ namespace Devart.Data.Salesforce
                 _processResult.UserType = idResult.user_type;
         }
 
-        protected override DataContext CreateTransaction(DataConnection connection)
+        protected override IColumnCollection CreateSession(INameMapper connection)
         {
             return new PartnerSchemaLoader(this, connection, _options.GetSystemObjects());
         }

@@ -189,7 +189,7 @@ namespace Devart.Data.Salesforce {
         private void InitConverters() {
             this.converters = new ColumnConverter[this.GetFieldList().Count];
             for (int i = 0; i < this.GetFieldList().Count; i++) {
-                ColumnSchema2 column = this.GetFieldList()[i];
+                ColumnInfo column = this.GetFieldList()[i];
                 this.converters[i] = ColumnTypeMapper.GetConverter(column.DbType);
             }
         }
@@ -207,7 +207,7 @@ namespace Devart.Data.Salesforce {
             var aliasSlots = new Dictionary<string, int>();
             var accessorsByKey = new Dictionary<string, FieldAccessor>();
             for (int i = 0, index = -1; i < this.GetFieldList().Count; i++) {
-                ColumnSchema2 column = this.GetFieldList()[i];
+                ColumnInfo column = this.GetFieldList()[i];
                 // A constant column takes no record position; index only moves for columns that
                 // are read from the record.
                 if (column.IsConstant) {

@@ -31,7 +31,7 @@ namespace Devart.Data.Salesforce
 		}
 		public override DbCommandBuilder CreateCommandBuilder()
 		{
-			return new ColumnSchema2();
+			return new ColumnInfo();
 		}
 		protected override object GetService(Type serviceType)
 		{

@@ -73,7 +73,7 @@ namespace Devart.Data.Salesforce
 
 				// Looks up only the table passed in, so a column from another source cannot be
 				// resolved here.
-				FieldInfo column = _tableName.GetColumn(expr.Name);
+				ColumnMetadata column = _tableName.GetColumn(expr.Name);
 				// Date and DateTime columns count as non-simple.
 				if (column.NativeType == SObjectType.DateTime || column.NativeType == SObjectType.Date)
 				{

@@ -20,7 +20,7 @@ namespace Devart.Data.Salesforce
     /// Returns null when the query cannot be converted. With tryRemoveWhere set, only a
     /// single-table FROM is tried, first with its filter and then again without it.
     /// </summary>
-    internal static SqlSelect RewriteSelect(DataContext connection, SqlSelect select, bool tryRemoveWhere)
+    internal static SqlSelect RewriteSelect(IColumnCollection connection, SqlSelect select, bool tryRemoveWhere)
     {
       if (!tryRemoveWhere)
       {
@@ -72,7 +72,7 @@ namespace Devart.Data.Salesforce
     /// </summary>
     private sealed class JoinEliminationRewriter : SqlRewriter
     {
-      private DataContext connection;
+      private IColumnCollection connection;
 
       private int level;
       private bool checkForProjection;
@@ -94,7 +94,7 @@ namespace Devart.Data.Salesforce
 
       private HashSet<SqlColumn> selectColumns;
 
-      internal JoinEliminationRewriter(DataContext connection)
+      internal JoinEliminationRewriter(IColumnCollection connection)
       {
         this.connection = connection;
 
@@ -217,10 +217,10 @@ namespace Devart.Data.Salesforce
       /// </summary>
       private ConstraintBase GetRelation(string tableName1, string columnName1, string tableName2, string columnName2)
       {
-        ISchemaProvider entity1 = this.connection.GetEntityMetadata(tableName1);
-        FieldInfo field11 = entity1.GetFieldMetadata(columnName1);
-        ISchemaProvider entity2 = this.connection.GetEntityMetadata(tableName2);
-        FieldInfo field22 = entity2.GetFieldMetadata(columnName2);
+        ISchemaProvider entity1 = this.connection.GetColumn(tableName1);
+        ColumnMetadata field11 = entity1.GetTable(columnName1);
+        ISchemaProvider entity2 = this.connection.GetColumn(tableName2);
+        ColumnMetadata field22 = entity2.GetTable(columnName2);
 
         foreach (ConstraintBase relation in entity1.ParentRelations)
         {
@@ -578,7 +578,7 @@ namespace Devart.Data.Salesforce
 
         // Ordering comparisons against NULL, or on a boolean field, are rejected.
         if (expr.Left.Type == SqlNodeType.Column
-          && (((expr.Right.Type == SqlNodeType.Null || (connection.GetEntityMetadata(((SqlColumn) expr.Left).TableName).GetFieldMetadata(((SqlColumn) expr.Left).Name)).DbType == System.Data.DbType.Boolean)
+          && (((expr.Right.Type == SqlNodeType.Null || (connection.GetColumn(((SqlColumn) expr.Left).TableName).GetTable(((SqlColumn) expr.Left).Name)).DbType == System.Data.DbType.Boolean)
               && ((expr.Operation == BinaryOperation.LessThan
               || expr.Operation == BinaryOperation.LessThanOrEquals
               || expr.Operation == BinaryOperation.GreaterThan
@@ -602,7 +602,7 @@ namespace Devart.Data.Salesforce
               || expr.Operation == BinaryOperation.NotEquals))
         {
           SqlColumn column = (SqlColumn) expr.Left;
-          FieldInfo property = connection.GetEntityMetadata(column.TableName).GetFieldMetadata(column.Name);
+          ColumnMetadata property = connection.GetColumn(column.TableName).GetTable(column.Name);
           if (property.Nullable)
           {
             SqlUnary checkOnNull = new SqlUnary();
@@ -710,13 +710,13 @@ namespace Devart.Data.Salesforce
           // must be groupable.
           if (this.checkForWhere)
           {
-            if (string.IsNullOrEmpty(expr.TableName) || !connection.GetEntityMetadata(expr.TableName).GetFieldMetadata(expr.Name).Filterable)
+            if (string.IsNullOrEmpty(expr.TableName) || !connection.GetColumn(expr.TableName).GetTable(expr.Name).Filterable)
               return null;
           }
 
           if (this.checkForGroupBy)
           {
-            if (string.IsNullOrEmpty(expr.TableName) || !connection.GetEntityMetadata(expr.TableName).GetFieldMetadata(expr.Name).Groupable)
+            if (string.IsNullOrEmpty(expr.TableName) || !connection.GetColumn(expr.TableName).GetTable(expr.Name).Groupable)
               return null;
           }
         }
@@ -782,7 +782,7 @@ namespace Devart.Data.Salesforce
         {
           SqlColumn column = arg as SqlColumn;
 
-          if (column is null || !CanAggregateField(expr.AggregationType, connection.GetEntityMetadata(column.TableName).GetFieldMetadata(column.Name)))
+          if (column is null || !CanAggregateField(expr.AggregationType, connection.GetColumn(column.TableName).GetTable(column.Name)))
             return null;
         }
 
@@ -898,7 +898,7 @@ namespace Devart.Data.Salesforce
 
       private bool IsBooleanColumn(SqlColumn column)
       {
-        FieldInfo field = connection.GetEntityMetadata(column.TableName).GetFieldMetadata(column.Name);
+        ColumnMetadata field = connection.GetColumn(column.TableName).GetTable(column.Name);
         return field.NativeType == 2;
       }
 
@@ -907,7 +907,7 @@ namespace Devart.Data.Salesforce
       /// exclude the listed types. SUM and AVG accept only numeric, currency and percent fields.
       /// Any other aggregate throws NotSupportedException.
       /// </summary>
-      private bool CanAggregateField(SqlAggregationType function, FieldInfo field)
+      private bool CanAggregateField(SqlAggregationType function, ColumnMetadata field)
       {
         fieldType type = (fieldType) field.NativeType;
 

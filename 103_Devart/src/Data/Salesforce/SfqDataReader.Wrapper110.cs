@@ -27,7 +27,7 @@ namespace Devart.Data.Salesforce
     {
       ColumnInfoCollection list = new ColumnInfoCollection();
       for (int i = 0; i < columns.Length; i++)
-        list.Add(new ColumnSchema2() { Name = columns[i].ColumnName });
+        list.Add(new ColumnInfo() { Name = columns[i].ColumnName });
       return list.GetCopy();
     }
 
