@@ -13,7 +13,7 @@ namespace Devart.Data.Salesforce
 
         protected override IDataReaderCore CreateSelectForStatement(SqlDelete command)
         {
-            return new DeleteExecutor(Connection, command);
+            return new DeleteExecutor(GetConnection(), command);
         }
 
         private sealed class DeleteExecutor : DeleteBuilderBase<ISalesforceClient, ConstraintBase>.TableResolver
@@ -32,11 +32,11 @@ namespace Devart.Data.Salesforce
             /// </summary>
             protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
-                string params0 = (string)parameters.GetParameter(0).Value;
+                string params0 = (string)parameters[0].Value;
                 string[] ids = new string[1];
                 ids[0] = params0;
                 int nRows = Execute(ids);
-                return new SingleRowResult(nRows);
+                return new ReaderRow(nRows);
             }
 
             /// <summary>
@@ -49,11 +49,11 @@ namespace Devart.Data.Salesforce
                 int n = 0;
                 string[] ids = new string[BATCH_SIZE];
 
-                while (generator.Read())
+                while (generator.IsReadOnly())
                 {
                     // The array is reused after each full batch; earlier slots are overwritten and
                     // never cleared.
-                    ids[n++] = (string)generator.GetParameter(0).Value;
+                    ids[n++] = (string)generator[0].Value;
 
                     if (n >= BATCH_SIZE)
                     {
@@ -70,14 +70,14 @@ namespace Devart.Data.Salesforce
                     total += Execute(ids);
                 }
 
-                return new SingleRowResult(total);
+                return new ReaderRow(total);
             }
 
             #region #Utilities
 
             private int Execute(string[] ids)
             {
-                return Connection.CountRecords(ids);
+                return GetConnection().CountRecords(ids);
             }
 
             #endregion

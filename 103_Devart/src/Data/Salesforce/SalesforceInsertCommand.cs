@@ -36,7 +36,7 @@ namespace Devart.Data.Salesforce
 
         protected override IDataReaderCore CreateSelectForStatement(SqlInsert command)
         {
-            _generator = new InsertExecutor(Connection, command);
+            _generator = new InsertExecutor(GetConnection(), command);
             return _generator;
         }
 
@@ -66,37 +66,37 @@ namespace Devart.Data.Salesforce
 
                 // The distinct returning column names, joined with commas, form the field list for
                 // the follow-up query.
-                if (HasReturningList())
-                    _dbName = string.Join(",", GetColumns().Select(p => p.Name).Distinct().ToArray());
+                if (HasResultTarget)
+                    _dbName = string.Join(",", ResultMapping.Select(p => p.Name).Distinct().ToArray());
 
-                return new ConstraintBase(parameters, GetTable(), command);
+                return new ConstraintBase(parameters, TargetTable, command);
             }
 
             protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
-                objs[0] = Command.Generate(parameters);
+                objs[0] = Result.Generate(parameters);
 
                 // Save returns the ids of the saved records; their count is reported as the number
                 // of rows affected.
                 string[] ids = Save();
 
-                if (HasReturningList())
+                if (HasResultTarget)
                 {
                     // When only Id is requested the ids are returned directly and no second query
                     // is made.
-                    if (IsReturningId())
-                        return new ArrayResult<string>(GetColumns(), ids.Length, ids);
+                    if (IsResultEnabled)
+                        return new ArrayDataReader<string>(ResultMapping, ids.Length, ids);
 
-                    QueryResult r = Connection.QueryRelated(_dbName, GetTable().Name, ids);
-                    return new SalesforceDataReader(this.Connection, GetColumns(), null, r, ids.Length);
+                    QueryResult r = GetConnection().QueryRelated(_dbName, TargetTable.Name, ids);
+                    return new SalesforceDataReader(this.GetConnection(), ResultMapping, null, r, ids.Length);
                 }
 
-                return new SingleRowResult(ids.Length);
+                return new ReaderRow(ids.Length);
             }
 
             private string[] Save()
             {
-                return Connection.GetObjectIds(objs, GetExternalIdField());
+                return GetConnection().GetObjectIds(objs, GetExternalIdField());
             }
         }
     }

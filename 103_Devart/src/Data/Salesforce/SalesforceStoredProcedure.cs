@@ -91,7 +91,7 @@ namespace Devart.Data.Salesforce
                             DateTime start = Convert.ToDateTime(parameters.GetParameter(_propertyNames[1]).Value);
                             DateTime end = Convert.ToDateTime(parameters.GetParameter(_propertyNames[2]).Value);
                             string[] ids = _connection.GetDeletedIds(sObjectType, start, end, out startDateUtc);
-                            return new ArrayResult<string>(_row, 0, ids);
+                            return new ArrayDataReader<string>(_row, 0, ids);
                         }
                     case GETDELETED:
                         {
@@ -100,14 +100,14 @@ namespace Devart.Data.Salesforce
                             DateTime start = Convert.ToDateTime(parameters.GetParameter(_propertyNames[1]).Value);
                             DateTime end = Convert.ToDateTime(parameters.GetParameter(_propertyNames[2]).Value);
                             string[] ids = _connection.GetUpdatedIds(sObjectType, start, end, out startDateUtc);
-                            return new ArrayResult<string>(_row, 0, ids);
+                            return new ArrayDataReader<string>(_row, 0, ids);
                         }
                     case GETUSERID:
                         {
                             UserSessionInfo session = _connection.GetSettings();
                             // A null session gives an empty result rather than an error.
                             string[] ids = session == null ? new string[0] : new string[] { session.UserId };
-                            return new ArrayResult<string>(_row, 0, ids);
+                            return new ArrayDataReader<string>(_row, 0, ids);
                         }
                 }
 

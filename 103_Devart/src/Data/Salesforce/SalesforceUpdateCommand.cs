@@ -23,7 +23,7 @@ namespace Devart.Data.Salesforce
 
         protected override IDataReaderCore CreateSelectForStatement(SqlUpdate command)
         {
-            _generator = new UpdateExecutor(Connection, command);
+            _generator = new UpdateExecutor(GetConnection(), command);
             return _generator;
         }
 
@@ -52,23 +52,23 @@ namespace Devart.Data.Salesforce
             {
                 // The first parameter name is taken as the one holding the record id for every
                 // row.
-                id = this.ParameterNames[0];
+                id = this.KeyColumnNames[0];
             }
 
             protected override ConstraintBase CreateResult(SqlUpdate command, IParameterCollection parameters)
             {
-                if (HasReturningList())
-                    _dbName = string.Join(",", GetColumns().Select(p => p.Name).Distinct().ToArray());
+                if (HasRowSource)
+                    _dbName = string.Join(",", ResultMapping.Select(p => p.Name).Distinct().ToArray());
 
-                return new ConstraintBase(parameters, GetTable(), command);
+                return new ConstraintBase(parameters, TargetTable, command);
             }
 
             protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
-                sObject obj = Command.Generate(parameters);
+                sObject obj = Result.Generate(parameters);
                 // The id is set after Generate so that the record is addressed by the id
                 // parameter.
-                obj.Id = (string)parameters.GetParameter(id).Value;
+                obj.Id = (string)parameters[id].Value;
                 sObject[] objs = new sObject[1] { obj };
                 string[] affectedRecords = Save(objs);
                 return Executed(affectedRecords.Length, affectedRecords);
@@ -81,23 +81,23 @@ namespace Devart.Data.Salesforce
                 const int BATCH_SIZE = 200;
                 int total = 0;
                 List<string> _affectedRecords = null;
-                if (HasReturningList())
+                if (HasRowSource)
                     _affectedRecords = new List<string>();
 
                 int n = 0;
                 sObject[] objs = new sObject[BATCH_SIZE];
 
-                while (generator.Read())
+                while (generator.IsReadOnly())
                 {
-                    sObject obj = Command.Generate(generator);
-                    obj.Id = (string)generator.GetParameter(id).Value;
+                    sObject obj = Result.Generate(generator);
+                    obj.Id = (string)generator[id].Value;
                     objs[n++] = obj;
 
                     if (n >= BATCH_SIZE)
                     {
                         n = 0;
                         string[] affectedRecords = Save(objs);
-                        if (HasReturningList())
+                        if (HasRowSource)
                             _affectedRecords.AddRange(affectedRecords);
                         total += affectedRecords.Length;
                     }
@@ -109,7 +109,7 @@ namespace Devart.Data.Salesforce
                     // are not sent again.
                     Array.Resize(ref objs, n);
                     string[] affectedRecords = Save(objs);
-                    if (HasReturningList())
+                    if (HasRowSource)
                         _affectedRecords.AddRange(affectedRecords);
                     total += affectedRecords.Length;
                 }
@@ -122,7 +122,7 @@ namespace Devart.Data.Salesforce
 
             private string[] Save(sObject[] objs)
             {
-                return Connection.GetObjectErrors(objs, GetExternalIdField());
+                return GetConnection().GetObjectErrors(objs, GetExternalIdField());
             }
 
             /// <summary>
@@ -131,20 +131,20 @@ namespace Devart.Data.Salesforce
             /// </summary>
             private IDataRecordReader Executed(int affectedRecords, string[] records)
             {
-                if (HasReturningList() && records != null && records.Length > 0)
+                if (HasRowSource && records != null && records.Length > 0)
                 {
                     if (string.IsNullOrEmpty(_dbName))
-                        return new ArrayResult<string>(this.GetColumns(), affectedRecords, records);
+                        return new ArrayDataReader<string>(this.ResultMapping, affectedRecords, records);
 
-                    QueryResult r = Connection.QueryRelated(_dbName, GetTable().Name, records);
-                    return new SalesforceDataReader(this.Connection, this.GetColumns(), null, r, affectedRecords);
+                    QueryResult r = GetConnection().QueryRelated(_dbName, TargetTable.Name, records);
+                    return new SalesforceDataReader(this.GetConnection(), this.ResultMapping, null, r, affectedRecords);
                 }
                 else
                 {
-                    if (GetColumns() != null)
-                        return new SingleRowResult(affectedRecords, GetColumns());
+                    if (ResultMapping != null)
+                        return new ReaderRow(affectedRecords, ResultMapping);
                     else
-                        return new SingleRowResult(affectedRecords);
+                        return new ReaderRow(affectedRecords);
                 }
             }
 

@@ -180,7 +180,7 @@ namespace Devart.Data.Salesforce
           if (string.IsNullOrEmpty(this.foreignKeyColumnName) || string.IsNullOrEmpty(this.columnName))
             return false;
 
-          ConstraintBase relation = GetRelation(this.tableName, this.columnName, this.joinedTable.Name, this.foreignKeyColumnName);
+          IKey relation = GetRelation(this.tableName, this.columnName, this.joinedTable.Name, this.foreignKeyColumnName);
 
           if (relation is null)
             return false;
@@ -215,14 +215,14 @@ namespace Devart.Data.Salesforce
       /// Finds the parent relationship on the first entity whose field is columnName1 and whose
       /// related field matches columnName2 by name, ignoring case. Returns null if none matches.
       /// </summary>
-      private ConstraintBase GetRelation(string tableName1, string columnName1, string tableName2, string columnName2)
+      private IKey GetRelation(string tableName1, string columnName1, string tableName2, string columnName2)
       {
         ISchemaProvider entity1 = this.connection.GetColumn(tableName1);
         ColumnMetadata field11 = entity1.GetTable(columnName1);
         ISchemaProvider entity2 = this.connection.GetColumn(tableName2);
         ColumnMetadata field22 = entity2.GetTable(columnName2);
 
-        foreach (ConstraintBase relation in entity1.ParentRelations)
+        foreach (IKey relation in entity1.ParentRelations)
         {
           if (relation.Polymorphic && entity2.Name != "Name")
             continue;
