@@ -18,7 +18,7 @@ namespace Devart.Data.Salesforce
 	[Designer("Devart.Data.Salesforce.Design.SalesforceCommandDesigner, Devart.Data.Salesforce.Design")]
 	[System.ComponentModel.Design.Serialization.DesignerSerializer("Devart.Data.Salesforce.Design.SalesforceCommandSerializer, Devart.Data.Salesforce.Design", "System.ComponentModel.Design.Serialization.CodeDomSerializer, System.Design")]
 	[System.Drawing.ToolboxBitmap(typeof(SalesforceCommand), "Images.SalesforceCommand.bmp")]
-	internal class SalesforceCommand : DataCommandBase
+	internal class SalesforceCommand : Devart.Data.CommandBase
 	{
 		#region Fields
 		private SalesforceParameterCollection _parameters;
@@ -242,7 +242,7 @@ namespace Devart.Data.Salesforce
 		/// Creates a copy of the command together with its parameters.
 		/// </summary>
 		/// <returns>A copy of the command.</returns>
-		protected override DataCommandBase CreateCopy()
+		protected override Devart.Data.CommandBase CreateCopy()
 		{
 			SalesforceCommand cmd = (SalesforceCommand)base.CreateCopy();
 
@@ -257,7 +257,7 @@ namespace Devart.Data.Salesforce
 			return (cmd);
 		}
 
-		internal override DataReaderBase CreateReader(IDataRecordReader result, CommandBehavior behavior)
+		internal override ResultSetDataReaderBase CreateDataReader(IDataRecordReader result, CommandBehavior behavior)
 		{
 			return new SalesforceDataReader(this, result, behavior);
 		}
@@ -266,7 +266,7 @@ namespace Devart.Data.Salesforce
 		/// Passes the Salesforce-specific flags to the client's query builder instead of the
 		/// schema's generic execution.
 		/// </summary>
-		internal override VirtualDbCommand CreateExecution(IDataCommand schema, SqlNode node, bool readOnly)
+		internal override IDataReaderCore ExecuteStatement(IDataCommand schema, SqlNode node, bool readOnly)
 		{
 			return ((ISalesforceClient)schema).BuildQuery(node, readOnly, _includeDeleted, _optimizeQuery, _bulkQuery, _apiMode);
 		}
@@ -275,7 +275,7 @@ namespace Devart.Data.Salesforce
 		/// Existing SalesforceException instances are returned as they are so their details are not
 		/// wrapped twice.
 		/// </summary>
-		protected override DbException WrapException(Exception e)
+		protected override DbException ConvertException(Exception e)
 		{
 			if (e is SalesforceException)
 				return (SalesforceException)e;

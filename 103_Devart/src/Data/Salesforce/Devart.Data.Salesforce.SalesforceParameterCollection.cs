@@ -9,7 +9,7 @@ namespace Devart.Data.Salesforce
 
 	/// <include file='SalesforceDocs.xml' path='docs/SalesforceParameterCollection/Class/*'/>
 	[ListBindable(false)]
-  internal class SalesforceParameterCollection : ParameterCollectionBase<SalesforceParameter>
+  internal class SalesforceParameterCollection : ParameterCollection3<SalesforceParameter>
 	{
 		#region Fields
 		#endregion
@@ -27,17 +27,17 @@ namespace Devart.Data.Salesforce
 		/// </summary>
 		public SalesforceParameter AddParameter(string name, SalesforceType type)
 		{
-			return AddParameter(new SalesforceParameter(name, type));
+			return AppendParameter(new SalesforceParameter(name, type));
 		}
 
 		public SalesforceParameter AddParameter(string name, SalesforceType type, int size)
 		{
-			return AddParameter(new SalesforceParameter(name, type, size));
+			return AppendParameter(new SalesforceParameter(name, type, size));
 		}
 
 		public SalesforceParameter AddParameter(string name, SalesforceType type, int size, string sourceColumn)
 		{
-			return AddParameter(new SalesforceParameter(name, type, size, sourceColumn));
+			return AppendParameter(new SalesforceParameter(name, type, size, sourceColumn));
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace Devart.Data.Salesforce
 	/// <summary>
 	/// Represents a parameter for <see cref="T:SalesforceCommand"/> objects.
 	/// </summary>
-	internal class SalesforceParameter : ProviderParameter
+	internal class SalesforceParameter : Devart.Data.DbParameterBase
 	{
 		#region Fields
 		/// <summary>
@@ -178,7 +178,7 @@ namespace Devart.Data.Salesforce
 		/// Dublicates the current state of the object.
 		/// </summary>
 		/// <param name="destination">The parameter that receives the state.</param>
-		protected override void CopyTo(ProviderParameter destination)
+		protected override void CopyExtraState(Devart.Data.DbParameterBase destination)
 		{
 			((SalesforceParameter)destination)._dataType = _dataType;
 		}

@@ -7,11 +7,8 @@ using System.ServiceModel;
 using Devart.Data.Internal.PartnerService;
 using Devart.Data.Salesforce.Bulk;
 using Newtonsoft.Json;
-using Devart.Data.Salesforce.Bulk.Rest;
-using Devart.Data.Salesforce.Utilities;
 using Devart.Data.Expressions;
 using Devart.Data;
-using Devart.Data.Data.Expressions;
 
 namespace Devart.Data.Salesforce
 {
@@ -21,7 +18,7 @@ namespace Devart.Data.Salesforce
 	/// </summary>
 	internal interface ISalesforceClient : IDataCommand, IDisposable
 	{
-		ag BuildQuery(SqlNode node, bool flag1, bool flag2, bool flag3, bool flag4, string text);
+		IDataReaderCore BuildQuery(SqlNode node, bool flag1, bool flag2, bool flag3, bool flag4, string text);
 
 		void SetOptions(HeaderOptions options);
 

@@ -16,6 +16,7 @@ using Devart.Data.Salesforce.Bulk;
 using Devart.Data.Salesforce.Bulk.Api;
 using Devart.Data.Internal.PartnerService;
 using QueryResult = Devart.Data.Internal.PartnerService.QueryResult;
+using sObject = Devart.Data.Internal.PartnerService.sObject;
 
 namespace Devart.Data.Salesforce
 {
@@ -23,7 +24,7 @@ namespace Devart.Data.Salesforce
     /// Speaks to the service through the SOAP partner API for records and metadata, and through the
     /// XML bulk API over plain HTTP for jobs and batches; both use the same session.
     /// </summary>
-    internal class SalesforceConnection : MsDataConnection, ISalesforceClient, IDataCommand, IDisposable
+    internal class SalesforceConnection : ConnectionBase, ISalesforceClient, IDataCommand, IDisposable
     {
         #region consnts and locals
 
@@ -440,29 +441,28 @@ namespace Devart.Data.Salesforce
 
         #region IConnection members
 
-        public override int GetTimeout()
+        public override int CommandTimeout
         {
-            return base.GetTimeout();
-        }
-
-        public override void SetTimeout(int value)
+            get { return base.CommandTimeout; }
+            set
         {
             // The binding is updated only when the value actually changes.
-            if (GetTimeout() != value)
+            if (CommandTimeout != value)
             {
-                base.SetTimeout(value);
+                base.CommandTimeout = value;
 
                 if (_partnerBinding != null)
                     _partnerBinding.SendTimeout = TimeSpan.FromSeconds(value);
             }
         }
+        }
 
-        public override DBCommand CreateStatement(Devart.Data.Expressions.SqlNode command, bool saveExpressionTree = false)
+        public override IDataReaderCore Execute(Devart.Data.Expressions.SqlNode command, bool saveExpressionTree = false)
         {
             return BuildQuery(command, saveExpressionTree, false, false, false, null);
         }
 
-        public DBCommand BuildQuery(Devart.Data.Expressions.SqlNode command, bool saveExpressionTree, bool queryAll, bool useBatching, bool useSerialMode, string assignmentRuleId)
+        public IDataReaderCore BuildQuery(Devart.Data.Expressions.SqlNode command, bool saveExpressionTree, bool queryAll, bool useBatching, bool useSerialMode, string assignmentRuleId)
         {
             switch (command.Type)
             {
@@ -494,7 +494,7 @@ namespace Devart.Data.Salesforce
                     break;
             }
 
-            return base.CreateStatement(command, saveExpressionTree);
+            return base.Execute(command, saveExpressionTree);
         }
 
         public QueryResult QueryAll(string soql) => PostRequest(() =>
@@ -998,11 +998,11 @@ namespace Devart.Data.Salesforce
                 Logout();
         }
 
-        protected override void Connect()
+        protected override void ResetConnection()
         {
             // The binding is built before sign-in so login and the partner client share the same
             // timeouts and proxy.
-            var protocol = GetProtocol(_options, GetTimeout());
+            var protocol = GetProtocol(_options, CommandTimeout);
             try
             {
                 string sessionId, serverUrl;
@@ -1038,7 +1038,7 @@ namespace Devart.Data.Salesforce
             }
         }
 
-        protected override Dictionary<string, string> GetSessionState()
+        protected override Dictionary<string, string> GetHeaders()
         {
             // A session supplied by the user is not cached, since it can be restored from the
             // settings alone.
@@ -1057,7 +1057,7 @@ namespace Devart.Data.Salesforce
             return storage;
         }
 
-        protected override bool RestoreSession(Dictionary<string, string> data)
+        protected override bool ValidateOptions(Dictionary<string, string> data)
         {
             string sessionId = null;
             // A missing or empty id or url means the cached state cannot be used and a full
@@ -1071,7 +1071,7 @@ namespace Devart.Data.Salesforce
 
             _processResult = UserSessionInfo.FromDictionary(data);
 
-            var protocol = GetProtocol(_options, GetTimeout());
+            var protocol = GetProtocol(_options, CommandTimeout);
             InitPartnerClient(protocol, serverUrl, sessionId);
             return true;
         }
@@ -1289,7 +1289,7 @@ namespace Devart.Data.Salesforce
             return new PartnerSchemaLoader(this, connection, _options.GetSystemObjects());
         }
 
-        protected override bool IsSessionExpired(Exception error)
+        protected override bool IsSessionLost(Exception error)
         {
             var fault = error as FaultException;
             // Either a SOAP INVALID_SESSION_ID fault or a bulk session error counts as an expired
@@ -1388,7 +1388,7 @@ namespace Devart.Data.Salesforce
         /// The hash mixes the credentials of the chosen sign-in type with the options that change
         /// schema or values, so connections differing in any of them are not shared.
         /// </summary>
-        protected override int GetConnectionHash(ConnectionOptions options)
+        protected override int GetRetryLimit(Devart.Data.ConnectionOptions options)
         {
             var hashCode = 0;
             var con = (SalesforceConnectionSettings)options;
@@ -1429,8 +1429,8 @@ namespace Devart.Data.Salesforce
             var request = (HttpWebRequest)WebRequest.Create(uri);
             // The connection timeout is in seconds and HttpWebRequest expects milliseconds, e.g.
             // 30 becomes 30000.
-            request.Timeout = GetTimeout() * 1000;
-            request.ReadWriteTimeout = GetTimeout() * 1000;
+            request.Timeout = CommandTimeout * 1000;
+            request.ReadWriteTimeout = CommandTimeout * 1000;
             request.UserAgent = "obleZa for Salesforce";
             return request;
         }

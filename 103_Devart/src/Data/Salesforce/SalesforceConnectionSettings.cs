@@ -8,7 +8,7 @@ namespace Devart.Data.Salesforce
   /// Parsed connection options for the CRM service. Each value is fixed at construction, and the
   /// only later changes are through the returned HeaderOptions.
   /// </summary>
-  internal sealed class SalesforceConnectionSettings : ConnectionOptions
+  internal sealed class SalesforceConnectionSettings : Devart.Data.ConnectionOptions
   {
     private static readonly Hashtable myKeywords;
 
@@ -50,7 +50,7 @@ namespace Devart.Data.Salesforce
 
       // Base aliases go in first, because Hashtable.Add throws on a duplicate key. Any alias added
       // below must not repeat a base keyword.
-      ConnectionOptions.RegisterKeywordAliases(myKeywords);
+      Devart.Data.ConnectionOptions.RegisterKeywordAliases(myKeywords);
 
       myKeywords.Add("server", "server");
       myKeywords.Add("host", "server");
@@ -339,7 +339,7 @@ namespace Devart.Data.Salesforce
     /// When passwords are hidden and not encrypted, a copy is masked so this instance keeps its
     /// real password.
     /// </summary>
-    public override string ToString(bool hidePassword)
+    public override string ToSafeString(bool hidePassword)
     {
       if (hidePassword && !EncryptPasswords)
       {

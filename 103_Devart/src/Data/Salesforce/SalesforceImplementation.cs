@@ -4,17 +4,11 @@ using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Threading;
 using Newtonsoft.Json;
-using Devart.Data.Internal.MetadataService;
 using Devart.Data.Internal.PartnerService;
 using Devart.Data.Salesforce.Bulk;
 using Devart.Data.Salesforce.Bulk.Api;
-using Devart.Data.Salesforce.Bulk.Rest;
-using Devart.Data.Salesforce.Utilities;
-using Devart.Data.Salesforce.Reflection;
 using Devart.Data;
-using Devart.Data.Data.Expressions;
 using Devart.Data.Expressions;
-using Devart.Data.Salesforce.FaultRepeater;
 
 namespace Devart.Data.Salesforce
 {
