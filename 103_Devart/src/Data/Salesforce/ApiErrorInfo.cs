@@ -8,7 +8,7 @@ namespace Devart.Data.Salesforce
     /// the ones read back by the streaming constructor.
     /// </summary>
     [Serializable]
-    internal class ApiErrorInfo : ISerializable
+    internal class ApiErrorInfo : System.Runtime.Serialization.ISerializable
     {
         private int code;
 
@@ -65,7 +65,7 @@ namespace Devart.Data.Salesforce
         /// <summary>
         /// Key names and types here must stay in step with the streaming constructor above.
         /// </summary>
-        void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context)
+        void System.Runtime.Serialization.ISerializable.GetObjectData(SerializationInfo info, StreamingContext context)
         {
             info.AddValue("code", GetCode(), typeof(int));
             info.AddValue("message", GetMessage(), typeof(string));

@@ -15,7 +15,7 @@ namespace Devart.Data.Salesforce
   {
     #region medhods
 
-    internal static SqlCommandBase BuildQuery(ISchemaProvider metadata, SqlSelect expr, IParameterCollection options)
+    internal static ExpressionBase BuildQuery(ISchemaProvider metadata, SqlSelect expr, IParameterCollection options)
     {
       // The name match is exact and case-sensitive, so any other spelling takes the general path
       // below.
@@ -36,7 +36,7 @@ namespace Devart.Data.Salesforce
       }
     }
 
-    internal static SqlCommandBase BuildDocumentLinkQuery(ISchemaProvider metadata, SqlSelect expr, IParameterCollection options)
+    internal static ExpressionBase BuildDocumentLinkQuery(ISchemaProvider metadata, SqlSelect expr, IParameterCollection options)
     {
       if (expr.Where != null )
       {

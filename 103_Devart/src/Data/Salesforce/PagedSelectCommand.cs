@@ -11,7 +11,7 @@ namespace Devart.Data.Salesforce
     /// Select command over the service that picks, per query, between a bulk read, id-keyed paging
     /// and a single query with continuation.
     /// </summary>
-    internal sealed class SalesforceSelectCommand : TempTableReaderBase<ISalesforceClient, SqlCommandBase>
+    internal sealed class SalesforceSelectCommand : TempTableReaderBase<ISalesforceClient, ExpressionBase>
     {
         private readonly bool _protocol;
         private readonly bool _batchQuery;
@@ -64,7 +64,7 @@ namespace Devart.Data.Salesforce
             return true;
         }
 
-        protected override RecordBase CreateDefaultReader(ISalesforceClient connection, ISchemaProvider th, ColumnInfoCollection columns, SqlCommandBase parameter, IParameterCollection parameters)
+        protected override RecordBase CreateDefaultReader(ISalesforceClient connection, ISchemaProvider th, ColumnInfoCollection columns, ExpressionBase parameter, IParameterCollection parameters)
         {
             SoqlQuery soql = (SoqlQuery)parameter;
             string query = (string)soql.Generate(parameters);
@@ -98,7 +98,7 @@ namespace Devart.Data.Salesforce
         /// Executor for one select. PrepareQuery must run before CreateResult, because it sets
         /// _simpleSelect, _executeLast and the two paging queries.
         /// </summary>
-        private sealed class PagedSelectCommand : TempTableReaderBase<ISalesforceClient, SqlCommandBase>.SelectSourceBase
+        private sealed class PagedSelectCommand : TempTableReaderBase<ISalesforceClient, ExpressionBase>.SelectSourceBase
         {
             private readonly SalesforceSelectCommand _parent;
 
@@ -116,7 +116,7 @@ namespace Devart.Data.Salesforce
             }
 
 
-            protected override SqlCommandBase CreateResult(SqlSelect select, IParameterCollection parameters)
+            protected override ExpressionBase CreateResult(SqlSelect select, IParameterCollection parameters)
             {
                 // Both flags are recomputed on every prepare, so a reused executor follows the
                 // latest select.

@@ -5,6 +5,7 @@ using System.ComponentModel.Design.Serialization;
 using System.Data;
 using System.Data.Common;
 using System.Drawing;
+using LocalizedDescriptionAttribute = global::Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescriptionAttribute;
 
 namespace Devart.Data.Salesforce
 {
@@ -19,7 +20,7 @@ namespace Devart.Data.Salesforce
   [LocalizedDescription("SalesforceConnection_Description")]
   [ToolboxBitmap(typeof(SalesforceConnection2), "Images.SalesforceConnection.bmp")]
   [DesignTimeVisible(true)]
-	internal class SalesforceConnection2 : Connection2, IDbConnection, IDisposable, ICloneable
+	internal class SalesforceConnection2 : DataConnection, IDbConnection, IDisposable, ICloneable
 	{
     private SalesforceMetadataProvider metadataProvider;
     private CommonConstants proxySettings;

@@ -14,7 +14,7 @@ namespace Devart.Data.Salesforce
 [Designer("Devart.Common.Design.DbMonitorDesigner, Devart.Data.Design")]
 [ToolboxBitmap(typeof (SalesforceMonitor), "Images.SalesforceMonitor.bmp")]
 [ToolboxItem(true)]
-internal sealed class SalesforceMonitor : MonitorBase
+internal sealed class SalesforceMonitor : global::Devart.Common.Devart.Data.SqlShim1294312.PoolTracer
 {
   /// <summary>
   /// Held weakly, so the current monitor can still be collected when nothing else references it.
@@ -31,7 +31,7 @@ internal sealed class SalesforceMonitor : MonitorBase
     CommonHelper.SetTarget(ref SalesforceMonitor.instance, monitor);
   }
 
-  public override bool IsCurrent()
+  public override bool IsEnabled()
   {
     return SalesforceMonitor.GetInstance() == this;
   }
@@ -40,7 +40,7 @@ internal sealed class SalesforceMonitor : MonitorBase
   /// Does nothing when the requested state already matches, so activation is not toggled twice;
   /// turning off a non-current monitor leaves the current one untouched.
   /// </summary>
-  public override void SetCurrent(bool value)
+  public override void SetEnabled(bool value)
   {
     SalesforceMonitor current = SalesforceMonitor.GetInstance();
     if ((current == this) == value)
@@ -50,7 +50,7 @@ internal sealed class SalesforceMonitor : MonitorBase
     SalesforceMonitor.SetInstance(value ? this : null);
   }
 
-  protected override string ProductName()
+  protected override string GetDescription()
   {
     return "obleZa for Salesforce";
   }
@@ -60,9 +60,9 @@ internal sealed class SalesforceMonitor : MonitorBase
     return true;
   }
 
-  protected override void DescribeParameter(IDbDataParameter parameter, out string parameterName, out string parameterType, out string parameterDirection, out string parameterValue)
+  protected override void GetParameterInfo(IDbDataParameter parameter, out string parameterName, out string parameterType, out string parameterDirection, out string parameterValue)
   {
-    base.DescribeParameter(parameter, out parameterName, out parameterType, out parameterDirection, out parameterValue);
+    base.GetParameterInfo(parameter, out parameterName, out parameterType, out parameterDirection, out parameterValue);
     // The base description is kept except for the type, which shows the Salesforce data type and
     // assumes the parameter is a SalesforceParameter.
     parameterType = ((SalesforceParameter) parameter).SalesforceDataType.ToString();
@@ -73,32 +73,32 @@ internal sealed class SalesforceMonitor : MonitorBase
   /// </summary>
   internal static void TraceEvent(MonitorTracePoint tracePoint, object value)
   {
-    TraceSink.Trace((TraceSink) SalesforceMonitor.GetInstance(), tracePoint, value);
+    global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.Trace((global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger) SalesforceMonitor.GetInstance(), tracePoint, value);
   }
 
   internal static void TraceCommand(MonitorTracePoint tracePoint, IDbCommand command, string text, int count)
   {
-    TraceSink.Trace((TraceSink) SalesforceMonitor.GetInstance(), tracePoint, command, text, count);
+    global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.Trace((global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger) SalesforceMonitor.GetInstance(), tracePoint, command, text, count);
   }
 
   internal static void TraceCommand(MonitorTracePoint tracePoint, IDbCommand command, string text)
   {
-    TraceSink.Trace((TraceSink) SalesforceMonitor.GetInstance(), tracePoint, command, text);
+    global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.Trace((global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger) SalesforceMonitor.GetInstance(), tracePoint, command, text);
   }
 
-  internal static void TraceException(Exception exception, ExceptionContext context)
+  internal static void TraceException(Exception exception, WrappedConnection context)
   {
-    TraceSink.Trace((TraceSink) SalesforceMonitor.GetInstance(), exception, context);
+    global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.Trace((global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger) SalesforceMonitor.GetInstance(), exception, context);
   }
 
   internal static void TraceConnection2(MonitorTracePoint tracePoint, SalesforceConnection2 connection)
   {
-    TraceSink.Trace2((TraceSink) SalesforceMonitor.GetInstance(), tracePoint, (IDbConnection) connection);
+    global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.TraceConnection((global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger) SalesforceMonitor.GetInstance(), tracePoint, (IDbConnection) connection);
   }
 
   internal static void TraceConnection(MonitorTracePoint tracePoint, SalesforceConnection2 connection)
   {
-    TraceSink.Trace((TraceSink) SalesforceMonitor.GetInstance(), tracePoint, (IDbConnection) connection);
+    global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger.Trace((global::Devart.Common.Devart.Data.SqlShim1294312.MonitorLogger) SalesforceMonitor.GetInstance(), tracePoint, (IDbConnection) connection);
   }
 }
 }
