@@ -9,7 +9,7 @@ using Devart.Data.Salesforce;
 using Devart.Data.Salesforce.Bulk;
 namespace Devart.Data.Salesforce
 {
-internal sealed class BulkQueryReader : RecordBase
+internal sealed class BulkQueryReader : RecordReaderBase
 {
   private bool exhausted;
   private ISalesforceClient client;
@@ -32,19 +32,22 @@ internal sealed class BulkQueryReader : RecordBase
   /// <summary>
   /// True while a batch is current or queued, even if its result has no data rows left.
   /// </summary>
-  public override bool HasRows()
+  public override bool IsClosed
   {
+    get
+    {
     if (this.pendingBatches.Count <= 0)
       return this.currentBatch != null;
     return true;
+    }
   }
 
-  public override bool IsExhausted()
+  public override bool HasRows
   {
-    return this.exhausted;
+    get { return this.exhausted; }
   }
 
-  public override bool Read()
+  public override bool NextResult()
   {
     if (this.exhausted)
       return false;
@@ -96,7 +99,7 @@ internal sealed class BulkQueryReader : RecordBase
     return true;
   }
 
-  protected override void ReleaseResources(bool disposing)
+  protected override void DisposeCore(bool disposing)
   {
     if (disposing)
     {
@@ -108,7 +111,7 @@ internal sealed class BulkQueryReader : RecordBase
         this.csvReader = null;
       }
     }
-    base.ReleaseResources(disposing);
+    base.DisposeCore(disposing);
   }
 
   public override bool GetBoolean(int i)
@@ -193,7 +196,7 @@ internal sealed class BulkQueryReader : RecordBase
   public override bool IsDBNull(int i)
   {
     string str = this.csvReader.GetField(i);
-    if (this.GetFieldList()[i].AllowDBNull)
+    if (this.Schema[i].AllowDBNull)
       return string.IsNullOrEmpty(str);
     return false;
   }
@@ -201,7 +204,7 @@ internal sealed class BulkQueryReader : RecordBase
   private object GetRawValue(int ordinal)
   {
     string str = this.csvReader.GetField(ordinal);
-    if (this.GetFieldList()[ordinal].AllowDBNull && string.IsNullOrEmpty(str))
+    if (this.Schema[ordinal].AllowDBNull && string.IsNullOrEmpty(str))
       return DBNull.Value;
     return str;
   }
@@ -246,10 +249,10 @@ internal sealed class BulkQueryReader : RecordBase
     }
     // One converter per field, built from the column's DbType; typed getters rely on the same
     // ordinal indexing.
-    this.converters = new ColumnConverter[this.GetFieldList().Count];
-    for (int index = 0; index < this.GetFieldList().Count; ++index)
+    this.converters = new ColumnConverter[this.Schema.Count];
+    for (int index = 0; index < this.Schema.Count; ++index)
     {
-      ColumnInfo column = this.GetFieldList()[index];
+      ColumnInfo column = this.Schema[index];
       this.converters[index] = ColumnTypeMapper.GetConverter(column.DbType);
     }
   }

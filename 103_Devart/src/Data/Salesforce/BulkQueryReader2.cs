@@ -14,7 +14,7 @@ namespace Devart.Data.Salesforce
   /// Reads a bulk query batch whose results are split across several XML result sets; each Read
   /// advances one "records" element, opening the next result set when the current one runs out.
   /// </summary>
-  internal sealed class BulkQueryReader2 : RecordBase
+  internal sealed class BulkQueryReader2 : RecordReaderBase
   {
     private bool isClosed;
     private ISalesforceClient connection;
@@ -103,7 +103,7 @@ namespace Devart.Data.Salesforce
     public override bool IsDBNull(int i)
     {
       // A column missing from the current record counts as null, the same as an explicit xsi:nil.
-      string name = this.GetFieldList()[i].Name;
+      string name = this.Schema[i].Name;
 
       object value = null;
       if (this.values.TryGetValue(name, out value))
@@ -114,7 +114,7 @@ namespace Devart.Data.Salesforce
 
     private object GetValueWoHierarchy(int i)
     {
-      string name = this.GetFieldList()[i].Name;
+      string name = this.Schema[i].Name;
 
       object value = null;
       // Missing keys and nulls both surface as DBNull so the converters see one null form.
@@ -127,7 +127,7 @@ namespace Devart.Data.Salesforce
     /// <summary>
     /// Skips current node and advance to the next
     /// </summary>
-    public override bool Read()
+    public override bool NextResult()
     {
       if (this.isClosed)
         return false;
@@ -177,7 +177,7 @@ namespace Devart.Data.Salesforce
       return true;
     }
 
-    protected override void ReleaseResources(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
       if (disposing)
       {
@@ -190,10 +190,10 @@ namespace Devart.Data.Salesforce
         }
       }
 
-      base.ReleaseResources(disposing);
+      base.DisposeCore(disposing);
     }
 
-    public override bool HasRows
+    public override bool IsClosed
     {
       get
       {
@@ -204,7 +204,7 @@ namespace Devart.Data.Salesforce
       }
     }
 
-    public override bool IsExhausted
+    public override bool HasRows
     {
       get { return this.isClosed; }
     }
@@ -229,7 +229,7 @@ namespace Devart.Data.Salesforce
 
       // Values left from the previous record are cleared to null so a field absent from this
       // record does not keep a stale value.
-      foreach (ColumnInfo qc in this.GetFieldList())
+      foreach (ColumnInfo qc in this.Schema)
       {
         if (this.values.ContainsKey(qc.Name))
           this.values[qc.Name] = null;
@@ -293,10 +293,10 @@ namespace Devart.Data.Salesforce
       this.resultIds = connection.GetBatchResults(this.batch);
 
       // One converter per schema column, indexed like the getters' ordinal i.
-      this.converters = new ColumnConverter[GetFieldList().Count];
-      for (int k = 0; k < GetFieldList().Count; k++)
+      this.converters = new ColumnConverter[Schema.Count];
+      for (int k = 0; k < Schema.Count; k++)
       {
-        ColumnInfo column = GetFieldList()[k];
+        ColumnInfo column = Schema[k];
         this.converters[k] = ColumnTypeMapper.GetConverter(column.DbType);
       }
     }

@@ -32,9 +32,9 @@ namespace Devart.Data.Salesforce
     /// <summary>
     /// Advances to next child "record" element or moves to next query batch
     /// </summary>
-    public override bool Read()
+    public override bool NextResult()
     {
-      bool success = base.Read();
+      bool success = base.NextResult();
       if (success)
       {
         this.fetchedCount++;

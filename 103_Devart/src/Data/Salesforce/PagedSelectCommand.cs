@@ -64,7 +64,7 @@ namespace Devart.Data.Salesforce
             return true;
         }
 
-        protected override RecordBase CreateDefaultReader(ISalesforceClient connection, ISchemaProvider th, ColumnInfoCollection columns, ExpressionBase parameter, IParameterCollection parameters)
+        protected override RecordReaderBase CreateDefaultReader(ISalesforceClient connection, ISchemaProvider th, ColumnInfoCollection columns, ExpressionBase parameter, IParameterCollection parameters)
         {
             SoqlQuery soql = (SoqlQuery)parameter;
             string query = (string)soql.Generate(parameters);

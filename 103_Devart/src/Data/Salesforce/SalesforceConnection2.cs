@@ -243,7 +243,7 @@ namespace Devart.Data.Salesforce
     #endregion
 
     #region DefaultConnectionTimeoutPriv
-    protected override int GetDefaultTimeout()
+    protected int GetDefaultTimeout()
     {
       SalesforceConnectionSettings options = GetOptions() as SalesforceConnectionSettings;
       // Without settings the default timeout is 15.
@@ -430,7 +430,7 @@ namespace Devart.Data.Salesforce
     #region Overrides
 
     #region GetServerPriv
-    protected override string GetServerName()
+    protected string GetServerName()
     {
       SalesforceConnectionSettings options = GetOptions() as SalesforceConnectionSettings;
       if (options == null)
@@ -440,7 +440,7 @@ namespace Devart.Data.Salesforce
     #endregion
 
     #region SetServerPriv
-    protected override void SetServerName(string arg_server)
+    protected void SetServerName(string arg_server)
     {
       // Reconnects only if the connection was open. A closed connection just records the new
       // server.

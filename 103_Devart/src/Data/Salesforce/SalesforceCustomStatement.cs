@@ -9,7 +9,7 @@ namespace Devart.Data.Salesforce
     /// Runs raw query text as given; the result columns are taken from a plain text parse of its
     /// select list.
     /// </summary>
-    internal sealed class SalesforceCustomStatement : StatementExecutor
+    internal sealed class SalesforceCustomStatement : DbCommandBase
     {
         private readonly bool _protocol;
 
@@ -26,12 +26,12 @@ namespace Devart.Data.Salesforce
             _from = Parse(_select);
         }
 
-        protected override void Release(bool disposing)
+        protected override void ReleaseResources(bool disposing)
         {
             _connection = null;
         }
 
-        public override ExecutionResult Execute(IParameterCollection parameters, FetchMode mode)
+        public override IDataRecordReader Read(IParameterCollection parameters, FetchMode mode)
         {
             QueryResult q = null;
             if (_protocol)

@@ -10,7 +10,7 @@ namespace Devart.Data.Salesforce {
     /// Reads one query result page at a time and fetches further pages on demand through the
     /// client's query locator.
     /// </summary>
-    internal class SalesforceDataReader : RecordBase, IDataRecord {
+    internal class SalesforceDataReader : RecordReaderBase, IDataRecord {
         internal SalesforceDataReader(ISalesforceClient client, ColumnInfoCollection context, string[] ownerAliases, QueryResult result)
             : this(client, context, ownerAliases, result, 0) {
         }
@@ -37,7 +37,7 @@ namespace Devart.Data.Salesforce {
             get {
                 // Null once every page has been read; otherwise the record at the current
                 // position, which is only valid after Read has returned true.
-                if (this.IsExhausted) {
+                if (this.HasRows) {
                     return null;
                 }
 
@@ -61,14 +61,14 @@ namespace Devart.Data.Salesforce {
             return null;
         }
 
-        protected override void ReleaseResources(bool disposing) {
+        protected override void DisposeCore(bool disposing) {
             this.client = null;
             this.result = null;
             this.converters = null;
-            base.ReleaseResources(disposing);
+            base.DisposeCore(disposing);
         }
 
-        public override bool HasRows {
+        public override bool IsClosed {
             get {
                 if (this.result != null && this.result.records != null) {
                     return this.result.records.Length > 0;
@@ -78,7 +78,7 @@ namespace Devart.Data.Salesforce {
             }
         }
 
-        public override bool IsExhausted {
+        public override bool HasRows {
             get {
                 if (this.result != null) {
                     // Rows still left in the loaded page mean the reader is not exhausted, even
@@ -94,7 +94,7 @@ namespace Devart.Data.Salesforce {
             }
         }
 
-        public override bool Read() {
+        public override bool NextResult() {
             this.position = this.position + 1;
             // Reading past the current page loads the next one and restarts at its first record. A
             // missing page or a page with no records sets count to zero, so Read returns false.
@@ -187,27 +187,27 @@ namespace Devart.Data.Salesforce {
         }
 
         private void InitConverters() {
-            this.converters = new ColumnConverter[this.GetFieldList().Count];
-            for (int i = 0; i < this.GetFieldList().Count; i++) {
-                ColumnInfo column = this.GetFieldList()[i];
+            this.converters = new ColumnConverter[this.Schema.Count];
+            for (int i = 0; i < this.Schema.Count; i++) {
+                ColumnInfo column = this.Schema[i];
                 this.converters[i] = ColumnTypeMapper.GetConverter(column.DbType);
             }
         }
 
         private void InitAggregateAccessors() {
-            this.accessors = new FieldAccessor[this.GetFieldList().Count];
+            this.accessors = new FieldAccessor[this.Schema.Count];
             // Aggregate columns take record positions 0, 1, 2 and so on, in column order.
-            for (int i = 0, index = -1; i < this.GetFieldList().Count; i++) {
+            for (int i = 0, index = -1; i < this.Schema.Count; i++) {
                 this.accessors[i] = new FieldAccessor(index = index + 1);
             }
         }
 
         private void InitAccessors(string[] ownerAliases) {
-            this.accessors = new FieldAccessor[this.GetFieldList().Count];
+            this.accessors = new FieldAccessor[this.Schema.Count];
             var aliasSlots = new Dictionary<string, int>();
             var accessorsByKey = new Dictionary<string, FieldAccessor>();
-            for (int i = 0, index = -1; i < this.GetFieldList().Count; i++) {
-                ColumnInfo column = this.GetFieldList()[i];
+            for (int i = 0, index = -1; i < this.Schema.Count; i++) {
+                ColumnInfo column = this.Schema[i];
                 // A constant column takes no record position; index only moves for columns that
                 // are read from the record.
                 if (column.IsConstant) {

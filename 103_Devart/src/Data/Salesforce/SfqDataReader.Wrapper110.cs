@@ -11,7 +11,7 @@ namespace Devart.Data.Salesforce
   /// Forward-only reader over one query result that pulls further pages through the client when the
   /// current page runs out; every typed getter parses the text value of the current record.
   /// </summary>
-  internal sealed class QueryResultReader : RecordBase, IDataRecord
+  internal sealed class QueryResultReader : RecordReaderBase, IDataRecord
   {
     internal struct ColumnBinding
     {
@@ -56,23 +56,23 @@ namespace Devart.Data.Salesforce
       InitReaderIndex();
     }
 
-    protected override void ReleaseResources(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
       client = null;
       columns = null;
       qr = null;
       readerIndex = null;
-      base.ReleaseResources(disposing);
+      base.DisposeCore(disposing);
     }
 
-    public override bool HasRows => qr.records != null && qr.records.Length > 0;
+    public override bool IsClosed => qr.records != null && qr.records.Length > 0;
 
     /// <summary>
     /// Exhausted only when the current page is used up and the server reports no more pages.
     /// </summary>
-    public override bool IsExhausted => qrOffset >= qrCount && qr.done;
+    public override bool HasRows => qrOffset >= qrCount && qr.done;
 
-    public override bool Read()
+    public override bool NextResult()
     {
       qrOffset++;
 
