@@ -18,7 +18,7 @@ internal sealed class BulkQueryReader : RecordReaderBase
   private string[] resultIds;
   private int resultIndex;
   private BulkQueryReader.CsvResultReader csvReader;
-  private ColumnConverter[] converters;
+  private ValueConverter[] converters;
 
   internal BulkQueryReader(ISalesforceClient client, ColumnInfoCollection context, string objectName, string query)
     : base(context, 0)
@@ -181,12 +181,12 @@ internal sealed class BulkQueryReader : RecordReaderBase
 
   public override string GetString(int i)
   {
-    return this.converters[i].ToStringValue(this.GetRawValue(i));
+    return this.converters[i].ToText(this.GetRawValue(i));
   }
 
   public override object GetValue(int i)
   {
-    return this.converters[i].ToValue(this.GetRawValue(i));
+    return this.converters[i].ConvertValue(this.GetRawValue(i));
   }
 
   /// <summary>
@@ -249,11 +249,11 @@ internal sealed class BulkQueryReader : RecordReaderBase
     }
     // One converter per field, built from the column's DbType; typed getters rely on the same
     // ordinal indexing.
-    this.converters = new ColumnConverter[this.Schema.Count];
+    this.converters = new ValueConverter[this.Schema.Count];
     for (int index = 0; index < this.Schema.Count; ++index)
     {
       ColumnInfo column = this.Schema[index];
-      this.converters[index] = ColumnTypeMapper.GetConverter(column.DbType);
+      this.converters[index] = ConverterRegistry.GetConverter(column.DbType);
     }
   }
 

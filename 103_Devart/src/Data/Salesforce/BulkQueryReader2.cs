@@ -22,7 +22,7 @@ namespace Devart.Data.Salesforce
     private string[] resultIds;
     private int resultIndex;
     private XmlReader reader;
-    private ColumnConverter[] converters;
+    private ValueConverter[] converters;
     private Dictionary<string, object> values;
 
     internal BulkQueryReader2(ISalesforceClient connection, ColumnInfoCollection initCommand, string objectName, string query)
@@ -92,12 +92,12 @@ namespace Devart.Data.Salesforce
 
     public override string GetString(int i)
     {
-      return this.converters[i].ToStringValue(this.GetValueWoHierarchy(i));
+      return this.converters[i].ToText(this.GetValueWoHierarchy(i));
     }
 
     public override object GetValue(int i)
     {
-      return this.converters[i].ToObjectValue(this.GetValueWoHierarchy(i));
+      return this.converters[i].ConvertValue(this.GetValueWoHierarchy(i));
     }
 
     public override bool IsDBNull(int i)
@@ -293,11 +293,11 @@ namespace Devart.Data.Salesforce
       this.resultIds = connection.GetBatchResults(this.batch);
 
       // One converter per schema column, indexed like the getters' ordinal i.
-      this.converters = new ColumnConverter[Schema.Count];
+      this.converters = new ValueConverter[Schema.Count];
       for (int k = 0; k < Schema.Count; k++)
       {
         ColumnInfo column = Schema[k];
-        this.converters[k] = ColumnTypeMapper.GetConverter(column.DbType);
+        this.converters[k] = ConverterRegistry.GetConverter(column.DbType);
       }
     }
     #endregion

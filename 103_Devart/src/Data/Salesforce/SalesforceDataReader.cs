@@ -112,7 +112,7 @@ namespace Devart.Data.Salesforce {
             return this.position < this.count;
         }
 
-        ColumnConverter[] converters;
+        ValueConverter[] converters;
 
         public override bool GetBoolean(int i) {
             return this.converters[i].ToBoolean(this.GetRawValue(i));
@@ -167,11 +167,11 @@ namespace Devart.Data.Salesforce {
         }
 
         public override string GetString(int i) {
-            return this.converters[i].ToStringValue(this.GetRawValue(i));
+            return this.converters[i].ToText(this.GetRawValue(i));
         }
 
         public override object GetValue(int i) {
-            return this.converters[i].ToValue(this.GetRawValue(i));
+            return this.converters[i].ConvertValue(this.GetRawValue(i));
         }
 
         public override bool IsDBNull(int i) {
@@ -187,10 +187,10 @@ namespace Devart.Data.Salesforce {
         }
 
         private void InitConverters() {
-            this.converters = new ColumnConverter[this.Schema.Count];
+            this.converters = new ValueConverter[this.Schema.Count];
             for (int i = 0; i < this.Schema.Count; i++) {
                 ColumnInfo column = this.Schema[i];
-                this.converters[i] = ColumnTypeMapper.GetConverter(column.DbType);
+                this.converters[i] = ConverterRegistry.GetConverter(column.DbType);
             }
         }
 

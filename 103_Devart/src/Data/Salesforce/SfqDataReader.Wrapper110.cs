@@ -36,7 +36,7 @@ namespace Devart.Data.Salesforce
     QueryResult qr;
     int qrOffset;
     int qrCount;
-    SubReaderIndex[] readerIndex;
+    FieldAccessor[] readerIndex;
     DateTimeStyles dateTimeStyles;
 
     internal QueryResultReader(ISalesforceClient client, ColumnBinding[] columns, QueryResult queryResult)
@@ -170,15 +170,15 @@ namespace Devart.Data.Salesforce
 
     public override bool IsDBNull(int i)
     {
-      SubReaderIndex r = readerIndex[i];
+      FieldAccessor r = readerIndex[i];
 
       // Uses the record at the current offset, so this is valid only after Read has returned true.
-      return r.IsDBNull(qr.records[qrOffset]);
+      return r.IsNull(qr.records[qrOffset]);
     }
 
     private string GetSubValue(int ordinal)
     {
-      SubReaderIndex subReaderIndex = readerIndex[ordinal];
+      FieldAccessor subReaderIndex = readerIndex[ordinal];
       return (string)subReaderIndex.GetValue(qr.records[qrOffset]);
     }
 
@@ -188,15 +188,15 @@ namespace Devart.Data.Salesforce
     /// </summary>
     private void InitReaderIndex()
     {
-      readerIndex = new SubReaderIndex[columns.Length];
+      readerIndex = new FieldAccessor[columns.Length];
       Dictionary<string, int> alias = new Dictionary<string, int>();
-      Dictionary<string, SubReaderIndex> unqiueCol = new Dictionary<string, SubReaderIndex>();
+      Dictionary<string, FieldAccessor> unqiueCol = new Dictionary<string, FieldAccessor>();
       for (int i = 0, ri = -1; i < columns.Length; i++)
       {
         ColumnBinding c = columns[i];
         // A column with no table gets the key ".NAME", which cannot clash with a qualified key.
         string qName = ((c.TableName ?? "") + "." + c.ColumnName).ToUpper();
-        SubReaderIndex ri2;
+        FieldAccessor ri2;
 
         if (unqiueCol.TryGetValue(qName, out ri2))
         {
@@ -208,7 +208,7 @@ namespace Devart.Data.Salesforce
         if (string.IsNullOrEmpty(c.TableName))
         {
           // simple
-          ri2 = new SubReaderIndex(++ri);
+          ri2 = new FieldAccessor(++ri);
         }
         else
         {
@@ -228,7 +228,7 @@ namespace Devart.Data.Salesforce
           // Stores the advanced counter so the next column of the same object gets the following
           // sub-index.
           alias[c.TableName.ToUpper()] = ((parentIdx << 16) | subIdx);
-          ri2 = new NestedReaderIndex(parentIdx, subIdx);
+          ri2 = new RelatedFieldAccessor(parentIdx, subIdx);
         }
         readerIndex[i] = ri2;
         unqiueCol[qName] = ri2;
