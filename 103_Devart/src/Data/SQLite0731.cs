@@ -30,7 +30,7 @@ namespace Devart.Data
 		/// An unknown declared type does nothing. A known one registers every stored function on
 		/// the connection, in the order they were added.
 		/// </summary>
-		internal static void InvokeCallbacks(SqliteConnection connection, string declaredType)
+		internal static void InvokeCallbacks(SQLiteConnection connection, string declaredType)
 		{
 			if (DeclaredTypesList.ContainsKey(declaredType))
 			{
