@@ -11,7 +11,7 @@ namespace Devart.Data.Salesforce
     /// Select command over the service that picks, per query, between a bulk read, id-keyed paging
     /// and a single query with continuation.
     /// </summary>
-    internal sealed class SalesforceSelectCommand : TempTableReaderBase<ISalesforceClient, SqlCommandBase>
+    internal sealed class SalesforceSelectCommand : TempTableReaderBase<ISalesforceClient, ExpressionBase>
     {
         private readonly bool _protocol;
         private readonly bool _batchQuery;
@@ -64,7 +64,7 @@ namespace Devart.Data.Salesforce
             return true;
         }
 
-        protected override RecordBase CreateDefaultReader(ISalesforceClient connection, ISchemaProvider th, ColumnInfoCollection columns, SqlCommandBase parameter, IParameterCollection parameters)
+        protected override RecordReaderBase CreateDefaultReader(ISalesforceClient connection, ISchemaProvider th, ColumnInfoCollection columns, ExpressionBase parameter, IParameterCollection parameters)
         {
             SoqlQuery soql = (SoqlQuery)parameter;
             string query = (string)soql.Generate(parameters);
@@ -90,7 +90,7 @@ namespace Devart.Data.Salesforce
         private ColumnInfoCollection CreatePseudoColumns()
         {
             ColumnInfoCollection columns = new ColumnInfoCollection();
-            columns.Add(new ColumnSchema2() { Name = "Id", DbType = DbType.String });
+            columns.Add(new ColumnInfo() { Name = "Id", DbType = DbType.String });
             return columns;
         }
 
@@ -98,7 +98,7 @@ namespace Devart.Data.Salesforce
         /// Executor for one select. PrepareQuery must run before CreateResult, because it sets
         /// _simpleSelect, _executeLast and the two paging queries.
         /// </summary>
-        private sealed class PagedSelectCommand : TempTableReaderBase<ISalesforceClient, SqlCommandBase>.SelectSourceBase
+        private sealed class PagedSelectCommand : TempTableReaderBase<ISalesforceClient, ExpressionBase>.SelectSourceBase
         {
             private readonly SalesforceSelectCommand _parent;
 
@@ -116,7 +116,7 @@ namespace Devart.Data.Salesforce
             }
 
 
-            protected override SqlCommandBase CreateResult(SqlSelect select, IParameterCollection parameters)
+            protected override ExpressionBase CreateResult(SqlSelect select, IParameterCollection parameters)
             {
                 // Both flags are recomputed on every prepare, so a reused executor follows the
                 // latest select.
@@ -199,7 +199,7 @@ namespace Devart.Data.Salesforce
 
                     if (column.IsExpression)
                     {
-                        ColumnSchema2 value = new ColumnSchema2();
+                        ColumnInfo value = new ColumnInfo();
                         value.IsExpression = true;
                         value.IsReadOnly = true;
 
@@ -232,9 +232,9 @@ namespace Devart.Data.Salesforce
                     }
                     else
                     {
-                        ISchemaProvider handler = Handler.GetTableInternal(column.TableName);
-                        FieldInfo src = handler.GetColumnInternal(column.Name);
-                        ColumnSchema2 dst = new ColumnSchema2(src);
+                        ISchemaProvider handler = Handler.GetColumn(column.TableName);
+                        ColumnMetadata src = handler.GetTable(column.Name);
+                        ColumnInfo dst = new ColumnInfo(src);
                         dst.Alias = column.Alias;
                         columns.Add(dst);
                     }
@@ -266,7 +266,7 @@ namespace Devart.Data.Salesforce
                 return true;
             }
 
-            private static DbType GetAggregateResultType(DataContext description, SqlAggregateFunction aggregate)
+            private static DbType GetAggregateResultType(IColumnCollection description, SqlAggregateFunction aggregate)
             {
                 switch (aggregate.AggregationType)
                 {
@@ -283,8 +283,8 @@ namespace Devart.Data.Salesforce
                             SqlColumn column = (SqlColumn)aggregate.Argument;
                             if (!column.IsStar)
                             {
-                                ISchemaProvider table = description.GetTableInternal(column.TableName);
-                                FieldInfo handler = table.GetColumnInternal(column.Name);
+                                ISchemaProvider table = description.GetColumn(column.TableName);
+                                ColumnMetadata handler = table.GetTable(column.Name);
                                 return handler.DbType;
                             }
                         }

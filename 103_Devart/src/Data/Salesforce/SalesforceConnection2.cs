@@ -5,6 +5,7 @@ using System.ComponentModel.Design.Serialization;
 using System.Data;
 using System.Data.Common;
 using System.Drawing;
+using LocalizedDescriptionAttribute = global::Devart.Common.Devart.Data.SqlShim1294312.LocalizedDescriptionAttribute;
 
 namespace Devart.Data.Salesforce
 {
@@ -19,7 +20,7 @@ namespace Devart.Data.Salesforce
   [LocalizedDescription("SalesforceConnection_Description")]
   [ToolboxBitmap(typeof(SalesforceConnection2), "Images.SalesforceConnection.bmp")]
   [DesignTimeVisible(true)]
-	internal class SalesforceConnection2 : Connection2, IDbConnection, IDisposable, ICloneable
+	internal class SalesforceConnection2 : DataConnection, IDbConnection, IDisposable, ICloneable
 	{
     private SalesforceMetadataProvider metadataProvider;
     private CommonConstants proxySettings;
@@ -242,7 +243,7 @@ namespace Devart.Data.Salesforce
     #endregion
 
     #region DefaultConnectionTimeoutPriv
-    protected override int GetDefaultTimeout()
+    protected int GetDefaultTimeout()
     {
       SalesforceConnectionSettings options = GetOptions() as SalesforceConnectionSettings;
       // Without settings the default timeout is 15.
@@ -429,7 +430,7 @@ namespace Devart.Data.Salesforce
     #region Overrides
 
     #region GetServerPriv
-    protected override string GetServerName()
+    protected string GetServerName()
     {
       SalesforceConnectionSettings options = GetOptions() as SalesforceConnectionSettings;
       if (options == null)
@@ -439,7 +440,7 @@ namespace Devart.Data.Salesforce
     #endregion
 
     #region SetServerPriv
-    protected override void SetServerName(string arg_server)
+    protected void SetServerName(string arg_server)
     {
       // Reconnects only if the connection was open. A closed connection just records the new
       // server.

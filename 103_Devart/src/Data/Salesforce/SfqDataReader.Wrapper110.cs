@@ -11,7 +11,7 @@ namespace Devart.Data.Salesforce
   /// Forward-only reader over one query result that pulls further pages through the client when the
   /// current page runs out; every typed getter parses the text value of the current record.
   /// </summary>
-  internal sealed class QueryResultReader : RecordBase, IDataRecord
+  internal sealed class QueryResultReader : RecordReaderBase, IDataRecord
   {
     internal struct ColumnBinding
     {
@@ -27,7 +27,7 @@ namespace Devart.Data.Salesforce
     {
       ColumnInfoCollection list = new ColumnInfoCollection();
       for (int i = 0; i < columns.Length; i++)
-        list.Add(new ColumnSchema2() { Name = columns[i].ColumnName });
+        list.Add(new ColumnInfo() { Name = columns[i].ColumnName });
       return list.GetCopy();
     }
 
@@ -36,7 +36,7 @@ namespace Devart.Data.Salesforce
     QueryResult qr;
     int qrOffset;
     int qrCount;
-    SubReaderIndex[] readerIndex;
+    FieldAccessor[] readerIndex;
     DateTimeStyles dateTimeStyles;
 
     internal QueryResultReader(ISalesforceClient client, ColumnBinding[] columns, QueryResult queryResult)
@@ -56,23 +56,23 @@ namespace Devart.Data.Salesforce
       InitReaderIndex();
     }
 
-    protected override void ReleaseResources(bool disposing)
+    protected override void DisposeCore(bool disposing)
     {
       client = null;
       columns = null;
       qr = null;
       readerIndex = null;
-      base.ReleaseResources(disposing);
+      base.DisposeCore(disposing);
     }
 
-    public override bool HasRows => qr.records != null && qr.records.Length > 0;
+    public override bool IsClosed => qr.records != null && qr.records.Length > 0;
 
     /// <summary>
     /// Exhausted only when the current page is used up and the server reports no more pages.
     /// </summary>
-    public override bool IsExhausted => qrOffset >= qrCount && qr.done;
+    public override bool HasRows => qrOffset >= qrCount && qr.done;
 
-    public override bool Read()
+    public override bool NextResult()
     {
       qrOffset++;
 
@@ -170,15 +170,15 @@ namespace Devart.Data.Salesforce
 
     public override bool IsDBNull(int i)
     {
-      SubReaderIndex r = readerIndex[i];
+      FieldAccessor r = readerIndex[i];
 
       // Uses the record at the current offset, so this is valid only after Read has returned true.
-      return r.IsDBNull(qr.records[qrOffset]);
+      return r.IsNull(qr.records[qrOffset]);
     }
 
     private string GetSubValue(int ordinal)
     {
-      SubReaderIndex subReaderIndex = readerIndex[ordinal];
+      FieldAccessor subReaderIndex = readerIndex[ordinal];
       return (string)subReaderIndex.GetValue(qr.records[qrOffset]);
     }
 
@@ -188,15 +188,15 @@ namespace Devart.Data.Salesforce
     /// </summary>
     private void InitReaderIndex()
     {
-      readerIndex = new SubReaderIndex[columns.Length];
+      readerIndex = new FieldAccessor[columns.Length];
       Dictionary<string, int> alias = new Dictionary<string, int>();
-      Dictionary<string, SubReaderIndex> unqiueCol = new Dictionary<string, SubReaderIndex>();
+      Dictionary<string, FieldAccessor> unqiueCol = new Dictionary<string, FieldAccessor>();
       for (int i = 0, ri = -1; i < columns.Length; i++)
       {
         ColumnBinding c = columns[i];
         // A column with no table gets the key ".NAME", which cannot clash with a qualified key.
         string qName = ((c.TableName ?? "") + "." + c.ColumnName).ToUpper();
-        SubReaderIndex ri2;
+        FieldAccessor ri2;
 
         if (unqiueCol.TryGetValue(qName, out ri2))
         {
@@ -208,7 +208,7 @@ namespace Devart.Data.Salesforce
         if (string.IsNullOrEmpty(c.TableName))
         {
           // simple
-          ri2 = new SubReaderIndex(++ri);
+          ri2 = new FieldAccessor(++ri);
         }
         else
         {
@@ -228,7 +228,7 @@ namespace Devart.Data.Salesforce
           // Stores the advanced counter so the next column of the same object gets the following
           // sub-index.
           alias[c.TableName.ToUpper()] = ((parentIdx << 16) | subIdx);
-          ri2 = new NestedReaderIndex(parentIdx, subIdx);
+          ri2 = new RelatedFieldAccessor(parentIdx, subIdx);
         }
         readerIndex[i] = ri2;
         unqiueCol[qName] = ri2;
