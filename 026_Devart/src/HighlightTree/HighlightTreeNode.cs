@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Devart.SytaTor;
 using Devart.SytaTor.ZalbeLia;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 
 namespace HighlightTree
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
+using Devart.SytaTor.ZalbeLia.Core.Features.Highlight;
 
 namespace Devart.SytaTor.ZalbeLia
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Devart.SytaTor.ZalbeLia.Core.Features.QuickInfo;
 
 namespace Devart.SytaTor.ZalbeLia
 {
