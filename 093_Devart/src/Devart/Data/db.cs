@@ -181,9 +181,9 @@ namespace Devart.Data.Marketo
     public static bool TryCreate(out ExpressionBase query, MarketoObject obj, SqlUpdate update, IParameterCollection parameters)
     {
       IEnumerable<MarketoFieldMetadata> fields = obj.GetFields().Cast<MarketoFieldMetadata>();
-      // Only objects with at least one field whose SpecialUpdateQuery is not Cardinality.a take
+      // Only objects with at least one field whose SpecialUpdateQuery is not SpecialUpdateQueryType.None take
       // this path; otherwise the caller gets false and a null query.
-      if (fields.Where(field => field.SpecialUpdateQuery != Cardinality.a).Any())
+      if (fields.Where(field => field.SpecialUpdateQuery != SpecialUpdateQueryType.None).Any())
       {
         MarketoUpdateQuery updateQuery = new MarketoUpdateQuery(obj, update, parameters);
         // With a single group the command is returned directly, with no wrapper.
@@ -204,7 +204,7 @@ namespace Devart.Data.Marketo
       // Changed columns are grouped by the field's SpecialUpdateQuery, so each group can be
       // written by the command that kind needs. A column name with no matching field gives a null
       // columnMeta and throws here.
-      IGrouping<Cardinality, KeyValuePair<SqlColumn, SqlNode>>[] groups =
+      IGrouping<SpecialUpdateQueryType, KeyValuePair<SqlColumn, SqlNode>>[] groups =
         (from pair in GetColumnValues(update)
          let columnMeta = obj.FindField(pair.Key.Name)
          group pair by columnMeta.SpecialUpdateQuery into g

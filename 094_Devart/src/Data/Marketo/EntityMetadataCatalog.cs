@@ -111,9 +111,9 @@ namespace Devart.Data.Marketo
       // RestrictFieldsToAllowedNames does for its listed fields.
       field.IsRequired = isRequired && entity.bpc();
       field.IsNotNull = isNotNull && entity.bpd();
-      // Every field starts with ContentReadMode.a. Helpers that need another mode must assign it
+      // Every field starts with ContentReadMode.Default. Helpers that need another mode must assign it
       // after this call, or it is reset.
-      field.ContentReadMode = ContentReadMode.a;
+      field.ContentReadMode = ContentReadMode.Default;
       return field;
     }
 
@@ -150,7 +150,7 @@ namespace Devart.Data.Marketo
     /// <summary>
     /// Required and not-null are always requested here, still subject to the entity gate in
     /// AddField. The read mode has to be set after AddField, because AddField resets it to
-    /// ContentReadMode.a.
+    /// ContentReadMode.Default.
     /// </summary>
     private static MarketoFieldMetadata AddContentField(EntityDefinition entity, string name, string apiName, ContentReadMode readMode, MarketoNativeType nativeType = MarketoNativeType.BinaryContent, int size = -1, bool isSystem = true)
     {
@@ -297,7 +297,7 @@ namespace Devart.Data.Marketo
     /// Callers that need a different value set it again afterwards (LandingPageContents,
     /// EmailContents). The e, d and f flags are not touched here.
     /// </summary>
-    private static void ConfigureEndpoint(EntityDefinition entity, string url, string itemUrl = null, PagingMode pagingMode = PagingMode.a, int limit = -1, LimitMode limitMode = LimitMode.a, string parentEntity = null, SpecialUpdateQueryType insertQueryType = SpecialUpdateQueryType.h, SpecialUpdateQueryType updateQueryType = SpecialUpdateQueryType.h, AssetKind assetKind = AssetKind.b)
+    private static void ConfigureEndpoint(EntityDefinition entity, string url, string itemUrl = null, LoadMode pagingMode = LoadMode.Default, int limit = -1, LimitMode limitMode = LimitMode.a, string parentEntity = null, SpecialUpdateQueryType insertQueryType = SpecialUpdateQueryType.h, SpecialUpdateQueryType updateQueryType = SpecialUpdateQueryType.h, AccessMode assetKind = AccessMode.b)
     {
       // A negative limit is rejected only together with LimitMode.b. Every LimitMode.b caller
       // passes 100 or 200.
@@ -335,8 +335,8 @@ namespace Devart.Data.Marketo
 
     /// <summary>
     /// Dispatches on the entity name to the endpoint configuration. Several names share one
-    /// configurator that differs only by ApprovalState: d for the plain name, c for Approved and b
-    /// for Draft. The case labels are literals, not the constants above, so renaming a constant
+    /// configurator that differs only by ApprovalState: Parameter for the plain name, Approved and
+    /// Draft for the others. The case labels are literals, not the constants above, so renaming a constant
     /// does not change dispatch. An unknown name throws NotImplementedException.
     /// </summary>
     internal static void DefineEntitySchema(EntityDefinition entity)
@@ -392,22 +392,22 @@ namespace Devart.Data.Marketo
           ConfigureFolders(entity, true);
           return;
         case "EmailTemplates":
-          ConfigureEmailTemplates(entity, ApprovalState.d);
+          ConfigureEmailTemplates(entity, ApprovalState.Parameter);
           return;
         case "ApprovedEmailTemplates":
-          ConfigureEmailTemplates(entity, ApprovalState.c);
+          ConfigureEmailTemplates(entity, ApprovalState.Approved);
           return;
         case "DraftEmailTemplates":
-          ConfigureEmailTemplates(entity, ApprovalState.b);
+          ConfigureEmailTemplates(entity, ApprovalState.Draft);
           return;
         case "Emails":
-          ConfigureEmails(entity, ApprovalState.d);
+          ConfigureEmails(entity, ApprovalState.Parameter);
           return;
         case "DraftEmails":
-          ConfigureEmails(entity, ApprovalState.b);
+          ConfigureEmails(entity, ApprovalState.Draft);
           return;
         case "ApprovedEmails":
-          ConfigureEmails(entity, ApprovalState.c);
+          ConfigureEmails(entity, ApprovalState.Approved);
           return;
         case "ApprovedEmailContents":
           ConfigureEmailContents(entity, false);
@@ -416,13 +416,13 @@ namespace Devart.Data.Marketo
           ConfigureEmailContents(entity, true);
           return;
         case "Snippets":
-          ConfigureSnippets(entity, ApprovalState.d);
+          ConfigureSnippets(entity, ApprovalState.Parameter);
           return;
         case "ApprovedSnippets":
-          ConfigureSnippets(entity, ApprovalState.c);
+          ConfigureSnippets(entity, ApprovalState.Approved);
           return;
         case "DraftSnippets":
-          ConfigureSnippets(entity, ApprovalState.b);
+          ConfigureSnippets(entity, ApprovalState.Draft);
           return;
         case "ApprovedSnippetDynamicContents":
           ConfigureSnippetDynamicContents(entity, false);
@@ -446,19 +446,19 @@ namespace Devart.Data.Marketo
           ConfigureLandingPageTemplates(entity);
           return;
         case "LandingPages":
-          ConfigureLandingPages(entity, ApprovalState.d);
+          ConfigureLandingPages(entity, ApprovalState.Parameter);
           return;
         case "DraftLandingPages":
-          ConfigureLandingPages(entity, ApprovalState.b);
+          ConfigureLandingPages(entity, ApprovalState.Draft);
           return;
         case "ApprovedLandingPages":
-          ConfigureLandingPages(entity, ApprovalState.c);
+          ConfigureLandingPages(entity, ApprovalState.Approved);
           return;
         case "DraftLandingPageContents":
-          ConfigureLandingPageContents(entity, ApprovalState.b);
+          ConfigureLandingPageContents(entity, ApprovalState.Draft);
           return;
         case "ApprovedLandingPageContents":
-          ConfigureLandingPageContents(entity, ApprovalState.c);
+          ConfigureLandingPageContents(entity, ApprovalState.Approved);
           return;
         case "Programs":
           ConfigurePrograms(entity);
@@ -1106,9 +1106,9 @@ namespace Devart.Data.Marketo
     {
       AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       AddField(entity, "Size", "size", MarketoNativeType.Integer, -1, true, true, false, null, false);
-      // The binary file body is read with ContentReadMode.b. It and MimeType are both enabled and
+      // The binary file body is read with ContentReadMode.Binary. It and MimeType are both enabled and
       // share special update query c.
-      MarketoFieldMetadata contentField = AddContentField(entity, "Content", "file", ContentReadMode.b, MarketoNativeType.BinaryContent, -1, true);
+      MarketoFieldMetadata contentField = AddContentField(entity, "Content", "file", ContentReadMode.Binary, MarketoNativeType.BinaryContent, -1, true);
       contentField.IsEnabled = true;
       contentField.SpecialUpdateQuery = SpecialUpdateQueryType.c;
       MarketoFieldMetadata mimeTypeField = AddField(entity, "MimeType", "mimeType", MarketoNativeType.String, 255, true, true, false, null, false);
@@ -1581,21 +1581,21 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureSalesPersons(EntityDefinition entity)
     {
-      // SalesPersons, Companies, Opportunities and OpportunityRoles share PagingMode.b, a limit of
-      // 300, LimitMode.d and entity.b(true). Leads uses the same settings with PagingMode.c.
-      ConfigureEndpoint(entity, "v1/salespersons", null, PagingMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      // SalesPersons, Companies, Opportunities and OpportunityRoles share LoadMode.b, a limit of
+      // 300, LimitMode.d and entity.b(true). Leads uses the same settings with LoadMode.c.
+      ConfigureEndpoint(entity, "v1/salespersons", null, LoadMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.b(true);
     }
 
     private static void ConfigureCompanies(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/companies", null, PagingMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/companies", null, LoadMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.b(true);
     }
 
     private static void ConfigurePartitions(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/leads/partitions", null, PagingMode.a, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/leads/partitions", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1603,20 +1603,20 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureOpportunityRoles(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/opportunities/roles", null, PagingMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/opportunities/roles", null, LoadMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.b(true);
     }
 
     private static void ConfigureOpportunities(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/opportunities", null, PagingMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/opportunities", null, LoadMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.b(true);
     }
 
     private static void ConfigureTags(EntityDefinition entity)
     {
       // Asset endpoints use a limit of 200 with LimitMode.b; only Segmentations uses 100.
-      ConfigureEndpoint(entity, "asset/v1/tagTypes", null, PagingMode.a, 200, LimitMode.b, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "asset/v1/tagTypes", null, LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1624,7 +1624,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigurePrograms(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "asset/v1/programs", "asset/v1/program", PagingMode.a, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AssetKind.a);
+      ConfigureEndpoint(entity, "asset/v1/programs", "asset/v1/program", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
     }
 
     private static void ConfigureProgramTags(EntityDefinition entity)
@@ -1641,16 +1641,16 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureLandingPageTemplates(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "asset/v1/landingPageTemplates", "asset/v1/landingPageTemplate", PagingMode.a, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AssetKind.a);
+      ConfigureEndpoint(entity, "asset/v1/landingPageTemplates", "asset/v1/landingPageTemplate", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
     }
 
     private static void ConfigureLandingPages(EntityDefinition entity, ApprovalState state)
     {
-      ConfigureEndpoint(entity, "asset/v1/landingPages", "asset/v1/landingPage", PagingMode.a, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AssetKind.a);
+      ConfigureEndpoint(entity, "asset/v1/landingPages", "asset/v1/landingPage", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
       entity.a(state);
       // Only the plain LandingPages table gets true for d, e and f; the draft and approved
       // variants get false.
-      bool isAll = state == ApprovalState.d;
+      bool isAll = state == ApprovalState.Parameter;
       entity.d(isAll);
       entity.e(isAll);
       entity.f(isAll);
@@ -1660,13 +1660,13 @@ namespace Devart.Data.Marketo
     {
       // The URL and item URL are the relative segment "content" under the parent LandingPages. The
       // update query type g differs from the insert type d.
-      ConfigureEndpoint(entity, "content", "content", PagingMode.a, -1, LimitMode.a, "LandingPages", SpecialUpdateQueryType.d, SpecialUpdateQueryType.g, AssetKind.a);
+      ConfigureEndpoint(entity, "content", "content", LoadMode.Default, -1, LimitMode.a, "LandingPages", SpecialUpdateQueryType.d, SpecialUpdateQueryType.g, AccessMode.SingleEntity);
       // This must follow ConfigureEndpoint: it replaces the true that the non-empty item URL
       // "content" produced there.
       entity.a(false);
       entity.a(state);
       // Here it is the draft variant that gets true, the reverse of LandingPages.
-      bool isDraft = state == ApprovalState.b;
+      bool isDraft = state == ApprovalState.Draft;
       entity.d(isDraft);
       entity.e(isDraft);
       entity.f(isDraft);
@@ -1674,11 +1674,11 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureSegmentations(EntityDefinition entity, bool isDraft)
     {
-      ConfigureEndpoint(entity, "asset/v1/segmentation", "asset/v1/segmentation", PagingMode.a, 100, LimitMode.b, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "asset/v1/segmentation", "asset/v1/segmentation", LoadMode.Default, 100, LimitMode.b, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
-      entity.a(isDraft ? ApprovalState.b : ApprovalState.c);
+      entity.a(isDraft ? ApprovalState.Draft : ApprovalState.Approved);
     }
 
     private static void ConfigureSegments(EntityDefinition entity, bool isDraft)
@@ -1690,17 +1690,17 @@ namespace Devart.Data.Marketo
       entity.d(false);
       entity.f(false);
       // The relative URL "segments" hangs under the segmentation table chosen by the draft flag.
-      ConfigureEndpoint(entity, "segments", null, PagingMode.a, -1, LimitMode.a, segmentationEntity, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
-      entity.a(isDraft ? ApprovalState.b : ApprovalState.c);
+      ConfigureEndpoint(entity, "segments", null, LoadMode.Default, -1, LimitMode.a, segmentationEntity, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      entity.a(isDraft ? ApprovalState.Draft : ApprovalState.Approved);
     }
 
     private static void ConfigureSnippets(EntityDefinition entity, ApprovalState state)
     {
-      ConfigureEndpoint(entity, "asset/v1/snippets", "asset/v1/snippet", PagingMode.a, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AssetKind.a);
+      ConfigureEndpoint(entity, "asset/v1/snippets", "asset/v1/snippet", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
       entity.a(state);
       // Draft variants get entity.i(true), as in ConfigureEmails and ConfigureEmailTemplates.
-      entity.i(state == ApprovalState.b);
-      bool isAll = state == ApprovalState.d;
+      entity.i(state == ApprovalState.Draft);
+      bool isAll = state == ApprovalState.Parameter;
       entity.d(isAll);
       entity.e(isAll);
       entity.f(isAll);
@@ -1709,7 +1709,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureSnippetDynamicContents(EntityDefinition entity, bool isDraft)
     {
       string snippetEntity = isDraft ? "DraftSnippets" : "ApprovedSnippets";
-      ConfigureEndpoint(entity, "dynamicContent", "dynamicContent", PagingMode.a, -1, LimitMode.a, snippetEntity, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "dynamicContent", "dynamicContent", LoadMode.Default, -1, LimitMode.a, snippetEntity, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.f("content");
       entity.e(false);
       entity.d(false);
@@ -1718,10 +1718,10 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureEmails(EntityDefinition entity, ApprovalState state)
     {
-      ConfigureEndpoint(entity, "asset/v1/emails", "asset/v1/email", PagingMode.a, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AssetKind.a);
+      ConfigureEndpoint(entity, "asset/v1/emails", "asset/v1/email", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
       entity.a(state);
-      entity.i(state == ApprovalState.b);
-      bool isAll = state == ApprovalState.d;
+      entity.i(state == ApprovalState.Draft);
+      bool isAll = state == ApprovalState.Parameter;
       entity.d(isAll);
       entity.e(isAll);
       entity.f(isAll);
@@ -1730,10 +1730,10 @@ namespace Devart.Data.Marketo
     private static void ConfigureEmailTemplates(EntityDefinition entity, ApprovalState state)
     {
       // Templates insert with query type b, while emails and snippets use d.
-      ConfigureEndpoint(entity, "asset/v1/emailTemplates", "asset/v1/emailTemplate", PagingMode.a, 200, LimitMode.b, null, SpecialUpdateQueryType.b, SpecialUpdateQueryType.d, AssetKind.a);
+      ConfigureEndpoint(entity, "asset/v1/emailTemplates", "asset/v1/emailTemplate", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.b, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
       entity.a(state);
-      entity.i(state == ApprovalState.b);
-      bool isAll = state == ApprovalState.d;
+      entity.i(state == ApprovalState.Draft);
+      bool isAll = state == ApprovalState.Parameter;
       entity.d(isAll);
       entity.e(isAll);
       entity.f(isAll);
@@ -1742,33 +1742,33 @@ namespace Devart.Data.Marketo
     private static void ConfigureEmailContents(EntityDefinition entity, bool isDraft)
     {
       string emailEntity = isDraft ? "DraftEmails" : "ApprovedEmails";
-      ConfigureEndpoint(entity, "content", "content", PagingMode.a, -1, LimitMode.a, emailEntity, SpecialUpdateQueryType.d, SpecialUpdateQueryType.g, AssetKind.b);
+      ConfigureEndpoint(entity, "content", "content", LoadMode.Default, -1, LimitMode.a, emailEntity, SpecialUpdateQueryType.d, SpecialUpdateQueryType.g, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
       // This must follow ConfigureEndpoint, which set the same flag from the item URL. Approved
       // contents end with true and draft contents with false.
       entity.a(!isDraft);
-      entity.a(isDraft ? ApprovalState.b : ApprovalState.c);
+      entity.a(isDraft ? ApprovalState.Draft : ApprovalState.Approved);
     }
 
     private static void ConfigureFiles(EntityDefinition entity)
     {
       // Files use query type b for both insert and update, and only f is cleared.
-      ConfigureEndpoint(entity, "asset/v1/files", "asset/v1/file", PagingMode.a, 200, LimitMode.b, null, SpecialUpdateQueryType.b, SpecialUpdateQueryType.b, AssetKind.b);
+      ConfigureEndpoint(entity, "asset/v1/files", "asset/v1/file", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.b, SpecialUpdateQueryType.b, AccessMode.b);
       entity.f(false);
     }
 
     private static void ConfigureLeads(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/leads", "v1/lead", PagingMode.c, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/leads", "v1/lead", LoadMode.c, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.b(true);
       entity.a(new string[] { "id", "cookies", "email", "twitterId", "facebookId", "linkedInId", "sfdcAccountId", "sfdcContactId", "sfdcLeadId", "sfdcLeadOwnerId", "sfdcOpptyId" });
     }
 
     private static void ConfigureDeletedLeads(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/activities/deletedleads", null, PagingMode.a, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/activities/deletedleads", null, LoadMode.Default, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1776,7 +1776,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureLeadChanges(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/activities/leadchanges", null, PagingMode.a, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/activities/leadchanges", null, LoadMode.Default, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1794,7 +1794,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureActivityTypes(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/activities/types", null, PagingMode.a, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/activities/types", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1805,7 +1805,7 @@ namespace Devart.Data.Marketo
       // This uses the same URL as ActivityTypes. Unlike the ConfigureNestedEntity tables, it has
       // an endpoint as well as a container: the "attributes" array of ActivityTypes, which matches
       // the array column in DefineActivityTypeColumns.
-      ConfigureEndpoint(entity, "v1/activities/types", null, PagingMode.a, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/activities/types", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1815,7 +1815,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureActivities(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/activities", null, PagingMode.a, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/activities", null, LoadMode.Default, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1824,7 +1824,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureActivityAttributes(EntityDefinition entity)
     {
       // Shares the v1/activities URL with Activities, but has no limit.
-      ConfigureEndpoint(entity, "v1/activities", null, PagingMode.a, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/activities", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.i(true);
       entity.c(false);
       entity.f(false);
@@ -1834,7 +1834,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureCampaigns(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/campaigns", null, PagingMode.a, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/campaigns", null, LoadMode.Default, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1843,7 +1843,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureFolders(EntityDefinition entity, bool withPrograms)
     {
       // LimitMode.c is used only by the two folder tables.
-      ConfigureEndpoint(entity, "asset/v1/folders", "asset/v1/folder", PagingMode.a, 200, LimitMode.c, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AssetKind.a);
+      ConfigureEndpoint(entity, "asset/v1/folders", "asset/v1/folder", LoadMode.Default, 200, LimitMode.c, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
       // FoldersAndPrograms reuses the folder endpoint and columns, with these flags cleared and i
       // set.
       if (withPrograms)
@@ -1859,7 +1859,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureFolderContents(EntityDefinition entity)
     {
       // A child of Folders through the relative URL "content", with a limit of 200.
-      ConfigureEndpoint(entity, "content", null, PagingMode.a, 200, LimitMode.b, "Folders", SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "content", null, LoadMode.Default, 200, LimitMode.b, "Folders", SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.d(false);
       entity.e(false);
       entity.f(false);
@@ -1867,8 +1867,8 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureTokens(EntityDefinition entity)
     {
-      // Tokens hang under FoldersAndPrograms, and this is the only table with AssetKind.d.
-      ConfigureEndpoint(entity, "tokens", null, PagingMode.a, -1, LimitMode.a, "FoldersAndPrograms", SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AssetKind.d);
+      // Tokens hang under FoldersAndPrograms, and this is the only table with AccessMode.d.
+      ConfigureEndpoint(entity, "tokens", null, LoadMode.Default, -1, LimitMode.a, "FoldersAndPrograms", SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.d);
       entity.e(false);
       entity.f("tokens");
     }
@@ -1876,7 +1876,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureLists(EntityDefinition entity)
     {
       // The item URL is the same as the list URL.
-      ConfigureEndpoint(entity, "v1/lists", "v1/lists", PagingMode.a, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/lists", "v1/lists", LoadMode.Default, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1884,14 +1884,14 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureListMembers(EntityDefinition entity)
     {
-      // A child of Lists through the relative URL "leads", and the only table with AssetKind.e.
-      ConfigureEndpoint(entity, "leads", null, PagingMode.a, 300, LimitMode.d, "Lists", SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.e);
+      // A child of Lists through the relative URL "leads", and the only table with AccessMode.MultipleEntities.
+      ConfigureEndpoint(entity, "leads", null, LoadMode.Default, 300, LimitMode.d, "Lists", SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.MultipleEntities);
       entity.e(false);
     }
 
     private static void ConfigureChannels(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "asset/v1/channels", null, PagingMode.a, 200, LimitMode.b, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "asset/v1/channels", null, LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1906,7 +1906,7 @@ namespace Devart.Data.Marketo
     {
       // Usage and error statistics have no limit and use LimitMode.a. Their detail tables read the
       // nested "users" and "errors" arrays.
-      ConfigureEndpoint(entity, "v1/stats/usage", null, PagingMode.a, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/stats/usage", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1919,7 +1919,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureLastSevenDaysUsages(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/stats/usage/last7days", null, PagingMode.a, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/stats/usage/last7days", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1932,7 +1932,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureDailyErrors(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/stats/errors", null, PagingMode.a, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/stats/errors", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.d(false);
       entity.e(false);
       entity.f(false);
@@ -1945,7 +1945,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureLastSevenDaysErrors(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/stats/errors/last7days", null, PagingMode.a, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AssetKind.b);
+      ConfigureEndpoint(entity, "v1/stats/errors/last7days", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.d(false);
       entity.e(false);
       entity.f(false);

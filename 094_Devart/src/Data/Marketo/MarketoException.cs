@@ -14,14 +14,14 @@ namespace Devart.Data.Marketo
     /// Null when built from a plain message or an inner exception. Otherwise holds the codes in the
     /// order the errors were given.
     /// </summary>
-    public ErrorCode[] MarketoErrors { get; private set; }
+    public MarketoErrorCode[] MarketoErrors { get; private set; }
 
     internal MarketoException(string message) : base(message)
     {
       MarketoErrors = null;
     }
 
-    internal MarketoException(string message, ErrorCode errorCode) : base(message)
+    internal MarketoException(string message, MarketoErrorCode errorCode) : base(message)
     {
       MarketoErrors = new[] { errorCode };
     }

@@ -110,7 +110,7 @@ namespace Devart.Data.Marketo
             if (pageIndex!=loadedPageIndex)
             {
                 loadedPageIndex = pageIndex;
-                MemberStatusRequest request = new MemberStatusRequest(api, pageIndex, false, Visibility.STATIC);
+                MemberStatusRequest request = new MemberStatusRequest(api, pageIndex, false, ApprovalState.Default);
                 var response = _conection.GetMarketoData(request, null);
                 if (response.Success == true)
                 {                    
@@ -156,16 +156,16 @@ namespace Devart.Data.Marketo
         {
             MarketoFieldMetadata keyField = _tableApi.FindKeyField();
             JToken statusToken = ((JToken) _result).SelectToken("status");
-            Visibility visibility = Visibility.STATIC;
+            ApprovalState visibility = ApprovalState.Default;
             if (statusToken != null)
             {
                 switch (statusToken.CreateConvertIterator<string>())
                 {
                     case "draft":
-                        visibility = Visibility.DRAFT;
+                        visibility = ApprovalState.Draft;
                         break;
                     case "approved":
-                        visibility = Visibility.APPROVED;
+                        visibility = ApprovalState.Approved;
                         break;
                 }
             }

@@ -18,7 +18,7 @@ namespace Devart.Data.Marketo
     {
       get
       {
-        return MarketoBatchMode.a;
+        return MarketoBatchMode.UpperMarketoId;
       }
     }
     public bool HasParameterValue(Devart.Data.IParameterCollection parameters)
@@ -35,7 +35,7 @@ namespace Devart.Data.Marketo
       return new MemoryStream(RequestBody.Utf8.GetBytes(v.TrimStart(new char[] { '?' })));
     }
     public ContentUpdateCommand(MarketoObject marketoObject, Devart.Data.Expressions.SqlUpdate update, Devart.Data.IParameterCollection parameters, bool isHtml)
-      : base(marketoObject, update, parameters, MarketoUpdateMode.c)
+      : base(marketoObject, update, parameters, MarketoUpdateMode.PopObjUri)
     {
       string type = isHtml ? "HTML" : "Text";
       int ix = update.Columns.FindIndex(delegate(Devart.Data.Expressions.SqlColumn col) { return col.Name == type; });

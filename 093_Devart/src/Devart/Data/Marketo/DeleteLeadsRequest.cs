@@ -11,10 +11,10 @@ namespace Devart.Data.Marketo
 	{
 		public override string GetHttpMethod()
 		{
-			// Access modes a, b and d send deletes as POST; every other mode uses HTTP DELETE.
+			// Access modes SingleEntity, b and d send deletes as POST; every other mode uses HTTP DELETE.
 			switch (this.f().FieldKind())
 			{
-				case AccessMode.a:
+				case AccessMode.SingleEntity:
 				case AccessMode.b:
 				case AccessMode.d:
 					return "POST";

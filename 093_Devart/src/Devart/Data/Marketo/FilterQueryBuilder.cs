@@ -26,7 +26,7 @@ namespace Devart.Data.Marketo
 
 			switch (objectInfo.Access)
 			{
-				case Visibility.Parameter:
+				case ApprovalState.Parameter:
 					string statusParameterName = "@p_status";
 					// @p_status is added as a null parameter when absent, so the placeholder
 					// always has an index. While it stays null, no status is sent.
@@ -36,10 +36,10 @@ namespace Devart.Data.Marketo
 					MarketoFieldMetadata statusField = objectInfo.FindField("Status");
 					AddNamedParameter(parameterIndex, statusField.ApiName, statusField);
 					break;
-				case Visibility.Approved:
+				case ApprovalState.Approved:
 					AppendNamedValue("status", "approved");
 					break;
-				case Visibility.Draft:
+				case ApprovalState.Draft:
 					AppendNamedValue("status", "draft");
 					break;
 			}
@@ -61,7 +61,7 @@ namespace Devart.Data.Marketo
 					MarketoFieldMetadata field = objectInfo.FindField(column.Name);
 					// VirtualFK fields and fields read as content are not requested from the
 					// service.
-					if (!field.VirtualFK && field.ContentReadMode == ContentReadMode.None)
+					if (!field.VirtualFK && field.ContentReadMode == ContentReadMode.Default)
 					{
 						if (hasFields)
 							fields.Append(',');

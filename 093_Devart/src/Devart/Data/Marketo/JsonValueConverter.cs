@@ -51,8 +51,8 @@ namespace Devart.Data.Marketo
 				// The whole text is lowercased before parsing, so property names and string values
 				// both reach the output in lower case.
 				resultJsonSqlField = JObject.Parse(((string)value).ToLower());
-				// In SkipEmpty mode an empty object such as {} yields null, the same as no value.
-				if (this.Mode == JsonMode.SkipEmpty && resultJsonSqlField.Count == 0)
+				// In Empty (update) mode an empty object such as {} yields null, the same as no value.
+				if (this.Mode == JsonMode.Empty && resultJsonSqlField.Count == 0)
 					return null;
 
 				if (!string.IsNullOrEmpty(marketoField.StructureType))

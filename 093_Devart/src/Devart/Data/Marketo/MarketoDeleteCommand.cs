@@ -42,10 +42,10 @@ namespace Devart.Data.Marketo
 
 			private IDataRecordReader CountAffected(IEnumerable<MarketoResult> results)
 			{
-				// How a result counts as deleted depends on the access mode: in mode a, a non-zero
+				// How a result counts as deleted depends on the access mode: in mode SingleEntity, a non-zero
 				// id marks a deletion; in every other mode, anything not skipped counts.
 				AccessMode mode = base.f().f().FieldKind();
-				if (mode == AccessMode.a)
+				if (mode == AccessMode.SingleEntity)
 				{
 					return new KeyedRow(Enumerable.Count(Enumerable.Where(results, (MarketoResult result) => result.id != 0)));
 				}

@@ -59,7 +59,7 @@ namespace Devart.Data.Marketo
 				namedvaluepairs = JObject.Parse((string)a_value);
 				// The null and structure checks sit inside the try block, so any failure in lookup
 				// or merging is also reported as a JSON format error.
-				if (this.NullMode == JsonMode.EmptyAsNull && namedvaluepairs.Count == 0) return null;
+				if (this.NullMode == JsonMode.Empty && namedvaluepairs.Count == 0) return null;
 
 				if (String.IsNullOrEmpty(attr.StructureType) == false)
 				{

@@ -208,7 +208,7 @@ namespace Devart.Data.Marketo
                     query = new MarketoInsertQuery(TargetObject, new SqlInsert { Table = table, Columns = sqlColumns, Values = values }, reader, false);
                     break;
                 case LoaderMode.Update:
-                    query = new MarketoInsertQuery(TargetObject, new SqlUpdate { Table = table, Columns = sqlColumns, Values = values }, reader, MarketoUpdateMode.Update);
+                    query = new MarketoInsertQuery(TargetObject, new SqlUpdate { Table = table, Columns = sqlColumns, Values = values }, reader, MarketoUpdateMode.CreateObj);
                     break;
                 case LoaderMode.Upsert:
                     query = new MarketoInsertQuery(TargetObject, new SqlInsert { Table = table, Columns = sqlColumns, Values = values }, reader, true);

@@ -20,13 +20,13 @@ namespace Devart.Data.Marketo
 		private bool _isSystem;
 	    private AccessMode _fieldKind;
 	    private LoadMode _category;
-	    private Cardinality _multiplicity;
-	    private Cardinality _reverseMultiplicity;
+	    private SpecialUpdateQueryType _multiplicity;
+	    private SpecialUpdateQueryType _reverseMultiplicity;
 	    private PagingMode _update;
 		private string _label;
 	    private string _description;
 	    private int _priority;
-	    private Visibility _access;
+	    private ApprovalState _access;
 	    private string _defaultValue;
 	    private string[] _tags;
 
@@ -99,7 +99,7 @@ namespace Devart.Data.Marketo
             set { _category = value; }
         }
 
-	    public Cardinality Multiplicity
+	    public SpecialUpdateQueryType Multiplicity
         {
             get
             {
@@ -110,7 +110,7 @@ namespace Devart.Data.Marketo
             set { _multiplicity = value; }
         }
 
-	    public Cardinality ReverseMultiplicity
+	    public SpecialUpdateQueryType ReverseMultiplicity
         {
             get
             {
@@ -165,7 +165,7 @@ namespace Devart.Data.Marketo
             set { _priority = value; }
         }
 
-        public Visibility Access
+        public ApprovalState Access
         {
             get
             {
@@ -215,7 +215,7 @@ namespace Devart.Data.Marketo
 		internal MarketoObject(SchemaObjectCache objectCache) : base(objectCache)
 		{
 		    this.Category = LoadMode.Default;
-		    this.Access = Visibility.Default;
+		    this.Access = ApprovalState.Default;
 			// Setters never trigger loading, so the constructor can assign defaults without
 			// touching the cache.
 			this.SourceName = string.Empty;
@@ -275,13 +275,13 @@ namespace Devart.Data.Marketo
             this.IsSystem = reader.ReadBoolean();
             this.FieldKind = (AccessMode)reader.ReadInt32();
             this.Category = (LoadMode)reader.ReadInt32();
-            this.Multiplicity = (Cardinality)reader.ReadInt32();
-            this.ReverseMultiplicity = (Cardinality)reader.ReadInt32();
+            this.Multiplicity = (SpecialUpdateQueryType)reader.ReadInt32();
+            this.ReverseMultiplicity = (SpecialUpdateQueryType)reader.ReadInt32();
             this.Update = (PagingMode)reader.ReadInt32();
 			this.Label = ReadNString(reader);
             this.Description = ReadNString(reader);
 			this.Priority = reader.ReadInt32();
-            this.Access = (Visibility)reader.ReadInt32();
+            this.Access = (ApprovalState)reader.ReadInt32();
             this.DefaultValue = ReadNString(reader);
 
 			int tagCount = reader.ReadInt32();

@@ -161,8 +161,8 @@ namespace Devart.Data.Marketo
                 obj.Updatable(true);
                 obj.Creatable(true);
                 obj.Enabled(true);
-                obj.Multiplicity(Cardinality.h);
-                obj.ReverseMultiplicity(Cardinality.h);
+                obj.Multiplicity(SpecialUpdateQueryType.h);
+                obj.ReverseMultiplicity(SpecialUpdateQueryType.h);
             }
 
             if (meta.fields is object)

@@ -6,21 +6,21 @@ namespace Devart.Data.Marketo
   internal static class MarketoQueryFactory2
   {
     /// <summary>
-    /// Cardinality.h maps to MarketoInsertQuery; b and c share MarketoStandardQuery; d and e share
-    /// a batch query in mode b. Any other value throws.
+    /// SpecialUpdateQueryType.h maps to MarketoInsertQuery; b and c share MarketoStandardQuery; d and e share
+    /// a batch query in mode MarketoDateTime. Any other value throws.
     /// </summary>
-    public static MarketoCommandBase CreateInsertQuery(Cardinality cardinality, MarketoObject obj, SqlInsert insert, IParameterCollection parameters)
+    public static MarketoCommandBase CreateInsertQuery(SpecialUpdateQueryType cardinality, MarketoObject obj, SqlInsert insert, IParameterCollection parameters)
     {
       switch (cardinality)
       {
-      case Cardinality.h:
+      case SpecialUpdateQueryType.h:
         return new MarketoInsertQuery(obj, insert, parameters, false);
-      case Cardinality.b:
-      case Cardinality.c:
+      case SpecialUpdateQueryType.b:
+      case SpecialUpdateQueryType.c:
         return new MarketoStandardQuery(obj, insert, parameters);
-      case Cardinality.d:
-      case Cardinality.e:
-        return new MarketoBatchQuery(obj, insert, parameters, MarketoBatchMode.b);
+      case SpecialUpdateQueryType.d:
+      case SpecialUpdateQueryType.e:
+        return new MarketoBatchQuery(obj, insert, parameters, MarketoBatchMode.MarketoDateTime);
       default:
         throw new NotImplementedException("MarketoQueryFactory() incomplete");
       }
@@ -28,32 +28,32 @@ namespace Devart.Data.Marketo
 
     /// <summary>
     /// Each cardinality chooses a command type and its update and batch modes. Batch queries pair
-    /// update mode b or c with batch mode a or b, which gives the four cases d, e, f and g.
-    /// Cardinality.i and j choose a content update with the flag true or false. Cardinality.a and
+    /// update mode CreateSubObj or PopObjUri with batch mode UpperMarketoId or MarketoDateTime, which gives the four cases d, e, f and g.
+    /// SpecialUpdateQueryType.i and j choose a content update with the flag true or false. SpecialUpdateQueryType.None and
     /// any other value throw, so a group key must never reach this method unless it has its own
     /// case.
     /// </summary>
-    public static MarketoCommandBase CreateUpdateQuery(Cardinality cardinality, MarketoObject obj, SqlUpdate update, IParameterCollection parameters)
+    public static MarketoCommandBase CreateUpdateQuery(SpecialUpdateQueryType cardinality, MarketoObject obj, SqlUpdate update, IParameterCollection parameters)
     {
       switch (cardinality)
       {
-      case Cardinality.h:
-        return new MarketoInsertQuery(obj, update, parameters, MarketoUpdateMode.a);
-      case Cardinality.b:
-        return new MarketoStandardQuery(obj, update, parameters, MarketoUpdateMode.b);
-      case Cardinality.c:
-        return new MarketoStandardQuery(obj, update, parameters, MarketoUpdateMode.c);
-      case Cardinality.d:
-        return new MarketoBatchQuery(obj, update, parameters, MarketoUpdateMode.b, MarketoBatchMode.b);
-      case Cardinality.g:
-        return new MarketoBatchQuery(obj, update, parameters, MarketoUpdateMode.b, MarketoBatchMode.a);
-      case Cardinality.f:
-        return new MarketoBatchQuery(obj, update, parameters, MarketoUpdateMode.c, MarketoBatchMode.a);
-      case Cardinality.e:
-        return new MarketoBatchQuery(obj, update, parameters, MarketoUpdateMode.c, MarketoBatchMode.b);
-      case Cardinality.i:
+      case SpecialUpdateQueryType.h:
+        return new MarketoInsertQuery(obj, update, parameters, MarketoUpdateMode.CreateObj);
+      case SpecialUpdateQueryType.b:
+        return new MarketoStandardQuery(obj, update, parameters, MarketoUpdateMode.CreateSubObj);
+      case SpecialUpdateQueryType.c:
+        return new MarketoStandardQuery(obj, update, parameters, MarketoUpdateMode.PopObjUri);
+      case SpecialUpdateQueryType.d:
+        return new MarketoBatchQuery(obj, update, parameters, MarketoUpdateMode.CreateSubObj, MarketoBatchMode.MarketoDateTime);
+      case SpecialUpdateQueryType.g:
+        return new MarketoBatchQuery(obj, update, parameters, MarketoUpdateMode.CreateSubObj, MarketoBatchMode.UpperMarketoId);
+      case SpecialUpdateQueryType.f:
+        return new MarketoBatchQuery(obj, update, parameters, MarketoUpdateMode.PopObjUri, MarketoBatchMode.UpperMarketoId);
+      case SpecialUpdateQueryType.e:
+        return new MarketoBatchQuery(obj, update, parameters, MarketoUpdateMode.PopObjUri, MarketoBatchMode.MarketoDateTime);
+      case SpecialUpdateQueryType.i:
         return new ContentUpdateCommand(obj, update, parameters, true);
-      case Cardinality.j:
+      case SpecialUpdateQueryType.j:
         return new ContentUpdateCommand(obj, update, parameters, false);
       default:
         throw new NotImplementedException("MarketoQueryFactory() incomplete");

@@ -119,16 +119,16 @@ namespace Devart.Data.Marketo
 
 			/// <summary>
 			/// Runs every sub-command in order and returns one row id for the whole composite
-			/// update; a ResultMode other than a or b is passed over silently.
+			/// update; a ResultMode other than UpperMarketoId or MarketoDateTime is passed over silently.
 			/// </summary>
 			private int ExecuteUpdateQuery(MarketoUpdateQuery query, IParameterCollection parameters)
 			{
 				foreach (MarketoCommandBase command in query.Queries())
 				{
 					MarketoBatchMode resultMode = command.ResultMode;
-					if (resultMode != MarketoBatchMode.b)
+					if (resultMode != MarketoBatchMode.MarketoDateTime)
 					{
-						if (resultMode == MarketoBatchMode.a)
+						if (resultMode == MarketoBatchMode.UpperMarketoId)
 						{
 							base.g().hg(command, parameters);
 						}
@@ -157,13 +157,13 @@ namespace Devart.Data.Marketo
 				}
 				MarketoCommandBase command = (MarketoCommandBase)base.Context2();
 				MarketoBatchMode resultMode = command.ResultMode;
-				if (resultMode == MarketoBatchMode.b)
+				if (resultMode == MarketoBatchMode.MarketoDateTime)
 				{
 					return this.ExecuteJson(parameters);
 				}
-				if (resultMode != MarketoBatchMode.a)
+				if (resultMode != MarketoBatchMode.UpperMarketoId)
 				{
-					// Only modes a and b are handled; any other mode fails here rather than being
+					// Only modes UpperMarketoId and MarketoDateTime are handled; any other mode fails here rather than being
 					// sent.
 					throw new NotImplementedException();
 				}
@@ -217,12 +217,12 @@ namespace Devart.Data.Marketo
 				{
 					MarketoCommandBase command = (MarketoCommandBase)base.Context2();
 					MarketoBatchMode resultMode = command.ResultMode;
-					if (resultMode == MarketoBatchMode.b)
+					if (resultMode == MarketoBatchMode.MarketoDateTime)
 					{
 						JObject result = this.ExecuteBatchJson(command, parameters);
 						return new an(base.g(), command.f(), result, base.Columns(), base.HasWhereClause());
 					}
-					if (resultMode != MarketoBatchMode.a)
+					if (resultMode != MarketoBatchMode.UpperMarketoId)
 					{
 						throw new NotImplementedException();
 					}

@@ -9,7 +9,7 @@ namespace Devart.Data.Marketo
 		/// Builds a path of source key, id and, when readActivity is set, a content element, then
 		/// the JSON suffix.
 		/// </summary>
-		public MemberStatusRequest(MarketoObject source, int id, bool readActivity = false, Visibility status = Visibility.a)
+		public MemberStatusRequest(MarketoObject source, int id, bool readActivity = false, ApprovalState status = ApprovalState.Default)
 			: base(source)
 		{
 			this.e().AppendPathSeparator();
@@ -24,13 +24,13 @@ namespace Devart.Data.Marketo
 					}
 					this.e().AppendJsonSuffix();
 
-				// Only statuses c and b add a status filter; the default a sends none.
+				// Only Approved and Draft add a status filter; the default sends none.
 				switch (status)
 				{
-					case Visibility.c:
+					case ApprovalState.Approved:
 						this.e().AppendNamedValue("status", "approved");
 						break;
-					case Visibility.b:
+					case ApprovalState.Draft:
 						this.e().AppendNamedValue("status", "draft");
 						break;
 				}

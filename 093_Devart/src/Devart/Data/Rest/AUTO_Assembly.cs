@@ -698,7 +698,7 @@ namespace Devart.Data.Marketo
         protected override RecordReaderBase CreateDefaultReader(IMarketoClient connection, ISchemaProvider context, ColumnInfoCollection columns, ExpressionBase request, IParameterCollection parameters)
         {
             PagedGetRequest pagedRequest = request as PagedGetRequest;
-            if (pagedRequest.Entity.Access == Visibility.Draft)
+            if (pagedRequest.Entity.Access == ApprovalState.Draft)
                 return new DraftStatusReader(connection, pagedRequest, parameters, columns);
             if (pagedRequest.Entity.Name == "Folders")
                 return new SimpleResultReader(connection, request as PagedGetRequest, parameters, columns);

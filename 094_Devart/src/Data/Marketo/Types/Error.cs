@@ -6,7 +6,7 @@ namespace Devart.Data.Marketo.Types
   /// </summary>
   internal class Error
   {
-    public ErrorCode code;
+    public MarketoErrorCode code;
     public string message;
   }
 }
