@@ -138,10 +138,10 @@ namespace Devart.Data
       return SpecialUpdateQuery;
     }
 
-    internal static ColumnBinding BuildColumn(ISchemaProvider context, SqlColumn column)
+    internal static ColumnInfo BuildColumn(ISchemaProvider context, SqlColumn column)
     {
       ColumnMetadata field = context.bpn(column.Name);
-      ColumnBinding binding = new ColumnBinding(field);
+      ColumnInfo binding = new ColumnInfo(field);
       binding.Alias = column.Alias;
       return binding;
     }

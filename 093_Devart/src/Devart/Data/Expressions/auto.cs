@@ -854,11 +854,11 @@ internal sealed class TypedParameter : IParameter
             // Setting DbType always recomputes DataType, so the two stay in step. The constructor
             // sets the type through this property for that reason.
             this.dbType = value;
-            this.DataType = SqlTypeMapper.ToSqlDataType(this.dbType);
+            this.SqlDataType = SqlTypeMapper.ToSqlDataType(this.dbType);
         }
     }
 
-    public Devart.Data.Expressions.SqlDataType DataType
+    public Devart.Data.Expressions.SqlDataType SqlDataType
     {
         get { return this.dataType; }
         internal set { this.dataType = value; }

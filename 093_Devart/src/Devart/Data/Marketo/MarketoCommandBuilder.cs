@@ -202,7 +202,7 @@ namespace Devart.Data.Marketo
         /// Key columns are kept as a list and shown joined by semicolons; a null list reads as an
         /// empty string.
         /// </summary>
-        public override string KeyColumns
+        public string KeyColumns
         {
             get
             {

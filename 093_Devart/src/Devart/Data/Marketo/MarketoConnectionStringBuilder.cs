@@ -164,7 +164,7 @@ namespace Devart.Data.Marketo
     /// With loginOnly set, only the credentials and domain are compared, and the request limits and
     /// bulk flag are ignored.
     /// </summary>
-    public override bool EquivalentTo(ConnectionSettings connectionStringBuilder, bool loginOnly)
+    public override bool EquivalentTo(ConnectionStringBuilderBase connectionStringBuilder, bool loginOnly)
     {
       MarketoConnectionStringBuilder scsb = connectionStringBuilder as MarketoConnectionStringBuilder;
       if (scsb == null)

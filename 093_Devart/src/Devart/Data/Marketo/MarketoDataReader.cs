@@ -190,14 +190,14 @@ namespace Devart.Data.Marketo
       toDate = toDate.AddSeconds(1);
 
       // One converter per column, in the same order as the CSV fields.
-      dataConverters = new ColumnAccessor[Fields().Count];
+      dataConverters = new ValueConverter[Fields().Count];
 
       int i;
       ColumnBinding col;
       for (i = 0; i < Fields().Count; ++i)
       {
         col = Fields()[i];
-        dataConverters[i] = MarketoTypeConverter.GetDataConverter(col.DbType);
+        dataConverters[i] = ConverterRegistry.GetConverter(col.DbType);
       }
 
       jsonDataSource = new JObject();
@@ -247,7 +247,7 @@ namespace Devart.Data.Marketo
 
     public override bool GetBoolean(int i)
     {
-      return dataConverters[i].ToBool(GetRawValue(i));
+      return dataConverters[i].ToBoolean(GetRawValue(i));
     }
 
     public override byte GetByte(int i)
@@ -277,7 +277,7 @@ namespace Devart.Data.Marketo
 
     public override float GetFloat(int i)
     {
-      return dataConverters[i].ToFloat(GetRawValue(i));
+      return dataConverters[i].ToSingle(GetRawValue(i));
     }
 
     public override Guid GetGuid(int i)
@@ -302,12 +302,12 @@ namespace Devart.Data.Marketo
 
     public override string GetString(int i)
     {
-      return dataConverters[i].ToString(GetRawValue(i));
+      return dataConverters[i].ToText(GetRawValue(i));
     }
 
     public override object GetValue(int i)
     {
-      return dataConverters[i].GetValue(GetRawValue(i));
+      return dataConverters[i].ConvertValue(GetRawValue(i));
     }
 
     /// <summary>
@@ -338,7 +338,7 @@ namespace Devart.Data.Marketo
     private bool eof;
     private IMarketoClient dataStore;
     private CsvResultReader csvReader;
-    private ColumnAccessor[] dataConverters;
+    private ValueConverter[] dataConverters;
     private DateRangeReader view;
     private DateTime fromDate;
     private DateTime toDate;

@@ -225,7 +225,7 @@ namespace Devart.Data.Marketo
 
 		#region EntityDefinition overrides
 		
-		protected override ColumnField CreateField()
+		protected override ColumnDefinition CreateField()
 		{
             return new MarketoFieldMetadata();
 		}

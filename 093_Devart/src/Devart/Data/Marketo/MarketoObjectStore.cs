@@ -22,7 +22,7 @@ namespace Devart.Data.Marketo
             this.connection = connection;
         }
 
-        protected override EntityDefinition CreateObjectInstance()
+        protected override EntityDefinition CreateDefinition()
         {
             return new MarketoObject(this);
         }
@@ -36,7 +36,7 @@ namespace Devart.Data.Marketo
         /// Standard objects are added first; custom objects are marked Hidden and get category
         /// LoadMode.d.
         /// </summary>
-        protected override void LoadObjects()
+        protected override void PopulateObjects()
         {
             foreach (string name in EntityMetadataCatalog.AllEntityNames)
             {
@@ -232,7 +232,7 @@ namespace Devart.Data.Marketo
         /// Hidden objects first get metadata from the list cache; the category switch that follows
         /// may load and apply more metadata.
         /// </summary>
-        protected override void LoadObject(EntityDefinition definition)
+        protected override void PopulateObject(EntityDefinition definition)
         {
             var obj = (MarketoObject)definition;
             if (obj.Hidden())

@@ -139,7 +139,7 @@ namespace Devart.Common.Devart.Data.SqlShim1334925
 
         public override void ResetValue(object component)
         {
-            ConnectionSettings builder = (component as ConnectionSettings);
+            ConnectionStringBuilderBase builder = (component as ConnectionStringBuilderBase);
             if (null != builder)
             {
                 builder.Remove(this.DisplayName);
@@ -150,7 +150,7 @@ namespace Devart.Common.Devart.Data.SqlShim1334925
 
         public override void SetValue(object component, object value)
         {
-            ConnectionSettings builder = (component as ConnectionSettings);
+            ConnectionStringBuilderBase builder = (component as ConnectionStringBuilderBase);
 
             if (builder == null)
                 return;
@@ -168,13 +168,13 @@ namespace Devart.Common.Devart.Data.SqlShim1334925
                 RefreshComponent(builder);
         }
 
-        protected virtual void RefreshComponent(ConnectionSettings builder)
+        protected virtual void RefreshComponent(ConnectionStringBuilderBase builder)
         {
         }
 
         public override bool ShouldSerializeValue(object component)
         {
-            ConnectionSettings builder = (component as ConnectionSettings);
+            ConnectionStringBuilderBase builder = (component as ConnectionStringBuilderBase);
             return ((null != builder) && builder.ShouldSerialize(this.DisplayName));
         }
 
