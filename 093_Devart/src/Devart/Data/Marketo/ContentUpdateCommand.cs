@@ -7,12 +7,18 @@ namespace Devart.Data.Marketo
 {
   internal class ContentUpdateCommand : MarketoCommandBase
   {
-    public override string ContentType
+    private QueryStringBuilder eqs;
+    private Devart.Data.Expressions.SqlParameter b;
+    public override string GetMethodName()
     {
-      get
-      {
-        return "application/x-www-form-urlencoded; charset=utf-8";
-      }
+      return "application/x-www-form-urlencoded; charset=utf-8";
+    }
+    /// <summary>
+    /// A content update is sent one row a request through GetRequestStream; it has no batch body.
+    /// </summary>
+    public override Stream GetBatchStream(Devart.Data.IReadOnlyParameterCollection parameters, out int length)
+    {
+      throw new NotSupportedException();
     }
     public override MarketoBatchMode ResultMode
     {

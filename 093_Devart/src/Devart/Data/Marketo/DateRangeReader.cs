@@ -41,7 +41,7 @@ namespace Devart.Data.Marketo
 		public DateTime GetStartCreatedAt()
 		{
 			Devart.Data.ColumnInfoCollection w = new Devart.Data.ColumnInfoCollection();
-			w.Add(new Devart.Data.ColumnInfo(this.f().FindField("Created At")));
+			w.Add(new Devart.Data.ColumnInfo(this.GetObject().FindField("Created At")));
 			using (RowDataReader reader = new RowDataReader(this.StartRange(), w, new ParameterCollection()))
 			{
 				reader.NextResult();
@@ -54,7 +54,7 @@ namespace Devart.Data.Marketo
 		public DateTime GetEndCreatedAt()
 		{
 			Devart.Data.ColumnInfoCollection w = new Devart.Data.ColumnInfoCollection();
-			w.Add(new Devart.Data.ColumnInfo(this.f().FindField("Created At")));
+			w.Add(new Devart.Data.ColumnInfo(this.GetObject().FindField("Created At")));
 			using (RowDataReader reader = new RowDataReader(this.EndRange(), w, new ParameterCollection()))
 			{
 				reader.NextResult();

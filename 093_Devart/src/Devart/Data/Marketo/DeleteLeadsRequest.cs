@@ -12,7 +12,7 @@ namespace Devart.Data.Marketo
 		public override string GetHttpMethod()
 		{
 			// Access modes SingleEntity, b and d send deletes as POST; every other mode uses HTTP DELETE.
-			switch (this.f().FieldKind())
+			switch (this.GetObject().FieldKind())
 			{
 				case AccessMode.SingleEntity:
 				case AccessMode.b:
@@ -27,14 +27,14 @@ namespace Devart.Data.Marketo
 		public bool HasDeleteBy() { return hasDeleteBy; }
 		private void HasDeleteBy(bool value) { this.hasDeleteBy = value; }
 
-		public override string GetMethodName() { return ColumnPairWrapper.b; }
+		public override string GetMethodName() { return ColumnPairWrapper.JsonContentType; }
 
 		public DeleteLeadsRequest(MarketoObject descr, SqlDelete node, IParameterCollection row)
 			: base(descr)
 		{
 			ColumnValueCollector mf = new ColumnValueCollector(descr, node);
 
-			this.a(new MarketoUriBuilder(descr, mf, node, row));
+			this.SetUriBuilder(new MarketoUriBuilder(descr, mf, node, row));
 
 			this.HasDeleteBy(descr.FieldKind() == AccessMode.c || descr.FieldKind() == AccessMode.b);
 
@@ -42,10 +42,10 @@ namespace Devart.Data.Marketo
 			if (descr.FieldKind() == AccessMode.d)
 				foreach (var prop in mf.KeyColumns())
 				{
-					MarketoFieldMetadata p = this.f().FindField(prop.Key.Name);
+					MarketoFieldMetadata p = this.GetObject().FindField(prop.Key.Name);
 					SqlNode sqlNode = prop.Value;
-					this.e().AppendNamedValue(p.ApiName, String.Empty);
-					this.e().AppendNode(sqlNode, p, row);
+					this.GetUriBuilder().AppendNamedValue(p.ApiName, String.Empty);
+					this.GetUriBuilder().AppendNode(sqlNode, p, row);
 				}
 		}
 		StringBuilder body = new StringBuilder();
@@ -54,7 +54,7 @@ namespace Devart.Data.Marketo
 			builder.Append('{');
 			// For GUID-keyed objects the body states deleteBy idField and each item sends
 			// marketoGUID instead of a numeric id.
-			if (this.f().HasGuidField())
+			if (this.GetObject().HasGuidField())
 				builder.AppendFormat("\"{0}\":\"{1}\",", "deleteBy", "idField");
 			builder.Append("\"input\":[");
 		}
@@ -67,12 +67,12 @@ namespace Devart.Data.Marketo
 			object value;
 
 			// For ListMembers the key is the last parameter in the row; otherwise it is the first.
-			if (this.f().Name() == "ListMembers")
+			if (this.GetObject().Name() == "ListMembers")
 				value = row.Last().Value;
 			else
 				value = row.First().Value;
 
-			if (this.f().HasGuidField())
+			if (this.GetObject().HasGuidField())
 				builder.AppendFormat("{{\"marketoGUID\": \"{0}\"}}", value);
 			else
 				builder.AppendFormat("{{\"id\": {0}}}", value);
@@ -100,7 +100,7 @@ namespace Devart.Data.Marketo
 					body.Append(',');
 				this.AppendItem(body, pp);
 				length++;
-				if (length >= this.f().Priority())
+				if (length >= this.GetObject().Priority())
 					break;
 			}
 			this.AppendFooter(body);

@@ -30,9 +30,9 @@ namespace Devart.Data.Marketo
 
 		public int ReturnLimit { get; private set; }
 
-		public override string HttpMethod
+		public override string GetHttpMethod()
 		{
-			get { return "GET"; }
+			return "GET";
 		}
 
 		public PagedGetRequest(MarketoObject objectInfo) 

@@ -20,7 +20,7 @@ namespace Devart.Data.Marketo
         {
             for (int i = 0; i < statement.Columns.Count; i++)
             {
-                if (GetMarketoObject().FindField(statement.Columns[i].Name).UpdateOnInsert)
+                if (GetObject().FindField(statement.Columns[i].Name).UpdateOnInsert)
                     yield return new KeyValuePair<SqlColumn, SqlNode>(statement.Columns[i], statement.Values[i]);
             }
         }

@@ -19,14 +19,14 @@ namespace Devart.Data.Marketo
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public override string HttpMethod()
+		public override string GetHttpMethod()
 		{
 			return "GET";
 		}
 
 		public PagedGetRequest CreateRequest(IDataRecordReader record, out bool firstFlag, out bool secondFlag)
 		{
-			return new PagedGetRequest(this.f(), record, out firstFlag, out secondFlag, this.columns);
+			return new PagedGetRequest(this.GetObject(), record, out firstFlag, out secondFlag, this.columns);
 		}
 
 		/// <summary>

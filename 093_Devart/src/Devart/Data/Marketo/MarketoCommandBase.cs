@@ -24,7 +24,7 @@ namespace Devart.Data.Marketo
       private set => this.fMode = value;
     }
 
-    public override string RequestMethod => "POST";
+    public override string GetHttpMethod() => "POST";
 
     public MarketoCommandBase(
       MarketoObject command,
@@ -41,27 +41,27 @@ namespace Devart.Data.Marketo
       for (int index = 0; index < statement.Columns.Count; ++index)
       {
         // FindField may yield null for unknown columns; the null key is stored as it comes.
-        MarketoFieldMetadata fieldMetadata = this.Meta.FindField(statement.Columns[index].Name);
+        MarketoFieldMetadata fieldMetadata = this.GetObject().FindField(statement.Columns[index].Name);
         SqlNode sqlNode = statement.Values[index];
         this.columnValues.Add(new KeyValuePair<MarketoFieldMetadata, SqlNode>(fieldMetadata, sqlNode));
       }
-      this.fColumnsSelect = new ColumnValueCollector(this.Meta, statement);
+      this.fColumnsSelect = new ColumnValueCollector(this.GetObject(), statement);
       foreach (KeyValuePair<SqlColumn, SqlNode> keyValuePair in this.fColumnsSelect.AllColumns())
       {
-        MarketoFieldMetadata fieldMetadata = this.Meta.FindField(keyValuePair.Key.Name);
+        MarketoFieldMetadata fieldMetadata = this.GetObject().FindField(keyValuePair.Key.Name);
         this.columnValues.Add(new KeyValuePair<MarketoFieldMetadata, SqlNode>(fieldMetadata, keyValuePair.Value));
       }
       // Required columns are added only when not already present, compared by field reference, so
       // an explicit value is kept.
       foreach (KeyValuePair<SqlColumn, SqlNode> keyValuePair in this.fColumnsSelect.RequiredColumns())
       {
-        MarketoFieldMetadata col = this.Meta.FindField(keyValuePair.Key.Name);
+        MarketoFieldMetadata col = this.GetObject().FindField(keyValuePair.Key.Name);
         if (!Enumerable.Any<KeyValuePair<MarketoFieldMetadata, SqlNode>>((IEnumerable<KeyValuePair<MarketoFieldMetadata, SqlNode>>) this.columnValues, (Func<KeyValuePair<MarketoFieldMetadata, SqlNode>, bool>) (c => (object) c.Key == (object) col)))
           this.columnValues.Add(new KeyValuePair<MarketoFieldMetadata, SqlNode>(col, keyValuePair.Value));
       }
-      this.SetParameters(new MarketoUriBuilder(command, this.fColumnsSelect, statement, parameters, updateMode));
+      this.SetUriBuilder(new MarketoUriBuilder(command, this.fColumnsSelect, statement, parameters, updateMode));
       // Only the update path quotes string parameters.
-      this.Parameters.QuoteStrings = true;
+      this.GetUriBuilder().QuoteStrings = true;
     }
 
     public MarketoCommandBase(
@@ -77,12 +77,12 @@ namespace Devart.Data.Marketo
       this.columnValues = new List<KeyValuePair<MarketoFieldMetadata, SqlNode>>();
       for (int index = 0; index < statement.Columns.Count; ++index)
       {
-        MarketoFieldMetadata fieldMetadata = this.Meta.FindField(statement.Columns[index].Name);
+        MarketoFieldMetadata fieldMetadata = this.GetObject().FindField(statement.Columns[index].Name);
         SqlNode sqlNode = statement.Values[index];
         this.columnValues.Add(new KeyValuePair<MarketoFieldMetadata, SqlNode>(fieldMetadata, sqlNode));
       }
-      this.fColumnsSelect = new ColumnValueCollector(this.Meta, statement);
-      this.SetParameters(new MarketoUriBuilder(command, this.fColumnsSelect, statement, parameters));
+      this.fColumnsSelect = new ColumnValueCollector(this.GetObject(), statement);
+      this.SetUriBuilder(new MarketoUriBuilder(command, this.fColumnsSelect, statement, parameters));
     }
   }
 }

@@ -322,7 +322,7 @@ namespace Devart.Data.Marketo
 			// _method=GET. The query goes in the body, which avoids URL length limits. LeadChanges
 			// is excluded and always goes as a plain GET, however long its URL.
 			if ((reqUrl.Length > 4096) && reqUri.Query != null && reqUri.Query.Length > 0 &&
-				cmd.Metadata().Name() != "LeadChanges")
+				cmd.GetObject().Name() != "LeadChanges")
 			{
 				return DoRateLimitAction(() => {
 					MarketoResponse resp = null;
@@ -333,7 +333,7 @@ namespace Devart.Data.Marketo
 							"POST", mrStr, "application/x-www-form-urlencoded;charset=\"utf-8\"", null, _accessToken, null, null, null, null))
 						{
 							JObject json = _http.ParseJsonObject(response, true);
-							resp = HandleResponse(json, cmd.Metadata());
+							resp = HandleResponse(json, cmd.GetObject());
 							cmd.NextPageToken = resp.NextPageToken;
 						}
 					}
@@ -348,7 +348,7 @@ namespace Devart.Data.Marketo
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 					{
 						JObject json = _http.ParseJsonObject(response, true);
-						resp = HandleResponse(json, cmd.Metadata());
+						resp = HandleResponse(json, cmd.GetObject());
 						cmd.NextPageToken = resp.NextPageToken;
 					}
 					return resp;
@@ -361,7 +361,7 @@ namespace Devart.Data.Marketo
 			JArray resp = null;
 			using (Stream mrStr = cmd.GetRequestStream(parameters))
 			{
-				string reqUrl = _apiEndpoint + (cmd.UrlFormatter().Render(parameters) as string);
+				string reqUrl = _apiEndpoint + (cmd.GetUriBuilder().Render(parameters) as string);
 				DoRateLimitAction(() => {
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, "POST", mrStr, null, null, _accessToken, null, null, null, null))
 					{
@@ -380,12 +380,12 @@ namespace Devart.Data.Marketo
 			IEnumerable<MarketoResult> results = null;
 			using (Stream mrStr = cmd.GetRequestStream(parameters))
 			{
-				string reqUrl = _apiEndpoint + (cmd.UrlFormatter().Render(parameters) as string);
+				string reqUrl = _apiEndpoint + (cmd.GetUriBuilder().Render(parameters) as string);
 				DoRateLimitAction(() => {
 					using (HttpWebResponse response = _http.SendRequest(reqUrl, cmd.GetHttpMethod(), mrStr, cmd.GetMethodName(), null, _accessToken, null, null, null, null))
 					{
 						JObject json = _http.ParseJsonObject(response, true);
-						results = HandleResponse(json, cmd.Metadata()).GetResult<MarketoResult>();
+						results = HandleResponse(json, cmd.GetObject()).GetResult<MarketoResult>();
 					}
 				});
 			}
@@ -399,7 +399,7 @@ namespace Devart.Data.Marketo
 		public IEnumerable<MarketoResult> ReadAllResults(RequestBody cmd, IReadOnlyParameterCollection parameters)
 		{
 			var results = new List<MarketoResult>();
-			string reqUrl = _apiEndpoint + (cmd.UrlFormatter().Render(parameters) as string);
+			string reqUrl = _apiEndpoint + (cmd.GetUriBuilder().Render(parameters) as string);
 			while (true)
 			{
 				int count;
@@ -411,7 +411,7 @@ namespace Devart.Data.Marketo
 						using (HttpWebResponse response = _http.SendRequest(reqUrl, cmd.GetHttpMethod(), batch, cmd.GetMethodName(), null, _accessToken, null, null, null, null))
 						{
 							JObject json = _http.ParseJsonObject(response, true);
-							results.AddRange(HandleResponse(json, cmd.Metadata()).GetResult<MarketoResult>());
+							results.AddRange(HandleResponse(json, cmd.GetObject()).GetResult<MarketoResult>());
 						}
 					});
 				}

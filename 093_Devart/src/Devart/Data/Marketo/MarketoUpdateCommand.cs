@@ -93,7 +93,7 @@ namespace Devart.Data.Marketo
 			{
 				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
 				JObject result = base.g().hf(command, parameters);
-				return new an(base.g(), command.f(), result, base.Columns(), base.HasWhereClause());
+				return new an(base.g(), command.GetObject(), result, base.Columns(), base.HasWhereClause());
 			}
 
 			private IDataRecordReader ReadResults(IEnumerable<MarketoResult> results)
@@ -106,7 +106,7 @@ namespace Devart.Data.Marketo
 				}
 				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
 				// Tables keyed by GUID report marketoGUID values; all others report integer ids.
-				if (command.f().HasGuidField())
+				if (command.GetObject().HasGuidField())
 				{
 					IEnumerable<MarketoResult> source = Enumerable.Where(results, (MarketoResult result) => result.status != ResultStatus.skipped);
 					string[] array = Enumerable.ToArray(Enumerable.Select(source, (MarketoResult result) => result.marketoGUID));
@@ -220,7 +220,7 @@ namespace Devart.Data.Marketo
 					if (resultMode == MarketoBatchMode.MarketoDateTime)
 					{
 						JObject result = this.ExecuteBatchJson(command, parameters);
-						return new an(base.g(), command.f(), result, base.Columns(), base.HasWhereClause());
+						return new an(base.g(), command.GetObject(), result, base.Columns(), base.HasWhereClause());
 					}
 					if (resultMode != MarketoBatchMode.UpperMarketoId)
 					{

@@ -12,30 +12,30 @@ namespace Devart.Data.Marketo
 		public MemberStatusRequest(MarketoObject source, int id, bool readActivity = false, ApprovalState status = ApprovalState.Default)
 			: base(source)
 		{
-			this.e().AppendPathSeparator();
-				this.e().AppendText(this.f().SourceKey());
+			this.GetUriBuilder().AppendPathSeparator();
+				this.GetUriBuilder().AppendText(this.GetObject().SourceKey());
 
-				this.e().AppendPathSeparator();
-				this.e().AppendText(id.ToString());
+				this.GetUriBuilder().AppendPathSeparator();
+				this.GetUriBuilder().AppendText(id.ToString());
 					if (readActivity)
 					{
-						this.e().AppendPathSeparator();
-						this.e().WriteContentElement();
+						this.GetUriBuilder().AppendPathSeparator();
+						this.GetUriBuilder().WriteContentElement();
 					}
-					this.e().AppendJsonSuffix();
+					this.GetUriBuilder().AppendJsonSuffix();
 
 				// Only Approved and Draft add a status filter; the default sends none.
 				switch (status)
 				{
 					case ApprovalState.Approved:
-						this.e().AppendNamedValue("status", "approved");
+						this.GetUriBuilder().AppendNamedValue("status", "approved");
 						break;
 					case ApprovalState.Draft:
-						this.e().AppendNamedValue("status", "draft");
+						this.GetUriBuilder().AppendNamedValue("status", "draft");
 						break;
 				}
 
-				this.e().ContentOnly(true);
+				this.GetUriBuilder().ContentOnly(true);
 		}
 	}
 }

@@ -14,11 +14,11 @@ namespace Devart.Data.Marketo
     {
       ColumnValueCollector collector = new ColumnValueCollector(marketoObject, stmt);
       MarketoFieldMetadata keyField = marketoObject.FindKeyField();
-      GetBuilder().AppendPathSeparator();
-      GetBuilder().Append(marketoObject.SourceName);
-      GetBuilder().AppendPathSeparator();
-      GetBuilder().AppendNode(collector.FindNodeIgnoreCase((ColumnMetadata)keyField), (ColumnDefinition)keyField, parameters);
-      GetBuilder().AppendJsonSuffix();
+      GetUriBuilder().AppendPathSeparator();
+      GetUriBuilder().Append(marketoObject.SourceName);
+      GetUriBuilder().AppendPathSeparator();
+      GetUriBuilder().AppendNode(collector.FindNodeIgnoreCase((ColumnMetadata)keyField), (ColumnDefinition)keyField, parameters);
+      GetUriBuilder().AppendJsonSuffix();
     }
 
     public override string GetHttpMethod() => "GET";
