@@ -5,62 +5,62 @@ using System.Text;
 using Devart.Data.Expressions;
 
 namespace Devart.Data.Marketo {
-  internal class MarketoUrlEncodedUpsertQuery : MarketoFlow {
+  internal class MarketoBatchQuery : MarketoCommandBase {
 
-    private ArrayWriter queryBuilder;
-    private RequestBodyKind resultMode;
+    private JsonValueConverter queryBuilder;
+    private MarketoBatchMode resultMode;
 
     #region Overriden
 
-    public override string ContentType { get { return "application/x-www-form-urlencoded; charset=utf-8"; } }
-    public override RequestBodyKind ResultMode { get { return resultMode; } }
+    public override string GetMethodName() { return "application/x-www-form-urlencoded; charset=utf-8"; }
+    public override MarketoBatchMode ResultMode { get { return resultMode; } }
 
-    public override Stream GetBodyStream(OpDataReader dataReader) {
+    public override Stream GetRequestStream(IParameterCollection dataReader) {
       // The built string may start with '?', which a form-encoded body must not carry, so it is
       // trimmed before UTF-8 encoding.
-      return new MemoryStream(Encoding.UTF8.GetBytes((queryBuilder.GetArrayValue(dataReader) as string).TrimStart('?')));
+      return new MemoryStream(Encoding.UTF8.GetBytes((queryBuilder.Render(dataReader) as string).TrimStart('?')));
     }
 
-    public override Stream CreateResponseStream(PersistentParams @params, out int conLength) {
+    public override Stream GetBatchStream(IReadOnlyParameterCollection @params, out int conLength) {
       throw new NotSupportedException("MarketoUrlEnUpsertQuery()");
     }
 
     #endregion Overriden
 
-    public MarketoUrlEncodedUpsertQuery(MarketoRequestContext owner, SqlUpdate query, OpDataReader dataReader, MarketoOperation operation, RequestBodyKind crud = RequestBodyKind.Context) : base(owner, query, dataReader, operation) {
-      queryBuilder = new ArrayWriter(owner, Mode);
+    public MarketoBatchQuery(MarketoObject owner, SqlUpdate query, IParameterCollection dataReader, MarketoUpdateMode operation, MarketoBatchMode crud = MarketoBatchMode.MarketoDateTime) : base(owner, query, dataReader, operation) {
+      queryBuilder = new JsonValueConverter(owner, Mode);
       Initialize(dataReader);
       resultMode = crud;
     }
 
-    public MarketoUrlEncodedUpsertQuery(MarketoRequestContext owner, SqlInsert query, OpDataReader dataReader, RequestBodyKind crud = RequestBodyKind.Context) : base(owner, query, dataReader, false) {
-      queryBuilder = new ArrayWriter(owner, Mode);
+    public MarketoBatchQuery(MarketoObject owner, SqlInsert query, IParameterCollection dataReader, MarketoBatchMode crud = MarketoBatchMode.MarketoDateTime) : base(owner, query, dataReader, false) {
+      queryBuilder = new JsonValueConverter(owner, Mode);
       Initialize(dataReader);
       resultMode = crud;
     }
 
-    private void Initialize(OpDataReader dataReader) {
+    private void Initialize(IParameterCollection dataReader) {
       // Array fields are written first. Virtual foreign keys, disabled primary keys and grouped
       // complex fields are left out.
-      foreach (var keyValue in Fields.Where(kv => kv.Key.IsArrayType && !kv.Key.VirtualFK && (!kv.Key.IsPrimaryKey || kv.Key.IsEnabled) && (!kv.Key.IsComplex || kv.Key.FlatSend))) {
+      foreach (var keyValue in columnValues.Where(kv => kv.Key.IsArrayType && !kv.Key.VirtualFK && (!kv.Key.IsPrimaryKey || kv.Key.IsEnabled) && (!kv.Key.IsComplex || kv.Key.FlatSend))) {
         var prop = keyValue.Key;
-        var valueIndex = dataReader.GetOrdinal(((SqlParameter)keyValue.Value).Name);
+        var valueIndex = dataReader.IndexOf(((SqlParameter)keyValue.Value).Name);
         // Update mode uses the update name and other modes use the insert name, each falling back
         // to ApiName.
-        queryBuilder.WriteYes(Mode != MarketoImportMode.Update ? prop.ApiInsertName ?? prop.ApiName : prop.ApiUpdateName ?? prop.ApiName, string.Empty);
-        queryBuilder.PlainBuild(valueIndex, prop, prop.StructureType);
+        queryBuilder.AppendNamedValue(Mode != JsonMode.Empty ? prop.ApiInsertName ?? prop.ApiName : prop.ApiUpdateName ?? prop.ApiName, string.Empty);
+        queryBuilder.AddArrayPlaceholder(valueIndex, prop, prop.StructureType);
       }
       // Non-flat complex fields are grouped by ParentName, and each group is saved as one value
       // under that parent name.
-      foreach (var array in Fields.Where(kv => !kv.Key.VirtualFK && kv.Key.IsComplex && !kv.Key.FlatSend).GroupBy(kv => kv.Key.ParentName).Select(group => group)) {
+      foreach (var array in columnValues.Where(kv => !kv.Key.VirtualFK && kv.Key.IsComplex && !kv.Key.FlatSend).GroupBy(kv => kv.Key.ParentName).Select(group => group)) {
         if (array.Count() > 0) {
           var complexWriter = new ComplexWriter();
           complexWriter.BeginWriting();
           foreach (var columnValue in array) {
-            var valueIndex = dataReader.GetOrdinal(((SqlParameter)columnValue.Value).Name);
+            var valueIndex = dataReader.IndexOf(((SqlParameter)columnValue.Value).Name);
             // A grouped complex field cannot itself be an array.
             if (columnValue.Key.IsArrayType) throw new NotSupportedException();
-            if (Mode == MarketoImportMode.Update)
+            if (Mode == JsonMode.Empty)
               complexWriter.WriteYes(valueIndex, columnValue.Key, columnValue.Key.ApiUpdateName ?? columnValue.Key.ApiName, null);
             else {
               complexWriter.StartStruct(columnValue.Key.ApiInsertName ?? columnValue.Key.ApiName);
@@ -71,21 +71,22 @@ namespace Devart.Data.Marketo {
           queryBuilder.SaveComplexValue(array.Key, complexWriter);
         }
       }
-      for (int i = 0; i < Fields.Count; i++) {
-        var kv = Fields[i];
+      for (int i = 0; i < columnValues.Count; i++) {
+        var kv = columnValues[i];
         var prop = kv.Key;
-        var valueIndex = dataReader.GetOrdinal(((SqlParameter)Fields[i].Value).Name);
+        var valueIndex = dataReader.IndexOf(((SqlParameter)columnValues[i].Value).Name);
         // These are the fields written by the two loops above, or left out by both, so each field
         // is sent at most once.
         if (prop.IsArrayType || prop.VirtualFK || prop.IsPrimaryKey && !prop.IsEnabled || (prop.IsComplex && !prop.FlatSend)) continue;
-        if (Mode == MarketoImportMode.Update) {
-          queryBuilder.WriteYes(prop.ApiUpdateName ?? prop.ApiName, string.Empty);
-          queryBuilder.WriteSmart(valueIndex, prop, prop.StructureType);
-        } else queryBuilder.WriteField(valueIndex, Mode != MarketoImportMode.Update ? prop.ApiInsertName ?? prop.ApiName : prop.ApiUpdateName ?? prop.ApiName, prop);
+        if (Mode == JsonMode.Empty) {
+          queryBuilder.AppendNamedValue(prop.ApiUpdateName ?? prop.ApiName, string.Empty);
+          queryBuilder.AddPlaceholder(valueIndex, prop, prop.StructureType);
+        } else queryBuilder.WriteField(valueIndex, Mode != JsonMode.Empty ? prop.ApiInsertName ?? prop.ApiName : prop.ApiUpdateName ?? prop.ApiName, prop);
       }
     }
   }
 
+#if MARKETO_COPIES // another version of 093's ContentUpdateCommand (093_Devart/src/Devart/Data/Marketo/ContentUpdateCommand.cs is built)
   internal class MarketoContentQuery : MarketoFlow {
 
     private ArrayWriter queryBuilder;
@@ -125,4 +126,5 @@ namespace Devart.Data.Marketo {
       queryBuilder.WriteSmart(dataReader.GetOrdinal(contentField.Name), null, null);
     }
   }
+#endif
 }

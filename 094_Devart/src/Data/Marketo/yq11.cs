@@ -7,18 +7,20 @@ using System.Text;
 using Devart.Data.Expressions;
 namespace Devart.Data.Marketo
 {
-	internal class MarketoJsonImportRequest : m
+	internal class MarketoInsertQuery : MarketoCommandBase
 	{
+		private StringBuilder emo;
+		private MarketoJsonWriter emn;
 		private void AppendHeader(StringBuilder builder)
 		{
-			bool isLeads = f().bo9() == "Leads";
+			bool isLeads = GetObject().bo9() == "Leads";
 			builder.Append('{');
 			switch (this.Mode)
 			{
-				case MarketoImportMode.c:
+				case JsonMode.InsertOnly:
 					builder.AppendFormat("\"{0}\":\"{1}\"", "action", "createOnly");
 					break;
-				case MarketoImportMode.b:
+				case JsonMode.Empty:
 				{
 					builder.AppendFormat("\"{0}\":\"{1}\"", "action", "updateOnly");
 					builder.Append(',');
@@ -30,7 +32,7 @@ namespace Devart.Data.Marketo
 						builder.AppendFormat("\"{0}\":\"{1}\"", "dedupeBy", "idField");
 					break;
 				}
-				case MarketoImportMode.a:
+				case JsonMode.Upsert:
 				{
 					builder.AppendFormat("\"{0}\":\"{1}\"", "action", "createOrUpdate");
 					// In create-or-update mode, only Leads name a lookup field.
@@ -47,19 +49,19 @@ namespace Devart.Data.Marketo
 			builder.Append(',');
 			builder.Append("\"input\":[");
 		}
-		public MarketoJsonImportRequest(MarketoRequestContext context, SqlUpdate update, o parameters, IConnectionContext connection) : base(context, update, parameters, connection)
+		public MarketoInsertQuery(MarketoObject context, SqlUpdate update, IParameterCollection parameters, MarketoUpdateMode connection) : base(context, update, parameters, connection)
 		{
 			emo = new StringBuilder();
-			emn = new MarketoRecordWriter(context, Mode);
+			emn = new MarketoJsonWriter(context, Mode);
 			ConfigureWriter(parameters);
 		}
-		public MarketoJsonImportRequest(MarketoRequestContext context, SqlInsert insert, o parameters, bool bulk = false) : base(context, insert, parameters, bulk)
+		public MarketoInsertQuery(MarketoObject context, SqlInsert insert, IParameterCollection parameters, bool bulk = false) : base(context, insert, parameters, bulk)
 		{
 			emo = new StringBuilder();
-			emn = new MarketoRecordWriter(context, Mode);
+			emn = new MarketoJsonWriter(context, Mode);
 			ConfigureWriter(parameters);
 		}
-		public override Stream GetRequestStream(o parameters)
+		public override Stream GetRequestStream(IParameterCollection parameters)
 		{
 			// The builder is rebuilt on each call so an earlier body never leaks into the next
 			// request.
@@ -68,14 +70,14 @@ namespace Devart.Data.Marketo
 			emo.Append(emn.g3(parameters));
 			AppendFooter(emo);
 			string request = emo.ToString();
-			return new MemoryStream(Devart.Data.Marketo.f.a.GetBytes(request));
+			return new MemoryStream(RequestBody.Utf8.GetBytes(request));
 		}
-		public override Stream GetBulkRequestStream(p source, out int count)
+		public override Stream GetBatchStream(IReadOnlyParameterCollection source, out int count)
 		{
 			emo = new StringBuilder();
 			count = 0;
 			AppendHeader(emo);
-			while (source.im())
+			while (source.IsReadOnly())
 			{
 				// A comma goes before every record except the first, so the input array stays
 				// valid JSON.
@@ -86,23 +88,23 @@ namespace Devart.Data.Marketo
 				// The limit is checked only after a record is written, so every batch holds at
 				// least one record even if the limit is zero. Rows past the limit stay unread in
 				// the source for the next call.
-				if (count >= f().n())
+				if (count >= GetObject().n())
 					break;
 			}
 			AppendFooter(emo);
 			string request = emo.ToString();
-			return new MemoryStream(Devart.Data.Marketo.f.a.GetBytes(request));
+			return new MemoryStream(RequestBody.Utf8.GetBytes(request));
 		}
 		private void AppendFooter(StringBuilder builder)
 		{
 			builder.Append("]}");
 		}
-		private void ConfigureWriter(o parameters)
+		private void ConfigureWriter(IParameterCollection parameters)
 		{
 			emn.b();
 			// Complex fields are grouped by parent name and written before the plain fields.
 			foreach (var group in
-				from i in ekc
+				from i in columnValues
 				where !i.Key.VirtualFK && i.Key.IsComplex
 				group i by i.Key.ParentName
 				into j
@@ -115,7 +117,7 @@ namespace Devart.Data.Marketo
 					int index = parameters.q((entry.Value as SqlParameter).Name);
 					// Update-only mode uses the update name, falling back to the API name. Other
 					// modes use the insert name.
-					if (Mode == MarketoImportMode.b)
+					if (Mode == JsonMode.Empty)
 					{
 						emn.b(entry.Key.ApiUpdateName ?? entry.Key.ApiName);
 						emn.bm8(index, entry.Key);
@@ -125,17 +127,17 @@ namespace Devart.Data.Marketo
 				}
 				emn.d();
 			}
-			foreach (var entry in from i in ekc where !i.Key.VirtualFK && !i.Key.IsComplex select i)
+			foreach (var entry in from i in columnValues where !i.Key.VirtualFK && !i.Key.IsComplex select i)
 			{
 				MarketoFieldMetadata field = entry.Key;
 				int index = parameters.q((entry.Value as SqlParameter).Name);
 				if (field.IsArrayType)
 				{
-					emn.b((Mode != MarketoImportMode.b) ? field.ApiInsertName ?? field.ApiName : field.ApiUpdateName ?? field.ApiName);
+					emn.b((Mode != JsonMode.Empty) ? field.ApiInsertName ?? field.ApiName : field.ApiUpdateName ?? field.ApiName);
 					emn.bod(index, field, field.StructureType);
 					continue;
 				}
-				if (Mode == MarketoImportMode.b)
+				if (Mode == JsonMode.Empty)
 				{
 					emn.b(field.ApiUpdateName ?? field.ApiName);
 					emn.bm8(index, field);
@@ -145,18 +147,19 @@ namespace Devart.Data.Marketo
 			}
 			emn.d();
 		}
-		public override RequestBodyKind GetBodyKind()
+		public override MarketoBatchMode ResultMode
 		{
-			return RequestBodyKind.a;
+			get { return MarketoBatchMode.UpperMarketoId; }
 		}
-		public override string GetContentType()
+		public override string GetMethodName()
 		{
-			return Devart.Data.Marketo.c.b;
+			return ColumnPairWrapper.JsonContentType;
 		}
 	}
-	internal class MarketoMultipartRequest : m
+	internal class MarketoStandardQuery : MarketoCommandBase
 	{
-		private List<KeyValuePair<string, string>> CollectFormFields(o parameters, out byte[] content, out string contentField, out string fileName, out string mimeType)
+		private string emu;
+		private List<KeyValuePair<string, string>> CollectFormFields(IParameterCollection parameters, out byte[] content, out string contentField, out string fileName, out string mimeType)
 		{
 			var fields = new List<KeyValuePair<string, string>>();
 			var complexFields = new List<KeyValuePair<int, MarketoFieldMetadata>>();
@@ -165,11 +168,11 @@ namespace Devart.Data.Marketo
 			fileName = null;
 			// Used when no mimeType field is supplied.
 			mimeType = "text/html";
-			for (int position = 0; position < ekc.Count; position++)
+			for (int position = 0; position < columnValues.Count; position++)
 			{
-				var entry = ekc[position];
+				var entry = columnValues[position];
 				var field = entry.Key;
-				int index = parameters.q((ekc[position].Value as SqlParameter).Name);
+				int index = parameters.q((columnValues[position].Value as SqlParameter).Name);
 				if (!field.VirtualFK)
 				{
 					if (field.IsComplex)
@@ -234,24 +237,24 @@ namespace Devart.Data.Marketo
 			}
 			return fields;
 		}
-		public MarketoMultipartRequest(MarketoRequestContext context, SqlUpdate update, o parameters, IConnectionContext connection) : base(context, update, parameters, connection)
+		public MarketoStandardQuery(MarketoObject context, SqlUpdate update, IParameterCollection parameters, MarketoUpdateMode connection) : base(context, update, parameters, connection)
 		{
 			// The boundary appears in both the content type and the body, so one instance must
 			// serve both.
 			emu = Guid.NewGuid().ToString("N");
 		}
-		public MarketoMultipartRequest(MarketoRequestContext context, SqlInsert insert, o parameters) : base(context, insert, parameters, false)
+		public MarketoStandardQuery(MarketoObject context, SqlInsert insert, IParameterCollection parameters) : base(context, insert, parameters, false)
 		{
 			emu = Guid.NewGuid().ToString("N");
 		}
-		public override Stream GetRequestStream(o parameters)
+		public override Stream GetRequestStream(IParameterCollection parameters)
 		{
 			byte[] binaryContent;
 			string contentField;
 			string fileName;
 			string mimeType;
 			var request = CollectFormFields(parameters, out binaryContent, out contentField, out fileName, out mimeType);
-			if (f().bo9() == "Files")
+			if (GetObject().bo9() == "Files")
 			{
 				int folderPropertyIndex = -1;
 				folderPropertyIndex = request.FindIndex(p => p.Key == "folder");
@@ -266,7 +269,7 @@ namespace Devart.Data.Marketo
 			}
 			return new MarketoMultipartContent(binaryContent, contentField, fileName, emu, request, mimeType);
 		}
-		public override Stream GetBulkRequestStream(p source, out int count)
+		public override Stream GetBatchStream(IReadOnlyParameterCollection source, out int count)
 		{
 			throw new NotImplementedException("form/data query does not support bulk operation");
 		}
@@ -274,13 +277,13 @@ namespace Devart.Data.Marketo
 		{
 			return "POST";
 		}
-		public override string GetContentType()
+		public override string GetMethodName()
 		{
 			return string.Format("multipart/form-data; boundary={0}", emu);
 		}
-		public override RequestBodyKind GetBodyKind()
+		public override MarketoBatchMode ResultMode
 		{
-			return RequestBodyKind.b;
+			get { return MarketoBatchMode.MarketoDateTime; }
 		}
 	}
 }
