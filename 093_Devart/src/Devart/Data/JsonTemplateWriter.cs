@@ -200,8 +200,8 @@ namespace Devart.Data
 					if (dependent.PreviousPlaceholder() != null)
 						dependent.PreviousPlaceholder().SetLeadingSeparator(DefaultSeparator);
 					string text = FormatValue(
-						a_params.GetParameter(a_placeholder.Position).Value,
-						a_placeholder.Descriptor != null ? a_placeholder.Descriptor.DbType : a_params.GetParameter(a_placeholder.Position).DbType,
+						a_params[a_placeholder.Position].Value,
+						a_placeholder.Descriptor != null ? a_placeholder.Descriptor.DbType : a_params[a_placeholder.Position].DbType,
 						a_placeholder.Descriptor);
 					return String.Format("{0}{1}:{2}{3}{4}{5}", dependent.LeadingSeparator(), dependent.PropertyName(), dependent.ValuePrefix(), text, dependent.ValueSuffix(), dependent.TrailingSeparator());
 				}
@@ -222,7 +222,7 @@ namespace Devart.Data
 				else if (placeholder is ConditionalPlaceholder)
 					value = ((ConditionalPlaceholder)placeholder).BuildConditionalText(a_params);
 				else
-					value = a_params.GetParameter(a_placeholder.Position).Value;
+					value = a_params[a_placeholder.Position].Value;
 
 				// The placeholder's fixed Value is used only when the parameter gives null or
 				// DBNull.
@@ -244,7 +244,7 @@ namespace Devart.Data
 
 				string text = (placeholder is RawJsonPlaceholder)
 					? value.ToString()
-					: FormatValue(value, a_placeholder.Descriptor != null ? a_placeholder.Descriptor.DbType : a_params.GetParameter(a_placeholder.Position).DbType, a_placeholder.Descriptor);
+					: FormatValue(value, a_placeholder.Descriptor != null ? a_placeholder.Descriptor.DbType : a_params[a_placeholder.Position].DbType, a_placeholder.Descriptor);
 				return String.Format("{0}{1}:{2}{3}{4}{5}", placeholder.LeadingSeparator(), placeholder.PropertyName(), placeholder.ValuePrefix(), text, placeholder.ValueSuffix(), placeholder.TrailingSeparator());
 			}
 
@@ -719,7 +719,7 @@ namespace Devart.Data
 
 			public override string BuildConditionalText(IParameterCollection a_params)
 			{
-				object value = a_params.GetParameter(Position).Value;
+				object value = a_params[Position].Value;
 				// Null or empty input returns null, and FormatPlaceholder then drops this array
 				// element together with its separator. DBNull is not caught here; it goes on to
 				// FormatValue and is written as "".

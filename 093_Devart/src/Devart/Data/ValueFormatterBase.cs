@@ -107,14 +107,14 @@ namespace Devart.Data
 		{
 			// A null parameter value falls back to the default stored in the placeholder; DBNull
 			// does not fall back and is printed as NullText.
-			var value = parameters.GetParameter(placeholder.Position).Value;
+			var value = parameters[placeholder.Position].Value;
 			if (value == null)
 				value = placeholder.Value;
 
 			if (placeholder is ArrayPlaceholder)
 				return FormatArrayPlaceholder((ArrayPlaceholder)placeholder, value);
 
-			return FormatValue(value, parameters.GetParameter(placeholder.Position).DbType, placeholder.Descriptor);
+			return FormatValue(value, parameters[placeholder.Position].DbType, placeholder.Descriptor);
 		}
 
 		protected virtual string FormatValue(object value, DbType paramType, ColumnMetadata pipeField)

@@ -175,12 +175,12 @@ namespace Devart.Data.Marketo
     {
       KeyValuePair<SqlColumn, SqlNode> keyColumn = columnValues.KeyColumns.First();
       string parameterName = (keyColumn.Value as SqlParameter).Name;
-      return Convert.ToInt32(parameters.m(parameterName).Value);
+      return Convert.ToInt32(parameters[parameterName].Value);
     }
 
     public static bool TryCreate(out ExpressionBase query, MarketoObject obj, SqlUpdate update, IParameterCollection parameters)
     {
-      IEnumerable<MarketoFieldMetadata> fields = obj.GetFields().Cast<MarketoFieldMetadata>();
+      IEnumerable<MarketoFieldMetadata> fields = obj.Fields.Cast<MarketoFieldMetadata>();
       // Only objects with at least one field whose SpecialUpdateQuery is not SpecialUpdateQueryType.None take
       // this path; otherwise the caller gets false and a null query.
       if (fields.Where(field => field.SpecialUpdateQuery != SpecialUpdateQueryType.None).Any())

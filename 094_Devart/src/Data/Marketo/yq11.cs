@@ -114,7 +114,7 @@ namespace Devart.Data.Marketo
 				emn.b();
 				foreach (var entry in group)
 				{
-					int index = parameters.q((entry.Value as SqlParameter).Name);
+					int index = parameters.IndexOf((entry.Value as SqlParameter).Name);
 					// Update-only mode uses the update name, falling back to the API name. Other
 					// modes use the insert name.
 					if (Mode == JsonMode.Empty)
@@ -130,7 +130,7 @@ namespace Devart.Data.Marketo
 			foreach (var entry in from i in columnValues where !i.Key.VirtualFK && !i.Key.IsComplex select i)
 			{
 				MarketoFieldMetadata field = entry.Key;
-				int index = parameters.q((entry.Value as SqlParameter).Name);
+				int index = parameters.IndexOf((entry.Value as SqlParameter).Name);
 				if (field.IsArrayType)
 				{
 					emn.b((Mode != JsonMode.Empty) ? field.ApiInsertName ?? field.ApiName : field.ApiUpdateName ?? field.ApiName);
@@ -172,7 +172,7 @@ namespace Devart.Data.Marketo
 			{
 				var entry = columnValues[position];
 				var field = entry.Key;
-				int index = parameters.q((columnValues[position].Value as SqlParameter).Name);
+				int index = parameters.IndexOf((columnValues[position].Value as SqlParameter).Name);
 				if (!field.VirtualFK)
 				{
 					if (field.IsComplex)
@@ -186,17 +186,17 @@ namespace Devart.Data.Marketo
 						case MarketoNativeType.BinaryContent:
 							// A string is read as base64. A null value leaves content null, and a
 							// DBNull value fails the byte array cast.
-							if (parameters.l(index).Value is string)
-								content = Convert.FromBase64String((string)parameters.l(index).Value);
+							if (parameters[index].Value is string)
+								content = Convert.FromBase64String((string)parameters[index].Value);
 							else
-								content = (byte[])parameters.l(index).Value;
+								content = (byte[])parameters[index].Value;
 							contentField = fieldName;
 							continue;
 						case MarketoNativeType.StringContent:
 							// Content fields are never added to the ordinary form fields, and
 							// contentField is set even when the value is empty.
-							if (parameters.l(index).Value != null && parameters.l(index).Value != DBNull.Value)
-								content = Encoding.UTF8.GetBytes(parameters.l(index).Value as string);
+							if (parameters[index].Value != null && parameters[index].Value != DBNull.Value)
+								content = Encoding.UTF8.GetBytes(parameters[index].Value as string);
 							contentField = fieldName;
 							continue;
 					}
@@ -204,7 +204,7 @@ namespace Devart.Data.Marketo
 					{
 						case "name":
 						{
-							var nameValue = parameters.l(index).Value;
+							var nameValue = parameters[index].Value;
 							if (nameValue == null)
 								throw new MarketoException(Strings.MarketoNameCantBeNull);
 							fileName = nameValue.ToString();
@@ -212,14 +212,14 @@ namespace Devart.Data.Marketo
 						}
 						case "mimeType":
 						{
-							var mimeTypeValue = parameters.l(index).Value;
+							var mimeTypeValue = parameters[index].Value;
 							mimeType = mimeTypeValue.ToString();
 							break;
 						}
 					}
 					// The name and mime type fields are also sent as ordinary form fields. A null
 					// value is sent as an empty string.
-					string value = parameters.l(index).Value != null ? parameters.l(index).Value.ToString() : string.Empty;
+					string value = parameters[index].Value != null ? parameters[index].Value.ToString() : string.Empty;
 					fields.Add(new KeyValuePair<string, string>(fieldName, value));
 				}
 			}
@@ -228,7 +228,7 @@ namespace Devart.Data.Marketo
 				var json = new Newtonsoft.Json.Linq.n();
 				foreach (var item in group)
 				{
-					((Newtonsoft.Json.Linq.k)json).d(new Newtonsoft.Json.Linq.r(item.Value.ApiInsertName ?? item.Value.ApiName, parameters.l(item.Key).Value));
+					((Newtonsoft.Json.Linq.k)json).d(new Newtonsoft.Json.Linq.r(item.Value.ApiInsertName ?? item.Value.ApiName, parameters[item.Key].Value));
 				}
 				// Line breaks are removed so each grouped JSON object is sent as a single-line
 				// form value.

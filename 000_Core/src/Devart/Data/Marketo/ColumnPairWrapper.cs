@@ -4,9 +4,10 @@ namespace Devart.Data.Marketo
   /// Base of the service's requests (reads, request bodies, deletes): the table that a request is
   /// for and the URI builder that renders its path and query string with a command's parameter
   /// values. A request starts with an empty builder and appends to it, or sets a builder of its
-  /// own. The connection sends GetUriBuilder's rendering with GetHttpMethod.
+  /// own. The connection sends GetUriBuilder's rendering with GetHttpMethod. A request is a value
+  /// formatter, as QueryRewriter holds a read request beside a ParameterRowSet.
   /// </summary>
-  internal abstract class ColumnPairWrapper : ExpressionBase
+  internal abstract class ColumnPairWrapper : ValueFormatterBase
   {
     /// <summary>The content type of a JSON request body.</summary>
     internal const string JsonContentType = "application/json";
@@ -35,10 +36,5 @@ namespace Devart.Data.Marketo
     }
 
     public abstract string GetHttpMethod();
-
-    public virtual object Render(IParameterCollection parameters)
-    {
-      return uriBuilder.Render(parameters);
-    }
   }
 }

@@ -29,7 +29,7 @@ namespace Devart.Data.Marketo
     }
     public bool HasParameterValue(Devart.Data.IParameterCollection parameters)
     {
-      object v = parameters.m(this.b.Name).Value;
+      object v = parameters[this.b.Name].Value;
       // DBNull counts as unset, the same as null.
       return (v != null) && (v != DBNull.Value);
     }
@@ -58,7 +58,7 @@ namespace Devart.Data.Marketo
       // value.
       h.AppendNamedValue("content", string.Empty);
       this.b = (Devart.Data.Expressions.SqlParameter)update.Values[ix];
-      h.AddPlaceholder(parameters.q(this.b.Name), null, null);
+      h.AddPlaceholder(parameters.IndexOf(this.b.Name), null, null);
     }
   }
 }

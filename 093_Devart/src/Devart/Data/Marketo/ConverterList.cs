@@ -58,7 +58,7 @@ namespace Devart.Data.Marketo
 
             // The source set's status is nulled after copying, so the main reader and the draft
             // reader filter differently.
-            sourceParameters.GetParameter(tempParam).Value = null;
+            sourceParameters[tempParam].Value = null;
 
             _addHandler = new MarketoPagedReader(client, request, parameters, columns);
 
@@ -665,7 +665,7 @@ namespace Devart.Data.Marketo
 
 			{
 
-				int keyparams = tableSource.GetFields().Cast<MarketoFieldMetadata>().Where(IsFK).Count();
+				int keyparams = tableSource.Fields.Cast<MarketoFieldMetadata>().Where(IsFK).Count();
                 if (askedTime != keyparams)
                 {
 

@@ -12,7 +12,7 @@ namespace Devart.Data.Marketo
 		public override string GetHttpMethod()
 		{
 			// Access modes SingleEntity, b and d send deletes as POST; every other mode uses HTTP DELETE.
-			switch (this.GetObject().FieldKind())
+			switch (this.GetObject().FieldKind)
 			{
 				case AccessMode.SingleEntity:
 				case AccessMode.b:
@@ -36,10 +36,10 @@ namespace Devart.Data.Marketo
 
 			this.SetUriBuilder(new MarketoUriBuilder(descr, mf, node, row));
 
-			this.HasDeleteBy(descr.FieldKind() == AccessMode.c || descr.FieldKind() == AccessMode.b);
+			this.HasDeleteBy(descr.FieldKind == AccessMode.c || descr.FieldKind == AccessMode.b);
 
 			// In mode d each key column's value is also written into the request as a named value.
-			if (descr.FieldKind() == AccessMode.d)
+			if (descr.FieldKind == AccessMode.d)
 				foreach (var prop in mf.KeyColumns())
 				{
 					MarketoFieldMetadata p = this.GetObject().FindField(prop.Key.Name);
@@ -54,7 +54,7 @@ namespace Devart.Data.Marketo
 			builder.Append('{');
 			// For GUID-keyed objects the body states deleteBy idField and each item sends
 			// marketoGUID instead of a numeric id.
-			if (this.GetObject().HasGuidField())
+			if (this.GetObject().HasGuidField)
 				builder.AppendFormat("\"{0}\":\"{1}\",", "deleteBy", "idField");
 			builder.Append("\"input\":[");
 		}
@@ -72,7 +72,7 @@ namespace Devart.Data.Marketo
 			else
 				value = row.First().Value;
 
-			if (this.GetObject().HasGuidField())
+			if (this.GetObject().HasGuidField)
 				builder.AppendFormat("{{\"marketoGUID\": \"{0}\"}}", value);
 			else
 				builder.AppendFormat("{{\"id\": {0}}}", value);

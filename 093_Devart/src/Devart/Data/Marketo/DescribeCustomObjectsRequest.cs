@@ -38,7 +38,7 @@ namespace Devart.Data.Marketo
 		public PagedGetRequest(MarketoObject objectInfo) 
 			: base(objectInfo)
 		{
-			var pagedFields = objectInfo.GetFields().Cast<MarketoFieldMetadata>();
+			var pagedFields = objectInfo.Fields.Cast<MarketoFieldMetadata>();
 			if (pagedFields.Any(field => field.PageTokenParam))
 				SourceNode = new SqlConstant(new DateTime(1, 1, 1), SqlDataType.Date);	
 			_context = objectInfo.GetContext();
@@ -203,7 +203,7 @@ namespace Devart.Data.Marketo
 					// LeadChanges takes its field list from the Leads object, so
 					// FilterQueryBuilder skips adding fields for it.
 					MarketoObject leads = store.GetObject2("Leads");
-					var apiNames = leads.GetFields().Cast<MarketoFieldMetadata>().Select(field => field.ApiName);
+					var apiNames = leads.Fields.Cast<MarketoFieldMetadata>().Select(field => field.ApiName);
 					string fields = string.Join(",", apiNames.ToArray());
 					GetUriBuilder().AppendNamedValue("fields", fields);
 					break;

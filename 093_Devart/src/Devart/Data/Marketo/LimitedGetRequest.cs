@@ -51,7 +51,7 @@ namespace Devart.Data.Marketo
 			if (nodeType == SqlNodeType.Parameter)
 			{
 				SqlParameter parameter = node as SqlParameter;
-				return (int)parameters.m(parameter.Name).Value;
+				return (int)parameters[parameter.Name].Value;
 			}
 			throw new NotImplementedException("GetNodeValue() supports only SqlParameter & SqlConstant");
 		}

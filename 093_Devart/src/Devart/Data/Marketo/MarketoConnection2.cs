@@ -70,7 +70,7 @@ namespace Devart.Data.Marketo
 
 		private IEnumerable<T> GetODataObjects<T>(MarketoObject desc)
 		{
-			string requestUrl = _apiEndpoint + string.Format(describeUrlFormat, desc.SourceName());
+			string requestUrl = _apiEndpoint + string.Format(describeUrlFormat, desc.SourceName);
 			return DoRateLimitAction(() => {
 				using (HttpWebResponse response = _http.SendRequest(requestUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{
@@ -95,7 +95,7 @@ namespace Devart.Data.Marketo
 		private static readonly string customObjectType = "/v1/customobjects/{0}/describe.json";
 		public IEnumerable<CustomObjMeta> DescribeCustomObject(MarketoObject desc)
 		{
-			string requestUrl = _apiEndpoint + string.Format(customObjectType, desc.SourceName());
+			string requestUrl = _apiEndpoint + string.Format(customObjectType, desc.SourceName);
 			return DoRateLimitAction(() => {
 				using (HttpWebResponse response = _http.SendRequest(requestUrl, "GET", null, null, null, _accessToken, null, null, null, null))
 				{

@@ -206,7 +206,7 @@ namespace Devart.Data.Marketo
 			{
 				// Matches ignoring case and spaces, so "Marketo GUID" and "marketoGuid" both
 				// count.
-				return GetFields().Select(f => f.Name.ToUpper().Replace(" ", string.Empty)).Contains("MARKETOGUID");
+				return Fields.Select(f => f.Name.ToUpper().Replace(" ", string.Empty)).Contains("MARKETOGUID");
 			}
 		}
 
@@ -235,7 +235,7 @@ namespace Devart.Data.Marketo
 		{
 			// Returns the first primary-key or unique field in dictionary enumeration order, or
 			// null when none exist; the enumeration runs twice.
-			IEnumerable<MarketoFieldMetadata> keyFields = GetFields().Cast<MarketoFieldMetadata>().Where(f => f.IsPrimaryKey || f.IsUnique);
+			IEnumerable<MarketoFieldMetadata> keyFields = Fields.Cast<MarketoFieldMetadata>().Where(f => f.IsPrimaryKey || f.IsUnique);
 			if (keyFields.Count() == 0)
 				return null;
 
@@ -246,7 +246,7 @@ namespace Devart.Data.Marketo
 		{
 			// Compares with ordinal, case-sensitive string equality; passing null selects fields
 			// whose RelatedFkObject is null.
-			return GetFields().Cast<MarketoFieldMetadata>().Where(f => f.RelatedFkObject == relatedFkObject);
+			return Fields.Cast<MarketoFieldMetadata>().Where(f => f.RelatedFkObject == relatedFkObject);
 		}
 
 		/// <summary>
@@ -341,7 +341,7 @@ namespace Devart.Data.Marketo
 		{
 			// Count forces the lazy field load; the result is discarded because only the load's
 			// side effect matters.
-			GetFields().Count();
+			Fields.Count();
 		}
 	}
 }

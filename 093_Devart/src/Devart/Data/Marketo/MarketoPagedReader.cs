@@ -18,7 +18,7 @@ namespace Devart.Data.Marketo
     /// limit; otherwise it caps the total rows returned over all pages.
     /// </summary>
     public MarketoPagedReader(IMarketoClient client, PagedGetRequest request, IParameterCollection parameters, ColumnInfoCollection columns)
-      : base(client, request.Object, columns, 0)
+      : base(client, request.GetObject(), columns, 0)
     {
       this.client = client;
       this.request = request;
@@ -40,17 +40,17 @@ namespace Devart.Data.Marketo
       MarketoResponse response = client.GetObject(request, parameters);
       // For a labelled object, each result item holds a nested collection named by Description.
       // Its elements become the rows, and the parent's related fields are copied onto each one.
-      if (request.Object.HasLabel)
+      if (request.GetObject().HasLabel)
       {
-        MarketoObject table = client.Metadata.GetTable(request.Object.Label);
+        MarketoObject table = client.Metadata.GetTable(request.GetObject().Label);
         MarketoFieldMetadata keyField = table.FindKeyField();
-        IEnumerable<KeyValuePair<string, MarketoFieldMetadata>> relatedFields = request.Object.GetFieldsByRelatedObject(table.Name)
+        IEnumerable<KeyValuePair<string, MarketoFieldMetadata>> relatedFields = request.GetObject().GetFieldsByRelatedObject(table.Name)
           .Select(field => new KeyValuePair<string, MarketoFieldMetadata>(GetColumnName(field), field));
 
         JArray data = new JArray();
         // Single throws unless exactly one field of the table has this ApiName.
-        MarketoFieldMetadata objectColumn = table.GetFields().Cast<MarketoFieldMetadata>()
-          .Where(field => field.ApiName == request.Object.Description)
+        MarketoFieldMetadata objectColumn = table.Fields.Cast<MarketoFieldMetadata>()
+          .Where(field => field.ApiName == request.GetObject().Description)
           .Single();
         foreach (JToken item in response.Result)
         {
@@ -63,7 +63,7 @@ namespace Devart.Data.Marketo
             id = value[keyField.ApiName].Value<int>();
             value = GetDynamicContent(table, id);
           }
-          JArray collection = value[request.Object.Description] as JArray;
+          JArray collection = value[request.GetObject().Description] as JArray;
           // Items with no collection, or with a non-array value, add no rows.
           if (collection == null)
             continue;
@@ -77,14 +77,14 @@ namespace Devart.Data.Marketo
 
         myData = data;
       }
-      else if (String.IsNullOrEmpty(request.Object.DefaultValue))
+      else if (String.IsNullOrEmpty(request.GetObject().DefaultValue))
       {
         myData = response.Result;
       }
       else if (response.Result != null && response.Result.Count > 0)
       {
         JToken first = response.Result[0];
-        JToken token = first.SelectToken(request.Object.DefaultValue);
+        JToken token = first.SelectToken(request.GetObject().DefaultValue);
         // The rows sit at a path inside the first result item. A missing path gives an empty page,
         // and a non-array token gives null.
         myData = token == null ? new JArray() : token as JArray;
@@ -98,7 +98,7 @@ namespace Devart.Data.Marketo
       // Set to -1 so that the next advance moves to the first row of the new page.
       recordIndex = -1;
 
-      switch (request.Object.Update)
+      switch (request.GetObject().Update)
       {
         case PagingMode.OffsetPaging:
         case PagingMode.PagePaging:

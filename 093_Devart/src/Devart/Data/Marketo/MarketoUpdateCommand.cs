@@ -35,10 +35,10 @@ namespace Devart.Data.Marketo
 			IEnumerable<string> allowedColumns = update.Columns.Select((SqlColumn column) => column.Name);
 			// Fields with no ParentName never form a group, so a SET column without a parent adds
 			// nothing.
-			IEnumerable<string> parentNames = marketoObject.GetFields().Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.bpo())).Select((MarketoFieldMetadata field) => field.ParentName).Distinct();
+			IEnumerable<string> parentNames = marketoObject.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.bpo())).Select((MarketoFieldMetadata field) => field.ParentName).Distinct();
 			// Columns already in the SET list are excluded here, which keeps each field from
 			// appearing twice.
-			return marketoObject.GetFields().Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.bpo()));
+			return marketoObject.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.bpo()));
 		}
 
 		/// <summary>
@@ -106,7 +106,7 @@ namespace Devart.Data.Marketo
 				}
 				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
 				// Tables keyed by GUID report marketoGUID values; all others report integer ids.
-				if (command.GetObject().HasGuidField())
+				if (command.GetObject().HasGuidField)
 				{
 					IEnumerable<MarketoResult> source = Enumerable.Where(results, (MarketoResult result) => result.status != ResultStatus.skipped);
 					string[] array = Enumerable.ToArray(Enumerable.Select(source, (MarketoResult result) => result.marketoGUID));

@@ -13,7 +13,7 @@ namespace Devart.Data.Marketo
 			: base(source)
 		{
 			this.GetUriBuilder().AppendPathSeparator();
-				this.GetUriBuilder().AppendText(this.GetObject().SourceKey());
+				this.GetUriBuilder().AppendText(this.GetObject().SourceKey);
 
 				this.GetUriBuilder().AppendPathSeparator();
 				this.GetUriBuilder().AppendText(id.ToString());

@@ -50,8 +50,8 @@ namespace Devart.Data.Marketo
         {
           // Parameters are looked up by name in the set passed in, so every parameter in the
           // statement must be present there.
-          index = parameters.IndexOfParameter(((SqlParameter)vals[i]).Name);
-          value = parameters.GetParameter(index).Value;
+          index = parameters.IndexOf(((SqlParameter)vals[i]).Name);
+          value = parameters[index].Value;
         }
         else
           continue;

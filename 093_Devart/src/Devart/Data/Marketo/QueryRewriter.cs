@@ -87,7 +87,7 @@ namespace Devart.Data.Marketo
 				// declared here so the child filter can bind to it.
 				string parameterName = "@p_" + keyFields[i].bpo();
 				parameters.AddParameter(parameterName, keyFields[i].bqc(), null);
-				parameters.IndexOfParameter(parameterName);
+				parameters.IndexOf(parameterName);
 				parameterNames[i] = parameterName;
 				childSelect.Where = AddEqualityCondition(childSelect.Where, keyFields[i], new SqlParameter(parameterName, SqlDataType.Unknown), parameters);
 			}
@@ -110,7 +110,7 @@ namespace Devart.Data.Marketo
 							rows.SetValue(keyFields[i].bpo(), (value as SqlConstant).Value);
 							continue;
 						case SqlNodeType.Parameter:
-							int index = parameters.IndexOfParameter((value as SqlParameter).Name);
+							int index = parameters.IndexOf((value as SqlParameter).Name);
 							rows.AddCell(keyFields[i].bpo(), index, null, null);
 							break;
 						default:
@@ -128,7 +128,7 @@ namespace Devart.Data.Marketo
 				child = new PagedGetRequest(store, childSelect, parameters);
 			}
 			// Fields flagged VirtualFK are left out of the key columns.
-			IEnumerable<string> columnNames = entity.GetFields().Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !field.VirtualFK).Select((MarketoFieldMetadata field) => field.bpo());
+			IEnumerable<string> columnNames = entity.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !field.VirtualFK).Select((MarketoFieldMetadata field) => field.bpo());
 			bool isKeyed = entity.FindKeyField() != null && collector.ContainsAllFields(new MarketoFieldMetadata[] { entity.FindKeyField() });
 			// These three objects are picked by table name, compared case-sensitively, not by
 			// object metadata.
@@ -155,7 +155,7 @@ namespace Devart.Data.Marketo
 			PagedGetRequest activityRequest = new PagedGetRequest(store, activitySelect, parameters);
 			CompositeQuery query = new CompositeQuery(typesRequest, activityRequest);
 			query.SelectColumns(new string[] { "Id" });
-			query.KeyColumns(entity.GetFields().Select((ColumnMetadata field) => field.Name).ToArray());
+			query.KeyColumns(entity.Fields.Select((ColumnMetadata field) => field.Name).ToArray());
 			return query;
 		}
 
@@ -197,8 +197,8 @@ namespace Devart.Data.Marketo
 						endRows.NewRow2();
 						if (condition.Value().Type == SqlNodeType.Parameter)
 						{
-							startRows.AddPlaceholder(parameters.IndexOfParameter((condition.Value() as SqlParameter).Name), condition.Column(), null);
-							endRows.AddPlaceholder(parameters.IndexOfParameter((condition.Value() as SqlParameter).Name), condition.Column(), null);
+							startRows.AddPlaceholder(parameters.IndexOf((condition.Value() as SqlParameter).Name), condition.Column(), null);
+							endRows.AddPlaceholder(parameters.IndexOf((condition.Value() as SqlParameter).Name), condition.Column(), null);
 						}
 						else
 						{
@@ -211,7 +211,7 @@ namespace Devart.Data.Marketo
 						startRows = new ParameterRowSet();
 						startRows.NewRow2();
 						if (condition.Value().Type == SqlNodeType.Parameter)
-							startRows.AddPlaceholder(parameters.IndexOfParameter((condition.Value() as SqlParameter).Name), condition.Column(), null);
+							startRows.AddPlaceholder(parameters.IndexOf((condition.Value() as SqlParameter).Name), condition.Column(), null);
 						else
 							startRows.SetValue(condition.Column().bpo(), (condition.Value() as SqlConstant).Value);
 					}
@@ -220,7 +220,7 @@ namespace Devart.Data.Marketo
 						endRows = new ParameterRowSet();
 						endRows.NewRow2();
 						if (condition.Value().Type == SqlNodeType.Parameter)
-							endRows.AddPlaceholder(parameters.IndexOfParameter((condition.Value() as SqlParameter).Name), condition.Column(), null);
+							endRows.AddPlaceholder(parameters.IndexOf((condition.Value() as SqlParameter).Name), condition.Column(), null);
 						else
 							endRows.SetValue(condition.Column().bpo(), (condition.Value() as SqlConstant).Value);
 					}

@@ -698,11 +698,11 @@ namespace Devart.Data.Marketo
         protected override RecordReaderBase CreateDefaultReader(IMarketoClient connection, ISchemaProvider context, ColumnInfoCollection columns, ExpressionBase request, IParameterCollection parameters)
         {
             PagedGetRequest pagedRequest = request as PagedGetRequest;
-            if (pagedRequest.Entity.Access == ApprovalState.Draft)
+            if (pagedRequest.GetObject().Access == ApprovalState.Draft)
                 return new DraftStatusReader(connection, pagedRequest, parameters, columns);
-            if (pagedRequest.Entity.Name == "Folders")
+            if (pagedRequest.GetObject().Name == "Folders")
                 return new SimpleResultReader(connection, request as PagedGetRequest, parameters, columns);
-            if (pagedRequest.Entity.Name == "ListMembers")
+            if (pagedRequest.GetObject().Name == "ListMembers")
                 return new CompositeKeyReader(connection, request as PagedGetRequest, parameters, columns);
             return new MarketoPagedReader(connection, request as PagedGetRequest, parameters, columns);
         }
@@ -746,7 +746,7 @@ namespace Devart.Data.Marketo
                         List<SqlBinary> sqlBinaryList = new List<SqlBinary>();
                         if (!SelectCommand.CollectBinaryConditions(queryExpression.Where, sqlBinaryList))
                             return (SqlSelect)null;
-                        using (IEnumerator<MarketoFieldMetadata> enumerator = ((IEnumerable)entity.GetFields()).Cast<MarketoFieldMetadata>().GetEnumerator())
+                        using (IEnumerator<MarketoFieldMetadata> enumerator = ((IEnumerable)entity.Fields).Cast<MarketoFieldMetadata>().GetEnumerator())
                         {
                             while (enumerator.MoveNext())
                             {
@@ -1026,10 +1026,10 @@ namespace Devart.Data.Marketo
                     // The composite key pairs whichever parameter differs from the returned id
                     // with that id. For parameters (5, 42), a returned id of 5 gives
                     // ComposeKey(42, 5), and a returned id of 42 gives ComposeKey(5, 42).
-                    if (Convert.ToInt32(parameters.GetParameter(0).Value) == marketoResult.id)
-                        return (IDataRecordReader)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters.GetParameter(1).Value), marketoResult.id));
+                    if (Convert.ToInt32(parameters[0].Value) == marketoResult.id)
+                        return (IDataRecordReader)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters[1].Value), marketoResult.id));
                     else
-                        return (IDataRecordReader)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters.GetParameter(0).Value), marketoResult.id));
+                        return (IDataRecordReader)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters[0].Value), marketoResult.id));
                 }
                 return (IDataRecordReader)this.ExecuteInsert<int>(marketoResult.id);
             }
