@@ -143,7 +143,7 @@ namespace Devart.Data
 
     public override Object GetValue(int i)
     {
-      ColumnBinding prop = this.Fields()[i];
+      ColumnInfo prop = this.Fields()[i];
       switch (prop.DbType)
       {
         case DbType.String:
@@ -179,7 +179,7 @@ namespace Devart.Data
     /// </summary>
     private object GetRawValue(int ordinal)
     {
-      ColumnBinding prop = this.Fields()[ordinal];
+      ColumnInfo prop = this.Fields()[ordinal];
       object val = this.rows[this.index][this.Fields()[ordinal].Name];
 
       if (prop.EnumValues == null || prop.EnumValues.Length == 0)

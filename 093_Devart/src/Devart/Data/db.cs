@@ -129,7 +129,7 @@ namespace Devart.Data
       while (index < columns.Count)
       {
         ColumnMetadata field = context.bpn(columns[index].Name);
-        ColumnBinding binding = new ColumnBinding(field);
+        ColumnInfo binding = new ColumnInfo(field);
         binding.Alias = columns[index].Alias;
         SpecialUpdateQuery.Add(binding);
         ++index;

@@ -193,7 +193,7 @@ namespace Devart.Data.Marketo
       dataConverters = new ValueConverter[Fields().Count];
 
       int i;
-      ColumnBinding col;
+      ColumnInfo col;
       for (i = 0; i < Fields().Count; ++i)
       {
         col = Fields()[i];
@@ -209,7 +209,7 @@ namespace Devart.Data.Marketo
       jsonDataSource.Add("columnHeaderNames", columnHeaderNames);
       jsonDataSource.Add("filter", new JObject());
 
-      foreach (ColumnBinding column in Fields())
+      foreach (ColumnInfo column in Fields())
       {
         MarketoFieldMetadata mktColumn = (MarketoFieldMetadata)viewManager.GetColumn(column.Name);
         fields.Add(new JValue(mktColumn.ApiName));

@@ -587,7 +587,7 @@ namespace Devart.Data.Marketo
             {
                 ColumnMetadata sqlAttribute = this.connection.ToDataReader().GetObject2("Leads").GetFields().Single<ColumnMetadata>((Func<ColumnMetadata, bool>)(a => a.Primary));
                 ColumnInfoCollection columns = new ColumnInfoCollection();
-                columns.Add(new ColumnBinding(sqlAttribute));
+                columns.Add(new ColumnInfo(sqlAttribute));
                 columns.EndLoadData();
                 SqlSelect sqlSelect = new SqlSelect();
                 sqlSelect.From = (SqlNode)new SqlTable("DeletedLeads");
@@ -628,7 +628,7 @@ namespace Devart.Data.Marketo
             {
                 ColumnMetadata sqlAttribute = this.connection.ToDataReader().GetObject2(entityName).GetFields().Single<ColumnMetadata>((Func<ColumnMetadata, bool>)(a => a.Primary));
                 ColumnInfoCollection columns = new ColumnInfoCollection();
-                columns.Add(new ColumnBinding(sqlAttribute));
+                columns.Add(new ColumnInfo(sqlAttribute));
                 columns.EndLoadData();
                 return new ArrayDataReader<int>(columns, 0, new int[0]);
             }
