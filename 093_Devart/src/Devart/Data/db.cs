@@ -129,7 +129,7 @@ namespace Devart.Data
       while (index < columns.Count)
       {
         ColumnMetadata field = context.bpn(columns[index].Name);
-        ColumnBinding binding = new ColumnBinding(field);
+        ColumnInfo binding = new ColumnInfo(field);
         binding.Alias = columns[index].Alias;
         SpecialUpdateQuery.Add(binding);
         ++index;
@@ -138,10 +138,10 @@ namespace Devart.Data
       return SpecialUpdateQuery;
     }
 
-    internal static ColumnBinding BuildColumn(ISchemaProvider context, SqlColumn column)
+    internal static ColumnInfo BuildColumn(ISchemaProvider context, SqlColumn column)
     {
       ColumnMetadata field = context.bpn(column.Name);
-      ColumnBinding binding = new ColumnBinding(field);
+      ColumnInfo binding = new ColumnInfo(field);
       binding.Alias = column.Alias;
       return binding;
     }
@@ -175,15 +175,15 @@ namespace Devart.Data.Marketo
     {
       KeyValuePair<SqlColumn, SqlNode> keyColumn = columnValues.KeyColumns.First();
       string parameterName = (keyColumn.Value as SqlParameter).Name;
-      return Convert.ToInt32(parameters.m(parameterName).Value);
+      return Convert.ToInt32(parameters[parameterName].Value);
     }
 
     public static bool TryCreate(out ExpressionBase query, MarketoObject obj, SqlUpdate update, IParameterCollection parameters)
     {
-      IEnumerable<MarketoFieldMetadata> fields = obj.GetFields().Cast<MarketoFieldMetadata>();
-      // Only objects with at least one field whose SpecialUpdateQuery is not Cardinality.a take
+      IEnumerable<MarketoFieldMetadata> fields = obj.Fields.Cast<MarketoFieldMetadata>();
+      // Only objects with at least one field whose SpecialUpdateQuery is not SpecialUpdateQueryType.None take
       // this path; otherwise the caller gets false and a null query.
-      if (fields.Where(field => field.SpecialUpdateQuery != Cardinality.a).Any())
+      if (fields.Where(field => field.SpecialUpdateQuery != SpecialUpdateQueryType.None).Any())
       {
         MarketoUpdateQuery updateQuery = new MarketoUpdateQuery(obj, update, parameters);
         // With a single group the command is returned directly, with no wrapper.
@@ -204,7 +204,7 @@ namespace Devart.Data.Marketo
       // Changed columns are grouped by the field's SpecialUpdateQuery, so each group can be
       // written by the command that kind needs. A column name with no matching field gives a null
       // columnMeta and throws here.
-      IGrouping<Cardinality, KeyValuePair<SqlColumn, SqlNode>>[] groups =
+      IGrouping<SpecialUpdateQueryType, KeyValuePair<SqlColumn, SqlNode>>[] groups =
         (from pair in GetColumnValues(update)
          let columnMeta = obj.FindField(pair.Key.Name)
          group pair by columnMeta.SpecialUpdateQuery into g

@@ -7,23 +7,29 @@ namespace Devart.Data.Marketo
 {
   internal class ContentUpdateCommand : MarketoCommandBase
   {
-    public override string ContentType
+    private QueryStringBuilder eqs;
+    private Devart.Data.Expressions.SqlParameter b;
+    public override string GetMethodName()
     {
-      get
-      {
-        return "application/x-www-form-urlencoded; charset=utf-8";
-      }
+      return "application/x-www-form-urlencoded; charset=utf-8";
+    }
+    /// <summary>
+    /// A content update is sent one row a request through GetRequestStream; it has no batch body.
+    /// </summary>
+    public override Stream GetBatchStream(Devart.Data.IReadOnlyParameterCollection parameters, out int length)
+    {
+      throw new NotSupportedException();
     }
     public override MarketoBatchMode ResultMode
     {
       get
       {
-        return MarketoBatchMode.a;
+        return MarketoBatchMode.UpperMarketoId;
       }
     }
     public bool HasParameterValue(Devart.Data.IParameterCollection parameters)
     {
-      object v = parameters.m(this.b.Name).Value;
+      object v = parameters[this.b.Name].Value;
       // DBNull counts as unset, the same as null.
       return (v != null) && (v != DBNull.Value);
     }
@@ -35,7 +41,7 @@ namespace Devart.Data.Marketo
       return new MemoryStream(RequestBody.Utf8.GetBytes(v.TrimStart(new char[] { '?' })));
     }
     public ContentUpdateCommand(MarketoObject marketoObject, Devart.Data.Expressions.SqlUpdate update, Devart.Data.IParameterCollection parameters, bool isHtml)
-      : base(marketoObject, update, parameters, MarketoUpdateMode.c)
+      : base(marketoObject, update, parameters, MarketoUpdateMode.PopObjUri)
     {
       string type = isHtml ? "HTML" : "Text";
       int ix = update.Columns.FindIndex(delegate(Devart.Data.Expressions.SqlColumn col) { return col.Name == type; });
@@ -52,7 +58,7 @@ namespace Devart.Data.Marketo
       // value.
       h.AppendNamedValue("content", string.Empty);
       this.b = (Devart.Data.Expressions.SqlParameter)update.Values[ix];
-      h.AddPlaceholder(parameters.q(this.b.Name), null, null);
+      h.AddPlaceholder(parameters.IndexOf(this.b.Name), null, null);
     }
   }
 }

@@ -19,14 +19,14 @@ namespace Devart.Data.Marketo
 		}
 
 		[System.Runtime.CompilerServices.SpecialName]
-		public override string HttpMethod()
+		public override string GetHttpMethod()
 		{
 			return "GET";
 		}
 
 		public PagedGetRequest CreateRequest(IDataRecordReader record, out bool firstFlag, out bool secondFlag)
 		{
-			return new PagedGetRequest(this.f(), record, out firstFlag, out secondFlag, this.columns);
+			return new PagedGetRequest(this.GetObject(), record, out firstFlag, out secondFlag, this.columns);
 		}
 
 		/// <summary>
@@ -51,7 +51,7 @@ namespace Devart.Data.Marketo
 			if (nodeType == SqlNodeType.Parameter)
 			{
 				SqlParameter parameter = node as SqlParameter;
-				return (int)parameters.m(parameter.Name).Value;
+				return (int)parameters[parameter.Name].Value;
 			}
 			throw new NotImplementedException("GetNodeValue() supports only SqlParameter & SqlConstant");
 		}

@@ -35,10 +35,10 @@ namespace Devart.Data.Marketo
 			IEnumerable<string> allowedColumns = update.Columns.Select((SqlColumn column) => column.Name);
 			// Fields with no ParentName never form a group, so a SET column without a parent adds
 			// nothing.
-			IEnumerable<string> parentNames = marketoObject.GetFields().Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.bpo())).Select((MarketoFieldMetadata field) => field.ParentName).Distinct();
+			IEnumerable<string> parentNames = marketoObject.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.bpo())).Select((MarketoFieldMetadata field) => field.ParentName).Distinct();
 			// Columns already in the SET list are excluded here, which keeps each field from
 			// appearing twice.
-			return marketoObject.GetFields().Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.bpo()));
+			return marketoObject.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.bpo()));
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace Devart.Data.Marketo
 			{
 				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
 				JObject result = base.g().hf(command, parameters);
-				return new an(base.g(), command.f(), result, base.Columns(), base.HasWhereClause());
+				return new an(base.g(), command.GetObject(), result, base.Columns(), base.HasWhereClause());
 			}
 
 			private IDataRecordReader ReadResults(IEnumerable<MarketoResult> results)
@@ -106,7 +106,7 @@ namespace Devart.Data.Marketo
 				}
 				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
 				// Tables keyed by GUID report marketoGUID values; all others report integer ids.
-				if (command.f().HasGuidField())
+				if (command.GetObject().HasGuidField)
 				{
 					IEnumerable<MarketoResult> source = Enumerable.Where(results, (MarketoResult result) => result.status != ResultStatus.skipped);
 					string[] array = Enumerable.ToArray(Enumerable.Select(source, (MarketoResult result) => result.marketoGUID));
@@ -119,16 +119,16 @@ namespace Devart.Data.Marketo
 
 			/// <summary>
 			/// Runs every sub-command in order and returns one row id for the whole composite
-			/// update; a ResultMode other than a or b is passed over silently.
+			/// update; a ResultMode other than UpperMarketoId or MarketoDateTime is passed over silently.
 			/// </summary>
 			private int ExecuteUpdateQuery(MarketoUpdateQuery query, IParameterCollection parameters)
 			{
 				foreach (MarketoCommandBase command in query.Queries())
 				{
 					MarketoBatchMode resultMode = command.ResultMode;
-					if (resultMode != MarketoBatchMode.b)
+					if (resultMode != MarketoBatchMode.MarketoDateTime)
 					{
-						if (resultMode == MarketoBatchMode.a)
+						if (resultMode == MarketoBatchMode.UpperMarketoId)
 						{
 							base.g().hg(command, parameters);
 						}
@@ -157,13 +157,13 @@ namespace Devart.Data.Marketo
 				}
 				MarketoCommandBase command = (MarketoCommandBase)base.Context2();
 				MarketoBatchMode resultMode = command.ResultMode;
-				if (resultMode == MarketoBatchMode.b)
+				if (resultMode == MarketoBatchMode.MarketoDateTime)
 				{
 					return this.ExecuteJson(parameters);
 				}
-				if (resultMode != MarketoBatchMode.a)
+				if (resultMode != MarketoBatchMode.UpperMarketoId)
 				{
-					// Only modes a and b are handled; any other mode fails here rather than being
+					// Only modes UpperMarketoId and MarketoDateTime are handled; any other mode fails here rather than being
 					// sent.
 					throw new NotImplementedException();
 				}
@@ -217,12 +217,12 @@ namespace Devart.Data.Marketo
 				{
 					MarketoCommandBase command = (MarketoCommandBase)base.Context2();
 					MarketoBatchMode resultMode = command.ResultMode;
-					if (resultMode == MarketoBatchMode.b)
+					if (resultMode == MarketoBatchMode.MarketoDateTime)
 					{
 						JObject result = this.ExecuteBatchJson(command, parameters);
-						return new an(base.g(), command.f(), result, base.Columns(), base.HasWhereClause());
+						return new an(base.g(), command.GetObject(), result, base.Columns(), base.HasWhereClause());
 					}
-					if (resultMode != MarketoBatchMode.a)
+					if (resultMode != MarketoBatchMode.UpperMarketoId)
 					{
 						throw new NotImplementedException();
 					}

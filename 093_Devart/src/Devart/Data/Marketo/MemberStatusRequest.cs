@@ -9,33 +9,33 @@ namespace Devart.Data.Marketo
 		/// Builds a path of source key, id and, when readActivity is set, a content element, then
 		/// the JSON suffix.
 		/// </summary>
-		public MemberStatusRequest(MarketoObject source, int id, bool readActivity = false, Visibility status = Visibility.a)
+		public MemberStatusRequest(MarketoObject source, int id, bool readActivity = false, ApprovalState status = ApprovalState.Default)
 			: base(source)
 		{
-			this.e().AppendPathSeparator();
-				this.e().AppendText(this.f().SourceKey());
+			this.GetUriBuilder().AppendPathSeparator();
+				this.GetUriBuilder().AppendText(this.GetObject().SourceKey);
 
-				this.e().AppendPathSeparator();
-				this.e().AppendText(id.ToString());
+				this.GetUriBuilder().AppendPathSeparator();
+				this.GetUriBuilder().AppendText(id.ToString());
 					if (readActivity)
 					{
-						this.e().AppendPathSeparator();
-						this.e().WriteContentElement();
+						this.GetUriBuilder().AppendPathSeparator();
+						this.GetUriBuilder().WriteContentElement();
 					}
-					this.e().AppendJsonSuffix();
+					this.GetUriBuilder().AppendJsonSuffix();
 
-				// Only statuses c and b add a status filter; the default a sends none.
+				// Only Approved and Draft add a status filter; the default sends none.
 				switch (status)
 				{
-					case Visibility.c:
-						this.e().AppendNamedValue("status", "approved");
+					case ApprovalState.Approved:
+						this.GetUriBuilder().AppendNamedValue("status", "approved");
 						break;
-					case Visibility.b:
-						this.e().AppendNamedValue("status", "draft");
+					case ApprovalState.Draft:
+						this.GetUriBuilder().AppendNamedValue("status", "draft");
 						break;
 				}
 
-				this.e().ContentOnly(true);
+				this.GetUriBuilder().ContentOnly(true);
 		}
 	}
 }
