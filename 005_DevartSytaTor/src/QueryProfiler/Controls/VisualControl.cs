@@ -10,6 +10,7 @@ using Devart.SytaTor.Diagram.Shapes;
 using Devart.SytaTor.Diagram.Theme;
 using Devart.Diagram;
 using Devart.Diagram.Overview;
+using IScrollBar = Devart.Diagram.IScrollBar;
 using Devart.Shell;
 using Devart.Windows.Forms.XtraEditors;
 

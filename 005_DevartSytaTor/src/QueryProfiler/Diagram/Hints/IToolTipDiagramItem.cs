@@ -1,4 +1,3 @@
-using Devart.SytaTor.Diagram.VisualModel.Interfaces;
 using System.Drawing;
 
 namespace Devart.SytaTor.QueryProfiler.Diagram.Hints
