@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle
   /// The logon call's base (LogonRequest, AuthRequest2; OracleSession runs it in two rounds), which no
   /// file held; written from its callers: the user, password and connect mode; the round (the first,
   /// key exchange, is the initial phase); the session state handed from round to round; the server's
-  /// session key and the combined key the kinds fill in; and the client's names the kinds send
+  /// session key and the combined key the kinds fill in, and the session's attributes of the reply; and the client's names the kinds send
   /// (terminal, program, machine, process id, operating system user). A quoted user or password is
   /// sent without its quotes. Server messages on the way go to InfoMessage.
   /// </summary>
@@ -21,6 +21,9 @@ namespace Devart.Data.Oracle
 
     public byte[] SessionKey;
     public byte[] CombinedKey;
+
+    /// <summary>The session's attributes that the server's reply names (key and text).</summary>
+    public readonly System.Collections.Generic.Dictionary<string, string> SessionAttributes = new System.Collections.Generic.Dictionary<string, string>();
 
     public event EventHandler<OracleInfoMessageEventArgs> InfoMessage;
 

@@ -42,6 +42,13 @@ namespace Devart.Data.Oracle
     private int maxStringSize;
     private int timeout;
     private int streamState;
+    private readonly NetworkEncryption encryption = new NetworkEncryption();
+
+    /// <summary>The wire's network encryption (the logon hands it the session key).</summary>
+    public NetworkEncryption Encryption
+    {
+      get { return encryption; }
+    }
 
     public bool IsOpen
     {

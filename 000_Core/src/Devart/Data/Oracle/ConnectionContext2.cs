@@ -32,6 +32,9 @@ namespace Devart.Data.Oracle
       get { return loginInfo; }
     }
 
+    /// <summary>The session's attributes from the logon's last round (AuthRequestBase.SessionAttributes).</summary>
+    public System.Collections.Generic.IDictionary<string, string> SessionAttributes { get; protected set; }
+
     public ConnectionContext2 Parent
     {
       get { return parent; }

@@ -216,12 +216,13 @@ namespace Devart.Data.Oracle{
                 switch (code){
                     case 8:
                         this.PacketReader.ReadUB1();
-                        // Each entry is a key, a value and a flags word. Keys not named below are
-                        // consumed and ignored.
+                        // Each entry is a key, a value and a flags word. Each is kept in
+                        // SessionAttributes; the keys named below are also taken here.
                         for (int count = this.PacketReader.ReadUB2(); count != 0; count--){
                             string key = this.PacketReader.ReadKeyValueString();
                             byte[] value = this.PacketReader.ReadKeyValueBytes();
                             uint valueFlags = this.PacketReader.ReadUB4();
+                            if (key != null) this.SessionAttributes[key] = value == null ? "" : this.Context.GetEncoding().GetString(value);
                             switch (key){
                                 case "AUTH_SESSKEY":
                                     this.SessionKey = value;
