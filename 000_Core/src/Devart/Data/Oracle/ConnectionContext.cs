@@ -362,6 +362,12 @@ namespace Devart.Data.Oracle
       serverFlags = flags;
     }
 
+    /// <summary>The server's logon kinds (its capabilities' byte 4 in the handshake, SetServerFlags).</summary>
+    internal byte AuthCapabilities()
+    {
+      return serverFlags;
+    }
+
     public int ProtocolVersion
     {
       get { return protocolVersion; }

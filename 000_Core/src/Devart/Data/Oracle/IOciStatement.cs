@@ -7,13 +7,36 @@ namespace Devart.Data.Oracle
   /// (base(ConnectionContext2), base.Prepare) and its callers use its names (Prepare, BindParameters,
   /// Execute, ExecuteBatch, GetErrorText); it stands on 097's OracleCommandBase, whose abstract members
   /// are the same slots under other names (matched by signature and order; nothing calls those), and
-  /// hands each of those on to the one here.
+  /// hands each of those on to the one here. Its fields under the statement's names: a warning got
+  /// (isResultGot) and its text (resultMsg) are the base's isPending and cursorName (set together),
+  /// the end of the rows (isAtEnd) its isDone; the query buffer size a call is sent with
+  /// (queryBufSize) nothing sets, so a procedure call goes with its host message.
   /// </summary>
   internal abstract class IOciStatement : OracleCommandBase
   {
     protected IOciStatement(ConnectionContext2 context)
       : base(context)
     {
+    }
+
+    protected int queryBufSize;
+
+    protected bool isResultGot
+    {
+      get { return isPending; }
+      set { isPending = value; }
+    }
+
+    protected string resultMsg
+    {
+      get { return cursorName; }
+      set { cursorName = value; }
+    }
+
+    protected bool isAtEnd
+    {
+      get { return isDone; }
+      set { isDone = value; }
     }
 
     public abstract void ReleaseState();

@@ -4,11 +4,13 @@ namespace Devart.Data.Oracle
 {
   /// <summary>
   /// The Oracle provider's error: an Oracle error number (ORA-nnnnn) and its text. Written from its
-  /// callers in 097 (new OracleException(code, text); catch blocks read Code / GetErrorCode()).
+  /// callers in 097 (new OracleException(code, text); catch blocks read Code / GetErrorCode(); the
+  /// server's status sets the error's position in the SQL text (a), which the statement keeps inside it).
   /// </summary>
   public class OracleException : DbException
   {
     private readonly int code;
+    private int position;
 
     public OracleException(int code, string message)
       : base(message)
@@ -24,6 +26,21 @@ namespace Devart.Data.Oracle
     public int GetErrorCode()
     {
       return code;
+    }
+
+    public int GetErrorPosition()
+    {
+      return position;
+    }
+
+    public void SetErrorPosition(int value)
+    {
+      position = value;
+    }
+
+    internal void a(int value)
+    {
+      position = value;
     }
   }
 }
