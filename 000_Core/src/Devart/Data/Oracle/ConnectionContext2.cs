@@ -62,6 +62,26 @@ namespace Devart.Data.Oracle
 
     public abstract DataReaderBase CreateReader(int kind, int bufferSize, Type dataType, OracleTypeInfo typeInfo);
 
+    /// <summary>A value reader with no type of its own (TypeShapeLoader's calls).</summary>
+    public DataReaderBase CreateReader(int kind, int bufferSize, Type dataType)
+    {
+      return CreateReader(kind, bufferSize, dataType, null);
+    }
+
+    /// <summary>A value reader of the default buffer in the given charset form (an attribute's).</summary>
+    public DataReaderBase CreateConverter(int kind, int charsetForm, OracleTypeInfo typeInfo)
+    {
+      DataReaderBase reader = CreateReader(kind, 0, null, typeInfo);
+      reader.CharsetForm = charsetForm;
+      return reader;
+    }
+
+    /// <summary>A value reader for a call's own buffer (Data's large-object calls).</summary>
+    public DataReaderBase CreateAccessor(int kind, int bufferSize, OracleTypeInfo typeInfo)
+    {
+      return CreateReader(kind, bufferSize, null, typeInfo);
+    }
+
     protected abstract object CreateStatement(OracleTypeInfo typeInfo);
 
     public virtual object GetStatement(OracleTypeInfo typeInfo)

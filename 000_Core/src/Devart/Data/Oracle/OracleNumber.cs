@@ -61,6 +61,31 @@ namespace Devart.Data.Oracle
       return positive ? result : -result;
     }
 
+    /// <summary>The wire form (without a length): the inverse of Decode, up to 20 base-100 digits.</summary>
+    public byte[] ToBytes()
+    {
+      if (value == 0m)
+        return new byte[] { 0x80 };
+      bool positive = value > 0m;
+      decimal rest = Math.Abs(value);
+      int exponent = 0;
+      for (; rest >= 100m; exponent++)
+        rest /= 100m;
+      for (; rest < 1m; exponent--)
+        rest *= 100m;
+      var digits = new System.Collections.Generic.List<byte>();
+      while (rest != 0m && digits.Count < 20)
+      {
+        int digit = (int)decimal.Truncate(rest);
+        digits.Add((byte)(positive ? digit + 1 : 101 - digit));
+        rest = (rest - digit) * 100m;
+      }
+      digits.Insert(0, (byte)(positive ? 193 + exponent : 62 - exponent));
+      if (!positive && digits.Count < 21)
+        digits.Add(102);
+      return digits.ToArray();
+    }
+
     public static OracleNumber Parse(string text)
     {
       return new OracleNumber(decimal.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture));

@@ -31,6 +31,12 @@ namespace Devart.Data.Oracle
       Value = value;
     }
 
+    /// <summary>A bound value's text (a string, or an interval's text), which the value writers parse.</summary>
+    internal static string ValueToString(object value)
+    {
+      return value as string ?? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
     public OracleDbType OracleDbType
     {
       get { return typeSet ? oracleDbType : FromValue(Value); }

@@ -700,7 +700,7 @@ namespace Devart.Data.Oracle
 
     public object GetFieldByName(string name)
     {
-      return this.GetField(this.GetObjectType().GetAttributes().Find(name));
+      return this.GetField(this.GetObjectType().GetAttributes().FindAttribute(name));
     }
 
     public void RemoveAt(ObjectAttribute attribute)
@@ -736,12 +736,12 @@ namespace Devart.Data.Oracle
 
     protected override object GetItemByName(string name)
     {
-      return this.GetAt(this.GetObjectType().GetAttributes().Find(name));
+      return this.GetAt(this.GetObjectType().GetAttributes().FindAttribute(name));
     }
 
     protected override void SetItemByName(object value, string name)
     {
-      this.SetAt(this.GetObjectType().GetAttributes().Find(name), value);
+      this.SetAt(this.GetObjectType().GetAttributes().FindAttribute(name), value);
     }
   }
 
@@ -946,7 +946,7 @@ namespace Devart.Data.Oracle
 
       // The first byte is a version byte, and flag 512 is always set. Type codes other than 108
       // and 122 also get flag 2, and an object type adds flag 4 along with its 16-byte type id.
-      output.Write((byte)1);
+      output.WriteByte((byte)1);
 
       int flags = 512;
 
@@ -964,13 +964,13 @@ namespace Devart.Data.Oracle
       if (objectType != null && typeCode != 110)
         flags |= 4;
 
-      output.Write((short)flags);
-      output.Write((short)typeCode);
+      output.WriteInt16((short)flags);
+      output.WriteInt16((short)typeCode);
 
       if (objectType != null)
       {
-        output.Write(objectType.GetTypeId());
-        output.Write((short)1);
+        output.WriteBytes(objectType.GetTypeId());
+        output.WriteInt16((short)1);
       }
     }
 
@@ -1020,7 +1020,7 @@ namespace Devart.Data.Oracle
     protected override void WriteValue(object value)
     {
       ByteWriter output = new ByteWriter();
-      output.Write((byte)1);
+      output.WriteByte((byte)1);
 
       TypedValue typedValue = (TypedValue)value;
       this.WriteTypeHeader(output, typedValue.GetDataType(), typedValue.GetObjectType());
@@ -1028,15 +1028,15 @@ namespace Devart.Data.Oracle
       // An empty payload is marked by a single 255 byte. Otherwise a 0 byte, a 4-byte length and
       // the data follow.
       if (typedValue.GetData().Length == 0)
-        output.Write((byte)255);
+        output.WriteByte((byte)255);
       else
       {
-        output.Write((byte)0);
-        output.Write(typedValue.GetData().Length);
-        output.Write(typedValue.GetData());
+        output.WriteByte((byte)0);
+        output.WriteInt32(typedValue.GetData().Length);
+        output.WriteBytes(typedValue.GetData());
       }
 
-      byte[] data = output.ToArray();
+      byte[] data = output.ToByteArray();
 
       base.WriteValue(data);
     }

@@ -491,19 +491,19 @@ namespace Devart.Data.Oracle
 
         string fullName = prefix + fld.Name;
         int colIndex = this.Columns.IndexOf(fullName);
-        if (colIndex >= 0 && fld.TypeInfo == null)
+        if (colIndex >= 0 && fld.ObjectType == null)
         {
           row[colIndex] = obj.GetAttributeValue(fld);
         }
 
-        if (fld.TypeInfo != null)
+        if (fld.ObjectType != null)
         {
           OracleDbType dbType = fld.DbType;
           if (dbType == OracleDbType.Object)
           {
             LoaderStringValue val = obj.GetAttributeValue(fld) as LoaderStringValue;
             if (val != null)
-              ReadFields(fullName + ".", val, row, fld.GetTypeInfo().GetAttributes());
+              ReadFields(fullName + ".", val, row, fld.GetObjectType().GetAttributes());
           }
         }
       }
@@ -566,12 +566,12 @@ namespace Devart.Data.Oracle
       ObjectAttributeCollection attributes = obj.TypeInfo.GetAttributes();
       foreach (ObjectAttribute fld in attributes)
       {
-        string fullName = prefix + fld.AttributeName;
-        if (fld.TypeInfo == null)
+        string fullName = prefix + fld.Name;
+        if (fld.ObjectType == null)
           obj.SetAttributeValue(fld, row[fullName]);
         else
         {
-          OracleTypeInfo realField = fld.TypeInfo;
+          OracleTypeInfo realField = fld.ObjectType;
           if (realField.GetDbType() == OracleDbType.Object)
           {
             LoaderStringValue subObj = new LoaderStringValue(realField);
@@ -795,7 +795,7 @@ namespace Devart.Data.Oracle
       foreach (ObjectAttribute field in attributes)
       {
         string fullName = prefix + field.Name;
-        if (field.TypeInfo == null || field.DbType == OracleDbType.Ref)
+        if (field.ObjectType == null || field.DbType == OracleDbType.Ref)
         {
           if (collection[fullName] == null)
           {
@@ -811,7 +811,7 @@ namespace Devart.Data.Oracle
           }
         }
         else if (field.DbType == OracleDbType.Object)
-          AddColumns(fullName + ".", collection, field.TypeInfo.Attributes);
+          AddColumns(fullName + ".", collection, field.ObjectType.Attributes);
       }
     }
 
@@ -1169,7 +1169,7 @@ namespace Devart.Data.Oracle
     {
       foreach (ObjectAttribute attribute in this.InnerList)
       {
-        if (attribute.AttributeName == name)
+        if (attribute.Name == name)
           return attribute;
       }
       return null;

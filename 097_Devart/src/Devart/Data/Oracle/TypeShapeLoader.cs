@@ -315,7 +315,7 @@ namespace Devart.Data.Oracle
 
         for (int i = 0; i < typeInfo.GetAttributes().Count; i++)
         {
-          ObjectAttribute attr = typeInfo.GetAttributes().GetAttribute(i);
+          ObjectAttribute attr = typeInfo.GetAttributes()[i];
           attr.Name = dec.GetString(data, i * rs + cgs[0].ValueOffset, 30);
 
           switch (attr.Ordinal)
@@ -521,7 +521,7 @@ namespace Devart.Data.Oracle
 
         if (typeInfo.GetAttributes().Count == 1)
         {
-          ObjectAttribute first = typeInfo.GetAttributes().GetAttribute(0);
+          ObjectAttribute first = typeInfo.GetAttributes()[0];
 
           // A single attribute of code 58 with header flag 0xff makes the type itself code 58 with
           // no attributes.

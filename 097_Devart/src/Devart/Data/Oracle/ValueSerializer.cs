@@ -126,10 +126,10 @@ namespace Devart.Data.Oracle
         /// </summary>
         private void WriteObject(LoaderStringValue value, int depth)
         {
-            var attribute = value.a().e().a(0);
+            var attribute = value.a().e()[0];
             var fieldValue = value.GetField(attribute);
             var index = 0;
-            if (attribute.b() == OracleDbType.Object && !attribute.m)
+            if (attribute.GetDbType() == OracleDbType.Object && !attribute.m)
             {
                 index = 1;
                 if (fieldValue == null || fieldValue == (object) System.DBNull.Value)
@@ -155,7 +155,7 @@ namespace Devart.Data.Oracle
                 fieldValue = value.GetField(attribute);
                 if (fieldValue == null || fieldValue == (object) System.DBNull.Value)
                 {
-                    if (attribute.b() == OracleDbType.Object && !attribute.m)
+                    if (attribute.GetDbType() == OracleDbType.Object && !attribute.m)
                     {
                         writer.WriteByte((byte) 253);
                     }
@@ -164,7 +164,7 @@ namespace Devart.Data.Oracle
                         writer.WriteByte((byte) 255);
                     }
                 }
-                else if (attribute.b() == OracleDbType.Object && !attribute.m)
+                else if (attribute.GetDbType() == OracleDbType.Object && !attribute.m)
                 {
                     this.WriteObject(this.ToObjectValue(fieldValue), 1);
                 }
@@ -177,7 +177,7 @@ namespace Devart.Data.Oracle
 
         protected void WriteTyped(object value, ObjectAttribute attribute)
         {
-            var typeCode = attribute.ddx;
+            var typeCode = attribute.Ordinal;
             switch (typeCode)
             {
                 case 112:
@@ -213,12 +213,12 @@ namespace Devart.Data.Oracle
                 case 111:
                     break;
             }
-            typeCode = attribute.ddx;
+            typeCode = attribute.Ordinal;
             // These type codes hold nested images written through their own serializer with a
             // five-byte length placeholder.
             if (typeCode == 58 || typeCode == 108 || typeCode == 247 || typeCode == 248)
             {
-                var nested = ((CachedStatement) ((ConnectionContext2) descriptor.d()).a(attribute.e())).a(context);
+                var nested = ((CachedStatement) ((ConnectionContext2) descriptor.d()).a(attribute.GetObjectType())).a(context);
                 this.WriteLength(246);
                 var start = (int) writer.GetPosition();
                 nested.SerializeTo(value, writer);
@@ -227,7 +227,7 @@ namespace Devart.Data.Oracle
                 WriteLengthFixup(start - 5, (int) writer.GetPosition() - start);
                 return;
             }
-            var bytes = OracleBinaryConverter.SerializeValue(value, attribute.ddx, attribute.i.f() == 2, descriptor.d());
+            var bytes = OracleBinaryConverter.SerializeValue(value, attribute.Ordinal, attribute.Context.f() == 2, descriptor.d());
             this.WriteLength(bytes.Length);
             writer.WriteBytes(bytes);
         }
@@ -277,11 +277,11 @@ namespace Devart.Data.Oracle
 
         protected object ReadTyped(ObjectAttribute attribute)
         {
-            if (attribute.b() == OracleDbType.Object && !attribute.m)
+            if (attribute.GetDbType() == OracleDbType.Object && !attribute.m)
             {
-                return this.ReadStructure(attribute.e());
+                return this.ReadStructure(attribute.GetObjectType());
             }
-            var typeCode = attribute.ddx;
+            var typeCode = attribute.Ordinal;
             object value;
             if (typeCode == 58 || typeCode == 108 || typeCode == 247 || typeCode == 248)
             {
@@ -289,7 +289,7 @@ namespace Devart.Data.Oracle
                 {
                     return null;
                 }
-                value = ((CachedStatement) ((ConnectionContext2) descriptor.d()).a(attribute.e())).a(context).DeserializeFrom(reader);
+                value = ((CachedStatement) ((ConnectionContext2) descriptor.d()).a(attribute.GetObjectType())).a(context).DeserializeFrom(reader);
             }
             else
             {
@@ -298,9 +298,9 @@ namespace Devart.Data.Oracle
                 {
                     return null;
                 }
-                value = OracleBinaryConverter.DeserializeValue(bytes, attribute.ddx, attribute.i.f() == 2, descriptor.d());
+                value = OracleBinaryConverter.DeserializeValue(bytes, attribute.Ordinal, attribute.Context.f() == 2, descriptor.d());
             }
-            typeCode = attribute.ddx;
+            typeCode = attribute.Ordinal;
             switch (typeCode)
             {
                 case 96:
@@ -311,7 +311,7 @@ namespace Devart.Data.Oracle
                 case 114:
                     return new OracleLobValue(context, null, 0, (ConvertedValue) value, attribute.g);
                 case 110:
-                    return new gu((LobHandle) value, attribute.e(), context);
+                    return new gu((LobHandle) value, attribute.GetObjectType(), context);
                 case 58:
                     if (value is OracleXmlValue)
                     {
@@ -350,7 +350,7 @@ namespace Devart.Data.Oracle
         private LoaderStringValue ReadNestedStructure(OracleTypeInfo typeInfo, byte marker, byte depth)
         {
             var result = new LoaderStringValue(typeInfo);
-            var attribute = typeInfo.e().a(0);
+            var attribute = typeInfo.e()[0];
             object value = null;
             if (marker == 252)
             {
@@ -360,7 +360,7 @@ namespace Devart.Data.Oracle
                 }
                 else
                 {
-                    value = this.ReadNestedStructure(attribute.e(), marker, (byte) (depth - 1));
+                    value = this.ReadNestedStructure(attribute.GetObjectType(), marker, (byte) (depth - 1));
                 }
             }
             else if (marker == 255)
