@@ -70,6 +70,12 @@ namespace Devart.Data.Oracle
       get { throw new InvalidOperationException("Connection must be opened."); }
     }
 
+    internal void ConnectionMustBeOpen()
+    {
+      if (state != ConnectionState.Open)
+        throw new InvalidOperationException("Connection must be opened.");
+    }
+
     public override ConnectionState State
     {
       get { return state; }

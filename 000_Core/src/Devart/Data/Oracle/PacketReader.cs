@@ -7,7 +7,7 @@ namespace Devart.Data.Oracle
   /// length byte with the sign bit, or fixed bytes high or low first); a byte string is a length byte
   /// (0 or 255 none, 254 chunks of a ub4 length each up to a zero one) and a counted string a ub4 count
   /// before it. The obfuscated names: a/b ub1, c ub2, d sb2, e ub4, f sb4, i a byte string, j and p a
-  /// counted one, o a row address.
+  /// counted one, o a row address, a(buffer, offset, count) a byte string into a buffer.
   /// </summary>
   internal class PacketReader
   {
@@ -150,5 +150,7 @@ namespace Devart.Data.Oracle
     public byte[] p() { return ReadCountedBytes(); }
 
     public RawStringDecoder.ColumnType o() { return ReadRowId(); }
+
+    public int a(byte[] buffer, int offset, int count) { return ReadInto(buffer, offset, count); }
   }
 }

@@ -3,9 +3,9 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// The writer of a request's fields (RequestMessage.PacketWriter), which no file held: 097's
   /// DataWriter under the names its requests call. The descriptive requests write WriteUB1, WriteSB4,
-  /// WriteFlag...; the others the same fields as a (ub1, ub2, ub4, flag, pointer), b (sb4, null
-  /// pointer, bytes), c (zero bytes) and e (counted bytes). A negative sb4 goes with the sign bit in
-  /// its length byte.
+  /// WriteFlag...; the others the same fields as a (ub1, sb1, ub2, ub4, flag, pointer; a row's value
+  /// bytes as the reader's ReadInto takes them), b (sb4, null pointer, bytes), c (zero bytes) and e
+  /// (counted bytes). A negative sb4 goes with the sign bit in its length byte.
   /// </summary>
   internal class PacketWriter : DataWriter
   {
@@ -87,6 +87,10 @@ namespace Devart.Data.Oracle
     public void a(uint value) { WriteUInt32(value); }
 
     public void a(bool value) { WriteBool(value); }
+
+    public void a(sbyte value) { WriteSByte(value); }
+
+    public void a(byte[] data, int offset, int count) { WriteSegment(data, offset, count); }
 
     public void a() { WriteTrue(); }
 
