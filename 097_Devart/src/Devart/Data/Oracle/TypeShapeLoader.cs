@@ -348,7 +348,7 @@ namespace Devart.Data.Oracle
               {
                 // Charset form 2 rebuilds the converter, and the DbType is taken from it.
                 attr.Context = connection.CreateConverter(attr.Ordinal, 2, null);
-                attr.DbType = attr.Context.GetDbType();
+                attr.DbType = attr.Context.ProviderType;
               }
             }
             break;
@@ -785,7 +785,7 @@ namespace Devart.Data.Oracle
             attr.DbType = OracleDbType.Double;
         }
         else
-          attr.DbType = attr.Context.GetDbType();
+          attr.DbType = attr.Context.ProviderType;
 
       }
 
