@@ -42,6 +42,13 @@ namespace Devart.Data.Oracle
     private int maxStringSize;
     private int timeout;
     private int streamState;
+    private readonly NetworkEncryption encryption = new NetworkEncryption();
+
+    /// <summary>The wire's network encryption (the logon hands it the session key).</summary>
+    public NetworkEncryption Encryption
+    {
+      get { return encryption; }
+    }
 
     public bool IsOpen
     {
@@ -353,6 +360,12 @@ namespace Devart.Data.Oracle
     public void SetServerFlags(byte flags)
     {
       serverFlags = flags;
+    }
+
+    /// <summary>The server's logon kinds (its capabilities' byte 4 in the handshake, SetServerFlags).</summary>
+    internal byte AuthCapabilities()
+    {
+      return serverFlags;
     }
 
     public int ProtocolVersion

@@ -315,7 +315,7 @@ namespace Devart.Data.Oracle
 
         for (int i = 0; i < typeInfo.GetAttributes().Count; i++)
         {
-          ObjectAttribute attr = typeInfo.GetAttributes().GetAttribute(i);
+          ObjectAttribute attr = typeInfo.GetAttributes()[i];
           attr.Name = dec.GetString(data, i * rs + cgs[0].ValueOffset, 30);
 
           switch (attr.Ordinal)
@@ -348,7 +348,7 @@ namespace Devart.Data.Oracle
               {
                 // Charset form 2 rebuilds the converter, and the DbType is taken from it.
                 attr.Context = connection.CreateConverter(attr.Ordinal, 2, null);
-                attr.DbType = attr.Context.GetDbType();
+                attr.DbType = attr.Context.ProviderType;
               }
             }
             break;
@@ -521,7 +521,7 @@ namespace Devart.Data.Oracle
 
         if (typeInfo.GetAttributes().Count == 1)
         {
-          ObjectAttribute first = typeInfo.GetAttributes().GetAttribute(0);
+          ObjectAttribute first = typeInfo.GetAttributes()[0];
 
           // A single attribute of code 58 with header flag 0xff makes the type itself code 58 with
           // no attributes.
@@ -785,7 +785,7 @@ namespace Devart.Data.Oracle
             attr.DbType = OracleDbType.Double;
         }
         else
-          attr.DbType = attr.Context.GetDbType();
+          attr.DbType = attr.Context.ProviderType;
 
       }
 
