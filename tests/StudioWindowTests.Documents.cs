@@ -20,7 +20,7 @@ namespace Tests
       using (Process studio = Start("a.sql /nosplash"))
       {
         Click(500, 400); // into the editor, below the text
-        Xdotool("type hello");
+        Xdotool("key Return type hello"); // the SQL editor loads no empty last line: a new line first
         Click(215, 101); // File
         Click(230, 198); // Save
         Assert.Equal(new[] { "select 1;", "hello" }, File.ReadAllLines(file));
@@ -34,6 +34,26 @@ namespace Tests
       Assert.Equal(new[] { "select 1;", "hello" }, File.ReadAllLines(file));
     }
   
+
+    // A .sql from the command line opens as the SQL document (037's factory, by its editor entry): under
+    // its editor stands the document's view bar (Text, the split layout), which the text document lacks.
+    [Fact]
+    public void ASqlFileFromTheStartOpensAsTheSqlDocument()
+    {
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      using (Bitmap bar = new Bitmap(800, 14))
+      {
+        using (Graphics graphics = Graphics.FromImage(bar))
+          graphics.CopyFromScreen(160, 737, 0, 0, bar.Size);
+        int dark = 0;
+        for (int y = 0; y < bar.Height; y++)
+          for (int x = 0; x < bar.Width; x++)
+            dark += bar.GetPixel(x, y).GetBrightness() < 0.4f ? 1 : 0;
+        Assert.True(dark > 50, "no view bar under the editor: " + dark);
+        Exit(studio);
+      }
+    }
 
     // The document tabs' strip as it is drawn (Mono reads the screen of the tests' X display).
     static string Tabs()
@@ -91,7 +111,7 @@ namespace Tests
         Open(Path.Combine(home, "b.sql"));
         Click(153, 152); // the tab of a.sql
         Click(500, 400);
-        Xdotool("type hello");
+        Xdotool("key Return type hello");
         Click(215, 101); // File
         Click(230, 198); // Save
         Exit(studio);
@@ -113,7 +133,7 @@ namespace Tests
         Click(960, 101); // Window
         Click(920, 125); // 1 a.sql
         Click(500, 400);
-        Xdotool("type hello");
+        Xdotool("key Return type hello");
         Click(215, 101); // File
         Click(230, 198); // Save
         Exit(studio);
@@ -140,7 +160,7 @@ namespace Tests
         Click(280, 344); // Recent Files
         Click(580, 345); // 1 .../b.sql
         Click(500, 400);
-        Xdotool("type hello");
+        Xdotool("key Return type hello");
         Click(215, 101); // File
         Click(230, 198); // Save
         Exit(studio);

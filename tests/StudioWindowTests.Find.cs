@@ -78,11 +78,11 @@ namespace Tests
       string file = OpenSql();
       using (Process studio = Start("a.sql /nosplash"))
       {
-        Click(163, 195); // the start of the second line
+        Click(177, 195); // the start of the second line (the SQL editor's text starts 14 pixels further right)
         Click(337, 101); // Edit
         Click(450, 372); // Bookmarks
         Click(780, 374); // Toggle Bookmark
-        Click(163, 243); // the start of the last line
+        Click(177, 243); // the start of the last line
         Click(337, 101);
         Click(450, 372);
         Click(780, 396); // Previous Bookmark

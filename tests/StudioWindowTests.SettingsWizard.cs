@@ -46,7 +46,7 @@ namespace Tests
         Click(760, 101); // Tools > Options > Environment > Restore Documents: XML off, OK
         Click(787, 212);
         Click(400, 301);
-        Click(522, 351);
+        Click(522, 379); // XML, under the SQL and SQL plan filters
         Click(852, 617);
         Assert.Contains("type=\"string\">txt</value>", File.ReadAllText(options));
 

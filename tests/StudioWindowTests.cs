@@ -123,7 +123,7 @@ namespace Tests
         Click(760, 101); // Tools
         Click(787, 212); // Options
         Click(400, 301); // Environment > Restore Documents
-        Click(522, 351); // the second document type (XML), checked by default: off
+        Click(522, 379); // XML (under the SQL and SQL plan filters), checked by default: off
         Click(852, 617); // OK
         Click(760, 101);
         Click(787, 212);
