@@ -61,7 +61,7 @@ namespace Tests
       using (Bitmap bitmap = new Bitmap(300, 20))
       {
         using (Graphics graphics = Graphics.FromImage(bitmap))
-          graphics.CopyFromScreen(128, 141, 0, 0, bitmap.Size);
+          graphics.CopyFromScreen(128, 166, 0, 0, bitmap.Size); // under the SQL document's Text toolbar
         StringBuilder pixels = new StringBuilder();
         for (int y = 0; y < bitmap.Height; y++)
           for (int x = 0; x < bitmap.Width; x++)
@@ -109,7 +109,7 @@ namespace Tests
       using (Process studio = Start("a.sql /nosplash"))
       {
         Open(Path.Combine(home, "b.sql"));
-        Click(153, 152); // the tab of a.sql
+        Click(153, 177); // the tab of a.sql
         Click(500, 400);
         Xdotool("key Return type hello");
         Click(215, 101); // File
@@ -130,8 +130,8 @@ namespace Tests
       using (Process studio = Start("a.sql /nosplash"))
       {
         Open(Path.Combine(home, "b.sql"));
-        Click(960, 101); // Window
-        Click(920, 125); // 1 a.sql
+        Click(1000, 101); // Window (right of the SQL menu)
+        Click(960, 125); // 1 a.sql (left of the menu's tool tip)
         Click(500, 400);
         Xdotool("key Return type hello");
         Click(215, 101); // File

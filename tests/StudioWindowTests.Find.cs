@@ -35,11 +35,11 @@ namespace Tests
         Click(337, 101); // Edit
         Click(450, 322); // Find and Replace
         Click(760, 345); // Replace
-        Click(210, 227); // Find what
+        Click(210, 252); // Find what (under the SQL document's Text toolbar)
         Xdotool("key ctrl+a type users");
-        Click(210, 277); // Replace with
+        Click(210, 302); // Replace with
         Xdotool("key ctrl+a type people");
-        Click(225, 538); // Replace All
+        Click(225, 563); // Replace All
         Xdotool("key Return"); // the message that the replace is done
         Thread.Sleep(2000);
         Click(215, 101); // File
@@ -78,11 +78,11 @@ namespace Tests
       string file = OpenSql();
       using (Process studio = Start("a.sql /nosplash"))
       {
-        Click(177, 195); // the start of the second line (the SQL editor's text starts 14 pixels further right)
+        Click(177, 220); // the start of the second line (the SQL editor's text, under the Text toolbar)
         Click(337, 101); // Edit
         Click(450, 372); // Bookmarks
         Click(780, 374); // Toggle Bookmark
-        Click(177, 243); // the start of the last line
+        Click(177, 268); // the start of the last line
         Click(337, 101);
         Click(450, 372);
         Click(780, 396); // Previous Bookmark

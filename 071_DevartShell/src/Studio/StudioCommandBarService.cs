@@ -137,6 +137,7 @@ namespace Devart.Shell.Studio
         switch (type)
         {
           case CommandBarType.ToolBar:
+          case CommandBarType.ToolWindowToolbar:
             commandBar = new StudioToolBar(barManager, name, displayName, position, id, defaultVisible);
             break;
 
@@ -156,6 +157,7 @@ namespace Devart.Shell.Studio
             break;
 
           case CommandBarType.PopupMenu:
+          case CommandBarType.ContextMenu:
             commandBar = new PopupMenuBar(barManager, name, id);
             break;
 
@@ -164,7 +166,6 @@ namespace Devart.Shell.Studio
             break;
         }
 
-        // A null command bar, from a type not handled above, is still added to List.
         List.Add(commandBar);
       }
       catch (OperationCanceledException)

@@ -50,8 +50,9 @@ namespace Devart.Shell
     }
 
     /// <summary>
-    /// The active window. Setting it raises WindowDeactivated for the window that was active and
-    /// WindowActivated for the new one; nothing happens before the main form is loaded.
+    /// The active window. Setting it turns the UI contexts of the window that was active off and
+    /// those of the new one on, and raises WindowDeactivated and WindowActivated; nothing happens
+    /// before the main form is loaded.
     /// </summary>
     public virtual IWindow ActiveWindow
     {
@@ -65,10 +66,24 @@ namespace Devart.Shell
         if (value is IDocumentWindow)
           this.activeDocumentWindow = value;
         if (!this.SuppressActivationEvents && previous != null)
+        {
+          // The old window's contexts go off when the new window brings its own (or there is none).
+          if (value == null || CanSetActiveContext(value))
+            SetActiveContext(previous, ActiveViewOf(previous), false);
           this.OnWindowDeactivated(previous);
+        }
         if (!this.SuppressActivationEvents && value != null)
+        {
+          SetActiveContext(value, ActiveViewOf(value), true);
           this.OnWindowActivated(value);
+        }
       }
+    }
+
+    private static IDocumentView ActiveViewOf(IWindow window)
+    {
+      IDocumentWindow documentWindow = window as IDocumentWindow;
+      return documentWindow != null ? documentWindow.ActiveView : null;
     }
 
     /// <summary>The last active document window; it stays while a tool window is active.</summary>

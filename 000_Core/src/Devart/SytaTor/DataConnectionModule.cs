@@ -16,7 +16,8 @@ namespace Devart.SytaTor
   /// group (035's DocumentOptionGroup), as 054's module does, which the provider modules read.
   /// The module's Find Object lines come along: 054's CommandRegistration (its commands and their
   /// handlers, Find Object among them) and the search and results windows (032) that Find Object opens, and
-  /// the Data Source window (054) that View > Other Windows > Data Source shows.
+  /// the Data Source window (054) that View > Other Windows > Data Source shows; 054's CommandBarSetup adds
+  /// the SQL document's commands (Execute, Execute Current, Stop...) and the SQL menu, whose handlers the document registers.
   /// </summary>
   [Guid("57599B5D-BDB0-4871-807A-BA4790C5C8FB")]
   public sealed class DataConnectionModule : CommandTargetHelper, IModule, IOptionProvider
@@ -71,6 +72,7 @@ namespace Devart.SytaTor
       commands.RegisterCommandGroup("SytaTor", module);
       commands.RegisterCommandGroup("Summary", module);
       Vs.CommandRegistration.RegisterCommands();
+      CommandBarSetup.RegisterCommandsAndBars();
       DataConnectionService.SetupUI();
       // New Connection leads the Connection toolbar, as it stands beside the connection list and the transaction
       // commands on the package's toolbar in Visual Studio (054 DynamicToolbar).

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Devart.Shell.Common.Document
 {
@@ -7,7 +8,7 @@ namespace Devart.Shell.Common.Document
   /// of its button, the UI and shortcut contexts that are active while it is shown, and the
   /// control that shows it.
   /// </summary>
-  public class DocumentView : IDocumentView
+  public class DocumentView : IDocumentView, IUIContextProvider
   {
     private readonly string name;
     private readonly string caption;
@@ -60,6 +61,16 @@ namespace Devart.Shell.Common.Document
     {
       get { return this.uiContext; }
       set { this.uiContext = value; }
+    }
+
+    /// <summary>The view's UI context, which the document window activates while the view is shown (071 DocumentWindow.Contexts).</summary>
+    public IEnumerable<string> Contexts
+    {
+      get
+      {
+        if (!string.IsNullOrEmpty(this.uiContext))
+          yield return this.uiContext;
+      }
     }
 
     public string ShortcutContext
