@@ -16,7 +16,6 @@ using Constants = Microsoft.VisualStudio.VSConstants;
 using DevExpress.XtraBars;
 using Devart.Shell.Controls;
 using Devart.Shell.ErrorReport;
-using Devart.Shell.Functions;
 using Devart.Shell.IocService;
 using Devart.Shell.Options;
 using Devart.Shell.Utils;
@@ -26,9 +25,7 @@ using Devart.Shell.CommonRes;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
-using Devart.Shell.Debugger.Vs;
 using Devart.Shell.Projects;
-using Devart.Shell.Projects.Vs;
 using Devart.Shell.TextEditor;
 
 namespace Devart.Shell.Vs
@@ -257,7 +254,7 @@ namespace Devart.Shell.Vs
 
 
     public IDocumentWindow OpenEditor(string moniker, string view, System.Guid factoryId, Encoding encoding,
-      Functions.IHierarchy hierarchy, INode node)
+      IHierarchy hierarchy, INode node)
     {
       if (String.IsNullOrEmpty(moniker))
         throw new ArgumentException("Document moniker must be specified.", "moniker");
