@@ -109,7 +109,7 @@ namespace Devart.Shell.Vs
 
       ServiceManager.Container.RegisterSingletone<CategoryImageProvider, ICategoryImageProvider>();
 
-      ((ModuleLoaderBase)ServiceManager.Modules).LoadStartupModules();
+      ((ModuleManagerBase)ServiceManager.Modules).LoadStartupModules();
 
       RegisterCommandHandlers();
     }
@@ -263,14 +263,14 @@ namespace Devart.Shell.Vs
 
       IVsUIShellOpenDocument shellOpenDocument = serviceProvider.GetService(typeof(SVsUIShellOpenDocument)) as IVsUIShellOpenDocument;
 
-      Guid logicalView = Constants.LOGVIEWID_Primary;
+      Guid logicalView = VSConstants.LOGVIEWID_Primary;
 
       // A null or unknown view keeps the primary logical view.
       switch (view)
       {
-        case DocumentViewType.Text: logicalView = Constants.LOGVIEWID_TextView; break;
-        case DocumentViewType.Code: logicalView = Constants.LOGVIEWID_Code; break;
-        case DocumentViewType.Design: logicalView = Constants.LOGVIEWID_Designer; break;
+        case DocumentViewType.Text: logicalView = VSConstants.LOGVIEWID_TextView; break;
+        case DocumentViewType.Code: logicalView = VSConstants.LOGVIEWID_Code; break;
+        case DocumentViewType.Design: logicalView = VSConstants.LOGVIEWID_Designer; break;
       }
 
       IVsUIHierarchy uiHierOpen;
@@ -475,7 +475,7 @@ namespace Devart.Shell.Vs
         IVsUIHierarchy hier;
         uint itemId;
         // The command runs on the project's first child node, resolved to a hierarchy and item.
-        VsProjUtil.Node2HierItemId(((Functions.IHierarchy)project).GetChild(null, 0), out hier, out itemId, serviceProvider);
+        VsProjUtil.Node2HierItemId(((IHierarchy)project).GetChild(null, 0), out hier, out itemId, serviceProvider);
 
         if (hier != null)
           ((VSOLE.IOleCommandTarget)hier).Exec(ref guidVSStd97, (uint)VSConstants.VSStd97CmdID.AddNewItem, 0, IntPtr.Zero, IntPtr.Zero);
@@ -611,7 +611,7 @@ namespace Devart.Shell.Vs
 
       base.SetupUI();
 
-      uiContextsService.RegisterUIContext(UIContextNames.VsCoreEditor, Constants.GUID_TextEditorFactory);
+      uiContextsService.RegisterUIContext(UIContextNames.VsCoreEditor, VSConstants.GUID_TextEditorFactory);
       uiContextsService.RegisterUIContext(UIContextNames.VsDocument, new Guid("44CCAC47-4BB9-4cac-9C0F-4AE71348EE8E"));
 
       VsStandardCommands.SetupUI();
@@ -702,7 +702,7 @@ namespace Devart.Shell.Vs
 
     protected override object CreateModuleManager()
     {
-      return new ServiceModuleLoader(serviceProvider);
+      return new VsModuleManager(serviceProvider);
     }
 
 
