@@ -1,4 +1,5 @@
 using System;
+using Devart.Shell;
 using Devart.Shell.Vs;
 using System.Diagnostics;
 using Microsoft.VisualStudio.Shell.Interop;

@@ -8,10 +8,10 @@ using Microsoft.VisualStudio.Shell.Interop;
 /// Keeps the tool's UI context cache matched to host command UI contexts and notifies registered
 /// handlers whenever code changes a context's state.
 /// </summary>
-internal class UIContextServiceManager : UIContextCache
+internal class UIContextServiceManager : UIContextsServiceCacheable
 {
 	private IVsServiceProvider serviceProvider;
-	private event UIContextActivatedHandler _setUIContext;
+	private event UIContextChangedHandler _setUIContext;
 
 	public UIContextServiceManager(IVsServiceProvider serviceProvider)
 	{
@@ -29,7 +29,7 @@ internal class UIContextServiceManager : UIContextCache
 		// null names skip them but still reach the base implementation.
 		if (_setUIContext != null && contextName != null)
 		{
-			IUIContext context = contexts[contextName];
+			IUIContext context = uicontexts[contextName];
 			if (context != null)
 				_setUIContext(context, active);
 		}
@@ -103,12 +103,12 @@ internal class UIContextServiceManager : UIContextCache
 	/// <summary>
 	/// Handlers receive the context and the requested state before the base cache records it.
 	/// </summary>
-	internal void AddActivationHandler(UIContextActivatedHandler invoker)
+	internal void AddActivationHandler(UIContextChangedHandler invoker)
 	{
 		_setUIContext += invoker;
 	}
 
-	internal void RemoveActivationHandler(UIContextActivatedHandler invoker)
+	internal void RemoveActivationHandler(UIContextChangedHandler invoker)
 	{
 		_setUIContext -= invoker;
 	}

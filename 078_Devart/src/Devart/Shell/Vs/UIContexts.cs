@@ -1,6 +1,5 @@
 using Microsoft.VisualStudio.Shell.Interop;
 using Devart.Shell.Vs;
-using Devart.Ole.Interop;
 
 namespace Devart.Shell.Vs
 {
