@@ -681,8 +681,8 @@ namespace Devart.Shell.Vs
 
     private bool EnumWindowsProc(IntPtr hWnd, ref object wndArg)
     {
-      int threadId, processId;
-      threadId = (int)UnsafeNativeMethods.GetWindowThreadProcessId(hWnd, out processId);
+      int threadId, processId = 0;
+      threadId = (int)UnsafeNativeMethods.GetWindowThreadProcessId(hWnd, ref processId);
       // Only windows owned by this process and this thread are tested against the style bits.
       if (processId == iProcessId && threadId == iThreadId)
       {
