@@ -465,8 +465,8 @@ namespace Devart.SytaTor.QueryBuilder
               _diagram.Options.ViewOptions.EnableGridSnap = (bool)ServiceManager.Options.GetValue("QueryBuilder", "EnableGridSnap");
               _diagram.Options.ViewOptions.EnableShadows = (bool)ServiceManager.Options.GetValue("QueryBuilder", "EnableShadows");
 
-	        Skin diagramColors = new Skin();
-	        diagramColors.UpdateColors();
+	        QueryBuilderDiagramSkin diagramColors = new QueryBuilderDiagramSkin();
+	        diagramColors.Update();
               QueryBuilderImages.Reset();
               _diagram.ViewService.RemoveService(typeof(IDiagramSkin));
               _diagram.ViewService.AddService(typeof(IDiagramSkin), diagramColors);

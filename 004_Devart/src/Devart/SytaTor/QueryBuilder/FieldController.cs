@@ -40,13 +40,13 @@ namespace Devart.SytaTor.QueryBuilder
 			}
 		}
 
-		protected ObjectSkin Skin
+		protected IQueryBuilderSkin Skin
 		{
 			get
 			{
 				// Assumes the field's grandparent model is a SimpleTableModel; the table type
 				// chooses the skin for colours and font.
-				return ((Skin)ControllerService.ViewService.GetService<Devart.SytaTor.Diagramming.IDiagramSkin>()).GetSkin(((SimpleTableModel)Model.Parent.Parent).TableType);
+				return ((QueryBuilderDiagramSkin)ControllerService.ViewService.GetService<Devart.SytaTor.Diagramming.IDiagramSkin>()).GetSkin(((SimpleTableModel)Model.Parent.Parent).TableType);
 			}
 		}
 
@@ -160,7 +160,7 @@ namespace Devart.SytaTor.QueryBuilder
 			nameLabel.EnableEllipsis = true;
 
 			
-			nameLabel.Font = this.Skin.FieldsFont;
+			nameLabel.Font = Devart.Shell.VisualStyleConstants.FontUI;
 
 			nameLabel.EndUpdate();
 
@@ -225,13 +225,13 @@ namespace Devart.SytaTor.QueryBuilder
 
 			if (this.IsSelected)
 			{
-				((PanelShape)shapeToFill).Color = Skin.FieldsSelectionBackColor;
-				nameLabel.ForeColor = Skin.FieldsSelectionForeColor;
+				((PanelShape)shapeToFill).Color = Skin.SelectionColor;
+				nameLabel.ForeColor = Skin.ColumnSelectedForeColor;
 			}
 			else
 			{
 				((PanelShape)shapeToFill).Color = Color.Transparent;
-				nameLabel.ForeColor = Skin.FieldsForeColor;
+				nameLabel.ForeColor = Skin.ColumnForeColor;
 			}
 			nameLabel.HintText = string.Format(QueryBuilderSR.ColumnNameHint, origin.Name, origin.ColumnType);
 			// fill label control

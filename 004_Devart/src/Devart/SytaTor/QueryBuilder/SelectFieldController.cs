@@ -125,13 +125,13 @@ namespace Devart.SytaTor.QueryBuilder
 
             if (IsSelected)
             {
-                ((PanelShape)shapeToFill).Color = Skin.FieldsSelectionBackColor;
-                nameLabel.ForeColor = Skin.FieldsSelectionForeColor;
+                ((PanelShape)shapeToFill).Color = Skin.SelectionColor;
+                nameLabel.ForeColor = Skin.ColumnSelectedForeColor;
             }
             else
             {
-                ((PanelShape)shapeToFill).Color = Skin.FieldsBackColor;
-                nameLabel.ForeColor = Skin.FieldsForeColor;
+                ((PanelShape)shapeToFill).Color = Skin.ColumnBackColor;
+                nameLabel.ForeColor = Skin.ColumnForeColor;
             }
 
             ((Shape)nameLabel).HintText = string.Format(QueryBuilderSR.ColumnNameHint, model.Name, model.ColumnType);
