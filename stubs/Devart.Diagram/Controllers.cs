@@ -514,11 +514,30 @@ namespace Devart.Diagram
     public class SelectionService
     {
         private readonly List<Controller> selection = new List<Controller>();
+        private readonly ControllerService controllerService;
         public event EventHandler FocusChanged;
         public event EventHandler SelectionChanged;
 
         public Controller PrimarySelection { get; private set; }
         public IList<Controller> Selection => selection.AsReadOnly();
+
+        internal SelectionService(ControllerService controllerService)
+        {
+            this.controllerService = controllerService;
+        }
+
+        /// <summary>The selected controllers' models; setting it selects the models' controllers instead, the last as the primary one.</summary>
+        public IModel[] ModelSelections
+        {
+            get { return selection.Select(c => c.Model).ToArray(); }
+            set
+            {
+                if (value == null || value.Length == 0)
+                    Select(null, false);
+                for (int i = 0; value != null && i < value.Length; i++)
+                    Select(controllerService.GetControllerForModel(value[i]), i > 0);
+            }
+        }
 
         public void Select(Controller controller, bool add)
         {
@@ -553,7 +572,7 @@ namespace Devart.Diagram
         public ControllerService(Diagram diagram)
         {
             Diagram = diagram;
-            SelectionService = new SelectionService();
+            SelectionService = new SelectionService(this);
             InteractionService = new InteractionService(this);
             LayoutService = new LayoutService();
             MeasureConverter = new MeasureConverter();
