@@ -11,5 +11,15 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       : base(keepParents)
     {
     }
+
+    /// <summary>The item the statement knows by this name (its alias, else its name with or without schema), case aside; null if none.</summary>
+    public FromListItem GetByAlias(string alias)
+    {
+      foreach (FromListItem item in this)
+        if (string.Equals(item.GetIdentifier(IdentifierOptions.MarkAliases), alias, System.StringComparison.OrdinalIgnoreCase)
+            || string.Equals(item.GetIdentifier(IdentifierOptions.MarkAliases | IdentifierOptions.SkipWildCards), alias, System.StringComparison.OrdinalIgnoreCase))
+          return item;
+      return null;
+    }
   }
 }
