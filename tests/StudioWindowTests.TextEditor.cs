@@ -45,7 +45,7 @@ namespace Tests
       File.WriteAllText(file, "select 1;\n");
       using (Process studio = Start("a.sql /nosplash"))
       {
-        Click(162, 179); // the editor, at its first line
+        Click(162, 204); // the editor, at its first line (under the SQL document's Text toolbar)
         Key("shift+End");
         Click(380, 101); // Edit
         Click(460, 351); // Advanced
