@@ -66,15 +66,15 @@ namespace Devart.Data.Salesforce
 
         protected override RecordReaderBase CreateDefaultReader(ISalesforceClient connection, ISchemaProvider th, ColumnInfoCollection columns, ExpressionBase parameter, IParameterCollection parameters)
         {
-            SoqlQuery soql = (SoqlQuery)parameter;
-            string query = (string)soql.Generate(parameters);
+            QueryBuilder soql = (QueryBuilder)parameter;
+            string query = (string)soql.GetQueryText(parameters);
             QueryResult q = Execute(connection, query);
 
             // When the generated query selects only Id, the reader is given a single string Id
             // column instead of the described columns.
-            ColumnInfoCollection row = !soql.SelectsIdOnly ? columns : CreatePseudoColumns();
+            ColumnInfoCollection row = !soql.GetIsRelation() ? columns : CreatePseudoColumns();
 
-            return new SalesforceDataReader(this.Handler, row, soql.Limit, q);
+            return new SalesforceDataReader(this.Handler, row, soql.GetItems(), q);
         }
 
         private QueryResult Execute(ISalesforceClient connection, string query)
@@ -102,8 +102,8 @@ namespace Devart.Data.Salesforce
         {
             private readonly SalesforceSelectCommand _parent;
 
-            private SoqlQuery _selectByIds;
-            private SoqlQuery _getno;
+            private QueryBuilder _selectByIds;
+            private QueryBuilder _getno;
             private bool _executeLast;
             private bool _simpleSelect;
 
@@ -140,7 +140,7 @@ namespace Devart.Data.Salesforce
 
                     // _selectByIds fetches the first page; it is built before the id filter is
                     // added to the clone.
-                    _selectByIds = (SoqlQuery)ContentDocumentLinkQueries.BuildQuery(this.From, copySelect, parameters);
+                    _selectByIds = (QueryBuilder)ContentDocumentLinkQueries.BuildQuery(this.From, copySelect, parameters);
 
                     parameters.AddParameter(":lastId", DbType.String, null);
                     SqlBinary where = new SqlBinary(BinaryOperation.Greater,
@@ -160,7 +160,7 @@ namespace Devart.Data.Salesforce
                     }
 
                     // _getno fetches each later page, with :lastId set from the previous page.
-                    _getno = (SoqlQuery)ContentDocumentLinkQueries.BuildQuery(this.From, copySelect, parameters);
+                    _getno = (QueryBuilder)ContentDocumentLinkQueries.BuildQuery(this.From, copySelect, parameters);
                 }
 
                 return ContentDocumentLinkQueries.BuildQuery(this.From, select, parameters);
@@ -173,12 +173,12 @@ namespace Devart.Data.Salesforce
                     // The bulk reader is used only for a simple select with field names included
                     // and QueryAll mode; it takes precedence over id paging.
                     if (_parent._includeFieldNames && _simpleSelect && !_parent._protocol)
-                        return new BulkQueryReader2(Connection, this.Owner, this.From.Name, (string)((SoqlQuery)this.Command).Generate(parameters));
+                        return new BulkQueryReader2(Connection, this.Owner, this.From.Name, (string)((QueryBuilder)this.Command).GetQueryText(parameters));
                     else if (_parent._batchQuery && _executeLast)
                     {
                         ISalesforceClient connection = Connection;
                         QueryResult result = PagedQueryReader.QueryWithRetry(connection, _selectByIds, _parent._protocol, parameters);
-                        return new PagedQueryReader(connection, Owner, ((SoqlQuery)this.Command).Limit, parameters, result, _getno, _parent._protocol);
+                        return new PagedQueryReader(connection, Owner, ((QueryBuilder)this.Command).GetItems(), parameters, result, _getno, _parent._protocol);
                     }
                     else
                         return _parent.CreateResultReader(Connection, this.From, this.Owner, this.Command, parameters);
