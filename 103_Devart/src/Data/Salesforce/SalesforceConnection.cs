@@ -17,6 +17,7 @@ using Devart.Data.Salesforce.Bulk.Api;
 using Devart.Data.Internal.PartnerService;
 using QueryResult = Devart.Data.Internal.PartnerService.QueryResult;
 using sObject = Devart.Data.Internal.PartnerService.sObject;
+using StatusCode = Devart.Data.Internal.PartnerService.StatusCode;
 
 namespace Devart.Data.Salesforce
 {
