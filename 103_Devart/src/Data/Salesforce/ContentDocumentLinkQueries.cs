@@ -52,7 +52,7 @@ namespace Devart.Data.Salesforce
 
       // Registers @p_Id before visiting, because VisitParameter resolves the placeholder by the
       // parameter's index in options.
-      options.AddParameter("@p_Id", DbType.String, null);
+      options.Add("@p_Id", DbType.String, null);
      
       // This overwrites the caller's tree, so expr carries the ContentDocumentId = @p_Id filter
       // after this call.
@@ -467,7 +467,7 @@ namespace Devart.Data.Salesforce
       internal override void VisitParameter(SqlParameter expr)
       {
         // Throws or misbinds if the name was never added to options.
-        _result.AddPlaceholder(_options.GetParameterIndex(expr.Name), null, null);
+        _result.AddPlaceholder(_options.IndexOf(expr.Name), null, null);
       }
 
       /// <summary>

@@ -65,11 +65,11 @@ namespace Devart.Data.Salesforce
       // Requeries on a swallowed error, or when the page came back empty after exactly ":limit"
       // rows, which means more rows may remain past lastId.
       if (errorHappened || (newResult == null || newResult.records == null || newResult.records.Length == 0) &&
-        this.fetchedCount == (int)this.parameters.GetParameter(LimitParameter).GetValue())
+        this.fetchedCount == (int)this.parameters[LimitParameter].Value)
       {
         // Reset so the next page is counted against the limit from zero.
         this.fetchedCount = 0;
-        this.parameters.GetParameter(LastIdParameter).SetValue(this.lastId);
+        this.parameters[LastIdParameter].Value = this.lastId;
         newResult = QueryWithRetry(this.Connection(), this.queryBuilder, this.isForwardOnly, this.parameters);
       }
 
@@ -87,7 +87,7 @@ namespace Devart.Data.Salesforce
     {
       // The page size starts at the current ":limit" and the parameter is updated as it shrinks,
       // so later pages keep the smaller size.
-      int fetchSize = (int)parameters.GetParameter(LimitParameter).GetValue();
+      int fetchSize = (int)parameters[LimitParameter].Value;
       while (true)
       {
         string queryText = (string)queryBuilder.GetQueryText(parameters);
@@ -108,7 +108,7 @@ namespace Devart.Data.Salesforce
           if (ex.InnerException is SalesforceException2 && fetchSize / 2 > MinBatchSize)
           {
             fetchSize /= 2;
-            parameters.GetParameter(LimitParameter).SetValue(fetchSize);
+            parameters[LimitParameter].Value = fetchSize;
             continue;
           }
           else

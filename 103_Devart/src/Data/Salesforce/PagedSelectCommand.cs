@@ -127,8 +127,8 @@ namespace Devart.Data.Salesforce
                 {
                     // Each page is capped at 100000 rows through the :limit parameter rather than
                     // a literal, so the page size can be changed at run time.
-                    parameters.AddParameter(":limit", DbType.Int32, null);
-                    parameters.GetParameter(":limit").Value = 100000;
+                    parameters.Add(":limit", DbType.Int32, null);
+                    parameters[":limit"].Value = 100000;
 
                     // The paging queries are built on a clone so the caller's select keeps no
                     // added limit, order or id filter.
@@ -142,7 +142,7 @@ namespace Devart.Data.Salesforce
                     // added to the clone.
                     _selectByIds = (QueryBuilder)ContentDocumentLinkQueries.BuildQuery(this.From, copySelect, parameters);
 
-                    parameters.AddParameter(":lastId", DbType.String, null);
+                    parameters.Add(":lastId", DbType.String, null);
                     SqlBinary where = new SqlBinary(BinaryOperation.Greater,
                         new SqlColumn() { TableName = From.Name, Name = "Id" },
                         new SqlParameter(":lastId", SqlDataType.String)

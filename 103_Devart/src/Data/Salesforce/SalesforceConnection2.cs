@@ -104,7 +104,7 @@ namespace Devart.Data.Salesforce
     public UserSessionInfo GetSchemaInfo()
     {
       // Needs an active session whose context implements ISalesforceClient.
-      return ((ISalesforceClient)GetActiveSession().Context).GetSettings();
+      return ((ISalesforceClient)OpenConnection().GetInnerConnection()).GetSettings();
     }
     #endregion
 
@@ -112,7 +112,7 @@ namespace Devart.Data.Salesforce
 
     public EnumFieldInfo[] GetObjectInfos(string sobjectType)
     {
-      ISalesforceClient session = (ISalesforceClient)GetActiveSession().Context;
+      ISalesforceClient session = (ISalesforceClient)OpenConnection().GetInnerConnection();
       IMetadataProvider metadata = (IMetadataProvider)session.Connection;
 
       return metadata.GetMetadataTypes(sobjectType);
@@ -124,7 +124,7 @@ namespace Devart.Data.Salesforce
 
 		public string[] GetUpdatedRecordIds(string arg_schemaName, DateTime arg_start, DateTime arg_end)
 		{
-      ISalesforceClient session = (ISalesforceClient) GetActiveSession().Context;
+      ISalesforceClient session = (ISalesforceClient) OpenConnection().GetInnerConnection();
       string name = session.Connection.GetSalesforceObject(arg_schemaName).Name;
 
       DateTime latestDateCovered;
@@ -136,7 +136,7 @@ namespace Devart.Data.Salesforce
 
 		public string[] GetDeletedRecordIds(string arg_schemaName, DateTime arg_start, DateTime arg_end)
 		{
-      ISalesforceClient session = (ISalesforceClient) GetActiveSession().Context;
+      ISalesforceClient session = (ISalesforceClient) OpenConnection().GetInnerConnection();
       string name = session.Connection.GetSalesforceObject(arg_schemaName).Name;
 
       DateTime latestDateCovered;
@@ -394,7 +394,7 @@ namespace Devart.Data.Salesforce
     {
       // Cached until Close clears it.
       if (this.metadataProvider == null)
-        this.metadataProvider = new SalesforceMetadataProvider((ISalesforceClient)GetActiveSession().Context);
+        this.metadataProvider = new SalesforceMetadataProvider((ISalesforceClient)OpenConnection().GetInnerConnection());
       return this.metadataProvider;
     }
     #endregion
@@ -536,9 +536,9 @@ namespace Devart.Data.Salesforce
       SetConnectionParameter(arg_paramName, arg_paramValue);
       // The new header options reach an existing session only. Without a session, only the string
       // changes.
-      ExceptionContext session = GetSession() as ExceptionContext;
+      WrappedConnection session = InternalConnection as WrappedConnection;
       if (session != null)
-          ((ISalesforceClient)session.Context).SetOptions(this.headerOptions);
+          ((ISalesforceClient)session.GetInnerConnection()).SetOptions(this.headerOptions);
     }
     #endregion
 	}

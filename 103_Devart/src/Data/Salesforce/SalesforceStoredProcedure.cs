@@ -87,18 +87,18 @@ namespace Devart.Data.Salesforce
                         {
                             // The start date returned by the client call is not used.
                             System.DateTime startDateUtc = default(System.DateTime);
-                            string sObjectType = (string)parameters.GetParameter(_propertyNames[0]).Value;
-                            DateTime start = Convert.ToDateTime(parameters.GetParameter(_propertyNames[1]).Value);
-                            DateTime end = Convert.ToDateTime(parameters.GetParameter(_propertyNames[2]).Value);
+                            string sObjectType = (string)parameters[_propertyNames[0]].Value;
+                            DateTime start = Convert.ToDateTime(parameters[_propertyNames[1]].Value);
+                            DateTime end = Convert.ToDateTime(parameters[_propertyNames[2]].Value);
                             string[] ids = _connection.GetDeletedIds(sObjectType, start, end, out startDateUtc);
                             return new ArrayDataReader<string>(_row, 0, ids);
                         }
                     case GETDELETED:
                         {
                             DateTime startDateUtc = default(DateTime);
-                            string sObjectType = (string)parameters.GetParameter(_propertyNames[0]).Value;
-                            DateTime start = Convert.ToDateTime(parameters.GetParameter(_propertyNames[1]).Value);
-                            DateTime end = Convert.ToDateTime(parameters.GetParameter(_propertyNames[2]).Value);
+                            string sObjectType = (string)parameters[_propertyNames[0]].Value;
+                            DateTime start = Convert.ToDateTime(parameters[_propertyNames[1]].Value);
+                            DateTime end = Convert.ToDateTime(parameters[_propertyNames[2]].Value);
                             string[] ids = _connection.GetUpdatedIds(sObjectType, start, end, out startDateUtc);
                             return new ArrayDataReader<string>(_row, 0, ids);
                         }
