@@ -563,16 +563,16 @@ namespace Devart.Data.Salesforce
       if (loginOnly)
         return Password == builder.Password &&
           Authentication == builder.Authentication &&
-          ConnectionStringHelper.StringsEqual(UserId, builder.UserId, true) &&
-          ConnectionStringHelper.StringsEqual(Host, builder.Host, true) &&
-          ConnectionStringHelper.StringsEqual(SecurityToken, builder.SecurityToken, false) &&
-          ConnectionStringHelper.StringsEqual(SessionId, builder.SessionId, false) &&
-          ConnectionStringHelper.StringsEqual(OrganizationId, builder.OrganizationId, false) &&
-          ConnectionStringHelper.StringsEqual(RefreshToken, builder.RefreshToken, false) &&
-          ConnectionStringHelper.StringsEqual(ClientId, builder.ClientId, false) &&
-          ConnectionStringHelper.StringsEqual(ClientSecret, builder.ClientSecret, false) &&
-          ConnectionStringHelper.StringsEqual(DataCache, builder.DataCache, !EnvironmentFlags.IsCaseSensitiveFileSystem()) &&
-          ConnectionStringHelper.StringsEqual(MetadataCache, builder.MetadataCache, !EnvironmentFlags.IsCaseSensitiveFileSystem()) &&
+          ConnectionStringHelper.CompareStrings(UserId, builder.UserId, true) &&
+          ConnectionStringHelper.CompareStrings(Host, builder.Host, true) &&
+          ConnectionStringHelper.CompareStrings(SecurityToken, builder.SecurityToken, false) &&
+          ConnectionStringHelper.CompareStrings(SessionId, builder.SessionId, false) &&
+          ConnectionStringHelper.CompareStrings(OrganizationId, builder.OrganizationId, false) &&
+          ConnectionStringHelper.CompareStrings(RefreshToken, builder.RefreshToken, false) &&
+          ConnectionStringHelper.CompareStrings(ClientId, builder.ClientId, false) &&
+          ConnectionStringHelper.CompareStrings(ClientSecret, builder.ClientSecret, false) &&
+          ConnectionStringHelper.CompareStrings(DataCache, builder.DataCache, !EnvironmentFlags.IsCaseSensitiveFileSystem()) &&
+          ConnectionStringHelper.CompareStrings(MetadataCache, builder.MetadataCache, !EnvironmentFlags.IsCaseSensitiveFileSystem()) &&
           SystemObjects == builder.SystemObjects &&
           CacheAll == builder.CacheAll;
       else
@@ -647,13 +647,13 @@ namespace Devart.Data.Salesforce
       switch (index)
       {
         case Keywords.Host:
-          Host = ValueConverter.ConvertToString(value);
+          Host = ValueConverter.ToText(value);
           break;
         case Keywords.UserId:
-          UserId = ValueConverter.ConvertToString(value);
+          UserId = ValueConverter.ToText(value);
           break;
         case Keywords.Password:
-          Password = ValueConverter.ConvertToString(value);
+          Password = ValueConverter.ToText(value);
           break;
         case Keywords.AuthenticationType:
           // Authentication accepts an enum value, a name, or a digit string; see
@@ -661,61 +661,61 @@ namespace Devart.Data.Salesforce
           Authentication = ConvertToAuthenticationType(value);
           break;
         case Keywords.Token:
-          SecurityToken = ValueConverter.ConvertToString(value);
+          SecurityToken = ValueConverter.ToText(value);
           break;
         case Keywords.SessionId:
-          SessionId = ValueConverter.ConvertToString(value);
+          SessionId = ValueConverter.ToText(value);
           break;
         case Keywords.OrganizationId:
-          OrganizationId = ValueConverter.ConvertToString(value);
+          OrganizationId = ValueConverter.ToText(value);
           break;
         case Keywords.RefreshToken:
-          RefreshToken = ValueConverter.ConvertToString(value);
+          RefreshToken = ValueConverter.ToText(value);
           break;
         case Keywords.ClientId:
-          ClientId = ValueConverter.ConvertToString(value);
+          ClientId = ValueConverter.ToText(value);
           break;
         case Keywords.ClientSecret:
-          ClientSecret = ValueConverter.ConvertToString(value);
+          ClientSecret = ValueConverter.ToText(value);
           break;
         case Keywords.DeferredLogin:
-          DeferredLogin = ValueConverter.ConvertToBoolean(value);
+          DeferredLogin = ValueConverter.ToBool(value);
           break;
         case Keywords.DataCache:
-          DataCache = ValueConverter.ConvertToString(value);
+          DataCache = ValueConverter.ToText(value);
           break;
         case Keywords.MetadataCache:
-          MetadataCache = ValueConverter.ConvertToString(value);
+          MetadataCache = ValueConverter.ToText(value);
           break;
         case Keywords.UpgradeCache:
-          UpgradeCache = ValueConverter.ConvertToBoolean(value);
+          UpgradeCache = ValueConverter.ToBool(value);
           break;
         case Keywords.CacheAll:
-          CacheAll = ValueConverter.ConvertToBoolean(value);
+          CacheAll = ValueConverter.ToBool(value);
           break;
         case Keywords.DefaultRefreshInterval:
-          DefaultRefreshInterval = ValueConverter.ConvertToInt32(value);
+          DefaultRefreshInterval = ValueConverter.ToInt(value);
           break;
         case Keywords.SystemObjects:
-          SystemObjects = ValueConverter.ConvertToBoolean(value);
+          SystemObjects = ValueConverter.ToBool(value);
           break;
         case Keywords.BatchSize:
-          BatchSize = ValueConverter.ConvertToInt32(value);
+          BatchSize = ValueConverter.ToInt(value);
           break;
         case Keywords.UpdateMru:
-          UpdateMru = ValueConverter.ConvertToBoolean(value);
+          UpdateMru = ValueConverter.ToBool(value);
           break;
         case Keywords.TriggerAutoResponseEmail:
-          TriggerAutoResponseEmail = ValueConverter.ConvertToBoolean(value);
+          TriggerAutoResponseEmail = ValueConverter.ToBool(value);
           break;
         case Keywords.TriggerOtherEmail:
-          TriggerOtherEmail = ValueConverter.ConvertToBoolean(value);
+          TriggerOtherEmail = ValueConverter.ToBool(value);
           break;
         case Keywords.TriggerUserEmail:
-          TriggerUserEmail = ValueConverter.ConvertToBoolean(value);
+          TriggerUserEmail = ValueConverter.ToBool(value);
           break;
         case Keywords.UseAssignmentRules:
-          UseAssignmentRules = ValueConverter.ConvertToBoolean(value);
+          UseAssignmentRules = ValueConverter.ToBool(value);
           break;
         default:
           base.SetAt(index, keyword, value);
@@ -835,7 +835,7 @@ namespace Devart.Data.Salesforce
     {
       if (value is AuthenticationType)
         return (AuthenticationType)value;
-      switch (ValueConverter.ConvertToString(value).ToLowerInvariant())
+      switch (ValueConverter.ToText(value).ToLowerInvariant())
       {
         // An empty value maps to UserNamePassword, the same default the constructor and Reset use.
         case "":
