@@ -130,6 +130,29 @@ namespace Devart.SytaTor.ZalbeLia
     N_INTO_CLAUSE, N_MERGE_MATCHED_CLAUSE, N_MERGE_STATEMENT, N_MERGE_UPDATE_ACTION, N_ON_DUPLICATE_KEY_CLAUSE, N_OUTPUT_CLAUSE,
     N_OUTPUT_INTO_CLAUSE, N_OUTPUT_ITEM_LIST, N_OVER_CLAUSE, N_OVER_ORDER_BY_CLAUSE, N_OVER_PARTITION_BY_CLAUSE, N_QOD_CLAUSE,
     N_SELECT_LIST, N_SELECT_STATEMENT, N_SET_CLAUSE, N_SET_CLAUSE_ASSIGNMENT, N_TOP_PERCENT_CLAUSE, N_TOP_WITH_TIES_CLAUSE,
-    N_UNQUALIFIED_JOIN, N_UPDATE_FROM_CLAUSE, N_UPDATE_STATEMENT, N_VALUES_CLAUSE, N_VALUES_CLAUSE_ITEM_LIST, N_WHERE_CLAUSE
+    N_UNQUALIFIED_JOIN, N_UPDATE_FROM_CLAUSE, N_UPDATE_STATEMENT, N_VALUES_CLAUSE, N_VALUES_CLAUSE_ITEM_LIST, N_WHERE_CLAUSE,
+    // The contexts that the SQL Server completion factory (027) maps to its own context classes.
+    AddDrop_bp, AggregateFunction, AllUserDefinedObjects, AlterTable, AnsiStandardColumnList,
+    ApplicationRolesInDatabase, Assemblies, AsymmetricKeys, AvailabilityGroups, BrokerPriorities, Certificates,
+    Column, ColumnExceptList, ColumnExceptList_bp, ColumnMasterKeys, Column_fnTableDefinition, ConstraintColumns,
+    ConstraintDatasetSource, Contracts, CorrelatedSelectColumn, CorrelationDmlQueryTableSource, Credentials,
+    CrudColumnList, CrudColumnListWithVariable, Cryptographic_Providers, Cursor, CursorVariable,
+    DatabaseAuditSpecifications, DatabaseDefaults, DatabaseOrSimple, DatabaseOwner, Dbcc, DefaultConstraint,
+    Endpoints, EventNotificationDatabase, EventSessions, ExternalDataSources, FilterColumns, FilteredObjectDataset,
+    ForInto, FulltextCatalogs, FulltextStoplistAll, FulltextStoplistCustom, FunctionSchemaBinding_bp,
+    FunctionTable_bp, GotoLabel, Grant, IncludeColumns, Index, IndexStatisticsCorrelation, Insert, LabelVariable,
+    Login, MessageTypes, MethodWithBlackCode, NotForReplicationList, ObjectDataset, ObjectType_bp, OleDbProviders,
+    OpenQuery, OutputColumn, PartitionFunction, PartitionScheme, PartitionSchemeAndFilegroupAll, Procedure_bp,
+    QueryTableSource, RemoteServiceBindings, ResourcePools, RolesInDatabase, Routes, Rules, Schema, SchemaBinding_bp,
+    SchemaOrFileGroupAll, SearchPropertyLists, SequenceOptions, Sequences, SequencesAll, ServerAuditSpecifications,
+    ServerAudits, Services, Services_Queues, ShowStatistics, ShowStatisticsTarget, Signatures,
+    SimpleTableSourceWithChangeSource, Sp_columns, Sp_fulltext_SetOption_T, Sp_fulltext_SetOption_TC,
+    Sp_fulltext_SetOption_TI, Sp_fulltext_SetOption_TK, Sp_fulltext_SetOption_TR, Sp_fulltext_table,
+    Sp_fulltext_table_bp, Sp_funcoption, Sp_funcoption_bp, Sp_help_bp, Sp_helptext_bp, Sp_helptrigger_bp,
+    Sp_procoption, Sp_procoption_bp, Sp_triggeroption, Sp_triggeroption_bp, Sp_viewoption, Sp_viewoption_bp,
+    Statistics, StatisticsColumns, SymmetricKeys, SynonymCode, Synonyms, SystemDataLimited, TableSourceContext,
+    TableViewCorrelation, TemporalTables, Trigger, Triggers, TriggersAll, Types, UserDataType, UserDataset,
+    UserDatasetInDatabase, UserFunctionOrHybrid, UserFunctions, UserOrBuiltInFunctions, Users, UsersOrRoles,
+    Variable, VariableOrDatabase, Views, WorkloadGroups, XmlCollections, XmlSchemaCollection
   }
 }

@@ -6,6 +6,10 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     using Devart.SytaTor;
     using Devart.SytaTor.ZalbeLia;
     using Devart.SytaTor.DeclarationRepository;
+    using Devart.SytaTor.ZalbeLia.Core;
+    using Devart.SytaTor.ZalbeLia.Core.Contexts;
+    using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+    using Devart.SytaTor.ZalbeLia.Core.Search;
 
     internal class SqlServerCompleteFactory : ZalbeLiaFactory
     {
@@ -24,39 +28,39 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                 | DeclarationType.Schema
                 | DeclarationType.TableValuedFunction
                 | DeclarationType.SystemVariable,
-                DeclarationType.LinkedServer
+                DeclarationType.LinkedServer, null, null
             );
 
             // DefaultValueContext gets schemas and system variables in the first set only. No
             // second set is passed.
             ZalbeLiaFactory.AddTypesToContext(typeof(DefaultValueContext),
                 DeclarationType.Schema
-                | DeclarationType.SystemVariable
+                | DeclarationType.SystemVariable, null, null, null
             );
 
             ZalbeLiaFactory.AddTypesToContext(typeof(SynonymCodeContext),
-                DeclarationType.Schema
+                DeclarationType.Schema, null, null, null
             );
 
             // Linked servers and servers are added to DmlSelectListContext in its first set.
             ZalbeLiaFactory.AddTypesToContext(typeof(DmlSelectListContext),
                 DeclarationType.LinkedServer
-                | DeclarationType.Server
+                | DeclarationType.Server, null, null, null
             );
             
             // The first set is passed as null, so only the second set is touched and Database is
             // added there.
             ZalbeLiaFactory.AddTypesToContext(typeof(DataTypeContext),
                 null,
-                DeclarationType.Database
+                DeclarationType.Database, null, null
             );
 
             // Removals run after all additions in this constructor. A type added above and removed
             // here stays removed.
-            ZalbeLiaFactory.RemoveTypesFromContext(typeof(SelectColumnContext), DeclarationType.BuiltInTableFunction);
+            ZalbeLiaFactory.RemoveTypesFromContext(typeof(SelectColumnContext), DeclarationType.BuiltInTableFunction, null, null);
             // Database was added to the second set of DataTypeContext a few lines up. Any change
             // to the order of these two calls changes which types that context ends up with.
-            ZalbeLiaFactory.RemoveTypesFromContext(typeof(DataTypeContext), DeclarationType.Database);
+            ZalbeLiaFactory.RemoveTypesFromContext(typeof(DataTypeContext), null, DeclarationType.Database, null);
         }
 
         /// <summary>
@@ -516,7 +520,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                     context = new SelectColumnContext(codeContext);
                     // The property name is a string key. A typo would not be caught at compile
                     // time.
-                    context.SetProperty("CorrelatedLocalOwners", true);
+                    ((CodeContext)context).SetProperty("CorrelatedLocalOwners", true);
                     break;
                 case CodeContexts.VariableOrDatabase:
                     context = new CodeContext(codeContext, DeclarationType.Variable | DeclarationType.Parameter | DeclarationType.Database);
@@ -558,9 +562,9 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                 case ZalbeLiaFeature.CodeCompletion:
                     return new CompletionContextHelper(container, controller);
                 case ZalbeLiaFeature.QuickInfo:
-                    return new QuickInfoContextHelper(container, controller);
+                    return new Core.Features.QuickInfo.QuickInfoContextHelper(container);
                 case ZalbeLiaFeature.ParameterInfo:
-                    return new ParameterInfoContextHelper(container, controller);
+                    return new Core.Features.ParameterInfo.ParameterInfoContextHelper(container);
                 default:
                     return base.CreateContextHelper(controller, args);
             }
@@ -607,7 +611,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                 case ZalbeLiaFeature.CodeCompletion:
                     return new CompletionWindowController(container, host, environment, hostManager, layoutManager);
                 case ZalbeLiaFeature.ParameterInfo:
-                    return new ParameterInfoWindowController(container, host, environment, hostManager, layoutManager);
+                    return new ParameterInfoController(container, host, environment, hostManager, layoutManager);
                 case ZalbeLiaFeature.ColumnPicker:
                     return new ColumnPickerWindowController(container, host, environment, hostManager, layoutManager);
                 case ZalbeLiaFeature.ObjectNavigation:
