@@ -5,6 +5,8 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.Shell;
+using Moq;
 using Xunit;
 
 namespace Tests
@@ -43,6 +45,27 @@ namespace Tests
       keywords.Sort((IComparer<KeywordItem>)Create("SqlServerKeywordComparer"));
 
       Assert.Equal(new[] { "as", "where", "DELETE", "SELECT" }, keywords.Select(k => k.Text).ToArray());
+    }
+
+    [Fact]
+    public void FactoryExtendsTheColumnContextWithVariablesAndFallsBackToTheCore()
+    {
+      IServerTypesTree typesTree = CodeContext.TypesTree;
+      try
+      {
+        var factory = (IZalbeLiaFactory)Create("SqlServerCompleteFactory", new Mock<IIocContainer>().Object);
+
+        // update t set | = @x: columns, and variables too
+        var columns = (CodeContext)factory.CreateContext(CodeContexts.CrudColumnListWithVariable);
+        Assert.True(columns.TypeFilter.Contains(DeclarationType.Column | DeclarationType.Variable));
+        Assert.False(((CodeContext)factory.CreateContext(CodeContexts.Column)).TypeFilter.Contains(DeclarationType.Variable));
+        // a context with no SQL Server case is the core's
+        Assert.IsType<TableContext>(factory.CreateContext(CodeContexts.TableSource));
+      }
+      finally
+      {
+        CodeContext.TypesTree = typesTree;
+      }
     }
   }
 }
