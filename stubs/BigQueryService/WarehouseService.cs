@@ -166,7 +166,7 @@ namespace BigQueryService
             tls.Flush();
           }
         }
-        catch (IOException) { }
+        catch (Exception) { } // the connection's end; when the tests' domain unloads, its aborted TLS read comes wrapped in another exception
       }
     }
 

@@ -123,7 +123,7 @@ namespace MailChimpService
             tls.Flush();
           }
         }
-        catch (IOException) { }
+        catch (Exception) { } // the connection's end; when the tests' domain unloads, its aborted TLS read comes wrapped in another exception
       }
     }
 

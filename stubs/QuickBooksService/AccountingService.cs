@@ -149,7 +149,7 @@ namespace QuickBooksService
             tls.Flush();
           }
         }
-        catch (IOException) { }
+        catch (Exception) { } // the connection's end; when the tests' domain unloads, its aborted TLS read comes wrapped in another exception
       }
     }
 
