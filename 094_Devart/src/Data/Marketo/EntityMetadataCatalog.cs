@@ -297,11 +297,11 @@ namespace Devart.Data.Marketo
     /// Callers that need a different value set it again afterwards (LandingPageContents,
     /// EmailContents). The e, d and f flags are not touched here.
     /// </summary>
-    private static void ConfigureEndpoint(EntityDefinition entity, string url, string itemUrl = null, LoadMode pagingMode = LoadMode.Default, int limit = -1, LimitMode limitMode = LimitMode.a, string parentEntity = null, SpecialUpdateQueryType insertQueryType = SpecialUpdateQueryType.h, SpecialUpdateQueryType updateQueryType = SpecialUpdateQueryType.h, AccessMode assetKind = AccessMode.b)
+    private static void ConfigureEndpoint(EntityDefinition entity, string url, string itemUrl = null, LoadMode pagingMode = LoadMode.Default, int limit = -1, PagingMode limitMode = PagingMode.None, string parentEntity = null, SpecialUpdateQueryType insertQueryType = SpecialUpdateQueryType.h, SpecialUpdateQueryType updateQueryType = SpecialUpdateQueryType.h, AccessMode assetKind = AccessMode.b)
     {
-      // A negative limit is rejected only together with LimitMode.b. Every LimitMode.b caller
+      // A negative limit is rejected only together with PagingMode.OffsetPaging. Every PagingMode.OffsetPaging caller
       // passes 100 or 200.
-      if (limit < 0 && limitMode == LimitMode.b)
+      if (limit < 0 && limitMode == PagingMode.OffsetPaging)
         throw new NotImplementedException("Wrong limit settings");
       entity.a(url);
       entity.b(itemUrl);
@@ -319,7 +319,7 @@ namespace Devart.Data.Marketo
     /// <summary>
     /// Ties a table that has no endpoint of its own to the containerField array of containerEntity.
     /// Both values must be non-empty or this throws. Every table configured here gets false for e,
-    /// d and f and LimitMode.a.
+    /// d and f and PagingMode.None.
     /// </summary>
     private static void ConfigureNestedEntity(EntityDefinition entity, string containerEntity, string containerField)
     {
@@ -330,7 +330,7 @@ namespace Devart.Data.Marketo
       entity.f(false);
       entity.d(containerEntity);
       entity.e(containerField);
-      entity.a(LimitMode.a);
+      entity.a(PagingMode.None);
     }
 
     /// <summary>
@@ -1582,20 +1582,20 @@ namespace Devart.Data.Marketo
     private static void ConfigureSalesPersons(EntityDefinition entity)
     {
       // SalesPersons, Companies, Opportunities and OpportunityRoles share LoadMode.b, a limit of
-      // 300, LimitMode.d and entity.b(true). Leads uses the same settings with LoadMode.c.
-      ConfigureEndpoint(entity, "v1/salespersons", null, LoadMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      // 300, PagingMode.BatchSize and entity.b(true). Leads uses the same settings with LoadMode.c.
+      ConfigureEndpoint(entity, "v1/salespersons", null, LoadMode.b, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.b(true);
     }
 
     private static void ConfigureCompanies(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/companies", null, LoadMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/companies", null, LoadMode.b, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.b(true);
     }
 
     private static void ConfigurePartitions(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/leads/partitions", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/leads/partitions", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1603,20 +1603,20 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureOpportunityRoles(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/opportunities/roles", null, LoadMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/opportunities/roles", null, LoadMode.b, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.b(true);
     }
 
     private static void ConfigureOpportunities(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/opportunities", null, LoadMode.b, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/opportunities", null, LoadMode.b, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.b(true);
     }
 
     private static void ConfigureTags(EntityDefinition entity)
     {
-      // Asset endpoints use a limit of 200 with LimitMode.b; only Segmentations uses 100.
-      ConfigureEndpoint(entity, "asset/v1/tagTypes", null, LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      // Asset endpoints use a limit of 200 with PagingMode.OffsetPaging; only Segmentations uses 100.
+      ConfigureEndpoint(entity, "asset/v1/tagTypes", null, LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1624,7 +1624,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigurePrograms(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "asset/v1/programs", "asset/v1/program", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
+      ConfigureEndpoint(entity, "asset/v1/programs", "asset/v1/program", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
     }
 
     private static void ConfigureProgramTags(EntityDefinition entity)
@@ -1641,12 +1641,12 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureLandingPageTemplates(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "asset/v1/landingPageTemplates", "asset/v1/landingPageTemplate", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
+      ConfigureEndpoint(entity, "asset/v1/landingPageTemplates", "asset/v1/landingPageTemplate", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
     }
 
     private static void ConfigureLandingPages(EntityDefinition entity, ApprovalState state)
     {
-      ConfigureEndpoint(entity, "asset/v1/landingPages", "asset/v1/landingPage", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
+      ConfigureEndpoint(entity, "asset/v1/landingPages", "asset/v1/landingPage", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
       entity.a(state);
       // Only the plain LandingPages table gets true for d, e and f; the draft and approved
       // variants get false.
@@ -1660,7 +1660,7 @@ namespace Devart.Data.Marketo
     {
       // The URL and item URL are the relative segment "content" under the parent LandingPages. The
       // update query type g differs from the insert type d.
-      ConfigureEndpoint(entity, "content", "content", LoadMode.Default, -1, LimitMode.a, "LandingPages", SpecialUpdateQueryType.d, SpecialUpdateQueryType.g, AccessMode.SingleEntity);
+      ConfigureEndpoint(entity, "content", "content", LoadMode.Default, -1, PagingMode.None, "LandingPages", SpecialUpdateQueryType.d, SpecialUpdateQueryType.g, AccessMode.SingleEntity);
       // This must follow ConfigureEndpoint: it replaces the true that the non-empty item URL
       // "content" produced there.
       entity.a(false);
@@ -1674,7 +1674,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureSegmentations(EntityDefinition entity, bool isDraft)
     {
-      ConfigureEndpoint(entity, "asset/v1/segmentation", "asset/v1/segmentation", LoadMode.Default, 100, LimitMode.b, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "asset/v1/segmentation", "asset/v1/segmentation", LoadMode.Default, 100, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1690,13 +1690,13 @@ namespace Devart.Data.Marketo
       entity.d(false);
       entity.f(false);
       // The relative URL "segments" hangs under the segmentation table chosen by the draft flag.
-      ConfigureEndpoint(entity, "segments", null, LoadMode.Default, -1, LimitMode.a, segmentationEntity, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "segments", null, LoadMode.Default, -1, PagingMode.None, segmentationEntity, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.a(isDraft ? ApprovalState.Draft : ApprovalState.Approved);
     }
 
     private static void ConfigureSnippets(EntityDefinition entity, ApprovalState state)
     {
-      ConfigureEndpoint(entity, "asset/v1/snippets", "asset/v1/snippet", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
+      ConfigureEndpoint(entity, "asset/v1/snippets", "asset/v1/snippet", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
       entity.a(state);
       // Draft variants get entity.i(true), as in ConfigureEmails and ConfigureEmailTemplates.
       entity.i(state == ApprovalState.Draft);
@@ -1709,7 +1709,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureSnippetDynamicContents(EntityDefinition entity, bool isDraft)
     {
       string snippetEntity = isDraft ? "DraftSnippets" : "ApprovedSnippets";
-      ConfigureEndpoint(entity, "dynamicContent", "dynamicContent", LoadMode.Default, -1, LimitMode.a, snippetEntity, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "dynamicContent", "dynamicContent", LoadMode.Default, -1, PagingMode.None, snippetEntity, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.f("content");
       entity.e(false);
       entity.d(false);
@@ -1718,7 +1718,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureEmails(EntityDefinition entity, ApprovalState state)
     {
-      ConfigureEndpoint(entity, "asset/v1/emails", "asset/v1/email", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
+      ConfigureEndpoint(entity, "asset/v1/emails", "asset/v1/email", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
       entity.a(state);
       entity.i(state == ApprovalState.Draft);
       bool isAll = state == ApprovalState.Parameter;
@@ -1730,7 +1730,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureEmailTemplates(EntityDefinition entity, ApprovalState state)
     {
       // Templates insert with query type b, while emails and snippets use d.
-      ConfigureEndpoint(entity, "asset/v1/emailTemplates", "asset/v1/emailTemplate", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.b, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
+      ConfigureEndpoint(entity, "asset/v1/emailTemplates", "asset/v1/emailTemplate", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.b, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
       entity.a(state);
       entity.i(state == ApprovalState.Draft);
       bool isAll = state == ApprovalState.Parameter;
@@ -1742,7 +1742,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureEmailContents(EntityDefinition entity, bool isDraft)
     {
       string emailEntity = isDraft ? "DraftEmails" : "ApprovedEmails";
-      ConfigureEndpoint(entity, "content", "content", LoadMode.Default, -1, LimitMode.a, emailEntity, SpecialUpdateQueryType.d, SpecialUpdateQueryType.g, AccessMode.b);
+      ConfigureEndpoint(entity, "content", "content", LoadMode.Default, -1, PagingMode.None, emailEntity, SpecialUpdateQueryType.d, SpecialUpdateQueryType.g, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1755,20 +1755,20 @@ namespace Devart.Data.Marketo
     private static void ConfigureFiles(EntityDefinition entity)
     {
       // Files use query type b for both insert and update, and only f is cleared.
-      ConfigureEndpoint(entity, "asset/v1/files", "asset/v1/file", LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.b, SpecialUpdateQueryType.b, AccessMode.b);
+      ConfigureEndpoint(entity, "asset/v1/files", "asset/v1/file", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.b, SpecialUpdateQueryType.b, AccessMode.b);
       entity.f(false);
     }
 
     private static void ConfigureLeads(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/leads", "v1/lead", LoadMode.c, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/leads", "v1/lead", LoadMode.c, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.b(true);
       entity.a(new string[] { "id", "cookies", "email", "twitterId", "facebookId", "linkedInId", "sfdcAccountId", "sfdcContactId", "sfdcLeadId", "sfdcLeadOwnerId", "sfdcOpptyId" });
     }
 
     private static void ConfigureDeletedLeads(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/activities/deletedleads", null, LoadMode.Default, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/activities/deletedleads", null, LoadMode.Default, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1776,7 +1776,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureLeadChanges(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/activities/leadchanges", null, LoadMode.Default, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/activities/leadchanges", null, LoadMode.Default, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1794,7 +1794,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureActivityTypes(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/activities/types", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/activities/types", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1805,7 +1805,7 @@ namespace Devart.Data.Marketo
       // This uses the same URL as ActivityTypes. Unlike the ConfigureNestedEntity tables, it has
       // an endpoint as well as a container: the "attributes" array of ActivityTypes, which matches
       // the array column in DefineActivityTypeColumns.
-      ConfigureEndpoint(entity, "v1/activities/types", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/activities/types", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1815,7 +1815,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureActivities(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/activities", null, LoadMode.Default, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/activities", null, LoadMode.Default, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1824,7 +1824,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureActivityAttributes(EntityDefinition entity)
     {
       // Shares the v1/activities URL with Activities, but has no limit.
-      ConfigureEndpoint(entity, "v1/activities", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/activities", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.i(true);
       entity.c(false);
       entity.f(false);
@@ -1834,7 +1834,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureCampaigns(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/campaigns", null, LoadMode.Default, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/campaigns", null, LoadMode.Default, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1842,8 +1842,8 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureFolders(EntityDefinition entity, bool withPrograms)
     {
-      // LimitMode.c is used only by the two folder tables.
-      ConfigureEndpoint(entity, "asset/v1/folders", "asset/v1/folder", LoadMode.Default, 200, LimitMode.c, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
+      // PagingMode.PagePaging is used only by the two folder tables.
+      ConfigureEndpoint(entity, "asset/v1/folders", "asset/v1/folder", LoadMode.Default, 200, PagingMode.PagePaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
       // FoldersAndPrograms reuses the folder endpoint and columns, with these flags cleared and i
       // set.
       if (withPrograms)
@@ -1859,7 +1859,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureFolderContents(EntityDefinition entity)
     {
       // A child of Folders through the relative URL "content", with a limit of 200.
-      ConfigureEndpoint(entity, "content", null, LoadMode.Default, 200, LimitMode.b, "Folders", SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "content", null, LoadMode.Default, 200, PagingMode.OffsetPaging, "Folders", SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.d(false);
       entity.e(false);
       entity.f(false);
@@ -1868,7 +1868,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureTokens(EntityDefinition entity)
     {
       // Tokens hang under FoldersAndPrograms, and this is the only table with AccessMode.d.
-      ConfigureEndpoint(entity, "tokens", null, LoadMode.Default, -1, LimitMode.a, "FoldersAndPrograms", SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.d);
+      ConfigureEndpoint(entity, "tokens", null, LoadMode.Default, -1, PagingMode.None, "FoldersAndPrograms", SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.d);
       entity.e(false);
       entity.f("tokens");
     }
@@ -1876,7 +1876,7 @@ namespace Devart.Data.Marketo
     private static void ConfigureLists(EntityDefinition entity)
     {
       // The item URL is the same as the list URL.
-      ConfigureEndpoint(entity, "v1/lists", "v1/lists", LoadMode.Default, 300, LimitMode.d, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/lists", "v1/lists", LoadMode.Default, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1885,13 +1885,13 @@ namespace Devart.Data.Marketo
     private static void ConfigureListMembers(EntityDefinition entity)
     {
       // A child of Lists through the relative URL "leads", and the only table with AccessMode.MultipleEntities.
-      ConfigureEndpoint(entity, "leads", null, LoadMode.Default, 300, LimitMode.d, "Lists", SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.MultipleEntities);
+      ConfigureEndpoint(entity, "leads", null, LoadMode.Default, 300, PagingMode.BatchSize, "Lists", SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.MultipleEntities);
       entity.e(false);
     }
 
     private static void ConfigureChannels(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "asset/v1/channels", null, LoadMode.Default, 200, LimitMode.b, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "asset/v1/channels", null, LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1904,9 +1904,9 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureDailyUsages(EntityDefinition entity)
     {
-      // Usage and error statistics have no limit and use LimitMode.a. Their detail tables read the
+      // Usage and error statistics have no limit and use PagingMode.None. Their detail tables read the
       // nested "users" and "errors" arrays.
-      ConfigureEndpoint(entity, "v1/stats/usage", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/stats/usage", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1919,7 +1919,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureLastSevenDaysUsages(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/stats/usage/last7days", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/stats/usage/last7days", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.e(false);
       entity.d(false);
       entity.f(false);
@@ -1932,7 +1932,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureDailyErrors(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/stats/errors", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/stats/errors", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.d(false);
       entity.e(false);
       entity.f(false);
@@ -1945,7 +1945,7 @@ namespace Devart.Data.Marketo
 
     private static void ConfigureLastSevenDaysErrors(EntityDefinition entity)
     {
-      ConfigureEndpoint(entity, "v1/stats/errors/last7days", null, LoadMode.Default, -1, LimitMode.a, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
+      ConfigureEndpoint(entity, "v1/stats/errors/last7days", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
       entity.d(false);
       entity.e(false);
       entity.f(false);

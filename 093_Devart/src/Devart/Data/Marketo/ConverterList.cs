@@ -713,7 +713,7 @@ namespace Devart.Data.Marketo
 			// Offset needs offset paging; a count is allowed for anything but token paging.
 			bool first1 = tableSource.Update == PagingMode.OffsetPaging;
 
-            bool second1 = tableSource.Update != PagingMode.TokenPaging;
+            bool second1 = tableSource.Update != PagingMode.None;
 
             #endregion define flags
 

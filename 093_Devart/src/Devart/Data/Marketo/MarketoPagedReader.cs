@@ -112,11 +112,11 @@ namespace Devart.Data.Marketo
             myHasMoreRecords = true;
           }
           break;
-        case PagingMode.TokenPaging:
+        case PagingMode.None:
           // Token paging always yields a single page.
           myHasMoreRecords = false;
           break;
-        case PagingMode.CursorPaging:
+        case PagingMode.BatchSize:
           myHasMoreRecords = !String.IsNullOrEmpty(request.NextPageToken);
           break;
       }

@@ -72,9 +72,10 @@ namespace Devart.Data.Marketo
 			return base.GetAdditionalColumns(context, statement);
 		}
 
-		protected override bool IsProgramsTable()
+		// Only on Programs does an empty string count as NULL (its not-null Tags beside the nullable Costs).
+		protected override bool TreatEmptyStringAsNull
 		{
-			return a().Name == "Programs";
+			get { return Table.Name == "Programs"; }
 		}
 
 		protected override IDataReaderCore CreateSelectForStatement(SqlUpdate update)
