@@ -128,7 +128,7 @@ namespace Devart.Data
       int index = 0;
       while (index < columns.Count)
       {
-        ColumnMetadata field = context.bpn(columns[index].Name);
+        ColumnMetadata field = context.GetTable(columns[index].Name);
         ColumnInfo binding = new ColumnInfo(field);
         binding.Alias = columns[index].Alias;
         SpecialUpdateQuery.Add(binding);
@@ -140,7 +140,7 @@ namespace Devart.Data
 
     internal static ColumnInfo BuildColumn(ISchemaProvider context, SqlColumn column)
     {
-      ColumnMetadata field = context.bpn(column.Name);
+      ColumnMetadata field = context.GetTable(column.Name);
       ColumnInfo binding = new ColumnInfo(field);
       binding.Alias = column.Alias;
       return binding;

@@ -86,11 +86,11 @@ namespace Devart.Data.Marketo
     public static readonly string[] AllEntityNames;
     private static readonly Dictionary<string, HashSet<string>> AllowedFieldNames;
 
-    private static MarketoFieldMetadata AddField(EntityDefinition entity, string name, string apiName, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool isRequired = true, bool isNotNull = true, string filterName = null, bool isEnabled = false)
+    private static MarketoFieldMetadata AddField(MarketoObject entity, string name, string apiName, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool isRequired = true, bool isNotNull = true, string filterName = null, bool isEnabled = false)
     {
       // If the entity returns something other than a MarketoFieldMetadata, the cast yields null
       // and the first assignment throws.
-      MarketoFieldMetadata field = entity.j(name) as MarketoFieldMetadata;
+      MarketoFieldMetadata field = entity.AddField(name) as MarketoFieldMetadata;
       field.ApiName = apiName;
       field.NativeType = nativeType;
       field.DataType = NativeTypeLengths.eak(nativeType);
@@ -109,8 +109,8 @@ namespace Devart.Data.Marketo
       // only when the entity allows it. To force a field required, a caller must assign IsRequired
       // after this returns, as DefineFileColumns does for MimeType and
       // RestrictFieldsToAllowedNames does for its listed fields.
-      field.IsRequired = isRequired && entity.bpc();
-      field.IsNotNull = isNotNull && entity.bpd();
+      field.IsRequired = isRequired && entity.IsUpdatable;
+      field.IsNotNull = isNotNull && entity.IsInsertable;
       // Every field starts with ContentReadMode.Default. Helpers that need another mode must assign it
       // after this call, or it is reset.
       field.ContentReadMode = ContentReadMode.Default;
@@ -123,7 +123,7 @@ namespace Devart.Data.Marketo
     /// field ends up neither enabled nor system. filterName still applies, as with "status" on
     /// several Status columns.
     /// </summary>
-    private static MarketoFieldMetadata AddReadOnlyField(EntityDefinition entity, string name, string apiName, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool isRequired = true, bool isNotNull = true, string filterName = null, bool isEnabled = false)
+    private static MarketoFieldMetadata AddReadOnlyField(MarketoObject entity, string name, string apiName, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool isRequired = true, bool isNotNull = true, string filterName = null, bool isEnabled = false)
     {
       MarketoFieldMetadata field = AddField(entity, name, apiName, nativeType, size, isSystem, isRequired, isNotNull, filterName, isEnabled);
       field.IsNotNull = false;
@@ -132,17 +132,17 @@ namespace Devart.Data.Marketo
       return field;
     }
 
-    private static MarketoFieldMetadata AddTimestampField(EntityDefinition entity, string name, string apiName)
+    private static MarketoFieldMetadata AddTimestampField(MarketoObject entity, string name, string apiName)
     {
       return AddReadOnlyField(entity, name, apiName, MarketoNativeType.DateTime, -1, true, true, true, null, false);
     }
 
-    private static MarketoFieldMetadata AddCreatedAtField(EntityDefinition entity)
+    private static MarketoFieldMetadata AddCreatedAtField(MarketoObject entity)
     {
       return AddTimestampField(entity, "Created At", "createdAt");
     }
 
-    private static MarketoFieldMetadata AddUpdatedAtField(EntityDefinition entity)
+    private static MarketoFieldMetadata AddUpdatedAtField(MarketoObject entity)
     {
       return AddTimestampField(entity, "Updated At", "updatedAt");
     }
@@ -152,7 +152,7 @@ namespace Devart.Data.Marketo
     /// AddField. The read mode has to be set after AddField, because AddField resets it to
     /// ContentReadMode.Default.
     /// </summary>
-    private static MarketoFieldMetadata AddContentField(EntityDefinition entity, string name, string apiName, ContentReadMode readMode, MarketoNativeType nativeType = MarketoNativeType.BinaryContent, int size = -1, bool isSystem = true)
+    private static MarketoFieldMetadata AddContentField(MarketoObject entity, string name, string apiName, ContentReadMode readMode, MarketoNativeType nativeType = MarketoNativeType.BinaryContent, int size = -1, bool isSystem = true)
     {
       MarketoFieldMetadata field = AddField(entity, name, apiName, nativeType, size, isSystem, true, true, null, false);
       field.ContentReadMode = readMode;
@@ -163,7 +163,7 @@ namespace Devart.Data.Marketo
     /// Adds a DateTime column flagged as the page-token parameter. DeletedLeads and LeadChanges
     /// reach the same flags by setting PageTokenParam on an AddField result.
     /// </summary>
-    private static MarketoFieldMetadata AddPageTokenField(EntityDefinition entity, string name, string apiName)
+    private static MarketoFieldMetadata AddPageTokenField(MarketoObject entity, string name, string apiName)
     {
       MarketoFieldMetadata field = AddField(entity, name, apiName, MarketoNativeType.DateTime, -1, true, true, true, null, false);
       field.PageTokenParam = true;
@@ -175,7 +175,7 @@ namespace Devart.Data.Marketo
     /// as Lists and Campaigns do with "id". The entity, not this method, decides the final
     /// IsAutoIncrement. DefineLandingPageContentColumns overrides it once more after the call.
     /// </summary>
-    private static MarketoFieldMetadata AddKeyField(EntityDefinition entity, string name, string apiName, MarketoNativeType nativeType, int size = -1, bool isSystem = true, string filterName = null)
+    private static MarketoFieldMetadata AddKeyField(MarketoObject entity, string name, string apiName, MarketoNativeType nativeType, int size = -1, bool isSystem = true, string filterName = null)
     {
       MarketoFieldMetadata field = AddField(entity, name, apiName, nativeType, size, isSystem, true, true, filterName, false);
       field.IsPrimaryKey = true;
@@ -183,7 +183,7 @@ namespace Devart.Data.Marketo
       field.IsRequired = false;
       field.IsNotNull = false;
       field.IsSystem = false;
-      field.IsAutoIncrement = entity.d();
+      field.IsAutoIncrement = entity.IsUpdatable;
       return field;
     }
 
@@ -192,7 +192,7 @@ namespace Devart.Data.Marketo
     /// entity without a registered relation. The usage and error detail tables use this for their
     /// Date columns. relationFlag is passed unchanged to AddRelation.
     /// </summary>
-    private static MarketoFieldMetadata AddForeignKeyField(EntityDefinition entity, string name, string apiName, string relatedEntity, string relatedField, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool relationFlag = false, bool addRelation = true)
+    private static MarketoFieldMetadata AddForeignKeyField(MarketoObject entity, string name, string apiName, string relatedEntity, string relatedField, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool relationFlag = false, bool addRelation = true)
     {
       MarketoFieldMetadata field = AddField(entity, name, apiName, nativeType, size, isSystem, true, true, null, false);
       field.RelatedFkObject = relatedEntity;
@@ -210,7 +210,7 @@ namespace Devart.Data.Marketo
     /// and enabled. FilterName, IsIndexed, IsAutoIncrement and IsEnabled are assigned after
     /// AddField, so they hold exactly as passed. ApiName is assigned again with the same value.
     /// </summary>
-    private static MarketoFieldMetadata AddNestedField(EntityDefinition entity, string name, string parentName, string apiName, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool isAutoIncrement = false, bool isIndexed = false, string apiInsertName = null, string filterName = null, bool isRequired = true, bool isNotNull = true, bool isEnabled = false)
+    private static MarketoFieldMetadata AddNestedField(MarketoObject entity, string name, string parentName, string apiName, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool isAutoIncrement = false, bool isIndexed = false, string apiInsertName = null, string filterName = null, bool isRequired = true, bool isNotNull = true, bool isEnabled = false)
     {
       MarketoFieldMetadata field = AddField(entity, name, apiName, nativeType, size, isSystem, isRequired, isNotNull, null, false);
       field.ApiName = apiName;
@@ -227,7 +227,7 @@ namespace Devart.Data.Marketo
     /// Unlike AddNestedField, this leaves FilterName null and IsEnabled false. Callers that need
     /// either assign it afterwards, as DefineFolderContentColumns and DefineTokenColumns do.
     /// </summary>
-    private static MarketoFieldMetadata AddNestedForeignKeyField(EntityDefinition entity, string name, string parentName, string apiName, string relatedEntity, string relatedField, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool isAutoIncrement = false, bool isIndexed = false, string apiInsertName = null, bool relationFlag = false, bool isRequired = true, bool isNotNull = true, bool addRelation = true)
+    private static MarketoFieldMetadata AddNestedForeignKeyField(MarketoObject entity, string name, string parentName, string apiName, string relatedEntity, string relatedField, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool isAutoIncrement = false, bool isIndexed = false, string apiInsertName = null, bool relationFlag = false, bool isRequired = true, bool isNotNull = true, bool addRelation = true)
     {
       MarketoFieldMetadata field = AddField(entity, name, apiName, nativeType, size, isSystem, isRequired, isNotNull, null, false);
       field.ApiInsertName = apiInsertName;
@@ -252,7 +252,7 @@ namespace Devart.Data.Marketo
       // If Table is not an EntityDefinition, the cast yields null and the name lookup on the next
       // line throws NullReferenceException.
       EntityDefinition entity = field.Table as EntityDefinition;
-      string relationName = string.Concat(entity.bo9(), "_", relatedEntity, "_", relatedField.Replace(" ", string.Empty));
+      string relationName = string.Concat(entity.Name, "_", relatedEntity, "_", relatedField.Replace(" ", string.Empty));
       ForeignKeyInfo relation = entity.AddUniqueKey(relationName);
       relation.ReferencedTable = field;
       relation.ParentColumn = relatedEntity;
@@ -270,7 +270,7 @@ namespace Devart.Data.Marketo
     private static ForeignKeyInfo AddChildRelation(MarketoFieldMetadata field, string childEntity, string childField, bool relationFlag = false)
     {
       EntityDefinition entity = field.Table as EntityDefinition;
-      string relationName = entity.bo9() + "_" + childEntity;
+      string relationName = entity.Name + "_" + childEntity;
       ForeignKeyInfo relation = entity.AddIndex(relationName);
       relation.ReferencedTable = field;
       relation.ParentColumn = childEntity;
@@ -284,7 +284,7 @@ namespace Devart.Data.Marketo
     /// one element, e.g. "ProgramTags" for Programs' "tags". A nested table that reads this array
     /// names this column's apiName in its ConfigureNestedEntity call.
     /// </summary>
-    private static MarketoFieldMetadata AddArrayField(EntityDefinition entity, string name, string apiName, string structureType = null, bool reservedFlag1 = false, bool reservedFlag2 = false)
+    private static MarketoFieldMetadata AddArrayField(MarketoObject entity, string name, string apiName, string structureType = null, bool reservedFlag1 = false, bool reservedFlag2 = false)
     {
       MarketoFieldMetadata field = AddField(entity, name, apiName, MarketoNativeType.Array, int.MaxValue, true, true, true, null, false);
       field.StructureType = structureType;
@@ -297,23 +297,23 @@ namespace Devart.Data.Marketo
     /// Callers that need a different value set it again afterwards (LandingPageContents,
     /// EmailContents). The e, d and f flags are not touched here.
     /// </summary>
-    private static void ConfigureEndpoint(EntityDefinition entity, string url, string itemUrl = null, LoadMode pagingMode = LoadMode.Default, int limit = -1, PagingMode limitMode = PagingMode.None, string parentEntity = null, SpecialUpdateQueryType insertQueryType = SpecialUpdateQueryType.h, SpecialUpdateQueryType updateQueryType = SpecialUpdateQueryType.h, AccessMode assetKind = AccessMode.b)
+    private static void ConfigureEndpoint(MarketoObject entity, string url, string itemUrl = null, LoadMode pagingMode = LoadMode.Default, int limit = -1, PagingMode limitMode = PagingMode.None, string parentEntity = null, SpecialUpdateQueryType insertQueryType = SpecialUpdateQueryType.h, SpecialUpdateQueryType updateQueryType = SpecialUpdateQueryType.h, AccessMode assetKind = AccessMode.b)
     {
       // A negative limit is rejected only together with PagingMode.OffsetPaging. Every PagingMode.OffsetPaging caller
       // passes 100 or 200.
       if (limit < 0 && limitMode == PagingMode.OffsetPaging)
         throw new NotImplementedException("Wrong limit settings");
-      entity.a(url);
-      entity.b(itemUrl);
+      entity.SourceName = url;
+      entity.SourceKey = itemUrl;
       // A null or empty itemUrl gives false, any other value gives true.
-      entity.a(!string.IsNullOrEmpty(itemUrl));
-      entity.a(pagingMode);
-      entity.c(parentEntity);
-      entity.a(assetKind);
-      entity.a(limitMode);
-      entity.a(limit);
-      entity.a(insertQueryType);
-      entity.b(updateQueryType);
+      entity.IsSynced = !string.IsNullOrEmpty(itemUrl);
+      entity.Category = pagingMode;
+      entity.ParentName = parentEntity;
+      entity.FieldKind = assetKind;
+      entity.Update = limitMode;
+      entity.Priority = limit;
+      entity.Multiplicity = insertQueryType;
+      entity.ReverseMultiplicity = updateQueryType;
     }
 
     /// <summary>
@@ -321,16 +321,16 @@ namespace Devart.Data.Marketo
     /// Both values must be non-empty or this throws. Every table configured here gets false for e,
     /// d and f and PagingMode.None.
     /// </summary>
-    private static void ConfigureNestedEntity(EntityDefinition entity, string containerEntity, string containerField)
+    private static void ConfigureNestedEntity(MarketoObject entity, string containerEntity, string containerField)
     {
       if (string.IsNullOrEmpty(containerEntity) || string.IsNullOrEmpty(containerField))
         throw new Exception("containerEntity && containerField should not be null");
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
-      entity.d(containerEntity);
-      entity.e(containerField);
-      entity.a(PagingMode.None);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
+      entity.Label = containerEntity;
+      entity.Description = containerField;
+      entity.Update = PagingMode.None;
     }
 
     /// <summary>
@@ -339,9 +339,9 @@ namespace Devart.Data.Marketo
     /// Draft for the others. The case labels are literals, not the constants above, so renaming a constant
     /// does not change dispatch. An unknown name throws NotImplementedException.
     /// </summary>
-    internal static void DefineEntitySchema(EntityDefinition entity)
+    internal static void DefineEntitySchema(MarketoObject entity)
     {
-      switch (entity.bo9())
+      switch (entity.Name)
       {
         case "Leads":
           ConfigureLeads(entity);
@@ -521,7 +521,7 @@ namespace Devart.Data.Marketo
           ConfigureDailyErrorDetails(entity);
           return;
         default:
-          throw new NotImplementedException("No Metadata for " + entity.bo9());
+          throw new NotImplementedException("No Metadata for " + entity.Name);
       }
     }
 
@@ -531,9 +531,9 @@ namespace Devart.Data.Marketo
     /// case, so no columns are declared for them here. The plain, draft and approved variants of
     /// emails, templates, snippets and landing pages each share one column set.
     /// </summary>
-    internal static void DefineEntityIndexes(EntityDefinition entity)
+    internal static void DefineEntityIndexes(MarketoObject entity)
     {
-      switch (entity.bo9())
+      switch (entity.Name)
       {
         default:
           return;
@@ -705,23 +705,23 @@ namespace Devart.Data.Marketo
       }
     }
 
-    private static void DefinePartitionColumns(EntityDefinition entity)
+    private static void DefinePartitionColumns(MarketoObject entity)
     {
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
       AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, false);
     }
 
-    private static void DefineTagColumns(EntityDefinition entity)
+    private static void DefineTagColumns(MarketoObject entity)
     {
       AddField(entity, "TagType", "tagType", MarketoNativeType.String, 100, true, true, true, null, false);
       AddField(entity, "ApplicableProgramTypes", "applicableProgramTypes", MarketoNativeType.String, 2000, true, true, true, null, false);
       AddField(entity, "Required", "required", MarketoNativeType.Boolean, -1, true, true, true, null, false);
     }
 
-    private static void DefineProgramColumns(EntityDefinition entity)
+    private static void DefineProgramColumns(MarketoObject entity)
     {
       MarketoFieldMetadata idField = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       MarketoFieldMetadata nameField = AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, true);
@@ -772,14 +772,14 @@ namespace Devart.Data.Marketo
       AddChildRelation(idField, "ProgramCosts", "ProgramId", false);
     }
 
-    private static void DefineProgramTagColumns(EntityDefinition entity)
+    private static void DefineProgramTagColumns(MarketoObject entity)
     {
       AddField(entity, "TagType", "tagType", MarketoNativeType.String, 100, true, true, true, null, false);
       AddForeignKeyField(entity, "ProgramId", "id", "Programs", "Id", MarketoNativeType.Integer, -1, true, false, true);
       AddField(entity, "TagValue", "tagValue", MarketoNativeType.String, 2000, true, true, true, null, false);
     }
 
-    private static void DefineProgramCostColumns(EntityDefinition entity)
+    private static void DefineProgramCostColumns(MarketoObject entity)
     {
       AddField(entity, "StartDate", "startDate", MarketoNativeType.DateTime, -1, true, true, true, null, false);
       AddForeignKeyField(entity, "ProgramId", "id", "Programs", "Id", MarketoNativeType.Integer, -1, true, false, true);
@@ -787,7 +787,7 @@ namespace Devart.Data.Marketo
       AddField(entity, "Note", "note", MarketoNativeType.String, 2000, true, true, true, null, false);
     }
 
-    private static void DefineLandingPageTemplateColumns(EntityDefinition entity)
+    private static void DefineLandingPageTemplateColumns(MarketoObject entity)
     {
       MarketoFieldMetadata idField = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       AddChildRelation(idField, "LandingPages", "Template", false);
@@ -806,7 +806,7 @@ namespace Devart.Data.Marketo
       AddContentField(entity, "Content", "content", ContentReadMode.c, MarketoNativeType.StringContent, int.MaxValue, true).SpecialUpdateQuery = SpecialUpdateQueryType.c;
     }
 
-    private static void DefineLandingPageColumns(EntityDefinition entity)
+    private static void DefineLandingPageColumns(MarketoObject entity)
     {
       MarketoFieldMetadata field = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       // Both content variants link to this Id through their LandingPageId column.
@@ -851,7 +851,7 @@ namespace Devart.Data.Marketo
       AddField(entity, "MobileEnabled", "mobileEnabled", MarketoNativeType.Boolean, -1, true, true, true, null, false);
     }
 
-    private static void DefineLandingPageContentColumns(EntityDefinition entity)
+    private static void DefineLandingPageContentColumns(MarketoObject entity)
     {
       MarketoFieldMetadata field = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       // Turned off after AddKeyField, so the entity's auto-increment setting never applies to
@@ -931,7 +931,7 @@ namespace Devart.Data.Marketo
       field.FlatSend = true;
     }
 
-    private static void DefineSegmentationColumns(EntityDefinition entity, bool isDraft)
+    private static void DefineSegmentationColumns(MarketoObject entity, bool isDraft)
     {
       MarketoFieldMetadata idField = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, false);
@@ -951,7 +951,7 @@ namespace Devart.Data.Marketo
         AddChildRelation(idField, "ApprovedSegments", "SegmentationId", false);
     }
 
-    private static void DefineSegmentColumns(EntityDefinition entity, bool isDraft)
+    private static void DefineSegmentColumns(MarketoObject entity, bool isDraft)
     {
       // The foreign-key target follows the draft flag and must match the parent entity that
       // ConfigureSegments chooses.
@@ -964,7 +964,7 @@ namespace Devart.Data.Marketo
       AddUpdatedAtField(entity);
     }
 
-    private static void DefineSnippetColumns(EntityDefinition entity)
+    private static void DefineSnippetColumns(MarketoObject entity)
     {
       MarketoFieldMetadata idField = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       MarketoFieldMetadata nameField = AddField(entity, "Name", "name", MarketoNativeType.String, 100, false, true, true, null, true);
@@ -989,7 +989,7 @@ namespace Devart.Data.Marketo
       AddChildRelation(idField, "ApprovedSnippetDynamicContents", "SnippetId", false);
     }
 
-    private static void DefineSnippetDynamicContentColumns(EntityDefinition entity, bool isDraft)
+    private static void DefineSnippetDynamicContentColumns(MarketoObject entity, bool isDraft)
     {
       string snippetEntity = isDraft ? "DraftSnippets" : "ApprovedSnippets";
       AddField(entity, "Id", "id", MarketoNativeType.String, 100, true, true, true, null, false);
@@ -1000,7 +1000,7 @@ namespace Devart.Data.Marketo
       AddField(entity, "Type", "type", MarketoNativeType.String, 100, true, true, true, null, false);
     }
 
-    private static void DefineEmailColumns(EntityDefinition entity)
+    private static void DefineEmailColumns(MarketoObject entity)
     {
       // The header fields and the folder pair share special update query f, which differs from the
       // entity-level type d set in ConfigureEmails.
@@ -1048,7 +1048,7 @@ namespace Devart.Data.Marketo
       AddChildRelation(idField, "ApprovedEmailContents", "EmailId", false);
     }
 
-    private static void DefineEmailTemplateColumns(EntityDefinition entity)
+    private static void DefineEmailTemplateColumns(MarketoObject entity)
     {
       AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       MarketoFieldMetadata nameField = AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, false, null, true);
@@ -1079,7 +1079,7 @@ namespace Devart.Data.Marketo
       contentField.IsEnabled = true;
     }
 
-    private static void DefineEmailContentColumns(EntityDefinition entity, bool isDraft)
+    private static void DefineEmailContentColumns(MarketoObject entity, bool isDraft)
     {
       string emailEntity = isDraft ? "DraftEmails" : "ApprovedEmails";
       // The key is the pair Id and EmailId. Id is a 100-character string read from "htmlId", and
@@ -1087,7 +1087,7 @@ namespace Devart.Data.Marketo
       MarketoFieldMetadata idField = AddField(entity, "Id", "htmlId", MarketoNativeType.String, 100, true, true, true, null, false);
       idField.IsDefault = true;
       idField.IsPrimaryKey = true;
-      idField.IsAutoIncrement = entity.d();
+      idField.IsAutoIncrement = entity.IsUpdatable;
       AddForeignKeyField(entity, "EmailId", "id", emailEntity, "Id", MarketoNativeType.Integer, -1, true, false, true).IsPrimaryKey = true;
       // HTML and Text are picked from the value array by type but written back under different
       // names: HTML as "value" and Text as "textValue". DynamicContentId is also written as
@@ -1102,7 +1102,7 @@ namespace Devart.Data.Marketo
       contentTypeField.ApiUpdateName = "type";
     }
 
-    private static void DefineFileColumns(EntityDefinition entity)
+    private static void DefineFileColumns(MarketoObject entity)
     {
       AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       AddField(entity, "Size", "size", MarketoNativeType.Integer, -1, true, true, false, null, false);
@@ -1130,7 +1130,7 @@ namespace Devart.Data.Marketo
       AddUpdatedAtField(entity);
     }
 
-    private static void DefineLeadColumns(EntityDefinition entity)
+    private static void DefineLeadColumns(MarketoObject entity)
     {
       MarketoFieldMetadata idField = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       AddChildRelation(idField, "Activities", "LeadId", false);
@@ -1143,11 +1143,11 @@ namespace Devart.Data.Marketo
     /// drops its rule. The listed fields become optional, nullable and disabled. The two External
     /// Id fields also gain relations whose related field is given by the same spaced label.
     /// </summary>
-    public static void ApplyLeadAttributeRules(EntityDefinition entity)
+    public static void ApplyLeadAttributeRules(MarketoObject entity)
     {
-      for (int index = 0; index < entity.bpj().Count; index++)
+      for (int index = 0; index < entity.Fields.Count; index++)
       {
-        MarketoFieldMetadata field = entity.bpj().ElementAt(index) as MarketoFieldMetadata;
+        MarketoFieldMetadata field = entity.Fields.ElementAt(index) as MarketoFieldMetadata;
         switch (field.Name)
         {
           case "External Sales Person Id":
@@ -1214,9 +1214,9 @@ namespace Devart.Data.Marketo
     /// Rules match on ApiName. The sizes 50 and 100 replace whatever size the field already had,
     /// and leadId gains a relation to Leads.Id.
     /// </summary>
-    public static void ApplyOpportunityRoleRules(EntityDefinition entity)
+    public static void ApplyOpportunityRoleRules(MarketoObject entity)
     {
-      foreach (MarketoFieldMetadata field in entity.bpj().Cast<MarketoFieldMetadata>())
+      foreach (MarketoFieldMetadata field in entity.Fields.Cast<MarketoFieldMetadata>())
       {
         switch (field.ApiName)
         {
@@ -1239,12 +1239,12 @@ namespace Devart.Data.Marketo
     /// keep their flags. IsRequired is assigned directly, so the entity gate in AddField does not
     /// apply. For Leads, only "email" is changed.
     /// </summary>
-    public static void RestrictFieldsToAllowedNames(EntityDefinition entity)
+    public static void RestrictFieldsToAllowedNames(MarketoObject entity)
     {
-      if (AllowedFieldNames.ContainsKey(entity.bo9()))
+      if (AllowedFieldNames.ContainsKey(entity.Name))
       {
-        HashSet<string> allowedNames = AllowedFieldNames[entity.bo9()];
-        foreach (MarketoFieldMetadata field in entity.bpj().Cast<MarketoFieldMetadata>().Where(candidate => allowedNames.Contains(candidate.ApiName)))
+        HashSet<string> allowedNames = AllowedFieldNames[entity.Name];
+        foreach (MarketoFieldMetadata field in entity.Fields.Cast<MarketoFieldMetadata>().Where(candidate => allowedNames.Contains(candidate.ApiName)))
         {
           field.IsEnabled = true;
           field.IsSystem = false;
@@ -1253,7 +1253,7 @@ namespace Devart.Data.Marketo
       }
     }
 
-    private static void DefineDeletedLeadColumns(EntityDefinition entity)
+    private static void DefineDeletedLeadColumns(MarketoObject entity)
     {
       // The key is the string "marketoGUID". The size 36 fits the hyphenated text form of a GUID:
       // 32 hex digits plus 4 hyphens.
@@ -1270,7 +1270,7 @@ namespace Devart.Data.Marketo
       AddArrayField(entity, "Attributes", "attributes", null, false, false);
     }
 
-    private static void DefineLeadChangeColumns(EntityDefinition entity)
+    private static void DefineLeadChangeColumns(MarketoObject entity)
     {
       AddKeyField(entity, "Id", "marketoGUID", MarketoNativeType.String, 36, true, null);
       MarketoFieldMetadata leadIdField = AddField(entity, "LeadId", "leadId", MarketoNativeType.Integer, -1, true, true, true, null, false);
@@ -1285,7 +1285,7 @@ namespace Devart.Data.Marketo
       AddArrayField(entity, "Attributes", "attributes", null, false, false);
     }
 
-    private static void DefineLeadChangeFieldColumns(EntityDefinition entity)
+    private static void DefineLeadChangeFieldColumns(MarketoObject entity)
     {
       AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, false);
@@ -1293,14 +1293,14 @@ namespace Devart.Data.Marketo
       AddField(entity, "OldValue", "oldValue", MarketoNativeType.String, int.MaxValue, true, true, true, null, false);
     }
 
-    private static void DefineLeadChangeAttributeColumns(EntityDefinition entity)
+    private static void DefineLeadChangeAttributeColumns(MarketoObject entity)
     {
       // The attribute table is keyed by Name, not by a number.
       AddKeyField(entity, "Name", "name", MarketoNativeType.String, 100, true, null);
       AddField(entity, "Value", "value", MarketoNativeType.String, 2000, true, true, true, null, false);
     }
 
-    private static void DefineActivityTypeColumns(EntityDefinition entity)
+    private static void DefineActivityTypeColumns(MarketoObject entity)
     {
       MarketoFieldMetadata idField = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, false);
@@ -1313,7 +1313,7 @@ namespace Devart.Data.Marketo
       AddChildRelation(idField, "ActivityTypeAttributes", "ActivityTypeId", false);
     }
 
-    private static void DefineActivityTypeAttributeColumns(EntityDefinition entity)
+    private static void DefineActivityTypeAttributeColumns(MarketoObject entity)
     {
       AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, false);
       AddField(entity, "DataType", "dataType", MarketoNativeType.String, 255, true, true, true, null, false);
@@ -1321,7 +1321,7 @@ namespace Devart.Data.Marketo
       AddForeignKeyField(entity, "ActivityTypeId", "id", "ActivityTypes", "Id", MarketoNativeType.Integer, -1, true, false, true).IsAutoIncrement = false;
     }
 
-    private static void DefineActivityColumns(EntityDefinition entity)
+    private static void DefineActivityColumns(MarketoObject entity)
     {
       AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       // Filter names are plural ("leadIds", "activityTypeIds"), while the columns read "leadId"
@@ -1336,13 +1336,13 @@ namespace Devart.Data.Marketo
       AddArrayField(entity, "Attributes", "attributes", "ActivityAttributes", false, false);
     }
 
-    private static void DefineActivityAttributeColumns(EntityDefinition entity)
+    private static void DefineActivityAttributeColumns(MarketoObject entity)
     {
       AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, false);
       AddField(entity, "Value", "value", MarketoNativeType.String, int.MaxValue, true, true, true, null, false);
     }
 
-    private static void DefineCampaignColumns(EntityDefinition entity)
+    private static void DefineCampaignColumns(MarketoObject entity)
     {
       AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, "id");
       AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, "name", false);
@@ -1352,7 +1352,7 @@ namespace Devart.Data.Marketo
       AddUpdatedAtField(entity);
     }
 
-    private static void DefineFolderColumns(EntityDefinition entity, bool withPrograms)
+    private static void DefineFolderColumns(MarketoObject entity, bool withPrograms)
     {
       MarketoFieldMetadata idField = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       AddField(entity, "Name", "name", MarketoNativeType.String, 255, true, true, true, null, true);
@@ -1411,7 +1411,7 @@ namespace Devart.Data.Marketo
       AddChildRelation(idField, "Programs", "Folder_Id", false);
     }
 
-    private static void DefineFolderContentColumns(EntityDefinition entity)
+    private static void DefineFolderContentColumns(MarketoObject entity)
     {
       AddField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, true, true, null, false);
       // FolderId relates to both Folders.Id and Programs.Id, and Folder_Type relates to both
@@ -1425,7 +1425,7 @@ namespace Devart.Data.Marketo
       AddField(entity, "Type", "type", MarketoNativeType.String, 64, true, true, true, null, false);
     }
 
-    private static void DefineTokenColumns(EntityDefinition entity)
+    private static void DefineTokenColumns(MarketoObject entity)
     {
       // The key is composite: Name, Type, Folder_Id and Folder_Type together.
       MarketoFieldMetadata nameField = AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, true);
@@ -1472,7 +1472,7 @@ namespace Devart.Data.Marketo
       AddField(entity, "ComputedUrl", "computedUrl", MarketoNativeType.String, 4096, true, true, true, null, false);
     }
 
-    private static void DefineListColumns(EntityDefinition entity)
+    private static void DefineListColumns(MarketoObject entity)
     {
       AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, "id");
       AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, "name", false);
@@ -1482,7 +1482,7 @@ namespace Devart.Data.Marketo
       AddUpdatedAtField(entity);
     }
 
-    private static void DefineListMemberColumns(EntityDefinition entity)
+    private static void DefineListMemberColumns(MarketoObject entity)
     {
       // The key is a 50-character string, separate from the lead id.
       MarketoFieldMetadata field = AddKeyField(entity, "Id", "id", MarketoNativeType.String, 50, true, null);
@@ -1500,7 +1500,7 @@ namespace Devart.Data.Marketo
       AddField(entity, "LeadLastName", "lastName", MarketoNativeType.String, 100, true, false, false, null, false);
     }
 
-    private static void DefineChannelColumns(EntityDefinition entity)
+    private static void DefineChannelColumns(MarketoObject entity)
     {
       MarketoFieldMetadata idField = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, false);
@@ -1511,7 +1511,7 @@ namespace Devart.Data.Marketo
       AddChildRelation(idField, "ChannelProgressionStatuses", "ChannelId", false);
     }
 
-    private static void DefineChannelProgressionStatusColumns(EntityDefinition entity)
+    private static void DefineChannelProgressionStatusColumns(MarketoObject entity)
     {
       AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, false);
       AddForeignKeyField(entity, "ChannelId", "id", "Channels", "Id", MarketoNativeType.Integer, -1, true, false, true);
@@ -1521,14 +1521,14 @@ namespace Devart.Data.Marketo
       AddField(entity, "Success", "success", MarketoNativeType.Boolean, -1, true, true, true, null, false);
     }
 
-    private static void DefineDailyUsageColumns(EntityDefinition entity)
+    private static void DefineDailyUsageColumns(MarketoObject entity)
     {
       AddField(entity, "Date", "date", MarketoNativeType.Date, -1, true, true, true, null, false);
       AddField(entity, "Total", "total", MarketoNativeType.Integer, -1, true, true, true, null, false);
       AddArrayField(entity, "Users", "users", "DailyUsageDetails", false, false);
     }
 
-    private static void DefineDailyUsageDetailColumns(EntityDefinition entity)
+    private static void DefineDailyUsageDetailColumns(MarketoObject entity)
     {
       // With addRelation false, the Date column names DailyUsages as its parent object but
       // registers no relation. The other usage and error detail tables do the same.
@@ -1537,310 +1537,310 @@ namespace Devart.Data.Marketo
       AddField(entity, "Count", "count", MarketoNativeType.Integer, -1, true, true, true, null, false);
     }
 
-    private static void DefineLastSevenDaysUsageColumns(EntityDefinition entity)
+    private static void DefineLastSevenDaysUsageColumns(MarketoObject entity)
     {
       AddField(entity, "Date", "date", MarketoNativeType.Date, -1, true, true, true, null, false);
       AddField(entity, "Total", "total", MarketoNativeType.Integer, -1, true, true, true, null, false);
       AddArrayField(entity, "Users", "users", "DailyUsageDetails", false, false);
     }
 
-    private static void DefineLastSevenDaysUsageDetailColumns(EntityDefinition entity)
+    private static void DefineLastSevenDaysUsageDetailColumns(MarketoObject entity)
     {
       AddForeignKeyField(entity, "DailyUsageDate", "date", "LastSevenDaysUsages", "Date", MarketoNativeType.Date, -1, true, false, false);
       AddField(entity, "UserId", "userId", MarketoNativeType.String, 255, true, true, true, null, false);
       AddField(entity, "Count", "count", MarketoNativeType.Integer, -1, true, true, true, null, false);
     }
 
-    private static void DefineDailyErrorColumns(EntityDefinition entity)
+    private static void DefineDailyErrorColumns(MarketoObject entity)
     {
       AddField(entity, "Date", "date", MarketoNativeType.Date, -1, true, true, true, null, false);
       AddField(entity, "Total", "total", MarketoNativeType.Integer, -1, true, true, true, null, false);
       AddArrayField(entity, "Errors", "errors", "DailyErrorDetails", false, false);
     }
 
-    private static void DefineDailyErrorDetailColumns(EntityDefinition entity)
+    private static void DefineDailyErrorDetailColumns(MarketoObject entity)
     {
       AddForeignKeyField(entity, "DailyErrorDate", "date", "DailyErrors", "Date", MarketoNativeType.Date, -1, true, false, false);
       AddField(entity, "ErrorCode", "errorCode", MarketoNativeType.String, 64, true, true, true, null, false);
       AddField(entity, "Count", "count", MarketoNativeType.Integer, -1, true, true, true, null, false);
     }
 
-    private static void DefineLastSevenDaysErrorColumns(EntityDefinition entity)
+    private static void DefineLastSevenDaysErrorColumns(MarketoObject entity)
     {
       AddField(entity, "Date", "date", MarketoNativeType.Date, -1, true, true, true, null, false);
       AddField(entity, "Total", "total", MarketoNativeType.Integer, -1, true, true, true, null, false);
       AddArrayField(entity, "Errors", "errors", "DailyErrorDetails", false, false);
     }
 
-    private static void DefineLastSevenDaysErrorDetailColumns(EntityDefinition entity)
+    private static void DefineLastSevenDaysErrorDetailColumns(MarketoObject entity)
     {
       AddForeignKeyField(entity, "DailyErrorDate", "date", "LastSevenDaysErrors", "Date", MarketoNativeType.Date, -1, true, false, false);
       AddField(entity, "ErrorCode", "errorCode", MarketoNativeType.String, 64, true, true, true, null, false);
       AddField(entity, "Count", "count", MarketoNativeType.Integer, -1, true, true, true, null, false);
     }
 
-    private static void ConfigureSalesPersons(EntityDefinition entity)
+    private static void ConfigureSalesPersons(MarketoObject entity)
     {
       // SalesPersons, Companies, Opportunities and OpportunityRoles share LoadMode.b, a limit of
-      // 300, PagingMode.BatchSize and entity.b(true). Leads uses the same settings with LoadMode.c.
+      // 300, PagingMode.BatchSize and entity.IsSelectable = true. Leads uses the same settings with LoadMode.c.
       ConfigureEndpoint(entity, "v1/salespersons", null, LoadMode.b, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.b(true);
+      entity.IsSelectable = true;
     }
 
-    private static void ConfigureCompanies(EntityDefinition entity)
+    private static void ConfigureCompanies(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/companies", null, LoadMode.b, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.b(true);
+      entity.IsSelectable = true;
     }
 
-    private static void ConfigurePartitions(EntityDefinition entity)
+    private static void ConfigurePartitions(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/leads/partitions", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureOpportunityRoles(EntityDefinition entity)
+    private static void ConfigureOpportunityRoles(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/opportunities/roles", null, LoadMode.b, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.b(true);
+      entity.IsSelectable = true;
     }
 
-    private static void ConfigureOpportunities(EntityDefinition entity)
+    private static void ConfigureOpportunities(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/opportunities", null, LoadMode.b, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.b(true);
+      entity.IsSelectable = true;
     }
 
-    private static void ConfigureTags(EntityDefinition entity)
+    private static void ConfigureTags(MarketoObject entity)
     {
       // Asset endpoints use a limit of 200 with PagingMode.OffsetPaging; only Segmentations uses 100.
       ConfigureEndpoint(entity, "asset/v1/tagTypes", null, LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigurePrograms(EntityDefinition entity)
+    private static void ConfigurePrograms(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "asset/v1/programs", "asset/v1/program", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
     }
 
-    private static void ConfigureProgramTags(EntityDefinition entity)
+    private static void ConfigureProgramTags(MarketoObject entity)
     {
       // The container field names must equal the API names of the "tags" and "costs" arrays in
       // DefineProgramColumns.
       ConfigureNestedEntity(entity, "Programs", "tags");
     }
 
-    private static void ConfigureProgramCosts(EntityDefinition entity)
+    private static void ConfigureProgramCosts(MarketoObject entity)
     {
       ConfigureNestedEntity(entity, "Programs", "costs");
     }
 
-    private static void ConfigureLandingPageTemplates(EntityDefinition entity)
+    private static void ConfigureLandingPageTemplates(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "asset/v1/landingPageTemplates", "asset/v1/landingPageTemplate", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
     }
 
-    private static void ConfigureLandingPages(EntityDefinition entity, ApprovalState state)
+    private static void ConfigureLandingPages(MarketoObject entity, ApprovalState state)
     {
       ConfigureEndpoint(entity, "asset/v1/landingPages", "asset/v1/landingPage", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
-      entity.a(state);
+      entity.Access = state;
       // Only the plain LandingPages table gets true for d, e and f; the draft and approved
       // variants get false.
       bool isAll = state == ApprovalState.Parameter;
-      entity.d(isAll);
-      entity.e(isAll);
-      entity.f(isAll);
+      entity.IsUpdatable = isAll;
+      entity.IsInsertable = isAll;
+      entity.IsDeletable = isAll;
     }
 
-    private static void ConfigureLandingPageContents(EntityDefinition entity, ApprovalState state)
+    private static void ConfigureLandingPageContents(MarketoObject entity, ApprovalState state)
     {
       // The URL and item URL are the relative segment "content" under the parent LandingPages. The
       // update query type g differs from the insert type d.
       ConfigureEndpoint(entity, "content", "content", LoadMode.Default, -1, PagingMode.None, "LandingPages", SpecialUpdateQueryType.d, SpecialUpdateQueryType.g, AccessMode.SingleEntity);
       // This must follow ConfigureEndpoint: it replaces the true that the non-empty item URL
       // "content" produced there.
-      entity.a(false);
-      entity.a(state);
+      entity.IsSynced = false;
+      entity.Access = state;
       // Here it is the draft variant that gets true, the reverse of LandingPages.
       bool isDraft = state == ApprovalState.Draft;
-      entity.d(isDraft);
-      entity.e(isDraft);
-      entity.f(isDraft);
+      entity.IsUpdatable = isDraft;
+      entity.IsInsertable = isDraft;
+      entity.IsDeletable = isDraft;
     }
 
-    private static void ConfigureSegmentations(EntityDefinition entity, bool isDraft)
+    private static void ConfigureSegmentations(MarketoObject entity, bool isDraft)
     {
       ConfigureEndpoint(entity, "asset/v1/segmentation", "asset/v1/segmentation", LoadMode.Default, 100, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
-      entity.a(isDraft ? ApprovalState.Draft : ApprovalState.Approved);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
+      entity.Access = isDraft ? ApprovalState.Draft : ApprovalState.Approved;
     }
 
-    private static void ConfigureSegments(EntityDefinition entity, bool isDraft)
+    private static void ConfigureSegments(MarketoObject entity, bool isDraft)
     {
       // ConfigureEndpoint does not touch e, d or f, so setting them before it has the same effect
       // as setting them after.
       string segmentationEntity = isDraft ? "DraftSegmentations" : "ApprovedSegmentations";
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
       // The relative URL "segments" hangs under the segmentation table chosen by the draft flag.
       ConfigureEndpoint(entity, "segments", null, LoadMode.Default, -1, PagingMode.None, segmentationEntity, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.a(isDraft ? ApprovalState.Draft : ApprovalState.Approved);
+      entity.Access = isDraft ? ApprovalState.Draft : ApprovalState.Approved;
     }
 
-    private static void ConfigureSnippets(EntityDefinition entity, ApprovalState state)
+    private static void ConfigureSnippets(MarketoObject entity, ApprovalState state)
     {
       ConfigureEndpoint(entity, "asset/v1/snippets", "asset/v1/snippet", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
-      entity.a(state);
-      // Draft variants get entity.i(true), as in ConfigureEmails and ConfigureEmailTemplates.
-      entity.i(state == ApprovalState.Draft);
+      entity.Access = state;
+      // Draft variants get entity.IsSystem = true, as in ConfigureEmails and ConfigureEmailTemplates.
+      entity.IsSystem = state == ApprovalState.Draft;
       bool isAll = state == ApprovalState.Parameter;
-      entity.d(isAll);
-      entity.e(isAll);
-      entity.f(isAll);
+      entity.IsUpdatable = isAll;
+      entity.IsInsertable = isAll;
+      entity.IsDeletable = isAll;
     }
 
-    private static void ConfigureSnippetDynamicContents(EntityDefinition entity, bool isDraft)
+    private static void ConfigureSnippetDynamicContents(MarketoObject entity, bool isDraft)
     {
       string snippetEntity = isDraft ? "DraftSnippets" : "ApprovedSnippets";
       ConfigureEndpoint(entity, "dynamicContent", "dynamicContent", LoadMode.Default, -1, PagingMode.None, snippetEntity, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.f("content");
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.DefaultValue = "content";
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureEmails(EntityDefinition entity, ApprovalState state)
+    private static void ConfigureEmails(MarketoObject entity, ApprovalState state)
     {
       ConfigureEndpoint(entity, "asset/v1/emails", "asset/v1/email", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
-      entity.a(state);
-      entity.i(state == ApprovalState.Draft);
+      entity.Access = state;
+      entity.IsSystem = state == ApprovalState.Draft;
       bool isAll = state == ApprovalState.Parameter;
-      entity.d(isAll);
-      entity.e(isAll);
-      entity.f(isAll);
+      entity.IsUpdatable = isAll;
+      entity.IsInsertable = isAll;
+      entity.IsDeletable = isAll;
     }
 
-    private static void ConfigureEmailTemplates(EntityDefinition entity, ApprovalState state)
+    private static void ConfigureEmailTemplates(MarketoObject entity, ApprovalState state)
     {
       // Templates insert with query type b, while emails and snippets use d.
       ConfigureEndpoint(entity, "asset/v1/emailTemplates", "asset/v1/emailTemplate", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.b, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
-      entity.a(state);
-      entity.i(state == ApprovalState.Draft);
+      entity.Access = state;
+      entity.IsSystem = state == ApprovalState.Draft;
       bool isAll = state == ApprovalState.Parameter;
-      entity.d(isAll);
-      entity.e(isAll);
-      entity.f(isAll);
+      entity.IsUpdatable = isAll;
+      entity.IsInsertable = isAll;
+      entity.IsDeletable = isAll;
     }
 
-    private static void ConfigureEmailContents(EntityDefinition entity, bool isDraft)
+    private static void ConfigureEmailContents(MarketoObject entity, bool isDraft)
     {
       string emailEntity = isDraft ? "DraftEmails" : "ApprovedEmails";
       ConfigureEndpoint(entity, "content", "content", LoadMode.Default, -1, PagingMode.None, emailEntity, SpecialUpdateQueryType.d, SpecialUpdateQueryType.g, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
       // This must follow ConfigureEndpoint, which set the same flag from the item URL. Approved
       // contents end with true and draft contents with false.
-      entity.a(!isDraft);
-      entity.a(isDraft ? ApprovalState.Draft : ApprovalState.Approved);
+      entity.IsSynced = !isDraft;
+      entity.Access = isDraft ? ApprovalState.Draft : ApprovalState.Approved;
     }
 
-    private static void ConfigureFiles(EntityDefinition entity)
+    private static void ConfigureFiles(MarketoObject entity)
     {
       // Files use query type b for both insert and update, and only f is cleared.
       ConfigureEndpoint(entity, "asset/v1/files", "asset/v1/file", LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.b, SpecialUpdateQueryType.b, AccessMode.b);
-      entity.f(false);
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureLeads(EntityDefinition entity)
+    private static void ConfigureLeads(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/leads", "v1/lead", LoadMode.c, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.b(true);
-      entity.a(new string[] { "id", "cookies", "email", "twitterId", "facebookId", "linkedInId", "sfdcAccountId", "sfdcContactId", "sfdcLeadId", "sfdcLeadOwnerId", "sfdcOpptyId" });
+      entity.IsSelectable = true;
+      entity.Tags = new string[] { "id", "cookies", "email", "twitterId", "facebookId", "linkedInId", "sfdcAccountId", "sfdcContactId", "sfdcLeadId", "sfdcLeadOwnerId", "sfdcOpptyId" };
     }
 
-    private static void ConfigureDeletedLeads(EntityDefinition entity)
+    private static void ConfigureDeletedLeads(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/activities/deletedleads", null, LoadMode.Default, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureLeadChanges(EntityDefinition entity)
+    private static void ConfigureLeadChanges(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/activities/leadchanges", null, LoadMode.Default, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureLeadChangeFields(EntityDefinition entity)
+    private static void ConfigureLeadChangeFields(MarketoObject entity)
     {
       ConfigureNestedEntity(entity, "LeadChanges", "fields");
     }
 
-    private static void ConfigureLeadChangeAttributes(EntityDefinition entity)
+    private static void ConfigureLeadChangeAttributes(MarketoObject entity)
     {
       ConfigureNestedEntity(entity, "LeadChanges", "attributes");
     }
 
-    private static void ConfigureActivityTypes(EntityDefinition entity)
+    private static void ConfigureActivityTypes(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/activities/types", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureActivityTypeAttributes(EntityDefinition entity)
+    private static void ConfigureActivityTypeAttributes(MarketoObject entity)
     {
       // This uses the same URL as ActivityTypes. Unlike the ConfigureNestedEntity tables, it has
       // an endpoint as well as a container: the "attributes" array of ActivityTypes, which matches
       // the array column in DefineActivityTypeColumns.
       ConfigureEndpoint(entity, "v1/activities/types", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
-      entity.d("ActivityTypes");
-      entity.e("attributes");
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
+      entity.Label = "ActivityTypes";
+      entity.Description = "attributes";
     }
 
-    private static void ConfigureActivities(EntityDefinition entity)
+    private static void ConfigureActivities(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/activities", null, LoadMode.Default, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureActivityAttributes(EntityDefinition entity)
+    private static void ConfigureActivityAttributes(MarketoObject entity)
     {
       // Shares the v1/activities URL with Activities, but has no limit.
       ConfigureEndpoint(entity, "v1/activities", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.i(true);
-      entity.c(false);
-      entity.f(false);
-      entity.e(false);
-      entity.d(false);
+      entity.IsSystem = true;
+      entity.IsSortable = false;
+      entity.IsDeletable = false;
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
     }
 
-    private static void ConfigureCampaigns(EntityDefinition entity)
+    private static void ConfigureCampaigns(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/campaigns", null, LoadMode.Default, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureFolders(EntityDefinition entity, bool withPrograms)
+    private static void ConfigureFolders(MarketoObject entity, bool withPrograms)
     {
       // PagingMode.PagePaging is used only by the two folder tables.
       ConfigureEndpoint(entity, "asset/v1/folders", "asset/v1/folder", LoadMode.Default, 200, PagingMode.PagePaging, null, SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.SingleEntity);
@@ -1848,110 +1848,110 @@ namespace Devart.Data.Marketo
       // set.
       if (withPrograms)
       {
-        entity.d(false);
-        entity.e(false);
-        entity.f(false);
-        entity.c(false);
-        entity.i(true);
+        entity.IsUpdatable = false;
+        entity.IsInsertable = false;
+        entity.IsDeletable = false;
+        entity.IsSortable = false;
+        entity.IsSystem = true;
       }
     }
 
-    private static void ConfigureFolderContents(EntityDefinition entity)
+    private static void ConfigureFolderContents(MarketoObject entity)
     {
       // A child of Folders through the relative URL "content", with a limit of 200.
       ConfigureEndpoint(entity, "content", null, LoadMode.Default, 200, PagingMode.OffsetPaging, "Folders", SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.d(false);
-      entity.e(false);
-      entity.f(false);
+      entity.IsUpdatable = false;
+      entity.IsInsertable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureTokens(EntityDefinition entity)
+    private static void ConfigureTokens(MarketoObject entity)
     {
       // Tokens hang under FoldersAndPrograms, and this is the only table with AccessMode.d.
       ConfigureEndpoint(entity, "tokens", null, LoadMode.Default, -1, PagingMode.None, "FoldersAndPrograms", SpecialUpdateQueryType.d, SpecialUpdateQueryType.d, AccessMode.d);
-      entity.e(false);
-      entity.f("tokens");
+      entity.IsInsertable = false;
+      entity.DefaultValue = "tokens";
     }
 
-    private static void ConfigureLists(EntityDefinition entity)
+    private static void ConfigureLists(MarketoObject entity)
     {
       // The item URL is the same as the list URL.
       ConfigureEndpoint(entity, "v1/lists", "v1/lists", LoadMode.Default, 300, PagingMode.BatchSize, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureListMembers(EntityDefinition entity)
+    private static void ConfigureListMembers(MarketoObject entity)
     {
       // A child of Lists through the relative URL "leads", and the only table with AccessMode.MultipleEntities.
       ConfigureEndpoint(entity, "leads", null, LoadMode.Default, 300, PagingMode.BatchSize, "Lists", SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.MultipleEntities);
-      entity.e(false);
+      entity.IsInsertable = false;
     }
 
-    private static void ConfigureChannels(EntityDefinition entity)
+    private static void ConfigureChannels(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "asset/v1/channels", null, LoadMode.Default, 200, PagingMode.OffsetPaging, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureChannelProgressionStatuses(EntityDefinition entity)
+    private static void ConfigureChannelProgressionStatuses(MarketoObject entity)
     {
       ConfigureNestedEntity(entity, "Channels", "progressionStatuses");
     }
 
-    private static void ConfigureDailyUsages(EntityDefinition entity)
+    private static void ConfigureDailyUsages(MarketoObject entity)
     {
       // Usage and error statistics have no limit and use PagingMode.None. Their detail tables read the
       // nested "users" and "errors" arrays.
       ConfigureEndpoint(entity, "v1/stats/usage", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureDailyUsageDetails(EntityDefinition entity)
+    private static void ConfigureDailyUsageDetails(MarketoObject entity)
     {
       ConfigureNestedEntity(entity, "DailyUsages", "users");
     }
 
-    private static void ConfigureLastSevenDaysUsages(EntityDefinition entity)
+    private static void ConfigureLastSevenDaysUsages(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/stats/usage/last7days", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.e(false);
-      entity.d(false);
-      entity.f(false);
+      entity.IsInsertable = false;
+      entity.IsUpdatable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureLastSevenDaysUsageDetails(EntityDefinition entity)
+    private static void ConfigureLastSevenDaysUsageDetails(MarketoObject entity)
     {
       ConfigureNestedEntity(entity, "LastSevenDaysUsages", "users");
     }
 
-    private static void ConfigureDailyErrors(EntityDefinition entity)
+    private static void ConfigureDailyErrors(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/stats/errors", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.d(false);
-      entity.e(false);
-      entity.f(false);
+      entity.IsUpdatable = false;
+      entity.IsInsertable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureDailyErrorDetails(EntityDefinition entity)
+    private static void ConfigureDailyErrorDetails(MarketoObject entity)
     {
       ConfigureNestedEntity(entity, "DailyErrors", "errors");
     }
 
-    private static void ConfigureLastSevenDaysErrors(EntityDefinition entity)
+    private static void ConfigureLastSevenDaysErrors(MarketoObject entity)
     {
       ConfigureEndpoint(entity, "v1/stats/errors/last7days", null, LoadMode.Default, -1, PagingMode.None, null, SpecialUpdateQueryType.h, SpecialUpdateQueryType.h, AccessMode.b);
-      entity.d(false);
-      entity.e(false);
-      entity.f(false);
+      entity.IsUpdatable = false;
+      entity.IsInsertable = false;
+      entity.IsDeletable = false;
     }
 
-    private static void ConfigureLastSevenDaysErrorDetails(EntityDefinition entity)
+    private static void ConfigureLastSevenDaysErrorDetails(MarketoObject entity)
     {
       ConfigureNestedEntity(entity, "LastSevenDaysErrors", "errors");
     }

@@ -13,7 +13,7 @@ namespace Devart.Data.Marketo
 		private MarketoJsonWriter emn;
 		private void AppendHeader(StringBuilder builder)
 		{
-			bool isLeads = GetObject().bo9() == "Leads";
+			bool isLeads = GetObject().Name == "Leads";
 			builder.Append('{');
 			switch (this.Mode)
 			{
@@ -254,7 +254,7 @@ namespace Devart.Data.Marketo
 			string fileName;
 			string mimeType;
 			var request = CollectFormFields(parameters, out binaryContent, out contentField, out fileName, out mimeType);
-			if (GetObject().bo9() == "Files")
+			if (GetObject().Name == "Files")
 			{
 				int folderPropertyIndex = -1;
 				folderPropertyIndex = request.FindIndex(p => p.Key == "folder");

@@ -52,7 +52,7 @@ namespace Devart.Data.Marketo
 			// Fields are listed only when the SELECT takes a subset of columns or the object is
 			// Hidden or IsSystem; otherwise the service's default field set is used. Column names
 			// must resolve through FindField.
-			if (columns.Count() != objectInfo.Fields.Cast<ColumnMetadata>().Count() || objectInfo.Hidden || objectInfo.IsSystem)
+			if (columns.Count() != objectInfo.Fields.Cast<ColumnMetadata>().Count() || objectInfo.IsHidden || objectInfo.IsSystem)
 			{
 				StringBuilder fields = new StringBuilder();
 				bool hasFields = false;

@@ -211,7 +211,7 @@ namespace Devart.Data.Marketo
 
       foreach (ColumnInfo column in Fields())
       {
-        MarketoFieldMetadata mktColumn = (MarketoFieldMetadata)viewManager.GetColumn(column.Name);
+        MarketoFieldMetadata mktColumn = (MarketoFieldMetadata)viewManager.GetTable(column.Name);
         fields.Add(new JValue(mktColumn.ApiName));
         // JObject.Add throws on a repeated API name, so two columns that map to the same API field
         // fail here.

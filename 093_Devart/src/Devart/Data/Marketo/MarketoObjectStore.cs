@@ -53,7 +53,7 @@ namespace Devart.Data.Marketo
                 foreach (var pair in this.customObjects)
                 {
                     var customObject = (MarketoObject)this.AddObject(pair.Key);
-                    customObject.Hidden(true);
+                    customObject.IsHidden = true;
                     customObject.Category(LoadMode.d);
                 }
             }
@@ -84,7 +84,7 @@ namespace Devart.Data.Marketo
                 if (description.rest is object)
                 {
                     MarketoFieldMetadata field;
-                    if (obj.HasField(description.displayName))
+                    if (obj.HasTable(description.displayName))
                     {
                         field = obj.FindField(description.displayName);
                     }
@@ -152,15 +152,15 @@ namespace Devart.Data.Marketo
         /// </summary>
         private void ApplyCustomObject(MarketoObject obj, CustomObjMeta meta)
         {
-            if (obj.Hidden())
+            if (obj.IsHidden)
             {
                 obj.Name(meta.displayName);
                 obj.SourceName(meta.name);
                 obj.FieldKind(AccessMode.b);
-                obj.Queryable(true);
-                obj.Updatable(true);
-                obj.Creatable(true);
-                obj.Enabled(true);
+                obj.IsSortable = true;
+                obj.IsInsertable = true;
+                obj.IsUpdatable = true;
+                obj.IsSelectable = true;
                 obj.Multiplicity(SpecialUpdateQueryType.h);
                 obj.ReverseMultiplicity(SpecialUpdateQueryType.h);
             }
@@ -235,7 +235,7 @@ namespace Devart.Data.Marketo
         protected override void PopulateObject(EntityDefinition definition)
         {
             var obj = (MarketoObject)definition;
-            if (obj.Hidden())
+            if (obj.IsHidden)
             {
                 if (this.customObjects is null)
                     this.LoadCustomObjects();

@@ -148,7 +148,7 @@ namespace Devart.Data.Marketo
 			// An id segment is only written when its value was supplied, the entity is visible and
 			// synced, and the field is a primary or foreign key; otherwise the collection name is
 			// used.
-			if (parentFkParameter != null && !entity.Hidden && (parentFk.IsPrimaryKey() || parentFk.IsForeignKey()) && entity.IsSynced)
+			if (parentFkParameter != null && !entity.IsHidden && (parentFk.IsPrimaryKey() || parentFk.IsForeignKey()) && entity.IsSynced)
 			{
 				AppendText(entity.SourceKey);
 				AppendPathSeparator();
@@ -163,7 +163,7 @@ namespace Devart.Data.Marketo
 		{
 			// Without a supplied key value or a SourceKey the path names the whole collection
 			// instead of one record.
-			if (nameParameter != null && !entity.Hidden && !string.IsNullOrEmpty(entity.SourceKey))
+			if (nameParameter != null && !entity.IsHidden && !string.IsNullOrEmpty(entity.SourceKey))
 			{
 				AppendText(entity.SourceKey);
 				AppendPathSeparator();
@@ -188,7 +188,7 @@ namespace Devart.Data.Marketo
 
 		private void AddWhereClauseIfNeed(MarketoObject entity, ColumnValueCollector wrapper, IParameterCollection parameters)
 		{
-			if (entity.Hidden)
+			if (entity.IsHidden)
 			{
 				AppendCustomObjectsPath();
 				AppendPathSeparator();

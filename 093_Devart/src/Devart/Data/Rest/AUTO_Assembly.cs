@@ -762,7 +762,7 @@ namespace Devart.Data.Marketo
                                             // the same entity name. Fields are matched by
                                             // reference.
                                             if (string.IsNullOrEmpty(((SqlColumn)b.Left).TableName) || this.Context.ToDataReader().GetObject2(((SqlColumn)b.Left).TableName).Name == entity.Name)
-                                                return (object)entity.GetField(((SqlColumn)b.Left).Name) == (object)current;
+                                                return (object)entity.GetTable(((SqlColumn)b.Left).Name) == (object)current;
                                             return false;
                                         }
                                         else
@@ -825,7 +825,7 @@ namespace Devart.Data.Marketo
             string name = entity.Name;
             if (name != null && (name == "Companies" || name == "Opportunities" || (name == "OpportunityRoles" || name == "SalesPersons")))
                 return true;
-            return entity.Hidden;
+            return entity.IsHidden;
         }
 
         private sealed class SelectExecutor : SelectSourceBase
