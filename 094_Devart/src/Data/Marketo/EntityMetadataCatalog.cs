@@ -91,26 +91,28 @@ namespace Devart.Data.Marketo
       // If the entity returns something other than a MarketoFieldMetadata, the cast yields null
       // and the first assignment throws.
       MarketoFieldMetadata field = entity.AddField(name) as MarketoFieldMetadata;
+      // The flags stand under ColumnDefinition's names, paired with 094's by position: IsEnabled = IsAutoIncrement (Required), IsSystem = IsIndexed (Nullable),
+      // IsAutoIncrement = IsSearchable, IsRequired = IsFilterable (Createable), IsNotNull = IsUpdatable (Updateable), IsDefault = HasDefault (a DML key).
       field.ApiName = apiName;
       field.NativeType = nativeType;
-      field.DataType = NativeTypeLengths.eak(nativeType);
+      field.DbType = NativeTypeLengths.eak(nativeType);
       field.Size = size;
-      field.IsSystem = isSystem;
-      field.IsIndexed = false;
-      field.IsEnabled = isEnabled;
+      field.IsIndexed = isSystem;
+      field.IsNullable = false;
+      field.IsAutoIncrement = isEnabled;
       // An enabled field is never left marked as system here. AddNestedField calls this with
       // isEnabled false and assigns IsEnabled itself afterwards, so a nested field enabled that
       // way keeps whatever isSystem it was given.
-      if (field.IsEnabled)
-        field.IsSystem = false;
-      field.IsAutoIncrement = false;
+      if (field.IsAutoIncrement)
+        field.IsIndexed = false;
+      field.IsSearchable = false;
       field.FilterName = filterName;
       // IsRequired and IsNotNull are ANDed with entity-level switches, so a caller's true holds
       // only when the entity allows it. To force a field required, a caller must assign IsRequired
       // after this returns, as DefineFileColumns does for MimeType and
       // RestrictFieldsToAllowedNames does for its listed fields.
-      field.IsRequired = isRequired && entity.IsUpdatable;
-      field.IsNotNull = isNotNull && entity.IsInsertable;
+      field.IsFilterable = isRequired && entity.IsUpdatable;
+      field.IsUpdatable = isNotNull && entity.IsInsertable;
       // Every field starts with ContentReadMode.Default. Helpers that need another mode must assign it
       // after this call, or it is reset.
       field.ContentReadMode = ContentReadMode.Default;
@@ -126,9 +128,9 @@ namespace Devart.Data.Marketo
     private static MarketoFieldMetadata AddReadOnlyField(MarketoObject entity, string name, string apiName, MarketoNativeType nativeType, int size = -1, bool isSystem = true, bool isRequired = true, bool isNotNull = true, string filterName = null, bool isEnabled = false)
     {
       MarketoFieldMetadata field = AddField(entity, name, apiName, nativeType, size, isSystem, isRequired, isNotNull, filterName, isEnabled);
-      field.IsNotNull = false;
-      field.IsRequired = false;
-      field.IsEnabled = false;
+      field.IsUpdatable = false;
+      field.IsFilterable = false;
+      field.IsAutoIncrement = false;
       return field;
     }
 
@@ -179,11 +181,11 @@ namespace Devart.Data.Marketo
     {
       MarketoFieldMetadata field = AddField(entity, name, apiName, nativeType, size, isSystem, true, true, filterName, false);
       field.IsPrimaryKey = true;
-      field.IsAutoIncrement = true;
-      field.IsRequired = false;
-      field.IsNotNull = false;
-      field.IsSystem = false;
-      field.IsAutoIncrement = entity.IsUpdatable;
+      field.IsSearchable = true;
+      field.IsFilterable = false;
+      field.IsUpdatable = false;
+      field.IsIndexed = false;
+      field.IsSearchable = entity.IsUpdatable;
       return field;
     }
 
@@ -198,7 +200,7 @@ namespace Devart.Data.Marketo
       field.RelatedFkObject = relatedEntity;
       // Foreign keys start as auto-increment. DefineActivityTypeAttributeColumns turns this off
       // again after the call.
-      field.IsAutoIncrement = true;
+      field.IsSearchable = true;
       if (addRelation)
         AddRelation(field, relatedEntity, relatedField, relationFlag);
       return field;
@@ -216,10 +218,10 @@ namespace Devart.Data.Marketo
       field.ApiName = apiName;
       field.ApiInsertName = apiInsertName;
       field.ParentName = parentName;
-      field.IsIndexed = isIndexed;
-      field.IsAutoIncrement = isAutoIncrement;
+      field.IsNullable = isIndexed;
+      field.IsSearchable = isAutoIncrement;
       field.FilterName = filterName;
-      field.IsEnabled = isEnabled;
+      field.IsAutoIncrement = isEnabled;
       return field;
     }
 
@@ -232,8 +234,8 @@ namespace Devart.Data.Marketo
       MarketoFieldMetadata field = AddField(entity, name, apiName, nativeType, size, isSystem, isRequired, isNotNull, null, false);
       field.ApiInsertName = apiInsertName;
       field.ParentName = parentName;
-      field.IsIndexed = isIndexed;
-      field.IsAutoIncrement = isAutoIncrement;
+      field.IsNullable = isIndexed;
+      field.IsSearchable = isAutoIncrement;
       field.RelatedFkObject = relatedEntity;
       if (addRelation)
         AddRelation(field, relatedEntity, relatedField, relationFlag);
@@ -731,7 +733,7 @@ namespace Devart.Data.Marketo
       AddUpdatedAtField(entity);
       AddReadOnlyField(entity, "URL", "url", MarketoNativeType.String, 4096, true, true, true, null, false);
       MarketoFieldMetadata typeField = AddField(entity, "Type", "type", MarketoNativeType.String, 100, true, true, false, null, true);
-      typeField.IsSortable = true;
+      typeField.IsIdentity = true;
       NamedValue defaultType = new NamedValue();
       defaultType.Name = "Default";
       defaultType.Value = "Default";
@@ -761,7 +763,7 @@ namespace Devart.Data.Marketo
       AddArrayField(entity, "Tags", "tags", "ProgramTags", false, false).ContentReadMode = ContentReadMode.d;
       MarketoFieldMetadata costsField = AddArrayField(entity, "Costs", "costs", "ProgramCosts", false, false);
       costsField.ContentReadMode = ContentReadMode.d;
-      costsField.IsNotNull = false;
+      costsField.IsUpdatable = false;
       // Folders, FoldersAndPrograms and Tokens link here through the same columns that also link
       // to Folders, so their parent id can point at either table.
       AddChildRelation(idField, "Folders", "Parent_Id", false);
@@ -823,8 +825,8 @@ namespace Devart.Data.Marketo
       AddNestedField(entity, "Folder_Name", "folder", "folderName", MarketoNativeType.String, 100, true, false, false, null, null, false, false, false);
       AddRelation(folderIdField, "Folders", "Id", false);
       MarketoFieldMetadata statusField = AddReadOnlyField(entity, "Status", "status", MarketoNativeType.String, 64, true, true, true, "status", false);
-      statusField.IsNotNull = false;
-      statusField.IsSortable = true;
+      statusField.IsUpdatable = false;
+      statusField.IsIdentity = true;
       NamedValue draftStatus = new NamedValue();
       draftStatus.Name = "Draft";
       draftStatus.Value = "draft";
@@ -856,17 +858,17 @@ namespace Devart.Data.Marketo
       MarketoFieldMetadata field = AddKeyField(entity, "Id", "id", MarketoNativeType.Integer, -1, true, null);
       // Turned off after AddKeyField, so the entity's auto-increment setting never applies to
       // content block ids.
-      field.IsAutoIncrement = false;
+      field.IsSearchable = false;
       // Both Id and LandingPageId read API name "id". LandingPageId is made enabled and non-system
       // after the call.
       field = AddForeignKeyField(entity, "LandingPageId", "id", "LandingPages", "Id", MarketoNativeType.Integer, -1, true, false, true);
-      field.IsSystem = false;
-      field.IsEnabled = true;
+      field.IsIndexed = false;
+      field.IsAutoIncrement = true;
       MarketoFieldMetadata typeField = AddField(entity, "Type", "type", MarketoNativeType.String, 100, true, true, true, null, true);
       // Type is required for update and is limited to the nine options below, each of which uses
       // the same string twice.
       typeField.RequiredForUpdate = true;
-      typeField.IsSortable = true;
+      typeField.IsIdentity = true;
       NamedValue dynamicContentType = new NamedValue();
       dynamicContentType.Name = "DynamicContent";
       dynamicContentType.Value = "DynamicContent";
@@ -1057,13 +1059,13 @@ namespace Devart.Data.Marketo
       AddCreatedAtField(entity);
       AddUpdatedAtField(entity);
       MarketoFieldMetadata folderIdField = AddNestedField(entity, "Folder_Id", "folder", "value", MarketoNativeType.Integer, -1, true, false, false, "id", null, true, true, true);
-      folderIdField.IsNotNull = false;
+      folderIdField.IsUpdatable = false;
       MarketoFieldMetadata folderTypeField = AddNestedField(entity, "Folder_Type", "folder", "type", MarketoNativeType.String, 64, true, false, false, null, null, true, true, true);
-      folderTypeField.IsNotNull = false;
+      folderTypeField.IsUpdatable = false;
       AddRelation(folderIdField, "Folders", "Id", false);
       MarketoFieldMetadata statusField = AddReadOnlyField(entity, "Status", "status", MarketoNativeType.String, 64, true, true, true, "status", false);
-      statusField.IsNotNull = false;
-      statusField.IsSortable = true;
+      statusField.IsUpdatable = false;
+      statusField.IsIdentity = true;
       NamedValue draftStatus = new NamedValue();
       draftStatus.Name = "Draft";
       draftStatus.Value = "draft";
@@ -1076,7 +1078,7 @@ namespace Devart.Data.Marketo
       AddField(entity, "Workspace", "workspace", MarketoNativeType.String, 100, true, true, false, null, false);
       MarketoFieldMetadata contentField = AddContentField(entity, "Content", "content", ContentReadMode.c, MarketoNativeType.StringContent, int.MaxValue, true);
       contentField.SpecialUpdateQuery = SpecialUpdateQueryType.c;
-      contentField.IsEnabled = true;
+      contentField.IsAutoIncrement = true;
     }
 
     private static void DefineEmailContentColumns(MarketoObject entity, bool isDraft)
@@ -1085,9 +1087,9 @@ namespace Devart.Data.Marketo
       // The key is the pair Id and EmailId. Id is a 100-character string read from "htmlId", and
       // its auto-increment flag comes from the entity.
       MarketoFieldMetadata idField = AddField(entity, "Id", "htmlId", MarketoNativeType.String, 100, true, true, true, null, false);
-      idField.IsDefault = true;
+      idField.HasDefault = true;
       idField.IsPrimaryKey = true;
-      idField.IsAutoIncrement = entity.IsUpdatable;
+      idField.IsSearchable = entity.IsUpdatable;
       AddForeignKeyField(entity, "EmailId", "id", emailEntity, "Id", MarketoNativeType.Integer, -1, true, false, true).IsPrimaryKey = true;
       // HTML and Text are picked from the value array by type but written back under different
       // names: HTML as "value" and Text as "textValue". DynamicContentId is also written as
@@ -1109,13 +1111,13 @@ namespace Devart.Data.Marketo
       // The binary file body is read with ContentReadMode.Binary. It and MimeType are both enabled and
       // share special update query c.
       MarketoFieldMetadata contentField = AddContentField(entity, "Content", "file", ContentReadMode.Binary, MarketoNativeType.BinaryContent, -1, true);
-      contentField.IsEnabled = true;
+      contentField.IsAutoIncrement = true;
       contentField.SpecialUpdateQuery = SpecialUpdateQueryType.c;
       MarketoFieldMetadata mimeTypeField = AddField(entity, "MimeType", "mimeType", MarketoNativeType.String, 255, true, true, false, null, false);
       // Assigned directly, so MimeType stays required even when the entity gate in AddField would
       // have cleared it.
-      mimeTypeField.IsRequired = true;
-      mimeTypeField.IsEnabled = true;
+      mimeTypeField.IsFilterable = true;
+      mimeTypeField.IsAutoIncrement = true;
       mimeTypeField.SpecialUpdateQuery = SpecialUpdateQueryType.c;
       AddField(entity, "Url", "url", MarketoNativeType.String, 4096, true, false, false, null, false);
       // The folder id is read from folder.id, not folder.value as in the other asset tables, and
@@ -1154,12 +1156,12 @@ namespace Devart.Data.Marketo
             AddRelation(field, "SalesPersons", "External Sales Person Id", false);
             break;
           case "Cookies":
-            field.IsRequired = false;
-            field.IsNotNull = false;
+            field.IsFilterable = false;
+            field.IsUpdatable = false;
             break;
           case "External Company Id":
-            field.IsRequired = false;
-            field.IsNotNull = false;
+            field.IsFilterable = false;
+            field.IsUpdatable = false;
             AddRelation(field, "Companies", "External Company Id", false);
             break;
           case "Urgency":
@@ -1202,9 +1204,9 @@ namespace Devart.Data.Marketo
           case "Marketo Social Total Referred Visits":
           case "Referred Visits":
           case "Geo segmentation Segment":
-            field.IsRequired = false;
-            field.IsNotNull = false;
-            field.IsEnabled = false;
+            field.IsFilterable = false;
+            field.IsUpdatable = false;
+            field.IsAutoIncrement = false;
             break;
         }
       }
@@ -1246,9 +1248,9 @@ namespace Devart.Data.Marketo
         HashSet<string> allowedNames = AllowedFieldNames[entity.Name];
         foreach (MarketoFieldMetadata field in entity.Fields.Cast<MarketoFieldMetadata>().Where(candidate => allowedNames.Contains(candidate.ApiName)))
         {
-          field.IsEnabled = true;
-          field.IsSystem = false;
-          field.IsRequired = true;
+          field.IsAutoIncrement = true;
+          field.IsIndexed = false;
+          field.IsFilterable = true;
         }
       }
     }
@@ -1363,8 +1365,8 @@ namespace Devart.Data.Marketo
       AddReadOnlyField(entity, "Url", "url", MarketoNativeType.Url, -1, true, true, true, null, false);
       // Type is read from folderId.type, not from a "folder" object as in the asset tables.
       MarketoFieldMetadata typeField = AddNestedField(entity, "Type", "folderId", "type", MarketoNativeType.String, 64, true, false, false, null, null, true, true, false);
-      typeField.IsNotNull = false;
-      typeField.IsRequired = false;
+      typeField.IsUpdatable = false;
+      typeField.IsFilterable = false;
       AddReadOnlyField(entity, "FolderType", "folderType", MarketoNativeType.String, 64, true, true, true, null, false);
       MarketoFieldMetadata parentIdField = AddNestedField(entity, "Parent_Id", "parent", "id", MarketoNativeType.Integer, -1, true, false, false, null, null, true, false, true);
       MarketoFieldMetadata parentTypeField = AddNestedField(entity, "Parent_Type", "parent", "type", MarketoNativeType.String, 64, true, false, false, null, null, true, false, true);
@@ -1429,7 +1431,7 @@ namespace Devart.Data.Marketo
     {
       // The key is composite: Name, Type, Folder_Id and Folder_Type together.
       MarketoFieldMetadata nameField = AddField(entity, "Name", "name", MarketoNativeType.String, 100, true, true, true, null, true);
-      nameField.IsDefault = true;
+      nameField.HasDefault = true;
       nameField.IsPrimaryKey = true;
       MarketoFieldMetadata typeField = AddField(entity, "Type", "type", MarketoNativeType.String, 64, true, true, true, null, true);
       typeField.RequiredForUpdate = true;
@@ -1458,7 +1460,7 @@ namespace Devart.Data.Marketo
       // RelatedFkObject is FoldersAndPrograms, but addRelation is false. The only relations are
       // the two added below, to Programs and Folders, both with relationFlag true.
       MarketoFieldMetadata folderIdField = AddNestedForeignKeyField(entity, "Folder_Id", "folderId", "id", "FoldersAndPrograms", "Id", MarketoNativeType.Integer, -1, true, false, false, null, false, true, true, false);
-      folderIdField.IsEnabled = true;
+      folderIdField.IsAutoIncrement = true;
       folderIdField.IsPrimaryKey = true;
       AddRelation(folderIdField, "Programs", "Id", true);
       AddRelation(folderIdField, "Folders", "Id", true);
@@ -1466,7 +1468,7 @@ namespace Devart.Data.Marketo
       // Filtered as "folderType" while the value is read from folderId.type.
       // AddNestedForeignKeyField left FilterName and IsEnabled unset.
       folderTypeField.FilterName = "folderType";
-      folderTypeField.IsEnabled = true;
+      folderTypeField.IsAutoIncrement = true;
       folderTypeField.IsPrimaryKey = true;
       AddField(entity, "Value", "value", MarketoNativeType.String, int.MaxValue, true, true, true, null, true);
       AddField(entity, "ComputedUrl", "computedUrl", MarketoNativeType.String, 4096, true, true, true, null, false);
@@ -1489,10 +1491,10 @@ namespace Devart.Data.Marketo
       // ListId and LeadId both read API name "id" and are both default columns. ListId is enabled
       // after the call, and LeadId through its isEnabled argument.
       field = AddForeignKeyField(entity, "ListId", "id", "Lists", "Id", MarketoNativeType.Integer, -1, true, false, true);
-      field.IsEnabled = true;
-      field.IsDefault = true;
+      field.IsAutoIncrement = true;
+      field.HasDefault = true;
       field = AddField(entity, "LeadId", "id", MarketoNativeType.Integer, -1, true, true, true, null, true);
-      field.IsDefault = true;
+      field.HasDefault = true;
       AddRelation(field, "Leads", "Id", false);
       // The lead contact columns are optional and nullable.
       AddField(entity, "LeadEmail", "email", MarketoNativeType.String, 255, true, false, false, null, false);

@@ -42,7 +42,7 @@ namespace Devart.Data.Marketo {
     private void Initialize(IParameterCollection dataReader) {
       // Array fields are written first. Virtual foreign keys, disabled primary keys and grouped
       // complex fields are left out.
-      foreach (var keyValue in columnValues.Where(kv => kv.Key.IsArrayType && !kv.Key.VirtualFK && (!kv.Key.IsPrimaryKey || kv.Key.IsEnabled) && (!kv.Key.IsComplex || kv.Key.FlatSend))) {
+      foreach (var keyValue in columnValues.Where(kv => kv.Key.IsArrayType && !kv.Key.VirtualFK && (!kv.Key.IsPrimaryKey || kv.Key.IsAutoIncrement) && (!kv.Key.IsComplex || kv.Key.FlatSend))) {
         var prop = keyValue.Key;
         var valueIndex = dataReader.IndexOf(((SqlParameter)keyValue.Value).Name);
         // Update mode uses the update name and other modes use the insert name, each falling back
@@ -77,7 +77,7 @@ namespace Devart.Data.Marketo {
         var valueIndex = dataReader.IndexOf(((SqlParameter)columnValues[i].Value).Name);
         // These are the fields written by the two loops above, or left out by both, so each field
         // is sent at most once.
-        if (prop.IsArrayType || prop.VirtualFK || prop.IsPrimaryKey && !prop.IsEnabled || (prop.IsComplex && !prop.FlatSend)) continue;
+        if (prop.IsArrayType || prop.VirtualFK || prop.IsPrimaryKey && !prop.IsAutoIncrement || (prop.IsComplex && !prop.FlatSend)) continue;
         if (Mode == JsonMode.Empty) {
           queryBuilder.AppendNamedValue(prop.ApiUpdateName ?? prop.ApiName, string.Empty);
           queryBuilder.AddPlaceholder(valueIndex, prop, prop.StructureType);

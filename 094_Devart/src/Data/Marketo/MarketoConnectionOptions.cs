@@ -93,13 +93,13 @@ namespace Devart.Data.Marketo
     {
       // Lookups use the canonical key, so either spelling in the connection string fills the same
       // value.
-      clientId = ParseString(ClientIdLabel, string.Empty);
-      clientSecret = ParseString(ClientSecretLabel, string.Empty);
-      domain = ParseString(DomainKey, string.Empty);
+      clientId = eik(ClientIdLabel, string.Empty);
+      clientSecret = eik(ClientSecretLabel, string.Empty);
+      domain = eik(DomainKey, string.Empty);
       // 20 and 100 are the fallbacks passed to the parser for LimitWindow and LimitCount.
-      limitWindow = ParseInt(LimitWindowKey, 20);
-      limitCount = ParseInt(LimitCountKey, 100);
-      useBulkExtract = ParseBool(UseBulkExtractKey, false);
+      limitWindow = a(LimitWindowKey, 20);
+      limitCount = a(LimitCountKey, 100);
+      useBulkExtract = a(UseBulkExtractKey, false);
 		}
 
     /// <summary>
@@ -141,12 +141,12 @@ namespace Devart.Data.Marketo
 		/// </summary>
 		public override string ToSafeString(bool hidePassword)
 		{
-			if (hidePassword && !UsePassword)
+			if (hidePassword && !ao())
 			{
         var opt = new MarketoConnectionOptions(this);
-				opt.Remove(PasswordKeyword);
-        opt.Remove(ClientIdLabel);
-        return opt.Remove(ClientSecretLabel);
+				opt.c("password");
+        opt.c(ClientIdLabel);
+        return opt.c(ClientSecretLabel);
 			}
 			else
 				return base.ToString();

@@ -64,7 +64,7 @@ namespace Devart.Data.Marketo
 				// qualify as a key.
 				if (f.VirtualFK)
 					this.VirtualColumns().Add(column, value);
-				else  if (f.bpu() || f.bp2())
+				else  if (f.IsPrimaryKey || f.HasDefault)
 					this.KeyColumns().Add(column, value);
 			}
 		}
@@ -93,7 +93,7 @@ namespace Devart.Data.Marketo
 		{
 			return this.AllColumns()
 				.Select(prop => prop.Key.Name)
-				.Intersect(properties.Select(prop => prop.bpo()))
+				.Intersect(properties.Select(prop => prop.Name))
 				.Count() == properties.Count();
 		}
 		public SqlNode FindNodeExact(Devart.Data.ColumnMetadata property)
@@ -134,7 +134,7 @@ namespace Devart.Data.Marketo
 							// each column node is a key.
 							if (f.VirtualFK)
 								this.VirtualColumns().Add(column, binary.Right);
-							else if (f.bpu() || f.bp2())
+							else if (f.IsPrimaryKey || f.HasDefault)
 								this.KeyColumns().Add(column, binary.Right);
 							else if (f.RequiredForUpdate)
 								this.RequiredColumns().Add(column, binary.Right);

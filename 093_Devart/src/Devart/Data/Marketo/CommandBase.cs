@@ -111,7 +111,7 @@ namespace Devart.Data.Marketo
             {
                 loadedPageIndex = pageIndex;
                 MemberStatusRequest request = new MemberStatusRequest(api, pageIndex, false, ApprovalState.Default);
-                var response = _conection.GetMarketoData(request, null);
+                var response = _conection.FetchPage(request, null);
                 if (response.Success == true)
                 {                    
                     // Only the first element of Result is kept. If it is not an object, items
@@ -178,7 +178,7 @@ namespace Devart.Data.Marketo
                     loadedPageIndex = eventId;
 
                     MemberStatusRequest request = new MemberStatusRequest(_tableApi, eventId, true, visibility);
-                    var response = _conection.GetMarketoData(request, null);
+                    var response = _conection.FetchPage(request, null);
                     if (response.Success == true)
                     {
                         items = response.Result; 
@@ -240,7 +240,7 @@ namespace Devart.Data.Marketo
             if (str == null) return null;
            
             // Empty strings bypass enum name matching.
-            if ((column.GetEnumValues() != null)  && (str !=""))
+            if ((column.Columns != null)  && (str !=""))
             {
                 str = base.MatchEnumName(column, str);
             }
@@ -292,7 +292,7 @@ namespace Devart.Data.Marketo
         /// </summary>
         public static string GetVirtualFieldKey (MarketoFieldMetadata pColumn)
         {
-            return "VFK_" + pColumn.GetObjectName() + "_" +
+            return "VFK_" + pColumn.Table.Name + "_" +
                                       pColumn.ApiName;
         }
     }

@@ -111,7 +111,7 @@ namespace Devart.Data.Marketo
 
 		{
 
-			MarketoObject s = client.GetObjectStore().GetObject2("Activities");
+			MarketoObject s = client.ToDataReader().GetObject2("Activities");
 
 			var result = new SqlSelect(); 
 
@@ -138,7 +138,7 @@ namespace Devart.Data.Marketo
 
 			result.Where = new SqlBinary(BinaryOperation.And, greaterCond, isNeededType);
 
-            return new SelectCommand(client, result, true).Execute(null, FetchMode.Default);
+            return new SelectCommand(client, result, true).Read(null, FetchMode.Default);
         }
 
 		#endregion Constructor and cursor
@@ -156,7 +156,7 @@ namespace Devart.Data.Marketo
 			if (directCursor)
 
 			{
-                MarketoResponse statement = _con.SendRequest(pageRequest, null);
+                MarketoResponse statement = _con.FetchPage(pageRequest, null);
                 _values = statement.Result;
 
                 _count = _values.Count;
@@ -861,7 +861,7 @@ namespace Devart.Data.Marketo
                         var props = GetAttribute(column);
 
                         // A second filter on the same column cannot be sent.
-                        if (filters.Exists(parpair => parpair.Key == props.ColumnName))
+                        if (filters.Exists(parpair => parpair.Key == props.Name))
 
                         {
 
@@ -875,7 +875,7 @@ namespace Devart.Data.Marketo
 
                         // A key filter must be the only filter and the object must be synced or
                         // the key filterable.
-                        if (props.IsKey)
+                        if (props.IsPrimaryKey)
 
                         {
 
@@ -885,7 +885,7 @@ namespace Devart.Data.Marketo
 
                                 {
 
-                                    filters.Add(new KeyValuePair<string, string>(props.ColumnName, "Equals"));
+                                    filters.Add(new KeyValuePair<string, string>(props.Name, "Equals"));
 
                                     return result;
 
@@ -903,7 +903,7 @@ namespace Devart.Data.Marketo
 
                         {
 
-                            filters.Add(new KeyValuePair<string, string>(props.ColumnName, "Equals"));
+                            filters.Add(new KeyValuePair<string, string>(props.Name, "Equals"));
 
                             return result;
 
@@ -929,7 +929,7 @@ namespace Devart.Data.Marketo
 
                             // Lead creation time allows one range pair: at most one prior filter,
                             // and only the opposite bound.
-                            if (props.IsFilterable && props.Owner.Name == "Leads"&& props.ApiName =="createdAt")
+                            if (props.IsFilterable && props.Table.Name == "Leads"&& props.ApiName =="createdAt")
 
                             {
 
@@ -947,7 +947,7 @@ namespace Devart.Data.Marketo
 
 
 
-                                filters.Add(new KeyValuePair<string, string>(props.ColumnName, "GreaterThanOrEquals"));
+                                filters.Add(new KeyValuePair<string, string>(props.Name, "GreaterThanOrEquals"));
 
                                 return result;
                             }
@@ -956,11 +956,11 @@ namespace Devart.Data.Marketo
 
                             // Page-token columns accept one lower bound sent as an equality
                             // filter.
-                            if (props.PageTokenParam && !filters.Exists(parpair => parpair.Key == props.ColumnName))
+                            if (props.PageTokenParam && !filters.Exists(parpair => parpair.Key == props.Name))
 
                             {
 
-                                filters.Add(new KeyValuePair<string, string>(props.ColumnName, "Equals"));
+                                filters.Add(new KeyValuePair<string, string>(props.Name, "Equals"));
 
                                 return result;
 
@@ -985,7 +985,7 @@ namespace Devart.Data.Marketo
 		                if (column != null)
 		                {
 							var props = GetAttribute(column);
-							if (props.IsFilterable && props.Owner.Name == "Leads" && props.ApiName == "createdAt")
+							if (props.IsFilterable && props.Table.Name == "Leads" && props.ApiName == "createdAt")
 			                {
 								if (filters.Count != 0)
 								{
@@ -998,7 +998,7 @@ namespace Devart.Data.Marketo
 
 
 
-								filters.Add(new KeyValuePair<string, string>(props.ColumnName, "LessThanOrEquals"));
+								filters.Add(new KeyValuePair<string, string>(props.Name, "LessThanOrEquals"));
 
 								return result;
 			                }

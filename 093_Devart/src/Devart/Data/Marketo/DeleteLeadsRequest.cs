@@ -100,7 +100,7 @@ namespace Devart.Data.Marketo
 					body.Append(',');
 				this.AppendItem(body, pp);
 				length++;
-				if (length >= this.GetObject().Priority())
+				if (length >= this.GetObject().Priority)
 					break;
 			}
 			this.AppendFooter(body);

@@ -427,7 +427,7 @@ namespace Devart.Data.Marketo
 			if (QuoteStrings && field != null)
 			{
 				MarketoFieldMetadata marketoField = field as MarketoFieldMetadata;
-				if (!string.IsNullOrEmpty(marketoField.ParentName) && !marketoField.FlatSend && marketoField.GetDbType() == DbType.String)
+				if (!string.IsNullOrEmpty(marketoField.ParentName) && !marketoField.FlatSend && marketoField.DbType == DbType.String)
 					return "\"" + (value ?? string.Empty) + "\"";
 			}
 

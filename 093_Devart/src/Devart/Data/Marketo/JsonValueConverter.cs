@@ -57,7 +57,7 @@ namespace Devart.Data.Marketo
 
 				if (!string.IsNullOrEmpty(marketoField.StructureType))
 				{
-					MarketoObject structure = marketoObject.GetContext().FindObject(marketoField.StructureType);
+					MarketoObject structure = marketoObject.GetContext().GetObject2(marketoField.StructureType);
 					resultJsonSqlField = JsonStructureMerger.MergeStructure(resultJsonSqlField, structure);
 				}
 			}
@@ -65,7 +65,7 @@ namespace Devart.Data.Marketo
 			{
 				// Any failure while parsing or merging, including a placeholder whose descriptor
 				// is not a MarketoFieldMetadata, is reported as a format error.
-				throw new FormatException(string.Format(Strings.ExcJsonFormat, marketoField.GetName()));
+				throw new FormatException(string.Format(Strings.ExcJsonFormat, marketoField.Name));
 			}
 
 			if (marketoField.IsArrayType)

@@ -24,18 +24,18 @@ namespace Devart.Data.Marketo
 		internal MarketoConnection2(MarketoConnectionOptions connectionString) : base(connectionString, ProviderName)
 		{
 			_accessToken = new MarketoAuthorizer();
-			_tunnelServiceUrl = connectionString.TunnelService();
-			_clientId = connectionString.ClientId();
-			_clientSecret = connectionString.ClientSecret();
-			_domain = connectionString.Domain();
+			_tunnelServiceUrl = connectionString.CreateProxy();
+			_clientId = connectionString.get_ClientId();
+			_clientSecret = connectionString.get_ClientSecret();
+			_domain = connectionString.get_Domain();
 			_apiEndpoint = $"https://{_domain}.mktorest.com/rest";
 			_bulkApiEndpoint = $"https://{_domain}.mktorest.com/bulk/v1";
 			_identityEndpoint = $"https://{_domain}.mktorest.com/identity";
 			// A custom limit is used only when both values are positive. Otherwise the default is
 			// a window of 20 with a count of 100.
-			if (connectionString.LimitWindow() > 0 && connectionString.LimitCount() > 0)
+			if (connectionString.get_LimitWindow() > 0 && connectionString.get_LimitCount() > 0)
 			{
-				_rateLimit = new RateLimiter(connectionString.LimitWindow(), connectionString.LimitCount());
+				_rateLimit = new RateLimiter(connectionString.get_LimitWindow(), connectionString.get_LimitCount());
 			}
 			else
 			{
@@ -130,7 +130,7 @@ namespace Devart.Data.Marketo
 				{ "Domain", _domain },
 				{ "LimitWindow", _rateLimit.GetWindowSeconds().ToString() },
 				{ "LimitCount", _rateLimit.GetMaxRequests().ToString() },
-				{ "accessToken", _accessToken.AccessToken() }
+				{ "accessToken", _accessToken.AccessToken }
 			};
 			return props;
 		}

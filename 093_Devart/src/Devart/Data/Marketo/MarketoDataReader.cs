@@ -178,7 +178,7 @@ namespace Devart.Data.Marketo
       this.viewManager = viewManager;
 
       fromDate = metaView.GetStartCreatedAt();
-      DateTime minDate = dataStore.MinDate;
+      DateTime minDate = dataStore.GetLastActivityDate();
       if (fromDate < minDate)
         fromDate = minDate;
       DateTime now = DateTime.UtcNow;
@@ -215,7 +215,7 @@ namespace Devart.Data.Marketo
         fields.Add(new JValue(mktColumn.ApiName));
         // JObject.Add throws on a repeated API name, so two columns that map to the same API field
         // fail here.
-        columnHeaderNames.Add(mktColumn.ApiName, new JValue(mktColumn.MarketoName));
+        columnHeaderNames.Add(mktColumn.ApiName, new JValue(mktColumn.Name));
       }
     }
 

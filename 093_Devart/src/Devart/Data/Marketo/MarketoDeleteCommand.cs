@@ -20,7 +20,7 @@ namespace Devart.Data.Marketo
 
 		protected override ColumnMetadata[] GetPrimaryKeyColumns(ISchemaProvider context)
 		{
-			return context.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => field.bpu() || field.VirtualFK || field.bp2()).ToArray();
+			return context.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => field.IsPrimaryKey || field.VirtualFK || field.HasDefault).ToArray();
 		}
 
 		protected override List<ColumnMetadata> GetAdditionalColumns(ISchemaProvider context, SqlDmlStatement statement)
@@ -54,7 +54,7 @@ namespace Devart.Data.Marketo
 
 			protected override IDataRecordReader ReadResult(IParameterCollection parameters)
 			{
-				IEnumerable<MarketoResult> results = base.g().hg(base.f(), parameters);
+				IEnumerable<MarketoResult> results = base.GetConnection().ReadExportResults(base.Result, parameters);
 				return this.CountAffected(results);
 			}
 

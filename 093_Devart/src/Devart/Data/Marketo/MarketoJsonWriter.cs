@@ -63,14 +63,14 @@ namespace Devart.Data.Marketo
 
 				if (String.IsNullOrEmpty(attr.StructureType) == false)
 				{
-					MarketoObject structure = m_object.GetContext().FindObject(attr.StructureType);
+					MarketoObject structure = m_object.GetContext().GetObject2(attr.StructureType);
 
 					namedvaluepairs = JsonStructureMerger.MergeStructure(namedvaluepairs, structure);
 				}
 			}
 			catch (Exception)
 			{
-				throw new FormatException(string.Format(Strings.ExcJsonFormat, attr.GetFullName()));
+				throw new FormatException(string.Format(Strings.ExcJsonFormat, attr.Name));
 			}
 
 			// This check runs only after parsing, so a malformed value on a non-array field

@@ -29,7 +29,7 @@ namespace Devart.Data.Marketo
 
         public MarketoObject GetObject2(string objectName)
         {
-            return (MarketoObject)this.GetObject(objectName);
+            return (MarketoObject)this.GetColumn(objectName);
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Devart.Data.Marketo
                 {
                     var customObject = (MarketoObject)this.AddObject(pair.Key);
                     customObject.IsHidden = true;
-                    customObject.Category(LoadMode.d);
+                    customObject.Category = LoadMode.d;
                 }
             }
             catch
@@ -107,41 +107,41 @@ namespace Devart.Data.Marketo
                     }
 
                     ((ColumnDefinition)field).a(ToDbType(nativeType));
-                    field.i(field.bpo().ToLower() == "id");
-                    field.e(false);
-                    field.f(false);
-                    field.g(false);
-                    field.h(!field.bpu());
-                    field.j(false);
-                    field.k(false);
-                    field.l(false);
-                    field.m(false);
-                    field.n(false);
-                    field.o(!description.rest.readOnly && !field.bpu());
-                    field.p(!description.rest.readOnly && !field.bpu());
-                    field.t(false);
-                    field.u(false);
-                    field.v(false);
+                    field.IsPrimaryKey = field.Name.ToLower() == "id";
+                    field.IsAutoIncrement = false;
+                    field.IsReadOnly = false;
+                    field.IsNotNull = false;
+                    field.IsIndexed = !field.IsPrimaryKey;
+                    field.IsUnique = false;
+                    field.IsForeignKey = false;
+                    field.IsNullable = false;
+                    field.IsSearchable = false;
+                    field.IsSortable = false;
+                    field.IsFilterable = !description.rest.readOnly && !field.IsPrimaryKey;
+                    field.IsUpdatable = !description.rest.readOnly && !field.IsPrimaryKey;
+                    field.IsExported = false;
+                    field.IsSystem = false;
+                    field.IsIdentity = false;
                     // Length comes from the description when positive; otherwise string fields
                     // default to 2000.
                     if (description.length > 0)
                     {
                         ((ColumnDefinition)field).a(description.length);
                     }
-                    else if (field.bqc() == DbType.String)
+                    else if (field.DbType == DbType.String)
                     {
                         ((ColumnDefinition)field).a(2000);
                     }
 
                     // On Leads, when the option f() is set, only createdAt and id get flag m;
                     // otherwise m is set from the object's tags.
-                    if (obj.Name() == "Leads" && this.connection.ToConnectionOptions().f())
+                    if (obj.Name() == "Leads" && this.connection.ToConnectionOptions().get_UseBulkExtract())
                     {
-                        field.m(field.ApiName == "createdAt" || field.ApiName == "id");
+                        field.IsSearchable = field.ApiName == "createdAt" || field.ApiName == "id";
                     }
-                    else if (obj.Tags() is object)
+                    else if (obj.Tags is object)
                     {
-                        field.m(field.bpy() | obj.Tags().Contains(field.ApiName));
+                        field.IsSearchable = field.IsSearchable | obj.Tags.Contains(field.ApiName);
                     }
                 }
             }
@@ -155,14 +155,14 @@ namespace Devart.Data.Marketo
             if (obj.IsHidden)
             {
                 obj.Name(meta.displayName);
-                obj.SourceName(meta.name);
-                obj.FieldKind(AccessMode.b);
+                obj.SourceName = meta.name;
+                obj.FieldKind = AccessMode.b;
                 obj.IsSortable = true;
                 obj.IsInsertable = true;
                 obj.IsUpdatable = true;
                 obj.IsSelectable = true;
-                obj.Multiplicity(SpecialUpdateQueryType.h);
-                obj.ReverseMultiplicity(SpecialUpdateQueryType.h);
+                obj.Multiplicity = SpecialUpdateQueryType.h;
+                obj.ReverseMultiplicity = SpecialUpdateQueryType.h;
             }
 
             if (meta.fields is object)
@@ -194,24 +194,24 @@ namespace Devart.Data.Marketo
                     }
 
                     bool isIdField = meta.idField == fieldMeta.name;
-                    field.i(isIdField);
-                    field.e(false);
-                    field.f(false);
-                    field.g(false);
-                    field.h(!field.bpu());
-                    field.j(meta.dedupeFields.Contains(fieldMeta.name));
+                    field.IsPrimaryKey = isIdField;
+                    field.IsAutoIncrement = false;
+                    field.IsReadOnly = false;
+                    field.IsNotNull = false;
+                    field.IsIndexed = !field.IsPrimaryKey;
+                    field.IsUnique = meta.dedupeFields.Contains(fieldMeta.name);
                     // Flag h is cleared when j (dedupe field) is set.
-                    if (field.bpv())
-                        field.h(false);
-                    field.k(false);
-                    field.l(false);
-                    field.m(false);
-                    field.n(false);
-                    field.o(fieldMeta.updateable);
-                    field.p(fieldMeta.updateable);
-                    field.t(false);
-                    field.u(false);
-                    field.v(false);
+                    if (field.IsUnique)
+                        field.IsIndexed = false;
+                    field.IsForeignKey = false;
+                    field.IsNullable = false;
+                    field.IsSearchable = false;
+                    field.IsSortable = false;
+                    field.IsFilterable = fieldMeta.updateable;
+                    field.IsUpdatable = fieldMeta.updateable;
+                    field.IsExported = false;
+                    field.IsSystem = false;
+                    field.IsIdentity = false;
                     // Flag m is set for any field that appears in any group of searchableFields.
                     if (meta.searchableFields is object)
                     {
@@ -220,7 +220,7 @@ namespace Devart.Data.Marketo
                             foreach (string searchField in searchGroup)
                             {
                                 if (field.ApiName == searchField)
-                                    field.m(true);
+                                    field.IsSearchable = true;
                             }
                         }
                     }
@@ -248,7 +248,7 @@ namespace Devart.Data.Marketo
                 EntityMetadataCatalog.DefineEntityIndexes(obj);
             }
 
-            switch (obj.Category())
+            switch (obj.Category)
             {
                 case LoadMode.b:
                     {

@@ -37,12 +37,12 @@ namespace Devart.Data.Marketo
 
     protected override bool LoadNextPage()
     {
-      MarketoResponse response = client.GetObject(request, parameters);
+      MarketoResponse response = client.FetchPage(request, parameters);
       // For a labelled object, each result item holds a nested collection named by Description.
       // Its elements become the rows, and the parent's related fields are copied onto each one.
       if (request.GetObject().HasLabel)
       {
-        MarketoObject table = client.Metadata.GetTable(request.GetObject().Label);
+        MarketoObject table = client.ToDataReader().GetObject2(request.GetObject().Label);
         MarketoFieldMetadata keyField = table.FindKeyField();
         IEnumerable<KeyValuePair<string, MarketoFieldMetadata>> relatedFields = request.GetObject().GetFieldsByRelatedObject(table.Name)
           .Select(field => new KeyValuePair<string, MarketoFieldMetadata>(GetColumnName(field), field));

@@ -23,7 +23,7 @@ namespace Devart.Data.Marketo
 		{
 			// A field is updatable when any one of these four tests holds; RequiredForUpdate lets
 			// a field through even if the other tests would exclude it.
-			return context.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => field.bpu() || field.VirtualFK || field.bp2() || field.RequiredForUpdate).ToArray();
+			return context.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => field.IsPrimaryKey || field.VirtualFK || field.HasDefault || field.RequiredForUpdate).ToArray();
 		}
 
 		/// <summary>
@@ -35,10 +35,10 @@ namespace Devart.Data.Marketo
 			IEnumerable<string> allowedColumns = update.Columns.Select((SqlColumn column) => column.Name);
 			// Fields with no ParentName never form a group, so a SET column without a parent adds
 			// nothing.
-			IEnumerable<string> parentNames = marketoObject.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.bpo())).Select((MarketoFieldMetadata field) => field.ParentName).Distinct();
+			IEnumerable<string> parentNames = marketoObject.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !string.IsNullOrEmpty(field.ParentName) && allowedColumns.Contains(field.Name)).Select((MarketoFieldMetadata field) => field.ParentName).Distinct();
 			// Columns already in the SET list are excluded here, which keeps each field from
 			// appearing twice.
-			return marketoObject.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.bpo()));
+			return marketoObject.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => parentNames.Contains(field.ParentName) && !allowedColumns.Contains(field.Name));
 		}
 
 		/// <summary>
@@ -92,9 +92,9 @@ namespace Devart.Data.Marketo
 
 			private IDataRecordReader ExecuteJson(IParameterCollection parameters)
 			{
-				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
-				JObject result = base.g().hf(command, parameters);
-				return new an(base.g(), command.GetObject(), result, base.Columns(), base.HasWhereClause());
+				MarketoCommandBase command = base.Result as MarketoCommandBase;
+				JObject result = (JObject)base.GetConnection().CreateBulkExport(command, parameters).First;
+				return new JsonRecordSource(base.GetConnection(), command.GetObject(), new JArray(result), base.ResultMapping, base.HasFilter);
 			}
 
 			private IDataRecordReader ReadResults(IEnumerable<MarketoResult> results)
@@ -105,17 +105,17 @@ namespace Devart.Data.Marketo
 				{
 					throw new MarketoException(Enumerable.Single(Enumerable.Single(results).reasons).message, Enumerable.Single(Enumerable.Single(results).reasons).code);
 				}
-				MarketoCommandBase command = base.Context2() as MarketoCommandBase;
+				MarketoCommandBase command = base.Result as MarketoCommandBase;
 				// Tables keyed by GUID report marketoGUID values; all others report integer ids.
 				if (command.GetObject().HasGuidField)
 				{
 					IEnumerable<MarketoResult> source = Enumerable.Where(results, (MarketoResult result) => result.status != ResultStatus.skipped);
 					string[] array = Enumerable.ToArray(Enumerable.Select(source, (MarketoResult result) => result.marketoGUID));
-					return this.CreateReader<string>(array);
+					return this.BuildReader<string>(array);
 				}
 				IEnumerable<MarketoResult> source2 = Enumerable.Where(results, (MarketoResult result) => result.status != ResultStatus.skipped);
 				int[] array2 = Enumerable.ToArray(Enumerable.Select(source2, (MarketoResult result) => result.id));
-				return this.CreateReader<int>(array2);
+				return this.BuildReader<int>(array2);
 			}
 
 			/// <summary>
@@ -124,19 +124,19 @@ namespace Devart.Data.Marketo
 			/// </summary>
 			private int ExecuteUpdateQuery(MarketoUpdateQuery query, IParameterCollection parameters)
 			{
-				foreach (MarketoCommandBase command in query.Queries())
+				foreach (MarketoCommandBase command in query.Queries)
 				{
 					MarketoBatchMode resultMode = command.ResultMode;
 					if (resultMode != MarketoBatchMode.MarketoDateTime)
 					{
 						if (resultMode == MarketoBatchMode.UpperMarketoId)
 						{
-							base.g().hg(command, parameters);
+							base.GetConnection().ReadExportResults(command, parameters);
 						}
 					}
 					else
 					{
-						base.g().hf(command, parameters);
+						(JObject)base.GetConnection().CreateBulkExport(command, parameters).First;
 					}
 				}
 				return query.GetRowId(parameters);
@@ -146,17 +146,17 @@ namespace Devart.Data.Marketo
 			{
 				// Null checks run before any request is sent, so a rejected value never reaches
 				// the service.
-				NullValueValidator.Validate((MarketoObject)base.TargetTable(), this.statement, parameters);
-				if (base.Context2() is MarketoUpdateQuery)
+				NullValueValidator.Validate((MarketoObject)base.TargetTable, this.statement, parameters);
+				if (base.Result is MarketoUpdateQuery)
 				{
-					int num = this.ExecuteUpdateQuery(base.Context2() as MarketoUpdateQuery, parameters);
+					int num = this.ExecuteUpdateQuery(base.Result as MarketoUpdateQuery, parameters);
 					// A composite update always reports exactly one id.
-					return this.CreateReader<int>(new int[]
+					return this.BuildReader<int>(new int[]
 					{
 						num
 					});
 				}
-				MarketoCommandBase command = (MarketoCommandBase)base.Context2();
+				MarketoCommandBase command = (MarketoCommandBase)base.Result;
 				MarketoBatchMode resultMode = command.ResultMode;
 				if (resultMode == MarketoBatchMode.MarketoDateTime)
 				{
@@ -168,7 +168,7 @@ namespace Devart.Data.Marketo
 					// sent.
 					throw new NotImplementedException();
 				}
-				IEnumerable<MarketoResult> results = base.g().hg(command, parameters);
+				IEnumerable<MarketoResult> results = base.GetConnection().ReadExportResults(command, parameters);
 				return this.ReadResults(results);
 			}
 
@@ -179,11 +179,11 @@ namespace Devart.Data.Marketo
 			private IEnumerable<MarketoResult> ExecuteBatch(MarketoCommandBase command, IReadOnlyParameterCollection parameters)
 			{
 				List<MarketoResult> list = new List<MarketoResult>();
-				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
+				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable, this.statement);
 				while (parameters.IsReadOnly())
 				{
 					validator.ValidateNotNull(parameters);
-					IEnumerable<MarketoResult> enumerable = base.g().hg(command, parameters);
+					IEnumerable<MarketoResult> enumerable = base.GetConnection().ReadExportResults(command, parameters);
 					foreach (MarketoResult current in enumerable)
 					{
 						list.Add(current);
@@ -199,11 +199,11 @@ namespace Devart.Data.Marketo
 			private JObject ExecuteBatchJson(MarketoCommandBase command, IReadOnlyParameterCollection parameters)
 			{
 				JObject jObject = new JObject();
-				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
+				NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable, this.statement);
 				while (parameters.IsReadOnly())
 				{
 					validator.ValidateNotNull(parameters);
-					JObject jObject2 = base.g().hf(command, parameters);
+					JObject jObject2 = (JObject)base.GetConnection().CreateBulkExport(command, parameters).First;
 					foreach (JProperty current in jObject2.Properties())
 					{
 						jObject.Add(current);
@@ -214,14 +214,14 @@ namespace Devart.Data.Marketo
 
 			protected override IDataRecordReader ExecuteReaderCore(IReadOnlyParameterCollection parameters)
 			{
-				if (base.Context2() is MarketoBatchQuery || base.Context2() is MarketoStandardQuery)
+				if (base.Result is MarketoBatchQuery || base.Result is MarketoStandardQuery)
 				{
-					MarketoCommandBase command = (MarketoCommandBase)base.Context2();
+					MarketoCommandBase command = (MarketoCommandBase)base.Result;
 					MarketoBatchMode resultMode = command.ResultMode;
 					if (resultMode == MarketoBatchMode.MarketoDateTime)
 					{
 						JObject result = this.ExecuteBatchJson(command, parameters);
-						return new an(base.g(), command.GetObject(), result, base.Columns(), base.HasWhereClause());
+						return new JsonRecordSource(base.GetConnection(), command.GetObject(), new JArray(result), base.ResultMapping, base.HasFilter);
 					}
 					if (resultMode != MarketoBatchMode.UpperMarketoId)
 					{
@@ -234,27 +234,27 @@ namespace Devart.Data.Marketo
 				{
 					// Composite updates are repeated per parameter set, giving one id per set in
 					// the same order.
-					if (base.Context2() is MarketoUpdateQuery)
+					if (base.Result is MarketoUpdateQuery)
 					{
 						List<int> list = new List<int>();
-						NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable(), this.statement);
+						NullValueValidator validator = new NullValueValidator((MarketoObject)base.TargetTable, this.statement);
 						while (parameters.IsReadOnly())
 						{
 							validator.ValidateNotNull(parameters);
-							int num = this.ExecuteUpdateQuery(base.Context2() as MarketoUpdateQuery, parameters);
+							int num = this.ExecuteUpdateQuery(base.Result as MarketoUpdateQuery, parameters);
 							list.Add(num);
 						}
-						return this.CreateReader<int>(list.ToArray());
+						return this.BuildReader<int>(list.ToArray());
 					}
 					// Any other command type receives the whole parameter set in one call.
-					IEnumerable<MarketoResult> results2 = base.g().hh(base.Context2() as MarketoCommandBase, parameters);
+					IEnumerable<MarketoResult> results2 = base.GetConnection().hh(base.Result as MarketoCommandBase, parameters);
 					return this.ReadResults(results2);
 				}
 			}
 
 			protected override ExpressionBase CreateResult(SqlUpdate update, IParameterCollection parameters)
 			{
-				MarketoObject marketoObject = base.TargetTable() as MarketoObject;
+				MarketoObject marketoObject = base.TargetTable as MarketoObject;
 				ExpressionBase result;
 				// The composite update query takes priority; the factory is used only when it
 				// declines.
@@ -262,7 +262,7 @@ namespace Devart.Data.Marketo
 				{
 					return result;
 				}
-				return MarketoQueryFactory2.CreateUpdateQuery(marketoObject.ReverseMultiplicity(), marketoObject, update, parameters);
+				return MarketoQueryFactory2.CreateUpdateQuery(marketoObject.ReverseMultiplicity, marketoObject, update, parameters);
 			}
 		}
 	}

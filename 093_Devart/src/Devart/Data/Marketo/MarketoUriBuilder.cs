@@ -80,7 +80,7 @@ namespace Devart.Data.Marketo
 			MarketoFieldMetadata parentFk = null;
 			if (entity.HasLabel)
 			{
-				parentEntity = entity.GetContext().FindObject(entity.Label);
+				parentEntity = entity.GetContext().GetObject2(entity.Label);
 				// First throws when the labelled entity has no field related to its parent.
 				parentFk = System.Linq.Enumerable.First<MarketoFieldMetadata>(entity.GetFieldsByRelatedObject(parentEntity.Name));
 				parentFkNameParameter = wrapper.FindNodeExact(parentFk);
@@ -148,7 +148,7 @@ namespace Devart.Data.Marketo
 			// An id segment is only written when its value was supplied, the entity is visible and
 			// synced, and the field is a primary or foreign key; otherwise the collection name is
 			// used.
-			if (parentFkParameter != null && !entity.IsHidden && (parentFk.IsPrimaryKey() || parentFk.IsForeignKey()) && entity.IsSynced)
+			if (parentFkParameter != null && !entity.IsHidden && (parentFk.IsPrimaryKey || parentFk.IsForeignKey) && entity.IsSynced)
 			{
 				AppendText(entity.SourceKey);
 				AppendPathSeparator();
@@ -208,7 +208,7 @@ namespace Devart.Data.Marketo
 					.Where(field => !string.IsNullOrEmpty(field.FilterName))
 					.Select(field => new { Key = field, Value = wrapper.FindNodeExact(field) })
 					.Select(pair => new KeyValuePair<MarketoFieldMetadata, SqlNode>(pair.Key, pair.Value));
-				MarketoObject parentEntity = entity.GetContext().FindObject(entity.ParentName);
+				MarketoObject parentEntity = entity.GetContext().GetObject2(entity.ParentName);
 				AppendText(parentEntity.SourceKey);
 				AppendPathSeparator();
 				// The first parent field supplies the id written into the parent path segment.

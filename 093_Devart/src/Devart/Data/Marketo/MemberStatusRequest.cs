@@ -35,7 +35,7 @@ namespace Devart.Data.Marketo
 						break;
 				}
 
-				this.GetUriBuilder().ContentOnly(true);
+				this.GetUriBuilder().ContentOnly = true;
 		}
 	}
 }

@@ -64,7 +64,7 @@ namespace Devart.Data.Marketo
 		{
 			// The key match is ANDed onto the existing filter, so the caller's predicates still
 			// apply.
-			SqlBinary condition = new SqlBinary(BinaryOperation.Equals, new SqlColumn { Name = field.bpo(), TableName = field.bqg().Name }, value);
+			SqlBinary condition = new SqlBinary(BinaryOperation.Equals, new SqlColumn { Name = field.Name, TableName = field.Table.Name }, value);
 			if (where != null)
 				return new SqlBinary(BinaryOperation.And, where, condition);
 			return condition;
@@ -74,10 +74,10 @@ namespace Devart.Data.Marketo
 		{
 			SqlTable table = select.From as SqlTable;
 			MarketoObject entity = store.GetObject2(table.Name);
-			if (string.IsNullOrEmpty(entity.ParentName()))
+			if (string.IsNullOrEmpty(entity.ParentName))
 				return new PagedGetRequest(store, select, parameters);
 			ColumnValueCollector collector = new ColumnValueCollector(entity, select);
-			MarketoObject parent = store.GetObject2(entity.ParentName());
+			MarketoObject parent = store.GetObject2(entity.ParentName);
 			MarketoFieldMetadata[] keyFields = entity.GetFieldsByRelatedObject(parent.Name()).ToArray<MarketoFieldMetadata>();
 			SqlSelect childSelect = select.Clone() as SqlSelect;
 			string[] parameterNames = new string[keyFields.Count()];
@@ -85,8 +85,8 @@ namespace Devart.Data.Marketo
 			{
 				// The name is "@p_" plus the field's bpo() value, e.g. Id gives @p_Id. It is
 				// declared here so the child filter can bind to it.
-				string parameterName = "@p_" + keyFields[i].bpo();
-				parameters.AddParameter(parameterName, keyFields[i].bqc(), null);
+				string parameterName = "@p_" + keyFields[i].Name;
+				parameters.AddParameter(parameterName, keyFields[i].DbType, null);
 				parameters.IndexOf(parameterName);
 				parameterNames[i] = parameterName;
 				childSelect.Where = AddEqualityCondition(childSelect.Where, keyFields[i], new SqlParameter(parameterName, SqlDataType.Unknown), parameters);
@@ -107,11 +107,11 @@ namespace Devart.Data.Marketo
 					switch (value.Type)
 					{
 						case SqlNodeType.Constant:
-							rows.SetValue(keyFields[i].bpo(), (value as SqlConstant).Value);
+							rows.SetValue(keyFields[i].Name, (value as SqlConstant).Value);
 							continue;
 						case SqlNodeType.Parameter:
 							int index = parameters.IndexOf((value as SqlParameter).Name);
-							rows.AddCell(keyFields[i].bpo(), index, null, null);
+							rows.AddCell(keyFields[i].Name, index, null, null);
 							break;
 						default:
 							continue;
@@ -128,17 +128,17 @@ namespace Devart.Data.Marketo
 				child = new PagedGetRequest(store, childSelect, parameters);
 			}
 			// Fields flagged VirtualFK are left out of the key columns.
-			IEnumerable<string> columnNames = entity.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !field.VirtualFK).Select((MarketoFieldMetadata field) => field.bpo());
+			IEnumerable<string> columnNames = entity.Fields.Cast<MarketoFieldMetadata>().Where((MarketoFieldMetadata field) => !field.VirtualFK).Select((MarketoFieldMetadata field) => field.Name);
 			bool isKeyed = entity.FindKeyField() != null && collector.ContainsAllFields(new MarketoFieldMetadata[] { entity.FindKeyField() });
 			// These three objects are picked by table name, compared case-sensitively, not by
 			// object metadata.
 			bool requiresIdFilter = (table.Name == "Tokens" || table.Name == "ApprovedLandingPageContents" || table.Name == "DraftLandingPageContents");
 			CompositeQuery query = new CompositeQuery(primary, child);
-			query.SelectColumns(keyFields.Select((MarketoFieldMetadata field) => field.bpo()).ToArray());
+			query.SelectColumns(keyFields.Select((MarketoFieldMetadata field) => field.Name).ToArray());
 			query.KeyColumns(columnNames.ToArray());
 			query.RequiresIdFilter(requiresIdFilter);
 			// Keyed only when the object is synced and the filter covers its key field.
-			query.IsKeyed(entity.IsSynced() && isKeyed);
+			query.IsKeyed(entity.IsSynced && isKeyed);
 			return query;
 		}
 
@@ -181,7 +181,7 @@ namespace Devart.Data.Marketo
 			MarketoObject leads = store.GetObject2("Leads");
 			if (select.Where != null)
 				CollectConditions(select.Where, leads, conditions);
-			if (useDateRange && !conditions.Exists((ConditionInfo item) => item.Column().bpu()))
+			if (useDateRange && !conditions.Exists((ConditionInfo item) => item.Column().IsPrimaryKey))
 			{
 				ParameterRowSet startRows = null;
 				ParameterRowSet endRows = null;
@@ -202,8 +202,8 @@ namespace Devart.Data.Marketo
 						}
 						else
 						{
-							startRows.SetValue(condition.Column().bpo(), (condition.Value() as SqlConstant).Value);
-							endRows.SetValue(condition.Column().bpo(), (condition.Value() as SqlConstant).Value);
+							startRows.SetValue(condition.Column().Name, (condition.Value() as SqlConstant).Value);
+							endRows.SetValue(condition.Column().Name, (condition.Value() as SqlConstant).Value);
 						}
 					}
 					else if (condition.Operation() == BinaryOperation.GreaterThanOrEquals)
@@ -213,7 +213,7 @@ namespace Devart.Data.Marketo
 						if (condition.Value().Type == SqlNodeType.Parameter)
 							startRows.AddPlaceholder(parameters.IndexOf((condition.Value() as SqlParameter).Name), condition.Column(), null);
 						else
-							startRows.SetValue(condition.Column().bpo(), (condition.Value() as SqlConstant).Value);
+							startRows.SetValue(condition.Column().Name, (condition.Value() as SqlConstant).Value);
 					}
 					else if (condition.Operation() == BinaryOperation.LessThanOrEquals)
 					{
@@ -222,7 +222,7 @@ namespace Devart.Data.Marketo
 						if (condition.Value().Type == SqlNodeType.Parameter)
 							endRows.AddPlaceholder(parameters.IndexOf((condition.Value() as SqlParameter).Name), condition.Column(), null);
 						else
-							endRows.SetValue(condition.Column().bpo(), (condition.Value() as SqlConstant).Value);
+							endRows.SetValue(condition.Column().Name, (condition.Value() as SqlConstant).Value);
 					}
 				// A missing start defaults to a fixed early date and a missing end to the current
 				// UTC time, so both ends are always set.

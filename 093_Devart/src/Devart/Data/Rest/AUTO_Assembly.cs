@@ -612,7 +612,7 @@ namespace Devart.Data.Marketo
                     }
                 };
                 SelectCommand selectCommand = new SelectCommand(this.connection, sqlSelect, true);
-                IDataRecordReader dataReader = selectCommand.Execute(null, FetchMode.Default);
+                IDataRecordReader dataReader = selectCommand.Read(null, FetchMode.Default);
                 List<int> list = new List<int>();
                 // The first column of every row must read as Int32.
                 while (dataReader.NextResult())
@@ -712,10 +712,10 @@ namespace Devart.Data.Marketo
         /// </summary>
         protected override SqlSelect RewriteSelect(SqlSelect queryExpression)
         {
-            using (InClauseRewriter setupSqlTree = new InClauseRewriter(this.Context.ToDataReader()))
+            using (InClauseRewriter setupSqlTree = new InClauseRewriter(this.GetConnection().ToDataReader()))
             {
                 SqlSelect sqlSelect = queryExpression.Accept((SqlRewriter)setupSqlTree) as SqlSelect;
-                if (setupSqlTree.IsUnsupported())
+                if (setupSqlTree.IsUnsupported)
                     return (SqlSelect)null;
                 return sqlSelect;
             }
@@ -723,7 +723,7 @@ namespace Devart.Data.Marketo
 
         protected override SqlSelect RewriteTempSelect(SqlSelect queryExpression)
         {
-            using (InClauseRewriter setupSqlTree = new InClauseRewriter(this.Context.ToDataReader()))
+            using (InClauseRewriter setupSqlTree = new InClauseRewriter(this.GetConnection().ToDataReader()))
                 return queryExpression.Accept((SqlRewriter)setupSqlTree) as SqlSelect;
         }
 
@@ -735,12 +735,12 @@ namespace Devart.Data.Marketo
         /// </summary>
         protected override SqlSelect TransformSelect(SqlSelect queryExpression)
         {
-            using (InClauseRewriter setupSqlTree = new InClauseRewriter(this.Context.ToDataReader()))
+            using (InClauseRewriter setupSqlTree = new InClauseRewriter(this.GetConnection().ToDataReader()))
             {
                 string tableName = SelectCommand.SelectExecutor.GetTableName(queryExpression);
                 if (tableName != null)
                 {
-                    MarketoObject entity = (MarketoObject)this.QueryInfo.GetEntityByName(tableName);
+                    MarketoObject entity = (MarketoObject)this.GetMetadataSource().GetColumn(tableName);
                     if (queryExpression.Where != null && (SelectCommand.RequireFilter(entity) || entity.Name == "Leads"))
                     {
                         List<SqlBinary> sqlBinaryList = new List<SqlBinary>();
@@ -751,7 +751,7 @@ namespace Devart.Data.Marketo
                             while (enumerator.MoveNext())
                             {
                                 MarketoFieldMetadata current = enumerator.Current;
-                                if (current.IsReadOnly())
+                                if (current.IsReadOnly)
                                 {
                                     SqlBinary sqlBinary = sqlBinaryList.FirstOrDefault<SqlBinary>((Func<SqlBinary, bool>)(b =>
                                     {
@@ -761,7 +761,7 @@ namespace Devart.Data.Marketo
                                             // qualified one counts only if its table resolves to
                                             // the same entity name. Fields are matched by
                                             // reference.
-                                            if (string.IsNullOrEmpty(((SqlColumn)b.Left).TableName) || this.Context.ToDataReader().GetObject2(((SqlColumn)b.Left).TableName).Name == entity.Name)
+                                            if (string.IsNullOrEmpty(((SqlColumn)b.Left).TableName) || this.GetConnection().ToDataReader().GetObject2(((SqlColumn)b.Left).TableName).Name == entity.Name)
                                                 return (object)entity.GetTable(((SqlColumn)b.Left).Name) == (object)current;
                                             return false;
                                         }
@@ -774,7 +774,7 @@ namespace Devart.Data.Marketo
                                         // a copy.
                                         queryExpression.Where = (SqlNode)sqlBinary;
                                         SqlSelect sqlSelect = queryExpression.Accept((SqlRewriter)setupSqlTree) as SqlSelect;
-                                        if (setupSqlTree.IsUnsupported())
+                                        if (setupSqlTree.IsUnsupported)
                                             return (SqlSelect)null;
                                         return sqlSelect;
                                     }
@@ -833,7 +833,7 @@ namespace Devart.Data.Marketo
             private SelectCommand owner;
 
             internal SelectExecutor(SelectCommand owner, SqlSelect queryExpression)
-              : base(owner.Context, queryExpression)
+              : base(owner.GetConnection(), queryExpression)
             {
                 this.owner = owner;
             }
@@ -842,36 +842,36 @@ namespace Devart.Data.Marketo
             {
                 // A missing WHERE is rejected only when the entity has read-only fields. The
                 // message lists their quoted target names, comma-separated.
-                if (SelectCommand.RequireFilter((MarketoObject)this.Entity))
+                if (SelectCommand.RequireFilter((MarketoObject)this.TargetTable))
                 {
                     StringBuilder sb = new StringBuilder();
 
-                    foreach (MarketoFieldMetadata at in ((IEnumerable)this.Entity.Fields).Cast<MarketoFieldMetadata>()
-                                                        .Where(attr => attr.IsReadOnly()))
+                    foreach (MarketoFieldMetadata at in ((IEnumerable)this.TargetTable.Fields).Cast<MarketoFieldMetadata>()
+                                                        .Where(attr => attr.IsReadOnly))
                     {
                         if (sb.Length > 0)
                             sb.Append(", ");
 
-                        sb.AppendFormat("\"{0}\"", at.TargetName);
+                        sb.AppendFormat("\"{0}\"", at.Name);
                     }
 
                     if (sb.Length > 0 && query.Where == null)
-                        throw new MarketoException(string.Format(Strings.FilterRequiredFormat, this.Entity.Name, sb));
+                        throw new MarketoException(string.Format(Strings.FilterRequiredFormat, this.TargetTable.Name, sb));
                 }
                 // LimitedGetRequest is tested before DateRangeReader, and any other request goes
                 // to the owner's reader choice.
-                if (this.Request is LimitedGetRequest)
-                    return (IDataRecordReader)new ActivityReader(this.Context, (LimitedGetRequest)this.Request, this.Columns, parameters);
-                if (this.Request is DateRangeReader)
-                    return (IDataRecordReader)new MarketoDataReader(this.Context, this.Entity, (DateRangeReader)this.Request, this.Columns, parameters);
-                return this.owner.CreateReader(this.owner.Context, this.Entity, this.Columns, this.Request, parameters);
+                if (this.Result is LimitedGetRequest)
+                    return (IDataRecordReader)new ActivityReader(this.GetConnection(), (LimitedGetRequest)this.Result, this.ResultMapping, parameters);
+                if (this.Result is DateRangeReader)
+                    return (IDataRecordReader)new MarketoDataReader(this.GetConnection(), this.TargetTable, (DateRangeReader)this.Result, this.ResultMapping, parameters);
+                return this.owner.CreateReader(this.owner.GetConnection(), this.TargetTable, this.ResultMapping, this.Result, parameters);
             }
 
             protected override ExpressionBase CreateResult(SqlSelect queryExpression, IParameterCollection parameters)
             {
                 // The context must be a MarketoConnection2, and its UseBulkExtract option is
                 // passed to the rewriter.
-                return QueryRewriter.Rewrite(this.Context.ToDataReader(), queryExpression, ((MarketoConnection2)this.Context).ToConnectionOptions().UseBulkExtract, parameters);
+                return QueryRewriter.Rewrite(this.GetConnection().ToDataReader(), queryExpression, ((MarketoConnection2)this.GetConnection()).ToConnectionOptions().get_UseBulkExtract(), parameters);
             }
 
             public static string GetTableName(SqlSelect queryExpression)
@@ -971,9 +971,9 @@ namespace Devart.Data.Marketo
             protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
                 // Null checks run before any request is sent.
-                NullValueValidator.Validate((MarketoObject)this.Entity, query, parameters);
+                NullValueValidator.Validate((MarketoObject)this.TargetTable, query, parameters);
                 // Any mode other than these two throws.
-                switch (this.Request.ResultMode)
+                switch (this.Result.ResultMode)
                 {
                     case MarketoBatchMode.UpperMarketoId:
                         return this.ExecuteInsert(parameters);
@@ -991,23 +991,23 @@ namespace Devart.Data.Marketo
             /// </summary>
             private IDataRecordReader ExecuteLeadSync(IParameterCollection parameters)
             {
-                JArray jobject = this.Context.CreateBulkExport(this.Request, parameters);
-                string lowerInvariant = this.Request.Entity.Name;
+                JArray jobject = this.GetConnection().CreateBulkExport(this.Result, parameters);
+                string lowerInvariant = this.Result.GetObject().Name;
                 if (lowerInvariant != null && lowerInvariant == "Snippets")
                 {
                     // CreateContext builds an InsertUpdateBuilder for Snippets, and this cast
                     // relies on that. Both places compare the name case-sensitively.
-                    InsertUpdateBuilder snippetDataUpdate = this.Request as InsertUpdateBuilder;
+                    InsertUpdateBuilder snippetDataUpdate = this.Result as InsertUpdateBuilder;
                     int n = jobject[0].Value<int>((object)"id");
                     foreach (ContentUpdateCommand afterUpdate in snippetDataUpdate.AfterUpdates().Invoke(n))
                     {
                         if (afterUpdate.HasParameterValue(parameters))
-                            this.Context.ReadExportResults(afterUpdate, parameters);
+                            this.GetConnection().ReadExportResults(afterUpdate, parameters);
                     }
                     return (IDataRecordReader)this.ExecuteInsert<int>(n);
                 }
                 else
-                    return (IDataRecordReader)new JsonRecordSource(this.Context, this.Request.Entity, jobject, this.Columns, this.ScopeLock);
+                    return (IDataRecordReader)new JsonRecordSource(this.GetConnection(), this.Result.GetObject(), jobject, this.ResultMapping, true);
             }
 
             private IDataRecordReader ExecuteInsert(IParameterCollection parameters)
@@ -1015,13 +1015,13 @@ namespace Devart.Data.Marketo
                 // Exactly one result is expected, and Single throws on zero or several. A skipped
                 // result must carry exactly one reason, whose message and code go into the
                 // exception.
-                MarketoResult marketoResult = ((IEnumerable<MarketoResult>)this.Context.ReadExportResults(this.Request, parameters)).Single<MarketoResult>();
+                MarketoResult marketoResult = ((IEnumerable<MarketoResult>)this.GetConnection().ReadExportResults(this.Result, parameters)).Single<MarketoResult>();
                 if (marketoResult.status == ResultStatus.skipped)
                     throw new MarketoException(((IEnumerable<Error>)marketoResult.reasons).Single<Error>().message, ((IEnumerable<Error>)marketoResult.reasons).Single<Error>().code);
                 // Entities with a GUID field return the GUID as the key instead of the numeric id.
-                if (this.Request.Entity.HasGuidField())
+                if (this.Result.GetObject().HasGuidField)
                     return (IDataRecordReader)this.ExecuteInsert<string>(marketoResult.marketoGUID);
-                if (this.Entity.Name == "ListMembers")
+                if (this.TargetTable.Name == "ListMembers")
                 {
                     // The composite key pairs whichever parameter differs from the returned id
                     // with that id. For parameters (5, 42), a returned id of 5 gives
@@ -1036,7 +1036,7 @@ namespace Devart.Data.Marketo
 
             protected override MarketoCommandBase CreateResult(SqlInsert queryExpression, IParameterCollection parameters)
             {
-                MarketoObject designTimeEntity = (MarketoObject)this.Entity;
+                MarketoObject designTimeEntity = (MarketoObject)this.TargetTable;
                 string tableName = queryExpression.Table.Name;
                 string lowerInvariant = tableName;
                 if (lowerInvariant != null && lowerInvariant == "Snippets")
