@@ -80,7 +80,7 @@ namespace Devart.Data
 					// ignoring case, so an input equal to one entry's name maps to that entry even
 					// if it also equals another entry's value. If nothing matches, the input
 					// passes through unchanged.
-					EnumValue e = Array.Find(a_attr.EnumValues, e0 => String.Equals(e0.Name, a_value.ToString(), StringComparison.InvariantCultureIgnoreCase)) ??
+					EnumValueInfo e = Array.Find(a_attr.EnumValues, e0 => String.Equals(e0.Name, a_value.ToString(), StringComparison.InvariantCultureIgnoreCase)) ??
 						Array.Find(a_attr.EnumValues, e0 => String.Equals(e0.Value, a_value.ToString(), StringComparison.InvariantCultureIgnoreCase));
 					a_value = (e == null) ? a_value : e.Value;
 				}
@@ -191,7 +191,7 @@ namespace Devart.Data
 				// Both sides go through FormatValue with the same type and metadata, so the
 				// comparison is made on the formatted text. For example, "1" and true both format
 				// to true when the type is Boolean.
-				string actual = FormatValue(a_params.GetParameter(dependent.FieldIndex()).Value, dependent.FieldDbType(), dependent.FieldMetadata());
+				string actual = FormatValue(a_params[dependent.FieldIndex()].Value, dependent.FieldDbType(), dependent.FieldMetadata());
 				string expected = FormatValue(dependent.FieldValue(), dependent.FieldDbType(), dependent.FieldMetadata());
 				if (String.Equals(actual, expected))
 				{

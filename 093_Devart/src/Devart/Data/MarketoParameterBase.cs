@@ -109,7 +109,7 @@ namespace Devart.Data
                 if (_providerType != -1)
 				    return (DbType)_providerType;
                 else
-                    return KeywordTable.IsNull(Value) ? DbType.String : DbTypeMapper.GetDbType(Value.GetType());
+                    return (Value == null || Value == DBNull.Value) ? DbType.String : DbTypeMapper.GetDbType(Value.GetType());
 			}
 			
 			set { _providerType = (int)value; }

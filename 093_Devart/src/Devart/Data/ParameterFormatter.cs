@@ -18,7 +18,7 @@ namespace Devart.Data
 		{
 			// Every value from the base formatter is passed through StringQuoter.Quote, so the
 			// returned text is always the quoted form.
-			return StringQuoter.Quote(base.FormatValue(value, dbType, field));
+			return Uri.EscapeDataString(base.FormatValue(value, dbType, field) ?? string.Empty); // a query string value, percent-encoded
 		}
 
 		protected override string FormatPlaceholder(Placeholder placeholder, IParameterCollection parameters)

@@ -77,7 +77,7 @@ namespace Devart.Data
         {
           if (kvp.Value is ValueFormatterBase.Placeholder)
           {
-            dict.Add(kvp.Key, parameters.l(((ValueFormatterBase.Placeholder)kvp.Value).Position).Value);
+            dict.Add(kvp.Key, parameters[((ValueFormatterBase.Placeholder)kvp.Value).Position].Value);
           }
           else
           {

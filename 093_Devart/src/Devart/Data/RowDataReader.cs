@@ -143,7 +143,7 @@ namespace Devart.Data
 
     public override Object GetValue(int i)
     {
-      ColumnInfo prop = this.Fields()[i];
+      ColumnInfo prop = this.Schema[i];
       switch (prop.DbType)
       {
         case DbType.String:
@@ -179,15 +179,15 @@ namespace Devart.Data
     /// </summary>
     private object GetRawValue(int ordinal)
     {
-      ColumnInfo prop = this.Fields()[ordinal];
-      object val = this.rows[this.index][this.Fields()[ordinal].Name];
+      ColumnInfo prop = this.Schema[ordinal];
+      object val = this.rows[this.index][this.Schema[ordinal].Name];
 
       if (prop.EnumValues == null || prop.EnumValues.Length == 0)
         return val;
 
       // Enum matching tries names first, then values, ignoring case; with values ("Open","1"), a
       // raw "1" returns "Open". A null raw value throws here.
-      EnumValue eval = prop.EnumValues.FirstOrDefault(ev => string.Equals(ev.Name, val.ToString(), StringComparison.InvariantCultureIgnoreCase)) ??
+      EnumValueInfo eval = prop.EnumValues.FirstOrDefault(ev => string.Equals(ev.Name, val.ToString(), StringComparison.InvariantCultureIgnoreCase)) ??
                prop.EnumValues.FirstOrDefault(ev => string.Equals(ev.Value, val.ToString(), StringComparison.InvariantCultureIgnoreCase));
       if (eval != null)
         return eval.Name;
@@ -199,7 +199,7 @@ namespace Devart.Data
     {
       object val;
       // A missing cell counts as null, as do null and DBNull.Value.
-      if (!this.rows[this.index].TryGetValue(this.Fields()[i].Name, out val))
+      if (!this.rows[this.index].TryGetValue(this.Schema[i].Name, out val))
         return true;
       if (val == null)
         return true;

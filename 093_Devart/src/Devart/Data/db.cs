@@ -115,8 +115,8 @@ namespace Devart.Data
 
     internal static void CopyParameters(IParameterCollection source, IParameterCollection target)
     {
-      foreach (Parameter2 item in source)
-        target.n(item.Name, item.DbType, item.Value);
+      foreach (IParameter item in source)
+        target.Add(item.Name, item.DbType, item.Value);
     }
 
     /// <summary>
@@ -134,7 +134,7 @@ namespace Devart.Data
         SpecialUpdateQuery.Add(binding);
         ++index;
       }
-      SpecialUpdateQuery.b();
+      SpecialUpdateQuery.Seal();
       return SpecialUpdateQuery;
     }
 
@@ -173,7 +173,7 @@ namespace Devart.Data.Marketo
     /// </summary>
     public int GetRowId(IParameterCollection parameters)
     {
-      KeyValuePair<SqlColumn, SqlNode> keyColumn = columnValues.KeyColumns.First();
+      KeyValuePair<SqlColumn, SqlNode> keyColumn = columnValues.KeyColumns().First();
       string parameterName = (keyColumn.Value as SqlParameter).Name;
       return Convert.ToInt32(parameters[parameterName].Value);
     }

@@ -95,7 +95,7 @@ namespace Devart.Data.Marketo
       // IsAutoIncrement = IsSearchable, IsRequired = IsFilterable (Createable), IsNotNull = IsUpdatable (Updateable), IsDefault = HasDefault (a DML key).
       field.ApiName = apiName;
       field.NativeType = nativeType;
-      field.DbType = NativeTypeLengths.eak(nativeType);
+      field.DbType = MarketoObjectStore.ToDbType(nativeType);
       field.Size = size;
       field.IsIndexed = isSystem;
       field.IsNullable = false;
@@ -259,7 +259,7 @@ namespace Devart.Data.Marketo
       relation.ReferencedTable = field;
       relation.ParentColumn = relatedEntity;
       relation.ReferencedColumn = relatedField;
-      relation.b(relationFlag);
+      relation.CascadeUpdate = relationFlag; // IKey.Polymorphic: set where a field points at two tables (Folders or Programs)
       return relation;
     }
 
@@ -277,7 +277,7 @@ namespace Devart.Data.Marketo
       relation.ReferencedTable = field;
       relation.ParentColumn = childEntity;
       relation.ReferencedColumn = childField;
-      relation.b(relationFlag);
+      relation.CascadeUpdate = relationFlag; // IKey.Polymorphic: set where a field points at two tables (Folders or Programs)
       return relation;
     }
 

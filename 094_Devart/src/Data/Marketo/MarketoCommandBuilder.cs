@@ -54,21 +54,21 @@ namespace Devart.Data.Marketo {
       // under that parent name.
       foreach (var array in columnValues.Where(kv => !kv.Key.VirtualFK && kv.Key.IsComplex && !kv.Key.FlatSend).GroupBy(kv => kv.Key.ParentName).Select(group => group)) {
         if (array.Count() > 0) {
-          var complexWriter = new ComplexWriter();
-          complexWriter.BeginWriting();
+          var complexWriter = new JsonTemplateWriter();
+          complexWriter.WriteStartObject();
           foreach (var columnValue in array) {
             var valueIndex = dataReader.IndexOf(((SqlParameter)columnValue.Value).Name);
             // A grouped complex field cannot itself be an array.
             if (columnValue.Key.IsArrayType) throw new NotSupportedException();
             if (Mode == JsonMode.Empty)
-              complexWriter.WriteYes(valueIndex, columnValue.Key, columnValue.Key.ApiUpdateName ?? columnValue.Key.ApiName, null);
+              complexWriter.WriteRecordField(valueIndex, columnValue.Key, columnValue.Key.ApiUpdateName ?? columnValue.Key.ApiName, null);
             else {
-              complexWriter.StartStruct(columnValue.Key.ApiInsertName ?? columnValue.Key.ApiName);
-              complexWriter.WriteSmart(valueIndex, columnValue.Key, null);
+              complexWriter.WritePropertyName(columnValue.Key.ApiInsertName ?? columnValue.Key.ApiName);
+              complexWriter.AddPlaceholder(valueIndex, columnValue.Key, null);
             }
           }
-          complexWriter.EndWriting();
-          queryBuilder.SaveComplexValue(array.Key, complexWriter);
+          complexWriter.WriteEndObject();
+          queryBuilder.AddNestedFilter(array.Key, complexWriter);
         }
       }
       for (int i = 0; i < columnValues.Count; i++) {
@@ -81,7 +81,7 @@ namespace Devart.Data.Marketo {
         if (Mode == JsonMode.Empty) {
           queryBuilder.AppendNamedValue(prop.ApiUpdateName ?? prop.ApiName, string.Empty);
           queryBuilder.AddPlaceholder(valueIndex, prop, prop.StructureType);
-        } else queryBuilder.WriteField(valueIndex, Mode != JsonMode.Empty ? prop.ApiInsertName ?? prop.ApiName : prop.ApiUpdateName ?? prop.ApiName, prop);
+        } else queryBuilder.AddNamedParameter(valueIndex, Mode != JsonMode.Empty ? prop.ApiInsertName ?? prop.ApiName : prop.ApiUpdateName ?? prop.ApiName, prop);
       }
     }
   }

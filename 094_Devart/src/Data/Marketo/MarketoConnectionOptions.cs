@@ -71,9 +71,9 @@ namespace Devart.Data.Marketo
 
     static MarketoConnectionOptions()
 		{
-			s_ConnectionOptionsByName = KeywordLoader.CreateHashtable(true);
+			s_ConnectionOptionsByName = ConnectionHelper.a(true);
 
-      ConnectionOptionsBase.InitializeOptionsHashTable(s_ConnectionOptionsByName);
+      ConnectionOptions.RegisterKeywords(s_ConnectionOptionsByName);
 
       // Canonical keys map to themselves. Without those entries the keys read in the instance
       // constructor would not be recognised.

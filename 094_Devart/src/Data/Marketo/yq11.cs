@@ -67,7 +67,7 @@ namespace Devart.Data.Marketo
 			// request.
 			emo = new StringBuilder();
 			AppendHeader(emo);
-			emo.Append(emn.g3(parameters));
+			emo.Append((string)emn.Render(parameters));
 			AppendFooter(emo);
 			string request = emo.ToString();
 			return new MemoryStream(RequestBody.Utf8.GetBytes(request));
@@ -83,12 +83,12 @@ namespace Devart.Data.Marketo
 				// valid JSON.
 				if (count > 0)
 					emo.Append(',');
-				emo.Append(emn.g3(source));
+				emo.Append((string)emn.Render(source));
 				count++;
 				// The limit is checked only after a record is written, so every batch holds at
 				// least one record even if the limit is zero. Rows past the limit stay unread in
 				// the source for the next call.
-				if (count >= GetObject().n())
+				if (count >= GetObject().Priority)
 					break;
 			}
 			AppendFooter(emo);
@@ -101,7 +101,7 @@ namespace Devart.Data.Marketo
 		}
 		private void ConfigureWriter(IParameterCollection parameters)
 		{
-			emn.b();
+			emn.WriteStartObject();
 			// Complex fields are grouped by parent name and written before the plain fields.
 			foreach (var group in
 				from i in columnValues
@@ -110,8 +110,8 @@ namespace Devart.Data.Marketo
 				into j
 				select j)
 			{
-				emn.b(group.Key);
-				emn.b();
+				emn.WritePropertyName(group.Key);
+				emn.WriteStartObject();
 				foreach (var entry in group)
 				{
 					int index = parameters.IndexOf((entry.Value as SqlParameter).Name);
@@ -119,13 +119,13 @@ namespace Devart.Data.Marketo
 					// modes use the insert name.
 					if (Mode == JsonMode.Empty)
 					{
-						emn.b(entry.Key.ApiUpdateName ?? entry.Key.ApiName);
-						emn.bm8(index, entry.Key);
+						emn.WritePropertyName(entry.Key.ApiUpdateName ?? entry.Key.ApiName);
+						emn.AddPlaceholder(index, entry.Key);
 					}
 					else
-						emn.a(index, entry.Key, entry.Key.ApiInsertName ?? entry.Key.ApiName);
+						emn.WriteRecordField(index, entry.Key, entry.Key.ApiInsertName ?? entry.Key.ApiName);
 				}
-				emn.d();
+				emn.WriteEndObject();
 			}
 			foreach (var entry in from i in columnValues where !i.Key.VirtualFK && !i.Key.IsComplex select i)
 			{
@@ -133,19 +133,19 @@ namespace Devart.Data.Marketo
 				int index = parameters.IndexOf((entry.Value as SqlParameter).Name);
 				if (field.IsArrayType)
 				{
-					emn.b((Mode != JsonMode.Empty) ? field.ApiInsertName ?? field.ApiName : field.ApiUpdateName ?? field.ApiName);
-					emn.bod(index, field, field.StructureType);
+					emn.WritePropertyName((Mode != JsonMode.Empty) ? field.ApiInsertName ?? field.ApiName : field.ApiUpdateName ?? field.ApiName);
+					emn.AddArrayPlaceholder(index, field, field.StructureType);
 					continue;
 				}
 				if (Mode == JsonMode.Empty)
 				{
-					emn.b(field.ApiUpdateName ?? field.ApiName);
-					emn.bm8(index, field);
+					emn.WritePropertyName(field.ApiUpdateName ?? field.ApiName);
+					emn.AddPlaceholder(index, field);
 				}
 				else
-					emn.a(index, field, field.ApiInsertName ?? field.ApiName);
+					emn.WriteRecordField(index, field, field.ApiInsertName ?? field.ApiName);
 			}
-			emn.d();
+			emn.WriteEndObject();
 		}
 		public override MarketoBatchMode ResultMode
 		{
@@ -228,7 +228,7 @@ namespace Devart.Data.Marketo
 				var json = new Newtonsoft.Json.Linq.n();
 				foreach (var item in group)
 				{
-					((Newtonsoft.Json.Linq.k)json).d(new Newtonsoft.Json.Linq.r(item.Value.ApiInsertName ?? item.Value.ApiName, parameters[item.Key].Value));
+					((Newtonsoft.Json.Linq.JObject)json).Add(new Newtonsoft.Json.Linq.JProperty(item.Value.ApiInsertName ?? item.Value.ApiName, parameters[item.Key].Value));
 				}
 				// Line breaks are removed so each grouped JSON object is sent as a single-line
 				// form value.

@@ -35,7 +35,7 @@ namespace Devart.Data.Marketo
         /// was fetched for, and -1 means nothing has been fetched yet. LoadPageRecord and GetData
         /// share both fields.
         /// </summary>
-        private JContainer items;
+        protected JContainer items;
         private int loadedPageIndex =-1;
 
         public MarketoJsonReader(IMarketoClient conection, MarketoObject api, Devart.Data.ColumnInfoCollection list, int bufferSize)
@@ -45,9 +45,9 @@ namespace Devart.Data.Marketo
             _tableApi =  api;
             this._conection = conection;
             // With no bindings _Columns stays null, and GetColumns()[i] then throws.
-            if (Fields.Count > 0)
+            if (Schema.Count > 0)
             {
-                MarketoObject lSourceTable = _api.GetObject2(Fields[0].Table);
+                MarketoObject lSourceTable = _api.GetObject2(Schema[0].Table);
                 // Columns are resolved by name against the first binding's table, in binding
                 // order, so _Columns[i] matches Fields[i].
                 this._Columns = list.Select(f => lSourceTable.FindField(f.Name)).ToArray();
@@ -79,7 +79,7 @@ namespace Devart.Data.Marketo
         public override DateTime GetDateTime(int i)
         {
             var data = GetToken(i);
-            var str = data.CreateConvertIterator<string>(); 
+            var str = data.Value<string>(); 
             // Accepts an ISO form with a trailing zone, month-first with time, or date only.
             // AdjustToUniversal returns offset-bearing values in UTC. Any other shape throws
             // FormatException, whereas the base version returns a default value.
@@ -159,7 +159,7 @@ namespace Devart.Data.Marketo
             ApprovalState visibility = ApprovalState.Default;
             if (statusToken != null)
             {
-                switch (statusToken.CreateConvertIterator<string>())
+                switch (statusToken.Value<string>())
                 {
                     case "draft":
                         visibility = ApprovalState.Draft;
@@ -172,7 +172,7 @@ namespace Devart.Data.Marketo
             
             if (keyField != null)
             {
-                int eventId = GetData(keyField).CreateConvertIterator<int>();
+                int eventId = ((JToken)_result).SelectToken(keyField.ApiName).Value<int>();
                 if (eventId != loadedPageIndex)
                 {
                     loadedPageIndex = eventId;
@@ -220,7 +220,7 @@ namespace Devart.Data.Marketo
                         JToken urlToken = ((JToken) _result).SelectToken("url");
                         string url = null;
                         if (urlToken != null)
-                            url = urlToken.CreateConvertIterator<string>();
+                            url = urlToken.Value<string>();
 
                         if (string.IsNullOrEmpty(url))
                             throw new Exception("URL field not exists or empty");
@@ -242,7 +242,7 @@ namespace Devart.Data.Marketo
             // Empty strings bypass enum name matching.
             if ((column.Columns != null)  && (str !=""))
             {
-                str = base.MatchEnumName(column, str);
+                str = column.Columns.Where(e => string.Equals(e.Value, str, StringComparison.OrdinalIgnoreCase)).Select(e => e.Name).FirstOrDefault() ?? str; // the service value read as its option's name
             }
             return str;
         }
@@ -262,14 +262,14 @@ namespace Devart.Data.Marketo
                 return null;
 
             if (data.Type == JTokenType.Object || data.Type == JTokenType.Array)
-                return data.ToString(SerializerFactory.None);
+                return data.ToString(Newtonsoft.Json.Formatting.None);
             return Convert.ToString(data);
         }
 
         protected override  JToken GetToken(int i)
         {
             MarketoFieldMetadata pColumn= GetColumns()[i];
-            JToken fieldData = GetData(pColumn);
+            JToken fieldData = GetData(pColumn.ApiName);
             return fieldData;
         }
         public override int GetInt32(int i)
@@ -280,7 +280,7 @@ namespace Devart.Data.Marketo
                 // Landing page content sizes arrive as strings such as "300px", which become 300.
                 // Other tables and non-string tokens go straight to Convert.ToInt32.
                 if (_tableApi.Name == "DraftLandingPageContents" || _tableApi.Name == "ApprovedLandingPageContents")
-                    return Convert.ToInt32(JToken.ToStringValue(p).Replace("px", ""));
+                    return Convert.ToInt32(p.ToString().Replace("px", ""));
             }
             return Convert.ToInt32(p);
         }

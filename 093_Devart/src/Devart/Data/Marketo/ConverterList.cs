@@ -36,25 +36,26 @@ namespace Devart.Data.Marketo
         private MarketoFieldMetadata _list;
 
         private MarketoPagedReader _addHandler;
+        private Dictionary<int, JToken> _batchPull; // the draft rows by id (no other member names it)
 
         public DraftStatusReader(IMarketoClient client, PagedGetRequest request, IParameterCollection sourceParameters, ColumnInfoCollection columns)
             : base(client, request, sourceParameters, columns)
 
         {
             _batchPull = new Dictionary<int, JToken>();
-            _list = request.GetTargetObject().FindKeyField();
+            _list = request.GetObject().FindKeyField();
 
-            _props = request.GetTargetObject().FindField("Status");
+            _props = request.GetObject().FindField("Status");
             string tempParam = "@p_status";
 
             ParameterCollection parameters = new ParameterCollection();
 
             // Copies the parameters so the draft value does not leak into the caller's set.
             foreach (IParameter p in sourceParameters)
-                parameters.AddParameter(p.Name, p.DbType, p.Value);
+                parameters.Add(p.Name, p.DbType, p.Value);
 
             // Throws if no @p_status parameter exists in the source set.
-            parameters.GetParameter(tempParam).Value = "draft";
+            parameters[tempParam].Value = "draft";
 
             // The source set's status is nulled after copying, so the main reader and the draft
             // reader filter differently.
@@ -63,7 +64,7 @@ namespace Devart.Data.Marketo
             _addHandler = new MarketoPagedReader(client, request, parameters, columns);
 
             // The first page is read eagerly in the constructor.
-            ReadPage();
+            LoadNextPage();
         }
     }
 
@@ -88,7 +89,7 @@ namespace Devart.Data.Marketo
 
 		public ActivityReader(IMarketoClient client, LimitedGetRequest request, ColumnInfoCollection columns, IParameterCollection parameters):
 
-			base(client, request.GetTargetObject(), columns, 0)
+			base(client, request.GetObject(), columns, 0)
 
         {
 			// The lead query runs once here and every page request builds on its result.
@@ -103,7 +104,7 @@ namespace Devart.Data.Marketo
 
 			_left = size;
 
-            FetchPage();
+            LoadNextPage();
 		}
 
 
@@ -138,7 +139,7 @@ namespace Devart.Data.Marketo
 
 			result.Where = new SqlBinary(BinaryOperation.And, greaterCond, isNeededType);
 
-            return new SelectCommand(client, result, true).Read(null, FetchMode.Default);
+            return new SelectCommand(client, result, true).Read(null, FetchMode.Buffered);
         }
 
 		#endregion Constructor and cursor
@@ -149,7 +150,7 @@ namespace Devart.Data.Marketo
 			bool directCursor;
 
 			// The second out updates the cursor flag that decides whether more pages follow.
-			PagedGetRequest pageRequest = _experssion.CreateRequest(_request, out directCursor, out _directCursor);
+			PagedGetRequest pageRequest = _experssion.CreateRequest(_request, out directCursor, out hasMorePages);
 
 
 
@@ -157,10 +158,10 @@ namespace Devart.Data.Marketo
 
 			{
                 MarketoResponse statement = _con.FetchPage(pageRequest, null);
-                _values = statement.Result;
+                _rows = statement.Result;
 
-                _count = _values.Count;
-                _index = -1;
+                rowCount = _rows.Count;
+                position = -1;
 
 
 				if (_left >= 0)
@@ -169,17 +170,17 @@ namespace Devart.Data.Marketo
 
 					// Example: limit 250 with 200 rows per page gives 200, then 50 of the next
 					// 200, then the cursor stops.
-					if (_count >= _left)
+					if (rowCount >= _left)
 
 					{
 
-						_count = _left;
+						rowCount = _left;
 
-						_directCursor = false;
+						hasMorePages = false;
 
 					}
 
-					_left -= _count;
+					_left -= rowCount;
 
 				}
 
@@ -191,9 +192,9 @@ namespace Devart.Data.Marketo
 			else
 			{
                 // With no usable request the cursor becomes empty and closed.
-                _count = 0;
-                _index = -1;
-                _directCursor = false;
+                rowCount = 0;
+                position = -1;
+                hasMorePages = false;
 				return false;
 			}
 		

@@ -74,7 +74,7 @@ namespace Devart.Data.Marketo
 			var remaining = objectInfo.Priority;
 			// The loop checks remaining before calling reader.Read, so no row is consumed past the
 			// cap. An empty reader leaves hasRows false and filterValues empty.
-			for (; remaining > 0 && reader.Read(); remaining--)
+			for (; remaining > 0 && reader.NextResult(); remaining--)
 			{
 				hasRows = true;
 				int id = reader.GetInt32(0);
@@ -161,7 +161,7 @@ namespace Devart.Data.Marketo
 				case SqlNodeType.Parameter:
 					SqlParameter param = (SqlParameter)node;
 					// This is an unboxing cast, so the parameter value must be a boxed int.
-					return (int)parameters.GetByName(param.Name).Value;
+					return (int)parameters[param.Name].Value;
 				default:
 					throw new NotImplementedException("GetNodeValue() supports only SqlParameter & SqlConstant");
 			}
@@ -359,7 +359,7 @@ namespace Devart.Data.Marketo
 
 		public void AppendConstant(SqlConstant node, ColumnDefinition column)
 		{
-			string parameterValue = FormatValue(node.Value, column.GetDbType(), column);
+			string parameterValue = FormatValue(node.Value, column.DbType, column);
 			AppendText(parameterValue);
 		}
 
@@ -441,10 +441,10 @@ namespace Devart.Data.Marketo
 			{
 				// A null value drops the whole "name=value" pair, so an unset parameter sends no
 				// filter.
-				if (parameters.GetByIndex(placeholder.Position).Value == null)
+				if (parameters[placeholder.Position].Value == null)
 					return "";
 
-				string substring = FormatValue(parameters.GetByIndex(placeholder.Position).Value, parameters.GetByIndex(placeholder.Position).DbType, placeholder.Descriptor);
+				string substring = FormatValue(parameters[placeholder.Position].Value, parameters[placeholder.Position].DbType, placeholder.Descriptor);
 				// The separator depends on HasParameters at render time, because the position of
 				// this placeholder among the other pairs is only known then.
 				string result = string.Format("{0}{1}={2}", !HasParameters ? "?" : "&", namedParameter.ParameterName, substring);

@@ -37,7 +37,7 @@ namespace Devart.Data.Marketo
                 IEnumerable<KeyValuePair<SqlColumn, SqlNode>> updatableValues = owner.GetUpdatableValues(insertStatement);
                 SqlColumn idColumn = new SqlColumn();
                 idColumn.Name = "Id";
-                idColumn.TableName = entity.GetTableName();
+                idColumn.TableName = entity.Name;
                 // One WHERE node is shared by every statement built for this row.
                 SqlBinary where = new SqlBinary(BinaryOperation.Equals, idColumn, new SqlConstant(id, SqlDataType.Int32));
                 // The content-HTML flag is an exact, case-sensitive match on the column name

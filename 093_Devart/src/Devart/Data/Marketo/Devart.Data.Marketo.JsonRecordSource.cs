@@ -21,7 +21,7 @@ namespace Devart.Data.Marketo
                 // Only the first record is read. Its child named by DefaultValue becomes the item
                 // list, and a missing child gives an empty list.
                 JToken first = records[0];
-                JToken nested = first.GetChild(marketoObject.DefaultValue);
+                JToken nested = first.SelectToken(marketoObject.DefaultValue);
                 items = nested == null ? new JArray() : nested as JArray;
             }
             else

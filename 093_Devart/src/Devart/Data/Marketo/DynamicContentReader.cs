@@ -16,10 +16,10 @@ namespace Devart.Data.Marketo
     /// </summary>
     protected override JToken GetToken(int index)
     {
-      string columnName = Fields[index].ApiName;
+      string columnName = GetColumns()[index].ApiName;
       if (string.Equals("_dynamicContentId", columnName))
       {
-        JToken value = myRecord.SelectToken("value");
+        JToken value = _result.SelectToken("value");
         if (value != null && value.Type == JTokenType.Integer)
           return value;
         return null;

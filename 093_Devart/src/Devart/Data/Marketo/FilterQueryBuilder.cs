@@ -72,7 +72,7 @@ namespace Devart.Data.Marketo
 
 				// When every column is excluded, no empty fields parameter is written.
 				if (fields.Length > 0)
-					builder.AppendNamedValue("fields", StringQuoter.Escape(fields.ToString()));
+					builder.AppendNamedValue("fields", Uri.EscapeDataString(fields.ToString()));
 			}
 		}
 	}

@@ -71,7 +71,7 @@ namespace Devart.Data.Marketo
       // before the new connection is stored, and only when the connection really changes.
       if ((object)DbConnection != (object)value)
       {
-        SetCommand();
+        UnprepareParameters();
         DbConnection = value;
       }
     }
@@ -189,12 +189,12 @@ namespace Devart.Data.Marketo
     /// <returns>A <see cref="MarketoCommand"/> object, which is a clone of the current instance.</returns>
     public MarketoCommand CloneCommand()
     {
-      return (MarketoCommand)Clone();
+      return (MarketoCommand)CloneCommand();
     }
 
     protected override CommandBase CreateCopy()
     {
-      MarketoCommand command = (MarketoCommand)base.CloneCore();
+      MarketoCommand command = (MarketoCommand)base.CreateCopy();
 
       // Each parameter is cloned into the copy's own collection, so the two commands never share
       // parameter objects. When the source never created a collection, the clone does not get one

@@ -193,8 +193,8 @@ namespace Devart.Data.Marketo
         /// </summary>
         public string OwnerName
         {
-            get { return base.Owner; }
-            set { base.Owner = value; }
+            get { return owner; }
+            set { owner = value; }
         }
 
 
@@ -219,10 +219,10 @@ namespace Devart.Data.Marketo
                 {
                     // Empty input clears the list instead of storing an empty one, so the getter
                     // still reports an empty string.
-                    if (KeywordTable.IsEmpty(value))
+                    if (string.IsNullOrEmpty(value))
                         keyColumns = null;
                     else
-                        keyColumns = KeywordTable.Split(value, null);
+                        keyColumns = value.Split(';');
 
                     // Refresh is needed because generated commands depend on which columns count
                     // as keys.
@@ -234,8 +234,8 @@ namespace Devart.Data.Marketo
 
         public string CatalogFilter
         {
-            get { return base.Catalog; }
-            set { base.Catalog = value; }
+            get { return catalog; }
+            set { catalog = value; }
         }
 
 
@@ -278,6 +278,15 @@ namespace Devart.Data.Marketo
                 else
                     ((MarketoDataAdapter)adapter).RowUpdating += new RowUpdatingListener(this.OnRowUpdating);
             }
+        }
+
+        // Owner, catalog and key columns are kept here (the base holds none of them); a row's command is made by the base's handler.
+        private string owner, catalog;
+        private string[] keyColumns;
+
+        private void OnRowUpdating(object sender, RowUpdatingEventArgs e)
+        {
+            RowUpdatingHandler(e);
         }
 
         #endregion

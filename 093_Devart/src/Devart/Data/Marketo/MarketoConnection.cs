@@ -19,7 +19,7 @@ namespace Devart.Data.Marketo
   internal sealed class MarketoConnection : DataConnection, ICloneable
   {
     public MarketoConnection()
-      : base((MarketoConnectionOptions)MarketoConnectionOptionsFactory.a)
+      : base(MarketoProvider.Instance)
     {
     }
 

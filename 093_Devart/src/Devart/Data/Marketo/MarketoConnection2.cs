@@ -278,7 +278,7 @@ namespace Devart.Data.Marketo
 					return new MarketoDeleteCommand( this, (SqlDelete)expNode );
 			}
 
-			return base.TranslateStatement(expNode, resetColCase);
+			return base.Execute(expNode, resetColCase);
 		}
 		#endregion
 
@@ -305,7 +305,7 @@ namespace Devart.Data.Marketo
 					case SqlNodeType.Parameter:
 						var paramNode = cmd.SourceNode as SqlParameter;
 						var index = parameters.IndexOf(paramNode.Name);
-						since = (DateTime)parameters.Item(index).Value;
+						since = (DateTime)parameters[index].Value;
 						break;
 					default:
 						// Only a DateTime constant or parameter can seed the token; any other node
@@ -543,7 +543,7 @@ namespace Devart.Data.Marketo
 								}
 							}
 							else
-								StreamExtensions.CopyTo(contentStream, file);
+								contentStream.CopyTo(file);
 						}
 					});
 					startPos += (maxChunk - 1);

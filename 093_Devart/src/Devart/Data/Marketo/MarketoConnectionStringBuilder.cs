@@ -37,7 +37,7 @@ namespace Devart.Data.Marketo
     static MarketoConnectionStringBuilder()
     {
       validKeywords = new string[24];
-      keywords = KeywordTable.a(true);
+      keywords = ConnectionHelper.a(true);
 
       // for compatibility with SqlShim
       AddCommonKeywords(validKeywords, keywords);
@@ -86,7 +86,7 @@ namespace Devart.Data.Marketo
       get { return clientId; }
       set
       {
-        b("Client Id", value);
+        SetValue("Client Id", value);
         clientId = value;
       }
     }
@@ -101,7 +101,7 @@ namespace Devart.Data.Marketo
       get { return clientSecret; }
       set
       {
-        b("Client secret", value);
+        SetValue("Client secret", value);
         clientSecret = value;
       }
     }
@@ -115,7 +115,7 @@ namespace Devart.Data.Marketo
       get { return domain; }
       set
       {
-        b("Domain", value);
+        SetValue("Domain", value);
         domain = value;
       }
     }
@@ -129,7 +129,7 @@ namespace Devart.Data.Marketo
       get { return useBulkExtract; }
       set
       {
-        a("UseBulkExtract", value);
+        SetValue("UseBulkExtract", value);
         useBulkExtract = value;
       }
     }
@@ -142,7 +142,7 @@ namespace Devart.Data.Marketo
       get { return requestLimitWindow; }
       set
       {
-        a("LimitWindow", value);
+        SetValue("LimitWindow", value);
         requestLimitWindow = value;
       }
     }
@@ -155,7 +155,7 @@ namespace Devart.Data.Marketo
       get { return requestLimitCount; }
       set
       {
-        a("LimitCount", value);
+        SetValue("LimitCount", value);
         requestLimitCount = value;
       }
     }
@@ -206,22 +206,22 @@ namespace Devart.Data.Marketo
       switch (index)
       {
         case Keywords.ClientId:
-          ClientId = ValueConverter.ConvertToString(value);
+          ClientId = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.ClientSecret:
-          ClientSecret = ValueConverter.ConvertToString(value);
+          ClientSecret = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.Domain:
-          Domain = ValueConverter.ConvertToString(value);
+          Domain = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToText(value);
           break;
         case Keywords.LimitWindow:
-          RequestLimitWindow = ValueConverter.ConvertToInt32(value);
+          RequestLimitWindow = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToInt(value);
           break;
         case Keywords.LimitCount:
-          RequestLimitCount = ValueConverter.ConvertToInt32(value);
+          RequestLimitCount = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToInt(value);
           break;
         case Keywords.UseBulkExtract:
-          UseBulkExtract = ValueConverter.ConvertToBoolean(value);
+          UseBulkExtract = Devart.Common.Devart.Data.SqlShim1294312.ValueConverter.ToBool(value);
           break;
         default:
           base.SetAt(index, keyword, value);

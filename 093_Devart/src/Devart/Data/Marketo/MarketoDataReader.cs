@@ -174,7 +174,7 @@ namespace Devart.Data.Marketo
     {
       this.dataStore = dataStore;
       this.view = metaView;
-      this.view.SetExcludedColumn(excludeColumn);
+      this.view.Render(excludeColumn); // the date range rows take the parameters' values
       this.viewManager = viewManager;
 
       fromDate = metaView.GetStartCreatedAt();
@@ -190,13 +190,13 @@ namespace Devart.Data.Marketo
       toDate = toDate.AddSeconds(1);
 
       // One converter per column, in the same order as the CSV fields.
-      dataConverters = new ValueConverter[Fields().Count];
+      dataConverters = new ValueConverter[Schema.Count];
 
       int i;
       ColumnInfo col;
-      for (i = 0; i < Fields().Count; ++i)
+      for (i = 0; i < Schema.Count; ++i)
       {
-        col = Fields()[i];
+        col = Schema[i];
         dataConverters[i] = ConverterRegistry.GetConverter(col.DbType);
       }
 
@@ -209,7 +209,7 @@ namespace Devart.Data.Marketo
       jsonDataSource.Add("columnHeaderNames", columnHeaderNames);
       jsonDataSource.Add("filter", new JObject());
 
-      foreach (ColumnInfo column in Fields())
+      foreach (ColumnInfo column in Schema)
       {
         MarketoFieldMetadata mktColumn = (MarketoFieldMetadata)viewManager.GetTable(column.Name);
         fields.Add(new JValue(mktColumn.ApiName));
@@ -317,7 +317,7 @@ namespace Devart.Data.Marketo
     public override bool IsDBNull(int i)
     {
       string value = csvReader.GetField(i);
-      if (Fields()[i].AllowDBNull)
+      if (Schema[i].AllowDBNull)
         return string.IsNullOrEmpty(value);
       else
         return false;
@@ -329,7 +329,7 @@ namespace Devart.Data.Marketo
     private object GetRawValue(int i)
     {
       string value = csvReader.GetField(i);
-      if (Fields()[i].AllowDBNull && string.IsNullOrEmpty(value))
+      if (Schema[i].AllowDBNull && string.IsNullOrEmpty(value))
         return DBNull.Value;
 
       return value;

@@ -30,7 +30,7 @@ namespace Devart.Data.Marketo
 
 		protected override IDataReaderCore CreateSelectForStatement(SqlDelete delete)
 		{
-			return new DeleteResultReader(g(), delete);
+			return new DeleteResultReader(GetConnection(), delete);
 		}
 
 		private class DeleteResultReader : DeleteBuilderBase<IMarketoClient, DeleteLeadsRequest>.TableResolver
@@ -44,7 +44,7 @@ namespace Devart.Data.Marketo
 			{
 				// How a result counts as deleted depends on the access mode: in mode SingleEntity, a non-zero
 				// id marks a deletion; in every other mode, anything not skipped counts.
-				AccessMode mode = base.f().f().FieldKind();
+				AccessMode mode = base.Result.GetObject().FieldKind;
 				if (mode == AccessMode.SingleEntity)
 				{
 					return new KeyedRow(Enumerable.Count(Enumerable.Where(results, (MarketoResult result) => result.id != 0)));
@@ -62,17 +62,17 @@ namespace Devart.Data.Marketo
 			{
 				// Only delete-by commands send all parameter sets in one call; other commands go
 				// through the base per-set handling.
-				if (base.f().HasDeleteBy())
+				if (base.Result.HasDeleteBy())
 				{
-					IEnumerable<MarketoResult> results = base.g().hh(base.f(), parameters);
+					IEnumerable<MarketoResult> results = base.GetConnection().ReadAllResults(base.Result, parameters);
 					return this.CountAffected(results);
 				}
-				return base.ReadDeleteResults(parameters);
+				return base.ExecuteReaderCore(parameters);
 			}
 
 			protected override DeleteLeadsRequest CreateResult(SqlDelete delete, IParameterCollection parameters)
 			{
-				MarketoObject marketoObject = base.h().bo3(delete.Table.Name) as MarketoObject;
+				MarketoObject marketoObject = base.GetMetadataSource().GetColumn(delete.Table.Name) as MarketoObject;
 				return new DeleteLeadsRequest(marketoObject, delete, parameters);
 			}
 		}

@@ -329,12 +329,12 @@ namespace Devart.Data.Marketo
 		{
 			// GetField throws when the field is missing, so this never returns null for an absent
 			// name, only for a field that is not a MarketoFieldMetadata.
-			return GetField(fieldName) as MarketoFieldMetadata;
+			return GetTable(fieldName) as MarketoFieldMetadata;
 		}
 
 		public MarketoObjectStore GetContext()
 		{
-			return (MarketoObjectStore)Registry;
+			return (MarketoObjectStore)Database;
 		}
 
 		private void TryLoadMetadataBeforeRead()

@@ -24,15 +24,15 @@ namespace Devart.Data.Marketo
       this.request = request;
       this.parameters = parameters;
       remainingRecordCount = request.ResolvePagingCount(parameters);
-      recordIndex = 0;
-      recordsReceived = 0;
+      position = 0;
+      rowCount = 0;
       // Starts as true so that the first read always fetches a page.
-      myHasMoreRecords = true;
+      hasMorePages = true;
     }
 
     internal JObject JsonResult
     {
-      get { return myRecord; }
+      get { return _result; }
     }
 
     protected override bool LoadNextPage()
@@ -58,7 +58,7 @@ namespace Devart.Data.Marketo
           int id;
           // When the collection is read in common-and-custom mode, the item is swapped for its
           // dynamic content, fetched by the item's key value.
-          if (keyField != null && objectColumn.ContentReadMode == MarketoObjectReadMode.CommonAndCustom && !request.ColumnNameRestrictions.IsCustomObject)
+          if (keyField != null && objectColumn.ContentReadMode == ContentReadMode.e && !request.GetObject().IsHidden)
           {
             id = value[keyField.ApiName].Value<int>();
             value = GetDynamicContent(table, id);
@@ -75,11 +75,11 @@ namespace Devart.Data.Marketo
           }
         }
 
-        myData = data;
+        _rows = data;
       }
       else if (String.IsNullOrEmpty(request.GetObject().DefaultValue))
       {
-        myData = response.Result;
+        _rows = response.Result;
       }
       else if (response.Result != null && response.Result.Count > 0)
       {
@@ -87,16 +87,16 @@ namespace Devart.Data.Marketo
         JToken token = first.SelectToken(request.GetObject().DefaultValue);
         // The rows sit at a path inside the first result item. A missing path gives an empty page,
         // and a non-array token gives null.
-        myData = token == null ? new JArray() : token as JArray;
+        _rows = token == null ? new JArray() : token as JArray;
       }
       else
       {
-        myData = new JArray();
+        _rows = new JArray();
       }
 
-      recordsReceived = myData.Count;
+      rowCount = _rows.Count;
       // Set to -1 so that the next advance moves to the first row of the new page.
-      recordIndex = -1;
+      position = -1;
 
       switch (request.GetObject().Update)
       {
@@ -104,20 +104,20 @@ namespace Devart.Data.Marketo
         case PagingMode.PagePaging:
           // A page shorter than ReturnLimit is the last one. A full page moves the offset on by
           // its size, so one more request is made, and it may come back empty.
-          if (recordsReceived < request.ReturnLimit)
-            myHasMoreRecords = false;
+          if (rowCount < request.ReturnLimit)
+            hasMorePages = false;
           else
           {
-            request.AdvanceOffset(myData.Count);
-            myHasMoreRecords = true;
+            request.AdvanceOffset(_rows.Count);
+            hasMorePages = true;
           }
           break;
         case PagingMode.None:
           // Token paging always yields a single page.
-          myHasMoreRecords = false;
+          hasMorePages = false;
           break;
         case PagingMode.BatchSize:
-          myHasMoreRecords = !String.IsNullOrEmpty(request.NextPageToken);
+          hasMorePages = !String.IsNullOrEmpty(request.NextPageToken);
           break;
       }
 
@@ -125,13 +125,13 @@ namespace Devart.Data.Marketo
       // page, and then stops.
       if (remainingRecordCount >= 0)
       {
-        if (recordsReceived >= remainingRecordCount)
+        if (rowCount >= remainingRecordCount)
         {
-          recordsReceived = remainingRecordCount;
-          myHasMoreRecords = false;
+          rowCount = remainingRecordCount;
+          hasMorePages = false;
         }
 
-        remainingRecordCount -= recordsReceived;
+        remainingRecordCount -= rowCount;
       }
       return true;
     }

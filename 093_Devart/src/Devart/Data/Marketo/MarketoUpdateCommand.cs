@@ -80,7 +80,7 @@ namespace Devart.Data.Marketo
 
 		protected override IDataReaderCore CreateSelectForStatement(SqlUpdate update)
 		{
-			return new UpdateResultReader(g(), update);
+			return new UpdateResultReader(GetConnection(), update);
 		}
 
 		private class UpdateResultReader : UpdateCommand2<IMarketoClient, ExpressionBase>.KeyFilterBase
@@ -136,7 +136,7 @@ namespace Devart.Data.Marketo
 					}
 					else
 					{
-						(JObject)base.GetConnection().CreateBulkExport(command, parameters).First;
+						base.GetConnection().CreateBulkExport(command, parameters);
 					}
 				}
 				return query.GetRowId(parameters);
@@ -247,7 +247,7 @@ namespace Devart.Data.Marketo
 						return this.BuildReader<int>(list.ToArray());
 					}
 					// Any other command type receives the whole parameter set in one call.
-					IEnumerable<MarketoResult> results2 = base.GetConnection().hh(base.Result as MarketoCommandBase, parameters);
+					IEnumerable<MarketoResult> results2 = base.GetConnection().ReadAllResults(base.Result as MarketoCommandBase, parameters);
 					return this.ReadResults(results2);
 				}
 			}

@@ -86,7 +86,7 @@ namespace Devart.Data.Marketo
 				// The name is "@p_" plus the field's bpo() value, e.g. Id gives @p_Id. It is
 				// declared here so the child filter can bind to it.
 				string parameterName = "@p_" + keyFields[i].Name;
-				parameters.AddParameter(parameterName, keyFields[i].DbType, null);
+				parameters.Add(parameterName, keyFields[i].DbType, null);
 				parameters.IndexOf(parameterName);
 				parameterNames[i] = parameterName;
 				childSelect.Where = AddEqualityCondition(childSelect.Where, keyFields[i], new SqlParameter(parameterName, SqlDataType.Unknown), parameters);
@@ -149,7 +149,7 @@ namespace Devart.Data.Marketo
 			MarketoObject entity = store.GetObject2(table.Name);
 			SqlColumn typeColumn = new SqlColumn { Name = "ActivityTypeId", ColumnType = SqlDataType.Int32 };
 			string parameterName = "@p_Id";
-			parameters.AddParameter(parameterName, DbType.Int32, null);
+			parameters.Add(parameterName, DbType.Int32, null);
 			SqlSelect activitySelect = select.Clone() as SqlSelect;
 			activitySelect.Where = new SqlBinary(BinaryOperation.Equals, typeColumn, new SqlParameter(parameterName, SqlDataType.Unknown));
 			PagedGetRequest activityRequest = new PagedGetRequest(store, activitySelect, parameters);

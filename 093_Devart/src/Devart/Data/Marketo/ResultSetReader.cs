@@ -35,7 +35,7 @@ namespace Devart.Data.Marketo
         // previous values. SetRows must be called before IsReadOnly.
         for (int i = 0; i < values.Length; i++)
           if (parameterNames.ContainsKey(i))
-            GetParameter(parameterNames[i]).Value = values[i];
+            this[parameterNames[i]].Value = values[i];
         rowIndex++;
         return true;
       }

@@ -15,7 +15,7 @@ namespace Devart.Data.Marketo
       ColumnValueCollector collector = new ColumnValueCollector(marketoObject, stmt);
       MarketoFieldMetadata keyField = marketoObject.FindKeyField();
       GetUriBuilder().AppendPathSeparator();
-      GetUriBuilder().Append(marketoObject.SourceName);
+      GetUriBuilder().AppendText(marketoObject.SourceName);
       GetUriBuilder().AppendPathSeparator();
       GetUriBuilder().AppendNode(collector.FindNodeIgnoreCase((ColumnMetadata)keyField), (ColumnDefinition)keyField, parameters);
       GetUriBuilder().AppendJsonSuffix();

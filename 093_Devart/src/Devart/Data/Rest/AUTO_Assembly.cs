@@ -13,6 +13,7 @@ namespace Devart.Data.Rest
     using System.Threading;
     using System.Xml.Linq;
 
+#if MARKETO_COPIES // another version of 080_Devart/src/Devart/Data/Rest/RestClientBase.cs (built); only 093's RestClient (left out) stands on it
     internal abstract class HttpClientBase
     {
         private IWebProxy webProxy;
@@ -181,6 +182,7 @@ namespace Devart.Data.Rest
             return !flag1;
         }
     }
+#endif
 
 #if MARKETO_COPIES // second copy of Devart.Data.Rest.StreamExtensions (080_Devart/src/Devart/Data/Rest/StreamExtensions.cs is built)
     internal static class StreamExtensions
@@ -556,7 +558,7 @@ namespace Devart.Data.Marketo
 
         protected override IDataReaderCore BuildCommand(SqlStoredProcedure queryExpression)
         {
-            return (IDataReaderCore)new DeletedLeadsProcedure.DeletedLeadsExecutor(this.Context, queryExpression);
+            return (IDataReaderCore)new DeletedLeadsProcedure.DeletedLeadsExecutor(this.GetConnection(), queryExpression);
         }
 
         private sealed class DeletedLeadsExecutor : DbCommandBase
@@ -585,12 +587,12 @@ namespace Devart.Data.Marketo
             /// </summary>
             private IDataRecordReader ExecuteGetFakedDeleted(DateTime fromDate)
             {
-                ColumnMetadata sqlAttribute = this.connection.ToDataReader().GetObject2("Leads").GetFields().Single<ColumnMetadata>((Func<ColumnMetadata, bool>)(a => a.Primary));
+                ColumnMetadata sqlAttribute = this.connection.ToDataReader().GetObject2("Leads").Fields.Single<ColumnMetadata>((Func<ColumnMetadata, bool>)(a => a.Primary));
                 ColumnInfoCollection columns = new ColumnInfoCollection();
                 columns.Add(new ColumnInfo(sqlAttribute));
-                columns.EndLoadData();
+                columns.Seal();
                 SqlSelect sqlSelect = new SqlSelect();
-                sqlSelect.From = (SqlNode)new SqlTable("DeletedLeads");
+                sqlSelect.From = new SqlTable("DeletedLeads");
                 sqlSelect.Columns = new List<SqlColumn>()
         {
           new SqlColumn()
@@ -612,7 +614,7 @@ namespace Devart.Data.Marketo
                     }
                 };
                 SelectCommand selectCommand = new SelectCommand(this.connection, sqlSelect, true);
-                IDataRecordReader dataReader = selectCommand.Read(null, FetchMode.Default);
+                IDataRecordReader dataReader = selectCommand.Read(null, FetchMode.Buffered);
                 List<int> list = new List<int>();
                 // The first column of every row must read as Int32.
                 while (dataReader.NextResult())
@@ -626,10 +628,10 @@ namespace Devart.Data.Marketo
             /// </summary>
             private IDataRecordReader ExecuteGetDeleted(string entityName)
             {
-                ColumnMetadata sqlAttribute = this.connection.ToDataReader().GetObject2(entityName).GetFields().Single<ColumnMetadata>((Func<ColumnMetadata, bool>)(a => a.Primary));
+                ColumnMetadata sqlAttribute = this.connection.ToDataReader().GetObject2(entityName).Fields.Single<ColumnMetadata>((Func<ColumnMetadata, bool>)(a => a.Primary));
                 ColumnInfoCollection columns = new ColumnInfoCollection();
                 columns.Add(new ColumnInfo(sqlAttribute));
-                columns.EndLoadData();
+                columns.Seal();
                 return new ArrayDataReader<int>(columns, 0, new int[0]);
             }
 
@@ -642,14 +644,14 @@ namespace Devart.Data.Marketo
             {
                 string lowerInvariant = this.storedProcedureName.ToLowerInvariant();
                 if (lowerInvariant == "getfakedeleted")
-                    return this.ExecuteGetDeleted(parameters.CreateScopeVariable(this.storedProcedureArgNames[0]).Value as string);
+                    return this.ExecuteGetDeleted(parameters[this.storedProcedureArgNames[0]].Value as string);
                 if (lowerInvariant == "getdeleted")
                 {
-                    string str1 = parameters.CreateScopeVariable(this.storedProcedureArgNames[0]).Value as string;
+                    string str1 = parameters[this.storedProcedureArgNames[0]].Value as string;
                     // The second argument is unboxed directly, so a null or non-DateTime value
                     // throws. Argument names are read by position and must cover each parameter
                     // used.
-                    DateTime dateTime = (DateTime)parameters.CreateScopeVariable(this.storedProcedureArgNames[1]).Value;
+                    DateTime dateTime = (DateTime)parameters[this.storedProcedureArgNames[1]].Value;
                     if (str1 != null && str1 == "Leads")
                         return this.ExecuteGetFakedDeleted(dateTime);
                     return this.ExecuteGetDeleted(str1);
@@ -682,7 +684,7 @@ namespace Devart.Data.Marketo
     internal sealed class SelectCommand : TempTableReaderBase<IMarketoClient, ExpressionBase>
     {
         public SelectCommand(IMarketoClient connection, SqlSelect queryExpression, bool scalar)
-          : base(connection, (SqlNode)queryExpression, scalar, (IColumnCollection)null)
+          : base(connection, queryExpression, scalar, (IColumnCollection)null)
         {
         }
 
@@ -855,7 +857,7 @@ namespace Devart.Data.Marketo
                         sb.AppendFormat("\"{0}\"", at.Name);
                     }
 
-                    if (sb.Length > 0 && query.Where == null)
+                    if (sb.Length > 0 && this.statement.Where == null)
                         throw new MarketoException(string.Format(Strings.FilterRequiredFormat, this.TargetTable.Name, sb));
                 }
                 // LimitedGetRequest is tested before DateRangeReader, and any other request goes
@@ -864,7 +866,7 @@ namespace Devart.Data.Marketo
                     return (IDataRecordReader)new ActivityReader(this.GetConnection(), (LimitedGetRequest)this.Result, this.ResultMapping, parameters);
                 if (this.Result is DateRangeReader)
                     return (IDataRecordReader)new MarketoDataReader(this.GetConnection(), this.TargetTable, (DateRangeReader)this.Result, this.ResultMapping, parameters);
-                return this.owner.CreateReader(this.owner.GetConnection(), this.TargetTable, this.ResultMapping, this.Result, parameters);
+                return this.owner.CreateDefaultReader(this.owner.GetConnection(), this.TargetTable, this.ResultMapping, this.Result, parameters);
             }
 
             protected override ExpressionBase CreateResult(SqlSelect queryExpression, IParameterCollection parameters)
@@ -877,7 +879,7 @@ namespace Devart.Data.Marketo
             public static string GetTableName(SqlSelect queryExpression)
             {
                 // Null when FROM holds no table.
-                SqlTable table = FindTable((SqlNode)queryExpression.From);
+                SqlTable table = FindSourceTable((SqlNode)queryExpression.From);
                 if (table == null)
                     return null;
                 return table.Name;
@@ -958,7 +960,7 @@ namespace Devart.Data.Marketo
 
         protected override IDataReaderCore CreateSelectForStatement(SqlInsert queryExpression)
         {
-            return (IDataReaderCore)new InsertCommand.InsertExecutor(this.Context, queryExpression);
+            return (IDataReaderCore)new InsertCommand.InsertExecutor(this.GetConnection(), queryExpression);
         }
 
         private class InsertExecutor : InsertStatementBase
@@ -971,7 +973,7 @@ namespace Devart.Data.Marketo
             protected override IDataRecordReader ReadResult(IParameterCollection parameters)
             {
                 // Null checks run before any request is sent.
-                NullValueValidator.Validate((MarketoObject)this.TargetTable, query, parameters);
+                NullValueValidator.Validate((MarketoObject)this.TargetTable, this.statement, parameters);
                 // Any mode other than these two throws.
                 switch (this.Result.ResultMode)
                 {
@@ -999,12 +1001,12 @@ namespace Devart.Data.Marketo
                     // relies on that. Both places compare the name case-sensitively.
                     InsertUpdateBuilder snippetDataUpdate = this.Result as InsertUpdateBuilder;
                     int n = jobject[0].Value<int>((object)"id");
-                    foreach (ContentUpdateCommand afterUpdate in snippetDataUpdate.AfterUpdates().Invoke(n))
+                    foreach (ContentUpdateCommand afterUpdate in snippetDataUpdate.RowUpdatesFactory(n))
                     {
                         if (afterUpdate.HasParameterValue(parameters))
                             this.GetConnection().ReadExportResults(afterUpdate, parameters);
                     }
-                    return (IDataRecordReader)this.ExecuteInsert<int>(n);
+                    return (IDataRecordReader)this.Await<int>(n);
                 }
                 else
                     return (IDataRecordReader)new JsonRecordSource(this.GetConnection(), this.Result.GetObject(), jobject, this.ResultMapping, true);
@@ -1020,18 +1022,18 @@ namespace Devart.Data.Marketo
                     throw new MarketoException(((IEnumerable<Error>)marketoResult.reasons).Single<Error>().message, ((IEnumerable<Error>)marketoResult.reasons).Single<Error>().code);
                 // Entities with a GUID field return the GUID as the key instead of the numeric id.
                 if (this.Result.GetObject().HasGuidField)
-                    return (IDataRecordReader)this.ExecuteInsert<string>(marketoResult.marketoGUID);
+                    return (IDataRecordReader)this.Await<string>(marketoResult.marketoGUID);
                 if (this.TargetTable.Name == "ListMembers")
                 {
                     // The composite key pairs whichever parameter differs from the returned id
                     // with that id. For parameters (5, 42), a returned id of 5 gives
                     // ComposeKey(42, 5), and a returned id of 42 gives ComposeKey(5, 42).
                     if (Convert.ToInt32(parameters[0].Value) == marketoResult.id)
-                        return (IDataRecordReader)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters[1].Value), marketoResult.id));
+                        return (IDataRecordReader)this.Await<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters[1].Value), marketoResult.id));
                     else
-                        return (IDataRecordReader)this.ExecuteInsert<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters[0].Value), marketoResult.id));
+                        return (IDataRecordReader)this.Await<string>(CompositeKeyReader.ComposeKey(Convert.ToInt32(parameters[0].Value), marketoResult.id));
                 }
-                return (IDataRecordReader)this.ExecuteInsert<int>(marketoResult.id);
+                return (IDataRecordReader)this.Await<int>(marketoResult.id);
             }
 
             protected override MarketoCommandBase CreateResult(SqlInsert queryExpression, IParameterCollection parameters)
