@@ -12,7 +12,8 @@ namespace Devart.Data.Marketo.Types
   {
     private readonly JObject obj;
 
-    public bool Success => obj.Value<bool?>(success) ?? false;
+    /// <summary>A reply without "success" (the sign-in's token reply) counts as a success.</summary>
+    public bool Success => obj.Value<bool?>(success) ?? true;
 
     public string NextPageToken => obj.Value<string>(nextPageToken);
 
