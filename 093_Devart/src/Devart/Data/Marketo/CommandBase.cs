@@ -172,7 +172,7 @@ namespace Devart.Data.Marketo
             
             if (keyField != null)
             {
-                int eventId = ((JToken)_result).SelectToken(keyField.ApiName).Value<int>();
+                int eventId = GetData(keyField).Value<int>();
                 if (eventId != loadedPageIndex)
                 {
                     loadedPageIndex = eventId;
@@ -269,7 +269,7 @@ namespace Devart.Data.Marketo
         protected override  JToken GetToken(int i)
         {
             MarketoFieldMetadata pColumn= GetColumns()[i];
-            JToken fieldData = GetData(pColumn.ApiName);
+            JToken fieldData = GetData(pColumn);
             return fieldData;
         }
         public override int GetInt32(int i)
