@@ -56,5 +56,23 @@ namespace Tests
         Assert.Contains(service.Requests, r => r.StartsWith("GET /rest/v1/lists.json") && r.Contains("name=Webinar"));
       }
     }
+
+    [Fact]
+    public void InsertAndUpdateChangeThePrograms()
+    {
+      using (IDbConnection connection = Connect())
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = "INSERT INTO Programs (Name, \"Type\", Channel, Folder_Id, Folder_Type) VALUES ('Spring Sale', 'Default', 'Email Blast', 12, 'Folder')";
+        Assert.Equal(1, command.ExecuteNonQuery());
+        var program = service.Programs.Single();
+        Assert.Equal("Spring Sale", program["name"]);
+        Assert.Equal(12, ((System.Collections.Generic.Dictionary<string, object>)program["folder"])["id"]);
+
+        command.CommandText = "UPDATE Programs SET Description = 'Offers' WHERE Id = " + program["id"];
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Equal("Offers", program["description"]);
+      }
+    }
   }
 }

@@ -4,7 +4,8 @@
 // for "*.mktorest.com" when it starts (openssl), added to this user's Mono trust store and taken out again on Dispose.
 // Answers: the sign-in "GET /identity/oauth/token" (client credentials; else 401 as the service answers), then with the
 // bearer token (else error 601): "GET /rest/v1/customobjects.json" (none), and the static lists "GET /rest/v1/lists.json"
-// (filtered by "name", a comma-separated list). Replies are the service's {"requestId","success","result"} form.
+// (filtered by "name", a comma-separated list), and the programs (see AnswerProgram). Replies are the service's
+// {"requestId","success","result"} form.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -28,6 +29,7 @@ namespace MarketoService
     private readonly X509Certificate2 certificate;
     private readonly string trustFile;
     private readonly List<Dictionary<string, object>> lists = new List<Dictionary<string, object>>();
+    private readonly List<Dictionary<string, object>> programs = new List<Dictionary<string, object>>();
     private readonly JavaScriptSerializer json = new JavaScriptSerializer();
 
     public RestService(int port, string clientId, string clientSecret)
@@ -110,7 +112,7 @@ namespace MarketoService
             for (int read = 0; read < body.Length; )
               read += tls.Read(body, read, body.Length - read);
             int status = 200;
-            string answer = Answer(line.Split(' ')[0], line.Split(' ')[1], headers, ref status);
+            string answer = Answer(line.Split(' ')[0], line.Split(' ')[1], headers, Encoding.UTF8.GetString(body), ref status);
             byte[] data = Encoding.UTF8.GetBytes(answer);
             Write(tls, "HTTP/1.1 " + status + (status == 200 ? " OK" : " Unauthorized") + "\r\nContent-Type: application/json\r\nContent-Length: " + data.Length + "\r\n\r\n");
             tls.Write(data, 0, data.Length);
@@ -121,7 +123,7 @@ namespace MarketoService
       }
     }
 
-    private string Answer(string method, string target, Dictionary<string, string> headers, ref int status)
+    private string Answer(string method, string target, Dictionary<string, string> headers, string body, ref int status)
     {
       lock (Requests)
         Requests.Add(method + " " + target);
@@ -150,7 +152,43 @@ namespace MarketoService
             return Reply(lists.Where(l => names == null || names.Contains((string)l["name"])).ToArray());
           }
       }
+      if (path == "/rest/asset/v1/programs.json" || path.StartsWith("/rest/asset/v1/program/"))
+        return AnswerProgram(method, path, query, body);
       return Reply(null, "610", "Requested resource not found");
+    }
+
+    /// <summary>The programs as the service holds them now (lock the list to read it while serving).</summary>
+    public List<Dictionary<string, object>> Programs { get { return programs; } }
+
+    // Programs (the asset API): GET lists them (maxReturn, offset), a form POST to programs.json creates one under the
+    // next id, a form POST to program/{id}.json changes the fields it names; both answer with the program.
+    private string AnswerProgram(string method, string path, System.Collections.Specialized.NameValueCollection query, string body)
+    {
+      lock (programs)
+      {
+        if (method == "GET" && path == "/rest/asset/v1/programs.json")
+        {
+          int offset = int.Parse(query["offset"] ?? "0"), max = int.Parse(query["maxReturn"] ?? "20");
+          return Reply(programs.Skip(offset).Take(max).ToArray());
+        }
+        var form = HttpUtility.ParseQueryString(body);
+        Dictionary<string, object> program;
+        if (path == "/rest/asset/v1/programs.json")
+        {
+          program = new Dictionary<string, object> { { "id", programs.Select(p => (int)p["id"]).DefaultIfEmpty(1000).Max() + 1 }, { "createdAt", "2024-01-02T03:04:05Z+0000" }, { "status", "" }, { "tags", new object[0] }, { "costs", new object[0] } };
+          programs.Add(program);
+        }
+        else
+        {
+          program = programs.FirstOrDefault(p => path == "/rest/asset/v1/program/" + p["id"] + ".json");
+          if (program == null)
+            return Reply(null, "702", "No data found for given search scope");
+        }
+        foreach (string key in form.AllKeys)
+          program[key] = key == "folder" ? json.DeserializeObject(form[key]) : form[key];
+        program["updatedAt"] = "2024-01-02T03:04:06Z+0000";
+        return Reply(new object[] { program });
+      }
     }
 
     private string Reply(object[] result, string code = null, string message = null)
