@@ -58,7 +58,7 @@ namespace Tests
     }
 
     [Fact]
-    public void InsertAndUpdateChangeThePrograms()
+    public void InsertUpdateAndDeleteChangeThePrograms()
     {
       using (IDbConnection connection = Connect())
       using (IDbCommand command = connection.CreateCommand())
@@ -72,6 +72,10 @@ namespace Tests
         command.CommandText = "UPDATE Programs SET Description = 'Offers' WHERE Id = " + program["id"];
         Assert.Equal(1, command.ExecuteNonQuery());
         Assert.Equal("Offers", program["description"]);
+
+        command.CommandText = "DELETE FROM Programs WHERE Id = " + program["id"];
+        Assert.Equal(1, command.ExecuteNonQuery());
+        Assert.Empty(service.Programs);
       }
     }
   }

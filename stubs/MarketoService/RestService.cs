@@ -161,7 +161,7 @@ namespace MarketoService
     public List<Dictionary<string, object>> Programs { get { return programs; } }
 
     // Programs (the asset API): GET lists them (maxReturn, offset), a form POST to programs.json creates one under the
-    // next id, a form POST to program/{id}.json changes the fields it names; both answer with the program.
+    // next id, a form POST to program/{id}.json changes the fields it names (both answer with the program), and one to program/{id}/delete.json removes it (answered with its id).
     private string AnswerProgram(string method, string path, System.Collections.Specialized.NameValueCollection query, string body)
     {
       lock (programs)
@@ -180,9 +180,14 @@ namespace MarketoService
         }
         else
         {
-          program = programs.FirstOrDefault(p => path == "/rest/asset/v1/program/" + p["id"] + ".json");
+          program = programs.FirstOrDefault(p => path == "/rest/asset/v1/program/" + p["id"] + ".json" || path == "/rest/asset/v1/program/" + p["id"] + "/delete.json");
           if (program == null)
             return Reply(null, "702", "No data found for given search scope");
+          if (path.EndsWith("/delete.json"))
+          {
+            programs.Remove(program);
+            return Reply(new object[] { new Dictionary<string, object> { { "id", program["id"] } } });
+          }
         }
         foreach (string key in form.AllKeys)
           program[key] = key == "folder" ? json.DeserializeObject(form[key]) : form[key];
