@@ -2,8 +2,8 @@ namespace Devart.SytaTor
 {
   /// <summary>
   /// The kind of a source of rows in a query's FROM list (a table, a view, a table function, a subquery, a
-  /// stored select's result). The designer's table models and controllers name a subquery also Derived and
-  /// SubqueryColumnInfo: the same kind.
+  /// stored select's result, a collection). The designer's table models, controllers, skins and themes name a
+  /// subquery also Derived, SubqueryColumnInfo, Query and Querybased: the same kind.
   /// </summary>
   public enum TableSourceType
   {
@@ -14,7 +14,10 @@ namespace Devart.SytaTor
     TableFunction,
     SubQuery,
     StoredSelectResult,
+    Collection,
     Derived = SubQuery,
-    SubqueryColumnInfo = SubQuery
+    SubqueryColumnInfo = SubQuery,
+    Query = SubQuery,
+    Querybased = SubQuery
   }
 }

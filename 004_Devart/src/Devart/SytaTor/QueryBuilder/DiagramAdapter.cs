@@ -470,6 +470,9 @@ namespace Devart.SytaTor.QueryBuilder
               QueryBuilderImages.Reset();
               _diagram.ViewService.RemoveService(typeof(IDiagramSkin));
               _diagram.ViewService.AddService(typeof(IDiagramSkin), diagramColors);
+              // The table boxes and the join links read their themes from the diagram's IDiagramTheme.
+              _diagram.ViewService.RemoveService(typeof(Devart.SytaTor.Diagram.Theme.IDiagramTheme));
+              _diagram.ViewService.AddService(typeof(Devart.SytaTor.Diagram.Theme.IDiagramTheme), new DiagramThemeApplier(styleTree));
 
               // Link ports are cleared with model binding removed and actions suspended, so the
               // re-skin does not create undo entries or statement changes.

@@ -2,6 +2,7 @@ using Devart.Diagram;
 using Devart.SytaTor;
 using Devart.SytaTor.Diagram.Theme;
 using Devart.Shell;
+using Devart.Shell.Utils;
 using System.Drawing;
 using System.Windows.Forms;
 

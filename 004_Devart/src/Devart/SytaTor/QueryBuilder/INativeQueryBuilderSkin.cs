@@ -3,6 +3,7 @@ using Devart.SytaTor.Diagramming;
 using Devart.Diagram;
 using System.Drawing;
 using Devart.Shell;
+using Devart.Shell.Utils;
 
 namespace Devart.SytaTor.QueryBuilder
 {
