@@ -66,7 +66,7 @@ namespace Devart.SytaTor.QueryBuilder
 			// The undo task and UI lock are released in the finally block, so even a cancelled
 			// insert ends the task it opened.
 			QueryBuilder.BeginUndoTask();
-			QueryBuilder.View.LockUI();
+			QueryBuilder.View.BeginUpdate();
 			bool res = true;
 
 			SizeD offset;
@@ -101,7 +101,7 @@ namespace Devart.SytaTor.QueryBuilder
 						// cast throws for anything else.
 						foreach (var item in (IList)pasteCommand.CustomData)
 						{
-							QueryBuilder.View.AddTableToQuery(item.ToString());
+							QueryBuilder.View.PasteTable(item.ToString());
 						}
 					}
 					else
@@ -199,7 +199,7 @@ namespace Devart.SytaTor.QueryBuilder
 							}
 							else if (inModel != null || outModel != null)
 							{
-								conditionClause = QueryBuilder.View.GetOnCondition(inModel, outModel);
+								conditionClause = QueryBuilder.View.CreateConditionByFields(outModel, inModel);
 								action = new Action<Expression>(ActionType.InsertJoinCondition, existingJoin, conditionClause, QueryBuilder);
 							}
 
@@ -220,14 +220,14 @@ namespace Devart.SytaTor.QueryBuilder
 						return false;
 					foreach (string item in tableNames)
 					{
-						QueryBuilder.View.AddTableToQuery(item);
+						QueryBuilder.View.PasteTable(item);
 					}
 					return true;
 				}
 			}
 			finally
 			{
-				QueryBuilder.View.UnlockUI();
+				QueryBuilder.View.EndUpdate();
 				QueryBuilder.EndUndoTask();
 			}
 

@@ -64,9 +64,9 @@ namespace Devart.SytaTor.QueryBuilder
 		{
             // The unlock is not in a finally block, so an exception from the base Execute leaves
             // the UI locked.
-            QueryBuilder.View.LockUI();
+            QueryBuilder.View.BeginUpdate();
 			var res = base.Execute(command);
-			QueryBuilder.View.UnlockUI();
+			QueryBuilder.View.EndUpdate();
 			return res;
 		}
 

@@ -15,7 +15,7 @@ namespace Devart.SytaTor.QueryBuilder
 		{
 		}
 
-		internal QueryBuilderView View
+		internal DiagramAdapter View
 		{
 			get { return (ControllerService.ModelService.GetService(typeof (QueryBuilderControl)) as QueryBuilderControl).View; }
 		}
@@ -42,9 +42,9 @@ namespace Devart.SytaTor.QueryBuilder
 			{
 				// The new table model is placed at the drop point before it is added to the
 				// diagram.
-				SimpleTableModel table = View.DiagramModel.CreateTableModel();
+				SimpleTableModel table = View.FieldAdapter.CreateTableModel();
 				table.Location = ((DragDropCommand)command).Location;
-				View.AddTableToDiagram(table);
+				View.SetDropTable(table);
 				return true;
 			}
 			return false;
@@ -57,7 +57,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 		bool IsSupportedDragData(IDataObject dataObject)
 		{
-			return View.IsSupportedDragData(dataObject);
+			return View.CanAcceptDataObject(dataObject);
 		}
 	}
 }

@@ -18,16 +18,16 @@ namespace Devart.SytaTor.QueryBuilder
 
 		public override bool Execute(Command command)
 		{
-			QueryBuilderView diagram = this.QueryBuilder.View;
+			DiagramAdapter diagram = this.QueryBuilder.View;
 			DragDropCommand cmd = command as DragDropCommand;
 
 			// Focus moves to the query builder only after the drop is accepted.
-			if (!diagram.CanAcceptTables() || cmd == null) return false;
+			if (cmd == null || !diagram.CanAcceptDataObject(cmd.DragEventArgs.Data)) return false;
 			this.QueryBuilder.Focus();
 			bool res = false;
 			
 			string table = cmd.DragEventArgs.Data.GetData("CF_DATA_OBJECT_ID") as string;
-			diagram.StartSuspendLayout();
+			diagram.BeginUpdate();
 			try
 			{
 				if (null == table)
@@ -44,7 +44,7 @@ namespace Devart.SytaTor.QueryBuilder
 						tablesNames[i] = tables[i].GetData("CF_DATA_OBJECT_ID") as string;
 					}
 					// Returning here still runs the finally block, so layout is resumed.
-					if (!this.QueryBuilder.View.AddTablesToQuery(tablesNames))
+					if (!this.QueryBuilder.View.PasteTables(tablesNames))
 						return false;
 					if (needUpdateAliases)
 					{
@@ -53,12 +53,12 @@ namespace Devart.SytaTor.QueryBuilder
 					res = true;
 				}
 				else
-					res = this.QueryBuilder.View.AddTableToQuery(table);
+					res = this.QueryBuilder.View.PasteTable(table) != null;
 
 			}
 			finally 
 			{
-				diagram.ResumeLayout();
+				diagram.EndUpdate();
 			}
 
 			return res;
