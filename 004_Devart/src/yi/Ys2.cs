@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
+using QualificationType = Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.QualificationType;
 namespace yi
 {
 	internal static class JoinTypeHelper

@@ -13,5 +13,40 @@ namespace Devart.SytaTor
     {
       get { return "PropertiesCaption"; }
     }
+
+    public static string NewSubQuery
+    {
+      get { return "NewSubQuery"; }
+    }
+
+    public static string RootQuery
+    {
+      get { return "RootQuery"; }
+    }
+
+    public static string SortAscCmdText
+    {
+      get { return "SortAscCmdText"; }
+    }
+
+    public static string SortAscCmdToolTip
+    {
+      get { return "SortAscCmdToolTip"; }
+    }
+
+    public static string SortDescCmdText
+    {
+      get { return "SortDescCmdText"; }
+    }
+
+    public static string SortDescCmdToolTip
+    {
+      get { return "SortDescCmdToolTip"; }
+    }
+
+    public static string UnnamedQuery
+    {
+      get { return "UnnamedQuery"; }
+    }
   }
 }

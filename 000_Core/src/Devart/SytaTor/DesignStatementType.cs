@@ -1,10 +1,15 @@
 namespace Devart.SytaTor
 {
-  /// <summary>The kind of statement the query builder designs.</summary>
+  /// <summary>The kind of statement the query builder designs: a SELECT (also named SelectStatement), an UPDATE, a
+  /// DELETE, an INSERT of a query's rows (Insert), its query (TargetSelect), and an INSERT of values (RawInsert).</summary>
   public enum DesignStatementType
   {
     Select,
     Update,
-    Delete
+    Delete,
+    Insert,
+    TargetSelect,
+    RawInsert,
+    SelectStatement = Select
   }
 }

@@ -6,19 +6,6 @@ namespace Devart.SytaTor
     #region Enums
 
     /// <summary>
-    /// The statement qualification mode.
-    /// </summary>
-    public enum QualificationType
-    {
-        /// <summary>
-        /// How far names are qualified in generated statements, from table up to database.
-        /// </summary>
-        AppendTable,
-        AppendSchema,
-        AppendDatabase
-    }
-
-    /// <summary>
     /// The statement quotation mode.
     /// </summary>
     public enum QuotationType

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using Devart.Shell;
 using Devart.Shell.Common.OptionGroup;
 
+using QualificationType = Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.QualificationType;
 namespace Devart.SytaTor
 {
 	/// <summary>

@@ -2,7 +2,9 @@ using System;
 
 namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
-  /// <summary>How an item of a statement answers its identifier (its name, or its alias with MarkAliases).</summary>
+  /// <summary>How an item of a statement answers its identifier (its name, or its alias with MarkAliases). The designer
+  /// asks for the name it knows a FROM item by (the table model's identifier, a column's prefix) also as
+  /// PrimaryOwnerAlias, TableAlias and Meta: MarkAliases.</summary>
   [Flags]
   public enum IdentifierOptions
   {
@@ -12,6 +14,9 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     IdentifierQuotationOnDemand = 4,
     DotsInMultiIdentifier = 8,
     OmitQuotation = 16,
-    RemoveDatabase = 32
+    RemoveDatabase = 32,
+    PrimaryOwnerAlias = MarkAliases,
+    TableAlias = MarkAliases,
+    Meta = MarkAliases
   }
 }

@@ -1,6 +1,7 @@
 namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
-  /// <summary>The kind of a join between two items of a FROM list.</summary>
+  /// <summary>The kind of a join between two items of a FROM list. The designer's join links and menus name the kinds
+  /// also without "Join" (Inner, Left, Right, Full, Cross, Natural...): the same kinds.</summary>
   public enum JoinType
   {
     None,
@@ -12,6 +13,14 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     CrossJoin,
     NaturalJoin,
     NaturalLeftJoin,
-    NaturalRightJoin
+    NaturalRightJoin,
+    Inner = InnerJoin,
+    Left = LeftJoin,
+    Right = RightJoin,
+    Full = FullJoin,
+    Cross = CrossJoin,
+    Natural = NaturalJoin,
+    NaturalLeft = NaturalLeftJoin,
+    NaturalRight = NaturalRightJoin
   }
 }

@@ -1,10 +1,13 @@
 namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
-  /// <summary>The sort order of an item of an ORDER BY list.</summary>
+  /// <summary>The sort order of an item of an ORDER BY list (the designer's sort commands name them Ascending and
+  /// Descending too).</summary>
   public enum OrderType
   {
     None,
     Asc,
-    Desc
+    Desc,
+    Ascending = Asc,
+    Descending = Desc
   }
 }
