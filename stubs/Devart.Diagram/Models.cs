@@ -74,7 +74,7 @@ namespace Devart.Diagram
         IList<Port> Ports { get; }
     }
 
-    public enum PortAlignStyle { PortLeft, PortRight, PortMaximized, Hide }
+    public enum PortAlignStyle { PortLeft, PortRight, PortMaximized, Hide, Left = PortLeft, Right = PortRight }
 
     /// <summary>A point of a model (relative to its top left corner) that a link or a comment is attached at.</summary>
     public class Port

@@ -51,6 +51,8 @@ namespace Devart.Diagram
         public static Dimension operator +(Dimension a, Dimension b) { return new Dimension(a.ToPixels() + b.ToPixels()); }
         public static Dimension operator -(Dimension a, Dimension b) { return new Dimension(a.ToPixels() - b.ToPixels()); }
         public static Dimension operator /(Dimension a, double divisor) { return new Dimension(a.ToPixels() / divisor); }
+        public static Dimension Min(Dimension a, Dimension b) { return a.ToPixels() <= b.ToPixels() ? a : b; }
+        public static Dimension Max(Dimension a, Dimension b) { return a.ToPixels() >= b.ToPixels() ? a : b; }
         public override string ToString() { return Value.ToString(CultureInfo.InvariantCulture); }
     }
 

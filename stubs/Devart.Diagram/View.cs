@@ -32,6 +32,7 @@ namespace Devart.Diagram
         public static readonly Cursor Default = Cursors.Default;
         public static readonly Cursor DragHand = Cursors.SizeAll;
         public static readonly Cursor Hand = Cursors.Hand;
+        public static readonly Cursor SizeAll = Cursors.SizeAll;
     }
 
     public class DiagramMouseEventArgs : EventArgs

@@ -1,5 +1,6 @@
 using System;
 using Devart.Diagram;
+using OrderType = Devart.SytaTor.LanguageService.StatementExpressions.OrderType;
 
 namespace Devart.SytaTor.QueryBuilder
 {

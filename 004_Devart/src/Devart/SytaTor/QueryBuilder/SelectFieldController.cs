@@ -1,5 +1,6 @@
 using System;
 using Devart.Diagram;
+using OrderType = Devart.SytaTor.LanguageService.StatementExpressions.OrderType;
 using Devart.SytaTor.Diagramming;
 
 namespace Devart.SytaTor.QueryBuilder

@@ -1,6 +1,8 @@
 namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
-  /// <summary>A clause of a statement: its select, FROM, join, WHERE, GROUP BY, HAVING and ORDER BY lists, and a DML statement's target table and values.</summary>
+  /// <summary>A clause of a statement: its select, FROM, join, WHERE, GROUP BY, HAVING and ORDER BY lists, and a DML statement's target table and values.
+  /// The designer's editors name some also Select or Columns, Where or WhereClause, Order or OrderBy, InsertInto and Values:
+  /// the same clauses.</summary>
   public enum SelectClauseType
   {
     Unknown,
@@ -12,6 +14,14 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     HavingList,
     OrderList,
     TargetTable,
-    ValuesList
+    ValuesList,
+    Select = SelectList,
+    Columns = SelectList,
+    Where = WhereList,
+    WhereClause = WhereList,
+    Order = OrderList,
+    OrderBy = OrderList,
+    InsertInto = TargetTable,
+    Values = ValuesList
   }
 }
