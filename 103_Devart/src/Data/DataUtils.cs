@@ -118,7 +118,7 @@ namespace Devart.Data
       get
       {
         if (reservedWords == null)
-          reservedWords = new HashSet<string>(SqlLexer.Keywords.Keys.Where(word => char.IsLetter(word[0])));
+          reservedWords = new HashSet<string>(KeywordTable.KeywordMap.Keys.Where(word => char.IsLetter(word[0])));
         return reservedWords;
       }
     }
@@ -149,7 +149,7 @@ namespace Devart.Data
       foreach (ColumnMetadata field in fields)
         columns.Add(new ColumnInfo(field));
       // Complete is called only after every column has been added.
-      columns.Complete();
+      columns.Seal();
       return columns;
     }
 

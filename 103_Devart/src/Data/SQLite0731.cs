@@ -36,7 +36,7 @@ namespace Devart.Data
 			{
 				List<SqliteFunction> list = DeclaredTypesList[declaredType];
 				foreach (SqliteFunction cd in list)
-					connection.RegisterMiddleConvertor(cd);
+					connection.CreateFunction(cd);
 			}
 		}
 

@@ -44,9 +44,9 @@ namespace Devart.Data.Salesforce
         {
           visitor.Visit(expr);
 
-          QueryBuilder rs = visitor.GetBuilder();
-          rs.SetItems(expr.Columns.Select(c => c.OwnerAlias).ToArray());
-          return rs;
+          QueryBuilder rs_filtered = visitor.GetBuilder();
+          rs_filtered.SetItems(expr.Columns.Select(c => c.OwnerAlias).ToArray());
+          return rs_filtered;
         }
       }
 
@@ -76,7 +76,7 @@ namespace Devart.Data.Salesforce
       QueryBuilder rs_document;
       // The visitor gets ContentDocument metadata so that LIKE lookups in that query resolve
       // against that table.
-      using (var visitor = new SqlTextWriter(metadata.Metadata.GetMetaData("ContentDocument"), options))
+      using (var visitor = new SqlTextWriter(metadata.Metadata.GetColumn("ContentDocument"), options))
       {
         visitor.Visit(suqExp);
 
@@ -266,9 +266,9 @@ namespace Devart.Data.Salesforce
         bool includes = false;
         // A column from another table is looked up through the shared metadata by its TableName.
         if (_metaContent.Name.Equals(e.TableName, StringComparison.OrdinalIgnoreCase))
-          includes = _metaContent.GetMetaField(e.Name).NativeType == 2;
+          includes = _metaContent.GetTable(e.Name).NativeType == 2;
         else
-          includes = _metaContent.Metadata.GetMetaData(e.TableName).GetMetaField(e.Name).NativeType == 2;
+          includes = _metaContent.Metadata.GetColumn(e.TableName).GetTable(e.Name).NativeType == 2;
 
         if (includes)
         {

@@ -65,7 +65,7 @@ namespace Devart.Data.Salesforce
 				// connection object is assigned.
 				if ((object)base.DbConnection != (object)value)
 				{
-					OnConnectionChanging();
+					OnConnectionChange();
 					base.DbConnection = (DbConnection)(object)value;
 				}
 			}
@@ -155,7 +155,7 @@ namespace Devart.Data.Salesforce
 		/// </summary>
 		protected override object ParseStatement()
 		{
-			string text = ActualCommandText;
+			string text = GetCommandText();
 			// Requiring more than five characters means a bare "SOQL:" falls through to the normal
 			// parser.
 			if (!string.IsNullOrEmpty(text) && text.Length > 5 && text.StartsWith("SOQL:", StringComparison.InvariantCultureIgnoreCase))
@@ -259,7 +259,7 @@ namespace Devart.Data.Salesforce
 
 		internal override ResultSetDataReaderBase CreateDataReader(IDataRecordReader result, CommandBehavior behavior)
 		{
-			return new SalesforceDataReader(this, result, behavior);
+			return new SalesforceResultReader(this, result, behavior);
 		}
 
 		/// <summary>

@@ -130,8 +130,8 @@ namespace Devart.Data.Salesforce
 				// String.
 				if (_dataType != UnknownType)
 					return SalesforceTypeConverter.ToDbType(_dataType);
-				else if (!CommonHelper.IsNull(Value))
-					return TypeMapper.GetDbType(Value.GetType());
+				else if (!ConnectionStringHelper.IsNull(Value))
+					return DbTypeMapper.GetDbType(Value.GetType());
 				else
 					return DbType.String;
 			}

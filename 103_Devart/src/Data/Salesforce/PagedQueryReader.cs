@@ -39,7 +39,7 @@ namespace Devart.Data.Salesforce
       {
         this.fetchedCount++;
         // The Id is remembered so a later requery can resume after this record.
-        this.lastId = this.CurrentRecord().Id;
+        this.lastId = this.CurrentRecord.Id;
       }
 
       return success;
@@ -70,7 +70,7 @@ namespace Devart.Data.Salesforce
         // Reset so the next page is counted against the limit from zero.
         this.fetchedCount = 0;
         this.parameters[LastIdParameter].Value = this.lastId;
-        newResult = QueryWithRetry(this.Connection(), this.queryBuilder, this.isForwardOnly, this.parameters);
+        newResult = QueryWithRetry(this.Connection, this.queryBuilder, this.isForwardOnly, this.parameters);
       }
 
       return newResult;

@@ -39,12 +39,12 @@ namespace Devart.Data.Salesforce
 
         protected override SqlSelect RewriteSelect(SqlSelect select)
         {
-            return SelectRewriter.RewriteSelect(HandlerSchema, select, false);
+            return SelectRewriter.RewriteSelect(GetMetadataSource(), select, false);
         }
 
         protected override SqlSelect RewriteTempSelect(SqlSelect select)
         {
-            return SelectRewriter.RewriteSelect(HandlerSchema, select, true);
+            return SelectRewriter.RewriteSelect(GetMetadataSource(), select, true);
         }
 
         protected override IDataReaderCore BuildSelectCommand(SqlSelect select)
@@ -74,7 +74,7 @@ namespace Devart.Data.Salesforce
             // column instead of the described columns.
             ColumnInfoCollection row = !soql.GetIsRelation() ? columns : CreatePseudoColumns();
 
-            return new SalesforceDataReader(this.Handler, row, soql.GetItems(), q);
+            return new SalesforceDataReader(connection, row, soql.GetItems(), q);
         }
 
         private QueryResult Execute(ISalesforceClient connection, string query)
@@ -107,12 +107,12 @@ namespace Devart.Data.Salesforce
             private bool _executeLast;
             private bool _simpleSelect;
 
-            public PagedSelectCommand(SalesforceSelectCommand parent, SqlSelect select) : base(parent.Handler, select)
+            public PagedSelectCommand(SalesforceSelectCommand parent, SqlSelect select) : base(parent.GetConnection(), select)
             {
                 _parent = parent;
 
-                if ("Name".Equals(base.From.Name))
-                    throw NotSupportedTable(base.From.Name);
+                if ("Name".Equals(base.TargetTable.Name))
+                    throw CreateTableNotSupportedException(base.TargetTable.Name);
             }
 
 
@@ -120,8 +120,8 @@ namespace Devart.Data.Salesforce
             {
                 // Both flags are recomputed on every prepare, so a reused executor follows the
                 // latest select.
-                _simpleSelect = SelectAnalyzer.IsSimpleSelect(select, base.From);
-                _executeLast = IsExecuteLast(select, base.From);
+                _simpleSelect = SelectAnalyzer.IsSimpleSelect(select, base.TargetTable);
+                _executeLast = IsExecuteLast(select, base.TargetTable);
 
                 if (_executeLast)
                 {
@@ -136,15 +136,15 @@ namespace Devart.Data.Salesforce
                     copySelect.Limit = new SqlLimit(new SqlParameter(":limit", SqlDataType.Int32), null);
                     // Ordering by Id ascending is what makes "Id > :lastId" resume exactly after
                     // the last row of the previous page.
-                    copySelect.OrderBy = new List<OrderItem> { new OrderItem(new SqlColumn() { TableName = base.From.Name, Name = "Id" }, true) };
+                    copySelect.OrderBy = new List<OrderItem> { new OrderItem(new SqlColumn() { TableName = base.TargetTable.Name, Name = "Id" }, true) };
 
                     // _selectByIds fetches the first page; it is built before the id filter is
                     // added to the clone.
-                    _selectByIds = (QueryBuilder)ContentDocumentLinkQueries.BuildQuery(this.From, copySelect, parameters);
+                    _selectByIds = (QueryBuilder)ContentDocumentLinkQueries.BuildQuery(this.TargetTable, copySelect, parameters);
 
                     parameters.Add(":lastId", DbType.String, null);
-                    SqlBinary where = new SqlBinary(BinaryOperation.Greater,
-                        new SqlColumn() { TableName = From.Name, Name = "Id" },
+                    SqlBinary where = new SqlBinary(BinaryOperation.GreaterThan,
+                        new SqlColumn() { TableName = TargetTable.Name, Name = "Id" },
                         new SqlParameter(":lastId", SqlDataType.String)
                     );
 
@@ -160,10 +160,10 @@ namespace Devart.Data.Salesforce
                     }
 
                     // _getno fetches each later page, with :lastId set from the previous page.
-                    _getno = (QueryBuilder)ContentDocumentLinkQueries.BuildQuery(this.From, copySelect, parameters);
+                    _getno = (QueryBuilder)ContentDocumentLinkQueries.BuildQuery(this.TargetTable, copySelect, parameters);
                 }
 
-                return ContentDocumentLinkQueries.BuildQuery(this.From, select, parameters);
+                return ContentDocumentLinkQueries.BuildQuery(this.TargetTable, select, parameters);
             }
 
             protected override IDataRecordReader ReadResult(IParameterCollection parameters)
@@ -173,15 +173,15 @@ namespace Devart.Data.Salesforce
                     // The bulk reader is used only for a simple select with field names included
                     // and QueryAll mode; it takes precedence over id paging.
                     if (_parent._includeFieldNames && _simpleSelect && !_parent._protocol)
-                        return new BulkQueryReader2(Connection, this.Owner, this.From.Name, (string)((QueryBuilder)this.Command).GetQueryText(parameters));
+                        return new BulkQueryReader2(GetConnection(), this.ResultMapping, this.TargetTable.Name, (string)((QueryBuilder)this.Result).GetQueryText(parameters));
                     else if (_parent._batchQuery && _executeLast)
                     {
-                        ISalesforceClient connection = Connection;
+                        ISalesforceClient connection = GetConnection();
                         QueryResult result = PagedQueryReader.QueryWithRetry(connection, _selectByIds, _parent._protocol, parameters);
-                        return new PagedQueryReader(connection, Owner, ((QueryBuilder)this.Command).GetItems(), parameters, result, _getno, _parent._protocol);
+                        return new PagedQueryReader(connection, ResultMapping, ((QueryBuilder)this.Result).GetItems(), parameters, result, _getno, _parent._protocol);
                     }
                     else
-                        return _parent.CreateResultReader(Connection, this.From, this.Owner, this.Command, parameters);
+                        return _parent.CreateReader(GetConnection(), this.TargetTable, this.ResultMapping, this.Result, parameters);
                 }
                 catch (Exception)
                 {
@@ -207,7 +207,7 @@ namespace Devart.Data.Salesforce
                         {
                             SqlConstant constant = (SqlConstant)column.Expression;
                             value.IsConstant = true;
-                            value.DbType = MapConstant.GetDbType(constant.ValueType);
+                            value.DbType = TypeMapper.ToDbType(constant.ValueType);
                             value.Value = constant.Value;
                             // A constant column is served from its value and removed from the
                             // select sent to the service; i-- keeps the loop from skipping the
@@ -217,7 +217,7 @@ namespace Devart.Data.Salesforce
                         else if (column.Expression.Type == SqlNodeType.AggregateFunction)
                         {
                             SqlAggregateFunction function = (SqlAggregateFunction)column.Expression;
-                            value.DbType = GetAggregateResultType(this.Handler, function);
+                            value.DbType = GetAggregateDbType(GetMetadataSource(), function);
                         }
                         else if (column.Expression.Type == SqlNodeType.CoreFunction)
                         {
@@ -232,7 +232,7 @@ namespace Devart.Data.Salesforce
                     }
                     else
                     {
-                        ISchemaProvider handler = Handler.GetColumn(column.TableName);
+                        ISchemaProvider handler = GetMetadataSource().GetColumn(column.TableName);
                         ColumnMetadata src = handler.GetTable(column.Name);
                         ColumnInfo dst = new ColumnInfo(src);
                         dst.Alias = column.Alias;

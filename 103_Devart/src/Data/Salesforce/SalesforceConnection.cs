@@ -268,7 +268,7 @@ namespace Devart.Data.Salesforce
             if (batch == null)
                 throw new ArgumentNullException("batch");
             // Result ids only exist for query jobs; other operations return row results instead.
-            if (batch.Job.Operation != BulkAction.Query)
+            if (batch.Job.Operation != BulkAction.Value5)
                 throw new InvalidOperationException("Invalid operation.");
 
             var response = PostBulkRequest<QueryResultList>($"/job/{batch.Job.Id}/batch/{batch.Id}/result", null, null);
@@ -303,7 +303,7 @@ namespace Devart.Data.Salesforce
         /// </summary>
         T PostBulkRequest<T>(string relativeUrl, object requestData = null, Dictionary<string, string> additionalHeaders = null)
         {
-            return PostRequest(() =>
+            return ExecuteWithRetry(() =>
             {
                 // Bulk URLs are resolved against the SOAP endpoint's host, so the partner client
                 // must be initialized first; the absolute path replaces the endpoint's own path.
@@ -498,7 +498,7 @@ namespace Devart.Data.Salesforce
             return base.Execute(command, saveExpressionTree);
         }
 
-        public QueryResult QueryAll(string soql) => PostRequest(() =>
+        public QueryResult QueryAll(string soql) => ExecuteWithRetry(() =>
         {
             try
             {
@@ -523,7 +523,7 @@ namespace Devart.Data.Salesforce
             }
         });
 
-        public QueryResult QueryMore(string soql) => PostRequest(() =>
+        public QueryResult QueryMore(string soql) => ExecuteWithRetry(() =>
         {
             try
             {
@@ -546,7 +546,7 @@ namespace Devart.Data.Salesforce
             }
         });
 
-        public QueryResult QueryNext(string locator) => PostRequest(() =>
+        public QueryResult QueryNext(string locator) => ExecuteWithRetry(() =>
         {
             try
             {
@@ -573,7 +573,7 @@ namespace Devart.Data.Salesforce
             if (objects == null || objects.Length == 0)
                 return new SaveResult[0];
 
-            return PostRequest(() =>
+            return ExecuteWithRetry(() =>
             {
                 // The per-call rule id overrides the default assignment header set from the
                 // options; it is not stored.
@@ -597,7 +597,7 @@ namespace Devart.Data.Salesforce
             if (objects == null || objects.Length == 0)
                 return new SaveResult[0];
 
-            return PostRequest(() =>
+            return ExecuteWithRetry(() =>
             {
                 var assignmentHeader = _assignmentRuleHeader;
                 if (!string.IsNullOrEmpty(assignmentRuleId))
@@ -617,7 +617,7 @@ namespace Devart.Data.Salesforce
             if (objects == null || objects.Length == 0)
                 return new UpsertResult[0];
 
-            return PostRequest(() =>
+            return ExecuteWithRetry(() =>
             {
                 var assignmentHeader = _assignmentRuleHeader;
                 if (!string.IsNullOrEmpty(assignmentRuleId))
@@ -636,7 +636,7 @@ namespace Devart.Data.Salesforce
             if (objects == null || objects.Length == 0)
                 return new DeleteResult[0];
 
-            return PostRequest(() =>
+            return ExecuteWithRetry(() =>
             {
                 // Only the ids of the passed records are sent to the service.
                 var ids = objects.Select(o => o.Id).ToArray();
@@ -656,7 +656,7 @@ namespace Devart.Data.Salesforce
                 assignmentHeader.assignmentRuleId = assignmentRuleId;
             }
 
-            var results = PostRequest(() =>
+            var results = ExecuteWithRetry(() =>
             {
                 // Uses the shared all-or-none header, so one failing record rolls back the whole
                 // call and every record comes back with errors.
@@ -724,7 +724,7 @@ namespace Devart.Data.Salesforce
                 assignemntHeader.assignmentRuleId = assignmentRuleId;
             }
 
-            SaveResult[] results = PostRequest(() =>
+            SaveResult[] results = ExecuteWithRetry(() =>
             {
                 _partnerClient.update(
                     _sessionHeader,
@@ -785,7 +785,7 @@ namespace Devart.Data.Salesforce
 
         public int CountRecords(string[] ids)
         {
-            DeleteResult[] results = PostRequest(() =>
+            DeleteResult[] results = ExecuteWithRetry(() =>
             {
                 _partnerClient.delete(
                     _sessionHeader,
@@ -843,25 +843,25 @@ namespace Devart.Data.Salesforce
             return deletedCount;
         }
 
-        public DescribeGlobalResult DescribeGlobal() => PostRequest(() =>
+        public DescribeGlobalResult DescribeGlobal() => ExecuteWithRetry(() =>
         {
             _partnerClient.describeGlobal(_sessionHeader, _callOptions, _packageVersion, out DescribeGlobalResult result);
             return result;
         });
 
-        public DescribeSObjectResult[] DescribeObjects(string[] sobjectNames) => PostRequest(() =>
+        public DescribeSObjectResult[] DescribeObjects(string[] sobjectNames) => ExecuteWithRetry(() =>
         {
             _partnerClient.describeSObjects(_sessionHeader, _callOptions, _packageVersion, null, sobjectNames, out DescribeSObjectResult[] result);
             return result;
         });
 
-        public DescribeSObjectResult DescribeObject(string sobjectName) => PostRequest(() =>
+        public DescribeSObjectResult DescribeObject(string sobjectName) => ExecuteWithRetry(() =>
         {
             _partnerClient.describeSObject(_sessionHeader, _callOptions, _packageVersion, null, sobjectName, out DescribeSObjectResult result);
             return result;
         });
 
-        public DateTime GetServerTime() => PostRequest(() =>
+        public DateTime GetServerTime() => ExecuteWithRetry(() =>
         {
             _partnerClient.getServerTimestamp(_sessionHeader, _callOptions, out GetServerTimestampResult result);
             return result.timestamp;
@@ -869,7 +869,7 @@ namespace Devart.Data.Salesforce
 
         public string[] GetDeletedIds(string objectName, DateTime startTime, DateTime endTime, out DateTime latestDateCovered)
         {
-            var result = PostRequest(() =>
+            var result = ExecuteWithRetry(() =>
             {
                 _partnerClient.getUpdated(_sessionHeader, _callOptions, objectName, startTime, endTime, out GetUpdatedResult d);
                 return d;
@@ -881,7 +881,7 @@ namespace Devart.Data.Salesforce
 
         public string[] GetUpdatedIds(string objectName, DateTime startTime, DateTime endTime, out DateTime latestDateCovered)
         {
-            var result = PostRequest(() =>
+            var result = ExecuteWithRetry(() =>
             {
                 _partnerClient.getDeleted(_sessionHeader, _callOptions, objectName, startTime, endTime, out GetDeletedResult deletedResult);
                 return deletedResult;
@@ -893,7 +893,7 @@ namespace Devart.Data.Salesforce
 
         public QueryResult QueryRelated(string fieldList, string sObjectType, string[] ids)
         {
-            var result = PostRequest(() =>
+            var result = ExecuteWithRetry(() =>
             {
                 _partnerClient.retrieve(_sessionHeader, _callOptions, _queryOptions, _mruHeader, _packageVersion, fieldList, sObjectType, ids, out sObject[] records);
                 return records;
@@ -909,13 +909,13 @@ namespace Devart.Data.Salesforce
             return queryResult;
         }
 
-        public UserSessionInfo GetSettings() => PostRequest(() => _processResult);
+        public UserSessionInfo GetSettings() => ExecuteWithRetry(() => _processResult);
 
         /// <summary>
         /// One entry per requested field, in the same order; a field that is unknown or has no
         /// picklist gets an empty array.
         /// </summary>
-        public List<KeyValueOptions[]> QueryRows(string objectName, params string[] fields) => PostRequest(() =>
+        public List<KeyValueOptions[]> QueryRows(string objectName, params string[] fields) => ExecuteWithRetry(() =>
         {
             var sobject = DescribeObject(objectName);
             // If the object cannot be described the list stays empty rather than holding one entry
@@ -1008,7 +1008,7 @@ namespace Devart.Data.Salesforce
             {
                 string sessionId, serverUrl;
 
-                if (_options.GetAuthenticationType() == AuthenticationType.UsernamePassword)
+                if (_options.GetAuthenticationType() == AuthenticationType.UserNamePassword)
                 {
                     Login(protocol, _options.GetServer(), _callOptions, _options.GetUserId(), _options.GetPassword(),
                         _options.GetSecurityToken(), out sessionId, out serverUrl, out _processResult);
@@ -1094,8 +1094,8 @@ namespace Devart.Data.Salesforce
         {
             // A timeout of zero or less means no limit, so TimeSpan.MaxValue is used.
             var communicationTimeout = TimeSpan.MaxValue;
-            if (options.GetConnectionTimeout() > 0)
-                communicationTimeout = TimeSpan.FromSeconds(options.GetConnectionTimeout());
+            if (options.ConnectionTimeout > 0)
+                communicationTimeout = TimeSpan.FromSeconds(options.ConnectionTimeout);
             var sendTimeout = TimeSpan.MaxValue;
             if (connectionTimeout > 0)
                 sendTimeout = TimeSpan.FromSeconds(connectionTimeout);
@@ -1124,12 +1124,12 @@ namespace Devart.Data.Salesforce
             binding.CloseTimeout = communicationTimeout;
             binding.SendTimeout = sendTimeout;
 
-            var options1 = options.GetProxyUrl();
+            var options1 = options.ToProxyUrl();
             if (!string.IsNullOrEmpty(options1))
             {
                 // An explicit proxy replaces the system default one.
                 binding.UseDefaultWebProxy = false;
-                binding.ProxyAddress = new Uri(options.GetProxyUrl());
+                binding.ProxyAddress = new Uri(options.ToProxyUrl());
             }
 
             return binding;
@@ -1204,7 +1204,7 @@ namespace Devart.Data.Salesforce
 
                 var bytes = Encoding.UTF8.GetBytes(requestData.ToString());
 
-                var proxy = _options.CreateWebProxy();
+                var proxy = _options.CreateProxy();
 
                 var request = CreateWebRequest(authEndPoint);
                 request.Headers.Add("Accept-Encoding", "gzip");
@@ -1394,7 +1394,7 @@ namespace Devart.Data.Salesforce
             var hashCode = 0;
             var con = (SalesforceConnectionSettings)options;
 
-            if (con.GetAuthenticationType() == AuthenticationType.UsernamePassword)
+            if (con.GetAuthenticationType() == AuthenticationType.UserNamePassword)
             {
                 hashCode = con.GetUserId().GetHashCode();
                 if (!string.IsNullOrEmpty(con.GetPassword()))
@@ -1418,7 +1418,7 @@ namespace Devart.Data.Salesforce
             // preserve names and UTC dates XOR 1 ^ 4 = 5.
             if (con.GetPreserveNames()) hashCode ^= 1;
             if (con.GetSystemObjects()) hashCode ^= 2;
-            if (con.GetUtcDates()) hashCode ^= 4;
+            if (con.UtcDates) hashCode ^= 4;
             if (!string.IsNullOrEmpty(con.GetSObjects())) hashCode ^= con.GetSObjects().GetHashCode();
             return hashCode;
         }

@@ -20,14 +20,14 @@ namespace Devart.Data.Salesforce
   [LocalizedDescription("SalesforceConnection_Description")]
   [ToolboxBitmap(typeof(SalesforceConnection2), "Images.SalesforceConnection.bmp")]
   [DesignTimeVisible(true)]
-	internal class SalesforceConnection2 : DataConnection, IDbConnection, IDisposable, ICloneable
+	internal partial class SalesforceConnection2 : DataConnection, IDbConnection, IDisposable, ICloneable
 	{
     private SalesforceMetadataProvider metadataProvider;
     private CommonConstants proxySettings;
     private HeaderOptions headerOptions;
 
     public SalesforceConnection2()
-      : base(SalesforceClasses.Instance)
+      : base(ServiceFactory.GetInstance())
 		{
 		}
 
@@ -125,7 +125,7 @@ namespace Devart.Data.Salesforce
 		public string[] GetUpdatedRecordIds(string arg_schemaName, DateTime arg_start, DateTime arg_end)
 		{
       ISalesforceClient session = (ISalesforceClient) OpenConnection().GetInnerConnection();
-      string name = session.Connection.GetSalesforceObject(arg_schemaName).Name;
+      string name = session.Connection.GetColumn(arg_schemaName).Name;
 
       DateTime latestDateCovered;
       return session.GetDeletedIds(name, arg_start, arg_end, out latestDateCovered);
@@ -137,7 +137,7 @@ namespace Devart.Data.Salesforce
 		public string[] GetDeletedRecordIds(string arg_schemaName, DateTime arg_start, DateTime arg_end)
 		{
       ISalesforceClient session = (ISalesforceClient) OpenConnection().GetInnerConnection();
-      string name = session.Connection.GetSalesforceObject(arg_schemaName).Name;
+      string name = session.Connection.GetColumn(arg_schemaName).Name;
 
       DateTime latestDateCovered;
       return session.GetUpdatedIds(name, arg_start, arg_end, out latestDateCovered);
@@ -208,7 +208,7 @@ namespace Devart.Data.Salesforce
     #region StatePriv
     public new void SetState(ConnectionState state)
     {
-      base.SetState(state);
+      if (state == ConnectionState.Closed) Close(); else Open();
     }
     #endregion
 
@@ -249,7 +249,7 @@ namespace Devart.Data.Salesforce
       // Without settings the default timeout is 15.
       if (options == null)
         return 15;
-      return options.GetConnectionTimeout();
+      return options.ConnectionTimeout;
     }
     #endregion
 
@@ -360,7 +360,7 @@ namespace Devart.Data.Salesforce
       {
         SalesforceConnectionSettings options = GetOptions() as SalesforceConnectionSettings;
         if (options != null)
-          this.proxySettings = new CommonConstants(options.GetProxyHost(), options.GetProxyPort(), options.GetProxyUser(), options.GetProxyPassword());
+          this.proxySettings = new CommonConstants(options.InitializationCommand, options.ProxyPort, options.ProxyUser, options.ProxyPassword);
         else
           this.proxySettings = new CommonConstants();
 
@@ -408,12 +408,12 @@ namespace Devart.Data.Salesforce
 
 		public static void SetPooling(bool value)
 		{
-			SalesforceClasses.Instance.SetPooling(value);
+			ServiceFactory.GetInstance().SetPooling(value);
 		}
 
 		public static void ReleaseConnection(SalesforceConnection2 connection)
 		{
-			SalesforceClasses.Instance.ClearPool(connection);
+			ServiceFactory.GetInstance().ClearAllPools();
 		}
     #endregion
 

@@ -46,11 +46,11 @@ namespace Devart.Data.Salesforce
     /// </summary>
     static SalesforceConnectionSettings()
     {
-      myKeywords = CommonHelper.CreateHashtable(true);
+      myKeywords = ConnectionHelper.a(true);
 
       // Base aliases go in first, because Hashtable.Add throws on a duplicate key. Any alias added
       // below must not repeat a base keyword.
-      Devart.Data.ConnectionOptions.RegisterKeywordAliases(myKeywords);
+      Devart.Data.ConnectionOptions.RegisterKeywords(myKeywords);
 
       myKeywords.Add("server", "server");
       myKeywords.Add("host", "server");
@@ -327,8 +327,8 @@ namespace Devart.Data.Salesforce
           refreshMetadata != option.refreshMetadata ||
           cacheAll != option.cacheAll ||
           refreshInterval != option.refreshInterval ||
-          !(String.Equals(dataCachePath, option.dataCachePath, keyComparison)) ||
-          !(String.Equals(metadataCachePath, option.metadataCachePath, keyComparison)) ||
+          !(String.Equals(dataCachePath, option.dataCachePath, KeyComparison)) ||
+          !(String.Equals(metadataCachePath, option.metadataCachePath, KeyComparison)) ||
       cacheUpgrade != option.cacheUpgrade)
         return false;
 
@@ -341,11 +341,10 @@ namespace Devart.Data.Salesforce
     /// </summary>
     public override string ToSafeString(bool hidePassword)
     {
-      if (hidePassword && !EncryptPasswords)
+      if (hidePassword && !ao())
       {
         SalesforceConnectionSettings opt = new SalesforceConnectionSettings(this);
-        opt.ChangePasswordChar(CommonConstants.DefaultPasswordChar);
-        return opt.ChangePassword("Password");
+        return opt.c("password");
       }
       else
         return base.ToString();
@@ -397,6 +396,12 @@ namespace Devart.Data.Salesforce
       return SalesforceConnectionStringBuilder.ConvertToAuthenticationType(ParsePropertyValue(propertyName,
         SalesforceConnectionStringBuilder.AuthenticationTypeToString(defaultValue)));
     }
+
+    private string ParsePropertyValue(string propertyName, string defaultValue) { return eik(propertyName, defaultValue); }
+
+    private bool ParsePropertyValue(string propertyName, bool defaultValue) { return a(propertyName, defaultValue); }
+
+    private int ParsePropertyValue(string propertyName, int defaultValue) { return a(propertyName, defaultValue); }
 
     private string ConvertServerName(string serv)
     {

@@ -23,12 +23,12 @@ internal sealed class SalesforceMonitor : global::Devart.Common.Devart.Data.SqlS
 
   internal static SalesforceMonitor GetInstance()
   {
-    return (SalesforceMonitor) CommonHelper.GetTarget(SalesforceMonitor.instance);
+    return (SalesforceMonitor) ConnectionStringHelper.GetRefTarget(SalesforceMonitor.instance);
   }
 
   internal static void SetInstance(SalesforceMonitor monitor)
   {
-    CommonHelper.SetTarget(ref SalesforceMonitor.instance, monitor);
+    ConnectionStringHelper.SetRefTarget(ref SalesforceMonitor.instance, monitor);
   }
 
   public override bool IsEnabled()

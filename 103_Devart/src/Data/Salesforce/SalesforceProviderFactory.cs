@@ -31,7 +31,7 @@ namespace Devart.Data.Salesforce
 		}
 		public override DbCommandBuilder CreateCommandBuilder()
 		{
-			return new ColumnInfo();
+			return new SalesforceCommandBuilder();
 		}
 		protected override object GetService(Type serviceType)
 		{

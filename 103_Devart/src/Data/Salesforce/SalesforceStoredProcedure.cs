@@ -32,14 +32,14 @@ namespace Devart.Data.Salesforce
                     types.Add(DbType.DateTime);
                     return types;
                 case GETUSERID:
-                    return EmptyDatabaseParameterList;
+                    return DefaultDbTypes;
             }
             return null;
         }
 
         protected override IDataReaderCore BuildCommand(SqlStoredProcedure command)
         {
-            return new StoredProcedureExecutor(Connection, command);
+            return new StoredProcedureExecutor(GetConnection(), command);
         }
 
         private sealed class StoredProcedureExecutor : DbCommandBase
@@ -71,8 +71,8 @@ namespace Devart.Data.Salesforce
                     case GETDELETED:
                     case GETUSERID:
                         _row = new ColumnInfoCollection();
-                        _row.DefineColumn("Id", null, null, DbType.String);
-                        _row.DefineColumnComplete();
+                        _row.AddColumn("Id", null, null, DbType.String);
+                        _row.Seal();
                         break;
                     default:
                         throw new InvalidOperationException(_cmd);

@@ -73,9 +73,9 @@ namespace Devart.Data.Salesforce
 
 				// Looks up only the table passed in, so a column from another source cannot be
 				// resolved here.
-				ColumnMetadata column = _tableName.GetColumn(expr.Name);
+				ColumnMetadata column = _tableName.GetTable(expr.Name);
 				// Date and DateTime columns count as non-simple.
-				if (column.NativeType == SObjectType.DateTime || column.NativeType == SObjectType.Date)
+				if (column.NativeType == (int)Devart.Data.Internal.PartnerService.fieldType.datetime || column.NativeType == (int)Devart.Data.Internal.PartnerService.fieldType.date)
 				{
 					_isSimpleQuery = false;
 					return;

@@ -716,7 +716,7 @@ namespace Devart.Data.Salesforce
 
           if (this.checkForGroupBy)
           {
-            if (string.IsNullOrEmpty(expr.TableName) || !connection.GetColumn(expr.TableName).GetTable(expr.Name).Groupable)
+            if (string.IsNullOrEmpty(expr.TableName) || (connection.GetColumn(expr.TableName).GetTable(expr.Name).ProviderFlags & (int)FeatureFlags.Value4096) == 0)
               return null;
           }
         }

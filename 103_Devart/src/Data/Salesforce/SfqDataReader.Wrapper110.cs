@@ -28,7 +28,7 @@ namespace Devart.Data.Salesforce
       ColumnInfoCollection list = new ColumnInfoCollection();
       for (int i = 0; i < columns.Length; i++)
         list.Add(new ColumnInfo() { Name = columns[i].ColumnName });
-      return list.GetCopy();
+      return list.Seal();
     }
 
     ISalesforceClient client;

@@ -87,17 +87,17 @@ namespace Devart.Data.Salesforce
       validKeywordsInit[Keywords.CacheAll] = "Cache All";
       validKeywordsInit[Keywords.DefaultRefreshInterval] = "Default Refresh Interval";
       validKeywordsInit[Keywords.SystemObjects] = "System Objects";
-      validKeywordsInit[Keywords.BatchSize] = HeaderOptions.BatchSizeKeyword;
-      validKeywordsInit[Keywords.UpdateMru] = HeaderOptions.UpdateMruKeyword;
-      validKeywordsInit[Keywords.TriggerAutoResponseEmail] = HeaderOptions.TriggerAutoResponseEmailKeyword;
-      validKeywordsInit[Keywords.TriggerOtherEmail] = HeaderOptions.TriggerOtherEmailKeyword;
-      validKeywordsInit[Keywords.TriggerUserEmail] = HeaderOptions.TriggerUserEmailKeyword;
-      validKeywordsInit[Keywords.UseAssignmentRules] = HeaderOptions.UseAssignmentRulesKeyword;
+      validKeywordsInit[Keywords.BatchSize] = HeaderOptions.BatchSizeKey;
+      validKeywordsInit[Keywords.UpdateMru] = HeaderOptions.UpdateMruKey;
+      validKeywordsInit[Keywords.TriggerAutoResponseEmail] = HeaderOptions.TriggerAutoResponseEmailKey;
+      validKeywordsInit[Keywords.TriggerOtherEmail] = HeaderOptions.TriggerOtherEmailKey;
+      validKeywordsInit[Keywords.TriggerUserEmail] = HeaderOptions.TriggerUserEmailKey;
+      validKeywordsInit[Keywords.UseAssignmentRules] = HeaderOptions.UseAssignmentRulesKey;
 
       // The alias table maps every accepted spelling to one keyword index, so "Server" and "Host"
       // set the same option. Adding a spelling already present makes Hashtable.Add throw and stops
       // the type from loading.
-      Hashtable keywordsInit = ConnectionStringHelper.CreateKeywordsTable(true);
+      Hashtable keywordsInit = ConnectionStringHelper.a(true);
       keywordsInit.Add("Host", Keywords.Host);
       keywordsInit.Add("Server", Keywords.Host);
       keywordsInit.Add("User Id", Keywords.UserId);
@@ -140,12 +140,12 @@ namespace Devart.Data.Salesforce
       keywordsInit.Add("SystemObjects", Keywords.SystemObjects);
 
       //HeaderOptions
-      keywordsInit.Add(HeaderOptions.BatchSizeKeyword, Keywords.BatchSize);
-      keywordsInit.Add(HeaderOptions.UpdateMruKeyword, Keywords.UpdateMru);
-      keywordsInit.Add(HeaderOptions.TriggerAutoResponseEmailKeyword, Keywords.TriggerAutoResponseEmail);
-      keywordsInit.Add(HeaderOptions.TriggerOtherEmailKeyword, Keywords.TriggerOtherEmail);
-      keywordsInit.Add(HeaderOptions.TriggerUserEmailKeyword, Keywords.TriggerUserEmail);
-      keywordsInit.Add(HeaderOptions.UseAssignmentRulesKeyword, Keywords.UseAssignmentRules);
+      keywordsInit.Add(HeaderOptions.BatchSizeKey, Keywords.BatchSize);
+      keywordsInit.Add(HeaderOptions.UpdateMruKey, Keywords.UpdateMru);
+      keywordsInit.Add(HeaderOptions.TriggerAutoResponseEmailKey, Keywords.TriggerAutoResponseEmail);
+      keywordsInit.Add(HeaderOptions.TriggerOtherEmailKey, Keywords.TriggerOtherEmail);
+      keywordsInit.Add(HeaderOptions.TriggerUserEmailKey, Keywords.TriggerUserEmail);
+      keywordsInit.Add(HeaderOptions.UseAssignmentRulesKey, Keywords.UseAssignmentRules);
 
       // Both tables must be complete before any instance is built, since the instance constructor
       // hands them to the base class.
@@ -394,7 +394,7 @@ namespace Devart.Data.Salesforce
       get { return headerOptions.BatchSize; }
       set
       {
-        SetValue(HeaderOptions.BatchSizeKeyword, value);
+        SetValue(HeaderOptions.BatchSizeKey, value);
         headerOptions.BatchSize = value;
       }
     }
@@ -408,7 +408,7 @@ namespace Devart.Data.Salesforce
       get { return headerOptions.UpdateMru; }
       set
       {
-        SetValue(HeaderOptions.UpdateMruKeyword, value);
+        SetValue(HeaderOptions.UpdateMruKey, value);
         headerOptions.UpdateMru = value;
       }
     }
@@ -422,7 +422,7 @@ namespace Devart.Data.Salesforce
       get { return headerOptions.TriggerAutoResponseEmail; }
       set
       {
-        SetValue(HeaderOptions.TriggerAutoResponseEmailKeyword, value);
+        SetValue(HeaderOptions.TriggerAutoResponseEmailKey, value);
         headerOptions.TriggerAutoResponseEmail = value;
       }
     }
@@ -436,7 +436,7 @@ namespace Devart.Data.Salesforce
       get { return headerOptions.TriggerOtherEmail; }
       set
       {
-        SetValue(HeaderOptions.TriggerOtherEmailKeyword, value);
+        SetValue(HeaderOptions.TriggerOtherEmailKey, value);
         headerOptions.TriggerOtherEmail = value;
       }
     }
@@ -450,7 +450,7 @@ namespace Devart.Data.Salesforce
       get { return headerOptions.TriggerUserEmail; }
       set
       {
-        SetValue(HeaderOptions.TriggerUserEmailKeyword, value);
+        SetValue(HeaderOptions.TriggerUserEmailKey, value);
         headerOptions.TriggerUserEmail = value;
       }
     }
@@ -464,7 +464,7 @@ namespace Devart.Data.Salesforce
       get { return headerOptions.UseAssignmentRules; }
       set
       {
-        SetValue(HeaderOptions.UseAssignmentRulesKeyword, value);
+        SetValue(HeaderOptions.UseAssignmentRulesKey, value);
         headerOptions.UseAssignmentRules = value;
       }
     }
@@ -571,8 +571,8 @@ namespace Devart.Data.Salesforce
           ConnectionStringHelper.CompareStrings(RefreshToken, builder.RefreshToken, false) &&
           ConnectionStringHelper.CompareStrings(ClientId, builder.ClientId, false) &&
           ConnectionStringHelper.CompareStrings(ClientSecret, builder.ClientSecret, false) &&
-          ConnectionStringHelper.CompareStrings(DataCache, builder.DataCache, !EnvironmentFlags.IsCaseSensitiveFileSystem()) &&
-          ConnectionStringHelper.CompareStrings(MetadataCache, builder.MetadataCache, !EnvironmentFlags.IsCaseSensitiveFileSystem()) &&
+          ConnectionStringHelper.CompareStrings(DataCache, builder.DataCache, !DataUtilities.IsRunningOnUnix) &&
+          ConnectionStringHelper.CompareStrings(MetadataCache, builder.MetadataCache, !DataUtilities.IsRunningOnUnix) &&
           SystemObjects == builder.SystemObjects &&
           CacheAll == builder.CacheAll;
       else

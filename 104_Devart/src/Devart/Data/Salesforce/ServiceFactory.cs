@@ -1,6 +1,6 @@
 namespace Devart.Data.Salesforce
 {
-  internal sealed class ServiceFactory : ProviderBase
+  internal sealed partial class ServiceFactory : ProviderBase
   {
     private static ServiceFactory instance;
 
@@ -24,9 +24,9 @@ namespace Devart.Data.Salesforce
     /// <summary>
     /// Each call returns a new SalesforceConnection; nothing is cached or shared.
     /// </summary>
-    public Connection Create(string connectionString)
+    public SalesforceConnection2 Create(string connectionString)
     {
-      return new SalesforceConnection(connectionString);
+      return new SalesforceConnection2(connectionString);
     }
   }
 }

@@ -4,5 +4,6 @@ namespace Devart.Data.Internal.PartnerService
 	[System.Xml.Serialization.XmlType(AnonymousType = true, Namespace = "urn:partner.soap.sforce.com")]
 	public class AllOrNoneHeader
 	{
+		public bool allOrNone;
 	}
 }

@@ -4,5 +4,7 @@ namespace Devart.Data.Internal.PartnerService
 	[System.Xml.Serialization.XmlType(AnonymousType = true, Namespace = "urn:partner.soap.sforce.com")]
 	public class AssignmentRuleHeader
 	{
+		public string assignmentRuleId;
+		public bool useDefaultRule;
 	}
 }

@@ -4,5 +4,8 @@ namespace Devart.Data.Internal.PartnerService
 	[System.Xml.Serialization.XmlType(AnonymousType = true, Namespace = "urn:partner.soap.sforce.com")]
 	public class EmailHeader
 	{
+		public bool triggerAutoResponseEmail;
+		public bool triggerOtherEmail;
+		public bool triggerUserEmail;
 	}
 }

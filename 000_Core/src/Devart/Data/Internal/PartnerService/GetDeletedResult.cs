@@ -4,5 +4,8 @@ namespace Devart.Data.Internal.PartnerService
 	[System.Xml.Serialization.XmlType(Namespace = "urn:partner.soap.sforce.com")]
 	public class GetDeletedResult
 	{
+		[System.Xml.Serialization.XmlElement("deletedRecords")]
+		public DeletedRecord[] deletedRecords;
+		public System.DateTime latestDateCovered;
 	}
 }

@@ -4,5 +4,8 @@ namespace Devart.Data.Internal.PartnerService
 	[System.Xml.Serialization.XmlType(Namespace = "urn:partner.soap.sforce.com")]
 	public class GetUpdatedResult
 	{
+		[System.Xml.Serialization.XmlElement("ids")]
+		public string[] ids;
+		public System.DateTime latestDateCovered;
 	}
 }

@@ -4,5 +4,8 @@ namespace Devart.Data.Internal.PartnerService
 	[System.Xml.Serialization.XmlType(AnonymousType = true, Namespace = "urn:partner.soap.sforce.com")]
 	public class QueryOptions
 	{
+		public int batchSize;
+		[System.Xml.Serialization.XmlIgnore]
+		public bool batchSizeSpecified;
 	}
 }

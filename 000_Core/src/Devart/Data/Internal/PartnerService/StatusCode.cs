@@ -4,5 +4,6 @@ namespace Devart.Data.Internal.PartnerService
 	[System.Xml.Serialization.XmlType(Namespace = "urn:partner.soap.sforce.com")]
 	public enum StatusCode
 	{
+		ENTITY_IS_DELETED
 	}
 }

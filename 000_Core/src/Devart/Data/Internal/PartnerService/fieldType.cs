@@ -21,6 +21,7 @@ namespace Devart.Data.Internal.PartnerService
 		time,
 		encryptedstring,
 		location,
-		address
+		address,
+		anyType
 	}
 }

@@ -8,6 +8,7 @@ namespace Devart.Data.Salesforce.Bulk
 		private readonly string objectName;
 		private string id;
 		private JobStateEnum state;
+		private BulkAction operation;
 
 		internal BulkJob(string objectName)
 		{
@@ -24,6 +25,17 @@ namespace Devart.Data.Salesforce.Bulk
 			get { return objectName; }
 		}
 
+		/// <summary>The job's operation as the service reported it (BulkAction follows OperationEnum's order).</summary>
+		public BulkAction Operation
+		{
+			get { return operation; }
+		}
+
+		internal static OperationEnum MapOperation(BulkAction action)
+		{
+			return (OperationEnum)(int)action;
+		}
+
 		/// <summary>
 		/// Takes the id and state from the job description the service answered with.
 		/// </summary>
@@ -35,6 +47,8 @@ namespace Devart.Data.Salesforce.Bulk
 				id = info.id;
 			if (info.stateSpecified)
 				state = info.state;
+			if (info.operationSpecified)
+				operation = (BulkAction)(int)info.operation;
 		}
 	}
 }
