@@ -46,6 +46,7 @@ namespace Devart.Data.Internal.PartnerService
 		public EmailHeader EmailHeader;
 
 		[MessageBodyMember(Namespace = "urn:partner.soap.sforce.com", Order = 0)]
+		[System.Xml.Serialization.XmlElement("sObjects")]
 		public sObject[] sObjects;
 	}
 }

@@ -13,6 +13,7 @@ namespace Devart.Data.Internal.PartnerService
 		public DebuggingInfo DebuggingInfo;
 
 		[MessageBodyMember(Namespace = "urn:partner.soap.sforce.com", Order = 0)]
+		[System.Xml.Serialization.XmlElement("result")]
 		public SaveResult[] result;
 	}
 }

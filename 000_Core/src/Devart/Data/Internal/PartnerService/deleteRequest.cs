@@ -43,6 +43,7 @@ namespace Devart.Data.Internal.PartnerService
 		public DebuggingHeader DebuggingHeader;
 
 		[MessageBodyMember(Namespace = "urn:partner.soap.sforce.com", Order = 0)]
+		[System.Xml.Serialization.XmlElement("ids")]
 		public string[] ids;
 	}
 }

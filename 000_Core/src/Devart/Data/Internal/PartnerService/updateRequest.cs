@@ -49,6 +49,7 @@ namespace Devart.Data.Internal.PartnerService
 		public OwnerChangeOption[] OwnerChangeOptions;
 
 		[MessageBodyMember(Namespace = "urn:partner.soap.sforce.com", Order = 0)]
+		[System.Xml.Serialization.XmlElement("sObjects")]
 		public sObject[] sObjects;
 	}
 }
