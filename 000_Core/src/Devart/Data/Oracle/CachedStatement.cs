@@ -4,7 +4,8 @@ namespace Devart.Data.Oracle
   /// A user-defined type as one session knows it (written from its callers): the session makes it once
   /// a type (ConnectionContext2.GetStatement) and keeps it under its key, the type's 16-byte OID, which
   /// object images carry. f() is that OID, g() the type's version, h() its flags (0: an image always
-  /// carries its type header), and a(connection) the serializer of the type's values.
+  /// carries its type header), and a(connection) the serializer of the type's values. The session's
+  /// kind is 097's TypeShapeLoader, which loads the type's shape, version and flags from the server.
   /// </summary>
   internal class CachedStatement
   {
@@ -31,11 +32,11 @@ namespace Devart.Data.Oracle
 
     public byte[] f() => GetKeyBytes();
 
-    public int g() => Version;
+    public virtual int g() => Version;
 
-    public int h() => Flags;
+    public virtual int h() => Flags;
 
-    public ValueSerializer a(OracleConnection connection)
+    public virtual ValueSerializer a(OracleConnection connection)
     {
       OracleDbType kind = typeInfo.GetDbType();
       if (kind == OracleDbType.Array || kind == OracleDbType.Table)

@@ -12,7 +12,7 @@ namespace Devart.Data.Oracle
   /// LengthOffset/p), the declared size Size/d, the charset form CharsetForm/h, the precision and
   /// scale e and f, and the object type's qualified name ObjectTypeName/v.
   /// </summary>
-  internal struct ColumnInfo2
+  internal partial struct ColumnInfo2
   {
     public string Name;
     public short DataType;

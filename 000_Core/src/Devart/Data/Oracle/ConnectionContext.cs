@@ -378,6 +378,12 @@ namespace Devart.Data.Oracle
       charsetConversion = on;
     }
 
+    /// <summary>Whether the charset conversion is on (the statement's name for it).</summary>
+    public bool IsTerminator()
+    {
+      return charsetConversion;
+    }
+
     public void SetMaxStringSize(int size)
     {
       maxStringSize = size;

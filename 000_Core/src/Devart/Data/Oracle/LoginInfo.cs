@@ -59,6 +59,16 @@ namespace Devart.Data.Oracle
 
     public string ClientId { get { return Text("Client Id"); } }
 
+    /// <summary>Whether the session speaks UTF-16 to the server (the builder's Unicode).</summary>
+    public bool Unicode
+    {
+      get
+      {
+        bool unicode;
+        return bool.TryParse(Text("Unicode"), out unicode) && unicode;
+      }
+    }
+
     public OracleConnectMode ConnectMode
     {
       get

@@ -8,13 +8,13 @@ namespace Devart.Data.Oracle
   /// <summary>
   /// The provider's public connection, which no file holds; written from 097's callers (OracleQueue,
   /// OracleDatabase, OracleScript, OracleProviderFactory: new OracleConnection(connectionString), State,
-  /// Open, Close, CreateCommand). Its connection string is read by LoginInfo; Open connects the direct-mode
-  /// wire (ConnectionContext) to the listener as OracleSession.Connect does for a server name, so an
-  /// unreachable listener or a refusal is the provider's own OracleException. The logon after the
-  /// listener accepts is OracleSession's, which is not built yet (its session base ConnectionContext2 is in
-  /// no file): Open then closes the wire and says so.
+  /// Open, Close, CreateCommand). Its connection string is read by LoginInfo. With 097 built, Open logs on
+  /// through the direct-mode provider's OracleSession (OracleConnection.Session.cs); without it, Open
+  /// connects the direct-mode wire (ConnectionContext) to the listener as OracleSession.Connect does for a
+  /// server name, so an unreachable listener or a refusal is the provider's own OracleException, and after
+  /// an accept closes the wire and says that the logon is not built.
   /// </summary>
-  internal class OracleConnection : DbConnection, ICloneable
+  internal partial class OracleConnection : DbConnection, ICloneable
   {
     private string connectionString = string.Empty;
     private LoginInfo loginInfo = new LoginInfo(null);
@@ -111,9 +111,13 @@ namespace Devart.Data.Oracle
       if (state == ConnectionState.Open)
         return;
       ChangeState(ConnectionState.Connecting);
+      bool opened = false;
       ConnectionContext wire = new ConnectionContext();
       try
       {
+        OpenSession(ref opened);
+        if (opened)
+          return;
         wire.SetConnectTimeout(ConnectionTimeout);
         string user = loginInfo.UserId;
         wire.Connect(GetAddresses(), user.Length == 0 || user == "/");
@@ -121,13 +125,18 @@ namespace Devart.Data.Oracle
       finally
       {
         wire.Close();
-        ChangeState(ConnectionState.Closed);
+        ChangeState(opened ? ConnectionState.Open : ConnectionState.Closed);
       }
       throw new NotSupportedException("The listener accepted; the logon (OracleSession) is not built yet.");
     }
 
+    partial void OpenSession(ref bool opened);
+
+    partial void CloseSession();
+
     public override void Close()
     {
+      CloseSession();
       ChangeState(ConnectionState.Closed);
     }
 

@@ -81,7 +81,7 @@ namespace Devart.Data.Oracle
     public static OracleTypeInfo Create(string schema, string typeName, OracleSession session)
     {
       OracleTypeInfo info = new OracleTypeInfo(schema, typeName);
-      new TypeShapeLoader(info, session);
+      session.GetStatement(info);
       Register(info);
       return info;
     }

@@ -116,7 +116,7 @@ namespace Devart.Data.Oracle
 				// second part is still passed to the quoter.
 				if (@string != null)
 				{
-					this.parameters[i].v = IdentifierQuoter.e(@string) + "." + IdentifierQuoter.e(string2);
+					this.parameters[i].v = OracleIdentifierUtils.QuoteIdentifier(@string) + "." + OracleIdentifierUtils.QuoteIdentifier(string2);
 				}
 				this.parameters[i].j = b != 0;
 				// Newer peers add a field that is skipped, and from t() of 12 a value mapped to

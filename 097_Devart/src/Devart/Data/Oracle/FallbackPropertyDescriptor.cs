@@ -32,7 +32,7 @@ namespace Devart.Data.Oracle
 			{
 				return ((ObjectPropertyDescriptor)component).GetPropertyValue(this);
 			}
-			RowView rowView = component as RowView;
+			DbDataRowView rowView = component as DbDataRowView;
 			if (rowView != null)
 			{
 				DataRow dataRow = rowView.GetRow();
@@ -66,7 +66,7 @@ namespace Devart.Data.Oracle
 				((ObjectPropertyDescriptor)component).SetPropertyValue(this, value);
 				return;
 			}
-			RowView rowView = component as RowView;
+			DbDataRowView rowView = component as DbDataRowView;
 			if (rowView != null)
 			{
 				DataRow dataRow = rowView.GetRow();

@@ -227,7 +227,7 @@ namespace Devart.Data.Oracle
 			}
 			// One accessor is followed per level. Arrays and tables go to the array descriptor,
 			// objects recurse, and a scalar attribute yields no columns.
-			ObjectAttribute attribute = info.GetAttributes().GetAttributeByName(listAccessors[index].Name);
+			ObjectAttribute attribute = info.GetAttributes()[listAccessors[index].Name];
 			switch (attribute.GetDbType())
 			{
 			case OracleDbType.Array:
@@ -250,16 +250,16 @@ namespace Devart.Data.Oracle
 			for (int i = 0; i < attributes.Count; i++)
 			{
 				PropertyDescriptor value;
-				OracleDbType oracleDbType = attributes.GetAttributeAt(i).GetDbType();
+				OracleDbType oracleDbType = attributes[i].GetDbType();
 				// Structured attributes are wrapped so that reading them yields a bindable list
 				// instead of the raw value.
 				if (oracleDbType == OracleDbType.Array || oracleDbType == OracleDbType.Object || oracleDbType == OracleDbType.Table)
 				{
-					value = new NestedPropertyDescriptor(new FallbackPropertyDescriptor(OracleIdentifierUtils.GetObjectClrType(attributes.GetAttributeAt(i).GetDbType()), attributes.GetAttributeAt(i).GetName()), attributes.GetAttributeAt(i).GetObjectType());
+					value = new NestedPropertyDescriptor(new FallbackPropertyDescriptor(OracleIdentifierUtils.GetObjectClrType(attributes[i].GetDbType()), attributes[i].GetName()), attributes[i].GetObjectType());
 				}
 				else
 				{
-					value = new FallbackPropertyDescriptor(OracleIdentifierUtils.GetClrType(attributes.GetAttributeAt(i).GetDbType(), false), attributes.GetAttributeAt(i).GetName());
+					value = new FallbackPropertyDescriptor(OracleIdentifierUtils.GetClrType(attributes[i].GetDbType(), false), attributes[i].GetName());
 				}
 				properties.Add(value);
 			}
@@ -322,12 +322,12 @@ namespace Devart.Data.Oracle
 				LoaderStringValue ownerValue = ownerObject.GetValueForVersion(version) as LoaderStringValue;
 				if (ownerValue != null)
 				{
-					this.Value = ownerValue.GetValue(ownerValue.GetAttributes().GetAttributeByName(ownerProperty.Name));
+					this.Value = ownerValue.GetValue(ownerValue.GetAttributes()[ownerProperty.Name]);
 					return this.Value;
 				}
 				return null;
 			}
-			RowView rowView = this.owner as RowView;
+			DbDataRowView rowView = this.owner as DbDataRowView;
 			if (rowView != null)
 			{
 				Value = rowView.GetRow()[ownerProperty.Name, version];
@@ -358,7 +358,7 @@ namespace Devart.Data.Oracle
 				parent.CommitToSource();
 				return;
 			}
-			RowView rowView = owner as RowView;
+			DbDataRowView rowView = owner as DbDataRowView;
 			if (rowView != null)
 			{
 				((OracleDataTable)rowView.GetRow().Table).ApplyNestedValue(rowView, Value, ownerProperty);
@@ -383,7 +383,7 @@ namespace Devart.Data.Oracle
 				parent.EndSourceEdit();
 				return;
 			}
-			RowView rowView = this.owner as RowView;
+			DbDataRowView rowView = this.owner as DbDataRowView;
 			if (rowView != null)
 			{
 				((IEditableObject)rowView).EndEdit();
@@ -505,7 +505,7 @@ namespace Devart.Data.Oracle
 				ObjectAttributeCollection attributes = typeInfo.GetAttributes();
 				for (int i = 0; i < attributes.Count; i++)
 				{
-					ObjectAttribute attribute = attributes.GetAttributeAt(i);
+					ObjectAttribute attribute = attributes[i];
 					// Only scalar attributes are copied; nested attributes are not copied into the
 					// working copy.
 					if (attribute.ObjectType == null)
@@ -536,7 +536,7 @@ namespace Devart.Data.Oracle
 				ObjectAttributeCollection attributes = typeInfo.GetAttributes();
 				for (int i = 0; i < attributes.Count; i++)
 				{
-					ObjectAttribute attribute = attributes.GetAttributeAt(i);
+					ObjectAttribute attribute = attributes[i];
 					if (attribute.ObjectType == null)
 					{
 						target.SetRawValue(attribute, source.GetRawValue(attribute));
@@ -577,15 +577,15 @@ namespace Devart.Data.Oracle
 				{
 					if (property.PropertyType == typeof(LoaderStringValue))
 					{
-						obj = new LoaderStringValue(objectValue.GetAttributes().GetAttributeByName(property.Name).ObjectType);
+						obj = new LoaderStringValue(objectValue.GetAttributes()[property.Name].ObjectType);
 					}
 					else if (property.PropertyType == typeof(OracleNestedTable))
 					{
-						obj = new OracleNestedTable(objectValue.GetAttributes().GetAttributeByName(property.Name).ObjectType);
+						obj = new OracleNestedTable(objectValue.GetAttributes()[property.Name].ObjectType);
 					}
 					else if (property.PropertyType == typeof(OracleArray))
 					{
-						obj = new OracleArray(objectValue.GetAttributes().GetAttributeByName(property.Name).ObjectType);
+						obj = new OracleArray(objectValue.GetAttributes()[property.Name].ObjectType);
 					}
 					objectValue.SetAttributeValue(property.Name, obj);
 				}

@@ -1230,7 +1230,7 @@ namespace Devart.Data.Oracle
         /// </summary>
         protected override object CreateStatement(OracleTypeInfo typeInfo)
         {
-            CachedStatement statement = new CachedStatement(typeInfo, this);
+            CachedStatement statement = new TypeShapeLoader(typeInfo, this);
             StatementKey key = new StatementKey(statement.GetKeyBytes());
             statementCache[key] = statement;
             return statement;

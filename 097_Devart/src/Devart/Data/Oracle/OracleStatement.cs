@@ -572,7 +572,7 @@ namespace Devart.Data.Oracle
                     {
                       // This is an ordinal string comparison of the version text against "09", not
                       // a numeric one.
-                      if (string.Compare(GetSession().GetServerVersionText(), "09") >= 0)
+                      if (string.Compare(conn.j(), "09") >= 0)
                       {
                         // Character binds are clamped here: type 97 to at most 2000, blocks to
                         // 8000, other statements to 4000. Every size is raised to at least 2.
@@ -1011,7 +1011,7 @@ namespace Devart.Data.Oracle
           case StatementType.CreatePackageBody:
           case StatementType.AlterPackageBody:
           case StatementType.AlterSynonym:
-            if (string.Compare(OracleIdentifierUtils.NormalizeVersion(GetSession().ServerVersion()), "10") >= 0)
+            if (string.Compare(OracleIdentifierUtils.NormalizeVersion(conn.ServerVersion), "10") >= 0)
             {
               isResultGot = true;
               resultMsg = "24439";

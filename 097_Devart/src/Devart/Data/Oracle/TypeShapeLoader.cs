@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle
   /// Used to convert .Net type to and from Oracle Object types.
   /// </summary>
 
-  internal class TypeShapeLoader
+  internal class TypeShapeLoader : CachedStatement
   {
     private const int FlagInitial = 1;
     private const int FlagReserved = 2;
@@ -31,6 +31,7 @@ namespace Devart.Data.Oracle
     /// details; each step reads what the one before it filled in.
     /// </summary>
     internal TypeShapeLoader(OracleTypeInfo info, OracleSession conn)
+      : base(info, conn)
     {
       connection = conn;
       flags = FlagInitial;
@@ -843,6 +844,12 @@ namespace Devart.Data.Oracle
     {
       return flags;
     }
+
+    public override int g() { return typeVersion; }
+
+    public override int h() { return flags; }
+
+    public override ValueSerializer a(OracleConnection connection) { return CreateValueReader(connection); }
 
     #endregion
   }
