@@ -238,6 +238,12 @@ namespace Devart.Data.Oracle
       return NetProtocol.MaxPacketSize;
     }
 
+    /// <summary>The database charset's encoding (a large object's text on some releases).</summary>
+    internal Encoding n()
+    {
+      return EncodingOf(serverCharset);
+    }
+
     /// <summary>
     /// The session's text encoding: the listener's texts (descriptors, refusals, redirects) before
     /// the handshake names the server's charset, then the session charset's (SessionId).
@@ -377,6 +383,9 @@ namespace Devart.Data.Oracle
     {
       charsetConversion = on;
     }
+
+    /// <summary>Whether the client speaks UTF-16 (charset 1000, as OracleSession sets it for a Unicode provider).</summary>
+    internal bool q() { return sessionCharset == 1000; }
 
     /// <summary>Whether the charset conversion is on (the statement's name for it).</summary>
     public bool IsTerminator()

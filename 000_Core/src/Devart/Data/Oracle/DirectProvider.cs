@@ -8,7 +8,8 @@ namespace Devart.Data.Oracle
   /// from the base's slots and the direct-mode classes that fill them (the statement, the large-object
   /// locator, the object value, the XML value, the REF). OracleConnection opens its session through it.
   /// In Unicode the session speaks UTF-16 (charset 1000); else the system's charset (e9).
-  /// The direct mode has no ANYDATA value, and nothing calls the slots that have no direct-mode class.
+  /// The direct mode has no ANYDATA value, and nothing calls the slots that have no direct-mode class
+  /// (PrepareCommand), nor asks the buffer size of a scalar.
   /// </summary>
   internal sealed class DirectProvider : OracleProviderBase
   {
@@ -61,9 +62,23 @@ namespace Devart.Data.Oracle
       return new RefDereferencer(objNativeHandle, typeInfo, (OracleSession)env);
     }
 
+    /// <summary>
+    /// A large object's, REF's, object's or XML value's slot in a bind buffer: it lies in the statement's
+    /// value table and its slot holds 4 bytes (as OracleLobLocator's and RefDereferencer's binds have it).
+    /// </summary>
     public override int ComputeBufferSize(int type)
     {
-      throw new NotSupportedException();
+      switch (type)
+      {
+        case 108:
+        case 111:
+        case 112:
+        case 113:
+        case 114:
+          return 4;
+        default:
+          throw new NotSupportedException();
+      }
     }
 
     public override int GetMaxCharacterSize()

@@ -14,6 +14,15 @@ namespace Devart.Data.Oracle
       return session;
     }
 
+    /// <summary>The user the connection logs on as (a queue table's default schema).</summary>
+    internal string UserName
+    {
+      get { return loginInfo.UserId; }
+    }
+
+    /// <summary>The trace component that restarts its tracing each time the connection opens (OracleTrace.Connection).</summary>
+    internal OracleTrace Trace { get; set; }
+
     partial void OpenSession(ref bool opened)
     {
       ConnectionContext2 opening = new DirectProvider(loginInfo.Unicode).CreateSession();

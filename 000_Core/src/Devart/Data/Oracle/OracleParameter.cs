@@ -37,6 +37,15 @@ namespace Devart.Data.Oracle
       return value as string ?? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
     }
 
+    /// <summary>A slot's long-value callback (ColumnInfo2.Converter): its context is the LobChunk, whose next piece it opens.</summary>
+    internal static int BindLob(object context, IntPtr index, int row, out LobChunk chunk)
+    {
+      chunk = context as LobChunk;
+      if (chunk != null)
+        chunk.a();
+      return -24200;
+    }
+
     public OracleDbType OracleDbType
     {
       get { return typeSet ? oracleDbType : FromValue(Value); }

@@ -152,5 +152,32 @@ namespace Devart.Data.Oracle
     public RawStringDecoder.ColumnType o() { return ReadRowId(); }
 
     public int a(byte[] buffer, int offset, int count) { return ReadInto(buffer, offset, count); }
+
+    /// <summary>
+    /// Reads a long byte string piece by piece (the row reader's long values): up to count bytes into buffer
+    /// at offset, answers how many came. state is 0 before the value, the bytes left of its current part
+    /// while it goes on and -1 once it ended; part is 1 while it comes in parts (the chunked form).
+    /// </summary>
+    public int a(byte[] buffer, int offset, int count, ref int state, ref int part)
+    {
+      if (state == 0)
+      {
+        byte length = packet.ReadByte();
+        part = length == ChunkedLength ? 1 : 0;
+        state = length == 0 || length == NullLength ? -1 : part == 1 ? ReadSB4() : length;
+        if (state <= 0)
+          state = -1;
+      }
+      int read = 0;
+      while (read < count && state > 0)
+      {
+        buffer[offset + read++] = packet.ReadByte();
+        if (--state == 0)
+          state = part == 1 ? ReadSB4() : -1;
+        if (state <= 0)
+          state = -1;
+      }
+      return read;
+    }
   }
 }

@@ -17,7 +17,7 @@ namespace Devart.Data.Oracle
 
     private static void Write(TraceEventType type, string kind, MonitorTracePoint point, object sender)
     {
-      IDbConnection connection = sender as IDbConnection;
+      System.Data.Common.DbConnection connection = sender as System.Data.Common.DbConnection;
       string name = connection != null ? connection.DataSource : (sender == null ? string.Empty : sender.GetType().Name);
       if (source.Switch.ShouldTrace(type))
         source.TraceEvent(type, 0, string.Format(CultureInfo.InvariantCulture, "{0} {1}: {2}", kind, point, name));

@@ -23,7 +23,7 @@ namespace Devart.Data.Oracle
                 }
                 else
                 {
-                    this.WriteTyped(array.hi(i), array.a().dde);
+                    this.WriteTyped(array[i], array.MetaData.dde);
                 }
             }
             // The total size is patched into the header two bytes after the start once all
@@ -82,7 +82,7 @@ namespace Devart.Data.Oracle
         {
             reader.ReadByte();
             int count = this.ReadLength();
-            var attribute = array.a().dde;
+            var attribute = array.MetaData.dde;
             for (var i = 0; i < count; i++)
             {
                 var element = base.ReadTyped(attribute);

@@ -836,7 +836,7 @@ namespace Devart.Data.Oracle
         parameters[0].IndicatorOffset = position;
         position += 2;
         parameters[0].ValueOffset = position;
-        parameters[0].ValueLength = session.GetTypeMapper().GetBufferSize(parameters[0].DataType);
+        parameters[0].ValueLength = session.GetProvider().ComputeBufferSize(parameters[0].DataType);
         position += parameters[0].ValueLength;
         parameters[1].Name = "2";
         parameters[1].DataType = 108;
@@ -853,7 +853,7 @@ namespace Devart.Data.Oracle
         Encoding encoding;
 
         // The text is encoded to match the LOB character format that the server reports.
-        if (!session.GetTypeMapper().IsUnicodeLob())
+        if (!session.GetProvider().IsUnicodeSupported())
           encoding = Encoding.Default;
         else
           encoding = Encoding.Unicode;
@@ -917,7 +917,7 @@ namespace Devart.Data.Oracle
         buffer[position] = buffer[position + 1] = byte.MaxValue;
         position += 2;
         parameters[1].ValueOffset = position;
-        parameters[1].ValueLength = session.GetTypeMapper().GetBufferSize(parameters[1].DataType);
+        parameters[1].ValueLength = session.GetProvider().ComputeBufferSize(parameters[1].DataType);
         OracleCollectionSerializer serializer =  new OracleCollectionSerializer(null, xmlType);
         values[parameters[0].ValueOffset] = serializer.Serialize(this.data);
         statement.BindParameters(parameters, buffer, values);

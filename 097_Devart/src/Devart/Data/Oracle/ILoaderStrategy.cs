@@ -162,7 +162,7 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		private void ToggleConstraints(bool disable)
 		{
-			using (OracleCommand command = this.Connection.n())
+			using (OracleCommand command = this.Connection.CreateCommand())
 			{
 				string owner;
 				string table;
@@ -304,7 +304,7 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		private void ToggleIndexes(bool disable)
 		{
-			using (OracleCommand command = this.Connection.n())
+			using (OracleCommand command = this.Connection.CreateCommand())
 			{
 				string owner;
 				string table;
@@ -420,7 +420,7 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		private void ToggleTriggers(bool disable)
 		{
-			using (OracleCommand command = this.Connection.n())
+			using (OracleCommand command = this.Connection.CreateCommand())
 			{
 				System.Text.StringBuilder sql = new System.Text.StringBuilder(128);
 				sql.Append("ALTER TABLE ");
@@ -476,7 +476,7 @@ namespace Devart.Data.Oracle
 		}
 		private void ToggleLogging(bool disable)
 		{
-			using (OracleCommand command = this.Connection.n())
+			using (OracleCommand command = this.Connection.CreateCommand())
 			{
 				System.Text.StringBuilder sql = new System.Text.StringBuilder(128);
 				sql.Append("ALTER TABLE ");

@@ -47,7 +47,7 @@ namespace Devart.Data.Oracle
 			}
 			if (this.expression != null && this.expression != "")
 			{
-				this.typeInfo = OracleTypeInfo.a(this.expression, connection);
+				this.typeInfo = OracleTypeInfo.a(this.expression, connection.GetSession());
 			}
 			return this.typeInfo;
 		}
@@ -66,11 +66,11 @@ namespace Devart.Data.Oracle
 		{
 			get
 			{
-				return (ColumnDefinition)this.c(name);
+				return (ColumnDefinition)this.GetItem(name);
 			}
 			set
 			{
-				base.a(name, value);
+				base.SetItem(name, value);
 			}
 		}
 		/// <summary>
@@ -92,7 +92,7 @@ namespace Devart.Data.Oracle
 		public int AddColumn(string name, OracleDbType dbType, int size, int precision, int scale, string dateFormat)
 		{
 			ColumnDefinition column = new ColumnDefinition(name, dbType, size, precision, scale, dateFormat);
-			return this.a(column);
+			return this.Add(column);
 		}
 	}
 }

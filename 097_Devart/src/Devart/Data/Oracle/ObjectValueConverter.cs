@@ -21,7 +21,7 @@ namespace Devart.Data.Oracle
 		/// </summary>
 		private Hashtable objectBuffer;
 		public ObjectValueConverter(OracleSession A_0, int A_1, int A_2, Type A_3, OracleTypeInfo A_4)
-			: base(A_0, A_1, A_2, A_3, A_0.i().kw() ? Encoding.Unicode : A_0.WireStream.p(), A_4)
+			: base(A_0, A_1, A_2, A_3, A_0.GetProvider().IsUnicodeSupported() ? Encoding.Unicode : A_0.WireStream.p(), A_4)
 		{
 		}
 

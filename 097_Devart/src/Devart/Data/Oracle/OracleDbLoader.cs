@@ -332,7 +332,7 @@ namespace Devart.Data.Oracle
 							if (!(bool)schemaTable.Rows[num]["IsReadOnly"])
 							{
 								ColumnDefinition oracleLoaderColumn = new ColumnDefinition();
-								oracleLoaderColumn.Name = text;
+								oracleLoaderColumn.ParameterName = text;
 								oracleLoaderColumn.DbType = (OracleDbType)schemaTable.Rows[num]["ProviderType"];
 								int num2 = (int)schemaTable.Rows[num]["ColumnSize"];
 								// Ordinal is set to the reported column size, not the column

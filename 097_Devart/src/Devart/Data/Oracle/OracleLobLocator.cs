@@ -52,7 +52,7 @@ namespace Devart.Data.Oracle
             lobType = type;
             locator = locatorBytes;
             charsetForm = form;
-            if ((context.i().kw() || form == 2) && (type == 112))
+            if ((context.GetProvider().IsUnicodeSupported() || form == 2) && (type == 112))
             {
                 charsetId = 1000;
             }
@@ -81,7 +81,7 @@ namespace Devart.Data.Oracle
                 charsetForm = 2;
                 charsetId = 1000;
             }
-            if ((context.i().kw()) && (mode != LobCreateMode.a))
+            if ((context.GetProvider().IsUnicodeSupported()) && (mode != LobCreateMode.a))
             {
                 charsetId = 1000;
             }
@@ -235,7 +235,7 @@ namespace Devart.Data.Oracle
                 }
                 else
                 {
-                    return EncodingConstants.a;
+                    return Encoding.BigEndianUnicode;
                 }
             }
             else if (charsetForm == 2)
@@ -705,7 +705,7 @@ namespace Devart.Data.Oracle
                 binds[0].m = 2;
                 binds[0].n = 4;
                 binds[0].o = 0;
-                h().a(lobType, charsetForm, binds[0].ad).@if(data, binds[0].m, this);
+                h().CreateConverter(lobType, charsetForm, binds[0].ad).@if(data, binds[0].m, this);
                 binds[1].dqk = "2";
                 binds[1].c = 3;
                 binds[1].o = 0x132;
@@ -755,7 +755,7 @@ namespace Devart.Data.Oracle
                 binds[0].m = 2;
                 binds[0].n = 4;
                 binds[0].o = 0;
-                h().a(binds[0].c, charsetForm, binds[0].ad).@if(data, binds[0].m, this);
+                h().CreateConverter(binds[0].c, charsetForm, binds[0].ad).@if(data, binds[0].m, this);
                 binds[1].dqk = "2";
                 binds[1].c = 3;
                 binds[1].o = 0x132;
@@ -801,13 +801,13 @@ namespace Devart.Data.Oracle
                 binds[1].m = 8;
                 binds[1].n = 4;
                 binds[1].o = 6;
-                h().a(binds[1].c, charsetForm, binds[1].ad).@if(data, binds[1].m, this);
+                h().CreateConverter(binds[1].c, charsetForm, binds[1].ad).@if(data, binds[1].m, this);
                 binds[2].dqk = "2";
                 binds[2].c = ((OracleLobLocator)other).GetOracleType();
                 binds[2].m = 0x12e;
                 binds[2].n = 4;
                 binds[2].o = 300;
-                h().a(binds[2].c, charsetForm, binds[2].ad).@if(data, binds[2].m, other);
+                h().CreateConverter(binds[2].c, charsetForm, binds[2].ad).@if(data, binds[2].m, other);
                 statement.BindParameters(binds, data, null);
                 statement.Execute(1, BindTarget.a);
             }
@@ -838,7 +838,7 @@ namespace Devart.Data.Oracle
                 binds[0].o = 0;
                 binds[0].m = 2;
                 binds[0].n = 4;
-                h().a(binds[0].c, charsetForm, binds[0].ad).@if(data, binds[0].m, this);
+                h().CreateConverter(binds[0].c, charsetForm, binds[0].ad).@if(data, binds[0].m, this);
                 statement.BindParameters(binds, data, null);
                 statement.Execute(1, BindTarget.a);
                 int position = binds[0].m;
@@ -888,7 +888,7 @@ namespace Devart.Data.Oracle
                     binds[0].o = 0;
                     binds[0].m = 2;
                     binds[0].n = 4;
-                    h().a(binds[0].c, charsetForm, binds[0].ad).@if(data, binds[0].m, this);
+                    h().CreateConverter(binds[0].c, charsetForm, binds[0].ad).@if(data, binds[0].m, this);
                     binds[1].dqk = "2";
                     binds[1].c = 5;
                     binds[1].m = 0x12e;
@@ -903,10 +903,10 @@ namespace Devart.Data.Oracle
                     binds[2].o = 0x516;
                     statement.BindParameters(binds, data, values);
                     statement.Execute(1, BindTarget.a);
-                    DataReaderBase reader = h().a(binds[1].c, charsetForm, binds[1].ad);
+                    DataReaderBase reader = h().CreateConverter(binds[1].c, charsetForm, binds[1].ad);
                     reader.iw(values);
                     directoryName = reader.ib(data, binds[1].m, 0x3e8);
-                    reader = h().a(binds[2].c, charsetForm, binds[2].ad);
+                    reader = h().CreateConverter(binds[2].c, charsetForm, binds[2].ad);
                     reader.iw(values);
                     name = reader.ib(data, binds[2].m, 0x3e8);
                     return;
@@ -937,7 +937,7 @@ namespace Devart.Data.Oracle
                 binds[0].o = 0;
                 binds[0].m = 2;
                 binds[0].n = 4;
-                h().a(binds[0].c, charsetForm, binds[0].ad).@if(data, binds[0].m, this);
+                h().CreateConverter(binds[0].c, charsetForm, binds[0].ad).@if(data, binds[0].m, this);
                 statement.BindParameters(binds, data, null);
                 statement.Execute(1, BindTarget.a);
             }
@@ -984,7 +984,7 @@ namespace Devart.Data.Oracle
                 binds[1].m = 8;
                 binds[1].n = 4;
                 binds[1].o = 6;
-                h().a(binds[1].c, charsetForm, binds[1].ad).@if(data, binds[1].m, this);
+                h().CreateConverter(binds[1].c, charsetForm, binds[1].ad).@if(data, binds[1].m, this);
                 statement.BindParameters(binds, data, null);
                 statement.Execute(1, BindTarget.a);
             }
@@ -1022,7 +1022,7 @@ namespace Devart.Data.Oracle
                 binds[1].m = 8;
                 binds[1].n = 4;
                 binds[1].o = 6;
-                h().a(binds[1].c, charsetForm, binds[1].ad).@if(data, binds[1].m, this);
+                h().CreateConverter(binds[1].c, charsetForm, binds[1].ad).@if(data, binds[1].m, this);
                 statement.BindParameters(binds, data, null);
                 statement.Execute(1, BindTarget.a);
             }
@@ -1055,7 +1055,7 @@ namespace Devart.Data.Oracle
                 binds[1].m = 8;
                 binds[1].n = 4;
                 binds[1].o = 6;
-                h().a(binds[1].c, charsetForm, binds[1].ad).@if(data, binds[1].m, this);
+                h().CreateConverter(binds[1].c, charsetForm, binds[1].ad).@if(data, binds[1].m, this);
                 statement.BindParameters(binds, data, null);
                 statement.Execute(1, BindTarget.a);
             }
@@ -1089,7 +1089,7 @@ namespace Devart.Data.Oracle
                 binds[1].m = 8;
                 binds[1].n = 4;
                 binds[1].o = 6;
-                h().a(binds[1].c, charsetForm, binds[1].ad).@if(data, binds[1].m, this);
+                h().CreateConverter(binds[1].c, charsetForm, binds[1].ad).@if(data, binds[1].m, this);
                 statement.BindParameters(binds, data, null);
                 statement.Execute(1, BindTarget.a);
             }
@@ -1159,7 +1159,7 @@ namespace Devart.Data.Oracle
                 binds[1].n = 0x3e8;
                 binds[1].d = 0x3e8;
                 binds[1].o = 0x12e;
-                DataReaderBase reader = h().a(binds[1].c, charsetForm, binds[1].ad);
+                DataReaderBase reader = h().CreateConverter(binds[1].c, charsetForm, binds[1].ad);
                 reader.iw(values);
                 reader.@if(data, binds[1].m, directory);
                 binds[2].dqk = "3";
@@ -1168,7 +1168,7 @@ namespace Devart.Data.Oracle
                 binds[2].n = 0x3e8;
                 binds[2].d = 0x3e8;
                 binds[2].o = 0x518;
-                reader = h().a(binds[2].c, charsetForm, binds[2].ad);
+                reader = h().CreateConverter(binds[2].c, charsetForm, binds[2].ad);
                 reader.iw(values);
                 reader.@if(data, binds[2].m, fileName);
                 statement.BindParameters(binds, data, values);

@@ -348,6 +348,13 @@ namespace Devart.Data.Oracle
       }
     }
 
+    internal void StartAllTracing()
+    {
+      // Session trace is started first, as StopAllTracing stops it first.
+      StartTrace();
+      StartPlSqlTrace();
+    }
+
     internal void StopAllTracing()
     {
       // Session trace is stopped first. If that throws, the PL/SQL trace stays on.
@@ -425,7 +432,7 @@ namespace Devart.Data.Oracle
 
         OracleCommand cmd = new OracleCommand("DBMS_TRACE.SET_PLSQL_TRACE", _conn);
         cmd.CommandType = CommandType.StoredProcedure;
-        cmd.Parameters.Add("trace_level", (int)_traceLevel);
+        cmd.Parameters.AddWithValue("trace_level", (int)_traceLevel);
         cmd.ExecuteNonQuery();
 
         _state |= TraceState.EnabledRun;
@@ -486,7 +493,7 @@ namespace Devart.Data.Oracle
 
       OracleCommand cmd = new OracleCommand("DBMS_TRACE.comment_plsql_trace", _conn);
       cmd.CommandType = CommandType.StoredProcedure;
-      cmd.Parameters.Add("comment", value);
+      cmd.Parameters.AddWithValue("comment", value);
       cmd.ExecuteNonQuery();
     }
 
@@ -510,7 +517,7 @@ namespace Devart.Data.Oracle
 
       OracleCommand cmd = new OracleCommand("DBMS_TRACE.limit_plsql_trace", _conn);
       cmd.CommandType = CommandType.StoredProcedure;
-      cmd.Parameters.Add("limit", value);
+      cmd.Parameters.AddWithValue("limit", value);
       cmd.ExecuteNonQuery();
     }
 

@@ -464,7 +464,7 @@ namespace Devart.Data.Oracle
                         return new OracleIntervalText(str);
 
                     case OracleDbType.Number:
-                        return OracleNumber.b(str);
+                        return OracleNumber.Parse(str);
 
                     case OracleDbType.TimeStamp:
                     case OracleDbType.TimeStampLTZ:
@@ -480,7 +480,7 @@ namespace Devart.Data.Oracle
                                 OracleDbType t = typeArray[i];
                                 try
                                 {
-                                    return OracleTimeStampValue.a(str, t);
+                                    return OracleTimeStampValue.Parse(str, t);
                                 }
                                 catch
                                 {
@@ -488,29 +488,29 @@ namespace Devart.Data.Oracle
                             }
                             // When every attempt fails, this repeats the time zone parse outside
                             // any try block so its exception reaches the caller.
-                            return OracleTimeStampValue.a(str, OracleDbType.TimeStampTZ);
+                            return OracleTimeStampValue.Parse(str, OracleDbType.TimeStampTZ);
                         }
-                        return er.b(str);
+                        return OracleTimeStampValue.Parse(str, this.DbType);
 
                     case OracleDbType.IntervalDS:
                         if (!OracleIdentifierUtils.ckt)
                         {
-                            return DecimalValue.a(str);
+                            return DecimalValue.Parse(str);
                         }
-                        return hn.b(str);
+                        return DecimalValue.Parse(str);
 
                     case OracleDbType.IntervalYM:
                         if (!OracleIdentifierUtils.ckt)
                         {
-                            return DateTimeValue.a(str);
+                            return DateTimeValue.Parse(str);
                         }
-                        return f5.b(str);
+                        return DateTimeValue.Parse(str);
 
                     case OracleDbType.Date:
-                        return OracleDateValue.a(str);
+                        return OracleDateValue.Parse(str);
 
                     case OracleDbType.Raw:
-                        return OracleBinaryValue.a(str);
+                        return OracleBinaryValue.Parse(str);
 
                     case OracleDbType.Ref:
                         return new gu(str);
@@ -627,7 +627,7 @@ namespace Devart.Data.Oracle
             {
                 // The value is cast directly, so it must be the date value type this converter
                 // produces.
-                return ((OracleDateValue) value).h();
+                return ((OracleDateValue) value).ToDateTime();
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }
@@ -667,7 +667,7 @@ namespace Devart.Data.Oracle
             string str = value as string;
             if (str != null)
             {
-                return OracleBinaryValue.a(str);
+                return OracleBinaryValue.Parse(str);
             }
             byte[] buffer = value as byte[];
             if (buffer != null)
@@ -684,7 +684,7 @@ namespace Devart.Data.Oracle
             {
                 // The value is cast directly, so it must be the binary value type this converter
                 // produces.
-                return ((OracleBinaryValue) value).b();
+                return ((OracleBinaryValue) value).GetValue();
             }
             return base.ConvertTo(context, culture, value, destinationType);
         }

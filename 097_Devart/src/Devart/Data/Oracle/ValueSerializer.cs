@@ -151,7 +151,7 @@ namespace Devart.Data.Oracle
             }
             for (; index < value.a().e().Count; index++)
             {
-                attribute = value.a().e().a(index);
+                attribute = value.a().e()[index];
                 fieldValue = value.GetField(attribute);
                 if (fieldValue == null || fieldValue == (object) System.DBNull.Value)
                 {
@@ -375,7 +375,7 @@ namespace Devart.Data.Oracle
             result.SetAt(attribute, value);
             for (var i = 1; i < typeInfo.e().Count; i++)
             {
-                attribute = typeInfo.e().a(i);
+                attribute = typeInfo.e()[i];
                 result.SetAt(attribute, this.ReadTyped(attribute));
             }
             return result;
