@@ -140,10 +140,11 @@ namespace Devart.Common
       get { return Constraints; }
     }
 
-    /// <summary>The schema table of the reader being filled from (null outside a fill).</summary>
+    /// <summary>The schema table of the reader being filled from (null outside a fill); a table that reads its schema ahead sets it.</summary>
     protected DataTable BaseSchemaTable
     {
       get { return schemaTable; }
+      set { schemaTable = value; }
     }
 
     /// <summary>What a fill does with result columns the table lacks.</summary>

@@ -98,6 +98,11 @@ namespace Devart.Data.Oracle
       return (OracleDataReader)ExecuteDbDataReader(CommandBehavior.Default);
     }
 
+    public new OracleDataReader ExecuteReader(CommandBehavior behavior)
+    {
+      return (OracleDataReader)ExecuteDbDataReader(behavior);
+    }
+
     public override void Cancel()
     {
     }

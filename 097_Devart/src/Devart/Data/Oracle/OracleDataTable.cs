@@ -41,7 +41,7 @@ namespace Devart.Data.Oracle
     {
       this.flatMode = true;
       this.accessMode = SchemaMode.Default;
-      this.columnTypes = IntParser.CreateHashtable(true);
+      this.columnTypes = CommonHelpers.CreateHashtable(true);
     }
 
     public OracleDataTable(string name) : this()
@@ -76,7 +76,7 @@ namespace Devart.Data.Oracle
     {
       this.flatMode = true;
       this.accessMode = SchemaMode.Default;
-      this.columnTypes = IntParser.CreateHashtable(true);
+      this.columnTypes = CommonHelpers.CreateHashtable(true);
     }
 
     #region Event handlers
@@ -161,15 +161,15 @@ namespace Devart.Data.Oracle
     /// </summary>
     protected virtual DataTable ReadSchemaTable()
     {
-      if (SchemaTable == null)
+      if (BaseSchemaTable == null)
       {
-        IDataReader reader = Reader;
+        IDataReader reader = FDataReader;
         bool reported = false;
         if (reader == null || reader.IsClosed)
         {
           if (TableAdapter.SelectCommand == null || TableAdapter.SelectCommand.Connection == null)
             return null;
-          reader = TableAdapter.SelectCommand.ExecuteReader(LoadOption | CommandBehavior.SingleResult | CommandBehavior.SchemaOnly |
+          reader = TableAdapter.SelectCommand.ExecuteReader(FillCommandBehavior | CommandBehavior.SingleResult | CommandBehavior.SchemaOnly |
             CommandBehavior.SequentialAccess);
           reported = true;
         }
@@ -188,7 +188,7 @@ namespace Devart.Data.Oracle
               b &= ~CommandBehavior.KeyInfo;
             r.SetCommandBehavior(b);
           }
-          SchemaTable = reader.GetSchemaTable();
+          BaseSchemaTable = reader.GetSchemaTable();
         }
         finally
         {
@@ -198,7 +198,7 @@ namespace Devart.Data.Oracle
         }
       }
 
-      return this.SchemaTable;
+      return this.BaseSchemaTable;
     }
 
     protected virtual string BuildQualifiedName(string schema, string name)
@@ -220,11 +220,11 @@ namespace Devart.Data.Oracle
 
       OracleDataAdapter adapter = new OracleDataAdapter();
       InternalTableAdapter = adapter;
-      InternalTableAdapter.SelectCommand = InternalSelectCommand;
+      InternalTableAdapter.SelectCommand = BaseSelectCommand;
       adapter.ReturnProviderSpecificTypes = ReturnProviderSpecificTypes;
 
       OracleCommandBuilder builder = new OracleCommandBuilder(adapter);
-      InternalCommandBuilder = builder;
+      FCommandBuilder = builder;
       builder.ProviderSpecificValues = this.providerSpecificValues;
       builder.ProviderSpecificTypes = this.providerSpecificTypes;
 
@@ -256,7 +256,7 @@ namespace Devart.Data.Oracle
     /// </summary>
     protected override void LoadColumnTypes(bool keyInfoAvailable)
     {
-      OracleDataReader r = this.Reader as OracleDataReader;
+      OracleDataReader r = this.FDataReader as OracleDataReader;
       if (r != null)
         r.SetDetectFields(true);
 
@@ -270,7 +270,7 @@ namespace Devart.Data.Oracle
         this.columnTypes = new Hashtable();
         for (int i = 0; i < fcount; i++)
         {
-          object index = SchemaColumnIndex[i];
+          object index = FColumnOrdinals[i];
           if (index != null)
           {
             int index2 = (int)index;
@@ -296,17 +296,17 @@ namespace Devart.Data.Oracle
       }
       else
       {
-        OracleDataReader r = this.Reader as OracleDataReader;
+        OracleDataReader r = this.FDataReader as OracleDataReader;
         if (r != null)
         {
           r.SetSchemaMode(this.accessMode);
-          this.SchemaColumnIndex = new Hashtable();
+          this.FColumnOrdinals = new Hashtable();
           r.SetDetectFields(true);
 
           // Objects are expanded into dotted field columns only when FlatMode is off and
           // ExpandObjects is on; every other path below makes the same test.
           OracleDataAdapter.ConfigureSchemaTable(this, r, this.TableMapping, this.ReturnProviderSpecificTypes,
-            this.SchemaColumnIndex, out this.columnTypes, (!this.flatMode && this.expandObjects), MissingSchemaAction);
+            this.FColumnOrdinals, out this.columnTypes, (!this.flatMode && this.expandObjects), MissingSchemaAction);
 
           // Key detection runs only when every schema row that names both a base table and a base
           // schema names the same pair; a result drawn from two tables leaves tableName null, so
@@ -351,7 +351,7 @@ namespace Devart.Data.Oracle
               List<DataColumn> keyColumns = new List<DataColumn>();
               for (int i = 0; i < schemaRowCount; i++)
               {
-                int index = (int)SchemaColumnIndex[i];
+                int index = (int)FColumnOrdinals[i];
                 if (index >= 0)
                 {
                   DataRow row = schemaTable.Rows[i];
@@ -379,9 +379,9 @@ namespace Devart.Data.Oracle
             // came from several tables and no key was detected.
             for (int i = 0; i < schemaRowCount; i++)
             {
-              if (SchemaColumnIndex.ContainsKey(i))
+              if (FColumnOrdinals.ContainsKey(i))
               {
-                int index = (int)SchemaColumnIndex[i];
+                int index = (int)FColumnOrdinals[i];
                 if (index >= 0)
                 {
                   DataRow row = schemaTable.Rows[i];
@@ -432,7 +432,7 @@ namespace Devart.Data.Oracle
               for (int i = 0; i < schemaTable.Rows.Count; i++)
                 if ((schemaTable.Rows[i][SchemaTableColumn.BaseColumnName] as string) == cname)
               {
-                index = (int)SchemaColumnIndex[i];
+                index = (int)FColumnOrdinals[i];
                 break;
               }
               // One index column that is missing from the result rules out the whole index, since
@@ -526,7 +526,7 @@ namespace Devart.Data.Oracle
         LoaderStringValue obj = value as LoaderStringValue;
         if (obj != null)
         {
-          ReadFields(this.Columns[(int)SchemaColumnIndex[sourceIndex]].ColumnName + ".", obj, row, obj.GetAttributes());
+          ReadFields(this.Columns[(int)FColumnOrdinals[sourceIndex]].ColumnName + ".", obj, row, obj.GetAttributes());
         }
       }
       else
@@ -544,15 +544,15 @@ namespace Devart.Data.Oracle
         base.FillRowValues(row);
       else
       {
-        int count = this.Reader.FieldCount;
+        int count = this.FDataReader.FieldCount;
         for (int index = 0; index < count; index++)
         {
-          object col = this.SchemaColumnIndex[index];
+          object col = this.FColumnOrdinals[index];
           int colIndex = -1;
           if (col != null)
             colIndex = (int)col;
 
-          SetColumnValue(row, colIndex, this.Reader, index);
+          SetColumnValue(row, colIndex, this.FDataReader, index);
         }
       }
     }
@@ -765,7 +765,7 @@ namespace Devart.Data.Oracle
     /// </summary>
     protected override int Fill(DbCommand command, int mode, int totalRecords)
     {
-      CommandBehavior mode2 = LoadOption;
+      CommandBehavior mode2 = FillCommandBehavior;
       if (command.Connection != null && command.Connection.State == ConnectionState.Closed)
       {
         command.Connection.Open();
@@ -845,7 +845,7 @@ namespace Devart.Data.Oracle
     {
       ArrayList items = new ArrayList();
       bool reg = SetAllValues;
-      CommandBuilder.SetAllValues = reg;
+      FCommandBuilder.SetAllValues = reg;
 
       if (columnTypes.Count > 0 && !flatMode)
       {
@@ -964,7 +964,7 @@ namespace Devart.Data.Oracle
 
     public DataTableMapping TableMapping
     {
-      get { return InternalMapping; }
+      get { return BaseDataTableMapping; }
     }
 
     [DefaultValue(true)]
@@ -1021,7 +1021,7 @@ namespace Devart.Data.Oracle
     {
       get
       {
-        if (InternalCommandBuilder == null)
+        if (FCommandBuilder == null)
           return providerSpecificValues;
         else
           return AdapterOptions.ProviderSpecificValues;
@@ -1031,7 +1031,7 @@ namespace Devart.Data.Oracle
         if (ProviderSpecificValues != value)
         {
           providerSpecificValues = value;
-          if (InternalCommandBuilder != null)
+          if (FCommandBuilder != null)
             AdapterOptions.ProviderSpecificValues = value;
         }
       }
@@ -1042,7 +1042,7 @@ namespace Devart.Data.Oracle
     {
       get
       {
-        if (InternalCommandBuilder == null)
+        if (FCommandBuilder == null)
           return providerSpecificTypes;
         else
           return AdapterOptions.ProviderSpecificTypes;
@@ -1052,7 +1052,7 @@ namespace Devart.Data.Oracle
         if (ProviderSpecificTypes != value)
         {
           providerSpecificTypes = value;
-          if (InternalCommandBuilder != null)
+          if (FCommandBuilder != null)
             AdapterOptions.ProviderSpecificTypes = value;
         }
       }
@@ -1060,7 +1060,7 @@ namespace Devart.Data.Oracle
 
     protected OracleCommandBuilder AdapterOptions
     {
-      get { return (OracleCommandBuilder)CommandBuilder; }
+      get { return (OracleCommandBuilder)FCommandBuilder; }
     }
 
     protected virtual void ReleaseRowValue(object value)
@@ -1075,7 +1075,7 @@ namespace Devart.Data.Oracle
 
     internal Hashtable GetColumnMap
     {
-      get { return SchemaColumnIndex; }
+      get { return FColumnOrdinals; }
     }
     #region ITypedList Members
 
