@@ -78,7 +78,7 @@ namespace Devart.Data.Oracle
 			OracleTypeInfo type_item = typeInfo.dde.GetObjectType();
 			for(; values != null && i < values.Count; i++)
 			{
-				ObjectPropertyDescriptor tmp = new ObjectPropertyDescriptor(values.hi(i), type_item, false, this);
+				ObjectPropertyDescriptor tmp = new ObjectPropertyDescriptor(values[i], type_item, false, this);
 				tmp.Position = i;
 				array.SetValue(tmp, index + i);
 			}
@@ -161,7 +161,7 @@ namespace Devart.Data.Oracle
 				if(index >= values.Count)
 					srcobj = null;
 				else
-					srcobj = values.hi(index);
+					srcobj = values[index];
 
 				// GetCachedItem pads the cache with nulls, so the assignment below is in range.
 				ObjectPropertyDescriptor tmp = GetCachedItem(index);
