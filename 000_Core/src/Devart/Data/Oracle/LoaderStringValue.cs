@@ -21,6 +21,12 @@ namespace Devart.Data.Oracle
       this.typeInfo = typeInfo;
     }
 
+    /// <summary>A new value of the type of that name, as the connection's session knows it (an empty object parameter's).</summary>
+    public LoaderStringValue(string typeName, OracleConnection connection)
+      : this(OracleTypeInfo.a(typeName, connection.GetSession()))
+    {
+    }
+
     public OracleTypeInfo TypeInfo { get { return typeInfo; } }
 
     public OracleTypeInfo a() { return typeInfo; }

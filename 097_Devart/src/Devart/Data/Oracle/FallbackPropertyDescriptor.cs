@@ -91,7 +91,7 @@ namespace Devart.Data.Oracle
 				}
 				else
 				{
-					rowView.SetColumnValue(columnName, value);
+					rowView.SetColumnValue(dataRow.Table.Columns[columnName], value, this);
 				}
 			}
 		}
