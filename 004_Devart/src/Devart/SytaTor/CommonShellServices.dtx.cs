@@ -5,6 +5,21 @@ namespace Devart.SytaTor
 {
     #region Enums
 
+#if QUERYBUILDER_QUALIFICATION_COPY // 023's QualificationType (same values) is the one built
+    /// <summary>
+    /// The statement qualification mode.
+    /// </summary>
+    public enum QualificationType
+    {
+        /// <summary>
+        /// How far names are qualified in generated statements, from table up to database.
+        /// </summary>
+        AppendTable,
+        AppendSchema,
+        AppendDatabase
+    }
+
+#endif
     /// <summary>
     /// The statement quotation mode.
     /// </summary>
