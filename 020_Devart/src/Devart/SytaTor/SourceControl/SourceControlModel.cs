@@ -7,7 +7,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Devart.SytaTor.Controls;
 using Devart.SytaTor.Repository;
-using Devart.SytaTor.Server;
+using Devart.SytaTor.Compare;
 using Devart.SytaTor.Utils;
 
 namespace Devart.SytaTor.SourceControl

@@ -5,7 +5,6 @@ using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.Repository;
 using Devart.Shell;
 using Devart.Shell.Common;
-using Devart.Shell.ObjectRepository;
 
 namespace Devart.SytaTor.SourceControl
 {

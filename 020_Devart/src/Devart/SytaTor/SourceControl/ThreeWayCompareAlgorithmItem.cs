@@ -3,11 +3,8 @@ using Devart.SytaTor.Comparison.Data;
 using System.Threading;
 using System.Threading.Tasks;
 using Devart.SytaTor.Compare;
-using Devart.SytaTor.DbObjectModels.Compare;
-using Devart.SytaTor.DbObjectModels.Metadata;
 using Devart.SytaTor.SourceControl.Utils;
 using Devart.Shell;
-using Devart.SytaTor.LinqExtensions;
 using Devart.SytaTor;
 using Error = Devart.Shell.Common.Error;
 

@@ -11,5 +11,8 @@ namespace Devart.SytaTor.Comparison.Data
     IDbObject Target { get; }
 
     Devart.SytaTor.Compare.ComparisonState State { get; }
+
+    /// <summary>Whether the pair goes into the synchronization script.</summary>
+    bool IncludeInScript { get; set; }
   }
 }
