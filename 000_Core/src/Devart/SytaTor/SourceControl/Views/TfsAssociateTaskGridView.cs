@@ -1,0 +1,16 @@
+using DevExpress.XtraGrid.Views.Grid;
+
+namespace Devart.SytaTor.SourceControl.Views
+{
+  /// <summary>
+  /// The grid view of the work items a TFS check-in is associated with (TfsAssociateTaskControl): it tells whether
+  /// the focused row is the last data row, so that deleting it shows the new-item row again.
+  /// </summary>
+  internal class TfsAssociateTaskGridView : GridView
+  {
+    public bool IsLastVisibleRow
+    {
+      get { return RowCount > 0 && FocusedRowHandle == RowCount - 1; }
+    }
+  }
+}
