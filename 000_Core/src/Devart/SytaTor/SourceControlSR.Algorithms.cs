@@ -154,5 +154,10 @@ namespace Devart.SytaTor
     {
       get { return "TaskInfoThreeWayCompare"; }
     }
+
+    public static string ChangeTypeConflictDisplayText
+    {
+      get { return "ChangeTypeConflictDisplayText"; }
+    }
   }
 }

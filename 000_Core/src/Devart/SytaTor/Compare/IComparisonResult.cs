@@ -10,5 +10,8 @@ namespace Devart.SytaTor.Compare
   public interface IComparisonResult
   {
     IList<IComparisonObject> ComparisonObjects { get; }
+
+    /// <summary>How many pairs are the same on both sides.</summary>
+    long EqualCount { get; }
   }
 }

@@ -1,10 +1,12 @@
 using System;
+using System.Threading;
 
 namespace Devart.SytaTor.Compare
 {
   /// <summary>
   /// A provider's schema comparison, resolved from <see cref="IComparisonService.Container"/> (the engine is not in
-  /// the tree): it compares the objects of its source and target providers with its options.
+  /// the tree): it compares the objects of its source and target providers with its options. Its compare and
+  /// supported types are written from 020's SchemaComparisonAlgorithmItem, which groups both sides by type for it.
   /// </summary>
   public interface ISchemaComparison : IDisposable
   {
@@ -15,5 +17,11 @@ namespace Devart.SytaTor.Compare
     IMetadataProvider SourceProvider { get; set; }
 
     IMetadataProvider TargetProvider { get; set; }
+
+    /// <summary>The object types the comparison handles (a side with another type is refused).</summary>
+    string[] SupportedObjectTypes { get; }
+
+    /// <summary>Compares the source provider's objects with the target provider's.</summary>
+    IComparisonResult Compare(CancellationToken cancellationToken);
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Devart.SytaTor.Compare
 {
@@ -22,5 +23,9 @@ namespace Devart.SytaTor.Compare
     void UpdateAdditionalDependencies();
 
     List<ISchemaComparisonObject> GetAdditionalDependencies();
+
+    /// <summary>Writes the chosen changes through the strategy; gives each file written with its change code
+    /// (1 added, 2 changed, 3 deleted), as 020's SchemaSynchronizationAlgorithmItem reads them.</summary>
+    IDictionary<string, int> Synchronize(CancellationToken cancellationToken);
   }
 }

@@ -15,6 +15,10 @@ namespace Devart.SytaTor.VersionControl
     Modify = Modified,
     Edited = Modified,
     Rename = Renamed,
-    Updated = Modified
+    Updated = Modified,
+    // The source control's synchronization writes its files with codes 1 to 3 (added, changed behind the scene,
+    // deleted; the task-based version of the same step names them Add, Modify and Delete).
+    Changed = Added,
+    ChangedBehindTheScene = Modified
   }
 }

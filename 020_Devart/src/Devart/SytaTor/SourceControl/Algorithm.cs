@@ -37,7 +37,7 @@ namespace Devart.SytaTor.SourceControl
 	        {
 	            // Executing is reported before the subtasks are prepared, so listeners see the
 	            // parent task start first.
-	            OnTaskProgress(TaskState.Executing);
+	            OnTaskProgress(TaskState.Started);
 
 	            var tasks = new List<ITaskInfo>();
 	            this.AddTaskInfos(tasks);
@@ -47,12 +47,12 @@ namespace Devart.SytaTor.SourceControl
 	            this.ExecuteInternal(actionParams);
 	            Tracer.WriteInfoLine("{0} is done", this.AlgorithmType.AlgorithmTypeToString());
 
-	            OnTaskProgress(TaskState.Finished);
+	            OnTaskProgress(TaskState.Completed);
 	        }
             catch (Exception e)
             {
                 Tracer.WriteInfoLine("{0} is failed with '{1}'", this.AlgorithmType.ToString(), e.Message);
-                OnTaskProgress(TaskState.Fail, e);
+                OnTaskProgress(TaskState.Failed, e);
                 throw;
             }
 	    }

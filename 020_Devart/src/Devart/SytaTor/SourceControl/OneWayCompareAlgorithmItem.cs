@@ -2,6 +2,8 @@ namespace Devart.SytaTor.SourceControl {
 	using System.Threading;
 	using Devart.SytaTor;
 	using Devart.SytaTor.Compare;
+	using Devart.SytaTor.Comparison.Data;
+	using ObjectExtensions = Devart.Shell.ObjectExtensions;
 	using Devart.SytaTor.SourceControl.Utils;
 
 	/// <summary>

@@ -42,6 +42,22 @@ namespace Devart.SytaTor.SourceControl
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
+		private IComparisonResult CompareDbObjects(IEnumerable<IDbObject> sourceDbObjects, IEnumerable<IDbObject> targetDbObjects, CancellationToken cancellationToken)
+		{
+			// Both sides are objects already read, grouped by type for the engine's providers.
+			var sourceGroup = new Dictionary<string, IList<IDbObject>>();
+			var targetGroup = new Dictionary<string, IList<IDbObject>>();
+			GroupDbObjects(sourceDbObjects, targetDbObjects, sourceGroup, targetGroup, _comparison.SupportedObjectTypes);
+			IDbObjectsMetadataProvider source = Utils.ComparisonUtils.CreateDbObjectMetadataProvider(Properties.Container, SourceControlModel);
+			source.Objects = sourceGroup;
+			IDbObjectsMetadataProvider target = Utils.ComparisonUtils.CreateDbObjectMetadataProvider(Properties.Container, SourceControlModel);
+			target.Objects = targetGroup;
+			_comparison.SourceProvider = source;
+			_comparison.TargetProvider = target;
+			return _comparison.Compare(cancellationToken);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void GroupDbObjects(IEnumerable<IDbObject> sourceDbObjects, IEnumerable<IDbObject> targetDbObjects, IDictionary<string, IList<IDbObject>> sourceGroup, IDictionary<string, IList<IDbObject>> targetGroup, string[] supportedTypes)
 		{
 			var supported = new List<string>(supportedTypes);

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Threading;
 using Devart.SytaTor.Compare;
+using Devart.SytaTor.Comparison.Data;
 using Devart.SytaTor.SourceControl.Utils;
 using Devart.SytaTor.VersionControl;
 
@@ -56,6 +57,16 @@ namespace Devart.SytaTor.SourceControl
         protected override void ExecuteInternal(CancellationToken cancellationToken)
         {
             Execute(cancellationToken);
+        }
+
+        private void Execute(CancellationToken cancellationToken)
+        {
+            InitializeSynchronization();
+            cancellationToken.ThrowIfCancellationRequested();
+            // The engine gives each file it wrote with its change code; only a source folder
+            // target turns them into revision items to commit.
+            IDictionary<string, int> items = synchronization.Synchronize(cancellationToken);
+            RevisionItems = TargetDataSourceType == DataSourceType.SourceFolder ? GetRevisionItems(items, cancellationToken) : null;
         }
 
         private void InitializeSynchronization()

@@ -7,6 +7,7 @@ using Devart.SytaTor.SourceControl.Utils;
 using Devart.Shell;
 using Devart.SytaTor;
 using Error = Devart.Shell.Common.Error;
+using ComparisonState = Devart.SytaTor.Compare.ComparisonState;
 
 namespace Devart.SytaTor.SourceControl
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Devart.SytaTor.Compare;
+using Devart.SytaTor.Comparison.Data;
 using Devart.SytaTor.SourceControl.Utils;
 
 namespace Devart.SytaTor.SourceControl

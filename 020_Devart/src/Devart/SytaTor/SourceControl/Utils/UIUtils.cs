@@ -75,7 +75,7 @@ namespace Devart.SytaTor.SourceControl.Utils
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static string AlgorithmTypeToString(AlgorithmType type)
+		public static string AlgorithmTypeToString(this AlgorithmType type)
 		{
 			switch (type)
 			{
