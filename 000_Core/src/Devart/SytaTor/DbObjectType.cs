@@ -75,6 +75,20 @@ namespace Devart.SytaTor
     public static readonly DbObjectType UserTableType = Define("UserTableType");
     public static readonly DbObjectType XmlSchemaCollection = Define("XmlSchemaCollection");
     public static readonly DbObjectType Session = Define("Session");
+    public static readonly DbObjectType ColumnMasterKey = Define("ColumnMasterKey");
+    public static readonly DbObjectType ColumnEncryptionKey = Define("ColumnEncryptionKey");
+
+    /// <summary>Every kind defined so far (the source control's repository takes a schema's members as All less a few kinds).</summary>
+    public static DbObjectType All
+    {
+      get
+      {
+        ulong[] words = new ulong[(names.Count + 63) / 64];
+        for (int bit = 0; bit < names.Count; bit++)
+          words[bit / 64] |= 1UL << (bit % 64);
+        return new DbObjectType(words);
+      }
+    }
 
     public static readonly DbObjectType Routine = Procedure | Function | Aggregate | TableValuedFunction;
     public static readonly DbObjectType UserDataTypes = UserDataType | UserTableType;
@@ -118,6 +132,11 @@ namespace Devart.SytaTor
     public static DbObjectType operator &(DbObjectType a, DbObjectType b)
     {
       return FromBits((BitSet)a & b);
+    }
+
+    public static DbObjectType operator ^(DbObjectType a, DbObjectType b)
+    {
+      return FromBits((BitSet)a ^ b);
     }
 
     public static DbObjectType operator ~(DbObjectType a)

@@ -13,6 +13,9 @@ namespace Devart.SytaTor
     /// <summary>The kind of schema the database's objects stand in.</summary>
     SchemaType SchemaType { get; }
 
+    /// <summary>The database's default collation.</summary>
+    string CollationName { get; }
+
     /// <summary>The database's objects of a kind ("Table", "View"...), read through the command (anew when force).</summary>
     IDbObjectCollection GetObjects(string objectType, Devart.SytaTor.Data.IDbCommandExtension command, Devart.Shell.IAsyncOperation asyncOperation, bool force);
   }

@@ -5,7 +5,7 @@ namespace Devart.SytaTor
   /// <summary>
   /// The catalogue of the models of a source: finds a model by its unique id and resolves references.
   /// </summary>
-  public interface IObjectRepository
+  public interface IObjectRepository : IDisposable
   {
     IObjectMapper Mapper { get; set; }
 

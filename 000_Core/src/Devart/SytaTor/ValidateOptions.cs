@@ -73,6 +73,10 @@ namespace Devart.SytaTor
     /// <summary>A server name before the database is dropped.</summary>
     SkipServerName = 0x1000000000000,
     /// <summary>The name is checked as the server of the connection takes it (a snippet's database name).</summary>
-    ServerValidation = 0x2000000000000
+    ServerValidation = 0x2000000000000,
+    /// <summary>The name is given in upper case where the server folds names so (the source control's scripts folder database name).</summary>
+    Uppercase = 0x4000000000000,
+    /// <summary>Quotes around the name are taken off.</summary>
+    Unquote = 0x8000000000000
   }
 }

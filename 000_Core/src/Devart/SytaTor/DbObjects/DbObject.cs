@@ -26,6 +26,9 @@ namespace Devart.SytaTor.DbObjects
 
     public abstract IDbObject OwnerObject { get; set; }
 
+    /// <summary>The database the object stands in (the source control's repository sets it on each object it reads).</summary>
+    public virtual IDbObject Database { get; set; }
+
     public abstract long ObjectId { get; set; }
 
     public abstract IDbObjectModel Model { get; }

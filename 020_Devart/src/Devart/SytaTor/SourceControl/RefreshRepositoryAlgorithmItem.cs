@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using Devart.SytaTor;
+using Devart.SytaTor.DbObjectModels.Describe;
 using Devart.SytaTor.Repository;
 using Devart.Shell;
 

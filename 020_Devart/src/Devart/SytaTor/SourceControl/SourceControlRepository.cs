@@ -8,6 +8,8 @@ using Devart.Shell.Common;
 
 namespace Devart.SytaTor.SourceControl
 {
+	using IDbObjectTransformer = Devart.SytaTor.DbObjects.IDbObjectTransformer;
+
 	/// <summary>
 	/// Wraps an object repository and exposes the database objects it holds as a flat list;
 	/// DbObjects stays null until Fill has run.
@@ -94,7 +96,7 @@ namespace Devart.SytaTor.SourceControl
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void GetDatabaseMembers(IDbObjectModel databaseModel, IDbObject database, List<IDbObject> result, IIocContainer container, IServerInformation serverInformation, IDbObjectTransformer dboTransformer, Predicate<IDbObject> systemObjectRemover)
 		{
-			const DbObjectType DatabaseObjectTypes =
+			DbObjectType DatabaseObjectTypes =
 				DbObjectType.Trigger | DbObjectType.Assembly | DbObjectType.FulltextCatalog |
 				DbObjectType.MessageType | DbObjectType.Queue | DbObjectType.Contract |
 				DbObjectType.Service | DbObjectType.Route | DbObjectType.RemoteServiceBinding |
@@ -128,7 +130,7 @@ namespace Devart.SytaTor.SourceControl
 
 				// XOR removes these flags only because each is set in All; a flag absent from All
 				// would be added instead of removed.
-				const DbObjectType SchemaObjectTypes =
+				DbObjectType SchemaObjectTypes =
 					DbObjectType.All ^ DbObjectType.ExtendedProperty ^ DbObjectType.Trigger ^
 					DbObjectType.UniqueKey ^ DbObjectType.Index ^ DbObjectType.Column;
 				foreach (var dboModel in child.Members.GetMembersByMask(SchemaObjectTypes))
