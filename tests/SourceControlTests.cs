@@ -392,6 +392,34 @@ namespace Tests
       });
     }
 
+    // The commit and get latest lists keep what the user checked: a new comparison's pairs are matched to the checked
+    // ones by name, schema and kind (case aside), and the others are taken out of the script (020's ComparisonUtils).
+    [Fact]
+    public void ANewComparisonKeepsInTheScriptOnlyThePairsTheUserChecked()
+    {
+      Devart.SytaTor.Compare.ISchemaComparisonObject Pair(string name, string type)
+      {
+        var dbObject = new Moq.Mock<Devart.SytaTor.IDbObject>();
+        dbObject.SetupGet(o => o.Name).Returns(name);
+        dbObject.SetupGet(o => o.SchemaName).Returns("dbo");
+        dbObject.SetupGet(o => o.ObjectType).Returns(type);
+        var pair = new Moq.Mock<Devart.SytaTor.Compare.ISchemaComparisonObject>();
+        pair.SetupGet(o => o.Source).Returns(dbObject.Object);
+        pair.SetupProperty(o => o.IncludeInScript, true);
+        pair.SetupProperty(o => o.IncludedAsDependency, false);
+        return pair.Object;
+      }
+      var pairs = new[] { Pair("Orders", "Table"), Pair("Orders", "View"), Pair("Items", "Table") };
+      var result = new Moq.Mock<Devart.SytaTor.Compare.IComparisonResult>();
+      result.SetupGet(r => r.ComparisonObjects).Returns(pairs.Cast<Devart.SytaTor.Comparison.Data.IComparisonObject>().ToList());
+      Type Part(string name) => typeof(Devart.SytaTor.SourceControl.ISourceControlService).Assembly.GetType("Devart.SytaTor.SourceControl." + name, true);
+      var checkedList = (System.Collections.IList)Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(Part("ComparisonObject")));
+      checkedList.Add(Activator.CreateInstance(Part("ComparisonObject"), Pair("ORDERS", "Table")));
+      Part("Utils.ComparisonUtils").GetMethod("FilterComparisonResult", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { result.Object, checkedList });
+      Assert.Equal(new[] { true, false, false }, pairs.Select(p => p.IncludeInScript));
+      Assert.All(pairs, p => Assert.False(p.IncludedAsDependency));
+    }
+
     // The revision history dialog (053, registered by 052 in the studio's module container) lists the linked repository's
     // revisions; two selected revisions show their changed script, older on the left, newer on the right, in the
     // text compare's view (042's service, as TextComparerModule gives it).
