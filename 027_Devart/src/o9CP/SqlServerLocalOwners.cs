@@ -5,6 +5,9 @@ namespace o9CP
     using Devart.SytaTor.LanguageService;
     using Devart.SytaTor.LanguageService.Lexer;
     using Devart.SytaTor.ZalbeLia;
+    using Devart.SytaTor.ZalbeLia.Core;
+    using Devart.SytaTor.ZalbeLia.Core.Search;
+    using Devart.SytaTor.ZalbeLia.Core.Contexts;
     using Devart.Shell;
     using Devart.Shell.LanguageService;
     using System;

@@ -3,6 +3,7 @@ namespace o9CP
     using Devart.SytaTor;
     using Devart.SytaTor.LanguageService;
     using Devart.SytaTor.ZalbeLia;
+    using Devart.SytaTor.ZalbeLia.Core.Search;
     using Devart.Shell;
     using System;
 

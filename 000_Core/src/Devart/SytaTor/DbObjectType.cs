@@ -75,6 +75,35 @@ namespace Devart.SytaTor
     public static readonly DbObjectType UserTableType = Define("UserTableType");
     public static readonly DbObjectType XmlSchemaCollection = Define("XmlSchemaCollection");
     public static readonly DbObjectType Session = Define("Session");
+    // The completion engine's kinds that its SQL Server types tree names (DeclarationType takes the same bits by name).
+    public static readonly DbObjectType Alias = Define("Alias");
+    public static readonly DbObjectType BuiltInFunction = Define("BuiltInFunction");
+    public static readonly DbObjectType BuiltInProcedure = Define("BuiltInProcedure");
+    public static readonly DbObjectType BuiltInTableFunction = Define("BuiltInTableFunction");
+    public static readonly DbObjectType ChangeSourceFunction = Define("ChangeSourceFunction");
+    public static readonly DbObjectType ClrDataType = Define("ClrDataType");
+    public static readonly DbObjectType Collation = Define("Collation");
+    public static readonly DbObjectType ColumnAlias = Define("ColumnAlias");
+    public static readonly DbObjectType ColumnKeyword = Define("ColumnKeyword");
+    public static readonly DbObjectType ColumnMasterKey = Define("ColumnMasterKey");
+    public static readonly DbObjectType ColumnPrefix = Define("ColumnPrefix");
+    public static readonly DbObjectType CteTable = Define("CteTable");
+    public static readonly DbObjectType Cursor = Define("Cursor");
+    public static readonly DbObjectType CursorParameter = Define("CursorParameter");
+    public static readonly DbObjectType CursorVariable = Define("CursorVariable");
+    public static readonly DbObjectType DmlAlias = Define("DmlAlias");
+    public static readonly DbObjectType Label = Define("Label");
+    public static readonly DbObjectType Language = Define("Language");
+    public static readonly DbObjectType LinkedServer = Define("LinkedServer");
+    public static readonly DbObjectType MappedStoredRoutine = Define("MappedStoredRoutine");
+    public static readonly DbObjectType MappedTableValuedFunction = Define("MappedTableValuedFunction");
+    public static readonly DbObjectType Sql92DataType = Define("Sql92DataType");
+    public static readonly DbObjectType SqlServerOleDbProvider = Define("SqlServerOleDbProvider");
+    public static readonly DbObjectType SystemDataType = Define("SystemDataType");
+    public static readonly DbObjectType SystemSuperType = Define("SystemSuperType");
+    public static readonly DbObjectType SystemVariable = Define("SystemVariable");
+    public static readonly DbObjectType Transaction = Define("Transaction");
+    public static readonly DbObjectType UnnamedQuery = Define("UnnamedQuery");
 
     public static readonly DbObjectType Routine = Procedure | Function | Aggregate | TableValuedFunction;
     public static readonly DbObjectType UserDataTypes = UserDataType | UserTableType;

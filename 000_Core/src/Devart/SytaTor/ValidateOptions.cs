@@ -73,6 +73,12 @@ namespace Devart.SytaTor
     /// <summary>A server name before the database is dropped.</summary>
     SkipServerName = 0x1000000000000,
     /// <summary>The name is checked as the server of the connection takes it (a snippet's database name).</summary>
-    ServerValidation = 0x2000000000000
+    ServerValidation = 0x2000000000000,
+    /// <summary>Spaces around the name are dropped (second name of Trim).</summary>
+    TrimSpaces = Trim,
+    /// <summary>Runs of white space inside a name count as one space.</summary>
+    NormalizeSpaces = 0x4000000000000,
+    /// <summary>A schema object's name part, quoted where it needs it (fifth name of QuoteIfNeeded).</summary>
+    SchemaObjectName = QuoteIfNeeded
   }
 }

@@ -103,5 +103,41 @@ namespace Devart.SytaTor.DeclarationRepository
             }
             return declaration.GetTypedDeclarationMembers(mask, loader, resolver, defaultOwners);
         }
+
+        /// <summary>The database that owns the declaration, or null.</summary>
+        public static IDeclaration GetDatabase(this IDeclaration declaration)
+        {
+            return declaration.GetOwner(DeclarationType.Database);
+        }
+
+        /// <summary>The server or linked server that owns the declaration, or null.</summary>
+        public static IDeclaration TryGetServer(this IDeclaration declaration)
+        {
+            return declaration.GetOwner(DeclarationType.Server | DeclarationType.LinkedServer);
+        }
+
+        private static IDeclaration GetOwner(this IDeclaration declaration, BitSet kinds)
+        {
+            IDeclaration owner = declaration?.Parent;
+            while (owner != null && !kinds.Contains(owner.Type))
+                owner = owner.Parent;
+            return owner;
+        }
+
+        /// <summary>
+        /// Rows can be read from it: a table source kind, or a variable or parameter typed as a table type or
+        /// holding members (a table variable).
+        /// </summary>
+        public static bool IsTableSource(this IDeclaration declaration)
+        {
+            if (declaration.Type == DeclarationType.Variable || declaration.Type == DeclarationType.Parameter)
+            {
+                ITypedDeclaration typed = declaration as ITypedDeclaration;
+                ICompositeDeclaration composite = declaration as ICompositeDeclaration;
+                return typed != null && typed.TypeDeclaration != null && typed.TypeDeclaration.Type == DeclarationType.UserTableType
+                    || composite != null && !composite.Members.IsEmpty;
+            }
+            return (declaration.Type & DeclarationType.TablesSourceTypes) != DeclarationType.None;
+        }
     }
 }

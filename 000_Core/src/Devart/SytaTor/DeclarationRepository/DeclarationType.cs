@@ -157,6 +157,9 @@ namespace Devart.SytaTor.DeclarationRepository
     public static readonly DbObjectType ColumnPrefix = Server | LinkedServer | Database | Schema | TablesSourceTypes | TableSourceReferences;
 
     /// <summary>The object model's kind of that name, defined when the model has none.</summary>
+    /// <summary>The kinds that stand directly on a server (names qualified by a server or linked server).</summary>
+    public static readonly DbObjectType ServerLevelObjects = DbObjectType.ServerLevelObjects;
+
     private static DbObjectType Kind(string name)
     {
       DbObjectType type = DbObjectType.FromString(name);

@@ -356,6 +356,11 @@ namespace Devart.SytaTor.ZalbeLia
       get { return "TogglePreviewCmdTooltip"; }
     }
 
+    internal static string LoginTooltip
+    {
+      get { return "LoginTooltip"; }
+    }
+
     internal static string UserTooltip
     {
       get { return "UserTooltip"; }

@@ -3,6 +3,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell;
 using Devart.Shell.Common;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
@@ -92,7 +93,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 				string db = declaration?.Parent?.Parent?.Name;
 				// Defaults are copied so that overriding schema or database here does not change
 				// the caller's map.
-				var context = new DefaultNameMap(defaultOwners);
+				var context = new DefaultNameMap(defaultOwners.GetCurrentOwners());
 				if (!string.IsNullOrEmpty(schema))
 					context[DeclarationType.Schema] = schema;
 				if (!string.IsNullOrEmpty(db))
@@ -107,8 +108,8 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 					// if explicitly provided schema did not match, try matching database-level object
 					// add "same schema as reference", as well - workaround for DBA catalog (SytaTor 2730)
 
-					string defaultSchema = defaultOwners[DeclarationType.Schema];
-					string defaultDb = defaultOwners[DeclarationType.Database];
+					string defaultSchema = defaultOwners.GetCurrentOwner(DeclarationType.Schema);
+					string defaultDb = defaultOwners.GetCurrentOwner(DeclarationType.Database);
 
 					string newSchema = null;
 

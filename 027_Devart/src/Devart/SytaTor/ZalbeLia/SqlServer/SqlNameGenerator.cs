@@ -4,6 +4,9 @@ using Devart.SytaTor.DeclarationRepository;
 
 using CaseInsensitive = System.StringComparison;
 using Devart.Shell;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
@@ -37,9 +40,9 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       var acceptableParts = 1;
       if (!ResidesOnLinkedServer(column))
       {
-        if (qualify == QualificationType.QualifyWithObjectName)
+        if (qualify == QualificationType.AppendSchema)
           acceptableParts = 3;
-        else if (qualify == QualificationType.QualifyWithDatabaseName)
+        else if (qualify == QualificationType.AppendDatabase)
           acceptableParts = 4;
       }
 
@@ -111,7 +114,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
     private string GetDefaultSchema(GenerationSettings settings)
     {
-      return settings.GetValue<IDefaultNameMap>("DefaultOwners")[DeclarationType.Schema];
+      return settings.GetValue<IDefaultNameMap>("DefaultOwners").GetCurrentOwner(DeclarationType.Schema);
     }
 
     private string GenerateSchemaObjectName(IDeclaration declaration, GenerationSettings settings)      

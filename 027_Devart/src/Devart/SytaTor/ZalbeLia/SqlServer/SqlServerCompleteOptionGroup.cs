@@ -1,5 +1,7 @@
 using System.ComponentModel;
 using Devart.Shell;
+using Devart.Shell.Common.OptionGroup;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
@@ -11,5 +13,9 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     [PersistentAttribute]
     [DefaultValue(false)]
     public bool IncludeDefaultSchema;
+
+    public SqlServerCompleteOptionGroup(IIocContainer container) : base(container)
+    {
+    }
   }
 }

@@ -6,6 +6,7 @@ using Devart.SytaTor.DeclarationRepository.SqlServer;
 using Devart.SytaTor.LanguageService;
 using Devart.Shell;
 using Devart.Shell.Common;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
@@ -61,7 +62,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     {
       // Wildcard nodes ("any object of type") skip declarations that have no priority.
       return base.SkipNodeMatch(node, declaration) || ((node != null) && node.IsAnyObjectOfType &&
-        (declaration.Priority == DeclarationPriority.None));
+        (declaration.Priority == 0)); // no priority: a declaration's default
     }
   }
 }

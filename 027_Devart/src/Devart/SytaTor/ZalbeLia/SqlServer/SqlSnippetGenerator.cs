@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Devart.Data.SqlServer;
 using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
+using Devart.SytaTor.ZalbeLia.Core.Features.CodeSnippets;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
@@ -31,12 +32,17 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       predefinedList.Add(new SnippetSubstitution(Server, ZalbeLiaSR.ServerTooltip));
     }
 
-    public override List<SnippetSubstitution> PredefinedMacroses
+    protected override void InitPredefinedMacroses(List<SnippetSubstitution> predefinedMacroses)
     {
-      get { return predefinedList; }
+      predefinedList = predefinedMacroses; // the base's list, which its PredefinedMacroses gives
     }
 
-    private string GetServer(IZalbeLiaEnvironmentDescriptor environment)
+    protected override string GetCurrentUser(IZalbeLiaEnvironmentDescriptor environment)
+    {
+      return GetConnectionProperty(environment, "CurrentUser");
+    }
+
+    protected override string GetServer(IZalbeLiaEnvironmentDescriptor environment)
     {
       // With no connection support the server placeholder becomes an empty string.
       var connSupport = GetConnectionSupport(environment);
@@ -70,11 +76,11 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         case Server:
           return GetServer(environment);
         default:
-          throw new System.ArgumentOutOfRangeException("macros");
+          return base.GetPredefinedMacroValue(macros, environment); // a snippet's own literal: none
       }
     }
 
-    protected override bool IsCaretMacros(SnippetMacros macros)
+    protected bool IsCaretMacros(SnippetMacros macros)
     {
       return string.Equals(macros.Id, Caret, System.StringComparison.InvariantCultureIgnoreCase);
     }

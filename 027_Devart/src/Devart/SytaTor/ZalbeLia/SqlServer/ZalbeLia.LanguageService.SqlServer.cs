@@ -6,12 +6,18 @@ using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.ZalbeLia.Refactor;
-using Devart.SytaTor.ZalbeLia.Refactor.SqlServer;
-using Devart.SytaTor.ZalbeLia.SourceGeneration;
+using Devart.SytaTor.ZalbeLia.Core;
+using Devart.SytaTor.ZalbeLia.Core.Search;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
+using Devart.SytaTor.ZalbeLia.Core.Features.SmartTag;
+using Devart.SytaTor.ZalbeLia.Core.Features.MemberList;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Interfaces;
 using Devart.SytaTor.Utils;
+using o9CP;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
+  [IocRegistration(ContainerId = Constants.SqlProviderIdString)]
   internal class IocModuleRegistration : IIocModuleRegistration
   {
     /// <summary>
@@ -30,10 +36,17 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       builder.Register<SqlServerLocalOwners, LocalOwners>();
       builder.Register<SqlServerDeclarationMembersSearchStrategy, DeclarationMembersSearchStrategy>();
       builder.Register<SqlNameGenerator, NameGenerator>();
+#if TOKEN_SOURCE_PROVIDER // its ALTER text reads the parser's tokens through ITokenSourceProvider, which no file holds
       builder.Register<SqlSmartTagTextGenerator, SmartTagTextGenerator>();
+#endif
+#if STATEMENT_EXPANDER // StatementExpander stands only in other versions (left out)
       builder.Register<SqlStatementExpander, StatementExpander>();
+#endif
       builder.Register<SqlSnippetGenerator, SnippetGenerator>();
+#if REFACTORING_ENGINE_VALIDATE // 023's RefactoringEngine is sealed, without Validate, and resolved as IRefactoringEngine
       builder.Register<SqlRefactoringEngine, RefactoringEngine>();
+#endif
+      builder.RegisterSingletone<SqlServerTypesTree, IServerTypesTree>(); // the tree 022/023 resolve
     }
   }
 }

@@ -1,15 +1,21 @@
 using System;
 using System.Linq;
 using Devart.SytaTor.LanguageService;
+using Devart.SytaTor.ZalbeLia.Core.Search;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
   internal class SqlSearchTreeBuilder : SearchTreeBuilder
   {
-    protected override IServerTypesTree GetTypesTree()
+    public SqlSearchTreeBuilder(Devart.Shell.IIocContainer container) : base(container)
     {
-      // Every builder shares one types tree instance through the Singleton wrapper.
-      return Singleton<SqlServerTypesTree>.Instance;
+    }
+
+    protected IServerTypesTree GetTypesTree()
+    {
+      // Every builder shares one types tree instance: the base takes it from the container, where
+      // the SQL Server tree is registered as a single shared instance.
+      return TypesTree;
     }
 
     protected override bool IsTypedObject(DbObjectType type)
@@ -57,7 +63,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       return isNameVerified;
     }
 
-    protected override bool BuildDefaultOwnerSearchSubTree(BuilderContext context, SearchTreeNode parentSearchNode, TypesTreeNode childTypeNode, int nameIndex)
+    protected override bool BuildDefaultOwnerSearchSubTree(string defaultOwnerName, BuilderContext context, SearchTreeNode parentSearchNode, TypesTreeNode childTypeNode, int nameIndex)
     {
       // With no name typed yet, a schema node is built whose mandatory flag depends on whether any
       // of its children are allowed results.
@@ -70,7 +76,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         SearchTreeNode hasSchemaChildrenSearchNode = new SearchTreeNode(null, childTypeNode.Type, false, false, isMandatory, false, childrenTypes, true);
         return BuildSearchSubTree(context, parentSearchNode, hasSchemaChildrenSearchNode, childTypeNode, nameIndex);
       }
-      return base.BuildDefaultOwnerSearchSubTree(context, parentSearchNode, childTypeNode, nameIndex);
+      return base.BuildDefaultOwnerSearchSubTree(defaultOwnerName, context, parentSearchNode, childTypeNode, nameIndex);
     }
   }
 }
