@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Devart.SytaTor;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;
 using Devart.SytaTor.ZalbeLia.Core.Contexts;
@@ -45,6 +46,24 @@ namespace Tests
       keywords.Sort((IComparer<KeywordItem>)Create("SqlServerKeywordComparer"));
 
       Assert.Equal(new[] { "as", "where", "DELETE", "SELECT" }, keywords.Select(k => k.Text).ToArray());
+    }
+
+    // The SQL provider's registration, as the studio runs it into the provider's container: the
+    // completion factory, one SQL Server types tree (schema objects under a database's schemas) and
+    // the SQL Server search tree builder on it.
+    [Fact]
+    public void TheSqlProviderContainerGetsTheSqlServerCompletionClasses()
+    {
+      Type registration = typeof(CodeContext).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration");
+      Func<Type, string> containerId = type => ((IocRegistrationAttribute)Attribute.GetCustomAttribute(type, typeof(IocRegistrationAttribute))).ContainerId;
+      Assert.Equal(containerId(typeof(Devart.SytaTor.SqlServer.IocModuleRegistration)), containerId(registration)); // the SQL provider's
+      var container = new IocContainer(Guid.NewGuid(), new IocContainer()); // a provider container is a child of the root
+      ((IIocModuleRegistration)Activator.CreateInstance(registration)).Register(container);
+      IServerTypesTree tree = container.Resolve<IServerTypesTree>();
+      Assert.Same(tree, container.Resolve<IServerTypesTree>());
+      Assert.Contains(tree.Database.Single(node => node.Type == DbObjectType.Schema), node => node.Type == DbObjectType.Table);
+      Assert.Equal("SqlSearchTreeBuilder", container.Resolve<Devart.SytaTor.ZalbeLia.Core.Search.SearchTreeBuilder>().GetType().Name);
+      Assert.True(container.IsRegistered<IZalbeLiaFactory>());
     }
 
     [Fact]

@@ -30,7 +30,7 @@ namespace Devart.SytaTor.ZalbeLia
   /// </summary>
   [Guid("F9B3F7CC-8A9E-497C-8672-D3F890F74686")]
   [Module("F9B3F7CC-8A9E-497C-8672-D3F890F74686", false)]
-  public class ZalbeLiaModule : ModuleBase
+  public class ZalbeLiaModule : ModuleBase, IOptionProvider
   {
     public override void Attach(IShellIntegration shellIntegration)
     {
@@ -38,6 +38,17 @@ namespace Devart.SytaTor.ZalbeLia
       // CommandTarget.
       base.Attach(shellIntegration);
       this.RegisterCommandHandlers();
+    }
+
+    /// <summary>The completion options group ("ZalbeLiaOptions"), which the completion classes read.</summary>
+    public IOptionGroup CreateOptionGroup(string id)
+    {
+      return id == "ZalbeLiaOptions" ? new Core.Features.Common.Options.ZalbeLiaOptionGroup(null) : null; // no provider's container: the provider-wide group
+    }
+
+    public IOptionPage CreateOptionPage(string id)
+    {
+      return null;
     }
 
     /// <summary>

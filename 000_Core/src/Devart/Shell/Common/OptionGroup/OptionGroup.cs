@@ -16,7 +16,7 @@ namespace Devart.Shell.Common.OptionGroup
   /// </summary>
   public class OptionGroup : IOptionGroup, ICloneable
   {
-    private const BindingFlags MemberFlags = BindingFlags.Public | BindingFlags.Instance;
+    private const BindingFlags MemberFlags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static; // a group's static options too (the completion group's)
 
     public OptionGroup()
     {
