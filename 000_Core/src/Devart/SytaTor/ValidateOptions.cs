@@ -77,6 +77,12 @@ namespace Devart.SytaTor
     /// <summary>The name is given in upper case where the server folds names so (the source control's scripts folder database name).</summary>
     Uppercase = 0x4000000000000,
     /// <summary>Quotes around the name are taken off.</summary>
-    Unquote = 0x8000000000000
+    Unquote = 0x8000000000000,
+    /// <summary>Spaces around the name are dropped (second name of Trim).</summary>
+    TrimSpaces = Trim,
+    /// <summary>Runs of white space inside a name count as one space.</summary>
+    NormalizeSpaces = 0x10000000000000,
+    /// <summary>A schema object's name part, quoted where it needs it (fifth name of QuoteIfNeeded).</summary>
+    SchemaObjectName = QuoteIfNeeded
   }
 }
