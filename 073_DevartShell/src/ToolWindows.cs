@@ -19,5 +19,9 @@ namespace Devart.Shell {
     public readonly static Guid TestManager = new Guid("{9B3D5F17-2A4C-4E6B-8D90-1F2E3D4C5B62}");
     // The code snippets window (022's ZalbeLiaModule shows it); the id is the studio's own.
     public readonly static Guid CodeSnippets = new Guid("{561F236F-250A-4BD9-9DA1-78F152584210}");
+    // The project explorer and object view of the Visual Studio package shell (078's ProjectUI shows them; the
+    // ids 078's UISettings.cs gives them, whose class is the other copy of this one).
+    public readonly static Guid ProjectManager = new Guid("{3AE79031-E1BC-11D0-8F78-00A0C9110057}");
+    public readonly static Guid ObjectView = new Guid("{D08E2AFE-44CE-4F20-85EB-139366571570}");
   }
 }

@@ -15,7 +15,7 @@ internal sealed class CategorySettingsStore
 	public const string CategoryKey = "Category";
 	public const string CategoryIdKey = "CategoryId";
 	public const string ModuleIdKey = "ModuleId";
-	private static Dictionary<string, SettingsCategory> options;
+	private static Dictionary<string, UserSettingInfo> options;
 	private static string userSettingsPath;
 	
 	/// <summary>
@@ -31,22 +31,22 @@ internal sealed class CategorySettingsStore
 	{
 		GetOptions();
 		// An unknown category throws KeyNotFoundException.
-		SettingsCategory option = options[category];
-		GetSetting(option.ModuleId).ExportSettings(option.Name, xml);
+		UserSettingInfo option = options[category];
+		GetSetting(option.ModuleId).ExportSettings(option.Category, xml);
 	}
 
 	public static void ImportCategory(string category, XmlTextReader xml)
 	{
 		GetOptions();
-		SettingsCategory option = options[category];
-		GetSetting(option.ModuleId).ImportSettings(option.Name, xml);
+		UserSettingInfo option = options[category];
+		GetSetting(option.ModuleId).ImportSettings(option.Category, xml);
 	}
 
 	public static void ResetCategory(string category)
 	{
 		GetOptions();
-		SettingsCategory option = options[category];
-		GetSetting(option.ModuleId).ResetSettings(option.Name);
+		UserSettingInfo option = options[category];
+		GetSetting(option.ModuleId).ResetSettings(option.Category);
 	}
 
 	private static IUserSettings GetSetting(Guid moduleId)
@@ -62,7 +62,7 @@ internal sealed class CategorySettingsStore
 	{
 		if (options == null)
 		{
-			options = new Dictionary<string, SettingsCategory>();
+			options = new Dictionary<string, UserSettingInfo>();
 			// A missing key leaves the map empty, and the null key then throws in
 			// InitializeSettingInfo.
 			RegistryKey key = Registry.LocalMachine.OpenSubKey(userSettingsPath);
@@ -76,16 +76,16 @@ internal sealed class CategorySettingsStore
 	/// </summary>
 	private static void InitializeSettingInfo(RegistryKey key)
 	{
-		SettingsCategory oo = SettingsCategory.Empty;
+		UserSettingInfo oo = UserSettingInfo.Empty;
 
-		oo.Name = (string)key.GetValue(CategoryIdKey);
+		oo.Category = (string)key.GetValue(CategoryIdKey);
 		string category = (string)key.GetValue(CategoryKey);
 
 		string moduleId = (string)key.GetValue(ModuleIdKey);
 		if (moduleId != null)
 			oo.ModuleId = new Guid(moduleId);
 
-		if (!SettingsCategory.IsEmpty(oo))
+		if (!UserSettingInfo.IsEmpty(oo))
 			if (!options.ContainsKey(category))
 				options.Add(category, oo);
 

@@ -2,9 +2,8 @@ namespace Devart.Shell {
 	/// <summary>
 	/// Group names under which commands are registered; Project also appears as a category.
 	/// </summary>
-	internal static class CommandGroups {
+	internal static partial class CommandGroups {
 		public const string TextEditor = "TextEditor";
-		public const string Standard = "Standard";
 		public const string Debugger = "Debugger";
 		public const string Project = "Project";
 	}

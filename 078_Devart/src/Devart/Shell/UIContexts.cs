@@ -5,11 +5,10 @@ using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
 using Microsoft.VisualStudio;
-using Debug = Devart.Shell.Debug;
 
 namespace Devart.Shell
 {
-	internal static class UIContexts
+	internal static partial class UIContexts
 	{
 		/// <summary>
 		/// Command UI context GUIDs; the string constants below name the same contexts.
@@ -21,9 +20,6 @@ namespace Devart.Shell
 		/// <summary>
 		/// Names must stay exactly as the context identifiers they match.
 		/// </summary>
-		[SuppressMessage("Microsoft.Naming", "CA1722", Justification = "It corresponds to context ID.")]
-		public const string Text			= "Text";
-		
 		[SuppressMessage("Microsoft.Naming", "CA1722", Justification = "It corresponds to context ID.")]
 		public const string NoProject		= "NoProject";
 		

@@ -68,7 +68,7 @@ namespace Devart.Shell.Vs
 
       IVsShell shell = (IVsShell)serviceProvider.GetService(typeof(SVsShell));
       object result2;
-      if (shell.GetProperty((int)__VSSPROPID.VSSPROPID_IsInAutomationFunction, out result2) == VSConstants.S_OK)
+      result2 = VsShellUtilities.IsInAutomationFunction(serviceProvider);
       {
         // The automation flag may come back boxed as bool, int or long. Any true or nonzero value
         // switches to Macro mode.
@@ -190,7 +190,7 @@ namespace Devart.Shell.Vs
       if (configurationFiles == null || configurationFiles.Length == 0)
         throw new MessageException(String.Format(ErrorsRes.ConfigurationFileNotFoundError, string.Empty));
 
-      return new IocContainerService(configurationFiles);
+      return new IocContainerService();
     }
 
     // IUIShell
@@ -509,7 +509,7 @@ namespace Devart.Shell.Vs
       openStruct.nFileOffset = 0;
       openStruct.dwHelpTopic = 0x00;
 
-      string fileFilters = ((DocumentManager)ServiceManager.Documents).BuildFileFilter(FilterUsages.All);
+      string fileFilters = ServiceManager.Documents.GetOpenDialogFilter(FilterUsages.All);
       // The dialog expects pairs separated by nulls, with an extra null closing the list. So
       // "A|*.a|B|*.b" becomes "A\0*.a\0B\0*.b\0\0".
       openStruct.pwzFilter = fileFilters.Replace('|', '\0').ToString() + '\0';
@@ -606,22 +606,22 @@ namespace Devart.Shell.Vs
       ICommandBarService commandBarService = ServiceManager.CommandBars;
       IUIContextsService uiContextsService = ServiceManager.UIContexts;
 
-      commandService.RegisterCommandGroup(CommandGroup.TextEditor, typeof(ShellBase).GUID);
-      commandService.RegisterCommandGroup(CommandGroup.Project, typeof(ShellBase).GUID);
+      commandService.RegisterCommandGroup(CommandGroups.TextEditor, typeof(ShellBase).GUID);
+      commandService.RegisterCommandGroup(CommandGroups.Project, typeof(ShellBase).GUID);
 
       base.SetupUI();
 
-      uiContextsService.RegisterUIContext(UIContextNames.VsCoreEditor, VSConstants.GUID_TextEditorFactory);
-      uiContextsService.RegisterUIContext(UIContextNames.VsDocument, new Guid("44CCAC47-4BB9-4cac-9C0F-4AE71348EE8E"));
+      uiContextsService.RegisterUIContext(StudioConstants.VsCoreEditorName, VSConstants.GUID_TextEditorFactory);
+      uiContextsService.RegisterUIContext(StudioConstants.VsDocumentName, new Guid("44CCAC47-4BB9-4cac-9C0F-4AE71348EE8E"));
 
       VsStandardCommands.SetupUI();
       TextEditorUI.SetupUI();
 
       if (((VsInitParameters)InitParameters).Features.ProjectSupport)
       {
-        commandService.AddCommand(CommandNames.ProjectUnload, CommandGroup.Project, null, ProjectsSR.CmdProjectUnloadText, ProjectsSR.CmdProjectUnloadToolTip);
-        commandService.AddCommand(CommandNames.ProjectReload, CommandGroup.Project, null, ProjectsSR.CmdProjectReloadText, ProjectsSR.CmdProjectReloadToolTip);
-        commandService.AddCommand(CommandNames.ProjectSetAsStartup, CommandGroup.Project, null, ProjectsSR.CmdProjectSetAsStartupText, ProjectsSR.CmdProjectSetAsStartupToolTip);
+        commandService.AddCommand(CommandNames.ProjectUnload, CommandGroups.Project, null, ProjectsSR.CmdProjectUnloadText, ProjectsSR.CmdProjectUnloadToolTip, (int)IconID.Nothing, CommandBehaviour.Default);
+        commandService.AddCommand(CommandNames.ProjectReload, CommandGroups.Project, null, ProjectsSR.CmdProjectReloadText, ProjectsSR.CmdProjectReloadToolTip, (int)IconID.Nothing, CommandBehaviour.Default);
+        commandService.AddCommand(CommandNames.ProjectSetAsStartup, CommandGroups.Project, null, ProjectsSR.CmdProjectSetAsStartupText, ProjectsSR.CmdProjectSetAsStartupToolTip, (int)IconID.Nothing, CommandBehaviour.Default);
         ProjectUI.SetupUI();
       }
     }
@@ -747,7 +747,7 @@ namespace Devart.Shell.Vs
       if (((VsInitParameters)InitParameters).Features.ProjectSupport)
       {
         RegisterObjectWithGuid(typeof(IProjectService).GUID, CreateProjectService);
-        RegisterObjectWithGuid(ShellWindowIds.ObjectViewWindow, CreateObjectViewControl);
+        RegisterObjectWithGuid(ToolWindows.ObjectView, CreateObjectViewControl);
       }
 
       // The IDE-specific service GUIDs resolve, through GetService, to the same core service
@@ -760,7 +760,7 @@ namespace Devart.Shell.Vs
 
     private object CreateVisualStyleService()
     {
-      return new VisualStyleService(((VsInitParameters)InitParameters).ServiceProvider, InitParameters);
+      return new VisualStyles.VisualStyleService(((VsInitParameters)InitParameters).ServiceProvider, InitParameters);
     }
 
     protected override object CreateImageRepositoryService()
