@@ -28,7 +28,7 @@ namespace Devart.Shell.Vs
 			: base((System.IServiceProvider)provider)
 		{
 			_errorTasks= new List<ErrorTaskItem>();
-			_errorListWindow = ServiceManager.Windows.FindToolWindow(Constants.IdErrorList);
+			_errorListWindow = ServiceManager.Windows.FindToolWindow(ToolWindows.ErrorList);
 			_application = ServiceManager.SyncInvoke;
 			ServiceManager.Documents.DocumentSaved+= new DocumentSavedEventHandler(HandleDocumentSaved);
 		}

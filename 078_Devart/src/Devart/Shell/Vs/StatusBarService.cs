@@ -92,5 +92,9 @@ namespace Devart.Shell.Vs
 
 		#endregion
 
+		// IService: the host's status bar is released with the host; there is nothing to give back.
+		public void Unload()
+		{
+		}
 	}
 }
