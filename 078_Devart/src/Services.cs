@@ -14,7 +14,6 @@ using Devart.Shell.Vs.TextCompare;
 using Microsoft.Win32;
 using Microsoft.VisualStudio.TextManager.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
-using Microsoft.VisualStudio.Help.Interop;
 using Microsoft.VisualStudio.VSHelp;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.VSHelp80;
@@ -31,12 +30,12 @@ using Devart.Shell.Utils.Configuration;
 #region VsHelpService
 internal sealed class VsHelpService : Devart.Shell.IHelpService
 {
-    private IHelp help;
+    private Microsoft.VisualStudio.VSHelp.Help help;
     private IVsServiceProvider serviceProvider;
     public VsHelpService(IVsServiceProvider serviceProvider)
     {
         this.serviceProvider = serviceProvider;
-        this.help = serviceProvider.GetService(typeof(SVsHelp)) as IHelp;
+        this.help = serviceProvider.GetService(typeof(SVsHelp)) as Microsoft.VisualStudio.VSHelp.Help;
     }
 
 #region IHelpService Members

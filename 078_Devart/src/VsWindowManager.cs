@@ -29,7 +29,7 @@ internal class VsWindowManager : WindowService, IVsSelectionEvents, IVsWindowSer
 	private IVsMonitorSelection monitorSelection;
 	private uint selectionEventCookie;
 	private IWindow activeDocumentWindow;
-	private UIContextActivatedHandler uiContextActivated;
+	private UIContextChangedHandler uiContextActivated;
 
 	private Dictionary<Guid, IEditorController> controllers = new Dictionary<Guid, IEditorController>();
 	private Dictionary<string, IVsEditorFactory> factories = new Dictionary<string, IVsEditorFactory>();
@@ -102,15 +102,15 @@ internal class VsWindowManager : WindowService, IVsSelectionEvents, IVsWindowSer
 	}
 
 	[MethodImpl(MethodImplOptions.Synchronized)]
-	internal void AddWindowChangedHandler(UIContextActivatedHandler handler)
+	internal void AddWindowChangedHandler(UIContextChangedHandler handler)
 	{
-		uiContextActivated = (UIContextActivatedHandler)Delegate.Combine(uiContextActivated, handler);
+		uiContextActivated = (UIContextChangedHandler)Delegate.Combine(uiContextActivated, handler);
 	}
 
 	[MethodImpl(MethodImplOptions.Synchronized)]
-	internal void RemoveWindowChangedHandler(UIContextActivatedHandler handler)
+	internal void RemoveWindowChangedHandler(UIContextChangedHandler handler)
 	{
-		uiContextActivated = (UIContextActivatedHandler)Delegate.Remove(uiContextActivated, handler);
+		uiContextActivated = (UIContextChangedHandler)Delegate.Remove(uiContextActivated, handler);
 	}
 
 	/// <summary>
@@ -158,9 +158,9 @@ internal class VsWindowManager : WindowService, IVsSelectionEvents, IVsWindowSer
 		return tw;
 	}
 
-	protected override IToolWindow CreateToolWindow(Guid windowId, Guid moduleId, string caption, Image icon)
+	protected override IToolWindow CreateToolWindow(Guid windowId, Guid moduleId, string caption, int icon)
 	{
-		VsToolWindow tw = new VsToolWindow(serviceProvider, moduleId, windowId, caption, icon);
+		VsToolWindow tw = new VsToolWindow(serviceProvider, moduleId, windowId, caption, ServiceManager.Images.GetImage(icon));
 		List.Add(tw);
 		return tw;
 	}

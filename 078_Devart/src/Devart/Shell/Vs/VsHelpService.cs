@@ -6,7 +6,7 @@ namespace Devart.Shell.Vs
 {
 	internal sealed class VsHelpService : IHelpService, IService
 	{
-		private Microsoft.VisualStudio.Help.Interop.IHelp help;
+		private Microsoft.VisualStudio.VSHelp.Help help;
 
 		private IVsServiceProvider serviceProvider;
 
@@ -14,12 +14,17 @@ namespace Devart.Shell.Vs
 		{
 			this.serviceProvider = serviceProvider;
 			this.help =
-				serviceProvider.GetService(typeof(Microsoft.VisualStudio.VSHelp.SVsHelp)) as Microsoft.VisualStudio.Help.Interop.IHelp;
+				serviceProvider.GetService(typeof(Microsoft.VisualStudio.VSHelp.SVsHelp)) as Microsoft.VisualStudio.VSHelp.Help;
 		}
 
 		#region IHelpService Members
 
 		public void AddKeywordMap(Hashtable keywordTable)
+		{
+		}
+
+		// The host's help takes the keywords themselves; like AddKeywordMap, no map is kept.
+		public void AddWebKeywordMap(System.Collections.Generic.Dictionary<string, string> keywordTable)
 		{
 		}
 
