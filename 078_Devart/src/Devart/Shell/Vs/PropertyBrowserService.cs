@@ -18,13 +18,13 @@ namespace Devart.Shell.Vs
 		private const int FramePropServiceProvider = -3002;
 		private const int FramePropCaption = -3004;
 
-		private PropertyBrowserForm propBrowser;
+		private IToolWindow propBrowser;
 		private IVsUIShell uiShell;
 
 		public PropertyBrowserService(IVsServiceProvider serviceProvider)
 		{
-			propBrowser = ServiceManager.Windows.FindToolWindow(ToolWindowGuids.PropertyBrowser)
-				as PropertyBrowserForm;
+			propBrowser = ServiceManager.Windows.FindToolWindow(ToolWindows.PropertyBrowser)
+				as IToolWindow;
 
 			uiShell = ((IServiceProvider)serviceProvider).GetService(typeof(SVsUIShell)) as IVsUIShell;
 		}
@@ -40,7 +40,7 @@ namespace Devart.Shell.Vs
 
 			Guid destWinGuid;
 			windowFrame.GetGuidProperty(FramePropGuidPersistenceSlot, out destWinGuid);
-			if (destWinGuid == ToolWindowGuids.PropertyBrowser) return;
+			if (destWinGuid == ToolWindows.PropertyBrowser) return;
 
 			object value = null;
 			IServiceProvider serviceProvider = null;
