@@ -60,5 +60,42 @@ namespace Tests
         Exit(studio);
       }
     }
+
+    // A SQL document's job up to the connection (issue 12): a stored connection chosen for the document in the
+    // Connection toolbar's list enables SQL > Execute (greyed with no connection); the script then goes to the server,
+    // which can't be reached here, with no error report.
+    [Fact]
+    public void AConnectionChosenForTheSqlDocumentEnablesExecute()
+    {
+      string key = Path.Combine(home, ".mono", "registry", "CurrentUser", "software", "devart", "sytator common settings", "connections", "sql server", "0");
+      Directory.CreateDirectory(key);
+      File.WriteAllText(Path.Combine(key, "values.xml"), "<values><value name=\"Database\" type=\"string\">aa8afe9c-7d62-4564-b477-c12e62e0f440</value>" +
+        "<value name=\"Name\" type=\"string\">Sales</value><value name=\"Id\" type=\"string\">{a77fa6fc-4924-478f-beb2-6d3779a20063}</value>" +
+        "<value name=\"ConnectionString\" type=\"string\">Data Source=nosuchhost.invalid;User ID=sa;Connect Timeout=3</value></values>");
+      File.WriteAllText(Path.Combine(home, "a.sql"), "select 1;\n");
+      using (Process studio = Start("a.sql /nosplash"))
+      {
+        Click(700, 400); // into the editor
+        Click(465, 128); // the connection list, filled as it drops down: shown full the second time
+        Click(700, 400);
+        Click(465, 128);
+        Click(390, 153); // Sales
+        Click(710, 101); // SQL
+        int dark = 0;
+        using (Bitmap item = new Bitmap(200, 14))
+        {
+          using (Graphics graphics = Graphics.FromImage(item))
+            graphics.CopyFromScreen(708, 118, 0, 0, item.Size); // Execute, the menu's first item
+          for (int y = 0; y < item.Height; y++)
+            for (int x = 0; x < item.Width; x++)
+              dark += item.GetPixel(x, y).GetBrightness() < 0.3f ? 1 : 0;
+        }
+        Assert.True(dark > 50, "Execute is greyed: " + dark);
+        Click(800, 125); // Execute
+        Thread.Sleep(5000);
+        Assert.Equal("", Xdotool("search --onlyvisible --name ErrorReportForm"));
+        Exit(studio);
+      }
+    }
   }
 }

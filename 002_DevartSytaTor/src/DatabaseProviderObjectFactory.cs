@@ -9,7 +9,7 @@ namespace Devart.SytaTor
     /// Base for provider factories. A subclass supplies the provider name and its editor and
     /// language service ids.
     /// </summary>
-    public abstract class DatabaseProviderObjectFactory : IDatabaseProviderObjectFactory
+    public abstract class DatabaseProviderObjectFactory : IDatabaseProviderObjectFactory, IFactory
     {
         public abstract string Name { get; }
         #region factories

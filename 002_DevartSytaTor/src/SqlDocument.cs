@@ -556,7 +556,7 @@ namespace Devart.SytaTor
             get { return this.SqlExecutor; }
         }
 
-        public bool AllowChangeConnection
+        public override bool AllowChangeConnection
         {
             get { return this.allowChangeConnection; }
             set { allowChangeConnection = value; }

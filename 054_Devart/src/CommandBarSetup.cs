@@ -40,7 +40,7 @@ internal sealed class CommandBarSetup
 		// added to the SQL bar only when the Shell option enables it.
 		commands.AddCommand("DatabaseSelector", "Document", string.Empty, CommonServicesSR.DatabaseSelectorCmdText,
 			CommonServicesSR.DatabaseSelectorCmdToolTip,
-			-1, CommandBehaviour.AutoCheck | CommandBehaviour.ExtendedControl);
+			-1, CommandBehaviour.AutoCheck | CommandBehaviour.Combo);
 		commands.AddCommand("Execute", "Document", "Sql", CommonServicesSR.ExecuteCmdText,
 			CommonServicesSR.ExecuteCmdToolTip,
 			1306, CommandBehaviour.ExtendedControl);

@@ -251,7 +251,8 @@ namespace Devart.Shell
 
     /// <summary>The command is shown by an extended control such as a combo box.</summary>
     ExtendedControl = 1L << 41,
-    Combo = ExtendedControl,
+    /// <summary>A combo box on a bar: a list command (its handlers cast it to IListCommand).</summary>
+    Combo = ExtendedControl | ListType,
     ComboBoxPart = ExtendedControl,
 
     /// <summary>The command's image is shown on toolbars.</summary>

@@ -13,7 +13,8 @@ namespace Devart.SytaTor
   /// connection and provider services, registers the connection commands' handlers on attach and
   /// adds the connection commands and toolbar. The provider service is 035's ProviderCollection,
   /// the studio's list of 054's VS-only DatabaseProviderRegistry. It makes the "Document" option
-  /// group (035's DocumentOptionGroup), as 054's module does, which the provider modules read.
+  /// group (035's DocumentOptionGroup), as 054's module does, which the provider modules read, and the
+  /// "DataEditor" group (054), whose page size the SQL document reads when it executes.
   /// The module's Find Object lines come along: 054's CommandRegistration (its commands and their
   /// handlers, Find Object among them) and the search and results windows (032) that Find Object opens, and
   /// the Data Source window (054) that View > Other Windows > Data Source shows; 054's CommandBarSetup adds
@@ -55,7 +56,7 @@ namespace Devart.SytaTor
 
     public IOptionGroup CreateOptionGroup(string id)
     {
-      return id == "Document" ? new DocumentOptionGroup() : null;
+      return id == "Document" ? new DocumentOptionGroup() : id == "DataEditor" ? new DataEditorOptionGroup() : null;
     }
 
     public IOptionPage CreateOptionPage(string id)

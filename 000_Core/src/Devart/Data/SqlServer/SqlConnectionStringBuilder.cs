@@ -150,6 +150,20 @@ namespace Devart.Data.SqlServer
       set { SetValue("MultipleActiveResultSets", value); }
     }
 
+    /// <summary>A keyword read under any of its names ("server", "uid"...); a known one not set answers an empty text.</summary>
+    public override object this[string keyword]
+    {
+      get
+      {
+        object value;
+        if (TryGetValue(keyword, out value))
+          return value;
+        if (Array.IndexOf(Keywords, NamesOf(keyword)) >= 0)
+          return string.Empty;
+        throw new ArgumentException("Keyword not supported: '" + keyword + "'.");
+      }
+    }
+
     public override bool ContainsKey(string keyword)
     {
       foreach (string name in NamesOf(keyword))
