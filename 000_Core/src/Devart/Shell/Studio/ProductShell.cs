@@ -4,7 +4,8 @@ namespace Devart.Shell.Studio
   /// The studio product's shell (Program starts it): the shell's own features, then the product's,
   /// as a product's shell adds them in InitializeFeatures. Of those, the built parts ask for
   /// "VersionControl": 052's registration of the version control dialogs, which 051's module
-  /// (registered by the installer) opens.
+  /// (registered by the installer) opens. It registers the document outline tool window
+  /// and places its command in the View menu.
   /// </summary>
   internal sealed class ProductShell : StudioShell
   {
@@ -16,6 +17,28 @@ namespace Devart.Shell.Studio
     {
       base.InitializeFeatures(features);
       features.AddFeature("VersionControl");
+    }
+
+    /// <summary>The document outline tool window (044's), as a product's shell registers it.</summary>
+    protected override void RegisterObjectsWithGuid()
+    {
+      base.RegisterObjectsWithGuid();
+      if (((StudioInitParameters)InitParameters).Features.DocumentOutline)
+        RegisterObjectWithGuid(ShellToolWindows.Outline, new ObjectCreator(CreateOutlineWindowControl));
+    }
+
+    /// <summary>The shell's Document Outline command (category View) in the View menu, after the tool windows there.</summary>
+    public override void SetupUI()
+    {
+      base.SetupUI();
+      StudioInitParameters parameters = (StudioInitParameters)InitParameters;
+      if (parameters.Features.DocumentOutline && parameters.UI.MenuView)
+        ServiceManager.CommandBars.AddBarControl(CommandBarControlType.Item, UICommands.ShowDocOutline, UICommandGroups.Standard, "CRViewMenu", 2050, null);
+    }
+
+    private object CreateOutlineWindowControl()
+    {
+      return new Devart.SytaTor.DocumentOutline.OutlineWindowControl();
     }
   }
 }

@@ -12,7 +12,7 @@ namespace Devart.SytaTor.SqlServer
   /// text through its lexer, reads words and statements from the editor's lines (split at GO lines)
   /// and keeps the server, repository and error provider that the document gives it.
   /// </summary>
-  internal class SqlServerSource : IDbSource, ICodeSource, IIdentifiedByMoniker, IDisposable
+  internal partial class SqlServerSource : IDbSource, ICodeSource, IIdentifiedByMoniker, IDisposable
   {
     private readonly SqlServerLanguageService languageService;
     private readonly SqlServerLexer lexer = new SqlServerLexer();
