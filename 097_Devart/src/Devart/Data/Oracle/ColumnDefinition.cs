@@ -136,8 +136,8 @@ namespace Devart.Data.Oracle
         }
         public string ColumnName
         {
-            get { return ColumnMetadata.CharSetID; }
-            set { ColumnMetadata.CharSetID = value; }
+            get { return ColumnMetadata.Expression; }
+            set { ColumnMetadata.Expression = value; }
         }
         internal int Ordinal
         {

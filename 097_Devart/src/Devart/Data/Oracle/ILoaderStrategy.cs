@@ -48,7 +48,7 @@ namespace Devart.Data.Oracle
 				for (int i = 0; i < unsupported.Count; i++)
 				{
 					Devart.Data.Oracle.ColumnDefinition column = unsupported[i];
-					message.AppendFormat(" '{0}' ({1})", column.f(), column.ColumnName);
+					message.AppendFormat(" '{0}' ({1})", column.ParameterName, column.ColumnName);
 					if (i < unsupported.Count - 1)
 					{
 						message.Append(",");

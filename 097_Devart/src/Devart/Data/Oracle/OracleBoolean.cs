@@ -349,7 +349,7 @@ namespace Devart.Data.Oracle
 		{
 			// A null element leaves the current value untouched; a default instance is already
 			// null.
-			if (!OracleIdentifierUtils.IsNullElement(reader))
+			if (!Devart.Data.SQLite.SQLiteUtils.ReadNullValueFromXml(reader))
 			{
 				OracleBoolean parsed = Parse(reader.ReadElementString());
 				boolValue = parsed.boolValue;
@@ -362,7 +362,7 @@ namespace Devart.Data.Oracle
 			// would reject.
 			if (IsNull)
 			{
-				OracleIdentifierUtils.WriteNullElement(writer);
+				Devart.Data.SQLite.SQLiteUtils.WriteNullValueToXml(writer);
 			}
 			else
 			{

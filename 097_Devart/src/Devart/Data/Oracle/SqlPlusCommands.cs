@@ -90,10 +90,9 @@ namespace Devart.Data.Oracle
 		public const int WheneverAlias = 5048;
 		static SqlPlusCommands()
 		{
-			// Both tables are built with comparers from Devart.Common.an, so key matching follows
-			// those comparers rather than default string equality.
-			SqlPlusCommands.Prefixes = new System.Collections.Hashtable(Devart.Common.an.a);
-			SqlPlusCommands.Commands = new System.Collections.Hashtable(Devart.Common.an.b);
+			// Both tables match keys without regard to case, as the other providers' token tables do.
+			SqlPlusCommands.Prefixes = new System.Collections.Hashtable(System.StringComparer.OrdinalIgnoreCase);
+			SqlPlusCommands.Commands = new System.Collections.Hashtable(System.StringComparer.OrdinalIgnoreCase);
 			// "@" and "@@" live in Prefixes, apart from Commands. "@@" maps to RunRelativeScript,
 			// while "@", START and STA all map to RunScript.
 			SqlPlusCommands.Prefixes.Add("@", 5040);

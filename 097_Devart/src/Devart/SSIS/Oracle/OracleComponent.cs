@@ -243,7 +243,7 @@ namespace Devart.SSIS.Oracle
 					aType = Microsoft.SqlServer.Dts.Runtime.Wrapper.DataType.DT_NTEXT;
 					break;
 				default:
-					throw new Exception(ComponentBase.GetMessage(UnsupportedTypeMessageId, oracleDbType.ToString(), aName));
+					throw new Exception(ComponentBase.FormatMessage(ComponentBase.UnsupportedDataTypeFormat, oracleDbType.ToString(), aName));
 			}
 		}
 
@@ -319,7 +319,7 @@ namespace Devart.SSIS.Oracle
 					{
 						while (oracleDataReader.Read())
 						{
-							tableNames.Add(string.Format("{0}.{1}", OracleIdentifierUtils.QuoteIdentifier(oracleDataReader.GetString("Schema")), OracleIdentifierUtils.QuoteIdentifier(oracleDataReader.GetString("Name"))));
+							tableNames.Add(string.Format("{0}.{1}", OracleIdentifierUtils.QuoteIdentifier(oracleDataReader.GetString(oracleDataReader.GetOrdinal("Schema"))), OracleIdentifierUtils.QuoteIdentifier(oracleDataReader.GetString(oracleDataReader.GetOrdinal("Name")))));
 						}
 					}
 				}
