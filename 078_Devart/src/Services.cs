@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using Devart.Shell;
 using Devart.Common;
 using Devart.Shell.Vs;
-using Devart.Shell.Vs.TextCompare;
 using Microsoft.Win32;
 using Microsoft.VisualStudio.TextManager.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -20,11 +19,9 @@ using Microsoft.VisualStudio.VSHelp80;
 using Microsoft.VisualStudio;
 using ShellSR = Devart.Shell.ShellSR;
 using Devart.Shell.TextCompare;
-using Devart.Shell.TextCompare.Interfaces;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Debugger.Interop;
 using Devart.Shell.Utils;
-using Devart.Shell.Utils.Configuration;
 
 
 #region VsHelpService
@@ -41,6 +38,11 @@ internal sealed class VsHelpService : Devart.Shell.IHelpService
 #region IHelpService Members
 
     public void AddKeywordMap(Hashtable keywordTable)
+    {
+    }
+
+    // Like AddKeywordMap, no map is kept: the host's help takes the keywords themselves.
+    public void AddWebKeywordMap(Dictionary<string, string> keywordTable)
     {
     }
 
@@ -140,20 +142,20 @@ internal sealed class OptionsPageNavigator : OptionService
                 keyName = null;
             }
 
-            PageNode node = GetPageNode(pagePath);
+            OptionTreeNode node = GetPageNode(pagePath);
             if (node == null)
                 throw new ArgumentException(string.Format(
                     "The page node does not exist by path '{0}'", pagePath));
-            if (node.Guid == Guid.Empty)
+            if (node.PageGuid == Guid.Empty)
                 throw new InvalidOperationException(string.Format(
-                    "The page '{0}' does not have a GUID. The navigation is impossible.", node.Caption));
+                    "The page '{0}' does not have a GUID. The navigation is impossible.", node.DisplayName));
             // The Tools Options command receives the page GUID as a string. With a null argument
             // the dialog opens without choosing a page.
-            varIn = node.Guid.ToString();
+            varIn = node.PageGuid.ToString();
 
             if (!string.IsNullOrEmpty(keyName))
             {
-                pageGuid = node.Guid;
+                pageGuid = node.PageGuid;
                 pageFragment = keyName;
             }
         }
@@ -177,12 +179,12 @@ internal sealed class OptionsPageNavigator : OptionService
     /// example, "A\\B" takes child "A" of the root and then its child "B". The result is null when
     /// a segment is not found, or when the final node has no class id or an empty caption.
     /// </summary>
-    private PageNode GetPageNode(string path)
+    private OptionTreeNode GetPageNode(string path)
     {
         if (string.IsNullOrEmpty(path))
             return null;
 
-        PageNode res = GetPageTree();
+        OptionTreeNode res = RootNode;
         int start = 0;
         while (start < path.Length)
         {
@@ -191,8 +193,8 @@ internal sealed class OptionsPageNavigator : OptionService
                 idx = path.Length;
             string chunk = path.Substring(start, idx - start);
 
-            PageNode next = null;
-            foreach (PageNode node in res.Nodes)
+            OptionTreeNode next = null;
+            foreach (OptionTreeNode node in res.SubNodes)
                 if (node.Name.Equals(chunk, StringComparison.CurrentCultureIgnoreCase))
                 {
                     next = node;
@@ -205,7 +207,7 @@ internal sealed class OptionsPageNavigator : OptionService
             start = idx + 1;
         }
 
-        if (res.ClassId != Guid.Empty && !string.IsNullOrEmpty(res.Caption))
+        if (!string.IsNullOrEmpty(res.PageId) && !string.IsNullOrEmpty(res.DisplayName))
             return res;
         else
             return null;
@@ -235,7 +237,7 @@ internal class VsOutputService : IOutputService, IVsOutputService
         if (serviceProvider == null) throw new ArgumentNullException("serviceProvider");
 
         outputWindow = (IVsOutputWindow)serviceProvider.GetService(typeof(SVsOutputWindow));
-        window = (VsToolWindow)ServiceManager.Windows.FindToolWindow(ShellWindowIds.ucOutput);
+        window = (VsToolWindow)ServiceManager.Windows.FindToolWindow(ToolWindows.Output);
         outputWindowPaneByGroup = new Hashtable();
         paneCaptions = new Hashtable();
         paneScroll = new List<string>();
@@ -715,6 +717,11 @@ internal class VsToolWindow : IToolWindow
             InitWindowFrame(true);
         if (windowFrame != null)
             windowFrame.ShowNoActivate();
+    }
+
+    public void Show()
+    {
+        Activate();
     }
 
     /// <summary>
