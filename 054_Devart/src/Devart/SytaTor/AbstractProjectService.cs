@@ -8,6 +8,7 @@ namespace Devart.SytaTor
 
   using Microsoft.Win32;
   using Devart.SytaTor.Utils;
+  using Devart.Shell;
 
   /// <summary>
   /// Provides information about project factory.

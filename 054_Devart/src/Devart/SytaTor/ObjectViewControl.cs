@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Devart.SytaTor.Utils;
+using Devart.Shell;
 using Devart.SytaTor.Controls;
 using Microsoft.Win32;
 using CommonPropertyID = Devart.SytaTor.Utils.PropertyID;
