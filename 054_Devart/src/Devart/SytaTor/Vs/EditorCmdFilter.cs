@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using Devart.SytaTor;
 using Devart.SytaTor.Utils;
 using Devart.SytaTor.Vs;
+using Devart.Shell.Vs;
 
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;

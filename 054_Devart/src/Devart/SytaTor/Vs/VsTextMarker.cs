@@ -10,6 +10,7 @@ using Devart.SytaTor.Vs;
 using Devart.SytaTor;
 using System.Drawing;
 using Devart.SytaTor.Utils;
+using Devart.Shell;
 
 #endregion
 
