@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using Devart.Shell;
 
 namespace Devart.SytaTor
 {

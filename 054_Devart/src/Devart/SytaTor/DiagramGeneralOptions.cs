@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DevExpress.LookAndFeel;
 using DevExpress.XtraEditors.Repository;
 using Devart.SytaTor.Utils;
+using Devart.Shell.Controls;
 namespace Devart.SytaTor
 {
 	/// <summary>

@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using System.Runtime.Serialization.Formatters;
 using Devart.SytaTor.Utils;
+using Devart.Shell;
 using System.ComponentModel;
 
 namespace Devart.SytaTor

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Devart.SytaTor.Utils;
 using Devart.Shell;
+using Devart.Shell.Common;
 using Devart.SytaTor.Controls;
 using Microsoft.Win32;
 using CommonPropertyID = Devart.SytaTor.Utils.PropertyID;
