@@ -92,7 +92,11 @@ namespace Tests
         }
         Assert.True(dark > 50, "Execute is greyed: " + dark);
         Click(800, 125); // Execute
-        Thread.Sleep(5000);
+        Thread.Sleep(15000);
+        // The unreachable server: the executor asks for the login again (the connect form), Cancel ends the run.
+        Assert.NotEqual("", Xdotool("search --onlyvisible --name SqlConnectForm_this_Text"));
+        Click(677, 742);
+        Thread.Sleep(3000);
         Assert.Equal("", Xdotool("search --onlyvisible --name ErrorReportForm"));
         Exit(studio);
       }

@@ -35,8 +35,8 @@ namespace Devart.Data.SqlServer
       set { scriptText = value ?? string.Empty; statements = null; next = 0; }
     }
 
-    /// <summary>One batch of the script, with where it starts.</summary>
-    public class SqlStatement
+    /// <summary>One batch of the script, with where it starts (the statement the SQL document's executor reads).</summary>
+    public class SqlStatement : ISqlStatement
     {
       public SqlStatement(string text, long offset, int lineNumber)
       {
@@ -50,6 +50,21 @@ namespace Devart.Data.SqlServer
       public long Offset { get; private set; }
 
       public int LineNumber { get; private set; }
+
+      public int LinePosition { get { return 1; } }
+
+      public int Length { get { return Text.Length; } }
+
+      /// <summary>The kind its first word names (select, insert, create, use...), else Unknown.</summary>
+      public SqlStatementType StatementType
+      {
+        get
+        {
+          Match word = Regex.Match(Text, @"^\s*([A-Za-z]+)\b");
+          SqlStatementType type;
+          return word.Success && Enum.TryParse(word.Groups[1].Value, true, out type) ? type : SqlStatementType.Unknown;
+        }
+      }
 
       public override string ToString() { return Text; }
     }
