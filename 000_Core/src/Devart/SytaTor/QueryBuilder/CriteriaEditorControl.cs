@@ -1,0 +1,316 @@
+using System;
+using System.Drawing;
+using DevExpress.Data.Filtering;
+using DevExpress.LegacyFiltering;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Repository;
+using ClauseType = DevExpress.LegacyFiltering.ClauseType;
+using Devart.SytaTor.LanguageService.StatementExpressions;
+
+namespace Devart.SytaTor.QueryBuilder
+{
+  /// <summary>
+  /// The condition tree editor of the query builder (WHERE, HAVING and a join's ON), on the legacy filter control: the
+  /// tree is built from the statement's condition, and edits go to the statement as the builder's actions. No file held
+  /// it; written from what WhereEditorControl and JoinEditorControl override and call and what the criteria captions
+  /// read. Built with 004.
+  /// </summary>
+  public class CriteriaEditorControl : FilterControl
+  {
+    protected QueryBuilderControl queryBuilder;
+    protected CriteriaItem lastCriteriaItemModified;
+    private FocusChangeInfo focusChangeInfo;
+    private int updateCount;
+
+    public CriteriaEditorControl(QueryBuilderControl queryBuilder)
+    {
+      this.queryBuilder = queryBuilder;
+      RepositoryCollection = new CriteriaRepositoryCollection();
+    }
+
+    public event EventHandler OperandEditActivated;
+
+    public event EventHandler OperandEditClosed;
+
+    public QueryBuilderControl QueryBuilder
+    {
+      get { return queryBuilder; }
+    }
+
+    /// <summary>The statement whose condition is edited: the builder's current one.</summary>
+    public virtual StatementBase Statement
+    {
+      get { return queryBuilder == null ? null : queryBuilder.CurrentStatement; }
+    }
+
+    /// <summary>The clause of the statement that the tree shows.</summary>
+    protected virtual SelectClauseType SelectClauseType
+    {
+      get { return SelectClauseType.WhereList; }
+    }
+
+    public CriteriaRepositoryCollection RepositoryCollection { get; private set; }
+
+    /// <summary>The group kinds offered for a group: the plain ones and Xor.</summary>
+    public GroupType[] GroupValues
+    {
+      get
+      {
+        string[] names = { "And", "Or", "NotAnd", "NotOr", "Xor" };
+        return Array.ConvertAll(names, name => (GroupType)CriteriaGroupType.Create(name, this));
+      }
+    }
+
+    /// <summary>The operand editor open now (null: none).</summary>
+    public BaseEdit ActiveEditor { get; protected set; }
+
+    /// <summary>Set while an operand's value is refused, so that the builder keeps the page open.</summary>
+    public bool SuppressApplyChanges { get; set; }
+
+    public FocusChangeInfo FocusChangeInfo
+    {
+      get { return focusChangeInfo; }
+    }
+
+    public Point ScrollBarValues { get; set; }
+
+    protected override FilterControlViewInfo CreateFilterViewInfo()
+    {
+      return new CriteriaEditorControlViewInfo(this);
+    }
+
+    protected override GroupNode CreateGroupNode(GroupNode currentNode)
+    {
+      return new CriteriaGroupNode();
+    }
+
+    /// <summary>The editor of a clause's values; a HAVING clause with no column of its own takes the select list's aggregates.</summary>
+    public override RepositoryItem GetRepositoryItem(Node currentNode)
+    {
+      var clause = currentNode as ClauseNode;
+      if (SelectClauseType == SelectClauseType.HavingList && RepositoryCollection.Aggregates != null
+          && (clause == null || FilterColumns[clause.FirstOperand] == null))
+        return RepositoryCollection.Aggregates;
+      return base.GetRepositoryItem(currentNode);
+    }
+
+    public new void BeginUpdate()
+    {
+      updateCount++;
+    }
+
+    public new void EndUpdate()
+    {
+      if (updateCount > 0 && --updateCount == 0)
+        RefreshTree();
+    }
+
+    /// <summary>Builds the tree anew from the statement (a derived editor adds the clause's condition).</summary>
+    public virtual void SynchronizeWithControls()
+    {
+      CreateFilterColumnCollection();
+      BuildTreeFromCondition();
+    }
+
+    public virtual void Clear()
+    {
+      RootNode.SubNodes.Clear();
+      ((CriteriaGroupNode)RootNode).Tag = null;
+      FocusInfo = new FilterControlFocusInfo(RootNode, 0);
+      RefreshTree();
+    }
+
+    /// <summary>Empties the tree; a derived editor then adds its clause's condition.</summary>
+    protected virtual void BuildTreeFromCondition()
+    {
+      RootNode.SubNodes.Clear();
+      RootNode.NodeType = CriteriaGroupType.Create("And", this);
+    }
+
+    /// <summary>
+    /// Adds the condition to the group (the root where null): an AND or OR list as a group of its parts (the root takes
+    /// the list's kind itself), anything else as a clause of its operator and operands.
+    /// </summary>
+    protected virtual void BuildTreeFromCondition(CriteriaGroupNode parent, Expression condition)
+    {
+      if (condition == null)
+        return;
+      CriteriaGroupNode group = parent ?? (CriteriaGroupNode)RootNode;
+      var operation = condition as MultiOperation;
+      if (operation != null && operation.Operators.Count == 1 && (operation.Operators[0] == "And" || operation.Operators[0] == "Or"))
+      {
+        CriteriaGroupNode target = group;
+        if (parent != null)
+        {
+          target = (CriteriaGroupNode)CreateGroupNode(group);
+          target.SetOwner(this, group);
+          group.SubNodes.Add(target);
+        }
+        target.NodeType = CriteriaGroupType.Create(operation.Operators[0], this);
+        target.Tag = condition;
+        foreach (Expression part in operation)
+          BuildTreeFromCondition(target, part);
+        return;
+      }
+      var clause = (Node)NodesFactory.Create(GetClauseType(condition), new OperandProperty(OperandText(FirstOperand(condition))), OtherOperands(condition));
+      clause.SetOwner(this, group);
+      group.SubNodes.Add(clause);
+      var criteriaNode = clause as ICriteriaNode;
+      if (criteriaNode != null)
+        criteriaNode.Tag = condition;
+    }
+
+    // The clause kind of a comparison (its operator's name where the tree knows it), else an equality.
+    private static ClauseType GetClauseType(Expression condition)
+    {
+      var operation = condition as MultiOperation;
+      string name = operation != null && operation.Operators.Count == 1 ? operation.Operators[0] : null;
+      foreach (ClauseType type in ClauseType.Equal.Values)
+        if (type.ToString() == name)
+          return type;
+      return ClauseType.Equal;
+    }
+
+    private static Expression FirstOperand(Expression condition)
+    {
+      var operation = condition as MultiOperation;
+      return operation != null && operation.Count > 0 ? operation[0] : condition;
+    }
+
+    private CriteriaOperator[] OtherOperands(Expression condition)
+    {
+      var operation = condition as MultiOperation;
+      if (operation == null)
+        return new CriteriaOperator[0];
+      var operands = new CriteriaOperator[Math.Max(operation.Count - 1, 0)];
+      for (int i = 1; i < operation.Count; i++)
+        operands[i - 1] = new OperandValue(OperandText(operation[i]));
+      return operands;
+    }
+
+    private string OperandText(Expression expression)
+    {
+      if (expression == null)
+        return string.Empty;
+      return queryBuilder != null && queryBuilder.SqlGenerator != null ? queryBuilder.SqlGenerator.Generate(expression, false) : expression.Text;
+    }
+
+    /// <summary>Gives every node this owner again and draws the tree anew (after nodes were added or removed).</summary>
+    protected void RefreshTreeAfterNodeChange()
+    {
+      if (updateCount == 0)
+        RefreshTree();
+    }
+
+    /// <summary>The node at the line (counted from the root, 0, down the shown tree), or null past the last.</summary>
+    protected Node GetFocusedNodeByLine(int line, Node root)
+    {
+      int current = 0;
+      return FindByLine(root, line, ref current);
+    }
+
+    private static Node FindByLine(Node node, int line, ref int current)
+    {
+      if (current++ == line)
+        return node;
+      var group = node as GroupNode;
+      if (group == null || (group is CriteriaGroupNode && ((CriteriaGroupNode)group).IsCollapsed))
+        return null;
+      foreach (INode child in group.SubNodes)
+      {
+        Node found = FindByLine((Node)child, line, ref current);
+        if (found != null)
+          return found;
+      }
+      return null;
+    }
+
+    /// <summary>Remembers the node's line and the element, so that the rebuilt tree gives them the focus again.</summary>
+    protected void RememberFocusChangeInfo(Node node, int elementIndex)
+    {
+      focusChangeInfo.Line = LineOf(RootNode, node);
+      focusChangeInfo.ElementIndex = elementIndex;
+      focusChangeInfo.Update = focusChangeInfo.Line >= 0;
+    }
+
+    private static int LineOf(Node root, Node node)
+    {
+      int current = 0;
+      return CountTo(root, node, ref current) ? current : -1;
+    }
+
+    private static bool CountTo(Node current, Node node, ref int line)
+    {
+      if (current == node)
+        return true;
+      line++;
+      var group = current as GroupNode;
+      if (group == null || (group is CriteriaGroupNode && ((CriteriaGroupNode)group).IsCollapsed))
+        return false;
+      foreach (INode child in group.SubNodes)
+        if (CountTo((Node)child, node, ref line))
+          return true;
+      return false;
+    }
+
+    /// <summary>Keeps a scroll position within the tree's height.</summary>
+    protected void CorrectScrollValue(int oldValue, int newValue)
+    {
+      int height = RootNode != null && RootNode.ViewInfo != null ? RootNode.ViewInfo.Height : 0;
+      ScrollBarValues = new Point(ScrollBarValues.X, Math.Max(0, Math.Min(newValue, Math.Max(0, height - ClientSize.Height))));
+    }
+
+    /// <summary>A new column collection for the editor's source (the base one reads the source's columns).</summary>
+    protected virtual FilterColumnCollection CreateNewFilterColumnCollection()
+    {
+      return new DataColumnInfoFilterColumnCollection(SourceControl);
+    }
+
+    /// <summary>Adds an operand to the focused clause.</summary>
+    protected virtual void AddElementCollection()
+    {
+      var clause = FocusInfo == null ? null : FocusInfo.Node as ClauseNode;
+      if (clause == null)
+        return;
+      clause.AdditionalOperands.Add(new OperandValue());
+      OnFilterChanged(FilterChangedAction.ValueChanged, clause);
+    }
+
+    /// <summary>Takes the right operand's value from the editor open on the node.</summary>
+    protected virtual void GetNodeInfoFromRightEditor(Node currentNode)
+    {
+      var clause = currentNode as ClauseNode;
+      if (clause == null || ActiveEditor == null || FocusInfo == null)
+        return;
+      int index = FocusInfo.ElementIndex - clause.BaseElementsNumber;
+      if (index >= 0 && index < clause.AdditionalOperands.Count)
+        clause.AdditionalOperands[index] = new OperandValue(ActiveEditor.EditValue);
+    }
+
+    /// <summary>Does the action on the statement and builds the tree again from it; a refused action keeps the page open.</summary>
+    protected void DoAction(ISelectStatementUndoUnit action, CriteriaGroupNode node)
+    {
+      SuppressApplyChanges = true;
+      queryBuilder.DoAction(action);
+      SuppressApplyChanges = false;
+      BuildTreeFromCondition();
+    }
+
+    /// <summary>The action that puts a condition into its parent's list (partial: as a logical element of a list being built).</summary>
+    protected virtual Action<Expression> MakeInsertConditionAction(Expression parentExpression, Expression insertingExpression, CriteriaGroupNode groupNode, bool partial)
+    {
+      return new Action<Expression>(partial ? ActionType.AddWhereCondition : ActionType.WhereCondition, parentExpression, insertingExpression, queryBuilder);
+    }
+
+    protected virtual void OnOperandEditActivated(EventArgs e)
+    {
+      OperandEditActivated?.Invoke(this, e);
+    }
+
+    protected virtual void OnOperandEditClosed(EventArgs e)
+    {
+      ActiveEditor = null;
+      OperandEditClosed?.Invoke(this, e);
+    }
+  }
+}
