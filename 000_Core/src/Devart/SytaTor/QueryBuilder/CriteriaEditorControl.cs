@@ -4,11 +4,12 @@ using DevExpress.Data.Filtering;
 using DevExpress.LegacyFiltering;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
-using ClauseType = DevExpress.LegacyFiltering.ClauseType;
 using Devart.SytaTor.LanguageService.StatementExpressions;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+  using ClauseType = DevExpress.LegacyFiltering.ClauseType;
+
   /// <summary>
   /// The condition tree editor of the query builder (WHERE, HAVING and a join's ON), on the legacy filter control: the
   /// tree is built from the statement's condition, and edits go to the statement as the builder's actions. No file held

@@ -48,6 +48,7 @@ namespace Devart.SytaTor.QueryBuilder
       IDatabaseProviderObjectFactory factory = connectionSupport.Factory;
       statement.NameConverter = (SchemaObjectNameConverter)factory.CreateObject("SchemaObjectNameConverter");
       statement.Operators = factory.CreateObject("Operators") as Operators;
+      statement.Functions = new Functions();
       RootStatement = statement;
       undoManager.DiscardFrom(null);
       Modified = false;
@@ -90,6 +91,24 @@ namespace Devart.SytaTor.QueryBuilder
     public SelectStatement CurrentSelectStatement
     {
       get { return CurrentStatement; }
+    }
+
+    /// <summary>The kind of the root statement.</summary>
+    public DesignStatementType StatementType
+    {
+      get { return RootStatement == null ? DesignStatementType.Select : RootStatement.StatementType; }
+    }
+
+    /// <summary>The kind of the statement shown now, by which the clause editors are picked.</summary>
+    public DesignStatementType CurrentStatementType
+    {
+      get { return CurrentStatement == null ? DesignStatementType.Select : CurrentStatement.StatementType; }
+    }
+
+    /// <summary>Whether the root statement names nothing yet.</summary>
+    public bool IsEmpty
+    {
+      get { return RootStatement == null || RootStatement.IsEmpty; }
     }
 
     public bool Modified { get; private set; }

@@ -17,7 +17,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     ValuesList,
     Select = SelectList,
     Columns = SelectList,
-    Where = WhereList,
+    Where = WhereList, Having = HavingList,
     WhereClause = WhereList,
     Order = OrderList,
     OrderBy = OrderList,

@@ -38,6 +38,11 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       get { return ExpressionType.SelectStatement; }
     }
 
+    public override DesignStatementType StatementType
+    {
+      get { return DesignStatementType.Select; }
+    }
+
     public SelectItemCollection SelectList { get; private set; }
 
     public FromItemCollection FromList { get; private set; }

@@ -9,7 +9,13 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     /// <summary>The operators of the statement's language (null: the provider's are asked for).</summary>
     public Operators Operators { get; set; }
 
+    /// <summary>The functions of the statement's language (those that take a subquery).</summary>
+    public Functions Functions { get; set; }
+
     /// <summary>The provider's rules for names, by which the analysis compares them.</summary>
     public SchemaObjectNameConverter NameConverter { get; set; }
+
+    /// <summary>The kind of the statement, by which the builder picks its clause editors.</summary>
+    public abstract DesignStatementType StatementType { get; }
   }
 }
