@@ -18,7 +18,7 @@ namespace Tests
   public class SqlServerExplorerTests : IDisposable
   {
     static readonly Guid[] replaced = { typeof(IIocContainer).GUID, typeof(IModuleManager).GUID, typeof(IShell).GUID, typeof(IDatabaseProviderService).GUID, typeof(IUIShell).GUID,
-      typeof(IWindowService).GUID, typeof(IOptionService).GUID, typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID };
+      typeof(IWindowService).GUID, typeof(IOptionService).GUID, typeof(IDataConnectionService).GUID, typeof(IImageRepository).GUID, typeof(IMessageService).GUID };
     readonly object[] previous = replaced.Select(id => ServiceManager.TryGetService(id)).ToArray();
     static readonly Guid SqlProviderId = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440"); // 055 Constants.SqlProviderId
     readonly IIocContainer provider;
@@ -31,6 +31,7 @@ namespace Tests
       var shell = new Mock<IShell> { DefaultValue = DefaultValue.Mock };
       shell.SetupGet(s => s.ApplicationName).Returns("h12s explorer test");
       shell.SetupGet(s => s.IdeType).Returns(IdeType.Studio);
+      shell.SetupGet(s => s.LocaleInfo).Returns(System.Globalization.CultureInfo.InvariantCulture);
       ServiceManager.AddService(typeof(IShell).GUID, shell.Object);
       var ui = new Mock<IUIShell>();
       ui.SetupGet(u => u.GUIMode).Returns(GUIMode.Console);
@@ -224,6 +225,30 @@ namespace Tests
       Assert.Equal("shop", ((IDbObject)children[0]).Name);
       Assert.Same(system, children[1]);
       Assert.True(databases.Filled);
+    }
+    // The provider's backup wizard (037's SqlBackupWizard), made by the provider container's wizard factory as the
+    // provider module's Backup Database command makes it: its first page opens the connection to read the server's
+    // databases (the unreachable server's error); with none read, Next warns and stays on it, before its other pages.
+    [Fact]
+    public void TheBackupWizardReadsTheServersDatabasesOnItsFirstPage()
+    {
+      var wizard = (Devart.Shell.Wizards.Wizard)provider.Resolve<IWizardFactory>().CreateWizard("BackupWizard");
+      wizard.SetProperty("ConnectionSupport", Connection());
+      wizard.SetProperty("InitialObject", "shop");
+      wizard.Restart();
+      Assert.Throws<System.Data.SqlClient.SqlException>(() => wizard.NextPage());
+      var messages = new Mock<IMessageService>();
+      ServiceManager.AddService(typeof(IMessageService).GUID, messages.Object);
+      wizard.SetProperty("ConnectionSupport", null);
+      wizard.Restart();
+      wizard.NextPage();
+      Assert.Equal("PageBackupGeneral", wizard.CurrentPageId);
+      Assert.Throws<OperationCanceledException>(() => wizard.NextPage());
+      Assert.Equal("PageBackupGeneral", wizard.CurrentPageId);
+      messages.Verify(m => m.ShowWarning(It.IsAny<IWin32Window>(), It.IsAny<string>()));
+      var steps = new System.Collections.Generic.List<Devart.Shell.Wizards.WizardPageInfo>();
+      Assert.Equal(0, wizard.GetSteps(steps));
+      Assert.Equal(new[] { "PageBackupGeneral", "PageBackupMedia", "PageBackupOptions", "PageProgress", "PageFinish" }, steps.Select(p => p.Id));
     }
   }
 }

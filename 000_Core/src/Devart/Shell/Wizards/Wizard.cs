@@ -714,12 +714,13 @@ namespace Devart.Shell.Wizards
       return -1;
     }
 
+    /// <summary>The first page after pageId, in the order of registration, that CanShowPage lets follow it.</summary>
     private string FindNext(string pageId)
     {
-      foreach (PageRegistration registration in pages)
+      for (int i = IndexOf(pageId) + 1; i < pages.Count; i++)
       {
-        if (registration.Id != pageId && CanShowPage(true, pageId, registration.Id))
-          return registration.Id;
+        if (CanShowPage(true, pageId, pages[i].Id))
+          return pages[i].Id;
       }
       return null;
     }

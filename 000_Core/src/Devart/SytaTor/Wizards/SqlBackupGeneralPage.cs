@@ -55,6 +55,8 @@ namespace Devart.SytaTor.Wizards
         databases.Clear();
         cbDatabase.Items.Clear();
         IDataConnectionSupport connectionSupport = owner.ConnectionSupport;
+        if (connectionSupport != null && !connectionSupport.IsOpen)
+          connectionSupport.Open(); // as the restore wizard's source page opens its connection before reading it
         if (connectionSupport != null)
           QueryHelper.ExecuteReader(connectionSupport, DatabasesQuery, reader =>
           {
