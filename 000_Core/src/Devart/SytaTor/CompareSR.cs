@@ -29,5 +29,30 @@ namespace Devart.SytaTor
     {
       get { return "Serialization_OldFileMessage"; }
     }
+
+    public static string ObjectDoesNotExist
+    {
+      get { return "ObjectDoesNotExist"; }
+    }
+
+    public static string TooltipProviderCategory
+    {
+      get { return "TooltipProviderCategory"; }
+    }
+
+    public static string TooltipProviderDatabase
+    {
+      get { return "TooltipProviderDatabase"; }
+    }
+
+    public static string TooltipProviderServer
+    {
+      get { return "TooltipProviderServer"; }
+    }
+
+    public static string TooltipProviderVersion
+    {
+      get { return "TooltipProviderVersion"; }
+    }
   }
 }

@@ -13,6 +13,8 @@ namespace Devart.SytaTor.SourceControl.Presenters
 	using System.Globalization;
 	using System.Linq;
 	using System.Windows.Forms;
+	using ComparisonState = Devart.SytaTor.Compare.ComparisonState;
+	using UIUtils = Devart.SytaTor.SourceControl.Utils.UIUtils;
 	#endregion
 
 	/// <summary>

@@ -92,12 +92,12 @@ namespace Devart.SytaTor.SourceControl.Presenters {
 				// A task with no parent is the whole operation: it drives the status bar and the
 				// OK button rather than a row.
 				if (taskInfo.Parent == null) {
-					if (taskInfo.State == TaskState.Error || taskInfo.State == TaskState.Completed) {
+					if (taskInfo.State == TaskState.Failed || taskInfo.State == TaskState.Completed) {
 						if (ShowOk) {
 							_progressControl.SetOkVisible();
 						}
 						ServiceManager.StatusBar.SetText(GlossaryRes.Ready);
-					} else if (taskInfo.State == TaskState.InProgress) {
+					} else if (taskInfo.State == TaskState.Started) {
 						ServiceManager.StatusBar.SetText(UIUtils.GetAlgorithmStatusText(taskInfo.AlgorithmType));
 					}
 					return;
@@ -112,13 +112,13 @@ namespace Devart.SytaTor.SourceControl.Presenters {
 				// to the task object.
 				TaskViewModel taskViewModel = DataSource.FirstOrDefault(m => ((ProgressTaskViewModel)m).Task == activeTask);
 
-				if (taskInfo.State == TaskState.InProgress) {
+				if (taskInfo.State == TaskState.Started) {
 					taskViewModel.Status = taskInfo.State;
 					taskViewModel.Image = _progressControl_Image_Canceled;
 				} else if (taskInfo.State == TaskState.Completed && taskInfo.Parent.Parent == null) {
 					taskViewModel.Status = taskInfo.State;
 					taskViewModel.Image = _progressControl_Image_Complited;
-				} else if (taskInfo.State == TaskState.Error) {
+				} else if (taskInfo.State == TaskState.Failed) {
 					taskViewModel.Status = taskInfo.State;
 					taskViewModel.Image = _progressControl_Image_Error;
 					// The error message replaces the row's progress text only when one is

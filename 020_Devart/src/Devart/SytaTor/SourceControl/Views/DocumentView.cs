@@ -429,6 +429,20 @@ internal class DocumentView : ToolWindowControl, IDocumentViewControl
 
     #region IDocumentViewControl Members
 
+    /// <summary>The shell view of the document that shows this control, or null.</summary>
+    IDocumentView IDocumentViewControl.DocumentView
+    {
+        get
+        {
+            IDocumentViewProvider provider = Document as IDocumentViewProvider;
+            if (provider != null && provider.Views != null)
+                foreach (IDocumentView view in provider.Views)
+                    if (view != null && view.Control == this)
+                        return view;
+            return null;
+        }
+    }
+
     /// <summary>
     /// Gets a value which indicates whether this document can serialize its content into xml file.
     /// Note that document window will not request document to serialize itself if this property returns false.
