@@ -21,14 +21,31 @@ namespace Devart.SytaTor
       get { return this.connection; }
     }
 
+    /// <summary>The category of the followed connection, when it is subscribed to and each time it changes.</summary>
+    public event EventHandler<Devart.Shell.EventArgs<Guid>> CategoryChanged;
+
     public void Subscribe(IDataConnection connection)
     {
+      this.Unsubscribe();
       this.connection = connection;
+      if (connection == null)
+        return;
+      connection.CategoryChanged += this.OnConnectionCategoryChanged;
+      this.OnConnectionCategoryChanged(connection, EventArgs.Empty);
     }
 
     public void Unsubscribe()
     {
+      if (this.connection != null)
+        this.connection.CategoryChanged -= this.OnConnectionCategoryChanged;
       this.connection = null;
+    }
+
+    private void OnConnectionCategoryChanged(object sender, EventArgs e)
+    {
+      EventHandler<Devart.Shell.EventArgs<Guid>> handler = this.CategoryChanged;
+      if (handler != null && this.connection != null)
+        handler(this, new Devart.Shell.EventArgs<Guid>(this.connection.CategoryId));
     }
 
     public void Dispose()

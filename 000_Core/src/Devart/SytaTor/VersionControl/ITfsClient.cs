@@ -9,5 +9,14 @@ namespace Devart.SytaTor.VersionControl
   public interface ITfsClient
   {
     void CheckIn(IList<IRevisionItem> changeset, string comment, Dictionary<int, WorkItemAssociation> workItems);
+
+    /// <summary>The team projects of the server (020's work item picker lists them).</summary>
+    IEnumerable<string> GetProjects();
+
+    /// <summary>The names of the stored work item queries of a team project.</summary>
+    IEnumerable<string> GetQueries(string projectName);
+
+    /// <summary>The work items that a stored query of a team project returns.</summary>
+    IEnumerable<string> GetWorkItemsFromQuery(string queryName, string projectName);
   }
 }

@@ -29,6 +29,8 @@ namespace Devart.SytaTor.VersionControl
     DepotRemote = Depot,
     Name = Server,
     LocalOrRepository = Server,
-    File = Server
+    File = Server,
+    ServerRelative = Server,
+    DataSource = ServerAbsolute
   }
 }

@@ -9,7 +9,7 @@ namespace Devart.SytaTor.VersionControl
   /// client libraries, which are Windows-only and not served here, against a server that cannot be
   /// had: it finds no client library, and connecting fails.
   /// </summary>
-  public class TfsClient : VersionControlClientBase
+  public class TfsClient : VersionControlClientBase, ITfsClient
   {
     public TfsClient(IRepositoryInfo repositoryInfo)
       : base(repositoryInfo)
@@ -60,5 +60,13 @@ namespace Devart.SytaTor.VersionControl
     protected override void CheckInInternal(IList<IRevisionItem> changeset, string comment) { throw new NotSupportedException(); }
 
     protected override string GetFileTextInternal(string path, string revisionId = null) { throw new NotSupportedException(); }
+
+    public void CheckIn(IList<IRevisionItem> changeset, string comment, Dictionary<int, WorkItemAssociation> workItems) { throw new NotSupportedException(); }
+
+    public IEnumerable<string> GetProjects() { throw new NotSupportedException(); }
+
+    public IEnumerable<string> GetQueries(string projectName) { throw new NotSupportedException(); }
+
+    public IEnumerable<string> GetWorkItemsFromQuery(string queryName, string projectName) { throw new NotSupportedException(); }
   }
 }

@@ -159,7 +159,7 @@ namespace Devart.SytaTor.SourceControl.Presenters
 				top.CategoryImage = Devart.SytaTor.UI.UiUtils.GetCategoryImage(connection.DataConnection.CategoryId);
 			}
 
-			top.TargetLine1 = link.RepositoryInfo.VersionControl.GetVersionControlTypeDisplayName();
+			top.TargetLine1 = VersionControlUtils.GetVersionControlTypeDisplayName(link.RepositoryInfo.VersionControl);
 			// Prefers the data source form of the folder path and falls back to the
 			// server-relative form when that is null or empty.
 			var sourceFolder = VersionControlFactory.CreatePath(link.RepositoryInfo, link.SourceFolderPath);

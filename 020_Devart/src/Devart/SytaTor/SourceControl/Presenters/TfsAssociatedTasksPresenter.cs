@@ -84,7 +84,7 @@ namespace Devart.SytaTor.SourceControl.Presenters
         {
             // Clients from the manager must go back through ReleaseClient in every case, including
             // when the cast or query throws.
-            IVersionControlClient client = VersionControlClientManager.GetClient(model.Link.RepositoryInfo, false);
+            IVersionControlClient client = VersionControlClientManager.GetClient(model.Link.RepositoryInfo);
             try
             {
                 return ((ITfsClient)client).GetQueries(projectName).ToArray();
@@ -97,7 +97,7 @@ namespace Devart.SytaTor.SourceControl.Presenters
 
         public string[] GetAvailableTasks(string queryName, string projectName)
         {
-            IVersionControlClient client = VersionControlClientManager.GetClient(model.Link.RepositoryInfo, false);
+            IVersionControlClient client = VersionControlClientManager.GetClient(model.Link.RepositoryInfo);
             try
             {
                 return ((ITfsClient)client).GetWorkItemsFromQuery(queryName, projectName).ToArray();
