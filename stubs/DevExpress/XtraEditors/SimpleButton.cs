@@ -112,6 +112,9 @@ namespace DevExpress.XtraEditors
 
     public bool AutoWidthInLayoutControl { get; set; }
 
+    /// <summary>Whether the caption is drawn as HTML (the stand-in draws it as plain text).</summary>
+    public DevExpress.Utils.DefaultBoolean AllowHtmlDraw { get; set; }
+
     public bool AllowFocus
     {
       get { return GetStyle(ControlStyles.Selectable); }

@@ -368,6 +368,9 @@ namespace DevExpress.XtraGrid
     protected override void OnGotFocus(EventArgs e)
     {
       base.OnGotFocus(e);
+      Views.Grid.GridView gridView = mainView as Views.Grid.GridView;
+      if (gridView != null)
+        gridView.RaiseGotFocus();
       Invalidate();
     }
 

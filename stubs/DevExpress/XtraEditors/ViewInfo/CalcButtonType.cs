@@ -5,6 +5,7 @@ namespace DevExpress.XtraEditors.ViewInfo
   {
     None,
     Simple,
-    DropDown
+    DropDown,
+    Minus
   }
 }

@@ -755,6 +755,46 @@ namespace DevExpress.XtraGrid.Views.Grid
         FocusedRowHandle = RowCount - 1;
     }
 
+    /// <summary>Focuses the first row.</summary>
+    public void MoveFirst()
+    {
+      if (RowCount > 0)
+        FocusedRowHandle = 0;
+    }
+
+    /// <summary>Focuses the last row shown (the stand-in shows every row).</summary>
+    public void MoveLastVisible()
+    {
+      MoveLast();
+    }
+
+    /// <summary>Whether the first row has the focus.</summary>
+    public bool IsFirstRow
+    {
+      get { return RowCount > 0 && FocusedRowHandle == 0; }
+    }
+
+    /// <summary>Whether the last row shown has the focus.</summary>
+    public bool IsLastVisibleRow
+    {
+      get { return RowCount > 0 && FocusedRowHandle == RowCount - 1; }
+    }
+
+    /// <summary>The height of the column header panel; the row height when not above zero.</summary>
+    public int ColumnPanelRowHeight { get; set; } = -1;
+
+    /// <summary>The height of group rows (the stand-in shows no group rows).</summary>
+    public int GroupRowHeight { get; set; } = -1;
+
+    /// <summary>The view's grid got the input focus.</summary>
+    public event EventHandler GotFocus;
+
+    internal void RaiseGotFocus()
+    {
+      if (GotFocus != null)
+        GotFocus(this, EventArgs.Empty);
+    }
+
     public DrawFocusRectStyle FocusRectStyle { get; set; } = DrawFocusRectStyle.CellFocus;
 
     public ShowButtonModeEnum ShowButtonMode { get; set; }
@@ -836,6 +876,18 @@ namespace DevExpress.XtraGrid.Views.Grid
     public GridHitInfo CalcHitInfo(int x, int y)
     {
       return CalcHitInfo(new Point(x, y));
+    }
+
+    /// <summary>Opens the focused column's editor for a key the user pressed.</summary>
+    public virtual void ShowEditorByKey(KeyEventArgs e)
+    {
+      ShowEditor();
+    }
+
+    /// <summary>Takes off the filter of the columns.</summary>
+    public void ClearColumnsFilter()
+    {
+      ActiveFilterString = string.Empty;
     }
 
     /// <summary>Opens the focused column's editor over the focused cell.</summary>
@@ -1336,7 +1388,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 
     private int HeaderHeight
     {
-      get { return view.OptionsView.ShowColumnHeaders ? view.CalcRowHeight() : 0; }
+      get { return !view.OptionsView.ShowColumnHeaders ? 0 : view.ColumnPanelRowHeight > 0 ? view.ColumnPanelRowHeight : view.CalcRowHeight(); }
     }
 
     public Rectangle RowsBounds

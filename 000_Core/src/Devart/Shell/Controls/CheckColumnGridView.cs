@@ -27,6 +27,22 @@ namespace Devart.Shell.Controls
         checkColumns.Add(column);
     }
 
+    public bool IsCheckColumn(GridColumn column)
+    {
+      return checkColumns.Contains(column);
+    }
+
+    /// <summary>Space on a check column's cell checks or clears the focused row, as a click does.</summary>
+    public override void ShowEditorByKey(KeyEventArgs e)
+    {
+      if (e.KeyCode == Keys.Space && FocusedColumn != null && checkColumns.Contains(FocusedColumn) && IsDataRow(FocusedRowHandle))
+      {
+        SetCellCheckState(FocusedColumn, FocusedRowHandle, IsChecked(FocusedColumn, FocusedRowHandle) ? CheckState.Unchecked : CheckState.Checked);
+        return;
+      }
+      base.ShowEditorByKey(e);
+    }
+
     /// <summary>How many rows have the column's check in the given state.</summary>
     public long GetCheckedCount(GridColumn column, bool isChecked)
     {
