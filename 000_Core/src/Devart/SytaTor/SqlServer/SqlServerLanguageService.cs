@@ -9,7 +9,7 @@ namespace Devart.SytaTor.SqlServer
 {
   /// <summary>
   /// SQL Server's language service, registered in the SQL provider's container (037's
-  /// IocModuleRegistration): the SQL document's editor source with T-SQL colours, the [ ] name rules,
+  /// IocModuleRegistration): the SQL document's editor source with T-SQL colours, the [ ] name rules, the formatter,
   /// and the statement model of a query text (LanguageServiceBase).
   /// </summary>
   public class SqlServerLanguageService : LanguageServiceBase, Devart.Shell.LanguageService.ILanguageService
@@ -36,10 +36,10 @@ namespace Devart.SytaTor.SqlServer
       get { return this.nameConverter; }
     }
 
-    /// <summary>No formatter of SQL Server's text is in the studio yet.</summary>
+    /// <summary>The formatter of SQL Server's text: words in their text case, a text as written.</summary>
     public override ICodeFormatter CreateFormatter()
     {
-      throw new NotSupportedException("No SQL Server code formatter is in this build.");
+      return new SqlServerCodeFormatter();
     }
 
     /// <summary>No parser of SQL Server's scripts into their objects is in the studio yet.</summary>

@@ -47,6 +47,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       builder.Register<SqlRefactoringEngine, RefactoringEngine>();
 #endif
       builder.RegisterSingletone<SqlServerTypesTree, IServerTypesTree>(); // the tree 022/023 resolve
+      builder.RegisterSingletone<Devart.SytaTor.SqlServer.SqlServerCodeFormatter, Devart.SytaTor.CodeDom.ICodeFormatter>(); // the language service's formatter, which the completion's controllers resolve
     }
   }
 }
