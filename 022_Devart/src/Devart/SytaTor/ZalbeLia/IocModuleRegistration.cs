@@ -11,7 +11,7 @@ namespace Devart.SytaTor.ZalbeLia
     public void Register(IIocContainerBuilder builder)
     {
       // Binds IDefaultNameMap to DefaultNameMap in the container.
-      builder.Register<DefaultNameMap, IDefaultNameMap>();
+      builder.Register<Core.Features.DefaultNameMap, IDefaultNameMap>();
       builder.Register<Refactor.RefactoringHelper, Refactor.IRefactoringHelper>();
       builder.Register<Core.Features.Refactoring.RefactoringEngine, Core.Features.Refactoring.IRefactoringEngine>();
       // The view model providers of a window's controllers, by the names ZalbeLiaControllersViewModelProvider asks for.
