@@ -52,11 +52,10 @@ namespace Devart.Shell
     {
       if (method == null)
         throw new ArgumentNullException("method");
-      if (InvokeRequired)
-        return control.Invoke(method, args);
       try
       {
-        return method.DynamicInvoke(args);
+        // Mono's Control.Invoke hands the method's exception back wrapped, as DynamicInvoke does.
+        return InvokeRequired ? control.Invoke(method, args) : method.DynamicInvoke(args);
       }
       catch (TargetInvocationException e)
       {
