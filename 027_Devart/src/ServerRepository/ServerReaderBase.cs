@@ -80,7 +80,7 @@ namespace ServerRepository
     /// <summary>
     /// The list with names of readers that should be fetched before current
     /// </summary>
-    public IList<string> DependsOn
+    public ICollection<string> DependsOn
     {
       get
       {

@@ -11,5 +11,11 @@ namespace Devart.SytaTor
     {
       return Enumerable.Empty<T>().GetEnumerator();
     }
+
+    /// <summary>A read-only list of no items (a server reader's DependsOn before any is added).</summary>
+    public static IList<T> GetEmptyList<T>()
+    {
+      return new T[0];
+    }
   }
 }

@@ -7,6 +7,12 @@ namespace Devart.SytaTor.Repository
   /// </summary>
   public class BindServerModelsException : RepositoryException
   {
+    /// <summary>A reader found no model to bind a row to.</summary>
+    public BindServerModelsException()
+      : base(null, null)
+    {
+    }
+
     public BindServerModelsException(string message, Exception innerException)
       : base(message, innerException)
     {

@@ -5,5 +5,11 @@ namespace Devart.SytaTor.Repository
   /// </summary>
   public interface IDescribeModelCollection
   {
+    int Count { get; }
+
+    void Add(IDbObjectModel model);
+
+    /// <summary>The model at an index (an int key) or of a name (a string key); null where none is.</summary>
+    IDbObjectModel Get<TKey>(TKey key);
   }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Devart.SytaTor.Repository
 {
   /// <summary>
@@ -7,8 +9,24 @@ namespace Devart.SytaTor.Repository
   {
     IDbObjectModel Parent { get; }
 
+    IServerInformation ServerInfo { get; }
+
+    ISchemaObjectNameConverter NameConverter { get; }
+
+    IPropertiesCache PropertiesCache { get; }
+
     void AddReader(IServerReader reader);
 
     void AddModel(IDbObjectModel model);
+
+    string GetDatabaseName();
+
+    IDbObjectModel GetRootModel(DbObjectType type);
+
+    /// <summary>Keeps the models a reader made, by kind, for the readers that depend on it.</summary>
+    void SetCollection(IServerReader reader, IDictionary<DbObjectType, IDescribeModelCollection> collection);
+
+    /// <summary>The models of a kind that a reader this one depends on made.</summary>
+    IDescribeModelCollection GetCollection(IServerReader reader, DbObjectType type);
   }
 }

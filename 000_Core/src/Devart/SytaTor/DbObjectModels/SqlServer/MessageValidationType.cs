@@ -6,6 +6,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     None,
     Empty,
     WellFormedXml,
-    ValidXml
+    ValidXml,
+
+    // The names 027's message type describer reads.
+    NONE = None,
+    EMPTY = Empty,
+    WELL_FORMED = WellFormedXml,
+    XML = ValidXml
   }
 }

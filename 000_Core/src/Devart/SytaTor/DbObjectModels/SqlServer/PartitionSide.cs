@@ -4,6 +4,8 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   public enum PartitionSide
   {
     Left,
-    Right
+    Right,
+    LEFT = Left,
+    RIGHT = Right
   }
 }

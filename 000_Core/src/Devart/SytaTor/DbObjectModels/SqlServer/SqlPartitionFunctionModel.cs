@@ -10,6 +10,6 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public PartitionSide RangeSide { get; set; }
 
-    public System.Collections.Generic.List<string> Values { get; } = new System.Collections.Generic.List<string>();
+    public System.Collections.Generic.List<object> Values { get; } = new System.Collections.Generic.List<object>();
   }
 }
