@@ -3,7 +3,7 @@ using Devart.SytaTor.DeclarationRepository;
 
 namespace TableFunctionContexts
 {
-    internal class TableFunctionContext : BWnqYKAZX0icZyEH2VZ.ZalbeLiaContextBase
+    internal class TableFunctionContext : CodeContext
     {
         public TableFunctionContext(CodeContexts codeContexts)
             : base(codeContexts)
