@@ -8,6 +8,7 @@ using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
 using Devart.SytaTor.Repository.Describe;
 using Devart.SytaTor.SqlServer;
+using Moq;
 using Xunit;
 
 namespace Tests
@@ -30,28 +31,35 @@ namespace Tests
       reader.AfterFetch();
     }
 
+    // Columns typed by the first row's values (null: object), as the server's would be.
     private static DataTable Rows(string columns, params object[][] rows)
     {
       var table = new DataTable();
-      foreach (string column in columns.Split(','))
-        table.Columns.Add(column, column.EndsWith("_right") || column.StartsWith("is_") ? typeof(bool) : column.EndsWith("value") ? typeof(object) : typeof(string));
+      string[] names = columns.Split(',');
+      for (int i = 0; i < names.Length; i++)
+        table.Columns.Add(names[i], rows[0][i] == null ? typeof(object) : rows[0][i].GetType());
       foreach (object[] row in rows)
-        table.Rows.Add(row);
+        table.Rows.Add(row.Select(v => v ?? DBNull.Value).ToArray());
       return table;
     }
 
-    [Fact]
-    public void APartitionFunctionIsDescribedWithItsTypeRangeAndProperty()
+    private static ServerReaderContext CreateContext(string database)
     {
       var container = new IocContainer();
       container.SetDefaultNativeContainer();
       container.Register<DbObjectUIDGenerator, IDbObjectUIDGenerator>();
       container.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
-      var database = new DbObjectModel(DbObjectType.Database, "shop") { UID = "db:shop" };
+      var model = new DbObjectModel(DbObjectType.Database, database) { UID = "db:" + database };
       var context = new ServerReaderContext(container);
-      typeof(ServerReaderContext).GetProperty("Info").SetValue(context, new ModelLoadUpInfo(database));
-      context.SetRootModel(database);
+      typeof(ServerReaderContext).GetProperty("Info").SetValue(context, new ModelLoadUpInfo(model));
+      context.SetRootModel(model);
+      return context;
+    }
 
+    [Fact]
+    public void APartitionFunctionIsDescribedWithItsTypeRangeAndProperty()
+    {
+      ServerReaderContext context = CreateContext("shop");
       IServerReader function = Create("PartitionFunctionDescriber", "[pf_years]");
       IServerReader range = Create("PartitionFunctionRangeDescriber", "pf_years");
       IServerReader property = Create("PartitionFunctionExtendedPropertiesDescriber", "pf_years");
@@ -61,10 +69,10 @@ namespace Tests
       Assert.Contains("pf.name = N'pf_years'", function.GetQuery("shop"));
 
       Fetch(function, Rows("name,is_right_range,type_length,precision,scale,type_name,is_user_defined,type_schema_name",
-        new object[] { "pf_years", true, "5", "10", "2", "decimal", false, "sys" }));
+        new object[] { "pf_years", true, 5, 10, 2, "decimal", false, "sys" }));
       Fetch(range, Rows("name,partition_value", new object[] { "pf_years", 2020 }, new object[] { "pf_years", 2021 }));
       Fetch(property, Rows("function_name,name,property_value,collation,basetype,precision,scale,maxlength",
-        new object[] { "pf_years", "MS_Description", "Yearly", null, "varchar", "0", "0", "6" }));
+        new object[] { "pf_years", "MS_Description", "Yearly", null, "varchar", 0, 0, 6 }));
 
       var model = context.Models.OfType<SqlPartitionFunctionModel>().Single();
       Assert.Equal(PartitionSide.Right, model.RangeSide);
@@ -77,6 +85,34 @@ namespace Tests
       Assert.Equal("Yearly", extended.Value);
       Assert.Equal("pf_years", extended.Parent.Name);
       Assert.Equal(new[] { 6 }, ((DataTypeReference)extended.DataType).Sizes);
+    }
+
+    // A sequence loaded under its schema with its owner and type; the assembly files' query keeps its SQL Server 2008
+    // part only where the server is 2008 or later (or not known).
+    [Fact]
+    public void ASequenceIsLoadedUnderItsSchemaAndQueriesFollowTheServerVersion()
+    {
+      ServerReaderContext context = CreateContext("shop");
+      var sequence = (IServerReader)Activator.CreateInstance(typeof(ServerReaderContext).Assembly.GetType("Metadata.Sequences.SequenceLoader"), "seq_orders", "sales");
+      context.AddReader(sequence);
+      Assert.Contains("sq.name = N'seq_orders' AND schemas.name = N'sales'", sequence.GetQuery("shop"));
+
+      Fetch(sequence, Rows("name,schema_name,owner,start_value,increment,minimum_value,maximum_value,is_cycling,is_cached,cache_size,type_schema_name,type_name,type_scale,is_user_defined,type_length,type_precision",
+        new object[] { "seq_orders", "sales", "clerk", 1m, 5m, 1m, 1000m, true, false, null, "sys", "decimal", (byte)0, false, (short)9, (byte)18 }));
+
+      var model = context.Models.OfType<SqlSequenceModel>().Single();
+      Assert.Equal("sales", model.Parent.Name);
+      Assert.Equal("clerk", model.Owner.Name);
+      Assert.Equal(5m, model.IncrementBy);
+      Assert.Null(model.Cache);
+      Assert.Equal(new[] { 18, 0 }, ((DataTypeReference)model.DataType).Sizes);
+
+      var files = (IServerReader)Activator.CreateInstance(typeof(ServerReaderContext).Assembly.GetType("AssemblyFiles.AssemblyFileFetcher"), "Geo");
+      context.AddReader(files);
+      Assert.Contains("a.is_user_defined = 1", files.GetQuery("shop"));
+      context.ServerInfo = Mock.Of<IServerInformation>(i => i.ServerVersionNumber == 9000000);
+      Assert.DoesNotContain("is_user_defined", files.GetQuery("shop"));
+      Assert.Contains("WHERE a.name = N'Geo'", files.GetQuery("shop"));
     }
   }
 }

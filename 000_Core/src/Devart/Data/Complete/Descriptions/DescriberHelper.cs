@@ -1,7 +1,10 @@
 using System;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 using Devart.SytaTor;
+using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.DbObjectModels.SqlServer;
 using Devart.SytaTor.Repository;
 
 namespace Devart.Data.Complete.Descriptions
@@ -34,6 +37,20 @@ namespace Devart.Data.Complete.Descriptions
     {
       int ordinal = reader.GetOrdinal(column);
       return reader.IsDBNull(ordinal) ? defaultValue : (T)Convert.ChangeType(reader.GetValue(ordinal), typeof(T), CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>An extended property of a row: its name, value, and the value's type (basetype with its sizes) and collation.</summary>
+    public static SqlExtendedPropertyModel ReadExtendedProperty(IDataReader reader, ISchemaObjectNameConverter nameConverter, ILocation location)
+    {
+      var model = new SqlExtendedPropertyModel(new ObjectModelName(nameConverter), location);
+      model.Name = reader.GetString(reader.GetOrdinal("name"));
+      model.Value = GetValueOrDefault<object>(reader, "property_value", null);
+      model.Collation = GetValueOrDefault<string>(reader, "collation", null);
+      string type = GetValueOrDefault<string>(reader, "basetype", null);
+      if (type != null)
+        model.DataType = new DataTypeReference(type, new[] { "precision", "scale", "maxlength" }
+          .Select(c => GetValueOrDefault(reader, c, 0)).Where(size => size > 0).ToList()) { Location = location };
+      return model;
     }
 
     private static IDbObjectModel Find(IDescribeModelCollection collection, ref int index, Predicate<IDbObjectModel> match)

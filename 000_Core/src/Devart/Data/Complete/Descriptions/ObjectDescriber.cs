@@ -81,15 +81,7 @@ namespace Devart.Data.Complete.Descriptions
     /// <summary>An extended property of a row: its name, value, and the value's type and collation.</summary>
     protected SqlExtendedPropertyModel GetModel(IDataReader reader)
     {
-      var model = new SqlExtendedPropertyModel(new ObjectModelName(Context.NameConverter), GetDescription());
-      model.Name = reader.GetString(reader.GetOrdinal("name"));
-      model.Value = ReadValue<object>(reader, "property_value");
-      model.Collation = ReadValue<string>(reader, "collation");
-      string type = ReadValue<string>(reader, "basetype");
-      if (type != null)
-        model.DataType = new DataTypeReference(type, new[] { "precision", "scale", "maxlength" }
-          .Select(c => ReadValue<int>(reader, c)).Where(size => size > 0).ToList()) { Location = GetDescription() };
-      return model;
+      return DescriberHelper.ReadExtendedProperty(reader, Context.NameConverter, GetDescription());
     }
 
     /// <summary>Keeps a model read (under the second kind too where one is given) for the context and the readers after.</summary>

@@ -18,7 +18,11 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public decimal MinValue { get; set; }
 
-    public int Cache { get; set; }
+    /// <summary>The cache size, null where none is set (027's sequence loader reads a NULL cache_size as null).</summary>
+    public int? Cache { get; set; }
+
+    /// <summary>The principal that owns the sequence.</summary>
+    public IDbObjectReference Owner { get; set; }
 
     public bool IsCached { get; set; }
 
