@@ -7,9 +7,10 @@ namespace Devart.Common
   /// <summary>
   /// A row of a provider's data table as a bound control sees it: the component whose properties
   /// DbDataColumnPropertyDescriptor reads and writes. A column property reads or writes the row's
-  /// value; a relation property (no column) answers the related child rows as a bindable view.
+  /// value; a relation property (no column) answers the related child rows as a bindable view. Its
+  /// edits are the row's (the object and collection descriptors end them through it).
   /// </summary>
-  internal class DbDataRowView
+  internal class DbDataRowView : IEditableObject
   {
     private readonly DataRow row;
 
@@ -36,6 +37,21 @@ namespace Devart.Common
     public void SetColumnValue(DataColumn column, object value, PropertyDescriptor property)
     {
       row[column] = value ?? DBNull.Value;
+    }
+
+    public void BeginEdit()
+    {
+      row.BeginEdit();
+    }
+
+    public void EndEdit()
+    {
+      row.EndEdit();
+    }
+
+    public void CancelEdit()
+    {
+      row.CancelEdit();
     }
 
     private DataView GetChildView(DataRelation relation)

@@ -253,18 +253,22 @@ namespace Devart.Common
       try
       {
         using (DbDataReader reader = selectCommand.ExecuteReader(FillCommandBehavior))
-        {
-          int skipped = 0;
-          while (skipped < startRecord && reader.Read())
-            skipped++;
-          return LoadRows(reader, maxRecords);
-        }
+          return FillFromReader(reader, startRecord, maxRecords);
       }
       finally
       {
         if (close)
           selectCommand.Connection.Close();
       }
+    }
+
+    /// <summary>Fills from an open reader: startRecord rows are skipped, maxRecords 0 is all.</summary>
+    protected int FillFromReader(IDataReader reader, int startRecord, int maxRecords)
+    {
+      int skipped = 0;
+      while (skipped < startRecord && reader.Read())
+        skipped++;
+      return LoadRows(reader, maxRecords);
     }
 
     /// <summary>Fills from a data source: a reader is read to its end.</summary>

@@ -411,6 +411,15 @@ namespace Devart.Data.Oracle
         tcp.ReceiveTimeout = seconds * 1000;
     }
 
+    /// <summary>
+    /// A statement's claim on the wire before its call (OracleStatement's describe, execute and batch), with
+    /// its lock's taken flag. The claim is the statement's lock on this object, which its Monitor.Enter and
+    /// Monitor.Exit around each call take and give back, so nothing more is done here.
+    /// </summary>
+    internal void OdarLock(bool lockTaken)
+    {
+    }
+
     /// <summary>Interrupts the call in progress: a break marker, which the server answers with its own.</summary>
     public void SendBreak(int seconds)
     {
@@ -422,6 +431,12 @@ namespace Devart.Data.Oracle
     // The statement's names for the same state.
     public ushort GetServerVersionNumeric() { return serverProtocolLevel; }
     public ushort ServerVersion() { return serverProtocolLevel; }
+
+    /// <summary>
+    /// Whether a TIMESTAMP WITH TIME ZONE goes out in its local time with its offset flagged (OracleBinaryConverter):
+    /// no, it goes in UTC with its zone beside it, the form the server keeps and the readers read.
+    /// </summary>
+    public bool SupportsLocalTimeZone() { return false; }
     public int GetIOType() { return serverProtocolLevel / 1000; }
     public ushort GetServerOraCharSetID() { return serverCharset; }
     public ushort GetBindOraCharSetID() { return sessionCharset; }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text;
 
 namespace Devart.Data.Oracle
 {
@@ -83,6 +84,12 @@ namespace Devart.Data.Oracle
     public byte[] GetBytes()
     {
       return f();
+    }
+
+    /// <summary>The value as text (a LONG column's, ArrayListValueReader).</summary>
+    public string GetString(Encoding encoding)
+    {
+      return encoding.GetString(f());
     }
   }
 }

@@ -21,6 +21,12 @@ namespace Devart.Data.Oracle
 
     public OracleTypeInfo MetaData { get { return metaData; } }
 
+    /// <summary>A null collection: the data table's marker of a new row, which stands until a typed value is made.</summary>
+    public bool IsNull
+    {
+      get { return this == Empty || this == OracleNestedTable.EmptyTable; }
+    }
+
     /// <summary>An empty collection of the same kind and type.</summary>
     protected virtual OracleArray CreateEmptyCopy()
     {

@@ -32,8 +32,33 @@ namespace Devart.Data.Oracle
       opened = true;
     }
 
+    private readonly System.Collections.Generic.List<OracleDbLoader> loaders = new System.Collections.Generic.List<OracleDbLoader>();
+
+    /// <summary>A loader takes this connection for its load (OracleDbLoader.PrepareInsert).</summary>
+    internal void RegisterLoader(OracleDbLoader loader)
+    {
+      lock (loaders)
+      {
+        if (!loaders.Contains(loader))
+          loaders.Add(loader);
+      }
+    }
+
+    /// <summary>A loader's load ends (its CloseCommand): it gives the connection back.</summary>
+    internal void CheckConnectionLoader(OracleDbLoader loader)
+    {
+      lock (loaders)
+        loaders.Remove(loader);
+    }
+
+    /// <summary>Closing ends the loads still open on the connection first, so that their rows are committed.</summary>
     partial void CloseSession()
     {
+      OracleDbLoader[] open;
+      lock (loaders)
+        open = loaders.ToArray();
+      foreach (OracleDbLoader loader in open)
+        loader.CloseCommand();
       if (session != null)
         session.Close();
       session = null;

@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle
   /// cmd.ExecuteReader(), Read, GetString; LazyDataReader and OracleScript take it) on 000_Core's
   /// DataReaderBase: the rows of one result, fetched by its command, read forward by ordinal or name.
   /// </summary>
-  internal class OracleDataReader : Devart.Common.DataReaderBase
+  internal partial class OracleDataReader : Devart.Common.DataReaderBase
   {
     private readonly string[] names;
     private readonly Type[] types;

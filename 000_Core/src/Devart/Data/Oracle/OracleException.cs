@@ -42,5 +42,13 @@ namespace Devart.Data.Oracle
     {
       position = value;
     }
+
+    /// <summary>The errors of an array-bound statement's iterations, when the server sent them (ExecuteResponse).</summary>
+    public OracleBatchErrorCollection BatchErrors { get; private set; }
+
+    internal void a(OracleBatchErrorCollection errors)
+    {
+      BatchErrors = errors;
+    }
   }
 }

@@ -10,7 +10,7 @@ namespace Devart.Data.Oracle
   /// keeps it, and a release ("11.2.0.2.0", or a banner that holds one) is compared as text with
   /// each number in two digits ("11.02.00.02.00" against "10.02").
   /// </summary>
-  internal static class OracleIdentifierUtils
+  internal static partial class OracleIdentifierUtils
   {
     /// <summary>A function's result parameter is named RETURN_VALUE rather than RESULT (off: RESULT).</summary>
     public static bool UseReturnValueName;

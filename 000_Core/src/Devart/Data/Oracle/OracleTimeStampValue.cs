@@ -69,6 +69,33 @@ namespace Devart.Data.Oracle
       minute = (byte)moved.Minute;
     }
 
+    /// <summary>
+    /// A zone region's code in a TIMESTAMP WITH TIME ZONE's last two bytes, low byte first (the byte of
+    /// the hour offset): that byte holds 0x80 with the region id's upper bits, the other its lower six
+    /// bits shifted left by two.
+    /// </summary>
+    public static int EncodeRegion(int regionId)
+    {
+      return (0x80 | ((regionId >> 6) & 0x7f)) | (((regionId & 0x3f) << 2) << 8);
+    }
+
+    /// <summary>The region id of such a code; -1 when the code is an hour and minute offset.</summary>
+    public static int DecodeRegion(int code)
+    {
+      int hourByte = code & 0xff;
+      if ((hourByte & 0x80) == 0)
+        return -1;
+      return ((hourByte & 0x7f) << 6) | (((code >> 8) & 0xff) >> 2);
+    }
+
+    /// <summary>
+    /// A time moved by a zone region: the client holds no table of the server's regions, so the time
+    /// stays the instant in UTC as the wire gives it (the region id is kept with the value).
+    /// </summary>
+    public static void AdjustTime(ref short year, ref byte month, ref byte day, ref byte hour, ref byte minute, int region, bool toUtc)
+    {
+    }
+
     public bool IsNull { get { return isNull; } }
     public OracleDbType DbType { get { return dbType; } }
     public int GetYear() { return dateTime.Year; }

@@ -22,6 +22,8 @@ namespace Devart.Data.Oracle
     public int TypeCode;
     public int Length;
     public OracleDbType DbType;
+    /// <summary>The type is final (no subtype may stand in its place), as its type image says.</summary>
+    public bool IsFinal;
     public ObjectAttribute ElementType;
     public readonly ObjectAttributeCollection Attributes = new ObjectAttributeCollection();
 

@@ -96,7 +96,7 @@ namespace Devart.Data.Oracle
             // Offset to row: with row_mult 16, start 48 reads row 3. Offsets that are not a
             // multiple of row_mult round down to the row that contains them.
             int ndx = start / row_mult;
-            return ((DataRow2)dataList[ndx]).GetString(Encoding);
+            return ((LobChunk)dataList[ndx]).GetString(Encoding);
         }
 
         public override Guid GetGuid(byte[] ba, int start, int len)
@@ -107,7 +107,7 @@ namespace Devart.Data.Oracle
         public override byte[] GetBytes(byte[] ba, int start, int len)
         {
             int ndx = start / row_mult;
-            return ((DataRow2)dataList[ndx]).GetBytes();
+            return ((LobChunk)dataList[ndx]).GetBytes();
         }
 
         /// <summary>

@@ -272,7 +272,7 @@ namespace Devart.Data.Oracle
 		virtual protected bool CanAddNew()
 		{
 			// A pending item counts toward the bound from k().
-			return ((ICollection)this).Count < this.typeInfo.k();
+			return ((ICollection)this).Count < this.typeInfo.Length;
 		}
 
 		bool IBindingList.AllowNew
@@ -424,7 +424,7 @@ namespace Devart.Data.Oracle
 		string ITypedList.GetListName(PropertyDescriptor[] listAccessors)
 		{
 			if(listAccessors == null || listAccessors.Length == 0)
-				return typeInfo.d();
+				return typeInfo.GetName();
 			else
 				return listAccessors[listAccessors.Length - 1].Name;
 		}
@@ -448,9 +448,9 @@ namespace Devart.Data.Oracle
 					// Array and table elements get a nested descriptor so they can be expanded
 					// further.
 					if(type == OracleDbType.Array || type == OracleDbType.Table)
-						dest.Add(new NestedPropertyDescriptor(new FallbackPropertyDescriptor(OracleIdentifierUtils.c(typeInfo.dde.GetDbType()), typeInfo.dde.GetTypeName()), typeInfo.dde.GetObjectType()));
+						dest.Add(new NestedPropertyDescriptor(new FallbackPropertyDescriptor(OracleIdentifierUtils.GetObjectClrType(typeInfo.dde.GetDbType()), typeInfo.dde.GetTypeName()), typeInfo.dde.GetObjectType()));
 					else
-						dest.Add(new FallbackPropertyDescriptor(OracleIdentifierUtils.a(typeInfo.dde.GetDbType(), false), typeInfo.dde.GetTypeName()));
+						dest.Add(new FallbackPropertyDescriptor(OracleIdentifierUtils.GetClrType(typeInfo.dde.GetDbType(), false), typeInfo.dde.GetTypeName()));
 				}
 			}
 		}
@@ -509,7 +509,7 @@ namespace Devart.Data.Oracle
 				if (UdtItemInfo != null)
 				{
 					// values becomes null when the field is not an OracleArray.
-					values = UdtItemInfo.b(property.Name) as OracleArray;
+					values = UdtItemInfo.GetAttributeValue(property.Name) as OracleArray;
 				}
 				else
 				{
@@ -517,10 +517,10 @@ namespace Devart.Data.Oracle
 				}
 				return values;
 			}
-			bw oraRow = owner as bw;
+			DbDataRowView oraRow = owner as DbDataRowView;
 			if (oraRow != null)
 			{
-				return (values = (OracleArray)(oraRow.m()[property.Name, version]));
+				return (values = (OracleArray)(oraRow.GetRow()[property.Name, version]));
 			}
 			return null;
 		}
@@ -530,9 +530,9 @@ namespace Devart.Data.Oracle
 			ObjectPropertyDescriptor oraItem = owner as ObjectPropertyDescriptor;
 			if (oraItem != null)
 				oraItem.CommitToSource();
-			bw oraRow = owner as bw;
+			DbDataRowView oraRow = owner as DbDataRowView;
 			if (oraRow != null)
-				((OracleDataTable)oraRow.m().Table).a(oraRow, values, property);
+				((OracleDataTable)oraRow.GetRow().Table).GetColumnValueForDbFromListType(oraRow, values, property);
 		}
 
 		internal void EndSourceEdit()
@@ -540,7 +540,7 @@ namespace Devart.Data.Oracle
 			ObjectPropertyDescriptor oraItem = owner as ObjectPropertyDescriptor;
 			if (oraItem != null)
 				oraItem.EndSourceEdit();
-			bw oraRow = owner as bw;
+			DbDataRowView oraRow = owner as DbDataRowView;
 			if (oraRow != null)
 				((System.ComponentModel.IEditableObject)oraRow).EndEdit();
 		}

@@ -922,7 +922,7 @@ namespace Devart.Data.Oracle
         values[parameters[0].ValueOffset] = serializer.Serialize(this.data);
         statement.BindParameters(parameters, buffer, values);
         statement.Execute(1, BindTarget.Default);
-        return session.CreateAccessor(112, 0, null).ReadLob(buffer, parameters[1].ValueOffset, false, true).ReadString();
+        return session.CreateAccessor(112, 0, null).GetOracleLob(buffer, parameters[1].ValueOffset, false, true).ReadString();
       }
     }
 

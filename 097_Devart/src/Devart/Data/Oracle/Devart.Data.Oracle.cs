@@ -967,7 +967,7 @@ namespace Devart.Data.Oracle
                     new ParameterDescribeMessage(base.dqm, default(ColumnInfo2), true, this.descriptorFlags).Read();
                     base.PacketReader.a();
                     base.PacketReader.a();
-                    base.PacketReader.k();
+                    base.PacketReader.j();
                     base.PacketReader.j();
                     base.PacketReader.j();
                     if (base.dqm.t() >= 9)

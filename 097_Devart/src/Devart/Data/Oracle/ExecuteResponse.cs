@@ -68,7 +68,7 @@ namespace Devart.Data.Oracle
 			this.PacketReader.c();
 			this.PacketReader.e();
 			this.cursor = null;
-			ColumnDefinition[] array = null;
+			OracleBatchError[] array = null;
 			if (this.dqm.t() >= 6)
 			{
 				this.cursor = this.PacketReader.p();
@@ -136,7 +136,7 @@ namespace Devart.Data.Oracle
 				num = (int)this.PacketReader.e();
 				if (num > 0)
 				{
-					array = new ColumnDefinition[num];
+					array = new OracleBatchError[num];
 					this.PacketReader.a();
 					for (int i = 0; i < num; i++)
 					{
@@ -154,7 +154,7 @@ namespace Devart.Data.Oracle
 						{
 							num5 = i;
 						}
-						ColumnDefinition column = new ColumnDefinition(num4, num5, @string, e3.a, null, null);
+						OracleBatchError column = new OracleBatchError(num4, num5, @string);
 						array[i] = column;
 					}
 				}
@@ -184,7 +184,7 @@ namespace Devart.Data.Oracle
 					exception.a((int)this.errorPosition);
 					if (array != null)
 					{
-						exception.a(new e5(array));
+						exception.a(new OracleBatchErrorCollection(array));
 					}
 					throw exception;
 				}

@@ -53,7 +53,7 @@ namespace Devart.Data.Oracle
 				{
 					value = dataRow[columnName];
 				}
-				value = ((OracleDataTable)dataRow.Table).ConvertValue(value, valueType, rowView, this);
+				value = ((OracleDataTable)dataRow.Table).GetColumnValueForListFromDb(value, valueType, rowView, this);
 				return value;
 			}
 			return null;
@@ -83,7 +83,7 @@ namespace Devart.Data.Oracle
 					string text = columnName.Substring(0, num);
 					string propertyName = columnName.Substring(num + 1);
 					object obj = dataRow[text];
-					LoaderStringValue objectValue = ((OracleDataTable)rowView.GetRow().Table).ApplyNestedValue(rowView, obj, this) as LoaderStringValue;
+					LoaderStringValue objectValue = ((OracleDataTable)rowView.GetRow().Table).GetColumnValueForDbFromListType(rowView, obj, this) as LoaderStringValue;
 					if (objectValue != null)
 					{
 						objectValue.SetValue(propertyName, value);

@@ -559,7 +559,7 @@ namespace Devart.Data.Oracle
 		{
 			get
 			{
-				return this.Owner.q();
+				return this.Owner.GetBatchSize().GetValueOrDefault();
 			}
 		}
 		/// <summary>

@@ -39,6 +39,24 @@ namespace Devart.Data.Oracle
 		{
 		}
 
+		/// <summary>An object attribute of a type that is not final is kept as its own image (a subtype may stand in it), not inline.</summary>
+		internal bool m
+		{
+			get { return ObjectType != null && !ObjectType.IsFinal; }
+		}
+
+		/// <summary>The CLR type a value set on the attribute is kept in (the record wrapper's).</summary>
+		internal Type GetAttributeType()
+		{
+			return OracleIdentifierUtils.GetClrType(DbType, false);
+		}
+
+		/// <summary>A large object attribute's type (BLOB, CLOB, NCLOB or BFILE).</summary>
+		internal OracleDbType g
+		{
+			get { return DbType; }
+		}
+
 		public string GetName()
 		{
 			return Name;

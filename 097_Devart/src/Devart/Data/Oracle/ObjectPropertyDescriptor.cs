@@ -361,7 +361,7 @@ namespace Devart.Data.Oracle
 			DbDataRowView rowView = owner as DbDataRowView;
 			if (rowView != null)
 			{
-				((OracleDataTable)rowView.GetRow().Table).ApplyNestedValue(rowView, Value, ownerProperty);
+				((OracleDataTable)rowView.GetRow().Table).GetColumnValueForDbFromListType(rowView, Value, ownerProperty);
 			}
 		}
 

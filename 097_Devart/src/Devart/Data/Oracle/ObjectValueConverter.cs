@@ -168,7 +168,7 @@ namespace Devart.Data.Oracle
 							// The value is serialized into bytes by the type information for this
 							// column, which is looked up through the session. ReadBufferedObject
 							// later turns those bytes back into an object.
-							this.objectBuffer[A_1] = statement.a(this.j()).b(A_2);
+							this.objectBuffer[A_1] = statement.a(this.j()).Serialize(A_2);
 						}
 						else
 						{
@@ -189,7 +189,7 @@ namespace Devart.Data.Oracle
 							// The length byte is written before the payload, matching the layout
 							// that GetOracleTimeStamp expects.
 							A_0[A_1] = OracleBinaryConverter.GetTimeStampLength(timeStamp, this.d());
-							OracleBinaryConverter.WriteTimeStamp(A_0, A_1 + 1, timeStamp, this.d(), ((OracleSession)this.g()).WireStream.v());
+							OracleBinaryConverter.WriteTimeStamp(A_0, A_1 + 1, timeStamp, this.d(), ((OracleSession)this.g()).WireStream.SupportsLocalTimeZone());
 							break;
 						}
 
@@ -424,7 +424,7 @@ namespace Devart.Data.Oracle
 			OracleDbType oracleDbType = this.c();
 			if (oracleDbType == OracleDbType.AnyData)
 			{
-				return (de)this.ReadBufferedObject(A_0, A_1, A_2);
+				return (TypedValue)this.ReadBufferedObject(A_0, A_1, A_2);
 			}
 			return base.GetOracleAnyData(A_0, A_1, A_2, A_3);
 		}
@@ -450,7 +450,7 @@ namespace Devart.Data.Oracle
 						byte[] data = (byte[])this.objectBuffer[A_1];
 						// Deserializes the bytes stored at this offset using the column's type
 						// information, the reverse of the WriteValue path.
-						return ((CachedStatement)this.g().a(this.i())).a(this.j()).a(data);
+						return ((CachedStatement)this.g().a(this.i())).a(this.j()).Deserialize(data);
 					}
 
 				default:

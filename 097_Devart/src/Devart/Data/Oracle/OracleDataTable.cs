@@ -18,7 +18,7 @@ namespace Devart.Data.Oracle
   [DesignTimeVisible(true)]
   [ToolboxItem(true)]
 
-  internal class OracleDataTable : DbDataTable, ITypedList
+  internal class OracleDataTable : DbDataTableBase, ITypedList
   {
     // Fields
     private static readonly object EventRowUpdating = new object();
@@ -35,6 +35,8 @@ namespace Devart.Data.Oracle
     private bool serializeUpdateCommand;
     private bool serializeInsertCommand;
     private bool serializeDeleteCommand;
+    // The descriptors of an earlier property list that AddColumns would reuse; none is kept.
+    private PropertyDescriptorCollection tempCollection;
 
     // Methods
     public OracleDataTable()
@@ -77,6 +79,16 @@ namespace Devart.Data.Oracle
       this.flatMode = true;
       this.accessMode = SchemaMode.Default;
       this.columnTypes = CommonHelpers.CreateHashtable(true);
+    }
+
+    protected override char ParameterMarker()
+    {
+      return ':';
+    }
+
+    protected override string MakeParameterName(string name)
+    {
+      return ":" + name;
     }
 
     #region Event handlers
@@ -167,9 +179,9 @@ namespace Devart.Data.Oracle
         bool reported = false;
         if (reader == null || reader.IsClosed)
         {
-          if (TableAdapter.SelectCommand == null || TableAdapter.SelectCommand.Connection == null)
+          if (dataAdapter.SelectCommand == null || dataAdapter.SelectCommand.Connection == null)
             return null;
-          reader = TableAdapter.SelectCommand.ExecuteReader(FillCommandBehavior | CommandBehavior.SingleResult | CommandBehavior.SchemaOnly |
+          reader = dataAdapter.SelectCommand.ExecuteReader(FillCommandBehavior | CommandBehavior.SingleResult | CommandBehavior.SchemaOnly |
             CommandBehavior.SequentialAccess);
           reported = true;
         }
@@ -203,24 +215,23 @@ namespace Devart.Data.Oracle
 
     protected virtual string BuildQualifiedName(string schema, string name)
     {
-      OracleNameBuilder builder = OracleNameBuilder.Create(schema, Devart.Common.QuotedIdentifier.OracleDefaultValue);
-      builder.AppendName(name);
-
-      return builder.ToString();
+      if (string.IsNullOrEmpty(schema))
+        return OracleIdentifierUtils.QuoteIdentifier(name);
+      return OracleIdentifierUtils.QuoteIdentifier(schema) + "." + OracleIdentifierUtils.QuoteIdentifier(name);
     }
 
     /// <summary>
     /// Table mappings on the previous adapter are cleared before it is replaced. The row events are
     /// routed through this table's own event list.
     /// </summary>
-    protected override void CreateDataCommand()
+    protected override void InitializeAdapter()
     {
-      if (InternalTableAdapter != null)
-        InternalTableAdapter.TableMappings.Clear();
+      if (dataAdapter != null)
+        dataAdapter.TableMappings.Clear();
 
       OracleDataAdapter adapter = new OracleDataAdapter();
-      InternalTableAdapter = adapter;
-      InternalTableAdapter.SelectCommand = BaseSelectCommand;
+      dataAdapter = adapter;
+      dataAdapter.SelectCommand = BaseSelectCommand;
       adapter.ReturnProviderSpecificTypes = ReturnProviderSpecificTypes;
 
       OracleCommandBuilder builder = new OracleCommandBuilder(adapter);
@@ -231,7 +242,7 @@ namespace Devart.Data.Oracle
       adapter.RowUpdating += new ValueReadHandler(this.UpdatingRow);
       adapter.RowUpdated += new ValueWrittenHandler(this.UpdatedRow);
 
-      base.CreateDataCommand();
+      base.InitializeAdapter();
     }
 
     private void UpdatedRow(object sender, ObjectRowUpdatedEventArgs e)
@@ -656,10 +667,10 @@ namespace Devart.Data.Oracle
       {
         if (field.GetDbType() == OracleDbType.Array ||
             field.GetDbType() == OracleDbType.Table)
-          ArrayPropertyDescriptor.BuildProperties(collection, field, accessors, 1);
+          ArrayPropertyDescriptor.FillItemProperties(collection, field, accessors, 1);
 
         else
-          ObjectPropertyDescriptor.BuildProperties(collection, field, accessors, 1);
+          ObjectPropertyDescriptor.AddItemProperties(collection, field, accessors, 1);
       }
       else
         collection.Clear();
@@ -709,13 +720,13 @@ namespace Devart.Data.Oracle
     protected override object UnwrapBindingValue(object value, Type listType, IEditableObject editableObject, PropertyDescriptor propertyDescriptor)
     {
       if (value is NestedTablePropertyDescriptor)
-        return ((NestedTablePropertyDescriptor)value).ToArray();
+        return ((NestedTablePropertyDescriptor)value).GetRows();
 
       else if (value is ArrayPropertyDescriptor)
-        return ((ArrayPropertyDescriptor)value).ToArray();
+        return ((ArrayPropertyDescriptor)value).GetRows();
 
       else if (value is ObjectPropertyDescriptor)
-        return ((ObjectPropertyDescriptor)value).ToObject();
+        return ((ObjectPropertyDescriptor)value).Value;
 
       else
         return base.UnwrapBindingValue(value, listType, editableObject, propertyDescriptor);
@@ -742,7 +753,7 @@ namespace Devart.Data.Oracle
     {
       base.InitializeObjectColumns(newRow);
 
-      foreach (DataColumn c in ColumnTypeList.Columns)
+      foreach (DataColumn c in Columns)
         if (newRow[c.ColumnName] == DBNull.Value)
         {
           OracleTypeInfo field = (OracleTypeInfo)columnTypes[c.ColumnName];
@@ -772,7 +783,7 @@ namespace Devart.Data.Oracle
         mode2 = CommandBehavior.CloseConnection;
       }
 
-      OracleDataReader myreader = ((OracleCommand)command).InternalExecuteReader(mode2, mode, totalRecords);
+      OracleDataReader myreader = ((OracleCommand)command).ExecuteReader(mode2);
       myreader.SetSchemaMode(accessMode);
       myreader.SetDetectFields(true);
       try
@@ -841,7 +852,7 @@ namespace Devart.Data.Oracle
     /// cleared in finally even when the update throws. Added rows are not collected here, so they
     /// are not reset afterwards.
     /// </summary>
-    public override int Update()
+    public new int Update()
     {
       ArrayList items = new ArrayList();
       bool reg = SetAllValues;
@@ -875,9 +886,24 @@ namespace Devart.Data.Oracle
       }
     }
 
-    internal object GetColumnValueForDbFromListType(DataRowView collection, object value, PropertyDescriptor propertyDescriptor)
+    internal object GetColumnValueForDbFromListType(DbDataRowView collection, object value, PropertyDescriptor propertyDescriptor)
     {
       return this.GetColumnValueForDbFromListTypeimpl(collection, value, propertyDescriptor);
+    }
+
+    /// <summary>
+    /// A bound object's or collection's value given back to its row: its stored form put in the row's
+    /// column (for "ADDR.CITY" the column ADDR), so that the row is marked changed; that value is returned.
+    /// </summary>
+    private object GetColumnValueForDbFromListTypeimpl(DbDataRowView rowView, object value, PropertyDescriptor propertyDescriptor)
+    {
+      string columnName = propertyDescriptor.Name;
+      int dot = columnName.IndexOf('.');
+      if (dot >= 0)
+        columnName = columnName.Substring(0, dot);
+      object stored = UnwrapBindingValue(value, propertyDescriptor.PropertyType, rowView, propertyDescriptor);
+      rowView.GetRow()[columnName] = stored ?? DBNull.Value;
+      return stored;
     }
 
     /// <summary>
@@ -913,12 +939,12 @@ namespace Devart.Data.Oracle
     /// <summary>
     /// Pending changes on the adapter are accepted before it is returned.
     /// </summary>
-    internal DataAdapterBase Adapter
+    internal DbDataAdapter Adapter
     {
       get
       {
-        AcceptAllChangesOnTableAdapter();
-        return InternalTableAdapter;
+        EvaluateStatement();
+        return dataAdapter;
       }
     }
 
@@ -989,26 +1015,26 @@ namespace Devart.Data.Oracle
 
     public string MappingName
     {
-      get { return InternalMappingName; }
-      set { InternalMappingName = value; }
+      get { return GetTableOverride(); }
+      set { SetTableOverride(value); }
     }
 
     public string SchemaName
     {
-      get { return InternalSchemaName; }
-      set { InternalSchemaName = value; }
+      get { return GetSchema(); }
+      set { SetSchema(value); }
     }
 
     public string CatalogName
     {
-      get { return InternalCatalogName; }
-      set { InternalCatalogName = value; }
+      get { return GetCatalog(); }
+      set { SetCatalog(value); }
     }
 
     public string ColumnName
     {
-      get { return InternalColumnName; }
-      set { InternalColumnName = value; }
+      get { return GetColumnOverride(); }
+      set { SetColumnOverride(value); }
     }
 
     /// <summary>
@@ -1063,9 +1089,22 @@ namespace Devart.Data.Oracle
       get { return (OracleCommandBuilder)FCommandBuilder; }
     }
 
-    protected virtual void ReleaseRowValue(object value)
+    protected override void ResetState(object value)
     {
-      base.OnRowUpdated(value);
+      base.ResetStateCore(value);
+    }
+
+    /// <summary>Whether the command builder's UPDATE sets every column rather than the changed ones.</summary>
+    private bool SetAllValues { get; set; }
+
+    /// <summary>At design time, whether a new select keeps the table's columns (their sites dropped) rather than clearing them.</summary>
+    [DefaultValue(false)]
+    public bool PreserveColumns { get; set; }
+
+    /// <summary>The table is filling from this provider's reader, its fields mapped to columns.</summary>
+    private bool IsBoundToStorage
+    {
+      get { return FDataReader is OracleDataReader && FColumnOrdinals != null; }
     }
 
     internal bool SetAllValuesEnabled

@@ -229,6 +229,7 @@ namespace Devart.Data.Oracle
 			{
 				return;
 			}
+#if OCI // the direct-path load is the OCI mode's (OracleDirectPathLoader, left out; nothing opens that mode)
 			bool flag = true;
 			if ((this.GetLoaderMode() & LoaderMode.NoCheck) == LoaderMode.NoCheck)
 			{
@@ -261,12 +262,17 @@ namespace Devart.Data.Oracle
 				this.core = new OracleDirectPathLoader(this, this.Events);
 				return;
 			}
+#endif
+#if BULK_INSERT // the insert path of another version (BulkInsertExecutor, left out); this version's base, RowLoader, has no concrete loader in any file
 			this.core = new BulkInsertExecutor(this, this.Events);
+#else
+			throw new NotSupportedException("No load strategy is built: the direct path is the OCI mode's and the insert path's loader is in no file.");
+#endif
 		}
 
 		protected void RegisterWithConnection()
 		{
-			((ConnectionRegistry)this.GetConnection()).RegisterLoader(this);
+			this.GetConnection().RegisterLoader(this);
 		}
 
 		/// <summary>
@@ -320,7 +326,7 @@ namespace Devart.Data.Oracle
 			{
 				oracleCommand.CommandText = tbl;
 				oracleCommand.CommandType = CommandType.TableDirect;
-				oracleCommand.SetConnection(conn);
+				oracleCommand.Connection = conn;
 				using (OracleDataReader oracleDataReader = oracleCommand.ExecuteReader(CommandBehavior.SchemaOnly))
 				{
 					using (DataTable schemaTable = oracleDataReader.GetSchemaTable())

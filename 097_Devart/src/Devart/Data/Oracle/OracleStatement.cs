@@ -28,6 +28,8 @@ namespace Devart.Data.Oracle
 
     LexemKind sqlKind;
     bool isReturning;
+    // The taken flag of the statement's lock on its wire (OdarLock); the lock itself is the Monitor calls around each call.
+    bool isLocked;
     ushort funCode;
     string hint;
     RawStringDecoder.ColumnType funcKeys;

@@ -69,7 +69,7 @@ namespace Devart.Data.Oracle
                 values = new Hashtable();
                 statement.SetFetchData(columns, fetchData, values);
                 statement.ExecuteBatch(1);
-                DataReaderBase reader = session.a(this.typeInfo.ddc, 0, null, this.typeInfo);
+                DataReaderBase reader = session.CreateReader(this.typeInfo.TypeCode, 0, null, this.typeInfo);
                 reader.iw(values);
                 reader.a(connection);
                 // The value is read from data at columns[0].m, not from fetchData, which received

@@ -551,7 +551,8 @@ namespace Devart.Data.Oracle
           buf.SetPosition(length + meta_length + 2 + 2*type_cnt);
           byte assoc_flags = buf.ReadByte();
 
-          if ((assoc_flags & 2) != 0) // Final
+          typeInfo.IsFinal = (assoc_flags & 2) != 0;
+          if (typeInfo.IsFinal) // Final
             this.flags |= 16;
 
           if ((assoc_flags & 1) != 0) // Instantiable
