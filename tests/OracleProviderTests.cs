@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Data.Common;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -122,6 +124,29 @@ namespace Tests
     }
 
     [Fact]
+    public void TheFactorysDataSourcesAreTheEntriesOfTnsnamesInTnsAdmin()
+    {
+      string folder = Path.Combine(Path.GetTempPath(), "tns-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      File.WriteAllText(Path.Combine(folder, "tnsnames.ora"), "# comment (HOST = no)\nXE = (DESCRIPTION = (ADDRESS = (PROTOCOL = TCP)(HOST = dbhost)(PORT = 1522))\n" +
+        "  (CONNECT_DATA = (SERVICE_NAME = xepdb1)))\nOLD, LEGACY=(DESCRIPTION=(ADDRESS=(PROTOCOL=TCP)(HOST=h2)(PORT=1521))(CONNECT_DATA=(SID=orcl)))\n");
+      string old = Environment.GetEnvironmentVariable("TNS_ADMIN");
+      Environment.SetEnvironmentVariable("TNS_ADMIN", folder);
+      try
+      {
+        var factory = (DbProviderFactory)Studio.GetType("Devart.Data.Oracle.OracleProviderFactory", true).GetField("Instance").GetValue(null);
+        DataTable sources = factory.CreateDataSourceEnumerator().GetDataSources();
+        Assert.Equal(new[] { "XE dbhost xepdb1 TCP 1522", "OLD h2 orcl TCP 1521", "LEGACY h2 orcl TCP 1521" },
+          sources.Rows.Cast<DataRow>().Select(r => string.Join(" ", r.ItemArray)));
+      }
+      finally
+      {
+        Environment.SetEnvironmentVariable("TNS_ADMIN", old);
+        Directory.Delete(folder, true);
+      }
+    }
+
+    [Fact]
     public void TheConnectionReadsItsStringOpeningWithNoListenerIsOra12541AndACommandBindsByNameAndBuildsItsCall()
     {
       int port = FreePort();
@@ -132,6 +157,13 @@ namespace Tests
       Assert.Equal(5, connection.ConnectionTimeout);
       DbException refused = Assert.ThrowsAny<DbException>(() => connection.Open());
       Assert.Equal(12541, refused.GetType().GetProperty("Code").GetValue(refused, null));
+      Assert.Equal(ConnectionState.Closed, connection.State);
+
+      // A listener that accepts and then hangs up: the session's protocol negotiation meets the end of the wire (ORA-03113), closed.
+      port = Listen(2, new byte[] { 1, 59, 0, 0, 32, 0, 8, 0, 0, 0, 0, 0, 0, 0, 0, 0 }, new StringBuilder());
+      connection.ConnectionString = "Server=127.0.0.1;Port=" + port + ";Service Name=XE;User Id=scott;Password=tiger;Connection Timeout=5";
+      refused = Assert.ThrowsAny<DbException>(() => connection.Open());
+      Assert.Equal(3113, refused.GetType().GetProperty("Code").GetValue(refused, null));
       Assert.Equal(ConnectionState.Closed, connection.State);
 
       // Binds outside literals and comments, each once, ":=" none; a bind without a parameter, or a parameter
