@@ -23,10 +23,11 @@ namespace Devart.Shell
 
     protected IToolWindow outputWindow;
     /// <summary>
-    /// Panes keyed by name; sortedPanes holds the same objects ordered by Position, so both must be
+    /// Panes keyed by name, in any case as registry key names are (Mono's registry gives them in
+    /// lower case); sortedPanes holds the same objects ordered by Position, so both must be
     /// cleared and refilled together.
     /// </summary>
-    protected Dictionary<string, OutputPane> panes = new Dictionary<string,OutputPane>();
+    protected Dictionary<string, OutputPane> panes = new Dictionary<string,OutputPane>(StringComparer.OrdinalIgnoreCase);
     protected List<OutputPane> sortedPanes = new List<OutputPane>();
 
     protected OutputActionDelegate outputActionHandler;
