@@ -38,7 +38,7 @@ namespace Devart.SytaTor.SqlServer
 
     public EditorSourceOptions Options
     {
-      get { return EditorSourceOptions.HighlightContours; }
+      get { return EditorSourceOptions.HighlightContours | EditorSourceOptions.FragmentParsing; }
     }
 
     public object Container { get; set; }
