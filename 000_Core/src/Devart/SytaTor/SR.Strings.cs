@@ -265,9 +265,10 @@ namespace Devart.SytaTor
       get { return "ErrorOptionsPage_Caption"; }
     }
 
+    /// <summary>A format (line, column, the error's text): the key with its arguments, so that the error's own text is kept.</summary>
     public static string ErrorWithPosition
     {
-      get { return "ErrorWithPosition"; }
+      get { return "ErrorWithPosition ({0}, {1}): {2}"; }
     }
 
     public static string ExecuteDatabaseProgressText
