@@ -26,7 +26,7 @@ namespace Devart.SytaTor
       operation = new FindObjectOperation(SearchOperation, mode);
       operation.ConnectionSupport = ConnectionSupport;
       operation.Failed += exceptionEventHandler;
-      operation.Completed += Operation_Stopped;
+      operation.Done += Operation_Stopped;
       CallOperationStart();
       operation.Start();
     }

@@ -7,8 +7,8 @@ namespace Devart.Shell.Common.AsyncOperation
   /// <summary>
   /// Base of the operations that run on a worker thread. Subclasses put the work in DoWork and
   /// check CancelRequested while it runs. Start runs the work (on a new thread, or in the calling
-  /// thread); when it ends, Done, Failed or Canceled and then Completed are raised, on the
-  /// thread of Target when one is set.
+  /// thread); when it ends, Failed, Canceled or (when the work ran to its end) Completed, and then
+  /// Done in every case, are raised, on the thread of Target when one is set.
   /// </summary>
   public abstract class AsyncOperation : IAsyncOperation
   {
@@ -272,7 +272,7 @@ namespace Devart.Shell.Common.AsyncOperation
           else
           {
             this.hasCompleted = true;
-            this.OnDone(new AsyncOperationEventArgs(this));
+            this.OnCompleted(new AsyncOperationEventArgs(this));
           }
         }
         finally
@@ -281,7 +281,7 @@ namespace Devart.Shell.Common.AsyncOperation
           this.isDone = true;
           try
           {
-            this.OnCompleted(new AsyncOperationEventArgs(this));
+            this.OnDone(new AsyncOperationEventArgs(this));
           }
           finally
           {
