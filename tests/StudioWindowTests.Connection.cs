@@ -63,7 +63,7 @@ namespace Tests
 
     // A SQL document's job up to the connection (issue 12): a stored connection chosen for the document in the
     // Connection toolbar's list enables SQL > Execute (greyed with no connection); the script then goes to the server,
-    // which can't be reached here, with no error report.
+    // which can't be reached here, with no error report; the Output window's General pane shows the studio's text.
     [Fact]
     public void AConnectionChosenForTheSqlDocumentEnablesExecute()
     {
@@ -98,6 +98,19 @@ namespace Tests
         Click(677, 742);
         Thread.Sleep(3000);
         Assert.Equal("", Xdotool("search --onlyvisible --name ErrorReportForm"));
+        // The Output's General pane, where the executor and the shell write, shows its text (the start's line).
+        Click(575, 101); // View
+        Click(560, 152); // Output, under the SQL document's Text
+        int text = 0;
+        using (Bitmap pane = new Bitmap(195, 11))
+        {
+          using (Graphics graphics = Graphics.FromImage(pane))
+            graphics.CopyFromScreen(130, 209, 0, 0, pane.Size);
+          for (int y = 0; y < pane.Height; y++)
+            for (int x = 0; x < pane.Width; x++)
+              text += pane.GetPixel(x, y).GetBrightness() < 0.3f ? 1 : 0;
+        }
+        Assert.True(text > 20, "the Output's General pane shows no text: " + text);
         Exit(studio);
       }
     }
