@@ -10,7 +10,7 @@ internal class ExplorerService : IExplorerService
 {
 	private IToolWindow m_toolWindow = ServiceManager.Windows.FindToolWindow(KnownGuids.IndiaGuid);
 	private IDataConnection m_currentConnection;
-	private HierarchyWindowControl m_infoBar;
+	private Devart.SytaTor.HierarchyWindowControl m_infoBar;
 
 	public ExplorerService()
 	{
@@ -62,7 +62,7 @@ internal class ExplorerService : IExplorerService
 	{
 		if (m_infoBar == null)
 		{
-			this.m_infoBar = new HierarchyWindowControl(this);
+			this.m_infoBar = new Devart.SytaTor.HierarchyWindowControl(this);
 			// Subscribed once, when the control is first built; after Unload a new control is
 			// created and subscribed on next access.
 			m_infoBar.GetHierarchyWindow().DataObjectCreated += new DataObjectCreatedEventHandler(OnDataObjectCreated);

@@ -38,7 +38,7 @@ internal class HierarchyWindowControl : Control, IHierarchyWindow
 		// Looked up once on first use and cached; it stays null while the service provider cannot
 		// supply the window, and callers check for that.
 		if (solutionExplorer == null)
-			solutionExplorer = VsHelper.GetSolutionExplorer((System.IServiceProvider)ServiceManager.Globals[CommandSet.ServiceProviderKey]);
+			solutionExplorer = Devart.SytaTor.Vs.VsHelper.GetSolutionExplorer((System.IServiceProvider)ServiceManager.Globals[CommandSet.ServiceProviderKey]);
 		return solutionExplorer;
 	}
 

@@ -563,7 +563,7 @@ internal class VsToolWindow : IToolWindow
                 this.windowFrame.SetProperty(UserContextProperty, helpCtx.GetUserContext());
             UpdateFrameProperties();
 
-            PropertyBrowserService.SelectObjects(this.windowFrame, ((ICollection)selectedObjects));
+            PropertyBrowserService.OnSelectChange(this.windowFrame, ((ICollection)selectedObjects));
         }
     }
     private void InitHostedControl()
@@ -990,7 +990,7 @@ internal class VsToolWindow : IToolWindow
     /// </summary>
     private void AssignSelection(Object value, bool many)
     {
-        WindowService.AssignSelection(ref selectedObjects, value, many);
+        MiscUtils.SetSelectedObjects(ref selectedObjects, value, many);
         if (value is IVsWindowFrame)
         {
             SetWindowFrame(value as IVsWindowFrame);
@@ -998,7 +998,7 @@ internal class VsToolWindow : IToolWindow
         else
         {
             InitWindowFrame(false);
-            PropertyBrowserService.SelectObjects(windowFrame, ((ICollection)selectedObjects));
+            PropertyBrowserService.OnSelectChange(windowFrame, ((ICollection)selectedObjects));
         }
     }
 

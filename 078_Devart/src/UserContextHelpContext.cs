@@ -83,7 +83,7 @@ internal class UserContextHelpContext : IHelpContext, IDisposable, IVsUserContex
 		get
 		{
 			if (this._keywords == null)
-				this._keywords = new UserContextKeywords(this._localUserContext);
+				this._keywords = new YX.HelpKeywordList(this._localUserContext);
 			return this._keywords;
 		}
 	}

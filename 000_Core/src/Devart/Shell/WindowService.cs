@@ -210,6 +210,14 @@ namespace Devart.Shell
 
     public abstract IDocumentWindow CreateDocumentWindow(IDocument document);
 
+    /// <summary>
+    /// Gives a floating tool window the size its control asks for. The studio's tool windows size
+    /// their own floating forms, so here nothing is done.
+    /// </summary>
+    public virtual void SetFloatingSize(IToolWindow window, System.Drawing.Size size)
+    {
+    }
+
     /// <summary>Creates the tool window of a module and adds it to the list.</summary>
     protected abstract IToolWindow CreateToolWindow(Guid windowId, Guid moduleId, string caption, int icon);
 

@@ -10,5 +10,13 @@ namespace Devart.Shell.Vs
     public const string ExternalServiceProviderGlobalVariable = "ExternalServiceProvider";
     public const string ServiceProviderKey = ExternalServiceProviderGlobalVariable;
     public const string GlobalServices = ExternalServiceProviderGlobalVariable;
+
+    /// <summary>
+    /// The command (group and id) with which VsProjUtil asks each project of the solution for the
+    /// hierarchy item of a node. No file of the tree answers it, so a project answers "unknown
+    /// group" and gives no item.
+    /// </summary>
+    public static readonly System.Guid SpecialCommandGroup = new System.Guid("AE4763B8-87A1-4473-A988-8A6085DC56CA");
+    public const uint CmdIdSpecial1 = 1;
   }
 }

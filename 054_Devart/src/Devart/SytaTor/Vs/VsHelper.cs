@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 
 using Devart.SytaTor;
 using Devart.SytaTor.Utils;
-using Devart.SytaTor.Vs.Common;
 using Devart.SytaTor.Vs;
 
 using Microsoft.VisualStudio;
@@ -12,8 +11,6 @@ using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager;
 using Microsoft.VisualStudio.TextManager.Interop;
-using IVsSqlEditorFactory = Microsoft.VisualStudio.TextManager.Interop.IVsEditorFactory;
-using Devart.SytaTor.CommonRes;
 
 namespace Devart.SytaTor.Vs
 {
@@ -31,7 +28,7 @@ namespace Devart.SytaTor.Vs
             IVsUIHierarchyWindow pHier = null;
 
             IVsUIShell uiShell = sp.GetService(typeof(SVsUIShell)) as IVsUIShell;
-            Guid clsid = ConfigRes.ProjectManagerWindowId;
+            Guid clsid = Devart.Shell.ToolWindows.ProjectManager;
             try
             {
                 uiShell.FindToolWindow(0, ref clsid, out pFrame);
