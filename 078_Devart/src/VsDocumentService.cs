@@ -17,7 +17,7 @@ using IPersistFileFormat = Devart.Shell.IPersistFileFormat;
 /// Document service for the Visual Studio host. Documents live in an invisible project, new files
 /// get generated names, and closing deletes the temp files of unsaved new documents.
 /// </summary>
-internal class VsDocumentService : DocumentServiceBase, IService, IVsDocumentService
+internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumentService
 {
 	private IVsServiceProvider _serviceProvider;
 	private VsInvisibleProject  _invisibleProject;

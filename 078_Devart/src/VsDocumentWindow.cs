@@ -144,7 +144,7 @@ internal sealed class VsDocumentWindow : IDocumentWindow, IVsDocumentWindow
 			return;
 
 		editor.UpdateFrames(document);
-		PropertyBrowserService.SelectObjects(frame, selObjects);
+		PropertyBrowserService.OnSelectChange(frame, selObjects);
 	}
 
 	internal Guid GetCmdUiGuid()
@@ -208,6 +208,7 @@ internal sealed class VsDocumentWindow : IDocumentWindow, IVsDocumentWindow
 		{
 			return this.frame != null && this.frame.IsVisible() == VSConstants.S_OK;
 		}
+		set { SetShown(value); }
 	}
 
 	public void SetShown(bool value)
@@ -265,6 +266,7 @@ internal sealed class VsDocumentWindow : IDocumentWindow, IVsDocumentWindow
 				var = document.Name;
 			return (string)var;
 		}
+		set { SetCaption(value); }
 	}
 
 	public void SetCaption(string value)
@@ -282,6 +284,11 @@ internal sealed class VsDocumentWindow : IDocumentWindow, IVsDocumentWindow
 	{
 		if (frame != null)
 			frame.Show();
+	}
+
+	public void Show()
+	{
+		Activate();
 	}
 
 	public void ShowNoActivate()
@@ -494,8 +501,8 @@ internal sealed class VsDocumentWindow : IDocumentWindow, IVsDocumentWindow
 	/// <param name="multiSelection">Whether or not to use multiple selection.</param>
 	private void UpdatePropertyGrid(object value, bool multiSelection)
 	{
-		WindowService.AllWindows_UpdatePropertyGrid(ref selObjects, value, multiSelection);
-		PropertyBrowserService.SelectObjects(this.frame, selObjects);
+		Devart.Shell.Utils.MiscUtils.SetSelectedObjects(ref selObjects, value, multiSelection);
+		PropertyBrowserService.OnSelectChange(this.frame, selObjects);
 	}
 	#endregion
 }

@@ -96,6 +96,7 @@ namespace Devart.Shell.Vs
         NextSibling = -1002,
         FirstChild = -1001,
         Parent = -1000,
+        Document = -4015,
         SupportedMyApplicationTypes = -2092,
         ExcludeFromExportItemTemplate = -2091,
         NoDefaultNestedHierSorting = -2090,

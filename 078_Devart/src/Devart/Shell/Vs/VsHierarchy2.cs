@@ -33,7 +33,7 @@ namespace Devart.Shell.Vs {
 		protected IVsHierarchy parentHierarchy;
 		
 		private uint eventCookie = 1;
-		protected uint itemIdInParent = VsItemId.Nil;
+		protected uint itemIdInParent = VSConstants.VSITEMID_NIL;
 
 		#endregion
 
@@ -43,7 +43,7 @@ namespace Devart.Shell.Vs {
 		public VsHierarchy2() {
 			// The host is always the root item of its own hierarchy, so its item id starts as the
 			// root id.
-			this.itemId = VsItemId.Root;
+			this.itemId = VSConstants.VSITEMID_ROOT;
 		}
 
 		/// <summary>
@@ -197,7 +197,7 @@ namespace Devart.Shell.Vs {
 			}
 
 			// The single item is used only as a last resort, and only for a valid item id.
-			if (nodes.Count == 0 && hierarchyPtr != IntPtr.Zero && itemId != VsItemId.Nil) {
+			if (nodes.Count == 0 && hierarchyPtr != IntPtr.Zero && itemId != VSConstants.VSITEMID_NIL) {
 				// Single seelction
 				outerNode = Marshal.GetObjectForIUnknown(hierarchyPtr) as VsHierarchyNode;
 				if (outerNode != null) {
@@ -414,10 +414,10 @@ namespace Devart.Shell.Vs {
 
 		public int GetNestedHierarchy(uint itemid, ref Guid iidHierarchyNested, out IntPtr ppHierarchyNested, out uint pitemidNested) {
 			ppHierarchyNested = IntPtr.Zero;
-			pitemidNested = VsItemId.Nil;
+			pitemidNested = VSConstants.VSITEMID_NIL;
 
 			// Nil, the selection id (-3) and the root can never hold a nested hierarchy.
-			if ((itemid == VsItemId.Nil) || (itemid == unchecked((uint)-3)) || (itemid == VsItemId.Root))
+			if ((itemid == VSConstants.VSITEMID_NIL) || (itemid == unchecked((uint)-3)) || (itemid == VSConstants.VSITEMID_ROOT))
 				return VSConstants.E_INVALIDARG;
 
 			VsHierarchyNode node = GetItem(itemid);

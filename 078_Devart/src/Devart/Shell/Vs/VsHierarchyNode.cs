@@ -9,7 +9,6 @@ using OLE = Microsoft.VisualStudio.OLE.Interop;
 using VSConstants = Microsoft.VisualStudio.VSConstants;
 using ITextBuffer = Microsoft.VisualStudio.TextManager.Interop.IVsTextBuffer;
 using IVsTextLines = Microsoft.VisualStudio.TextManager.Interop.IVsTextLines;
-using Devart.Shell.Editors;
 using Devart.Shell.Controls;
 using VSCommon = Microsoft.VisualStudio.Shell.Interop;
 using VSShell = Microsoft.VisualStudio.Shell.Interop;
@@ -600,7 +599,7 @@ namespace Devart.Shell.Vs
       return false;
     }
 
-    public virtual bool Save(VSCommon.__VSSAVEFLAGS saveFlags)
+    public virtual bool Save(VSCommon.VSSAVEFLAGS saveFlags)
     {
       return false;
     }
@@ -899,8 +898,8 @@ namespace Devart.Shell.Vs
     {
       public int Index;
       public int ExpandedIndex;
-      public VSCommon.__VSOVERLAYICON Overlay;
-      public VSCommon.__VsStateIcon State;
+      public VSCommon.VSOVERLAYICON Overlay;
+      public VSCommon.VsStateIcon State;
       public Image Icon;
       public Image ExpandedIcon;
 
@@ -927,7 +926,7 @@ namespace Devart.Shell.Vs
         State = 0;
       }
 
-      public IconDesc(int ind, int expind, VSCommon.__VSOVERLAYICON overlay)
+      public IconDesc(int ind, int expind, VSCommon.VSOVERLAYICON overlay)
       {
         Index = ind;
         ExpandedIndex = expind;
@@ -935,7 +934,7 @@ namespace Devart.Shell.Vs
         State = 0;
       }
 
-      public IconDesc(int ind, int expind, VSCommon.__VSOVERLAYICON overlay, VSCommon.__VsStateIcon state)
+      public IconDesc(int ind, int expind, VSCommon.VSOVERLAYICON overlay, VSCommon.VsStateIcon state)
       {
         Index = ind;
         ExpandedIndex = expind;
