@@ -6,7 +6,6 @@ using System.Text;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Devart.SytaTor.Utils;
-using Devart.SytaTor.CommonRes;
 
 namespace Devart.SytaTor
 {

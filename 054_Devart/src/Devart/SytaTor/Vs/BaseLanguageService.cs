@@ -18,7 +18,6 @@ using Devart.SytaTor.Vs;
 using Devart.SytaTor.Snippets;
 using Devart.SytaTor.Utils;
 using Devart.SytaTor.Dom;
-using Devart.SytaTor.CommonRes;
 
 namespace Devart.SytaTor.Vs
 {
