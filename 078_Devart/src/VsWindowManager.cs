@@ -28,6 +28,8 @@ internal class VsWindowManager : WindowService, IVsSelectionEvents, IVsWindowSer
 	private IVsUIShell uiShell;
 	private IVsMonitorSelection monitorSelection;
 	private uint selectionEventCookie;
+	// Read by the shell's document dialogs; no file of the tree sets it.
+	private bool creatingDocumentDialog;
 	private IWindow activeDocumentWindow;
 	private UIContextChangedHandler uiContextActivated;
 
@@ -477,10 +479,10 @@ internal class VsWindowManager : WindowService, IVsSelectionEvents, IVsWindowSer
 					// For a frame that isn't a document frame, the context change is suppressed
 					// while ActiveWindow is cleared.
 					if (!isDocumentFrame)
-						suppressContextChange = true;
+						suppressEvents = true;
 					ActiveWindow = null;
 					if (!isDocumentFrame)
-						suppressContextChange = false;
+						suppressEvents = false;
 				}
 				return VSConstants.S_OK;
 			}
