@@ -66,6 +66,40 @@ namespace Tests
       Assert.True(container.IsRegistered<IZalbeLiaFactory>());
     }
 
+    // Script as ALTER (the smart tag's source text): a procedure's CREATE, read by the SQL Server
+    // tokenizer of the provider's container, comes back as ALTER with its schema-qualified name.
+    [Fact]
+    public void AProceduresSourceComesBackAsAlter()
+    {
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.GetOptionGroup("ZalbeLiaOptions")).Returns(new Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.ZalbeLiaOptionGroup(null));
+      object previous = ServiceManager.GetService(typeof(IOptionService).GUID);
+      ServiceManager.AddService(typeof(IOptionService).GUID, options.Object);
+      object features = ServiceManager.GetService(typeof(IFeaturesService).GUID);
+      ServiceManager.AddService(typeof(IFeaturesService).GUID, new Mock<IFeaturesService>().Object);
+      try
+      {
+        var container = new IocContainer(Guid.NewGuid(), new IocContainer());
+        container.Register<Devart.SytaTor.SqlServer.SqlServerNameConverter, ISchemaObjectNameConverter>();
+        ((IIocModuleRegistration)Activator.CreateInstance(typeof(CodeContext).Assembly.GetType("Devart.SytaTor.ZalbeLia.SqlServer.IocModuleRegistration"))).Register(container);
+        var generator = container.Resolve<Devart.SytaTor.ZalbeLia.Core.Features.SmartTag.SmartTagTextGenerator>(new Mock<IStringListEx>().Object, new Mock<IZalbeLiaEnvironmentDescriptor>().Object);
+        var procedure = new Declaration("p", DeclarationType.Procedure, null, null) { Parent = new Declaration("dbo", DeclarationType.Schema, null, null) };
+        procedure.SetProperty("SourceText", new[] { "\n CREATE  PROCEDURE dbo . p\n/* by\nme */ AS SELECT 1 ", "create proc [dbo].[p];2 as select 2" });
+
+        var result = generator.GenerateText(4, new[] { procedure }, null);
+
+        Assert.Equal("ALTER  PROCEDURE dbo.p\n/* by\nme */ AS SELECT 1\r\n\r\nGO\r\n\r\nALTER proc dbo.p;2 as select 2\r\n\r\nGO", result.Text);
+        Assert.Equal("ALTER  PROCEDURE dbo.p".Length, result.CaretOffset);
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(typeof(IOptionService).GUID, previous);
+        if (features != null)
+          ServiceManager.AddService(typeof(IFeaturesService).GUID, features);
+      }
+    }
+
     [Fact]
     public void FactoryExtendsTheColumnContextWithVariablesAndFallsBackToTheCore()
     {

@@ -23,6 +23,15 @@ namespace Devart.Shell
       return text.ToString();
     }
 
+    /// <summary>The offset of a place (line, column) in the text the lines were split from at each '\n' (a line's '\r' stays in it).</summary>
+    public static int GetOffset(this IStringListEx lines, Point position)
+    {
+      int offset = position.X;
+      for (int y = 0; y < position.Y && y < lines.Count; y++)
+        offset += (lines[y] ?? string.Empty).Length + 1;
+      return offset;
+    }
+
     /// <summary>The column at which the place shows, tabs counted to the next tab stop.</summary>
     public static int GetColumnPosition(this IStringListEx lines, Point position)
     {

@@ -225,7 +225,13 @@ namespace Devart.SytaTor.ZalbeLia.Core.Features.SmartTag
 			}
 
 			var column = declaration as IColumnDeclaration;
-			return column == null || column.IsEditable;
+			return column == null || (column is ColumnDeclaration ? IsColumnAllowed((ColumnDeclaration)column) : column.IsEditable);
+		}
+
+		/// <summary>A column is offered when it can be edited (a language's generator leaves out more).</summary>
+		protected virtual bool IsColumnAllowed(ColumnDeclaration column)
+		{
+			return column.IsEditable;
 		}
 
 		/// <summary>

@@ -7,6 +7,9 @@ namespace Devart.SytaTor.LanguageService
     {
         ICodeToken CurrentToken { get; }
 
+        /// <summary>The lines the tokens were read from; a token's place (line, column) is in them.</summary>
+        Devart.Shell.IStringListEx TextSource { get; }
+
         /// <summary>Moves to the next token; false past the last.</summary>
         bool NextToken();
 

@@ -16,11 +16,11 @@ namespace Devart.SytaTor.SqlServer
   {
     internal const int InBlockComment = 1;
 
-    private static readonly Regex Token = new Regex(
+    internal static readonly Regex Token = new Regex(
       @"(?<comment>--.*$)|(?<block>/\*)|(?<string>N?'(?:[^']|'')*'?)|(?<ident>\[(?:[^\]]|\]\])*\]?|""(?:[^""]|"""")*""?)|(?<variable>@@?\w+)|(?<number>\b\d+(?:\.\d+)?\b)|(?<word>[A-Za-z_#][\w#$]*)",
       RegexOptions.Compiled);
 
-    private static readonly HashSet<string> Keywords = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase)
+    internal static readonly HashSet<string> Keywords = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase)
     {
       "ADD", "ALL", "ALTER", "AND", "ANY", "AS", "ASC", "BACKUP", "BEGIN", "BETWEEN", "BREAK", "BY", "CASCADE", "CASE",
       "CATCH", "CHECK", "CLOSE", "CLUSTERED", "COLUMN", "COMMIT", "CONSTRAINT", "CONTINUE", "CREATE", "CROSS", "CURSOR",

@@ -5,14 +5,20 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.DeclarationRepository.SqlServer;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.SqlServer;
+using Devart.SytaTor.LanguageService.Lexer;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Generators;
+using Devart.SytaTor.ZalbeLia.Core.Features.SmartTag;
+using Devart.SytaTor.ZalbeLia.Core.Features.Common.Options;
+using Devart.Shell;
+using Devart.Shell.Common;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
   internal class SqlSmartTagTextGenerator : SmartTagTextGenerator
   {
     public SqlSmartTagTextGenerator(Devart.Shell.IIocContainer container,
-      IZalbeLiaWindowHost host, ICodeFormatter formatter)
-      : base(container, host, formatter)
+      Devart.Shell.IStringListEx lines, IZalbeLiaEnvironmentDescriptor environment)
+      : base(container, lines, environment)
     {
     }
 
@@ -47,7 +53,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         var type = tokenizer.CurrentToken.Type;
         if (type == 393)
         {
-          caretPosition = tokenizer.TextSource.GetOffset(tokenizer.CurrentToken.Start);
+          caretPosition = tokenizer.TextSource.GetOffset(((IToken)tokenizer.CurrentToken).Start);
         }
         else if (IsObjectTypeKeyword(declaration.Type, type))
         {
@@ -58,10 +64,10 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
         else if (skipName)
         {
           if (declarationStartIndex < 0)
-            declarationStartIndex = tokenizer.TextSource.GetOffset(tokenizer.CurrentToken.Start);
+            declarationStartIndex = tokenizer.TextSource.GetOffset(((IToken)tokenizer.CurrentToken).Start);
 
           if (SqlServerSyntaxSchema.Instance.IsIdentifier(type, true) || TokenInfo.IsString(type))
-            declarationEndIndex = tokenizer.TextSource.GetOffset(tokenizer.CurrentToken.End);
+            declarationEndIndex = tokenizer.TextSource.GetOffset(((IToken)tokenizer.CurrentToken).End);
           else if (type != 60) //schema or server name qualifier
             break;
         }
@@ -74,12 +80,12 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
       var parent = declaration.Parent;
       var nameGenerationSettings = new GenerationSettings();
-      string objName = NameGenerator.Generate(declaration, nameGenerationSettings).Text;
+      string objName = NameGenerator.Generate((ICompletionItem)declaration, nameGenerationSettings).Text;
 
       if (parent != null && parent.Type == DeclarationType.Schema)
       {
-        string schemaName = NameGenerator.Generate(parent, nameGenerationSettings).Text;
-        newName = nameConverter.Build(SchemaObjectNameFormat.SchemaObject, new[] { schemaName, objName });
+        string schemaName = NameGenerator.Generate((ICompletionItem)parent, nameGenerationSettings).Text;
+        newName = nameConverter.Build(schemaName, objName);
       }
       else
       {
@@ -164,7 +170,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     protected override QualificationType GetColumnQualificationType(int enteredNameParts)
     {
       // With two typed name parts, columns are qualified by object name.
-      return enteredNameParts == 2 ? QualificationType.QualifyWithObjectName : base.GetColumnQualificationType(enteredNameParts);
+      return enteredNameParts == 2 ? QualificationType.AppendTable : base.GetColumnQualificationType(enteredNameParts);
     }
 
     private string GetCurrentDateTime(string dataType)

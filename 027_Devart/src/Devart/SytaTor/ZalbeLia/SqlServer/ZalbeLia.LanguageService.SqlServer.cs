@@ -36,9 +36,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       builder.Register<SqlServerLocalOwners, LocalOwners>();
       builder.Register<SqlServerDeclarationMembersSearchStrategy, DeclarationMembersSearchStrategy>();
       builder.Register<SqlNameGenerator, NameGenerator>();
-#if TOKEN_SOURCE_PROVIDER // its ALTER text reads the parser's tokens through ITokenSourceProvider, which no file holds
       builder.Register<SqlSmartTagTextGenerator, SmartTagTextGenerator>();
-#endif
 #if STATEMENT_EXPANDER // StatementExpander stands only in other versions (left out)
       builder.Register<SqlStatementExpander, StatementExpander>();
 #endif
@@ -48,6 +46,8 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 #endif
       builder.RegisterSingletone<SqlServerTypesTree, IServerTypesTree>(); // the tree 022/023 resolve
       builder.RegisterSingletone<Devart.SytaTor.SqlServer.SqlServerCodeFormatter, Devart.SytaTor.CodeDom.ICodeFormatter>(); // the language service's formatter, which the completion's controllers resolve
+      builder.RegisterSingletone<Devart.SytaTor.SqlServer.SqlServerTokenSourceProvider, ITokenSourceProvider>(); // the tokenizer the ALTER text reads
+      builder.RegisterSingletone<Devart.SytaTor.LanguageService.SqlServer.SqlServerSyntaxSchema, ISyntaxSchema>(); // its token numbers, which the name generator reads
     }
   }
 }
