@@ -6,9 +6,10 @@ namespace Devart.SytaTor
   public enum ZalbeLiaHostType
   {
     Text,
+    /// <summary>The studio's own (Windows Forms) editor, 022's name for the Text host.</summary>
+    Native = Text,
     TextEditor,
     Grid,
-    Native,
     NetBeans,
     Olap,
     SSMS,

@@ -88,11 +88,11 @@ namespace Devart.SytaTor.ZalbeLia
       MarkerIncreased?.Invoke(this, new Devart.Shell.EventArgs<IHighlightTextMarker>(marker));
     }
 
-    /// <summary>The markers of a group, or null when it has none.</summary>
+    /// <summary>The markers of a group, empty when it has none (the highlight and snippet controllers walk it at once).</summary>
     public List<IHighlightTextMarker> GetMarkers(string group)
     {
       List<IHighlightTextMarker> list;
-      return markers.TryGetValue(group, out list) ? new List<IHighlightTextMarker>(list) : null;
+      return markers.TryGetValue(group, out list) ? new List<IHighlightTextMarker>(list) : new List<IHighlightTextMarker>();
     }
 
     /// <summary>The markers of a group that were in view when the text was last painted, or null.</summary>

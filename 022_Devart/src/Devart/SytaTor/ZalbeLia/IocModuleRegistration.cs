@@ -21,6 +21,8 @@ namespace Devart.SytaTor.ZalbeLia
       builder.Register<Core.Features.MemberList.MemberListViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("MemberListViewModelProvider");
       builder.Register<Core.Features.Highlight.HighlightViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("HighlightViewModelProvider");
       builder.Register<Core.Features.AutoFormat.AutoFormatViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("AutoFormatViewModelProvider");
+      builder.Register<Core.Features.QuickInfo.QuickInfoViewModelProvider, Core.Features.Common.Interfaces.IZalbeLiaViewModelProvider>("QuickInfoViewModelProvider");
+      builder.Register<Core.Features.QuickInfo.QuickInfoViewModelProvider, Core.Features.QuickInfo.IQuickInfoDataProvider>(); // the member list's and tips' quick info
     }
   }
 }

@@ -33,6 +33,7 @@ namespace Devart.SytaTor.ZalbeLia
     public ZalbeLiaService()
     {
       SystemEvents.PowerModeChanged += new PowerModeChangedEventHandler(SystemEvents_PowerModeChanged);
+      enabled = ServiceManager.Options.GetValue<bool>("ZalbeLiaOptions", "EnableZalbeLia");
     }
 
     #region IZalbeLiaService Members
