@@ -10,6 +10,7 @@ namespace Devart.SytaTor
     Insert,
     TargetSelect,
     RawInsert,
-    SelectStatement = Select
+    SelectStatement = Select,
+    InsertSelect = TargetSelect
   }
 }

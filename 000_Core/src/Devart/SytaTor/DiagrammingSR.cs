@@ -67,5 +67,40 @@ namespace Devart.SytaTor
         {
             get { return ResourceManager.GetString("PrintCmdToolTip", resourceCulture); }
         }
+
+        public static string AlignMenu
+        {
+            get { return ResourceManager.GetString("AlignMenu", resourceCulture); }
+        }
+
+        public static string HorizontalSpacingMenu
+        {
+            get { return ResourceManager.GetString("HorizontalSpacingMenu", resourceCulture); }
+        }
+
+        public static string LayoutMenu
+        {
+            get { return ResourceManager.GetString("LayoutMenu", resourceCulture); }
+        }
+
+        public static string OrderMenu
+        {
+            get { return ResourceManager.GetString("OrderMenu", resourceCulture); }
+        }
+
+        public static string SameSizeMenu
+        {
+            get { return ResourceManager.GetString("SameSizeMenu", resourceCulture); }
+        }
+
+        public static string ToolbarDiagram
+        {
+            get { return ResourceManager.GetString("ToolbarDiagram", resourceCulture); }
+        }
+
+        public static string VerticalSpacingMenu
+        {
+            get { return ResourceManager.GetString("VerticalSpacingMenu", resourceCulture); }
+        }
     }
 }

@@ -83,6 +83,17 @@ namespace Devart.SytaTor
     /// <summary>Runs of white space inside a name count as one space.</summary>
     NormalizeSpaces = 0x10000000000000,
     /// <summary>A schema object's name part, quoted where it needs it (fifth name of QuoteIfNeeded).</summary>
-    SchemaObjectName = QuoteIfNeeded
+    SchemaObjectName = QuoteIfNeeded,
+    /// <summary>White space around the name is dropped (004's link conditions; third name of Trim).</summary>
+    OmitWhitespace = Trim,
+    /// <summary>The name is always quoted (004's select fields; second name of ForceQuote).</summary>
+    DoubleQuoteAlways = ForceQuote,
+    /// <summary>Options of 004's callers that a provider's converter reads: no null is given back, parentheses around the name are dropped, the name is cleaned of quotes and of a fragment beyond its own, escape symbols are added, square brackets are used without checking for special characters.</summary>
+    NullFree = 0x20000000000000,
+    OmitParenthesis = 0x40000000000000,
+    Clean = 0x80000000000000,
+    RemoveExtraFragment = 0x100000000000000,
+    AddEscapeSymbols = 0x200000000000000,
+    UseSquareBracketsWithoutCheckSpecial = 0x400000000000000
   }
 }

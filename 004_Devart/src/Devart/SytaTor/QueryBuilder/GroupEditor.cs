@@ -13,6 +13,7 @@ using Devart.SytaTor.LanguageService.StatementExpressions;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+	using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
 	internal class GroupEditor : StatementEditor
 	{
 		private IContainer components;

@@ -14,6 +14,7 @@ using DevExpress.XtraGrid.Views.Base;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+    using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
     /// <summary>
     /// Grid editor for the column/value pairs of an INSERT or UPDATE statement; each row holds a
     /// column name, its value text, a default flag and the pair expression itself.

@@ -16,6 +16,7 @@ using PowerCollections = Wintellect.PowerCollections;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+    using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
     /// <summary>
     /// Drop-down panel for an operand editor with three sources of text: table columns (plus
     /// aggregate expressions), functions by category, and operators. Double-clicking an entry

@@ -20,6 +20,7 @@ using DevExpress.XtraGrid.Views.Base;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+	using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
 	using Declaration = Devart.SytaTor.Repository.Obsolete.Declaration;
 	using FunctionDeclaration = Devart.SytaTor.Repository.Obsolete.FunctionDeclaration;
 	

@@ -37,6 +37,22 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 
     public ColumnSourceType SourceType { get; private set; }
 
+    /// <summary>The column's name as the provider writes it (quoted where it must be).</summary>
+    public string ValidatedName
+    {
+      get { return nameConverter != null ? nameConverter.Validate(ColumnName) : ColumnName; }
+    }
+
+    /// <summary>The column's name qualified by its source (its alias, else its table), as the provider writes it.</summary>
+    public string FullValidatedName
+    {
+      get
+      {
+        string source = GetSufficientSourceName(null, false);
+        return string.IsNullOrEmpty(source) ? ValidatedName : source + "." + ValidatedName;
+      }
+    }
+
     /// <summary>
     /// The source's name as a reader needs it: the table's alias where it has one (unless the full name is asked
     /// for), else schema and table, with the database before them where it is not the current one.

@@ -16,6 +16,20 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     AsteriskReference = WildcardIdentifier,
     Literal = Expression,
     Select = SelectStatement,
-    GeneralComplex = Join
+    GeneralComplex = Join,
+    /// <summary>The names 004's clause editors read the kinds by: a table's "*" and a literal (a string, an ORDER BY position) as the analyzer gives them, an expression it names no kind of, a composite to be written out.</summary>
+    TableAll = WildcardIdentifier,
+    String = Expression,
+    Const = Expression,
+    Unknown = Join,
+    Sql = Join,
+    /// <summary>Kinds that 004's editors tell apart and the analyzer here gives no item: a database's "*", a member function, a parenthesized expression, the DEFAULT keyword, a parameter, the glue and link items.</summary>
+    DatabaseTableAll = 100,
+    MemberFunction,
+    Parenthesized,
+    Default,
+    Parameter,
+    Glue,
+    Link
   }
 }

@@ -21,5 +21,14 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
           return item;
       return null;
     }
+
+    /// <summary>The item whose identifier in these options is the given one, case aside; null if none.</summary>
+    public FromListItem GetByIdentifier(string identifier, IdentifierOptions options)
+    {
+      foreach (FromListItem item in this)
+        if (string.Equals(item.GetIdentifier(options), identifier, System.StringComparison.OrdinalIgnoreCase))
+          return item;
+      return null;
+    }
   }
 }

@@ -4,7 +4,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
   /// <summary>How an item of a statement answers its identifier (its name, or its alias with MarkAliases). The designer
   /// asks for the name it knows a FROM item by (the table model's identifier, a column's prefix) also as
-  /// PrimaryOwnerAlias, TableAlias and Meta: MarkAliases.</summary>
+  /// PrimaryOwnerAlias, TableAlias, Meta and DbObjectFullName: MarkAliases.</summary>
   [Flags]
   public enum IdentifierOptions
   {
@@ -17,6 +17,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     RemoveDatabase = 32,
     PrimaryOwnerAlias = MarkAliases,
     TableAlias = MarkAliases,
-    Meta = MarkAliases
+    Meta = MarkAliases,
+    DbObjectFullName = MarkAliases
   }
 }

@@ -22,6 +22,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     Order = OrderList,
     OrderBy = OrderList,
     InsertInto = TargetTable,
-    Values = ValuesList
+    Values = ValuesList,
+    From = FromList
   }
 }

@@ -1,4 +1,5 @@
 using System;
+using Devart.Shell;
 
 namespace Devart.SytaTor.QueryBuilder.Registration
 {
