@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using System.Xml;
 using Devart.Ole.UndoManager;
 using Devart.Shell;
 using Devart.Shell.LanguageService;
@@ -11,11 +13,15 @@ namespace Devart.SytaTor.QueryBuilder
   /// The query builder's host of its statement (no file held it; written from what 004's diagram, transmitters, editors
   /// and the query builder dialog call): the connection's language service, name rules, statement analyzer and SQL
   /// generator, the statement being designed, the actions done on it with their undo, and the statement's SQL text.
-  /// The diagram and the clause editors that 004 puts on it are not in yet.
+  /// As the SQL document's Design view it is the document's IQueryBuilder and view control; its statement pages (the
+  /// diagram and clause editors of each statement) are 004's, built with it (QueryBuilderControl.Pages.cs).
   /// </summary>
-  public class QueryBuilderControl : UserControl
+  public partial class QueryBuilderControl : UserControl, IQueryBuilder, IDocumentViewControl, IHelpContextProvider
   {
     private IDataConnectionSupport connectionSupport;
+    private IDocument document;
+    private IHelpContext helpContext;
+    private SelectStatement currentStatement;
     private readonly UndoManager undoManager = new UndoManager();
 
     /// <summary>The builder of a document's view (none in the query builder dialog); the connection is set after.</summary>
@@ -25,6 +31,62 @@ namespace Devart.SytaTor.QueryBuilder
     }
 
     public IDocumentView DocumentView { get; private set; }
+
+    /// <summary>The document whose view the builder is (the SQL document sets it once it made the builder).</summary>
+    public IDocument Document
+    {
+      get { return document; }
+      set
+      {
+        document = value;
+        if (DocumentAssigned != null)
+          DocumentAssigned(this, EventArgs.Empty);
+      }
+    }
+
+    public event EventHandler DocumentAssigned;
+
+    /// <summary>The builder's help context (F1), made when first asked for; the statement pages add theirs under it.</summary>
+    public IHelpContext HelpContext
+    {
+      get
+      {
+        if (helpContext == null && ServiceManager.Help != null)
+        {
+          helpContext = ServiceManager.Help.CreateEmptyHelpContext();
+          if (HelpContextCreated != null)
+            HelpContextCreated(this, EventArgs.Empty);
+        }
+        return helpContext;
+      }
+    }
+
+    public event EventHandler HelpContextCreated;
+
+    /// <summary>The state of the script the query stands in (its database); a connection starts one on its database.</summary>
+    public ISqlScriptState ScriptState { get; set; }
+
+    /// <summary>The database the query's tables are in (the script state's).</summary>
+    public string Database
+    {
+      get { return ScriptState == null ? null : ScriptState.Database; }
+      set
+      {
+        if (ScriptState == null)
+          ScriptState = new SqlScriptState();
+        ScriptState.Database = value;
+      }
+    }
+
+    /// <summary>Whether the builder stands in a modal dialog (the query builder dialog), not in a document.</summary>
+    public bool IsModal
+    {
+      get
+      {
+        Form form = FindForm();
+        return form != null && form.Modal;
+      }
+    }
 
     /// <summary>The connection whose tables the query names; setting it starts an empty SELECT of its provider.</summary>
     public IDataConnectionSupport ConnectionSupport
@@ -39,6 +101,8 @@ namespace Devart.SytaTor.QueryBuilder
         LanguageService = (IDbLanguageService)factory.CreateObject("LanguageService");
         SqlGenerator = factory.CreateObject("SqlGenerator") as SqlGenerator;
         Analyzer = new SelectStatementAnalyzer(value);
+        if (ScriptState == null)
+          ScriptState = new SqlScriptState { Database = value.Database };
         SetStatement(new SelectStatement(LanguageService, null));
       }
     }
@@ -50,9 +114,33 @@ namespace Devart.SytaTor.QueryBuilder
       statement.Operators = factory.CreateObject("Operators") as Operators;
       statement.Functions = new Functions();
       RootStatement = statement;
+      currentStatement = null;
       undoManager.DiscardFrom(null);
       Modified = false;
+      OnRootStatementSet();
       statement.OnChanged(null);
+    }
+
+    /// <summary>A new root statement is designed (004's pages open its page).</summary>
+    partial void OnRootStatementSet();
+
+    /// <summary>Empties the design: an empty SELECT of the connection's provider.</summary>
+    public void Clear()
+    {
+      if (connectionSupport != null)
+        SetStatement(new SelectStatement(LanguageService, null));
+    }
+
+    /// <summary>The Design view is shown (with the design of the text as it was, or of its text parsed anew).</summary>
+    public void StartDesign(bool textUnchanged)
+    {
+      OnRootStatementSet();
+    }
+
+    /// <summary>The Design view is left (or its query run): the edit under way is ended; false where it can't be.</summary>
+    public bool FinishDesign(bool forExecution)
+    {
+      return Validate();
     }
 
     /// <summary>Loads a query's text into the builder, its names bound to the connection's tables; false where it is no SELECT the parser reads.</summary>
@@ -83,9 +171,10 @@ namespace Devart.SytaTor.QueryBuilder
 
     public SelectStatement RootStatement { get; private set; }
 
+    /// <summary>The statement shown now: the SELECT of the open page, else the root statement.</summary>
     public SelectStatement CurrentStatement
     {
-      get { return RootStatement; }
+      get { return currentStatement ?? RootStatement; }
     }
 
     public SelectStatement CurrentSelectStatement
@@ -111,9 +200,33 @@ namespace Devart.SytaTor.QueryBuilder
       get { return RootStatement == null || RootStatement.IsEmpty; }
     }
 
-    public bool Modified { get; private set; }
+    public bool Modified { get; set; }
+
+    /// <summary>A change of the design (an action done or undone).</summary>
+    public event EventHandler Changed;
+
+    /// <summary>Whether the document has a design to keep: a statement that names something.</summary>
+    public bool HasDataToSerialize
+    {
+      get { return !IsEmpty; }
+    }
+
+    /// <summary>The design comes back from the document's text, which the document parses first; no layout of its own is read.</summary>
+    public void LoadFromXml(XmlReader reader)
+    {
+    }
+
+    /// <summary>The design is kept in the document's text; no layout of its own is written.</summary>
+    public void SaveToXml(XmlWriter writer, bool isUndo = false)
+    {
+    }
 
     public UndoManager UndoManager
+    {
+      get { return undoManager; }
+    }
+
+    object IQueryBuilder.UndoManager
     {
       get { return undoManager; }
     }
@@ -147,6 +260,8 @@ namespace Devart.SytaTor.QueryBuilder
     {
       Modified = true;
       statement.OnChanged(action);
+      if (Changed != null)
+        Changed(this, EventArgs.Empty);
     }
   }
 }
