@@ -12,5 +12,8 @@ namespace Devart.SytaTor.QueryBuilder
     void ResolveReferences(SelectStatement statement);
 
     void ResolveLinks(Expression expression);
+
+    /// <summary>The state of the script the statement stands in (its database), by which names are resolved.</summary>
+    ISqlScriptState ScriptState { get; set; }
   }
 }

@@ -22,6 +22,7 @@ namespace Devart.SytaTor.QueryBuilder
     private IDocument document;
     private IHelpContext helpContext;
     private SelectStatement currentStatement;
+    private ISqlScriptState scriptState;
     private readonly UndoManager undoManager = new UndoManager();
 
     /// <summary>The builder of a document's view (none in the query builder dialog); the connection is set after.</summary>
@@ -63,8 +64,17 @@ namespace Devart.SytaTor.QueryBuilder
 
     public event EventHandler HelpContextCreated;
 
-    /// <summary>The state of the script the query stands in (its database); a connection starts one on its database.</summary>
-    public ISqlScriptState ScriptState { get; set; }
+    /// <summary>The state of the script the query stands in (its database; the analyzer's); a connection starts one on its database.</summary>
+    public ISqlScriptState ScriptState
+    {
+      get { return scriptState; }
+      set
+      {
+        scriptState = value;
+        if (Analyzer != null)
+          Analyzer.ScriptState = value;
+      }
+    }
 
     /// <summary>The database the query's tables are in (the script state's).</summary>
     public string Database
@@ -101,8 +111,7 @@ namespace Devart.SytaTor.QueryBuilder
         LanguageService = (IDbLanguageService)factory.CreateObject("LanguageService");
         SqlGenerator = factory.CreateObject("SqlGenerator") as SqlGenerator;
         Analyzer = new SelectStatementAnalyzer(value);
-        if (ScriptState == null)
-          ScriptState = new SqlScriptState { Database = value.Database };
+        ScriptState = ScriptState ?? new SqlScriptState { Database = value.Database };
         SetStatement(new SelectStatement(LanguageService, null));
       }
     }
@@ -113,6 +122,8 @@ namespace Devart.SytaTor.QueryBuilder
       statement.NameConverter = (SchemaObjectNameConverter)factory.CreateObject("SchemaObjectNameConverter");
       statement.Operators = factory.CreateObject("Operators") as Operators;
       statement.Functions = new Functions();
+      statement.Analyzer = Analyzer;
+      statement.ConnectionSupport = connectionSupport;
       RootStatement = statement;
       currentStatement = null;
       undoManager.DiscardFrom(null);
@@ -170,6 +181,12 @@ namespace Devart.SytaTor.QueryBuilder
     public ISelectStatementAnalyzer Analyzer { get; private set; }
 
     public SelectStatement RootStatement { get; private set; }
+
+    /// <summary>The statement designed (the root one).</summary>
+    public SelectStatement GetQueryModel()
+    {
+      return RootStatement;
+    }
 
     /// <summary>The statement shown now: the SELECT of the open page, else the root statement.</summary>
     public SelectStatement CurrentStatement

@@ -28,6 +28,8 @@ namespace Devart.SytaTor.QueryBuilder
         /// </summary>
         private Dictionary<Expression, _StatItemPart> _statItemPartDictionary = new Dictionary<Expression, _StatItemPart>();
 
+        public ISqlScriptState ScriptState { get; set; }
+
         public SelectStatementAnalyzer(IDataConnectionSupport connectionSupport)
         {
             _connectionSupport = connectionSupport;

@@ -50,6 +50,12 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       }
     }
 
+    /// <summary>The nearest select statement that holds the node (second name of Statement, as 004's pages read it).</summary>
+    public SelectStatement SelectStatement
+    {
+      get { return Statement; }
+    }
+
     /// <summary>The clause of its nearest statement that holds the node (Unknown outside a statement).</summary>
     public SelectClauseType SelectClauseType
     {

@@ -71,5 +71,18 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     {
       return associative.Contains(name);
     }
+
+    /// <summary>The text the criteria editor's menu shows for an operator: its SQL text, else its name.</summary>
+    public string GetMenuStringByType(string name)
+    {
+      string text;
+      return texts.TryGetValue(name, out text) && text.Length > 0 ? text : name;
+    }
+
+    /// <summary>The operator between the second and third operand of a three-operand operator (BETWEEN a AND b); else None.</summary>
+    public string GetNextTernaryOperator(string name)
+    {
+      return name == "Between" || name == "NotBetween" ? "And" : "None";
+    }
   }
 }

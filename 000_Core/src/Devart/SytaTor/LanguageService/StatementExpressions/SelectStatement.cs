@@ -90,18 +90,6 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       return statement != null && statement.JoinList.Any(j => j.LeftJoinItem == item || j.RightJoinItem == item);
     }
 
-    /// <summary>The name the statement gives the referenced object (a table item without an alias goes by it).</summary>
-    public string GetName(object reference, bool fullName)
-    {
-      IDbObject dbObject = reference as IDbObject;
-      if (dbObject != null)
-        return fullName && !string.IsNullOrEmpty(dbObject.FullName) ? dbObject.FullName : dbObject.Name;
-      SelectListItem item = reference as SelectListItem;
-      if (item != null)
-        return !string.IsNullOrEmpty(item.Alias) ? item.Alias : item.Reference != null ? GetName(item.Reference, fullName) : item.GetIdentifier(IdentifierOptions.SkipWildCards);
-      return reference == null ? null : reference.ToString();
-    }
-
     /// <summary>
     /// The joins in chains, in the order they were added: a join goes into the chain that holds its
     /// left or right item already, else it starts a chain.
@@ -130,7 +118,12 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     }
 
     /// <summary>Whether the statement selects nothing from nothing (no select list and no FROM items).</summary>
-    public bool IsEmpty
+    protected override Expression FilterCondition
+    {
+      get { return WhereList; }
+    }
+
+    public override bool IsEmpty
     {
       get { return SelectList.Count == 0 && FromList.Count == 0; }
     }
@@ -163,9 +156,6 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
         return select;
       return item.Expression == null ? null : SelectList.FirstOrDefault(s => s.Expression != null && s.Expression.IsEqual(item.Expression));
     }
-
-    /// <summary>A change of the statement's model (or of a subquery it subscribed to).</summary>
-    public event EventHandler<StatementChangedEventArgs> Changed;
 
     public override IEnumerable<Expression> GetParts()
     {
@@ -481,9 +471,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 
     private void OnSubqueryChanged(object sender, StatementChangedEventArgs e)
     {
-      EventHandler<StatementChangedEventArgs> changed = Changed;
-      if (changed != null)
-        changed(sender, e);
+      RaiseChanged(sender, e);
     }
   }
 }
