@@ -390,5 +390,32 @@ namespace Tests
       Assert.True(builder.ParseText("select Name from Customers c where Country = 'DE'"));
       Assert.Equal("SELECT c.Name FROM Customers c WHERE c.Country = 'DE'", builder.GetStatementText(null));
     }
+
+    [Fact]
+    public void Builder_AsTheDocumentsDesignView_TellsOfItsDocumentAndChanges_GivesAColumnsFilter_AndClears()
+    {
+      QueryBuilderControl builder = new QueryBuilderControl(null) { ConnectionSupport = Connection() };
+      IQueryBuilder design = builder;
+      int assigned = 0, changes = 0;
+      builder.DocumentAssigned += (s, e) => assigned++;
+      builder.Changed += (s, e) => changes++;
+      ((IDocumentViewControl)builder).Document = null;
+      design.Database = "Sales";
+      Assert.True(design.ParseText("select Name, Country from Customers c where Country = 'DE'"));
+      Assert.Equal("Sales", builder.RootStatement.Analyzer.ScriptState.Database);
+      Assert.True(((IDocumentViewControl)builder).HasDataToSerialize);
+      SelectStatement statement = builder.CurrentSelectStatement;
+      FilterInfo filter = statement.ExtractFilter(statement.SelectList[1]);
+      Assert.Equal("=", filter.OperatorText);
+      Assert.Equal("'DE'", builder.SqlGenerator.Generate(filter.Constant));
+      Assert.Null(statement.ExtractFilter(statement.SelectList[0]));
+      Assert.Equal("c", statement.FromList[0].TableInfo.Identifier);
+      Assert.Equal(3, statement.FromList[0].TableInfo.Columns.Count);
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SelectField, null, "c.Id", string.Empty, builder));
+      design.Clear();
+      Assert.True(design.IsEmpty);
+      Assert.Equal(1, assigned);
+      Assert.Equal(1, changes);
+    }
   }
 }

@@ -29,6 +29,10 @@ namespace Devart.SytaTor.QueryBuilder
 			IDbLanguageService service2 = service[providerId].CreateObject("LanguageService") as IDbLanguageService;
 			this.formatter = service2.CreateFormatter();
 		}
+		public string Generate(Expression expression)
+		{
+			return Generate(expression, false);
+		}
 		public string Generate(Expression expression, bool useFormatter)
 		{
 			if (expression == null)

@@ -114,6 +114,25 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       yield break;
     }
 
+    /// <summary>
+    /// The node among the node's parts (and, deep, their parts) that is or names the object (among the links given, where
+    /// given); null if none.
+    /// </summary>
+    public Expression FindReference(object reference, bool deep = false, IList<Expression> links = null)
+    {
+      foreach (Expression part in GetParts())
+      {
+        if (part == null)
+          continue;
+        if ((part == reference || (part.Reference != null && part.Reference == reference)) && (links == null || links.Contains(part)))
+          return part;
+        Expression found = deep ? part.FindReference(reference, true, links) : null;
+        if (found != null)
+          return found;
+      }
+      return null;
+    }
+
     /// <summary>Gives the other node this node's text, kind, reference and span.</summary>
     public void CopyTo(Expression expression)
     {

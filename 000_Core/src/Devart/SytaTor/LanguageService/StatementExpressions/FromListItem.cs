@@ -40,6 +40,25 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     }
 
     /// <summary>The column of the item's table (or subquery) with its name after the item's alias.</summary>
+    /// <summary>The columns the item gives: its table's, or its subquery's select items.</summary>
+    public System.Collections.ICollection Columns
+    {
+      get
+      {
+        SelectStatement subquery = Expression as SelectStatement;
+        IDbColumnsContainer table = Reference as IDbColumnsContainer;
+        return subquery != null ? (System.Collections.ICollection)subquery.SelectList : table != null ? (System.Collections.ICollection)table.Columns : new object[0];
+      }
+    }
+
+    /// <summary>The item as the diagram shows it.</summary>
+    public ITableSourceInfo TableInfo
+    {
+      get { return tableInfo ?? (tableInfo = new TableSourceInfo(this)); }
+    }
+
+    private ITableSourceInfo tableInfo;
+
     public ColumnInfo CreateColumnInfo(object column)
     {
       SelectStatement statement = Statement;

@@ -111,6 +111,25 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     /// <summary>The longest alias the server takes (0: no limit).</summary>
     public int MaxAliasLength { get; set; }
 
+    /// <summary>Whether the statement groups its rows (it has a GROUP BY list).</summary>
+    public bool Grouped
+    {
+      get { return GroupList.Count > 0; }
+    }
+
+    /// <summary>Whether the select list holds the bare "*".</summary>
+    public bool GlobalAsteriskSelected
+    {
+      get { return SelectList.Any(IsGlobalMultiIdentifier); }
+    }
+
+    /// <summary>The GROUP BY (GroupList) or ORDER BY item of the select item; with byReferenceOnly, only one that names the item itself.</summary>
+    public GroupListItem FindGroupListItem(SelectListItem select, SelectClauseType clause, bool byReferenceOnly)
+    {
+      GroupItemCollection list = clause == SelectClauseType.GroupList ? GroupList : OrderList;
+      return list.FirstOrDefault(item => byReferenceOnly ? item.Reference == select : FindSelectListItem(item) == select);
+    }
+
     /// <summary>Whether the select list holds a wildcard (*, t.*).</summary>
     public bool AsteriskSelected
     {
