@@ -15,6 +15,9 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     DotsInMultiIdentifier = 8,
     OmitQuotation = 16,
     RemoveDatabase = 32,
+    /// <summary>004's editors ask for the name with its quotes and the alias in its case: the text as written keeps both.</summary>
+    QuotedIdentifier = 64,
+    KeepAliasCase = 128,
     PrimaryOwnerAlias = MarkAliases,
     TableAlias = MarkAliases,
     Meta = MarkAliases,
