@@ -137,6 +137,24 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     }
 
     /// <summary>Whether the statement selects nothing from nothing (no select list and no FROM items).</summary>
+    public override Expression this[SelectClauseType clause]
+    {
+      get
+      {
+        switch (clause)
+        {
+          case SelectClauseType.SelectList: return SelectList;
+          case SelectClauseType.FromList: return FromList;
+          case SelectClauseType.JoinList: return JoinList;
+          case SelectClauseType.WhereList: return WhereList;
+          case SelectClauseType.GroupList: return GroupList;
+          case SelectClauseType.HavingList: return HavingList;
+          case SelectClauseType.OrderList: return OrderList;
+          default: return null;
+        }
+      }
+    }
+
     protected override Expression FilterCondition
     {
       get { return WhereList; }

@@ -27,6 +27,12 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     /// <summary>The kind of the statement, by which the builder picks its clause editors.</summary>
     public abstract DesignStatementType StatementType { get; }
 
+    /// <summary>The node of the statement's clause (its list or condition); null for a clause the statement has not.</summary>
+    public virtual Expression this[SelectClauseType clause]
+    {
+      get { return null; }
+    }
+
     /// <summary>Whether the statement names nothing yet.</summary>
     public abstract bool IsEmpty { get; }
 
