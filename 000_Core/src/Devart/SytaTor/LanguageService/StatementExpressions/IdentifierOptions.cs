@@ -4,7 +4,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 {
   /// <summary>How an item of a statement answers its identifier (its name, or its alias with MarkAliases). The designer
   /// asks for the name it knows a FROM item by (the table model's identifier, a column's prefix) also as
-  /// PrimaryOwnerAlias, TableAlias and Meta: MarkAliases.</summary>
+  /// PrimaryOwnerAlias, TableAlias, Meta and DbObjectFullName: MarkAliases.</summary>
   [Flags]
   public enum IdentifierOptions
   {
@@ -15,8 +15,12 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     DotsInMultiIdentifier = 8,
     OmitQuotation = 16,
     RemoveDatabase = 32,
+    /// <summary>004's editors ask for the name with its quotes and the alias in its case: the text as written keeps both.</summary>
+    QuotedIdentifier = 64,
+    KeepAliasCase = 128,
     PrimaryOwnerAlias = MarkAliases,
     TableAlias = MarkAliases,
-    Meta = MarkAliases
+    Meta = MarkAliases,
+    DbObjectFullName = MarkAliases
   }
 }
