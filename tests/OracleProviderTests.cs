@@ -147,7 +147,7 @@ namespace Tests
     }
 
     [Fact]
-    public void TheConnectionReadsItsStringOpeningWithNoListenerIsOra12541AndACommandBindsByNameAndBuildsItsCall()
+    public void TheConnectionReadsItsStringOpeningWithNoListenerIsOra12541AndACommandsStatementBindsByNameAndBuildsItsCall()
     {
       int port = FreePort();
       var connection = (DbConnection)Activator.CreateInstance(Studio.GetType("Devart.Data.Oracle.OracleConnection", true),
@@ -166,30 +166,43 @@ namespace Tests
       Assert.Equal(3113, refused.GetType().GetProperty("Code").GetValue(refused, null));
       Assert.Equal(ConnectionState.Closed, connection.State);
 
-      // Binds outside literals and comments, each once, ":=" none; a bind without a parameter, or a parameter
-      // without a bind (an unquoted name is upper-cased), is ORA-01036.
+      // The command hands its text and parameters to the provider's statement (here on a session not logged on):
+      // binds outside literals and comments, in a block each once, ":=" none; a bind without a parameter, or a
+      // parameter without a bind (an unquoted name is upper-cased), is the statement's ORA-01036.
       DbCommand command = connection.CreateCommand();
       command.CommandText = "begin :count := 0; select x into :\"Name\" from t where a = ':lit' and b = :dept and c = :dept; -- :gone\n end;";
       foreach (string name in new[] { "dept", "\"Name\"" })
       {
         DbParameter parameter = command.CreateParameter();
         parameter.ParameterName = name;
+        parameter.DbType = DbType.Decimal;
         command.Parameters.Add(parameter);
       }
-      MethodInfo bind = command.GetType().GetMethod("BindParameters", BindingFlags.NonPublic | BindingFlags.Instance);
-      var unbound = Assert.IsAssignableFrom<DbException>(Assert.Throws<TargetInvocationException>(() => bind.Invoke(command, null)).InnerException);
+      command.Parameters[0].Value = 7;
+      object provider = Activator.CreateInstance(Studio.GetType("Devart.Data.Oracle.DirectProvider", true), new object[] { false });
+      object session = provider.GetType().GetMethod("CreateSession").Invoke(provider, null);
+      MethodInfo prepare = command.GetType().GetMethod("PrepareStatement", BindingFlags.NonPublic | BindingFlags.Instance);
+      var unbound = Assert.IsAssignableFrom<DbException>(Assert.Throws<TargetInvocationException>(() => prepare.Invoke(command, new[] { session })).InnerException);
       Assert.Equal(1036, unbound.GetType().GetProperty("Code").GetValue(unbound, null));
       DbParameter count = command.CreateParameter();
       count.ParameterName = "Name";
+      count.DbType = DbType.Decimal;
       command.Parameters.Add(count);
-      unbound = Assert.IsAssignableFrom<DbException>(Assert.Throws<TargetInvocationException>(() => bind.Invoke(command, null)).InnerException);
+      unbound = Assert.IsAssignableFrom<DbException>(Assert.Throws<TargetInvocationException>(() => prepare.Invoke(command, new[] { session })).InnerException);
       Assert.Equal(1036, unbound.GetType().GetProperty("Code").GetValue(unbound, null));
       count.ParameterName = ":count";
       count.Direction = ParameterDirection.Output;
-      var bound = new System.Collections.Generic.List<string>();
-      foreach (DbParameter parameter in (IEnumerable)bind.Invoke(command, null))
-        bound.Add(parameter.ParameterName);
-      Assert.Equal(new[] { ":count", "\"Name\"", "dept" }, bound);
+      object statement = prepare.Invoke(command, new[] { session });
+      Assert.Equal("Begin", statement.GetType().GetMethod("GetStatementKind").Invoke(statement, null).ToString());
+      var slots = ((Array)statement.GetType().GetMethod("GetColumns").Invoke(statement, null)).Cast<object>();
+      Assert.Equal(new[] { ":COUNT", ":\"Name\"", ":DEPT" }, slots.Select(slot => (string)slot.GetType().GetField("Name").GetValue(slot)));
+      // dept's 7 goes as a NUMBER's bytes under its indicator's offset; the output's indicator is null (-1).
+      var values = (Hashtable)statement.GetType().GetMethod("GetMetadata").Invoke(statement, null);
+      Assert.Equal(new byte[] { 0xC1, 8 }, values[0]);
+      Assert.Equal(new byte[] { 255, 255 }, ((byte[])statement.GetType().GetMethod("GetBuffer").Invoke(statement, null)).Skip(4).ToArray());
+      // Its run goes up to the wire, which is not connected (ORA-03114).
+      var closed = Assert.Throws<TargetInvocationException>(() => statement.GetType().GetMethod("Execute").Invoke(statement, new object[] { 1, Enum.ToObject(Studio.GetType("Devart.Data.Oracle.BindTarget", true), 0) })).InnerException;
+      Assert.Equal(3114, closed.GetType().GetProperty("Code").GetValue(closed, null));
 
       // A stored procedure is called from an anonymous block, its return value first.
       command.Parameters.Clear();

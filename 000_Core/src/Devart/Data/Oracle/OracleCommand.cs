@@ -13,11 +13,11 @@ namespace Devart.Data.Oracle
   /// ILoaderStrategy, OracleDataTable, OracleProviderFactory: new OracleCommand(text, connection),
   /// Parameters, ExecuteNonQuery, ExecuteReader) on 000_Core's CommandBase. Its binds are found in the text as
   /// OracleStatement.Prepare finds them (":name" outside literals and comments, a quoted name keeps its case,
-  /// others are upper-cased, none in a CREATE statement, ":=" is no bind) and each is bound by name to a
-  /// parameter as OracleStatement.BindParameters binds it, else ORA-01036; a stored procedure is called from an anonymous block. Running the statement is
-  /// OracleStatement's, on the session that is not built yet.
+  /// others are upper-cased, none in a CREATE statement, ":=" is no bind) to make their parameters when
+  /// ParameterCheck is on; a stored procedure is called from an anonymous block. Running it is 097's
+  /// OracleStatement's (OracleCommand.Statement.cs, which binds the parameters by name).
   /// </summary>
-  internal class OracleCommand : Devart.Common.CommandBase, ICloneable
+  internal partial class OracleCommand : Devart.Common.CommandBase, ICloneable
   {
     private OracleConnection connection;
     private DbTransaction transaction;
@@ -163,32 +163,6 @@ namespace Devart.Data.Oracle
       return name.StartsWith(":") ? name.Substring(1) : name;
     }
 
-    /// <summary>
-    /// The parameter of each bind of the text, in the binds' order, as OracleStatement.BindParameters
-    /// matches them: a parameter's name without its colon, a quoted one without its quotes and others
-    /// upper-cased, must be a bind of the text, and every bind must get a parameter; else ORA-01036.
-    /// </summary>
-    internal List<OracleParameter> BindParameters()
-    {
-      List<string> names = GetBindNames(ProcessedCommandText);
-      OracleParameter[] bound = new OracleParameter[names.Count];
-      foreach (OracleParameter parameter in parameters)
-      {
-        string name = NameOf(parameter);
-        if (name.Length >= 2 && name[0] == '"' && name[name.Length - 1] == '"')
-          name = name.Substring(1, name.Length - 2);
-        else
-          name = name.ToUpper(CultureInfo.InvariantCulture);
-        int index = names.IndexOf(name);
-        if (index < 0)
-          throw new OracleException(1036, ResourceLookup.GetString("ORA01036"));
-        bound[index] = parameter;
-      }
-      if (Array.IndexOf(bound, null) >= 0)
-        throw new OracleException(1036, ResourceLookup.GetString("ORA01036"));
-      return new List<OracleParameter>(bound);
-    }
-
     /// <summary>A parameter for each bind of the text that has none yet.</summary>
     protected override void ResolveParameters(string text)
     {
@@ -231,15 +205,24 @@ namespace Devart.Data.Oracle
     {
     }
 
+    /// <summary>The statement prepared, bound and run (OracleCommand.Statement.cs, built with 097).</summary>
+    partial void BeginStatement(ref IDisposable statement);
+
+    /// <summary>The rows and output parameters of the statement run (OracleCommand.Statement.cs).</summary>
+    partial void ReadStatement(IDisposable statement, CommandBehavior behavior, ref DbDataReader reader);
+
     protected override IDisposable BeginExecuteCore(bool referencable, int firstResult, int maxResults)
     {
-      BindParameters();
-      throw new NotSupportedException("The statement (OracleStatement) is not built yet.");
+      IDisposable statement = null;
+      BeginStatement(ref statement);
+      return statement ?? throw new NotSupportedException("The statement (OracleStatement) is not built.");
     }
 
     protected override DbDataReader ExecuteReaderCore(CommandBehavior behavior, IDisposable queueItem, int firstResult, int maxResults)
     {
-      throw new NotSupportedException("The statement (OracleStatement) is not built yet.");
+      DbDataReader reader = null;
+      ReadStatement(queueItem, behavior, ref reader);
+      return reader ?? throw new NotSupportedException("The statement (OracleStatement) is not built.");
     }
 
     protected override void OnReaderReady(DbDataReader reader)
