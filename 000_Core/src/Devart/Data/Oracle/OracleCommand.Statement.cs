@@ -80,6 +80,27 @@ namespace Devart.Data.Oracle
       return statement;
     }
 
+    /// <summary>
+    /// A routine's parameters as the session describes them (OracleSession.DescribeObject): each argument's
+    /// name, direction (0 in, 1 out, 2 both, 3 the return value), size and type (its OracleDbType by wire type).
+    /// </summary>
+    partial void DescribeParameters(string text, ref bool described)
+    {
+      parameters.Clear();
+      foreach (ColumnInfo2 argument in connection.GetSession().DescribeObject(text, 0, connection))
+      {
+        OracleParameter parameter = new OracleParameter(argument.Name, (object)null);
+        int type = Array.IndexOf(wireTypes, argument.DataType);
+        if (type >= 0)
+          parameter.OracleDbType = (OracleDbType)type;
+        parameter.Direction = argument.Direction == 3 ? ParameterDirection.ReturnValue : argument.Direction == 2 ? ParameterDirection.InputOutput
+          : argument.Direction == 1 ? ParameterDirection.Output : ParameterDirection.Input;
+        parameter.Size = argument.Size;
+        parameters.Add(parameter);
+      }
+      described = true;
+    }
+
     /// <summary>A value read from its slot's bytes, in its plain CLR form.</summary>
     private object ReadValue(byte[] data, ColumnInfo2 slot)
     {

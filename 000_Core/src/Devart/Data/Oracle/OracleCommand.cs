@@ -194,8 +194,14 @@ namespace Devart.Data.Oracle
     {
       if (connection == null || connection.State != ConnectionState.Open)
         throw new InvalidOperationException("Connection must be opened.");
-      throw new NotSupportedException("The session's describe (OracleSession) is not built yet.");
+      bool described = false;
+      DescribeParameters(text, ref described);
+      if (!described)
+        throw new NotSupportedException("The session's describe (OracleSession) is not built.");
     }
+
+    /// <summary>The routine's parameters from the session's describe (OracleCommand.Statement.cs, built with 097).</summary>
+    partial void DescribeParameters(string text, ref bool described);
 
     protected override void OnExecuteStarted()
     {
