@@ -265,9 +265,18 @@ namespace Devart.Diagram
         }
     }
 
-    public class Controller
+    /// <summary>A controller's states (the engine's versions name more; each name stands here).</summary>
+    [Flags]
+    public enum ControllerState
+    {
+        None = 0, Focused = 1, Highlighted = 2, PreFocused = 4, PreSelected = 8, Moving = 16, CustomPainting = 32,
+        Disposing = 64, InPopulateChildren = 128, ReadingMode = 256, StaticCanvas = 512
+    }
+
+    public class Controller : TreeItem<Controller, Controller>
     {
         private IShape shape;
+        private ControllerState state;
 
         public Controller(ControllerService controllerService, IModel model)
         {
@@ -283,6 +292,22 @@ namespace Devart.Diagram
 
         public IModel Model { get; }
         public ControllerService ControllerService { get; }
+        public ControllerState State => state;
+        public bool IsFocused => (state & ControllerState.Focused) != 0 || ControllerService.SelectionService.FocusedController == this;
+
+        /// <summary>Sets or clears a state; the view is painted again when it changes.</summary>
+        public void SetState(ControllerState value, bool on)
+        {
+            var old = state;
+            state = on ? state | value : state & ~value;
+            if (old != state)
+                ControllerService.ViewService.DrawService.Update();
+        }
+
+        /// <summary>Makes the shape now (a controller made with no model of its own, such as a button, is set up by its holder first).</summary>
+        public virtual void Init() { _ = Shape; }
+
+        public bool IsCommandSupported(Command command) { return CommandHandlers.Any(h => h.IsCommandSupported(command)); }
         public CommandHandlerCollection CommandHandlers { get; } = new CommandHandlerCollection();
 
         public IShape Shape
@@ -520,6 +545,28 @@ namespace Devart.Diagram
 
         public Controller PrimarySelection { get; private set; }
         public IList<Controller> Selection => selection.AsReadOnly();
+        public int SelectionCount => selection.Count;
+        private int updateCount;
+        private bool changed;
+
+        /// <summary>The controller that has the focus (the primary selection); setting it adds the controller to the selection.</summary>
+        public Controller FocusedController
+        {
+            get { return PrimarySelection; }
+            set { Select(value, true); }
+        }
+
+        /// <summary>Tells of the selection's changes once, at the last EndUpdate.</summary>
+        public void BeginUpdate() { updateCount++; }
+
+        public void EndUpdate()
+        {
+            if (updateCount > 0 && --updateCount == 0 && changed)
+            {
+                changed = false;
+                SelectionChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
 
         internal SelectionService(ControllerService controllerService)
         {
@@ -545,7 +592,10 @@ namespace Devart.Diagram
                 selection.Clear();
             if (controller != null && !selection.Contains(controller))
                 selection.Add(controller);
-            SelectionChanged?.Invoke(this, EventArgs.Empty);
+            if (updateCount > 0)
+                changed = true;
+            else
+                SelectionChanged?.Invoke(this, EventArgs.Empty);
             if (PrimarySelection != controller)
             {
                 PrimarySelection = controller;
@@ -579,6 +629,7 @@ namespace Devart.Diagram
         }
 
         public Diagram Diagram { get; }
+        public DiagramOptions Options => Diagram.Options;
         public ViewService ViewService => Diagram.ViewService;
         public ModelService ModelService => Diagram.ModelService;
         public SelectionService SelectionService { get; }
@@ -620,11 +671,46 @@ namespace Devart.Diagram
             {
                 subscribed = root;
                 root.ChildAdded += (s, e) => { if (Diagram.ModelService.RootModel == root) GetControllerForModel(e.Model); };
+                root.Changed += (s, e) => { if (e.Changes.GetChange("ViewPort") != null && !root.ViewPort.IsEmpty) ShowViewPort(root.ViewPort); };
                 if (root is RootModel rootModel)
                     rootModel.UpdateEnded += (s, e) => { if (!IsUpdating && RootController != null) RootController.Refresh(); };
             }
             foreach (var child in root.Children)
                 GetControllerForModel(child);
+        }
+
+        /// <summary>Moves the view the least so that the controller's shape is shown whole (or its top left corner, when it is larger than the view).</summary>
+        public void EnsureControllerVisibility(Controller controller, bool center)
+        {
+            var shape = controller?.Shape;
+            var control = ViewService.DrawService.DiagramControl;
+            if (shape == null || control.Width <= 0 || control.Height <= 0)
+                return;
+            var viewPort = InteractionService.ViewPortService;
+            double w = control.Width / viewPort.Scale, h = control.Height / viewPort.Scale;
+            var r = new RectangleD(shape.GetWorldLocation(), shape.Size);
+            double x = viewPort.Location.XValue, y = viewPort.Location.YValue;
+            if (center)
+            {
+                x = r.Left + r.Width / 2 - w / 2;
+                y = r.Top + r.Height / 2 - h / 2;
+            }
+            else
+            {
+                if (r.Right > x + w) x = r.Right - w;
+                if (r.Left < x) x = r.Left;
+                if (r.Bottom > y + h) y = r.Bottom - h;
+                if (r.Top < y) y = r.Top;
+            }
+            if (x != viewPort.Location.XValue || y != viewPort.Location.YValue)
+                viewPort.SetLocation(new PointD(x, y));
+        }
+
+        /// <summary>Shows the part of the world that the bookmark kept, at its scale.</summary>
+        private void ShowViewPort(ViewBookmark bookmark)
+        {
+            InteractionService.ViewPortService.SetScale(bookmark.Scale);
+            InteractionService.ViewPortService.SetLocation(bookmark.Location);
         }
 
         private Controller CreateController(IModel model)
@@ -634,6 +720,12 @@ namespace Devart.Diagram
                 throw new InvalidOperationException("No controller is registered for the model " + model.GetType() + ".");
             var controller = (Controller)Activator.CreateInstance(type, this, model);
             controllers[model] = controller;
+            Controller parent;
+            if (model.Parent != null && controllers.TryGetValue(model.Parent, out parent) && controller.Parent == null)
+            {
+                controller.Parent = parent;
+                parent.Children.Add(controller);
+            }
             _ = controller.Shape; // a controller has its shape from its start, as its layout reads it
             if (model is LinkModel)
                 ordered.Insert(RootController == null ? 0 : 1, controller);
@@ -701,7 +793,7 @@ namespace Devart.Diagram
         public BackLayerShape BackLayer => (BackLayerShape)Shape;
 
         /// <summary>The controllers of the root's child models.</summary>
-        public IList<Controller> Children
+        public override IList<Controller> Children
         {
             get
             {

@@ -59,6 +59,8 @@ namespace Devart.Diagram
         public bool IsLandscape { get { return isLandscape; } set { isLandscape = value; OnChanged(); } }
         public string HeaderText { get { return headerText; } set { headerText = value; OnChanged(); } }
         public string FooterText { get { return footerText; } set { footerText = value; OnChanged(); } }
+        /// <summary>The unit the page's measures are shown in.</summary>
+        public MeasurementUnit MeasurementUnit { get; set; } = MeasurementUnits.PixelUnit;
         public Dimension HeaderMargin { get; set; }
         public Dimension FooterMargin { get; set; }
         public float HorizontalOverlap { get; set; }

@@ -8,14 +8,39 @@ namespace Devart.Diagram
     public interface ITreeItem<T>
     {
         IList<T> Children { get; }
+        void AddChild(T child);
     }
 
-    public interface IModel
+    /// <summary>An item of a tree (a model, a controller, a shape): its parent and the children it holds.</summary>
+    public abstract class TreeItem<TItem, TParent> : ITreeItem<TItem>
+    {
+        private List<TItem> children;
+
+        public virtual TParent Parent { get; set; }
+        public virtual IList<TItem> Children => children ?? (children = new List<TItem>());
+        public virtual void AddChild(TItem child) { Children.Add(child); }
+        public virtual void RemoveChild(TItem child) { Children.Remove(child); }
+    }
+
+    /// <summary>A model's place in the tree of models.</summary>
+    public abstract class TreeItem : TreeItem<IModel, IModel> { }
+
+    /// <summary>A model of the diagram: its place and size, the models it holds, and its changes told as one between BeginUpdate and EndUpdate.</summary>
+    public interface IModel : ITreeItem<IModel>
     {
         IModel Parent { get; set; }
+        PointD Location { get; set; }
+        SizeD Size { get; set; }
+        SizeD MinSize { get; set; }
+        SizeD MaxSize { get; set; }
+        int Index { get; set; }
         event EventHandler Deleting;
         event ModelChangeEventHandler Changed;
+        event ModelChildChangedEventHandler ChildAdded;
+        event ModelChildChangedEventHandler ChildRemoved;
         void RaiseDeleting();
+        void BeginUpdate(ModelChange change);
+        void EndUpdate();
     }
 
     /// <summary>One property of a model that has changed, by name.</summary>
@@ -47,11 +72,42 @@ namespace Devart.Diagram
 
     public delegate void ModelChangeEventHandler(object sender, ModelChangeEventArgs e);
 
-    public abstract class ModelBase : IModel
+    public abstract class ModelBase : TreeItem, IModel
     {
-        public virtual IModel Parent { get; set; }
+        private PointD location = new PointD(0, 0);
+        private SizeD size = new SizeD(48, 48);
+        private ModelChangeCollection pendingChanges;
+        private int updateCount;
+
+        public PointD Location { get { return location; } set { location = value; OnChanged(); } }
+        public virtual SizeD Size { get { return size; } set { size = value; OnChanged(); } }
+        public SizeD MinSize { get; set; }
+        /// <summary>The largest size the model is shown in (empty: no limit).</summary>
+        public SizeD MaxSize { get; set; }
+        /// <summary>The model's place among its parent's children.</summary>
+        public int Index { get; set; }
         public event EventHandler Deleting;
         public event ModelChangeEventHandler Changed;
+        public event ModelChildChangedEventHandler ChildAdded;
+        public event ModelChildChangedEventHandler ChildRemoved;
+        protected void RaiseChildAdded(IModel child) { ChildAdded?.Invoke(this, new ModelChildChangedEventArgs(child)); }
+        protected void RaiseChildRemoved(IModel child) { ChildRemoved?.Invoke(this, new ModelChildChangedEventArgs(child)); }
+
+        /// <summary>Starts a change of the model (the property's old and new value): the changes made until the last EndUpdate are told as one.</summary>
+        public virtual void BeginUpdate(ModelChange change)
+        {
+            if (updateCount++ == 0)
+                pendingChanges = new ModelChangeCollection();
+            if (change != null)
+                pendingChanges.Add(change);
+        }
+
+        public virtual void EndUpdate()
+        {
+            if (updateCount > 0 && --updateCount == 0)
+                RaiseChanged(pendingChanges);
+        }
+
         public void RaiseDeleting() { Deleting?.Invoke(this, EventArgs.Empty); }
         protected void RaiseChanged(ModelChangeCollection changes) { Changed?.Invoke(this, new ModelChangeEventArgs(changes)); }
         protected virtual void OnChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
@@ -69,8 +125,6 @@ namespace Devart.Diagram
     /// <summary>A model that links can start or end at, through its ports.</summary>
     public interface ILinkableModel : IModel
     {
-        PointD Location { get; set; }
-        SizeD Size { get; set; }
         IList<Port> Ports { get; }
     }
 
@@ -94,63 +148,39 @@ namespace Devart.Diagram
     /// <summary>A model placed on the diagram at a location with a size, and the links that end (InLinks) or start (OutLinks) at it.</summary>
     public abstract class LinkableModelBase : ModelBase, ILinkableModel
     {
-        private PointD location = new PointD(0, 0);
-        private SizeD size = new SizeD(48, 48);
         internal readonly List<LinkModel> inLinks = new List<LinkModel>();
         internal readonly List<LinkModel> outLinks = new List<LinkModel>();
 
-        public PointD Location { get { return location; } set { location = value; OnChanged(); } }
-        public virtual SizeD Size { get { return size; } set { size = value; OnChanged(); } }
         public IList<Port> Ports { get; } = new List<Port>();
-        public RectangleD Bounds => new RectangleD(location, size);
+        public RectangleD Bounds => new RectangleD(Location, Size);
         public LinkModel[] InLinks => inLinks.ToArray();
         public LinkModel[] OutLinks => outLinks.ToArray();
-
-        private ModelChangeCollection pendingChanges;
-        private int updateCount;
-
-        /// <summary>Starts a change of the model (the property's old and new value): the changes made until the last EndUpdate are told as one.</summary>
-        public void BeginUpdate(ModelChange change)
-        {
-            if (updateCount++ == 0)
-                pendingChanges = new ModelChangeCollection();
-            if (change != null)
-                pendingChanges.Add(change);
-        }
-
-        public void EndUpdate()
-        {
-            if (updateCount > 0 && --updateCount == 0)
-                RaiseChanged(pendingChanges);
-        }
     }
 
     /// <summary>A placed model that holds models of its own (the rows of a box): a child added is told as a change of its Children.</summary>
-    public class Model : LinkableModelBase, ITreeItem<IModel>
+    public class Model : LinkableModelBase
     {
-        private readonly List<IModel> children = new List<IModel>();
-
-        public IList<IModel> Children => children;
-
-        public virtual void AddChild(IModel child)
+        public override void AddChild(IModel child)
         {
             if (child == null)
                 throw new ArgumentNullException(nameof(child));
             BeginUpdate(new ModelChange("Children"));
             child.Parent = this;
-            children.Add(child);
+            Children.Add(child);
             EndUpdate();
+            RaiseChildAdded(child);
         }
 
-        public virtual void RemoveChild(IModel child)
+        public override void RemoveChild(IModel child)
         {
-            if (!children.Contains(child))
+            if (!Children.Contains(child))
                 return;
             BeginUpdate(new ModelChange("Children"));
             child.RaiseDeleting();
-            children.Remove(child);
+            Children.Remove(child);
             child.Parent = null;
             EndUpdate();
+            RaiseChildRemoved(child);
         }
     }
 
@@ -209,8 +239,6 @@ namespace Devart.Diagram
         public IModel HolderModel { get; set; }
         /// <summary>The holder's port the comment is attached at (none: the holder's center).</summary>
         public Port Port { get; set; }
-        /// <summary>The largest size the comment's text is shown in (empty: no limit).</summary>
-        public SizeD MaxSize { get; set; }
         public ShapeAlignStyle Align { get; set; }
         public string Text { get { return text; } set { text = value; OnChanged(); } }
         public Font Font { get; set; } = SystemFonts.DefaultFont;
@@ -219,15 +247,16 @@ namespace Devart.Diagram
         public PointD CommentOffset { get { return offset; } set { if (offset.Equals(value)) return; offset = value; OnChanged(); } }
     }
 
-    public interface IRootModel : IModel, ITreeItem<IModel>
+    public interface IRootModel : IModel
     {
         bool GridEnabled { get; set; }
-        void AddChild(IModel model);
+        Dimension GridSize { get; set; }
+        System.Drawing.Color BackgroundColor { get; set; }
+        bool BackgroundEnabled { get; set; }
+        /// <summary>The place and zoom of the view to show the diagram in (null: as it stands).</summary>
+        ViewBookmark ViewPort { get; set; }
         void RemoveChild(IModel model, bool removeLinks);
         void BeginUpdate();
-        void EndUpdate();
-        event ModelChildChangedEventHandler ChildAdded;
-        event ModelChildChangedEventHandler ChildRemoved;
     }
 
     public class ModelEventArgs : EventArgs
@@ -246,23 +275,27 @@ namespace Devart.Diagram
 
     public class RootModel : ModelBase, IRootModel
     {
-        private readonly List<IModel> children = new List<IModel>();
+        private readonly IList<IModel> children;
         private int updateCount;
 
-        public IList<IModel> Children => children;
+        public RootModel() { children = base.Children; }
+
         public bool GridEnabled { get; set; } = true;
+        public Dimension GridSize { get; set; } = new Dimension(10);
+        public System.Drawing.Color BackgroundColor { get; set; } = System.Drawing.Color.White;
+        public bool BackgroundEnabled { get; set; }
+        private ViewBookmark viewPort;
+        public ViewBookmark ViewPort { get { return viewPort; } set { viewPort = value; OnChanged(); } }
         public bool IsUpdating => updateCount > 0;
-        public event ModelChildChangedEventHandler ChildAdded;
-        public event ModelChildChangedEventHandler ChildRemoved;
         public event EventHandler UpdateEnded;
 
-        public void AddChild(IModel model)
+        public override void AddChild(IModel model)
         {
             if (model == null)
                 throw new ArgumentNullException(nameof(model));
             model.Parent = this;
             children.Add(model);
-            ChildAdded?.Invoke(this, new ModelChildChangedEventArgs(model));
+            RaiseChildAdded(model);
         }
 
         /// <summary>Removes a model; with removeLinks, also the links that start or end at it.</summary>
@@ -277,12 +310,15 @@ namespace Devart.Diagram
             model.RaiseDeleting();
             (model as LinkModel)?.Detach();
             model.Parent = null;
-            ChildRemoved?.Invoke(this, new ModelChildChangedEventArgs(model));
+            RaiseChildRemoved(model);
         }
 
-        public void BeginUpdate() { updateCount++; }
+        public override void RemoveChild(IModel model) { RemoveChild(model, true); }
 
-        public void EndUpdate()
+        public void BeginUpdate() { updateCount++; }
+        public override void BeginUpdate(ModelChange change) { BeginUpdate(); }
+
+        public override void EndUpdate()
         {
             if (updateCount > 0 && --updateCount == 0)
                 UpdateEnded?.Invoke(this, EventArgs.Empty);

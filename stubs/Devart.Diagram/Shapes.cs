@@ -64,12 +64,30 @@ namespace Devart.Diagram
         PointD GetWorldLocation();
         bool HitTest(PointD worldPoint);
         void Paint(ICanvas canvas);
+        void AddChild(IShape child);
+        /// <summary>Starts a change of the shape's properties; the view is painted again at the last EndUpdate.</summary>
+        void BeginUpdate();
+        void EndUpdate();
+        VisibilityMode VisibilityMode { get; set; }
+        /// <summary>The edges of its parent the shape keeps its distance to when the parent is sized.</summary>
+        System.Windows.Forms.AnchorStyles AnchorStyles { get; set; }
+        ShapeAlignStyle AlignStyle { get; set; }
+        System.Windows.Forms.Cursor Cursor { get; set; }
+        ShapeSelectionMode SelectionMode { get; set; }
+        /// <summary>The part of the shape a selection frame must cover to select it (with BOUND_INSIDE).</summary>
+        float SelectionThreshold { get; set; }
     }
 
-    public abstract class ShapeBase : IShape, ITreeItem<IShape>
+    /// <summary>When a shape is shown (the engine's versions name the kinds differently; each name stands here).</summary>
+    public enum VisibilityMode { Visible, Always = Visible, FullyVisible = Visible, TOP = Visible, Stay, Automatic, AboveFollower, BOT }
+
+    /// <summary>How a selection frame selects a shape: when it covers the shape's bounds (by SelectionThreshold), at the best match, or never.</summary>
+    public enum ShapeSelectionMode { BOUND_INSIDE, BestMatch, None }
+
+    public abstract class ShapeBase : TreeItem<IShape, Shape>, IShape
     {
-        private List<IShape> children;
         protected readonly ViewService viewService;
+        private int updateCount;
 
         protected ShapeBase(ViewService service, Controller controller)
         {
@@ -91,7 +109,46 @@ namespace Devart.Diagram
         public SizeD Size
         {
             get { return size; }
-            set { var old = size; size = value; OnSizeChanged(old); }
+            set { var old = size; size = value; AnchorChildren(old); OnSizeChanged(old); }
+        }
+
+        public VisibilityMode VisibilityMode { get; set; }
+        public System.Windows.Forms.AnchorStyles AnchorStyles { get; set; } = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left;
+        public ShapeAlignStyle AlignStyle { get; set; }
+        public System.Windows.Forms.Cursor Cursor { get; set; }
+        public ShapeSelectionMode SelectionMode { get; set; }
+        public float SelectionThreshold { get; set; } = 1;
+        public MeasureConverter MeasureConverter => Controller?.ControllerService.MeasureConverter;
+
+        public void BeginUpdate() { updateCount++; }
+
+        public void EndUpdate()
+        {
+            if (updateCount > 0 && --updateCount == 0 && viewService != null)
+                viewService.DrawService.InvalidateShape(this);
+        }
+
+        /// <summary>Moves or sizes the children anchored to the right or bottom edge by the change of this shape's size.</summary>
+        private void AnchorChildren(SizeD oldSize)
+        {
+            if (oldSize.IsEmpty || Children.Count == 0)
+                return;
+            double dx = size.WidthValue - oldSize.WidthValue, dy = size.HeightValue - oldSize.HeightValue;
+            foreach (var child in Children)
+            {
+                var a = child.AnchorStyles;
+                double x = child.Location.XValue, y = child.Location.YValue, w = child.Size.WidthValue, h = child.Size.HeightValue;
+                if ((a & System.Windows.Forms.AnchorStyles.Right) != 0)
+                {
+                    if ((a & System.Windows.Forms.AnchorStyles.Left) != 0) w += dx; else x += dx;
+                }
+                if ((a & System.Windows.Forms.AnchorStyles.Bottom) != 0)
+                {
+                    if ((a & System.Windows.Forms.AnchorStyles.Top) != 0) h += dy; else y += dy;
+                }
+                child.Location = new PointD(x, y);
+                child.Size = new SizeD(Math.Max(0, w), Math.Max(0, h));
+            }
         }
 
         protected virtual void OnLocationChanged(PointD oldLocation) { }
@@ -116,16 +173,13 @@ namespace Devart.Diagram
         public virtual void Paint(ICanvas canvas)
         {
             Paint(canvas as GdiCanvas ?? new GdiCanvas(canvas.UsedGraphics));
-            if (children != null)
-                foreach (IShape child in children)
-                    if (child.Visible)
-                        child.Paint(canvas);
+            foreach (IShape child in Children)
+                if (child.Visible)
+                    child.Paint(canvas);
         }
 
-        /// <summary>The shapes placed in this one (their locations are relative to it), painted after it.</summary>
-        public IList<IShape> Children => children ?? (children = new List<IShape>());
-
-        public void AddChild(IShape child)
+        /// <summary>Places a shape in this one (its location is relative to this one's); the children are painted after it.</summary>
+        public override void AddChild(IShape child)
         {
             if (child is ShapeBase shape)
                 shape.ParentShape = this;
@@ -136,7 +190,7 @@ namespace Devart.Diagram
     }
 
     /// <summary>A box with an optional image above its text.</summary>
-    public class RectangleShape : ShapeBase
+    public class RectangleShape : Shape
     {
         public RectangleShape(ViewService service, Controller controller) : base(service, controller) { }
 
@@ -214,18 +268,18 @@ namespace Devart.Diagram
     public class Shape : ShapeBase
     {
         public Shape(ViewService service, Response response, Controller controller) : base(service, controller) { Response = response; }
+        public Shape(ViewService service, Controller controller) : this(service, Response.None, controller) { }
 
-        public Response Response { get; }
+        public Response Response { get; protected set; }
     }
 
     /// <summary>A panel with rounded corners (CornerRadius), filled and outlined along its path (ShapePath).</summary>
-    public class RoundRectPanelShape : Shape
+    public class RoundRectPanelShape : PanelShape
     {
         public RoundRectPanelShape(ViewService service, Response response, Controller controller) : base(service, response, controller) { }
 
         public Dimension CornerRadius { get; set; } = new Dimension(4);
-        public Color Color { get; set; } = Color.Transparent;
-        public Pen Pen { get; set; }
+        public Dimension RoundRadius { get { return CornerRadius; } set { CornerRadius = value; } }
 
         /// <summary>The panel's outline in world coordinates.</summary>
         public GraphicsPath ShapePath
@@ -304,6 +358,19 @@ namespace Devart.Diagram
     public class PanelShape : RectangleShape
     {
         public PanelShape(ViewService service, Controller controller) : base(service, controller) { }
+        public PanelShape(ViewService service, Response response, Controller controller) : base(service, controller) { Response = response; }
+
+        /// <summary>The panel's fill (its back colour).</summary>
+        public Color Color { get { return BackColor; } set { BackColor = value; } }
+        /// <summary>The pen the panel's outline is drawn with (none: no outline but its border colour's).</summary>
+        public Pen Pen { get; set; }
+
+        public override void Paint(GdiCanvas canvas)
+        {
+            base.Paint(canvas);
+            if (Pen != null)
+                InternalPaint(canvas, null, Pen);
+        }
     }
 
     /// <summary>An image drawn on what is under it (no back colour).</summary>
@@ -470,7 +537,12 @@ namespace Devart.Diagram
             foreach (var shape in shapes.Values)
                 if (shape.Visible)
                     shape.Paint(canvas);
+            foreach (var shape in Children)
+                if (shape.Visible)
+                    shape.Paint(canvas);
         }
+
+        public void RemoveChild(IShape child, bool dispose) { RemoveChild(child); }
     }
 
     public class StaticResponseLayer
@@ -491,8 +563,25 @@ namespace Devart.Diagram
         internal void Clear() { foreach (var l in Layers) l.Clear(); }
     }
 
-    public static class ViewUtils
+    /// <summary>Conversions between the control's points and the diagram's world.</summary>
+    public class ViewUtils
     {
+        private readonly ViewService viewService;
+
+        public ViewUtils(ViewService viewService) { this.viewService = viewService; }
+
+        /// <summary>The world point under a point of the screen.</summary>
+        public PointD ScreenToWorldPoint(Point screenPoint)
+        {
+            var control = viewService.DrawService.DiagramControl;
+            return control.ToWorld(control.PointToClient(screenPoint));
+        }
+
+        public RectangleF RectangleFromLocationAndSize(PointD location, SizeD size)
+        {
+            return new RectangleF(location.ToPointF(), new SizeF((float)size.WidthValue, (float)size.HeightValue));
+        }
+
         public static PointD[] ToWorldPoints(ShapeBase shape, PointD[] points)
         {
             if (points == null)

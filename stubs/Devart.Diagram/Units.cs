@@ -69,6 +69,7 @@ namespace Devart.Diagram
         public double YValue => Y.ToPixels();
         public bool IsEmpty => !set;
         public System.Drawing.PointF ToPointF() { return new System.Drawing.PointF((float)XValue, (float)YValue); }
+        public System.Drawing.PointF ToPointF(MeasureConverter converter) { return new System.Drawing.PointF(X.ToFloat(converter), Y.ToFloat(converter)); }
         public static PointD operator +(PointD a, PointD b) { return new PointD(a.XValue + b.XValue, a.YValue + b.YValue); }
         public static PointD operator -(PointD a, PointD b) { return new PointD(a.XValue - b.XValue, a.YValue - b.YValue); }
         public override string ToString() { return XValue.ToString(CultureInfo.InvariantCulture) + ";" + YValue.ToString(CultureInfo.InvariantCulture); }

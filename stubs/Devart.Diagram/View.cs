@@ -6,12 +6,77 @@ using System.Windows.Forms;
 
 namespace Devart.Diagram
 {
-    public class Palette
+    /// <summary>The diagram's colours, pens and brushes; brushes and pens by colour are made once and kept.</summary>
+    public class DiagramPalette
     {
+        private static readonly System.Collections.Generic.Dictionary<Color, SolidBrush> brushes = new System.Collections.Generic.Dictionary<Color, SolidBrush>();
+        private readonly System.Collections.Generic.Dictionary<string, Pen> pens = new System.Collections.Generic.Dictionary<string, Pen>();
+
         public Color BackColor { get; set; } = Color.White;
         public Color ButtonFaceColor { get; set; } = SystemColors.Control;
         public Color SelectionColor { get; set; } = Color.FromArgb(40, 100, 230);
         public Color ForeColor { get; set; } = Color.Black;
+        public Color GridColor { get; set; } = Color.FromArgb(224, 224, 224);
+        public Color OverviewResponseColor { get; set; } = Color.FromArgb(51, 40, 100, 230);
+        public Pen CenteredPen { get; } = new Pen(Color.Black);
+        public Pen FocusPen { get; } = new Pen(Color.Black) { DashStyle = DashStyle.Dot };
+        public Pen BackgroundFocusPen { get; } = new Pen(Color.White);
+        public Pen ResizePen { get; } = new Pen(Color.Black);
+        public Pen PrimaryResizePen { get; } = new Pen(Color.White);
+        public Pen OverviewResponsePen { get; } = new Pen(Color.FromArgb(40, 100, 230));
+        public SolidBrush ResizeBrush { get; } = new SolidBrush(Color.White);
+        public SolidBrush FocusedPortBrush { get; } = new SolidBrush(Color.Black);
+
+        /// <summary>The brush of a colour, kept for the program's run (callers do not dispose it).</summary>
+        public static SolidBrush GetSolidBrush(Color color)
+        {
+            lock (brushes)
+            {
+                SolidBrush brush;
+                if (!brushes.TryGetValue(color, out brush))
+                    brushes[color] = brush = new SolidBrush(color);
+                return brush;
+            }
+        }
+
+        /// <summary>The colour with its saturation and brightness multiplied by the factors (kept within 0..1).</summary>
+        public static Color GetModifiedColor(Color color, float saturationFactor, float brightnessFactor)
+        {
+            float h = color.GetHue(), sat = Math.Min(1, color.GetSaturation() * saturationFactor), l = Math.Min(1, color.GetBrightness() * brightnessFactor);
+            float c = (1 - Math.Abs(2 * l - 1)) * sat, x = c * (1 - Math.Abs(h / 60 % 2 - 1)), m = l - c / 2;
+            float r = 0, g = 0, b = 0;
+            switch ((int)(h / 60) % 6)
+            {
+                case 0: r = c; g = x; break;
+                case 1: r = x; g = c; break;
+                case 2: g = c; b = x; break;
+                case 3: g = x; b = c; break;
+                case 4: r = x; b = c; break;
+                default: r = c; b = x; break;
+            }
+            return Color.FromArgb(color.A, (int)Math.Round((r + m) * 255), (int)Math.Round((g + m) * 255), (int)Math.Round((b + m) * 255));
+        }
+
+        /// <summary>A pen of the width in pixels drawn along the middle of the outline.</summary>
+        public Pen GetCenterPenPx(Color color, float width = 1) { return GetPen(color, width, PenAlignment.Center); }
+
+        /// <summary>A pen of the width in pixels drawn inside the outline.</summary>
+        public Pen GetInsetPenPx(Color color, float width = 1) { return GetPen(color, width, PenAlignment.Inset); }
+
+        private Pen GetPen(Color color, float width, PenAlignment alignment)
+        {
+            string key = color.ToArgb() + "/" + width + "/" + alignment;
+            Pen pen;
+            if (!pens.TryGetValue(key, out pen))
+                pens[key] = pen = new Pen(color, width) { Alignment = alignment };
+            return pen;
+        }
+    }
+
+    /// <summary>The palette under the name the view's other callers use; its GetSolidBrush is also called on the instance.</summary>
+    public class Palette : DiagramPalette
+    {
+        public new SolidBrush GetSolidBrush(Color color) { return DiagramPalette.GetSolidBrush(color); }
     }
 
     public class FontHelper
@@ -75,6 +140,21 @@ namespace Devart.Diagram
         public FontHelper FontHelper { get; }
         public StaticResponseLayer StaticResponseLayer { get; }
         public DrawService DrawService { get; }
+        public ViewUtils ViewUtils => viewUtils ?? (viewUtils = new ViewUtils(this));
+        private ViewUtils viewUtils;
+        /// <summary>The layer that holds the shapes shown while the mouse works (a link's target mark).</summary>
+        public LayerShape DynamicResponseLayer => dynamicResponseLayer ?? (dynamicResponseLayer = new LayerShape(this, false));
+        private LayerShape dynamicResponseLayer;
+
+        /// <summary>The view's top left point and scale now.</summary>
+        public ViewBookmark CurrentViewPort
+        {
+            get
+            {
+                var viewPort = Diagram.ControllerService.InteractionService.ViewPortService;
+                return new ViewBookmark(viewPort.Location, viewPort.Scale);
+            }
+        }
     }
 
     public class DrawService
@@ -100,7 +180,21 @@ namespace Devart.Diagram
             set { DiagramControl.Cursor = value; }
         }
 
-        public void Update() { DiagramControl.Invalidate(); }
+        private int updateCount;
+
+        /// <summary>The view's zoom.</summary>
+        public double Scale => ViewService.Diagram.ControllerService.InteractionService.ViewPortService.Scale;
+
+        /// <summary>Holds the painting back until the last EndUpdate.</summary>
+        public void BeginUpdate() { updateCount++; }
+
+        public void EndUpdate()
+        {
+            if (updateCount > 0 && --updateCount == 0)
+                Update();
+        }
+
+        public void Update() { if (updateCount == 0) DiagramControl.Invalidate(); }
         public void InvalidateShape(IShape shape) { DiagramControl.Invalidate(); }
 
         internal void RaiseMouseDown(DiagramMouseEventArgs e) { MouseDown?.Invoke(DiagramControl, e); }
@@ -148,6 +242,7 @@ namespace Devart.Diagram
             }
             foreach (var layer in drawService.ViewService.StaticResponseLayer.Layers)
                 layer.Paint(canvas);
+            drawService.ViewService.DynamicResponseLayer.Paint(canvas);
             g.Restore(state);
         }
 
