@@ -624,7 +624,7 @@ namespace Devart.Diagram
             Diagram = diagram;
             SelectionService = new SelectionService(this);
             InteractionService = new InteractionService(this);
-            LayoutService = new LayoutService();
+            LayoutService = new LayoutService(this);
             MeasureConverter = new MeasureConverter();
         }
 

@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Devart.Diagram
@@ -205,6 +206,9 @@ namespace Devart.Diagram
         }
     }
 
+    /// <summary>Straight links from the center of one model to the other's.</summary>
+    public class StraightRouteAlgorithm : DirectRouteAlgorithm { }
+
     public class Router
     {
         public RouteAlgorithm ActiveAlgorithm { get; private set; } = new DirectRouteAlgorithm();
@@ -214,7 +218,40 @@ namespace Devart.Diagram
 
     public class LayoutService
     {
+        private readonly System.Collections.Generic.List<Layout.ILayout> layouts = new System.Collections.Generic.List<Layout.ILayout>();
+        private readonly ControllerService controllerService;
+
+        public LayoutService(ControllerService controllerService) { this.controllerService = controllerService; }
+
         public Router Router { get; } = new Router();
+        public Layout.ILayout ActiveLayout { get; private set; }
+
+        public void RegisterLayout(Layout.ILayout layout) { layouts.Add(layout); }
+
+        /// <summary>Makes the registered layout of the type the one that places the models.</summary>
+        public void ActivateLayout<T>() where T : Layout.ILayout { ActiveLayout = layouts.OfType<T>().FirstOrDefault(); }
+
+        /// <summary>Places all the root's models by the active layout; false when there is none or no root.</summary>
+        public bool Layout()
+        {
+            var root = controllerService.ModelService.RootModel;
+            if (ActiveLayout == null || root == null)
+                return false;
+            ActiveLayout.Layout(root.Children.ToArray());
+            return true;
+        }
+
+        /// <summary>Places only the given models (new ones), below the models placed already.</summary>
+        public void IncrementalLayout(IModel[] models)
+        {
+            var root = controllerService.ModelService.RootModel;
+            if (ActiveLayout == null || root == null || models.Length == 0)
+                return;
+            double bottom = root.Children.Except(models).Where(m => m is LinkableModelBase).Select(m => ((LinkableModelBase)m).Bounds.Bottom).DefaultIfEmpty(0).Max();
+            ActiveLayout.Layout(models);
+            foreach (var model in models.OfType<LinkableModelBase>())
+                model.Location = new PointD(model.Location.XValue, model.Location.YValue + bottom);
+        }
     }
 
     public interface IAddIn

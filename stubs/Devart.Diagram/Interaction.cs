@@ -243,6 +243,10 @@ namespace Devart.Diagram
         public ProducerService ProducerService { get; }
         public ViewPortService ViewPortService { get; }
         public ActionService ActionService { get; }
+        /// <summary>Asks for the diagram's context menu at a point of the control (the right button released).</summary>
+        public event DiagramPopupMenuEventHandler Popup;
+
+        internal void RaisePopup(System.Drawing.Point position) { Popup?.Invoke(this, new DiagramPopupMenuEventArgs(position)); }
 
         public void RegisterKeyboardHandler(KeyboardHandler handler) { keyboardHandlers.Insert(0, handler); }
         public void UnregisterKeyboardHandler(KeyboardHandler handler) { keyboardHandlers.Remove(handler); }
@@ -273,6 +277,9 @@ namespace Devart.Diagram
         protected abstract bool InternalExecute();
 
         public bool Execute() { return Enabled && InternalExecute(); }
+
+        /// <summary>Runs the action on one controller (by default: as on the selection).</summary>
+        public virtual bool Execute(Controller controller) { return Execute(); }
     }
 
     /// <summary>An action that gives one command (GetAggregateCommand) to each selected controller that takes it.</summary>
@@ -316,6 +323,13 @@ namespace Devart.Diagram
             get { return actionTypes; }
             set { actionTypes = value ?? new ActionCollection(); actions.Clear(); }
         }
+
+        public T GetAction<T>() where T : Action { return (T)GetAction(typeof(T)); }
+
+        /// <summary>Runs the action of the type, when ActionTypes holds it; false otherwise.</summary>
+        public bool ExecuteAction<T>() where T : Action { return GetAction<T>()?.Execute() ?? false; }
+
+        public bool ExecuteAction<T>(Controller controller) where T : Action { return GetAction<T>()?.Execute(controller) ?? false; }
 
         /// <summary>The action of a type that ActionTypes holds, made once; null for other types.</summary>
         public Action GetAction(Type type)

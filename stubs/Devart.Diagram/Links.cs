@@ -143,6 +143,8 @@ namespace Devart.Diagram
     }
 
     /// <summary>Where the view's popup menu is asked for (in the view's coordinates).</summary>
+    public delegate void DiagramPopupMenuEventHandler(object sender, DiagramPopupMenuEventArgs e);
+
     public class DiagramPopupMenuEventArgs : EventArgs
     {
         public DiagramPopupMenuEventArgs(Point position) { Position = position; }

@@ -130,9 +130,24 @@ namespace Devart.Diagram
 
     public enum PortAlignStyle { PortLeft, PortRight, PortMaximized, Hide, Left = PortLeft, Right = PortRight }
 
+    /// <summary>Whether links end at a port, start there, or both.</summary>
+    public enum PortType { InOut, In, Out, Terminal }
+
     /// <summary>A point of a model (relative to its top left corner) that a link or a comment is attached at.</summary>
     public class Port
     {
+        public Port() { }
+
+        public Port(PortType type, PointD location, System.Windows.Forms.AnchorStyles anchor, PortAlignStyle align)
+        {
+            Type = type;
+            Location = location;
+            Anchor = anchor;
+            Align = align;
+        }
+
+        public PortType Type { get; set; }
+        public System.Windows.Forms.AnchorStyles Anchor { get; set; }
         public PortAlignStyle Align { get; set; }
         public PointD Location { get; set; }
 
@@ -185,7 +200,7 @@ namespace Devart.Diagram
     }
 
     /// <summary>A link from OutModel to InModel.</summary>
-    public class LinkModel : ModelBase
+    public class LinkModel : ModelBase, ILinkModel
     {
         private LinkableModelBase outModel, inModel;
 
@@ -224,7 +239,13 @@ namespace Devart.Diagram
         internal void Detach() { OutModel = null; InModel = null; }
     }
 
-    public enum ShapeAlignStyle { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight, ClientCenter, GridBag }
+    /// <summary>Where a comment or a shape stands in its holder (the engine's versions name the kinds differently; each name stands here).</summary>
+    public enum ShapeAlignStyle
+    {
+        TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight, ClientCenter, GridBag,
+        Top, TOP = Top, Bottom, BOT = Bottom, Left, Right, Fill, CLIENT = Fill, Stretch = Fill, Expanded = Fill, Auto,
+        VerticalAlignToParent, HorizontalAlignToParent, AlignFields
+    }
 
     /// <summary>A text shown beside its holder model, placed by an offset from the holder's center.</summary>
     public class CommentModel : ModelBase
@@ -333,13 +354,41 @@ namespace Devart.Diagram
     /// <summary>Holds the diagram's root model and the services that its models and controllers ask for.</summary>
     public class ModelService : ServiceProviderBase
     {
-        private IRootModel rootModel;
+        private IRootModel rootModel, unboundModel;
         public event EventHandler RootModelChanged;
+        /// <summary>Told after a root model is bound to the diagram, and before one is taken off.</summary>
+        public event EventHandler BindModel;
+        public event EventHandler UnbindModel;
+        public OperationService OperationService { get; } = new OperationService();
+        /// <summary>The undo manager that the diagram's changes are told to (the host's).</summary>
+        public object UndoManager { get; set; }
 
         public IRootModel RootModel
         {
             get { return rootModel; }
-            set { rootModel = value; RootModelChanged?.Invoke(this, EventArgs.Empty); }
+            set
+            {
+                if (rootModel != null)
+                    UnbindModel?.Invoke(this, EventArgs.Empty);
+                rootModel = value;
+                RootModelChanged?.Invoke(this, EventArgs.Empty);
+                if (rootModel != null)
+                    BindModel?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Takes the root model off the diagram for a while (its controllers go), until RestoreModelBinding.</summary>
+        public void RemoveModelBinding()
+        {
+            unboundModel = rootModel;
+            RootModel = null;
+        }
+
+        public void RestoreModelBinding()
+        {
+            if (unboundModel != null)
+                RootModel = unboundModel;
+            unboundModel = null;
         }
     }
 }

@@ -289,6 +289,8 @@ namespace Devart.Diagram
             var args = Translate(e);
             drawService.RaiseMouseUp(args);
             Diagram.ControllerService.InteractionService.ProducerService.MouseUp(args);
+            if (e.Button == MouseButtons.Right)
+                Diagram.ControllerService.InteractionService.RaisePopup(e.Location);
         }
 
         protected override void OnMouseWheel(MouseEventArgs e)
