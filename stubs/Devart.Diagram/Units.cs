@@ -51,6 +51,11 @@ namespace Devart.Diagram
         public static Dimension operator +(Dimension a, Dimension b) { return new Dimension(a.ToPixels() + b.ToPixels()); }
         public static Dimension operator -(Dimension a, Dimension b) { return new Dimension(a.ToPixels() - b.ToPixels()); }
         public static Dimension operator /(Dimension a, double divisor) { return new Dimension(a.ToPixels() / divisor); }
+        public static Dimension operator *(Dimension a, double factor) { return new Dimension(a.ToPixels() * factor); }
+        public static bool operator <(Dimension a, Dimension b) { return a.ToPixels() < b.ToPixels(); }
+        public static bool operator >(Dimension a, Dimension b) { return a.ToPixels() > b.ToPixels(); }
+        public static bool operator <=(Dimension a, Dimension b) { return a.ToPixels() <= b.ToPixels(); }
+        public static bool operator >=(Dimension a, Dimension b) { return a.ToPixels() >= b.ToPixels(); }
         public static Dimension Min(Dimension a, Dimension b) { return a.ToPixels() <= b.ToPixels() ? a : b; }
         public static Dimension Max(Dimension a, Dimension b) { return a.ToPixels() >= b.ToPixels() ? a : b; }
         public override string ToString() { return Value.ToString(CultureInfo.InvariantCulture); }
@@ -72,6 +77,11 @@ namespace Devart.Diagram
         public System.Drawing.PointF ToPointF(MeasureConverter converter) { return new System.Drawing.PointF(X.ToFloat(converter), Y.ToFloat(converter)); }
         public static PointD operator +(PointD a, PointD b) { return new PointD(a.XValue + b.XValue, a.YValue + b.YValue); }
         public static PointD operator -(PointD a, PointD b) { return new PointD(a.XValue - b.XValue, a.YValue - b.YValue); }
+        public static PointD operator +(PointD a, SizeD b) { return new PointD(a.XValue + b.WidthValue, a.YValue + b.HeightValue); }
+        public static bool operator ==(PointD a, PointD b) { return a.IsEmpty == b.IsEmpty && a.XValue == b.XValue && a.YValue == b.YValue; }
+        public static bool operator !=(PointD a, PointD b) { return !(a == b); }
+        public override bool Equals(object obj) { return obj is PointD p && this == p; }
+        public override int GetHashCode() { return XValue.GetHashCode() ^ YValue.GetHashCode(); }
         public override string ToString() { return XValue.ToString(CultureInfo.InvariantCulture) + ";" + YValue.ToString(CultureInfo.InvariantCulture); }
     }
 
@@ -86,6 +96,12 @@ namespace Devart.Diagram
         public double WidthValue => Width.ToPixels();
         public double HeightValue => Height.ToPixels();
         public bool IsEmpty => WidthValue == 0 && HeightValue == 0;
+        public static SizeD operator +(SizeD a, SizeD b) { return new SizeD(a.WidthValue + b.WidthValue, a.HeightValue + b.HeightValue); }
+        public static SizeD operator -(SizeD a, SizeD b) { return new SizeD(a.WidthValue - b.WidthValue, a.HeightValue - b.HeightValue); }
+        public static bool operator ==(SizeD a, SizeD b) { return a.WidthValue == b.WidthValue && a.HeightValue == b.HeightValue; }
+        public static bool operator !=(SizeD a, SizeD b) { return !(a == b); }
+        public override bool Equals(object obj) { return obj is SizeD s && this == s; }
+        public override int GetHashCode() { return WidthValue.GetHashCode() ^ HeightValue.GetHashCode(); }
         public System.Drawing.SizeF ToSizeF(MeasureConverter converter) { return new System.Drawing.SizeF(Width.ToFloat(converter), Height.ToFloat(converter)); }
         public override string ToString() { return WidthValue.ToString(CultureInfo.InvariantCulture) + "x" + HeightValue.ToString(CultureInfo.InvariantCulture); }
     }

@@ -306,10 +306,10 @@ namespace DevExpress.LegacyFiltering {
         /// </summary>
         public static string GetMenuStringByType(GroupType type) {
             switch(type) {
-                case GroupType.And: return Localizer.Active.GetLocalizedString(StringId.FilterGroupAnd);
-                case GroupType.Or: return Localizer.Active.GetLocalizedString(StringId.FilterGroupOr);
-                case GroupType.NotOr: return Localizer.Active.GetLocalizedString(StringId.FilterGroupNotOr);
-                case GroupType.NotAnd: return Localizer.Active.GetLocalizedString(StringId.FilterGroupNotAnd);
+                case var _ when type == GroupType.And: return Localizer.Active.GetLocalizedString(StringId.FilterGroupAnd);
+                case var _ when type == GroupType.Or: return Localizer.Active.GetLocalizedString(StringId.FilterGroupOr);
+                case var _ when type == GroupType.NotOr: return Localizer.Active.GetLocalizedString(StringId.FilterGroupNotOr);
+                case var _ when type == GroupType.NotAnd: return Localizer.Active.GetLocalizedString(StringId.FilterGroupNotAnd);
             }
             return type.ToString();
         }
@@ -319,24 +319,24 @@ namespace DevExpress.LegacyFiltering {
         /// </summary>
         public static string GetMenuStringByType(ClauseType type) {
             switch(type) {
-                case ClauseType.Equal: return Localizer.Active.GetLocalizedString(StringId.FilterClauseEquals);
-                case ClauseType.Contains: return Localizer.Active.GetLocalizedString(StringId.FilterClauseContains);
-                case ClauseType.DoesNotContain: return Localizer.Active.GetLocalizedString(StringId.FilterClauseDoesNotContain);
-                case ClauseType.BeginsWith: return Localizer.Active.GetLocalizedString(StringId.FilterClauseBeginsWith);
-                case ClauseType.EndsWith: return Localizer.Active.GetLocalizedString(StringId.FilterClauseEndsWith);
-                case ClauseType.Like: return Localizer.Active.GetLocalizedString(StringId.FilterClauseLike);
-                case ClauseType.NotLike: return Localizer.Active.GetLocalizedString(StringId.FilterClauseNotLike);
-                case ClauseType.AnyOf: return Localizer.Active.GetLocalizedString(StringId.FilterClauseAnyOf);
-                case ClauseType.NoneOf: return Localizer.Active.GetLocalizedString(StringId.FilterClauseNoneOf);
-                case ClauseType.Greater: return Localizer.Active.GetLocalizedString(StringId.FilterClauseGreater);
-                case ClauseType.GreaterOrEqual: return Localizer.Active.GetLocalizedString(StringId.FilterClauseGreaterOrEqual);
-                case ClauseType.Less: return Localizer.Active.GetLocalizedString(StringId.FilterClauseLess);
-                case ClauseType.LessOrEqual: return Localizer.Active.GetLocalizedString(StringId.FilterClauseLessOrEqual);
-                case ClauseType.Between: return Localizer.Active.GetLocalizedString(StringId.FilterClauseBetween);
-                case ClauseType.NotBetween: return Localizer.Active.GetLocalizedString(StringId.FilterClauseNotBetween);
-                case ClauseType.IsNull: return Localizer.Active.GetLocalizedString(StringId.FilterClauseIsNull);
-                case ClauseType.IsNotNull: return Localizer.Active.GetLocalizedString(StringId.FilterClauseIsNotNull);
-                case ClauseType.NotEqual: return Localizer.Active.GetLocalizedString(StringId.FilterClauseDoesNotEqual);
+                case var _ when type == ClauseType.Equal: return Localizer.Active.GetLocalizedString(StringId.FilterClauseEquals);
+                case var _ when type == ClauseType.Contains: return Localizer.Active.GetLocalizedString(StringId.FilterClauseContains);
+                case var _ when type == ClauseType.DoesNotContain: return Localizer.Active.GetLocalizedString(StringId.FilterClauseDoesNotContain);
+                case var _ when type == ClauseType.BeginsWith: return Localizer.Active.GetLocalizedString(StringId.FilterClauseBeginsWith);
+                case var _ when type == ClauseType.EndsWith: return Localizer.Active.GetLocalizedString(StringId.FilterClauseEndsWith);
+                case var _ when type == ClauseType.Like: return Localizer.Active.GetLocalizedString(StringId.FilterClauseLike);
+                case var _ when type == ClauseType.NotLike: return Localizer.Active.GetLocalizedString(StringId.FilterClauseNotLike);
+                case var _ when type == ClauseType.AnyOf: return Localizer.Active.GetLocalizedString(StringId.FilterClauseAnyOf);
+                case var _ when type == ClauseType.NoneOf: return Localizer.Active.GetLocalizedString(StringId.FilterClauseNoneOf);
+                case var _ when type == ClauseType.Greater: return Localizer.Active.GetLocalizedString(StringId.FilterClauseGreater);
+                case var _ when type == ClauseType.GreaterOrEqual: return Localizer.Active.GetLocalizedString(StringId.FilterClauseGreaterOrEqual);
+                case var _ when type == ClauseType.Less: return Localizer.Active.GetLocalizedString(StringId.FilterClauseLess);
+                case var _ when type == ClauseType.LessOrEqual: return Localizer.Active.GetLocalizedString(StringId.FilterClauseLessOrEqual);
+                case var _ when type == ClauseType.Between: return Localizer.Active.GetLocalizedString(StringId.FilterClauseBetween);
+                case var _ when type == ClauseType.NotBetween: return Localizer.Active.GetLocalizedString(StringId.FilterClauseNotBetween);
+                case var _ when type == ClauseType.IsNull: return Localizer.Active.GetLocalizedString(StringId.FilterClauseIsNull);
+                case var _ when type == ClauseType.IsNotNull: return Localizer.Active.GetLocalizedString(StringId.FilterClauseIsNotNull);
+                case var _ when type == ClauseType.NotEqual: return Localizer.Active.GetLocalizedString(StringId.FilterClauseDoesNotEqual);
             }
             return type.ToString();
         }

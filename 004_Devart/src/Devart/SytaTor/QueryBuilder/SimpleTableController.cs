@@ -12,6 +12,7 @@ using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Resources;
 using Devart.Shell.UI;
+using TableFieldController = Devart.SytaTor.QueryBuilder.FieldController;
 
 namespace Devart.SytaTor.QueryBuilder
 {
@@ -314,26 +315,26 @@ namespace Devart.SytaTor.QueryBuilder
 			switch (this.SimpleTableModel.TableType)
 			{
 			case TableSourceType.View:
-				this.imageShape.Image = TableImages.GetViewImage();
+				this.imageShape.Image = QueryBuilderImages.ViewIconXaml;
 				text = GlossaryRes.View;
 				break;
 			case TableSourceType.TableFunction:
-				this.imageShape.Image = TableImages.GetFunctionImage();
+				this.imageShape.Image = QueryBuilderImages.FunctionIconXaml;
 				text = GlossaryRes.Function;
 				break;
 			case TableSourceType.SubQuery:
-				this.imageShape.Image = TableImages.GetSubQueryImage();
+				this.imageShape.Image = QueryBuilderImages.SubQueryIconXaml;
 				text = DbStringsRes.NewSubQuery;
 				break;
 			default:
-				this.imageShape.Image = TableImages.GetTableImage();
+				this.imageShape.Image = QueryBuilderImages.TableIconXaml;
 				text = GlossaryRes.Table;
 				break;
 			}
 			// A synonym always shows the synonym icon, while the caption keeps the type word.
 			if (this.SimpleTableModel.IsSynonym)
 			{
-				this.imageShape.Image = TableImages.GetSynonymImage();
+				this.imageShape.Image = QueryBuilderImages.SynonymIconXaml;
 			}
 			// The caption label exists only when the theme uses a caption.
 			if (this.tableTypeNameShape != null)
