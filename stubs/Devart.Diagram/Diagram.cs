@@ -289,7 +289,11 @@ namespace Devart.Diagram
             set { controllerFactoryRegistry = value; ControllerService.SetRoot(ModelService.RootModel); }
         }
 
-        public static ActionCollection GetDefaultActionTypes() { return new ActionCollection(); }
+        /// <summary>The engine's own actions: layout, select all, delete, expand and collapse.</summary>
+        public static ActionCollection GetDefaultActionTypes()
+        {
+            return new ActionCollection { typeof(LayoutAction), typeof(SelectAllAction), typeof(DeleteAction), typeof(ExpandAction), typeof(CollapseAction) };
+        }
 
         public static ControllerFactoryRegistry GetDefaultControllerFactoryRegistry()
         {
