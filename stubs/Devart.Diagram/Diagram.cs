@@ -3,6 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Devart.Diagram
@@ -59,6 +60,8 @@ namespace Devart.Diagram
         public bool IsLandscape { get { return isLandscape; } set { isLandscape = value; OnChanged(); } }
         public string HeaderText { get { return headerText; } set { headerText = value; OnChanged(); } }
         public string FooterText { get { return footerText; } set { footerText = value; OnChanged(); } }
+        /// <summary>The unit the page's measures are shown in.</summary>
+        public MeasurementUnit MeasurementUnit { get; set; } = MeasurementUnits.PixelUnit;
         public Dimension HeaderMargin { get; set; }
         public Dimension FooterMargin { get; set; }
         public float HorizontalOverlap { get; set; }
@@ -203,6 +206,9 @@ namespace Devart.Diagram
         }
     }
 
+    /// <summary>Straight links from the center of one model to the other's.</summary>
+    public class StraightRouteAlgorithm : DirectRouteAlgorithm { }
+
     public class Router
     {
         public RouteAlgorithm ActiveAlgorithm { get; private set; } = new DirectRouteAlgorithm();
@@ -212,7 +218,40 @@ namespace Devart.Diagram
 
     public class LayoutService
     {
+        private readonly System.Collections.Generic.List<Layout.ILayout> layouts = new System.Collections.Generic.List<Layout.ILayout>();
+        private readonly ControllerService controllerService;
+
+        public LayoutService(ControllerService controllerService) { this.controllerService = controllerService; }
+
         public Router Router { get; } = new Router();
+        public Layout.ILayout ActiveLayout { get; private set; }
+
+        public void RegisterLayout(Layout.ILayout layout) { layouts.Add(layout); }
+
+        /// <summary>Makes the registered layout of the type the one that places the models.</summary>
+        public void ActivateLayout<T>() where T : Layout.ILayout { ActiveLayout = layouts.OfType<T>().FirstOrDefault(); }
+
+        /// <summary>Places all the root's models by the active layout; false when there is none or no root.</summary>
+        public bool Layout()
+        {
+            var root = controllerService.ModelService.RootModel;
+            if (ActiveLayout == null || root == null)
+                return false;
+            ActiveLayout.Layout(root.Children.ToArray());
+            return true;
+        }
+
+        /// <summary>Places only the given models (new ones), below the models placed already.</summary>
+        public void IncrementalLayout(IModel[] models)
+        {
+            var root = controllerService.ModelService.RootModel;
+            if (ActiveLayout == null || root == null || models.Length == 0)
+                return;
+            double bottom = root.Children.Except(models).Where(m => m is LinkableModelBase).Select(m => ((LinkableModelBase)m).Bounds.Bottom).DefaultIfEmpty(0).Max();
+            ActiveLayout.Layout(models);
+            foreach (var model in models.OfType<LinkableModelBase>())
+                model.Location = new PointD(model.Location.XValue, model.Location.YValue + bottom);
+        }
     }
 
     public interface IAddIn
@@ -250,7 +289,11 @@ namespace Devart.Diagram
             set { controllerFactoryRegistry = value; ControllerService.SetRoot(ModelService.RootModel); }
         }
 
-        public static ActionCollection GetDefaultActionTypes() { return new ActionCollection(); }
+        /// <summary>The engine's own actions: layout, select all, delete, expand and collapse.</summary>
+        public static ActionCollection GetDefaultActionTypes()
+        {
+            return new ActionCollection { typeof(LayoutAction), typeof(SelectAllAction), typeof(DeleteAction), typeof(ExpandAction), typeof(CollapseAction) };
+        }
 
         public static ControllerFactoryRegistry GetDefaultControllerFactoryRegistry()
         {
