@@ -284,7 +284,7 @@ namespace Devart.SytaTor.Controls
 				font = this.activeTaskFont;
 			}
 
-			if (task.Status == TaskState.Ready)
+			if (task.Status == TaskState.Pending)
 			{
 				e.Appearance.ForeColor = ServiceManager.VisualStyle.GetColor(SkinColors.ItemDisabledForeText);
 			}

@@ -34,13 +34,19 @@ namespace DevExpress.XtraEditors
       if (Properties.SizeMode == PictureSizeMode.Stretch)
         e.Graphics.DrawImage(image, r);
       else if (Properties.SizeMode == PictureSizeMode.Clip || (image.Width <= r.Width && image.Height <= r.Height))
-        e.Graphics.DrawImage(image, r.X + (r.Width - image.Width) / 2, r.Y + (r.Height - image.Height) / 2, image.Width, image.Height);
+        DrawAligned(e.Graphics, image, r, image.Width, image.Height);
       else
       {
         float scale = System.Math.Min((float)r.Width / image.Width, (float)r.Height / image.Height);
-        int w = (int)(image.Width * scale), h = (int)(image.Height * scale);
-        e.Graphics.DrawImage(image, r.X + (r.Width - w) / 2, r.Y + (r.Height - h) / 2, w, h);
+        DrawAligned(e.Graphics, image, r, (int)(image.Width * scale), (int)(image.Height * scale));
       }
+    }
+
+    /// <summary>Draws the picture at that size where its settings' PictureAlignment places it.</summary>
+    private void DrawAligned(Graphics g, Image image, Rectangle r, int w, int h)
+    {
+      int column = (int)System.Math.Log((int)Properties.PictureAlignment, 2) % 4, row = (int)System.Math.Log((int)Properties.PictureAlignment, 2) / 4;
+      g.DrawImage(image, r.X + (r.Width - w) * column / 2, r.Y + (r.Height - h) * row / 2, w, h);
     }
   }
 }

@@ -126,6 +126,34 @@ namespace DevExpress.XtraGrid
       DevExpress.XtraPrinting.TablePrinter.Print(graph, captions, rows);
     }
 
+    private DevExpress.XtraGrid.Registrator.InfoCollection availableViews;
+
+    /// <summary>The view kinds this grid shows, each with its paint styles: the grid view's.</summary>
+    protected virtual void RegisterAvailableViewsCore(DevExpress.XtraGrid.Registrator.InfoCollection collection)
+    {
+      RegisterBorders(collection);
+      collection.Add(new DevExpress.XtraGrid.Registrator.GridInfoRegistrator());
+    }
+
+    /// <summary>The border styles' registrations: the stand-in's views draw their own borders, so none is added.</summary>
+    protected void RegisterBorders(DevExpress.XtraGrid.Registrator.InfoCollection collection)
+    {
+    }
+
+    /// <summary>The view info that the paint style registered for the view's kind (its class or the nearest base class by name) makes.</summary>
+    internal DevExpress.XtraGrid.Views.Base.ViewInfo.BaseViewInfo CreateViewInfo(BaseView view)
+    {
+      if (availableViews == null)
+        RegisterAvailableViewsCore(availableViews = new DevExpress.XtraGrid.Registrator.InfoCollection());
+      for (Type type = view.GetType(); type != null; type = type.BaseType)
+      {
+        DevExpress.XtraGrid.Registrator.BaseInfoRegistrator registrator = availableViews[type.Name];
+        if (registrator != null)
+          return registrator.PaintStyleByLookAndFeel(LookAndFeel, type.Name).CreateViewInfo(view);
+      }
+      return null;
+    }
+
     public BaseView MainView
     {
       get { return mainView; }

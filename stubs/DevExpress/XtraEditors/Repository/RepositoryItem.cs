@@ -1105,6 +1105,9 @@ namespace DevExpress.XtraEditors.Repository
   public class RepositoryItemPictureEdit : RepositoryItem
   {
     private PictureSizeMode sizeMode;
+
+    /// <summary>Where a picture that does not fill the editor is placed.</summary>
+    public System.Drawing.ContentAlignment PictureAlignment { get; set; } = System.Drawing.ContentAlignment.MiddleCenter;
     private int customHeight;
 
     public PictureSizeMode SizeMode
@@ -1136,6 +1139,11 @@ namespace DevExpress.XtraEditors.Repository
     public override BaseEdit CreateEditor()
     {
       return new PictureEdit();
+    }
+
+    public override DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo()
+    {
+      return new DevExpress.XtraEditors.ViewInfo.PictureEditViewInfo(this);
     }
   }
 }

@@ -113,6 +113,19 @@ namespace DevExpress.XtraEditors.ViewInfo
     }
   }
 
+  /// <summary>The view info of a picture editor: the image it shows is its value's.</summary>
+  public class PictureEditViewInfo : BaseEditViewInfo
+  {
+    public PictureEditViewInfo(RepositoryItem item) : base(item)
+    {
+    }
+
+    public System.Drawing.Image Image
+    {
+      get { return EditValue as System.Drawing.Image; }
+    }
+  }
+
   public class TextEditViewInfo : BaseEditViewInfo
   {
     public TextEditViewInfo(RepositoryItem item) : base(item)

@@ -255,6 +255,24 @@ namespace DevExpress.XtraGrid.Views.Base
   public delegate void RowAllowEventHandler(object sender, RowAllowEventArgs e);
 
   /// <summary>Whether a view shows its horizontal scroll bar.</summary>
+  public enum GridAnimationType
+  {
+    Default,
+    AnimateAllContent,
+    AnimateFocusedItem,
+    NeverAnimate
+  }
+
+  /// <summary>The state of a shown cell: Dirty until it is drawn with its new value.</summary>
+  [Flags]
+  public enum GridRowCellState
+  {
+    Default = 0,
+    Dirty = 1,
+    Focused = 2,
+    Selected = 4
+  }
+
   public enum ScrollVisibility
   {
     Never,
@@ -373,6 +391,17 @@ namespace DevExpress.XtraGrid.Views.Base
     public bool IsUpdateLocked
     {
       get { return updateCount > 0; }
+    }
+
+    /// <summary>Where the view's elements lie; null for a view that lays out nothing.</summary>
+    public DevExpress.XtraGrid.Views.Base.ViewInfo.BaseViewInfo GetViewInfo()
+    {
+      return ViewInfoCore;
+    }
+
+    protected virtual DevExpress.XtraGrid.Views.Base.ViewInfo.BaseViewInfo ViewInfoCore
+    {
+      get { return null; }
     }
 
     protected virtual void OnGridControlChanged()

@@ -116,8 +116,18 @@ namespace DevExpress.XtraGrid.Views.Grid
     Standard
   }
 
+  public enum RowVisibleState
+  {
+    Hidden,
+    Visible,
+    Partially
+  }
+
   public class GridOptionsView
   {
+    /// <summary>How changes are animated: the stand-in draws no animation, whatever is set.</summary>
+    public DevExpress.XtraGrid.Views.Base.GridAnimationType AnimationType { get; set; }
+
     public GroupDrawMode GroupDrawMode { get; set; }
 
     public bool ShowFooter { get; set; }
@@ -431,7 +441,7 @@ namespace DevExpress.XtraGrid.Views.Grid
     private readonly GridOptionsMenu optionsMenu = new GridOptionsMenu();
     private readonly GridOptionsSelection optionsSelection = new GridOptionsSelection();
     private readonly GridOptionsNavigation optionsNavigation = new GridOptionsNavigation();
-    private readonly GridViewInfo viewInfo;
+    private GridViewInfo viewInfo;
     private int topRowIndex;
     private BaseEdit activeEditor;
     private int editingRowHandle = GridControl.InvalidRowHandle;
@@ -495,6 +505,16 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public ScrollVisibility HorzScrollVisibility { get; set; }
 
+    public ScrollVisibility VertScrollVisibility { get; set; }
+
+    /// <summary>Whether the row is shown whole, in part (the one below the last whole row) or not at all.</summary>
+    public RowVisibleState IsRowVisible(int rowHandle)
+    {
+      if (!IsValidRowHandle(rowHandle) || rowHandle < topRowIndex || rowHandle > topRowIndex + viewInfo.VisibleRowCapacity)
+        return RowVisibleState.Hidden;
+      return rowHandle < topRowIndex + viewInfo.VisibleRowCapacity ? RowVisibleState.Visible : RowVisibleState.Partially;
+    }
+
     /// <summary>Makes the detail view of a master row over the row's child list: the relation's rows of a DataRowView, else the row's list property at relationIndex.</summary>
     public void ExpandMasterRow(int rowHandle)
     {
@@ -549,6 +569,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public void RefreshRow(int rowHandle)
     {
+      viewInfo.UpdateRow(rowHandle);
       Invalidate();
     }
 
@@ -804,9 +825,21 @@ namespace DevExpress.XtraGrid.Views.Grid
       get { return viewInfo; }
     }
 
-    public GridViewInfo GetViewInfo()
+    public new GridViewInfo GetViewInfo()
     {
       return viewInfo;
+    }
+
+    protected override DevExpress.XtraGrid.Views.Base.ViewInfo.BaseViewInfo ViewInfoCore
+    {
+      get { return viewInfo; }
+    }
+
+    /// <summary>The view info comes from the paint style that the new grid registers for this view's kind.</summary>
+    protected override void OnGridControlChanged()
+    {
+      viewInfo = (GridControl == null ? null : GridControl.CreateViewInfo(this) as GridViewInfo) ?? viewInfo;
+      base.OnGridControlChanged();
     }
 
     /// <summary>Lets a handler compare two rows by a column itself (the stand-in shows rows in their source's order, so it is not raised).</summary>
@@ -1323,16 +1356,20 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
       Bounds = bounds;
       CellValueRect = bounds;
       ViewInfo = viewInfo;
+      CellValue = column != null && column.View != null ? column.View.GetRowCellValue(rowHandle, column) : null;
+      ColumnInfo = new GridColumnInfoArgs(column);
     }
+
+    /// <summary>The cell's column header: a data column's (the stand-in shows no indicator or band cells).</summary>
+    public GridColumnInfoArgs ColumnInfo { get; private set; }
+
+    public DevExpress.XtraGrid.Views.Base.GridRowCellState State { get; set; }
 
     /// <summary>Where the cell's value is drawn; an empty rectangle draws no value.</summary>
     public Rectangle CellValueRect { get; set; }
 
-    /// <summary>The value the cell shows.</summary>
-    public object CellValue
-    {
-      get { return Column != null && Column.View != null ? Column.View.GetRowCellValue(RowHandle, Column) : null; }
-    }
+    /// <summary>The value the cell shows (taken when the cell is laid out).</summary>
+    public object CellValue { get; set; }
 
     public int RowHandle { get; private set; }
 
@@ -1340,7 +1377,75 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 
     public Rectangle Bounds { get; private set; }
 
-    public DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo ViewInfo { get; private set; }
+    public DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo ViewInfo { get; set; }
+  }
+
+  public enum GridColumnInfoType
+  {
+    Column,
+    Indicator,
+    EmptyColumn
+  }
+
+  public class GridColumnInfoArgs
+  {
+    public GridColumnInfoArgs(GridColumn column)
+    {
+      Column = column;
+      Type = column == null ? GridColumnInfoType.EmptyColumn : GridColumnInfoType.Column;
+    }
+
+    public GridColumn Column { get; private set; }
+
+    public GridColumnInfoType Type { get; private set; }
+  }
+
+  /// <summary>A shown data row and its cells.</summary>
+  public class GridDataRowInfo
+  {
+    public GridDataRowInfo(int rowHandle, List<GridCellInfo> cells)
+    {
+      RowHandle = rowHandle;
+      Cells = cells;
+    }
+
+    public int RowHandle { get; private set; }
+
+    public List<GridCellInfo> Cells { get; private set; }
+  }
+
+  /// <summary>The id of a cell's animation: its view and row.</summary>
+  public class GridCellId
+  {
+    public GridCellId(GridView view, GridCellInfo cell)
+    {
+      View = view;
+      Column = cell.Column;
+      Row = view.GetRow(cell.RowHandle);
+    }
+
+    public GridView View { get; private set; }
+
+    public GridColumn Column { get; private set; }
+
+    public object Row { get; private set; }
+
+    public override bool Equals(object obj)
+    {
+      GridCellId other = obj as GridCellId;
+      return other != null && other.View == View && other.Column == Column && Equals(other.Row, Row);
+    }
+
+    public override int GetHashCode()
+    {
+      return (Row == null ? 0 : Row.GetHashCode()) ^ (Column == null ? 0 : Column.GetHashCode());
+    }
+  }
+
+  public class GridViewRects
+  {
+    /// <summary>The area below the last row, empty when the rows fill the view.</summary>
+    public Rectangle EmptyRows { get; set; }
   }
 
   /// <summary>Where a shown row lies.</summary>
@@ -1355,10 +1460,97 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
   }
 
   /// <summary>Where the headers, rows and cells of a grid view lie.</summary>
-  public class GridViewInfo
+  public class GridViewInfo : DevExpress.XtraGrid.Views.Base.ViewInfo.BaseViewInfo
   {
     private readonly GridView view;
     private Rectangle bounds;
+    private readonly GridViewRects viewRects = new GridViewRects();
+    private readonly System.Collections.ArrayList removeItems = new System.Collections.ArrayList();
+    private bool realHeightCalculate;
+
+    /// <summary>Whether the detail views are laid out with the view (the stand-in lays out no details while measuring).</summary>
+    public bool AllowUpdateDetails { get; set; } = true;
+
+    public GridViewRects ViewRects
+    {
+      get { return viewRects; }
+    }
+
+    /// <summary>The ids of the animations to drop at the next layout (RemoveInvisibleItems).</summary>
+    public System.Collections.ArrayList RemoveItems
+    {
+      get { return removeItems; }
+    }
+
+    protected void StartRealHeightCalculate()
+    {
+      realHeightCalculate = true;
+    }
+
+    protected void EndRealHeightCalculate()
+    {
+      realHeightCalculate = false;
+    }
+
+    /// <summary>Lays the rows out in that rectangle from the top row down; what is left below the last is ViewRects.EmptyRows. Outside a measure it is the view's layout, and the animations of cells no longer shown are dropped.</summary>
+    public void Calc(Graphics g, Rectangle viewRect)
+    {
+      int used = HeaderHeight + Math.Max(0, view.RowCount - view.TopRowIndex) * view.CalcRowHeight();
+      viewRects.EmptyRows = used >= viewRect.Height ? Rectangle.Empty : Rectangle.FromLTRB(viewRect.Left, viewRect.Top + used, viewRect.Right, viewRect.Bottom);
+      if (realHeightCalculate)
+        return;
+      bounds = viewRect;
+      RemoveInvisibleItems();
+    }
+
+    /// <summary>The height the header and rows take within that rectangle.</summary>
+    public override int CalcRealViewHeight(Rectangle viewRect)
+    {
+      StartRealHeightCalculate();
+      try
+      {
+        Calc(null, viewRect);
+        return viewRect.Height - viewRects.EmptyRows.Height;
+      }
+      finally
+      {
+        EndRealHeightCalculate();
+      }
+    }
+
+    protected virtual void RemoveInvisibleItems()
+    {
+      foreach (object id in removeItems)
+        DevExpress.Utils.Drawing.Animation.XtraAnimator.RemoveObject(this, id);
+      removeItems.Clear();
+    }
+
+    /// <summary>Takes a row's new values into its cells; a changed cell's editor view info is made again when it is drawn.</summary>
+    protected virtual void UpdateRowCells(GridDataRowInfo ri, bool forPrinting)
+    {
+      foreach (GridCellInfo cell in ri.Cells)
+      {
+        object value = view.GetRowCellValue(ri.RowHandle, cell.Column);
+        if (!Equals(cell.CellValue, value))
+        {
+          cell.CellValue = value;
+          cell.ViewInfo = null;
+        }
+      }
+    }
+
+    /// <summary>The row's shown cells brought up to its data (RefreshRow).</summary>
+    internal void UpdateRow(int rowHandle)
+    {
+      List<GridCellInfo> cells = new List<GridCellInfo>();
+      foreach (GridColumn column in view.VisibleColumns)
+      {
+        GridCellInfo cell = GetGridCellInfo(rowHandle, column);
+        if (cell != null)
+          cells.Add(cell);
+      }
+      UpdateRowCells(new GridDataRowInfo(rowHandle, cells), false);
+    }
 
     public GridViewInfo(GridView view)
     {
@@ -1377,7 +1569,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 
     internal void Calc(Rectangle bounds)
     {
-      this.bounds = bounds;
+      Calc(null, bounds);
     }
 
     private void EnsureBounds()
