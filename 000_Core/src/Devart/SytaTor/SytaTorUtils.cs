@@ -114,7 +114,7 @@ namespace Devart.SytaTor
     /// The name of an object type as the user reads it: "ForeignKey" gives "foreign key", or
     /// "foreign keys" when <paramref name="plural"/> is true.
     /// </summary>
-    public static string GetStringResourceByType(string objectType, bool plural)
+    public static string GetStringResourceByType(string objectType, bool plural = false)
     {
       if (string.IsNullOrEmpty(objectType))
         return objectType;

@@ -59,7 +59,7 @@ namespace DevExpress.Utils.Menu
 
     public object Tag { get; set; }
 
-    public Keys Shortcut { get; set; }
+    public Shortcut Shortcut { get; set; }
 
     public DXMenuItemImageOptions ImageOptions
     {
@@ -89,7 +89,7 @@ namespace DevExpress.Utils.Menu
     {
       ToolStripMenuItem item = new ToolStripMenuItem(Caption, Image);
       item.Enabled = Enabled;
-      item.ShortcutKeys = Shortcut;
+      item.ShortcutKeys = (Keys)Shortcut;
       item.Click += delegate { GenerateClickEvent(); };
       return item;
     }

@@ -588,6 +588,9 @@ namespace DevExpress.XtraEditors.Repository
 
   public class RepositoryItemComboBox : RepositoryItemPopupBase
   {
+    /// <summary>How the value is written while it is edited.</summary>
+    public FormatInfo EditFormat { get; } = new FormatInfo();
+
     /// <summary>How the drop-down marks the item under the mouse.</summary>
     public DevExpress.XtraEditors.HighlightStyle HighlightedItemStyle { get; set; }
 

@@ -25,6 +25,13 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public object Value2 { get; private set; }
 
+    /// <summary>The column's sort order and the two rows compared, as the view that asks gives them.</summary>
+    public DevExpress.Data.ColumnSortOrder SortOrder { get; set; }
+
+    public object RowObject1 { get; set; }
+
+    public object RowObject2 { get; set; }
+
     /// <summary>The order of the two rows (below zero: the first comes first), when Handled.</summary>
     public int Result { get; set; }
 

@@ -125,6 +125,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 
   public class GridOptionsView
   {
+    /// <summary>How the view shows that its data is loading: the stand-in loads at once, so it shows none.</summary>
+    public DevExpress.XtraEditors.WaitAnimationOptions WaitAnimationOptions { get; set; }
+
     /// <summary>How changes are animated: the stand-in draws no animation, whatever is set.</summary>
     public DevExpress.XtraGrid.Views.Base.GridAnimationType AnimationType { get; set; }
 
@@ -379,7 +382,11 @@ namespace DevExpress.XtraGrid.Views.Grid
       HitInfo = hitInfo;
       Point = point;
       Allow = true;
+      Menu = new DevExpress.Utils.Menu.DXPopupMenu();
     }
+
+    /// <summary>The menu shown at Point when a handler adds items to it and leaves Allow set.</summary>
+    public DevExpress.Utils.Menu.DXPopupMenu Menu { get; private set; }
 
     public GridMenuType MenuType { get; private set; }
 
@@ -1242,6 +1249,8 @@ namespace DevExpress.XtraGrid.Views.Grid
         return;
       if (PopupMenuShowing != null)
         PopupMenuShowing(this, args);
+      if (args.Allow && args.Menu.Items.Count > 0)
+        args.Menu.ShowPopup(GridControl, e.Location);
     }
 
     protected internal override void OnMouseWheel(MouseEventArgs e)

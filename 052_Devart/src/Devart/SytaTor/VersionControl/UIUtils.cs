@@ -19,9 +19,17 @@ namespace Devart.SytaTor.VersionControl
         /// </summary>
         public static ITextCompareControl CreateTextComparerControl()
         {
+            return CreateTextComparerControl(null);
+        }
+
+        /// <summary>
+        /// The same on the database's language where its service is a language service (else on the registered one).
+        /// </summary>
+        public static ITextCompareControl CreateTextComparerControl(IDbLanguageService language)
+        {
             var service = ServiceManager.GetService<ITextCompareService>();
             Argument.VerifyNotNull(service, "service");
-            var sqlLanguageService = ServiceManager.GetService<Devart.Shell.LanguageService.ILanguageService>();
+            var sqlLanguageService = language as Devart.Shell.LanguageService.ILanguageService ?? ServiceManager.GetService<Devart.Shell.LanguageService.ILanguageService>();
             var control = service.CreateControl(null, sqlLanguageService == null ? Guid.Empty : sqlLanguageService.Id);
             Argument.VerifyNotNull(control, "ComparerControl");
             // The cast assumes the service returns a WinForms Control; any other implementation

@@ -122,6 +122,26 @@ namespace Devart.SytaTor.VersionControl
 			set { this.lbTarget.Appearance.Image = value; }
 		}
 
+		private int sourceImageIndex = -1, targetImageIndex = -1;
+
+		/// <summary>
+		/// Gets or sets the studio's image id shown in the source caption (-1: none).
+		/// </summary>
+		public int SourceImageIndex
+		{
+			get { return this.sourceImageIndex; }
+			set { this.sourceImageIndex = value; SourceImage = value < 0 ? null : ServiceManager.Images.GetImage(value); }
+		}
+
+		/// <summary>
+		/// Gets or sets the studio's image id shown in the target caption (-1: none).
+		/// </summary>
+		public int TargetImageIndex
+		{
+			get { return this.targetImageIndex; }
+			set { this.targetImageIndex = value; TargetImage = value < 0 ? null : ServiceManager.Images.GetImage(value); }
+		}
+
 		/// <summary>
 		/// Gets <see cref="ITextCompareControl"/> object.
 		/// </summary>

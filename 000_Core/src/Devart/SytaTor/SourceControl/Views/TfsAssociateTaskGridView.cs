@@ -1,3 +1,5 @@
+using System;
+using System.Windows.Forms;
 using DevExpress.XtraGrid.Views.Grid;
 
 namespace Devart.SytaTor.SourceControl.Views
@@ -11,6 +13,16 @@ namespace Devart.SytaTor.SourceControl.Views
     public bool IsLastVisibleRow
     {
       get { return RowCount > 0 && FocusedRowHandle == RowCount - 1; }
+    }
+
+    /// <summary>Raised when the user cancels the edit of the current row (Esc outside an open editor).</summary>
+    public event EventHandler UpdateCurrentRowCanceled;
+
+    protected override void OnKeyDown(KeyEventArgs e)
+    {
+      base.OnKeyDown(e);
+      if (e.KeyCode == Keys.Escape && UpdateCurrentRowCanceled != null)
+        UpdateCurrentRowCanceled(this, EventArgs.Empty);
     }
   }
 }

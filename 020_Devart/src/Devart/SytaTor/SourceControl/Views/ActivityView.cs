@@ -25,6 +25,7 @@ using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Controls;
 using CheckState = System.Windows.Forms.CheckState;
+using UIUtils = Devart.SytaTor.VersionControl.UIUtils;
 
 namespace Devart.SytaTor.SourceControl.Views
 {
