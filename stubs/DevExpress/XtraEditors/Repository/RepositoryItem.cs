@@ -588,6 +588,9 @@ namespace DevExpress.XtraEditors.Repository
 
   public class RepositoryItemComboBox : RepositoryItemPopupBase
   {
+    /// <summary>How the value is written while it is edited.</summary>
+    public FormatInfo EditFormat { get; } = new FormatInfo();
+
     /// <summary>How the drop-down marks the item under the mouse.</summary>
     public DevExpress.XtraEditors.HighlightStyle HighlightedItemStyle { get; set; }
 
@@ -1105,6 +1108,9 @@ namespace DevExpress.XtraEditors.Repository
   public class RepositoryItemPictureEdit : RepositoryItem
   {
     private PictureSizeMode sizeMode;
+
+    /// <summary>Where a picture that does not fill the editor is placed.</summary>
+    public System.Drawing.ContentAlignment PictureAlignment { get; set; } = System.Drawing.ContentAlignment.MiddleCenter;
     private int customHeight;
 
     public PictureSizeMode SizeMode
@@ -1136,6 +1142,11 @@ namespace DevExpress.XtraEditors.Repository
     public override BaseEdit CreateEditor()
     {
       return new PictureEdit();
+    }
+
+    public override DevExpress.XtraEditors.ViewInfo.BaseEditViewInfo CreateViewInfo()
+    {
+      return new DevExpress.XtraEditors.ViewInfo.PictureEditViewInfo(this);
     }
   }
 }
