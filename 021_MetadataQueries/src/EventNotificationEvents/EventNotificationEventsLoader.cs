@@ -7,8 +7,6 @@ using Devart.SytaTor.Repository;
 
 namespace EventNotificationEvents
 {
-    using pRDWkBZHG5wmxc5MAsy;
-    using qZrmpiZSo159EGhCH6H;
     /// <summary>
     /// Attaches the event types of each event notification to the notification models loaded
     /// earlier; it adds no models of its own.

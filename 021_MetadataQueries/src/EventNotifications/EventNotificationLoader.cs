@@ -8,8 +8,6 @@ using Devart.SytaTor.Repository;
 
 namespace EventNotifications
 {
-    using pRDWkBZHG5wmxc5MAsy;
-    using qZrmpiZSo159EGhCH6H;
     /// <summary>
     /// Builds one event notification model per row, parented to the database, a queue or the server
     /// according to parent_class.

@@ -6,8 +6,6 @@ using Devart.SytaTor.Repository;
 
 namespace ExtendedProperties
 {
-    using pRDWkBZHG5wmxc5MAsy;
-    using qZrmpiZSo159EGhCH6H;
     /// <summary>
     /// Base for loaders that read extended properties of a single parent type, named after that
     /// type plus "ExtendedProperty".

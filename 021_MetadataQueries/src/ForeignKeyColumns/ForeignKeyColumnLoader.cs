@@ -7,8 +7,6 @@ using Devart.SytaTor.Repository;
 
 namespace ForeignKeyColumns
 {
-    using pRDWkBZHG5wmxc5MAsy;
-    using qZrmpiZSo159EGhCH6H;
     internal class ForeignKeyColumnLoader : CollectionQueryBase
     {
         int lastIndex;

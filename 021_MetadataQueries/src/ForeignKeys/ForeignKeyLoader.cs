@@ -7,8 +7,6 @@ using Devart.SytaTor.Repository;
 
 namespace ForeignKeys
 {
-    using E3CEd9dC0yJbmhQeZSJ;
-    using qZrmpiZSo159EGhCH6H;
     internal class ForeignKeyLoader : ExtendedPropertyReaderBase
     {
         [MethodImpl(MethodImplOptions.NoInlining)]

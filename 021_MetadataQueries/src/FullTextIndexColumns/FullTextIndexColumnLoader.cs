@@ -6,8 +6,6 @@ using Devart.SytaTor.Repository;
 
 namespace FullTextIndexColumns
 {
-    using E3CEd9dC0yJbmhQeZSJ;
-    using pRDWkBZHG5wmxc5MAsy;
     internal class FullTextIndexColumnLoader : ExtendedPropertyReaderBase
     {
         readonly DbObjectType parentObjectType;

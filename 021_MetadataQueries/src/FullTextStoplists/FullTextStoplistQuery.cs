@@ -1,6 +1,7 @@
 namespace FullTextStoplists
 {
 	using System;
+	using AuthorizableQueries;
 	using System.Data;
 	using Devart.SytaTor.DbObjectModels;
 	using Devart.SytaTor.DbObjectModels.SqlServer;

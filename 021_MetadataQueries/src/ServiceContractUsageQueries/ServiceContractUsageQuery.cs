@@ -1,4 +1,3 @@
-using pRDWkBZHG5wmxc5MAsy;
 
 namespace ServiceContractUsageQueries
 {
@@ -47,7 +46,7 @@ ORDER BY
 		{
 			// servicePosition is passed by reference so the search carries on from the last match.
 			// This relies on the query's ordering.
-			qZrmpiZSo159EGhCH6H.DataReaderHelper.JmYx7XyI6w(serviceCollection, reader.GetString(reader.GetOrdinal("service_name")), ref servicePosition).AddReference(zxkxIEXRja(reader.GetString(reader.GetOrdinal("contract_name")), Devart.SytaTor.DbObjectType.Contract, "Contract"));
+			DataReaderHelper.JmYx7XyI6w(serviceCollection, reader.GetString(reader.GetOrdinal("service_name")), ref servicePosition).AddReference(zxkxIEXRja(reader.GetString(reader.GetOrdinal("contract_name")), Devart.SytaTor.DbObjectType.Contract, "Contract"));
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using pRDWkBZHG5wmxc5MAsy;
 
 namespace SignatureQueries
 {

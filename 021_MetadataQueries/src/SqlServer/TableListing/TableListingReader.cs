@@ -1,7 +1,7 @@
 namespace SqlServer.TableListing
 {
     internal class TableListingReader
-        : ydu9TJx6MvQNOtbjL9M.ObjectReaderBase
+        : ObjectReaderBase
     {
         public TableListingReader()
             : base("Tables")
@@ -270,8 +270,8 @@ ORDER BY
             var schemaName = d.GetString(d.GetOrdinal("schema_name"));
             ((Devart.SytaTor.DbObjectModels.DbObjectModel)item).Name = d.GetString(d.GetOrdinal("table_name"));
             ((Devart.SytaTor.DbObjectModels.DbObjectModel)item).IsSystem = d.GetBoolean(d.GetOrdinal("is_system_table"));
-            item.CreateDate = qZrmpiZSo159EGhCH6H.DataReaderHelper.GetValueOrDefault<System.DateTime>(d, "create_date", System.DateTime.MinValue);
-            item.ModifyDate = qZrmpiZSo159EGhCH6H.DataReaderHelper.GetValueOrDefault<System.DateTime>(d, "modify_date", System.DateTime.MinValue);
+            item.CreateDate = DataReaderHelper.GetValueOrDefault<System.DateTime>(d, "create_date", System.DateTime.MinValue);
+            item.ModifyDate = DataReaderHelper.GetValueOrDefault<System.DateTime>(d, "modify_date", System.DateTime.MinValue);
 
             var isAzureSqlDb = (bool)GetServerProperties().GetProperty("IsSqlAzure");
 
@@ -317,7 +317,7 @@ ORDER BY
             {
                 item.DirectoryName = d.GetString(d.GetOrdinal("directory_name"));
                 item.FileCollation = d.GetString(d.GetOrdinal("filename_collation"));
-                item.IsEnabled = qZrmpiZSo159EGhCH6H.DataReaderHelper.GetValueOrDefault<bool>(d, "is_enabled", false);
+                item.IsEnabled = DataReaderHelper.GetValueOrDefault<bool>(d, "is_enabled", false);
             }
 
             if (((Devart.Shell.IPropertyProvider)GetServerProperties()).IsPropertySupported("SupportsMemoryOptimizedData"))
@@ -333,10 +333,10 @@ ORDER BY
             Devart.SytaTor.DbObjectModels.SqlServer.IDataStorageModel item)
         {
             var sPartitionScheme = IsSql2005OrLater()
-                ? qZrmpiZSo159EGhCH6H.DataReaderHelper.GetValueOrDefault<string>(d, "partition_scheme", null)
+                ? DataReaderHelper.GetValueOrDefault<string>(d, "partition_scheme", null)
                 : null;
 
-            var sFileGroup = qZrmpiZSo159EGhCH6H.DataReaderHelper.GetValueOrDefault<string>(d, "filegroup", null);
+            var sFileGroup = DataReaderHelper.GetValueOrDefault<string>(d, "filegroup", null);
 
             var hasPartitionScheme = !string.IsNullOrEmpty(sPartitionScheme);
             var hasFileGroup = !string.IsNullOrEmpty(sFileGroup);
@@ -355,7 +355,7 @@ ORDER BY
                 item.PartitionColumn = ReadObjectReference(
                     Devart.SytaTor.DbObjectType.Column, null, d, "partition_column");
 
-            item.IsDefaultFileGroup = qZrmpiZSo159EGhCH6H.DataReaderHelper.GetValueOrDefault<bool>(d, "filegroup_default", false);
+            item.IsDefaultFileGroup = DataReaderHelper.GetValueOrDefault<bool>(d, "filegroup_default", false);
         }
     }
 }

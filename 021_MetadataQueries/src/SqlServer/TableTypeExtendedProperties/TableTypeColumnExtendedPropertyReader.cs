@@ -5,7 +5,7 @@ namespace SqlServer.TableTypeExtendedProperties
     /// run after those columns have been loaded.
     /// </summary>
     internal class TableTypeColumnExtendedPropertyReader
-        : pRDWkBZHG5wmxc5MAsy.CollectionQueryBase
+        : CollectionQueryBase
     {
         private Devart.SytaTor.Repository.IDescribeModelCollection parentCollection;
         private int parentSearchIndex;
@@ -65,7 +65,7 @@ ORDER BY
             var tableName = d.GetString(d.GetOrdinal("object_name"));
             var columnName = d.GetString(d.GetOrdinal("column_name"));
 
-            var parent = qZrmpiZSo159EGhCH6H.DataReaderHelper.FindModel(
+            var parent = DataReaderHelper.FindModel(
                 parentCollection, schemaName, tableName, columnName, ref parentSearchIndex);
 
             // A property whose column has no model is dropped silently rather than added with no

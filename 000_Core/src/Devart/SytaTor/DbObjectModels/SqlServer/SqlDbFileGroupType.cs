@@ -12,6 +12,7 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     FileStreamDataFileGroup = FileStream,
     FILESTREAM = FileStream,
     None = DataFileGroup,
-    In_Memory = Memory
+    In_Memory = Memory,
+    FileTableFileGroup = Memory
   }
 }

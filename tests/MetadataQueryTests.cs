@@ -1,0 +1,76 @@
+using System;
+using System.Data;
+using System.Linq;
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.DbObjectModels.SqlServer;
+using Devart.SytaTor.Repository;
+using Devart.SytaTor.Repository.Describe;
+using Devart.SytaTor.SqlServer;
+using Xunit;
+
+namespace Tests
+{
+  /// <summary>
+  /// 021's metadata queries on 007's describe context, wired as 021's ServerReaderProvider wires them and read as 007's
+  /// mapper reads them (BeforeFetch, each row, AfterFetch), on rows of my own where the server's answer would stand.
+  /// </summary>
+  public class MetadataQueryTests
+  {
+    private static IServerReader Create(string name) =>
+      (IServerReader)Activator.CreateInstance(typeof(ServerReaderContext).Assembly.GetType(name));
+
+    private static void Fetch(IServerReader reader, string columns, params object[][] rows)
+    {
+      var table = new DataTable();
+      string[] names = columns.Split(',');
+      for (int i = 0; i < names.Length; i++)
+        table.Columns.Add(names[i], rows[0][i] == null ? typeof(string) : rows[0][i].GetType());
+      foreach (object[] row in rows)
+        table.Rows.Add(row.Select(v => v ?? DBNull.Value).ToArray());
+      reader.BeforeFetch();
+      using (IDataReader data = table.CreateDataReader())
+        while (data.Read())
+          reader.Read(data);
+      reader.AfterFetch();
+    }
+
+    [Fact]
+    public void ServicesAreReadWithTheirOwnerQueueContractsAndProperties()
+    {
+      var container = new IocContainer();
+      container.SetDefaultNativeContainer();
+      container.Register<DbObjectUIDGenerator, IDbObjectUIDGenerator>();
+      container.Register<SqlServerNameConverter, ISchemaObjectNameConverter>();
+      var database = new DbObjectModel(DbObjectType.Database, "shop") { UID = "db:shop" };
+      var context = new ServerReaderContext(container);
+      typeof(ServerReaderContext).GetProperty("Info").SetValue(context, new ModelLoadUpInfo(database));
+      context.SetRootModel(database);
+      IServerReader services = Create("ServiceModelQueries.ServiceModelQuery");
+      IServerReader usage = Create("ServiceContractUsageQueries.ServiceContractUsageQuery");
+      IServerReader properties = Create("ServiceExtendedProperties.ServicePropertiesQuery");
+      usage.GetType().GetMethod("AddDependency").Invoke(usage, new object[] { services.Name });
+      foreach (IServerReader reader in new[] { services, usage, properties })
+        context.AddReader(reader);
+      Assert.Contains("s.service_id > 65535", services.GetQuery("shop"));
+
+      Fetch(services, "service_id,name,owner,queue_name,queue_schema",
+        new object[] { 65536, "orders_svc", "clerk", "orders_q", "sales" }, new object[] { 65537, "audit_svc", "dbo", "audit_q", "dbo" });
+      Fetch(usage, "service_name,contract_name", new object[] { "orders_svc", "order_contract" },
+        new object[] { "orders_svc", "cancel_contract" }, new object[] { "audit_svc", "audit_contract" });
+      Fetch(properties, "parent,name,property_value,collation,basetype,precision,scale,maxlength",
+        new object[] { "orders_svc", "MS_Description", "Takes orders", null, "nvarchar", 0, 0, 24 });
+
+      var orders = context.Models.OfType<SqlServiceModel>().Single(m => m.Name == "orders_svc");
+      Assert.Equal("db:shop", orders.ParentUID);
+      Assert.Equal("clerk", orders.GetReference("Owner").Name);
+      var queue = orders.GetReference("Queue");
+      Assert.Equal(new[] { "orders_q", "sales" }, new[] { queue.Name, queue.Parent.Name });
+      Assert.Equal(new[] { "order_contract", "cancel_contract" }, orders.References.Where(r => r.Description == "Contract").Select(r => r.Name));
+      Assert.Single(context.Models.OfType<SqlServiceModel>().Single(m => m.Name == "audit_svc").References, r => r.Description == "Contract");
+      var property = context.Models.OfType<SqlExtendedPropertyModel>().Single();
+      Assert.Equal(new object[] { "Takes orders", "orders_svc", DbObjectType.Service }, new object[] { property.Value, property.Parent.Name, property.Parent.Type });
+    }
+  }
+}
