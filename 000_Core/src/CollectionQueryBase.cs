@@ -78,6 +78,17 @@ internal abstract class CollectionQueryBase : ServerReaderBase
     return DescriberHelper.ReadExtendedProperty(reader, Context.NameConverter, GetLocation());
   }
 
+  protected SqlExtendedPropertyModel ReadExtendedProperty(IDataReader reader) { return CreateExtendedPropertyModel(reader); }
+
+  /// <summary>Keeps an extended property read (under the second kind too where one is given).</summary>
+  protected void AddExtendedProperty(IDbObjectModel model, DbObjectType secondType) { AddModel(model, secondType); }
+
+  /// <summary>A reference to an item (a column, an index) of an object under its schema.</summary>
+  protected IDbObjectReference CreateParentReference(string schemaName, string objectName, string name, DbObjectType type, string description)
+  {
+    return new DbObjectReference(type, name, CreateSchemaReference(schemaName, objectName, DbObjectType.SchemaLevelObjects, null), description) { Location = GetLocation() };
+  }
+
   private bool IsVersion(int version)
   {
     IServerInformation info = GetServerInfo();

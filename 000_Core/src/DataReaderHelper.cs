@@ -14,6 +14,11 @@ internal static class DataReaderHelper
     return DescriberHelper.GetValueOrDefault(reader, column, defaultValue);
   }
 
+  public static T lVXxoG2eE3<T>(IDataReader reader, string column, T defaultValue)
+  {
+    return DescriberHelper.GetValueOrDefault(reader, column, defaultValue);
+  }
+
   public static T GetValue<T>(IDataReader reader, string column)
   {
     return DescriberHelper.GetValueOrDefault(reader, column, default(T));
@@ -22,6 +27,17 @@ internal static class DataReaderHelper
   public static IDbObjectModel FindModelByName(IDescribeModelCollection collection, string name, ref int index)
   {
     return DescriberHelper.GetModel(collection, name, ref index);
+  }
+
+  /// <summary>An item (an index, a column, a key) of an object under its schema.</summary>
+  public static IDbObjectModel FindModel(IDescribeModelCollection collection, string schemaName, string objectName, string name, ref int index)
+  {
+    return DescriberHelper.GetModel(collection, schemaName, objectName, name, ref index);
+  }
+
+  public static IDbObjectModel DysxRIBGK1(IDescribeModelCollection collection, string schemaName, string objectName, string name, ref int index)
+  {
+    return DescriberHelper.GetModel(collection, schemaName, objectName, name, ref index);
   }
 
   public static IDbObjectModel ExtractModelFromList(IDescribeModelCollection collection, string name, ref int index)
