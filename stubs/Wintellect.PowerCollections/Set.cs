@@ -18,6 +18,11 @@ namespace Wintellect.PowerCollections
       items = new HashSet<T>(collection);
     }
 
+    public Set(IEnumerable<T> collection, IEqualityComparer<T> equalityComparer)
+    {
+      items = new HashSet<T>(collection, equalityComparer);
+    }
+
     public int Count
     {
       get { return items.Count; }

@@ -277,6 +277,17 @@ namespace Devart.Common
       FillTableCore(dataSource);
     }
 
+    private bool fetchCancelled;
+
+    /// <summary>Raised after each row read from a reader.</summary>
+    public event EventHandler RowFetched;
+
+    /// <summary>Stops reading rows after the current one.</summary>
+    public void CancelFetch()
+    {
+      fetchCancelled = true;
+    }
+
     protected void FillTableCore(object dataSource)
     {
       IDataReader reader = dataSource as IDataReader;
@@ -301,7 +312,8 @@ namespace Devart.Common
         BeginLoadData();
         try
         {
-          while ((maxRecords <= 0 || count < maxRecords) && reader.Read())
+          fetchCancelled = false;
+          while ((maxRecords <= 0 || count < maxRecords) && !fetchCancelled && reader.Read())
           {
             DataRow row = NewRow();
             BeforeLoadRow(row);
@@ -310,6 +322,7 @@ namespace Devart.Common
             AfterLoadRow(row);
             row.AcceptChanges();
             count++;
+            RowFetched?.Invoke(this, EventArgs.Empty);
           }
         }
         finally

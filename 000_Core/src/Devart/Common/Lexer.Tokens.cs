@@ -57,7 +57,7 @@ namespace Devart.Common
         info = NextToken();
       TokenType type = info.Text == null ? TokenType.EndOfFile : info.Category;
       previousToken = currentToken;
-      currentToken = new Token(type, info.Text ?? string.Empty, info.EndColumn, info.LastIndex);
+      currentToken = new Token(type, info.Text ?? string.Empty, info.EndColumn, info.LastIndex) { Id = type == TokenType.Keyword ? info.Line : 0 };
       return currentToken;
     }
 

@@ -45,6 +45,9 @@ namespace Devart.Common
     ParseNumerics = 0x200,
 
     /// <summary>The words of a statement's options (WITH ...) are read as keywords.</summary>
-    OptionLexems = 0x400
+    OptionLexems = 0x400,
+
+    /// <summary>Keywords keep their ids of the keyword table (Token.Id).</summary>
+    TokenValues = 0x800
   }
 }

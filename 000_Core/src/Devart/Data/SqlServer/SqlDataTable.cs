@@ -46,6 +46,12 @@ namespace Devart.Data.SqlServer
     public event FillErrorEventHandler FillError;
     public event EventHandler FetchFinished;
 
+    /// <summary>Not raised: the rows are loaded at once.</summary>
+    public event EventHandler RowFetched { add { } remove { } }
+
+    /// <summary>Nothing to stop: the rows are loaded at once.</summary>
+    public void CancelFetch() { }
+
     /// <summary>Reads the rows of <paramref name="reader"/>, which the caller executed.</summary>
     public void Open(IDataReader reader)
     {

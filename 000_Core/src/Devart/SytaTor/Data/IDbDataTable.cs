@@ -46,5 +46,11 @@ namespace Devart.SytaTor.Data
     void FillForDisplay();
 
     event EventHandler FetchFinished;
+
+    /// <summary>Raised after each row that Fill reads (the MySQL profiler stops a large result with CancelFetch).</summary>
+    event EventHandler RowFetched;
+
+    /// <summary>Stops the fill after the row being read; the rows read so far stay.</summary>
+    void CancelFetch();
   }
 }

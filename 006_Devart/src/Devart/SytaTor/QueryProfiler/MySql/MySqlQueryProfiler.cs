@@ -11,6 +11,7 @@ using Devart.SytaTor;
 using Devart.SytaTor.Common.MySql;
 using Devart.SytaTor.Data;
 using Devart.SytaTor.QueryProfiler;
+using Devart.SytaTor.QueryProfiler.MySql.Internal;
 using Devart.Shell;
 using Devart.Shell.Core.Extensions;
 using Wintellect.PowerCollections;
@@ -271,7 +272,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 				return null;
 			}
 			DataTable traditionalPlan = null;
-			rG jsonPlan = null;
+			PlanNode jsonPlan = null;
 			if (this.IsExplainable(statement))
 			{
 				IDataParameterCollection parameters = this.ExecuteStatement(command.Connection, statement, readStatusAfter);
@@ -313,7 +314,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 			{
 				list.Add(new ProfilerElement(ProfilerElementType.QueryPlan, jsonPlan)
 				{
-					HasWarning = jsonPlan.HZ6()
+					HasWarning = jsonPlan.HasWarnings()
 				});
 			}
 			if (base.IsCancelling)
@@ -346,9 +347,9 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 			return dataTable;
 		}
 
-		private rG GetJsonPlan(CancelableCommand command, ISqlStatement statement, IDataParameterCollection parameters)
+		private PlanNode GetJsonPlan(CancelableCommand command, ISqlStatement statement, IDataParameterCollection parameters)
 		{
-			rG result;
+			PlanNode result;
 			if (base.ConnectionSupport.ServerInformation.GetProperty<MySqlServerType>("ServerType") == MySqlServerType.MariaDb)
 			{
 				// On MariaDB, ANALYZE runs the statement and reports real figures. PlanOnly, or a
@@ -358,7 +359,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 				using (IDataReader dataReader = command.ExecuteReader())
 				{
 					// No row from the server gives a null plan, and no plan element is added.
-					result = (dataReader.Read() ? new RF().ga(dataReader.GetString(0)) : null);
+					result = (dataReader.Read() ? new MariaDbJsonPlanParser().Parse(dataReader.GetString(0)) : null);
 				}
 			}
 			else if (base.ConnectionSupport.ServerInformation.IsPropertySupported("SupportsExplainJsonFormatVersion2"))
@@ -370,7 +371,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 				MySqlQueryProfiler.CopyParameterValues(command.OriginalCommand, parameters);
 				using (IDataReader dataReader2 = command.ExecuteReader())
 				{
-					result = (dataReader2.Read() ? new wH().GX(dataReader2.GetString(0)) : null);
+					result = (dataReader2.Read() ? new MySqlJsonPlanParser().Parse(dataReader2.GetString(0)) : null);
 				}
 			}
 			else if (base.ConnectionSupport.ServerInformation.IsPropertySupported("SupportsExplainJsonFormatVersion1"))
@@ -379,7 +380,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 				MySqlQueryProfiler.CopyParameterValues(command.OriginalCommand, parameters);
 				using (IDataReader dataReader3 = command.ExecuteReader())
 				{
-					result = (dataReader3.Read() ? new oA().Yj(dataReader3.GetString(0)) : null);
+					result = (dataReader3.Read() ? new MariaDbJsonPlanParser("V1").Parse(dataReader3.GetString(0)) : null);
 				}
 			}
 			else
@@ -500,7 +501,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 		{
 			if (statement.StatementType == SqlStatementType.Unknown)
 			{
-				Token nextToken = new Lexer(statement.Text, yMZ.LMM, yMZ.LMh, LexerBehavior.TokenValues).GetNextToken();
+				Token nextToken = new Lexer(statement.Text, MySqlLexerData.Operators, MySqlLexerData.ReservedWords, LexerBehavior.TokenValues).GetNextToken();
 				// Only the statement's first token is checked; an empty text yields no token and
 				// is not treated as USE.
 				return nextToken != null && nextToken.Id == 143;
@@ -512,7 +513,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 		{
 			if (statement.StatementType == SqlStatementType.Unknown)
 			{
-				Token nextToken = new Lexer(statement.Text, yMZ.LMM, yMZ.LMh, LexerBehavior.TokenValues).GetNextToken();
+				Token nextToken = new Lexer(statement.Text, MySqlLexerData.Operators, MySqlLexerData.ReservedWords, LexerBehavior.TokenValues).GetNextToken();
 				return nextToken != null && (nextToken.Id == 134 || nextToken.Id == 156);
 			}
 			return false;
