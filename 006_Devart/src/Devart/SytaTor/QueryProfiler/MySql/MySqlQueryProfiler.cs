@@ -564,7 +564,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql
 						{
 							break;
 						}
-						queryId = (int)(long)profiles.Rows[i][queryIdIndex];
+						queryId = Convert.ToInt32(profiles.Rows[i][queryIdIndex], CultureInfo.InvariantCulture);
 						break;
 					}
 				}

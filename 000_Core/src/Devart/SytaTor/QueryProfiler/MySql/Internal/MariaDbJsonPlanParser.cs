@@ -97,6 +97,8 @@ namespace Devart.SytaTor.QueryProfiler.MySql.Internal
         if (type == PlanOperations.TEMPTABLE_AGGREGATE)
           pending.SetProperty("using_temporary_table", true);
       }
+      else if (name == "query_optimization" || name == "r_engine_stats")
+        reader.Skip();
       else if (name == "access_type")
       {
         string access = reader.ReadAsString();

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using Devart.Data.MySql;
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.Common.MySql;
+using Devart.SytaTor.Data;
+using Devart.SytaTor.QueryProfiler;
+using Devart.SytaTor.QueryProfiler.Diagram;
+using Devart.SytaTor.QueryProfiler.MySql;
+using Moq;
+using Xunit;
+using ProfilerElement = Devart.SytaTor.QueryProfiler.ProfilerElement;
+using ProfilerHistoryElement = Devart.SytaTor.QueryProfiler.ProfilerHistoryElement;
+
+namespace Tests
+{
+  // Issue 20 (006): a query of my own profiled on the local MariaDB through the MySQL profiler (status
+  // before and after, SHOW PROFILES states, EXPLAIN and the ANALYZE JSON plan read into the plan model),
+  // kept in the profiler's history and two results compared. The studio holds no MySQL connection
+  // support or executor yet, so the test gives those: its executor runs the statement on the profiler's
+  // connection and tells when its reader is closed.
+  public class MySqlQueryProfilerTests : IDisposable
+  {
+    const string ConnectionString = "Host=127.0.0.1;Port=3306;User Id=studio_test;Password=studio_test;Database=studio_test";
+    static readonly Type StudioType = typeof(IOptionGroup);
+    readonly string table = "prof_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+    readonly IDbConnection connection;
+    readonly object previousRoot = ServiceManager.TryGetService(typeof(IIocContainer).GUID);
+
+    public class Executor : Devart.SytaTor.SqlExecutor, IMySqlExecutor
+    {
+      public event MySqlDataReaderClosedEventHandler ReaderClosed;
+      public override IDataConnectionSupport ConnectionSupport { get; set; }
+      public override IDataParameterCollection Parameters => new System.Data.SqlClient.SqlCommand().Parameters;
+      protected override void OnStart(CancelEventArgs e) { }
+      protected override void OnDone(AsyncOperationEventArgs e) { }
+      protected override void OnCompleted(AsyncOperationEventArgs e) { }
+      protected override void DoWork()
+      {
+        using (IDbCommand command = ExternalConnection.CreateCommand())
+        {
+          command.CommandText = Sql;
+          using (IDataReader reader = command.ExecuteReader())
+            while (reader.Read()) { }
+        }
+        ReaderClosed?.Invoke(this);
+      }
+    }
+
+    public MySqlQueryProfilerTests()
+    {
+      connection = (IDbConnection)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.Data.MySql.MySqlConnection", true), ConnectionString);
+      connection.Open();
+      Run("CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(20))");
+      Run("INSERT INTO " + table + " VALUES (1, 'a'), (2, 'b'), (3, 'c')");
+      var root = new IocContainer();
+      new IocContainer((Guid)StudioType.Assembly.GetType("Devart.Shell.Constants", true).GetField("MySqlProviderId",
+        System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null), root).Register(typeof(Executor), typeof(ISqlExecutor));
+      ServiceManager.AddService(typeof(IIocContainer).GUID, root);
+      ServiceManager.HandleExceptionDelegate = (sender, error) => failure = error;
+    }
+
+    Exception failure;
+
+    ProfilerHistoryElement Profile(string query)
+    {
+      var result = (ProfilerHistoryElement)Profiler(query).Profile(query, false).Result;
+      if (failure != null)
+        throw new Xunit.Sdk.XunitException(failure.ToString());
+      return result;
+    }
+
+    public void Dispose()
+    {
+      Run("DROP TABLE IF EXISTS " + table);
+      connection.Dispose();
+      if (previousRoot != null)
+        ServiceManager.AddService(typeof(IIocContainer).GUID, previousRoot);
+      ServiceManager.HandleExceptionDelegate = null;
+    }
+
+    void Run(string text)
+    {
+      using (IDbCommand command = connection.CreateCommand())
+      {
+        command.CommandText = text;
+        command.ExecuteNonQuery();
+      }
+    }
+
+    IQueryProfiler Profiler(string query)
+    {
+      var statement = Mock.Of<ISqlStatement>(s => s.Text == query && s.StatementType == SqlStatementType.Select);
+      var server = new Mock<IServerInformation>();
+      server.Setup(s => s.IsPropertySupported(It.IsIn("SupportsProfiling", "SupportsSeparateShowStatus", "SupportsAnalyze"))).Returns(true);
+      server.Setup(s => s.GetProperty("ServerType")).Returns(MySqlServerType.MariaDb);
+      server.SetupGet(s => s.ServerVersionNumber).Returns(101100);
+      var support = new Mock<IDataConnectionSupport> { DefaultValue = DefaultValue.Mock };
+      support.SetupGet(s => s.IsOpen).Returns(true);
+      support.SetupGet(s => s.ServerInformation).Returns(server.Object);
+      support.Setup(s => s.GetProperty("Encoding")).Returns(System.Text.Encoding.UTF8);
+      support.Setup(s => s.CreateScript(It.IsAny<string>())).Returns(() => Mock.Of<IDbScript>(x => x.Statements == new List<ISqlStatement> { statement }));
+      support.Setup(s => s.CreateCommand(It.IsAny<string>())).Returns(() => (IDbCommandExtension)Activator.CreateInstance(
+        StudioType.Assembly.GetType("Devart.Data.MySql.MySqlExtendedCommand", true), true));
+      var profiler = (IQueryProfiler)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.QueryProfiler.MySql.MySqlQueryProfiler", true), true);
+      profiler.ConnectionSupport = support.Object;
+      profiler.ConnectionSource = Mock.Of<IDbConnectionSource>(c => c.AcquireConnection() == (IDbConnectionExtension)connection);
+      profiler.ErrorOccurred += (sender, error) => throw new Xunit.Sdk.XunitException(error.ToString());
+      return profiler;
+    }
+
+    static IEnumerable<IPlanViewModel> Nodes(IPlanViewModel node) => new[] { node }.Concat(node.GetChildNodes().SelectMany(Nodes));
+
+    [Fact]
+    public void AQueryProfiledOnMariaDb_GivesItsStatusChangesStatesAndAnalyzedPlan_KeptInTheHistoryAndCompared()
+    {
+      string query = "SELECT name FROM " + table + " WHERE name > 'a'";
+      ProfilerHistoryElement first = Profile(query), second = Profile(query);
+
+      Assert.Equal(query, first.SqlText);
+      DataTable status = (DataTable)first.FindElement(ProfilerElementType.ServerProperties).Data;
+      Assert.Equal("1", status.Select("Variable_name = 'Com_select'").Single()["Value"]);
+      DataTable states = (DataTable)first.FindElement(ProfilerElementType.QueryStats).Data;
+      Assert.Contains(states.Rows.Cast<DataRow>(), row => (string)row["state"] == "Sending data" || (string)row["state"] == "Executing");
+      Assert.Equal(table, ((DataTable)first.FindElement(ProfilerElementType.QueryPlanOld).Data).Rows[0]["table"]);
+      var plan = (IPlanViewModel)first.FindElement(ProfilerElementType.QueryPlan).Data;
+      IPlanViewModel scan = Nodes(plan).Single(n => n.GetProperty<string>("table_name") == table);
+      Assert.Equal(PlanOperations.TABLE_SCAN, scan.GetProperty<PlanOperations>("NodeType"));
+      Assert.Equal(3.0, scan.GetProperty<double>("actual_rows"));
+      Assert.Equal(66.67, scan.GetProperty<double>("r_filtered"), 2); // ANALYZE's figure: 2 of the 3 rows read pass
+      Assert.Equal(3.0, scan.GetProperty<double>("estimated_rows"));
+
+      var history = new Devart.SytaTor.QueryProfiler.SqlProfilerHistory(null) { Capacity = 2 };
+      history.Add(first);
+      history.Add(second);
+      Assert.Equal(2, history.Count);
+      DataTable merged = Devart.SytaTor.QueryProfiler.SqlProfiler.MergeTablesForComparison(
+        history.Cast<ProfilerHistoryElement>().Select(r => (DataTable)r.FindElement(ProfilerElementType.ServerProperties).Data).ToList(),
+        new[] { "value" }, 0, (key, a, b) => Equals(a, b) ? ProfilerDifference.Nonsignificant : ProfilerDifference.Greater);
+      DataRow selects = merged.Select("variable_name = 'Com_select'").Single();
+      Assert.Equal(new object[] { "1", "1" }, new[] { selects["value1"], selects["value2"] });
+      Assert.Equal(ProfilerDifference.Nonsignificant, ((IDictionary<int, ProfilerDifference>)selects["IsDifferent"])[2]);
+    }
+  }
+}
