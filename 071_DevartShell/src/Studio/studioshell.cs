@@ -862,6 +862,7 @@ namespace Devart.Shell.Studio
 			RegisterObjectWithGuid(typeof(IStatusBarService).GUID, new ObjectCreator(CreateStatusBarService));
 			RegisterObjectWithGuid(typeof(ITextEditorService).GUID, delegate { return new StudioTextEditorService(); });
 			RegisterObjectWithGuid(typeof(IHelpService).GUID, delegate { return new BrilaBex.Help.StudioHelpService(); });
+			RegisterObjectWithGuid(typeof(IEventsService).GUID, delegate { return new EventService(); });
 			if (parameters.Features.Shortcuts)
 				RegisterObjectWithGuid(typeof(IShortcutManager).GUID, new ObjectCreator(CreateShortcutManager));
 			if (parameters.Features.OutputWindow)

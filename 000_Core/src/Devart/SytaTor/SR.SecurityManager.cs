@@ -12,5 +12,10 @@ namespace Devart.SytaTor
     {
       get { return "ToolsSecurityManagerCmdTooltip"; }
     }
+
+    public static string CreateNewRole
+    {
+      get { return "CreateNewRole"; }
+    }
   }
 }

@@ -51,6 +51,12 @@ namespace Devart.SytaTor
     Native,
 
     /// <summary>A database of a server from SQL Server 2005 on (schemas apart from owners).</summary>
-    MSSQL2005
+    MSSQL2005,
+
+    /// <summary>The security manager lists users grouped by their host.</summary>
+    Host,
+
+    /// <summary>The security manager lists users by name.</summary>
+    User
   }
 }

@@ -19,5 +19,6 @@ namespace Devart.SytaTor.MySql
     internal static string RoleDbDesigner { get { return "RoleDbDesigner"; } }
     internal static string RoleReplicationAdmin { get { return "RoleReplicationAdmin"; } }
     internal static string RoleBackupAdmin { get { return "RoleBackupAdmin"; } }
+    internal static string AllUsersFrom { get { return "AllUsersFrom {0}"; } }
   }
 }

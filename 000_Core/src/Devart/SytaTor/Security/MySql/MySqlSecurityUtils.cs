@@ -1,5 +1,7 @@
 using System;
+using System.Data;
 using System.Linq;
+using System.Text;
 
 namespace Devart.SytaTor.Security.MySql
 {
@@ -17,6 +19,14 @@ namespace Devart.SytaTor.Security.MySql
     {
       return !string.IsNullOrEmpty(user.AuthenticationPlugin)
         && !PasswordPlugins.Contains(user.AuthenticationPlugin, StringComparer.OrdinalIgnoreCase);
+    }
+
+    /// <summary>The column's text: a binary value is decoded in the connection's encoding (UTF-8 when it has none).</summary>
+    public static string GetString(IDataReader reader, int ordinal, Encoding encoding)
+    {
+      object value = reader.GetValue(ordinal);
+      byte[] bytes = value as byte[];
+      return bytes != null ? (encoding ?? Encoding.UTF8).GetString(bytes) : Convert.ToString(value);
     }
   }
 }

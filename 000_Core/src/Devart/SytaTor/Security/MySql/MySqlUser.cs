@@ -27,6 +27,13 @@ namespace Devart.SytaTor.Security.MySql
       ObjectType = "User"; IsNotCreated = true;
     }
 
+    /// <summary>The account on the connection's server (the security manager's current user).</summary>
+    public MySqlUser(IIocContainer container, string name, string host, IDataConnectionSupport connection, IServerInformation serverInformation)
+      : this(name, host, connection)
+    {
+      IsNotCreated = false;
+    }
+
     public string Host { get; set; }
     public string Password { get; set; }
     public string AuthenticationPlugin { get; set; }

@@ -19,5 +19,7 @@ namespace Devart.SytaTor.SecurityManager.MySql
         /// shells keep the base prefix.
         /// </summary>
         protected override string ContextPrefix => ServiceManager.Shell.IdeType == IdeType.VS ? "MySql" : base.ContextPrefix;
+
+        public override IToolWindowControl CreateToolWindowControl(Guid windowId) => windowId == ToolWindowId ? new Devart.SytaTor.Security.MySql.MySqlSecurityManagerControl() : null;
     }
 }

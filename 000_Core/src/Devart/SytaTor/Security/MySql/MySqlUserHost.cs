@@ -1,0 +1,18 @@
+namespace Devart.SytaTor.Security.MySql
+{
+  /// <summary>A host in the security manager's tree grouped by host: the node above the users of that host.</summary>
+  public class MySqlUserHost
+  {
+    public MySqlUserHost(string name)
+    {
+      Name = name;
+    }
+
+    public string Name { get; private set; }
+
+    public override string ToString()
+    {
+      return Name;
+    }
+  }
+}
