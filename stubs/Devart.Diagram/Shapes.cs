@@ -330,6 +330,68 @@ namespace Devart.Diagram
         public ScrollContainerShape(ViewService service, Controller controller) : base(service, controller) { }
 
         public override Region GetClipRegion() { return new Region(WorldBounds.ToRectangleF()); }
+
+        /// <summary>The thickness of a scroll bar (its arrows are as long as it is thick).</summary>
+        public Dimension ScrollBarSize { get; set; } = new Dimension(12);
+        /// <summary>How far the content is scrolled (pixels), left and up.</summary>
+        public PointF ScrollPosition { get; set; }
+        /// <summary>The bar part under the mouse and the one pressed, each with its bar's direction.</summary>
+        public bool HighlightedShapeVertical { get; set; }
+        public ScrollCommandType HighlightedShapeType { get; set; }
+        public bool IsPressedShapeVertical { get; set; }
+        public ScrollCommandType PressedShapeType { get; set; }
+
+        /// <summary>The content's extent: the children's far edges, at least the controller's AutoScrollMinSize.</summary>
+        public SizeF ContentSize
+        {
+            get
+            {
+                var min = (Controller as ScrollContainerController)?.AutoScrollMinSize ?? new SizeD(0, 0);
+                float w = (float)min.WidthValue, h = (float)min.HeightValue;
+                foreach (IShape child in Children)
+                {
+                    w = Math.Max(w, (float)(child.Location.XValue + child.Size.WidthValue));
+                    h = Math.Max(h, (float)(child.Location.YValue + child.Size.HeightValue));
+                }
+                return new SizeF(w, h);
+            }
+        }
+
+        /// <summary>A bar shows where the content is longer than the box that way.</summary>
+        public bool IsScrollbarVisible(bool vertical)
+        {
+            var box = WorldBounds.ToRectangleF();
+            return vertical ? ContentSize.Height > box.Height : ContentSize.Width > box.Width;
+        }
+
+        /// <summary>The bar's world bounds (at the bottom or right edge) and its thumb's start and end along it, between the arrows.</summary>
+        public void GetScrollBarBounds(bool vertical, out RectangleF bounds, out float thumbStart, out float thumbEnd)
+        {
+            var box = WorldBounds.ToRectangleF();
+            float size = ScrollBarSize.ToFloat(MeasureConverter);
+            bounds = vertical ? new RectangleF(box.Right - size, box.Top, size, box.Height) : new RectangleF(box.Left, box.Bottom - size, box.Width, size);
+            float length = vertical ? box.Height : box.Width, content = vertical ? ContentSize.Height : ContentSize.Width;
+            float track = Math.Max(0, length - 2 * size), offset = vertical ? ScrollPosition.Y : ScrollPosition.X;
+            if (content <= 0 || track <= 0)
+            {
+                thumbStart = thumbEnd = size;
+                return;
+            }
+            thumbStart = size + track * Math.Min(1, offset / content);
+            thumbEnd = Math.Min(size + track, thumbStart + track * Math.Min(1, length / content));
+        }
+    }
+
+    /// <summary>The parts of a scroll bar: the arrow at its start (scrolls back), the one at its end, and the track with its thumb.</summary>
+    public enum ScrollCommandType
+    {
+        None,
+        DecreaseWithCommand,
+        IncreaseWithCommand,
+        ColorStrip,
+        MoveRightBottom = DecreaseWithCommand,
+        MoveLeftTop = IncreaseWithCommand,
+        ScrollAreaCenter = ColorStrip
     }
 
     /// <summary>A line of text that can end in an ellipsis where it does not fit.</summary>

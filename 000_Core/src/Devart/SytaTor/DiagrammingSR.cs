@@ -102,5 +102,15 @@ namespace Devart.SytaTor
         {
             get { return ResourceManager.GetString("VerticalSpacingMenu", resourceCulture); }
         }
+
+        public static string Expand
+        {
+            get { return ResourceManager.GetString("Expand", resourceCulture); }
+        }
+
+        public static string Collapse
+        {
+            get { return ResourceManager.GetString("Collapse", resourceCulture); }
+        }
     }
 }

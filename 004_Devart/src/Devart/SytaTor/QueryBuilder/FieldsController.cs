@@ -44,7 +44,7 @@ namespace Devart.SytaTor.QueryBuilder
 
         protected override IShape CreateShape()
         {
-            return new ScrollContainerShape(this.ControllerService.ViewService, this);
+            return new Devart.SytaTor.Diagramming.ScrollContainerShape(this.ControllerService.ViewService, this);
         }
 
         #region IAutoSizeController Members

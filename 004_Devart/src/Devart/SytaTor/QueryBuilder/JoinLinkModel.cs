@@ -39,7 +39,7 @@ namespace Devart.SytaTor.QueryBuilder
                 // missing condition mid-update.
                 if (dmlDiag != null && !dmlDiag.QueryBuilder.IsUpdating())
                 {
-                    return dmlDiag.GetCondition(this);
+                    return dmlDiag.FindConditionForLink(this);
                 }
                 return null;
             }
@@ -52,7 +52,7 @@ namespace Devart.SytaTor.QueryBuilder
             {
                 if (dmlDiag != null && !dmlDiag.QueryBuilder.IsUpdating())
                 {
-                    return dmlDiag.GetJoin(this);
+                    return dmlDiag.FindJoinForLink(this);
                 }
                 return null;
             }
