@@ -394,8 +394,15 @@ namespace Devart.Diagram
             foreach (var handler in CommandHandlers.ToArray())
                 if (handler.IsCommandSupported(command))
                     done |= handler.Execute(command);
+            if (!done && transparentCommandTypes.Any(t => t.IsInstanceOfType(command)) && Parent is Controller parent)
+                return parent.Execute(command);
             return done;
         }
+
+        private readonly List<Type> transparentCommandTypes = new List<Type>();
+
+        /// <summary>Commands of these types that no handler of this controller takes go on to its parent controller.</summary>
+        protected void AddTransParentCommandTypes(params Type[] commandTypes) { transparentCommandTypes.AddRange(commandTypes); }
 
         /// <summary>The bounds of the shapes of this controller's models (the root: of all).</summary>
         public virtual RectangleD WorkArea
@@ -438,13 +445,27 @@ namespace Devart.Diagram
     }
 
     /// <summary>The controller of a button drawn on the diagram (no model of its own): OnClick raises Click.</summary>
-    public abstract class ButtonControllerBase : Controller
+    public abstract class ButtonControllerBase : InteractionController
     {
         protected ButtonControllerBase(ControllerService controllerService) : base(controllerService, null) { }
 
         public event EventHandler Click;
 
         protected virtual void OnClick(EventArgs e) { Click?.Invoke(this, e); }
+    }
+
+    /// <summary>A controller of a control drawn on another controller's shape (a button, an editor): its shape is placed in that host shape, moves with it and is painted over it.</summary>
+    public class InteractionController : Controller
+    {
+        public InteractionController(ControllerService controllerService, IModel model) : base(controllerService, model) { }
+
+        public IShape HostShape { get; private set; }
+
+        public void SetHostShape(IShape hostShape)
+        {
+            HostShape = hostShape;
+            hostShape.AddChild(Shape);
+        }
     }
 
     /// <summary>A controller whose shape shows its children in a scrolled area at least AutoScrollMinSize large.</summary>
