@@ -11,6 +11,7 @@ namespace Devart.SytaTor
     TargetSelect,
     RawInsert,
     SelectStatement = Select,
-    InsertSelect = TargetSelect
+    InsertSelect = TargetSelect,
+    InsertStatement = Insert
   }
 }

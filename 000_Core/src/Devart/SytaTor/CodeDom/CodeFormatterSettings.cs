@@ -17,6 +17,12 @@ namespace Devart.SytaTor.CodeDom
             SyntaxCheckEnabled = true;
         }
 
+        public CodeFormatterSettings(IIocContainer container, StartParseRule rule, bool syntaxCheckEnabled)
+            : this(container, rule)
+        {
+            SyntaxCheckEnabled = syntaxCheckEnabled;
+        }
+
         public IIocContainer Container { get; }
 
         public StartParseRule Rule { get; }

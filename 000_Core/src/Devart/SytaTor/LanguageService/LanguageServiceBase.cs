@@ -26,5 +26,35 @@ namespace Devart.SytaTor.LanguageService
     {
       return new StatementParser(this, text).Parse(codeContext);
     }
+
+    /// <summary>The provider whose services (formatter, ...) stand in its container: the language's id where it has one.</summary>
+    public virtual System.Guid ProviderId
+    {
+      get { Devart.Shell.LanguageService.ILanguageService language = this as Devart.Shell.LanguageService.ILanguageService; return language != null ? language.Id : System.Guid.Empty; }
+    }
+
+    /// <summary>The container a text of the language is formatted in (the provider's).</summary>
+    public virtual Devart.Shell.IIocContainer CreateScriptState()
+    {
+      return Devart.Shell.ServiceManager.GetContainer(ProviderId);
+    }
+
+    /// <summary>Whether the builder designs INSERT, UPDATE and DELETE too (the parser reads SELECTs only).</summary>
+    public virtual bool SupportsDmlExpressions
+    {
+      get { return false; }
+    }
+
+    /// <summary>The analyzer that resolves a statement's names in the connection's tables.</summary>
+    public virtual Devart.SytaTor.QueryBuilder.ISelectStatementAnalyzer CreateStatementAnalyzer(DesignStatementType statementType, IDataConnectionSupport connectionSupport)
+    {
+      return new Devart.SytaTor.QueryBuilder.SelectStatementAnalyzer(connectionSupport);
+    }
+
+    /// <summary>A new node of the statement model by its class name (a FROM item: its text set after).</summary>
+    public virtual object CreateObject(string name)
+    {
+      return name == "FromListItem" ? new FromListItem(null) : null;
+    }
   }
 }

@@ -15,5 +15,8 @@ namespace Devart.SytaTor.QueryBuilder
 
     /// <summary>The state of the script the statement stands in (its database), by which names are resolved.</summary>
     ISqlScriptState ScriptState { get; set; }
+
+    /// <summary>The provider's rules for statements (what each join kind takes).</summary>
+    StatementSupport StatementSupport { get; }
   }
 }

@@ -56,7 +56,7 @@ namespace Devart.SytaTor.QueryBuilder
       if (activate)
       {
         pages.SelectedTabPage = page;
-        currentStatement = statement as SelectStatement;
+        currentStatement = statement;
       }
     }
 
@@ -71,7 +71,7 @@ namespace Devart.SytaTor.QueryBuilder
       if (pages == null)
       {
         pages = new XtraTabControl { Dock = DockStyle.Fill };
-        pages.SelectedIndexChanged += (sender, e) => currentStatement = CurrentPage == null ? null : CurrentPage.Statement as SelectStatement;
+        pages.SelectedIndexChanged += (sender, e) => currentStatement = CurrentPage == null ? null : CurrentPage.Statement;
         Controls.Add(pages);
       }
       if (pages.TabPages.Count > 0 && ((QueryPage)pages.TabPages[0]).SelectStatementControl.Statement != RootStatement)

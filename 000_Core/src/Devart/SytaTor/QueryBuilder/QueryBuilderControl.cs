@@ -21,7 +21,7 @@ namespace Devart.SytaTor.QueryBuilder
     private IDataConnectionSupport connectionSupport;
     private IDocument document;
     private IHelpContext helpContext;
-    private SelectStatement currentStatement;
+    private StatementBase currentStatement;
     private ISqlScriptState scriptState;
     private readonly UndoManager undoManager = new UndoManager();
 
@@ -189,14 +189,15 @@ namespace Devart.SytaTor.QueryBuilder
     }
 
     /// <summary>The statement shown now: the SELECT of the open page, else the root statement.</summary>
-    public SelectStatement CurrentStatement
+    public StatementBase CurrentStatement
     {
       get { return currentStatement ?? RootStatement; }
     }
 
+    /// <summary>The SELECT shown now: the current statement, or the subquery an INSERT takes its rows from.</summary>
     public SelectStatement CurrentSelectStatement
     {
-      get { return CurrentStatement; }
+      get { InsertStatement insert = CurrentStatement as InsertStatement; return insert != null ? insert.SubQuery : CurrentStatement as SelectStatement; }
     }
 
     /// <summary>The kind of the root statement.</summary>

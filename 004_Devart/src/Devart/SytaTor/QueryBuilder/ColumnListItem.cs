@@ -4,6 +4,8 @@ using Devart.SytaTor.LanguageService.StatementExpressions;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+	using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
+	using IExpression = Devart.SytaTor.LanguageService.StatementExpressions.Expression;
 	/// <summary>
 	/// One entry in the group or sort editor list; it wraps a column or select item, or, with no
 	/// data item, only the group item held in Tag.

@@ -6,6 +6,8 @@ using Expression = Devart.SytaTor.LanguageService.StatementExpressions.Expressio
 namespace Devart.SytaTor.QueryBuilder
 {
 
+	using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
+	using IExpressionCollection = Devart.SytaTor.LanguageService.StatementExpressions.IExpressionCollection;
 	#region OracleQueryCommandGroup
 
 	/// <summary>

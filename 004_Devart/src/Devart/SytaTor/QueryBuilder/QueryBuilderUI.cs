@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+	using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
 	/// <summary>
 	/// QueryBuilder UI setup
 	/// </summary>

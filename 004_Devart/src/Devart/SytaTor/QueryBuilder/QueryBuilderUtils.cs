@@ -4,6 +4,7 @@ using Devart.SytaTor.LanguageService.StatementExpressions;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+	using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
 	public class QueryBuilderUtils
 	{
 		public static string GetJoinCmdText(string tableName)

@@ -7,6 +7,8 @@ using Devart.SytaTor.LanguageService.StatementExpressions;
 namespace Devart.SytaTor.QueryBuilder
 {
 
+	using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
+	using IExpression = Devart.SytaTor.LanguageService.StatementExpressions.Expression;
 	/// <summary>
 	/// Keeps a select-designer column box in step with the SELECT statement: selection, alias,
 	/// aggregate, grouping, sort order and filter.

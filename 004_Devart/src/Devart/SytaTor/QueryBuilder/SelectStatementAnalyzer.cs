@@ -30,6 +30,8 @@ namespace Devart.SytaTor.QueryBuilder
 
         public ISqlScriptState ScriptState { get; set; }
 
+        public StatementSupport StatementSupport { get; } = new StatementSupport();
+
         public SelectStatementAnalyzer(IDataConnectionSupport connectionSupport)
         {
             _connectionSupport = connectionSupport;

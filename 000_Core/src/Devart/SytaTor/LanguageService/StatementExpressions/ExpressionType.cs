@@ -23,6 +23,11 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     Const = Expression,
     Unknown = Join,
     Sql = Join,
+    ColumnExpression = Reference,
+    IdentifierExpression = Reference,
+    Identifier = Reference,
+    Value = Expression,
+    SubQuery = SelectStatement,
     /// <summary>Kinds that 004's editors tell apart and the analyzer here gives no item: a database's "*", a member function, a parenthesized expression, the DEFAULT keyword, a parameter, the glue and link items.</summary>
     DatabaseTableAll = 100,
     MemberFunction,
