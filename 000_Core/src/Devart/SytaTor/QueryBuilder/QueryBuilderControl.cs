@@ -16,7 +16,7 @@ namespace Devart.SytaTor.QueryBuilder
   /// As the SQL document's Design view it is the document's IQueryBuilder and view control; its statement pages (the
   /// diagram and clause editors of each statement) are 004's, built with it (QueryBuilderControl.Pages.cs).
   /// </summary>
-  public partial class QueryBuilderControl : UserControl, IQueryBuilder, IDocumentViewControl, IHelpContextProvider
+  public partial class QueryBuilderControl : UserControl, IQueryBuilder, IDocumentViewControl, IHelpContextProvider, ICommandTarget
   {
     private IDataConnectionSupport connectionSupport;
     private IDocument document;
@@ -254,10 +254,62 @@ namespace Devart.SytaTor.QueryBuilder
       return undoManager;
     }
 
+    /// <summary>Does the action, unless actions are suspended (while the views are rebuilt from the statement).</summary>
     public void DoAction(ISelectStatementUndoUnit action)
     {
-      if (action != null)
+      if (action != null && suspendedActions == 0)
         action.Do(undoManager);
+    }
+
+    private int suspendedActions;
+
+    /// <summary>From here to ResumeActionExecution the views' changes make no actions (they follow the statement).</summary>
+    public void SuspendActionExecution()
+    {
+      suspendedActions++;
+    }
+
+    public void ResumeActionExecution()
+    {
+      if (suspendedActions > 0)
+        suspendedActions--;
+    }
+
+    /// <summary>Whether the views are being brought in line with the statement (their changes make no actions).</summary>
+    public bool IsUpdating()
+    {
+      return suspendedActions > 0;
+    }
+
+    /// <summary>Shows the selected object's properties again (the statement changed under them).</summary>
+    public void UpdateProperties()
+    {
+      IPropertyBrowserService browser = ServiceManager.PropertyBrowser;
+      if (browser != null)
+        browser.UpdateSelectedObject(true);
+    }
+
+    private readonly Devart.Shell.Common.CommandTargetHelper commands = new Devart.Shell.Common.CommandTargetHelper();
+
+    public string ShortcutContext
+    {
+      get { return string.Empty; }
+    }
+
+    /// <summary>The builder's own commands (the statement kind's), registered by its pages and views.</summary>
+    public void RegisterCommandHandlers(string commandName, string commandGroup, Devart.Shell.CommandHandler invokeHandler, Devart.Shell.CommandHandler updateHandler)
+    {
+      commands.RegisterCommandHandlers(commandName, commandGroup, invokeHandler, updateHandler);
+    }
+
+    public CommandStatus UpdateCommand(ICommand command, object instance)
+    {
+      return commands.UpdateCommand(command, instance);
+    }
+
+    public CommandStatus InvokeCommand(ICommand command, object instance)
+    {
+      return commands.InvokeCommand(command, instance);
     }
 
     /// <summary>Does the actions in their order (the first that fails stops the rest with its exception).</summary>

@@ -23,6 +23,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     OrderBy = OrderList,
     InsertInto = TargetTable,
     Values = ValuesList,
+    SetList = ValuesList,
     From = FromList
   }
 }

@@ -82,6 +82,13 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       return column == null ? null : ExtractFilter(operand => operand.IsEqual(column) || (column.Reference != null && operand.Reference == column.Reference));
     }
 
+    /// <summary>The filter on the column that an UPDATE's SET pair sets; null where the condition holds none.</summary>
+    public FilterInfo ExtractFilter(ValuesPairExpression pair)
+    {
+      Expression column = pair == null ? null : pair.Column;
+      return column == null ? null : ExtractFilter(operand => operand.IsEqual(column) || (column.Reference != null && operand.Reference == column.Reference));
+    }
+
     /// <summary>The filter on the column (an object the statement's nodes name) of the FROM item (where given); null where the condition holds none.</summary>
     public FilterInfo ExtractFilter(object column, object from)
     {
