@@ -190,6 +190,7 @@ namespace Devart.SytaTor.ZalbeLia.Core
       builder.RegisterSingletone<FGuM, FGuM>();
       builder.RegisterSingletone<SyntaxSchemaWrapper, SyntaxSchemaWrapper>();
       builder.RegisterSingletone<Analysis.TokenSetOrder, Analysis.TokenSetOrder>();
+      builder.Register<Features.Common.ContextHelperFactory, Features.Common.IContextHelperFactory>(); // the view model provider resolves it at the first list
     }
   }
 }

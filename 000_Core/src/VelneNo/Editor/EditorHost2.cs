@@ -284,7 +284,16 @@ namespace VelneNo.Editor
     void IChangeListener.OnDocumentChanged(object sender, EventArgs e)
     {
       if (e is EditEventArgs)
-        lines.ApplyEditAction(((EditEventArgs)e).Kind, GetCaretPosition().X, GetCaretPosition().Y, ((EditEventArgs)e).Line, ((EditEventArgs)e).Column);
+      {
+        EditEventArgs edit = (EditEventArgs)e;
+        lines.ApplyEditAction(edit.Kind, GetCaretPosition().X, GetCaretPosition().Y, edit.Line, edit.Column);
+        // The code editor (077) learns of each edit, before the caret moves past it, as the
+        // source's change with its reason and deltas (columns, lines).
+        TextSource.UpdateReason reason = edit.Kind == EditAction.Insert || edit.Kind == EditAction.InsertBlock || edit.Kind == EditAction.BreakLine ? TextSource.UpdateReason.Insert
+          : edit.Kind == EditAction.Delete || edit.Kind == EditAction.DeleteBlock || edit.Kind == EditAction.UnbreakLine ? TextSource.UpdateReason.Delete : TextSource.UpdateReason.Unknown;
+        if (reason != TextSource.UpdateReason.Unknown)
+          OnTextChanged(new PositionChangedEventArgs(reason, edit.Line, edit.Column));
+      }
       else if (e is RegionEventArgs)
         lines.UpdateMarkersInRect(((RegionEventArgs)e).Region);
       else
