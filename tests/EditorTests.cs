@@ -27,9 +27,14 @@ namespace Tests
         form.Controls.Add(edit);
         form.Show();
         edit.Text = "select 1";
+        var changes = new System.Collections.Generic.List<EventArgs>();
+        edit.TextChanged += (sender, e) => changes.Add(e);
         Call(edit, "OnKeyDown", new KeyEventArgs(Keys.End));
         Call(edit, "OnKeyPress", new KeyPressEventArgs('z'));
         Assert.Equal("select 1z", edit.Text);
+        // The code editor (077) reads a typed character's reason and deltas from the change it is told of.
+        EventArgs insert = changes.Find(e => e.GetType().Name == "PositionChangedEventArgs");
+        Assert.Equal("Insert 1", insert.GetType().GetProperty("Reason").GetValue(insert) + " " + insert.GetType().GetProperty("DeltaX").GetValue(insert));
 
         Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Shift | Keys.Left));
         Call(edit, "OnKeyDown", new KeyEventArgs(Keys.Shift | Keys.Left));
