@@ -84,7 +84,7 @@ namespace Tests
     // shell's code editor service; options and command bars stand for the host's.
     static ITextCompareService Service()
     {
-      if (!ServiceManager.IsServiceRegistered<ITextEditorService>() || ServiceManager.Options == null) // a test of another class may have given back an empty option service
+      if (!ServiceManager.IsServiceRegistered<ITextEditorService>() || ServiceManager.Options == null || ServiceManager.Options.GetOptionGroup("TextCompare") == null) // another class may have left an option service without the compare's group
       {
         object editors = Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.Studio.StudioTextEditorService", true), true);
         ServiceManager.RegisterService(typeof(ITextEditorService).GUID, id => editors);
