@@ -121,7 +121,7 @@ namespace inrNc9y4MVf3h4Hjd8y
       AddModel(model, secondType);
     }
 
-    private bool IsServerVersion(int version)
+    protected bool IsServerVersion(int version)
     {
       IServerInformation info = GetServerInfo();
       return info == null || info.ServerVersionNumber >= version;

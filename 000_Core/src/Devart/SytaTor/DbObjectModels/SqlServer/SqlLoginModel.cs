@@ -8,13 +8,13 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     {
     }
 
-    public string Password { get; set; }
+    public object Password { get; set; }
 
     public bool IsHashedPassword { get; set; }
 
     public bool MustChange { get; set; }
 
-    public string SID { get; set; }
+    public object SID { get; set; }
 
     public string DefaultLanguage { get; set; }
 
