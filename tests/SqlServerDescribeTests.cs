@@ -114,5 +114,32 @@ namespace Tests
       Assert.DoesNotContain("is_user_defined", files.GetQuery("shop"));
       Assert.Contains("WHERE a.name = N'Geo'", files.GetQuery("shop"));
     }
+
+    // o9CP's readers (the go-to-definition provider's readers of one object): a schema with its owner, then a rule read
+    // under it through the reader it depends on; on a SQL Server 2000 the rule is read from sysobjects.
+    [Fact]
+    public void ARuleIsReadUnderTheSchemaThatItsSchemaReaderRead()
+    {
+      ServerReaderContext context = CreateContext("shop");
+      var schema = (IServerReader)Activator.CreateInstance(typeof(ServerReaderContext).Assembly.GetType("o9CP.SchemaReader"), "[sales]");
+      var rule = (IServerReader)Activator.CreateInstance(typeof(ServerReaderContext).Assembly.GetType("o9CP.SqlRuleModelHandler"), "r_positive", "sales");
+      context.AddReader(schema);
+      context.AddReader(rule);
+      rule.GetType().GetMethod("AddDependsOn").Invoke(rule, new object[] { schema.Name });
+      Assert.Contains("s.name = N'sales'", schema.GetQuery("shop"));
+      Assert.Contains("o.name = N'r_positive' AND schemas.name = N'sales'", rule.GetQuery("shop"));
+
+      Fetch(schema, Rows("name,principal_name", new object[] { "sales", "clerk" }));
+      Fetch(rule, Rows("schema_name,rule_name,bound_object_expression", new object[] { "sales", "r_positive", "@value > 0" }));
+
+      var salesSchema = context.Models.OfType<SqlSchemaModel>().Single();
+      Assert.Equal("clerk", salesSchema.References.Single(r => r.Description == "Owner").Name);
+      var model = context.Models.OfType<SqlRuleModel>().Single();
+      Assert.Equal("@value > 0", model.Expression);
+      Assert.Equal(salesSchema.UID, model.ParentUID);
+      Assert.Equal("sales", model.Parent.Name);
+      context.ServerInfo = Mock.Of<IServerInformation>(i => i.ServerVersionNumber == 8000000);
+      Assert.Contains("FROM sysobjects AS o", rule.GetQuery("shop"));
+    }
   }
 }
