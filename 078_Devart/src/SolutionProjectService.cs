@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using Devart.Shell;
 using Devart.Shell.Utils;
 using Devart.Shell.Vs;
+using Devart.SytaTor;
 
 /// <summary>
 /// Tracks projects of the open solution and turns Visual Studio solution, build and selection

@@ -9,6 +9,7 @@ namespace Devart.SytaTor
   using Microsoft.Win32;
   using Devart.SytaTor.Utils;
   using Devart.Shell;
+  using Devart.Shell.Utils;
 
   /// <summary>
   /// Provides information about project factory.
@@ -102,7 +103,7 @@ namespace Devart.SytaTor
       get
       {
         foreach (IProject project in this)
-          if (project.Guid == guid)
+          if (project.FactoryId == guid)
             return project;
         return null;
       }
@@ -317,8 +318,8 @@ namespace Devart.SytaTor
         // The module-provided service is tried first. The global service lookup is used only when
         // the module loaded but did not supply the factory.
         IModule module = ServiceManager.Modules.LoadModule(info.ModuleId);
-        if (info.Factory == null && (module is IModuleServiceProvider))
-          info.Factory = (module as IModuleServiceProvider).GetService(factoryId) as IProjectFactory;
+        if (info.Factory == null && module != null)
+          info.Factory = module.GetService(factoryId) as IProjectFactory;
         if (info.Factory == null && module != null)
           info.Factory = (ServiceManager.GetService(factoryId) as IProjectFactory);
       }
@@ -400,7 +401,7 @@ namespace Devart.SytaTor
     /// </summary>
     protected virtual void Initialize()
     {
-      window = ServiceManager.Windows.FindToolWindow(ConfigRes.ProjectManagerWindowId);
+      window = ServiceManager.Windows.FindToolWindow(ToolWindows.ProjectManager);
     }
 
     /// <summary>
@@ -412,7 +413,7 @@ namespace Devart.SytaTor
       RegistryKey key = null;
       try
       {
-        key = Registry.LocalMachine.OpenSubKey(ServiceManager.Shell.RegistryRoot + "Projects", false);
+        key = Registry.LocalMachine.OpenSubKey(ServiceManager.Shell.GetRegistryRoot(RegistryHive.LocalMachine) + "Projects", false);
       }
       catch (Exception e)
       {
