@@ -320,8 +320,9 @@ internal sealed class SolutionProjectService : AbstractProjectService, IProjectU
 	/// one when the name is empty, of that single project is updated. Failures from the build
 	/// manager are thrown as exceptions.
 	/// </summary>
-	public void StartUpdateProject(IProject project, string configurationName, ProjectUpdateOperation operation, int updateSettings)
+	public void StartUpdateProject(IProject project, IProjectConfiguration configuration, ProjectUpdateOperation operation, int updateSettings)
 	{
+		string configurationName = configuration != null ? configuration.Name : null;
 		m_UpdateSettings = updateSettings;
 		uint action = 0;
 		switch (operation)

@@ -128,7 +128,7 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 		IDebuggerService debugger = ServiceManager.Debugger;
 		// A document being debugged can only be saved after the user agrees to stop debugging;
 		// declining aborts the save.
-		if (debugger.IsDebugging() && debugger.IsDocumentDebugging(document.Moniker) && !document.IsNew)
+		if (debugger.IsStarted() && debugger.IsDocumentDebugging(document.Moniker) && !document.IsNew)
 		{
 			if (ServiceManager.Messages.AskQuestion(null, DebuggerSR.TerminateDebugForSave))
 			{
@@ -234,7 +234,7 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 			return document;
 		}
 
-		string extention = FileUtils.GetExtension(moniker).ToLower();
+		string extention = Path.GetExtension(moniker).TrimStart('.').ToLower();
 		string fileName = null;
 
 		int index = 1;
@@ -368,7 +368,7 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 	private void DeleteTempFile(string filePath)
 	{
 		// ensure we've been passed a temp file
-		if (!filePath.StartsWith(FileUtils.TemporaryFolder, StringComparison.InvariantCultureIgnoreCase))
+		if (!filePath.StartsWith(ServiceManager.Shell.TemporaryDirectory, StringComparison.InvariantCultureIgnoreCase))
 			return;
 
 		// create a wildcard string which matches any file with the same 
@@ -376,7 +376,7 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 		string searchPath = Path.GetFileNameWithoutExtension(filePath) + ".*";
 
 		// delete any matching file
-		foreach (string fileName in Directory.GetFiles(FileUtils.TemporaryFolder, searchPath))
+		foreach (string fileName in Directory.GetFiles(ServiceManager.Shell.TemporaryDirectory, searchPath))
 		{
 			try
 			{
@@ -394,11 +394,11 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 	/// </summary>
 	private IList PCollectOnPrompt(IEnumerable<IDocument> documents, SaveOptions options)
 	{
-		List<SaveDialogItemInfo> saveList = new List<SaveDialogItemInfo>();
+		List<ItemSaveInfo> saveList = new List<ItemSaveInfo>();
 		foreach (IDocument document in documents)
-			saveList.Add(new SaveDialogItemInfo(document, options, null));
+			saveList.Add(new ItemSaveInfo(document, options, null));
 
-		saveList.Sort(new SaveDialogItemInfoComparer());
+		saveList.Sort(new ItemSaveInfoComparer());
 
 		// Display save dialog for selected documents
 		if ((options & SaveOptions.PromptToSave) != 0)
@@ -408,9 +408,9 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 			if ((options & SaveOptions.NoCancelButton) != 0)
 				savePrompt.ShowCancelButton = false;
 
-			foreach (SaveDialogItemInfo item in saveList)
+			foreach (ItemSaveInfo item in saveList)
 			{
-				item.SaveOption = SaveOptions.NoSave;
+				item.SaveOptions = SaveOptions.NoSave;
 				savePrompt.AddItem(item, false, true);
 			}
 
@@ -421,8 +421,8 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 
 			if (result == System.Windows.Forms.DialogResult.Yes)
 			{
-				foreach (SaveItem item in savePrompt.GetSelectedItems())
-					((SaveDialogItemInfo)item.Item).SaveOption = options;
+				foreach (Devart.Shell.SaveItem item in savePrompt.GetSelectedItems())
+					((ItemSaveInfo)item.Item).SaveOptions = options;
 			}
 		}
 		return saveList;
@@ -481,9 +481,9 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 		if (saveList.Count == 0)
 			return true;
 
-		foreach(SaveDialogItemInfo item in saveList)
+		foreach(ItemSaveInfo item in saveList)
 		{
-			IDocument document = (IDocument)item.Document;
+			IDocument document = (IDocument)item.Item;
 			VsDocumentWindow window = document.Window as VsDocumentWindow;
 			
 			try
@@ -492,7 +492,7 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 			{
 				Microsoft.VisualStudio.Shell.Interop.__FRAMECLOSE frameClose;
 
-				switch (item.SaveOption & SaveOptions.Extract)
+				switch (item.SaveOptions & SaveOptions.Extract)
 				{
 					case SaveOptions.NoSave:
 						// Raw close flags for the frame, chosen from the save option, with no
@@ -514,7 +514,7 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 			}
 			else
 			{
-			var list = new List<SaveDialogItemInfo>(1);
+			var list = new List<ItemSaveInfo>(1);
 			list.Add(item);
 			// A document without a window is handled through PPerformOperation2 instead.
 			PPerformOperation2(list, saveOptions, true, false, null);
@@ -547,10 +547,10 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 		if (saveList == null)
 			return false;
 
-		foreach (SaveDialogItemInfo item in saveList)
+		foreach (ItemSaveInfo item in saveList)
 		{
 			// Stops at the first failed save, so the remaining documents are not saved.
-			if (!SaveDocument((IDocument)item.Document, item.SaveOption, item.NewMoniker))
+			if (!SaveDocument((IDocument)item.Item, item.SaveOptions, item.NewFileName))
 				return false;
 		}
 		return true;
@@ -575,7 +575,7 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 		bool isNew = doc.IsNew;
 
 		// prevent file watch receive FileSystemEvent about changing file
-		FileWatcherServiceBase fileWatcher = this.FileWatchService as FileWatcherServiceBase;
+		IFileChangeService fileWatcher = ServiceManager.FileChange;
 
 		if (fileWatcher != null)
 			fileWatcher.RemoveFile(originalDocumentFile);
@@ -626,11 +626,11 @@ internal class VsDocumentService : AbstractDocumentService, IService, IVsDocumen
 		_serviceProvider = null;
 
 		// The whole temporary folder is removed at unload; failures are ignored.
-		if (Directory.Exists(FileUtils.TemporaryFolder))
+		if (Directory.Exists(ServiceManager.Shell.TemporaryDirectory))
 		{
 			try
 			{
-				Directory.Delete(FileUtils.TemporaryFolder, true);
+				Directory.Delete(ServiceManager.Shell.TemporaryDirectory, true);
 			}
 			catch
 			{}

@@ -24,6 +24,7 @@ namespace Devart.Shell
     SaveAs = 0x3,
     ForceSaveAs = SaveAs,
     ForcedSaveAs = SaveAs,
+    EnforceSaveAs = SaveAs,
     /// <summary>Do not save; changes are discarded.</summary>
     NoSave = 0x4,
     DontSave = NoSave,
@@ -35,11 +36,13 @@ namespace Devart.Shell
     DontSaveChanges = NoSave,
     Discard = NoSave,
     LeaveAsIs = NoSave,
+    CancelSave = NoSave,
     /// <summary>Mask of the save action.</summary>
     OptionsMask = 0xF,
     Mask = OptionsMask,
     SaveOptionMask = OptionsMask,
     ActionFlagsMask = OptionsMask,
+    Extract = OptionsMask,
 
     /// <summary>Ask the user before saving a modified item.</summary>
     PromptSave = 0x10,
@@ -58,6 +61,7 @@ namespace Devart.Shell
     NoCancel = 0x80,
     HideCancelButton = NoCancel,
     SuppressCancel = NoCancel,
+    NoCancelButton = NoCancel,
     /// <summary>Show no messages.</summary>
     Quiet = 0x100,
     Silent = Quiet,

@@ -2,14 +2,18 @@ namespace Devart.Shell.Vs
 {
   /// <summary>
   /// The name of the shell's global variable that holds the host's service provider: 078's VsShell
-  /// stores it there, and its window manager and options navigator read it back under the other
-  /// two names. No file held the class.
+  /// stores it there, and its window manager, options navigator and solution project service read
+  /// it back under the other names. No file held the class.
   /// </summary>
   internal static class CommandSet
   {
     public const string ExternalServiceProviderGlobalVariable = "ExternalServiceProvider";
     public const string ServiceProviderKey = ExternalServiceProviderGlobalVariable;
     public const string GlobalServices = ExternalServiceProviderGlobalVariable;
+    public const string VS_SERVICE_PROVIDER = ExternalServiceProviderGlobalVariable;
+
+    /// <summary>The global variable in which the delete command leaves the count of the solution's selected items.</summary>
+    public const string SelectedItems = "SelectedItems";
 
     /// <summary>
     /// The command (group and id) with which VsProjUtil asks each project of the solution for the
