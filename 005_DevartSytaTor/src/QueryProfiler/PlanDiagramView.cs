@@ -7,11 +7,9 @@ using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using Devart.Diagram;
 using Devart.Diagram.Overview;
-using Devart.SytaTor.Diagram.Actions;
 using Devart.SytaTor.Diagramming;
 using Devart.SytaTor.QueryProfiler.Diagram;
 using Devart.SytaTor.QueryProfiler.Diagram.Hints;
-using Devart.SytaTor.QueryProfiler.States.Printing;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
 using Devart.Shell.Core.Interfaces.PropertyBrowser;
@@ -28,7 +26,7 @@ namespace Devart.SytaTor.QueryProfiler
     private readonly IQueryProfilerControl _profilerControl;
     private ProfilerImageRepository _imageRepository;
     private readonly DiagramPopupProvider _popupProvider;
-    private HintSuperTip _hintTip;
+    private HintSuperToolTip _hintTip;
     private readonly IHintBuilder _hintBuilder;
     private bool _drawBorder;
     private bool _changeViewProgramatically;
@@ -207,7 +205,7 @@ namespace Devart.SytaTor.QueryProfiler
 
     public void Print()
     {
-      Devart.SytaTor.Diagram.DiagramCommandHandlers.Print(_diagram);
+      Devart.SytaTor.DiagramCommandHandlers.Print(_diagram);
     }
 
     public void SelectAll()
@@ -316,7 +314,7 @@ namespace Devart.SytaTor.QueryProfiler
 
       _diagram.PrintService.PageMacroResolve += PrintService_PageMacroResolve;
 
-      _diagram.ControllerService.InteractionService.ViewPortService.ViewPortChanged += OnViewPortChange;
+      _diagram.ControllerService.InteractionService.ViewPortService.Changed += OnViewPortChange;
 
       ControllerFactoryRegistry registry = Devart.Diagram.Diagram.GetDefaultControllerFactoryRegistry();
       RegisterModels(registry);
@@ -387,7 +385,7 @@ namespace Devart.SytaTor.QueryProfiler
         AutoPopDelay = Int32.MaxValue
       };
 
-      _hintTip = new HintSuperTip();
+      _hintTip = new HintSuperToolTip();
 
       _toolTipController.SetSuperTip(this, _hintTip);
     }
@@ -565,9 +563,9 @@ namespace Devart.SytaTor.QueryProfiler
 
       AdjustShowAllButtonLocation();
 
-      bool hasScale = _diagram.ControllerService.InteractionService.ViewPortService.ViewPort.Scale != 1;
+      bool hasScale = _diagram.ControllerService.InteractionService.ViewPortService.Scale != 1;
 
-      PointD location = _diagram.ControllerService.InteractionService.ViewPortService.ViewPort.Location;
+      PointD location = _diagram.ControllerService.InteractionService.ViewPortService.Location;
       // Positions are compared after truncation to int, so sub-pixel drift in the viewport
       // location does not make the reset button appear.
       bool hasLocationChange = (int)location.XValue != (int)_diagramLocation.XValue

@@ -125,6 +125,15 @@ namespace Devart.SytaTor.QueryProfiler
 			set { mainSplitControl.BorderStyle = value ? BorderStyles.Default : BorderStyles.NoBorder; }
 		}
         
+        // This version's info is the toolbar's info item (its hint); nothing here closes it, so InfoPanelClosed is not raised.
+        public event EventHandler InfoPanelClosed { add { } remove { } }
+
+        public bool IsInfoPanelVisible
+        {
+            get { return biInfo.Visibility != BarItemVisibility.Never; }
+            set { biInfo.Visibility = value ? BarItemVisibility.Always : BarItemVisibility.Never; }
+        }
+
         public bool IsQueryTextVisible
 		{
 			get { return contentSplitControl.PanelVisibility == SplitPanelVisibility.Both; }

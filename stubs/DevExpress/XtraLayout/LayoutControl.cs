@@ -284,6 +284,9 @@ namespace DevExpress.XtraLayout
 
     public bool AllowCustomizationMenu { get; set; } = true;
 
+    /// <summary>Whether the user may rearrange the layout (the stand-in never lets them).</summary>
+    public bool AllowCustomization { get; set; } = true;
+
     public LayoutControlGroup Root
     {
       get { return root; }

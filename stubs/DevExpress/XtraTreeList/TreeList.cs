@@ -107,6 +107,27 @@ namespace DevExpress.XtraTreeList
 
   public delegate void CustomDrawNodeCellEventHandler(object sender, CustomDrawNodeCellEventArgs e);
 
+  /// <summary>A node's images to draw: the graphics, where its state and select images go, and whether the handler drew them.</summary>
+  public class CustomDrawNodeImagesEventArgs : NodeEventArgs
+  {
+    public CustomDrawNodeImagesEventArgs(TreeListNode node, Graphics graphics, Point stateImageLocation, Point selectImageLocation) : base(node)
+    {
+      Graphics = graphics;
+      StateImageLocation = stateImageLocation;
+      SelectImageLocation = selectImageLocation;
+    }
+
+    public Graphics Graphics { get; private set; }
+
+    public Point StateImageLocation { get; private set; }
+
+    public Point SelectImageLocation { get; private set; }
+
+    public bool Handled { get; set; }
+  }
+
+  public delegate void CustomDrawNodeImagesEventHandler(object sender, CustomDrawNodeImagesEventArgs e);
+
   public class BeforeFocusNodeEventArgs : NodeEventArgs
   {
     public BeforeFocusNodeEventArgs(TreeListNode node, TreeListNode oldNode)
@@ -1275,6 +1296,9 @@ namespace DevExpress.XtraTreeList
 
     /// <summary>Raised for a node's state image: a handler may choose the image in StateImageList the node shows.</summary>
     public event GetStateImageEventHandler GetStateImage;
+
+    /// <summary>Raised where a node's state image is drawn, for a handler to draw it itself (Handled); the stand-in draws no state images, so it is not raised.</summary>
+    public event CustomDrawNodeImagesEventHandler CustomDrawNodeImages;
 
     /// <summary>The index in StateImageList of a node's state image: its own, or the one GetStateImage chooses.</summary>
     internal int GetNodeStateImageIndex(TreeListNode node)

@@ -13,5 +13,12 @@ namespace Devart.Shell
       else
         service.AddBarControl(type, commandName, commandGroup, commandBarName, position, flags);
     }
+
+    /// <summary>Whether the named bar is shown now (a popup menu: while it is open); false for a bar the service does not hold.</summary>
+    public static bool IsCommandBarVisible(this ICommandBarService service, string name)
+    {
+      ICommandBar bar = service[name];
+      return bar != null && bar.Visible;
+    }
   }
 }

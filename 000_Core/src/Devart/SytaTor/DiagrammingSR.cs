@@ -38,6 +38,11 @@ namespace Devart.SytaTor
             get { return ResourceManager.GetString("ExDiagramCannotBeExported", resourceCulture); }
         }
 
+        public static string BestFitCmdToolTip
+        {
+            get { return ResourceManager.GetString("BestFitCmdToolTip", resourceCulture); }
+        }
+
         public static string ExportToImageCmdToolTip
         {
             get { return ResourceManager.GetString("ExportToImageCmdToolTip", resourceCulture); }

@@ -1,5 +1,6 @@
 using System.Drawing;
 using Devart.SytaTor.Diagram.Shapes;
+using Devart.SytaTor.Diagramming;
 using Devart.Diagram;
 using Devart.Shell;
 using Devart.Shell.Common.Utils;
@@ -36,7 +37,7 @@ namespace Devart.SytaTor.QueryProfiler.Diagram
 
     public override IShape CreateResponse(Response response)
     {
-      return response != Response.Focus ? (IShape) null : (IShape) new RoundRectFocusResponse(base.ControllerService.ViewService, (Controller) this)
+      return response != Response.Focus ? (IShape) null : (IShape) new OffsetFocusResponse(base.ControllerService.ViewService, (Controller) this)
       {
         // The focus frame is drawn 6 pixels outside the box with square corners.
         Offset = new Dimension(-6),
@@ -121,7 +122,7 @@ namespace Devart.SytaTor.QueryProfiler.Diagram
       foreach (var Model in this.OperationModel.GetComments())
       {
         if ((object) Model != (object) comment)
-          Model.ForeColor = profilerSkin.ModelForeColor;
+          Model.TextColor = profilerSkin.ModelForeColor;
       }
     }
 

@@ -11,7 +11,7 @@ namespace Devart.SytaTor.QueryProfiler.Diagram
       // Adds image export to the diagram's actions.
       this.RegisterAdditionalActions(new Type[1]
       {
-        typeof (Devart.SytaTor.Diagram.Actions.ExportToImageAction)
+        typeof (ExportToImageAction)
       });
     }
 

@@ -71,6 +71,12 @@ namespace DevExpress.Utils.ViewInfo
     /// <summary>Where the text is drawn: the bounds less the indent and the image.</summary>
     public Rectangle TextBounds { get; set; }
 
+    /// <summary>The laid-out text: the stand-in keeps only its place (TextBounds), with no blocks.</summary>
+    public DevExpress.Utils.Text.StringInfo TextInfo
+    {
+      get { return new DevExpress.Utils.Text.StringInfo { OriginalBounds = TextBounds }; }
+    }
+
     /// <summary>The tool tip's default look with what the item's own appearance sets.</summary>
     public AppearanceObject PaintAppearance
     {
@@ -129,12 +135,18 @@ namespace DevExpress.Utils.ViewInfo
     {
       Size text = CalcTextSize();
       int imageHeight = Item.Image == null ? 0 : Item.Image.Height;
-      return new Size(text.Width + Item.LeftIndent + ImageWidth, Math.Max(text.Height, imageHeight));
+      return new Size(text.Width + LeftContentIndent + ImageWidth, Math.Max(text.Height, imageHeight));
+    }
+
+    /// <summary>The space left of the text (and image): the item's left indent.</summary>
+    protected virtual int LeftContentIndent
+    {
+      get { return Item.LeftIndent; }
     }
 
     protected internal override void UpdateTextBounds()
     {
-      int indent = Item.LeftIndent + ImageWidth;
+      int indent = LeftContentIndent + ImageWidth;
       TextBounds = new Rectangle(Bounds.X + indent, Bounds.Y, Math.Max(0, Bounds.Width - indent), Bounds.Height);
     }
   }
@@ -307,7 +319,13 @@ namespace DevExpress.Utils.ToolTip.ViewInfo
     /// <summary>Measures the content and places the window by the cursor.</summary>
     public void Calculate(Graphics graphics, Point cursorPosition, Rectangle objectBounds)
     {
-      CalcBounds(CalcContentSize(graphics), cursorPosition, objectBounds);
+      CalculateInternal(CalcContentSize(graphics), cursorPosition, objectBounds);
+    }
+
+    /// <summary>Places the window for content of the given size: CalcBounds, unless a view info moves it after.</summary>
+    protected virtual void CalculateInternal(Size size, Point screenPoint, Rectangle screenBounds)
+    {
+      CalcBounds(size, screenPoint, screenBounds);
     }
 
     protected abstract Size CalcContentSize(Graphics graphics);

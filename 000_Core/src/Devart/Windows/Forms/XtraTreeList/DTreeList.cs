@@ -1,5 +1,6 @@
 using System;
 using Devart.Shell;
+using Devart.Windows.Forms.Utils;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 
@@ -9,6 +10,40 @@ namespace Devart.Windows.Forms.XtraTreeList
   public class DTreeList : TreeList
   {
     private ITreeDataModel data;
+    private ITreeNodeToolTipProvider toolTipProvider;
+    private readonly System.Windows.Forms.ToolTip nodeToolTip = new System.Windows.Forms.ToolTip();
+    private TreeListNode toolTipNode;
+
+    /// <summary>Gives the tips of the nodes, shown when the mouse rests on one (a title over its text).</summary>
+    public ITreeNodeToolTipProvider ToolTipProvider
+    {
+      get { return toolTipProvider; }
+      set { toolTipProvider = value; }
+    }
+
+    protected override void OnMouseMove(System.Windows.Forms.MouseEventArgs e)
+    {
+      base.OnMouseMove(e);
+      if (toolTipProvider == null)
+        return;
+      var hit = CalcHitInfo(e.Location);
+      if (hit.Node == toolTipNode)
+        return;
+      toolTipNode = hit.Node;
+      ToolTipModel tip = hit.Node == null ? null : toolTipProvider.GetToolTip(new NodeElement(GetDataRecordByNode(hit.Node)), this, toolTipProvider.IsRowOriented ? null : hit.Column);
+      nodeToolTip.ToolTipTitle = tip == null ? string.Empty : tip.Title ?? string.Empty;
+      nodeToolTip.SetToolTip(this, tip == null ? null : tip.Text);
+    }
+
+    private sealed class NodeElement : ISelectionElement
+    {
+      public NodeElement(object data)
+      {
+        Data = data;
+      }
+
+      public object Data { get; private set; }
+    }
 
     /// <summary>
     /// The model the nodes are built from, again each time its structure changes: each model node
