@@ -43,7 +43,7 @@ namespace Devart.SytaTor.QueryProfiler.Diagram
 			this.CommandHandlers.RemoveAll<CommentMoveCommand>();
 			this.CommandHandlers.RemoveAll<FocusCommand>();
 
-			this.CommandHandlers.Add(new TextCommentFocusCommandHandler(this, this.diagram.ControllerService));
+			this.CommandHandlers.Add(new TextCommentFocusCommandHandler(this, this.ControllerService)); // the diagram's own; the engine may register handlers before the constructor has set diagram
 		}
 
 		/// <summary>

@@ -57,7 +57,7 @@ namespace Devart.Shell.Controls
     {
     }
 
-    /// <summary>Called when the shell's visual style changes; nothing by default.</summary>
+    /// <summary>Called with the shell's visual style when the control's handle is made, and each time the style changes; nothing by default.</summary>
     protected virtual void OnVisualStyleChanged(IVisualStyleService visualStyle)
     {
     }
@@ -68,8 +68,10 @@ namespace Devart.Shell.Controls
       if (DesignMode || visualStyleService != null)
         return;
       visualStyleService = ServiceManager.VisualStyle;
-      if (visualStyleService != null)
-        visualStyleService.StyleChanged += VisualStyleService_StyleChanged;
+      if (visualStyleService == null)
+        return;
+      visualStyleService.StyleChanged += VisualStyleService_StyleChanged;
+      OnVisualStyleChanged(visualStyleService); // the style the control starts in
     }
 
     protected override void OnHandleDestroyed(EventArgs e)

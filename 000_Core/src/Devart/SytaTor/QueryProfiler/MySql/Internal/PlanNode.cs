@@ -58,7 +58,7 @@ namespace Devart.SytaTor.QueryProfiler.MySql.Internal
 
     public IEnumerable<IPlanViewModel> GetChildNodes() => children;
 
-    public int GetImageIndex() => (int)NodeType;
+    public int GetImageIndex() => PlanNodeImages.Of(this);
 
     /// <summary>True where the node or one below it warns: a message, a file sort or a temporary table.</summary>
     public bool HasWarnings()
