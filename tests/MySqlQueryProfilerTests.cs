@@ -19,7 +19,8 @@ using ProfilerHistoryElement = Devart.SytaTor.QueryProfiler.ProfilerHistoryEleme
 namespace Tests
 {
   // Issue 20 (006): a query of my own profiled on the local MariaDB through the MySQL profiler (status
-  // before and after, SHOW PROFILES states, EXPLAIN and the ANALYZE JSON plan read into the plan model),
+  // before and after, SHOW PROFILES states, EXPLAIN and the ANALYZE JSON plan read into the plan model and its
+  // diagram box),
   // kept in the profiler's history and two results compared. The studio holds no MySQL connection
   // support or executor yet, so the test gives those: its executor runs the statement on the profiler's
   // connection and tells when its reader is closed.
@@ -133,6 +134,8 @@ namespace Tests
       Assert.Equal(3.0, scan.GetProperty<double>("actual_rows"));
       Assert.Equal(66.67, scan.GetProperty<double>("r_filtered"), 2); // ANALYZE's figure: 2 of the 3 rows read pass
       Assert.Equal(3.0, scan.GetProperty<double>("estimated_rows"));
+      var box = (PlanOperationModel)Activator.CreateInstance(StudioType.Assembly.GetType("Devart.SytaTor.QueryProfiler.MySql.Diagram.MySqlPlanOperationModel", true), scan, false);
+      Assert.Equal(new[] { table, "(Full)" }, new[] { box.GetComment(CommentType.ObjectInfoText).Text, box.GetComment(CommentType.Additional).Text });
 
       var history = new Devart.SytaTor.QueryProfiler.SqlProfilerHistory(null) { Capacity = 2 };
       history.Add(first);

@@ -1,5 +1,6 @@
 using Devart.SytaTor.QueryProfiler;
 using Devart.SytaTor.QueryProfiler.Diagram;
+using Devart.SytaTor.QueryProfiler.MySql.Internal;
 using Devart.Diagram;
 
 namespace ML
@@ -12,15 +13,15 @@ namespace ML
 
 		protected override string UpdateCaption(IPlanViewModel viewModel)
 		{
-			// A view model that is not rG arrives here as null, and GetLinkCaption dereferences it
+			// A view model that is not a PlanNode arrives here as null, and GetLinkCaption dereferences it
 			// without a check.
-			return GetLinkCaption(viewModel as rG);
+			return GetLinkCaption(viewModel as PlanNode);
 		}
 
-		private string GetLinkCaption(rG viewModel)
+		private string GetLinkCaption(PlanNode viewModel)
 		{
-			// Links whose xZQ check fails get no caption at all, not an empty one.
-			if (!viewModel.xZQ())
+			// Links into a node without rows get no caption at all, not an empty one.
+			if (!viewModel.HasActualRows())
 			{
 				return null;
 			}
@@ -28,9 +29,9 @@ namespace ML
 			{
 				// N0 groups thousands with no decimals, e.g. 1234567 shows as "1,234,567" in an
 				// en-US culture.
-				return $"{viewModel.MZM():N0}";
+				return $"{viewModel.GetActualRows():N0}";
 			}
-			return $"{viewModel.MZM():N0} ({viewModel.GetProperty<string>("data_size")})";
+			return $"{viewModel.GetActualRows():N0} ({viewModel.GetProperty<string>("data_size")})";
 		}
 	}
 }

@@ -44,7 +44,12 @@ namespace Devart.SytaTor.QueryProfiler.MySql.Internal
 
     public void SetProperty(string name, object value) => properties.Set(name, value);
 
-    public T GetProperty<T>(string propertyName) => properties.Get<T>(propertyName);
+    public T GetProperty<T>(string propertyName)
+    {
+      if (propertyName == "ObjectInfoColumn" && !properties.Contains(propertyName))
+        return (T)(object)GetObjectInfo();
+      return properties.Get<T>(propertyName);
+    }
 
     public bool HasProperty(string key) => properties.Contains(key);
 
@@ -65,6 +70,46 @@ namespace Devart.SytaTor.QueryProfiler.MySql.Internal
     {
       return HasProperty("message") || GetProperty<bool>("using_filesort") || GetProperty<bool>("using_temporary_table")
         || children.Any(child => child.HasWarnings());
+    }
+
+    /// <summary>True where the server gave the node a cost of any kind.</summary>
+    public bool HasCost() => new[] { "total_cost", "cost", "sort_cost", "read_cost", "prefix_cost", "eval_cost" }.Any(HasProperty);
+
+    /// <summary>True where the node has rows, actual (ANALYZE) or estimated.</summary>
+    public bool HasActualRows() => HasProperty("actual_rows") || HasProperty("estimated_rows");
+
+    /// <summary>The node's rows: the actual ones where ANALYZE gave them, else the estimated ones.</summary>
+    public double GetActualRows() => GetProperty<double>(HasProperty("actual_rows") ? "actual_rows" : "estimated_rows");
+
+    /// <summary>
+    /// How a table is read, as the diagram writes it below an operation: by the join type of a table
+    /// scan, else a group or sort through a temporary table; null for other nodes.
+    /// </summary>
+    public string GetAccessTypeDisplayName()
+    {
+      string joinType = GetProperty<string>("join_type");
+      if (joinType == null)
+        return (NodeType == PlanOperations.GROUP || NodeType == PlanOperations.SORT) && GetProperty<bool>("using_temporary_table") ? "Temporary Table" : null;
+      if (NodeType == PlanOperations.TABLE_SCAN)
+      {
+        switch (joinType)
+        {
+          case "ref": case "ref_or_null": return "Non-Unique";
+          case "eq_ref": case "const": return "Unique";
+          case "range": return "Range";
+          case "fulltext": return "FULLTEXT";
+          case "ALL": case "index": return "Full";
+          case "UNKNOWN": return "Dead Path";
+        }
+      }
+      return joinType == "index_merge" ? string.Empty : joinType == "system" ? "Exactly One Row" : joinType;
+    }
+
+    /// <summary>The table a node reads, with its alias where that differs.</summary>
+    private string GetObjectInfo()
+    {
+      string table = properties.Get<string>("table_name"), alias = properties.Get<string>("alias");
+      return !string.IsNullOrEmpty(table) && !string.IsNullOrEmpty(alias) && table != alias ? table + " " + alias : table ?? alias;
     }
 
     /// <summary>The nodes of the tree below and with this one, parents first.</summary>
