@@ -1,6 +1,7 @@
 using Devart.Diagram;
 using Devart.SytaTor.QueryProfiler;
 using Devart.SytaTor.QueryProfiler.Diagram;
+using Devart.SytaTor.QueryProfiler.MySql.Internal;
 
 namespace ML
 {
@@ -18,8 +19,8 @@ namespace ML
 			comment.ForeColor = base.Skin.ModelForeColor;
 			// Example: node width 120 and comment width 40 place the comment at x = 40.
 			comment.Location = new PointD((base.Model.Size.Width - comment.Size.Width) / 2.0, comment.Location.Y);
-			rG obj = base.OperationModel.BaseModel as rG;
-			if (obj.rZA())
+			PlanNode obj = base.OperationModel.BaseModel as PlanNode;
+			if (obj.HasCost())
 			{
 				comment.Color = PlanOperationModelController.GetCostColor(obj.PercentCost);
 				// PercentCost is a 0-100 value, so it is divided by 100 before P formatting; 12.5
@@ -28,7 +29,7 @@ namespace ML
 			}
 			else
 			{
-				// Without the rZA check passing, the badge is hidden by clearing both colour and
+				// Without a cost, the badge is hidden by clearing both colour and
 				// text.
 				comment.Color = System.Drawing.Color.Transparent;
 				comment.Text = null;
