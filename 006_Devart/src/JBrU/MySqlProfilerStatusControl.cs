@@ -18,6 +18,7 @@ using DevExpress.XtraGrid.Views.Layout;
 using DevExpress.XtraGrid.Views.Layout.ViewInfo;
 
 using IContainer = Devart.Shell.IIocContainer;
+using IProfilerElementView = Devart.SytaTor.QueryProfiler.IProfilerElementView; // the query profiler part's, not 002's of the same name in Devart.SytaTor
 
 internal class MySqlProfilerStatusControl: SqlProfilerStatusControl, IProfilerElementView, IClipboardUser
 {	

@@ -13,6 +13,8 @@ using Devart.SytaTor.QueryProfiler;
 using Devart.Shell;
 
 using IContainer = Devart.Shell.IIocContainer;
+using IProfilerElementView = Devart.SytaTor.QueryProfiler.IProfilerElementView; // the query profiler part's, not 002's of the same name in Devart.SytaTor
+using ProfilerHistoryElement = Devart.SytaTor.QueryProfiler.ProfilerHistoryElement; // the query profiler part's, not 002's of the same name in Devart.SytaTor
 
 internal class MySqlQueryProfilerControl: SqlProfilerControl
 {	
