@@ -75,9 +75,10 @@ namespace Tests
       parameters.Features.SmtpOptions = true;
       parameters.Features.OutputWindow = false;
       var shell = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Devart.Shell.Studio.StudioShell));
-      typeof(ShellBase).GetField("initParameters_", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shell, parameters);
+      // 049's test accessor of the shell reaches the start's non-public members.
+      Devart.Shell.UnitTests.Accessor.Set(shell, "initParameters_", parameters);
       var features = (IFeaturesService)Create("Devart.Shell.FeaturesService");
-      typeof(ShellBase).GetMethod("InitializeFeatures", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(shell, new object[] { features });
+      Devart.Shell.UnitTests.Accessor.InvokeVoid(shell, "InitializeFeatures", features);
 
       Assert.True(features.IsAvailable("SmtpOptions"));
       Assert.True(features.IsAvailable("ErrorList"));
