@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 using Devart.Data.Complete.Descriptions;
 using Devart.SytaTor;
@@ -88,6 +89,82 @@ internal abstract class CollectionQueryBase : ServerReaderBase
   {
     return new DbObjectReference(type, name, CreateSchemaReference(schemaName, objectName, DbObjectType.SchemaLevelObjects, null), description) { Location = GetLocation() };
   }
+
+  protected bool Is2005OrLater() { return Is2005(); }
+
+  protected bool CheckSqlServer2005() { return Is2005(); }
+
+  protected bool CheckSqlServer2012() { return IsVersion(11000000); }
+
+  protected bool Is2016OrLater() { return IsVersion(13000000); }
+
+  protected bool IsServerVersionEqualOrMoreThanSqlServer2016() { return Is2016OrLater(); }
+
+  protected bool CheckSqlServerAzure() { return IsAzure(); }
+
+  protected bool IsAzureSqlDb() { return IsAzure(); }
+
+  /// <summary>True where the source is a backup file (the server information's IsBackup).</summary>
+  protected bool IsBackup
+  {
+    get
+    {
+      IServerInformation info = GetServerInfo();
+      return info != null && info.IsPropertySupported("IsBackup") && true.Equals(info.GetProperty("IsBackup"));
+    }
+  }
+
+  /// <summary>Adds a user's default schema (the reference described "DefaultSchema") where one is named.</summary>
+  protected void SetDefaultSchema(IDbObjectModel model, string schemaName)
+  {
+    if (!string.IsNullOrEmpty(schemaName))
+      model.AddReference(CreateLocalReference(schemaName, DbObjectType.Schema, "DefaultSchema"));
+  }
+
+  protected ILocation GetNextFolderName() { return GetLocation(); }
+
+  /// <summary>The defines the queries' #if(...)# parts test: is_backup, is_2008, is_2012.</summary>
+  protected KeyValuePair<string, object> GetIsBackupParameter() { return new KeyValuePair<string, object>("is_backup", IsBackup); }
+
+  protected KeyValuePair<string, object> GetTableNameParameter() { return GetIsBackupParameter(); }
+
+  protected KeyValuePair<string, object> qd5Z63NnK5() { return GetIsBackupParameter(); }
+
+  protected KeyValuePair<string, object> GetIs2008Parameter() { return new KeyValuePair<string, object>("is_2008", IsSqlServer2008OrNewer()); }
+
+  protected KeyValuePair<string, object> GetIs2012Parameter() { return new KeyValuePair<string, object>("is_2012", CheckSqlServer2012()); }
+
+  /// <summary>
+  /// The query text with its #if(...)# #else# #endif# parts kept by the boolean defines given, and each #name# of
+  /// another define replaced by its value.
+  /// </summary>
+  protected static string FormatQuery(string query, params KeyValuePair<string, object>[] defines)
+  {
+    string result = inrNc9y4MVf3h4Hjd8y.ObjectLoaderBase.FormatQuery(query, defines);
+    foreach (KeyValuePair<string, object> define in defines)
+      if (!(define.Value is bool))
+        result = result.Replace("#" + define.Key + "#", System.Convert.ToString(define.Value));
+    return result;
+  }
+
+  protected static string aV2xV29XcR(string query, params KeyValuePair<string, object>[] defines) { return FormatQuery(query, defines); }
+
+  /// <summary>The sys.objects type codes of a kind, as the query's literals.</summary>
+  protected static string ibAxSc99RK(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  /// <summary>The kind of a sys.objects type code; Unknown where none is.</summary>
+  protected static DbObjectType rEDxgSOl4v(string code, bool trim) { return ObjectDescriber.EnsureType(code, trim); }
+
+  /// <summary>Adds to a model a reference to an object by name (a column of its table).</summary>
+  protected IDbObjectReference p7UxuvA55I(IDbObjectModel model, string name, DbObjectType type, string description)
+  {
+    return AddReference(model, name, type, description);
+  }
+
+  protected SqlExtendedPropertyModel addxHxXo5A(IDataReader reader) { return CreateExtendedPropertyModel(reader); }
+
+  /// <summary>The cache that keeps the models' long strings (their definitions).</summary>
+  protected IPropertiesCache WVkxsrSX7h() { return GetPropertiesCache(); }
 
   private bool IsVersion(int version)
   {

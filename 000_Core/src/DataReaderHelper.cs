@@ -24,6 +24,16 @@ internal static class DataReaderHelper
     return DescriberHelper.GetValueOrDefault(reader, column, default(T));
   }
 
+  public static T GetValue<T>(IDataReader reader, string column, T defaultValue)
+  {
+    return DescriberHelper.GetValueOrDefault(reader, column, defaultValue);
+  }
+
+  public static T GetColumnValue<T>(IDataReader reader, string column, T defaultValue)
+  {
+    return DescriberHelper.GetValueOrDefault(reader, column, defaultValue);
+  }
+
   public static IDbObjectModel FindModelByName(IDescribeModelCollection collection, string name, ref int index)
   {
     return DescriberHelper.GetModel(collection, name, ref index);

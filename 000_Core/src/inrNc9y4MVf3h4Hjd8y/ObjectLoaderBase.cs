@@ -56,7 +56,7 @@ namespace inrNc9y4MVf3h4Hjd8y
     /// The query text with its #if(condition)# ... #else# ... #endif# parts kept or dropped: a condition names
     /// defines (true where given as true), with ! for not, &amp;&amp; and ||.
     /// </summary>
-    protected static string FormatQuery(string query, KeyValuePair<string, object>[] defines)
+    protected internal static string FormatQuery(string query, KeyValuePair<string, object>[] defines)
     {
       var values = new Dictionary<string, bool>();
       foreach (KeyValuePair<string, object> define in defines)

@@ -312,7 +312,7 @@ ORDER BY sp.name";
 			// its place.
 			if (permission.Target != null && string.IsNullOrEmpty(permission.Target.Name))
 			{
-				permission.Target.Name = RootModel.Name;
+				((DbObjectReference)permission.Target).Name = RootModel.Name;
 			}
 		}
 	}

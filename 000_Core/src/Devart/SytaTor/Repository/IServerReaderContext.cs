@@ -21,6 +21,9 @@ namespace Devart.SytaTor.Repository
 
     string GetDatabaseName();
 
+    /// <summary>The database the connection opens (the describe's where no database model is read).</summary>
+    string DefaultDatabase { get; }
+
     IDbObjectModel GetRootModel(DbObjectType type);
 
     /// <summary>Keeps the models a reader made, by kind, for the readers that depend on it.</summary>

@@ -65,13 +65,13 @@ namespace Devart.Data.Complete.Descriptions
     }
 
     /// <summary>The type codes of the kinds in a mask, as a list for IN (...).</summary>
-    protected static string GetObjectType(DbObjectType type)
+    protected internal static string GetObjectType(DbObjectType type)
     {
       return string.Join(",", TypeCodes.Where(p => type.Contains(p.Key)).SelectMany(p => p.Value).Select(c => "'" + c + "'"));
     }
 
     /// <summary>The kind of a type code (padded codes are trimmed where trim is set); Unknown where none is.</summary>
-    protected static DbObjectType EnsureType(string code, bool trim)
+    protected internal static DbObjectType EnsureType(string code, bool trim)
     {
       if (trim && code != null)
         code = code.Trim();

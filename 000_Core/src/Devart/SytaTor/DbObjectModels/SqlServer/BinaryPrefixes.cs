@@ -8,6 +8,8 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     Mb,
     Gb,
     Tb,
-    Pers
+    Pers,
+    KibiByte = Kb,
+    Percentage = Pers
   }
 }

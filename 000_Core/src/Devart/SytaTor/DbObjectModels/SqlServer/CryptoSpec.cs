@@ -5,6 +5,8 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   {
     None,
     PasswordSpecified,
-    Regenerate
+    Regenerate,
+    Password = PasswordSpecified,
+    NoSpecification = None
   }
 }

@@ -6,6 +6,8 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     Grant,
     GrantsWithGrant,
     Deny,
-    Revoke
+    Revoke,
+    Unknown,
+    WithGrant = GrantsWithGrant
   }
 }

@@ -10,6 +10,8 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   {
     public T Value { get; set; }
 
+    public T PrimaryValue { get { return Value; } set { Value = value; } }
+
     public T SecondaryValue { get; set; }
 
     public bool SecondaryIsPrimary { get; set; }

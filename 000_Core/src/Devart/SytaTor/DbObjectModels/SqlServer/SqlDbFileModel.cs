@@ -22,6 +22,9 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public bool IsPrimary { get; set; }
 
+    /// <summary>The database's first data file (file_id 1).</summary>
+    public bool IsInitial { get; set; }
+
     public UnitByte? MaxSize { get; set; }
 
     public UnitByte Size { get; set; }

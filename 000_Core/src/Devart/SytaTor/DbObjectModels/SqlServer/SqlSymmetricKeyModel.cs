@@ -14,6 +14,8 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public string IdentityValue { get; set; }
 
+    public bool IsEncryptedByMasterKey { get; set; }
+
     public System.Collections.Generic.List<string> Passwords { get; } = new System.Collections.Generic.List<string>();
   }
 }

@@ -10,6 +10,8 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public string LoginName { get; set; }
 
+    public bool IsWindowUser { get; set; }
+
     public string CertificateName { get; set; }
 
     public string AsymmetricKey { get; set; }

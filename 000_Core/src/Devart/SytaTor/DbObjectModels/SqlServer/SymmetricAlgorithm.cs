@@ -12,6 +12,13 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     DESX,
     AES_128,
     AES_192,
-    AES_256
+    AES_256,
+    Rijndael,
+    Unspecified,
+    Triple_DES = TRIPLE_DES,
+    Triple_DES_3KEY = TRIPLE_DES_3KEY,
+    Aes_128 = AES_128,
+    Aes_192 = AES_192,
+    Aes_256 = AES_256
   }
 }
