@@ -153,7 +153,7 @@ internal abstract class CollectionQueryBase : ServerReaderBase
   protected static string ibAxSc99RK(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
 
   /// <summary>The kind of a sys.objects type code; Unknown where none is.</summary>
-  protected static DbObjectType rEDxgSOl4v(string code, bool trim) { return ObjectDescriber.EnsureType(code, trim); }
+  protected static DbObjectType rEDxgSOl4v(string code, bool trim = true) { return ObjectDescriber.EnsureType(code, trim); }
 
   /// <summary>Adds to a model a reference to an object by name (a column of its table).</summary>
   protected IDbObjectReference p7UxuvA55I(IDbObjectModel model, string name, DbObjectType type, string description)
@@ -165,6 +165,127 @@ internal abstract class CollectionQueryBase : ServerReaderBase
 
   /// <summary>The cache that keeps the models' long strings (their definitions).</summary>
   protected IPropertiesCache WVkxsrSX7h() { return GetPropertiesCache(); }
+
+  protected bool CheckSqlServer2008() { return IsSqlServer2008OrNewer(); }
+
+  protected bool IsSql2008OrLater() { return IsSqlServer2008OrNewer(); }
+
+  protected bool xgAZdcaITn() { return IsSqlServer2008OrNewer(); }
+
+  protected bool IsVersion9OrLater() { return Is2005(); }
+
+  protected bool IsSql2005OrLater() { return Is2005(); }
+
+  protected bool IsSqlServer2005OrNewer() { return Is2005(); }
+
+  protected bool Is2012() { return CheckSqlServer2012(); }
+
+  protected bool Is2012OrLater() { return CheckSqlServer2012(); }
+
+  protected bool Is2012OrNewer() { return CheckSqlServer2012(); }
+
+  protected bool IsSql2012OrLater() { return CheckSqlServer2012(); }
+
+  protected bool IsVersion11OrLater() { return CheckSqlServer2012(); }
+
+  protected bool Is2014OrLater() { return IsVersion(12000000); }
+
+  protected bool IsVersion12OrLater() { return Is2014OrLater(); }
+
+  protected bool XdqZf4RJYL() { return Is2014OrLater(); }
+
+  protected bool IsAzureServer() { return IsAzure(); }
+
+  protected bool IsCommandForBackup() { return IsBackup; }
+
+  protected KeyValuePair<string, object> GetAzureQueryParameter() { return new KeyValuePair<string, object>("is_azure", IsAzure()); }
+
+  protected KeyValuePair<string, object> GetSqlServerAzureCondition() { return GetAzureQueryParameter(); }
+
+  protected KeyValuePair<string, object> AzureParameter() { return GetAzureQueryParameter(); }
+
+  protected KeyValuePair<string, object> GetParentTypeParameter() { return GetAzureQueryParameter(); }
+
+  protected KeyValuePair<string, object> cSJZ49pMXI() { return GetAzureQueryParameter(); }
+
+  protected KeyValuePair<string, object> BackupParameter() { return GetIsBackupParameter(); }
+
+  protected KeyValuePair<string, object> GetIsBackupDirective() { return GetIsBackupParameter(); }
+
+  protected KeyValuePair<string, object> GetSqlServer2008Condition() { return GetIs2008Parameter(); }
+
+  protected KeyValuePair<string, object> K4RZyJn7KL() { return GetIs2008Parameter(); }
+
+  protected KeyValuePair<string, object> GetSqlServer2012Condition() { return GetIs2012Parameter(); }
+
+  protected KeyValuePair<string, object> Is2012Parameter() { return GetIs2012Parameter(); }
+
+  protected KeyValuePair<string, object> GetParentNameParameter() { return GetIs2012Parameter(); }
+
+  protected KeyValuePair<string, object> XCvZ8lgcTN() { return GetIs2012Parameter(); }
+
+  protected KeyValuePair<string, object> GetIs2014Directive() { return new KeyValuePair<string, object>("is_2014", Is2014OrLater()); }
+
+  protected KeyValuePair<string, object> B93ZaFTMjb() { return GetIs2014Directive(); }
+
+  protected KeyValuePair<string, object> wPJZiQ2SqJ() { return new KeyValuePair<string, object>("is_2016", Is2016OrLater()); }
+
+  protected string PreprocessQuery(string query, params KeyValuePair<string, object>[] defines) { return FormatQuery(query, defines); }
+
+  protected string PrepareQuery(string query, params KeyValuePair<string, object>[] defines) { return FormatQuery(query, defines); }
+
+  protected static string InControl(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  protected static string GetSqlValueOfType(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  protected static string GetTypeCodes(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  protected static string ConvertDbTypesToString(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  protected static DbObjectType TypeFromCatalogCode(string code, bool trim = true) { return ObjectDescriber.EnsureType(code, trim); }
+
+  protected static DbObjectType GetTypeFromString(string code, bool trim = true) { return ObjectDescriber.EnsureType(code, trim); }
+
+  /// <summary>The expression a default object binds (its definition).</summary>
+  protected void SetBoundValue(SqlDefaultModel model, string expression) { model.Expression = expression; }
+
+  /// <summary>The location of the models read (the readers call it so).</summary>
+  protected ILocation GetTypeMap() { return GetLocation(); }
+
+  /// <summary>Keeps a model read under its schema (under the second kind too where one is given).</summary>
+  protected void SetSchemaParent(IDbObjectModel model, string schemaName, DbObjectType secondType = null)
+  {
+    model.Parent = CreateLocalReference(schemaName, DbObjectType.Schema);
+    AddModel(model, secondType);
+  }
+
+  protected void SetSchemaAsParent(IDbObjectModel model, string schemaName, DbObjectType secondType = null) { SetSchemaParent(model, schemaName, secondType); }
+
+  protected void CQ3dayWpGN(IDbObjectModel model, string schemaName) { SetSchemaParent(model, schemaName); }
+
+  protected void EnsureSchemaAndRegisterInRepository(IDbObjectModel model, string schemaName, DbObjectType secondType = null) { SetSchemaParent(model, schemaName, secondType); }
+
+  /// <summary>Keeps a model read under the object (of its schema) it belongs to.</summary>
+  protected void AddChildModel(IDbObjectModel model, string schemaName, string parentName)
+  {
+    model.Parent = CreateSchemaReference(schemaName, parentName, DbObjectType.SchemaLevelObjects, null);
+    AddModel(model);
+  }
+
+  protected void zbxJK8GIG(IDbObjectModel model, string schemaName, string parentName) { AddChildModel(model, schemaName, parentName); }
+
+  protected void SetObjectIdentifier(IDbObjectModel model, string schemaName, string parentName) { AddChildModel(model, schemaName, parentName); }
+
+  /// <summary>A reference by name alone, bound later (the readers call it so).</summary>
+  protected IDbObjectReference CreateModelStub(string name, DbObjectType type, string description) { return CreateLocalReference(name, type, description); }
+
+  protected void Add(IDbObjectModel model, DbObjectType secondType) { AddModel(model, secondType); }
+
+  /// <summary>Adds to a model a reference to an item (a column) of the object it belongs to.</summary>
+  protected IDbObjectReference CreateChildReference(IDbObjectModel model, string name, DbObjectType type, string description)
+  {
+    return AddReference(model, name, type, description);
+  }
 
   private bool IsVersion(int version)
   {

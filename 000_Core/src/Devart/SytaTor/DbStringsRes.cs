@@ -10,6 +10,12 @@ namespace Devart.SytaTor
       get { return "AbortWizard"; }
     }
 
+    /// <summary>The name a function's return value takes among its parameters.</summary>
+    public static string ReturnParamName
+    {
+      get { return "ReturnParamName"; }
+    }
+
     public static string Bytes
     {
       get { return "Bytes"; }

@@ -6,6 +6,8 @@ namespace Devart.SytaTor.DbObjectModels
   public enum SortDirection
   {
     Ascending,
-    Descending
+    Descending,
+    Asc = Ascending,
+    Desc = Descending
   }
 }

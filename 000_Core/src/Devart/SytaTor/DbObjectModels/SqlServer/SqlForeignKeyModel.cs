@@ -7,7 +7,7 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   /// A foreign key: the table it refers to ("TargetObject"), the columns it refers to
   /// ("FK_ReferencesColumn") and the name of the key or unique index of that table they match.
   /// </summary>
-  public class SqlForeignKeyModel : DbObjectModel
+  public class SqlForeignKeyModel : ForeignKeyModel, IDbSystemNamedObject
   {
     /// <summary>A model that a script reader names later (its Name is set from the script).</summary>
     public SqlForeignKeyModel(ObjectModelName name, ILocation location)
@@ -16,7 +16,7 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     }
 
     public SqlForeignKeyModel(string name, IDbObjectReference parent = null, ILocation location = null)
-      : base(DbObjectType.ForeignKey, name, parent, location)
+      : base(name, parent, location)
     {
     }
 
@@ -34,6 +34,8 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
     }
 
     public bool IsDisabled { get; set; }
+
+    public bool IsSystemNamed { get; set; }
 
     public bool IsNotForReplication { get; set; }
 

@@ -24,6 +24,8 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public bool IsIncremental { get; set; }
 
+    public System.DateTime? LastUpdated { get; set; }
+
     public bool IsNorecompute { get; set; }
 
     public long SampleValue { get; set; }
