@@ -36,8 +36,7 @@ namespace Tests
       reader.AfterFetch();
     }
 
-    [Fact]
-    public void ServicesAreReadWithTheirOwnerQueueContractsAndProperties()
+    private static ServerReaderContext CreateContext()
     {
       var container = new IocContainer();
       container.SetDefaultNativeContainer();
@@ -47,6 +46,45 @@ namespace Tests
       var context = new ServerReaderContext(container);
       typeof(ServerReaderContext).GetProperty("Info").SetValue(context, new ModelLoadUpInfo(database));
       context.SetRootModel(database);
+      return context;
+    }
+
+    [Fact]
+    public void TableIndexesAreReadWithTheirKeysAndColumns()
+    {
+      ServerReaderContext context = CreateContext();
+      IServerReader indexes = Create("MetadataQueries.TableIndexes.TableIndexConstraintQuery");
+      IServerReader columns = (IServerReader)Activator.CreateInstance(typeof(ServerReaderContext).Assembly.GetType("SqlServerIndexes.IndexColumnsLoader"), DbObjectType.Table);
+      columns.GetType().GetMethod("AddDependency").Invoke(columns, new object[] { indexes.Name });
+      context.AddReader(indexes);
+      context.AddReader(columns);
+      string query = indexes.GetQuery("shop");
+      Assert.Contains("AND o.type IN ('U', 'IT')", query);
+      Assert.DoesNotContain("#if", query);
+
+      Fetch(indexes, "schema_name,parent_name,name,type,is_system_named,index_type,is_unique,fill_factor,filter_definition,file_group",
+        new object[] { "sales", "orders", "ix_orders_total", "IX", false, (byte)2, false, (byte)0, "[total]>(0)", "" },
+        new object[] { "sales", "orders", "pk_orders", "PK", false, (byte)1, true, (byte)80, null, "PRIMARY" });
+      Fetch(columns, "schema_name,object_name,index_name,column_name,is_descending,is_partitioning_column,is_included_column",
+        new object[] { "sales", "orders", "ix_orders_total", "total", true, false, false },
+        new object[] { "sales", "orders", "ix_orders_total", "note", false, false, true },
+        new object[] { "sales", "orders", "pk_orders", "id", false, false, false });
+
+      var pk = context.Models.OfType<SqlRelationalIndexModel>().Single(m => m.Name == "pk_orders");
+      Assert.Equal(new object[] { true, true, 80, "PRIMARY", "orders", "sales" }, new object[] { pk.IsClustered, pk.IsUnique, pk.Fillfactor, pk.Storage.Name, pk.Parent.Name, pk.Parent.Parent.Name });
+      var key = context.Models.OfType<SqlUniqueKeyModel>().Single();
+      Assert.Equal(new object[] { "pk_orders", true, "pk_orders" }, new object[] { key.Name, key.IsPrimary, key.RelatedIndex.Name });
+      Assert.Equal(new[] { "id" }, pk.References.Where(r => r.Description == "TargetColumns").Select(r => r.Name));
+      var ix = context.Models.OfType<SqlRelationalIndexModel>().Single(m => m.Name == "ix_orders_total");
+      Assert.Equal(new object[] { false, "[total]>(0)", SortDirection.Descending, "note" },
+        new object[] { ix.IsClustered, ix.FilterPredicate, ix.SortOrders["total"], ix.References.Single(r => r.Description == "IncludedColumns").Name });
+      Assert.Null(ix.Storage);
+    }
+
+    [Fact]
+    public void ServicesAreReadWithTheirOwnerQueueContractsAndProperties()
+    {
+      ServerReaderContext context = CreateContext();
       IServerReader services = Create("ServiceModelQueries.ServiceModelQuery");
       IServerReader usage = Create("ServiceContractUsageQueries.ServiceContractUsageQuery");
       IServerReader properties = Create("ServiceExtendedProperties.ServicePropertiesQuery");

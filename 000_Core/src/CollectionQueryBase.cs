@@ -269,8 +269,11 @@ internal abstract class CollectionQueryBase : ServerReaderBase
   protected void AddChildModel(IDbObjectModel model, string schemaName, string parentName)
   {
     model.Parent = CreateSchemaReference(schemaName, parentName, DbObjectType.SchemaLevelObjects, null);
-    AddModel(model);
+    AddModel(model, ChildSecondType());
   }
+
+  /// <summary>The kind of object that the items read belong to: they are kept under it too (none here).</summary>
+  protected virtual DbObjectType ChildSecondType() { return null; }
 
   protected void zbxJK8GIG(IDbObjectModel model, string schemaName, string parentName) { AddChildModel(model, schemaName, parentName); }
 

@@ -100,8 +100,10 @@ internal abstract class DefaultConstraintReaderBase : CollectionQueryBase
       model.Parent = new DbObjectReference { Name = container.Name, Type = container.Type, Object = container, Parent = container.Parent, Location = GetLocation() };
     else
       model.Parent = CreateSchemaReference(schemaName, containerName, SqlObjectType, null);
-    AddModel(model);
+    AddModel(model, SqlObjectType);
   }
+
+  protected override DbObjectType ChildSecondType() { return SqlObjectType; }
 
   /// <summary>The object an index belongs to, made by the reader this one depends on (none where it made none).</summary>
   protected virtual IDbObjectModel ResolveParameterType(string id, string name = null)

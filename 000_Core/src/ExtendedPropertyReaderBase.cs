@@ -30,6 +30,8 @@ internal abstract class ExtendedPropertyReaderBase : CollectionQueryBase
     parentIndex = 0;
   }
 
+  protected override DbObjectType ChildSecondType() { return ParentType; }
+
   /// <summary>The model named so under the object of the schema given (an index of a table).</summary>
   protected IDbObjectModel FindParentModel(string name, string objectName, string schemaName)
   {
