@@ -246,6 +246,14 @@ internal abstract class CollectionQueryBase : ServerReaderBase
 
   protected static DbObjectType GetTypeFromString(string code, bool trim = true) { return ObjectDescriber.EnsureType(code, trim); }
 
+  /// <summary>A trigger's order among the triggers of an event, from the row's first and last flags.</summary>
+  protected static TriggerOrder ReadTriggerOrder(IDataReader reader, string firstColumn, string lastColumn)
+  {
+    if (DescriberHelper.GetValueOrDefault(reader, firstColumn, false))
+      return TriggerOrder.First;
+    return DescriberHelper.GetValueOrDefault(reader, lastColumn, false) ? TriggerOrder.Last : TriggerOrder.None;
+  }
+
   /// <summary>The expression a default object binds (its definition).</summary>
   protected void SetBoundValue(SqlDefaultModel model, string expression) { model.Expression = expression; }
 

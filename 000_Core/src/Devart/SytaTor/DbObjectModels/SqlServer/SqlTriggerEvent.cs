@@ -33,6 +33,12 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
       }
     }
 
+    public static SqlTriggerEvent Insert { get { return FromString("INSERT"); } }
+
+    public static SqlTriggerEvent Update { get { return FromString("UPDATE"); } }
+
+    public static SqlTriggerEvent Delete { get { return FromString("DELETE"); } }
+
     /// <summary>The events of a trigger's FOR/AFTER list (none: an empty mask).</summary>
     public static SqlTriggerEvent FromList(IEnumerable<string> list)
     {
