@@ -238,6 +238,8 @@ internal abstract class CollectionQueryBase : ServerReaderBase
 
   protected static string GetSqlValueOfType(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
 
+  protected static string ToTypeString(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
   protected static string GetTypeCodes(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
 
   protected static string ConvertDbTypesToString(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
@@ -286,6 +288,11 @@ internal abstract class CollectionQueryBase : ServerReaderBase
   protected void zbxJK8GIG(IDbObjectModel model, string schemaName, string parentName) { AddChildModel(model, schemaName, parentName); }
 
   protected void SetObjectIdentifier(IDbObjectModel model, string schemaName, string parentName) { AddChildModel(model, schemaName, parentName); }
+
+  protected IDbObjectReference CreateReferenceInType(string name, DbObjectType type, string description, ILocation location)
+  {
+    return CreateReference(name, type, description, location);
+  }
 
   /// <summary>A reference by name alone, bound later (the readers call it so).</summary>
   protected IDbObjectReference CreateModelStub(string name, DbObjectType type, string description) { return CreateLocalReference(name, type, description); }

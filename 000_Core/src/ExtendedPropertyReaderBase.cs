@@ -32,6 +32,9 @@ internal abstract class ExtendedPropertyReaderBase : CollectionQueryBase
 
   protected override DbObjectType ChildSecondType() { return ParentType; }
 
+  /// <summary>Keeps an item read under its object (schema, name).</summary>
+  protected void FillDescribeModel(IDbObjectModel model, string schemaName, string parentName) { AddChildModel(model, schemaName, parentName); }
+
   /// <summary>The model named so under the object of the schema given (an index of a table).</summary>
   protected IDbObjectModel FindParentModel(string name, string objectName, string schemaName)
   {

@@ -24,6 +24,10 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
 
     public ChangeTracking ChangeTrackingState { get; set; }
 
+    public PopulationType CrawlType { get; set; }
+
+    public bool IsDisabled { get; set; }
+
     public StoplistLocation StoplistState { get; set; }
 
     private IDbObjectReference searchPropertyList;

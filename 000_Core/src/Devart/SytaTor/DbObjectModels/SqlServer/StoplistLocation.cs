@@ -5,6 +5,9 @@ namespace Devart.SytaTor.DbObjectModels.SqlServer
   {
     OFF,
     SYSTEM,
-    CUSTOM
+    CUSTOM,
+    Off = OFF,
+    System = SYSTEM,
+    Custom = CUSTOM
   }
 }
