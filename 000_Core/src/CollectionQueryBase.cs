@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Data;
 using Devart.Data.Complete.Descriptions;
 using Devart.SytaTor;
@@ -87,6 +88,221 @@ internal abstract class CollectionQueryBase : ServerReaderBase
   protected IDbObjectReference CreateParentReference(string schemaName, string objectName, string name, DbObjectType type, string description)
   {
     return new DbObjectReference(type, name, CreateSchemaReference(schemaName, objectName, DbObjectType.SchemaLevelObjects, null), description) { Location = GetLocation() };
+  }
+
+  protected bool Is2005OrLater() { return Is2005(); }
+
+  protected bool CheckSqlServer2005() { return Is2005(); }
+
+  protected bool CheckSqlServer2012() { return IsVersion(11000000); }
+
+  protected bool Is2016OrLater() { return IsVersion(13000000); }
+
+  protected bool IsServerVersionEqualOrMoreThanSqlServer2016() { return Is2016OrLater(); }
+
+  protected bool CheckSqlServerAzure() { return IsAzure(); }
+
+  protected bool IsAzureSqlDb() { return IsAzure(); }
+
+  /// <summary>True where the source is a backup file (the server information's IsBackup).</summary>
+  protected bool IsBackup
+  {
+    get
+    {
+      IServerInformation info = GetServerInfo();
+      return info != null && info.IsPropertySupported("IsBackup") && true.Equals(info.GetProperty("IsBackup"));
+    }
+  }
+
+  /// <summary>Adds a user's default schema (the reference described "DefaultSchema") where one is named.</summary>
+  protected void SetDefaultSchema(IDbObjectModel model, string schemaName)
+  {
+    if (!string.IsNullOrEmpty(schemaName))
+      model.AddReference(CreateLocalReference(schemaName, DbObjectType.Schema, "DefaultSchema"));
+  }
+
+  protected ILocation GetNextFolderName() { return GetLocation(); }
+
+  /// <summary>The defines the queries' #if(...)# parts test: is_backup, is_2008, is_2012.</summary>
+  protected KeyValuePair<string, object> GetIsBackupParameter() { return new KeyValuePair<string, object>("is_backup", IsBackup); }
+
+  protected KeyValuePair<string, object> GetTableNameParameter() { return GetIsBackupParameter(); }
+
+  protected KeyValuePair<string, object> qd5Z63NnK5() { return GetIsBackupParameter(); }
+
+  protected KeyValuePair<string, object> GetIs2008Parameter() { return new KeyValuePair<string, object>("is_2008", IsSqlServer2008OrNewer()); }
+
+  protected KeyValuePair<string, object> GetIs2012Parameter() { return new KeyValuePair<string, object>("is_2012", CheckSqlServer2012()); }
+
+  /// <summary>
+  /// The query text with its #if(...)# #else# #endif# parts kept by the boolean defines given, and each #name# of
+  /// another define replaced by its value.
+  /// </summary>
+  protected static string FormatQuery(string query, params KeyValuePair<string, object>[] defines)
+  {
+    string result = inrNc9y4MVf3h4Hjd8y.ObjectLoaderBase.FormatQuery(query, defines);
+    foreach (KeyValuePair<string, object> define in defines)
+      if (!(define.Value is bool))
+        result = result.Replace("#" + define.Key + "#", System.Convert.ToString(define.Value));
+    return result;
+  }
+
+  protected static string aV2xV29XcR(string query, params KeyValuePair<string, object>[] defines) { return FormatQuery(query, defines); }
+
+  /// <summary>The sys.objects type codes of a kind, as the query's literals.</summary>
+  protected static string ibAxSc99RK(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  /// <summary>The kind of a sys.objects type code; Unknown where none is.</summary>
+  protected static DbObjectType rEDxgSOl4v(string code, bool trim = true) { return ObjectDescriber.EnsureType(code, trim); }
+
+  /// <summary>Adds to a model a reference to an object by name (a column of its table).</summary>
+  protected IDbObjectReference p7UxuvA55I(IDbObjectModel model, string name, DbObjectType type, string description)
+  {
+    return AddReference(model, name, type, description);
+  }
+
+  protected SqlExtendedPropertyModel addxHxXo5A(IDataReader reader) { return CreateExtendedPropertyModel(reader); }
+
+  /// <summary>The cache that keeps the models' long strings (their definitions).</summary>
+  protected IPropertiesCache WVkxsrSX7h() { return GetPropertiesCache(); }
+
+  protected bool CheckSqlServer2008() { return IsSqlServer2008OrNewer(); }
+
+  protected bool IsSql2008OrLater() { return IsSqlServer2008OrNewer(); }
+
+  protected bool xgAZdcaITn() { return IsSqlServer2008OrNewer(); }
+
+  protected bool IsVersion9OrLater() { return Is2005(); }
+
+  protected bool IsSql2005OrLater() { return Is2005(); }
+
+  protected bool IsSqlServer2005OrNewer() { return Is2005(); }
+
+  protected bool Is2012() { return CheckSqlServer2012(); }
+
+  protected bool Is2012OrLater() { return CheckSqlServer2012(); }
+
+  protected bool Is2012OrNewer() { return CheckSqlServer2012(); }
+
+  protected bool IsSql2012OrLater() { return CheckSqlServer2012(); }
+
+  protected bool IsVersion11OrLater() { return CheckSqlServer2012(); }
+
+  protected bool Is2014OrLater() { return IsVersion(12000000); }
+
+  protected bool IsVersion12OrLater() { return Is2014OrLater(); }
+
+  protected bool XdqZf4RJYL() { return Is2014OrLater(); }
+
+  protected bool IsAzureServer() { return IsAzure(); }
+
+  protected bool IsCommandForBackup() { return IsBackup; }
+
+  protected KeyValuePair<string, object> GetAzureQueryParameter() { return new KeyValuePair<string, object>("is_azure", IsAzure()); }
+
+  protected KeyValuePair<string, object> GetSqlServerAzureCondition() { return GetAzureQueryParameter(); }
+
+  protected KeyValuePair<string, object> AzureParameter() { return GetAzureQueryParameter(); }
+
+  protected KeyValuePair<string, object> GetParentTypeParameter() { return GetAzureQueryParameter(); }
+
+  protected KeyValuePair<string, object> cSJZ49pMXI() { return GetAzureQueryParameter(); }
+
+  protected KeyValuePair<string, object> BackupParameter() { return GetIsBackupParameter(); }
+
+  protected KeyValuePair<string, object> GetIsBackupDirective() { return GetIsBackupParameter(); }
+
+  protected KeyValuePair<string, object> GetSqlServer2008Condition() { return GetIs2008Parameter(); }
+
+  protected KeyValuePair<string, object> K4RZyJn7KL() { return GetIs2008Parameter(); }
+
+  protected KeyValuePair<string, object> GetSqlServer2012Condition() { return GetIs2012Parameter(); }
+
+  protected KeyValuePair<string, object> Is2012Parameter() { return GetIs2012Parameter(); }
+
+  protected KeyValuePair<string, object> GetParentNameParameter() { return GetIs2012Parameter(); }
+
+  protected KeyValuePair<string, object> XCvZ8lgcTN() { return GetIs2012Parameter(); }
+
+  protected KeyValuePair<string, object> GetIs2014Directive() { return new KeyValuePair<string, object>("is_2014", Is2014OrLater()); }
+
+  protected KeyValuePair<string, object> B93ZaFTMjb() { return GetIs2014Directive(); }
+
+  protected KeyValuePair<string, object> wPJZiQ2SqJ() { return new KeyValuePair<string, object>("is_2016", Is2016OrLater()); }
+
+  protected string PreprocessQuery(string query, params KeyValuePair<string, object>[] defines) { return FormatQuery(query, defines); }
+
+  protected string PrepareQuery(string query, params KeyValuePair<string, object>[] defines) { return FormatQuery(query, defines); }
+
+  protected static string InControl(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  protected static string GetSqlValueOfType(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  protected static string ToTypeString(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  protected static string GetTypeCodes(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  protected static string ConvertDbTypesToString(DbObjectType type) { return ObjectDescriber.GetObjectType(type); }
+
+  protected static DbObjectType TypeFromCatalogCode(string code, bool trim = true) { return ObjectDescriber.EnsureType(code, trim); }
+
+  protected static DbObjectType GetTypeFromString(string code, bool trim = true) { return ObjectDescriber.EnsureType(code, trim); }
+
+  /// <summary>A trigger's order among the triggers of an event, from the row's first and last flags.</summary>
+  protected static TriggerOrder ReadTriggerOrder(IDataReader reader, string firstColumn, string lastColumn)
+  {
+    if (DescriberHelper.GetValueOrDefault(reader, firstColumn, false))
+      return TriggerOrder.First;
+    return DescriberHelper.GetValueOrDefault(reader, lastColumn, false) ? TriggerOrder.Last : TriggerOrder.None;
+  }
+
+  /// <summary>The expression a default object binds (its definition).</summary>
+  protected void SetBoundValue(SqlDefaultModel model, string expression) { model.Expression = expression; }
+
+  /// <summary>The location of the models read (the readers call it so).</summary>
+  protected ILocation GetTypeMap() { return GetLocation(); }
+
+  /// <summary>Keeps a model read under its schema (under the second kind too where one is given).</summary>
+  protected void SetSchemaParent(IDbObjectModel model, string schemaName, DbObjectType secondType = null)
+  {
+    model.Parent = CreateLocalReference(schemaName, DbObjectType.Schema);
+    AddModel(model, secondType);
+  }
+
+  protected void SetSchemaAsParent(IDbObjectModel model, string schemaName, DbObjectType secondType = null) { SetSchemaParent(model, schemaName, secondType); }
+
+  protected void CQ3dayWpGN(IDbObjectModel model, string schemaName) { SetSchemaParent(model, schemaName); }
+
+  protected void EnsureSchemaAndRegisterInRepository(IDbObjectModel model, string schemaName, DbObjectType secondType = null) { SetSchemaParent(model, schemaName, secondType); }
+
+  /// <summary>Keeps a model read under the object (of its schema) it belongs to.</summary>
+  protected void AddChildModel(IDbObjectModel model, string schemaName, string parentName)
+  {
+    model.Parent = CreateSchemaReference(schemaName, parentName, DbObjectType.SchemaLevelObjects, null);
+    AddModel(model, ChildSecondType());
+  }
+
+  /// <summary>The kind of object that the items read belong to: they are kept under it too (none here).</summary>
+  protected virtual DbObjectType ChildSecondType() { return null; }
+
+  protected void zbxJK8GIG(IDbObjectModel model, string schemaName, string parentName) { AddChildModel(model, schemaName, parentName); }
+
+  protected void SetObjectIdentifier(IDbObjectModel model, string schemaName, string parentName) { AddChildModel(model, schemaName, parentName); }
+
+  protected IDbObjectReference CreateReferenceInType(string name, DbObjectType type, string description, ILocation location)
+  {
+    return CreateReference(name, type, description, location);
+  }
+
+  /// <summary>A reference by name alone, bound later (the readers call it so).</summary>
+  protected IDbObjectReference CreateModelStub(string name, DbObjectType type, string description) { return CreateLocalReference(name, type, description); }
+
+  protected void Add(IDbObjectModel model, DbObjectType secondType) { AddModel(model, secondType); }
+
+  /// <summary>Adds to a model a reference to an item (a column) of the object it belongs to.</summary>
+  protected IDbObjectReference CreateChildReference(IDbObjectModel model, string name, DbObjectType type, string description)
+  {
+    return AddReference(model, name, type, description);
   }
 
   private bool IsVersion(int version)
