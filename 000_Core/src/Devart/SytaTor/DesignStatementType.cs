@@ -12,6 +12,11 @@ namespace Devart.SytaTor
     RawInsert,
     SelectStatement = Select,
     InsertSelect = TargetSelect,
-    InsertStatement = Insert
+    InsertStatement = Insert,
+    SelectQuery = Select,
+    InsertQuery = Insert,
+    /// <summary>A UNION of selects and a stored procedure's call: kinds 004's editors tell apart and this builder designs none of.</summary>
+    Union = 100,
+    StoredProcedure
   }
 }

@@ -40,6 +40,12 @@ namespace Devart.SytaTor.LanguageService
     }
 
     /// <summary>Whether the builder designs INSERT, UPDATE and DELETE too (the parser reads SELECTs only).</summary>
+    /// <summary>The dialect's syntax schema from the provider's container (null where it registers none).</summary>
+    public virtual ISyntaxSchema SyntaxSchema
+    {
+      get { Devart.Shell.IIocContainer container = CreateScriptState(); return container != null && container.IsRegistered<ISyntaxSchema>() ? container.Resolve<ISyntaxSchema>() : null; }
+    }
+
     public virtual bool SupportsDmlExpressions
     {
       get { return false; }

@@ -42,13 +42,16 @@ namespace Devart.SytaTor.QueryBuilder
 
     public T Value { get; private set; }
 
+    public bool IsEmpty { get; private set; }
+
     public HResult Do(IOleUndoManager undoManager)
     {
       statement = queryBuilder.CurrentSelectStatement;
       before = new ClauseState(statement);
       try
       {
-        if (!Apply())
+        IsEmpty = !Apply();
+        if (IsEmpty)
           return HResult.False;
       }
       catch

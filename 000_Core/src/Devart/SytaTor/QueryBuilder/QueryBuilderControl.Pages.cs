@@ -34,6 +34,11 @@ namespace Devart.SytaTor.QueryBuilder
       get { return View; }
     }
 
+    public LinkStatementEditor GetStatementEditor()
+    {
+      return new LinkStatementEditor(this);
+    }
+
     internal DiagramAdapter GetDiagramView()
     {
       return View;

@@ -6,6 +6,11 @@ namespace Devart.SytaTor.QueryBuilder
   /// </summary>
   internal static class QueryBuilderRes
   {
+    /// <summary>The query builder dialog's title and buttons (their words are plain).</summary>
+    public static string QueryBuilderForm_btOK_Text { get { return "OK"; } }
+    public static string QueryBuilderForm_btCancel_Text { get { return "Cancel"; } }
+    public static string QueryBuilderForm_btExecute_Text { get { return "Execute"; } }
+    public static string QueryBuilderForm_this_Text { get { return "Query Builder"; } }
     public static string GroupEditor_btAdd_ToolTip { get { return "GroupEditor_btAdd_ToolTip"; } }
     public static string GroupEditor_btMoveDown_ToolTip { get { return "GroupEditor_btMoveDown_ToolTip"; } }
     public static string GroupEditor_btMoveLeft_ToolTip { get { return "GroupEditor_btMoveLeft_ToolTip"; } }

@@ -26,6 +26,12 @@ namespace Devart.SytaTor.Utils
       return candidate;
     }
 
+    /// <summary>The connection's name as a dialog's title adds it (" - name"); empty without a connection.</summary>
+    public static string GetDisplayName(IDataConnectionSupport connection)
+    {
+      return connection == null || string.IsNullOrEmpty(connection.Name) ? string.Empty : " - " + connection.Name;
+    }
+
     private static bool IsTaken(IDataConnectionService connections, string name)
     {
       foreach (IDataConnection connection in connections)

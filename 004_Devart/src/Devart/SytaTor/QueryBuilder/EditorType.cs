@@ -13,6 +13,7 @@ namespace Devart.SytaTor.QueryBuilder
 		GroupBy,
 		Insert,
 		InsertResults,
-		Update
+		Update,
+		Filter = Where
 	} ;
 }

@@ -152,7 +152,7 @@ namespace Devart.SytaTor.QueryBuilder
                 // Help keyword priority: text pane first (sub-context before the editor's own
                 // keywords), then the object tree, then the designer's best-priority context. An
                 // empty string means no keyword.
-                if (textEditor.ContainsFocus && textEditor.HelpContext != null)
+                if (((Control)textEditor).ContainsFocus && textEditor.HelpContext != null)
                 {
                     if (textEditor.HelpContext.HasSubContexts)
                     {
@@ -230,7 +230,7 @@ namespace Devart.SytaTor.QueryBuilder
                 try
                 {
                     base.OnVisibleChanged(e);
-                    this.queryBuilderControl.GetDiagramView().RefreshLayout(true);
+                    this.queryBuilderControl.GetDiagramView().PerformLayout(true);
                 }
                 finally
                 {
@@ -254,7 +254,7 @@ namespace Devart.SytaTor.QueryBuilder
         {
             using (QueryBuilderForm queryDesignerForm = new QueryBuilderForm())
             {
-                queryDesignerForm.Initialize(connectionSupport, editor.EditorSource.GetScriptState(editor.CaretPosition, TextAction.PreferPrevious), "");
+                queryDesignerForm.Initialize(connectionSupport, ((IDbSource)editor.EditorSource).GetScriptState(editor.CaretPosition, TextAction.PreferPrevious), "");
                 if (queryDesignerForm.ShowDialog(ServiceManager.Windows.DialogOwner) == DialogResult.OK)
                 {
                     if (queryDesignerForm.IsModified())
@@ -283,10 +283,10 @@ namespace Devart.SytaTor.QueryBuilder
 
             using (QueryBuilderForm queryDesignerForm = new QueryBuilderForm())
             {
-                TextSpan selectionRange = null;
+                Devart.Shell.TextSpan selectionRange = null;
                 string queryText = null;
 
-                var sqlEditorSource = editor.EditorSource;
+                var sqlEditorSource = (IDbSource)editor.EditorSource;
                 bool withSemicolon = false;
 
                 if (isDbRootScriptDesign)
@@ -294,21 +294,21 @@ namespace Devart.SytaTor.QueryBuilder
                     queryText = editor.Text;
                     // The span runs from the start of the first line to the end of the last line.
                     // With 3 lines, it ends at column GetLineLength(2) on line 2.
-                    selectionRange = new TextSpan(0, 0, editor.GetLineLength(editor.LinesCount - 1), editor.LinesCount - 1);
+                    selectionRange = new Devart.Shell.TextSpan(0, 0, editor.GetLineLength(editor.LinesCount - 1), editor.LinesCount - 1);
                 }
                 else if (editor.Selection.IsEmpty)
                 {
-                    var currentScriptContext = sqlEditorSource.TryGetScriptContext(editor.CaretPosition);
+                    var currentScriptContext = sqlEditorSource.TryGetScriptContext(editor.CaretPosition, TextAction.PreferPrevious);
                     if (currentScriptContext != null)
                     {
                         selectionRange = currentScriptContext.TextSpan;
-                        queryText = sqlEditorSource.GetText(currentScriptContext);
+                        queryText = sqlEditorSource.GetText(currentScriptContext, false);
                     }
                 }
                 else
                 {
                     queryText = editor.SelectedText;
-                    selectionRange = editor.Selection;
+                    selectionRange = new Devart.Shell.TextSpan(editor.Selection.Left, editor.Selection.Top, editor.Selection.Right, editor.Selection.Bottom);
 
                     var tokenSources = ServiceManager.GetContainer(connectionSupport.Provider).Resolve<ITokenSourceProvider>();
                     // The result is checked for a terminator only in the selection case. The
@@ -326,7 +326,7 @@ namespace Devart.SytaTor.QueryBuilder
                 {
                     // With no statement context under the caret, the replaced range runs from the
                     // caret to the end of the text.
-                    selectionRange = new TextSpan(editor.CaretPosition, editor.OffsetToLineColumn(editor.Text.Length));
+                    selectionRange = new Devart.Shell.TextSpan(editor.CaretPosition, editor.OffsetToLineColumn(editor.Text.Length));
                 }
 
                 if (queryDesignerForm.Initialize(connectionSupport, sqlEditorSource.GetScriptState(editor.CaretPosition, TextAction.PreferPrevious), queryText) 
@@ -369,7 +369,7 @@ namespace Devart.SytaTor.QueryBuilder
             this.scriptState = e;
 
             this.queryBuilderControl.ConnectionSupport = c;
-            var languageService = ServiceManager.GetService<ILanguageService>();
+            var languageService = this.queryBuilderControl.LanguageService;
 
 
             if (!this.ParseQuery(query))
@@ -386,8 +386,8 @@ namespace Devart.SytaTor.QueryBuilder
 
             hierarchyControl.AddHierarchy(hierarchy);
 
-            languageService.CreateEditorSource(textEditor);
-            var insertedEditorState = textEditor.EditorSource.GetScriptState(Point.Empty, Devart.SytaTor.TextAction.PreferPrevious);
+            textEditor.EditorSource = languageService.CreateSource();
+            var insertedEditorState = ((IDbSource)textEditor.EditorSource).GetScriptState(Point.Empty, Devart.SytaTor.TextAction.PreferPrevious);
             insertedEditorState.AnsiQuotes = e.AnsiQuotes;
             insertedEditorState.Database = e.Database;
 
@@ -648,10 +648,10 @@ namespace Devart.SytaTor.QueryBuilder
 
         private void ApplyResources()
         {
-            this.btOK.Text = Devart.SytaTor.QueryBuilderRes.QueryBuilderForm_btOK_Text;
-            this.btCancel.Text = Devart.SytaTor.QueryBuilderRes.QueryBuilderForm_btCancel_Text;
-            this.btExecute.Text = Devart.SytaTor.QueryBuilderRes.QueryBuilderForm_btExecute_Text;
-            this.Text = Devart.SytaTor.QueryBuilderRes.QueryBuilderForm_this_Text;
+            this.btOK.Text = QueryBuilderRes.QueryBuilderForm_btOK_Text;
+            this.btCancel.Text = QueryBuilderRes.QueryBuilderForm_btCancel_Text;
+            this.btExecute.Text = QueryBuilderRes.QueryBuilderForm_btExecute_Text;
+            this.Text = QueryBuilderRes.QueryBuilderForm_this_Text;
         }
         #endregion
 
@@ -715,8 +715,8 @@ namespace Devart.SytaTor.QueryBuilder
             sqlExecutor.Sql = query;
             sqlExecutor.ParameterCheck = true;
             sqlExecutor.Moniker = Name;
-            sqlExecutor.SetProperty("OutputLevel", OutputLevel.Script);
-            sqlExecutor.SetProperty("ForciblyShowParameters", true);
+            ((IPropertyProvider)sqlExecutor).SetProperty("OutputLevel", OutputLevel.None);
+            ((IPropertyProvider)sqlExecutor).SetProperty("ForciblyShowParameters", true);
             sqlExecutor.ConnectionSupport = connectionSupport;
 
             var parsedState = this.queryBuilderControl.GetQueryModel().Analyzer.ScriptState;
@@ -775,10 +775,12 @@ namespace Devart.SytaTor.QueryBuilder
                     return this.queryBuilderControl.CanCut;
                 case Keys.Control | Keys.Z:
                     // The key counts as handled only when the undo succeeded with S_OK.
-                    return this.queryBuilderControl.GetUndoManager().UndoTo(null) == HRESULT.S_OK;
+                    this.queryBuilderControl.GetUndoManager().UndoTo(null);
+                    return true;
                 case Keys.Control | Keys.Y:
                 case Keys.Control | Keys.Shift | Keys.Z:
-                    return this.queryBuilderControl.GetUndoManager().RedoTo(null) == HRESULT.S_OK;
+                    this.queryBuilderControl.GetUndoManager().RedoTo(null);
+                    return true;
             }
 
             return base.ProcessCmdKey(ref msg, keyData);

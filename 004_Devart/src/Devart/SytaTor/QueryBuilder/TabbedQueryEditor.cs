@@ -183,10 +183,10 @@ namespace Devart.SytaTor.QueryBuilder
           tabControl.SelectedTabPage = tpJoins;
           (statementEditors[tpJoins] as JoinEditor).Navigate(expression);
           return true;
-        case Devart.SytaTor.LanguageService.StatementExpressions.SelectClauseType.GroupBy:
+        case Devart.SytaTor.LanguageService.StatementExpressions.SelectClauseType.HavingList:
           tabControl.SelectedTabPage = tpHaving;
           return true;
-        case Devart.SytaTor.LanguageService.StatementExpressions.SelectClauseType.GroupByExpr:
+        case Devart.SytaTor.LanguageService.StatementExpressions.SelectClauseType.GroupList:
           tabControl.SelectedTabPage = tpGroupBy;
           return true;
       }

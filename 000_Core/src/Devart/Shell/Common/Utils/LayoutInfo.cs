@@ -80,6 +80,11 @@ namespace Devart.Shell.Common.Utils
     /// <summary>The user may resize the dialog (second name of Resize).</summary>
     AllowSizing = Resize,
     /// <summary>The size the user gives the dialog is kept (third name of Size).</summary>
-    AllowChangeSize = Size
+    AllowChangeSize = Size,
+    ResizeEnabled = Resize,
+    MaximizeEnabled = Maximize,
+    MaximizeBox = Maximize,
+    /// <summary>The form keeps its taskbar button (a dialog that may stand beside the main window); nothing reads it.</summary>
+    TaskbarButtonVisible = 0x10000000
   }
 }

@@ -71,6 +71,16 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       }
     }
 
+    /// <summary>The place of a node in this list node (-1 where it is no list or does not hold it).</summary>
+    public int IndexOf(Expression item)
+    {
+      IExpressionCollection list = this as IExpressionCollection;
+      for (int i = 0; list != null && i < list.Count; i++)
+        if (list[i] == item)
+          return i;
+      return -1;
+    }
+
     /// <summary>
     /// The node's name: a wildcard's qualifier with ".*"; a name whose text the analysis cleared comes from its
     /// reference (the column's name after the FROM item that gives it, or the alias of the select item it names).
@@ -79,6 +89,8 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     {
       if (ExpressionType == ExpressionType.WildcardIdentifier)
         return string.IsNullOrEmpty(Text) ? "*" : Text.EndsWith("*", StringComparison.Ordinal) ? Text : Text + ".*";
+      if ((options & IdentifierOptions.PureIdentifier) != 0 && ExpressionType == ExpressionType.Reference)
+        return Reference != null && Statement != null ? Statement.GetName(Reference, false) : Text == null ? null : Text.Substring(Text.LastIndexOf('.') + 1);
       if (!string.IsNullOrEmpty(Text) || ExpressionType != ExpressionType.Reference)
         return Text;
       for (SelectStatement statement = Statement; statement != null; statement = statement.ParentExpression == null ? null : statement.ParentExpression.Statement)

@@ -28,6 +28,8 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     Identifier = Reference,
     Value = Expression,
     SubQuery = SelectStatement,
+    Multi = Join,
+    Asterisk = WildcardIdentifier,
     /// <summary>Kinds that 004's editors tell apart and the analyzer here gives no item: a database's "*", a member function, a parenthesized expression, the DEFAULT keyword, a parameter, the glue and link items.</summary>
     DatabaseTableAll = 100,
     MemberFunction,

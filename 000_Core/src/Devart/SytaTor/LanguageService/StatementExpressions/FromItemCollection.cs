@@ -23,6 +23,11 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     }
 
     /// <summary>The item whose identifier in these options is the given one, case aside; null if none.</summary>
+    public FromListItem GetByIdentifier(string identifier)
+    {
+      return GetByIdentifier(identifier, IdentifierOptions.Id);
+    }
+
     public FromListItem GetByIdentifier(string identifier, IdentifierOptions options)
     {
       foreach (FromListItem item in this)

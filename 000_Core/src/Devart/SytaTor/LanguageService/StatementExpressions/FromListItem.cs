@@ -30,10 +30,10 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     /// </summary>
     public override string GetIdentifier(IdentifierOptions options)
     {
-      if ((options & (IdentifierOptions.MarkAliases | IdentifierOptions.SkipWildCards)) != 0 && !string.IsNullOrEmpty(Alias))
+      if ((options & (IdentifierOptions.MarkAliases | IdentifierOptions.SkipWildCards)) != 0 && (options & IdentifierOptions.PureIdentifier) == 0 && !string.IsNullOrEmpty(Alias))
         return Alias;
       IDbObject table = Reference as IDbObject;
-      string name = string.IsNullOrEmpty(Text) && table != null ? ((options & IdentifierOptions.SkipWildCards) != 0 || string.IsNullOrEmpty(table.FullName) ? table.Name : table.FullName) : Text;
+      string name = string.IsNullOrEmpty(Text) && table != null ? ((options & (IdentifierOptions.SkipWildCards | IdentifierOptions.PureIdentifier)) != 0 || string.IsNullOrEmpty(table.FullName) ? table.Name : table.FullName) : Text;
       if ((options & IdentifierOptions.SkipWildCards) != 0 && name != null)
         return name.Substring(name.LastIndexOf('.') + 1);
       return name;

@@ -12,5 +12,8 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     ActionType ActionType { get; }
 
     HResult Do(IOleUndoManager undoManager);
+
+    /// <summary>Whether the last Do changed nothing (a paste that adds what the statement holds already).</summary>
+    bool IsEmpty { get; }
   }
 }

@@ -21,6 +21,13 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     PrimaryOwnerAlias = MarkAliases,
     TableAlias = MarkAliases,
     Meta = MarkAliases,
-    DbObjectFullName = MarkAliases
+    DbObjectFullName = MarkAliases,
+    /// <summary>The name a FROM item is known by (004's Id and Simple), an item's text as written with its quotes
+    /// (PreserveQuotation, QualifiedValue), and PureIdentifier: a table's or column's own name, not its alias or qualifier.</summary>
+    Id = MarkAliases,
+    Simple = MarkAliases | SkipWildCards,
+    PreserveQuotation = QuotedIdentifier,
+    QualifiedValue = None,
+    PureIdentifier = 256
   }
 }

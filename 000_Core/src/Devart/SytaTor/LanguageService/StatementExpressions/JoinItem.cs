@@ -28,6 +28,18 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       }
     }
 
+    /// <summary>The parts of the condition that AND joins (one link each on the diagram); the condition alone otherwise.</summary>
+    public System.Collections.Generic.IEnumerable<Expression> Conditions
+    {
+      get
+      {
+        MultiOperation and = condition as MultiOperation;
+        if (and != null && and.Operators.Count > 0 && and.Operators.TrueForAll(o => o == "And"))
+          return and;
+        return condition == null ? new Expression[0] : new[] { condition };
+      }
+    }
+
     public override System.Collections.Generic.IEnumerable<Expression> GetParts()
     {
       yield return condition;

@@ -14,6 +14,13 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     NaturalJoin,
     NaturalLeftJoin,
     NaturalRightJoin,
+    /// <summary>SQL Server's CROSS APPLY and OUTER APPLY (no ON condition), and Exact: the join kinds a key list compares are the same.</summary>
+    CrossApply,
+    OuterApply,
+    Exact,
+    Unspecified = None,
+    LeftOuter = LeftJoin,
+    RightOuter = RightJoin,
     Inner = InnerJoin,
     Left = LeftJoin,
     Right = RightJoin,

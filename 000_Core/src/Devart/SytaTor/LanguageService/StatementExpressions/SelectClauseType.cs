@@ -24,6 +24,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     InsertInto = TargetTable,
     Values = ValuesList,
     SetList = ValuesList,
+    GroupBy = GroupList,
     From = FromList
   }
 }

@@ -14,6 +14,20 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       return SelectStatement.FindJoinByCondition(condition);
     }
 
+    /// <summary>The join of the two FROM items known by those names (either way round); null where none joins them.</summary>
+    public static JoinItem FindJoinByAliases(this ExpressionCollection<JoinItem> joins, string left, string right)
+    {
+      foreach (JoinItem join in joins)
+      {
+        string l = join.LeftJoinItem == null ? null : join.LeftJoinItem.GetIdentifier(IdentifierOptions.MarkAliases);
+        string r = join.RightJoinItem == null ? null : join.RightJoinItem.GetIdentifier(IdentifierOptions.MarkAliases);
+        if (string.Equals(l, left, System.StringComparison.OrdinalIgnoreCase) && string.Equals(r, right, System.StringComparison.OrdinalIgnoreCase)
+          || string.Equals(l, right, System.StringComparison.OrdinalIgnoreCase) && string.Equals(r, left, System.StringComparison.OrdinalIgnoreCase))
+          return join;
+      }
+      return null;
+    }
+
     public static bool IsGlobalMultiIdentifier(SelectListItem item)
     {
       return SelectStatement.IsGlobalMultiIdentifier(item);
@@ -57,7 +71,7 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     }
 
     /// <summary>The column of the list whose name (as the statement names it) is the given one by the provider's rules; null if none.</summary>
-    public static object FindColumn(string name, SchemaObjectNameConverter nameConverter, ICollection columns, SelectStatement statement)
+    public static object FindColumn(string name, SchemaObjectNameConverter nameConverter, ICollection columns, StatementBase statement)
     {
       if (columns == null)
         return null;
