@@ -51,6 +51,16 @@ namespace Devart.SytaTor
     RevisionId,
     FileInVersionControlPath,
     HistoryRepositoryInfo,
-    ZipReceivedRevision
+    ZipReceivedRevision,
+
+    /// <summary>The query builder's table choosers: the object chosen (SelectedObject, Table, DestinationTable) and the
+    /// chooser form's layout (its connection panel, the destinations it shows, how a changed structure is updated).</summary>
+    SelectedObject,
+    Table,
+    DestinationTable,
+    ConnectControlPanel,
+    ShowedDestinations,
+    UpdateStructureMethod,
+    ConnectionPanelHeight
   }
 }

@@ -15,5 +15,11 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     public object Column { get; private set; }
 
     public string FullValidateName { get; private set; }
+
+    /// <summary>The name a clause names the column by: after its FROM item's alias or name.</summary>
+    public string GetSufficientName(string currentDatabase, bool fullName)
+    {
+      return FullValidateName;
+    }
   }
 }

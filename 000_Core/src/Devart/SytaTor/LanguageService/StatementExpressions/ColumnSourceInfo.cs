@@ -57,6 +57,13 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     /// The source's name as a reader needs it: the table's alias where it has one (unless the full name is asked
     /// for), else schema and table, with the database before them where it is not the current one.
     /// </summary>
+    /// <summary>The column's name after the least of its source that names it in the current database.</summary>
+    public string GetSufficientName(string currentDatabase, bool fullName)
+    {
+      string source = GetSufficientSourceName(currentDatabase, fullName);
+      return string.IsNullOrEmpty(source) ? ValidatedName : source + "." + ValidatedName;
+    }
+
     public string GetSufficientSourceName(string currentDatabase, bool fullName)
     {
       if (!fullName && (!string.IsNullOrEmpty(tableAlias) || fromSubquery))

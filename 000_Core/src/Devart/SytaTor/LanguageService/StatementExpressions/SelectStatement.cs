@@ -474,6 +474,45 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       }
     }
 
+    /// <summary>The columns of each FROM item by its table (the select editor's column list: each after its item's alias).</summary>
+    public Dictionary<ITableSourceInfo, List<ColumnSourceInfo>> GetAvailableColumnsByTables(bool validated)
+    {
+      var result = new Dictionary<ITableSourceInfo, List<ColumnSourceInfo>>();
+      foreach (FromListItem item in FromList)
+        result[item.TableInfo] = item.Columns.Cast<object>().Select(column => new ColumnSourceInfo(NameConverter, null, null, null, GetName(column, false), null,
+          item.GetIdentifier(IdentifierOptions.MarkAliases | IdentifierOptions.SkipWildCards), ColumnSourceType.Unknown, item.Expression is SelectStatement)).ToList();
+      return result;
+    }
+
+    /// <summary>The aggregate function call in the expression (COUNT, SUM... of the language's functions); null where it calls none.</summary>
+    public FunctionOperation ExtractAggregateFunction(Expression expression)
+    {
+      FunctionOperation function = expression as FunctionOperation;
+      if (function != null && Functions != null && Functions.GetFunctions("Aggregate").Any(f => string.Equals(f.Name, function.Function, StringComparison.OrdinalIgnoreCase)))
+        return function;
+      foreach (Expression part in expression == null ? Enumerable.Empty<Expression>() : expression.GetParts())
+      {
+        FunctionOperation found = ExtractAggregateFunction(part);
+        if (found != null)
+          return found;
+      }
+      return null;
+    }
+
+    /// <summary>Checks a FROM item's new alias: a subquery needs one, and no other item may be known by it (MessageException).</summary>
+    public void CheckFromListItem(string alias, FromListItem item, bool isTable)
+    {
+      if (string.IsNullOrWhiteSpace(alias))
+      {
+        if (!isTable)
+          throw new MessageException("A subquery needs an alias.");
+        return;
+      }
+      FromListItem other = FromList.GetByAlias(alias);
+      if (other != null && other != item)
+        throw new MessageException(string.Format(CultureInfo.CurrentCulture, "The alias '{0}' is used in the query already.", alias));
+    }
+
     /// <summary>
     /// The columns that a FROM item (all the statement's items with null) gives: its table's, or its subquery's select
     /// items. The two flags of the designer's column lists change nothing here.

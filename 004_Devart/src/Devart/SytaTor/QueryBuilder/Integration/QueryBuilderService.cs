@@ -11,15 +11,15 @@ namespace Devart.SytaTor.QueryBuilder.Integration
 	{
 		public void InsertQuery(IDataConnectionSupport connectionSupport, Devart.Shell.ICodeEditor codeEditor)
 		{
-			QueryBuilderDialogs.InsertQuery(connectionSupport, codeEditor);
+			QueryBuilderForm.InsertQuery(connectionSupport, codeEditor);
 		}
 
 		/// <summary>
-		/// useSelection is passed unchanged to QueryBuilderDialogs.DesignQuery.
+		/// useSelection is passed unchanged to QueryBuilderForm.DesignQuery.
 		/// </summary>
 		public void DesignQuery(IDataConnectionSupport connectionSupport, Devart.Shell.ICodeEditor codeEditor, bool useSelection)
 		{
-			QueryBuilderDialogs.DesignQuery(connectionSupport, codeEditor, useSelection);
+			QueryBuilderForm.DesignQuery(connectionSupport, codeEditor, useSelection);
 		}
 
 		public IQueryBuilder CreateQueryBuilder(Devart.Shell.IDocumentView documentView)
