@@ -973,7 +973,7 @@ namespace Devart.SytaTor.QueryBuilder
 
         public static string GetMenuStringByType(GroupType type)
         {
-            return Devart.SytaTor.LanguageService.SqlGenerator.GenerateJoinType((type as JoinGroupType).GetJoinType());
+            return Devart.SytaTor.QueryBuilder.SqlGenerator.GenerateJoinType((type as JoinGroupType).GetJoinType());
         }
         #endregion Methods
     }

@@ -16,10 +16,10 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
 
     public InsertStatement()
     {
-      ValuesList = Own(new ExpressionCollection<ValuesPairExpression>());
+      ValuesList = Own(new ValuesPairCollection());
     }
 
-    public ExpressionCollection<ValuesPairExpression> ValuesList { get; private set; }
+    public ValuesPairCollection ValuesList { get; private set; }
 
     public SelectStatement SubQuery
     {

@@ -39,6 +39,19 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
         associative.Remove(name);
     }
 
+    /// <summary>The operators an operand editor offers between the parts of an expression: the arithmetic ones' texts.</summary>
+    public IList<string> ExpressionOperators
+    {
+      get
+      {
+        List<string> result = new List<string>();
+        foreach (KeyValuePair<string, string> op in texts)
+          if (priorities[op.Key] >= 5)
+            result.Add(op.Value);
+        return result;
+      }
+    }
+
     public string ConstToString(string name)
     {
       string text;

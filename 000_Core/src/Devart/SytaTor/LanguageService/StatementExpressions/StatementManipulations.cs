@@ -28,9 +28,9 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
       return null;
     }
 
-    public static bool IsGlobalMultiIdentifier(SelectListItem item)
+    public static bool IsGlobalMultiIdentifier(Expression item)
     {
-      return SelectStatement.IsGlobalMultiIdentifier(item);
+      return item is SelectListItem && SelectStatement.IsGlobalMultiIdentifier((SelectListItem)item);
     }
 
     /// <summary>

@@ -8,10 +8,10 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
   {
     public UpdateStatement()
     {
-      ValuesList = Own(new ExpressionCollection<ValuesPairExpression>());
+      ValuesList = Own(new ValuesPairCollection());
     }
 
-    public ExpressionCollection<ValuesPairExpression> ValuesList { get; private set; }
+    public ValuesPairCollection ValuesList { get; private set; }
 
     public override DesignStatementType StatementType
     {
