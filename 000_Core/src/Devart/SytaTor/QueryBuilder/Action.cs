@@ -46,7 +46,7 @@ namespace Devart.SytaTor.QueryBuilder
 
     public HResult Do(IOleUndoManager undoManager)
     {
-      statement = queryBuilder.CurrentSelectStatement;
+      statement = TargetStatement;
       before = new ClauseState(statement);
       try
       {
@@ -66,7 +66,13 @@ namespace Devart.SytaTor.QueryBuilder
       return HResult.OK;
     }
 
-    private bool Apply()
+    /// <summary>The statement whose clauses the action changes (and its undo puts back): the one shown now.</summary>
+    protected virtual SelectStatement TargetStatement
+    {
+      get { return queryBuilder.CurrentSelectStatement; }
+    }
+
+    protected virtual bool Apply()
     {
       switch (ActionType)
       {
