@@ -42,13 +42,16 @@ namespace Devart.SytaTor.QueryBuilder
 
     public T Value { get; private set; }
 
+    public bool IsEmpty { get; private set; }
+
     public HResult Do(IOleUndoManager undoManager)
     {
-      statement = queryBuilder.CurrentSelectStatement;
+      statement = TargetStatement;
       before = new ClauseState(statement);
       try
       {
-        if (!Apply())
+        IsEmpty = !Apply();
+        if (IsEmpty)
           return HResult.False;
       }
       catch
@@ -63,7 +66,13 @@ namespace Devart.SytaTor.QueryBuilder
       return HResult.OK;
     }
 
-    private bool Apply()
+    /// <summary>The statement whose clauses the action changes (and its undo puts back): the one shown now.</summary>
+    protected virtual SelectStatement TargetStatement
+    {
+      get { return queryBuilder.CurrentSelectStatement; }
+    }
+
+    protected virtual bool Apply()
     {
       switch (ActionType)
       {
