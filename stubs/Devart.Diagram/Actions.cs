@@ -61,6 +61,28 @@ namespace Devart.Diagram
         LinkableModelBase InModel { get; set; }
         Port OutPort { get; set; }
         Port InPort { get; set; }
+        /// <summary>Whether the link keeps its own bend points rather than being routed by the route algorithm.</summary>
+        bool IsManuallyRouted { get; set; }
+        PointD[] BendPoints { get; set; }
+    }
+
+    /// <summary>Drops a link's own route: it is routed again by the active route algorithm.</summary>
+    public class AutoRouteAction : Action
+    {
+        public AutoRouteAction(ControllerService controllerService) : base(controllerService) { }
+        public override string Name => "AutoRoute";
+        protected override bool InternalExecute() { return controllerService.SelectionService.Selection.ToList().Aggregate(false, (done, c) => Execute(c) | done); }
+
+        public override bool Execute(Controller controller)
+        {
+            var link = controller?.Model as ILinkModel;
+            if (link == null)
+                return false;
+            link.IsManuallyRouted = false;
+            link.BendPoints = null;
+            controller.Refresh();
+            return true;
+        }
     }
 
     /// <summary>Removes a model from its parent (a root also removes the links that end at it).</summary>

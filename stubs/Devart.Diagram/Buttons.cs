@@ -34,6 +34,29 @@ namespace Devart.Diagram
         protected virtual void DrawGlyph(GdiCanvas canvas, PointF drawLocation, SizeF drawSize) { }
     }
 
+    /// <summary>The controller of a button: a click with the left button on its shape presses it.</summary>
+    public interface IButtonController
+    {
+        void PerformButtonClick();
+    }
+
+    /// <summary>A check box drawn on the diagram (a column's check in a table).</summary>
+    public class CheckButtonShape : ButtonShapeBase
+    {
+        public CheckButtonShape(ViewService service, IButtonController controller) : base(service, controller as Controller) { }
+
+        public System.Windows.Forms.CheckState CheckState { get; set; }
+
+        protected override void DrawGlyph(GdiCanvas canvas, PointF drawLocation, SizeF drawSize)
+        {
+            var box = new Rectangle(Point.Round(drawLocation), System.Drawing.Size.Round(drawSize));
+            var state = CheckState == System.Windows.Forms.CheckState.Checked ? System.Windows.Forms.ButtonState.Checked : System.Windows.Forms.ButtonState.Normal;
+            System.Windows.Forms.ControlPaint.DrawCheckBox(canvas.Graphics, box, state | System.Windows.Forms.ButtonState.Flat);
+            if (CheckState == System.Windows.Forms.CheckState.Indeterminate)
+                canvas.Graphics.FillRectangle(Brushes.Gray, Rectangle.Inflate(box, -3, -3));
+        }
+    }
+
     /// <summary>A button that shows whether its box is folded (IsCollapsed).</summary>
     public class CollapseButtonShape : ButtonShapeBase
     {

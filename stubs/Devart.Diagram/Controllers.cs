@@ -41,7 +41,7 @@ namespace Devart.Diagram
     }
 
     public abstract class Command { }
-    public class SelectCommand : Command { public bool AddToSelection { get; set; } }
+    public class SelectCommand : Command { public bool AddToSelection { get; set; } public bool Primary { get; set; } }
     public class DeleteCommand : Command { }
     public class MoveCommand : Command { public PointD Offset { get; set; } }
     public class FocusCommand : Command { }
@@ -62,6 +62,8 @@ namespace Devart.Diagram
         public ControllerService ControllerService { get; }
         public virtual Type[] SupportedCommands() { return Type.EmptyTypes; }
         public virtual Type[] SupportedActions() { return Type.EmptyTypes; }
+        /// <summary>Whether the handler's actions are offered (in menus); the commands are taken either way.</summary>
+        public bool ExposeActions { get; set; } = true;
         public virtual bool IsCommandSupported(Command command) { return SupportedCommands().Any(t => t.IsInstanceOfType(command)); }
         protected virtual Operation CreateOperation(Command command) { return null; }
 
@@ -115,6 +117,8 @@ namespace Devart.Diagram
     /// <summary>The controller of a shape's text edited in place.</summary>
     public interface IInlineEditorController
     {
+        /// <summary>The text an edit starts from.</summary>
+        string EditText { get; }
     }
 
     /// <summary>A controller whose text can be edited in place, through the controller that it names.</summary>
@@ -137,7 +141,7 @@ namespace Devart.Diagram
         public void RemoveAll<T>() where T : Command { RemoveAll(h => h.SupportedCommands().Any(t => typeof(T).IsAssignableFrom(t))); }
     }
 
-    public enum Response { None, Select, Focus, Hover }
+    public enum Response { None, Select, Focus, Hover, Highlight }
 
     /// <summary>A handler that shows a response shape (selection or focus frame) on a layer of the view.</summary>
     public abstract class ResponseCommandHandlerBase<TCommand> : ControllerCommandHandler where TCommand : Command
@@ -209,6 +213,9 @@ namespace Devart.Diagram
         public override Type CommandType => typeof(DeleteCommand);
         public override bool Execute(Command command)
         {
+            var parent = Controller.Model?.Parent;
+            if (parent != null && !(parent is IRootModel) && (ControllerService.GetControllerForModel(parent)?.Execute(new RemoveChildCommand(Controller.Model)) ?? false))
+                return true;
             ControllerService.Diagram.ModelService.RootModel.RemoveChild(Controller.Model, true);
             return true;
         }
@@ -293,6 +300,8 @@ namespace Devart.Diagram
         public IModel Model { get; }
         public ControllerService ControllerService { get; }
         public ControllerState State => state;
+        public bool GetState(ControllerState value) { return (state & value) != 0; }
+        public bool IsSelected => ControllerService.SelectionService.Selection.Contains(this);
         public bool IsFocused => (state & ControllerState.Focused) != 0 || ControllerService.SelectionService.FocusedController == this;
 
         /// <summary>Sets or clears a state; the view is painted again when it changes.</summary>
@@ -326,7 +335,7 @@ namespace Devart.Diagram
 
         protected virtual void RegisterCommandHandlers()
         {
-            CommandHandlers.Add(new SelectCommandHandlerBase(this, ControllerService));
+            CommandHandlers.Add(new SelectCommandHandler(this, ControllerService));
             CommandHandlers.Add(new FocusCommandHandler(this, ControllerService));
             CommandHandlers.Add(new DeleteCommandHandler(this, ControllerService));
             CommandHandlers.Add(new MoveCommandHandler(this, ControllerService));
@@ -434,6 +443,15 @@ namespace Devart.Diagram
             ControllerService.ViewService.DrawService.Update();
         }
 
+        /// <summary>Fills the shape anew, and with children those of the child models' controllers too.</summary>
+        public void Refresh(bool children)
+        {
+            Refresh();
+            if (children)
+                foreach (var child in GetTabList(true))
+                    child.Refresh();
+        }
+
         protected virtual void ModelChanged(object sender, ModelChangeEventArgs e) { Refresh(); }
 
         protected virtual void ModelDeleting(object sender, EventArgs e)
@@ -445,8 +463,10 @@ namespace Devart.Diagram
     }
 
     /// <summary>The controller of a button drawn on the diagram (no model of its own): OnClick raises Click.</summary>
-    public abstract class ButtonControllerBase : InteractionController
+    public abstract class ButtonControllerBase : InteractionController, IButtonController
     {
+        void IButtonController.PerformButtonClick() { OnClick(EventArgs.Empty); }
+
         protected ButtonControllerBase(ControllerService controllerService) : base(controllerService, null) { }
 
         public event EventHandler Click;
@@ -482,6 +502,12 @@ namespace Devart.Diagram
     {
         public LinkController(ControllerService controllerService, IModel model) : base(controllerService, model) { }
 
+        protected override void RegisterCommandHandlers()
+        {
+            base.RegisterCommandHandlers();
+            CommandHandlers.Add(new LinkMoveCommandHandler(this, ControllerService));
+        }
+
         protected override IShape CreateShape() { return new LinkShape(ControllerService.ViewService, this); }
 
         /// <summary>Routes the link between its two models' shapes by the active route algorithm.</summary>
@@ -492,6 +518,8 @@ namespace Devart.Diagram
             if (link.OutModel == null || link.InModel == null)
                 return;
             ControllerService.LayoutService.Router.Route(shape, link.OutModel.Bounds, link.InModel.Bounds);
+            if (link.IsManuallyRouted && link.BendPoints != null)
+                shape.BendPoints = link.BendPoints;
         }
     }
 

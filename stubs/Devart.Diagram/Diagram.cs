@@ -292,7 +292,8 @@ namespace Devart.Diagram
         /// <summary>The engine's own actions: layout, select all, delete, expand and collapse.</summary>
         public static ActionCollection GetDefaultActionTypes()
         {
-            return new ActionCollection { typeof(LayoutAction), typeof(SelectAllAction), typeof(DeleteAction), typeof(ExpandAction), typeof(CollapseAction) };
+            return new ActionCollection { typeof(LayoutAction), typeof(SelectAllAction), typeof(DeleteAction), typeof(ExpandAction), typeof(CollapseAction),
+                typeof(CopyAction), typeof(CutAction), typeof(PasteAction), typeof(EditAction), typeof(AutoRouteAction) };
         }
 
         public static ControllerFactoryRegistry GetDefaultControllerFactoryRegistry()
@@ -340,6 +341,10 @@ namespace Devart.Diagram.Overview
     public class AutoHideableOverviewAddIn : OverviewAddIn
     {
         protected override bool IsWanted(bool diagramFits) { return !diagramFits; }
+
+        /// <summary>The overview's frame colour and the icon in its corner.</summary>
+        public Color BorderColor { get { return Border; } set { Border = value; } }
+        public Image OverviewIcon { get { return Icon; } set { Icon = value; } }
     }
 
     /// <summary>A small picture of the whole diagram in the view's corner, with the visible part framed, shown while there is a diagram to show.</summary>
@@ -349,11 +354,15 @@ namespace Devart.Diagram.Overview
         private OverviewControl control;
 
         public bool IsShown => control != null && control.Visible;
+        /// <summary>The diagram the overview shows; its palette's overview pen and colour mark the visible part.</summary>
+        protected Diagram OverviewDiagram => diagram;
+        internal Color Border = Color.Gray;
+        internal Image Icon;
 
         public void Attach(Diagram diagram)
         {
             this.diagram = diagram;
-            control = new OverviewControl(diagram) { Size = new Size(160, 120), Visible = false };
+            control = new OverviewControl(diagram, this) { Size = new Size(160, 120), Visible = false };
             var host = diagram.ViewService.DrawService.DiagramControl;
             host.Controls.Add(control);
             host.Resize += Update;
@@ -390,10 +399,12 @@ namespace Devart.Diagram.Overview
         private class OverviewControl : Control
         {
             private readonly Diagram diagram;
+            private readonly OverviewAddIn addIn;
 
-            public OverviewControl(Diagram diagram)
+            public OverviewControl(Diagram diagram, OverviewAddIn addIn)
             {
                 this.diagram = diagram;
+                this.addIn = addIn;
                 SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint, true);
                 BackColor = Color.White;
             }
@@ -408,8 +419,15 @@ namespace Devart.Diagram.Overview
                 host.PaintDiagram(e.Graphics, area.Location, scale);
                 var viewPort = diagram.ControllerService.InteractionService.ViewPortService;
                 float x = (float)((viewPort.Location.XValue - area.Left) * scale), y = (float)((viewPort.Location.YValue - area.Top) * scale);
-                e.Graphics.DrawRectangle(Pens.Blue, x, y, (float)(host.Width / viewPort.Scale * scale), (float)(host.Height / viewPort.Scale * scale));
-                e.Graphics.DrawRectangle(Pens.Gray, 0, 0, Width - 1, Height - 1);
+                var palette = diagram.ViewService.Palette;
+                var frame = new RectangleF(x, y, (float)(host.Width / viewPort.Scale * scale), (float)(host.Height / viewPort.Scale * scale));
+                using (var fill = new SolidBrush(palette.OverviewResponseColor))
+                    e.Graphics.FillRectangle(fill, frame);
+                e.Graphics.DrawRectangle(palette.OverviewResponsePen, frame.X, frame.Y, frame.Width, frame.Height);
+                using (var border = new Pen(addIn.Border))
+                    e.Graphics.DrawRectangle(border, 0, 0, Width - 1, Height - 1);
+                if (addIn.Icon != null)
+                    e.Graphics.DrawImage(addIn.Icon, Width - addIn.Icon.Width - 2, 2);
             }
         }
     }

@@ -75,7 +75,7 @@ namespace Devart.Diagram
             }
             if (!addToSelection)
                 ControllerService.ViewService.StaticResponseLayer.Clear();
-            target.Execute(new SelectCommand { AddToSelection = addToSelection });
+            target.Execute(new SelectCommand { AddToSelection = addToSelection, Primary = true });
             target.Execute(new FocusCommand());
         }
     }
@@ -180,6 +180,15 @@ namespace Devart.Diagram
             controllerService.ViewService.DrawService.Update();
         }
 
+        /// <summary>Applies the zoom: fit scales the work area to the view, else the current scale is set again.</summary>
+        public void PerformZoom(bool fit)
+        {
+            if (fit)
+                ZoomToFit();
+            else
+                SetScale(Scale);
+        }
+
         public void ZoomIn() { SetScale(Scale * 1.25); }
         public void ZoomOut() { SetScale(Scale / 1.25); }
 
@@ -233,8 +242,11 @@ namespace Devart.Diagram
     {
         private readonly List<KeyboardHandler> keyboardHandlers = new List<KeyboardHandler>();
 
+        private readonly ControllerService controllerService;
+
         public InteractionService(ControllerService controllerService)
         {
+            this.controllerService = controllerService;
             ProducerService = new ProducerService();
             ViewPortService = new ViewPortService(controllerService);
             ActionService = new ActionService(controllerService);
@@ -243,6 +255,7 @@ namespace Devart.Diagram
         public ProducerService ProducerService { get; }
         public ViewPortService ViewPortService { get; }
         public ActionService ActionService { get; }
+        public EditorsService EditorsService { get; } = new EditorsService();
         /// <summary>Asks for the diagram's context menu at a point of the control (the right button released).</summary>
         public event DiagramPopupMenuEventHandler Popup;
 
@@ -251,8 +264,19 @@ namespace Devart.Diagram
         public void RegisterKeyboardHandler(KeyboardHandler handler) { keyboardHandlers.Insert(0, handler); }
         public void UnregisterKeyboardHandler(KeyboardHandler handler) { keyboardHandlers.Remove(handler); }
 
+        /// <summary>A key goes to the focused controller's handlers, then to the keyboard handler it names, then to the registered ones.</summary>
         internal void KeyDown(KeyEventArgs e)
         {
+            Controller focused = controllerService.SelectionService.FocusedController;
+            if (focused != null)
+            {
+                if (focused.IsCommandTypeSupported(typeof(KeyDownCommand)))
+                    focused.Execute(new KeyDownCommand(e));
+                if (!e.Handled && focused is IKeyboardHandlerController named && named.GetKeyboardHandlerType() != null)
+                    ControllerHelper.GetKeyboardHandler(focused, controllerService).OnKeyDown(e);
+                if (e.Handled)
+                    return;
+            }
             foreach (var handler in keyboardHandlers.ToArray())
             {
                 handler.OnKeyDown(e);

@@ -11,12 +11,21 @@ namespace Devart.Diagram
         string Text { get; set; }
     }
 
-    public enum LinkCommandType { Create, MoveOut, MoveIn }
+    public enum LinkCommandType { Create, MoveOut, MoveIn, MoveModel }
 
     /// <summary>Makes a link (Create) or moves one of its ends, between the out and in models and ports.</summary>
     public class LinkCommand : Command
     {
         public LinkCommand(LinkCommandType type) { Type = type; }
+
+        public LinkCommand(LinkCommandType type, LinkModel linkModel, ILinkableModel outModel, Port outPort, ILinkableModel inModel, Port inPort) : this(type)
+        {
+            LinkModel = linkModel;
+            OutModel = outModel;
+            OutPort = outPort;
+            InModel = inModel;
+            InPort = inPort;
+        }
 
         public LinkCommandType Type { get; }
         public LinkModel LinkModel { get; set; }

@@ -53,10 +53,16 @@ namespace Devart.Diagram
             NewValue = newValue;
         }
 
+        /// <summary>A change of how the model is shown (Design) rather than of what it holds.</summary>
+        public ModelChange(string propertyName, object oldValue, object newValue, ModelChangeMode mode) : this(propertyName, oldValue, newValue) { Mode = mode; }
+
+        public ModelChangeMode Mode { get; }
         public string PropertyName { get; }
         public object OldValue { get; }
         public object NewValue { get; }
     }
+
+    public enum ModelChangeMode { Model, Design }
 
     /// <summary>The properties that one change of a model touched.</summary>
     public class ModelChangeCollection : List<ModelChange>
@@ -86,6 +92,9 @@ namespace Devart.Diagram
         public SizeD MaxSize { get; set; }
         /// <summary>The model's place among its parent's children.</summary>
         public int Index { get; set; }
+        private ModelService modelService;
+        /// <summary>The model service of the diagram the model is shown on (its root's).</summary>
+        public ModelService ModelService { get { return modelService ?? (Parent as ModelBase)?.ModelService; } internal set { modelService = value; } }
         public event EventHandler Deleting;
         public event ModelChangeEventHandler Changed;
         public event ModelChildChangedEventHandler ChildAdded;
@@ -106,6 +115,18 @@ namespace Devart.Diagram
         {
             if (updateCount > 0 && --updateCount == 0)
                 RaiseChanged(pendingChanges);
+        }
+
+        /// <summary>A copy of the model's values for a paste: it shares what the model holds, and no one listens to it yet.</summary>
+        internal ModelBase CopyForPaste()
+        {
+            var copy = (ModelBase)MemberwiseClone();
+            copy.Deleting = null;
+            copy.Changed = null;
+            copy.ChildAdded = null;
+            copy.ChildRemoved = null;
+            copy.updateCount = 0;
+            return copy;
         }
 
         public void RaiseDeleting() { Deleting?.Invoke(this, EventArgs.Empty); }
@@ -220,6 +241,8 @@ namespace Devart.Diagram
 
         public Port OutPort { get; set; }
         public Port InPort { get; set; }
+        public bool IsManuallyRouted { get; set; }
+        public PointD[] BendPoints { get; set; }
 
         /// <summary>Whether the link may stand without its ends' models (a link that may not goes with them).</summary>
         public virtual bool AllowIndepenedent => true;
@@ -248,6 +271,9 @@ namespace Devart.Diagram
     }
 
     /// <summary>A text shown beside its holder model, placed by an offset from the holder's center.</summary>
+    /// <summary>A model that holds other models as its children (a group on the diagram).</summary>
+    public class ContainerModel : Model { }
+
     public class CommentModel : ModelBase
     {
         private string text;
@@ -371,6 +397,8 @@ namespace Devart.Diagram
                 if (rootModel != null)
                     UnbindModel?.Invoke(this, EventArgs.Empty);
                 rootModel = value;
+                if (value is ModelBase root)
+                    root.ModelService = this;
                 RootModelChanged?.Invoke(this, EventArgs.Empty);
                 if (rootModel != null)
                     BindModel?.Invoke(this, EventArgs.Empty);

@@ -161,7 +161,9 @@ namespace Devart.Diagram
         public IShape ParentShape { get; set; }
         public HighlightState HighlightState { get; set; }
 
-        public PointD GetWorldLocation() { return ParentShape == null ? Location : ParentShape.GetWorldLocation() + Location; }
+        public PointD GetWorldLocation() { return ParentShape == null ? Location : (ParentShape is ShapeBase parent ? parent.ChildOrigin : ParentShape.GetWorldLocation()) + Location; }
+        /// <summary>Where the children's locations count from (a scrolled container's content moves by its scroll position).</summary>
+        protected virtual PointD ChildOrigin => GetWorldLocation();
         public PointD ToWorldPoint(PointD point) { return point.IsEmpty ? point : GetWorldLocation() + point; }
         public RectangleD WorldBounds => new RectangleD(GetWorldLocation(), Size);
         public virtual bool HitTest(PointD worldPoint) { return Visible && WorldBounds.Contains(worldPoint); }
@@ -335,6 +337,7 @@ namespace Devart.Diagram
         public Dimension ScrollBarSize { get; set; } = new Dimension(12);
         /// <summary>How far the content is scrolled (pixels), left and up.</summary>
         public PointF ScrollPosition { get; set; }
+        protected override PointD ChildOrigin => GetWorldLocation() - new PointD(ScrollPosition.X, ScrollPosition.Y);
         /// <summary>The bar part under the mouse and the one pressed, each with its bar's direction.</summary>
         public bool HighlightedShapeVertical { get; set; }
         public ScrollCommandType HighlightedShapeType { get; set; }
@@ -530,6 +533,8 @@ namespace Devart.Diagram
         public FrameResponse(ViewService service, Response response, Controller controller) : base(service, controller) { State = response; }
 
         public Response State { get; set; }
+        /// <summary>Marks the frame's corners, where the shape is resized from.</summary>
+        public bool ShowGrips { get; set; }
 
         public override void Paint(GdiCanvas canvas)
         {
@@ -539,6 +544,9 @@ namespace Devart.Diagram
                     pen.DashStyle = DashStyle.Dot;
                 var r = WorldBounds;
                 canvas.DrawRectangle(pen, new RectangleD(r.Left - 2, r.Top - 2, r.Width + 4, r.Height + 4));
+                if (ShowGrips)
+                    foreach (var corner in new[] { new PointD(r.Left, r.Top), new PointD(r.Right, r.Top), new PointD(r.Left, r.Bottom), new PointD(r.Right, r.Bottom) })
+                        canvas.FillRectangle(viewService.Palette.SelectionColor, new RectangleD(corner.XValue - 5, corner.YValue - 5, 6, 6));
             }
         }
     }

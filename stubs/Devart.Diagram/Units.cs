@@ -36,6 +36,7 @@ namespace Devart.Diagram
         private readonly MeasurementUnit unit;
         public Dimension(double value, MeasurementUnit unit) { Value = value; this.unit = unit; }
         public Dimension(double value) : this(value, MeasurementUnits.PixelUnit) { }
+        public bool IsEmpty => Value == 0;
         public double Value { get; }
         public MeasurementUnit Unit => unit ?? MeasurementUnits.PixelUnit;
         public double ToPixels() { return Value * Unit.PixelsPerUnit; }
@@ -68,12 +69,14 @@ namespace Devart.Diagram
         public PointD(double x, double y) : this(x, y, MeasurementUnits.PixelUnit) { }
         public PointD(double x, double y, MeasurementUnit unit) { X = new Dimension(x, unit); Y = new Dimension(y, unit); set = true; }
         public PointD(Dimension x, Dimension y) { X = x; Y = y; set = true; }
+        public PointD(System.Drawing.PointF point, MeasurementUnit unit) : this(point.X, point.Y, unit) { }
         public Dimension X { get; set; }
         public Dimension Y { get; set; }
         public double XValue => X.ToPixels();
         public double YValue => Y.ToPixels();
         public bool IsEmpty => !set;
         public System.Drawing.PointF ToPointF() { return new System.Drawing.PointF((float)XValue, (float)YValue); }
+        public System.Drawing.PointF ToPointF(MeasurementUnit unit) { return new System.Drawing.PointF((float)(XValue / unit.PixelsPerUnit), (float)(YValue / unit.PixelsPerUnit)); }
         public System.Drawing.PointF ToPointF(MeasureConverter converter) { return new System.Drawing.PointF(X.ToFloat(converter), Y.ToFloat(converter)); }
         public static PointD operator +(PointD a, PointD b) { return new PointD(a.XValue + b.XValue, a.YValue + b.YValue); }
         public static PointD operator -(PointD a, PointD b) { return new PointD(a.XValue - b.XValue, a.YValue - b.YValue); }
@@ -91,6 +94,7 @@ namespace Devart.Diagram
         public SizeD(double width, double height) : this(width, height, MeasurementUnits.PixelUnit) { }
         public SizeD(double width, double height, MeasurementUnit unit) { Width = new Dimension(width, unit); Height = new Dimension(height, unit); }
         public SizeD(Dimension width, Dimension height) { Width = width; Height = height; }
+        public SizeD(System.Drawing.SizeF size, MeasurementUnit unit) : this(size.Width, size.Height, unit) { }
         public Dimension Width { get; set; }
         public Dimension Height { get; set; }
         public double WidthValue => Width.ToPixels();
@@ -102,6 +106,7 @@ namespace Devart.Diagram
         public static bool operator !=(SizeD a, SizeD b) { return !(a == b); }
         public override bool Equals(object obj) { return obj is SizeD s && this == s; }
         public override int GetHashCode() { return WidthValue.GetHashCode() ^ HeightValue.GetHashCode(); }
+        public System.Drawing.SizeF ToSizeF(MeasurementUnit unit) { return new System.Drawing.SizeF((float)(WidthValue / unit.PixelsPerUnit), (float)(HeightValue / unit.PixelsPerUnit)); }
         public System.Drawing.SizeF ToSizeF(MeasureConverter converter) { return new System.Drawing.SizeF(Width.ToFloat(converter), Height.ToFloat(converter)); }
         public override string ToString() { return WidthValue.ToString(CultureInfo.InvariantCulture) + "x" + HeightValue.ToString(CultureInfo.InvariantCulture); }
     }

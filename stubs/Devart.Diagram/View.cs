@@ -289,13 +289,36 @@ namespace Devart.Diagram
             var args = Translate(e);
             drawService.RaiseMouseUp(args);
             Diagram.ControllerService.InteractionService.ProducerService.MouseUp(args);
+            if (e.Button == MouseButtons.Left && FindButton(args.Shape, args.Point) is IButtonController button)
+                button.PerformButtonClick();
             if (e.Button == MouseButtons.Right)
                 Diagram.ControllerService.InteractionService.RaisePopup(e.Location);
+        }
+
+        /// <summary>The button among the shape's children (at any depth) that holds the point.</summary>
+        private static Controller FindButton(IShape shape, PointD point)
+        {
+            if (!(shape is ShapeBase holder))
+                return null;
+            foreach (IShape child in holder.Children)
+            {
+                if (!child.Visible || !(child is ShapeBase c) || !c.WorldBounds.Contains(point))
+                    continue;
+                if (child.Controller is IButtonController)
+                    return child.Controller;
+                var inner = FindButton(child, point);
+                if (inner != null)
+                    return inner;
+            }
+            return null;
         }
 
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             base.OnMouseWheel(e);
+            for (var c = hovered; c != null && (ModifierKeys & Keys.Control) == 0; c = c.Parent)
+                if (c.IsCommandTypeSupported(typeof(ScrollContentCommand)) && c.Execute(new ScrollContentCommand(e.Delta / 4f)))
+                    return;
             if (Diagram.Options.ViewOptions.WheelScale && (ModifierKeys & Keys.Control) != 0)
                 ViewPort.SetScale(ViewPort.Scale * (e.Delta > 0 ? 1.25 : 0.8));
             else
@@ -308,6 +331,14 @@ namespace Devart.Diagram
         {
             base.OnKeyDown(e);
             Diagram.ControllerService.InteractionService.KeyDown(e);
+        }
+
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            var focused = Diagram.ControllerService.SelectionService.FocusedController;
+            if (focused != null && focused.IsCommandTypeSupported(typeof(KeyPressCommand)))
+                focused.Execute(new KeyPressCommand(e));
         }
     }
 }

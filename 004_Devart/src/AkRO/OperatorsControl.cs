@@ -38,7 +38,7 @@ namespace AkRO {
 
                 layoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50f));
 
-                global::Devart.Windows.Forms.XtraEditors.DSimpleButton button = new global::Devart.Windows.Forms.XtraEditors.DSimpleButton {
+                global::Devart.Shell.UI.XtraEditors.DSimpleButton button = new global::Devart.Shell.UI.XtraEditors.DSimpleButton {
                     Name = string.Format("button{0}", i),
                     Dock = DockStyle.Fill,
                     Text = EscapeAmpersand(operators[i]),

@@ -7,7 +7,7 @@ namespace Devart.SytaTor.QueryBuilder
     /// The alias in the header of a table on the query diagram: a label that shows the table's display text and is
     /// edited in place starting from its alias (EditText); the set-text handlers that the table adds to it take the edit.
     /// </summary>
-    public class AliasEditorController : Controller, IInlineEditorController
+    public class AliasEditorController : InteractionController, IInlineEditorController
     {
         public AliasEditorController(ControllerService controllerService) : base(controllerService, null) { }
 

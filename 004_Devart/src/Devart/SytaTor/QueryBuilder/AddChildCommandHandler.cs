@@ -28,7 +28,7 @@ namespace Devart.SytaTor.QueryBuilder
 			if (addChildCommand != null)
 			{
 				var child = addChildCommand.Child;
-				return child is SimpleTableModel || child is JoinLinkModel || child is Diagram.CommentModel || child is Diagram.ContainerModel;
+				return child is SimpleTableModel || child is JoinLinkModel || child is Devart.Diagram.CommentModel || child is Devart.Diagram.ContainerModel;
 			}
 			else
 				return base.IsCommandSupported(command);
@@ -209,7 +209,7 @@ namespace Devart.SytaTor.QueryBuilder
 						}
 					}
 
-					res &= QueryBuilder.View.AddTablesWithRelations(tableModels);
+					res &= QueryBuilder.View.UpdateStatementByTables(tableModels);
 					if (!res)
 						ServiceManager.StatusBar.SetText(QueryBuilderSR.CouldNotPaste, true);
 				}

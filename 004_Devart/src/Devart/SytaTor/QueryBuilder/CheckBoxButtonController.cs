@@ -17,7 +17,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 		protected override IShape CreateShape()
 		{
-			return new QkG1(base.ControllerService.ViewService, this)
+			return new CheckShape(base.ControllerService.ViewService, this)
 			{
 				CheckState = CheckState.Unchecked,
 				Size = new SizeD(12.0, 12.0, MeasurementUnits.PixelUnit)
@@ -50,11 +50,11 @@ namespace Devart.SytaTor.QueryBuilder
 		{
 			get
 			{
-				return ((QkG1)base.Shape).CheckState;
+				return ((CheckShape)base.Shape).CheckState;
 			}
 			set
 			{
-				((QkG1)base.Shape).CheckState = value;
+				((CheckShape)base.Shape).CheckState = value;
 			}
 		}
 	}

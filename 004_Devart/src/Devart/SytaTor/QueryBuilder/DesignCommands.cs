@@ -149,7 +149,7 @@ namespace Devart.SytaTor.QueryBuilder
         protected override Command GetAggregateCommand()
         {
             if( selectCommand == null )
-                selectCommand = new SelectFieldCommand( true );
+                selectCommand = new ToggleInSelectCommand( true );
             return selectCommand;
         }
         #endregion
@@ -228,7 +228,7 @@ namespace Devart.SytaTor.QueryBuilder
         protected override Command GetAggregateCommand()
         {
             if( unselectCommand == null )
-                unselectCommand = new SelectFieldCommand( false );
+                unselectCommand = new ToggleInSelectCommand( false );
             return unselectCommand;
         }
         #endregion

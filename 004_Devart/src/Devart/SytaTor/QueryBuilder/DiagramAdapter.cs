@@ -1308,7 +1308,7 @@ namespace Devart.SytaTor.QueryBuilder
 				peek = cs.RootController;
 			// Walks up to the nearest selectable controller, so the menu targets a whole item
 			// rather than a part of one.
-			while (!peek.CanSelect() && peek.Parent != null)
+			while (!peek.CanSelect(SelectFlags.None) && peek.Parent != null)
 				peek = peek.Parent;
 			IModel[] selections = cs.SelectionService.ModelSelections;
 			object[] objects;
@@ -1349,7 +1349,7 @@ namespace Devart.SytaTor.QueryBuilder
 							break;
 						}
 						if (command.Name == "LeftJoin")
-							table = link.LeftTable;
+							table = link.OutTable;
 						else if (command.Name == "RightJoin")
 							table = link.RightTable;
 					}
@@ -2304,7 +2304,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 		internal bool CanCopy
 		{
-			get { return _diagram.ControllerService.InteractionService.ActionService.GetAction<Diagram.CopyAction>().Enabled; }
+			get { return _diagram.ControllerService.InteractionService.ActionService.GetAction<Devart.Diagram.CopyAction>().Enabled; }
 		}
 
 		internal bool CanShowPast
@@ -2314,14 +2314,14 @@ namespace Devart.SytaTor.QueryBuilder
 
 		internal bool CanDelete
 		{
-            get { return _diagram.ControllerService.InteractionService.ActionService.GetAction<Diagram.DeleteAction>().Enabled; }
+            get { return _diagram.ControllerService.InteractionService.ActionService.GetAction<Devart.Diagram.DeleteAction>().Enabled; }
 		}
 
 		internal bool CanPaste
 		{
 			get
 			{
-                if (_diagram.ControllerService.InteractionService.ActionService.GetAction<Diagram.PasteAction>().Enabled)
+                if (_diagram.ControllerService.InteractionService.ActionService.GetAction<Devart.Diagram.PasteAction>().Enabled)
                     return true;
                 IDataObject dataObject = MiscUtils.GetDataFromClipboard();
                 return (dataObject != null && CanAcceptDataObject(dataObject));

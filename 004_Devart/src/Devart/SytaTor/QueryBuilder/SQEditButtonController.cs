@@ -12,7 +12,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 		protected override Devart.Diagram.IShape CreateShape()
 		{
-			BkDH buttonShape = new BkDH(this.ControllerService.ViewService, this);
+			SQEditButtonShape buttonShape = new SQEditButtonShape(this.ControllerService.ViewService, this);
 			// Fixed 15 by 15 pixel button.
 			buttonShape.Size = new SizeD(15, 15, MeasurementUnits.PixelUnit);
 			return buttonShape;

@@ -77,7 +77,7 @@ namespace Devart.SytaTor.QueryBuilder
 			aliasEditorController = new AliasEditorController(ControllerService);
 			aliasEditorController.Shape.BeginUpdate();
 			aliasEditorController.Shape.VisibilityMode = VisibilityMode.Always;
-			aliasEditorController.Shape.Location = new PointD(22d, GetHeaderStyle().HasLargeHeader() ? 4 : 2) + anchorOffsets;
+			aliasEditorController.Shape.Location = new PointD(22d, GetTheme().UseCaption ? 4 : 2) + anchorOffsets;
 			// The editor spans the header less 22 on the left and rightAliasOffset on the right;
 			// with width 200 and offset 10 that leaves 168.
 			aliasEditorController.Shape.Size = new SizeD(fixedShape.Size.Width - new Dimension(22 + rightAliasOffset), new Dimension(16d));
@@ -85,8 +85,8 @@ namespace Devart.SytaTor.QueryBuilder
 			aliasEditorController.EnableEllipsis = true;
 
 			WinUtils.FixFPU();
-			aliasEditorController.Font = GetHeaderStyle().GetHeaderFont();
-			aliasEditorController.ForeColor = GetHeaderStyle().ForeColor;
+			aliasEditorController.Font = GetTheme().HeaderFont;
+			aliasEditorController.ForeColor = GetTheme().ForeColor;
 			aliasEditorController.Parent = this;
 			aliasEditorController.Shape.Cursor = DiagramCursors.SizeAll;
 			aliasEditorController.Init();

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.QueryBuilder
 	{
 		private string alias;
 
-		protected SelectTableModel()
+		protected internal SelectTableModel()
 		{
 		}
 

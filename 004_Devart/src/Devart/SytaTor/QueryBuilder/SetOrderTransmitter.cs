@@ -24,7 +24,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 		public override Type[] SupportedActions()
 		{
-			return new []{typeof(AddToOrderByAction), typeof(RemoveFromOrderByAction)};
+			return new []{typeof(OrderAscFieldAction), typeof(OrderDescFieldAction)};
 		}
 
 		protected override ISelectStatementUndoUnit CreateStatementAction(Command command)

@@ -21,7 +21,7 @@ namespace Devart.SytaTor.QueryBuilder
 		private bool isSynonym;
 		private string source;
 
-		protected SimpleTableModel()
+		protected internal SimpleTableModel()
 		{
 			// Both ports sit half the fixed header height down, so links attach at the title row
 			// on the left and right edges.
