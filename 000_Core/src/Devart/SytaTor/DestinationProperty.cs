@@ -51,6 +51,9 @@ namespace Devart.SytaTor
     RevisionId,
     FileInVersionControlPath,
     HistoryRepositoryInfo,
-    ZipReceivedRevision
+    ZipReceivedRevision,
+    /// <summary>The chosen object (the query builder's table choosers name it so).</summary>
+    Table = Object,
+    SelectedObject = Object
   }
 }

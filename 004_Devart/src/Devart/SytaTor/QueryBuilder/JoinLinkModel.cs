@@ -160,7 +160,7 @@ namespace Devart.SytaTor.QueryBuilder
                 base.Parent = value;
                 // Re-fetched on every parent change, which replaces any adapter passed to the
                 // constructor.
-                dmlDiag = (ModelService.GetService(typeof(QueryBuilderControl)) as QueryBuilderControl).GetDiagramAdapter();
+                dmlDiag = (ModelService.GetService(typeof(QueryBuilderControl)) as QueryBuilderControl).View;
             }
         }
     }
