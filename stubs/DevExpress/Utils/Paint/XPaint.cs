@@ -15,6 +15,12 @@ namespace DevExpress.Utils.Paint
       get { return graphics; }
     }
 
+    /// <summary>The dotted focus frame of a list item, in the item's colours.</summary>
+    public virtual void DrawFocusRectangle(System.Drawing.Graphics g, Rectangle r, Color foreColor, Color backColor)
+    {
+      System.Windows.Forms.ControlPaint.DrawFocusRectangle(g, r, foreColor, backColor);
+    }
+
     /// <summary>Whether editors whose AllowHtmlDraw is Default draw their text as HTML.</summary>
     public static bool DefaultAllowHtmlDraw { get; set; }
 

@@ -19,7 +19,7 @@ namespace Devart.SytaTor.QueryBuilder
         public WhereClauseNode(ClauseNode node)
         {
             FirstOperand = node.FirstOperand;
-            AdditionalOperands.AddRange(node.AdditionalOperands);
+            foreach (CriteriaOperator operand in node.AdditionalOperands) AdditionalOperands.Add(operand);
             Operation = node.Operation;
             // Starts with an empty function list instead of copying one from the source node.
             AdditionalSqlFunctions = new ArrayList();
