@@ -215,13 +215,23 @@ namespace Devart.Diagram
         }
     }
 
-    /// <summary>The keyboard handler that takes a controller's keys: the one that it names (IKeyboardHandlerController), else the view's default.</summary>
+    /// <summary>The keyboard handler that takes a controller's keys: the one that it or the nearest controller holding it names (IKeyboardHandlerController), else the view's default.</summary>
     public static class ControllerHelper
     {
         public static KeyboardHandler GetKeyboardHandler(Controller controller, ControllerService controllerService)
         {
-            Type type = (controller as IKeyboardHandlerController)?.GetKeyboardHandlerType();
-            return type == null ? new DefaultKeyboardHandler(controllerService) : (KeyboardHandler)Activator.CreateInstance(type, controllerService);
+            return FindKeyboardHandler(controller, controllerService) ?? new DefaultKeyboardHandler(controllerService);
+        }
+
+        internal static KeyboardHandler FindKeyboardHandler(Controller controller, ControllerService controllerService)
+        {
+            for (var c = controller; c != null; c = c.Parent)
+            {
+                Type type = (c as IKeyboardHandlerController)?.GetKeyboardHandlerType();
+                if (type != null)
+                    return (KeyboardHandler)Activator.CreateInstance(type, controllerService);
+            }
+            return null;
         }
     }
 

@@ -264,7 +264,7 @@ namespace Devart.Diagram
         public void RegisterKeyboardHandler(KeyboardHandler handler) { keyboardHandlers.Insert(0, handler); }
         public void UnregisterKeyboardHandler(KeyboardHandler handler) { keyboardHandlers.Remove(handler); }
 
-        /// <summary>A key goes to the focused controller's handlers, then to the keyboard handler it names, then to the registered ones.</summary>
+        /// <summary>A key goes to the focused controller's handlers, then to the keyboard handler that it or a controller holding it names, then to the registered ones.</summary>
         internal void KeyDown(KeyEventArgs e)
         {
             Controller focused = controllerService.SelectionService.FocusedController;
@@ -272,8 +272,8 @@ namespace Devart.Diagram
             {
                 if (focused.IsCommandTypeSupported(typeof(KeyDownCommand)))
                     focused.Execute(new KeyDownCommand(e));
-                if (!e.Handled && focused is IKeyboardHandlerController named && named.GetKeyboardHandlerType() != null)
-                    ControllerHelper.GetKeyboardHandler(focused, controllerService).OnKeyDown(e);
+                if (!e.Handled)
+                    ControllerHelper.FindKeyboardHandler(focused, controllerService)?.OnKeyDown(e);
                 if (e.Handled)
                     return;
             }
