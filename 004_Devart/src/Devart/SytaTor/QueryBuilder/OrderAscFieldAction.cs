@@ -26,7 +26,7 @@ namespace Devart.SytaTor.QueryBuilder
 		{
 			get
 			{
-				return Devart.SytaTor.QueryBuilder.QueryBuilderSR.ActionOrderAscending;
+				return Devart.SytaTor.QueryBuilderSR.ActionOrderAscending;
 			}
 		}
 

@@ -29,7 +29,7 @@ namespace Devart.SytaTor.QueryBuilder
 		{
 			get
 			{
-				return Devart.SytaTor.QueryBuilder.QueryBuilderSR.ActionOrderDescending;
+				return Devart.SytaTor.QueryBuilderSR.ActionOrderDescending;
 			}
 		}
 
