@@ -53,11 +53,12 @@ namespace Devart.SytaTor
     HistoryRepositoryInfo,
     ZipReceivedRevision,
 
-    /// <summary>The query builder's table choosers: the object chosen (SelectedObject, Table, DestinationTable) and the
-    /// chooser form's layout (its connection panel, the destinations it shows, how a changed structure is updated).</summary>
-    SelectedObject,
-    Table,
-    DestinationTable,
+    /// <summary>The query builder's table choosers: the object chosen (SelectedObject, Table, DestinationTable: second
+    /// names of Object) and the chooser form's layout (its connection panel, the destinations it shows, how a changed
+    /// structure is updated).</summary>
+    Table = Object,
+    SelectedObject = Object,
+    DestinationTable = Object,
     ConnectControlPanel,
     ShowedDestinations,
     UpdateStructureMethod,

@@ -1,12 +1,10 @@
-using System.Collections;
-
 namespace Devart.SytaTor
 {
-  /// <summary>A table's key or constraint as the query builder reads it: its kind ("Primary", "ForeignKey"...) and its columns.</summary>
+  /// <summary>A constraint of a table: its kind (Type: "Primary", "ForeignKey"...) and its columns (the query builder marks key columns by it).</summary>
   public interface IDbConstraint : IDbObject
   {
     string Type { get; }
 
-    ICollection Columns { get; }
+    IDbObjectCollection Columns { get; }
   }
 }
