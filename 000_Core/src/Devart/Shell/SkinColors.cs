@@ -152,7 +152,6 @@ namespace Devart.Shell
     Highlighted,
     HtmlLinkText,
     HyperLinkColor,
-    Hyperlink,
     InactiveCaptionText,
     InactiveColor,
     InactiveSelHighlightText,
@@ -309,6 +308,7 @@ namespace Devart.Shell
     CaretMarkerColor = CommonHighlightColor,
     ColorOfShapeInDocumentCategoriesOptionsPage = CommonControlTextColor,
     BackColor = CommonControlBackColor,
-    NormalTextColor = CommonControlTextColor
+    NormalTextColor = CommonControlTextColor,
+    Hyperlink = DocHyperlinkTextColor
   }
 }

@@ -12,6 +12,7 @@ namespace Devart.SytaTor.ZalbeLia
     {
       // Binds IDefaultNameMap to DefaultNameMap in the container.
       builder.Register<Core.Features.DefaultNameMap, IDefaultNameMap>();
+      builder.Register<DeclarationRepository.DeclarationRenderer, DeclarationRepository.IDeclarationRenderer>();
       builder.Register<Refactor.RefactoringHelper, Refactor.IRefactoringHelper>();
       builder.Register<Core.Features.Refactoring.RefactoringEngine, Core.Features.Refactoring.IRefactoringEngine>();
       // The view model providers of a window's controllers, by the names ZalbeLiaControllersViewModelProvider asks for.
