@@ -3275,6 +3275,11 @@ namespace Devart.SytaTor
 
         internal event EventHandler ProfilingChanged;
 
+        bool IQueryProfilable.IsProfilingModeActive { get { return IsInProfilingMode; } set { IsInProfilingMode = value; OnProfilingChanged(); } }
+        bool IQueryProfilable.IsNextResultAvailable { get { return CanExecute(); } }
+        void IQueryProfilable.NextResult() { StartExecution(0); }
+        event EventHandler IQueryProfilable.ProfilingModeChanged { add { ProfilingChanged += value; } remove { ProfilingChanged -= value; } }
+
         #region IRestorableDocument Members
 
         void IRestorableDocument.RestoreDocument(string file, string cacheFile)

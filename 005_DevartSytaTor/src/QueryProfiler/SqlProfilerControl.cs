@@ -1323,7 +1323,7 @@ namespace Devart.SytaTor.QueryProfiler
             showQuery.Id = 11;
             showQuery.Name = "btnSqlQuery";
             showQuery.PaintStyle = BarItemPaintStyle.CaptionGlyph;
-            showQuery.DownChanged += new ItemClickEventHandler(showQuery_ItemClick);
+            showQuery.CheckedChanged += new ItemClickEventHandler(showQuery_ItemClick);
             // 
             // lbEmptyMessage
             // 

@@ -119,6 +119,10 @@ namespace DevExpress.XtraBars
       }
     }
 
+    public string AccessibleName { get; set; }
+
+    public DefaultBoolean AllowHtmlText { get; set; }
+
     public string Hint
     {
       get { return hint; }

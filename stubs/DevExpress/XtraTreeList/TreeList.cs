@@ -208,10 +208,16 @@ namespace DevExpress.XtraTreeList
     public bool EnableFooterMenu { get; set; }
 
     public bool EnableColumnMenu { get; set; } = true;
+
+    public bool ShowExpandCollapseItems { get; set; } = true;
   }
+
+  public enum DrawFocusRectStyle { None, CellFocus, RowFocus, RowFullFocus }
 
   public class TreeListOptionsView : DevExpress.Utils.Controls.BaseOptions
   {
+    public DrawFocusRectStyle FocusRectStyle { get; set; } = DrawFocusRectStyle.CellFocus;
+
     public bool ShowColumns { get; set; } = true;
 
     public bool ShowIndicator { get; set; } = true;
@@ -277,6 +283,8 @@ namespace DevExpress.XtraTreeList
   public class TreeListOptionsSelection
   {
     public bool MultiSelect { get; set; }
+
+    public bool SelectNodesOnRightClick { get; set; }
 
     public bool EnableAppearanceFocusedCell { get; set; } = true;
 

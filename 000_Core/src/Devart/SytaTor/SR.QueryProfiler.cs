@@ -7,5 +7,21 @@ namespace Devart.SytaTor
     {
       get { return "ExecutionPlanWrongStatement"; }
     }
+
+    /// <summary>The profiler's empty message when the mode is off and a result can be had (keys answer themselves).</summary>
+    public static string ProfilingStartMessageFull
+    {
+      get { return "ProfilingStartMessageFull"; }
+    }
+
+    public static string ProfilingStartMessageTurnOnMode
+    {
+      get { return "ProfilingStartMessageTurnOnMode"; }
+    }
+
+    public static string ProfilingStartMessageGetNewResult
+    {
+      get { return "ProfilingStartMessageGetNewResult"; }
+    }
   }
 }
