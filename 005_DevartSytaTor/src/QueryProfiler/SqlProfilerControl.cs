@@ -593,7 +593,7 @@ namespace Devart.SytaTor.QueryProfiler
 
         private Control CreatePlainTextViewerControl()
         {
-            sqlViewer = ServiceManager.TextEditors.CreateEditor(TextEditorType.CodeEditor, null) as ICodeEditor;
+            sqlViewer = ServiceManager.TextEditors.CreateEditor(TextEditorType.CodeEditor) as ICodeEditor;
             sqlViewer.ReadOnly = true;
             sqlViewer.SetProperty("Inplaced", true);
             sqlViewer.SetProperty("AllowBookmarks", false);
