@@ -593,7 +593,7 @@ namespace Devart.SytaTor.QueryProfiler
 
         private Control CreatePlainTextViewerControl()
         {
-            sqlViewer = ServiceManager.TextEditors.CreateEditor(TextEditorType.CodeEditor, null) as ICodeEditor;
+            sqlViewer = ServiceManager.TextEditors.CreateEditor(TextEditorType.CodeEditor) as ICodeEditor;
             sqlViewer.ReadOnly = true;
             sqlViewer.SetProperty("Inplaced", true);
             sqlViewer.SetProperty("AllowBookmarks", false);
@@ -1323,7 +1323,7 @@ namespace Devart.SytaTor.QueryProfiler
             showQuery.Id = 11;
             showQuery.Name = "btnSqlQuery";
             showQuery.PaintStyle = BarItemPaintStyle.CaptionGlyph;
-            showQuery.DownChanged += new ItemClickEventHandler(showQuery_ItemClick);
+            showQuery.CheckedChanged += new ItemClickEventHandler(showQuery_ItemClick);
             // 
             // lbEmptyMessage
             // 
