@@ -5,7 +5,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 	/// <summary>
 	/// Supplies SQL Server wording for the quoting and schema options on the advanced page.
 	/// </summary>
-	internal class SqlServerAdvancedOptionPage : AdvancedOptionPage
+	internal class SqlServerAdvancedOptionPage : ZalbeLiaAdvancedOptionPage
 	{
 		public SqlServerAdvancedOptionPage(string id) : base(id)
 		{

@@ -1,5 +1,4 @@
 using Devart.SytaTor;
-using Devart.SytaTor.Common.SqlServer;
 using Devart.SytaTor.ZalbeLia;
 using Devart.Shell;
 using Devart.Shell.Common;

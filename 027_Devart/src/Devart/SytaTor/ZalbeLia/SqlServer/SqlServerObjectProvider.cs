@@ -13,6 +13,7 @@ using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.DbObjectModels;
 using Devart.SytaTor.DbObjects;
 using Devart.SytaTor.Repository;
+using Devart.SytaTor.ZalbeLia.Core;
 
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
