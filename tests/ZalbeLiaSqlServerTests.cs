@@ -120,5 +120,34 @@ namespace Tests
         CodeContext.TypesTree = typesTree;
       }
     }
+
+    // Options, Completion, Advanced for SQL Server: the page loads the group being edited and shows
+    // its default schema box in SQL Server's wording (the core page has none) and its quoting choice.
+    [Fact]
+    public void TheAdvancedPageShowsSqlServersDefaultSchemaAndQuotingChoices()
+    {
+      var group = new Devart.SytaTor.ZalbeLia.SqlServer.SqlServerCompleteOptionGroup(null) { IncludeDefaultSchema = true };
+      group.QuoteIdentifiers = Devart.SytaTor.ZalbeLia.Core.Features.Common.Options.QuoteCondition.WhenRequired;
+      var options = new Mock<IOptionService>();
+      options.Setup(o => o.StartEditGroup("ZalbeLiaSqlServer")).Returns(group);
+      object previous = ServiceManager.GetService(typeof(IOptionService).GUID);
+      ServiceManager.AddService(typeof(IOptionService).GUID, options.Object);
+      try
+      {
+        using (var page = (Devart.Shell.Controls.BaseOptionsControl)Create("SqlServerAdvancedOptionPage", "ZalbeLiaSqlServer"))
+        {
+          page.LoadToControls();
+          DevExpress.XtraEditors.CheckEdit Edit(string name) => (DevExpress.XtraEditors.CheckEdit)page.GetType().BaseType.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(page);
+          Assert.Equal("ZalbeLiaAdvancedPage_IncludeDefaultSchema", Edit("chkInclussDefaultSchema").Text);
+          Assert.True(Edit("chkInclussDefaultSchema").Checked);
+          Assert.True(Edit("rbQuoteIfRequired").Checked);
+        }
+      }
+      finally
+      {
+        if (previous != null)
+          ServiceManager.AddService(typeof(IOptionService).GUID, previous);
+      }
+    }
   }
 }
