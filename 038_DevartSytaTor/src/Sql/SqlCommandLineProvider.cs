@@ -4,6 +4,7 @@ using Devart.SytaTor.Sql;
 
 namespace Devart.SytaTor.Sql
 {
+	[CommandLineProvider("execute")]
 	internal class SqlCommandLineProvider : DatabaseCommandLineProvider
 	{
 		private bool createDatabaseExecute;

@@ -227,6 +227,9 @@ namespace Devart.Shell
       if (this.disposed)
         throw new ObjectDisposedException(this.GetType().Name);
       Registration registration = this.FindRegistration(new RegistrationKey(serviceType, serviceName));
+      // A class registered nowhere (a command line provider, a tool window or option page named by its type) is built with this container's services.
+      if (registration == null && string.IsNullOrEmpty(serviceName) && serviceType.IsClass && !serviceType.IsAbstract)
+        return this.CreateInstance(serviceType, args);
       if (registration == null)
         throw new InvalidOperationException(string.Format("No component is registered for {0}{1}.", serviceType.FullName,
           string.IsNullOrEmpty(serviceName) ? string.Empty : " (" + serviceName + ")"));

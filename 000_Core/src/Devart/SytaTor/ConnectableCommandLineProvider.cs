@@ -61,6 +61,13 @@ namespace Devart.SytaTor
       return base.CheckForRequiredOptions(argument);
     }
 
+    /// <summary>The connection support is made before the work (the script's run reads its provider first).</summary>
+    protected override void BeforeDoWork(ICommandLine commandLine)
+    {
+      base.BeforeDoWork(commandLine);
+      CheckConnection();
+    }
+
     /// <summary>Makes the connection support of the given connection string, through the data provider's container.</summary>
     protected void CheckConnection()
     {
@@ -69,6 +76,13 @@ namespace Devart.SytaTor
       if (string.IsNullOrEmpty(connectionString))
         throw new CommandLineUsageException(string.Format(CultureInfo.CurrentCulture, ErrorsRes.CmdLineInvalidSwitch, ConnectionKey));
       IIocContainer container = ServiceManager.GetContainer(providerId);
+      if (!container.IsRegistered<IConnectionModelBuilder>())
+      {
+        // A provider without a model builder (SQL Server's) takes the string as its connection editor gives it.
+        ConnectionSupport = container.Resolve<IDataConnectionSupport>();
+        ConnectionSupport.ConnectionString = connectionString;
+        return;
+      }
       IDataConnectionModel model = container.Resolve<IConnectionModelBuilder>().SetConnectionString(connectionString).Build();
       ConnectionSupport = container.Resolve<IDataConnectionSupport>(model);
     }
