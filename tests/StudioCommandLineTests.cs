@@ -105,5 +105,15 @@ namespace Tests
       Assert.Contains("TextFileFilter|*.txt", text);
       Assert.Contains("XmlFileFilter|*.xml", text);
     }
+
+    [Fact]
+    public void ExecuteRunsTheScriptTaskUpToTheServerAndEndsWithTheConnectionFailureCode()
+    {
+      // 038's SQL Server provider, listed after /setup; nothing listens at 127.0.0.1,1, so the task ends with 40 (ServerConnectionFail).
+      string output;
+      Assert.Equal(0, Run("/console /setup", out output));
+      Assert.Equal(40, Run("/console /execute /connection:Server=127.0.0.1,1;UID=sa;PWD=x;Timeout=3 /inputfile:" + Write("a.sql", "SELECT 1"), out output));
+      Assert.Contains("SqlDocument_ExecutionStarted", output);
+    }
   }
 }
