@@ -1,3 +1,4 @@
+#define SOURCE_CONTROL_DOCUMENT // 020 builds whole: the source control document is in
 using System;
 using System.Globalization;
 using System.Runtime.InteropServices;

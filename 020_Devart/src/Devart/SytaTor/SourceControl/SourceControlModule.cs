@@ -1,3 +1,4 @@
+#define SOURCE_CONTROL_DOCUMENT // 020 builds whole: the source control document is in
 namespace Devart.SytaTor.SourceControl
 {
     using Devart.SytaTor;
@@ -280,7 +281,7 @@ namespace Devart.SytaTor.SourceControl
                 GenerateSourceControlDocumentMoniker(link), GenerateSourceControlDocumentName(link), out isNewDocument);
             // Initialize runs only on creation, so reopening keeps the document's existing state.
             if (isNewDocument)
-                d.Initialize(link);
+                d.SetLink(link); // the document's Initialize is its SetLink
             return d;
         }
 
@@ -370,7 +371,7 @@ namespace Devart.SytaTor.SourceControl
         public IOptionPage CreateOptionPage(string id)
         {
             // Only "SourceControlGeneralPage" is supported; other ids throw.
-#if SOURCE_CONTROL_DOCUMENT
+#if SOURCE_CONTROL_OPTIONS_PAGE // SourceControlOptionsPage is in no file
             if (id == "SourceControlGeneralPage")
                 return new SourceControlOptionsPage();
 #endif
