@@ -40,9 +40,11 @@ namespace Tests
       try { Directory.Delete(root, true); } catch (IOException) { }
     }
 
-    private static string Git(string folder, params string[] arguments)
+    private static string Git(string folder, params string[] arguments) => Run("git", folder, arguments);
+
+    private static string Run(string program, string folder, params string[] arguments)
     {
-      var info = new ProcessStartInfo("git", string.Join(" ", arguments.Select(a => a.Contains(' ') ? "\"" + a + "\"" : a)))
+      var info = new ProcessStartInfo(program, string.Join(" ", arguments.Select(a => a.Contains(' ') ? "\"" + a + "\"" : a)))
       { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
       using (var process = Process.Start(info))
       {
@@ -125,6 +127,32 @@ namespace Tests
         Assert.Equal(new[] { "views.sql" }, client.CheckOut());
       Assert.Equal("CREATE VIEW v AS SELECT 1;\n", File.ReadAllText(Path.Combine(scripts, "views.sql")));
     }
+
+    // 051's Mercurial client (stubs/Mercurial, through the hg command line) on a clone of a repository of our own:
+    // an added script is committed and pushed, and the script's history lists both revisions.
+    [Fact]
+    public void MercurialCommitReachesTheServerAndItsHistory()
+    {
+      string server = Path.Combine(root, "server.hg"), clone = Path.Combine(root, "hg-scripts");
+      Hg(root, "init", server);
+      Hg(root, "clone", "-q", server, clone);
+      File.AppendAllText(Path.Combine(clone, ".hg", "hgrc"), "[ui]\nusername = Tester\n");
+      File.WriteAllText(Path.Combine(clone, "tables.sql"), "CREATE TABLE t (id int);\n");
+      Hg(clone, "commit", "-q", "-A", "-m", "first");
+      Hg(clone, "push", "-q");
+      File.WriteAllText(Path.Combine(clone, "tables.sql"), "CREATE TABLE t (id int, name text);\n");
+      File.WriteAllText(Path.Combine(clone, "views.sql"), "CREATE VIEW v AS SELECT 1;\n");
+      using (IVersionControlClient client = VersionControlFactory.CreateClient(new MercurialRepositoryInfo { Name = "shop scripts", ServerUri = server, LocalFolder = clone }))
+      {
+        client.Connect();
+        client.CheckIn(new IRevisionItem[] { new RevisionItemStub(ChangeType.Added, "views.sql"), new RevisionItemStub(ChangeType.Modified, "tables.sql") }, "views and names");
+        Assert.Equal(new[] { "views and names", "first" }, client.GetHistory("tables.sql").Select(r => r.Comment.Trim()).ToArray());
+      }
+      Assert.Equal("views and names", Hg(server, "log", "-l", "1", "--template", "{desc}"));
+      Assert.Equal("CREATE VIEW v AS SELECT 1;\n", Hg(server, "cat", "-r", "tip", "views.sql"));
+    }
+
+    private static string Hg(string folder, params string[] arguments) => Run("hg", folder, arguments);
 
     [Fact]
     public void ScriptMissingFromTheRepositoryIsReportedAsNotFound()

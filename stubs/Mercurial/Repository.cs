@@ -72,9 +72,10 @@ namespace Mercurial
       }
     }
 
+    // Mono splits the command line by shell rules: single quotes and backslashes (the log template) stay only inside double quotes.
     private static string Quote(string argument)
     {
-      return argument.Length > 0 && argument.IndexOfAny(new[] { ' ', '"', '\t' }) < 0 ? argument : "\"" + argument.Replace("\"", "\\\"") + "\"";
+      return argument.Length > 0 && argument.IndexOfAny(new[] { ' ', '"', '\t', '\'', '\\' }) < 0 ? argument : "\"" + argument.Replace("\"", "\\\"") + "\"";
     }
   }
 
