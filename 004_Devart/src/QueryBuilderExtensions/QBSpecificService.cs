@@ -14,7 +14,7 @@ namespace QueryBuilderExtensions
         }
 
         public void InsertQuery(IDataConnectionSupport c, ICodeEditor e) {
-            ExNotifyAdapterService.InsertQuery(c, e);
+            QueryBuilderForm.InsertQuery(c, e);
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace QueryBuilderExtensions
         /// ExNotifyAdapterService.DesignQuery.
         /// </summary>
         public void DesignQuery(IDataConnectionSupport c, ICodeEditor e, bool f) {
-            ExNotifyAdapterService.DesignQuery(c, e, f);
+            QueryBuilderForm.DesignQuery(c, e, f);
         }
 
         /// <summary>

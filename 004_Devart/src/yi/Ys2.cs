@@ -115,7 +115,8 @@ namespace yi
 
 		private IEnumerable<string> pageOptions;
 
-		private readonly ISyntaxSchema syntaxSchema;
+		private readonly SqlSyntaxSchema syntaxSchema;
+		private bool IsSchemaSupported => this.syntaxSchema == null || this.IsSchemaSupported;
 
 		private readonly Devart.Windows.Forms.XtraEditors.DCheckEdit chkQualifyColumnNameWithAlias;
 
@@ -139,7 +140,7 @@ namespace yi
 
 		public QueryBuilderAdvancedOptionPage()
 		{
-			this.syntaxSchema = ServiceManager.GetService<ILanguageService>().SyntaxSchema;
+			this.syntaxSchema = ServiceManager.GetService<Devart.Shell.LanguageService.ILanguageService>()?.SyntaxSchema as SqlSyntaxSchema;
 			base.Name = "QueryBuilderAdvancedOptions";
 			Devart.SytaTor.DTableLayoutPanel dtableLayoutPanel = new Devart.SytaTor.DTableLayoutPanel
 			{
@@ -200,12 +201,12 @@ namespace yi
 			dcheckEdit5.Properties.RadioGroupIndex = 0;
 			// The database option and its example label are shown only when the syntax schema
 			// supports schemas, the same condition that governs chkIncludeDefaultSchema.
-			dcheckEdit5.Visible = this.syntaxSchema.IsSchemaSupported;
+			dcheckEdit5.Visible = this.IsSchemaSupported;
 			this.rbWithDatabase = dcheckEdit5;
 			Devart.Windows.Forms.XtraEditors.DLabelControl dlabelControl3 = new Devart.Windows.Forms.XtraEditors.DLabelControl
 			{
 				Name = "lbWithDatabaseExample",
-				Visible = this.syntaxSchema.IsSchemaSupported
+				Visible = this.IsSchemaSupported
 			};
 			valueTuple = LabelTextsByQualificationType(QualificationType.AppendDatabase);
 			this.rbWithDatabase.Text = valueTuple.Item1;
@@ -220,7 +221,7 @@ namespace yi
 			{
 				Name = "chkIncludeDefaultSchema",
 				Text = UIRes.AdvancedOptions_chkIncludeDefaultSchema_Text,
-				Visible = this.syntaxSchema.IsSchemaSupported
+				Visible = this.IsSchemaSupported
 			};
 			// Item1 labels the "if required" radio button and Item2 titles the quoting separator.
 			// Both depend on the dialect's quoting characters.
@@ -370,7 +371,7 @@ namespace yi
 			string signifierString;
 			// A null signifier, or any string other than brackets or a backtick, falls back to the
 			// generic quoting texts.
-			if ((signifierString = this.syntaxSchema.GetSignifierString(7)) != null)
+			if ((signifierString = this.syntaxSchema?.GetSignifierString(7)) != null)
 			{
 				if (signifierString == "[]")
 				{
@@ -424,7 +425,7 @@ namespace yi
 			list.Add("QuotationType");
 			// IncludeDefaultSchema is listed only when schemas are supported, matching the
 			// checkbox's visibility.
-			bool isSchemaSupported = this.syntaxSchema.IsSchemaSupported;
+			bool isSchemaSupported = this.IsSchemaSupported;
 			List<string> result;
 			if (isSchemaSupported)
 			{

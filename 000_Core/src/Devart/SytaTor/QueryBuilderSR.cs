@@ -27,6 +27,7 @@ namespace Devart.SytaTor
     public static string ColumnNameHint { get { return "ColumnNameHint"; } }
     public static string ColumnSortAscHint { get { return "ColumnSortAscHint"; } }
     public static string ColumnSortDescHint { get { return "ColumnSortDescHint"; } }
+    public static string MenuPopupSettingsText { get { return "MenuPopupSettingsText"; } }
     public static string CouldNotPaste { get { return "CouldNotPaste"; } }
     public static string CreateSubqueryCmdText { get { return "CreateSubqueryCmdText"; } }
     public static string CreateSubqueryCmdToolTip { get { return "CreateSubqueryCmdToolTip"; } }

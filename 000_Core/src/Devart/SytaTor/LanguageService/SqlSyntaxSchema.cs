@@ -60,6 +60,12 @@ namespace Devart.SytaTor.LanguageService
 
     public abstract bool IsUserVariable(string text);
 
+    /// <summary>Whether the dialect qualifies names with a schema (the query builder's options offer it then).</summary>
+    public virtual bool IsSchemaSupported => true;
+
+    /// <summary>The join types the dialect writes (the query builder's join menu offers these).</summary>
+    public virtual System.Collections.Generic.IList<StatementExpressions.JoinType> Joins => new[] { StatementExpressions.JoinType.InnerJoin, StatementExpressions.JoinType.LeftJoin, StatementExpressions.JoinType.RightJoin, StatementExpressions.JoinType.FullJoin, StatementExpressions.JoinType.CrossJoin };
+
     /// <summary>The text of a signifier (a quote, a function call's bracket...) by its number.</summary>
     public abstract string GetSignifierString(int signifier);
 

@@ -27,6 +27,7 @@ using AutoRouteLayout = Devart.SytaTor.QueryBuilder.QueryOrthoLayout;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+	using ExpressionType = Devart.SytaTor.LanguageService.StatementExpressions.ExpressionType;
 	/// <summary>
 	/// Represent the class that performs interaction between Controller layer of
 	/// Diagramming subsystem of SytaTor Core and Graphical part of Query Builder
@@ -530,16 +531,16 @@ namespace Devart.SytaTor.QueryBuilder
 			FromListItem leftItem = QueryBuilder.CurrentSelectStatement.FromList.GetByAlias((outModel.Parent.Parent as SelectTableModel).Identifier);
 			FromListItem rightItem = QueryBuilder.CurrentSelectStatement.FromList.GetByAlias
 				((inModel.Parent.Parent as SelectTableModel).Identifier);
-			MultiOperation condition = new MultiOperation(null);
+			MultiOperation condition = new MultiOperation();
 			condition.Operators.Add("Equality");
 
 			Expression element = new Expression(null);
 			element.Text = leftItem.GetIdentifier(IdentifierOptions.TableAlias) + "." +
-				QueryBuilder.CurrentStatement.NameConverter.Validate(outModel.Name, Devart.SytaTor.LanguageService.ValidateOptions.UseSquareBracketsWithoutCheckSpecial | ValidateOptions.AddEscapeSymbols);
+				QueryBuilder.CurrentStatement.NameConverter.Validate(outModel.Name, ValidateOptions.UseSquareBracketsWithoutCheckSpecial | ValidateOptions.AddEscapeSymbols);
 			condition.Add(element);
 			element = new Expression(null);
 			element.Text = rightItem.GetIdentifier(IdentifierOptions.TableAlias) + "." +
-				QueryBuilder.CurrentStatement.NameConverter.Validate(inModel.Name, Devart.SytaTor.LanguageService.ValidateOptions.UseSquareBracketsWithoutCheckSpecial | ValidateOptions.AddEscapeSymbols);
+				QueryBuilder.CurrentStatement.NameConverter.Validate(inModel.Name, ValidateOptions.UseSquareBracketsWithoutCheckSpecial | ValidateOptions.AddEscapeSymbols);
 			condition.Add(element);
 			return condition;
 		}
@@ -1407,7 +1408,7 @@ namespace Devart.SytaTor.QueryBuilder
 			// sets it.
 			action.Set = !command.Checked;
 			action.JoinType = JoinType.LeftJoin;
-			action.SupportedJoins = (QueryBuilder.LanguageService.SyntaxSchema as SqlSyntaxSchema).Joins as IList<JoinType>;
+			action.SupportedJoins = (QueryBuilder.GetActiveSqlSupport().SyntaxSchema as SqlSyntaxSchema).Joins as IList<JoinType>;
 			action.Execute();
 		}
 
@@ -1435,7 +1436,7 @@ namespace Devart.SytaTor.QueryBuilder
 			SetJoinTypeAction action = (SetJoinTypeAction)_diagram.ControllerService.InteractionService.ActionService.GetAction(typeof(SetJoinTypeAction));
 			action.Set = !command.Checked;
 			action.JoinType = JoinType.RightJoin;
-			action.SupportedJoins = (QueryBuilder.LanguageService.SyntaxSchema as SqlSyntaxSchema).Joins as IList<JoinType>;
+			action.SupportedJoins = (QueryBuilder.GetActiveSqlSupport().SyntaxSchema as SqlSyntaxSchema).Joins as IList<JoinType>;
 			action.Execute();
 		}
 

@@ -18,6 +18,10 @@ namespace Devart.SytaTor.LanguageService.StatementExpressions
     CrossApply,
     OuterApply,
     Exact,
+    /// <summary>What is left when a join type is taken from itself (JoinTypeHelper.Subtract).</summary>
+    AND,
+    /// <summary>No valid remainder of a subtraction.</summary>
+    Undefined,
     Unspecified = None,
     LeftOuter = LeftJoin,
     RightOuter = RightJoin,

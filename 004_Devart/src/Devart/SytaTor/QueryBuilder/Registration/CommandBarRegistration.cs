@@ -181,7 +181,7 @@ namespace Devart.SytaTor.QueryBuilder.Registration
 			Devart.Shell.ICommandBarService commandBars = Devart.Shell.ServiceManager.CommandBars;
 			// The submenu is added before its controls, which refer to it by the ID
 			// "EditCodeCompletionMenu".
-			commandBars.AddCommandBar((Devart.Shell.CommandBarType)1, "EditCodeCompletionMenu", Devart.SytaTor.ZalbeLiaSR.EditCodeCompletionBar_DisplayName, "CREditMenu", 3040, true, null, null, Guid.Empty);
+			commandBars.AddCommandBar((Devart.Shell.CommandBarType)1, "EditCodeCompletionMenu", Devart.SytaTor.ZalbeLia.ZalbeLiaSR.EditCodeCompletionBar_DisplayName, "CREditMenu", 3040, true, null, null, Guid.Empty);
 			commandBars.AddBarControl((Devart.Shell.CommandBarControlType)1, "ListMembers", "ZalbeLia", "Text", 510, null, (Devart.Shell.CommandBarItemFlags)0);
 			commandBars.AddBarControl((Devart.Shell.CommandBarControlType)1, "ParameterInfo", "ZalbeLia", "Text", 520, null, (Devart.Shell.CommandBarItemFlags)0);
 			commandBars.AddBarControl((Devart.Shell.CommandBarControlType)1, "QuickInfo", "ZalbeLia", "Text", 530, null, (Devart.Shell.CommandBarItemFlags)0);
@@ -247,7 +247,7 @@ namespace Devart.SytaTor.QueryBuilder.Registration
 				commandBars.AddBarControl((Devart.Shell.CommandBarControlType)3, "DatabaseSelector_V2", "Document", "DocumentConnection", 610, 150, (Devart.Shell.CommandBarItemFlags)0);
 			}
 			// The settings popup is nested in the code editor popup at position 900.
-			commandBars.AddCommandBar((Devart.Shell.CommandBarType)1, "MenuPopupSettings", Devart.SytaTor.StudioSR.MenuPopupSettingsText, "PopupCodeEditor", 900, true, null, null, Guid.Empty);
+			commandBars.AddCommandBar((Devart.Shell.CommandBarType)1, "MenuPopupSettings", Devart.SytaTor.QueryBuilderSR.MenuPopupSettingsText, "PopupCodeEditor", 900, true, null, null, Guid.Empty);
 			commandBars.AddBarControl((Devart.Shell.CommandBarControlType)1, "ExecutionOptions", "Document", "MenuPopupSettings", 10, null, (Devart.Shell.CommandBarItemFlags)0);
 			commandBars.AddBarControl((Devart.Shell.CommandBarControlType)1, "Options", "Document", "MenuPopupSettings", 20, null, (Devart.Shell.CommandBarItemFlags)0);
 			commandBars.AddBarControl((Devart.Shell.CommandBarControlType)1, "StartTransaction", "Document", "CRSqlMenu", 510, null, (Devart.Shell.CommandBarItemFlags)0);
