@@ -134,6 +134,12 @@ namespace DevExpress.XtraEditors
       get { return inner as TextBox; }
     }
 
+    /// <summary>Whether the hosted text box stands (not yet disposed).</summary>
+    protected bool IsMaskBoxAvailable
+    {
+      get { return MaskBox != null && !MaskBox.IsDisposed; }
+    }
+
     public new bool Focused
     {
       get { return ContainsFocus; }
@@ -491,6 +497,15 @@ namespace DevExpress.XtraEditors
       MaskBox.WordWrap = Properties.WordWrap;
       MaskBox.AcceptsTab = Properties.AcceptsTab;
       MaskBox.AcceptsReturn = Properties.AcceptsReturn;
+    }
+  }
+
+  /// <summary>The mask box's own selection call, on the stand-in's plain text box.</summary>
+  public static class MaskBoxExtensions
+  {
+    public static void MaskBoxSelect(this TextBox maskBox, int start, int length)
+    {
+      maskBox.Select(start, length);
     }
   }
 }

@@ -198,7 +198,7 @@ namespace Devart.SytaTor.QueryBuilder
                         // The source name is shown only in the all-tables view, where columns of
                         // several tables are mixed.
                         var subItems = GetSubItemsDescription(column, itemKey == String.Empty);
-                        lbxColumns.Items.Add(new ListViewItem(subItems, " "));
+                        lbxColumns.Items.Add(new ListViewItem(subItems.ToArray(), " "));
                     }
                 }
             }
@@ -264,10 +264,10 @@ namespace Devart.SytaTor.QueryBuilder
                     else
                         methodArguments = null;
 
-                    var item2 = new ListViewItem(subItems, " ");
+                    var item2 = new ListViewItem(subItems.ToArray(), " ");
                     // The tag carries the declaration so a double-click can build the inserted
                     // text from it.
-                    item2.SetTag(item);
+                    item2.Tag = item;
                     lbxFunctions.Items.Add(item2);
                 }
             }
@@ -330,7 +330,7 @@ namespace Devart.SytaTor.QueryBuilder
                 info.Object = item;
                 info.Title = string.Format("{0:html}", item);
                 info.Text = isColumn ? QueryBuilderSR.ToolTipDoubleClickColumn : QueryBuilderSR.ToolTipDoubleClickFunction;
-                info.ToolTipImage = isColumn ? Images.GetColumnImage() : Images.GetFunctionImage();
+                info.ToolTipImage = isColumn ? QueryBuilderImages.ColumnIcon : QueryBuilderImages.FunctionIcon;
             } 
             else if (e.SelectedControl == ccOperators)
             {
@@ -366,7 +366,7 @@ namespace Devart.SytaTor.QueryBuilder
             // Dispatch is by control Name. The designer gives each source a distinct name.
             if (list.Name == lbxFunctions.Name)
             {
-                var method = (Devart.SytaTor.Repository.Obsolete.FunctionDeclaration)((ListViewItem)((IndexedEventArgs)e).Item).GetTag();
+                var method = (Devart.SytaTor.Repository.Obsolete.FunctionDeclaration)((ListViewItem)((IndexedEventArgs)e).Item).Tag;
                 itemIdentifier = GetFormatedMethodParameters(method);
                 itemHasArguments = method.Parameters != null && method.Parameters.Count > 0;
             } 
@@ -391,7 +391,7 @@ namespace Devart.SytaTor.QueryBuilder
                 throw new System.NotImplementedException();
 
 
-            ((OperandEdit)OwnerEdit).AddParenthesesToOperand(itemIdentifier, itemHasArguments);
+            ((OperandEdit)OwnerEdit).InsertTextIntoEdit(itemIdentifier, itemHasArguments);
             OwnerEdit.Focus();
         }
 
@@ -452,7 +452,7 @@ namespace Devart.SytaTor.QueryBuilder
             // 
             // pbTable
             // 
-            this.pbTable.Image = Devart.SytaTor.QueryBuilder.Images.GetTableImage();
+            this.pbTable.Image = QueryBuilderImages.TableIcon;
             this.pbTable.Location = new System.Drawing.Point(0, 2);
             this.pbTable.Margin = new System.Windows.Forms.Padding(0, 0, 4, 4);
             this.pbTable.Name = "pbTable";
@@ -495,7 +495,7 @@ namespace Devart.SytaTor.QueryBuilder
             // 
             // pbFunction
             // 
-            this.pbFunction.Image = Devart.SytaTor.QueryBuilder.Images.GetFunctionImage();
+            this.pbFunction.Image = QueryBuilderImages.FunctionIcon;
             this.pbFunction.Margin = new System.Windows.Forms.Padding(0, 0, 0, 4);
             this.pbFunction.Name = "pbFunction";
             this.pbFunction.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
