@@ -250,5 +250,56 @@ namespace Tests
       Assert.Equal(0, wizard.GetSteps(steps));
       Assert.Equal(new[] { "PageBackupGeneral", "PageBackupMedia", "PageBackupOptions", "PageProgress", "PageFinish" }, steps.Select(p => p.Id));
     }
+
+    static string[] Steps(Devart.Shell.Wizards.Wizard wizard)
+    {
+      var steps = new System.Collections.Generic.List<Devart.Shell.Wizards.WizardPageInfo>();
+      wizard.GetSteps(steps);
+      return steps.Select(p => p.Id).ToArray();
+    }
+    // The provider's other wizards as the provider module's commands make them: Restore Database from the container's
+    // wizard factory, Copy Database as TransferDatabaseMenu's handler makes it, Execute Script from the factory on the
+    // provider's default connection. Each first page reaches the unreachable server (the copy's connections page
+    // reports its error and drops the connection); with no connection, their pages follow in their order.
+    [Fact]
+    public void TheRestoreCopyAndScriptWizardsReachTheServerOnTheirFirstPagesAndWalkTheirPages()
+    {
+      ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
+      var messages = new Mock<IMessageService>();
+      ServiceManager.AddService(typeof(IMessageService).GUID, messages.Object);
+      var list = new DataConnectionService(false);
+      list.AddConnection(Connection());
+      ServiceManager.AddService(typeof(IDataConnectionService).GUID, list);
+      var factory = provider.Resolve<IWizardFactory>();
+      Type copy = typeof(ServiceManager).Assembly.GetType("Devart.SytaTor.SqlServer.DatabaseTransfer.TransferWizard", true);
+
+      var restore = (Devart.Shell.Wizards.Wizard)factory.CreateWizard("RestoreDatabaseWizard");
+      restore.SetProperty("ConnectionSupport", Connection());
+      restore.Restart();
+      Assert.Throws<System.Data.SqlClient.SqlException>(() => restore.NextPage());
+      var script = (Devart.Shell.Wizards.Wizard)factory.CreateWizard("ExecuteScriptWizard");
+      script.GetType().GetMethod("SetProviderGuid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(script, new object[] { SqlProviderId });
+      script.Restart();
+      Assert.Throws<System.Data.SqlClient.SqlException>(() => script.NextPage());
+      var transfer = (Devart.Shell.Wizards.Wizard)Activator.CreateInstance(copy, true);
+      copy.GetProperty("SourceConnectionSupport").SetValue(transfer, Connection());
+      transfer.Restart();
+      transfer.NextPage();
+      messages.Verify(m => m.ShowError(It.IsAny<IWin32Window>(), It.IsAny<System.Data.SqlClient.SqlException>()));
+      Assert.Null(copy.GetProperty("SourceConnectionSupport").GetValue(transfer));
+
+      restore.SetProperty("ConnectionSupport", null);
+      restore.Restart();
+      for (int i = 0; i < 3; i++)
+        restore.NextPage();
+      Assert.Equal(new[] { "PageRestoreSourceTarget", "PageRestoreFiles", "PageRestoreOptions", "PageProgress", "PageFinish" }, Steps(restore));
+      transfer = (Devart.Shell.Wizards.Wizard)Activator.CreateInstance(copy, true);
+      transfer.Restart();
+      transfer.NextPage();
+      transfer.NextPage();
+      Assert.Equal("PageSelectDatabases", transfer.CurrentPageId);
+      Assert.Equal(new[] { "PageSelectConnections", "PageSelectDatabases", "PageTargetDatabases", "PageTransferSettings", "PageCopyLogins",
+        "PageErrorOptions", "PageProgress", "PageFinish" }, Steps(transfer));
+    }
   }
 }

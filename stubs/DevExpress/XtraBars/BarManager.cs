@@ -630,7 +630,16 @@ namespace DevExpress.XtraBars
         foreach (BarDockControl control in this)
           if (control.DockStyle == style)
             return control;
-        return null;
+        // A manager on a form that has no dock control on that side gets one there when it is first asked for (as
+        // the library gives the form of a manager made in code its sides' dock controls).
+        if (manager.Form == null || style == BarDockStyle.None || style == BarDockStyle.Standalone)
+          return null;
+        var dock = new BarDockControl { Dock = style == BarDockStyle.Left ? System.Windows.Forms.DockStyle.Left
+          : style == BarDockStyle.Right ? System.Windows.Forms.DockStyle.Right
+          : style == BarDockStyle.Bottom ? System.Windows.Forms.DockStyle.Bottom : System.Windows.Forms.DockStyle.Top };
+        Add(dock);
+        manager.Form.Controls.Add(dock);
+        return dock;
       }
     }
 

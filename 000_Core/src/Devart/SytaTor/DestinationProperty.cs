@@ -36,15 +36,8 @@ namespace Devart.SytaTor
     SourceConnection,
     SourceConnectionName,
     TableName,
-    DataConnection,
     RepositoryInfo,
     IsHistorySupported,
-
-    /// <summary>The connection a destination control starts on, chosen before it opens.</summary>
-    PredefinedDataConnection,
-
-    /// <summary>The provider whose connections a destination control lists.</summary>
-    DataConnectionManager,
 
     /// <summary>The id of the provider whose objects a destination control lists.</summary>
     ProviderId,
@@ -62,6 +55,14 @@ namespace Devart.SytaTor
     ConnectControlPanel,
     ShowedDestinations,
     UpdateStructureMethod,
-    ConnectionPanelHeight
+    ConnectionPanelHeight,
+
+    /// <summary>The connection chosen in a destination control (DataConnection, PredefinedDataConnection: the copy
+    /// database and restore wizards' second names of Connection).</summary>
+    DataConnection = Connection,
+    PredefinedDataConnection = Connection,
+
+    /// <summary>The provider whose connections a destination control lists (a second name of Provider).</summary>
+    DataConnectionManager = Provider
   }
 }

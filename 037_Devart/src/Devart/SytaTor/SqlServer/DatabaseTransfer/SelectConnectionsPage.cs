@@ -289,7 +289,11 @@ namespace Devart.SytaTor.SqlServer.DatabaseTransfer
       {
         if (connection != null)
         {
-          connection.Ping();
+          // A closed connection lends a closed link, which no ping can use: it is opened instead (as SchemaWizard's CheckConnection does).
+          if (!connection.IsOpen)
+            connection.Open();
+          else
+            connection.Ping();
         }
       }
       catch (DbException ex)
