@@ -45,6 +45,10 @@ namespace Devart.SytaTor
     FileInVersionControlPath,
     HistoryRepositoryInfo,
     ZipReceivedRevision,
+    ConnectControlPanel,
+    ShowedDestinations,
+    UpdateStructureMethod,
+    ConnectionPanelHeight,
 
     /// <summary>The query builder's table choosers: the object chosen (SelectedObject, Table, DestinationTable: second
     /// names of Object) and the chooser form's layout (its connection panel, the destinations it shows, how a changed
@@ -52,10 +56,6 @@ namespace Devart.SytaTor
     Table = Object,
     SelectedObject = Object,
     DestinationTable = Object,
-    ConnectControlPanel,
-    ShowedDestinations,
-    UpdateStructureMethod,
-    ConnectionPanelHeight,
 
     /// <summary>The connection chosen in a destination control (DataConnection, PredefinedDataConnection: the copy
     /// database and restore wizards' second names of Connection).</summary>
