@@ -192,6 +192,7 @@ namespace Devart.SytaTor.ZalbeLia.Core
       builder.RegisterSingletone<Analysis.TokenSetOrder, Analysis.TokenSetOrder>();
       builder.Register<Features.Common.ContextHelperFactory, Features.Common.IContextHelperFactory>(); // the view model provider resolves it at the first list
       builder.Register<Features.ParameterInfo.ParameterInfoContentGenerator, Features.ParameterInfo.IParameterInfoContentGenerator>(); // the parameter info view model provider resolves it
+      builder.RegisterSingletone<Devart.SytaTor.ZalbeLia.TokenStreamProvider, Devart.SytaTor.ZalbeLia.ITokenStreamProvider>(); // the context updater reads the editor's tokens through it
     }
   }
 }

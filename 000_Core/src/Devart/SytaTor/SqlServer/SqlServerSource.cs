@@ -154,7 +154,7 @@ namespace Devart.SytaTor.SqlServer
         this.Parse();
       foreach (TextSpan span in this.contours)
         if (span.Start.Y <= position.Y && position.Y <= span.End.Y)
-          return new ScriptContext(span, this.scriptState);
+          return new ScriptContext(span, this.scriptState) { Position = position };
       return null;
     }
 
@@ -217,6 +217,9 @@ namespace Devart.SytaTor.SqlServer
       public TextSpan TextSpan { get; private set; }
 
       public ISqlScriptState State { get; private set; }
+
+      /// <summary>Where the context was asked for (a statement's tokens may stop there).</summary>
+      public Point? Position { get; set; }
 
       public StartParseRule StartRule
       {
