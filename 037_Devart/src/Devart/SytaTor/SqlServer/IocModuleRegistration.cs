@@ -50,6 +50,7 @@ namespace Devart.SytaTor.SqlServer
 
             builder.Register<SqlServerWindowHostHelper, IZalbeLiaWindowHostHelper>();
             builder.Register<ZalbeLiaWindowMultiHostHelper, IZalbeLiaWindowMultiHostHelper>();
+            builder.RegisterSingletone<Devart.SytaTor.ZalbeLia.SqlServer.SqlServerHighlightBlocksContainer, Devart.SytaTor.ZalbeLia.Core.Features.Highlight.IHighlightBlocksContainer>(); // the completion's highlight provider resolves it
 
             builder.RegisterSingletone<Devart.SytaTor.Wizards.SqlServer.SqlWizardFactory, IWizardFactory>();
 
