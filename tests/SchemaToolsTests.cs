@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Devart.Shell;
 using Devart.SytaTor;
+using Devart.SytaTor.Compare;
+using Devart.SytaTor.DbObjects.SqlServer;
+using ComparisonState = Devart.SytaTor.Compare.ComparisonState;
 using Devart.SytaTor.Integration;
 using Devart.SytaTor.SchemaTools;
 using Devart.SytaTor.Wizards;
@@ -13,7 +18,7 @@ using Xunit;
 namespace Tests
 {
   // Parts 029 and 030: the data and schema compare add-ins as their host (SSMS) loads them; part 013: the schema
-  // export option group.
+  // export option group; issue 18: the schema comparison of a provider.
   public class SchemaToolsTests
   {
     class HostServices : IServiceProvider
@@ -159,6 +164,49 @@ namespace Tests
           else
             ServiceManager.RegisterService(replaced[i], id => null);
       }
+    }
+
+    // Issue 18: the schema comparison of the SQL Server provider's container, as the studio's registration fills it and
+    // 020's source control steps resolve it: two sets of objects paired by kind and name, and the script that brings
+    // the target to the source from the objects' own DDL (drops first, then a table before the view on it).
+    [Fact]
+    public void TheProvidersSchemaComparisonPairsTwoObjectSetsAndScriptsTheirDifferences()
+    {
+      var root = new IocContainer();
+      var sqlServer = new Guid("AA8AFE9C-7D62-4564-B477-C12E62E0F440");
+      new Devart.SytaTor.Compare.IocModuleRegistration().Register(root.CreateContainer(sqlServer));
+      IComparisonService service = root[sqlServer].Resolve<IComparisonService>();
+      SqlTable Table(string name, params string[] columns)
+      {
+        var table = new SqlTable(null, name, "shop", "dbo", null, null);
+        foreach (string column in columns)
+          table.Columns.Add(new SqlColumn(null, column, (SqlColumnType)"int", null, null));
+        return table;
+      }
+      var source = new List<IDbObject> { new SqlView(null, "recent", "shop", "dbo", null, null) { Text = "CREATE VIEW dbo.recent AS SELECT id FROM dbo.orders" },
+        Table("orders", "id", "total"), Table("customers", "id") };
+      var target = new List<IDbObject> { Table("orders", "id"), Table("customers", "id"), new SqlView(null, "old", "shop", "dbo", null, null) { Text = "CREATE VIEW dbo.old AS SELECT 1 AS one" } };
+      IDbObjectsMetadataProvider Side(List<IDbObject> objects)
+      {
+        var side = service.Container.Resolve<IDbObjectsMetadataProvider>();
+        side.Objects = objects.GroupBy(o => o.ObjectType).ToDictionary(g => g.Key, g => (IList<IDbObject>)g.ToList());
+        return side;
+      }
+      using (ISchemaComparison comparison = service.Container.Resolve<ISchemaComparison>())
+      {
+        comparison.Options = service.Container.Resolve<ISchemaComparisonOptions>();
+        comparison.Options.SetValue("IgnoreObjectTypeFilter", true);
+        comparison.SourceProvider = Side(source);
+        comparison.TargetProvider = Side(target);
+        IComparisonResult result = comparison.Compare(System.Threading.CancellationToken.None);
+        Assert.Equal(new[] { "recent", "orders", "customers", "old" }, result.ComparisonObjects.Select(p => (p.Source ?? p.Target).Name));
+        Assert.Equal(new[] { ComparisonState.SourceOnly, ComparisonState.Different, ComparisonState.Equal, ComparisonState.TargetOnly }.Select(s => (int)s), result.ComparisonObjects.Select(p => (int)p.State));
+        Assert.Equal(1, result.EqualCount);
+        Assert.Equal(new[] { true, true, false, true }, result.ComparisonObjects.Select(p => p.IncludeInScript));
+      }
+      string script = service.GetAlterScript(source, target, service.Container.Resolve<ISchemaComparisonOptions>(), false, false, false);
+      Assert.Equal(string.Join(Environment.NewLine, "DROP VIEW [dbo].[old]", "GO", "ALTER TABLE [dbo].[orders] ADD [total] int NULL", "GO",
+        "CREATE VIEW dbo.recent AS SELECT id FROM dbo.orders", "GO", ""), script);
     }
   }
 }

@@ -4,7 +4,7 @@ using Devart.SytaTor.Comparison.Data;
 namespace Devart.SytaTor.Compare
 {
   /// <summary>
-  /// What a schema comparison (the engine is not in the tree) gives back: the compared pairs of objects. The source
+  /// What a schema comparison (SchemaComparison) gives back: the compared pairs of objects. The source
   /// control steps read each pair's sides and state, and choose which go into the script.
   /// </summary>
   public interface IComparisonResult

@@ -4,8 +4,8 @@ using System.Threading;
 namespace Devart.SytaTor.Compare
 {
   /// <summary>
-  /// A provider's schema comparison, resolved from <see cref="IComparisonService.Container"/> (the engine is not in
-  /// the tree): it compares the objects of its source and target providers with its options. Its compare and
+  /// A provider's schema comparison, resolved from <see cref="IComparisonService.Container"/> (SchemaComparison in
+  /// the SQL Server provider's container): it compares the objects of its source and target providers with its options. Its compare and
   /// supported types are written from 020's SchemaComparisonAlgorithmItem, which groups both sides by type for it.
   /// </summary>
   public interface ISchemaComparison : IDisposable

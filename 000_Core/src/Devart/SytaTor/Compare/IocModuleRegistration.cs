@@ -1,0 +1,22 @@
+using Devart.Shell;
+
+namespace Devart.SytaTor.Compare
+{
+  /// <summary>
+  /// Puts the schema comparison in the SQL Server provider's container, where its callers look it up
+  /// (ServiceManager.GetContainer(provider).Resolve&lt;IComparisonService&gt;().Container): the service, the comparison,
+  /// a side of objects already read, the comparison's options and the service's parameters.
+  /// </summary>
+  [IocRegistration(ContainerId = Constants.SqlProviderIdString)]
+  public class IocModuleRegistration : IIocModuleRegistration
+  {
+    public void Register(IIocContainerBuilder builder)
+    {
+      builder.RegisterSingletone<ComparisonService, IComparisonService>();
+      builder.Register<SchemaComparison, ISchemaComparison>();
+      builder.Register<DbObjectsMetadataProvider, IDbObjectsMetadataProvider>();
+      builder.Register<SchemaComparisonOptions, ISchemaComparisonOptions>();
+      builder.Register<ComparisonServiceParameters, IComparisonServiceParameters>();
+    }
+  }
+}
