@@ -6,6 +6,8 @@ using Devart.Shell;
 using Devart.SytaTor;
 using Devart.SytaTor.Compare;
 using Devart.SytaTor.DbObjects.SqlServer;
+using Devart.SytaTor.DbObjectModels;
+using Devart.SytaTor.DbObjectModels.SqlServer;
 using ComparisonState = Devart.SytaTor.Compare.ComparisonState;
 using Devart.SytaTor.Integration;
 using Devart.SytaTor.SchemaTools;
@@ -167,8 +169,9 @@ namespace Tests
     }
 
     // Issue 18: the schema comparison of the SQL Server provider's container, as the studio's registration fills it and
-    // 020's source control steps resolve it: two sets of objects paired by kind and name, and the script that brings
-    // the target to the source from the objects' own DDL (drops first, then a table before the view on it).
+    // 020's source control steps resolve it: models read from scripts and a database's objects paired by kind and name,
+    // and the script that brings the target to the source from the objects' own DDL (drops first, then a table before
+    // the view on it).
     [Fact]
     public void TheProvidersSchemaComparisonPairsTwoObjectSetsAndScriptsTheirDifferences()
     {
@@ -183,8 +186,19 @@ namespace Tests
           table.Columns.Add(new SqlColumn(null, column, (SqlColumnType)"int", null, null));
         return table;
       }
-      var source = new List<IDbObject> { new SqlView(null, "recent", "shop", "dbo", null, null) { Text = "CREATE VIEW dbo.recent AS SELECT id FROM dbo.orders" },
-        Table("orders", "id", "total"), Table("customers", "id") };
+      // The source side is read from scripts: repository models made into the provider's objects, as 020's repository does.
+      var dbo = new DbObjectReference(Devart.SytaTor.DbObjectType.Schema, "dbo", new DbObjectReference(Devart.SytaTor.DbObjectType.Database, "shop"));
+      var recent = new SourceObjectModel(Devart.SytaTor.DbObjectType.View, "recent", dbo);
+      recent.Properties.SetProperty((byte)ObjectProperty.SourceText, "CREATE VIEW dbo.recent AS SELECT id FROM dbo.orders");
+      IDbObjectModel TableModel(string name, params string[] columns)
+      {
+        var table = new SqlTableModel(name, dbo);
+        foreach (string column in columns)
+          table.Members.Add(new SqlColumnModel(column, new DbObjectReference(table)) { DataType = new DataTypeReference(column == "total" ? "decimal" : "int", column == "total" ? new[] { 10, 2 } : new int[0]) });
+        return table;
+      }
+      var transformer = service.Container.Resolve<Devart.SytaTor.DbObjects.IDbObjectTransformer>();
+      var source = new[] { recent, TableModel("orders", "id", "total"), TableModel("customers", "id") }.Select(m => transformer.ToDbObjectFromModel(service.Container, m, null)).ToList();
       var target = new List<IDbObject> { Table("orders", "id"), Table("customers", "id"), new SqlView(null, "old", "shop", "dbo", null, null) { Text = "CREATE VIEW dbo.old AS SELECT 1 AS one" } };
       IDbObjectsMetadataProvider Side(List<IDbObject> objects)
       {
@@ -205,7 +219,7 @@ namespace Tests
         Assert.Equal(new[] { true, true, false, true }, result.ComparisonObjects.Select(p => p.IncludeInScript));
       }
       string script = service.GetAlterScript(source, target, service.Container.Resolve<ISchemaComparisonOptions>(), false, false, false);
-      Assert.Equal(string.Join(Environment.NewLine, "DROP VIEW [dbo].[old]", "GO", "ALTER TABLE [dbo].[orders] ADD [total] int NULL", "GO",
+      Assert.Equal(string.Join(Environment.NewLine, "DROP VIEW [dbo].[old]", "GO", "ALTER TABLE [dbo].[orders] ADD [total] decimal(10, 2) NULL", "GO",
         "CREATE VIEW dbo.recent AS SELECT id FROM dbo.orders", "GO", ""), script);
     }
   }

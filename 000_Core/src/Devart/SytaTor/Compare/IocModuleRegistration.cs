@@ -5,7 +5,8 @@ namespace Devart.SytaTor.Compare
   /// <summary>
   /// Puts the schema comparison in the SQL Server provider's container, where its callers look it up
   /// (ServiceManager.GetContainer(provider).Resolve&lt;IComparisonService&gt;().Container): the service, the comparison,
-  /// a side of objects already read, the comparison's options and the service's parameters.
+  /// a side of objects already read, the comparison's options and the service's parameters; and the provider's objects
+  /// of repository models, which the source control compares.
   /// </summary>
   [IocRegistration(ContainerId = Constants.SqlProviderIdString)]
   public class IocModuleRegistration : IIocModuleRegistration
@@ -17,6 +18,7 @@ namespace Devart.SytaTor.Compare
       builder.Register<DbObjectsMetadataProvider, IDbObjectsMetadataProvider>();
       builder.Register<SchemaComparisonOptions, ISchemaComparisonOptions>();
       builder.Register<ComparisonServiceParameters, IComparisonServiceParameters>();
+      builder.Register<DbObjects.SqlServer.SqlDbObjectTransformer, DbObjects.IDbObjectTransformer>();
     }
   }
 }
