@@ -282,6 +282,36 @@ namespace Tests
       return (T)dbObject;
     }
 
+    // A builder on that connection; its statement pages (diagram and clause editors) take the studio's services, which
+    // stand in where no other test set them: its images, and mocks of the shell (invariant locale) and the rest.
+    private static QueryBuilderControl Builder()
+    {
+      if (ServiceManager.Images == null)
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
+      if (ServiceManager.Shell == null)
+      {
+        var shell = new Moq.Mock<IShell> { DefaultValue = Moq.DefaultValue.Mock };
+        shell.Setup(s => s.LocaleInfo).Returns(System.Globalization.CultureInfo.InvariantCulture);
+        ServiceManager.AddService(typeof(IShell).GUID, shell.Object);
+      }
+      if (ServiceManager.Options == null)
+      {
+        var options = new Moq.Mock<IOptionService> { DefaultValue = Moq.DefaultValue.Mock };
+        IOptionGroup group = new QueryBuilderModule().CreateOptionGroup("QueryBuilder");
+        options.Setup(o => o.GetValue("QueryBuilder", Moq.It.IsAny<string>())).Returns((string g, string name) => group.GetValue(name));
+        ServiceManager.AddService(typeof(IOptionService).GUID, options.Object);
+      }
+      foreach (Type service in new[] { typeof(IFeaturesService), typeof(IVisualStyleService), typeof(IHelpService), typeof(ICommandService),
+        typeof(IUIShell), typeof(IOptionService), typeof(IShortcutManager), typeof(ICommandBarService), typeof(IMessageService) })
+        if (ServiceManager.GetService(service.GUID) == null)
+        {
+          var mock = (Moq.Mock)Activator.CreateInstance(typeof(Moq.Mock<>).MakeGenericType(service));
+          mock.DefaultValue = Moq.DefaultValue.Mock;
+          ServiceManager.AddService(service.GUID, mock.Object);
+        }
+      return new QueryBuilderControl(null) { ConnectionSupport = Connection() };
+    }
+
     // The connection of a database of Customers and Orders, as the provider's connection support answers the analyzer.
     private static IDataConnectionSupport Connection()
     {
@@ -356,7 +386,7 @@ namespace Tests
     [Fact]
     public void Actions_AddTwoTablesAJoinColumnsACriterionAndASort_IntoTheBuildersSqlText_WithUndoAndRedo()
     {
-      QueryBuilderControl builder = new QueryBuilderControl(null) { ConnectionSupport = Connection() };
+      QueryBuilderControl builder = Builder();
       Func<ISelectStatementUndoUnit, HResult> run = action => action.Do(builder.UndoManager);
       SelectStatement statement = builder.CurrentSelectStatement;
       int changes = 0;
@@ -394,7 +424,7 @@ namespace Tests
     [Fact]
     public void Builder_AsTheDocumentsDesignView_TellsOfItsDocumentAndChanges_GivesAColumnsFilter_AndClears()
     {
-      QueryBuilderControl builder = new QueryBuilderControl(null) { ConnectionSupport = Connection() };
+      QueryBuilderControl builder = Builder();
       IQueryBuilder design = builder;
       int assigned = 0, changes = 0;
       builder.DocumentAssigned += (s, e) => assigned++;

@@ -63,5 +63,11 @@ namespace DevExpress.LegacyFiltering
     {
       return name;
     }
+
+    /// <summary>The clause type's number (as the enum it stands for casts to).</summary>
+    public static explicit operator int(ClauseType type)
+    {
+      return type.Value;
+    }
   }
 }

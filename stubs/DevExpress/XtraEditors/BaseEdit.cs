@@ -241,6 +241,14 @@ namespace DevExpress.XtraEditors
       EditValue = null;
     }
 
+    /// <summary>Scales sizes given at 96 DPI to the DPI of this editor's screen.</summary>
+    public DevExpress.Utils.DPI.ScaleHelper ScaleDPI
+    {
+      get { return scaleDPI ?? (scaleDPI = DevExpress.Utils.DPI.ScaleHelper.CreateScaleHelperByDPI(this)); }
+    }
+
+    private DevExpress.Utils.DPI.ScaleHelper scaleDPI;
+
     public virtual bool DoValidate()
     {
       CancelEventArgs e = new CancelEventArgs();

@@ -87,6 +87,12 @@ namespace DevExpress.XtraEditors
       OnMouseDownClosePopup();
     }
 
+    /// <summary>Validates the value as the popup closes: a close mode the editor does not accept validates nothing.</summary>
+    public virtual bool DoValidate(PopupCloseMode closeMode)
+    {
+      return IsAcceptCloseMode(closeMode) && DoValidate();
+    }
+
     /// <summary>Whether the popup closes for the reason; the base closes for every reason.</summary>
     protected virtual bool IsAcceptCloseMode(PopupCloseMode closeMode)
     {

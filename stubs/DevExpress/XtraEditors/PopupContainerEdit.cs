@@ -285,7 +285,10 @@ namespace DevExpress.XtraEditors.Popup
         dropDown.Closing += delegate(object sender, ToolStripDropDownClosingEventArgs e)
         {
           // A press on the editor itself is the editor's to handle (OnMouseDownClosePopup).
-          if (e.CloseReason == ToolStripDropDownCloseReason.AppClicked && OwnerEdit.RectangleToScreen(OwnerEdit.ClientRectangle).Contains(Control.MousePosition))
+          if ((e.CloseReason == ToolStripDropDownCloseReason.AppClicked && !OwnerEdit.Properties.CloseOnOuterMouseClick)
+            || (e.CloseReason == ToolStripDropDownCloseReason.AppFocusChange && !OwnerEdit.Properties.CloseOnLostFocus))
+            e.Cancel = true;
+          else if (e.CloseReason == ToolStripDropDownCloseReason.AppClicked && OwnerEdit.RectangleToScreen(OwnerEdit.ClientRectangle).Contains(Control.MousePosition))
           {
             e.Cancel = true;
             OwnerEdit.BeginInvoke(new MethodInvoker(OwnerEdit.MouseDownClosePopup));

@@ -69,6 +69,20 @@ namespace DevExpress.XtraTab
       ResumeLayout();
     }
 
+    /// <summary>Pages added or taken off between BeginUpdate and EndUpdate are laid out once, at EndUpdate.</summary>
+    public void BeginUpdate()
+    {
+      SuspendLayout();
+    }
+
+    public void EndUpdate()
+    {
+      ResumeLayout(true);
+    }
+
+    /// <summary>The name of the tabs' paint style; the stand-in draws the Windows Forms tabs whatever it names.</summary>
+    public string PaintStyleName { get; set; }
+
     private readonly PageAppearance appearancePage = new PageAppearance();
 
     public XtraTabControl()

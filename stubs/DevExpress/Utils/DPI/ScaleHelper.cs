@@ -33,5 +33,10 @@ namespace DevExpress.Utils.DPI
     {
       return (int)(value * ScaleFactorVert + 0.5f);
     }
+
+    public Size ScaleSize(Size size)
+    {
+      return new Size(ScaleHorizontal(size.Width), ScaleVertical(size.Height));
+    }
   }
 }

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 namespace DevExpress.XtraEditors.Popup
 {
   [ToolboxItem(false)]
-  public class PopupBaseForm : Control
+  public class PopupBaseForm : ContainerControl
   {
     public PopupBaseForm(PopupBaseEdit ownerEdit)
     {

@@ -284,6 +284,9 @@ namespace DevExpress.XtraEditors.Repository
       return e.DisplayText;
     }
 
+    /// <summary>Set by an item made as a copy of another (its parameterless constructor), which Assign fills.</summary>
+    protected internal bool Cloned { get; set; }
+
     public virtual void Assign(RepositoryItem item)
     {
       if (item == null)
@@ -556,6 +559,12 @@ namespace DevExpress.XtraEditors.Repository
     public ShowDropDown ShowDropDown { get; set; }
 
     public bool ShowPopupShadow { get; set; }
+
+    /// <summary>Whether the popup closes when the program loses the focus (true by default).</summary>
+    public bool CloseOnLostFocus { get; set; } = true;
+
+    /// <summary>Whether the popup closes on a click outside it (true by default).</summary>
+    public bool CloseOnOuterMouseClick { get; set; } = true;
 
     public ResizeMode PopupResizeMode { get; set; }
 

@@ -155,6 +155,12 @@ namespace DevExpress.XtraEditors.ViewInfo
       return System.Windows.Forms.TextRenderer.MeasureText(g, text ?? string.Empty, PaintAppearance.Font, new Size(Math.Max(1, width), int.MaxValue), System.Windows.Forms.TextFormatFlags.WordBreak);
     }
 
+    /// <summary>What stands at the point: the text area (MaskBox) or nothing.</summary>
+    public virtual EditHitInfo CalcHitInfo(Point point)
+    {
+      return new EditHitInfo(point, MaskBoxRect.Contains(point) ? EditHitTest.MaskBox : EditHitTest.None);
+    }
+
     /// <summary>The last HTML layout of the display text, kept by view infos that draw HTML.</summary>
     public StringInfo StringInfo { get; set; }
 
@@ -170,6 +176,34 @@ namespace DevExpress.XtraEditors.ViewInfo
     public ButtonEditViewInfo(RepositoryItem item) : base(item)
     {
     }
+  }
+
+  public class PopupContainerEditViewInfo : ButtonEditViewInfo
+  {
+    public PopupContainerEditViewInfo(RepositoryItem item) : base(item)
+    {
+    }
+  }
+
+  public enum EditHitTest
+  {
+    None,
+    MaskBox,
+    Button
+  }
+
+  /// <summary>A point of an editor and what stands there.</summary>
+  public class EditHitInfo
+  {
+    public EditHitInfo(Point hitPoint, EditHitTest hitTest)
+    {
+      HitPoint = hitPoint;
+      HitTest = hitTest;
+    }
+
+    public Point HitPoint { get; private set; }
+
+    public EditHitTest HitTest { get; private set; }
   }
 
   public class ComboBoxViewInfo : ButtonEditViewInfo

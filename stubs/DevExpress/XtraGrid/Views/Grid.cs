@@ -783,6 +783,20 @@ namespace DevExpress.XtraGrid.Views.Grid
         FocusedRowHandle = RowCount - 1;
     }
 
+    /// <summary>Focuses the next row (none past the last).</summary>
+    public void MoveNext()
+    {
+      if (FocusedRowHandle >= 0 && FocusedRowHandle < RowCount - 1)
+        FocusedRowHandle++;
+    }
+
+    /// <summary>Focuses the row before (none before the first).</summary>
+    public void MovePrev()
+    {
+      if (FocusedRowHandle > 0)
+        FocusedRowHandle--;
+    }
+
     /// <summary>Focuses the first row.</summary>
     public void MoveFirst()
     {

@@ -277,6 +277,21 @@ namespace Devart.SytaTor.QueryBuilder
       OnFilterChanged(FilterChangedAction.ValueChanged, clause);
     }
 
+    /// <summary>Whether a new condition can be added under the group: a new one starts on a column, so there must be one.</summary>
+    public virtual bool ValidateNodeAdding(Node node)
+    {
+      return node != null && FilterColumns.Count > 0;
+    }
+
+    /// <summary>The additional operand whose caption element has the index (-1: none), as GetAdditionalOperandFocusIndex places them.</summary>
+    public int GetAdditionalOperandIndexByElementIndex(CriteriaClauseNode node, int elementIndex)
+    {
+      for (int i = 0; i < node.AdditionalOperands.Count; i++)
+        if (node.GetAdditionalOperandFocusIndex(i) == elementIndex)
+          return i;
+      return -1;
+    }
+
     /// <summary>Takes the right operand's value from the editor open on the node.</summary>
     protected virtual void GetNodeInfoFromRightEditor(Node currentNode)
     {

@@ -50,6 +50,16 @@ namespace Devart.SytaTor.QueryBuilder
       get { return queryBuilder.CurrentStatement; }
     }
 
+    /// <summary>Set while the rows are filled from the statement, so that the controls set then make no actions.</summary>
+    protected bool IsReloading { get; private set; }
+
+    /// <summary>Before the rows are changed: the open cell's value is posted; a refused one cancels the change (OperationCanceledException).</summary>
+    protected void BeginEdit()
+    {
+      if (!dataGridView.PostEditor())
+        throw new OperationCanceledException();
+    }
+
     /// <summary>Fills the rows from the statement's clause (the table is empty when it is called).</summary>
     protected abstract void ReloadInternal();
 
@@ -74,8 +84,16 @@ namespace Devart.SytaTor.QueryBuilder
     {
       int focused = dataGridView.FocusedRowHandle;
       dataTable.Rows.Clear();
-      if (Statement != null)
-        ReloadInternal();
+      IsReloading = true;
+      try
+      {
+        if (Statement != null)
+          ReloadInternal();
+      }
+      finally
+      {
+        IsReloading = false;
+      }
       if (IsRowValid(focused) && focused < dataTable.Rows.Count)
         dataGridView.FocusedRowHandle = focused;
     }

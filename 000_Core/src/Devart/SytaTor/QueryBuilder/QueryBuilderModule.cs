@@ -8,10 +8,11 @@ namespace Devart.SytaTor.QueryBuilder
   /// <summary>
   /// The query builder's module (004's command group is keyed to its GUID): it registers the builder's commands and
   /// serves IQueryBuilderService, through which the SQL document's Design view and its Design and Insert Query
-  /// commands open the builder. Built with 004; no registry entry loads it while 004 is out.
+  /// commands open the builder; it makes the "QueryBuilder" option group (004's QueryBuilderOptionGroup: the diagram's
+  /// grid, snap and shadows, the names' qualification). Studio/registry loads it for the service and the group.
   /// </summary>
   [Guid("80402d26-a665-4f78-9d3c-cb160d8e11bd")]
-  public sealed class QueryBuilderModule : IModule
+  public sealed class QueryBuilderModule : IModule, IOptionProvider
   {
     private readonly IQueryBuilderService service = new QueryBuilderService();
 
@@ -36,6 +37,16 @@ namespace Devart.SytaTor.QueryBuilder
     public object GetService(Guid serviceId)
     {
       return serviceId == typeof(IQueryBuilderService).GUID ? service : null;
+    }
+
+    public IOptionGroup CreateOptionGroup(string id)
+    {
+      return id == "QueryBuilder" ? new QueryBuilderOptionGroup() : null;
+    }
+
+    public IOptionPage CreateOptionPage(string id)
+    {
+      return null;
     }
   }
 }

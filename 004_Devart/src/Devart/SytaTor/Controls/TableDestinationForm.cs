@@ -102,7 +102,7 @@ namespace Devart.SytaTor.Controls
             iDestination.SetProperty(DestinationProperty.ShowedDestinations, ListContentTypes.Table | ListContentTypes.View);
             // Subscribe before the data connection is assigned, so property changes raised while
             // it is set already update the OK button.
-            iDestination.PropertyChanged += new EventHandler<DestinationPropertyEventArgs>(OnDestinationPropertyChanged);
+            iDestination.PropertyChanged += OnDestinationPropertyChanged;
             iDestination.SetProperty(DestinationProperty.DataConnection, connectionSupport.DataConnection);
             // The control calls this back to confirm the choice, which clicks OK and closes the
             // dialog with an OK result.
@@ -118,7 +118,7 @@ namespace Devart.SytaTor.Controls
 
         #region Event handlers
 
-        private void OnDestinationPropertyChanged(object sender, DestinationPropertyEventArgs e)
+        private void OnDestinationPropertyChanged(object sender, Devart.Shell.PropertyChangedEventArgs<DestinationProperty> e)
         {
             // OK stays enabled only while a destination table is selected.
             this.btnOk.Enabled = iDestination.GetProperty(DestinationProperty.DestinationTable) != null;

@@ -16,6 +16,7 @@ using Devart.SytaTor.LanguageService;
 using Devart.Shell;
 using Devart.Windows.Forms.XtraEditors;
 using Wintellect.PowerCollections;
+using DSimpleButton = Devart.Shell.UI.XtraEditors.DSimpleButton;
 
 namespace Devart.SytaTor.QueryBuilder
 {
@@ -391,7 +392,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 			protected override DevExpress.XtraEditors.SimpleButton CreateSimpleButton()
 			{
-				return new Devart.Windows.Forms.XtraEditors.DSimpleButton();
+				return new DSimpleButton();
 			}
 
 			protected override void SetupButtons()

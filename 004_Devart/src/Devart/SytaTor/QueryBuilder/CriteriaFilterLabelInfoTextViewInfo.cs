@@ -101,7 +101,7 @@ namespace Devart.SytaTor.QueryBuilder
             // The "&" marker picks from the shell's own image list, with one image for the
             // inactive state and another for the active one.
             if (textIdentifier == '&')
-                return ServiceManager.Images.Images[imageIndex];
+                return ServiceManager.Images.Images.Images[imageIndex];
             else
                 return base.GetImage(textIdentifier, imageIndex);
         }

@@ -815,6 +815,25 @@ namespace Devart.SytaTor.QueryBuilder
 			}
 		}
 
+		/// <summary>Whether the statement names its tables by aliases, so that tables pasted together must show theirs.</summary>
+		internal bool MetaStatementUpdating
+		{
+			get { return SelectStatement != null && SelectStatement.FromList.Any(item => !string.IsNullOrEmpty(item.Alias)); }
+		}
+
+		/// <summary>Shows each table of the diagram with its FROM item's alias, hint and name again (and redraws where asked).</summary>
+		internal void UpdateDialogTablesAliases(bool invalidate)
+		{
+			foreach (SimpleTableModel table in GetTables())
+			{
+				FromListItem item = SelectStatement.FromList.GetByAlias(table.Identifier);
+				if (item != null && item.TableInfo != null)
+					SynchronizeTable(table, item.TableInfo);
+			}
+			if (invalidate)
+				_diagram.ViewService.DrawService.Update();
+		}
+
 		private void SynchronizeTable(SimpleTableModel r, ITableSourceInfo e)
 		{
 			r.Hint = e.Hint;

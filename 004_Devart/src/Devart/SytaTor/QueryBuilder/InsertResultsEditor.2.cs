@@ -180,8 +180,8 @@ namespace Devart.SytaTor.QueryBuilder
 			this.riColumnName.CycleOnDblClick = false;
 			this.riColumnName.Buttons.AddRange(new DevExpress.XtraEditors.Controls.EditorButton[] {
 																						new DevExpress.XtraEditors.Controls.EditorButton(DevExpress.XtraEditors.Controls.ButtonPredefines.Plus)});
-			this.riColumnName.Closed += new DevExpress.XtraEditors.Controls.ClosedEventHandler(this.riColumnName_Closed);
-			this.riColumnName.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Grid_KeyDown);
+			this.riColumnName.Closed += new DevExpress.XtraEditors.Controls.ClosedEventHandler(this.ri_Closed);
+			this.riColumnName.KeyDown += new System.Windows.Forms.KeyEventHandler(this.dataGridView_KeyDown);
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6, 13);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.Name = "InsertResultsEditor";

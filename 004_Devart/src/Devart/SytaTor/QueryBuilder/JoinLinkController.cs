@@ -114,7 +114,7 @@ namespace Devart.SytaTor.QueryBuilder
 			LanguageService.StatementExpressions.Expression expression = model.Condition;
 			if (expression == null)
 				expression = model.Join;
-			((ServiceProviderBase)ControllerService.ModelService).GetService<QueryBuilderControl>().hkI2().CkyY(expression);
+			((ServiceProviderBase)ControllerService.ModelService).GetService<QueryBuilderControl>().CurrentPage.Navigate(expression);
 		}
 	}
 }

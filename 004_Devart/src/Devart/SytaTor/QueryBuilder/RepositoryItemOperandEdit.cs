@@ -42,7 +42,7 @@ namespace Devart.SytaTor.QueryBuilder
 				dbName = ((DmlStatement)selectStatement).TargetTable.DbObject.Owner;
 
 			this.editorSizeFixed = editorSizeFixed;
-			this.operandEditor = new OperandEditorContainerControl(selectStatement.Functions, selectStatement.Operators, languageService, dbName, editorSizeFixed, columnsAvailable);
+			this.operandEditor = new OperandEditorContainerControl(selectStatement.Functions, selectStatement.Operators, languageService, dbName, columnsAvailable);
 			this.PopupControl = this.operandEditor;
 			// The minimum popup size is the editor size plus 10 pixels wide and 30 high, so the
 			// whole editor stays visible.

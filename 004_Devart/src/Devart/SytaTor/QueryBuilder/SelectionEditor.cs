@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Devart.SytaTor.CodeDom;
@@ -320,7 +321,7 @@ namespace Devart.SytaTor.QueryBuilder
 			if (row != null)
 				fi = row[colFromStmtItem] as FromListItem;
 
-			availableColumns = SelectStatement.GetAvailableColumns(fi, true, true);
+			availableColumns = SelectStatement.GetAvailableColumnsByTables(true).Where(pair => fi == null || pair.Key == fi.TableInfo).SelectMany(pair => pair.Value).ToList();
 
 			// substitute to *
 			if (!SelectStatement.GlobalAsteriskSelected && fi == null)

@@ -124,7 +124,7 @@ namespace Devart.SytaTor.QueryBuilder
       List<DevExpress.XtraTab.XtraTabPage> visiblePages = statementEditorsVisiblePages[DesignStatementType.Select];
       for (int currIndex = tabControl.TabPages.Count - 1; currIndex >= 0; currIndex--)
       {
-        if (!visiblePages.Contains(tabControl.TabPages[currIndex]))
+        if (!visiblePages.Contains((DevExpress.XtraTab.XtraTabPage)tabControl.TabPages[currIndex]))
           tabControl.TabPages.RemoveAt(currIndex);
       }
     }

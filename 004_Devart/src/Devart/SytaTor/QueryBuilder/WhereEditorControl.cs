@@ -9,6 +9,7 @@ using Devart.SytaTor.LanguageService.StatementExpressions;
 
 namespace Devart.SytaTor.QueryBuilder
 {
+    using ClauseType = DevExpress.LegacyFiltering.ClauseType;
     #region Enums
 
     /// <summary>
@@ -164,7 +165,7 @@ namespace Devart.SytaTor.QueryBuilder
 
         protected override void AddElementCollection()
         {
-            WhereClauseNode.AdditionalOperandCollection operandCollection = ((WhereClauseNode)this.FocusInfo.Node).AdditionalSqlFunctions;
+            System.Collections.IList operandCollection = ((WhereClauseNode)this.FocusInfo.Node).AdditionalSqlFunctions;
             // Gives the focused clause a "None" entry before the base adds the collection element;
             // the cast requires a WhereClauseNode.
             operandCollection.Add("None");

@@ -8,5 +8,10 @@ namespace Devart.Shell.UI.XtraEditors
   /// </summary>
   public class DSimpleButton : SimpleButton
   {
+    /// <summary>The size a new button takes (the SimpleButton's default, at 96 dpi).</summary>
+    public static System.Drawing.Size DefaultPreferredSize
+    {
+      get { return new System.Drawing.Size(75, 23); }
+    }
   }
 }
