@@ -283,18 +283,17 @@ namespace Tests
     }
 
     // A builder on that connection; its statement pages (diagram and clause editors) take the studio's services, which
-    // stand in where no other test set them: its images, and mocks of the shell (invariant locale) and the rest.
+    // stand in: its images and mocks of the rest where no other test set them, and the shell (invariant locale) and options.
     private static QueryBuilderControl Builder()
     {
       if (ServiceManager.Images == null)
         ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
-      if (ServiceManager.Shell == null)
+      // The shell and the options are always the builder's own: a mock left by another test has no locale or group.
       {
         var shell = new Moq.Mock<IShell> { DefaultValue = Moq.DefaultValue.Mock };
         shell.Setup(s => s.LocaleInfo).Returns(System.Globalization.CultureInfo.InvariantCulture);
         ServiceManager.AddService(typeof(IShell).GUID, shell.Object);
       }
-      if (ServiceManager.Options == null)
       {
         var options = new Moq.Mock<IOptionService> { DefaultValue = Moq.DefaultValue.Mock };
         IOptionGroup group = new QueryBuilderModule().CreateOptionGroup("QueryBuilder");
@@ -419,6 +418,21 @@ namespace Tests
       Assert.False(builder.ParseText("SELECT FROM Orders"));
       Assert.True(builder.ParseText("select Name from Customers c where Country = 'DE'"));
       Assert.Equal("SELECT c.Name FROM Customers c WHERE c.Country = 'DE'", builder.GetStatementText(null));
+    }
+
+    // The builder opens its root statement's page (004's statement control with its diagram and clause editors), and
+    // tables of my own put into the statement give its SELECT text.
+    [Fact]
+    public void Page_OfTheRootStatement_WithTheSelectTextOfItsTables()
+    {
+      QueryBuilderControl builder = Builder();
+      object page = typeof(QueryBuilderControl).GetProperty("CurrentPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(builder);
+      Assert.Same(builder.RootStatement, page.GetType().GetProperty("Statement").GetValue(page));
+      Assert.NotNull(typeof(QueryBuilderControl).GetProperty("View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(builder));
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<IDbObject>(ActionType.Insert, null, DbObject<IDbTable>("Customers", null), builder));
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.InsertTable, null, "Orders o", builder));
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SelectField, null, "o.Total", string.Empty, builder));
+      Assert.Equal("SELECT o.Total FROM Customers, Orders o", builder.GetStatementText(null));
     }
 
     [Fact]

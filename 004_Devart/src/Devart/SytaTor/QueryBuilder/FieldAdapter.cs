@@ -42,7 +42,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 		public virtual SimpleTableModel CreateTableModel()
 		{
-			return new SimpleTableModel();
+			return new SimpleTableModel(true);
 		}
 
 		public virtual IFieldModel CreateModel()

@@ -129,7 +129,7 @@ namespace Devart.SytaTor.QueryBuilder
 
 		public override SimpleTableModel CreateTableModel()
 		{
-			return ( SimpleTableModel ) new SelectTableModel();
+			return ( SimpleTableModel ) new SelectTableModel(true);
 		}
 
 		public override IFieldModel CreateModel()
