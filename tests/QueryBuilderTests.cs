@@ -282,6 +282,35 @@ namespace Tests
       return (T)dbObject;
     }
 
+    // A builder on that connection; its statement pages (diagram and clause editors) take the studio's services, which
+    // stand in: its images and mocks of the rest where no other test set them, and the shell (invariant locale) and options.
+    private static QueryBuilderControl Builder()
+    {
+      if (ServiceManager.Images == null)
+        ServiceManager.AddService(typeof(IImageRepository).GUID, new Devart.Shell.Utils.ImageRepository());
+      // The shell and the options are always the builder's own: a mock left by another test has no locale or group.
+      {
+        var shell = new Moq.Mock<IShell> { DefaultValue = Moq.DefaultValue.Mock };
+        shell.Setup(s => s.LocaleInfo).Returns(System.Globalization.CultureInfo.InvariantCulture);
+        ServiceManager.AddService(typeof(IShell).GUID, shell.Object);
+      }
+      {
+        var options = new Moq.Mock<IOptionService> { DefaultValue = Moq.DefaultValue.Mock };
+        IOptionGroup group = new QueryBuilderModule().CreateOptionGroup("QueryBuilder");
+        options.Setup(o => o.GetValue("QueryBuilder", Moq.It.IsAny<string>())).Returns((string g, string name) => group.GetValue(name));
+        ServiceManager.AddService(typeof(IOptionService).GUID, options.Object);
+      }
+      foreach (Type service in new[] { typeof(IFeaturesService), typeof(IVisualStyleService), typeof(IHelpService), typeof(ICommandService),
+        typeof(IUIShell), typeof(IOptionService), typeof(IShortcutManager), typeof(ICommandBarService), typeof(IMessageService) })
+        if (ServiceManager.GetService(service.GUID) == null)
+        {
+          var mock = (Moq.Mock)Activator.CreateInstance(typeof(Moq.Mock<>).MakeGenericType(service));
+          mock.DefaultValue = Moq.DefaultValue.Mock;
+          ServiceManager.AddService(service.GUID, mock.Object);
+        }
+      return new QueryBuilderControl(null) { ConnectionSupport = Connection() };
+    }
+
     // The connection of a database of Customers and Orders, as the provider's connection support answers the analyzer.
     private static IDataConnectionSupport Connection()
     {
@@ -356,7 +385,7 @@ namespace Tests
     [Fact]
     public void Actions_AddTwoTablesAJoinColumnsACriterionAndASort_IntoTheBuildersSqlText_WithUndoAndRedo()
     {
-      QueryBuilderControl builder = new QueryBuilderControl(null) { ConnectionSupport = Connection() };
+      QueryBuilderControl builder = Builder();
       Func<ISelectStatementUndoUnit, HResult> run = action => action.Do(builder.UndoManager);
       SelectStatement statement = builder.CurrentSelectStatement;
       int changes = 0;
@@ -391,10 +420,25 @@ namespace Tests
       Assert.Equal("SELECT c.Name FROM Customers c WHERE c.Country = 'DE'", builder.GetStatementText(null));
     }
 
+    // The builder opens its root statement's page (004's statement control with its diagram and clause editors), and
+    // tables of my own put into the statement give its SELECT text.
+    [Fact]
+    public void Page_OfTheRootStatement_WithTheSelectTextOfItsTables()
+    {
+      QueryBuilderControl builder = Builder();
+      object page = typeof(QueryBuilderControl).GetProperty("CurrentPage", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(builder);
+      Assert.Same(builder.RootStatement, page.GetType().GetProperty("Statement").GetValue(page));
+      Assert.NotNull(typeof(QueryBuilderControl).GetProperty("View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(builder));
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<IDbObject>(ActionType.Insert, null, DbObject<IDbTable>("Customers", null), builder));
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.InsertTable, null, "Orders o", builder));
+      builder.DoAction(new Devart.SytaTor.QueryBuilder.Action<string>(ActionType.SelectField, null, "o.Total", string.Empty, builder));
+      Assert.Equal("SELECT o.Total FROM Customers, Orders o", builder.GetStatementText(null));
+    }
+
     [Fact]
     public void Builder_AsTheDocumentsDesignView_TellsOfItsDocumentAndChanges_GivesAColumnsFilter_AndClears()
     {
-      QueryBuilderControl builder = new QueryBuilderControl(null) { ConnectionSupport = Connection() };
+      QueryBuilderControl builder = Builder();
       IQueryBuilder design = builder;
       int assigned = 0, changes = 0;
       builder.DocumentAssigned += (s, e) => assigned++;
