@@ -28,6 +28,7 @@ using Devart.Windows.Forms.XtraTreeList;
 using Wintellect.PowerCollections;
 using GridView = DevExpress.XtraGrid.Views.Grid.GridView;
 using GridViewInfo = DevExpress.XtraGrid.Views.Grid.ViewInfo.GridViewInfo;
+using ILanguageService = Devart.Shell.LanguageService.ILanguageService;
 
 namespace Devart.SytaTor.QueryProfiler
 {
@@ -262,13 +263,13 @@ namespace Devart.SytaTor.QueryProfiler
         {
             var history = container.Resolve<SqlProfilerHistorySerializer>().Load(reader);
             profilerHistory.Clear();
-            profilerHistory.AddRange(history);
+            profilerHistory.AddRange(history.Select(ProfilerHistoryConverter.ToQueryProfiler));
         }
 
         public void SaveToXml(XmlWriter writer, bool saveCopy = false)
         {
             var ser = container.Resolve<SqlProfilerHistorySerializer>();
-            ser.Save(Algorithms.TypedAs<ProfilerHistoryElement>(profilerHistory), writer);
+            ser.Save(Algorithms.TypedAs<ProfilerHistoryElement>(profilerHistory).Select(ProfilerHistoryConverter.ToSerialized), writer);
         }
 
         public void ShowItem(IQueryProfilerElement element, ProfilerElementType elementType)
