@@ -27,7 +27,7 @@ namespace Devart.SytaTor.QueryProfiler
         /// <param name="data">The properties data.</param>
         /// <param name="results">Child elements.</param>
         public ProfilerHistoryElement(String sqlText, DateTime date, Single duration, Object data, IEnumerable<IQueryProfilerElement> results)
-            : base(ProfilerElementType.Properties, data, results)
+            : base(ProfilerElementType.ProfilerProperties, data, results)
         {
             this.date = date;
             this.sqlText = sqlText;

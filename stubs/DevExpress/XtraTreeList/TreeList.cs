@@ -648,7 +648,8 @@ namespace DevExpress.XtraTreeList
     /// The table the nodes are made from: one node a row, holding the row's values in the order of
     /// the table's columns (the order PopulateColumns adds columns in) and the row as its data
     /// record; a row whose ParentFieldName value is another row's KeyFieldName value is that row's
-    /// child. Setting another source rebuilds the nodes.
+    /// child. A TreeList.IVirtualTreeListData source gives its child objects as nodes instead. Setting another source
+    /// rebuilds the nodes.
     /// </summary>
     public object DataSource
     {
@@ -663,11 +664,34 @@ namespace DevExpress.XtraTreeList
           System.Data.DataTable table = value as System.Data.DataTable ?? (value is System.Data.DataView ? ((System.Data.DataView)value).Table : null);
           if (table != null)
             BindRows(table);
+          else if (value is IVirtualTreeListData)
+            AppendVirtualNodes((IVirtualTreeListData)value, null);
         }
         finally
         {
           EndUpdate();
         }
+      }
+    }
+
+    /// <summary>A virtual source's child objects as nodes (each one's record), their cells asked of them, and their children below them.</summary>
+    private void AppendVirtualNodes(IVirtualTreeListData data, TreeListNode parent)
+    {
+      VirtualTreeGetChildNodesInfo info = new VirtualTreeGetChildNodesInfo(data);
+      data.VirtualTreeGetChildNodes(info);
+      foreach (object child in info.Children ?? new object[0])
+      {
+        IVirtualTreeListData childData = child as IVirtualTreeListData;
+        object[] cells = columns.Cast<TreeListColumn>().Select(column =>
+        {
+          VirtualTreeGetCellValueInfo cell = new VirtualTreeGetCellValueInfo(child, column);
+          if (childData != null)
+            childData.VirtualTreeGetCellValue(cell);
+          return cell.CellData;
+        }).ToArray();
+        TreeListNode node = AppendNode(cells, parent, child);
+        if (childData != null)
+          AppendVirtualNodes(childData, node);
       }
     }
 
@@ -1228,9 +1252,12 @@ namespace DevExpress.XtraTreeList
         return;
       TreeListNode old = focusedNode;
       focusedNode = node;
-      selection.Clear();
-      if (node != null)
-        selection.Add(node);
+      if (node == null || !selection.Contains(node)) // a node focused among the selected ones keeps the selection
+      {
+        selection.Clear();
+        if (node != null)
+          selection.Add(node);
+      }
       MakeNodeVisible(node);
       Invalidate();
       RaiseFocusedNodeChanged(old, node);

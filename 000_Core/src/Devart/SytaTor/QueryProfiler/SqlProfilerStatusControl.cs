@@ -45,6 +45,7 @@ namespace Devart.SytaTor.QueryProfiler
     {
       IsCompare = true;
       ShowResultsTableInternal(CompareResults(results), headerText);
+      int index; // value1, value2...: the runs' values (a single run's value column may stay in the grid, hidden)
       foreach (GridColumn col in dgVariablesView.Columns)
       {
         if (col.FieldName == "variable_name")
@@ -53,9 +54,9 @@ namespace Devart.SytaTor.QueryProfiler
           col.Caption = ProviderSR.ProfilerStatusControl_Name_Caption;
           col.Tag = RunOf(results[0]);
         }
-        else if (col.FieldName.StartsWith("value", StringComparison.Ordinal))
+        else if (col.FieldName.StartsWith("value", StringComparison.Ordinal) && int.TryParse(col.FieldName.Substring("value".Length), out index))
         {
-          ProfilerHistoryElement result = RunOf(results[int.Parse(col.FieldName.Substring("value".Length)) - 1]);
+          ProfilerHistoryElement result = RunOf(results[index - 1]);
           col.Caption = profilerControl.GetHistoryElementName(result);
           col.Tag = result;
         }

@@ -1,0 +1,64 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Devart.Shell;
+using Devart.SytaTor;
+using Devart.SytaTor.QueryProfiler;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Base;
+using Xunit;
+using ProfilerElement = Devart.SytaTor.QueryProfiler.ProfilerElement;
+using ProfilerHistoryElement = Devart.SytaTor.QueryProfiler.ProfilerHistoryElement;
+using SqlProfilerStatusControl = Devart.SytaTor.QueryProfiler.SqlProfilerStatusControl;
+using SqlProfilerControl = Devart.SytaTor.QueryProfiler.SqlProfilerControl;
+
+namespace Tests
+{
+  // Issue 20 (005): the query profiler's own control (the base of 006's MySQL profiler controls) keeps the runs added
+  // to it in its history tree and shows a run's status variables in its status view; with two results to compare, the
+  // latest two runs' values stand side by side, each column named by its run.
+  public class QueryProfilerControlTests
+  {
+    const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+    static ProfilerHistoryElement Run(int minute, string selects)
+    {
+      var status = new DataTable("Status");
+      status.Columns.Add("variable_name");
+      status.Columns.Add("value");
+      status.Rows.Add("Com_select", selects);
+      status.Rows.Add("Handler_read_rnd_next", "4");
+      return new ProfilerHistoryElement("SELECT name FROM prof_x", new DateTime(2026, 12, 15, 15, minute, 0), 0.25f, null,
+        new[] { new ProfilerElement(ProfilerElementType.Status, status) });
+    }
+
+    [Fact]
+    public void AddedRuns_AreShownInTheStatusView_AndTheLatestTwoCompared()
+    {
+      typeof(TextCompareTests).GetMethod("Service", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); // the shared host services
+      if (!ServiceManager.IsServiceRegistered<IAnalyticsService>())
+        ServiceManager.RegisterService(typeof(IAnalyticsService).GUID, id => new Moq.Mock<IAnalyticsService>().Object);
+      using (var form = new Form())
+      {
+        var control = new SqlProfilerControl(new IocContainer()) { Dock = DockStyle.Fill };
+        form.Controls.Add(control);
+        form.Show();
+        control.AddItem(Run(1, "1"));
+        var view = (SqlProfilerStatusControl)typeof(SqlProfilerControl).GetProperty("CurrentElementView", Private).GetValue(control);
+        var grid = (ColumnView)typeof(Devart.SytaTor.SqlProfilerStatusControl).GetField("dgVariablesView", Private).GetValue(view);
+        Assert.Equal(2, ((DataTable)grid.GridControl.DataSource).Rows.Count);
+
+        typeof(SqlProfilerControl).GetField("historyAmount", Private).SetValue(control, 2);
+        ProfilerHistoryElement second = Run(2, "2");
+        control.AddItem(second);
+        GridColumn[] values = grid.Columns.Cast<GridColumn>().Where(c => c.Visible && c.FieldName.StartsWith("value")).ToArray();
+        Assert.Equal(2, values.Length);
+        Assert.Contains(values, c => c.Tag == second && c.Caption == control.GetHistoryElementName(second));
+        DataRow selects = ((DataTable)grid.GridControl.DataSource).Select("variable_name = 'Com_select'").Single();
+        Assert.Equal(new object[] { "1", "2" }, values.Select(c => selects[c.FieldName]).OrderBy(v => v).ToArray());
+      }
+    }
+  }
+}
