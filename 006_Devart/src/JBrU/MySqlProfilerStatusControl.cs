@@ -11,14 +11,12 @@ using Devart.SytaTor.QueryProfiler;
 using Devart.Shell;
 using DevExpress.Utils;
 using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Views.BandedGrid;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
-using DevExpress.XtraGrid.Views.Layout;
-using DevExpress.XtraGrid.Views.Layout.ViewInfo;
 
 using IContainer = Devart.Shell.IIocContainer;
 using IProfilerElementView = Devart.SytaTor.QueryProfiler.IProfilerElementView; // the query profiler part's, not 002's of the same name in Devart.SytaTor
+using SqlProfilerStatusControl = Devart.SytaTor.QueryProfiler.SqlProfilerStatusControl;
 
 internal class MySqlProfilerStatusControl: SqlProfilerStatusControl, IProfilerElementView, IClipboardUser
 {	

@@ -15,6 +15,8 @@ using Devart.Shell;
 using IContainer = Devart.Shell.IIocContainer;
 using IProfilerElementView = Devart.SytaTor.QueryProfiler.IProfilerElementView; // the query profiler part's, not 002's of the same name in Devart.SytaTor
 using ProfilerHistoryElement = Devart.SytaTor.QueryProfiler.ProfilerHistoryElement; // the query profiler part's, not 002's of the same name in Devart.SytaTor
+using SqlProfilerControl = Devart.SytaTor.QueryProfiler.SqlProfilerControl;
+using SqlProfilerStatusControl = Devart.SytaTor.QueryProfiler.SqlProfilerStatusControl;
 
 internal class MySqlQueryProfilerControl: SqlProfilerControl
 {	

@@ -1,5 +1,6 @@
 using Devart.Shell;
 using Devart.SytaTor.QueryProfiler.MySql.Internal;
+using JBrU; // MySqlQueryProfilerControl
 namespace Devart.SytaTor.QueryProfiler.MySql {
 [IocRegistration ( Feature = "QueryProfilerModule" )]
 internal class IocModuleRegistration : IIocModuleRegistration {
