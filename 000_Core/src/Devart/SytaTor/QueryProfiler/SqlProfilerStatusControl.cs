@@ -4,6 +4,7 @@ using System.Data;
 using Devart.Shell.Controls;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraPrinting;
 
 namespace Devart.SytaTor.QueryProfiler
 {
@@ -79,6 +80,16 @@ namespace Devart.SytaTor.QueryProfiler
         tables.Add((DataTable)result.Data);
       return SqlProfiler.MergeTablesForComparison(tables, new List<string> { "value" }, 0, (key, x, y) =>
         Equals(x, y) ? ProfilerDifference.Nonsignificant : Convert.ToInt64(x ?? 0) <= Convert.ToInt64(y ?? 0) ? ProfilerDifference.Greater : ProfilerDifference.Lesser);
+    }
+
+    /// <summary>Prints the grid or tree with the query text of a single run where the control allows it (005's print, not 002's option group).</summary>
+    protected override void Print(IPrintable printableComponent)
+    {
+      SqlProfilerPrinting printing = GetTunedPrinting(printableComponent, true);
+      printing.SetMarginalText(HeaderText);
+      if (!IsCompare && profilerControl.AllowPrintQueryText && ProfilerResult != null)
+        printing.SetReportText(SR.ProfilerSqlQuery, ProfilerResult.SqlText);
+      printing.ShowPrintPreview();
     }
 
     private static ProfilerHistoryElement RunOf(IQueryProfilerElement element)
