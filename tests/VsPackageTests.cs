@@ -295,5 +295,61 @@ namespace Tests
           ServiceManager.AddService(service.Key.GUID, service.Value);
       }
     }
+    delegate void ShowMenu(uint flags, ref Guid menu, int id, Microsoft.VisualStudio.Shell.Interop.POINTS[] at, Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget target);
+
+    // The package's command bars (078's BroadcastingCommandBarManager, the command bar service VsShell makes): a
+    // context menu loaded from the shell's cache shows the host's own menu where it is asked, and the host's
+    // commands on it go to the studio's command service with the window that asked first.
+    [Fact]
+    public void AContextMenuOfThePackageShowsTheHostsMenuAndRoutesItsCommandsToTheWindowThatAsked()
+    {
+      var types = new[] { typeof(IGlobalsService), typeof(ICommandService), typeof(ICommandBarService) };
+      var saved = types.ToDictionary(t => t, t => ServiceManager.GetService(t.GUID));
+      try
+      {
+        var globals = new Mock<IGlobalsService>();
+        globals.Setup(g => g.GetVariableExists("BarManager")).Returns(true);
+        globals.SetupGet(g => g["BarManager"]).Returns(new DevExpress.XtraBars.BarManager());
+        ServiceManager.AddService(typeof(IGlobalsService).GUID, globals.Object);
+        var commands = new Mock<ICommandService>();
+        var vsCommands = commands.As<Devart.Shell.Vs.IVsCommandService>();
+        ServiceManager.AddService(typeof(ICommandService).GUID, commands.Object);
+        var host = new Mock<Devart.Shell.Vs.IVsServiceProvider>();
+        uint cookie = 5;
+        var vsShell = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsShell>();
+        vsShell.Setup(v => v.AdviseBroadcastMessages(It.IsAny<Microsoft.VisualStudio.Shell.Interop.IVsBroadcastMessageEvents>(), out cookie)).Returns(0);
+        host.Setup(h => h.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsShell).GUID)).Returns(vsShell.Object);
+        var uiShell = new Mock<Microsoft.VisualStudio.Shell.Interop.IVsUIShell>();
+        host.Setup(h => h.GetService(typeof(Microsoft.VisualStudio.Shell.Interop.SVsUIShell))).Returns(uiShell.Object);
+        Guid shownMenu = Guid.Empty;
+        short shownX = 0;
+        Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget hostTarget = null;
+        uiShell.Setup(u => u.ShowContextMenu(It.IsAny<uint>(), ref It.Ref<Guid>.IsAny, It.IsAny<int>(), It.IsAny<Microsoft.VisualStudio.Shell.Interop.POINTS[]>(), It.IsAny<Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget>()))
+          .Callback(new ShowMenu((uint flags, ref Guid menu, int id, Microsoft.VisualStudio.Shell.Interop.POINTS[] at, Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget target) => { shownMenu = menu; shownX = at[0].x; hostTarget = target; }))
+          .Returns(0);
+
+        var manager = (ICommandBarService)Activator.CreateInstance(typeof(IOptionGroup).Assembly.GetType("Devart.Shell.Vs.BroadcastingCommandBarManager", true), host.Object);
+        ServiceManager.AddService(typeof(ICommandBarService).GUID, manager);
+        var menuId = new Guid("3B5D6B1A-1E58-4D8C-9F2A-5C1E7B0A9D44");
+        manager.AddCommandBar(CommandBarType.MenuBar, "QueryContext", "Query", null, 0, true, id: menuId);
+        var cache = new System.IO.MemoryStream();
+        ((ICacheable)manager).SaveToCache(cache);
+        cache.Position = 0;
+        ((ICacheable)manager).LoadFromCache(cache);
+        var window = new Mock<ICommandTarget>().Object;
+        manager.ShowPopup("QueryContext", new System.Drawing.Point(40, 60), window);
+        Assert.Equal(menuId, shownMenu);
+        Assert.Equal(40, shownX);
+
+        var group = Guid.NewGuid();
+        hostTarget.Exec(ref group, 12, 0, IntPtr.Zero, IntPtr.Zero);
+        vsCommands.Verify(c => c.Exec(ref group, 12u, 0u, IntPtr.Zero, IntPtr.Zero, window, null));
+      }
+      finally
+      {
+        foreach (var service in saved.Where(service => service.Value != null))
+          ServiceManager.AddService(service.Key.GUID, service.Value);
+      }
+    }
   }
 }

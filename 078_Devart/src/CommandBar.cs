@@ -2,7 +2,12 @@ using System;
 using Devart.Shell.Vs;
 using DevExpress.XtraBars;
 using Devart.Shell;
+using PopupCommandBar = Devart.Shell.PopupMenuBar;
+using gz = Devart.Shell.MenuBar;
 
+// In Devart.Shell.Vs, where VsShell creates the manager: in the global namespace CommandBar hid the
+// host's Microsoft.VisualStudio.CommandBars.CommandBar from 036's command bar files.
+namespace Devart.Shell.Vs {
 /// <summary>
 /// Simple bar record, used for separators. Visibility and control members do nothing: Visible
 /// always reads true, Controls and AddControl return null. Callers must allow for those nulls.
@@ -126,7 +131,7 @@ internal class ContextMenuCommandBar : PopupCommandBar
 				pts,
 				new Devart.Shell.Vs.CommandTargetBridge(primaryCommandTarget));
 			if (hr >= 0)
-				HidePopup();
+				((global::CommandBarCollection)ServiceManager.CommandBars).HidePopup();
 			else
 				base.ShowPopup(position, primaryCommandTarget);
 		}
@@ -163,7 +168,7 @@ internal class BroadcastingCommandBarManager : CommandBarManagerBase, Microsoft.
 		base.Initialize();
 		// The bar manager is read from Globals here. Bars created before Initialize would receive
 		// it unset.
-		this.yj = (BarManager) ServiceManager.Globals["BarManager"];
+		this.ToolbarManager = (BarManager) ServiceManager.Globals["BarManager"];
 	}
 
 	protected override ICommandBar CreateCommandBar(CommandBarType type, string name, string displayName, ICommand command, string parentName, int position, Guid id, ICommandBar parentBar, bool defaultVisible)
@@ -174,7 +179,7 @@ internal class BroadcastingCommandBarManager : CommandBarManagerBase, Microsoft.
 		// null and adds nothing to List.
 		if (type == CommandBarType.MenuBar)
 		{
-			commandBar = new ContextMenuCommandBar(this.services, this.yj, name, id);
+			commandBar = new ContextMenuCommandBar(this.services, this.ToolbarManager, name, id);
 		}
 		else if (type == CommandBarType.Separator)
 		{
@@ -182,7 +187,7 @@ internal class BroadcastingCommandBarManager : CommandBarManagerBase, Microsoft.
 		}
 		else if (type == CommandBarType.SubMenu && parentBar != null)
 		{
-			commandBar = new gz(this.yj, parentBar, name, displayName, position, command, id);
+			commandBar = new gz(this.ToolbarManager, parentBar, name, displayName, position, command, id);
 			commandBar.Visible = defaultVisible;
 		}
 
@@ -253,4 +258,5 @@ internal class BroadcastingCommandBarManager : CommandBarManagerBase, Microsoft.
 		}
 		return 0;
 	}
+}
 }

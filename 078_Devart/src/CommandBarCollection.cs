@@ -7,8 +7,10 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraBars;
+using Devart;
 using Devart.Common;
 using Devart.Shell;
+using PopupCommandBar = Devart.Shell.PopupMenuBar;
 using Devart.Shell.Utils;
 
 /// <summary>
@@ -103,17 +105,17 @@ internal abstract class CommandBarCollection : CollectionBase, ICommandBarServic
             return string.CompareOrdinal(command1.Name, command2.Name);
         });
         string group = null;
-        List<CommandRegistry.CommandRegistryEntry> cachedCommands = null;
-        // ServiceManager.Commands must be a CommandRegistry here.
-        CommandRegistry commandRegistry = (CommandRegistry)ServiceManager.Commands;
+        List<ICommandTargetItem> cachedCommands = null;
+        // ServiceManager.Commands must be an ICommandServiceEx here.
+        ICommandServiceEx commandRegistry = (ICommandServiceEx)ServiceManager.Commands;
         foreach (ICommand command in buttonCommands)
         {
             if (group != command.Group)
             {
                 group = command.Group;
-                cachedCommands = new List<CommandRegistry.CommandRegistryEntry>(commandRegistry.GetCachedCommands(command.Group, false));
+                cachedCommands = new List<ICommandTargetItem>(commandRegistry.GetCommandTargetChain(command.Group));
             }
-            commandRegistry.UpdateCachedCommand(command, null, cachedCommands, false);
+            commandRegistry.UpdateCommand(command, cachedCommands);
         }
 
         // Button states are applied only after every command has been updated.
@@ -602,9 +604,9 @@ internal abstract class CommandBarCollection : CollectionBase, ICommandBarServic
         command.Visible = (command.Behaviour & CommandBehaviour.Hide) == 0;
         if ((command.Behaviour & CommandBehaviour.Hook) != 0)
         {
-            CommandInfo2 customCommand = (CommandInfo2)command;
-            command.Text = customCommand.GetOriginalText();
-            command.ToolTip = customCommand.GetOriginalToolTip();
+            Devart.Shell.Command customCommand = (Devart.Shell.Command)command;
+            command.Text = customCommand.DefaultText;
+            command.ToolTip = customCommand.DefaultToolTip;
         }
 
         if (primaryCommandTarget != null)

@@ -764,6 +764,9 @@ namespace DevExpress.XtraBars
 
     public BarItemLink PressedLink { get; set; }
 
+    /// <summary>The link whose tooltip is about to show; null when the tooltip is of no bar link.</summary>
+    public BarItemLink ToolTipLink { get; set; }
+
     /// <summary>The bar control that has the keyboard: the control of the popup menu open last, while it is open.</summary>
     public DevExpress.XtraBars.Controls.CustomControl ActiveBarControl { get; set; }
 
