@@ -11,6 +11,7 @@ using Microsoft.VisualStudio.TextManager.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
 
 using VSConstants = Microsoft.VisualStudio.VSConstants;
+using DocumentEditorControl = YX.DocumentWindowPane;
 
 /// <summary>
 /// Document window that hosts a DocumentEditorControl inside an environment window frame and keeps
@@ -135,7 +136,7 @@ internal sealed class VsDocumentWindow : IDocumentWindow, IVsDocumentWindow
 	public void SwapViews()
 	{
 		if (editor != null)
-			editor.SwapViews();
+			editor.SwapMainAndSubView();
 	}
 
 	public void RefreshFrame()
@@ -383,7 +384,7 @@ internal sealed class VsDocumentWindow : IDocumentWindow, IVsDocumentWindow
 			externalFilesManager.TransferDocument(oldMoniker, document.Moniker, this.frame);
 
 			uint itemId;
-			uint dwCookie = editor.GetCookie();
+			uint dwCookie = editor.GetDocCookie();
 			IntPtr hier = System.IntPtr.Zero;
 			IVsHierarchy vsHier;
 
@@ -428,9 +429,9 @@ internal sealed class VsDocumentWindow : IDocumentWindow, IVsDocumentWindow
 		// The dirty state is always reported to the running document table and the shell, even
 		// when the caption was left alone.
 		__VSRDTATTRIB flags = document.Modified ? __VSRDTATTRIB.RDTA_DocDataIsDirty : __VSRDTATTRIB.RDTA_DocDataIsNotDirty;
-		rdt.NotifyDocumentChanged(editor.GetCookie(), (uint)flags);
+		rdt.NotifyDocumentChanged(editor.GetDocCookie(), (uint)flags);
 
-		uiShell.UpdateDocDataIsDirtyFeedback(editor.GetCookie(), document.Modified ? 1 : 0);
+		uiShell.UpdateDocDataIsDirtyFeedback(editor.GetDocCookie(), document.Modified ? 1 : 0);
 		uiShell.UpdateCommandUI(0);
 	}
 

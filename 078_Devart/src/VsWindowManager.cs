@@ -12,6 +12,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudio.TextManager.Interop;
 
 using VSConstants = Microsoft.VisualStudio.VSConstants;
+using DocumentEditorControl = YX.DocumentWindowPane;
 
 /// <summary>
 /// Window service for the environment. It follows selection events to track the active window and
@@ -313,7 +314,7 @@ internal class VsWindowManager : WindowService, IVsSelectionEvents, IVsWindowSer
 				// takes over that cookie.
 				if (docCookie != 0)
 				{
-					((DocumentEditorControl)window.Editor).ReplaceDocCookie(docCookie);
+					((DocumentEditorControl)window.Editor).SetDocCookie(docCookie);
 				}
 			}
 			catch (Exception e)

@@ -20,6 +20,10 @@ using IOleCommandTarget = Microsoft.VisualStudio.OLE.Interop.IOleCommandTarget;
 using IPersistFileFormat = Microsoft.VisualStudio.Shell.Interop.IPersistFileFormat;
 using IServiceProvider = Microsoft.VisualStudio.OLE.Interop.IServiceProvider;
 using OLECMDF = Microsoft.VisualStudio.OLE.Interop.OLECMDF;
+using VX5 = Devart.Shell.DocumentHostControl;
+using bL6 = VsDocumentWindow;
+using TextSpan = Microsoft.VisualStudio.TextManager.Interop.TextSpan;
+using VsHelper = Devart.SytaTor.Vs.VsHelper;
 
 namespace YX
 {
@@ -395,16 +399,16 @@ namespace YX
 
 		/// <summary>
 		/// Re-activates the initial view only for documents with more than one view, and only while
-		/// the handle exists and VSz() is false.
+		/// the handle exists and IsLoading is false.
 		/// </summary>
 		private void ActivateInitialView()
 		{
-			if (!IsHandleCreated || VSz())
+			if (!IsHandleCreated || IsLoading)
 				return;
 
-			if (NXm.Views.Count > 1 && ActiveView.Name == NXm.InitialView)
+			if (Document.Views.Count > 1 && ActiveView.Name == Document.InitialView)
 			{
-				MS1(null, ActiveView);
+				SetNewActiveView(null, ActiveView);
 				NDo(ActiveView);
 			}
 
@@ -421,7 +425,7 @@ namespace YX
 
 			if (outlinePanel != null)
 			{
-				outlineControl = NXm.OutlineControl;
+				outlineControl = Document.OutlineControl;
 				if (outlineControl != null)
 				{
 					outlineControl.Location = new Point(1, 1);
@@ -528,7 +532,7 @@ namespace YX
 		{
 			if (codeEditor == null)
 			{
-				var view = NXm.Views["Code"];
+				var view = Document.Views["Code"];
 				if (view != null)
 					codeEditor = view.Control as ITextEditor;
 			}
@@ -588,8 +592,8 @@ namespace YX
 		{
 			serviceProvider = site;
 			windowFrame = VsServiceProvider.GetService(serviceProvider, typeof(SVsWindowFrame)) as IVsWindowFrame;
-			window.LhS(windowFrame);
-			window.chQ(VsServiceProvider.GetService(serviceProvider, typeof(SVsTrackSelectionEx)) as IVsTrackSelectionEx);
+			window.SetWindowFrame(windowFrame);
+			window.SetTrackSelection(VsServiceProvider.GetService(serviceProvider, typeof(SVsTrackSelectionEx)) as IVsTrackSelectionEx);
 			return VSConstants.S_OK;
 		}
 
@@ -626,11 +630,11 @@ namespace YX
 					var commands = new Microsoft.VisualStudio.OLE.Interop.OLECMD[1];
 					commands[0].cmdf = 0;
 					commands[0].cmdID = command_id;
-					var result = commandService.QueryStatus(ref command_group, 1, commands, IntPtr.Zero, NXm as ICommandTarget, window.ActiveView.Control as ICommandTarget);
+					var result = commandService.QueryStatus(ref command_group, 1, commands, IntPtr.Zero, Document as ICommandTarget, window.ActiveView.Control as ICommandTarget);
 					if (result == VSConstants.S_OK &&
 					    (commands[0].cmdf & (uint)(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED)) ==
 					    (uint)(OLECMDF.OLECMDF_SUPPORTED | OLECMDF.OLECMDF_ENABLED))
-						commandService.Exec(ref command_group, command_id, 0, IntPtr.Zero, IntPtr.Zero, NXm as ICommandTarget, window.ActiveView.Control as ICommandTarget);
+						commandService.Exec(ref command_group, command_id, 0, IntPtr.Zero, IntPtr.Zero, Document as ICommandTarget, window.ActiveView.Control as ICommandTarget);
 
 				}
 				return VSConstants.S_OK;
@@ -715,13 +719,13 @@ namespace YX
 		{
 			try
 			{
-				NXm.OnClose();
-				foreach (IDocumentView view in NXm.Views)
+				Document.OnClose();
+				foreach (IDocumentView view in Document.Views)
 				{
 					if (view.UIContext != null)
 						ServiceManager.UIContexts.SetUIContextActive(view.UIContext, false);
 				}
-				((ULh)ServiceManager.Documents).Ttd(NXm);
+				((ULh)ServiceManager.Documents).Ttd(Document);
 			}
 			catch (OperationAbortedException)
 			{
@@ -768,7 +772,7 @@ namespace YX
 			{
 				if (rguidLogicalView == VSConstants.LOGVIEWID_Code || rguidLogicalView == VSConstants.LOGVIEWID_Debugging ||
 				    rguidLogicalView == VSConstants.LOGVIEWID_TextView)
-					window.ActiveView = NXm.Views["Code"];
+					window.ActiveView = Document.Views["Code"];
 			}
 			catch (Exception e)
 			{
@@ -914,9 +918,9 @@ namespace YX
 					// manager, the document undoes a single step.
 					case 43:
 					case 44:
-						var undoManager = NXm.UndoManager as IOleUndoManager;
+						var undoManager = Document.UndoManager as IOleUndoManager;
 						if (undoManager == null)
-							NXm.Undo();
+							Document.Undo();
 						else
 						{
 							IEnumOleUndoUnits undoUnits;
@@ -929,9 +933,9 @@ namespace YX
 					
 					case 29:
 					case 30:
-						var redoManager = NXm.UndoManager as IOleUndoManager;
+						var redoManager = Document.UndoManager as IOleUndoManager;
 						if (redoManager == null)
-							NXm.Redo();
+							Document.Redo();
 						else
 						{
 							IEnumOleUndoUnits redoUnits;
@@ -943,7 +947,7 @@ namespace YX
 					// Fills the undo and redo dropdown lists. S_OK is returned even when no undo
 					// manager exists.
 					case 298:
-						var undoListManager = NXm.UndoManager as IOleUndoManager;
+						var undoListManager = Document.UndoManager as IOleUndoManager;
 						if (undoListManager != null)
 						{
 							IEnumOleUndoUnits undoableUnits;
@@ -952,7 +956,7 @@ namespace YX
 						}
 						return VSConstants.S_OK;
 					case 299:
-						var redoListManager = NXm.UndoManager as IOleUndoManager;
+						var redoListManager = Document.UndoManager as IOleUndoManager;
 						if (redoListManager != null)
 						{
 							IEnumOleUndoUnits redoableUnits;
@@ -964,14 +968,14 @@ namespace YX
 					// Saves directly only when this document is the project's first child. Every
 					// other case falls through to the command service.
 					case 331:
-						if (NXm.Hierarchy is IProject && NXm.Item == NXm.Hierarchy.GetChild(null, 0))
+						if (Document.Hierarchy is IProject && Document.Item == Document.Hierarchy.GetChild(null, 0))
 						{
-							NXm.Save();
+							Document.Save();
 							return VSConstants.S_OK;
 						}
 						break;
 					case 959:
-						var supportEncoding = NXm as ISupportEncoding;
+						var supportEncoding = Document as ISupportEncoding;
 						if (supportEncoding != null)
 						{
 							// Only OK or Cancel are expected from the encoding dialog. Any other
@@ -979,7 +983,7 @@ namespace YX
 							using (var encodingDialog = new YX6())
 							{
 								encodingDialog.Encoding = supportEncoding.Encoding;
-								encodingDialog.dbD(NXm.IsNew ? NXm.Name : NXm.Moniker);
+								encodingDialog.dbD(Document.IsNew ? Document.Name : Document.Moniker);
 
 								var dialogResult = encodingDialog.ShowDialog(ServiceManager.Windows.DialogOwner);
 								if (dialogResult == DialogResult.OK)
@@ -992,7 +996,7 @@ namespace YX
 				}
 			}
 
-			var ctr1 = NXm as ICommandTarget;
+			var ctr1 = Document as ICommandTarget;
 			var ctr2 = window.ActiveView.Control as ICommandTarget;
 			var result = ((IVsCommandService) ServiceManager.Commands).Exec(ref commandGroup, commandId, options, input, output, ctr1, ctr2);
 
@@ -1040,25 +1044,25 @@ namespace YX
 						// Redo and undo are always reported as supported. They are enabled only
 						// when the document or its undo manager has something to redo or undo.
 						commands[0].cmdf = (uint) OLECMDF.OLECMDF_SUPPORTED;
-						var redoManager  = NXm.UndoManager as IOleUndoManager;
+						var redoManager  = Document.UndoManager as IOleUndoManager;
 						string redoDescription;
-						if ((redoManager == null && NXm.CanRedo) ||
+						if ((redoManager == null && Document.CanRedo) ||
 						    (redoManager != null && redoManager.GetLastRedoDescription(out redoDescription) == VSConstants.S_OK))
 							commands[0].cmdf |= (uint) OLECMDF.OLECMDF_ENABLED;
 						return VSConstants.S_OK;
 					case 43:
 					case 44:
 						commands[0].cmdf = (uint) OLECMDF.OLECMDF_SUPPORTED;
-						var undoManager = NXm.UndoManager as IOleUndoManager;
+						var undoManager = Document.UndoManager as IOleUndoManager;
 						string undoDescription;
-						if ((undoManager == null && NXm.CanUndo) ||
+						if ((undoManager == null && Document.CanUndo) ||
 						    (undoManager != null && undoManager.GetLastUndoDescription(out undoDescription) == VSConstants.S_OK))
 							commands[0].cmdf |= (uint) OLECMDF.OLECMDF_ENABLED;
 						return VSConstants.S_OK;
 					// This command is supported but disabled for documents that do not persist
 					// through file formats. For the other documents, the command service decides.
 					case 226:
-						if (!(NXm is Devart.Shell.IPersistFileFormat))
+						if (!(Document is Devart.Shell.IPersistFileFormat))
 						{
 							commands[0].cmdf = (uint) OLECMDF.OLECMDF_SUPPORTED;
 							return VSConstants.S_OK;
@@ -1067,7 +1071,7 @@ namespace YX
 				}
 			}
 
-			var ctr1 = NXm as ICommandTarget;
+			var ctr1 = Document as ICommandTarget;
 			var ctr2 = window.ActiveView.Control as ICommandTarget;
 			var result = ((IVsCommandService) ServiceManager.Commands).QueryStatus(ref commandGroup, commandCount, commands, text, ctr1, ctr2);
 
@@ -1082,7 +1086,7 @@ namespace YX
 				if (commandGroup == Microsoft.VisualStudio.Shell.VsMenus.guidStandardCommandSet97 && commands[0].cmdID == 959)
 				{
 					commands[0].cmdf = (uint) (OLECMDF.OLECMDF_ENABLED | OLECMDF.OLECMDF_SUPPORTED);
-					if (!(NXm is ISupportEncoding))
+					if (!(Document is ISupportEncoding))
 						commands[0].cmdf = (uint) OLECMDF.OLECMDF_INVISIBLE;
 					return VSConstants.S_OK;
 				}
@@ -1119,15 +1123,15 @@ namespace YX
 		}
 
 		/// <summary>
-		/// Reports clean until the handle exists and VSz() is false, so the IDE cannot prompt to
+		/// Reports clean until the handle exists and IsLoading is false, so the IDE cannot prompt to
 		/// save a document that is not set up.
 		/// </summary>
 		public int IsDocDataDirty(out int pfDirty)
 		{
-			if (!IsHandleCreated || VSz())
+			if (!IsHandleCreated || IsLoading)
 				pfDirty = 0;
 			else
-				pfDirty = NXm.Modified ? 1 : 0;
+				pfDirty = Document.Modified ? 1 : 0;
 
 			return VSConstants.S_OK;
 		}
@@ -1141,13 +1145,13 @@ namespace YX
 			if (grfSave == VSSAVEFLAGS.VSSAVE_SilentSave)
 				return VSConstants.E_NOTIMPL;
 
-			var saved = ((ULh)ServiceManager.Documents).Htv(NXm,
+			var saved = ((ULh)ServiceManager.Documents).Htv(Document,
 			                                     grfSave == VSSAVEFLAGS.VSSAVE_SaveAs ? SaveOptions.Save | SaveOptions.Prompt : SaveOptions.None,
 			                                     null, false);
 			// A failed or declined save is reported as cancelled and not as an error. The moniker
 			// is returned in both cases.
 			pfSaveCanceled = saved ? 0 : 1;
-			pbstrMkDocumentNew = NXm.Moniker;
+			pbstrMkDocumentNew = Document.Moniker;
 			return VSConstants.S_OK;
 		}
 
@@ -1158,7 +1162,7 @@ namespace YX
 
 		public int SetUntitledDocPath(string pszDocDataPath)
 		{
-			NXm.Name = pszDocDataPath;
+			Document.Name = pszDocDataPath;
 			return VSConstants.S_OK;
 		}
 
@@ -1215,15 +1219,15 @@ namespace YX
 
 			if (flag && hierarchy != null)
 			{
-				hierarchy.SetProperty(itemId, DocumentPropertyId, NXm);
+				hierarchy.SetProperty(itemId, DocumentPropertyId, Document);
 				hierarchy.SetProperty(itemId, DocCookiePropertyId, docCookie);
-				window.Nh6( hierarchy as IVsUIHierarchy, itemId);
+				window.InitHierarchy( hierarchy as IVsUIHierarchy, itemId);
 			}
 			if ((grfAttribs & 4) != 0)
 			{
 				// Assumes that the hierarchy is not null whenever bit 4 is set.
 				hierarchy.SetProperty(itemId, (int) __VSHPROPID.VSHPROPID_SaveName, pszMkDocumentNew);
-				window.rhT = false;
+				window.isTransferring = false;
 			}
 
 			return VSConstants.S_OK;
@@ -1262,14 +1266,14 @@ namespace YX
 
 		/// <summary>
 		/// The moniker is cached so that SaveCompleted can report the old name after a rename. It
-		/// is left unchanged until the handle exists and VSz() is false.
+		/// is left unchanged until the handle exists and IsLoading is false.
 		/// </summary>
 		private string UpdateDocumentMoniker()
 		{
-			if (!IsHandleCreated || VSz())
+			if (!IsHandleCreated || IsLoading)
 				return string.Empty;
 
-			documentMoniker = NXm.Moniker;
+			documentMoniker = Document.Moniker;
 			return documentMoniker;
 		}
 
@@ -1279,7 +1283,7 @@ namespace YX
 		/// </summary>
 		public int GetClassID(out Guid pClassID)
 		{
-			if (NXm is Devart.Shell.IPersistFileFormat)
+			if (Document is Devart.Shell.IPersistFileFormat)
 			{
 				GetGuidEditorType(out pClassID);
 				return VSConstants.S_OK;
@@ -1291,9 +1295,9 @@ namespace YX
 
 		int IPersistFileFormat.IsDirty(out int pfDirty)
 		{
-			if (NXm is Devart.Shell.IPersistFileFormat)
+			if (Document is Devart.Shell.IPersistFileFormat)
 			{
-				pfDirty = NXm.Modified ? 1 : 0;
+				pfDirty = Document.Modified ? 1 : 0;
 				return VSConstants.S_OK;
 			}
 
@@ -1303,7 +1307,7 @@ namespace YX
 
 		int IPersistFileFormat.InitNew(uint nFormatIndex)
 		{
-			if (NXm is Devart.Shell.IPersistFileFormat)
+			if (Document is Devart.Shell.IPersistFileFormat)
 				return VSConstants.S_OK;
 
 			return VSConstants.E_NOTIMPL;
@@ -1311,11 +1315,11 @@ namespace YX
 
 		int IPersistFileFormat.Load(string pszFilename, uint grfMode, int fReadOnly)
 		{
-			if (NXm is Devart.Shell.IPersistFileFormat)
+			if (Document is Devart.Shell.IPersistFileFormat)
 			{
 				((IVsPersistDocData) this).LoadDocData(pszFilename);
 				if (fReadOnly != 0)
-					NXm.ReadOnly = true;
+					Document.ReadOnly = true;
 				return VSConstants.S_OK;
 			}
 			return VSConstants.E_NOTIMPL;
@@ -1328,7 +1332,7 @@ namespace YX
 		/// </summary>
 		int IPersistFileFormat.Save(string pszFilename, int fReadOnly, uint nFormatIndex)
 		{
-			var persistFile = NXm as Devart.Shell.IPersistFileFormat;
+			var persistFile = Document as Devart.Shell.IPersistFileFormat;
 			if (persistFile == null)
 				return VSConstants.E_NOTIMPL;
 
@@ -1369,7 +1373,7 @@ namespace YX
 
 			str3 = Path.Combine(str3, str1);
 
-			return !((ULh)ServiceManager.Documents).XtE(NXm, persistFile, str3, (int) nFormatIndex) ? VSConstants.E_FAIL : VSConstants.S_OK;
+			return !((ULh)ServiceManager.Documents).XtE(Document, persistFile, str3, (int) nFormatIndex) ? VSConstants.E_FAIL : VSConstants.S_OK;
 		}
 
 		/// <summary>
@@ -1378,14 +1382,14 @@ namespace YX
 		/// </summary>
 		int IPersistFileFormat.SaveCompleted(string pszFilename)
 		{
-			((Devart.Shell.Utils.Document) NXm).SetModified(false);
+			((Devart.Shell.Utils.Document) Document).SetModified(false);
 
 			var tempFileName = Path.Combine(FileUtils.GetTempFolderPath(true), Guid.NewGuid().ToString());
 
 			try
 			{
 				File.Create(tempFileName).Close();
-				foreach (IDocumentView view in rXY().Keys)
+				foreach (IDocumentView view in OpenedViews.Keys)
 				{
 					var editor = FindTextEditor(view.Control as Control);
 
@@ -1430,7 +1434,7 @@ namespace YX
 			// and the new name.
 			var str = documentMoniker;
 			UpdateDocumentMoniker();
-			((fXy)ServiceManager.Documents).OnDocumentSaved(NXm, str);
+			((fXy)ServiceManager.Documents).OnDocumentSaved(Document, str);
 			window.OnDocumentStateChanged();
 			return VSConstants.S_OK;
 		}
@@ -1439,7 +1443,7 @@ namespace YX
 		{
 			ppszFilename = string.Empty;
 			pnFormatIndex = 0U;
-			var persistFile = NXm as Devart.Shell.IPersistFileFormat;
+			var persistFile = Document as Devart.Shell.IPersistFileFormat;
 			if (persistFile == null)
 				return VSConstants.E_NOTIMPL;
 			var formatIndex = 0;
@@ -1459,8 +1463,8 @@ namespace YX
 			}
 
 			// New documents report their display name, and saved documents report their file name.
-			if (NXm.IsNew)
-				ppszFilename = NXm.Name;
+			if (Document.IsNew)
+				ppszFilename = Document.Name;
 			else
 				ppszFilename = persistFile.FileName;
 
@@ -1472,11 +1476,11 @@ namespace YX
 		{
 			ppszFormatList = string.Empty;
 
-			if (NXm is Devart.Shell.IPersistFileFormat)
+			if (Document is Devart.Shell.IPersistFileFormat)
 			{
 				var formatIndex = 0;
 				var arrayList = new ArrayList();
-				((Devart.Shell.IPersistFileFormat) NXm).GetFormatList(arrayList, ref formatIndex);
+				((Devart.Shell.IPersistFileFormat) Document).GetFormatList(arrayList, ref formatIndex);
 
 				// Each format string must hold an even number of '|'-separated parts. Every part
 				// is written to the result followed by a newline, and odd-length entries are
@@ -1537,7 +1541,7 @@ namespace YX
 		public int GetOutlineCaption(VSOUTLINECAPTION nType, out string bstrCaption)
 		{
 			// Sets a caption but still returns E_NOTIMPL.
-			bstrCaption = NXm.Name;
+			bstrCaption = Document.Name;
 			return VSConstants.E_NOTIMPL;
 		}
 
@@ -1593,7 +1597,7 @@ namespace YX
 		{
 			if (riKey ==  typeof(Devart.Shell.IDocument).GUID)
 			{
-				pvData = NXm;
+				pvData = Document;
 				return VSConstants.S_OK;
 			}
 
@@ -1803,8 +1807,8 @@ namespace YX
 			var flag = false;
 			try
 			{
-				flag = ((ULh)ServiceManager.Documents).CDn(NXm);
-				if (!flag && NXm != null)
+				flag = ((ULh)ServiceManager.Documents).CDn(Document);
+				if (!flag && Document != null)
 				{
 					var options = SaveOptions.None;
 					var frameClose = pgrfSaveOptions;
@@ -1815,7 +1819,7 @@ namespace YX
 					else if (frameClose == FrameCloseNoSave)
 						options = SaveOptions.None;
 
-					NXm.OnClosing(ref options);
+					Document.OnClosing(ref options);
 					options &= SaveOptions.ActionMask;
 
 					if (options == SaveOptions.Prompt)
@@ -1834,7 +1838,7 @@ namespace YX
 			}
 			catch (Exception e)
 			{
-				ServiceManager.HandleException(NXm, e);
+				ServiceManager.HandleException(Document, e);
 			}
 
 			return flag ? VSConstants.OLE_E_PROMPTSAVECANCELLED : VSConstants.S_OK;
@@ -1903,7 +1907,7 @@ namespace YX
 		{
 			// Requires the "Code" view to be visible and to have a control before its editor is
 			// used.
-			var IDocumentView = NXm.Views["Code"];
+			var IDocumentView = Document.Views["Code"];
 
 			if (IDocumentView != null && IDocumentView.Visible && IDocumentView.Control != null)
 			{
@@ -1923,7 +1927,7 @@ namespace YX
 
 		int IVsCodeWindow.GetLastActiveView(out IVsTextView ppView)
 		{
-			var IDocumentView = NXm.Views["Code"];
+			var IDocumentView = Document.Views["Code"];
 			if (IDocumentView != null && IDocumentView.Visible && IDocumentView.Control != null)
 			{
 				var editor = GetCodeEditor();
@@ -1942,7 +1946,7 @@ namespace YX
 
 		int IVsCodeWindow.GetPrimaryView(out IVsTextView ppView)
 		{
-			if (NXm.InitialView == "Code")
+			if (Document.InitialView == "Code")
 			{
 				var editor = GetCodeEditor();
 				if (editor != null)
@@ -1960,7 +1964,7 @@ namespace YX
 
 		int IVsCodeWindow.GetSecondaryView(out IVsTextView ppView)
 		{
-			var IDocumentView = NXm.Views["Code"];
+			var IDocumentView = Document.Views["Code"];
 			if (IDocumentView != null && IDocumentView.Visible && IDocumentView.Control != null)
 			{
 				var editor = GetCodeEditor();
@@ -2139,7 +2143,7 @@ namespace YX
 			#region Fields
 
 			public ISearchable Searchable;
-			public Devart.Shell.TextSearchOptions Options;
+			public FindReplaceOptions Options;
 			public bool FirstSearch;
 			public Rectangle SelectionRectangle;
 			public string DocumentMoniker;
@@ -2264,7 +2268,7 @@ namespace YX
 		{
 			if (propid == FindPropertyFileName)
 			{
-				pvar = NXm.Moniker;
+				pvar = Document.Moniker;
 				return VSConstants.S_OK;
 			}
 			else if (propid == FindPropertyWindowFrame)
@@ -2274,7 +2278,7 @@ namespace YX
 			}
 			else if (propid == FindPropertyIsDiskFile)
 			{
-				pvar = ServiceManager.Documents.IsFileDocument(NXm.Moniker);
+				pvar = ServiceManager.Documents.IsFileDocument(Document.Moniker);
 				return VSConstants.S_OK;
 			}
 
