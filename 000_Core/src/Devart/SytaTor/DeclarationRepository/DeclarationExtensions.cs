@@ -139,5 +139,16 @@ namespace Devart.SytaTor.DeclarationRepository
             }
             return (declaration.Type & DeclarationType.TablesSourceTypes) != DeclarationType.None;
         }
+
+        /// <summary>
+        /// Where the declaration stands against a position: below zero before it, zero at it, above zero after it
+        /// (rows first, then columns), as the completion's join strategies measure it.
+        /// </summary>
+        public static int GetRelativePos(this IDeclaration declaration, System.Drawing.Point position)
+        {
+            var span = declaration.Properties.GetProperty<Devart.Shell.TextSpan>("TextSpan");
+            int res = span.Start.Y - position.Y;
+            return res != 0 ? res : span.Start.X - position.X;
+        }
     }
 }

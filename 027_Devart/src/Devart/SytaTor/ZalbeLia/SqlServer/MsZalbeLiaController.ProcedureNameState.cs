@@ -1,9 +1,12 @@
 using Devart.Shell.LanguageService;
+using Devart.Shell;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.DeclarationRepository.SqlServer;
 using Devart.SytaTor.LanguageService;
 using Devart.SytaTor.LanguageService.Lexer;
 using Devart.SytaTor.LanguageService.SqlServer;
+using Devart.SytaTor.ZalbeLia.Core.ContextDetection;
+using Devart.SytaTor.ZalbeLia.Core.SyntaxContexts;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {

@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.SytaTor.ZalbeLia;

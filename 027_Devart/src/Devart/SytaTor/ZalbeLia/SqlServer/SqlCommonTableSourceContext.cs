@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
 
@@ -5,7 +6,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class SqlCommonTableSourceContext : TableSourceContext
 	{
-		public SqlCommonTableSourceContext(string name)
+		public SqlCommonTableSourceContext(CodeContexts name)
 			: base(name)
 		{
 			AddType(DeclarationType.CteTable | DeclarationType.Variable | DeclarationType.Parameter | DeclarationType.Schema | DeclarationType.LinkedServer | DeclarationType.Synonym | DeclarationType.Server);
@@ -13,7 +14,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
 		public override object Clone()
 		{
-			SqlCommonTableSourceContext context = new SqlCommonTableSourceContext(base.Name);
+			SqlCommonTableSourceContext context = new SqlCommonTableSourceContext(Id);
 			CopyTo(context);
 			return context;
 		}

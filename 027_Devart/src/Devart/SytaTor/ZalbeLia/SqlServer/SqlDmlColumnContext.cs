@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
 
@@ -5,7 +6,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class SqlDmlColumnContext : DmlColumnContext
 	{
-		public SqlDmlColumnContext(string name)
+		public SqlDmlColumnContext(CodeContexts name)
 			: base(name)
 		{
 			AddType(DeclarationType.CteTable | DeclarationType.Schema | DeclarationType.LinkedServer | DeclarationType.Server | DeclarationType.ColumnKeyword);

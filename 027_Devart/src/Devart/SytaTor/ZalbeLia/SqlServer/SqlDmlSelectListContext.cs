@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using System.Drawing;
 using Devart.Shell;
 using Devart.Shell.Common;
@@ -7,7 +8,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
   internal class SqlDmlSelectListContext : DmlSelectListContext
   {
-    public SqlDmlSelectListContext(string name)
+    public SqlDmlSelectListContext(CodeContexts name)
       : base(name)
     {
       // Lets the select list offer schemas, servers, linked servers and synonyms so multi-part

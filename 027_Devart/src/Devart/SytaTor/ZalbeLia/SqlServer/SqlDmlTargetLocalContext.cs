@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using Devart.SytaTor.DeclarationRepository;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
@@ -7,7 +8,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 	/// </summary>
 	internal class SqlDmlTargetLocalContext : DmlTargetContext
 	{
-		public SqlDmlTargetLocalContext(string name)
+		public SqlDmlTargetLocalContext(CodeContexts name)
 			: base(name)
 		{
 			AddType(DeclarationType.CteTable | DeclarationType.Schema | DeclarationType.Synonym | DeclarationType.TableValuedFunction);

@@ -2,6 +2,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
     using Devart.SytaTor.DeclarationRepository;
     using Devart.SytaTor.ZalbeLia;
+    using Devart.SytaTor.ZalbeLia.Core.Contexts;
 
     internal class SqlForeignTableContext : ForeignTableContext
     {

@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
 using Devart.Shell.Common;
@@ -8,7 +9,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 	{
 		private bool isFunctionContext;
 
-		public SqlInsertStatementComplexContext(string name)
+		public SqlInsertStatementComplexContext(CodeContexts name)
 			: base(name)
 		{
 			AddType(DeclarationType.Parameter | DeclarationType.Variable | DeclarationType.SystemVariable, KeywordFilter.ExcludeFunction);

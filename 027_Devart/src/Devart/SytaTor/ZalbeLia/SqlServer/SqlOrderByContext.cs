@@ -1,10 +1,11 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using Devart.SytaTor.DeclarationRepository;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class SqlOrderByContext : OrderByContext
 	{
-		public SqlOrderByContext(string name)
+		public SqlOrderByContext(CodeContexts name)
 			: base(name)
 		{
 			// Column aliases from the select list can be used in ORDER BY.

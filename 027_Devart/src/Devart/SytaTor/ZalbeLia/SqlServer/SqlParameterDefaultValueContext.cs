@@ -1,10 +1,11 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using Devart.SytaTor.DeclarationRepository;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class SqlParameterDefaultValueContext : ConstantExpressionContext
 	{
-		public SqlParameterDefaultValueContext(string name)
+		public SqlParameterDefaultValueContext(CodeContexts name)
 			: base(name)
 		{
 			// Parameters cannot be used as parameter default values.

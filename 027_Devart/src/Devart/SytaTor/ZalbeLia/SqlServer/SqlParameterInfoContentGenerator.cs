@@ -2,18 +2,19 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
     using Devart.SytaTor.DeclarationRepository;
     using Devart.SytaTor.ZalbeLia;
+    using Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo;
 
     internal class SqlParameterInfoContentGenerator : ParameterInfoContentGenerator
     {
         public SqlParameterInfoContentGenerator(IDeclarationRenderer renderer)
-            : base(renderer)
+            : base()
         {
         }
 
         /// <summary>
         /// Table-valued functions show "returns table" instead of a scalar return type.
         /// </summary>
-        protected override string GetReturnText(IDeclaration declaration)
+        public override string GetReturnText(IDeclaration declaration)
         {
             if (declaration.Type == DeclarationType.TableValuedFunction || declaration.Type == DeclarationType.BuiltInTableFunction)
             {

@@ -1,3 +1,4 @@
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using System.Collections.Generic;
 
 namespace Devart.SytaTor.ZalbeLia.SqlServer
@@ -17,7 +18,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 			}
 		}
 
-		public SqlSelectListExpressionContext(string name)
+		public SqlSelectListExpressionContext(CodeContexts name)
 			: base(name)
 		{
 		}

@@ -1,3 +1,5 @@
+using Devart.SytaTor.ZalbeLia.Core.Features.Common;
+using Devart.SytaTor.ZalbeLia.Core.Contexts;
 using System;
 using System.Drawing;
 using Devart.SytaTor.DeclarationRepository;
@@ -13,7 +15,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
   /// </summary>
   internal class SqlSetContext : SetContext
   {
-    public SqlSetContext(string name)
+    public SqlSetContext(CodeContexts name)
       : base(name)
     {
       this.AddType(DeclarationType.CteTable | DeclarationType.Schema | DeclarationType.LinkedServer | DeclarationType.Server |
@@ -42,7 +44,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
   /// </summary>
   internal class SqlSetValueContext : SetValueContext
   {
-    public SqlSetValueContext(string name)
+    public SqlSetValueContext(CodeContexts name)
       : base(name)
     {
       this.AddType(DeclarationType.CteTable | DeclarationType.Schema |
@@ -60,7 +62,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
   internal class SqlSetVariableValueContext : DefaultValueContext
   {
-    public SqlSetVariableValueContext(string name)
+    public SqlSetVariableValueContext(CodeContexts name)
       : base(name)
     {
       this.AddType(DeclarationType.Column | DeclarationType.Cursor | DeclarationType.CursorVariable |
@@ -71,7 +73,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
   internal class SqlSingleValueExpression : ExpressionContext
   {
-    public SqlSingleValueExpression(string name)
+    public SqlSingleValueExpression(CodeContexts name)
       : base(name)
     {
       this.AddType(DeclarationType.Schema | DeclarationType.SystemVariable);
@@ -80,7 +82,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
   internal class SqlTableColumnContext : TableColumnContext
   {
-    public SqlTableColumnContext(string name)
+    public SqlTableColumnContext(CodeContexts name)
       : base(name)
     {
       // The second and third masks repeat Variable and Parameter, so table variables and table
@@ -102,7 +104,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
   internal class SqlTableContext : TableContext
   {
-    public SqlTableContext(string name)
+    public SqlTableContext(CodeContexts name)
       : base(name)
     {
       this.AddType(DeclarationType.Schema);
@@ -111,7 +113,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
   internal class SqlTableDataTypeContext : SqlDataTypeContext
   {
-    public SqlTableDataTypeContext(string name)
+    public SqlTableDataTypeContext(CodeContexts name)
       : base(name)
     {
       this.AddType(DeclarationType.UserTableType);
@@ -120,7 +122,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
   internal class SqlTableParameterTypeContext : SqlDataTypeContext
   {
-    public SqlTableParameterTypeContext(string name)
+    public SqlTableParameterTypeContext(CodeContexts name)
       : base(name)
     {
       this.AddType(DeclarationType.UserTableType);
@@ -129,7 +131,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
   internal class SqlTableSourceContext : SqlCommonTableSourceContext
   {
-    public SqlTableSourceContext(string name)
+    public SqlTableSourceContext(CodeContexts name)
       : base(name)
     {
       // ExcludeFunction is passed as the keyword filter, so function-like keywords are hidden in a
@@ -170,7 +172,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     /// </summary>
     public override object Clone()
     {
-      SqlTableSourceContext context = new SqlTableSourceContext(Name);
+      SqlTableSourceContext context = new SqlTableSourceContext(Id);
       CopyTo(context);
       return context;
     }
@@ -194,7 +196,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     /// Column definitions of a table type, where only columns, built-in functions and system
     /// variables are offered, and keyword functions are filtered out.
     /// </summary>
-    public SqlTableTypeCreateColumnContext(string name)
+    public SqlTableTypeCreateColumnContext(CodeContexts name)
       : base(name,
         DeclarationType.Column | DeclarationType.BuiltInFunction | DeclarationType.SystemVariable,
         DeclarationType.Database | DeclarationType.Schema | DeclarationType.Table | DeclarationType.Variable | DeclarationType.Parameter,
@@ -206,7 +208,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
   internal class SqlTriggerOwnerContext : TriggerOwnerContext
   {
-    public SqlTriggerOwnerContext(string name)
+    public SqlTriggerOwnerContext(CodeContexts name)
       : base(name)
     {
       this.AddType(DeclarationType.Schema);
@@ -219,7 +221,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     /// Views are accepted as column owners as well as tables, because trigger UPDATE() calls may
     /// refer to view columns.
     /// </summary>
-    public SqlUpdateFunctionContext(string name)
+    public SqlUpdateFunctionContext(CodeContexts name)
       : base(name, DeclarationType.Column, DeclarationType.Table | DeclarationType.View | DeclarationType.Database | DeclarationType.Schema, DeclarationType.Table | DeclarationType.View)
         // #23092, #23107 triggers support UPDATE calls for views, too
     { }
@@ -227,7 +229,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
   internal class SqlValueContext : ExpressionContext
   {
-    public SqlValueContext(string name)
+    public SqlValueContext(CodeContexts name)
       : base(name)
     {
       this.AddType(DeclarationType.Schema | DeclarationType.LinkedServer | DeclarationType.Server | DeclarationType.SystemVariable);
@@ -257,7 +259,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
   /// </summary>
   internal class TopClauseContext : SqlSingleValueExpression
   {
-    public TopClauseContext(string name)
+    public TopClauseContext(CodeContexts name)
       : base(name)
     {
       this.AddType(DeclarationType.TableValuedFunction);
