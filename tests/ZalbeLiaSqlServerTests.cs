@@ -64,6 +64,21 @@ namespace Tests
       Assert.Contains(tree.Database.Single(node => node.Type == DbObjectType.Schema), node => node.Type == DbObjectType.Table);
       Assert.Equal("SqlSearchTreeBuilder", container.Resolve<Devart.SytaTor.ZalbeLia.Core.Search.SearchTreeBuilder>().GetType().Name);
       Assert.True(container.IsRegistered<IZalbeLiaFactory>());
+      // the completion core's contexts and parameter info texts are SQL Server's: update t set | = @x
+      // offers variables; a synonym of a table function returns a table
+      IServerTypesTree typesTree = CodeContext.TypesTree;
+      try
+      {
+        var columns = (CodeContext)container.Resolve<ICodeContextsFactory>().CreateContext(CodeContexts.CrudColumnListWithVariable, null);
+        Assert.True(columns.TypeFilter.Contains(DeclarationType.Column | DeclarationType.Variable));
+      }
+      finally
+      {
+        CodeContext.TypesTree = typesTree;
+      }
+      var function = new Declaration("f", DeclarationType.TableValuedFunction, null, null);
+      Assert.Equal("returns table", container.Resolve<Devart.SytaTor.ZalbeLia.Core.Features.ParameterInfo.IParameterInfoContentGenerator>()
+        .GetReturnText(new ReferenceDeclaration(function, "s", DeclarationType.Synonym, null, null, false)));
     }
 
     // Script as ALTER (the smart tag's source text): a procedure's CREATE, read by the SQL Server

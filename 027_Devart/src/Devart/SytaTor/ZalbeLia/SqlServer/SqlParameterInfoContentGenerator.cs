@@ -6,7 +6,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
     internal class SqlParameterInfoContentGenerator : ParameterInfoContentGenerator
     {
-        public SqlParameterInfoContentGenerator(IDeclarationRenderer renderer)
+        public SqlParameterInfoContentGenerator()
             : base()
         {
         }

@@ -11,7 +11,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     using Devart.SytaTor.ZalbeLia.Core.Features.Common;
     using Devart.SytaTor.ZalbeLia.Core.Search;
 
-    internal class SqlServerCompleteFactory : ZalbeLiaFactory
+    internal class SqlServerCompleteFactory : ZalbeLiaFactory, ICodeContextsFactory
     {
         /// <summary>
         /// Runs once per AppDomain, before the first instance is created or any static member is
@@ -550,6 +550,15 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
                     break;
             }
             return context;
+        }
+
+        /// <summary>
+        /// The contexts factory of the SQL provider's container (023's collector, resolver and parameter info
+        /// resolve it): the same contexts, for any language of the script.
+        /// </summary>
+        ICodeContext ICodeContextsFactory.CreateContext(CodeContexts contextType, string languageName)
+        {
+            return CreateContext(contextType);
         }
 
         /// <summary>

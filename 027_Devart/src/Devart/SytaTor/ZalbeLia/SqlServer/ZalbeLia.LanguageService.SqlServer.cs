@@ -27,6 +27,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
     public void Register(IIocContainerBuilder builder)
     {
       builder.RegisterSingletone<SqlServerCompleteFactory, IZalbeLiaFactory>();
+      builder.RegisterSingletone<SqlServerCompleteFactory, ICodeContextsFactory>(); // the contexts the completion core's collector and resolver ask for
       builder.RegisterSingletone<DeclarationsPriorityManager, IDeclarationsPriorityManager>();
       builder.RegisterSingletone<SqlServerKeywordsPriorityManager, IKeywordsPriorityManager>();
       // Each line maps the SQL Server implementation to the abstract service the shared code
@@ -41,6 +42,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
       builder.Register<SqlStatementExpander, StatementExpander>();
 #endif
       builder.Register<SqlSnippetGenerator, SnippetGenerator>();
+      builder.Register<SqlParameterInfoContentGenerator, Core.Features.ParameterInfo.IParameterInfoContentGenerator>(); // a table function's return text
 #if REFACTORING_ENGINE_VALIDATE // 023's RefactoringEngine is sealed, without Validate, and resolved as IRefactoringEngine
       builder.Register<SqlRefactoringEngine, RefactoringEngine>();
 #endif
