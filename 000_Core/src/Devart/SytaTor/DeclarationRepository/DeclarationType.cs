@@ -134,6 +134,7 @@ namespace Devart.SytaTor.DeclarationRepository
     public static readonly DbObjectType SqlServerOleDbProvider = Kind("SqlServerOleDbProvider");
     public static readonly DbObjectType SymmetricKey = Kind("SymmetricKey");
     public static readonly DbObjectType WorkloadGroup = Kind("WorkloadGroup");
+    public static readonly DbObjectType Language = Kind("Language");
     public static readonly DbObjectType TablesSourceTypes = Table | View | CteTable | TableValuedFunction | BuiltInTableFunction | TableVariable | Synonym | MaterializedView | UnnamedQuery | LinkedServer;
     public static readonly DbObjectType TableSourceReferences = Alias | DmlAlias | CteTable | UnnamedQuery | FromListItem;
     public static readonly DbObjectType Constraints = ForeignKey | UniqueKey | CheckConstraint | DefaultConstraint | PrimaryKey;

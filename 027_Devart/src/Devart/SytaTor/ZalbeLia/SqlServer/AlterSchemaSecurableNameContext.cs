@@ -8,7 +8,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 	/// </summary>
 	internal class AlterSchemaSecurableNameContext : CodeContext
 	{
-		public AlterSchemaSecurableNameContext(string name)
+		public AlterSchemaSecurableNameContext(CodeContexts name)
 			: base(name, contextTypes, DeclarationType.Database)
 		{
 		}

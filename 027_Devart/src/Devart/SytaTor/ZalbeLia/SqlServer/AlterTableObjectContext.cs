@@ -10,7 +10,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 	/// </summary>
 	internal class AlterTableObjectContext : CodeContext
 	{
-		public AlterTableObjectContext(string name, BitSet types)
+		public AlterTableObjectContext(CodeContexts name, BitSet types)
 			: base(name, types, ownerTypes, DeclarationType.Table)
 		{
 			SetProperty("AnalyzeReference", false);

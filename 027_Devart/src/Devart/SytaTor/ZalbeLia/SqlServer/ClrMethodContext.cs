@@ -7,7 +7,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 		/// <summary>
 		/// Offers assemblies, CLR classes and CLR methods.
 		/// </summary>
-		public ClrMethodContext(string name)
+		public ClrMethodContext(CodeContexts name)
 			: base(name, DeclarationType.Assembly | DeclarationType.ClrClass | DeclarationType.ClrMethod)
 		{
 		}

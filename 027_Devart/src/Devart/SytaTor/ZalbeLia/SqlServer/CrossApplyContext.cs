@@ -6,7 +6,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class CrossApplyContext : SqlValueContext
 	{
-		public CrossApplyContext(string name)
+		public CrossApplyContext(CodeContexts name)
 			: base(name)
 		{
 			AddType(DeclarationType.Column | DeclarationType.Alias, null, null, DeclarationType.TableSource, null);

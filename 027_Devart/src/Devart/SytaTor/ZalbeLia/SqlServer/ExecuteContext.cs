@@ -10,7 +10,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 	/// </summary>
 	internal class ExecuteContext : CodeContext
 	{
-		public ExecuteContext(string name)
+		public ExecuteContext(CodeContexts name)
 			: base(name, contextTypes)
 		{
 			SetProperty("AutoParenthesesSuppressed", true);

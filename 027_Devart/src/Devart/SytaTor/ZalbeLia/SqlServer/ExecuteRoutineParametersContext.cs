@@ -6,7 +6,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class ExecuteRoutineParametersContext : CodeContext
 	{
-		public ExecuteRoutineParametersContext(string name)
+		public ExecuteRoutineParametersContext(CodeContexts name)
 			: this(name, DeclarationType.None)
 		{
 		}
@@ -15,7 +15,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 		/// The extra types are combined with variables, parameters and system variables; None adds
 		/// nothing.
 		/// </summary>
-		public ExecuteRoutineParametersContext(string name, BitSet types)
+		public ExecuteRoutineParametersContext(CodeContexts name, BitSet types)
 			: base(name, typesFilter | types, ownersFilter, localOwnersFilter)
 		{
 			SetProperty("ParameterInfoAllowed", true);

@@ -7,7 +7,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class IntoContext : CodeContext
 	{
-		public IntoContext(string name)
+		public IntoContext(CodeContexts name)
 			: base(name, DeclarationType.Variable | DeclarationType.Parameter | DeclarationType.Table | DeclarationType.Schema | DeclarationType.Database)
 		{
 		}

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 		/// Offers schemas and the given types, owned by a database; automatic parentheses are
 		/// suppressed.
 		/// </summary>
-		public SchemaObjectChangeContext(string name, int smartTagType, BitSet types)
+		public SchemaObjectChangeContext(CodeContexts name, int smartTagType, BitSet types)
 			: base(name, DeclarationType.Schema, DeclarationType.Database)
 		{
 			AddType(types);
@@ -18,7 +18,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 			SetProperty("AutoParenthesesSuppressed", true);
 		}
 
-		public SchemaObjectChangeContext(string name, BitSet types)
+		public SchemaObjectChangeContext(CodeContexts name, BitSet types)
 			: this(name, 0, types)
 		{
 		}
@@ -27,7 +27,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 		{
 			// The types are passed as null because CopyTo is expected to bring over the copied
 			// state.
-			SchemaObjectChangeContext context = new SchemaObjectChangeContext(base.Name, GetProperty<int>("AllowedSmartTag"), null);
+			SchemaObjectChangeContext context = new SchemaObjectChangeContext(Id, GetProperty<int>("AllowedSmartTag"), null);
 			CopyTo(context);
 			return context;
 		}

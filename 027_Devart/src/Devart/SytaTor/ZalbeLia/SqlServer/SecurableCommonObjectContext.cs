@@ -7,7 +7,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 	/// </summary>
 	internal class SecurableCommonObjectContext : CodeContext
 	{
-		public SecurableCommonObjectContext(string name)
+		public SecurableCommonObjectContext(CodeContexts name)
 			: base(name, contextTypes, DeclarationType.Database | DeclarationType.Schema)
 		{
 		}

@@ -5,7 +5,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 		/// <summary>
 		/// Same as the schema context, except that a declaration is not expected.
 		/// </summary>
-		public SqlAlterSchemaContext(string name)
+		public SqlAlterSchemaContext(CodeContexts name)
 			: base(name)
 		{
 			SetProperty("DeclarationExpected", false);

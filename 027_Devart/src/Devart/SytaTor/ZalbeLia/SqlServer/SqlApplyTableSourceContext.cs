@@ -6,7 +6,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class SqlApplyTableSourceContext : SqlTableSourceContext
 	{
-		public SqlApplyTableSourceContext(string name)
+		public SqlApplyTableSourceContext(CodeContexts name)
 			: base(name)
 		{
 			// Columns come from table sources and aliases.
@@ -36,7 +36,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 
 		public override object Clone()
 		{
-			SqlApplyTableSourceContext context = new SqlApplyTableSourceContext(base.Name);
+			SqlApplyTableSourceContext context = new SqlApplyTableSourceContext(Id);
 			CopyTo(context);
 			return context;
 		}

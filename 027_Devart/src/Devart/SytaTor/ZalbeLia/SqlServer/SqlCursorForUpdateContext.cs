@@ -8,7 +8,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 		/// <summary>
 		/// Columns and aliases are taken from table sources.
 		/// </summary>
-		public SqlCursorForUpdateContext(string name)
+		public SqlCursorForUpdateContext(CodeContexts name)
 			: base(name, DeclarationType.Alias | DeclarationType.Column | DeclarationType.ColumnKeyword | DeclarationType.Table | DeclarationType.View | DeclarationType.Synonym | DeclarationType.TableValuedFunction | DeclarationType.Schema | DeclarationType.Database, null, DeclarationType.TableSource)
 		{
 		}

@@ -4,7 +4,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class SqlDmlTargetContext : SqlDmlTargetLocalContext
 	{
-		public SqlDmlTargetContext(string name)
+		public SqlDmlTargetContext(CodeContexts name)
 			: base(name)
 		{
 			// Unlike the local form, aliases and linked or remote servers are allowed here.

@@ -10,7 +10,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 		/// <summary>
 		/// Variable appears twice in the type list; the second occurrence has no effect on the set.
 		/// </summary>
-		public SqlDmlTargetUpdateContext(string name)
+		public SqlDmlTargetUpdateContext(CodeContexts name)
 			: base(name, DeclarationType.CteTable | DeclarationType.Alias | DeclarationType.Variable | DeclarationType.Parameter | DeclarationType.Table | DeclarationType.View | DeclarationType.TableValuedFunction | DeclarationType.Synonym | DeclarationType.Variable | DeclarationType.Schema | DeclarationType.Database | DeclarationType.LinkedServer | DeclarationType.Server)
 		{
 			SetProperty("ParameterInfoAllowed", true);

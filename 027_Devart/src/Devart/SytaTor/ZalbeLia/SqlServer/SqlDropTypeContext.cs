@@ -4,7 +4,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class SqlDropTypeContext : CodeContext
 	{
-		public SqlDropTypeContext(string name)
+		public SqlDropTypeContext(CodeContexts name)
 			: base(name, DeclarationType.UserTableType | DeclarationType.UserDataType | DeclarationType.ClrDataType | DeclarationType.Schema, DeclarationType.Database)
 		{
 		}

@@ -7,7 +7,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 		/// <summary>
 		/// Indexes are looked up with a table or view as local owner.
 		/// </summary>
-		public SqlIndexObjectsContext(string name)
+		public SqlIndexObjectsContext(CodeContexts name)
 			: base(name, DeclarationType.Index | DeclarationType.Table | DeclarationType.View | DeclarationType.Schema | DeclarationType.Database, null, DeclarationType.Table | DeclarationType.View)
 		{
 		}

@@ -2,7 +2,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class SqlInsertDmlTargetContext : SqlDmlTargetContext
 	{
-		public SqlInsertDmlTargetContext(string name)
+		public SqlInsertDmlTargetContext(CodeContexts name)
 			: base(name)
 		{
 			// Insert targets allow smart tag 2 and check grouped columns only.

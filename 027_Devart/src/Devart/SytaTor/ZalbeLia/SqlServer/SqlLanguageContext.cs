@@ -4,7 +4,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 {
 	internal class SqlLanguageContext : CodeContext
 	{
-		public SqlLanguageContext(string name)
+		public SqlLanguageContext(CodeContexts name)
 			: base(name, DeclarationType.Language)
 		{
 			// Languages are listed sorted.

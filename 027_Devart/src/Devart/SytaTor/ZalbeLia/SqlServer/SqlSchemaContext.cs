@@ -7,7 +7,7 @@ namespace Devart.SytaTor.ZalbeLia.SqlServer
 		/// <summary>
 		/// Offers schemas, owned by a database, and expects a declaration.
 		/// </summary>
-		public SqlSchemaContext(string name)
+		public SqlSchemaContext(CodeContexts name)
 			: base(name, DeclarationType.Schema, DeclarationType.Database)
 		{
 			SetProperty("DeclarationExpected", true);
