@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Xml;
+using Devart.SSIS.Common;
 using Devart.SSIS.MySql;
 using Devart.SSIS.PostgreSql;
+using Microsoft.SqlServer.Dts.Pipeline;
 using Microsoft.SqlServer.Dts.Pipeline.Wrapper;
 using Microsoft.SqlServer.Dts.Runtime;
 using Microsoft.SqlServer.Dts.Runtime.Wrapper;
@@ -202,6 +204,64 @@ namespace Tests
         finally
         {
           Execute(connection, "DROP TABLE IF EXISTS " + table);
+        }
+      }
+    }
+
+    // The host's run of a source, begun behind the licence check (the connection that AcquireConnections opens after
+    // it is handed in): the output's columns from the statement's schema, then PreExecute and PrimeOutput fill a buffer.
+    static PipelineBuffer RunSource(PipelineComponent source, ComponentMetaData100 metaData, IDbConnection connection, string select)
+    {
+      CManagedComponentWrapper design = metaData.Instantiate();
+      design.SetComponentProperty("SelectStatement", select);
+      var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+      typeof(PipelineComponentBase).GetField("connection", flags).SetValue(source, connection);
+      typeof(PipelineComponentBase).GetField("isConnected", flags).SetValue(source, true);
+      design.ReinitializeMetaData();
+      var columns = metaData.OutputCollection[0].OutputColumnCollection.Cast<IDTSOutputColumn100>().ToList();
+      source.BufferManager = new Lineage { Columns = columns };
+      source.PreExecute();
+      var buffer = new PipelineBuffer(columns.Select(c => new BufferColumn { DataType = c.DataType, MaxLength = c.Length, LineageID = c.LineageID }).ToArray());
+      source.PrimeOutput(1, new[] { metaData.OutputCollection[0].ID }, new[] { buffer });
+      Assert.True(buffer.EndOfRowset);
+      buffer.CurrentRow = -1;
+      return buffer;
+    }
+
+    class Lineage : IDTSBufferManager100
+    {
+      public List<IDTSOutputColumn100> Columns;
+      public int FindColumnByLineageID(int hBufferType, int lineageID) => Columns.FindIndex(c => c.LineageID == lineageID);
+    }
+
+    [Fact]
+    public void RowsOfTheLocalServersFlowThroughTheMySqlPostgreSqlAndRedshiftSources()
+    {
+      var (source, metaData) = NewSource();
+      using (IDbConnection connection = Connect())
+      {
+        Execute(connection, "CREATE TABLE " + table + " (id INT PRIMARY KEY, name VARCHAR(20))");
+        Execute(connection, "INSERT INTO " + table + " VALUES (1, 'one'), (2, NULL)");
+        PipelineBuffer buffer = RunSource(source, metaData, connection, "SELECT id, name FROM " + table + " ORDER BY id");
+        Assert.Equal(new[] { "id", "name" }, metaData.OutputCollection[0].OutputColumnCollection.Cast<IDTSOutputColumn100>().Select(c => c.Name));
+        Assert.True(buffer.NextRow());
+        Assert.Equal("1:one", buffer[0] + ":" + buffer[1]);
+        Assert.True(buffer.NextRow());
+        Assert.True(buffer.IsNull(1));
+        Assert.False(buffer.NextRow());
+      }
+      // Redshift's source (101) runs on the PostgreSQL connection as well.
+      foreach (SourceComponentBase pgSource in new SourceComponentBase[] { new PgSqlSource(), new Devart.SSIS.Redshift.RedshiftSource() })
+      {
+        var pgMetaData = new ComponentMetaData100(pgSource) { Name = "PostgreSql Source" };
+        pgMetaData.Instantiate().ProvideComponentProperties();
+        using (IDbConnection connection = Connect("PostgreSql.PgSqlConnection", PgConnectionString))
+        {
+          PipelineBuffer buffer = RunSource(pgSource, pgMetaData, connection, "SELECT n, ('r' || n)::varchar(10) AS name FROM generate_series(1, 250) n");
+          int rows = 0;
+          while (buffer.NextRow())
+            rows += buffer[0].Equals(rows + 1) && buffer[1].Equals("r" + (rows + 1)) ? 1 : 0;
+          Assert.Equal(250, rows);
         }
       }
     }

@@ -85,9 +85,9 @@ namespace Devart.Data.PostgreSql
             // Flush, not Sync, is sent so the portal stays open and later Execute calls can fetch
             // the next batch.
             this.FlushAndReceive();
-            // Any state other than Fetching or Executing means the portal is exhausted, so no more
-            // rows are pending.
-            if (this.State != ProtocolState.Fetching && this.State != ProtocolState.Executing)
+            // Any state other than Fetching, Executing or PortalSuspended (the batch ended with rows
+            // still to fetch) means the portal is exhausted, so no more rows are pending.
+            if (this.State != ProtocolState.Fetching && this.State != ProtocolState.Executing && this.State != ProtocolState.PortalSuspended)
             {
                 this.CurrentCommand.SetHasPendingRows(false);
                 if (command.IsConnected())
