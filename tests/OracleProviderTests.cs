@@ -218,5 +218,38 @@ namespace Tests
       Assert.Equal("begin :result := pkg.total(:dept); end;", command.GetType().GetProperty("ProcessedCommandText", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(command, null));
       Assert.Throws<InvalidOperationException>(() => command.ExecuteNonQuery());
     }
+
+    // 097's Integration Services connection manager and helper in the host's hands (stubs/Microsoft.SqlServer.Dts): the
+    // manager keeps the password apart and is refused without a licence; the helper gives a schema row of each kind of
+    // Oracle column its data flow type.
+    [Fact]
+    public void TheOracleConnectionManagerAndHelperWorkForTheHost()
+    {
+      var manager = new Devart.SSIS.Oracle.OracleConnectionManager { ConnectionString = "Server=127.0.0.1;Port=1;Sid=orcl;User Id=scott;Password=tiger" };
+      Assert.DoesNotContain("tiger", manager.ConnectionString);
+      Assert.Equal("scott", manager.User);
+      var document = new System.Xml.XmlDocument();
+      manager.SaveToXML(document, null);
+      Assert.Equal("tiger", document.DocumentElement.SelectSingleNode("Password").InnerText);
+      Assert.Contains("for Oracle is not installed", Assert.ThrowsAny<Exception>(() => manager.AcquireConnection(null)).Message);
+
+      object helper = Studio.GetType("Devart.SSIS.Oracle.OracleComponent", true).GetField("Instance").GetValue(null);
+      Type dbType = Studio.GetType("Devart.Data.Oracle.OracleDbType", true);
+      var schema = new DataTable();
+      foreach (string column in new[] { "ColumnName", "ProviderType", "NumericPrecision", "NumericScale", "ColumnSize", "IsLong" })
+        schema.Columns.Add(column, column == "ColumnName" ? typeof(string) : column == "IsLong" ? typeof(bool) : typeof(int));
+      schema.Rows.Add("PRICE", (int)Enum.Parse(dbType, "Number"), 10, 2, 22, false);
+      schema.Rows.Add("ANY_NUMBER", (int)Enum.Parse(dbType, "Number"), 0, 0, 22, false);
+      schema.Rows.Add("NAME", (int)Enum.Parse(dbType, "VarChar"), 0, 0, 50, false);
+      schema.Rows.Add("NOTES", (int)Enum.Parse(dbType, "Clob"), 0, 0, 0, true);
+      schema.Rows.Add("MADE", (int)Enum.Parse(dbType, "Date"), 0, 0, 7, false);
+      var mapped = schema.Rows.Cast<DataRow>().Select(row =>
+      {
+        object[] args = { null, null, null, null, null, null, row };
+        helper.GetType().GetMethod("MapColumnType").Invoke(helper, args);
+        return string.Join(":", args.Take(5));
+      });
+      Assert.Equal(new[] { "PRICE:DT_NUMERIC:0:2:10", "ANY_NUMBER:DT_NUMERIC:0:10:28", "NAME:DT_WSTR:50:0:0", "NOTES:DT_NTEXT:0:0:0", "MADE:DT_DBTIMESTAMP:0:0:0" }, mapped);
+    }
   }
 }
